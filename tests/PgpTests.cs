@@ -39,35 +39,56 @@ namespace MelmeTro.Tests
       return dir;
     }
 
+    private sealed class Keys : IMessageListener
+    {
+      public string Listed = "";
+      public void OnLogMessage(int level, string message) { }
+      public void OnSignatureStarted(string userId, string keyId, string fingerprint, bool secret, string algorithm, int length)
+      { Listed += userId + "|" + keyId + "|" + fingerprint + "|" + secret + "|" + algorithm + "|" + length + "\n"; }
+      public void OnHeadersReady(string name, string value, string[] headers) { }
+      public void OnTokenParsed(string name, string value, string data, string issuer, string subject, string algorithm, int code, int length) { }
+      public void OnTokenError(string message) { }
+      public void OnVerificationResult(string name, string value, string data, int code, int length, string issuer, string subject, string algorithm, bool valid) { }
+    }
+
     /// <summary>
-    /// The keyring files gpg exports load into one key (public and secret halves joined) with gpg's fingerprint, key
-    /// id and user id; the same key read from gpg's armored export, and the key the code armors is imported by gpg.
+    /// The key manager (MessageChannel over KeyringCommandHandler and KeyringManager) loads the keyring files gpg
+    /// exports into one key, public and secret halves joined, and lists it with gpg's fingerprint, key id and user id.
     /// </summary>
     [Fact]
-    public void KeyringLoadsListsAndArmorsKeys()
+    public void KeyManagerLoadsAndListsGpgKeyring()
+    {
+      string dir = MakeKeys();
+      string fpr = Gpg(Path.Combine(dir, "home"), "--list-keys --with-colons").Split('\n')[2].Split(':')[9].ToLowerInvariant();
+      var keys = new Keys();
+      var manager = new MessageChannel(keys);
+      manager.Apply(dir);
+      string row = "Alice <alice@example.test>|" + fpr.Substring(32) + "|" + fpr + "|True|RSA|2048\n";
+      Assert.Equal(row.Replace('|', '\t').Replace("\n", "\r\n"), manager.ReadAll());
+      Assert.Equal(row, keys.Listed);
+      Assert.Equal(fpr, manager.ReadValue());
+    }
+
+    /// <summary>
+    /// Armor in and out: gpg's armored export loads; a key the manager creates, exported armored, imports into gpg.
+    /// </summary>
+    [Fact]
+    public void ArmoredKeysInterchangeWithGpg()
     {
       string dir = MakeKeys(), home = Path.Combine(dir, "home");
       string fpr = Gpg(home, "--list-keys --with-colons").Split('\n')[2].Split(':')[9].ToLowerInvariant();
-      var ring = new KeyringManager();
-      ring.LoadKeysFromFiles(dir, "pubring.gpg", "secring.gpg");
-      Assert.Equal(1, ring.GetDivFlag().GetCount());
-      var key = (PgpKey2)ring.GetDivFlag().PeekItem(0);
-      Assert.True(key.HasPublicKey() && key.HasSecretKey());
-      Assert.Equal(fpr, key.GetKeyIdentity());
-      Assert.Equal(fpr.Substring(32), key.GetKeyId());
-      Assert.Equal("Alice <alice@example.test>", key.GetUserIdInfo());
-
       byte[] armored = System.Text.Encoding.ASCII.GetBytes(Gpg(home, "--armor --export"));
-      var fromArmor = new KeyringManager();
-      fromArmor.LoadKeysFromData(armored, armored.Length);
-      Assert.Equal(fpr, ((PgpKey2)fromArmor.GetDivFlag().PeekItem(0)).GetKeyIdentity());
+      var ring = new KeyringManager();
+      ring.LoadKeysFromData(armored, armored.Length);
+      Assert.Equal(fpr, ((PgpKey2)ring.GetDivFlag().PeekItem(0)).GetKeyIdentity());
 
-      string block = key.GetOwnerTrust();
-      Assert.StartsWith("-----BEGIN PGP PUBLIC KEY BLOCK-----", block);
-      string other = Path.Combine(dir, "other");
-      Directory.CreateDirectory(other);
-      Gpg(other, "--import", block);
-      Assert.Contains(fpr.ToUpperInvariant(), Gpg(other, "--list-keys --with-colons"));
+      var manager = new MessageChannel(new Keys());
+      manager.SendKeyed("Bob <bob@example.test>", "bob-pw");
+      string file = Path.Combine(dir, "bob.asc");
+      manager.SetFlag(file, true);
+      Assert.StartsWith("-----BEGIN PGP PUBLIC KEY BLOCK-----", File.ReadAllText(file));
+      Gpg(home, "--import " + file);
+      Assert.Contains(manager.ReadValue().ToUpperInvariant(), Gpg(home, "--list-keys --with-colons Bob"));
     }
   }
 }

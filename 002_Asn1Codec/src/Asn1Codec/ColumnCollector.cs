@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Walks a SQL syntax tree and gathers every plain column it references, in visit order;
     /// duplicates are kept.
     /// </summary>
-    internal sealed class ColumnCollector
+    internal sealed partial class ColumnCollector
     {
         /// <summary>
         /// Collect columns

@@ -12,6 +12,12 @@ namespace Asn1Codec
 		public static bool c() { return IsFipsMode(); }
 		public static void U(bool f) { SetFipsMode(f); }
 		public static void g(ByteBuffer3 f) { TrimBufferToRetainLimit(f); }
+		public static byte[] M() { return ReadKeyBytes(); }
+		public static void M(byte[] f, int j) { AppendKeyBytes(f, j); }
+		public static byte[] d() { return ReadIvBytes(); }
+		public static void U(byte[] f, int j) { AppendIvBytes(f, j); }
+		public static byte[] w() { return ReadTrailerBytes(); }
+		public static void h(byte[] f, int j) { AppendTrailerBytes(f, j); }
 		public static int e(int f) { return DaysToSeconds(f); }
 		public static int w(int f) { return SecondsToDays(f); }
 		public static void h(HashAlgorithm f, byte[] j, int l) { HashBlock(f, j, l); }

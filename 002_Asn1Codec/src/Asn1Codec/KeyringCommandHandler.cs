@@ -19,7 +19,6 @@ using System.Xml.Serialization;
 using Microsoft.Win32;
 using MelmeTro;
 using static MelmeTro.includes.settingsUsersForm_rst;
-using MelmeTro.system;
 
 namespace Asn1Codec
 {
@@ -346,19 +345,19 @@ namespace Asn1Codec
 			{
 				ByteBuffer3 symmetricData = new ByteBuffer3();
 				this.GetCurrentKey().WriteUserId(symmetricData);
-				return CryptoHelper4.Uh(11, symmetricData.r());
+				return CryptoHelper4.FormatAlgorithmList(11, symmetricData.r());
 			}
 			else if (reader.r("KeyPreferredHashAlgorithms") && reader.i())
 			{
 				ByteBuffer3 hashData = new ByteBuffer3();
 				this.GetCurrentKey().WriteSignature(hashData);
-				return CryptoHelper4.Uh(21, hashData.r());
+				return CryptoHelper4.FormatAlgorithmList(21, hashData.r());
 			}
 			else if (reader.r("KeyPreferredCompressionAlgorithms") && reader.i())
 			{
 				ByteBuffer3 compressionData = new ByteBuffer3();
 				this.GetCurrentKey().WriteTrust(compressionData);
-				return CryptoHelper4.Uh(22, compressionData.r());
+				return CryptoHelper4.FormatAlgorithmList(22, compressionData.r());
 			}
 			else if (reader.r("LogLevel"))
 			{
@@ -558,9 +557,9 @@ namespace Asn1Codec
 				userId.l();
 				keyId.l();
 				fingerprint.l();
-				key.c(userId);
-				key.d(keyId);
-				key.a(fingerprint);
+				key.WriteUserIdInfo(userId);
+				key.WriteKeyId(keyId);
+				key.WriteKeyIdentity(fingerprint);
 				this.ReportKey(userId.o(), keyId.o(), fingerprint.o(), key.HasSecretKey(), key.GetVersion(), key.GetCreationDays());
 				this.Route(key, true, true);
 			}
@@ -727,7 +726,7 @@ namespace Asn1Codec
 				ByteBuffer3 armored = new ByteBuffer3();
 				this.Authenticate("Starting ASCII armor encoding");
 				// Armor type 2 is used for secret keys and type 1 for public keys.
-				ArmorStream.DecodeArmor(armored, keyData.r(), keyData.Q(), 2);
+				ArmorStream.Encode(armored, keyData.r(), keyData.Q(), 2);
 				keyData.hB(armored);
 				this.Authenticate("Finished ASCII armor encoding");
 			}
@@ -845,7 +844,7 @@ namespace Asn1Codec
 			{
 				ByteBuffer3 armored = new ByteBuffer3();
 				this.Authenticate("Starting ASCII armor encoding");
-				ArmorStream.DecodeArmor(armored, keyData.r(), keyData.Q(), 1);
+				ArmorStream.Encode(armored, keyData.r(), keyData.Q(), 1);
 				keyData.hB(armored);
 				this.Authenticate("Finished ASCII armor encoding");
 			}
@@ -943,7 +942,7 @@ namespace Asn1Codec
 			// targetId and logged.
 			if (targetId.Q() <= 0 || targetId.c("*"))
 			{
-				this.currentKey.d(targetId);
+				this.currentKey.WriteKeyId(targetId);
 				message.x("Use key id \"");
 				message.l(targetId.o());
 				message.l("\"");
@@ -966,15 +965,15 @@ namespace Asn1Codec
 			}
 			this.Authenticate("Current key:");
 			this.Route(this.currentKey, true, true);
-			target.Y(this.currentKey, targetId.o(), hash, this.Length, this.revocationReason.o());
+			target.RevokeKey(this.currentKey, targetId.o(), hash, this.Length, this.revocationReason.o());
 			this.Authenticate("Revoked key:");
 			this.Route(target, true, true);
 			this.Disconnect("The key is revoked");
 			ByteBuffer3 certificate = new ByteBuffer3();
-			target.h(targetId.o(), certificate);
+			target.WriteRevocationCertificate(targetId.o(), certificate);
 			// The revocation certificate is returned ASCII armored, with armor type 1, the same
 			// type used for public key export.
-			ArmorStream.DecodeArmor(this.revocationOutput, certificate.r(), certificate.Q(), 1);
+			ArmorStream.Encode(this.revocationOutput, certificate.r(), certificate.Q(), 1);
 			return this.revocationOutput.o() as string;
 		}
 
@@ -1025,7 +1024,7 @@ namespace Asn1Codec
 			}
 			this.Authenticate("Revoker key:");
 			this.Route(revoker, true, true);
-			this.currentKey.w(revoker, false, hash);
+			this.currentKey.DesignateRevoker(revoker, false, hash);
 			this.Authenticate("Current key:");
 			this.Route(this.currentKey, true, true);
 			this.Disconnect("The revoker is added to current key");
@@ -1111,7 +1110,7 @@ namespace Asn1Codec
 			try
 			{
 				stream = new FileOutputStream(path);
-				stream.jO(data.r(), 0, data.Q());
+				stream.WriteRange(data.r(), 0, data.Q());
 			}
 			catch (IOException innerEx)
 			{
@@ -1123,7 +1122,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						stream.Dn();
+						stream.Close();
 					}
 					catch (IOException)
 					{

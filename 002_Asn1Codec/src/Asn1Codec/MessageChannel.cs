@@ -145,19 +145,19 @@ namespace Asn1Codec {
         }
 
         public string ReadLine() {
-            return (string)slot.R.GetCurrentKey().M();
+            return (string)slot.R.GetCurrentKey().GetFingerprint();
         }
 
         public string ReadValue() {
-            return slot.R.GetCurrentKey().g() as string;
+            return slot.R.GetCurrentKey().GetKeyIdentity() as string;
         }
 
         public string ReadSequence() {
-            return (string)slot.R.GetCurrentKey().F();
+            return (string)slot.R.GetCurrentKey().GetKeyId();
         }
 
         public string ReadScalar() {
-            return slot.R.GetCurrentKey().U() as string;
+            return slot.R.GetCurrentKey().GetRevokerList() as string;
         }
 
         public string ReadKey() {
@@ -240,7 +240,7 @@ namespace Asn1Codec {
         }
 
         public string Query(string value) {
-            try { return (string)slot.R.w(value); }
+            try { return (string)slot.R.QueryProperty(value); }
             catch (OpmlException x) { throw new CryptoWrapperException(x); }
         }
 

@@ -246,7 +246,7 @@ namespace Asn1Codec
 			signature.SetSignatureType(0);
 			signature.AddDefaultSubpackets(0);
 			signature.EnsureAvailable((Int32)hashAlgorithm);
-			signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
+			signature.SetPublicKeyAlgorithm(((PublicKeyPacket)signer).GetAlgorithm());
 			signature.SignWithHash(signer, password, hash);
 		}
 		public bool VerifySignature(SignaturePacket p, string keyId, HashAlgorithm hash) {
@@ -322,7 +322,7 @@ namespace Asn1Codec
 				signature.SetSignatureType(16);
 				signature.AddDefaultSubpackets(16);
 				signature.EnsureAvailable((Int32)hashAlgorithm);
-				signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
+				signature.SetPublicKeyAlgorithm(((PublicKeyPacket)signer).GetAlgorithm());
 				signature.SignBinding(signer, context.Source, password, key.GetPackets());
 				key.AddSubkey(signature, 2);
 			}
@@ -383,7 +383,7 @@ namespace Asn1Codec
 			signature.SetSignatureType(isSubkey ? 0x28 : 0x20);
 			signature.AddDefaultSubpackets(isSubkey ? 0x28 : 0x20);
 			signature.EnsureAvailable((Int32)hashAlgorithm);
-			signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
+			signature.SetPublicKeyAlgorithm(((PublicKeyPacket)signer).GetAlgorithm());
 			signature.SetRevocationReasonCode(reasonCode);
 			signature.SetRevocationReason(reason);
 			OpenPgpPacket target = null;
@@ -450,7 +450,7 @@ namespace Asn1Codec
 			signature.SetSignatureType(31);
 			signature.AddDefaultSubpackets(31);
 			signature.EnsureAvailable((Int32)hashAlgorithm);
-			signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
+			signature.SetPublicKeyAlgorithm(((PublicKeyPacket)signer).GetAlgorithm());
 			signature.SetRevocationKey(revokerKey.r(), revokerKey.Q());
 			signature.SetExportable(exportable);
 			signature.SetRevocable(false);
@@ -533,7 +533,7 @@ namespace Asn1Codec
 			signature.SetKeyFlags(keyFlags);
 			signature.EnsureAvailable((Int32)hashAlgorithm);
 			signature.SetKeyExpirationTime(expiration);
-			signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
+			signature.SetPublicKeyAlgorithm(((PublicKeyPacket)signer).GetAlgorithm());
 			signature.SignWithSigner(signer, password, (OpenPgpPacket)userIdPacket);
 			key.SetKeyPacket(signature, 2);
 			{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)base.Entries, key, 911, 'Ι'); }
@@ -624,7 +624,7 @@ namespace Asn1Codec
 			signature.SetKeyFlags(keyFlags);
 			signature.EnsureAvailable((Int32)hashAlgorithm);
 			signature.SetKeyExpirationTime(expiration);
-			signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
+			signature.SetPublicKeyAlgorithm(((PublicKeyPacket)signer).GetAlgorithm());
 			signature.SignWithSigner(signer, password, (OpenPgpPacket)p.GetBinding());
 			p.AddKeyPacket(signature);
 			EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)subkeys, p, 335, 'ř');

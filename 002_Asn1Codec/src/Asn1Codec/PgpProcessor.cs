@@ -1841,7 +1841,7 @@ namespace Asn1Codec
 		{
 			ByteBuffer3 content = new ByteBuffer3();
 			ByteBuffer3 message = new ByteBuffer3();
-			CryptoHelper4.J(content, text);
+			CryptoHelper4.AppendEncodedString(content, text);
 			try
 			{
 				this.state.parser.WriteRange(content.r(), 0, content.Q());

@@ -177,11 +177,6 @@ namespace Asn1Codec
 			copy.SetInclusiveNamespaces(this.GetInclusiveNamespaces());
 			return copy;
 		}
-		internal sealed class ProcessingState
-		{
-			internal ByteBuffer3 digestBuffer;
-			internal IPgpSettings transformChain;
-		}
 		internal static string FormatValue<T0>(ref uint d, T0 f, short j, int l) where T0 : class
 		{
 			return d.ToString((string)(object)f);

@@ -120,10 +120,10 @@ namespace Asn1Codec {
             EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, creationTime, 500, 'Ǣ');
             if (keyAlgorithm <= 19 && keyAlgorithm >= 16) {
                 PreferredSymmetricAlgorithmsPacket symmetric = (PreferredSymmetricAlgorithmsPacket)CreateSubpacket(11, false);
-                symmetric.WriteBytes(CryptoHelper4.ReadIvBytes(), CryptoHelper4.IvBufferLength());
+                symmetric.WriteBytes(CryptoHelper4.ReadKeyBytes(), CryptoHelper4.GetKeyBufferLength());
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, symmetric, 538, 'Ȍ');
                 PreferredHashAlgorithmsPacket hashes = (PreferredHashAlgorithmsPacket)CreateSubpacket(21, false);
-                hashes.WriteBytes(CryptoHelper4.ReadKeyBytes(), CryptoHelper4.GetKeyBufferLength());
+                hashes.WriteBytes(CryptoHelper4.ReadIvBytes(), CryptoHelper4.IvBufferLength());
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, hashes, 717, '˛');
                 PreferredCompressionAlgorithmsPacket compression = (PreferredCompressionAlgorithmsPacket)CreateSubpacket(22, false);
                 compression.WriteBytes(CryptoHelper4.ReadTrailerBytes(), CryptoHelper4.TrailerBufferLength());

@@ -5,7 +5,7 @@ namespace MelmeTro.includes {
   /// <summary>
   /// Renders the users administration page and handles posts of server settings made to it.
   /// </summary>
-  internal sealed class settingsUsersForm_rst : KeywordBase, IMirorelPage {
+  internal sealed partial class settingsUsersForm_rst : KeywordBase, IMirorelPage {
     
     private static ContextAction postAction;
 
