@@ -9,9 +9,9 @@ namespace MelmeTro.Tests
   /// <summary>002's OpenPGP classes (keys, keyrings, armor) against keys and messages made by gpg.</summary>
   public class PgpTests
   {
-    private static string Gpg(string home, string args, string input = null)
+    private static string Gpg(string home, string args, string input = null, string passphrase = "''")
     {
-      var info = new ProcessStartInfo("gpg", "--batch --homedir " + home + " --passphrase '' --pinentry-mode loopback " + args)
+      var info = new ProcessStartInfo("gpg", "--batch --homedir " + home + " --passphrase " + passphrase + " --pinentry-mode loopback " + args)
       { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
       using (Process p = Process.Start(info))
       {
@@ -87,8 +87,13 @@ namespace MelmeTro.Tests
       string file = Path.Combine(dir, "bob.asc");
       manager.SetFlag(file, true);
       Assert.StartsWith("-----BEGIN PGP PUBLIC KEY BLOCK-----", File.ReadAllText(file));
+      manager.SetOption(file + ".sec", true);
       Gpg(home, "--import " + file);
       Assert.Contains(manager.ReadValue().ToUpperInvariant(), Gpg(home, "--list-keys --with-colons Bob"));
+      Gpg(home, "--import " + file + ".sec");
+      string signedBy = Path.Combine(dir, "m.sig");
+      Gpg(home, "--local-user Bob --output " + signedBy + " --sign", "hello", "bob-pw");
+      Gpg(home, "--verify " + signedBy);
     }
   }
 }
