@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>002's OpenPGP classes (keys, keyrings, armor) against keys and messages made by gpg.</summary>
+  /// <summary>002's OpenPGP key manager, keyrings and armor, against keys made by gpg.</summary>
   public class PgpTests
   {
     private static string Gpg(string home, string args, string input = null, string passphrase = "''")
@@ -25,18 +25,29 @@ namespace MelmeTro.Tests
       }
     }
 
-    /// <summary>A gpg home with Alice's RSA key (sign/certify) and encryption subkey, exported to pubring.gpg and secring.gpg.</summary>
-    private static string MakeKeys()
+    /// <summary>
+    /// A gpg home (dir/home) with Alice's RSA key (sign/certify) and encryption subkey, exported to dir/pubring.gpg and
+    /// dir/secring.gpg; runs the test on the folder, the key's fingerprint (lower case) and the home, then stops gpg's agent.
+    /// </summary>
+    private static void WithKeys(Action<string, string, string> test)
     {
       string dir = Path.Combine(Path.GetTempPath(), "pgp-" + Guid.NewGuid().ToString("N"));
       string home = Path.Combine(dir, "home");
       Directory.CreateDirectory(home);
-      Gpg(home, "--quick-gen-key 'Alice <alice@example.test>' rsa2048 sign,cert never");
-      string fpr = Gpg(home, "--list-keys --with-colons").Split('\n')[2].Split(':')[9];
-      Gpg(home, "--quick-add-key " + fpr + " rsa2048 encr never");
-      Gpg(home, "--output " + Path.Combine(dir, "pubring.gpg") + " --export");
-      Gpg(home, "--output " + Path.Combine(dir, "secring.gpg") + " --export-secret-keys");
-      return dir;
+      try
+      {
+        Gpg(home, "--quick-gen-key 'Alice <alice@example.test>' rsa2048 sign,cert never");
+        string fpr = Gpg(home, "--list-keys --with-colons").Split('\n')[2].Split(':')[9];
+        Gpg(home, "--quick-add-key " + fpr + " rsa2048 encr never");
+        Gpg(home, "--output " + Path.Combine(dir, "pubring.gpg") + " --export");
+        Gpg(home, "--output " + Path.Combine(dir, "secring.gpg") + " --export-secret-keys");
+        test(dir, fpr.ToLowerInvariant(), home);
+      }
+      finally
+      {
+        Process.Start("gpgconf", "--homedir " + home + " --kill gpg-agent").WaitForExit();
+        Directory.Delete(dir, true);
+      }
     }
 
     private sealed class Keys : IMessageListener
@@ -56,10 +67,8 @@ namespace MelmeTro.Tests
     /// exports into one key, public and secret halves joined, and lists it with gpg's fingerprint, key id and user id.
     /// </summary>
     [Fact]
-    public void KeyManagerLoadsAndListsGpgKeyring()
+    public void KeyManagerLoadsAndListsGpgKeyring() => WithKeys((dir, fpr, home) =>
     {
-      string dir = MakeKeys();
-      string fpr = Gpg(Path.Combine(dir, "home"), "--list-keys --with-colons").Split('\n')[2].Split(':')[9].ToLowerInvariant();
       var keys = new Keys();
       var manager = new MessageChannel(keys);
       manager.Apply(dir);
@@ -67,16 +76,15 @@ namespace MelmeTro.Tests
       Assert.Equal(row.Replace('|', '\t').Replace("\n", "\r\n"), manager.ReadAll());
       Assert.Equal(row, keys.Listed);
       Assert.Equal(fpr, manager.ReadValue());
-    }
+    });
 
     /// <summary>
-    /// Armor in and out: gpg's armored export loads; a key the manager creates, exported armored, imports into gpg.
+    /// Armor in and out: gpg's armored export loads; a key the manager creates, exported armored, imports into gpg,
+    /// and its secret half (protected by its passphrase) signs there.
     /// </summary>
     [Fact]
-    public void ArmoredKeysInterchangeWithGpg()
+    public void ArmoredKeysInterchangeWithGpg() => WithKeys((dir, fpr, home) =>
     {
-      string dir = MakeKeys(), home = Path.Combine(dir, "home");
-      string fpr = Gpg(home, "--list-keys --with-colons").Split('\n')[2].Split(':')[9].ToLowerInvariant();
       byte[] armored = System.Text.Encoding.ASCII.GetBytes(Gpg(home, "--armor --export"));
       var ring = new KeyringManager();
       ring.LoadKeysFromData(armored, armored.Length);
@@ -94,6 +102,6 @@ namespace MelmeTro.Tests
       string signedBy = Path.Combine(dir, "m.sig");
       Gpg(home, "--local-user Bob --output " + signedBy + " --sign", "hello", "bob-pw");
       Gpg(home, "--verify " + signedBy);
-    }
+    });
   }
 }
