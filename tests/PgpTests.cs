@@ -103,5 +103,17 @@ namespace MelmeTro.Tests
       Gpg(home, "--local-user Bob --output " + signedBy + " --sign", "hello", "bob-pw");
       Gpg(home, "--verify " + signedBy);
     });
+
+    /// <summary>
+    /// The revocation certificate the key manager signs with the key it loaded from gpg's keyring revokes that key in gpg.
+    /// </summary>
+    [Fact]
+    public void RevocationCertificateRevokesTheKeyInGpg() => WithKeys((dir, fpr, home) =>
+    {
+      var manager = new MessageChannel(new Keys());
+      manager.Apply(dir);
+      Gpg(home, "--import", manager.Lookup(""));
+      Assert.StartsWith("pub:r:", Gpg(home, "--list-keys --with-colons").Split('\n')[1]);
+    });
   }
 }
