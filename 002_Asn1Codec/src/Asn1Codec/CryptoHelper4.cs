@@ -11,7 +11,7 @@ namespace Asn1Codec
 	/// All state is static and shared by every caller in the process: the product name, the three
 	/// preference buffers, the FIPS flag and RetainLimit.
 	/// </summary>
-	internal sealed class CryptoHelper4
+	internal sealed partial class CryptoHelper4
 	{
 		private static char separator = FileNode.SeparatorChar;
 
@@ -977,12 +977,12 @@ namespace Asn1Codec
 
 		public static bool FileExists(string f)
 		{
-			return new FileNode(f).IsPathValid();
+			return new FileNode(f).IsAccessible();
 		}
 
 		public static bool IsDirectory(string f)
 		{
-			return new FileNode(f).IsAccessible();
+			return new FileNode(f).IsPathValid();
 		}
 
 		public static void AppendTrailingSeparator(string f, ByteBuffer3 j)
