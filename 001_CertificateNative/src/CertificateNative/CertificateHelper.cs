@@ -5,7 +5,7 @@ using nsoftware.Sys.Internal.Public;
 
 namespace CertificateNative
 {
-	internal sealed class CertificateHelper
+	internal sealed partial class CertificateHelper
 	{
 		/// <summary>
 		/// Returns the subject as text from a buffer of 1001 characters, or "" if the call reports

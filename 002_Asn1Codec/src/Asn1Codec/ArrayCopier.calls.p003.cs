@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    internal static partial class ArrayCopier
+    internal partial class ArrayCopier
     {
         /// <summary>Copies length items of one array into another.</summary>
         internal static void F(Array source, int sourceIndex, Array target, int targetIndex, int length)

@@ -446,7 +446,7 @@ namespace Asn1Codec {
     /// Holds a subkey packet, its binding signature and further signatures, plus a verification
     /// state (state.y) that uses the same 1/2/4 values as PgpKey.
     /// </summary>
-    internal sealed class PgpSubkey : KeyBase, ICloneable {
+    internal sealed partial class PgpSubkey : KeyBase, ICloneable {
         private PublicKeyPacket keyPacket;
         private SignaturePacket bindingSignature;
         private ByteBuffer3 keyIdBuffer;

@@ -3,7 +3,7 @@ using System;
 namespace Asn1Codec
 {
 	/// <summary>
-	/// Makes key objects from key specs: the RSA and DSA factories build a public key
+	/// Makes key objects from key specs: the RSA, DSA and EC factories build a public key
 	/// (ToPublicKey) or a private key (ToPrivateKey) from the spec of their algorithm.
 	/// </summary>
 	internal abstract class AsymmetricAlgorithm2
@@ -27,7 +27,7 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Picks the factory by algorithm name, "RSA" or "DSA"; any other name throws.
+		/// Picks the factory by algorithm name, "RSA", "DSA" or "EC"; any other name throws.
 		/// </summary>
 		public static AsymmetricAlgorithm2 v(string algorithm, string provider)
 		{
@@ -38,6 +38,10 @@ namespace Asn1Codec
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(algorithm, "DSA", 27, 102))
 			{
 				return new DsaKeyFactory(provider);
+			}
+			if (MelmeTro.unauth_rst.StringsEqual<string, string>(algorithm, "EC", 265, 372))
+			{
+				return new EcKeyFactory2(provider);
 			}
 			throw new Exception("Unknown private key algorithm: " + algorithm);
 		}

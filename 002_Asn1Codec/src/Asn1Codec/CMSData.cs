@@ -129,7 +129,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class SmimeEncoder
+    internal sealed partial class SmimeEncoder
     {
         private SystemCrypto.CryptGetSignerCertificateCallbackDelegate signerCertificateCallback;
 

@@ -242,7 +242,7 @@ namespace Asn1Codec
 
 					flags |= 16384;
 
-					storeHandle = CertificateHelper.OpenCertStore(flags, BufferHelper.UI(data));
+					storeHandle = CertificateNative.CertificateHelper.OpenCertStore(flags, BufferHelper.UI(data));
 
 					break;
 				case 2:
@@ -978,7 +978,7 @@ namespace Asn1Codec
 		{
 			IntPtr context = IntPtr.Zero;
 			object nameBlob = new CAPIBlob();
-			object provider = new CryptoProvider();
+			object provider = new Ciphers.CryptoKeyContainer();
 			int providerType = 1;
 			CERT_INFO certInfo = default(CERT_INFO);
 
@@ -997,8 +997,8 @@ namespace Asn1Codec
 					acquireFlags = 32u;
 				}
 
-				(provider as CryptoProvider).AcquireContextInternal(providerName, containerName, acquireFlags);
-				(provider as CryptoProvider).GenerateKey(providerType, (uint)keyFlags);
+				(provider as Ciphers.CryptoKeyContainer).AcquireContextInternal(providerName, containerName, acquireFlags);
+				(provider as Ciphers.CryptoKeyContainer).GenerateKey(providerType, (uint)keyFlags);
 
 				try
 				{
@@ -1016,7 +1016,7 @@ namespace Asn1Codec
 				int encodedLength = 3000;
 				try
 				{
-					MelmeTro.help.odata.pg_serverjavamft_rst.ExportPublicKeyInfo(encodedLength, (provider as CryptoProvider).GetProviderHandle(), providerType, ref certInfo.SubjectPublicKeyInfo, 236, 207);
+					MelmeTro.help.odata.pg_serverjavamft_rst.ExportPublicKeyInfo(encodedLength, (provider as Ciphers.CryptoKeyContainer).GetProviderHandle(), providerType, ref certInfo.SubjectPublicKeyInfo, 236, 207);
 				}
 				catch (NSSystemException ex)
 				{
@@ -1031,7 +1031,7 @@ namespace Asn1Codec
 
 					try
 					{
-						ConnectionSettings4.SignCertificate((provider as CryptoProvider).GetProviderHandle(), providerType, certInfo, certInfo.SignatureAlgorithm, encoded, ref encodedLength, 112, 73);
+						ConnectionSettings4.SignCertificate((provider as Ciphers.CryptoKeyContainer).GetProviderHandle(), providerType, certInfo, certInfo.SignatureAlgorithm, encoded, ref encodedLength, 112, 73);
 					}
 					catch (NSSystemException ex)
 					{
@@ -1075,7 +1075,7 @@ namespace Asn1Codec
 		private CERT_INFO BuildCertInfo(CRYPT_BLOB subjectName, long serialNumber, int validFrom, int expireDays, string signatureOid)
 		{
 			CERT_INFO certInfo = default(CERT_INFO);
-			certInfo.dwVersion = 2u;
+			certInfo.dwVersion = 2;
 			certInfo.cExtension = 0u;
 			certInfo.Subject = subjectName;
 
@@ -1250,11 +1250,11 @@ namespace Asn1Codec
 			// Key type 2 selects provider type 2. Every other value selects type 1.
 			int providerType = keyType == 2 ? 2 : 1;
 
-			CryptoProvider provider = new CryptoProvider();
+			Ciphers.CryptoKeyContainer provider = new Ciphers.CryptoKeyContainer();
 
 			try
 			{
-				provider.AcquireContext(providerName, containerName);
+				provider.AcquireContextWithContainer(providerName, containerName);
 
 				object certificateData = BufferHelper.P(certificate, "CERTIFICATE");
 
@@ -1273,14 +1273,15 @@ namespace Asn1Codec
 
 						byte[] providerKey = UpdateCommandBase.GetPublicKeyBytes(publicKeyInfo, 516, 'ɴ') as byte[];
 
-						DataTableConfigurator certificateParser = new CertificateChoiceEncoder();
-						((object)certificateParser as CertificateChoiceEncoder).o((byte[])certificateData);
+						CertificateChoiceEncoder certificateParser = new CertificateChoiceEncoder();
+						certificateParser.ReadComplete((byte[])certificateData);
 
 						object certificateKey = null;
 
 						if (((object)certificateParser as CertificateChoiceEncoder).CertificateChoice != null)
 						{
-							certificateKey = ((CertificateChoiceEncoder)(object)certificateParser).CertificateChoice.s.ipe.M.Y().S;
+							byte[] keyBits = certificateParser.CertificateChoice.Content.SubjectPublicKeyInfo.PublicKey.content;
+							certificateKey = BufferHelper.F(keyBits, 1, keyBits.Length - 1);
 						}
 
 						if (certificateKey as byte[] != null)
@@ -1394,7 +1395,7 @@ namespace Asn1Codec
 		/// Keeps its own duplicate of the given context and frees the previous one. Passing the
 		/// already selected context does nothing, so that context is never freed and then reused.
 		/// </summary>
-		public override void SetLimit(IntPtr context)
+		public override void SetLimit(nint context)
 		{
 			if (MelmeTro.BeldeVio.ReadItem.T(certContext, context, 'ı', 'ň'))
 			{
@@ -1445,8 +1446,8 @@ namespace Asn1Codec
 		/// </summary>
 		private void ThrowPendingErrors()
 		{
-			object provider = new CryptoProvider();
-			object cleanupProvider = new CryptoProvider();
+			object provider = new Ciphers.CryptoKeyContainer();
+			object cleanupProvider = new Ciphers.CryptoKeyContainer();
 
 			IntPtr memoryStore = IntPtr.Zero;
 
@@ -1531,20 +1532,20 @@ namespace Asn1Codec
 
 			string containerName = ColumnVisitor.ConcatToString<object, object>("pem_key_", RdnSequenceElement.GetHashCodeOf<object>((byte[])keyBlob, 440, 484), 886, 826) as string;
 
-			CryptoProvider.MapProviderType(ref providerName);
+			Ciphers.CryptoKeyContainer.GetProviderType(ref providerName);
 			try
 			{
 				try
 				{
-					(provider as CryptoProvider).AcquireContextInternal(providerName, containerName, containerFlags);
+					(provider as Ciphers.CryptoKeyContainer).AcquireContextInternal(providerName, containerName, containerFlags);
 				}
 				catch
 				{
 					containerFlags = 32u;
-					(provider as CryptoProvider).AcquireContextInternal(providerName, containerName, containerFlags);
+					(provider as Ciphers.CryptoKeyContainer).AcquireContextInternal(providerName, containerName, containerFlags);
 				}
 
-				(provider as CryptoProvider).ImportKeyInternal(keyBlob as byte[], 1u);
+				(provider as Ciphers.CryptoKeyContainer).ImportKeyInternal(keyBlob as byte[], 1u);
 
 				EvdeFen.ADO.ADOParameterCollectionImpl.SetCertificateContextProperty<string, string>(containerName, providerName, containerFlags, providerType, certContext, '̴', 842);
 
@@ -1581,7 +1582,7 @@ namespace Asn1Codec
 				{
 					WinSSL.CertCloseStore(memoryStore, 0);
 				}
-				(cleanupProvider as CryptoProvider).AcquireContextInternal(providerName, containerName, containerFlags | 16u);
+				(cleanupProvider as Ciphers.CryptoKeyContainer).AcquireContextInternal(providerName, containerName, containerFlags | 16u);
 			}
 		}
 

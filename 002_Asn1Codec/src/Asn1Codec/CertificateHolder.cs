@@ -27,7 +27,7 @@ namespace Asn1Codec
 	/// 13 SSHPUBLIC_KEY_FILE, 14 PPKFILE, 15 PPKBLOB, 16 XMLFILE, 17 XMLBLOB. A subject of "*" picks
 	/// the first certificate of the store; otherwise the first whose subject or CN matches.
 	/// </summary>
-	internal class CertificateHolder
+	internal partial class CertificateHolder
 	{
 		private int storeType;
 		private byte[] store = new byte[0];

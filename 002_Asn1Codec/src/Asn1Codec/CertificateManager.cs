@@ -437,9 +437,9 @@ namespace Asn1Codec
           {
             keyMaterial.WriteString("");
             IBranchPair dsaKey = (IBranchPair)certificate.Tx();
-            keyMaterial.WriteByteArray(dsaKey.GetHeldNode().OD().HE());
-            keyMaterial.WriteByteArray(dsaKey.GetHeldNode().Of().HE());
-            keyMaterial.WriteByteArray(dsaKey.GetHeldNode().OV().HE());
+            keyMaterial.WriteByteArray(dsaKey.GetHeldNode().GetLeft().HE());
+            keyMaterial.WriteByteArray(dsaKey.GetHeldNode().GetMiddle().HE());
+            keyMaterial.WriteByteArray(dsaKey.GetHeldNode().GetRight().HE());
             keyMaterial.WriteByteArray(dsaKey.GetBranchNode().HE());
           }
 
@@ -483,7 +483,7 @@ namespace Asn1Codec
         try
         {
           br = new FileOutputStream(path);
-          br.Ry(encodedKeyInfo);
+          br.WriteBytes(encodedKeyInfo);
         }
         catch (OpmlException)
         {
@@ -493,7 +493,7 @@ namespace Asn1Codec
       }
       finally
       {
-        if (br != null) br.Dn();
+        if (br != null) br.Close();
       }
     }
 
@@ -784,7 +784,7 @@ namespace Asn1Codec
         BerCodec extension = new BerCodec();
         extension.BeginSequence();
         extension.WriteObjectId(entry.GetDivFlag());
-        extension.WriteTaggedOctetsDefault(entry.d());
+        extension.WriteTaggedOctetsDefault(entry.GetContent());
         if (extensionSequence == null)
         {
           extensionSequence = new BerCodec();

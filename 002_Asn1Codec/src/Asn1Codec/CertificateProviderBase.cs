@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// Every callback is an empty virtual, so a subclass overrides only the record kinds it handles
 	/// and the rest are dropped silently.
 	/// </summary>
-	public abstract class CertificateProviderBase : IRecordEmitter
+	public abstract partial class CertificateProviderBase : IRecordEmitter
 	{
 		public virtual void EmitNamedValue(string name, int index, string value)
 		{

@@ -40,7 +40,7 @@ namespace Asn1Codec
         /// </summary>
         public void SetPassword(string value)
         {
-            Password = BufferHelper.NormalizeString(value);
+            Password = PemEncodingHelper.NullToEmptyString(value);
             bool isWildcard = MelmeTro.unauth_rst.StringsEqual<string, string>(Password, "*", 279, 362);
             if (!isWildcard)
             {
@@ -218,8 +218,7 @@ namespace Asn1Codec
                                 if (hasXmlKey)
                                 {
                                     XmlParser parser = new XmlParser(null, new object());
-                                    parser.SetBuildDom(true);
-                                    parser.WriteText(text);
+                                    parser.ParseElement(text, true);
                                     EntryList keys = new EntryList();
                                     // Certificates found in the XML go straight into Entries,
                                     // while keys are gathered apart from them. Only the first key
@@ -336,7 +335,7 @@ namespace Asn1Codec
         /// Walks the XML tree depth-first. X509Data, RSAKeyValue and DSAKeyValue nodes are consumed
         /// whole, and the walk only goes into the children of other nodes.
         /// </summary>
-        private static void ReadXmlKeys(XPathNode node, string password, EntryList certificates, EntryList keys)
+        private static void ReadXmlKeys(PathNode2 node, string password, EntryList certificates, EntryList keys)
         {
             bool isNull = node == null;
             if (isNull)
@@ -344,53 +343,53 @@ namespace Asn1Codec
                 return;
             }
 
-            bool isX509 = node.IsMatch("X509Data");
+            bool isX509 = node.MatchesName("X509Data");
             if (isX509)
             {
-                XPathNode certificateNode = node.FindChild("X509Certificate");
+                PathNode2 certificateNode = node.FindChild("X509Certificate");
                 bool hasCertificate = certificateNode != null;
                 if (hasCertificate)
                 {
                     CertificateEntry entry = new CertificateEntry();
-                    entry.Certificate = ParseCertificate(BufferHelper.FromBase64(certificateNode.GetText6()));
+                    entry.Certificate = ParseCertificate(BufferHelper.FromBase64(certificateNode.GetText()));
                     entry.Name = GetCommonName(entry.Certificate);
                     EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(certificates, entry, 137, '\u009F');
                 }
             }
             else
             {
-                bool isRsa = node.IsMatch("RSAKeyValue");
+                bool isRsa = node.MatchesName("RSAKeyValue");
                 if (isRsa)
                 {
                     RSAParameters rsaParameters = default(RSAParameters);
                     // Unknown children are ignored, and DP and DQ are never read, so those
                     // RSAParameters fields stay null.
-                    for (int i = 0; i < node.CountChildren(); i++)
+                    for (int i = 0; i < node.GetChildTotal(); i++)
                     {
-                        XPathNode child = node.GetChildAt(i);
-                        if (child.IsMatch("Modulus"))
+                        PathNode2 child = node.GetChildAt(i);
+                        if (child.MatchesName("Modulus"))
                         {
-                            rsaParameters.Modulus = BufferHelper.FromBase64(child.GetText6());
+                            rsaParameters.Modulus = BufferHelper.FromBase64(child.GetText());
                         }
-                        else if (child.IsMatch("Exponent"))
+                        else if (child.MatchesName("Exponent"))
                         {
-                            rsaParameters.Exponent = BufferHelper.FromBase64(child.GetText6());
+                            rsaParameters.Exponent = BufferHelper.FromBase64(child.GetText());
                         }
-                        else if (child.IsMatch("D"))
+                        else if (child.MatchesName("D"))
                         {
-                            rsaParameters.D = BufferHelper.FromBase64(child.GetText6());
+                            rsaParameters.D = BufferHelper.FromBase64(child.GetText());
                         }
-                        else if (child.IsMatch("P"))
+                        else if (child.MatchesName("P"))
                         {
-                            rsaParameters.P = BufferHelper.FromBase64(child.GetText6());
+                            rsaParameters.P = BufferHelper.FromBase64(child.GetText());
                         }
-                        else if (child.IsMatch("Q"))
+                        else if (child.MatchesName("Q"))
                         {
-                            rsaParameters.Q = BufferHelper.FromBase64(child.GetText6());
+                            rsaParameters.Q = BufferHelper.FromBase64(child.GetText());
                         }
-                        else if (child.IsMatch("InverseQ"))
+                        else if (child.MatchesName("InverseQ"))
                         {
-                            rsaParameters.InverseQ = BufferHelper.FromBase64(child.GetText6());
+                            rsaParameters.InverseQ = BufferHelper.FromBase64(child.GetText());
                         }
                     }
 
@@ -398,32 +397,32 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    bool isDsa = node.IsMatch("DSAKeyValue");
+                    bool isDsa = node.MatchesName("DSAKeyValue");
                     if (isDsa)
                     {
                         DSAParameters dsaParameters = default(DSAParameters);
-                        for (int i = 0; i < node.CountChildren(); i++)
+                        for (int i = 0; i < node.GetChildTotal(); i++)
                         {
-                            XPathNode child = node.GetChildAt(i);
-                            if (child.IsMatch("P"))
+                            PathNode2 child = node.GetChildAt(i);
+                            if (child.MatchesName("P"))
                             {
-                                dsaParameters.P = BufferHelper.FromBase64(child.GetText6());
+                                dsaParameters.P = BufferHelper.FromBase64(child.GetText());
                             }
-                            else if (child.IsMatch("Q"))
+                            else if (child.MatchesName("Q"))
                             {
-                                dsaParameters.Q = BufferHelper.FromBase64(child.GetText6());
+                                dsaParameters.Q = BufferHelper.FromBase64(child.GetText());
                             }
-                            else if (child.IsMatch("G"))
+                            else if (child.MatchesName("G"))
                             {
-                                dsaParameters.G = BufferHelper.FromBase64(child.GetText6());
+                                dsaParameters.G = BufferHelper.FromBase64(child.GetText());
                             }
-                            else if (child.IsMatch("Y"))
+                            else if (child.MatchesName("Y"))
                             {
-                                dsaParameters.Y = BufferHelper.FromBase64(child.GetText6());
+                                dsaParameters.Y = BufferHelper.FromBase64(child.GetText());
                             }
-                            else if (child.IsMatch("X"))
+                            else if (child.MatchesName("X"))
                             {
-                                dsaParameters.X = BufferHelper.FromBase64(child.GetText6());
+                                dsaParameters.X = BufferHelper.FromBase64(child.GetText());
                             }
                         }
 
@@ -431,7 +430,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        for (int i = 0; i < node.CountChildren(); i++)
+                        for (int i = 0; i < node.GetChildTotal(); i++)
                         {
                             ReadXmlKeys(node.GetChildAt(i), password, certificates, keys);
                         }
@@ -765,7 +764,7 @@ namespace Asn1Codec
                     HashDigestField.InitializeHash<HashAlgorithm>(hash, 329, '\u0114');
                     MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hash, countSalt, 0, countSalt.Length, 609, 531);
                     byte[] saltHash = CryptoHelper.GetHashValue(hash);
-                    BlowfishAlgorithm.BcryptHash(passphraseHash, saltHash, output);
+                    XC.BcryptHash(passphraseHash, saltHash, output);
                     ArrayCopier.Copy<Array, Array>(output, 0, hashState, 0, hashState.Length, '\u02DA', 726);
                     // Round 1 is the bcrypt hash computed before this loop, so `rounds` counts
                     // every round, including that first one. Each further round hashes the
@@ -775,7 +774,7 @@ namespace Asn1Codec
                         HashDigestField.InitializeHash<HashAlgorithm>(hash, 888, '\u0325');
                         MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hash, hashState, 0, hashState.Length, 494, 412);
                         byte[] stateHash = CryptoHelper.GetHashValue(hash);
-                        BlowfishAlgorithm.BcryptHash(passphraseHash, stateHash, hashState);
+                        XC.BcryptHash(passphraseHash, stateHash, hashState);
                         for (int i = 0; i < 32; i++)
                         {
                             output[i] ^= hashState[i];

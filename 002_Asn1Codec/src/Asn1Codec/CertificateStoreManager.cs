@@ -8,6 +8,9 @@ namespace Asn1Codec {
         private string subjectPattern;
         private SspiTokenHelper2.SspiContextState state;
 
+        public CertificateStoreManager() : base(new object()) {
+        }
+
         public override void ReleaseResources(bool disposing) {
             if (disposing) {
                 this.Disconnect();
@@ -198,16 +201,15 @@ namespace Asn1Codec {
                     RSAParameters rsaParameters = StreamSink.ExportRsaParameters<RSA>((RSA)WriterScope.GetPrivateKey<X509Certificate2>(found, 369, 331), true, '͜', 'ͬ');
                     DateShifter rsaKey = new DateShifter();
 
-                    rsaKey.Q.s = 0;
-                    rsaKey.R.content = new BigNumber(1, rsaParameters.Modulus).HE();
-                    rsaKey.M.content = new BigNumber(1, rsaParameters.Exponent).HE();
-                    rsaKey.P.content = new BigNumber(1, rsaParameters.D).HE();
-                    rsaKey.c.content = new BigNumber(1, rsaParameters.P).HE();
-                    rsaKey.O.content = new BigNumber(1, rsaParameters.Q).HE();
-                    rsaKey.ipk.content = new BigNumber(1, rsaParameters.DP).HE();
-                    rsaKey.F.content = new BigNumber(1, rsaParameters.DQ).HE();
-                    rsaKey.b.content = new BigNumber(1, rsaParameters.InverseQ).HE();
-                    rsaKey.s.emptyAllowed = false;
+                    rsaKey.Version.Value = 0;
+                    rsaKey.Modulus.content = new BigNumber(1, rsaParameters.Modulus).HE();
+                    rsaKey.PublicExponent.content = new BigNumber(1, rsaParameters.Exponent).HE();
+                    rsaKey.PrivateExponent.content = new BigNumber(1, rsaParameters.D).HE();
+                    rsaKey.Prime1.content = new BigNumber(1, rsaParameters.P).HE();
+                    rsaKey.Prime2.content = new BigNumber(1, rsaParameters.Q).HE();
+                    rsaKey.Exponent1.content = new BigNumber(1, rsaParameters.DP).HE();
+                    rsaKey.Exponent2.content = new BigNumber(1, rsaParameters.DQ).HE();
+                    rsaKey.Coefficient.content = new BigNumber(1, rsaParameters.InverseQ).HE();
 
                     EncryptedContentInfo keyInfo = new EncryptedContentInfo();
 
@@ -222,13 +224,13 @@ namespace Asn1Codec {
 
                 if (WriterScope.GetPrivateKey<X509Certificate2>(found, 975, 1013) is DSA) {
                     DSAParameters dsaParameters = MelmeTro.help.odata.pg_RSBbreak_rst.ExportDsaParameters<DSA>((DSACryptoServiceProvider)WriterScope.GetPrivateKey<X509Certificate2>(found, 423, 413), true, 610, 581);
-                    Xor domain = new Xor();
+                    DssParameters domain = new DssParameters();
 
-                    domain.u.content = new BigNumber(1, dsaParameters.P).HE();
-                    domain.c.content = new BigNumber(1, dsaParameters.Q).HE();
-                    domain.R.content = new BigNumber(1, dsaParameters.G).HE();
+                    domain.Prime.content = new BigNumber(1, dsaParameters.P).HE();
+                    domain.SubPrime.content = new BigNumber(1, dsaParameters.Q).HE();
+                    domain.Generator.content = new BigNumber(1, dsaParameters.G).HE();
 
-                    DsaPrivateKey privateValue = new DsaPrivateKey();
+                    CoderBase privateValue = new CoderBase();
 
                     privateValue.content = new BigNumber(1, dsaParameters.X).HE();
 
@@ -321,10 +323,10 @@ namespace Asn1Codec {
 
                     ArrayCopier.s<Array, Array>(keyData, 0, paddedKey, 1, keyData.Length, 'ĭ', 289);
 
-                    PublicKeyInfoEncoder keyInfo = new PublicKeyInfoEncoder();
+                    SubjectPublicKeyInfoCodec keyInfo = new SubjectPublicKeyInfoCodec();
 
-                    keyInfo.Algorithm.Oid.W = "1.2.840.113549.1.1.1";
-                    keyInfo.KeyBits.content = paddedKey;
+                    keyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
+                    keyInfo.PublicKey.content = paddedKey;
 
                     return BufferHelper.Us(BufferHelper.Y(keyInfo.ToBytes(), "RSA PUBLIC KEY"));
                 }
@@ -342,13 +344,13 @@ namespace Asn1Codec {
 
                     Array.Copy(keyData, 0, paddedKey, 1, keyData.Length);
 
-                    PublicKeyInfoEncoder keyInfo = new PublicKeyInfoEncoder();
+                    SubjectPublicKeyInfoCodec keyInfo = new SubjectPublicKeyInfoCodec();
 
-                    keyInfo.Algorithm.Oid.W = "1.2.840.10040.4.1";
+                    keyInfo.Algorithm.Oid.Value = "1.2.840.10040.4.1";
                     keyInfo.Algorithm.Payload.emptyAllowed = true;
                     keyInfo.Algorithm.Payload.expectedTag = 48;
                     keyInfo.Algorithm.Payload = domain;
-                    keyInfo.KeyBits.content = paddedKey;
+                    keyInfo.PublicKey.content = paddedKey;
 
                     return BufferHelper.Us(BufferHelper.Y(keyInfo.ToBytes(), "DSA PUBLIC KEY"));
                 }
@@ -621,7 +623,7 @@ namespace Asn1Codec {
         /// machine key set and kept exportable.
         /// </summary>
         public void OpenConnection(string subject, int keyType, int startDays, int validDays, CertificateHolder issuerCertificate, TableInfo2 details, EntryList extensions, string label, int serialNumber, string hashAlgorithm) {
-            byte[] data = (byte[])CertificateKeyExtractor.s(subject, keyType, this.state.Target, startDays, validDays, issuerCertificate, details, extensions, serialNumber, hashAlgorithm);
+            byte[] data = (byte[])CertificateKeyExtractor.BuildPfx(subject, keyType, this.state.Target, startDays, validDays, issuerCertificate, details, extensions, serialNumber, hashAlgorithm);
             X509Certificate2 certificate;
 
             if (ValueHelper.MeasureStringLength<string>(this.state.Target, 739, 758) > 0) {
@@ -671,7 +673,7 @@ namespace Asn1Codec {
         }
 
         public void OpenConnectionWithTimeout(string subject, int keyType, int startDays, int validDays, CertificateHolder issuerCertificate, TableInfo2 details, EntryList extensions, string label, int serialNumber, string hashAlgorithm) {
-            byte[] data = (byte[])CertificateKeyExtractor.s(subject, keyType, this.state.Target, startDays, validDays, issuerCertificate, details, extensions, serialNumber, hashAlgorithm);
+            byte[] data = (byte[])CertificateKeyExtractor.BuildPfx(subject, keyType, this.state.Target, startDays, validDays, issuerCertificate, details, extensions, serialNumber, hashAlgorithm);
             X509Certificate2 certificate;
 
             if (ValueHelper.MeasureStringLength<string>(this.state.Target, 751, 762) > 0) {
@@ -776,10 +778,10 @@ namespace Asn1Codec {
                     }
                 }
 
-                PaddedRsaAlgorithm rsa = new PaddedRsaAlgorithm();
+                CustomRsa rsa = new CustomRsa();
 
                 MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(rsa, keyParameters, 31, 55);
-                byte[] signature = rsa.SignDigest(certificate.Content.ToBytes(), CryptoProviderBase.GetDefaultProvider().CreateHashAlgorithm(hashAlgorithm)) as byte[];
+                byte[] signature = rsa.SignHash(certificate.Content.ToBytes(), CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(hashAlgorithm)) as byte[];
 
                 // A leading zero byte is added to the signature bytes, matching the unused-bits
                 // prefix of a DER BIT STRING. A 256-byte signature becomes 257 bytes. A signature
@@ -805,7 +807,7 @@ namespace Asn1Codec {
         /// containerName is non-empty, and a mismatch throws 282.
         /// </summary>
         public void ExecuteBytes(byte[] certificateData, string containerName, string providerName, int keyNumber) {
-            uint providerType = CryptoProvider.MapProviderType(ref providerName);
+            uint providerType = Ciphers.CryptoKeyContainer.GetProviderType(ref providerName);
             CspKeyContainerInfo containerInfo = new CspKeyContainerInfo(new CspParameters((int)providerType, providerName, containerName));
 
             if (!MelmeTro.status_rst.M<CspKeyContainerInfo>(containerInfo, 'Ͱ', 'ͨ')) {

@@ -5,7 +5,7 @@ namespace Asn1Codec {
     /// Exposes one ConsoleOutput engine with mode and padding chosen by number or name. Status and
     /// progress callbacks go to the owning CipherConfig.
     /// </summary>
-    public class CipherSettings : Asn1Codec.ConfigBase, Asn1Codec.IBlockCipher2, System.IDisposable {
+    public partial class CipherSettings : Asn1Codec.ConfigBase, Asn1Codec.IBlockCipher2, System.IDisposable {
         public CipherSettings() : 
                 this(null) {
         }

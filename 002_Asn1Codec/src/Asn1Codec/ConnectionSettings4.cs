@@ -3,7 +3,7 @@ namespace Asn1Codec {
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Data.Common;
-	public class ConnectionSettings4 {
+	public partial class ConnectionSettings4 {
 		public ConnectionSettings4(string dataSource, string connectionString) {
 			this.DataSource = dataSource;
 			this.Initialize(connectionString);

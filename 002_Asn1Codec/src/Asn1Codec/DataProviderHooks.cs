@@ -7,7 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 /// Every hook is an empty virtual, so a subclass overrides only the events it handles and the rest
 /// are silently ignored.
 /// </summary>
-public abstract class DataProviderHooks : ProviderHookBase
+public abstract partial class DataProviderHooks : ProviderHookBase
 {
   public virtual void ResetSessionState(string session) {}
 

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// algorithm name (M) and the message digest (l), the signer certificate (v), the
 	/// S/MIME capabilities text (x) and the signature padding (u).
 	/// </summary>
-	internal sealed class DecryptionResult
+	internal sealed partial class DecryptionResult
 	{
 		internal object M;
 		internal byte[] l;

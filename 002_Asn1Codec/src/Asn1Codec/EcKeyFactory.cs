@@ -2,20 +2,20 @@ using System;
 
 namespace Asn1Codec
 {
-    internal sealed class EcKeyFactory : AsymmetricAlgorithm2
+    internal sealed class EcKeyFactory2 : AsymmetricAlgorithm2
     {
-        internal EcKeyFactory() : base(null)
+        internal EcKeyFactory2() : base(null)
         {
         }
 
-        internal EcKeyFactory(string provider) : base(provider)
+        internal EcKeyFactory2(string provider) : base(provider)
         {
         }
 
         /// <summary>
         /// Builds an EC public key; any spec other than EcPublicKeySpec throws.
         /// </summary>
-        public override IPublicKey ToEcPublicKey(IKeyParameters spec)
+        public override IPublicKey ToPublicKey(IKeyParameters spec)
         {
             if (!(spec is EcPublicKeySpec))
             {
@@ -27,7 +27,7 @@ namespace Asn1Codec
         /// <summary>
         /// Only EcPrivateKeySpec is accepted, even though the message names a public key spec.
         /// </summary>
-        public override IKeyProvider ToEcPrivateKey(IKeyParameters spec)
+        public override IKeyProvider ToPrivateKey(IKeyParameters spec)
         {
             if (!(spec is EcPrivateKeySpec))
             {
@@ -66,7 +66,7 @@ namespace Asn1Codec
                 BerCodec writer = new BerCodec();
                 writer.WriteObjectId("1.2.840.10045.2.1");
                 int curveId = EcCurveHelper.GetCurveId(parameters);
-                writer.WriteObjectId(CryptoEngine.GetCurveOid(curveId));
+                writer.WriteObjectId(CryptoEngine.OidForCurve(curveId));
                 byte[] algorithm = writer.ToBytes();
 
                 writer = new BerCodec();

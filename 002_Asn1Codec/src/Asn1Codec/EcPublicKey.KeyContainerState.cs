@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal static partial class EcPublicKey
+    internal partial class EcPublicKey
     {
         /// <summary>The first value a DSA public key spec or an RSA CRT private key spec holds.</summary>
         internal sealed class KeyContainerState

@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// state.FirstKey, and hands it to the parser in state.Owner. Writes formatted output through
 	/// state.Context to the file named by state.Label, or to the writer stream in state.SecondKey.
 	/// </summary>
-	internal sealed class OutputWriter : SessionBase, IPathSink, IOutputOptions
+	internal sealed partial class OutputWriter : SessionBase, IPathSink, IOutputOptions
 	{
 		private string inputText;
 

@@ -96,12 +96,12 @@ namespace Asn1Codec
 				else if ((an as ContentTypeChoice).Recipient.Inner is IssuerCodec)
 				{
 					object ap = (IssuerCodec)((ContentTypeChoice)an).Recipient.Inner;
-					System.Collections.Generic.IEnumerable<char> @as = ((IssuerCodec)ap).Name.Algorithm.Oid.Value;
-					object at = ((IssuerCodec)ap).Name.Algorithm.Payload;
+					System.Collections.Generic.IEnumerable<char> @as = ((IssuerCodec)ap).Name.ValueOptions.Oid.Value;
+					object at = ((IssuerCodec)ap).Name.ValueOptions.Payload;
 
 					object av =
 
-					this.DecryptWithFallback((ap as IssuerCodec).Name.EncryptedContent.content, (string)(object)@as, at as BerReader);
+					this.DecryptWithFallback((ap as IssuerCodec).Name.Extension.content, (string)(object)@as, at as BerReader);
 					this.DecodeSafeContents((byte[])av);
 				}
 			}
@@ -471,10 +471,10 @@ namespace Asn1Codec
 
 			if (ac != null)
 			{
-				System.Collections.Generic.IEnumerable<char> af = ac.Algorithm.Oid.Value;
-				object aj = ac.Algorithm.Payload;
+				System.Collections.Generic.IEnumerable<char> af = ac.Version.Oid.Value;
+				object aj = ac.Version.Payload;
 
-				ad = this.DecryptWithFallback(ac.EncryptedData.content, (string)af, aj as BerReader);
+				ad = this.DecryptWithFallback(ac.Digest.content, (string)af, aj as BerReader);
 			}
 
 
@@ -541,10 +541,10 @@ namespace Asn1Codec
 				byte[] ad = null;
 
 
-				System.Collections.Generic.IEnumerable<char> af = (ac as DigestInfo).Algorithm.Oid.Value;
-				object aj = (ac as DigestInfo).Algorithm.Payload;
+				System.Collections.Generic.IEnumerable<char> af = (ac as DigestInfo).Version.Oid.Value;
+				object aj = (ac as DigestInfo).Version.Payload;
 
-				ad = this.DecryptWithFallback((ac as DigestInfo).EncryptedData.content, (string)af, aj as BerReader);
+				ad = this.DecryptWithFallback((ac as DigestInfo).Digest.content, (string)af, aj as BerReader);
 
 
 				object an = new EncryptedContentInfo();
@@ -589,10 +589,10 @@ namespace Asn1Codec
 
 				if ((af as PrivateKeyEntry).KeyBag != null)
 				{
-					System.Collections.Generic.IEnumerable<char> an = (af as PrivateKeyEntry).KeyBag.Algorithm.Oid.Value;
-					object ap = ((PrivateKeyEntry)af).KeyBag.Algorithm.Payload;
+					System.Collections.Generic.IEnumerable<char> an = (af as PrivateKeyEntry).KeyBag.Version.Oid.Value;
+					object ap = ((PrivateKeyEntry)af).KeyBag.Version.Payload;
 
-					aj = this.DecryptWithFallback(((PrivateKeyEntry)af).KeyBag.EncryptedData.content, (string)an as string, ap as BerReader);
+					aj = this.DecryptWithFallback(((PrivateKeyEntry)af).KeyBag.Digest.content, (string)an as string, ap as BerReader);
 				}
 
 
@@ -626,10 +626,10 @@ namespace Asn1Codec
 					((DssParameters)bt).ReadComplete(((EncryptedContentInfo)@as).Content.Payload.ToBytes());
 
 
-					object bw= new DsaPrivateKey();
-					(bw as DsaPrivateKey).ReadComplete(((EncryptedContentInfo)@as).Extra.content);
+					object bw= new CoderBase();
+					(bw as CoderBase).ReadComplete(((EncryptedContentInfo)@as).Extra.content);
 
-					object bx= new BigNumber(1, (bw as DsaPrivateKey).content);
+					object bx= new BigNumber(1, (bw as CoderBase).content);
 					object bz= new BigNumber(1, ((DssParameters)bt).Prime.content);
 					object ca= new BigNumber(1, ((DssParameters)bt).SubPrime.content);
 					object cb= new BigNumber(1, ((DssParameters)bt).Generator.content);

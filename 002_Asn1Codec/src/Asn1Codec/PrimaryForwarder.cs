@@ -3,7 +3,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Passes only data-written progress on as read progress; the other callbacks do nothing.
 	/// </summary>
-	internal sealed class PrimaryForwarder : WriterHostAlt, ZipFileOptions
+	internal sealed partial class PrimaryForwarder : WriterHostAlt, ZipFileOptions
 	{
 		internal IArchiveNotifier target;
 		public PrimaryForwarder(IArchiveNotifier c)

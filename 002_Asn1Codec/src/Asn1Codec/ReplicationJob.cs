@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
 	//abstract class used by derived classes which perform replication operations
-	public abstract class ReplicationJob
+	public abstract partial class ReplicationJob
 	{
 		/// <summary>
 		/// Key used to group jobs, so jobs on the same table name share one lock slot.

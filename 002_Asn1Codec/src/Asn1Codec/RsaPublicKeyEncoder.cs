@@ -14,6 +14,16 @@ namespace Asn1Codec
 		internal BerReader Modulus = new BerReader();
 		internal BerReader Exponent = new BerReader();
 
+		internal RsaPublicKeyEncoder()
+		{
+		}
+
+		/// <summary>The RSAPublicKey DER encoding of Modulus and Exponent.</summary>
+		internal byte[] ToBytes()
+		{
+			return new RsaPublicKeyStructure(new Org.BouncyCastle.Math.BigInteger(1, Modulus.content), new Org.BouncyCastle.Math.BigInteger(1, Exponent.content)).GetDerEncoded();
+		}
+
 		internal RsaPublicKeyEncoder(byte[] bitString)
 		{
 			if (bitString == null || bitString.Length < 2 || bitString[0] != 0)

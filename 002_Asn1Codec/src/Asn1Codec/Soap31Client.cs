@@ -672,7 +672,7 @@ namespace Asn1Codec
         public DistinguishedNameWrapper() { }
     }
 
-    internal sealed class ValidityPeriodEncoder : ByteStringField
+    internal sealed partial class ValidityPeriodEncoder : ByteStringField
     {
         public ValidityPeriodEncoder() { }
 

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// One accepted connection of a SecureServer: a ProxySocket over the accepted socket that
 	/// hands its events to the server under its connection id.
 	/// </summary>
-	internal sealed class SocketClient : ProxySocket
+	internal sealed partial class SocketClient : ProxySocket
 	{
 		private readonly SecureServer server;
 		private readonly string id;

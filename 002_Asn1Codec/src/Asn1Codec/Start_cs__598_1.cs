@@ -1020,7 +1020,7 @@ namespace Asn1Codec
     /// SEQUENCE of four parts in fixed order. The last part is carried under context tag [0]
     /// instead of SET.
     /// </summary>
-    internal sealed class TbsCertificate : AsnValue
+    internal sealed partial class TbsCertificate : AsnValue
     {
         internal UriPathElement SerialNumber = new UriPathElement();
         internal DistinguishedNameWrapper AlgorithmId = new DistinguishedNameWrapper();

@@ -3,7 +3,7 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	internal sealed class StaticHeaderTable
+	internal sealed partial class StaticHeaderTable
 	{
 		private MapDirective.MapTarget table;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace execmodel
 {
-	public class InsensitiveComparator : IComparer<string>
+	public partial class InsensitiveComparator : IComparer<string>
 	{
 		#region Implementation of IComparer<string>
 

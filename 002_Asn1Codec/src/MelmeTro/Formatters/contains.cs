@@ -3,7 +3,7 @@ using System;
 namespace MelmeTro.Formatters
 {
 
-  public class contains : SingleValueNotNullFormatter, MIRORELFormatter
+  public partial class contains : SingleValueNotNullFormatter, MIRORELFormatter
   {
     public string Info()
     {

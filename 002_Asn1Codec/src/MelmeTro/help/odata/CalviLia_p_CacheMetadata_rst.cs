@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
   /// Help page for the CacheMetadata setting. It has the same structure as the CacheLocation page,
   /// and only the HTML text is different.
   /// </summary>
-  internal sealed class CalviLia_p_CacheMetadata_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+  internal sealed partial class CalviLia_p_CacheMetadata_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
   {
 
     

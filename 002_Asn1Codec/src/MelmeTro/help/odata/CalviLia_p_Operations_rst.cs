@@ -280,7 +280,7 @@ internal sealed class ReaderHolder
     /// <summary>
     /// Help page for fileRead; it differs from fileReadLine only in the HTML text.
     /// </summary>
-    internal sealed class pg_op_fileread_rst : KeywordBase, IMirorelPage
+    internal sealed partial class pg_op_fileread_rst : KeywordBase, IMirorelPage
 	{
 		public pg_op_fileread_rst() : base(null, null, null, "*")
 		{

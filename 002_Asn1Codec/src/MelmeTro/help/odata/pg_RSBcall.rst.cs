@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
   /// Help page for the mirorel:call keyword. It has the same structure as the other help pages and
   /// differs only in the HTML text.
   /// </summary>
-  internal sealed class pg_RSBcall_rst : KeywordBase, IMirorelPage
+  internal sealed partial class pg_RSBcall_rst : KeywordBase, IMirorelPage
   {
     /// <summary>
     /// Built with the same base arguments as the other help pages, so any change to KeywordBase
