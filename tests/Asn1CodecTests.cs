@@ -571,6 +571,44 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PfxStoreListsItsCertificateWithItsKey()
+    {
+      string path = System.IO.Path.GetTempFileName();
+      System.IO.File.WriteAllBytes(path, Convert.FromBase64String(TestPfx));
+      var manager = new Asn1Codec.CertificateManager(null, new object(), true);
+      manager.SetStoreType(2);
+      manager.SetStoreData(System.Text.Encoding.UTF8.GetBytes(path));
+      manager.SetStoreName("pw");
+      // Subject, issuer, serial number and whether the store holds its private key.
+      Assert.Equal("CN=asn test\tCN=asn test\t1234\tTrue", manager.SerializeCertificateChain().Trim());
+      var store = new Asn1Codec.PfxCertificateStore();
+      store.SendBytes(2, System.Text.Encoding.UTF8.GetBytes(path), "pw");
+      // The certificate found by its common name; its key by the certificate's local key id.
+      Asn1Codec.TableInfo2 found = store.GetCredential("asn test", null);
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(found.GetData());
+      var key = (Asn1Codec.ILeafNode)store.GetSession(found.GetAlias(), "pw");
+      var modulus = ((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)certificate.GetPublicKey()).Modulus;
+      Assert.Equal(modulus, new Org.BouncyCastle.Math.BigInteger(1, key.GetRoot().ToByteArray()));
+    }
+
+    [Fact]
+    public void PfxStoreRefusesAWrongPassword()
+    {
+      var store = new Asn1Codec.PfxCertificateStore();
+      var error = Assert.Throws<Asn1Codec.OpmlException>(() => store.SendBytes(3, Convert.FromBase64String(TestPfx), "wrong"));
+      Assert.Contains("password is not correct", error.Message);
+    }
+
+    [Fact]
+    public void P7bStoreListsItsCertificates()
+    {
+      var manager = new Asn1Codec.CertificateManager(null, new object(), true);
+      manager.SetStoreType(12);
+      manager.SetStoreData(Convert.FromBase64String(TestSignedData));
+      Assert.StartsWith("CN=asn test\tCN=asn test\t1234\t", manager.SerializeCertificateChain());
+    }
+
+    [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
       // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.

@@ -68,7 +68,7 @@ namespace Asn1Codec
 			return key.Length == 0 ? "" : "-----BEGIN PRIVATE KEY-----\r\n" + key + "\r\n-----END PRIVATE KEY-----\r\n";
 		}
 
-		/// <summary>The store the certificate comes from, opened on its type, store and password.</summary>
+		/// <summary>The store the certificate comes from, opened on its type, store and password, with the certificate selected.</summary>
 		public object B()
 		{
 			IConnectionHost host;
@@ -77,6 +77,7 @@ namespace Asn1Codec
 			else if (storeType >= 6) host = new CertificateStore();
 			else host = new CertificateStoreManager();
 			host.SendBytes(storeType, store, storePassword);
+			if (HasCertificate) host.GetCredential("", WQ());
 			return host;
 		}
 	}

@@ -9,7 +9,9 @@ namespace Asn1Codec
         /// <summary>The extensions a PKCS#10 request asks for (its extensionRequest attribute, 1.2.840.113549.1.9.14); null when it has none.</summary>
         internal static object ha(AttributeSet attributes)
         {
-            foreach (Org.BouncyCastle.Asn1.Asn1Encodable item in Org.BouncyCastle.Asn1.Asn1Set.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(attributes.ToBytes())))
+            // The set comes as written in the request, implicitly tagged [0].
+            Org.BouncyCastle.Asn1.Asn1Object set = Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(attributes.ToBytes());
+            foreach (Org.BouncyCastle.Asn1.Asn1Encodable item in set is Org.BouncyCastle.Asn1.Asn1TaggedObject ? Org.BouncyCastle.Asn1.Asn1Set.GetInstance((Org.BouncyCastle.Asn1.Asn1TaggedObject)set, false) : Org.BouncyCastle.Asn1.Asn1Set.GetInstance(set))
             {
                 Org.BouncyCastle.Asn1.Pkcs.AttributePkcs attribute = Org.BouncyCastle.Asn1.Pkcs.AttributePkcs.GetInstance(item);
                 if (attribute.AttrType.Id != "1.2.840.113549.1.9.14" || attribute.AttrValues.Count == 0) continue;

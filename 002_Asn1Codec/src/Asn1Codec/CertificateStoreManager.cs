@@ -9,6 +9,7 @@ namespace Asn1Codec {
         private SspiTokenHelper2.SspiContextState state;
 
         public CertificateStoreManager() : base(new object()) {
+            this.state = new SspiTokenHelper2.SspiContextState();
         }
 
         public override void ReleaseResources(bool disposing) {
