@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Every write and action method turns OpmlException into CryptoWrapperException. The reads
     /// keep the library exception as it is.
     /// </summary>
-    public class CertificateStore2 : CertificateLogger, IDisposable
+    public partial class CertificateStore2 : CertificateLogger, IDisposable
     {
         private CertificateManager keystore = null;
         private CipherEventSource _events;
@@ -682,7 +682,7 @@ namespace Asn1Codec
         {
             // The element is cast to Attachment. This holds for items added through AddItem, which
             // adds only Attachment objects.
-            return (System.Boolean)((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).w();
+            return (System.Boolean)((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).IsInline();
         }
 
         public System.String GetItemName(System.Int32 ex)
@@ -692,7 +692,7 @@ namespace Asn1Codec
 
         public System.Byte[] GetItemData(System.Int32 ex)
         {
-            return (System.Byte[])((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).d();
+            return (System.Byte[])((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent();
         }
 
         public System.String GetItemText(System.Int32 ex)
@@ -701,7 +701,7 @@ namespace Asn1Codec
             {
                 // The item bytes are decoded with the manager's current charset, so changing the
                 // charset changes the text read back for bytes that are already stored.
-                return (System.String)TextBytes.B(((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).d(), this.keystore.GetCharset());
+                return (System.String)TextBytes.B(((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent(), this.keystore.GetCharset());
             }
             catch (OpmlException ex1)
             {
@@ -1166,7 +1166,7 @@ namespace Asn1Codec
             // A listener is optional. With none set, each event is dropped without any error.
             if (_events != null)
             {
-                _events.Z(p_data, p_user_name, p_password, p_alias, p_mode, p_format);
+                _events.OnItemChangedWithIndex(p_data, p_user_name, p_password, p_alias, p_mode, p_format);
             }
         }
 
@@ -1174,7 +1174,7 @@ namespace Asn1Codec
         {
             if (_events != null)
             {
-                _events.ns(p_data, p_user_name, p_password, p_alias, p_success);
+                _events.OnItemChanged(p_data, p_user_name, p_password, p_alias, p_success);
             }
         }
 
@@ -1182,7 +1182,7 @@ namespace Asn1Codec
         {
             if (_events != null)
             {
-                _events.LH(p_type, p_message);
+                _events.OnCodeChanged(p_type, p_message);
             }
         }
 
@@ -1190,7 +1190,7 @@ namespace Asn1Codec
         {
             if (_events != null)
             {
-                _events.At(p_type, p_offset, p_JavaName, p_JavaVM);
+                _events.OnNamedChanged(p_type, p_offset, p_JavaName, p_JavaVM);
             }
         }
 
@@ -1198,7 +1198,7 @@ namespace Asn1Codec
         {
             if (_events != null)
             {
-                _events.Ek(message);
+                _events.OnNameChanged(message);
             }
         }
     }

@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// defined nowhere): the cache connection and its dialect, connection string and parameter
 	/// prefix, the batch size, the statement, and the insert, update and select-list texts.
 	/// </summary>
-	internal partial class CertificateStore2
+	public partial class CertificateStore2
 	{
 		internal struct SessionState2
 		{
