@@ -1010,7 +1010,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 		set {
 			try {
 				if (value != null) {
-					switch (value.O()) {
+					switch (value.GetStoreType()) {
 						case 0:
 							MainTabs.SelectedTab = UserStoreTab;
 							break;
@@ -1042,7 +1042,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 				certLoad(null, null);
 
 				if (value != null) {
-					switch (value.O()) {
+					switch (value.GetStoreType()) {
 						case 0:
 							setSelectedGridItemProperties(UserCertificatesList, value);
 							break;
@@ -1050,8 +1050,8 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 							setSelectedGridItemProperties(SystemCertificatesList, value);
 							break;
 						case 2:
-							PfxFileBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
-							PfxPasswordBox.Text = value.S();
+							PfxFileBox.Text = PemEncodingHelper.DecodeDefault(value.GetStore());
+							PfxPasswordBox.Text = value.GetStorePassword();
 							setSystemCertProperties(2, PfxFileBox.Text, PfxPasswordBox.Text);
 							refreshCertGridList(PfxCertificatesList);
 							setSelectedGridItemProperties(PfxCertificatesList, value);
@@ -1141,9 +1141,9 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 
 		foreach (Certificate curr in certs) {
 			ListViewItem createdGridItem = new ListViewItem();
-			createdGridItem.Text = curr.qV();
-			createdGridItem.SubItems.Add(curr.qS());
-			createdGridItem.SubItems.Add(dateToString(curr.qt()));
+			createdGridItem.Text = curr.GetSubject();
+			createdGridItem.SubItems.Add(curr.GetIssuer());
+			createdGridItem.SubItems.Add(dateToString(curr.GetExpirationDate()));
 			createdGridItem.Tag = curr;
 			certGridList.Items.Add(createdGridItem);
 		}
@@ -1171,7 +1171,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 		foreach (ListViewItem found in certGridListRef.Items) {
 			Certificate certItem = (Certificate)found.Tag;
 
-			if (PemEncodingHelper.EqualsIgnoreCase(certWrapperRef.qV(), certItem.qV())) {
+			if (PemEncodingHelper.EqualsIgnoreCase(certWrapperRef.GetSubject(), certItem.GetSubject())) {
 				found.Selected = true;
 				found.Focused = true;
 				certData = certItem;
@@ -1249,11 +1249,11 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 	}
 
 	private void loadPemKey(Certificate value) {
-		PemFileBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
-		PemPasswordBox.Text = value.S();
-		PemKeyBox.Text = value.qu();
+		PemFileBox.Text = PemEncodingHelper.DecodeDefault(value.GetStore());
+		PemPasswordBox.Text = value.GetStorePassword();
+		PemKeyBox.Text = value.TT();
 
-		string certificateData = PemEncodingHelper.DecodeDefaultText(value.G());
+		string certificateData = PemEncodingHelper.DecodeDefault(value.g());
 		if (certificateData.Length > 0) {
 			PemKeyBox.Text = PemKeyBox.Text + "\r\n" + certificateData;
 		}
@@ -1263,11 +1263,11 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 	}
 
 	private void loadPpkKey(Certificate value) {
-		PpkFileBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
-		PpkPasswordBox.Text = value.S();
-		PpkPemKeyBox.Text = value.qu();
+		PpkFileBox.Text = PemEncodingHelper.DecodeDefault(value.GetStore());
+		PpkPasswordBox.Text = value.GetStorePassword();
+		PpkPemKeyBox.Text = value.TT();
 
-		string certificateData = PemEncodingHelper.DecodeDefaultText(value.G());
+		string certificateData = PemEncodingHelper.DecodeDefault(value.g());
 		if (certificateData.Length > 0) {
 			PpkPemKeyBox.Text = PpkPemKeyBox.Text + "\r\n" + certificateData;
 		}
@@ -1294,13 +1294,13 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 
 	private void loadPublicKeyOrCert(Certificate value) {
 		if (value != null) {
-			if (value.O() == 8) {
-				PublicKeyBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
-				PublicKeyDataBox.Text = PemEncodingHelper.DecodeDefaultText(value.G());
+			if (value.GetStoreType() == 8) {
+				PublicKeyBox.Text = PemEncodingHelper.DecodeDefault(value.GetStore());
+				PublicKeyDataBox.Text = PemEncodingHelper.DecodeDefault(value.g());
 			}
 			else {
 				PublicKeyBox.Text = "";
-				PublicKeyDataBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
+				PublicKeyDataBox.Text = PemEncodingHelper.DecodeDefault(value.GetStore());
 			}
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
@@ -1329,7 +1329,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 
 	private void loadPublicKeyOrSSHPublicKey(Certificate value) {
 		if (value != null) {
-			SshKeyDataBox.Text = PemEncodingHelper.DecodeDefaultText(value.G());
+			SshKeyDataBox.Text = PemEncodingHelper.DecodeDefault(value.g());
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
 		else {
