@@ -644,6 +644,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PemStoreReadsAnEcPrivateKey()
+    {
+      // openssl ecparam -name prime256v1 -genkey; its private value is 27c5...901f.
+      string pem = "-----BEGIN EC PRIVATE KEY-----\n"
+        + "MHcCAQEEICfFptau3OReKZiibEZz1s+Tls/bqcsr8fpMeiwD5pAfoAoGCCqGSM49\n"
+        + "AwEHoUQDQgAEnPJw8VfGhkPhq9ARGhjjovcQGtV28P3GAJXKKgy3v1v2dnKa1nr3\n"
+        + "gxVvByyKOjINGaH88JdP3FjnM/FAtpi8eg==\n-----END EC PRIVATE KEY-----\n";
+      var store = new Asn1Codec.CertificateStore();
+      store.SendBytes(7, System.Text.Encoding.ASCII.GetBytes(pem), "");
+      Assert.Equal(3, store.GetPoolSize());
+      var key = (Asn1Codec.IDetailNode)store.GetSession("", "");
+      Assert.Equal("27c5a6d6aedce45e2998a26c4673d6cf9396cfdba9cb2bf1fa4c7a2c03e6901f", BitConverter.ToString(key.GetDetail().ToByteArray()).Replace("-", "").ToLowerInvariant());
+      // With no certificate given, the store makes one for the key, signed by it.
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(store.GetCredential("*", null).GetData());
+      Assert.StartsWith("CN=pem_key_", certificate.SubjectDN.ToString());
+      certificate.Verify(certificate.GetPublicKey());
+    }
+
+    [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
       // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.
