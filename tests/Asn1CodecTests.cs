@@ -663,6 +663,26 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PemStoreDecryptsAnOpenSshKeyWithItsPassphrase()
+    {
+      // ssh-keygen -t ecdsa -N pw -Z aes256-cbc: the key under a bcrypt_pbkdf key (16 rounds).
+      string key = "-----BEGIN OPENSSH PRIVATE KEY-----\n"
+        + "b3BlbnNzaC1rZXktdjEAAAAACmFlczI1Ni1jYmMAAAAGYmNyeXB0AAAAGAAAABCnQc4mzb\n"
+        + "DFscvb5v7YOAtQAAAAEAAAAAEAAABoAAAAE2VjZHNhLXNoYTItbmlzdHAyNTYAAAAIbmlz\n"
+        + "dHAyNTYAAABBBAeoinJZxVszNlbElDNNJJkSkykCDmDGXKGmlcJ/6NPFGUKk5OmMd8hAFx\n"
+        + "rklWHToaDM+6ZqUcc8aa/EcMBpeSYAAACg4/S+3VZvngAXK5H/nfDlN1CqpMIkspZAasgV\n"
+        + "6FHAnlEtaIYMRMOrG9tU9IoT0cLThxn2i9ljFkiLexNLcR8x9Ej8Oc5R27pgsu+r0pxFjM\n"
+        + "jar5YTJodQomuxShKY3fGu9SIIt2WP9WjmJqn/9FJfKc4ErsEsygDlD87dEOxnKJbC6mIq\n"
+        + "s/PbCoUH+sFoBUrkRrCkMPstlc9hddPCBjZuNg==\n-----END OPENSSH PRIVATE KEY-----\n";
+      var store = new Asn1Codec.CertificateStore();
+      store.SendBytes(7, System.Text.Encoding.ASCII.GetBytes(key), "pw");
+      var point = ((Asn1Codec.IStructNode)store.GetSessionBytes("", null)).GetStruct();
+      // The public point of the key (ssh-keygen -y) starts 07a88a72.
+      Assert.StartsWith("07a88a72", BitConverter.ToString(point.GetX().ToByteArray()).Replace("-", "").ToLowerInvariant());
+      Assert.NotNull(store.GetSession("", ""));
+    }
+
+    [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
       // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.
