@@ -7,9 +7,9 @@ namespace Asn1Codec {
 // Named curves and points of the EC keys below: an SSH curve name ("nistp256") gives the curve's OID.
 internal static class EcCurveHelper {
   public static string GetCurveName(string name) {
-    X9ECParameters curve = ECNamedCurveTable.GetByName(name.StartsWith("nistp") ? "P-" + name.Substring(5) : name);
-    if (curve == null) throw new OpmlException(280, "Error decoding key: unsupported EC curve.");
-    return ECNamedCurveTable.GetOid(name.StartsWith("nistp") ? "P-" + name.Substring(5) : name).Id;
+    DerObjectIdentifier oid = ECNamedCurveTable.GetOid(name.StartsWith("nistp") ? "P-" + name.Substring(5) : name);
+    if (oid == null) throw new OpmlException(280, "Error decoding key: unsupported EC curve.");
+    return oid.Id;
   }
 
   internal static X9ECParameters GetCurve(Asn1Encodable parameters) {
@@ -77,14 +77,18 @@ internal abstract class EcKeyPairBase : AsymmetricKeyBase {
     }
   }
 
-  // An ECPrivateKey (RFC 5915); its curve is taken from the key, else from the one given.
-  protected internal void ReadPrivateKey(byte[] data, Asn1Encodable parameters, string password) {
-    ECPrivateKeyStructure key;
+  // The DER structure of the key data; undecodable data is reported as a wrong password.
+  protected static T Decode<T>(byte[] data, Func<Asn1Object, T> read) {
     try {
-      key = ECPrivateKeyStructure.GetInstance(Asn1Object.FromByteArray(data));
+      return read(Asn1Object.FromByteArray(data));
     } catch (Exception) {
       throw new OpmlException(280, "Error decoding key: password was incorrect.");
     }
+  }
+
+  // An ECPrivateKey (RFC 5915); its curve is taken from the key, else from the one given.
+  protected internal void ReadPrivateKey(byte[] data, Asn1Encodable parameters, string password) {
+    ECPrivateKeyStructure key = Decode(data, ECPrivateKeyStructure.GetInstance);
     Curve = EcCurveHelper.GetCurve(key.Parameters ?? parameters);
     PrivateValue = EcCurveHelper.ToNumber(key.GetKey());
     if (key.PublicKey != null) PublicPoint = EcCurveHelper.DecodePoint(key.PublicKey.GetOctets(), Curve);
@@ -136,12 +140,7 @@ internal sealed class EcPemPrivateKey : EcKeyPairBase {
 // An EC SubjectPublicKeyInfo.
 internal partial class EcPublicKey : EcKeyPairBase {
   public EcPublicKey(byte[] data, string password) {
-    Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo info;
-    try {
-      info = Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(Asn1Object.FromByteArray(data));
-    } catch (Exception) {
-      throw new OpmlException(280, "Error decoding key: password was incorrect.");
-    }
+    Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo info = Decode(data, Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance);
     if (info.Algorithm.Algorithm.Id != "1.2.840.10045.2.1") throw new OpmlException(280, "Unknown EC public key format.");
     Curve = EcCurveHelper.GetCurve(info.Algorithm.Parameters);
     PublicPoint = EcCurveHelper.DecodePoint(info.PublicKey.GetOctets(), Curve);
@@ -165,12 +164,7 @@ internal partial class SshEcdsaWireKey : EcKeyPairBase {
 // A PKCS#8 PrivateKeyInfo of an EC key.
 internal partial class ArrayCopier : EcKeyPairBase {
   public ArrayCopier(byte[] data, string password) {
-    Org.BouncyCastle.Asn1.Pkcs.PrivateKeyInfo info;
-    try {
-      info = Org.BouncyCastle.Asn1.Pkcs.PrivateKeyInfo.GetInstance(Asn1Object.FromByteArray(data));
-    } catch (Exception) {
-      throw new OpmlException(280, "Error decoding key: password was incorrect.");
-    }
+    Org.BouncyCastle.Asn1.Pkcs.PrivateKeyInfo info = Decode(data, Org.BouncyCastle.Asn1.Pkcs.PrivateKeyInfo.GetInstance);
     ReadPrivateKey(info.PrivateKey.GetOctets(), info.PrivateKeyAlgorithm.Parameters, password);
   }
 }
