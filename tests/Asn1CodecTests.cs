@@ -571,6 +571,118 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PfxStoreListsItsCertificateWithItsKey()
+    {
+      string path = System.IO.Path.GetTempFileName();
+      System.IO.File.WriteAllBytes(path, Convert.FromBase64String(TestPfx));
+      var manager = new Asn1Codec.CertificateManager(null, new object(), true);
+      manager.SetStoreType(2);
+      manager.SetStoreData(System.Text.Encoding.UTF8.GetBytes(path));
+      manager.SetStoreName("pw");
+      // Subject, issuer, serial number and whether the store holds its private key.
+      Assert.Equal("CN=asn test\tCN=asn test\t1234\tTrue", manager.SerializeCertificateChain().Trim());
+      var store = new Asn1Codec.PfxCertificateStore();
+      store.SendBytes(2, System.Text.Encoding.UTF8.GetBytes(path), "pw");
+      // The certificate found by its common name; its key by the certificate's local key id.
+      Asn1Codec.TableInfo2 found = store.GetCredential("asn test", null);
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(found.GetData());
+      var key = (Asn1Codec.ILeafNode)store.GetSession(found.GetAlias(), "pw");
+      var modulus = ((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)certificate.GetPublicKey()).Modulus;
+      Assert.Equal(modulus, new Org.BouncyCastle.Math.BigInteger(1, key.GetRoot().ToByteArray()));
+    }
+
+    [Fact]
+    public void PfxStoreRefusesAWrongPassword()
+    {
+      var store = new Asn1Codec.PfxCertificateStore();
+      var error = Assert.Throws<Asn1Codec.OpmlException>(() => store.SendBytes(3, Convert.FromBase64String(TestPfx), "wrong"));
+      Assert.Contains("password is not correct", error.Message);
+    }
+
+    [Fact]
+    public void P7bStoreListsItsCertificates()
+    {
+      var manager = new Asn1Codec.CertificateManager(null, new object(), true);
+      manager.SetStoreType(12);
+      manager.SetStoreData(Convert.FromBase64String(TestSignedData));
+      Assert.StartsWith("CN=asn test\tCN=asn test\t1234\t", manager.SerializeCertificateChain());
+    }
+
+    [Fact]
+    public void CertificateSelectorListsAPfxStore()
+    {
+      // The WinForms picker needs an X display; without one the test runs its own Xvfb.
+      System.Diagnostics.Process xvfb = null;
+      if (Environment.GetEnvironmentVariable("DISPLAY") == null)
+      {
+        xvfb = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", ":93 -nolisten tcp") { UseShellExecute = false });
+        System.Threading.Thread.Sleep(1500);
+        Environment.SetEnvironmentVariable("DISPLAY", ":93");
+      }
+      try
+      {
+        string path = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllBytes(path, Convert.FromBase64String(TestPfx));
+        Type type = typeof(Asn1Codec.CertificateManager).Assembly.GetType("Asn1Codec.CertificateSelectorForm");
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        using (var form = (IDisposable)Activator.CreateInstance(type))
+        {
+          // Handed a PFX certificate, the picker opens its PFX tab and lists the file's certificates.
+          type.GetProperty("CurrentEntry", flags).SetValue(form, new Asn1Codec.Certificate(2, path, "pw", "*"));
+          // Its PFX list shows each certificate's subject, issuer and expiry date.
+          object list = type.GetField("PfxCertificatesList", flags).GetValue(form);
+          object items = list.GetType().GetProperty("Items").GetValue(list);
+          Assert.Equal(1, (int)items.GetType().GetProperty("Count").GetValue(items));
+          object item = items.GetType().GetProperty("Item", new[] { typeof(int) }).GetValue(items, new object[] { 0 });
+          Assert.Equal("CN=asn test", (string)item.GetType().GetProperty("Text").GetValue(item));
+        }
+      }
+      finally
+      {
+        if (xvfb != null) xvfb.Kill();
+      }
+    }
+
+    [Fact]
+    public void PemStoreReadsAnEcPrivateKey()
+    {
+      // openssl ecparam -name prime256v1 -genkey; its private value is 27c5...901f.
+      string pem = "-----BEGIN EC PRIVATE KEY-----\n"
+        + "MHcCAQEEICfFptau3OReKZiibEZz1s+Tls/bqcsr8fpMeiwD5pAfoAoGCCqGSM49\n"
+        + "AwEHoUQDQgAEnPJw8VfGhkPhq9ARGhjjovcQGtV28P3GAJXKKgy3v1v2dnKa1nr3\n"
+        + "gxVvByyKOjINGaH88JdP3FjnM/FAtpi8eg==\n-----END EC PRIVATE KEY-----\n";
+      var store = new Asn1Codec.CertificateStore();
+      store.SendBytes(7, System.Text.Encoding.ASCII.GetBytes(pem), "");
+      Assert.Equal(3, store.GetPoolSize());
+      var key = (Asn1Codec.IDetailNode)store.GetSession("", "");
+      Assert.Equal("27c5a6d6aedce45e2998a26c4673d6cf9396cfdba9cb2bf1fa4c7a2c03e6901f", BitConverter.ToString(key.GetDetail().ToByteArray()).Replace("-", "").ToLowerInvariant());
+      // With no certificate given, the store makes one for the key, signed by it.
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(store.GetCredential("*", null).GetData());
+      Assert.StartsWith("CN=pem_key_", certificate.SubjectDN.ToString());
+      certificate.Verify(certificate.GetPublicKey());
+    }
+
+    [Fact]
+    public void PemStoreDecryptsAnOpenSshKeyWithItsPassphrase()
+    {
+      // ssh-keygen -t ecdsa -N pw -Z aes256-cbc: the key under a bcrypt_pbkdf key (16 rounds).
+      string key = "-----BEGIN OPENSSH PRIVATE KEY-----\n"
+        + "b3BlbnNzaC1rZXktdjEAAAAACmFlczI1Ni1jYmMAAAAGYmNyeXB0AAAAGAAAABCnQc4mzb\n"
+        + "DFscvb5v7YOAtQAAAAEAAAAAEAAABoAAAAE2VjZHNhLXNoYTItbmlzdHAyNTYAAAAIbmlz\n"
+        + "dHAyNTYAAABBBAeoinJZxVszNlbElDNNJJkSkykCDmDGXKGmlcJ/6NPFGUKk5OmMd8hAFx\n"
+        + "rklWHToaDM+6ZqUcc8aa/EcMBpeSYAAACg4/S+3VZvngAXK5H/nfDlN1CqpMIkspZAasgV\n"
+        + "6FHAnlEtaIYMRMOrG9tU9IoT0cLThxn2i9ljFkiLexNLcR8x9Ej8Oc5R27pgsu+r0pxFjM\n"
+        + "jar5YTJodQomuxShKY3fGu9SIIt2WP9WjmJqn/9FJfKc4ErsEsygDlD87dEOxnKJbC6mIq\n"
+        + "s/PbCoUH+sFoBUrkRrCkMPstlc9hddPCBjZuNg==\n-----END OPENSSH PRIVATE KEY-----\n";
+      var store = new Asn1Codec.CertificateStore();
+      store.SendBytes(7, System.Text.Encoding.ASCII.GetBytes(key), "pw");
+      var point = ((Asn1Codec.IStructNode)store.GetSessionBytes("", null)).GetStruct();
+      // The public point of the key (ssh-keygen -y) starts 07a88a72.
+      Assert.StartsWith("07a88a72", BitConverter.ToString(point.GetX().ToByteArray()).Replace("-", "").ToLowerInvariant());
+      Assert.NotNull(store.GetSession("", ""));
+    }
+
+    [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
       // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.
