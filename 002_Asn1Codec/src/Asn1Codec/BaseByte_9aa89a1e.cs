@@ -27,17 +27,17 @@ namespace Asn1Codec {
         public ByteBuffer3 AdditionalData = new ByteBuffer3();
 
         public EncryptedElement() {
-            CloseDocument();
+            ResetDocument();
         }
 
-        public override void CloseDocument() {
+        public override void ResetDocument() {
             ElementId.Clear();
             EncryptionAlgorithm.Clear();
             DigestAlgorithm.Clear();
             ElementType.Clear();
             CipherValue.Clear();
             AdditionalData.Clear();
-            KeyInfo.CloseDocument();
+            KeyInfo.ResetDocument();
             MaskGenerationFunction.Clear();
             OaepParams.Clear();
             DataReferences.Clear();

@@ -269,7 +269,7 @@ namespace Asn1Codec
             
             string algorithm = this.Parent.GetName();
             ByteBuffer3 encryptedKeyContent = new ByteBuffer3();
-            this.encryptedElement.CloseDocument();
+            this.encryptedElement.ResetDocument();
 
             if (this.elementIndex == -1)
             {

@@ -208,9 +208,9 @@ namespace Asn1Codec
 			// or the XML text.
 			try 
 			{
-				if (SourceStream != null && SourceStream.GetAvailable() >0) 
+				if (SourceStream != null && SourceStream.ReadLength() >0) 
 				{
-					this.ReportWarning("Input source is a stream. There are "+SourceStream.GetAvailable()+" available bytes.");
+					this.ReportWarning("Input source is a stream. There are "+SourceStream.ReadLength()+" available bytes.");
 					return ;
 				}
 			}
@@ -218,11 +218,11 @@ namespace Asn1Codec
 			{
 				System.Exception ex = ac;
 			}
-			if (((SessionBase) this).GetLength(this.GetNamespaceUri()) > 0) 
+			if (CountChars(this.GetNamespaceUri()) > 0) 
 			{
 				this.ReportWarning(FormatWithSingleArg("Input file is: ", this.GetNamespaceUri()));
 			}
-			else if (((SessionBase) this).GetLength(this.IsRunningOnMono()) > 0) 
+			else if (CountChars(this.IsRunningOnMono()) > 0) 
 			{
 				this.ReportWarning("Input XML is:");
 				this.ReportWarning(this.IsRunningOnMono());
@@ -235,7 +235,7 @@ namespace Asn1Codec
 		{
 			// Input shorter than 256 characters with no '<' is taken as a file name, otherwise as
 			// the XML itself.
-			bool ap = ((SessionBase) this).GetLength(ac) < 256 && this.IndexOfText(ac, "<", 0) < 0;
+			bool ap = CountChars(ac) < 256 && this.IndexOfText(ac, "<", 0) < 0;
 			IWriteListener a = new TransformPipe();
 			((TransformPipe) a).AddTransform(ad, af, PreserveWhitespace, NormalizeLineEndings, aj);
 			if (ap) 
@@ -251,10 +251,10 @@ namespace Asn1Codec
 			an.Set(((TransformPipe) a).IsWindowsPlatform());
 		}
 		
-		public override void Flush ()
+		public override void ResetDocument()
 		{
 			//reset the options
-			base.Flush();
+			base.ResetDocument();
 			
 			PreserveWhitespace = false;
 			// Line endings are normalized by default; every other flag starts off and the log
@@ -309,7 +309,7 @@ namespace Asn1Codec
 			try 
 			{
 				// Errors raised while resetting options in the constructor are ignored.
-				this.Flush();
+				this.ResetDocument();
 			}
 			catch (OpmlException aj)
 			{
@@ -317,14 +317,14 @@ namespace Asn1Codec
 			}
 		}
 		
-		protected internal override string ApplyConfigProperty (IConfigReader ac)
+		protected internal override string ReadConfigValue (ConnectionOptions7 ac)
 		{
 			string an;
 			System.Object ad, af, aj;
 			
 			// Setting Transform runs the transform at once with the options from TransformOptions,
 			// and the result becomes the property value.
-			if (ac.NameIs("Transform") && !ac.IsQuery()) 
+			if (ac.MatchesName("Transform") && !ac.IsBare()) 
 			{
 				ad = new ByteBuffer3();
 				af = new ByteBuffer3();
@@ -336,84 +336,84 @@ namespace Asn1Codec
 				}
 				// The type may be given as a URI and is turned into the name the pipe recognizes.
 				this.MapCanonicalUriToName(((ByteBuffer3) ad).GetValue(), (ByteBuffer3) ad);
-				this.RunTransform(ac.GetStringValue(), ((ByteBuffer3) ad).GetValue(), ((ByteBuffer3) af).GetValue(), ((ByteBuffer3) aj).GetValue(), OutputBuffer);
+				this.RunTransform(ac.GetValue(), ((ByteBuffer3) ad).GetValue(), ((ByteBuffer3) af).GetValue(), ((ByteBuffer3) aj).GetValue(), OutputBuffer);
 				an = (string)(OutputBuffer.GetValue());
 			}
-			else if (ac.NameIs("TransformOptions")) 
+			else if (ac.MatchesName("TransformOptions")) 
 			{
-				if (ac.IsQuery()) 
+				if (ac.IsBare()) 
 				{
 					an = (string)(ScratchBuffer.GetValue());
 				}
 				else 
 				{
-					ScratchBuffer.Set(ac.GetStringValue());
+					ScratchBuffer.Set(ac.GetValue());
 					an = "";
 				}
 			}
-			else if (ac.NameIs("LogLevel")) 
+			else if (ac.MatchesName("LogLevel")) 
 			{
-				if (ac.IsQuery()) 
+				if (ac.IsBare()) 
 				{
 					an = "" + GetLogLevel();
 				}
 				else 
 				{
-					SetLogLevel(ac.GetIntValue());
+					SetLogLevel(ac.ParseInt());
 					an = "";
 				}
 			}
-			else if (ac.NameIs("PreserveWhitespace")) 
+			else if (ac.MatchesName("PreserveWhitespace")) 
 			{
-				if (ac.IsQuery()) 
+				if (ac.IsBare()) 
 				{
 					an = "" + GetContent();
 				}
 				else 
 				{
-					this.SetPreserveWhitespace(ac.GetBoolValue());
+					this.SetPreserveWhitespace(ac.ParseBool());
 					an = "";
 				}
 			}
-			else if (ac.NameIs("NormalizeLineEndings")) 
+			else if (ac.MatchesName("NormalizeLineEndings")) 
 			{
-				if (ac.IsQuery()) 
+				if (ac.IsBare()) 
 				{
 					an = "" + IsCheckPendingException();
 				}
 				else 
 				{
-					SetNormalizeLineEndings(ac.GetBoolValue());
+					SetNormalizeLineEndings(ac.ParseBool());
 					an = "";
 				}
 			}
-			else if (ac.NameIs("ReadFromProgressEvent")) 
+			else if (ac.MatchesName("ReadFromProgressEvent")) 
 			{
-				if (ac.IsQuery()) 
+				if (ac.IsBare()) 
 				{
 					an = "" + this.IsReadFromProgressEvent();
 				}
 				else 
 				{
-					SetReadFromProgressEvent(ac.GetBoolValue());
+					SetReadFromProgressEvent(ac.ParseBool());
 					an = "";
 				}
 			}
-			else if (ac.NameIs("WriteToProgressEvent")) 
+			else if (ac.MatchesName("WriteToProgressEvent")) 
 			{
-				if (ac.IsQuery()) 
+				if (ac.IsBare()) 
 				{
 					an = "" + this.IsWriteToProgressEvent();
 				}
 				else 
 				{
-					SetWriteToProgressEvent(ac.GetBoolValue());
+					SetWriteToProgressEvent(ac.ParseBool());
 					an = "";
 				}
 			}
 			else 
 			{
-				an = base.ApplyConfigProperty(ac);
+				an = base.ReadConfigValue(ac);
 			}
 			
 			return an;

@@ -30,10 +30,10 @@ namespace Asn1Codec
 		public StringList CertificateList = new StringList();
 		public KeyInfoBuilder ()
 		{
-			this.CloseDocument();
+			this.ResetDocument();
 		}
 		
-		public override void CloseDocument ()
+		public override void ResetDocument()
 		{
 			//initialize all the members
 			this.KeyInfoId.Clear();
@@ -146,7 +146,7 @@ namespace Asn1Codec
 					//try to load the certificate and test its usage
 					try 
 					{
-						an.SetEncoded(BufferHelper.FromText((string)((ByteBuffer3) bd).GetValue()));
+						an.SetEncoded(BufferHelper.FromString((string)((ByteBuffer3) bd).GetValue()));
 						an.SetStoreType(17);
 						an.SetSubject("*");
 					}
@@ -155,7 +155,7 @@ namespace Asn1Codec
 						// A load failure is reported as error 611 and returns with IsParsed false.
 						if (ac != null) 
 						{
-							ac.OnErrorReported(611, "Failed to parse certificate: " + OpmlException.GetErrorText(bf));
+							ac.OnError(611, "Failed to parse certificate: " + OpmlException.GetErrorText(bf));
 						}
 						IsParsed = false;
 						return ;
@@ -171,7 +171,7 @@ namespace Asn1Codec
 					{
 						if (ac != null) 
 						{
-							ac.OnErrorReported(611, "Failed to parse certificate: KeyInfo does not contain X509Data or KeyValue.");
+							ac.OnError(611, "Failed to parse certificate: KeyInfo does not contain X509Data or KeyValue.");
 						}
 						
 						IsParsed = false;

@@ -8,7 +8,7 @@ namespace Asn1Codec
 		
 		internal TransformPipe ()
 		{
-			this.Flush();
+			this.ResetDocument();
 		}
 		
 		public int IsRunningOnMono ()
@@ -70,7 +70,7 @@ namespace Asn1Codec
 		/// Empties the processor list and the collected output, so a pipe can be reused only after
 		/// its steps are added again.
 		/// </summary>
-		public override void CloseDocument ()
+		public override void ResetDocument()
 		{
 			//initialize the member fields
 			TableInfoCollection.ClearList<System.Collections.ArrayList>(Processors, 238, 201);

@@ -29,7 +29,7 @@ namespace Asn1Codec
 
 		internal ByteBuffer4 Writer2;
 
-		internal GuidFormatter Sink;
+		internal SignatureGenerator Sink;
 
 		private EntryList elements = new EntryList();
 
@@ -41,7 +41,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				this.Flush();
+				this.ResetDocument();
 			}
 			catch (OpmlException)
 			{
@@ -167,20 +167,20 @@ namespace Asn1Codec
 			}
 			return local.c(localName) && this.ContainsText(FindPrefix(prefixName.o(), true), namespaceUri);
 		}
-		public override void Flush()
+		public override void ResetDocument()
 		{
-			base.Flush();
+			base.ResetDocument();
 			base.Mode = 0;
 		}
 		private void CollectAttributes(StringList names, StringList values)
 		{
-			int count = ((XmlParser)this).attributes.GetCount();
+			int count = ((XmlParser)this).attributeList.GetCount();
 			for (int index = 0; index < count; index++)
 			{
 				ByteBuffer3 name = new ByteBuffer3();
-				NamedValue attribute = (NamedValue)((XmlParser)this).attributes.PeekItem(index);
-				string prefix = attribute.ContributorUri();
-				string localName = attribute.GetName();
+				SettingEntry attribute = (SettingEntry)((XmlParser)this).attributeList.GetAt(index);
+				string prefix = attribute.GetOperatingSystemMajor();
+				string localName = attribute.GetKey();
 				string value = attribute.GetValue();
 				name.x(prefix);
 				if (name.Q() > 0)

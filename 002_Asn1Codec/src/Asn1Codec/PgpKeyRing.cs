@@ -4,12 +4,6 @@ using System.Collections;
 namespace Asn1Codec
 {
 	internal sealed partial class PgpKeyRing : KeyBase {
-		private sealed class ParseState {
-			internal int index;
-			internal StringList errorSink;
-			internal ParseState() {
-			}
-		}
 		private const int StateStart = 0;
 		private const int StateKeyRevocations = 1;
 		private const int StateUserIdExpected = 2;

@@ -381,7 +381,7 @@ namespace Asn1Codec
     /*! @class Keccak224Hash
      *  @brief The SHA3 hash with a 224-bit digest.
      */
-    internal sealed class Keccak224Hash : KeccakBase
+    internal sealed partial class Keccak224Hash : KeccakBase
     {
         /*! @fn Keccak224Hash()
          *  @brief This is the standard SHA3-224 object constructor.

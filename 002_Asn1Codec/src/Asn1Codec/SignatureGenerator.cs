@@ -16,10 +16,10 @@ namespace Asn1Codec {
         public KeyInfoBuilder SignatureOutput = new KeyInfoBuilder();
 
         public SignatureGenerator() {
-            CloseDocument();
+            ResetDocument();
         }
 
-        public override void CloseDocument() {
+        public override void ResetDocument() {
             ResetState(false);
         }
 
@@ -38,7 +38,7 @@ namespace Asn1Codec {
             TableInfoCollection.ClearList<System.Collections.ArrayList>(References, 138, 173);
             InclusiveNamespacesText.l();
             if (!keepOutput)
-                SignatureOutput.CloseDocument();
+                SignatureOutput.ResetDocument();
         }
         /// <summary>
         /// Reads SignatureXml into the fields and References. The parser is built with DOM enabled,
@@ -125,7 +125,7 @@ namespace Asn1Codec {
 
                 // A non-empty URI is written as given when IsSignatureIncluded is true, and with a
                 // leading '#' otherwise. An empty URI becomes URI="".
-                if (((SessionBase)this).GetLength(reference.GetReferenceId()) > 0) {
+                if (CountChars(reference.GetReferenceId()) > 0) {
                     if (reference.IsSignatureIncluded())
                         signatureXml.l("<ds:Reference URI=\"" + reference.GetReferenceId() + "\">");
                     else
@@ -272,8 +272,8 @@ namespace Asn1Codec {
         /// shares pathBuffer with BuildIndexedPath, so use the result before calling either again.
         /// </summary>
         string GetLocalNodeName(XmlParser parser, int index) {
-            XPathNode node = (XPathNode)parser.GetChildNodes().T(index);
-            pathBuffer.x(node.GetFullName());
+            PathNode2 node = (PathNode2)parser.GetChildNodes().GetAt(index);
+            pathBuffer.x(node.GetDotNetVersionLabel());
             int colon = pathBuffer.hi(":");
             if (colon >= 0)
                 pathBuffer.Q(colon + 1);

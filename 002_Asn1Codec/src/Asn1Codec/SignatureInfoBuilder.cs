@@ -13,12 +13,12 @@ namespace Asn1Codec
 		private ByteBuffer3 digestAlgorithm;
 		private ByteBuffer3 canonicalizationMethod;
 		private ByteBuffer3 inclusiveNamespaces;
-		private Keccak224.StateSnapshot state;
+		private Keccak224Hash.StateSnapshot state;
 		public void WriteReferences(ITransformOptions d, bool f, bool j, bool l)
 		{
 			StringList transforms = new StringList();
 			StringList namespaces = new StringList();
-			this.state.Pipe.CloseDocument();
+			this.state.Pipe.ResetDocument();
 			this.state.Pipe.SetWriter(d);
 			this.state.Pipe.SetLength(0L);
 			this.state.Pipe.SetDigestMethod(this.GetDigestAlgorithm());

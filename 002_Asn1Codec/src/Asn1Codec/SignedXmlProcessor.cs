@@ -4,7 +4,7 @@ namespace Asn1Codec
 {
 	/// <summary>
 	/// Signs XML and verifies its signatures, keeping per-run state (references, signature output,
-	/// HMAC key) in one session bundle that Flush resets between runs.
+	/// HMAC key) in one session bundle that ResetDocument resets between runs.
 	/// </summary>
 	internal sealed class SignedXmlProcessor : XmlTransform
 	{
@@ -26,9 +26,9 @@ namespace Asn1Codec
 			}
 			try
 			{
-				// Flush sets the initial state; an OpmlException here is swallowed so construction
+				// ResetDocument sets the initial state; an OpmlException here is swallowed so construction
 				// never fails on reset.
-				this.Flush();
+				this.ResetDocument();
 			}
 			catch (OpmlException)
 			{
@@ -253,11 +253,11 @@ namespace Asn1Codec
 		{
 			this.hmacKey.SetBytes(ac);
 		}
-		public override void Flush()
+		public override void ResetDocument()
 		{
-			base.Flush();
+			base.ResetDocument();
 			// The state is set to 1 here and Sign or Verify sets it again, so the value after
-			// Flush is not the idle 0.
+			// ResetDocument is not the idle 0.
 			base.Position = 1;
 			base.SegmentCount = 0;
 			bool flag = this.session.Reader == null;
@@ -285,7 +285,7 @@ namespace Asn1Codec
 			this.TransformList.Clear();
 			this.hmacKey.Clear();
 			((NamespaceXmlWriter)this).SetMode(2);
-			this.session.Reader.CloseDocument();
+			this.session.Reader.ResetDocument();
 			this.session.Reader.SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			// The signature output location defaults to "/" after every reset.
 			this.session.Writer.SetText("/");

@@ -724,7 +724,7 @@ namespace Asn1Codec
       if (parser.HasXPathMatch(path))
       {
         parser.CheckXPath(path);
-        result.x(parser.h(attribute,true));
+        result.x(parser.GetXPathText(attribute));
       }
     }
 
@@ -742,7 +742,7 @@ namespace Asn1Codec
       if (parser.HasXPathMatch(path))
       {
         parser.CheckXPath(path);
-        result.x(parser.GetNodeValueB());
+        result.x(parser.GetNodeQName());
       }
     }
 
@@ -754,7 +754,7 @@ namespace Asn1Codec
       }
       else
       {
-        state.B(value);
+        state.vw(value);
       }
     }
 
@@ -793,7 +793,7 @@ namespace Asn1Codec
       if (parser.HasXPathMatch(path))
       {
         parser.CheckXPath(path);
-        result.F(parser.GetNodeNamespace());
+        result.SetText(parser.GetNodeNamespace());
       }
     }
 
@@ -802,7 +802,7 @@ namespace Asn1Codec
       if (parser.HasXPathMatch(path))
       {
         parser.CheckXPath(path);
-        result.F(parser.GetNodeValueB());
+        result.SetText(parser.GetNodeQName());
       }
     }
   }

@@ -4,7 +4,7 @@ namespace Asn1Codec
 {
 	/// <summary>
 	/// Encrypts or decrypts XML, forwarding listener events to the owner when the owner is itself
-	/// an IEncryptionListener; settings persist until Flush resets them.
+	/// an IEncryptionListener; settings persist until ResetDocument resets them.
 	/// </summary>
 	internal sealed class XmlEncryptionProcessor : XmlSecurityHandler, IEncryptionListener, IEncryptionOptions
 	{
@@ -55,13 +55,13 @@ namespace Asn1Codec
 			{
 				Builder = (IEncryptionListener)owner;
 			}
-			// Flush applies the defaults; an OpmlException raised while resetting is swallowed so
+			// ResetDocument applies the defaults; an OpmlException raised while resetting is swallowed so
 			// construction still succeeds.
 			try
 			{
 				useOaep = false;
 				state.isActive = false;
-				Flush();
+				ResetDocument();
 			}
 			catch (OpmlException)
 			{
@@ -271,9 +271,9 @@ namespace Asn1Codec
 		/// Restores every setting to its default and recreates any list or buffer that is null, so
 		/// the object can be reused for another operation.
 		/// </summary>
-		public override void Flush()
+		public override void ResetDocument()
 		{
-			base.Flush();
+			base.ResetDocument();
 			if (Children == null)
 			{
 				Children = new StringList();

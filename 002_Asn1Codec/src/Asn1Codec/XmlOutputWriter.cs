@@ -36,7 +36,7 @@ namespace Asn1Codec
 			recordFile = null;
 			try
 			{
-				this.Flush();
+				this.ResetDocument();
 			}
 			catch (OpmlException)
 			{
@@ -55,7 +55,7 @@ namespace Asn1Codec
 			int count = 0;
 			try
 			{
-				StreamReader reader = new StreamReader(stream, KeyStoreWrapper.GetEncoding<string>(GetCharset(), 413, 388));
+				StreamReader reader = new StreamReader(stream, KeyStoreWrapper.GetEncoding<string>(((TextProcessorBase)this).GetCharset(), 413, 388));
 				char[] chars = new char[4096];
 				while ((count = EvdeFen.Functions.RIGHT.ReadChars<TextReader>(reader, chars, 0, chars.Length, 142, 147)) > 0)
 				{
@@ -161,7 +161,7 @@ namespace Asn1Codec
 		public void WriteText(string text, bool isLast)
 		{
 			SaveToFile(text, isLast);
-			this.WriteTextChunk(text, ((SessionBase)this).GetLength(text), isLast);
+			this.WriteTextChunk(text, CountChars(text), isLast);
 		}
 		public void Flush2()
 		{
@@ -206,11 +206,11 @@ namespace Asn1Codec
 			this.SetNamespaceUri(other.GetNamespaceUri());
 			this.GetLength(other.IsRunningOnMono());
 		}
-		public override void Flush()
+		public override void ResetDocument()
 		{
-			base.Flush();
-			B(true);
-			SetWriteToProgressEvent(true);
+			base.ResetDocument();
+			SetRecordBuffer(true);
+			SetPreserveFlag(true);
 			Depth = -1;
 			outputEnabled = true;
 			this.IsActive = false;
@@ -228,12 +228,12 @@ namespace Asn1Codec
 			object reader = null;
 			try
 			{
-				reader = SocketHelper.a((StreamAdapter)new ChunkedStream(new FileStreamReader(path)), GetCharset());
+				reader = SocketHelper.a((StreamAdapter)new ChunkedStream(new FileStreamReader(path)), ((TextProcessorBase)this).GetCharset());
 				char[] chars = new char[10000];
 				while ((count = EvdeFen.Functions.RIGHT.ReadChars<TextReader>((TextReader)reader, chars, 0, chars.Length, 901, 920)) > 0)
 				{
 					WriteChars(chars, count, false);
-					((SessionBase)this).ThrowPendingErrors();
+					((TextProcessorBase)this).ThrowPendingErrors();
 				}
 				WriteChars(chars, 0, true);
 			}
@@ -269,7 +269,7 @@ namespace Asn1Codec
 					options.UpdateProgress(-1, 1, flags);
 					string text = options.GetInputString();
 					SaveToFile(text, false);
-					this.WriteTextChunk(text, ((SessionBase)this).GetLength(text), false);
+					this.WriteTextChunk(text, CountChars(text), false);
 				}
 				options.SetEnableValidation(true);
 				SaveToFile("", true);
@@ -281,7 +281,7 @@ namespace Asn1Codec
 			if (state.IsDirty || inputFile.Q() > 0)
 			{
 				string path = inputFile.Q() > 0 ? inputFile.o() : Buffer.o();
-				if (((SessionBase)this).GetLength(path) > 0)
+				if (CountChars(path) > 0)
 				{
 					try
 					{
@@ -322,48 +322,48 @@ namespace Asn1Codec
 				}
 			}
 		}
-		public override void OnText(string text)
+		public override void HandleRawText(string text)
 		{
 			WriteEvent(0, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
-		public override void OnStartElement(string name, string value)
+		public override void HandleNamespace(string name, string value)
 		{
 		}
-		public override void OnEndElementName(string name)
+		public override void HandleNamespaceText(string name)
 		{
 		}
-		public override void OnWhitespace(string text)
+		public override void HandleText(string text)
 		{
 			WriteEvent(4, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
-		public override void OnEntityReference(string name, TextBuilder2 value)
+		public override void HandleEntity(string name, TextBuilder value)
 		{
 		}
-		public override void OnAttributeStart(string name, string text, string value, bool isEmpty)
+		public override void HandleStartElement(string name, string text, string value, bool isEmpty)
 		{
 			WriteEvent(1, ((XmlParser)this).IsSecurityBypassed(), name, text, value);
 		}
-		public override void OnAttributeEnd(string name, string text, string value, bool isEmpty)
+		public override void HandleEndElement(string name, string text, string value, bool isEmpty)
 		{
 			WriteEvent(2, ((XmlParser)this).IsSecurityBypassed(), name, text, value);
 		}
-		public override void OnDeclaration(string text)
+		public override void HandleDocumentType(string text)
 		{
 			WriteEvent(5, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
-		public override void OnComment(string text)
+		public override void HandleCommentText(string text)
 		{
 			WriteEvent(3, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
-		public override void OnProcessingInstruction(string target, string data)
+		public override void HandleDeclarationText(string target, string data)
 		{
 			WriteEvent(6, ((XmlParser)this).IsSecurityBypassed(), target, data, null);
 		}
-		public override void OnEvdeFen(string text)
+		public override void HandleEvdeFenText(string text)
 		{
 			WriteEvent(7, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
-		public override void OnErrorReported(int code, string message)
+		public override void OnError(int code, string message)
 		{
 		}
 		protected internal virtual void WriteEvent(int kind, string position, string name, string text, string value)
@@ -398,7 +398,7 @@ namespace Asn1Codec
 		}
 		protected internal virtual void CloseOutput()
 		{
-			ParseContent();
+			EndElementNow();
 			this.ResetState();
 			ITransformOptions options = GetWriter() as ITransformOptions;
 			if (options != null && options.IsWriteToProgressEvent() && options.IsStrictMode())

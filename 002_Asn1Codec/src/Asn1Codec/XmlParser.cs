@@ -979,7 +979,7 @@ namespace Asn1Codec
 			ResetState();
 		}
 
-		public void ResetDocument()
+		public virtual void ResetDocument()
 		{
 			Flush(FlushText);
 			ResetState();
@@ -2430,7 +2430,7 @@ namespace Asn1Codec
 			return true;
 		}
 
-		public void HandleRawText(string text)
+		public virtual void HandleRawText(string text)
 		{
 			if (handler != null)
 			{
@@ -2438,7 +2438,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleNamespace(string prefix, string uri)
+		public virtual void HandleNamespace(string prefix, string uri)
 		{
 			if (handler != null)
 			{
@@ -2446,7 +2446,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleNamespaceText(string uri)
+		public virtual void HandleNamespaceText(string uri)
 		{
 			if (handler != null)
 			{
@@ -2454,7 +2454,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleText(string text)
+		public virtual void HandleText(string text)
 		{
 			if (handler != null)
 			{
@@ -2464,7 +2464,7 @@ namespace Asn1Codec
 
 		/// <summary>
 		///  Lets the handler replace the value of an entity.</summary>
-		public void HandleEntity(string name, TextBuilder value)
+		public virtual void HandleEntity(string name, TextBuilder value)
 		{
 			if (handler != null)
 			{
@@ -2492,7 +2492,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleDocumentType(string text)
+		public virtual void HandleDocumentType(string text)
 		{
 			if (handler != null)
 			{
@@ -2500,7 +2500,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleCommentText(string comment)
+		public virtual void HandleCommentText(string comment)
 		{
 			if (handler != null)
 			{
@@ -2508,7 +2508,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleDeclarationText(string target, string data)
+		public virtual void HandleDeclarationText(string target, string data)
 		{
 			if (handler != null)
 			{
@@ -2516,7 +2516,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleEvdeFenText(string text)
+		public virtual void HandleEvdeFenText(string text)
 		{
 			if (handler != null)
 			{

@@ -46,7 +46,7 @@ namespace Asn1Codec
         public void QueryProperty(string value)
         {
             this.state.errorSink.B();
-            if (value != null && ((SessionBase)this).GetLength(value) != 0)
+            if (value != null && CountChars(value) != 0)
             {
                 ReadNodesFromXml(value, " ", this.state.errorSink);
             }
@@ -93,7 +93,7 @@ namespace Asn1Codec
             // Turn '\r\n' and single '\r' into '\n' when normalizing new lines.
             if (normalizeNewlines)
             {
-                int length = ((SessionBase)this).GetLength(text);
+                int length = CountChars(text);
                 for (int i = 0; i < length; i++)
                 {
                     char ch = ColumnVisitor.ReadCharAt<string>(text, i, 'ǘ', 'Ʒ');
@@ -117,9 +117,9 @@ namespace Asn1Codec
             // Outside the root element leading blanks are dropped.
             if (this.GetPosition() == 0)
             {
-                int count = ((SessionBase)this).GetLength(text);
+                int count = CountChars(text);
                 int start = 0;
-                while (start < count && IsNameStart(ColumnVisitor.ReadCharAt<string>(text, start, 'Ŝ', 'ĳ')))
+                while (start < count && IsWhitespace(ColumnVisitor.ReadCharAt<string>(text, start, 'Ŝ', 'ĳ')))
                 {
                     start++;
                 }
@@ -131,7 +131,7 @@ namespace Asn1Codec
             }
 
             ByteBuffer3 result = new ByteBuffer3();
-            int textLength = ((SessionBase)this).GetLength(text);
+            int textLength = CountChars(text);
             for (int i = 0; i < textLength; i++)
             {
                 char ch = ColumnVisitor.ReadCharAt<string>(text, i, 'y', '\u0016');
@@ -153,7 +153,7 @@ namespace Asn1Codec
         {
             ByteBuffer3 result = new ByteBuffer3();
             int phase = 0;
-            int length = ((SessionBase)this).GetLength(text);
+            int length = CountChars(text);
             for (int i = 0; i < length; i++)
             {
                 char ch = ColumnVisitor.ReadCharAt<string>(text, i, '̇', 'ͨ');
@@ -176,7 +176,7 @@ namespace Asn1Codec
                         break;
 
                     case 2:
-                        if (IsNameStart(ch))
+                        if (IsWhitespace(ch))
                         {
                             break;
                         }
@@ -218,7 +218,7 @@ namespace Asn1Codec
                             result.Y(ch);
                             phase = 4;
                         }
-                        else if (IsNameStart(ch))
+                        else if (IsWhitespace(ch))
                         {
                             phase = 5;
                         }
@@ -252,7 +252,7 @@ namespace Asn1Codec
                         break;
 
                     case 5:
-                        if (IsNameStart(ch))
+                        if (IsWhitespace(ch))
                         {
                             break;
                         }
@@ -402,7 +402,7 @@ namespace Asn1Codec
             source.x(value);
             DecodeEntities(source.o(), decoded);
             value = decoded.o();
-            int length = ((SessionBase)this).GetLength(value);
+            int length = CountChars(value);
             for (int i = 0; i < length; i++)
             {
                 char ch = ColumnVisitor.ReadCharAt<string>(value, i, '\u008D', 'â');
@@ -531,7 +531,7 @@ namespace Asn1Codec
 
         private int DecodeEntity(string text, int start, ByteBuffer3 output)
         {
-            int length = ((SessionBase)this).GetLength(text);
+            int length = CountChars(text);
             if (start + 5 < length && XmlAlgorithmMapper.StartsWithText(SubstringRange(text, start, start + 6), "&apos;"))
             {
                 output.x("'");
@@ -728,7 +728,7 @@ namespace Asn1Codec
                     return value.c(uri);
                 }
             }
-            return ((SessionBase)this).GetLength(uri) == 0;
+            return CountChars(uri) == 0;
         }
 
         private bool IsDocumentStarted()
@@ -1013,7 +1013,7 @@ namespace Asn1Codec
             }
             else
             {
-                if (IsClosed3 && ((SessionBase)this).GetLength(text) > 0)
+                if (IsClosed3 && CountChars(text) > 0)
                 {
                     GetAttributeString("\n");
                     IsClosed3 = false;
@@ -1021,7 +1021,7 @@ namespace Asn1Codec
                 GetAttributeString(text);
             }
 
-            if (!HasContent2 && ((SessionBase)this).GetLength(text) > 0)
+            if (!HasContent2 && CountChars(text) > 0)
             {
                 HasContent2 = true;
             }

@@ -3,7 +3,7 @@ namespace MelmeTro.AppOps
 	/// <summary>
 	///  드라이버 정보를 반환.
 	/// </summary>
-	public class GetDriverInfo : MelmeTro.MIRORELOperation, System.Collections.IComparer
+	public partial class GetDriverInfo : MelmeTro.MIRORELOperation, System.Collections.IComparer
 	{
 		#region MIRORELOperation 멤버
 
