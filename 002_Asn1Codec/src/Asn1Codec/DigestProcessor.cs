@@ -18,7 +18,7 @@ namespace Asn1Codec
             {
                 SignatureInfoBuilder reference = (SignatureInfoBuilder)this.Sink.References.PeekItem(i);
                 this.expectedDigests.Handle.P(reference.GetSignatureHeader());
-                reference.SetSignatureHeader(BufferHelper.E(10221));
+                reference.SetSignatureHeader("");
                 reference.WriteReferences(((XmlAlgorithmMapper)this).GetWriter(), true, firstOption, secondOption);
             }
             this.WriteSpan(0, 0);
@@ -38,7 +38,7 @@ namespace Asn1Codec
                     ByteBuffer3 message = new ByteBuffer3();
                     // An empty computed digest means the referenced element was never reached
                     // during the stream.
-                    if (((SessionBase)this).GetLength(reference.GetSignatureHeader()) == 0)
+                    if (CountChars(reference.GetSignatureHeader()) == 0)
                     {
                         message.x("Cannot find XMLElement \"{1}\" with URI \"{0}\".");
                         message.pi("{0}", reference.GetReferenceId());
@@ -68,7 +68,7 @@ namespace Asn1Codec
             for (int i = 0; i < this.Sink.References.GetCount(); i++)
             {
                 SignatureInfoBuilder reference = (SignatureInfoBuilder)this.Sink.References.PeekItem(i);
-                reference.SetSignatureHeader(BufferHelper.E(10221));
+                reference.SetSignatureHeader("");
                 reference.WriteReferences(((XmlAlgorithmMapper)this).GetWriter(), false, firstOption, secondOption);
             }
             this.WriteSpan(0, 0);
@@ -123,7 +123,7 @@ namespace Asn1Codec
                 {
                     continue;
                 }
-                reference.AddReference(BufferHelper.E(10221), true);
+                reference.AddReference("", true);
             }
             base.CloseOutput();
         }

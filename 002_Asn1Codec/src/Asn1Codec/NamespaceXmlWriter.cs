@@ -37,6 +37,9 @@ namespace Asn1Codec
 
 		private ByteBuffer3 matchedPath = new ByteBuffer3();
 
+		public NamespaceXmlWriter() : this(null, new object())
+		{
+		}
 		public NamespaceXmlWriter(object owner, object context) : base(owner, context)
 		{
 			try

@@ -11,7 +11,7 @@ namespace Asn1Codec
 		public SignedXmlProcessor(object ac, object ad) : base(ac, ad)
 		{
 			this.session = new SchemaDataAccess.SessionBundle();
-			GuidFormatter reader = new GuidFormatter();
+			SignatureGenerator reader = new SignatureGenerator();
 			this.session.Reader = reader;
 			this.TransformList = new StringList();
 			ByteBuffer3 writer = new ByteBuffer3();
@@ -64,7 +64,7 @@ namespace Asn1Codec
 		{
 			return this.hmacKey.GetBytes();
 		}
-		protected internal override string ApplyConfigProperty(IConfigReader ac)
+		protected internal override string ReadConfigValue(ConnectionOptions7 ac)
 		{
 			string result;
 			// The named properties below are served from the session; any other name falls through
@@ -133,7 +133,7 @@ namespace Asn1Codec
 								}
 								else
 								{
-									base.SegmentCount = ac.GetIntValue();
+									base.SegmentCount = ac.ParseInt();
 									result = "";
 								}
 							}
@@ -161,7 +161,7 @@ namespace Asn1Codec
 									}
 									else
 									{
-										result = base.ApplyConfigProperty(ac);
+										result = base.ReadConfigValue(ac);
 									}
 								}
 							}
@@ -171,7 +171,7 @@ namespace Asn1Codec
 			}
 			return result;
 		}
-		public override void OnErrorReported(int ac, string ad)
+		public override void OnError(int ac, string ad)
 		{
 			bool flag = this.session.Logger != null;
 			if (flag)
@@ -263,7 +263,7 @@ namespace Asn1Codec
 			bool flag = this.session.Reader == null;
 			if (flag)
 			{
-				this.session.Reader = new GuidFormatter();
+				this.session.Reader = new SignatureGenerator();
 			}
 			flag = this.TransformList == null;
 			if (flag)
