@@ -19,52 +19,22 @@ namespace MelmeTro.Tests
 
     const string Doc = "<doc id=\"d\"><item n=\"1\">one</item><item n=\"2\"/></doc>";
 
-    static Asn1Codec.SignatureGenerator Reference(string signatureXml)
-    {
-      var gen = new Asn1Codec.SignatureGenerator();
-      if (signatureXml != null)
-      {
-        gen.SignatureXml.x(signatureXml);
-        gen.GenerateSignature(null, new Asn1Codec.CertificateHolder());
-      }
-      else
-      {
-        gen.SignatureMethodText.x("RSA-SHA256");
-        gen.References.Add(new Asn1Codec.SignatureInfoBuilder("/", "", "SHA256", "", "ENVELOPED"));
-      }
-      return gen;
-    }
-
     [Fact]
-    public void EnvelopedRsaSha256SignatureVerifiesWithSignedXml()
+    public void SignedXmlProcessorSignsEnvelopedRsaSha256ThatSignedXmlVerifies()
     {
-      // The digest (DigestProcessor over the reference's pipe), the ds:Signature (SignatureGenerator)
-      // and the canonical SignedInfo (TransformPipe), signed by the RSA component.
-      var gen = Reference(null);
-      var digester = new Asn1Codec.DigestProcessor();
-      digester.GetLength(Doc);
-      digester.CalculateDigests(gen, false, false);
-      gen.BuildSignedInfoXml();
-      var pipe = new Asn1Codec.TransformPipe();
-      pipe.AddTransform("C14N", "SignedInfo", false, false, "");
-      pipe.SetInput(gen.SignatureXml.o(), true);
-      var rsa = new Asn1Codec.CmsProcessor(null, new object());
-      rsa.GenerateKeyPair();
-      rsa.SetEncoding(2);
-      rsa.SetContent(System.Text.Encoding.UTF8.GetBytes(pipe.IsWindowsPlatform()));
-      rsa.SignHash();
-      gen.SignatureValueText.x(System.Convert.ToBase64String(rsa.GetSignature()));
-      gen.BuildSignedInfoXml();
+      var key = new System.Security.Cryptography.RSACryptoServiceProvider(2048);
+      var signer = new Asn1Codec.SignedXmlProcessor(null, new object());
+      ((Asn1Codec.XmlOutputWriter)signer).GetLength(Doc);
+      signer.SetReferenceEvent(new Asn1Codec.CertificateHolder(17, key.ToXmlString(true), "", "*"));
+      signer.QueryProperty("RSA-SHA256");
+      signer.Sign();
 
       var xml = new System.Xml.XmlDocument { PreserveWhitespace = true };
-      xml.LoadXml(Doc.Replace("</doc>", gen.SignatureXml.o() + "</doc>"));
-      var key = new Asn1Codec.ByteBuffer3();
-      rsa.GetKey().ExportXmlBuffer(false, key);
-      var pub = new System.Security.Cryptography.RSACryptoServiceProvider();
-      pub.FromXmlString(key.o());
+      xml.LoadXml(((Asn1Codec.XmlOutputWriter)signer).GetContent());
       var signed = new System.Security.Cryptography.Xml.SignedXml(xml);
       signed.LoadXml((System.Xml.XmlElement)xml.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]);
-      Assert.True(signed.CheckSignature(pub));
+      Assert.Equal("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256", signed.SignatureMethod);
+      Assert.True(signed.CheckSignature(key));
     }
   }
 }

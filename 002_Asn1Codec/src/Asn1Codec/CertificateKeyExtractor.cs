@@ -20,17 +20,17 @@ namespace Asn1Codec
 		/// <summary>The certificate's RSA private key.</summary>
 		internal static object S(CertificateHolder certificate)
 		{
-			return e(certificate, true);
+			return e(certificate, false);
 		}
 
-		/// <summary>The certificate's RSA key: the private one, or the public one.</summary>
-		internal static object e(CertificateHolder certificate, bool privateKey)
+		/// <summary>The certificate's RSA key: the public one when publicOnly is set (to encrypt to it or check a signature), else the private one (to sign).</summary>
+		internal static object e(CertificateHolder certificate, bool publicOnly)
 		{
 			if (certificate == null)
 			{
 				throw new OpmlException(278, "Have no Certificate to get keys from");
 			}
-			if (privateKey)
+			if (!publicOnly)
 			{
 				RsaPrivateCrtKeyParameters key = certificate.PrivateKey as RsaPrivateCrtKeyParameters;
 				if (key == null)

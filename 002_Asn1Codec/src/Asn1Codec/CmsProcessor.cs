@@ -630,11 +630,11 @@ namespace Asn1Codec
 				}
 			}
 		}
-		private RSAParameters GetCertificateParameters(CertificateHolder certificate, bool privateKey)
+		private RSAParameters GetCertificateParameters(CertificateHolder certificate, bool publicKey)
 		{
 			try
 			{
-				RSAParameters rSAParameters = (RSAParameters)CertificateKeyExtractor.e(certificate, privateKey);
+				RSAParameters rSAParameters = (RSAParameters)CertificateKeyExtractor.e(certificate, publicKey);
 				CertificateKeyExtractor.g(ref rSAParameters);
 				return rSAParameters;
 			}

@@ -18,6 +18,8 @@ namespace Asn1Codec
 		// DSA private key value 'X'
 		private ByteBuffer3 privateX;
 		private ByteBuffer3 exportBuffer;
+		// DSA parameters 'G' and 'Y', and the private key export
+		private AesGcmCipher.AesGcmDecryptor.GcmDecryptState ixj;
 		private int _KeyType;
 
 		public DsaKeyData()
@@ -451,7 +453,7 @@ namespace Asn1Codec
 
 		public static void StoreParameters(System.Security.Cryptography.DSAParameters dsaParameters , ByteBuffer3 xbt)
 		{
-			xbt.l((byte[]) CertificateKeyExtractor.hD(dsaParameters ));
+			xbt.h((byte[]) CertificateKeyExtractor.hD(dsaParameters ));
 		}
 		public static System.Security.Cryptography.DSAParameters DecodeParameters(string key)
 		{

@@ -13,6 +13,12 @@ namespace Asn1Codec
         private bool signFlag;
         private MelmeTro.AppOps.GetDriverInfo.DriverInfoState state;
 
+        public SignatureAppender()
+        {
+            base.Writer2 = new ByteBuffer4();
+            this.state.Secondary = new ByteBuffer3();
+        }
+
         public void AppendSignature(XmlOutputWriter output, string xpath, int position, bool signFlag, bool enabled, SignatureGenerator generator, CertificateHolder certificate, ByteBuffer4 keyData)
         {
             this.state.Primary = output;

@@ -69,9 +69,9 @@ namespace Asn1Codec
 			string result;
 			// The named properties below are served from the session; any other name falls through
 			// to the base class.
-			if (ac.IsNamed("SignatureID"))
+			if (ac.MatchesName("SignatureID"))
 			{
-				if (ac.IsGet())
+				if (ac.IsBare())
 				{
 					result = this.IsPreserveWhitespace();
 				}
@@ -83,9 +83,9 @@ namespace Asn1Codec
 			}
 			else
 			{
-				if (ac.IsNamed("SignatureXML"))
+				if (ac.MatchesName("SignatureXML"))
 				{
-					if (ac.IsGet())
+					if (ac.IsBare())
 					{
 						result = this.GetSignatureXml();
 					}
@@ -97,37 +97,37 @@ namespace Asn1Codec
 				}
 				else
 				{
-					if (ac.IsNamed("KeyInfoXML"))
+					if (ac.MatchesName("KeyInfoXML"))
 					{
-						if (ac.IsGet())
+						if (ac.IsBare())
 						{
-							result = this.session.Reader.KeyInfo.KeyInfoXml.GetText();
+							result = this.session.Reader.SignatureOutput.PendingXml.GetText();
 						}
 						else
 						{
-							this.session.Reader.KeyInfo.KeyInfoXml.SetText(ac.GetValue());
+							this.session.Reader.SignatureOutput.PendingXml.SetText(ac.GetValue());
 							result = "";
 						}
 					}
 					else
 					{
-						if (ac.IsNamed("KeyName"))
+						if (ac.MatchesName("KeyName"))
 						{
-							if (ac.IsGet())
+							if (ac.IsBare())
 							{
-								result = this.session.Reader.KeyInfo.KeyName.GetText();
+								result = this.session.Reader.SignatureOutput.KeyName.GetText();
 							}
 							else
 							{
-								this.session.Reader.KeyInfo.KeyName.SetText(ac.GetValue());
+								this.session.Reader.SignatureOutput.KeyName.SetText(ac.GetValue());
 								result = "";
 							}
 						}
 						else
 						{
-							if (ac.IsNamed("SignatureRelationship"))
+							if (ac.MatchesName("SignatureRelationship"))
 							{
-								if (ac.IsGet())
+								if (ac.IsBare())
 								{
 									result = ColumnVisitor.ConcatToString<object, object>("", (object)base.SegmentCount, 417, 493) as string;
 								}
@@ -139,24 +139,24 @@ namespace Asn1Codec
 							}
 							else
 							{
-								if (ac.IsNamed("SignerCertCount") && ac.IsGet())
+								if (ac.MatchesName("SignerCertCount") && ac.IsBare())
 								{
-									result = ColumnVisitor.ConcatToString<object, object>("", (object)this.session.Reader.KeyInfo.SignerCertificates.Count(), 30, 82) as string;
+									result = ColumnVisitor.ConcatToString<object, object>("", (object)this.session.Reader.SignatureOutput.CertificateList.Count(), 30, 82) as string;
 								}
 								else
 								{
-									if (ac.IsNamed("SignerCertEncoded") && ac.IsGet())
+									if (ac.MatchesName("SignerCertEncoded") && ac.IsBare())
 									{
-										int num = ac.GetIndex();
+										int num = ac.GetBracketIndex();
 										// An out-of-range index gives an empty string instead of
 										// throwing.
-										if (num < 0 || num >= this.session.Reader.KeyInfo.SignerCertificates.Count())
+										if (num < 0 || num >= this.session.Reader.SignatureOutput.CertificateList.Count())
 										{
 											result = "";
 										}
 										else
 										{
-											result = this.session.Reader.KeyInfo.SignerCertificates.Get(num);
+											result = this.session.Reader.SignatureOutput.CertificateList.Get(num);
 										}
 									}
 									else
@@ -176,7 +176,7 @@ namespace Asn1Codec
 			bool flag = this.session.Logger != null;
 			if (flag)
 			{
-				this.session.Logger.FireError(ac, ad);
+				this.session.Logger.OnError(ac, ad);
 			}
 		}
 		public void SetEventFlag(string ac, bool ad)
@@ -184,7 +184,7 @@ namespace Asn1Codec
 			bool flag = this.session.Logger != null;
 			if (flag)
 			{
-				this.session.Logger.FireSignatureInfo(ac, ad);
+				this.session.Logger.OnNotify(ac, ad);
 			}
 		}
 		public override void NotifyStoreName(string ac)
@@ -192,7 +192,7 @@ namespace Asn1Codec
 			bool flag = this.session.Logger != null;
 			if (flag)
 			{
-				this.session.Logger.FireStatus(ac);
+				this.session.Logger.OnLog(ac);
 			}
 		}
 		public override void NotifyStoreArray(long ac, int ad, int af, bool[] aj)
@@ -200,21 +200,21 @@ namespace Asn1Codec
 			bool flag = this.session.Logger != null;
 			if (flag)
 			{
-				this.session.Logger.FireProgress(ac, ad, af, aj);
+				this.session.Logger.OnTransfer(ac, ad, af, aj);
 			}
 		}
 		public int GetNamespaceUri()
 		{
-			int result = base.GetCanonicalKind(this.session.Reader.CanonicalizationMethod.GetText());
+			int result = base.GetCanonicalKind(this.session.Reader.CanonicalizationText.GetText());
 			return result;
 		}
 		public string GetWriter()
 		{
-			return this.session.Reader.SignatureMethod.GetText();
+			return this.session.Reader.SignatureMethodText.GetText();
 		}
 		public string IsPreserveWhitespace()
 		{
-			return this.session.Reader.SignatureId.GetText();
+			return this.session.Reader.SignatureIdText.GetText();
 		}
 		public string GetSignatureXml()
 		{
@@ -227,15 +227,15 @@ namespace Asn1Codec
 		public void SetPercent(int ac)
 		{
 			this.WriteCanonicalNameByKind(ac, this.OutputBuffer);
-			this.session.Reader.CanonicalizationMethod.SetText(this.OutputBuffer.GetText());
+			this.session.Reader.CanonicalizationText.SetText(this.OutputBuffer.GetText());
 		}
 		public void QueryProperty(string ac)
 		{
-			this.session.Reader.SignatureMethod.SetText(ac);
+			this.session.Reader.SignatureMethodText.SetText(ac);
 		}
 		public void SetNamespaceUri(string ac)
 		{
-			this.session.Reader.SignatureId.SetText(ac);
+			this.session.Reader.SignatureIdText.SetText(ac);
 		}
 		public void SetSignatureXml(string ac)
 		{
@@ -330,9 +330,9 @@ namespace Asn1Codec
 				{
 					TableInfoCollection.ClearList<ArrayList>(this.session.Reader.References, 379, 348);
 				}
-				// State, security flag and prefix are restored in finally so a failed run does not
-				// leave the instance mid-operation.
-				base.SetSecurityBypassed(((XmlOutputWriter)this).IsSecurityBypassed());
+				// State is restored and the temporary input file removed in finally, so a failed run
+				// does not leave the instance mid-operation.
+				base.TryCleanupFile(((XmlOutputWriter)this).IsSecurityBypassed());
 				this.SetPrefix("");
 			}
 		}
@@ -373,18 +373,18 @@ namespace Asn1Codec
 			{
 				this.ReportInfo("Finished verify signature(s).");
 				base.Position = 0;
-				base.SetSecurityBypassed(((XmlOutputWriter)this).IsSecurityBypassed());
+				base.TryCleanupFile(((XmlOutputWriter)this).IsSecurityBypassed());
 				this.SetPrefix("");
 			}
 		}
 		private void LocateSignatures()
 		{
-			SspiUnwrapper finder = new SspiUnwrapper();
+			SignatureNormalizer finder = new SignatureNormalizer();
 			this.SetDepth(5);
 			this.SetWidth(45);
 			((XmlAlgorithmMapper)finder).SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			finder.CopyFrom(this);
-			finder.FindSignatures(this.TransformList);
+			finder.FindSignatureElements(this.TransformList);
 			bool flag = this.TransformList.Count() == 0;
 			if (flag)
 			{
@@ -407,13 +407,13 @@ namespace Asn1Codec
 				this.Certificate = new CertificateHolder();
 			}
 			CertificateHolder signerCertificate = new CertificateHolder();
-			this.session.Reader.SetVerifyMode(true);
-			this.SetCurrentText("");
+			this.session.Reader.ResetState(true);
+			this.SetContent("");
 			this.session.Reader.SignatureXml.SetText(ac);
 			this.WriteSpan(10, 0);
-			this.session.Reader.ReadSignature(this, signerCertificate);
+			this.session.Reader.GenerateSignature(this, signerCertificate);
 			this.WriteSpan(30, 0);
-			flag = this.session.Reader.KeyInfo.HasCertificate;
+			flag = this.session.Reader.SignatureOutput.IsParsed;
 			if (flag)
 			{
 				// The signer certificate replaces the configured one only when KeyInfo actually
@@ -423,7 +423,7 @@ namespace Asn1Codec
 			this.ReportWarning("Firing SignatureInfo event.");
 			// The SignatureInfo event fires before digests are checked, so a handler can still
 			// change the references that are logged and then verified.
-			this.SetEventFlag(this.IsPreserveWhitespace(), this.session.Reader.KeyInfo.HasCertificate);
+			this.SetEventFlag(this.IsPreserveWhitespace(), this.session.Reader.SignatureOutput.IsParsed);
 			this.ReportWarning("SignatureInfo event has returned. The current references are:");
 			this.session.Reader.LogReferences();
 			// Digest checking uses 35 % to 65 % of this signature's range; for a range 50 to 65
@@ -440,7 +440,7 @@ namespace Asn1Codec
 		private void VerifyReferences()
 		{
 			this.ReportInfo("Verifying digest value for all references.");
-			ReferenceDigester digester = new ReferenceDigester();
+			DigestProcessor digester = new DigestProcessor();
 			((XmlAlgorithmMapper)digester).SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			digester.CopyFrom(this);
 			digester.VerifyDigests(this.session.Reader, this.GetContent(), this.IsCheckPendingException());
@@ -459,45 +459,45 @@ namespace Asn1Codec
 			pipe.SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			// SignedInfo is canonicalized with the document's own method and inclusive namespaces
 			// before being hashed or compared.
-			pipe.AddTransform(this.session.Reader.CanonicalizationMethod.GetText(), "SignedInfo", this.GetContent(), this.IsCheckPendingException(), this.session.Reader.InclusiveNamespaces.GetText());
+			pipe.AddTransform(this.session.Reader.CanonicalizationText.GetText(), "SignedInfo", this.GetContent(), this.IsCheckPendingException(), this.session.Reader.InclusiveNamespacesText.GetText());
 			pipe.SetInput(this.session.Reader.SignatureXml.GetText(), true);
 			signedInfo.SetText(pipe.IsWindowsPlatform());
 			// The method is matched by prefix against known names; anything unmatched is rejected
 			// with 602 rather than passed.
-			if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethod.GetText(), RsaSha256Name))
+			if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethodText.GetText(), RsaSha256Name))
 			{
 				rsaVerifier.SetEncoding(2);
 				num = 0;
 			}
 			else
 			{
-				if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethod.GetText(), RsaSha1Name))
+				if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethodText.GetText(), RsaSha1Name))
 				{
 					rsaVerifier.SetEncoding(0);
 					num = 0;
 				}
 				else
 				{
-					if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethod.GetText(), DsaSha1Name))
+					if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethodText.GetText(), DsaSha1Name))
 					{
 						dsaVerifier.SetHashAlgorithm(0);
 						num = 1;
 					}
 					else
 					{
-						if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethod.GetText(), HmacSha1Name))
+						if (XmlAlgorithmMapper.StartsWithText(this.session.Reader.SignatureMethodText.GetText(), HmacSha1Name))
 						{
 							num = 2;
 						}
 						else
 						{
-							throw new OpmlException(602, this.FormatWithOne("Signature algorithm '{0}' is not supported.", this.session.Reader.SignatureMethod.GetText()));
+							throw new OpmlException(602, this.FormatWithOne("Signature algorithm '{0}' is not supported.", this.session.Reader.SignatureMethodText.GetText()));
 						}
 					}
 				}
 			}
 			byte[] array = BufferHelper.ToBytes(signedInfo.GetText());
-			byte[] value = BufferHelper.DecodeBase64(this.session.Reader.SignatureValue.GetText());
+			byte[] value = BufferHelper.DecodeBase64(this.session.Reader.SignatureValueText.GetText());
 			// RSA and DSA need a public key from X509Data or KeyValue; HMAC checks its key
 			// separately.
 			if (num == 0 || num == 1)
@@ -549,7 +549,7 @@ namespace Asn1Codec
 					hmac.HashStream();
 					computed.SetText(BufferHelper.ToText(BufferHelper.EncodeBase64(hmac.IsSecurityBypassed(), false)));
 					// The computed and received Base64 values are compared in fixed time.
-					flag = SignedXmlProcessor.TextEqualsFixedTime(computed.GetText(), this.session.Reader.SignatureValue.GetText());
+					flag = SignedXmlProcessor.TextEqualsFixedTime(computed.GetText(), this.session.Reader.SignatureValueText.GetText());
 					if (!flag)
 					{
 						throw new OpmlException(604, "Failed to verify signature.");
@@ -580,18 +580,18 @@ namespace Asn1Codec
 		}
 		private void DigestReferences()
 		{
-			ReferenceDigester digester = new ReferenceDigester();
+			DigestProcessor digester = new DigestProcessor();
 			this.SetDepth(5);
 			this.SetWidth(45);
 			((XmlAlgorithmMapper)digester).SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			digester.CopyFrom(this);
-			digester.ComputeDigests(this.session.Reader, this.GetContent(), this.IsCheckPendingException());
+			digester.CalculateDigests(this.session.Reader, this.GetContent(), this.IsCheckPendingException());
 		}
 		private void BuildSignature()
 		{
 			this.WriteRange(50, 70, 0, 0);
 			this.AddKeyInfo();
-			this.session.Reader.BuildSignature();
+			this.session.Reader.BuildSignedInfoXml();
 			this.WriteRange(50, 70, 100, 0);
 		}
 		private void AddKeyInfo()
@@ -609,26 +609,26 @@ namespace Asn1Codec
 				flag = keyInfo.Contains("<X509Data>");
 				if (flag)
 				{
-					this.session.Reader.KeyInfo.X509Data.SetText(keyInfo.GetText());
+					this.session.Reader.SignatureOutput.X509Data.SetText(keyInfo.GetText());
 				}
 				else
 				{
-					this.session.Reader.KeyInfo.KeyValue.SetText(keyInfo.GetText());
+					this.session.Reader.SignatureOutput.KeyValueXml.SetText(keyInfo.GetText());
 				}
 			}
 		}
 		private void WriteSignature()
 		{
-			SignatureComposer composer = new SignatureComposer();
+			SignatureAppender composer = new SignatureAppender();
 			this.SetDepth(75);
 			this.SetWidth(95);
 			// Strict mode is set before composing, and is not reset by Sign's finally.
 			base.SetStrictMode(true);
 			((XmlAlgorithmMapper)composer).SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			composer.CopyFrom(this);
-			composer.Compose(this, this.session.Writer.GetText(), base.SegmentCount, this.GetContent(), this.IsCheckPendingException(), this.session.Reader, this.CertificateChain, this.hmacKey);
+			composer.AppendSignature(this, this.session.Writer.GetText(), base.SegmentCount, this.GetContent(), this.IsCheckPendingException(), this.session.Reader, this.CertificateChain, this.hmacKey);
 		}
-		private readonly SchemaDataAccess.SessionBundle session;
+		private readonly SchemaDataAccess.SessionBundle session = new SchemaDataAccess.SessionBundle();
 		private ByteBuffer4 hmacKey;
 		private const int StateIdle = 0;
 		private const int StateVerifying = 1;
