@@ -656,7 +656,7 @@ namespace Asn1Codec{
       try {
         // The text is encoded with the processor's current charset, so changing the charset
         // afterwards does not re-encode content already set.
-        signer.SetContentBytes(TextBytes.F(value, signer.GetCharset()));
+        signer.SetContentBytes(TextBytes.F(value, ((TextProcessorBase)signer).GetCharset()));
       } catch (OpmlException ex) {
         throw new CryptoWrapperException(ex);
       }
@@ -1263,9 +1263,8 @@ namespace Asn1Codec{
     public string ResolveName(string namevalue) {
       object result;
       try {
-        // The processor is viewed as SessionBase here; a non-string result makes the cast below
-        // throw InvalidCastException, which is not wrapped.
-        result = ((SessionBase)signer).QueryProperty(namevalue);
+        // The processor reads the setting through its config reader.
+        result = signer.ReadProperty(namevalue);
       } catch (OpmlException ex) {
         throw new CryptoWrapperException(ex);
       }
@@ -1274,8 +1273,7 @@ namespace Asn1Codec{
 
     public void Reset() {
       try {
-        // Reset and Commit map to Flush2 and Flush on the processor; the public Flush below signs
-        // instead.
+        // Reset and Commit map to Flush2 and ResetDocument on the processor.
         signer.Flush2();
       } catch (OpmlException ex) {
         throw new CryptoWrapperException(ex);
@@ -1284,7 +1282,7 @@ namespace Asn1Codec{
 
     public void Commit() {
       try {
-        signer.Flush();
+        signer.ResetDocument();
       } catch (OpmlException ex) {
         throw new CryptoWrapperException(ex);
       }
@@ -1340,7 +1338,7 @@ namespace Asn1Codec{
     /// </summary>
     public virtual void NotifyItem(int noname, string URI){
 			if (this.listener != null) {
-				this.listener.OR(noname, URI);
+				this.listener.OnError(noname, URI);
 			}
     }
 
@@ -1350,19 +1348,19 @@ namespace Asn1Codec{
     /// </summary>
     public virtual void NotifyBlock(long size, int index, int mode, bool[] ret){
 			if (this.listener != null) {
-				this.listener.jG(size, index, mode, ret);
+				this.listener.OnProgress(size, index, mode, ret);
 			}
     }
 
     public virtual void NotifyFlag(string element, bool selection){
 			if (this.listener != null) {
-				this.listener.OD(element, selection);
+				this.listener.OnNotify(element, selection);
 			}
     }
 
     public virtual void NotifyText(string Description){
 			if (this.listener != null) {
-				this.listener.EH(Description);
+				this.listener.OnLog(Description);
 			}
     }
 

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace Asn1Codec
+{
+	internal static partial class EnumCache
+	{
+		/// <summary>The canonicalization names XmlSecurityFacade.SetCanonicalizationName takes.</summary>
+		internal static Dictionary<string, int> io;
+
+		/// <summary>The key store type names XmlSecurityFacade.SetStoreTypeName takes.</summary>
+		internal static Dictionary<string, int> lkn;
+
+		/// <summary>The key store type names XmlSecurityFacade.SetDigestTypeName takes.</summary>
+		internal static Dictionary<string, int> iw;
+	}
+}
