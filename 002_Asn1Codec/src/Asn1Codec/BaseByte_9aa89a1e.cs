@@ -295,6 +295,9 @@ namespace Asn1Codec {
         internal EntryList Dispatcher;
         internal IEncryptionListener Builder;
 
+        public XmlSecurityHandler() : this(null, new object()) {
+        }
+
         public XmlSecurityHandler(object owner, object syncRoot) : base(owner, syncRoot) {
         }
 
@@ -337,6 +340,9 @@ namespace Asn1Codec {
         internal PlainStream rsaCipher;
         internal ByteBuffer3 scratch;
         protected internal ByteBuffer3 algorithmName = new ByteBuffer3();
+
+        public CipherBase2() : this(null, new object()) {
+        }
 
         public CipherBase2(object owner, object syncRoot) : base(owner, syncRoot) {
         }
@@ -653,7 +659,7 @@ namespace Asn1Codec {
         private EncryptedElement FindEncryptedData(string id) {
             for (int index = 0; index < dataElements.GetCount(); index++) {
                 dynamic element = dataElements.PeekItem(index);
-                if (((SessionBase)this).GetLength(id) <= 0 || CompareStrings(id, element.ElementId.GetText()) != 0) {
+                if (CountChars(id) <= 0 || CompareStrings(id, element.ElementId.GetText()) != 0) {
                     continue;
                 }
                 cursor.Ordinal = index;
@@ -668,7 +674,7 @@ namespace Asn1Codec {
         }
 
         private EncryptedElement FindEncryptedKey(string dataId) {
-            if (((SessionBase)this).GetLength(dataId) == 0) {
+            if (CountChars(dataId) == 0) {
                 if (cursor.Size + 1 >= cursor.Column.GetCount()) {
                     return null;
                 }

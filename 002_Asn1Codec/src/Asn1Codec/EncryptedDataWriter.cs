@@ -284,7 +284,7 @@ namespace Asn1Codec
             ByteBuffer4 summetricKey = null;
             ByteBuffer4 generatedKey = new ByteBuffer4();
             
-            if (this.symmetricKey.Length() > 0)
+            if (this.symmetricKey.GetLength() > 0)
             {
                 summetricKey = this.symmetricKey;
             }
@@ -343,12 +343,12 @@ namespace Asn1Codec
 				
                 writer.IsEncryptedData = true;
                 
-				if (((SessionBase)this).GetLength(this.Parent.GetMimeType()) > 0)
+				if (CountChars(this.Parent.GetMimeType()) > 0)
 				{
 					writer.KeyInfo.KeyName.Assign(this.Parent.GetMimeType());
 				}
 				
-				if (this.elementIndex != -1 && ((SessionBase)this).GetLength(currentXMLElement.GetName()) > 0)
+				if (this.elementIndex != -1 && CountChars(currentXMLElement.GetName()) > 0)
 				{
 					writer.DataReferences.Add(currentXMLElement.GetName());
 				}
@@ -374,7 +374,7 @@ namespace Asn1Codec
 					ByteBuffer3 oaepBuffer = new ByteBuffer3();
 					SignatureCryptoHelper.AppendEncodedString(this.oaepParams.GetString(), oaepBuffer);
 					writer.OaepParams.Reset();
-					writer.OaepParams.Append(oaepBuffer.GetBytes(), oaepBuffer.Length());
+					writer.OaepParams.AppendBytes(oaepBuffer.GetBytes(), oaepBuffer.Length());
 				}
 				
 				writer.CipherValue.Assign(cipherValue.GetString());
@@ -384,9 +384,9 @@ namespace Asn1Codec
                 this.ReportWarning("EncryptedKey element generated.");
                 this.ReportError(this.FormatWithOne("EncryptedKey element: ", encryptedKeyContent.GetString()));
 				
-				if (((SessionBase)this).GetLength(this.Parent.GetPath()) == 0)
+				if (CountChars(this.Parent.GetPath()) == 0)
 				{
-					this.encryptedElement.KeyInfo.EncryptedKey.Assign(encryptedKeyContent.GetString());
+					this.encryptedElement.KeyInfo.ExtraXml.Assign(encryptedKeyContent.GetString());
 				}
 				else
 				{
@@ -396,14 +396,14 @@ namespace Asn1Codec
 		    }
 		    else
 		    {
-                if (this.symmetricKey.Length() == 0)
+                if (this.symmetricKey.GetLength() == 0)
                 {
                     throw new OpmlException(612, "SymmetricKey or RecipientCert must be set.");
                 }
                 
                 summetricKey = this.symmetricKey;
 				
-				if (((SessionBase)this).GetLength(this.Parent.GetMimeType()) > 0)
+				if (CountChars(this.Parent.GetMimeType()) > 0)
 				{
 					this.encryptedElement.KeyInfo.KeyName.Assign(this.Parent.GetMimeType());
 				}
@@ -445,7 +445,7 @@ namespace Asn1Codec
         /// </summary>
         private bool IsTextEncryptionResolved()
         {
-            if (this.Label.IsEqual("/") || this.elementIndex == -1)
+            if (this.Label.c("/") || this.elementIndex == -1)
             {
                 return true;
             }

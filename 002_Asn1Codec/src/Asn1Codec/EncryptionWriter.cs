@@ -180,15 +180,15 @@ namespace Asn1Codec
 
             if ((cipherText as byte[]).Length > 0)
             {
-                this.state.options.AppendBytes((byte[])cipherText);
+                this.state.options.Append((byte[])cipherText);
                 
-                int length = this.state.options.Length() / 3 * 3;
+                int length = this.state.options.GetLength() / 3 * 3;
                 ByteBuffer3 cipherValue = new ByteBuffer3();
                 ByteBuffer4 encoder = new ByteBuffer4();
 
                 if (isFinal)
                 {
-                    length = this.state.options.Length();
+                    length = this.state.options.GetLength();
                 }
 
                 encoder.Append(this.state.options.GetBytes(), length);

@@ -1713,7 +1713,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.SetDigestBytes((Byte[])TextBytes.F(value, this.processor.GetCharset()));
+               this.processor.SetDigestBytes((Byte[])TextBytes.F(value, ((TextProcessorBase)this.processor).GetCharset()));
             }
             catch (OpmlException e)
             {
@@ -1727,7 +1727,7 @@ namespace Asn1Codec
         {
             try
             {
-               object result = this.processor.QueryProperty(fileName);
+               object result = this.processor.ReadProperty(fileName);
                return (String)result;
             }
             catch (OpmlException e)
@@ -1784,7 +1784,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.Flush();
+               this.processor.ResetDocument();
             }
             catch (OpmlException e)
             {
@@ -1825,28 +1825,28 @@ namespace Asn1Codec
         public virtual void NotifyStoreText(String p_o_StackTrace, Int32 p_V_Number, String p_T_StackTrace)
         {
             if (this.events != null)
-                this.events.Xt(p_o_StackTrace, p_V_Number, p_T_StackTrace);
+                this.events.OnStatus(p_o_StackTrace, p_V_Number, p_T_StackTrace);
         }
 
 
         public virtual void OnErrorReported(Int32 p_V_LogLevel, String p_o_Message)
         {
             if (this.events != null)
-                this.events.OO(p_V_LogLevel, p_o_Message);
+                this.events.OnError(p_V_LogLevel, p_o_Message);
         }
 
 
         public virtual void NotifyStoreArray(long p_V_AffectedRows, Int32 p_V_RequestType, Int32 p_V_SqlType, bool[] p_o_Flags)
         {
             if (this.events != null)
-                this.events.AZ(p_V_AffectedRows, p_V_RequestType, p_V_SqlType, p_o_Flags);
+                this.events.OnTransfer(p_V_AffectedRows, p_V_RequestType, p_V_SqlType, p_o_Flags);
         }
 
 
         public virtual void NotifyStoreName(String p_o_Error)
         {
             if (this.events != null)
-                this.events.Et(p_o_Error);
+                this.events.OnLog(p_o_Error);
         }
     }
 }

@@ -68,7 +68,9 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnErrorReported(int code, string description)
+		void IEncryptionListener.OnErrorReported(int code, string description) { OnError(code, description); }
+
+		public override void OnError(int code, string description)
 		{
 			// Call the parent event method
 			if (Builder != null)
@@ -420,9 +422,9 @@ namespace Asn1Codec
 			writer.CopyFrom(this);
 			((XmlOutputWriter)writer).SetOutputFile(state.middle.o());
 			writer.SetNamespaceUri(Marker.o());
-			writer.Y(rsaHashAlgorithm.o());
+			writer.SetDigestAlgorithm(rsaHashAlgorithm.o());
 			writer.ParseNumber(state.head.o());
-			writer.T((XmlSecurityHandler)this, Reader, digestBytes, encryptionKey, Items, state.link);
+			writer.GenerateContent((XmlSecurityHandler)this, Reader, digestBytes, encryptionKey, Items, state.link);
 		}
 
 		private void InsertEncryptedKeys()
@@ -433,7 +435,7 @@ namespace Asn1Codec
 			SetStrictMode(true);
 			((XmlAlgorithmMapper)inserter).SetWriter(((XmlAlgorithmMapper)this).GetWriter());
 			inserter.SetNamespaceUri(state.middle.o());
-			inserter.r(this, Items, state.link);
+			inserter.InsertEncryptedKeys(this, Items, state.link);
 		}
 
 		private void DecryptElements()
@@ -448,70 +450,70 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Handles the named settings. When config.i() is true the current value is returned as a
+		/// Handles the named settings. When config.IsBare() is true the current value is returned as a
 		/// string; otherwise the value is stored and "" is returned. Unknown names go to the base
 		/// class.
 		/// </summary>
-		protected internal override string ApplyConfigProperty(IConfigReader config)
+		protected internal override string ReadConfigValue(ConnectionOptions7 config)
 		{
 			object result;
-			if (config.r("KeyName"))
+			if (config.MatchesName("KeyName"))
 			{
-				if (config.i())
+				if (config.IsBare())
 				{
 					result = GetMimeType();
 					return (string)result;
 				}
-				SetMimeType(config.K());
+				SetMimeType(config.GetValue());
 			}
-			else if (config.r("UseOAEP"))
+			else if (config.MatchesName("UseOAEP"))
 			{
-				if (config.i())
+				if (config.IsBare())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", (object)GetFlag(), 876, 800);
 					return (string)result;
 				}
-				SetFlag(config.a());
+				SetFlag(config.ParseBool());
 			}
-			else if (config.r("EncryptedKeyXPath"))
+			else if (config.MatchesName("EncryptedKeyXPath"))
 			{
-				if (config.i())
+				if (config.IsBare())
 				{
 					result = state.right.o();
 					return (string)result;
 				}
-				state.right.x(config.K());
+				state.right.x(config.GetValue());
 			}
-			else if (config.r("RSAHashAlgorithm") || config.r("OAEPRSAHashAlgorithm"))
+			else if (config.MatchesName("RSAHashAlgorithm") || config.MatchesName("OAEPRSAHashAlgorithm"))
 			{
-				if (config.i())
+				if (config.IsBare())
 				{
 					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", ThrowPendingErrors(), 104, 'Q');
 					return (string)result;
 				}
-				SetCharset(config.B());
+				SetCharset(config.GetValue());
 			}
-			else if (config.r("MGF1HashAlgorithm") || config.r("OAEPMGF1HashAlgorithm"))
+			else if (config.MatchesName("MGF1HashAlgorithm") || config.MatchesName("OAEPMGF1HashAlgorithm"))
 			{
-				if (config.i())
+				if (config.IsBare())
 				{
 					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", GetContent(), 919, '\u03AE');
 					return (string)result;
 				}
-				IsKeyWrapUri(config.B());
+				IsKeyWrapUri(config.GetValue());
 			}
-			else if (config.r("OAEPParams"))
+			else if (config.MatchesName("OAEPParams"))
 			{
-				if (config.i())
+				if (config.IsBare())
 				{
 					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", GetPosition(), 115, 'J');
 					return (string)result;
 				}
-				QueryProperty(config.B());
+				QueryProperty(config.GetValue());
 			}
 			else
 			{
-				result = base.ApplyConfigProperty(config);
+				result = base.ReadConfigValue(config);
 				return (string)result;
 			}
 			return "";

@@ -12,5 +12,11 @@ namespace Asn1Codec
 
 		/// <summary>The key store type names XmlSecurityFacade.SetDigestTypeName takes.</summary>
 		internal static Dictionary<string, int> iw;
+
+		/// <summary>The key store type names KeyStoreWrapper3.SetKeyKindFromName takes.</summary>
+		internal static Dictionary<string, int> lkm;
+
+		/// <summary>The key store type names KeyStoreWrapper3.SetExportedKeyKindFromName takes.</summary>
+		internal static Dictionary<string, int> ir;
 	}
 }
