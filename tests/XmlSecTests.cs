@@ -4,7 +4,8 @@ namespace MelmeTro.Tests
 {
   /// <summary>
   /// The XML writers of Asn1Codec on XmlParser: canonicalization (XmlTransform over the transform pipe
-  /// and XmlPrettyWriter).
+  /// and XmlPrettyWriter), XML signature (SignedXmlProcessor) and XML encryption (XmlEncryptionProcessor),
+  /// checked against the framework's SignedXml and EncryptedXml.
   /// </summary>
   public class XmlSecTests
   {
@@ -35,6 +36,36 @@ namespace MelmeTro.Tests
       signed.LoadXml((System.Xml.XmlElement)xml.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]);
       Assert.Equal("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256", signed.SignatureMethod);
       Assert.True(signed.CheckSignature(key));
+    }
+
+    [Fact]
+    public void XmlEncryptionProcessorEncryptsElementsWithAesAndAnRsaWrappedKeyThatEncryptedXmlDecrypts()
+    {
+      var key = new System.Security.Cryptography.RSACryptoServiceProvider(2048);
+      var enc = new Asn1Codec.XmlEncryptionProcessor(null, new object());
+      ((Asn1Codec.XmlOutputWriter)enc).GetLength(Doc);
+      enc.SetAlgorithm("AES256");
+      enc.SetMimeType("k"); // the KeyName
+      enc.SetEncryptionKey(new Asn1Codec.CertificateHolder(17, key.ToXmlString(false), "", "*"));
+      enc.GetIndentLevel().Add(new Asn1Codec.EncryptionEntry("item", "/doc/item", 0));
+      enc.GetCurrentName2();
+      string encrypted = ((Asn1Codec.XmlOutputWriter)enc).GetContent();
+      Assert.DoesNotContain("one", encrypted);
+
+      var xml = new System.Xml.XmlDocument { PreserveWhitespace = true };
+      xml.LoadXml(encrypted);
+      var exml = new System.Security.Cryptography.Xml.EncryptedXml(xml);
+      foreach (var el in new System.Collections.Generic.List<System.Xml.XmlNode>(System.Linq.Enumerable.Cast<System.Xml.XmlNode>(xml.GetElementsByTagName("EncryptedData", "http://www.w3.org/2001/04/xmlenc#"))))
+      {
+        var ed = new System.Security.Cryptography.Xml.EncryptedData();
+        ed.LoadXml((System.Xml.XmlElement)el);
+        var ek = (System.Security.Cryptography.Xml.KeyInfoEncryptedKey)System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<object>(ed.KeyInfo));
+        var aes = new System.Security.Cryptography.RijndaelManaged { Key = System.Security.Cryptography.Xml.EncryptedXml.DecryptKey(ek.EncryptedKey.CipherData.CipherValue, key, false) };
+        exml.ReplaceData((System.Xml.XmlElement)el, exml.DecryptData(ed, aes));
+      }
+      var plain = new System.Xml.XmlDocument { PreserveWhitespace = true };
+      plain.LoadXml(Doc);
+      Assert.Equal(plain.OuterXml, xml.OuterXml);
     }
   }
 }

@@ -16,6 +16,19 @@ namespace Asn1Codec
         private ByteBuffer3 oaepParams;
         private ProtocolSettings.CipherState keyState;
 
+        public EncryptedDataWriter()
+        {
+            this.keyState = new ProtocolSettings.CipherState();
+            this.keyState.counter = new StringList();
+            this.keyState.plainText = new ByteBuffer3();
+            this.encryptedElement = new EncryptedElement();
+            this.digestAlgorithm = new ByteBuffer3();
+            this.oaepParams = new ByteBuffer3();
+            base.Label = new ByteBuffer3();
+            base.Tag = new ByteBuffer3();
+            base.Owner = new EncryptionWriter();
+        }
+
         /// <summary>
         /// Generates secure XML content for EncryptedData construct.
         /// </summary>

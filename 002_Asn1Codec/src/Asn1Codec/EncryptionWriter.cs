@@ -8,6 +8,14 @@ namespace Asn1Codec
         private ByteBuffer3 traceBuffer;
         private RequestAdapter.OutputState state;
 
+        public EncryptionWriter()
+        {
+            this.state = new RequestAdapter.OutputState();
+            this.state.options = new ByteBuffer4();
+            this.traceBuffer = new ByteBuffer3();
+            base.scratch = new ByteBuffer3();
+        }
+
         /// <summary>
         /// Prepares the cipher for the given writer, key and algorithm.
         /// </summary>

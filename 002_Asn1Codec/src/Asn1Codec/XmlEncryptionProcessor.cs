@@ -26,7 +26,7 @@ namespace Asn1Codec
 		    internal EntryList timer;
 		}
 
-		private WorkState state;
+		private WorkState state = new WorkState();
 
 		public XmlEncryptionProcessor(object owner, object context)
 			: base(owner, context)
