@@ -1504,5 +1504,66 @@ namespace MelmeTro.Tests
         Assert.Equal("<root id=\"7\">\r\n\t<name>A&amp;B &lt;x&gt;</name>\r\n\t<!-- note -->\r\n</root>", Encoding.UTF8.GetString(xml.ReadBytes()));
       }
     }
+    /// <summary>An HttpListener on 127.0.0.1 (a free port) that answers each request with the body and
+    /// content type given, and keeps the method, path, content type and body of the last request.</summary>
+    private sealed class FeedServer : IDisposable
+    {
+      private readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+      public readonly string Url;
+      public string Method, Path, ContentType, Body;
+
+      public FeedServer(string contentType, string answer)
+      {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        Url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        listener.Prefixes.Add(Url);
+        listener.Start();
+        new System.Threading.Thread(() =>
+        {
+          while (listener.IsListening)
+          {
+            System.Net.HttpListenerContext c;
+            try { c = listener.GetContext(); } catch { return; }
+            Method = c.Request.HttpMethod;
+            Path = c.Request.Url.PathAndQuery;
+            ContentType = c.Request.ContentType;
+            using (var reader = new StreamReader(c.Request.InputStream)) Body = reader.ReadToEnd();
+            byte[] bytes = Encoding.UTF8.GetBytes(answer);
+            c.Response.ContentType = contentType;
+            c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            c.Response.Close();
+          }
+        }) { IsBackground = true }.Start();
+      }
+
+      public void Dispose() { listener.Close(); }
+    }
+
+    private const string Rss2 = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<rss version=\"2.0\"><channel><title>News</title>"
+      + "<link>http://news.test/</link><description>Daily</description><image><url>http://news.test/i.png</url></image>"
+      + "<item><title>First</title><link>http://news.test/1</link><category domain=\"d\">tech</category></item>"
+      + "<item><title>Second &amp; last</title><description>Two</description></item></channel></rss>";
+
+    [Fact]
+    public void RssFeedFetchesAnRss2FeedAndReadsItsChannelAndItems()
+    {
+      using (var server = new FeedServer("application/rss+xml", Rss2))
+      using (var feed = new Asn1Codec.RssFeed(null, new object()))
+      {
+        feed.LoadAtom(server.Url + "news.rss");
+        Assert.Equal("GET", server.Method);
+        Assert.Equal("/news.rss", server.Path);
+        Assert.Equal(3, feed.GetVersion());
+        Assert.Equal("News", feed.GetChannel().GetValueByPath("title"));
+        Assert.Equal("http://news.test/i.png", feed.GetProperty("image/url"));
+        Assert.Equal(2, feed.GetItemCount());
+        var first = (Asn1Codec.RssItem)feed.GetItems().GetItem(0);
+        Assert.Equal("First", first.GetValueByPath("title"));
+        Assert.Equal("d", first.GetCategoryDomain());
+        Assert.Equal("Two", feed.GetProperty("item[2]/description"));
+      }
+    }
 }
 }

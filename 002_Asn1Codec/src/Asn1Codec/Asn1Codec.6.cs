@@ -64,7 +64,7 @@ namespace Asn1Codec
             this.content = content;
         }
 
-        public RssElement(XmlParser parser, XPathNode node, bool withChildren)
+        public RssElement(XmlParser parser, PathNode2 node, bool withChildren)
         {
             this.ReadFrom(parser, node, withChildren);
         }
@@ -73,37 +73,38 @@ namespace Asn1Codec
         /// Children of image and textinput blocks get an "image/" or "textInput/" name prefix, so
         /// channel paths such as "image/url" find them through a flat child list.
         /// </summary>
-        protected internal void ReadFrom(XmlParser parser, XPathNode node, bool withChildren)
+        protected internal void ReadFrom(XmlParser parser, PathNode2 node, bool withChildren)
         {
-            this.name = node.GetFullName();
+            this.name = node.GetDotNetVersionLabel();
             object parent = node.GetParent();
-            if ((parent is XPathNode) && MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(((XPathNode) parent).GetFullName(), 530, 549), "image", 368, 269))
+            if ((parent is PathNode2) && MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(((PathNode2) parent).GetDotNetVersionLabel(), 530, 549), "image", 368, 269))
             {
                 this.name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("image/", this.name, 87, 'n');
             }
-            else if (((XPathNode) parent != null) && MelmeTro.unauth_rst.StringsEqual<string, string>(((XPathNode) parent).GetFullName(), "textinput", 952, 965))
+            else if (((PathNode2) parent != null) && MelmeTro.unauth_rst.StringsEqual<string, string>(((PathNode2) parent).GetDotNetVersionLabel(), "textinput", 952, 965))
             {
                 this.name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("textInput/", this.name, 380, '\u0145');
             }
-            this.attributes = node.attributes;
+            this.attributes = new EntryList();
+            foreach (SettingEntry attribute in node.conditions) this.attributes.Add(new NamedValue(attribute.Name3, attribute.Category, attribute.Scope, attribute.Value));
             // With children, the builder is sized from the node's span; otherwise a small default
             // is used.
             int capacity = 16;
             if (withChildren)
             {
-                capacity = node.flags - node.position;
+                capacity = node.cachedValue - node.ordinal;
             }
             TextBuilder2 builder = new TextBuilder2(capacity);
-            builder.Append(ValueHelper2.ConvertToString<object>(node.text, '\u011A', 313));
+            builder.Append(ValueHelper2.ConvertToString<object>(node.textBuffer, '\u011A', 313));
             // Child markup is copied as raw source text, not re-parsed, so the content keeps its
             // original escaping.
             if (withChildren)
             {
-                XPathNode child = (XPathNode) node.GetFirstChild();
+                PathNode2 child = node.GetFirstChild();
                 while (child != null)
                 {
-                    builder.Append(parser.GetSourceText(child.extent, child.marker));
-                    child = (XPathNode) child.GetNextSibling();
+                    builder.Append(parser.GetNodeSubstring(child.ordinal, child.cachedValue));
+                    child = child.GetNextSibling();
                 }
             }
             this.content = builder.ToText();
@@ -129,7 +130,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetValueByPath(string path)
         {
-            string[] parts = BufferHelper.Split(path, "@");
+            string[] parts = BufferHelper.Split(path, "@", false);
             RssElement child = this.FindChild(parts[0]);
             if (child == null)
             {
@@ -148,7 +149,7 @@ namespace Asn1Codec
         /// </summary>
         public void SetValueByPath(string path, string value)
         {
-            string[] parts = BufferHelper.Split(path, "@");
+            string[] parts = BufferHelper.Split(path, "@", false);
             RssElement child = this.FindChild(parts[0]);
             if (child == null)
             {
@@ -911,7 +912,7 @@ namespace Asn1Codec
         /// Rebuilds the item's XML text from the source: each namespace declaration on the node is
         /// written on the &lt;item&gt; tag, so a prefix-free one becomes xmlns="...".
         /// </summary>
-        internal RssItem(XmlParser parser, XPathNode node, bool withChildren) : base(parser, node, withChildren)
+        internal RssItem(XmlParser parser, PathNode2 node, bool withChildren) : base(parser, node, withChildren)
         {
             this.guidPermaLink = new execmodel.Debug.AssertState();
             this.Text = "";
@@ -919,22 +920,22 @@ namespace Asn1Codec
             bool flag = true;
             this.guidPermaLink.IsEnabled = flag;
             TextBuilder2 builder = new TextBuilder2("<item");
-            EntryList namespaces = (EntryList) node.children;
+            ObjectStack2 namespaces = node.attributes;
             int num2 = 0;
             while (num2 < namespaces.GetCount())
             {
-                NamespaceDeclaration declaration = (NamespaceDeclaration) namespaces.GetItem(num2);
-                if (ValueHelper.MeasureStringLength<string>(declaration.GetPrefixName(), 769, 788) > 0)
+                NameValueAttribute declaration = (NameValueAttribute) namespaces.GetAt(num2);
+                if (ValueHelper.MeasureStringLength<string>(declaration.GetProductLabel(), 769, 788) > 0)
                 {
-                    builder.Append(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { " xmlns:", declaration.GetPrefixName(), "=\"", declaration.GetNamespaceUri(), "\"" }, 623, 626));
+                    builder.Append(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { " xmlns:", declaration.GetProductLabel(), "=\"", declaration.GetValue(), "\"" }, 623, 626));
                 }
                 else
                 {
-                    builder.Append(MessageFormatter.Concat<string, string, string>(" xmlns=\"", declaration.GetNamespaceUri(), "\"", '\u026A', 582));
+                    builder.Append(MessageFormatter.Concat<string, string, string>(" xmlns=\"", declaration.GetValue(), "\"", '\u026A', 582));
                 }
                 num2++;
             }
-            builder.Append(string.Concat(">", parser.GetSourceText(node.extent, node.marker), "</item>"));
+            builder.Append(string.Concat(">", parser.GetNodeSubstring(node.ordinal, node.cachedValue), "</item>"));
             this.Text = builder.ToText();
         }
 
@@ -962,10 +963,11 @@ namespace Asn1Codec
         {
             this.Reset();
             XmlParser parser = new XmlParser(this, new object());
-            parser.BuildStructure(xml, true);
-            XPathNode root = (XPathNode) parser.rootNode;
+            parser.SetContentCapture(true);
+            parser.ParseElement(xml, true);
+            PathNode2 root = parser.rootNode;
             this.ReadFrom(parser, root, false);
-            for (XPathNode child = (XPathNode) root.GetFirstChild(); child != null; child = (XPathNode) child.GetNextSibling())
+            for (PathNode2 child = root.GetFirstChild(); child != null; child = child.GetNextSibling())
             {
                 RssElement element = new RssElement(parser, child, true);
                 if (element != null)

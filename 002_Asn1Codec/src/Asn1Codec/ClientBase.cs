@@ -195,6 +195,12 @@ namespace Asn1Codec
 			return contentType;
 		}
 
+		/// <summary>The Content-Type of the last response, or "".</summary>
+		public string fa()
+		{
+			return FindHeader("Content-Type") ?? "";
+		}
+
 		public int QJ()
 		{
 			return followRedirects;

@@ -41,10 +41,10 @@ namespace Asn1Codec
 			//Restart the OPML parser
 			this.ResetParser();
 			// The DOM must be built, because ParseDocument moves through nodes by XPath steps.
-			this._opmlArticlePl.SetBuildDom(true);
+			this._opmlArticlePl.SetBuildDomFlag(true);
 
 			// Loads a XML document that is containing the article in OPML format.
-			this._opmlArticlePl.ParseFile(opmlArticleUri);
+			this._opmlArticlePl.ParseNumber(opmlArticleUri);
 
 			// Parse and callback the caller..
 			this.ParseDocument();
@@ -52,7 +52,7 @@ namespace Asn1Codec
 
 		public string GetAttribute(string msel)
 		{
-			return this._opmlArticlePl.GetAttributeString(msel);
+			return this._opmlArticlePl.GetAttributeText(msel);
 		}
 
 		public void Reset()
@@ -63,10 +63,10 @@ namespace Asn1Codec
 		private void ResetParser()
 		{
 			// CLEAN HOUSE, and initialize
-			this._opmlArticlePl.CloseDocument();
+			this._opmlArticlePl.ResetDocument();
 
-			this._opmlArticlePl.SetBuildDom(true);
-			this._opmlArticlePl.SetBuildCache(true);
+			this._opmlArticlePl.SetBuildDomFlag(true);
+			this._opmlArticlePl.SetContentCapture(true);
 		}
 
 		private void ParseDocument()
@@ -95,7 +95,7 @@ namespace Asn1Codec
 				throw new OpmlException(OpmlReader.MissingRootCode, "Missing OPML root element.");
 
 			// We proceed with the header and the body
-			if (this._opmlArticlePl.HasXPathMatch("head"))
+			if (this._opmlArticlePl.HasXPathNode("head"))
 			{
 				// move to head
 				this._opmlArticlePl.CheckXPath("head");
@@ -103,21 +103,19 @@ namespace Asn1Codec
 				// call event processor for the header data
 				ArrayList headerNodes = this._opmlArticlePl.GetChildNodes();
 
-				// The head's child list is cast to EntryList, so GetChildNodes must return that
-				// type.
-				for (int i = 0; i < ((EntryList)headerNodes).GetCount(); i++)
+								for (int i = 0; i < headerNodes.Count; i++)
 				{
-					XPathNode elementNode = (XPathNode)((EntryList)headerNodes).PeekItem(i);
+					PathNode2 elementNode = (PathNode2)headerNodes[i];
 
 					// get header metadata ..
-					this.EmitHeadField(elementNode.GetFullName(), elementNode.GetText6());
+					this.EmitHeadField(elementNode.GetDotNetVersionLabel(), elementNode.GetBufferedText());
 				}
 
 				// exit header
 				this._opmlArticlePl.CheckXPath("..");
 			}
 
-			if (this._opmlArticlePl.HasXPathMatch("body"))
+			if (this._opmlArticlePl.HasXPathNode("body"))
 			{
 				// move to the body element
 				this._opmlArticlePl.CheckXPath("body");
@@ -182,31 +180,31 @@ namespace Asn1Codec
 
 			// Known attributes are copied into fields; every other attribute name is collected
 			// into a comma-separated list.
-			for (int i = 0; i < this._opmlArticlePl.attributes.GetCount(); i++)
+			for (int i = 0; i < this._opmlArticlePl.GetCurrentNodes().GetCount(); i++)
 			{
-				NamedValue attribute = (NamedValue)this._opmlArticlePl.attributes.GetItem(i);
+				SettingEntry attribute = (SettingEntry)this._opmlArticlePl.GetCurrentNodes().GetAt(i);
 
-				if (attribute.GetName() == "text")
+				if (attribute.GetKey() == "text")
 					text = attribute.GetValue();
-				else if (attribute.GetName() == "type")
+				else if (attribute.GetKey() == "type")
 					type = attribute.GetValue();
-				else if (attribute.GetName() == "title")
+				else if (attribute.GetKey() == "title")
 					title = attribute.GetValue();
-				else if (attribute.GetName() == "url")
+				else if (attribute.GetKey() == "url")
 					url = attribute.GetValue();
-				else if (attribute.GetName() == "xmlUrl")
+				else if (attribute.GetKey() == "xmlUrl")
 					xmlUrl = attribute.GetValue();
-				else if (attribute.GetName() == "htmlUrl")
+				else if (attribute.GetKey() == "htmlUrl")
 					htmlUrl = attribute.GetValue();
-				else if (attribute.GetName() == "created")
+				else if (attribute.GetKey() == "created")
 					created = attribute.GetValue();
-				else if (attribute.GetName() == "description")
+				else if (attribute.GetKey() == "description")
 					desc = attribute.GetValue();
 				else
 				{
 					if (tempStreamer.Length > 0)
 						tempStreamer.Append(",");
-					tempStreamer.Append(attribute.GetName());
+					tempStreamer.Append(attribute.GetKey());
 				}
 			}
 
@@ -236,10 +234,10 @@ namespace Asn1Codec
 		/// </summary>
 		private string ReadField(string msel, bool ac)
 		{
-			if (this._opmlArticlePl.HasXPathMatch(msel))
+			if (this._opmlArticlePl.HasXPathNode(msel))
 			{
 				this._opmlArticlePl.CheckXPath(msel);
-				string value = this._opmlArticlePl.GetNodeNamespace();
+				string value = this._opmlArticlePl.GetNodeContent();
 				this._opmlArticlePl.CheckXPath("..");
 				return value;
 			}
@@ -255,7 +253,7 @@ namespace Asn1Codec
 
 		private bool IsElement(string element)
 		{
-			var _ae = this._opmlArticlePl.GetNodeName() == element;
+			var _ae = this._opmlArticlePl.GetNodeValueText() == element;
 			return _ae;
 		}
 

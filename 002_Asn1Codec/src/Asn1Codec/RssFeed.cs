@@ -114,7 +114,7 @@ namespace Asn1Codec {
 			opmlReader = new OpmlReader(this, manager);
 
 			try {
-				Reset();
+				ResetState();
 			} catch (OpmlException) {
 			}
 		}
@@ -375,14 +375,14 @@ namespace Asn1Codec {
 		}
 
 		public void LoadXml(System.String feedData) {
-			Os(feedData);
+			Ok(feedData);
 			state.Buffer = BufferHelper.e(Qo());
 		}
 
 
 		public void AppendXml(System.String fileName) {
 			hd(Settings.h(GetXml()));
-			base.OH(fileName);
+			base.Ot(fileName);
 			state.Buffer = BufferHelper.e(Qo());
 		}
 
@@ -461,8 +461,9 @@ namespace Asn1Codec {
 			state.Buffer = SessionBase.EmptyBytes;
 			state.Position = Version20;
 			state.Reader.Clear();
-			xmlParser.Flush();
-			xmlParser.SetBuildDom(true);
+			xmlParser.ResetDocument();
+			xmlParser.SetBuildDomFlag(true);
+			xmlParser.SetContentCapture(true);
 			xmlProlog = "";
 			state.IsReady = false;
 			SetValueFormat(FormatCompact);
@@ -624,7 +625,7 @@ namespace Asn1Codec {
 
 
 			byte[] originalResponse = BufferHelper.e(state.Buffer);
-			Reset();
+			ResetState();
 			state.Buffer = originalResponse;
 
 
@@ -633,14 +634,15 @@ namespace Asn1Codec {
 					strResponse = strResponse.Substring(3);
 				}
 
-				xmlParser.WriteText(strResponse);
+				xmlParser.ParseElement(strResponse, true);
 
 				state.Position = Version20;
 
 				xmlParser.CheckXPath("/");
 
-				state.Reader = (EntryList)xmlParser.GetNamespaceList();
-				string version = xmlParser.GetAttributeString("version");
+				state.Reader = new EntryList();
+				foreach (NameValueAttribute ns in xmlParser.GetNamespaceList()) state.Reader.Add(new NamespaceDeclaration(ns.GetValue(), ns.GetProductLabel()));
+				string version = xmlParser.GetAttributeText("version");
 				for (int i = 0; i < versionNames.Length; i++) {
 					if (string.Equals(versionNames[i], version)) {
 						state.Position = i;
@@ -650,39 +652,39 @@ namespace Asn1Codec {
 			}
 			state.IsReady = false;
 		}
-		private void ReadNodes(RssElement node, XPathNode nextEvent) {
+		private void ReadNodes(RssElement node, PathNode2 nextEvent) {
 
 
 			object eventNode = nextEvent.GetFirstChild();
 
 			while (eventNode != null) {
-				string eventName = (eventNode as XPathNode).GetFullName();
+				string eventName = (eventNode as PathNode2).GetDotNetVersionLabel();
 				object snode = null;
 
 				if (BufferHelper.EqualsOrdinal(eventName, "channel")) {
-					channel.ReadFrom(xmlParser, (XPathNode)eventNode, false);
-					ReadNodes(channel, (XPathNode)eventNode);
+					channel.ReadFrom(xmlParser, (PathNode2)eventNode, false);
+					ReadNodes(channel, (PathNode2)eventNode);
 				} else if (BufferHelper.EqualsOrdinal(eventName, "image")) {
 
-					ReadNodes(channel, (XPathNode)eventNode);
+					ReadNodes(channel, (PathNode2)eventNode);
 				} else if (BufferHelper.EqualsOrdinal(eventName, "textInput")) {
 
-					ReadNodes(channel, (XPathNode)eventNode);
+					ReadNodes(channel, (PathNode2)eventNode);
 				} else if (BufferHelper.EqualsOrdinal(eventName, "item")) {
-					snode = new RssItem(xmlParser, (XPathNode)eventNode, false);
+					snode = new RssItem(xmlParser, (PathNode2)eventNode, false);
 
 					if (maxItems == -1 || state.Writer.GetCount() < maxItems) {
 						state.Writer.Add((RssElement)snode);
 					}
-					ReadNodes((RssElement)snode, (XPathNode)eventNode);
+					ReadNodes((RssElement)snode, (PathNode2)eventNode);
 				} else {
-					snode = new RssElement(xmlParser, (XPathNode)eventNode, true);
+					snode = new RssElement(xmlParser, (PathNode2)eventNode, true);
 
 					if (node != null) {
 						node.Add((RssElement)snode);
 					}
 				}
-				eventNode = ((XPathNode)eventNode).GetNextSibling();
+				eventNode = ((PathNode2)eventNode).GetNextSibling();
 			}
 		}
 
