@@ -1565,5 +1565,45 @@ namespace MelmeTro.Tests
         Assert.Equal("Two", feed.GetProperty("item[2]/description"));
       }
     }
+    [Fact]
+    public void AtomFeedWriterFetchesAnAtomFeedAndReadsItsEntries()
+    {
+      const string feedXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Notes</title><id>urn:feed</id>"
+        + "<entry><title>One</title><id>urn:1</id><link href=\"http://notes.test/1\"/><summary>first</summary></entry>"
+        + "<entry><title>Two</title><id>urn:2</id><author><name>Ann</name></author></entry></feed>";
+      using (var server = new FeedServer("application/atom+xml", feedXml))
+      using (var atom = new Asn1Codec.AtomFeedWriter(null, new object()))
+      {
+        atom.AppendFeedText(server.Url + "notes");
+        Assert.Equal("GET", server.Method);
+        Assert.Equal("Notes", atom.GetState().Title());
+        Assert.Equal(2, atom.GetEntryListCount());
+        var first = (Asn1Codec.AtomEntry)atom.GetEntryList().GetItem(0);
+        Assert.Equal("One", first.GetTitle());
+        Assert.Equal("http://notes.test/1", first.GetLinkHref());
+        Assert.Equal("first", first.GetSummary());
+        Assert.Equal("Ann", ((Asn1Codec.AtomEntry)atom.GetEntryList().GetItem(1)).GetValue("author/name"));
+      }
+    }
+
+    [Fact]
+    public void AtomFeedWriterPostsAnEntryAndReadsTheEntryTheServerMade()
+    {
+      const string created = "<?xml version=\"1.0\"?><entry xmlns=\"http://www.w3.org/2005/Atom\"><title>Hello</title><id>urn:made</id></entry>";
+      using (var server = new FeedServer("application/atom+xml", created))
+      using (var atom = new Asn1Codec.AtomFeedWriter(null, new object()))
+      {
+        atom.SetSlug("hello");
+        atom.SetCurrentEntry(new Asn1Codec.AtomEntry("Hello", "A & B", "http://notes.test/h"));
+        atom.AddFileEntry(server.Url + "notes");
+        Assert.Equal("POST", server.Method);
+        Assert.Equal("application/atom+xml", server.ContentType);
+        Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<entry ", server.Body);
+        Assert.Contains("<title type=\"text\">Hello</title>", server.Body);
+        Assert.Contains("<content type=\"text\">A &amp; B</content>", server.Body);
+        Assert.Contains("<link href=\"http://notes.test/h\"/>", server.Body);
+        Assert.Equal("urn:made", atom.GetCurrentEntry().GetId());
+      }
+    }
 }
 }

@@ -85,8 +85,7 @@ namespace Asn1Codec
             {
                 this.name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("textInput/", this.name, 380, '\u0145');
             }
-            this.attributes = new EntryList();
-            foreach (SettingEntry attribute in node.conditions) this.attributes.Add(new NamedValue(attribute.Name3, attribute.Category, attribute.Scope, attribute.Value));
+            this.attributes = XPathNode.ToAttributes(node.conditions);
             // With children, the builder is sized from the node's span; otherwise a small default
             // is used.
             int capacity = 16;

@@ -549,6 +549,31 @@ public override object Clone()
 {
 return this.MemberwiseClone() as object;
 } // Clone
+/// <summary>A node that XmlParser built (PathNode2) and its subtree as nodes of this tree: the same names, attributes, namespaces, text and inner span.</summary>
+internal static XPathNode FromParsed(PathNode2 parsed, XPathNode parent)
+{
+XPathNode node = new XPathNode(parent, parsed.GetNamespaceValue(), parsed.GetDotNetVersionLabel(), parsed.GetNamespaceUri(), parsed.GetText(), ToAttributes(parsed.conditions), ToNamespaces(parsed.attributes), parsed.ordinal, parsed.cachedValue);
+node.SetText(parsed.GetBufferedText());
+for (PathNode2 child = parsed.GetFirstChild(); child != null; child = child.GetNextSibling())
+{
+node.AppendChild(FromParsed(child, node));
+} // for
+return node;
+} // FromParsed
+/// <summary>XmlParser's attributes (SettingEntry) as NamedValue entries.</summary>
+internal static EntryList ToAttributes(ObjectStack2 parsed)
+{
+EntryList attributes = new EntryList();
+foreach (SettingEntry entry in parsed) attributes.Add(new NamedValue(entry.Name3, entry.Category, entry.Scope, entry.Value));
+return attributes;
+} // ToAttributes
+/// <summary>XmlParser's namespace declarations (NameValueAttribute) as NamespaceDeclaration entries.</summary>
+internal static EntryList ToNamespaces(ObjectStack2 parsed)
+{
+EntryList namespaces = new EntryList();
+foreach (NameValueAttribute declaration in parsed) namespaces.Add(new NamespaceDeclaration(declaration.GetValue(), declaration.GetProductLabel()));
+return namespaces;
+} // ToNamespaces
 } // end of class XPathNode
 }
 

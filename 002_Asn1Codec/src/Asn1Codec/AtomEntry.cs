@@ -65,10 +65,10 @@ namespace Asn1Codec
         public int InsertIndex;
 
         // The root node inthe DOM tree for this object.
-        protected internal CyJ Node;
+        protected internal XPathNode Node;
 
-        private CyJ m_xml_document;
-        private CDe m_namespaces = new CDe();
+        private XPathNode m_xml_document;
+        private EntryList m_namespaces = new EntryList();
 
         // Detects changes to member data.
         public bool IsDirty = true;
@@ -87,7 +87,7 @@ namespace Asn1Codec
         }
 
         public AtomEntry(string title, string content, string href)
-            : this((CyJ)null, (CyJ)null, -1, "")
+            : this((XPathNode)null, (XPathNode)null, -1, "")
         {
             SetTitle(title);
             SetContent(content);
@@ -95,15 +95,15 @@ namespace Asn1Codec
         }
 
         public AtomEntry()
-            : this((CyJ)null, (CyJ)null, -1, "")
+            : this((XPathNode)null, (XPathNode)null, -1, "")
         {
         }
 
-        public AtomEntry(CyJ root, CyJ document, int index, string raw)
+        public AtomEntry(XPathNode root, XPathNode document, int index, string raw)
         {
             if (null == root)
             {
-                root = new CyJ(document, "", "entry", "", "entry", new CDe(), new CDe(), -1, -1);
+                root = new XPathNode(document, "", "entry", "", "entry", new EntryList(), new EntryList(), -1, -1);
             }
 
             Node = root;
@@ -117,33 +117,33 @@ namespace Asn1Codec
             m_raw = raw;
         }
 
-        public CyJ GetNode()
+        public XPathNode GetNode()
         {
             return Node;
         }
 
-        public CyJ GetOwner()
+        public XPathNode GetOwner()
         {
             return m_xml_document;
         }
 
-        public void SetOwner(CyJ document)
+        public void SetOwner(XPathNode document)
         {
             m_xml_document = document;
         }
 
-        public void SetNamespaces(CDe namespaces)
+        public void SetNamespaces(EntryList namespaces)
         {
             m_namespaces = namespaces;
         }
 
-        protected internal CyN FindChild(CDe attributes, string attribute)
+        protected internal NamedValue FindChild(EntryList attributes, string attribute)
         {
             for (int k = 0; k < attributes.GetCount(); k++)
             {
-                if (MelmeTro.unauth_rst.StringsEqual<string, string>(((CyN)attributes.GetItem(k)).GetName(), attribute, 58, 71))
+                if (MelmeTro.unauth_rst.StringsEqual<string, string>(((NamedValue)attributes.GetItem(k)).GetName(), attribute, 58, 71))
                 {
-                    return (CyN)attributes.GetItem(k);
+                    return (NamedValue)attributes.GetItem(k);
                 }
             }
 
@@ -152,7 +152,7 @@ namespace Asn1Codec
 
         public int GetTypeCode(string attribute)
         {
-            CyJ node = Node;
+            XPathNode node = Node;
             string attribute_name = "";
 
             attribute_name = BufferHelper.Substring2(attribute, StringIndexer.N<string, string>(attribute, "@", 845, 829) + 1);
@@ -171,7 +171,7 @@ namespace Asn1Codec
         {
             string[] items = BufferHelper.hh(path, "/");
 
-            CyJ node = Node;
+            XPathNode node = Node;
 
             string attribute_name = "";
 
@@ -611,7 +611,7 @@ namespace Asn1Codec
 
         private void SetTypeAttribute(string attribute, int type, bool remove)
         {
-            CyJ root = Node;
+            XPathNode root = Node;
             string attribute_name = "";
 
             attribute_name = BufferHelper.Substring2(attribute, StringIndexer.N<string, string>(attribute, "@", 323, 307) + 1);
@@ -622,15 +622,15 @@ namespace Asn1Codec
                 Node.RemoveChild(attribute);
             }
 
-            CyJ content_node = root.FindChild(attribute);
+            XPathNode content_node = root.FindChild(attribute);
 
             if (null != content_node)
             {
                 root = content_node;
-                CyN attribute_node = FindChild(root.attributes, attribute_name);
+                NamedValue attribute_node = FindChild(root.attributes, attribute_name);
                 if (null == attribute_node)
                 {
-                    attribute_node = new CyN(attribute_name, "", "", GetContentTypeFromRSSType(type));
+                    attribute_node = new NamedValue(attribute_name, "", "", GetContentTypeFromRSSType(type));
                     EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(root.attributes, attribute_node, 895, 'ͩ');
                 }
                 else
@@ -652,7 +652,7 @@ namespace Asn1Codec
 
             string[] items = BufferHelper.hh(path, "/");
 
-            CyJ node = Node;
+            XPathNode node = Node;
 
             string attribute_name = "";
 
@@ -667,10 +667,10 @@ namespace Asn1Codec
                     item = BufferHelper.o(item, 0, StringIndexer.N<string, string>(item, "@", 217, 169));
                 }
 
-                CyJ content = node.FindChild(item);
+                XPathNode content = node.FindChild(item);
                 if (null == content)
                 {
-                    content = new CyJ();
+                    content = new XPathNode();
 
                     content.ResetIdentity("", item, AtomNamespace);
 
@@ -686,10 +686,10 @@ namespace Asn1Codec
 
             if (ValueHelper.MeasureStringLength<string>(attribute_name, 478, 459) > 0)
             {
-                CyN attribute = FindChild(node.attributes, attribute_name);
+                NamedValue attribute = FindChild(node.attributes, attribute_name);
                 if (null == attribute)
                 {
-                    attribute = new CyN(attribute_name, "", "", value);
+                    attribute = new NamedValue(attribute_name, "", "", value);
                     EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(node.attributes, attribute, 749, '˻');
                 }
                 else
@@ -710,7 +710,7 @@ namespace Asn1Codec
         {
             string[] items = BufferHelper.hh(path, "/");
 
-            CyJ node = Node;
+            XPathNode node = Node;
 
             string attribute_name = "";
 
@@ -733,7 +733,7 @@ namespace Asn1Codec
 
             if (ValueHelper.MeasureStringLength<string>(attribute_name, 524, 537) > 0)
             {
-                CyN attribute = FindChild(node.attributes, attribute_name);
+                NamedValue attribute = FindChild(node.attributes, attribute_name);
                 if (null == attribute)
                 {
                     return;
@@ -750,7 +750,7 @@ namespace Asn1Codec
                     break;
                 }
 
-                CyJ empty = node;
+                XPathNode empty = node;
                 node = node.GetParent();
                 node.RemoveNode(empty);
             }
@@ -758,12 +758,12 @@ namespace Asn1Codec
             IsDirty = true;
         }
 
-        private bool HasOnlyTypeAttributes(CDe attributes)
+        private bool HasOnlyTypeAttributes(EntryList attributes)
         {
             bool result = true;
             for (int i = 0; i < attributes.GetCount(); i++)
             {
-                if (!MelmeTro.unauth_rst.StringsEqual<string, string>(((CyN)attributes.PeekItem(i)).GetName(), "type", 940, 977))
+                if (!MelmeTro.unauth_rst.StringsEqual<string, string>(((NamedValue)attributes.PeekItem(i)).GetName(), "type", 940, 977))
                 {
                     result = false;
                 }
@@ -781,7 +781,7 @@ namespace Asn1Codec
 
             if (IsDirty || null == m_raw || ValueHelper.MeasureStringLength<string>(m_raw, 557, 568) <= 0)
             {
-                CrZ output = new CrZ();
+                ByteBuilder output = new ByteBuilder();
                 WriteEntry(output);
 
                 m_raw = output.ToText();
@@ -796,24 +796,23 @@ namespace Asn1Codec
         {
             XmlParser document = new XmlParser(this, new object());
 
-            document.ParseNumber(AtomNamespace);
-
             document.WriteElement(raw, true, false);
+            XPathNode parsed = XPathNode.FromParsed(document.rootNode, null);
             if (InsertIndex > -1)
             {
                 // Update the index of this child within the DOM tree.
-                m_xml_document.InsertAt(document.rootNode, InsertIndex);
+                m_xml_document.InsertAt(parsed, InsertIndex);
             }
 
-            Node = document.rootNode;
+            Node = parsed;
             m_raw = raw;
 
             IsDirty = false;
         }
 
-        public void WriteEntry(CrZ str)
+        public void WriteEntry(ByteBuilder str)
         {
-            CDe entryNamespaces = this.m_namespaces;
+            EntryList entryNamespaces = this.m_namespaces;
             int j = entryNamespaces.GetCount();
             string sep = "";
 
@@ -830,7 +829,7 @@ namespace Asn1Codec
 
             for (int k = 0; k < j; k++)
             {
-                CyT attribute = (CyT)entryNamespaces.PeekItem(k);
+                NamespaceDeclaration attribute = (NamespaceDeclaration)entryNamespaces.PeekItem(k);
                 str.AppendText(" ");
                 if (!MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.GetPrefixName(), "xmlns", 808, 853))
                 {
@@ -848,17 +847,17 @@ namespace Asn1Codec
             str.AppendText("\r\n" + sep + "</entry>");
         }
 
-        private void WriteContent(CyJ node, CrZ str, string sep)
+        private void WriteContent(XPathNode node, ByteBuilder str, string sep)
         {
             for (int i = 0; i < node.ChildCount(); i++)
             {
-                CyJ Child = node.GetChildAt(i);
+                XPathNode Child = node.GetChildAt(i);
 
                 str.AppendText(ParameterHandlerBase.ConcatStrings<string, string, string, string>("\r\n", sep, "<", Child.GetFullName(), '$', 13));
 
                 for (int j = 0; j < Child.attributes.GetCount(); j++)
                 {
-                    CyN attribute = (CyN)Child.attributes.GetItem(j);
+                    NamedValue attribute = (NamedValue)Child.attributes.GetItem(j);
                     String attributeName = (ValueHelper.MeasureStringLength<string>(attribute.ContributorUri(), 27, 14) > 0) ? MessageFormatter.y<string, string, string>(attribute.ContributorUri(), ":", attribute.GetName(), '4', 24) : attribute.GetName();
                     str.AppendText(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { " ", attributeName, "=\"", EscapeText(attribute.GetValue(), true), "\"" }, 654, 659));
                 }
@@ -886,9 +885,9 @@ namespace Asn1Codec
 
         }
 
-        private void WriteContentString(CyJ node, CrZ str)
+        private void WriteContentString(XPathNode node, ByteBuilder str)
         {
-            CyN nodeContentType = FindChild(node.attributes, "type");
+            NamedValue nodeContentType = FindChild(node.attributes, "type");
             if (null == nodeContentType)
             {
                 str.AppendText(EscapeText(node.GetText6(), false));

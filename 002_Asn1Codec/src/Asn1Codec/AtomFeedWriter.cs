@@ -25,6 +25,8 @@ namespace Asn1Codec
 		private String contentType;
 
 		private CheckStatement.FieldBundle fields;
+		private AtomFeed gnv;
+		private int maxEntries;
 
 		public AtomFeedWriter(Object owner,Object context) : base(owner,context)
 		{
@@ -39,7 +41,7 @@ namespace Asn1Codec
 			slug="";
 			title="";
 			contentType="";
-			BytesWritten=-1;
+			maxEntries=-1;
 			fields.tertiary=null;
 			if(owner is IMetricSink)
 			{	fields.tertiary=(IMetricSink)owner;
@@ -80,13 +82,12 @@ namespace Asn1Codec
 			output=SessionBase.EmptyBytes;
 			fields.primary.Clear();
 
-			PrimaryNavigator.Flush();
-			PrimaryNavigator.SetBuildDom(true);
-			SecondaryNavigator.Flush();
-			SecondaryNavigator.SetBuildDom(true);
-
-			PrimaryNavigator.ParseNumber(AtomNamespaceUri);
-			SecondaryNavigator.ParseNumber(AtomNamespaceUri);
+			PrimaryNavigator.ResetDocument();
+			PrimaryNavigator.SetBuildDomFlag(true);
+			PrimaryNavigator.SetContentCapture(true);
+			SecondaryNavigator.ResetDocument();
+			SecondaryNavigator.SetBuildDomFlag(true);
+			SecondaryNavigator.SetContentCapture(true);
 		}
 
 		public void LoadFromBytes(byte[] data)
@@ -171,7 +172,7 @@ namespace Asn1Codec
 		}
 
 		public void SetTitle(String value)
-		{	title=BufferHelper.a(value);
+		{	title=BufferHelper.U(value);
 		}
 
 		public String GetTitle()
@@ -211,9 +212,9 @@ namespace Asn1Codec
 			if(config.r("MaxEntries"))
 			{
 				if(config.i())
-				{	return ""+BytesWritten;
+				{	return ""+maxEntries;
 				}
-				BytesWritten=config.c();
+				maxEntries=config.c();
 			}else
 			{	return base.ApplyConfigProperty(config);
 			}
@@ -228,7 +229,7 @@ namespace Asn1Codec
 		{	ApplyHeaders();
 			hs(contentType);
 			hd(SessionBase.EmptyBytes);
-			Ok(url);
+			OH(url);
 		}
 
 		private void ApplyHeaders()
@@ -248,7 +249,7 @@ namespace Asn1Codec
 			NamedValue attribute;
 
 			if(PrimaryNavigator.rootNode==null)
-			{	PrimaryNavigator.rootNode=gnv.GetRoot();
+			{	PrimaryNavigator.ParseElement(Settings.x(GetOutput()),true);
 			}
 
 			if(path.StartsWith("/",StringComparison.Ordinal))
@@ -280,14 +281,14 @@ namespace Asn1Codec
 			}
 
 			if(!String.IsNullOrEmpty(attributeName))
-			{	attribute=FindNamedValue(PrimaryNavigator.attributes,attributeName);
+			{	attribute=FindNamedValue(XPathNode.ToAttributes(PrimaryNavigator.GetCurrentNodes()),attributeName);
 				if(attribute==null)
 				{	throw new OpmlException(InvalidPropertyErrorCode,"Invalid property name");
 				}
 
 				value=attribute.GetValue();
 			}else
-			{	value=PrimaryNavigator.GetNodeNamespace();
+			{	value=PrimaryNavigator.GetNodeContent();
 			}
 
 			PrimaryNavigator.CheckXPath("/");
@@ -310,13 +311,13 @@ namespace Asn1Codec
 		{
 			ApplyHeaders();
 			hs(contentType);
-			Os(url);
+			Ok(url);
 			output=Qo();
 
 			Int32 index;
 			TextAccumulator header;
-			for(index=0; index<gnp.GetCount(); index++)
-			{	header=(TextAccumulator)gnp.GetItem(index);
+			for(index=0; index<Qi().GetCount(); index++)
+			{	header=(TextAccumulator)Qi().GetItem(index);
 				if(header==null || !BufferHelper.EqualsOrdinal(header.GetName(),"content-type"))
 				{	continue;
 				}
@@ -372,7 +373,7 @@ namespace Asn1Codec
 
 				base.SetTls12SignatureAlgorithms(filePath);
 				hd(SessionBase.EmptyBytes);
-				Ot(url);
+				OE(url);
 				base.SetTls12SignatureAlgorithms("");
 			}else
 			{	EnsureAtomNamespace();
@@ -382,12 +383,13 @@ namespace Asn1Codec
 				currentEntry.WriteEntry((ByteBuilder)builder);
 				hd(((ByteBuilder)builder).ToArray());
 
-				Ot(url);
+				OE(url);
 
-				SecondaryNavigator.WriteText(Settings.x(Qo()));
-				currentEntry=new AtomEntry(SecondaryNavigator.rootNode,SecondaryNavigator.rootNode.GetParent(),-1,SecondaryNavigator.GetNodeValueB());
+				SecondaryNavigator.ParseElement(Settings.x(Qo()),true);
+				XPathNode entryRoot=XPathNode.FromParsed(SecondaryNavigator.rootNode,null);
+				currentEntry=new AtomEntry(entryRoot,entryRoot.GetParent(),-1,SecondaryNavigator.GetNodeQName());
 				fields.secondary.Clear();
-				fields.secondary.Add(new AtomEntry(SecondaryNavigator.rootNode,SecondaryNavigator.rootNode.GetParent(),-1,SecondaryNavigator.GetNodeValueB()));
+				fields.secondary.Add(new AtomEntry(entryRoot,entryRoot.GetParent(),-1,SecondaryNavigator.GetNodeQName()));
 			}
 			output=Qo();
 		}
@@ -405,7 +407,7 @@ namespace Asn1Codec
 
 				base.SetTls12SignatureAlgorithms(filePath);
 				hd(SessionBase.EmptyBytes);
-				OH(url);
+				Ot(url);
 				base.SetTls12SignatureAlgorithms("");
 			}else
 			{	EnsureAtomNamespace();
@@ -415,13 +417,14 @@ namespace Asn1Codec
 				currentEntry.WriteEntry((ByteBuilder)builder);
 				hd(((ByteBuilder)builder).ToArray());
 
-				OH(url);
+				Ot(url);
 
-				SecondaryNavigator.WriteText(Settings.x(Qo()));
-				currentEntry=new AtomEntry(SecondaryNavigator.rootNode,SecondaryNavigator.rootNode.GetParent(),-1,SecondaryNavigator.GetNodeValueB());
+				SecondaryNavigator.ParseElement(Settings.x(Qo()),true);
+				XPathNode entryRoot=XPathNode.FromParsed(SecondaryNavigator.rootNode,null);
+				currentEntry=new AtomEntry(entryRoot,entryRoot.GetParent(),-1,SecondaryNavigator.GetNodeQName());
 
 				fields.secondary.Clear();
-				fields.secondary.Add(new AtomEntry(SecondaryNavigator.rootNode,SecondaryNavigator.rootNode.GetParent(),-1,SecondaryNavigator.GetNodeValueB()));
+				fields.secondary.Add(new AtomEntry(entryRoot,entryRoot.GetParent(),-1,SecondaryNavigator.GetNodeQName()));
 			}
 			output=Qo();
 		}
@@ -454,20 +457,21 @@ namespace Asn1Codec
 		{
 			ResetState();
 			SetModified(false);
-			PrimaryNavigator.ParseFile(fileName);
+			PrimaryNavigator.ParseNumber(fileName);
 			PrimaryNavigator.CheckXPath("/");
-			fields.primary=(EntryList)PrimaryNavigator.GetNamespaceList();
+			fields.primary=XPathNode.ToNamespaces(PrimaryNavigator.GetNamespaceList());
+			XPathNode feedRoot=XPathNode.FromParsed(PrimaryNavigator.rootNode,null);
 			PrimaryNavigator.CheckXPath("/feed");
-			gnv.SetRoot(PrimaryNavigator.rootNode);
-			fields.secondary=new EntryCollection(PrimaryNavigator.rootNode);
+			gnv.SetRoot(feedRoot);
+			fields.secondary=new EntryCollection(feedRoot);
 
 			XPathNode node;
-			node=PrimaryNavigator.rootNode.GetFirstChild();
+			node=feedRoot.GetFirstChild();
 
 			for(Int32 index=0; node!=null; index++)
 			{	if(BufferHelper.EqualsOrdinal(EntryElementName,node.GetFullName()))
-				{	if(BytesWritten==-1 || fields.secondary.GetCount()<BytesWritten)
-					{	fields.secondary.AddRaw(new AtomEntry(node,PrimaryNavigator.rootNode,index,""));
+				{	if(maxEntries==-1 || fields.secondary.GetCount()<maxEntries)
+					{	fields.secondary.AddRaw(new AtomEntry(node,feedRoot,index,""));
 					}
 				}
 				node=node.GetNextSibling();
@@ -479,7 +483,7 @@ namespace Asn1Codec
 		{
 			ApplyHeaders();
 			hs(contentType);
-			Os(url);
+			Ok(url);
 			output=Qo();
 			if(output!=null && output.Length>0)
 			{	WriteBytes(output);
@@ -491,7 +495,7 @@ namespace Asn1Codec
 			ResetState();
 			output=data;
 			if(ByteBuilder.StartsWith(data,Utf8Bom))
-			{	ParseFeed(Settings.J(data,Utf8Bom.Length,data.Length-Utf8Bom.Length));
+			{	ParseFeed(Settings.DecodeBytes(data,Utf8Bom.Length,data.Length-Utf8Bom.Length));
 			}else
 			{	ParseFeed(Settings.x(data));
 			}
@@ -500,30 +504,31 @@ namespace Asn1Codec
 		private void ParseFeed(String text)
 		{
 			SetModified(false);
-			PrimaryNavigator.WriteText(text);
+			PrimaryNavigator.ParseElement(text,true);
 			PrimaryNavigator.CheckXPath("/");
-			fields.primary=PrimaryNavigator.GetNamespaceList() as EntryList;
+			fields.primary=XPathNode.ToNamespaces(PrimaryNavigator.GetNamespaceList());
+			XPathNode feedRoot=XPathNode.FromParsed(PrimaryNavigator.rootNode,null);
 
-			if(String.Equals(PrimaryNavigator.GetNodeName(),EntryElementName))
+			if(String.Equals(PrimaryNavigator.GetNodeValueText(),EntryElementName))
 			{	PrimaryNavigator.CheckXPath("/entry");
-				fields.secondary=new EntryCollection(PrimaryNavigator.rootNode);
-				fields.secondary.AddRaw(new AtomEntry(PrimaryNavigator.rootNode,PrimaryNavigator.rootNode,0,""));
+				fields.secondary=new EntryCollection(feedRoot);
+				fields.secondary.AddRaw(new AtomEntry(feedRoot,feedRoot,0,""));
 			}else
 			{	try
 				{	PrimaryNavigator.CheckXPath("/feed");
 				}catch(Exception)
 				{	throw new OpmlException("Invalid feed: feed element not found.");
 				}
-				gnv.SetRoot(PrimaryNavigator.rootNode);
-				fields.secondary=new EntryCollection(PrimaryNavigator.rootNode);
+				gnv.SetRoot(feedRoot);
+				fields.secondary=new EntryCollection(feedRoot);
 
 				XPathNode node;
-				node=PrimaryNavigator.rootNode.GetFirstChild();
+				node=feedRoot.GetFirstChild();
 
 				for(Int32 index=0; node!=null; index++)
 				{	if(BufferHelper.EqualsOrdinal(EntryElementName,node.GetFullName()))
-					{	if(BytesWritten==-1 || fields.secondary.GetCount()<BytesWritten)
-						{	fields.secondary.AddRaw(new AtomEntry(node,PrimaryNavigator.rootNode,index,""));
+					{	if(maxEntries==-1 || fields.secondary.GetCount()<maxEntries)
+						{	fields.secondary.AddRaw(new AtomEntry(node,feedRoot,index,""));
 						}
 					}
 					node=node.GetNextSibling();

@@ -640,8 +640,7 @@ namespace Asn1Codec {
 
 				xmlParser.CheckXPath("/");
 
-				state.Reader = new EntryList();
-				foreach (NameValueAttribute ns in xmlParser.GetNamespaceList()) state.Reader.Add(new NamespaceDeclaration(ns.GetValue(), ns.GetProductLabel()));
+				state.Reader = XPathNode.ToNamespaces(xmlParser.GetNamespaceList());
 				string version = xmlParser.GetAttributeText("version");
 				for (int i = 0; i < versionNames.Length; i++) {
 					if (string.Equals(versionNames[i], version)) {
