@@ -1605,5 +1605,28 @@ namespace MelmeTro.Tests
         Assert.Equal("urn:made", atom.GetCurrentEntry().GetId());
       }
     }
+    [Fact]
+    public void ODataClientQueriesAnEntitySetWithItsOptionsAndReadsTheEntries()
+    {
+      const string people = "{\"@odata.context\":\"http://svc.test/$metadata#People\",\"value\":["
+        + "{\"@odata.id\":\"People(1)\",\"Id\":1,\"Name\":\"Ann\"},{\"@odata.id\":\"People(2)\",\"Id\":2,\"Name\":\"Bob\"}]}";
+      using (var server = new FeedServer("application/json", people))
+      using (var odata = new Asn1Codec.ODataRequestClient(null, new object()))
+      {
+        odata.SetServiceRoot(server.Url + "svc");
+        odata.SetResourcePath("People");
+        odata.SetFilter("Name ne 'Cy'");
+        odata.SetTop("2");
+        odata.SendActionRequest();
+        Assert.Equal("GET", server.Method);
+        Assert.Equal("/svc/People?$filter=Name%20ne%20%27Cy%27&$top=2", server.Path);
+        Assert.Equal(2, odata.GetEntryCount());
+        odata.SetEntryIndex(1);
+        Assert.Equal("http://svc.test/People(2)", odata.GetEntryId());
+        var names = new System.Collections.Generic.List<string>();
+        foreach (Asn1Codec.EdmTypeInfo property in odata.GetEntryProperties()) names.Add(property.ContributorUri() + "=" + property.GetPassword());
+        Assert.Equal(new[] { "Id=2", "Name=Bob" }, names);
+      }
+    }
 }
 }

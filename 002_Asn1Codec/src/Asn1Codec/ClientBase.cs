@@ -406,6 +406,13 @@ namespace Asn1Codec
 			return statusLine;
 		}
 
+		/// <summary>The status code of a status line ("HTTP/1.1 404 Not Found" gives "404").</summary>
+		protected internal static string hK(string statusLine)
+		{
+			string[] parts = statusLine.Split(' ');
+			return parts.Length > 1 ? parts[1] : "";
+		}
+
 		/// <summary>The body of the last response.</summary>
 		public byte[] Qo()
 		{

@@ -125,7 +125,7 @@ namespace Asn1Codec
             return result;
         }
 
-        private TextParts parts = new TextParts();
+        private EvdeFen.Functions.ASIN.TextParts parts = new EvdeFen.Functions.ASIN.TextParts();
 
         public override object Clone()
         {

@@ -58,6 +58,7 @@ namespace Asn1Codec {
 		private string extraHeaders;
 		private int configuredVersion;
 		private int odataVersion;
+		private string skipToken;
 
 		/// <summary>
 		///    Initializes a new instance of the <c>ODataRequestClient</c> class.
@@ -102,14 +103,14 @@ namespace Asn1Codec {
 			ResetDefaults();
 		}
 
-		public override void DisposeReaders(bool disposing) {
+		public override void ReleaseResources(bool disposing) {
 			if (xmlParser != null) {
 				xmlParser.Dispose();
 			}
 			if (jsonReader != null) {
 				jsonReader.Dispose();
 			}
-			base.DisposeReaders(disposing);
+			base.ReleaseResources(disposing);
 		}
 
 		/// <summary>
@@ -757,7 +758,7 @@ namespace Asn1Codec {
 			emptyEntry = new ODataEntry();
 			entryIndex = 0;
 			TableInfoCollection.ClearList<System.Collections.ArrayList>(entries, 498, 469);
-			xmlParser.Flush();
+			xmlParser.ResetDocument();
 			jsonReader.IsAbsoluteTimeout();
 			entityCount = 0;
 			encodeResourcePath = true;
@@ -816,7 +817,7 @@ namespace Asn1Codec {
 			// The response bytes are read only after the request has been attempted, even if it
 			// failed, because the failure branch below needs the body text to build its message.
 			if (ByteBuilder.StartsWith(response, Utf8Preamble)) {
-				text = ((SessionBase)this).Settings.J(response, Utf8Preamble.Length, response.Length - Utf8Preamble.Length);
+				text = ((SessionBase)this).Settings.DecodeBytes(response, Utf8Preamble.Length, response.Length - Utf8Preamble.Length);
 			} else {
 				text = ((SessionBase)this).Settings.x(response);
 			}
@@ -835,7 +836,7 @@ namespace Asn1Codec {
 				// "application/json". Anything else, including Atom and metadata documents, goes
 				// to the XML parser.
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(fa(), "application/json", 524, 625)) {
-					TextAccumulator contentType = HeaderCollection.FindHeader(gnp, "Content-Type") as TextAccumulator;
+					TextAccumulator contentType = HeaderCollection.FindHeader(Qi(), "Content-Type") as TextAccumulator;
 					ParseJson(text, contentType.GetValue());
 				} else {
 					ParseXml(text);
@@ -929,12 +930,13 @@ namespace Asn1Codec {
 		}
 
 		private void ParseXml(string xml) {
-			xmlParser.Flush();
-			xmlParser.S(false);
-			xmlParser.SetBuildDom(true);
-			xmlParser.WriteRaw(xml);
+			xmlParser.ResetDocument();
+			xmlParser.SetDocumentFlag(false);
+			xmlParser.SetBuildDomFlag(true);
+			xmlParser.ParseElement(xml, true);
 			xmlParser.CheckXPath("/");
-			string rootName = xmlParser.GetNodeBase();
+			string rootName = xmlParser.GetNodeKey();
+			XPathNode root = XPathNode.FromParsed(xmlParser.rootNode, null);
 			// The root name is compared without regard to case. edmx loads the schema, feed
 			// replaces the entry list, entry replaces it with a single entry, and error throws.
 			// Any other root is ignored and leaves the current state untouched.
@@ -943,14 +945,14 @@ namespace Asn1Codec {
 			} else if (EqualsIgnoreCase(rootName, "feed")) {
 				TableInfoCollection.ClearList<System.Collections.ArrayList>(entries, 384, 423);
 				xmlParser.CheckXPath("/feed");
-				dataCache.SetRoot(xmlParser.rootNode);
-				XPathNode node = xmlParser.rootNode.GetFirstChild();
+				dataCache.SetRoot(root);
+				XPathNode node = root.GetFirstChild();
 				int position = 0;
 				while (node != null) {
 					if (EqualsIgnoreCase("entry", node.GetFullName())) {
 						// XML entry paths are 1-based, as in "/feed/entry[1]", while the position
 						// argument counts every child node of the feed, not just entries.
-						ODataEntry entry = new ODataEntry(node, xmlParser.rootNode, position, "", MessageFormatter2.r<object, object, object>("/feed/entry[", entries.GetCount() + 1, "]", '!', '('));
+						ODataEntry entry = new ODataEntry(node, root, position, "", MessageFormatter2.r<object, object, object>("/feed/entry[", entries.GetCount() + 1, "]", '!', '('));
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(entries, entry, 951, 'Ρ');
 						ReportEntry(entry);
 					} else if (EqualsIgnoreCase("link", node.GetFullName()) && node.HasAttribute("rel", "next")) {
@@ -970,7 +972,7 @@ namespace Asn1Codec {
 						try {
 							// A count value that cannot be parsed leaves entityCount at 0 rather
 							// than failing the whole feed.
-							entityCount = BufferHelper.B(xmlParser.GetNodeNamespace());
+							entityCount = int.Parse(xmlParser.GetNodeContent());
 						} catch (System.Exception) {
 							entityCount = 0;
 						}
@@ -982,7 +984,7 @@ namespace Asn1Codec {
 			} else if (EqualsIgnoreCase(rootName, "entry")) {
 				TableInfoCollection.ClearList<System.Collections.ArrayList>(entries, 37, 2);
 				xmlParser.CheckXPath("/entry");
-				ODataEntry entry = new ODataEntry(xmlParser.rootNode, xmlParser.rootNode, 0, "", "/entry");
+				ODataEntry entry = new ODataEntry(root, root, 0, "", "/entry");
 				// An etag attribute on the entry element takes precedence. The response's ETag
 				// header is used only as a fallback.
 				string etag = xmlParser.FindAttribute("etag");
@@ -997,22 +999,22 @@ namespace Asn1Codec {
 				SelectEntry(0);
 			} else if (EqualsIgnoreCase(rootName, "error")) {
 				string message = "";
-				if (xmlParser.HasXPathMatch("/error/code") && !IsNullOrEmpty(xmlParser.GetNodeNamespace())) {
-					message = MessageFormatter.FormatMessage<string, string, string>(message, "Code: ", xmlParser.GetNodeNamespace(), 'ʃ', 687);
+				if (xmlParser.HasXPathNode("/error/code") && !IsNullOrEmpty(xmlParser.GetNodeContent())) {
+					message = MessageFormatter.FormatMessage<string, string, string>(message, "Code: ", xmlParser.GetNodeContent(), 'ʃ', 687);
 				}
-				if (xmlParser.HasXPathMatch("/error/message") && !IsNullOrEmpty(xmlParser.GetNodeNamespace())) {
+				if (xmlParser.HasXPathNode("/error/message") && !IsNullOrEmpty(xmlParser.GetNodeContent())) {
 					if (!IsNullOrEmpty(message)) {
 						message = string.Concat(message, ", ");
 					}
-					message = string.Concat(message, "Message: ", xmlParser.GetNodeNamespace());
+					message = string.Concat(message, "Message: ", xmlParser.GetNodeContent());
 				}
 				throw new OpmlException(902, message);
 			}
 		}
 
 		private string FindETagHeader() {
-			for (int i = 0; i < gnp.GetCount(); i++) {
-				TextAccumulator header = (TextAccumulator)gnp.GetItem(i);
+			for (int i = 0; i < Qi().GetCount(); i++) {
+				TextAccumulator header = (TextAccumulator)Qi().GetItem(i);
 				if (EqualsIgnoreCase(header.GetName(), "etag")) {
 					return header.GetValue();
 				}
@@ -1040,11 +1042,11 @@ namespace Asn1Codec {
 			xmlParser.CheckXPath("/Edmx");
 			// GetSchemaVersion returns 2 only for the v4 edmx namespace together with Version
 			// "4.0", and 1 otherwise. Association resolution below runs only for the older form.
-			int version = GetSchemaVersion(xmlParser.GetNodeChildren(), xmlParser.FindAttribute("Version"));
+			int version = GetSchemaVersion(xmlParser.GetNodeData(), xmlParser.FindAttribute("Version"));
 			xmlParser.CheckXPath("/Edmx/DataServices");
 			// Schema elements and their children are addressed by 1-based XPath indexes. The outer
 			// loop stops at the first index that does not match.
-			for (int schema = 1; xmlParser.SelectAndSetNode(MessageFormatter2.r<object, object, object>("/Edmx/DataServices/Schema[", schema, "]", 'Ɍ', 'Ʌ')); schema++) {
+			for (int schema = 1; xmlParser.SelectNode(MessageFormatter2.r<object, object, object>("/Edmx/DataServices/Schema[", schema, "]", 'Ɍ', 'Ʌ')); schema++) {
 				string schemaNamespace = xmlParser.FindAttribute("Namespace");
 				int childCount = xmlParser.GetNodeCount();
 				for (int child = 1; child <= childCount; child++) {
@@ -1053,17 +1055,17 @@ namespace Asn1Codec {
 					// below reads its data from that position, so the move must come before the
 					// type check.
 					xmlParser.CheckXPath(childPath);
-					if (EqualsIgnoreCase(xmlParser.GetNodeBase(), "EntityContainer")) {
-						for (int set = 1; xmlParser.SelectAndSetNode(ColumnLookup.a(new object[] { childPath, "/EntitySet[", set, "]" }, 'ǃ', 458)); set++) {
+					if (EqualsIgnoreCase(xmlParser.GetNodeKey(), "EntityContainer")) {
+						for (int set = 1; xmlParser.SelectNode(ColumnLookup.a(new object[] { childPath, "/EntitySet[", set, "]" }, 'ǃ', 458)); set++) {
 							EntitySetInfo entitySet = new EntitySetInfo(schemaNamespace, xmlParser, version);
 							SetEntityMetadata(entitySet.GetName());
 							EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(entitySets, entitySet, 320, 'Ŗ');
 						}
-					} else if (EqualsIgnoreCase(xmlParser.GetNodeBase(), "EntityType")) {
+					} else if (EqualsIgnoreCase(xmlParser.GetNodeKey(), "EntityType")) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(entityTypes, new EntityTypeWithNavigation(schemaNamespace, xmlParser, version), 2, '\u0014');
-					} else if (EqualsIgnoreCase(xmlParser.GetNodeBase(), "ComplexType")) {
+					} else if (EqualsIgnoreCase(xmlParser.GetNodeKey(), "ComplexType")) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(complexTypes, new EntityType(schemaNamespace, xmlParser, version), 284, 'Ċ');
-					} else if (version < 2 && EqualsIgnoreCase(xmlParser.GetNodeBase(), "Association")) {
+					} else if (version < 2 && EqualsIgnoreCase(xmlParser.GetNodeKey(), "Association")) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(associations, new AssociationType(schemaNamespace, xmlParser), 525, 'ț');
 					}
 				}
@@ -1262,7 +1264,7 @@ namespace Asn1Codec {
 				newVersion = 3;
 			}
 			if (newVersion != odataVersion) {
-				OnInfoLogged(1, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Changing OData Version to ", version, 991, 'Ϧ'), "Info");
+				ReportTriple(1, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Changing OData Version to ", version, 991, 'Ϧ'), "Info");
 				odataVersion = newVersion;
 			}
 		}
@@ -1333,7 +1335,7 @@ namespace Asn1Codec {
 				SendRequestBytes(2, url, entry.SerializeProperties());
 			} else {
 				hs("application/atom+xml");
-				SendRequestBytes(2, url, entry.WriteEntry(xmlParser.GetNamespaceList(), false, odataVersion));
+				SendRequestBytes(2, url, entry.WriteEntry(XPathNode.ToNamespaces(xmlParser.GetNamespaceList()), false, odataVersion));
 			}
 		}
 
@@ -1478,7 +1480,7 @@ namespace Asn1Codec {
 		/// <summary>
 		///    Resets the connection's inputs to their default values.
 		/// </summary>
-		public override void ResetClientState() {
+		public override void ResetState() {
 			ResetDefaults();
 		}
 
@@ -1539,7 +1541,7 @@ namespace Asn1Codec {
 				SendRequestBytes(5, url, entry.SerializeProperties());
 			} else {
 				hs("application/atom+xml");
-				SendRequestBytes(5, url, entry.WriteEntry(xmlParser.GetNamespaceList(), false, odataVersion));
+				SendRequestBytes(5, url, entry.WriteEntry(XPathNode.ToNamespaces(xmlParser.GetNamespaceList()), false, odataVersion));
 			}
 		}
 
@@ -1583,13 +1585,13 @@ namespace Asn1Codec {
 				// found there is re-emitted with its namespaces and attributes, and its text is
 				// replaced by the new value.
 				xmlParser.CheckXPath(name);
-				XPathNode node = xmlParser.currentNode;
+				XPathNode node = XPathNode.FromParsed(xmlParser.currentNode, null);
 				IndentingXmlWriter xmlWriter = new IndentingXmlWriter(null, SyncRoot);
 				xmlWriter.ToCharSequence(" ");
 				xmlWriter.WriteStartDocument("1.0", true, true);
 				xmlWriter.WriteStartAttribute(node.GetFullName(), node.GetLocalName());
 				for (int i = 0; i < xmlParser.GetNamespaceList().GetCount(); i++) {
-					NamespaceDeclaration declaration = (NamespaceDeclaration)xmlParser.GetNamespaceList().PeekItem(i);
+					NamespaceDeclaration declaration = (NamespaceDeclaration)XPathNode.ToNamespaces(xmlParser.GetNamespaceList()).PeekItem(i);
 					string attributeName = "xmlns";
 					if (!IsNullOrEmpty(declaration.GetPrefixName())) {
 						attributeName = MessageFormatter.FormatMessage<string, string, string>(attributeName, ":", declaration.GetPrefixName(), 'Ű', 348);
@@ -1643,10 +1645,10 @@ namespace Asn1Codec {
 		///    Gets a boolean value indicating whether the last parsed response contains the specified node.
 		/// </summary>
 		public bool IsSupportedVersion(string path) {
-			return xmlParser.HasNode(path);
+			return xmlParser.HasXPathNode(path);
 		}
 
-		protected internal override string ProcessRequestHeader(IConfigReader config) {
+		protected internal override string ApplyConfigProperty(IConfigReader config) {
 			if (config.r("TransferredHeaders")) {
 				if (config.i()) {
 					return QS();
@@ -1687,7 +1689,7 @@ namespace Asn1Codec {
 				// Values outside 0–2 are rejected with error 905.
 				SetNameAndEmailFormat(config.c());
 			} else if (config.r("GenerateEntryXML") && config.i()) {
-				return BufferHelper.Us(GetCurrentEntry().WriteEntry(xmlParser.GetNamespaceList(), true, odataVersion));
+				return BufferHelper.Us(GetCurrentEntry().WriteEntry(XPathNode.ToNamespaces(xmlParser.GetNamespaceList()), true, odataVersion));
 			} else if (config.r("EncodeResourcePath")) {
 				if (config.i()) {
 					return ColumnVisitor.ConcatToString<object, object>("", GetEncodeResourcePath(), 600, 532);
@@ -1699,7 +1701,7 @@ namespace Asn1Codec {
 				}
 				requestFormat = config.c();
 			} else {
-				return base.ProcessRequestHeader(config);
+				return base.ApplyConfigProperty(config);
 			}
 			return "";
 		}
@@ -1730,22 +1732,22 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/>
-		public override void OnCounterUpdated(int code, string text) {
+		public override void RaiseConnectionError(int code, string text) {
 			if (eventSink != null) {
 				eventSink.WriteBatchTag(code, text);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnTraceEventStarted(int code, string text) {
-			base.OnTraceEventStarted(code, text);
+		public override void RaiseClosed(int code, string text) {
+			base.RaiseClosed(code, text);
 			if (eventSink != null) {
 				eventSink.WriteBatchKey(code, text);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnHeaderAdded(string name, string value) {
+		public override void ReportPair(string name, string value) {
 			if (BufferHelper.EqualsOrdinal(name, "OData-Version") || BufferHelper.EqualsOrdinal(name, "DataServiceVersion")) {
 				UpdateVersion(value);
 			}
@@ -1755,28 +1757,28 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/>
-		public override void OnRequestSent(string first, string second, string third, string fourth, string fifth, bool flag) {
+		public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag) {
 			if (eventSink != null) {
 				eventSink.WriteBatchRecord(first, second, third, fourth, fifth, flag);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnResponseStatus(int direction) {
+		public override void OnFinished(int direction) {
 			if (direction == 1 && eventSink != null) {
 				eventSink.WriteBatchNumber(direction);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnDataReceived(int direction, long position, int length, byte[] data) {
+		public override void OnDataWritten(int direction, long position, byte[] data) {
 			if (direction == 1 && eventSink != null) {
-				eventSink.WriteBatchBlock(direction, position, length, data);
+				eventSink.WriteBatchBlock(direction, position, Segments[direction].S(position), data);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnStreamClosed(int direction) {
+		public override void OnProgress(int direction) {
 			if (direction == 1 && eventSink != null) {
 				eventSink.WriteBatchCount(direction);
 			}
@@ -1790,14 +1792,14 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/>
-		public override void OnLogWritten(string text, int level, string type) {
+		public override void RaiseStatus(string text, int level, string type, string detail) {
 			if (eventSink != null) {
 				eventSink.WriteBatchNamed(text, level, type);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnInfoLogged(int level, string text, string type) {
+		public override void ReportTriple(int level, string text, string type) {
 			if (eventSink != null) {
 				eventSink.WriteBatchRange(level, text, type);
 			}

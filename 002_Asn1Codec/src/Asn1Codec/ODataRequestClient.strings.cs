@@ -5,6 +5,11 @@ namespace Asn1Codec {
 			return value == null || !(ValueHelper.MeasureStringLength<string>(value, 518, 531) > 0);
 		}
 
+		/// <summary>A path (slashes kept) or a query value (all reserved characters escaped) in URL form.</summary>
+		private static string z(string text, bool queryValue) {
+			return queryValue ? System.Uri.EscapeDataString(text) : System.Uri.EscapeUriString(text);
+		}
+
 		internal static bool EqualsIgnoreCase(string first, string second) {
 			if (IsNullOrEmpty(first) || IsNullOrEmpty(second)) {
 				return false;
