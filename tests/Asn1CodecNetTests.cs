@@ -1628,5 +1628,26 @@ namespace MelmeTro.Tests
         Assert.Equal(new[] { "Id=2", "Name=Bob" }, names);
       }
     }
+    [Fact]
+    public void MessageSessionReadsAnXmlOrAJsonAnswerByItsContentType()
+    {
+      using (var xml = new FeedServer("text/xml", "<order id=\"7\"><item>Tea</item><item>Cake</item></order>"))
+      using (var json = new FeedServer("application/json", "{\"order\":{\"id\":7,\"item\":\"Tea\"}}"))
+      using (var session = new Asn1Codec.MessageSession(null, new object()))
+      {
+        session.Ok(xml.Url + "order");
+        Assert.Equal("7", session.GetValue("id"));
+        session.SetContent("/order/item[2]");
+        Assert.Equal("Cake", session.GetErrorText());
+        Assert.Equal("item", session.GetContentText());
+
+        session.SetBuffering(true);
+        session.OE(json.Url + "order");
+        Assert.Equal("POST", json.Method);
+        Assert.True(session.ContainsKey("/json/order/item"));
+        session.SetContent("/json/order/item");
+        Assert.Equal("\"Tea\"", session.GetErrorText());
+      }
+    }
 }
 }

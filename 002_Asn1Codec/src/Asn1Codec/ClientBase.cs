@@ -459,7 +459,7 @@ namespace Asn1Codec
 			hU(3);
 		}
 
-		public void Ot(string target)
+		public virtual void Ot(string target)
 		{
 			hR(target);
 			hU(5);

@@ -169,7 +169,7 @@ namespace Asn1Codec
 			return result as string;
 		}
 
-		public override void Initialize()
+		public override void ResetState()
 		{
 			// -1 marks the content length as unknown; the request starts empty with content type
 			// "text/xml".
@@ -232,17 +232,17 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void SubmitQuery(string url)
+		public override void Ok(string url)
 		{
 			this.SendRequest(1, url);
 		}
 
-		public override void SubmitUpdate(string url)
+		public override void OE(string url)
 		{
 			this.SendRequest(2, url);
 		}
 
-		public override void SubmitDelete(string url)
+		public override void Ot(string url)
 		{
 			this.SendRequest(5, url);
 		}
@@ -384,7 +384,7 @@ namespace Asn1Codec
 			pendingName = value;
 		}
 
-		public override void OnStartElement(int level, string text)
+		public override void RaiseConnectionError(int level, string text)
 		{
 			if (logSink != null)
 			{
@@ -392,7 +392,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnNamespaceDeclared(string prefix, int level, string uri, string extra)
+		public override void RaiseStatus(string prefix, int level, string uri, string extra)
 		{
 			if (logSink != null)
 			{
@@ -400,7 +400,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnAttributeValue(int level, string text)
+		public override void RaiseClosed(int level, string text)
 		{
 			if (logSink != null)
 			{
@@ -408,7 +408,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnEndElement(int level)
+		public override void OnFinished(int level)
 		{
 			if (logSink != null)
 			{
@@ -416,15 +416,15 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnBinaryContent(int kind, long offset, int length, byte[] data)
+		public override void OnDataWritten(int kind, long offset, byte[] data)
 		{
 			if (logSink != null)
 			{
-				logSink.WriteLogBlock(kind, offset, length, data);
+				logSink.WriteLogBlock(kind, offset, Segments[kind].S(offset), data);
 			}
 		}
 
-		public override void OnStructureLevel(int level)
+		public override void OnProgress(int level)
 		{
 			if (logSink != null)
 			{
@@ -440,7 +440,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnPairValue(string key, string value)
+		public override void ReportPair(string key, string value)
 		{
 			// Pair and full-element events are not forwarded while an error is pending.
 			if (logSink != null && PendingError == null)
@@ -449,7 +449,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnBooleanArray(string key, bool[] values)
+		public override void ReportFlags(string key, bool[] values)
 		{
 			if (logSink != null)
 			{
@@ -457,7 +457,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnFullElement(string first, string second, string third, string fourth, string fifth, bool flag)
+		public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag)
 		{
 			if (logSink != null && PendingError == null)
 			{
@@ -465,7 +465,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnMarkup(string text, int level, string extra)
+		public override void ReportStatus(string text, int level, string extra)
 		{
 			if (logSink != null)
 			{

@@ -13,6 +13,8 @@ namespace Asn1Codec
 		protected internal XmlParser Store;
 		protected internal bool UseCache;
 		private ObjectIdentifiers.SignatureParameters parts;
+		private int processingOptions;
+		private string lastText = "";
 
 		public MessageSession(object owner, object syncRoot) : base(owner, syncRoot)
 		{
@@ -48,44 +50,44 @@ namespace Asn1Codec
 			object result;
 			if (reader.IsNamed("From"))
 			{
-				if (reader.IsGetter())
+				if (reader.i())
 				{
-					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", GetFrom(), 929, 'Θ');
+					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", fl(), 929, 'Θ');
 					return (string)result;
 				}
-				SetFrom(reader.GetString());
+				iK(reader.K());
 			}
 			else if (reader.IsNamed("CacheContent"))
 			{
-				if (reader.IsGetter())
+				if (reader.i())
 				{
-					result = ColumnVisitor.ConcatToString<object, object>("", Store.GetBuildCache(), 204, 128);
+					result = ColumnVisitor.ConcatToString<object, object>("", Store.HasContentCapture(), 204, 128);
 					return (string)result;
 				}
-				Store.SetBuildCache(reader.GetBoolean());
+				Store.SetContentCapture(reader.a());
 			}
 			else if (reader.IsNamed("ParseJSON"))
 			{
-				if (!reader.IsGetter())
+				if (!reader.i())
 					ParseJson();
 			}
 			else if (reader.IsNamed("AttachedFile"))
 			{
-				if (reader.IsGetter())
+				if (reader.i())
 				{
 					result = base.GetSyncRoot();
 					return (string)result;
 				}
-				SetAttachedFile(reader.GetPath());
+				SetTls12SignatureAlgorithms(reader.K());
 			}
 			else if (reader.IsNamed("StringProcessingOptions"))
 			{
-				if (reader.IsGetter())
+				if (reader.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", GetProcessingOptions(), 189, 241);
 					return (string)result;
 				}
-				SetProcessingOptions(reader.GetInteger());
+				SetProcessingOptions(reader.c());
 			}
 			else return base.ApplyConfigProperty(reader);
 			return "";
@@ -93,27 +95,27 @@ namespace Asn1Codec
 
 		public override void ResetState()
 		{
-			Cleanup(-1L);
+			iT(-1L);
 			lastText = "";
 			processingOptions = 0;
-			SetData(SessionBase.EmptyBytes);
-			SetFormat(4);
-			SetContentType("text/xml");
-			Store.Flush();
+			hd(SessionBase.EmptyBytes);
+			hU(4);
+			hs("text/xml");
+			Store.ResetDocument();
 			parts.PrivateKeyInfo.IsAbsoluteTimeout();
 		}
 
-		public override void LoadStructs(string source)
+		public override void Ok(string source)
 		{
 			Load(source, 1);
 		}
 
-		public override void LoadContent(string source)
+		public override void OE(string source)
 		{
 			Load(source, 2);
 		}
 
-		public override void ParseFile(string source)
+		public override void Ot(string source)
 		{
 			Load(source, 5);
 		}
@@ -125,10 +127,10 @@ namespace Asn1Codec
 		private void Load(string source, int format)
 		{
 			OpmlException pending = null;
-			SetFileName(source);
+			hR(source);
 			try
 			{
-				SetFormat(format);
+				hU(format);
 			}
 			catch (OpmlException ex) { pending = ex; }
 			try
@@ -136,12 +138,12 @@ namespace Asn1Codec
 				// The format text is matched by substring: anything containing "xml" goes to the
 				// DOM parser, "json" to the tree reader, and anything else is decoded and
 				// forwarded as plain text.
-				if (StringIndexer.Find<string, string>(GetFormat(), "xml", 132, 244) >= 0)
+				if (StringIndexer.Find<string, string>(fa(), "xml", 132, 244) >= 0)
 					FlushCache();
-				else if (StringIndexer.Find<string, string>(GetFormat(), "json", 369, 257) >= 0)
+				else if (StringIndexer.Find<string, string>(fa(), "json", 369, 257) >= 0)
 					ParseJson();
 				else
-					WriteText(BufferHelper.DecodeText(GetContent(), GetCharset()));
+					WriteText(BufferHelper.DecodeText(Qo(), GetCharset()));
 			}
 			catch (OpmlException ex)
 			{
@@ -158,13 +160,11 @@ namespace Asn1Codec
 		protected internal void FlushCache()
 		{
 			UseCache = true;
-			Store.Flush();
-			// Processing options 0 and 1 select parse mode 0, and options 2 and 3 select mode 1.
-			Store.SetParseMode(processingOptions <= 1 ? 0 : 1);
-			Store.WriteText(BufferHelper.ToText(GetContent()));
+			Store.ResetDocument();
+			Store.ParseElement(BufferHelper.ToText(Qo()), true);
 			// When lastText is a path that exists in the parsed document, parsing stops with an
 			// OpmlException whose message is that node's namespace text.
-			if (ValueHelper.MeasureStringLength<string>(lastText, 924, 905) > 0 && Store.HasXPathMatch(lastText))
+			if (ValueHelper.MeasureStringLength<string>(lastText, 924, 905) > 0 && Store.HasXPathNode(lastText))
 			{
 				Store.CheckXPath(lastText);
 				throw new OpmlException(0, Store.GetNodeNamespace());
@@ -178,7 +178,7 @@ namespace Asn1Codec
 			UseCache = false;
 			parts.PrivateKeyInfo.IsAbsoluteTimeout();
 			parts.PrivateKeyInfo.SetMode(processingOptions);
-			parts.PrivateKeyInfo.AppendText(BufferHelper.ToText(GetContent()));
+			parts.PrivateKeyInfo.AppendText(BufferHelper.ToText(Qo()));
 			// This is the JSON counterpart of the lastText check in FlushCache; here the thrown
 			// message is the node value text.
 			if (ValueHelper.MeasureStringLength<string>(lastText, 395, 414) > 0 && parts.PrivateKeyInfo.CheckPathExists(lastText))
@@ -191,33 +191,33 @@ namespace Asn1Codec
 		public string GetValue(string name)
 		{
 			// In JSON mode there are no attributes, so this returns an empty string.
-			object value = UseCache ? (object)Store.GetAttributeString(name) : "";
+			object value = UseCache ? (object)Store.GetAttributeText(name) : "";
 			return value as string;
 		}
 
 		public bool ContainsKey(string path)
 		{
-			return UseCache ? Store.HasNode(path) : parts.PrivateKeyInfo.CheckPathExists(path);
+			return UseCache ? Store.HasXPathNode(path) : parts.PrivateKeyInfo.CheckPathExists(path);
 		}
 
 		public bool GetFlag()
 		{
-			return Store.IsRootClosed();
+			return Store.GetDocumentFlag();
 		}
 
 		public void SetFlag(bool value)
 		{
-			Store.SetRootClosed(value);
+			Store.SetDocumentFlag(value);
 		}
 
 		public bool IsEndOfData()
 		{
-			return UseCache ? Store.IsBuildDom() : parts.PrivateKeyInfo.IsRunningOnMono();
+			return UseCache ? Store.GetBuildDomFlag() : parts.PrivateKeyInfo.IsRunningOnMono();
 		}
 
 		public void SetBuffering(bool value)
 		{
-			Store.SetBuildDom(value);
+			Store.SetBuildDomFlag(value);
 			parts.PrivateKeyInfo.SetBuildTree(value);
 		}
 
@@ -238,14 +238,18 @@ namespace Asn1Codec
 
 		public EntryList GetAttachedFiles()
 		{
-			return UseCache ? (EntryList)Store.GetNamespaceList() : new EntryList();
+			return UseCache ? XPathNode.ToNamespaces(Store.GetNamespaceList()) : new EntryList();
 		}
 
 		public EntryList GetAttachments()
 		{
 			EntryList attachments;
 			if (UseCache)
-				attachments = Store.GetChildNodes() as EntryList;
+			{
+				attachments = new EntryList();
+				foreach (PathNode2 child in Store.GetChildNodes())
+					attachments.Add(XPathNode.FromParsed(child, null));
+			}
 			else
 			{
 				// JSON nodes are rebuilt as XPathNode entries so that callers get the same list
@@ -267,19 +271,19 @@ namespace Asn1Codec
 
 		public string GetContentText()
 		{
-			object text = UseCache ? (object)Store.GetNodeName() : parts.PrivateKeyInfo.GetCurrentNodeText();
+			object text = UseCache ? (object)Store.GetNodeValueText() : parts.PrivateKeyInfo.GetCurrentNodeText();
 			return (string)text;
 		}
 
 		public string GetRawContent()
 		{
-			object text = UseCache ? (object)Store.GetNodeChildren() : "";
+			object text = UseCache ? (object)Store.GetNodeData() : "";
 			return (string)text;
 		}
 
 		public string GetResultText()
 		{
-			object text = UseCache ? (object)Store.GetNodeAttribute() : parts.PrivateKeyInfo.GetCurrentNodeTextValue();
+			object text = UseCache ? (object)Store.GetNodeLabel() : parts.PrivateKeyInfo.GetCurrentNodeTextValue();
 			return text as string;
 		}
 
@@ -299,13 +303,13 @@ namespace Asn1Codec
 
 		public string GetSelectedText()
 		{
-			object text = UseCache ? (object)Store.GetNodeType() : "";
+			object text = UseCache ? (object)Store.GetNodeInfo() : "";
 			return text as string;
 		}
 
 		public string GetAttachmentText()
 		{
-			object text = UseCache ? (object)Store.GetNodeValueA() : parts.PrivateKeyInfo.GetCurrentNodeRaw();
+			object text = UseCache ? (object)Store.GetNodeQName() : parts.PrivateKeyInfo.GetCurrentNodeRaw();
 			return (string)text;
 		}
 
@@ -317,7 +321,7 @@ namespace Asn1Codec
 
 		public EntryList GetColumns()
 		{
-			object columns = UseCache ? (object)Store.GetNodeList() : new EntryList();
+			object columns = UseCache ? (object)XPathNode.ToAttributes(Store.GetCurrentNodes()) : new EntryList();
 			return (EntryList)columns;
 		}
 
