@@ -1649,5 +1649,20 @@ namespace MelmeTro.Tests
         Assert.Equal("\"Tea\"", session.GetErrorText());
       }
     }
+    [Fact]
+    public void JsonClientFetchesAJsonAnswerAndReadsItByPath()
+    {
+      using (var server = new FeedServer("application/json", "{\"user\":{\"name\":\"Ann\",\"roles\":[\"a\",\"b\"]}}"))
+      using (var json = new Asn1Codec.ContentParser(null, new object()))
+      {
+        json.SetRequireJson(true);
+        json.ApplyOption(true);
+        json.Ok(server.Url + "me");
+        Assert.True(json.HasSetting("/json/user/roles/[2]"));
+        json.SetLocator("/json/user/name");
+        Assert.Equal("\"Ann\"", json.GetErrorMessage());
+        Assert.Equal("name", json.ReadText());
+      }
+    }
 }
 }

@@ -28,7 +28,7 @@ namespace Asn1Codec
 			{
 				// An OpmlException raised by the first reset is swallowed so construction still
 				// succeeds.
-				this.Initialize();
+				this.ResetState();
 			}
 			catch (OpmlException)
 			{
@@ -59,108 +59,108 @@ namespace Asn1Codec
 		protected internal override string ApplyConfigProperty(IConfigReader config)
 		{
 			object result = "";
-			if (config.Matches("CacheContent"))
+			if (config.r("CacheContent"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					// Getters return the current value as text; setters pass the config value on
 					// to the reader.
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsNormalizing(), 730, 662);
 					return result as string;
 				}
-				reader.SetNormalizeText(config.GetBoolean());
+				reader.SetNormalizeText(config.a());
 			}
-			else if (config.Matches("RequireJSONContentType"))
+			else if (config.r("RequireJSONContentType"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", GetRequireJson(), 613, 553);
 					return result as string;
 				}
-				this.SetRequireJson(config.GetBoolean());
+				this.SetRequireJson(config.a());
 			}
-			else if (config.Matches("ReturnRawString"))
+			else if (config.r("ReturnRawString"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					// This setting is stored inverted, so true here means the reader's flag is
 					// false.
 					result = ColumnVisitor.ConcatToString<object, object>("", !reader.IsArrayMode(), 453, 393);
 					return result as string;
 				}
-				reader.SetSynchronizeEvents(!config.GetBoolean());
+				reader.SetSynchronizeEvents(!config.a());
 			}
-			else if (config.Matches("AttachedFile"))
+			else if (config.r("AttachedFile"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
-					result = GetAttachedFile();
+					result = GetSyncRoot();
 					return result as string;
 				}
-				base.SetAttachedFile(config.GetString());
+				base.SetTls12SignatureAlgorithms(config.K());
 			}
-			else if (config.Matches("IgnoreExtraChars"))
+			else if (config.r("IgnoreExtraChars"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.GetThreadCulture(), 380, SessionBase.RecordWriteErrorCode);
 					return result as string;
 				}
-				reader.SetStrictMode(config.GetBoolean());
+				reader.SetStrictMode(config.a());
 			}
-			else if (config.Matches("FireEventsOnBrackets"))
+			else if (config.r("FireEventsOnBrackets"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsSkipMode(), 341, 281);
 					return result as string;
 				}
-				reader.SetSkipMode(config.GetBoolean());
+				reader.SetSkipMode(config.a());
 			}
-			else if (config.Matches("XPathZeroBased"))
+			else if (config.r("XPathZeroBased"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsCommentAllowed(), 287, 339);
 					return result as string;
 				}
-				reader.SetCommentAllowed(config.GetBoolean());
+				reader.SetCommentAllowed(config.a());
 			}
-			else if (config.Matches("TrackNameStackIndexes"))
+			else if (config.r("TrackNameStackIndexes"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.UpdateDeadline(), 615, 555);
 					return result as string;
 				}
-				reader.SetEscaped(config.GetBoolean());
+				reader.SetEscaped(config.a());
 			}
-			else if (config.Matches("FireEndElementBeforeStackUpdate"))
+			else if (config.r("FireEndElementBeforeStackUpdate"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsEmitting(), 307, 383);
 					return result as string;
 				}
-				reader.SetEmitting(config.GetBoolean());
+				reader.SetEmitting(config.a());
 			}
-			else if (config.Matches("StringProcessingOptions"))
+			else if (config.r("StringProcessingOptions"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>("", reader.GetThreadUICulture(), 433, 509);
 					return result as string;
 				}
-				reader.SetMode(config.GetInteger());
+				reader.SetMode(config.c());
 			}
-			else if (config.Matches("XpathNotation"))
+			else if (config.r("XpathNotation"))
 			{
-				if (config.IsGetter())
+				if (config.i())
 				{
 					result = "" + reader.GetPollInterval();
 					return result as string;
 				}
-				reader.SetDepth(config.GetInteger());
+				reader.SetDepth(config.c());
 			}
 			else
 			{
@@ -173,11 +173,11 @@ namespace Asn1Codec
 		{
 			// -1 marks the content length as unknown; the request starts empty with content type
 			// "text/xml".
-			this.SetContentLength(-1L);
+			this.iT(-1L);
 			pendingName = "";
-			SetRequestBody(SessionBase.EmptyBytes);
-			SetRequestMode(4);
-			SetContentType("text/xml");
+			hd(SessionBase.EmptyBytes);
+			hU(4);
+			hs("text/xml");
 			reader.IsAbsoluteTimeout();
 		}
 
@@ -261,39 +261,39 @@ namespace Asn1Codec
 
 		public int ReadInt(int index)
 		{
-			int result = reader.GetCurrentFrame().GetIndexAt(index);
+			int result = reader.GetCurrentFrame().GetValueAt(index);
 			return result;
 		}
 
 		public string ReadStringAt(int index)
 		{
-			object result = reader.GetCurrentFrame().GetNameAt(index);
+			object result = reader.GetCurrentFrame().GetAt(index);
 			return result as string;
 		}
 
 		public int ReadCount()
 		{
-			int result = reader.GetCurrentFrame().GetCount();
+			int result = reader.GetCurrentFrame().Count();
 			return result;
 		}
 
 		private void SendRequest(int method, string url)
 		{
-			this.SetRequestUrl(url);
-			this.SetRequestMode(method);
+			this.hR(url);
+			this.hU(method);
 			// When JSON is required, any response content type not containing "json" fails with
 			// OpmlException 10232 before parsing.
 			if (this.GetRequireJson())
 			{
-				if (StringIndexer.IndexOf<string, string>(GetResponseContentType(), "json", 352, 272) < 0)
+				if (StringIndexer.IndexOf<string, string>(fa(), "json", 352, 272) < 0)
 				{
-					string message = MessageFormatter.FormatMessage<string, string, string>("Server returned unexpected content type \"", GetResponseContentType(), "\".", '\u00C1', 237) as string;
+					string message = MessageFormatter.FormatMessage<string, string, string>("Server returned unexpected content type \"", fa(), "\".", '\u00C1', 237) as string;
 					throw new OpmlException(10232, message);
 				}
 			}
 			// The reader is reset first because the flag is true, so each response starts a fresh
 			// parse.
-			this.ParseContent(((SessionBase)this).Settings.Decode(GetResponseBytes()), true);
+			this.ParseContent(((SessionBase)this).Settings.x(Qo()), true);
 		}
 
 		private void ParseContent(string text, bool reset)
