@@ -1664,5 +1664,33 @@ namespace MelmeTro.Tests
         Assert.Equal("name", json.ReadText());
       }
     }
+    [Fact]
+    public void OpcPackageReadsTheRelationshipsPropertiesAndPartsOfAPackage()
+    {
+      Directory.CreateDirectory(root);
+      string file = Path.Combine(root, "doc.docx");
+      string[] parts = {
+        "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
+          + "<Override PartName=\"/word/document.xml\" ContentType=\"application/test.main+xml\"/></Types>",
+        "_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
+          + "<Relationship Id=\"rId1\" Type=\"http://test/officeDocument\" Target=\"word/document.xml\"/>"
+          + "<Relationship Id=\"rId2\" Type=\"http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties\" Target=\"docProps/core.xml\"/></Relationships>",
+        "docProps/core.xml", "<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>Report</dc:title></cp:coreProperties>",
+        "word/document.xml", "<document>body</document>" };
+      using (var zip = System.IO.Compression.ZipFile.Open(file, System.IO.Compression.ZipArchiveMode.Create))
+        for (int i = 0; i < parts.Length; i += 2)
+          using (var writer = new StreamWriter(zip.CreateEntry(parts[i]).Open())) writer.Write(parts[i + 1]);
+      using (var package = new Asn1Codec.OpcPackage(null, new object()))
+      {
+        package.SetPackagePath(file);
+        package.OpenPackage();
+        Assert.Equal("/word/document.xml", package.FindRelationshipTarget("http://test/officeDocument"));
+        Assert.Equal("Report", package.GetPropertyValue("title", "http://purl.org/dc/elements/1.1/"));
+        package.SetCurrentPartName("/word/document.xml");
+        Assert.Equal("application/test.main+xml", package.GetPartContentType());
+        package.ReadPartData();
+        Assert.Equal("<document>body</document>", Encoding.UTF8.GetString(package.GetError()));
+      }
+    }
 }
 }

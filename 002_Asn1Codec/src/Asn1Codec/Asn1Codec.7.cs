@@ -552,13 +552,20 @@ return this.MemberwiseClone() as object;
 /// <summary>A node that XmlParser built (PathNode2) and its subtree as nodes of this tree: the same names, attributes, namespaces, text and inner span.</summary>
 internal static XPathNode FromParsed(PathNode2 parsed, XPathNode parent)
 {
-XPathNode node = new XPathNode(parent, parsed.GetNamespaceValue(), parsed.GetDotNetVersionLabel(), parsed.GetNamespaceUri(), parsed.GetText(), ToAttributes(parsed.conditions), ToNamespaces(parsed.attributes), parsed.ordinal, parsed.cachedValue);
+XPathNode node = new XPathNode(parent, parsed.GetText(), parsed.GetDotNetVersionLabel(), parsed.GetNamespaceUri(), parsed.GetNamespaceValue(), ToAttributes(parsed.conditions), ToNamespaces(parsed.attributes), parsed.ordinal, parsed.cachedValue);
 node.SetText(parsed.GetBufferedText());
 for (PathNode2 child = parsed.GetFirstChild(); child != null; child = child.GetNextSibling())
 {
 node.AppendChild(FromParsed(child, node));
 } // for
 return node;
+} // FromParsed
+/// <summary>Nodes that XmlParser built, each with its subtree, as nodes of this tree.</summary>
+internal static EntryList FromParsed(ObjectStack2 parsed)
+{
+EntryList nodes = new EntryList();
+foreach (PathNode2 node in parsed) nodes.Add(FromParsed(node, null));
+return nodes;
 } // FromParsed
 /// <summary>XmlParser's attributes (SettingEntry) as NamedValue entries.</summary>
 internal static EntryList ToAttributes(ObjectStack2 parsed)

@@ -245,11 +245,7 @@ namespace Asn1Codec
 		{
 			EntryList attachments;
 			if (UseCache)
-			{
-				attachments = new EntryList();
-				foreach (PathNode2 child in Store.GetChildNodes())
-					attachments.Add(XPathNode.FromParsed(child, null));
-			}
+				attachments = XPathNode.FromParsed(Store.GetChildNodes());
 			else
 			{
 				// JSON nodes are rebuilt as XPathNode entries so that callers get the same list

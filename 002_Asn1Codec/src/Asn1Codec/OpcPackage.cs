@@ -20,7 +20,7 @@ namespace Asn1Codec {
 		private PackageState state;
 
 		/// <summary>
-		/// A handler that does not implement IPackageEventHandler is ignored, and every
+		/// A handler that does not implement IDocumentEventSink is ignored, and every
 		/// notification then becomes a no-op.
 		/// </summary>
 		public OpcPackage(object handler, object owner) : base(owner) {
@@ -30,8 +30,8 @@ namespace Asn1Codec {
 			parser = null;
 			state.Handler = null;
 			state.NormalizePartNames = true;
-			if (handler is IPackageEventHandler) {
-				state.Handler = (IPackageEventHandler) handler;
+			if (handler is IDocumentEventSink) {
+				state.Handler = (IDocumentEventSink) handler;
 			}
 
 			parser = new XmlParser(this, this);
@@ -89,7 +89,7 @@ namespace Asn1Codec {
 		}
 
 		public EntryList GetArchiveEntries() {
-			return (EntryList) parser.GetNamespaceList();
+			return XPathNode.ToNamespaces(parser.GetNamespaceList());
 		}
 
 		public bool IsArchiveClosed() {
@@ -101,11 +101,11 @@ namespace Asn1Codec {
 		}
 
 		public EntryList UpdateDeadline() {
-			return (EntryList) parser.GetCurrentNodes();
+			return XPathNode.ToAttributes(parser.GetCurrentNodes());
 		}
 
 		public EntryList AcquireMasterThread() {
-			return (EntryList) parser.GetChildNodes();
+			return XPathNode.FromParsed(parser.GetChildNodes());
 		}
 
 		public string GetArchiveName() {
@@ -327,14 +327,14 @@ namespace Asn1Codec {
 		/// </summary>
 		protected internal override string ApplyConfigProperty(IConfigReader config) {
 			if (config.IsProperty("normalizePartName")) {
-				if (config.IsGetter()) {
+				if (config.i()) {
 					return ColumnVisitor.ConcatToString<object, object>("", (object) IsNormalizationEnabled(), 332, 256);
 				}
 
-				SetNormalizationEnabled(config.GetBooleanValue());
+				SetNormalizationEnabled(config.a());
 			} else if (config.IsProperty("RelationshipIsExternal")) {
-				int index = config.GetIndex();
-				if (config.IsGetter()) {
+				int index = config.Q();
+				if (config.i()) {
 					Relationship relationship = (Relationship) IsWindowsPlatform().PeekItem(index);
 					return ColumnVisitor.ConcatToString<object, object>("", (object) relationship.IsExternal(), 805, 873);
 				}
@@ -467,7 +467,7 @@ namespace Asn1Codec {
 					XmlParser reader = new XmlParser(null, new object());
 					reader.SetBuildDomFlag(true);
 					reader.ParseStream(stream);
-					for (XPathNode node = reader.rootNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {
+					for (XPathNode node = XPathNode.FromParsed(reader.rootNode, null).GetFirstChild(); node != null; node = node.GetNextSibling()) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(properties, new DocumentProperty(node), 300, 'ĺ');
 					}
 				} finally {
@@ -514,7 +514,7 @@ namespace Asn1Codec {
 					basePath = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("/", basePath, 69, '|');
 				}
 
-				for (XPathNode node = reader.currentNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {
+				for (XPathNode node = XPathNode.FromParsed(reader.currentNode, null).GetFirstChild(); node != null; node = node.GetNextSibling()) {
 					Relationship relationship = new Relationship(node, basePath);
 					// External targets are URIs rather than part names and are kept as written.
 					if (IsNormalizationEnabled() && !relationship.IsExternal()) {
@@ -539,7 +539,7 @@ namespace Asn1Codec {
 					XmlParser reader = new XmlParser(null, new object());
 					reader.SetBuildDomFlag(true);
 					reader.ParseStream(stream);
-					for (XPathNode node = reader.rootNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {
+					for (XPathNode node = XPathNode.FromParsed(reader.rootNode, null).GetFirstChild(); node != null; node = node.GetNextSibling()) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.ContentTypes, new ContentTypes(node), 867, '͵');
 					}
 				} finally {
@@ -563,7 +563,7 @@ namespace Asn1Codec {
 				return null;
 			}
 
-			state.Archive.QueryProperty("WriteToProgressEvent=true");
+			state.Archive.SetStreaming(true);
 			state.Archive.SetPlatformSecurityApi(false);
 			state.OutputBuffer = new StreamBuffer();
 			try {
@@ -670,7 +670,7 @@ namespace Asn1Codec {
 
 		public void OnEntryStarted(string description, int errorCode, int index, string fileName, bool[] ignore) {
 			if (state.Handler != null) {
-				state.Handler.OnErrorReported(errorCode, MessageFormatter.FormatMessage<string, string, string>(description, " File: ", fileName, '̀', 876));
+				state.Handler.OnError(errorCode, MessageFormatter.FormatMessage<string, string, string>(description, " File: ", fileName, '̀', 876));
 			}
 		}
 
@@ -697,55 +697,55 @@ namespace Asn1Codec {
 
 		public override void OnErrorReported(int code, string message) {
 			if (state.Handler != null) {
-				state.Handler.OnErrorReported(code, message);
+				state.Handler.OnError(code, message);
 			}
 		}
 
 		public void WriteText(string text) {
 			if (state.Handler != null) {
-				state.Handler.WriteText(text);
+				state.Handler.OnCharacters(text);
 			}
 		}
 
 		public void WritePathPart(string text) {
 			if (state.Handler != null) {
-				state.Handler.WritePathPart(text);
+				state.Handler.OnComment(text);
 			}
 		}
 
 		public void WritePathFlagged(string first, string second, string third, bool flag) {
 			if (state.Handler != null) {
-				state.Handler.WritePathFlagged(first, second, third, flag);
+				state.Handler.OnEndElement(first, second, third, flag);
 			}
 		}
 
 		public void WritePathRoot(string text) {
 			if (state.Handler != null) {
-				state.Handler.WritePathRoot(text);
+				state.Handler.OnEndPrefixMapping(text);
 			}
 		}
 
 		public void WritePathList(string text, string[] values) {
 			if (state.Handler != null) {
-				state.Handler.WritePathList(text, values);
+				state.Handler.OnEntity(text, values);
 			}
 		}
 
 		public void WriteRaw(string text) {
 			if (state.Handler != null) {
-				state.Handler.WriteRaw(text);
+				state.Handler.OnIgnorableWhitespace(text);
 			}
 		}
 
 		public void WritePathQuoted(string text) {
 			if (state.Handler != null) {
-				state.Handler.WritePathQuoted(text);
+				state.Handler.OnJson(text);
 			}
 		}
 
 		public void WritePathMarked(string text) {
 			if (state.Handler != null) {
-				state.Handler.WritePathMarked(text);
+				state.Handler.OnMeta(text);
 			}
 		}
 
@@ -760,13 +760,13 @@ namespace Asn1Codec {
 
 		public void WritePathTriple(string first, string second, string third, bool flag) {
 			if (state.Handler != null) {
-				state.Handler.WritePathTriple(first, second, third, flag);
+				state.Handler.OnStartElement(first, second, third, flag);
 			}
 		}
 
 		public void WritePathText(string first, string second) {
 			if (state.Handler != null) {
-				state.Handler.WritePathText(first, second);
+				state.Handler.OnStartPrefixMapping(first, second);
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace Asn1Codec
 
         public static implicit operator Stream(OutputStream s)
         {
-            return s == null ? null : s.o;
+            return s == null ? null : s is AdapterOutputStream ? (Stream)((AdapterOutputStream)s).adapter : s.o;
         }
 
         public static implicit operator OutputStream(Stream s)

@@ -1,7 +1,7 @@
 using System.Collections;
 
 namespace Asn1Codec {
-  internal sealed class WebSocketFrame : KeyBase {
+  internal sealed partial class WebSocketFrame : KeyBase {
     public const int ErrorCodeFirst = 4000;
     public const int ErrorCodeSecond = 4001;
     public const int ErrorCodeThird = 4002;

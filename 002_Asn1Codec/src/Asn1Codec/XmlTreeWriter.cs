@@ -38,7 +38,7 @@ namespace Asn1Codec
             MelmeTro.Formatters.sysutcdatetime.WriteStartElementWithPrefix<string, string, string, XmlWriter>(writer, node.GetPrefix(), node.GetNamespace(), node.GetLocalName(), 119, 127);
             for (int i = 0; i < node.attributes.GetCount(); i++)
             {
-                NamedValue attribute = (NamedValue)node.attributes.GetAt(i);
+                NamedValue attribute = (NamedValue)node.attributes.GetItem(i);
                 MelmeTro.Formatters.XmlAttributeFormatter.WriteAttribute<string, string, XmlWriter>(writer, attribute.Name, attribute.Value, 'Τ', 'ϟ');
             }
             XPathNode child = node.GetFirstChild();
