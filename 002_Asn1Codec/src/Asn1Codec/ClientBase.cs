@@ -195,6 +195,12 @@ namespace Asn1Codec
 			return contentType;
 		}
 
+		/// <summary>The Content-Type of the last response, or "".</summary>
+		public string fa()
+		{
+			return FindHeader("Content-Type") ?? "";
+		}
+
 		public int QJ()
 		{
 			return followRedirects;
@@ -400,6 +406,13 @@ namespace Asn1Codec
 			return statusLine;
 		}
 
+		/// <summary>The status code of a status line ("HTTP/1.1 404 Not Found" gives "404").</summary>
+		protected internal static string hK(string statusLine)
+		{
+			string[] parts = statusLine.Split(' ');
+			return parts.Length > 1 ? parts[1] : "";
+		}
+
 		/// <summary>The body of the last response.</summary>
 		public byte[] Qo()
 		{
@@ -446,7 +459,7 @@ namespace Asn1Codec
 			hU(3);
 		}
 
-		public void Ot(string target)
+		public virtual void Ot(string target)
 		{
 			hR(target);
 			hU(5);
