@@ -661,5 +661,53 @@ namespace MelmeTro.Tests
         }
       }
     }
+
+    private sealed class MxEvents : ConnectionListener2
+    {
+      public readonly System.Collections.Generic.List<string> Records = new System.Collections.Generic.List<string>();
+      public void OnError(int errorCode, string description) { Records.Add("error " + errorCode + " " + description); }
+      public void OnResponse(int index, string host, string address, int port, int status, int time, string description, bool isLast)
+      {
+        Records.Add(host + " " + address + " " + port + " " + description);
+      }
+    }
+
+    /// <summary>
+    /// The DNS component (ConnectionClient over DnsResolver) asks a DNS server for the MX records of an address's
+    /// domain over UDP and keeps the mail server of the lowest preference; a refused query gives the server's error and none.
+    /// </summary>
+    [Fact]
+    public void DnsMxLookupFindsMailServer()
+    {
+      int port;
+      using (var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
+      var dnsmasq = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dnsmasq",
+        "--keep-in-foreground --pid-file= --port=" + port + " --listen-address=127.0.0.1 --bind-interfaces --no-resolv --no-hosts" +
+        " --mx-host=melmetro.test,mail.melmetro.test,10 --mx-host=melmetro.test,backup.melmetro.test,20")
+        { UseShellExecute = false });
+      try
+      {
+        System.Threading.Thread.Sleep(300);
+        var events = new MxEvents();
+        var dns = new ConnectionClient(events);
+        dns.SetLabel("127.0.0.1");
+        dns.SetTimeout(port);
+        dns.SetTimeoutSeconds(10);
+        dns.Connect("someone@melmetro.test");
+        Assert.Equal("mail.melmetro.test", dns.ReadVersion());
+        Assert.Equal("OK", dns.ReadServerName());
+        Assert.Contains("melmetro.test backup.melmetro.test 20 OK", events.Records);
+        dns.Connect("someone@other.test");      // a domain the server does not serve: its error code, no server
+        Assert.Equal("", dns.ReadVersion());
+        Assert.Equal("Refused", dns.ReadServerName());
+        dns.Dispose();
+      }
+      finally
+      {
+        dnsmasq.Kill();
+        dnsmasq.WaitForExit();
+      }
+    }
   }
 }

@@ -119,13 +119,13 @@ public class ConnectionClient : IBoundsSink, IDisposable
 
         public string ReadStatus()
         {
-                object result = context.Provider.UO();
+                object result = context.Provider.GetLocalHost();
                 return result as string;
         }
 
         public void ApplyConfig(string value)
         {
-                try { context.Provider.hy(value); }
+                try { context.Provider.SetLocalHost(value); }
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }
 
@@ -223,13 +223,13 @@ public class ConnectionClient : IBoundsSink, IDisposable
         public virtual void WriteBoundsTag(int code, string message)
         {
                 if(listener != null)
-                        listener.OnNotice(code, message);
+                        listener.OnError(code, message);
         }
 
         public virtual void WriteBoundsRecord(int code, string name, string value, int first, int second, int third, string text, bool flag)
         {
                 if(listener != null)
-                        listener.OnRecord(code, name, value, first, second, third, text, flag);
+                        listener.OnResponse(code, name, value, first, second, third, text, flag);
         }
 }
 

@@ -10,16 +10,6 @@ namespace Asn1Codec
         protected internal int RequestId;
         private IBoundsSink resultSink;
         private FtpSession.ScratchHolder lastQuery;
-        internal string Domain;
-        internal int TypeCode;
-        internal int Length;
-        internal int Ttl;
-        internal EntryList[] Records;
-        internal bool IsRecursive;
-        internal bool IsConnected;
-        internal ProxySocket Socket;
-        internal TcpMessageChannel Sender;
-        internal int MaxAttempts;
         public DnsResolver(object owner, object options) : base(owner, options)
         {
             this.lastQuery = new FtpSession.ScratchHolder();
