@@ -456,6 +456,38 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// A server that sends its version line as soon as it accepts (as OpenSSH does) has it read as the version,
+    /// not as a packet: the client answers with its version line and its key exchange list (message 20). Before,
+    /// reading was on at connect and the line could reach the packet reader first ("invalid packet length").
+    /// </summary>
+    [Fact]
+    public void SshReadsVersionSentAtOnce()
+    {
+      for (int n = 0; n < 10; n++)
+      {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var serve = System.Threading.Tasks.Task.Run(() =>
+        {
+          using (TcpClient client = listener.AcceptTcpClient())
+          using (var reader = new BinaryReader(client.GetStream()))
+          {
+            byte[] line = System.Text.Encoding.ASCII.GetBytes("SSH-2.0-Test\r\n");
+            client.GetStream().Write(line, 0, line.Length);
+            while (reader.ReadByte() != '\n') { }
+            return reader.ReadBytes(6)[5];
+          }
+        });
+        var session = new ExecSession();
+        session.SetTimeoutValue(5);
+        var error = Assert.Throws<OpmlException>(() => session.SendTerminalRequest("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+        listener.Stop();
+        Assert.Equal("Other end disconnected during key negotiation.", OpmlException.GetErrorText(error));
+        Assert.Equal(20, serve.Result);
+      }
+    }
+
+    /// <summary>
     /// The self-host's SSH gateway logs on to OpenSSH with a key, asks it to listen on a port of its own
     /// (tcpip-forward) and relays each connection the server forwards back to the self-host: a page asked for
     /// at the SSH server's port comes from the site; after eP the server's port is closed.

@@ -699,7 +699,7 @@ namespace Asn1Codec
 			CloseForReconnect();
 			serverHostKey = null;
 			SetSendPayload(SessionBase.CrLfBytes);
-			SetReadEnabled(true);
+			SetReadEnabled(false);
 			this.ProcessConnection(true, true);
 			base.OnConnected();
 			AuthenticateUser("ssh-connection");
