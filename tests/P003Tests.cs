@@ -488,6 +488,51 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// The SNPP pager client reads the greeting, sends PAGE, DATA with the text ended by a "." line, SEND and
+    /// QUIT, each after the server's reply to the one before; a 5xx reply ends the page with error 321.
+    /// </summary>
+    [Fact]
+    public void SnppSendsPage()
+    {
+      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      var lines = new System.Collections.Generic.List<string>();
+      var serve = System.Threading.Tasks.Task.Run(() =>
+      {
+        using (TcpClient client = listener.AcceptTcpClient())
+        using (var reader = new StreamReader(client.GetStream()))
+        using (var writer = new StreamWriter(client.GetStream()) { NewLine = "\r\n", AutoFlush = true })
+        {
+          writer.WriteLine("220 SNPP Gateway Ready");
+          bool text = false;
+          for (string line; (line = reader.ReadLine()) != null; )
+          {
+            lines.Add(line);
+            if (line == "DATA") writer.WriteLine("354 Begin Input; End with <CRLF>'.'<CRLF>");
+            else if (line == "PAGE 000") writer.WriteLine("550 Error, Invalid Pager ID");
+            else if (line == "QUIT") { writer.WriteLine("221 OK, Goodbye"); break; }
+            else if (!text || line == ".") writer.WriteLine("250 OK");
+            text = line == "DATA" || text && line != ".";
+          }
+        }
+      });
+      var snpp = new SnppPagerClient(null, new object());
+      snpp.WriteRaw("127.0.0.1");
+      snpp.SetConnectTimeout(((IPEndPoint)listener.LocalEndpoint).Port);
+      snpp.SetTimeoutValue(10);
+      snpp.SetPagerId("5551234");
+      snpp.ParseInteger("Hello\r\nsecond line");
+      snpp.AcquireMasterThread();
+      snpp.SetPagerId("000");
+      var error = Assert.Throws<OpmlException>(() => snpp.AcquireMasterThread());
+      Assert.Equal(321, error.GetCode());
+      snpp.GetError();
+      serve.Wait(5000);
+      listener.Stop();
+      Assert.Equal(new[] { "PAGE 5551234", "DATA", "Hello", "second line", ".", "SEND", "PAGE 000", "QUIT" }, lines);
+    }
+
+    /// <summary>
     /// The self-host's SSH gateway logs on to OpenSSH with a key, asks it to listen on a port of its own
     /// (tcpip-forward) and relays each connection the server forwards back to the self-host: a page asked for
     /// at the SSH server's port comes from the site; after eP the server's port is closed.
