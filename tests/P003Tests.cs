@@ -761,11 +761,11 @@ namespace MelmeTro.Tests
         port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
       var dnsmasq = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dnsmasq",
         "--keep-in-foreground --pid-file= --port=" + port + " --listen-address=127.0.0.1 --bind-interfaces --no-resolv --no-hosts" +
-        " --mx-host=melmetro.test,mail.melmetro.test,10 --mx-host=melmetro.test,backup.melmetro.test,20")
-        { UseShellExecute = false });
+        " --log-facility=- --mx-host=melmetro.test,mail.melmetro.test,10 --mx-host=melmetro.test,backup.melmetro.test,20")
+        { UseShellExecute = false, RedirectStandardError = true });
       try
       {
-        System.Threading.Thread.Sleep(300);
+        for (string line = ""; !line.Contains("started"); line = dnsmasq.StandardError.ReadLine() ?? "started") { }
         var events = new MxEvents();
         var dns = new ConnectionClient(events);
         dns.SetLabel("127.0.0.1");
