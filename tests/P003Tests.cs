@@ -487,9 +487,20 @@ namespace MelmeTro.Tests
       }
     }
 
+    private sealed class PagerEvents : ProxyListener
+    {
+      public readonly System.Collections.Generic.List<string> Trail = new System.Collections.Generic.List<string>();
+      public void OnConnectionStatus(string connectionEvent, int code, string description) { }
+      public void OnError(int code, string description) { Trail.Add("error " + code); }
+      public void OnPITrail(int direction, string message) { Trail.Add(direction + " " + message); }
+      public void OnSslServerAuthentication(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
+      public void OnSslStatus(string message) { }
+    }
+
     /// <summary>
-    /// The SNPP pager client reads the greeting, sends PAGE, DATA with the text ended by a "." line, SEND and
-    /// QUIT, each after the server's reply to the one before; a 5xx reply ends the page with error 321.
+    /// The SNPP component (ProxyClient2 over SnppPagerClient) reads the greeting, sends PAGE, DATA with the text
+    /// ended by a "." line, SEND and QUIT, each after the server's reply to the one before, and reports both sides
+    /// as its protocol trail; a 5xx reply ends a page with error 321.
     /// </summary>
     [Fact]
     public void SnppSendsPage()
@@ -516,20 +527,22 @@ namespace MelmeTro.Tests
           }
         }
       });
-      var snpp = new SnppPagerClient(null, new object());
-      snpp.WriteRaw("127.0.0.1");
-      snpp.SetConnectTimeout(((IPEndPoint)listener.LocalEndpoint).Port);
-      snpp.SetTimeoutValue(10);
-      snpp.SetPagerId("5551234");
-      snpp.ParseInteger("Hello\r\nsecond line");
-      snpp.AcquireMasterThread();
-      snpp.SetPagerId("000");
-      var error = Assert.Throws<OpmlException>(() => snpp.AcquireMasterThread());
-      Assert.Equal(321, error.GetCode());
-      snpp.GetError();
+      var events = new PagerEvents();
+      var snpp = new ProxyClient2(events);
+      snpp.SetProxyScheme("127.0.0.1");                          // the server
+      snpp.SetProxyFlags(((IPEndPoint)listener.LocalEndpoint).Port);
+      snpp.SetProxyLabel("5551234");                             // the pager id
+      snpp.SetProxyHeader("Hello\r\nsecond line");               // the message
+      snpp.OpenSession();                                         // send
+      snpp.SetProxyLabel("000");
+      Assert.Equal(321, Assert.Throws<AgentWrapperException>(() => snpp.OpenSession()).GetCode());
+      snpp.Disconnect();
       serve.Wait(5000);
       listener.Stop();
       Assert.Equal(new[] { "PAGE 5551234", "DATA", "Hello", "second line", ".", "SEND", "PAGE 000", "QUIT" }, lines);
+      Assert.Contains("1 220 SNPP Gateway Ready", events.Trail);
+      Assert.Contains("0 PAGE 5551234", events.Trail);
+      Assert.Contains("1 221 OK, Goodbye", events.Trail);
     }
 
     /// <summary>

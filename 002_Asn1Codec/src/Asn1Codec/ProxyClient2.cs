@@ -2276,7 +2276,7 @@ namespace Asn1Codec
 		public virtual void NotifyStatus(string source, int code, string message) {
 			bool noListener = this.listener == null;
 			if (!noListener) {
-				this.listener.OnStatus(source, code, message);
+				this.listener.OnConnectionStatus(source, code, message);
 			}
 		}
 		
@@ -2286,7 +2286,7 @@ namespace Asn1Codec
 		public virtual void NotifyProgress(int code, string message) {
 			bool noListener = this.listener == null;
 			if (!noListener) {
-				this.listener.OnProgress(code, message);
+				this.listener.OnError(code, message);
 			}
 		}
 		
@@ -2296,7 +2296,7 @@ namespace Asn1Codec
 		public virtual void NotifyMessage(int code, string message) {
 			bool noListener = this.listener == null;
 			if (!noListener) {
-				this.listener.OnMessage(code, message);
+				this.listener.OnPITrail(code, message);
 			}
 		}
 		
@@ -2307,7 +2307,7 @@ namespace Asn1Codec
 		public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] flags) {
 			bool noListener = this.listener == null;
 			if (!noListener) {
-				this.listener.OnWriteBaseBinary(data, first, second, third, flags);
+				this.listener.OnSslServerAuthentication(data, first, second, third, flags);
 			}
 		}
 		
@@ -2317,7 +2317,7 @@ namespace Asn1Codec
 		public virtual void WriteBase(string text) {
 			bool noListener = this.listener == null;
 			if (!noListener) {
-				this.listener.OnWriteBase(text);
+				this.listener.OnSslStatus(text);
 			}
 		}
 	}

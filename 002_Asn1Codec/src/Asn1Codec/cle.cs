@@ -1164,6 +1164,7 @@ namespace Asn1Codec
 		private bool singleLineMessage;
 
 		// Token: 0x0400079D RID: 1949
-		private EvdeFen.Functions.STR.FormatState state;
+		// Made before the base constructor runs, which hands the owner to AssignCallbacks.
+		private EvdeFen.Functions.STR.FormatState state = new EvdeFen.Functions.STR.FormatState();
 	}
 }
