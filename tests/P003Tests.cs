@@ -456,6 +456,96 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// A server that sends its version line as soon as it accepts (as OpenSSH does) has it read as the version,
+    /// not as a packet: the client answers with its version line and its key exchange list (message 20). Before,
+    /// reading was on at connect and the line could reach the packet reader first ("invalid packet length").
+    /// </summary>
+    [Fact]
+    public void SshReadsVersionSentAtOnce()
+    {
+      for (int n = 0; n < 10; n++)
+      {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var serve = System.Threading.Tasks.Task.Run(() =>
+        {
+          using (TcpClient client = listener.AcceptTcpClient())
+          using (var reader = new BinaryReader(client.GetStream()))
+          {
+            byte[] line = System.Text.Encoding.ASCII.GetBytes("SSH-2.0-Test\r\n");
+            client.GetStream().Write(line, 0, line.Length);
+            while (reader.ReadByte() != '\n') { }
+            return reader.ReadBytes(6)[5];
+          }
+        });
+        var session = new ExecSession();
+        session.SetTimeoutValue(5);
+        var error = Assert.Throws<OpmlException>(() => session.SendTerminalRequest("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+        listener.Stop();
+        Assert.Equal("Other end disconnected during key negotiation.", OpmlException.GetErrorText(error));
+        Assert.Equal(20, serve.Result);
+      }
+    }
+
+    private sealed class PagerEvents : ProxyListener
+    {
+      public readonly System.Collections.Generic.List<string> Trail = new System.Collections.Generic.List<string>();
+      public void OnConnectionStatus(string connectionEvent, int code, string description) { }
+      public void OnError(int code, string description) { Trail.Add("error " + code); }
+      public void OnPITrail(int direction, string message) { Trail.Add(direction + " " + message); }
+      public void OnSslServerAuthentication(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
+      public void OnSslStatus(string message) { }
+    }
+
+    /// <summary>
+    /// The SNPP component (ProxyClient2 over SnppPagerClient) reads the greeting, sends PAGE, DATA with the text
+    /// ended by a "." line, SEND and QUIT, each after the server's reply to the one before, and reports both sides
+    /// as its protocol trail; a 5xx reply ends a page with error 321.
+    /// </summary>
+    [Fact]
+    public void SnppSendsPage()
+    {
+      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      var lines = new System.Collections.Generic.List<string>();
+      var serve = System.Threading.Tasks.Task.Run(() =>
+      {
+        using (TcpClient client = listener.AcceptTcpClient())
+        using (var reader = new StreamReader(client.GetStream()))
+        using (var writer = new StreamWriter(client.GetStream()) { NewLine = "\r\n", AutoFlush = true })
+        {
+          writer.WriteLine("220 SNPP Gateway Ready");
+          bool text = false;
+          for (string line; (line = reader.ReadLine()) != null; )
+          {
+            lines.Add(line);
+            if (line == "DATA") writer.WriteLine("354 Begin Input; End with <CRLF>'.'<CRLF>");
+            else if (line == "PAGE 000") writer.WriteLine("550 Error, Invalid Pager ID");
+            else if (line == "QUIT") { writer.WriteLine("221 OK, Goodbye"); break; }
+            else if (!text || line == ".") writer.WriteLine("250 OK");
+            text = line == "DATA" || text && line != ".";
+          }
+        }
+      });
+      var events = new PagerEvents();
+      var snpp = new ProxyClient2(events);
+      snpp.SetProxyScheme("127.0.0.1");                          // the server
+      snpp.SetProxyFlags(((IPEndPoint)listener.LocalEndpoint).Port);
+      snpp.SetProxyLabel("5551234");                             // the pager id
+      snpp.SetProxyHeader("Hello\r\nsecond line");               // the message
+      snpp.OpenSession();                                         // send
+      snpp.SetProxyLabel("000");
+      Assert.Equal(321, Assert.Throws<AgentWrapperException>(() => snpp.OpenSession()).GetCode());
+      snpp.Disconnect();
+      serve.Wait(5000);
+      listener.Stop();
+      Assert.Equal(new[] { "PAGE 5551234", "DATA", "Hello", "second line", ".", "SEND", "PAGE 000", "QUIT" }, lines);
+      Assert.Contains("1 220 SNPP Gateway Ready", events.Trail);
+      Assert.Contains("0 PAGE 5551234", events.Trail);
+      Assert.Contains("1 221 OK, Goodbye", events.Trail);
+    }
+
+    /// <summary>
     /// The self-host's SSH gateway logs on to OpenSSH with a key, asks it to listen on a port of its own
     /// (tcpip-forward) and relays each connection the server forwards back to the self-host: a page asked for
     /// at the SSH server's port comes from the site; after eP the server's port is closed.
@@ -659,6 +749,54 @@ namespace MelmeTro.Tests
           server.Kill();
           Directory.Delete(root, true);
         }
+      }
+    }
+
+    private sealed class MxEvents : ConnectionListener2
+    {
+      public readonly System.Collections.Generic.List<string> Records = new System.Collections.Generic.List<string>();
+      public void OnError(int errorCode, string description) { Records.Add("error " + errorCode + " " + description); }
+      public void OnResponse(int index, string host, string address, int port, int status, int time, string description, bool isLast)
+      {
+        Records.Add(host + " " + address + " " + port + " " + description);
+      }
+    }
+
+    /// <summary>
+    /// The DNS component (ConnectionClient over DnsResolver) asks a DNS server for the MX records of an address's
+    /// domain over UDP and keeps the mail server of the lowest preference; a refused query gives the server's error and none.
+    /// </summary>
+    [Fact]
+    public void DnsMxLookupFindsMailServer()
+    {
+      int port;
+      using (var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
+      var dnsmasq = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dnsmasq",
+        "--keep-in-foreground --pid-file= --port=" + port + " --listen-address=127.0.0.1 --bind-interfaces --no-resolv --no-hosts" +
+        " --log-facility=- --mx-host=melmetro.test,mail.melmetro.test,10 --mx-host=melmetro.test,backup.melmetro.test,20")
+        { UseShellExecute = false, RedirectStandardError = true });
+      try
+      {
+        for (string line = ""; !line.Contains("started"); line = dnsmasq.StandardError.ReadLine() ?? "started") { }
+        var events = new MxEvents();
+        var dns = new ConnectionClient(events);
+        dns.SetLabel("127.0.0.1");
+        dns.SetTimeout(port);
+        dns.SetTimeoutSeconds(10);
+        dns.Connect("someone@melmetro.test");
+        Assert.Equal("mail.melmetro.test", dns.ReadVersion());
+        Assert.Equal("OK", dns.ReadServerName());
+        Assert.Contains("melmetro.test backup.melmetro.test 20 OK", events.Records);
+        dns.Connect("someone@other.test");      // a domain the server does not serve: its error code, no server
+        Assert.Equal("", dns.ReadVersion());
+        Assert.Equal("Refused", dns.ReadServerName());
+        dns.Dispose();
+      }
+      finally
+      {
+        dnsmasq.Kill();
+        dnsmasq.WaitForExit();
       }
     }
   }
