@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    internal sealed class BlockEncoder : CodecBase, Tq, IArchiveCallback
+    internal sealed partial class BlockEncoder : CodecBase, IChainedArchiveCallback
     {
         private IArchiveCallback sink;
 
@@ -78,19 +78,6 @@ namespace Asn1Codec
                 }
             }
             TotalIn += j;
-        }
-
-        internal sealed class SymbolEntry
-        {
-            internal int Code;
-
-            internal int BitCount;
-
-            internal int Length;
-
-            internal SymbolEntry()
-            {
-            }
         }
     }
 }

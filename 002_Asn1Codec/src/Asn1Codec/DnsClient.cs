@@ -292,7 +292,7 @@ namespace Asn1Codec
 					catch (System.Exception ex)
 					{
 						Ttl = 100;
-						s.h = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("Internal error: ", OperationDispatcher.GetExceptionMessage(ex, 'ȩ', 518), 868, '͝');
+						s.h = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Internal error: ", OperationDispatcher.GetExceptionMessage(ex, 'ȩ', 518), 868, '͝');
 					}
 					if ((ColumnVisitor.CountItems(base.Records[0], 'ρ', 'ή') > 0) 
 								|| (ColumnVisitor.CountItems(base.Records[1], 'ŉ', 'Ħ') > 0) 
@@ -368,7 +368,7 @@ namespace Asn1Codec
 				base.RequestId++;
 				base.RequestId &= 32767;
 				((ScriptSession)this).UpdateDeadline();
-				Socket.x();
+				((ScriptSession)Socket).UpdateDeadline();
 				//  Send data to the DNS server
 				this.SendPacket(packet.ToArray());
 				if ((((ScriptSession)this).IsRunningOnMono() > 0))
@@ -407,7 +407,7 @@ namespace Asn1Codec
 					}
 				}
 			}
-			EvdeFen.Functions.SIGN.AddToList(base.Records[section], new DnsResourceRecord(fields, dataLength, domain, ttl, recordType), 635, 'ɭ');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(base.Records[section], new DnsResourceRecord(fields, dataLength, domain, ttl, recordType), 635, 'ɭ');
 		}
 		
 		private void SendPacket(byte[] data)
@@ -446,7 +446,7 @@ namespace Asn1Codec
 					int octet = BufferHelper.F(tokenizer.NextToken());
 					result = MessageFormatter2.r(octet, ".", result, 'έ', 'Τ');
 				}
-				result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(result, "in-addr.arpa", 89, '`');
+				result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, "in-addr.arpa", 89, '`');
 			}
 			catch (System.Exception)
 			{
@@ -483,7 +483,7 @@ namespace Asn1Codec
 							}
 							for (int fill = 0; (fill < (8 - groupCount)); fill = (fill + 1))
 							{
-								result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("0.0.0.0.", result, 83, 'j');
+								result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("0.0.0.0.", result, 83, 'j');
 							}
 						}
 						else
@@ -494,7 +494,7 @@ namespace Asn1Codec
 							; (digit > 0); 
 							digit = (digit - 1))
 							{
-								result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("0.", result, 590, 'ɷ');
+								result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("0.", result, 590, 'ɷ');
 							}
 							digit = 0;
 							for (
@@ -505,7 +505,7 @@ namespace Asn1Codec
 							}
 						}
 					}
-					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(result, "ip6.arpa", 876, '͕');
+					result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, "ip6.arpa", 876, '͕');
 				}
 				catch (System.Exception)
 				{
@@ -657,7 +657,7 @@ namespace Asn1Codec
 							}
 						}
 					}
-					EvdeFen.Functions.SIGN.AddToList(base.Records[section], new DnsResourceRecord(data, position, dataLength, recordName.ToRawString(), recordTtl, recordType), 184, '®');
+					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(base.Records[section], new DnsResourceRecord(data, position, dataLength, recordName.ToRawString(), recordTtl, recordType), 184, '®');
 					position = (position + dataLength);
 				}
 				index = 0;
@@ -878,7 +878,7 @@ namespace Asn1Codec
 		private DnsClient LogRecord(DnsResourceRecord record)
 		{
 			this.Log("\t->\t").Log(record.GetText2()).Log("\r\n");
-			this.Log("\t\ttype\t= ").Log(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("", record.GetTypeName(), 719, '˶')).Log("\r\n");
+			this.Log("\t\ttype\t= ").Log(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", record.GetTypeName(), 719, '˶')).Log("\r\n");
 			this.Log("\t\tttl\t= ").Log(ColumnVisitor.ConcatToString("", record.GetPosition(), 995, 943)).Log("\r\n");
 			int field = 0;
 			for (
@@ -936,22 +936,22 @@ namespace Asn1Codec
 			//  AA flag
 			if (((flags & 1024) != 0))
 			{
-				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(text, ", authoritative answer", 744, 'ˑ');
+				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(text, ", authoritative answer", 744, 'ˑ');
 			}
 			//  TC flag
 			if (((flags & 512) != 0))
 			{
-				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(text, ", truncated cation", 999, 'Ϟ');
+				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(text, ", truncated cation", 999, 'Ϟ');
 			}
 			//  RD flag
 			if (((flags & 256) != 0))
 			{
-				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(text, ", recursion desired", 525, 'ȴ');
+				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(text, ", recursion desired", 525, 'ȴ');
 			}
 			//  RA flag
 			if (((flags & 128) != 0))
 			{
-				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(text, ", recursion available", 329, 'Ű');
+				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(text, ", recursion available", 329, 'Ű');
 			}
 			string result = (text + ".");
 			return result;

@@ -509,13 +509,13 @@ namespace Asn1Codec {
 		/// Messages are dropped when no connection is attached, so status output before
 		/// SetConnection is lost.
 		/// </summary>
-		public virtual void WriteMessageText(int code, string message) {		if (state.connection != null) state.connection.OnStatus(code, message); }
+		public virtual void WriteMessageText(int code, string message) {		if (state.connection != null) state.connection.OnError(code, message); }
 
 
 		/// <summary>
 		/// Same null guard as WriteMessageText; the five values go to OnStatusDetailed unchanged.
 		/// </summary>
-		public virtual void WriteMessageRecord(int code, string message, int detailCode, string detail, bool flag) {			if (state.connection != null) state.connection.OnStatusDetailed(code, message, detailCode, detail, flag); 		}
+		public virtual void WriteMessageRecord(int code, string message, int detailCode, string detail, bool flag) {			if (state.connection != null) state.connection.OnEndpoint(code, message, detailCode, detail, flag); 		}
 
 
 		/// <summary>

@@ -631,7 +631,7 @@ namespace Asn1Codec
     }
   }
 
-  internal sealed class MaxFunction : AggregateFunction
+  internal sealed partial class MaxFunction : AggregateFunction
   {
     public MaxFunction() :
       base("MAX", -99) { }

@@ -659,6 +659,9 @@ namespace Asn1Codec {
       }
       return ParseName(data, pos + 1 + data[pos], output, recurse, pointerLimit);
     }
+    private byte[] F;
+    private ArrayList K;
+    private ByteBuilder gfq;
     private int offset;
     private string text;
     private int recordType;
