@@ -49,6 +49,13 @@ namespace Asn1Codec
 		private string httpVersion;
 		private string transferredHeaders;
 		private AuthSettings proxy;
+		private bool keepOpen;
+		/// <summary>The response phase: 3 once the headers of an upgrade (101) are read; later bytes belong to the new protocol.</summary>
+		protected internal int vk;
+		/// <summary>The scheme names: gnh the default, hY the plain one, hP the one over TLS.</summary>
+		protected internal string gnh;
+		protected internal string hY;
+		protected internal string hP;
 
 		public ClientBase(object owner, object listener) : base(owner, listener)
 		{
@@ -85,6 +92,10 @@ namespace Asn1Codec
 			httpVersion = "1.1";
 			transferredHeaders = "";
 			proxy = new AuthSettings();
+			keepOpen = false;
+			vk = 0;
+			gnh = hY = "HTTP";
+			hP = "HTTPS";
 		}
 
 		public override void ResetState()
@@ -96,6 +107,67 @@ namespace Asn1Codec
 		{
 			base.ResetState();
 			ClearProperties();
+			OnReset();
+		}
+
+		/// <summary>A subclass clears its own state with the client's.</summary>
+		protected internal virtual void OnReset()
+		{
+		}
+
+		/// <summary>A subclass adds its own request headers (a WebSocket upgrade, for one).</summary>
+		protected internal virtual void WriteHandshake(TextBuilder2 request)
+		{
+		}
+
+		/// <summary>True keeps the connection open after the response (an upgraded connection).</summary>
+		public void h(bool value)
+		{
+			keepOpen = value;
+		}
+
+		/// <summary>The code of a status line: "HTTP/1.1 101 Switching Protocols" gives "101".</summary>
+		public string hK(string line)
+		{
+			string[] parts = line.Split(' ');
+			return parts.Length > 1 ? parts[1] : "";
+		}
+
+		/// <summary>The reason of a status line.</summary>
+		public string he(string line)
+		{
+			string[] parts = line.Split(new char[] { ' ' }, 3);
+			return parts.Length > 2 ? parts[2] : "";
+		}
+
+		public bool oG()
+		{
+			return IsConnected();
+		}
+
+		/// <summary>The response headers, as TextAccumulator name/value pairs.</summary>
+		protected internal EntryList gnp
+		{
+			get { return responseHeaders; }
+		}
+
+		/// <summary>The maximum line length (the MaxLineLength setting).</summary>
+		public int os()
+		{
+			return GetSendBufferSize();
+		}
+
+		/// <summary>Starts the transfer of the new protocol: line mode on or off, with the maximum line length.</summary>
+		public void Y(bool singleLine, long maxLine)
+		{
+			SetSingleLineMode(singleLine);
+			SetSendBufferSize((int)maxLine);
+		}
+
+		/// <summary>Accepts data from the connection or stops it.</summary>
+		public void cY(bool value)
+		{
+			SetReadEnabled(value);
 		}
 
 		/// <summary>0 follows no redirect, 1 follows all, 2 only those that keep the scheme.</summary>
@@ -510,7 +582,7 @@ namespace Asn1Codec
 					target = next.AbsoluteUri;
 				}
 				int status = StatusCode();
-				if (status < 200 || status > 299)
+				if ((status < 200 || status > 299) && vk != 3)
 				{
 					throw new OpmlException(HttpProtocolError, "HTTP protocol error. " + statusLine.Substring(Math.Min(statusLine.Length, statusLine.IndexOf(' ') + 1)));
 				}
@@ -528,7 +600,7 @@ namespace Asn1Codec
 			{
 				throw new OpmlException(NoServerError, "No server specified in URL.");
 			}
-			if (uri.Scheme != "http" && uri.Scheme != "https")
+			if (!uri.Scheme.Equals(hY, StringComparison.OrdinalIgnoreCase) && !uri.Scheme.Equals(hP, StringComparison.OrdinalIgnoreCase))
 			{
 				throw new OpmlException(SchemeError, "Specified URLScheme is invalid.");
 			}
@@ -541,26 +613,27 @@ namespace Asn1Codec
 			responseHeaders.Clear();
 			transferredData = SessionBase.EmptyBytes;
 			received.SetLength(0L);
+			vk = 0;
 			byte[] body = !sendBody ? SessionBase.EmptyBytes : RequestBody();
 			byte[] head = System.Text.Encoding.ASCII.GetBytes(BuildRequest(method, uri, sendBody, body.Length));
 			// Mode 1 starts TLS as soon as the connection is up, 3 runs plain.
-			SetConnectionMode(uri.Scheme == "https" ? 1 : 3);
+			SetConnectionMode(uri.Scheme.Equals(hP, StringComparison.OrdinalIgnoreCase) ? 1 : 3);
 			((ScriptSession)this).GetSyncRoot();
 			SetFirewallSettings(proxy.GetHostName().Length == 0 ? null : new FirewallSettings(proxy.GetHostName(), proxy.GetPassword3(), proxy.GetPassword(), 1, proxy.GetUserName()));
 			ConnectTo(uri.Host, uri.Port);
 			try
 			{
 				SetReadEnabled(true);
-				SendBytes(head);
+				SendRaw(head);
 				if (body.Length > 0)
 				{
-					SendBytes(body);
+					SendRaw(body);
 				}
 				ReadResponse(method);
 			}
 			finally
 			{
-				if (IsConnected())
+				if (IsConnected() && !(keepOpen && vk == 3))
 				{
 					BeginDisconnect();
 				}
@@ -609,7 +682,10 @@ namespace Asn1Codec
 				}
 				request.Append("Content-Length: ").Append(bodyLength).Append("\r\n");
 			}
-			request.Append("Connection: close\r\n");
+			TextBuilder2 extra = new TextBuilder2();
+			WriteHandshake(extra);
+			string extraHeaders = extra.ToText();
+			request.Append(extraHeaders.StartsWith("Connection:") || extraHeaders.Contains("\nConnection:") ? extraHeaders : "Connection: close\r\n" + extraHeaders);
 			foreach (string line in otherHeaders.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				request.Append(line).Append("\r\n");
@@ -658,6 +734,18 @@ namespace Asn1Codec
 				if (headerEnd < 0 && (headerEnd = FindBytes(data, 0, "\r\n\r\n")) >= 0)
 				{
 					ParseHead(System.Text.Encoding.ASCII.GetString(data, 0, headerEnd));
+					if (StatusCode() == 101 && keepOpen)
+					{
+						// The connection now speaks the protocol it was upgraded to: the bytes after the headers are its own.
+						vk = 3;
+						byte[] rest = BufferHelper.F(data, headerEnd + 4, data.Length - headerEnd - 4);
+						received.SetLength(0L);
+						if (rest.Length > 0)
+						{
+							RaiseDataReceived(rest, false);
+						}
+						return;
+					}
 					if (StatusCode() < 200)
 					{
 						// An interim response (100 Continue) is dropped; the final one follows.

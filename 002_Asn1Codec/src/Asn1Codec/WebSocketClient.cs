@@ -16,6 +16,7 @@ namespace Asn1Codec {
 		private bool bufferMessage;
 		private int bytesSent;
 		private QueryResultEvaluation.EvaluationState state;
+		private string f;
 
 		/// <exclude/>
 		public WebSocketClient(object owner, object context) : base(owner, context)
@@ -109,23 +110,23 @@ namespace Asn1Codec {
 						// (1002). The client then sends a close frame and stays in state 2.
 						statusCode = 1002;
 						statusDescription = WebSocketFrame.GetCloseReason(1002);
-						this.NotifyError(4003, "Invalid handshake packet.");
-						NotifyStatus("Websocket connection broken.", statusCode, statusDescription as string, "");
+						this.OnErrorReported(4003, "Invalid handshake packet.");
+						RaiseStatus("Websocket connection broken.", statusCode, statusDescription as string, "");
 						SendFrame(WebSocketFrame.CreateClose(13, statusCode, statusDescription as string, true));
 						state.offset = 2;
 					}
 					else
 					{
 						Y(false, (long)os());
-						NotifyStatus("Websocket connection complete.", 0, "OK", "");
+						RaiseStatus("Websocket connection complete.", 0, "OK", "");
 						NotifyClose(0, "OK");
 						state.offset = 1;
 						// Bytes that arrived with the handshake were buffered in state.source,
 						// because SendPayload in state 0 appends them when vk is 3. Once state is
 						// 1, this empty call makes them parse as frames.
-						this.SendPayload(SessionBase.EmptyBytes, false);
+						this.RaiseDataReceived(SessionBase.EmptyBytes, false);
 						cY(true);
-						NotifyReady();
+						RaiseDisconnectRequested();
 					}
 				}
 				else
@@ -133,7 +134,7 @@ namespace Asn1Codec {
 					// Any status other than 101 means no upgrade happened, so the client goes
 					// straight to the closed state 3.
 					state.offset = 3;
-					NotifyStatus("Websocket connection broken.", statusCode, statusDescription as string, "");
+					RaiseStatus("Websocket connection broken.", statusCode, statusDescription as string, "");
 				}
 			}
 			else if (state.offset == 1)
@@ -185,7 +186,7 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/> 
-		public override void SendData(byte[] data, int offset, int count)
+		public override void SendBuffer2(byte[] data, int offset, int count)
 		{
 			if (data != null && data.Length != 0)
 			{
@@ -287,12 +288,12 @@ namespace Asn1Codec {
 		/// <exclude/>  
 		public void ResetConnection()
 		{
-			base.RD();
+			base.ResetState();
 			InitializeState();
 		}
 
 		/// <exclude/>
-		protected internal override string ReadProperty(IConfigReader property)
+		protected internal override string ApplyConfigProperty(IConfigReader property)
 		{
 			object result;
 			if (property.r("StatusLine"))
@@ -359,7 +360,7 @@ namespace Asn1Codec {
 			}
 			else
 			{
-				result = base.ReadProperty(property);
+				result = base.ApplyConfigProperty(property);
 				return result as string;
 			}
 			result = "";
@@ -388,7 +389,7 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/> 
-		public override void SendPayload(byte[] data, bool appendLineBreak)
+		public override void RaiseDataReceived(byte[] data, bool appendLineBreak)
 		{
 			try
 			{
@@ -433,7 +434,7 @@ namespace Asn1Codec {
 								{
 									Disconnect(state.length, state.tag);
 									state.offset = 3;
-									M(false, false);
+									ProcessConnection(false, false);
 								}
 								else
 								{
@@ -466,7 +467,7 @@ namespace Asn1Codec {
 									{
 										Disconnect(state.length, state.tag);
 										state.offset = 3;
-										M(false, false);
+										ProcessConnection(false, false);
 									}
 								}
 								break;
@@ -531,11 +532,11 @@ namespace Asn1Codec {
 					}
 					else
 					{
-						base.SendPayload(data, appendLineBreak);
+						base.RaiseDataReceived(data, appendLineBreak);
 					}
 					break;
 				default:
-					base.SendPayload(data, appendLineBreak);
+					base.RaiseDataReceived(data, appendLineBreak);
 					break;
 				}
 			}
@@ -548,7 +549,7 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/> 
-		public override void SendStream(StreamAdapter stream, bool closeStream)
+		public override void SendStreamInternal(StreamAdapter stream, bool closeStream)
 		{
 			if (state.offset != 1)
 			{
@@ -560,7 +561,7 @@ namespace Asn1Codec {
 				{
 					// Reading the stream blocks, so this is refused unless blocking is allowed or
 					// IsRunningOnMono returns nonzero.
-					if (!BlockingChecker.Vy() && ((ScriptSession)this).IsRunningOnMono() == 0)
+					if (!((ProxySocket)this).AreEventsSynchronized() && ((ScriptSession)this).IsRunningOnMono() == 0)
 					{
 						throw new OpmlException(702, "This operation cannot be performed in a non-blocking manner.");
 					}
@@ -725,11 +726,11 @@ namespace Asn1Codec {
 						{
 							// The frame is written first, then its child frames in order. Any
 							// write failure closes the connection through M before throwing 4001.
-							o(frame.Encode(), 1);
+							WriteBuffer(frame.Encode(), 1, null);
 						}
 						catch (Exception ex)
 						{
-							M(false, false);
+							ProcessConnection(false, false);
 							string message = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 599, 'ɮ') as string;
 							throw new OpmlException(ex, 4001, message);
 						}
@@ -746,11 +747,11 @@ namespace Asn1Codec {
 						{
 							try
 							{
-								o(frame.GetChild(i).Encode(), 1);
+								WriteBuffer(frame.GetChild(i).Encode(), 1, null);
 							}
 							catch (Exception ex)
 							{
-								M(false, false);
+								ProcessConnection(false, false);
 								string message = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 183, '\u008E') as string;
 								throw new OpmlException(ex, 4001, message);
 							}
@@ -773,16 +774,16 @@ namespace Asn1Codec {
 		{
 			if (listener != null)
 			{
-				listener.WD(code, description);
+				listener.OnConnected(code, description);
 			}
 		}
 
 		/// <exclude/>
-		public override void NotifyStatus(string message, int code, string description, string detail)
+		public override void RaiseStatus(string message, int code, string description, string detail)
 		{
 			if (listener != null)
 			{
-				listener.yb(message, code, description);
+				listener.OnConnectionStatus(message, code, description);
 			}
 		}
 
@@ -791,22 +792,22 @@ namespace Asn1Codec {
 		{
 			if (listener != null)
 			{
-				listener.yk(opcode, data, isFinal);
+				listener.OnDataIn(opcode, data, isFinal);
 			}
 		}
 
 		/// <exclude/> 
 		public void Disconnect(int code, string description)
 		{
-			NotifyStatus("Websocket disconnected.", code, description, "");
+			RaiseStatus("Websocket disconnected.", code, description, "");
 			if (listener != null)
 			{
-				listener.Wf(code, description);
+				listener.OnDisconnected(code, description);
 			}
 		}
 
 		/// <exclude/>
-		public override void OnClose(int code, string description)
+		public override void RaiseClosed(int code, string description)
 		{
 			// Closing in state 2 reports the code that was sent or received. Closing from states 0
 			// or 1 is reported as 1001, and a close already in state 3 reports nothing.
@@ -822,51 +823,51 @@ namespace Asn1Codec {
 		}
 
 		/// <exclude/>
-		public override void NotifyError(int code, string description)
+		public override void OnErrorReported(int code, string description)
 		{
 			if (listener != null)
 			{
-				listener.WV(code, description);
+				listener.OnError(code, description);
 			}
 		}
 
 		/// <exclude/>
-		public override void NotifyMessage(string name, string value)
+		public override void ReportPair(string name, string value)
 		{
 			if (listener != null)
 			{
-				listener.Wb(name, value);
+				listener.OnHeader(name, value);
 			}
 		}
 
 		/// <exclude/> 
-		public override void NotifyReady()
+		public override void RaiseDisconnectRequested()
 		{
 			// Ready is signalled only while connected.
 			if (state.offset == 1)
 			{
 				if (listener != null)
 				{
-					listener.bq();
+					listener.OnReadyToSend();
 				}
 			}
 		}
 
 		/// <exclude/>
-		public override void NotifyFlags(string name, bool[] flags)
+		public override void ReportFlags(string name, bool[] flags)
 		{
 			if (listener != null)
 			{
-				listener.Wk(name, flags);
+				listener.OnRedirect(name, flags);
 			}
 		}
 
 		/// <exclude/>
-		public override void NotifyRequest(string first, string second, string third, string fourth, string fifth, bool flag)
+		public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag)
 		{
 			if (listener != null)
 			{
-				listener.k(first, second, third, fourth, fifth, flag);
+				listener.OnSetCookie(first, second, third, fourth, fifth, flag);
 			}
 		}
 
