@@ -43,7 +43,7 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>A WebSocket server for one client: the handshake, then each text frame echoed back until a close.</summary>
-    private static int StartEchoServer()
+    private static int StartEchoServer(bool wrongKey = false)
     {
       var server = new TcpListener(IPAddress.Loopback, 0);
       server.Start();
@@ -56,7 +56,7 @@ namespace MelmeTro.Tests
           while (!head.ToString().EndsWith("\r\n\r\n")) head.Append((char)stream.ReadByte());
           string key = head.ToString().Split(new[] { "\r\n" }, 0).First(l => l.StartsWith("Sec-WebSocket-Key:")).Substring(18).Trim();
           string accept = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
-          byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
+          byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + (wrongKey ? "AAAA" : accept) + "\r\n\r\n");
           stream.Write(reply, 0, reply.Length);
           while (true)
           {
@@ -87,6 +87,17 @@ namespace MelmeTro.Tests
       for (int i = 0; i < 100 && !events.Log.Contains("in hello"); i++) ws.WaitBriefly();
       ws.Close();
       Assert.Equal(new[] { "connected 0", "in hello", "closed 1000" }, events.Log);
+    }
+
+    [Fact]
+    public void WebSocketRefusesAWrongAcceptKey()
+    {
+      var events = new WsEvents();
+      var ws = new Asn1Codec.WebSocketClient(events, events);
+      ws.SetTimeoutValue(10);
+      ws.ConnectUrl("ws://127.0.0.1:" + StartEchoServer(true) + "/echo");
+      Assert.False(ws.IsConnected());
+      Assert.Equal("error 4003", events.Log[0]);
     }
   }
 }
