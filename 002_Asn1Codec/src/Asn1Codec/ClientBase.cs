@@ -126,13 +126,6 @@ namespace Asn1Codec
 			keepOpen = value;
 		}
 
-		/// <summary>The code of a status line: "HTTP/1.1 101 Switching Protocols" gives "101".</summary>
-		public string hK(string line)
-		{
-			string[] parts = line.Split(' ');
-			return parts.Length > 1 ? parts[1] : "";
-		}
-
 		/// <summary>The reason of a status line.</summary>
 		public string he(string line)
 		{
