@@ -1692,5 +1692,26 @@ namespace MelmeTro.Tests
         Assert.Equal("<document>body</document>", Encoding.UTF8.GetString(package.GetError()));
       }
     }
+    [Fact]
+    public void ODataClientReadsAnAtomFeedAnswer()
+    {
+      const string feed = "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\" xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\" xmlns:m=\"http://schemas.microsoft.com/ado/2007/08/dataservices/metadata\">"
+        + "<title>People</title><entry><id>http://svc.test/People(1)</id><title>Ann</title><content type=\"application/xml\"><m:properties><d:Id>1</d:Id><d:Name>Ann</d:Name></m:properties></content></entry>"
+        + "<entry><id>http://svc.test/People(2)</id><title>Bob</title><content type=\"application/xml\"><m:properties><d:Id>2</d:Id><d:Name>Bob</d:Name></m:properties></content></entry></feed>";
+      using (var server = new FeedServer("application/atom+xml", feed))
+      using (var odata = new Asn1Codec.ODataRequestClient(null, new object()))
+      {
+        odata.SetServiceRoot(server.Url);
+        odata.SetResourcePath("People");
+        odata.SendActionRequest();
+        Assert.Equal(2, odata.GetEntryCount());
+        odata.SetEntryIndex(1);
+        Assert.Equal("http://svc.test/People(2)", odata.GetEntryId());
+        Assert.Equal("Bob", odata.GetEntryTitle());
+        var names = new System.Collections.Generic.List<string>();
+        foreach (Asn1Codec.EdmTypeInfo property in odata.GetEntryProperties()) names.Add(property.ContributorUri() + "=" + property.GetPassword());
+        Assert.Equal(new[] { "Id=2", "Name=Bob" }, names);
+      }
+    }
 }
 }
