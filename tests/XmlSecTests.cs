@@ -4,7 +4,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>
   /// The XML writers of Asn1Codec on XmlParser: canonicalization (XmlTransform over the transform pipe
-  /// and XmlPrettyWriter), XML signature (SignedXmlProcessor) and XML encryption (XmlEncryptionProcessor),
+  /// and XmlPrettyWriter), XML signature (XmlSecurityFacade over SignedXmlProcessor) and XML encryption (KeyStoreWrapper3 over XmlEncryptionProcessor),
   /// checked against the framework's SignedXml and EncryptedXml.
   /// </summary>
   public class XmlSecTests
@@ -21,17 +21,17 @@ namespace MelmeTro.Tests
     const string Doc = "<doc id=\"d\"><item n=\"1\">one</item><item n=\"2\"/></doc>";
 
     [Fact]
-    public void SignedXmlProcessorSignsEnvelopedRsaSha256ThatSignedXmlVerifies()
+    public void XmlSecurityFacadeSignsEnvelopedRsaSha256ThatSignedXmlVerifies()
     {
       var key = new System.Security.Cryptography.RSACryptoServiceProvider(2048);
-      var signer = new Asn1Codec.SignedXmlProcessor(null, new object());
-      ((Asn1Codec.XmlOutputWriter)signer).GetLength(Doc);
-      signer.SetReferenceEvent(new Asn1Codec.CertificateHolder(17, key.ToXmlString(true), "", "*"));
-      signer.QueryProperty("RSA-SHA256");
-      signer.Sign();
+      var signer = new Asn1Codec.XmlSecurityFacade();
+      signer.SetBaseStoreValue(Doc);                               // the input XML
+      signer.AddIdTransform(17, key.ToXmlString(true), "", "*");  // the signing key (XML key store)
+      signer.SetReportText("RSA-SHA256");                          // the signature method
+      signer.Flush();                                              // signs
 
       var xml = new System.Xml.XmlDocument { PreserveWhitespace = true };
-      xml.LoadXml(((Asn1Codec.XmlOutputWriter)signer).GetContent());
+      xml.LoadXml(signer.GetBaseStoreLabel());
       var signed = new System.Security.Cryptography.Xml.SignedXml(xml);
       signed.LoadXml((System.Xml.XmlElement)xml.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]);
       Assert.Equal("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256", signed.SignatureMethod);
@@ -39,17 +39,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void XmlEncryptionProcessorEncryptsElementsWithAesAndAnRsaWrappedKeyThatEncryptedXmlDecrypts()
+    public void KeyStoreWrapper3EncryptsElementsWithAesAndAnRsaWrappedKeyThatEncryptedXmlDecrypts()
     {
       var key = new System.Security.Cryptography.RSACryptoServiceProvider(2048);
-      var enc = new Asn1Codec.XmlEncryptionProcessor(null, new object());
-      ((Asn1Codec.XmlOutputWriter)enc).GetLength(Doc);
-      enc.SetAlgorithm("AES256");
-      enc.SetMimeType("k"); // the KeyName
-      enc.SetEncryptionKey(new Asn1Codec.CertificateHolder(17, key.ToXmlString(false), "", "*"));
-      enc.GetIndentLevel().Add(new Asn1Codec.EncryptionEntry("item", "/doc/item", 0));
-      enc.GetCurrentName2();
-      string encrypted = ((Asn1Codec.XmlOutputWriter)enc).GetContent();
+      var enc = new Asn1Codec.KeyStoreWrapper3();
+      enc.SetKeyContainer(Doc);                                   // the input XML
+      enc.LoadKeyFile("AES256");                                  // the data algorithm
+      enc.ExportParts(17, key.ToXmlString(false), "", "*");      // the recipient key (XML key store)
+      enc.AddEntry("item", "/doc/item", 0, "");                   // the elements to encrypt
+      enc.ReleaseKey();                                           // encrypts
+      string encrypted = enc.ReadKeyFormat();
       Assert.DoesNotContain("one", encrypted);
 
       var xml = new System.Xml.XmlDocument { PreserveWhitespace = true };
