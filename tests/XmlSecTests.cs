@@ -14,8 +14,8 @@ namespace MelmeTro.Tests
     {
       var t = new Asn1Codec.XmlTransform(null, new object());
       var output = new Asn1Codec.ByteBuffer3();
-      t.RunTransform("<?xml version=\"1.0\"?>\n<a  z='2' b=\"1\"><!-- c --><c/>x &amp; y</a>", "C14N", "", "", output);
-      Assert.Equal("<a b=\"1\" z=\"2\"><c></c>x &amp; y</a>", output.o());
+      t.RunTransform("<?xml version=\"1.0\"?>\n<a  z='2' xmlns:p=\"urn:p\" b=\"1\" xmlns=\"urn:x\"><!-- c --><p:c/>x &amp; y</a>", "C14N", "", "", output);
+      Assert.Equal("<a xmlns=\"urn:x\" xmlns:p=\"urn:p\" b=\"1\" z=\"2\"><p:c></p:c>x &amp; y</a>", output.o());
     }
 
     const string Doc = "<doc id=\"d\"><item n=\"1\">one</item><item n=\"2\"/></doc>";
