@@ -66,5 +66,15 @@ namespace MelmeTro.Tests
       plain.LoadXml(Doc);
       Assert.Equal(plain.OuterXml, xml.OuterXml);
     }
+
+    [Fact]
+    public void EncryptionWithoutSymmetricKeyOrRecipientIsRefused()
+    {
+      var enc = new Asn1Codec.KeyStoreWrapper3();
+      enc.SetKeyContainer(Doc);
+      enc.LoadKeyFile("AES128");
+      enc.AddEntry("item", "/doc/item", 0, "");
+      Assert.Contains("SymmetricKey or RecipientCert must be set", Assert.ThrowsAny<System.Exception>(() => enc.ReleaseKey()).Message);
+    }
   }
 }
