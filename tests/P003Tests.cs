@@ -475,7 +475,9 @@ namespace MelmeTro.Tests
             byte[] line = System.Text.Encoding.ASCII.GetBytes("SSH-2.0-Test\r\n");
             client.GetStream().Write(line, 0, line.Length);
             while (reader.ReadByte() != '\n') { }
-            return reader.ReadBytes(6)[5];
+            byte[] head = reader.ReadBytes(6);   // the packet's length, its padding length and its message code
+            reader.ReadBytes((head[0] << 24 | head[1] << 16 | head[2] << 8 | head[3]) - 2);   // read whole: closed with nothing unread
+            return head[5];
           }
         });
         var session = new ExecSession();
