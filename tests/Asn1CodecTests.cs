@@ -683,6 +683,54 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void StoreManagerIssuesACertificateFromARequest()
+    {
+      // The issuer goes into the user's "My" store; Mono keeps a store certificate's private key in
+      // its key pairs, under the hex of the certificate's SHA-256 to-be-signed hash.
+      var issuer = new System.Security.Cryptography.X509Certificates.X509Certificate2(Convert.FromBase64String(TestPfx), "pw", System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+      var issuerCertificate = Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(issuer);
+      string container = BitConverter.ToString(System.Security.Cryptography.SHA256.Create().ComputeHash(issuerCertificate.GetTbsCertificate())).Replace("-", "");
+      var issuerKey = new System.Security.Cryptography.RSACryptoServiceProvider(new System.Security.Cryptography.CspParameters { KeyContainerName = container });
+      issuerKey.ImportParameters(((System.Security.Cryptography.RSA)issuer.PrivateKey).ExportParameters(true));
+      issuerKey.PersistKeyInCsp = true;
+      var platform = new System.Security.Cryptography.X509Certificates.X509Store("My", System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
+      platform.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
+      platform.Add(issuer);
+      platform.Close();
+      try
+      {
+        var generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+        generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
+        var pair = generator.GenerateKeyPair();
+        var names = new Org.BouncyCastle.Asn1.X509.GeneralNames(new Org.BouncyCastle.Asn1.X509.GeneralName(2, "req.example"));
+        var extensions = new Org.BouncyCastle.Asn1.X509.X509Extensions(new System.Collections.Generic.Dictionary<Org.BouncyCastle.Asn1.DerObjectIdentifier, Org.BouncyCastle.Asn1.X509.X509Extension> { { Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectAlternativeName, new Org.BouncyCastle.Asn1.X509.X509Extension(false, new Org.BouncyCastle.Asn1.DerOctetString(names)) } });
+        var attribute = new Org.BouncyCastle.Asn1.Pkcs.AttributePkcs(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.Pkcs9AtExtensionRequest, new Org.BouncyCastle.Asn1.DerSet(extensions));
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest("SHA256WITHRSA", new Org.BouncyCastle.Asn1.X509.X509Name("CN=requester"), pair.Public, new Org.BouncyCastle.Asn1.DerSet(attribute), pair.Private);
+        string pem = "-----BEGIN NEW CERTIFICATE REQUEST-----\r\n" + Convert.ToBase64String(request.GetEncoded()) + "\r\n-----END NEW CERTIFICATE REQUEST-----\r\n";
+        var store = new Asn1Codec.CertificateStoreManager();
+        store.SendBytes(0, System.Text.Encoding.UTF8.GetBytes("My"), "pw");
+        // The issuer is selected by its subject; its key signs the certificate.
+        store.GetCredential("CN=asn test", null);
+        string issued = store.ExecuteLong(System.Text.Encoding.ASCII.GetBytes(pem), 77, 0, 30, "SHA256");
+        var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(System.Text.Encoding.ASCII.GetBytes(issued));
+        certificate.Verify(issuerCertificate.GetPublicKey());
+        Assert.Equal("CN=requester", certificate.SubjectDN.ToString());
+        Assert.Equal("CN=asn test", certificate.IssuerDN.ToString());
+        Assert.Equal(77, certificate.SerialNumber.IntValue);
+        // The extensions the request asks for are copied into the certificate.
+        Assert.Equal("req.example", certificate.GetSubjectAlternativeNames()[0][1]);
+      }
+      finally
+      {
+        platform.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
+        platform.Remove(issuer);
+        platform.Close();
+        issuerKey.PersistKeyInCsp = false;
+        issuerKey.Clear();
+      }
+    }
+
+    [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
       // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.

@@ -522,11 +522,11 @@ namespace Asn1Codec
 			// bytes when no key was rebuilt.
 			if (algorithm == 1) // RSA key.
 			{
-				keyBytes = BufferHelper.Y(keyBytes, "RSA PUBLIC KEY") as byte[];
+				keyBytes = BufferHelper.PemEncode(keyBytes, "RSA PUBLIC KEY") as byte[];
 			}
 			else if (algorithm == 2) // DSA key
 			{
-				keyBytes = BufferHelper.Y(keyBytes, "DSA PUBLIC KEY") as byte[];
+				keyBytes = BufferHelper.PemEncode(keyBytes, "DSA PUBLIC KEY") as byte[];
 			}
 
 			return BufferHelper.Us(keyBytes);
@@ -568,11 +568,11 @@ namespace Asn1Codec
 
 			if (algorithm == 1) // RSA key.
 			{
-				keyBytes = BufferHelper.Y(keyBytes, "RSA PRIVATE KEY") as byte[];
+				keyBytes = BufferHelper.PemEncode(keyBytes, "RSA PRIVATE KEY") as byte[];
 			}
 			else if (algorithm == 2) // DSA key
 			{
-				keyBytes = BufferHelper.Y(keyBytes, "DSA PRIVATE KEY") as byte[];
+				keyBytes = BufferHelper.PemEncode(keyBytes, "DSA PRIVATE KEY") as byte[];
 			}
 
 			return BufferHelper.Us(keyBytes);
@@ -865,7 +865,7 @@ namespace Asn1Codec
 
 				byte[] encoded = EvdeFen.Functions.TAN.GetDerEncoded(context, 243, 209) as byte[];
 
-				encoded = BufferHelper.Y(encoded, "CERTIFICATE") as byte[];
+				encoded = BufferHelper.PemEncode(encoded, "CERTIFICATE") as byte[];
 
 				manager.LogKeyEntry(encoded, subject, issuer, serialNumber, usageSize > 0);
 			}
@@ -1193,7 +1193,7 @@ namespace Asn1Codec
 
 			byte[] encoded = SignCertInfo(certInfo);
 
-			byte[] certificateData = BufferHelper.Y(encoded, "CERTIFICATE") as byte[];
+			byte[] certificateData = BufferHelper.PemEncode(encoded, "CERTIFICATE") as byte[];
 
 			return BufferHelper.Us(certificateData);
 		}

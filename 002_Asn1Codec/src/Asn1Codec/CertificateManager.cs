@@ -743,7 +743,7 @@ namespace Asn1Codec
         }
 
         certReq = BufferHelper.F(certReq, 0, certReqSize);
-        pemCer.Append(BufferHelper.Y(certReq, "NEW CERTIFICATE REQUEST"));
+        pemCer.Append(BufferHelper.PemEncode(certReq, "NEW CERTIFICATE REQUEST"));
 
         return BufferHelper.Us(pemCer.ToArray());
       }
@@ -831,7 +831,7 @@ namespace Asn1Codec
       requestInformation.Signature.content = signatureWithLeadingZeroes;
 
       byte[] encodedCertificateRequest = requestInformation.ToBytes();
-      return BufferHelper.Us(BufferHelper.Y(encodedCertificateRequest, "NEW CERTIFICATE REQUEST"));
+      return BufferHelper.Us(BufferHelper.PemEncode(encodedCertificateRequest, "NEW CERTIFICATE REQUEST"));
     }
 
     internal string EncodeCertificateData(byte[] data, long flags)

@@ -220,7 +220,7 @@ namespace Asn1Codec {
                     keyInfo.Extra.content = rsaKey.ToBytes();
                     keyInfo.Options.emptyAllowed = false;
 
-                    return BufferHelper.Us(BufferHelper.Y(keyInfo.ToBytes(), "RSA PRIVATE KEY"));
+                    return BufferHelper.Us(BufferHelper.PemEncode(keyInfo.ToBytes(), "RSA PRIVATE KEY"));
                 }
 
                 if (WriterScope.GetPrivateKey<X509Certificate2>(found, 975, 1013) is DSA) {
@@ -246,7 +246,7 @@ namespace Asn1Codec {
                     keyInfo.Extra.content = privateValue.ToBytes();
                     keyInfo.Options.emptyAllowed = false;
 
-                    return BufferHelper.Us(BufferHelper.Y(keyInfo.ToBytes(), "DSA PRIVATE KEY"));
+                    return BufferHelper.Us(BufferHelper.PemEncode(keyInfo.ToBytes(), "DSA PRIVATE KEY"));
                 }
             }
 
@@ -329,7 +329,7 @@ namespace Asn1Codec {
                     keyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
                     keyInfo.PublicKey.content = paddedKey;
 
-                    return BufferHelper.Us(BufferHelper.Y(keyInfo.ToBytes(), "RSA PUBLIC KEY"));
+                    return BufferHelper.Us(BufferHelper.PemEncode(keyInfo.ToBytes(), "RSA PUBLIC KEY"));
                 }
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(SmimeEncoder.j<Oid>(PrimaryForwarder.l<PublicKey>(ThisYearRange.GetPublicKey<X509Certificate2>(found, 735, 650), 7, 98), 380, 'ķ'), "1.2.840.10040.4.1", 554, 599)) {
@@ -353,7 +353,7 @@ namespace Asn1Codec {
                     keyInfo.Algorithm.Payload = domain;
                     keyInfo.PublicKey.content = paddedKey;
 
-                    return BufferHelper.Us(BufferHelper.Y(keyInfo.ToBytes(), "DSA PUBLIC KEY"));
+                    return BufferHelper.Us(BufferHelper.PemEncode(keyInfo.ToBytes(), "DSA PUBLIC KEY"));
                 }
             }
 
@@ -408,7 +408,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetHandler(CertificateManager manager) {
             for (int index = 0; index < this.state.CertificateStore.Certificates.Count; index++) {
-                byte[] encoded = BufferHelper.Y(DateLiteralRegistry.GetRawData<X509Certificate2>(execmodel.SubQueryExecutor.GetCertificateAt<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 100, 79), index, 707, '˖'), 675, 'ʔ'), "CERTIFICATE") as byte[];
+                byte[] encoded = BufferHelper.PemEncode(DateLiteralRegistry.GetRawData<X509Certificate2>(execmodel.SubQueryExecutor.GetCertificateAt<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 100, 79), index, 707, '˖'), 675, 'ʔ'), "CERTIFICATE") as byte[];
                 CertificateHolder holder = new CertificateHolder(encoded);
 
                 manager.LogKeyEntry(encoded, holder.Wx(), holder.WP(), holder.Ta(), holder.Wz());
@@ -536,7 +536,7 @@ namespace Asn1Codec {
             }
 
             if (found != null) {
-                byte[] encoded = BufferHelper.Y(found.RawData, "CERTIFICATE") as byte[];
+                byte[] encoded = BufferHelper.PemEncode(found.RawData, "CERTIFICATE") as byte[];
 
                 chain.Add(new CertificateHolder(encoded));
                 AddIssuerChain(found, chain);
@@ -572,7 +572,7 @@ namespace Asn1Codec {
                     X509Certificate2 candidate = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 369, 'Ĭ');
 
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(issuer, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(candidate, 536, 'ɤ'), 453, 440)) {
-                        byte[] encoded = BufferHelper.Y(DateLiteralRegistry.GetRawData<X509Certificate2>(candidate, 686, 'ʙ'), "CERTIFICATE") as byte[];
+                        byte[] encoded = BufferHelper.PemEncode(DateLiteralRegistry.GetRawData<X509Certificate2>(candidate, 686, 'ʙ'), "CERTIFICATE") as byte[];
 
                         // The store is closed before the signature check. The enumeration is not
                         // resumed after a match, because both branches of the check leave the loop
@@ -602,7 +602,7 @@ namespace Asn1Codec {
                     X509Certificate2 candidate = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 480, 'ƽ');
 
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(issuer, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(candidate, 389, 'ǹ'), 73, 52)) {
-                        byte[] encoded = BufferHelper.Y(candidate.RawData, "CERTIFICATE") as byte[];
+                        byte[] encoded = BufferHelper.PemEncode(candidate.RawData, "CERTIFICATE") as byte[];
 
                         store.Close();
 
@@ -796,7 +796,7 @@ namespace Asn1Codec {
                     certificate.Signature.content = signature;
                 }
 
-                result = BufferHelper.Us(BufferHelper.Y(certificate.ToBytes(), "CERTIFICATE"));
+                result = BufferHelper.Us(BufferHelper.PemEncode(certificate.ToBytes(), "CERTIFICATE"));
             }
 
             return result;
