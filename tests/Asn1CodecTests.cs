@@ -731,6 +731,28 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DsaComponentSignsAndVerifies()
+    {
+      var signer = new Asn1Codec.CertificateStoreWrapper();
+      signer.GenerateKeyPair();
+      byte[] data = System.Text.Encoding.ASCII.GetBytes("signed text");
+      signer.SetDataBuffer(data);
+      signer.Sign();
+      byte[] signature = signer.GetSignature();
+      // The signature is r and s (20 bytes each) over the SHA-256 hash cut to q's length, as the framework's DSA checks it.
+      var check = new System.Security.Cryptography.DSACryptoServiceProvider();
+      check.ImportParameters(new System.Security.Cryptography.DSAParameters { P = signer.GetKeyP(), Q = signer.GetKeyQ(), G = signer.GetKeyG(), Y = signer.GetKeyY() });
+      Assert.True(check.VerifySignature(System.Security.Cryptography.SHA256.Create().ComputeHash(data).Take(20).ToArray(), signature));
+      var verifier = new Asn1Codec.CertificateStoreWrapper();
+      verifier.SetSignerKey(signer.GetKeyP(), signer.GetKeyQ(), signer.GetKeyG(), signer.GetKeyY());
+      verifier.SetSignature(signature);
+      verifier.SetDataBuffer(data);
+      Assert.True(verifier.Verify());
+      verifier.SetDataBuffer(System.Text.Encoding.ASCII.GetBytes("other text"));
+      Assert.False(verifier.Verify());
+    }
+
+    [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
       // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.

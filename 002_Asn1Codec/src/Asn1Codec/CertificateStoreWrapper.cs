@@ -284,7 +284,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetCertificate().SetEncoded(BufferHelper.Decode(value));
+                state.Parser.GetCertificate().SetEncoded(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -324,7 +324,7 @@ namespace Asn1Codec
 
         public string GetCertificateFingerprintSHA1()
         {
-            object value = state.Parser.GetCertificate().GetFingerprintSHA1();
+            object value = state.Parser.GetCertificate().GetFingerprintSha1();
             return (string) value;
         }
 
@@ -336,7 +336,7 @@ namespace Asn1Codec
 
         public bool IsCertificatePrivateKeyAvailable()
         {
-            bool value = state.Parser.GetCertificate().IsPrivateKeyAvailable();
+            bool value = state.Parser.GetCertificate().HasPrivateKey();
             return value;
         }
 
@@ -422,7 +422,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetCertificate().SetStore(BufferHelper.Decode(value));
+                state.Parser.GetCertificate().SetStore(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -620,19 +620,19 @@ namespace Asn1Codec
 
         public string GetCertificateThumbprintMD5()
         {
-            object value = state.Parser.GetCertificate().GetThumbprintMD5();
+            object value = state.Parser.GetCertificate().GetThumbprintMd5();
             return (string) value;
         }
 
         public string GetCertificateThumbprintSHA1()
         {
-            object value = state.Parser.GetCertificate().GetThumbprintSHA1();
+            object value = state.Parser.GetCertificate().GetThumbprintSha1();
             return (string) value;
         }
 
         public string GetCertificateThumbprintSHA256()
         {
-            object value = state.Parser.GetCertificate().GetThumbprintSHA256();
+            object value = state.Parser.GetCertificate().GetThumbprintSha256();
             return (string) value;
         }
 
@@ -990,7 +990,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetKey().SetG(BufferHelper.Decode(value));
+                state.Parser.GetKey().SetG(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1032,7 +1032,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetKey().SetP(BufferHelper.Decode(value));
+                state.Parser.GetKey().SetP(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1110,7 +1110,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetKey().SetQ(BufferHelper.Decode(value));
+                state.Parser.GetKey().SetQ(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1152,7 +1152,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetKey().SetX(BufferHelper.Decode(value));
+                state.Parser.GetKey().SetX(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1194,7 +1194,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetKey().SetY(BufferHelper.Decode(value));
+                state.Parser.GetKey().SetY(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1422,7 +1422,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetSyncRoot().SetEncoded(BufferHelper.Decode(value));
+                state.Parser.GetSyncRoot().SetEncoded(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1462,7 +1462,7 @@ namespace Asn1Codec
 
         public string GetSignerCertificateFingerprintSHA1()
         {
-            object value = state.Parser.GetSyncRoot().GetFingerprintSHA1();
+            object value = state.Parser.GetSyncRoot().GetFingerprintSha1();
             return ((string) value);
         }
 
@@ -1474,7 +1474,7 @@ namespace Asn1Codec
 
         public bool IsSignerCertificatePrivateKeyAvailable()
         {
-            bool value = state.Parser.GetSyncRoot().IsPrivateKeyAvailable();
+            bool value = state.Parser.GetSyncRoot().HasPrivateKey();
             return value;
         }
 
@@ -1560,7 +1560,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.GetSyncRoot().SetStore(BufferHelper.Decode(value));
+                state.Parser.GetSyncRoot().SetStore(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1758,19 +1758,19 @@ namespace Asn1Codec
 
         public string GetSignerCertificateThumbprintMD5()
         {
-            object value = state.Parser.GetSyncRoot().GetThumbprintMD5();
+            object value = state.Parser.GetSyncRoot().GetThumbprintMd5();
             return ((string) value);
         }
 
         public string GetSignerCertificateThumbprintSHA1()
         {
-            object value = state.Parser.GetSyncRoot().GetThumbprintSHA1();
+            object value = state.Parser.GetSyncRoot().GetThumbprintSha1();
             return ((string) value);
         }
 
         public string GetSignerCertificateThumbprintSHA256()
         {
-            object value = state.Parser.GetSyncRoot().GetThumbprintSHA256();
+            object value = state.Parser.GetSyncRoot().GetThumbprintSha256();
             return ((string) value);
         }
 
@@ -1898,7 +1898,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.IsSecurityBypassed().SetG(BufferHelper.Decode(value));
+                state.Parser.IsSecurityBypassed().SetG(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -1940,7 +1940,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.IsSecurityBypassed().SetP(BufferHelper.Decode(value));
+                state.Parser.IsSecurityBypassed().SetP(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -2018,7 +2018,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.IsSecurityBypassed().SetQ(BufferHelper.Decode(value));
+                state.Parser.IsSecurityBypassed().SetQ(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -2060,7 +2060,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.IsSecurityBypassed().SetX(BufferHelper.Decode(value));
+                state.Parser.IsSecurityBypassed().SetX(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {
@@ -2102,7 +2102,7 @@ namespace Asn1Codec
         {
             try
             {
-                state.Parser.IsSecurityBypassed().SetY(BufferHelper.Decode(value));
+                state.Parser.IsSecurityBypassed().SetY(BufferHelper.Ux(value));
             }
             catch (OpmlException ex)
             {

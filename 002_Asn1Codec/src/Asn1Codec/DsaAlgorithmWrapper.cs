@@ -74,7 +74,7 @@ namespace Asn1Codec
             }
             else
             {
-                ((ManagedDsa) this.keyHolder.algorithm).ResetKeyState();
+                ((ManagedDsa2) this.keyHolder.algorithm).ResetState();
             }
         }
 
@@ -86,7 +86,7 @@ namespace Asn1Codec
             }
             else
             {
-                ((ManagedDsa) this.keyHolder.algorithm).ImportParameters(csp);
+                ((ManagedDsa2) this.keyHolder.algorithm).ImportParameters(csp);
             }
         }
 
@@ -102,7 +102,7 @@ namespace Asn1Codec
             {
                 return MelmeTro.help.odata.pg_RSBbreak_rst.ExportDsaParameters<DSA>((DSACryptoServiceProvider) this.keyHolder.algorithm, includePrivate, 846, 873);
             }
-            return ((ManagedDsa) this.keyHolder.algorithm).ExportKeyParameters(includePrivate, forExport);
+            return ((ManagedDsa2) this.keyHolder.algorithm).ExportParametersOrGenerate(includePrivate, forExport);
         }
 
         public byte[] CreateSignature(byte[] data, string hashStr, int format)
@@ -111,8 +111,8 @@ namespace Asn1Codec
             {
                 return DsaSigner.s<string, DSACryptoServiceProvider>((DSACryptoServiceProvider) this.keyHolder.algorithm, data, hashStr, 141, 'õ');
             }
-            ((ManagedDsa) this.keyHolder.algorithm).SetSignatureFormat(format);
-            return ((ManagedDsa) this.keyHolder.algorithm).SignHashWithAlgorithm(data, hashStr);
+            ((ManagedDsa2) this.keyHolder.algorithm).SetSignatureFormat(format);
+            return ((ManagedDsa2) this.keyHolder.algorithm).SignHashWithAlgorithm(data, hashStr);
         }
 
         public bool VerifySignatureData(byte[] hashValue, string hashStr, byte[] signature)
@@ -121,7 +121,7 @@ namespace Asn1Codec
             {
                 return execmodel.UnionStatement.V<DSACryptoServiceProvider, string>((DSACryptoServiceProvider) this.keyHolder.algorithm, hashValue, hashStr, signature, 378, 281);
             }
-            return ((ManagedDsa) this.keyHolder.algorithm).VerifyHashWithAlgorithm(hashValue, hashStr, signature);
+            return ((ManagedDsa2) this.keyHolder.algorithm).VerifyHashWithAlgorithm(hashValue, hashStr, signature);
         }
     }
 }

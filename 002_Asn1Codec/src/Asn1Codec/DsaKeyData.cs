@@ -451,7 +451,7 @@ namespace Asn1Codec
 
 		public static void StoreParameters(System.Security.Cryptography.DSAParameters dsaParameters , ByteBuffer3 xbt)
 		{
-			xbt.l((byte[]) CertificateKeyExtractor.hD(dsaParameters ));
+			xbt.l(CertificateKeyExtractor.hD(dsaParameters));
 		}
 		public static System.Security.Cryptography.DSAParameters DecodeParameters(string key)
 		{

@@ -652,7 +652,7 @@ namespace Asn1Codec
         {
             if (this.listener != null)
             {
-                this.listener.qO(code, message);
+                this.listener.OnError(code, message);
             }
         }
 
@@ -660,7 +660,7 @@ namespace Asn1Codec
         {
             if (this.listener != null)
             {
-                this.listener.qR(bytesProcessed, percentDone);
+                this.listener.OnProgress(bytesProcessed, percentDone);
             }
         }
 

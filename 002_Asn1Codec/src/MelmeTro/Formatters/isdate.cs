@@ -11,7 +11,7 @@ namespace MelmeTro.Formatters{
  * -------------------------------------------------------------------
  */
 
-public class isdate : function, MIRORELFormatter
+public partial class isdate : function, MIRORELFormatter
 {
 	public String Info()
 	{
