@@ -752,6 +752,28 @@ namespace MelmeTro.Tests
       Assert.False(verifier.Verify());
     }
 
+    private sealed class StoreEvents : Asn1Codec.CipherEventSource
+    {
+      internal string Listed = "";
+      public void OnItemChangedWithIndex(byte[] buffer, string subject, string issuer, string status, int code, int index) { }
+      public void OnItemChanged(byte[] buffer, string subject, string issuer, string status, bool trusted) { Listed += subject + "/" + trusted + ";"; }
+      public void OnCodeChanged(int code, string message) { }
+      public void OnNamedChanged(string name, int code, string message, int level) { }
+      public void OnNameChanged(string name) { }
+    }
+
+    [Fact]
+    public void CertificateComponentReportsTheStoreCertificatesToItsListener()
+    {
+      var events = new StoreEvents();
+      var component = new Asn1Codec.CertificateStore2(events);
+      component.SetKeyType(3);
+      component.WriteStored(Convert.FromBase64String(TestPfx));
+      component.WriteNamed("pw");
+      component.ReadQuaternary();
+      Assert.Equal("CN=asn test/True;", events.Listed);
+    }
+
     [Fact]
     public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
     {
