@@ -112,7 +112,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "dsa")
         {
-            return new ManagedDsa();
+            return new ManagedDsa2();
         }
 
         if (key == "elgamal")
