@@ -288,7 +288,7 @@ namespace MelmeTro.Tests
       File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
       File.WriteAllText(Path.Combine(dir, "b.log"), "b");
       string panel = "<m:MIRORELTemplatePanel id=\"panel\" runat=\"server\" Feed=\"fileListDir\" ReadRequestParams=\"true\" InputArgs=\"{0}\">" +
-        "<ItemTemplate>[<%# ((MelmeTro.MIRORELDataItem)Container).DataItem.GetAttr(\"file:name\") %>]</ItemTemplate><EmptyTemplate>none</EmptyTemplate></m:MIRORELTemplatePanel>";
+        "<ItemTemplate>[<%# ((MelmeTro.MIRORELDataItem)Container)[\"file:name\"] %>]</ItemTemplate><EmptyTemplate>none</EmptyTemplate></m:MIRORELTemplatePanel>";
       string page = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n" +
         "<script runat=\"server\">void Page_Load(object sender, System.EventArgs e) { panel.DataBind(); }</script>\n";
       try
