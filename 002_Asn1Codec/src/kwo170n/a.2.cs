@@ -7,7 +7,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class q
 		{
-			internal FFR T;
+			internal Asn1Codec.PublicKeyPacket T;
 
 			internal Rdj amt;
 
@@ -19,7 +19,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class W
 		{
-			internal RZg t;
+			internal Asn1Codec.RandomGenerator2 t;
 
 			internal FTM v;
 		}
