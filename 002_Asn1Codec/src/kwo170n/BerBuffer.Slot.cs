@@ -9,7 +9,7 @@ namespace kwo170n
         {
             internal EgF First;
             internal EvdeFen.Sql.SqlParser Second;
-            internal EvdeFen.Sql.IResultSet Third;
+            internal nLC Third;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace kwo170n
 		{
 			internal EaE Q;
 
-			internal RaH f;
+			internal Asn1Codec.XmppConnection f;
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace kwo170n
         {
             internal ERv<ERT> C;
 
-            internal ERv<EFL> x;
+            internal ERv<EvdeFen.Sql.SqlJoin> x;
 
             internal r() : base()
             {

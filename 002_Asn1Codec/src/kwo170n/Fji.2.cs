@@ -33,7 +33,7 @@ namespace kwo170n
             
             internal System.Int32 O;
             
-            internal Riw L;
+            internal Asn1Codec.TextBuilder2 L;
             
             internal System.Boolean n;
             
@@ -45,7 +45,7 @@ namespace kwo170n
             
             internal System.Boolean B;
             
-            internal System.Collections.Generic.Stack<Rad> u;
+            internal System.Collections.Generic.Stack<Asn1Codec.XmlName> u;
         }
     }
 }

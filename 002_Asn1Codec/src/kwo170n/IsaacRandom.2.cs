@@ -7,7 +7,7 @@ namespace kwo170n
         /// </summary>
         internal sealed class ComponentPair
         {
-            internal RYi First;
+            internal Asn1Codec.WhoisQuery First;
             internal FBT Second;
 
             internal ComponentPair()

@@ -21,7 +21,7 @@ namespace kwo170n {
 
 			internal System.Collections.Hashtable Ordinals;
 
-			internal kwo170n.nuT Owner;
+			internal Asn1Codec.CacheDataAccess Owner;
 
 			internal ReaderState()
 			{
