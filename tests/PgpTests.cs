@@ -115,5 +115,84 @@ namespace MelmeTro.Tests
       Gpg(home, "--import", manager.Lookup(""));
       Assert.StartsWith("pub:r:", Gpg(home, "--list-keys --with-colons").Split('\n')[1]);
     });
+
+    private sealed class Events : IPgpEventSink
+    {
+      public string Verified = "";
+      public void OnItemNotified(int id, string data) { }
+      public void OnFilesExtracting(string name, string type, string[] files) { }
+      public void OnPasswordRequired(string name, string type) { }
+      public void OnArchiveSaving(string name, string property, string path) { }
+      public void OnErrorReported(string keyId, int result) { Verified += keyId + ":" + result + " "; }
+      public void OnEntryCompleted(string name) { }
+      public void OnBytesProcessed(long bytes, int index, int count, bool[] flags) { }
+    }
+
+    private static PgpProcessor Processor(Events events, string dir, bool armor)
+    {
+      var pgp = new PgpProcessor(events, new object());
+      var key = new PgpKey2(dir, "*");
+      pgp.GetEncryptionKeys().Add(key);
+      pgp.GetSigningKeys().Add(key);
+      pgp.GetKeyStore().Add(key);
+      pgp.SetBinaryOutput(armor);
+      return pgp;
+    }
+
+    /// <summary>
+    /// The processor signs, compresses and encrypts a message to gpg's key, armored; gpg decrypts it and finds the
+    /// signature good, its one-pass header naming the key's algorithm (RSA).
+    /// </summary>
+    [Fact]
+    public void SignedAndEncryptedMessageOpensInGpg() => WithKeys((dir, fpr, home) =>
+    {
+      var pgp = Processor(new Events(), dir, true);
+      pgp.SetInputMessage(System.Text.Encoding.UTF8.GetBytes("hello gpg"));
+      pgp.EncodeCompressed();
+      string sent = System.Text.Encoding.ASCII.GetString(pgp.GetOutputMessage());
+      Assert.StartsWith("-----BEGIN PGP MESSAGE-----", sent);
+      string file = Path.Combine(dir, "m.txt");
+      Assert.Contains("[GNUPG:] GOODSIG " + fpr.Substring(24).ToUpperInvariant(), Gpg(home, "--status-fd 1 --output " + file + " --decrypt", sent));
+      Assert.Equal("hello gpg", File.ReadAllText(file));
+      Assert.Contains("compress", Gpg(home, "--list-packets", sent));
+      Assert.Contains("pubkey 1,", Gpg(home, "--list-packets", sent));
+    });
+
+    /// <summary>
+    /// A message gpg signs and encrypts, armored, is decrypted by the processor, which reports the signature good.
+    /// </summary>
+    [Fact]
+    public void GpgSignedAndEncryptedMessageOpens() => WithKeys((dir, fpr, home) =>
+    {
+      string sent = Gpg(home, "--armor --sign --encrypt --recipient alice@example.test", "hello code");
+      var events = new Events();
+      var pgp = Processor(events, dir, false);
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(sent));
+      pgp.DecodeVerify();
+      Assert.Equal("hello code", System.Text.Encoding.UTF8.GetString(pgp.GetOutputMessage()));
+      Assert.Equal(fpr.Substring(32) + ":0 ", events.Verified);
+    });
+
+    /// <summary>
+    /// A clear-signed text the processor makes verifies in gpg and in the processor; changed, it fails there.
+    /// </summary>
+    [Fact]
+    public void ClearSignedTextVerifies() => WithKeys((dir, fpr, home) =>
+    {
+      var pgp = Processor(new Events(), dir, true);
+      pgp.SetClearSigned(true);
+      pgp.SetInputMessage(System.Text.Encoding.UTF8.GetBytes("pay 10\r\n"));
+      pgp.EncodeSigned();
+      string signedText = System.Text.Encoding.ASCII.GetString(pgp.GetOutputMessage());
+      Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --verify", signedText));
+      var events = new Events();
+      pgp = Processor(events, dir, false);
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(signedText));
+      pgp.VerifyDetached();
+      Assert.Equal(fpr.Substring(32) + ":0 ", events.Verified);
+      Assert.Equal("pay 10\r\n", System.Text.Encoding.UTF8.GetString(pgp.GetOutputMessage()));
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(signedText.Replace("pay 10", "pay 99")));
+      Assert.Equal(119, Assert.Throws<OpmlException>(() => pgp.VerifyDetached()).GetCode());
+    });
   }
 }

@@ -231,7 +231,7 @@ namespace Asn1Codec
 				throw new OpmlException(128, CryptoHelper4.UR(128));
 			ByteBuffer3 keyId = new ByteBuffer3();
 			x.SetHashAlgorithm((Int32)hashAlgorithm);
-			x.ReadOctets((Int32)signer.GetAlgorithm());
+			x.ReadOctets((Int32)((PublicKeyPacket)signer).GetAlgorithm());
 			x.SetSignatureType(0);
 			signer.WriteKeyId(keyId);
 			x.SetKeyId(keyId.r(), keyId.Q());

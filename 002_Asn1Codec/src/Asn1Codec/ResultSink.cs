@@ -2,7 +2,7 @@ using Asn1Codec;
 
 namespace Asn1Codec
 {
-	internal sealed class ResultSink : TarArchive
+	internal sealed class ResultSink : ZipArchiveWriter
 	{
 		internal ByteBuffer3 Target;
 

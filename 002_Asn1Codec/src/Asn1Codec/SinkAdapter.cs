@@ -66,6 +66,10 @@ namespace Asn1Codec
         public void Finish()
         {
             Write(null, 0, 0);
+            if (target != null)
+            {
+                target.Flush();
+            }
         }
 
         public void Flush()

@@ -235,6 +235,8 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
     /// Loading a memory archive clears ArchivePath, and SetArchivePath in turn clears the memory
     /// archive, so only one source is active at a time.
     /// </summary>
+    public void LoadFromBytes(byte[] data) { SetMemoryArchive(data); }
+
     public void SetMemoryArchive(byte[] in_memory_archive)
     {
         if (base.IsWindowsPlatform())
