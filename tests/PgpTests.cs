@@ -194,5 +194,33 @@ namespace MelmeTro.Tests
       pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(signedText.Replace("pay 10", "pay 99")));
       Assert.Equal(119, Assert.Throws<OpmlException>(() => pgp.VerifyDetached()).GetCode());
     });
+
+    /// <summary>
+    /// 003's PGP mail message signs and encrypts its body, with its comment in the armor; gpg opens it and finds the
+    /// signature good, and PgpMessageUtil, as the mail reader calls it, decrypts the body and reads the comment back.
+    /// </summary>
+    [Fact]
+    public void PgpMailBodySignedAndEncrypted() => WithKeys((dir, fpr, home) =>
+    {
+      var key = new PgpKey2(dir, "*");
+      var mail = new PgpEncoder(null, new object());
+      mail.SetTls12SignatureAlgorithms("meet at noon");
+      mail.QueryProperty("Comment=from the test");
+      mail.GetCompressionLevel().Add(key);
+      mail.IsConnected().Add(key);
+      mail.GetQuoteChar();
+      string body = mail.IsRunningOnMono();
+      Assert.Contains("Comment: from the test", body);
+      Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --output " + Path.Combine(dir, "m.txt") + " --decrypt", body));
+      Assert.Equal("meet at noon", File.ReadAllText(Path.Combine(dir, "m.txt")));
+
+      var received = new MimeMultipartWriter(null, new object());
+      received.GetPartsList().Add(new MimePart(System.Text.Encoding.ASCII.GetBytes("Received text\r\n" + body)));
+      var reader = Processor(new Events(), dir, false);
+      ByteBuffer3 comment = new ByteBuffer3(), text = new ByteBuffer3();
+      PgpMessageUtil.BuildMimeMessage(received, reader, false, "", comment, text);
+      Assert.Equal("meet at noon", text.GetText());
+      Assert.Equal("from the test", comment.GetText());
+    });
   }
 }

@@ -3,12 +3,13 @@ namespace Asn1Codec {
     using System;
     using System.IO;
 
-    internal sealed class PgpEncoder : MailMessage, IDocumentWriter {
+    internal sealed class PgpEncoder : MailMessage, IPgpEventSink {
+        private ByteBuffer3 eventSink;
         private PgpProcessor processor;
         private OperationDispatcher.Completion completion;
         public PgpEncoder(object owner, object context) : base(owner, context) {
             completion = new OperationDispatcher.Completion();
-            eventSink = new ByteBuffer2();
+            eventSink = new ByteBuffer3();
             bool notEmitter;
             object none = null;
             completion.Outcome = none as IRowEmitter;
@@ -23,14 +24,14 @@ namespace Asn1Codec {
             bool processAttachments = false;
             this.IsOpen = processAttachments;
             completion.IsDone = true;
-            eventSink.K();
+            eventSink.l();
         }
         public string GetCompressionId() {
-            object value = processor.GetCompressionMethod();
+            object value = processor.GetSyncRoot();
             return (string) value;
         }
         public void SetRecipient(string value) {
-            processor.SetCompressionMethod(value);
+            processor.ParseNumber(value);
         }
         public string GetConnectionTimeout() {
             object value = processor.GetSymmetricAlgorithm();
@@ -40,14 +41,14 @@ namespace Asn1Codec {
             processor.SetSymmetricAlgorithm(value);
         }
         public string IsIndenting() {
-            object value = processor.GetSigningHashAlgorithm();
+            object value = processor.GetHashAlgorithm();
             return (string) value;
         }
         public void QueueMessage(string value) {
-            processor.SetSigningHashAlgorithm(value);
+            processor.SetHashAlgorithm(value);
         }
         public EntryList IsConnected() {
-            object value = processor.GetSignaturePackets();
+            object value = processor.GetSigningKeys();
             return (EntryList) value;
         }
         public EntryList GetCompressionLevel() {
@@ -64,35 +65,35 @@ namespace Asn1Codec {
             this.Execute(2);
         }
         protected internal override string ApplyConfigProperty(IConfigReader setting) {
-            bool notMatched = !setting.X("processAttachments");
+            bool notMatched = !setting.r("processAttachments");
             if (!notMatched) {
-                notMatched = !setting.t();
+                notMatched = !setting.i();
                 if (!notMatched) {
                     return "" + this.IsOpen;
                 }
-                this.IsOpen = setting.u();
+                this.IsOpen = setting.a();
             } else {
-                notMatched = !setting.X("Comment");
+                notMatched = !setting.r("Comment");
                 if (!notMatched) {
-                    notMatched = !setting.t();
+                    notMatched = !setting.i();
                     if (!notMatched) {
-                        return "" + eventSink.Q();
+                        return eventSink.o();
                     }
-                    eventSink.i(setting.W());
+                    eventSink.x(setting.K());
                 } else {
-                    notMatched = !setting.X("ClearSignature");
+                    notMatched = !setting.r("ClearSignature");
                     if (!notMatched) {
-                        notMatched = !setting.t();
+                        notMatched = !setting.i();
                         if (!notMatched) {
                             return "" + completion.IsDone;
                         }
                         PgpEncoder self = this;
-                        bool clearSignature = setting.u();
+                        bool clearSignature = setting.a();
                         self.completion.IsDone = clearSignature;
                     } else {
-                        notMatched = !setting.X("CompressionLevel") && !setting.X("") && !setting.X("LogLevel") && !setting.X("VersionHeader") && !setting.X("AutoSelectDSASignatureHashAlgorithm") && !setting.X("EnsureValidDSASignatureHashAlgorithm");
+                        notMatched = !setting.r("CompressionLevel") && !setting.r("") && !setting.r("LogLevel") && !setting.r("VersionHeader") && !setting.r("AutoSelectDSASignatureHashAlgorithm") && !setting.r("EnsureValidDSASignatureHashAlgorithm");
                         if (!notMatched) {
-                            return processor.ReadConfig(setting);
+                            return processor.ReadSetting(setting);
                         }
                         return base.ApplyConfigProperty(setting);
                     }
@@ -105,71 +106,71 @@ namespace Asn1Codec {
             return enabled;
         }
         private void ProcessMessage(int mode) {
-            object buffer = new ByteBuffer2();
-            ((ByteBuffer2) buffer).u(((SessionBase) this).M.i(this.IsRunningOnMono()));
+            object buffer = new ByteBuffer3();
+            ((ByteBuffer3) buffer).F(Settings.h(this.IsRunningOnMono()));
             processor.SetInputStream(null);
-            processor.SetPublicKeyringPath((string) null);
-            processor.SetInputMessage(((ByteBuffer2) buffer).j());
-            PgpMessageUtil.WriteSignedOutput(processor, mode, completion.IsDone, buffer as ByteBuffer2);
-            this.SetTls12SignatureAlgorithms((buffer as ByteBuffer2).Q());
+            processor.SetTempFile((string) null);
+            processor.SetInputMessage(((ByteBuffer3) buffer).r());
+            PgpMessageUtil.WriteSignedOutput(processor, mode, completion.IsDone, buffer as ByteBuffer3);
+            this.SetTls12SignatureAlgorithms((buffer as ByteBuffer3).o());
         }
         private void ProcessAttachments(int mode) {
             this.ProcessMessage(mode);
-            processor.SetArmored(false);
+            processor.SetBinaryOutput(false);
             bool test = !(mode == 1);
             if (!test) {
-                processor.SetDetached(true);
+                processor.SetClearSigned(true);
             } else {
-                processor.SetDetached(false);
+                processor.SetClearSigned(false);
             }
-            int count = base.GetConnectionTimeout();
+            int count = base.GetThreadCulture();
             bool fromStream = false;
             long length = 0;
             for (int index = 0; index < count; index++) {
-                test = GetAttachment(index).GetTag().Length <= 0;
+                test = GetAttachment(index).GetDisposition().Length <= 0;
                 if (!test) {
                     fromStream = false;
-                    processor.SetPublicKeyringPath(GetAttachment(index).GetTag());
+                    processor.SetTempFile(GetAttachment(index).GetDisposition());
                     processor.SetInputStream(null);
                 } else {
                     fromStream = true;
                     try {
-                        length = GetAttachment(index).GetTarget().GetLength();
+                        length = GetAttachment(index).GetBody2().GetLength();
                     } catch (IOException error) {
                         Object cause = error;
                         throw new OpmlException(cause as IOException);
                     }
-                    ((SessionBase) processor).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
-                    processor.SetInputStream(GetAttachment(index).GetTarget());
-                    processor.SetPublicKeyringPath((string) null);
+                    processor.QueryProperty("CloseInputStreamAfterProcess=false");
+                    processor.SetInputStream(GetAttachment(index).GetBody2());
+                    processor.SetTempFile((string) null);
                 }
-                processor.SetInputMessage(SessionBase.v);
-                processor.SetSigningAlgorithm(null);
+                processor.SetInputMessage(SessionBase.EmptyBytes);
+                processor.SetOutputFile(null);
                 test = mode != 1 && mode != 2;
                 if (!test) {
                     test = !(mode == 1);
                     if (!test) {
-                        processor.StartEncrypt();
+                        processor.Encode();
                     } else {
-                        processor.StartClearSign();
+                        processor.EncodeCompressed();
                     }
-                    object fileName = GetAttachment(index).i();
-                    GetAttachment(index).SetTarget(new ByteStream2(processor.GetOutputMessage()));
-                    GetAttachment(index).S(((string) fileName) + ".pgp");
-                    test = !(GetAttachment(index).u() == (string) fileName);
+                    object fileName = GetAttachment(index).GetFileName();
+                    GetAttachment(index).AttachBody(new ByteStream2(processor.GetOutputMessage()));
+                    GetAttachment(index).SetFileName(((string) fileName) + ".pgp");
+                    test = !(GetAttachment(index).GetName() == (string) fileName);
                     if (!test) {
                         GetAttachment(index).SetName(((string) fileName) + ".pgp");
                     }
                 } else {
                     test = !(mode == 0);
                     if (!test) {
-                        processor.SetUseMemoryMode(true);
-                        processor.StartSign();
-                        base.GetLevel().Add(new AttachmentRecord(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(processor.GetOutputMessage())));
+                        processor.BooleanToDigit(true);
+                        processor.EncodeSigned();
+                        base.IsMasterThreadEnabled().Add(new AttachmentRecord(((string) GetAttachment(index).GetFileName()) + ".sig", new ByteStream2(processor.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {
-                                GetAttachment(index).GetTarget().Seek(-length);
+                                GetAttachment(index).GetBody2().Seek(-length);
                             } catch (IOException error) {
                                 Object cause = error;
                                 throw new OpmlException(cause as IOException);
@@ -180,8 +181,8 @@ namespace Asn1Codec {
             }
         }
         private void Execute(int mode) {
-            processor.SetArmored(true);
-            PgpMessageUtil.AddHeaders(processor, eventSink.Q(), this.GetEncoding());
+            processor.SetBinaryOutput(true);
+            PgpMessageUtil.AddHeaders(processor, eventSink.o(), Settings.S());
             bool notOpen = !this.IsOpen;
             if (!notOpen) {
                 ProcessAttachments(mode);
@@ -189,29 +190,30 @@ namespace Asn1Codec {
                 this.ProcessMessage(mode);
             }
         }
-        public void OnAttribute(string name, string value, string[] values) {
+        void IPgpEventSink.OnItemNotified(int code, string text) { this.OnErrorReported(code, text); }
+        public void OnFilesExtracting(string name, string value, string[] values) {
             bool noEmitter = completion.Outcome == null;
             if (!noEmitter) {
-                completion.Outcome.j(name, value, values);
+                completion.Outcome.OnHeaders(name, value, values);
             }
         }
-        public void OnMessage(string message) {
+        public void OnEntryCompleted(string message) {
             bool noEmitter = completion.Outcome == null;
             if (!noEmitter) {
-                completion.Outcome.r(message);
+                completion.Outcome.OnText(message);
             }
         }
-        public void OnProgress(long bytes, int percent, int total, bool[] cancel) {
+        public void OnBytesProcessed(long bytes, int percent, int total, bool[] cancel) {
             bool noEmitter = completion.Outcome == null;
             if (!noEmitter) {
-                completion.Outcome.L(bytes, percent);
+                completion.Outcome.OnTransfer(bytes, percent);
             }
         }
-        public void OnInfo(string name, string value) {
+        public void OnPasswordRequired(string name, string value) {
         }
-        public void OnWarning(string code, string text, string detail) {
+        public void OnArchiveSaving(string code, string text, string detail) {
         }
-        public void OnCount(string name, int count) {
+        public void OnErrorReported(string name, int count) {
         }
     }
 }

@@ -17,17 +17,17 @@ namespace Asn1Codec
 		/// Attaches a detached signature and checks it against the part whose file name equals this
 		/// name minus its last four characters, for example "a.txt.sig" becomes "a.txt".
 		/// </summary>
-		private static void VerifyAttachmentSignature(MimeMultipartWriter body, PgpProcessor processor, byte[] data, ByteBuffer2 fileName)
+		private static void VerifyAttachmentSignature(MimeMultipartWriter body, PgpProcessor processor, byte[] data, ByteBuffer3 fileName)
 		{
 			bool flag = false;
-			ByteBuffer2 s = new ByteBuffer2();
-			CryptoHelper4.AppendEncoded(data, data.Length, s);
-			processor.AddSignatureFile(s.GetText());
+			ByteBuffer3 s = new ByteBuffer3();
+			CryptoHelper4.hL(data, data.Length, s);
+			processor.SetDetachedSignatureData(s.GetText());
 			s.SetBytes(fileName.GetBytes(), fileName.GetLength());
-			s.Truncate(fileName.GetLength() - 4);
+			s.hF(fileName.GetLength() - 4);
 			for (int i = 0; i < body.GetPartCount(); i++)
 			{
-				if (s.EqualsIgnoreCase(body.GetPart(i).GetFileName()))
+				if (s.J(body.GetPart(i).GetFileName()))
 				{
                     flag = true;
 
@@ -36,9 +36,9 @@ namespace Asn1Codec
                     try
 					{
 						processor.SetInputStream(null);
-						processor.SetPublicKeyringPath(null);
-						processor.SetInputMessage(body.GetPart(i).GetData());
-						processor.StartDecode();
+						processor.SetTempFile(null);
+						processor.SetInputMessage(body.GetPart(i).GetBody());
+						processor.VerifyDetached();
 					}
 					catch (OpmlException)
 					{
@@ -48,7 +48,7 @@ namespace Asn1Codec
 				}
 			}
 			// Clears the registered signature so it does not carry over to the next verification.
-			processor.AddSignatureFile("");
+			processor.SetDetachedSignatureData("");
 			// An error is raised only when a matching part existed and none verified. With no
 			// matching part, the method returns silently.
 			if (flag)
@@ -60,7 +60,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Prefers the part's file name and falls back to its name when the file name is empty.
 		/// </summary>
-		private static void LoadPartName(MimeMultipartWriter body, int index, ByteBuffer2 name)
+		private static void LoadPartName(MimeMultipartWriter body, int index, ByteBuffer3 name)
 		{
 			name.SetText(body.GetPart(index).GetFileName());
 			if (name.GetLength() <= 0)
@@ -75,12 +75,12 @@ namespace Asn1Codec
 		/// </summary>
 		public static bool HasValidSignature(MimeMultipartWriter body)
 		{
-			ByteBuffer2 s = new ByteBuffer2();
+			ByteBuffer3 s = new ByteBuffer3();
 			for (int i = 0; i < body.GetPartCount(); i++)
 			{
 				s.Clear();
 				PgpMessageUtil.LoadPartName(body, i, s);
-				if (PgpMessageUtil.DetectMessageKind(body.GetPart(i).GetData(), s) > 0)
+				if (PgpMessageUtil.DetectMessageKind(body.GetPart(i).GetBody(), s) > 0)
 				{
 					return true;
 				}
@@ -92,7 +92,7 @@ namespace Asn1Codec
 		/// Drops any text before the armor header, so only a header found after the start changes
 		/// the buffer.
 		/// </summary>
-		public static void TrimBeforeArmor(byte[] data, ByteBuffer2 buffer)
+		public static void TrimBeforeArmor(byte[] data, ByteBuffer3 buffer)
 		{
 			buffer.SetBytes(data);
 			int num = buffer.IndexOf("-----BEGIN PGP MESSAGE-----");
@@ -104,13 +104,13 @@ namespace Asn1Codec
 
 		private static string GetHeaderValue(PgpProcessor processor, string name)
 		{
-			int num = processor.GetEncryptionPackets().GetCount();
-			ByteBuffer2 s = new ByteBuffer2();
+			int num = processor.GetPacketList().GetCount();
+			ByteBuffer3 s = new ByteBuffer3();
 			s.SetText(name);
 			for (int i = 0; i < num; i++)
 			{
-				ArgumentBuilder token = (ArgumentBuilder)processor.GetEncryptionPackets().GetItem(i);
-                if (s.EqualsIgnoreCase(token.GetOsMajor()))
+				TextAccumulator token = (TextAccumulator)processor.GetPacketList().GetItem(i);
+                if (s.J(token.GetName()))
 				{
 					return token.GetValue();
 				}
@@ -118,26 +118,26 @@ namespace Asn1Codec
 			return "";
 		}
 
-		public static void BuildMimeMessage(MimeMultipartWriter body, PgpProcessor processor, bool decodeAttachments, string fileName, ByteBuffer2 comment, ByteBuffer2 output)
+		public static void BuildMimeMessage(MimeMultipartWriter body, PgpProcessor processor, bool decodeAttachments, string fileName, ByteBuffer3 comment, ByteBuffer3 output)
 		{
 			int num = body.GetPartCount();
-			processor.SetPublicKeyringPath(null);
-			processor.SetSigningAlgorithm(null);
+			processor.SetTempFile(null);
+			processor.SetOutputFile(null);
 			processor.SetInputStream(null);
 			processor.SetOutputStream(null);
 			MimeMultipartWriter result = new MimeMultipartWriter(null, body.Settings);
-			result.SetHeaders(body.GetHeaders());
+			result.SetCurrentPartValue(body.GetCurrentPartValue());
 			result.SetBoundary(body.GetBoundary());
 			for (int i = 0; i < num; i++)
 			{
-				ByteBuffer2 s = new ByteBuffer2();
+				ByteBuffer3 s = new ByteBuffer3();
 				byte[] array = null;
-				int num2 = body.GetPart(i).GetEncodingIndex();
+				int num2 = body.GetPart(i).GetTransferEncodingIndex();
 				s.SetText(body.GetPart(i).GetHeaderText());
-				array = body.GetPart(i).GetData();
+				array = body.GetPart(i).GetBody();
 				if (StringLengthHelper.LengthOf<string>(body.GetBoundary(), 927, 956) <= 0)
 				{
-					ByteBuffer2 s2 = new ByteBuffer2();
+					ByteBuffer3 s2 = new ByteBuffer3();
 					int num3;
 					// A message without a boundary is a single body. Decoding repeats while the
 					// output still contains leading text before another armored block, unwrapping
@@ -146,7 +146,7 @@ namespace Asn1Codec
 					{
 						PgpMessageUtil.TrimBeforeArmor(array, s2);
 						processor.SetInputMessage(s2.GetBytes());
-						processor.StartVerify();
+						processor.DecodeVerify();
 						array = processor.GetOutputMessage();
 						num3 = array.Length;
 						PgpMessageUtil.TrimBeforeArmor(array, s2);
@@ -164,7 +164,7 @@ namespace Asn1Codec
 					// Only the first part counts as the body. Later parts are attachments and are
 					// decoded only when decodeAttachments is set.
 					bool flag = i > 0;
-					ByteBuffer2 s3 = new ByteBuffer2();
+					ByteBuffer3 s3 = new ByteBuffer3();
 					PgpMessageUtil.LoadPartName(body, i, s3);
 					int num4 = PgpMessageUtil.DetectMessageKind(array, s3);
 					if (flag && !decodeAttachments)
@@ -179,12 +179,12 @@ namespace Asn1Codec
 					{
 						if (num4 == 1)
 						{
-                            ByteBuffer2 s2 = new ByteBuffer2();
+                            ByteBuffer3 s2 = new ByteBuffer3();
 							s2.SetBytes(array);
 							while (true)
 							{
                                 processor.SetInputMessage(s2.GetBytes());
-								processor.StartVerify();
+								processor.DecodeVerify();
 								array = processor.GetOutputMessage();
 								int num3 = array.Length;
 								PgpMessageUtil.TrimBeforeArmor(array, s2);
@@ -200,22 +200,22 @@ namespace Asn1Codec
 						}
 						// Plain parts are copied unchanged. Decoded parts are rebuilt with the
 						// original headers and encoding.
-						DavLockEntry.AddAndGetIndex<ArrayList, object>(result.GetParts(), num4 == 0 ? body.GetPart(i) : new MimePart(s.GetText(), num2, array), 'ɿ', 623);
+						DavLockEntry.AddAndGetIndex<ArrayList, object>(result.GetPartsList(), num4 == 0 ? body.GetPart(i) : new MimePart(s.GetText(), num2, array), 'ɿ', 623);
 						// Decrypted attachments lose a trailing ".pgp" or ".gpg" from both file
 						// name and name, for example "x.doc.gpg" becomes "x.doc".
 						if (num4 == 1 && flag)
 						{
 							int num5 = result.GetPartCount() - 1;
-							s3.SetText(result.GetPartFileName(num5));
-							if (s3.EndsWith(".pgp") || s3.EndsWith(".gpg"))
+							s3.SetText(result.GetPart(num5).GetFileName());
+							if (s3.z(".pgp") || s3.z(".gpg"))
 							{
-								s3.Truncate(s3.GetLength() - 4);
+								s3.hF(s3.GetLength() - 4);
 							}
 							result.GetPart(num5).SetFileName(s3.GetText());
-							s3.SetText(result.GetPartName(num5));
-							if (s3.EndsWith(".pgp") || s3.EndsWith(".gpg"))
+							s3.SetText(result.GetPart(num5).GetName());
+							if (s3.z(".pgp") || s3.z(".gpg"))
 							{
-								s3.Truncate(s3.GetLength() - 4);
+								s3.hF(s3.GetLength() - 4);
 							}
 							result.GetPart(num5).SetName(s3.GetText());
 							result.GetPart(num5).BuildHeaders();
@@ -223,40 +223,40 @@ namespace Asn1Codec
 					}
 				}
 			}
-			result.Prepare();
+			result.ExportToBuffer();
 			output.SetText("\r\n");
 			output.AppendText("This is a message encoded in MIME format.");
 			output.AppendText("\r\n");
 			output.AppendText("\r\n");
-			output.AppendBytes(result.GetEncodedBytes());
+			output.h(result.GetCurrentPartBytes());
 		}
 
 		/// <summary>
 		/// mode is ModeWrite to sign, ModeFlush to encrypt, or ModeFinish to clear-sign. Any other
 		/// value only collects whatever output is already pending.
 		/// </summary>
-		public static void WriteSignedOutput(PgpProcessor processor, int mode, bool detached, ByteBuffer2 output)
+		public static void WriteSignedOutput(PgpProcessor processor, int mode, bool detached, ByteBuffer3 output)
 		{
-			processor.SetArmored(true);
-			processor.SetSigningAlgorithm(null);
+			processor.SetBinaryOutput(true);
+			processor.SetOutputFile(null);
 			processor.SetOutputStream(null);
 			if (mode == 1)
 			{
-				processor.StartEncrypt();
+				processor.Encode();
 			}
 			else
 			{
 				if (mode == 0)
 				{
-					processor.SetDetached(detached);
-					processor.SetUseMemoryMode(false);
-					processor.StartSign();
+					processor.SetClearSigned(detached);
+					processor.BooleanToDigit(false);
+					processor.EncodeSigned();
 				}
 				else
 				{
 					if (mode == 2)
 					{
-						processor.StartClearSign();
+						processor.EncodeCompressed();
 					}
 				}
 			}
@@ -269,10 +269,10 @@ namespace Asn1Codec
 		/// Returns 0 for plain, 1 for encrypted or signed, and 2 for a detached signature. Armor
 		/// takes precedence, then the leading binary packet tag together with the file extension.
 		/// </summary>
-		public static int DetectMessageKind(byte[] data, ByteBuffer2 fileName)
+		public static int DetectMessageKind(byte[] data, ByteBuffer3 fileName)
 		{
-            ByteBuffer2 s = new ByteBuffer2();
-			s.SetText(PemEncodingHelper.DecodeDefaultText(data));
+            ByteBuffer3 s = new ByteBuffer3();
+			s.SetText(BufferHelper.Us(data));
 			s.Trim();
 			int num2;
 			// IndexOf presumably yields -1 when absent, so an END marker with no BEGIN also passes
@@ -285,7 +285,7 @@ namespace Asn1Codec
 			{
 				if (s.IndexOf("-----BEGIN PGP SIGNATURE-----") < s.IndexOf("-----END PGP SIGNATURE-----"))
 				{
-					if (fileName.EndsWith(".sig"))
+					if (fileName.z(".sig"))
 					{
 						num2 = 2;
 					}
@@ -297,16 +297,16 @@ namespace Asn1Codec
 				else
 				{
 					// Reading data[0] requires non-empty data.
-					if (!CryptoHelper4.IsInvalidPacketHeader(data[0]))
+					if (!CryptoHelper4.IsNotHighBitSet(data[0]))
 					{
-						int num = CryptoHelper4.GetPacketTag(data[0]);
-						if (num == 2 && fileName.EndsWith(".sig"))
+						int num = CryptoHelper4.GetPacketLength(data[0]);
+						if (num == 2 && fileName.z(".sig"))
 						{
 							num2 = 2;
 						}
 						else
 						{
-							if (((num == 9 || num == 18) || num == 1 || num == 3) && (fileName.EndsWith(".pgp") || fileName.EndsWith("gpg")))
+							if (((num == 9 || num == 18) || num == 1 || num == 3) && (fileName.z(".pgp") || fileName.z("gpg")))
 							{
 								num2 = 1;
 							}
@@ -331,13 +331,13 @@ namespace Asn1Codec
 			// because the outer test already requires a non-empty charset.
 			if (StringLengthHelper.LengthOf<string>(comment, 721, 754) > 0)
 			{
-				object commentHeader = new ArgumentBuilder("Comment", comment);
-				DavLockEntry.AddAndGetIndex<ArrayList, object>(processor.GetEncryptionPackets(), commentHeader, 'Ĭ', 316);
+				object commentHeader = new TextAccumulator("Comment", comment);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(processor.GetPacketList(), commentHeader, 'Ĭ', 316);
 			}
 			if (StringLengthHelper.LengthOf<string>(charset, 377, 346) > 0)
 			{
-				object charsetHeader = new ArgumentBuilder("Charset", StringLengthHelper.LengthOf<string>(charset, 389, 422) > 0 ? charset : "UTF-8");
-				processor.GetEncryptionPackets().Add(charsetHeader);
+				object charsetHeader = new TextAccumulator("Charset", StringLengthHelper.LengthOf<string>(charset, 389, 422) > 0 ? charset : "UTF-8");
+				processor.GetPacketList().Add(charsetHeader);
 			}
 		}
 

@@ -7,7 +7,7 @@ namespace Asn1Codec{
   /// Sends a plain-text body with its attachments. State moves from StateIdle3 to StateSending for
   /// one send and is always restored in Execute's finally block.
   /// </summary>
-  internal sealed class MailMessage:SmtpMailer{
+  internal class MailMessage:SmtpMailer{
     internal const int StateIdle3=0;
     internal const int StateSending=1;
     private FileNode tempFile;
@@ -124,7 +124,7 @@ namespace Asn1Codec{
       }
       base.ResetState3();
     }
-    protected internal bool UpdateDeadline(){
+    protected internal virtual bool UpdateDeadline(){
       return true;
     }
     protected internal void GetSyncRoot(){
