@@ -197,7 +197,7 @@ namespace MelmeTro.Tests
 
     /// <summary>
     /// 003's PGP mail message signs and encrypts its body, with its comment in the armor; gpg opens it and finds the
-    /// signature good, and PgpMessageUtil, as the mail reader calls it, decrypts the body and reads the comment back.
+    /// signature good; 003's PGP mail reader, given it as a fetched message, decrypts the body and reads the comment back.
     /// </summary>
     [Fact]
     public void PgpMailBodySignedAndEncrypted() => WithKeys((dir, fpr, home) =>
@@ -214,13 +214,15 @@ namespace MelmeTro.Tests
       Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --output " + Path.Combine(dir, "m.txt") + " --decrypt", body));
       Assert.Equal("meet at noon", File.ReadAllText(Path.Combine(dir, "m.txt")));
 
-      var received = new MimeMultipartWriter(null, new object());
-      received.GetPartsList().Add(new MimePart(System.Text.Encoding.ASCII.GetBytes("Received text\r\n" + body)));
-      var reader = Processor(new Events(), dir, false);
-      ByteBuffer3 comment = new ByteBuffer3(), text = new ByteBuffer3();
-      PgpMessageUtil.BuildMimeMessage(received, reader, false, "", comment, text);
-      Assert.Equal("meet at noon", text.GetText());
-      Assert.Equal("from the test", comment.GetText());
+      var reader = new PgpDecryptor(null, new object());
+      reader.GetOutputPath().Add(key);
+      reader.DeleteMessage().Add(key);
+      reader.GetPasswordString().Add(key);
+      reader.AddHeaderLine("Subject: noon\r\n");
+      reader.AppendBodyBytes(System.Text.Encoding.ASCII.GetBytes(body));
+      reader.GetBacklog();
+      Assert.Equal("meet at noon", reader.GetBodyString());
+      Assert.Equal("from the test", reader.QueryProperty("Comment"));
     });
   }
 }

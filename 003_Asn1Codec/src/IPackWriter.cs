@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Same extra members as IEventEmitter, built on IFileHandlerA.
     /// </summary>
-    internal interface IPackWriter : IFileHandlerA, IBaseSink
+    internal interface IPackWriter : IOptionSink, IBaseSink
     {
         /// <summary>
         /// Passes a header name, its value and any extra values.

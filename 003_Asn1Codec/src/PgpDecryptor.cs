@@ -2,13 +2,14 @@ namespace Asn1Codec {
     using MelmeTro;
     using System.Security.Cryptography;
 
-    internal sealed class PgpDecryptor : Pop3Session, IDocumentWriter {
+    internal sealed class PgpDecryptor : Pop3Session, IPgpEventSink {
+        private PgpProcessor socket;
         private IPackWriter writer;
         private PrivateKeyEntry.KeyDescriptor state;
         public PgpDecryptor(object owner, object context) : base(owner, context) {
             bool notWriter;
-            object comment = new ByteBuffer2();
-            this.state.Parameters = comment as ByteBuffer2;
+            object comment = new ByteBuffer3();
+            this.state.Parameters = comment as ByteBuffer3;
             writer = null;
             this.socket = new PgpProcessor(this, context);
             notWriter = !(owner is IPackWriter);
@@ -19,24 +20,24 @@ namespace Asn1Codec {
             this.state.Algorithm = (MimeMultipartWriter) codec;
             bool processAttachments = true;
             this.state.IsEncrypted = processAttachments;
-            this.state.Parameters.K();
+            this.state.Parameters.l();
         }
         public string GetSyncFlag() {
-            object value = this.socket.GetSigningHashAlgorithm();
+            object value = this.socket.GetHashAlgorithm();
             return (string) value;
         }
         public void SetStoreName(string value) {
-            this.socket.SetSigningHashAlgorithm(value);
+            this.socket.SetHashAlgorithm(value);
         }
         public EntryList DeleteMessage() {
-            object value = this.socket.GetSignaturePackets();
+            object value = this.socket.GetSigningKeys();
             return value as EntryList;
         }
         public EntryList GetOutputPath() {
             return (EntryList) this.socket.GetEncryptionKeys();
         }
         public EntryList GetPasswordString() {
-            object value = this.socket.GetKeyRingList();
+            object value = this.socket.GetKeyStore();
             return (EntryList) value;
         }
         public void GetBacklog() {
@@ -49,25 +50,25 @@ namespace Asn1Codec {
             this.ProcessMessage();
         }
         protected internal override string ApplyConfigProperty(IConfigReader setting) {
-            bool notMatched = !setting.X("processAttachments");
+            bool notMatched = !setting.r("processAttachments");
             if (!notMatched) {
-                notMatched = !setting.t();
+                notMatched = !setting.i();
                 if (!notMatched) {
                     return "" + this.state.IsEncrypted;
                 }
-                bool processAttachments = setting.u();
+                bool processAttachments = setting.a();
                 this.state.IsEncrypted = processAttachments;
             } else {
-                notMatched = !setting.X("Comment");
+                notMatched = !setting.r("Comment");
                 if (!notMatched) {
-                    notMatched = !setting.t();
+                    notMatched = !setting.i();
                     if (!notMatched) {
-                        return "" + this.state.Parameters.Q();
+                        return this.state.Parameters.o();
                     }
                 } else {
-                    notMatched = !setting.X("LogLevel") && !setting.X("RequireValidSignature") && !setting.X("VersionHeader") && !setting.X("");
+                    notMatched = !setting.r("LogLevel") && !setting.r("RequireValidSignature") && !setting.r("VersionHeader") && !setting.r("");
                     if (!notMatched) {
-                        return this.socket.ReadConfig(setting);
+                        return this.socket.ReadSetting(setting);
                     }
                     return base.ApplyConfigProperty(setting);
                 }
@@ -75,52 +76,53 @@ namespace Asn1Codec {
             return "";
         }
         private void ProcessMessage() {
-            object output = new ByteBuffer2();
-            this.state.Algorithm.G(this.GetHeaders());
-            this.state.Algorithm.u(this.GetBodyBytes());
-            this.state.Algorithm.d();
+            object output = new ByteBuffer3();
+            this.state.Algorithm.SetPartList(this.GetHeaders());
+            this.state.Algorithm.SetCurrentPartBytes(this.GetBodyBytes());
+            this.state.Algorithm.AreEventsSynchronized();
             bool notFound = !PgpMessageUtil.HasValidSignature(this.state.Algorithm);
             if (!notFound) {
-                PgpMessageUtil.BuildMimeMessage(this.state.Algorithm, this.socket, this.state.IsEncrypted, ((SessionBase) this).M.i(), this.state.Parameters, output as ByteBuffer2);
-                this.AppendBodyBytes((output as ByteBuffer2).j());
+                PgpMessageUtil.BuildMimeMessage(this.state.Algorithm, this.socket, this.state.IsEncrypted, Settings.S(), this.state.Parameters, output as ByteBuffer3);
+                this.AppendBodyBytes((output as ByteBuffer3).r());
             } else {
                 throw new OpmlException(136, "The required message of OpenPGP could not be found.");
             }
         }
-        public void OnAttribute(string name, string value, string[] values) {
+        void IPgpEventSink.OnItemNotified(int code, string text) { this.OnErrorReported(code, text); }
+        public void OnFilesExtracting(string name, string value, string[] values) {
             bool noWriter = writer == null;
             if (!noWriter) {
-                writer.v(name, value, values);
+                writer.OnHeaders(name, value, values);
             }
         }
-        public void OnMessage(string message) {
+        public void OnEntryCompleted(string message) {
             bool noWriter = writer == null;
             if (!noWriter) {
-                writer.T(message);
+                writer.OnText(message);
             }
         }
-        public void OnProgress(long bytes, int percent, int total, bool[] cancel) {
+        public void OnBytesProcessed(long bytes, int percent, int total, bool[] cancel) {
             bool noWriter = writer == null;
             if (!noWriter) {
-                writer.v(bytes, percent);
+                writer.OnTransfer(bytes, percent);
             }
         }
-        public void OnInfo(string name, string value) {
+        public void OnPasswordRequired(string name, string value) {
             bool noWriter = writer == null;
             if (!noWriter) {
-                writer.a(name, value);
+                writer.OnPair(name, value);
             }
         }
-        public void OnWarning(string code, string text, string detail) {
+        public void OnArchiveSaving(string code, string text, string detail) {
             bool noWriter = writer == null;
             if (!noWriter) {
-                writer.a(code, text, detail);
+                writer.OnTriple(code, text, detail);
             }
         }
-        public void OnCount(string name, int count) {
+        public void OnErrorReported(string name, int count) {
             bool noWriter = writer == null;
             if (!noWriter) {
-                writer.W(name, count);
+                writer.OnCount(name, count);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Asn1Codec
   ///  with Transport Layer Security (TLS) support ("POP3 STLS", RFC2595 ).
   ///  You can connect using explicit SSL ( STLS ) or you can use implicit SSL ( POP3S, port 995 )
   /// </summary>
-  internal sealed class Pop3Session : FileTransferClient
+  internal class Pop3Session : FileTransferClient
   {
     /// <summary>
     /// Error constants
