@@ -224,5 +224,23 @@ namespace MelmeTro.Tests
       Assert.Equal("meet at noon", reader.GetBodyString());
       Assert.Equal("from the test", reader.QueryProperty("Comment"));
     });
+
+    /// <summary>
+    /// 003's PGP mail sender clear-signs the message it is to send, by default, with its comment; gpg verifies it.
+    /// </summary>
+    [Fact]
+    public void PgpMailSenderClearSignsTheMessage() => WithKeys((dir, fpr, home) =>
+    {
+      var sender = new ArchiveSession(null, new object());
+      sender.QueryProperty("Comment=signed by the sender");
+      Assert.Equal("signed by the sender", sender.QueryProperty("Comment"));
+      sender.IsIndenting().Add(new PgpKey2(dir, "*"));
+      sender.SetMessageBytes(System.Text.Encoding.ASCII.GetBytes("Subject: hi\r\n\r\nsee you\r\n"));
+      sender.GetResponseText();
+      string sent = System.Text.Encoding.ASCII.GetString(sender.GetMessageBytes());
+      Assert.StartsWith("-----BEGIN PGP SIGNED MESSAGE-----", sent);
+      Assert.Contains("Comment: signed by the sender", sent);
+      Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --verify", sent));
+    });
   }
 }

@@ -5,16 +5,17 @@ using System.Security.Cryptography;
 using NS = nsoftware.Sys.Internal.Public;
 
 namespace Asn1Codec {
-    internal sealed partial class ArchiveSession : SmtpMailer, IDocumentWriter {
-        private RsaFullParams.SessionState session;
+    internal sealed partial class ArchiveSession : SmtpMailer, IPgpEventSink {
+        private RsaPrivateCrtKeySpec.SessionState session;
+        private IPackEmitter listener;
 
         public ArchiveSession(object owner, object context)
             : base(owner, context) {
-            session = new RsaFullParams.SessionState();
+            session = new RsaPrivateCrtKeySpec.SessionState();
             {
                 bool notEmitter;
-                object buffer = new ByteBuffer2();
-                session.B = (ByteBuffer2) buffer;
+                object buffer = new ByteBuffer3();
+                session.B = (ByteBuffer3) buffer;
                 listener = null;
                 object processor = new PgpProcessor(this, context);
                 session.A = (PgpProcessor) processor;
@@ -22,20 +23,20 @@ namespace Asn1Codec {
                 if (!notEmitter) {
                     listener = (IPackEmitter) owner;
                 }
-                session.A.SetArmored(true);
+                session.A.SetBinaryOutput(true);
                 bool clearSignature = true;
                 session.k = clearSignature;
-                session.B.K();
+                session.B.l();
             }
         }
 
         public string IsFlagSet() {
-            System.IComparable<string> value = session.A.GetCompressionMethod();
+            System.IComparable<string> value = session.A.GetSyncRoot();
             return (object) value as string;
         }
 
         public void SendText(string value) {
-            session.A.SetCompressionMethod(value);
+            session.A.ParseNumber(value);
         }
 
         public string GetSignerCertificate() {
@@ -48,16 +49,16 @@ namespace Asn1Codec {
         }
 
         public string EndAllElements() {
-            object value = session.A.GetSigningHashAlgorithm();
+            object value = session.A.GetHashAlgorithm();
             return value as string;
         }
 
         public void SetFileHashAlgorithm(string value) {
-            session.A.SetSigningHashAlgorithm(value);
+            session.A.SetHashAlgorithm(value);
         }
 
         public EntryList IsIndenting() {
-            ArrayList packets = session.A.GetSignaturePackets();
+            ArrayList packets = session.A.GetSigningKeys();
             return (EntryList) (object) packets;
         }
 
@@ -78,66 +79,68 @@ namespace Asn1Codec {
             BuildMessage(2);
         }
 
-        protected internal override string ApplySetting(IConfigReader setting) {
+        protected internal override string ApplyConfigProperty(IConfigReader setting) {
             System.IComparable<string> result = "";
-            if (setting.X("Comment")) {
-                if (!setting.t()) {
-                    result = AtomFeed.ConcatValues<string, string>("", session.B.Q(), 936, 913);
+            if (setting.r("Comment")) {
+                if (setting.i()) {
+                    result = AtomFeed.ConcatValues<string, string>("", session.B.o(), 936, 913);
                 } else {
-                    session.B.i(setting.W());
+                    session.B.x(setting.K());
                 }
-            } else if (setting.X("ClearSignature")) {
-                if (!setting.t()) {
+            } else if (setting.r("ClearSignature")) {
+                if (setting.i()) {
                     result = NumberBlock.JoinPair<object, object>("", (object) session.k, 476, 409);
                 } else {
-                    session.k = setting.u();
+                    session.k = setting.a();
                 }
-            } else if (setting.X("CompressionLevel") || setting.X("") || setting.X("LogLevel") || setting.X("VersionHeader") || setting.X("AutoSelectDSASignatureHashAlgorithm") || setting.X("EnsureValidDSASignatureHashAlgorithm")) {
-                result = session.A.ReadConfig(setting);
+            } else if (setting.r("CompressionLevel") || setting.r("") || setting.r("LogLevel") || setting.r("VersionHeader") || setting.r("AutoSelectDSASignatureHashAlgorithm") || setting.r("EnsureValidDSASignatureHashAlgorithm")) {
+                result = session.A.ReadSetting(setting);
             } else {
-                result = base.ApplySetting(setting);
+                result = base.ApplyConfigProperty(setting);
             }
             return (string) (object) result;
         }
 
         private void BuildMessage(int mode) {
-            object output = new ByteBuffer2();
+            object output = new ByteBuffer3();
             object message = null;
-            session.A.SetArmored(true);
-            PgpMessageUtil.AddHeaders(session.A, session.B.Q(), Dc());
+            session.A.SetBinaryOutput(true);
+            PgpMessageUtil.AddHeaders(session.A, session.B.o(), Settings.S());
             session.A.SetInputStream(null);
             message = GetMessageBytes();
-            session.A.SetPublicKeyringPath((string) null);
+            session.A.SetTempFile((string) null);
             session.A.SetInputMessage((byte[]) message);
-            PgpMessageUtil.WriteSignedOutput(session.A, mode, session.k, (ByteBuffer2) output);
-            SetMessageBytes((output as ByteBuffer2).j());
+            PgpMessageUtil.WriteSignedOutput(session.A, mode, session.k, (ByteBuffer3) output);
+            SetMessageBytes((output as ByteBuffer3).r());
         }
 
-        public void OnAttribute(string name, string value, string[] values) {
+        void IPgpEventSink.OnItemNotified(int code, string text) { this.OnErrorReported(code, text); }
+
+        public void OnFilesExtracting(string name, string value, string[] values) {
             if (listener != null) {
-                listener.A(name, value, values);
+                listener.OnHeaders(name, value, values);
             }
         }
 
-        public void OnMessage(string message) {
+        public void OnEntryCompleted(string message) {
             if (listener != null) {
-                listener.T(message);
+                listener.OnText(message);
             }
         }
 
-        public void OnProgress(long position, int percent, int total, bool[] cancel) {
+        public void OnBytesProcessed(long position, int percent, int total, bool[] cancel) {
             if (listener != null) {
-                listener.k(position, percent);
+                listener.OnTransfer(position, percent);
             }
         }
 
-        public void OnInfo(string name, string value) {
+        public void OnPasswordRequired(string name, string value) {
         }
 
-        public void OnWarning(string name, string value, string detail) {
+        public void OnArchiveSaving(string name, string value, string detail) {
         }
 
-        public void OnCount(string name, int count) {
+        public void OnErrorReported(string name, int count) {
         }
 
         internal static ICryptoTransform CreateCryptoTransform<T0>(T0 algorithm, short key, short check)

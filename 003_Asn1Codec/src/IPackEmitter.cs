@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Header and transfer callbacks over IFileSinkExtended.
     /// </summary>
-    internal interface IPackEmitter : IFileSinkExtended, IBaseSink
+    internal interface IPackEmitter : IHintSink, IBaseSink
     {
         void OnHeaders(string name, string value, string[] values);
         void OnText(string text);

@@ -21,5 +21,14 @@ namespace Asn1Codec
             {
             }
         }
+
+        internal sealed class SessionState
+        {
+            internal PgpProcessor A;
+
+            internal ByteBuffer3 B;
+
+            internal bool k;
+        }
     }
 }
