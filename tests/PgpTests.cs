@@ -242,5 +242,18 @@ namespace MelmeTro.Tests
       Assert.Contains("Comment: signed by the sender", sent);
       Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --verify", sent));
     });
+
+    /// <summary>
+    /// 003's PGP HTML-mail message encrypts its plain-text body to the recipient's key; gpg decrypts it.
+    /// </summary>
+    [Fact]
+    public void PgpHtmlMailEncryptsItsTextBody() => WithKeys((dir, fpr, home) =>
+    {
+      var mail = new PgpDetachedSigner(null, new object());
+      mail.SetPlainText("the plan");
+      mail.GetHeaders().Add(new PgpKey2(dir, "*"));
+      mail.EnsureStarted();
+      Assert.Equal("the plan", Gpg(home, "--decrypt", mail.GetPlainText()));
+    });
   }
 }

@@ -3,12 +3,14 @@ namespace Asn1Codec {
     using System;
     using System.IO;
 
-    internal sealed class PgpDetachedSigner : MimeMessageBuilder, IDocumentWriter {
+    internal sealed class PgpDetachedSigner : MimeMessageBuilder, IPgpEventSink {
+        private ByteBuffer3 MessageFormatter;
+        private PgpProcessor HtmlRenderer;
         private bool clearSignature;
         private PgpOptionsHost.PgpOptions options;
         public PgpDetachedSigner(object owner, object context) : base(owner, context) {
             bool notWriter;
-            MessageFormatter = new ByteBuffer2();
+            MessageFormatter = new ByteBuffer3();
             object none = null;
             options.x = none as IFrameWriter;
             HtmlRenderer = new PgpProcessor(this, context);
@@ -22,14 +24,14 @@ namespace Asn1Codec {
             bool processAttachments = false;
             options.M = processAttachments;
             clearSignature = true;
-            MessageFormatter.K();
+            MessageFormatter.l();
         }
         public string GetQuoteChar() {
-            object value = HtmlRenderer.GetCompressionMethod();
+            object value = HtmlRenderer.GetSyncRoot();
             return value as string;
         }
         public void SetStoreName(string value) {
-            HtmlRenderer.SetCompressionMethod(value);
+            HtmlRenderer.ParseNumber(value);
         }
         public string GetTargetPath() {
             object value = HtmlRenderer.GetSymmetricAlgorithm();
@@ -39,14 +41,14 @@ namespace Asn1Codec {
             HtmlRenderer.SetSymmetricAlgorithm(value);
         }
         public string GetSignerCertificate() {
-            object value = HtmlRenderer.GetSigningHashAlgorithm();
+            object value = HtmlRenderer.GetHashAlgorithm();
             return (string) value;
         }
         public void SetText(string value) {
-            HtmlRenderer.SetSigningHashAlgorithm(value);
+            HtmlRenderer.SetHashAlgorithm(value);
         }
         public EntryList IsIndenting() {
-            object value = HtmlRenderer.GetSignaturePackets();
+            object value = HtmlRenderer.GetSigningKeys();
             return value as EntryList;
         }
         public EntryList GetHeaders() {
@@ -63,35 +65,35 @@ namespace Asn1Codec {
             this.Execute(2);
         }
         protected internal override string ApplyConfigProperty(IConfigReader setting) {
-            bool notMatched = !setting.X("processAttachments");
+            bool notMatched = !setting.r("processAttachments");
             if (!notMatched) {
-                notMatched = !setting.t();
+                notMatched = !setting.i();
                 if (!notMatched) {
                     return "" + options.M;
                 }
                 PgpDetachedSigner self = this;
-                bool processAttachments = setting.u();
+                bool processAttachments = setting.a();
                 self.options.M = processAttachments;
             } else {
-                notMatched = !setting.X("Comment");
+                notMatched = !setting.r("Comment");
                 if (!notMatched) {
-                    notMatched = !setting.t();
+                    notMatched = !setting.i();
                     if (!notMatched) {
-                        return "" + MessageFormatter.Q();
+                        return MessageFormatter.o();
                     }
-                    MessageFormatter.i(setting.W());
+                    MessageFormatter.x(setting.K());
                 } else {
-                    notMatched = !setting.X("ClearSignature");
+                    notMatched = !setting.r("ClearSignature");
                     if (!notMatched) {
-                        notMatched = !setting.t();
+                        notMatched = !setting.i();
                         if (!notMatched) {
                             return "" + clearSignature;
                         }
-                        clearSignature = setting.u();
+                        clearSignature = setting.a();
                     } else {
-                        notMatched = !setting.X("CompressionLevel") && !setting.X("") && !setting.X("LogLevel") && !setting.X("VersionHeader") && !setting.X("AutoSelectDSASignatureHashAlgorithm") && !setting.X("EnsureValidDSASignatureHashAlgorithm");
+                        notMatched = !setting.r("CompressionLevel") && !setting.r("") && !setting.r("LogLevel") && !setting.r("VersionHeader") && !setting.r("AutoSelectDSASignatureHashAlgorithm") && !setting.r("EnsureValidDSASignatureHashAlgorithm");
                         if (!notMatched) {
-                            return HtmlRenderer.ReadConfig(setting);
+                            return HtmlRenderer.ReadSetting(setting);
                         }
                         return base.ApplyConfigProperty(setting);
                     }
@@ -104,13 +106,13 @@ namespace Asn1Codec {
             return useTempFile;
         }
         private void ProcessMessage(int mode) {
-            object buffer = new ByteBuffer2();
-            ((ByteBuffer2) buffer).u(((SessionBase) this).M.i(this.GetPlainText()));
+            object buffer = new ByteBuffer3();
+            ((ByteBuffer3) buffer).F(Settings.h(this.GetPlainText()));
             HtmlRenderer.SetInputStream(null);
-            HtmlRenderer.SetPublicKeyringPath((string) null);
-            HtmlRenderer.SetInputMessage((buffer as ByteBuffer2).j());
-            PgpMessageUtil.WriteSignedOutput(HtmlRenderer, mode, clearSignature, buffer as ByteBuffer2);
-            this.SetPlainText(((ByteBuffer2) buffer).Q());
+            HtmlRenderer.SetTempFile((string) null);
+            HtmlRenderer.SetInputMessage((buffer as ByteBuffer3).r());
+            PgpMessageUtil.WriteSignedOutput(HtmlRenderer, mode, clearSignature, buffer as ByteBuffer3);
+            this.SetPlainText(((ByteBuffer3) buffer).o());
         }
         private void ProcessAttachments(int mode) {
             this.ProcessMessage(mode);
@@ -120,55 +122,55 @@ namespace Asn1Codec {
             object cause;
             bool test = !(mode == 1);
             if (!test) {
-                HtmlRenderer.SetDetached(true);
-                HtmlRenderer.SetArmored(true);
+                HtmlRenderer.SetClearSigned(true);
+                HtmlRenderer.SetBinaryOutput(true);
             } else {
-                HtmlRenderer.SetArmored(false);
-                HtmlRenderer.SetDetached(false);
+                HtmlRenderer.SetBinaryOutput(false);
+                HtmlRenderer.SetClearSigned(false);
             }
-            count = base.GetHeaders();
+            count = base.GetSyncRoot();
             fromStream = false;
             length = 0;
             for (int index = 0; index < count; index++) {
-                test = GetAttachment(index).GetTag().Length <= 0;
+                test = GetAttachment(index).GetDisposition().Length <= 0;
                 if (!test) {
                     fromStream = false;
-                    HtmlRenderer.SetPublicKeyringPath(GetAttachment(index).GetTag());
+                    HtmlRenderer.SetTempFile(GetAttachment(index).GetDisposition());
                     HtmlRenderer.SetInputStream(null);
                 } else {
                     fromStream = true;
                     try {
-                        length = GetAttachment(index).GetTarget().GetLength();
+                        length = GetAttachment(index).GetBody2().GetLength();
                     } catch (IOException error) {
                         cause = error;
                         throw new OpmlException(cause as IOException);
                     }
-                    ((SessionBase) HtmlRenderer).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
-                    HtmlRenderer.SetInputStream(GetAttachment(index).GetTarget());
-                    HtmlRenderer.SetPublicKeyringPath((string) null);
+                    HtmlRenderer.QueryProperty("CloseInputStreamAfterProcess=false");
+                    HtmlRenderer.SetInputStream(GetAttachment(index).GetBody2());
+                    HtmlRenderer.SetTempFile((string) null);
                 }
-                HtmlRenderer.SetInputMessage(SessionBase.v);
-                HtmlRenderer.SetSigningAlgorithm(null);
+                HtmlRenderer.SetInputMessage(SessionBase.EmptyBytes);
+                HtmlRenderer.SetOutputFile(null);
                 test = mode != 1 && mode != 2;
                 if (!test) {
                     test = !(mode == 1);
                     if (!test) {
-                        HtmlRenderer.StartEncrypt();
+                        HtmlRenderer.Encode();
                     } else {
-                        HtmlRenderer.StartClearSign();
+                        HtmlRenderer.EncodeCompressed();
                     }
-                    GetAttachment(index).SetTarget(new ByteStream2(HtmlRenderer.GetOutputMessage()));
-                    GetAttachment(index).S(((string) GetAttachment(index).i()) + ".pgp");
+                    GetAttachment(index).AttachBody(new ByteStream2(HtmlRenderer.GetOutputMessage()));
+                    GetAttachment(index).SetFileName(((string) GetAttachment(index).GetFileName()) + ".pgp");
                 } else {
                     test = !(mode == 0);
                     if (!test) {
-                        HtmlRenderer.SetUseMemoryMode(true);
-                        HtmlRenderer.StartSign();
-                        base.GetHost().Add(new AttachmentRecord(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
+                        HtmlRenderer.BooleanToDigit(true);
+                        HtmlRenderer.EncodeSigned();
+                        base.SendSoml().Add(new AttachmentRecord(((string) GetAttachment(index).GetFileName()) + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {
-                                GetAttachment(index).GetTarget().Seek(-length);
+                                GetAttachment(index).GetBody2().Seek(-length);
                             } catch (IOException error) {
                                 Object seekCause = error;
                                 throw new OpmlException(seekCause as IOException);
@@ -179,8 +181,8 @@ namespace Asn1Codec {
             }
         }
         private void Execute(int mode) {
-            HtmlRenderer.SetArmored(true);
-            PgpMessageUtil.AddHeaders(HtmlRenderer, MessageFormatter.Q(), this.GetEncoding());
+            HtmlRenderer.SetBinaryOutput(true);
+            PgpMessageUtil.AddHeaders(HtmlRenderer, MessageFormatter.o(), Settings.S());
             bool notProcessAttachments = !options.M;
             if (!notProcessAttachments) {
                 ProcessAttachments(mode);
@@ -188,29 +190,30 @@ namespace Asn1Codec {
                 ProcessMessage(mode);
             }
         }
-        public void OnAttribute(string name, string value, string[] values) {
+        void IPgpEventSink.OnItemNotified(int code, string text) { this.OnErrorReported(code, text); }
+        public void OnFilesExtracting(string name, string value, string[] values) {
             bool noWriter = options.x == null;
             if (!noWriter) {
-                options.x.n(name, value, values);
+                options.x.OnHeaders(name, value, values);
             }
         }
-        public void OnMessage(string message) {
+        public void OnEntryCompleted(string message) {
             bool noWriter = options.x == null;
             if (!noWriter) {
-                options.x.I(message);
+                options.x.OnText(message);
             }
         }
-        public void OnProgress(long bytes, int percent, int total, bool[] cancel) {
+        public void OnBytesProcessed(long bytes, int percent, int total, bool[] cancel) {
             bool noWriter = options.x == null;
             if (!noWriter) {
-                options.x.u(bytes, percent);
+                options.x.OnTransfer(bytes, percent);
             }
         }
-        public void OnInfo(string name, string value) {
+        public void OnPasswordRequired(string name, string value) {
         }
-        public void OnWarning(string code, string text, string detail) {
+        public void OnArchiveSaving(string code, string text, string detail) {
         }
-        public void OnCount(string name, int count) {
+        public void OnErrorReported(string name, int count) {
         }
     }
 }

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Asn1Codec
 {
-    internal sealed class MimeMessageBuilder : SmtpMailer, IPathSink
+    internal class MimeMessageBuilder : SmtpMailer, IPathSink
     {
         private bool useTempFile;
         private EntryList attachments;
@@ -154,7 +154,7 @@ namespace Asn1Codec
             this.useTempFile = value;
         }
 
-        protected internal bool GetPollInterval()
+        protected internal virtual bool GetPollInterval()
         {
             return this.useTempFile;
         }
