@@ -255,5 +255,25 @@ namespace MelmeTro.Tests
       mail.EnsureStarted();
       Assert.Equal("the plan", Gpg(home, "--decrypt", mail.GetPlainText()));
     });
+
+    /// <summary>
+    /// PGPZip: the processor packs a folder into the message it encrypts, and unpacks it when it decrypts.
+    /// </summary>
+    [Fact]
+    public void FolderTravelsEncryptedAsPgpZip() => WithKeys((dir, fpr, home) =>
+    {
+      string src = Path.Combine(dir, "src"), dst = Path.Combine(dir, "dst");
+      Directory.CreateDirectory(src);
+      File.WriteAllText(Path.Combine(src, "a.txt"), "file a");
+      var pgp = Processor(new Events(), dir, false);
+      pgp.QueryProperty("PGPZipDir=" + src);
+      pgp.Encode();
+      byte[] sent = pgp.GetOutputMessage();
+      pgp = Processor(new Events(), dir, false);
+      pgp.QueryProperty("PGPZipDir=" + dst);
+      pgp.SetInputMessage(sent);
+      pgp.DecodeMessage();
+      Assert.Equal("file a", File.ReadAllText(Path.Combine(dst, "src", "a.txt")));
+    });
   }
 }

@@ -29,11 +29,11 @@ namespace Asn1Codec
 
 		/// <summary>
 		/// Progress data is copied into the target only while one is attached, and is dropped
-		/// otherwise.
+		/// otherwise; the zip engine reports progress without data as a null buffer.
 		/// </summary>
 		protected internal override void NotifyProgress(byte[] data, string name, long offset, int count)
 		{
-			bool noTarget = Target == null;
+			bool noTarget = Target == null || data == null;
 			if (!noTarget)
 			{
 				Target.h(data);
