@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>002's OpenPGP key manager, keyrings and armor, against keys made by gpg.</summary>
+  /// <summary>002's OpenPGP key manager, keyrings, armor and processor, and 003's PGP mail wrappers, against gpg.</summary>
   public class PgpTests
   {
     private static string Gpg(string home, string args, string input = null, string passphrase = "''")
