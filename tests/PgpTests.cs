@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>002's OpenPGP key manager, keyrings and armor, against keys made by gpg.</summary>
+  /// <summary>002's OpenPGP key manager, keyrings, armor and processor, and 003's PGP mail wrappers, against gpg.</summary>
   public class PgpTests
   {
     private static string Gpg(string home, string args, string input = null, string passphrase = "''")
@@ -114,6 +114,166 @@ namespace MelmeTro.Tests
       manager.Apply(dir);
       Gpg(home, "--import", manager.Lookup(""));
       Assert.StartsWith("pub:r:", Gpg(home, "--list-keys --with-colons").Split('\n')[1]);
+    });
+
+    private sealed class Events : IPgpEventSink
+    {
+      public string Verified = "";
+      public void OnItemNotified(int id, string data) { }
+      public void OnFilesExtracting(string name, string type, string[] files) { }
+      public void OnPasswordRequired(string name, string type) { }
+      public void OnArchiveSaving(string name, string property, string path) { }
+      public void OnErrorReported(string keyId, int result) { Verified += keyId + ":" + result + " "; }
+      public void OnEntryCompleted(string name) { }
+      public void OnBytesProcessed(long bytes, int index, int count, bool[] flags) { }
+    }
+
+    private static PgpProcessor Processor(Events events, string dir, bool armor)
+    {
+      var pgp = new PgpProcessor(events, new object());
+      var key = new PgpKey2(dir, "*");
+      pgp.GetEncryptionKeys().Add(key);
+      pgp.GetSigningKeys().Add(key);
+      pgp.GetKeyStore().Add(key);
+      pgp.SetBinaryOutput(armor);
+      return pgp;
+    }
+
+    /// <summary>
+    /// The processor signs, compresses and encrypts a message to gpg's key, armored; gpg decrypts it and finds the
+    /// signature good, its one-pass header naming the key's algorithm (RSA).
+    /// </summary>
+    [Fact]
+    public void SignedAndEncryptedMessageOpensInGpg() => WithKeys((dir, fpr, home) =>
+    {
+      var pgp = Processor(new Events(), dir, true);
+      pgp.SetInputMessage(System.Text.Encoding.UTF8.GetBytes("hello gpg"));
+      pgp.EncodeCompressed();
+      string sent = System.Text.Encoding.ASCII.GetString(pgp.GetOutputMessage());
+      Assert.StartsWith("-----BEGIN PGP MESSAGE-----", sent);
+      string file = Path.Combine(dir, "m.txt");
+      Assert.Contains("[GNUPG:] GOODSIG " + fpr.Substring(24).ToUpperInvariant(), Gpg(home, "--status-fd 1 --output " + file + " --decrypt", sent));
+      Assert.Equal("hello gpg", File.ReadAllText(file));
+      Assert.Contains("compress", Gpg(home, "--list-packets", sent));
+      Assert.Contains("pubkey 1,", Gpg(home, "--list-packets", sent));
+    });
+
+    /// <summary>
+    /// A message gpg signs and encrypts, armored, is decrypted by the processor, which reports the signature good.
+    /// </summary>
+    [Fact]
+    public void GpgSignedAndEncryptedMessageOpens() => WithKeys((dir, fpr, home) =>
+    {
+      string sent = Gpg(home, "--armor --sign --encrypt --recipient alice@example.test", "hello code");
+      var events = new Events();
+      var pgp = Processor(events, dir, false);
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(sent));
+      pgp.DecodeVerify();
+      Assert.Equal("hello code", System.Text.Encoding.UTF8.GetString(pgp.GetOutputMessage()));
+      Assert.Equal(fpr.Substring(32) + ":0 ", events.Verified);
+    });
+
+    /// <summary>
+    /// A clear-signed text the processor makes verifies in gpg and in the processor; changed, it fails there.
+    /// </summary>
+    [Fact]
+    public void ClearSignedTextVerifies() => WithKeys((dir, fpr, home) =>
+    {
+      var pgp = Processor(new Events(), dir, true);
+      pgp.SetClearSigned(true);
+      pgp.SetInputMessage(System.Text.Encoding.UTF8.GetBytes("pay 10\r\n"));
+      pgp.EncodeSigned();
+      string signedText = System.Text.Encoding.ASCII.GetString(pgp.GetOutputMessage());
+      Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --verify", signedText));
+      var events = new Events();
+      pgp = Processor(events, dir, false);
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(signedText));
+      pgp.VerifyDetached();
+      Assert.Equal(fpr.Substring(32) + ":0 ", events.Verified);
+      Assert.Equal("pay 10\r\n", System.Text.Encoding.UTF8.GetString(pgp.GetOutputMessage()));
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(signedText.Replace("pay 10", "pay 99")));
+      Assert.Equal(119, Assert.Throws<OpmlException>(() => pgp.VerifyDetached()).GetCode());
+    });
+
+    /// <summary>
+    /// 003's PGP mail message signs and encrypts its body, with its comment in the armor; gpg opens it and finds the
+    /// signature good; 003's PGP mail reader, given it as a fetched message, decrypts the body and reads the comment back.
+    /// </summary>
+    [Fact]
+    public void PgpMailBodySignedAndEncrypted() => WithKeys((dir, fpr, home) =>
+    {
+      var key = new PgpKey2(dir, "*");
+      var mail = new PgpEncoder(null, new object());
+      mail.SetTls12SignatureAlgorithms("meet at noon");
+      mail.QueryProperty("Comment=from the test");
+      mail.GetCompressionLevel().Add(key);
+      mail.IsConnected().Add(key);
+      mail.GetQuoteChar();
+      string body = mail.IsRunningOnMono();
+      Assert.Contains("Comment: from the test", body);
+      Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --output " + Path.Combine(dir, "m.txt") + " --decrypt", body));
+      Assert.Equal("meet at noon", File.ReadAllText(Path.Combine(dir, "m.txt")));
+
+      var reader = new PgpDecryptor(null, new object());
+      reader.GetOutputPath().Add(key);
+      reader.DeleteMessage().Add(key);
+      reader.GetPasswordString().Add(key);
+      reader.AddHeaderLine("Subject: noon\r\n");
+      reader.AppendBodyBytes(System.Text.Encoding.ASCII.GetBytes(body));
+      reader.GetBacklog();
+      Assert.Equal("meet at noon", reader.GetBodyString());
+      Assert.Equal("from the test", reader.QueryProperty("Comment"));
+    });
+
+    /// <summary>
+    /// 003's PGP mail sender clear-signs the message it is to send, by default, with its comment; gpg verifies it.
+    /// </summary>
+    [Fact]
+    public void PgpMailSenderClearSignsTheMessage() => WithKeys((dir, fpr, home) =>
+    {
+      var sender = new ArchiveSession(null, new object());
+      sender.QueryProperty("Comment=signed by the sender");
+      Assert.Equal("signed by the sender", sender.QueryProperty("Comment"));
+      sender.IsIndenting().Add(new PgpKey2(dir, "*"));
+      sender.SetMessageBytes(System.Text.Encoding.ASCII.GetBytes("Subject: hi\r\n\r\nsee you\r\n"));
+      sender.GetResponseText();
+      string sent = System.Text.Encoding.ASCII.GetString(sender.GetMessageBytes());
+      Assert.StartsWith("-----BEGIN PGP SIGNED MESSAGE-----", sent);
+      Assert.Contains("Comment: signed by the sender", sent);
+      Assert.Contains("[GNUPG:] GOODSIG", Gpg(home, "--status-fd 1 --verify", sent));
+    });
+
+    /// <summary>
+    /// 003's PGP HTML-mail message encrypts its plain-text body to the recipient's key; gpg decrypts it.
+    /// </summary>
+    [Fact]
+    public void PgpHtmlMailEncryptsItsTextBody() => WithKeys((dir, fpr, home) =>
+    {
+      var mail = new PgpDetachedSigner(null, new object());
+      mail.SetPlainText("the plan");
+      mail.GetHeaders().Add(new PgpKey2(dir, "*"));
+      mail.EnsureStarted();
+      Assert.Equal("the plan", Gpg(home, "--decrypt", mail.GetPlainText()));
+    });
+
+    /// <summary>
+    /// PGPZip: the processor packs a folder into the message it encrypts, and unpacks it when it decrypts.
+    /// </summary>
+    [Fact]
+    public void FolderTravelsEncryptedAsPgpZip() => WithKeys((dir, fpr, home) =>
+    {
+      string src = Path.Combine(dir, "src"), dst = Path.Combine(dir, "dst");
+      Directory.CreateDirectory(src);
+      File.WriteAllText(Path.Combine(src, "a.txt"), "file a");
+      var pgp = Processor(new Events(), dir, false);
+      pgp.QueryProperty("PGPZipDir=" + src);
+      pgp.Encode();
+      byte[] sent = pgp.GetOutputMessage();
+      pgp = Processor(new Events(), dir, false);
+      pgp.QueryProperty("PGPZipDir=" + dst);
+      pgp.SetInputMessage(sent);
+      pgp.DecodeMessage();
+      Assert.Equal("file a", File.ReadAllText(Path.Combine(dst, "src", "a.txt")));
     });
   }
 }
