@@ -546,5 +546,37 @@ namespace MelmeTro.Tests
       var config = System.Xml.Linq.XDocument.Load(Path.Combine(output, "Web.Config"));
       Assert.Contains(config.Descendants("add"), e => (string)e.Attribute("connectionString") == "Server=db;Password=a&b");
     }
+
+    [Fact]
+    public void CacheStatementFillsTheCacheDatabaseWhichAnswersACacheTableSelect()
+    {
+      // CACHE copies what the resource script answers into the cache database (SQLite, through the
+      // C#-SQLite stand-in) at CacheLocation; a select of the table's #Cache name reads it back.
+      File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:set attr=\"id\" value=\"7\"/><mirorel:set attr=\"name\" value=\"Ann\"/><mirorel:push/></mirorel:script>\n" +
+        "</mirorel:script>\n");
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));
+      connection.SetConnectionProperty("CacheLocation", Path.Combine(dir, "cache.db"));
+      connection.OpenConnection();
+      try
+      {
+        // The second CACHE finds the table there and reads its columns.
+        for (int i = 0; i < 2; i++)
+          connection.CreateDataContext().CreateStatement(connection, 1, "CACHE SELECT * FROM people").ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        Assert.True(File.Exists(Path.Combine(dir, "cache.db")));
+        var rows = connection.CreateDataContext().CreateStatement(connection, 1, "SELECT id, name FROM [people#Cache]").ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        Assert.True(rows.Next());
+        Assert.Equal("7", rows.GetValue(0).ToString());
+        Assert.Equal("Ann", rows.GetValue(1));
+        Assert.False(rows.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
   }
 }

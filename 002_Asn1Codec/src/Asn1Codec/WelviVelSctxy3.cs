@@ -504,7 +504,7 @@ namespace Asn1Codec
             // this product rather than through DbProviderFactories.
             if (String.Compare(provider, "Community.CsharpSqlite.SQLiteClient.SqliteConnection", true) == 0)
             {
-                conn = (DbConnection)Activator.CreateInstance(Type.GetType("Asn1Codec.SZC, WelviVel, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf"));
+                conn = (DbConnection)Activator.CreateInstance(typeof(SZC));
                 m_CacheProvider = provider;
             }
 

@@ -98,11 +98,8 @@ namespace EvdeFen.Sql
 
 		public SqlValue EvaluateValue()
 		{
-			if (_valueExpr == null)
-			{
-				throw new InvalidOperationException("The column " + _columnName + " is given no value.");
-			}
-			return _valueExpr.Evaluate();
+			// A column given no value (a selected column) evaluates to NULL.
+			return _valueExpr == null ? SqlValue.GetNullValueInstance() : _valueExpr.Evaluate();
 		}
 
 		public override object Clone()
