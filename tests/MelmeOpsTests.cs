@@ -548,10 +548,10 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void CacheStatementFillsTheCacheDatabaseWhichAnswersACacheTableSelect()
+    public void CacheAndReplicateFillTheCacheDatabaseWhichAnswersACacheTableSelect()
     {
-      // CACHE copies what the resource script answers into the cache database (SQLite, through the
-      // C#-SQLite stand-in) at CacheLocation; a select of the table's #Cache name reads it back.
+      // CACHE and REPLICATE copy what the resource script answers into the cache database (SQLite,
+      // through the C#-SQLite stand-in) at CacheLocation; a select of the table's #Cache name reads it.
       File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
         "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
         "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
@@ -560,12 +560,13 @@ namespace MelmeTro.Tests
       var connection = new Asn1Codec.PooledConnection("APIServer");
       connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));
       connection.SetConnectionProperty("CacheLocation", Path.Combine(dir, "cache.db"));
+      connection.SetConnectionProperty("CacheProvider", "Community.CsharpSqlite.SQLiteClient.SqliteConnection");
       connection.OpenConnection();
       try
       {
-        // The second CACHE finds the table there and reads its columns.
-        for (int i = 0; i < 2; i++)
-          connection.CreateDataContext().CreateStatement(connection, 1, "CACHE SELECT * FROM people").ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        // REPLICATE finds the table there, reads its columns and merges the rows, the second time too.
+        foreach (string sql in new[] { "CACHE SELECT * FROM people", "REPLICATE people", "REPLICATE people" })
+          connection.CreateDataContext().CreateStatement(connection, 1, sql).ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
         Assert.True(File.Exists(Path.Combine(dir, "cache.db")));
         var rows = connection.CreateDataContext().CreateStatement(connection, 1, "SELECT id, name FROM [people#Cache]").ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
         Assert.True(rows.Next());

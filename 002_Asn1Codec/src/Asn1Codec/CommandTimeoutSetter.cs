@@ -41,9 +41,9 @@ namespace Asn1Codec {
 
 		public virtual RunStatus Write(IResultSet results, SqlTable table, SyncOptions options) {
 			object status;
-			// State is created once and kept across calls, so backup, created and truncated flags
-			// from a previous write still apply.
-			if (this.state == null) {
+			// A write that prepares the schema (mode bit 1) starts with fresh backup, created and
+			// truncated flags; a write without it goes on with those of the write before.
+			if (this.state == null || options.HasMode(1)) {
 				this.state = new WriteFlags();
 			}
 
