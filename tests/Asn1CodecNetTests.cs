@@ -1504,5 +1504,193 @@ namespace MelmeTro.Tests
         Assert.Equal("<root id=\"7\">\r\n\t<name>A&amp;B &lt;x&gt;</name>\r\n\t<!-- note -->\r\n</root>", Encoding.UTF8.GetString(xml.ReadBytes()));
       }
     }
+    /// <summary>An HttpListener on 127.0.0.1 (a free port) that answers each request with the body and
+    /// content type given, and keeps the method, path, content type and body of the last request.</summary>
+    private sealed class FeedServer : IDisposable
+    {
+      private readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+      public readonly string Url;
+      public string Method, Path, ContentType, Body;
+
+      public FeedServer(string contentType, string answer)
+      {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        Url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        listener.Prefixes.Add(Url);
+        listener.Start();
+        new System.Threading.Thread(() =>
+        {
+          while (listener.IsListening)
+          {
+            System.Net.HttpListenerContext c;
+            try { c = listener.GetContext(); } catch { return; }
+            Method = c.Request.HttpMethod;
+            Path = c.Request.Url.PathAndQuery;
+            ContentType = c.Request.ContentType;
+            using (var reader = new StreamReader(c.Request.InputStream)) Body = reader.ReadToEnd();
+            byte[] bytes = Encoding.UTF8.GetBytes(answer);
+            c.Response.ContentType = contentType;
+            c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            c.Response.Close();
+          }
+        }) { IsBackground = true }.Start();
+      }
+
+      public void Dispose() { listener.Close(); }
+    }
+
+    private const string Rss2 = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<rss version=\"2.0\"><channel><title>News</title>"
+      + "<link>http://news.test/</link><description>Daily</description><image><url>http://news.test/i.png</url></image>"
+      + "<item><title>First</title><link>http://news.test/1</link><category domain=\"d\">tech</category></item>"
+      + "<item><title>Second &amp; last</title><description>Two</description></item></channel></rss>";
+
+    [Fact]
+    public void RssFeedFetchesAnRss2FeedAndReadsItsChannelAndItems()
+    {
+      using (var server = new FeedServer("application/rss+xml", Rss2))
+      using (var feed = new Asn1Codec.RssFeed(null, new object()))
+      {
+        feed.LoadAtom(server.Url + "news.rss");
+        Assert.Equal("GET", server.Method);
+        Assert.Equal("/news.rss", server.Path);
+        Assert.Equal(3, feed.GetVersion());
+        Assert.Equal("News", feed.GetChannel().GetValueByPath("title"));
+        Assert.Equal("http://news.test/i.png", feed.GetProperty("image/url"));
+        Assert.Equal(2, feed.GetItemCount());
+        var first = (Asn1Codec.RssItem)feed.GetItems().GetItem(0);
+        Assert.Equal("First", first.GetValueByPath("title"));
+        Assert.Equal("d", first.GetCategoryDomain());
+        Assert.Equal("Two", feed.GetProperty("item[2]/description"));
+      }
+    }
+    [Fact]
+    public void AtomFeedWriterFetchesAnAtomFeedAndReadsItsEntries()
+    {
+      const string feedXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Notes</title><id>urn:feed</id>"
+        + "<entry><title>One</title><id>urn:1</id><link href=\"http://notes.test/1\"/><summary>first</summary></entry>"
+        + "<entry><title>Two</title><id>urn:2</id><author><name>Ann</name></author></entry></feed>";
+      using (var server = new FeedServer("application/atom+xml", feedXml))
+      using (var atom = new Asn1Codec.AtomFeedWriter(null, new object()))
+      {
+        atom.AppendFeedText(server.Url + "notes");
+        Assert.Equal("GET", server.Method);
+        Assert.Equal("Notes", atom.GetState().Title());
+        Assert.Equal(2, atom.GetEntryListCount());
+        var first = (Asn1Codec.AtomEntry)atom.GetEntryList().GetItem(0);
+        Assert.Equal("One", first.GetTitle());
+        Assert.Equal("http://notes.test/1", first.GetLinkHref());
+        Assert.Equal("first", first.GetSummary());
+        Assert.Equal("Ann", ((Asn1Codec.AtomEntry)atom.GetEntryList().GetItem(1)).GetValue("author/name"));
+      }
+    }
+
+    [Fact]
+    public void AtomFeedWriterPostsAnEntryAndReadsTheEntryTheServerMade()
+    {
+      const string created = "<?xml version=\"1.0\"?><entry xmlns=\"http://www.w3.org/2005/Atom\"><title>Hello</title><id>urn:made</id></entry>";
+      using (var server = new FeedServer("application/atom+xml", created))
+      using (var atom = new Asn1Codec.AtomFeedWriter(null, new object()))
+      {
+        atom.SetSlug("hello");
+        atom.SetCurrentEntry(new Asn1Codec.AtomEntry("Hello", "A & B", "http://notes.test/h"));
+        atom.AddFileEntry(server.Url + "notes");
+        Assert.Equal("POST", server.Method);
+        Assert.Equal("application/atom+xml", server.ContentType);
+        Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<entry ", server.Body);
+        Assert.Contains("<title type=\"text\">Hello</title>", server.Body);
+        Assert.Contains("<content type=\"text\">A &amp; B</content>", server.Body);
+        Assert.Contains("<link href=\"http://notes.test/h\"/>", server.Body);
+        Assert.Equal("urn:made", atom.GetCurrentEntry().GetId());
+      }
+    }
+    [Fact]
+    public void ODataClientQueriesAnEntitySetWithItsOptionsAndReadsTheEntries()
+    {
+      const string people = "{\"@odata.context\":\"http://svc.test/$metadata#People\",\"value\":["
+        + "{\"@odata.id\":\"People(1)\",\"Id\":1,\"Name\":\"Ann\"},{\"@odata.id\":\"People(2)\",\"Id\":2,\"Name\":\"Bob\"}]}";
+      using (var server = new FeedServer("application/json", people))
+      using (var odata = new Asn1Codec.ODataRequestClient(null, new object()))
+      {
+        odata.SetServiceRoot(server.Url + "svc");
+        odata.SetResourcePath("People");
+        odata.SetFilter("Name ne 'Cy'");
+        odata.SetTop("2");
+        odata.SendActionRequest();
+        Assert.Equal("GET", server.Method);
+        Assert.Equal("/svc/People?$filter=Name%20ne%20%27Cy%27&$top=2", server.Path);
+        Assert.Equal(2, odata.GetEntryCount());
+        odata.SetEntryIndex(1);
+        Assert.Equal("http://svc.test/People(2)", odata.GetEntryId());
+        var names = new System.Collections.Generic.List<string>();
+        foreach (Asn1Codec.EdmTypeInfo property in odata.GetEntryProperties()) names.Add(property.ContributorUri() + "=" + property.GetPassword());
+        Assert.Equal(new[] { "Id=2", "Name=Bob" }, names);
+      }
+    }
+    [Fact]
+    public void MessageSessionReadsAnXmlOrAJsonAnswerByItsContentType()
+    {
+      using (var xml = new FeedServer("text/xml", "<order id=\"7\"><item>Tea</item><item>Cake</item></order>"))
+      using (var json = new FeedServer("application/json", "{\"order\":{\"id\":7,\"item\":\"Tea\"}}"))
+      using (var session = new Asn1Codec.MessageSession(null, new object()))
+      {
+        session.Ok(xml.Url + "order");
+        Assert.Equal("7", session.GetValue("id"));
+        session.SetContent("/order/item[2]");
+        Assert.Equal("Cake", session.GetErrorText());
+        Assert.Equal("item", session.GetContentText());
+
+        session.SetBuffering(true);
+        session.OE(json.Url + "order");
+        Assert.Equal("POST", json.Method);
+        Assert.True(session.ContainsKey("/json/order/item"));
+        session.SetContent("/json/order/item");
+        Assert.Equal("\"Tea\"", session.GetErrorText());
+      }
+    }
+    [Fact]
+    public void JsonClientFetchesAJsonAnswerAndReadsItByPath()
+    {
+      using (var server = new FeedServer("application/json", "{\"user\":{\"name\":\"Ann\",\"roles\":[\"a\",\"b\"]}}"))
+      using (var json = new Asn1Codec.ContentParser(null, new object()))
+      {
+        json.SetRequireJson(true);
+        json.ApplyOption(true);
+        json.Ok(server.Url + "me");
+        Assert.True(json.HasSetting("/json/user/roles/[2]"));
+        json.SetLocator("/json/user/name");
+        Assert.Equal("\"Ann\"", json.GetErrorMessage());
+        Assert.Equal("name", json.ReadText());
+      }
+    }
+    [Fact]
+    public void OpcPackageReadsTheRelationshipsPropertiesAndPartsOfAPackage()
+    {
+      Directory.CreateDirectory(root);
+      string file = Path.Combine(root, "doc.docx");
+      string[] parts = {
+        "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
+          + "<Override PartName=\"/word/document.xml\" ContentType=\"application/test.main+xml\"/></Types>",
+        "_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
+          + "<Relationship Id=\"rId1\" Type=\"http://test/officeDocument\" Target=\"word/document.xml\"/>"
+          + "<Relationship Id=\"rId2\" Type=\"http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties\" Target=\"docProps/core.xml\"/></Relationships>",
+        "docProps/core.xml", "<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>Report</dc:title></cp:coreProperties>",
+        "word/document.xml", "<document>body</document>" };
+      using (var zip = System.IO.Compression.ZipFile.Open(file, System.IO.Compression.ZipArchiveMode.Create))
+        for (int i = 0; i < parts.Length; i += 2)
+          using (var writer = new StreamWriter(zip.CreateEntry(parts[i]).Open())) writer.Write(parts[i + 1]);
+      using (var package = new Asn1Codec.OpcPackage(null, new object()))
+      {
+        package.SetPackagePath(file);
+        package.OpenPackage();
+        Assert.Equal("/word/document.xml", package.FindRelationshipTarget("http://test/officeDocument"));
+        Assert.Equal("Report", package.GetPropertyValue("title", "http://purl.org/dc/elements/1.1/"));
+        package.SetCurrentPartName("/word/document.xml");
+        Assert.Equal("application/test.main+xml", package.GetPartContentType());
+        package.ReadPartData();
+        Assert.Equal("<document>body</document>", Encoding.UTF8.GetString(package.GetError()));
+      }
+    }
 }
 }

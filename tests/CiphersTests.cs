@@ -159,6 +159,47 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheProfileItemOfAWebRequestReadsTheSitesProfileRefusesChangesAndIsListed()
+    {
+      WithSite(new[] {
+        "MelmeTro.config", "<MelmeTroGlobalProfile><theme>dark</theme></MelmeTroGlobalProfile>",
+        "read.rsd", "<mirorel:set attr=\"theme\" value=\"[_profile.theme]\"/>\n<mirorel:push/>\n",
+        "write.rsd", "<mirorel:set item=\"_profile\" attr=\"theme\" value=\"light\"/>\n<mirorel:push/>\n",
+        "list.rsd", "<mirorel:call op=\"mirorelGetProfile\"><mirorel:push/></mirorel:call>\n" }, site =>
+      {
+        // The item reads through the mirorelProfile operation, which takes the site's MelmeTro.config.
+        Assert.Equal("{\"items\":[{\"theme\":\"dark\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/read.rsd?@json")));
+        var e = Assert.Throws<WebException>(() => Body((HttpWebRequest)WebRequest.Create(site + "/write.rsd?@json")));
+        using (var reader = new StreamReader(e.Response.GetResponseStream()))
+          Assert.Contains("MelmeTro profile entries cannot be modified.", reader.ReadToEnd());
+        // mirorelGetProfile lists the item's entries.
+        Assert.Equal("{\"items\":[{\"mirorel:name\":\"theme\",\"mirorel:value\":\"dark\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/list.rsd?@json")));
+      });
+    }
+
+    [Fact]
+    public void TheRequestItemReadsTheQueryFormAndServerAndTheResponseItemSetsStatusAndHeaders()
+    {
+      WithSite(new[] {
+        "req.rsd", "<mirorel:set attr=\"q\" value=\"[_request.qstring:name]\"/>\n<mirorel:set attr=\"m\" value=\"[_request.server:REQUEST_METHOD]\"/>\n" +
+          "<mirorel:set attr=\"f\" value=\"[_request.form:x]\"/>\n<mirorel:set item=\"_response\" attr=\"header:X-Test\" value=\"yes\"/>\n" +
+          "<mirorel:set item=\"_response\" attr=\"statuscode\" value=\"201\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        var request = (HttpWebRequest)WebRequest.Create(site + "/req.rsd?@json&name=ann");
+        request.Method = "POST";
+        request.ContentType = "application/x-www-form-urlencoded";
+        using (var body = request.GetRequestStream()) body.Write(new byte[] { (byte)'x', (byte)'=', (byte)'1' }, 0, 3);
+        using (var response = (HttpWebResponse)request.GetResponse())
+        using (var reader = new StreamReader(response.GetResponseStream()))
+        {
+          Assert.Equal(HttpStatusCode.Created, response.StatusCode);
+          Assert.Equal("yes", response.Headers["X-Test"]);
+          Assert.Equal("{\"items\":[{\"f\":\"1\",\"m\":\"POST\",\"q\":\"ann\"}]}", reader.ReadToEnd().Trim());
+        }
+      });
+    }
+
+    [Fact]
     public void TheLogItemOfAWebRequestKeepsTheLastMessageOfEachLevel()
     {
       WithSite(new[] {
