@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// IMAP client session.
 	/// </summary>
-	internal class ImapSession : FileTransferClient
+	internal class MailboxSession : FileTransferClient
 	{
 		public const int ErrorBusy = 311;
 		public const int ErrorMailboxNotSelected = 312;
@@ -117,11 +117,16 @@ namespace Asn1Codec
 		protected internal string searchFilter;
 		private bool includeHeaders;
 		private SspiTokenHelper2.CredentialState state;
+		private int gF, mailboxLimit, existsCount;
+		private string nn, nv, no, nU, na, nR, nI, aux, nM, nw, auw;
+		private long auz;
+		private bool auy, autoDecodeText, enableIdle;
+		private TextCodec2 codec;
 
 		/// <summary>
 		/// Creates a new IMAP instance.
 		/// </summary>
-		public ImapSession(object owner, object context) : base(owner, context)
+		public MailboxSession(object owner, object context) : base(owner, context)
 		{
 			aclIdentifier = "";
 			state.ServerName = "";
@@ -166,7 +171,7 @@ namespace Asn1Codec
 			state.KeyName = "";
 			state.ServicePrincipal = "";
 			na = "(FLAGS INTERNALDATE RFC822.SIZE ENVELOPE BODYSTRUCTURE)";
-			base.Q = false;
+			enableIdle = false;
 			state.IsAuthenticated = false;
 			quietMessageInfo = false;
 			useUid = false;
@@ -198,7 +203,7 @@ namespace Asn1Codec
 			state.ChannelContext = new EntryList();
 			mailboxes = new EntryList();
 			state.HasChannelBinding = true;
-			base.v = new StreamCodec(null, new object());
+			codec = new TextCodec2(null, new object());
 			state.ChannelBindingData = "";
 			useAttachmentNameParam = true;
 			searchCharset = "";
@@ -260,7 +265,7 @@ namespace Asn1Codec
 			state.KeyName = "";
 			state.ServicePrincipal = "";
 			na = "(FLAGS INTERNALDATE RFC822.SIZE ENVELOPE BODYSTRUCTURE)";
-			base.Q = false;
+			enableIdle = false;
 			useUid = false;
 			auy = false;
 			nR = "";
@@ -290,14 +295,14 @@ namespace Asn1Codec
 			state.ChannelContext = new EntryList();
 			mailboxes = new EntryList();
 			state.HasChannelBinding = true;
-			base.v = new StreamCodec(null, new object());
+			codec = new TextCodec2(null, new object());
 			state.ChannelBindingData = "";
 			useAttachmentNameParam = true;
 			searchCharset = "";
 			searchFilter = "";
 			includeHeaders = false;
-			SetSendPayload(SessionBase.apw);
-			base.v.SetUseModifiedUtf7(true);
+			SetSendPayload(SessionBase.CrLfBytes);
+			codec.SetUseModifiedUTF7(true);
 			try
 			{
 				SetRemotePort(DefaultPort);
@@ -323,223 +328,223 @@ namespace Asn1Codec
 		{
 			if (mechanism == 6)
 			{
-				((ProxySocket)this).UseSystemSspi = true;
+				useSystemSspi = true;
 			}
 
 			base.SetStage(mechanism);
 		}
 
-		public override void OnCharset(int charset)
+		public override void SetTimeout(int charset)
 		{
-			base.OnCharset(charset);
+			base.SetTimeout(charset);
 			if (charset == 0)
 			{
-				((SessionBase)this).M.e(null);
+				Settings.SetCharset(null);
 			}
 			else if (charset == 1)
 			{
-				((SessionBase)this).M.e("ISO-2022-JP");
+				Settings.SetCharset("ISO-2022-JP");
 			}
 		}
 
 		protected internal override string ApplyConfigProperty(IConfigReader setting)
 		{
-			if (setting.X("AlwaysReturnUIDs"))
+			if (setting.MatchesKey("AlwaysReturnUIDs"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", state.IsMutual, 12, 73);
 				}
 
-				state.IsMutual = setting.u();
+				state.IsMutual = setting.ParseBool();
 			}
-			else if (setting.X("PrivateSimpleSearch"))
+			else if (setting.MatchesKey("PrivateSimpleSearch"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return RunSimpleSearch();
 				}
 			}
-			else if (setting.X("FetchOption"))
+			else if (setting.MatchesKey("FetchOption"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return na;
 				}
 
-				na = setting.W();
+				na = setting.GetValue();
 			}
-			else if (setting.X("EnableIMAPIDLE"))
+			else if (setting.MatchesKey("EnableIMAPIDLE"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
-					return NumberBlock.JoinPair<object, object>("", base.Q, 74, ActionList);
+					return NumberBlock.JoinPair<object, object>("", enableIdle, 74, ActionList);
 				}
 
-				base.Q = setting.u();
+				enableIdle = setting.ParseBool();
 			}
-			else if (setting.X("MessagePartLimit"))
+			else if (setting.MatchesKey("MessagePartLimit"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", this.messagePartLimit, 158, 219);
 				}
 
-				this.messagePartLimit = setting.C();
+				this.messagePartLimit = setting.ParseInt();
 			}
-			else if (setting.X("MessageInfoLimit"))
+			else if (setting.MatchesKey("MessageInfoLimit"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", state.ExtendedFlags, 196, 129);
 				}
 
-				state.ExtendedFlags = setting.C();
+				state.ExtendedFlags = setting.ParseInt();
 			}
-			else if (setting.X("MailboxLimit"))
+			else if (setting.MatchesKey("MailboxLimit"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", mailboxLimit, 246, 179);
 				}
 
-				mailboxLimit = setting.C();
+				mailboxLimit = setting.ParseInt();
 			}
-			else if (setting.X("HeaderLimit"))
+			else if (setting.MatchesKey("HeaderLimit"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", this.headerLimit, 723, 662);
 				}
 
-				this.headerLimit = setting.C();
+				this.headerLimit = setting.ParseInt();
 			}
-			else if (setting.X("IgnoreEmptyHeaderFields"))
+			else if (setting.MatchesKey("IgnoreEmptyHeaderFields"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", ignoreEmptyHeaderFields, 200, 141);
 				}
 
-				ignoreEmptyHeaderFields = setting.u();
+				ignoreEmptyHeaderFields = setting.ParseBool();
 			}
-			else if (setting.X("AuthorizationIdentity"))
+			else if (setting.MatchesKey("AuthorizationIdentity"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return AtomFeed.ConcatValues<string, string>("", this.nv, 212, 237);
 				}
 
-				this.nv = setting.W();
+				this.nv = setting.GetValue();
 			}
-			else if (setting.X("AutoDecodeText"))
+			else if (setting.MatchesKey("AutoDecodeText"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", autoDecodeText, 316, 377);
 				}
 
-				autoDecodeText = setting.u();
+				autoDecodeText = setting.ParseBool();
 			}
-			else if (setting.X("AutoDecodeHeaders"))
+			else if (setting.MatchesKey("AutoDecodeHeaders"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", GetIncludeAttachments(), 818, 887);
 				}
 
-				SetAutoDecode(setting.u());
+				SetAutoDecode(setting.ParseBool());
 			}
-			else if (setting.X("FetchAfterSearch"))
+			else if (setting.MatchesKey("FetchAfterSearch"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", !state.IsConfidential, 195, 134);
 				}
 
-				state.IsConfidential = !setting.u();
+				state.IsConfidential = !setting.ParseBool();
 			}
-			else if (setting.X("MessageSizeLong"))
+			else if (setting.MatchesKey("MessageSizeLong"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", state.ExpiryTicks, 820, 881);
 				}
 
-				state.ExpiryTicks = setting.H();
+				state.ExpiryTicks = setting.ParseLong();
 			}
-			else if (setting.X("FetchMessageMIMEPartHeaders"))
+			else if (setting.MatchesKey("FetchMessageMIMEPartHeaders"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return "";
 				}
 
-				WriteString(setting.b());
+				WriteString(setting.GetValue());
 				return mimePartHeaders;
 			}
-			else if (setting.X("UTF7MailboxNames"))
+			else if (setting.MatchesKey("UTF7MailboxNames"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", state.HasChannelBinding, 390, 451);
 				}
 
-				state.HasChannelBinding = setting.u();
+				state.HasChannelBinding = setting.ParseBool();
 			}
-			else if (setting.X("AppendToMailboxDateTime"))
+			else if (setting.MatchesKey("AppendToMailboxDateTime"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return state.ChannelBindingData;
 				}
 
-				state.ChannelBindingData = setting.W();
+				state.ChannelBindingData = setting.GetValue();
 			}
-			else if (setting.X("UseAttachmentNameParam"))
+			else if (setting.MatchesKey("UseAttachmentNameParam"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", useAttachmentNameParam, 451, 390);
 				}
 
-				useAttachmentNameParam = setting.u();
+				useAttachmentNameParam = setting.ParseBool();
 			}
-			else if (setting.X("AuthMechanism"))
+			else if (setting.MatchesKey("AuthMechanism"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", base.GetAlgorithm(), 396, 457);
 				}
 
-				SetStage(setting.C());
+				SetStage(setting.ParseInt());
 			}
-			else if (setting.X("IncludeHeaders"))
+			else if (setting.MatchesKey("IncludeHeaders"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return NumberBlock.JoinPair<object, object>("", includeHeaders, 553, 620);
 				}
 
-				includeHeaders = setting.u();
+				includeHeaders = setting.ParseBool();
 			}
-			else if (setting.X("CharsetAlias"))
+			else if (setting.MatchesKey("CharsetAlias"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return GetCharsetAliases();
 				}
 
-				this.SetCharsetAliases(setting.W());
+				this.SetCharsetAliases(setting.GetValue());
 			}
-			else if (setting.X("FetchMessageInfoResp"))
+			else if (setting.MatchesKey("FetchMessageInfoResp"))
 			{
-				if (setting.t())
+				if (setting.IsFlagOnly())
 				{
 					return this.GetLastFetchResponse();
 				}
 
-				RaiseFetchMessageInfo(setting.W());
+				RaiseFetchMessageInfo(setting.GetValue());
 			}
 			else
 			{
@@ -561,7 +566,7 @@ namespace Asn1Codec
 
 			// IsAuthenticated records whether this call opened the connection, so the connection
 			// is closed again only in that case.
-			state.IsAuthenticated = !IsConnected2();
+			state.IsAuthenticated = !IsConnected();
 			try
 			{
 				this.RunAction(54);
@@ -579,7 +584,7 @@ namespace Asn1Codec
 			finally
 			{
 				// When IDLE failed to start, a connection opened just for this call is dropped.
-				if (this.gF != ActionIdleWait && IsConnected2() && state.IsAuthenticated)
+				if (this.gF != ActionIdleWait && IsConnected() && state.IsAuthenticated)
 				{
 					try
 					{
@@ -739,9 +744,9 @@ namespace Asn1Codec
 		public void SetInputString(string part)
 		{
 			// An existing local file is protected unless Overwrite is set.
-			if (!state.IsServerSide && StringLengthHelper.J<string>(TargetPath, 826, 793) > 0)
+			if (!state.IsServerSide && StringLengthHelper.LengthOf<string>(OutputPath, 826, 793) > 0)
 			{
-				if (new FileNode(TargetPath).b())
+				if (new FileNode(OutputPath).b())
 				{
 					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
@@ -757,11 +762,11 @@ namespace Asn1Codec
 
 			try
 			{
-				if (base.GetSignerCertificate() && includeHeaders)
+				if (IsMasterThreadEnabled() && includeHeaders)
 				{
 					try
 					{
-						if (StringLengthHelper.J<string>(TargetPath, 989, 1022) != 0)
+						if (StringLengthHelper.LengthOf<string>(OutputPath, 989, 1022) != 0)
 						{
 							OpenForWriting(0L);
 						}
@@ -769,7 +774,7 @@ namespace Asn1Codec
 					catch (OpmlException ex)
 					{
 						ReportError(ex);
-						Y(ex);
+						SetError(ex);
 					}
 
 					this.ExecuteAction(51, part);
@@ -779,15 +784,15 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				base.CloseStreams();
+				IsSslEnabled();
 			}
 		}
 
 		public void AppendCommand()
 		{
-			if (!state.IsServerSide && StringLengthHelper.J<string>(TargetPath, 509, 478) > 0)
+			if (!state.IsServerSide && StringLengthHelper.LengthOf<string>(OutputPath, 509, 478) > 0)
 			{
-				if (new FileNode(TargetPath).b())
+				if (new FileNode(OutputPath).b())
 				{
 					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
@@ -795,11 +800,11 @@ namespace Asn1Codec
 
 			try
 			{
-				if (base.GetSignerCertificate() && includeHeaders)
+				if (IsMasterThreadEnabled() && includeHeaders)
 				{
 					try
 					{
-						if (StringLengthHelper.J<string>(TargetPath, 415, 444) != 0)
+						if (StringLengthHelper.LengthOf<string>(OutputPath, 415, 444) != 0)
 						{
 							OpenForWriting(0L);
 						}
@@ -807,7 +812,7 @@ namespace Asn1Codec
 					catch (OpmlException ex)
 					{
 						ReportError(ex);
-						Y(ex);
+						SetError(ex);
 					}
 
 					this.RunAction(20);
@@ -817,7 +822,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				base.CloseStreams();
+				IsSslEnabled();
 			}
 		}
 
@@ -894,7 +899,7 @@ namespace Asn1Codec
 			SetLocalStream(stream);
 			if (LocalStream != null)
 			{
-				TargetPath = "";
+				OutputPath = "";
 			}
 		}
 
@@ -961,7 +966,7 @@ namespace Asn1Codec
 		public void SetText(string command)
 		{
 			rawCommand = command != null ? command : "";
-			if (base.Q && PemEncodingHelper.EqualsIgnoreCase(command, "IDLE"))
+			if (enableIdle && PemEncodingHelper.EqualsIgnoreCase(command, "IDLE"))
 			{
 				this.RunAction(ActionIdleStart);
 			}
@@ -1246,24 +1251,24 @@ namespace Asn1Codec
 		{
 			try
 			{
-				if (StringLengthHelper.J<string>(aux, 642, 673) > 0)
+				if (StringLengthHelper.LengthOf<string>(aux, 642, 673) > 0)
 				{
-					return PemEncodingHelper.fh(messageText.r(), this.ResolveCharset(aux)) as string;
+					return PemEncodingHelper.DecodeWithCharset(messageText.r(), this.ResolveCharset(aux)) as string;
 				}
 
-				return ((SessionBase)this).M.V(messageText.r()) as string;
+				return Settings.BytesToText(messageText.r()) as string;
 			}
 			catch (Exception ex)
 			{
 				OpmlException error = new OpmlException(ex);
 				OnErrorReported(error.GetCode(), error.FormatMessage());
-				return PemEncodingHelper.fh(messageText.r(), null) as string;
+				return PemEncodingHelper.DecodeWithCharset(messageText.r(), null) as string;
 			}
 		}
 
 		public void SetDataText(string text)
 		{
-			messageText.Y(((SessionBase)this).M.i(text != null ? text : ""));
+			messageText.Y(Settings.TextToBytes(text != null ? text : ""));
 			aux = "";
 		}
 
@@ -1340,7 +1345,7 @@ namespace Asn1Codec
 			while (TripleDesHelper.MatchStrings<string, string>(criteria, "(", SessionBase.V, 286))
 			{
 				int end;
-				end = StringLengthHelper.J<string>(criteria, 583, 612);
+				end = StringLengthHelper.LengthOf<string>(criteria, 583, 612);
 				if (TripleDesCore.GetCharAt<string>(criteria, end - 1, 986, 1009) == ')')
 				{
 					end--;
@@ -1379,10 +1384,10 @@ namespace Asn1Codec
 
 		protected internal override string DecodeText(byte[] data, int offset, int length)
 		{
-			return ((SessionBase)this).M.r(data, offset, length) as string;
+			return Settings.DecodeBytes(data, offset, length) as string;
 		}
 
-		protected internal override int DI()
+		protected internal override int DetectShiftJis()
 		{
 			return 0;
 		}
@@ -1408,7 +1413,6 @@ namespace Asn1Codec
 			// joined on by CRLF.
 			try
 			{
-				aso.SetSuspended(true);
 				// Body fetches read their literal a line at a time in HandleBody, so here only the
 				// raw line is read and the literal bytes are left on the stream for that loop.
 				if (this.gF == ActionFetchPart || this.gF == ActionFetchMimePart)
@@ -1429,12 +1433,12 @@ namespace Asn1Codec
 
 					// The byte count sits between the last "{" and the trailing "}". For "* 1
 					// FETCH (BODY[] {42}" the result is 42.
-					int start = StringFinder.J<string, string>(ResponseText, "{", 'ɭ', 620) + 1;
-					int length = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
+					int start = StringFinder.LastIndexOf<string, string>(ResponseText, "{", 'ɭ', 620) + 1;
+					int length = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.LengthOf<string>(ResponseText, 454, 485) - 1), 'û', 142);
 					builder.Append("\r\n");
 					// The expected literal size is recorded on channel 1 before the read, so the
 					// progress events raised below can report against that total.
-					Buffers[1].U = length;
+					Segments[1].E = length;
 					if (length > 0)
 					{
 						// During a message-info fetch, literals such as subjects are not reported
@@ -1445,9 +1449,9 @@ namespace Asn1Codec
 							OnProgress(1);
 						}
 
-						SetSendPayload(SessionBase.v);
+						SetSendPayload(SessionBase.EmptyBytes);
 						object lockObject;
-						HmacMd5.ReleaseResources<object>(lockObject = aqf, 441, 'Ɵ');
+						HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 441, 'Ɵ');
 						try
 						{
 							int received = 0;
@@ -1457,18 +1461,18 @@ namespace Asn1Codec
 							while (received < length)
 							{
 								int remaining = length - received;
-								aso.SetReadSize(remaining);
+								SetReadLimit(remaining);
 								SetReadEnabled(true);
-								StartSession();
-								if (ReceiveBuffer.j() > 0)
+								WaitUntilDeadline();
+								if (Buffer.GetLength() > 0)
 								{
 									// Takes no more than is still owed and no more than is
 									// buffered. The consumed bytes are then removed from the front
 									// of the receive buffer.
-									int chunk = ClampHelper.d(remaining, ReceiveBuffer.j(), 'ˮ', 711);
+									int chunk = ClampHelper.d(remaining, Buffer.GetLength(), 'ˮ', 711);
 									received += chunk;
-									object segment = ReceiveBuffer.z(0, chunk);
-									ReceiveBuffer.i(0, chunk);
+									object segment = Buffer.SubstringText(0, chunk);
+									Buffer.RemoveRange(0, chunk);
 									if (this.gF != 19)
 									{
 										WriteDebugEvent(1, received, (string)segment);
@@ -1491,8 +1495,8 @@ namespace Asn1Codec
 						}
 
 						// Restores line-based reading once the literal has been fully consumed.
-						aso.SetReadSize(0);
-						SetSendPayload(SessionBase.apw);
+						SetReadLimit(0);
+						SetSendPayload(SessionBase.CrLfBytes);
 					}
 				}
 
@@ -1500,7 +1504,6 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				aso.SetSuspended(false);
 			}
 		}
 
@@ -1520,7 +1523,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return ExponentPart.F<string>(text, 227, 'Õ');
+				return ExponentPart.ToInt64<string>(text, 227, 'Õ');
 			}
 			catch (Exception)
 			{
@@ -1533,16 +1536,16 @@ namespace Asn1Codec
 		/// </summary>
 		private string FindParameter(string list, string name)
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(list, true);
-			while (tokens.i())
+			ValueReader tokens = new ValueReader(list, true);
+			while (tokens.HasMore())
 			{
-				string key = tokens.b();
-				if (!tokens.i())
+				string key = tokens.ReadValue();
+				if (!tokens.HasMore())
 				{
 					return "";
 				}
 
-				string value = tokens.b();
+				string value = tokens.ReadValue();
 				if (PemEncodingHelper.EqualsIgnoreCase(key, name))
 				{
 					return this.DecodeHeaderValue(value);
@@ -1556,15 +1559,15 @@ namespace Asn1Codec
 		{
 			object token = null;
 			TextBuilder2 builder = new TextBuilder2();
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			while (tokens.i() && (!(token is string) || TripleDesHelper.MatchStrings<string, string>((string)token, "(", 266, 313)))
+			ValueReader tokens = new ValueReader(text, true);
+			while (tokens.HasMore() && (!(token is string) || TripleDesHelper.MatchStrings<string, string>((string)token, "(", 266, 313)))
 			{
-				token = tokens.a(false);
+				token = tokens.ReadItem(false);
 			}
 
 			if (token as string != null)
 			{
-				ResponseTokenizer.r(token as string, 0, builder);
+				ValueReader.CopyQuotedChars(token as string, 0, builder);
 			}
 
 			return builder.ToText();
@@ -1572,10 +1575,10 @@ namespace Asn1Codec
 
 		private void HandleMailboxResponse()
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-			tokens.b();
-			string first = tokens.b();
-			string second = tokens.b();
+			ValueReader tokens = new ValueReader(ResponseText);
+			tokens.ReadValue();
+			string first = tokens.ReadValue();
+			string second = tokens.ReadValue();
 			if (PemEncodingHelper.EqualsIgnoreCase(first, "FLAGS"))
 			{
 				// FLAGS lists the flags defined for the mailbox. "n EXISTS" sets the message
@@ -1601,7 +1604,7 @@ namespace Asn1Codec
 					return;
 				}
 
-				start += StringLengthHelper.J<string>("uidvalidity", 783, 812);
+				start += StringLengthHelper.LengthOf<string>("uidvalidity", 783, 812);
 				int end;
 				end = ArticleInfo.FindIndex<string, string>(ResponseText, "]", start, '˗', 'ʧ');
 				if (-1 == end)
@@ -1620,12 +1623,12 @@ namespace Asn1Codec
 				return;
 			}
 
-			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-			tokens.b();
-			tokens.b();
-			string flags = tokens.b();
-			string delimiter = tokens.b();
-			string name = this.DecodeMailboxName(tokens.b());
+			ValueReader tokens = new ValueReader(ResponseText);
+			tokens.ReadValue();
+			tokens.ReadValue();
+			string flags = tokens.ReadValue();
+			string delimiter = tokens.ReadValue();
+			string name = this.DecodeMailboxName(tokens.ReadValue());
 			this.OnMailboxList(name, delimiter, flags);
 		}
 
@@ -1633,18 +1636,18 @@ namespace Asn1Codec
 		{
 			// The alias list has the form "a=b,c=d". Text without "=" clears it, and entries are
 			// stored flat as name and value pairs.
-			if (PemEncodingHelper.IsNullOrShort(text) || !TripleDesHelper.MatchStrings<string, string>(text, "=", 3, ActionFetchPartHeaders))
+			if (PemEncodingHelper.IsNullOrZeroLength(text) || !TripleDesHelper.MatchStrings<string, string>(text, "=", 3, ActionFetchPartHeaders))
 			{
 				this.charsetAliases = null;
 				return;
 			}
 
-			string[] entries = (string[])PemEncodingHelper.H(text, ",", true, false);
+			string[] entries = (string[])PemEncodingHelper.SplitString(text, ",", true, false);
 			this.charsetAliases = new string[entries.Length * 2];
 			for (int index = 0; index < entries.Length; index++)
 			{
-				string[] pair = (string[])PemEncodingHelper.H(entries[index], "=", true, false);
-				if (pair.Length == 2 || (pair.Length == 1 && !PemEncodingHelper.IsNullOrShort(pair[0])))
+				string[] pair = (string[])PemEncodingHelper.SplitString(entries[index], "=", true, false);
+				if (pair.Length == 2 || (pair.Length == 1 && !PemEncodingHelper.IsNullOrZeroLength(pair[0])))
 				{
 					this.charsetAliases[index * 2] = pair[0];
 					this.charsetAliases[index * 2 + 1] = pair.Length > 1 ? pair[1] : "";
@@ -1662,12 +1665,12 @@ namespace Asn1Codec
 			string text = "";
 			for (int index = 0; index < this.charsetAliases.Length - 1; index += 2)
 			{
-				if (StringLengthHelper.J<string>(text, 229, 198) > 0)
+				if (StringLengthHelper.LengthOf<string>(text, 229, 198) > 0)
 				{
 					text = AtomFeed.ConcatValues<string, string>(text, ",", 101, 92);
 				}
 
-				if (!PemEncodingHelper.IsNullOrShort(this.charsetAliases[index]))
+				if (!PemEncodingHelper.IsNullOrZeroLength(this.charsetAliases[index]))
 				{
 					text = AtomFeed.ConcatValues<string, string>(text, this.charsetAliases[index], 690, 651);
 					text = AtomFeed.ConcatValues<string, string>(text, "=", 336, 361);
@@ -1716,27 +1719,27 @@ namespace Asn1Codec
 
 		private FilterCondition2 ParseAddress(string text)
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			string name = this.DecodeHeaderValue(tokens.b());
-			tokens.b();
+			ValueReader tokens = new ValueReader(text, true);
+			string name = this.DecodeHeaderValue(tokens.ReadValue());
+			tokens.ReadValue();
 			// An IMAP address is (name route mailbox host), so the route is skipped and
 			// mailbox@host is formed.
-			string address = MessageBuilder.M<string, string, string>(tokens.b(), "@", tokens.b(), 559, 'Ɏ');
+			string address = MessageBuilder.Format<string, string, string>(tokens.ReadValue(), "@", tokens.ReadValue(), 559, 'Ɏ');
 			return new FilterCondition2(name, address, "", 0);
 		}
 
 		private string FormatAddressList(string text)
 		{
 			text = this.NilToEmpty(text);
-			if (StringLengthHelper.J<string>(text, 223, 252) <= 0 || XmlName.AreEqual<string, string>(text, "()", 550, 593))
+			if (StringLengthHelper.LengthOf<string>(text, 223, 252) <= 0 || XmlName.AreEqual<string, string>(text, "()", 550, 593))
 			{
 				return "";
 			}
 
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			string address = tokens.a(false);
+			ValueReader tokens = new ValueReader(text, true);
+			string address = tokens.ReadItem(false);
 			TextBuilder2 builder = new TextBuilder2(this.ParseAddress(address).BuildDisplayValue());
-			while (StringLengthHelper.J<string>(address = tokens.a(false), 190, 157) > 0)
+			while (StringLengthHelper.LengthOf<string>(address = tokens.ReadItem(false), 190, 157) > 0)
 			{
 				builder.Append(", ").Append(this.ParseAddress(address).BuildDisplayValue());
 			}
@@ -1748,15 +1751,15 @@ namespace Asn1Codec
 		{
 			EntryList list = new EntryList();
 			text = this.NilToEmpty(text);
-			if (StringLengthHelper.J<string>(text, 527, 556) <= 0 || XmlName.AreEqual<string, string>(text, "()", 682, 733))
+			if (StringLengthHelper.LengthOf<string>(text, 527, 556) <= 0 || XmlName.AreEqual<string, string>(text, "()", 682, 733))
 			{
 				return list;
 			}
 
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			string address = tokens.a(false);
+			ValueReader tokens = new ValueReader(text, true);
+			string address = tokens.ReadItem(false);
 			list.AddItem(this.ParseAddress(address));
-			while (StringLengthHelper.J<string>(address = tokens.a(false), 960, 995) > 0)
+			while (StringLengthHelper.LengthOf<string>(address = tokens.ReadItem(false), 960, 995) > 0)
 			{
 				list.AddItem(this.ParseAddress(address));
 			}
@@ -1766,15 +1769,15 @@ namespace Asn1Codec
 
 		private void ParseEnvelope(string text)
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			messageDate = this.NilToEmpty(tokens.b());
-			state.PackageName = this.DecodeHeaderValue(tokens.b());
-			messageFrom = this.FormatAddressList(tokens.a(false));
-			state.NetworkName = this.FormatAddressList(tokens.a(false));
-			messageReplyTo = this.FormatAddressList(tokens.a(false));
+			ValueReader tokens = new ValueReader(text, true);
+			messageDate = this.NilToEmpty(tokens.ReadValue());
+			state.PackageName = this.DecodeHeaderValue(tokens.ReadValue());
+			messageFrom = this.FormatAddressList(tokens.ReadItem(false));
+			state.NetworkName = this.FormatAddressList(tokens.ReadItem(false));
+			messageReplyTo = this.FormatAddressList(tokens.ReadItem(false));
 			// To, Cc and Bcc recipients are tagged 0, 1 and 2 through SetCount and added to one
 			// recipient list.
-			EntryList to = this.ParseAddressList(tokens.a(false));
+			EntryList to = this.ParseAddressList(tokens.ReadItem(false));
 			for (int index = 0; index < to.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)to.GetItem(index);
@@ -1782,7 +1785,7 @@ namespace Asn1Codec
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'Į', 318);
 			}
 
-			EntryList cc = this.ParseAddressList(tokens.a(false));
+			EntryList cc = this.ParseAddressList(tokens.ReadItem(false));
 			for (int index = 0; index < cc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)cc.GetItem(index);
@@ -1790,7 +1793,7 @@ namespace Asn1Codec
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'z', 106);
 			}
 
-			EntryList bcc = this.ParseAddressList(tokens.a(false));
+			EntryList bcc = this.ParseAddressList(tokens.ReadItem(false));
 			for (int index = 0; index < bcc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)bcc.GetItem(index);
@@ -1798,8 +1801,8 @@ namespace Asn1Codec
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'A', 81);
 			}
 
-			messageInReplyTo = this.NilToEmpty(tokens.b());
-			messageId = this.NilToEmpty(tokens.b());
+			messageInReplyTo = this.NilToEmpty(tokens.ReadValue());
+			messageId = this.NilToEmpty(tokens.ReadValue());
 		}
 
 		private bool IsUntaggedStatus()
@@ -1809,10 +1812,10 @@ namespace Asn1Codec
 
 		private bool HandleUntaggedStatus(string expected)
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-			tokens.b();
-			string number = tokens.b();
-			string keyword = tokens.b();
+			ValueReader tokens = new ValueReader(ResponseText);
+			tokens.ReadValue();
+			string number = tokens.ReadValue();
+			string keyword = tokens.ReadValue();
 			if (PemEncodingHelper.EqualsIgnoreCase(keyword, "EXISTS"))
 			{
 				state.TokenLength = ParseInt(number);
@@ -1827,7 +1830,7 @@ namespace Asn1Codec
 			{
 				return true;
 			}
-			else if (!PemEncodingHelper.IsNullOrShort(expected))
+			else if (!PemEncodingHelper.IsNullOrZeroLength(expected))
 			{
 				if (CHTTPContextWrapper.IndexOfString<string, string>(expected, keyword, 641, 'ʪ') >= 0)
 				{
@@ -1840,9 +1843,9 @@ namespace Asn1Codec
 
 		private void ParseBodyStructure(string text)
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			ValueReader tokens = new ValueReader(text, true);
 			TableInfoCollection.ClearArrayList<ArrayList>(state.ServerContext, 275, 368);
-			string token = tokens.a(false);
+			string token = tokens.ReadItem(false);
 			if (TripleDesHelper.MatchStrings<string, string>(token, "(", 46, 29))
 			{
 				string subtype = GetSubtype(text);
@@ -1853,25 +1856,25 @@ namespace Asn1Codec
 				while (TripleDesHelper.MatchStrings<string, string>(token, "(", 350, 365))
 				{
 					ParseBodyPart(token, NumberBlock.JoinPair<object, object>("", index++, 598, 531), subtype);
-					token = tokens.a(false);
+					token = tokens.ReadItem(false);
 				}
 			}
 			else
 			{
-				messageContentType = MessageBuilder.M<string, string, string>(token, "/", tokens.b(), 138, 'ë');
-				messageCharset = FindParameter(tokens.b(), "CHARSET");
-				tokens.b();
-				tokens.b();
-				messageEncoding = tokens.b();
-				token = tokens.b();
+				messageContentType = MessageBuilder.Format<string, string, string>(token, "/", tokens.ReadValue(), 138, 'ë');
+				messageCharset = FindParameter(tokens.ReadValue(), "CHARSET");
+				tokens.ReadValue();
+				tokens.ReadValue();
+				messageEncoding = tokens.ReadValue();
+				token = tokens.ReadValue();
 				state.ExpiryTicks = messageSize = ParseLong(token);
 			}
 		}
 
 		private void ParseBodyPart(string text, string partNumber, string parentSubtype)
 		{
-			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			string token = tokens.a(false);
+			ValueReader tokens = new ValueReader(text, true);
+			string token = tokens.ReadItem(false);
 			if (TripleDesHelper.MatchStrings<string, string>(token, "(", 58, 9))
 			{
 				string subtype = this.GetSubtype(text);
@@ -1880,44 +1883,44 @@ namespace Asn1Codec
 				{
 					// The prefix is empty only at the top level, where the number is used without
 					// a dot.
-					string prefix = StringLengthHelper.J<string>(partNumber, 709, 742) != 0 ? AtomFeed.ConcatValues<string, string>(partNumber, ".", 911, 950) : partNumber;
+					string prefix = StringLengthHelper.LengthOf<string>(partNumber, 709, 742) != 0 ? AtomFeed.ConcatValues<string, string>(partNumber, ".", 911, 950) : partNumber;
 					ParseBodyPart(token, NumberBlock.JoinPair<object, object>(prefix, index++, 634, 575), subtype);
-					token = tokens.a(false);
+					token = tokens.ReadItem(false);
 				}
 			}
 			else
 			{
-				string contentType = TemplateFormatter.X<object, object, object>(LocalFileTransfer.ToLowerText<string>(token, 378, 'Ŷ'), '/', LocalFileTransfer.ToLowerText<string>(tokens.b(), SessionBase.r, 'ʲ'), 899, 1020) as string;
-				string parameters = tokens.b();
-				string contentId = NilToEmpty(tokens.b());
-				tokens.b();
-				string encoding = tokens.b();
-				long size = ParseLong(tokens.b());
+				string contentType = TemplateFormatter.X<object, object, object>(LocalFileTransfer.ToLowerText<string>(token, 378, 'Ŷ'), '/', LocalFileTransfer.ToLowerText<string>(tokens.ReadValue(), SessionBase.r, 'ʲ'), 899, 1020) as string;
+				string parameters = tokens.ReadValue();
+				string contentId = NilToEmpty(tokens.ReadValue());
+				tokens.ReadValue();
+				string encoding = tokens.ReadValue();
+				long size = ParseLong(tokens.ReadValue());
 				string disposition = "";
 				if (PemEncodingHelper.EqualsIgnoreCase(contentType, "message/rfc822"))
 				{
-					tokens.b();
-					string nested = tokens.a(false);
-					tokens.b();
-					if (tokens.i())
+					tokens.ReadValue();
+					string nested = tokens.ReadItem(false);
+					tokens.ReadValue();
+					if (tokens.HasMore())
 					{
-						tokens.b();
+						tokens.ReadValue();
 					}
 
-					if (tokens.i())
+					if (tokens.HasMore())
 					{
-						disposition = NilToEmpty(tokens.b());
+						disposition = NilToEmpty(tokens.ReadValue());
 					}
 
 					OnMessagePart(partNumber, size, contentType, "", encoding, parameters, parentSubtype, contentId, disposition);
-					if (StringLengthHelper.J<string>(nested, 749, 718) == 0)
+					if (StringLengthHelper.LengthOf<string>(nested, 749, 718) == 0)
 					{
 						return;
 					}
 
 					// A message/rfc822 whose body is a single part has that body numbered as ".1".
 					// A multipart body uses the parent id as its prefix.
-					string nestedPart = StringLengthHelper.J<string>(nested, 711, 740) > 1 && TripleDesCore.GetCharAt<string>(nested, 1, 171, 128) != TripleDesCore.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
+					string nestedPart = StringLengthHelper.LengthOf<string>(nested, 711, 740) > 1 && TripleDesCore.GetCharAt<string>(nested, 1, 171, 128) != TripleDesCore.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
 					ParseBodyPart(nested, nestedPart, "");
 				}
 				else
@@ -1925,7 +1928,7 @@ namespace Asn1Codec
 					string parameterList = "";
 					try
 					{
-						parameterList = PemEncodingHelper.SubstringRange(parameters, 1, StringLengthHelper.J<string>(parameters, 1014, 981) - 1);
+						parameterList = PemEncodingHelper.SubstringRange(parameters, 1, StringLengthHelper.LengthOf<string>(parameters, 1014, 981) - 1);
 					}
 					catch (Exception)
 					{
@@ -1933,36 +1936,36 @@ namespace Asn1Codec
 
 					if (TripleDesHelper.MatchStrings<string, string>(contentType, "text/", 238, 221))
 					{
-						tokens.b();
+						tokens.ReadValue();
 					}
 
-					if (tokens.i())
+					if (tokens.HasMore())
 					{
-						tokens.b();
+						tokens.ReadValue();
 					}
 
-					if (tokens.i())
+					if (tokens.HasMore())
 					{
-						disposition = NilToEmpty(tokens.b());
+						disposition = NilToEmpty(tokens.ReadValue());
 					}
 
 					string name = FindParameter(parameterList, "NAME");
 					// When the NAME parameter is missing or not wanted, the filename comes from
 					// the disposition. Plain FILENAME is tried first, then the RFC 2231
 					// "FILENAME*".
-					if (!this.useAttachmentNameParam || (StringLengthHelper.J<string>(name, 101, 70) == 0 && StringLengthHelper.J<string>(disposition, 870, 837) > 0))
+					if (!this.useAttachmentNameParam || (StringLengthHelper.LengthOf<string>(name, 101, 70) == 0 && StringLengthHelper.LengthOf<string>(disposition, 870, 837) > 0))
 					{
 						string fileName = "";
 						bool extended = false;
 						while (true)
 						{
-							ResponseTokenizer dispositionTokens = new ResponseTokenizer(disposition, true);
-							while (dispositionTokens.i() && StringLengthHelper.J<string>(fileName, 397, 430) == 0)
+							ValueReader dispositionTokens = new ValueReader(disposition, true);
+							while (dispositionTokens.HasMore() && StringLengthHelper.LengthOf<string>(fileName, 397, 430) == 0)
 							{
-								fileName = FindParameter(dispositionTokens.b(), AtomFeed.ConcatValues<string, string>("FILENAME", extended ? "*" : "", 562, 523));
+								fileName = FindParameter(dispositionTokens.ReadValue(), AtomFeed.ConcatValues<string, string>("FILENAME", extended ? "*" : "", 562, 523));
 							}
 
-							if (StringLengthHelper.J<string>(fileName, 928, 899) > 0)
+							if (StringLengthHelper.LengthOf<string>(fileName, 928, 899) > 0)
 							{
 								if (extended && state.IsDelegated)
 								{
@@ -1995,7 +1998,7 @@ namespace Asn1Codec
 		/// </summary>
 		private string DecodeExtendedParameter(string value)
 		{
-			if (PemEncodingHelper.IsNullOrShort(value))
+			if (PemEncodingHelper.IsNullOrZeroLength(value))
 			{
 				return value;
 			}
@@ -2003,7 +2006,7 @@ namespace Asn1Codec
 			int first;
 			first = CHTTPContextWrapper.IndexOfString<string, string>(value, "'", 60, '\u0017');
 			int last;
-			last = StringFinder.J<string, string>(value, "'", 'Ϊ', 939);
+			last = StringFinder.LastIndexOf<string, string>(value, "'", 'Ϊ', 939);
 			string charset = "";
 			// The form is charset'language'value. The charset comes before the first quote, and
 			// the value follows the last quote.
@@ -2013,12 +2016,12 @@ namespace Asn1Codec
 				value = PemEncodingHelper.SubstringFrom(value, last + 1);
 			}
 
-			if (PemEncodingHelper.IsNullOrShort(value))
+			if (PemEncodingHelper.IsNullOrZeroLength(value))
 			{
 				return value;
 			}
 
-			byte[] bytes = PemEncodingHelper.EncodeWithCharset(value, ((SessionBase)this).M.i());
+			byte[] bytes = PemEncodingHelper.EncodeWithCharset(value, Settings.GetCharset());
 			ByteBuffer3 decoded = new ByteBuffer3();
 			for (int index = 0; index < bytes.Length; ++index)
 			{
@@ -2027,7 +2030,7 @@ namespace Asn1Codec
 				// is.
 				if (current == '%' && index + 2 < bytes.Length)
 				{
-					decoded.u((byte)(PemEncodingHelper.ParseHexLong(((SessionBase)this).M.r(bytes, index + 1, 2)) & 255L));
+					decoded.u((byte)(PemEncodingHelper.ParseHexLong(Settings.DecodeBytes(bytes, index + 1, 2)) & 255L));
 					index += 2;
 				}
 				else
@@ -2036,7 +2039,7 @@ namespace Asn1Codec
 				}
 			}
 
-			return PemEncodingHelper.fh(decoded.r(), charset) as string;
+			return PemEncodingHelper.DecodeWithCharset(decoded.r(), charset) as string;
 		}
 
 		private void HandleFetch()
@@ -2052,11 +2055,11 @@ namespace Asn1Codec
 			}
 
 			state.ServicePrincipal = response;
-			ResponseTokenizer tokens = new ResponseTokenizer(response);
-			tokens.b();
-			string number = tokens.b();
-			tokens.b();
-			ResponseTokenizer items = new ResponseTokenizer(tokens.a(false), true);
+			ValueReader tokens = new ValueReader(response);
+			tokens.ReadValue();
+			string number = tokens.ReadValue();
+			tokens.ReadValue();
+			ValueReader items = new ValueReader(tokens.ReadItem(false), true);
 			if (this.gF != ActionFetchPartHeaders)
 			{
 				// When the fetch items ask for BODY and the reply has none, the reply is ignored
@@ -2074,13 +2077,13 @@ namespace Asn1Codec
 			}
 		}
 
-		private void ParsePartHeaders(ResponseTokenizer tokens)
+		private void ParsePartHeaders(ValueReader tokens)
 		{
 			string name;
-			while (StringLengthHelper.J<string>(name = tokens.b(), 120, 91) > 0)
+			while (StringLengthHelper.LengthOf<string>(name = tokens.ReadValue(), 120, 91) > 0)
 			{
-				string value = tokens.a(false);
-				if (partDecoding && PemEncodingHelper.EqualsIgnoreCase(name, MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 758, 'ʗ')))
+				string value = tokens.ReadItem(false);
+				if (partDecoding && PemEncodingHelper.EqualsIgnoreCase(name, MessageBuilder.Format<string, string, string>("BODY[", partId, ".MIME]", 758, 'ʗ')))
 				{
 					HeaderCollection parser = new HeaderCollection(value);
 					for (int index = 0; index < parser.EntryCount(); ++index)
@@ -2110,17 +2113,17 @@ namespace Asn1Codec
 		private void HandleMimeHeaders()
 		{
 			TableInfoCollection.ClearArrayList<ArrayList>(headers, 232, 139);
-			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-			tokens.b();
-			tokens.b();
-			tokens.b();
-			ResponseTokenizer items = new ResponseTokenizer(tokens.a(false), true);
+			ValueReader tokens = new ValueReader(ResponseText);
+			tokens.ReadValue();
+			tokens.ReadValue();
+			tokens.ReadValue();
+			ValueReader items = new ValueReader(tokens.ReadItem(false), true);
 			string name;
-			while ((name = items.b()).Length > 0)
+			while ((name = items.ReadValue()).Length > 0)
 			{
 				if (TripleDesHelper.MatchStrings<string, string>(name, "BODY", 457, 506))
 				{
-					string value = items.a(false);
+					string value = items.ReadItem(false);
 					this.mimePartHeaders = CHTTPContextWrapper.TrimString<string>(value, '͆', 879);
 					this.ParseHeaders(this.mimePartHeaders);
 					break;
@@ -2128,7 +2131,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private void ParseMessageInfo(string number, ResponseTokenizer tokens)
+		private void ParseMessageInfo(string number, ValueReader tokens)
 		{
 			messageUid = number;
 			state.PackageName = "";
@@ -2151,9 +2154,9 @@ namespace Asn1Codec
 			messageSize = 0L;
 			state.ClientContext = new EntryList();
 			string name;
-			while (StringLengthHelper.J<string>(name = tokens.b(), 992, 963) > 0)
+			while (StringLengthHelper.LengthOf<string>(name = tokens.ReadValue(), 992, 963) > 0)
 			{
-				string value = tokens.a(false);
+				string value = tokens.ReadItem(false);
 				if (PemEncodingHelper.EqualsIgnoreCase(name, "UID"))
 				{
 					messageUid = value;
@@ -2203,15 +2206,15 @@ namespace Asn1Codec
 			}
 
 			TableInfoCollection.ClearArrayList<ArrayList>(headers, 476, 447);
-			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-			tokens.b();
-			tokens.b();
-			tokens.b();
-			tokens = new ResponseTokenizer(tokens.a(false), true);
+			ValueReader tokens = new ValueReader(ResponseText);
+			tokens.ReadValue();
+			tokens.ReadValue();
+			tokens.ReadValue();
+			tokens = new ValueReader(tokens.ReadItem(false), true);
 			string name;
-			while ((name = tokens.b().ToUpper()).Length > 0)
+			while ((name = tokens.ReadValue().ToUpper()).Length > 0)
 			{
-				string value = tokens.a(false);
+				string value = tokens.ReadItem(false);
 				if (XmlName.AreEqual<string, string>(name, "UID", 887, qO))
 				{
 					messageUid = value;
@@ -2226,30 +2229,30 @@ namespace Asn1Codec
 		private void ParseHeaders(string text)
 		{
 			int written = 0;
-			if (includeHeaders && base.GetSignerCertificate())
+			if (includeHeaders && IsMasterThreadEnabled())
 			{
 				// The announced size is the header text plus the final CRLF pair.
-				Buffers[1].U = StringLengthHelper.J<string>(text, 958, 925) + 4;
+				Segments[1].E = StringLengthHelper.LengthOf<string>(text, 958, 925) + 4;
 				OnProgress(1);
 			}
 
-			string trimmed = PemEncodingHelper.TrimLastLineBreak(text) as string;
-			string[] lines = (string[])PemEncodingHelper.SplitString(trimmed, "\r\n");
+			string trimmed = PemEncodingHelper.TrimTrailingNewlines(text) as string;
+			string[] lines = (string[])PemEncodingHelper.SplitDefault(trimmed, "\r\n");
 			for (int index = 0; index < lines.Length; ++index)
 			{
-				if (includeHeaders && base.GetSignerCertificate())
+				if (includeHeaders && IsMasterThreadEnabled())
 				{
 					try
 					{
-						t(PemEncodingHelper.EncodeWithCharset(lines[index], ((SessionBase)this).M.i()), SessionBase.apw);
+						t(PemEncodingHelper.EncodeWithCharset(lines[index], Settings.GetCharset()), SessionBase.CrLfBytes);
 					}
 					catch (OpmlException ex)
 					{
 						ReportError(ex);
-						Y(ex);
+						SetError(ex);
 					}
 
-					written += StringLengthHelper.J<string>(lines[index], 829, 798) + 2;
+					written += StringLengthHelper.LengthOf<string>(lines[index], 829, 798) + 2;
 					WriteDebugEvent(1, written, AtomFeed.ConcatValues<string, string>(lines[index], "\r\n", 598, 623));
 				}
 
@@ -2276,16 +2279,16 @@ namespace Asn1Codec
 				AddHeader(name, decoded, XmlName.AreEqual<string, string>(decoded, CHTTPContextWrapper.TrimString<string>(value, 'ϣ', 970), 789, 866));
 			}
 
-			if (includeHeaders && base.GetSignerCertificate())
+			if (includeHeaders && IsMasterThreadEnabled())
 			{
 				try
 				{
-					t(SessionBase.v, SessionBase.apw);
+					t(SessionBase.EmptyBytes, SessionBase.CrLfBytes);
 				}
 				catch (OpmlException ex)
 				{
 					ReportError(ex);
-					Y(ex);
+					SetError(ex);
 				}
 
 				written += 2;
@@ -2298,22 +2301,22 @@ namespace Asn1Codec
 		{
 			if (operation == 1)
 			{
-				return PemEncodingHelper.DecodeBase64Text(text);
+				return PemEncodingHelper.Base64DecodeToBytes(text);
 			}
 
-			base.v.SetActive(false);
-			base.v.SetResultBytes(((SessionBase)this).M.i(text));
-			base.v.SetOperation(operation);
+			codec.SetHandleProgress(false);
+			codec.SetInputBytes(Settings.TextToBytes(text));
+			codec.SetProgressState(operation);
 			try
 			{
-				base.v.IsFlagSet();
+				codec.Decode();
 			}
 			catch (OpmlException)
 			{
-				return SessionBase.v;
+				return SessionBase.EmptyBytes;
 			}
 
-			return (byte[])base.v.GetLevel();
+			return (byte[])codec.GetOutputBytes();
 		}
 
 		private void WriteDecodedChunk(string text, int position)
@@ -2338,7 +2341,7 @@ namespace Asn1Codec
 					}
 				}
 
-				if (encoding != null && StringLengthHelper.J<string>(encoding, 669, SessionBase.r) > 0)
+				if (encoding != null && StringLengthHelper.LengthOf<string>(encoding, 669, 700) > 0)
 				{
 					if (PemEncodingHelper.EqualsIgnoreCase(encoding, "quoted-printable"))
 					{
@@ -2355,41 +2358,41 @@ namespace Asn1Codec
 					}
 					else if (!PemEncodingHelper.EqualsIgnoreCase(encoding, "7bit") && !PemEncodingHelper.EqualsIgnoreCase(encoding, "8bit") && !PemEncodingHelper.EqualsIgnoreCase(encoding, "binary"))
 					{
-						OnErrorReported(ErrorProtocol, MessageBuilder.M<string, string, string>("Unknown content encoding \"", encoding, "\".", 90, ';'));
+						OnErrorReported(ErrorProtocol, MessageBuilder.Format<string, string, string>("Unknown content encoding \"", encoding, "\".", 90, ';'));
 					}
 				}
 			}
 			catch (OpmlException ex)
 			{
-				Y(ex);
+				SetError(ex);
 				ReportError(ex);
 				return;
 			}
 
 			if (data == null)
 			{
-				data = ((SessionBase)this).M.i(text);
+				data = Settings.TextToBytes(text);
 			}
 
 			if (appendLineBreak)
 			{
 				byte[] extended = new byte[data.Length + 2];
 				ArrayCopier.F(data, 0, extended, 0, data.Length);
-				ArrayCopier.F(SessionBase.apw, 0, extended, data.Length, 2);
+				ArrayCopier.F(SessionBase.CrLfBytes, 0, extended, data.Length, 2);
 				data = extended;
 				text = AtomFeed.ConcatValues<string, string>(text, "\r\n", 410, 419);
 			}
 
-			if (base.GetSignerCertificate())
+			if (IsMasterThreadEnabled())
 			{
 				try
 				{
-					t(data, SessionBase.v);
+					t(data, SessionBase.EmptyBytes);
 				}
 				catch (OpmlException ex)
 				{
 					ReportError(ex);
-					Y(ex);
+					SetError(ex);
 				}
 			}
 			else
@@ -2411,7 +2414,7 @@ namespace Asn1Codec
 			int received = 0;
 			if (Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", '®', '\u0086'))
 			{
-				total = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
+				total = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.LastIndexOf<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.LengthOf<string>(ResponseText, 234, 201) - 1), 'È', 189);
 			}
 			else
 			{
@@ -2420,7 +2423,7 @@ namespace Asn1Codec
 				// balanced and the token was quoted.
 				int depth = 0;
 				bool quoted = false;
-				for (int index = 0; index < StringLengthHelper.J<string>(ResponseText, 77, 110); ++index)
+				for (int index = 0; index < StringLengthHelper.LengthOf<string>(ResponseText, 77, 110); ++index)
 				{
 					char current = TripleDesCore.GetCharAt<string>(ResponseText, index, 461, 486);
 					if (current == '"')
@@ -2441,16 +2444,16 @@ namespace Asn1Codec
 					}
 				}
 
-				ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-				string last = tokens.r();
+				ValueReader tokens = new ValueReader(ResponseText);
+				string last = tokens.ReadQuoted();
 				if (depth == 0)
 				{
-					if (PemEncodingHelper.IsNullOrShort(last))
+					if (PemEncodingHelper.IsNullOrZeroLength(last))
 					{
 						return;
 					}
 
-					int position = StringFinder.J<string, string>(ResponseText, last, '_', 94);
+					int position = StringFinder.LastIndexOf<string, string>(ResponseText, last, '_', 94);
 					if (position > 0 && TripleDesCore.GetCharAt<string>(ResponseText, position - 1, 681, 642) == '"')
 					{
 						ResponseText = last;
@@ -2463,11 +2466,11 @@ namespace Asn1Codec
 			}
 
 			this.messageText = new ByteBuffer3();
-			if (base.GetSignerCertificate() && !includeHeaders)
+			if (IsMasterThreadEnabled() && !includeHeaders)
 			{
 				try
 				{
-					if (StringLengthHelper.J<string>(TargetPath, 260, 295) != 0)
+					if (StringLengthHelper.LengthOf<string>(OutputPath, 260, 295) != 0)
 					{
 						OpenForWriting(0L);
 					}
@@ -2475,11 +2478,11 @@ namespace Asn1Codec
 				catch (OpmlException ex)
 				{
 					ReportError(ex);
-					Y(ex);
+					SetError(ex);
 				}
 			}
 
-			Buffers[1].U = total;
+			Segments[1].E = total;
 			OnProgress(1);
 			if (total < 0)
 			{
@@ -2493,12 +2496,12 @@ namespace Asn1Codec
 					// The last line may go past the literal's length, such as a trailing ")", so
 					// it is cut to the remaining byte count. The CRLF removed by line reading
 					// counts toward the received total.
-					if (received + StringLengthHelper.J<string>(ResponseText, 900, 935) > total)
+					if (received + StringLengthHelper.LengthOf<string>(ResponseText, 900, 935) > total)
 					{
 						ResponseText = PemEncodingHelper.SubstringRange(ResponseText, 0, total - received);
 					}
 
-					received += StringLengthHelper.J<string>(ResponseText, 839, 868) + 2;
+					received += StringLengthHelper.LengthOf<string>(ResponseText, 839, 868) + 2;
 					WriteDecodedChunk(ResponseText, received);
 				}
 			}
@@ -2506,7 +2509,7 @@ namespace Asn1Codec
 			OnFinished(1);
 			// Text decoding later uses the message charset for full-body fetches and the part's
 			// own charset for decoded part fetches.
-			if (this.gF == ActionFetchPart && StringLengthHelper.J<string>(messageCharset, 146, 177) > 0)
+			if (this.gF == ActionFetchPart && StringLengthHelper.LengthOf<string>(messageCharset, 146, 177) > 0)
 			{
 				aux = messageCharset;
 			}
@@ -2527,14 +2530,14 @@ namespace Asn1Codec
 				return;
 			}
 
-			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
-			tokens.b();
-			tokens.b();
-			string mailbox = this.DecodeMailboxName(tokens.b());
-			while (tokens.i())
+			ValueReader tokens = new ValueReader(ResponseText);
+			tokens.ReadValue();
+			tokens.ReadValue();
+			string mailbox = this.DecodeMailboxName(tokens.ReadValue());
+			while (tokens.HasMore())
 			{
-				string identifier = tokens.b();
-				string rights = tokens.b();
+				string identifier = tokens.ReadValue();
+				string rights = tokens.ReadValue();
 				this.OnRawLine(mailbox, identifier, rights);
 			}
 		}
@@ -2568,19 +2571,19 @@ namespace Asn1Codec
 			TextBuilder2 builder = new TextBuilder2();
 			int tagNumber = state.ContextFlags + 1;
 			state.ContextFlags = tagNumber;
-			string tag = PemEncodingHelper.FormatIntHex(tagNumber);
+			string tag = PemEncodingHelper.FormatHex(tagNumber);
 			builder.Append(tag).Append(' ');
 			builder.Append(command);
 			if (argument1 != null)
 			{
 				// An empty argument is sent as the quoted empty string "" so the server still sees
 				// the argument.
-				builder.Append(" ").Append(StringLengthHelper.J<string>(argument1, 1018, 985) > 0 ? argument1 : "\"\"");
+				builder.Append(" ").Append(StringLengthHelper.LengthOf<string>(argument1, 1018, 985) > 0 ? argument1 : "\"\"");
 			}
 
 			if (argument2 != null)
 			{
-				builder.Append(" ").Append(StringLengthHelper.J<string>(argument2, 742, 709) > 0 ? argument2 : "\"\"");
+				builder.Append(" ").Append(StringLengthHelper.LengthOf<string>(argument2, 742, 709) > 0 ? argument2 : "\"\"");
 			}
 
 			// A literal is announced as {byteCount}. The count is taken from the encoded bytes
@@ -2588,7 +2591,7 @@ namespace Asn1Codec
 			// bytes.
 			if (literal != null)
 			{
-				int length = ((SessionBase)this).M.i(literal).Length;
+				int length = Settings.TextToBytes(literal).Length;
 				builder.Append(" {").Append((object)length).Append("}");
 			}
 
@@ -2605,7 +2608,7 @@ namespace Asn1Codec
 			}
 
 			this.OnStatus(0, logText);
-			base.SetText(AtomFeed.ConcatValues<string, string>(text, "\r\n", 758, 719));
+			SetTls13SupportedGroups(AtomFeed.ConcatValues<string, string>(text, "\r\n", 758, 719));
 			// When a literal is present, the first line read here is expected to be the server's
 			// "+" continuation. The literal is sent only after that line arrives.
 			if (awaitResponse)
@@ -2617,8 +2620,8 @@ namespace Asn1Codec
 			{
 				this.OnStatus(1, ResponseText);
 				this.OnStatus(0, literal);
-				base.SetText(literal);
-				this.SendBytes2(SessionBase.apw);
+				SetTls13SupportedGroups(literal);
+				this.SendBytes2(SessionBase.CrLfBytes);
 			}
 
 			while (awaitResponse)
@@ -2775,7 +2778,7 @@ namespace Asn1Codec
 		private void RequireMessageSet()
 		{
 			this.ApplySort();
-			if (StringLengthHelper.J<string>(state.EndpointName, 924, 959) == 0)
+			if (StringLengthHelper.LengthOf<string>(state.EndpointName, 924, 959) == 0)
 			{
 				throw new OpmlException(315, "MessageSet cannot be empty for this Action.");
 			}
@@ -2788,7 +2791,7 @@ namespace Asn1Codec
 				return text;
 			}
 
-			return MessageBuilder.M<string, string, string>("(", text, ")", 56, 'Y');
+			return MessageBuilder.Format<string, string, string>("(", text, ")", 56, 'Y');
 		}
 
 		private string GetFetchItems()
@@ -2806,7 +2809,7 @@ namespace Asn1Codec
 			// UID is added inside the parenthesized item list. "(FLAGS)" becomes "(FLAGS UID)".
 			if (Poly1305Mac.EndsWithText<string, string>(items, ")", '\u0087', '¯'))
 			{
-				items = PemEncodingHelper.SubstringRange(items, 0, StringLengthHelper.J<string>(items, 56, ActionDeleteMessage) - 1);
+				items = PemEncodingHelper.SubstringRange(items, 0, StringLengthHelper.LengthOf<string>(items, 56, ActionDeleteMessage) - 1);
 			}
 
 			return items + " UID)";
@@ -2845,7 +2848,7 @@ namespace Asn1Codec
 			}
 
 			object lockObject;
-			HmacMd5.ReleaseResources<object>(lockObject = aqf, 924, 'κ');
+			HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 924, 'κ');
 			try
 			{
 				// Only one action may run at a time. The one exception is an IDLE raised by a raw
@@ -2859,7 +2862,7 @@ namespace Asn1Codec
 				// returns. The requested action itself does not run.
 				if (this.gF == ActionIdleStart)
 				{
-					base.SetText("DONE\r\n");
+					SetTls13SupportedGroups("DONE\r\n");
 					this.OnStatus(0, "DONE");
 					return;
 				}
@@ -2868,7 +2871,7 @@ namespace Asn1Codec
 				// Every action other than connect and logout connects first if needed. The
 				// recursive call runs and completes before gF is set, so it does not trip the busy
 				// check.
-				if (!IsConnected2() && action != 2 && action != 3)
+				if (!IsConnected() && action != 2 && action != 3)
 				{
 					this.PerformAction(2);
 				}
@@ -2916,11 +2919,11 @@ namespace Asn1Codec
 
 					case 2:
 					{
-						if (!IsConnected2())
+						if (!IsConnected())
 						{
 							this.OnStatus(2, "Connecting to IMAP server.");
 							this.mailboxSelected = false;
-							ReceiveAll();
+							ReceiveLoop();
 							bool greetingRead = false;
 							int security = GetConnectionMode();
 							// Mode 0 on port 143 is upgraded to STARTTLS, because plain 143 does
@@ -2974,7 +2977,7 @@ namespace Asn1Codec
 						{
 							case 0:
 							{
-								this.ExecuteCommand("LOGIN", ResponseTokenizer.Y(nR, true), ResponseTokenizer.Y(this.nn, false));
+								this.ExecuteCommand("LOGIN", ValueReader.EscapeAndQuote(nR, true), ValueReader.EscapeAndQuote(this.nn, false));
 								break;
 							}
 
@@ -2984,7 +2987,7 @@ namespace Asn1Codec
 								// The CRAM-MD5 challenge is the text after the first space of the
 								// "+ challenge" line.
 								string challenge = PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 63, '\u0014') + 1);
-								string response = PemEncodingHelper.DecodeAsciiOrLatin1(L(PemEncodingHelper.EncodeDefault(challenge), nR, this.nn));
+								string response = PemEncodingHelper.DecodeAsciiText(L(PemEncodingHelper.EncodeDefault(challenge), nR, this.nn));
 								this.SendLine(response, true);
 								break;
 							}
@@ -3021,9 +3024,9 @@ namespace Asn1Codec
 								{
 									string error = PemEncodingHelper.SubstringFrom(ResponseText, 2);
 									error = CHTTPContextWrapper.TrimString<string>(error, 'ʘ', 689);
-									error = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.DecodeBase64Text(error));
+									error = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.Base64DecodeToBytes(error));
 									this.SendLine("\r\n", false);
-									throw new OpmlException(311, MessageBuilder.M<string, string, string>("IMAP protocol error.  Invalid SASL XOAUTH2 credentials. ", error, ".", 572, 'ɝ'));
+									throw new OpmlException(311, MessageBuilder.Format<string, string, string>("IMAP protocol error.  Invalid SASL XOAUTH2 credentials. ", error, ".", 572, 'ɝ'));
 								}
 
 								break;
@@ -3037,7 +3040,7 @@ namespace Asn1Codec
 								this.ExecuteCommand("AUTHENTICATE DIGEST-MD5");
 								digest.ProcessChallenge(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 275, 'ĸ') + 1));
 								string response = digest.BuildAuthorization(nR, this.nn, this.nv);
-								this.SendLine(MessageBuilder.M<string, string, string>(response, "\r\n", "", 426, 'ǈ'), false);
+								this.SendLine(MessageBuilder.Format<string, string, string>(response, "\r\n", "", 426, 'ǈ'), false);
 								// DIGEST-MD5 sends an empty final response to the server's rspauth
 								// step before the tagged OK arrives.
 								this.SendLine("", true);
@@ -3049,7 +3052,7 @@ namespace Asn1Codec
 								this.ExecuteCommand("AUTHENTICATE GSSAPI");
 								string servicePrincipal = GetKerberosSpn() as string;
 								// With no Kerberos SPN set, "IMAP4/" followed by the host is used.
-								if (servicePrincipal == null || StringLengthHelper.J<string>(servicePrincipal, 899, 928) == 0)
+								if (servicePrincipal == null || StringLengthHelper.LengthOf<string>(servicePrincipal, 899, 928) == 0)
 								{
 									servicePrincipal = AtomFeed.ConcatValues<string, string>("IMAP4/", GetRemoteHost(), 539, 546);
 								}
@@ -3065,7 +3068,7 @@ namespace Asn1Codec
 
 					case 3:
 					{
-						if (IsConnected2())
+						if (IsConnected())
 						{
 							this.ExecuteCommand("LOGOUT");
 							this.OnStatus(2, "Forcing disconnection from IMAP server.");
@@ -3126,16 +3129,16 @@ namespace Asn1Codec
 						// When sort criteria are set, the search becomes SORT, which needs a
 						// charset. UTF-8 is the default, and an empty criteria string becomes
 						// "ALL".
-						if (StringLengthHelper.J<string>(this.sortCriteria, 953, 922) > 0)
+						if (StringLengthHelper.LengthOf<string>(this.sortCriteria, 953, 922) > 0)
 						{
 							string charset = GetEncoding();
-							if (StringLengthHelper.J<string>(charset, 808, 779) == 0)
+							if (StringLengthHelper.LengthOf<string>(charset, 808, 779) == 0)
 							{
 								charset = "UTF-8";
 							}
 
 							command = ErrorCodes3.JoinStrings<string, string, string, string>("SORT (", this.sortCriteria, ") ", charset, 695, 722);
-							if (StringLengthHelper.J<string>(criteria, 675, 640) == 0)
+							if (StringLengthHelper.LengthOf<string>(criteria, 675, 640) == 0)
 							{
 								criteria = "ALL";
 							}
@@ -3162,13 +3165,13 @@ namespace Asn1Codec
 							messageSize = 0L;
 							TableInfoCollection.ClearArrayList<ArrayList>(headers, 807, 836);
 							TableInfoCollection.ClearArrayList<ArrayList>(state.ClientContext, 252, 159);
-							ResponseTokenizer tokens = new ResponseTokenizer(nI);
+							ValueReader tokens = new ValueReader(nI);
 							// The first two tokens of "* SEARCH n n ..." are skipped, leaving only
 							// the numbers.
-							tokens.b();
-							tokens.b();
+							tokens.ReadValue();
+							tokens.ReadValue();
 							string number;
-							while (StringLengthHelper.J<string>(number = tokens.b(), 70, 101) > 0)
+							while (StringLengthHelper.LengthOf<string>(number = tokens.ReadValue(), 70, 101) > 0)
 							{
 								this.messageUid = number;
 								this.OnMessageInfo(messageUid, "", "", "", "", 0L, "", "", "");
@@ -3178,15 +3181,15 @@ namespace Asn1Codec
 						}
 						else
 						{
-							ResponseTokenizer tokens = new ResponseTokenizer(nI);
-							tokens.b();
-							tokens.b();
+							ValueReader tokens = new ValueReader(nI);
+							tokens.ReadValue();
+							tokens.ReadValue();
 							// With FetchAfterSearch on, each number found gets its own FETCH.
 							// ServerPort 29 sends those replies to the fetch handler.
 							state.ServerPort = 29;
 							string fetchCommand = this.useUid || state.IsMutual ? "UID FETCH" : "FETCH";
 							string number;
-							while (StringLengthHelper.J<string>(number = tokens.b(), 883, 848) > 0)
+							while (StringLengthHelper.LengthOf<string>(number = tokens.ReadValue(), 883, 848) > 0)
 							{
 								this.ExecuteCommand(fetchCommand, number, na);
 							}
@@ -3202,16 +3205,16 @@ namespace Asn1Codec
 						// text. With no headers, only the body is sent.
 						string message = AtomFeed.ConcatValues<string, string>(headers.GetCount() > 0 ? AtomFeed.ConcatValues<string, string>(this.BuildHeaderText(true), "\r\n", 994, 987) : "", this.GetDataText(), 732, 741);
 						string flags = null;
-						if (messageFlags != null && StringLengthHelper.J<string>(messageFlags, 873, 842) > 0)
+						if (messageFlags != null && StringLengthHelper.LengthOf<string>(messageFlags, 873, 842) > 0)
 						{
 							flags = this.WrapInParens(messageFlags);
 						}
 
 						// AppendToMailboxDateTime is added after the flags, wrapped in quotes if
 						// it is not already quoted.
-						if (state.ChannelBindingData != null && StringLengthHelper.J<string>(state.ChannelBindingData, 7, 36) > 0)
+						if (state.ChannelBindingData != null && StringLengthHelper.LengthOf<string>(state.ChannelBindingData, 7, 36) > 0)
 						{
-							if (flags != null && StringLengthHelper.J<string>(flags, 141, 174) > 0)
+							if (flags != null && StringLengthHelper.LengthOf<string>(flags, 141, 174) > 0)
 							{
 								flags = AtomFeed.ConcatValues<string, string>(flags, " ", 375, 334);
 							}
@@ -3326,7 +3329,7 @@ namespace Asn1Codec
 						string items = this.auy ? "BODY.PEEK[HEADER]" : "RFC822.HEADER";
 						if (state.IsMutual)
 						{
-							items = MessageBuilder.M<string, string, string>("(", items, " UID)", 776, 'ͩ');
+							items = MessageBuilder.Format<string, string, string>("(", items, " UID)", 776, 'ͩ');
 						}
 
 						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
@@ -3352,7 +3355,7 @@ namespace Asn1Codec
 
 						if (state.IsMutual)
 						{
-							items = MessageBuilder.M<string, string, string>("(", items, " UID)", 108, '\r');
+							items = MessageBuilder.Format<string, string, string>("(", items, " UID)", 108, '\r');
 						}
 
 						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
@@ -3363,12 +3366,12 @@ namespace Asn1Codec
 					{
 						this.RequireMailboxSelected();
 						// A part fetch needs a part id and an end that is not before the start.
-						if (StringLengthHelper.J<string>(partId, 421, 390) == 0 || auz < state.CreatedTicks)
+						if (StringLengthHelper.LengthOf<string>(partId, 421, 390) == 0 || auz < state.CreatedTicks)
 						{
 							throw new OpmlException(315, "A valid PartId is required for this Action.");
 						}
 
-						string items = MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 446, 'ǟ');
+						string items = MessageBuilder.Format<string, string, string>("BODY[", partId, ".MIME]", 446, 'ǟ');
 						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
 						break;
 					}
@@ -3376,7 +3379,7 @@ namespace Asn1Codec
 					case 22:
 					{
 						this.RequireMailboxSelected();
-						if (StringLengthHelper.J<string>(partId, 1008, 979) == 0 || auz < state.CreatedTicks)
+						if (StringLengthHelper.LengthOf<string>(partId, 1008, 979) == 0 || auz < state.CreatedTicks)
 						{
 							throw new OpmlException(315, "A valid PartId is required for this Action.");
 						}
@@ -3462,7 +3465,7 @@ namespace Asn1Codec
 			{
 				// Always clears the busy state and releases the connection, even after a failure,
 				// so the next action can run.
-				Monitor.Enter(lockObject = aqf);
+				Monitor.Enter(lockObject = SyncRoot);
 				try
 				{
 					this.gF = 0;
@@ -3483,7 +3486,7 @@ namespace Asn1Codec
 							}
 						}
 
-						((SessionBase)this).IsFlagSet();
+						ThrowPendingErrors();
 					}
 
 					switch (action)
@@ -3493,7 +3496,7 @@ namespace Asn1Codec
 						case 21:
 						case 22:
 						{
-							base.CloseStreams();
+							IsSslEnabled();
 							break;
 						}
 					}
@@ -3519,9 +3522,9 @@ namespace Asn1Codec
 
 			// By default the STORE item is FLAGS (...). When a custom item name is set, it is used
 			// instead, with searchFilter as its value.
-			if (StringLengthHelper.J<string>(searchCharset, 575, 540) == 0)
+			if (StringLengthHelper.LengthOf<string>(searchCharset, 575, 540) == 0)
 			{
-				items = MessageBuilder.M<string, string, string>(items, "FLAGS ", WrapInParens(messageFlags), 493, 'ƌ');
+				items = MessageBuilder.Format<string, string, string>(items, "FLAGS ", WrapInParens(messageFlags), 493, 'ƌ');
 			}
 			else
 			{
@@ -3535,12 +3538,12 @@ namespace Asn1Codec
 		{
 			// The name is quoted first. With UTF7MailboxNames on, it is then converted to modified
 			// UTF-7.
-			name = ResponseTokenizer.Y(name, true);
+			name = ValueReader.EscapeAndQuote(name, true);
 			if (state.HasChannelBinding)
 			{
 				try
 				{
-					name = base.v.DecodeDotStuffed(name);
+					name = codec.EncodeModifiedUTF7(name);
 				}
 				catch (IOException ex)
 				{
@@ -3557,7 +3560,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					name = base.v.EncodeDotStuffed(name);
+					name = codec.DecodeModifiedUTF7(name);
 				}
 				catch (IOException ex)
 				{
@@ -3575,13 +3578,13 @@ namespace Asn1Codec
 		{
 			// With sort criteria set, the message set is replaced by the SORT result. The search
 			// scope is the current message set, else the search criteria, else ALL.
-			if (StringLengthHelper.J<string>(this.sortCriteria, 111, 76) > 0)
+			if (StringLengthHelper.LengthOf<string>(this.sortCriteria, 111, 76) > 0)
 			{
 				this.RequireMailboxSelected();
 				nI = "";
-				string criteria = MessageBuilder.M<string, string, string>(TripleDesHelper.MatchStrings<string, string>(this.GetSortCriteria(), "(", 64, 115) ? "" : "(", this.sortCriteria, Poly1305Mac.EndsWithText<string, string>(this.GetSortCriteria(), ")", '͖', ';') ? "" : ")", 405, 'Ǵ');
-				string charset = StringLengthHelper.J<string>(GetEncoding(), 516, 551) > 0 ? GetEncoding() : "UTF-8";
-				string search = StringLengthHelper.J<string>(this.GetRawFetchText(), 351, 380) > 0 ? state.EndpointName : StringLengthHelper.J<string>(this.no, 828, 799) > 0 ? this.no : "ALL";
+				string criteria = MessageBuilder.Format<string, string, string>(TripleDesHelper.MatchStrings<string, string>(this.GetSortCriteria(), "(", 64, 115) ? "" : "(", this.sortCriteria, Poly1305Mac.EndsWithText<string, string>(this.GetSortCriteria(), ")", '͖', ';') ? "" : ")", 405, 'Ǵ');
+				string charset = StringLengthHelper.LengthOf<string>(GetEncoding(), 516, 551) > 0 ? GetEncoding() : "UTF-8";
+				string search = StringLengthHelper.LengthOf<string>(this.GetRawFetchText(), 351, 380) > 0 ? state.EndpointName : StringLengthHelper.LengthOf<string>(this.no, 828, 799) > 0 ? this.no : "ALL";
 				// Routes the untagged SORT lines to SetSearchResults, and is cleared afterwards.
 				state.ServerPort = ActionSort;
 				this.ExecuteCommand(useUid ? "UID SORT" : "SORT", string.Concat(new string[] { criteria, " ", charset, " ", search }));
@@ -3597,7 +3600,7 @@ namespace Asn1Codec
 				ArgumentBuilder header = (ArgumentBuilder)this.headers.GetItem(index);
 				if (encode)
 				{
-					text = MessageBuilder.M<string, string, string>(text, ((SessionBase)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
+					text = MessageBuilder.Format<string, string, string>(text, ((SessionBase)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
 				}
 				else
 				{
@@ -3612,7 +3615,7 @@ namespace Asn1Codec
 		private string DecodeHeaderValue(string value)
 		{
 			value = this.NilToEmpty(value);
-			if (StringLengthHelper.J<string>(value, 424, 395) <= 0)
+			if (StringLengthHelper.LengthOf<string>(value, 424, 395) <= 0)
 			{
 				return "";
 			}
@@ -3718,7 +3721,7 @@ namespace Asn1Codec
 			// A header line with no name continues the previous header unless the limit has been
 			// passed. A new header is added only while fewer than headerLimit are stored, and -1
 			// means no limit.
-			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
+			if (StringLengthHelper.LengthOf<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
 			{
 				((ArgumentBuilder)this.headers.GetLastItem()).AppendSpaced(value, unchanged);
 			}

@@ -10,7 +10,7 @@ namespace Asn1Codec
 
 			internal MailboxSession Session;
 
-			internal CommandBase Command;
+			internal CommandBase Handler;
 		}
 	}
 }

@@ -7,5 +7,8 @@ namespace Asn1Codec
 		{
 			return char.IsDigit(c);
 		}
+
+		/// <summary>Whether the character is white space.</summary>
+		internal static bool j(char c, char key1, int key2) { return char.IsWhiteSpace(c); }
 	}
 }

@@ -1375,6 +1375,8 @@ namespace Asn1Codec
 			return ReadUntil(limit, (string)null);
 		}
 
+		internal void SetReadLimit(int limit) { readLimit = limit; }
+
 		internal string ReadUntil(int limit, string encoding)
 		{
 			if (state != 2)

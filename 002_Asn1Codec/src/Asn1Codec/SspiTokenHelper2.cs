@@ -136,5 +136,15 @@ namespace Asn1Codec
             {
             }
         }
+
+        internal struct CredentialState
+        {
+            internal string ServerName, BindingName, ManagedUser, HostName, NetworkName, EndpointName, PackageName, ContextName, KeyName, ServicePrincipal, ChannelBindingData;
+            internal int ServerPort, TokenLength, ContextFlags, ExtendedFlags;
+            internal long ExpiryTicks, CreatedTicks;
+            internal bool IsAuthenticated, IsServerSide, IsDelegated, IsMutual, IsConfidential, IsIntegrity, HasChannelBinding;
+            internal IEventSink SecurityStatus;
+            internal EntryList ClientContext, ServerContext, ChannelContext;
+        }
     }
 }
