@@ -514,7 +514,7 @@ namespace Asn1Codec
 			{
 				if (setting.IsFlagOnly())
 				{
-					return NumberBlock.JoinPair<object, object>("", base.GetAlgorithm(), 396, 457);
+					return NumberBlock.JoinPair<object, object>("", GetTls13KeyShareGroups(), 396, 457);
 				}
 
 				SetStage(setting.ParseInt());
@@ -588,7 +588,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						O(false, false);
+						ProcessConnection(false, false);
 					}
 					catch (OpmlException)
 					{
@@ -621,7 +621,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					O(false, false);
+					ProcessConnection(false, false);
 				}
 				catch (OpmlException)
 				{
@@ -746,7 +746,7 @@ namespace Asn1Codec
 			// An existing local file is protected unless Overwrite is set.
 			if (!state.IsServerSide && StringLengthHelper.LengthOf<string>(OutputPath, 826, 793) > 0)
 			{
-				if (new FileNode(OutputPath).b())
+				if (new FileNode(OutputPath).IsAccessible())
 				{
 					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
@@ -792,7 +792,7 @@ namespace Asn1Codec
 		{
 			if (!state.IsServerSide && StringLengthHelper.LengthOf<string>(OutputPath, 509, 478) > 0)
 			{
-				if (new FileNode(OutputPath).b())
+				if (new FileNode(OutputPath).IsAccessible())
 				{
 					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
@@ -838,7 +838,7 @@ namespace Asn1Codec
 
 		public string ParseDateText(string text)
 		{
-			return (string)(object)DateValue.ParseToLocal(text);
+			return (string)(object)DateValue.ParseAndFormatLocal(text);
 		}
 
 		public void DeleteMessages()
@@ -1191,7 +1191,7 @@ namespace Asn1Codec
 
 		public void SetHeaderList(string text)
 		{
-			HeaderCollection.Parse(headers, text);
+			HeaderCollection.ParseInto(headers, text);
 		}
 
 		public string GetUid()
@@ -1268,7 +1268,7 @@ namespace Asn1Codec
 
 		public void SetDataText(string text)
 		{
-			messageText.Y(Settings.TextToBytes(text != null ? text : ""));
+			messageText.SetBytes(Settings.TextToBytes(text != null ? text : ""));
 			aux = "";
 		}
 
@@ -1342,7 +1342,7 @@ namespace Asn1Codec
 
 			// Strips every outer pair of parentheses so the value is stored bare. "((DATE))"
 			// becomes "DATE".
-			while (TripleDesHelper.MatchStrings<string, string>(criteria, "(", SessionBase.V, 286))
+			while (TripleDesHelper.MatchStrings<string, string>(criteria, "(", 310, 286))
 			{
 				int end;
 				end = StringLengthHelper.LengthOf<string>(criteria, 583, 612);
@@ -1738,10 +1738,10 @@ namespace Asn1Codec
 
 			ValueReader tokens = new ValueReader(text, true);
 			string address = tokens.ReadItem(false);
-			TextBuilder2 builder = new TextBuilder2(this.ParseAddress(address).BuildDisplayValue());
+			TextBuilder2 builder = new TextBuilder2(this.ParseAddress(address).ToDisplayString());
 			while (StringLengthHelper.LengthOf<string>(address = tokens.ReadItem(false), 190, 157) > 0)
 			{
-				builder.Append(", ").Append(this.ParseAddress(address).BuildDisplayValue());
+				builder.Append(", ").Append(this.ParseAddress(address).ToDisplayString());
 			}
 
 			return builder.ToText();
@@ -1781,7 +1781,7 @@ namespace Asn1Codec
 			for (int index = 0; index < to.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)to.GetItem(index);
-				recipient.SetCount(0);
+				recipient.SetFlags(0);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'Į', 318);
 			}
 
@@ -1789,7 +1789,7 @@ namespace Asn1Codec
 			for (int index = 0; index < cc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)cc.GetItem(index);
-				recipient.SetCount(1);
+				recipient.SetFlags(1);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'z', 106);
 			}
 
@@ -1797,7 +1797,7 @@ namespace Asn1Codec
 			for (int index = 0; index < bcc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)bcc.GetItem(index);
-				recipient.SetCount(2);
+				recipient.SetFlags(2);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'A', 81);
 			}
 
@@ -1890,7 +1890,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				string contentType = TemplateFormatter.X<object, object, object>(LocalFileTransfer.ToLowerText<string>(token, 378, 'Ŷ'), '/', LocalFileTransfer.ToLowerText<string>(tokens.ReadValue(), SessionBase.r, 'ʲ'), 899, 1020) as string;
+				string contentType = TemplateFormatter.X<object, object, object>(LocalFileTransfer.ToLowerText<string>(token, 378, 'Ŷ'), '/', LocalFileTransfer.ToLowerText<string>(tokens.ReadValue(), 700, 'ʲ'), 899, 1020) as string;
 				string parameters = tokens.ReadValue();
 				string contentId = NilToEmpty(tokens.ReadValue());
 				tokens.ReadValue();
@@ -2030,12 +2030,12 @@ namespace Asn1Codec
 				// is.
 				if (current == '%' && index + 2 < bytes.Length)
 				{
-					decoded.u((byte)(PemEncodingHelper.ParseHexLong(Settings.DecodeBytes(bytes, index + 1, 2)) & 255L));
+					decoded.AppendByte((byte)(PemEncodingHelper.ParseHexLong(Settings.DecodeBytes(bytes, index + 1, 2)) & 255L));
 					index += 2;
 				}
 				else
 				{
-					decoded.u(current);
+					decoded.AppendByte(current);
 				}
 			}
 
@@ -2086,7 +2086,7 @@ namespace Asn1Codec
 				if (partDecoding && PemEncodingHelper.EqualsIgnoreCase(name, MessageBuilder.Format<string, string, string>("BODY[", partId, ".MIME]", 758, 'ʗ')))
 				{
 					HeaderCollection parser = new HeaderCollection(value);
-					for (int index = 0; index < parser.EntryCount(); ++index)
+					for (int index = 0; index < parser.GetCount(); ++index)
 					{
 						string headerName = parser.GetNameAt(index);
 						if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Transfer-Encoding"))
@@ -2095,11 +2095,11 @@ namespace Asn1Codec
 						}
 						else if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Type"))
 						{
-							EntryList parameters = (EntryList)(object)KeyValueEntry.ParseCookieHeader(parser.GetValueAt(index));
+							ObjectStack2 parameters = KeyValueEntry.Parse(parser.GetValueAt(index));
 							for (int item = 0; item < parameters.GetCount(); ++item)
 							{
-								KeyValueEntry parameter = (KeyValueEntry)parameters.GetItem(item);
-								if (parameter.MatchesName("charset"))
+								KeyValueEntry parameter = (KeyValueEntry)parameters.GetAt(item);
+								if (parameter.MatchesKey("charset"))
 								{
 									this.nU = parameter.GetValue();
 								}
@@ -2215,7 +2215,7 @@ namespace Asn1Codec
 			while ((name = tokens.ReadValue().ToUpper()).Length > 0)
 			{
 				string value = tokens.ReadItem(false);
-				if (XmlName.AreEqual<string, string>(name, "UID", 887, qO))
+				if (XmlName.AreEqual<string, string>(name, "UID", 887, 856))
 				{
 					messageUid = value;
 				}
@@ -2244,7 +2244,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						t(PemEncodingHelper.EncodeWithCharset(lines[index], Settings.GetCharset()), SessionBase.CrLfBytes);
+						SendRawBytes(PemEncodingHelper.EncodeWithCharset(lines[index], Settings.GetCharset()), SessionBase.CrLfBytes);
 					}
 					catch (OpmlException ex)
 					{
@@ -2283,7 +2283,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					t(SessionBase.EmptyBytes, SessionBase.CrLfBytes);
+					SendRawBytes(SessionBase.EmptyBytes, SessionBase.CrLfBytes);
 				}
 				catch (OpmlException ex)
 				{
@@ -2387,7 +2387,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					t(data, SessionBase.EmptyBytes);
+					SendRawBytes(data, SessionBase.EmptyBytes);
 				}
 				catch (OpmlException ex)
 				{
@@ -2397,7 +2397,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				this.messageText.V(data);
+				this.messageText.Append(data);
 			}
 
 			this.WriteDebugEvent(1, position, text);
@@ -2640,7 +2640,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							this.SetSearchResults(TripleDesHelper.MatchStrings<string, string>(ResponseText, "* SORT ", 109, 94) ? AlgorithmIdentifierCodec.ReplaceInText<string>(PemEncodingHelper.SubstringFrom(ResponseText, 7), ' ', ',', 270, 372) : "");
+							this.SetSearchResults(TripleDesHelper.MatchStrings<string, string>(ResponseText, "* SORT ", 109, 94) ? PemEncodingHelper.SubstringFrom(ResponseText, 7).Replace(' ', ',') : "");
 						}
 					}
 					else
@@ -2827,7 +2827,7 @@ namespace Asn1Codec
 
 		internal override void UpdateEffectiveMode()
 		{
-			base.PO = 3;
+			effectiveMode = 3;
 		}
 
 		private void PerformAction(int action)
@@ -2843,7 +2843,7 @@ namespace Asn1Codec
 			// Action 0 closes the connection directly, without the busy check.
 			if (action == 0)
 			{
-				this.Close();
+				RaiseInterrupted();
 				return;
 			}
 
@@ -2900,9 +2900,9 @@ namespace Asn1Codec
 					{
 						// The raw IDLE has no time limit. The timeout is set to zero and then
 						// restored in finally, along with the thread that was released.
-						int timeout = ((ScriptSession)this).IsConnected();
+						int timeout = ((ScriptSession)this).IsRunningOnMono();
 						SetTimeoutValue(0);
-						object idleThread = ((ScriptSession)this).v;
+						object idleThread = ((ScriptSession)this).WorkerThread;
 						FinishConnectCleanup();
 						try
 						{
@@ -2911,7 +2911,7 @@ namespace Asn1Codec
 						finally
 						{
 							SetTimeoutValue(timeout);
-							V(idleThread as Thread);
+							SetWorkerThread(idleThread as Thread);
 						}
 
 						break;
@@ -2923,7 +2923,7 @@ namespace Asn1Codec
 						{
 							this.OnStatus(2, "Connecting to IMAP server.");
 							this.mailboxSelected = false;
-							ReceiveLoop();
+							GetThreadUICulture();
 							bool greetingRead = false;
 							int security = GetConnectionMode();
 							// Mode 0 on port 143 is upgraded to STARTTLS, because plain 143 does
@@ -2973,7 +2973,7 @@ namespace Asn1Codec
 							}
 						}
 
-						switch (base.Status)
+						switch (this.Stage)
 						{
 							case 0:
 							{
@@ -2987,7 +2987,7 @@ namespace Asn1Codec
 								// The CRAM-MD5 challenge is the text after the first space of the
 								// "+ challenge" line.
 								string challenge = PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 63, '\u0014') + 1);
-								string response = PemEncodingHelper.DecodeAsciiText(L(PemEncodingHelper.EncodeDefault(challenge), nR, this.nn));
+								string response = PemEncodingHelper.DecodeAsciiText(EncodeSignature(PemEncodingHelper.EncodeDefault(challenge), nR, this.nn));
 								this.SendLine(response, true);
 								break;
 							}
@@ -2995,10 +2995,10 @@ namespace Asn1Codec
 							case 2:
 							{
 								this.ExecuteCommand("AUTHENTICATE NTLM");
-								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), ""), false);
+								this.SendLine(GenerateNtlmToken("NTLM", nR, this.nn, GetRemoteHost(), ""), false);
 								// NTLM takes two legs: the first is sent, then the server's
 								// challenge, taken from after the first space, feeds the second.
-								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 141, '¦'))), true);
+								this.SendLine(GenerateNtlmToken("NTLM", nR, this.nn, GetRemoteHost(), PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 141, '¦'))), true);
 								break;
 							}
 
@@ -3007,16 +3007,16 @@ namespace Asn1Codec
 							{
 								this.ExecuteCommand("AUTHENTICATE PLAIN");
 								PlainAuthenticator plain = new PlainAuthenticator();
-								plain.SetMode(1);
-								this.SendLine(plain.BuildAuthorization(nR, this.nn, this.nv), true);
+								plain.SetHandle(1);
+								this.SendLine(plain.ComputeResponse(nR, this.nn, this.nv), true);
 								break;
 							}
 
 							case 7:
 							{
 								BearerAuthenticator bearer = new BearerAuthenticator();
-								bearer.SetMode(1);
-								this.ExecuteCommand("AUTHENTICATE XOAUTH2", bearer.BuildAuthorization(nR, this.nn, this.nv));
+								bearer.SetHandle(1);
+								this.ExecuteCommand("AUTHENTICATE XOAUTH2", bearer.ComputeResponse(nR, this.nn, this.nv));
 								// On failure, XOAUTH2 answers with a "+" line that carries a
 								// base64 error. An empty line must be sent to end the exchange
 								// before the error is thrown.
@@ -3035,11 +3035,11 @@ namespace Asn1Codec
 							case 5:
 							{
 								DigestAuthenticator digest = new DigestAuthenticator();
-								digest.SetMode(1);
-								digest.SetDigestUri(AtomFeed.ConcatValues<string, string>("imap/", GetGssapiHost(), 719, 758));
+								digest.SetHandle(1);
+								digest.SetUri(AtomFeed.ConcatValues<string, string>("imap/", GetGssapiHost(), 719, 758));
 								this.ExecuteCommand("AUTHENTICATE DIGEST-MD5");
-								digest.ProcessChallenge(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 275, 'ĸ') + 1));
-								string response = digest.BuildAuthorization(nR, this.nn, this.nv);
+								digest.ParseChallenge(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 275, 'ĸ') + 1));
+								string response = digest.ComputeResponse(nR, this.nn, this.nv);
 								this.SendLine(MessageBuilder.Format<string, string, string>(response, "\r\n", "", 426, 'ǈ'), false);
 								// DIGEST-MD5 sends an empty final response to the server's rspauth
 								// step before the tagged OK arrives.
@@ -3057,8 +3057,8 @@ namespace Asn1Codec
 									servicePrincipal = AtomFeed.ConcatValues<string, string>("IMAP4/", GetRemoteHost(), 539, 546);
 								}
 
-								this.SendLine(A("Kerberos", nR, this.nn, servicePrincipal, ""), false);
-								this.SendLine(C(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 1018, 'ϑ') + 1), nR), true);
+								this.SendLine(GenerateNtlmToken("Kerberos", nR, this.nn, servicePrincipal, ""), false);
+								this.SendLine(CompareNormalized(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 1018, 'ϑ') + 1), nR), true);
 								break;
 							}
 						}
@@ -3131,7 +3131,7 @@ namespace Asn1Codec
 						// "ALL".
 						if (StringLengthHelper.LengthOf<string>(this.sortCriteria, 953, 922) > 0)
 						{
-							string charset = GetEncoding();
+							string charset = GetCharset();
 							if (StringLengthHelper.LengthOf<string>(charset, 808, 779) == 0)
 							{
 								charset = "UTF-8";
@@ -3471,15 +3471,15 @@ namespace Asn1Codec
 					this.gF = 0;
 					this.FinishConnectCleanup();
 					state.ServerPort = 0;
-					if (this.aqc != null)
+					if (PendingError != null)
 					{
 						// A status code of 201 closes the connection here, and any error from that
 						// close is ignored.
-						if (this.aqc.r() == 201)
+						if (PendingError.GetCode() == 201)
 						{
 							try
 							{
-								this.O(false, false);
+								ProcessConnection(false, false);
 							}
 							catch (OpmlException)
 							{
@@ -3583,7 +3583,7 @@ namespace Asn1Codec
 				this.RequireMailboxSelected();
 				nI = "";
 				string criteria = MessageBuilder.Format<string, string, string>(TripleDesHelper.MatchStrings<string, string>(this.GetSortCriteria(), "(", 64, 115) ? "" : "(", this.sortCriteria, Poly1305Mac.EndsWithText<string, string>(this.GetSortCriteria(), ")", '͖', ';') ? "" : ")", 405, 'Ǵ');
-				string charset = StringLengthHelper.LengthOf<string>(GetEncoding(), 516, 551) > 0 ? GetEncoding() : "UTF-8";
+				string charset = StringLengthHelper.LengthOf<string>(GetCharset(), 516, 551) > 0 ? GetCharset() : "UTF-8";
 				string search = StringLengthHelper.LengthOf<string>(this.GetRawFetchText(), 351, 380) > 0 ? state.EndpointName : StringLengthHelper.LengthOf<string>(this.no, 828, 799) > 0 ? this.no : "ALL";
 				// Routes the untagged SORT lines to SetSearchResults, and is cleared afterwards.
 				state.ServerPort = ActionSort;
@@ -3597,14 +3597,14 @@ namespace Asn1Codec
 			string text = "";
 			for (int index = 0; index < headers.GetCount(); index++)
 			{
-				ArgumentBuilder header = (ArgumentBuilder)this.headers.GetItem(index);
+				TextAccumulator header = (TextAccumulator)this.headers.GetItem(index);
 				if (encode)
 				{
-					text = MessageBuilder.Format<string, string, string>(text, ((SessionBase)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
+					text = MessageBuilder.Format<string, string, string>(text, Settings.EncodeWithCharset(AtomFeed.ConcatValues<string, string>(header.GetName(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
 				}
 				else
 				{
-					string[] parts = new string[] { text, header.GetOsMajor(), ": ", header.GetValue(), "\r\n" };
+					string[] parts = new string[] { text, header.GetName(), ": ", header.GetValue(), "\r\n" };
 					text = NamespaceXmlWriter.JoinStrings(parts, 54, 'd') as string;
 				}
 			}
@@ -3621,7 +3621,7 @@ namespace Asn1Codec
 			}
 			else if (state.IsDelegated)
 			{
-				return HeaderCollection.UnfoldLines(((SessionBase)this).M.l(value)) as string;
+				return HeaderCollection.Unfold(Settings.DecodeHeader(value)) as string;
 			}
 
 			return value;
@@ -3634,7 +3634,7 @@ namespace Asn1Codec
 
 		public void AppendMessageBytes(byte[] data, bool resetCharset)
 		{
-			this.messageText.Y(data);
+			this.messageText.SetBytes(data);
 			if (resetCharset)
 			{
 				aux = "";
@@ -3680,7 +3680,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.D(message, done);
+				state.SecurityStatus.WriteEventFlags(message, done);
 			}
 		}
 
@@ -3688,7 +3688,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.T(direction, code, text);
+				state.SecurityStatus.WriteEventNamed(direction, code, text);
 			}
 		}
 
@@ -3696,7 +3696,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.a(channel);
+				state.SecurityStatus.WriteEventCount(channel);
 			}
 		}
 
@@ -3704,7 +3704,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.N(channel);
+				state.SecurityStatus.WriteEventNumber(channel);
 			}
 		}
 
@@ -3712,7 +3712,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.r(name, value);
+				state.SecurityStatus.WriteEventPair(name, value);
 			}
 		}
 
@@ -3723,11 +3723,11 @@ namespace Asn1Codec
 			// means no limit.
 			if (StringLengthHelper.LengthOf<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
 			{
-				((ArgumentBuilder)this.headers.GetLastItem()).AppendSpaced(value, unchanged);
+				((TextAccumulator)this.headers.GetLastItem()).AppendSegment(value, unchanged);
 			}
 			else if (this.headerLimit == -1 || this.headers.GetCount() < this.headerLimit)
 			{
-				this.headers.AddItem(new ArgumentBuilder(name, value));
+				this.headers.AddItem(new TextAccumulator(name, value));
 			}
 
 			OnFlagChanged(name, value);
@@ -3735,10 +3735,10 @@ namespace Asn1Codec
 
 		public override void OnStatus(int level, string text)
 		{
-			this.ReportProgress(0);
+			RefreshDeadline(0);
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.S(level, text);
+				state.SecurityStatus.WriteEventTag(level, text);
 			}
 		}
 
@@ -3746,7 +3746,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.P(mailbox, identifier, rights);
+				state.SecurityStatus.WriteEventTriple(mailbox, identifier, rights);
 			}
 		}
 
@@ -3756,12 +3756,12 @@ namespace Asn1Codec
 			// raised either way.
 			if (mailboxLimit == -1 || (mailboxLimit > 0 && GetMailboxCount() < mailboxLimit))
 			{
-				this.mailboxes.AddItem(new NamedValue(name, delimiter, flags));
+				this.mailboxes.AddItem(new NamedValue(name, delimiter, flags, ""));
 			}
 
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.Q(name, delimiter, flags);
+				state.SecurityStatus.WriteEventRecord(name, delimiter, flags);
 			}
 		}
 
@@ -3775,7 +3775,7 @@ namespace Asn1Codec
 
 			if (state.SecurityStatus != null && !quietMessageInfo)
 			{
-				state.SecurityStatus.r(uid, subject, date, from, flags, size);
+				state.SecurityStatus.WriteEventTimed(uid, subject, date, from, flags, size);
 			}
 		}
 
@@ -3788,7 +3788,7 @@ namespace Asn1Codec
 
 			if (state.SecurityStatus != null && !quietMessageInfo)
 			{
-				state.SecurityStatus.T(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition);
+				state.SecurityStatus.WriteEventFull(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition);
 			}
 		}
 
@@ -3796,7 +3796,7 @@ namespace Asn1Codec
 		{
 			if (state.SecurityStatus != null)
 			{
-				state.SecurityStatus.k(channel, position, Buffers[channel].Q(position), text);
+				state.SecurityStatus.WriteEventLarge(channel, position, Segments[channel].S(position), text);
 			}
 		}
 

@@ -219,6 +219,10 @@ namespace Asn1Codec
 
 		internal string Source;
 
+		internal string Target;
+
+		internal string Notes;
+
 		internal string Enclosure;
 
 		internal string PublishDate;

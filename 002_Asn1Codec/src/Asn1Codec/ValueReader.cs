@@ -68,7 +68,7 @@ namespace Asn1Codec
                 if (current == '{')
                 {
                     close = text.IndexOf('}', position.Value);
-                    count = MailboxSession.kd(text.Substring((start + 1), close - start - 1));
+                    count = MailboxSession.ParseInt(text.Substring((start + 1), close - start - 1));
                     // A literal is "{n}" then CRLF then n characters, so the read resumes just
                     // past them. For example, "{3}\r\nabc" with the brace at 2 gives 2+1+2+3 = 8.
                     position.Value = close + 1 + NewLine.Length + count;
@@ -103,7 +103,7 @@ namespace Asn1Codec
                                 close = text.IndexOf('}', position.Value);
                                 // The literal's body is skipped unread, so parentheses inside it
                                 // never change the depth.
-                                count = MailboxSession.kd(text.Substring(position.Value, close - position.Value)); position.Value = close + 1 + NewLine.Length + count;
+                                count = MailboxSession.ParseInt(text.Substring(position.Value, close - position.Value)); position.Value = close + 1 + NewLine.Length + count;
                                 break;
                             case '(':
                                 depth++;
