@@ -1070,10 +1070,10 @@ namespace Asn1Codec
 			return state.ServerContext.GetCount();
 		}
 
-		public NamedValue GetMailbox(int index)
+		public NamedPair GetMailbox(int index)
 		{
 			EnsureMailboxEntry(index);
-			return (NamedValue)mailboxes.GetItem(index);
+			return (NamedPair)mailboxes.GetItem(index);
 		}
 
 		internal void EnsureMailboxEntry(int index)
@@ -3756,7 +3756,7 @@ namespace Asn1Codec
 			// raised either way.
 			if (mailboxLimit == -1 || (mailboxLimit > 0 && GetMailboxCount() < mailboxLimit))
 			{
-				this.mailboxes.AddItem(new NamedValue(name, delimiter, flags, ""));
+				this.mailboxes.AddItem(new NamedPair(name, delimiter, flags));
 			}
 
 			if (state.SecurityStatus != null)

@@ -10,7 +10,7 @@ namespace Asn1Codec
 
 			internal MailboxSession Session;
 
-			internal CommandBase Handler;
+			internal IEventSink Handler;
 		}
 	}
 }

@@ -24,10 +24,10 @@ namespace Asn1Codec {
 
 		private AsnIntegerEncoder.ClientState state;
 
-		public ImapClient() : this((CommandBase)null) {
+		public ImapClient() : this((IEventSink)null) {
 		}
 
-		public ImapClient(CommandBase handler) {
+		public ImapClient(IEventSink handler) {
 			state = new AsnIntegerEncoder.ClientState();
 			state.Handler = handler;
 			try {
@@ -37,23 +37,23 @@ namespace Asn1Codec {
 				// Stage 0 is AuthUserPassword, so a new client starts with user/password
 				// authentication.
 				state.Session.SetStage(0);
-				state.Session.SetUseSsl(false);
+				state.Session.SetAppendMode(false);
 				((FileTransferClient)state.Session).ParseInteger("");
 				// The default mailbox is "Inbox". Every other string property starts empty, not
 				// null.
-				state.Session.SetMailbox("Inbox");
-				state.Session.SetMessageSet("");
-				state.Session.SetRemoteHost("");
-				state.Session.SetPeekMode(false);
-				state.Session.SetUser("");
-				state.Session.SetMailboxPath("");
+				state.Session.SetBodyText("Inbox");
+				state.Session.SetSearchResults("");
+				state.Session.SetRawCommand("");
+				state.Session.SendAndAwaitResponse(false);
+				state.Session.SetPartId("");
+				state.Session.SetSearchText("");
 				// Connection mode 3 is SslNone. A new client uses no TLS until SetSslStartMode or
 				// SetSslStartModeName changes it.
 				state.Session.SetConnectionMode(3);
 				// The default timeout is 60. GetTimeout reads it back through a different
 				// accessor.
 				state.Session.SetTimeoutValue(60);
-				state.Session.SetLocalAddress("");
+				state.Session.SetLocalHost("");
 			} catch (OpmlException) {
 			}
 		}
@@ -76,7 +76,7 @@ namespace Asn1Codec {
 		/// The new handler takes effect at once. Events raised after this call go to it, and
 		/// passing null silences every Write* callback.
 		/// </summary>
-		public void SetHandler(CommandBase handler) {
+		public void SetHandler(IEventSink handler) {
 			state.Handler = handler;
 		}
 
@@ -151,18 +151,18 @@ namespace Asn1Codec {
 		}
 
 		public bool GetUseSsl() {
-			return state.Session.GetUseSsl();
+			return state.Session.IsAppendMode();
 		}
 
 		/// <summary>
 		/// This only sets the flag. The TLS handshake timing is governed by the SSL start mode.
 		/// </summary>
 		public void SetUseSsl(bool value) {
-			try { state.Session.SetUseSsl(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetAppendMode(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void SetHost(string value) {
-			try { state.Session.SetTls13SupportedGroups(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetRemoteHost(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public bool GetAllowLogin() {
@@ -178,11 +178,11 @@ namespace Asn1Codec {
 		}
 
 		public long GetPort() {
-			return state.Session.GetPort();
+			return state.Session.GetRemotePort();
 		}
 
 		public void SetPort(long value) {
-			try { state.Session.SetPort(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetRemotePort((int)value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void ClearProxyAddress() {
@@ -294,7 +294,7 @@ namespace Asn1Codec {
 		}
 
 		public bool GetUseProxy() {
-			return state.Session.GetUseProxy();
+			return state.Session.GetFirewallSettings().GetFirewallType() != 0;
 		}
 
 		public string GetLogin() {
@@ -302,14 +302,14 @@ namespace Asn1Codec {
 		}
 
 		public string GetPassword() {
-			return ((FileTransferClient)state.Session).GetRecordFile();
+			return state.Session.GetSearchCharsetText();
 		}
 
 		/// <summary>
 		/// Shares the session setter that the constructor calls with an empty string.
 		/// </summary>
 		public void SetPassword(string value) {
-			try { ((FileTransferClient)state.Session).ParseInteger(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetLocalFileName(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetSubject() {
@@ -321,15 +321,15 @@ namespace Asn1Codec {
 		}
 
 		public string GetSignature() {
-			return state.Session.GetSignature();
+			return state.Session.GetDisplayName();
 		}
 
 		public void SetMailbox(string value) {
-			try { state.Session.SetMailbox(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetBodyText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMailboxName() {
-			return state.Session.GetMailboxName();
+			return state.Session.GetLength();
 		}
 
 		/// <summary>
@@ -337,7 +337,7 @@ namespace Asn1Codec {
 		/// every call. A count taken earlier can go stale after a fetch.
 		/// </summary>
 		public int GetAttachmentCount() {
-			return state.Session.GetAttachments().Count;
+			return state.Session.GetMailboxList().Count;
 		}
 
 		/// <summary>
@@ -345,39 +345,39 @@ namespace Asn1Codec {
 		/// wrapped. A list element of another type throws InvalidCastException.
 		/// </summary>
 		public string GetAttachmentTertiary(int index) {
-			return ((NamedPair)state.Session.GetAttachments()[index]).GetTertiary();
+			return ((NamedPair)state.Session.GetMailboxList()[index]).GetTertiary();
 		}
 
 		public string GetAttachmentPrimary(int index) {
-			return ((NamedPair)state.Session.GetAttachments()[index]).GetPrimary();
+			return ((NamedPair)state.Session.GetMailboxList()[index]).GetPrimary();
 		}
 
 		public string GetAttachmentSecondary(int index) {
-			return ((NamedPair)state.Session.GetAttachments()[index]).GetSecondary();
+			return ((NamedPair)state.Session.GetMailboxList()[index]).GetSecondary();
 		}
 
 		public int GetMessageCount() {
-			return state.Session.GetMessageCount();
+			return state.Session.GetPendingState();
 		}
 
 		public void SetMessageIndex(int value) {
-			try { state.Session.SetMessageIndex(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.ResizeRecipients(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMessageDate() {
-			return state.Session.GetMessageDate();
+			return state.Session.GetThreadRoot();
 		}
 
 		public void SetMessageSet(string value) {
-			try { state.Session.SetMessageSet(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetSearchResults(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public byte[] GetMessageBytes() {
-			return state.Session.GetMessageBytes();
+			return state.Session.GetDataBytes();
 		}
 
 		public void SetMessageBytes(byte[] value) {
-			try { state.Session.SetMessageBytes(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.WriteBytes(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -385,7 +385,7 @@ namespace Asn1Codec {
 		/// the array, or the copy fails before the session is reached.
 		/// </summary>
 		public void SetMessageBytes(byte[] value, int offset, int length) {
-			try { state.Session.SetMessageBytes(BufferHelper.CopyRange(value, offset, length)); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.WriteBytes(BufferHelper.CopyRange(value, offset, length)); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -393,39 +393,39 @@ namespace Asn1Codec {
 		/// first, or the same text can produce different bytes.
 		/// </summary>
 		public void SetMessageBytes(string value) {
-			try { state.Session.SetMessageBytes(TextBytes.Encode(value, state.Session.GetCharset())); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.WriteBytes(TextBytes.Encode(value, ((SessionBase)state.Session).GetCharset())); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMessageFrom() {
-			return state.Session.GetMessageFrom();
+			return state.Session.GetMimeType();
 		}
 
 		public string GetMessageHeaderText() {
-			return state.Session.GetMessageHeaderText();
+			return state.Session.GetHeaderText();
 		}
 
 		public int GetMessageSize() {
-			return state.Session.GetMessageSize();
+			return (int)state.Session.GetMessageSize();
 		}
 
 		public string GetMessageId() {
-			return state.Session.GetMessageId();
+			return state.Session.GetMessageBody();
 		}
 
 		public string GetMessageInReplyTo() {
-			return state.Session.GetMessageInReplyTo();
+			return state.Session.GetBodyLiteral();
 		}
 
 		public string GetMessageNetId() {
-			return state.Session.GetMessageNetId();
+			return state.Session.GetUid();
 		}
 
 		public void SetMessageFlags(string value) {
-			try { state.Session.SetMessageFlags(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetMessageSet(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMessageReplyTo() {
-			return state.Session.GetMessageReplyTo();
+			return state.Session.GetBodyText();
 		}
 
 		/// <summary>
@@ -433,14 +433,14 @@ namespace Asn1Codec {
 		/// after the removal.
 		/// </summary>
 		public void RemoveHeaderAt(int index) {
-			MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(state.Session.GetHeaders(), index, '\u01B0', 415);
+			MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(state.Session.GetHeaderList(), index, '\u01B0', 415);
 		}
 
 		/// <summary>
 		/// Removes every header. GetHeaderCount returns 0 afterwards.
 		/// </summary>
 		public void ClearHeaders() {
-			TableInfoCollection.ClearList<System.Collections.ArrayList>(state.Session.GetHeaders(), 327, 352);
+			TableInfoCollection.ClearList<System.Collections.ArrayList>(state.Session.GetHeaderList(), 327, 352);
 		}
 
 		/// <summary>
@@ -448,7 +448,7 @@ namespace Asn1Codec {
 		/// - 1.
 		/// </summary>
 		public void AddHeader() {
-			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Session.GetHeaders(), new TextAccumulator(), 103, 'q');
+			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Session.GetHeaderList(), new TextAccumulator(), 103, 'q');
 		}
 
 		/// <summary>
@@ -456,11 +456,11 @@ namespace Asn1Codec {
 		/// duplicate names are kept.
 		/// </summary>
 		public void AddHeader(string name, string value) {
-			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Session.GetHeaders(), new TextAccumulator(name, value), 464, '\u01C6');
+			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Session.GetHeaderList(), new TextAccumulator(name, value), 464, '\u01C6');
 		}
 
 		public int GetHeaderCount() {
-			return state.Session.GetHeaders().Count;
+			return state.Session.GetHeaderList().Count;
 		}
 
 		/// <summary>
@@ -468,115 +468,115 @@ namespace Asn1Codec {
 		/// type.
 		/// </summary>
 		public string GetHeaderName(int index) {
-			return ((TextAccumulator)state.Session.GetHeaders()[index]).GetName();
+			return ((TextAccumulator)state.Session.GetHeaderList()[index]).GetName();
 		}
 
 		public void SetHeaderName(int index, string value) {
-			try { ((TextAccumulator)state.Session.GetHeaders()[index]).SetName(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { ((TextAccumulator)state.Session.GetHeaderList()[index]).SetName(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetHeaderValue(int index) {
-			return ((TextAccumulator)state.Session.GetHeaders()[index]).GetValue();
+			return ((TextAccumulator)state.Session.GetHeaderList()[index]).GetValue();
 		}
 
 		public void SetHeaderValue(int index, string value) {
-			try { ((TextAccumulator)state.Session.GetHeaders()[index]).SetValue(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { ((TextAccumulator)state.Session.GetHeaderList()[index]).SetValue(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMessageText() {
-			return state.Session.GetMessageText();
+			return state.Session.GetDataText();
 		}
 
 		public void SetMessageText(string value) {
-			try { state.Session.SetMessageText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetDataText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMessageSender() {
-			return state.Session.GetMessageSender();
+			return state.Session.GetUserLabel();
 		}
 
 		public int GetRecipientCount() {
-			return state.Session.GetRecipients().Count;
+			return state.Session.GetMessageList().Count;
 		}
 
 		public string GetRecipientSource(int index) {
-			return ((RecordEntry)state.Session.GetRecipients()[index]).GetSource();
+			return ((RecordEntry)state.Session.GetMessageList()[index]).GetSource();
 		}
 
 		public string GetRecipientPassword(int index) {
-			return ((RecordEntry)state.Session.GetRecipients()[index]).GetPassword();
+			return ((RecordEntry)state.Session.GetMessageList()[index]).GetPassword();
 		}
 
 		public string GetRecipientTarget(int index) {
-			return ((RecordEntry)state.Session.GetRecipients()[index]).GetTarget();
+			return ((RecordEntry)state.Session.GetMessageList()[index]).GetTarget();
 		}
 
 		public string GetRecipientLabel(int index) {
-			return ((RecordEntry)state.Session.GetRecipients()[index]).GetLabel();
+			return ((RecordEntry)state.Session.GetMessageList()[index]).GetLabel();
 		}
 
 		public long GetRecipientVersion(int index) {
-			return ((RecordEntry)state.Session.GetRecipients()[index]).GetVersion();
+			return ((RecordEntry)state.Session.GetMessageList()[index]).GetVersion();
 		}
 
 		public string GetRecipientTitle(int index) {
-			return ((RecordEntry)state.Session.GetRecipients()[index]).GetTitle();
+			return ((RecordEntry)state.Session.GetMessageList()[index]).GetTitle();
 		}
 
 		public string GetMessageDeliveryTime() {
-			return state.Session.GetMessageDeliveryTime();
+			return state.Session.GetPartIdentifier();
 		}
 
 		public string GetMessageContentEncoding() {
-			return state.Session.GetMessageContentEncoding();
+			return state.Session.GetCharset();
 		}
 
 		public int GetCcCount() {
-			return state.Session.GetCcList().Count;
+			return state.Session.GetRecipientList().Count;
 		}
 
 		public string GetCcApiSecret(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetApiSecret();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetApiSecret();
 		}
 
 		public string GetCcPrimaryName(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetPrimaryName();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetPrimaryName();
 		}
 
 		public string GetCcApiToken(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetApiToken();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetApiToken();
 		}
 
 		public string GetCcSecondaryName(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetSecondaryName();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetSecondaryName();
 		}
 
 		public string GetCcApiCategory(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetApiCategory();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetApiCategory();
 		}
 
 		public string GetCcApiLabel(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetApiLabel();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetApiLabel();
 		}
 
 		public string GetCcApiKey(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetApiKey();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetApiKey();
 		}
 
 		public string GetCcTertiaryName(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetTertiaryName();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetTertiaryName();
 		}
 
 		public long GetCcDuration(int index) {
-			return ((ServiceRecord)state.Session.GetCcList()[index]).GetDuration();
+			return ((ServiceRecord)state.Session.GetRecipientList()[index]).GetDuration();
 		}
 
 		public int GetFlagCount() {
-			return state.Session.GetFlags().Count;
+			return state.Session.GetRecipientsGroup().Count;
 		}
 
 		public string GetFlagOperator(int index) {
-			return ((FilterCondition2)state.Session.GetFlags()[index]).GetOperator();
+			return ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).GetOperator();
 		}
 
 		/// <summary>
@@ -584,34 +584,34 @@ namespace Asn1Codec {
 		/// that count.
 		/// </summary>
 		public void SetFlagOperator(int index, string value) {
-			try { ((FilterCondition2)state.Session.GetFlags()[index]).SetOperator(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).SetOperator(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetFlagText(int index) {
-			return ((FilterCondition2)state.Session.GetFlags()[index]).GetText4();
+			return ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).GetText4();
 		}
 
 		public void SetFlagText(int index, string value) {
-			try { ((FilterCondition2)state.Session.GetFlags()[index]).SetText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).SetText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetFlagValueText(int index) {
-			return ((FilterCondition2)state.Session.GetFlags()[index]).GetValueText();
+			return ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).GetValueText();
 		}
 
 		public void SetFlagValueText(int index, string value) {
-			try { ((FilterCondition2)state.Session.GetFlags()[index]).SetValueText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).SetValueText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public int GetFlagMask(int index) {
-			return ((FilterCondition2)state.Session.GetFlags()[index]).GetPassword();
+			return ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).GetPassword();
 		}
 
 		/// <summary>
 		/// The mask is stored as given, with no check against known flag bits.
 		/// </summary>
 		public void SetFlagMask(int index, int value) {
-			try { ((FilterCondition2)state.Session.GetFlags()[index]).SetFlags(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { ((FilterCondition2)state.Session.GetRecipientsGroup()[index]).SetFlags(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetMessageSubject() {
@@ -619,7 +619,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetMessageTo() {
-			return state.Session.GetMessageTo();
+			return state.Session.GetFirstHeader();
 		}
 
 		public string GetRemoteHost() {
@@ -631,11 +631,11 @@ namespace Asn1Codec {
 		}
 
 		public long GetUidValidity() {
-			return state.Session.GetUidValidity();
+			return PemEncodingHelper.ParseLong(state.Session.GetNamedItem());
 		}
 
 		public string GetMailboxFlags() {
-			return state.Session.GetMailboxFlags();
+			return state.Session.GetSubject();
 		}
 
 		public string GetSortCriteria() {
@@ -643,43 +643,43 @@ namespace Asn1Codec {
 		}
 
 		public void SetSortCriteria(string value) {
-			try { state.Session.SetSortCriteria(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetSearchCharset(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public bool GetPeekMode() {
-			return state.Session.GetPeekMode();
+			return state.Session.IsAutoExpunge();
 		}
 
 		public void SetPeekMode(bool value) {
-			try { state.Session.SetPeekMode(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SendAndAwaitResponse(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string GetUser() {
-			return state.Session.GetUser();
+			return state.Session.GetFlagList();
 		}
 
 		public void SetUser(string value) {
-			try { state.Session.SetUser(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetPartId(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public bool GetUidMode() {
-			return state.Session.GetUidMode();
+			return state.Session.IsIdleMode();
 		}
 
 		public void SetUidMode(bool value) {
-			try { state.Session.SetUidMode(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetUseUid(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public int GetRecentMessageCount() {
-			return state.Session.GetRecentMessageCount();
+			return state.Session.GetExistsCount();
 		}
 
 		public string GetMailboxPath() {
-			return state.Session.GetMailboxPath();
+			return state.Session.GetSearchCharsetValue();
 		}
 
 		public void SetMailboxPath(string value) {
-			try { state.Session.SetMailboxPath(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetSearchText(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void ClearClientCertificate() {
@@ -1564,11 +1564,11 @@ namespace Asn1Codec {
 		}
 
 		public long GetSizeLimit() {
-			return state.Session.GetSizeLimit();
+			return state.Session.GetMessageSizeValue();
 		}
 
 		public void SetSizeLimit(long value) {
-			try { state.Session.SetSizeLimit(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetStartPosition(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -1584,26 +1584,26 @@ namespace Asn1Codec {
 		}
 
 		public bool GetKeepAlive() {
-			return state.Session.GetKeepAlive();
+			return state.Session.IsTcpKeepAlive();
 		}
 
 		public void SetKeepAlive(bool value) {
-			try { state.Session.SetKeepAlive(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetTcpKeepAlive(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
 		/// This getter has no setter on the client, so the value can only be read here.
 		/// </summary>
 		public string GetCertificateName() {
-			return state.Session.GetCertificateName();
+			return state.Session.GetKerberosSpn();
 		}
 
 		public string GetLocalAddress() {
-			return state.Session.GetLocalAddress();
+			return state.Session.GetLocalHost();
 		}
 
 		public void SetLocalAddress(string value) {
-			try { state.Session.SetLocalAddress(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetLocalHost(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void SetDestination(string value) {
@@ -1611,15 +1611,15 @@ namespace Asn1Codec {
 		}
 
 		public void Connect() {
-			try { state.Session.GetTimeout2(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.GetConnectionTimeout(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Disconnect() {
-			try { state.Session.IsWindowsPlatform(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.EndAllElements(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Reset() {
-			try { state.Session.IsSecurityBypassed(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.ResetState(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -1638,11 +1638,11 @@ namespace Asn1Codec {
 		}
 
 		public void Abort() {
-			try { state.Session.IsMasterThreadEnabled(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.Interrupt(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Noop() {
-			try { state.Session.IsAbsoluteTimeout(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.NoopCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Authenticate() {
@@ -1650,11 +1650,11 @@ namespace Asn1Codec {
 		}
 
 		public void Logout() {
-			try { state.Session.GetSyncRoot(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.EndAllElements(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void SendCommand(string command) {
-			try { state.Session.SendCommand(command); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetText(command); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void StartTls() {
@@ -1662,91 +1662,91 @@ namespace Asn1Codec {
 		}
 
 		public void OpenMailbox() {
-			try { state.Session.WaitBriefly(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.FetchHeaders(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void CloseMailbox() {
-			try { state.Session.CloseMailbox(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.Verify(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void SelectFolder() {
-			try { state.Session.SelectFolder(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.FetchHeaders(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void ExpungeFolder() {
-			try { state.Session.ExpungeFolder(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.CloseStreams(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void CreateFolder() {
-			try { state.Session.CreateFolder(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.IsFlagSet(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void DeleteFolder(string name) {
-			try { state.Session.DeleteFolder(name); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetBodyText(name); state.Session.GetSignerCertificate(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void RenameFolder(string name) {
-			try { state.Session.RenameFolder(name); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetFileHashAlgorithm(name); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void SearchMessages() {
-			try { state.Session.SearchMessages(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.RunAction(9); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void FetchMessage() {
-			try { state.Session.GetRecordFile(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.AppendCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void StoreFlags() {
-			try { state.Session.Interrupt(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.ExpungeAllCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void CopyMessage() {
-			try { state.Session.CopyMessage(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.GetQuoteChar(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void MoveMessage() {
-			try { state.Session.MoveMessage(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.DeleteMessages(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public string ResolveName(string name) {
 			try {
-				return state.Session.ResolveName(name);
+				return state.Session.ParseDateText(name);
 			} catch (OpmlException e) {
 				throw new AgentWrapperException(e);
 			}
 		}
 
 		public void ListFolders() {
-			try { state.Session.ListFolders(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.ListMailboxes(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void ListSubscriptions() {
-			try { state.Session.ListSubscriptions(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.LsubCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Subscribe(string name) {
-			try { state.Session.SetCharset(name); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetBodyText(name); state.Session.UnsubscribeCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Unsubscribe() {
-			try { state.Session.ResetState(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetAutoExpunge(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Status() {
-			try { state.Session.Status(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.ListCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Examine(string name) {
-			try { state.Session.ParseInteger(name); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetBodyText(name); state.Session.CheckCommand(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Idle() {
-			try { state.Session.Idle(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.GetPasswordString(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void SetCredentials(string name, string value) {
-			try { state.Session.SetCredentials(name, value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.SetAclRights(name, value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -1754,7 +1754,7 @@ namespace Asn1Codec {
 		/// which the catch does not wrap.
 		/// </summary>
 		public void SetStream(System.IO.Stream stream) {
-			try { state.Session.SetStream((StreamAdapter)stream); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.RetrieveTo((StreamAdapter)stream); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -1766,19 +1766,19 @@ namespace Asn1Codec {
 		}
 
 		public void Close() {
-			try { state.Session.Close(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.Verify(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Rename() {
-			try { state.Session.Rename(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.RunAction(8); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Unselect() {
-			try { state.Session.Unselect(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.Verify(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void Expunge() {
-			try { state.Session.Expunge(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
+			try { state.Session.CloseStreams(); } catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		/// <summary>
@@ -1787,25 +1787,25 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteEventNamed(string name, int code, string text) {
 			if (state.Handler != null) {
-				state.Handler.OnEventNamed(name, code, text);
+				state.Handler.WriteEventNamed(name, code, text);
 			}
 		}
 
 		public virtual void WriteEventNumber(int value) {
 			if (state.Handler != null) {
-				state.Handler.OnEventNumber(value);
+				state.Handler.WriteEventNumber(value);
 			}
 		}
 
 		public virtual void WriteEventKey(int code, string text) {
 			if (state.Handler != null) {
-				state.Handler.OnEventKey(code, text);
+				state.Handler.WriteEventKey(code, text);
 			}
 		}
 
 		public virtual void WriteEventPair(string name, string value) {
 			if (state.Handler != null) {
-				state.Handler.OnEventPair(name, value);
+				state.Handler.WriteEventPair(name, value);
 			}
 		}
 
@@ -1815,25 +1815,25 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteEventFlags(string text, bool[] flags) {
 			if (state.Handler != null) {
-				state.Handler.OnEventFlags(text, flags);
+				state.Handler.WriteEventFlags(text, flags);
 			}
 		}
 
 		public virtual void WriteEventTriple(string first, string second, string third) {
 			if (state.Handler != null) {
-				state.Handler.OnEventTriple(first, second, third);
+				state.Handler.WriteEventTriple(first, second, third);
 			}
 		}
 
 		public virtual void WriteEventRecord(string first, string second, string third) {
 			if (state.Handler != null) {
-				state.Handler.OnEventRecord(first, second, third);
+				state.Handler.WriteEventRecord(first, second, third);
 			}
 		}
 
 		public virtual void WriteEventTimed(string first, string second, string third, string fourth, string fifth, long size) {
 			if (state.Handler != null) {
-				state.Handler.OnEventTimed(first, second, third, fourth, fifth, size);
+				state.Handler.WriteEventTimed(first, second, third, fourth, fifth, size);
 			}
 		}
 
@@ -1842,13 +1842,13 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteEventFull(string name, long size, string field1, string field2, string field3, string field4, string field5, string field6, string field7) {
 			if (state.Handler != null) {
-				state.Handler.OnEventFull(name, size, field1, field2, field3, field4, field5, field6, field7);
+				state.Handler.WriteEventFull(name, size, field1, field2, field3, field4, field5, field6, field7);
 			}
 		}
 
 		public virtual void WriteEventTag(int code, string text) {
 			if (state.Handler != null) {
-				state.Handler.OnEventTag(code, text);
+				state.Handler.WriteEventTag(code, text);
 			}
 		}
 
@@ -1857,19 +1857,19 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] flags) {
 			if (state.Handler != null) {
-				state.Handler.OnBaseBinary(data, first, second, third, flags);
+				state.Handler.WriteBaseBinary(data, first, second, third, flags);
 			}
 		}
 
 		public virtual void WriteBase(string text) {
 			if (state.Handler != null) {
-				state.Handler.OnBase(text);
+				state.Handler.WriteBase(text);
 			}
 		}
 
 		public virtual void WriteEventCount(int count) {
 			if (state.Handler != null) {
-				state.Handler.OnEventCount(count);
+				state.Handler.WriteEventCount(count);
 			}
 		}
 
@@ -1879,7 +1879,7 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteEventLarge(int code, long size, int count, string text) {
 			if (state.Handler != null) {
-				state.Handler.OnEventLarge(code, size, count, text);
+				state.Handler.WriteEventLarge(code, size, count, text);
 			}
 		}
 	}
