@@ -99,5 +99,78 @@ namespace MelmeTro.Tests
       Assert.False(ws.IsConnected());
       Assert.Equal("error 4003", events.Log[0]);
     }
+      /// <summary>Dovecot on a free loopback port: user ann (password secret), one message in her INBOX.</summary>
+    private sealed class ImapServer : IDisposable
+    {
+      public readonly int Port;
+      private readonly string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "imap" + Guid.NewGuid().ToString("N"));
+      private readonly System.Diagnostics.Process process;
+      public ImapServer()
+      {
+        var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); Port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+        string box = System.IO.Path.Combine(dir, "mail/ann/Maildir");
+        foreach (var d in new[] { "cur", "new", "tmp" }) System.IO.Directory.CreateDirectory(System.IO.Path.Combine(box, d));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(box, "cur/1.host:2,"), "From: bob@mail.example\r\nTo: ann@mail.example\r\nSubject: Lunch\r\nDate: Mon, 14 Dec 2026 10:00:00 +0000\r\n\r\nAt noon?\r\n");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "passwd"), "ann:{PLAIN}secret::::::\n");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "dovecot.conf"), string.Join("\n", "protocols = imap", "listen = 127.0.0.1", "ssl = no",
+          "base_dir = " + dir + "/run", "state_dir = " + dir + "/state", "log_path = " + dir + "/log", "disable_plaintext_auth = no",
+          "mail_location = maildir:" + dir + "/mail/%u/Maildir", "passdb {", " driver = passwd-file", " args = " + dir + "/passwd", "}",
+          "userdb {", " driver = static", " args = uid=65534 gid=65534 home=" + dir + "/mail/%u", "}",
+          "service imap-login {", " chroot =", " inet_listener imap {", "  port = " + Port, " }", " inet_listener imaps {", "  port = 0", " }", "}",
+          "service anvil {", " chroot =", "}", ""));
+        System.Diagnostics.Process.Start("chmod", "-R 777 " + dir).WaitForExit();
+        process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dovecot", "-F -c " + dir + "/dovecot.conf") { UseShellExecute = false });
+        for (int i = 0; i < 100; i++)
+        {
+          try { using (new TcpClient("127.0.0.1", Port)) return; } catch (SocketException) { Thread.Sleep(100); }
+        }
+      }
+      public void Dispose() { process.Kill(); process.WaitForExit(); try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { } }
+    }
+
+    private static Asn1Codec.ImapClient NewImap(int port, string password)
+    {
+      var imap = new Asn1Codec.ImapClient();
+      imap.SetRemoteHost("127.0.0.1");
+      imap.SetPort(port);
+      imap.SetUser("ann");
+      imap.SetPassword(password);
+      return imap;
+    }
+
+    [Fact]
+    public void ImapClientListsSelectsAndFetchesAMessageFromDovecot()
+    {
+      using (var server = new ImapServer())
+      using (var imap = NewImap(server.Port, "secret"))
+      {
+        imap.Connect();
+        imap.SetMailbox("*");
+        imap.ListFolders();
+        Assert.Equal(1, imap.GetAttachmentCount());
+        Assert.Equal("INBOX", imap.GetAttachmentPrimary(0));
+        imap.SetMailbox("INBOX");
+        imap.SelectFolder();
+        Assert.Equal(1, imap.GetMessageCount());
+        imap.SetMessageSet("1");
+        imap.Status();
+        Assert.Equal("Lunch", imap.GetMessageSubject());
+        Assert.Contains("bob@mail.example", imap.GetMessageFrom());
+        imap.FetchMessage();
+        Assert.Equal("At noon?\r\n", imap.GetMessageText());
+        imap.Disconnect();
+      }
+    }
+
+    [Fact]
+    public void ImapClientReportsARefusedLogin()
+    {
+      using (var server = new ImapServer())
+      using (var imap = NewImap(server.Port, "wrong"))
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => imap.Connect());
+        Assert.Contains("AUTHENTICATIONFAILED", error.Message);
+      }
+    }
   }
 }
