@@ -38,7 +38,7 @@ namespace Asn1Codec {
 				// authentication.
 				state.Session.SetStage(0);
 				state.Session.SetAppendMode(false);
-				((FileTransferClient)state.Session).ParseInteger("");
+				state.Session.SetLocalFileName("");
 				// The default mailbox is "Inbox". Every other string property starts empty, not
 				// null.
 				state.Session.SetBodyText("Inbox");
@@ -155,7 +155,7 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// This only sets the flag. The TLS handshake timing is governed by the SSL start mode.
+		/// Sets whether fetched message parts are decoded. TLS is governed by the SSL start mode.
 		/// </summary>
 		public void SetUseSsl(bool value) {
 			try { state.Session.SetAppendMode(value); } catch (OpmlException e) { throw new AgentWrapperException(e); }
