@@ -152,6 +152,7 @@ namespace MelmeTro.Tests
         imap.SetMailbox("INBOX");
         imap.SelectFolder();
         Assert.Equal(1, imap.GetMessageCount());
+        Assert.True(imap.GetUidValidity() > 0);
         imap.SetMessageSet("1");
         imap.Status();
         Assert.Equal("Lunch", imap.GetMessageSubject());

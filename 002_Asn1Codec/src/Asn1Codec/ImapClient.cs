@@ -631,7 +631,7 @@ namespace Asn1Codec {
 		}
 
 		public long GetUidValidity() {
-			return PemEncodingHelper.ParseLong(state.Session.GetNamedItem());
+			return MailboxSession.ParseLong(state.Session.GetNamedItem());
 		}
 
 		public string GetMailboxFlags() {
