@@ -67,6 +67,11 @@ namespace Asn1Codec
         private bool overwrite;
         protected internal string LockScopeValue;
         private EvdeFen.Functions.ASIN.Metadata metadata;
+        private string otherHeaders;
+        private int parseState;
+        private EntryList gnw;
+        private string gnx;
+        private SettingsBase gny;
         internal VTimeZone SessionHandle;
         internal string PendingMode;
         internal string ExtraValue1;
@@ -85,7 +90,7 @@ namespace Asn1Codec
             : base(owner, context)
         {
             metadata = new EvdeFen.Functions.ASIN.Metadata();
-            base.G = "";
+            otherHeaders = "";
             metadata.Title = "";
             metadata.Caption = "";
             metadata.Hint = "";
@@ -95,7 +100,7 @@ namespace Asn1Codec
             lockTimeout = "";
             this.ListingMode = false;
             metadata.Width = 0;
-            base.q = 0;
+            parseState = 0;
             multiStatusHandler = null;
             Properties = new EntryList();
             metadata.Info = new EntryList();
@@ -134,7 +139,7 @@ namespace Asn1Codec
         }
         public void SetBody(string value)
         {
-            base.G = BufferHelper.a(value);
+            otherHeaders = FileTransferClient.SetCharset(value);
         }
         protected internal void ApplyHeaders(string headers)
         {
@@ -142,7 +147,7 @@ namespace Asn1Codec
         }
         public string GetBody()
         {
-            return base.G;
+            return otherHeaders;
         }
         public void SetDepth(int depth)
         {
@@ -437,7 +442,7 @@ namespace Asn1Codec
         /// returned as text on read. "IsDir" reports the indexed resource's IsSecure() value. All
         /// other keys go to the base class.
         /// </summary>
-        protected internal override string GetResourceDisplayName(IConfigReader reader)
+        protected internal override string ApplyConfigProperty(IConfigReader reader)
         {
             object result;
             if (reader.r("MaxResources"))
@@ -460,7 +465,7 @@ namespace Asn1Codec
             }
             else
             {
-                result = base.GetResourceDisplayName(reader);
+                result = base.ApplyConfigProperty(reader);
             }
             return (string)result;
         }
@@ -544,14 +549,14 @@ namespace Asn1Codec
         }
         protected internal void ClearState()
         {
-            base.Rt();
+            base.ResetState();
             lockTimeout = "";
             lockOwner = "";
             metadata.Description = "";
             metadata.Hint = "";
             metadata.Caption = "";
             metadata.Title = "";
-            base.G = "";
+            otherHeaders = "";
             LockScopeValue = "";
             metadata.Width = 0;
             overwrite = false;
@@ -607,11 +612,11 @@ namespace Asn1Codec
             if (MelmeTro.unauth_rst.StringsEqual<string, string>(hK(Qf()), "200", 241, 140))
             {
                 XmlParser parser = new XmlParser(null, SyncRoot);
-                parser.BuildStructure(((SessionBase)this).Settings.x(Qo()), true);
+                parser.ParseElement(((SessionBase)this).Settings.x(Qo()), true);
                 if (parser.HasXPathMatch("/prop/lockdiscovery/activelock/locktype/[1]"))
                 {
                     parser.CheckXPath("/prop/lockdiscovery/activelock/locktype/[1]");
-                    metadata.Description = parser.GetNodeBase();
+                    metadata.Description = parser.GetNodeValueText();
                 }
                 else
                 {
@@ -620,7 +625,7 @@ namespace Asn1Codec
                 if (parser.HasXPathMatch("/prop/lockdiscovery/activelock/lockscope/[1]"))
                 {
                     parser.CheckXPath("/prop/lockdiscovery/activelock/lockscope/[1]");
-                    metadata.Hint = parser.GetNodeBase();
+                    metadata.Hint = parser.GetNodeValueText();
                 }
                 else
                 {
@@ -712,14 +717,14 @@ namespace Asn1Codec
                 PrepareRequest();
                 // The stored value is passed to the base call only for this request and reset to
                 // "" in finally, even when the request throws.
-                base.F(LockScopeValue);
+                base.ParseInteger(LockScopeValue);
                 iA(CreateRequest().ToText());
                 hR(url);
                 hU(1);
             }
             finally
             {
-                base.F("");
+                base.ParseInteger("");
             }
         }
         public void PutResource(string url, byte[] data)
@@ -741,13 +746,13 @@ namespace Asn1Codec
             try
             {
                 PrepareRequest();
-                base.M(LockScopeValue);
+                base.SetTls12SignatureAlgorithms(LockScopeValue);
                 iA(CreateRequest().ToText());
                 base.OH(url);
             }
             finally
             {
-                base.M("");
+                base.SetTls12SignatureAlgorithms("");
             }
         }
         public void CopyTo(string source, string destination)
@@ -819,12 +824,12 @@ namespace Asn1Codec
             ListingMode = false;
         }
         /// <summary>
-        /// Starts the headers from the custom header text in base.G. "Cache-Control: no-cache" is
+        /// Starts the headers from the custom header text in otherHeaders. "Cache-Control: no-cache" is
         /// added only when a host name is set in the settings.
         /// </summary>
         protected internal TextBuilder2 CreateRequest()
         {
-            TextBuilder2 request = new TextBuilder2(base.G);
+            TextBuilder2 request = new TextBuilder2(otherHeaders);
             if (ValueHelper.MeasureStringLength<string>(fW().GetHostName(), SessionBase.ReadErrorCode, 264) > 0)
             {
                 request.Append("Cache-Control: no-cache\r\n");
@@ -1029,13 +1034,13 @@ namespace Asn1Codec
             hd(BufferHelper.ToAsciiBytes(body));
             // Marks the request so OnDataChunk passes the reply body to the multi-status parser.
             // It is reset in finally.
-            base.q = 1;
+            parseState = 1;
             // Earlier results are cleared before the reply arrives, because the handler fills them
             // again while it parses. So the request properties and namespaces built above are not
             // kept after the call.
             metadata.Info.TruncateTo(0);
             TableInfoCollection.ClearList<System.Collections.ArrayList>(Properties, 878, 841);
-            multiStatusHandler.CloseDocument();
+            multiStatusHandler.ResetDocument();
             try
             {
                 hU(2);
@@ -1044,7 +1049,7 @@ namespace Asn1Codec
             {
                 hd(SessionBase.EmptyBytes);
                 @is("");
-                base.q = 0;
+                parseState = 0;
             }
         }
         /// <summary>
@@ -1055,7 +1060,7 @@ namespace Asn1Codec
         protected internal void PrepareRequest()
         {
             AuthSettings proxySettings = null;
-            string savedValue = base.J();
+            string savedValue = fQ();
             try
             {
                 proxySettings = (AuthSettings)fW().Clone();
@@ -1063,8 +1068,8 @@ namespace Asn1Codec
             catch (System.Exception)
             {
             }
-            base.Rt();
-            base.J(savedValue);
+            base.ResetState();
+            hR(savedValue);
             this.iV(metadata.Tag);
             iL(gnx);
             if (proxySettings != null)
@@ -1072,7 +1077,7 @@ namespace Asn1Codec
                 hp(proxySettings);
             }
         }
-        public override void OnDataChunk(int index, long position, byte[] data)
+        public override void OnDataWritten(int index, long position, byte[] data)
         {
             if (gny != null)
             {
@@ -1081,7 +1086,7 @@ namespace Asn1Codec
                 {
                     // Only body chunks (index 1) of an XML request with a 2xx status are parsed.
                     // Parse errors are reported, not thrown, so the transfer keeps going.
-                    if (index == 1 && base.q == 1 && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(hK(Qf()), "2", 813, 773))
+                    if (index == 1 && parseState == 1 && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(hK(Qf()), "2", 813, 773))
                     {
                         try
                         {
@@ -1099,29 +1104,29 @@ namespace Asn1Codec
                 }
             }
         }
-        public override void OnHeaderField(string field, int code, string value, string extra)
+        public override void RaiseStatus(string field, int code, string value, string extra)
         {
             if (gny != null)
             {
                 gny.OnReadEvent(field, code, value);
             }
         }
-        public override void OnProgressNotice(int code, string message)
+        public override void RaiseConnectionError(int code, string message)
         {
             if (gny != null)
             {
                 gny.OnWriteEvent(code, message);
             }
         }
-        public override void OnWarning(int code, string message)
+        public override void RaiseClosed(int code, string message)
         {
-            base.OnWarning(code, message);
+            base.RaiseClosed(code, message);
             if (gny != null)
             {
                 gny.OnIndexEvent(code, message);
             }
         }
-        public override void OnTransferLog(string name, string message)
+        public override void ReportPair(string name, string message)
         {
             // The log event is suppressed while an error is pending.
             if (!(gny == null || PendingError != null))
@@ -1129,49 +1134,49 @@ namespace Asn1Codec
                 gny.OnPairEvent(name, message);
             }
         }
-        public override void OnFlagsReceived(string name, bool[] flags)
+        public override void ReportFlags(string name, bool[] flags)
         {
             if (gny != null)
             {
                 gny.OnFlagsEvent(name, flags);
             }
         }
-        public override void OnPropertyReceived(string name, int code, string value)
+        public override void ReportStatus(string name, int code, string value)
         {
             if (gny != null)
             {
                 gny.OnMixedEvent(name, code, value);
             }
         }
-        public override void OnResponseField(int code, string name, string value)
+        public override void ReportTriple(int code, string name, string value)
         {
             if (gny != null)
             {
                 gny.OnTripleEvent(code, name, value);
             }
         }
-        public override void OnStatusCode(int code)
+        public override void OnProgress(int code)
         {
             if (gny != null)
             {
                 gny.OnIntEvent(code);
             }
         }
-        public override void OnCodeReceived(int code)
+        public override void OnFinished(int code)
         {
             if (gny != null)
             {
                 gny.OnCountEvent(code);
             }
         }
-        public override void OnErrorReceived(int code, string message)
+        public override void OnErrorReported(int code, string message)
         {
             if (gny != null)
             {
                 gny.OnNamedEvent(code, message);
             }
         }
-        public override void OnEventHeader(string first, string second, string third, string fourth, string fifth, bool flag)
+        public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag)
         {
             if (!(gny == null || PendingError != null))
             {

@@ -35,6 +35,16 @@ namespace Asn1Codec
 
 		private StringStack.TableState state;
 
+		private TextBuilder2 scratchBuffer;
+
+		private TextBuilder2 valueBuffer;
+
+		private TextBuilder2 textValueBuffer;
+
+		private TextBuilder2 nameBuffer;
+
+		private EntryList pendingNodes;
+
 		internal MultiStatusHandler(WebDavResource ac, object ad)
 			: base(null, ad)
 		{
@@ -54,11 +64,11 @@ namespace Asn1Codec
 			namespaceUris = new EntryList();
 			currentAttributes = new EntryList();
 			state.fourth = ac;
-			SetBuildDom(false);
-			SetRootClosed(true);
+			SetBuildDomFlag(false);
+			SetDocumentFlag(true);
 		}
 
-		public override void WriteRaw(string ac)
+		public void WriteRaw(string ac)
 		{
 			if (ac != null && ValueHelper.MeasureStringLength<string>(ac, 826, 815) != 0)
 			{
@@ -73,7 +83,7 @@ namespace Asn1Codec
 					{
 						state.last.AppendInt(c);
 					}
-					base.WriteRaw(BufferHelper.o(ac, i, i + 1));
+					AppendName(BufferHelper.o(ac, i, i + 1));
 				}
 			}
 		}
@@ -91,24 +101,24 @@ namespace Asn1Codec
 				{
 				}
 			}
-			for (int j = 0; j < base.attributes.GetCount(); j++)
+			ObjectStack2 attributes = GetCurrentNodes();
+			currentAttributes = new EntryList();
+			for (int j = 0; j < attributes.GetCount(); j++)
 			{
-				NamedValue attribute = (NamedValue)base.attributes.GetItem(j);
-				try
-				{
-					obj.Append(attribute.GetName()).Append("=\"").Append(attribute.GetValue())
-						.Append("\"");
-				}
-				catch (OpmlException ex)
-				{
-					ReportError(ex);
-				}
+				SettingEntry attribute = (SettingEntry)attributes.ReadAt(j);
+				obj.Append(" ").Append(QualifiedName(attribute)).Append("=\"").Append(attribute.GetValue())
+					.Append("\"");
+				currentAttributes.AddItem(attribute);
 			}
-			currentAttributes = (EntryList)ElementReader.CloneList<ArrayList>(base.attributes, 49, 'y');
 			return (string)obj.ToText();
 		}
 
-		public override void OnAttributeStart(string ac, string ad, string af, bool aj)
+		private static string QualifiedName(SettingEntry attribute)
+		{
+			return attribute.GetOperatingSystemMajor().Length > 0 ? attribute.GetOperatingSystemMajor() + ":" + attribute.GetKey() : attribute.GetKey();
+		}
+
+		public override void HandleStartElement(string ac, string ad, string af, bool aj)
 		{
 			nameBuffer = null;
 			if (depth > 0 && state.rowCount != 4)
@@ -219,7 +229,7 @@ namespace Asn1Codec
 			depth++;
 		}
 
-		public override void OnAttributeEnd(string ac, string ad, string af, bool aj)
+		public override void HandleEndElement(string ac, string ad, string af, bool aj)
 		{
 			if (depth > 0 && state.rowCount != 4)
 			{
@@ -304,8 +314,8 @@ namespace Asn1Codec
 									{
 										attributes = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(attributes, " ", 356, 'ŝ');
 									}
-									NamedValue attribute = (NamedValue)currentAttributes.PeekItem(j);
-									attributes = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { attributes, attribute.ContributorUri(), ":", attribute.GetName(), "=\"", attribute.GetValue(), "\"" }, 401, 396);
+									SettingEntry attribute = (SettingEntry)currentAttributes.PeekItem(j);
+									attributes = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { attributes, attribute.GetCategory(), ":", attribute.GetKey(), "=\"", attribute.GetValue(), "\"" }, 401, 396);
 								}
 								TableInfoCollection.ClearList<ArrayList>(currentAttributes, 856, 895);
 								string prefix = (StringIndexer.N<string, string>(af, ":", 382, 270) >= 0) ? BufferHelper.o(af, 0, StringIndexer.N<string, string>(af, ":", 562, 578)) : "";
@@ -359,7 +369,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnEntityReference(string ac, TextBuilder2 ad)
+		public override void HandleEntity(string ac, TextBuilder ad)
 		{
 			ad.SetLength(0);
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac, "lt", 141, 240))
@@ -401,9 +411,9 @@ namespace Asn1Codec
 
 		private string LookupNamespaceUri(string ac)
 		{
-			for (int i = 0; i < state.fourth.T().GetCount(); i++)
+			for (int i = 0; i < state.fourth.Properties.GetCount(); i++)
 			{
-				NamespaceDeclaration declaration = (NamespaceDeclaration)state.fourth.T().PeekItem(i);
+				NamespaceDeclaration declaration = (NamespaceDeclaration)state.fourth.Properties.PeekItem(i);
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(declaration.GetPrefixName(), ac, 396, 497))
 				{
 					return (string)declaration.GetNamespaceUri();
@@ -441,9 +451,9 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnStartElement(string ac, string ad)
+		public override void HandleNamespace(string ac, string ad)
 		{
-			EntryList declarations = state.fourth.T();
+			EntryList declarations = state.fourth.Properties;
 			bool flag = false;
 			for (int i = 0; i < declarations.GetCount(); i++)
 			{
@@ -454,7 +464,7 @@ namespace Asn1Codec
 			}
 			if (!flag)
 			{
-				EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.fourth.T(), new NamespaceDeclaration(ad, ac), 181, '£');
+				EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.fourth.Properties, new NamespaceDeclaration(ad, ac), 181, '£');
 			}
 			int num = Frame.IndexOfItem<object, ArrayList>(pendingNodes, ac, '̶', 852);
 			if (num < 0)
@@ -468,7 +478,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnEndElementName(string ac)
+		public override void HandleNamespaceText(string ac)
 		{
 			int num = Frame.IndexOfItem<object, ArrayList>(pendingNodes, ac, 'ɖ', 564);
 			if (num > -1)
@@ -478,7 +488,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnText(string ac)
+		public override void HandleRawText(string ac)
 		{
 			if (nameBuffer != null)
 			{
@@ -486,7 +496,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnProcessingInstruction(string ac, string ad)
+		public override void HandleDeclarationText(string ac, string ad)
 		{
 			if (nameBuffer != null && MelmeTro.unauth_rst.StringsEqual<string, string>(ac, "EVDEFEN", 695, 714))
 			{
@@ -557,7 +567,7 @@ namespace Asn1Codec
 			Perform(0);
 		}
 
-		public override void Flush()
+		public override void ResetState()
 		{
 			Perform(2);
 		}
@@ -595,7 +605,7 @@ namespace Asn1Codec
 			RunAction(ac);
 		}
 
-		protected internal override string GetEncoderName(IConfigReader ac)
+		protected internal override string ApplyConfigProperty(IConfigReader ac)
 		{
 			if (ac.r("usePlatformURLEncoder"))
 			{
@@ -606,30 +616,30 @@ namespace Asn1Codec
 			}
 			else
 			{
-				return base.GetEncoderName(ac);
+				return base.ApplyConfigProperty(ac);
 			}
 			return "";
 		}
 
-		public override void WriteFragment(string ac)
+		public override void Ok(string ac)
 		{
 			hR(ac);
 			hU(1);
 		}
 
-		public override void WriteQuotedValue(string ac)
+		public override void Os(string ac)
 		{
 			hR(ac);
 			hU(3);
 		}
 
-		public override void WriteTagName(string ac)
+		public override void OE(string ac)
 		{
 			hR(ac);
 			hU(2);
 		}
 
-		public override void WriteDelimiter(string ac)
+		public override void OH(string ac)
 		{
 			hR(ac);
 			hU(6);
@@ -639,7 +649,7 @@ namespace Asn1Codec
 		{
 			if (ac == 0)
 			{
-				Rm();
+				hU(4);
 				return;
 			}
 			object syncRoot = SyncRoot;
@@ -650,7 +660,6 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(143, "Busy performing other action.");
 				}
-				z();
 				state.start = ac;
 			}
 			finally
@@ -776,7 +785,7 @@ namespace Asn1Codec
 			formVars.TruncateTo(ac);
 		}
 
-		public override void ReportIndexedText(int ac, string ad)
+		public override void RaiseConnectionError(int ac, string ad)
 		{
 			if (sink != null)
 			{
@@ -784,7 +793,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportFileHeader(string ac, int ad, string af, string aj)
+		public override void RaiseStatus(string ac, int ad, string af, string aj)
 		{
 			if (sink != null)
 			{
@@ -792,7 +801,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportBoolArray(string ac, bool[] ad)
+		public override void ReportFlags(string ac, bool[] ad)
 		{
 			if (sink != null)
 			{
@@ -800,9 +809,9 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportIndexedLine(int ac, string ad)
+		public override void RaiseClosed(int ac, string ad)
 		{
-			base.ReportIndexedLine(ac, ad);
+			base.RaiseClosed(ac, ad);
 			if (sink != null)
 			{
 				sink.OnItemChanged(ac, ad);
@@ -817,7 +826,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportMultipartField(string ac, string ad, string af, string aj, string an, bool ap)
+		public override void ReportRecord(string ac, string ad, string af, string aj, string an, bool ap)
 		{
 			if (sink != null && PendingError == null)
 			{
@@ -825,7 +834,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportCount(int ac)
+		public override void OnProgress(int ac)
 		{
 			if (sink != null)
 			{
@@ -833,7 +842,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportBinaryChunk(int ac, long ad, byte[] af)
+		public override void OnDataWritten(int ac, long ad, byte[] af)
 		{
 			if (sink != null)
 			{
@@ -841,7 +850,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportClose(int ac)
+		public override void OnFinished(int ac)
 		{
 			if (sink != null)
 			{
@@ -849,7 +858,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportRecord(int ac, string ad)
+		public override void OnErrorReported(int ac, string ad)
 		{
 			if (sink != null)
 			{
@@ -865,7 +874,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void ReportFormatted(string ac, int ad, string af)
+		public override void ReportStatus(string ac, int ad, string af)
 		{
 			if (sink != null)
 			{
