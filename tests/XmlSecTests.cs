@@ -76,5 +76,113 @@ namespace MelmeTro.Tests
       enc.AddEntry("item", "/doc/item", 0, "");
       Assert.Contains("SymmetricKey or RecipientCert must be set", Assert.ThrowsAny<System.Exception>(() => enc.ReleaseKey()).Message);
     }
-  }
+  
+    /// <summary>A WebDAV server on a free local port: it answers from the method and path, and keeps each request.</summary>
+    sealed class Dav : System.IDisposable
+    {
+      readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+      public readonly string Url;
+      public readonly System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
+
+      public Dav(System.Func<string, string, string, (int, string)> answer)
+      {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        Url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        listener.Prefixes.Add(Url);
+        listener.Start();
+        new System.Threading.Thread(() =>
+        {
+          while (listener.IsListening)
+          {
+            System.Net.HttpListenerContext c;
+            try { c = listener.GetContext(); } catch { return; }
+            string body = new System.IO.StreamReader(c.Request.InputStream).ReadToEnd();
+            lock (Seen) Seen.Add(c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath + " " + c.Request.Headers["Depth"] + " " + body);
+            var (code, reply) = answer(c.Request.HttpMethod, c.Request.Url.AbsolutePath, body);
+            c.Response.StatusCode = code;
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(reply ?? "");
+            if (reply != null) c.Response.ContentType = "text/xml; charset=utf-8";
+            c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            c.Response.Close();
+          }
+        }) { IsBackground = true }.Start();
+      }
+
+      public void Dispose() { listener.Close(); }
+    }
+
+    /// <summary>The events the WebDAV client hands to its owner (a SettingsBase): the listed resources.</summary>
+    sealed class DavEvents : Asn1Codec.SettingsBase
+    {
+      public readonly System.Collections.Generic.List<string> Listed = new System.Collections.Generic.List<string>();
+      public void OnFullEvent(string href, string name, string language, string length, string type, string modified) { Listed.Add(href + "|" + length + "|" + type); }
+      public void WriteBase(string p0) { }
+      public void WriteBaseBinary(byte[] p0, string p1, string p2, string p3, bool[] p4) { }
+      public void OnWriteEvent(int code, string text) { }
+      public void OnReadEvent(string name, int code, string text) { }
+      public void OnIndexEvent(int index, string text) { }
+      public void OnPairEvent(string name, string value) { }
+      public void OnFlagsEvent(string name, bool[] flags) { }
+      public void OnFlaggedEvent(string name, string value, string expires, string domain, string path, bool secure) { }
+      public void OnMixedEvent(string name, int code, string text) { }
+      public void OnTripleEvent(int level, string message, string type) { }
+      public void OnTextEvent(string name, string text) { }
+      public void OnIntEvent(int value) { }
+      public void OnLongEvent(int direction, long count, int percent, byte[] data) { }
+      public void OnCountEvent(int count) { }
+      public void OnNamedEvent(int code, string name) { }
+    }
+
+    const string MultiStatus = "<?xml version=\"1.0\"?><D:multistatus xmlns:D=\"DAV:\">"
+      + "<D:response><D:href>/docs/</D:href><D:propstat><D:prop><D:displayname>docs</D:displayname><D:resourcetype><D:collection/></D:resourcetype></D:prop><D:status>HTTP/1.1 200 OK</D:status></D:propstat></D:response>"
+      + "<D:response><D:href>/docs/a.txt</D:href><D:propstat><D:prop><D:displayname>a.txt</D:displayname><D:getcontentlength>5</D:getcontentlength><D:getcontenttype>text/plain</D:getcontenttype><D:resourcetype/></D:prop><D:status>HTTP/1.1 200 OK</D:status></D:propstat></D:response>"
+      + "</D:multistatus>";
+
+    [Fact]
+    public void WebDavListsACollection()
+    {
+      using (var s = new Dav((m, p, b) => m == "PROPFIND" ? (207, MultiStatus) : (405, null)))
+      {
+        var events = new DavEvents();
+        var dav = new Asn1Codec.WebDavResource(events, new object());
+        dav.SetDepth(2);
+        dav.PropFindListing(s.Url + "docs/");
+        Assert.Equal("PROPFIND /docs/ 1 ", s.Seen[0]);
+        Assert.Equal(2, dav.ResourceCount());
+        var dir = dav.GetResource(0);
+        var file = dav.GetResource(1);
+        Assert.Equal(new[] { "/docs/", "docs", "" }, new[] { dir.GetScheme(), dir.GetFragment(), dir.GetPath() });
+        Assert.True(dir.IsSecure());
+        Assert.Equal(new[] { "/docs/a.txt", "a.txt", "5", "text/plain" }, new[] { file.GetScheme(), file.GetFragment(), file.GetPath(), file.GetQuery() });
+        Assert.False(file.IsSecure());
+        Assert.Equal("/docs/a.txt|5|text/plain", events.Listed[1]);
+      }
+    }
+
+    [Fact]
+    public void WebDavUploadsMakesAFolderAndDeletes()
+    {
+      using (var s = new Dav((m, p, b) => m == "PUT" || m == "MKCOL" ? (201, null) : m == "DELETE" ? (204, null) : (405, null)))
+      {
+        var dav = new Asn1Codec.WebDavResource(null, new object());
+        dav.PutResource(s.Url + "docs/b.txt", System.Text.Encoding.ASCII.GetBytes("hello"));
+        dav.MakeCollection(s.Url + "docs/sub/");
+        dav.DeleteResource(s.Url + "docs/b.txt");
+        Assert.Equal(new[] { "PUT /docs/b.txt  hello", "MKCOL /docs/sub/  ", "DELETE /docs/b.txt  " }, s.Seen.ToArray());
+      }
+    }
+
+    [Fact]
+    public void WebDavErrorReplyGivesTheComponentsError()
+    {
+      using (var s = new Dav((m, p, b) => (404, null)))
+      {
+        var dav = new Asn1Codec.WebDavResource(null, new object());
+        var e = Assert.ThrowsAny<System.Exception>(() => dav.DeleteResource(s.Url + "nothing"));
+        Assert.Contains("404", e.Message);
+      }
+    }
+}
 }

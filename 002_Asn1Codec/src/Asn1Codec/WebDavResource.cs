@@ -1077,11 +1077,11 @@ namespace Asn1Codec
                 hp(proxySettings);
             }
         }
-        public override void OnDataWritten(int index, long position, byte[] data)
+        public override void ReportTransfer(int index, long position, int percent, byte[] data)
         {
             if (gny != null)
             {
-                gny.OnLongEvent(index, position, ((FileTransferClient)this).Segments[index].S(position), data);
+                gny.OnLongEvent(index, position, percent, data);
                 try
                 {
                     // Only body chunks (index 1) of an XML request with a 2xx status are parsed.
