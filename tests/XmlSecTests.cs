@@ -161,17 +161,31 @@ namespace MelmeTro.Tests
       }
     }
 
-    [Fact]
-    public void WebDavUploadsMakesAFolderAndDeletes()
+    static System.Collections.Generic.List<string> DavRun(System.Action<Asn1Codec.WebDavResource, string> job)
     {
       using (var s = new Dav((m, p, b) => m == "PUT" || m == "MKCOL" ? (201, null) : m == "DELETE" ? (204, null) : (405, null)))
       {
-        var dav = new Asn1Codec.WebDavResource(null, new object());
-        dav.PutResource(s.Url + "docs/b.txt", System.Text.Encoding.ASCII.GetBytes("hello"));
-        dav.MakeCollection(s.Url + "docs/sub/");
-        dav.DeleteResource(s.Url + "docs/b.txt");
-        Assert.Equal(new[] { "PUT /docs/b.txt  hello", "MKCOL /docs/sub/  ", "DELETE /docs/b.txt  " }, s.Seen.ToArray());
+        job(new Asn1Codec.WebDavResource(null, new object()), s.Url);
+        return s.Seen;
       }
+    }
+
+    [Fact]
+    public void WebDavUploads()
+    {
+      Assert.Equal("PUT /docs/b.txt  hello", DavRun((d, u) => d.PutResource(u + "docs/b.txt", System.Text.Encoding.ASCII.GetBytes("hello")))[0]);
+    }
+
+    [Fact]
+    public void WebDavMakesAFolder()
+    {
+      Assert.Equal("MKCOL /docs/sub/  ", DavRun((d, u) => d.MakeCollection(u + "docs/sub/"))[0]);
+    }
+
+    [Fact]
+    public void WebDavDeletes()
+    {
+      Assert.Equal("DELETE /docs/b.txt  ", DavRun((d, u) => d.DeleteResource(u + "docs/b.txt"))[0]);
     }
 
     [Fact]
@@ -182,6 +196,72 @@ namespace MelmeTro.Tests
         var dav = new Asn1Codec.WebDavResource(null, new object());
         var e = Assert.ThrowsAny<System.Exception>(() => dav.DeleteResource(s.Url + "nothing"));
         Assert.Contains("404", e.Message);
+      }
+    }
+
+    /// <summary>The events the CalDAV client hands to its owner (an IAuditSink): one entry per event listed.</summary>
+    sealed class CalEvents : Asn1Codec.IAuditSink
+    {
+      public readonly System.Collections.Generic.List<string> Listed = new System.Collections.Generic.List<string>();
+      public void WriteAuditEntry(string url, string status, string etag, string data) { Listed.Add(url + "|" + etag); }
+      public void WriteBase(string p0) { }
+      public void WriteBaseBinary(byte[] p0, string p1, string p2, string p3, bool[] p4) { }
+      public void WriteAuditPair(string p0, string p1) { }
+      public void WriteAuditTag(int p0, string p1) { }
+      public void WriteAuditNamed(string p0, int p1, string p2) { }
+      public void WriteAuditKey(int p0, string p1) { }
+      public void WriteAuditText(string p0, string p1) { }
+      public void WriteAuditFlags(string p0, bool[] p1) { }
+      public void WriteAuditRecord(string p0, string p1, string p2, string p3, string p4, bool p5) { }
+      public void WriteAuditValue(string p0, int p1, string p2) { }
+      public void WriteAuditCount(int p0) { }
+      public void WriteAuditBlock(int p0, long p1, int p2, byte[] p3) { }
+      public void WriteAuditNumber(int p0) { }
+      public void WriteAuditSlot(int p0, string p1) { }
+      public void WriteAuditRange(int p0, string p1, string p2) { }
+    }
+
+    static string Ics(string uid, string summary) => "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\nBEGIN:VEVENT\r\nUID:" + uid
+      + "\r\nDTSTART:20260105T090000Z\r\nDTEND:20260105T100000Z\r\nSUMMARY:" + summary + "\r\nLOCATION:Room 1\r\nATTENDEE:mailto:a@mail.example\r\nATTENDEE:mailto:b@mail.example\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+
+    [Fact]
+    public void CalDavFetchesAnEventAndReadsItsFields()
+    {
+      using (var s = new Dav((m, p, b) => m == "GET" && p == "/cal/e1.ics" ? (200, Ics("e1", "Planning &amp; review")) : (404, null)))
+      {
+        var cal = new Asn1Codec.CalDavClient(null, new object());
+        cal.GetCalendar(s.Url + "cal/e1.ics");
+        Assert.Equal(new[] { "e1", "Planning &amp; review", "20260105T090000Z", "20260105T100000Z", "Room 1", "mailto:a@mail.example,mailto:b@mail.example" },
+          new[] { cal.GetUid(), cal.GetSummary(), cal.GetStart(), cal.GetDtEnd(), cal.GetLocation(), cal.GetAttendees() });
+      }
+    }
+
+    [Fact]
+    public void CalDavReportListsTheEventsOfACalendar()
+    {
+      string reply = "<?xml version=\"1.0\"?><D:multistatus xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:caldav\">"
+        + "<D:response><D:href>/cal/e1.ics</D:href><D:propstat><D:prop><D:getetag>\"1\"</D:getetag><C:calendar-data>" + Ics("e1", "One") + "</C:calendar-data></D:prop><D:status>HTTP/1.1 200 OK</D:status></D:propstat></D:response>"
+        + "<D:response><D:href>/cal/e2.ics</D:href><D:propstat><D:prop><D:getetag>\"2\"</D:getetag><C:calendar-data>" + Ics("e2", "Two") + "</C:calendar-data></D:prop><D:status>HTTP/1.1 200 OK</D:status></D:propstat></D:response></D:multistatus>";
+      using (var s = new Dav((m, p, b) => m == "REPORT" ? (207, reply) : (405, null)))
+      {
+        var events = new CalEvents();
+        var cal = new Asn1Codec.CalDavClient(events, new object());
+        cal.SetDepth(2);
+        cal.QueryCalendar(s.Url + "cal/");
+        Assert.StartsWith("REPORT /cal/ 1 <?xml", s.Seen[0]);
+        Assert.Contains("calendar-query", s.Seen[0]);
+        Assert.Equal(new[] { "/cal/e1.ics|\"1\"", "/cal/e2.ics|\"2\"" }, events.Listed.ToArray());
+        Assert.Equal("Two", cal.GetSummary());
+      }
+    }
+
+    [Fact]
+    public void CalDavMissingEventGivesTheComponentsError()
+    {
+      using (var s = new Dav((m, p, b) => (404, null)))
+      {
+        var cal = new Asn1Codec.CalDavClient(null, new object());
+        Assert.Contains("404", Assert.ThrowsAny<System.Exception>(() => cal.GetCalendar(s.Url + "cal/none.ics")).Message);
       }
     }
 }

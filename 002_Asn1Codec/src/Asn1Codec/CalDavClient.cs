@@ -74,7 +74,7 @@ namespace Asn1Codec
       this.eventType = 0;
       this.sequence = 0;
       this.priority = 0;
-      this.MinSize = "";
+      this.PendingMode = "";
       context.Session = new ByteBuffer3();
       context.Primary = new ConnectionOptions();
       context.Secondary = new ConnectionOptions();
@@ -104,74 +104,74 @@ namespace Asn1Codec
         this.sink.WriteAuditEntry(ac, ad, af, aj);
     }
 
-    public override void OnErrorReceived(int ac, string ad)
+    public override void OnErrorReported(int ac, string ad)
     {
       if (this.sink != null)
         this.sink.WriteAuditSlot(ac, ad);
     }
 
-    public override void OnDataChunk(int ac, long ad, byte[] af) {
+    public override void ReportTransfer(int ac, long ad, int percent, byte[] af) {
       if (this.sink != null)
-        this.sink.WriteAuditBlock(ac, ad, ((FileTransferClient) this).Segments[ac].S(ad), af);
-      base.OnDataChunk(ac, ad, af);
+        this.sink.WriteAuditBlock(ac, ad, percent, af);
+      base.ReportTransfer(ac, ad, percent, af);
     }
 
-    public override void OnHeaderField(string ac, int ad, string af, string aj) {
+    public override void RaiseStatus(string ac, int ad, string af, string aj) {
       if (this.sink != null)
         this.sink.WriteAuditNamed(ac, ad, af);
     }
 
-    public override void OnProgressNotice(int ac, string ad)
+    public override void RaiseConnectionError(int ac, string ad)
     {
       if (this.sink != null)
         this.sink.WriteAuditTag(ac, ad);
     }
 
-    public override void OnTransferLog(string ac, string ad)
+    public override void ReportPair(string ac, string ad)
     {
       // While an error is pending, log text is not reported.
       if (this.sink != null && this.PendingError == null)
         this.sink.WriteAuditText(ac, ad);
     }
 
-    public override void OnFlagsReceived(string ac, bool[] ad)
+    public override void ReportFlags(string ac, bool[] ad)
     {
       if (this.sink != null)
         this.sink.WriteAuditFlags(ac, ad);
     }
 
-    public override void OnPropertyReceived(string ac, int ad, string af)
+    public override void ReportStatus(string ac, int ad, string af)
     {
       if (this.sink != null)
         this.sink.WriteAuditValue(ac, ad, af);
     }
 
-    public override void OnStatusCode(int ac)
+    public override void OnProgress(int ac)
     {
       if (this.sink != null)
         this.sink.WriteAuditCount(ac);
     }
 
-    public override void OnCodeReceived(int ac)
+    public override void OnFinished(int ac)
     {
       if (this.sink != null)
         this.sink.WriteAuditNumber(ac);
     }
 
-    public override void OnEventHeader(string ac, string ad, string af, string aj, string an, bool ap)
+    public override void ReportRecord(string ac, string ad, string af, string aj, string an, bool ap)
     {
       if (this.sink != null && this.PendingError == null)
         this.sink.WriteAuditRecord(ac, ad, af, aj, an, ap);
     }
 
-    public override void OnWarning(int ac, string ad)
+    public override void RaiseClosed(int ac, string ad)
     {
-      base.OnWarning(ac, ad);
+      base.RaiseClosed(ac, ad);
       if (this.sink != null)
         this.sink.WriteAuditKey(ac, ad);
     }
 
-    public override void OnResponseField(int ac, string ad, string af)
+    public override void ReportTriple(int ac, string ad, string af)
     {
       if (this.sink != null)
         this.sink.WriteAuditRange(ac, ad, af);
@@ -180,9 +180,9 @@ namespace Asn1Codec
     private void EnsureSession() {
       if (context.Request == null)
         context.Request = new SyncStateProxy();
-      if (context.Request.i() == this)
+      if (context.Request.GetClient() == this)
         return;
-      context.Request.r(this);
+      context.Request.SetClient(this);
     }
 
     public SyncStateProxy GetSession() {
@@ -276,147 +276,147 @@ namespace Asn1Codec
       // event.
       if (ac < 0 || ac >= 4)
         throw new OpmlException(222, "Invalid value for EventType.");
-      // Every setter that changes event content clears MinSize, so the next PutCalendar or
+      // Every setter that changes event content clears PendingMode, so the next PutCalendar or
       // ExportCalendar rebuilds the text instead of resending stale data. SetEtag and
       // SetServerStatus leave it alone because they are not part of the event body.
-      MinSize = "";
+      PendingMode = "";
       eventType = ac;
     }
 
     public void SetPriority(int ac)
     {
-      MinSize = "";
+      PendingMode = "";
       priority = ac;
     }
 
     public void SetSequence(int ac)
     {
-      MinSize = "";
+      PendingMode = "";
       sequence = ac;
     }
 
     public void SetAttendees(string ac)
     {
-      MinSize = "";
-      gqy = ac;
+      PendingMode = "";
+      ExtraValue4 = ac;
     }
 
     public void SetCategories(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       context.UserName = ac;
     }
 
     public void SetClassification(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       classification = ac;
     }
 
     public void SetCompletedValue(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       context.Password = ac;
     }
 
     public void SetCreated(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       created = ac;
     }
 
     public void SetDescription(string ac)
     {
-      MinSize = "";
-      gqz = ac;
+      PendingMode = "";
+      ExtraValue5 = ac;
     }
 
     public void SetDuration(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       context.Method =  ac;
     }
 
     public void SetDue(string ac)
     {
-      MinSize = "";
-      jT = ac;
+      PendingMode = "";
+      ExtraValue6 = ac;
     }
 
     public void SetDtEnd(string ac)
     {
-      MinSize = "";
-      gra = ac;
+      PendingMode = "";
+      ExtraValue7 = ac;
     }
 
     public void SetLastModified(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       context.Realm = ac;
     }
 
     public void SetLocation(string ac)
     {
-      MinSize = "";
-      grb = ac;
+      PendingMode = "";
+      ExtraValue8 = ac;
     }
 
     public void SetOrganizer(string ac)
     {
-      MinSize = "";
-      grc = ac;
+      PendingMode = "";
+      ExtraValue9 = ac;
     }
 
     public void SetStart(string ac)
     {
-      MinSize = "";
-      jN = ac;
+      PendingMode = "";
+      ExtraValue10 = ac;
     }
 
     public void SetUidValue(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       status = ac;
     }
 
     public void SetSummary(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       context.Path =  ac;
     }
 
     public void SetDtStamp(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       dtStamp = ac;
     }
 
     public void SetTransparency(string ac)
     {
-      MinSize = "";
-      jP = ac;
+      PendingMode = "";
+      ExtraValue11 = ac;
     }
 
     public void SetUid(string ac)
     {
-      MinSize = "";
+      PendingMode = "";
       uid = ac;
     }
 
     public void SetStatus(string ac)
     {
-      MinSize = "";
-      ji = ac;
+      PendingMode = "";
+      ExtraValue2 = ac;
     }
 
     public void SetEtag(string ac)
     {
-      Completed = ac;
+      ExtraValue1 = ac;
     }
 
     private void SetServerStatus(string ac)
     {
-      grd = ac;
+      ExtraValue3 = ac;
     }
 
     public int GetEventType()
@@ -436,17 +436,17 @@ namespace Asn1Codec
 
     public string GetUrl()
     {
-      return ji;
+      return ExtraValue2;
     }
 
     public string GetServerStatus()
     {
-      return grd;
+      return ExtraValue3;
     }
 
     public string GetAttendees()
     {
-      return gqy;
+      return ExtraValue4;
     }
 
     public string GetCategories()
@@ -471,7 +471,7 @@ namespace Asn1Codec
 
     public string GetDescription()
     {
-      return gqz;
+      return ExtraValue5;
     }
 
     public string GetDuration()
@@ -481,12 +481,12 @@ namespace Asn1Codec
 
     public string GetDue()
     {
-      return jT;
+      return ExtraValue6;
     }
 
     public string GetDtEnd()
     {
-      return gra;
+      return ExtraValue7;
     }
 
     public string GetLastModified()
@@ -496,17 +496,17 @@ namespace Asn1Codec
 
     public string GetLocation()
     {
-      return grb;
+      return ExtraValue8;
     }
 
     public string GetOrganizer()
     {
-      return grc;
+      return ExtraValue9;
     }
 
     public string GetStart()
     {
-      return jN;
+      return ExtraValue10;
     }
 
     public string GetStatusValue()
@@ -526,7 +526,7 @@ namespace Asn1Codec
 
     public string GetTransparencyValue()
     {
-      return jP;
+      return ExtraValue11;
     }
 
     public string GetUid()
@@ -536,14 +536,14 @@ namespace Asn1Codec
 
     public string GetEtag()
     {
-      return Completed;
+      return ExtraValue1;
     }
 
     public void MakeCalendar(string ac)
     {
       this.EnsureSession();
       this.ResetResponse();
-      this.h(ac, "MKCALENDAR", this.BuildMkCalendarBody());
+      this.SendXmlRequest(ac, "MKCALENDAR", this.BuildMkCalendarBody());
     }
 
     public void PutCalendar(string ac)
@@ -552,12 +552,12 @@ namespace Asn1Codec
       this.ResetResponse();
       base.PrepareRequest();
       base.hs("text/calendar");
-      base.U(base.CreateRequest().F());
+      base.iA(base.CreateRequest().ToText());
       // Resends the last-read text as-is when nothing has changed since it was parsed or imported;
       // otherwise builds it from the fields without a METHOD line.
       if (this.IsSnapshotCurrent())
       {
-        base.hd(BufferHelper.UL(this.MinSize));
+        base.hd(BufferHelper.UL(this.PendingMode));
       }
       else
       {
@@ -589,10 +589,10 @@ namespace Asn1Codec
       base.PrepareRequest();
       base.hR(ac);
       this.@is("OPTIONS");
-      base.U(base.CreateRequest().F());
+      base.iA(base.CreateRequest().ToText());
       try
       {
-        this.hW(1);
+        this.hU(1);
       }
       finally
       {
@@ -604,7 +604,7 @@ namespace Asn1Codec
     {
       this.EnsureSession();
       this.ResetEvent();
-      this.h(ac, "REPORT", this.BuildCalendarQueryBody());
+      this.SendXmlRequest(ac, "REPORT", this.BuildCalendarQueryBody());
       this.ParseMultistatus();
     }
 
@@ -614,9 +614,9 @@ namespace Asn1Codec
       this.ResetEvent();
       // A free/busy query needs a start date; without one the request is refused before anything
       // is sent.
-      if (context.Response == null || ValueHelper.MeasureStringLength<string>(context.Response.o(), 823, 802) == 0)
+      if (context.Response == null || ValueHelper.MeasureStringLength<string>(context.Response.GetDate(), 823, 802) == 0)
         throw new OpmlException(704, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
-      this.h(ac, "REPORT", this.BuildFreeBusyQueryBody());
+      this.SendXmlRequest(ac, "REPORT", this.BuildFreeBusyQueryBody());
       this.calendarData = BufferHelper.UI(this.Qo());
       this.ParseFreeBusy(this.calendarData);
       this.UpdateEtag();
@@ -668,20 +668,20 @@ namespace Asn1Codec
       // When the snapshot is current but lacks a METHOD line, one is inserted right after
       // BEGIN:VCALENDAR. For example "BEGIN:VCALENDAR\r\nVERSION:2.0..." becomes
       // "BEGIN:VCALENDAR\r\nMETHOD:REQUEST\r\nVERSION:2.0...".
-      if (StringIndexer.N<string, string>(this.MinSize, "METHOD:", 219, 171) == -1)
+      if (StringIndexer.N<string, string>(this.PendingMode, "METHOD:", 219, 171) == -1)
       {
         string m = "BEGIN:VCALENDAR";
-        int e = StringIndexer.N<string, string>(this.MinSize, m, 890, 778);
+        int e = StringIndexer.N<string, string>(this.PendingMode, m, 890, 778);
         if (e == -1)
           throw new OpmlException(704, "Unable to export this calendar. Missing BEGIN:VCALENDAR.");
-        string str = BufferHelper.o(this.MinSize, 0, e + ValueHelper.MeasureStringLength<string>(m, 413, 392));
+        string str = BufferHelper.o(this.PendingMode, 0, e + ValueHelper.MeasureStringLength<string>(m, 413, 392));
         str = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(str, "\r\nMETHOD:REQUEST", 147, 'ª');
-        str = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(str, BufferHelper.Substring2(this.MinSize, e + ValueHelper.MeasureStringLength<string>(m, 975, 986)), 920, 'Ρ');
+        str = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(str, BufferHelper.Substring2(this.PendingMode, e + ValueHelper.MeasureStringLength<string>(m, 975, 986)), 920, 'Ρ');
         // Saving the edited text keeps the snapshot current, so a second export finds METHOD: and
         // returns it unchanged.
         this.SaveSnapshot(str);
       }
-      return this.MinSize;
+      return this.PendingMode;
     }
 
     public void ImportCalendar(string ac)
@@ -693,7 +693,7 @@ namespace Asn1Codec
 
     public void AddAttendee(string ac, string ad)
     {
-      this.MinSize = "";
+      this.PendingMode = "";
       if (context.Output == null)
         context.Output = new EntryList();
       EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(context.Output, new ComponentProperty(ac, ad), 588, 'ɚ');
@@ -706,12 +706,11 @@ namespace Asn1Codec
     public void Initialize()
     {
       base.ResetState();
-      this.hb(true);
       this.ResetResponse();
       this.ResetEvent();
       context.Response = new CalendarEvent();
-      this.e("D", "DAV:");
-      this.e("C", CalDavNamespace);
+      this.AddNamespace("D", "DAV:");
+      this.AddNamespace("C", CalDavNamespace);
       this.context.Port = 0;
       this.maxAttendees = 0;
       this.maxResourceSize = 0;
@@ -734,10 +733,10 @@ namespace Asn1Codec
     /// </summary>
     private void ResetResponse()
     {
-      this.grd = "";
-      this.ji =  "";
+      this.ExtraValue3 = "";
+      this.ExtraValue2 =  "";
       this.calendarData =  "";
-      this.Completed =  "";
+      this.ExtraValue1 =  "";
       this.freeBusyPeriods = new EntryList();
       this.serverProductId = "";
       this.serverVersion = "";
@@ -750,29 +749,29 @@ namespace Asn1Codec
     {
       this.serverProductId = "";
       this.serverVersion = "";
-      this.MinSize = "";
+      this.PendingMode = "";
       this.freeBusyPeriods = new EntryList();
       this.context.Input = new EntryList();
       this.context.Client = new VTimeZone();
       this.calendarVersion = "2.0";
       this.serverProductId = "";
-      this.gqy = "";
+      this.ExtraValue4 = "";
       this.context.UserName =  "";
       this.classification = "";
       this.context.Password =  "";
       this.created = "";
-      this.gqz = "";
-      this.jT = "";
-      this.gra = "";
+      this.ExtraValue5 = "";
+      this.ExtraValue6 = "";
+      this.ExtraValue7 = "";
       this.context.Realm = "";
-      this.grb = "";
-      this.grc = "";
+      this.ExtraValue8 = "";
+      this.ExtraValue9 = "";
       this.context.Primary = new ConnectionOptions();
-      this.jN = "";
+      this.ExtraValue10 = "";
       this.status = "";
       this.context.Path =  "";
       this.dtStamp = "";
-      this.jP = "";
+      this.ExtraValue11 = "";
       this.uid = "";
       this.context.Method =  "";
       this.eventType = 0;
@@ -798,14 +797,14 @@ namespace Asn1Codec
         string ceq = MessageFormatter.FormatMessage<string, string, string>("xml:lang=\"", ValueHelper.MeasureStringLength<string>(this.language, 179, 166) == 0 ? "en" : this.language, "\"", 'j', 70);
         WriteFullElement(body, calPrefix, "calendar-description", this.GetDescription(), ceq);
       }
-      if (this.context.Client.U())
+      if (this.context.Client.HasContent())
       {
         // The time zone is wrapped as a small calendar inside a EVDEFEN-like section.
         body.l(MessageFormatter.FormatMessage<string, string, string>("<", calPrefix, "calendar-timezone><![EVDEFEN[", '\u0010', 60));
         WriteStringProperty(body, "BEGIN", "VCALENDAR");
         WriteStringProperty(body, "PRODID", this.GetProductIdentifier());
         WriteStringProperty(body, "VERSION", this.calendarVersion);
-        body.l(this.context.Client.h());
+        body.l(this.context.Client.Serialize());
         WriteStringProperty(body, "END", "VCALENDAR");
         body.l(MessageFormatter.FormatMessage<string, string, string>("]]></", calPrefix, "calendar-timezone>\r\n", 'ϼ', 976));
       }
@@ -843,13 +842,13 @@ namespace Asn1Codec
       WriteStartElement(body, davPrefix, "prop");
       if (this.context.Response == null)
         this.context.Response = new CalendarEvent();
-      string startDate = this.context.Response.o();
-      string endDate = this.context.Response.P();
-      string recurStart = this.context.Response.K();
-      string recurEnd = this.context.Response.h();
-      string alarmStart = this.context.Response.T();
-      string alarmEnd = this.context.Response.e();
-      if (this.context.Response.F() == 3 && this.context.Response.Y() && (ValueHelper.MeasureStringLength<string>(startDate, 734, 715) > 0 || ValueHelper.MeasureStringLength<string>(endDate, 384, 405) > 0))
+      string startDate = this.context.Response.GetDate();
+      string endDate = this.context.Response.GetText();
+      string recurStart = this.context.Response.GetRemarks();
+      string recurEnd = this.context.Response.GetAuthor();
+      string alarmStart = this.context.Response.GetReference();
+      string alarmEnd = this.context.Response.GetName();
+      if (this.context.Response.GetEventType() == 3 && this.context.Response.IsEnabled() && (ValueHelper.MeasureStringLength<string>(startDate, 734, 715) > 0 || ValueHelper.MeasureStringLength<string>(endDate, 384, 405) > 0))
       {
         WriteStartElement(body, calPrefix, "calendar-data");
         this.WriteTimeRange(body, calPrefix, "limit-freebusy-set", startDate, endDate);
@@ -857,7 +856,7 @@ namespace Asn1Codec
       }
       else if (ValueHelper.MeasureStringLength<string>(recurStart, 819, 806) > 0 || ValueHelper.MeasureStringLength<string>(recurEnd, 854, 835) > 0)
       {
-        if (!this.context.Response.Y())
+        if (!this.context.Response.IsEnabled())
           throw new OpmlException(704, "The ReturnCalendarData field must be true when filtering by Recurrence dates.");
         WriteStartElement(body, calPrefix, "calendar-data");
         // When ExpandRecurringEvents is set, "expand" is used instead of "limit-recurrence-set".
@@ -867,7 +866,7 @@ namespace Asn1Codec
       else
       {
         WriteTextElement(body, davPrefix, "getetag", "");
-        if (this.context.Response.Y())
+        if (this.context.Response.IsEnabled())
           WriteTextElement(body, calPrefix, "calendar-data", "");
       }
       WriteEndElement(body, davPrefix, "prop");
@@ -875,10 +874,10 @@ namespace Asn1Codec
       WriteStartElementValue(body, calPrefix, "comp-filter", "name=\"VCALENDAR\"");
       // Component type 4 means no inner comp-filter, so only the VCALENDAR one is written and
       // closed.
-      if (this.context.Response.F() != 4)
+      if (this.context.Response.GetEventType() != 4)
       {
         body.l(MessageFormatter.FormatMessage<string, string, string>("<", calPrefix, "comp-filter name=\"", 'ε', 921));
-        switch (this.context.Response.F())
+        switch (this.context.Response.GetEventType())
         {
           case 0:
             body.l("VEVENT");
@@ -902,21 +901,21 @@ namespace Asn1Codec
         this.WriteTimeRange(body, calPrefix, "time-range", alarmStart, alarmEnd);
         WriteEndElement(body, calPrefix, "comp-filter");
       }
-      if (ValueHelper.MeasureStringLength<string>(this.context.Response.x(), 786, 775) > 0)
+      if (ValueHelper.MeasureStringLength<string>(this.context.Response.GetCategory(), 786, 775) > 0)
       {
         WriteStartElementValue(body, calPrefix, "prop-filter", "name=\"UID\"");
-        WriteTextElement(body, calPrefix, "text-match", this.context.Response.x());
+        WriteTextElement(body, calPrefix, "text-match", this.context.Response.GetCategory());
         WriteEndElement(body, calPrefix, "prop-filter");
       }
-      if (ValueHelper.MeasureStringLength<string>(this.context.Response.l(), 577, 596) > 0)
+      if (ValueHelper.MeasureStringLength<string>(this.context.Response.GetDescription(), 577, 596) > 0)
       {
         // Prepares the name/value lists read below; each entry with a value becomes a text-match,
         // and each without one becomes an empty prop-filter.
-        this.context.Response.N();
-        for (int i = 0; i < this.context.Response.y.GetCount(); ++i)
+        this.context.Response.ParseDescription();
+        for (int i = 0; i < this.context.Response.ParameterNames.GetCount(); ++i)
         {
-          string ceq = MessageFormatter.FormatMessage<string, string, string>("name=\"", (string) this.context.Response.y.GetItem(i), "\"", 'ʒ', PropertyNameCode);
-          string str6 = (string) this.context.Response.f.GetItem(i);
+          string ceq = MessageFormatter.FormatMessage<string, string, string>("name=\"", (string) this.context.Response.ParameterNames.GetItem(i), "\"", 'ʒ', PropertyNameCode);
+          string str6 = (string) this.context.Response.ParameterValues.GetItem(i);
           if (ValueHelper.MeasureStringLength<string>(str6, 759, 738) > 0)
           {
             WriteStartElementValue(body, calPrefix, "prop-filter", ceq);
@@ -927,11 +926,11 @@ namespace Asn1Codec
             WriteFullElement(body, calPrefix, "prop-filter", "", ceq);
         }
       }
-      if (this.context.Response.F() != 4)
+      if (this.context.Response.GetEventType() != 4)
         WriteEndElement(body, calPrefix, "comp-filter");
       WriteEndElement(body, calPrefix, "comp-filter");
       WriteEndElement(body, calPrefix, "filter");
-      body.l(this.context.Response.g());
+      body.l(this.context.Response.GetUrl());
       WriteEndElement(body, calPrefix, "calendar-query");
       return body.o();
     }
@@ -988,7 +987,7 @@ namespace Asn1Codec
       string calPrefix = this.GetCalDavPrefix();
       body.l("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
       body.l(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[5] { "\r\n<", calPrefix, "free-busy-query", base.GetReportFilter(), ">\r\n" }, 739, 766));
-      this.WriteTimeRange(body, calPrefix, "time-range", this.context.Response.o(), this.context.Response.P());
+      this.WriteTimeRange(body, calPrefix, "time-range", this.context.Response.GetDate(), this.context.Response.GetText());
       WriteEndElement(body, calPrefix, "free-busy-query");
       return body.o();
     }
@@ -1045,7 +1044,7 @@ namespace Asn1Codec
         WriteStringProperty(ac, "METHOD", "REQUEST");
       if (context.Client == null)
         return;
-      ac.l(context.Client.h());
+      ac.l(context.Client.Serialize());
     }
 
     /// <summary>
@@ -1087,16 +1086,16 @@ namespace Asn1Codec
       WriteStringProperty(ac, "LOCATION", this.GetLocation());
       WriteStringProperty(ac, "ORGANIZER", this.GetOrganizer());
       WriteIntProperty(ac, "PRIORITY", this.GetPriority());
-      WriteStringProperty(ac, "RDATE", context.Primary.l());
-      this.WriteMultiValueWithParams(ac, "EXDATE", context.Primary.M(), context.Primary.J());
-      WriteStringProperty(ac, "EXRULE", context.Primary.S());
-      WriteStringProperty(ac, "RECURRENCE-ID", context.Primary.a());
-      WriteStringProperty(ac, "RRULE", context.Primary.x());
+      WriteStringProperty(ac, "RDATE", context.Primary.GetDates());
+      this.WriteMultiValueWithParams(ac, "EXDATE", context.Primary.GetExceptionDates(), context.Primary.GetRange());
+      WriteStringProperty(ac, "EXRULE", context.Primary.GetExceptionRule());
+      WriteStringProperty(ac, "RECURRENCE-ID", context.Primary.GetIdentifier());
+      WriteStringProperty(ac, "RRULE", context.Primary.GetRule());
       WriteIntProperty(ac, "SEQUENCE", this.GetSequence());
       WriteStringProperty(ac, "STATUS", this.GetStatusValue());
       WriteStringProperty(ac, "SUMMARY", this.GetSummary());
       WriteStringProperty(ac, "TRANSP", this.GetTransparencyValue());
-      WriteStringProperty(ac, "URL", this.ji);
+      WriteStringProperty(ac, "URL", this.ExtraValue2);
       if (context.Input == null)
         context.Input = new EntryList();
       if (context.Output == null)
@@ -1178,19 +1177,19 @@ namespace Asn1Codec
     {
       if (this.Qo().Length == 0)
       {
-        this.OnErrorReceived(701, "Calendar is empty.");
+        this.OnErrorReported(701, "Calendar is empty.");
       }
       else
       {
         IcsReader reader = new IcsReader();
         XmlParser parser = new XmlParser(this.sink, new object());
         parser.SetBuildDom(true);
-        parser.SetBuildCache(true);
+        parser.SetContentCapture(true);
         parser.WriteText(BufferHelper.UI(this.Qo()));
         parser.CheckXPath("/");
         // Anything other than a multistatus root is rejected, because the per-item paths below
         // assume that shape.
-        if (StringIndexer.N<string, string>(parser.GetNodeName(), "multistatus", 351, 303) == -1)
+        if (StringIndexer.N<string, string>(parser.GetNodeValueText(), "multistatus", 351, 303) == -1)
           throw new OpmlException(UnrecognizedResponseCode, "Unrecognized response.");
         int num1 = parser.GetNodeCount();
         for (int index = 0; index < num1; ++index)
@@ -1198,19 +1197,19 @@ namespace Asn1Codec
           // Fields are reset for each response item so values from the previous item never carry
           // over.
           this.ResetEvent();
-          this.ji =  reader.r(parser, "/multistatus/[%i]/href", index);
-          this.grd = reader.r(parser, "/multistatus/[%i]/propstat/status", index);
+          this.ExtraValue2 =  reader.r(parser, "/multistatus/[%i]/href", index);
+          this.ExtraValue3 = reader.r(parser, "/multistatus/[%i]/propstat/status", index);
           this.SetEtag(reader.r(parser, "/multistatus/[%i]/propstat/prop/getetag", index));
           this.calendarData = reader.r(parser, "/multistatus/[%i]/propstat/prop/calendar-data", index);
           // The status is taken from propstat first; the item-level status is used only when
           // propstat has none.
-          if (ValueHelper.MeasureStringLength<string>(this.grd, 959, 938) == 0)
-            this.grd = reader.r(parser, "/multistatus/[%i]/status", index);
+          if (ValueHelper.MeasureStringLength<string>(this.ExtraValue3, 959, 938) == 0)
+            this.ExtraValue3 = reader.r(parser, "/multistatus/[%i]/status", index);
           if (ValueHelper.MeasureStringLength<string>(this.calendarData, 198, 211) > 0)
             this.ParseCalendar(this.calendarData, 1);
           else
             this.ReportEvent(this.GetUrl(), this.GetServerStatus(), this.GetEtag(), this.calendarData);
-          this.Mh();
+          ((SessionBase)this).ThrowPendingErrors();
         }
       }
     }
@@ -1231,7 +1230,7 @@ namespace Asn1Codec
         this.freeBusyPeriods = new EntryList();
       this.SetEventType(0);
       ac.CheckXPath(ad);
-      string name = ac.GetNodeName();
+      string name = ac.GetNodeValueText();
       if (BufferHelper.EqualsOrdinal(name, "VEVENT"))
         this.SetEventType(0);
       else if (BufferHelper.EqualsOrdinal(name, "VTODO"))
@@ -1255,10 +1254,10 @@ namespace Asn1Codec
       this.SetLastModified(reader.a(ac, ad, "/LAST-MODIFIED"));
       this.SetLocation(reader.a(ac, ad, "/LOCATION"));
       this.SetOrganizer(reader.a(ac, ad, "/ORGANIZER"));
-      this.context.Primary.a(reader.a(ac, ad, "/RDATE"));
-      this.context.Primary.U(reader.a(ac, ad, "/EXRULE"));
-      this.context.Primary.w(reader.a(ac, ad, "/RECURRENCE-ID"));
-      this.context.Primary.g(reader.a(ac, ad, "/RRULE"));
+      this.context.Primary.SetDates(reader.a(ac, ad, "/RDATE"));
+      this.context.Primary.SetExceptionRule(reader.a(ac, ad, "/EXRULE"));
+      this.context.Primary.SetIdentifier(reader.a(ac, ad, "/RECURRENCE-ID"));
+      this.context.Primary.SetRule(reader.a(ac, ad, "/RRULE"));
       this.SetStart(reader.a(ac, ad, "/DTSTART"));
       // STATUS is stored through SetUidValue, and GetStatusValue reads it back.
       this.SetUidValue(reader.a(ac, ad, "/STATUS"));
@@ -1266,43 +1265,43 @@ namespace Asn1Codec
       this.SetDtStamp(reader.a(ac, ad, "/DTSTAMP"));
       this.SetTransparency(reader.a(ac, ad, "/TRANSP"));
       this.SetUid(reader.a(ac, ad, "/UID"));
-      this.ji = reader.a(ac, ad, "/URL");
+      this.ExtraValue2 = reader.a(ac, ad, "/URL");
       ac.CheckXPath(ad);
       int count = ac.GetNodeCount();
       // Child indexes in these paths start at 1.
       for (int index = 1; index <= count; ++index)
       {
         ac.CheckXPath(ColumnLookup.a(new object[4] { ad, "/[", index, "]" }, '\u0092', 155));
-        if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeName(), "VALARM", 29, 96))
+        if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeValueText(), "VALARM", 29, 96))
         {
           CalendarAlarm alarm = new CalendarAlarm();
           alarm.Load(ac, ColumnLookup.a(new object[4] { ad, "/[", index, "]" }, 'Ŗ', 351));
           this.context.Input.AddItem(alarm);
         }
-        else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeName(), "FREEBUSY", 120, 5))
+        else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeValueText(), "FREEBUSY", 120, 5))
         {
           string value = ac.GetNodeNamespace();
           string type = ac.FindAttribute("FBTYPE");
           this.freeBusyPeriods.AddItem(new TextRecord(type, value));
           this.NotifyInfo(type, value);
-          this.Mh();
+          ((SessionBase)this).ThrowPendingErrors();
         }
-        else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeName(), "ATTENDEE", 995, 926) && ValueHelper.MeasureStringLength<string>(ac.GetNodeNamespace(), 414, 395) > 0)
+        else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeValueText(), "ATTENDEE", 995, 926) && ValueHelper.MeasureStringLength<string>(ac.GetNodeNamespace(), 414, 395) > 0)
         {
           // Repeated ATTENDEE lines are joined with commas; WriteMultiValue splits them again when
           // the calendar is written.
-          if (ValueHelper.MeasureStringLength<string>(this.gqy, 780, 793) > 0)
-            this.gqy = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.gqy, ",", 140, 'µ');
-          this.gqy = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.gqy, ac.GetNodeNamespace(), 420, 'Ɲ');
+          if (ValueHelper.MeasureStringLength<string>(this.ExtraValue4, 780, 793) > 0)
+            this.ExtraValue4 = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.ExtraValue4, ",", 140, 'µ');
+          this.ExtraValue4 = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.ExtraValue4, ac.GetNodeNamespace(), 420, 'Ɲ');
         }
-        else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeName(), "EXDATE", 684, 721) && ValueHelper.MeasureStringLength<string>(ac.GetNodeNamespace(), 444, 425) > 0)
+        else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ac.GetNodeValueText(), "EXDATE", 684, 721) && ValueHelper.MeasureStringLength<string>(ac.GetNodeNamespace(), 444, 425) > 0)
         {
           // Repeated EXDATE values are joined with commas in the same way.
-          string dates = this.context.Primary.M();
+          string dates = this.context.Primary.GetExceptionDates();
           if (dates != null && ValueHelper.MeasureStringLength<string>(dates, 211, 198) > 0)
             dates = dates + ",";
           dates = dates + ac.GetNodeNamespace();
-          this.context.Primary.x(dates);
+          this.context.Primary.SetExceptionDates(dates);
         }
       }
 		}
@@ -1320,12 +1319,12 @@ namespace Asn1Codec
     {
       string ceq1 = this.ConvertToXml(ac);
       if (this.debugTrace)
-        this.OnDataChunk(0, 0L, BufferHelper.UL(ceq1));
+        this.ReportTransfer(0, 0L, -1, BufferHelper.UL(ceq1));
       XmlParser parser = new XmlParser(this.sink, new object());
-      parser.SetBuildCache(true);
+      parser.SetContentCapture(true);
       parser.SetBuildDom(true);
       parser.WriteText(ceq1);
-      this.context.Client.h(parser);
+      this.context.Client.Parse(parser);
       IcsReader reader = new IcsReader();
       this.serverProductId =  reader.a(parser, "/VCALENDAR/PRODID");
       this.calendarVersion = reader.a(parser, "/VCALENDAR/VERSION");
@@ -1360,25 +1359,25 @@ namespace Asn1Codec
         string serverStatus = ValueHelper.MeasureStringLength<string>(this.GetServerStatus(), 484, 497) > 0 ? this.GetServerStatus() : this.Qf();
         string etag = ValueHelper.MeasureStringLength<string>(this.GetEtag(), 417, 436) > 0 ? this.GetEtag() : previousEtag;
         string data = this.calendarData;
-        string href = ValueHelper.MeasureStringLength<string>(this.ji, 30, 11) > 0 ? this.ji : this.fQ();
+        string href = ValueHelper.MeasureStringLength<string>(this.ExtraValue2, 30, 11) > 0 ? this.ExtraValue2 : this.fQ();
         parser.CheckXPath("/VCALENDAR");
         int count = parser.GetNodeCount();
         for (int index = 1; index <= count; ++index)
         {
           string path = MessageFormatter2.r<object, object, object>("/VCALENDAR/[", index, "]", 'Ǡ', 'ǩ') as string;
           parser.CheckXPath(path);
-          string name = parser.GetNodeName();
+          string name = parser.GetNodeValueText();
           if (BufferHelper.EqualsOrdinal(name, "VEVENT") || BufferHelper.EqualsOrdinal(name, "VTODO") || BufferHelper.EqualsOrdinal(name, "VJOURNAL") || BufferHelper.EqualsOrdinal(name, "VFREEBUSY"))
           {
             // With debug trace on, each component's own text is reported instead of the whole
             // calendar data.
             if (this.debugTrace)
-              data = parser.GetNodeValueA();
+              data = parser.GetNodeQName();
             this.ParseComponent(parser, path);
-            // ParseComponent may set ji from a URL property; that URL is preferred over the href
+            // ParseComponent may set ExtraValue2 from a URL property; that URL is preferred over the href
             // for this component.
-            this.ReportEvent(ValueHelper.MeasureStringLength<string>(this.ji, 348, 329) > 0 ? this.ji : href, serverStatus, etag, data);
-            this.Mh();
+            this.ReportEvent(ValueHelper.MeasureStringLength<string>(this.ExtraValue2, 348, 329) > 0 ? this.ExtraValue2 : href, serverStatus, etag, data);
+            ((SessionBase)this).ThrowPendingErrors();
           }
         }
       }
@@ -1452,18 +1451,18 @@ namespace Asn1Codec
       }
       else
       {
-        this.MinSize = ac;
+        this.PendingMode = ac;
         this.context.Error = new EntryList();
         this.context.Trace = new EntryList();
         this.savedProperties = new EntryList();
         for (int index = 0; this.context.Input != null && index < this.context.Input.GetCount(); ++index)
           this.context.Error.AddItem(CalendarAlarm.CopyOf(this.context.Input.PeekItem(index)));
         for (int index = 0; this.freeBusyPeriods != null && index < this.freeBusyPeriods.GetCount(); ++index)
-          this.context.Trace.AddItem(TextRecord.l(this.freeBusyPeriods.PeekItem(index)));
+          this.context.Trace.AddItem(TextRecord.Copy(this.freeBusyPeriods.PeekItem(index)));
         for (int index = 0; this.context.Output != null && index < this.context.Output.GetCount(); ++index)
           this.savedProperties.AddItem(ComponentProperty.CopyOf(this.context.Output.PeekItem(index)));
-        this.SessionHandle = VTimeZone.hL(this.context.Client);
-        this.context.Secondary = ConnectionOptions.v(this.context.Primary);
+        this.SessionHandle = VTimeZone.Copy(this.context.Client);
+        this.context.Secondary = ConnectionOptions.Copy(this.context.Primary);
       }
     }
 
@@ -1472,7 +1471,7 @@ namespace Asn1Codec
     /// </summary>
     private void ClearSnapshot()
     {
-      this.MinSize = "";
+      this.PendingMode = "";
       this.context.Error = null;
       this.context.Trace = null;
       this.savedProperties = null;
@@ -1481,14 +1480,14 @@ namespace Asn1Codec
     }
 
     /// <summary>
-    /// Decides whether the saved text in MinSize can be resent unchanged: alarms, free/busy
+    /// Decides whether the saved text in PendingMode can be resent unchanged: alarms, free/busy
     /// periods, extra properties, time zone and recurrence rules must all match their copies taken
-    /// by SaveSnapshot. Any mismatch or an empty MinSize clears the whole snapshot and returns
+    /// by SaveSnapshot. Any mismatch or an empty PendingMode clears the whole snapshot and returns
     /// false, so the caller rebuilds the calendar text from the fields.
     /// </summary>
     private bool IsSnapshotCurrent()
     {
-      if (this.MinSize == null || ValueHelper.MeasureStringLength<string>(this.MinSize, 543, 522) <= 0)
+      if (this.PendingMode == null || ValueHelper.MeasureStringLength<string>(this.PendingMode, 543, 522) <= 0)
       {
         this.ClearSnapshot();
         return false;
@@ -1529,7 +1528,7 @@ namespace Asn1Codec
       }
       for (int index = 0; index < arrayList3.GetCount(); ++index)
       {
-        if (!TextRecord.l(arrayList3.PeekItem(index), arrayList4.PeekItem(index)))
+        if (!TextRecord.AreEqual(arrayList3.PeekItem(index), arrayList4.PeekItem(index)))
         {
           this.ClearSnapshot();
           return false;
@@ -1554,12 +1553,12 @@ namespace Asn1Codec
           return false;
         }
       }
-      if (!VTimeZone.F(this.context.Client, this.SessionHandle))
+      if (!VTimeZone.AreEqual(this.context.Client, this.SessionHandle))
       {
         this.ClearSnapshot();
         return false;
       }
-      if (ConnectionOptions.a(this.context.Primary, this.context.Secondary))
+      if (ConnectionOptions.AreEqual(this.context.Primary, this.context.Secondary))
         return true;
       this.ClearSnapshot();
       return false;
@@ -1685,11 +1684,11 @@ namespace Asn1Codec
     /// Answers named settings. When ac.i() is true it reads the value; otherwise it stores ac's
     /// value and returns an empty string.
     /// </summary>
-    protected internal override string GetResourceDisplayName(IConfigReader ac)
+    protected internal override string ApplyConfigProperty(IConfigReader ac)
     {
       if (ac.r("FullRequest"))
       {
-        return MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(BufferHelper.UI(this.gnk), BufferHelper.UI(this.gnl.x()), 687, 'ʖ');
+        return MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(BufferHelper.UI(this.gnk), BufferHelper.UI(this.gnl), 687, 'ʖ');
       }
       else if (ac.r("FullResponse"))
       {
@@ -1773,11 +1772,11 @@ namespace Asn1Codec
       else if (ac.r("RecurrenceExceptionDatesAttrs"))
       {
         if (ac.i())
-          return this.context.Primary.J();
-        this.context.Primary.N(ac.K());
+          return this.context.Primary.GetRange();
+        this.context.Primary.SetRange(ac.K());
         return "";
       }
-      return base.GetResourceDisplayName(ac);
+      return base.ApplyConfigProperty(ac);
     }
   }
 }

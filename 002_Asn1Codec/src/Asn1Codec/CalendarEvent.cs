@@ -14,7 +14,7 @@ namespace Asn1Codec {
         private const int EventTypeCount = 5;
         private string reference;
         private string remarks;
-        private RssPanelEventArgs.FeedItemData data = new RssPanelEventArgs.FeedItemData();
+        private MelmeTro.MIRORELPanelEventArgs.FeedItemData data = new MelmeTro.MIRORELPanelEventArgs.FeedItemData();
         /// <summary>
         /// Both lists stay null until ParseDescription runs; after it they always have the same
         /// length, with entry i of each belonging to one parameter.

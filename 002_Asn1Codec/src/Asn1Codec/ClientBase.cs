@@ -56,6 +56,9 @@ namespace Asn1Codec
 		protected internal string gnh;
 		protected internal string hY;
 		protected internal string hP;
+		/// <summary>The head and the body of the last request sent.</summary>
+		protected internal byte[] gnk = SessionBase.EmptyBytes;
+		protected internal byte[] gnl = SessionBase.EmptyBytes;
 
 		public ClientBase(object owner, object listener) : base(owner, listener)
 		{
@@ -622,6 +625,8 @@ namespace Asn1Codec
 			vk = 0;
 			byte[] body = !sendBody ? SessionBase.EmptyBytes : RequestBody();
 			byte[] head = System.Text.Encoding.ASCII.GetBytes(BuildRequest(method, uri, sendBody, body.Length));
+			gnk = head;
+			gnl = body;
 			// Mode 1 starts TLS as soon as the connection is up, 3 runs plain.
 			SetConnectionMode(uri.Scheme.Equals(hP, StringComparison.OrdinalIgnoreCase) ? 1 : 3);
 			((ScriptSession)this).GetSyncRoot();

@@ -33,10 +33,10 @@ namespace Asn1Codec {
         public void SetClient(CalDavClient client) {
             this.client = client;
             ((WebDavResource) this.client).SetAttendees (this.attendees);
-            this.client.x (this.state.Name);
-            this.client.B (this.state.Position);
-            this.client.N (this.token);
-            this.client.J (this.state.Alias);
+            this.client.SetScope (this.state.Name);
+            this.client.SetTimeout (this.state.Position);
+            this.client.SetLockType (this.token);
+            this.client.SetLockId (this.state.Alias);
         }
 
         public CalDavClient GetClient() {
@@ -49,7 +49,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetToken(string value) {
             if (this.client != null) {
-                this.client.N (value);
+                this.client.SetLockType (value);
             }
 
             this.token = value;
@@ -57,7 +57,7 @@ namespace Asn1Codec {
 
         public void SetName(string value) {
             if (this.client != null) {
-                this.client.x (value);
+                this.client.SetScope (value);
             }
 
             this.state.Name = value;
@@ -73,7 +73,7 @@ namespace Asn1Codec {
 
         public void SetAlias(string value) {
             if (this.client != null) {
-                this.client.J (value);
+                this.client.SetLockId (value);
             }
 
             this.state.Alias = value;
@@ -81,7 +81,7 @@ namespace Asn1Codec {
 
         public void SetPosition(int value) {
             if (this.client != null) {
-                this.client.B (value);
+                this.client.SetTimeout (value);
             }
 
             this.state.Position = value;
@@ -92,11 +92,11 @@ namespace Asn1Codec {
         /// value changed directly on the client shows up here.
         /// </summary>
         public string GetToken() {
-            return this.client == null ? this.token : ((WebDavResource) this.client).c();
+            return this.client == null ? this.token : ((WebDavResource) this.client).GetLockType();
         }
 
         public string GetName() {
-            return this.client == null ? this.state.Name : this.client.J();
+            return this.client == null ? this.state.Name : this.client.GetScope();
         }
 
         public string GetAttendees() {
@@ -104,11 +104,11 @@ namespace Asn1Codec {
         }
 
         public string GetAlias() {
-            return this.client == null ? this.state.Alias : this.client.h();
+            return this.client == null ? this.state.Alias : this.client.GetLockId();
         }
 
         public int GetPosition() {
-            return this.client == null ? this.state.Position : this.client.i();
+            return this.client == null ? this.state.Position : this.client.GetTimeout();
         }
 
         /// <summary>

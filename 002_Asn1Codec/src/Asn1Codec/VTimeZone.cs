@@ -108,7 +108,7 @@ namespace Asn1Codec {
             parser.CheckXPath("/VCALENDAR/VTIMEZONE");
             // Must follow CheckXPath, because the raw text is read from the node that call
             // selects.
-            this.parts.Hint = parser.GetNodeValueA();
+            this.parts.Hint = parser.GetNodeQName();
             this.tzid = reader.a(parser, "/VCALENDAR/VTIMEZONE/TZID");
             this.lastModified = reader.a(parser, "/VCALENDAR/VTIMEZONE/LAST-MODIFIED");
             this.parts.Title = reader.a(parser, "/VCALENDAR/VTIMEZONE/URL");

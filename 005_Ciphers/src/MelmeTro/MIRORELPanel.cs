@@ -400,7 +400,7 @@ namespace MelmeTro
 	
 	}
 
-	public class MIRORELPanelEventArgs : System.EventArgs
+	public partial class MIRORELPanelEventArgs : System.EventArgs
 	{
 		public MIRORELPanelEventArgs(string CommandName, string CommandValue)
 		{

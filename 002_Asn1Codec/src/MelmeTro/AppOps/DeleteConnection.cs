@@ -9,7 +9,7 @@ namespace MelmeTro.AppOps
 ////<summary>
 /// A class that deletes the data connection for the APIServer.
 ///</summary>
-	public class DeleteConnection : MIRORELOperation
+	public partial class DeleteConnection : MIRORELOperation
 	{
 		///<summary>
 		/// It's the Delete the data connection.
