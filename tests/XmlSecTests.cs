@@ -5,7 +5,8 @@ namespace MelmeTro.Tests
   /// <summary>
   /// The XML writers of Asn1Codec on XmlParser: canonicalization (XmlTransform over the transform pipe
   /// and XmlPrettyWriter), XML signature (XmlSecurityFacade over SignedXmlProcessor) and XML encryption (KeyStoreWrapper3 over XmlEncryptionProcessor),
-  /// checked against the framework's SignedXml and EncryptedXml.
+  /// checked against the framework's SignedXml and EncryptedXml; the WebDAV and CalDAV clients (WebDavResource with its
+  /// multistatus parser, CalDavClient) against a local HTTP server that answers like a WebDAV/CalDAV server.
   /// </summary>
   public class XmlSecTests
   {
@@ -222,7 +223,7 @@ namespace MelmeTro.Tests
     }
 
     static string Ics(string uid, string summary) => "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\nBEGIN:VEVENT\r\nUID:" + uid
-      + "\r\nDTSTART:20260105T090000Z\r\nDTEND:20260105T100000Z\r\nSUMMARY:" + summary + "\r\nLOCATION:Room 1\r\nATTENDEE:mailto:a@mail.example\r\nATTENDEE:mailto:b@mail.example\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+      + "\r\nDTSTART:20260105T090000Z\r\nDTEND:20260105T100000Z\r\nSUMMARY:" + summary + "\r\nLOCATION:Room 1\r\nATTENDEE;CN=Ann;ROLE=CHAIR:mailto:a@mail.example\r\nDTSTAMP;VALUE=DATE-TIME:20260101T000000Z\r\nATTENDEE:mailto:b@mail.example\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
 
     [Fact]
     public void CalDavFetchesAnEventAndReadsItsFields()
@@ -252,6 +253,16 @@ namespace MelmeTro.Tests
         Assert.Contains("calendar-query", s.Seen[0]);
         Assert.Equal(new[] { "/cal/e1.ics|\"1\"", "/cal/e2.ics|\"2\"" }, events.Listed.ToArray());
         Assert.Equal("Two", cal.GetSummary());
+      }
+    }
+
+    [Fact]
+    public void CalDavReportAnswerOtherThanMultistatusIsRefused()
+    {
+      using (var s = new Dav((m, p, b) => (207, "<?xml version=\"1.0\"?><error xmlns=\"DAV:\"/>")))
+      {
+        var cal = new Asn1Codec.CalDavClient(null, new object());
+        Assert.Equal("Unrecognized response.", Assert.ThrowsAny<System.Exception>(() => cal.QueryCalendar(s.Url + "cal/")).Message);
       }
     }
 
