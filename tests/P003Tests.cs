@@ -801,5 +801,70 @@ namespace MelmeTro.Tests
         dnsmasq.WaitForExit();
       }
     }
+
+    private static string Sh(string command, string args)
+    {
+      using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(command, args)
+        { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+      {
+        string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        return output;
+      }
+    }
+
+    private static string GzipDir(string name)
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p003gz-" + name + "-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      return dir;
+    }
+
+    [Fact]
+    public void GzipComponentCompressesAFileThatGzipReadsBack()
+    {
+      string dir = GzipDir("c");
+      string text = string.Concat(Enumerable.Repeat("gzip component line\n", 2000)) + "end";
+      File.WriteAllText(Path.Combine(dir, "notes.txt"), text);
+      var gz = new ArchiveProcessor(null, new object());
+      gz.ToCharSequence(Path.Combine(dir, "notes.txt"));
+      gz.SetArchivePath(Path.Combine(dir, "notes.txt.gz"));
+      gz.GetError();
+      Assert.True(new FileInfo(Path.Combine(dir, "notes.txt.gz")).Length < text.Length / 10);
+      Assert.Equal(text, Sh("gzip", "-dc " + Path.Combine(dir, "notes.txt.gz")));
+      Assert.Contains("notes.txt", Sh("gzip", "-lN " + Path.Combine(dir, "notes.txt.gz")));
+    }
+
+    [Fact]
+    public void GzipComponentExtractsWhatGzipMade()
+    {
+      string dir = GzipDir("x");
+      byte[] data = new byte[100000];
+      new Random(5).NextBytes(data);
+      File.WriteAllBytes(Path.Combine(dir, "data.bin"), data);
+      Sh("gzip", "-9 " + Path.Combine(dir, "data.bin"));
+      Directory.CreateDirectory(Path.Combine(dir, "out"));
+      var gz = new ArchiveProcessor(null, new object());
+      gz.SetArchivePath(Path.Combine(dir, "data.bin.gz"));
+      gz.GetLength(Path.Combine(dir, "out"));
+      gz.ExtractAll();
+      Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "out", "data.bin")));
+    }
+
+    [Fact]
+    public void GzipComponentRefusesAWrongChecksum()
+    {
+      string dir = GzipDir("e");
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "some text to pack");
+      Sh("gzip", Path.Combine(dir, "a.txt"));
+      byte[] gz = File.ReadAllBytes(Path.Combine(dir, "a.txt.gz"));
+      gz[gz.Length - 8] ^= 0x55;                // the CRC-32 of the trailer
+      File.WriteAllBytes(Path.Combine(dir, "a.txt.gz"), gz);
+      var reader = new ArchiveProcessor(null, new object());
+      reader.SetArchivePath(Path.Combine(dir, "a.txt.gz"));
+      reader.GetLength(dir);
+      var error = Assert.ThrowsAny<OpmlException>(() => reader.ExtractAll());
+      Assert.Equal(127, error.GetCode());
+    }
   }
 }

@@ -3,8 +3,10 @@ using System.IO;
 
 namespace Asn1Codec
 {
-	internal sealed partial class ArchiveProcessor : ArchiveEngine, IArchive
+	internal sealed partial class ArchiveProcessor : ArchiveEngine, IArchive, IArchiveCallback
 	{
+		void IArchiveCallback.TryWrite(byte[] data, int offset, int count) { WriteSafely(data, offset, count); }
+
 		internal const int ModeDefault = 0;
 
 		internal const int ModeCompress = 1;
@@ -42,9 +44,9 @@ namespace Asn1Codec
 			fileName = "";
 			sourcePath = "";
 			entryState.Length = 0L;
-			if (owner is ProcessorOwner)
+			if (owner is ZipFileOptions)
 			{
-				Progress = (ProcessorOwner)owner;
+				Progress = (ZipFileOptions)owner;
 			}
 		}
 
@@ -86,7 +88,7 @@ namespace Asn1Codec
 			long size;
 			if (headerRead)
 			{
-				size = gzipInput.GetStoredCrc();
+				size = gzipInput.Reader.GetUncompressedSize();
 			}
 			else
 			{
@@ -146,7 +148,7 @@ namespace Asn1Codec
 					if (InputSource2 != null)
 					{
 						gzipInput = new GZipInputStream(InputSource2);
-						gzipInput.SetCloseUnderlying(CloseStreamAfterExtract);
+						gzipInput.Reader.SetCloseUnderlying(CloseStreamAfterExtract);
 					}
 					else if (ValueHelper.MeasureStringLength(ArchivePath, 161, 180) > 0)
 					{
@@ -185,20 +187,20 @@ namespace Asn1Codec
 			catch (OpmlException)
 			{
 			}
-			return gzipInput != null && !gzipInput.Closed && gzipInput.HasMoreData();
+			return gzipInput != null && !gzipInput.Reader.Closed && gzipInput.Reader.HasAvailableInput();
 		}
 
 		protected internal override string ApplyConfigProperty(IConfigReader config)
 		{
-			if (config.IsName("writetoprogressevent"))
+			if (config.MatchesKey("writetoprogressevent"))
 			{
 				if (config.IsQuery())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", IsMasterThreadEnabled(), 90, 22);
 				}
-				SetStreaming(config.GetBoolean());
+				SetStreaming(config.ParseBool());
 			}
-			else if (config.IsName("FileComment"))
+			else if (config.MatchesKey("FileComment"))
 			{
 				if (config.IsQuery())
 				{
@@ -206,17 +208,17 @@ namespace Asn1Codec
 				}
 				fileComment = config.GetString();
 			}
-			else if (config.IsName("FileDecompressedSize") && config.IsQuery())
+			else if (config.MatchesKey("FileDecompressedSize") && config.IsQuery())
 			{
 				return ColumnVisitor.ConcatToString<object, object>(GetUncompressedSize(), "", 929, 1005);
 			}
-			else if (config.IsName("SuggestCompressedName"))
+			else if (config.MatchesKey("SuggestCompressedName"))
 			{
 				if (config.IsQuery())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", entryState.IsFinal, 155, 215);
 				}
-				entryState.IsFinal = config.GetBoolean();
+				entryState.IsFinal = config.ParseBool();
 			}
 			else
 			{
@@ -283,7 +285,7 @@ namespace Asn1Codec
 
 		public long GetFileTime()
 		{
-			return TimeConverter.Convert(entryState.Length);
+			return PathUtil.TimeToTicks(entryState.Length);
 		}
 
 		public void SetCurrentStream(StreamAdapter stream)
@@ -313,7 +315,7 @@ namespace Asn1Codec
 				FailWithCode(125, "Component is busy.");
 			}
 			StreamAdapter output = base.OutputStream;
-			GZipOutputStream gzipOutput = null;
+			GzipWriter gzipOutput = null;
 			StreamAdapter input = entryState.Stream;
 			try
 			{
@@ -373,7 +375,7 @@ namespace Asn1Codec
 							output = null;
 						}
 					}
-					gzipOutput = new GZipOutputStream(output, base.Encoding, IsStreaming ? this : null);
+					gzipOutput = new GzipWriter(output, base.Encoding, IsStreaming ? this : null);
 					if (input == null)
 					{
 						input = new FileStreamReader(sourcePath);
@@ -383,12 +385,12 @@ namespace Asn1Codec
 						fileName = SuggestCompressedName();
 					}
 					gzipOutput.SetComment(fileComment);
-					gzipOutput.SetName(fileName);
+					gzipOutput.SetFileName(fileName);
 					if (entryState.Stream == null)
 					{
-						gzipOutput.SetTimestamp(new FileNode(sourcePath).GetCreatedTicks());
+						gzipOutput.SetModifiedTime(new FileNode(sourcePath).GetCreatedTicks());
 					}
-					gzipOutput.SetCompressionLevel(CompressionLevel);
+					gzipOutput.SetParameter(CompressionLevel);
 					byte[] buffer = new byte[ArchiveEngine.BufferSize];
 					int read;
 					while ((read = input.ReadBlock(buffer, 0, ArchiveEngine.BufferSize)) > 0 && !IsAborted)
@@ -398,7 +400,7 @@ namespace Asn1Codec
 						{
 							WriteBuffer(null, 0, ArchivePath, CurrentBytes);
 						}
-						gzipOutput.WriteRange(buffer, 0, read);
+						gzipOutput.Write(buffer, 0, read);
 						WaitForMilliseconds(0);
 					}
 					input.Close();
@@ -487,7 +489,7 @@ namespace Asn1Codec
 					{
 						TotalSize = 0L;
 					}
-					ArchiveWriter.Compress(input, output, Progress, TotalSize);
+					kwo170n.FSY.T((Stream)input, (Stream)output, Progress == null ? null : new UnixProgress(Progress), TotalSize);
 				}
 				catch (IOException ex)
 				{
@@ -594,21 +596,21 @@ namespace Asn1Codec
 						string target;
 						if (ValueHelper.MeasureStringLength(targetFolder, 81, 68) > 0)
 						{
-							target = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(targetFolder, sourcePath, 333, 'Ŵ');
+							target = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(targetFolder, sourcePath, 333, 'Ŵ');
 						}
 						else
 						{
 							target = sourcePath;
 						}
-						if (!ExtractEntry(target, fileName, gzipInput, gzipInput.ReadIntLE(), 0, false))
+						if (!ExtractEntry(target, fileName, gzipInput, gzipInput.Reader.GetModifiedTime(), 0, false))
 						{
 							SkipEntry(gzipInput, 0);
 						}
 					}
 					if (!IsAborted)
 					{
-						gzipInput.VerifyFooter();
-						gzipInput.ResetInflater();
+						gzipInput.Reader.VerifyTrailer();
+						gzipInput.Reader.FlushPending();
 						int index = entryState.Mode;
 						entryState.Mode = index + 1;
 						NotifyPercent(index);
@@ -643,7 +645,7 @@ namespace Asn1Codec
 			byte[] buffer = new byte[ArchiveEngine.BufferSize];
 			while (stream.ReadBlock(buffer, 0, buffer.Length) > 0 && !IsAborted)
 			{
-				CurrentBytes = ((GZipInputStream)stream).GetTotalIn();
+				CurrentBytes = ((GZipInputStream)stream).Reader.GetInputPosition();
 				WaitForMilliseconds(0);
 			}
 		}
@@ -678,11 +680,11 @@ namespace Asn1Codec
 							name = GetFileName(ArchivePath);
 							if (AuthenticatedAesStream.CheckSuffix(name, ".Z", 844, 883))
 							{
-								name = BufferHelper.Substring(name, 0, IndexFinder.IndexOf(name, ".Z", 548, 'Ȃ'));
+								name = BufferHelper.Substring(name, 0, StringIndexer.IndexOf(name, ".Z", 548, 'Ȃ'));
 							}
 							else
 							{
-								name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(name, ".uncompressed", 732, '˥');
+								name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(name, ".uncompressed", 732, '˥');
 							}
 						}
 						fileName = name;
@@ -693,16 +695,16 @@ namespace Asn1Codec
 					OpenInputStream();
 					if (UpdateDeadline())
 					{
-						gzipInput.ReadHeader(base.Encoding);
-						gzipInput.ReadHeaderMarker();
-						fileComment = gzipInput.GetEntryName();
-						fileName = gzipInput.GetFileName();
+						gzipInput.Reader.ReadHeader(base.Encoding);
+						gzipInput.Reader.ReadUncompressedSize();
+						fileComment = gzipInput.Reader.GetComment();
+						fileName = gzipInput.Reader.GetFileName();
 						if (BufferHelper.IsNullOrEmpty(fileName) && entryState.IsFinal)
 						{
 							fileName = SuggestCompressedName();
 						}
 						sourcePath = GetDefaultOutputName();
-						entryState.Length = gzipInput.ReadIntLE();
+						entryState.Length = gzipInput.Reader.GetModifiedTime();
 					}
 					headerRead = true;
 				}
@@ -744,7 +746,7 @@ namespace Asn1Codec
 
 		private string SuggestCompressedName()
 		{
-			string name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(ArchivePath, ".zipped", 594, 'ɫ');
+			string name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ArchivePath, ".zipped", 594, 'ɫ');
 			if (!MelmeTro.unauth_rst.StringsEqual(sourcePath, "", 741, 664))
 			{
 				name = sourcePath;
@@ -761,7 +763,7 @@ namespace Asn1Codec
 
 		private string GetDefaultOutputName()
 		{
-			string name = ColumnLookup.Concat(new object[] { ArchivePath, ".", entryState.Mode, ".unzipped" }, 'Ç', 206);
+			string name = ColumnLookup.ConcatAll(new object[] { ArchivePath, ".", entryState.Mode, ".unzipped" }, 'Ç', 206);
 			if (!MelmeTro.unauth_rst.StringsEqual(fileName, "", 204, 177))
 			{
 				name = fileName;
@@ -817,7 +819,7 @@ namespace Asn1Codec
 				{
 					input = new ByteStream2(archiveData);
 				}
-				output = new FileOutputStream(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(targetFolder, sourcePath, 90, 'c'));
+				output = new FileOutputStream(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(targetFolder, sourcePath, 90, 'c'));
 			}
 			catch (IOException)
 			{
@@ -835,7 +837,7 @@ namespace Asn1Codec
 					{
 						TotalSize = 0L;
 					}
-					ArchiveWriter.Decompress(input, output, Progress, TotalSize);
+					kwo170n.FSY.B((Stream)input, (Stream)output, Progress == null ? null : new UnixProgress(Progress), TotalSize);
 				}
 				catch (IOException ex)
 				{
@@ -886,7 +888,7 @@ namespace Asn1Codec
 				return;
 			}
 			StreamAdapter output = null;
-			GZipOutputStream gzipOutput = null;
+			GzipWriter gzipOutput = null;
 			StreamAdapter input = entryState.Stream;
 			try
 			{
@@ -934,7 +936,7 @@ namespace Asn1Codec
 					{
 						output = null;
 					}
-					gzipOutput = new GZipOutputStream(output, base.Encoding, IsStreaming ? this : null);
+					gzipOutput = new GzipWriter(output, base.Encoding, IsStreaming ? this : null);
 					if (input == null)
 					{
 						input = new FileStreamReader(sourcePath);
@@ -944,12 +946,12 @@ namespace Asn1Codec
 						fileName = SuggestCompressedName();
 					}
 					gzipOutput.SetComment(fileComment);
-					gzipOutput.SetName(fileName);
+					gzipOutput.SetFileName(fileName);
 					if (entryState.Stream == null)
 					{
-						gzipOutput.SetTimestamp(new FileNode(sourcePath).GetCreatedTicks());
+						gzipOutput.SetModifiedTime(new FileNode(sourcePath).GetCreatedTicks());
 					}
-					gzipOutput.SetCompressionLevel(CompressionLevel);
+					gzipOutput.SetParameter(CompressionLevel);
 					byte[] buffer = new byte[ArchiveEngine.BufferSize];
 					int read;
 					while ((read = input.ReadBlock(buffer, 0, ArchiveEngine.BufferSize)) > 0 && !IsAborted)
@@ -959,7 +961,7 @@ namespace Asn1Codec
 						{
 							WriteBuffer(null, 0, ArchivePath, CurrentBytes);
 						}
-						gzipOutput.WriteRange(buffer, 0, read);
+						gzipOutput.Write(buffer, 0, read);
 						WaitForMilliseconds(0);
 					}
 					input.Close();
@@ -1023,6 +1025,24 @@ namespace Asn1Codec
 					gzipInput = null;
 				}
 			}
+		}
+
+		/// <summary>The progress events of the UnixCompress coder, handed on to the owner.</summary>
+		private sealed class UnixProgress : kwo170n.FSC
+		{
+			private readonly ZipFileOptions owner;
+
+			internal UnixProgress(ZipFileOptions owner) { this.owner = owner; }
+
+			public void xz(byte[] data, string name, long size, int percent) { owner.OnDataWritten(data, name, size, percent); }
+
+			public void nn(string[] names, bool[] flags) { owner.OnNamesRead(names, flags); }
+
+			public void lM(string name, int index, int count, string path, bool[] skip) { owner.OnEntryStarted(name, index, count, path, skip); }
+
+			public void no(int count, bool[] flags) { owner.OnFlagsRead(count, flags); }
+
+			public void zU(int count) { owner.OnCountRead(count); }
 		}
 	}
 }

@@ -10,8 +10,17 @@ namespace Asn1Codec
     /// Buffers single bytes in a fixed array and copies every flushed block both to the target and
     /// to the callback, when each is present.
     /// </summary>
-    internal sealed class BufferedOutput : BufferSinkBase
+    internal sealed class BufferedOutput : BufferSinkBase, Sink
     {
+        void Sink.SetLeaveOpen(bool leaveOpen) { this.SetFlag(leaveOpen); }
+        void Sink.Write(byte[] data, int offset, int count) { this.WriteThrough(data, offset, count); }
+        void Sink.WriteByte(int value) { this.BufferByte(value); }
+        void Sink.Finish() { this.CompleteStream(); }
+        void Sink.Flush() { this.FlushTarget(); }
+        void Sink.SetEntryComment(string name) { this.WriteTextEntry(name); }
+        bool Sink.TryRestoreEntry(string name) { return this.TrySeekEntry(name); }
+        void Sink.Truncate() { this.SeekToStart(); }
+        bool Sink.CanSeek() { return !this.IsSinkOnly(); }
         void BufferSinkBase.SetFinal(bool enabled) { this.SetFlag(enabled); }
         void BufferSinkBase.Write(byte[] data, int offset, int count) { this.WriteThrough(data, offset, count); }
         void BufferSinkBase.SetLevel(int value) { this.BufferByte(value); }

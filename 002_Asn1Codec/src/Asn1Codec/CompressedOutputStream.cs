@@ -5,9 +5,9 @@ namespace Asn1Codec
 {
     internal partial class CompressedOutputStream : OutputStream
     {
-        protected internal ICompressorHost Filter = null;
+        protected internal DeflateWriter Filter = null;
         
-        protected internal BufferSinkBase Writer = null;
+        protected internal BufferedOutput Writer = null;
 
         protected internal bool HeaderWritten = false;
 
@@ -23,7 +23,7 @@ namespace Asn1Codec
         public CompressedOutputStream(OutputStream d)
         {
             Writer = new BufferedOutput(d, null);
-            Filter = new ICompressorHost(Writer);
+            Filter = new DeflateWriter(Writer);
             HeaderWritten = false;
             IsOpen = false;
         }
@@ -38,7 +38,7 @@ namespace Asn1Codec
 
         internal void SetParameter(int d)
         {
-            Filter.F(d);
+            Filter.SetLevel(d);
         }
 
         protected internal virtual void WriteHeader()
@@ -75,7 +75,7 @@ namespace Asn1Codec
                 WriteHeader();
                 HeaderWritten = true;
             }
-            Filter.f(d, p, t);
+            Filter.DeflateBlock(d, p, t);
         }
 
         public override void Close()
@@ -88,7 +88,7 @@ namespace Asn1Codec
             {
                 WriteHeader();
             }
-            Filter.un();
+            Filter.Flush();
             this.WriteTrailer();
             Writer.CompleteStream();
             Writer.FlushTarget();
@@ -101,21 +101,21 @@ namespace Asn1Codec
             {
                 throw new System.IO.IOException("Output stream was already closed.");
             }
-            Filter.N();
+            Filter.Finish();
             Writer.CompleteStream();
         }
 
         protected internal void SetDictionary(int d)
         {
-            Filter.N(d);
+            Filter.WriteInt16(d);
         }
         protected internal void SetStrategy(int d)
         {
-            Filter.v(d);
+            Filter.WriteInt32(d);
         }
         protected internal void SetBlockSize(int d)
         {
-            Filter.e(d);
+            Filter.WriteInt64(d);
         }
 
     }

@@ -40,9 +40,24 @@ namespace Asn1Codec
       return ModifiedTime * 1000L;
     }
 
-    private static OutputStream2 WrapStream(OutputStream d, int p)
+    internal GzipReader(OutputStream d) : base(WrapStream(d, ReadBufferSize), new Inflater(), ReadBufferSize)
     {
-      return d is OutputStream2 ? (OutputStream2)d : new OutputStream2(d, p);
+      uncompressedSize = new MelmeTro.unauth_rst.TickHolder();
+      sourceStream = (Stream)InputStream;
+    }
+
+    /// <summary>
+    /// The source goes behind a push-back buffer (BufferedStream), so FlushPending can return the
+    /// input read past one member.
+    /// </summary>
+    private static OutputStream WrapStream(OutputStream d, int p)
+    {
+      StreamAdapter t = d is AdapterOutputStream ? (StreamAdapter)d : (StreamAdapter)(Stream)d;
+      if (t is BufferedStream)
+      {
+        return d;
+      }
+      return new BufferedStream(t, p);
     }
 
     private string ReadNullTerminated(string d)
@@ -60,7 +75,7 @@ namespace Asn1Codec
       InputPosition += x + (t > 0 ? 0 : 1);
       if (t == -1 || x == 500)
       {
-        throw new MimeCodecException(102, "File name unreadable.");
+        throw new OpmlException(102, "File name unreadable.");
       }
       return PemEncodingHelper.IsNullOrZeroLength(d) ? PemEncodingHelper.DecodeDefault(p.ToArray()) : PemEncodingHelper.DecodeWithCharsetStrict(p.ToArray(), d);
     }
@@ -113,20 +128,20 @@ namespace Asn1Codec
     {
       if (InputStream.ReadByte() != 31)
       {
-        throw new MimeCodecException(102, "The GZIP header is invalid.");
+        throw new OpmlException(102, "The GZIP header is invalid.");
       }
       if (InputStream.ReadByte() != 139)
       {
-        throw new MimeCodecException(102, "The GZIP header is invalid.");
+        throw new OpmlException(102, "The GZIP header is invalid.");
       }
       if (InputStream.ReadByte() != 8)
       {
-        throw new MimeCodecException(102, "The GZIP header is invalid.");
+        throw new OpmlException(102, "The GZIP header is invalid.");
       }
       int flags = InputStream.ReadByte();
       if ((flags & 0xe0) != 0)
       {
-        throw new MimeCodecException(102, "The GZIP header is invalid.");
+        throw new OpmlException(102, "The GZIP header is invalid.");
       }
       // Covers the four bytes read above, since they were read directly and not counted one by
       // one.
@@ -141,14 +156,14 @@ namespace Asn1Codec
         InputPosition++;
         if (t == -1)
         {
-          throw new MimeCodecException(102, "The GZIP header is invalid.");
+          throw new OpmlException(102, "The GZIP header is invalid.");
         }
         int x = (byte)(t & 0xff);
         t = InputStream.ReadByte();
         InputPosition++;
         if (t == -1)
         {
-          throw new MimeCodecException(102, "The GZIP header is invalid.");
+          throw new OpmlException(102, "The GZIP header is invalid.");
         }
         int z = (byte)(t & 0xff);
         // The extra-field length is little-endian; its bytes are skipped one at a time so that a
@@ -185,7 +200,7 @@ namespace Asn1Codec
     public void FlushPending()
     {
       byte[] d = Decoder.GetRemainingOutput();
-      ((OutputStream2)InputStream).d(d, 0, d.Length);
+      ((BufferedStream)(StreamAdapter)InputStream).WriteRange2(d, 0, d.Length);
       InputPosition -= d.Length;
       Decoder = new Inflater();
     }
@@ -198,9 +213,9 @@ namespace Asn1Codec
       byte[] d = ReadFooter(TrailerSize);
       long p = DecodeLittleEndian(d, 0, 4) & 0xffffffffL;
       long t = DecodeLittleEndian(d, 4, 4) & 0xffffffffL;
-      if (p != CrcCalculator.GetCurrentHash())
+      if (p != CrcCalculator.GetValue())
       {
-        throw new MimeCodecException(127, "The CRC-32 checksum is incorrect.");
+        throw new OpmlException(127, "The CRC-32 checksum is incorrect.");
       }
     }
 
@@ -218,9 +233,9 @@ namespace Asn1Codec
       {
         if (CrcCalculator != null)
         {
-          if ((long) (uint) ExpectedCrc != CrcCalculator.GetCurrentHash())
+          if ((long) (uint) ExpectedCrc != CrcCalculator.GetValue())
           {
-            throw new MimeCodecException(127, "The CRC checksum is incorrect.");
+            throw new OpmlException(127, "The CRC checksum is incorrect.");
           }
         }
       }

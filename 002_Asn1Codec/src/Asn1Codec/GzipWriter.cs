@@ -59,7 +59,7 @@ namespace Asn1Codec
       charset = "";
       crc = new Crc32Algorithm();
       Writer = new BufferedOutput(d, w);
-      Filter = new ICompressorHost(Writer);
+      Filter = new DeflateWriter(Writer);
       HeaderWritten = false;
       TotalBytes = 0L;
       charset = t;
@@ -91,7 +91,7 @@ namespace Asn1Codec
       if (ModifiedSeconds == 0L)
       {
         DateTime now = DistinguishedNameWrapper.GetCurrentTime(853, '̝');
-        SetModifiedTime(PathUtil.s(CommandBase.GetTicks(ref now, 931, 'Τ')));
+        SetModifiedTime(PathUtil.TicksToTime(CommandBase.GetTicks(ref now, 931, 'Τ')));
       }
       SetStrategy((int)(ModifiedSeconds & 0xffffffffL));
       Writer.BufferByte(0);

@@ -1012,7 +1012,7 @@ namespace Asn1Codec
 		/// Holds a mode, stream, buffer, final flag and length together; nothing in this class
 		/// reads or writes it.
 		/// </summary>
-		struct SignatureState
+		internal struct SignatureState
 		{
 			internal int Mode;
 
