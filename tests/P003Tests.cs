@@ -866,5 +866,28 @@ namespace MelmeTro.Tests
       var error = Assert.ThrowsAny<OpmlException>(() => reader.ExtractAll());
       Assert.Equal(127, error.GetCode());
     }
+
+    [Fact]
+    public void ZlibStreamsRoundTrip()
+    {
+      byte[] data = System.Text.Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("zlib framed text ", 5000)));
+      var packed = new MemoryStream();
+      var zlib = new ZlibFormatStream(new Asn1Codec.OutputStream(packed));
+      zlib.Write(data, 0, data.Length);
+      zlib.Close();
+      byte[] z = packed.ToArray();
+      Assert.Equal(new byte[] { 0x78, 0x9c }, z.Take(2).ToArray());
+      var inflated = new MemoryStream();
+      using (var deflate = new System.IO.Compression.DeflateStream(new MemoryStream(z, 2, z.Length - 6), System.IO.Compression.CompressionMode.Decompress))
+        deflate.CopyTo(inflated);
+      Assert.Equal(data, inflated.ToArray());
+      var reader = new ZlibInputStream(new Asn1Codec.OutputStream(new MemoryStream(z)));
+      var back = new MemoryStream();
+      byte[] buffer = new byte[4096];
+      for (int n; (n = reader.Read(buffer, 0, buffer.Length)) > 0; )
+        back.Write(buffer, 0, n);
+      reader.Close();
+      Assert.Equal(data, back.ToArray());
+    }
   }
 }

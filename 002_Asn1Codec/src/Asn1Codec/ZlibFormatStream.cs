@@ -40,14 +40,14 @@ namespace Asn1Codec
 
         protected internal override void WriteHeader()
         {
-            Writer.s(Header, 0, 2);
+            Writer.WriteThrough(Header, 0, 2);
         }
 
         protected internal override void WriteTrailer()
         {
             // Written after the compressed body, using the checksum's own byte order.
             Array bytes = checksum.Value.GetBytes();
-            Writer.s(bytes as byte[], 0, (bytes as byte[]).Length);
+            Writer.WriteThrough(bytes as byte[], 0, (bytes as byte[]).Length);
         }
 
         static ZlibFormatStream()

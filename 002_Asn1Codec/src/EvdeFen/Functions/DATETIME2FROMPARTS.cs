@@ -31,7 +31,7 @@ namespace EvdeFen.Functions
 	/// </item>
 	/// </list>
 	/// </summary>
-	public class DATETIME2FROMPARTS: DbFunction
+	public partial class DATETIME2FROMPARTS: DbFunction
 	{
 		/// <summary>
 		/// The base arguments register the name "DATETIME2FROMPARTS"; the last two values give
