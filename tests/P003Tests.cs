@@ -889,5 +889,35 @@ namespace MelmeTro.Tests
       reader.Close();
       Assert.Equal(data, back.ToArray());
     }
+
+    [Fact]
+    public void GzipComponentExtractsEachMemberOfAJoinedGz()
+    {
+      string dir = GzipDir("m");
+      File.WriteAllText(Path.Combine(dir, "one.txt"), string.Concat(Enumerable.Repeat("first member ", 3000)));
+      File.WriteAllText(Path.Combine(dir, "two.txt"), "second member");
+      Sh("gzip", Path.Combine(dir, "one.txt") + " " + Path.Combine(dir, "two.txt"));
+      File.WriteAllBytes(Path.Combine(dir, "both.gz"), File.ReadAllBytes(Path.Combine(dir, "one.txt.gz")).Concat(File.ReadAllBytes(Path.Combine(dir, "two.txt.gz"))).ToArray());
+      var gz = new ArchiveProcessor(null, new object());
+      gz.SetArchivePath(Path.Combine(dir, "both.gz"));
+      gz.GetLength(Path.Combine(dir, "out"));
+      gz.ExtractAll();
+      Assert.Equal(string.Concat(Enumerable.Repeat("first member ", 3000)), File.ReadAllText(Path.Combine(dir, "out", "one.txt")));
+      Assert.Equal("second member", File.ReadAllText(Path.Combine(dir, "out", "two.txt")));
+    }
+
+    [Fact]
+    public void GzipComponentWritesUnixCompressThatGzipReads()
+    {
+      string dir = GzipDir("z");
+      string text = string.Concat(Enumerable.Repeat("unix compress text ", 3000));
+      File.WriteAllText(Path.Combine(dir, "old.txt"), text);
+      var gz = new ArchiveProcessor(null, new object());
+      gz.SetMode(1);
+      gz.ToCharSequence(Path.Combine(dir, "old.txt"));
+      gz.SetArchivePath(Path.Combine(dir, "old.txt.Z"));
+      gz.GetError();
+      Assert.Equal(text, Sh("gzip", "-dc " + Path.Combine(dir, "old.txt.Z")));
+    }
   }
 }
