@@ -847,6 +847,8 @@ namespace MelmeTro.Tests
       var gz = new ArchiveProcessor(null, new object());
       gz.SetArchivePath(Path.Combine(dir, "data.bin.gz"));
       gz.GetLength(Path.Combine(dir, "out"));
+      gz.PrepareSource();
+      Assert.Equal(100000, gz.GetUncompressedSize());    // from the trailer, before inflating
       gz.ExtractAll();
       Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "out", "data.bin")));
     }
