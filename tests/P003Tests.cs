@@ -801,5 +801,125 @@ namespace MelmeTro.Tests
         dnsmasq.WaitForExit();
       }
     }
+
+    private static string Sh(string command, string args)
+    {
+      using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(command, args)
+        { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+      {
+        string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        return output;
+      }
+    }
+
+    private static string GzipDir(string name)
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p003gz-" + name + "-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      return dir;
+    }
+
+    [Fact]
+    public void GzipComponentCompressesAFileThatGzipReadsBack()
+    {
+      string dir = GzipDir("c");
+      string text = string.Concat(Enumerable.Repeat("gzip component line\n", 2000)) + "end";
+      File.WriteAllText(Path.Combine(dir, "notes.txt"), text);
+      var gz = new ArchiveProcessor(null, new object());
+      gz.ToCharSequence(Path.Combine(dir, "notes.txt"));
+      gz.SetArchivePath(Path.Combine(dir, "notes.txt.gz"));
+      gz.GetError();
+      Assert.True(new FileInfo(Path.Combine(dir, "notes.txt.gz")).Length < text.Length / 10);
+      Assert.Equal(text, Sh("gzip", "-dc " + Path.Combine(dir, "notes.txt.gz")));
+      Assert.Contains("notes.txt", Sh("gzip", "-lN " + Path.Combine(dir, "notes.txt.gz")));
+    }
+
+    [Fact]
+    public void GzipComponentExtractsWhatGzipMade()
+    {
+      string dir = GzipDir("x");
+      byte[] data = new byte[100000];
+      new Random(5).NextBytes(data);
+      File.WriteAllBytes(Path.Combine(dir, "data.bin"), data);
+      Sh("gzip", "-9 " + Path.Combine(dir, "data.bin"));
+      Directory.CreateDirectory(Path.Combine(dir, "out"));
+      var gz = new ArchiveProcessor(null, new object());
+      gz.SetArchivePath(Path.Combine(dir, "data.bin.gz"));
+      gz.GetLength(Path.Combine(dir, "out"));
+      gz.PrepareSource();
+      Assert.Equal(100000, gz.GetUncompressedSize());    // from the trailer, before inflating
+      gz.ExtractAll();
+      Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "out", "data.bin")));
+    }
+
+    [Fact]
+    public void GzipComponentRefusesAWrongChecksum()
+    {
+      string dir = GzipDir("e");
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "some text to pack");
+      Sh("gzip", Path.Combine(dir, "a.txt"));
+      byte[] gz = File.ReadAllBytes(Path.Combine(dir, "a.txt.gz"));
+      gz[gz.Length - 8] ^= 0x55;                // the CRC-32 of the trailer
+      File.WriteAllBytes(Path.Combine(dir, "a.txt.gz"), gz);
+      var reader = new ArchiveProcessor(null, new object());
+      reader.SetArchivePath(Path.Combine(dir, "a.txt.gz"));
+      reader.GetLength(dir);
+      var error = Assert.ThrowsAny<OpmlException>(() => reader.ExtractAll());
+      Assert.Equal(127, error.GetCode());
+    }
+
+    [Fact]
+    public void ZlibStreamsRoundTrip()
+    {
+      byte[] data = System.Text.Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("zlib framed text ", 5000)));
+      var packed = new MemoryStream();
+      var zlib = new ZlibFormatStream(new Asn1Codec.OutputStream(packed));
+      zlib.Write(data, 0, data.Length);
+      zlib.Close();
+      byte[] z = packed.ToArray();
+      Assert.Equal(new byte[] { 0x78, 0x9c }, z.Take(2).ToArray());
+      var inflated = new MemoryStream();
+      using (var deflate = new System.IO.Compression.DeflateStream(new MemoryStream(z, 2, z.Length - 6), System.IO.Compression.CompressionMode.Decompress))
+        deflate.CopyTo(inflated);
+      Assert.Equal(data, inflated.ToArray());
+      var reader = new ZlibInputStream(new Asn1Codec.OutputStream(new MemoryStream(z)));
+      var back = new MemoryStream();
+      byte[] buffer = new byte[4096];
+      for (int n; (n = reader.Read(buffer, 0, buffer.Length)) > 0; )
+        back.Write(buffer, 0, n);
+      reader.Close();
+      Assert.Equal(data, back.ToArray());
+    }
+
+    [Fact]
+    public void GzipComponentExtractsEachMemberOfAJoinedGz()
+    {
+      string dir = GzipDir("m");
+      File.WriteAllText(Path.Combine(dir, "one.txt"), string.Concat(Enumerable.Repeat("first member ", 3000)));
+      File.WriteAllText(Path.Combine(dir, "two.txt"), "second member");
+      Sh("gzip", Path.Combine(dir, "one.txt") + " " + Path.Combine(dir, "two.txt"));
+      File.WriteAllBytes(Path.Combine(dir, "both.gz"), File.ReadAllBytes(Path.Combine(dir, "one.txt.gz")).Concat(File.ReadAllBytes(Path.Combine(dir, "two.txt.gz"))).ToArray());
+      var gz = new ArchiveProcessor(null, new object());
+      gz.SetArchivePath(Path.Combine(dir, "both.gz"));
+      gz.GetLength(Path.Combine(dir, "out"));
+      gz.ExtractAll();
+      Assert.Equal(string.Concat(Enumerable.Repeat("first member ", 3000)), File.ReadAllText(Path.Combine(dir, "out", "one.txt")));
+      Assert.Equal("second member", File.ReadAllText(Path.Combine(dir, "out", "two.txt")));
+    }
+
+    [Fact]
+    public void GzipComponentWritesUnixCompressThatGzipReads()
+    {
+      string dir = GzipDir("z");
+      string text = string.Concat(Enumerable.Repeat("unix compress text ", 3000));
+      File.WriteAllText(Path.Combine(dir, "old.txt"), text);
+      var gz = new ArchiveProcessor(null, new object());
+      gz.SetMode(1);
+      gz.ToCharSequence(Path.Combine(dir, "old.txt"));
+      gz.SetArchivePath(Path.Combine(dir, "old.txt.Z"));
+      gz.GetError();
+      Assert.Equal(text, Sh("gzip", "-dc " + Path.Combine(dir, "old.txt.Z")));
+    }
   }
 }
