@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>The small network components of 002 Asn1Codec: the syslog forwarder and the trace sockets.</summary>
+  public class NetComponentsTests : IDisposable
+  {
+    private readonly string trace = Path.Combine(Path.GetTempPath(), "nettrace-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+      if (File.Exists(trace)) File.Delete(trace);
+    }
+
+    [Fact]
+    public void SyslogForwarderSendsMessageToListener()
+    {
+      using (var collector = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+      using (var forwarder = new Asn1Codec.SyslogForwarder())
+      {
+        forwarder.SetAddress("127.0.0.1");
+        // The forwarder's "Ttl" is the remote port.
+        forwarder.SetTtl(((IPEndPoint)collector.Client.LocalEndPoint).Port);
+        forwarder.Send(1, 5, "link up");
+        collector.Client.ReceiveTimeout = 5000;
+        var from = new IPEndPoint(IPAddress.Any, 0);
+        string line = Encoding.UTF8.GetString(collector.Receive(ref from));
+        Assert.Matches(@"^<13>[A-Z][a-z]{2} ( \d|\d\d) \d\d:\d\d:\d\d \S+ link up$", line);
+      }
+    }
+
+    [Fact]
+    public void RecordingSocketWritesWhatPassesThroughEchoConnection()
+    {
+      var server = new TcpListener(IPAddress.Loopback, 0);
+      server.Start();
+      var echo = new Thread(() =>
+      {
+        using (var client = server.AcceptTcpClient())
+        {
+          var stream = client.GetStream();
+          var buffer = new byte[64];
+          int n = stream.Read(buffer, 0, buffer.Length);
+          stream.Write(buffer, 0, n);
+        }
+      });
+      echo.Start();
+      using (var session = new Asn1Codec.TraceSession(trace + ";record"))
+      {
+        var socket = session.WrapSocket(new Asn1Codec.SocketBase(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
+        socket.Connect(server.LocalEndpoint);
+        byte[] hello = Encoding.ASCII.GetBytes("hello\r\n");
+        Assert.Equal(7, socket.Send(hello, 0, hello.Length, SocketFlags.None));
+        var received = new byte[64];
+        int count = socket.EndReceive(socket.BeginReceive(received, 0, received.Length, SocketFlags.None, null, null));
+        Assert.Equal("hello\r\n", Encoding.ASCII.GetString(received, 0, count));
+        socket.Close();
+      }
+      echo.Join();
+      server.Stop();
+      string log = File.ReadAllText(trace);
+      Assert.Contains("|Method=Connect|Exception=null", log);
+      Assert.Matches(@"\|Method=Send\|Exception=null\|Return=7\|DataChunkSize=7\r?\nhello\r\n", log);
+      Assert.Matches(@"\|Method=EndReceive\|Exception=null\|Return=7\|DataChunkSize=7\r?\nhello\r\n", log);
+      Assert.Contains("|Method=Close|Exception=null", log);
+    }
+
+    [Fact]
+    public void RecordingSocketLogsRefusedConnectAndRethrows()
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      var closed = (IPEndPoint)probe.LocalEndpoint;
+      probe.Stop();
+      using (var session = new Asn1Codec.TraceSession(trace + ";record"))
+      {
+        var socket = session.WrapSocket(new Asn1Codec.SocketBase(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
+        Assert.Throws<SocketException>(() => socket.Connect(closed));
+      }
+      Assert.Contains("|Method=Connect|Exception=System.Net.Sockets.SocketException:10061", File.ReadAllText(trace));
+    }
+  }
+}
