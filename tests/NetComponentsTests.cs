@@ -85,5 +85,25 @@ namespace MelmeTro.Tests
       }
       Assert.Contains("|Method=Connect|Exception=System.Net.Sockets.SocketException:10061", File.ReadAllText(trace));
     }
+      private sealed class HopLog : Asn1Codec.TraceListener, Asn1Codec.PacketSink
+    {
+      public readonly System.Collections.Generic.List<string> Lines = new System.Collections.Generic.List<string>();
+      public void WriteMessage(int code, string data) { Lines.Add("error " + code + " " + data); }
+      public void WriteEvent(int code, string data, int level) { Lines.Add("hop " + code + " " + data); }
+      public void WriteEntry(int level, int code, string data) { Lines.Add("name " + level + " " + data); }
+      public void OnPacket(int code, int type, byte[] data, int length, string description) { Lines.Add("packet " + code + " " + description + " " + Encoding.ASCII.GetString(data)); }
+      public void OnError(int code, string description) { Lines.Add("error " + code + " " + description); }
+      public void OnComplete() { }
+    }
+
+    [Fact]
+    public void TracerouteToLoopbackEndsAtFirstHop()
+    {
+      var log = new HopLog();
+      var trace = new Asn1Codec.TracerouteSession(log, new object());
+      trace.RunTrace("127.0.0.1");
+      Assert.Equal(new[] { "hop 1 127.0.0.1" }, log.Lines);
+      Assert.Equal(1, trace.AcquireMasterThread().Count);
+    }
   }
 }

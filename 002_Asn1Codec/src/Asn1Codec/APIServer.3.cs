@@ -494,7 +494,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class RdnSequenceCoder : Asn1SetCodec {
+    internal sealed partial class RdnSequenceCoder : Asn1SetCodec {
         
         public RdnSequenceCoder() {
             this.expectedTag = 48;

@@ -999,7 +999,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class VersionNumber : OptionalElement
+	internal sealed partial class VersionNumber : OptionalElement
 	{
 		public VersionNumber()
 		{

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Opens stream or path sources, returning a sink when the flag is set and a seekable reader
     /// otherwise.
     /// </summary>
-    public class DataSourceFactory
+    public partial class DataSourceFactory
     {
         public static StreamBase CreateSource(object b, bool c)
         {

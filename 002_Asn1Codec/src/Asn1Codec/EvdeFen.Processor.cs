@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal class TransformPipe : XmlAlgorithmMapper, IWriteListener
+	internal partial class TransformPipe : XmlAlgorithmMapper, IWriteListener
 	{
 		internal long ProcessedLength;
 		protected internal EntryList Processors = new EntryList();

@@ -522,7 +522,7 @@ namespace Asn1Codec {
 		{
 			if (base.stateObject != null && PendingError == null)
 			{
-				base.stateObject.a(Type, Code, Data, CheckSumValid ? 1 : 0, Source);
+				base.stateObject.OnPacket(Type, Code, Data, CheckSumValid ? 1 : 0, Source);
 			}
 		}
 
@@ -534,7 +534,7 @@ namespace Asn1Codec {
 		public override void OnErrorReported(int ErrorCode, string Message)
 		{
 			if (base.stateObject != null)
-			base.stateObject.A(ErrorCode, Message);
+			base.stateObject.OnError(ErrorCode, Message);
 		}
 
 		private void SendEchoWorker(object stateInfo)

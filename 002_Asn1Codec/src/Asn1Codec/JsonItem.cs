@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// Concrete tree node that writes itself as JSON from its node type alone, without the "Row"
     /// rules JsonElement uses.
     /// </summary>
-    public class JsonItem : JsonNodeBase<JsonItem>
+    public partial class JsonItem : JsonNodeBase<JsonItem>
     {
         public JsonItem() : this(NodeNone, null, null, ValueNone)
         {

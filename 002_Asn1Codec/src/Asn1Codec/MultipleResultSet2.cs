@@ -12,7 +12,7 @@ namespace Asn1Codec
 	/// Chains several result sets into one cursor. state.y holds the sets, state.J is the index of
 	/// the current set, and state.f is the position, which stays -1 until a move succeeds.
 	/// </summary>
-	public class MultipleResultSet2 : IResultSet
+	public partial class MultipleResultSet2 : IResultSet
 	{
 		private Pipeline.i state;
 

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Shared fields for protocol objects, which are cloned by value.
 	/// </summary>
-	internal abstract class ProtocolBase : ProtocolConstants, ICloneable
+	internal abstract partial class ProtocolBase : ProtocolConstants, ICloneable
 	{
 		internal PathNode3 ReadChannel;
 

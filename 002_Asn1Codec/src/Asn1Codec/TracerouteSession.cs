@@ -21,6 +21,7 @@ namespace Asn1Codec {
         private IAsyncResult[] resolveResults;
         private EntryList hops;
         private TraceListener listener = null;
+        private SymmetricEncryptor.TraceState isp;
 
         internal TracerouteSession(object owner, object config) : base (null, config) {
             isp = new SymmetricEncryptor.TraceState();
@@ -372,15 +373,15 @@ namespace Asn1Codec {
         }
         public override void OnErrorReported(int code, string message) {
             if (listener != null)
-                listener.a(code, message);
+                listener.WriteMessage(code, message);
         }
         public void NotifyHop(int hop, string address, int latency) {
             if (listener != null && PendingError == null)
-                listener.o(hop, address, latency);
+                listener.WriteEvent(hop, address, latency);
         }
         public void NotifyComplete(int hop, int code, string target) {
             if (listener != null && PendingError == null)
-                listener.S(hop, code, target);
+                listener.WriteEntry(hop, code, target);
         }
         internal static object CreateInstance<T0>(T0 type, object[] args, char first, char second) where T0 : System.Type {
             return Activator.CreateInstance(type, args);

@@ -401,7 +401,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// EXISTS (sub-query).
 	/// </summary>
-	public class SqlConditionExists : SqlConditionNode
+	public partial class SqlConditionExists : SqlConditionNode
 	{
 		private readonly SqlQueryStatement _query;
 

@@ -7,7 +7,7 @@ using Asn1Codec;
 
 namespace MelmeTro.BeldeVio {
 
-    public class ListFormatters : MIRORELOperation {
+    public partial class ListFormatters : MIRORELOperation {
 
       public string mode;
 

@@ -9,7 +9,7 @@ namespace MelmeTro.help.odata {
     /// Help topic page with no parameters. It writes a fixed introduction and links to the other
     /// help sections.
     /// </summary>
-    internal sealed class default_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class default_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         
         /// <summary>
         /// The three nulls and "*" are the same base arguments every help page here passes.
