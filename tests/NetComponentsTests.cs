@@ -91,7 +91,7 @@ namespace MelmeTro.Tests
       public void WriteMessage(int code, string data) { Lines.Add("error " + code + " " + data); }
       public void WriteEvent(int code, string data, int level) { Lines.Add("hop " + code + " " + data); }
       public void WriteEntry(int level, int code, string data) { Lines.Add("name " + level + " " + data); }
-      public void OnPacket(int code, int type, byte[] data, int length, string description) { Lines.Add("packet " + code + " " + description + " " + Encoding.ASCII.GetString(data)); }
+      public void OnPacket(int code, int type, byte[] data, int length, string description) { Lines.Add("packet " + code + " " + length + " " + description + " " + Encoding.ASCII.GetString(data)); }
       public void OnError(int code, string description) { Lines.Add("error " + code + " " + description); }
       public void OnComplete() { }
     }
@@ -104,6 +104,37 @@ namespace MelmeTro.Tests
       trace.RunTrace("127.0.0.1");
       Assert.Equal(new[] { "hop 1 127.0.0.1" }, log.Lines);
       Assert.Equal(1, trace.AcquireMasterThread().Count);
+    }
+      [Fact]
+    public void IcmpEchoOverRawSocketGetsReplyFromLoopback()
+    {
+      var log = new HopLog();
+      var icmp = new Asn1Codec.IcmpSocket(log, new object());
+      icmp.SetQosFlags(8);
+      icmp.SetRemoteHost("127.0.0.1");
+      icmp.SetMasterThreadEnabled(true);
+      try
+      {
+        icmp.SendData(Encoding.ASCII.GetBytes("\0\u0001\0\u0001ping"), 0, 8);
+        for (int i = 0; i < 50 && !log.Lines.Exists(l => l.StartsWith("packet 0 ")); i++) Thread.Sleep(100);
+      }
+      finally { icmp.SetMasterThreadEnabled(false); }
+      Assert.Contains("packet 0 1 127.0.0.1 \0\u0001\0\u0001ping", log.Lines);
+    }
+      [Fact]
+    public void IcmpMessageLongerThanMaxMessageSizeIsRefused()
+    {
+      var icmp = new Asn1Codec.IcmpSocket(null, new object());
+      icmp.SetQosFlags(8);
+      icmp.SetRemoteHost("127.0.0.1");
+      icmp.SetMaxMessageSize(16);
+      icmp.SetMasterThreadEnabled(true);
+      try
+      {
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => icmp.SendData(new byte[64], 0, 64));
+        Assert.Equal(118, error.GetCode());
+      }
+      finally { icmp.SetMasterThreadEnabled(false); }
     }
   }
 }
