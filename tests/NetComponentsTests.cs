@@ -35,8 +35,8 @@ namespace MelmeTro.Tests
       }
     }
 
-    [Fact]
-    public void RecordingSocketWritesWhatPassesThroughEchoConnection()
+    /// <summary>Sends "hello" over the socket the session wraps to a loopback echo server; returns the answer.</summary>
+    private string RecordEcho(string mode)
     {
       var server = new TcpListener(IPAddress.Loopback, 0);
       server.Start();
@@ -44,31 +44,51 @@ namespace MelmeTro.Tests
       {
         using (var client = server.AcceptTcpClient())
         {
-          var stream = client.GetStream();
           var buffer = new byte[64];
-          int n = stream.Read(buffer, 0, buffer.Length);
-          stream.Write(buffer, 0, n);
+          int n = client.GetStream().Read(buffer, 0, buffer.Length);
+          client.GetStream().Write(buffer, 0, n);
         }
       });
       echo.Start();
-      using (var session = new Asn1Codec.TraceSession(trace + ";record"))
+      try
+      {
+        return Converse(new Asn1Codec.TraceSession(trace + ";" + mode), server.LocalEndpoint);
+      }
+      finally { echo.Join(); server.Stop(); }
+    }
+
+    private static string Converse(Asn1Codec.TraceSession session, EndPoint to)
+    {
+      using (session)
       {
         var socket = session.WrapSocket(new Asn1Codec.SocketBase(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
-        socket.Connect(server.LocalEndpoint);
+        socket.Connect(to);
         byte[] hello = Encoding.ASCII.GetBytes("hello\r\n");
         Assert.Equal(7, socket.Send(hello, 0, hello.Length, SocketFlags.None));
         var received = new byte[64];
-        int count = socket.EndReceive(socket.BeginReceive(received, 0, received.Length, SocketFlags.None, null, null));
-        Assert.Equal("hello\r\n", Encoding.ASCII.GetString(received, 0, count));
+        int count = socket.EndReceive(socket.BeginReceive(received, 0, received.Length, SocketFlags.None, done => { }, null));
         socket.Close();
+        return Encoding.ASCII.GetString(received, 0, count);
       }
-      echo.Join();
-      server.Stop();
+    }
+
+    [Fact]
+    public void RecordingSocketWritesWhatPassesThroughEchoConnection()
+    {
+      Assert.Equal("hello\r\n", RecordEcho("record"));
       string log = File.ReadAllText(trace);
       Assert.Contains("|Method=Connect|Exception=null", log);
       Assert.Matches(@"\|Method=Send\|Exception=null\|Return=7\|DataChunkSize=7\r?\nhello\r\n", log);
       Assert.Matches(@"\|Method=EndReceive\|Exception=null\|Return=7\|DataChunkSize=7\r?\nhello\r\n", log);
       Assert.Contains("|Method=Close|Exception=null", log);
+    }
+
+    [Fact]
+    public void ReplaySocketPlaysBackRecordedAnswerWithoutServer()
+    {
+      RecordEcho("record");
+      // Nothing listens on port 9 of this host: the answer comes from the trace.
+      Assert.Equal("hello\r\n", Converse(new Asn1Codec.TraceSession(trace + ";replay"), new IPEndPoint(IPAddress.Loopback, 9)));
     }
 
     [Fact]

@@ -238,7 +238,7 @@ namespace Asn1Codec {
 		/// Completes at once when recorded reply bytes are available. Otherwise the request is
 		/// queued until a later Send or the timer completes it.
 		/// </summary>
-		public override IAsyncResult BeginSend(byte[] buffer, int offset, int size, SocketFlags flags, AsyncCallback callback, object asyncState) {
+		public override IAsyncResult BeginReceive(byte[] buffer, int offset, int size, SocketFlags flags, AsyncCallback callback, object asyncState) {
 			AsyncSendState result = new AsyncSendState(callback, asyncState, buffer, offset, size);
 			if (this.FillReceive(result)) {
 				this.CompleteReceives();
@@ -252,7 +252,7 @@ namespace Asn1Codec {
 			return result;
 		}
 
-		public override int EndSend(IAsyncResult asyncResult) {
+		public override int EndReceive(IAsyncResult asyncResult) {
 			AsyncSendState request = (AsyncSendState)asyncResult;
 			int result = request.Position - request.Start;
 			return result;

@@ -30,6 +30,8 @@ namespace Asn1Codec
 			// Record lines go through this writer, while WriteData writes bytes straight to the
 			// stream, so the writer must not hold back buffered text when the bytes are written.
 			writer = new StreamWriter(target);
+			// Lines end in "\r\n" on every platform: the reader skips two bytes after each data chunk.
+			writer.NewLine = "\r\n";
 			ConnectionSettings4.ConfigureWriter<StreamWriter>(writer, true, 825, 818);
 		}
 
