@@ -92,6 +92,42 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ReplayThroughTraceServerSendsTraceAndConnectsWhereServerSays()
+    {
+      File.WriteAllText(trace, "recorded");
+      string request = null;
+      var control = new TcpListener(IPAddress.Loopback, 55555);
+      var replay = new TcpListener(IPAddress.Loopback, 0);
+      control.Start();
+      replay.Start();
+      var server = new Thread(() =>
+      {
+        using (var client = control.AcceptTcpClient())
+        {
+          var buffer = new byte[4096];
+          int n = 0;
+          while (!Encoding.ASCII.GetString(buffer, 0, n).EndsWith("\r\n\r\nrecorded")) n += client.GetStream().Read(buffer, n, buffer.Length - n);
+          request = Encoding.ASCII.GetString(buffer, 0, n);
+          byte[] answer = Encoding.ASCII.GetBytes("ipaddress: 127.0.0.1\r\nipport: " + ((IPEndPoint)replay.LocalEndpoint).Port + "\r\nresult: ok\r\n");
+          client.GetStream().Write(answer, 0, answer.Length);
+          using (var played = replay.AcceptTcpClient())
+          {
+            n = played.GetStream().Read(buffer, 0, buffer.Length);
+            played.GetStream().Write(buffer, 0, n);
+          }
+        }
+      });
+      server.Start();
+      try
+      {
+        var to = new IPEndPoint(IPAddress.Loopback, 9);
+        Assert.Equal("hello\r\n", Converse(new Asn1Codec.TraceSession(trace + ";replay;serveraddress:127.0.0.1"), to));
+      }
+      finally { server.Join(); control.Stop(); replay.Stop(); }
+      Assert.Equal("SocketTraceParams: SocketTraceParams=" + trace + ";replay;\r\nContent-Length: 8\r\n\r\nrecorded", request);
+    }
+
+    [Fact]
     public void RecordingSocketLogsRefusedConnectAndRethrows()
     {
       var probe = new TcpListener(IPAddress.Loopback, 0);
