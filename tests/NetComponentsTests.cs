@@ -1,0 +1,196 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>The small network components of 002 Asn1Codec: the syslog forwarder and the trace sockets.</summary>
+  public class NetComponentsTests : IDisposable
+  {
+    private readonly string trace = Path.Combine(Path.GetTempPath(), "nettrace-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+      if (File.Exists(trace)) File.Delete(trace);
+    }
+
+    [Fact]
+    public void SyslogForwarderSendsMessageToListener()
+    {
+      using (var collector = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+      using (var forwarder = new Asn1Codec.SyslogForwarder())
+      {
+        forwarder.SetAddress("127.0.0.1");
+        // The forwarder's "Ttl" is the remote port.
+        forwarder.SetTtl(((IPEndPoint)collector.Client.LocalEndPoint).Port);
+        forwarder.Send(1, 5, "link up");
+        collector.Client.ReceiveTimeout = 5000;
+        var from = new IPEndPoint(IPAddress.Any, 0);
+        string line = Encoding.UTF8.GetString(collector.Receive(ref from));
+        Assert.Matches(@"^<13>[A-Z][a-z]{2} ( \d|\d\d) \d\d:\d\d:\d\d \S+ link up$", line);
+      }
+    }
+
+    /// <summary>Sends "hello" over the socket the session wraps to a loopback echo server; returns the answer.</summary>
+    private string RecordEcho(string mode)
+    {
+      var server = new TcpListener(IPAddress.Loopback, 0);
+      server.Start();
+      var echo = new Thread(() =>
+      {
+        using (var client = server.AcceptTcpClient())
+        {
+          var buffer = new byte[64];
+          int n = client.GetStream().Read(buffer, 0, buffer.Length);
+          client.GetStream().Write(buffer, 0, n);
+        }
+      });
+      echo.Start();
+      try
+      {
+        return Converse(new Asn1Codec.TraceSession(trace + ";" + mode), server.LocalEndpoint);
+      }
+      finally { echo.Join(); server.Stop(); }
+    }
+
+    private static string Converse(Asn1Codec.TraceSession session, EndPoint to)
+    {
+      using (session)
+      {
+        var socket = session.WrapSocket(new Asn1Codec.SocketBase(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
+        socket.Connect(to);
+        byte[] hello = Encoding.ASCII.GetBytes("hello\r\n");
+        Assert.Equal(7, socket.Send(hello, 0, hello.Length, SocketFlags.None));
+        var received = new byte[64];
+        int count = socket.EndReceive(socket.BeginReceive(received, 0, received.Length, SocketFlags.None, done => { }, null));
+        socket.Close();
+        return Encoding.ASCII.GetString(received, 0, count);
+      }
+    }
+
+    [Fact]
+    public void RecordingSocketWritesWhatPassesThroughEchoConnection()
+    {
+      Assert.Equal("hello\r\n", RecordEcho("record"));
+      string log = File.ReadAllText(trace);
+      Assert.Contains("|Method=Connect|Exception=null", log);
+      Assert.Matches(@"\|Method=Send\|Exception=null\|Return=7\|DataChunkSize=7\r?\nhello\r\n", log);
+      Assert.Matches(@"\|Method=EndReceive\|Exception=null\|Return=7\|DataChunkSize=7\r?\nhello\r\n", log);
+      Assert.Contains("|Method=Close|Exception=null", log);
+    }
+
+    [Fact]
+    public void ReplaySocketPlaysBackRecordedAnswerWithoutServer()
+    {
+      RecordEcho("record");
+      // Nothing listens on port 9 of this host: the answer comes from the trace.
+      Assert.Equal("hello\r\n", Converse(new Asn1Codec.TraceSession(trace + ";replay"), new IPEndPoint(IPAddress.Loopback, 9)));
+    }
+
+    [Fact]
+    public void ReplayThroughTraceServerSendsTraceAndConnectsWhereServerSays()
+    {
+      File.WriteAllText(trace, "recorded");
+      string request = null;
+      var control = new TcpListener(IPAddress.Loopback, 55555);
+      var replay = new TcpListener(IPAddress.Loopback, 0);
+      control.Start();
+      replay.Start();
+      var server = new Thread(() =>
+      {
+        using (var client = control.AcceptTcpClient())
+        {
+          var buffer = new byte[4096];
+          int n = 0;
+          while (!Encoding.ASCII.GetString(buffer, 0, n).EndsWith("\r\n\r\nrecorded")) n += client.GetStream().Read(buffer, n, buffer.Length - n);
+          request = Encoding.ASCII.GetString(buffer, 0, n);
+          byte[] answer = Encoding.ASCII.GetBytes("ipaddress: 127.0.0.1\r\nipport: " + ((IPEndPoint)replay.LocalEndpoint).Port + "\r\nresult: ok\r\n");
+          client.GetStream().Write(answer, 0, answer.Length);
+          using (var played = replay.AcceptTcpClient())
+          {
+            n = played.GetStream().Read(buffer, 0, buffer.Length);
+            played.GetStream().Write(buffer, 0, n);
+          }
+        }
+      });
+      server.Start();
+      try
+      {
+        var to = new IPEndPoint(IPAddress.Loopback, 9);
+        Assert.Equal("hello\r\n", Converse(new Asn1Codec.TraceSession(trace + ";replay;serveraddress:127.0.0.1"), to));
+      }
+      finally { server.Join(); control.Stop(); replay.Stop(); }
+      Assert.Equal("SocketTraceParams: SocketTraceParams=" + trace + ";replay;\r\nContent-Length: 8\r\n\r\nrecorded", request);
+    }
+
+    [Fact]
+    public void RecordingSocketLogsRefusedConnectAndRethrows()
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      var closed = (IPEndPoint)probe.LocalEndpoint;
+      probe.Stop();
+      using (var session = new Asn1Codec.TraceSession(trace + ";record"))
+      {
+        var socket = session.WrapSocket(new Asn1Codec.SocketBase(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
+        Assert.Throws<SocketException>(() => socket.Connect(closed));
+      }
+      Assert.Contains("|Method=Connect|Exception=System.Net.Sockets.SocketException:10061", File.ReadAllText(trace));
+    }
+      private sealed class HopLog : Asn1Codec.TraceListener, Asn1Codec.PacketSink
+    {
+      public readonly System.Collections.Generic.List<string> Lines = new System.Collections.Generic.List<string>();
+      public void WriteMessage(int code, string data) { Lines.Add("error " + code + " " + data); }
+      public void WriteEvent(int code, string data, int level) { Lines.Add("hop " + code + " " + data); }
+      public void WriteEntry(int level, int code, string data) { Lines.Add("name " + level + " " + data); }
+      public void OnPacket(int code, int type, byte[] data, int length, string description) { Lines.Add("packet " + code + " " + length + " " + description + " " + Encoding.ASCII.GetString(data)); }
+      public void OnError(int code, string description) { Lines.Add("error " + code + " " + description); }
+      public void OnComplete() { }
+    }
+
+    [Fact]
+    public void TracerouteToLoopbackEndsAtFirstHop()
+    {
+      var log = new HopLog();
+      var trace = new Asn1Codec.TracerouteSession(log, new object());
+      trace.RunTrace("127.0.0.1");
+      Assert.Equal(new[] { "hop 1 127.0.0.1" }, log.Lines);
+      Assert.Equal(1, trace.AcquireMasterThread().Count);
+    }
+      [Fact]
+    public void IcmpEchoOverRawSocketGetsReplyFromLoopback()
+    {
+      var log = new HopLog();
+      var icmp = new Asn1Codec.IcmpSocket(log, new object());
+      icmp.SetQosFlags(8);
+      icmp.SetRemoteHost("127.0.0.1");
+      icmp.SetMasterThreadEnabled(true);
+      try
+      {
+        icmp.SendData(Encoding.ASCII.GetBytes("\0\u0001\0\u0001ping"), 0, 8);
+        for (int i = 0; i < 50 && !log.Lines.Exists(l => l.StartsWith("packet 0 ")); i++) Thread.Sleep(100);
+      }
+      finally { icmp.SetMasterThreadEnabled(false); }
+      Assert.Contains("packet 0 1 127.0.0.1 \0\u0001\0\u0001ping", log.Lines);
+    }
+      [Fact]
+    public void IcmpMessageLongerThanMaxMessageSizeIsRefused()
+    {
+      var icmp = new Asn1Codec.IcmpSocket(null, new object());
+      icmp.SetQosFlags(8);
+      icmp.SetRemoteHost("127.0.0.1");
+      icmp.SetMaxMessageSize(16);
+      icmp.SetMasterThreadEnabled(true);
+      try
+      {
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => icmp.SendData(new byte[64], 0, 64));
+        Assert.Equal(118, error.GetCode());
+      }
+      finally { icmp.SetMasterThreadEnabled(false); }
+    }
+  }
+}
