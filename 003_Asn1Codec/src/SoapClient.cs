@@ -65,19 +65,19 @@ namespace Asn1Codec {
             this.parser = null;
             this.context.S = null;
             this.parseResponse = true;
-            if (owner is IChunkWriter2) {
-                this.context.S = (IChunkWriter2)owner;
+            if (owner is IIndexedSink) {
+                this.context.S = (IIndexedSink)owner;
             }
-            this.ie(0L);
+            this.iT(0L);
             this.parser = new XmlParser(null, config);
             try {
-                this.parser.SetUnbalancedAllowed(true);
+                this.parser.SetDocumentFlag(false);
                 this.parser.SetBuildDom(true);
                 this.SetParameterCount(0);
             }
             catch (OpmlException) {
             }
-            this.O(false);
+            this.h(false);
         }
 
         public override void ReleaseResources(bool disposing) {
@@ -89,53 +89,53 @@ namespace Asn1Codec {
         }
 
         public string GetPayload() {
-            return PemEncodingHelper.TrimNulTerminator(xW());
+            return PemEncodingHelper.DecodeTrimmedNull(fi());
         }
 
         protected internal override string ApplyConfigProperty(IConfigReader setting) {
-            if (setting.X("IgnoreBadAttributePrefixes") || setting.X("IgnoreBadElementPrefixes") || setting.X("CacheContent") || setting.X("PreserveWhitespace"))
+            if (setting.IsNamed("IgnoreBadAttributePrefixes") || setting.IsNamed("IgnoreBadElementPrefixes") || setting.IsNamed("CacheContent") || setting.IsNamed("PreserveWhitespace"))
             {
                 return parser.ApplySetting(setting);
             }
-            else if (setting.X("MethodNamespacePrefix"))
+            else if (setting.IsNamed("MethodNamespacePrefix"))
             {
-                if (setting.t())
+                if (setting.IsGet())
                 {
                     return methodNamespacePrefix;
                 }
-                this.methodNamespacePrefix = setting.b();
+                this.methodNamespacePrefix = setting.GetValue();
             }
-            else if (setting.X("EncodingStyleNamespacePrefix"))
+            else if (setting.IsNamed("EncodingStyleNamespacePrefix"))
             {
-                if (setting.t())
+                if (setting.IsGet())
                 {
                     return context.L;
                 }
-                this.context.L = setting.b();
+                this.context.L = setting.GetValue();
             }
-            else if (setting.X("XSubTree") && setting.t())
+            else if (setting.IsNamed("XSubTree") && setting.IsGet())
             {
                 return GetNodeText();
             }
-            else if (setting.X("RequestPacket") && setting.t())
+            else if (setting.IsNamed("RequestPacket") && setting.IsGet())
             {
                 return GetPayload();
             }
-            else if (setting.X("MethodAttributes"))
+            else if (setting.IsNamed("MethodAttributes"))
             {
-                if (setting.t())
+                if (setting.IsGet())
                 {
                     return methodAttributes;
                 }
-                this.methodAttributes = setting.b();
+                this.methodAttributes = setting.GetValue();
             }
-            else if (setting.X("ParseResponse"))
+            else if (setting.IsNamed("ParseResponse"))
             {
-                if (setting.t())
+                if (setting.IsGet())
                 {
                     return "" + parseResponse;
                 }
-                this.parseResponse = setting.u();
+                this.parseResponse = setting.GetBool();
             }
             else
             {
@@ -174,9 +174,9 @@ namespace Asn1Codec {
         public string GetParameterValue(string name) {
             for (int index = 0; index < parameters.GetCount(); index++) {
                 TextPayload parameter = (TextPayload)this.parameters.GetItem(index);
-                if (parameter.GetText() == name)
+                if (parameter.GetDivFlag() == name)
                 {
-                    return parameter.CloneText();
+                    return parameter.GetEncodedText();
                 }
             }
             throw new OpmlException(ParameterNotFoundError, "The requested parameter was not found.");
@@ -249,7 +249,7 @@ namespace Asn1Codec {
         }
 
         public NameValueAttribute GetAttributeAt(int index) {
-            return parser.GetNamespaceAt(index);
+            return parser.GetNamespaceNode(index);
         }
 
         public string GetNodeText() {
@@ -257,12 +257,11 @@ namespace Asn1Codec {
         }
 
         public string GetNodeValue() {
-            return parser.GetNodeValue();
+            return parser.GetNodeInfo();
         }
 
-        public EntryList GetChildNodes() {
-            object namespaces = this.parser.GetNamespaceList();
-            return namespaces as EntryList;
+        public ObjectStack2 GetChildNodes() {
+            return this.parser.GetNamespaceList();
         }
 
         public int GetNodeCount() {
@@ -290,7 +289,7 @@ namespace Asn1Codec {
         }
 
         public string SelectNodeText(string path) {
-            return parser.GetAttributeOrEmpty(path);
+            return parser.GetXPathText(path);
         }
 
         public void RemoveParameter(int index) {
@@ -298,11 +297,11 @@ namespace Asn1Codec {
         }
 
         public bool HasNode(string path) {
-            return parser.HasElement(path);
+            return parser.HasXPathMatch(path);
         }
 
         public bool NodeExists(string path) {
-            return parser.HasXPathTarget(path);
+            return parser.SelectNode(path);
         }
 
         public string GetFirstParameterValue() {
@@ -311,7 +310,7 @@ namespace Asn1Codec {
                 return "";
             }
             TextPayload first = (TextPayload)parameters.GetItem(0);
-            return first != null ? first.CloneText() : "";
+            return first != null ? first.GetEncodedText() : "";
         }
 
         public string GetEncodingStyle() {
@@ -331,12 +330,12 @@ namespace Asn1Codec {
         }
 
         public string GetRawResponse() {
-            object response = this.yH();
-            return PemEncodingHelper.TrimNulTerminator((response as byte[]).Length != 0 ? (byte[])response : xW());
+            object response = this.Qo();
+            return PemEncodingHelper.DecodeTrimmedNull((response as byte[]).Length != 0 ? (byte[])response : fi());
         }
 
         public void SetRequestData(string data) {
-            WK(data != null ? PemEncodingHelper.EncodeUtf8Bytes(data) : SessionBase.v);
+            hd(data != null ? PemEncodingHelper.EncodeWithCharset(data, "UTF-8") : SessionBase.EmptyBytes);
         }
 
         public int GetParamStyle() {
@@ -348,35 +347,35 @@ namespace Asn1Codec {
         }
 
         public int GetNodeDepth() {
-            return parser.GetOptions();
+            return parser.GetFlags();
         }
 
         public void SetPosition(int value) {
-            parser.SetOptions(value);
+            parser.SetFlags(value);
         }
 
-        public EntryList GetChildList() {
-            return (EntryList)parser.GetNodeList();
+        public ObjectStack2 GetChildList() {
+            return parser.GetCurrentNodes();
         }
 
-        public EntryList GetAttributes() {
-            return (EntryList)parser.GetChildNodes();
+        public ObjectStack2 GetAttributes() {
+            return parser.GetChildNodes();
         }
 
         public int GetNodeType() {
-            return parser.GetNodeIndex();
+            return parser.GetNodeDepth();
         }
 
         public string GetNodeName() {
-            return parser.GetNodePrefix();
+            return parser.GetNodeValueText();
         }
 
-        public XPathNode FindNode(string path) {
-            return parser.SelectNode(path) as XPathNode;
+        public PathNode2 FindNode(string path) {
+            return parser.FindNode(path);
         }
 
         public string GetNodeTextValue() {
-            return parser.GetNodeUri();
+            return parser.GetNodeData();
         }
 
         public string GetNodeData() {
@@ -388,11 +387,11 @@ namespace Asn1Codec {
         }
 
         public string GetPathValue() {
-            return parser.GetCurrentXPath();
+            return parser.GetXPathValue();
         }
 
         public void SelectPath(string path) {
-            parser.ValidateXPath(path);
+            parser.CheckXPath(path);
         }
 
         public string GetCurrentText() {
@@ -403,10 +402,10 @@ namespace Asn1Codec {
             string content = "";
             switch (paramStyle) {
                 case 0:
-                    content = EscapeXml(parser.GetNodeAttributes(), false);
+                    content = EscapeXml(parser.GetNodeContent(), false);
                     break;
                 case 1:
-                    content = parser.GetNodeAttributes();
+                    content = parser.GetNodeContent();
                     break;
                 case 2:
                     content = BuildInnerXml();
@@ -416,29 +415,29 @@ namespace Asn1Codec {
         }
 
         public string GetPathText(string path) {
-            return parser.GetAttributeValueByName(path);
+            return parser.GetAttributeText(path);
         }
 
         public int GetNodeIndex() {
-            return parser.GetAttributeCount();
+            return parser.GetCurrentNodes().GetCount();
         }
 
         public string GetNodeNameAt(int index) {
-            return parser.GetAttributeNameAt(index);
+            return parser.GetNodeName(index);
         }
 
         public string GetNodeValueAt(int index) {
-            return parser.GetAttributeValueAt(index);
+            return parser.GetNodeValue(index);
         }
 
         // 
         // Returns the XML markup for the element in its current location.
         // 
         public string BuildInnerXml() {
-            if (parser.GetNodeAttributes().Length > 0) {
-                return "<" + parser.GetNodePrefix() + ">" + parser.GetNodeAttributes() + "</" + parser.GetNodePrefix() + ">";
+            if (parser.GetNodeContent().Length > 0) {
+                return "<" + parser.GetNodeValueText() + ">" + parser.GetNodeContent() + "</" + parser.GetNodeValueText() + ">";
             }
-            return "<" + parser.GetNodePrefix() + "/>";
+            return "<" + parser.GetNodeValueText() + "/>";
         }
 
         public string GetEnvelopeNamespace() {
@@ -491,14 +490,14 @@ namespace Asn1Codec {
 
         private void ExecuteOperation(int operation) {
             if (operation == OperationReset) {
-                DJ();
+                RaiseInterrupted();
             }
             else {
-                lock (aqf) {
+                lock (SyncRoot) {
                     if (this.context.Q != OperationReset) {
                         throw new OpmlException(BusyErrorCode, "Busy performing current operation.");
                     }
-                    xo();
+                    ((SessionBase)this).ThrowPendingErrors();
                     this.context.Q = operation;
                 }
                 try {
@@ -507,11 +506,11 @@ namespace Asn1Codec {
                             case OperationExecute:
                                 WriteRequest();
                                 try {
-                                    WL(2);
+                                    hU(2);
                                 }
                                 catch (OpmlException ex) {
-                                    if (ex.GetCode() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.xA(), "xml", 180, '\u009F') >= 0) {
-                                        WK(yH());
+                                    if (ex.GetCode() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.fa(), "xml", 180, '\u009F') >= 0) {
+                                        hd(Qo());
                                         ParseFault();
                                     }
                                     throw ex;
@@ -521,26 +520,26 @@ namespace Asn1Codec {
                                 }
                                 break;
                             case OperationInvoke:
-                                WK(SessionBase.v);
-                                this.parser.CompleteNode();
+                                hd(SessionBase.EmptyBytes);
+                                this.parser.ResetDocument();
                                 this.SetParameterCount(0);
-                                WL(4);
+                                hU(4);
                                 break;
                             case OperationSendRequest:
                                 WriteRequest();
                                 break;
                             case OperationReceiveResponse:
                                 try {
-                                    WL(2);
+                                    hU(2);
                                 }
                                 catch (OpmlException ex) {
-                                    if (ex.GetCode() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.xA(), "xml", 752, '˛') >= 0) {
-                                        WK(yH());
+                                    if (ex.GetCode() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.fa(), "xml", 752, '˛') >= 0) {
+                                        hd(Qo());
                                         ParseFault();
                                     }
                                     throw ex;
                                 }
-                                WK(SessionBase.v);
+                                hd(SessionBase.EmptyBytes);
                                 break;
                             case OperationProcessFault:
                                 ParseFault();
@@ -548,18 +547,18 @@ namespace Asn1Codec {
                         }
                     }
                     catch (OpmlException ex) {
-                        WK(SessionBase.v);
-                        ReportError(ex);
+                        hd(SessionBase.EmptyBytes);
+                        SetError(ex);
                     }
                 }
                 finally {
-                    lock (aqf) {
+                    lock (SyncRoot) {
                         this.context.Q = OperationReset;
-                        if (aqc != null) {
-                            if (aqc.r() == 201) {
-                                SD();
+                        if (PendingError != null) {
+                            if (PendingError.GetCode() == 201) {
+                                ProcessConnection(false, false);
                             }
-                            IsFlagSet();
+                            ((SessionBase)this).ThrowPendingErrors();
                         }
                     }
                 }
@@ -575,9 +574,9 @@ namespace Asn1Codec {
         private string GetEnvelopePrefix() {
             string envelopeNamespace = GetEnvelopeNamespace();
             for (int i = 0; i < GetChildNodes().GetCount(); ++i) {
-                NameValueAttribute declaration = (NameValueAttribute)GetChildNodes().PeekItem(i);
-                if (PemEncodingHelper.EqualsIgnoreCase(envelopeNamespace, declaration.GetOsMajor())) {
-                    return declaration.GetTag();
+                NameValueAttribute declaration = (NameValueAttribute)GetChildNodes().GetAt(i);
+                if (PemEncodingHelper.EqualsIgnoreCase(envelopeNamespace, declaration.GetValue())) {
+                    return declaration.GetProductLabel();
                 }
             }
             return DefaultEnvelopePrefix;
@@ -594,51 +593,50 @@ namespace Asn1Codec {
             if (context.K.Length == 0) {
                 throw new OpmlException(MissingMethodUriError, "No method URI. Please specify a valid MethodURI.");
             }
-            if (PemEncodingHelper.IsNullOrShort(xj())) {
-                this.Wy(GetContentType());
+            if (fD().Length == 0) {
+                this.hs(GetContentType());
             }
 
             string prefix = GetEnvelopePrefix();
             string envelopeNamespace = GetEnvelopeNamespace();
 
             ByteBuffer3 request = new ByteBuffer3();
-            request.f("UTF-8");
-            request.O("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-            request.O("<" + prefix + ":Envelope xmlns:" + prefix + "=\"" + envelopeNamespace + "\"");
+            request.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+            request.Append("<" + prefix + ":Envelope xmlns:" + prefix + "=\"" + envelopeNamespace + "\"");
             if (encodingStyle.Length > 0) {
-                request.O(" " + prefix + ":" + context.L + "=\"" + encodingStyle + "\"");
+                request.Append(" " + prefix + ":" + context.L + "=\"" + encodingStyle + "\"");
             }
 
             for (int i = 0; i < parser.GetNamespaceCount(); ++i) {
-                NameValueAttribute declaration = parser.GetNamespaceAt(i);
-                if (!declaration.MatchesValue(envelopeNamespace)) {
-                    request.O(" xmlns:" + declaration.GetTag() + "=\"" + declaration.GetOsMajor() + "\"");
+                NameValueAttribute declaration = parser.GetNamespaceNode(i);
+                if (!declaration.IsMatch(envelopeNamespace)) {
+                    request.Append(" xmlns:" + declaration.GetProductLabel() + "=\"" + declaration.GetValue() + "\"");
                 }
             }
-            request.O(">");
+            request.Append(">");
 
             if (context.j.Length > 0) {
-                request.O("<" + prefix + ":Header>" + context.j + "</" + prefix + ":Header>");
+                request.Append("<" + prefix + ":Header>" + context.j + "</" + prefix + ":Header>");
             }
-            request.O("<" + prefix + ":Body><");
+            request.Append("<" + prefix + ":Body><");
             if (methodNamespacePrefix.Length > 0) {
-                request.O(methodNamespacePrefix + ":");
+                request.Append(methodNamespacePrefix + ":");
             }
-            request.O(methodName);
+            request.Append(methodName);
             if (context.K.Length > 0) {
-                request.O(" ");
+                request.Append(" xmlns");
                 if (methodNamespacePrefix.Length > 0) {
-                    request.O(":" + methodNamespacePrefix);
+                    request.Append(":" + methodNamespacePrefix);
                 }
-                request.O("=\"" + context.K + "\"");
+                request.Append("=\"" + context.K + "\"");
             }
             if (methodAttributes != null && methodAttributes.Length > 0) {
                 if (!TripleDesHelper.MatchStrings<string, string>(methodAttributes, " ", 863, 876)) {
-                    request.O(" ");
+                    request.Append(" ");
                 }
-                request.O(methodAttributes);
+                request.Append(methodAttributes);
             }
-            request.O(">");
+            request.Append(">");
 
             for (int i = 0; i < parameters.GetCount(); ++i) {
                 TextPayload parameter = (TextPayload)parameters.GetItem(i);
@@ -646,12 +644,12 @@ namespace Asn1Codec {
                     continue;
                 }
 
-                string name = parameter.GetText();
+                string name = parameter.GetDivFlag();
                 if (name == null) {
                     name = "";
                 }
 
-                string attributes = parameter.GetLabel();
+                string attributes = parameter.ContributorUri();
                 if (attributes == null) {
                     attributes = "";
                 }
@@ -661,73 +659,73 @@ namespace Asn1Codec {
                     }
                     attributes = " " + attributes;
                 }
-                request.O("<" + name + attributes + ">");
+                request.Append("<" + name + attributes + ">");
 
                 int length = parameter.GetLength();
                 if (length == 0) {
-                    request.O("");
+                    request.Append("");
                 }
                 else if (paramStyle == 0) {
-                    string value = parameter.CloneText();
+                    string value = parameter.GetEncodedText();
                     value = EscapeXml(value, false);
-                    request.O(value);
+                    request.Append(value);
                 }
                 else {
                     int offset = 0, remaining = length;
                     while (remaining > 0) {
                         int chunkSize = remaining > MaxChunkSize ? MaxChunkSize : remaining;
-                        request.K(parameter.GetBytes(offset, chunkSize));
+                        request.Append(parameter.GetBytes(offset, chunkSize));
                         remaining -= chunkSize;
                         offset += chunkSize;
                     }
                 }
-                request.O("</" + name + ">");
+                request.Append("</" + name + ">");
             }
 
             if (methodNamespacePrefix.Length > 0) {
-                request.O("</" + methodNamespacePrefix + ":");
+                request.Append("</" + methodNamespacePrefix + ":");
             }
             else {
-                request.O("</");
+                request.Append("</");
             }
-            request.O(methodName + "></" + prefix + ":Body>");
-            request.O("</" + prefix + ":Envelope>");
-            WK(request.r());
+            request.Append(methodName + "></" + prefix + ":Body>");
+            request.Append("</" + prefix + ":Envelope>");
+            hd(request.r());
         }
 
         protected internal void SendXml() {
-            parser.WriteElement(GetRawResponse(), false);
+            parser.ParseElement(GetRawResponse(), true);
         }
 
         protected internal void ParseFault() {
             SendXml();
 
             if (this.parser.HasXPathNode("/Envelope/Body/Fault")) {
-                this.parser.ValidateXPath("/Envelope/Body/Fault");
+                this.parser.CheckXPath("/Envelope/Body/Fault");
                 throw new OpmlException(SoapFaultError, "SOAP Fault. See the FaultCode or FaultString property for details.");
             }
             this.SetParameterCount(0);
-            if (!(this.parser.HasXPathTarget("/Envelope/Body/[1]"))) {
+            if (!(this.parser.SelectNode("/Envelope/Body/[1]"))) {
                 return;
             }
 
             int count = this.parser.GetChildNodes().GetCount();
             for (int index = 1; index <= count; index++) {
-                if (!(this.parser.HasXPathTarget("/Envelope/Body/[1]/[" + index + "]"))) {
+                if (!(this.parser.SelectNode("/Envelope/Body/[1]/[" + index + "]"))) {
                     break;
                 }
 
                 TextBuilder2 attributes = new TextBuilder2();
                 bool first = true;
-                for (int i = 0; i < this.parser.attributeList.GetCount(); i++) {
-                    SettingEntry attribute = (SettingEntry)this.parser.attributeList.GetItem(i);
+                for (int i = 0; i < this.parser.GetCurrentNodes().GetCount(); i++) {
+                    SettingEntry attribute = (SettingEntry)this.parser.GetCurrentNodes().GetAt(i);
                     if (!first) {
                         attributes.Append(' ');
                     }
-                    attributes.Append(attribute.GetLocalName()).Append("=\"").Append(attribute.GetValue()).Append("\"");
+                    attributes.Append(attribute.GetKey()).Append("=\"").Append(attribute.GetValue()).Append("\"");
                     first = false;
                 }
-                parameters.Add(new TextPayload(this.parser.GetNodePrefix(), this.parser.GetNodeAttributes(), attributes.ToText()));
+                parameters.Add(new TextPayload(this.parser.GetNodeValueText(), this.parser.GetNodeContent(), attributes.ToText()));
             }
         }
 
@@ -735,17 +733,17 @@ namespace Asn1Codec {
             string faultCode = "";
             if (GetSoapVersion() == SoapVersion12) {
                 if (this.parser.HasXPathNode("/Envelope/Body/Fault/Code/Value")) {
-                    this.parser.ValidateXPath("/Envelope/Body/Fault/Code/Value");
-                    faultCode = this.parser.GetNodeAttributes();
+                    this.parser.CheckXPath("/Envelope/Body/Fault/Code/Value");
+                    faultCode = this.parser.GetNodeContent();
                     if (this.parser.HasXPathNode("../Subcode/Value")) {
-                        this.parser.ValidateXPath("../Subcode/Value");
-                        faultCode = faultCode + " " + this.parser.GetNodeAttributes();
+                        this.parser.CheckXPath("../Subcode/Value");
+                        faultCode = faultCode + " " + this.parser.GetNodeContent();
                     }
                 }
             }
             else if (this.parser.HasXPathNode("/Envelope/Body/Fault/faultcode")) {
-                this.parser.ValidateXPath("/Envelope/Body/Fault/faultcode");
-                faultCode = this.parser.GetNodeAttributes();
+                this.parser.CheckXPath("/Envelope/Body/Fault/faultcode");
+                faultCode = this.parser.GetNodeContent();
             }
             return faultCode;
         }
@@ -753,13 +751,13 @@ namespace Asn1Codec {
         public string GetFaultString() {
             if (GetSoapVersion() == SoapVersion12) {
                 if (this.parser.HasXPathNode("/Envelope/Body/Fault/Reason/Text")) {
-                    this.parser.ValidateXPath("/Envelope/Body/Fault/Reason/Text");
-                    return this.parser.GetNodeAttributes();
+                    this.parser.CheckXPath("/Envelope/Body/Fault/Reason/Text");
+                    return this.parser.GetNodeContent();
                 }
             }
             else if (this.parser.HasXPathNode("/Envelope/Body/Fault/faultstring")) {
-                this.parser.ValidateXPath("/Envelope/Body/Fault/faultstring");
-                return this.parser.GetNodeAttributes();
+                this.parser.CheckXPath("/Envelope/Body/Fault/faultstring");
+                return this.parser.GetNodeContent();
             }
             return "";
         }
@@ -767,13 +765,13 @@ namespace Asn1Codec {
         public string GetFaultActor() {
             if (GetSoapVersion() == SoapVersion12) {
                 if (this.parser.HasXPathNode("/Envelope/Body/Fault/Role")) {
-                    this.parser.ValidateXPath("/Envelope/Body/Fault/Role");
-                    return this.parser.GetNodeAttributes();
+                    this.parser.CheckXPath("/Envelope/Body/Fault/Role");
+                    return this.parser.GetNodeContent();
                 }
             }
             else if (this.parser.HasXPathNode("/Envelope/Body/Fault/faultactor")) {
-                this.parser.ValidateXPath("/Envelope/Body/Fault/faultactor");
-                return this.parser.GetNodeAttributes();
+                this.parser.CheckXPath("/Envelope/Body/Fault/faultactor");
+                return this.parser.GetNodeContent();
             }
             return "";
         }
@@ -781,13 +779,13 @@ namespace Asn1Codec {
         public string GetFaultErrorCode() {
             if (GetSoapVersion() == SoapVersion12) {
                 if (this.parser.HasXPathNode("/Envelope/Body/Fault/Detail/errorcode")) {
-                    this.parser.ValidateXPath("/Envelope/Body/Fault/Detail/errorcode");
-                    return this.parser.GetNodeAttributes();
+                    this.parser.CheckXPath("/Envelope/Body/Fault/Detail/errorcode");
+                    return this.parser.GetNodeContent();
                 }
             }
             else if (this.parser.HasXPathNode("/Envelope/Body/Fault/detail/errorcode")) {
-                this.parser.ValidateXPath("/Envelope/Body/Fault/detail/errorcode");
-                return this.parser.GetNodeAttributes();
+                this.parser.CheckXPath("/Envelope/Body/Fault/detail/errorcode");
+                return this.parser.GetNodeContent();
             }
             return "";
         }
@@ -795,58 +793,57 @@ namespace Asn1Codec {
         public string GetFaultErrorString() {
             if (GetSoapVersion() == SoapVersion12) {
                 if (this.parser.HasXPathNode("/Envelope/Body/Fault/Detail/errorstring")) {
-                    this.parser.ValidateXPath("/Envelope/Body/Fault/Detail/errorstring");
-                    return this.parser.GetNodeAttributes();
+                    this.parser.CheckXPath("/Envelope/Body/Fault/Detail/errorstring");
+                    return this.parser.GetNodeContent();
                 }
             }
             else if (this.parser.HasXPathNode("/Envelope/Body/Fault/detail/errorstring")) {
-                this.parser.ValidateXPath("/Envelope/Body/Fault/detail/errorstring");
-                return this.parser.GetNodeAttributes();
+                this.parser.CheckXPath("/Envelope/Body/Fault/detail/errorstring");
+                return this.parser.GetNodeContent();
             }
             return "";
         }
 
-        public override void ReportIndexedText(int code, string text) {
+        public override void RaiseConnectionError(int code, string text) {
             if (context.S != null) {
-                context.S.L(code, text);
+                context.S.WriteIndexedTag(code, text);
             }
         }
 
-        public override void ReportElement(string name, int count, string type, string extra) {
+        public override void RaiseStatus(string name, int count, string type, string extra) {
             if (context.S != null) {
-                context.S.A(name, count, type);
+                context.S.WriteIndexedNamed(name, count, type);
             }
         }
 
         public override void ReportFlags(string name, bool[] values) {
             if (context.S != null) {
-                context.S.W(name, values);
+                context.S.WriteIndexedFlags(name, values);
             }
         }
 
-        public override void ReportIntText(int code, string text) {
-            base.ReportIntText(code, text);
+        public override void RaiseClosed(int code, string text) {
             if (context.S != null) {
-                context.S.N(code, text);
+                context.S.WriteIndexedKey(code, text);
             }
         }
 
         public override void ReportPair(string name, string value) {
             if (context.S != null) {
-                context.S.k(name, value);
+                context.S.WriteIndexedPair(name, value);
             }
         }
 
         public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag) {
             if (context.S != null) {
-                context.S.v(first, second, third, fourth, fifth, flag);
+                context.S.WriteIndexedRecord(first, second, third, fourth, fifth, flag);
             }
         }
 
         public override void OnProgress(int direction) {
             if (direction == 1) {
                 if (context.S != null) {
-                    context.S.O(direction);
+                    context.S.WriteIndexedNumber(direction);
                 }
             }
         }
@@ -854,7 +851,7 @@ namespace Asn1Codec {
         public override void OnDataWritten(int direction, long position, byte[] data) {
             if (direction == 1) {
                 if (context.S != null) {
-                    context.S.P(direction, position, aud[direction].Q(position));
+                    context.S.WriteIndexedBlock(direction, position, -1, data);
                 }
             }
         }
@@ -862,20 +859,20 @@ namespace Asn1Codec {
         public override void OnFinished(int direction) {
             if (direction == 1) {
                 if (context.S != null) {
-                    context.S.j(direction);
+                    context.S.WriteIndexedCount(direction);
                 }
             }
         }
 
         public override void OnErrorReported(int code, string text) {
             if (context.S != null) {
-                context.S.g(code, text);
+                context.S.WriteIndexedValue(code, text);
             }
         }
 
         public override void ReportTriple(int code, string name, string value) {
             if (context.S != null) {
-                context.S.G(code, name, value);
+                context.S.WriteIndexedRange(code, name, value);
             }
         }
 
