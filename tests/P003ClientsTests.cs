@@ -6,7 +6,8 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>003's SOAP client over the HTTP engine ClientBase, against an HttpListener on 127.0.0.1.</summary>
+  /// <summary>003's SOAP client over the HTTP engine ClientBase, against an HttpListener on 127.0.0.1; the PGP processor's
+  /// Progress-event streams (002 NameValidator and BufferedWriteStream, which 003 S2kReadStream and S2kWriteStream repeat).</summary>
   public class P003ClientsTests
   {
     /// <summary>Answers each POST with the reply given; keeps the SOAPAction, content type and envelope of the last request.</summary>
@@ -90,6 +91,42 @@ namespace MelmeTro.Tests
         Assert.Equal("s:Client", soap.GetFaultCode());
         Assert.Equal("No such operand", soap.GetFaultString());
       }
+    }
+
+    /// <summary>Hands the message in on the first read event and keeps what each write event carries.</summary>
+    private sealed class Progress : Asn1Codec.IPgpEventSink
+    {
+      public Asn1Codec.PgpProcessor Pgp;
+      public byte[] Input;
+      public readonly MemoryStream Output = new MemoryStream();
+      public void OnBytesProcessed(long bytes, int percent, int direction, bool[] cancel)
+      {
+        if (direction == 1) { Pgp.SetInputMessage(Input ?? new byte[0]); Input = null; }
+        if (direction == 2) { byte[] chunk = Pgp.GetOutputMessage(); Output.Write(chunk, 0, chunk.Length); }
+      }
+      public void OnItemNotified(int id, string data) { }
+      public void OnFilesExtracting(string name, string type, string[] files) { }
+      public void OnPasswordRequired(string name, string type) { }
+      public void OnArchiveSaving(string name, string property, string path) { }
+      public void OnErrorReported(string keyId, int result) { }
+      public void OnEntryCompleted(string name) { }
+    }
+
+    [Fact]
+    public void PgpProcessorReadsAndWritesThroughTheProgressEvent()
+    {
+      var progress = new Progress { Input = Encoding.UTF8.GetBytes("sent by events") };
+      var pgp = progress.Pgp = new Asn1Codec.PgpProcessor(progress, new object());
+      pgp.SetDefaultKeyId("pw");
+      pgp.QueryProperty("ReadFromProgressEvent=true");
+      pgp.QueryProperty("WriteToProgressEvent=true");
+      pgp.Encode();
+      Assert.Null(progress.Input);
+      var reader = new Asn1Codec.PgpProcessor(null, new object());
+      reader.SetDefaultKeyId("pw");
+      reader.SetInputMessage(progress.Output.ToArray());
+      reader.DecodeMessage();
+      Assert.Equal("sent by events", Encoding.UTF8.GetString(reader.GetOutputMessage()));
     }
   }
 }
