@@ -105,12 +105,12 @@ namespace MelmeTro.Tests
       public readonly int Port;
       private readonly string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "imap" + Guid.NewGuid().ToString("N"));
       private readonly System.Diagnostics.Process process;
-      public ImapServer()
+      public ImapServer(string body = "At noon?\r\n")
       {
         var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); Port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
         string box = System.IO.Path.Combine(dir, "mail/ann/Maildir");
         foreach (var d in new[] { "cur", "new", "tmp" }) System.IO.Directory.CreateDirectory(System.IO.Path.Combine(box, d));
-        System.IO.File.WriteAllText(System.IO.Path.Combine(box, "cur/1.host:2,"), "From: bob@mail.example\r\nTo: ann@mail.example\r\nSubject: Lunch\r\nDate: Mon, 14 Dec 2026 10:00:00 +0000\r\n\r\nAt noon?\r\n");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(box, "cur/1.host:2,"), "From: bob@mail.example\r\nTo: ann@mail.example\r\nSubject: Lunch\r\nDate: Mon, 14 Dec 2026 10:00:00 +0000\r\n\r\n" + body);
         System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "passwd"), "ann:{PLAIN}secret::::::\n");
         System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "dovecot.conf"), string.Join("\n", "protocols = imap", "listen = 127.0.0.1", "ssl = no",
           "base_dir = " + dir + "/run", "state_dir = " + dir + "/state", "log_path = " + dir + "/log", "disable_plaintext_auth = no",
@@ -161,6 +161,44 @@ namespace MelmeTro.Tests
         Assert.Equal("At noon?\r\n", imap.GetMessageText());
         imap.Disconnect();
       }
+    }
+
+    /// <summary>A gpg key in a new folder (its pubring.gpg and secring.gpg) and a text it clear-signs there (m.asc).</summary>
+    private static string GpgClearSigned(string text)
+    {
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pgp" + Guid.NewGuid().ToString("N")), g = "gpg --batch -q --homedir " + dir + " --passphrase '' --pinentry-mode loopback ";
+      System.IO.Directory.CreateDirectory(dir);
+      System.Diagnostics.Process.Start("sh", "-c \"" + g + "--quick-gen-key ann@mail.example rsa2048 sign never && " + g + "--export > " + dir + "/pubring.gpg && " + g
+        + "--export-secret-keys > " + dir + "/secring.gpg && printf '" + text + "' | " + g + "--clearsign > " + dir + "/m.asc; gpgconf --homedir " + dir + " --kill gpg-agent\"").WaitForExit();
+      return dir;
+    }
+
+    /// <summary>The PGP mail checker fetches a clear-signed message from dovecot and verifies it; tampered, it is refused.</summary>
+    [Theory]
+    [InlineData("pay 10", null)]
+    [InlineData("pay 99", 119)]
+    public void PgpVerifierChecksTheMessageItFetches(string sent, int? error)
+    {
+      string dir = GpgClearSigned("pay 10");
+      using (var server = new ImapServer(System.IO.File.ReadAllText(dir + "/m.asc").Replace("pay 10", sent)))
+      {
+        var mail = new Asn1Codec.PgpVerifier(null, new object());
+        mail.IsIndenting().Add(new Asn1Codec.PgpKey2(dir, "*"));
+        mail.SetRemoteHost("127.0.0.1");
+        mail.SetRemotePort(server.Port);
+        mail.SetPartId("ann");
+        mail.SetLocalFileName("secret");
+        mail.GetConnectionTimeout();
+        mail.SetBodyText("INBOX");
+        mail.FetchHeaders();
+        mail.SetSearchResults("1");
+        mail.CloseCommand();
+        mail.AppendCommand();
+        var failure = Record.Exception(() => mail.Verify());
+        Assert.Equal(error, (failure as Asn1Codec.OpmlException)?.GetCode());
+        if (error == null) Assert.Equal("pay 10", mail.GetDataText());
+      }
+      System.IO.Directory.Delete(dir, true);
     }
 
     [Fact]

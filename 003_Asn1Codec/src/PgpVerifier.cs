@@ -4,10 +4,11 @@ namespace Asn1Codec {
     using System.IO;
     using System.Security.Cryptography;
 
-    internal sealed class PgpVerifier : ImapSession, IDocumentWriter {
+    internal sealed class PgpVerifier : MailboxSession, IPgpEventSink {
+        private PgpProcessor processor;
         private MimeMultipartWriter codec;
         private bool processAttachments;
-        private ByteBuffer2 commentBuffer;
+        private ByteBuffer3 commentBuffer;
         private IEventEmitter emitter;
         internal sealed class PacketState {
             internal int Kind;
@@ -44,7 +45,7 @@ namespace Asn1Codec {
             internal string Text4;
             internal string Text5;
             internal byte[] Data;
-            internal SecureHandle Handle;
+            internal SecurityContextHandle2 Handle;
             internal nsoftware.Sys.Internal.Public.SecHandle SecurityHandle;
             internal IBufferStream Stream;
             internal IBaseSink Sink;
@@ -54,36 +55,35 @@ namespace Asn1Codec {
         }
         public PgpVerifier(object owner, object context) : base(owner, context) {
             bool notEmitter;
-            ISubscriber subscriber;
-            B = new PgpContainer.PgpConfig();
-            commentBuffer = new ByteBuffer2();
+            object subscriber;
+            commentBuffer = new ByteBuffer3();
             emitter = null;
             subscriber = new PgpProcessor(this, context);
-            B.O = (PgpProcessor) subscriber;
+            processor = (PgpProcessor) subscriber;
             notEmitter = !(owner is IEventEmitter);
             if (!notEmitter) {
                 emitter = (IEventEmitter) owner;
             }
             codec = new MimeMultipartWriter(owner, context);
             processAttachments = true;
-            commentBuffer.K();
+            commentBuffer.l();
         }
         public string GetQuoteChar() {
-            object value = B.O.GetSigningHashAlgorithm();
+            object value = processor.GetHashAlgorithm();
             return (string) value;
         }
         public void SetStoreName(string value) {
-            B.O.SetSigningHashAlgorithm(value);
+            processor.SetHashAlgorithm(value);
         }
         public EntryList GetTargetPath() {
-            return (EntryList) B.O.GetSignaturePackets();
+            return (EntryList) processor.GetSigningKeys();
         }
         public EntryList GetSignerCertificate() {
-            object value = B.O.GetEncryptionKeys();
+            object value = processor.GetEncryptionKeys();
             return value as EntryList;
         }
         public EntryList IsIndenting() {
-            object value = B.O.GetKeyRingList();
+            object value = processor.GetKeyStore();
             return value as EntryList;
         }
         public void GetHeaders() {
@@ -96,24 +96,24 @@ namespace Asn1Codec {
             this.ProcessMessage();
         }
         protected internal override string ApplyConfigProperty(IConfigReader setting) {
-            bool notMatched = !setting.X("processAttachments");
+            bool notMatched = !setting.r("processAttachments");
             if (!notMatched) {
-                notMatched = !setting.t();
+                notMatched = !setting.i();
                 if (!notMatched) {
                     return "" + processAttachments;
                 }
-                processAttachments = setting.u();
+                processAttachments = setting.a();
             } else {
-                notMatched = !setting.X("Comment");
+                notMatched = !setting.r("Comment");
                 if (!notMatched) {
-                    notMatched = !setting.t();
+                    notMatched = !setting.i();
                     if (!notMatched) {
-                        return "" + commentBuffer.Q();
+                        return "" + commentBuffer.o();
                     }
                 } else {
-                    notMatched = !setting.X("LogLevel") && !setting.X("RequireValidSignature") && !setting.X("VersionHeader") && !setting.X("");
+                    notMatched = !setting.r("LogLevel") && !setting.r("RequireValidSignature") && !setting.r("VersionHeader") && !setting.r("");
                     if (!notMatched) {
-                        return B.O.ReadConfig(setting);
+                        return processor.ReadSetting(setting);
                     }
                     return base.ApplyConfigProperty(setting);
                 }
@@ -121,53 +121,54 @@ namespace Asn1Codec {
             return "";
         }
         private void ProcessMessage() {
-            object output = new ByteBuffer2();
-            codec.G(this.GetHeaderList());
-            codec.u(this.GetDataBytes());
-            codec.d();
+            object output = new ByteBuffer3();
+            codec.SetPartList(this.GetHeaderList());
+            codec.SetCurrentPartBytes(this.GetDataBytes());
+            codec.AreEventsSynchronized();
             bool notFound = !PgpMessageUtil.HasValidSignature(codec);
             if (!notFound) {
-                PgpMessageUtil.BuildMimeMessage(codec, B.O, processAttachments, ((SessionBase) this).M.i(), commentBuffer, output as ByteBuffer2);
-                this.t(((ByteBuffer2) output).j(), false);
+                PgpMessageUtil.BuildMimeMessage(codec, processor, processAttachments, Settings.S(), commentBuffer, output as ByteBuffer3);
+                this.AppendMessageBytes(((ByteBuffer3) output).r(), false);
             } else {
                 throw new OpmlException(136, "The required message of OpenPGP could not be found.");
             }
         }
-        public void OnAttribute(string name, string value, string[] values) {
+        void IPgpEventSink.OnItemNotified(int code, string text) { this.OnErrorReported(code, text); }
+        public void OnFilesExtracting(string name, string value, string[] values) {
             bool noEmitter = emitter == null;
             if (!noEmitter) {
-                emitter.W(name, value, values);
+                emitter.OnHeaders(name, value, values);
             }
         }
-        public void OnMessage(string message) {
+        public void OnEntryCompleted(string message) {
             bool noEmitter = emitter == null;
             if (!noEmitter) {
-                emitter.o(message);
+                emitter.OnText(message);
             }
         }
-        public void OnProgress(long bytes, int percent, int total, bool[] cancel) {
+        public void OnBytesProcessed(long bytes, int percent, int total, bool[] cancel) {
             bool noEmitter;
             noEmitter = emitter == null;
             if (!noEmitter) {
-                emitter.O(bytes, percent);
+                emitter.OnTransfer(bytes, percent);
             }
         }
-        public void OnInfo(string name, string value) {
+        public void OnPasswordRequired(string name, string value) {
             bool noEmitter = emitter == null;
             if (!noEmitter) {
-                emitter.j(name, value);
+                emitter.OnPair(name, value);
             }
         }
-        public void OnWarning(string code, string text, string detail) {
+        public void OnArchiveSaving(string code, string text, string detail) {
             bool noEmitter = emitter == null;
             if (!noEmitter) {
-                emitter.l(code, text, detail);
+                emitter.OnTriple(code, text, detail);
             }
         }
-        public void OnCount(string name, int count) {
+        public void OnErrorReported(string name, int count) {
             bool noEmitter = emitter == null;
             if (!noEmitter) {
-                emitter.H(name, count);
+                emitter.OnCount(name, count);
             }
         }
     }
