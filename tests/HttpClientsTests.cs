@@ -89,6 +89,29 @@ namespace MelmeTro.Tests
       Assert.Equal(new[] { "connected 0", "in hello", "closed 1000" }, events.Log);
     }
 
+    private sealed class WsListener : Asn1Codec.MessageHandlerBase2
+    {
+      public string Received = "";
+      public override void OnBinaryFlagged(int format, byte[] data, bool last) { Received += Encoding.UTF8.GetString(data); }
+    }
+
+    /// <summary>The WebSocket component connects to the host given for a URL naming another, and gets its text echoed.</summary>
+    [Fact]
+    public void WebSocketComponentConnectsToAHostAndEchoes()
+    {
+      var events = new WsListener();
+      using (var ws = new Asn1Codec.ConnectionSettings6(events))
+      {
+        ws.SetTimeout(10);
+        ws.ConnectTo("127.0.0.1", "ws://echo.invalid:" + StartEchoServer() + "/echo");
+        Assert.True(ws.IsConnected());
+        ws.SendText("hello");
+        for (int i = 0; i < 100 && events.Received == ""; i++) ws.DoEvents();
+        ws.Disconnect();
+        Assert.Equal("hello", events.Received);
+      }
+    }
+
     [Fact]
     public void WebSocketRefusesAWrongAcceptKey()
     {

@@ -50,6 +50,8 @@ namespace Asn1Codec
 		private string transferredHeaders;
 		private AuthSettings proxy;
 		private bool keepOpen;
+		/// <summary>The host connected to instead of the URL's, when set (WebSocketClient.ConnectTo).</summary>
+		protected internal string connectHost = "";
 		/// <summary>The response phase: 3 once the headers of an upgrade (101) are read; later bytes belong to the new protocol.</summary>
 		protected internal int vk;
 		/// <summary>The scheme names: gnh the default, hY the plain one, hP the one over TLS.</summary>
@@ -626,7 +628,7 @@ namespace Asn1Codec
 			SetConnectionMode(uri.Scheme.Equals(hP, StringComparison.OrdinalIgnoreCase) ? 1 : 3);
 			((ScriptSession)this).GetSyncRoot();
 			SetFirewallSettings(proxy.GetHostName().Length == 0 ? null : new FirewallSettings(proxy.GetHostName(), proxy.GetPassword3(), proxy.GetPassword(), 1, proxy.GetUserName()));
-			ConnectTo(uri.Host, uri.Port);
+			ConnectTo(connectHost.Length > 0 ? connectHost : uri.Host, uri.Port);
 			try
 			{
 				SetReadEnabled(true);

@@ -1193,7 +1193,7 @@ namespace Asn1Codec
 
     public bool IsAcceptServerCertPrivateKeyAvailable() {
       bool result;
-      result = holder.data.GetAcceptServerCert().IsPrivateKeyAvailable();
+      result = holder.data.GetAcceptServerCert().HasPrivateKey();
       return result;
     }
 
@@ -1768,7 +1768,7 @@ namespace Asn1Codec
 
     public bool IsClientCertPrivateKeyAvailable() {
       bool result;
-      result = holder.data.GetClientCert().IsPrivateKeyAvailable();
+      result = holder.data.GetClientCert().HasPrivateKey();
       return result;
     }
 
@@ -2223,7 +2223,7 @@ namespace Asn1Codec
 
     public bool IsServerCertPrivateKeyAvailable() {
       bool result;
-      result = holder.data.GetServerCert().IsPrivateKeyAvailable();
+      result = holder.data.GetServerCert().HasPrivateKey();
       return result;
     }
 
@@ -2771,7 +2771,7 @@ namespace Asn1Codec
 
     public virtual void OnDataIn(int dataFormat, byte[] text, bool endOfMessage) {
       if (listener != null) {
-        listener.OnDataIn(dataFormat, text, endOfMessage);
+        listener.OnData(dataFormat, text, endOfMessage);
       }
     }
 
@@ -2813,13 +2813,13 @@ namespace Asn1Codec
 
     public virtual void WriteBaseBinary(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (listener != null) {
-        listener.OnServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+        listener.OnSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
       }
     }
 
     public virtual void WriteBase(string message) {
       if (listener != null) {
-        listener.OnStatus(message);
+        listener.OnSSLStatus(message);
       }
     }
   }

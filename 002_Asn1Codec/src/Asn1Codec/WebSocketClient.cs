@@ -871,6 +871,51 @@ namespace Asn1Codec {
 			}
 		}
 
+		/// <summary>Connects to host (a name or address) with the handshake for url (its scheme, port, path and Host header).</summary>
+		public void ConnectTo(string host, string url)
+		{
+			connectHost = host ?? "";
+			try
+			{
+				ConnectUrl(url);
+			}
+			finally
+			{
+				connectHost = "";
+			}
+		}
+
+		// The component's names for the client's members.
+		public bool IsAcceptingData() { return IsReadEnabled(); }
+		public void SetAcceptData(bool value) { cY(value); }
+		public string GetAuthorization() { return fr(); }
+		public void SetAuthorization(string value) { iJ(value); }
+		public int GetAuthScheme() { return fh(); }
+		public void SetAuthScheme(int value) { @if(value); }
+		public EntryList GetCookies() { return QU(); }
+		public void SetDataToSend(byte[] data) { SendBytes(data); }
+		public void SendData(byte[] data) { SendBytes(data); }
+		public FirewallSettings GetFirewall() { return GetFirewallSettings(); }
+		public void SetFirewall(FirewallSettings value) { SetFirewallSettings(value); }
+		public int GetFollowRedirects() { return QJ(); }
+		public void SetFollowRedirects(int value) { ic(value); }
+		public string GetOtherHeaders() { return QP(); }
+		public void SetOtherHeaders(string value) { iA(value); }
+		public EntryList GetParsedHeaders() { return Qi(); }
+		public string GetTransferredHeaders() { return QS(); }
+		public string GetUser() { return fm(); }
+		public void SetUser(string value) { iV(value); }
+		public string GetPassword() { return fc(); }
+		public void SetPassword(string value) { iL(value); }
+		public AuthSettings GetProxy() { return fW(); }
+		public void SetProxy(AuthSettings value) { hp(value); }
+		/// <summary>The certificate a server's is accepted by (the socket's trusted one), the client's own, and the server's last.</summary>
+		public CertificateHolder GetAcceptServerCert() { return GetClientCertificate(); }
+		public void SetAcceptServerCert(CertificateHolder value) { SetClientCertificate(value); }
+		public CertificateHolder GetClientCert() { return GetOwner(); }
+		public void SetClientCert(CertificateHolder value) { SetOwner(value); }
+		public CertificateHolder GetServerCert() { return GetCachedSslCertificate(); }
+
 		private static bool IsEmpty(string value)
 		{
 			// Null and zero-length strings both count as empty.
