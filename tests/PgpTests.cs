@@ -275,5 +275,20 @@ namespace MelmeTro.Tests
       pgp.DecodeMessage();
       Assert.Equal("file a", File.ReadAllText(Path.Combine(dst, "src", "a.txt")));
     });
+  
+
+    /// <summary>DataConverter2 writes fields as a MIME multipart body through SessionClient2 and reads them back.</summary>
+    [Fact]
+    public void MultipartFieldsRoundTrip()
+    {
+      var a = new FieldValue(); a.SetKey("note"); a.SetContent(System.Text.Encoding.ASCII.GetBytes("hello part"));
+      var b = new FieldValue(); b.SetKey("file"); b.SetSource("b.txt"); b.SetDisplayText("attachment"); b.SetContent(new byte[] { 1, 2, 0, 255 });
+      EncodedData sent = DataConverter2.WriteRecords(new[] { a, b });
+      FieldValue[] got = DataConverter2.ReadTableWithOptions(sent.GetBytes(), sent.GetText(), null).GetFields();
+      Assert.Equal(2, got.Length);
+      Assert.Equal("hello part", System.Text.Encoding.ASCII.GetString(got[0].GetContent()));
+      Assert.Equal("b.txt", got[1].GetSource());
+      Assert.Equal(new byte[] { 1, 2, 0, 255 }, got[1].GetContent());
+    }
   }
 }

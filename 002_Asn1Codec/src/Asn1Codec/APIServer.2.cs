@@ -39,7 +39,7 @@ namespace Asn1Codec
 			}
 
 
-			internal DataSource Source;
+			internal FeedListenerBase Source;
 		}
 
 

@@ -310,6 +310,14 @@ namespace Asn1Codec
                 }
                 SetCharset(property.B());
             }
+            else if (property.r("GUIAvailable"))
+            {
+                if (property.i())
+                {
+                    return "" + GuiAvailable;
+                }
+                GuiAvailable = property.a();
+            }
             else if (property.r("charsetmode"))
             {
                 if (property.i())

@@ -15,7 +15,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         private BigNumberParts.PartHolder holder;
 
         public SessionClient2() : this(null) {}
-        public SessionClient2(DataSource listener)
+        public SessionClient2(FeedListenerBase listener)
         {
                 // The holder is created before the try block. This way SetListener and the
                 // WritePayload callbacks work even if creating the writer fails.
@@ -60,7 +60,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         /// May be called at any time, including with null to detach. Events raised while no
         /// listener is set are dropped.
         /// </summary>
-        public void SetListener(DataSource listener)
+        public void SetListener(FeedListenerBase listener)
         {
                 holder.Source = listener;
         }
