@@ -290,5 +290,90 @@ namespace MelmeTro.Tests
       Assert.Equal("b.txt", got[1].GetSource());
       Assert.Equal(new byte[] { 1, 2, 0, 255 }, got[1].GetContent());
     }
+  
+
+    /// <summary>A one-client loopback server: sends the greeting (when given), then the answer to each line it reads until the answer is null.</summary>
+    private static int Serve(string greeting, Func<string, string> answer)
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      new System.Threading.Thread(() =>
+      {
+        using (var peer = listener.AcceptTcpClient())
+        using (var stream = peer.GetStream())
+        {
+          var reader = new StreamReader(stream, System.Text.Encoding.ASCII);
+          var writer = new StreamWriter(stream, System.Text.Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          if (greeting != null) writer.WriteLine(greeting);
+          string line, reply;
+          while ((line = reader.ReadLine()) != null && (reply = answer(line)) != null) foreach (string part in reply.Split('\n')) writer.WriteLine(part.TrimEnd('\r'));
+        }
+        listener.Stop();
+      }) { IsBackground = true }.Start();
+      return ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+    }
+
+    private sealed class Blocks : TransferEventsBase
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Got = new System.Collections.Concurrent.BlockingCollection<string>();
+      public override void WriteBlock(byte[] data, bool isFinal) { Got.Add(System.Text.Encoding.ASCII.GetString(data)); }
+    }
+
+    /// <summary>The TCP client component ElementReader hands what the server answers to its listener.</summary>
+    [Fact]
+    public void TcpClientComponentReportsTheAnswerToItsListener()
+    {
+      var events = new Blocks();
+      using (var tcp = new ElementReader(events))
+      {
+        tcp.SetProxyValue("127.0.0.1", Serve(null, line => line.ToUpperInvariant()));
+        tcp.WriteProxyLine("hello");
+        string got;
+        Assert.True(events.Got.TryTake(out got, 5000));
+        Assert.Equal("HELLO\r\n", got);
+        tcp.ResetProxy();
+      }
+    }
+
+    /// <summary>A connection to a port nobody listens on is refused with the component's error.</summary>
+    [Fact]
+    public void TcpClientComponentReportsARefusedConnection()
+    {
+      var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      using (var tcp = new ElementReader(new Blocks()))
+        Assert.Throws<AgentWrapperException>(() => tcp.SetProxyValue("127.0.0.1", port));
+    }
+
+    private sealed class Entries : LogSinkBase
+    {
+      public readonly System.Collections.Generic.List<string> Got = new System.Collections.Generic.List<string>();
+      public override void WriteEntryValue(int index, string value) { Got.Add(index + " " + value); }
+    }
+
+    /// <summary>The POP3 component SessionHost hands its protocol trail (1: server, 0: client) to its listener.</summary>
+    [Fact]
+    public void Pop3ComponentReportsItsTrailToItsListener()
+    {
+      var events = new Entries();
+      int port = Serve("+OK ready", line => line.StartsWith("STAT") ? "+OK 1 30" : line.StartsWith("RETR") ? "+OK\r\nSubject: Lunch\r\n\r\nAt noon?\r\n." : "+OK");
+      using (var pop = new SessionHost(events))
+      {
+        pop.SetHeader("127.0.0.1");
+        pop.SetTimeout(port);
+        pop.SetLogPath("ann");
+        pop.SetCharset("pw");
+        pop.Open();
+        pop.SetFlags(1);
+        pop.Stop();
+        Assert.Equal("Lunch", pop.GetReplyTo());
+        pop.Connect();
+      }
+      Assert.Contains("1 +OK ready", events.Got);
+      Assert.Contains("0 RETR 1", events.Got);
+      Assert.Contains("0 PASS ********", events.Got);
+    }
   }
 }

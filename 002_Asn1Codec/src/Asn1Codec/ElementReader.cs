@@ -6,11 +6,11 @@ namespace Asn1Codec
 		/// With no settings, the base receives a null sink.
 		/// </summary>
 		public ElementReader()
-			: this((ReaderSettings)null)
+			: this((TransferEventsBase)null)
 		{
 		}
 
-		public ElementReader(ReaderSettings settings)
+		public ElementReader(TransferEventsBase settings)
 			: base((IEncoderSink)settings)
 		{
 		}
@@ -23,9 +23,9 @@ namespace Asn1Codec
 			return exception.ErrorCode;
 		}
 
-		internal static string GetDnsCacheTable<T0>(T0 callback, short seed, short salt) where T0 : global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DNSEntryCallback
+		internal static string GetDnsCacheTable<T0>(T0 callback, short seed, short salt) where T0 : class
 		{
-			return (string)(object)global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DnsGetCacheDataTable((global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DNSEntryCallback)callback);
+			return (string)(object)global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DnsGetCacheDataTable((global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DNSEntryCallback)(object)callback);
 		}
 	}
 }

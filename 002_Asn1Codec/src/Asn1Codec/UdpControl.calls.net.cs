@@ -36,15 +36,6 @@ namespace Asn1Codec
 			return socket.GetSocketOption(level, name);
 		}
 	}
-
-	public partial class ElementReader
-	{
-		/// <summary>Call proxy: the error code of a socket or other external error.</summary>
-		internal static int ReadErrorCode<T0>(T0 error, char key1, int key2) where T0 : System.Runtime.InteropServices.ExternalException
-		{
-			return error.ErrorCode;
-		}
-	}
 }
 
 namespace EvdeFen.Sql
