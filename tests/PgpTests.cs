@@ -292,7 +292,7 @@ namespace MelmeTro.Tests
     }
   
 
-    /// <summary>A one-client loopback server: sends the greeting (when given), then the answer to each line it reads until the answer is null.</summary>
+    /// <summary>A one-client loopback server: sends the greeting (when given), then the answer to each line it reads (none for \"\") until the answer is null.</summary>
     private static int Serve(string greeting, Func<string, string> answer)
     {
       var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -306,7 +306,7 @@ namespace MelmeTro.Tests
           var writer = new StreamWriter(stream, System.Text.Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
           if (greeting != null) writer.WriteLine(greeting);
           string line, reply;
-          while ((line = reader.ReadLine()) != null && (reply = answer(line)) != null) foreach (string part in reply.Split('\n')) writer.WriteLine(part.TrimEnd('\r'));
+          while ((line = reader.ReadLine()) != null && (reply = answer(line)) != null) if (reply.Length > 0) foreach (string part in reply.Split('\n')) writer.WriteLine(part.TrimEnd('\r'));
         }
         listener.Stop();
       }) { IsBackground = true }.Start();
@@ -374,6 +374,34 @@ namespace MelmeTro.Tests
       Assert.Contains("1 +OK ready", events.Got);
       Assert.Contains("0 RETR 1", events.Got);
       Assert.Contains("0 PASS ********", events.Got);
+    }
+  
+
+    private sealed class MailEvents : WrapperOptions
+    {
+      public readonly System.Collections.Generic.List<string> Got = new System.Collections.Generic.List<string>();
+      public override void ReadKeyText(int direction, string text) { Got.Add(direction + " " + text); }
+    }
+
+    /// <summary>The SMTP component ObjectWrapper hands its protocol trail to its listener.</summary>
+    [Fact]
+    public void SmtpComponentReportsItsTrailToItsListener()
+    {
+      bool data = false;
+      int port = Serve("220 ready", line => data ? (line == "." && !(data = false) ? "250 queued" : "") : line == "DATA" && (data = true) ? "354 go" : line == "QUIT" ? "221 bye" : "250 ok");
+      var events = new MailEvents();
+      using (var mail = new ObjectWrapper(events))
+      {
+        mail.SetCertificateThumbprint("127.0.0.1");
+        mail.SetCertificateStoreCode(port);
+        mail.SetProxyDomain("sender@mail.example");
+        mail.SetCc("ann@mail.example");
+        mail.SetSubject("Hello.");
+        mail.Send();
+        mail.Disconnect();
+      }
+      Assert.Contains("0 RCPT TO: <ann@mail.example>", events.Got);
+      Assert.Contains("1 250 queued", events.Got);
     }
   }
 }
