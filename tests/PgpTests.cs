@@ -290,6 +290,18 @@ namespace MelmeTro.Tests
       Assert.Equal("b.txt", got[1].GetSource());
       Assert.Equal(new byte[] { 1, 2, 0, 255 }, got[1].GetContent());
     }
+
+    /// <summary>A multipart body cut before its closing delimiter is refused.</summary>
+    [Fact]
+    public void MultipartBodyWithoutItsBoundaryIsRefused()
+    {
+      var a = new FieldValue(); a.SetKey("note"); a.SetContent(System.Text.Encoding.ASCII.GetBytes("hello part"));
+      EncodedData sent = DataConverter2.WriteRecords(new[] { a });
+      byte[] cut = new byte[sent.GetBytes().Length - 30];
+      Array.Copy(sent.GetBytes(), cut, cut.Length);
+      var error = Assert.Throws<AgentWrapperException>(() => DataConverter2.ReadTableWithOptions(cut, sent.GetText(), null));
+      Assert.Contains("No MIME-boundary found", error.Message);
+    }
   
 
     /// <summary>A one-client loopback server: sends the greeting (when given), then the answer to each line it reads (none for \"\") until the answer is null.</summary>
