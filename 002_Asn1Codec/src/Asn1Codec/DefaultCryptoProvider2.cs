@@ -117,7 +117,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "elgamal")
         {
-            return new ElGamalProvider();
+            return new ElGamalKeyAlgorithm();
         }
 
         if (key == "ecc")

@@ -317,7 +317,7 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// Encrypt the input using the public key.
+        /// Decrypts the input (a cipher text pair, one half each) with the private key of Key; the engine names its decryption EncryptBlocks.
         /// </summary>
         public void EncryptMessage()
         {
@@ -375,7 +375,7 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// Decrypt the input using the recipient private key.
+        /// Encrypts the input to the RecipientKey (public key): two blocks of key size; the engine names its encryption DecryptBlocks.
         /// </summary>
         public void DecryptMessage()
         {

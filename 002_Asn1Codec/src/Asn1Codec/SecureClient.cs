@@ -554,8 +554,8 @@ namespace Asn1Codec {
 
 		public void Reset() {
 			try {
-				// Reset actually encrypts the message, and Flush below decrypts it; the names do
-				// not match the operations they run.
+				// Reset decrypts the message with the key pair (its engine call is named EncryptMessage),
+				// and Flush below encrypts it to the recipient key.
 				this.parentControl.EncryptMessage();
 			} catch (OpmlException v) {
 				throw new CryptoWrapperException(v as OpmlException);
