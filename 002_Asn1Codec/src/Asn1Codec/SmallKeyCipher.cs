@@ -6,7 +6,7 @@ namespace Asn1Codec
 	{
 		public SmallKeyCipher()
 		{
-			// Keys of 1 to 16 bytes in 8-bit steps. The block is fixed at 64 bits.
+			// RC2 (RFC 2268) with keys of 1 to 16 bytes in 8-bit steps. The block is fixed at 64 bits.
 			LegalKeySizesValue = new KeySizes[1] {new KeySizes(8, 128, 8)};
 			LegalBlockSizesValue = new KeySizes[1] {new KeySizes(64, 64, 0)};
 			BlockSizeValue = 64;
@@ -31,13 +31,13 @@ namespace Asn1Codec
 
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform decryptor = new DecryptorSmall(rgbKey, rgbIv, ModeValue, PaddingValue);
+			ICryptoTransform decryptor = new EngineCipherTransform(new Org.BouncyCastle.Crypto.Engines.RC2Engine(), false, rgbKey, rgbIv, ModeValue, PaddingValue, FeedbackSizeValue);
 			return decryptor;
 		}
 
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform encryptor = new EncryptorSmall(rgbKey, rgbIv, ModeValue, PaddingValue);
+			ICryptoTransform encryptor = new EngineCipherTransform(new Org.BouncyCastle.Crypto.Engines.RC2Engine(), true, rgbKey, rgbIv, ModeValue, PaddingValue, FeedbackSizeValue);
 			return encryptor;
 		}
 	}
