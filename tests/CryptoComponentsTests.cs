@@ -40,5 +40,49 @@ namespace MelmeTro.Tests
       Assert.Equal("2269552AB0F85CA6", BitConverter.ToString(c).Replace("-", ""));
       Assert.Equal(new byte[8], rc2.CreateDecryptor(key, new byte[8]).TransformFinalBlock(c, 0, 8));
     }
+
+    private class Recipients : Asn1Codec.AttributeCollector
+    {
+      public readonly System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
+      public void OnErrorReported(int id, string data) { }
+      public void NotifyItemsAdded(string name, string value, string type) { Seen.Add(name + "|" + value + "|" + type); }
+      public void NotifyValueSet(string name, string value) { }
+    }
+
+    private static byte[] EnvelopedByBouncyCastle(string subject, long serial)
+    {
+      var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
+      var pair = keys.GenerateKeyPair();
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(serial));
+      certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name(subject));
+      certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name(subject));
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(30));
+      certGen.SetPublicKey(pair.Public);
+      var generator = new Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator();
+      generator.AddKeyTransRecipient(certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", pair.Private)));
+      return generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(new byte[] { 1, 2, 3 }), Org.BouncyCastle.Cms.CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+    }
+
+    [Fact]
+    public void EnvelopeDecryptorReportsEachRecipientsIssuerAndSerial()
+    {
+      var recipients = new Recipients();
+      var reader = new Asn1Codec.EnvelopeDecryptor(recipients);
+      reader.CopyDecrypted("", new System.IO.MemoryStream(EnvelopedByBouncyCastle("CN=Alice, O=Example", 48879)));
+      Assert.Equal(new[] { "O=Example\r\nCN=Alice|BEEF|2.16.840.1.101.3.4.1.2" }, recipients.Seen);
+    }
+
+    [Fact]
+    public void EnvelopeDecryptorRefusesContentThatIsNoEnvelope()
+    {
+      byte[] enveloped = EnvelopedByBouncyCastle("CN=Bob", 7);
+      string hex = BitConverter.ToString(enveloped);
+      enveloped[hex.IndexOf("2A-86-48-86-F7-0D-01-07-01") / 3 + 8] = 2;
+      var e = Assert.Throws<Asn1Codec.RecordException>(() => new Asn1Codec.EnvelopeDecryptor(new Recipients()).CopyDecrypted("", new System.IO.MemoryStream(enveloped)));
+      Assert.Contains("Unrecognized encrypted content type. (Code 193)", e.Message);
+    }
   }
 }

@@ -68,7 +68,7 @@ namespace Asn1Codec
 					ProcessBytes(data, 0, ret);
 					// Stops reading once the recipient set is fully parsed; the rest of the stream
 					// is left unread.
-					if (context.h.Recipient.e is CertificateSequence && ((CertificateSequence) context.h.Recipient.e).SerialNumber.B)
+					if (context.h.Recipient.Inner is CertificateSequence && ((CertificateSequence) context.h.Recipient.Inner).SerialNumber.complete)
 					{
 						ReadRecipientInfos();
                         break;
@@ -85,35 +85,35 @@ namespace Asn1Codec
 		{
             try
             {
-                CertificateSequence envelopedData = (CertificateSequence) context.h.Recipient.e;
+                CertificateSequence envelopedData = (CertificateSequence) context.h.Recipient.Inner;
 
-                if (!string.Equals(envelopedData.Signature.K.W, "1.2.840.113549.1.7.1"))
+                if (!string.Equals(envelopedData.Signature.TimerOptions.Value, "1.2.840.113549.1.7.1"))
 			    {
 				    throw new OpmlException(193, "Unrecognized encrypted content type.");
 			    }
-			    if (envelopedData.SerialNumber.r() == 0)
+			    if (envelopedData.SerialNumber.Items.GetCount() == 0)
 			    {
 				    throw new OpmlException(192, "No RecipientInfos specified!");
 			    }
-			    for (int i = 0; i < envelopedData.SerialNumber.r(); i++)
+			    for (int i = 0; i < envelopedData.SerialNumber.Items.GetCount(); i++)
 			    {
-					byte[] serialBytes = ((PrivateKeyInfoCoder) envelopedData.SerialNumber.g(i)).KeyAlgorithm.J.content;
-					string serialHex = MelmeTro.unauth_rst.NormalizeName(new BigNumber(1, serialBytes).hs(16), 411, 461);
+					byte[] serialBytes = ((PrivateKeyInfoCoder) envelopedData.SerialNumber.Items.PeekItem(i)).KeyAlgorithm.Body.content;
+					string serialHex = MelmeTro.unauth_rst.NormalizeName(new BigNumber(1, serialBytes).ToRadixString(16), 411, 461);
 					// Pads the hex to an even length so it forms whole bytes, e.g. "abc" becomes
 					// "0abc".
 					serialHex = (serialHex.Length % 2 == 1)?"0" + serialHex:serialHex;
-				    EntryList issuerAttribs = (EntryList) ((PrivateKeyInfoCoder) envelopedData.SerialNumber.g(i)).KeyAlgorithm.y.P.M;
+				    EntryList issuerAttribs = ((PrivateKeyInfoCoder) envelopedData.SerialNumber.Items.PeekItem(i)).KeyAlgorithm.Header.ItemEncoder.Items;
 				    string issuer = "";
 				    for (int j = 0; j < issuerAttribs.GetCount(); j++)
 				    {
 					    RdnSequence rdtn = (RdnSequence) issuerAttribs.PeekItem(j);
-					    EntryList rdna = (EntryList) rdtn.M;
+					    EntryList rdna = rdtn.Items;
 					
 					    for (int k = 0; k < rdna.GetCount(); k++)
 					    {
 						    RelativeDistinguishedName typeVal = (RelativeDistinguishedName) rdna.PeekItem(k);
 
-						    Object okey = typeVal.AttributeType.W;
+						    Object okey = typeVal.AttributeType.Value;
 						    string value = "";
 						    // Tag 30 values are decoded as UTF-16BE; all other tags use the
 						    // default conversion.
@@ -134,7 +134,7 @@ namespace Asn1Codec
 						    issuer = (string) okey + "=" + value + (issuer.Length > 0 ? "\r\n" + issuer : issuer);
 					    }
 				    }
-				    context.y.NotifyItemsAdded(issuer, serialHex, envelopedData.Signature.a.h.W);
+				    context.y.NotifyItemsAdded(issuer, serialHex, envelopedData.Signature.ValueOptions.Oid.Value);
 			    }
             }
             catch (Exception e)
