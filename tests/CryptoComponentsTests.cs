@@ -84,5 +84,14 @@ namespace MelmeTro.Tests
       var e = Assert.Throws<Asn1Codec.RecordException>(() => new Asn1Codec.EnvelopeDecryptor(new Recipients()).CopyDecrypted("", new System.IO.MemoryStream(enveloped)));
       Assert.Contains("Unrecognized encrypted content type. (Code 193)", e.Message);
     }
+
+    [Fact]
+    public void XmlDocumentBuilderMakesTheDocumentOfItsPaths()
+    {
+      var xml = new Asn1Codec.XmlDocumentBuilder();
+      xml.AddPathValue("/a/b", "x<y");
+      xml.AddPathValue("/a/c", "2");
+      Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<a>\r\n  <b>x&lt;y</b>\r\n  <c>2</c>\r\n</a>", xml.ToString().TrimEnd());
+    }
   }
 }

@@ -164,7 +164,7 @@ namespace Asn1Codec {
 			
 		}
 	}
-	internal sealed class OperationNode: Node {
+	internal sealed partial class OperationNode: Node {
 		
 	     protected internal OperationNode(object value, Node parent, int index) : base(value, NodeKind.Group) {
 		this.Parent = parent;
