@@ -93,5 +93,19 @@ namespace MelmeTro.Tests
       xml.AddPathValue("/a/c", "2");
       Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<a>\r\n  <b>x&lt;y</b>\r\n  <c>2</c>\r\n</a>", xml.ToString().TrimEnd());
     }
+
+    [Fact]
+    public void CipherSettingsEncryptsTheDesTestVector()
+    {
+      // CipherSettings, the DES component over the cipher stream processor (its member names are the code's own: SetTag takes the key).
+      var des = new Asn1Codec.CipherSettings();
+      des.SetModeName("ECB");
+      des.SetPaddingName("NONE");
+      des.SetTag(new byte[] { 0x01, 0x23, 0x45, 0x67, 0x89, 0xab, 0xcd, 0xef });
+      byte[] c = des.ProcessBlock(System.Text.Encoding.ASCII.GetBytes("Now is t"), true);
+      Assert.Equal("3FA40E8A984D4815", BitConverter.ToString(c).Replace("-", ""));
+      var e = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => des.SetModeName("XTS"));
+      Assert.Contains("The Enum string value 'XTS' is invalid.", e.Message);
+    }
   }
 }
