@@ -107,5 +107,16 @@ namespace MelmeTro.Tests
       var e = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => des.SetModeName("XTS"));
       Assert.Contains("The Enum string value 'XTS' is invalid.", e.Message);
     }
+
+    [Fact]
+    public void BlockCipher2EncryptsTheCast128TestVector()
+    {
+      var cast = new Asn1Codec.BlockCipher2 { Mode = System.Security.Cryptography.CipherMode.ECB };
+      byte[] key = { 0x01, 0x23, 0x45, 0x67, 0x12, 0x34, 0x56, 0x78, 0x23, 0x45, 0x67, 0x89, 0x34, 0x56, 0x78, 0x9a };
+      byte[] plain = { 0x01, 0x23, 0x45, 0x67, 0x89, 0xab, 0xcd, 0xef };
+      byte[] c = cast.CreateEncryptor(key, new byte[8]).TransformFinalBlock(plain, 0, 8);
+      Assert.Equal("238B4FE5847E44B2", BitConverter.ToString(c).Replace("-", ""));
+      Assert.Equal(plain, cast.CreateDecryptor(key, new byte[8]).TransformFinalBlock(c, 0, 8));
+    }
   }
 }

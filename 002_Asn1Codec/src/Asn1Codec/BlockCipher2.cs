@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 
 namespace Asn1Codec {
+    /// <summary>CAST-128 (CAST5, RFC 2144), as its 003 twin BlockCipher: keys of 40 to 128 bits, a 64-bit block.</summary>
     internal class BlockCipher2 : CipherAlgorithmBase {
         protected const int BlockBytes = 16;
 
@@ -26,12 +27,12 @@ namespace Asn1Codec {
         public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv) {           
             // Mode and padding are read now, so later changes affect only transforms created
             // afterwards.
-            IDisposable f = new BlockDecryptor(key, iv, ModeValue, PaddingValue);
+            IDisposable f = new Block8PaddedTransform(key, iv, ModeValue, PaddingValue);
             return (ICryptoTransform) f;
         }
 
         public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv) {
-            IDisposable f = new BlockEncryptor(key, iv, ModeValue, PaddingValue);
+            IDisposable f = new Block8Transform(key, iv, ModeValue, PaddingValue);
             return (ICryptoTransform) f;
         }
 
