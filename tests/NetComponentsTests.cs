@@ -192,5 +192,99 @@ namespace MelmeTro.Tests
       }
       finally { icmp.SetMasterThreadEnabled(false); }
     }
+
+    /// <summary>Records the TCP server component's events and echoes each data chunk back, prefixed with "echo:".</summary>
+    private sealed class EchoListener : APIServer.Sockets.ITcpServerListener
+    {
+      public APIServer.Sockets.SecureTcpServer Server;
+      public string Id, Data = "";
+      public readonly ManualResetEvent Gone = new ManualResetEvent(false);
+      public void Connected(string id, int code, string text) { Id = id; }
+      public void ConnectionRequest(string address, int port, bool[] accept) { }
+      public void DataIn(string id, byte[] text, bool eol) { Data += Encoding.ASCII.GetString(text); Server.Send(id, Encoding.ASCII.GetBytes("echo:" + Encoding.ASCII.GetString(text))); }
+      public void Disconnected(string id, int code, string text) { Gone.Set(); }
+      public void Error(string id, int code, string text) { }
+      public void ReadyToSend(string id) { }
+      public void SslClientAuthentication(string id, byte[] cert, string subject, string issuer, string status, bool[] accept) { }
+      public void SslStatus(string id, string message) { }
+    }
+
+    private static int FreePort()
+    {
+      var l = new TcpListener(IPAddress.Loopback, 0);
+      l.Start();
+      int port = ((IPEndPoint)l.LocalEndpoint).Port;
+      l.Stop();
+      return port;
+    }
+
+    /// <summary>Starts the server on a free loopback port, sends "hi" from a client (over TLS when pfx is given) and returns the answer.</summary>
+    private static string EchoThroughServer(EchoListener events, byte[] pfx)
+    {
+      var server = new APIServer.Sockets.SecureTcpServer(events);
+      events.Server = server;
+      int port = FreePort();
+      server.SetLocalHost("127.0.0.1");
+      server.SetLocalPort(port);
+      if (pfx != null)
+      {
+        server.SetSslCert(3, pfx, "pw", "*");
+        server.SetSslStartMode(APIServer.Sockets.SecureTcpServer.SslImplicit);
+      }
+      server.SetListening(true);
+      try
+      {
+        using (var client = new TcpClient("127.0.0.1", port))
+        {
+          Stream stream = client.GetStream();
+          if (pfx != null)
+          {
+            var ssl = new System.Net.Security.SslStream(stream, false, (a, b, c, d) => true);
+            ssl.AuthenticateAsClient("localhost");
+            stream = ssl;
+          }
+          stream.ReadTimeout = 10000;
+          stream.Write(Encoding.ASCII.GetBytes("hi"), 0, 2);
+          var buffer = new byte[64];
+          string answer = Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+          server.Disconnect(events.Id);
+          Assert.True(events.Gone.WaitOne(10000));
+          Assert.Equal(0, stream.Read(buffer, 0, buffer.Length));
+          return answer;
+        }
+      }
+      finally { server.SetListening(false); server.Dispose(); }
+    }
+
+    [Fact]
+    public void TcpServerAnswersPlainClientAndDisconnectsIt()
+    {
+      var events = new EchoListener();
+      Assert.Equal("echo:hi", EchoThroughServer(events, null));
+      Assert.Equal("hi", events.Data);
+    }
+
+    [Fact]
+    public void TcpServerAnswersTlsClientWithItsCertificate()
+    {
+      byte[] pfx = Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=localhost", 3, "pw", 0, 30, null, null, null, 2048, "SHA256");
+      Assert.Equal("echo:hi", EchoThroughServer(new EchoListener(), pfx));
+    }
+
+    [Fact]
+    public void TcpServerOnPortInUseGivesComponentError()
+    {
+      var taken = new TcpListener(IPAddress.Loopback, 0);
+      taken.Start();
+      try
+      {
+        var server = new APIServer.Sockets.SecureTcpServer(new EchoListener());
+        server.SetLocalHost("127.0.0.1");
+        server.SetLocalPort(((IPEndPoint)taken.LocalEndpoint).Port);
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => server.SetListening(true));
+        Assert.NotEqual(0, error.GetCode());
+      }
+      finally { taken.Stop(); }
+    }
   }
 }

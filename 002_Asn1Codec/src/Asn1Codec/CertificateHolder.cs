@@ -861,6 +861,7 @@ namespace Asn1Codec
 		public string GetIssuer() { return WP(); }
 		public string GetPrivateKey() { return TQ(); }
 		public bool HasPrivateKey() { return Wz(); }
+		public bool GetPrivateKeyAvailable() { return HasPrivateKey(); }
 		public string GetPrivateKeyContainer() { return WF(); }
 		public string GetPublicKey() { return TW(); }
 		public string GetPublicKeyAlgorithm() { return TB(); }

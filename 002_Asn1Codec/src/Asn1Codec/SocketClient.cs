@@ -28,9 +28,14 @@ namespace Asn1Codec
 			server.Write(id, data, lineComplete);
 		}
 
-		public override void RaiseClosed(int code, string text)
+		public override void RaiseConnectionError(int code, string text)
 		{
 			server.RemoveConnection(id, code, text);
+		}
+
+		public override void RaiseClosed(int code, string text)
+		{
+			server.CloseConnection(id, code, text);
 		}
 
 		public override void OnErrorReported(int code, string text)

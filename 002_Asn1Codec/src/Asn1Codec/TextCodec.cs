@@ -16,6 +16,11 @@ namespace Asn1Codec
             return ByteConverter.EncodeWithName(text, charset);
         }
 
+        public static byte[] Encode(string text, string charset)
+        {
+            return EncodeWithCharset(text, charset);
+        }
+
         public static string DecodeWithCharset(byte[] bytes, string charset)
         {
             return ByteConverter.DecodeWithNamedEncoding(bytes, charset);

@@ -1,6 +1,12 @@
 using kwo170n;
 using System;
 using System.IO;
+using Asn1Codec;
+using ComponentBase = Asn1Codec.TextProcessorBase;
+using ComponentException = Asn1Codec.OpmlException;
+using ServerException = Asn1Codec.AgentWrapperException;
+using ServerConnection = Asn1Codec.SocketClient;
+using RequestHandler = Asn1Codec.RequestObject;
 
 namespace APIServer.Sockets
 {
@@ -18,7 +24,7 @@ namespace APIServer.Sockets
 		{
 		}
 
-		public SecureTcpServer(ITcpServerListener listener)
+		public SecureTcpServer(ITcpServerListener listener) : base(new object())
 		{
 			core = null;
 			this.listener = listener;
@@ -1366,7 +1372,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnConnected(string connectionId, int statusCode, string description)
+		public virtual void Connected(string connectionId, int statusCode, string description)
 		{
 			if (listener != null)
 			{
@@ -1374,7 +1380,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnConnectionRequest(string address, int port, bool[] accept)
+		public virtual void ConnectionRequest(string address, int port, bool[] accept)
 		{
 			if (listener != null)
 			{
@@ -1382,7 +1388,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnDataIn(string connectionId, byte[] text, bool eol)
+		public virtual void DataIn(string connectionId, byte[] text, bool eol)
 		{
 			if (listener != null)
 			{
@@ -1390,7 +1396,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnDisconnected(string connectionId, int statusCode, string description)
+		public virtual void Disconnected(string connectionId, int statusCode, string description)
 		{
 			if (listener != null)
 			{
@@ -1398,7 +1404,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnError(string connectionId, int errorCode, string description)
+		public virtual void Error(string connectionId, int errorCode, string description)
 		{
 			if (listener != null)
 			{
@@ -1406,7 +1412,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnReadyToSend(string connectionId)
+		public virtual void ReadyToSend(string connectionId)
 		{
 			if (listener != null)
 			{
@@ -1414,7 +1420,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnSslClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
+		public virtual void SslClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)
 		{
 			if (listener != null)
 			{
@@ -1422,7 +1428,7 @@ namespace APIServer.Sockets
 			}
 		}
 
-		public virtual void OnSslStatus(string connectionId, string message)
+		public virtual void SslStatus(string connectionId, string message)
 		{
 			if (listener != null)
 			{
