@@ -15,10 +15,10 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	/// Builds the wrapper with no listener, so every event callback below is dropped until
 	/// SetListener is called.
 	/// </summary>
-	public ClientFacade():this((XuD) null)
+	public ClientFacade():this((SessionState3) null)
 	{}
 	
-	public ClientFacade(XuD listener) 
+	public ClientFacade(SessionState3 listener) 
 	{
 		// The state must exist before anything else, because Dispose and every accessor read
 		// state.Source.
@@ -69,7 +69,7 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	/// <summary>
 	/// Replaces the event target at any time. Passing null silences all forwarded events.
 	/// </summary>
-	public void SetListener(XuD listener) 
+	public void SetListener(SessionState3 listener) 
 	{
 		this.listener = listener;
 	}
@@ -81,49 +81,49 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	public virtual void OnProgressChanged(int code, string text) 
 	{
 		if(this.listener != null)
-			this.listener.fb(code, text);
+			this.listener.OnConnected(code, text);
 	}
 	
 	public virtual void OnHeaderReceived(string name, int code, string text) 
 	{
 		if(this.listener != null)
-			this.listener.Iq(name, code, text);
+			this.listener.OnConnectionStatus(name, code, text);
 	}
 	
 	public virtual void OnItemChanged(int code, string text) 
 	{
 		if(this.listener != null)
-			this.listener.fk(code, text);
+			this.listener.OnDisconnected(code, text);
 	}
 	
 	public virtual void OnStatusChanged(int code) 
 	{
 		if(this.listener != null)
-			this.listener.ZX(code);
+			this.listener.OnEndTransfer(code);
 	}
 	
 	public virtual void OnItemAdded(int code, string text) 
 	{
 		if(this.listener != null)
-			this.listener.fs(code, text);
+			this.listener.OnError(code, text);
 	}
 	
 	public virtual void OnPairReceived(string name, string value) 
 	{
 		if(this.listener != null)
-			this.listener.fE(name, value);
+			this.listener.OnHeader(name, value);
 	}
 	
 	public virtual void OnTripleReceived(int code, string first, string second) 
 	{
 		if(this.listener != null)
-			this.listener.IL(code, first, second);
+			this.listener.OnLog(code, first, second);
 	}
 	
 	public virtual void OnFlagsReceived(string text, bool[] flags)
 	{
 		if(this.listener != null)
-			this.listener.ft(text, flags);
+			this.listener.OnRedirect(text, flags);
 	}
 	
 	/// <summary>
@@ -133,7 +133,7 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	public virtual void OnCertificateReceived(string encoded, string subject, string issuer, string status, string text, bool accept)
 	{
 		if(this.listener != null)
-			this.listener.np(encoded, subject, issuer, status, text, accept);
+			this.listener.OnSetCookie(encoded, subject, issuer, status, text, accept);
 	}
 	
 	/// <summary>
@@ -143,31 +143,31 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	public virtual void WriteBaseBinary(byte[] data, string subject, string issuer, string status, bool[] accept)
 	{
 		if(this.listener != null)
-			this.listener.Af(data, subject, issuer, status, accept);
+			this.listener.OnSSLServerAuthentication(data, subject, issuer, status, accept);
 	}
 	
 	public virtual void WriteBase(string text)
 	{
 		if(this.listener != null)
-			this.listener.Zm(text);
+			this.listener.OnSSLStatus(text);
 	}
 	
 	public virtual void OnCodeReceived(int code)
 	{
 		if(this.listener != null)
-			this.listener.ZI(code);
+			this.listener.OnStartTransfer(code);
 	}
 	
 	public virtual void OnErrorReceived(string name, int code, string text)
 	{
 		if(this.listener != null)
-			this.listener.Ip(name, code, text);
+			this.listener.OnStatus(name, code, text);
 	}
 	
 	public virtual void OnDataReceived(int code, long count, int percent, byte[] data)
 	{
 		if(this.listener != null)
-			this.listener.js(code, count, percent, data);
+			this.listener.OnTransfer(code, count, percent, data);
 	}
 	
 	public string GetAccept()
@@ -3771,7 +3771,7 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	{
 		try
 		{
-			state.Source.Flush();
+			state.Source.ResetState();
 		}
 		catch(OpmlException ex)
 		{
@@ -3837,7 +3837,7 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	/// <summary>
 	/// May be null. Every event forwarder checks it before calling.
 	/// </summary>
-	private XuD listener;
+	private SessionState3 listener;
 	private DAYOFWEEK.ConverterState state;
 
 }

@@ -10,7 +10,7 @@ namespace EvdeFen.Functions
 	/// » DAYOFWEEK ( date )
 	/// </code>
 	/// </summary>
-	public class DAYOFWEEK: DbFunction
+	public partial class DAYOFWEEK: DbFunction
 	{
 		/// <summary>
 		/// Takes exactly one date argument.
