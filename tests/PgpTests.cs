@@ -416,24 +416,26 @@ namespace MelmeTro.Tests
       Assert.Contains("1 250 queued", events.Got);
     }
   
-    /// <summary>A one-request HttpListener on a free loopback port: hands the request to check and answers with its status and text.</summary>
-    private static string Http(Func<System.Net.HttpListenerRequest, int> check, string reply)
+    /// <summary>A one-request HttpListener on a free loopback port: keeps the request's content type and body (UTF-8) in got, answers with the status and text.</summary>
+    private static string Http(string[] got, int status, string reply)
     {
       var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
       probe.Start();
-      int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+      string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/up/";
       probe.Stop();
-      string url = "http://127.0.0.1:" + port + "/up/";
       var http = new System.Net.HttpListener();
       http.Prefixes.Add(url);
       http.Start();
       http.BeginGetContext(r =>
       {
         var c = http.EndGetContext(r);
+        got[0] = c.Request.ContentType;
+        got[1] = new StreamReader(c.Request.InputStream, System.Text.Encoding.UTF8).ReadToEnd();
         byte[] text = System.Text.Encoding.ASCII.GetBytes(reply);
-        c.Response.StatusCode = check(c.Request);
+        c.Response.StatusCode = status;
         c.Response.OutputStream.Write(text, 0, text.Length);
         c.Response.Close();
+        http.Close();
       }, null);
       return url;
     }
@@ -442,8 +444,8 @@ namespace MelmeTro.Tests
     [Fact]
     public void FormComponentPostsMultipartFields()
     {
-      System.Collections.Specialized.NameValueCollection fields = null;
-      string url = Http(req => { fields = MultipartFields(req); return 200; }, "stored");
+      var got = new string[2];
+      string url = Http(got, 200, "stored");
       using (var form = new ClientFacade())
       {
         form.SetPostTypeIndex(ClientFacade.PostMultipartFormData);
@@ -453,32 +455,19 @@ namespace MelmeTro.Tests
         Assert.Equal("HTTP/1.1 200 OK", form.GetStatusLine());
         Assert.Equal("stored", System.Text.Encoding.ASCII.GetString(form.GetTransferredData()));
       }
-      Assert.Equal("Ann", fields["name"]);
-      Assert.Equal("two\r\nlines", fields["note"]);
-    }
-
-    /// <summary>The fields of a multipart/form-data request body, by the boundary its Content-Type names.</summary>
-    private static System.Collections.Specialized.NameValueCollection MultipartFields(System.Net.HttpListenerRequest req)
-    {
-      var fields = new System.Collections.Specialized.NameValueCollection();
-      string boundary = "--" + req.ContentType.Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"');
-      string body = new StreamReader(req.InputStream, System.Text.Encoding.UTF8).ReadToEnd();
-      string[] parts = body.Split(new[] { boundary }, StringSplitOptions.None);
-      Assert.StartsWith("--", parts[parts.Length - 1]);
-      for (int n = 1; n < parts.Length - 1; n++)
-      {
-        int end = parts[n].IndexOf("\r\n\r\n");
-        string name = System.Text.RegularExpressions.Regex.Match(parts[n].Substring(0, end), "form-data; name=\"([^\"]*)\"").Groups[1].Value;
-        fields[name] = parts[n].Substring(end + 4, parts[n].Length - end - 6);
-      }
-      return fields;
+      // The body's parts, split at the boundary the Content-Type names; the last is the closing "--".
+      string[] parts = got[1].Split(new[] { "--" + got[0].Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"') }, StringSplitOptions.None);
+      Assert.Equal(4, parts.Length);
+      Assert.StartsWith("--", parts[3]);
+      Assert.Equal("\r\nContent-Disposition: form-data; name=\"name\"\r\n\r\nAnn\r\n", parts[1]);
+      Assert.Equal("\r\nContent-Disposition: form-data; name=\"note\"\r\n\r\ntwo\r\nlines\r\n", parts[2]);
     }
 
     /// <summary>An error status from the server is the form component's error.</summary>
     [Fact]
     public void FormComponentReportsAnErrorStatus()
     {
-      string url = Http(req => 404, "no such form");
+      string url = Http(new string[2], 404, "no such form");
       using (var form = new ClientFacade())
       {
         form.AddFormVar("name", "Ann");
