@@ -416,7 +416,7 @@ namespace MelmeTro.Tests
       Assert.Contains("1 250 queued", events.Got);
     }
   
-    /// <summary>A one-request HttpListener on a free loopback port: keeps the request's content type and body (UTF-8) in got, answers with the status and text.</summary>
+    /// <summary>A one-request HttpListener on a free loopback port: keeps the request's content type, body (UTF-8) and Cookie header in got, answers with the status and text.</summary>
     private static string Http(string[] got, int status, string reply)
     {
       var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -431,6 +431,7 @@ namespace MelmeTro.Tests
         var c = http.EndGetContext(r);
         got[0] = c.Request.ContentType;
         got[1] = new StreamReader(c.Request.InputStream, System.Text.Encoding.UTF8).ReadToEnd();
+        got[2] = c.Request.Headers["Cookie"];
         byte[] text = System.Text.Encoding.ASCII.GetBytes(reply);
         c.Response.StatusCode = status;
         c.Response.OutputStream.Write(text, 0, text.Length);
@@ -444,11 +445,12 @@ namespace MelmeTro.Tests
     [Fact]
     public void FormComponentPostsMultipartFields()
     {
-      var got = new string[2];
+      var got = new string[3];
       string url = Http(got, 200, "stored");
       using (var form = new ClientFacade())
       {
         form.SetPostTypeIndex(ClientFacade.PostMultipartFormData);
+        form.AddCookie("session", "s1");
         form.AddFormVar("name", "Ann");
         form.AddFormVar("note", "two\r\nlines");
         form.SubmitTo(url);
@@ -457,6 +459,7 @@ namespace MelmeTro.Tests
       }
       // The body's parts, split at the boundary the Content-Type names; the last is the closing "--".
       string[] parts = got[1].Split(new[] { "--" + got[0].Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"') }, StringSplitOptions.None);
+      Assert.Equal("session=s1", got[2]);
       Assert.Equal(4, parts.Length);
       Assert.StartsWith("--", parts[3]);
       Assert.Equal("\r\nContent-Disposition: form-data; name=\"name\"\r\n\r\nAnn\r\n", parts[1]);
@@ -467,7 +470,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void FormComponentReportsAnErrorStatus()
     {
-      string url = Http(new string[2], 404, "no such form");
+      string url = Http(new string[3], 404, "no such form");
       using (var form = new ClientFacade())
       {
         form.AddFormVar("name", "Ann");

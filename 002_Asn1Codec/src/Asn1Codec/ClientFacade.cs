@@ -3703,7 +3703,7 @@ public class ClientFacade : ReportSink, IBaseSink, IDisposable
 	{
 		try
 		{
-			state.Source.U(name, value);
+			AddCookieItem(name, value);
 		}
 		catch(OpmlException ex)
 		{
