@@ -415,5 +415,69 @@ namespace MelmeTro.Tests
       Assert.Contains("0 RCPT TO: <ann@mail.example>", events.Got);
       Assert.Contains("1 250 queued", events.Got);
     }
-  }
+  
+    /// <summary>A one-request HttpListener on a free loopback port: keeps the request's content type, body (UTF-8) and Cookie header in got, answers with the status and text.</summary>
+    private static string Http(string[] got, int status, string reply)
+    {
+      var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      probe.Start();
+      string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/up/";
+      probe.Stop();
+      var http = new System.Net.HttpListener();
+      http.Prefixes.Add(url);
+      http.Start();
+      http.BeginGetContext(r =>
+      {
+        var c = http.EndGetContext(r);
+        got[0] = c.Request.ContentType;
+        got[1] = new StreamReader(c.Request.InputStream, System.Text.Encoding.UTF8).ReadToEnd();
+        got[2] = c.Request.Headers["Cookie"];
+        byte[] text = System.Text.Encoding.ASCII.GetBytes(reply);
+        c.Response.StatusCode = status;
+        c.Response.OutputStream.Write(text, 0, text.Length);
+        c.Response.Close();
+        http.Close();
+      }, null);
+      return url;
+    }
+
+    /// <summary>The form component ClientFacade posts its fields as multipart/form-data and reads the reply.</summary>
+    [Fact]
+    public void FormComponentPostsMultipartFields()
+    {
+      var got = new string[3];
+      string url = Http(got, 200, "stored");
+      using (var form = new ClientFacade())
+      {
+        form.SetPostTypeIndex(ClientFacade.PostMultipartFormData);
+        form.AddCookie("session", "s1");
+        form.AddFormVar("name", "Ann");
+        form.AddFormVar("note", "two\r\nlines");
+        form.SubmitTo(url);
+        Assert.Equal("HTTP/1.1 200 OK", form.GetStatusLine());
+        Assert.Equal("stored", System.Text.Encoding.ASCII.GetString(form.GetTransferredData()));
+      }
+      // The body's parts, split at the boundary the Content-Type names; the last is the closing "--".
+      string[] parts = got[1].Split(new[] { "--" + got[0].Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"') }, StringSplitOptions.None);
+      Assert.Equal("session=s1", got[2]);
+      Assert.Equal(4, parts.Length);
+      Assert.StartsWith("--", parts[3]);
+      Assert.Equal("\r\nContent-Disposition: form-data; name=\"name\"\r\n\r\nAnn\r\n", parts[1]);
+      Assert.Equal("\r\nContent-Disposition: form-data; name=\"note\"\r\n\r\ntwo\r\nlines\r\n", parts[2]);
+    }
+
+    /// <summary>An error status from the server is the form component's error.</summary>
+    [Fact]
+    public void FormComponentReportsAnErrorStatus()
+    {
+      string url = Http(new string[3], 404, "no such form");
+      using (var form = new ClientFacade())
+      {
+        form.AddFormVar("name", "Ann");
+        var error = Assert.Throws<AgentWrapperException>(() => form.SubmitTo(url));
+        Assert.Equal(151, error.GetCode());
+        Assert.Contains("404 Not Found", error.Message);
+      }
+    }
+}
 }
