@@ -1472,6 +1472,7 @@ namespace MelmeTro.Tests
       {
         multipart.AddFormVarItem("name", "Alice");
         multipart.AddFileVarItem("upload", upload);
+        multipart.AddCookie("sid", "42");
         multipart.SubmitTo("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/upload");
         server.Join(5000);
         Assert.Equal("ok", Encoding.ASCII.GetString(multipart.GetTransferredData()));
@@ -1480,6 +1481,7 @@ namespace MelmeTro.Tests
       var boundary = System.Text.RegularExpressions.Regex.Match(request, "Content-Type: multipart/form-data; boundary=\"([^\"]+)\"\r\n");
       Assert.True(boundary.Success, request);
       Assert.StartsWith("POST /upload HTTP/1.1\r\n", request);
+      Assert.Matches("\r\nCookie: sid=42\r\n", request);
       string body = request.Substring(request.IndexOf("\r\n\r\n") + 4);
       Assert.Contains("--" + boundary.Groups[1].Value, body);
       Assert.Matches("Content-Disposition: form-data; name=\"name\"\r\n(.*\r\n)*\r\nAlice\r\n", body);

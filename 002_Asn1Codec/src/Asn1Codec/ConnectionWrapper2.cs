@@ -1607,7 +1607,7 @@ namespace Asn1Codec {
 		public void AddCookie(string name, string value)
 		{
 			try {
-				this.request.U(name, value);
+				AddCookieItem(name, value);
 			} catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
