@@ -1713,5 +1713,141 @@ namespace MelmeTro.Tests
         Assert.Equal(new[] { "Id=2", "Name=Bob" }, names);
       }
     }
+
+    /// <summary>An HttpListener on a free loopback port that answers each request with the handler given; returns its base URL.</summary>
+    private static string StartHttpListener(Action<System.Net.HttpListenerContext> handle, out System.Net.HttpListener http)
+    {
+      var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      var server = http = new System.Net.HttpListener();
+      server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+      server.Start();
+      new System.Threading.Thread(() =>
+      {
+        try
+        {
+          while (server.IsListening)
+          {
+            var c = server.GetContext();
+            handle(c);
+            c.Response.Close();
+          }
+        }
+        catch (Exception) { }
+      }) { IsBackground = true }.Start();
+      return "http://127.0.0.1:" + port + "/";
+    }
+
+    private static void Answer(System.Net.HttpListenerContext c, int status, string body)
+    {
+      c.Response.StatusCode = status;
+      byte[] bytes = Encoding.UTF8.GetBytes(body);
+      c.Response.ContentType = "application/json; charset=utf-8";
+      c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+    }
+
+    private static string BodyOf(System.Net.HttpListenerRequest r) { using (var reader = new StreamReader(r.InputStream)) return reader.ReadToEnd(); }
+
+    private static Asn1Codec.HttpRequest2 NewRequest(string url, params string[] attrs)
+    {
+      var item = new Asn1Codec.AttributeItem(new Asn1Codec.FeedElement(), true);
+      item.SetAttr("url", url);
+      for (int i = 0; i < attrs.Length; i += 2) item.AppendAttr(attrs[i], attrs[i + 1]);
+      return new Asn1Codec.HttpRequest2(item);
+    }
+
+    [Fact]
+    public void HttpRequestGetsWithQueryAndHeadersAndReadsStatusHeadersCookiesAndBody()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c =>
+      {
+        seen = c.Request.HttpMethod + " " + c.Request.Url.PathAndQuery + " " + c.Request.Headers["X-Api-Key"] + " " + c.Request.UserAgent;
+        c.Response.Headers.Add("X-Total", "3");
+        c.Response.SetCookie(new System.Net.Cookie("sid", "42"));
+        Answer(c, 200, "{\"items\":[1,2,3]}");
+      }, out http);
+      using (http)
+      {
+        var request = NewRequest(url, "header:name", "X-Api-Key", "header:value", "k1", "useragent", "feeds-test");
+        Assert.Equal("{\"items\":[1,2,3]}", request.get(url + "items?top=3&q=a%20b"));
+        Assert.Equal("GET /items?top=3&q=a%20b k1 feeds-test", seen);
+        Assert.Equal(200, request.GetStatusCode());
+        Assert.Equal("3", request.GetResponseHeaders().Get("x-total"));
+        Assert.Equal("application/json; charset=utf-8", request.GetContentTypeHeader());
+        Assert.Equal("42", request.GetRequestBody().Get("sid"));
+      }
+    }
+
+    [Fact]
+    public void HttpRequestPostsItsFormFieldsUrlEncoded()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c => { seen = c.Request.ContentType + " " + BodyOf(c.Request); Answer(c, 201, "made"); }, out http);
+      using (http)
+      {
+        var request = NewRequest(url);
+        request.addFormField("name", "Ann Lee");
+        request.addFormField("n", "1");
+        Assert.Equal("made", request.post(url + "people"));
+        Assert.Equal(201, request.GetStatusCode());
+      }
+      Assert.StartsWith("application/x-www-form-urlencoded ", seen);
+      Assert.Contains("name=Ann", seen);
+      Assert.Contains("n=1", seen);
+    }
+
+    [Fact]
+    public void HttpRequestPostsItsBodyWithTheContentTypeSet()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c => { seen = c.Request.HttpMethod + " " + c.Request.ContentType + " " + BodyOf(c.Request); Answer(c, 200, "{}"); }, out http);
+      using (http)
+      {
+        var request = NewRequest(url);
+        request.SetCredentials("application/json");
+        request.setPostData("{\"a\":1}");
+        request.post(url + "doc");
+      }
+      Assert.Equal("POST application/json {\"a\":1}", seen);
+    }
+
+    [Fact]
+    public void HttpRequestFollowsARedirect()
+    {
+      System.Net.HttpListener http;
+      var paths = new System.Collections.Generic.List<string>();
+      string url = null;
+      url = StartHttpListener(c =>
+      {
+        paths.Add(c.Request.Url.AbsolutePath);
+        if (c.Request.Url.AbsolutePath == "/old") { c.Response.StatusCode = 302; c.Response.RedirectLocation = url + "new"; }
+        else Answer(c, 200, "moved here");
+      }, out http);
+      using (http)
+      {
+        Assert.Equal("moved here", NewRequest(url).get(url + "old"));
+      }
+      Assert.Equal(new[] { "/old", "/new" }, paths);
+    }
+
+    [Fact]
+    public void HttpRequestErrorStatusRaisesTheMessageAtTheErrorPath()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c => Answer(c, 400, "{\"error\":{\"message\":\"The name is missing.\"}}"), out http);
+      using (http)
+      {
+        var request = NewRequest(url, "errormessagepath", "/json/error/message");
+        var error = Assert.Throws<Asn1Codec.LocalizedException>(() => request.get(url + "bad"));
+        Assert.Equal(400, request.GetStatusCode());
+        Assert.Contains("The name is missing.", error.Message);
+      }
+    }
 }
 }

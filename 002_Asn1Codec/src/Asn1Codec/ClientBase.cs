@@ -50,6 +50,9 @@ namespace Asn1Codec
 		private string transferredHeaders;
 		private AuthSettings proxy;
 		private bool keepOpen;
+		private string userAgent = "";
+		private bool keepAlive;
+		private string sentHeaders = "";
 		/// <summary>The response phase: 3 once the headers of an upgrade (101) are read; later bytes belong to the new protocol.</summary>
 		protected internal int vk;
 		/// <summary>The scheme names: gnh the default, hY the plain one, hP the one over TLS.</summary>
@@ -448,6 +451,20 @@ namespace Asn1Codec
 			return url.Length == 0 ? new UriBuilder("http", "") : new UriBuilder(url);
 		}
 
+		/// <summary>The HTTP settings: the user agent, protocol version, authorization and keep-alive; the bytes and headers of the last exchange.</summary>
+		protected internal override string ApplyConfigProperty(IConfigReader reader)
+		{
+			if (reader.r("UserAgent")) { if (reader.i()) return userAgent; userAgent = reader.B() ?? ""; }
+			else if (reader.r("HTTPVersion")) { if (reader.i()) return httpVersion; httpVersion = reader.B() ?? "1.1"; }
+			else if (reader.r("Authorization")) { if (reader.i()) return authorization; authorization = reader.B() ?? ""; }
+			else if (reader.r("KeepAlive")) { if (reader.i()) return keepAlive.ToString(); keepAlive = reader.a(); }
+			else if (reader.r("BytesTransferred")) { return transferredData.Length.ToString(); }
+			else if (reader.r("SentHeaders")) { return sentHeaders; }
+			// NTLM, event threading and log levels have no setting in this engine: accepted, as they change nothing here.
+			else if (!(reader.r("AllowNTLMFallback") || reader.r("SynchronizeEvents") || reader.r("LogLevel"))) { return base.ApplyConfigProperty(reader); }
+			return "";
+		}
+
 		/// <summary>The value of a setting, or "" after setting it ("Name=value").</summary>
 		public string w(string setting)
 		{
@@ -657,6 +674,7 @@ namespace Asn1Codec
 			AppendHeader(request, "Pragma", pragma);
 			AppendHeader(request, "Referer", referer);
 			AppendHeader(request, "Range", range);
+			AppendHeader(request, "User-Agent", userAgent);
 			if (allowCompression)
 			{
 				request.Append("Accept-Encoding: gzip, deflate\r\n");
@@ -696,7 +714,7 @@ namespace Asn1Codec
 			{
 				request.Append(line).Append("\r\n");
 			}
-			return request.Append("\r\n").ToString();
+			return sentHeaders = request.Append("\r\n").ToString();
 		}
 
 		private static void AppendHeader(StringBuilder request, string name, string value)

@@ -9,5 +9,10 @@ namespace Asn1Codec
 		{
 			return encoding.GetString(bytes);
 		}
+
+		internal static string DecodeText<T0>(T0 encoding, byte[] bytes, int key1, int key2) where T0 : Encoding
+		{
+			return encoding.GetString(bytes);
+		}
 	}
 }

@@ -112,5 +112,13 @@ namespace Asn1Codec
             operatorName = src.GetOperator();
             state.Alias = src.GetAlias();
         }
+
+        public void h(string name) { SetName(name); }
+        public string GetPath() { return GetName(); }
+        public void P(string newValue) { SetValue(newValue); }
+        public void J(int position) { SetPosition(position); }
+        public void Q(int newOrdinal) { SetOrdinal(newOrdinal); }
+        public void T(string newOperator) { SetOperator(newOperator); }
+        public void Attach(FilterCondition3 src) { CopyFrom(src); }
     }
 }

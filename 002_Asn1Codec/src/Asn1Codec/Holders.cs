@@ -31,6 +31,12 @@ namespace Asn1Codec
 			internal ObjectHashtable aIndex;
 			internal ObjectStack2 al;
 		}
+
+		/// <summary>The certificate manager of the certificate component KeyStoreWrapper2.</summary>
+		internal struct StoreHolder
+		{
+			internal CertificateManager W;
+		}
 	}
 
 	internal partial class EcKeyFactory

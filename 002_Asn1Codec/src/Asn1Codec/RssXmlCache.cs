@@ -94,7 +94,7 @@ namespace Asn1Codec{
 							}
 						}
 					} else if (TextSearch.IndexOfText<string, string>(docType, "xml", 891, 779) > -1) {
-						XmlNavigator filter = new XmlNavigator();
+						XmlParser filter = new XmlParser();
 						filter.LoadXml(document);
 						if (locationPaths != null) {
 							if (conditions != null) {
@@ -219,10 +219,10 @@ namespace Asn1Codec{
 		  outputFormatter.Text = tempBaseRawNamespace;
 			this.Context = context;
 
-			Cache = new XmlNavigator();
-			((XmlNavigator) Cache).SetMemoryOnly(true);
-			((XmlNavigator) Cache).Config("CacheContent=true");
-			((XmlNavigator) Cache).LoadXml(cs);
+			Cache = new XmlParser();
+			((XmlParser) Cache).SetMemoryOnly(true);
+			((XmlParser) Cache).Config("CacheContent=true");
+			((XmlParser) Cache).LoadXml(cs);
 			SetPath("//");
 			if (this.Context != null)
 			{
@@ -242,11 +242,11 @@ namespace Asn1Codec{
 			this.Context = context;
 			String document = this.Context.GetInput("document");
 
-			Cache = new XmlNavigator();
-			((XmlNavigator) Cache).SetMemoryOnly(true);
-			((XmlNavigator) Cache).SetValidate(false);
-			((XmlNavigator) Cache).Config("CacheContent=true");
-			((XmlNavigator) Cache).LoadFile(document);
+			Cache = new XmlParser();
+			((XmlParser) Cache).SetMemoryOnly(true);
+			((XmlParser) Cache).SetValidate(false);
+			((XmlParser) Cache).Config("CacheContent=true");
+			((XmlParser) Cache).LoadFile(document);
 			if (this.Context != null)
 			{
 				clientRequestedAttrs = this.Context.GetInputItem().ListAttrs("attr#");
@@ -788,7 +788,7 @@ namespace Asn1Codec{
 					outputFormatter.HasValue = tempOutputAll2;
 				}
 			} else {
-				((XmlNavigator) Cache).Config(config);
+				((XmlParser) Cache).Config(config);
 			}
 		}
 
@@ -1222,112 +1222,112 @@ namespace Asn1Codec{
 
 		public virtual int GetAttributeCount()
 		{
-			return ((XmlNavigator) Cache).GetAttributeCount();
+			return ((XmlParser) Cache).GetAttributeCount();
 		}
 
 		public virtual String GetAttributeName(int index)
 		{
-			return ((XmlNavigator) Cache).GetAttributeName(index);
+			return ((XmlParser) Cache).GetAttributeName(index);
 		}
 
 		public virtual String GetAttributeKey(int index)
 		{
-			return ((XmlNavigator) Cache).GetAttributeKey(index);
+			return ((XmlParser) Cache).GetAttributeKey(index);
 		}
 
 		public virtual String GetAttributeNamespace(int index)
 		{
-			return ((XmlNavigator) Cache).GetAttributeNamespace(index);
+			return ((XmlParser) Cache).GetAttributeNamespace(index);
 		}
 
 		public virtual String GetAttributeValue(int index)
 		{
-			return ((XmlNavigator) Cache).GetAttributeValue(index);
+			return ((XmlParser) Cache).GetAttributeValue(index);
 		}
 
 		public virtual int CountItems()
 		{
-			return ((XmlNavigator) Cache).GetChildCount();
+			return ((XmlParser) Cache).GetChildCount();
 		}
 
 		public virtual String GetNodeName(int index)
 		{
-			return ((XmlNavigator) Cache).GetNodeName(index);
+			return ((XmlParser) Cache).GetNodeName(index);
 		}
 
 		public virtual String GetNodeNamespace(int index)
 		{
-			return ((XmlNavigator) Cache).GetNodeNamespace(index);
+			return ((XmlParser) Cache).GetNodeNamespace(index);
 		}
 
 		public virtual String GetNodeValue(int index)
 		{
-			return ((XmlNavigator) Cache).GetNodeValue(index);
+			return ((XmlParser) Cache).GetNodeValue(index);
 		}
 
 		public virtual String GetNodeText(int index)
 		{
-			return ((XmlNavigator) Cache).GetNodeText(index);
+			return ((XmlParser) Cache).GetNodeText(index);
 		}
 
 		public virtual String GetCurrentName()
 		{
-			return ((XmlNavigator) Cache).GetCurrentName();
+			return ((XmlParser) Cache).GetCurrentName();
 		}
 
 		public virtual String GetInnerXml()
 		{
-			return ((XmlNavigator) Cache).GetInnerXml();
+			return ((XmlParser) Cache).GetInnerXml();
 		}
 
 		public virtual String GetDocumentText()
 		{
-			return ((XmlNavigator) Cache).GetDocumentText();
+			return ((XmlParser) Cache).GetDocumentText();
 		}
 
 		public virtual String GetCurrentPath()
 		{
-			return ((XmlNavigator) Cache).GetCurrentPath();
+			return ((XmlParser) Cache).GetCurrentPath();
 		}
 
 		public virtual void SetPath(String xpath)
 		{
-			((XmlNavigator) Cache).SetPath(xpath);
+			((XmlParser) Cache).SetPath(xpath);
 		}
 
 		public virtual bool HasXPath(String xpath)
 		{
-			return StringHelper.ParseBool(((XmlNavigator) Cache).Config(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("HasXPath=", xpath, 822, '̏')), false);
+			return StringHelper.ParseBool(((XmlParser) Cache).Config(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("HasXPath=", xpath, 822, '̏')), false);
 		}
 
 		public virtual String GetRawText()
 		{
-			return ((XmlNavigator) Cache).GetRawText();
+			return ((XmlParser) Cache).GetRawText();
 		}
 
 		public virtual String GetOuterText()
 		{
-			return ((XmlNavigator) Cache).GetOuterText();
+			return ((XmlParser) Cache).GetOuterText();
 		}
 
 		public virtual String GetCurrentValue()
 		{
-			return ((XmlNavigator) Cache).GetCurrentValue();
+			return ((XmlParser) Cache).GetCurrentValue();
 		}
 
 		public virtual String GetNameAt(int index)
 		{
-			return ((XmlNavigator) Cache).GetNameAt(index);
+			return ((XmlParser) Cache).GetNameAt(index);
 		}
 
 		public virtual int GetTotalNodes()
 		{
-			return ((XmlNavigator) Cache).GetTotalNodes();
+			return ((XmlParser) Cache).GetTotalNodes();
 		}
 
 		public virtual String GetValueAt(int index)
 		{
-			return ((XmlNavigator) Cache).GetValueAt(index);
+			return ((XmlParser) Cache).GetValueAt(index);
 		}
 
 		public static String PathSeparator = "/";

@@ -6,5 +6,9 @@ namespace Asn1Codec
         internal static string a(object[] parts, char key1, int key2) {
             return string.Concat(parts);
         }
+
+        internal static string Concat(object[] parts, char key1, int key2) {
+            return string.Concat(parts);
+        }
     }
 }

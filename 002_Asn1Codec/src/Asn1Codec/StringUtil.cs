@@ -96,7 +96,7 @@ namespace Asn1Codec
 
         // Charsets.
         internal static byte[] cJ(string text) { return Encoding.UTF8.GetBytes(text); }
-        internal static byte[] FO(string text, string charset) { return Encoding.GetEncoding(charset).GetBytes(text); }
+        internal static byte[] FO(string text, string charset) { return Encoding.GetEncoding(charset).GetBytes(text ?? ""); }
         internal static string Fz(byte[] data, string charset) { return Encoding.GetEncoding(charset).GetString(data); }
         internal static string U(byte[] data, int offset, int count, string charset) { return Encoding.GetEncoding(charset).GetString(data, offset, count); }
         internal static string cH(byte[] data) { return Encoding.UTF8.GetString(data); }

@@ -1,3 +1,6 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
 using MelmeTro;
 
 namespace Asn1Codec
@@ -15,5 +18,48 @@ namespace Asn1Codec
             }
             return number;
         }
+
+        private static readonly string[] CertStoreTypes = { "USER", "MACHINE", "PFXFILE", "PFXBLOB", "JKSFILE", "JKSBLOB", "PEMKEY_FILE", "PEMKEY_BLOB", "PUBLIC_KEY_FILE", "PUBLIC_KEY_BLOB", "SSHPUBLIC_KEY_BLOB", "P7BFILE", "P7BBLOB", "SSHPUBLIC_KEY_FILE", "PPKFILE", "PPKBLOB", "XMLFILE", "XMLBLOB" };
+
+        /// <summary>The certificate store type of a name (USER when none is given), -1 for an unknown one.</summary>
+        internal static int Fe(string name) { return string.IsNullOrEmpty(name) ? 0 : Array.IndexOf(CertStoreTypes, name.Trim().ToUpperInvariant()); }
+
+        /// <summary>The text with the values of the sensitive parameters (name=value, or a multipart field) masked.</summary>
+        internal static string J(TypedList<string> names, string text, string contentType, bool multipart)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            foreach (string name in names)
+            {
+                string n = Regex.Escape(name);
+                text = multipart ? Regex.Replace(text, "(name=\"" + n + "\"\r?\n(?:[^\r\n]+\r?\n)*\r?\n)[^\r\n]*", "$1********", RegexOptions.IgnoreCase)
+                    : Regex.Replace(text, "((?:^|[?&\\s])" + n + "=)[^&\\s]*", "$1********", RegexOptions.IgnoreCase);
+            }
+            return text;
+        }
+
+        internal static string cS(byte[] data) { return Encoding.UTF8.GetString(data ?? new byte[0]); }
+
+        internal static string aZ(string text) { return text ?? ""; }
+
+        internal static string ac(string text) { return System.Web.HttpUtility.UrlDecode(text ?? ""); }
+
+        internal static void l(string text, string path) { System.IO.File.WriteAllText(path, text); }
+
+        internal static TypedStack<string> ce(string[] items)
+        {
+            TypedStack<string> list = new TypedStack<string>();
+            foreach (string item in items) list.Add(item);
+            return list;
+        }
+
+        internal static string CertToString(byte[] cert) { return cert == null ? "" : Convert.ToBase64String(cert); }
+
+        internal static string FormatBool(bool value) { return value ? "true" : "false"; }
+
+        /// <summary>A DER certificate as PEM text.</summary>
+        internal static string ToPem(byte[] cert) { return Encoding.ASCII.GetString(BufferHelper.ToPem(cert, "CERTIFICATE")); }
+
+        /// <summary>Whether an error event leaves the response status as it is: no setting asks that here.</summary>
+        internal static bool S() { return false; }
     }
 }

@@ -7,5 +7,11 @@ namespace Asn1Codec
 		{
 			return ((string)(object)text).IndexOf((string)(object)value, System.StringComparison.Ordinal);
 		}
+
+		/// <summary>The first index of value in text, -1 when absent.</summary>
+		internal static int IndexOfText<T0, T1>(T0 text, T1 value, int key1, int key2)
+		{
+			return ((string)(object)text).IndexOf((string)(object)value, System.StringComparison.Ordinal);
+		}
 	}
 }
