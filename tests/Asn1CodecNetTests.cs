@@ -1849,5 +1849,52 @@ namespace MelmeTro.Tests
         Assert.Contains("The name is missing.", error.Message);
       }
     }
+
+    [Fact]
+    public void OAuthSessionGetsAClientCredentialsTokenAndTheRequestCarriesItAsBearer()
+    {
+      System.Net.HttpListener http;
+      string tokenBody = null, auth = null;
+      string url = StartHttpListener(c =>
+      {
+        if (c.Request.Url.AbsolutePath == "/token") { tokenBody = BodyOf(c.Request); Answer(c, 200, "{\"access_token\":\"tok123\",\"token_type\":\"bearer\"}"); }
+        else { auth = c.Request.Headers["Authorization"]; Answer(c, auth == "Bearer tok123" ? 200 : 401, "{\"v\":1}"); }
+      }, out http);
+      using (http)
+      {
+        var session = new Asn1Codec.OAuthSession(null);
+        session.SetOAuthVersionFromString("2.0");
+        session.SetClientId("app");
+        session.SetClientSecret("s3cret");
+        session.SetGrantTypeFromName("client");
+        session.RequestAccessToken(url + "token", null, null, false, false, null, null, new Asn1Codec.ObjectHashtable());
+        Assert.Equal("tok123", session.GetToken());
+        var request = NewRequest(url);
+        request.SetAuthorization(session.AppendAuthToUrl("GET", url + "data"));
+        Assert.Equal("{\"v\":1}", request.get(url + "data"));
+      }
+      Assert.Contains("grant_type=client_credentials", tokenBody);
+      Assert.Contains("client_id=app", tokenBody);
+      Assert.Contains("client_secret=s3cret", tokenBody);
+      Assert.Equal("Bearer tok123", auth);
+    }
+
+    [Fact]
+    public void OAuthSessionTokenRequestRefusedByTheServerIsAnErrorAndSetsNoToken()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c => Answer(c, 401, "{\"error\":\"invalid_client\"}"), out http);
+      using (http)
+      {
+        var session = new Asn1Codec.OAuthSession(null);
+        session.SetOAuthVersionFromString("2.0");
+        session.SetClientId("app");
+        session.SetClientSecret("wrong");
+        session.SetGrantTypeFromName("client");
+        Assert.ThrowsAny<MelmeTro.MIRORELException>(() => session.RequestAccessToken(url + "token", null, null, false, false, null, null, new Asn1Codec.ObjectHashtable()));
+        Assert.True(string.IsNullOrEmpty(session.GetToken()));
+        Assert.Contains("invalid_client", session.GetLastResponse());
+      }
+    }
 }
 }

@@ -964,7 +964,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class AlgorithmWithParams : AsnValue
+	internal sealed partial class AlgorithmWithParams : AsnValue
 	{
 		internal AlgorithmIdentifier Algorithm = new AlgorithmIdentifier();
 		internal EmptyExtension ParameterValue = new EmptyExtension();

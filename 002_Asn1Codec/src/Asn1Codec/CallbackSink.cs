@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using MelmeTro;
-using MelmeTro.ADO;
 using System.Security.Cryptography;
 using MelmeTro.help;
 using MelmeTro.help.odata;

@@ -18,5 +18,9 @@ namespace Asn1Codec
     public string T(int index) { return Dom.GetNodeName(index); }
     public string F(int index) { return ((SettingEntry)Dom.GetCurrentNodes().ReadAt(index)).GetOperatingSystemMajor(); }
     public string w(int index) { return Dom.GetNodeValue(index); }
+    public void yv() { dom = null; }
+    public void h(bool buildDom) { Dom.SetBuildDom(buildDom); }
+    public string Y(int index) { return Dom.GetElementNode(index).GetNamespaceValue(); }
+    public string c(int index) { return Dom.GetElementNode(index).textBuffer.ToString(); }
   }
 }

@@ -168,6 +168,11 @@ namespace Asn1Codec
 
         #region Public Methods
 
+        public string x(string url) { return post(url); }
+        public void g(string sKey, string sValue) { addHeader(sKey, sValue); }
+        public void yw(string value) { setPostData(value); }
+        public void z() { reset(); }
+
         public void Disconnect() {
             connection.Lp();
         }

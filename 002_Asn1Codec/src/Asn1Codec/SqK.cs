@@ -603,7 +603,7 @@ namespace Asn1Codec
     }
   }
 
-  internal sealed class MinFunction : AggregateFunction
+  internal sealed partial class MinFunction : AggregateFunction
   {
     public MinFunction() :
       base("MIN", -99) { }

@@ -37,9 +37,25 @@ namespace Asn1Codec
             return text;
         }
 
-        internal static string cS(byte[] data) { return Encoding.UTF8.GetString(data ?? new byte[0]); }
+        internal static string cS(byte[] data) { return Convert.ToBase64String(data ?? new byte[0]); }
 
-        internal static string aZ(string text) { return text ?? ""; }
+        internal static string aZ(string text) { return Convert.ToBase64String(Encoding.UTF8.GetBytes(text ?? "")); }
+
+        /// <summary>A fresh random nonce.</summary>
+        internal static string w() { return Guid.NewGuid().ToString("N"); }
+
+        /// <summary>The text percent-encoded (RFC 3986, upper-case hex digits).</summary>
+        internal static string rO(string text, bool upper) { return Uri.EscapeDataString(text ?? ""); }
+
+        /// <summary>Copies the attributes of one item to another; an attribute the target has is kept unless overwrite is set.</summary>
+        internal static void Wd(MelmeTro.MIRORELItem source, MelmeTro.MIRORELItem target, bool overwrite)
+        {
+            foreach (string name in source.ListAttrs())
+            {
+                if (target.GetAttrCount(name) > 0) { if (overwrite) target.SetAttr(name, source.GetAttr(name)); continue; }
+                for (int i = 0; i < source.GetAttrCount(name); i++) target.AppendAttr(name, source.GetAttr(name, i));
+            }
+        }
 
         internal static string ac(string text) { return System.Web.HttpUtility.UrlDecode(text ?? ""); }
 
