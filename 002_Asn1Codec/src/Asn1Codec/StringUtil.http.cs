@@ -41,6 +41,9 @@ namespace Asn1Codec
 
         internal static string aZ(string text) { return Convert.ToBase64String(Encoding.UTF8.GetBytes(text ?? "")); }
 
+        /// <summary>The bytes of a file the request names.</summary>
+        internal static byte[] d(MIRORELContext context, string path) { return StringHelper.ReadInputBytes(context, path); }
+
         /// <summary>A fresh random nonce.</summary>
         internal static string w() { return Guid.NewGuid().ToString("N"); }
 

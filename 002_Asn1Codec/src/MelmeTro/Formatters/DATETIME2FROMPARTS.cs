@@ -6,7 +6,7 @@ using MelmeTro;
 using Asn1Codec;
 
 namespace MelmeTro.Formatters {
-  public class datetime2fromparts : function, MIRORELFormatter {
+  public partial class datetime2fromparts : function, MIRORELFormatter {
     public string Info() {
         string info = "<mirorel:info title='DATETIME2FROMPARTS(integer_year, integer_month, integer_day, integer_hour, integer_minute, integer_seconds, integer_fractions, integer_precision)' desc='Returns the datetime value for the specified year, month, and day.'>"+
           "<ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string />" +
