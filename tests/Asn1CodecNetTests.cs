@@ -1896,5 +1896,25 @@ namespace MelmeTro.Tests
         Assert.Contains("invalid_client", session.GetLastResponse());
       }
     }
+
+    /// <summary>The OAuth component by its member names (SetSchema = client id, SetCatalog = secret, SetSslPassword = token URL, GetConnectionInfo = the authorization header).</summary>
+    [Fact]
+    public void OAuthComponentGetsAClientCredentialsTokenAsItsAuthorizationHeader()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c => { seen = c.Request.Headers["Authorization"] + " " + BodyOf(c.Request); Answer(c, 200, "{\"access_token\":\"tok9\",\"token_type\":\"Bearer\",\"expires_in\":3600}"); }, out http);
+      using (http)
+      using (var oauth = new Asn1Codec.ForwardingAdapter())
+      {
+        oauth.SetSchema("app");
+        oauth.SetCatalog("s3cret");
+        oauth.SetSslPassword(url + "token");
+        oauth.GetConnectionValue("GrantType=3");
+        Assert.Equal("Bearer tok9", oauth.GetConnectionInfo());
+        Assert.Equal("tok9", oauth.GetUser());
+      }
+      Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("app:s3cret")) + " grant_type=client_credentials", seen);
+    }
 }
 }

@@ -295,7 +295,7 @@ namespace Asn1Codec {
         }
         public void SetUseSsl (bool value) {
             try {
-                holder.t.cK (value);
+                holder.t.StartConnection (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -396,7 +396,7 @@ namespace Asn1Codec {
         /// </summary>
         public void ClearCookies () {
             try {
-                holder.t.cc (null);
+                holder.t.SetFirewallSettings (null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -404,7 +404,7 @@ namespace Asn1Codec {
         }
         public void AddCookieJar () {
             try {
-                holder.t.cc (new FirewallSettings ());
+                holder.t.SetFirewallSettings (new FirewallSettings ());
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -414,11 +414,11 @@ namespace Asn1Codec {
         /// Proxy enablement is the auto-detect flag of the settings object returned by oo().
         /// </summary>
         public bool GetProxyEnabled () {
-            return holder.t.oo ().GetAutoDetect ();
+            return holder.t.GetFirewallSettings ().GetAutoDetect ();
         }
         public void SetProxyEnabled (bool value) {
             try {
-                holder.t.oo ().SetAutoDetect (value);
+                holder.t.GetFirewallSettings ().SetAutoDetect (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -429,7 +429,7 @@ namespace Asn1Codec {
         /// only.
         /// </summary>
         public int GetProxyTypeCode () {
-            return holder.t.oo ().GetFirewallType ();
+            return holder.t.GetFirewallSettings ().GetFirewallType ();
         }
         /// <summary>
         /// Codes 0..3 map to NONE, TUNNEL, SOCKS4 and SOCKS5. Any other code throws and is wrapped.
@@ -457,7 +457,7 @@ namespace Asn1Codec {
         }
         public void SetProxyTypeCode (int value) {
             try {
-                holder.t.oo ().SetFirewallType (value);
+                holder.t.GetFirewallSettings ().SetFirewallType (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -501,11 +501,11 @@ namespace Asn1Codec {
         /// The proxy server is the host of the oo() settings.
         /// </summary>
         public string GetProxyServer () {
-            return holder.t.oo ().GetHost () as string;
+            return holder.t.GetFirewallSettings ().GetHost () as string;
         }
         public void SetProxyServer (string value) {
             try {
-                holder.t.oo ().SetHost (value);
+                holder.t.GetFirewallSettings ().SetHost (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -515,11 +515,11 @@ namespace Asn1Codec {
         /// Reads GetPassword2 from the oo() settings, while SetProxyUser writes SetPassword.
         /// </summary>
         public string GetProxyUser () {
-            return holder.t.oo ().GetPassword2 () as string;
+            return holder.t.GetFirewallSettings ().GetPassword2 () as string;
         }
         public void SetProxyUser (string value) {
             try {
-                holder.t.oo ().SetPassword (value);
+                holder.t.GetFirewallSettings ().SetPassword (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -529,11 +529,11 @@ namespace Asn1Codec {
         /// The proxy port is read through GetRoot and written through SetPort.
         /// </summary>
         public int GetProxyPort () {
-            return holder.t.oo ().GetRoot ();
+            return holder.t.GetFirewallSettings ().GetRoot ();
         }
         public void SetProxyPort (int value) {
             try {
-                holder.t.oo ().SetPort (value);
+                holder.t.GetFirewallSettings ().SetPort (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -543,11 +543,11 @@ namespace Asn1Codec {
         /// Reads GetUser from the oo() settings, while SetProxyPassword writes SetUser.
         /// </summary>
         public string GetProxyPassword () {
-            return holder.t.oo ().GetUser () as string;
+            return holder.t.GetFirewallSettings ().GetUser () as string;
         }
         public void SetProxyPassword (string value) {
             try {
-                holder.t.oo ().SetUser (value);
+                holder.t.GetFirewallSettings ().SetUser (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -629,11 +629,11 @@ namespace Asn1Codec {
         /// RV reads the value and Oq writes it.
         /// </summary>
         public string GetFirewallServer () {
-            return holder.t.RV () as string;
+            return holder.t.GetLocalHost () as string;
         }
         public void SetFirewallServer (string value) {
             try {
-                holder.t.Oq (value);
+                holder.t.SetLocalHost (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1061,7 +1061,7 @@ namespace Asn1Codec {
         /// </summary>
         public void ClearSslSettings () {
             try {
-                holder.t.GD (null);
+                holder.t.SetClientCertificate (null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1069,7 +1069,7 @@ namespace Asn1Codec {
         }
         public void AddDefaultSslSettings () {
             try {
-                holder.t.GD (new CertificateHolder ());
+                holder.t.SetClientCertificate (new CertificateHolder ());
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1077,7 +1077,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsFlag (bool f) {
             try {
-                holder.t.GD (new CertificateHolder (f));
+                holder.t.SetClientCertificate (new CertificateHolder (f));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1085,7 +1085,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsName (string f) {
             try {
-                holder.t.GD (new CertificateHolder (f));
+                holder.t.SetClientCertificate (new CertificateHolder (f));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1093,7 +1093,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsNameFlag (string f, bool j) {
             try {
-                holder.t.GD (new CertificateHolder (f, j));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1105,7 +1105,7 @@ namespace Asn1Codec {
         /// </summary>
         public void AddSslSettingsBytes (byte[] f) {
             try {
-                holder.t.GD (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 805, 866) : null));
+                holder.t.SetClientCertificate (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 805, 866) : null));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1113,7 +1113,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsBytesFlag (byte[] f, bool j) {
             try {
-                holder.t.GD (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 654, 713) : null, j));
+                holder.t.SetClientCertificate (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 654, 713) : null, j));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1121,7 +1121,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsFull (int f, string j, string k, string n) {
             try {
-                holder.t.GD (new CertificateHolder (f, j, k, n));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j, k, n));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1129,7 +1129,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsFullFlag (int f, string j, string k, string n, bool o) {
             try {
-                holder.t.GD (new CertificateHolder (f, j, k, n, o));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j, k, n, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1137,7 +1137,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsKeyBytes (int f, string j, string k, byte[] n) {
             try {
-                holder.t.GD (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 351, 280) : null));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 351, 280) : null));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1145,7 +1145,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsKeyBytesFlag (int f, string j, string k, byte[] n, bool o) {
             try {
-                holder.t.GD (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 661, 722) : null, o));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 661, 722) : null, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1153,7 +1153,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsCertBytes (int f, byte[] j, string k, string n) {
             try {
-                holder.t.GD (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 47, 104) : null, k, n));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 47, 104) : null, k, n));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1161,7 +1161,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsCertBytesFlag (int f, byte[] j, string k, string n, bool o) {
             try {
-                holder.t.GD (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 308, 371) : null, k, n, o));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 308, 371) : null, k, n, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1169,7 +1169,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsBothBytes (int f, byte[] j, string k, byte[] n) {
             try {
-                holder.t.GD (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 1009, 950) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 984, 927) : null));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 1009, 950) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 984, 927) : null));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1177,7 +1177,7 @@ namespace Asn1Codec {
         }
         public void AddSslSettingsBothBytesFlag (int f, byte[] j, string k, byte[] n, bool o) {
             try {
-                holder.t.GD (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 269, 330) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 865, 806) : null, o));
+                holder.t.SetClientCertificate (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 269, 330) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 865, 806) : null, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1188,10 +1188,10 @@ namespace Asn1Codec {
         /// and so on). The three groups of accessors below differ only in which object they use.
         /// </summary>
         public string GetSshKeyFingerprint () {
-            return (string) holder.t.BR ().Wc ();
+            return (string) holder.t.GetClientCertificate ().Wc ();
         }
         public byte[] GetSshKeyBytes () {
-            return (byte[]) holder.t.BR ().P ();
+            return (byte[]) holder.t.GetClientCertificate ().P ();
         }
         /// <summary>
         /// A null value reaches K as null. The Range and Text variants go through BufferHelper
@@ -1199,7 +1199,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetSshKeyBytes (byte[] value) {
             try {
-                holder.t.BR ().K (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 980, 915) : null);
+                holder.t.GetClientCertificate ().K (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 980, 915) : null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1210,7 +1210,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetSshKeyRange (byte[] f, int j, int k) {
             try {
-                holder.t.BR ().K (BufferHelper.F (f, j, k));
+                holder.t.GetClientCertificate ().K (BufferHelper.F (f, j, k));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1218,70 +1218,70 @@ namespace Asn1Codec {
         }
         public void SetSshKeyText (string value) {
             try {
-                holder.t.BR ().K (BufferHelper.Ux (value));
+                holder.t.GetClientCertificate ().K (BufferHelper.Ux (value));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetSshKeyAlgorithm () {
-            return holder.t.BR ().Wo () as string;
+            return holder.t.GetClientCertificate ().Wo () as string;
         }
         public string GetSshKeyComment () {
-            return (string) holder.t.BR ().WB ();
+            return (string) holder.t.GetClientCertificate ().WB ();
         }
         public void SetSshKeyPath (string value) {
             try {
-                holder.t.BR ().l (value);
+                holder.t.GetClientCertificate ().l (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetSshKeyPassphrase () {
-            return (string) holder.t.BR ().Tg ();
+            return (string) holder.t.GetClientCertificate ().Tg ();
         }
         public string GetSshKeyHost () {
-            return (string) holder.t.BR ().WP ();
+            return (string) holder.t.GetClientCertificate ().WP ();
         }
         public string GetSshKeyUser () {
-            return holder.t.BR ().TQ () as string;
+            return holder.t.GetClientCertificate ().TQ () as string;
         }
         public bool IsSshKeyEncrypted () {
-            return holder.t.BR ().Wz ();
+            return holder.t.GetClientCertificate ().Wz ();
         }
         public string GetSshKeyFormat () {
-            return holder.t.BR ().WF () as string;
+            return holder.t.GetClientCertificate ().WF () as string;
         }
         public string GetSshKeyPublic () {
-            return holder.t.BR ().TW () as string;
+            return holder.t.GetClientCertificate ().TW () as string;
         }
         public string GetSshKeyPrivate () {
-            return holder.t.BR ().TB () as string;
+            return holder.t.GetClientCertificate ().TB () as string;
         }
         public void SetSshKeyPublic (string value) {
             try {
-                holder.t.BR ().J (value);
+                holder.t.GetClientCertificate ().J (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetSshKeyBits () {
-            return holder.t.BR ().Tm ();
+            return holder.t.GetClientCertificate ().Tm ();
         }
         public string GetSshKeyDescription () {
-            return (string) holder.t.BR ().Ta ();
+            return (string) holder.t.GetClientCertificate ().Ta ();
         }
         public string GetSshKeyLabel () {
-            return holder.t.BR ().Tc () as string;
+            return holder.t.GetClientCertificate ().Tc () as string;
         }
         public byte[] GetSshKeyData () {
-            return (byte[]) holder.t.BR ().c ();
+            return (byte[]) holder.t.GetClientCertificate ().c ();
         }
         public void SetSshKeyData (byte[] value) {
             try {
-                holder.t.BR ().c (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 959, 1016) : null);
+                holder.t.GetClientCertificate ().c (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 959, 1016) : null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1289,7 +1289,7 @@ namespace Asn1Codec {
         }
         public void SetSshKeyDataRange (byte[] f, int j, int k) {
             try {
-                holder.t.BR ().c (BufferHelper.F (f, j, k));
+                holder.t.GetClientCertificate ().c (BufferHelper.F (f, j, k));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1297,18 +1297,18 @@ namespace Asn1Codec {
         }
         public void SetSshKeyDataText (string value) {
             try {
-                holder.t.BR ().c (BufferHelper.Ux (value));
+                holder.t.GetClientCertificate ().c (BufferHelper.Ux (value));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetSshKeyHash () {
-            return (string) holder.t.BR ().o ();
+            return (string) holder.t.GetClientCertificate ().o ();
         }
         public void SetSshKeyHash (string value) {
             try {
-                holder.t.BR ().F (value);
+                holder.t.GetClientCertificate ().F (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1318,7 +1318,7 @@ namespace Asn1Codec {
         /// The r() code is named by GetKeyStoreType.
         /// </summary>
         public int GetKeyStoreTypeCode () {
-            return holder.t.BR ().r ();
+            return holder.t.GetClientCertificate ().r ();
         }
         /// <summary>
         /// Codes 0..17 map to the store names. This switch and the YM, Yf and Yz tables hold the
@@ -1375,7 +1375,7 @@ namespace Asn1Codec {
         }
         public void SetKeyStoreTypeCode (int value) {
             try {
-                holder.t.BR ().a (value);
+                holder.t.GetClientCertificate ().a (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1535,52 +1535,52 @@ namespace Asn1Codec {
             }
         }
         public string GetKeyStoreLocation () {
-            return (string) (object) holder.t.BR ().Wx ();
+            return (string) (object) holder.t.GetClientCertificate ().Wx ();
         }
         public void SetKeyStoreLocation (string value) {
             try {
-                holder.t.BR ().Y (value);
+                holder.t.GetClientCertificate ().Y (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetKeyStorePassword () {
-            return holder.t.BR ().WT () as string;
+            return holder.t.GetClientCertificate ().WT () as string;
         }
         public string GetKeyStoreAlias () {
-            return holder.t.BR ().TE () as string;
+            return holder.t.GetClientCertificate ().TE () as string;
         }
         public string GetKeyStoreSecret () {
-            return (string) holder.t.BR ().TD ();
+            return (string) holder.t.GetClientCertificate ().TD ();
         }
         public string GetKeyStoreSubject () {
-            return holder.t.BR ().To () as string;
+            return holder.t.GetClientCertificate ().To () as string;
         }
         public string GetKeyStoreThumbprint () {
-            return (string) holder.t.BR ().Tr ();
+            return (string) holder.t.GetClientCertificate ().Tr ();
         }
         public void SetKeyStoreSubject (string value) {
             try {
-                holder.t.BR ().o (value);
+                holder.t.GetClientCertificate ().o (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetKeyStoreFlags () {
-            return holder.t.BR ().TH ();
+            return holder.t.GetClientCertificate ().TH ();
         }
         public void SetKeyStoreFlags (int value) {
             try {
-                holder.t.BR ().P (value);
+                holder.t.GetClientCertificate ().P (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetKeyStoreExtra () {
-            return holder.t.BR ().Tu () as string;
+            return holder.t.GetClientCertificate ().Tu () as string;
         }
         /// <summary>
         /// All client-certificate methods go through the client's single OC setter. This one passes
@@ -1588,7 +1588,7 @@ namespace Asn1Codec {
         /// </summary>
         public void ClearClientCertificate () {
             try {
-                holder.t.OC (null);
+                holder.t.SetOwner (null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1596,7 +1596,7 @@ namespace Asn1Codec {
         }
         public void AddDefaultClientCertificate () {
             try {
-                holder.t.OC (new CertificateHolder ());
+                holder.t.SetOwner (new CertificateHolder ());
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1604,7 +1604,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateFlag (bool f) {
             try {
-                holder.t.OC (new CertificateHolder (f));
+                holder.t.SetOwner (new CertificateHolder (f));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1612,7 +1612,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateName (string f) {
             try {
-                holder.t.OC (new CertificateHolder (f));
+                holder.t.SetOwner (new CertificateHolder (f));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1620,7 +1620,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateNameFlag (string f, bool j) {
             try {
-                holder.t.OC (new CertificateHolder (f, j));
+                holder.t.SetOwner (new CertificateHolder (f, j));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1631,7 +1631,7 @@ namespace Asn1Codec {
         /// </summary>
         public void AddClientCertificateBytes (byte[] f) {
             try {
-                holder.t.OC (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 333, 266) : null));
+                holder.t.SetOwner (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 333, 266) : null));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1639,7 +1639,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateBytesFlag (byte[] f, bool j) {
             try {
-                holder.t.OC (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 9, 78) : null, j));
+                holder.t.SetOwner (new CertificateHolder (f != null ? (byte[]) EncryptingStream.CloneValue<Array> (f, 9, 78) : null, j));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1647,7 +1647,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateFull (int f, string j, string k, string n) {
             try {
-                holder.t.OC (new CertificateHolder (f, j, k, n));
+                holder.t.SetOwner (new CertificateHolder (f, j, k, n));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1655,7 +1655,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateFullFlag (int f, string j, string k, string n, bool o) {
             try {
-                holder.t.OC (new CertificateHolder (f, j, k, n, o));
+                holder.t.SetOwner (new CertificateHolder (f, j, k, n, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1663,7 +1663,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateKeyBytes (int f, string j, string k, byte[] n) {
             try {
-                holder.t.OC (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 596, 531) : null));
+                holder.t.SetOwner (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 596, 531) : null));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1671,7 +1671,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateKeyBytesFlag (int f, string j, string k, byte[] n, bool o) {
             try {
-                holder.t.OC (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 32, 103) : null, o));
+                holder.t.SetOwner (new CertificateHolder (f, j, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 32, 103) : null, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1679,7 +1679,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateCertBytes (int f, byte[] j, string k, string n) {
             try {
-                holder.t.OC (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 280, 351) : null, k, n));
+                holder.t.SetOwner (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 280, 351) : null, k, n));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1687,7 +1687,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateCertBytesFlag (int f, byte[] j, string k, string n, bool o) {
             try {
-                holder.t.OC (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 731, 668) : null, k, n, o));
+                holder.t.SetOwner (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 731, 668) : null, k, n, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1695,7 +1695,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateBothBytes (int f, byte[] j, string k, byte[] n) {
             try {
-                holder.t.OC (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 446, 505) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 227, 164) : null));
+                holder.t.SetOwner (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 446, 505) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 227, 164) : null));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1703,7 +1703,7 @@ namespace Asn1Codec {
         }
         public void AddClientCertificateBothBytesFlag (int f, byte[] j, string k, byte[] n, bool o) {
             try {
-                holder.t.OC (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 446, 505) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 831, 888) : null, o));
+                holder.t.SetOwner (new CertificateHolder (f, j != null ? (byte[]) EncryptingStream.CloneValue<Array> (j, 446, 505) : null, k, n != null ? (byte[]) EncryptingStream.CloneValue<Array> (n, 831, 888) : null, o));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1713,14 +1713,14 @@ namespace Asn1Codec {
         /// Same accessor set as the key-store group, but reading from RR().
         /// </summary>
         public string GetCertificateFingerprint () {
-            return (string) holder.t.RR ().Wc ();
+            return (string) holder.t.GetOwner ().Wc ();
         }
         public byte[] GetCertificateBytes () {
-            return (byte[]) holder.t.RR ().P ();
+            return (byte[]) holder.t.GetOwner ().P ();
         }
         public void SetCertificateBytes (byte[] value) {
             try {
-                holder.t.RR ().K (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 535, 592) : null);
+                holder.t.GetOwner ().K (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 535, 592) : null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1728,7 +1728,7 @@ namespace Asn1Codec {
         }
         public void SetCertificateRange (byte[] f, int j, int k) {
             try {
-                holder.t.RR ().K (BufferHelper.F (f, j, k));
+                holder.t.GetOwner ().K (BufferHelper.F (f, j, k));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1736,70 +1736,70 @@ namespace Asn1Codec {
         }
         public void SetCertificateText (string value) {
             try {
-                holder.t.RR ().K (BufferHelper.Ux (value));
+                holder.t.GetOwner ().K (BufferHelper.Ux (value));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateAlgorithm () {
-            return (string) holder.t.RR ().Wo ();
+            return (string) holder.t.GetOwner ().Wo ();
         }
         public string GetCertificateComment () {
-            return holder.t.RR ().WB () as string;
+            return holder.t.GetOwner ().WB () as string;
         }
         public void SetCertificatePath (string value) {
             try {
-                holder.t.RR ().l (value);
+                holder.t.GetOwner ().l (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificatePassphrase () {
-            return (string) holder.t.RR ().Tg ();
+            return (string) holder.t.GetOwner ().Tg ();
         }
         public string GetCertificateHost () {
-            return (string) holder.t.RR ().WP ();
+            return (string) holder.t.GetOwner ().WP ();
         }
         public string GetCertificateUser () {
-            return (string) holder.t.RR ().TQ ();
+            return (string) holder.t.GetOwner ().TQ ();
         }
         public bool IsCertificateEncrypted () {
-            return holder.t.RR ().Wz ();
+            return holder.t.GetOwner ().Wz ();
         }
         public string GetCertificateFormat () {
-            return holder.t.RR ().WF () as string;
+            return holder.t.GetOwner ().WF () as string;
         }
         public string GetCertificatePublic () {
-            return (string) holder.t.RR ().TW ();
+            return (string) holder.t.GetOwner ().TW ();
         }
         public string GetCertificatePrivate () {
-            return (string) holder.t.RR ().TB ();
+            return (string) holder.t.GetOwner ().TB ();
         }
         public void SetCertificatePublic (string value) {
             try {
-                holder.t.RR ().J (value);
+                holder.t.GetOwner ().J (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetCertificateBits () {
-            return holder.t.RR ().Tm ();
+            return holder.t.GetOwner ().Tm ();
         }
         public string GetCertificateDescription () {
-            return (string) holder.t.RR ().Ta ();
+            return (string) holder.t.GetOwner ().Ta ();
         }
         public string GetCertificateLabel () {
-            return holder.t.RR ().Tc () as string;
+            return holder.t.GetOwner ().Tc () as string;
         }
         public byte[] GetCertificateData () {
-            return (byte[]) holder.t.RR ().c ();
+            return (byte[]) holder.t.GetOwner ().c ();
         }
         public void SetCertificateData (byte[] value) {
             try {
-                holder.t.RR ().c (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 419, 484) : null);
+                holder.t.GetOwner ().c (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 419, 484) : null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1807,7 +1807,7 @@ namespace Asn1Codec {
         }
         public void SetCertificateDataRange (byte[] f, int j, int k) {
             try {
-                holder.t.RR ().c (BufferHelper.F (f, j, k));
+                holder.t.GetOwner ().c (BufferHelper.F (f, j, k));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -1815,25 +1815,25 @@ namespace Asn1Codec {
         }
         public void SetCertificateDataText (string value) {
             try {
-                holder.t.RR ().c (BufferHelper.Ux (value));
+                holder.t.GetOwner ().c (BufferHelper.Ux (value));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateHash () {
-            return (string) holder.t.RR ().o ();
+            return (string) holder.t.GetOwner ().o ();
         }
         public void SetCertificateHash (string value) {
             try {
-                holder.t.RR ().F (value);
+                holder.t.GetOwner ().F (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetCertificateStoreTypeCode () {
-            return holder.t.RR ().r ();
+            return holder.t.GetOwner ().r ();
         }
         /// <summary>
         /// Same 18-name mapping as GetKeyStoreType.
@@ -1889,7 +1889,7 @@ namespace Asn1Codec {
         }
         public void SetCertificateStoreTypeCode (int value) {
             try {
-                holder.t.RR ().a (value);
+                holder.t.GetOwner ().a (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2047,65 +2047,65 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreLocation () {
-            return (string) (object) holder.t.RR ().Wx ();
+            return (string) (object) holder.t.GetOwner ().Wx ();
         }
         public void SetCertificateStoreLocation (string value) {
             try {
-                holder.t.RR ().Y (value);
+                holder.t.GetOwner ().Y (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStorePassword () {
-            return holder.t.RR ().WT () as string;
+            return holder.t.GetOwner ().WT () as string;
         }
         public string GetCertificateStoreAlias () {
-            return (string) holder.t.RR ().TE ();
+            return (string) holder.t.GetOwner ().TE ();
         }
         public string GetCertificateStoreSecret () {
-            return (string) holder.t.RR ().TD ();
+            return (string) holder.t.GetOwner ().TD ();
         }
         public string GetCertificateStoreSubject () {
-            return (string) holder.t.RR ().To ();
+            return (string) holder.t.GetOwner ().To ();
         }
         public string GetCertificateStoreThumbprint () {
-            return holder.t.RR ().Tr () as string;
+            return holder.t.GetOwner ().Tr () as string;
         }
         public void SetCertificateStoreSubject (string value) {
             try {
-                holder.t.RR ().o (value);
+                holder.t.GetOwner ().o (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetCertificateStoreFlags () {
-            return holder.t.RR ().TH ();
+            return holder.t.GetOwner ().TH ();
         }
         public void SetCertificateStoreFlags (int value) {
             try {
-                holder.t.RR ().P (value);
+                holder.t.GetOwner ().P (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStoreExtra () {
-            return holder.t.RR ().Tu () as string;
+            return holder.t.GetOwner ().Tu () as string;
         }
         /// <summary>
         /// Same accessor set again, but reading from BF().
         /// </summary>
         public string GetCertificateStoreRaw () {
-            return (string) holder.t.BF ().Wc ();
+            return (string) holder.t.GetCachedSslCertificate ().Wc ();
         }
         public byte[] GetCertificateStoreRawBytes () {
-            return holder.t.BF ().P () as byte[];
+            return holder.t.GetCachedSslCertificate ().P () as byte[];
         }
         public void SetCertificateStoreRawBytes (byte[] value) {
             try {
-                holder.t.BF ().K (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 293, 354) : null);
+                holder.t.GetCachedSslCertificate ().K (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 293, 354) : null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2113,7 +2113,7 @@ namespace Asn1Codec {
         }
         public void SetCertificateStoreRawRange (byte[] f, int j, int k) {
             try {
-                holder.t.BF ().K (BufferHelper.F (f, j, k));
+                holder.t.GetCachedSslCertificate ().K (BufferHelper.F (f, j, k));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2121,70 +2121,70 @@ namespace Asn1Codec {
         }
         public void SetCertificateStoreRawText (string value) {
             try {
-                holder.t.BF ().K (BufferHelper.Ux (value));
+                holder.t.GetCachedSslCertificate ().K (BufferHelper.Ux (value));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStoreRawHash () {
-            return holder.t.BF ().Wo () as string;
+            return holder.t.GetCachedSslCertificate ().Wo () as string;
         }
         public string GetCertificateStoreRawAlgorithm () {
-            return holder.t.BF ().WB () as string;
+            return holder.t.GetCachedSslCertificate ().WB () as string;
         }
         public void SetCertificateStoreRawAlgorithmText (string value) {
             try {
-                holder.t.BF ().l (value);
+                holder.t.GetCachedSslCertificate ().l (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStoreRawComment () {
-            return holder.t.BF ().Tg () as string;
+            return holder.t.GetCachedSslCertificate ().Tg () as string;
         }
         public string GetCertificateStoreRawPath () {
-            return (string) holder.t.BF ().WP ();
+            return (string) holder.t.GetCachedSslCertificate ().WP ();
         }
         public string GetCertificateStoreRawPassphrase () {
-            return holder.t.BF ().TQ () as string;
+            return holder.t.GetCachedSslCertificate ().TQ () as string;
         }
         public bool IsCertificateStoreRawEncrypted () {
-            return holder.t.BF ().Wz ();
+            return holder.t.GetCachedSslCertificate ().Wz ();
         }
         public string GetCertificateStoreRawFormat () {
-            return holder.t.BF ().WF () as string;
+            return holder.t.GetCachedSslCertificate ().WF () as string;
         }
         public string GetCertificateStoreRawPublic () {
-            return holder.t.BF ().TW () as string;
+            return holder.t.GetCachedSslCertificate ().TW () as string;
         }
         public string GetCertificateStoreRawPrivate () {
-            return holder.t.BF ().TB () as string;
+            return holder.t.GetCachedSslCertificate ().TB () as string;
         }
         public void SetCertificateStoreRawPublic (string value) {
             try {
-                holder.t.BF ().J (value);
+                holder.t.GetCachedSslCertificate ().J (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetCertificateStoreRawBits () {
-            return holder.t.BF ().Tm ();
+            return holder.t.GetCachedSslCertificate ().Tm ();
         }
         public string GetCertificateStoreRawDescription () {
-            return (string) holder.t.BF ().Ta ();
+            return (string) holder.t.GetCachedSslCertificate ().Ta ();
         }
         public string GetCertificateStoreRawLabel () {
-            return holder.t.BF ().Tc () as string;
+            return holder.t.GetCachedSslCertificate ().Tc () as string;
         }
         public byte[] GetCertificateStoreRawData () {
-            return (byte[]) holder.t.BF ().c ();
+            return (byte[]) holder.t.GetCachedSslCertificate ().c ();
         }
         public void SetCertificateStoreRawDataBytes (byte[] value) {
             try {
-                holder.t.BF ().c (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 832, 775) : null);
+                holder.t.GetCachedSslCertificate ().c (value != null ? (byte[]) EncryptingStream.CloneValue<Array> (value, 832, 775) : null);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2192,7 +2192,7 @@ namespace Asn1Codec {
         }
         public void SetCertificateStoreRawDataRange (byte[] f, int j, int k) {
             try {
-                holder.t.BF ().c (BufferHelper.F (f, j, k));
+                holder.t.GetCachedSslCertificate ().c (BufferHelper.F (f, j, k));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2200,25 +2200,25 @@ namespace Asn1Codec {
         }
         public void SetCertificateStoreRawDataText (string value) {
             try {
-                holder.t.BF ().c (BufferHelper.Ux (value));
+                holder.t.GetCachedSslCertificate ().c (BufferHelper.Ux (value));
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStoreRawHashValue () {
-            return holder.t.BF ().o () as string;
+            return holder.t.GetCachedSslCertificate ().o () as string;
         }
         public void SetCertificateStoreRawHashValue (string value) {
             try {
-                holder.t.BF ().F (value);
+                holder.t.GetCachedSslCertificate ().F (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetCertificateStoreRawTypeCode () {
-            return holder.t.BF ().r ();
+            return holder.t.GetCachedSslCertificate ().r ();
         }
         /// <summary>
         /// Same 18-name mapping as GetKeyStoreType.
@@ -2274,7 +2274,7 @@ namespace Asn1Codec {
         }
         public void SetCertificateStoreRawTypeCode (int value) {
             try {
-                holder.t.BF ().a (value);
+                holder.t.GetCachedSslCertificate ().a (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2432,52 +2432,52 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreRawLocation () {
-            return (string) (object) holder.t.BF ().Wx ();
+            return (string) (object) holder.t.GetCachedSslCertificate ().Wx ();
         }
         public void SetCertificateStoreRawLocation (string value) {
             try {
-                holder.t.BF ().Y (value);
+                holder.t.GetCachedSslCertificate ().Y (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStoreRawPassword () {
-            return (string) (object) holder.t.BF ().WT ();
+            return (string) (object) holder.t.GetCachedSslCertificate ().WT ();
         }
         public string GetCertificateStoreRawAlias () {
-            return holder.t.BF ().TE () as string;
+            return holder.t.GetCachedSslCertificate ().TE () as string;
         }
         public string GetCertificateStoreRawSecret () {
-            return holder.t.BF ().TD () as string;
+            return holder.t.GetCachedSslCertificate ().TD () as string;
         }
         public string GetCertificateStoreRawSubject () {
-            return (string) holder.t.BF ().To ();
+            return (string) holder.t.GetCachedSslCertificate ().To ();
         }
         public string GetCertificateStoreRawThumbprint () {
-            return (string) holder.t.BF ().Tr ();
+            return (string) holder.t.GetCachedSslCertificate ().Tr ();
         }
         public void SetCertificateStoreRawSubject (string value) {
             try {
-                holder.t.BF ().o (value);
+                holder.t.GetCachedSslCertificate ().o (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public int GetCertificateStoreRawFlags () {
-            return holder.t.BF ().TH ();
+            return holder.t.GetCachedSslCertificate ().TH ();
         }
         public void SetCertificateStoreRawFlags (int value) {
             try {
-                holder.t.BF ().P (value);
+                holder.t.GetCachedSslCertificate ().P (value);
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
             }
         }
         public string GetCertificateStoreRawExtra () {
-            return holder.t.BF ().Tu () as string;
+            return holder.t.GetCachedSslCertificate ().Tu () as string;
         }
         /// <summary>
         /// The client is cast to ScriptSession. If the client is not one, this throws
@@ -2583,7 +2583,7 @@ namespace Asn1Codec {
         }
         public void DisconnectConnection () {
             try {
-                holder.t.RD ();
+                holder.t.BeginDisconnect ();
             } catch (OpmlException ex) {
                 OpmlException e = ex;
                 throw new AgentWrapperException (e);
@@ -2614,52 +2614,52 @@ namespace Asn1Codec {
         /// virtual so a subclass can handle events without a listener.
         /// </summary>
         public virtual void WriteColumnTag (int e, string m) {
-            if (listener != null) listener.RZ (e, m);
+            if (listener != null) listener.OnConnected (e, m);
         }
         public virtual void WriteColumnNamed (string s, int e, string m) {
-            if (listener != null) listener.mO (s, e, m);
+            if (listener != null) listener.OnConnectionStatus (s, e, m);
         }
         public virtual void WriteColumnKey (int e, string o) {
-            if (listener != null) listener.DG (e, o);
+            if (listener != null) listener.OnDisconnected (e, o);
         }
         public virtual void WriteColumnCount (int e) {
-            if (listener != null) listener.ts (e);
+            if (listener != null) listener.OnEndTransfer (e);
         }
         public virtual void WriteColumnValue (int e, string o) {
-            if (listener != null) listener.Dn (e, o);
+            if (listener != null) listener.OnError (e, o);
         }
         public virtual void WriteColumnText (string u, string v) {
-            if (listener != null) listener.DA (u, v);
+            if (listener != null) listener.OnHeader (u, v);
         }
         public virtual void WriteColumnPairs (string[] n, string[] v) {
-            if (listener != null) listener.Dj (n, v);
+            if (listener != null) listener.OnHeaders (n, v);
         }
         public virtual void WriteColumnRange (int e, string m, string p) {
-            if (listener != null) listener.mR (e, m, p);
+            if (listener != null) listener.OnLog (e, m, p);
         }
         public virtual void WriteColumnFlags (string t, bool[] r) {
-            if (listener != null) listener.Du (t, r);
+            if (listener != null) listener.OnRedirect (t, r);
         }
         public virtual void WriteColumnMap (string u, string t, string[] m, string[] c) {
-            if (listener != null) listener.jW (u, t, m, c);
+            if (listener != null) listener.OnMessage (u, t, m, c);
         }
         public virtual void WriteColumnRecord (string i, string h, string u, string q, string w, bool s) {
-            if (listener != null) listener.nX (i, h, u, q, w, s);
+            if (listener != null) listener.OnSetCookie (i, h, u, q, w, s);
         }
         public virtual void WriteBaseBinary (byte[] c, string v, string i, string o, bool[] a) {
-            if (listener != null) listener.AI (c, v, i, o, a);
+            if (listener != null) listener.OnSSLServerAuthentication (c, v, i, o, a);
         }
         public virtual void WriteBase (string e) {
-            if (listener != null) listener.tE (e);
+            if (listener != null) listener.OnSSLStatus (e);
         }
         public virtual void WriteColumnSize (int e) {
-            if (listener != null) listener.tt (e);
+            if (listener != null) listener.OnStartTransfer (e);
         }
         public virtual void WriteColumnEntry (string v, int e, string r) {
-            if (listener != null) listener.mD (v, e, r);
+            if (listener != null) listener.OnStatus (v, e, r);
         }
         public virtual void WriteColumnBlock (int m, long e, int h, byte[] r) {
-            if (listener != null) listener.jq (m, e, h, r);
+            if (listener != null) listener.OnTransfer (m, e, h, r);
         }
         #endregion
     }

@@ -23,6 +23,15 @@ namespace Asn1Codec
 		}
 	}
 
+	internal partial class DeflateDecoder
+	{
+		/// <summary>The OAuth client of the component DataProviderConnection.</summary>
+		internal struct ConnectionHolder
+		{
+			internal OAuthClient t;
+		}
+	}
+
 	internal partial class Xba
 	{
 		/// <summary>The index of names to positions and the value list of an item.</summary>
