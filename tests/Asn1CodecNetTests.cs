@@ -1916,5 +1916,24 @@ namespace MelmeTro.Tests
       }
       Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("app:s3cret")) + " grant_type=client_credentials", seen);
     }
+
+    [Fact]
+    public void HttpRequestErrorStatusReadsAnXmlErrorBodyAtTheErrorPath()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c =>
+      {
+        c.Response.StatusCode = 400;
+        c.Response.ContentType = "application/xml";
+        byte[] bytes = Encoding.UTF8.GetBytes("<error code=\"E7\"><message>The id is wrong.</message></error>");
+        c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+      }, out http);
+      using (http)
+      {
+        var request = NewRequest(url, "errormessagepath", "/error/message", "errorcodepath", "/error@code");
+        var error = Assert.Throws<Asn1Codec.LocalizedException>(() => request.get(url + "bad"));
+        Assert.Equal("[E7] The id is wrong. ", error.Message);
+      }
+    }
 }
 }

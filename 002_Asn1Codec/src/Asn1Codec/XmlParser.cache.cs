@@ -3,7 +3,7 @@ namespace Asn1Codec
 	internal partial class XmlParser
 	{
 		// The document object of the XML cache RssXmlCache, by the names it calls.
-		public XmlParser() : this(null, null) {}
+		public XmlParser() : this(null, new object()) { SetBuildDom(true); }
 		public void SetMemoryOnly(bool value) { SetBuildDom(value); }
 		public void SetValidate(bool value) { SetDocumentFlag(value); }
 		public string Config(string setting) { return ReadProperty(setting); }
