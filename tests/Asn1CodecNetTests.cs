@@ -1715,5 +1715,227 @@ namespace MelmeTro.Tests
         Assert.Equal(new[] { "Id=2", "Name=Bob" }, names);
       }
     }
+
+    /// <summary>An HttpListener on a free loopback port that answers each request with the handler given; returns its base URL.</summary>
+    private static string StartHttpListener(Action<System.Net.HttpListenerContext> handle, out System.Net.HttpListener http)
+    {
+      var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      var server = http = new System.Net.HttpListener();
+      server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+      server.Start();
+      new System.Threading.Thread(() =>
+      {
+        try
+        {
+          while (server.IsListening)
+          {
+            var c = server.GetContext();
+            handle(c);
+            c.Response.Close();
+          }
+        }
+        catch (Exception) { }
+      }) { IsBackground = true }.Start();
+      return "http://127.0.0.1:" + port + "/";
+    }
+
+    private static void Answer(System.Net.HttpListenerContext c, int status, string body)
+    {
+      c.Response.StatusCode = status;
+      byte[] bytes = Encoding.UTF8.GetBytes(body);
+      c.Response.ContentType = "application/json; charset=utf-8";
+      c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+    }
+
+    private static string BodyOf(System.Net.HttpListenerRequest r) { using (var reader = new StreamReader(r.InputStream)) return reader.ReadToEnd(); }
+
+    private static Asn1Codec.HttpRequest2 NewRequest(string url, params string[] attrs)
+    {
+      var item = new Asn1Codec.AttributeItem(new Asn1Codec.FeedElement(), true);
+      item.SetAttr("url", url);
+      for (int i = 0; i < attrs.Length; i += 2) item.AppendAttr(attrs[i], attrs[i + 1]);
+      return new Asn1Codec.HttpRequest2(item);
+    }
+
+    [Fact]
+    public void HttpRequestGetsWithQueryAndHeadersAndReadsStatusHeadersCookiesAndBody()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c =>
+      {
+        seen = c.Request.HttpMethod + " " + c.Request.Url.PathAndQuery + " " + c.Request.Headers["X-Api-Key"] + " " + c.Request.UserAgent;
+        c.Response.Headers.Add("X-Total", "3");
+        c.Response.SetCookie(new System.Net.Cookie("sid", "42"));
+        Answer(c, 200, "{\"items\":[1,2,3]}");
+      }, out http);
+      using (http)
+      {
+        var request = NewRequest(url, "header:name", "X-Api-Key", "header:value", "k1", "useragent", "feeds-test");
+        Assert.Equal("{\"items\":[1,2,3]}", request.get(url + "items?top=3&q=a%20b"));
+        Assert.Equal("GET /items?top=3&q=a%20b k1 feeds-test", seen);
+        Assert.Equal(200, request.GetStatusCode());
+        Assert.Equal("3", request.GetResponseHeaders().Get("x-total"));
+        Assert.Equal("application/json; charset=utf-8", request.GetContentTypeHeader());
+        Assert.Equal("42", request.GetRequestBody().Get("sid"));
+      }
+    }
+
+    [Fact]
+    public void HttpRequestPostsItsFormFieldsUrlEncoded()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c => { seen = c.Request.ContentType + " " + BodyOf(c.Request); Answer(c, 201, "made"); }, out http);
+      using (http)
+      {
+        var request = NewRequest(url);
+        request.addFormField("name", "Ann Lee");
+        request.addFormField("n", "1");
+        Assert.Equal("made", request.post(url + "people"));
+        Assert.Equal(201, request.GetStatusCode());
+      }
+      Assert.StartsWith("application/x-www-form-urlencoded ", seen);
+      Assert.Contains("name=Ann", seen);
+      Assert.Contains("n=1", seen);
+    }
+
+    [Fact]
+    public void HttpRequestPostsItsBodyWithTheContentTypeSet()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c => { seen = c.Request.HttpMethod + " " + c.Request.ContentType + " " + BodyOf(c.Request); Answer(c, 200, "{}"); }, out http);
+      using (http)
+      {
+        var request = NewRequest(url);
+        request.SetCredentials("application/json");
+        request.setPostData("{\"a\":1}");
+        request.post(url + "doc");
+      }
+      Assert.Equal("POST application/json {\"a\":1}", seen);
+    }
+
+    [Fact]
+    public void HttpRequestFollowsARedirect()
+    {
+      System.Net.HttpListener http;
+      var paths = new System.Collections.Generic.List<string>();
+      string url = null;
+      url = StartHttpListener(c =>
+      {
+        paths.Add(c.Request.Url.AbsolutePath);
+        if (c.Request.Url.AbsolutePath == "/old") { c.Response.StatusCode = 302; c.Response.RedirectLocation = url + "new"; }
+        else Answer(c, 200, "moved here");
+      }, out http);
+      using (http)
+      {
+        Assert.Equal("moved here", NewRequest(url).get(url + "old"));
+      }
+      Assert.Equal(new[] { "/old", "/new" }, paths);
+    }
+
+    [Fact]
+    public void HttpRequestErrorStatusRaisesTheMessageAtTheErrorPath()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c => Answer(c, 400, "{\"error\":{\"message\":\"The name is missing.\"}}"), out http);
+      using (http)
+      {
+        var request = NewRequest(url, "errormessagepath", "/json/error/message");
+        var error = Assert.Throws<Asn1Codec.LocalizedException>(() => request.get(url + "bad"));
+        Assert.Equal(400, request.GetStatusCode());
+        Assert.Contains("The name is missing.", error.Message);
+      }
+    }
+
+    [Fact]
+    public void OAuthSessionGetsAClientCredentialsTokenAndTheRequestCarriesItAsBearer()
+    {
+      System.Net.HttpListener http;
+      string tokenBody = null, auth = null;
+      string url = StartHttpListener(c =>
+      {
+        if (c.Request.Url.AbsolutePath == "/token") { tokenBody = BodyOf(c.Request); Answer(c, 200, "{\"access_token\":\"tok123\",\"token_type\":\"bearer\"}"); }
+        else { auth = c.Request.Headers["Authorization"]; Answer(c, auth == "Bearer tok123" ? 200 : 401, "{\"v\":1}"); }
+      }, out http);
+      using (http)
+      {
+        var session = new Asn1Codec.OAuthSession(null);
+        session.SetOAuthVersionFromString("2.0");
+        session.SetClientId("app");
+        session.SetClientSecret("s3cret");
+        session.SetGrantTypeFromName("client");
+        session.RequestAccessToken(url + "token", null, null, false, false, null, null, new Asn1Codec.ObjectHashtable());
+        Assert.Equal("tok123", session.GetToken());
+        var request = NewRequest(url);
+        request.SetAuthorization(session.AppendAuthToUrl("GET", url + "data"));
+        Assert.Equal("{\"v\":1}", request.get(url + "data"));
+      }
+      Assert.Contains("grant_type=client_credentials", tokenBody);
+      Assert.Contains("client_id=app", tokenBody);
+      Assert.Contains("client_secret=s3cret", tokenBody);
+      Assert.Equal("Bearer tok123", auth);
+    }
+
+    [Fact]
+    public void OAuthSessionTokenRequestRefusedByTheServerIsAnErrorAndSetsNoToken()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c => Answer(c, 401, "{\"error\":\"invalid_client\"}"), out http);
+      using (http)
+      {
+        var session = new Asn1Codec.OAuthSession(null);
+        session.SetOAuthVersionFromString("2.0");
+        session.SetClientId("app");
+        session.SetClientSecret("wrong");
+        session.SetGrantTypeFromName("client");
+        Assert.ThrowsAny<MelmeTro.MIRORELException>(() => session.RequestAccessToken(url + "token", null, null, false, false, null, null, new Asn1Codec.ObjectHashtable()));
+        Assert.True(string.IsNullOrEmpty(session.GetToken()));
+        Assert.Contains("invalid_client", session.GetLastResponse());
+      }
+    }
+
+    /// <summary>The OAuth component by its member names (SetSchema = client id, SetCatalog = secret, SetSslPassword = token URL, GetConnectionInfo = the authorization header).</summary>
+    [Fact]
+    public void OAuthComponentGetsAClientCredentialsTokenAsItsAuthorizationHeader()
+    {
+      System.Net.HttpListener http;
+      string seen = null;
+      string url = StartHttpListener(c => { seen = c.Request.Headers["Authorization"] + " " + BodyOf(c.Request); Answer(c, 200, "{\"access_token\":\"tok9\",\"token_type\":\"Bearer\",\"expires_in\":3600}"); }, out http);
+      using (http)
+      using (var oauth = new Asn1Codec.ForwardingAdapter())
+      {
+        oauth.SetSchema("app");
+        oauth.SetCatalog("s3cret");
+        oauth.SetSslPassword(url + "token");
+        oauth.GetConnectionValue("GrantType=3");
+        Assert.Equal("Bearer tok9", oauth.GetConnectionInfo());
+        Assert.Equal("tok9", oauth.GetUser());
+      }
+      Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("app:s3cret")) + " grant_type=client_credentials", seen);
+    }
+
+    [Fact]
+    public void HttpRequestErrorStatusReadsAnXmlErrorBodyAtTheErrorPath()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c =>
+      {
+        c.Response.StatusCode = 400;
+        c.Response.ContentType = "application/xml";
+        byte[] bytes = Encoding.UTF8.GetBytes("<error code=\"E7\"><message>The id is wrong.</message></error>");
+        c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+      }, out http);
+      using (http)
+      {
+        var request = NewRequest(url, "errormessagepath", "/error/message", "errorcodepath", "/error@code");
+        var error = Assert.Throws<Asn1Codec.LocalizedException>(() => request.get(url + "bad"));
+        Assert.Equal("[E7] The id is wrong. ", error.Message);
+      }
+    }
 }
 }
