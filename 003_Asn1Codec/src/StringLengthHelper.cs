@@ -1,7 +1,5 @@
 using System.Data.Common;
 using MelmeTro;
-using EvdeFen.AppServerExtensions;
-using EvdeFen.AppServer;
 #pragma warning disable
 namespace Asn1Codec
 {

@@ -11,7 +11,7 @@ namespace Asn1Codec{
     /// <summary>
     ///   The Tar component allows you to package or retrieve files with tar (ustar format).
     /// </summary>
-    internal class TarArchive : ArchiveComponentBase, IArchiveCallback, ICountWriter, ICountReader {
+    internal class TarArchive : ArchiveComponentBase, IArchiveCallback, IArchive, IStreamObserver, IArchiveNotifier {
 		public const int StatusClosed = 0;
 		public const int StatusOpen = 1;
 		private const int OctalDigitZero = 48;
@@ -28,7 +28,7 @@ namespace Asn1Codec{
 		private const int SizeFieldLength = 12;
 		private const int TimeFieldLength = 12;
 		private const int ChecksumFieldLength = 8;
-		internal DataSource tarStream;
+		internal ArchiveStream tarStream;
 		internal EntryList headerList;
 		private bool useBzip2;
 		private bool permissionsAllowed;
@@ -41,25 +41,25 @@ namespace Asn1Codec{
 
 		public TarArchive(object ac, object ad) : base(ad) {
 			this.extraData = new XmlPrettyWriter.ItemList();
-			this.isOpen2 = false;
+			this.IsOpen2 = false;
 			this.useBzip2 = false;
-			this.bufferCount = 9;
-			this.isCompressed = false;
+			this.RetryCount5 = 9;
+			this.IsCompleted = false;
 			this.permissionsAllowed = false;
 			this.tempFilePath = "";
-			this.tempName = "";
-			this.hasPassword = false;
+			this.LastPath = "";
+			this.HasPendingWork = false;
 			this.archiveTimestamp = 0;
-			if (ac is ArchiveListener) {
-				((ArchiveBase)this).listener = (ArchiveListener)ac;
+			if (ac is ZipFileOptions) {
+				this.Progress = (ZipFileOptions)ac;
 			}
 			this.extraData.Count = 1024;
 			this.extraData.Items = new System.Collections.ArrayList();
-			this.isConfigured = true;
+
 			this.pendingException = null;
 			this.gzipWriter = null;
 			this.bzipWriter = null;
-			this.totalSize2 = 0;
+			this.ProgressCount = 0;
 		}
 		
 		public override void ReleaseResources(bool ac) {
@@ -70,20 +70,24 @@ namespace Asn1Codec{
 				}
 			}
 			foreach(object ag in this.extraData.Items) {
-				((FileNode)ag).Delete();
+				((FileNode)ag).TryRemove();
 			}
 			this.extraData.Items.Clear();
 		}
 		
 		public void TryWrite(byte[] ac, int ad, int ae) {
-			this.ReportProgress(ac, ae, this.fileName, this.lastOffset);
+			this.WriteBuffer(ac, ae, this.ArchivePath, this.CurrentBytes);
+		}
+
+		public void WriteSafely(byte[] ac, int ad, int ae) {
+			this.TryWrite(ac, ad, ae);
 		}
 		
 		private string ReadNullTerminatedString() {
 			ByteBuffer3 ac = new ByteBuffer3();
 			int ad = 0;
 			while ((ad = this.tarStream.ReadByte()) > 0) {
-				ac.WriteByte((byte)(ad & 255));
+				ac.AppendByte((byte)(ad & 255));
 			}
 			if (ad == -1) {
 				throw new System.IO.IOException("Expected null character not found.");
@@ -207,7 +211,7 @@ namespace Asn1Codec{
 		}
 		
 		private byte[] EncodeName(string ac) {
-			if (PemEncodingHelper.IsNullOrShort(this.Encoding)) {
+			if (PemEncodingHelper.IsNullOrZeroLength(this.Encoding)) {
 				return PemEncodingHelper.EncodeDefault(ac);
 			}
 			else {
@@ -220,22 +224,22 @@ namespace Asn1Codec{
 			for(int ae = 0; ae < 512; ae++) {
 				ad[ae] = (byte)0;
 			}
-			byte[] ag = EncodeName(ac.label);
+			byte[] ag = EncodeName(ac.fileName);
 			if (ag.Length > 99) {
-				this.ThrowError(103, "Compressed name of file is too long for tar header.");
+				this.FailWithCode(103, "Compressed name of file is too long for tar header.");
 			}
 			Array.Copy(ag, 0, ad, 0, ag.Length);
-			Array.Copy(ac.buffer, 0, ad, 100, 8);
+			Array.Copy(ac.modeBytes, 0, ad, 100, 8);
 			Array.Copy(CreateDefaultField(8), 0, ad, 108, 8);
 			Array.Copy(CreateDefaultField(8), 0, ad, 116, 8);
-			if (ac.end >= 8589934592) {
-				byte[] ah = this.ToBinaryField(ac.end);
+			if (ac.fileSize >= 8589934592) {
+				byte[] ah = this.ToBinaryField(ac.fileSize);
 				Array.Copy(ah, 0, ad, 124, 12);
 			}
 			else {
-				Array.Copy(ToOctalField(ac.end, 12), 0, ad, 124, 12);
+				Array.Copy(ToOctalField(ac.fileSize, 12), 0, ad, 124, 12);
 			}
-			long aj = ac.size / 1000;
+			long aj = ac.modifiedTime / 1000;
 			if (aj >= 8589934592) {
 				byte[] ah = this.ToBinaryField(aj);
 				Array.Copy(ah, 0, ad, 136, 12);
@@ -243,23 +247,23 @@ namespace Asn1Codec{
 			else {
 				Array.Copy(ToOctalField(aj, 12), 0, ad, 136, 12);
 			}
-			if (!"".Equals(ac.prefix)) {
+			if (!"".Equals(ac.userName)) {
 				ad[156] = (byte)50;
-				byte[] al = EncodeName(ac.prefix);
+				byte[] al = EncodeName(ac.userName);
 				if (al.Length > 99) {
-					this.ThrowError(103, "SymLink name of file is too long for tar header.");
+					this.FailWithCode(103, "SymLink name of file is too long for tar header.");
 				}
 				Array.Copy(al, 0, ad, 157, al.Length);
 			}
-			else if (!"".Equals(ac.suffix)) {
+			else if (!"".Equals(ac.groupName)) {
 				ad[156] = (byte)49;
-				byte[] am = EncodeName(ac.suffix);
+				byte[] am = EncodeName(ac.groupName);
 				if (am.Length > 99) {
-					this.ThrowError(103, "HardLink name of file is too long for tar header.");
+					this.FailWithCode(103, "HardLink name of file is too long for tar header.");
 				}
 				Array.Copy(am, 0, ad, 157, am.Length);
 			}
-			else if (ac.isLocked) {
+			else if (ac.isDirectory) {
 				ad[156] = (byte)53;
 			}
 			long an = this.ComputeChecksum(ad);
@@ -269,44 +273,44 @@ namespace Asn1Codec{
 		}
 		
 		public EntryList PrepareEntries() {
-			System.Collections.ArrayList ac = base.entries;
+			System.Collections.ArrayList ac = base.Entries;
 			return ac as EntryList;
 		}
 		
 		protected internal override void EndOperation() {
-			if (this.isOpen2 || this.useBzip2) {
-				this.isCompressed = true;
+			if (this.IsOpen2 || this.useBzip2) {
+				this.IsCompleted = true;
 			}
-			else if (this.sourceStream == null) {
+			else if (this.InputSource2 == null) {
 				this.tarStream.Flush();
-				this.hasPassword = true;
-				FileNode ac = new FileNode(this.fileName);
-				this.archiveTimestamp = ac.LastModified();
+				this.HasPendingWork = true;
+				FileNode ac = new FileNode(this.ArchivePath);
+				this.archiveTimestamp = ac.GetCreatedTicks();
 			}
 		}
 		
 		protected internal void IsFlagSet() {
-			if (this.hasPassword && !this.isCompressed) {
-				this.hasPassword = false;
+			if (this.HasPendingWork && !this.IsCompleted) {
+				this.HasPendingWork = false;
 			}
 			else {
 				this.tarStream.Flush();
-				this.isCompressed = false;
+				this.IsCompleted = false;
 			}
 			this.archiveTimestamp = 0;
 		}
 		
 		protected internal override void BeginOperation() {
-			this.hasPassword = false;
-			if (this.isCompressed) {
+			this.HasPendingWork = false;
+			if (this.IsCompleted) {
 			}
-			else if (!(this.isOpen2 || this.useBzip2 || this.sourceStream == null)) {
+			else if (!(this.IsOpen2 || this.useBzip2 || this.InputSource2 == null)) {
 				this.tarStream.Seek(0);
 			}
 			else {
-				FileNode ac = new FileNode((this.isOpen2 || this.useBzip2) ? this.tempFilePath : this.fileName);
-				this.tarStream = new DataSource(ac, "r");
-				if ((this.State != 1) && (this.archiveTimestamp != ac.LastModified())) {
+				FileNode ac = new FileNode((this.IsOpen2 || this.useBzip2) ? this.tempFilePath : this.ArchivePath);
+				this.tarStream = new ArchiveStream(ac, "r");
+				if ((this.State != 1) && (this.archiveTimestamp != ac.GetCreatedTicks())) {
 					try {
 						this.ReadArchive();
 					} catch(System.IO.IOException ad) {
@@ -318,35 +322,35 @@ namespace Asn1Codec{
 		}
 		
 		public void SetSourceStream(StreamAdapter ac) {
-			this.sourceStream = ac;
+			this.InputSource2 = ac;
 		}
 		
 		public void SetTargetStream(StreamAdapter ac) {
-			this.targetStream = ac;
+			this.OutputStream = ac;
 		}
 		
 		private bool HasArchiveChanged() {
 			bool ac;
-			if (this.isCompressed) {
+			if (this.IsCompleted) {
 				ac = false;
 			}
 			else {
-				FileNode ad = new FileNode(this.fileName);
-				ac = !(this.archiveTimestamp == ad.LastModified());
+				FileNode ad = new FileNode(this.ArchivePath);
+				ac = !(this.archiveTimestamp == ad.GetCreatedTicks());
 			}
 			return ac;
 		}
 		
 		public bool IsGzip() {
-			bool ac = this.isOpen2;
+			bool ac = this.IsOpen2;
 			return ac;
 		}
 		
 		public void SetGzip(bool ac) {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
-			this.isOpen2 = ac;
+			this.IsOpen2 = ac;
 		}
 		
 		public bool GetQuoteChar() {
@@ -355,22 +359,22 @@ namespace Asn1Codec{
 		}
 		
 		public void SetBzip2(bool ac) {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
 			this.useBzip2 = ac;
 		}
 		
 		public int IsBusy() {
-			int ac = this.bufferCount;
+			int ac = this.RetryCount5;
 			return ac;
 		}
 		
 		public void SetTypeOfService(int ac) {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
-			this.bufferCount = ac;
+			this.RetryCount5 = ac;
 		}
 		
 		public bool GetHeaders() {
@@ -386,86 +390,86 @@ namespace Asn1Codec{
 		}
 		
 		private void WriteEntry(int ac, StreamAdapter ad) {
-			StringLengthHelper ae = (StringLengthHelper)base.entries.GetItem(ac);
-			string ag = ae.GetFilePath();
+			StringLengthHelper ae = (StringLengthHelper)base.Entries.GetItem(ac);
+			string ag = ae.GetPath();
 			TarHeader2 ah = new TarHeader2();
-			ah.label = ((ArchiveBase)this).GetFileNameOnly(ae.GetEntryName());
-			if (!"".Equals(ae.GetSymlinkTarget()) || !"".Equals(ae.GetHardlinkTarget())) {
-				ah.end = 0;
-				ah.size = ArrayCopier.CurrentTimeMillis();
-				ah.prefix = ae.GetSymlinkTarget();
-				ah.suffix = ae.GetHardlinkTarget();
+			ah.fileName = this.GetEntryName(ae.GetName());
+			if (!"".Equals(ae.GetLinkTarget()) || !"".Equals(ae.GetLongName())) {
+				ah.fileSize = 0;
+				ah.modifiedTime = ArrayCopier2.x();
+				ah.userName = ae.GetLinkTarget();
+				ah.groupName = ae.GetLongName();
 				byte[] aj = BuildHeader(ah);
 				if (ad != null) {
-					ad.Write(aj);
+					ad.WriteBytes(aj);
 				}
-				if (this.Streaming) {
-					this.ReportProgress(aj, aj.Length, this.fileName, this.lastOffset);
+				if (this.IsStreaming) {
+					this.WriteBuffer(aj, aj.Length, this.ArchivePath, this.CurrentBytes);
 				}
 				return;
 			}
 			bool[] al = new bool[]{ this.ValidateEntryInput(ag, ac) };
-			this.NotifyPassword(ac, al);
+			this.NotifyPrompt(ac, al);
 			if (!al[0]) {
 				return;
 			}
 			FileNode am = new FileNode(ag);
-			object an = ae.GetInputStream();
-			object ao = ae.GetPermissions();
+			object an = ae.GetContent();
+			object ao = ae.GetModeBytes();
 			if (ao as byte[] != null) {
-				ah.buffer = (byte[])ao;
+				ah.modeBytes = (byte[])ao;
 			}
-			if (am.IsDirectory()) {
-				ah.end = 0;
-				ah.NormalizeDigits();
-				ah.isLocked = true;
-				ah.size = am.LastModified();
+			if (am.IsPathValid()) {
+				ah.fileSize = 0;
+				ah.NormalizeMode();
+				ah.isDirectory = true;
+				ah.modifiedTime = am.GetCreatedTicks();
 			}
 			else if (an as StreamAdapter != null) {
-				ah.end = ((StreamAdapter)an).GetLength();
-				ah.size = TimeConverter.ToMillis(ae.GetModifiedDate());
+				ah.fileSize = ((StreamAdapter)an).GetLength();
+				ah.modifiedTime = ArrayCopier2.x();
 			}
 			else {
-				ah.end = am.Length;
-				ah.size = am.LastModified();
+				ah.fileSize = am.Size;
+				ah.modifiedTime = am.GetCreatedTicks();
 			}
-			if (ah.size < 0) {
-				ah.size = 0;
+			if (ah.modifiedTime < 0) {
+				ah.modifiedTime = 0;
 			}
-			ae.SetUncompressedSize(ah.end);
-			ae.SetCompressedSize(ah.end);
-			if (!(an is StreamAdapter) && !am.Exists()) {
+			ae.SetSize(ah.fileSize);
+			ae.SetEffectiveSize(ah.fileSize);
+			if (!(an is StreamAdapter) && !am.IsAccessible()) {
 				throw new OpmlException(111, "File not found: " + ag);
 			}
 			byte[] ap = BuildHeader(ah);
 			if (ad != null) {
-				ad.Write(ap);
+				ad.WriteBytes(ap);
 			}
-			if (!this.isOpen2 && !this.useBzip2 && this.Streaming) {
-				this.ReportProgress(ap, ap.Length, this.fileName, this.lastOffset);
+			if (!this.IsOpen2 && !this.useBzip2 && this.IsStreaming) {
+				this.WriteBuffer(ap, ap.Length, this.ArchivePath, this.CurrentBytes);
 			}
-			if (am.IsDirectory()) {
+			if (am.IsPathValid()) {
 				return;
 			}
-			byte[] aq = new byte[ArchiveBase.BufferSize];
+			byte[] aq = new byte[ArchiveEngine.BufferSize];
 			int ar = 0;
 			int @as = 0;
 			if (an as StreamAdapter == null) {
 				an = new FileStreamReader(ag);
 			}
-			while((ar = ((StreamAdapter)an).ReadRange(aq, 0, ArchiveBase.BufferSize)) != -1 && !this.Cancelled) {
-				this.lastOffset += ar;
-				if (!this.Streaming) {
-					this.ReportProgress((byte[])null, 0, this.fileName, this.lastOffset);
+			while((ar = ((StreamAdapter)an).ReadBlock(aq, 0, ArchiveEngine.BufferSize)) != -1 && !this.IsAborted) {
+				this.CurrentBytes += ar;
+				if (!this.IsStreaming) {
+					this.WriteBuffer((byte[])null, 0, this.ArchivePath, this.CurrentBytes);
 				}
-				else if (!this.isOpen2 && !this.useBzip2) {
-					this.ReportProgress(aq, ar, this.fileName, this.lastOffset);
+				else if (!this.IsOpen2 && !this.useBzip2) {
+					this.WriteBuffer(aq, ar, this.ArchivePath, this.CurrentBytes);
 				}
 				if (ad != null) {
 					ad.WriteRange(aq, 0, ar);
 				}
 				@as = 512 - (@as + ar) % 512;
-				this.WaitForData(0);
+				this.WaitForMilliseconds(0);
 			}
 			((StreamAdapter)an).Close();
 			if (@as == 512) {
@@ -476,12 +480,12 @@ namespace Asn1Codec{
 				au[av] = (byte)0;
 			}
 			if (ad != null) {
-				ad.Write(au);
+				ad.WriteBytes(au);
 			}
-			if (!this.isOpen2 && !this.useBzip2 && this.Streaming) {
-				this.ReportProgress(au, @as, this.fileName, this.lastOffset);
+			if (!this.IsOpen2 && !this.useBzip2 && this.IsStreaming) {
+				this.WriteBuffer(au, @as, this.ArchivePath, this.CurrentBytes);
 			}
-			this.NotifyPercentDone(ac);
+			this.NotifyPercent(ac);
 		}
 		
 		private string GetTempArchiveName(string ac) {
@@ -490,7 +494,7 @@ namespace Asn1Codec{
 				ad = "temp.tar";
 			}
 			else {
-				ac = this.GetFileNameFromPath(ac);
+				ac = this.GetFileName(ac);
 				if (ac.EndsWith(".tar.gz")) {
 					ad = PemEncodingHelper.SubstringRange(ac, 0, (ac).Length - 3);
 				}
@@ -505,50 +509,50 @@ namespace Asn1Codec{
 		}
 		
 		public void RemoveEntry(string ac) {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
-			if (this.isOpen2) {
-				this.ThrowError(122, ".tar.gz files cannot be deleted from.");
+			if (this.IsOpen2) {
+				this.FailWithCode(122, ".tar.gz files cannot be deleted from.");
 			}
 			if (this.useBzip2) {
-				this.ThrowError(122, ".bz2 files cannot be deleted from.");
+				this.FailWithCode(122, ".bz2 files cannot be deleted from.");
 			}
 			try {
-				this.Cancelled = false;
+				this.IsAborted = false;
 				this.Initialize();
 				this.BeginOperation();
 				this.State = 2;
-				FileNode ad = FileNode.CreateTempFile("ipwz", "tmp");
+				FileNode ad = FileNode.CreateFromArgs("ipwz", "tmp");
 				StreamAdapter ae = new FileOutputStream(ad);
 				this.tarStream.Seek(0);
 				byte[] ag = new byte[1024];
-				for (int ah = 0; ah < base.entries.GetCount(); ah++) {
+				for (int ah = 0; ah < base.Entries.GetCount(); ah++) {
 					long aj;
 					if (ah == this.headerList.GetCount() - 1) {
-						aj = this.tarStream.Length - ((TarHeader2)this.headerList.PeekItem(ah)).start + 512;
+						aj = this.tarStream.Length - ((TarHeader2)this.headerList.PeekItem(ah)).userId + 512;
 					}
 					else {
-						aj = ((TarHeader2)this.headerList.PeekItem(ah + 1)).start - ((TarHeader2)this.headerList.PeekItem(ah)).start;
+						aj = ((TarHeader2)this.headerList.PeekItem(ah + 1)).userId - ((TarHeader2)this.headerList.PeekItem(ah)).userId;
 					}
-					String al = ((StringLengthHelper)base.entries.GetItem(ah)).GetEntryName();
-					bool am = this.MatchesPattern(al, ac, false) && !this.MatchesPattern(al, base.extractFolder, false);
+					String al = ((StringLengthHelper)base.Entries.GetItem(ah)).GetName();
+					bool am = this.MatchesPattern(al, ac, false) && !this.MatchesPattern(al, base.Destination, false);
 					if (!am) {
-						this.tarStream.SkipBytes((int)aj);
+						this.tarStream.Skip((int)aj);
 					}
 					else {
 						int an = (int)aj;
-						while(an > 0 && !this.Cancelled) {
+						while(an > 0 && !this.IsAborted) {
 							int ao = an < 1024 ? an : 1024;
-							this.tarStream.ReadBlock(ag, 0, ao);
+							this.tarStream.Read(ag, 0, ao);
 							ae.WriteRange(ag, 0, ao);
 							an -= ao;
-							this.WaitForData(0);
+							this.WaitForMilliseconds(0);
 						}
-						if (this.Cancelled) {
+						if (this.IsAborted) {
 							ae.Close();
-							ad.Delete();
-							this.Cancelled = false;
+							ad.TryRemove();
+							this.IsAborted = false;
 							this.State = 1;
 							return;
 						}
@@ -556,50 +560,51 @@ namespace Asn1Codec{
 				}
 				ae.Close();
 				this.IsFlagSet();
-				new FileNode(this.fileName).Delete();
-				ad.RenameTo(new FileNode(this.fileName));
-				this.tarStream = new DataSource(this.fileName, "r");
+				new FileNode(this.ArchivePath).TryRemove();
+				ad.TryCopyTo(new FileNode(this.ArchivePath));
+				ad.TryRemove();
+				this.tarStream = new ArchiveStream(this.ArchivePath, "r");
 				this.State = 1;
 				this.Initialize();
 			}
 			catch(System.IO.IOException ap) {
-				this.ThrowWrapped(ap);
+				this.FailWrapped(ap);
 			}
 		}
 		
 		public void AppendFile(string ac, string ad) {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
-			if (this.isOpen2) {
-				this.ThrowError(121, ".tar.gz files cannot be appended to.");
+			if (this.IsOpen2) {
+				this.FailWithCode(121, ".tar.gz files cannot be appended to.");
 			}
 			if (this.useBzip2) {
-				this.ThrowError(121, ".bz2 files cannot be appended to.");
+				this.FailWithCode(121, ".bz2 files cannot be appended to.");
 			}
-			this.Cancelled = false;
+			this.IsAborted = false;
 			try {
-				this.lastOffset = 0;
-				this.totalSize = new FileNode(ac).Length;
+				this.CurrentBytes = 0;
+				this.TotalSize = new FileNode(ac).Size;
 				if (!(this.State == 1 && !this.HasArchiveChanged())) {
 					this.Initialize();
 				}
 				this.State = 2;
-				this.tarStream = new DataSource(this.fileName, "rw");
+				this.tarStream = new ArchiveStream(this.ArchivePath, "rw");
 				TarHeader2 ae = new TarHeader2();
-				ae.label = ad;
+				ae.fileName = ad;
 				FileNode ag = new FileNode(ac);
-				ae.size = ag.LastModified();
-				if (ae.size < 0) {
-					ae.size = 0;
+				ae.modifiedTime = ag.GetCreatedTicks();
+				if (ae.modifiedTime < 0) {
+					ae.modifiedTime = 0;
 				}
 				if (this.IsArchiveFile(ac)) {
-					ae.end = 0;
+					ae.fileSize = 0;
 				}
 				else {
-					ae.end = ag.Length;
+					ae.fileSize = ag.Size;
 				}
-				if (!new FileNode(ac).Exists()) {
+				if (!new FileNode(ac).IsAccessible()) {
 					throw new OpmlException(111, "File not found: " + ac);
 				}
 				byte[] ah;
@@ -608,42 +613,42 @@ namespace Asn1Codec{
 				aj = this.tarStream.Length;
 				while (aj-- >= 0) {
 					this.tarStream.Seek(aj);
-					if (this.tarStream.ReadNextByte() != (byte)0) {
+					if (this.tarStream.ReadByte() != (byte)0) {
 						break;
 					}
 				}
 				aj = ((aj / 512) + 1) * 512;
 				this.tarStream.SetLength(aj);
 				this.tarStream.Seek(aj);
-				this.tarStream.WriteBytes(ah);
-				if (this.Streaming) {
-					this.ReportProgress(ah, ah.Length, this.fileName, this.lastOffset);
+				this.tarStream.Write(ah);
+				if (this.IsStreaming) {
+					this.WriteBuffer(ah, ah.Length, this.ArchivePath, this.CurrentBytes);
 				}
 				if (this.IsArchiveFile(ac)) {
 					return;
 				}
 				StreamAdapter am = new FileStreamReader(ac);
-				byte[] an = new byte[ArchiveBase.BufferSize];
+				byte[] an = new byte[ArchiveEngine.BufferSize];
 				int ao;
-				while ((ao = am.ReadRange(an, 0, ArchiveBase.BufferSize)) != -1 && !this.Cancelled) {
-					this.lastOffset += ao;
-					if (this.Streaming) {
-						this.ReportProgress(an, ao, this.fileName, this.lastOffset);
+				while ((ao = am.ReadBlock(an, 0, ArchiveEngine.BufferSize)) != -1 && !this.IsAborted) {
+					this.CurrentBytes += ao;
+					if (this.IsStreaming) {
+						this.WriteBuffer(an, ao, this.ArchivePath, this.CurrentBytes);
 					}
 					else {
-						this.ReportProgress((byte[])null, 0, this.fileName, this.lastOffset);
+						this.WriteBuffer((byte[])null, 0, this.ArchivePath, this.CurrentBytes);
 					}
-					this.tarStream.WriteBlock(an, 0, ao);
-					this.WaitForData(0);
+					this.tarStream.WriteRange(an, 0, ao);
+					this.WaitForMilliseconds(0);
 				}
 				am.Close();
-				if (this.Cancelled) {
+				if (this.IsAborted) {
 					this.tarStream.SetLength(aj);
 					this.IsFlagSet();
 					this.State = 0;
 					return;
 				}
-				int aq = (int)(512 - ag.Length % 512);
+				int aq = (int)(512 - ag.Size % 512);
 				if (aq == 512) {
 					aq = 0;
 				}
@@ -651,16 +656,16 @@ namespace Asn1Codec{
 				for (int ar = 0; ar < (aq + this.extraData.Count); ar++) {
 					@as[ar] = (byte)0;
 				}
-				this.tarStream.WriteBytes(@as);
-				if (this.Streaming) {
-					this.ReportProgress(@as, aq, this.fileName, this.lastOffset);
+				this.tarStream.Write(@as);
+				if (this.IsStreaming) {
+					this.WriteBuffer(@as, aq, this.ArchivePath, this.CurrentBytes);
 				}
 				this.IsFlagSet();
 				this.State = 0;
 				this.Initialize();
 			}
 			catch(System.IO.IOException at) {
-				this.ThrowWrapped(at);
+				this.FailWrapped(at);
 			}
 			finally{
 				if (this.State != 1) {
@@ -670,8 +675,8 @@ namespace Asn1Codec{
 		}
 		
 		public override void Validate() {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
 			Object ac = null;
 			{
@@ -681,32 +686,31 @@ namespace Asn1Codec{
 					}
 					this.State = 2;
 					StreamAdapter ad;
-					if (this.targetStream != null) {
-						ad = this.targetStream;
+					if (this.OutputStream != null) {
+						ad = this.OutputStream;
 					}
 					else {
-						if ("".Equals(this.fileName)) {
+						if ("".Equals(this.ArchivePath)) {
 							ad = null;
 						}
 						else {
-							ad = new FileOutputStream(this.fileName);
+							ad = new FileOutputStream(this.ArchivePath);
 						}
 					}
-					if (this.isOpen2) {
-						ac = new GzipWriter(ad, this.Encoding, this.Streaming ? this : null);
-						((GzipWriter)ac).SetFileName(this.GetTempArchiveName(this.fileName));
-						((GzipWriter)ac).SetCompressionLevel(this.GetCompressionLevel());
-						((GzipWriter)ac).SetCloseBaseStream((this.targetStream != null) ? this.CloseStreamAfterCompress : true);
+					if (this.IsOpen2) {
+						GzipWriter gz = new GzipWriter(ad, this.Encoding, this.IsStreaming ? this : null);
+						gz.SetFileName(this.GetTempArchiveName(this.ArchivePath));
+						gz.SetParameter(this.GetTimeout2());
+						ac = new CodecStreamAdapter(gz);
 					}
 					else if (this.useBzip2) {
-						ac = new Validator(ad, this.bufferCount, this.Streaming ? this : null);
-						((Validator)ac).SetCloseBaseStream((this.targetStream != null) ? this.CloseStreamAfterCompress : true);
+						ac = new ContentBox(ad, this.RetryCount5, this.IsStreaming ? this : null);
 					}
 					else {
 						ac = ad;
 					}
-					for (int ae = 0; ae < base.entries.GetCount(); ae++) {
-						if (base.entryProcessed[ae] && !this.Cancelled) {
+					for (int ae = 0; ae < base.Entries.GetCount(); ae++) {
+						if (base.SkipFlags[ae] && !this.IsAborted) {
 							this.WriteEntry(ae, (StreamAdapter)ac);
 						}
 					}
@@ -718,29 +722,32 @@ namespace Asn1Codec{
 						if (ac as StreamAdapter != null) {
 							(ac as StreamAdapter).WriteRange(ag, 0, this.extraData.Count);
 						}
-						if (!this.isOpen2 && !this.useBzip2 && this.Streaming) {
-							this.ReportProgress(ag, this.extraData.Count, this.GetFileName(), this.lastOffset);
+						if (!this.IsOpen2 && !this.useBzip2 && this.IsStreaming) {
+							this.WriteBuffer(ag, this.extraData.Count, this.GetArchivePath(), this.CurrentBytes);
 						}
 					}
-					if (ac as StreamAdapter != null && (this.isOpen2 || this.useBzip2 || this.targetStream == null || this.CloseStreamAfterCompress)) {
+					if (ac as StreamAdapter != null && (this.IsOpen2 || this.useBzip2 || this.OutputStream == null || this.CloseStreamAfterCompress)) {
 						(ac as StreamAdapter).Close();
+						if (ac != ad && ad != null) {
+							ad.Close();
+						}
 					}
 				}
 				catch(Exception aj) {
 					try {
-						if (ac as StreamAdapter != null && (this.isOpen2 || this.useBzip2 || this.targetStream == null || this.CloseStreamAfterCompress)) {
+						if (ac as StreamAdapter != null && (this.IsOpen2 || this.useBzip2 || this.OutputStream == null || this.CloseStreamAfterCompress)) {
 							(ac as StreamAdapter).Close();
 						}
 					} catch(Exception al) {
 					}
-					this.ThrowWrapped(aj);
+					this.FailWrapped(aj);
 				}
 				finally{
 					this.State = 0;
 				}
-				if (this.Cancelled) {
+				if (this.IsAborted) {
 					try {
-						new FileNode(this.fileName).Delete();
+						new FileNode(this.ArchivePath).TryRemove();
 					}
 					catch(Exception am) {
 					}
@@ -749,24 +756,24 @@ namespace Asn1Codec{
 			}
 		}
 		
-		public void OnWriteProgress(long ac, int ad) {
-			if (((ArchiveBase)this).listener != null) {
-				((ArchiveBase)this).listener.OnChunk(null, "", ac, ad);
+		public void ReportWriteProgress(long ac, int ad) {
+			if (this.Progress != null) {
+				this.Progress.OnDataWritten(null, "", ac, ad);
 			}
 			try {
-				this.WaitForData(0);
+				this.WaitForMilliseconds(0);
 			}
 			catch(OpmlException ae) {
 				this.pendingException = ae;
 			}
 		}
 		
-		public void OnReadProgress(long ac, int ad) {
-			if (((ArchiveBase)this).listener != null) {
-				((ArchiveBase)this).listener.OnChunk(null, "", ac, ad);
+		public void ReportReadProgress(long ac, int ad) {
+			if (this.Progress != null) {
+				this.Progress.OnDataWritten(null, "", ac, ad);
 			}
 			try {
-				this.WaitForData(0);
+				this.WaitForMilliseconds(0);
 			}
 			catch(OpmlException ae) {
 				this.pendingException = ae;
@@ -775,47 +782,47 @@ namespace Asn1Codec{
 		
 		private FileNode NewTempFile(string ac, string ad) {
 			FileNode ae = null;
-			if (PemEncodingHelper.IsNullOrShort(this.GetTempPath())) {
-				ae = FileNode.CreateTempFile(ac, ad);
+			if (PemEncodingHelper.IsNullOrZeroLength(this.GetTempPath())) {
+				ae = FileNode.CreateFromArgs(ac, ad);
 			}
 			else {
 				FileNode ag = new FileNode(this.GetTempPath());
-				ae = FileNode.CreateTempFile(ac, ad, ag);
+				ae = FileNode.JoinWithSeparator(ac, ad, ag);
 			}
 			this.extraData.Items.Add(ae);
 			return ae;
 		}
 		
 		protected internal override void AddNewEntry() {
-			base.entries.Add(new StringLengthHelper());
+			base.Entries.Add(new StringLengthHelper());
 		}
 		
 		private void DecompressToTemp() {
 			FileNode ac = this.NewTempFile("tmp", ".tmp");
 			this.tempFilePath = ac.GetPath();
 			this.pendingException = null;
-			StreamAdapter ad = this.sourceStream;
+			StreamAdapter ad = this.InputSource2;
 			if (ad == null) {
-				ad = new FileStreamReader(this.fileName);
+				ad = new FileStreamReader(this.ArchivePath);
 			}
-			if (this.isOpen2) {
+			if (this.IsOpen2) {
 				SecondaryForwarder ae = new SecondaryForwarder(this);
 				this.gzipWriter = new ArchiveProcessor(ae, this);
 				this.gzipWriter.SetInputStream(ad);
-				this.gzipWriter.PrepareEntry();
-				this.gzipWriter.SetFileName2(this.tempFilePath);
+				this.gzipWriter.PrepareSource();
+				this.gzipWriter.ToCharSequence(this.tempFilePath);
 				this.gzipWriter.ExtractEntry();
-				this.gzipWriter.SetFileName("");
+				this.gzipWriter.SetArchivePath("");
 				this.gzipWriter = null;
 			}
 			else if (this.useBzip2) {
-				SecondaryForwarder ag = new SecondaryForwarder(this);
+				PrimaryForwarder ag = new PrimaryForwarder(this);
 				this.bzipWriter = new ArchiveCompressor(ag, this);
-				this.bzipWriter.SetArchiveStream(ad);
-				this.bzipWriter.ReadOutputBytes();
-				this.bzipWriter.SetEntryName(this.tempFilePath);
-				this.bzipWriter.PrepareArchive();
-				this.bzipWriter.SetFileName("");
+				this.bzipWriter.SetOutputStream(ad);
+				this.bzipWriter.ValidateAndOpen();
+				this.bzipWriter.SetArchiveName(this.tempFilePath);
+				this.bzipWriter.GetArchivePath();
+				this.bzipWriter.SetArchivePath("");
 				this.bzipWriter = null;
 			}
 			if (this.pendingException != null) {
@@ -824,18 +831,18 @@ namespace Asn1Codec{
 		}
 		
 		public void SetArchiveBytes(byte[] ac) {
-			if (((ArchiveBase)this).IsBusy()) {
-				this.ThrowError(125, "Component is busy.");
+			if (this.IsWindowsPlatform()) {
+				this.FailWithCode(125, "Component is busy.");
 			}
 			{
 				try {
 					this.GetRecordFile();
-					((ArchiveBase)this).GetCompressionId();
-					this.SetArchiveData(ac);
-					this.fileName = "";
+					this.AreEventsSynchronized();
+					this.SetInput(ac);
+					this.ArchivePath = "";
 				}
 				catch(System.IO.IOException ad) {
-					this.ThrowWrapped(ad);
+					this.FailWrapped(ad);
 				}
 			}
 		}
@@ -843,28 +850,28 @@ namespace Asn1Codec{
 		public override void Abort() {
 			base.Abort();
 			if (this.gzipWriter != null) {
-				this.gzipWriter.Cancel();
+				this.gzipWriter.Abort();
 			}
 			if (this.bzipWriter != null) {
-				this.bzipWriter.Cancel();
+				this.bzipWriter.Abort();
 			}
 		}
 		
 		private void ReadArchive() {
 			long ac = 0;
 			string ad = null;
-			if (this.isOpen2 || this.useBzip2) {
+			if (this.IsOpen2 || this.useBzip2) {
 				this.DecompressToTemp();
-				if (this.Cancelled) {
+				if (this.IsAborted) {
 					return;
 				}
-				this.tarStream = new DataSource(this.tempFilePath, "r");
+				this.tarStream = new ArchiveStream(this.tempFilePath, "r");
 			}
-			else if (this.sourceStream != null) {
-				this.tarStream = new DataSource(this.sourceStream);
+			else if (this.InputSource2 != null) {
+				this.tarStream = new ArchiveStream(this.InputSource2);
 			}
 			else {
-				this.tarStream = new DataSource(this.fileName, "r");
+				this.tarStream = new ArchiveStream(this.ArchivePath, "r");
 			}
 			this.headerList = new EntryList();
 			if (this.tarStream.Length == 0) {
@@ -877,7 +884,7 @@ namespace Asn1Codec{
 						ae = this.ReadHeader(ac);
 					}
 					catch(OpmlException ag) {
-						this.ConfirmAction(ag.FormatMessage(), ag.GetCode(), this.headerList.GetCount(), "");
+						this.ReportError(ag.FormatMessage(), ag.GetCode(), this.headerList.GetCount(), "");
 					}
 				}
 				if (!(ae is TarHeader2 || (ac = this.NextHeaderOffset(ac, 0)) == -1)) {
@@ -885,38 +892,37 @@ namespace Asn1Codec{
 						ae = this.ReadHeader(ac);
 					}
 					catch(OpmlException ah) {
-						this.ConfirmAction(ah.FormatMessage(), ah.GetCode(), this.headerList.GetCount(), "");
+						this.ReportError(ah.FormatMessage(), ah.GetCode(), this.headerList.GetCount(), "");
 					}
 				}
 				if (ae == null) {
 					break;
 				}
-				if (ae.isReady) {
-					ad = ae.label;
+				if (ae.isLink) {
+					ad = ae.fileName;
 				}
 				else {
-					if (!PemEncodingHelper.IsNullOrShort(ad)) {
-						ae.label = ad;
+					if (!PemEncodingHelper.IsNullOrZeroLength(ad)) {
+						ae.fileName = ad;
 						ad = null;
 					}
 					this.headerList.Add(ae);
 				}
-				ac = this.NextHeaderOffset(ac, ae.end);
+				ac = this.NextHeaderOffset(ac, ae.fileSize);
 			}
 
-			base.entries.Clear();
+			base.Entries.Clear();
 			for (int ah = 0; ah < this.headerList.GetCount(); ah++) {
 				TarHeader2 aj = (TarHeader2)this.headerList.GetItem(ah);
-				base.entries.Add(new StringLengthHelper());
-				((StringLengthHelper)base.entries.GetItem(ah)).SetModifiedDate(TimeConverter.FromMillis(aj.size * 1000));
-				((StringLengthHelper)base.entries.GetItem(ah)).SetEntryName(((ArchiveBase)this).GetFileNameOnly(aj.label));
-				((StringLengthHelper)base.entries.GetItem(ah)).SetRelativePath(this.GetRelativePath(aj.label));
-				((StringLengthHelper)base.entries.GetItem(ah)).SetUncompressedSize(aj.end);
-				((StringLengthHelper)base.entries.GetItem(ah)).SetCompressedSize(((StringLengthHelper)base.entries.GetItem(ah)).GetUncompressedSize());
-				((StringLengthHelper)base.entries.GetItem(ah)).SetCompressionMethod(0);
-				((StringLengthHelper)base.entries.GetItem(ah)).SetPermissions(aj.buffer);
-				((StringLengthHelper)base.entries.GetItem(ah)).SetSymlinkTarget(aj.prefix);
-				((StringLengthHelper)base.entries.GetItem(ah)).SetHardlinkTarget(aj.suffix);
+				base.Entries.Add(new StringLengthHelper());
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetName(this.GetEntryName(aj.fileName));
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetPath(this.ToNativeSeparators(aj.fileName));
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetSize(aj.fileSize);
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetEffectiveSize(((StringLengthHelper)base.Entries.GetItem(ah)).GetSize());
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetMode(0);
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetModeBytes(aj.modeBytes);
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetLinkTarget(aj.userName);
+				((StringLengthHelper)base.Entries.GetItem(ah)).SetLongName(aj.groupName);
 			}
 		}
 		
@@ -947,8 +953,8 @@ namespace Asn1Codec{
 		
 		private string DecodeName(byte[] ac) {
 			Object ad;
-			if (PemEncodingHelper.IsNullOrShort(this.Encoding)) {
-				ad = PemEncodingHelper.DecodeDefaultText(ac);
+			if (PemEncodingHelper.IsNullOrZeroLength(this.Encoding)) {
+				ad = PemEncodingHelper.DecodeDefault(ac);
 			}
 			else {
 				ad = PemEncodingHelper.DecodeWithCharset(ac, this.Encoding);
@@ -959,53 +965,53 @@ namespace Asn1Codec{
 		private TarHeader2 ReadHeader(long ac) {
 			this.tarStream.Seek(ac);
 			TarHeader2 ad = new TarHeader2();
-			ad.start = ac + 512;
-			ad.label = this.ReadNullTerminatedString();
-			if ("".Equals(ad.label)) {
+			ad.userId = ac + 512;
+			ad.fileName = this.ReadNullTerminatedString();
+			if ("".Equals(ad.fileName)) {
 				return null;
 			}
 			if (this.IsBinaryNumber(ac + 124)) {
-				ad.end = this.ReadBinaryNumber(ac + 124 + 4);
+				ad.fileSize = this.ReadBinaryNumber(ac + 124 + 4);
 			}
 			else {
-				ad.end = this.ReadOctalField(ac, 124, 12);
+				ad.fileSize = this.ReadOctalField(ac, 124, 12);
 			}
 			if (this.IsBinaryNumber(ac + 136)) {
-				ad.size = this.ReadBinaryNumber(ac + 136 + 4);
+				ad.modifiedTime = this.ReadBinaryNumber(ac + 136 + 4);
 			}
 			else {
-				ad.size = this.ReadOctalField(ac, 136, 12);
+				ad.modifiedTime = this.ReadOctalField(ac, 136, 12);
 			}
-			ad.limit = this.ReadOctalField(ac, 148, 8);
+			ad.groupId = this.ReadOctalField(ac, 148, 8);
 			this.tarStream.Seek(ac + 156);
-			byte ae = (byte)this.tarStream.ReadNextByte();
+			byte ae = (byte)this.tarStream.ReadByte();
 			if (ae == 50){
 				ByteBuffer3 ag = new ByteBuffer3();
-				while ((ae = (byte)this.tarStream.ReadNextByte()) > 0) {
-					ag.Write((int)ae);
+				while ((ae = (byte)this.tarStream.ReadByte()) > 0) {
+					ag.AppendByte(ae);
 				}
-				ad.prefix = this.DecodeName(ag.ToArray());
+				ad.userName = this.DecodeName(ag.ToArray());
 			}
 			else if (ae == 49) {
 				ByteBuffer3 ag = new ByteBuffer3();
-				while ((ae = (byte)this.tarStream.ReadNextByte()) > 0) {
-					ag.Write((int)ae);
+				while ((ae = (byte)this.tarStream.ReadByte()) > 0) {
+					ag.AppendByte(ae);
 				}
-				ad.suffix = this.DecodeName(ag.ToArray());
+				ad.groupName = this.DecodeName(ag.ToArray());
 			}
 			else {
-				ad.isLocked = ae == 53;
-				ad.isReady = ae == 76;
+				ad.isDirectory = ae == 53;
+				ad.isLink = ae == 76;
 				this.tarStream.Seek(ac + 100);
-				if (this.tarStream.ReadBlock(ad.buffer, 0, 8) < 8) {
+				if (this.tarStream.Read(ad.modeBytes, 0, 8) < 8) {
 					throw new OpmlException(103, "Unable to read Tar headers.");
 				}
 				if (ae == 76) {
-					this.tarStream.Seek(ad.start);
-					byte[] ah = new byte[(int)ad.end - 1];
+					this.tarStream.Seek(ad.userId);
+					byte[] ah = new byte[(int)ad.fileSize - 1];
 					int aj = this.tarStream.ReadBuffer(ah);
 					if (aj > 0) {
-						ad.label = this.DecodeName(ah);
+						ad.fileName = this.DecodeName(ah);
 					}
 				}
 			}
@@ -1014,105 +1020,105 @@ namespace Asn1Codec{
 		}
 		
 		public override void Initialize() {
-			this.Cancelled = false;
+			this.IsAborted = false;
 			{
-				if (((ArchiveBase)this).IsBusy()) {
-					this.ThrowError(125, "Component is busy.");
+				if (this.IsWindowsPlatform()) {
+					this.FailWithCode(125, "Component is busy.");
 				}
-				if (this.sourceStream == null && "".Equals(this.fileName)) {
-					this.ThrowError(119, "A valid archive filename must be specified.");
+				if (this.InputSource2 == null && "".Equals(this.ArchivePath)) {
+					this.FailWithCode(119, "A valid archive filename must be specified.");
 				}
-				if (this.sourceStream == null && !new FileNode(this.fileName).Exists()) {
-					this.ThrowError(119, "Archive does not exist. Please specify a valid archive filename.");
+				if (this.InputSource2 == null && !new FileNode(this.ArchivePath).IsAccessible()) {
+					this.FailWithCode(119, "Archive does not exist. Please specify a valid archive filename.");
 				}
 				try {
 					if (this.tarStream != null) {
 						this.IsFlagSet();
 					}
 					this.State = 1;
-					this.Cancelled = false;
+					this.IsAborted = false;
 					this.ReadArchive();
 					this.IsFlagSet();
 				}
 				catch(System.IO.IOException ac) {
-					base.entries.Clear();
-					((ArchiveBase)this).GetCompressionId();
-					this.ThrowWrapped(ac);
+					base.Entries.Clear();
+					this.AreEventsSynchronized();
+					this.FailWrapped(ac);
 				}
 			}
 		}
 		
 		protected internal override string ApplyConfigProperty(IConfigReader ac) {
 			object ad;
-			if (ac.NameEquals("setfilepermissions")) {
-				if (ac.IsQuery()) {
+			if (ac.MatchesKey("setfilepermissions")) {
+				if (ac.IsFlagOnly()) {
 					ad = "" + this.GetHeaders();
 				}
 				else {
-					this.SetPermissionsAllowed(ac.BoolValue());
+					this.SetPermissionsAllowed(ac.ParseBool());
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("writetoprogressevent")) {
-				if (ac.IsQuery()) {
-					ad = "" + base.IsFlagSet();
+			else if (ac.MatchesKey("writetoprogressevent")) {
+				if (ac.IsFlagOnly()) {
+					ad = "" + this.IsMasterThreadEnabled();
 				}
 				else {
-					this.SetStreaming(ac.BoolValue());
+					this.SetStreaming(ac.ParseBool());
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("extranullbytes")) {
-				if (ac.IsQuery()) {
+			else if (ac.MatchesKey("extranullbytes")) {
+				if (ac.IsFlagOnly()) {
 					ad = "" + this.extraData.Count;
 				}
 				else {
-					this.extraData.Count = ac.IntValue();
+					this.extraData.Count = ac.ParseInt();
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("UseBzip2Compression")) {
-				if (ac.IsQuery()) {
+			else if (ac.MatchesKey("UseBzip2Compression")) {
+				if (ac.IsFlagOnly()) {
 					ad = "" + this.GetQuoteChar();
 				}
 				else {
-					this.SetBzip2(ac.BoolValue());
+					this.SetBzip2(ac.ParseBool());
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("BlockSize")) {
-				if (ac.IsQuery()) {
+			else if (ac.MatchesKey("BlockSize")) {
+				if (ac.IsFlagOnly()) {
 					ad = "" + this.IsBusy();
 				}
 				else {
-					this.SetTypeOfService(ac.IntValue());
+					this.SetTypeOfService(ac.ParseInt());
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("TempPath")) {
-				if (ac.IsQuery()) {
+			else if (ac.MatchesKey("TempPath")) {
+				if (ac.IsFlagOnly()) {
 					ad = "" + this.GetTempPath();
 				}
 				else {
-					this.SetTempPath(ac.StringValue());
+					this.SetTempPath(ac.GetValueAsText());
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("SymlinkAction")) {
-				if (ac.IsQuery()) {
+			else if (ac.MatchesKey("SymlinkAction")) {
+				if (ac.IsFlagOnly()) {
 					ad = "" + this.GetSymlinkAction();
 				}
 				else {
-					this.SetSymlinkAction(ac.IntValue());
+					this.SetSymlinkAction(ac.ParseInt());
 					ad = "";
 				}
 			}
-			else if (ac.NameEquals("CompressionLevel")) {
-				if (ac.IsQuery()) {
-					ad = "" + this.GetCompressionLevel();
+			else if (ac.MatchesKey("CompressionLevel")) {
+				if (ac.IsFlagOnly()) {
+					ad = "" + this.GetTimeout2();
 				}
 				else {
-					((ArchiveBase)this).SetCompressionLevel(ac.IntValue());
+					this.SetCompressionLevel(ac.ParseInt());
 					ad = "";
 				}
 			}
@@ -1124,23 +1130,23 @@ namespace Asn1Codec{
 		
 		protected internal override void ProcessEntry(int ac) {
 			TarHeader2 ad = (TarHeader2)this.headerList.PeekItem(ac);
-			if (ad.isLocked) {
-				string ae = base.baseDirectory + ((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath();
+			if (ad.isDirectory) {
+				string ae = base.BasePath + ((StringLengthHelper)base.Entries.GetItem(ac)).GetPath();
 				FileNode ag = new FileNode(ae);
-				ag.MakeDirectories();
-				if (!ag.IsDirectory()) {
-					this.ThrowError(113, "Failed to create necessary directories.");
+				ag.EnsureDirectory();
+				if (!ag.IsPathValid()) {
+					this.FailWithCode(113, "Failed to create necessary directories.");
 				}
 			}
-			else if (ad.prefix.Length > 0) {
-				this.ConfirmActionWithDefault("The current file is a symlink, and extracting symlinked files is not supported on the current platform.", 134, ac, ad.label, this.totalSize2 == 0);
+			else if (ad.userName.Length > 0) {
+				this.ReportErrorChecked("The current file is a symlink, and extracting symlinked files is not supported on the current platform.", 134, ac, ad.fileName, this.ProgressCount == 0);
 			}
-			else if (ad.suffix.Length > 0) {
-				this.ConfirmAction("The current file is a hardlink, and extracting hardlinked files is not supported on the current platform.", 135, ac, ad.label);
+			else if (ad.groupName.Length > 0) {
+				this.ReportError("The current file is a hardlink, and extracting hardlinked files is not supported on the current platform.", 135, ac, ad.fileName);
 			}
 			else {
-				object ah = new SegmentStream(this.tarStream, ad.start, ad.end);
-				this.ExtractFile(((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath(), ((StringLengthHelper)base.entries.GetItem(ac)).GetEntryName(), (StreamAdapter)ah, ad.size * 1000, ac);
+				object ah = new SegmentStream(this.tarStream, ad.userId, ad.fileSize);
+				this.ExtractFile(((StringLengthHelper)base.Entries.GetItem(ac)).GetPath(), ((StringLengthHelper)base.Entries.GetItem(ac)).GetName(), (StreamAdapter)ah, ad.modifiedTime * 1000, ac);
 			}
 			if (this.permissionsAllowed) {
 				this.ApplyPermissions(ac);
@@ -1155,20 +1161,20 @@ namespace Asn1Codec{
 		}
 		
 		public string GetTempPath() {
-			String ac = this.tempName;
+			String ac = this.LastPath;
 			return (string)(ac);
 		}
 		
 		public void SetTempPath(string ac) {
-			this.tempName = ac;
+			this.LastPath = ac;
 		}
 		
 		public void SetSymlinkAction(int ac) {
-			this.totalSize2 = ac;
+			this.ProgressCount = ac;
 		}
 		
 		public int GetSymlinkAction() {
-			int ac = this.totalSize2;
+			int ac = this.ProgressCount;
 			return ac;
 		}
 		

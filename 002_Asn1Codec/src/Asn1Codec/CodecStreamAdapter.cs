@@ -37,5 +37,7 @@ namespace Asn1Codec
 		{
 			codec.Close();
 		}
+
+		public override void WriteRange(byte[] n, int o, int v) { codec.Write(n, o, v); }
 	}
 }
