@@ -921,5 +921,80 @@ namespace MelmeTro.Tests
       gz.GetError();
       Assert.Equal(text, Sh("gzip", "-dc " + Path.Combine(dir, "old.txt.Z")));
     }
-  }
+  
+    private static string TarFolder(string dir)
+    {
+      Directory.CreateDirectory(Path.Combine(dir, "src", "sub"));
+      File.WriteAllText(Path.Combine(dir, "src", "a.txt"), string.Concat(Enumerable.Repeat("tar line\n", 300)));
+      File.WriteAllText(Path.Combine(dir, "src", "sub", "b.txt"), "inner");
+      return Path.Combine(dir, "src");
+    }
+
+    private static void TarWrites(string name, bool gzip, string listFlags)
+    {
+      string dir = GzipDir(name);
+      var tar = new TarArchive(null, new object());
+      tar.SetGzip(gzip);
+      tar.SetArchivePath(Path.Combine(dir, name));
+      tar.SetRecordFile(TarFolder(dir) + "/*");
+      tar.Validate();
+      Assert.Equal("sub/\nsub/b.txt\na.txt\n", Sh("tar", listFlags + " " + Path.Combine(dir, name)));
+      Directory.CreateDirectory(Path.Combine(dir, "x"));
+      Sh("tar", "-xf " + Path.Combine(dir, name) + " -C " + Path.Combine(dir, "x"));
+      Assert.Equal(File.ReadAllText(Path.Combine(dir, "src", "a.txt")), File.ReadAllText(Path.Combine(dir, "x", "a.txt")));
+      Assert.Equal("inner", File.ReadAllText(Path.Combine(dir, "x", "sub", "b.txt")));
+    }
+
+    [Fact]
+    public void TarComponentWritesAFolderThatTarReads()
+    {
+      TarWrites("f.tar", false, "-tf");
+    }
+
+    [Fact]
+    public void TarComponentWritesATarGzThatTarReads()
+    {
+      TarWrites("f.tar.gz", true, "-tzf");
+    }
+
+    private static string TarExtracts(string name, string createFlags)
+    {
+      string dir = GzipDir(name);
+      TarFolder(dir);
+      Sh("tar", createFlags + " " + Path.Combine(dir, name) + " -C " + Path.Combine(dir, "src") + " a.txt sub");
+      var tar = new TarArchive(null, new object());
+      tar.SetGzip(createFlags.Contains("z"));
+      tar.SetArchivePath(Path.Combine(dir, name));
+      tar.SetBasePath(Path.Combine(dir, "out"));
+      tar.Extract();
+      Assert.Equal(File.ReadAllText(Path.Combine(dir, "src", "a.txt")), File.ReadAllText(Path.Combine(dir, "out", "a.txt")));
+      Assert.Equal("inner", File.ReadAllText(Path.Combine(dir, "out", "sub", "b.txt")));
+      return dir;
+    }
+
+    [Fact]
+    public void TarComponentExtractsATarThatTarMade()
+    {
+      TarExtracts("t.tar", "-cf");
+    }
+
+    [Fact]
+    public void TarComponentExtractsATarGzThatTarMade()
+    {
+      TarExtracts("t.tgz", "-czf");
+    }
+
+    [Fact]
+    public void TarComponentRefusesACorruptHeader()
+    {
+      string dir = TarExtracts("c.tar", "-cf");
+      byte[] tar = File.ReadAllBytes(Path.Combine(dir, "c.tar"));
+      tar[124] = (byte)'x';                      // the first entry's octal size field
+      File.WriteAllBytes(Path.Combine(dir, "c.tar"), tar);
+      var reader = new TarArchive(null, new object());
+      reader.SetArchivePath(Path.Combine(dir, "c.tar"));
+      var error = Assert.Throws<OpmlException>(() => reader.Extract());
+      Assert.Equal(103, error.GetCode());
+    }
+}
 }

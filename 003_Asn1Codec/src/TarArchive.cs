@@ -410,7 +410,7 @@ namespace Asn1Codec{
 			}
 			bool[] al = new bool[]{ this.ValidateEntryInput(ag, ac) };
 			this.NotifyPrompt(ac, al);
-			if (!al[0]) {
+			if (al[0]) {
 				return;
 			}
 			FileNode am = new FileNode(ag);

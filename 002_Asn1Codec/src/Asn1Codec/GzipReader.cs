@@ -126,6 +126,7 @@ namespace Asn1Codec
     /// </summary>
     public void ReadHeader(string d)
     {
+      fileName = "";
       if (InputStream.ReadByte() != 31)
       {
         throw new OpmlException(102, "The GZIP header is invalid.");
