@@ -996,5 +996,38 @@ namespace MelmeTro.Tests
       var error = Assert.Throws<OpmlException>(() => reader.Extract());
       Assert.Equal(103, error.GetCode());
     }
+
+    private sealed class PgpSink : IPgpEventSink
+    {
+      public void OnItemNotified(int id, string data) { }
+      public void OnFilesExtracting(string name, string type, string[] files) { }
+      public void OnPasswordRequired(string name, string type) { }
+      public void OnArchiveSaving(string name, string property, string path) { }
+      public void OnErrorReported(string keyId, int result) { }
+      public void OnEntryCompleted(string name) { }
+      public void OnBytesProcessed(long bytes, int index, int count, bool[] flags) { }
+    }
+
+    [Fact]
+    public void PgpZipIsATarThatGpgAndTarRead()
+    {
+      string dir = GzipDir("pgpzip"), home = Path.Combine(dir, "home");
+      Directory.CreateDirectory(home);
+      string gpg = "--batch --homedir " + home + " --passphrase '' --pinentry-mode loopback ";
+      Sh("gpg", gpg + "--quick-gen-key 'Alice <alice@example.test>' rsa2048 sign,cert never");
+      string fpr = Sh("gpg", gpg + "--list-keys --with-colons").Split('\n').First(l => l.StartsWith("fpr")).Split(':')[9];
+      Sh("gpg", gpg + "--quick-add-key " + fpr + " rsa2048 encr never");
+      Sh("gpg", gpg + "--output " + Path.Combine(dir, "pubring.gpg") + " --export");
+      string src = TarFolder(dir);
+      var pgp = new PgpProcessor(new PgpSink(), new object());
+      pgp.GetEncryptionKeys().Add(new PgpKey2(dir, "*"));
+      pgp.SetBinaryOutput(false);
+      pgp.QueryProperty("PGPZipDir=" + src);
+      pgp.Encode();
+      File.WriteAllBytes(Path.Combine(dir, "sent.pgp"), pgp.GetOutputMessage());
+      string listed = Sh("sh", "-c \"gpg --batch --homedir " + home + " -d " + Path.Combine(dir, "sent.pgp") + " 2>/dev/null | tar -t\"");
+      Assert.Contains("src/sub/b.txt", listed);
+      Assert.Contains("src/a.txt", listed);
+    }
 }
 }

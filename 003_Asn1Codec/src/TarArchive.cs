@@ -847,6 +847,8 @@ namespace Asn1Codec{
 			}
 		}
 		
+		public void LoadFromBytes(byte[] ac) { this.SetArchiveBytes(ac); }
+
 		public override void Abort() {
 			base.Abort();
 			if (this.gzipWriter != null) {

@@ -2,7 +2,7 @@ using Asn1Codec;
 
 namespace Asn1Codec
 {
-	internal sealed class ResultSink : ZipArchiveWriter
+	internal sealed class ResultSink : TarArchive
 	{
 		internal ByteBuffer3 Target;
 
@@ -29,11 +29,11 @@ namespace Asn1Codec
 
 		/// <summary>
 		/// Progress data is copied into the target only while one is attached, and is dropped
-		/// otherwise; the zip engine reports progress without data as a null buffer.
+		/// otherwise.
 		/// </summary>
 		protected internal override void NotifyProgress(byte[] data, string name, long offset, int count)
 		{
-			bool noTarget = Target == null || data == null;
+			bool noTarget = Target == null;
 			if (!noTarget)
 			{
 				Target.h(data);
