@@ -1008,26 +1008,49 @@ namespace MelmeTro.Tests
       public void OnBytesProcessed(long bytes, int index, int count, bool[] flags) { }
     }
 
-    [Fact]
-    public void PgpZipIsATarThatGpgAndTarRead()
+    // a gpg home with an RSA key (sign + encrypt subkey), its keyrings exported into dir for PgpKey2
+    private static PgpProcessor PgpZipper(string dir, string home, out string fpr)
     {
-      string dir = GzipDir("pgpzip"), home = Path.Combine(dir, "home");
       Directory.CreateDirectory(home);
       string gpg = "--batch --homedir " + home + " --passphrase '' --pinentry-mode loopback ";
       Sh("gpg", gpg + "--quick-gen-key 'Alice <alice@example.test>' rsa2048 sign,cert never");
-      string fpr = Sh("gpg", gpg + "--list-keys --with-colons").Split('\n').First(l => l.StartsWith("fpr")).Split(':')[9];
+      fpr = Sh("gpg", gpg + "--list-keys --with-colons").Split('\n').First(l => l.StartsWith("fpr")).Split(':')[9];
       Sh("gpg", gpg + "--quick-add-key " + fpr + " rsa2048 encr never");
       Sh("gpg", gpg + "--output " + Path.Combine(dir, "pubring.gpg") + " --export");
-      string src = TarFolder(dir);
+      Sh("gpg", gpg + "--output " + Path.Combine(dir, "secring.gpg") + " --export-secret-keys");
       var pgp = new PgpProcessor(new PgpSink(), new object());
-      pgp.GetEncryptionKeys().Add(new PgpKey2(dir, "*"));
+      var key = new PgpKey2(dir, "*");
+      pgp.GetEncryptionKeys().Add(key);
+      pgp.GetSigningKeys().Add(key);
+      pgp.GetKeyStore().Add(key);
+      return pgp;
+    }
+
+    [Fact]
+    public void PgpZipIsATarThatGpgAndTarRead()
+    {
+      string dir = GzipDir("pgpzip"), home = Path.Combine(dir, "home"), fpr;
+      var pgp = PgpZipper(dir, home, out fpr);
       pgp.SetBinaryOutput(false);
-      pgp.QueryProperty("PGPZipDir=" + src);
+      pgp.QueryProperty("PGPZipDir=" + TarFolder(dir));
       pgp.Encode();
       File.WriteAllBytes(Path.Combine(dir, "sent.pgp"), pgp.GetOutputMessage());
       string listed = Sh("sh", "-c \"gpg --batch --homedir " + home + " -d " + Path.Combine(dir, "sent.pgp") + " 2>/dev/null | tar -t\"");
       Assert.Contains("src/sub/b.txt", listed);
       Assert.Contains("src/a.txt", listed);
+    }
+
+    [Fact]
+    public void PgpZipFromTarAndGpgUnpacks()
+    {
+      string dir = GzipDir("pgpunzip"), home = Path.Combine(dir, "home"), fpr;
+      var pgp = PgpZipper(dir, home, out fpr);
+      TarFolder(dir);
+      Sh("sh", "-c \"tar -c -C " + dir + " src | gpg --batch --homedir " + home + " --trust-model always -e -r " + fpr + " -o " + Path.Combine(dir, "in.pgp") + "\"");
+      pgp.QueryProperty("PGPZipDir=" + Path.Combine(dir, "out"));
+      pgp.SetInputMessage(File.ReadAllBytes(Path.Combine(dir, "in.pgp")));
+      pgp.DecodeMessage();
+      Assert.Equal("inner", File.ReadAllText(Path.Combine(dir, "out", "src", "sub", "b.txt")));
     }
 }
 }
