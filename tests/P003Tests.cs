@@ -921,5 +921,136 @@ namespace MelmeTro.Tests
       gz.GetError();
       Assert.Equal(text, Sh("gzip", "-dc " + Path.Combine(dir, "old.txt.Z")));
     }
-  }
+  
+    private static string TarFolder(string dir)
+    {
+      Directory.CreateDirectory(Path.Combine(dir, "src", "sub"));
+      File.WriteAllText(Path.Combine(dir, "src", "a.txt"), string.Concat(Enumerable.Repeat("tar line\n", 300)));
+      File.WriteAllText(Path.Combine(dir, "src", "sub", "b.txt"), "inner");
+      return Path.Combine(dir, "src");
+    }
+
+    private static void TarWrites(string name, bool gzip, string listFlags)
+    {
+      string dir = GzipDir(name);
+      var tar = new TarArchive(null, new object());
+      tar.SetGzip(gzip);
+      tar.SetArchivePath(Path.Combine(dir, name));
+      tar.SetRecordFile(TarFolder(dir) + "/*");
+      tar.Validate();
+      Assert.Equal("sub/\nsub/b.txt\na.txt\n", Sh("tar", listFlags + " " + Path.Combine(dir, name)));
+      Directory.CreateDirectory(Path.Combine(dir, "x"));
+      Sh("tar", "-xf " + Path.Combine(dir, name) + " -C " + Path.Combine(dir, "x"));
+      Assert.Equal(File.ReadAllText(Path.Combine(dir, "src", "a.txt")), File.ReadAllText(Path.Combine(dir, "x", "a.txt")));
+      Assert.Equal("inner", File.ReadAllText(Path.Combine(dir, "x", "sub", "b.txt")));
+    }
+
+    [Fact]
+    public void TarComponentWritesAFolderThatTarReads()
+    {
+      TarWrites("f.tar", false, "-tf");
+    }
+
+    [Fact]
+    public void TarComponentWritesATarGzThatTarReads()
+    {
+      TarWrites("f.tar.gz", true, "-tzf");
+    }
+
+    private static string TarExtracts(string name, string createFlags)
+    {
+      string dir = GzipDir(name);
+      TarFolder(dir);
+      Sh("tar", createFlags + " " + Path.Combine(dir, name) + " -C " + Path.Combine(dir, "src") + " a.txt sub");
+      var tar = new TarArchive(null, new object());
+      tar.SetGzip(createFlags.Contains("z"));
+      tar.SetArchivePath(Path.Combine(dir, name));
+      tar.SetBasePath(Path.Combine(dir, "out"));
+      tar.Extract();
+      Assert.Equal(File.ReadAllText(Path.Combine(dir, "src", "a.txt")), File.ReadAllText(Path.Combine(dir, "out", "a.txt")));
+      Assert.Equal("inner", File.ReadAllText(Path.Combine(dir, "out", "sub", "b.txt")));
+      return dir;
+    }
+
+    [Fact]
+    public void TarComponentExtractsATarThatTarMade()
+    {
+      TarExtracts("t.tar", "-cf");
+    }
+
+    [Fact]
+    public void TarComponentExtractsATarGzThatTarMade()
+    {
+      TarExtracts("t.tgz", "-czf");
+    }
+
+    [Fact]
+    public void TarComponentRefusesACorruptHeader()
+    {
+      string dir = TarExtracts("c.tar", "-cf");
+      byte[] tar = File.ReadAllBytes(Path.Combine(dir, "c.tar"));
+      tar[124] = (byte)'x';                      // the first entry's octal size field
+      File.WriteAllBytes(Path.Combine(dir, "c.tar"), tar);
+      var reader = new TarArchive(null, new object());
+      reader.SetArchivePath(Path.Combine(dir, "c.tar"));
+      var error = Assert.Throws<OpmlException>(() => reader.Extract());
+      Assert.Equal(103, error.GetCode());
+    }
+
+    private sealed class PgpSink : IPgpEventSink
+    {
+      public void OnItemNotified(int id, string data) { }
+      public void OnFilesExtracting(string name, string type, string[] files) { }
+      public void OnPasswordRequired(string name, string type) { }
+      public void OnArchiveSaving(string name, string property, string path) { }
+      public void OnErrorReported(string keyId, int result) { }
+      public void OnEntryCompleted(string name) { }
+      public void OnBytesProcessed(long bytes, int index, int count, bool[] flags) { }
+    }
+
+    // a gpg home with an RSA key (sign + encrypt subkey), its keyrings exported into dir for PgpKey2
+    private static PgpProcessor PgpZipper(string dir, string home, out string fpr)
+    {
+      Directory.CreateDirectory(home);
+      string gpg = "--batch --homedir " + home + " --passphrase '' --pinentry-mode loopback ";
+      Sh("gpg", gpg + "--quick-gen-key 'Alice <alice@example.test>' rsa2048 sign,cert never");
+      fpr = Sh("gpg", gpg + "--list-keys --with-colons").Split('\n').First(l => l.StartsWith("fpr")).Split(':')[9];
+      Sh("gpg", gpg + "--quick-add-key " + fpr + " rsa2048 encr never");
+      Sh("gpg", gpg + "--output " + Path.Combine(dir, "pubring.gpg") + " --export");
+      Sh("gpg", gpg + "--output " + Path.Combine(dir, "secring.gpg") + " --export-secret-keys");
+      var pgp = new PgpProcessor(new PgpSink(), new object());
+      var key = new PgpKey2(dir, "*");
+      pgp.GetEncryptionKeys().Add(key);
+      pgp.GetSigningKeys().Add(key);
+      pgp.GetKeyStore().Add(key);
+      return pgp;
+    }
+
+    [Fact]
+    public void PgpZipIsATarThatGpgAndTarRead()
+    {
+      string dir = GzipDir("pgpzip"), home = Path.Combine(dir, "home"), fpr;
+      var pgp = PgpZipper(dir, home, out fpr);
+      pgp.SetBinaryOutput(false);
+      pgp.QueryProperty("PGPZipDir=" + TarFolder(dir));
+      pgp.Encode();
+      File.WriteAllBytes(Path.Combine(dir, "sent.pgp"), pgp.GetOutputMessage());
+      string listed = Sh("sh", "-c \"gpg --batch --homedir " + home + " -d " + Path.Combine(dir, "sent.pgp") + " 2>/dev/null | tar -t\"");
+      Assert.Contains("src/sub/b.txt", listed);
+      Assert.Contains("src/a.txt", listed);
+    }
+
+    [Fact]
+    public void PgpZipFromTarAndGpgUnpacks()
+    {
+      string dir = GzipDir("pgpunzip"), home = Path.Combine(dir, "home"), fpr;
+      var pgp = PgpZipper(dir, home, out fpr);
+      TarFolder(dir);
+      Sh("sh", "-c \"tar -c -C " + dir + " src | gpg --batch --homedir " + home + " --trust-model always -e -r " + fpr + " -o " + Path.Combine(dir, "in.pgp") + "\"");
+      pgp.QueryProperty("PGPZipDir=" + Path.Combine(dir, "out"));
+      pgp.SetInputMessage(File.ReadAllBytes(Path.Combine(dir, "in.pgp")));
+      pgp.DecodeMessage();
+      Assert.Equal("inner", File.ReadAllText(Path.Combine(dir, "out", "src", "sub", "b.txt")));
+    }
+}
 }
