@@ -367,6 +367,40 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void InstallLicenseAsksTheSetLicenceServerWhichRefuses()
+    {
+      // The licence server of the setting LICENSE_SERVER, a stand-in that hands out no licence.
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string request = null;
+      var server = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        {
+          var reader = new StreamReader(client.GetStream());
+          request = reader.ReadLine();
+          while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+          byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+          client.GetStream().Write(answer, 0, answer.Length);
+        }
+      });
+      server.Start();
+      Environment.SetEnvironmentVariable("LICENSE_SERVER", "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+      try
+      {
+        var r = Melmetro.Run("odataInstallLicense", "-name", "A", "-email", "a@mail.example", "-key", "K-1", "@appdir", dir);
+        Assert.Equal(1, r.code);
+        Assert.Contains("Unable to install license. Please check your product key.", r.output + r.error);
+        Assert.Matches(@"^GET /download/lic\.aspx\?prod=.*&name=A&email=a%40mail\.example&setup=true&a=vset&sno=K-1 ", request);
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("LICENSE_SERVER", null);
+        listener.Stop();
+      }
+    }
+
+    [Fact]
     public void JsonExtractCountsBackFromLastAndJoinsWildcardMatches()
     {
       EvdeFen.Sql.IFunction f = EvdeFen.Functions.DbFunctions.GetFunctions().Get2("JSON_EXTRACT");

@@ -6,5 +6,10 @@ namespace Asn1Codec
 		{
 			return System.Threading.SynchronizationContext.Current;
 		}
+
+		internal static bool ReaderHasRows<T0>(T0 reader, char key1, int key2) where T0 : System.Data.Common.DbDataReader
+		{
+			return reader.HasRows;
+		}
 	}
 }

@@ -168,6 +168,7 @@ namespace Asn1Codec
 
         #region Public Methods
 
+        public string a(string url) { return get(url); }
         public string x(string url) { return post(url); }
         public void g(string sKey, string sValue) { addHeader(sKey, sValue); }
         public void yw(string value) { setPostData(value); }

@@ -61,7 +61,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private static string ReadSetting(string name)
+		internal static string ReadSetting(string name)
 		{
 			string value = ConfigurationManager.AppSettings[name];
 			if (string.IsNullOrEmpty(value))

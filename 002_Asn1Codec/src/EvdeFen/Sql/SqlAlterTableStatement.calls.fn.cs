@@ -7,5 +7,11 @@ namespace EvdeFen.Sql
 		{
 			info.Refresh();
 		}
+
+		/// <summary>Call proxy: run a command that returns no rows.</summary>
+		internal static int t<T0>(T0 command, int key1, int key2) where T0 : System.Data.Common.DbCommand
+		{
+			return command.ExecuteNonQuery();
+		}
 	}
 }

@@ -78,7 +78,13 @@ namespace MelmeTro.OdataOps {
 				string key=StringUtil.aI(ctx.GetInput("key"));
 				string nodeid = item.GetAttr("nodeid");
 
-				string uri="http://www.vendor.example/download/lic.aspx?prod=KWCCA&nodeid=" + nodeid + "&canemail=1&c=2&name=" +                         StringUtil.aa(ctx.GetInput("name"))+"&email="+StringUtil.aa(ctx.GetInput("email"))+"&setup=true";			
+				// The licence server's address is the setting LICENSE_SERVER (appSettings, then the environment).
+				string server=ODataDriverInfo.ReadSetting("LICENSE_SERVER");
+				if(server==null)
+				{
+					throw new MIRORELException("InstallLicense","No licence server is set (LICENSE_SERVER).");
+				}
+				string uri=server.TrimEnd('/')+"/download/lic.aspx?prod=KWCCA&nodeid=" + nodeid + "&canemail=1&c=2&name=" +                         StringUtil.aa(ctx.GetInput("name"))+"&email="+StringUtil.aa(ctx.GetInput("email"))+"&setup=true";			
 				
 				if(StringUtil.aR(trial) || unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(trial, 584, 639), "false", 164, 217))
 				{
