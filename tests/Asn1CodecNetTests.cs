@@ -1631,6 +1631,21 @@ namespace MelmeTro.Tests
       }
     }
     [Fact]
+    public void ODataClientTurnsAnErrorReplyIntoAServerResponseError()
+    {
+      System.Net.HttpListener http;
+      string url = StartHttpListener(c => Answer(c, 500, "{\"error\":{\"code\":\"E1\",\"message\":\"No such set\"}}"), out http);
+      using (http)
+      using (var odata = new Asn1Codec.ODataRequestClient(null, new object()))
+      {
+        odata.SetServiceRoot(url);
+        odata.SetResourcePath("Nobody");
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => odata.SendActionRequest());
+        Assert.Equal(902, error.GetCode());
+        Assert.Contains("No such set", error.Message);
+      }
+    }
+    [Fact]
     public void MessageSessionReadsAnXmlOrAJsonAnswerByItsContentType()
     {
       using (var xml = new FeedServer("text/xml", "<order id=\"7\"><item>Tea</item><item>Cake</item></order>"))
