@@ -78,12 +78,8 @@ namespace MelmeTro.OdataOps {
 				string key=StringUtil.aI(ctx.GetInput("key"));
 				string nodeid = item.GetAttr("nodeid");
 
-				// The licence server's address is the setting LICENSE_SERVER (appSettings, then the environment).
-				string server=ODataDriverInfo.ReadSetting("LICENSE_SERVER");
-				if(server==null)
-				{
-					throw new MIRORELException("InstallLicense","No licence server is set (LICENSE_SERVER).");
-				}
+				// The licence server's address: the setting LICENSE_SERVER (appSettings, then the environment) points it elsewhere.
+				string server=ODataDriverInfo.ReadSetting("LICENSE_SERVER") ?? "http://www.vendor.example";
 				string uri=server.TrimEnd('/')+"/download/lic.aspx?prod=KWCCA&nodeid=" + nodeid + "&canemail=1&c=2&name=" +                         StringUtil.aa(ctx.GetInput("name"))+"&email="+StringUtil.aa(ctx.GetInput("email"))+"&setup=true";			
 				
 				if(StringUtil.aR(trial) || unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(trial, 584, 639), "false", 164, 217))
