@@ -26,6 +26,50 @@ namespace MelmeTro.Tests
       Assert.Equal("127.0.0.2", dns.ReadRecord(0, "ADDRESS"));
     }
   
+    /// <summary>A message with attachments is built in a temporary file, which the transfer base sends dot-stuffed.</summary>
+    [Fact]
+    public void MailComponentSendsAMessageWithAnAttachmentThroughAFileDotStuffed()
+    {
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      string data = null;
+      var peer = new Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        {
+          var reader = new System.IO.StreamReader(client.GetStream(), Encoding.ASCII);
+          var writer = new System.IO.StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("220 peer");
+          for (string line; (line = reader.ReadLine()) != null && line != "QUIT";)
+          {
+            if (line != "DATA") { writer.WriteLine("250 OK"); continue; }
+            writer.WriteLine("354 go on");
+            var body = new StringBuilder();
+            while ((line = reader.ReadLine()) != null && line != ".") body.Append(line).Append("\r\n");
+            data = body.ToString();
+            writer.WriteLine("250 queued");
+          }
+          writer.WriteLine("221 bye");
+        }
+      }) { IsBackground = true };
+      peer.Start();
+      string path = System.IO.Path.GetTempFileName();
+      System.IO.File.WriteAllText(path, "attached");
+      var mail = new Asn1Codec.MailClientSettings();
+      mail.SetRawText("127.0.0.1");
+      mail.SetActionCode(((IPEndPoint)listener.LocalEndpoint).Port);
+      mail.SetSenderAddress("sender@mail.example");
+      mail.SetHostName("ann@mail.example");
+      mail.SetSubject("First line.\r\n.Second line.");
+      mail.AddAttachment(path);
+      mail.Send();
+      peer.Join(5000);
+      listener.Stop();
+      System.IO.File.Delete(path);
+      Assert.Contains("quoted-printable\r\n\r\nFirst line.\r\n..Second line.\r\n", data);
+      Assert.Contains("base64\r\n\r\nYXR0YWNoZWQ=\r\n", data);
+    }
+
     private sealed class WsEvents : Asn1Codec.ConnectionListener
     {
       public readonly List<string> Log = new List<string>();
