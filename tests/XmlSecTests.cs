@@ -200,6 +200,31 @@ namespace MelmeTro.Tests
       }
     }
 
+    [Fact]
+    public void WebDavComponentListsAndUploads()
+    {
+      using (var s = new Dav((m, p, b) => m == "PROPFIND" ? (207, MultiStatus) : m == "PUT" ? (201, null) : (405, null)))
+      using (var dav = new Asn1Codec.SessionSettings())
+      {
+        dav.SetDepth(2);
+        dav.OpenRemote(s.Url + "docs/");
+        Assert.Equal(2, dav.GetFileCount());
+        Assert.Equal(new[] { "/docs/a.txt", "a.txt", "5", "text/plain" }, new[] { dav.GetFileTag(1), dav.GetFileHash(1), dav.GetFileType(1), dav.GetFileSize(1) });
+        dav.UploadRemote(s.Url + "docs/b.txt", System.Text.Encoding.ASCII.GetBytes("hello"));
+        Assert.Equal(new[] { "PROPFIND /docs/ 1 ", "PUT /docs/b.txt  hello" }, s.Seen);
+      }
+    }
+
+    [Fact]
+    public void WebDavComponentErrorReply()
+    {
+      using (var s = new Dav((m, p, b) => (404, null)))
+      {
+        var e = Assert.Throws<Asn1Codec.AgentWrapperException>(() => new Asn1Codec.SessionSettings().ConnectRemote(s.Url + "nothing"));
+        Assert.Contains("404", e.Message);
+      }
+    }
+
     /// <summary>The events the CalDAV client hands to its owner (an IAuditSink): one entry per event listed.</summary>
     sealed class CalEvents : Asn1Codec.IAuditSink
     {

@@ -23,7 +23,7 @@ namespace Asn1Codec
 		public const int RedirectSameScheme = 2;
 
 		internal sealed class CallState {
-			internal WebDavResource Resource;
+			internal WebDavResource Client;
 			internal RecordListener Listener;
 
 			internal CallState() {
@@ -44,20 +44,20 @@ namespace Asn1Codec
 			try
 			{
 				state.Client = new WebDavResource(this, this);
-				state.Client.SetUserName("");
+				state.Client.iJ("");
 				state.Client.SetPassword("");
-				state.Client.SetAuthScheme(0);
+				state.Client.@if(0);
 				state.Client.SetDepth(0);
-				state.Client.SetRedirectPolicy(0);
-				state.Client.SetRedirectTarget("");
+				state.Client.ic(0);
+				state.Client.SetLockScope("");
 				state.Client.SetAttendees("");
-				state.Client.SetRedirectText("");
-				state.Client.SetRedirectCount(0);
-				state.Client.SetRedirectMode("");
-				state.Client.SetRedirectLabel("write");
-				state.Client.SetParameterText("");
+				state.Client.SetScope("");
+				state.Client.SetTimeout(0);
+				state.Client.SetLockId("");
+				state.Client.SetLockType("write");
+				state.Client.SetPassword("");
 				state.Client.SetTimeoutValue(60);
-				state.Client.SetTimeoutLong(0L);
+				state.Client.iT(0L);
 				state.Client.SetLockToken("");
 			}
 			catch (OpmlException)
@@ -81,14 +81,14 @@ namespace Asn1Codec
 
 		public string GetUserName()
 		{
-			return state.Client.GetUserName();
+			return state.Client.fr();
 		}
 
 		public void SetUserName(string value)
 		{
 			try
 			{
-				state.Client.SetUserName(value);
+				state.Client.iJ(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -115,7 +115,7 @@ namespace Asn1Codec
 
 		public int GetAuthScheme()
 		{
-			return state.Client.GetAuthScheme();
+			return state.Client.fh();
 		}
 
 		public string GetAuthSchemeName()
@@ -153,7 +153,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetAuthScheme(value);
+				state.Client.@if(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -201,14 +201,14 @@ namespace Asn1Codec
 
 		public bool IsSecure()
 		{
-			return state.Client.IsSecure();
+			return state.Client.IsConnected();
 		}
 
 		public void SetSecure(bool value)
 		{
 			try
 			{
-				state.Client.SetSecure(value);
+				state.Client.StartConnection(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -218,49 +218,49 @@ namespace Asn1Codec
 
 		public void RemoveListItem(int index)
 		{
-			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(state.Client.GetListItems(), index, 'Ͷ', 857);
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(state.Client.QU(), index, 'Ͷ', 857);
 		}
 
 		public void ClearList()
 		{
-			TableInfoCollection.ClearList<ArrayList>(state.Client.GetListItems(), 54, 17);
+			TableInfoCollection.ClearList<ArrayList>(state.Client.QU(), 54, 17);
 		}
 
 		public void AddEmptyListItem()
 		{
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.GetListItems(), new Cookie(), 979, 'υ');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.QU(), new Cookie(), 979, 'υ');
 		}
 
 		public void AddListItem(string name, string value)
 		{
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.GetListItems(), new Cookie(name, value), 119, 'a');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.QU(), new Cookie(name, value), 119, 'a');
 		}
 
 		public int GetListCount()
 		{
-			return ColumnVisitor.CountItems<ArrayList>(state.Client.GetListItems(), 'Ž', 'Ē');
+			return ColumnVisitor.CountItems<ArrayList>(state.Client.QU(), 'Ž', 'Ē');
 		}
 
 		public string GetListItemName(int index)
 		{
-			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, 'ϰ', 917)).GetDomain();
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, 'ϰ', 917)).GetDomain();
 		}
 
 		public string GetListItemValue(int index)
 		{
-			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, 'ǣ', 390)).GetExpires();
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, 'ǣ', 390)).GetExpires();
 		}
 
 		public string GetListItemTag(int index)
 		{
-			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, '\u0080', 229)).GetDivFlag();
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, '\u0080', 229)).GetDivFlag();
 		}
 
 		public void SetListItemValue(int index, string value)
 		{
 			try
 			{
-				((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, 'τ', 929)).SetName(value);
+				((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, 'τ', 929)).SetName(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -270,24 +270,24 @@ namespace Asn1Codec
 
 		public string GetListItemText(int index)
 		{
-			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, '·', 210)).GetPath();
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, '·', 210)).GetPath();
 		}
 
 		public bool IsListItemEnabled(int index)
 		{
-			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, 'Ů', 267)).IsSecure();
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, 'Ů', 267)).IsSecure();
 		}
 
 		public string GetListItemKey(int index)
 		{
-			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, 'Ψ', 973)).GetValue();
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, 'Ψ', 973)).GetValue();
 		}
 
 		public void SetListItemKey(int index, string value)
 		{
 			try
 			{
-				((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.GetListItems(), index, 'ϲ', 919)).SetValue(value);
+				((Cookie)FileAttachment.GetListItem<ArrayList>(state.Client.QU(), index, 'ϲ', 919)).SetValue(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -381,7 +381,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetFirewall(null);
+				state.Client.SetFirewallSettings(null);
 			}
 			catch (OpmlException ex)
 			{
@@ -393,7 +393,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetFirewall(new FirewallSettings());
+				state.Client.SetFirewallSettings(new FirewallSettings());
 			}
 			catch (OpmlException ex)
 			{
@@ -403,14 +403,14 @@ namespace Asn1Codec
 
 		public bool IsProxyEnabled()
 		{
-			return state.Client.GetFirewall().GetAutoDetect();
+			return state.Client.GetFirewallSettings().GetAutoDetect();
 		}
 
 		public void SetProxyEnabled(bool value)
 		{
 			try
 			{
-				state.Client.GetFirewall().SetAutoDetect(value);
+				state.Client.GetFirewallSettings().SetAutoDetect(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -420,7 +420,7 @@ namespace Asn1Codec
 
 		public int GetProxyType()
 		{
-			return state.Client.GetFirewall().GetFirewallType();
+			return state.Client.GetFirewallSettings().GetFirewallType();
 		}
 
 		public string GetProxyTypeName()
@@ -452,7 +452,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetFirewall().SetFirewallType(value);
+				state.Client.GetFirewallSettings().SetFirewallType(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -502,14 +502,14 @@ namespace Asn1Codec
 
 		public string GetProxyHost()
 		{
-			return state.Client.GetFirewall().GetHost();
+			return state.Client.GetFirewallSettings().GetHost();
 		}
 
 		public void SetProxyHost(string value)
 		{
 			try
 			{
-				state.Client.GetFirewall().SetHost(value);
+				state.Client.GetFirewallSettings().SetHost(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -519,14 +519,14 @@ namespace Asn1Codec
 
 		public string GetProxyUser()
 		{
-			return state.Client.GetFirewall().GetPassword2();
+			return state.Client.GetFirewallSettings().GetPassword2();
 		}
 
 		public void SetProxyUser(string value)
 		{
 			try
 			{
-				state.Client.GetFirewall().SetPassword(value);
+				state.Client.GetFirewallSettings().SetPassword(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -536,14 +536,14 @@ namespace Asn1Codec
 
 		public int GetProxyPort()
 		{
-			return state.Client.GetFirewall().GetRoot();
+			return state.Client.GetFirewallSettings().GetRoot();
 		}
 
 		public void SetProxyPort(int value)
 		{
 			try
 			{
-				state.Client.GetFirewall().SetPort(value);
+				state.Client.GetFirewallSettings().SetPort(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -553,14 +553,14 @@ namespace Asn1Codec
 
 		public string GetProxyPassword()
 		{
-			return state.Client.GetFirewall().GetUser();
+			return state.Client.GetFirewallSettings().GetUser();
 		}
 
 		public void SetProxyPassword(string value)
 		{
 			try
 			{
-				state.Client.GetFirewall().SetUser(value);
+				state.Client.GetFirewallSettings().SetUser(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -570,7 +570,7 @@ namespace Asn1Codec
 
 		public int GetRedirectPolicy()
 		{
-			return state.Client.GetRedirectPolicy();
+			return state.Client.QJ();
 		}
 
 		public string GetRedirectPolicyName()
@@ -600,7 +600,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetRedirectPolicy(value);
+				state.Client.ic(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -645,7 +645,7 @@ namespace Asn1Codec
 
 		public bool IsFollowing()
 		{
-			return state.Client.IsFollowing();
+			return state.Client.ff();
 		}
 
 		public string GetRedirectTarget()
@@ -657,7 +657,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetRedirectTarget(value);
+				state.Client.SetLockScope(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -667,14 +667,14 @@ namespace Asn1Codec
 
 		public string GetRedirectHeader()
 		{
-			return state.Client.GetRedirectHeader();
+			return state.Client.GetLocalHost();
 		}
 
 		public void SetRedirectHeader(string value)
 		{
 			try
 			{
-				state.Client.SetRedirectHeader(value);
+				state.Client.SetLocalHost(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -701,14 +701,14 @@ namespace Asn1Codec
 
 		public string GetRedirectText()
 		{
-			return state.Client.GetRedirectText();
+			return state.Client.GetScope();
 		}
 
 		public void SetRedirectText(string value)
 		{
 			try
 			{
-				state.Client.SetRedirectText(value);
+				state.Client.SetScope(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -718,14 +718,14 @@ namespace Asn1Codec
 
 		public int GetRedirectCount()
 		{
-			return state.Client.GetRedirectCount();
+			return state.Client.GetTimeout();
 		}
 
 		public void SetRedirectCount(int value)
 		{
 			try
 			{
-				state.Client.SetRedirectCount(value);
+				state.Client.SetTimeout(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -735,14 +735,14 @@ namespace Asn1Codec
 
 		public string GetRedirectMode()
 		{
-			return state.Client.GetRedirectMode();
+			return state.Client.GetLockId();
 		}
 
 		public void SetRedirectMode(string value)
 		{
 			try
 			{
-				state.Client.SetRedirectMode(value);
+				state.Client.SetLockId(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -752,14 +752,14 @@ namespace Asn1Codec
 
 		public string GetRedirectLabel()
 		{
-			return state.Client.GetRedirectLabel();
+			return state.Client.GetLockType();
 		}
 
 		public void SetRedirectLabel(string value)
 		{
 			try
 			{
-				state.Client.SetRedirectLabel(value);
+				state.Client.SetLockType(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -769,39 +769,39 @@ namespace Asn1Codec
 
 		public void RemoveHeaderItem(int index)
 		{
-			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(state.Client.GetHeaders(), index, '\\', 115);
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(state.Client.GetPropertyList(), index, '\\', 115);
 		}
 
 		public void ClearHeaders()
 		{
-			TableInfoCollection.ClearList<ArrayList>(state.Client.GetHeaders(), 32, 7);
+			TableInfoCollection.ClearList<ArrayList>(state.Client.GetPropertyList(), 32, 7);
 		}
 
 		public void AddEmptyHeader()
 		{
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.GetHeaders(), new NamespaceDeclaration(), 867, '͵');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.GetPropertyList(), new NamespaceDeclaration(), 867, '͵');
 		}
 
 		public void AddHeader(string name, string value)
 		{
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.GetHeaders(), new NamespaceDeclaration(name, value), 352, 'Ŷ');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(state.Client.GetPropertyList(), new NamespaceDeclaration(name, value), 352, 'Ŷ');
 		}
 
 		public int GetHeaderCount()
 		{
-			return ColumnVisitor.CountItems<ArrayList>(state.Client.GetHeaders(), 'Ï', '\u00A0');
+			return ColumnVisitor.CountItems<ArrayList>(state.Client.GetPropertyList(), 'Ï', '\u00A0');
 		}
 
 		public string GetHeaderName(int index)
 		{
-			return ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetHeaders(), index, 'Ϋ', 974)).GetPrefixName();
+			return ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetPropertyList(), index, 'Ϋ', 974)).GetPrefixName();
 		}
 
 		public void SetHeaderName(int index, string value)
 		{
 			try
 			{
-				((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetHeaders(), index, 'Ĝ', 377)).SetPrefixName(value);
+				((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetPropertyList(), index, 'Ĝ', 377)).SetPrefixName(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -811,14 +811,14 @@ namespace Asn1Codec
 
 		public string GetHeaderValue(int index)
 		{
-			return ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetHeaders(), index, '\u0344', 801)).GetNamespaceUri();
+			return ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetPropertyList(), index, '\u0344', 801)).GetNamespaceUri();
 		}
 
 		public void SetHeaderValue(int index, string value)
 		{
 			try
 			{
-				((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetHeaders(), index, 'ʳ', 726)).SetNamespaceUri(value);
+				((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(state.Client.GetPropertyList(), index, 'ʳ', 726)).SetNamespaceUri(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -835,7 +835,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetHeaderText(value);
+				state.Client.SetBody(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -845,19 +845,19 @@ namespace Asn1Codec
 
 		public int GetParameterCount()
 		{
-			return ColumnVisitor.CountItems<ArrayList>(state.Client.GetParameters(), '\u0017', 'x');
+			return ColumnVisitor.CountItems<ArrayList>(state.Client.Qi(), '\u0017', 'x');
 		}
 
 		public string GetParameterName(int index)
 		{
-			return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.GetParameters(), index, '˰', 661)).GetName();
+			return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.Qi(), index, '˰', 661)).GetName();
 		}
 
 		public void SetParameterName(int index, string value)
 		{
 			try
 			{
-				((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.GetParameters(), index, 'F', 35)).SetName(value);
+				((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.Qi(), index, 'F', 35)).SetName(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -867,14 +867,14 @@ namespace Asn1Codec
 
 		public string GetParameterValue(int index)
 		{
-			return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.GetParameters(), index, '\u009B', 254)).GetValue();
+			return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.Qi(), index, '\u009B', 254)).GetValue();
 		}
 
 		public void SetParameterValue(int index, string value)
 		{
 			try
 			{
-				((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.GetParameters(), index, '\u0383', 998)).SetValue(value);
+				((TextAccumulator)FileAttachment.GetListItem<ArrayList>(state.Client.Qi(), index, '\u0383', 998)).SetValue(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -884,14 +884,14 @@ namespace Asn1Codec
 
 		public string GetParameterText()
 		{
-			return state.Client.GetParameterText();
+			return state.Client.GetPassword();
 		}
 
 		public void SetParameterText(string value)
 		{
 			try
 			{
-				state.Client.SetParameterText(value);
+				state.Client.SetPassword(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1018,7 +1018,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetAuthSettings(null);
+				state.Client.hp(null);
 			}
 			catch (OpmlException ex)
 			{
@@ -1030,7 +1030,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetAuthSettings(new AuthSettings());
+				state.Client.hp(new AuthSettings());
 			}
 			catch (OpmlException ex)
 			{
@@ -1042,7 +1042,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetAuthSettings(new AuthSettings(name, value));
+				state.Client.hp(new AuthSettings(name, value));
 			}
 			catch (OpmlException ex)
 			{
@@ -1054,7 +1054,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetAuthSettings(new AuthSettings(name, value, user, password));
+				state.Client.hp(new AuthSettings(name, value, user, password));
 			}
 			catch (OpmlException ex)
 			{
@@ -1064,7 +1064,7 @@ namespace Asn1Codec
 
 		public int GetFormEncoding()
 		{
-			return state.Client.GetAuthSettings().GetScheme();
+			return state.Client.fW().GetScheme();
 		}
 
 		public string GetFormEncodingName()
@@ -1100,7 +1100,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetScheme(value);
+				state.Client.fW().SetScheme(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1147,14 +1147,14 @@ namespace Asn1Codec
 
 		public bool IsFormMultipart()
 		{
-			return state.Client.GetAuthSettings().IsOptionsFlagSet();
+			return state.Client.fW().IsOptionsFlagSet();
 		}
 
 		public void SetFormMultipart(bool value)
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetOptionsFlag(value);
+				state.Client.fW().SetOptionsFlag(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1164,14 +1164,14 @@ namespace Asn1Codec
 
 		public string GetFormBoundary()
 		{
-			return state.Client.GetAuthSettings().GetPassword3();
+			return state.Client.fW().GetPassword3();
 		}
 
 		public void SetFormBoundary(string value)
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetPassword(value);
+				state.Client.fW().SetPassword(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1181,14 +1181,14 @@ namespace Asn1Codec
 
 		public int GetFormCharset()
 		{
-			return state.Client.GetAuthSettings().GetPassword();
+			return state.Client.fW().GetPassword();
 		}
 
 		public void SetFormCharset(int value)
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetPort(value);
+				state.Client.fW().SetPort(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1198,14 +1198,14 @@ namespace Asn1Codec
 
 		public string GetFormContentType()
 		{
-			return state.Client.GetAuthSettings().GetHostName();
+			return state.Client.fW().GetHostName();
 		}
 
 		public void SetFormContentType(string value)
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetHostName(value);
+				state.Client.fW().SetHostName(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1215,7 +1215,7 @@ namespace Asn1Codec
 
 		public int GetFormMethod()
 		{
-			return state.Client.GetAuthSettings().GetOptionsMode();
+			return state.Client.fW().GetOptionsMode();
 		}
 
 		public string GetFormMethodName()
@@ -1247,7 +1247,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetOptionsMode(value);
+				state.Client.fW().SetOptionsMode(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1297,14 +1297,14 @@ namespace Asn1Codec
 
 		public string GetFormAction()
 		{
-			return state.Client.GetAuthSettings().GetUserName();
+			return state.Client.fW().GetUserName();
 		}
 
 		public void SetFormAction(string value)
 		{
 			try
 			{
-				state.Client.GetAuthSettings().SetUserName(value);
+				state.Client.fW().SetUserName(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1314,14 +1314,14 @@ namespace Asn1Codec
 
 		public string GetFormTarget()
 		{
-			return state.Client.GetFormTarget();
+			return state.Client.GetReferer();
 		}
 
 		public void SetFormTarget(string value)
 		{
 			try
 			{
-				state.Client.SetFormTarget(value);
+				state.Client.i(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1368,7 +1368,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(null);
+				state.Client.SetClientCertificate(null);
 			}
 			catch (OpmlException ex)
 			{
@@ -1380,7 +1380,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder());
+				state.Client.SetClientCertificate(new CertificateHolder());
 			}
 			catch (OpmlException ex)
 			{
@@ -1392,7 +1392,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(flag));
+				state.Client.SetClientCertificate(new CertificateHolder(flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1404,7 +1404,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(path));
+				state.Client.SetClientCertificate(new CertificateHolder(path));
 			}
 			catch (OpmlException ex)
 			{
@@ -1416,7 +1416,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(path, flag));
+				state.Client.SetClientCertificate(new CertificateHolder(path, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1428,7 +1428,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 632, 575) : null));
+				state.Client.SetClientCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 632, 575) : null));
 			}
 			catch (OpmlException ex)
 			{
@@ -1440,7 +1440,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 683, 748) : null, flag));
+				state.Client.SetClientCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 683, 748) : null, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1452,7 +1452,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store, password, subject));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, subject));
 			}
 			catch (OpmlException ex)
 			{
@@ -1464,7 +1464,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store, password, subject, flag));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, subject, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1476,7 +1476,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 443, 508) : null));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 443, 508) : null));
 			}
 			catch (OpmlException ex)
 			{
@@ -1488,7 +1488,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 97, 38) : null, flag));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 97, 38) : null, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1500,7 +1500,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 241, 182) : null, password, subject));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 241, 182) : null, password, subject));
 			}
 			catch (OpmlException ex)
 			{
@@ -1512,7 +1512,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 456, 399) : null, password, subject, flag));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 456, 399) : null, password, subject, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1524,7 +1524,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 337, 278) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 239, 168) : null));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 337, 278) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 239, 168) : null));
 			}
 			catch (OpmlException ex)
 			{
@@ -1536,7 +1536,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 126, 57) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 121, 62) : null, flag));
+				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 126, 57) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 121, 62) : null, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1546,19 +1546,19 @@ namespace Asn1Codec
 
 		public string GetBodyText()
 		{
-			return state.Client.GetCertificate().GetText();
+			return state.Client.GetClientCertificate().Wc();
 		}
 
 		public byte[] GetBodyBytes()
 		{
-			return state.Client.GetCertificate().GetBytes();
+			return state.Client.GetClientCertificate().P();
 		}
 
 		public void SetBodyBytes(byte[] value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetBytes(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 808, 879) : null);
+				state.Client.GetClientCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 808, 879) : null);
 			}
 			catch (OpmlException ex)
 			{
@@ -1570,7 +1570,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetCertificate().SetBytes(BufferHelper.CopyRange(value, offset, length));
+				state.Client.GetClientCertificate().K(BufferHelper.CopyRange(value, offset, length));
 			}
 			catch (OpmlException ex)
 			{
@@ -1582,7 +1582,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetCertificate().SetBytes(BufferHelper.FromString(value));
+				state.Client.GetClientCertificate().K(BufferHelper.FromString(value));
 			}
 			catch (OpmlException ex)
 			{
@@ -1592,19 +1592,19 @@ namespace Asn1Codec
 
 		public string GetBodyEncoding()
 		{
-			return state.Client.GetCertificate().GetEncoding();
+			return state.Client.GetClientCertificate().Wo();
 		}
 
 		public string GetBodyMime()
 		{
-			return state.Client.GetCertificate().GetMime();
+			return state.Client.GetClientCertificate().WB();
 		}
 
 		public void SetBodyMime(string value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetMime(value);
+				state.Client.GetClientCertificate().l(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1614,44 +1614,44 @@ namespace Asn1Codec
 
 		public string GetBodyCharset()
 		{
-			return state.Client.GetCertificate().GetCharset();
+			return state.Client.GetClientCertificate().Tg();
 		}
 
 		public string GetBodyDisposition()
 		{
-			return state.Client.GetCertificate().GetDisposition();
+			return state.Client.GetClientCertificate().WP();
 		}
 
 		public string GetBodyName()
 		{
-			return state.Client.GetCertificate().GetName();
+			return state.Client.GetClientCertificate().TQ();
 		}
 
 		public bool IsBodyCompressed()
 		{
-			return state.Client.GetCertificate().IsCompressed();
+			return state.Client.GetClientCertificate().Wz();
 		}
 
 		public string GetBodyFileName()
 		{
-			return state.Client.GetCertificate().GetFileName();
+			return state.Client.GetClientCertificate().WF();
 		}
 
 		public string GetBodyHeader()
 		{
-			return state.Client.GetCertificate().GetHeader();
+			return state.Client.GetClientCertificate().TW();
 		}
 
 		public string GetBodyLabel()
 		{
-			return state.Client.GetCertificate().GetLabel();
+			return state.Client.GetClientCertificate().TB();
 		}
 
 		public void SetBodyLabel(string value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetLabel(value);
+				state.Client.GetClientCertificate().J(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1661,29 +1661,29 @@ namespace Asn1Codec
 
 		public int GetBodyLength()
 		{
-			return state.Client.GetCertificate().GetLength();
+			return state.Client.GetClientCertificate().Tm();
 		}
 
 		public string GetBodyPath()
 		{
-			return state.Client.GetCertificate().GetPath();
+			return state.Client.GetClientCertificate().Ta();
 		}
 
 		public string GetBodyTag()
 		{
-			return state.Client.GetCertificate().GetTag();
+			return state.Client.GetClientCertificate().Tc();
 		}
 
 		public byte[] GetBodyData()
 		{
-			return state.Client.GetCertificate().GetData();
+			return state.Client.GetClientCertificate().c();
 		}
 
 		public void SetBodyData(byte[] value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetData(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 893, 826) : null);
+				state.Client.GetClientCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 893, 826) : null);
 			}
 			catch (OpmlException ex)
 			{
@@ -1695,7 +1695,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetCertificate().SetData(BufferHelper.CopyRange(value, offset, length));
+				state.Client.GetClientCertificate().c(BufferHelper.CopyRange(value, offset, length));
 			}
 			catch (OpmlException ex)
 			{
@@ -1707,7 +1707,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetCertificate().SetData(BufferHelper.FromString(value));
+				state.Client.GetClientCertificate().c(BufferHelper.FromString(value));
 			}
 			catch (OpmlException ex)
 			{
@@ -1717,14 +1717,14 @@ namespace Asn1Codec
 
 		public string GetBodyText2()
 		{
-			return state.Client.GetCertificate().GetText2();
+			return state.Client.GetClientCertificate().o();
 		}
 
 		public void SetBodyText2(string value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetText2(value);
+				state.Client.GetClientCertificate().F(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1734,7 +1734,7 @@ namespace Asn1Codec
 
 		public int GetKeyStoreType()
 		{
-			return state.Client.GetCertificate().GetStoreType();
+			return state.Client.GetClientCertificate().r();
 		}
 
 		public string GetKeyStoreTypeName()
@@ -1794,7 +1794,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetCertificate().SetStoreType(value);
+				state.Client.GetClientCertificate().a(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1853,14 +1853,14 @@ namespace Asn1Codec
 
 		public string GetKeyStorePath()
 		{
-			return state.Client.GetCertificate().GetStorePassword();
+			return state.Client.GetClientCertificate().Wx();
 		}
 
 		public void SetKeyStorePath(string value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetStorePassword(value);
+				state.Client.GetClientCertificate().Y(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1870,34 +1870,34 @@ namespace Asn1Codec
 
 		public string GetKeyStorePassword()
 		{
-			return state.Client.GetCertificate().GetAlias();
+			return state.Client.GetClientCertificate().WT();
 		}
 
 		public string GetKeyStoreAlias()
 		{
-			return state.Client.GetCertificate().GetSubject();
+			return state.Client.GetClientCertificate().TE();
 		}
 
 		public string GetKeyStoreSubject()
 		{
-			return state.Client.GetCertificate().GetIssuer();
+			return state.Client.GetClientCertificate().TD();
 		}
 
 		public string GetKeyStoreIssuer()
 		{
-			return state.Client.GetCertificate().GetSerial();
+			return state.Client.GetClientCertificate().To();
 		}
 
 		public string GetKeyStoreSerial()
 		{
-			return state.Client.GetCertificate().GetThumbprint();
+			return state.Client.GetClientCertificate().Tr();
 		}
 
 		public void SetKeyStoreSerial(string value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetThumbprint(value);
+				state.Client.GetClientCertificate().o(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1907,14 +1907,14 @@ namespace Asn1Codec
 
 		public int GetKeyStoreFlags()
 		{
-			return state.Client.GetCertificate().GetFlags();
+			return state.Client.GetClientCertificate().TH();
 		}
 
 		public void SetKeyStoreFlags(int value)
 		{
 			try
 			{
-				state.Client.GetCertificate().SetFlags(value);
+				state.Client.GetClientCertificate().P(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -1924,14 +1924,14 @@ namespace Asn1Codec
 
 		public string GetKeyStoreThumbprint()
 		{
-			return state.Client.GetCertificate().GetSource();
+			return state.Client.GetClientCertificate().Tu();
 		}
 
 		public void ClearKeyStore()
 		{
 			try
 			{
-				state.Client.SetClientCertificate(null);
+				state.Client.SetOwner(null);
 			}
 			catch (OpmlException ex)
 			{
@@ -1943,7 +1943,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder());
+				state.Client.SetOwner(new CertificateHolder());
 			}
 			catch (OpmlException ex)
 			{
@@ -1955,7 +1955,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(flag));
+				state.Client.SetOwner(new CertificateHolder(flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1967,7 +1967,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(path));
+				state.Client.SetOwner(new CertificateHolder(path));
 			}
 			catch (OpmlException ex)
 			{
@@ -1979,7 +1979,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(path, flag));
+				state.Client.SetOwner(new CertificateHolder(path, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -1991,7 +1991,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 725, 658) : null));
+				state.Client.SetOwner(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 725, 658) : null));
 			}
 			catch (OpmlException ex)
 			{
@@ -2003,7 +2003,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 43, 108) : null, flag));
+				state.Client.SetOwner(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 43, 108) : null, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -2015,7 +2015,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, subject));
+				state.Client.SetOwner(new CertificateHolder(type, store, password, subject));
 			}
 			catch (OpmlException ex)
 			{
@@ -2027,7 +2027,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, subject, flag));
+				state.Client.SetOwner(new CertificateHolder(type, store, password, subject, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -2039,7 +2039,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 733, 666) : null));
+				state.Client.SetOwner(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 733, 666) : null));
 			}
 			catch (OpmlException ex)
 			{
@@ -2051,7 +2051,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 695, 752) : null, flag));
+				state.Client.SetOwner(new CertificateHolder(type, store, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 695, 752) : null, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -2063,7 +2063,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 307, 372) : null, password, subject));
+				state.Client.SetOwner(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 307, 372) : null, password, subject));
 			}
 			catch (OpmlException ex)
 			{
@@ -2075,7 +2075,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 173, 234) : null, password, subject, flag));
+				state.Client.SetOwner(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 173, 234) : null, password, subject, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -2087,7 +2087,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 525, 586) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 902, 961) : null));
+				state.Client.SetOwner(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 525, 586) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 902, 961) : null));
 			}
 			catch (OpmlException ex)
 			{
@@ -2099,7 +2099,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetClientCertificate(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 624, 567) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 180, 243) : null, flag));
+				state.Client.SetOwner(new CertificateHolder(type, store != null ? (byte[])EncryptingStream.CloneValue<Array>(store, 624, 567) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<Array>(data, 180, 243) : null, flag));
 			}
 			catch (OpmlException ex)
 			{
@@ -2109,19 +2109,19 @@ namespace Asn1Codec
 
 		public string GetKeyBlobText()
 		{
-			return state.Client.GetClientCertificate().GetText();
+			return state.Client.GetOwner().Wc();
 		}
 
 		public byte[] GetKeyBlobBytes()
 		{
-			return state.Client.GetClientCertificate().GetBytes();
+			return state.Client.GetOwner().P();
 		}
 
 		public void SetKeyBlobBytes(byte[] value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetBytes(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 497, 438) : null);
+				state.Client.GetOwner().K(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 497, 438) : null);
 			}
 			catch (OpmlException ex)
 			{
@@ -2133,7 +2133,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetBytes(BufferHelper.CopyRange(value, offset, length));
+				state.Client.GetOwner().K(BufferHelper.CopyRange(value, offset, length));
 			}
 			catch (OpmlException ex)
 			{
@@ -2145,7 +2145,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetBytes(BufferHelper.FromString(value));
+				state.Client.GetOwner().K(BufferHelper.FromString(value));
 			}
 			catch (OpmlException ex)
 			{
@@ -2155,19 +2155,19 @@ namespace Asn1Codec
 
 		public string GetKeyBlobEncoding()
 		{
-			return state.Client.GetClientCertificate().GetEncoding();
+			return state.Client.GetOwner().Wo();
 		}
 
 		public string GetKeyBlobMime()
 		{
-			return state.Client.GetClientCertificate().GetMime();
+			return state.Client.GetOwner().WB();
 		}
 
 		public void SetKeyBlobMime(string value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetMime(value);
+				state.Client.GetOwner().l(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2177,44 +2177,44 @@ namespace Asn1Codec
 
 		public string GetKeyBlobCharset()
 		{
-			return state.Client.GetClientCertificate().GetCharset();
+			return state.Client.GetOwner().Tg();
 		}
 
 		public string GetKeyBlobDisposition()
 		{
-			return state.Client.GetClientCertificate().GetDisposition();
+			return state.Client.GetOwner().WP();
 		}
 
 		public string GetKeyBlobName()
 		{
-			return state.Client.GetClientCertificate().GetName();
+			return state.Client.GetOwner().TQ();
 		}
 
 		public bool IsKeyBlobCompressed()
 		{
-			return state.Client.GetClientCertificate().IsCompressed();
+			return state.Client.GetOwner().Wz();
 		}
 
 		public string GetKeyBlobFileName()
 		{
-			return state.Client.GetClientCertificate().GetFileName();
+			return state.Client.GetOwner().WF();
 		}
 
 		public string GetKeyBlobHeader()
 		{
-			return state.Client.GetClientCertificate().GetHeader();
+			return state.Client.GetOwner().TW();
 		}
 
 		public string GetKeyBlobLabel()
 		{
-			return state.Client.GetClientCertificate().GetLabel();
+			return state.Client.GetOwner().TB();
 		}
 
 		public void SetKeyBlobLabel(string value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetLabel(value);
+				state.Client.GetOwner().J(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2224,29 +2224,29 @@ namespace Asn1Codec
 
 		public int GetKeyBlobLength()
 		{
-			return state.Client.GetClientCertificate().GetLength();
+			return state.Client.GetOwner().Tm();
 		}
 
 		public string GetKeyBlobPath()
 		{
-			return state.Client.GetClientCertificate().GetPath();
+			return state.Client.GetOwner().Ta();
 		}
 
 		public string GetKeyBlobTag()
 		{
-			return state.Client.GetClientCertificate().GetTag();
+			return state.Client.GetOwner().Tc();
 		}
 
 		public byte[] GetKeyBlobData()
 		{
-			return state.Client.GetClientCertificate().GetData();
+			return state.Client.GetOwner().c();
 		}
 
 		public void SetKeyBlobDataBytes(byte[] value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetData(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 46, 105) : null);
+				state.Client.GetOwner().c(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 46, 105) : null);
 			}
 			catch (OpmlException ex)
 			{
@@ -2258,7 +2258,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetData(BufferHelper.CopyRange(value, offset, length));
+				state.Client.GetOwner().c(BufferHelper.CopyRange(value, offset, length));
 			}
 			catch (OpmlException ex)
 			{
@@ -2270,7 +2270,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetData(BufferHelper.FromString(value));
+				state.Client.GetOwner().c(BufferHelper.FromString(value));
 			}
 			catch (OpmlException ex)
 			{
@@ -2280,14 +2280,14 @@ namespace Asn1Codec
 
 		public string GetKeyBlobText2()
 		{
-			return state.Client.GetClientCertificate().GetText2();
+			return state.Client.GetOwner().o();
 		}
 
 		public void SetKeyBlobText2(string value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetText2(value);
+				state.Client.GetOwner().F(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2297,7 +2297,7 @@ namespace Asn1Codec
 
 		public int GetKeyBlobType()
 		{
-			return state.Client.GetClientCertificate().GetStoreType();
+			return state.Client.GetOwner().r();
 		}
 
 		public string GetKeyBlobTypeName()
@@ -2357,7 +2357,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetStoreType(value);
+				state.Client.GetOwner().a(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2416,14 +2416,14 @@ namespace Asn1Codec
 
 		public string GetKeyBlobPassword()
 		{
-			return state.Client.GetClientCertificate().GetStorePassword();
+			return state.Client.GetOwner().Wx();
 		}
 
 		public void SetKeyBlobPassword(string value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetStorePassword(value);
+				state.Client.GetOwner().Y(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2433,34 +2433,34 @@ namespace Asn1Codec
 
 		public string GetKeyBlobAlias()
 		{
-			return state.Client.GetClientCertificate().GetAlias();
+			return state.Client.GetOwner().WT();
 		}
 
 		public string GetKeyBlobSubject()
 		{
-			return state.Client.GetClientCertificate().GetSubject();
+			return state.Client.GetOwner().TE();
 		}
 
 		public string GetKeyBlobIssuer()
 		{
-			return state.Client.GetClientCertificate().GetIssuer();
+			return state.Client.GetOwner().TD();
 		}
 
 		public string GetKeyBlobSerial()
 		{
-			return state.Client.GetClientCertificate().GetSerial();
+			return state.Client.GetOwner().To();
 		}
 
 		public string GetKeyBlobThumbprint()
 		{
-			return state.Client.GetClientCertificate().GetThumbprint();
+			return state.Client.GetOwner().Tr();
 		}
 
 		public void SetKeyBlobThumbprint(string value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetThumbprint(value);
+				state.Client.GetOwner().o(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2470,14 +2470,14 @@ namespace Asn1Codec
 
 		public int GetKeyBlobFlags()
 		{
-			return state.Client.GetClientCertificate().GetFlags();
+			return state.Client.GetOwner().TH();
 		}
 
 		public void SetKeyBlobFlags(int value)
 		{
 			try
 			{
-				state.Client.GetClientCertificate().SetFlags(value);
+				state.Client.GetOwner().P(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2487,24 +2487,24 @@ namespace Asn1Codec
 
 		public string GetKeyBlobSource()
 		{
-			return state.Client.GetClientCertificate().GetSource();
+			return state.Client.GetOwner().Tu();
 		}
 
 		public string GetCertText()
 		{
-			return state.Client.GetServerCertificate().GetText();
+			return state.Client.GetCachedSslCertificate().Wc();
 		}
 
 		public byte[] GetCertBytes()
 		{
-			return state.Client.GetServerCertificate().GetBytes();
+			return state.Client.GetCachedSslCertificate().P();
 		}
 
 		public void SetCertBytes(byte[] value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetBytes(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 986, 925) : null);
+				state.Client.GetCachedSslCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 986, 925) : null);
 			}
 			catch (OpmlException ex)
 			{
@@ -2516,7 +2516,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetBytes(BufferHelper.CopyRange(value, offset, length));
+				state.Client.GetCachedSslCertificate().K(BufferHelper.CopyRange(value, offset, length));
 			}
 			catch (OpmlException ex)
 			{
@@ -2528,7 +2528,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetBytes(BufferHelper.FromString(value));
+				state.Client.GetCachedSslCertificate().K(BufferHelper.FromString(value));
 			}
 			catch (OpmlException ex)
 			{
@@ -2538,19 +2538,19 @@ namespace Asn1Codec
 
 		public string GetCertEncoding()
 		{
-			return state.Client.GetServerCertificate().GetEncoding();
+			return state.Client.GetCachedSslCertificate().Wo();
 		}
 
 		public string GetCertMime()
 		{
-			return state.Client.GetServerCertificate().GetMime();
+			return state.Client.GetCachedSslCertificate().WB();
 		}
 
 		public void SetCertMime(string value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetMime(value);
+				state.Client.GetCachedSslCertificate().l(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2560,44 +2560,44 @@ namespace Asn1Codec
 
 		public string GetCertDisposition()
 		{
-			return state.Client.GetServerCertificate().GetCharset();
+			return state.Client.GetCachedSslCertificate().Tg();
 		}
 
 		public string GetCertName()
 		{
-			return state.Client.GetServerCertificate().GetDisposition();
+			return state.Client.GetCachedSslCertificate().WP();
 		}
 
 		public string GetCertFileName()
 		{
-			return state.Client.GetServerCertificate().GetName();
+			return state.Client.GetCachedSslCertificate().TQ();
 		}
 
 		public bool IsCertCompressed()
 		{
-			return state.Client.GetServerCertificate().IsCompressed();
+			return state.Client.GetCachedSslCertificate().Wz();
 		}
 
 		public string GetCertHeader()
 		{
-			return state.Client.GetServerCertificate().GetFileName();
+			return state.Client.GetCachedSslCertificate().WF();
 		}
 
 		public string GetCertLabel()
 		{
-			return state.Client.GetServerCertificate().GetHeader();
+			return state.Client.GetCachedSslCertificate().TW();
 		}
 
 		public string GetCertTag()
 		{
-			return state.Client.GetServerCertificate().GetLabel();
+			return state.Client.GetCachedSslCertificate().TB();
 		}
 
 		public void SetCertTag(string value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetLabel(value);
+				state.Client.GetCachedSslCertificate().J(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2607,29 +2607,29 @@ namespace Asn1Codec
 
 		public int GetCertLength()
 		{
-			return state.Client.GetServerCertificate().GetLength();
+			return state.Client.GetCachedSslCertificate().Tm();
 		}
 
 		public string GetCertPath()
 		{
-			return state.Client.GetServerCertificate().GetPath();
+			return state.Client.GetCachedSslCertificate().Ta();
 		}
 
 		public string GetCertData()
 		{
-			return state.Client.GetServerCertificate().GetTag();
+			return state.Client.GetCachedSslCertificate().Tc();
 		}
 
 		public byte[] GetCertRaw()
 		{
-			return state.Client.GetServerCertificate().GetData();
+			return state.Client.GetCachedSslCertificate().c();
 		}
 
 		public void SetCertRaw(byte[] value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetData(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 725, 658) : null);
+				state.Client.GetCachedSslCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 725, 658) : null);
 			}
 			catch (OpmlException ex)
 			{
@@ -2641,7 +2641,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetData(BufferHelper.CopyRange(value, offset, length));
+				state.Client.GetCachedSslCertificate().c(BufferHelper.CopyRange(value, offset, length));
 			}
 			catch (OpmlException ex)
 			{
@@ -2653,7 +2653,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetData(BufferHelper.FromString(value));
+				state.Client.GetCachedSslCertificate().c(BufferHelper.FromString(value));
 			}
 			catch (OpmlException ex)
 			{
@@ -2663,14 +2663,14 @@ namespace Asn1Codec
 
 		public string GetCertText2()
 		{
-			return state.Client.GetServerCertificate().GetText2();
+			return state.Client.GetCachedSslCertificate().o();
 		}
 
 		public void SetCertText2(string value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetText2(value);
+				state.Client.GetCachedSslCertificate().F(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2680,7 +2680,7 @@ namespace Asn1Codec
 
 		public int GetCertType()
 		{
-			return state.Client.GetServerCertificate().GetStoreType();
+			return state.Client.GetCachedSslCertificate().r();
 		}
 
 		public string GetCertTypeName()
@@ -2740,7 +2740,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetStoreType(value);
+				state.Client.GetCachedSslCertificate().a(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2799,14 +2799,14 @@ namespace Asn1Codec
 
 		public string GetCertPassword()
 		{
-			return state.Client.GetServerCertificate().GetStorePassword();
+			return state.Client.GetCachedSslCertificate().Wx();
 		}
 
 		public void SetCertPassword(string value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetStorePassword(value);
+				state.Client.GetCachedSslCertificate().Y(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2816,34 +2816,34 @@ namespace Asn1Codec
 
 		public string GetCertAlias()
 		{
-			return state.Client.GetServerCertificate().GetAlias();
+			return state.Client.GetCachedSslCertificate().WT();
 		}
 
 		public string GetCertSubject()
 		{
-			return state.Client.GetServerCertificate().GetSubject();
+			return state.Client.GetCachedSslCertificate().TE();
 		}
 
 		public string GetCertIssuer()
 		{
-			return state.Client.GetServerCertificate().GetIssuer();
+			return state.Client.GetCachedSslCertificate().TD();
 		}
 
 		public string GetCertSerial()
 		{
-			return state.Client.GetServerCertificate().GetSerial();
+			return state.Client.GetCachedSslCertificate().To();
 		}
 
 		public string GetCertThumbprint()
 		{
-			return state.Client.GetServerCertificate().GetThumbprint();
+			return state.Client.GetCachedSslCertificate().Tr();
 		}
 
 		public void SetCertThumbprint(string value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetThumbprint(value);
+				state.Client.GetCachedSslCertificate().o(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2853,14 +2853,14 @@ namespace Asn1Codec
 
 		public int GetCertFlags()
 		{
-			return state.Client.GetServerCertificate().GetFlags();
+			return state.Client.GetCachedSslCertificate().TH();
 		}
 
 		public void SetCertFlags(int value)
 		{
 			try
 			{
-				state.Client.GetServerCertificate().SetFlags(value);
+				state.Client.GetCachedSslCertificate().P(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2870,12 +2870,12 @@ namespace Asn1Codec
 
 		public string GetCertSource()
 		{
-			return state.Client.GetServerCertificate().GetSource();
+			return state.Client.GetCachedSslCertificate().Tu();
 		}
 
 		public string GetTimeoutText()
 		{
-			return state.Client.GetTimeoutText();
+			return state.Client.Qf();
 		}
 
 		public int GetTimeout()
@@ -2897,19 +2897,19 @@ namespace Asn1Codec
 
 		public byte[] GetTimeoutRaw()
 		{
-			return state.Client.GetTimeoutRaw();
+			return state.Client.Qo();
 		}
 
 		public long GetTimeoutLong()
 		{
-			return state.Client.GetTimeoutLong();
+			return state.Client.Qv();
 		}
 
 		public void SetTimeoutLong(long value)
 		{
 			try
 			{
-				state.Client.SetTimeoutLong(value);
+				state.Client.iT(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -2919,7 +2919,7 @@ namespace Asn1Codec
 
 		public string GetTimeoutName()
 		{
-			return state.Client.GetTimeoutName();
+			return state.Client.QS();
 		}
 
 		public string GetRemoteHost()
@@ -2943,7 +2943,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetRemoteHostPair(first, second);
+				AddListItem(first, second);
 			}
 			catch (OpmlException ex)
 			{
@@ -2955,7 +2955,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.SetRemoteHostAddress(first, second);
+				state.Client.AddNamespace(first, second);
 			}
 			catch (OpmlException ex)
 			{
@@ -3163,7 +3163,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.Flush();
+				state.Client.ResetState();
 			}
 			catch (OpmlException ex)
 			{
@@ -3175,7 +3175,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.UploadStream((StreamAdapter)stream);
+				state.Client.SetUploadStream((StreamAdapter)stream);
 			}
 			catch (OpmlException ex)
 			{
@@ -3199,7 +3199,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				state.Client.DownloadStream((StreamAdapter)stream);
+				state.Client.SetDownloadStream((StreamAdapter)stream);
 			}
 			catch (OpmlException ex)
 			{
@@ -3223,7 +3223,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnWriteEvent(code, text);
+				state.Listener.OnConnected(code, text);
 			}
 		}
 
@@ -3231,7 +3231,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnReadEvent(name, code, text);
+				state.Listener.OnConnectionStatus(name, code, text);
 			}
 		}
 
@@ -3239,7 +3239,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnFullEvent(first, second, third, fourth, fifth, sixth);
+				state.Listener.OnItem(first, second, third, fourth, fifth, sixth);
 			}
 		}
 
@@ -3247,7 +3247,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnIndexEvent(index, text);
+				state.Listener.OnDisconnected(index, text);
 			}
 		}
 
@@ -3255,7 +3255,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnCountEvent(count);
+				state.Listener.OnEndTransfer(count);
 			}
 		}
 
@@ -3263,7 +3263,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnNamedEvent(code, name);
+				state.Listener.OnError(code, name);
 			}
 		}
 
@@ -3271,7 +3271,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnPairEvent(name, value);
+				state.Listener.OnHeader(name, value);
 			}
 		}
 
@@ -3279,7 +3279,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnTripleEvent(code, name, value);
+				state.Listener.OnLog(code, name, value);
 			}
 		}
 
@@ -3287,7 +3287,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnFlagsEvent(text, flags);
+				state.Listener.OnRedirect(text, flags);
 			}
 		}
 
@@ -3295,7 +3295,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnTextEvent(name, text);
+				state.Listener.OnParameter(name, text);
 			}
 		}
 
@@ -3303,7 +3303,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnFlaggedEvent(first, second, third, fourth, fifth, flag);
+				state.Listener.OnSetCookie(first, second, third, fourth, fifth, flag);
 			}
 		}
 
@@ -3311,7 +3311,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.WriteBaseBinary(data, first, second, third, flags);
+				state.Listener.OnSSLServerAuthentication(data, first, second, third, flags);
 			}
 		}
 
@@ -3319,7 +3319,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.WriteBase(text);
+				state.Listener.OnSSLStatus(text);
 			}
 		}
 
@@ -3327,7 +3327,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnIntEvent(value);
+				state.Listener.OnStartTransfer(value);
 			}
 		}
 
@@ -3335,7 +3335,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnMixedEvent(name, code, text);
+				state.Listener.OnStatus(name, code, text);
 			}
 		}
 
@@ -3343,7 +3343,7 @@ namespace Asn1Codec
 		{
 			if (state.Listener != null)
 			{
-				state.Listener.OnLongEvent(code, position, length, data);
+				state.Listener.OnTransfer(code, position, length, data);
 			}
 		}
 	}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Asn1Codec
+{
+	internal static partial class EnumCache
+	{
+		/// <summary>The name maps of SessionSettings' SetAuthSchemeByName, SetFormEncodingByName, the key store, key blob and certificate type setters.</summary>
+		internal static Dictionary<string, int> AuthSchemeMap, FormEncodingMap, KeyStoreTypeMap, KeyBlobTypeMap, CertTypeMap;
+	}
+}
