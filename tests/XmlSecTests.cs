@@ -263,6 +263,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CalDavComponentFetchesAnEvent()
+    {
+      using (var s = new Dav((m, p, b) => m == "GET" && p == "/cal/e1.ics" ? (200, Ics("e1", "One")) : (404, null)))
+      using (var cal = new Asn1Codec.ConnectionSettings5())
+      {
+        cal.GetCalendarEvent(s.Url + "cal/e1.ics");
+        Assert.Equal(new[] { "e1", "One", "Room 1" }, new[] { cal.GetUid(), cal.GetSummary(), cal.GetLocation() });
+      }
+    }
+
+    [Fact]
     public void CalDavReportListsTheEventsOfACalendar()
     {
       string reply = "<?xml version=\"1.0\"?><D:multistatus xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:caldav\">"

@@ -49,7 +49,7 @@ namespace Asn1Codec {
         public ConnectionSettings5(ISettingsOwner owner) {
             this.state = new dbops.GenericDataAccess.ProviderState();
             this.client = null;
-            this.state.y = owner;
+            this.state.Owner = owner;
             try {
                 this.client = new CalDavClient(this, this);
                 this.client.SetAttendees("");
@@ -59,7 +59,7 @@ namespace Asn1Codec {
                 this.client.SetClassification("");
                 this.client.SetCompletedValue("");
                 this.client.SetCreated("");
-                this.client.h(0);
+                this.client.SetDepth(0);
                 this.client.SetDescription("");
                 this.client.SetClientName("");
                 this.client.SetDue("");
@@ -71,7 +71,7 @@ namespace Asn1Codec {
                 this.client.SetLastModified("");
                 this.client.SetLocation("");
                 this.client.SetOrganizer("");
-                this.client.w("");
+                this.client.SetPassword("");
                 this.client.SetPriority(0);
                 this.client.SetSequence(0);
                 this.client.SetStart("");
@@ -81,7 +81,7 @@ namespace Asn1Codec {
                 this.client.SetDtStamp("");
                 this.client.SetTransparency("");
                 this.client.SetUid("");
-                this.client.e("");
+                this.client.SetLockToken("");
             }
             catch (OpmlException) {
             }
@@ -95,7 +95,7 @@ namespace Asn1Codec {
         }
         
         public void SetOwner(ISettingsOwner owner) {
-            this.state.y = owner;
+            this.state.Owner = owner;
         }
         
         public void RemoveAlarm(int index) {
@@ -390,7 +390,7 @@ namespace Asn1Codec {
         
         public void SetConnected(bool value) {
             try {
-                this.client.cK(value);
+                this.client.StartConnection(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -548,7 +548,7 @@ namespace Asn1Codec {
         }
         
         public int GetDepthIndex() {
-            int value = this.client.B();
+            int value = this.client.GetDepth();
             return value;
         }
         
@@ -571,7 +571,7 @@ namespace Asn1Codec {
         
         public void SetDepthIndex(int value) {
             try {
-                this.client.h(value);
+                this.client.SetDepth(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -757,7 +757,7 @@ namespace Asn1Codec {
         
         public void ClearFirewall() {
             try {
-                this.client.cc(null);
+                this.client.SetFirewallSettings(null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -766,7 +766,7 @@ namespace Asn1Codec {
         
         public void CreateFirewall() {
             try {
-                this.client.cc(new FirewallSettings());
+                this.client.SetFirewallSettings(new FirewallSettings());
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -774,13 +774,13 @@ namespace Asn1Codec {
         }
         
         public bool IsFirewallAutoDetect() {
-            bool value = this.client.oo().GetAutoDetect();
+            bool value = this.client.GetFirewallSettings().GetAutoDetect();
             return value;
         }
         
         public void SetFirewallAutoDetect(bool value) {
             try {
-                this.client.oo().SetAutoDetect(value);
+                this.client.GetFirewallSettings().SetAutoDetect(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -788,7 +788,7 @@ namespace Asn1Codec {
         }
         
         public int GetFirewallTypeIndex() {
-            int value = this.client.oo().GetFirewallType();
+            int value = this.client.GetFirewallSettings().GetFirewallType();
             return value;
         }
         
@@ -811,7 +811,7 @@ namespace Asn1Codec {
         
         public void SetFirewallTypeIndex(int value) {
             try {
-                this.client.oo().SetFirewallType(value);
+                this.client.GetFirewallSettings().SetFirewallType(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -850,13 +850,13 @@ namespace Asn1Codec {
         }
         
         public string GetFirewallHost() {
-            object value = this.client.oo().GetHost();
+            object value = this.client.GetFirewallSettings().GetHost();
             return value as string;
         }
         
         public void SetFirewallHost(string value) {
             try {
-                this.client.oo().SetHost(value);
+                this.client.GetFirewallSettings().SetHost(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -864,13 +864,13 @@ namespace Asn1Codec {
         }
         
         public string GetFirewallPassword() {
-            object value = this.client.oo().GetPassword2();
+            object value = this.client.GetFirewallSettings().GetPassword2();
             return value as string;
         }
         
         public void SetFirewallPassword(string value) {
             try {
-                this.client.oo().SetPassword(value);
+                this.client.GetFirewallSettings().SetPassword(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -878,13 +878,13 @@ namespace Asn1Codec {
         }
         
         public int GetFirewallPort() {
-            int value = this.client.oo().GetRoot();
+            int value = this.client.GetFirewallSettings().GetRoot();
             return value;
         }
         
         public void SetFirewallPort(int value) {
             try {
-                this.client.oo().SetPort(value);
+                this.client.GetFirewallSettings().SetPort(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -892,13 +892,13 @@ namespace Asn1Codec {
         }
         
         public string GetFirewallUser() {
-            object value = this.client.oo().GetUser();
+            object value = this.client.GetFirewallSettings().GetUser();
             return value as string;
         }
         
         public void SetFirewallUser(string value) {
             try {
-                this.client.oo().SetUser(value);
+                this.client.GetFirewallSettings().SetUser(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -968,12 +968,12 @@ namespace Asn1Codec {
         }
         
         public string GetFreeBusyRange(int index) {
-            object value = ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'e', 0)).h();
+            object value = ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'e', 0)).GetValue();
             return value as string;
         }
         
         public string GetFreeBusyType(int index) {
-            object value = ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'ͫ', 782)).l();
+            object value = ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'ͫ', 782)).GetName();
             return value as string;
         }
         
@@ -997,13 +997,13 @@ namespace Asn1Codec {
         }
         
         public string GetLocalHost() {
-            object value = this.client.RV();
+            object value = this.client.GetLocalHost();
             return value as string;
         }
         
         public void SetLocalHost(string value) {
             try {
-                this.client.Oq(value);
+                this.client.SetLocalHost(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1043,13 +1043,13 @@ namespace Asn1Codec {
         }
         
         public string GetLockType() {
-            object value = this.client.GetSession().e();
+            object value = this.client.GetSession().GetToken();
             return value as string;
         }
         
         public void SetLockType(string value) {
             try {
-                this.client.GetSession().g(value);
+                this.client.GetSession().SetToken(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1057,13 +1057,13 @@ namespace Asn1Codec {
         }
         
         public string GetLockOwner() {
-            object value = this.client.GetSession().T();
+            object value = this.client.GetSession().GetAttendees();
             return value as string;
         }
         
         public void SetLockOwner(string value) {
             try {
-                this.client.GetSession().S(value);
+                this.client.GetSession().SetAttendees(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1071,13 +1071,13 @@ namespace Asn1Codec {
         }
         
         public string GetLockScope() {
-            object value = this.client.GetSession().P();
+            object value = this.client.GetSession().GetName();
             return value as string;
         }
         
         public void SetLockScope(string value) {
             try {
-                this.client.GetSession().x(value);
+                this.client.GetSession().SetName(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1085,13 +1085,13 @@ namespace Asn1Codec {
         }
         
         public int GetLockTimeout() {
-            int value = this.client.GetSession().w();
+            int value = this.client.GetSession().GetPosition();
             return value;
         }
         
         public void SetLockTimeout(int value) {
             try {
-                this.client.GetSession().P(value);
+                this.client.GetSession().SetPosition(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1099,13 +1099,13 @@ namespace Asn1Codec {
         }
         
         public string GetLockTokens() {
-            object value = this.client.GetSession().v();
+            object value = this.client.GetSession().GetAlias();
             return value as string;
         }
         
         public void SetLockTokens(string value) {
             try {
-                this.client.GetSession().F(value);
+                this.client.GetSession().SetAlias(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1127,13 +1127,13 @@ namespace Asn1Codec {
         }
         
         public string GetOtherHeaders() {
-            object value = this.client.o();
+            object value = this.client.GetBody();
             return value as string;
         }
         
         public void SetOtherHeaders(string value) {
             try {
-                this.client.M(value);
+                this.client.SetBody(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1174,13 +1174,13 @@ namespace Asn1Codec {
         }
         
         public string GetPassword() {
-            object value = this.client.P();
+            object value = this.client.GetPassword();
             return value as string;
         }
         
         public void SetPassword(string value) {
             try {
-                this.client.w(value);
+                this.client.SetPassword(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1454,13 +1454,13 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceExceptionDates() {
-            object value = this.client.GetRecurrenceRules().l();
+            object value = this.client.GetRecurrenceRules().GetExceptionDates();
             return value as string;
         }
         
         public void SetRecurrenceExceptionDates(string value) {
             try {
-                this.client.GetRecurrenceRules().a(value);
+                this.client.GetRecurrenceRules().SetExceptionDates(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1468,13 +1468,13 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceExceptionRule() {
-            object value = this.client.GetRecurrenceRules().M();
+            object value = this.client.GetRecurrenceRules().GetExceptionRule();
             return value as string;
         }
         
         public void SetRecurrenceExceptionRule(string value) {
             try {
-                this.client.GetRecurrenceRules().x(value);
+                this.client.GetRecurrenceRules().SetExceptionRule(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1482,13 +1482,13 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceDates() {
-            object value = this.client.GetRecurrenceRules().S();
+            object value = this.client.GetRecurrenceRules().GetDates();
             return value as string;
         }
         
         public void SetRecurrenceDates(string value) {
             try {
-                this.client.GetRecurrenceRules().U(value);
+                this.client.GetRecurrenceRules().SetDates(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1496,13 +1496,13 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceId() {
-            object value = this.client.GetRecurrenceRules().a();
+            object value = this.client.GetRecurrenceRules().GetIdentifier();
             return value as string;
         }
         
         public void SetRecurrenceId(string value) {
             try {
-                this.client.GetRecurrenceRules().w(value);
+                this.client.GetRecurrenceRules().SetIdentifier(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1510,13 +1510,13 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceRule() {
-            object value = this.client.GetRecurrenceRules().x();
+            object value = this.client.GetRecurrenceRules().GetRule();
             return value as string;
         }
         
         public void SetRecurrenceRule(string value) {
             try {
-                this.client.GetRecurrenceRules().g(value);
+                this.client.GetRecurrenceRules().SetRule(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1542,13 +1542,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterAlarmEnd() {
-            object value = this.client.GetReportFilter().e();
+            object value = this.client.GetReportFilter().GetName();
             return value as string;
         }
         
         public void SetReportFilterAlarmEnd(string value) {
             try {
-                this.client.GetReportFilter().S(value);
+                this.client.GetReportFilter().SetName(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1556,13 +1556,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterAlarmStart() {
-            object value = this.client.GetReportFilter().T();
+            object value = this.client.GetReportFilter().GetReference();
             return value as string;
         }
         
         public void SetReportFilterAlarmStart(string value) {
             try {
-                this.client.GetReportFilter().g(value);
+                this.client.GetReportFilter().SetReference(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1570,13 +1570,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterCustomFilter() {
-            object value = this.client.GetReportFilter().g();
+            object value = this.client.GetReportFilter().GetDescription();
             return value as string;
         }
         
         public void SetReportFilterCustomFilter(string value) {
             try {
-                this.client.GetReportFilter().d(value);
+                this.client.GetReportFilter().SetDescription(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1584,13 +1584,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterEndDate() {
-            object value = this.client.GetReportFilter().P();
+            object value = this.client.GetReportFilter().GetText();
             return value as string;
         }
         
         public void SetReportFilterEndDate(string value) {
             try {
-                this.client.GetReportFilter().Y(value);
+                this.client.GetReportFilter().SetText(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1598,7 +1598,7 @@ namespace Asn1Codec {
         }
         
         public int GetReportFilterEventTypeIndex() {
-            int value = this.client.GetReportFilter().F();
+            int value = this.client.GetReportFilter().GetEventType();
             return value;
         }
         
@@ -1622,7 +1622,7 @@ namespace Asn1Codec {
         
         public void SetReportFilterEventTypeIndex(int value) {
             try {
-                this.client.GetReportFilter().U(value);
+                this.client.GetReportFilter().SetEventType(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1665,13 +1665,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterProperty() {
-            object value = this.client.GetReportFilter().l();
+            object value = this.client.GetReportFilter().GetUrl();
             return value as string;
         }
         
         public void SetReportFilterProperty(string value) {
             try {
-                this.client.GetReportFilter().i(value);
+                this.client.GetReportFilter().SetUrl(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1679,13 +1679,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterRecurEnd() {
-            object value = this.client.GetReportFilter().h();
+            object value = this.client.GetReportFilter().GetAuthor();
             return value as string;
         }
         
         public void SetReportFilterRecurEnd(string value) {
             try {
-                this.client.GetReportFilter().x(value);
+                this.client.GetReportFilter().SetAuthor(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1693,13 +1693,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterRecurStart() {
-            object value = this.client.GetReportFilter().K();
+            object value = this.client.GetReportFilter().GetRemarks();
             return value as string;
         }
         
         public void SetReportFilterRecurStart(string value) {
             try {
-                this.client.GetReportFilter().J(value);
+                this.client.GetReportFilter().SetRemarks(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1707,13 +1707,13 @@ namespace Asn1Codec {
         }
         
         public bool IsReportFilterReturnCalendarData() {
-            bool value = this.client.GetReportFilter().Y();
+            bool value = this.client.GetReportFilter().IsEnabled();
             return value;
         }
         
         public void SetReportFilterReturnCalendarData(bool value) {
             try {
-                this.client.GetReportFilter().N(value);
+                this.client.GetReportFilter().SetEnabled(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1721,13 +1721,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterStartDate() {
-            object value = this.client.GetReportFilter().o();
+            object value = this.client.GetReportFilter().GetDate();
             return value as string;
         }
         
         public void SetReportFilterStartDate(string value) {
             try {
-                this.client.GetReportFilter().v(value);
+                this.client.GetReportFilter().SetDate(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1735,13 +1735,13 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterUid() {
-            object value = this.client.GetReportFilter().x();
+            object value = this.client.GetReportFilter().GetCategory();
             return value as string;
         }
         
         public void SetReportFilterUid(string value) {
             try {
-                this.client.GetReportFilter().a(value);
+                this.client.GetReportFilter().SetCategory(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1764,7 +1764,7 @@ namespace Asn1Codec {
         
         public void ClearSslAcceptServerCert() {
             try {
-                this.client.GD(null);
+                this.client.SetClientCertificate(null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1773,7 +1773,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert() {
             try {
-                this.client.GD(new CertificateHolder());
+                this.client.SetClientCertificate(new CertificateHolder());
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1782,7 +1782,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(bool option) {
             try {
-                this.client.GD(new CertificateHolder(option));
+                this.client.SetClientCertificate(new CertificateHolder(option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1791,7 +1791,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(string encoded) {
             try {
-                this.client.GD(new CertificateHolder(encoded));
+                this.client.SetClientCertificate(new CertificateHolder(encoded));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1800,7 +1800,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(string encoded, bool option) {
             try {
-                this.client.GD(new CertificateHolder(encoded, option));
+                this.client.SetClientCertificate(new CertificateHolder(encoded, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1809,7 +1809,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(byte[] encoded) {
             try {
-                this.client.GD(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 250, 189) : null));
+                this.client.SetClientCertificate(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 250, 189) : null));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1818,7 +1818,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(byte[] encoded, bool option) {
             try {
-                this.client.GD(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 40, 111) : null, option));
+                this.client.SetClientCertificate(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 40, 111) : null, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1827,7 +1827,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, string store, string storePassword, string subject) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store, storePassword, subject));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store, storePassword, subject));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1836,7 +1836,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, string store, string storePassword, string subject, bool option) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store, storePassword, subject, option));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store, storePassword, subject, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1845,7 +1845,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, string store, string storePassword, byte[] encoded) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 869, 802) : null));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 869, 802) : null));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1854,7 +1854,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, string store, string storePassword, byte[] encoded, bool option) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 922, 989) : null, option));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 922, 989) : null, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1863,7 +1863,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, byte[] store, string storePassword, string subject) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 975, 904) : null, storePassword, subject));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 975, 904) : null, storePassword, subject));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1872,7 +1872,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, byte[] store, string storePassword, string subject, bool option) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 488, 431) : null, storePassword, subject, option));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 488, 431) : null, storePassword, subject, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1881,7 +1881,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, byte[] store, string storePassword, byte[] encoded) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 815, 872) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 237, 170) : null));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 815, 872) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 237, 170) : null));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1890,7 +1890,7 @@ namespace Asn1Codec {
         
         public void CreateSslAcceptServerCert(int storeType, byte[] store, string storePassword, byte[] encoded, bool option) {
             try {
-                this.client.GD(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 792, 863) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 448, 391) : null, option));
+                this.client.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 792, 863) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 448, 391) : null, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1898,18 +1898,18 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertEffectiveDate() {
-            object value = this.client.BR().Wc();
+            object value = this.client.GetClientCertificate().Wc();
             return value as string;
         }
         
         public byte[] GetSslAcceptServerCertEncoded() {
-            object value = this.client.BR().P();
+            object value = this.client.GetClientCertificate().P();
             return value as byte[];
         }
         
         public void SetSslAcceptServerCertEncoded(byte[] value) {
             try {
-                this.client.BR().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 178, 245) : null);
+                this.client.GetClientCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 178, 245) : null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1918,7 +1918,7 @@ namespace Asn1Codec {
         
         public void SetSslAcceptServerCertEncoded(byte[] value, int offset, int length) {
             try {
-                this.client.BR().K(BufferHelper.F(value, offset, length));
+                this.client.GetClientCertificate().K(BufferHelper.F(value, offset, length));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1927,7 +1927,7 @@ namespace Asn1Codec {
         
         public void SetSslAcceptServerCertEncoded(string value) {
             try {
-                this.client.BR().K(BufferHelper.Ux(value));
+                this.client.GetClientCertificate().K(BufferHelper.Ux(value));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1935,18 +1935,18 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertExpirationDate() {
-            object value = this.client.BR().Wo();
+            object value = this.client.GetClientCertificate().Wo();
             return value as string;
         }
         
         public string GetSslAcceptServerCertExtendedKeyUsage() {
-            object value = this.client.BR().WB();
+            object value = this.client.GetClientCertificate().WB();
             return value as string;
         }
         
         public void SetSslAcceptServerCertExtendedKeyUsage(string value) {
             try {
-                this.client.BR().l(value);
+                this.client.GetClientCertificate().l(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1954,43 +1954,43 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertFingerprint() {
-            object value = this.client.BR().Tg();
+            object value = this.client.GetClientCertificate().Tg();
             return value as string;
         }
         
         public string GetSslAcceptServerCertFingerprintSha1() {
-            object value = this.client.BR().WP();
+            object value = this.client.GetClientCertificate().WP();
             return value as string;
         }
         
         public string GetSslAcceptServerCertFingerprintSha256() {
-            object value = this.client.BR().TQ();
+            object value = this.client.GetClientCertificate().TQ();
             return value as string;
         }
         
         public bool IsSslAcceptServerCertPrivateKeyAvailable() {
-            bool value = this.client.BR().Wz();
+            bool value = this.client.GetClientCertificate().Wz();
             return value;
         }
         
         public string GetSslAcceptServerCertIssuer() {
-            object value = this.client.BR().WF();
+            object value = this.client.GetClientCertificate().WF();
             return value as string;
         }
         
         public string GetSslAcceptServerCertPrivateKey() {
-            object value = this.client.BR().TW();
+            object value = this.client.GetClientCertificate().TW();
             return value as string;
         }
         
         public string GetSslAcceptServerCertPublicKeyAlgorithm() {
-            object value = this.client.BR().TB();
+            object value = this.client.GetClientCertificate().TB();
             return value as string;
         }
         
         public void SetSslAcceptServerCertPublicKeyAlgorithm(string value) {
             try {
-                this.client.BR().J(value);
+                this.client.GetClientCertificate().J(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -1998,28 +1998,28 @@ namespace Asn1Codec {
         }
         
         public int GetSslAcceptServerCertPublicKeyLength() {
-            int value = this.client.BR().Tm();
+            int value = this.client.GetClientCertificate().Tm();
             return value;
         }
         
         public string GetSslAcceptServerCertSerialNumber() {
-            object value = this.client.BR().Ta();
+            object value = this.client.GetClientCertificate().Ta();
             return value as string;
         }
         
         public string GetSslAcceptServerCertSignatureAlgorithm() {
-            object value = this.client.BR().Tc();
+            object value = this.client.GetClientCertificate().Tc();
             return value as string;
         }
         
         public byte[] GetSslAcceptServerCertStore() {
-            object value = this.client.BR().c();
+            object value = this.client.GetClientCertificate().c();
             return value as byte[];
         }
         
         public void SetSslAcceptServerCertStore(byte[] value) {
             try {
-                this.client.BR().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 493, 426) : null);
+                this.client.GetClientCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 493, 426) : null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2028,7 +2028,7 @@ namespace Asn1Codec {
         
         public void SetSslAcceptServerCertStore(byte[] value, int offset, int length) {
             try {
-                this.client.BR().c(BufferHelper.F(value, offset, length));
+                this.client.GetClientCertificate().c(BufferHelper.F(value, offset, length));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2037,7 +2037,7 @@ namespace Asn1Codec {
         
         public void SetSslAcceptServerCertStore(string value) {
             try {
-                this.client.BR().c(BufferHelper.Ux(value));
+                this.client.GetClientCertificate().c(BufferHelper.Ux(value));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2045,13 +2045,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertStorePassword() {
-            object value = this.client.BR().o();
+            object value = this.client.GetClientCertificate().o();
             return value as string;
         }
         
         public void SetSslAcceptServerCertStorePassword(string value) {
             try {
-                this.client.BR().F(value);
+                this.client.GetClientCertificate().F(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2059,7 +2059,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslAcceptServerCertStoreTypeIndex() {
-            int value = this.client.BR().r();
+            int value = this.client.GetClientCertificate().r();
             return value;
         }
         
@@ -2096,7 +2096,7 @@ namespace Asn1Codec {
         
         public void SetSslAcceptServerCertStoreTypeIndex(int value) {
             try {
-                this.client.BR().a(value);
+                this.client.GetClientCertificate().a(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2150,13 +2150,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertSubject() {
-            object value = this.client.BR().Wx();
+            object value = this.client.GetClientCertificate().Wx();
             return value as string;
         }
         
         public void SetSslAcceptServerCertSubject(string value) {
             try {
-                this.client.BR().Y(value);
+                this.client.GetClientCertificate().Y(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2164,33 +2164,33 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertSubjectAltNames() {
-            object value = this.client.BR().WT();
+            object value = this.client.GetClientCertificate().WT();
             return value as string;
         }
         
         public string GetSslAcceptServerCertThumbprintMd5() {
-            object value = this.client.BR().TE();
+            object value = this.client.GetClientCertificate().TE();
             return value as string;
         }
         
         public string GetSslAcceptServerCertThumbprintSha1() {
-            object value = this.client.BR().TD();
+            object value = this.client.GetClientCertificate().TD();
             return value as string;
         }
         
         public string GetSslAcceptServerCertThumbprintSha256() {
-            object value = this.client.BR().To();
+            object value = this.client.GetClientCertificate().To();
             return value as string;
         }
         
         public string GetSslAcceptServerCertUsage() {
-            object value = this.client.BR().Tr();
+            object value = this.client.GetClientCertificate().Tr();
             return value as string;
         }
         
         public void SetSslAcceptServerCertUsage(string value) {
             try {
-                this.client.BR().o(value);
+                this.client.GetClientCertificate().o(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2198,13 +2198,13 @@ namespace Asn1Codec {
         }
         
         public int GetSslAcceptServerCertUsageFlags() {
-            int value = this.client.BR().TH();
+            int value = this.client.GetClientCertificate().TH();
             return value;
         }
         
         public void SetSslAcceptServerCertUsageFlags(int value) {
             try {
-                this.client.BR().P(value);
+                this.client.GetClientCertificate().P(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2212,13 +2212,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertVersion() {
-            object value = this.client.BR().Tu();
+            object value = this.client.GetClientCertificate().Tu();
             return value as string;
         }
         
         public void ClearSslCert() {
             try {
-                this.client.OC(null);
+                this.client.SetOwner(null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2227,7 +2227,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert() {
             try {
-                this.client.OC(new CertificateHolder());
+                this.client.SetOwner(new CertificateHolder());
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2236,7 +2236,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(bool option) {
             try {
-                this.client.OC(new CertificateHolder(option));
+                this.client.SetOwner(new CertificateHolder(option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2245,7 +2245,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(string encoded) {
             try {
-                this.client.OC(new CertificateHolder(encoded));
+                this.client.SetOwner(new CertificateHolder(encoded));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2254,7 +2254,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(string encoded, bool option) {
             try {
-                this.client.OC(new CertificateHolder(encoded, option));
+                this.client.SetOwner(new CertificateHolder(encoded, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2263,7 +2263,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(byte[] encoded) {
             try {
-                this.client.OC(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 534, 593) : null));
+                this.client.SetOwner(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 534, 593) : null));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2272,7 +2272,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(byte[] encoded, bool option) {
             try {
-                this.client.OC(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 286, 345) : null, option));
+                this.client.SetOwner(new CertificateHolder(encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 286, 345) : null, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2281,7 +2281,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, string store, string storePassword, string subject) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store, storePassword, subject));
+                this.client.SetOwner(new CertificateHolder(storeType, store, storePassword, subject));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2290,7 +2290,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, string store, string storePassword, string subject, bool option) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store, storePassword, subject, option));
+                this.client.SetOwner(new CertificateHolder(storeType, store, storePassword, subject, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2299,7 +2299,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, string store, string storePassword, byte[] encoded) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 877, 810) : null));
+                this.client.SetOwner(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 877, 810) : null));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2308,7 +2308,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, string store, string storePassword, byte[] encoded, bool option) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 9, 78) : null, option));
+                this.client.SetOwner(new CertificateHolder(storeType, store, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 9, 78) : null, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2317,7 +2317,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, byte[] store, string storePassword, string subject) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 649, 718) : null, storePassword, subject));
+                this.client.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 649, 718) : null, storePassword, subject));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2326,7 +2326,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, byte[] store, string storePassword, string subject, bool option) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 675, 740) : null, storePassword, subject, option));
+                this.client.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 675, 740) : null, storePassword, subject, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2335,7 +2335,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, byte[] store, string storePassword, byte[] encoded) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 871, 800) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 995, 932) : null));
+                this.client.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 871, 800) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 995, 932) : null));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2344,7 +2344,7 @@ namespace Asn1Codec {
         
         public void CreateSslCert(int storeType, byte[] store, string storePassword, byte[] encoded, bool option) {
             try {
-                this.client.OC(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 648, 719) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 333, 266) : null, option));
+                this.client.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 648, 719) : null, storePassword, encoded != null ? (byte[])EncryptingStream.CloneValue<System.Array>(encoded, 333, 266) : null, option));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2352,18 +2352,18 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertEffectiveDate() {
-            object value = this.client.RR().Wc();
+            object value = this.client.GetOwner().Wc();
             return value as string;
         }
         
         public byte[] GetSslCertEncoded() {
-            object value = this.client.RR().P();
+            object value = this.client.GetOwner().P();
             return value as byte[];
         }
         
         public void SetSslCertEncoded(byte[] value) {
             try {
-                this.client.RR().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 216, 159) : null);
+                this.client.GetOwner().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 216, 159) : null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2372,7 +2372,7 @@ namespace Asn1Codec {
         
         public void SetSslCertEncoded(byte[] value, int offset, int length) {
             try {
-                this.client.RR().K(BufferHelper.F(value, offset, length));
+                this.client.GetOwner().K(BufferHelper.F(value, offset, length));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2381,7 +2381,7 @@ namespace Asn1Codec {
         
         public void SetSslCertEncoded(string value) {
             try {
-                this.client.RR().K(BufferHelper.Ux(value));
+                this.client.GetOwner().K(BufferHelper.Ux(value));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2389,18 +2389,18 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertExpirationDate() {
-            object value = this.client.RR().Wo();
+            object value = this.client.GetOwner().Wo();
             return value as string;
         }
         
         public string GetSslCertExtendedKeyUsage() {
-            object value = this.client.RR().WB();
+            object value = this.client.GetOwner().WB();
             return value as string;
         }
         
         public void SetSslCertExtendedKeyUsage(string value) {
             try {
-                this.client.RR().l(value);
+                this.client.GetOwner().l(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2408,43 +2408,43 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertFingerprint() {
-            object value = this.client.RR().Tg();
+            object value = this.client.GetOwner().Tg();
             return value as string;
         }
         
         public string GetSslCertFingerprintSha1() {
-            object value = this.client.RR().WP();
+            object value = this.client.GetOwner().WP();
             return value as string;
         }
         
         public string GetSslCertFingerprintSha256() {
-            object value = this.client.RR().TQ();
+            object value = this.client.GetOwner().TQ();
             return value as string;
         }
         
         public bool IsSslCertPrivateKeyAvailable() {
-            bool value = this.client.RR().Wz();
+            bool value = this.client.GetOwner().Wz();
             return value;
         }
         
         public string GetSslCertIssuer() {
-            object value = this.client.RR().WF();
+            object value = this.client.GetOwner().WF();
             return value as string;
         }
         
         public string GetSslCertPrivateKey() {
-            object value = this.client.RR().TW();
+            object value = this.client.GetOwner().TW();
             return value as string;
         }
         
         public string GetSslCertPublicKeyAlgorithm() {
-            object value = this.client.RR().TB();
+            object value = this.client.GetOwner().TB();
             return value as string;
         }
         
         public void SetSslCertPublicKeyAlgorithm(string value) {
             try {
-                this.client.RR().J(value);
+                this.client.GetOwner().J(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2452,28 +2452,28 @@ namespace Asn1Codec {
         }
         
         public int GetSslCertPublicKeyLength() {
-            int value = this.client.RR().Tm();
+            int value = this.client.GetOwner().Tm();
             return value;
         }
         
         public string GetSslCertSerialNumber() {
-            object value = this.client.RR().Ta();
+            object value = this.client.GetOwner().Ta();
             return value as string;
         }
         
         public string GetSslCertSignatureAlgorithm() {
-            object value = this.client.RR().Tc();
+            object value = this.client.GetOwner().Tc();
             return value as string;
         }
         
         public byte[] GetSslCertStore() {
-            object value = this.client.RR().c();
+            object value = this.client.GetOwner().c();
             return value as byte[];
         }
         
         public void SetSslCertStore(byte[] value) {
             try {
-                this.client.RR().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 20, 83) : null);
+                this.client.GetOwner().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 20, 83) : null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2482,7 +2482,7 @@ namespace Asn1Codec {
         
         public void SetSslCertStore(byte[] value, int offset, int length) {
             try {
-                this.client.RR().c(BufferHelper.F(value, offset, length));
+                this.client.GetOwner().c(BufferHelper.F(value, offset, length));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2491,7 +2491,7 @@ namespace Asn1Codec {
         
         public void SetSslCertStore(string value) {
             try {
-                this.client.RR().c(BufferHelper.Ux(value));
+                this.client.GetOwner().c(BufferHelper.Ux(value));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2499,13 +2499,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertStorePassword() {
-            object value = this.client.RR().o();
+            object value = this.client.GetOwner().o();
             return value as string;
         }
         
         public void SetSslCertStorePassword(string value) {
             try {
-                this.client.RR().F(value);
+                this.client.GetOwner().F(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2513,7 +2513,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslCertStoreTypeIndex() {
-            int value = this.client.RR().r();
+            int value = this.client.GetOwner().r();
             return value;
         }
         
@@ -2550,7 +2550,7 @@ namespace Asn1Codec {
         
         public void SetSslCertStoreTypeIndex(int value) {
             try {
-                this.client.RR().a(value);
+                this.client.GetOwner().a(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2604,13 +2604,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertSubject() {
-            object value = this.client.RR().Wx();
+            object value = this.client.GetOwner().Wx();
             return value as string;
         }
         
         public void SetSslCertSubject(string value) {
             try {
-                this.client.RR().Y(value);
+                this.client.GetOwner().Y(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2618,33 +2618,33 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertSubjectAltNames() {
-            object value = this.client.RR().WT();
+            object value = this.client.GetOwner().WT();
             return value as string;
         }
         
         public string GetSslCertThumbprintMd5() {
-            object value = this.client.RR().TE();
+            object value = this.client.GetOwner().TE();
             return value as string;
         }
         
         public string GetSslCertThumbprintSha1() {
-            object value = this.client.RR().TD();
+            object value = this.client.GetOwner().TD();
             return value as string;
         }
         
         public string GetSslCertThumbprintSha256() {
-            object value = this.client.RR().To();
+            object value = this.client.GetOwner().To();
             return value as string;
         }
         
         public string GetSslCertUsage() {
-            object value = this.client.RR().Tr();
+            object value = this.client.GetOwner().Tr();
             return value as string;
         }
         
         public void SetSslCertUsage(string value) {
             try {
-                this.client.RR().o(value);
+                this.client.GetOwner().o(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2652,13 +2652,13 @@ namespace Asn1Codec {
         }
         
         public int GetSslCertUsageFlags() {
-            int value = this.client.RR().TH();
+            int value = this.client.GetOwner().TH();
             return value;
         }
         
         public void SetSslCertUsageFlags(int value) {
             try {
-                this.client.RR().P(value);
+                this.client.GetOwner().P(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2666,23 +2666,23 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertVersion() {
-            object value = this.client.RR().Tu();
+            object value = this.client.GetOwner().Tu();
             return value as string;
         }
         
         public string GetSslServerCertEffectiveDate() {
-            object value = this.client.BF().Wc();
+            object value = this.client.GetCachedSslCertificate().Wc();
             return value as string;
         }
         
         public byte[] GetSslServerCertEncoded() {
-            object value = this.client.BF().P();
+            object value = this.client.GetCachedSslCertificate().P();
             return value as byte[];
         }
         
         public void SetSslServerCertEncoded(byte[] value) {
             try {
-                this.client.BF().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 860, 795) : null);
+                this.client.GetCachedSslCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 860, 795) : null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2691,7 +2691,7 @@ namespace Asn1Codec {
         
         public void SetSslServerCertEncoded(byte[] value, int offset, int length) {
             try {
-                this.client.BF().K(BufferHelper.F(value, offset, length));
+                this.client.GetCachedSslCertificate().K(BufferHelper.F(value, offset, length));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2700,7 +2700,7 @@ namespace Asn1Codec {
         
         public void SetSslServerCertEncoded(string value) {
             try {
-                this.client.BF().K(BufferHelper.Ux(value));
+                this.client.GetCachedSslCertificate().K(BufferHelper.Ux(value));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2708,18 +2708,18 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertExpirationDate() {
-            object value = this.client.BF().Wo();
+            object value = this.client.GetCachedSslCertificate().Wo();
             return value as string;
         }
         
         public string GetSslServerCertExtendedKeyUsage() {
-            object value = this.client.BF().WB();
+            object value = this.client.GetCachedSslCertificate().WB();
             return value as string;
         }
         
         public void SetSslServerCertExtendedKeyUsage(string value) {
             try {
-                this.client.BF().l(value);
+                this.client.GetCachedSslCertificate().l(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2727,43 +2727,43 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertFingerprint() {
-            object value = this.client.BF().Tg();
+            object value = this.client.GetCachedSslCertificate().Tg();
             return value as string;
         }
         
         public string GetSslServerCertFingerprintSha1() {
-            object value = this.client.BF().WP();
+            object value = this.client.GetCachedSslCertificate().WP();
             return value as string;
         }
         
         public string GetSslServerCertFingerprintSha256() {
-            object value = this.client.BF().TQ();
+            object value = this.client.GetCachedSslCertificate().TQ();
             return value as string;
         }
         
         public bool IsSslServerCertPrivateKeyAvailable() {
-            bool value = this.client.BF().Wz();
+            bool value = this.client.GetCachedSslCertificate().Wz();
             return value;
         }
         
         public string GetSslServerCertIssuer() {
-            object value = this.client.BF().WF();
+            object value = this.client.GetCachedSslCertificate().WF();
             return value as string;
         }
         
         public string GetSslServerCertPrivateKey() {
-            object value = this.client.BF().TW();
+            object value = this.client.GetCachedSslCertificate().TW();
             return value as string;
         }
         
         public string GetSslServerCertPublicKeyAlgorithm() {
-            object value = this.client.BF().TB();
+            object value = this.client.GetCachedSslCertificate().TB();
             return value as string;
         }
         
         public void SetSslServerCertPublicKeyAlgorithm(string value) {
             try {
-                this.client.BF().J(value);
+                this.client.GetCachedSslCertificate().J(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2771,28 +2771,28 @@ namespace Asn1Codec {
         }
         
         public int GetSslServerCertPublicKeyLength() {
-            int value = this.client.BF().Tm();
+            int value = this.client.GetCachedSslCertificate().Tm();
             return value;
         }
         
         public string GetSslServerCertSerialNumber() {
-            object value = this.client.BF().Ta();
+            object value = this.client.GetCachedSslCertificate().Ta();
             return value as string;
         }
         
         public string GetSslServerCertSignatureAlgorithm() {
-            object value = this.client.BF().Tc();
+            object value = this.client.GetCachedSslCertificate().Tc();
             return value as string;
         }
         
         public byte[] GetSslServerCertStore() {
-            object value = this.client.BF().c();
+            object value = this.client.GetCachedSslCertificate().c();
             return value as byte[];
         }
         
         public void SetSslServerCertStore(byte[] value) {
             try {
-                this.client.BF().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 227, 164) : null);
+                this.client.GetCachedSslCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 227, 164) : null);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2801,7 +2801,7 @@ namespace Asn1Codec {
         
         public void SetSslServerCertStore(byte[] value, int offset, int length) {
             try {
-                this.client.BF().c(BufferHelper.F(value, offset, length));
+                this.client.GetCachedSslCertificate().c(BufferHelper.F(value, offset, length));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2810,7 +2810,7 @@ namespace Asn1Codec {
         
         public void SetSslServerCertStore(string value) {
             try {
-                this.client.BF().c(BufferHelper.Ux(value));
+                this.client.GetCachedSslCertificate().c(BufferHelper.Ux(value));
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2818,13 +2818,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertStorePassword() {
-            object value = this.client.BF().o();
+            object value = this.client.GetCachedSslCertificate().o();
             return value as string;
         }
         
         public void SetSslServerCertStorePassword(string value) {
             try {
-                this.client.BF().F(value);
+                this.client.GetCachedSslCertificate().F(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2832,7 +2832,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslServerCertStoreTypeIndex() {
-            int value = this.client.BF().r();
+            int value = this.client.GetCachedSslCertificate().r();
             return value;
         }
         
@@ -2869,7 +2869,7 @@ namespace Asn1Codec {
         
         public void SetSslServerCertStoreTypeIndex(int value) {
             try {
-                this.client.BF().a(value);
+                this.client.GetCachedSslCertificate().a(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2923,13 +2923,13 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertSubject() {
-            object value = this.client.BF().Wx();
+            object value = this.client.GetCachedSslCertificate().Wx();
             return value as string;
         }
         
         public void SetSslServerCertSubject(string value) {
             try {
-                this.client.BF().Y(value);
+                this.client.GetCachedSslCertificate().Y(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2937,33 +2937,33 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertSubjectAltNames() {
-            object value = this.client.BF().WT();
+            object value = this.client.GetCachedSslCertificate().WT();
             return value as string;
         }
         
         public string GetSslServerCertThumbprintMd5() {
-            object value = this.client.BF().TE();
+            object value = this.client.GetCachedSslCertificate().TE();
             return value as string;
         }
         
         public string GetSslServerCertThumbprintSha1() {
-            object value = this.client.BF().TD();
+            object value = this.client.GetCachedSslCertificate().TD();
             return value as string;
         }
         
         public string GetSslServerCertThumbprintSha256() {
-            object value = this.client.BF().To();
+            object value = this.client.GetCachedSslCertificate().To();
             return value as string;
         }
         
         public string GetSslServerCertUsage() {
-            object value = this.client.BF().Tr();
+            object value = this.client.GetCachedSslCertificate().Tr();
             return value as string;
         }
         
         public void SetSslServerCertUsage(string value) {
             try {
-                this.client.BF().o(value);
+                this.client.GetCachedSslCertificate().o(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2971,13 +2971,13 @@ namespace Asn1Codec {
         }
         
         public int GetSslServerCertUsageFlags() {
-            int value = this.client.BF().TH();
+            int value = this.client.GetCachedSslCertificate().TH();
             return value;
         }
         
         public void SetSslServerCertUsageFlags(int value) {
             try {
-                this.client.BF().P(value);
+                this.client.GetCachedSslCertificate().P(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -2985,7 +2985,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertVersion() {
-            object value = this.client.BF().Tu();
+            object value = this.client.GetCachedSslCertificate().Tu();
             return value as string;
         }
         
@@ -3083,13 +3083,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstName() {
-            object value = this.client.GetTimeZone().Ut();
+            object value = this.client.GetTimeZone().GetDaylightName();
             return value as string;
         }
         
         public void SetTimezoneDstName(string value) {
             try {
-                this.client.GetTimeZone().hi(value);
+                this.client.GetTimeZone().SetDaylightName(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3097,13 +3097,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstOffsetFrom() {
-            object value = this.client.GetTimeZone().UM();
+            object value = this.client.GetTimeZone().GetDaylightOffsetFrom();
             return value as string;
         }
         
         public void SetTimezoneDstOffsetFrom(string value) {
             try {
-                this.client.GetTimeZone().hy(value);
+                this.client.GetTimeZone().SetDaylightOffsetFrom(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3111,13 +3111,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstOffsetTo() {
-            object value = this.client.GetTimeZone().UU();
+            object value = this.client.GetTimeZone().GetDaylightOffsetTo();
             return value as string;
         }
         
         public void SetTimezoneDstOffsetTo(string value) {
             try {
-                this.client.GetTimeZone().hh(value);
+                this.client.GetTimeZone().SetDaylightOffsetTo(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3125,13 +3125,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstRule() {
-            object value = this.client.GetTimeZone().B();
+            object value = this.client.GetTimeZone().GetDaylightRule();
             return value as string;
         }
         
         public void SetTimezoneDstRule(string value) {
             try {
-                this.client.GetTimeZone().d(value);
+                this.client.GetTimeZone().SetDaylightRule(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3139,13 +3139,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstStart() {
-            object value = this.client.GetTimeZone().F();
+            object value = this.client.GetTimeZone().GetDaylightStart();
             return value as string;
         }
         
         public void SetTimezoneDstStart(string value) {
             try {
-                this.client.GetTimeZone().x(value);
+                this.client.GetTimeZone().SetDaylightStart(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3153,13 +3153,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneLastModified() {
-            object value = this.client.GetTimeZone().w();
+            object value = this.client.GetTimeZone().GetLastModified();
             return value as string;
         }
         
         public void SetTimezoneLastModified(string value) {
             try {
-                this.client.GetTimeZone().K(value);
+                this.client.GetTimeZone().SetLastModified(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3167,13 +3167,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdName() {
-            object value = this.client.GetTimeZone().J();
+            object value = this.client.GetTimeZone().GetStandardName();
             return value as string;
         }
         
         public void SetTimezoneStdName(string value) {
             try {
-                this.client.GetTimeZone().T(value);
+                this.client.GetTimeZone().SetStandardName(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3181,13 +3181,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdOffsetFrom() {
-            object value = this.client.GetTimeZone().N();
+            object value = this.client.GetTimeZone().GetStandardOffsetFrom();
             return value as string;
         }
         
         public void SetTimezoneStdOffsetFrom(string value) {
             try {
-                this.client.GetTimeZone().U(value);
+                this.client.GetTimeZone().SetStandardOffsetFrom(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3195,13 +3195,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdOffsetTo() {
-            object value = this.client.GetTimeZone().x();
+            object value = this.client.GetTimeZone().GetStandardOffsetTo();
             return value as string;
         }
         
         public void SetTimezoneStdOffsetTo(string value) {
             try {
-                this.client.GetTimeZone().c(value);
+                this.client.GetTimeZone().SetStandardOffsetTo(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3209,13 +3209,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdRule() {
-            object value = this.client.GetTimeZone().Y();
+            object value = this.client.GetTimeZone().GetStandardRule();
             return value as string;
         }
         
         public void SetTimezoneStdRule(string value) {
             try {
-                this.client.GetTimeZone().g(value);
+                this.client.GetTimeZone().SetStandardRule(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3223,13 +3223,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdStart() {
-            object value = this.client.GetTimeZone().c();
+            object value = this.client.GetTimeZone().GetStandardStart();
             return value as string;
         }
         
         public void SetTimezoneStdStart(string value) {
             try {
-                this.client.GetTimeZone().M(value);
+                this.client.GetTimeZone().SetStandardStart(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3237,13 +3237,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneId() {
-            object value = this.client.GetTimeZone().g();
+            object value = this.client.GetTimeZone().GetTzid();
             return value as string;
         }
         
         public void SetTimezoneId(string value) {
             try {
-                this.client.GetTimeZone().i(value);
+                this.client.GetTimeZone().SetTzid(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3251,13 +3251,13 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneUrl() {
-            object value = this.client.GetTimeZone().a();
+            object value = this.client.GetTimeZone().GetUrl();
             return value as string;
         }
         
         public void SetTimezoneUrl(string value) {
             try {
-                this.client.GetTimeZone().e(value);
+                this.client.GetTimeZone().SetUrl(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3298,13 +3298,13 @@ namespace Asn1Codec {
         }
         
         public string GetUser() {
-            object value = this.client.w();
+            object value = this.client.GetLockToken();
             return value as string;
         }
         
         public void SetUser(string value) {
             try {
-                this.client.e(value);
+                this.client.SetLockToken(value);
             }
             catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
@@ -3487,98 +3487,98 @@ namespace Asn1Codec {
         }
         
         public virtual void WriteAuditTag(int code, string message) {
-            if ((this.state.y != null)) {
-                this.state.y.OE(code, message);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnConnected(code, message);
             }
         }
         
         public virtual void WriteAuditNamed(string name, int code, string message) {
-            if ((this.state.y != null)) {
-                this.state.y.mn(name, code, message);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnConnectionStatus(name, code, message);
             }
         }
         
         public virtual void WriteAuditKey(int code, string message) {
-            if ((this.state.y != null)) {
-                this.state.y.Ot(code, message);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnDisconnected(code, message);
             }
         }
         
         public virtual void WriteAuditNumber(int code) {
-            if ((this.state.y != null)) {
-                this.state.y.tA(code);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnEndTransfer(code);
             }
         }
         
         public virtual void WriteAuditSlot(int code, string message) {
-            if ((this.state.y != null)) {
-                this.state.y.OH(code, message);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnError(code, message);
             }
         }
         
         public virtual void WriteAuditEntry(string first, string second, string third, string fourth) {
-            if ((this.state.y != null)) {
-                this.state.y.jA(first, second, third, fourth);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnResource(first, second, third, fourth);
             }
         }
         
         public virtual void WriteAuditPair(string first, string second) {
-            if ((this.state.y != null)) {
-                this.state.y.OZ(first, second);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnHeader(first, second);
             }
         }
         
         public virtual void WriteAuditText(string first, string second) {
-            if ((this.state.y != null)) {
-                this.state.y.RG(first, second);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnParameter(first, second);
             }
         }
         
         public virtual void WriteAuditRange(int code, string first, string second) {
-            if ((this.state.y != null)) {
-                this.state.y.mA(code, first, second);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnLog(code, first, second);
             }
         }
         
         public virtual void WriteAuditFlags(string name, bool[] flags) {
-            if ((this.state.y != null)) {
-                this.state.y.Rn(name, flags);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnRedirect(name, flags);
             }
         }
         
         public virtual void WriteAuditRecord(string first, string second, string third, string fourth, string fifth, bool flag) {
-            if ((this.state.y != null)) {
-                this.state.y.nA(first, second, third, fourth, fifth, flag);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnSetCookie(first, second, third, fourth, fifth, flag);
             }
         }
         
         public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] flags) {
-            if ((this.state.y != null)) {
-                this.state.y.nt(data, first, second, third, flags);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnSSLServerAuthentication(data, first, second, third, flags);
             }
         }
         
         public virtual void WriteBase(string text) {
-            if ((this.state.y != null)) {
-                this.state.y.tj(text);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnSSLStatus(text);
             }
         }
         
         public virtual void WriteAuditCount(int count) {
-            if ((this.state.y != null)) {
-                this.state.y.tu(count);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnStartTransfer(count);
             }
         }
         
         public virtual void WriteAuditValue(string name, int code, string message) {
-            if ((this.state.y != null)) {
-                this.state.y.mj(name, code, message);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnStatus(name, code, message);
             }
         }
         
         public virtual void WriteAuditBlock(int code, long position, int length, byte[] data) {
-            if ((this.state.y != null)) {
-                this.state.y.jj(code, position, length, data);
+            if ((this.state.Owner != null)) {
+                this.state.Owner.OnTransfer(code, position, length, data);
             }
         }
     }
