@@ -29,8 +29,8 @@ namespace Asn1Codec
 
 		public PathBuilder()
 		{
-			context.N = new TextBuilder();
-			context.q = "";
+			context.Builder = new TextBuilder();
+			context.Text = "";
 			Buffer = new TextBuilder(1024);
 
 			Indices = new TypedStack<int>();
@@ -46,8 +46,8 @@ namespace Asn1Codec
 		/// </summary>
 		public PathBuilder(ObjectStack2 xpaths, ObjectStack2 values)
 		{
-			context.N = new TextBuilder();
-			context.q = "";
+			context.Builder = new TextBuilder();
+			context.Text = "";
 			Buffer = new TextBuilder(1024);
 
 			Indices = new TypedStack<int>();
@@ -333,8 +333,8 @@ namespace Asn1Codec
 
 			current = null;
 
-			context.q = null;
-			context.N.SetLength(0);
+			context.Text = null;
+			context.Builder.SetLength(0);
 		}
 
 		/// <summary>
@@ -560,7 +560,7 @@ namespace Asn1Codec
 
 		public void SetText(string text)
 		{
-			context.q = text;
+			context.Text = text;
 		}
 
 		public void OnOpen(string name)
@@ -626,16 +626,16 @@ namespace Asn1Codec
 		public override string ToString()
 		{
 			// The buffer is reset on every call, so repeated calls do not accumulate output.
-			context.N.SetLength(0);
+			context.Builder.SetLength(0);
 
 			for (int i = 0; i < roots.GetCount(); i++)
 			{
-				((JsonItem)roots.ReadAt(i)).WriteTo("", context.N, KeepEmpty);
+				((JsonItem)roots.ReadAt(i)).WriteTo("", context.Builder, KeepEmpty);
 			}
 
 			// A document that serialises to only "[]" or "{}" is reported as an empty string.
-			if (context.N.ToString() != "[]" && context.N.ToString() != "{}")
-				return context.N.ToString();
+			if (context.Builder.ToString() != "[]" && context.Builder.ToString() != "{}")
+				return context.Builder.ToString();
 			return "";
 		}
 	}
