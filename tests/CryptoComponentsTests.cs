@@ -118,5 +118,25 @@ namespace MelmeTro.Tests
       Assert.Equal("238B4FE5847E44B2", BitConverter.ToString(c).Replace("-", ""));
       Assert.Equal(plain, cast.CreateDecryptor(key, new byte[8]).TransformFinalBlock(c, 0, 8));
     }
+
+    [Fact]
+    public void JsonItemReaderFlattensTheRowsOfAPathIntoItemsAndKeepsAMappedObjectAsJson()
+    {
+      var r = new Asn1Codec.JsonItemReader(new MIRORELEngine().GetContext());
+      var raw = new Asn1Codec.ObjectHashtable();
+      raw.Put("people.home", "home");
+      r.SetSecondaryTable(raw);
+      var cols = new Asn1Codec.ObjectHashtable();
+      cols.Put("people.name", "who");
+      var rows = new Asn1Codec.TypedList<string>();
+      rows.Add("/json/people");
+      r.ParseDocument(cols, rows, false);
+      r.WriteOutput("{\"people\":[{\"name\":\"Ann\",\"home\":{\"city\":\"Oslo\",\"zip\":[1,2]}},{\"name\":\"Bob\"}]}");
+      var items = r.GetOutputItems();
+      Assert.Equal(2, items.GetCount());
+      Assert.Equal("Ann", items.Get(0).GetAttr("who"));
+      Assert.Equal("{\"city\":\"Oslo\",\"zip\":[1,2]}", System.Text.RegularExpressions.Regex.Replace(items.Get(0).GetAttr("home"), "\\s", ""));
+      Assert.Equal("Bob", items.Get(1).GetAttr("who"));
+    }
   }
 }

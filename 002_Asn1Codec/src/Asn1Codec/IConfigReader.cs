@@ -110,7 +110,7 @@ sealed internal partial class IConfigReader
 
     public Boolean MatchesKey(String name)
     {
-        return this.key.Equals(name);
+        return string.Equals(this.key, name, StringComparison.OrdinalIgnoreCase);
     }
 
     public string GetKey()

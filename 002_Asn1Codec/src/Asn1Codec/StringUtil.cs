@@ -83,7 +83,7 @@ namespace Asn1Codec
             }
             return dropEmpty ? Array.FindAll(parts, p => p.Length > 0) : parts;
         }
-        internal static string[] gf(string text, bool trim, char separator) { return SplitOn(text, separator.ToString(), trim, false); }
+        internal static string[] gf(string text, bool dropEmpty, char separator) { return SplitOn(text, separator.ToString(), true, dropEmpty); }
         internal static string[] gy(string text, bool trim, string separator) { return SplitOn(text, separator, trim, false); }
         internal static string[] x(string text, bool trim, char separator, bool dropEmpty) { return SplitOn(text, separator.ToString(), trim, dropEmpty); }
         internal static string[] FA(string text, string separator) { return SplitOn(text, separator, false, false); }
