@@ -138,5 +138,24 @@ namespace MelmeTro.Tests
       Assert.Equal("{\"city\":\"Oslo\",\"zip\":[1,2]}", System.Text.RegularExpressions.Regex.Replace(items.Get(0).GetAttr("home"), "\\s", ""));
       Assert.Equal("Bob", items.Get(1).GetAttr("who"));
     }
+    [Fact]
+    public void CloseHttpConnectionDropsTheKeptAliveSessionsOfItsId()
+    {
+      var cache = (System.Collections.Hashtable)typeof(Asn1Codec.HttpRequest2).GetField("connectionCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+      foreach (string id in new[] { "c1", "c2" })
+      {
+        var item = new Asn1Codec.AttributeItem(new Asn1Codec.FeedElement(), true);
+        item.SetAttr("url", "http://127.0.0.1:1/");
+        item.SetAttr("usehttpkeepalive", "true");
+        item.SetAttr("connectionid", id);
+        new Asn1Codec.HttpRequest2(item);
+      }
+      Assert.True(cache.ContainsKey("c1:") && cache.ContainsKey("c2:"));
+      string script = System.IO.Path.GetTempFileName() + ".mirorel";
+      System.IO.File.WriteAllText(script, "<mirorel:set attr=\"connectionid\" value=\"c1\"/><mirorel:call op=\"MelmeTro.core.CloseHttpConnection\"/>\n");
+      new MIRORELEngine().Call(script);
+      Assert.False(cache.ContainsKey("c1:"));
+      Assert.True(cache.ContainsKey("c2:"));
+    }
   }
 }

@@ -4,7 +4,7 @@ namespace Asn1Codec
 {
 public class XmppClient : XmppAgent
 {
-	public XmppClient(HttpRequestOptions options)
+	public XmppClient(EventVisitorBase options)
 		: base((IRecordCodec) options)
 	{
 	}
@@ -27,15 +27,6 @@ public partial class CloseHttpConnection: MIRORELOperation
 	public void Exec(MIRORELContext context)
 	{
 		Asn1Codec.HttpRequest2.ClearTestFiles((string) context.GetInput("connectionid"));
-	}
-
-	internal sealed class CloseConnectionState
-	{
-		internal Asn1Codec.XmlParser Parser;
-
-		internal CloseConnectionState()
-		{
-		}
 	}
 
 	internal sealed class CloseFailureInfo
