@@ -24,12 +24,7 @@ namespace Asn1Codec
 		/// <summary>The key as PKCS#8 "PRIVATE KEY" PEM when it has its private value, else as "PUBLIC KEY" PEM.</summary>
 		internal static string hv(DSAParameters parameters)
 		{
-			AsymmetricKeyParameter key = ToKeyParameters(parameters);
-			if (key.IsPrivate)
-			{
-				return ToPem("PRIVATE KEY", PrivateKeyInfoFactory.CreatePrivateKeyInfo(key).GetEncoded());
-			}
-			return ToPem("PUBLIC KEY", SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key).GetEncoded());
+			return ToKeyInfoPem(ToKeyParameters(parameters));
 		}
 
 		/// <summary>The key as PEM in its traditional form ("DSA PRIVATE KEY"), or "PUBLIC KEY" without its private value.</summary>

@@ -55,7 +55,12 @@ namespace Asn1Codec
 		/// <summary>The key as PKCS#8 "PRIVATE KEY" PEM when it has its private values, else as "PUBLIC KEY" (SubjectPublicKeyInfo) PEM.</summary>
 		internal static string hU(RSAParameters parameters)
 		{
-			RsaKeyParameters key = ToKeyParameters(parameters);
+			return ToKeyInfoPem(ToKeyParameters(parameters));
+		}
+
+		/// <summary>A key as PKCS#8 "PRIVATE KEY" PEM when it is private, else as "PUBLIC KEY" (SubjectPublicKeyInfo) PEM.</summary>
+		private static string ToKeyInfoPem(Org.BouncyCastle.Crypto.AsymmetricKeyParameter key)
+		{
 			if (key.IsPrivate)
 			{
 				return ToPem("PRIVATE KEY", PrivateKeyInfoFactory.CreatePrivateKeyInfo(key).GetEncoded());
