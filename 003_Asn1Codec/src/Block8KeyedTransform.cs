@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed partial class Block8KeyedTransform : EncryptModeBase
 	{
-		private SetOfWriter.UintBuffer desCng;
+		private EncryptedContentInfo.KeyWordBuffer desCng;
 
 		/// <summary>
 		/// Constructor.
@@ -20,21 +20,21 @@ namespace Asn1Codec
         /// <param name="padding"></param>
         internal Block8KeyedTransform(byte[] rgbKey, byte[] rgbIV, CipherMode mode, PaddingMode padding) : base(rgbIV, 8, 8, mode, padding)
 		{
-			this.desCng					= new SetOfWriter.UintBuffer();
+			this.desCng					= new EncryptedContentInfo.KeyWordBuffer();
 			// The 32-word schedule is built from the key starting at offset 0.
 			this.desCng.Words			= new uint[32];
 			Block8Engine.B(rgbKey,0,this.desCng.Words);
-			_useCng						= true;
-			_initialized				= true;
+			ato						= true;
+			atp						= true;
 		}
 
 		/// <summary>
 		/// Encrypt.
 		/// </summary>
-		protected override void ProcessBuffer()
+		protected override void I()
 		{
 			// Only R is used, whatever the mode.
-			Block8Engine.R(_buff, this.desCng.Words);
+			Block8Engine.R(ats, this.desCng.Words);
 		}
 	}
 }

@@ -22,23 +22,23 @@ namespace Asn1Codec
 		{
 			this.expandedEncryptionKey	= new uint[32];
 			Block8Engine.B(rgbKey,0,this.expandedEncryptionKey);
-			_useCng						= true;
-			_initialized				= true;
+			ato						= true;
+			atp						= true;
 		}
 
 		/// <summary>
 		/// Transforms one block.
 		/// </summary>
-		protected override void ProcessBlock()
+		protected override void C()
 		{
 			// Feedback modes only use R; block modes use L.
-			if(_cipherMode == CipherMode.CFB || _cipherMode == CipherMode.OFB)
+			if(atu == CipherMode.CFB || atu == CipherMode.OFB)
 			{
-				Block8Engine.R(_buff, this.expandedEncryptionKey);
+				Block8Engine.R(ats, this.expandedEncryptionKey);
             }
 			else
 			{
-				Block8Engine.L(_buff, this.expandedEncryptionKey);
+				Block8Engine.L(ats, this.expandedEncryptionKey);
 			}
 		}
 	}

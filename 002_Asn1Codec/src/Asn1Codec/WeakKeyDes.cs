@@ -21,10 +21,10 @@ namespace Asn1Codec
 		}
 
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
-			return((ICryptoTransform)new DesDecryptor((byte[])rgbKey, (byte[])rgbIV, ModeValue, PaddingValue));
+			return((ICryptoTransform)new Block8ModeTransform((byte[])rgbKey, (byte[])rgbIV, ModeValue, PaddingValue));
 		}
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
-			return(new DesEncryptor2((byte[])rgbKey, (byte[])rgbIV, ModeValue, PaddingValue) as ICryptoTransform);
+			return(new Block8KeyedTransform((byte[])rgbKey, (byte[])rgbIV, ModeValue, PaddingValue) as ICryptoTransform);
 		}
 		/// <summary>
 		/// 64 / 8 = 8 random bytes. The key goes through SetKeyBytes, so a random key that matches

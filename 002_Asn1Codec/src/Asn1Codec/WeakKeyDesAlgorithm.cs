@@ -35,7 +35,7 @@ namespace Asn1Codec {
 		/// <param name="iv">Initialization vector used for the symmetric algorithm.</param>
 		/// <returns>A symmetric decryptor object.</returns>
 		public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv) {
-			var transform = new DesDecryptor(key, iv, ModeValue, PaddingValue);
+			var transform = new Block8ModeTransform(key, iv, ModeValue, PaddingValue);
 			return transform as ICryptoTransform;
 		}
 
@@ -46,7 +46,7 @@ namespace Asn1Codec {
 		/// <param name="iv">Initialization vector used for the symmetric algorithm.</param>
 		/// <returns>A symmetric encryptor object.</returns>
 		public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv) {
-			var transform = new DesEncryptor2(key, iv, ModeValue, PaddingValue);
+			var transform = new Block8KeyedTransform(key, iv, ModeValue, PaddingValue);
 			return transform as ICryptoTransform;
 		}
 
