@@ -26,18 +26,18 @@ namespace Asn1Codec {
             O = new ushort[52];
             // CFB and OFB get a different key schedule from the other modes, so this test must
             // stay in step with the one in ProcessBlocks.
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
                 IdeaAlgorithm.l(key, O);
              else  
                 IdeaAlgorithm.W(key, O);
             
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlocks() {
-            // Works in place on acc, one 8-byte block per call, because the base is built with
+        protected override void C() {
+            // Works in place on ats, one 8-byte block per call, because the base is built with
             // block size 8.
-            IdeaAlgorithm.R(acc, O);
+            IdeaAlgorithm.R(ats, O);
         }
         internal static string GetRequestFilePath<T>(T request, int key1, int key2)
             where T : HttpWorkerRequest {
@@ -52,11 +52,11 @@ namespace Asn1Codec {
         internal IntKeyTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             T = new BerReader.IntKeyHolder();
             T.T = (int[]) Rc2Algorithm.Q(key);
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlock() {
-            Rc2Algorithm.U(acc, T.T);
+        protected override void I() {
+            Rc2Algorithm.U(ats, T.T);
         }
         internal static AddressFamily GetAddressFamily<T>(T address, char key1, short key2)
             where T : IPAddress {
@@ -71,21 +71,21 @@ namespace Asn1Codec {
         internal KeyedCipherTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             // Both branches build the same schedule; the mode only changes which block routine
             // ProcessBlocks runs.
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
                 j = Rc2Algorithm.Q(key);
              else  
                 j = Rc2Algorithm.Q(key);
             
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlocks() {
+        protected override void C() {
             // CFB and OFB run U in both directions, and the other modes run V, so this test has to
             // match the one in the constructor.
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
-                Rc2Algorithm.V(acc, j);
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
+                Rc2Algorithm.V(ats, j);
              else  
-                Rc2Algorithm.U(acc, j);
+                Rc2Algorithm.U(ats, j);
             
         }
         internal static void SetSystemClock(DateTime time, int key1, short key2) {
@@ -103,12 +103,12 @@ namespace Asn1Codec {
             // The generator is seeded once here, so its keystream position carries across every
             // later block of this instance.
             b.Context.Seed(key);
-            K = true;
-            aby = true;
-            abz = true;
+            atw = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlock() {
-            CsrMasker.XorWithMask(acc, b.Context);
+        protected override void I() {
+            CsrMasker.XorWithMask(ats, b.Context);
         }
         internal static CipherMode GetCipherMode<T>(T algorithm, int key1, char key2)
             where T : SymmetricAlgorithm {
@@ -131,12 +131,12 @@ namespace Asn1Codec {
             m = new MarkerPacket.ContextHolder();
             m.Context = new Rc4Generator();
             m.Context.Seed(key);
-            K = true;
-            aby = true;
-            abz = true;
+            atw = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlocks() {
-            CsrMasker.ApplyMask(acc, m.Context);
+        protected override void C() {
+            CsrMasker.ApplyMask(ats, m.Context);
         }
         internal static int CountChars<T>(T encoding, byte[] bytes, int index, int count, char key1, short key2)
             where T : Encoding {
@@ -156,11 +156,11 @@ namespace Asn1Codec {
             this.W = 10;
             acj = blockSize;
             this.W = KeyExpander.h(key, blockSize, I, new uint[120]);
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlock() {
-            KeyExpander.Y(acc, I, this.W, acj);
+        protected override void I() {
+            KeyExpander.Y(ats, I, this.W, acj);
         }
         internal sealed class EmptyMarker {
             internal EmptyMarker() {
@@ -175,19 +175,19 @@ namespace Asn1Codec {
             base.r = blockSize;
             // CFB and OFB keep the schedule h writes to its third argument; other modes keep the
             // one written to its fourth. u must match the routine picked in ProcessBlocks.
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
                 S = KeyExpander.h(key, blockSize, new uint[120], u);
              else  
                 S = KeyExpander.h(key, blockSize, u, new uint[120]);
             
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlocks() {
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
-                KeyExpander.S(acc, u, S, base.r);
+        protected override void C() {
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
+                KeyExpander.S(ats, u, S, base.r);
              else  
-                KeyExpander.Y(acc, u, S, base.r);
+                KeyExpander.Y(ats, u, S, base.r);
             
         }
         internal static string GetCollectionKey<T>(T collection, int index, char key1, short key2)
@@ -206,11 +206,11 @@ namespace Asn1Codec {
             i = 32;
             TeaCipher.CreateKeySchedule(key, S.Words);
             i = rounds;
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlock() {
-            TeaCipher.EncryptBlock(acc, S.Words, i);
+        protected override void I() {
+            TeaCipher.EncryptBlock(ats, S.Words, i);
         }
     }
     internal sealed class Key128ModeTransform : PaddedCipherTransform {
@@ -222,14 +222,14 @@ namespace Asn1Codec {
             r.k = 32;
             TeaCipher.CreateKeySchedule(key, X);
             r.k = rounds;
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlocks() {
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
-                TeaCipher.DecryptBlock(acc, X, r.k);
+        protected override void C() {
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
+                TeaCipher.DecryptBlock(ats, X, r.k);
              else  
-                TeaCipher.EncryptBlock(acc, X, r.k);
+                TeaCipher.EncryptBlock(ats, X, r.k);
             
         }
         internal static void RemoveListItem<T>(T list, int index, char key1, int key2)
@@ -264,11 +264,11 @@ namespace Asn1Codec {
             } else 
                 Y.A = F;
             
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlock() {
-            TripleDesCore.EncryptBlockTriple(acc, F, b, Y.A);
+        protected override void I() {
+            TripleDesCore.EncryptBlockTriple(ats, F, b, Y.A);
         }
         internal static bool CanReadStream<T>(T stream, int key1, int key2)
             where T : Stream {
@@ -297,14 +297,14 @@ namespace Asn1Codec {
             } else 
                 acm = v;
             
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlocks() {
-            if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
-                TripleDesCore.DecryptBlockTriple(acc, v, a, acm);
+        protected override void C() {
+            if (atu != CipherMode.CFB && !(atu == CipherMode.OFB))
+                TripleDesCore.DecryptBlockTriple(ats, v, a, acm);
              else  
-                TripleDesCore.EncryptBlockTriple(acc, v, a, acm);
+                TripleDesCore.EncryptBlockTriple(ats, v, a, acm);
             
         }
     }
@@ -316,11 +316,11 @@ namespace Asn1Codec {
             A = new uint[40];
             B = new uint[1024];
             ExpandedKeyOps.S(key, A, B);
-            aby = true;
-            abz = true;
+            ato = true;
+            atp = true;
         }
-        protected override void ProcessBlock() {
-            ExpandedKeyOps.V(acc, A, B);
+        protected override void I() {
+            ExpandedKeyOps.V(ats, A, B);
         }
         internal static void FreeNativeMemory(nint buffer, char key1, short key2) {
             // Frees only when key1 XOR key2 equals 70. After a real free, buffer must not be used

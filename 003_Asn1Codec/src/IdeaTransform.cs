@@ -20,17 +20,17 @@ namespace Asn1Codec
 			this.ideaData.K = new ushort[52];
 
 			IdeaAlgorithm.W(key, this.ideaData.K);
-			_useCng						= true;
-			_initialized				= true;
+			ato						= true;
+			atp						= true;
         }
 
 		/// <summary>
 		/// Encrypt.
 		/// </summary>
-		protected override void ProcessBuffer()
+		protected override void I()
 		{
             // Only R is used, in every mode.
-            IdeaAlgorithm.R(_buff, this.ideaData.K);
+            IdeaAlgorithm.R(ats, this.ideaData.K);
 		}
 	}
 }
