@@ -107,6 +107,9 @@ namespace Asn1Codec
 		void IGatewayEventSink.OnNamedValue(string name, int code, string value) { DT(name, code, value); }
 		void IGatewayEventSink.OnMessage(int code, string message) { ReportMessage(code, message); }
 
+		/// <summary>The site's application domain unloads (relayed from there by CHTTPServerRef).</summary>
+		internal abstract void m(object sender, System.EventArgs e);
+
 		/// <summary>An answer's status was set: logged at level 3 with the request line.</summary>
 		public void OnStatusSent(nsoftware.core.CHTTPContextWrapper context, int code, string description)
 		{

@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.Sys;
-using nsoftware.Sys.EvdeFen;
 using nsoftware.Sys.Internal;
 using nsoftware.Sys.Internal.Public;
 
@@ -36,7 +35,7 @@ namespace Asn1Codec
 
 			internal string Name;
 
-			internal IEventSinkA Source;
+			internal WhoisListener Source;
 		}
 	}
 }

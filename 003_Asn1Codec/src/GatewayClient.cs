@@ -102,6 +102,27 @@ namespace Asn1Codec
 		/// </summary>
 		internal void ec()
 		{
+			Open();
+			listener = new HttpListener();
+			listener.AuthenticationSchemes = (AuthenticationSchemes)authScheme;
+			listener.Prefixes.Add((ssl ? "https" : "http") + "://+:" + port + "/");
+			string plainPort = Setting("PlainPort");
+			if (ssl && !string.IsNullOrEmpty(plainPort) && plainPort != "0")
+			{
+				listener.Prefixes.Add("http://+:" + plainPort + "/");
+			}
+			slots = new Semaphore(maxConnections, maxConnections);
+			listener.Start();
+			G(2, "Listening on port " + port + ".");
+			listener.BeginGetContext(Accept, listener);
+		}
+
+		/// <summary>
+		/// Makes the site's application domain; CHTTPServerRef hands its unload back here (m), so the next
+		/// request makes a new one (ASP.NET unloads it when the site's web.config, Global.asax or bin change).
+		/// </summary>
+		private void Open()
+		{
 			string dir = Path.GetFullPath(localDir);
 			string vpath = string.IsNullOrEmpty(virtualPath) ? "/" : virtualPath;
 			host = (CAspNetHost)ApplicationHost.CreateApplicationHost(typeof(CAspNetHost), vpath, dir);
@@ -120,18 +141,17 @@ namespace Asn1Codec
 					host.AddVirtualFile(file.Trim());
 				}
 			}
-			listener = new HttpListener();
-			listener.AuthenticationSchemes = (AuthenticationSchemes)authScheme;
-			listener.Prefixes.Add((ssl ? "https" : "http") + "://+:" + port + "/");
-			string plainPort = Setting("PlainPort");
-			if (ssl && !string.IsNullOrEmpty(plainPort) && plainPort != "0")
+			host.Domain.DomainUnload += new CHTTPServerRef(this).RelayEvent;
+		}
+
+		/// <summary>The site's application domain is unloading: the next request makes a new one.</summary>
+		internal override void m(object sender, EventArgs e)
+		{
+			lock (settings)
 			{
-				listener.Prefixes.Add("http://+:" + plainPort + "/");
+				host = null;
 			}
-			slots = new Semaphore(maxConnections, maxConnections);
-			listener.Start();
-			G(2, "Listening on port " + port + ".");
-			listener.BeginGetContext(Accept, listener);
+			G(2, "The site's application domain was unloaded.");
 		}
 
 		/// <summary>Stops listening; requests under way finish.</summary>
@@ -164,7 +184,16 @@ namespace Asn1Codec
 			{
 				context.Response.KeepAlive = !"false".Equals(Setting("EnableKeepAlive"), StringComparison.OrdinalIgnoreCase);
 				bool clientCert = "true".Equals(Setting("RequestClientCert"), StringComparison.OrdinalIgnoreCase);
-				host.ProcessRequest(new CHTTPContextWrapper(this, context, authScheme, "", clientCert, false));
+				CAspNetHost site;
+				lock (settings)
+				{
+					if (host == null)
+					{
+						Open();
+					}
+					site = host;
+				}
+				site.ProcessRequest(new CHTTPContextWrapper(this, context, authScheme, "", clientCert, false));
 			}
 			catch (Exception e)
 			{
