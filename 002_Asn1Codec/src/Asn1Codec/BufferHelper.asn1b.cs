@@ -11,7 +11,10 @@ namespace Asn1Codec
                 value >>= 8;
             }
         }
-        /// <summary>Stores value as F does (what GB reads back).</summary>
-        internal static void d(long value, byte[] buffer, int offset, int count) { F(value, buffer, offset, count); }
+        /// <summary>Stores the low count bytes of value little-endian (what GB reads back).</summary>
+        internal static void d(long value, byte[] buffer, int offset, int count)
+        {
+            for (int i = 0; i < count; i++, value >>= 8) buffer[offset + i] = (byte)value;
+        }
     }
 }

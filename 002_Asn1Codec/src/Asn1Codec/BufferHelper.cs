@@ -154,7 +154,13 @@ namespace Asn1Codec
             for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
             return value;
         }
-        internal static long GB(byte[] data, int offset, int count) { return Gs(data, offset, count); }
+        /// <summary>The count bytes at offset as a little-endian number (the byte order of NTLM messages and of pcap files whose magic reads d4 c3 b2 a1).</summary>
+        internal static long GB(byte[] data, int offset, int count)
+        {
+            long value = 0;
+            for (int i = count - 1; i >= 0; i--) value = (value << 8) | data[offset + i];
+            return value;
+        }
         internal static long h(byte[] data, int offset, int count) { return Gs(data, offset, count); }
         internal static int P(byte[] data, int offset, int count) { return (int)Gs(data, offset, count); }
         /// <summary>The low count bytes of value, big-endian.</summary>

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.IO;
 namespace Asn1Codec
 {
-	internal sealed class RawPcapSniffer : UdpControl
+	internal sealed partial class RawPcapSniffer : UdpControl
 	{
 		private const int PacketReadErrorCode = 650;
 		private const int InvalidMagicCode = 651;
@@ -48,7 +48,7 @@ namespace Asn1Codec
 			counter = 1;
 			// ResetState also sets the receive-all mode back to 1 and returns the parser to
 			// expecting a global header.
-			On(1000);
+			SetTimeoutValue(1000);
 			sequence = 0;
 			state.W = ParseGlobalHeader;
 			state.m = null;
@@ -341,7 +341,7 @@ namespace Asn1Codec
 		private void NotifyLocalAddress(string address)
 		{
 			if (state.g != null && PendingError == null) {
-				state.g.L(address);
+				state.g.OnTrace(address);
 			}
 		}
 		private void ParseIPPacket()
@@ -392,23 +392,19 @@ namespace Asn1Codec
 					// header. Bytes past totalLength, such as Ethernet padding, are left out.
 					byte[] payload = new byte[totalLength - headerLength];
 					ArrayCopier.s<Array, Array>(state.K, headerLength, payload, 0, payload.Length, '\n', 6);
-					state.g.w(sourceAddress, sourcePort, destinationAddress, destinationPort, version, typeOfService, identification, flags, fragmentOffset, timeToLive, checksum, protocol, payload);
+					state.g.OnPacket(sourceAddress, sourcePort, destinationAddress, destinationPort, version, typeOfService, identification, flags, fragmentOffset, timeToLive, checksum, protocol, payload);
 				}
 			}
 		}
 		public override void OnErrorReported(int code, string message)
 		{
 			if (state.g != null) {
-				state.g.K(code, message);
+				state.g.OnError(code, message);
 			}
 		}
 		internal static int FindLastCharIndex<T0>(T0 text, char value, int startIndex, char key1, short key2) where T0 : class
 		{
 			return ((string)(object)text).LastIndexOf(value, startIndex);
-		}
-		internal static IntPtr ToHandle<T0>(T0 structure, short key1, short key2) where T0 : nsoftware.Sys.Internal.Public.StructBase
-		{
-			return (IntPtr)(nsoftware.Sys.Internal.Public.StructBase)structure;
 		}
 	}
 }

@@ -1,8 +1,8 @@
 namespace Asn1Codec
 {
 	/// <summary>
-	/// Same contract as BufferedCodec, but it goes through BufferHelper's d and GB instead, so the
-	/// two codecs may not read each other's output.
+	/// Same contract as BufferedCodec, but little-endian, through BufferHelper's d and GB, so the
+	/// two codecs do not read each other's output.
 	/// </summary>
 	internal sealed class StreamingCodec : StreamCodec
 	{

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
@@ -76,11 +77,17 @@ namespace nsoftware.Sys.Internal.Public
 			return QOSCloseHandleNative(qosHandle);
 		}
 
+		public static void UpdateQOS(Socket removed, Socket added, ref IntPtr qosHandle, short trafficType, ref int flowId, int flags = 0)
+		{
+			UpdateQOS(removed, added, null, ref qosHandle, trafficType, ref flowId, flags);
+		}
+
 		/// <summary>
 		/// Takes removed out of its QoS flow (flowId, then 0) and adds added to a flow of the traffic
-		/// type, to the socket's connected peer, creating the QoS handle (version 1.0) on first use.
+		/// type, to destination (or, when null, the socket's connected peer), creating the QoS handle
+		/// (version 1.0) on first use.
 		/// </summary>
-		public static void UpdateQOS(Socket removed, Socket added, ref IntPtr qosHandle, short trafficType, ref int flowId, int flags)
+		public static void UpdateQOS(Socket removed, Socket added, EndPoint destination, ref IntPtr qosHandle, short trafficType, ref int flowId, int flags)
 		{
 			if (removed != null && qosHandle != IntPtr.Zero && flowId != 0)
 			{
@@ -96,9 +103,25 @@ namespace nsoftware.Sys.Internal.Public
 			{
 				throw new Win32Exception(GetLastError());
 			}
-			if (!QOSAddSocketToFlow(qosHandle, added.Handle, IntPtr.Zero, trafficType, flags, ref flowId))
+			SocketAddress address = destination == null ? null : destination.Serialize();
+			IntPtr sockaddr = address == null ? IntPtr.Zero : Marshal.AllocHGlobal(address.Size);
+			try
 			{
-				throw new Win32Exception(GetLastError());
+				for (int i = 0; address != null && i < address.Size; i++)
+				{
+					Marshal.WriteByte(sockaddr, i, address[i]);
+				}
+				if (!QOSAddSocketToFlow(qosHandle, added.Handle, sockaddr, trafficType, flags, ref flowId))
+				{
+					throw new Win32Exception(GetLastError());
+				}
+			}
+			finally
+			{
+				if (sockaddr != IntPtr.Zero)
+				{
+					Marshal.FreeHGlobal(sockaddr);
+				}
 			}
 		}
 	}
