@@ -50,7 +50,7 @@ namespace Asn1Codec{
                 state.Handle.iJ("");
                 state.Handle.@if(0);
                 state.Handle.iL("");
-                state.Handle.On(60);
+                state.Handle.SetTimeoutValue(60);
                 state.Handle.iV("");
             } catch (OpmlException) {
             }
@@ -185,7 +185,7 @@ namespace Asn1Codec{
         public void ClearOptions()
         {
             try {
-                state.Handle.v((AtomFeed)null);
+                state.Handle.SetDataCache((AtomFeed)null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -194,7 +194,7 @@ namespace Asn1Codec{
         public void SetDefaultOptions()
         {
             try {
-                state.Handle.v(new AtomFeed());
+                state.Handle.SetDataCache(new AtomFeed());
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -202,7 +202,7 @@ namespace Asn1Codec{
 
         public string GetPassword()
         {
-            Object value = state.Handle.T().AuthorEmail();
+            Object value = state.Handle.GetDataCache().AuthorEmail();
 
             return value as string;
         }
@@ -210,7 +210,7 @@ namespace Asn1Codec{
         public void SetPassword(string value)
         {
             try {
-                state.Handle.T().SetAuthorEmail(value);
+                state.Handle.GetDataCache().SetAuthorEmail(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -218,7 +218,7 @@ namespace Asn1Codec{
 
         public string GetDomain()
         {
-            Object value = state.Handle.T().AuthorName();
+            Object value = state.Handle.GetDataCache().AuthorName();
 
             return value as string;
         }
@@ -226,7 +226,7 @@ namespace Asn1Codec{
         public void SetDomain(string value)
         {
             try {
-                state.Handle.T().SetAuthorName(value);
+                state.Handle.GetDataCache().SetAuthorName(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -234,7 +234,7 @@ namespace Asn1Codec{
 
         public string GetUser()
         {
-            Object value = state.Handle.T().AuthorUri();
+            Object value = state.Handle.GetDataCache().AuthorUri();
 
             return value as string;
         }
@@ -242,7 +242,7 @@ namespace Asn1Codec{
         public void SetUser(string value)
         {
             try {
-                state.Handle.T().SetAuthorUri(value);
+                state.Handle.GetDataCache().SetAuthorUri(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -250,7 +250,7 @@ namespace Asn1Codec{
 
         public string GetRealm()
         {
-            Object value = state.Handle.T().CategoryLabel();
+            Object value = state.Handle.GetDataCache().CategoryLabel();
 
             return value as string;
         }
@@ -258,7 +258,7 @@ namespace Asn1Codec{
         public void SetRealm(string value)
         {
             try {
-                state.Handle.T().SetCategoryLabel(value);
+                state.Handle.GetDataCache().SetCategoryLabel(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -266,7 +266,7 @@ namespace Asn1Codec{
 
         public string GetWorkstation()
         {
-            Object value = state.Handle.T().CategoryScheme();
+            Object value = state.Handle.GetDataCache().CategoryScheme();
 
             return value as string;
         }
@@ -274,7 +274,7 @@ namespace Asn1Codec{
         public void SetWorkstation(string value)
         {
             try {
-                state.Handle.T().SetCategoryScheme(value);
+                state.Handle.GetDataCache().SetCategoryScheme(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -282,7 +282,7 @@ namespace Asn1Codec{
 
         public string GetHostName()
         {
-            Object value = state.Handle.T().CategoryTerm();
+            Object value = state.Handle.GetDataCache().CategoryTerm();
 
             return value as string;
         }
@@ -290,7 +290,7 @@ namespace Asn1Codec{
         public void SetHostName(string value)
         {
             try {
-                state.Handle.T().SetCategoryTerm(value);
+                state.Handle.GetDataCache().SetCategoryTerm(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -298,7 +298,7 @@ namespace Asn1Codec{
 
         public string GetServiceName()
         {
-            Object value = state.Handle.T().ContributorEmail();
+            Object value = state.Handle.GetDataCache().ContributorEmail();
 
             return value as string;
         }
@@ -306,7 +306,7 @@ namespace Asn1Codec{
         public void SetServiceName(string value)
         {
             try {
-                state.Handle.T().SetContributorEmail(value);
+                state.Handle.GetDataCache().SetContributorEmail(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -314,7 +314,7 @@ namespace Asn1Codec{
 
         public string GetClientId()
         {
-            Object value = state.Handle.T().GetDivFlag();
+            Object value = state.Handle.GetDataCache().GetDivFlag();
 
             return value as string;
         }
@@ -322,7 +322,7 @@ namespace Asn1Codec{
         public void SetClientId(string value)
         {
             try {
-                state.Handle.T().SetContributorName(value);
+                state.Handle.GetDataCache().SetContributorName(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -330,7 +330,7 @@ namespace Asn1Codec{
 
         public string GetClientSecret()
         {
-            Object value = state.Handle.T().ContributorUri();
+            Object value = state.Handle.GetDataCache().ContributorUri();
 
             return value as string;
         }
@@ -338,7 +338,7 @@ namespace Asn1Codec{
         public void SetClientSecret(string value)
         {
             try {
-                state.Handle.T().SetContributorUri(value);
+                state.Handle.GetDataCache().SetContributorUri(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -346,7 +346,7 @@ namespace Asn1Codec{
 
         public string GetTokenUrl()
         {
-            Object value = state.Handle.T().Generator();
+            Object value = state.Handle.GetDataCache().Generator();
 
             return value as string;
         }
@@ -354,7 +354,7 @@ namespace Asn1Codec{
         public void SetTokenUrl(string value)
         {
             try {
-                state.Handle.T().SetGenerator(value);
+                state.Handle.GetDataCache().SetGenerator(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -362,7 +362,7 @@ namespace Asn1Codec{
 
         public string GetAuthorizationUrl()
         {
-            Object value = state.Handle.T().Icon();
+            Object value = state.Handle.GetDataCache().Icon();
 
             return value as string;
         }
@@ -370,7 +370,7 @@ namespace Asn1Codec{
         public void SetAuthorizationUrl(string value)
         {
             try {
-                state.Handle.T().SetIcon(value);
+                state.Handle.GetDataCache().SetIcon(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -378,7 +378,7 @@ namespace Asn1Codec{
 
         public string GetRedirectUrl()
         {
-            Object value = state.Handle.T().Id();
+            Object value = state.Handle.GetDataCache().Id();
 
             return value as string;
         }
@@ -386,7 +386,7 @@ namespace Asn1Codec{
         public void SetRedirectUrl(string value)
         {
             try {
-                state.Handle.T().SetId(value);
+                state.Handle.GetDataCache().SetId(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -394,7 +394,7 @@ namespace Asn1Codec{
 
         public string GetScope()
         {
-            Object value = state.Handle.T().LinkHref();
+            Object value = state.Handle.GetDataCache().LinkHref();
 
             return value as string;
         }
@@ -402,7 +402,7 @@ namespace Asn1Codec{
         public void SetScope(string value)
         {
             try {
-                state.Handle.T().SetLinkHref(value);
+                state.Handle.GetDataCache().SetLinkHref(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -410,7 +410,7 @@ namespace Asn1Codec{
 
         public string GetAccessToken()
         {
-            Object value = state.Handle.T().LinkHreflang();
+            Object value = state.Handle.GetDataCache().LinkHreflang();
 
             return value as string;
         }
@@ -418,7 +418,7 @@ namespace Asn1Codec{
         public void SetAccessToken(string value)
         {
             try {
-                state.Handle.T().SetLinkHreflang(value);
+                state.Handle.GetDataCache().SetLinkHreflang(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -426,7 +426,7 @@ namespace Asn1Codec{
 
         public string GetRefreshToken()
         {
-            Object value = state.Handle.T().LinkLength();
+            Object value = state.Handle.GetDataCache().LinkLength();
 
             return value as string;
         }
@@ -434,7 +434,7 @@ namespace Asn1Codec{
         public void SetRefreshToken(string value)
         {
             try {
-                state.Handle.T().SetLinkLength(value);
+                state.Handle.GetDataCache().SetLinkLength(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -442,7 +442,7 @@ namespace Asn1Codec{
 
         public string GetVerifier()
         {
-            Object value = state.Handle.T().LinkRel();
+            Object value = state.Handle.GetDataCache().LinkRel();
 
             return value as string;
         }
@@ -450,7 +450,7 @@ namespace Asn1Codec{
         public void SetVerifier(string value)
         {
             try {
-                state.Handle.T().SetLinkRel(value);
+                state.Handle.GetDataCache().SetLinkRel(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -458,7 +458,7 @@ namespace Asn1Codec{
 
         public string GetState()
         {
-            Object value = state.Handle.T().LinkTitle();
+            Object value = state.Handle.GetDataCache().LinkTitle();
 
             return value as string;
         }
@@ -466,7 +466,7 @@ namespace Asn1Codec{
         public void SetState(string value)
         {
             try {
-                state.Handle.T().SetLinkTitle(value);
+                state.Handle.GetDataCache().SetLinkTitle(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -474,7 +474,7 @@ namespace Asn1Codec{
 
         public string GetCallbackUrl()
         {
-            Object value = state.Handle.T().LinkType();
+            Object value = state.Handle.GetDataCache().LinkType();
 
             return value as string;
         }
@@ -482,7 +482,7 @@ namespace Asn1Codec{
         public void SetCallbackUrl(string value)
         {
             try {
-                state.Handle.T().SetLinkType(value);
+                state.Handle.GetDataCache().SetLinkType(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -490,7 +490,7 @@ namespace Asn1Codec{
 
         public string GetProviderName()
         {
-            Object value = state.Handle.T().Logo();
+            Object value = state.Handle.GetDataCache().Logo();
 
             return value as string;
         }
@@ -498,7 +498,7 @@ namespace Asn1Codec{
         public void SetProviderName(string value)
         {
             try {
-                state.Handle.T().SetLogo(value);
+                state.Handle.GetDataCache().SetLogo(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -506,7 +506,7 @@ namespace Asn1Codec{
 
         public string GetIdentity()
         {
-            Object value = state.Handle.T().Rights();
+            Object value = state.Handle.GetDataCache().Rights();
 
             return value as string;
         }
@@ -514,7 +514,7 @@ namespace Asn1Codec{
         public void SetIdentity(string value)
         {
             try {
-                state.Handle.T().SetRights(value);
+                state.Handle.GetDataCache().SetRights(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -522,7 +522,7 @@ namespace Asn1Codec{
 
         public int GetFormatValue()
         {
-            int value = state.Handle.T().RightsTypeKind();
+            int value = state.Handle.GetDataCache().RightsTypeKind();
 
             return value;
         }
@@ -554,7 +554,7 @@ namespace Asn1Codec{
         public void SetFormatValue(int value)
         {
             try {
-                state.Handle.T().SetRightsTypeKind(value);
+                state.Handle.GetDataCache().SetRightsTypeKind(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -588,7 +588,7 @@ namespace Asn1Codec{
 
         public string GetEncoding()
         {
-            Object value = state.Handle.T().Subtitle();
+            Object value = state.Handle.GetDataCache().Subtitle();
 
             return value as string;
         }
@@ -596,7 +596,7 @@ namespace Asn1Codec{
         public void SetEncoding(string value)
         {
             try {
-                state.Handle.T().SetSubtitle(value);
+                state.Handle.GetDataCache().SetSubtitle(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -604,7 +604,7 @@ namespace Asn1Codec{
 
         public int GetSslVersionValue()
         {
-            int value = state.Handle.T().SubtitleTypeKind();
+            int value = state.Handle.GetDataCache().SubtitleTypeKind();
 
             return value;
         }
@@ -636,7 +636,7 @@ namespace Asn1Codec{
         public void SetSslVersionValue(int value)
         {
             try {
-                state.Handle.T().SetSubtitleTypeKind(value);
+                state.Handle.GetDataCache().SetSubtitleTypeKind(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -670,14 +670,14 @@ namespace Asn1Codec{
 
         public string GetCertificateSubject()
         {
-            Object value = state.Handle.T().Title();
+            Object value = state.Handle.GetDataCache().Title();
             return value as string;
         }
 
         public void SetCertificateSubject(string value)
         {
             try {
-                state.Handle.T().SetTitle(value);
+                state.Handle.GetDataCache().SetTitle(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -685,7 +685,7 @@ namespace Asn1Codec{
 
         public int GetStoreTypeValue()
         {
-            int value = state.Handle.T().TitleTypeKind();
+            int value = state.Handle.GetDataCache().TitleTypeKind();
 
             return value;
         }
@@ -717,7 +717,7 @@ namespace Asn1Codec{
         public void SetStoreTypeValue(int value)
         {
             try {
-                state.Handle.T().SetTitleTypeKind(value);
+                state.Handle.GetDataCache().SetTitleTypeKind(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -751,7 +751,7 @@ namespace Asn1Codec{
 
         public string GetCertificateStore()
         {
-            Object value = state.Handle.T().Updated();
+            Object value = state.Handle.GetDataCache().Updated();
 
             return value as string;
         }
@@ -759,7 +759,7 @@ namespace Asn1Codec{
         public void SetCertificateStore(string value)
         {
             try {
-                state.Handle.T().SetUpdated(value);
+                state.Handle.GetDataCache().SetUpdated(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -853,7 +853,7 @@ namespace Asn1Codec{
 
         public string GetSessionId()
         {
-            Object value = state.Handle.P();
+            Object value = state.Handle.GetEntryValue();
 
             return value as string;
         }
@@ -861,7 +861,7 @@ namespace Asn1Codec{
         public void SetSessionId(string value)
         {
             try {
-                state.Handle.U(value);
+                state.Handle.SetEntryValue(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -869,14 +869,14 @@ namespace Asn1Codec{
 
         public int GetTimeout()
         {
-            int value = state.Handle.v();
+            int value = state.Handle.GetEntryCount();
 
             return value;
         }
 
         public string GetHost()
         {
-            Object value = state.Handle.e();
+            Object value = state.Handle.GetETag();
 
             return value as string;
         }
@@ -884,7 +884,7 @@ namespace Asn1Codec{
         public void SetHost(string value)
         {
             try {
-                state.Handle.o(value);
+                state.Handle.SetETag(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -892,7 +892,7 @@ namespace Asn1Codec{
 
         public string GetPort()
         {
-            Object value = state.Handle.Q();
+            Object value = state.Handle.GetEntryId();
 
             return value as string;
         }
@@ -900,7 +900,7 @@ namespace Asn1Codec{
         public void SetPort(string value)
         {
             try {
-                state.Handle.r(value);
+                state.Handle.SetEntryId(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -908,7 +908,7 @@ namespace Asn1Codec{
 
         public int GetBufferSize()
         {
-            int value = state.Handle.J();
+            int value = state.Handle.GetEntryIndex();
 
             return value;
         }
@@ -916,7 +916,7 @@ namespace Asn1Codec{
         public void SetBufferSize(int value)
         {
             try {
-                state.Handle.N(value);
+                state.Handle.SetEntryIndex(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -924,73 +924,73 @@ namespace Asn1Codec{
 
         public void AddSessionItemAt(int index)
         {
-            MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(state.Handle.gK(), index, 'ʻ', 660);
+            MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, 'ʻ', 660);
         }
 
         public void ClearSessionItems()
         {
-            TableInfoCollection.ClearList<System.Collections.ArrayList>(state.Handle.gK(), 980, 1011);
+            TableInfoCollection.ClearList<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), 980, 1011);
         }
 
         public void AddSessionItem()
         {
-            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.gK(), new Annotation(), 965, 'ϓ');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.GetEntryLinks(), new Annotation(), 965, 'ϓ');
         }
 
         public int GetSessionItemCount()
         {
-            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.gK(), '̔', 'ͻ');
+            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), '̔', 'ͻ');
             return returnSize;
         }
 
         public string GetSessionItemName(int index)
         {
-            Object value = ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gK(), index, 'x', 29)).GetLabel();
+            Object value = ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, 'x', 29)).GetLabel();
 
             return value as string;
         }
 
         public string GetSessionItemValue(int index)
         {
-            Object value = ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gK(), index, '̾', 859)).GetFirstValue();
+            Object value = ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, '̾', 859)).GetFirstValue();
 
             return value as string;
         }
 
         public void RemoveSessionItemAt(int index)
         {
-            MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(state.Handle.gg(), index, '\u007F', 80);
+            MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '\u007F', 80);
         }
 
         public void ClearRemovedItems()
         {
-            TableInfoCollection.ClearList<System.Collections.ArrayList>(state.Handle.gg(), 862, 889);
+            TableInfoCollection.ClearList<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), 862, 889);
         }
 
         public void AddRemovedItem()
         {
-            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.gg(), new EdmTypeInfo(), 445, 'ƫ');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.GetEntryProperties(), new EdmTypeInfo(), 445, 'ƫ');
         }
 
         public void AddNamedRemovedItem(string param, string val)
         {
-            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.gg(), new EdmTypeInfo(param, val), 891, 'ͭ');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.GetEntryProperties(), new EdmTypeInfo(param, val), 891, 'ͭ');
         }
 
         public void AddTripleItem(string chName, string paramName, string val)
         {
-            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.gg(), new EdmTypeInfo(chName, paramName, val), 672, 'ʶ');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.Handle.GetEntryProperties(), new EdmTypeInfo(chName, paramName, val), 672, 'ʶ');
         }
 
         public int GetRemovedItemCount()
         {
-            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.gg(), 'ǻ', 'Ɣ');
+            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), 'ǻ', 'Ɣ');
             return returnSize;
         }
 
         public string GetRemovedItemName(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, '̠', 837)).GetEdmName();
+            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̠', 837)).GetEdmName();
 
             return value as string;
         }
@@ -998,7 +998,7 @@ namespace Asn1Codec{
         public void SetRemovedItemName(int index, string value)
         {
             try {
-                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, 'ȕ', 624)).SetEdmName(value);
+                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'ȕ', 624)).SetEdmName(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1006,7 +1006,7 @@ namespace Asn1Codec{
 
         public bool IsRemovedItemEnabled(int index)
         {
-            bool value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, '˱', 660)).HasValue();
+            bool value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '˱', 660)).HasValue();
 
             return value;
         }
@@ -1014,7 +1014,7 @@ namespace Asn1Codec{
         public void SetRemovedItemEnabled(int index, bool value)
         {
             try {
-                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, 'ϼ', 921)).SetHasValue(value);
+                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'ϼ', 921)).SetHasValue(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1022,7 +1022,7 @@ namespace Asn1Codec{
 
         public string GetRemovedItemAlias(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, '̫', 846)).ContributorUri();
+            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̫', 846)).ContributorUri();
 
             return value as string;
         }
@@ -1030,7 +1030,7 @@ namespace Asn1Codec{
         public void SetRemovedItemAlias(int index, string value)
         {
             try {
-                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, '̌', 873)).SetAlias(value);
+                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̌', 873)).SetAlias(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1038,7 +1038,7 @@ namespace Asn1Codec{
 
         public string GetRemovedItemLabel(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, '̍', 872)).GetTypeText();
+            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̍', 872)).GetTypeText();
 
             return value as string;
         }
@@ -1046,7 +1046,7 @@ namespace Asn1Codec{
         public void SetRemovedItemLabel(int index, string value)
         {
             try {
-                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, 'ʢ', 711)).SetTypeText(value);
+                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'ʢ', 711)).SetTypeText(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1054,7 +1054,7 @@ namespace Asn1Codec{
 
         public string GetRemovedItemText(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, 'ʬ', 713)).GetPassword();
+            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'ʬ', 713)).GetPassword();
 
             return value as string;
         }
@@ -1062,7 +1062,7 @@ namespace Asn1Codec{
         public void SetRemovedItemText(int index, string value)
         {
             try {
-                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, 'Ȏ', 619)).SetDefault(value);
+                ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'Ȏ', 619)).SetDefault(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1070,14 +1070,14 @@ namespace Asn1Codec{
 
         public string GetRemovedItemDescription(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.gg(), index, '͝', 824)).GetFacetValue();
+            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '͝', 824)).GetFacetValue();
 
             return value as string;
         }
 
         public string GetLocalAddress()
         {
-            Object value = state.Handle.gW();
+            Object value = state.Handle.GetEntrySummary();
 
             return value as string;
         }
@@ -1085,7 +1085,7 @@ namespace Asn1Codec{
         public void SetLocalAddress(string value)
         {
             try {
-                state.Handle.x(value);
+                state.Handle.SetEntrySummary(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1093,7 +1093,7 @@ namespace Asn1Codec{
 
         public string GetRemoteAddress()
         {
-            Object value = state.Handle.gm();
+            Object value = state.Handle.GetEntryTitle();
 
             return value as string;
         }
@@ -1101,7 +1101,7 @@ namespace Asn1Codec{
         public void SetRemoteAddress(string value)
         {
             try {
-                state.Handle.J(value);
+                state.Handle.SetEntryTitle(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1109,7 +1109,7 @@ namespace Asn1Codec{
 
         public string GetProxyHost()
         {
-            Object value = state.Handle.go();
+            Object value = state.Handle.GetEntryTypeName();
 
             return value as string;
         }
@@ -1117,7 +1117,7 @@ namespace Asn1Codec{
         public void SetProxyHost(string value)
         {
             try {
-                state.Handle.B(value);
+                state.Handle.SetEntryTypeName(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1125,14 +1125,14 @@ namespace Asn1Codec{
 
         public string GetProxyUser()
         {
-            Object value = state.Handle.gA();
+            Object value = state.Handle.GetEntryUpdated();
 
             return value as string;
         }
 
         public string GetProxyPassword()
         {
-            Object value = state.Handle.gd();
+            Object value = state.Handle.GetEntryRoot();
 
             return value as string;
         }
@@ -1140,7 +1140,7 @@ namespace Asn1Codec{
         public void SetProxyPassword(string value)
         {
             try {
-                state.Handle.i(value);
+                state.Handle.LoadEntryXml(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1149,7 +1149,7 @@ namespace Asn1Codec{
         public void ClearProxyOptions()
         {
             try {
-                state.Handle.cc(null);
+                state.Handle.SetFirewallSettings(null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1158,7 +1158,7 @@ namespace Asn1Codec{
         public void SetProxyOptions()
         {
             try {
-                state.Handle.cc(new FirewallSettings());
+                state.Handle.SetFirewallSettings(new FirewallSettings());
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1166,7 +1166,7 @@ namespace Asn1Codec{
 
         public bool GetProxyEnabled()
         {
-            bool value = state.Handle.oo().GetAutoDetect();
+            bool value = state.Handle.GetFirewallSettings().GetAutoDetect();
 
             return value;
         }
@@ -1174,7 +1174,7 @@ namespace Asn1Codec{
         public void SetProxyEnabled(bool value)
         {
             try {
-                state.Handle.oo().SetAutoDetect(value);
+                state.Handle.GetFirewallSettings().SetAutoDetect(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1182,7 +1182,7 @@ namespace Asn1Codec{
 
         public int GetProxyTypeValue()
         {
-            int value = state.Handle.oo().GetFirewallType();
+            int value = state.Handle.GetFirewallSettings().GetFirewallType();
 
             return value;
         }
@@ -1217,7 +1217,7 @@ namespace Asn1Codec{
         public void SetProxyTypeValue(int value)
         {
             try {
-                state.Handle.oo().SetFirewallType(value);
+                state.Handle.GetFirewallSettings().SetFirewallType(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1254,7 +1254,7 @@ namespace Asn1Codec{
 
         public string GetProxyAuthScheme()
         {
-            Object value = state.Handle.oo().GetHost();
+            Object value = state.Handle.GetFirewallSettings().GetHost();
 
             return value as string;
         }
@@ -1262,7 +1262,7 @@ namespace Asn1Codec{
         public void SetProxyAuthScheme(string value)
         {
             try {
-                state.Handle.oo().SetHost(value);
+                state.Handle.GetFirewallSettings().SetHost(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1270,7 +1270,7 @@ namespace Asn1Codec{
 
         public string GetProxyRealm()
         {
-            Object value = state.Handle.oo().GetPassword2();
+            Object value = state.Handle.GetFirewallSettings().GetPassword2();
 
             return value as string;
         }
@@ -1278,7 +1278,7 @@ namespace Asn1Codec{
         public void SetProxyRealm(string value)
         {
             try {
-                state.Handle.oo().SetPassword(value);
+                state.Handle.GetFirewallSettings().SetPassword(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1286,7 +1286,7 @@ namespace Asn1Codec{
 
         public int GetProxyPort()
         {
-            int value = state.Handle.oo().GetRoot();
+            int value = state.Handle.GetFirewallSettings().GetRoot();
 
             return value;
         }
@@ -1294,7 +1294,7 @@ namespace Asn1Codec{
         public void SetProxyPort(int value)
         {
             try {
-                state.Handle.oo().SetPort(value);
+                state.Handle.GetFirewallSettings().SetPort(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1302,7 +1302,7 @@ namespace Asn1Codec{
 
         public string GetProxyToken()
         {
-            Object value = state.Handle.oo().GetUser();
+            Object value = state.Handle.GetFirewallSettings().GetUser();
 
             return value as string;
         }
@@ -1310,7 +1310,7 @@ namespace Asn1Codec{
         public void SetProxyToken(string value)
         {
             try {
-                state.Handle.oo().SetUser(value);
+                state.Handle.GetFirewallSettings().SetUser(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1325,7 +1325,7 @@ namespace Asn1Codec{
 
         public string GetProxyHeaders()
         {
-            Object value = state.Handle.RV();
+            Object value = state.Handle.GetLocalHost();
 
             return value as string;
         }
@@ -1333,7 +1333,7 @@ namespace Asn1Codec{
         public void SetProxyHeaders(string value)
         {
             try {
-                state.Handle.Oq(value);
+                state.Handle.SetLocalHost(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1341,7 +1341,7 @@ namespace Asn1Codec{
 
         public int GetTlsVersionValue()
         {
-            int value = state.Handle.gL();
+            int value = state.Handle.GetODataVersion();
 
             return value;
         }
@@ -1376,7 +1376,7 @@ namespace Asn1Codec{
         public void SetTlsVersionValue(int value)
         {
             try {
-                state.Handle.sv(value);
+                state.Handle.SetODataVersion(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1421,7 +1421,7 @@ namespace Asn1Codec{
         public void SetSshKey(string value)
         {
             try {
-                state.Handle.P(value);
+                state.Handle.SetExtraHeaders(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1437,7 +1437,7 @@ namespace Asn1Codec{
         public void SetSshKeyPassword(string value)
         {
             try {
-                state.Handle.l(value);
+                state.Handle.SetQueryString(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1535,7 +1535,7 @@ namespace Asn1Codec{
 
         public int GetCompressionLevel()
         {
-            int value = state.Handle.fW().M();
+            int value = state.Handle.fW().GetScheme();
 
             return value;
         }
@@ -1576,7 +1576,7 @@ namespace Asn1Codec{
         public void SetCompressionLevel(int value)
         {
             try {
-                state.Handle.fW().U(value);
+                state.Handle.fW().SetScheme(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1629,7 +1629,7 @@ namespace Asn1Codec{
 
         public bool GetCompressionEnabled()
         {
-            bool value = state.Handle.fW().N();
+            bool value = state.Handle.fW().IsOptionsFlagSet();
 
             return value;
         }
@@ -1637,7 +1637,7 @@ namespace Asn1Codec{
         public void SetCompressionEnabled(bool value)
         {
             try {
-                state.Handle.fW().N(value);
+                state.Handle.fW().SetOptionsFlag(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1645,7 +1645,7 @@ namespace Asn1Codec{
 
         public string GetCompressionMethod()
         {
-            Object value = state.Handle.fW().d();
+            Object value = state.Handle.fW().GetPassword3();
 
             return value as string;
         }
@@ -1653,7 +1653,7 @@ namespace Asn1Codec{
         public void SetCompressionMethod(string value)
         {
             try {
-                state.Handle.fW().g(value);
+                state.Handle.fW().SetPassword(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1661,7 +1661,7 @@ namespace Asn1Codec{
 
         public int GetRetryCount()
         {
-            int value = state.Handle.fW().i();
+            int value = state.Handle.fW().GetPassword();
 
             return value;
         }
@@ -1669,7 +1669,7 @@ namespace Asn1Codec{
         public void SetRetryCount(int value)
         {
             try {
-                state.Handle.fW().e(value);
+                state.Handle.fW().SetPort(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1677,7 +1677,7 @@ namespace Asn1Codec{
 
         public string GetRetryPolicy()
         {
-            Object value = state.Handle.fW().w();
+            Object value = state.Handle.fW().GetHostName();
 
             return value as string;
         }
@@ -1685,7 +1685,7 @@ namespace Asn1Codec{
         public void SetRetryPolicy(string value)
         {
             try {
-                state.Handle.fW().w(value);
+                state.Handle.fW().SetHostName(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1693,7 +1693,7 @@ namespace Asn1Codec{
 
         public int GetCacheModeValue()
         {
-            int value = state.Handle.fW().U();
+            int value = state.Handle.fW().GetOptionsMode();
 
             return value;
         }
@@ -1728,7 +1728,7 @@ namespace Asn1Codec{
         public void SetCacheModeValue(int value)
         {
             try {
-                state.Handle.fW().a(value);
+                state.Handle.fW().SetOptionsMode(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1765,7 +1765,7 @@ namespace Asn1Codec{
 
         public string GetCacheDirectory()
         {
-            Object value = state.Handle.fW().c();
+            Object value = state.Handle.fW().GetUserName();
 
             return value as string;
         }
@@ -1773,7 +1773,7 @@ namespace Asn1Codec{
         public void SetCacheDirectory(string value)
         {
             try {
-                state.Handle.fW().c(value);
+                state.Handle.fW().SetUserName(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1781,14 +1781,14 @@ namespace Asn1Codec{
 
         public string GetCachePrefix()
         {
-            Object value = state.Handle.gb();
+            Object value = state.Handle.GetFilter();
             return value as string;
         }
 
         public void SetCachePrefix(string value)
         {
             try {
-                state.Handle.Y(value);
+                state.Handle.SetFilter(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1796,7 +1796,7 @@ namespace Asn1Codec{
 
         public string GetCacheKey()
         {
-            Object value = state.Handle.gC();
+            Object value = state.Handle.GetOrderBy();
 
             return value as string;
         }
@@ -1804,7 +1804,7 @@ namespace Asn1Codec{
         public void SetCacheKey(string value)
         {
             try {
-                state.Handle.T(value);
+                state.Handle.SetOrderBy(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1812,7 +1812,7 @@ namespace Asn1Codec{
 
         public string GetCacheTag()
         {
-            Object value = state.Handle.gQ();
+            Object value = state.Handle.GetSelect();
 
             return value as string;
         }
@@ -1820,7 +1820,7 @@ namespace Asn1Codec{
         public void SetCacheTag(string value)
         {
             try {
-                state.Handle.sP(value);
+                state.Handle.SetSelect(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1828,7 +1828,7 @@ namespace Asn1Codec{
 
         public string GetCacheSource()
         {
-            Object value = state.Handle.gR();
+            Object value = state.Handle.GetSkip();
 
             return value as string;
         }
@@ -1836,7 +1836,7 @@ namespace Asn1Codec{
         public void SetCacheSource(string value)
         {
             try {
-                state.Handle.ss(value);
+                state.Handle.SetSkip(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1844,7 +1844,7 @@ namespace Asn1Codec{
 
         public string GetCacheTarget()
         {
-            Object value = state.Handle.d();
+            Object value = state.Handle.GetSkipToken();
 
             return value as string;
         }
@@ -1852,7 +1852,7 @@ namespace Asn1Codec{
         public void SetCacheTarget(string value)
         {
             try {
-                state.Handle.h(value);
+                state.Handle.SetSkipToken(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1860,7 +1860,7 @@ namespace Asn1Codec{
 
         public string GetCacheOwner()
         {
-            Object value = state.Handle.gy();
+            Object value = state.Handle.GetTop();
 
             return value as string;
         }
@@ -1868,7 +1868,7 @@ namespace Asn1Codec{
         public void SetCacheOwner(string value)
         {
             try {
-                state.Handle.sQ(value);
+                state.Handle.SetTop(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1876,7 +1876,7 @@ namespace Asn1Codec{
 
         public string GetCacheGroup()
         {
-            Object value = state.Handle.gf();
+            Object value = state.Handle.GetResourcePath();
 
             return value as string;
         }
@@ -1884,7 +1884,7 @@ namespace Asn1Codec{
         public void SetCacheGroup(string value)
         {
             try {
-                state.Handle.sh(value);
+                state.Handle.SetResourcePath(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -1892,42 +1892,42 @@ namespace Asn1Codec{
 
         public bool IsCacheEnabled()
         {
-            bool value = state.Handle.gP().Ji();
+            bool value = state.Handle.GetNavigationProperty().IsContainsTarget();
 
             return value;
         }
 
         public string GetCacheVersion()
         {
-            Object value = state.Handle.gP().c();
+            Object value = state.Handle.GetNavigationProperty().GetLongDescription();
 
             return value as string;
         }
 
         public string GetCacheHash()
         {
-            Object value = state.Handle.gP().i();
+            Object value = state.Handle.GetNavigationProperty().GetDivFlag();
 
             return value as string;
         }
 
         public string GetCacheSignature()
         {
-            Object value = state.Handle.gP().J();
+            Object value = state.Handle.GetNavigationProperty().ContributorUri();
 
             return value as string;
         }
 
         public string GetCacheChecksum()
         {
-            Object value = state.Handle.gP().B();
+            Object value = state.Handle.GetNavigationProperty().GetRoleName();
 
             return value as string;
         }
 
         public int GetCacheLimit()
         {
-            int value = state.Handle.gP().F();
+            int value = state.Handle.GetNavigationProperty().GetFromMultiplicity();
 
             return value;
         }
@@ -1958,28 +1958,28 @@ namespace Asn1Codec{
 
         public string GetCacheExpiry()
         {
-            Object value = state.Handle.gP().h();
+            Object value = state.Handle.GetNavigationProperty().GetPassword();
 
             return value as string;
         }
 
         public string GetCacheLabel()
         {
-            Object value = state.Handle.gP().P();
+            Object value = state.Handle.GetNavigationProperty().GetName();
 
             return value as string;
         }
 
         public bool IsCacheCompressed()
         {
-            bool value = state.Handle.gP().JJ();
+            bool value = state.Handle.GetNavigationProperty().IsNullable();
 
             return value;
         }
 
         public int GetCacheRule()
         {
-            int value = state.Handle.gP().S();
+            int value = state.Handle.GetNavigationProperty().GetOnDeleteAction();
 
             return value;
         }
@@ -2013,21 +2013,21 @@ namespace Asn1Codec{
 
         public string GetCacheRuleValue()
         {
-            Object value = state.Handle.gP().JB();
+            Object value = state.Handle.GetNavigationProperty().GetPartnerName();
 
             return value as string;
         }
 
         public int GetCacheRetention()
         {
-            int value = state.Handle.gP().JF();
+            int value = state.Handle.GetNavigationProperty().GetConstraintCount();
 
             return value;
         }
 
         public int GetCacheMaxSize()
         {
-            int value = state.Handle.gP().Jh();
+            int value = state.Handle.GetNavigationProperty().GetCurrentIndex();
 
             return value;
         }
@@ -2035,7 +2035,7 @@ namespace Asn1Codec{
         public void SetCacheMaxSize(int size)
         {
             try {
-                state.Handle.gP().g(size);
+                state.Handle.GetNavigationProperty().SetCurrentIndex(size);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2043,56 +2043,56 @@ namespace Asn1Codec{
 
         public string GetCacheMinSize()
         {
-            Object value = state.Handle.gP().JS();
+            Object value = state.Handle.GetNavigationProperty().GetCurrentPropertyName();
 
             return value as string;
         }
 
         public string GetCacheStatus()
         {
-            Object value = state.Handle.gP().Je();
+            Object value = state.Handle.GetNavigationProperty().GetCurrentReferencedName();
 
             return value as string;
         }
 
         public string GetCacheOrigin()
         {
-            Object value = state.Handle.gP().e();
+            Object value = state.Handle.GetNavigationProperty().GetRelationshipValue();
 
             return value as string;
         }
 
         public string GetCacheComment()
         {
-            Object value = state.Handle.gP().w();
+            Object value = state.Handle.GetNavigationProperty().GetSummary();
 
             return value as string;
         }
 
         public string GetCacheMarker()
         {
-            Object value = state.Handle.gP().Y();
+            Object value = state.Handle.GetNavigationProperty().GetFromRoleName();
 
             return value as string;
         }
 
         public string GetCacheAlias()
         {
-            Object value = state.Handle.gP().d();
+            Object value = state.Handle.GetNavigationProperty().GetReferenceName();
 
             return value as string;
         }
 
         public string GetCacheDescription()
         {
-            Object value = state.Handle.gP().a();
+            Object value = state.Handle.GetNavigationProperty().GetToRoleName();
 
             return value as string;
         }
 
         public int GetCacheLevel()
         {
-            int value = state.Handle.gP().T();
+            int value = state.Handle.GetNavigationProperty().GetToMultiplicity();
 
             return value;
         }
@@ -2123,28 +2123,28 @@ namespace Asn1Codec{
 
         public string GetCacheMode()
         {
-            Object value = state.Handle.gP().r();
+            Object value = state.Handle.GetNavigationProperty().GetToRole();
 
             return value as string;
         }
 
         public string GetCacheModeText()
         {
-            Object value = state.Handle.gP().Ju();
+            Object value = state.Handle.GetNavigationProperty().GetTypeName();
 
             return value as string;
         }
 
         public int GetPageSize()
         {
-            int value = state.Handle.gs();
+            int value = state.Handle.GetNavigationPropertyCount();
 
             return value;
         }
 
         public int GetPageCount()
         {
-            int value = state.Handle.gv();
+            int value = state.Handle.GetNavigationPropertyIndex();
 
             return value;
         }
@@ -2152,7 +2152,7 @@ namespace Asn1Codec{
         public void SetPageSize(int size)
         {
             try {
-                state.Handle.sr(size);
+                state.Handle.SetNavigationPropertyIndex(size);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2160,35 +2160,35 @@ namespace Asn1Codec{
 
         public string GetPageTitle()
         {
-            Object value = state.Handle.gX().c();
+            Object value = state.Handle.GetEntitySet().GetLongDescription();
 
             return value as string;
         }
 
         public string GetPageUrl()
         {
-            Object value = state.Handle.gX().P();
+            Object value = state.Handle.GetEntitySet().GetName();
 
             return value as string;
         }
 
         public string GetPageName()
         {
-            Object value = state.Handle.gX().w();
+            Object value = state.Handle.GetEntitySet().GetSummary();
 
             return value as string;
         }
 
         public int GetPageIndex()
         {
-            int value = state.Handle.gu();
+            int value = state.Handle.GetEntitySetCount();
 
             return value;
         }
 
         public int GetPageOffset()
         {
-            int value = state.Handle.gJ();
+            int value = state.Handle.GetEntitySetIndex();
 
             return value;
         }
@@ -2196,7 +2196,7 @@ namespace Asn1Codec{
         public void SetPageOffset(int size)
         {
             try {
-                state.Handle.so(size);
+                state.Handle.SetEntitySetIndex(size);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2204,70 +2204,70 @@ namespace Asn1Codec{
 
         public string[] GetPageKeys()
         {
-            Object value = state.Handle.gI();
+            Object value = state.Handle.GetKeyNames();
 
             return (string[]) value;
         }
 
         public string GetPageOwner()
         {
-            Object value = state.Handle.gh().w();
+            Object value = state.Handle.GetProperty().GetSummary();
 
             return value as string;
         }
 
         public string GetPageSource()
         {
-            Object value = state.Handle.gh().c();
+            Object value = state.Handle.GetProperty().GetLongDescription();
 
             return value as string;
         }
 
         public bool IsPageLoaded()
         {
-            bool value = state.Handle.gh().S();
+            bool value = state.Handle.GetProperty().IsCustomType();
 
             return value;
         }
 
         public string GetPageEncoding()
         {
-            Object value = state.Handle.gh().P();
+            Object value = state.Handle.GetProperty().GetName();
 
             return value as string;
         }
 
         public bool IsPageValid()
         {
-            bool value = state.Handle.gh().i();
+            bool value = state.Handle.GetProperty().GetPassword();
 
             return value;
         }
 
         public string GetPageContent()
         {
-            Object value = ((SchemaElement) state.Handle.gh()).GetSummary();
+            Object value = ((SchemaElement) state.Handle.GetProperty()).GetSummary();
 
             return value as string;
         }
 
         public string GetPageLabel()
         {
-            Object value = state.Handle.gh().N();
+            Object value = state.Handle.GetProperty().GetTypeName();
 
             return value as string;
         }
 
         public int GetPageCountTotal()
         {
-            int value = state.Handle.gn();
+            int value = state.Handle.GetPropertyCount();
 
             return value;
         }
 
         public int GetPageLimit()
         {
-            int value = state.Handle.gZ();
+            int value = state.Handle.GetPropertyIndex();
 
             return value;
         }
@@ -2275,7 +2275,7 @@ namespace Asn1Codec{
         public void SetPageLimit(int size)
         {
             try {
-                state.Handle.sw(size);
+                state.Handle.SetPropertyIndex(size);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2283,35 +2283,35 @@ namespace Asn1Codec{
 
         public string GetPageTag()
         {
-            Object value = state.Handle.GetCurrentProperty().w();
+            Object value = state.Handle.GetCurrentProperty().GetSummary();
 
             return value as string;
         }
 
         public string GetPageRef()
         {
-            Object value = state.Handle.GetCurrentProperty().c();
+            Object value = state.Handle.GetCurrentProperty().GetLongDescription();
 
             return value as string;
         }
 
         public bool IsPageDirty()
         {
-            bool value = state.Handle.GetCurrentProperty().S();
+            bool value = state.Handle.GetCurrentProperty().IsCustomType();
 
             return value;
         }
 
         public string GetPageRoute()
         {
-            Object value = state.Handle.GetCurrentProperty().P();
+            Object value = state.Handle.GetCurrentProperty().GetName();
 
             return value as string;
         }
 
         public bool IsPageHidden()
         {
-            bool value = state.Handle.GetCurrentProperty().i();
+            bool value = state.Handle.GetCurrentProperty().GetPassword();
 
             return value;
         }
@@ -2325,21 +2325,21 @@ namespace Asn1Codec{
 
         public string GetPageKey()
         {
-            Object value = state.Handle.GetCurrentProperty().N();
+            Object value = state.Handle.GetCurrentProperty().GetTypeName();
 
             return value as string;
         }
 
         public int GetPageWidth()
         {
-            int value = state.Handle.Wo();
+            int value = state.Handle.GetComplexPropertyCount();
 
             return value;
         }
 
         public int GetPageHeight()
         {
-            int value = state.Handle.Wd();
+            int value = state.Handle.GetComplexPropertyIndex();
 
             return value;
         }
@@ -2347,7 +2347,7 @@ namespace Asn1Codec{
         public void SetPageWidth(int size)
         {
             try {
-                state.Handle.sx(size);
+                state.Handle.SetComplexPropertyIndex(size);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2363,7 +2363,7 @@ namespace Asn1Codec{
         public void SetPageFooter(string value)
         {
             try {
-                state.Handle.sJ(value);
+                state.Handle.SetServiceRoot(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2372,7 +2372,7 @@ namespace Asn1Codec{
         public void ClearPageData()
         {
             try {
-                state.Handle.GD(null);
+                state.Handle.SetClientCertificate(null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2381,7 +2381,7 @@ namespace Asn1Codec{
         public void SetPageData()
         {
             try {
-                state.Handle.GD(new CertificateHolder());
+                state.Handle.SetClientCertificate(new CertificateHolder());
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2390,7 +2390,7 @@ namespace Asn1Codec{
         public void SetPageFlag(bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2399,7 +2399,7 @@ namespace Asn1Codec{
         public void SetPageName(string tmsUrl)
         {
             try {
-                state.Handle.GD(new CertificateHolder(tmsUrl));
+                state.Handle.SetClientCertificate(new CertificateHolder(tmsUrl));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2408,7 +2408,7 @@ namespace Asn1Codec{
         public void SetNamedPageFlag(string un, bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(un, isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(un, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2417,7 +2417,7 @@ namespace Asn1Codec{
         public void SetPageBytes(byte[] sn)
         {
             try {
-                state.Handle.GD(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 755, 692) : null));
+                state.Handle.SetClientCertificate(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 755, 692) : null));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2426,7 +2426,7 @@ namespace Asn1Codec{
         public void SetPageBytesFlag(byte[] sn, bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 35, 100) : null, isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 35, 100) : null, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2435,7 +2435,7 @@ namespace Asn1Codec{
         public void SetPageRecord(int authMethod, string un, string cn, string url)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, un, cn, url));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, un, cn, url));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2444,7 +2444,7 @@ namespace Asn1Codec{
         public void SetPageRecordFlag(int authMethod, string un, string cn, string url, bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, un, cn, url, isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, un, cn, url, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2453,7 +2453,7 @@ namespace Asn1Codec{
         public void SetPageRecordBytes(int authMethod, string un, string cn, byte[] sn)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 720, 663) : null));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 720, 663) : null));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2462,7 +2462,7 @@ namespace Asn1Codec{
         public void SetPageRecordBytesFlag(int authMethod, string un, string cn, byte[] sn, bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 41, 110) : null, isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 41, 110) : null, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2471,7 +2471,7 @@ namespace Asn1Codec{
         public void SetPageData2(int authMethod, byte[] sn, string un, string url)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 186, 253) : null, un, url));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 186, 253) : null, un, url));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2480,7 +2480,7 @@ namespace Asn1Codec{
         public void SetPageData2Flag(int authMethod, byte[] sn, string un, string url, bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 609, 550) : null, un, url, isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 609, 550) : null, un, url, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2489,7 +2489,7 @@ namespace Asn1Codec{
         public void SetPageDataPair(int authMethod, byte[] sn, string un, byte[] cn)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 145, 214) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 199, 128) : null));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 145, 214) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 199, 128) : null));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2498,7 +2498,7 @@ namespace Asn1Codec{
         public void SetPageDataPairFlag(int authMethod, byte[] sn, string un, byte[] cn, bool isTunnel)
         {
             try {
-                state.Handle.GD(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 1001, 942) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 669, 730) : null, isTunnel));
+                state.Handle.SetClientCertificate(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 1001, 942) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 669, 730) : null, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2506,14 +2506,14 @@ namespace Asn1Codec{
 
         public string GetPageFile()
         {
-            Object value = state.Handle.BR().Wc();
+            Object value = state.Handle.GetClientCertificate().Wc();
 
             return value as string;
         }
 
         public byte[] GetPageFileBytes()
         {
-            Object value = state.Handle.BR().P();
+            Object value = state.Handle.GetClientCertificate().P();
 
             return value as byte[];
         }
@@ -2521,7 +2521,7 @@ namespace Asn1Codec{
         public void SetPageFileBytes(byte[] value)
         {
             try {
-                state.Handle.BR().K(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 542, 601) : null);
+                state.Handle.GetClientCertificate().K(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 542, 601) : null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2530,7 +2530,7 @@ namespace Asn1Codec{
         public void SetPageFileRange(byte[] value, int pos, int length)
         {
             try {
-                state.Handle.BR().K(BufferHelper.F(value, pos, length));
+                state.Handle.GetClientCertificate().K(BufferHelper.F(value, pos, length));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2539,7 +2539,7 @@ namespace Asn1Codec{
         public void SetPageFileText(string value)
         {
             try {
-                state.Handle.BR().K(BufferHelper.Ux(value));
+                state.Handle.GetClientCertificate().K(BufferHelper.Ux(value));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2547,14 +2547,14 @@ namespace Asn1Codec{
 
         public string GetPageFileName()
         {
-            Object value = state.Handle.BR().Wo();
+            Object value = state.Handle.GetClientCertificate().Wo();
 
             return value as string;
         }
 
         public string GetPageFileValue()
         {
-            Object value = state.Handle.BR().WB();
+            Object value = state.Handle.GetClientCertificate().WB();
 
             return value as string;
         }
@@ -2562,7 +2562,7 @@ namespace Asn1Codec{
         public void SetPageFileValue(string value)
         {
             try {
-                state.Handle.BR().l(value);
+                state.Handle.GetClientCertificate().l(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2570,49 +2570,49 @@ namespace Asn1Codec{
 
         public string GetPageFileKind()
         {
-            Object value = state.Handle.BR().Tg();
+            Object value = state.Handle.GetClientCertificate().Tg();
 
             return value as string;
         }
 
         public string GetPageFileType()
         {
-            Object value = state.Handle.BR().WP();
+            Object value = state.Handle.GetClientCertificate().WP();
 
             return value as string;
         }
 
         public string GetPageFileUrl()
         {
-            Object value = state.Handle.BR().TQ();
+            Object value = state.Handle.GetClientCertificate().TQ();
 
             return value as string;
         }
 
         public bool IsPageFileReady()
         {
-            bool value = state.Handle.BR().Wz();
+            bool value = state.Handle.GetClientCertificate().Wz();
 
             return value;
         }
 
         public string GetPageFileHash()
         {
-            Object value = state.Handle.BR().WF();
+            Object value = state.Handle.GetClientCertificate().WF();
 
             return value as string;
         }
 
         public string GetPageFileSignature()
         {
-            Object value = state.Handle.BR().TW();
+            Object value = state.Handle.GetClientCertificate().TW();
 
             return value as string;
         }
 
         public string GetPageFileChecksum()
         {
-            Object value = state.Handle.BR().TB();
+            Object value = state.Handle.GetClientCertificate().TB();
 
             return value as string;
         }
@@ -2620,7 +2620,7 @@ namespace Asn1Codec{
         public void SetPageFileChecksum(string value)
         {
             try {
-                state.Handle.BR().J(value);
+                state.Handle.GetClientCertificate().J(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2628,28 +2628,28 @@ namespace Asn1Codec{
 
         public int GetPageFileSize()
         {
-            int value = state.Handle.BR().Tm();
+            int value = state.Handle.GetClientCertificate().Tm();
 
             return value;
         }
 
         public string GetPageFileMeta()
         {
-            Object value = state.Handle.BR().Ta();
+            Object value = state.Handle.GetClientCertificate().Ta();
 
             return value as string;
         }
 
         public string GetPageFileComment()
         {
-            Object value = state.Handle.BR().Tc();
+            Object value = state.Handle.GetClientCertificate().Tc();
 
             return value as string;
         }
 
         public byte[] GetPageFileContent()
         {
-            Object value = state.Handle.BR().c();
+            Object value = state.Handle.GetClientCertificate().c();
 
             return value as byte[];
         }
@@ -2657,7 +2657,7 @@ namespace Asn1Codec{
         public void SetPageFileContent(byte[] value)
         {
             try {
-                state.Handle.BR().c(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 162, 229) : null);
+                state.Handle.GetClientCertificate().c(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 162, 229) : null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2666,7 +2666,7 @@ namespace Asn1Codec{
         public void SetPageFileContentRange(byte[] value, int pos, int length)
         {
             try {
-                state.Handle.BR().c(BufferHelper.F(value, pos, length));
+                state.Handle.GetClientCertificate().c(BufferHelper.F(value, pos, length));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2675,7 +2675,7 @@ namespace Asn1Codec{
         public void SetPageFileContentText(string value)
         {
             try {
-                state.Handle.BR().c(BufferHelper.Ux(value));
+                state.Handle.GetClientCertificate().c(BufferHelper.Ux(value));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2683,7 +2683,7 @@ namespace Asn1Codec{
 
         public string GetPageFileLabel()
         {
-            Object value = state.Handle.BR().o();
+            Object value = state.Handle.GetClientCertificate().o();
 
             return value as string;
         }
@@ -2691,7 +2691,7 @@ namespace Asn1Codec{
         public void SetPageFileLabel(string value)
         {
             try {
-                state.Handle.BR().F(value);
+                state.Handle.GetClientCertificate().F(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2699,7 +2699,7 @@ namespace Asn1Codec{
 
         public int GetPageFileStoreType()
         {
-            int value = state.Handle.BR().r();
+            int value = state.Handle.GetClientCertificate().r();
 
             return value;
         }
@@ -2776,7 +2776,7 @@ namespace Asn1Codec{
         public void SetPageFileStoreType(int value)
         {
             try {
-                state.Handle.BR().a(value);
+                state.Handle.GetClientCertificate().a(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2813,7 +2813,7 @@ namespace Asn1Codec{
 
         public string GetPageFileAlias()
         {
-            Object value = state.Handle.BR().Wx();
+            Object value = state.Handle.GetClientCertificate().Wx();
 
             return value as string;
         }
@@ -2821,7 +2821,7 @@ namespace Asn1Codec{
         public void SetPageFileAlias(string value)
         {
             try {
-                state.Handle.BR().Y(value);
+                state.Handle.GetClientCertificate().Y(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2829,35 +2829,35 @@ namespace Asn1Codec{
 
         public string GetPageFileTitle()
         {
-            Object value = state.Handle.BR().WT();
+            Object value = state.Handle.GetClientCertificate().WT();
 
             return value as string;
         }
 
         public string GetPageFileOwner()
         {
-            Object value = state.Handle.BR().TE();
+            Object value = state.Handle.GetClientCertificate().TE();
 
             return value as string;
         }
 
         public string GetPageFileGroup()
         {
-            Object value = state.Handle.BR().TD();
+            Object value = state.Handle.GetClientCertificate().TD();
 
             return value as string;
         }
 
         public string GetPageFileRole()
         {
-            Object value = state.Handle.BR().To();
+            Object value = state.Handle.GetClientCertificate().To();
 
             return value as string;
         }
 
         public string GetPageFileScope()
         {
-            Object value = state.Handle.BR().Tr();
+            Object value = state.Handle.GetClientCertificate().Tr();
 
             return value as string;
         }
@@ -2865,7 +2865,7 @@ namespace Asn1Codec{
         public void SetPageFileScope(string value)
         {
             try {
-                state.Handle.BR().o(value);
+                state.Handle.GetClientCertificate().o(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2873,7 +2873,7 @@ namespace Asn1Codec{
 
         public int GetPageFileRevision()
         {
-            int value = state.Handle.BR().TH();
+            int value = state.Handle.GetClientCertificate().TH();
 
             return value;
         }
@@ -2881,7 +2881,7 @@ namespace Asn1Codec{
         public void SetPageFileRevision(int value)
         {
             try {
-                state.Handle.BR().P(value);
+                state.Handle.GetClientCertificate().P(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2889,7 +2889,7 @@ namespace Asn1Codec{
 
         public string GetPageFileOwnerName()
         {
-            Object value = state.Handle.BR().Tu();
+            Object value = state.Handle.GetClientCertificate().Tu();
 
             return value as string;
         }
@@ -2897,7 +2897,7 @@ namespace Asn1Codec{
         public void ClearPageFile()
         {
             try {
-                state.Handle.OC(null);
+                state.Handle.SetOwner(null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2906,7 +2906,7 @@ namespace Asn1Codec{
         public void SetPageFileDefault()
         {
             try {
-                state.Handle.OC(new CertificateHolder());
+                state.Handle.SetOwner(new CertificateHolder());
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2915,7 +2915,7 @@ namespace Asn1Codec{
         public void SetPageFileFlag(bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2924,7 +2924,7 @@ namespace Asn1Codec{
         public void SetPageFileNamed(string tmsUrl)
         {
             try {
-                state.Handle.OC(new CertificateHolder(tmsUrl));
+                state.Handle.SetOwner(new CertificateHolder(tmsUrl));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2933,7 +2933,7 @@ namespace Asn1Codec{
         public void SetPageFileNamedFlag(string un, bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(un, isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(un, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2942,7 +2942,7 @@ namespace Asn1Codec{
         public void SetPageFileBytesValue(byte[] sn)
         {
             try {
-                state.Handle.OC(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 539, 604) : null));
+                state.Handle.SetOwner(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 539, 604) : null));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2951,7 +2951,7 @@ namespace Asn1Codec{
         public void SetPageFileBytesFlagValue(byte[] sn, bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 479, 408) : null, isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 479, 408) : null, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2960,7 +2960,7 @@ namespace Asn1Codec{
         public void SetPageFileRecord(int authMethod, string un, string cn, string url)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, un, cn, url));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, un, cn, url));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2969,7 +2969,7 @@ namespace Asn1Codec{
         public void SetPageFileRecordFlag(int authMethod, string un, string cn, string url, bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, un, cn, url, isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, un, cn, url, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2978,7 +2978,7 @@ namespace Asn1Codec{
         public void SetPageFileRecordBytes(int authMethod, string un, string cn, byte[] sn)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 464, 407) : null));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 464, 407) : null));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2987,7 +2987,7 @@ namespace Asn1Codec{
         public void SetPageFileRecordBytesFlag(int authMethod, string un, string cn, byte[] sn, bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 149, 210) : null, isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, un, cn, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 149, 210) : null, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -2996,7 +2996,7 @@ namespace Asn1Codec{
         public void SetPageFileData(int authMethod, byte[] sn, string un, string url)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 77, 10) : null, un, url));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 77, 10) : null, un, url));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3005,7 +3005,7 @@ namespace Asn1Codec{
         public void SetPageFileDataFlag(int authMethod, byte[] sn, string un, string url, bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 91, 28) : null, un, url, isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 91, 28) : null, un, url, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3014,7 +3014,7 @@ namespace Asn1Codec{
         public void SetPageFileDataPair(int authMethod, byte[] sn, string un, byte[] cn)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 69, 2) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 794, 861) : null));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 69, 2) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 794, 861) : null));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3023,7 +3023,7 @@ namespace Asn1Codec{
         public void SetPageFileDataPairFlag(int authMethod, byte[] sn, string un, byte[] cn, bool isTunnel)
         {
             try {
-                state.Handle.OC(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 79, 8) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 206, 137) : null, isTunnel));
+                state.Handle.SetOwner(new CertificateHolder(authMethod, sn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(sn, 79, 8) : null, un, cn != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(cn, 206, 137) : null, isTunnel));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3031,14 +3031,14 @@ namespace Asn1Codec{
 
         public string GetPageFileBody()
         {
-            Object value = state.Handle.RR().Wc();
+            Object value = state.Handle.GetOwner().Wc();
 
             return value as string;
         }
 
         public byte[] GetPageFileBodyBytes()
         {
-            Object value = state.Handle.RR().P();
+            Object value = state.Handle.GetOwner().P();
 
             return value as byte[];
         }
@@ -3046,7 +3046,7 @@ namespace Asn1Codec{
         public void SetPageFileBody(byte[] value)
         {
             try {
-                state.Handle.RR().K(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 18, 85) : null);
+                state.Handle.GetOwner().K(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 18, 85) : null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3055,7 +3055,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyRange(byte[] value, int pos, int length)
         {
             try {
-                state.Handle.RR().K(BufferHelper.F(value, pos, length));
+                state.Handle.GetOwner().K(BufferHelper.F(value, pos, length));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3064,7 +3064,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyText(string value)
         {
             try {
-                state.Handle.RR().K(BufferHelper.Ux(value));
+                state.Handle.GetOwner().K(BufferHelper.Ux(value));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3072,14 +3072,14 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyName()
         {
-            Object value = state.Handle.RR().Wo();
+            Object value = state.Handle.GetOwner().Wo();
 
             return value as string;
         }
 
         public string GetPageFileBodyValue()
         {
-            Object value = state.Handle.RR().WB();
+            Object value = state.Handle.GetOwner().WB();
 
             return value as string;
         }
@@ -3087,7 +3087,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyValue(string value)
         {
             try {
-                state.Handle.RR().l(value);
+                state.Handle.GetOwner().l(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3095,49 +3095,49 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyKind()
         {
-            Object value = state.Handle.RR().Tg();
+            Object value = state.Handle.GetOwner().Tg();
 
             return value as string;
         }
 
         public string GetPageFileBodyType()
         {
-            Object value = state.Handle.RR().WP();
+            Object value = state.Handle.GetOwner().WP();
 
             return value as string;
         }
 
         public string GetPageFileBodyUrl()
         {
-            Object value = state.Handle.RR().TQ();
+            Object value = state.Handle.GetOwner().TQ();
 
             return value as string;
         }
 
         public bool IsPageFileBodyReady()
         {
-            bool value = state.Handle.RR().Wz();
+            bool value = state.Handle.GetOwner().Wz();
 
             return value;
         }
 
         public string GetPageFileBodyHash()
         {
-            Object value = state.Handle.RR().WF();
+            Object value = state.Handle.GetOwner().WF();
 
             return value as string;
         }
 
         public string GetPageFileBodySignature()
         {
-            Object value = state.Handle.RR().TW();
+            Object value = state.Handle.GetOwner().TW();
 
             return value as string;
         }
 
         public string GetPageFileBodyChecksum()
         {
-            Object value = state.Handle.RR().TB();
+            Object value = state.Handle.GetOwner().TB();
 
             return value as string;
         }
@@ -3145,7 +3145,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyChecksum(string value)
         {
             try {
-                state.Handle.RR().J(value);
+                state.Handle.GetOwner().J(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3153,28 +3153,28 @@ namespace Asn1Codec{
 
         public int GetPageFileBodySize()
         {
-            int value = state.Handle.RR().Tm();
+            int value = state.Handle.GetOwner().Tm();
 
             return value;
         }
 
         public string GetPageFileBodyMeta()
         {
-            Object value = state.Handle.RR().Ta();
+            Object value = state.Handle.GetOwner().Ta();
 
             return value as string;
         }
 
         public string GetPageFileBodyComment()
         {
-            Object value = state.Handle.RR().Tc();
+            Object value = state.Handle.GetOwner().Tc();
 
             return value as string;
         }
 
         public byte[] GetPageFileBodyContent()
         {
-            Object value = state.Handle.RR().c();
+            Object value = state.Handle.GetOwner().c();
 
             return value as byte[];
         }
@@ -3182,7 +3182,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyContent(byte[] value)
         {
             try {
-                state.Handle.RR().c(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 403, 468) : null);
+                state.Handle.GetOwner().c(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 403, 468) : null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3191,7 +3191,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyContentRange(byte[] value, int pos, int length)
         {
             try {
-                state.Handle.RR().c(BufferHelper.F(value, pos, length));
+                state.Handle.GetOwner().c(BufferHelper.F(value, pos, length));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3200,7 +3200,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyContentText(string value)
         {
             try {
-                state.Handle.RR().c(BufferHelper.Ux(value));
+                state.Handle.GetOwner().c(BufferHelper.Ux(value));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3208,7 +3208,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyLabel()
         {
-            Object value = state.Handle.RR().o();
+            Object value = state.Handle.GetOwner().o();
 
             return value as string;
         }
@@ -3216,7 +3216,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyLabel(string value)
         {
             try {
-                state.Handle.RR().F(value);
+                state.Handle.GetOwner().F(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3224,7 +3224,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyStoreType()
         {
-            int value = state.Handle.RR().r();
+            int value = state.Handle.GetOwner().r();
 
             return value;
         }
@@ -3301,7 +3301,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyStoreType(int value)
         {
             try {
-                state.Handle.RR().a(value);
+                state.Handle.GetOwner().a(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3338,7 +3338,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyAlias()
         {
-            Object value = state.Handle.RR().Wx();
+            Object value = state.Handle.GetOwner().Wx();
 
             return value as string;
         }
@@ -3346,7 +3346,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyAlias(string value)
         {
             try {
-                state.Handle.RR().Y(value);
+                state.Handle.GetOwner().Y(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3354,35 +3354,35 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyTitle()
         {
-            Object value = state.Handle.RR().WT();
+            Object value = state.Handle.GetOwner().WT();
 
             return value as string;
         }
 
         public string GetPageFileBodyOwner()
         {
-            Object value = state.Handle.RR().TE();
+            Object value = state.Handle.GetOwner().TE();
 
             return value as string;
         }
 
         public string GetPageFileBodyGroup()
         {
-            Object value = state.Handle.RR().TD();
+            Object value = state.Handle.GetOwner().TD();
 
             return value as string;
         }
 
         public string GetPageFileBodyRole()
         {
-            Object value = state.Handle.RR().To();
+            Object value = state.Handle.GetOwner().To();
 
             return value as string;
         }
 
         public string GetPageFileBodyScope()
         {
-            Object value = state.Handle.RR().Tr();
+            Object value = state.Handle.GetOwner().Tr();
 
             return value as string;
         }
@@ -3390,7 +3390,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyScope(string value)
         {
             try {
-                state.Handle.RR().o(value);
+                state.Handle.GetOwner().o(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3398,7 +3398,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyRevision()
         {
-            int value = state.Handle.RR().TH();
+            int value = state.Handle.GetOwner().TH();
 
             return value;
         }
@@ -3406,7 +3406,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyRevision(int value)
         {
             try {
-                state.Handle.RR().P(value);
+                state.Handle.GetOwner().P(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3414,21 +3414,21 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyOwnerName()
         {
-            Object value = state.Handle.RR().Tu();
+            Object value = state.Handle.GetOwner().Tu();
 
             return value as string;
         }
 
         public string GetPageFileBodyMode()
         {
-            Object value = state.Handle.BF().Wc();
+            Object value = state.Handle.GetCachedSslCertificate().Wc();
 
             return value as string;
         }
 
         public byte[] GetPageFileBodyModeBytes()
         {
-            Object value = state.Handle.BF().P();
+            Object value = state.Handle.GetCachedSslCertificate().P();
 
             return value as byte[];
         }
@@ -3436,7 +3436,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyMode(byte[] value)
         {
             try {
-                state.Handle.BF().K(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 312, 383) : null);
+                state.Handle.GetCachedSslCertificate().K(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 312, 383) : null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3445,7 +3445,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeRange(byte[] value, int pos, int length)
         {
             try {
-                state.Handle.BF().K(BufferHelper.F(value, pos, length));
+                state.Handle.GetCachedSslCertificate().K(BufferHelper.F(value, pos, length));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3454,7 +3454,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeText(string value)
         {
             try {
-                state.Handle.BF().K(BufferHelper.Ux(value));
+                state.Handle.GetCachedSslCertificate().K(BufferHelper.Ux(value));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3462,14 +3462,14 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeName()
         {
-            Object value = state.Handle.BF().Wo();
+            Object value = state.Handle.GetCachedSslCertificate().Wo();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeValue()
         {
-            Object value = state.Handle.BF().WB();
+            Object value = state.Handle.GetCachedSslCertificate().WB();
 
             return value as string;
         }
@@ -3477,7 +3477,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeValue(string value)
         {
             try {
-                state.Handle.BF().l(value);
+                state.Handle.GetCachedSslCertificate().l(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3485,49 +3485,49 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeKind()
         {
-            Object value = state.Handle.BF().Tg();
+            Object value = state.Handle.GetCachedSslCertificate().Tg();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeType()
         {
-            Object value = state.Handle.BF().WP();
+            Object value = state.Handle.GetCachedSslCertificate().WP();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeUrl()
         {
-            Object value = state.Handle.BF().TQ();
+            Object value = state.Handle.GetCachedSslCertificate().TQ();
 
             return value as string;
         }
 
         public bool IsPageFileBodyModeReady()
         {
-            bool value = state.Handle.BF().Wz();
+            bool value = state.Handle.GetCachedSslCertificate().Wz();
 
             return value;
         }
 
         public string GetPageFileBodyModeHash()
         {
-            Object value = state.Handle.BF().WF();
+            Object value = state.Handle.GetCachedSslCertificate().WF();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeSignature()
         {
-            Object value = state.Handle.BF().TW();
+            Object value = state.Handle.GetCachedSslCertificate().TW();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeChecksum()
         {
-            Object value = state.Handle.BF().TB();
+            Object value = state.Handle.GetCachedSslCertificate().TB();
 
             return value as string;
         }
@@ -3535,7 +3535,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeChecksum(string value)
         {
             try {
-                state.Handle.BF().J(value);
+                state.Handle.GetCachedSslCertificate().J(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3543,28 +3543,28 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyModeSize()
         {
-            int value = state.Handle.BF().Tm();
+            int value = state.Handle.GetCachedSslCertificate().Tm();
 
             return value;
         }
 
         public string GetPageFileBodyModeMeta()
         {
-            Object value = state.Handle.BF().Ta();
+            Object value = state.Handle.GetCachedSslCertificate().Ta();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeComment()
         {
-            Object value = state.Handle.BF().Tc();
+            Object value = state.Handle.GetCachedSslCertificate().Tc();
 
             return value as string;
         }
 
         public byte[] GetPageFileBodyModeContent()
         {
-            Object value = state.Handle.BF().c();
+            Object value = state.Handle.GetCachedSslCertificate().c();
 
             return value as byte[];
         }
@@ -3572,7 +3572,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeContent(byte[] value)
         {
             try {
-                state.Handle.BF().c(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 785, 854) : null);
+                state.Handle.GetCachedSslCertificate().c(value != null ? (byte[]) EncryptingStream.CloneValue<System.Array>(value, 785, 854) : null);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3581,7 +3581,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeContentRange(byte[] value, int pos, int length)
         {
             try {
-                state.Handle.BF().c(BufferHelper.F(value, pos, length));
+                state.Handle.GetCachedSslCertificate().c(BufferHelper.F(value, pos, length));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3590,7 +3590,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeContentText(string value)
         {
             try {
-                state.Handle.BF().c(BufferHelper.Ux(value));
+                state.Handle.GetCachedSslCertificate().c(BufferHelper.Ux(value));
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3598,7 +3598,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeLabel()
         {
-            Object value = state.Handle.BF().o();
+            Object value = state.Handle.GetCachedSslCertificate().o();
 
             return value as string;
         }
@@ -3606,7 +3606,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeLabel(string value)
         {
             try {
-                state.Handle.BF().F(value);
+                state.Handle.GetCachedSslCertificate().F(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3614,7 +3614,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyModeStoreType()
         {
-            int value = state.Handle.BF().r();
+            int value = state.Handle.GetCachedSslCertificate().r();
 
             return value;
         }
@@ -3691,7 +3691,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeStoreType(int value)
         {
             try {
-                state.Handle.BF().a(value);
+                state.Handle.GetCachedSslCertificate().a(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3728,7 +3728,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeAlias()
         {
-            Object value = state.Handle.BF().Wx();
+            Object value = state.Handle.GetCachedSslCertificate().Wx();
 
             return value as string;
         }
@@ -3736,7 +3736,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeAlias(string value)
         {
             try {
-                state.Handle.BF().Y(value);
+                state.Handle.GetCachedSslCertificate().Y(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3744,35 +3744,35 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeTitle()
         {
-            Object value = state.Handle.BF().WT();
+            Object value = state.Handle.GetCachedSslCertificate().WT();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeOwner()
         {
-            Object value = state.Handle.BF().TE();
+            Object value = state.Handle.GetCachedSslCertificate().TE();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeGroup()
         {
-            Object value = state.Handle.BF().TD();
+            Object value = state.Handle.GetCachedSslCertificate().TD();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeRole()
         {
-            Object value = state.Handle.BF().To();
+            Object value = state.Handle.GetCachedSslCertificate().To();
 
             return value as string;
         }
 
         public string GetPageFileBodyModeScope()
         {
-            Object value = state.Handle.BF().Tr();
+            Object value = state.Handle.GetCachedSslCertificate().Tr();
 
             return value as string;
         }
@@ -3780,7 +3780,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeScope(string value)
         {
             try {
-                state.Handle.BF().o(value);
+                state.Handle.GetCachedSslCertificate().o(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3788,7 +3788,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyModeRevision()
         {
-            int value = state.Handle.BF().TH();
+            int value = state.Handle.GetCachedSslCertificate().TH();
 
             return value;
         }
@@ -3796,7 +3796,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeRevision(int value)
         {
             try {
-                state.Handle.BF().P(value);
+                state.Handle.GetCachedSslCertificate().P(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3804,7 +3804,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeOwnerName()
         {
-            Object value = state.Handle.BF().Tu();
+            Object value = state.Handle.GetCachedSslCertificate().Tu();
 
             return value as string;
         }
@@ -3819,7 +3819,7 @@ namespace Asn1Codec{
         public void SetPageFileBodyModeCount(int value)
         {
             try {
-                state.Handle.On(value);
+                state.Handle.SetTimeoutValue(value);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3870,7 +3870,7 @@ namespace Asn1Codec{
         public void WritePageFileBodyMode(string propertyName, string propXmlTag, string propData)
         {
             try {
-                state.Handle.T(propertyName, propXmlTag, propData);
+                state.Handle.SendCustomRequest(propertyName, propXmlTag, propData);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3926,7 +3926,7 @@ namespace Asn1Codec{
         public void CommitPageFileBodyMode()
         {
             try {
-                state.Handle.ResetClientState();
+                state.Handle.ResetState();
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3935,7 +3935,7 @@ namespace Asn1Codec{
         public void MovePageFileBodyMode(string propertyName, string propValue)
         {
             try {
-                state.Handle.Y(propertyName, propValue);
+                state.Handle.SetXPathValue(propertyName, propValue);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3980,7 +3980,7 @@ namespace Asn1Codec{
         public void LinkPageFileBodyMode(string propertyName, string propValue)
         {
             try {
-                state.Handle.g(propertyName, propValue);
+                state.Handle.UpdateProperty(propertyName, propValue);
             } catch (OpmlException ex) {
                 throw new AgentWrapperException(ex);
             }
@@ -3989,105 +3989,105 @@ namespace Asn1Codec{
         public virtual void WriteBatchTag(int code, string text)
         {
             if (state.Tag != null) {
-                state.Tag.Dy(code, text);
+                state.Tag.OnConnected(code, text);
             }
         }
 
         public virtual void WriteBatchKey(int code, string text)
         {
             if (state.Tag != null) {
-                state.Tag.DX(code, text);
+                state.Tag.OnDisconnected(code, text);
             }
         }
 
         public virtual void WriteBatchCount(int count)
         {
             if (state.Tag != null) {
-                state.Tag.tH(count);
+                state.Tag.OnEndTransfer(count);
             }
         }
 
         public virtual void WriteBatchText(string text)
         {
             if (state.Tag != null) {
-                state.Tag.tZ(text);
+                state.Tag.OnTrace(text);
             }
         }
 
         public virtual void WriteBatchQuad(string first, string second, string third, string fourth)
         {
             if (state.Tag != null) {
-                state.Tag.jL(first, second, third, fourth);
+                state.Tag.OnEntry(first, second, third, fourth);
             }
         }
 
         public virtual void WriteBatchValue(int code, string text)
         {
             if (state.Tag != null) {
-                state.Tag.Dm(code, text);
+                state.Tag.OnError(code, text);
             }
         }
 
         public virtual void WriteBatchPair(string first, string second)
         {
             if (state.Tag != null) {
-                state.Tag.DI(first, second);
+                state.Tag.OnHeader(first, second);
             }
         }
 
         public virtual void WriteBatchRange(int code, string first, string second)
         {
             if (state.Tag != null) {
-                state.Tag.mf(code, first, second);
+                state.Tag.OnLog(code, first, second);
             }
         }
 
         public virtual void WriteBatchFlagged(string first, string second, bool flag)
         {
             if (state.Tag != null) {
-                state.Tag.mV(first, second, flag);
+                state.Tag.OnRedirect(first, second, flag);
             }
         }
 
         public virtual void WriteBatchRecord(string first, string second, string third, string fourth, string fifth, bool flag)
         {
             if (state.Tag != null) {
-                state.Tag.nm(first, second, third, fourth, fifth, flag);
+                state.Tag.OnSetCookie(first, second, third, fourth, fifth, flag);
             }
         }
 
         public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] flags)
         {
             if (state.Tag != null) {
-                state.Tag.AC(data, first, second, third, flags);
+                state.Tag.OnSslServerAuthentication(data, first, second, third, flags);
             }
         }
 
         public virtual void WriteBase(string text)
         {
             if (state.Tag != null) {
-                state.Tag.HG(text);
+                state.Tag.OnSslStatus(text);
             }
         }
 
         public virtual void WriteBatchNumber(int number)
         {
             if (state.Tag != null) {
-                state.Tag.Hn(number);
+                state.Tag.OnStartTransfer(number);
             }
         }
 
         public virtual void WriteBatchNamed(string name, int code, string text)
         {
             if (state.Tag != null) {
-                state.Tag.mb(name, code, text);
+                state.Tag.OnStatus(name, code, text);
             }
         }
 
         public virtual void WriteBatchBlock(int code, long position, int length, byte[] data)
         {
             if (state.Tag != null) {
-                state.Tag.jp(code, position, length, data);
+                state.Tag.OnTransfer(code, position, length, data);
             }
         }
     }
