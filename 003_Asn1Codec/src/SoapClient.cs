@@ -374,6 +374,12 @@ namespace Asn1Codec {
             return parser.FindNode(path);
         }
 
+        // The namespaces, the current element's attributes and children, and its parent's name, as the DataConnection component reads them.
+        public EntryList PC() { return XPathNode.ToNamespaces(parser.GetNamespaceList()); }
+        public EntryList PE() { return XPathNode.ToAttributes(parser.GetCurrentNodes()); }
+        public EntryList PO() { return XPathNode.FromParsed(parser.GetChildNodes()); }
+        public string PX() { return parser.GetNodeLabel(); }
+
         public string GetNodeTextValue() {
             return parser.GetNodeData();
         }

@@ -3,8 +3,21 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-    public class DataConnection : ConnectionBase, IBaseSink, System.IDisposable
+    public class DataConnection : ConnectionBase, IIndexedSink, IBaseSink, System.IDisposable
     {
+		// The engine reports to its owner as an IIndexedSink; each report is the ConnectionBase event of the same place.
+		void IIndexedSink.WriteIndexedTag(int code, string text) { this.Ck(code, text); }
+		void IIndexedSink.WriteIndexedNamed(string name, int code, string text) { this.ym(name, code, text); }
+		void IIndexedSink.WriteIndexedKey(int code, string text) { this.Cs(code, text); }
+		void IIndexedSink.WriteIndexedCount(int direction) { this.bb(direction); }
+		void IIndexedSink.WriteIndexedValue(int code, string text) { this.CH(code, text); }
+		void IIndexedSink.WriteIndexedPair(string name, string value) { this.CE(name, value); }
+		void IIndexedSink.WriteIndexedRange(int level, string message, string type) { this.yW(level, message, type); }
+		void IIndexedSink.WriteIndexedFlags(string location, bool[] accept) { this.Ct(location, accept); }
+		void IIndexedSink.WriteIndexedRecord(string name, string value, string expires, string domain, string path, bool secure) { this.D(name, value, expires, domain, path, secure); }
+		void IIndexedSink.WriteIndexedEntry(string version, int code, string text) { this.yI(version, code, text); }
+		void IIndexedSink.WriteIndexedNumber(int direction) { this.bV(direction); }
+		void IIndexedSink.WriteIndexedBlock(int direction, long bytes, int percent, byte[] data) { this.yC(direction, bytes, percent); }
 		void ConnectionBase.OnConnected(int code, string description) { this.Ck(code, description); }
 		void ConnectionBase.OnConnectionStatus(string connectionEvent, int code, string description) { this.ym(connectionEvent, code, description); }
 		void ConnectionBase.OnDisconnected(int code, string description) { this.Cs(code, description); }
@@ -30,7 +43,7 @@ namespace Asn1Codec
 		public const int ProxyAuthNever = 0;
 		public const int ProxyAuthAlways = 1;
 		public const int ProxyAuthSameScheme = 2;
-		private ConnectionCore __rst;
+		private SoapClient __rst;
 		private IConnectionHandler eventhandler;
 		
 		public DataConnection() : this((IConnectionHandler)null) {}
@@ -40,23 +53,23 @@ namespace Asn1Codec
 			this.eventhandler = eventhandler;
 			try
 			{
-				__rst = new ConnectionCore(this, this);
+				__rst = new SoapClient(this, this);
 				
 				__rst.@in("");
-				__rst.i("");
+				__rst.SetSoapAction("");
 				__rst.iJ("");
 				__rst.@if(0);
 				__rst.ic(0);
-				__rst.F("");
-				__rst.SetRecordFile("");
-				__rst.SetAuthHeader("");
+				__rst.ParseInteger("");
+				__rst.SetMethodName("");
+				__rst.SetMethodUri("");
 				__rst.iL("");
-				__rst.hy("http://schemas.xmlsoap.org/soap/encoding/");
+				__rst.SetEncodingStyle("http://schemas.xmlsoap.org/soap/encoding/");
 				__rst.SetTimeoutValue(60);
 				__rst.iT(0L);
 				__rst.hR("");
 				__rst.iV("");
-				__rst.hn("");
+				__rst.SelectPath("");
 			}
 			catch(OpmlException)  {}
 		}
@@ -84,12 +97,12 @@ namespace Asn1Codec
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
-		public String GetAccount() { return __rst.Q(); }
+		public String GetAccount() { return __rst.GetSoapAction(); }
 
 		public void SetPassword(String value)
 		{
 			try
-			{ __rst.i(value); }
+			{ __rst.SetSoapAction(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
@@ -272,19 +285,19 @@ namespace Asn1Codec
 		
 		public String GetResultText()
 		{
-			String rv = __rst.yQ();
+			String rv = __rst.GetFaultActor();
 			return rv;
 		}
 		
 		public String GetSessionKey()
 		{
-			String rv = __rst.yN();
+			String rv = __rst.GetFaultCode();
 			return rv;
 		}
 		
 		public String GetRefreshToken()
 		{
-			String rv = __rst.yF();
+			String rv = __rst.GetFaultString();
 			return rv;
 		}
 		
@@ -497,7 +510,7 @@ namespace Asn1Codec
 		public void SetCertificateName(string value)
 		{
 			try
-			{ __rst.F(value); }
+			{ __rst.ParseInteger(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
@@ -516,27 +529,27 @@ namespace Asn1Codec
 		
 		public String GetCertificatePassword()
 		{
-			String rv = __rst.GetError();
+			String rv = __rst.GetMethodName();
 			return rv;
 		}
 		
 		public void SetCertificatePassword(string value)
 		{
 			try
-			{ __rst.SetRecordFile(value); }
+			{ __rst.SetMethodName(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
 		public String GetCertificateData()
 		{
-			String rv = __rst.PJ();
+			String rv = __rst.GetMethodUri();
 			return rv;
 		}
 		
 		public void SetCertificateData(string value)
 		{
 			try
-			{ __rst.SetAuthHeader(value); }
+			{ __rst.SetMethodUri(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
@@ -607,66 +620,66 @@ namespace Asn1Codec
 		
 		public void RemoveCookie(int index)
 		{
-			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(__rst.PV(), index, 'ć', 296);
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(__rst.GetParameters(), index, 'ć', 296);
 		}
 		
 		public void ClearCookies()
 		{
-			TableInfoCollection.ClearList<ArrayList>(__rst.PV(), 559, 520);
+			TableInfoCollection.ClearList<ArrayList>(__rst.GetParameters(), 559, 520);
 		}
 		
 		public void AddDefaultCookie()
 		{
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.PV(), new TextPayload(), 303, 'Ĺ');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.GetParameters(), new TextPayload(), 303, 'Ĺ');
 		}
 		
 		public void AddNamedCookie(string name, string value)
 		{
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.PV(), new TextPayload(name, value), 750, '˸');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.GetParameters(), new TextPayload(name, value), 750, '˸');
 		}
 		
 		public int GetCookieCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PV(), '¡', 'Î');
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.GetParameters(), '¡', 'Î');
 			return rv;
 		}
 		
 		public String GetCookieValue(int index)
 		{
-			String rv = (string)((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'ǅ', 416)).ContributorUri();
+			String rv = (string)((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ǅ', 416)).ContributorUri();
 			return rv;
 		}
 		
 		public void SetCookieDomain(int index, string value)
 		{
 			try
-			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'H', 45)).SetTag(value); }
+			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'H', 45)).SetTag(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
 		public String GetCookiePath(int index)
 		{
-			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'K', 46)).GetDivFlag();
+			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'K', 46)).GetDivFlag();
 			return rv;
 		}
 		
 		public void SetCookiePath(int index, string value)
 		{
 			try
-			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'ʍ', 744)).SetSlotText(value); }
+			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ʍ', 744)).SetSlotText(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
 		public String GetCookieExpiry(int index)
 		{
-			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'ͦ', 771)).GetEncodedText();
+			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ͦ', 771)).GetEncodedText();
 			return rv;
 		}
 		
 		public void SetCookieExpiry(int index, string value)
 		{
 			try
-			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'Ϟ', 955)).AppendText(value); }
+			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'Ϟ', 955)).AppendText(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
@@ -963,46 +976,46 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateSerial()
 		{
-			String rv = __rst.Pu();
+			String rv = __rst.GetFirstParameterValue();
 			return rv;
 		}
 		
 		public String GetClientCertificateThumbprint()
 		{
-			String rv = __rst.Ph();
+			String rv = __rst.GetEncodingStyle();
 			return rv;
 		}
 		
 		public void SetClientCertificateThumbprint(string value)
 		{
 			try
-			{ __rst.hy(value); }
+			{ __rst.SetEncodingStyle(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
 		public String GetClientCertificateOwner()
 		{
-			String rv = __rst.PW();
+			String rv = __rst.GetHeaderXml();
 			return rv;
 		}
 		
 		public void SetClientCertificateOwner(string value)
 		{
 			try
-			{ __rst.hh(value); }
+			{ __rst.SetHeaderXml(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
 		public String GetClientCertificateIssuer()
 		{
-			String rv = __rst.PN();
+			String rv = __rst.GetPayload();
 			return rv;
 		}
 		
 		public void SetClientCertificateIssuer(string value)
 		{
 			try
-			{ __rst.hi(value); }
+			{ __rst.SetRequestData(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
@@ -2128,7 +2141,7 @@ namespace Asn1Codec
 		
 		public int GetDataFormat()
 		{
-			int rv = __rst.Pk();
+			int rv = __rst.GetParamStyle();
 			return rv;
 		}
 		
@@ -2152,7 +2165,7 @@ namespace Asn1Codec
 		public void SetDataFormat(int value)
 		{
 			try
-			{ __rst.hV(value); }
+			{ __rst.SetParamStyle(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
@@ -2238,13 +2251,13 @@ namespace Asn1Codec
 		
 		public String GetRequestBody()
 		{
-			String rv = (string)__rst.Pt();
+			String rv = (string)__rst.GetNodeName();
 			return rv;
 		}
 		
 		public String GetRequestHeaderValue()
 		{
-			String rv = __rst.PD();
+			String rv = __rst.GetNodeTextValue();
 			return rv;
 		}
 		
@@ -2256,47 +2269,47 @@ namespace Asn1Codec
 		
 		public String GetRequestMethod()
 		{
-			String rv = __rst.PR();
+			String rv = __rst.GetPathValue();
 			return rv;
 		}
 		
 		public void SetRequestMethod(string value)
 		{
 			try
-			{ __rst.hn(value); }
+			{ __rst.SelectPath(value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 		
 		public String GetResponseBody()
 		{
-			String rv = (string)__rst.PQ();
+			String rv = (string)__rst.GetNodeValue();
 			return rv;
 		}
 		
 		public String GetResponseStatus()
 		{
-			String rv = __rst.PA();
+			String rv = __rst.GetNodeData();
 			return rv;
 		}
 		
 		public void SetRequestPair(string name, string value)
 		{ 
 			try
-			{ __rst.U(name, value); }
+			{ AddNamedParameter(name, value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }	
 		}
 
 		public void SetRequestPairValue(string name, string value)
 		{ 
 			try
-			{ __rst.M(name, value); }
+			{ __rst.AddNamespace(name, value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }	
 		}
 
 		public void SetRequestField(string name, string value)
 		{ 
 			try
-			{ __rst.x(name, value); }
+			{ __rst.AddParameter(name, value); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }	
 		}
 
@@ -2304,7 +2317,7 @@ namespace Asn1Codec
 		{
 			String rv;
 			try
-			{ rv = __rst.c(name); }
+			{ rv = __rst.SelectNodeText(name); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 			return rv;
 		}
@@ -2312,7 +2325,7 @@ namespace Asn1Codec
 		public void SendRequest()
 		{
 			try
-			{ __rst.IsSslEnabled(); }
+			{ __rst.SendRequest(); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
@@ -2328,28 +2341,28 @@ namespace Asn1Codec
 		public void ExecuteRequest()
 		{
 			try
-			{ __rst.Mt(); }
+			{ __rst.WaitBriefly(); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void ConnectRequest()
 		{
 			try
-			{ __rst.IsSecurityBypassed(); }
+			{ __rst.ProcessFault(); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public bool IsRequestValid(string text)
 		{
 			try
-			{ return __rst.SetTls13SupportedGroups(text); }
+			{ return __rst.HasPath(text); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void CloseRequest()
 		{
 			try
-			{ __rst.S(); }
+			{ __rst.Reset(); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
@@ -2363,21 +2376,21 @@ namespace Asn1Codec
 		public void FlushRequest()
 		{
 			try
-			{ __rst.h(); }
+			{ __rst.ReceiveResponse(); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public void DisposeRequest()
 		{
 			try
-			{ __rst.GetAuthHeader(); }
+			{ __rst.Execute(); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
 		public bool IsRequestReady(string text)
 		{
 			try
-			{ return __rst.d(text); }
+			{ return __rst.NodeExists(text); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
@@ -2385,7 +2398,7 @@ namespace Asn1Codec
 		{
 			String rv;
 			try
-			{ rv = __rst.h(text); }
+			{ rv = __rst.GetParameterValue(text); }
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 			return rv;
 		}
