@@ -9,7 +9,8 @@ namespace MelmeTro.Tests
   /// <summary>002's SOAP component DataConnection over its engine, 003's SoapClient, against an HttpListener on 127.0.0.1.
   /// The component's accessor names are the first commit's: SetKeyStoreDescription sets the URL, SetCertificateData the
   /// method URI, SetCertificatePassword the method name, SetRequestField adds a parameter, DisposeRequest sends the request,
-  /// GetRequestResult reads a returned value by name, GetClientCertificateSerial the first one, GetRefreshToken the fault string.</summary>
+  /// GetRequestResult reads a returned value by name, GetClientCertificateSerial the first one, GetRefreshToken the fault string;
+  /// IsRequestReady moves to an XPath, GetResponseStatus reads the text there.</summary>
   public class SoapComponentTests
   {
     private sealed class Server : IDisposable
@@ -71,6 +72,8 @@ namespace MelmeTro.Tests
         Assert.Equal("2", envelope.SelectSingleNode("/e:Envelope/e:Body/c:Add/a", ns).InnerText);
         Assert.Equal("odd", soap.GetRequestResult("note"));
         Assert.Equal("5", soap.GetClientCertificateSerial());
+        Assert.True(soap.IsRequestReady("/Envelope/Body/AddResponse/note"));
+        Assert.Equal("odd", soap.GetResponseStatus());
       }
     }
 
