@@ -329,7 +329,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "idea")
         {
-            return new lr();
+            return new kwo170n.IdeaManaged();
         }
 
         if (key == "rc4" || key == "arcfour")

@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Defaults for a cipher with a 64-bit block and a 128-bit key.
     /// </summary>
-    internal class IdeaAlgorithm : Eug
+    internal class IdeaAlgorithm : Asn1Codec.CipherAlgorithmBase
     {
         public IdeaAlgorithm()
         {
@@ -34,18 +34,18 @@ namespace kwo170n
         public override void GenerateKey()
         {
             // A 128-bit key gives 128 / 8 = 16 key bytes.
-            this.Gx(EZd.yR(this.KeySizeValue / 8));
+            this.SetKey(Asn1Codec.CryptoHelper3.GenerateRandomBytes(this.KeySizeValue / 8));
         }
 
         public override void GenerateIV()
         {
             // The IV length follows the feedback size, not the block size: 64 / 8 = 8 bytes.
-            this.Gl(EZd.yR(this.FeedbackSizeValue / 8));
+            this.SetIV(Asn1Codec.CryptoHelper3.GenerateRandomBytes(this.FeedbackSizeValue / 8));
         }
 
-        public override void Gx(byte[] value)
+        public override void SetKey(byte[] value)
         {
-            base.Gx(value);
+            base.SetKey(value);
         }
     }
 }

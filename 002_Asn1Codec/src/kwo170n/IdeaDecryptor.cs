@@ -2,7 +2,7 @@ namespace kwo170n
 {
     using System.Security.Cryptography;
 
-    internal sealed class IdeaDecryptor : EuH
+    internal sealed class IdeaDecryptor : Asn1Codec.DecryptModeBase
     {
         private ushort[] subkeys = new ushort[0x34];
 
@@ -10,7 +10,7 @@ namespace kwo170n
         {
             // CFB and OFB only ever run the block function forward, so they decrypt with the
             // encryption schedule. Every other mode needs the inverted schedule.
-            bool flag = (base.fut != CipherMode.CFB) && (base.fut != CipherMode.OFB);
+            bool flag = (base.atu != CipherMode.CFB) && (base.atu != CipherMode.OFB);
             if (flag)
             {
                 IdeaManaged.ExpandDecryptionKey(key, this.subkeys);
@@ -19,13 +19,13 @@ namespace kwo170n
             {
                 IdeaManaged.ExpandEncryptionKey(key, this.subkeys);
             }
-            base.fun = true;
-            base.fuo = true;
+            base.ato = true;
+            base.atp = true;
         }
 
-        protected override void dG()
+        protected override void C()
         {
-            IdeaManaged.ProcessBlock(base.fur, this.subkeys);
+            IdeaManaged.ProcessBlock(base.ats, this.subkeys);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Eii = nsoftware.Sys.Internal.Public.SecHandle;
 namespace kwo170n
 {
     using System.Security.Cryptography;
@@ -6,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Encrypts one 8-byte block at a time with the expanded encryption schedule.
     /// </summary>
-    internal sealed class IdeaEncryptor : Euv
+    internal sealed partial class IdeaEncryptor : Asn1Codec.EncryptModeBase
     {
         private ushort[] subkeys;
 
@@ -15,59 +14,14 @@ namespace kwo170n
             // 52 subkeys: six for each of eight rounds plus four for the output step.
             this.subkeys = new ushort[0x34];
             IdeaManaged.ExpandEncryptionKey(key, this.subkeys);
-            base.fun = true;
-            base.fuo = true;
+            base.ato = true;
+            base.atp = true;
         }
 
-        protected override void dq()
+        protected override void I()
         {
-            // ProcessBlock overwrites the block in base.fur in place.
-            IdeaManaged.ProcessBlock(base.fur, this.subkeys);
-        }
-
-        /// <summary>
-        /// Plain field holder; the constructor leaves every field at its default.
-        /// </summary>
-        internal sealed class EntryState
-        {
-            internal bool Flag1;
-            internal bool Flag2;
-            internal bool Flag3;
-            internal bool Flag4;
-            internal bool Flag5;
-            internal int Number1;
-            internal int Number2;
-            internal int Number3;
-            internal int Number4;
-            internal int Number5;
-            internal string Text1;
-            internal string Text2;
-            internal string Text3;
-            internal byte[] Data;
-            internal object Value;
-            internal Eii EiiItem;
-            internal HF HfItem;
-            internal TY TyItem;
-            internal pw PwItem;
-
-            internal EntryState()
-            {
-            }
-        }
-
-        /// <summary>
-        /// Plain field holder with no behaviour of its own.
-        /// </summary>
-        internal sealed class EntryInfo
-        {
-            internal int Number1;
-            internal int Number2;
-            internal string Text;
-            internal RdX Item;
-
-            internal EntryInfo()
-            {
-            }
+            // ProcessBlock overwrites the block in base.ats in place.
+            IdeaManaged.ProcessBlock(base.ats, this.subkeys);
         }
     }
 }
