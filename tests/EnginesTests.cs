@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>The provider's ciphers on the program's own block engines: IDEA (kwo170n IdeaManaged, IdeaEncryptor, IdeaDecryptor).</summary>
+  /// <summary>The provider's ciphers on the program's own block engines: IDEA (kwo170n IdeaManaged, IdeaEncryptor, IdeaDecryptor) and XTEA (005 TeaAlgorithm, TeaCipher, CounterCipher, CounterCipherWithTime).</summary>
   public class EnginesTests
   {
     [Fact]
@@ -28,6 +28,25 @@ namespace MelmeTro.Tests
         Assert.Equal(System.BitConverter.ToString(standard.DoFinal(data)), System.BitConverter.ToString(encrypted));
         Assert.Equal(data, idea.CreateDecryptor(key, iv).TransformFinalBlock(encrypted, 0, encrypted.Length));
       }
+    }
+
+    [Fact]
+    public void XteaMatchesBouncyCastleInCbcAndTheComponentsCyclesAndVariantRoundTrip()
+    {
+      var xtea = (Asn1Codec.XteaCipher)Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm("xtea");
+      byte[] key = System.Text.Encoding.ASCII.GetBytes("sixteen byte key"), iv = { 1, 2, 3, 4, 5, 6, 7, 8 };
+      byte[] data = System.Text.Encoding.ASCII.GetBytes("XTEA on TeaCipher");
+      xtea.Padding = PaddingMode.PKCS7;
+      byte[] encrypted = xtea.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
+      var standard = new Org.BouncyCastle.Crypto.Paddings.PaddedBufferedBlockCipher(new Org.BouncyCastle.Crypto.Modes.CbcBlockCipher(new Org.BouncyCastle.Crypto.Engines.XteaEngine()));
+      standard.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), iv));
+      Assert.Equal(System.BitConverter.ToString(standard.DoFinal(data)), System.BitConverter.ToString(encrypted));
+      // the cipher component's defaults: 64 cycles, variant 0
+      xtea.Y(64);
+      xtea.M(0);
+      byte[] other = xtea.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
+      Assert.NotEqual(encrypted, other);
+      Assert.Equal(data, xtea.CreateDecryptor(key, iv).TransformFinalBlock(other, 0, other.Length));
     }
   }
 }

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 
 namespace Ciphers {
-	internal sealed partial class CounterCipher: EncryptionModeBase {
+	internal sealed partial class CounterCipher: Asn1Codec.EncryptModeBase {
 		/// <summary>
 		/// Round count and variant are first reset, then replaced with the caller's values after
 		/// the key words load.
@@ -13,13 +13,13 @@ namespace Ciphers {
 			TeaCipher.LoadKeyWords(key, keyWords);
 			roundCount = rounds;
 			variant.Value = variantValue;
-			CanTransformMultiple = true;
-			CanReuse = true;
+			ato = true;
+			atp = true;
 		}
 
 		/// <summary>
 		/// Variant selects how TeaCipher processes the block; it must match the decrypting side.
 		/// </summary>
-		protected override void EncryptBlock() => TeaCipher.EncryptBlock(Block, keyWords, roundCount, variant.Value);
+		protected override void I() => TeaCipher.EncryptBlock(ats, keyWords, roundCount, variant.Value);
 	}
 }

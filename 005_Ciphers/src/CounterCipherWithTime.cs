@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 using nsoftware.Sys.Internal.Public;
 
 namespace Ciphers {
-	internal sealed partial class CounterCipherWithTime: DecryptionModeBase {
+	internal sealed partial class CounterCipherWithTime: Asn1Codec.DecryptModeBase {
 		/// <summary>
 		/// Round count and variant must equal those used for encryption or the output will not
 		/// match.
@@ -15,16 +15,16 @@ namespace Ciphers {
 			TeaCipher.LoadKeyWords(key, keyWords);
 			roundCount.Value = rounds;
 			variant = variantValue;
-			CanTransformMultiple = true;
-			CanReuse = true;
+			ato = true;
+			atp = true;
 		}
 
-		protected override void EncryptOrDecryptBlock() {
+		protected override void C() {
 			// Feedback modes use EncryptBlock in both directions.
-			if (ActiveMode == CipherMode.CFB || ActiveMode == CipherMode.OFB)
-				TeaCipher.EncryptBlock(Block, keyWords, roundCount.Value, variant);
+			if (atu == CipherMode.CFB || atu == CipherMode.OFB)
+				TeaCipher.EncryptBlock(ats, keyWords, roundCount.Value, variant);
 			else
-				TeaCipher.DecryptBlock(Block, keyWords, roundCount.Value, variant);
+				TeaCipher.DecryptBlock(ats, keyWords, roundCount.Value, variant);
 		}
 
 	}
