@@ -252,7 +252,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class MaskGenAlgorithm2 : OptionalElement
+	internal sealed partial class MaskGenAlgorithm2 : OptionalElement
 	{
 		internal AlgorithmIdentifier HashAlgorithm = new AlgorithmIdentifier();
 

@@ -52,7 +52,7 @@ namespace Asn1Codec
 
 		public const int PriorityUrgent = 3;
 
-		private SmppClient client;
+		private kwo170n.RwL client;
 		private MaskGenAlgorithm2.Parameters sinkHolder;
 
 		public SmsGateway() : this(null)
@@ -69,21 +69,21 @@ namespace Asn1Codec
 
 			try
 			{
-				client = new SmppClient(this, this);
-				client.SetValidityPeriod("");
-				client.SetPriority3(1);
-				client.SetAuthHeader("");
-				client.SetProtocol(0);
-				client.SetScheduledDelivery("");
-				client.SetSourceAddress("");
-				client.SetServiceType(0);
-				client.SetPort(2775);
-				client.SetHost("");
-				client.SetSmppVersion(1);
+				client = new kwo170n.RwL(this, this);
+				client.HK("");
+				client.Hc(1);
+				client.g("");
+				client.Hs(0);
+				client.HH("");
+				client.Hq("");
+				client.HY(0);
+				client.a(2775);
+				client.J("");
+				client.P(1);
 				client.SetConnectionMode(3);
-				client.SetSystemType("");
+				client.HO("");
 				client.SetTimeoutValue(60);
-				client.SetUserId("");
+				client.O("");
 			}
 			catch (OpmlException)
 			{
@@ -347,7 +347,7 @@ namespace Asn1Codec
 
 		public bool IsSecure()
 		{
-			bool returnValue = client.GetSessionObject();
+			bool returnValue = client.T();
 			return returnValue;
 		}
 
@@ -373,7 +373,7 @@ namespace Asn1Codec
 
 		public string GetCertName()
 		{
-			string returnValue = client.GetValidityPeriod() as string;
+			string returnValue = client.r() as string;
 			return returnValue;
 		}
 
@@ -381,7 +381,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetValidityPeriod(val);
+				client.HK(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -393,13 +393,13 @@ namespace Asn1Codec
 
 		public string GetCertData()
 		{
-			string returnValue = client.GetMessageId() as string;
+			string returnValue = client.Bx() as string;
 			return returnValue;
 		}
 
 		public int GetMessagePriority()
 		{
-			int returnValue = client.GetPriority3();
+			int returnValue = client.BB();
 			return returnValue;
 		}
 
@@ -448,7 +448,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetPriority3(val);
+				client.Hc(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -503,7 +503,7 @@ namespace Asn1Codec
 
 		public string GetPassword()
 		{
-			object str = client.GetConnectTimeout();
+			object str = client.L();
 			return str as string;
 		}
 
@@ -511,7 +511,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetAuthHeader(val);
+				client.g(val);
 
 			}
 			catch (OpmlException ex)
@@ -525,7 +525,7 @@ namespace Asn1Codec
 		public int GetProtocol()
 		{
 
-			int returnValue = client.GetProtocol();
+			int returnValue = client.xg();
 			return returnValue;
 
 		}
@@ -569,7 +569,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetProtocol(val);
+				client.Hs(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -617,44 +617,44 @@ namespace Asn1Codec
 		public void RemoveRecipientAt(int alertServiceIndex)
 		{
 
-			signup_rst.RemoveEntryAt<ArrayList>(client.GetRecipientList(), alertServiceIndex, '\u020F', 544);
+			signup_rst.RemoveEntryAt<ArrayList>(client.Bu(), alertServiceIndex, '\u020F', 544);
 		}
 
 		public void ClearRecipients()
 		{
 
-			TableInfoCollection.ClearList<ArrayList>(client.GetRecipientList(), 180, 147);
+			TableInfoCollection.ClearList<ArrayList>(client.Bu(), 180, 147);
 		}
 
 		public void AddEmptyRecipient()
 		{
 
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(client.GetRecipientList(), new SmsRecipient(), 753, '\u02E7');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(client.Bu(), new SmsRecipient(), 753, '\u02E7');
 		}
 
 		public void AddRecipient(string messageTag)
 		{
 
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(client.GetRecipientList(), new SmsRecipient(messageTag), 451, '\u01D5');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(client.Bu(), new SmsRecipient(messageTag), 451, '\u01D5');
 		}
 
 		public void AddRecipientWithId(string messageTag, int serviceType)
 		{
 
-			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(client.GetRecipientList(), new SmsRecipient(messageTag, serviceType), 410, '\u018C');
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(client.Bu(), new SmsRecipient(messageTag, serviceType), 410, '\u018C');
 		}
 
 		public int GetRecipientCount()
 		{
 
-			int returnValue = ColumnVisitor.CountItems<ArrayList>(client.GetRecipientList(), 'X', '7');
+			int returnValue = ColumnVisitor.CountItems<ArrayList>(client.Bu(), 'X', '7');
 			return returnValue;
 
 		}
 
 		public string GetRecipient(int messageTagIndex)
 		{
-			object str = FileAttachment.GetListItem<ArrayList>(client.GetRecipientList(), messageTagIndex, '\u0332', 855);
+			object str = FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u0332', 855);
 			return ((SmsRecipient)str).g() as string;
 		}
 
@@ -662,7 +662,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.GetRecipientList(), messageTagIndex, '\u0289', 748)).r(val);
+				((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u0289', 748)).r(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -674,7 +674,7 @@ namespace Asn1Codec
 
 		public int GetRecipientId(int messageTagIndex)
 		{
-			int returnValue = ((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.GetRecipientList(), messageTagIndex, '\u00AC', 201)).h();
+			int returnValue = ((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u00AC', 201)).h();
 			return returnValue;
 		}
 
@@ -682,7 +682,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.GetRecipientList(), messageTagIndex, '\u008E', 235)).F(val);
+				((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u008E', 235)).F(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -694,7 +694,7 @@ namespace Asn1Codec
 
 		public string GetMessageText()
 		{
-			string returnValue = client.GetScheduledDelivery() as string;
+			string returnValue = client.BT() as string;
 			return returnValue;
 		}
 
@@ -702,7 +702,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetScheduledDelivery(val);
+				client.HH(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -714,7 +714,7 @@ namespace Asn1Codec
 
 		public string GetMessageBody()
 		{
-			string returnValue = client.GetSourceAddress() as string;
+			string returnValue = client.BN() as string;
 			return returnValue;
 		}
 
@@ -722,7 +722,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetSourceAddress(val);
+				client.Hq(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -734,7 +734,7 @@ namespace Asn1Codec
 
 		public int GetMessageEncoding()
 		{
-			int returnValue = client.GetServiceType();
+			int returnValue = client.BL();
 			return returnValue;
 		}
 
@@ -800,7 +800,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetServiceType(val);
+				client.HY(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -872,7 +872,7 @@ namespace Asn1Codec
 		public int GetServiceRetries()
 		{
 
-			int returnValue = client.GetPort();
+			int returnValue = client.v();
 			return returnValue;
 
 		}
@@ -881,7 +881,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetPort(val);
+				client.a(val);
 
 			}
 			catch (OpmlException ex)
@@ -895,7 +895,7 @@ namespace Asn1Codec
 		public string GetServiceHost()
 		{
 
-			string returnValue = client.GetHost() as string;
+			string returnValue = client.u() as string;
 			return returnValue;
 
 		}
@@ -904,7 +904,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetHost(val);
+				client.J(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -916,7 +916,7 @@ namespace Asn1Codec
 
 		public int GetVersion()
 		{
-			int returnValue = client.UpdateDeadline();
+			int returnValue = client.O();
 			return returnValue;
 		}
 
@@ -961,7 +961,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetSmppVersion(val);
+				client.P(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3153,7 +3153,7 @@ namespace Asn1Codec
 		public string GetSystemType()
 		{
 
-			object retVal = client.GetSystemType();
+			object retVal = client.Bd();
 			return retVal as string;
 
 		}
@@ -3162,7 +3162,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetSystemType(val);
+				client.HO(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3197,7 +3197,7 @@ namespace Asn1Codec
 		public string GetUserId()
 		{
 
-			object retVal = client.GetTimeout2();
+			object retVal = client.B();
 			return retVal as string;
 
 		}
@@ -3206,7 +3206,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SetUserId(val);
+				client.O(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3220,7 +3220,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.AddTypedRecipient(alertServiceIndex, val);
+				client.T(alertServiceIndex, val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3234,7 +3234,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.CancelMessage(val);
+				client.cg(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3248,7 +3248,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.SendEnquireLink();
+				client.Lx();
 			}
 			catch (OpmlException ex)
 			{
@@ -3262,7 +3262,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.QueryStatus(val);
+				client.cO(val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3295,7 +3295,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.Connect(key, value);
+				client.B(key, value);
 			}
 			catch (OpmlException ex)
 			{
@@ -3309,7 +3309,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.Disconnect();
+				client.LB();
 			}
 			catch (OpmlException ex)
 			{
@@ -3351,7 +3351,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				client.ReplaceMessage(key, value);
+				client.C(key, value);
 			}
 			catch (OpmlException ex)
 			{
@@ -3382,7 +3382,7 @@ namespace Asn1Codec
 			try
 			{
 
-				retVal = client.ExchangeRaw(logIndexCode, val);
+				retVal = client.L(logIndexCode, val);
 			}
 			catch (OpmlException ex)
 			{
@@ -3401,7 +3401,7 @@ namespace Asn1Codec
 			try
 			{
 
-				retVal = client.SendBinaryMessage(value);
+				retVal = client.cK(value);
 			}
 			catch (OpmlException ex)
 			{
@@ -3420,7 +3420,7 @@ namespace Asn1Codec
 			try
 			{
 
-				retVal = client.EncodeText(value);
+				retVal = client.HM(value);
 			}
 			catch (OpmlException ex)
 			{

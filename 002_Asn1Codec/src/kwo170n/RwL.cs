@@ -1,9 +1,10 @@
 using System;
 using System.Collections;
+using Asn1Codec;
 
 namespace kwo170n
 {
-    internal sealed class RwL : RdL
+    internal sealed class RwL : ProxySocket
     {
         #region Constants
 
@@ -146,7 +147,24 @@ namespace kwo170n
         private byte messageInDataCoding;
         private int splitMessageMethod;
         private int cimdMaxLength;
-        private Eu.go.gy state;
+        private SessionState state;
+        private string gir, messageInServiceType, SR, SS, SD, SA;
+        private int ie, iT, iD, iv, wC, wx, wQ, wN, wR, wM, wi, ww, wu, wj, we, wh, wT, wa;
+        private byte gis;
+        private bool git;
+
+        private struct SessionState
+        {
+            internal int a, b, d, h, n, P;
+            internal bool i, k, r, aa, ab;
+            internal string f, J, m, Q, W, z;
+            internal byte c, s, t, U;
+            internal byte[] e, G, v;
+            internal Rdj L, X;
+            internal RYa O;
+            internal CimdWriter y;
+            internal IQuerySink aL;
+        }
 
         #endregion
 
@@ -227,7 +245,7 @@ namespace kwo170n
             wj = 0;
             addressRange = "";
             bindMode = 0;
-            base.b = "";
+            messageInServiceType = "";
             gis = 0;
             messageInSourceNpi = 0;
             state.m = "";
@@ -267,27 +285,27 @@ namespace kwo170n
             {
                 ResetDefaults();
             }
-            catch (RjR)
+            catch (OpmlException)
             {
             }
-            if (owner is RQa)
+            if (owner is IQuerySink)
             {
-                state.aL = (RQa)owner;
+                state.aL = (IQuerySink)owner;
             }
         }
 
-        public override void bp()
+        public override void ResetState()
         {
             ResetDefaults();
         }
 
-        public override void dp(object owner)
+        public override void AssignCallbacks(object owner)
         {
-            if (owner is RQa)
+            if (owner is IQuerySink)
             {
-                state.aL = (RQa)owner;
+                state.aL = (IQuerySink)owner;
             }
-            base.dp(owner);
+            base.AssignCallbacks(owner);
         }
 
         #endregion
@@ -323,7 +341,7 @@ namespace kwo170n
             {
                 B(gir, password);
             }
-            else if (mI())
+            else if (IsConnected())
             {
                 this.LB();
             }
@@ -338,7 +356,7 @@ namespace kwo170n
         {
             if (connected)
             {
-                throw new RjR(621, "You cannot change UserId while connected.");
+                throw new OpmlException(621, "You cannot change UserId while connected.");
             }
             gir = userId;
         }
@@ -352,7 +370,7 @@ namespace kwo170n
         {
             if (connected)
             {
-                throw new RjR(621, "You cannot change Password while connected.");
+                throw new OpmlException(621, "You cannot change Password while connected.");
             }
             password = value;
         }
@@ -364,29 +382,29 @@ namespace kwo170n
 
         public void J(string value)
         {
-            this.Fk(value);
+            this.SetRemoteHost(value);
         }
 
         public string u()
         {
-            return mV();
+            return GetRemoteHost();
         }
 
         public void a(int value)
         {
-            FP(value);
+            SetRemotePort(value);
         }
 
         public int v()
         {
-            return mK();
+            return GetRemotePort();
         }
 
         public void i(int value)
         {
             if (!(value >= 0 && value < 3))
             {
-                throw new RjR(202, "BindMode must be between 0 and 2.");
+                throw new OpmlException(202, "BindMode must be between 0 and 2.");
             }
             bindMode = value;
         }
@@ -434,11 +452,11 @@ namespace kwo170n
         {
             if (connected)
             {
-                throw new RjR(621, "You cannot change SMPPVersion while connected.");
+                throw new OpmlException(621, "You cannot change SMPPVersion while connected.");
             }
             if (!(version >= 0 && version <= 2))
             {
-                throw new RjR(624, "Unsupported SMPPVersion.");
+                throw new OpmlException(624, "Unsupported SMPPVersion.");
             }
             state.b = version;
         }
@@ -452,7 +470,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new RjR(623, RHa.K<object, object, object>("MC receipt must be between 0 and ", 3, ".", 'ɷ', 551));
+                throw new OpmlException(623, RHa.K<object, object, object>("MC receipt must be between 0 and ", 3, ".", 'ɷ', 551));
             }
             wx = value;
         }
@@ -466,7 +484,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new RjR(623, RHa.K<object, object, object>("SME acknowledgement receipt must be between 0 and ", 3, ".", '˵', 677));
+                throw new OpmlException(623, RHa.K<object, object, object>("SME acknowledgement receipt must be between 0 and ", 3, ".", '˵', 677));
             }
             this.wQ = value;
         }
@@ -510,7 +528,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new RjR(623, RHa.K<object, object, object>("Message Priority must be between 0 and ", 3, ".", '\u0007', 87));
+                throw new OpmlException(623, RHa.K<object, object, object>("Message Priority must be between 0 and ", 3, ".", '\u0007', 87));
             }
             wN = value;
         }
@@ -529,7 +547,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value < hrv.Length))
             {
-                throw new RjR(623, RHa.K<object, object, object>("Service type must be between 0 and ", hrv.Length - 1, ".", 'ɦ', 566));
+                throw new OpmlException(623, RHa.K<object, object, object>("Service type must be between 0 and ", hrv.Length - 1, ".", 'ɦ', 566));
             }
             this.iT = value;
         }
@@ -543,7 +561,7 @@ namespace kwo170n
         {
             if (aR.h<string>(value, 'ï', '\u008A') > 12)
             {
-                throw new RjR(623, "System type cannot be longer than 12 bytes.");
+                throw new OpmlException(623, "System type cannot be longer than 12 bytes.");
             }
             systemType = value;
         }
@@ -553,21 +571,21 @@ namespace kwo170n
             return systemType;
         }
 
-        public RwT Hb(int index)
+        public SmsRecipient Hb(int index)
         {
             HV(index);
-            return (RwT)state.L.i(index);
+            return (SmsRecipient)state.L.i(index);
         }
 
         internal void HV(int index)
         {
             if (!(index >= 0 && index < state.L.v()))
             {
-                throw new RjR(202, "Invalid SMPPRecipientIndex.");
+                throw new OpmlException(202, "Invalid SMPPRecipientIndex.");
             }
             if (state.L.i(index) == null)
             {
-                state.L.f(new RwT(), index);
+                state.L.f(new SmsRecipient(), index);
             }
         }
 
@@ -576,7 +594,7 @@ namespace kwo170n
             return state.L;
         }
 
-        public void He(RwT recipient)
+        public void He(SmsRecipient recipient)
         {
             ROQ.R<object, ArrayList>(state.L, recipient, 985, 954);
         }
@@ -589,19 +607,19 @@ namespace kwo170n
         public void HJ(string address)
         {
             RXH.a<ArrayList>(state.L, 930, 990);
-            state.L.Add(new RwT(address, 0));
+            state.L.Add(new SmsRecipient(address, 0));
         }
 
         public string Bv()
         {
-            return Hb(0).C();
+            return Hb(0).g();
         }
 
         public void Ha(int value)
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new RjR(623, RHa.K<object, object, object>("MessageMode must be between 0 and ", 3, ".", 'ʮ', 766));
+                throw new OpmlException(623, RHa.K<object, object, object>("MessageMode must be between 0 and ", 3, ".", 'ʮ', 766));
             }
             messageMode = value;
         }
@@ -615,7 +633,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 2))
             {
-                throw new RjR(623, RHa.K<object, object, object>("MessageType must be between 0 and ", 2, ".", 'Ϟ', 910));
+                throw new OpmlException(623, RHa.K<object, object, object>("MessageType must be between 0 and ", 2, ".", 'Ϟ', 910));
             }
             state.h = value;
         }
@@ -634,7 +652,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new RjR(623, RHa.K<object, object, object>("GSMSpecificFeatures must be between 0 and ", 3, ".", 'ʙ', 713));
+                throw new OpmlException(623, RHa.K<object, object, object>("GSMSpecificFeatures must be between 0 and ", 3, ".", 'ʙ', 713));
             }
             this.wC = value;
         }
@@ -648,7 +666,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new RjR(623, RHa.K<object, object, object>("ANSISpecificFeatures must be between 0 and ", 3, ".", 'ɕ', 517));
+                throw new OpmlException(623, RHa.K<object, object, object>("ANSISpecificFeatures must be between 0 and ", 3, ".", 'ɕ', 517));
             }
             ansiFeatures = value;
         }
@@ -657,7 +675,7 @@ namespace kwo170n
         {
             if (Rjk.Be(state.f, "localhost"))
             {
-                return bo();
+                return GetLocalHost();
             }
             return state.f;
         }
@@ -739,7 +757,7 @@ namespace kwo170n
 
         public string BK()
         {
-            return base.b;
+            return messageInServiceType;
         }
 
         public byte Bg()
@@ -846,375 +864,375 @@ namespace kwo170n
 
         #region Configuration
 
-        protected internal override string dx(RTZ setting)
+        protected internal override string ApplyConfigProperty(IConfigReader setting)
         {
-            if (setting.y("AddressRange"))
+            if (setting.r("AddressRange"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return this.BC();
                 }
-                this.Hi(setting.C());
+                this.Hi(setting.K());
                 return "";
             }
-            if (setting.y("SourceTON"))
+            if (setting.r("SourceTON"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", BI(), '͚', '̥');
                 }
-                HD(setting.yx());
+                HD(setting.c());
                 return "";
             }
-            if (setting.y("SourceNPI"))
+            if (setting.r("SourceNPI"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", Be(), 'Ɋ', 'ȵ');
                 }
-                this.Hu(setting.yx());
+                this.Hu(setting.c());
                 return "";
             }
-            if (setting.y("DestinationTON"))
+            if (setting.r("DestinationTON"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", BW(), 'Q', '.');
                 }
-                HP(setting.yx());
+                HP(setting.c());
                 return "";
             }
-            if (setting.y("DestinationNPI"))
+            if (setting.r("DestinationNPI"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.BM(), 'ƥ', 'ǚ');
                 }
-                Hr(setting.yx());
+                Hr(setting.c());
                 return "";
             }
-            if (setting.y("ANSISpecificFeatures"))
+            if (setting.r("ANSISpecificFeatures"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", Bq(), 'È', '·');
                 }
-                this.Hn(setting.yx());
+                this.Hn(setting.c());
                 return "";
             }
-            if (setting.y("GSMSpecificFeatures"))
+            if (setting.r("GSMSpecificFeatures"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.BY(), '½', 'Â');
                 }
-                Ht(setting.yx());
+                Ht(setting.c());
                 return "";
             }
-            if (setting.y("MessageInError"))
+            if (setting.r("MessageInError"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", state.d, 'ȭ', 'ɒ');
                 }
-                state.d = setting.yx();
+                state.d = setting.c();
                 return "";
             }
-            if (setting.y("MessageMode"))
+            if (setting.r("MessageMode"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", BJ(), '+', 'T');
                 }
-                this.Ha(setting.yx());
+                this.Ha(setting.c());
                 return "";
             }
-            if (setting.y("MessageType"))
+            if (setting.r("MessageType"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", BA(), '̤', '͛');
                 }
-                Hx(setting.yx());
+                Hx(setting.c());
                 return "";
             }
-            if (setting.y("ProtocolId"))
+            if (setting.r("ProtocolId"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.BO(), 'ώ', 'α');
                 }
-                this.HL(setting.yx());
+                this.HL(setting.c());
                 return "";
             }
-            if (setting.y("DataCoding"))
+            if (setting.r("DataCoding"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.Bp(), '˿', 'ʀ');
                 }
-                HW(setting.yx());
+                HW(setting.c());
                 return "";
             }
-            if (setting.y("HexString"))
+            if (setting.r("HexString"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return "";
                 }
-                return SendText(Rjk.Hi(Rjk.v(8, Rjk.HP(setting.C()))), true, true);
+                return SendText(Rjk.Hi(BufferHelper.DecodeBytes(8, Rjk.HP(setting.K()))), true, true);
             }
-            if (setting.y("MCReceipt"))
+            if (setting.r("MCReceipt"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.K(), 'ʷ', 'ˈ');
                 }
-                r(setting.yx());
+                r(setting.c());
                 return "";
             }
-            if (setting.y("SMEAcknowledgement"))
+            if (setting.r("SMEAcknowledgement"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.g(), 'ǯ', 'Ɛ');
                 }
-                this.L(setting.yx());
+                this.L(setting.c());
                 return "";
             }
-            if (setting.y("IntermediateNotification"))
+            if (setting.r("IntermediateNotification"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", H(), 'Ø', '§');
                 }
-                this.Z(setting.B());
+                this.Z(setting.a());
                 return "";
             }
-            if (setting.y("BindAsTransmitter"))
+            if (setting.r("BindAsTransmitter"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", N(), 'ń', 'Ļ');
                 }
-                D(setting.B());
+                D(setting.a());
                 return "";
             }
-            if (setting.y("BindAsReceiver"))
+            if (setting.r("BindAsReceiver"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.C(), 'B', '=');
                 }
-                u(setting.B());
+                u(setting.a());
                 return "";
             }
-            if (setting.y("SynchronousSendMessage") || setting.y("SynchronousSendCommand"))
+            if (setting.r("SynchronousSendMessage") || setting.r("SynchronousSendCommand"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", state.r, 'Ɖ', 'Ƕ');
                 }
-                state.r = setting.B();
+                state.r = setting.a();
                 return "";
             }
-            if (setting.y("MessageInServiceType") && setting.a())
+            if (setting.r("MessageInServiceType") && setting.i())
             {
-                return base.b;
+                return messageInServiceType;
             }
-            if (setting.y("MessageInSourceAddressTON") && setting.a())
+            if (setting.r("MessageInSourceAddressTON") && setting.i())
             {
                 return Ega.K<object, object>("", gis, 'ϧ', 'Θ');
             }
-            if (setting.y("MessageInSourceAddressNPI") && setting.a())
+            if (setting.r("MessageInSourceAddressNPI") && setting.i())
             {
                 return Ega.K<object, object>("", messageInSourceNpi, 'Ȼ', 'Ʉ');
             }
-            if (setting.y("MessageInSourceAddress") && setting.a())
+            if (setting.r("MessageInSourceAddress") && setting.i())
             {
                 return state.m;
             }
-            if (setting.y("MessageInDestinationAddressTON") && setting.a())
+            if (setting.r("MessageInDestinationAddressTON") && setting.i())
             {
                 return Ega.K<object, object>("", messageInDestinationTon, 'Ŵ', 'ċ');
             }
-            if (setting.y("MessageInDestinationAddressNPI") && setting.a())
+            if (setting.r("MessageInDestinationAddressNPI") && setting.i())
             {
                 return Ega.K<object, object>("", state.U, 'σ', 'μ');
             }
-            if (setting.y("MessageInDestinationAddress") && setting.a())
+            if (setting.r("MessageInDestinationAddress") && setting.i())
             {
                 return state.J;
             }
-            if (setting.y("MessageInESMClass") && setting.a())
+            if (setting.r("MessageInESMClass") && setting.i())
             {
                 return Ega.K<object, object>("", state.t, 'Ÿ', 'ć');
             }
-            if (setting.y("MessageInProtID") && setting.a())
+            if (setting.r("MessageInProtID") && setting.i())
             {
                 return Ega.K<object, object>("", state.c, '\u00AD', 'Ò');
             }
-            if (setting.y("MessageInPriority") && setting.a())
+            if (setting.r("MessageInPriority") && setting.i())
             {
                 return Ega.K<object, object>("", messageInPriority, '˘', 'ʧ');
             }
-            if (setting.y("messageInScheduledDelivery") && setting.a())
+            if (setting.r("messageInScheduledDelivery") && setting.i())
             {
                 return state.Q;
             }
-            if (setting.y("MessageInValidityPeriod") && setting.a())
+            if (setting.r("MessageInValidityPeriod") && setting.i())
             {
                 return messageInValidityPeriod;
             }
-            if (setting.y("MessageInRegisteredDelivery") && setting.a())
+            if (setting.r("MessageInRegisteredDelivery") && setting.i())
             {
                 return Ega.K<object, object>("", messageInRegisteredDelivery, 'Ϩ', 'Η');
             }
-            if (setting.y("MessageInReplaceIfPresent") && setting.a())
+            if (setting.r("MessageInReplaceIfPresent") && setting.i())
             {
                 return Ega.K<object, object>("", messageInReplaceIfPresent, 'Ɔ', 'ǹ');
             }
-            if (setting.y("MessageInDataCoding") && setting.a())
+            if (setting.r("MessageInDataCoding") && setting.i())
             {
                 return Ega.K<object, object>("", messageInDataCoding, 'ϩ', 'Ζ');
             }
-            if (setting.y("MessageInSMDefaultMsgId") && setting.a())
+            if (setting.r("MessageInSMDefaultMsgId") && setting.i())
             {
                 return Ega.K<object, object>("", state.s, 'ȹ', 'Ɇ');
             }
-            if (setting.y("MessageInMessage") && setting.a())
+            if (setting.r("MessageInMessage") && setting.i())
             {
                 return this.SR;
             }
-            if (setting.y("MessageInTimestamp") && setting.a())
+            if (setting.r("MessageInTimestamp") && setting.i())
             {
                 return this.SS;
             }
-            if (setting.y("MessageInReceiptedMessageId") && setting.a())
+            if (setting.r("MessageInReceiptedMessageId") && setting.i())
             {
                 return SD;
             }
-            if (setting.y("CustomTLV"))
+            if (setting.r("CustomTLV"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return SA;
                 }
-                SA = setting.C();
+                SA = setting.K();
                 return "";
             }
-            if (setting.y("SplitLargeMessages"))
+            if (setting.r("SplitLargeMessages"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", state.k, 'ɇ', 'ȸ');
                 }
-                state.k = setting.B();
+                state.k = setting.a();
                 return "";
             }
-            if (setting.y("DoSplitLargeMessages") && !setting.a())
+            if (setting.r("DoSplitLargeMessages") && !setting.i())
             {
-                return SplitMessage(setting.C());
+                return SplitMessage(setting.K());
             }
-            if (setting.y("SplitMessageMethod"))
+            if (setting.r("SplitMessageMethod"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", splitMessageMethod, 'ʠ', '˟');
                 }
-                splitMessageMethod = setting.yx();
+                splitMessageMethod = setting.c();
                 return "";
             }
-            if (setting.y("ParseIncomingMessagePDU"))
+            if (setting.r("ParseIncomingMessagePDU"))
             {
-                if (!setting.a())
+                if (!setting.i())
                 {
-                    ParseDeliverSm(Rjk.v(8, Rjk.HP(setting.C())));
+                    ParseDeliverSm(BufferHelper.DecodeBytes(8, Rjk.HP(setting.K())));
                 }
                 return "";
             }
-            if (setting.y("SendSubmitPDU"))
+            if (setting.r("SendSubmitPDU"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", git, 'Ÿ', 'ć');
                 }
-                git = setting.B();
+                git = setting.a();
                 return "";
             }
-            if (setting.y("SubAddr"))
+            if (setting.r("SubAddr"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", wh, 'ū', 'Ĕ');
                 }
-                wh = setting.yx();
+                wh = setting.c();
                 return "";
             }
-            if (setting.y("WaitForBanner"))
+            if (setting.r("WaitForBanner"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return state.z;
                 }
-                state.z = setting.C();
+                state.z = setting.K();
                 return "";
             }
-            if (setting.y("StatusReportRequest"))
+            if (setting.r("StatusReportRequest"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.wT, 'ʾ', 'ˁ');
                 }
-                this.wT = setting.yx();
+                this.wT = setting.c();
                 return "";
             }
-            if (setting.y("MaxSMSLength"))
+            if (setting.r("MaxSMSLength"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", this.wa, '^', '!');
                 }
-                this.wa = setting.yx();
+                this.wa = setting.c();
                 return "";
             }
-            if (setting.y(""))
+            if (setting.r(""))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return Ega.K<object, object>("", cimdMaxLength, 'Ó', '¬');
                 }
-                cimdMaxLength = setting.yx();
+                cimdMaxLength = setting.c();
                 return "";
             }
-            if (setting.y("DetectCIMDUDH"))
+            if (setting.r("DetectCIMDUDH"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return string.Concat("", state.ab);
                 }
-                state.ab = setting.B();
+                state.ab = setting.a();
                 return "";
             }
-            if (setting.y("UseGSM7bitEncoding"))
+            if (setting.r("UseGSM7bitEncoding"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return string.Concat("", state.aa);
                 }
-                state.aa = setting.B();
+                state.aa = setting.a();
                 return "";
             }
-            if (setting.y("binaryDataCoding"))
+            if (setting.r("binaryDataCoding"))
             {
-                if (setting.a())
+                if (setting.i())
                 {
                     return string.Concat("", binaryDataCoding);
                 }
-                binaryDataCoding = setting.B();
+                binaryDataCoding = setting.a();
                 return "";
             }
-            return base.dx(setting);
+            return base.ApplyConfigProperty(setting);
         }
 
         #endregion
@@ -1225,9 +1243,9 @@ namespace kwo170n
         {
             if (state.L.v() >= 255)
             {
-                throw new RjR(623, "Cannot add recipient: already reached max recipient count.");
+                throw new OpmlException(623, "Cannot add recipient: already reached max recipient count.");
             }
-            ROQ.R<object, ArrayList>(state.L, new RwT(address, recipientType), 714, 681);
+            ROQ.R<object, ArrayList>(state.L, new SmsRecipient(address, recipientType), 714, 681);
         }
 
         #endregion
@@ -1239,16 +1257,16 @@ namespace kwo170n
             CheckProtocol(-1);
             gir = userId;
             password = userPassword;
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 439, 384);
             try
             {
                 if (!connected)
                 {
-                    if (!mI())
+                    if (!IsConnected())
                     {
                         this.wu = 1;
-                        Ft(true);
+                        StartConnection(true);
                     }
                     if (ie == 0)
                     {
@@ -1259,7 +1277,7 @@ namespace kwo170n
                         LoginCimd();
                     }
                     connected = true;
-                    this.YY(0, "OK.");
+                    this.RaiseConnectionError(0, "OK.");
                 }
             }
             finally
@@ -1271,14 +1289,14 @@ namespace kwo170n
         public void xr()
         {
             CheckProtocol(0);
-            state.y = new RwH();
-            state.y.ut(gir);
-            state.y.ut(password);
-            state.y.ut(systemType);
-            state.y.uP(hru[state.b]);
-            state.y.uE(state.a);
-            state.y.uE(this.iv);
-            state.y.ut(addressRange);
+            state.y = new CimdWriter();
+            state.y.WriteCString(gir);
+            state.y.WriteCString(password);
+            state.y.WriteCString(systemType);
+            state.y.WriteByte(hru[state.b]);
+            state.y.WriteUByte(state.a);
+            state.y.WriteUByte(this.iv);
+            state.y.WriteCString(addressRange);
             switch (bindMode)
             {
                 case 0:
@@ -1302,7 +1320,7 @@ namespace kwo170n
         public void LB()
         {
             CheckProtocol(-1);
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 577, 630);
             try
             {
@@ -1322,10 +1340,10 @@ namespace kwo170n
                 }
                 finally
                 {
-                    if (mI())
+                    if (IsConnected())
                     {
                         connected = false;
-                        Ft(false);
+                        StartConnection(false);
                     }
                 }
             }
@@ -1338,8 +1356,8 @@ namespace kwo170n
         public void Lx()
         {
             CheckProtocol(-1);
-            object syncRoot = ((Rdd)this).A;
-            Yd.w<object>(syncRoot, 823, RdL.xi);
+            object syncRoot = SyncRoot;
+            Yd.w<object>(syncRoot, 823, FlagMask768);
             try
             {
                 if (ie == 0)
@@ -1368,9 +1386,9 @@ namespace kwo170n
             {
                 if (state.r)
                 {
-                    return u(command, new RwH(body)).r();
+                    return u(command, new CimdWriter(body)).ToArray();
                 }
-                v(command, new RwH(body));
+                v(command, new CimdWriter(body));
             }
             else if (ie == 1)
             {
@@ -1379,61 +1397,61 @@ namespace kwo170n
             return Rdd.gfr;
         }
 
-        protected internal RwH u(int command, RwH body)
+        protected internal CimdWriter u(int command, CimdWriter body)
         {
             return P(command, body, false);
         }
 
-        protected internal RwH P(int command, RwH body, bool allowDisconnect)
+        protected internal CimdWriter P(int command, CimdWriter body, bool allowDisconnect)
         {
             CheckProtocol(0);
             waitingForResponse = true;
             this.wj = command | ResponseFlag;
-            mq();
+            CloseForReconnect();
             this.ww = -1;
             int sequence = this.wu;
             u(command, 0, body);
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 220, 235);
             try
             {
-                while (waitingForResponse && mI())
+                while (waitingForResponse && IsConnected())
                 {
-                    tK();
+                    WaitUntilDeadline();
                     waitingForResponse = this.ww != sequence;
-                    RjF.S(((Rdd)this).A);
+                    SocketHelper.J(SyncRoot);
                 }
-                if (!mI() && !allowDisconnect)
+                if (!IsConnected() && !allowDisconnect)
                 {
-                    throw new RjR(622, "Server disconnected before responding.");
+                    throw new OpmlException(622, "Server disconnected before responding.");
                 }
             }
             finally
             {
                 FYj.e<object>(syncRoot, 151, 'ã');
             }
-            return new RwH(responseBuffer);
+            return new CimdWriter(responseBuffer);
         }
 
-        protected internal void v(int command, RwH body)
+        protected internal void v(int command, CimdWriter body)
         {
             this.i(command, this.wu++, 0, body);
         }
 
-        protected internal void u(int command, int status, RwH body)
+        protected internal void u(int command, int status, CimdWriter body)
         {
             this.i(command, this.wu++, status, body);
         }
 
-        protected internal void i(int command, int sequence, int status, RwH body)
+        protected internal void i(int command, int sequence, int status, CimdWriter body)
         {
-            byte[] pdu = body != null ? body.r() : new byte[16];
-            Rjk.J((long)pdu.Length, pdu, 0, 4);
-            Rjk.J((long)command, pdu, 4, 4);
-            Rjk.J((long)status, pdu, 8, 4);
-            Rjk.J((long)sequence, pdu, 12, 4);
+            byte[] pdu = body != null ? body.ToArray() : new byte[16];
+            BufferHelper.F((long)pdu.Length, pdu, 0, 4);
+            BufferHelper.F((long)command, pdu, 4, 4);
+            BufferHelper.F((long)status, pdu, 8, 4);
+            BufferHelper.F((long)sequence, pdu, 12, 4);
             b(0, pdu, pdu.Length, command, CommandName(command), StatusText(status), sequence);
-            this.O(pdu, 2);
+            this.WriteWithDefault(pdu, 2);
         }
 
         #endregion
@@ -1453,9 +1471,9 @@ namespace kwo170n
                 byte[] code = K(RBg.m<string>(text, position, 'ͷ', 'ͻ'));
                 if (code == null || code.Length == 0)
                 {
-                    throw new RjR(Ega.K<object, object>("Can not encode char in 7 bits:", RBg.m<string>(text, position, '=', '1'), 'ȗ', 'ɨ'));
+                    throw new OpmlException(Ega.K<object, object>("Can not encode char in 7 bits:", RBg.m<string>(text, position, '=', '1'), 'ȗ', 'ɨ'));
                 }
-                septets.D(code);
+                septets.Append(code);
             }
             Fpd packed = new Fpd();
             int index = 0;
@@ -1595,7 +1613,7 @@ namespace kwo170n
             }
             if (partCount > 255)
             {
-                throw new RjR(625, "Message part count cannot be longer than 0x0FF.");
+                throw new OpmlException(625, "Message part count cannot be longer than 0x0FF.");
             }
             Fpd result = new Fpd();
             int offset = 0;
@@ -1621,7 +1639,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(8, data, offset, length)));
+                    result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.RunTransformSegment(8, data, offset, length)));
                 }
                 if (part != partCount - 1)
                 {
@@ -1660,7 +1678,7 @@ namespace kwo170n
                 }
                 if (partCount > 255)
                 {
-                    throw new RjR(625, "Message part count cannot be longer than 0x0FF.");
+                    throw new OpmlException(625, "Message part count cannot be longer than 0x0FF.");
                 }
                 if (!useUdh)
                 {
@@ -1702,13 +1720,13 @@ namespace kwo170n
                     {
                         byte[] packed = PackSeptets(text, offset, length, fillBits);
                         byte[] combined = new byte[packed.Length + headerLength];
-                        RjF.r(segment, 0, combined, 0, headerLength);
-                        RjF.r(packed, 0, combined, headerLength, packed.Length);
+                        ArrayCopier2.CopyArray(segment, 0, combined, 0, headerLength);
+                        ArrayCopier2.CopyArray(packed, 0, combined, headerLength, packed.Length);
                         segment = combined;
                     }
                     else
                     {
-                        RjF.r(data, part * (maxLength - headerLength), segment, headerLength, segment.Length - headerLength);
+                        ArrayCopier2.CopyArray(data, part * (maxLength - headerLength), segment, headerLength, segment.Length - headerLength);
                     }
                     messageIds = FLZ.B<string, string>(messageIds, SendSegment(segment, binary, true, gsmFeatures), '͑', 833);
                     if (part != partCount - 1)
@@ -1729,7 +1747,7 @@ namespace kwo170n
         private int NextReference()
         {
             int reference;
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 963, 1012);
             try
             {
@@ -1786,67 +1804,67 @@ namespace kwo170n
             CheckProtocol(0);
             if (data.Length > 254)
             {
-                throw new RjR(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 254, ".", '\u0083', 211));
+                throw new OpmlException(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 254, ".", '\u0083', 211));
             }
             int command;
-            state.y = new RwH();
-            state.y.ut(hrv[this.iT]);
-            state.y.uE(state.a);
-            state.y.uE(this.iv);
-            state.y.ut(BN());
-            if (state.L.v() == 1 && Hb(0).Q() == 0)
+            state.y = new CimdWriter();
+            state.y.WriteCString(hrv[this.iT]);
+            state.y.WriteUByte(state.a);
+            state.y.WriteUByte(this.iv);
+            state.y.WriteCString(BN());
+            if (state.L.v() == 1 && Hb(0).h() == 0)
             {
                 command = 4;
-                state.y.uE(iD);
-                state.y.uE(destinationNpi);
-                state.y.ut(Hb(0).C());
+                state.y.WriteUByte(iD);
+                state.y.WriteUByte(destinationNpi);
+                state.y.WriteCString(Hb(0).g());
             }
             else
             {
                 command = 33;
-                state.y.uE(state.L.v());
+                state.y.WriteUByte(state.L.v());
                 for (int index = 0; index < state.L.v(); index++)
                 {
-                    if (Hb(index).Q() == 0)
+                    if (Hb(index).h() == 0)
                     {
-                        state.y.uE(1);
-                        state.y.uE(iD);
-                        state.y.uE(destinationNpi);
-                        state.y.ut(Hb(index).C());
+                        state.y.WriteUByte(1);
+                        state.y.WriteUByte(iD);
+                        state.y.WriteUByte(destinationNpi);
+                        state.y.WriteCString(Hb(index).g());
                     }
                     else
                     {
-                        state.y.uE(2);
-                        state.y.ut(Hb(index).C());
+                        state.y.WriteUByte(2);
+                        state.y.WriteCString(Hb(index).g());
                     }
                 }
             }
-            state.y.uE(EncodeEsmClass(gsmFeatures));
-            state.y.uE(this.BO());
-            state.y.uE(wN);
-            state.y.ut(state.W);
-            state.y.ut(validityPeriod);
-            state.y.uP(RegisteredDelivery());
-            state.y.ud(false);
-            state.y.uE(this.wM);
-            state.y.uE(0);
-            state.y.jk(data);
+            state.y.WriteUByte(EncodeEsmClass(gsmFeatures));
+            state.y.WriteUByte(this.BO());
+            state.y.WriteUByte(wN);
+            state.y.WriteCString(state.W);
+            state.y.WriteCString(validityPeriod);
+            state.y.WriteByte(RegisteredDelivery());
+            state.y.WriteBool(false);
+            state.y.WriteUByte(this.wM);
+            state.y.WriteUByte(0);
+            state.y.WriteByteArray(data);
             if (splitMessageMethod == 1 && state.G != null && state.G.Length > 0)
             {
-                state.y.uu(state.G);
+                state.y.WriteBytes(state.G);
             }
             if (aR.h<string>(SA, 'Ȱ', 'ɕ') > 0)
             {
-                state.y.uu(Rjk.HP(Rjk.L(8, SA)));
+                state.y.WriteBytes(Rjk.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
             }
             if (!git)
             {
-                byte[] pdu = state.y.r();
-                Rjk.J((long)pdu.Length, pdu, 0, 4);
-                Rjk.J((long)command, pdu, 4, 4);
+                byte[] pdu = state.y.ToArray();
+                BufferHelper.F((long)pdu.Length, pdu, 0, 4);
+                BufferHelper.F((long)command, pdu, 4, 4);
                 int sequence = this.wu++;
-                Rjk.J((long)sequence, pdu, 12, 4);
-                return Rjk.Hi(Rjk.K(8, state.y.r()));
+                BufferHelper.F((long)sequence, pdu, 12, 4);
+                return Rjk.Hi(Rjk.K(8, state.y.ToArray()));
             }
             if (!state.r)
             {
@@ -1854,23 +1872,23 @@ namespace kwo170n
                 u(command, 0, state.y);
                 return Ega.K<object, object>("", sequence, 'Ɠ', 'Ǭ');
             }
-            RwH response = u(command, state.y);
-            if (response.se() == 0)
+            CimdWriter response = u(command, state.y);
+            if (response.GetWrittenLength() == 0)
             {
-                throw new RjR(622, "Server disconnected before responding.");
+                throw new OpmlException(622, "Server disconnected before responding.");
             }
-            lastMessageId = response.C();
+            lastMessageId = response.ReadString();
             if (command == 33)
             {
-                int failedCount = response.P();
+                int failedCount = response.ReadByte();
                 for (int index = 0; index < failedCount; index++)
                 {
-                    response.P();
-                    response.P();
-                    string address = response.C();
-                    int status = response.m();
-                    string failure = EkR.f(new string[] { "Message submission failed for \"", address, "\": ", StatusText(status), "." }, 'ϟ', 1017);
-                    YI(620, failure);
+                    response.ReadByte();
+                    response.ReadByte();
+                    string address = response.ReadString();
+                    int status = response.ReadInt32();
+                    string failure = string.Concat(new string[] { "Message submission failed for \"", address, "\": ", StatusText(status), "." });
+                    OnErrorReported(620, failure);
                 }
             }
             return lastMessageId;
@@ -1880,7 +1898,7 @@ namespace kwo170n
         {
             CheckProtocol(-1);
             bool autoConnect = false;
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 422, 401);
             try
             {
@@ -1919,31 +1937,31 @@ namespace kwo170n
         {
             if (data.Length > 65535)
             {
-                throw new RjR(625, RHa.K<object, object, object>("Data body too long: cannot be longer than ", 65535, ".", 'ʚ', 714));
+                throw new OpmlException(625, RHa.K<object, object, object>("Data body too long: cannot be longer than ", 65535, ".", 'ʚ', 714));
             }
             string result;
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 757, 706);
             try
             {
-                state.y = new RwH();
-                state.y.ut(hrv[this.iT]);
-                state.y.uE(state.a);
-                state.y.uE(this.iv);
-                state.y.ut(BN());
-                state.y.uE(iD);
-                state.y.uE(destinationNpi);
-                state.y.ut(Hb(0).C());
-                state.y.uE(CurrentEsmClass());
-                state.y.uP(RegisteredDelivery());
-                state.y.uE(2);
+                state.y = new CimdWriter();
+                state.y.WriteCString(hrv[this.iT]);
+                state.y.WriteUByte(state.a);
+                state.y.WriteUByte(this.iv);
+                state.y.WriteCString(BN());
+                state.y.WriteUByte(iD);
+                state.y.WriteUByte(destinationNpi);
+                state.y.WriteCString(Hb(0).g());
+                state.y.WriteUByte(CurrentEsmClass());
+                state.y.WriteByte(RegisteredDelivery());
+                state.y.WriteUByte(2);
                 if (aR.h<string>(SA, 'Ǔ', 'ƶ') > 0)
                 {
-                    state.y.uu(Rjk.HP(Rjk.L(8, SA)));
+                    state.y.WriteBytes(Rjk.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
                 }
-                state.y.v(1060, data);
-                RwH response = u(259, state.y);
-                lastMessageId = response.C();
+                state.y.WriteBlock(1060, data);
+                CimdWriter response = u(259, state.y);
+                lastMessageId = response.ReadString();
                 result = lastMessageId;
             }
             finally
@@ -1956,7 +1974,7 @@ namespace kwo170n
         public void cO(string messageId)
         {
             CheckProtocol(-1);
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 326, 369);
             try
             {
@@ -1965,47 +1983,47 @@ namespace kwo170n
                 int errorCode = 0;
                 if (ie == 0)
                 {
-                    state.y = new RwH();
-                    state.y.ut(messageId);
-                    state.y.uE(state.a);
-                    state.y.uE(this.iv);
-                    state.y.ut(BN());
-                    RwH response = u(3, state.y);
-                    messageId = response.C();
-                    finalDate = response.C();
-                    messageState = response.P();
-                    errorCode = response.P();
+                    state.y = new CimdWriter();
+                    state.y.WriteCString(messageId);
+                    state.y.WriteUByte(state.a);
+                    state.y.WriteUByte(this.iv);
+                    state.y.WriteCString(BN());
+                    CimdWriter response = u(3, state.y);
+                    messageId = response.ReadString();
+                    finalDate = response.ReadString();
+                    messageState = response.ReadByte();
+                    errorCode = response.ReadByte();
                 }
                 else if (ie == 1)
                 {
                     if (!(messageId != null && MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 366, 292) > 0))
                     {
-                        throw new RjR(628, "Invalid CIMD2 message id. Format is <Destination address>:<Service centre time stamp>.");
+                        throw new OpmlException(628, "Invalid CIMD2 message id. Format is <Destination address>:<Service centre time stamp>.");
                     }
-                    Rwp request = new Rwp(4, NextPacketNumber());
+                    CimdMessage request = new CimdMessage(4, NextPacketNumber());
                     int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 574, 628);
-                    request.B(21, Rjk.Sk(messageId, 0, separator));
-                    request.B(60, Rjk.BI(messageId, separator + 1));
-                    Rwp response = Exchange(request, false);
+                    request.WriteText(21, Rjk.Sk(messageId, 0, separator));
+                    request.WriteText(60, Rjk.BI(messageId, separator + 1));
+                    CimdMessage response = Exchange(request, false);
                     CheckResponse(response, true);
-                    while (response.Q())
+                    while (response.IsTerminated())
                     {
-                        int parameter = response.r();
+                        int parameter = response.GetRemaining();
                         if (parameter == 61)
                         {
-                            messageState = response.Z();
+                            messageState = response.ReadInt();
                         }
                         else if (parameter == 62)
                         {
-                            errorCode = response.Z();
+                            errorCode = response.ReadInt();
                         }
                         else if (parameter == 63)
                         {
-                            finalDate = response.Ke();
+                            finalDate = response.ReadString2();
                         }
                         else
                         {
-                            response.Kj();
+                            response.SkipField();
                         }
                     }
                 }
@@ -2020,21 +2038,21 @@ namespace kwo170n
         public void cg(string messageId)
         {
             CheckProtocol(-1);
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 721, 742);
             try
             {
                 if (ie == 0)
                 {
-                    state.y = new RwH();
-                    state.y.ut(hrv[this.iT]);
-                    state.y.ut(messageId);
-                    state.y.uE(state.a);
-                    state.y.uE(this.iv);
-                    state.y.ut(BN());
-                    state.y.uE(iD);
-                    state.y.uE(destinationNpi);
-                    state.y.ut(Hb(0).C());
+                    state.y = new CimdWriter();
+                    state.y.WriteCString(hrv[this.iT]);
+                    state.y.WriteCString(messageId);
+                    state.y.WriteUByte(state.a);
+                    state.y.WriteUByte(this.iv);
+                    state.y.WriteCString(BN());
+                    state.y.WriteUByte(iD);
+                    state.y.WriteUByte(destinationNpi);
+                    state.y.WriteCString(Hb(0).g());
                     u(8, state.y);
                 }
                 else if (ie == 1)
@@ -2053,22 +2071,22 @@ namespace kwo170n
             CheckProtocol(0);
             if (aR.h<string>(text, 'ί', 'ϊ') > 255)
             {
-                throw new RjR(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 255, ".", '͡', 817));
+                throw new OpmlException(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 255, ".", '͡', 817));
             }
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 925, 938);
             try
             {
-                state.y = new RwH();
-                state.y.ut(messageId);
-                state.y.uE(state.a);
-                state.y.uE(this.iv);
-                state.y.ut(BN());
-                state.y.ut("");
-                state.y.ut("");
-                state.y.uP(RegisteredDelivery());
-                state.y.ud(false);
-                state.y.jk(Rjk.HP(text));
+                state.y = new CimdWriter();
+                state.y.WriteCString(messageId);
+                state.y.WriteUByte(state.a);
+                state.y.WriteUByte(this.iv);
+                state.y.WriteCString(BN());
+                state.y.WriteCString("");
+                state.y.WriteCString("");
+                state.y.WriteByte(RegisteredDelivery());
+                state.y.WriteBool(false);
+                state.y.WriteByteArray(Rjk.HP(text));
                 u(7, state.y);
             }
             finally
@@ -2079,8 +2097,8 @@ namespace kwo170n
 
         private void ResetDefaults()
         {
-            Fr(Rdd.gfr);
-            de(10);
+            SetSendPayload(Rdd.gfr);
+            SetTimeoutValue(10);
             J("");
             this.a(2775);
             RXH.a<ArrayList>(state.X, 878, 786);
@@ -2092,7 +2110,7 @@ namespace kwo170n
 
         #region Receiving
 
-        public override void Yk(byte[] data, bool flag)
+        public override void RaiseDataReceived(byte[] data, bool flag)
         {
             int offset = 0;
             int remaining = data.Length;
@@ -2103,8 +2121,8 @@ namespace kwo170n
                     state.O.r(data[offset]);
                     if (data[offset] == 3)
                     {
-                        Rwp packet = new Rwp(state.O.D());
-                        b(1, state.O.D(), state.O.X(), packet.K(), packet.u(), packet.v(), packet.X());
+                        CimdMessage packet = new CimdMessage(state.O.D());
+                        b(1, state.O.D(), state.O.X(), packet.GetRawArray(), packet.GetOperationName(), packet.Rewind(), packet.GetSequenceNumber());
                         state.O.y();
                         if (!HandleCimdRequest(packet))
                         {
@@ -2135,7 +2153,7 @@ namespace kwo170n
                         {
                             state.P = 0;
                             receiveIndex = 0;
-                            dl(new RjR(620, "SMPP protocol error: invalid command length."));
+                            SetError(new OpmlException(620, "SMPP protocol error: invalid command length."));
                             return;
                         }
                         state.v = new byte[length];
@@ -2166,13 +2184,13 @@ namespace kwo170n
                     {
                         if (this.wi != 0)
                         {
-                            dl(new RjR(620, RvB.J<string, string, string>("SMPP protocol error: ", StatusText(this.wi), ".", '±', 135)));
+                            SetError(new OpmlException(620, RvB.J<string, string, string>("SMPP protocol error: ", StatusText(this.wi), ".", '±', 135)));
                         }
                         else if (waitingForResponse && state.n == this.wj && sequence == this.wu - 1)
                         {
                             this.ww = sequence;
                             responseBuffer = Rjk.J(state.v);
-                            RjF.S(((Rdd)this).A);
+                            SocketHelper.J(SyncRoot);
                         }
                         else if (state.n == 5)
                         {
@@ -2180,8 +2198,8 @@ namespace kwo170n
                             try
                             {
                                 int status = ParseDeliverSm(state.v);
-                                state.y = new RwH();
-                                state.y.uE(0);
+                                state.y = new CimdWriter();
+                                state.y.WriteUByte(0);
                                 if (state.d == 0 && status == 0)
                                 {
                                     this.i(-2147483643, sequence, 0, state.y);
@@ -2196,7 +2214,7 @@ namespace kwo170n
                                     }
                                     this.i(-2147483643, sequence, error, state.y);
                                 }
-                                dl(null);
+                                SetError(null);
                             }
                             finally
                             {
@@ -2213,9 +2231,9 @@ namespace kwo170n
                             responseBuffer = Rjk.J(state.v);
                         }
                     }
-                    catch (RjR ex)
+                    catch (OpmlException ex)
                     {
-                        dl(ex);
+                        SetError(ex);
                     }
                     state.P = 0;
                     receiveIndex = 0;
@@ -2225,30 +2243,30 @@ namespace kwo170n
 
         private int ParseDeliverSm(byte[] pdu)
         {
-            RwH reader = new RwH(pdu);
-            base.b = reader.C();
-            gis = reader.P();
-            messageInSourceNpi = reader.P();
-            state.m = reader.C();
-            messageInDestinationTon = reader.P();
-            state.U = reader.P();
-            state.J = reader.C();
-            state.t = reader.P();
-            state.c = reader.P();
-            messageInPriority = reader.P();
-            state.Q = reader.C();
-            messageInValidityPeriod = reader.C();
-            messageInRegisteredDelivery = reader.P();
-            messageInReplaceIfPresent = reader.N();
-            messageInDataCoding = reader.P();
-            state.s = reader.P();
+            CimdWriter reader = new CimdWriter(pdu);
+            messageInServiceType = reader.ReadString();
+            gis = reader.ReadByte();
+            messageInSourceNpi = reader.ReadByte();
+            state.m = reader.ReadString();
+            messageInDestinationTon = reader.ReadByte();
+            state.U = reader.ReadByte();
+            state.J = reader.ReadString();
+            state.t = reader.ReadByte();
+            state.c = reader.ReadByte();
+            messageInPriority = reader.ReadByte();
+            state.Q = reader.ReadString();
+            messageInValidityPeriod = reader.ReadString();
+            messageInRegisteredDelivery = reader.ReadByte();
+            messageInReplaceIfPresent = reader.ReadBool();
+            messageInDataCoding = reader.ReadByte();
+            state.s = reader.ReadByte();
             DecodeEsmClass(state.t);
             int partNumber = 0;
             int partCount = 0;
             int reference = 0;
             if (this.wC == 1)
             {
-                byte[] message = reader.sc();
+                byte[] message = reader.ReadPrefixedBytes();
                 if (message != null && message.Length >= 6 && message[0] == 5 && message[1] == 0 && message[2] == 3)
                 {
                     reference = message[3];
@@ -2259,39 +2277,39 @@ namespace kwo170n
             }
             else
             {
-                this.SR = reader.a();
+                this.SR = reader.ReadDefaultString();
             }
-            while (reader.Q())
+            while (reader.Reset())
             {
-                short tag = reader.L();
-                short length = reader.L();
+                short tag = reader.ReadInt16();
+                short length = reader.ReadInt16();
                 if (aR.h<string>(this.SR, '˔', 'ʱ') == 0 && tag == 1060)
                 {
-                    this.SR = Rjk.Hi(reader.uh(length));
+                    this.SR = Rjk.Hi(reader.ReadBytes(length));
                 }
                 else if (tag == 30)
                 {
-                    SD = Rjk.Hi(reader.uh(length));
+                    SD = Rjk.Hi(reader.ReadBytes(length));
                 }
                 else if (tag == 524)
                 {
-                    reference = reader.L();
+                    reference = reader.ReadInt16();
                 }
                 else if (tag == 527)
                 {
-                    partNumber = reader.P();
+                    partNumber = reader.ReadByte();
                 }
                 else if (tag == 526)
                 {
-                    partCount = reader.P();
+                    partCount = reader.ReadByte();
                 }
                 else
                 {
-                    reader.D(length);
+                    reader.SkipBytes(length);
                 }
             }
             int[] result = new int[1];
-            if (gga != null)
+            if (PendingError != null)
             {
                 result[0] = 254;
             }
@@ -2303,44 +2321,44 @@ namespace kwo170n
 
         #region Events
 
-        public override void lY(string message, int code, string description, string extra)
+        public override void RaiseStatus(string message, int code, string description, string extra)
         {
             if (state.aL != null)
             {
-                state.aL.Iz(message, code, description);
+                state.aL.WriteQueryNamed(message, code, description);
             }
         }
 
-        public override void YY(int code, string description)
+        public override void RaiseConnectionError(int code, string description)
         {
             if (state.aL != null && connected)
             {
-                state.aL.Un(code, description);
+                state.aL.WriteQueryTag(code, description);
             }
         }
 
-        public override void YU(int code, string description)
+        public override void RaiseClosed(int code, string description)
         {
             connected = false;
             if (state.aL != null)
             {
-                state.aL.Uo(code, description);
+                state.aL.WriteQueryKey(code, description);
             }
         }
 
-        public override void bd()
+        public override void RaiseDisconnectRequested()
         {
             if (state.aL != null)
             {
-                state.aL.Fc();
+                state.aL.FlushQuery();
             }
         }
 
-        public override void YI(int code, string description)
+        public override void OnErrorReported(int code, string description)
         {
             if (state.aL != null)
             {
-                state.aL.Uq(code, description);
+                state.aL.WriteQueryValue(code, description);
             }
         }
 
@@ -2348,7 +2366,7 @@ namespace kwo170n
         {
             if (state.aL != null)
             {
-                state.aL.x(direction, pdu, length, command, commandName, statusText, sequence);
+                state.aL.WriteQueryBlock(direction, pdu, length, command, commandName, statusText, sequence);
             }
         }
 
@@ -2356,7 +2374,7 @@ namespace kwo170n
         {
             if (state.aL != null)
             {
-                state.aL.c(sourceAddress, scheduledDelivery, validity, message, partNumber, partCount, reference, destinationAddress, result);
+                state.aL.WriteQueryRecord(sourceAddress, scheduledDelivery, validity, message, partNumber, partCount, reference, destinationAddress, result);
             }
         }
 
@@ -2364,7 +2382,7 @@ namespace kwo170n
         {
             if (state.aL != null)
             {
-                state.aL.xt(messageId, messageState, errorCode, finalDate);
+                state.aL.WriteQuerySpan(messageId, messageState, errorCode, finalDate);
             }
         }
 
@@ -2377,37 +2395,37 @@ namespace kwo170n
             CheckProtocol(1);
             if (state.z != null && aR.h<string>(state.z, 'ά', 'ω') > 0)
             {
-                ((RdS)this).O();
+                ((ScriptSession)this).UpdateDeadline();
                 while (state.O.Z(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(state.z)) < 0)
                 {
-                    tK();
+                    WaitUntilDeadline();
                 }
             }
             RXH.a<ArrayList>(state.X, 410, 486);
-            Rwp request = new Rwp(1, NextPacketNumber());
-            request.B(10, gir);
-            request.B(11, password);
-            request.y(12, wh);
+            CimdMessage request = new CimdMessage(1, NextPacketNumber());
+            request.WriteText(10, gir);
+            request.WriteText(11, password);
+            request.WriteIntField(12, wh);
             CheckResponse(Exchange(request, false), true);
         }
 
-        private void CheckResponse(Rwp response, bool checkError)
+        private void CheckResponse(CimdMessage response, bool checkError)
         {
-            ((Rdd)this).B();
+            ((SessionBase)this).ThrowPendingErrors();
             if (response == null)
             {
-                throw new RjR(620, "No response from server.");
+                throw new OpmlException(620, "No response from server.");
             }
-            if (checkError && response.g())
+            if (checkError && response.HasError())
             {
-                throw new RjR(620, RHa.K<object, object, object>(response.S(), ": ", response.v(), 'ǌ', 412));
+                throw new OpmlException(620, RHa.K<object, object, object>(response.GetErrorCode(), ": ", response.Rewind(), 'ǌ', 412));
             }
         }
 
         private void LogoutCimd()
         {
             CheckProtocol(1);
-            Rwp response = SendCimdRequest(2, true);
+            CimdMessage response = SendCimdRequest(2, true);
             if (response != null)
             {
                 CheckResponse(response, true);
@@ -2423,23 +2441,23 @@ namespace kwo170n
         private string SubmitCimd(byte[] data, bool binary, bool detectUdh)
         {
             CheckProtocol(1);
-            Rwp request = new Rwp(3, NextPacketNumber());
+            CimdMessage request = new CimdMessage(3, NextPacketNumber());
             if (BN() != null && aR.h<string>(BN(), 'ʔ', '˱') > 0)
             {
-                request.B(23, BN());
+                request.WriteText(23, BN());
             }
             for (int index = 0; index < state.L.v(); index++)
             {
-                if (Hb(index).Q() == 0)
+                if (Hb(index).h() == 0)
                 {
-                    request.B(21, Hb(index).C());
+                    request.WriteText(21, Hb(index).g());
                 }
             }
-            request.y(52, this.BO());
+            request.WriteIntField(52, this.BO());
             AddPriority(request);
             AddFirstDeliveryTime(request);
             AddValidityPeriod(request);
-            request.y(56, this.wT);
+            request.WriteIntField(56, this.wT);
             byte[] userData = null;
             bool hasHeader = false;
             if (detectUdh && data.Length > data[0] && data[0] > 0)
@@ -2456,16 +2474,16 @@ namespace kwo170n
             if (hasHeader && data.Length > data[0])
             {
                 byte[] header = new byte[data[0] + 1];
-                RjF.r(data, 0, header, 0, header.Length);
+                ArrayCopier2.CopyArray(data, 0, header, 0, header.Length);
                 userData = new byte[data.Length - header.Length];
-                RjF.r(data, header.Length, userData, 0, userData.Length);
-                request.D(32, Rjk.K(8, header));
+                ArrayCopier2.CopyArray(data, header.Length, userData, 0, userData.Length);
+                request.WriteField(32, Rjk.K(8, header));
                 int position = 1;
                 while (position < header.Length)
                 {
                     if (header[position] == 0)
                     {
-                        request.y(44, header[position + 3] == header[position + 4] ? 1 : 0);
+                        request.WriteIntField(44, header[position + 3] == header[position + 4] ? 1 : 0);
                         break;
                     }
                     position += header[position + 1] + 1;
@@ -2478,62 +2496,62 @@ namespace kwo170n
             }
             if (this.wM != 0)
             {
-                request.y(30, this.wM);
+                request.WriteIntField(30, this.wM);
                 binary = binaryDataCoding;
             }
             if (binary)
             {
-                request.D(34, Rjk.K(8, userData));
+                request.WriteField(34, Rjk.K(8, userData));
             }
             else
             {
-                request.D(33, userData);
+                request.WriteField(33, userData);
             }
             if (aR.h<string>(SA, 'ũ', 'Č') > 0)
             {
-                request.uu(Rjk.HP(Rjk.L(8, SA)));
+                request.WriteBytes(Rjk.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
             }
             if (!git)
             {
-                return Rjk.Hi(Rjk.K(8, ((Rvp)request).r()));
+                return Rjk.Hi(Rjk.K(8, ((ByteBuffer)request).ToArray()));
             }
             if (!state.r)
             {
-                int packetNumber = request.X();
+                int packetNumber = request.GetSequenceNumber();
                 SendPacket(request);
                 return Ega.K<object, object>("", packetNumber, '\u0007', 'x');
             }
-            Rwp response = Exchange(request, false);
+            CimdMessage response = Exchange(request, false);
             CheckResponse(response, false);
             lastMessageId = "";
-            while (response.Q())
+            while (response.IsTerminated())
             {
-                int parameter = response.r();
+                int parameter = response.GetRemaining();
                 if (parameter == 21)
                 {
-                    string address = response.Ke();
-                    parameter = response.r();
+                    string address = response.ReadString2();
+                    parameter = response.GetRemaining();
                     if (parameter == 900)
                     {
-                        string failure = EkR.f(new string[] { "Message submission failed for \"", address, "\": ", Rwp.f(response.Z()), "." }, 'ȳ', 533);
-                        YI(620, failure);
+                        string failure = string.Concat(new string[] { "Message submission failed for \"", address, "\": ", CimdMessage.GetErrorMessage(response.ReadInt()), "." });
+                        OnErrorReported(620, failure);
                     }
                     else if (parameter == 60)
                     {
-                        lastMessageId = EkR.f(new string[] { lastMessageId, address, ":", response.Ke(), " " }, '̒', 820);
+                        lastMessageId = string.Concat(new string[] { lastMessageId, address, ":", response.ReadString2(), " " });
                     }
                     else
                     {
-                        response.Kj();
+                        response.SkipField();
                     }
                 }
                 else
                 {
                     if (parameter == 900)
                     {
-                        throw new RjR(620, RHa.K<object, object, object>(response.S(), ": ", response.v(), 'C', 19));
+                        throw new OpmlException(620, RHa.K<object, object, object>(response.GetErrorCode(), ": ", response.Rewind(), 'C', 19));
                     }
-                    response.Kj();
+                    response.SkipField();
                 }
             }
             if (aR.h<string>(lastMessageId, 'ͩ', '̌') > 0)
@@ -2543,48 +2561,48 @@ namespace kwo170n
             return lastMessageId;
         }
 
-        private void AddFirstDeliveryTime(Rwp request)
+        private void AddFirstDeliveryTime(CimdMessage request)
         {
             if (this.BT() != null && aR.h<string>(this.BT(), 'ʝ', '˸') > 0)
             {
                 if (aR.h<string>(this.BT(), '\u0002', 'g') > 3)
                 {
-                    request.B(54, this.BT());
+                    request.WriteText(54, this.BT());
                 }
                 else
                 {
-                    request.B(53, this.BT());
+                    request.WriteText(53, this.BT());
                 }
             }
         }
 
-        private void AddValidityPeriod(Rwp request)
+        private void AddValidityPeriod(CimdMessage request)
         {
             if (r() != null && aR.h<string>(r(), '˨', 'ʍ') > 0)
             {
                 if (aR.h<string>(r(), 'Ɔ', 'ǣ') > 3)
                 {
-                    request.B(51, r());
+                    request.WriteText(51, r());
                 }
                 else
                 {
-                    request.B(50, r());
+                    request.WriteText(50, r());
                 }
             }
         }
 
-        private void AddPriority(Rwp request)
+        private void AddPriority(CimdMessage request)
         {
             switch (this.BB())
             {
                 case 0:
-                    request.y(67, 9);
+                    request.WriteIntField(67, 9);
                     break;
                 case 2:
-                    request.y(67, 3);
+                    request.WriteIntField(67, 3);
                     break;
                 case 3:
-                    request.y(67, 1);
+                    request.WriteIntField(67, 1);
                     break;
             }
         }
@@ -2610,39 +2628,39 @@ namespace kwo170n
 
         private void CancelCimd(string messageId)
         {
-            Rwp request = new Rwp(6, NextPacketNumber());
+            CimdMessage request = new CimdMessage(6, NextPacketNumber());
             if (!(messageId != null && aR.h<string>(messageId, '!', 'D') > 0))
             {
-                request.y(59, 1);
+                request.WriteIntField(59, 1);
             }
             else if (MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 204, 134) > 0)
             {
-                request.y(59, 2);
+                request.WriteIntField(59, 2);
                 int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 450, 392);
-                request.B(21, Rjk.Sk(messageId, 0, separator));
-                request.B(60, Rjk.BI(messageId, separator + 1));
+                request.WriteText(21, Rjk.Sk(messageId, 0, separator));
+                request.WriteText(60, Rjk.BI(messageId, separator + 1));
             }
             else
             {
-                request.y(59, 0);
-                request.B(21, messageId);
+                request.WriteIntField(59, 0);
+                request.WriteText(21, messageId);
             }
             CheckResponse(Exchange(request, false), true);
         }
 
         private byte[] SendCimdCommand(int command, byte[] body)
         {
-            Rwp request = new Rwp(command, NextPacketNumber());
+            CimdMessage request = new CimdMessage(command, NextPacketNumber());
             if (body != null)
             {
-                request.E(body);
+                request.WriteBytes2(body);
             }
             if (state.r)
             {
-                Rwp response = Exchange(request, command == 2);
+                CimdMessage response = Exchange(request, command == 2);
                 if (response != null)
                 {
-                    return ((Rvp)response).r();
+                    return ((ByteBuffer)response).ToArray();
                 }
             }
             else
@@ -2652,18 +2670,18 @@ namespace kwo170n
             return Rdd.gfr;
         }
 
-        private Rwp SendCimdRequest(int command, bool allowDisconnect)
+        private CimdMessage SendCimdRequest(int command, bool allowDisconnect)
         {
-            return Exchange(new Rwp(command, NextPacketNumber()), allowDisconnect);
+            return Exchange(new CimdMessage(command, NextPacketNumber()), allowDisconnect);
         }
 
-        private Rwp Exchange(Rwp request, bool allowDisconnect)
+        private CimdMessage Exchange(CimdMessage request, bool allowDisconnect)
         {
             waitingForResponse = true;
-            Rwp response = null;
-            mq();
+            CimdMessage response = null;
+            CloseForReconnect();
             SendPacket(request);
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 157, 170);
             try
             {
@@ -2674,7 +2692,7 @@ namespace kwo170n
                         response = ReadPacket(allowDisconnect);
                         if (response != null)
                         {
-                            if (request.K(response))
+                            if (request.IsAckOf(response))
                             {
                                 break;
                             }
@@ -2685,7 +2703,7 @@ namespace kwo170n
                 finally
                 {
                     waitingForResponse = false;
-                    RjF.S(((Rdd)this).A);
+                    SocketHelper.J(SyncRoot);
                 }
             }
             finally
@@ -2695,13 +2713,13 @@ namespace kwo170n
             return response;
         }
 
-        private void SendPacket(Rwp packet)
+        private void SendPacket(CimdMessage packet)
         {
-            packet.Ku();
-            byte[] bytes = ((Rvp)packet).r();
+            packet.WriteChecksum();
+            byte[] bytes = ((ByteBuffer)packet).ToArray();
             FlushOtherData();
-            b(0, bytes, bytes.Length, packet.K(), packet.u(), packet.v(), packet.X());
-            this.O(bytes, 2);
+            b(0, bytes, bytes.Length, packet.GetRawArray(), packet.GetOperationName(), packet.Rewind(), packet.GetSequenceNumber());
+            this.WriteWithDefault(bytes, 2);
         }
 
         private void FlushOtherData()
@@ -2722,29 +2740,29 @@ namespace kwo170n
             }
         }
 
-        private Rwp ReadPacket(bool allowDisconnect)
+        private CimdMessage ReadPacket(bool allowDisconnect)
         {
-            Rwp packet;
-            object syncRoot = ((Rdd)this).A;
+            CimdMessage packet;
+            object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 86, 97);
             try
             {
                 while (state.X.v() == 0)
                 {
-                    tK();
-                    if (!mI())
+                    WaitUntilDeadline();
+                    if (!IsConnected())
                     {
                         if (allowDisconnect)
                         {
                             waitingForResponse = false;
                             return null;
                         }
-                        throw new RjR(622, "Server disconnected before responding.");
+                        throw new OpmlException(622, "Server disconnected before responding.");
                     }
                 }
                 try
                 {
-                    packet = (Rwp)state.X.i(0);
+                    packet = (CimdMessage)state.X.i(0);
                 }
                 finally
                 {
@@ -2758,9 +2776,9 @@ namespace kwo170n
             return packet;
         }
 
-        private bool HandleCimdRequest(Rwp packet)
+        private bool HandleCimdRequest(CimdMessage packet)
         {
-            switch (packet.K())
+            switch (packet.GetRawArray())
             {
                 case 20:
                     {
@@ -2769,24 +2787,24 @@ namespace kwo170n
                         int reference = 0;
                         messageInDataCoding = 0;
                         byte[] userData = null;
-                        while (packet.Q())
+                        while (packet.IsTerminated())
                         {
-                            int parameter = packet.r();
+                            int parameter = packet.GetRemaining();
                             if (parameter == 21)
                             {
-                                state.J = packet.Ke();
+                                state.J = packet.ReadString2();
                             }
                             else if (parameter == 23)
                             {
-                                state.m = packet.Ke();
+                                state.m = packet.ReadString2();
                             }
                             else if (parameter == 60)
                             {
-                                this.SS = packet.Ke();
+                                this.SS = packet.ReadString2();
                             }
                             else if (parameter == 32)
                             {
-                                byte[] header = packet.KK();
+                                byte[] header = packet.ReadBytes();
                                 if (header != null && header.Length >= 6 && header[header.Length - 4] == 3)
                                 {
                                     reference = header[header.Length - 3];
@@ -2796,30 +2814,30 @@ namespace kwo170n
                             }
                             else if (parameter == 33)
                             {
-                                this.SR = packet.Ke();
+                                this.SR = packet.ReadString2();
                             }
                             else if (parameter == 34)
                             {
-                                userData = packet.KK();
+                                userData = packet.ReadBytes();
                             }
                             else if (parameter == 52)
                             {
-                                state.c = (byte)packet.Z();
+                                state.c = (byte)packet.ReadInt();
                             }
                             else if (parameter == 30)
                             {
-                                messageInDataCoding = (byte)packet.Z();
+                                messageInDataCoding = (byte)packet.ReadInt();
                             }
                             else
                             {
-                                packet.Kj();
+                                packet.SkipField();
                             }
                         }
                         if (userData != null)
                         {
                             if (messageInDataCoding == 8)
                             {
-                                this.SR = Rjk.BO(userData, "UTF-16");
+                                this.SR = BufferHelper.DecodeString(userData, "UTF-16");
                             }
                             else
                             {
@@ -2828,7 +2846,7 @@ namespace kwo170n
                         }
                         int[] result = new int[1];
                         this.K(state.m, "", "", this.SR, partNumber, partCount, reference, state.J, result);
-                        Rwp reply = packet.w() as Rwp;
+                        CimdMessage reply = packet.ToArray() as CimdMessage;
                         if (state.d != 0 || result[0] != 0)
                         {
                             int error = state.d;
@@ -2837,7 +2855,7 @@ namespace kwo170n
                             {
                                 error = result[0];
                             }
-                            reply.y(900, error);
+                            reply.WriteIntField(900, error);
                         }
                         SendPacket(reply);
                         return true;
@@ -2848,39 +2866,39 @@ namespace kwo170n
                         int messageState = 0;
                         int errorCode = 0;
                         string messageId = "";
-                        while (packet.Q())
+                        while (packet.IsTerminated())
                         {
-                            int parameter = packet.r();
+                            int parameter = packet.GetRemaining();
                             if (parameter == 21)
                             {
-                                messageId = RvB.J<string, string, string>(messageId, " ", packet.Ke(), 'Ν', 939);
+                                messageId = RvB.J<string, string, string>(messageId, " ", packet.ReadString2(), 'Ν', 939);
                             }
                             else if (parameter == 60)
                             {
-                                messageId = RvB.J<string, string, string>(messageId, ":", packet.Ke(), 'ţ', 341);
+                                messageId = RvB.J<string, string, string>(messageId, ":", packet.ReadString2(), 'ţ', 341);
                             }
                             else if (parameter == 61)
                             {
-                                messageState = packet.Z();
+                                messageState = packet.ReadInt();
                             }
                             else if (parameter == 62)
                             {
-                                errorCode = packet.Z();
+                                errorCode = packet.ReadInt();
                             }
                             else if (parameter == 63)
                             {
-                                finalDate = packet.Ke();
+                                finalDate = packet.ReadString2();
                             }
                             else
                             {
-                                packet.Kj();
+                                packet.SkipField();
                             }
                         }
                         this.L(SE.V<string>(messageId, 482, 466), messageState, errorCode, finalDate);
-                        Rwp reply = packet.w() as Rwp;
+                        CimdMessage reply = packet.ToArray() as CimdMessage;
                         if (state.d != 0)
                         {
-                            reply.y(900, state.d);
+                            reply.WriteIntField(900, state.d);
                             state.d = 0;
                         }
                         SendPacket(reply);
@@ -2888,14 +2906,14 @@ namespace kwo170n
                     }
                 case 98:
                     waitingForResponse = false;
-                    dl(new RjR(620, RHa.K<object, object, object>(packet.S(), ": ", packet.v(), '}', 45)));
+                    SetError(new OpmlException(620, RHa.K<object, object, object>(packet.GetErrorCode(), ": ", packet.Rewind(), '}', 45)));
                     return true;
                 case 99:
                     waitingForResponse = false;
-                    dl(new RjR(620, FLZ.B<string, string>("Nack error: ", packet.Ke(), 'ʠ', 688)));
+                    SetError(new OpmlException(620, FLZ.B<string, string>("Nack error: ", packet.ReadString2(), 'ʠ', 688)));
                     return true;
                 case 40:
-                    SendPacket(packet.w() as Rwp);
+                    SendPacket(packet.ToArray() as CimdMessage);
                     return true;
                 default:
                     return false;
@@ -2920,11 +2938,11 @@ namespace kwo170n
         {
             if (!(ie >= -1 && ie < 2))
             {
-                throw new RjR(626, "Invalid protocol.");
+                throw new OpmlException(626, "Invalid protocol.");
             }
             if (required != -1 && ie != required)
             {
-                throw new RjR(626, "This feature is not supported for current protocol.");
+                throw new OpmlException(626, "This feature is not supported for current protocol.");
             }
         }
 
