@@ -3,7 +3,7 @@ namespace Asn1Codec {
     using System;
     using System.IO;
 
-    internal sealed class PgpDetachedSigner : MimeMessageBuilder, IPgpEventSink {
+    internal sealed partial class PgpDetachedSigner : MimeMessageBuilder, IPgpEventSink {
         private ByteBuffer3 MessageFormatter;
         private PgpProcessor HtmlRenderer;
         private bool clearSignature;

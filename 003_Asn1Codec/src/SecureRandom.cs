@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class SecureRandom : Random
+	internal sealed partial class SecureRandom2 : Random
 	{
 		private byte[] buffer;
 
@@ -49,7 +49,7 @@ namespace Asn1Codec
 			}
 			// Fills the caller's array directly, not the 4-byte field, so any length works; an
 			// empty array is allowed.
-			CryptoHelper.CopyRandomBytes(rngSource.h, buffer, 0, buffer.Length);
+			CryptoHelper.FillRandomFromGenerator(rngSource.h, buffer, 0, buffer.Length);
 		}
 
 		public override double NextDouble()
@@ -61,10 +61,10 @@ namespace Asn1Codec
 			return (double)num / 4294967296.0;
 		}
 
-		public SecureRandom()
+		public SecureRandom2()
 		{
 			rngSource = new BaseXmlWriter.RngSource();
-			rngSource.h = CryptoHelper.CreateRandomGeneratorSafe("RNG") as RandomNumberGenerator;
+			rngSource.h = CryptoHelper.TryCreateRandomNumberGenerator("RNG");
 			// Four bytes is exactly one Int32 or UInt32 sample for Next and NextDouble.
 			buffer = new byte[4];
 		}

@@ -9,7 +9,7 @@ using EvdeFen.Functions;
 
 namespace Asn1Codec
 {
-    internal sealed class NamedValue : KeyBase
+    internal sealed partial class NamedValue : KeyBase
     {
 		internal string Name;
 

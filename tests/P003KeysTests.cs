@@ -1,0 +1,29 @@
+using Asn1Codec;
+using Org.BouncyCastle.Math;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>003_Asn1Codec's key classes, through the program's code.</summary>
+  public class P003KeysTests
+  {
+    [Fact]
+    public void RsaSessionKeyFromTheManagedEngineIsAValidRsaKey()
+    {
+      // The managed engine draws its primes from SecureRandom2; the key is checked with BouncyCastle.
+      Assert.IsType<CustomRsa>(CryptoHelper.CreateAsymmetricAlgorithm("rsa"));
+      var session = new CmsProcessor(null, new object());
+      session.GenerateKeyPair();
+      RsaKeyContainer key = session.GetKey();
+      BigInteger n = new BigInteger(1, key.GetModulus()), p = new BigInteger(1, key.GetPrimeP()),
+        q = new BigInteger(1, key.GetPrimeQ()), d = new BigInteger(1, key.GetPrivateD()), e = BigInteger.ValueOf(65537);
+      Assert.Equal(1024, n.BitLength);
+      Assert.Equal(n, p.Multiply(q));
+      Assert.True(p.IsProbablePrime(40) && q.IsProbablePrime(40));
+      Assert.Equal(BigInteger.One, d.Multiply(e).Mod(p.Subtract(BigInteger.One)));
+      Assert.Equal(BigInteger.One, d.Multiply(e).Mod(q.Subtract(BigInteger.One)));
+      Assert.Equal(d.Mod(p.Subtract(BigInteger.One)), new BigInteger(1, key.GetDp()));
+      Assert.Equal(BigInteger.One, q.Multiply(new BigInteger(1, key.GetInverseQ())).Mod(p));
+    }
+  }
+}
