@@ -25,5 +25,16 @@ namespace MelmeTro.Tests
       Assert.Equal(d.Mod(p.Subtract(BigInteger.One)), new BigInteger(1, key.GetDp()));
       Assert.Equal(BigInteger.One, q.Multiply(new BigInteger(1, key.GetInverseQ())).Mod(p));
     }
+
+    [Fact]
+    public void ComponentErrorKeepsTheEngineCodeAndDropsTheEngineException()
+    {
+      var random = new RandomGenerator();
+      random.SetSeedLength(10);
+      random.SetPoolSize(3);
+      var e = Assert.Throws<CryptoWrapperException>(() => random.FinishGeneration());
+      Assert.Equal(105, e.GetCode());
+      Assert.Null(e.InnerException);
+    }
   }
 }

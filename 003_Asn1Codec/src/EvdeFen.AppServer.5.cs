@@ -6,14 +6,14 @@ using System.Windows.Forms;
 
 namespace Asn1Codec
 {
-	internal class CodedException : System.SystemException
+	internal partial class CryptoWrapperException : System.SystemException
 	{
 		/// <summary>
 		/// Stays -1 unless a OpmlException inner or deserialized data supplies a code.
 		/// </summary>
 		private int errorCode = -1;
 
-		protected CodedException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+		protected CryptoWrapperException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
 		{
 			// Restores the code written by GetObjectData under the key "code"; both sides must use
 			// the same key or a deserialized instance loses its code.
@@ -48,15 +48,15 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public CodedException()
+		public CryptoWrapperException()
 		{
 		}
 
-		public CodedException(string message) : this(message, null)
+		public CryptoWrapperException(string message) : this(message, null)
 		{
 		}
 
-		internal CodedException(OpmlException inner) : this(inner.C(), inner)
+		internal CryptoWrapperException(OpmlException inner) : this(inner.FormatMessage(), inner)
 		{
 		}
 
@@ -64,7 +64,7 @@ namespace Asn1Codec
 		/// The base gets the unwrapped cause, but the error code is taken from the original inner
 		/// exception before it was stripped.
 		/// </summary>
-		public CodedException(string message, System.Exception inner) : base(message, UnwrapException(inner))
+		public CryptoWrapperException(string message, System.Exception inner) : base(message, UnwrapException(inner))
 		{
 			if (inner != null && inner is OpmlException)
 			{
@@ -84,7 +84,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public int GetErrorCode()
+		public int GetCode()
 		{
 			int code = 0;
 
@@ -159,7 +159,13 @@ namespace Asn1Codec
 		{
 		}
 
-		internal StatusException(OpmlException inner) : this(inner.C(), inner)
+		public StatusException(string message, System.Exception inner) : base(message, UnwrapException(inner))
+		{
+			this.state = new Support.ParseState();
+			this.state.k = (inner is OpmlException) ? ((OpmlException)inner).GetCode() : -1;
+		}
+
+		internal StatusException(OpmlException inner) : this(inner.FormatMessage(), inner)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Writer class that supports inserting EncryptedKey element.
 	/// </summary>
-	internal sealed class EncryptedKeyInserter : NamespaceXmlWriter
+	internal sealed partial class EncryptedKeyInserter : NamespaceXmlWriter
 	{
         private XmlSecurityHandler m_Generator;
         private StringList m_EncryptedKeys;
