@@ -282,7 +282,7 @@ namespace MelmeTro.Tests
         server.SetLocalHost("127.0.0.1");
         server.SetLocalPort(((IPEndPoint)taken.LocalEndpoint).Port);
         var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => server.SetListening(true));
-        Assert.NotEqual(0, error.GetCode());
+        Assert.NotEqual(0, error.GetErrorCode());
       }
       finally { taken.Stop(); }
     }

@@ -33,7 +33,7 @@ namespace MelmeTro.Tests
       random.SetSeedLength(10);
       random.SetPoolSize(3);
       var e = Assert.Throws<CryptoWrapperException>(() => random.FinishGeneration());
-      Assert.Equal(105, e.GetCode());
+      Assert.Equal(105, e.GetErrorCode());
       Assert.Null(e.InnerException);
     }
   }

@@ -537,7 +537,7 @@ namespace MelmeTro.Tests
       snpp.SetProxyHeader("Hello\r\nsecond line");               // the message
       snpp.OpenSession();                                         // send
       snpp.SetProxyLabel("000");
-      Assert.Equal(321, Assert.Throws<AgentWrapperException>(() => snpp.OpenSession()).GetCode());
+      Assert.Equal(321, Assert.Throws<AgentWrapperException>(() => snpp.OpenSession()).GetErrorCode());
       snpp.Disconnect();
       serve.Wait(5000);
       listener.Stop();

@@ -475,7 +475,7 @@ namespace MelmeTro.Tests
       {
         form.AddFormVar("name", "Ann");
         var error = Assert.Throws<AgentWrapperException>(() => form.SubmitTo(url));
-        Assert.Equal(151, error.GetCode());
+        Assert.Equal(151, error.GetErrorCode());
         Assert.Contains("404 Not Found", error.Message);
       }
     }

@@ -84,7 +84,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public int GetCode()
+		public int GetErrorCode()
 		{
 			int code = 0;
 
