@@ -46,7 +46,7 @@ namespace MelmeTro.Tests
         session.SetPageFooter(url);
         session.SetCacheGroup("Nobody");
         var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => session.ResetPageFileBodyMode());
-        Assert.Equal(902, error.GetCode());
+        Assert.Equal(902, error.GetErrorCode());
         Assert.Contains("No such set", error.Message);
       }
     }

@@ -86,7 +86,7 @@ namespace MelmeTro.Tests
       {
         var soap = Component(server.Url);
         var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => soap.DisposeRequest());
-        Assert.Equal(Asn1Codec.SoapClient.SoapFaultError, error.GetCode());
+        Assert.Equal(Asn1Codec.SoapClient.SoapFaultError, error.GetErrorCode());
         Assert.Equal("No such operand", soap.GetRefreshToken());
       }
     }
