@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    sealed partial class BitReader
+    sealed class BitReader
     {
         internal byte[] Buffer = new byte[1 << 16];
         internal int BitPosition = 0;

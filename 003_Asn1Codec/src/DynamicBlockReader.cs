@@ -30,7 +30,7 @@ namespace Asn1Codec
 
 		private byte[] distanceLengths;
 
-		private HuffmanTree codeLengthTree;
+		private HuffmanTree4 codeLengthTree;
 
 		private static int[] codeLengthOrder = new int[19];
 
@@ -80,7 +80,7 @@ namespace Asn1Codec
 		/// Phase 6 means a new symbol is needed. Phase 7 means the symbol was decoded but its
 		/// repeat bits were not yet buffered, so a later call resumes without decoding it again.
 		/// </summary>
-		internal bool DecodeSymbols(BitBuffer input, byte[] output, HuffmanTree tree)
+		internal bool DecodeSymbols(BitBuffer input, byte[] output, HuffmanTree4 tree)
 		{
 			while (this.outputPosition < output.Length)
 			{
@@ -236,7 +236,7 @@ namespace Asn1Codec
 						this.lengths.Output[DynamicBlockReader.codeLengthOrder[this.outputPosition]] = (byte)value;
 						this.outputPosition++;
 					}
-					this.codeLengthTree = new HuffmanTree(this.lengths.Output);
+					this.codeLengthTree = new HuffmanTree4(this.lengths.Output);
 					this.outputPosition = 0;
 					this.state = 4;
 					this.phase = 6;
@@ -268,14 +268,14 @@ namespace Asn1Codec
 			return true;
 		}
 
-		public HuffmanTree GetLiteralTree()
+		public HuffmanTree4 GetLiteralTree()
 		{
-			return new HuffmanTree(this.literalLengths);
+			return new HuffmanTree4(this.literalLengths);
 		}
 
-		public HuffmanTree GetDistanceTree()
+		public HuffmanTree4 GetDistanceTree()
 		{
-			return new HuffmanTree(this.distanceLengths);
+			return new HuffmanTree4(this.distanceLengths);
 		}
 	}
 }

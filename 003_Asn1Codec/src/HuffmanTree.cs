@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal sealed class HuffmanTree
+	internal sealed class HuffmanTree4
 	{
 		private short[] tree;
 
@@ -10,9 +10,9 @@ namespace Asn1Codec
 		/// Fixed Deflate lengths: 0-143 use 8 bits, 144-255 use 9, 256-279 use 7, 280-287 use 8. A
 		/// code-101 failure yields null.
 		/// </summary>
-		internal static HuffmanTree CreateFixedLiteralTree()
+		internal static HuffmanTree4 CreateFixedLiteralTree()
 		{
-			HuffmanTree result;
+			HuffmanTree4 result;
 			try
 			{
 				byte[] codeLengths = new byte[288];
@@ -36,11 +36,11 @@ namespace Asn1Codec
 					codeLengths[i] = 8;
 					i++;
 				}
-				result = new HuffmanTree(codeLengths);
+				result = new HuffmanTree4(codeLengths);
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
-				if (ex.r() == 101)
+				if (ex.GetCode() == 101)
 				{
 					result = null;
 				}
@@ -52,9 +52,9 @@ namespace Asn1Codec
 			return result;
 		}
 
-		internal static HuffmanTree CreateFixedDistanceTree()
+		internal static HuffmanTree4 CreateFixedDistanceTree()
 		{
-			HuffmanTree result;
+			HuffmanTree4 result;
 			try
 			{
 				byte[] codeLengths = new byte[32];
@@ -62,11 +62,11 @@ namespace Asn1Codec
 				{
 					codeLengths[i] = 5;
 				}
-				result = new HuffmanTree(codeLengths);
+				result = new HuffmanTree4(codeLengths);
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
-				if (ex.r() == 101)
+				if (ex.GetCode() == 101)
 				{
 					result = null;
 				}
@@ -78,7 +78,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		internal HuffmanTree(byte[] codeLengths)
+		internal HuffmanTree4(byte[] codeLengths)
 		{
 			this.BuildTree(codeLengths);
 		}
@@ -128,7 +128,7 @@ namespace Asn1Codec
 			// remainder means the lengths do not form a valid code.
 			if ((code & 32767) != 0)
 			{
-				throw new PgpException(101, "Code lengths don't add up ");
+				throw new OpmlException(101, "Code lengths don't add up ");
 			}
 			this.tree = new short[treeSize];
 			int treePointer = 512;
@@ -139,7 +139,7 @@ namespace Asn1Codec
 				int start = code & 130944;
 				for (int i = start; i < end; i += 128)
 				{
-					this.tree[(int)BitReverser.r(i)] = (short)(-treePointer << 4 | bits);
+					this.tree[(int)HuffmanTree5.ReverseCode(i)] = (short)(-treePointer << 4 | bits);
 					treePointer += 1 << bits - 9;
 				}
 			}
@@ -149,7 +149,7 @@ namespace Asn1Codec
 				if (bits != 0)
 				{
 					code = nextCodes[bits];
-					int reversed = BitReverser.r(code);
+					int reversed = HuffmanTree5.ReverseCode(code);
 					// Short codes are repeated in every 512-slot entry whose low bits match; a
 					// 7-bit code fills 4 slots.
 					if (bits <= 9)

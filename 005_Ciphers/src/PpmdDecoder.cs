@@ -26,7 +26,7 @@ internal uint[] Table;
 protected internal override bool DecodeStep(){
 try{
 if(State==StateReadHeader){
-int header=BitInput.U(MaxOrder);
+int header=BitInput.ReadBits(MaxOrder);
 // ReadBits consumes nothing on failure, so the header is read again on the next call.
 if(header==-1) {
 throw new CodecException(130,"Out of input.");

@@ -233,10 +233,10 @@ namespace Ciphers
 		/// Takes the input the bit reader holds and decodes symbols into the window while it has room.
 		/// Returns 1 when the stream is done (the length decoded or the end mark read), else 0.
 		/// </summary>
-		public int Decode(Asn1Codec.BitReader bits, Asn1Codec.SlidingWindow window)
+		public int Decode(Asn1Codec.BitBuffer bits, Asn1Codec.SlidingWindow window)
 		{
 			int b;
-			while ((b = bits.U(8)) >= 0)
+			while ((b = bits.ReadBits(8)) >= 0)
 			{
 				Append(b);
 			}

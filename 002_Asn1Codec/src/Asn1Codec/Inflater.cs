@@ -26,11 +26,11 @@ namespace Asn1Codec
     internal int MatchLength;
     internal int MatchDistance;
     internal int StoredLength;
-    protected internal BitReader BitInput;
+    protected internal BitBuffer BitInput;
     protected internal SlidingWindow OutputWindow;
     protected internal int TotalInput;
     protected internal int TotalOutput;
-    private DynamicTableReader dynamicReader;
+    private DynamicBlockReader dynamicReader;
     private HuffmanTree4 literalTree;
     private HuffmanTree4 distanceTree;
     private execmodel.Debug.AssertState lastBlock;
@@ -181,7 +181,7 @@ namespace Asn1Codec
       InitializeTables();
       TotalInput = 0;
       TotalOutput = 0;
-      BitInput = new BitReader();
+      BitInput = new BitBuffer();
       OutputWindow = new SlidingWindow(32768);
       State = 0;
     }
@@ -202,7 +202,7 @@ namespace Asn1Codec
 
     public bool IsInputEmpty()
     {
-      return BitInput.S();
+      return BitInput.IsAtEnd();
     }
 
     private bool DecodeHuffman()
@@ -216,7 +216,7 @@ namespace Asn1Codec
         switch (SubState)
         {
           case 10:
-            while (((c = literalTree.P(BitInput)) & -256) == 0)
+            while (((c = literalTree.DecodeSymbol(BitInput)) & -256) == 0)
             {
               OutputWindow.i(c);
               if (--f < 258)
@@ -241,18 +241,18 @@ namespace Asn1Codec
           case 11:
             if (ExtraBits > 0)
             {
-              int w = BitInput.a(ExtraBits);
+              int w = BitInput.PeekBits(ExtraBits);
               if (w < 0)
               {
                 return false;
               }
               MatchLength += w;
-              BitInput.x(ExtraBits);
+              BitInput.DropBits(ExtraBits);
             }
             SubState = 12;
             goto case 12;
           case 12:
-            c = distanceTree.P(BitInput);
+            c = distanceTree.DecodeSymbol(BitInput);
             if (c == -1)
             {
               return false;
@@ -270,13 +270,13 @@ namespace Asn1Codec
             }
             if (ExtraBits > 0)
             {
-              int n = BitInput.a(ExtraBits);
+              int n = BitInput.PeekBits(ExtraBits);
               if (n < 0)
               {
                 return false;
               }
               MatchDistance += n;
-              BitInput.x(ExtraBits);
+              BitInput.DropBits(ExtraBits);
             }
             OutputWindow.Y(MatchLength, MatchDistance);
             f -= MatchLength;
@@ -304,7 +304,7 @@ namespace Asn1Codec
             }
             // Three header bits: the low bit marks the final block, the upper two give the type (0
             // stored, 1 fixed Huffman, 2 dynamic).
-            int c = BitInput.U(3);
+            int c = BitInput.ReadBits(3);
             if (c == -1)
             {
               return false;
@@ -316,25 +316,25 @@ namespace Asn1Codec
               case 0:
                 // Stored blocks start on a byte boundary, so the rest of the current byte is
                 // discarded.
-                BitInput.M();
+                BitInput.AlignToByte();
                 State = 1;
                 break;
               case 1:
-                literalTree = HuffmanTree4.uC();
-                distanceTree = HuffmanTree4.uW();
+                literalTree = HuffmanTree4.CreateFixedLiteralTree();
+                distanceTree = HuffmanTree4.CreateFixedDistanceTree();
                 SubState = 10;
                 State = 8;
                 break;
               case 2:
                 State = 6;
-                dynamicReader = new DynamicTableReader();
+                dynamicReader = new DynamicBlockReader();
                 break;
               default:
                 throw new MimeCodecException(101, "Unknown block type.");
             }
             return true;
           case 1:
-            StoredLength = BitInput.U(16);
+            StoredLength = BitInput.ReadBits(16);
             if (StoredLength == -1)
             {
               return false;
@@ -342,7 +342,7 @@ namespace Asn1Codec
             State = 2;
             goto case 2;
           case 2:
-            int n = BitInput.U(16);
+            int n = BitInput.ReadBits(16);
             if (n == -1)
             {
               return false;
@@ -362,14 +362,14 @@ namespace Asn1Codec
               State = 0;
               return true;
             }
-            return !BitInput.S();
+            return !BitInput.IsAtEnd();
           case 6:
-            if (!dynamicReader.l(BitInput))
+            if (!dynamicReader.ReadDynamicHeader(BitInput))
             {
               return false;
             }
-            literalTree = dynamicReader.h();
-            distanceTree = dynamicReader.i();
+            literalTree = dynamicReader.GetLiteralTree();
+            distanceTree = dynamicReader.GetDistanceTree();
             State = 8;
             SubState = 10;
             goto case 8;
@@ -391,7 +391,7 @@ namespace Asn1Codec
 
     public void AddInput(byte[] c, int f, int n)
     {
-      BitInput.H(c, f, n);
+      BitInput.SetInput(c, f, n);
       TotalInput += n;
     }
 
@@ -425,14 +425,14 @@ namespace Asn1Codec
 
     public int GetAvailableBits()
     {
-      return BitInput.l();
+      return BitInput.AvailableBytes();
     }
 
     public byte[] GetRemainingOutput()
     {
-      byte[] c = new byte[BitInput.l()];
-      BitInput.M();
-      BitInput.c(c, 0, c.Length);
+      byte[] c = new byte[BitInput.AvailableBytes()];
+      BitInput.AlignToByte();
+      BitInput.CopyAlignedBytes(c, 0, c.Length);
       return c;
     }
 
@@ -447,8 +447,8 @@ namespace Asn1Codec
         c = GetAvailableBits();
       }
       byte[] f = new byte[c];
-      BitInput.M();
-      BitInput.c(f, 0, f.Length);
+      BitInput.AlignToByte();
+      BitInput.CopyAlignedBytes(f, 0, f.Length);
       return f;
     }
 

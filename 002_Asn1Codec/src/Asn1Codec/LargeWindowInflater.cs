@@ -15,7 +15,7 @@ namespace Asn1Codec
       InitializeTables();
       TotalInput = 0;
       TotalOutput = 0;
-      BitInput = new BitReader();
+      BitInput = new BitBuffer();
       OutputWindow = new SlidingWindow(65536);
       State = 0;
     }

@@ -45,20 +45,20 @@ namespace Asn1Codec
 		}
 
 		/// <summary>Copies up to length bytes of a stored block from the input; the count copied.</summary>
-		internal int M(BitReader input, int length)
+		internal int M(BitBuffer input, int length)
 		{
-			length = Math.Min(Math.Min(length, window.Length - filled), input.l());
+			length = Math.Min(Math.Min(length, window.Length - filled), input.AvailableBytes());
 			int copied;
 			int tailLen = window.Length - end;
 			if (length > tailLen)
 			{
-				copied = input.c(window, end, tailLen);
+				copied = input.CopyAlignedBytes(window, end, tailLen);
 				if (copied == tailLen)
-					copied += input.c(window, 0, length - tailLen);
+					copied += input.CopyAlignedBytes(window, 0, length - tailLen);
 			}
 			else
 			{
-				copied = input.c(window, end, length);
+				copied = input.CopyAlignedBytes(window, end, length);
 			}
 			end = (end + copied) & mask;
 			filled += copied;

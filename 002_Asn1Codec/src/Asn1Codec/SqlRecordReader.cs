@@ -40,7 +40,7 @@ namespace Asn1Codec {
 
 		[StructLayout(LayoutKind.Auto)]
 		internal struct ColumnBuffer {
-			internal BitReader Binding;
+			internal BitBuffer Binding;
 		}
 	}
 }
