@@ -194,9 +194,16 @@ namespace MelmeTro.Tests
         Directory.Delete(dir, true);
       }
     }
-      private static string Gpg(string home, string args)
+
+    private static string Gpg(string home, string args)
     {
       return Encoding.ASCII.GetString(Run(home, "gpg", "--batch --homedir " + home + " --passphrase '' --pinentry-mode loopback " + args));
+    }
+
+    /// <summary>The key id and usage of each subkey gpg lists in home ("keyid:e").</summary>
+    private static string[] Subkeys(string home)
+    {
+      return Gpg(home, "--list-keys --with-colons").Split('\n').Where(l => l.StartsWith("sub:")).Select(l => l.Split(':')[4] + ":" + l.Split(':')[11]).ToArray();
     }
 
     private sealed class NoEvents : IPgpEventSink
@@ -226,7 +233,7 @@ namespace MelmeTro.Tests
         string fpr = Gpg(home, "--list-keys --with-colons").Split('\n')[2].Split(':')[9];
         Gpg(home, "--quick-add-key " + fpr + " rsa2048 encr never");
         Gpg(home, "--quick-add-key " + fpr + " rsa2048 sign never");
-        string[] subs = Gpg(home, "--list-keys --with-colons").Split('\n').Where(l => l.StartsWith("sub:")).Select(l => l.Split(':')[4] + ":" + l.Split(':')[11]).ToArray();
+        string[] subs = Subkeys(home);
         Assert.Equal(new[] { "e", "s" }, subs.Select(s => s.Split(':')[1]));
         Gpg(home, "--output " + Path.Combine(dir, "pubring.gpg") + " --export");
         Gpg(home, "--output " + Path.Combine(dir, "secring.gpg") + " --export-secret-keys");
@@ -234,7 +241,7 @@ namespace MelmeTro.Tests
         manager.Apply(dir);
         manager.SetFlag(Path.Combine(dir, "out.asc"), true);
         Gpg(other, "--import " + Path.Combine(dir, "out.asc"));
-        Assert.Equal(subs, Gpg(other, "--list-keys --with-colons").Split('\n').Where(l => l.StartsWith("sub:")).Select(l => l.Split(':')[4] + ":" + l.Split(':')[11]));
+        Assert.Equal(subs, Subkeys(other));
         var pgp = new PgpProcessor(new NoEvents(), new object());
         pgp.GetEncryptionKeys().Add(new PgpKey2(dir, "*"));
         pgp.SetInputMessage(Encoding.UTF8.GetBytes("hello"));
