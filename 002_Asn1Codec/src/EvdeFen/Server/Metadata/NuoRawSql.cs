@@ -1,3 +1,4 @@
+using EvdeFen.Sql;
 
 namespace EvdeFen.Server.Metadata
 {
