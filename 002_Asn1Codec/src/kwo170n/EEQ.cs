@@ -2,6 +2,6 @@ namespace kwo170n
 {
   public interface EEQ
   {
-    void WG(nSg value);
+    void WG(EvdeFen.Sql.ISqlQueryVisitor value);
   }
 }
