@@ -22,6 +22,8 @@ namespace kwo170n
         /// </summary>
         private String cookieValue;
 
+        private Int32 lifetime;
+
         /// <summary>
         /// 初始化CustomCookie实例
         /// 默认创建空值的会话Cookie
@@ -43,9 +45,9 @@ namespace kwo170n
         {
             // A null content is stored as is, and GetValue then returns null.
             this.cookieValue = content;
-            // The lifetime goes into the inherited gek field, and any Int32 is stored as given,
+            // Any Int32 is stored as given,
             // not only SessionCookie or PersistentCookie.
-            gek = type;
+            lifetime = type;
         }
 
         /// <summary>
@@ -63,7 +65,7 @@ namespace kwo170n
         /// <returns>返回会话Cookie(0)或持久Cookie(1)</returns>
         public Int32 GetLifetime()
         {
-            return gek;
+            return lifetime;
         }
         /// <summary>
         /// 更新Cookie值内容
@@ -80,7 +82,7 @@ namespace kwo170n
         /// <param name="type">0-会话Cookie，1-持久Cookie</param>
         public void SetLifetime(Int32 type)
         {
-            gek = type;
+            lifetime = type;
         }
 
         /// <summary>
@@ -90,8 +92,8 @@ namespace kwo170n
         /// <returns>克隆后的Object实例</returns>
         public override Object Clone()
         {
-            // MemberwiseClone copies every field, including the lifetime held in the inherited
-            // gek. The clone shares the value string, but strings are immutable, so a later
+            // MemberwiseClone copies every field, including the lifetime. The clone shares
+            // the value string, but strings are immutable, so a later
             // SetValue on either cookie leaves the other unchanged.
             return MemberwiseClone();
         }
