@@ -13,7 +13,7 @@ namespace Asn1Codec
     internal sealed class AsyncOperationResult2 : AsyncResultBase
     {
         private object result = null;
-        private FeedRepeaterDesigner.ErrorHolder error = new FeedRepeaterDesigner.ErrorHolder();
+        private Ciphers.ErrorHolder error = new Ciphers.ErrorHolder();
 
         public object Result
         {
@@ -28,7 +28,7 @@ namespace Asn1Codec
         {
             get
             {
-                object value = error.failure;
+                object value = error.x;
                 return value as System.Exception;
             }
         }
@@ -49,7 +49,7 @@ namespace Asn1Codec
             // A failure clears any result; a second completion throws, so a result and a failure
             // cannot both be delivered.
             result = null;
-            error.failure = exception;
+            error.x = exception;
             Complete(false);
         }
     }

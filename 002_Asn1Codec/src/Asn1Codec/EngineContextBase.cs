@@ -26,8 +26,8 @@ namespace Asn1Codec
 
             object context = Engine.GetContext();
 
-            (context as OperationContext).GetSource().cza.l = true;
-            (context as OperationContext).GetSource().cza.t = true;
+            (context as OperationContext).GetSource().output.l = true;
+            (context as OperationContext).GetSource().output.t = true;
 
             (context as MIRORELContext).SetObject("connection", connection);
             // Registered after the connection object is set so scripts bound to this context can

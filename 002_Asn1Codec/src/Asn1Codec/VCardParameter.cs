@@ -90,7 +90,7 @@ namespace Asn1Codec {
     internal sealed class Holder {
       internal string Label;
       internal EntryList Source;
-      internal Crc32 Target;
+      internal Crc32Algorithm Target;
       internal Holder() {
       }
     }
