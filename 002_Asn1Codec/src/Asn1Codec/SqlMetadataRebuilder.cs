@@ -622,7 +622,7 @@ namespace Asn1Codec
                 case 16:
                     return converter.GetValueAsString(value, (string)null);
                 case 5:
-                    return converter.GetValueAsMIRORELDateTime(value, (DateTime?)null);
+                    return converter.GetValueAsMIRORELDateTime(value, (FlexDate)null);
                 default:
                     return value;
                 }
