@@ -9,7 +9,6 @@ namespace Asn1Codec
     /// </summary>
     internal class DmlExecutor : BaseDataStatement
     {
-        internal SqlParser Parser;
 
         public override bool ApplyProviderModifications()
         {
