@@ -9,8 +9,8 @@ namespace Asn1Codec
         internal struct ItemContext
         {
             internal bool IsEnabled;
-            internal FeedRepeater.Arg[] Args;
-            internal EventHandler<ItemEventArgs> Handler;
+            internal MelmeTro.MIRORELTemplatePanel.Arg[] Args;
+            internal EventHandler<MelmeTro.MIRORELItemEventArgs> Handler;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Asn1Codec
 
             internal ObjectStack2 Formatter;
 
-            internal ICertificateStore Context;
+            internal IConnectionHost Context;
 
             internal bool IsOpen;
 
