@@ -10,7 +10,7 @@ namespace Asn1Codec {
   /// Wraps a CipherBlock128, mapping mode and padding between numbers and names and turning
   /// OpmlException into CryptoWrapperException on every setter and action.
   /// </summary>
-  public class SymmetricCipher4 : CipherBase2, IBlockCipher2, IDisposable {
+  internal class SymmetricCipher4 : CipherBase2, IBlockCipher2, IDisposable {
     public const int CipherModeCbc = 0;
     public const int CipherModeEcb = 1;
     public const int CipherModeOfb = 2;
