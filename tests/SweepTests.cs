@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace MelmeTro.Tests
@@ -23,6 +24,37 @@ namespace MelmeTro.Tests
       Assert.Equal(new byte[8], rc2.Encrypt(c, true));
       var e = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => rc2.SetModeName("XTS"));
       Assert.Contains("The Enum string value 'XTS' is invalid.", e.Message);
+    }
+
+    [Fact]
+    public void BinaryCodecEncryptsAsChaCha20AndChaCha20Poly1305Do()
+    {
+      // BinaryCodec, the ChaCha20 component over the cipher stream processor (algorithm 11), with
+      // the code's own member names: WritePadding takes the key, WriteFooter the nonce, WriteBytes
+      // the associated data, SetFlagTwo turns the Poly1305 mode on, ReadBytes gives the tag.
+      byte[] key = new byte[32];
+      for (int i = 0; i < key.Length; i++) key[i] = (byte)(0x80 + i);
+      byte[] nonce = { 7, 0, 0, 0, 0x40, 0x41, 0x42, 0x43, 0x44, 0x45, 0x46, 0x47 };
+      byte[] aad = { 0x50, 0x51, 0x52, 0x53, 0xc0, 0xc1, 0xc2, 0xc3, 0xc4, 0xc5, 0xc6, 0xc7 };
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("Ladies and Gentlemen of the class of '99: If I could offer you only one tip for the future, sunscreen would be it.");
+      foreach (bool aead in new[] { false, true })
+      {
+        var codec = new Asn1Codec.BinaryCodec();
+        codec.WritePadding(key);
+        codec.WriteFooter(nonce);
+        codec.SetFlagTwo(aead);
+        if (aead) codec.WriteBytes(aad);
+        byte[] c = codec.ProcessBlock(plain, true);
+        Org.BouncyCastle.Crypto.IBufferedCipher peer = aead
+          ? (Org.BouncyCastle.Crypto.IBufferedCipher)new Org.BouncyCastle.Crypto.BufferedAeadCipher(new Org.BouncyCastle.Crypto.Modes.ChaCha20Poly1305())
+          : new Org.BouncyCastle.Crypto.BufferedStreamCipher(new Org.BouncyCastle.Crypto.Engines.ChaCha7539Engine());
+        var keyParameter = new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key);
+        peer.Init(true, aead ? (Org.BouncyCastle.Crypto.ICipherParameters)new Org.BouncyCastle.Crypto.Parameters.AeadParameters(keyParameter, 128, nonce, aad)
+          : new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(keyParameter, nonce));
+        byte[] expected = peer.DoFinal(plain);
+        Assert.Equal(expected.Take(plain.Length).ToArray(), c);
+        if (aead) Assert.Equal("1AE10B594F09E26A7E902ECBD0600691", BitConverter.ToString(codec.ReadBytes()).Replace("-", ""));
+      }
     }
   }
 }

@@ -1172,7 +1172,7 @@ namespace Asn1Codec
 					skip = !(algorithmId == CryptoStreamProcessor.AlgorithmChaCha20);
 					if (!skip)
 					{
-						((WideBlockCipher)(object)CryptoAlgorithm).SetCounter(GetInitialCounter());
+						((ChaChaSymmetricAlgorithm)(object)CryptoAlgorithm).SetCounter(GetInitialCounter());
 					}
 					skip = !(encrypting);
 					if (!skip)
