@@ -56,5 +56,27 @@ namespace MelmeTro.Tests
         if (aead) Assert.Equal("1AE10B594F09E26A7E902ECBD0600691", BitConverter.ToString(codec.ReadBytes()).Replace("-", ""));
       }
     }
+
+    private sealed class ItemSink : Asn1Codec.IContextHandler
+    {
+      public readonly System.Collections.Generic.List<string> Items = new System.Collections.Generic.List<string>();
+      public void Handle(MIRORELContext context)
+      {
+        var item = context.GetOutputItem();
+        Items.Add(string.Join(";", item.ListAttrs().Cast<string>().Select(n => n + "=" + item.GetAttr(n))));
+      }
+    }
+
+    [Fact]
+    public void JsonStreamMakesAnItemOfEachObjectUnderItsPath()
+    {
+      // JsonStream (pbg93090_internal_by_category.cs) on the built JSON parser JsonWriter3, its
+      // rows laid out by XmlPathWriter: nested names join with a dot, a missing value stays empty.
+      var sink = new ItemSink();
+      var stream = new Asn1Codec.JsonStream(new MIRORELEngine().GetContext());
+      stream.SetParentSink(sink);
+      stream.OpenPath("{\"rows\":[{\"a\":\"1\",\"b\":{\"c\":\"x\"}},{\"a\":2}],\"n\":5}", "/json/rows");
+      Assert.Equal(new[] { "a=1;b.c=x", "a=2;b.c=" }, sink.Items.ToArray());
+    }
   }
 }

@@ -17,25 +17,25 @@ private WhoisQuery.QueryState state;
 public XmlPathWriter() {
 this.state = new WhoisQuery.QueryState();
 int startIndex = DefaultStartIndex;
-this.state.I = startIndex;
+this.state.Index = startIndex;
 this.separator = '.';
-this.state.G = ",";
+this.state.Name = ",";
 this.normalizeNames = true;
 bool skipEmpty = false;
-this.state.c = skipEmpty;
+this.state.Enabled = skipEmpty;
 pendingIndexes = new TypedStack<int>();
 mergePending = false;
-this.state.H = new ObjectHashtable();
+this.state.Items = new ObjectHashtable();
 this.current = new XmlNode2();
-this.state.r = new TypedStack<ObjectStack2>();
+this.state.Stacks = new TypedStack<ObjectStack2>();
 this.indexByPath = new TypedHashtable<string, int>();
 this.childIndexes = new TypedHashtable<string, TypedStack<int>>();
-this.state.a = new TypedStack<int>();
-this.state.K = new TypedHashtable<string, string>();
+this.state.Depths = new TypedStack<int>();
+this.state.Values = new TypedHashtable<string, string>();
 }
 
 public void SetBaseIndex(int index) {
-this.state.I = index;
+this.state.Index = index;
 }
 
 public void SetIndentEnabled(bool enabled) {
@@ -47,11 +47,11 @@ this.separator = separatorChar;
 }
 
 public void SetDelimiter(string delimiter) {
-this.state.G = delimiter;
+this.state.Name = delimiter;
 }
 
 public void SetSkipEmpty(bool skipEmpty) {
-this.state.c = skipEmpty;
+this.state.Enabled = skipEmpty;
 }
 public char GetSeparator() {
 char result = this.separator;
@@ -64,20 +64,20 @@ return name;
 }
 
 public ObjectHashtable GetLookup() {
-return this.state.H;
+return this.state.Items;
 }
 public TypedHashtable<string, string> GetAttributes() {
-return this.state.K;
+return this.state.Values;
 }
 
 public bool HasPendingNodes() {
-bool result = this.state.r.GetCount() > 0;
+bool result = this.state.Stacks.GetCount() > 0;
 return result;
 }
 
 public ObjectStack2 PopNodes() {
-ObjectStack2 nodes = this.state.r.ReadAt(0);
-this.state.r.DeleteAt(0);
+ObjectStack2 nodes = this.state.Stacks.ReadAt(0);
+this.state.Stacks.DeleteAt(0);
 return nodes;
 }
 
@@ -93,13 +93,13 @@ return result;
 public void PushPath(string path) {
 bool exists = MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(childIndexes, path, 949, 906);
 if (exists) {
-this.state.a = childIndexes.Get2(path);
+this.state.Depths = childIndexes.Get2(path);
 if (MelmeTro.unauth_rst.StringsEqual<string, string>(current.GetName(), path, 521, 628)) {
 return;
 }
 } else {
-this.state.a = new TypedStack<int>();
-childIndexes.Put(path, this.state.a);
+this.state.Depths = new TypedStack<int>();
+childIndexes.Put(path, this.state.Depths);
 }
 
 XmlNode2 node = new XmlNode2();
@@ -150,9 +150,9 @@ this.current.SetValues(values);
 // Back at the root, the tree is flattened into pending rows and the column list starts over.
 if (!this.HasParent()) {
 this.CollectRows(this.current);
-this.state.a = new TypedStack<int>(); } else
+this.state.Depths = new TypedStack<int>(); } else
 {
-this.state.a = childIndexes.Get2(this.current.GetName());
+this.state.Depths = childIndexes.Get2(this.current.GetName());
 }
 }
 
@@ -180,18 +180,18 @@ if (!StringUtil.aR(prefix)) {
 name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(prefix, name, 959, 'Ά'); }
 if (this.normalizeNames) {
 name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 313, 270); }
-if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(this.state.H, name, 944, 911)) {
+if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(this.state.Items, name, 944, 911)) {
 name = MessageFormatter2.r<object, object, object>(EscapePath(SyncStatusTable.SubstringFrom<string>(GetCurrentName(), MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(GetCurrentName(), '/', 787, 815) + 1, 691, 702), this.separator), (object)this.separator, name, '\u034F', '͆');
 if (this.normalizeNames) {
 name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 426, 413); }
-while (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(this.state.H, name, 59, 4)) {
+while (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(this.state.Items, name, 59, 4)) {
 name = ColumnVisitor.ConcatToString<object, object>(name, (object)this.separator, 822, 890); } }
 // The index equals the lookup's count before the insert, so columns are numbered 0, 1, 2 in
 // first-seen order.
-index = this.state.H.GetCount(); indexByPath.Put(path, index); this.state.H.Put(this.normalizeNames ? MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 858, 877) : name, (object)index);
-EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.state.a, (object)index, 777, '̟');
-if (this.state.c) {
-this.state.K.Put(this.normalizeNames ? name.ToLower() : name, path); } } else
+index = this.state.Items.GetCount(); indexByPath.Put(path, index); this.state.Items.Put(this.normalizeNames ? MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 858, 877) : name, (object)index);
+EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.state.Depths, (object)index, 777, '̟');
+if (this.state.Enabled) {
+this.state.Values.Put(this.normalizeNames ? name.ToLower() : name, path); } } else
 
 {
 index = indexByPath.Get2(path);
@@ -219,8 +219,8 @@ this.AddToLeaves(node.GetChildren().ReadAt(i), index, value); } } else {
 this.SetSlot(node.GetValues(), index, value);
 if (!this.HasParent()) {
 int row;
-for (row = 0; row < this.state.r.GetCount(); row++) {
-this.SetSlot(this.state.r.ReadAt(row), index, value); } } }
+for (row = 0; row < this.state.Stacks.GetCount(); row++) {
+this.SetSlot(this.state.Stacks.ReadAt(row), index, value); } } }
 }
 
 /// <summary>
@@ -243,9 +243,9 @@ if (existing == null) {
 int pending = this.mergePending ? Frame.IndexOfItem<object, ArrayList>(this.pendingIndexes, (object)index, 'ɰ', 530) : -1;
 if (pending >= 0) {
 
-if (this.state.I == NamedMode) {
+if (this.state.Index == NamedMode) {
 
-row.PlaceItem(MessageFormatter.y<string, string, string>("[null]", this.state.G, value, 'ͦ', 842), index);
+row.PlaceItem(MessageFormatter.y<string, string, string>("[null]", this.state.Name, value, 'ͦ', 842), index);
  } else
 
 {
@@ -276,12 +276,12 @@ EvdeFen.Functions.SIGN.AddToList<ArrayList, object>((ObjectStack2)existing, valu
 } else
 
 {
-if (this.state.I == NamedMode) {
+if (this.state.Index == NamedMode) {
 
 if (value == null) {
 
 value = "[null]"; }
-row.PlaceItem(MessageFormatter.y<string, string, string>((string)existing, this.state.G, value, '\u0018', 52), index);
+row.PlaceItem(MessageFormatter.y<string, string, string>((string)existing, this.state.Name, value, '\u0018', 52), index);
 } else
 
 {
@@ -296,7 +296,7 @@ row.PlaceItem(pair, index);
 
 
 private void CollectRows(XmlNode2 node) {
-this.Collect(node, this.state.r, (TypedStack<ObjectStack2>)null);
+this.Collect(node, this.state.Stacks, (TypedStack<ObjectStack2>)null);
 }
 
 /// <summary>
@@ -372,14 +372,14 @@ return row;
 
 public void Reset() {
 
-this.state.H = new ObjectHashtable();
-TableInfoCollection.ClearList<ArrayList>(this.state.r, 219, 252);
+this.state.Items = new ObjectHashtable();
+TableInfoCollection.ClearList<ArrayList>(this.state.Stacks, 219, 252);
 
 ConnectionObserver.ResetTable<Hashtable>(indexByPath, 329, 277);
 
 ConnectionObserver.ResetTable<Hashtable>(childIndexes, 697, 741);
 
-TableInfoCollection.ClearList<ArrayList>(this.state.a, 202, 237); this.current.ClearChildren(); this.current = new XmlNode2(); }
+TableInfoCollection.ClearList<ArrayList>(this.state.Depths, 202, 237); this.current.ClearChildren(); this.current = new XmlNode2(); }
 
 /// <summary>
 /// Gives the part of the path below the current element with its first segment dropped, or "/" when
