@@ -78,5 +78,41 @@ namespace MelmeTro.Tests
       stream.OpenPath("{\"rows\":[{\"a\":\"1\",\"b\":{\"c\":\"x\"}},{\"a\":2}],\"n\":5}", "/json/rows");
       Assert.Equal(new[] { "a=1;b.c=x", "a=2;b.c=" }, sink.Items.ToArray());
     }
+
+    private static string Sh(string command, string args)
+    {
+      using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(command, args)
+        { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+      {
+        string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        return output;
+      }
+    }
+
+    [Fact]
+    public void ZipArchive2WritesAPgpZipThatGpgAndTarRead()
+    {
+      // ZipArchive2 (APIServer.4.cs), the PGPZip component over PgpProcessor, with the code's own
+      // member names: AddSelectionNamed adds an encryption key, GetEntryByName sets a processor
+      // setting, TestArchive encodes, GetExtractedBytes is the output message.
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-sweep-" + Guid.NewGuid().ToString("N"));
+      string home = System.IO.Path.Combine(dir, "home"), src = System.IO.Path.Combine(dir, "src");
+      System.IO.Directory.CreateDirectory(home);
+      System.IO.Directory.CreateDirectory(src);
+      System.IO.File.WriteAllText(System.IO.Path.Combine(src, "a.txt"), "packed");
+      string gpg = "--batch --homedir " + home + " --passphrase '' --pinentry-mode loopback ";
+      Sh("gpg", gpg + "--quick-gen-key 'Alice <alice@example.test>' rsa2048 sign,cert never");
+      string fpr = Sh("gpg", gpg + "--list-keys --with-colons").Split('\n').First(l => l.StartsWith("fpr")).Split(':')[9];
+      Sh("gpg", gpg + "--quick-add-key " + fpr + " rsa2048 encr never");
+      Sh("gpg", gpg + "--output " + System.IO.Path.Combine(dir, "pubring.gpg") + " --export");
+      var zip = new Asn1Codec.ZipArchive2();
+      zip.AddSelectionNamed(dir, "*");
+      zip.GetEntryByName("PGPZipDir=" + src);
+      zip.TestArchive();
+      System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "sent.pgp"), zip.GetExtractedBytes());
+      string listed = Sh("sh", "-c \"gpg --batch --homedir " + home + " -d " + System.IO.Path.Combine(dir, "sent.pgp") + " 2>/dev/null | tar -xO\"");
+      Assert.Equal("packed", listed);
+    }
   }
 }

@@ -132,10 +132,10 @@ namespace Asn1Codec {
         /// common range of the two.
         /// </summary>
         public void SetEntryText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ĥ', 320)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public string GetEntryDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ȷ', 594)).GetDisplay() as string; }
-        public string GetEntryValue(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ϓ', 950)).GetValue() as string; }
-        public string GetEntryTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʹ', 732)).GetTag() as string; }
-        public string GetEntrySource(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '̊', 879)).GetSource(); }
+        public string GetEntryDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ȷ', 594)).GetFingerprint() as string; }
+        public string GetEntryValue(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ϓ', 950)).GetKeyIdentity() as string; }
+        public string GetEntryTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʹ', 732)).GetKeyId() as string; }
+        public string GetEntrySource(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '̊', 879)).GetRevokerList(); }
         public string GetEntryAlias(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '\u000F', 106)).GetKeyIdText() as string; }
         public void SetEntryAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'Ȟ', 635)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
         public string GetEntryLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ǧ', 386)).GetOwnerTrust() as string; }
@@ -206,10 +206,10 @@ namespace Asn1Codec {
         public void SetSelectionBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'N', 43)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 7, 64) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e as OpmlException); } }
         public void SetSelectionRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ʊ', 468)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
         public void SetSelectionText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '\u009F', 250)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public string GetSelectionDisplay(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ô', 145)).GetDisplay(); }
-        public string GetSelectionValue(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ƥ', 449)).GetValue(); }
-        public string GetSelectionTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ż', 281)).GetTag() as string; }
-        public string GetSelectionSource(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ʕ', 752)).GetSource() as string; }
+        public string GetSelectionDisplay(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ô', 145)).GetFingerprint(); }
+        public string GetSelectionValue(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ƥ', 449)).GetKeyIdentity(); }
+        public string GetSelectionTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ż', 281)).GetKeyId() as string; }
+        public string GetSelectionSource(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ʕ', 752)).GetRevokerList() as string; }
         public string GetSelectionAlias(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ǥ', 385)).GetKeyIdText(); }
         public void SetSelectionAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '˪', 655)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
         public string GetSelectionLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ǲ', 407)).GetOwnerTrust() as string; }
@@ -243,10 +243,10 @@ namespace Asn1Codec {
         public void SetAttachmentBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'σ', 934)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 0, 71) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
         public void SetAttachmentRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̨', 845)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
         public void SetAttachmentText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Μ', 1017)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetAttachmentDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ţ', 263)).GetDisplay() as string; }
-        public string GetAttachmentValue(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '^', 59)).GetValue(); }
-        public string GetAttachmentTag(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ʁ', 740)).GetTag(); }
-        public string GetAttachmentSource(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ϯ', 906)).GetSource(); }
+        public string GetAttachmentDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ţ', 263)).GetFingerprint() as string; }
+        public string GetAttachmentValue(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '^', 59)).GetKeyIdentity(); }
+        public string GetAttachmentTag(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ʁ', 740)).GetKeyId(); }
+        public string GetAttachmentSource(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ϯ', 906)).GetRevokerList(); }
         public string GetAttachmentAlias(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'P', 53)).GetKeyIdText(); }
         public void SetAttachmentAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̅', 864)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
         public string GetAttachmentLabel(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'γ', 982)).GetOwnerTrust(); }
