@@ -5,14 +5,14 @@ using EvdeFen.Sql;
 
 namespace Asn1Codec
 {
-  public class SqlValueNormalizer : SqlModifier
+  public class StatementModifier : SqlModifier
   {
     private const string DefaultDateFormat = "yyyy-MM-dd HH:mm:ss";
     ApiServerConnectionBase connection;
 
     #region Methods - Public
 
-    public SqlValueNormalizer(ApiServerConnectionBase c) : base()
+    public StatementModifier(ApiServerConnectionBase c) : base()
     {
       connection = c;
     }
@@ -51,7 +51,7 @@ namespace Asn1Codec
             {
               left = new SqlValueExpression(SqlValue.GetNullValueInstance());
             }
-            else if(ParameterBinder.UM(original))
+            else if(SqlFunctions.SchemaHelper.IsNumeric(original) || value.GetValueType() == SqlValueType.NUMBER)
             {
               left = new SqlValueExpression(SqlValueType.NUMBER, value.GetValueAsString((string) null));
             }
@@ -104,14 +104,14 @@ namespace Asn1Codec
         if(value != null && value.GetValueType() != SqlValueType.NULL)
         {
           object original = value.GetOriginalValue();
-          CultureInfo targetCulture = (CultureInfo) connection.GetSettings().K();
+          CultureInfo targetCulture = connection.GetSettings().GetCulture();
           CultureInfo parseCulture = CultureInfo.InvariantCulture;
           // Only NUMBER values that are still strings are rewritten, and only when the two
           // cultures differ.
           if(original is string && IsNumeric(value.GetValueType()) && !this.CulturesEqual(targetCulture, parseCulture))
           {
             SqlTable table = (SqlTable) _statement.GetResolvedTable(c.GetTable() == null ? null : c.GetTable().GetAlias());
-            object columns = connection.CollectStatementColumns(_statement).y(MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 265, 318));
+            object columns = connection.CollectStatementColumns(_statement).Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 265, 318));
             string converted = this.ConvertNumberString(columns as ColumnInfoCollection, c.GetColumnName(), (string) original, parseCulture, targetCulture);
             // ConvertNumberString returns the same string instance whenever it leaves the text
             // alone, so a reference check is enough to detect "no change" and keep the original
