@@ -19,19 +19,19 @@ namespace Asn1Codec
         
         private bool closeUnderlying = false;
         
-        private SlidingBuffer headerParser;
+        private SlidingBuffer2 headerParser;
         
         private LocalFileTransfer.ReadBuffers buffers;
         
-        private Ti inflateSource;
+        private DoubleParser inflateSource;
         
         public CompressionStream(object p, object ac) : base(ac) { 
             buffers = new LocalFileTransfer.ReadBuffers();
             buffers.parameters = new ByteBuffer6();
             Port = 4;
             closeUnderlying = false;
-            if (p is gN)
-                buffers.source = (gN)p;
+            if (p is XTe)
+                buffers.source = (XTe)p;
         }
         public int GetThreadUICulture() {
             return Port;
@@ -57,9 +57,9 @@ namespace Asn1Codec
                 if (Mode == ModeDouble)
                     ad = new GzipReader((OutputStream)p);
                 else if (Mode == ModeSingle) {
-                    ad = new rP((OutputStream)p, false);
+                    ad = new ZlibInputStream((OutputStream)p, false);
                     if (ad is InflaterStream) 
-                        ((rP)ad).i(true);
+                        ((ZlibInputStream)ad).SetHeaderRead(true);
                 }
                 else if (Mode == ModeNone)
                     ad = new InflaterStream((OutputStream)p);
@@ -84,14 +84,14 @@ namespace Asn1Codec
                 catch (System.IO.IOException) {
                 }
             }
-            else if (ad is rP) {
+            else if (ad is ZlibInputStream) {
                 try {
-                    ((rP)ad).g();
+                    ((ZlibInputStream)ad).ReadZlibHeader();
                 }
                 catch (System.IO.IOException) {
                 }
             }
-            System.IO.Stream af = new AddressWriter((InflaterStream)ad);
+            System.IO.Stream af = new ReadOnlyStreamAdapter((InflaterStream)ad);
             return af;
         }
         private OutputStream CreateDeflater(System.IO.Stream p) {
@@ -106,7 +106,7 @@ namespace Asn1Codec
                 ac.SetFinal(closeUnderlying);
                 ac.SetParameter(Port);
             }
-            OutputStream ad = (OutputStream)(System.IO.Stream)(new Guard(ac));
+            OutputStream ad = (OutputStream)(System.IO.Stream)(new WriteOnlyStreamAdapter(ac));
             return ad;
         }
         public System.IO.Stream OpenStream(System.IO.Stream p) {
@@ -147,20 +147,20 @@ namespace Asn1Codec
         public void Process() {
             try {
                 if (inflateSource == null) {
-                    inflateSource = new Ti();
+                    inflateSource = new DoubleParser();
                 }
                 if (headerParser == null) {
                     if (Mode == ModeDouble)
-                        headerParser = new StateDecoder();
+                        headerParser = new HeaderParser2();
                     else if (Mode == ModeSingle)
-                        headerParser = new TerminalDecoder();
+                        headerParser = new CountResetter();
                     else
-                        headerParser = new SlidingBuffer();
+                        headerParser = new SlidingBuffer2();
                 }
                 if (!headerParser.IsEmpty()) {
-                    int ac = headerParser.Append(buffers.buffer, 0, buffers.buffer.Length);
+                    int ac = headerParser.Transfer(buffers.buffer, 0, buffers.buffer.Length);
                     if (headerParser.IsEmpty()) {
-                        inflateSource.l(buffers.buffer, ac, buffers.buffer.Length);
+                        inflateSource.AppendRange(buffers.buffer, ac, buffers.buffer.Length);
                         buffers.buffer = null;
                     }
                     else {
@@ -170,7 +170,7 @@ namespace Asn1Codec
                 }
                 if (buffers.buffer != null) {
                     if (buffers.buffer.Length > 0) {
-                        inflateSource.l(buffers.buffer);
+                        inflateSource.AppendBytes(buffers.buffer);
                         buffers.buffer = null;
                     }
                 }
@@ -186,7 +186,7 @@ namespace Asn1Codec
                         break;
                     DeliverInflated(ad, 0, ae);
                 }
-                inflateSource.v();
+                inflateSource.DiscardConsumed();
             }
             catch (System.IO.IOException ex) {
                 throw new MimeCodecException(ex);
@@ -245,7 +245,7 @@ namespace Asn1Codec
                         buffers.parameters.AppendBytes(ac);
                     }
                     if (buffers.source != null) {
-                        buffers.source.R(ac);
+                        buffers.source.M(ac);
                     }
                 }
             }
@@ -260,7 +260,7 @@ namespace Asn1Codec
                             buffers.parameters.AppendBytes(ae);
                         }
                         if (buffers.source != null) {
-                            buffers.source.I(ae);
+                            buffers.source.U(ae);
                         }
                     }
                 }

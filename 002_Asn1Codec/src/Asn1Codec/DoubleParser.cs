@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// Byte buffer read forward one byte at a time. position is the index of the last byte
     /// returned, and -1 means nothing has been read since the last reset.
     /// </summary>
-    internal sealed class DoubleParser : TableAccessor
+    internal sealed class DoubleParser : Ciphers.ByteSourceStream
     {
         private ByteBuilder buffer;
         private int position;
@@ -34,7 +34,7 @@ namespace Asn1Codec
                 this.position = -1;
             }
         }
-        public override int ReadByte()
+        public override int ReadInternalByte()
         {
             this.position++;
             if (this.position >= 0 && this.position < this.buffer.GetLength())
@@ -50,7 +50,7 @@ namespace Asn1Codec
                 return -1;
             }
         }
-        public override int RemainingCount()
+        public override int AvailableBytes()
         {
             if (this.position < 0)
             {
