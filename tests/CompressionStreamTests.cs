@@ -71,5 +71,21 @@ namespace MelmeTro.Tests
       Assert.Equal(data, Pieces(2, Run("gzip", "-9 -c", data), false).Inflated.ToArray());
       Assert.Equal(data, Pieces(1, Run("python3", "-c \"import sys,zlib; sys.stdout.buffer.write(zlib.compress(sys.stdin.buffer.read()))\"", data), false).Inflated.ToArray());
     }
+
+    /// <summary>Zlib data read through the component's stream: a wrong Adler-32 in the trailer is refused on close.</summary>
+    [Fact]
+    public void ZlibStreamRefusesAWrongChecksum()
+    {
+      byte[] data = Text();
+      byte[] zlib = Run("python3", "-c \"import sys,zlib; sys.stdout.buffer.write(zlib.compress(sys.stdin.buffer.read()))\"", data);
+      zlib[zlib.Length - 1] ^= 1;
+      var component = new CompressionStream(new Sink(), new object());
+      component.SetMode(1);
+      Stream stream = component.WrapStream(new MemoryStream(zlib));
+      var read = new MemoryStream();
+      stream.CopyTo(read);
+      Assert.Equal(data, read.ToArray());
+      Assert.Contains("Adler-32", Assert.Throws<MimeCodecException>(() => stream.Close()).Message);
+    }
   }
 }
