@@ -28,12 +28,12 @@ namespace Asn1Codec {
       try {
         // The adapter passes itself for both constructor arguments. It implements IPathSink, and
         // its virtual forwarding methods below relay the parser's events to the sink.
-        SessionBase methodDelegate = new XmlParser(this, this);
-        state.F = (XmlParser)methodDelegate;
-        // Initial parser settings: BuildDom, KeepWhitespace and RootClosed are all on.
+        XmlParser methodDelegate = new XmlParser(this, this);
+        state.F = methodDelegate;
+        // Initial parser settings: BuildDom, FlushOnEOL and Validate are all on.
         state.F.SetBuildDom(true);
-        state.F.SetKeepWhitespace(true);
-        state.F.SetRootClosed(true);
+        state.F.SetPreserveFlag(true);
+        state.F.SetDocumentFlag(true);
         state.F.CheckXPath("");
       } catch (OpmlException) {}
     }
@@ -59,7 +59,7 @@ namespace Asn1Codec {
 
     public bool IsLocked() {
       // IsLocked and SetStrict read and write the same parser setting, BuildDom.
-      bool retval = state.F.IsBuildDom();
+      bool retval = state.F.GetBuildDomFlag();
       return retval;
     }
 
@@ -78,52 +78,52 @@ namespace Asn1Codec {
     public string GetTag() {
       // The result is cast back to string, as in every getter here. Any other returned type throws
       // InvalidCastException, and null passes through as null.
-      System.IEquatable<string> retval = state.F.GetEncodingName();
+      System.IEquatable<string> retval = state.F.GetDefaultNamespaceText();
       return (string)retval;
     }
 
     /// <summary>
-    /// SetTag writes the parser's SetPrefix2 value. GetTag reads GetEncodingName instead.
+    /// GetTag and SetTag are the parser's ExtraNameChars, GetKey and SetKey its ExtraSpaceChars.
     /// </summary>
     public void SetTag(string value) {
       try {
-        state.F.SetPrefix2(value);
+        state.F.AppendDefaultNamespace(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     public string GetKey() {
-      System.IComparable<string> retval = state.F.GetPrefix();
+      System.IComparable<string> retval = state.F.GetEmptyText();
       return (string)retval;
     }
 
     public void SetKey(string value) {
       try {
-        state.F.SetLocalName(value);
+        state.F.AppendEmptyText(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     /// <summary>
-    /// IsBusy and SetReadOnly both map to the parser's KeepWhitespace setting.
+    /// IsBusy and SetReadOnly both map to the parser's FlushOnEOL setting.
     /// </summary>
     public bool IsBusy() {
-      bool retval = state.F.IsKeepWhitespace();
+      bool retval = state.F.GetPreserveFlag();
       return retval;
     }
 
     public void SetReadOnly(bool value) {
       try {
-        state.F.SetKeepWhitespace(value);
+        state.F.SetPreserveFlag(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     /// <summary>
-    /// Items in the namespace list are cast to NamespaceDeclaration by the accessors below.
+    /// Items in the namespace list are cast to NameValueAttribute by the accessors below.
     /// </summary>
     public int GetListCount() {
       int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetNamespaceList(), 'Ƣ', 'Ǎ');
@@ -135,84 +135,84 @@ namespace Asn1Codec {
     /// SetListValue address its namespace URI.
     /// </summary>
     public string GetListItem(int index) {
-      object retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ä', 129)).GetPrefixName();
+      object retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ä', 129)).GetProductLabel();
       return (string)retval;
     }
 
     public void SetListItem(int index, string value) {
       try {
-        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ŀ', 293)).SetPrefixName(value);
+        ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ŀ', 293)).SetPrefixValue(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     public string GetListKey(int index) {
-      System.IComparable retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ʑ', 756)).GetNamespaceUri();
+      System.IComparable retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ʑ', 756)).GetValue();
       return (string)retval;
     }
 
     public void SetListValue(int index, string value) {
       try {
-        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, '\u008C', 233)).SetNamespaceUri(value);
+        ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, '\u008C', 233)).SetValue(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     public int GetSize() {
-      int retval = state.F.GetPosition2();
+      int retval = state.F.GetPosition();
       return retval;
     }
 
     /// <summary>
-    /// IsDirty and SetCompact both map to the parser's RootClosed setting.
+    /// IsDirty and SetCompact both map to the parser's Validate setting.
     /// </summary>
     public bool IsDirty() {
-      bool retval = state.F.IsRootClosed();
+      bool retval = state.F.GetDocumentFlag();
       return retval;
     }
 
     public void SetCompact(bool value) {
       try {
-        state.F.SetRootClosed(value);
+        state.F.SetDocumentFlag(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     /// <summary>
-    /// Items in the node list are read as NamedValue. The four accessors return its name, context,
-    /// contributor URI and value.
+    /// Items in the attribute list are read as SettingEntry. The four accessors return its name,
+    /// namespace, prefix and value.
     /// </summary>
     public int GetAltCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetNodeList(), 'Ø', '·');
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetCurrentNodes(), 'Ø', '·');
       return retval;
     }
 
     public string GetAltItem(int index) {
-      System.Collections.Generic.IEnumerable<char> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, '`', 5)).GetName();
+      System.Collections.Generic.IEnumerable<char> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, '`', 5)).GetKey();
       return (string)retval;
     }
 
     public string GetAltKey(int index) {
-      System.IEquatable<string> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, 'έ', 968)).GetContext();
+      System.IEquatable<string> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'έ', 968)).GetCategory();
       return (string)retval;
     }
 
     public string GetAltValue(int index) {
-      System.IEquatable<string> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, 'Ǩ', 397)).ContributorUri();
+      System.IEquatable<string> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'Ǩ', 397)).GetOperatingSystemMajor();
       return (string)retval;
     }
 
     public string GetAltText(int index) {
-      System.Collections.IEnumerable retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, 'μ', 985)).GetValue();
+      System.Collections.IEnumerable retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'μ', 985)).GetValue();
       return (string)retval;
     }
 
     /// <summary>
-    /// Child nodes are read as XPathNode. The four accessors return full name, local name, prefix
-    /// and text.
+    /// Child nodes are read as PathNode2. The four accessors return qualified name, local name,
+    /// prefix and text.
     /// </summary>
     public int GetFrameCount() {
       int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetChildNodes(), 'ǹ', 'Ɩ');
@@ -220,37 +220,37 @@ namespace Asn1Codec {
     }
 
     public string GetFrameName(int index) {
-      System.IComparable<string> retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'Ǿ', 411)).GetFullName();
+      System.IComparable<string> retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'Ǿ', 411)).GetDotNetVersionLabel();
       return (string)retval;
     }
 
     public string GetFrameLabel(int index) {
-      System.IConvertible retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, '\u0098', 253)).GetLocalName();
+      System.IConvertible retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, '\u0098', 253)).GetNamespaceValue();
       return (string)retval;
     }
 
     public string GetFrameData(int index) {
-      System.ICloneable retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'į', 330)).GetPrefix();
+      System.ICloneable retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'į', 330)).GetNamespaceUri();
       return (string)retval;
     }
 
     public string GetFrameToken(int index) {
-      System.ICloneable retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'ț', 638)).GetText6();
+      System.ICloneable retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'ț', 638)).textBuffer.ToString();
       return (string)retval;
     }
 
     public string GetRoot() {
-      object retval = state.F.GetNodeName();
+      object retval = state.F.GetNodeValueText();
       return (string)retval;
     }
 
     public string GetParent() {
-      System.IComparable retval = state.F.GetNodeChildren();
+      System.IComparable retval = state.F.GetNodeData();
       return (string)retval;
     }
 
     public string GetTitleText() {
-      object retval = state.F.GetNodeAttribute();
+      object retval = state.F.GetNodeLabel();
       return (string)retval;
     }
 
@@ -268,12 +268,12 @@ namespace Asn1Codec {
     }
     
     public string GetDetail() {
-      System.ICloneable retval = state.F.GetNodeType();
+      System.ICloneable retval = state.F.GetNodeInfo();
       return (string)retval;
     }
 
     public string GetAnnotation() {
-      object retval = state.F.GetNodeValueA();
+      object retval = state.F.GetNodeQName();
       return (string)retval;
     }
 
@@ -289,7 +289,7 @@ namespace Asn1Codec {
     public string LookupTag(string name) {
       System.IComparable<string> retval;
       try {
-        retval = state.F.GetAttributeString(name);
+        retval = state.F.GetAttributeText(name);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -299,7 +299,7 @@ namespace Asn1Codec {
     public string LookupKey(string name) {
       System.ICloneable retval;
       try {
-        retval = state.F.w(name);
+        retval = state.F.ReadProperty(name);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -308,7 +308,7 @@ namespace Asn1Codec {
 
     public void SyncState() {
       try {
-        state.F.ParseContent();
+        state.F.EndElementNow();
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -316,7 +316,7 @@ namespace Asn1Codec {
 
     public bool HasTag(string path) {
       try {
-        return state.F.HasNode(path);
+        return state.F.HasXPathNode(path);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -332,7 +332,7 @@ namespace Asn1Codec {
 
     public void RemoveKey(string text) {
       try {
-        state.F.ParseWithFactory(text);
+        state.F.BuildDomFromString(text);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -340,7 +340,7 @@ namespace Asn1Codec {
     
     public void RemoveSubtree(string text) {
       try {
-        state.F.ParseFile(text);
+        state.F.ParseNumber(text);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -348,7 +348,7 @@ namespace Asn1Codec {
     
     public void FinishSession() {
       try {
-        state.F.Flush();
+        state.F.FinishParsing();
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -356,7 +356,7 @@ namespace Asn1Codec {
 
     public void RemoveFrame(string name) {
       try {
-        state.F.BuildDom(name);
+        state.F.BuildDomNode(name);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -566,8 +566,8 @@ namespace Asn1Codec {
     
     /// <summary>
     /// The writer holds four lists, and each is read with one element type that the getters cast
-    /// to. GetAttributes holds NamespaceDeclaration, GetChildren holds NamedValue, GetTimeout2
-    /// holds XPathNode and CreateEntries holds StringValue. The Add methods insert only those
+    /// to. GetAttributes holds NameValueAttribute, GetChildren holds SettingEntry, GetTimeout2
+    /// holds PathNode2 and CreateEntries holds TextValue2. The Add methods insert only those
     /// types. Any other type in a list makes its getters throw InvalidCastException.
     /// </summary>
     public void RemoveItemAt(int idx) {
@@ -583,11 +583,11 @@ namespace Asn1Codec {
     /// URI up front.
     /// </summary>
     public void AddItem() {
-      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetAttributes(), new NamespaceDeclaration(), 649, 'ʟ');
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetAttributes(), new NameValueAttribute(), 649, 'ʟ');
     }
     
     public void AddItemPair(string prefix, string uri) {
-      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetAttributes(), new NamespaceDeclaration(prefix, uri), 482, 'Ǵ');
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetAttributes(), new NameValueAttribute(uri, prefix), 482, 'Ǵ');
     }
     
     public int GetCount() {
@@ -600,26 +600,26 @@ namespace Asn1Codec {
     /// SetItemValue address its namespace URI.
     /// </summary>
     public string GetItem(int index) {
-      System.IConvertible retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ʯ', 714)).GetPrefixName();
+      System.IConvertible retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ʯ', 714)).GetProductLabel();
       return (string)retval;
     }
 
     public void SetItem(int index, string value) {
       try {
-        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ȕ', 624)).SetPrefixName(value);
+        ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ȕ', 624)).SetPrefixValue(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
     }
 
     public string GetItemKey(int index) {
-      System.IComparable retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'Ͻ', 920)).GetNamespaceUri();
+      System.IComparable retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'Ͻ', 920)).GetValue();
       return (string)retval;
     }
 
     public void SetItemValue(int index, string value) {
       try {
-        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ī', 334)).SetNamespaceUri(value);
+        ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ī', 334)).SetValue(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -689,7 +689,7 @@ namespace Asn1Codec {
     }
     
     public void AddSecondary() {
-      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetChildren(), new NamedValue(), 180, '¢');
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetChildren(), new SettingEntry(), 180, '¢');
     }
 
     public int GetSecondaryCount() {
@@ -698,22 +698,22 @@ namespace Asn1Codec {
     }
 
     public string GetSecondary(int index) {
-      System.IComparable<string> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ˊ', 687)).GetName();
+      System.IComparable<string> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ˊ', 687)).GetKey();
       return (string)retval;
     }
 
     public string GetSecondaryLabel(int index) {
-      System.ICloneable retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'Á', 164)).GetContext();
+      System.ICloneable retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'Á', 164)).GetCategory();
       return (string)retval;
     }
 
     public string GetSecondaryValue(int index) {
-      object retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ȡ', 580)).ContributorUri();
+      object retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ȡ', 580)).GetOperatingSystemMajor();
       return (string)retval;
     }
 
     public string GetSecondaryChars(int index) {
-      System.Collections.Generic.IEnumerable<char> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ǔ', 433)).GetValue();
+      System.Collections.Generic.IEnumerable<char> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ǔ', 433)).GetValue();
       return (string)retval;
     }
     
@@ -726,7 +726,7 @@ namespace Asn1Codec {
     }
     
     public void AddTertiary() {
-      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetTimeout2(), new XPathNode(), 504, 'Ǯ');
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetTimeout2(), new PathNode2(), 504, 'Ǯ');
     }
 
     public int GetTertiaryCount() {
@@ -735,22 +735,22 @@ namespace Asn1Codec {
     }
 
     public string GetTertiary(int index) {
-      System.IComparable<string> retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'e', 0)).GetFullName();
+      System.IComparable<string> retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'e', 0)).GetDotNetVersionLabel();
       return (string)retval;
     }
 
     public string GetTertiaryCode(int index) {
-      System.IEquatable<string> retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ê', 143)).GetLocalName();
+      System.IEquatable<string> retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ê', 143)).GetNamespaceValue();
       return (string)retval;
     }
 
     public string GetTertiaryName(int index) {
-      System.Collections.IEnumerable retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ͼ', 793)).GetPrefix();
+      System.Collections.IEnumerable retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ͼ', 793)).GetNamespaceUri();
       return (string)retval;
     }
 
     public string GetTertiaryText(int index) {
-      object retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 't', 17)).GetText6();
+      object retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 't', 17)).textBuffer.ToString();
       return (string)retval;
     }
     
@@ -763,15 +763,15 @@ namespace Asn1Codec {
     }
     
     /// <summary>
-    /// The new StringValue is built with the parameterless constructor. AddQuaternaryNamed passes
+    /// The new TextValue2 is built with the parameterless constructor. AddQuaternaryNamed passes
     /// value to its constructor instead.
     /// </summary>
     public void AddQuaternary() {
-      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.CreateEntries(), new StringValue(), 588, 'ɚ');
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.CreateEntries(), new TextValue2(), 588, 'ɚ');
     }
     
     public void AddQuaternaryNamed(string value) {
-      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.CreateEntries(), new StringValue(value), 964, 'ϒ');
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.CreateEntries(), new TextValue2(value), 964, 'ϒ');
     }
 
     public int GetQuaternaryCount() {
@@ -780,16 +780,16 @@ namespace Asn1Codec {
     }
 
     /// <summary>
-    /// Entries are read through J and updated through K.
+    /// Entries are read through GetText5 and updated through SetText.
     /// </summary>
     public string GetQuaternary(int index) {
-      System.Collections.IEnumerable retval = ((StringValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ƶ', 464)).J();
+      System.Collections.IEnumerable retval = ((TextValue2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ƶ', 464)).GetText5();
       return (string)retval;
     }
 
     public void SetQuaternaryValue(int index, string value) {
       try {
-        ((StringValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ɏ', 555)).K(value);
+        ((TextValue2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ɏ', 555)).SetText(value);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }
@@ -945,7 +945,7 @@ namespace Asn1Codec {
     public string LookupEntry(string name) {
       System.Collections.IEnumerable retval;
       try {
-        retval = refs.fieldCache.w(name);
+        retval = refs.fieldCache.QueryProperty(name);
       } catch(OpmlException exc) {
         throw new AgentWrapperException(exc);
       }

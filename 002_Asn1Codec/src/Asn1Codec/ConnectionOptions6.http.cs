@@ -3,7 +3,7 @@ namespace Asn1Codec
   public partial class ConnectionOptions6
   {
     // The XML document calls of HttpRequest2's request check, on a parser's DOM of their own
-    // (the component's own parser holder stands in Asn1Codec.13.cs, which is out).
+    // (apart from the component's own parser in state.F).
     private XmlParser dom;
     private XmlParser Dom { get { return dom ?? (dom = new XmlParser()); } }
     public string hl(string setting) { return Dom.ReadProperty(setting); }

@@ -65,7 +65,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override void ReleaseResources(bool disposing)
 		{
-			state.Owner.ReleaseResources(disposing);
+			state.Owner.Dispose();
 			state.Context.ReleaseResources(disposing);
 
 			base.ReleaseResources(disposing);
@@ -145,7 +145,7 @@ namespace Asn1Codec
 			state.Owner.SetDocumentFlag(value);
 		}
 		
-		public EntryList GetTimeout2()
+		public ObjectStack2 GetTimeout2()
 		{
 			return state.Owner.GetChildNodes();
 		}
@@ -230,14 +230,14 @@ namespace Asn1Codec
 			}
 		}
 		
-		public EntryList GetAttributes()
+		public ObjectStack2 GetAttributes()
 		{
-			return state.Owner.GetNamespaceList() as EntryList;
+			return state.Owner.GetNamespaceList();
 		}
 		
-		public EntryList GetChildren()
+		public ObjectStack2 GetChildren()
 		{
-			return state.Owner.GetCurrentNodes() as EntryList;
+			return state.Owner.GetCurrentNodes();
 		}
 
 		public XmlDeclaration GetPolicy()
@@ -432,7 +432,7 @@ namespace Asn1Codec
 
 		public void Flush(string text)
 		{
-			state.Owner.BuildDom(text);
+			state.Owner.BuildDomNode(text);
 		}
 
 		public void SetReader(StreamAdapter stream)
@@ -462,7 +462,7 @@ namespace Asn1Codec
 
 		public void Clear()
 		{
-			state.Owner.ParseContent();
+			state.Owner.EndElementNow();
 		}
 
 		/// <summary>
@@ -516,7 +516,7 @@ namespace Asn1Codec
 					{
 						if (config.r("HTMLComments"))
 						{
-							og = state.Owner.ApplyConfigProperty(config);
+							og = state.Owner.ApplySetting(config);
 						}
 						else
 						{
@@ -561,7 +561,7 @@ namespace Asn1Codec
 									{
 										if (config.r("ErrorOnEmptyAttr"))
 										{
-											og = state.Owner.ApplyConfigProperty(config);
+											og = state.Owner.ApplySetting(config);
 										}
 										else
 										{
@@ -573,7 +573,7 @@ namespace Asn1Codec
 											{
 												if (config.r("CheckPendingException"))
 												{
-													og = state.Owner.ApplyConfigProperty(config);
+													og = state.Owner.ApplySetting(config);
 												}
 												else
 												{
@@ -581,7 +581,7 @@ namespace Asn1Codec
 													{
 														if (config.i())
 														{
-															og = "" + state.Owner.IsCheckPendingGetter();
+															og = "" + state.Owner.GetAllowLeadingDigit();
 														}
 														else
 														{
@@ -682,11 +682,11 @@ namespace Asn1Codec
 																					{
 																						if (config.i())
 																						{
-																							og = "" + state.Owner.GetPrefix();
+																							og = state.Owner.GetEmptyText();
 																						}
 																						else
 																						{
-																							state.Owner.SetLocalName(config.K());
+																							state.Owner.AppendEmptyText(config.K());
 																						}
 																					}
 																					else
@@ -695,11 +695,11 @@ namespace Asn1Codec
 																						{
 																							if (config.i())
 																							{
-																								og = "" + state.Owner.GetEncodingName();
+																								og = state.Owner.GetDefaultNamespaceText();
 																							}
 																							else
 																							{
-																								state.Owner.SetPrefix2(config.K());
+																								state.Owner.AppendDefaultNamespace(config.K());
 																							}
 																						}
 																						else
@@ -710,7 +710,7 @@ namespace Asn1Codec
 																							{
 																								if (config.i())
 																								{
-																									og = "" + state.Owner.GetPosition2();
+																									og = "" + state.Owner.GetPosition();
 																								}
 																							}
 																							else
@@ -719,11 +719,11 @@ namespace Asn1Codec
 																								{
 																									if (config.i())
 																									{
-																										og = "" + state.Owner.GetIndentLevel();
+																										og = "" + state.Owner.GetKeepPrefixes();
 																									}
 																									else
 																									{
-																										state.Owner.g(config.a());
+																										state.Owner.SetKeepPrefixes(config.a());
 																									}
 																								}
 																								else
@@ -732,11 +732,11 @@ namespace Asn1Codec
 																									{
 																										if (config.i())
 																										{
-																											og = "" + state.Owner.GetPosition();
+																											og = "" + state.Owner.GetDisableEntityEvent();
 																										}
 																										else
 																										{
-																											state.Owner.SetPlatformSecurityApi(config.a());
+																											state.Owner.SetDisableEntityEvent(config.a());
 																										}
 																									}
 																									else
@@ -745,11 +745,11 @@ namespace Asn1Codec
 																										{
 																											if (config.i())
 																											{
-																												og = "" + state.Owner.IsCheckPendingException();
+																												og = "" + state.Owner.GetFireAttributeEvent();
 																											}
 																											else
 																											{
-																												state.Owner.r(config.a());
+																												state.Owner.SetFireAttributeEvent(config.a());
 																											}
 																										}
 																										else
@@ -758,11 +758,11 @@ namespace Asn1Codec
 																											{
 																												if (config.i())
 																												{
-																													og = "" + state.Owner.ThrowPendingErrors();
+																													og = "" + state.Owner.GetStringProcessingOptions();
 																												}
 																												else
 																												{
-																													state.Owner.a(config.c());
+																													state.Owner.SetStringProcessingOptions(config.c());
 																												}
 																											}
 																											else
@@ -847,7 +847,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kW(text);
+				state.Target.OnCharacters(text);
 			}
 		}
 
@@ -855,7 +855,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.qX(name, value);
+				state.Target.OnStartPrefixMapping(name, value);
 			}
 		}
 
@@ -863,7 +863,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kL(text);
+				state.Target.OnEndPrefixMapping(text);
 			}
 		}
 
@@ -871,7 +871,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kp(text);
+				state.Target.OnIgnorableWhitespace(text);
 			}
 		}
 
@@ -879,7 +879,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.qu(name, values);
+				state.Target.OnEntity(name, values);
 			}
 		}
 
@@ -887,7 +887,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.AL(prefix, name, value, flag);
+				state.Target.OnStartElement(prefix, name, value, flag);
 			}
 		}
 
@@ -895,7 +895,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.Aq(prefix, name, value, flag);
+				state.Target.OnEndElement(prefix, name, value, flag);
 			}
 		}
 
@@ -903,7 +903,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kR(text);
+				state.Target.OnMeta(text);
 			}
 		}
 
@@ -911,7 +911,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kq(text);
+				state.Target.OnComment(text);
 			}
 		}
 
@@ -919,7 +919,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.qy(name, value);
+				state.Target.OnProcessingInstruction(name, value);
 			}
 		}
 
@@ -927,7 +927,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kO(text);
+				state.Target.OnJson(text);
 			}
 		}
 
@@ -935,7 +935,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.qj(code, description);
+				state.Target.OnError(code, description);
 			}
 		}
 
@@ -943,7 +943,7 @@ namespace Asn1Codec
 		{
 			if (state.Target != null)
 			{
-				state.Target.kD(name);
+				state.Target.OnXPath(name);
 			}
 		}
 	}

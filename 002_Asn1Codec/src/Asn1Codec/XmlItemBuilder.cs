@@ -130,7 +130,7 @@ namespace Asn1Codec
 
 		protected internal MelmeTro.MIRORELContext itemContext;
 
-		internal RecordWriter recordWriter;
+		internal DataClient recordWriter;
 
 		protected internal IItemContextReceiver itemSink;
 
@@ -258,14 +258,14 @@ namespace Asn1Codec
 
 		public void InitializeWriter(ObjectHashtable f, TypedList<string> z, bool ac)
 		{
-			recordWriter = new RecordWriter((FieldLookup)this);
-			recordWriter.a(false);
-			recordWriter.Y(false);
-			recordWriter.aY("CacheContent=False");
-			recordWriter.aY(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Charset=", options.Issuer, 775, '̾'));
-			recordWriter.aY("StringProcessingOptions=1");
-			recordWriter.aY("DisableEvalEntityEvent=True");
-			recordWriter.aY(ColumnVisitor.ConcatToString<object, object>("PreserveWhitespace=", (object)options.IsCritical, 988, 912));
+			recordWriter = new DataClient((FieldLookup)this);
+			recordWriter.SetActive(false);
+			recordWriter.SetVisible(false);
+			recordWriter.LookupEntry("CacheContent=False");
+			recordWriter.LookupEntry(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Charset=", options.Issuer, 775, '̾'));
+			recordWriter.LookupEntry("StringProcessingOptions=1");
+			recordWriter.LookupEntry("DisableEvalEntityEvent=True");
+			recordWriter.LookupEntry(ColumnVisitor.ConcatToString<object, object>("PreserveWhitespace=", (object)options.IsCritical, 988, 912));
 			options.HasIssuerUniqueId = ac;
 			pathMap = FlattenTable(f, null, true);
 			// The flags below are cached once per parse. Tables set after this call are not seen
@@ -317,8 +317,8 @@ namespace Asn1Codec
 		public void WriteDocument(string f)
 		{
 			ThrowParseError();
-			recordWriter.w(f);
-			recordWriter.UL();
+			recordWriter.SetName(f);
+			recordWriter.Commit();
 		}
 
 		/// <summary>
@@ -358,7 +358,7 @@ namespace Asn1Codec
 			options.IsCritical = f;
 			if (recordWriter != null)
 			{
-				recordWriter.aY(ColumnVisitor.ConcatToString<object, object>("PreserveWhitespace=", (object)f, 989, 913));
+				recordWriter.LookupEntry(ColumnVisitor.ConcatToString<object, object>("PreserveWhitespace=", (object)f, 989, 913));
 			}
 		}
 
@@ -1028,9 +1028,9 @@ namespace Asn1Codec
 					text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>((!useLocalBuffer) ? ValueHelper2.ConvertToString<object>(pathBuffer, 'Μ', 959) : ValueHelper2.ConvertToString<object>(xmlPathBuffer, 'ʽ', 670), "/*", 669, 'ʤ');
 				}
 				depth++;
-				// recordWriter.F() is read before the pushes below, and the loop over attributes
+				// recordWriter.GetSecondaryCount() is read before the pushes below, and the loop over attributes
 				// later uses this count.
-				lastIndex = recordWriter.F();
+				lastIndex = recordWriter.GetSecondaryCount();
 				pathStartIndexes[depth] = pathBuffer.Length;
 				pathBuffer.Append("/").Append(localName);
 				if (useLocalBuffer)
@@ -1136,9 +1136,9 @@ namespace Asn1Codec
 				for (int k = 0; k < lastIndex; k++)
 				{
 					string obj3 = null;
-					string obj4 = MessageFormatter.y<string, string, string>(useLocalBuffer ? ValueHelper2.ConvertToString<object>(xmlPathBuffer, 'ο', 924) : obj2, "@", recordWriter.S(k), 'Ƌ', 423);
-					string obj5 = MessageFormatter.y<string, string, string>(obj2, "@", recordWriter.S(k), 'ǀ', 492);
-					string obj6 = (hasRootTable ? MessageFormatter.y<string, string, string>(options.PublicKeyText, "@", recordWriter.S(k), 'Ȱ', 540) : "");
+					string obj4 = MessageFormatter.y<string, string, string>(useLocalBuffer ? ValueHelper2.ConvertToString<object>(xmlPathBuffer, 'ο', 924) : obj2, "@", recordWriter.GetSecondary(k), 'Ƌ', 423);
+					string obj5 = MessageFormatter.y<string, string, string>(obj2, "@", recordWriter.GetSecondary(k), 'ǀ', 492);
+					string obj6 = (hasRootTable ? MessageFormatter.y<string, string, string>(options.PublicKeyText, "@", recordWriter.GetSecondary(k), 'Ȱ', 540) : "");
 					if (hasPathMap && MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(pathMap, obj4, 832, 895))
 					{
 						// Outside a row, a mapped attribute value becomes a lookup value.
@@ -1151,7 +1151,7 @@ namespace Asn1Codec
 							{
 								lookupTable.Put(obj3, new TypedStack<string>());
 							}
-							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(lookupTable.Get2(obj3), recordWriter.ae(k), 648, 'ʞ');
+							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(lookupTable.Get2(obj3), recordWriter.GetSecondaryChars(k), 648, 'ʞ');
 							obj3 = null;
 						}
 						else
@@ -1174,37 +1174,37 @@ namespace Asn1Codec
 						{
 							if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(repeatTextMap, obj3, 288, 287))
 							{
-								repeatTextMap.Get2(obj3).Append(separator).Append(recordWriter.ae(k));
+								repeatTextMap.Get2(obj3).Append(separator).Append(recordWriter.GetSecondaryChars(k));
 							}
 							else
 							{
-								repeatTextMap.Put(obj3, new TextBuilder(recordWriter.ae(k)));
+								repeatTextMap.Put(obj3, new TextBuilder(recordWriter.GetSecondaryChars(k)));
 							}
 						}
 						else if (isInsideRepeat)
 						{
 							if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(pendingTextMap, obj3, 1014, 969))
 							{
-								pendingTextMap.Get2(obj3).Append(separator).Append(recordWriter.ae(k));
+								pendingTextMap.Get2(obj3).Append(separator).Append(recordWriter.GetSecondaryChars(k));
 							}
 							else
 							{
-								pendingTextMap.Put(obj3, new TextBuilder(recordWriter.ae(k)));
+								pendingTextMap.Put(obj3, new TextBuilder(recordWriter.GetSecondaryChars(k)));
 							}
 						}
 						else if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(elementTextMap, obj3, 285, 290))
 						{
-							elementTextMap.Get2(obj3).Append(separator).Append(recordWriter.ae(k));
+							elementTextMap.Get2(obj3).Append(separator).Append(recordWriter.GetSecondaryChars(k));
 						}
 						else
 						{
-							elementTextMap.Put(obj3, new TextBuilder(recordWriter.ae(k)));
+							elementTextMap.Put(obj3, new TextBuilder(recordWriter.GetSecondaryChars(k)));
 						}
 						obj3 = null;
 					}
 					else if (options.HasIssuerUniqueId && isInsideRepeat)
 					{
-						obj3 = MessageFormatter.y<string, string, string>(BuildColumnName("/"), "@", recordWriter.S(k), 'Υ', 905);
+						obj3 = MessageFormatter.y<string, string, string>(BuildColumnName("/"), "@", recordWriter.GetSecondary(k), 'Υ', 905);
 						if (useNamespaces && !StringUtil.aR(namespacePrefix))
 						{
 							obj3 = MessageFormatter.y<string, string, string>(namespacePrefix, ":", obj3, 'Ƞ', 524);
@@ -1216,12 +1216,12 @@ namespace Asn1Codec
 						{
 							if (outputMode == XmlMode)
 							{
-								AddFragmentValue(MessageFormatter.y<string, string, string>(ValueHelper2.ConvertToString<object>(fragmentPath, 'ʌ', 687), "@", recordWriter.S(k), 'Ě', 310), recordWriter.ae(k));
+								AddFragmentValue(MessageFormatter.y<string, string, string>(ValueHelper2.ConvertToString<object>(fragmentPath, 'ʌ', 687), "@", recordWriter.GetSecondary(k), 'Ě', 310), recordWriter.GetSecondaryChars(k));
 							}
 						}
 						else
 						{
-							StoreValue(obj3, recordWriter.ae(k));
+							StoreValue(obj3, recordWriter.GetSecondaryChars(k));
 						}
 					}
 					// An attribute filter key has the form "[@name=value]". Once an element's
@@ -1231,9 +1231,9 @@ namespace Asn1Codec
 					{
 						string[] array = new string[5];
 						array[0] = "[@";
-						array[1] = recordWriter.S(k);
+						array[1] = recordWriter.GetSecondary(k);
 						array[2] = "=";
-						array[3] = recordWriter.ae(k);
+						array[3] = recordWriter.GetSecondaryChars(k);
 						array[4] = "]";
 						string obj8 = string.Concat(array);
 						obj4 = ((!useLocalBuffer) ? obj2 : xmlPathBuffer.ToString()) + obj8;
@@ -1784,7 +1784,7 @@ namespace Asn1Codec
 
 		protected internal string ReadAttributeValue(string f)
 		{
-			return recordWriter.aQ(f);
+			return recordWriter.LoadEntry(f);
 		}
 	}
 }

@@ -1224,6 +1224,7 @@ namespace Asn1Codec
 		protected internal bool IsNameStartChar(char c)
 		{
 			return c == ':'
+				|| allowLeadingDigit && c >= '0' && c <= '9'
 				|| c >= 'A' && c <= 'Z'
 				|| c == '_'
 				|| c >= 'a' && c <= 'z'
@@ -1336,7 +1337,7 @@ namespace Asn1Codec
 			Flush(FlushText);
 			entityValueBuffer.SetLength(0);
 			string name = ValueHelper2.ConvertToString<object>(entityBuffer, 'Ɂ', 610);
-			if (buildDom)
+			if (buildDom || stringProcessingOptions == 1)
 			{
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "lt", 646, 763))
 				{
@@ -1387,7 +1388,10 @@ namespace Asn1Codec
 					entityValueBuffer.Append(terminator);
 				}
 			}
-			HandleEntity(name, entityValueBuffer);
+			if (!disableEntityEvent)
+			{
+				HandleEntity(name, entityValueBuffer);
+			}
 			entityBuffer.SetLength(0);
 		}
 
@@ -1450,7 +1454,10 @@ namespace Asn1Codec
 				{
 					name = new XmlName(attributeName);
 				}
-				AddAttribute(name.LocalName, name.NamespaceUri, name.Prefix, tagBuffer.ToString());
+				if (!fireAttributeEvent)
+				{
+					AddAttribute(name.LocalName, name.NamespaceUri, name.Prefix, tagBuffer.ToString());
+				}
 			}
 			attributeName = "";
 			tagBuffer.SetLength(0);
@@ -1477,7 +1484,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				name = new XmlName(tagName);
+				name = new XmlName(keepPrefixes ? tagName : StripPrefix(tagName));
 			}
 			if (ValueHelper.MeasureStringLength<string>(tagName, 384, 405) == 6 && ByteConverter.EqualsOrdinalIgnoreCase(tagName, "SCRIPT"))
 			{
@@ -1503,7 +1510,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				name = new XmlName(tag);
+				name = new XmlName(keepPrefixes ? tag : StripPrefix(tag));
 			}
 			if (inScript && ByteConverter.EqualsOrdinalIgnoreCase(tag, "SCRIPT"))
 			{

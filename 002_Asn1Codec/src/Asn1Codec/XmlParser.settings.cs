@@ -2,7 +2,7 @@ namespace Asn1Codec
 {
 	internal partial class XmlParser
 	{
-		/// <summary>The parser settings a component passes on (SoapClient): the value when read, "" after setting it.</summary>
+		/// <summary>The parser settings a component passes on (SoapClient, OutputWriter): the value when read, "" after setting it.</summary>
 		public string ApplySetting(IConfigReader setting)
 		{
 			bool get = setting.IsGet();
@@ -20,6 +20,21 @@ namespace Asn1Codec
 			{
 				if (get) return "" + HasContentCapture();
 				SetContentCapture(setting.GetBool());
+			}
+			else if (setting.IsNamed("HTMLComments"))
+			{
+				if (get) return "" + htmlComments;
+				htmlComments = setting.GetBool();
+			}
+			else if (setting.IsNamed("ErrorOnEmptyAttr"))
+			{
+				if (get) return "" + IsEnabled;
+				IsEnabled = setting.GetBool();
+			}
+			else if (setting.IsNamed("CheckPendingException"))
+			{
+				if (get) return "" + checkPendingException;
+				checkPendingException = setting.GetBool();
 			}
 			else if (setting.IsNamed("PreserveWhitespace"))
 			{

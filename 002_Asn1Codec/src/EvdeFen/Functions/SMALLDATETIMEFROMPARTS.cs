@@ -11,7 +11,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE Birthday = SMALLDATETIMEFROMPARTS(2017, 2, 2, 10, 30)
 	/// </code>
 	/// </summary>
-	public class SMALLDATETIMEFROMPARTS : DbFunction
+	public partial class SMALLDATETIMEFROMPARTS : DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>SMALLDATETIMEFROMPARTS</b>.

@@ -1,0 +1,23 @@
+using System.Linq;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// The XML output cycle of 002_Asn1Codec/src/Asn1Codec: XmlItemBuilder reads a document through
+  /// DataClient, OutputWriter and XmlParser, whose events come back to it as rows.
+  /// </summary>
+  public class OutputWriterTests
+  {
+    [Fact]
+    public void ItemLoaderMakesAnItemOfEachRowOfAnXmlDocument()
+    {
+      MIRORELItem[] items = Asn1Codec.MirorelItemLoader.LoadItems(null,
+        "<data><Row id=\"7\"><a>1</a><b>x &amp; y</b></Row><Row id=\"8\"><a>2</a><b>&lt;</b></Row></data>", "rows", "data", true, false);
+      // The row element's own text is "_", its attributes "_@name"; entities come decoded
+      // (StringProcessingOptions=1 without a DOM).
+      Assert.Equal(new[] { "_=;_@id=7;a=1;b=x & y", "_=;_@id=8;a=2;b=<" },
+        items.Select(i => string.Join(";", i.ListAttrs().OrderBy(n => n).Select(n => n + "=" + i.GetAttr(n)))).ToArray());
+    }
+  }
+}
