@@ -19,5 +19,22 @@ namespace MelmeTro.Tests
       Assert.Equal(new[] { "_=;_@id=7;a=1;b=x & y", "_=;_@id=8;a=2;b=<" },
         items.Select(i => string.Join(";", i.ListAttrs().OrderBy(n => n).Select(n => n + "=" + i.GetAttr(n)))).ToArray());
     }
+
+    [Fact]
+    public void DataClientWritesAnXmlDocument()
+    {
+      // DataClient, the writer component over OutputWriter and IndentingXmlWriter, by its own
+      // member names: SetPair starts an element, AddEntry adds an attribute, SetEntry writes an
+      // element with text, RemoveBlock a comment, Flush ends the element, Refresh closes the output.
+      var writer = new Asn1Codec.DataClient();
+      writer.SetPair("root", "");
+      writer.AddEntry("id", "", "7");
+      writer.SetEntry("a", "", "x<y");
+      writer.RemoveBlock("note");
+      writer.Flush();
+      writer.Refresh();
+      Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<root id=\"7\">\r\n\t<a>x&lt;y</a>\r\n"
+        + "\t<!-- note -->\r\n</root>", writer.GetSource());
+    }
   }
 }
