@@ -36,5 +36,19 @@ namespace MelmeTro.Tests
       Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<root id=\"7\">\r\n\t<a>x&lt;y</a>\r\n"
         + "\t<!-- note -->\r\n</root>", writer.GetSource());
     }
+
+    [Fact]
+    public void ConnectionOptions6ParsesADocumentAndReadsANodeByXPath()
+    {
+      // ConnectionOptions6, the parser component over XmlParser: RemoveTag parses the text,
+      // SetSummary selects by XPath, GetRoot/GetMarker/GetAnnotation are the node's name, text and
+      // markup; the markup needs the setting CacheContent.
+      var parser = new Asn1Codec.ConnectionOptions6();
+      parser.LookupKey("CacheContent=true");
+      parser.RemoveTag("<a><b k=\"v\">x</b></a>");
+      parser.SetSummary("/a/b");
+      Assert.Equal(new[] { "b", "x", "<b k=\"v\">x</b>", "v" },
+        new[] { parser.GetRoot(), parser.GetMarker(), parser.GetAnnotation(), parser.LookupTag("k") });
+    }
   }
 }

@@ -292,7 +292,7 @@ namespace Asn1Codec
 		{
 			if (option.MatchesName("IgnoreBadAttributePrefixes"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", GetCharset(), 902, 970);
 				}
@@ -300,7 +300,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("IgnoreBadElementPrefixes"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", GetBufferSize(), 1018, 950);
 				}
@@ -308,7 +308,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("CacheContent"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", HasContentCapture(), 854, 794);
 				}
@@ -316,7 +316,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("HTMLComments"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", htmlComments, 264, 324);
 				}
@@ -324,7 +324,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("ResolveXPathOnSet"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", resolveXPathOnSet, 589, 513);
 				}
@@ -332,7 +332,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("CustomNamespace"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return "";
 				}
@@ -340,7 +340,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("PreserveWhitespace"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", preserveWhitespace, 112, 60);
 				}
@@ -348,7 +348,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("ErrorOnEmptyAttr"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", IsEnabled, 887, 827);
 				}
@@ -360,7 +360,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("CheckPendingException"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return string.Concat("", checkPendingException);
 				}
