@@ -13,10 +13,10 @@ namespace MelmeTro.Tests
     public void ItemLoaderMakesAnItemOfEachRowOfAnXmlDocument()
     {
       MIRORELItem[] items = Asn1Codec.MirorelItemLoader.LoadItems(null,
-        "<data><Row id=\"7\"><a>1</a><b>x &amp; y</b></Row><Row id=\"8\"><a>2</a><b>&lt;</b></Row></data>", "rows", "data", true, false);
+        "<data><Row id=\"7\"><a>1</a><b>x &amp; y</b></Row><Row><a>&lt;</a></Row></data>", "rows", "data", true, false);
       // The row element's own text is "_", its attributes "_@name"; entities come decoded
-      // (StringProcessingOptions=1 without a DOM).
-      Assert.Equal(new[] { "_=;_@id=7;a=1;b=x & y", "_=;_@id=8;a=2;b=<" },
+      // (StringProcessingOptions=1 without a DOM); a row has only its own columns.
+      Assert.Equal(new[] { "_=;_@id=7;a=1;b=x & y", "_=;a=<" },
         items.Select(i => string.Join(";", i.ListAttrs().OrderBy(n => n).Select(n => n + "=" + i.GetAttr(n)))).ToArray());
     }
 

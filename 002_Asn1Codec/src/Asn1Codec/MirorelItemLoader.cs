@@ -99,6 +99,8 @@ namespace Asn1Codec
 		{
 			MelmeTro.MIRORELItem item = context.CreateItem();
 			StringUtil.CopyAttributes(context.GetOutputItem(), item, false);
+			// As PushItem does once an item is pushed, so the next row starts empty.
+			context.GetOutputItem().ClearAllAttrs();
 			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(buffer.items, item, 782, '̘');
 		}
 		public void ReceiveResults(TypedList<MelmeTro.MIRORELItem> results)
