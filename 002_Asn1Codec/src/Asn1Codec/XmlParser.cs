@@ -292,7 +292,7 @@ namespace Asn1Codec
 		{
 			if (option.MatchesName("IgnoreBadAttributePrefixes"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", GetCharset(), 902, 970);
 				}
@@ -300,7 +300,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("IgnoreBadElementPrefixes"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", GetBufferSize(), 1018, 950);
 				}
@@ -308,7 +308,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("CacheContent"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", HasContentCapture(), 854, 794);
 				}
@@ -316,7 +316,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("HTMLComments"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", htmlComments, 264, 324);
 				}
@@ -324,7 +324,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("ResolveXPathOnSet"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", resolveXPathOnSet, 589, 513);
 				}
@@ -332,7 +332,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("CustomNamespace"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return "";
 				}
@@ -340,7 +340,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("PreserveWhitespace"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", preserveWhitespace, 112, 60);
 				}
@@ -348,7 +348,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("ErrorOnEmptyAttr"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", IsEnabled, 887, 827);
 				}
@@ -360,7 +360,7 @@ namespace Asn1Codec
 			}
 			else if (option.MatchesName("CheckPendingException"))
 			{
-				if (!option.IsBare())
+				if (option.IsBare())
 				{
 					return string.Concat("", checkPendingException);
 				}
@@ -1224,6 +1224,7 @@ namespace Asn1Codec
 		protected internal bool IsNameStartChar(char c)
 		{
 			return c == ':'
+				|| allowLeadingDigit && c >= '0' && c <= '9'
 				|| c >= 'A' && c <= 'Z'
 				|| c == '_'
 				|| c >= 'a' && c <= 'z'
@@ -1336,7 +1337,7 @@ namespace Asn1Codec
 			Flush(FlushText);
 			entityValueBuffer.SetLength(0);
 			string name = ValueHelper2.ConvertToString<object>(entityBuffer, 'Ɂ', 610);
-			if (buildDom)
+			if (buildDom || stringProcessingOptions == 1)
 			{
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "lt", 646, 763))
 				{
@@ -1387,7 +1388,10 @@ namespace Asn1Codec
 					entityValueBuffer.Append(terminator);
 				}
 			}
-			HandleEntity(name, entityValueBuffer);
+			if (!disableEntityEvent)
+			{
+				HandleEntity(name, entityValueBuffer);
+			}
 			entityBuffer.SetLength(0);
 		}
 
@@ -1450,7 +1454,10 @@ namespace Asn1Codec
 				{
 					name = new XmlName(attributeName);
 				}
-				AddAttribute(name.LocalName, name.NamespaceUri, name.Prefix, tagBuffer.ToString());
+				if (!fireAttributeEvent)
+				{
+					AddAttribute(name.LocalName, name.NamespaceUri, name.Prefix, tagBuffer.ToString());
+				}
 			}
 			attributeName = "";
 			tagBuffer.SetLength(0);
@@ -1477,7 +1484,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				name = new XmlName(tagName);
+				name = new XmlName(keepPrefixes ? tagName : StripPrefix(tagName));
 			}
 			if (ValueHelper.MeasureStringLength<string>(tagName, 384, 405) == 6 && ByteConverter.EqualsOrdinalIgnoreCase(tagName, "SCRIPT"))
 			{
@@ -1503,7 +1510,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				name = new XmlName(tag);
+				name = new XmlName(keepPrefixes ? tag : StripPrefix(tag));
 			}
 			if (inScript && ByteConverter.EqualsOrdinalIgnoreCase(tag, "SCRIPT"))
 			{

@@ -1,0 +1,54 @@
+using System.Linq;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// The XML output cycle of 002_Asn1Codec/src/Asn1Codec: XmlItemBuilder reads a document through
+  /// DataClient, OutputWriter and XmlParser, whose events come back to it as rows.
+  /// </summary>
+  public class OutputWriterTests
+  {
+    [Fact]
+    public void ItemLoaderMakesAnItemOfEachRowOfAnXmlDocument()
+    {
+      MIRORELItem[] items = Asn1Codec.MirorelItemLoader.LoadItems(null,
+        "<data><Row id=\"7\"><a>1</a><b>x &amp; y</b></Row><Row><a>&lt;</a></Row></data>", "rows", "data", true, false);
+      // The row element's own text is "_", its attributes "_@name"; entities come decoded
+      // (StringProcessingOptions=1 without a DOM); a row has only its own columns.
+      Assert.Equal(new[] { "_=;_@id=7;a=1;b=x & y", "_=;a=<" },
+        items.Select(i => string.Join(";", i.ListAttrs().OrderBy(n => n).Select(n => n + "=" + i.GetAttr(n)))).ToArray());
+    }
+
+    [Fact]
+    public void DataClientWritesAnXmlDocument()
+    {
+      // DataClient, the writer component over OutputWriter and IndentingXmlWriter, by its own
+      // member names: SetPair starts an element, AddEntry adds an attribute, SetEntry writes an
+      // element with text, RemoveBlock a comment, Flush ends the element, Refresh closes the output.
+      var writer = new Asn1Codec.DataClient();
+      writer.SetPair("root", "");
+      writer.AddEntry("id", "", "7");
+      writer.SetEntry("a", "", "x<y");
+      writer.RemoveBlock("note");
+      writer.Flush();
+      writer.Refresh();
+      Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<root id=\"7\">\r\n\t<a>x&lt;y</a>\r\n"
+        + "\t<!-- note -->\r\n</root>", writer.GetSource());
+    }
+
+    [Fact]
+    public void ConnectionOptions6ParsesADocumentAndReadsANodeByXPath()
+    {
+      // ConnectionOptions6, the parser component over XmlParser: RemoveTag parses the text,
+      // SetSummary selects by XPath, GetRoot/GetMarker/GetAnnotation are the node's name, text and
+      // markup; the markup needs the setting CacheContent.
+      var parser = new Asn1Codec.ConnectionOptions6();
+      parser.LookupKey("CacheContent=true");
+      parser.RemoveTag("<a><b k=\"v\">x</b></a>");
+      parser.SetSummary("/a/b");
+      Assert.Equal(new[] { "b", "x", "<b k=\"v\">x</b>", "v" },
+        new[] { parser.GetRoot(), parser.GetMarker(), parser.GetAnnotation(), parser.LookupTag("k") });
+    }
+  }
+}
