@@ -410,6 +410,10 @@ namespace EvdeFen.Sql
 
 			private readonly SqlTokenizer _tokens;
 			private readonly Dialect _dialect;
+			// The '?' placeholders read so far: outside a procedure call the n-th is named @n, the
+			// name its value is given under (as UpdatableResultSet names them); a call binds by place.
+			private int _placeholders;
+			private bool _inCall;
 
 			internal Reader(SqlTokenizer tokens, Dialect dialect)
 			{
@@ -555,6 +559,7 @@ namespace EvdeFen.Sql
 			internal SqlExecStatement ReadProcedureCall()
 			{
 				// {CALL name(...)} and {? = CALL name(...)}: the ODBC escape.
+				_inCall = true;
 				bool escaped = Accept("{") != null;
 				if (escaped && Accept("?") != null)
 				{
@@ -1505,7 +1510,7 @@ namespace EvdeFen.Sql
 						return new SqlValueExpression(SqlValueType.STRING, token.Value);
 					case SqlTokenKind.Parameter:
 						_tokens.NextToken();
-						return new SqlValueExpression(token.Value);
+						return new SqlValueExpression(token.Value == "?" && !_inCall ? "@" + ++_placeholders : token.Value);
 				}
 				if (Accept("(") != null)
 				{

@@ -875,11 +875,12 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// The rows the statement changes, as a query: SELECT * FROM table [WHERE ...].
+		/// The select that feeds the statement its rows (UPDATE t (columns) (SELECT ...)), as its
+		/// callers read it; an UPDATE that gives its values itself has none.
 		/// </summary>
 		public SqlQueryStatement GetSelect()
 		{
-			return SqlDeleteStatement.SelectOf(_fromClause ?? GetTable(), _criteria, _dialect);
+			return null;
 		}
 
 		public override object Clone()
@@ -919,11 +920,12 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// The rows the statement deletes, as a query: SELECT * FROM table [WHERE ...].
+		/// The select that feeds the statement the rows to delete, as its callers read it; a
+		/// DELETE with its own WHERE has none.
 		/// </summary>
 		public SqlQueryStatement GetSelect()
 		{
-			return SelectOf(GetTable(), _criteria, _dialect);
+			return null;
 		}
 
 		internal static SqlQueryStatement SelectOf(SqlTable table, SqlConditionNode criteria, Dialect dialect)
