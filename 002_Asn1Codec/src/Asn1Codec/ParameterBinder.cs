@@ -37,9 +37,9 @@ namespace Asn1Codec
 
         /// <summary>
         /// Gives each parameter of the parsed query the value of the parameter of the same name
-        /// (without its @, : or ? mark, case ignored); a '?' placeholder takes the parameter at its
-        /// place. A date given as text is read in the date format. Parameters with no value stay
-        /// unbound.
+        /// (without its @, : or ? mark, case ignored); a procedure call's '?' takes the parameter at
+        /// its place (the parser names any other '?' @n). A date given as text is read in the date
+        /// format. Parameters with no value stay unbound.
         /// </summary>
         internal static void ResolveParameterValues(SqlParser query, QueryParameterCollection parameters, string dateFormat)
         {
