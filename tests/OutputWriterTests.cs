@@ -50,5 +50,18 @@ namespace MelmeTro.Tests
       Assert.Equal(new[] { "b", "x", "<b k=\"v\">x</b>", "v" },
         new[] { parser.GetRoot(), parser.GetMarker(), parser.GetAnnotation(), parser.LookupTag("k") });
     }
+
+    [Fact]
+    public void SoapClientKeepsWhitespaceAroundAResultWhenAsked()
+    {
+      // SoapClient passes PreserveWhitespace to its parser (XmlParser.ApplySetting); ProcessFault
+      // parses the response, or without one the data given.
+      var soap = new Asn1Codec.SoapClient(null, new object());
+      soap.QueryProperty("PreserveWhitespace=true");
+      soap.SetRequestData("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>"
+        + "<m:AddResponse xmlns:m=\"urn:calc\"><sum>  5  </sum></m:AddResponse></s:Body></s:Envelope>");
+      soap.ProcessFault();
+      Assert.Equal("  5  ", soap.GetParameterValue("sum"));
+    }
   }
 }

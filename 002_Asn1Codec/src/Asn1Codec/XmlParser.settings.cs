@@ -38,8 +38,8 @@ namespace Asn1Codec
 			}
 			else if (setting.IsNamed("PreserveWhitespace"))
 			{
-				if (get) return "" + GetPreserveFlag();
-				SetPreserveFlag(setting.GetBool());
+				if (get) return "" + IsShiftJis();
+				SetPreserveWhitespace(setting.GetBool());
 			}
 			return "";
 		}
