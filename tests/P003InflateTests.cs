@@ -57,20 +57,39 @@ namespace MelmeTro.Tests
       File.WriteAllBytes(Path.Combine(dir, "words.txt"), data);
       byte[] gz = Run(dir, "gzip", "-9 -n -c words.txt");
       Directory.Delete(dir, true);
+      // the raw deflate data stands between gzip's 10-byte header and its 8-byte trailer
+      Assert.Equal(data, InflateByteByByte(gz, 10, gz.Length - 8, 1000));
+    }
+
+    /// <summary>
+    /// Taken a byte a call, the Inflater fed a byte at a time comes to hold 24 bits or more when the next byte comes:
+    /// that byte waits in the input rather than being shifted past the top of the bit word.
+    /// </summary>
+    [Fact]
+    public void InflaterKeepsEveryBitOfInputGivenWhileManyAreHeld()
+    {
+      byte[] data = Words(500);
+      var deflated = new MemoryStream();
+      using (var deflate = new System.IO.Compression.DeflateStream(deflated, System.IO.Compression.CompressionLevel.Optimal, true))
+        deflate.Write(data, 0, data.Length);
+      Assert.Equal(data, InflateByteByByte(deflated.ToArray(), 0, (int)deflated.Length, 1));
+    }
+
+    /// <summary>Inflates data[offset..end) handed over a byte at a time whenever the input is empty, size bytes a call.</summary>
+    private static byte[] InflateByteByByte(byte[] data, int offset, int end, int size)
+    {
       var inflater = new Inflater();
       var output = new MemoryStream();
-      byte[] buffer = new byte[1000];
-      int given = 10;                         // the raw deflate data starts after gzip's 10-byte header
+      byte[] buffer = new byte[size];
       while (!inflater.IsFinished())
       {
-        if (inflater.IsInputEmpty())
-        {
-          Assert.True(given < gz.Length - 8, "input ran out");
-          inflater.AddInput(gz, given++, 1);
-        }
-        output.Write(buffer, 0, inflater.Inflate(buffer, 0, buffer.Length));
+        if (inflater.IsInputEmpty() && offset < end)
+          inflater.AddInput(data, offset++, 1);
+        int n = inflater.Inflate(buffer, 0, buffer.Length);
+        Assert.True(n > 0 || offset < end || inflater.IsFinished(), "input ran out");
+        output.Write(buffer, 0, n);
       }
-      Assert.Equal(data, output.ToArray());
+      return output.ToArray();
     }
 
     // half.zip, made by p7zip 16.02 (`7z a -tzip -mm=Deflate64 -mx=9 half.zip half.txt`): one entry, method 9, 5346 bytes.

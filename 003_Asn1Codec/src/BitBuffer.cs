@@ -5,9 +5,8 @@ namespace Asn1Codec
 		private int bitWord;
 
 		/// <summary>
-		/// Bits are consumed least-significant first. Refills take two bytes at a time, relying on
-		/// an even number of unread bytes. Returns -1 without consuming anything if count bits
-		/// cannot be supplied.
+		/// Bits are consumed least-significant first. Refills take two bytes at a time, and a last
+		/// odd byte alone. Returns -1 without consuming anything if count bits cannot be supplied.
 		/// </summary>
 		public int PeekBits(int count)
 		{
@@ -19,16 +18,16 @@ namespace Asn1Codec
 					result = -1;
 					return result;
 				}
-				// With only one byte left, that byte alone must cover the shortfall.
+				// With only one byte left, that byte is taken alone; -1 if it does not cover the shortfall.
 				if (this.U.D == this.U.p - 1)
 				{
-					if (this.U.s + 8 < count)
+					this.bitWord |= (int)(this.U.v[this.U.D++] & byte.MaxValue) << this.U.s;
+					this.U.s += 8;
+					if (this.U.s < count)
 					{
 						result = -1;
 						return result;
 					}
-					this.bitWord |= (int)(this.U.v[this.U.D++] & byte.MaxValue) << this.U.s;
-					this.U.s += 8;
 				}
 				else
 				{
@@ -173,8 +172,8 @@ namespace Asn1Codec
 			{
 				throw new OpmlException(199, "Argument out of range");
 			}
-			// An odd leading byte goes into the bit word so the remaining length is even.
-			if ((length & 1) != 0)
+			// An odd leading byte goes into the bit word, where it fits, so the remaining length is even.
+			if ((length & 1) != 0 && this.U.s < 24)
 			{
 				this.bitWord |= ((int)input[offset++] & 255) << this.U.s;
 				this.U.s += 8;
