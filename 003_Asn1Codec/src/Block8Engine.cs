@@ -34,10 +34,7 @@ namespace Asn1Codec
 			{
 				BlowfishRounds.B(halves, schedule);
 			}
-			for (int i = 0; i < 8; i++)
-			{
-				block[i] = (byte)(halves[i >> 2] >> (8 * (i & 3)));
-			}
+			BlowfishRounds.ToBytes(halves).CopyTo(block, 0);
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace Asn1Codec
             return words;
         }
 
-        private static byte[] ToBytes(uint[] words)
+        internal static byte[] ToBytes(uint[] words)
         {
             byte[] bytes = new byte[8];
             for (int i = 0; i < 8; i++)
