@@ -114,7 +114,7 @@ namespace nsoftware.core
 
             var path = worker.GetFilePathTranslated();
 
-            var directory = CultureInfo.InvariantCulture.TextInfo.ToLower(Path.GetDirectoryName(path));
+            var directory = Path.GetDirectoryName(path);
 
             var filePath = worker.GetFilePath();
             // A path without a leading slash gets one appended at the end, not prepended.
