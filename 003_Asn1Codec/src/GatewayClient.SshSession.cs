@@ -11,12 +11,12 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed partial class GatewayClient
 	{
-		/// <summary>The settings GatewayClient reads itself; every other one is the session's.</summary>
+		/// <summary>The web server's and the gateway's settings, which GatewayClient keeps; every other one is the session's.</summary>
 		private static readonly HashSet<string> GatewaySettings = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 		{
 			"SSLCertStore", "SSLCertSubject", "SSLCertPassword", "SSHHost", "SSHPort", "SSHUser", "SSHAuthMode",
 			"SSHCertStoreType", "SSHCertStore", "SSHCertPassword", "SSHCertSubject", "SSHPassword", "SSHRemotePort",
-			"SSHTimeout", "PlainPort", "ServerSoftware", "VirtualFiles", "EnableKeepAlive", "RequestClientCert"
+			"SSHTimeout", "PlainPort", "ServerSoftware", "VirtualFiles", "EnableKeepAlive", "RequestClientCert", "HitServer"
 		};
 
 		private ServerEventForwarder sshSession;
