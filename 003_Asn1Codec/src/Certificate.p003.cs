@@ -31,11 +31,12 @@ namespace Asn1Codec
 
 		/// <summary>
 		/// The fingerprint by the hash named (MD5, SHA1, SHA256, ...), as colon separated hex like
-		/// GetFingerprint, GetFingerprintSha1 and GetFingerprintSha256; empty with no certificate.
+		/// GetFingerprint, GetFingerprintSha1 and GetFingerprintSha256; of the key blob for an SSH key (store
+		/// type 10); empty with no certificate.
 		/// </summary>
 		public string GetFingerprint(string algorithm)
 		{
-			byte[] encoded = GetEncoded();
+			byte[] encoded = GetEncoded() ?? (r() == 10 ? c() : null);
 			if (encoded == null)
 			{
 				return "";
