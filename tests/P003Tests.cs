@@ -591,6 +591,47 @@ namespace MelmeTro.Tests
       }
     }
 
+    /// <summary>
+    /// ServerListener, started from WelviVel.xml with the SSH gateway's settings (a key, the host key's
+    /// fingerprint), logs on to OpenSSH and relays a request at the server's forwarded port to the site, which
+    /// stands in a folder whose name has capitals.
+    /// </summary>
+    [Fact]
+    public void ServerListenerRelaysThroughSshGatewayFromWelviVelXml()
+    {
+      using (var sshd = new OpenSshServer())
+      {
+        string site = Path.Combine(sshd.Dir, "Gateway", "Site");
+        Directory.CreateDirectory(Path.Combine(site, "bin"));
+        File.Copy(Melmetro.Exe, Path.Combine(site, "bin", "melmetro.exe"));
+        foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+          File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
+        File.WriteAllText(Path.Combine(site, "hello.txt"), "hello through ssh");
+        byte[] hostKey = Convert.FromBase64String(File.ReadAllText(Path.Combine(sshd.Dir, "host.pub")).Split(' ')[1]);
+        string fingerprint = BitConverter.ToString(System.Security.Cryptography.SHA256.Create().ComputeHash(hostKey)).Replace('-', ':');
+        int remote = FreePort();
+        File.WriteAllText(Path.Combine(sshd.Dir, "Gateway", "WelviVel.xml"),
+          "<?xml version=\"1.0\"?>\n<WelviVel><PlainPort>" + FreePort() + "</PlainPort><EnableSSHGatway>true</EnableSSHGatway>" +
+          "<SSHHost>127.0.0.1</SSHHost><SSHPort>" + sshd.Port + "</SSHPort><SSHUser>" + Environment.UserName + "</SSHUser>" +
+          "<SSHAuthMode>Public Key</SSHAuthMode><SSHClientCertStoreType>6</SSHClientCertStoreType><SSHClientCertStore>" +
+          Path.Combine(sshd.Dir, "user") + "</SSHClientCertStore><SSHServerFingerprint>" + fingerprint + "</SSHServerFingerprint>" +
+          "<SSHRemotePort>" + remote + "</SSHRemotePort></WelviVel>\n");
+        AppDomain domain = AppDomain.CreateDomain("gateway", null, new AppDomainSetup { ApplicationBase = Path.Combine(site, "bin") });
+        var listener = (ListenerHost)domain.CreateInstanceAndUnwrap(typeof(ListenerHost).Assembly.FullName, typeof(ListenerHost).FullName);
+        try
+        {
+          Assert.True(listener.Start());
+          var page = Get("http://127.0.0.1:" + remote + "/hello.txt");
+          Assert.True(page.status == 200, page.status + " " + page.body);
+          Assert.Equal("hello through ssh", page.body);
+        }
+        finally
+        {
+          listener.Stop();
+        }
+      }
+    }
+
     /// <summary>Holds a ServerListener in the domain it is made in.</summary>
     public class ListenerHost : MarshalByRefObject
     {
