@@ -194,7 +194,7 @@ namespace Asn1Codec
 				mHeaderWritten = true;
 			}
 			mAppOpsAuthInfo.Settings.Append("</channel>\n");
-			mAppOpsAuthInfo.Settings.Append("");
+			mAppOpsAuthInfo.Settings.Append("</rss>");
 			ToResponseEpilogue(context);
 		}
 
