@@ -30,7 +30,7 @@ namespace Asn1Codec {
 			output.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
 			output.Append("<feed xmlns=\"http://www.w3.org/2005/Atom\" ");
 			output.Append("");
-			output.Append("xmlns:=\"http://purl.org/dc/elements/1.1/\" ");
+			output.Append("xmlns:dc=\"http://purl.org/dc/elements/1.1/\" ");
 			namespaces.Put("mirorel",@"xmlns:mirorel=""http://www.melmetro.com/ns?BeldeVio/v2/""");
 			output.Append(@"xmlns:x=""http://www.melmetro.com/ns?BeldeVio/v2/anonymous/"" ");
 			namespaces.Put("x",@"xmlns:x=""http://www.melmetro.com/ns?BeldeVio/v2/anonymous/""");
