@@ -112,9 +112,10 @@ namespace MelmeTro.Tests
 
     [Theory]
     [InlineData("-@json", "{")]
-    [InlineData("-@html", "<table>")]
-    [InlineData("-@rss", "<rss")]
-    [InlineData("-@atom", "<feed")]
+    [InlineData("-@html", "<th>file:name</th>")]
+    [InlineData("-@csv", "file:mtime,file:name,file:size")]
+    [InlineData("-@rss", "</channel>\n</rss>")]
+    [InlineData("-@atom", "<feed xmlns=\"http://www.w3.org/2005/Atom\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\"")]
     [InlineData("-@ctable", "name")]
     public void OutputFormatsWriteTheListing(string format, string mark)
     {

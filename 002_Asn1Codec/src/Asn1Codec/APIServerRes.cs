@@ -29,7 +29,7 @@ namespace Asn1Codec {
                     bool is_shown = value != null && (value.Target == null || !MelmeTro.unauth_rst.StringsEqual<string, string>(value.Target, "rss", 650, 759) || !m_state.Found);
                     if (is_shown) {
                         EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(m_state.Owner, key_name, 192, 'Ö');
-                        bool is_key_lookup = isKeyLookup;
+                        bool is_key_lookup = isKeyLookup || parameters.GetCount() == 0;
                         if (! is_key_lookup) {
                             key_name = GetParameterValue(value.Source);
                         }

@@ -77,7 +77,7 @@ namespace Asn1Codec
 
                         EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.columns, name, 533, 'ȃ');
 
-                        string caption = this.GetParameterValue(state.Source);
+                        string caption = parameters.GetCount() > 0 ? this.GetParameterValue(state.Source) : name;
 
                         if (i == 0)
                         {
