@@ -69,6 +69,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheScriptsCacheGoesIntoTheConstructor()
+    {
+      string s = Script("cached.mirorel",
+        "<mirorel:cache duration=\"5\" file=\"" + Path.Combine(dir, "c.cache") + "\"/>\n" +
+        "<mirorel:set attr=\"a\" value=\"1\"/>\n");
+      var r = Melmetro.Run(s, "-@compile");
+      Assert.Equal(0, r.code);
+      string ctor = r.output.Substring(0, r.output.IndexOf("protected void exec", StringComparison.Ordinal));
+      Assert.Contains("setCache(", ctor);
+      Assert.DoesNotContain("MIRORELCacheKeyWord", r.output.Substring(ctor.Length));
+    }
+
+    [Fact]
     public void ALanguageNoBuilderKnowsIsAnError()
     {
       string s = Script("small.mirorel", "<mirorel:set attr=\"a\" value=\"1\"/>\n");

@@ -6,7 +6,7 @@ namespace Asn1Codec {
     /// Code generation of the root keyword of a page, after its twin in 006 (GenerateExec,
     /// GenerateProcessException, GenerateExecFinally, GenerateGetCall, GeneratePostCall). The
     /// mirorel:catch and mirorel:finally keywords under the script node go into processException
-    /// and execFinally; every other keyword goes into exec.
+    /// and execFinally, the script's mirorel:cache into the constructor's setCache; every other keyword goes into exec.
     /// </summary>
     internal partial class KeywordBase {
         /// <summary>The constructor of the page class: the script's attributes, then its info, cache and restriction.</summary>
@@ -207,8 +207,8 @@ namespace Asn1Codec {
             }
         }
 
-        private static bool IsPart(ElementBase child, bool catches, bool finals) {
-            if (child == null) {
+        private bool IsPart(ElementBase child, bool catches, bool finals) {
+            if (child == null || child == GetCache()) {
                 return false;
             }
             if (catches) {
