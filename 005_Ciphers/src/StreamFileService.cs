@@ -223,6 +223,7 @@ namespace Ciphers {
 				result._secretKey = this._secretKey;
 				result._vMD.AccessKeyFC = this.AccessKey;
 				result._host = _host;
+				result._vMD.AWSDefaultName = _vMD.AWSDefaultName;
 				result._vMD.Path = "/";
 
 				return result;
@@ -278,7 +279,7 @@ namespace Ciphers {
 				UriBuilder builder = new UriBuilder();
 				builder.Host = this._host;
 				builder.Port = this._vMD.Port;
-				builder.Path = this._vMD.Path;
+				builder.Path = (_vMD.AWSDefaultName || _bucket == null ? "" : "/" + _bucket) + this._vMD.Path;
 
 				builder.Query = this.BuildQueryString();
 
@@ -288,7 +289,8 @@ namespace Ciphers {
 			/// <summary>
 			/// A host like "docs.s3.amazonaws.com" sets the bucket to "docs" and keeps the whole
 			/// path as the key. Otherwise the first path segment is the bucket, and only when
-			/// another '/' follows; "/docs" leaves the bucket null.
+			/// another '/' follows ("/docs" leaves the bucket null); the rest is the key, and
+			/// ToUri puts the bucket back in front.
 			/// </summary>
 			private void SetBucketAndKey(string path) {
 				_vMD.AWSDefaultName = this.IsAWSDefaultName();
@@ -302,6 +304,7 @@ namespace Ciphers {
 					int bucketEnd = absPath.IndexOf('/');
 					if (bucketEnd > 0) {
 						_bucket = absPath.Substring(0, bucketEnd);
+						_vMD.Path = absPath.Substring(bucketEnd);
 					}
 				}
 
