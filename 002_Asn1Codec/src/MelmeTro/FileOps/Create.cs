@@ -74,6 +74,7 @@ namespace MelmeTro.FileOps
                 OutputStream cc = (OutputStream)((MIRORELFileService)fs).OpenWrite(fileName, fopenMode, truncate);
                 cc.Write(dataEnc);
                 cc.Flush();
+                cc.Close();
             }
             catch (IOException e)
             {
