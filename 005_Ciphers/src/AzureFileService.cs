@@ -183,7 +183,7 @@ namespace Ciphers {
 				file.state.Code = state.Code;
 				file.state.Message = state.Message as String;
 				file.state.Source = state.Source as String;
-				int index = state.Hint.LastIndexOf('/');
+				int index = state.Hint.IndexOf('/', isAzureHost ? 1 : state.Hint.IndexOf('/', 1) + 1);
 				if (index > 0) {
 					file.state.Hint = state.Hint.Substring(0, index);
 				}
