@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 using MelmeTro;
 
 namespace Ciphers {
-	internal sealed partial class AzureFileService : MIRORELFileService {
+	internal sealed partial class AzureFileService : MIRORELFileService, Asn1Codec.FileService {
 		public const char ReadModeFlag = 'r';
 		public const char WriteModeFlag = 'w';
 		public const char AppendModeFlag = '+';
@@ -87,6 +87,49 @@ namespace Ciphers {
 			time = AesKeyDeriver.ToLocalTimeValue(ref time, '\u03FB', '\u03A4');
 			long num = YxS.E(time.Ticks);
 			return num;
+		}
+		// The members of 002's FileService, as in StreamFileService.
+		public void MoveTo(String b, String e, String f) {
+			Move(b, e);
+		}
+		public void CopyTo(String b, String e, String f) {
+			Move(b, e);
+			Delete(b);
+		}
+		public void Rename(String b, String f) {
+			if (ReadText(b, f) == "file") {
+				Delete(b);
+			}
+		}
+		public void ReplaceFile(String b, String f) {
+		}
+		public String ReadText(String b, String f) {
+			return new Uri(b).AbsolutePath.EndsWith("/") ? "dir" : "file";
+		}
+		public bool FileExists(String b, String f) {
+			if (ReadText(b, f) == "dir") {
+				return true;
+			}
+			try {
+				GetLastModified(b);
+				return true;
+			}
+			catch (Exception) {
+				return false;
+			}
+		}
+		public String GetMimeType(String b) {
+			return ReadText(b, "") == "file" ? new Uri(new Uri(b), ".").AbsoluteUri : b;
+		}
+		public Asn1Codec.ServerInfo[] ListFiles(String b, String d, String e) {
+			StorageAccount account = CreateAccount(b);
+			StorageAccount container = account.Clone();
+			container.Component = "list";
+			XmlDocument doc = new XmlDocument();
+			using (Stream stream = new StorageRequest(container).GetReadStream()) {
+				doc.Load(stream);
+			}
+			return StreamFileService.ListEntries(b, account.Path.Substring(container.Path.Length).TrimStart('/'), doc.GetElementsByTagName("Blob"), "Name", "Size", d, e);
 		}
 		private void EnsureContainer(StorageAccount b) {
 			try {

@@ -10,7 +10,7 @@ using MelmeTro;
 
 namespace Ciphers {
 
-	internal sealed partial class StreamFileService : MIRORELFileService {
+	internal sealed partial class StreamFileService : MIRORELFileService, Asn1Codec.FileService {
 		public const char ReadMode = 'r';
 		public const char WriteMode = 'w';
 		public const char AppendMode = '+';
@@ -139,6 +139,99 @@ namespace Ciphers {
 			result = result.ToLocalTime();
 
 			return YxS.E(result.Ticks);
+		}
+
+		// The members of 002's FileService, which the file operations call through
+		// FileServiceRouter. As in the local FileService2, MoveTo copies, CopyTo moves, Rename
+		// deletes and ReplaceFile makes a folder.
+		public void MoveTo(string src, string dst, string flags) {
+			this.Move(src, dst);
+		}
+
+		public void CopyTo(string src, string dst, string flags) {
+			this.Move(src, dst);
+			this.Delete(src);
+		}
+
+		// A folder is a key prefix: it goes with its last key, and there is nothing to make
+		// (Open with 'f' makes the bucket).
+		public void Rename(string fileURI, string flags) {
+			if (this.ReadText(fileURI, flags) == "file") {
+				this.Delete(fileURI);
+			}
+		}
+
+		public void ReplaceFile(string dirURI, string flags) {
+		}
+
+		// A URI whose path ends in '/' is a folder.
+		public string ReadText(string fileURI, string flags) {
+			return new Uri(fileURI).AbsolutePath.EndsWith("/") ? "dir" : "file";
+		}
+
+		// A folder exists; a file exists when its HEAD request succeeds.
+		public bool FileExists(string fileURI, string flags) {
+			if (this.ReadText(fileURI, flags) == "dir") {
+				return true;
+			}
+			try {
+				this.GetLastModified(fileURI);
+				return true;
+			} catch (Exception) {
+				return false;
+			}
+		}
+
+		// The folder of a file, as FileService2 gives it.
+		public string GetMimeType(string fileURI) {
+			return this.ReadText(fileURI, "") == "file" ? new Uri(new Uri(fileURI), ".").AbsoluteUri : fileURI;
+		}
+
+		public Asn1Codec.ServerInfo[] ListFiles(string dirURI, string mask, string type) {
+			StreamFileOptions url = this.GetURL(dirURI);
+			XmlDocument doc = new XmlDocument();
+			using (Stream stream = new StreamFileHandle(url.Clone()).OpenRead()) {
+				doc.Load(stream);
+			}
+			return ListEntries(dirURI, url.Path.TrimStart('/'), doc.GetElementsByTagName("Contents"), "Key", "Size", mask, type);
+		}
+
+		/// <summary>
+		/// The entries of a bucket or container listing under a folder's prefix: a name with no
+		/// further '/' is a file, the first segment of the others a folder (type "file", "dir" or
+		/// "all"). Each full name is the folder's URI, keys and all, with the name added.
+		/// </summary>
+		internal static Asn1Codec.ServerInfo[] ListEntries(string dirURI, string prefix, XmlNodeList items, string nameTag, string sizeTag, string mask, string type) {
+			List<Asn1Codec.ServerInfo> entries = new List<Asn1Codec.ServerInfo>();
+			List<string> seen = new List<string>();
+			foreach (XmlElement item in items) {
+				string name = item.GetElementsByTagName(nameTag)[0].InnerText;
+				if (!name.StartsWith(prefix) || name.Length == prefix.Length) {
+					continue;
+				}
+				name = name.Substring(prefix.Length);
+				bool dir = name.IndexOf('/') >= 0;
+				if (dir) {
+					name = name.Substring(0, name.IndexOf('/'));
+				}
+				string entryName = dir ? name + "/" : name;
+				if (seen.Contains(entryName) || (type == "file" && dir) || (type == "dir" && !dir) || !Asn1Codec.Utilities2.PathsMatchInfo(name, mask)) {
+					continue;
+				}
+				seen.Add(entryName);
+				UriBuilder full = new UriBuilder(dirURI);
+				full.Path += entryName;
+				Asn1Codec.ServerInfo entry = new Asn1Codec.ServerInfo();
+				entry.Host = name;
+				entry.UserName = full.ToString();
+				entry.Token = dir ? "dir" : "file";
+				XmlNodeList size = item.GetElementsByTagName(sizeTag);
+				if (!dir && size.Count > 0) {
+					entry.CreatedAt = long.Parse(size[0].InnerText);
+				}
+				entries.Add(entry);
+			}
+			return entries.ToArray();
 		}
 
 		/// <summary>

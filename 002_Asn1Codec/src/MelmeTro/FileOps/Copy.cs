@@ -63,7 +63,9 @@ namespace MelmeTro.FileOps
                 FileHelper.ThrowError("The source path must be different from the destination.");
             }
 
-            if (source.IndexOf("*") >= 0 || source.IndexOf("?") >= 0)
+            // The query of a URL (the keys of an s3:// or mscs:// path) is no mask.
+            string masked = source.IndexOf("://") > 0 ? source.Split('?')[0] : source;
+            if (masked.IndexOf("*") >= 0 || masked.IndexOf("?") >= 0)
             {
                 if (MaskPattern != null && !unauth_rst.StringsEqual(MaskPattern, "*"))
                 {

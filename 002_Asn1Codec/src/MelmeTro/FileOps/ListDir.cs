@@ -69,11 +69,13 @@ namespace MelmeTro.FileOps
 
             m_recurse = ((String)context.GetInput("recurse")).ToBool();
 
-            if (path.IndexOfAny(new char[] { '*', '?' }) != -1 && m_mask != null && m_mask != "*")
+            // The query of a URL (the keys of an s3:// or mscs:// path) is no mask.
+            string masked = path.IndexOf("://") > 0 ? path.Split('?')[0] : path;
+            if (masked.IndexOfAny(new char[] { '*', '?' }) != -1 && m_mask != null && m_mask != "*")
             {
                 FileHelper.ThrowError("Mask cannot be repeated both as part of the source path and as an input attribute.");
             }
-            else if (path.IndexOfAny(new char[] { '*', '?' }) != -1)
+            else if (masked.IndexOfAny(new char[] { '*', '?' }) != -1)
             {
                 string input = context.GetInput("path");
                 if (input.EndsWith(FileItem.Separator))
