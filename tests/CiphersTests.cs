@@ -280,6 +280,122 @@ namespace MelmeTro.Tests
       Assert.Contains("\"file:data\":\"azure blob\"", r.output);
     }
 
+    /// <summary>A local stand-in for the s3 and mscs storage services: checks each request's Authorization by the service's
+    /// published rule (S3 REST authentication, signature version 2; Azure Shared Key as signed without x-ms-version: method,
+    /// Content-MD5, Content-Type, Date (empty beside x-amz-date/x-ms-date), the sorted x-amz-/x-ms- headers, then the
+    /// resource: the path for s3, "/account" and the path, account twice, for path-style mscs, with ?comp=), keeps what is
+    /// PUT, serves it and lists it.</summary>
+    sealed class StorageListener : System.IDisposable
+    {
+      public readonly int Port;
+      public readonly System.Collections.Generic.Dictionary<string, string> Objects = new System.Collections.Generic.Dictionary<string, string>();
+      public readonly System.Collections.Generic.List<string> Refused = new System.Collections.Generic.List<string>();
+      readonly HttpListener listener = new HttpListener();
+
+      public StorageListener()
+      {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+        listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+          while (true)
+          {
+            HttpListenerContext c;
+            try { c = listener.GetContext(); } catch (System.Exception) { return; }
+            Answer(c);
+          }
+        });
+      }
+
+      static string Expected(HttpListenerRequest r)
+      {
+        string path = r.RawUrl.Split('?')[0];
+        bool s3 = (r.Headers["Authorization"] ?? "").StartsWith("AWS ");
+        string prefix = s3 ? "x-amz-" : "x-ms-";
+        var names = new System.Collections.Generic.List<string>();
+        foreach (string name in r.Headers.AllKeys)
+          if (name.ToLowerInvariant().StartsWith(prefix)) names.Add(name.ToLowerInvariant());
+        names.Sort(System.StringComparer.Ordinal);
+        string sts = r.HttpMethod + "\n" + r.Headers["Content-MD5"] + "\n" + r.ContentType + "\n" + (r.Headers[prefix + "date"] != null ? "" : r.Headers["Date"]) + "\n";
+        foreach (string name in names) sts += name + ":" + r.Headers[name].Trim() + "\n";
+        string account = path.Split('/')[1];
+        System.Security.Cryptography.HMAC mac = s3 ? (System.Security.Cryptography.HMAC)new System.Security.Cryptography.HMACSHA1(System.Text.Encoding.UTF8.GetBytes("SK"))
+          : new System.Security.Cryptography.HMACSHA256(System.Convert.FromBase64String("a2V5a2V5"));
+        sts += s3 ? path : "/" + account + path + (r.QueryString["comp"] != null ? "?comp=" + r.QueryString["comp"] : "");
+        return (s3 ? "AWS AK:" : "SharedKey " + account + ":") + System.Convert.ToBase64String(mac.ComputeHash(System.Text.Encoding.UTF8.GetBytes(sts)));
+      }
+
+      void Answer(HttpListenerContext c)
+      {
+        var r = c.Request;
+        string path = r.RawUrl.Split('?')[0], body = null;
+        c.Response.StatusCode = 200;
+        lock (Objects)
+        {
+          if (r.Headers["Authorization"] != Expected(r))
+          {
+            Refused.Add(r.HttpMethod + " " + r.RawUrl);
+            c.Response.StatusCode = 403;
+            body = "<Error><Code>SignatureDoesNotMatch</Code><Message>refused</Message></Error>";
+          }
+          else if (r.HttpMethod == "PUT")
+          {
+            string data = new StreamReader(r.InputStream).ReadToEnd();
+            // a bucket (PUT /bucket/) or container (x-ms-prop-publicaccess) is made, not kept
+            if (!path.EndsWith("/") && r.Headers["x-ms-prop-publicaccess"] == null) Objects[path] = data;
+          }
+          else if (r.HttpMethod == "DELETE") Objects.Remove(path);
+          else if (path.EndsWith("/") || r.QueryString["comp"] == "list")
+          {
+            // an s3 bucket listing (GET /bucket/) or an Azure container listing (GET /acct/cont?comp=list)
+            string folder = path.TrimEnd('/') + "/", items = "";
+            foreach (var o in Objects)
+              if (o.Key.StartsWith(folder))
+                items += string.Format(path.EndsWith("/") ? "<Contents><Key>{0}</Key><Size>{1}</Size></Contents>" : "<Blob><Name>{0}</Name><Size>{1}</Size></Blob>", o.Key.Substring(folder.Length), o.Value.Length);
+            body = path.EndsWith("/") ? "<ListBucketResult xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\">" + items + "</ListBucketResult>" : "<EnumerationResults><Blobs>" + items + "</Blobs></EnumerationResults>";
+          }
+          else if (!Objects.TryGetValue(path, out body))
+          {
+            c.Response.StatusCode = 404;
+            body = "<Error><Code>NotFound</Code><Message>no such key</Message></Error>";
+          }
+        }
+        if (body != null && r.HttpMethod != "HEAD")
+        {
+          byte[] data = System.Text.Encoding.UTF8.GetBytes(body);
+          c.Response.OutputStream.Write(data, 0, data.Length);
+        }
+        c.Response.Close();
+      }
+
+      public void Dispose() { listener.Close(); }
+    }
+
+    [Theory]
+    [InlineData("s3://127.0.0.1:{0}/bucket/", "?AccessKey=AK&SecretKey=SK", "/bucket/")]
+    [InlineData("mscs://127.0.0.1:{0}/acct/cont/", "?SharedKey=a2V5a2V5", "/acct/cont/")]
+    public void EachFileOperationRunsOnTheStorageServiceWhoseListenerChecksEachSignature(string folder, string keys, string path)
+    {
+      using (var storage = new StorageListener())
+      {
+        string url = string.Format(folder, storage.Port);
+        // fileCreate sends the object itself, not only the bucket or container
+        Assert.Equal(0, Melmetro.Run("fileCreate", "-file", url + "a.txt" + keys, "-data", "hello").code);
+        Assert.Equal("hello", storage.Objects[path + "a.txt"]);
+        Assert.Equal(0, Melmetro.Run("fileCopy", "-source", url + "a.txt" + keys, "-destination", url + "sub/b.txt" + keys).code);
+        Assert.Equal(0, Melmetro.Run("fileMove", "-source", url + "sub/b.txt" + keys, "-destination", url + "c.txt" + keys).code);
+        Assert.Equal(0, Melmetro.Run("fileDelete", "-file", url + "a.txt" + keys).code);
+        Assert.Equal(new[] { path + "c.txt" }, storage.Objects.Keys);
+        Assert.Contains("\"file:data\":\"hello\"", Melmetro.Run("fileRead", "-file", url + "c.txt" + keys, "-@json").output);
+        Assert.Contains("\"file:name\":\"c.txt\"", Melmetro.Run("fileListDir", "-path", url + keys, "-@json").output);
+        Assert.Empty(storage.Refused);
+      }
+    }
+
     [Fact]
     public void TemplatePanelOnAPageRendersItsTemplateForEachItemTheFeedPushes()
     {
