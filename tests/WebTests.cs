@@ -202,6 +202,16 @@ namespace MelmeTro.Tests
       Assert.Contains("\"ipaddress\":\"10.1.2.3\"", Admin("GET", "/src/allowedIPs.rsd?@json", null).body);
     }
 
+    [Fact]
+    public void TheConnectionResourceUpdatesAConnectionOnPut()
+    {
+      Admin("POST", "/src/connectionInfo.rsd?@json", "Name=upd&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString("Server=127.0.0.1;Port=3306;"));
+      var updated = Admin("PUT", "/src/connectionInfo.rsd?@json", "Name=upd&ProviderName=Npgsql&ConnectionString=" + Uri.EscapeDataString("Host=127.0.0.1;Port=5432;"));
+      Assert.Equal(200, updated.status);
+      var listed = Admin("GET", "/src/connectionInfo.rsd?@json", null).body;
+      Assert.Contains("\"connectionstring\":\"Host=127.0.0.1;Port=5432;\",\"ismaster\":\"false\",\"name\":\"upd\"", listed);
+    }
+
     // A script keeps the CORS settings through the _settings item (appSettings); a preflight then gets them back.
     [Fact]
     public void ACorsPreflightAnswersWithTheSettingsAScriptKept()

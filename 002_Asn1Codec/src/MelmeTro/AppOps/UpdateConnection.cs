@@ -4,10 +4,38 @@ namespace MelmeTro.AppOps
 {
 	/// <summary>
 	/// Keeps a data connection in the settings store's Connections section, as
-	/// "provider|connectionstring" under its name, as CreateConnection stores one.
+	/// "provider|connectionstring" under its name, as CreateConnection stores one
+	/// (the PUT of src/connectionInfo.rsd).
 	/// </summary>
-	public class UpdateConnection
+	public class UpdateConnection : MIRORELOperation
 	{
+		///<summary>
+		/// Updates the data connection; a provider name of "other" stores the provider class, as CreateConnection does.
+		///</summary>
+		///<param name="cxt">A MIRORELContext object.</param>
+		public void Exec(MIRORELContext cxt)
+		{
+			string name = cxt.GetInput("name") as string;
+			string providerName = cxt.GetInput("providerName") as string;
+			if (StringUtil.EqualsText(providerName, "other")) {
+				providerName = cxt.GetInput("providerclass") as string;
+			}
+			string connectionString = cxt.GetInput("connectionString") as string;
+			SaveConnection(cxt, connectionString, providerName, name);
+			cxt.SetOutput("name", name);
+			cxt.SetOutput("providername", providerName);
+			cxt.SetOutput("connectionstring", connectionString);
+			cxt.PushItem();
+		}
+
+		///<summary>
+		/// Returns the info that describes this operation's availability.
+		///</summary>
+		public string Info()
+		{
+			return "<mirorel:info desc='Updates the data connections.'>" + "<input name='name' description='Name of the data connection.' required='true'/>" + "<input name='providerName' description='The name of ADO.NET provider for the data connection.' required='true'/>" + "<input name='connectionString' description='The connection string for the data connection' required='true'/>" + "</mirorel:info>";
+		}
+
 		public static void SaveConnection(MIRORELContext context, string connectionString, string providerName, string connectionName)
 		{
 			if (StringUtil.IsNullOrEmpty(connectionName))
