@@ -446,6 +446,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheResourcesFormPrintsItsScriptsBrackets()
+    {
+      string form = Page("/includes/settingsResourcesForm.rst");
+      Assert.Contains("var result = data[\"items\"];", form);
+      Assert.Contains("if(tableName.startsWith(\"[\") && tableName.endsWith(\"]\")) {", form);
+    }
+
+    [Fact]
     public void TheHelpPagesOfAnOperationAndOfTheServerSetupsRender()
     {
       string op = Page("/help/odata/pg_op_filedelete.rst");
