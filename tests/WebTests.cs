@@ -454,6 +454,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AProviderTheSiteRegistersIsListedAndOpensItsConnectionSettings()
+    {
+      Assert.Contains("driver=MySql.Data.MySqlClient", Page("/drivers.rst"));
+      Assert.Contains("id=\"connProviderNameInput\" value=\"MySqlConnector\"", Page("/connection-settings.rst?driver=MySql.Data.MySqlClient"));
+    }
+
+    [Fact]
     public void TheHelpPagesOfAnOperationAndOfTheServerSetupsRender()
     {
       string op = Page("/help/odata/pg_op_filedelete.rst");

@@ -1286,9 +1286,7 @@ namespace Asn1Codec
                                                 providerDriver.AddFunctionNameFlag("LAST_INSERT_ID");
                                                 providerDriver.lastInsertQuery = "SELECT LAST_INSERT_ID() AS id";
                                             }
-                                            // Other providers are only indexed and are registered
-                                            // lazily when first looked up.
-                                            IndexDriver(providerDriver);
+                                            RegisterDriver(providerDriver);
                                         }
                                     }
                                 }
