@@ -461,6 +461,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheKeywordAndXmlOperationHelpPagesRenderUnderTheirPaths()
+    {
+      Assert.Contains("<h1 id=\"default\">mirorel:if</h1>", Page("/help/odata/pg_RSBif.rst"));
+      Assert.Contains("<h1 id=\"default\">mirorel:notnull</h1>", Page("/help/odata/pg_RSBnotnull.rst"));
+      Assert.Contains("<h1 id=\"default\">Advanced</h1>", Page("/help/odata/pg_rsbadv.rst"));
+      Assert.Contains("<h1 id=\"default\">xmlGet</h1>", Page("/help/odata/pg_op-xmlget.rst"));
+      Assert.Contains("<h1 id=\"default\">xmlPut</h1>", Page("/help/odata/pg_op-xmlput.rst"));
+      Assert.Contains("<h1 id=\"default\">xmlDOMGet</h1>", Page("/help/odata/pg_op-xmldomget.rst"));
+    }
+
+    [Fact]
     public void TheHelpPagesOfAnOperationAndOfTheServerSetupsRender()
     {
       string op = Page("/help/odata/pg_op_filedelete.rst");

@@ -5,12 +5,11 @@ using Asn1Codec;
 namespace MelmeTro.help.odata
 {
 /// <summary>
-/// Help page for the mirorel:if keyword. Its class name differs from the pg_…_rst pattern of its
-/// sibling pages.
+/// Help page for the mirorel:if keyword.
 /// </summary>
-internal sealed partial class IfHelpPage : KeywordBase, IMirorelPage
+internal sealed class pg_RSBif_rst : KeywordBase, IMirorelPage
 {
-  public IfHelpPage() 
+  public pg_RSBif_rst() 
   : base(null, null, null, "*")
 {
 }

@@ -5,13 +5,13 @@ namespace MelmeTro.help.odata
 /// Help page for the xmlDOMGet operation. It documents the map:* inputs, which pair an attribute
 /// name with an XPath, plus the optional uri, handle, repeatelement# and repeatmode inputs.
 /// </summary>
-internal sealed class XmlDomGetHelpPage:KeywordBase,IMirorelPage
+internal sealed class pg_op_xmldomget_rst:KeywordBase,IMirorelPage
 {
 /// <summary>
 /// The three null arguments and the "*" are handed to KeywordBase unchanged. Every help page in
 /// this namespace passes the same values.
 /// </summary>
-public XmlDomGetHelpPage():base(null,null,null,"*")
+public pg_op_xmldomget_rst():base(null,null,null,"*")
 {
 }
 /// <summary>

@@ -5,12 +5,12 @@ namespace MelmeTro.help.odata
 /// Help page for the xmlGet operation. It has the longest parameter list of these pages: proxy,
 /// firewall, OAuth, authentication, request parameters, headers and the XPath mapping inputs.
 /// </summary>
-internal sealed class XmlGetHelpPage:KeywordBase,IMirorelPage
+internal sealed class pg_op_xmlget_rst:KeywordBase,IMirorelPage
 {
 /// <summary>
 /// The base arguments match the other help pages, so every page is set up the same way.
 /// </summary>
-public XmlGetHelpPage():base(null,null,null,"*")
+public pg_op_xmlget_rst():base(null,null,null,"*")
 {
 }
 /// <summary>

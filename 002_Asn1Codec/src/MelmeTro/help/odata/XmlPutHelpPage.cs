@@ -9,12 +9,12 @@ namespace MelmeTro.help.odata
 /// Help page for the xmlPut operation. It documents the type input and the name#, value# and
 /// namespace# inputs that go with it, plus the edi:warning# output.
 /// </summary>
-internal sealed class XmlPutHelpPage:KeywordBase,IMirorelPage
+internal sealed class pg_op_xmlput_rst:KeywordBase,IMirorelPage
 {
 /// <summary>
 /// Uses the same base arguments as the other help pages.
 /// </summary>
-public XmlPutHelpPage():base(null,null,null,"*")
+public pg_op_xmlput_rst():base(null,null,null,"*")
 {
 }
 /// <summary>

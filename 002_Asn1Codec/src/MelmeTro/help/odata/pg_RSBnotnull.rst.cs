@@ -1,14 +1,13 @@
 namespace MelmeTro.help.odata {
     /// <summary>
-    /// Help page for the mirorel:notnull keyword. Unlike its siblings, its class name does not follow
-    /// the file name, so any lookup of pages by class name needs to account for that.
+    /// Help page for the mirorel:notnull keyword.
     /// </summary>
-    internal sealed class NotNullKeywordHelpPage : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed class pg_RSBnotnull_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 
         /// <summary>
         /// Uses the three null base arguments and "*", identical to the other pages.
         /// </summary>
-        public NotNullKeywordHelpPage() :
+        public pg_RSBnotnull_rst() :
                 base((string)null, ((string)(null)), ((string)(null)), "*") {
         }
 

@@ -7,12 +7,12 @@ namespace MelmeTro.help.odata{
     /// The Advanced help page tells how to extend resource schemas; its text is in Japanese while
     /// its heading is in English.
     /// </summary>
-    internal sealed partial class MirorelAdvancedHelpPage : KeywordBase, IMirorelPage {
+    internal sealed class pg_rsbadv_rst : KeywordBase, IMirorelPage {
 
         /// <summary>
         /// These base arguments match those of the other help pages.
         /// </summary>
-        public  MirorelAdvancedHelpPage() : base(null,null,null,"*")  {
+        public  pg_rsbadv_rst() : base(null,null,null,"*")  {
 
         }
 
@@ -41,13 +41,6 @@ namespace MelmeTro.help.odata{
 
         public void ExecMIROREL(RequestContext ctx) {
           KeywordBase.B(this, ctx);
-        }
-
-        /// <summary>
-        /// The two char parameters are ignored.
-        /// </summary>
-        internal static System.Xml.XmlNodeType ReadNodeType<T0>(T0 reader, char key1, char key2) where T0 : System.Xml.XmlReader {
-          return reader.NodeType;
         }
     }
 }
