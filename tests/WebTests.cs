@@ -117,6 +117,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AFeedsODataQueryAndLinkCarryTheRequestsQueryString()
+    {
+      string files = Path.Combine(dir, "files");
+      string body = Get("/list.rsd?dir=" + Uri.EscapeDataString(files)).body;
+      Assert.Contains("<odata:query>dir=" + files + "</odata:query>", body);
+      Assert.Contains("<odata:link>http://127.0.0.1:" + port + "/list.rsd?dir=" + files + "</odata:link>", body);
+    }
+
+    [Fact]
     public void TheDataPageAnswersInTheFormTheQueryAsksFor()
     {
       var r = Get("/list.rsc?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));

@@ -239,7 +239,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 if(ctx != null)
                 {
                     businfo.SetAttr(AuthFieldNames.Method, ctx.GetRequest().Xn());
-                    businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetUserHostAddress());
+                    businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetServerVariable("REMOTE_ADDR"));
                 }else
                 {
                     businfo.SetAttr(AuthFieldNames.Method, c.GetCurrentItem().Y(""));
@@ -333,7 +333,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                         if(ctx != null)
                         {
                             businfo.SetAttr(AuthFieldNames.Method, ctx.GetRequest().Xn());
-                            businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetUserHostAddress());
+                            businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetServerVariable("REMOTE_ADDR"));
                         }else
                         {
                             businfo.SetAttr(AuthFieldNames.Method, c.GetCurrentItem().Y(""));

@@ -274,7 +274,7 @@ namespace Asn1Codec
             return EvdeFen.ADO.ADOParameterCollectionImpl.h<HttpRequest>(state.request, 'ȹ', 551);
         }
         public string GetUserHostAddress() {
-            return state.request.UserHostAddress;
+            return ValueHelper2.ConvertToString<object>(DatabaseSettingsStorage.W<HttpRequest>(state.request, 709, 735), 'Õ', 246);
         }
         public bool IsAjaxRequest() {
             return Attachment.O<HttpRequest>(state.request, 122, '\n');
