@@ -117,6 +117,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AFeedsODataQueryAndLinkCarryTheRequestsQueryString()
+    {
+      string files = Path.Combine(dir, "files");
+      string body = Get("/list.rsd?dir=" + Uri.EscapeDataString(files)).body;
+      Assert.Contains("<odata:query>dir=" + files + "</odata:query>", body);
+      Assert.Contains("<odata:link>http://127.0.0.1:" + port + "/list.rsd?dir=" + files + "</odata:link>", body);
+    }
+
+    [Fact]
     public void TheDataPageAnswersInTheFormTheQueryAsksFor()
     {
       var r = Get("/list.rsc?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
@@ -200,6 +209,16 @@ namespace MelmeTro.Tests
       Assert.Contains("\"providername\":\"MySql.Data.MySqlClient\"", connections.body);
       Admin("POST", "/src/allowedIPs.rsd?@json", "IPAddress=10.1.2.3");
       Assert.Contains("\"ipaddress\":\"10.1.2.3\"", Admin("GET", "/src/allowedIPs.rsd?@json", null).body);
+    }
+
+    [Fact]
+    public void TheConnectionResourceUpdatesAConnectionOnPut()
+    {
+      Admin("POST", "/src/connectionInfo.rsd?@json", "Name=upd&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString("Server=127.0.0.1;Port=3306;"));
+      var updated = Admin("PUT", "/src/connectionInfo.rsd?@json", "Name=upd&ProviderName=Npgsql&ConnectionString=" + Uri.EscapeDataString("Host=127.0.0.1;Port=5432;"));
+      Assert.Equal(200, updated.status);
+      var listed = Admin("GET", "/src/connectionInfo.rsd?@json", null).body;
+      Assert.Contains("\"connectionstring\":\"Host=127.0.0.1;Port=5432;\",\"ismaster\":\"false\",\"name\":\"upd\"", listed);
     }
 
     // A script keeps the CORS settings through the _settings item (appSettings); a preflight then gets them back.
@@ -433,6 +452,32 @@ namespace MelmeTro.Tests
       Assert.Contains("title=\"Connection to MySQL.\"", Page("/drivers.rst"));
       Assert.Contains("id=\"ConnectionForm\"", Page("/connection-settings.rst?driver=System.Data.CData.MySQL"));
       Assert.Contains("<h2>Connection String Options</h2>", Page("/help/odata/Connection.rst"));
+    }
+
+    [Fact]
+    public void TheResourcesFormPrintsItsScriptsBrackets()
+    {
+      string form = Page("/includes/settingsResourcesForm.rst");
+      Assert.Contains("var result = data[\"items\"];", form);
+      Assert.Contains("if(tableName.startsWith(\"[\") && tableName.endsWith(\"]\")) {", form);
+    }
+
+    [Fact]
+    public void AProviderTheSiteRegistersIsListedAndOpensItsConnectionSettings()
+    {
+      Assert.Contains("driver=MySql.Data.MySqlClient", Page("/drivers.rst"));
+      Assert.Contains("id=\"connProviderNameInput\" value=\"MySqlConnector\"", Page("/connection-settings.rst?driver=MySql.Data.MySqlClient"));
+    }
+
+    [Fact]
+    public void TheKeywordAndXmlOperationHelpPagesRenderUnderTheirPaths()
+    {
+      Assert.Contains("<h1 id=\"default\">mirorel:if</h1>", Page("/help/odata/pg_RSBif.rst"));
+      Assert.Contains("<h1 id=\"default\">mirorel:notnull</h1>", Page("/help/odata/pg_RSBnotnull.rst"));
+      Assert.Contains("<h1 id=\"default\">Advanced</h1>", Page("/help/odata/pg_rsbadv.rst"));
+      Assert.Contains("<h1 id=\"default\">xmlGet</h1>", Page("/help/odata/pg_op-xmlget.rst"));
+      Assert.Contains("<h1 id=\"default\">xmlPut</h1>", Page("/help/odata/pg_op-xmlput.rst"));
+      Assert.Contains("<h1 id=\"default\">xmlDOMGet</h1>", Page("/help/odata/pg_op-xmldomget.rst"));
     }
 
     [Fact]
