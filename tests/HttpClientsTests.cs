@@ -25,6 +25,24 @@ namespace MelmeTro.Tests
       Assert.Equal(1, dns.GetRecordTotal());
       Assert.Equal("127.0.0.2", dns.ReadRecord(0, "ADDRESS"));
     }
+
+    /// <summary>The XMPP component logs in to the prosody that .ci/run starts on 127.0.0.1:15222 (user alice on
+    /// melmetro.test, SASL PLAIN): it reads the server's stream features by relative paths. The accessor names are the
+    /// first commit's: SetLocalAddress sets the server, SetLocalPort its port, SetBody the domain, SetKeepAliveInterval
+    /// the timeout, AddOption connects with user and password.</summary>
+    [Fact]
+    public void XmppAgentLogsInToTheLocalServer()
+    {
+      using (var xmpp = new Asn1Codec.XmppAgent())
+      {
+        xmpp.SetLocalAddress("127.0.0.1");
+        xmpp.SetLocalPort(15222);
+        xmpp.SetBody("melmetro.test");
+        xmpp.SetKeepAliveInterval(10);
+        xmpp.AddOption("alice", "alice-pw");
+        Assert.True(xmpp.IsConnected());
+      }
+    }
   
     /// <summary>A message with attachments is built in a temporary file, which the transfer base sends dot-stuffed.</summary>
     [Fact]

@@ -1122,7 +1122,7 @@ namespace Asn1Codec
 		public PathNode2 FindNode(string xpath)
 		{
 			bool absolute = false;
-			if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(xpath, "", 968, 992))
+			if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(xpath, "/", 968, 992))
 			{
 				absolute = true;
 				xpath = ByteConverter.SubstringFrom(xpath, 1);
