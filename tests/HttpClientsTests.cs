@@ -26,6 +26,21 @@ namespace MelmeTro.Tests
       Assert.Equal("127.0.0.2", dns.ReadRecord(0, "ADDRESS"));
     }
 
+    /// <summary>Each field of one record reads its own value (.ci/run gives melmetro.test an MX record).</summary>
+    [Fact]
+    public void DnsQueryReadsEachFieldOfAnMxRecord()
+    {
+      var dns = new Asn1Codec.DnsRecordProxy();
+      dns.WriteString("127.0.0.1");
+      dns.SetValue(5353);
+      dns.GetValueByName("ConnectionMode=2");
+      dns.SetTimeout(10);
+      dns.SetRecordType(Asn1Codec.DnsRecordProxy.RecordMx);
+      dns.Load("melmetro.test");
+      Assert.Equal("mail.melmetro.test", dns.ReadRecord(0, "EXCHANGE"));
+      Assert.Equal("10", dns.ReadRecord(0, "PREFERENCE"));
+    }
+
     /// <summary>The XMPP component logs in to the prosody that .ci/run starts on 127.0.0.1:15222 (user alice on
     /// melmetro.test, SASL PLAIN): it reads the server's stream features by relative paths. The accessor names are the
     /// first commit's: SetLocalAddress sets the server, SetLocalPort its port, SetBody the domain, SetKeepAliveInterval

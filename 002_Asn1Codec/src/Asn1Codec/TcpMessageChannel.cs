@@ -273,6 +273,7 @@ namespace Asn1Codec {
       string[] names = recordSpecs[recordType].Items;
       for (int i = 0; i < names.Length; i++) {
         if (BufferHelper.EqualsOrdinal(name, names[i])) {
+          SelectField(i);
           return DecodeField(i);
         }
       }
