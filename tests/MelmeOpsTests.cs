@@ -511,7 +511,7 @@ namespace MelmeTro.Tests
       File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
         "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
         "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
-        "<mirorel:script method=\"GET\"><mirorel:set attr=\"name\" value=\"person [id]\"/><mirorel:push/></mirorel:script>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:set attr=\"id\" value=\"[id]\"/><mirorel:set attr=\"name\" value=\"person [id]\"/><mirorel:push/></mirorel:script>\n" +
         "</mirorel:script>\n");
       var connection = new Asn1Codec.PooledConnection("APIServer");
       connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));

@@ -369,6 +369,36 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ScriptTableRowsAreFilteredSortedAndCountedByTheQueryEngine()
+    {
+      var connection = ScriptConnection();
+      System.Func<string, string, string> planet = (name, moons) =>
+        "<mirorel:set attr=\"name\" value=\"" + name + "\"/><mirorel:set attr=\"moons\" value=\"" + moons + "\"/><mirorel:push/>";
+      System.IO.File.WriteAllText(System.IO.Path.Combine(connection.GetConnectionProperty("Location"), "planets.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"planets\"><attr name=\"name\" xs:type=\"string\" key=\"true\"/><attr name=\"moons\" xs:type=\"int\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\">" + planet("Earth", "1") + planet("Mars", "2") + planet("Venus", "0") + planet("Jupiter", "95") + "</mirorel:script>\n</mirorel:script>\n");
+      connection.OpenConnection();
+      try
+      {
+        // The script pushes its rows in its own order; the engine applies WHERE and ORDER BY...
+        var rows = Query(connection, 1, "SELECT name FROM planets WHERE moons > 1 ORDER BY moons DESC");
+        var read = new System.Collections.Generic.List<object>();
+        while (rows.Next()) read.Add(rows.GetValue(0));
+        Assert.Equal(new object[] { "Jupiter", "Mars" }, read.ToArray());
+        // ...and the aggregates.
+        var total = Query(connection, 1, "SELECT COUNT(*) FROM planets WHERE moons > 0");
+        Assert.True(total.Next());
+        Assert.Equal("3", System.Convert.ToString(total.GetValue(0), System.Globalization.CultureInfo.InvariantCulture));
+        Assert.False(total.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
     public void SystemTablesListTheScriptsOfTheLocation()
     {
       var connection = ScriptConnection();

@@ -1002,7 +1002,9 @@ namespace EvdeFen.Sql
 
 			private SqlColumn ReadSelectColumn()
 			{
-				if (Accept("*") != null)
+				// [*] too: the query engine selects every column of a source so (CompilationResult.BuildPushedQuery).
+				SqlToken star = _tokens.LookaheadToken2();
+				if (Accept("*") != null || (star != null && star.WasQuoted && star.Value == "*" && _tokens.NextToken() != null))
 				{
 					return new SqlWildcardColumn(null);
 				}
