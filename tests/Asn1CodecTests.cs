@@ -611,35 +611,22 @@ namespace MelmeTro.Tests
     [Fact]
     public void CertificateSelectorListsAPfxStore()
     {
-      // The WinForms picker needs an X display; without one the test runs its own Xvfb.
-      System.Diagnostics.Process xvfb = null;
-      if (Environment.GetEnvironmentVariable("DISPLAY") == null)
+      // The WinForms picker needs an X display.
+      XDisplay.Ensure();
+      string path = System.IO.Path.GetTempFileName();
+      System.IO.File.WriteAllBytes(path, Convert.FromBase64String(TestPfx));
+      Type type = typeof(Asn1Codec.CertificateManager).Assembly.GetType("Asn1Codec.CertificateSelectorForm");
+      var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+      using (var form = (IDisposable)Activator.CreateInstance(type))
       {
-        xvfb = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", ":93 -nolisten tcp") { UseShellExecute = false });
-        System.Threading.Thread.Sleep(1500);
-        Environment.SetEnvironmentVariable("DISPLAY", ":93");
-      }
-      try
-      {
-        string path = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllBytes(path, Convert.FromBase64String(TestPfx));
-        Type type = typeof(Asn1Codec.CertificateManager).Assembly.GetType("Asn1Codec.CertificateSelectorForm");
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        using (var form = (IDisposable)Activator.CreateInstance(type))
-        {
-          // Handed a PFX certificate, the picker opens its PFX tab and lists the file's certificates.
-          type.GetProperty("CurrentEntry", flags).SetValue(form, new Asn1Codec.Certificate(2, path, "pw", "*"));
-          // Its PFX list shows each certificate's subject, issuer and expiry date.
-          object list = type.GetField("PfxCertificatesList", flags).GetValue(form);
-          object items = list.GetType().GetProperty("Items").GetValue(list);
-          Assert.Equal(1, (int)items.GetType().GetProperty("Count").GetValue(items));
-          object item = items.GetType().GetProperty("Item", new[] { typeof(int) }).GetValue(items, new object[] { 0 });
-          Assert.Equal("CN=asn test", (string)item.GetType().GetProperty("Text").GetValue(item));
-        }
-      }
-      finally
-      {
-        if (xvfb != null) xvfb.Kill();
+        // Handed a PFX certificate, the picker opens its PFX tab and lists the file's certificates.
+        type.GetProperty("CurrentEntry", flags).SetValue(form, new Asn1Codec.Certificate(2, path, "pw", "*"));
+        // Its PFX list shows each certificate's subject, issuer and expiry date.
+        object list = type.GetField("PfxCertificatesList", flags).GetValue(form);
+        object items = list.GetType().GetProperty("Items").GetValue(list);
+        Assert.Equal(1, (int)items.GetType().GetProperty("Count").GetValue(items));
+        object item = items.GetType().GetProperty("Item", new[] { typeof(int) }).GetValue(items, new object[] { 0 });
+        Assert.Equal("CN=asn test", (string)item.GetType().GetProperty("Text").GetValue(item));
       }
     }
 

@@ -33,6 +33,21 @@ namespace MelmeTro.Tests
     }
   }
 
+  /// <summary>
+  /// The X display of the WinForms tests: DISPLAY where one is set, else one Xvfb for the whole run
+  /// (WinForms keeps its X connection until the process ends; Xvfb ends 5 s after its last client).
+  /// </summary>
+  public static class XDisplay
+  {
+    public static void Ensure()
+    {
+      if (System.Environment.GetEnvironmentVariable("DISPLAY") != null) return;
+      Process.Start(new ProcessStartInfo("Xvfb", ":93 -nolisten tcp -terminate 5") { UseShellExecute = false });
+      System.Threading.Thread.Sleep(1500);
+      System.Environment.SetEnvironmentVariable("DISPLAY", ":93");
+    }
+  }
+
   public class StartTests
   {
     [Fact]

@@ -830,5 +830,27 @@ namespace MelmeTro.Tests
       Assert.Equal(1, qp.Get(2).GetDirection());
       Assert.IsType<DateValue>(qp.Get(3).GetOriginalValue());
     }
+
+    [Fact]
+    public void DesignerDialogsOpenWithTheirEmbeddedResources()
+    {
+      XDisplay.Ensure();
+      string loadError = null;
+      System.Threading.ThreadExceptionEventHandler onError = (sender, e) => loadError = e.Exception.Message;
+      System.Windows.Forms.Application.ThreadException += onError;
+      try
+      {
+        // The connection string dialog's grid reads ShowAllButton.png and ShowRequiredButton.png;
+        // the table dialog's texts come from DefineNewTableForm.resources.
+        using (var form = new ConnectionStringForm(true)) { form.Show(); Assert.True(form.Visible); form.Close(); }
+        using (var form = new DefineTableForm()) { form.Show(); Assert.True(form.Visible); form.Close(); }
+        // Nothing can hand the table dialog its procedures (a private list), so its Load refuses.
+        Assert.Contains("No procedure to create the schema was found.", loadError);
+      }
+      finally
+      {
+        System.Windows.Forms.Application.ThreadException -= onError;
+      }
+    }
   }
 }
