@@ -167,6 +167,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ListConnectorsDescribesEachConnector()
+    {
+      var r = Melmetro.Run("mirorelListConnectors", "-connector", "MelmeTro.FileOps");
+      Assert.Equal(0, r.code);
+      Assert.Contains("mirorel:connector    : MelmeTro.FileOps", r.output);
+      Assert.Contains("mirorel:library      : melmetro.exe", r.output);
+    }
+
+    [Fact]
     public void GetInfoDescribesAnOperation()
     {
       var r = Melmetro.Run("mirorelGetInfo", "-name", "fileListDir");

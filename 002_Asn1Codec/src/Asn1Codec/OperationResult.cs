@@ -79,7 +79,7 @@ namespace Asn1Codec
 		{
 			ItemAttributes2 attributes = new ItemAttributes2();
 			attributes.Owner = Path.GetFileName(a.Location);
-			attributes.Quote = a.FullName;
+			attributes.Quote = attributes.Owner;
 			attributes.Header = a.GetName().Version.ToString();
 			foreach (object attribute in a.GetCustomAttributes(false))
 			{
