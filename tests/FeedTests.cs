@@ -183,6 +183,21 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void FileFeedKeepsTheCapitalsOfItsPath()
+    {
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-Feeds-" + System.Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(dir);
+      try
+      {
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "News.rss"), Rss);
+        var r = Melmetro.Run("feedGet", "-feed", "file://" + System.IO.Path.Combine(dir, "News.rss"), "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"rss:title\":\"Beta\"", r.output);
+      }
+      finally { System.IO.Directory.Delete(dir, true); }
+    }
+
+    [Fact]
     public void NoLocalRefusesALocalFeed()
     {
       var r = Melmetro.Run("feedGet", "-feed", "/tmp/feed.rss", "-nolocal", "true");

@@ -391,7 +391,7 @@ namespace Asn1Codec
 			}
 			else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(s, "file://", 318, 278))
 			{
-				string ac = CombinePathWith(f, j, ByteConverter.SubstringFrom(s, ValueHelper.MeasureStringLength<string>("file://", 238, 251)));
+				string ac = CombinePathWith(f, j, ByteConverter.Substring(k, ValueHelper.MeasureStringLength<string>("file://", 238, 251), s.Length));
 				l = new FileFeedReader(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("file://", ac, 408, 'ơ'));
 			}
 			else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(s, "resource://", 54, 30))
