@@ -60,6 +60,28 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void InfoInputsTakeTheirDefaultsAndAreRequired()
+    {
+      string s = Script("hello.mirorel",
+        "<mirorel:info title=\"Hello\"><input name=\"name\" def=\"World\"/><input name=\"lang\" required=\"true\"/></mirorel:info>\n" +
+        "<mirorel:set attr=\"greeting\" value=\"Hello [name] in [lang]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-lang", "en");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Hello World in en", r.output);
+      r = Melmetro.Run(s);
+      Assert.Equal(1, r.code);
+      Assert.Contains("The attribute lang is required by hello.mirorel", r.error);
+      // Through mirorel:call the called script's defaults apply too.
+      string c = Script("call.mirorel",
+        "<mirorel:set attr=\"in.lang\" value=\"fr\"/>\n" +
+        "<mirorel:call op=\"" + s + "\" input=\"in\"><mirorel:push/></mirorel:call>\n");
+      r = Melmetro.Run(c);
+      Assert.Equal(0, r.code);
+      Assert.Contains("Hello World in fr", r.output);
+    }
+
+    [Fact]
     public void CallTakesTheSetInputsAndPushesAllButTheEqualItem()
     {
       // The help page's mirorel:equals example: every file but the one named is pushed.

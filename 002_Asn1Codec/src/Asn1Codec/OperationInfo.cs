@@ -1927,7 +1927,7 @@ internal sealed partial class OperationInfo : IItemSink
         FeedElement schema = new FeedElement("info_item");
 
         MapInputs(myContext, schema, object_schema, tag);
-        postdata.SetAttributeValue("_opname", GetTitle());
+        postdata.SetAttribute("_opname", GetTitle());
 
         if (title.Length > 0)
         {

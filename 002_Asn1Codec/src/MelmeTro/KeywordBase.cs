@@ -89,6 +89,12 @@ namespace Asn1Codec {
                 keyword.GetInfo().WriteResponse(context);
                 return;
             }
+            // Otherwise the info gives the script's inputs their defaults and required checks, as
+            // an operation's info does (OperationInvoker): the info item is read after the inputs given.
+            if (keyword.GetInfo() != null) {
+                FeedElement input = context.GetOrAddItem("_input");
+                input.RemoveChild(keyword.GetInfo().BuildInfoItem(input, context));
+            }
             try {
                 keyword.Exec(context);
             } catch (MIRORELException ex) {
