@@ -58,6 +58,36 @@ namespace MelmeTro.Tests
         Assert.True(xmpp.IsConnected());
       }
     }
+
+    /// <summary>A roster push sets the contact's entry in alice's list: bob and carol are added, bob is pushed again
+    /// with another group, carol is removed (.ci/run registers bob and carol). SendCommand adds or updates a contact,
+    /// AppendRecord removes it; GetContactName reads the address, GetContactSubscription the name, GetContactJid the groups
+    /// (in the server's order).</summary>
+    [Fact]
+    public void XmppRosterPushesReplaceTheContactsEntry()
+    {
+      using (var xmpp = new Asn1Codec.XmppAgent())
+      {
+        xmpp.SetLocalAddress("127.0.0.1");
+        xmpp.SetLocalPort(15222);
+        xmpp.SetBody("melmetro.test");
+        xmpp.SetKeepAliveInterval(10);
+        xmpp.AddOption("alice", "alice-pw");
+        xmpp.AppendRecord("bob@melmetro.test", "", "");
+        xmpp.AppendRecord("carol@melmetro.test", "", "");
+        Func<string> list = () => string.Join(" ", Enumerable.Range(0, xmpp.GetContactCount())
+          .Select(i => xmpp.GetContactName(i) + "/" + xmpp.GetContactSubscription(i) + "/"
+            + string.Join(",", xmpp.GetContactJid(i).Split(',').OrderBy(g => g))));
+        xmpp.SendCommand("bob@melmetro.test", "Bob", "friends");
+        xmpp.SendCommand("carol@melmetro.test", "Carol", "work");
+        Assert.Equal("bob@melmetro.test/Bob/friends carol@melmetro.test/Carol/work", list());
+        xmpp.SendCommand("bob@melmetro.test", "Bob", "family");
+        Assert.Equal("bob@melmetro.test/Bob/family,friends carol@melmetro.test/Carol/work", list());
+        xmpp.AppendRecord("carol@melmetro.test", "", "");
+        Assert.Equal("bob@melmetro.test/Bob/family,friends", list());
+        xmpp.AppendRecord("bob@melmetro.test", "", "");
+      }
+    }
   
     /// <summary>A message with attachments is built in a temporary file, which the transfer base sends dot-stuffed.</summary>
     [Fact]

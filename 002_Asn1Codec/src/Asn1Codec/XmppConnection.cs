@@ -805,7 +805,7 @@ namespace Asn1Codec
         private void SetBuddy(int index, ConnectionSettings buddy)
         {
             this.EnsureBuddy(index);
-            state.Signer.InsertAtIndex((object)(buddy), (index));
+            state.Signer[index] = (object)(buddy);
         }
 
         private void EnsureBuddy(int index)
@@ -817,7 +817,7 @@ namespace Asn1Codec
 
             if (state.Signer.GetItem(index) == null)
             {
-                state.Signer.InsertAtIndex((object)(new ConnectionSettings(this)), index);
+                state.Signer[index] = (object)(new ConnectionSettings(this));
             }
         }
 
