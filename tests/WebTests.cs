@@ -463,6 +463,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheSettingsPageShowsEveryTabAndListsTheSitesActions()
+    {
+      Directory.CreateDirectory(Path.Combine(dir, "api"));
+      File.WriteAllText(Path.Combine(dir, "api", "addOne.mirorel"), "<mirorel:push/>");
+      string settings = Page("/settings.rst");
+      foreach (string tab in new[] { "actionsForm", "connectionForm", "userForm", "serverForm", "notificationForm" })
+        Assert.Contains("id=\"" + tab + "\"", settings);
+      Assert.Contains("addOne<br/>", settings);
+    }
+
+    [Fact]
     public void AProviderTheSiteRegistersIsListedAndOpensItsConnectionSettings()
     {
       Assert.Contains("driver=MySql.Data.MySqlClient", Page("/drivers.rst"));

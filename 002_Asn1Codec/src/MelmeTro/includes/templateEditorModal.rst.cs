@@ -1047,7 +1047,7 @@ namespace MelmeTro.includes {
                         "</script>\r\n", 299, 'Ē');
             // Writes the tail last, after the optional checkbox block, so the operations container
             // closes after its contents.
-            PrintTagHandler.WriteOutput(new PrintTagHandler(___anonymous_variable___0000, false, false), ctx);
+            PrintTagHandler.WriteOutput(new PrintTagHandler(___anonymous_variable___0000, false, true), ctx);
         }
         
         /// <summary>
