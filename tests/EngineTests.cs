@@ -168,6 +168,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void InfoFileOfAConnectorListsAndDescribesItsOperations()
+    {
+      string info = Melmetro.Run("mirorelListConnectors", "-listinfo", "true", "-connector", "MelmeTro.FileOps").output;
+      int start = info.IndexOf("<mirorel:connector "), end = info.IndexOf("</mirorel:connector>") + "</mirorel:connector>".Length;
+      File.WriteAllText(P("FileOps.info"), info.Substring(start, end - start));
+      Assert.Contains("mirorel:shortname    : fileCopy", Melmetro.Run("mirorelListOperations", "-info_file", P("FileOps.info")).output);
+      Assert.Contains("The name of the file to be copied.", Melmetro.Run("mirorelGetInfo", "-info_file", P("FileOps.info"), "-name", "fileCopy").output);
+    }
+
+    [Fact]
     public void ListConnectorsDescribesEachConnector()
     {
       var r = Melmetro.Run("mirorelListConnectors", "-connector", "MelmeTro.FileOps");

@@ -176,6 +176,7 @@ namespace Asn1Codec
 			try
 			{
 				parser = new XmlParser( this, this );
+				parser.SetContentCapture( true );
 				parser.SetBuildDomFlag( true );
 
 				state.O = new FileStream( path, System.IO.FileMode.Open,
@@ -457,7 +458,7 @@ namespace Asn1Codec
 			try
 			{
 				parser = new XmlParser( this, this );
-				// Content capture is turned on here but not in ParseConnectorFile.
+				// Content capture is turned on here as in ParseConnectorFile.
 				parser.SetContentCapture( true );
 				parser.SetBuildDomFlag( true );
 				parser.WriteName( text );
