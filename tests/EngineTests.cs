@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace MelmeTro.Tests
@@ -123,6 +124,14 @@ namespace MelmeTro.Tests
       Assert.Equal(0, r.code);
       Assert.Contains(mark, r.output);
       Assert.Contains("a.txt", r.output);
+    }
+
+    [Fact]
+    public void AtomListingIsWellFormedXml()
+    {
+      var r = Melmetro.Run("fileListDir", "-path", dir, "-@atom");
+      Assert.Equal(0, r.code);
+      Assert.Equal(2, System.Xml.Linq.XDocument.Parse(r.output).Root.Elements("{http://www.w3.org/2005/Atom}entry").Count());
     }
 
     [Fact]

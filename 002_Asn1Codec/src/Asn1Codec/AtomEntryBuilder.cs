@@ -457,6 +457,8 @@ namespace Asn1Codec
 
                 if ((!(this.ContentWritten) && !(UseMetadata))) 
                 {
+                    if ((hasCustomFields) && ((this.IsAtomSource) || !(IncludeDescription)))
+                        this.summaryHtml = summaryHtml + "</table>";
                     body.Append("<content type='xhtml'>");
                     body.Append("<div xmlns=\"http://www.w3.org/1999/xhtml\">" + this.summaryHtml + "</div>");
                     body.Append("</content>");
