@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace MelmeTro.Tests
@@ -126,6 +127,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AtomListingIsWellFormedXml()
+    {
+      var r = Melmetro.Run("fileListDir", "-path", dir, "-@atom");
+      Assert.Equal(0, r.code);
+      Assert.Equal(2, System.Xml.Linq.XDocument.Parse(r.output).Root.Elements("{http://www.w3.org/2005/Atom}entry").Count());
+    }
+
+    [Fact]
     public void UnknownOperationIsAnError()
     {
       var r = Melmetro.Run("fileNoSuchOperation");
@@ -165,6 +174,16 @@ namespace MelmeTro.Tests
       var r = Melmetro.Run("mirorelListOperations", "-mask", "*ListDir");
       Assert.Equal(0, r.code);
       Assert.Contains("ListDir", r.output);
+    }
+
+    [Fact]
+    public void InfoFileOfAConnectorListsAndDescribesItsOperations()
+    {
+      string info = Melmetro.Run("mirorelListConnectors", "-listinfo", "true", "-connector", "MelmeTro.FileOps").output;
+      int start = info.IndexOf("<mirorel:connector "), end = info.IndexOf("</mirorel:connector>") + "</mirorel:connector>".Length;
+      File.WriteAllText(P("FileOps.info"), info.Substring(start, end - start));
+      Assert.Contains("mirorel:shortname    : fileCopy", Melmetro.Run("mirorelListOperations", "-info_file", P("FileOps.info")).output);
+      Assert.Contains("The name of the file to be copied.", Melmetro.Run("mirorelGetInfo", "-info_file", P("FileOps.info"), "-name", "fileCopy").output);
     }
 
     [Fact]
