@@ -438,6 +438,8 @@ namespace Asn1Codec
 			int headerEnd = -1;
 			while (true)
 			{
+				// The state is read before the data, so when it says closed, all the server sent is in the data.
+				bool open = IsConnected3();
 				byte[] data = received.ToArray();
 				if (headerEnd < 0)
 				{
@@ -463,7 +465,7 @@ namespace Asn1Codec
 				{
 					break;
 				}
-				if (!IsConnected3())
+				if (!open)
 				{
 					if (headerEnd < 0)
 					{
