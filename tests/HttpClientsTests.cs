@@ -78,13 +78,24 @@ namespace MelmeTro.Tests
         Func<string> list = () => string.Join(" ", Enumerable.Range(0, xmpp.GetContactCount())
           .Select(i => xmpp.GetContactName(i) + "/" + xmpp.GetContactSubscription(i) + "/"
             + string.Join(",", xmpp.GetContactJid(i).Split(',').OrderBy(g => g))));
+        // A call returns on the server's next stanza, which can be the answer to the call before it; its push
+        // follows, and is applied on the receiving thread (a new entry is blank for a moment there).
+        Action<string> expect = want =>
+        {
+          for (int i = 0; i < 50; i++)
+          {
+            try { if (list() == want) break; } catch (NullReferenceException) { }
+            Thread.Sleep(100);
+          }
+          Assert.Equal(want, list());
+        };
         xmpp.SendCommand("bob@melmetro.test", "Bob", "friends");
         xmpp.SendCommand("carol@melmetro.test", "Carol", "work");
-        Assert.Equal("bob@melmetro.test/Bob/friends carol@melmetro.test/Carol/work", list());
+        expect("bob@melmetro.test/Bob/friends carol@melmetro.test/Carol/work");
         xmpp.SendCommand("bob@melmetro.test", "Bob", "family");
-        Assert.Equal("bob@melmetro.test/Bob/family,friends carol@melmetro.test/Carol/work", list());
+        expect("bob@melmetro.test/Bob/family,friends carol@melmetro.test/Carol/work");
         xmpp.AppendRecord("carol@melmetro.test", "", "");
-        Assert.Equal("bob@melmetro.test/Bob/family,friends", list());
+        expect("bob@melmetro.test/Bob/family,friends");
         xmpp.AppendRecord("bob@melmetro.test", "", "");
       }
     }
