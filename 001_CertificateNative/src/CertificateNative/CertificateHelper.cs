@@ -265,7 +265,7 @@ namespace CertificateNative
 					string cn;
 					fixed (char* sPtr = s)
 					{
-						cn = ((CertChainNative.b((*cCert).dwCertEncodingType, ref (*(*cCert).pCertInfo).Subject, 536870915u, sPtr, 2000) != 0) ? new string(sPtr) : "");
+						cn = ((CertChainNative.b((*cCert).dwCertEncodingType, ref (*(*cCert).pCertInfo).Subject, 536870915u, sPtr, s.Length) != 0) ? new string(sPtr) : "");
 					}
 					cn = cn.ToLower();
 					if (ContainsDnValue(lowerName, cn) || ContainsDnValue(SortDistinguishedName(lowerName), SortDistinguishedName(cn)))
@@ -612,10 +612,12 @@ namespace CertificateNative
 				}
 				uint[] paIds = (uint[])principalAlgIDs.ToArray(typeof(uint));
 				pciSchannelCred.K = (uint)paIds.Length;
-				fixed (uint* paIdsPtr = paIds)
+				uint* paIdsPtr = stackalloc uint[paIds.Length];
+				for (int k = 0; k < paIds.Length; k++)
 				{
-					pciSchannelCred.q = paIdsPtr;
+					paIdsPtr[k] = paIds[k];
 				}
+				pciSchannelCred.q = paIdsPtr;
 			}
 
 			secCredentials = new SecHandle();
