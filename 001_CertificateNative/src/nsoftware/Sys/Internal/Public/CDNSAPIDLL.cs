@@ -413,25 +413,25 @@ namespace nsoftware.Sys.Internal.Public {
 					case DNSTypes.DNS_TYPE_AAAA:
 						DNS_IP6_ADDRESS address = ((DNS_AAAA_DATA) Data).Ip6Address;
 						byte[] paddress = new byte[16];
-						// Each 16-bit word is written high byte first to build the 16-byte
-						// address. For example, IP6Word1 = 0x2001 gives bytes 0x20, 0x01. This
-						// assumes each ushort holds the two bytes that belong in that order.
-						paddress[0] = (byte) ((address.IP6Word1 >> 8) & 0xFF);
-						paddress[1] = (byte) ((address.IP6Word1 >> 0) & 0xFF);
-						paddress[2] = (byte) ((address.IP6Word2 >> 8) & 0xFF);
-						paddress[3] = (byte) ((address.IP6Word2 >> 0) & 0xFF);
-						paddress[4] = (byte) ((address.IP6Word3 >> 8) & 0xFF);
-						paddress[5] = (byte) ((address.IP6Word3 >> 0) & 0xFF);
-						paddress[6] = (byte) ((address.IP6Word4 >> 8) & 0xFF);
-						paddress[7] = (byte) ((address.IP6Word4 >> 0) & 0xFF);
-						paddress[8] = (byte) ((address.IP6Word5 >> 8) & 0xFF);
-						paddress[9] = (byte) ((address.IP6Word5 >> 0) & 0xFF);
-						paddress[10] = (byte) ((address.IP6Word6 >> 8) & 0xFF);
-						paddress[11] = (byte) ((address.IP6Word6 >> 0) & 0xFF);
-						paddress[12] = (byte) ((address.IP6Word7 >> 8) & 0xFF);
-						paddress[13] = (byte) ((address.IP6Word7 >> 0) & 0xFF);
-						paddress[14] = (byte) ((address.IP6Word8 >> 8) & 0xFF);
-						paddress[15] = (byte) ((address.IP6Word8 >> 0) & 0xFF);
+						// Each 16-bit word is written low byte first to build the 16-byte
+						// address, keeping the in-memory network order on a little-endian host.
+						// For example, IP6Word1 = 0x0120 gives bytes 0x20, 0x01.
+						paddress[0] = (byte) ((address.IP6Word1 >> 0) & 0xFF);
+						paddress[1] = (byte) ((address.IP6Word1 >> 8) & 0xFF);
+						paddress[2] = (byte) ((address.IP6Word2 >> 0) & 0xFF);
+						paddress[3] = (byte) ((address.IP6Word2 >> 8) & 0xFF);
+						paddress[4] = (byte) ((address.IP6Word3 >> 0) & 0xFF);
+						paddress[5] = (byte) ((address.IP6Word3 >> 8) & 0xFF);
+						paddress[6] = (byte) ((address.IP6Word4 >> 0) & 0xFF);
+						paddress[7] = (byte) ((address.IP6Word4 >> 8) & 0xFF);
+						paddress[8] = (byte) ((address.IP6Word5 >> 0) & 0xFF);
+						paddress[9] = (byte) ((address.IP6Word5 >> 8) & 0xFF);
+						paddress[10] = (byte) ((address.IP6Word6 >> 0) & 0xFF);
+						paddress[11] = (byte) ((address.IP6Word6 >> 8) & 0xFF);
+						paddress[12] = (byte) ((address.IP6Word7 >> 0) & 0xFF);
+						paddress[13] = (byte) ((address.IP6Word7 >> 8) & 0xFF);
+						paddress[14] = (byte) ((address.IP6Word8 >> 0) & 0xFF);
+						paddress[15] = (byte) ((address.IP6Word8 >> 8) & 0xFF);
 						fields.Add(new IPAddress(paddress).ToString());
 						break;
 
