@@ -205,7 +205,7 @@ namespace APIServer {
 		public void ResetProvider() {
 			IProvider provider = GetProvider();
 			try {
-				while (provider.GetNext() != null) {
+				while (provider != null) {
 					if (provider is IResettable) {
 						((IResettable)provider).Reset();
 						break;
@@ -403,7 +403,7 @@ namespace APIServer {
 							int ordinal = 0;
 							foreach (ColumnInfo column in columns) {
 								string columnTable = column.GetTableName();
-								if (Util.IsEmpty(tableName))
+								if (Util.IsEmpty(columnTable))
 									columnTable = tableName;
 								string key = columnTable.ToLower();
 								TypedList<ColumnInfo> list;
@@ -1905,12 +1905,12 @@ namespace APIServer {
 						if (reference == null) {
 							string defaultTable = statement.GetDefaultTableName();
 							if (!tables.ContainsKey(defaultTable.ToLower()))
-								columns = MergeColumns(tables);
+								columns.AddRange(MergeColumns(tables));
 							else
-								columns = tables.Get(defaultTable.ToLower());
+								columns.AddRange(tables.Get(defaultTable.ToLower()));
 						} else {
 							if (tables.ContainsKey(reference.GetName().ToLower()))
-								columns = tables.Get(reference.GetName().ToLower());
+								columns.AddRange(tables.Get(reference.GetName().ToLower()));
 						}
 					} else {
 						if (reference == null) {
