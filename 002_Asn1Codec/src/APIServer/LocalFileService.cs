@@ -118,6 +118,7 @@ namespace APIServer
             S3Request request = new S3Request(info);
             HttpWebResponse response = request.Head();
             DateTime timestamp = response.LastModified;
+            response.Close();
 
             // LastModified is in local time; converting to UTC keeps the result independent of the
             // server time zone.
@@ -193,6 +194,7 @@ namespace APIServer
             private string accessKey;
             private string contentType;
             private bool virtualHosted;
+            private string scheme;
 
             #endregion
 
@@ -203,6 +205,7 @@ namespace APIServer
             {
                 path = "";
                 Uri uri = new Uri(url);
+                scheme = uri.Scheme;
                 host = uri.Host;
                 port = uri.Port;
                 // ParsePath reads the bucket from the host, so the host must be set first.
@@ -253,6 +256,11 @@ namespace APIServer
                 get { return contentType; }
             }
 
+            public bool VirtualHosted
+            {
+                get { return virtualHosted; }
+            }
+
             #endregion
 
             #region Methods
@@ -278,8 +286,10 @@ namespace APIServer
                 copy.secretKey = secretKey;
                 copy.accessKey = AccessKey;
                 copy.host = host;
-                // Path "/" makes the signed resource "/bucket/".
-                copy.path = "/";
+                copy.scheme = scheme;
+                copy.virtualHosted = virtualHosted;
+                // Either path makes the signed resource "/bucket/".
+                copy.path = virtualHosted ? "/" : "/" + bucket + "/";
 
                 return copy;
             }
@@ -291,6 +301,7 @@ namespace APIServer
             public Uri GetUri()
             {
                 UriBuilder builder = new UriBuilder();
+                builder.Scheme = scheme;
                 builder.Host = host;
                 builder.Port = port;
                 builder.Path = path;
@@ -418,6 +429,7 @@ namespace APIServer
             {
                 request.Method = "DELETE";
                 Send();
+                response.Close();
             }
 
             // Puts an empty, publicly readable resource
@@ -429,6 +441,7 @@ namespace APIServer
                 // A zero length lets the PUT go out with no body and no request stream.
                 request.ContentLength = 0L;
                 Send();
+                response.Close();
             }
 
             public void Send()
@@ -445,6 +458,8 @@ namespace APIServer
                 }
                 catch (WebException e)
                 {
+                    if (e.Response == null)
+                        throw;
                     throw GetResponseException(e.Response);
                 }
             }
@@ -498,8 +513,8 @@ namespace APIServer
             private string GetCanonicalResource()
             {
                 // Bucket "photos", path "/a.jpg" and comp "acl" give "/photos/a.jpg?comp=acl"; a
-                // path without a leading '/' gets one added.
-                string resource = "/" + info.Bucket;
+                // path without a leading '/' gets one added. A path-style path already holds the bucket.
+                string resource = info.VirtualHosted ? "/" + info.Bucket : "";
                 string path = info.Path;
 
                 if (!String.IsNullOrEmpty(path))
@@ -540,7 +555,7 @@ namespace APIServer
                     reader.DtdProcessing = DtdProcessing.Ignore;
                     reader.XmlResolver = null;
 
-                    while (reader.Read())
+                    while (ReadNext(reader))
                     {
                         if (reader.NodeType != XmlNodeType.Element)
                             continue;
@@ -553,8 +568,8 @@ namespace APIServer
 
                         // After the read the reader sits on the next node; if that is not an
                         // element, it skips ahead to Message.
-                        if (reader.NodeType != XmlNodeType.Element)
-                            reader.ReadToFollowing("Message");
+                        if (reader.NodeType != XmlNodeType.Element && !reader.ReadToFollowing("Message"))
+                            break;
 
                         message = reader.ReadElementContentAsString();
                     }
@@ -563,6 +578,19 @@ namespace APIServer
                 // The message reads like "(NoSuchKey) The specified key does not exist."; missing
                 // elements leave empty parts.
                 return new ServiceException("s3:FileService", String.Format("({0}) {1}", code, message));
+            }
+
+            // An empty or malformed body ends the read
+            private static bool ReadNext(XmlReader reader)
+            {
+                try
+                {
+                    return reader.Read();
+                }
+                catch (XmlException)
+                {
+                    return false;
+                }
             }
         }
 
