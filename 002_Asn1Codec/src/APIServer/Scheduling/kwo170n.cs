@@ -317,7 +317,8 @@ namespace APIServer.Scheduling {
 		public static System.DateTime GetNextFireTime(System.DateTime startTime,string expression) {
 			ndB trigger=GetTrigger(expression);
 			CronCalendar start=new CronCalendar(startTime);
-			return GetTimeAfter(start,trigger).ToDateTime();
+			CronCalendar next=GetTimeAfter(start,trigger);
+			return next==null?new CronCalendar(1970,1,1,0,0,0).ToDateTime():next.ToDateTime();
 		}
 		/// <summary>
 		/// creates and returns the next scheduled time as a date.
