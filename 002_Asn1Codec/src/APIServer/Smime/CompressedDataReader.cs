@@ -89,6 +89,10 @@ namespace APIServer.Smime {
         {
             if (bufferedCount > 0)
                 Inflate (buffer, 0, bufferedCount, true);
+            else if (entityOutput)
+                sink.WriteEntity (buffer, 0, 0, true);
+            else
+                sink.WriteRaw (buffer, 0, 0, true);
 
             if (!parser.IsComplete)
                 throw new CompressionException (447, "No more data.");
