@@ -813,6 +813,11 @@ namespace Asn1Codec
 			}
 			WordBlock[] denominators = new WordBlock[1 << bits];
 			WordBlock[] inverses = new WordBlock[1 << bits];
+			for (int index = 0; index < denominators.Length; index++)
+			{
+				denominators[index] = new WordBlock();
+				inverses[index] = new WordBlock();
+			}
 			FieldMath.CopyState(ref current, basePoint);
 			FieldMath.LoadState(ref loaded, current);
 			FieldMath.CopyPointWords(ref denominators[0], loaded.PointWords);
@@ -837,7 +842,7 @@ namespace Asn1Codec
 					FieldMath.CopyPointState(ref points[index], loaded.PointSet);
 				}
 			}
-			FieldMath.InvertWords(ref inverses, denominators, 1 << bits);
+			FieldMath.InvertWords(ref inverses, denominators, bits > 0 ? (1 << (bits - 1)) + 1 : 1);
 			// Only entries 0 to 1 << (bits - 1) are scaled, matching the entries filled above.
 			for (int index = 0; index <= 1 << (bits - 1); index++)
 			{
