@@ -438,13 +438,17 @@ namespace Asn1Codec {
         }
         
         /// <summary>
-        /// WriteTo never writes the context-tagged field, so a version-2 structure that is read and
-        /// then rewritten loses it.
+        /// WriteTo uses the version number to select the optional field, as ReadContent does.
         /// </summary>
         public override void WriteTo(BerCodec c) {
             object obj0 = new BerCodec();
             this.Version.WriteTo((BerCodec)obj0);
-            this.KeyAlgorithm.WriteTo((BerCodec)obj0);
+            if (this.Version.Value == 0) {
+                this.KeyAlgorithm.WriteTo((BerCodec)obj0);
+            }
+            if (this.Version.Value == 2) {
+                this.ContextTag.WriteTo((BerCodec)obj0);
+            }
             this.Attributes.WriteTo((BerCodec)obj0);
             this.Extensions.WriteTo((BerCodec)obj0);
             ((BerCodec)obj0).SetIdentifier(this.expectedTag);
