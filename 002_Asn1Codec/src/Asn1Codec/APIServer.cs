@@ -319,42 +319,42 @@ namespace Asn1Codec
 		/// The four context-tagged fields may each be missing; a missing one keeps its constructor
 		/// default, so with the parameterless constructor an absent salt length stays 20 and an
 		/// absent trailer field stays 1. The method reads the next tag byte after every step
-		/// without checking for the end of the buffer, and it sets complete without matching an
-		/// end-of-contents marker.
+		/// only while the contents have data, and it finishes by matching the end of the
+		/// contents.
 		/// </summary>
 		protected internal override int DecodeValue(byte[] blob, int offset)
 		{
 			AsnValue tagged;
-			if (ReadByteAt(blob, offset) == 160)
+			int end = indefinite ? blob.Length : System.Math.Min(blob.Length, offset + contentLength);
+			if (offset < end && ReadByteAt(blob, offset) == 160)
 			{
 				tagged = new AsnValue();
 				tagged.SetExpectedTag(160);
 				offset = tagged.DecodeContents(blob, offset);
 				HashAlgorithm.DecodeAll(tagged.contents);
 			}
-			if (ReadByteAt(blob, offset) == 161)
+			if (offset < end && ReadByteAt(blob, offset) == 161)
 			{
 				tagged = new AsnValue();
 				tagged.SetExpectedTag(161);
 				offset = tagged.DecodeContents(blob, offset);
 				MaskGenerator.DecodeAll(tagged.contents);
 			}
-			if (ReadByteAt(blob, offset) == 162)
+			if (offset < end && ReadByteAt(blob, offset) == 162)
 			{
 				tagged = new AsnValue();
 				tagged.SetExpectedTag(162);
 				offset = tagged.DecodeContents(blob, offset);
 				SaltLength.DecodeAll(tagged.contents);
 			}
-			if (ReadByteAt(blob, offset) == 163)
+			if (offset < end && ReadByteAt(blob, offset) == 163)
 			{
 				tagged = new AsnValue();
 				tagged.SetExpectedTag(163);
 				offset = tagged.DecodeContents(blob, offset);
 				TrailerField.DecodeAll(tagged.contents);
 			}
-			complete = true;
-			return offset;
+			return DecodeEndOfContents(blob, offset);
 		}
 
 		/// <summary>
@@ -511,10 +511,10 @@ namespace Asn1Codec
 			{
 				return offset;
 			}
-			GeneralChoice = null;
-			ExtendedChoice = null;
 			if (!isNamed)
 			{
+				GeneralChoice = null;
+				ExtendedChoice = null;
 				if (offset >= blob.Length)
 				{
 					return offset;
