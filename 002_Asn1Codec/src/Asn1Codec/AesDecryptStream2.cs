@@ -221,7 +221,7 @@ namespace Asn1Codec
             byte[] c = new byte[65536];
             int num = this.session.Key.Read(c, 0, c.Length);
             bool result;
-            if (num < 0)
+            if (num <= 0)
             {
                 result = false;
             }
