@@ -207,31 +207,36 @@ namespace Asn1Codec {
                     
                 case 192 :
                     
-                    // 192-bit key: 8 iterations of 6 words write words 6 to 53, which is past the
-                    // 52 needed, so the array needs 54 slots. num2 ends at 48.
+                    // 192-bit key: 8 iterations of 6 words, the last one cut short, write words 6
+                    // to 51, so the array needs 52 slots. num2 ends at 48.
                     for (num = 0, num2 = 0; num < 8; num++) {
                         numArray2[num2 + 6] = numArray2[num2] ^ Rcon[num] ^ SubWordRotated(numArray2[num2 + 5]);
                         numArray2[num2 + 7] = numArray2[num2 + 1] ^ numArray2[num2 + 6];
                         numArray2[num2 + 8] = numArray2[num2 + 2] ^ numArray2[num2 + 7];
                         numArray2[num2 + 9] = numArray2[num2 + 3] ^ numArray2[num2 + 8];
-                        numArray2[num2 + 10] = numArray2[num2 + 4] ^ numArray2[num2 + 9];
-                        numArray2[num2 + 11] = numArray2[num2 + 5] ^ numArray2[num2 + 10];
+                        if (num < 7) {
+                            numArray2[num2 + 10] = numArray2[num2 + 4] ^ numArray2[num2 + 9];
+                            numArray2[num2 + 11] = numArray2[num2 + 5] ^ numArray2[num2 + 10];
+                        }
                         num2 += 6;
                     }
                     break;
                 case 256 :
                     
-                    // 256-bit key: 7 iterations of 8 words give words 8 to 63, which needs 64
-                    // slots. The second half-step uses SubWord without rotation. num2 ends at 56.
+                    // 256-bit key: 7 iterations of 8 words, the last one cut short, give words 8
+                    // to 59, which needs 60 slots. The second half-step uses SubWord without
+                    // rotation. num2 ends at 56.
                     for (num = 0; num < 7; num++) {
                         numArray2[num2 + 8] = numArray2[num2] ^ Rcon[num] ^ SubWordRotated(numArray2[num2 + 7]);
                         numArray2[num2 + 9] = numArray2[num2 + 1] ^ numArray2[num2 + 8];
                         numArray2[num2 + 10] = numArray2[num2 + 2] ^ numArray2[num2 + 9];
                         numArray2[num2 + 11] = numArray2[num2 + 3] ^ numArray2[num2 + 10];
-                        numArray2[num2 + 12] = numArray2[num2 + 4] ^ SubWord(numArray2[num2 + 11]);
-                        numArray2[num2 + 13] = numArray2[num2 + 5] ^ numArray2[num2 + 12];
-                        numArray2[num2 + 14] = numArray2[num2 + 6] ^ numArray2[num2 + 13];
-                        numArray2[num2 + 15] = numArray2[num2 + 7] ^ numArray2[num2 + 14];
+                        if (num < 6) {
+                            numArray2[num2 + 12] = numArray2[num2 + 4] ^ SubWord(numArray2[num2 + 11]);
+                            numArray2[num2 + 13] = numArray2[num2 + 5] ^ numArray2[num2 + 12];
+                            numArray2[num2 + 14] = numArray2[num2 + 6] ^ numArray2[num2 + 13];
+                            numArray2[num2 + 15] = numArray2[num2 + 7] ^ numArray2[num2 + 14];
+                        }
                         num2 += 8;
                     }
                     break;
