@@ -2267,15 +2267,15 @@ namespace Asn1Codec {
                         if (table == null) {
                             string tableName = statement.GetTableName();
                             if (!MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tables, MelmeTro.includes.infoModal_rst.GetPathPart<string>(tableName, 7, 48), 434, 397)) {
-                                columns = MergeAllColumns(tables);
+                                columns.MergeFrom(MergeAllColumns(tables));
                             }
                             else {
-                                columns = tables.Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(tableName, 1012, 963));
+                                columns.MergeFrom(tables.Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(tableName, 1012, 963)));
                             }
                         }
                         else {
                             if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tables, MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 58, 13), 509, 450)) {
-                                columns = tables.Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 663, 672));
+                                columns.MergeFrom(tables.Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 663, 672)));
                             }
                         }
                     }
