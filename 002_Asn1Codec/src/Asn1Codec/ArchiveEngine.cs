@@ -571,9 +571,10 @@ namespace Asn1Codec
 					{
 						// Remove readonly attribute
 						f.Attributes &= ~FileAttributes.ReadOnly;
-						// The existing read-only file is removed so the later write creates a new
-						// file rather than opening the old one.
-						file.TryRemove();
+						// Unless appending, the existing read-only file is removed so the later
+						// write creates a new file rather than opening the old one.
+						if (!skipWriteCheck)
+							file.TryRemove();
 					}
 					else
 					{
