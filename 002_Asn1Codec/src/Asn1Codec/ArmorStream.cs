@@ -961,7 +961,7 @@ namespace Asn1Codec
 					blockType = MessageBlock;
 					while (blockType < UnknownBlock)
 					{
-						if (line.hl(GetBlockName(blockType)))
+						if (line.hl(GetBlockName(blockType) + (((blockType == PartHeaderBlock) || (blockType == PartBodyBlock)) ? "" : Dashes)))
 						{
 							if ((blockType == PartHeaderBlock) || (blockType == PartBodyBlock))
 							{
