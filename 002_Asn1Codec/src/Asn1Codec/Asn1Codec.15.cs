@@ -661,14 +661,14 @@ namespace Asn1Codec {
 
 		public override bool CanWrite {
 			get {
-				const bool result=false;
+				const bool result=true;
 				return result;
 			}
 		}
 
 		public override bool CanSeek {
 			get {
-				const bool result=true;
+				const bool result=false;
 				return result;
 			}
 		}
