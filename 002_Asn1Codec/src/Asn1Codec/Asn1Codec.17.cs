@@ -402,13 +402,15 @@ namespace Asn1Codec
                 byte[] computedTag = new byte[B.Length];
                 GcmEngine.Finish(b.q, computedTag);
                 int i = 0;
-                // Stops at the first byte that differs, so the time taken depends on where the
-                // tags first differ.
+                int diff = 0;
+                // Every byte is compared, so the time taken does not depend on where the tags
+                // first differ.
                 while (i < B.Length) {
-                    if (computedTag[i] != B[i]) {
-                        throw new OpmlException(2001, message);
-                    }
+                    diff |= computedTag[i] ^ B[i];
                     i++;
+                }
+                if (diff != 0) {
+                    throw new OpmlException(2001, message);
                 }
                 return result;
             }
