@@ -160,9 +160,9 @@ namespace Asn1Codec
         if (renamedColumns.ContainsKey(tb_name))
         {
           TypedHashtable<string, string> cols = (TypedHashtable<string, string>)renamedColumns.Get2(tb_name);
-          if (cols.ContainsKey(column.GetColumnName()))
+          if (cols.ContainsKey(name))
           {
-            name = (string)cols.Get2(column.GetColumnName());
+            name = (string)cols.Get2(name);
           }
         }
 
@@ -202,9 +202,10 @@ namespace Asn1Codec
         // Y is set while the base visitor walks non-plain columns, such as wildcards and
         // expressions. Nested plain columns then get no alias, because an alias is valid only at
         // the top level of the select list.
+        bool outerY = Y;
         Y = true;
         column = base.Visit(column);
-        Y = false;
+        Y = outerY;
         col = column;
       }
 
@@ -274,8 +275,15 @@ namespace Asn1Codec
           {
             used = new TypedList<string>();
             t_sel_columns.Put(table_name, used);
-            l1 = new TypedHashtable<string, string>();
-            table_renamed_columns.Put(table_name, l1);
+            if (table_renamed_columns.ContainsKey(table_name))
+            {
+              l1 = (TypedHashtable<string, string>)table_renamed_columns.Get2(table_name);
+            }
+            else
+            {
+              l1 = new TypedHashtable<string, string>();
+              table_renamed_columns.Put(table_name, l1);
+            }
           }
 
           // In global mode an aliased column is renamed by its alias, not its column name. This
@@ -597,6 +605,7 @@ namespace Asn1Codec
           if (!StringUtil.aR((string)d))
           {
             ResultCacheManager.Remove((string)d);
+            cacheName = null;
           }
         }
       }
@@ -615,6 +624,7 @@ namespace Asn1Codec
           if (!StringUtil.aR(d as string))
           {
             ResultCacheManager.Remove(d as string);
+            cacheName = null;
           }
         }
       }
