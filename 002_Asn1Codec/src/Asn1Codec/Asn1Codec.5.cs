@@ -877,11 +877,12 @@ namespace Asn1Codec {
       this.currentPage++;
 
       // Pages already cached by the cursor are replayed instead of being fetched again. Position
-      // is not changed on this path.
+      // grows by the size of the page being left, as on the fetch path.
       if ((this.Cursor != null) && ((this.currentPage < this.Cursor.P())))
       {
         CachedPage pagingObj = (CachedPage)this.Cursor.P(this.currentPage);
 
+        this.Position += (Items == null ? 0 : Items.GetCount());
         this.context.Rows = pagingObj.Columns;
         Items = pagingObj.Rows;
         this.RowIndex = 0;
