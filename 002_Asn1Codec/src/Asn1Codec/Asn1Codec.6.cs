@@ -843,6 +843,7 @@ namespace Asn1Codec
         public override object Clone()
         {
             RssElement copy = new RssChannel();
+            TableInfoCollection.ClearList<ArrayList>(copy, 908, 939);
             for (int i = 0; i < ((EntryList) this).GetCount(); i++)
             {
                 if (this.GetItem(i) is ICloneable)
@@ -1197,6 +1198,7 @@ namespace Asn1Codec
         public override object Clone()
         {
             RssElement copy = new RssItem();
+            TableInfoCollection.ClearList<ArrayList>(copy, 908, 939);
             for (int i = 0; i < ((EntryList) this).GetCount(); i++)
             {
                 if (this.GetItem(i) is ICloneable)
