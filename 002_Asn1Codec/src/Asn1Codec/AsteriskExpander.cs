@@ -53,6 +53,9 @@ namespace Asn1Codec
 											if (((EvdeFen.Sql.SqlColumn) wildcardColumn).GetTable() != null) {
 												var wildcardKey = MelmeTro.includes.infoModal_rst.GetPathPart<string>(((EvdeFen.Sql.SqlColumn) wildcardColumn).GetTable().GetValidName(), 296, 287);
 												var tableColumns = (tableColumnMap as TypedHashtable<string, ColumnInfoCollection>).Get2((object) wildcardKey as string);
+												if (tableColumns == null) {
+													continue;
+												}
 												// The qualifier is rebuilt from the first column's
 												// catalog, schema, table and alias metadata, so a
 												// table with no columns keeps the wildcard's own
