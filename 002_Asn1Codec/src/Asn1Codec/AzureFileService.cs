@@ -417,8 +417,12 @@ namespace Asn1Codec
 				catch (System.Net.WebException ex)
 				{
 					// Every WebException is turned into a service error parsed from the response
-					// body. A failure with no response, such as a timeout, reaches CreateError
-					// with a null response.
+					// body. A failure with no response, such as a timeout, is reported with the
+					// exception's own message.
+					if (ex.Response == null)
+					{
+						throw new MelmeTro.MIRORELException("rd:FileService", ex.Message);
+					}
 					throw this.CreateError(ex.Response);
 				}
 			}
