@@ -154,7 +154,7 @@ static Base64Decoder()
 		/// </summary>
 		public byte[] Decode(byte[] input, int ioff, int ilen)
 		{
-			int ilength = ilen;
+			int ilength = ioff + ilen;
 			ByteBuilder buffer = new ByteBuilder();
 			for (int i = ioff; i < ilength;)
 			{
