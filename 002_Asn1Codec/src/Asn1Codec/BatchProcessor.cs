@@ -109,8 +109,8 @@ namespace Asn1Codec {
 				}
 			}
 
-			Prepare(true);
 			state.Statement = stmt;
+			Prepare(true);
 		}
 
 		void Prepare(bool createAdapter) {
@@ -599,13 +599,13 @@ namespace Asn1Codec {
 				}
 
 				while (rs.Read()) {
-					// A key is its column values joined with no separator, matching
-					// LoadExistingKeys. Different key tuples can therefore give the same string,
-					// such as "1","23" and "12","3".
+					// A key is its column values, each prefixed by its length, matching
+					// LoadExistingKeys. Different key tuples therefore give different strings.
 					TextBuilder key = new TextBuilder();
 					object[] keyValues = new object[KeyOrdinals.Length];
 					for (int i = 0; i < KeyOrdinals.Length; i++) {
-						key.Append(rs[KeyOrdinals[i]]);
+						string part = Convert.ToString(rs[KeyOrdinals[i]]);
+						key.Append(part.Length.ToString()).Append(":").Append(part);
 						keyValues[i] = rs[KeyOrdinals[i]];
 					}
 
@@ -666,7 +666,8 @@ namespace Asn1Codec {
 					for (int i = 0; i < KeyOrdinals.Length; i++) {
 						// The key columns are selected in KeyColumnNames order, so reader position
 						// i matches KeyOrdinals[i].
-						key.Append(Convert.ToString(rs[i]));
+						string part = Convert.ToString(rs[i]);
+						key.Append(part.Length.ToString()).Append(":").Append(part);
 					}
 					hash.Put(key.ToString(), "");
 				}
