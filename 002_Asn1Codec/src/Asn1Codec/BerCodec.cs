@@ -335,7 +335,7 @@ namespace Asn1Codec
 	   }
 
 	   int num = (PeekByte() & 128) != 0 ? -1 : 0;
-	   for (int index = 0; index < contentLength; ++index)
+	   for (int index = 0; index < Math.Min(contentLength, 4); ++index)
 		  num = num << 8 | ReadByte();
 	   return num;
     }
@@ -626,7 +626,10 @@ namespace Asn1Codec
 
 	   }
 	   else
+	   {
+		  isIndefinite = false;
 		  contentLength = num;
+	   }
 
 	   // Four length bytes with the top bit set overflow into a negative int and are rejected
 	   // here.
