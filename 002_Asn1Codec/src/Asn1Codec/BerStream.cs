@@ -420,7 +420,7 @@ namespace Asn1Codec {
 				}
 			}
 			int num = ((this.PeekByte() & 128) != 0) ? -1 : 0;
-			for (int j = 0; j < this.ContentLength; j++)
+			for (int j = 0; j < Math.Min(this.ContentLength, 4); j++)
 			{
 				num = (num << 8 | this.ReadByte());
 			}
@@ -804,6 +804,7 @@ namespace Asn1Codec {
 				else
 				{
 					this.ContentLength = value;
+					this.IsIndefinite = false;
 				}
 				bool flag5 = this.ContentLength < 0;
 				if (flag5)
