@@ -261,7 +261,7 @@ namespace Asn1Codec
     }
 
     /// <summary>
-    /// Divides by 2^bits in place. When the shift is more than Length words, the value becomes
+    /// Divides by 2^bits in place. When the shift is at least Length words, the value becomes
     /// zero.
     /// </summary>
     public static void ShiftRightBits(BigNumber2 number, int bits)
@@ -272,7 +272,7 @@ namespace Asn1Codec
         throw new CryptographicException(BigNumber2.NumberTooLargeMessage);
       int wordShift = bits >> 5;
       int bitShift = bits & 31;
-      if (wordShift > number.Length)
+      if (wordShift >= number.Length)
       {
         number.Length = 1;
         number.Words[0] = 0U;
@@ -371,6 +371,7 @@ namespace Asn1Codec
       else
       {
         int carry = 0;
+        bool bothNegative = !left.IsPositive && !right.IsPositive;
         result.IsPositive = true;
         for (int index = 0; index < right.Length; ++index)
         {
@@ -408,7 +409,7 @@ namespace Asn1Codec
         else
           result.Length = left.Length;
         // Both operands negative means a negative sum. Any other case on this path is positive.
-        if (left.IsPositive || right.IsPositive)
+        if (!bothNegative)
           return;
         result.IsPositive = false;
       }
