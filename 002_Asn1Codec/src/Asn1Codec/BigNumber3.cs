@@ -231,7 +231,7 @@ namespace Asn1Codec
             int wordShift = bits >> 5;
             int bitShift = bits & 31;
             // Shifting past every word gives zero. The sign is left as it was.
-            if (wordShift > value.Length)
+            if (wordShift >= value.Length)
             {
                 value.Length = 1;
                 value.Words[0] = 0;
@@ -277,7 +277,8 @@ namespace Asn1Codec
                 if (i < value.Length)
                 {
                     result.Words[i] = (uint)(value.Words[i] + 1);
-                    i++;
+                    for (i++; i < value.Length; i++)
+                        result.Words[i] = value.Words[i];
                 }
                 else
                 {
@@ -336,6 +337,7 @@ namespace Asn1Codec
                     return;
                 }
                 long carry = 0;
+                bool bothNegative = !left.IsPositive && !right.IsPositive;
                 (target as BigNumber3).IsPositive = true;
                 long value;
                 for (int i = 0; i < right.Length; i++)
@@ -381,7 +383,7 @@ namespace Asn1Codec
                 {
                     (target as BigNumber3).Length = left.Length;
                 }
-                if (left.IsPositive == false && right.IsPositive == false)
+                if (bothNegative)
                     (target as BigNumber3).IsPositive = false;
             }
         }
