@@ -27,6 +27,7 @@ namespace Asn1Codec
         {
             ReadPos = 0;
             WritePos = 0;
+            BitAccum = 0;
             PendingBits = 0;
         }
 
