@@ -56,7 +56,11 @@ namespace Asn1Codec {
 
 			// Append the last character if it was not consumed
 			if (index == value.Length) {
-				ret += value[value.Length-1];
+				char last = value[value.Length-1];
+				if (last == '[' || last == ']') {
+					ret += "\\";
+				}
+				ret += last;
 			}
 
 			return ret;
