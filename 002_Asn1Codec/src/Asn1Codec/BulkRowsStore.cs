@@ -408,9 +408,8 @@ namespace Asn1Codec
         public ColumnInfo[] GetColumns(string catalog, string schema, string tableName)
         {
             var table = ResolveTable(tableName);
-            // Passes the raw name, so a "#CACHE" suffix stays in the name queried, unlike the
-            // other methods.
-            return table.Connection.GetColumns(catalog, schema, tableName) as ColumnInfo[];
+            // Passes the name without its suffix, like the other methods.
+            return table.Connection.GetColumns(catalog, schema, table.TableName) as ColumnInfo[];
         }
 
         public void Release() { }
