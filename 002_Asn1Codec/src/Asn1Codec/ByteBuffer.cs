@@ -227,9 +227,9 @@ namespace Asn1Codec {
 			EnsureCapacity(length);
 			ArrayCopier2.CopyArray(bytes, offset, Data, Position, length);
 			Position += length;
-			// Limit grows by the bytes written instead of tracking the cursor, so writing after
-			// Rewind or SetPosition still increases the occupied size.
-			Limit += length;
+			// Limit tracks the furthest cursor position, so writing over existing data after
+			// Rewind or SetPosition does not increase the occupied size.
+			Limit = Math.Max(Limit, Position);
 		}
 		public void WriteCString(string value) {
 			byte[] bytes = BufferHelper.GetBytes(value);
