@@ -116,7 +116,7 @@ namespace Asn1Codec
         }
         public ByteBuffer2 AssignRange(byte[] data, int offset, int count)
         {
-            return (this.state.Size != 0) ? this.AppendRange(data, offset, count) : this.SetContent(data, offset, count);
+            return (this.state.Size != 0) ? this.AppendRange(data, offset, offset + count) : this.SetContent(data, offset, count);
         }
         public ByteBuffer2 AppendBuffer(ByteBuffer2 other)
         {
