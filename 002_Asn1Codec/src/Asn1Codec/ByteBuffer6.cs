@@ -128,12 +128,12 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// start and end are passed to Assign as offset and count but to AppendRange as start and
-        /// end. The two branches read the third argument differently.
+        /// start and end are passed to Assign as offset and count end - start, and to AppendRange
+        /// as start and end. Both branches copy the same range.
         /// </summary>
         internal ByteBuffer6 AssignOrAppendRange(byte[] data, int start, int end)
         {
-            return (this.state.y == 0) ? this.Assign(data, start, end) : this.AppendRange(data, start, end);
+            return (this.state.y == 0) ? this.Assign(data, start, end - start) : this.AppendRange(data, start, end);
         }
 
         internal ByteBuffer6 AppendBuffer(ByteBuffer6 other)
