@@ -184,7 +184,7 @@ namespace Asn1Codec
         }
         internal static int ReadIntLittleEndian(byte[] buffer, int ii, int octets)
         {
-            int value = ReadIntEndian(buffer, ii, octets, false);
+            int value = ReadIntEndian(buffer, ii, octets, true);
             return value;
         }
         /// <summary>
@@ -442,7 +442,7 @@ namespace Asn1Codec
                 return EnvironmentConstants.EmptyString;
             }
 
-            end = Math.Min(end, array.Length - start);
+            end = Math.Min(end, array.Length);
             TextBuilder sb = new TextBuilder();
             for (; start < end; start++)
             {
