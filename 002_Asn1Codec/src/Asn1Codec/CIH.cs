@@ -162,7 +162,7 @@ namespace Asn1Codec
 				num = ByteBuilder.FindIndex(Scratch, cursor.I, num, dataLength);
 				// With the line end check on, a match counts only when it is followed by '-', CR,
 				// LF, space or tab; otherwise the search resumes after it.
-				bool flag = this.requireLineEnd && num != -1 && Scratch.Length > num + cursor.I.Length;
+				bool flag = this.requireLineEnd && num != -1 && dataLength > num + cursor.I.Length;
 				if (flag)
 				{
 					byte b = Scratch[num + cursor.I.Length];
@@ -516,7 +516,7 @@ namespace Asn1Codec
 				n[o++] = (byte)num2;
 				num++;
 			}
-			int result = num;
+			int result = (num == 0 && v > 0) ? -1 : num;
 			return result;
 		}
 
