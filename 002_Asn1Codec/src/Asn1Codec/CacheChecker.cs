@@ -235,10 +235,11 @@ namespace Asn1Codec {
                         }
                         else {
                             record.Values[index] = ((string)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR));
-                            // The key is the key values joined with no separator, so ("ab","c")
-                            // and ("a","bc") both give "abc". Put then keeps only the last of such
-                            // colliding rows, and the same happens for exact duplicate keys.
-                            key = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(key, record.Values[index], 281, 'Ġ');
+                            // The key is the key values joined, each prefixed with its length, so
+                            // ("ab","c") and ("a","bc") give different keys. Put keeps only the
+                            // last of rows with exact duplicate keys.
+                            string keyValue = (record.Values[index] ?? "");
+                            key = key + keyValue.Length + ":" + keyValue;
                         }
                         index++;
                     }
