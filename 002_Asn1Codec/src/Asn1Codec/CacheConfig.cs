@@ -226,6 +226,10 @@ namespace Asn1Codec
 			{
 				builder.Append("ContinueOnError").Append(",");
 			}
+			else
+			{
+				builder.Append("ContinueOnError").Append("=False").Append(",");
+			}
 			if (this.ReplaceInvalidDatesEnabled)
 			{
 				builder.Append("ReplaceInvalidDatesWithNull").Append(",");
