@@ -1849,7 +1849,14 @@ namespace Asn1Codec
             parameters = context.emitter.GetRows();
 
             ExecuteCommandReaderWithLevel(((command as System.Data.Common.DbCommand)), context.emitter.GetSelectSql(), CommandBehavior.Default, (parameters as TypedList<QueryParameter2>), 5);
-            exists = context.parser.ReadRow();
+            try
+            {
+                exists = context.parser.ReadRow();
+            }
+            finally
+            {
+                context.parser.ResetReader();
+            }
             return exists;
         }
         /// <summary>
