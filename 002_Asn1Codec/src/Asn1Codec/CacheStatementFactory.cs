@@ -60,7 +60,7 @@ namespace Asn1Codec
 				if (sql == null || sql.Length <= 2 || !sql.Trim().StartsWith("{") || !sql.EndsWith("}"))
 					parsed = new SqlParser(sql, null, StatementType.SP);
 				else {
-					innerSql = ByteConverter.Substring(sql, 1, sql.Length - 1).Trim();
+					innerSql = ByteConverter.Substring(sql.Trim(), 1, sql.Trim().Length - 1).Trim();
 					parsed = SqlParser.Parse(innerSql);
 				}
 			}
