@@ -319,13 +319,15 @@ internal sealed class CachedRowCommands
       StringBuilder e = new System.Text.StringBuilder();
       string prefix = this.commands.RowMapper.GetParameterPrefix();
       e.Append("INSERT INTO " + this.commands.RowMapper.GetTableName(this.commands.RequestContext.GetCurrentTable()) + " (");
+      bool isFirst = true;
       for (int i = 0; i < length; i++)
       {
          if (ResultSetHelper.IsColumnExcluded(c, i))
             continue;
 
-         if (i > 0)
+         if (!isFirst)
                e.Append(", ");
+         isFirst = false;
 
          e.Append(ResultSetHelper.QuoteIdentifier(this.commands.RowMapper, ResultSetHelper.GetColumnAlias2(c, i)));         
       }
@@ -339,7 +341,7 @@ internal sealed class CachedRowCommands
          if (ResultSetHelper.IsColumnExcluded(c, i))
             continue;
 
-         if (i > 0)
+         if (f.GetCount() > 0)
                e.Append(", ");
 
          e.Append(prefix + "p" + i);
