@@ -270,7 +270,7 @@ namespace Asn1Codec
 			{
 				case 1:
 					CalDavClient.WriteStringProperty(buffer, "ACTION", "AUDIO");
-					CalDavClient.WriteProperty(buffer, "ATTACHMENT", this.Attachment(), formatParameter);
+					CalDavClient.WriteProperty(buffer, "ATTACH", this.Attachment(), formatParameter);
 					break;
 				case 2:
 					CalDavClient.WriteStringProperty(buffer, "ACTION", "DISPLAY");
@@ -281,7 +281,7 @@ namespace Asn1Codec
 					CalDavClient.WriteStringProperty(buffer, "SUMMARY", this.Summary());
 					CalDavClient.WriteStringProperty(buffer, "DESCRIPTION", this.Description());
 					CalDavClient.WriteStringProperty(buffer, "ATTENDEE", this.Attendee());
-					CalDavClient.WriteProperty(buffer, "ATTACHMENT", this.Attachment(), formatParameter);
+					CalDavClient.WriteProperty(buffer, "ATTACH", this.Attachment(), formatParameter);
 					break;
 				// Reachable only if the action was stored without going through SetAction, since
 				// SetAction allows only 0 to 3 and 0 has already returned.
