@@ -1427,7 +1427,7 @@ namespace Asn1Codec
         public virtual IPublicKey GetSessionBytes(string name, byte[] encoded)
         {
             // Without a loaded key, the public key comes from a matching certificate. If nothing
-            // matches, `found` is null and found.Certificate throws.
+            // matches, `found` is null and null is returned.
             bool noKey = ActiveKey == null;
             IBytesSource publicKey;
             if (noKey)
@@ -1468,7 +1468,7 @@ namespace Asn1Codec
                 // The lookup for `found` has no break, so later matches override earlier ones:
                 // wildcard and exact matches keep the last entry, and a byte match overrides them
                 // all.
-                publicKey = GetKeyData(found.Certificate);
+                publicKey = GetKeyData(found != null ? found.Certificate : null);
             }
             else
             {
