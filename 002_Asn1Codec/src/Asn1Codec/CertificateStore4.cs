@@ -70,14 +70,15 @@ namespace Asn1Codec
 		{
 			// EmptyBuffer is assigned before the null check, so CopyRange receives p even when p
 			// is null.
-			EmptyBuffer = PemEncodingHelper.CopyRange(p, t_start, t_length);
+			byte[] t_range = PemEncodingHelper.CopyRange(p, t_start, t_length) as byte[];
+			EmptyBuffer = t_range;
 			if (p == null || p.Length == 0)
 			{
 				this.Reset();
 			}
 			else
 			{
-				this.Load(Format, p, Label);
+				this.Load(Format, t_range, Label);
 			}
 		}
 
