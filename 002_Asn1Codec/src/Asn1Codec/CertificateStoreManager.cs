@@ -292,7 +292,7 @@ namespace Asn1Codec {
             }
 
             if (found != null) {
-                return ((ICspAsymmetricAlgorithm)found.PublicKey.Key).CspKeyContainerInfo.KeyContainerName;
+                return ((ICspAsymmetricAlgorithm)found.PrivateKey).CspKeyContainerInfo.KeyContainerName;
             }
             return "";
         }
