@@ -94,7 +94,7 @@ namespace Asn1Codec
         }
         internal int ReadByte() {
             int d;
-            if (!IsInputEmpty())
+            if (InputPos < InputEnd)
                 d = (int)(Input[InputPos++] & 255);
             else
                 d = -1;
