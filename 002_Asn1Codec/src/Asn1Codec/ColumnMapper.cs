@@ -501,7 +501,7 @@ namespace Asn1Codec
 		public static int GetFieldMaxLength(IDataReader reader, int ordinal)
 		{
 			ordinal--;
-			return reader.GetSchemaTable().Columns[ordinal].MaxLength;
+			return (int)reader.GetSchemaTable().Rows[ordinal]["ColumnSize"];
 		}
 	}
 }
