@@ -179,6 +179,7 @@ namespace Asn1Codec
         {
           if (((SqlSubQueryColumn) col).GetExpr() is SqlSubQueryExpression)
           {
+            var outerContent = this.state.Content;
             try
             {
               (((SqlSubQueryColumn) col).GetExpr() as SqlSubQueryExpression).GetQuery().Accept((ISqlQueryVisitor) this);
@@ -186,6 +187,10 @@ namespace Asn1Codec
             catch (Exception ex)
             {
               throw new MIRORELException("", MimeCodecException.GetExceptionText(ex));
+            }
+            finally
+            {
+              this.state.Content = outerContent;
             }
           }
           col.SetMetadata(new SqlColumnMeta(new ColumnInfo(col.GetColumnName(), col.GetAlias(), -99, 2000)));
@@ -224,7 +229,7 @@ namespace Asn1Codec
       {
         // The internal column name is used only for non-system tables, here those with a "sys_"
         // prefix, and only when the schema has the column and gives a non-empty internal name.
-        if (!CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(infoModal_rst.GetPathPart<string>(tableName, 628, 579), "sys_", 728, 752) && schema.ContainsKey(meta.OriginalName) && schema.GetKeyName(meta.OriginalName, "internalcolumnname") is string str && !StringUtil.IsNullOrEmpty(str))
+        if (!CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(infoModal_rst.GetPathPart<string>(tableName, 628, 579), "sys_", 728, 752) && schema != null && schema.ContainsKey(meta.OriginalName) && schema.GetKeyName(meta.OriginalName, "internalcolumnname") is string str && !StringUtil.IsNullOrEmpty(str))
           meta.OriginalName = str;
       }
       if (this.formulas != null)
