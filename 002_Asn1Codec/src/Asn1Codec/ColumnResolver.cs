@@ -152,7 +152,7 @@ namespace Asn1Codec
 			// with max 8 gives prefix "CstmrN" and candidates "CstmrN0", "CstmrN1"; once the
 			// digits no longer fit, the prefix is cut by one more character.
 			string prefix = ByteConverter.Substring(fixedColumnName, 0, ValueHelper.MeasureStringLength<string>(fixedColumnName, 602, 591) - 1);
-			int length = maxColumnSize - ValueHelper.MeasureStringLength<string>(prefix, 302, 315);
+			int length = maxColumnSize > 0 ? maxColumnSize - ValueHelper.MeasureStringLength<string>(prefix, 302, 315) : int.MaxValue;
 			for (int idx_ = 0; true; ++idx_)
 			{
 				if (ValueHelper.MeasureStringLength<string>(ColumnVisitor.ConcatToString<object, object>(idx_, "", 1005, 929), 854, 835) > length)
