@@ -383,7 +383,7 @@ namespace Asn1Codec
 
                 var inner = notNode.GetCondition();
 
-                // A NOT over a condition node is returned unchanged and is not descended into.
+                // A NOT over a condition node is descended into and rebuilt only when its operand changes.
                 if (!(inner is SqlConditionNode))
                 {
                     result = new SqlConditionNot(new SqlCriteria(inner as SqlExpression
@@ -391,6 +391,15 @@ namespace Asn1Codec
                                                                , "PREDICT TRUE"
                                                                , (SqlExpression)
                                                                  new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE") as SqlValue)));
+                }
+                else
+                {
+                    var newInner = Rewrite((SqlConditionNode)inner);
+
+                    if ((SqlExpression)newInner != notNode.GetCondition())
+                    {
+                        result = new SqlConditionNot((SqlExpression)newInner);
+                    }
                 }
             }
             else result = base.Rewrite(node);
