@@ -788,8 +788,12 @@ namespace Asn1Codec
                 throw;
             }
 
-            // When any cursor was found, the main reader is not wrapped or returned, and the
-            // cursor nodes are read in the order their parameters were added.
+            // When any cursor was found, the main reader is closed instead of being wrapped or
+            // returned, and the cursor nodes are read in the order their parameters were added.
+            if (!cursor.IsEmpty())
+            {
+                rs.Close();
+            }
             return !cursor.IsEmpty() ? (DataNode)cursor : new DataReaderNode(rs);
         }
         /// <summary>
