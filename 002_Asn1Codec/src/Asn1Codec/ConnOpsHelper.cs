@@ -177,13 +177,13 @@ namespace Asn1Codec
             if (string.Equals(SqliteProviderName, providerClass, StringComparison.CurrentCultureIgnoreCase) &&
                 conn != null)
             {
-                // The whole string is lowercased so that the IndexOf checks below match any
-                // casing; this lowercases file paths too.
-                conn = conn.ToLower();
+                // A lowercased copy is used so that the IndexOf checks below match any
+                // casing; the string itself, file paths included, keeps its case.
+                string lowerConn = conn.ToLower();
                 if (IsCacheEnabled())
                 {
                     // A setting already in the string is kept; only missing keys are appended.
-                    if (conn.IndexOf("synchronous=") < 0)
+                    if (lowerConn.IndexOf("synchronous=") < 0)
                     {
                         // https://sqlite.org/pragma.html#pragma_synchronous
                         // It is either NORMAL or OFF (1 or 0). The values FULL (2) and EXTRA (3) are also allowed. 
@@ -193,7 +193,7 @@ namespace Asn1Codec
                         // On the other hand, commits can be orders of magnitude faster with synchronous OFF.
                         conn += ";synchronous=normal;";
                     }
-                    if (conn.IndexOf("journal mode=") < 0)
+                    if (lowerConn.IndexOf("journal mode=") < 0)
                     {
                         // https://sqlite.org/pragma.html#pragma_journal_mode
                         // Write transactions are very fast since they only involve writing the content once (versus twice for rollback-journal transactions) and because the writes are all sequential. 
