@@ -226,6 +226,9 @@ public class ConnectionStringParser {
 				// Unquoted values are trimmed at both ends, and a value ending in a quote is
 				// rejected because it suggests a quote that was never matched.
 				entry.Value = GetValue(state.Source, true);
+				if (entry.Value.Length == 0) {
+					break;
+				}
 				char last = ColumnVisitor.ReadCharAt<string>(entry.Value, ValueHelper.MeasureStringLength<string>(entry.Value, 391, 402) - 1, 'm', '\u0002');
 				if ('\'' == last || '"' == last) {
 					throw ErrorFactory2.Y("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[] { this.position });
@@ -268,7 +271,7 @@ public class ConnectionStringParser {
 				while (start < end && EcCurve.IsValidCharacter(buffer[start], 203, '\u0099')) {
 					start++;
 				}
-				while (0 < end && EcCurve.IsValidCharacter(buffer[end - 1], 944, 'Ϣ')) {
+				while (start < end && EcCurve.IsValidCharacter(buffer[end - 1], 944, 'Ϣ')) {
 					end--;
 				}
 			}
