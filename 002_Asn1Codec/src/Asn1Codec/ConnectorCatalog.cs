@@ -85,6 +85,8 @@ namespace Asn1Codec
 							break;
 						}
 					}
+					if ( found == true )
+						break;
 				}
 			}
 
@@ -402,9 +404,9 @@ namespace Asn1Codec
 		/// </summary>
 		public bool RestoreCaches()
 		{
-			Operations.Clear( );
-			Formatters.Clear( );
-			Assemblies.Clear( );
+			Operations = new SortedList();
+			Formatters = new SortedList();
+			Assemblies = new SortedList();
 
 			int restored = 0;
 
@@ -442,9 +444,9 @@ namespace Asn1Codec
 
 			if ( restored != 3 )
 			{
-				Operations.Clear( );
-				Formatters.Clear( );
-				Assemblies.Clear( );
+				Operations = new SortedList();
+				Formatters = new SortedList();
+				Assemblies = new SortedList();
 
 				return ( false );
 			}
