@@ -131,6 +131,7 @@ namespace Asn1Codec
           lock(this) {
               isRunning = false;
               taskTimer.Stop();
+              props.Started = false;
               props.Status = TaskService.StoppedStatus;
           }
       }
