@@ -512,14 +512,14 @@ namespace Asn1Codec {
 		}
 
 		public byte[] SignDataSha256(byte[] E) {
-			Sha1Hash sha1 = new Sha1Hash();
-			return SignHashValue(ReplaySocket.ComputeKeyedHash<HashAlgorithm>(sha1, E, 262, 268));
+			HashAlgorithm sha256 = CryptoHelper.CreateHashAlgorithm("SHA256");
+			return SignHashValue(ReplaySocket.ComputeKeyedHash<HashAlgorithm>(sha256, E, 262, 268));
 		}
 
 		public bool VerifyDataSha256(byte[] I, byte[] U) {
-			Sha1Hash sha1 = new Sha1Hash();
+			HashAlgorithm sha256 = CryptoHelper.CreateHashAlgorithm("SHA256");
 			
-			return VerifyHashValue(ReplaySocket.ComputeKeyedHash<HashAlgorithm>(sha1, I, 284, 278), U);
+			return VerifyHashValue(ReplaySocket.ComputeKeyedHash<HashAlgorithm>(sha256, I, 284, 278), U);
 		}
 
 		public bool VerifyDataWithHash(byte[] y, byte[] a, HashAlgorithm e) {
@@ -527,7 +527,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] SignHashValue(byte[] O) {
-			if (useRawEncoding && IsEdwardsCurve()) {
+			if (IsEdwardsCurve()) {
 				return SignEdDsaManaged(O);
 			}
 
@@ -552,7 +552,7 @@ namespace Asn1Codec {
 		}
 
 		public bool VerifyHashValue(byte[] y, byte[] w) {
-			if (useRawEncoding && IsEdwardsCurve()) {
+			if (IsEdwardsCurve()) {
 				return VerifyEdDsa(y, w);
 			}
 
@@ -859,9 +859,17 @@ namespace Asn1Codec {
 					CheckStatus(status);
 				}
 			} finally {
-				FreeHandle(ref pNT);
-				FreeHandle(ref pNU);
-				FreeHandle(ref pNV);
+				if (pNT != IntPtr.Zero) {
+					Marshal.FreeHGlobal (pNT);
+				}
+
+				if (pNU != IntPtr.Zero) {
+					Marshal.FreeHGlobal (pNU);
+				}
+
+				if (pNV != IntPtr.Zero) {
+					Marshal.FreeHGlobal (pNV);
+				}
 				if (pNS != IntPtr.Zero) {
 					NativeBufferBase.FreeNativeBuffer(pNS, 473, 409);
 				}
@@ -1556,7 +1564,9 @@ namespace Asn1Codec {
 					TraceSession.ApplyKey<KeyedHashAlgorithm>((KeyedHashAlgorithm)hash, serverPublicKey, 'ǔ', 393);
 				}
 
-				CacheEntry4.TransformBlocks<HashAlgorithm>(hash, clientRandom, 0, clientRandom.Length, clientRandom, 0, 'ê', 153);
+				if (clientRandom != null) {
+					CacheEntry4.TransformBlocks<HashAlgorithm>(hash, clientRandom, 0, clientRandom.Length, clientRandom, 0, 'ê', 153);
+				}
 				CacheEntry4.TransformBlocks<HashAlgorithm>(hash, secret, 0, secret.Length, secret, 0, 'ʅ', 758);
 				MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hash, serverRandom, 0, serverRandom.Length, 414, 492);
 				result = CryptoHelper.GetHashValue(hash);
@@ -1702,7 +1712,7 @@ namespace Asn1Codec {
 			if (W && curve.Cofactor > 1) {
 				BigNumber2 cbK = new BigNumber2 ();
 				BigNumber2.CopyFrom (ref cbK, dA);
-				for (int i = 2; i < curve.Cofactor; i++) {
+				for (int i = 1; i < curve.Cofactor; i++) {
 					BigNumber2.Add (dA, cbK, dA);
 				}
 			}
