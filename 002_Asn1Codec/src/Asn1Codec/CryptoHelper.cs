@@ -810,7 +810,7 @@ namespace Asn1Codec
                 {
                     pendingCount = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(available, lastBlock.Length, 50, '\u000E');
                 }
-                ArrayCopier.s<Array, Array>(buffer, available - pendingCount, lastBlock, 0, pendingCount, '\u0088', 132);
+                ArrayCopier.s<Array, Array>(buffer, offset + available - pendingCount, lastBlock, 0, pendingCount, '\u0088', 132);
                 available -= pendingCount;
                 hasPending = true;
                 written = transform.TransformBlock(buffer, offset, available, buffer, 0);
@@ -998,7 +998,7 @@ namespace Asn1Codec
             {
                 return false;
             }
-            if (encoded[position++] != 2)
+            if (encoded[position++] != 2 || position >= total)
             {
                 return false;
             }
