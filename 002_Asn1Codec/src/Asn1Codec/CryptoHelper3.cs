@@ -564,7 +564,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			if (af == 0) {
 				af = global::MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(aj, (p as byte[]).Length, 413, '\u01A1');
 			}
-			Clock.c((byte[]) l, aj - af, (byte[]) p, 0, af);
+			Clock.c((byte[]) l, z + aj - af, (byte[]) p, 0, af);
 			aj = aj - af;
 			s = true;
 			// TransformBlock writes its output to the start of the same buffer; ad may be smaller
@@ -572,10 +572,10 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			ad = c.TransformBlock( l as byte[], z, aj, (byte[]) l, 0);
 			e.A((byte[]) l, 0, ad);
 			ac = ac + ad;
-			// Input the transform did not report as output (aj - ad bytes) is moved to the buffer
-			// front and prepended to the next read.
+			// The transform consumes all of its input even when it reports fewer output bytes
+			// (aj - ad), so the next read starts at the buffer front.
 			Clock.c(l as byte[], z + aj - ad, l as byte[], 0, aj - ad);
-			z = aj - ad;
+			z = 0;
 		}
 		// The held tail is passed to TransformFinalBlock only after the stream ends, so padding is
 		// applied or removed exactly once; for an empty stream nothing is written and 0 is
@@ -690,7 +690,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 		}
 		// The second INTEGER's length byte must also lie inside the array; its content bytes are
 		// not bounds-checked.
-		return d + (c[d] & 255) < c.Length;
+		return d < c.Length && d + (c[d] & 255) < c.Length;
 	}	
 	
     public CryptoHelper3() {
