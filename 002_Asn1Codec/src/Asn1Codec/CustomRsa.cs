@@ -168,7 +168,7 @@ namespace Asn1Codec
             if (result.Length < KeySizeValue / 8)
             {
                 byte[] padded = new byte[KeySizeValue / 8];
-                ArrayCopyHelper.F(result, 0, padded, 1, result.Length);
+                ArrayCopyHelper.F(result, 0, padded, padded.Length - result.Length, result.Length);
                 result = padded;
             }
             return result;
@@ -605,13 +605,13 @@ namespace Asn1Codec
             RSAParameters parameters = default(RSAParameters);
             parameters.Modulus = modulus.v();
             parameters.Exponent = CryptoHelper3.ToUnsignedByteArray(keyParts.primaryRule);
-            parameters.P = CryptoHelper3.ToUnsignedByteArray(keyParts.secondaryRule);
-            parameters.Q = CryptoHelper3.ToUnsignedByteArray(primeQ);
-            parameters.DP = CryptoHelper3.ToUnsignedByteArray(exponentP);
-            parameters.DQ = CryptoHelper3.ToUnsignedByteArray(exponentQ);
-            parameters.InverseQ = CryptoHelper3.ToUnsignedByteArray(keyParts.fallbackRule);
             if (includePrivateParameters)
             {
+                parameters.P = CryptoHelper3.ToUnsignedByteArray(keyParts.secondaryRule);
+                parameters.Q = CryptoHelper3.ToUnsignedByteArray(primeQ);
+                parameters.DP = CryptoHelper3.ToUnsignedByteArray(exponentP);
+                parameters.DQ = CryptoHelper3.ToUnsignedByteArray(exponentQ);
+                parameters.InverseQ = CryptoHelper3.ToUnsignedByteArray(keyParts.fallbackRule);
                 parameters.D = CryptoHelper3.ToUnsignedByteArray(privateExponent);
             }
             return parameters;
@@ -658,6 +658,11 @@ namespace Asn1Codec
             modulus = modulusValue;
             keyParts.primaryRule = exponentValue;
             privateExponent = privateValue;
+            keyParts.secondaryRule = null;
+            primeQ = null;
+            exponentP = null;
+            exponentQ = null;
+            keyParts.fallbackRule = null;
             if (parameters.P != null && parameters.P.Length > 0)
             {
                 keyParts.secondaryRule = new BigNumber(1, parameters.P);
