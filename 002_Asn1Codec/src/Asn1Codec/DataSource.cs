@@ -273,8 +273,8 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Unlike ReadByte, this returns a raw byte. For a stream at end, the -1 is cast to 0xFF
-		/// instead of being signalled.
+		/// Unlike ReadByte, this returns a raw byte. A stream at end throws instead of returning
+		/// a value.
 		/// </summary>
 		public byte ReadRawByte()
 		{
@@ -285,10 +285,11 @@ namespace Asn1Codec
 			if (stream != null)
 			{
 				int value = stream.u();
-				if (value > -1)
+				if (value < 0)
 				{
-					state.Length += 1L;
+					throw new EndOfStreamException("End of input reached.");
 				}
+				state.Length += 1L;
 				return (byte)value;
 			}
 			if (state.Position == state.Buffer.Length)
