@@ -220,7 +220,7 @@ namespace Asn1Codec {
       public override int ReadByte () {
          int result;
 
-         if (state.offset >= state.blockSize) {
+         while (state.offset >= state.blockSize) {
             state.offset = 0;
 
             if (!FillBuffer()) {
@@ -240,7 +240,7 @@ namespace Asn1Codec {
 
          int read = base.Owner.ReadBlock (input, 0, input.Length);
 
-         if (read < 0) return false;
+         if (read <= 0) return false;
 
          state.count += read;
 
