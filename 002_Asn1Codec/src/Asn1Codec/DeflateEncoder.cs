@@ -324,7 +324,7 @@ namespace Asn1Codec
                 Step -= offset;
                 this.Level -= offset;
             }
-            int count = pg_apiformathtml_rst.MinimumOf(MaxChunk - Step, InputEnd - InputPos, 951, '\u038B');
+            int count = pg_apiformathtml_rst.MinimumOf(MaxChunk - this.Level, InputEnd - InputPos, 951, '\u038B');
             Clock.c(Input, InputPos, Window, this.Level, count);
             this.Level += count;
             InputPos += count;
