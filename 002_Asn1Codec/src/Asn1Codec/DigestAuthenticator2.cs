@@ -277,9 +277,13 @@ namespace Asn1Codec
                 }
                 if (end == -1)
                 {
-                    // With no comma after the value, the value runs to the last character, so a
+                    // With no comma after the value, the value runs to the end of the header, and a
                     // closing quote at the end is dropped.
-                    end = header.Length - 1;
+                    end = header.Length;
+                    if (end > start && header[end - 1] == '"')
+                    {
+                        end--;
+                    }
                 }
                 result = ByteConverter.Substring(header, start, end);
             }
