@@ -164,7 +164,7 @@ namespace Asn1Codec
             else
             {
                 TypedList<MelmeTro.MIRORELItem> list = new TypedList<MelmeTro.MIRORELItem>();
-                while (rs.Next())
+                while (rs != null && rs.Next())
                 {
                     object row = RowFactory.i();
                     foreach (ColumnInfo column in (rs.GetMetadata() as ColumnInfo[]))
