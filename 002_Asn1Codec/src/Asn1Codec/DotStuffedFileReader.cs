@@ -67,13 +67,13 @@ namespace Asn1Codec
                     {
                         // bufferOffset stays put, so the same dot is copied again on the next pass
                         // and ends up doubled.
-                        k[s++] = 46;
+                        k[n + s++] = 46;
                         this.atLineStart = false;
                         continue;
                     }
                 }
                 this.atLineStart = this.buffer[this.bufferOffset] == 10;
-                k[s++] = this.buffer[this.bufferOffset++];
+                k[n + s++] = this.buffer[this.bufferOffset++];
             }
             // Bytes not yet copied stay buffered for the next call.
             this.bufferedCount = t - this.bufferOffset;
