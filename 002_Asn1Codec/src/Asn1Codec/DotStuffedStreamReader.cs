@@ -76,13 +76,13 @@ namespace Asn1Codec
                     {
                         // The input position does not move, so the next pass copies the same dot.
                         // That second copy is what doubles it.
-                        n[ad++] = 46;
+                        n[o + ad++] = 46;
                         this.state.H = false;
                         continue;
                     }
                 }
                 this.state.H = this.buffer[this.state.K] == 10;
-                n[ad++] = this.buffer[this.state.K++];
+                n[o + ad++] = this.buffer[this.state.K++];
             }
             // The extra dots use up output space, so unread bytes can remain for the next call.
             this.state.m = af - this.state.K;
