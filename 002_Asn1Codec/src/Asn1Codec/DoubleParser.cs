@@ -30,7 +30,7 @@ namespace Asn1Codec
         {
             if (this.position >= 0 && this.buffer.GetLength() > 0)
             {
-                this.buffer.RemoveRange(0, this.position);
+                this.buffer.RemoveRange(0, this.position + 1);
                 this.position = -1;
             }
         }
