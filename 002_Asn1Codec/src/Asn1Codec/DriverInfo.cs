@@ -1328,7 +1328,7 @@ namespace Asn1Codec
                                 thirdproperties.Add(a_DataSourceNamep);
                                 thirdproperties.Add(a_DriverNamep);
                                 thirdproperties.Add(new ConnectionSettings4(UserKey, "", "text", "Uid=", ";"));
-                                thirdproperties.Add(new ConnectionSettings4("Password", "", "text", "Pwd=", ";"));
+                                thirdproperties.Add(new ConnectionSettings4("Password", "", "password", "Pwd=", ";"));
                                 thirdproperties.Add(a_passwordp);
 
                                 // The generic ODBC driver is what FindDriver returns for an
