@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Asn1Codec
 {
@@ -79,7 +80,7 @@ namespace Asn1Codec
             return object.Equals(field, other.field)
                 && object.Equals(a, other.a)
                 && b.Equals(other.b)
-                && object.Equals(seed, other.seed);
+                && (seed == null ? other.seed == null : other.seed != null && seed.SequenceEqual(other.seed));
         }
 
         public override int GetHashCode()
