@@ -1277,21 +1277,10 @@ namespace Asn1Codec
 			int orderBytes = BigNumber3.BitLength(n) + 7 >> 3;
 			BigNumber3.ReadBigEndian(hash, 0, hash.Length, digest);
 			BigNumber3.ReadBigEndian(secret, 0, secret.Length, d);
-			if (!options.J)
+			int shift = (hash.Length << 3) - BigNumber3.BitLength(n);
+			if (shift > 0)
 			{
-				if (BigNumber3.IsGreater(n, digest))
-				{
-					BigNumber3.Remainder(digest, n, ref temp);
-					BigNumber3.CopyFrom(ref digest, temp);
-				}
-			}
-			else
-			{
-				int shift = (hash.Length << 3) - BigNumber3.BitLength(n);
-				if (shift > 0)
-				{
-					BigNumber3.ShiftRight(digest, shift);
-				}
+				BigNumber3.ShiftRight(digest, shift);
 			}
 			do
 			{
@@ -1438,21 +1427,10 @@ namespace Asn1Codec
 			BigNumber3.ReadBigEndian(hash, 0, hash.Length, digest);
 			BigNumber3.ReadBigEndian(rBytes, 0, rBytes.Length, r);
 			BigNumber3.ReadBigEndian(sBytes, 0, sBytes.Length, s);
-			if (!isDer)
+			int shift = (hash.Length << 3) - BigNumber3.BitLength(n);
+			if (shift > 0)
 			{
-				if (BigNumber3.IsGreater(n, digest))
-				{
-					BigNumber3.Remainder(digest, n, ref temp);
-					BigNumber3.CopyFrom(ref digest, temp);
-				}
-			}
-			else
-			{
-				int shift = (hash.Length << 3) - BigNumber3.BitLength(n);
-				if (shift > 0)
-				{
-					BigNumber3.ShiftRight(digest, shift);
-				}
+				BigNumber3.ShiftRight(digest, shift);
 			}
 			if (BigNumber3.IsGreater(r, n) || BigNumber3.IsGreater(s, n) || BigNumber3.IsZero(r) || BigNumber3.IsZero(s))
 			{
@@ -1501,6 +1479,14 @@ namespace Asn1Codec
 			if (kdf >= 7 && kdf <= 11)
 			{
 				TraceSession.ApplyKey<KeyedHashAlgorithm>((KeyedHashAlgorithm)hash, hmacKey, 'ʓ', 718);
+			}
+			if (prepend == null)
+			{
+				prepend = EmptyBytes;
+			}
+			if (append == null)
+			{
+				append = EmptyBytes;
 			}
 			CacheEntry4.TransformBlocks<HashAlgorithm>(hash, prepend, 0, prepend.Length, prepend, 0, 'ɯ', 540);
 			CacheEntry4.TransformBlocks<HashAlgorithm>(hash, secret, 0, secret.Length, secret, 0, 'ê', 153);
