@@ -43,7 +43,7 @@ namespace Asn1Codec
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.bagKeyPart.oid, "1.2.840.113549.1.12.10.1.2", 1016, 901))
                 {
                     n = this.bags.DecodeWith(d, n, new SocketStateEncoder());
-                    if (!this.bagKeyPart.complete)
+                    if (!this.bags.complete)
                     {
                         result = n;
                         return result;
@@ -52,7 +52,7 @@ namespace Asn1Codec
                 else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.bagKeyPart.oid, "1.2.840.113549.1.12.10.1.3", 449, 444))
                 {
                     n = this.bags.DecodeWith(d, n, new X509ExtensionEncoder());
-                    if (!this.bagKeyPart.complete)
+                    if (!this.bags.complete)
                     {
                         result = n;
                         return result;
