@@ -241,7 +241,11 @@ namespace Asn1Codec
 		{
 			int keySize = 0;
 
-			if (XmlAlgorithmMapper.StartsWithText(algorithm, TripleDesName) || XmlAlgorithmMapper.StartsWithText(algorithm, Aes128Name))
+			if (XmlAlgorithmMapper.StartsWithText(algorithm, TripleDesName))
+			{
+				keySize = 192;
+			}
+			else if (XmlAlgorithmMapper.StartsWithText(algorithm, Aes128Name))
 			{
 				keySize = 128;
 			}
