@@ -44,6 +44,7 @@ namespace Asn1Codec
 			this.RetrievalUri.Clear();
 			TransformAlgorithms.Clear();
 			this.PendingXml.Clear();
+			this.ExtraXml.Clear();
 			CertificateList.Clear();
 			IsParsed = false;
 		}
