@@ -43,12 +43,15 @@ namespace Asn1Codec
 					obj = new ExclusiveReplicationJob.JobSlot();
 					ExclusiveReplicationJob.slots.Put(this.TableName, (ExclusiveReplicationJob.JobSlot)obj);
 				}
-				flag = ((ExclusiveReplicationJob.JobSlot)obj).IsAvailable;
-				if (flag)
+				lock (obj)
 				{
-					((ExclusiveReplicationJob.JobSlot)obj).IsAvailable = false;
-					// Returning here means the slot was claimed and the caller may run.
-					return;
+					flag = ((ExclusiveReplicationJob.JobSlot)obj).IsAvailable;
+					if (flag)
+					{
+						((ExclusiveReplicationJob.JobSlot)obj).IsAvailable = false;
+						// Returning here means the slot was claimed and the caller may run.
+						return;
+					}
 				}
 			}
 			// The slot is already taken, so the caller waits on the slot's own monitor. A timeout
@@ -58,7 +61,14 @@ namespace Asn1Codec
 			{
 				try
 				{
-					ExclusiveReplicationJob.WaitSlot(obj, timeout);
+					while (!((ExclusiveReplicationJob.JobSlot)obj).IsAvailable)
+					{
+						if (!ExclusiveReplicationJob.WaitSlot(obj, timeout))
+						{
+							throw new ReplicationBusyException("Replicate is busy.");
+						}
+					}
+					((ExclusiveReplicationJob.JobSlot)obj).IsAvailable = false;
 				}
 				catch (Exception)
 				{
@@ -75,19 +85,19 @@ namespace Asn1Codec
 				if (ExclusiveReplicationJob.slots.ContainsKey(this.TableName))
 				{
 					object obj = ExclusiveReplicationJob.slots.Get2(this.TableName);
-					((ExclusiveReplicationJob.JobSlot)obj).IsAvailable = true;
 					object obj2 = obj;
 					lock (obj2)
 					{
+						((ExclusiveReplicationJob.JobSlot)obj).IsAvailable = true;
 						ExclusiveReplicationJob.PulseSlot(obj);
 					}
 				}
 			}
 		}
 
-		private static void WaitSlot(object slot, int timeout)
+		private static bool WaitSlot(object slot, int timeout)
 		{
-			XCD.h<object>(slot, timeout, '϶', '\u0382');
+			return XCD.h<object>(slot, timeout, '϶', '\u0382');
 		}
 
 		private static void PulseSlot(object slot)
