@@ -129,6 +129,7 @@ namespace Asn1Codec
 								// which this pop consumes.
 								for (d = PopInt(pstk); d > PrecedenceLimit; d = PopInt(pstk))
 								{
+									lastOperator = d;
 									ApplyOperator(expr, d, position);
 								}
 							}
@@ -215,9 +216,9 @@ namespace Asn1Codec
 			}
 			else if (part.Equals("-"))
 			{
-				// '-' is binary only after a token of kind 2 or when the previous operator code is
-				// below 10 (a parenthesis); otherwise it is unary.
-				return (lastToken == 2 || depth < PrecedenceLimit) ? Subtract : UnaryMinus;
+				// '-' is binary only after a token of kind 2 or 3 or directly after a closing
+				// parenthesis; otherwise it is unary.
+				return (lastToken == 2 || lastToken == 3 || (lastToken == 1 && depth == CloseParen)) ? Subtract : UnaryMinus;
 			}
 			else if (part.Equals("!"))
 			{
