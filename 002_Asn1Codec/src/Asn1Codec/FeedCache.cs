@@ -270,7 +270,7 @@ namespace Asn1Codec {
                         c.PushOperation(this);
 
                         string file = FileName;
-                        if (StringIndexer.N<string, string>(file, "://", 512, 624) != -1)
+                        if (StringIndexer.N<string, string>(file, "://", 512, 624) == -1)
                             file = "file://" + file;
                         StoreBase thbFile = new FileFeedReader(file, true);
                         ((FileFeedReader)thbFile).ReadAndSend(c, false);
