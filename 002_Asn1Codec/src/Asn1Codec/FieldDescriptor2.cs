@@ -154,6 +154,8 @@ namespace Asn1Codec
               {
                 hasExponent = true;
                 hasPoint = true;
+                flags.Dirty = false;
+                flags.Nullable = false;
               }
               else
               {
