@@ -41,14 +41,16 @@ namespace Asn1Codec {
 
                 parser = new FeedParser(c);
 
-                // The file is read in chunks of up to 2048 bytes. Each chunk is decoded on its own
-                // and fed to the parser in turn.
+                // The file is read in chunks of up to 2048 bytes. The chunks are collected, then the
+                // whole content is decoded once and fed to the parser.
+                MemoryStream collected = new MemoryStream();
                 while((k = ((OutputStream)file).j((byte[])tg)) != -1) {
-                    object co;
-
-                    co = PemEncodingHelper.DecodeRangeDefault((byte[])tg, 0, k);
-                    parser.ParseText((string)co);
+                    collected.Write((byte[])tg, 0, k);
                 }
+                object co;
+
+                co = PemEncodingHelper.DecodeRangeDefault(collected.ToArray(), 0, (int)collected.Length);
+                parser.ParseText((string)co);
                 // Parse errors are collected and raised only once, after the whole file has been
                 // read.
                 if (parser.GetErrorCode() != null)
