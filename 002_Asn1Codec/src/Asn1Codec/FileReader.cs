@@ -32,6 +32,7 @@ namespace Asn1Codec
             }
             // As in the writer, a run of '?' after the first character names a numbered series
             // read from index 0 upward.
+            int index = this.rolloverCount;
             if (path.IndexOf('?') > 0)
             {
                 this.hasPattern = true;
@@ -52,7 +53,7 @@ namespace Asn1Codec
             bool exists = new FileItem(path).IsAccessible();
             // Only the first file of a series must exist; once the count is past zero a missing
             // file is left to the open attempt below.
-            if (this.rolloverCount == 0 && !exists)
+            if (index == 0 && !exists)
             {
                 throw new MimeCodecException(4, "File \"" + path + "\" does not exist.");
             }
@@ -65,7 +66,7 @@ namespace Asn1Codec
 				// Failing to open a later file ends the series: the reader is dropped, pattern
 				// mode switched off so no more files are tried, and the count stepped back so it
 				// reflects the files actually opened.
-				if (this.rolloverCount > 0)
+				if (index > 0)
 				{
 					reader = null;
 					this.hasPattern = false;
