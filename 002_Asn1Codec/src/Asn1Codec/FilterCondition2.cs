@@ -111,12 +111,17 @@ namespace Asn1Codec
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((address == null ? 0 : address.GetHashCode()) * 31) ^ state.Position;
         }
 
         public override object Clone()
         {
-            return MemberwiseClone();
+            FilterCondition2 copy = (FilterCondition2)MemberwiseClone();
+            copy.state = new execmodel.ConditionExecutor.ConditionState();
+            copy.state.Name = state.Name;
+            copy.state.Alias = state.Alias;
+            copy.state.Position = state.Position;
+            return copy;
         }
     }
 }
