@@ -116,7 +116,7 @@ namespace Asn1Codec
                 type = BufferHelper.Substring(attribute, 0, index);
                 // Skips the four characters of ":dn:" so the rule starts just after the second
                 // colon.
-                matchingRule = BufferHelper.Substring2(attribute, index + 4);
+                matchingRule = index + 4 <= attribute.Length ? BufferHelper.Substring2(attribute, index + 4) : "";
             }
             else
             {
