@@ -99,7 +99,7 @@ namespace Asn1Codec
 
             if (session != null)
             {
-                collector = GetOut();
+                collector = GetOut() ?? new TypedList<MIRORELItem>();
             }
             else
             {
@@ -144,12 +144,12 @@ namespace Asn1Codec
 
         /// <summary>
         /// Builds "SELECT * FROM [t] WHERE [k1] = v1 AND [k2] = 'v2'" over the key columns only;
-        /// with no key columns the text ends in "WHERE " and parsing gets an empty condition.
+        /// with no key columns the text has no WHERE clause.
         /// </summary>
         private static SqlParser CreateInsertParser(string tableName, ColumnInfoCollection tableInfo, MIRORELItem item)
         {
             var stmt = new TextBuilder();
-            stmt.Append("SELECT * FROM [").Append(EscapeIdentifier(tableName)).Append("] WHERE ");
+            stmt.Append("SELECT * FROM [").Append(EscapeIdentifier(tableName)).Append("]");
 
             Type type;
             var first = true;
@@ -157,10 +157,7 @@ namespace Asn1Codec
             {
                 if (tableInfo.IsKeyAt(i))
                 {
-                    if (!first)
-                    {
-                        stmt.Append(" AND ");
-                    }
+                    stmt.Append(first ? " WHERE " : " AND ");
 
                     string key = tableInfo.ColumnNameAt(i);
 
