@@ -179,10 +179,10 @@ namespace Asn1Codec
 			//
 			public MethodInfo GetFunction(string typeName, string functionName, string[] argTypes, RequestContext context)
 			{
-				// The key holds only the argument count, not the argument types, so two overloads
-				// with the same name and arity share one cache entry and the first one found wins.
-				// Example: "A.B.f:2".
-				string key = typeName + "." + functionName + ":" + ((argTypes == null) ? 0 : argTypes.Length);
+				// The key holds the argument count and the argument types, so overloads with the
+				// same name and arity get separate cache entries.
+				// Example: "A.B.f:2:int,string".
+				string key = typeName + "." + functionName + ":" + ((argTypes == null) ? 0 : argTypes.Length) + ":" + ((argTypes == null) ? "" : string.Join(",", argTypes));
 
 				// The lock is released before resolving, so two threads missing the same key may
 				// both resolve it; the later write simply overwrites an equivalent entry.
