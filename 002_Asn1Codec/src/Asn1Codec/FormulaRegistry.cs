@@ -144,7 +144,7 @@ namespace Asn1Codec
                                 var nestedColumns = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>();
                                 nestedColumns.Add(nested);
                                 select.SetColumns(nestedColumns);
-                                select.SetTable(statement.GetTable());
+                                select.SetTable(sqlTable);
                                 CollectFormulas(select, tables);
                             }
                         } else {
