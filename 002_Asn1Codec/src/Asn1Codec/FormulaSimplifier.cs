@@ -285,7 +285,8 @@ namespace Asn1Codec
 
                         negate = new SqlFormulaColumn("NEGATE", aggregate.GetAlias(), negate.GetParameters());
 
-                        result = negate;
+                        // COUNT does not depend on the sign, so it is returned without the NEGATE.
+                        result = StringUtil.ru("COUNT", aggregate.GetColumnName()) ? (object)aggregate : negate;
                     }
                     else
                     {
