@@ -336,7 +336,7 @@ abstract class HmacAlgorithmBase : KeyedHashAlgorithm {
   int blockSize = 64;
 
   public static HashAlgorithm CreateHmac() {
-    return CreateHmacAlgorithm("HMAC");
+    return CreateHmacAlgorithm("HMACSHA1");
   }
 
   /// <summary>
