@@ -140,7 +140,9 @@ namespace Asn1Codec
                         // The shared handle must now report events to this instance's sink.
                         // Otherwise statusCode, headers and cookies would be written into the
                         // previous owner.
-                        connection.J((IFieldSink)eventSink);
+                        lock (connection) {
+                            connection.J((IFieldSink)eventSink);
+                        }
                         if (connectionString != null) {
                             // A reused session already has its proxy, login, firewall and timeout
                             // settings, so only the url, headers, error paths and per-call
@@ -1092,6 +1094,7 @@ namespace Asn1Codec
             } else {
                 ForwardingHandle current = connection;
                 lock (current) {
+                    connection.J((IFieldSink)eventSink);
                     // Results from the previous request are cleared before the new URL is set, so
                     // a failure does not leave stale text or headers behind.
                     state.l = null;
@@ -1818,18 +1821,18 @@ namespace Asn1Codec
 
                     if (testValidateURL.IndexOf('?') > 0 && testValidateURL.Length > testValidateURL.IndexOf('?')) {
                         string query = ByteConverter.SubstringFrom(testValidateURL, testValidateURL.IndexOf('?') + 1);
-                        expectedParams = (TypedStack<string>)StringUtil.ce(StringUtil.FA(query, "&"));
-                        for (int i = 0; i < expectedParams.GetCount(); i++) {
-                            expectedParams.InsertItemAt(StringUtil.ac((string)expectedParams[i]), i);
+                        TypedStack<string> rawExpected = (TypedStack<string>)StringUtil.ce(StringUtil.FA(query, "&"));
+                        for (int i = 0; i < rawExpected.GetCount(); i++) {
+                            expectedParams.Add(StringUtil.ac((string)rawExpected[i]));
                         }
                         expectedUrl = ByteConverter.Substring(testValidateURL, 0, testValidateURL.IndexOf('?'));
                     }
 
                     if (submittedUrl.IndexOf('?') > 0 && submittedUrl.Length > submittedUrl.IndexOf('?')) {
                         string query = ByteConverter.SubstringFrom(submittedUrl, submittedUrl.IndexOf('?') + 1);
-                        submittedParams = (TypedStack<string>)StringUtil.ce(StringUtil.FA(query, "&"));
-                        for (int i = 0; i < submittedParams.GetCount(); i++) {
-                            submittedParams.InsertItemAt(StringUtil.ac((string)submittedParams[i]), i);
+                        TypedStack<string> rawSubmitted = (TypedStack<string>)StringUtil.ce(StringUtil.FA(query, "&"));
+                        for (int i = 0; i < rawSubmitted.GetCount(); i++) {
+                            submittedParams.Add(StringUtil.ac((string)rawSubmitted[i]));
                         }
                         submittedUrl = ByteConverter.Substring(submittedUrl, 0, submittedUrl.IndexOf('?'));
                     }
@@ -1921,12 +1924,13 @@ namespace Asn1Codec
                         testRequestType = "text";
                     }
 
+                    string submittedText = postData != null ? StringUtil.Fz(postData, postCharSet) : postDataText;
                     if (string.Equals(testRequestType.ToLower(), "xml")) {
                         ConnectionOptions6 submitted = new ConnectionOptions6();
                         ConnectionOptions6 expected = new ConnectionOptions6();
                         submitted.hl("ResolveXPathOnSet=false");
                         expected.hl("ResolveXPathOnSet=false");
-                        submitted.hi(postDataText);
+                        submitted.hi(submittedText);
                         expected.hi(expectedRequest);
                         submitted.J("/[1]");
                         expected.J("/[1]");
@@ -1934,13 +1938,13 @@ namespace Asn1Codec
                     } else if (string.Equals(testRequestType.ToLower(), "json")) {
                         JsonDocumentWriter submitted = new JsonDocumentWriter();
                         JsonDocumentWriter expected = new JsonDocumentWriter();
-                        submitted.WriteDocument(postDataText);
+                        submitted.WriteDocument(submittedText);
                         expected.WriteDocument(expectedRequest);
                         submitted.SetRootName("/");
                         expected.SetRootName("/");
                         JSONValidate(submitted, expected, testCaseSensitive, testIgnoreOrder);
                     } else if (string.Equals(testRequestType.ToLower(), "ndjson")) {
-                        string[] submittedLines = StringUtil.gy(postDataText, true, "\n");
+                        string[] submittedLines = StringUtil.gy(submittedText, true, "\n");
                         string[] expectedLines = StringUtil.gy(expectedRequest, true, "\n");
                         if (submittedLines.Length != expectedLines.Length) {
                             throw new LocalizedException("Unable to validate NDJSON request.  The number of submitted lines does not match the number of lines in the file.");
