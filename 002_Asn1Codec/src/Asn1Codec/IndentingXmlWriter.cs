@@ -522,15 +522,19 @@ namespace Asn1Codec {
       context.Settings.Append(ac);
     }
     void CloseOutput() {
-      if (ownsOutput && output != null) {
-        try {
-          output.Close();
-        } catch (System.IO.IOException) {
+      try {
+        if (ownsOutput && output != null) {
+          try {
+            output.Close();
+          } catch (System.IO.IOException ex) {
+            throw new OpmlException(ex);
+          }
         }
+      } finally {
+        output = null;
+        userStream = null;
+        context.IsOwned = false;
       }
-      output = null;
-      userStream = null;
-      context.IsOwned = false;
     }
     string Escape(string ac) {
       // '&' is replaced first so the ampersands of the entities added after it are not escaped
