@@ -220,6 +220,10 @@ namespace Asn1Codec
             {
               return 0;
             }
+            if (x == 0 && scratch.U)
+            {
+              return -1;
+            }
           } catch (MimeCodecException z) {
             if (w > 0)
             {
