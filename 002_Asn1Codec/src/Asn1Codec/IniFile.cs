@@ -430,7 +430,15 @@ namespace Asn1Codec {
             } else {
 				input = (OutputStream) StringUtil.h(context, path);
 			}
-            return ReadStream(input as OutputStream);
+            try {
+                return ReadStream(input as OutputStream);
+            } finally {
+                if (input as OutputStream != null) {
+                    try {
+                        (input as OutputStream).y();
+                    } catch (System.IO.IOException e) { }
+                }
+            }
         }
 
 
