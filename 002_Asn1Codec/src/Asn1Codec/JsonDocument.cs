@@ -63,6 +63,10 @@ namespace Asn1Codec
                     inBracket = false;
                     if (ColumnVisitor.ReadCharAt<string>(path, i - 1, '\u031D', '\u0372') == '\'')
                     {
+                        if (result.Length > 0 && result[result.Length - 1] != '/')
+                        {
+                            result.Append("/");
+                        }
                         result.Append(ValueHelper2.ConvertToString<object>(segment, '\u03C1', 994));
                     }
                     else if (StringUtil.Rw(ValueHelper2.ConvertToString<object>(segment, '0', 19)) || MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(ValueHelper2.ConvertToString<object>(segment, '\u01A5', 390), 105, 94), "i", 240, 141))
@@ -71,6 +75,10 @@ namespace Asn1Codec
                     }
                     else
                     {
+                        if (result.Length > 0 && result[result.Length - 1] != '/')
+                        {
+                            result.Append("/");
+                        }
                         result.Append(ValueHelper2.ConvertToString<object>(segment, '\u0346', 869));
                     }
                     segment.SetLength(0);
