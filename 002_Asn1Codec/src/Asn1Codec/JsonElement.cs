@@ -238,7 +238,7 @@ namespace Asn1Codec
                     {
                         builder.Append("]");
                     }
-                    else if (GetKind() == Object && (StringUtil.aR(GetRawValue()) || MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(GetRawValue(), '}', 184, 132) == ValueHelper.MeasureStringLength<string>(GetRawValue(), 115, 102) - 1))
+                    else if (GetKind() == Object && (StringUtil.aR(GetRawValue()) || MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(GetRawValue(), '}', 184, 132) != ValueHelper.MeasureStringLength<string>(GetRawValue(), 115, 102) - 1))
                     {
                         builder.Append("}");
                     }
