@@ -103,7 +103,7 @@ namespace Asn1Codec
                     {
                         builder.Append("]");
                     }
-                    else if (GetNodeType() == JsonNodeBase<JsonItem>.NodeObject && (StringUtil.aR(GetRawValueText()) || MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(GetRawValueText(), '}', 990, 994) == ValueHelper.MeasureStringLength<string>(GetRawValueText(), 19, 6) - 1))
+                    else if (GetNodeType() == JsonNodeBase<JsonItem>.NodeObject && (StringUtil.aR(GetRawValueText()) || MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(GetRawValueText(), '}', 990, 994) != ValueHelper.MeasureStringLength<string>(GetRawValueText(), 19, 6) - 1))
                     {
                         builder.Append("}");
                     }
