@@ -219,6 +219,8 @@ namespace Asn1Codec {
                 this.state.Anchor = new ObjectHashtable();
             }
             this.state.Owner = this.BuildValueTable(paths, true, null, this.treatAsArray && this.state.IsCached);
+            this.state.Source.Clear();
+            this.wildcardPaths.Clear();
             if (rowPaths.GetCount() == 0)
             {
                 EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.state.Source, "/json", 0, '\u0016');
@@ -244,6 +246,7 @@ namespace Asn1Codec {
             TableInfoCollection.ClearList<ArrayList>(this.rows, 466, 501);
             TableInfoCollection.ClearList<ArrayList>(this.pendingRows, 224, 199);
             this.outputItems = null;
+            this.pendingException = null;
             this.state.IsStrict = false;
             this.cacheWriter.LookupNamespace("FireEventsOnBrackets=True");
             // These flags cache whether each table is non-empty, so the per-event handlers can
