@@ -792,15 +792,16 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// Flush and close errors are ignored here, because this runs right after the last value
-		/// has been written.
+		/// Flush and close errors are reported after the stream has been released, because this
+		/// runs right after the last value has been written.
 		/// </summary>
 		private void CloseOutput() {
+			System.IO.IOException error = null;
 			if (this.settings.o != null) {
 				try {
 					this.settings.o.Flush();
 				} catch (System.IO.IOException e) {
-					;
+					error = e;
 				}
 			}
 
@@ -808,9 +809,15 @@ namespace Asn1Codec {
 				try {
 					this.settings.o.Close();
 				} catch (System.IO.IOException e) {
-					;
+					if (error == null) {
+						error = e;
+					}
 				}
 				this.settings.o = null;
+			}
+
+			if (error != null) {
+				throw new OpmlException(305, "Cannot write file \"" + this.settings.w + "\": " + OpmlException.GetErrorText(error));
 			}
 		}
 
