@@ -923,9 +923,9 @@ namespace Asn1Codec
                         throw new OpmlException(InvalidJsonError, "Invalid JSON markup.");
                     }
 
-                    // An empty array never records an element, so the name pushed by
-                    // BeginContainer is popped here.
-                    if (this.lastChar == '[')
+                    // An empty array, or an empty element after a trailing comma, never records an
+                    // element, so the name pushed by BeginContainer is popped here.
+                    if (this.lastChar == '[' || this.lastChar == ',')
                     {
                         if (!this.reportStructure)
                         {
