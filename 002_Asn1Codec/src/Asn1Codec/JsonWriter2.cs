@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Text;
 using static execmodel.Debug;
 
 namespace Asn1Codec
@@ -130,12 +131,45 @@ namespace Asn1Codec
             {
                 this.buffer.Y('"');
             }
-            this.buffer.l(value);
+            this.buffer.l(quoted ? EscapeJson(value) : value);
             if (quoted)
             {
                 this.buffer.Y('"');
             }
             this.state.IsEnabled = true;
+        }
+
+        private static string EscapeJson(string value)
+        {
+            if (value == null)
+            {
+                return value;
+            }
+            StringBuilder sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    case '\b': sb.Append("\\b"); break;
+                    case '\f': sb.Append("\\f"); break;
+                    default:
+                        if (c < 0x20)
+                        {
+                            sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        }
+                        else
+                        {
+                            sb.Append(c);
+                        }
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         /// <summary>
@@ -155,6 +189,10 @@ namespace Asn1Codec
             if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 781, 826), "/json", 541, 565))
             {
                 name = BufferHelper.Substring2(name, 5);
+                if (name.StartsWith("/"))
+                {
+                    name = name.Substring(1);
+                }
             }
             string[] array = BufferHelper.hh(name, "/") as string[];
             int n = 0;
