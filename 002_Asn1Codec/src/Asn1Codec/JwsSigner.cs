@@ -342,7 +342,13 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex)
 					{
+						this.CloseStreams();
 						throw new OpmlException(306, smalldatetimefromparts.ConcatPair<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 165, '\u009C'));
+					}
+					catch (Exception)
+					{
+						this.CloseStreams();
+						throw;
 					}
 				}
 				else
