@@ -331,11 +331,10 @@ namespace Asn1Codec
 
 							if (Options != null)
 							{
-								// The compressed output replaces buffer, so the next read fills a
-								// buffer whose size is whatever the codec returned, not the
-								// original size.
-								buffer = Options.CompressRange(buffer, 0, read);
-								WriteSized(buffer, 0, buffer.Length, 3);
+								// The compressed output goes to its own array, so the next read
+								// still fills the buffer at its original size.
+								byte[] compressed = Options.CompressRange(buffer, 0, read);
+								WriteSized(compressed, 0, compressed.Length, 3);
 							}
 							else
 							{
@@ -363,8 +362,9 @@ namespace Asn1Codec
 					String message = "Could not read LocalFile: " + OpmlException.GetErrorText(e);
 					_entry.owner.SetError(new OpmlException(303, message));
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
+					_entry.owner.SetError(e);
 				}
 				finally
 				{
