@@ -315,8 +315,9 @@ namespace Asn1Codec
 				{
 					// Namevalue is a namevalue pair:
 					string[] currentPair = pairs[pairNumber].Split('=');
-					// A pair without '=' makes currentPair shorter than two elements and throws
-					// here, outside the try block.
+					// A pair without '=' makes currentPair shorter than two elements and is skipped.
+					if (currentPair.Length < 2)
+						continue;
 					SetAttribute(currentPair[0], currentPair[1]);
 				}
 			}
@@ -410,8 +411,11 @@ namespace Asn1Codec
 			while (htmle.MoveNext())
 			{
 				Control ctrl = (Control)htmle.Current;
-				// output is set to null in the constructor and never assigned in the code shown.
-				ctrl.RenderControl(output);
+				// Each tracked control is rendered to text and appended to the panel's output buffer.
+				StringWriter itemWriter = new StringWriter();
+				ctrl.RenderControl(new HtmlTextWriter(itemWriter));
+				byte[] itemBytes = PemEncodingHelper.EncodeDefault(itemWriter.ToString());
+				this.inputs.Write(itemBytes, 0, itemBytes.Length);
 			}
 		}
 
