@@ -86,6 +86,11 @@ namespace Asn1Codec
 					continue;
 				}
 				BigNumber bigInteger2 = new BigNumber(1, rgbHash);
+				int excessBits = rgbHash.Length * 8 - base.PrimeQ.bitLength();
+				if (excessBits > 0)
+				{
+					bigInteger2 = bigInteger2.divide(ManagedDsa.two.pow(excessBits));
+				}
 				BigNumber bigInteger3 = this.Generator.modPow(bigInteger, this.PrimeP).mod(base.PrimeQ);
 				BigNumber m = bigInteger.modInverse(base.PrimeQ);
 				BigNumber bigInteger4 = bigInteger2.add(this.context.secret.multiply(bigInteger3));
@@ -103,6 +108,8 @@ namespace Asn1Codec
 					}
 					else if (this.SignatureFormat == ManagedDsa.Asn1Format)
 					{
+						array2 = ManagedDsa.ToAsn1Integer(array2);
+						array3 = ManagedDsa.ToAsn1Integer(array3);
 						array4 = new byte[array2.Length + array3.Length + 6];
 						int num2 = 0;
 						array4[num2++] = 48;
@@ -302,6 +309,14 @@ namespace Asn1Codec
 			{
 				this.context.secret = new BigNumber(1, parameters.X);
 			}
+			else
+			{
+				this.context.secret = null;
+			}
+			if (parameters.Y == null)
+			{
+				base.PublicKey = this.Generator.modPow(this.context.secret, this.PrimeP);
+			}
 		}
 
 		public byte[] SignDataStream(Stream inputStream)
@@ -391,15 +406,16 @@ namespace Asn1Codec
 			}
 			else
 			{
-				array = new byte[rgbHash.Length];
-				ArrayCopier.Copy<Array, Array>(rgbSignature, 0, array, 0, rgbHash.Length, '͝', 849);
-				int num4 = rgbSignature.Length - rgbHash.Length;
+				int qLen = (base.PrimeQ.bitLength() + 7) / 8;
+				int num4 = rgbSignature.Length - qLen;
 				if (num4 <= 0)
 				{
 					return false;
 				}
+				array = new byte[qLen];
+				ArrayCopier.Copy<Array, Array>(rgbSignature, 0, array, 0, qLen, '͝', 849);
 				array2 = new byte[num4];
-				ArrayCopier.Copy<Array, Array>(rgbSignature, rgbHash.Length, array2, 0, rgbSignature.Length - rgbHash.Length, 'ñ', 253);
+				ArrayCopier.Copy<Array, Array>(rgbSignature, qLen, array2, 0, rgbSignature.Length - qLen, 'ñ', 253);
 			}
 			BigNumber r = new BigNumber(1, array);
 			BigNumber s = new BigNumber(1, array2);
@@ -408,6 +424,11 @@ namespace Asn1Codec
 				return false;
 			}
 			BigNumber h = new BigNumber(1, rgbHash);
+			int excessHashBits = rgbHash.Length * 8 - base.PrimeQ.bitLength();
+			if (excessHashBits > 0)
+			{
+				h = h.divide(ManagedDsa.two.pow(excessHashBits));
+			}
 			BigNumber w = s.modInverse(base.PrimeQ);
 			BigNumber m = h.multiply(w).mod(base.PrimeQ);
 			BigNumber m2 = r.multiply(w).mod(base.PrimeQ);
@@ -436,6 +457,17 @@ namespace Asn1Codec
 		{
 			int num;
 			return signature != null && signature.Length >= 6 && (signature[num = 0] == 48 && ++num + (int)(signature[num++] & 255) <= signature.Length && signature[num++] == 2 && (num += (int)(signature[num] & 255) + 1) < signature.Length && signature[num++] == 2 && num + (int)(signature[num] & 255) < signature.Length);
+		}
+
+		private static byte[] ToAsn1Integer(byte[] value)
+		{
+			if (value.Length == 0 || (value[0] & 128) == 0)
+			{
+				return value;
+			}
+			byte[] result = new byte[value.Length + 1];
+			Array.Copy(value, 0, result, 1, value.Length);
+			return result;
 		}
 
 		public const int IeeeP1363Format = 0;
