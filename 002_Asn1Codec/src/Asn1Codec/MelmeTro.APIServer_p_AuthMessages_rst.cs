@@ -205,7 +205,11 @@ namespace Asn1Codec
 				ArrayList arrayList = ParameterItem.SplitPairs(value, ',');
 				if (base.challengeStage == DigestAuthenticator.ChallengeStage)
 				{
-					this.charset = ParameterItem.FindValue(arrayList as EntryList, "charset");
+					string charsetValue = ParameterItem.FindValue(arrayList as EntryList, "charset");
+					if (!string.IsNullOrEmpty(charsetValue))
+					{
+						this.charset = charsetValue;
+					}
 					this.qop = ParameterItem.FindValue(arrayList as EntryList, "qop");
 					this.algorithm = ParameterItem.FindValue(arrayList as EntryList, "algorithm");
 					// A missing algorithm parameter falls back to MD5.
