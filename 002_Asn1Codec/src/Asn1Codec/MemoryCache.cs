@@ -84,18 +84,24 @@ namespace Asn1Codec
       public string[] GetTableNames()
       {
           object names = new TypedList<string>();
-          var keys = entries.GetKeyList();
-          for (; (keys as ArrayListEnumerator).HasNext(); )
+          lock (syncRoot)
           {
-              (names as TypedList<string>).Add((string) (keys as ArrayListEnumerator).Next());
+              var keys = entries.GetKeyList();
+              for (; (keys as ArrayListEnumerator).HasNext(); )
+              {
+                  (names as TypedList<string>).Add((string) (keys as ArrayListEnumerator).Next());
+              }
           }
           return (string[]) (names as TypedList<string>).ToArrayOf(typeof(string));
       }
 
       public CacheEntry4 GetEntry(string tableName)
       {
-          var entry = entries.Get2(infoModal_rst.GetPathPart<string>(tableName, 252, 203));
-          return entry as CacheEntry4;
+          lock (syncRoot)
+          {
+              var entry = entries.Get2(infoModal_rst.GetPathPart<string>(tableName, 252, 203));
+              return entry as CacheEntry4;
+          }
       }
 
       public IResultSet ExecuteCached(BaseDataStatement statement)
@@ -468,7 +474,7 @@ namespace Asn1Codec
           foreach (var name in names as string[])
           {
               var entry = this.manager.GetEntry(name);
-              if ((entry as CacheEntry4).IsExpired())
+              if (entry != null && (entry as CacheEntry4).IsExpired())
               {
                   this.manager.DropTableQuietly(name);
               }
