@@ -61,7 +61,7 @@ namespace Asn1Codec
 			// insert and update branches.
 			if (this.executionType == ExecDelete)
 			{
-				t.Append("DELETE FROM " + TableName + " WHERE EXISTS SELECT " + ValueHelper2.ConvertToString<object>(cols, '˜', 767) + " FROM " + TableName + "#Temp");
+				t.Append("DELETE FROM " + TableName + " WHERE EXISTS (SELECT " + ValueHelper2.ConvertToString<object>(cols, '˜', 767) + " FROM " + TableName + "#Temp)");
 				return ValueHelper2.ConvertToString<object>(t, '͑', 882);
 			}
 
