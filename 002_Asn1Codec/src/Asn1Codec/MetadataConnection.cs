@@ -305,11 +305,10 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
           string n = list.Get(i);
 
           // Only startup properties whose names begin with "_persist_" are added as session rows.
-          // The check on line 269 uses Contains, which is case-sensitive, so only the lowercase
-          // forms are skipped.
+          // The check below ignores case, so every casing of these names is skipped.
           if (n.StartsWith("_persist_"))
           {
-            if (n.Contains("rtk") || n.Contains("oauthclientid") || n.Contains("oauthclientsecret")) // Don't allow these to be set and viewed
+            if (n.IndexOf("rtk", StringComparison.OrdinalIgnoreCase) >= 0 || n.IndexOf("oauthclientid", StringComparison.OrdinalIgnoreCase) >= 0 || n.IndexOf("oauthclientsecret", StringComparison.OrdinalIgnoreCase) >= 0) // Don't allow these to be set and viewed
               continue;
 
             TypedList<string> r = new TypedList<string>();
