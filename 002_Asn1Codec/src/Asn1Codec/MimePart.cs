@@ -71,7 +71,7 @@ namespace Asn1Codec
 			SocketHelper.Put(MimeTypes, "bmp", new string[2]
 			{
 				"image/bmp",
-				TransferEncodings[1]
+				TransferEncodings[2]
 			});
 			SocketHelper.Put(MimeTypes, "com", new string[2] { "application/octet-stream", TransferEncodings[2] });
 			SocketHelper.Put(MimeTypes, "css", new string[2]
@@ -92,7 +92,7 @@ namespace Asn1Codec
 			SocketHelper.Put(MimeTypes, "gif", new string[2]
 			{
 				"image/gif",
-				TransferEncodings[1]
+				TransferEncodings[2]
 			});
 			SocketHelper.Put(MimeTypes, "htm", new string[2]
 			{
@@ -812,6 +812,7 @@ namespace Asn1Codec
 				SetFileName("");
 				TransferEncodingName = "";
 				MediaType = "";
+				SourceText = "";
 			}
 			// Encoding and media type are guessed from the bytes only when neither is already set,
 			// so values loaded from headers win.
