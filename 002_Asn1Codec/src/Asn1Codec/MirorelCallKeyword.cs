@@ -707,6 +707,7 @@ sealed internal partial class MirorelCallKeyword : ElementBase, IConditional, Da
 	/// </summary>
 	protected internal void Initialize(RequestContext j){
 		SeparatorWritten = false;
+		ReplayingFromCache = false;
 		ItemEmitted = false;
 		PendingException = null;
 		ItemCount = 0;
@@ -926,7 +927,7 @@ sealed internal partial class MirorelCallKeyword : ElementBase, IConditional, Da
 			SavedFeed = new ObjectStack2();
 			// The saved feed key is the cache end point for the op
 			SavedFeedKey = MessageFormatter.y<String, String, String>(FeedName, "/", OpInput.Render(j), 'Ơ', 396);
-			query = Utilities2.BuildQueryString(j.PeekResultItem());
+			query = InputItem != null ? Utilities2.BuildQueryString(InputReference) : Utilities2.BuildQueryString(j.PeekResultItem());
 			if (!MelmeTro.unauth_rst.StringsEqual<String, String>(query, "", 521, 628)) {
 				queryIndex = ResponseState.FindCharIndex<String>(SavedFeedKey, '?', 'τ', 'ϸ');
 				SavedFeedKey = MessageFormatter.y<String, String, String>(SavedFeedKey, queryIndex == -1 ? "?" : "&", query, '»', 151);
