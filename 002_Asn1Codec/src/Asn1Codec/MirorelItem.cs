@@ -33,6 +33,9 @@ namespace Asn1Codec
 			ialNew.Resize(p._DATA.al.GetCount());
 			for(int i = 0; i < p._DATA.al.GetCount(); i++)
 				ialNew.PlaceItem(p._DATA.al.GetAt(i), i);
+			if(p.namespacePrefixes != null)
+				for(int i = 0; i < p.namespacePrefixes.GetCount(); i++)
+					res.namespacePrefixes.Add(p.namespacePrefixes.GetAt(i));
 	
 			return res;
 		}
@@ -477,10 +480,10 @@ namespace Asn1Codec
 
 			if (index == -1)
 			{
-				// New slots are numbered by the current key count. For example, with keys at slots
-				// 0 and 1, the new key gets slot 2. This holds only while no key has been removed,
-				// because LoadFromList drops keys without renumbering.
-				index = _DATA.aIndex.GetCount();
+				// New slots are numbered past both the current key count and the value list. For
+				// example, with keys at slots 0 and 1, the new key gets slot 2. Slots of keys
+				// removed by LoadFromList are not reused.
+				index = Math.Max(_DATA.aIndex.GetCount(), _DATA.al.GetCount());
 				_DATA.aIndex.Put(key, index);
 
 				SetValueAt((object) val, index);
@@ -591,7 +594,7 @@ namespace Asn1Codec
 			int index = IndexOf(key);
 			if (index == -1)
 			{
-				index = _DATA.aIndex.GetCount();
+				index = Math.Max(_DATA.aIndex.GetCount(), _DATA.al.GetCount());
 				_DATA.aIndex.Put(key, index);
 			}
 			SetValueAt(val, index);
@@ -628,9 +631,8 @@ namespace Asn1Codec
 			int iii = 0;
 			while(iii < _DATA.al.GetCount())
 			{
-				// The cast assumes each slot holds a string or null. A slot that holds a list
-				// would fail here.
-				string str = (string) _DATA.al.GetAt(iii);
+				// Each slot is appended as an object, so a slot that holds a list is printed too.
+				object str = _DATA.al.GetAt(iii);
 				sb.Append("[").Append((object) iii).Append("]").Append("=");
 				sb.Append(str);
 				sb.Append("\r\n");
