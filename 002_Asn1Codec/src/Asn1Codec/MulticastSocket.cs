@@ -70,7 +70,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, p);
+						socket.SetSocketOption(useIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, p);
 					}
 					catch(Exception e)
 					{
