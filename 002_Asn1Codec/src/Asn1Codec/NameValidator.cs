@@ -41,7 +41,7 @@ namespace Asn1Codec
             return this.state.Key[this.state.Length++] & 0xff;
         }
         /// <summary>
-        /// The first byte is fetched through ReadNextByte, so end of data is reported as -1 before
+        /// The first byte is fetched through ReadNextByte, so end of data is reported as 0 before
         /// anything is written into buf.
         /// </summary>
         public override int Read(byte[] buf, int ofs, int len)
@@ -49,7 +49,7 @@ namespace Asn1Codec
             int res = this.ReadNextByte();
             if (res == -1)
             {
-                return res;
+                return 0;
             }
             buf[ofs] = (byte)res;
             res = 1;
