@@ -116,7 +116,15 @@ namespace Asn1Codec
             // Request unique write access
             MethodWaitHandleCall(this.mtargetObj.WriteMutex, waitMs);
             // Wait until there are no readers
-            MethodWaitHandleCall(this.mtargetObj.DoneEvent, waitMs);
+            try
+            {
+                MethodWaitHandleCall(this.mtargetObj.DoneEvent, waitMs);
+            }
+            catch
+            {
+                this.mtargetObj.WriteMutex.ReleaseMutex();
+                throw;
+            }
         }
 
         public void ReleaseReaders()
