@@ -556,7 +556,7 @@ namespace Asn1Codec
             string group = aid.ReadNextSegment();
             string high1 = aid.ReadNextSegment();
             string low1 = aid.ReadNextSegment();
-            bool newsgroupPermissions = BufferHelper.EqualsOrdinal(aid.ReadNextSegment(), "Y");
+            bool newsgroupPermissions = string.Equals(aid.ReadNextSegment(), "y", StringComparison.OrdinalIgnoreCase);
 
 			long low = 0L;
 			long high = 0L;
@@ -1266,38 +1266,37 @@ namespace Asn1Codec
 							{
 								value = Settings.DecodeHeader(value);
 							}
-							// These comparisons use ordinal equality on lowercase names, so a
-							// Subject value decoded above is only appended here if the header name
-							// matches this lowercase spelling exactly.
-							if (BufferHelper.EqualsOrdinal(state.R, "from"))
+							// These comparisons ignore case, so a Subject value decoded above is
+							// appended here whatever capitalisation the header name uses.
+							if (string.Equals(state.R, "from", StringComparison.OrdinalIgnoreCase))
 							{
 								state.G = state.G + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "reply-to"))
+							else if (string.Equals(state.R, "reply-to", StringComparison.OrdinalIgnoreCase))
 							{
 								state.D = state.D + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "newsgroups"))
+							else if (string.Equals(state.R, "newsgroups", StringComparison.OrdinalIgnoreCase))
 							{
 								currentGroup = currentGroup + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "references"))
+							else if (string.Equals(state.R, "references", StringComparison.OrdinalIgnoreCase))
 							{
 								state.b = state.b + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "organization"))
+							else if (string.Equals(state.R, "organization", StringComparison.OrdinalIgnoreCase))
 							{
 								organization = organization + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "subject"))
+							else if (string.Equals(state.R, "subject", StringComparison.OrdinalIgnoreCase))
 							{
 								state.Q = state.Q + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "message-id"))
+							else if (string.Equals(state.R, "message-id", StringComparison.OrdinalIgnoreCase))
 							{
 								state.S = state.S + value;
 							}
-							else if (BufferHelper.EqualsOrdinal(state.R, "date"))
+							else if (string.Equals(state.R, "date", StringComparison.OrdinalIgnoreCase))
 							{
 								lastDate = lastDate + value;
 							}
@@ -1308,6 +1307,7 @@ namespace Asn1Codec
 
 			case 2:
 				OnProgress(1);
+				state.N = true;
 				Retained = 3;
 				state.X = 0L;
 				if (vdkGW.Length != 0)
