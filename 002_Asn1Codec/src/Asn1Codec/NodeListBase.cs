@@ -86,6 +86,15 @@ namespace Asn1Codec
                 }
                 else
                 {
+                    offset = SkipEndOfContents(0, data, offset);
+                    if (complete)
+                    {
+                        break;
+                    }
+                    if (indefinite && (data.Length <= offset || (data.Length == offset + 1 && ReadByteAt(data, offset) == 0)))
+                    {
+                        return offset;
+                    }
                     node = CreateNextNode();
                     SIGN.AddToList<ArrayList, object>(Elements, node, 853, '\u0313');
                 }
