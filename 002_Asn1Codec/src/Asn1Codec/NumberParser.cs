@@ -334,8 +334,8 @@ namespace Asn1Codec
         // scale.
         value = meta.SqlConstant.GetValueAsString((string)null);
         ColumnInfo info = meta.GetInfo();
-        // -1 is replaced by the column's metadata type before converting.
-        if (dataType == - 1)
+        // -1 or -99 is replaced by the column's metadata type before converting.
+        if (dataType == - 1 || dataType == - 99)
         {
           dataType = info.GetDataType();
         }
