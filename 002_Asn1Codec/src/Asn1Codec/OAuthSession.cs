@@ -726,9 +726,9 @@ namespace Asn1Codec
 				}
 				else if (this.state.P == 1)
 				{
-					// The RSA signature bytes are computed once and cached in rsaKey. Later calls
-					// reuse them even if the URL or parameters change, until SetRsaKey resets the
-					// value.
+					// The RSA signature bytes are computed into rsaKey unless already set, and the
+					// value is cleared once used, so the next request is signed over its own base
+					// string.
 					if (this.GetRsaKey() == null)
 					{
 						CryptoFacade signer = new CryptoFacade();
@@ -749,6 +749,10 @@ namespace Asn1Codec
 					catch (Exception)
 					{
 						throw ErrorFactory.K("OAuthException", "Unable to set the oauth signature.", new object[0]);
+					}
+					finally
+					{
+						this.SetRsaKey(null);
 					}
 				}
 			}
