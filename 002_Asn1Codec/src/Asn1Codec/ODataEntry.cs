@@ -192,6 +192,9 @@ namespace Asn1Codec {
 								string m = FindAnnotationValue(er, MediaETagAnnotation);
 								if (ODataRequestClient.IsNullOrEmpty(m) == false && ODataRequestClient.IsNullOrEmpty(Fragment) == true)
 									Fragment = m;
+							} else if (MelmeTro.unauth_rst.StringsEqual<string, string>(key, ETagAnnotation, 762, 647)) {
+								if (ODataRequestClient.IsNullOrEmpty(value) == false && ODataRequestClient.IsNullOrEmpty(Fragment) == true)
+									Fragment = value;
 							}
 						}
 						er = er.GetPreviousSibling() as PathNode;
@@ -387,6 +390,8 @@ namespace Asn1Codec {
 		/// The cached lists are dropped so they are rebuilt from the newly loaded XML.
 		/// </summary>
 		public override void LoadFromXml(string an) {
+			editLink = null;
+			Fragment = null;
 			base.LoadFromXml(an);
 			properties = null;
 			links = null;
