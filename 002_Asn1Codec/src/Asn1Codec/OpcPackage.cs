@@ -181,8 +181,8 @@ namespace Asn1Codec {
 
 		/// <summary>
 		/// Starting from the root relationships, this walks every target's own .rels file
-		/// depth-first into one flat list. A relationship cycle between parts would recurse without
-		/// end.
+		/// depth-first into one flat list. A target already in the list is not walked a second
+		/// time.
 		/// </summary>
 		public void CreatePackage() {
 			try {
@@ -481,13 +481,25 @@ namespace Asn1Codec {
 
 		/// <summary>
 		/// The child .rels path is built the same way as in LoadPartRelationships. A target without
-		/// a slash yields "/_rels/.rels" again, which re-reads the root relationships.
+		/// a folder yields "/_rels/" followed by its own name and ".rels".
 		/// </summary>
 		private void CollectRelationships(string relsPath, EntryList target) {
 			EntryList found = ReadRelationships(relsPath);
 			for (int i = 0; i < found.GetCount(); i++) {
 				Relationship relationship = (Relationship) found.PeekItem(i);
+				bool seen = false;
+				for (int j = 0; j < target.GetCount(); j++) {
+					if (BufferHelper.EqualsOrdinal(relationship.GetTarget(), ((Relationship) target.PeekItem(j)).GetTarget())) {
+						seen = true;
+						break;
+					}
+				}
+
 				EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(target, relationship, 705, '˗');
+				if (seen) {
+					continue;
+				}
+
 				string parent = GetParentPart(relationship.GetTarget());
 				string lastSegment = GetLastSegment(relationship.GetTarget());
 				CollectRelationships(ParameterHandlerBase.ConcatStrings<string, string, string, string>(parent, "/_rels/", lastSegment, ".rels", 'ƴ', 413), target);
@@ -646,10 +658,10 @@ namespace Asn1Codec {
 
 		private string GetLastSegment(string path) {
 			int slash = MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(path, '/', 80, 108);
-			if (slash > 0) {
+			if (slash >= 0) {
 				return BufferHelper.SubstringRange(path, slash + 1, ValueHelper.MeasureStringLength<string>(path, 414, 395));
 			} else {
-				return "";
+				return path;
 			}
 		}
 
@@ -750,11 +762,11 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// This calls itself rather than the handler, so it recurses whenever a handler is set.
+		/// Forwards the pair to the handler when one is set.
 		/// </summary>
 		public void WritePathPair(string first, string second) {
 			if (state.Handler != null) {
-				this.WritePathPair(first, second);
+				state.Handler.OnProcessingInstruction(first, second);
 			}
 		}
 
