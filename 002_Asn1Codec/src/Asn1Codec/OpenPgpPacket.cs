@@ -377,9 +377,9 @@ namespace Asn1Codec
 				index++;
 			}
 			WriteNumber(target, bits, 2);
-			// index is one past the octet that holds the first set bit, so it steps back to start
-			// the copy at that octet.
-			index--;
+			// When a set bit was found, index is one past the octet that holds it, so it steps back
+			// to start the copy at that octet.
+			index -= bit >= 0 ? 1 : 0;
 			target.h(BufferHelper.F(data, index, count - index));
 		}
 
