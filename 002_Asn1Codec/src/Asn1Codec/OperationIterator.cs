@@ -481,6 +481,12 @@ namespace Asn1Codec
 			SetError(exception);
 			SetState(StateStopping);
 
+			// The worker thread cannot wait for its own exit; Dispatch rethrows the error.
+			if (Thread.CurrentThread == operationState.Worker)
+			{
+				return;
+			}
+
 			// Wait until the underlying finish or wait 2000 ms
 			long start;
 			lock (syncRoot)
