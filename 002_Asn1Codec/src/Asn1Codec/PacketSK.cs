@@ -370,7 +370,7 @@ namespace Asn1Codec
             {
                 throw new OpmlException(122, CryptoHelper4.GetErrorMessage(122));
             }
-            if (GetVersion() == 3)
+            if (GetVersion() == 3 && GetAlgorithm() != 0)
             {
                 DecryptV3(password);
                 return;
