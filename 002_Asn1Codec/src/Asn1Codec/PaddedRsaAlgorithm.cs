@@ -189,7 +189,7 @@ namespace Asn1Codec
             if (result.Length < KeySizeValue / 8)
             {
                 byte[] padded = new byte[KeySizeValue / 8];
-                DictionaryHelper.CopyBlock(result, 0, padded, 1, result.Length);
+                DictionaryHelper.CopyBlock(result, 0, padded, padded.Length - result.Length, result.Length);
                 result = padded;
             }
             return result;
@@ -681,14 +681,14 @@ namespace Asn1Codec
             RSAParameters parameters = new RSAParameters();
             parameters.Modulus = modulus.HE();
             parameters.Exponent = CryptoHelper.GetUnsignedBytes(gds.H);
-            parameters.P = CryptoHelper.GetUnsignedBytes(primeP);
-            parameters.Q = CryptoHelper.GetUnsignedBytes(primeQ);
-            parameters.DP = CryptoHelper.GetUnsignedBytes(exponentP);
-            parameters.DQ = CryptoHelper.GetUnsignedBytes(exponentQ);
-            parameters.InverseQ = CryptoHelper.GetUnsignedBytes(inverseQ);
             if (includePrivateParameters)
             {
-                // D is included only on request, although the CRT parts above are always exported.
+                // D and the CRT parts are included only on request.
+                parameters.P = CryptoHelper.GetUnsignedBytes(primeP);
+                parameters.Q = CryptoHelper.GetUnsignedBytes(primeQ);
+                parameters.DP = CryptoHelper.GetUnsignedBytes(exponentP);
+                parameters.DQ = CryptoHelper.GetUnsignedBytes(exponentQ);
+                parameters.InverseQ = CryptoHelper.GetUnsignedBytes(inverseQ);
                 parameters.D = CryptoHelper.GetUnsignedBytes(gds.O);
             }
             return parameters;
@@ -742,8 +742,13 @@ namespace Asn1Codec
             modulus = modulusValue;
             gds.H = exponentValue;
             gds.O = privateExponent;
-            // Missing or empty CRT parts are not cleared, so values from an earlier import or
-            // generation stay in place unless Reset is called first.
+            // CRT parts from an earlier import or generation are cleared, so missing or empty
+            // parts are left unset or derived below.
+            primeP = null;
+            primeQ = null;
+            exponentP = null;
+            exponentQ = null;
+            inverseQ = null;
             if (parameters.P != null && parameters.P.Length > 0)
             {
                 primeP = new BigNumber(1, parameters.P);
