@@ -152,13 +152,15 @@ namespace Asn1Codec {
    object bs;
    Array ret;
 
-   // When the flag is set the key is returned Base64-encoded. The encoded form is written back
-   // into result, so each further call encodes it again.
+   // When the flag is set the key is returned Base64-encoded. The encoded form is built in a
+   // separate buffer, so result keeps the raw key.
    if (this.state.HasNotBefore) {
     bs = new ByteBuffer3();
     (bs as ByteBuffer3).S(this.result.r(), this.result.Q());
-    this.result.l();
-    SignatureCryptoHelper.AppendBase64((bs as ByteBuffer3).r(), (bs as ByteBuffer3).Q(), this.result);
+    ByteBuffer3 encoded = new ByteBuffer3();
+    SignatureCryptoHelper.AppendBase64((bs as ByteBuffer3).r(), (bs as ByteBuffer3).Q(), encoded);
+    ret = encoded.r();
+    return ret as byte[];
    }
 
    ret = this.result.r();
