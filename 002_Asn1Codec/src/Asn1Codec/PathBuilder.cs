@@ -226,8 +226,6 @@ namespace Asn1Codec
 
 						if (indices[0] >= 0)
 						{
-							current.SetNodeType(JsonNodeBase<JsonItem>.NodeArray);
-
 							AddIndexedNodes(indices, isLast, nodeType, nodeValue, type);
 						}
 						else if (isLast)
@@ -315,6 +313,10 @@ namespace Asn1Codec
 			catch (MelmeTro.MIRORELException ex)
 			{
 				throw new LocalizedException("Error adding XPath: " + ex.GetDetails());
+			}
+			finally
+			{
+				current = null;
 			}
 		}
 
