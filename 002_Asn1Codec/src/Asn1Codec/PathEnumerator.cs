@@ -87,6 +87,10 @@ namespace Asn1Codec
 				k = c[n];
 				switch( k ) {
 				case '.': 
+					// A dot inside an open bracket belongs to the bracketed name.
+					if( c[f] == '[' ) {
+						break;
+					}
 					// Two dots in a row add a ".." token; the part before the first dot was added
 					// already.
 					if( l == '.' ) {
