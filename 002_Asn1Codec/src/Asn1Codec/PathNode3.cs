@@ -440,7 +440,10 @@ namespace Asn1Codec
                             // The node's Rows is set to the position written in the path, so
                             // GetPathSegment and GetODataSegment print that position for an
                             // unnamed node.
-                            node.Rows = ParseDigits(filter);
+                            if (node != null)
+                            {
+                                node.Rows = ParseDigits(filter);
+                            }
                         }
                         else if (index != 1)
                         {
@@ -487,7 +490,10 @@ namespace Asn1Codec
                             node = node.WriteChannel as PathNode3;
                         }
 
-                        node.Rows = rowIndex;
+                        if (node != null)
+                        {
+                            node.Rows = rowIndex;
+                        }
                     }
                     else
                     {
@@ -585,7 +591,10 @@ namespace Asn1Codec
 
                         // Rows keeps the 0-based position from the path, unlike ResolvePath, which
                         // keeps the 1-based one.
-                        node.Rows = ParseDigits(filter);
+                        if (node != null)
+                        {
+                            node.Rows = ParseDigits(filter);
+                        }
                     }
                     else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(filter, "last()", 406, 446))
                     {
@@ -621,7 +630,10 @@ namespace Asn1Codec
                             node = node.WriteChannel as PathNode3;
                         }
 
-                        node.Rows = rowIndex;
+                        if (node != null)
+                        {
+                            node.Rows = rowIndex;
+                        }
                     }
                     else
                     {
