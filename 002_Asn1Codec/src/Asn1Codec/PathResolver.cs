@@ -98,7 +98,7 @@ namespace Asn1Codec
 						}
 						if (num == 0)
 						{
-							this.state.Index = 2;
+							this.state.Index = this.state.Left.GetCount() > 0 ? 2 : 3;
 						}
 					}
 					else
@@ -207,9 +207,10 @@ namespace Asn1Codec
 						flag = true;
 					}
 				}
-				if (this.state.Left.GetCount() > 1)
+				int startDepth = ((MatchState)start).GetDepth();
+				if (flag && this.state.Left.GetCount() > startDepth)
 				{
-					PathSegment2 second = (PathSegment2)this.state.Left.PeekItem(1);
+					PathSegment2 second = (PathSegment2)this.state.Left.PeekItem(startDepth);
 					((MatchState)start).AddSegment(second.GetBody());
 				}
 				if (flag)
