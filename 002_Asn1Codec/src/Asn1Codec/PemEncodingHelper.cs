@@ -127,7 +127,7 @@ namespace Asn1Codec {
       // Searches run on the lowered copy, but the value is sliced from the original headers.
       // Positions match only while lowering keeps the string length.
       string lowered=MelmeTro.includes.infoModal_rst.GetPathPart<string>(headers,841,894);
-      name=MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string,string>(name,": ",460,'ǵ');
+      name=MelmeTro.includes.infoModal_rst.GetPathPart<string>(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string,string>(name,": ",460,'ǵ'),841,894);
       // A header at the very start is found by prefix at position 0. Otherwise the search looks
       // for NewLine+name and adds 2 to step past the line break.
       int start=MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string,string>(lowered,name,431,391)?0:StringIndexer.N<string,string>(lowered,MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string,string>(ProtocolConstants.NewLine,name,323,'ź'),909,1021)+2;
@@ -742,8 +742,8 @@ namespace Asn1Codec {
       {
         return text;
       }
-      // If every character is in the trim set, start stays 0 and end stays Length-1, so the text
-      // is returned unchanged rather than emptied.
+      // If every character is in the trim set, start stays 0 and end stays -1, so the result is
+      // empty.
       int start=0;
       for(int i=0;i<ValueHelper.MeasureStringLength<string>(text,798,779);i++)
       {
@@ -763,7 +763,7 @@ namespace Asn1Codec {
           break;
         }
       }
-      int end=ValueHelper.MeasureStringLength<string>(text,1007,1018)-1;
+      int end=-1;
       for(int i=ValueHelper.MeasureStringLength<string>(text,242,231)-1;i>=0;i--)
       {
         char current=ColumnVisitor.ReadCharAt<string>(text,i,'ė','Ÿ');
@@ -808,11 +808,13 @@ namespace Asn1Codec {
       // count is capped at the number of elements left after start.
       count=MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(count,values.Length-start,394,'ƶ');
       TextBuilder builder=new TextBuilder();
-      // The loop compares the index against count, not start+count, so any start above 0 shifts
-      // the window. The separator is also skipped only at index 0.
+      // The loop runs from start up to start+count. The separator is skipped only before the
+      // first element.
+      int first=start;
+      count+=start;
       for(;start<count;start++)
       {
-        if(start!=0)
+        if(start!=first)
         {
           builder.Append(separator);
         }
