@@ -1423,8 +1423,7 @@ namespace Asn1Codec
         case ReadModeList:
           {
             // Each LIST line is "number size". A line that cannot be parsed, such as the closing
-            // ".", ends list mode and wakes no one else here; WaitForRead loops until readMode is
-            // normal.
+            // ".", ends list mode and wakes the thread waiting in WaitForRead.
             string text = Settings.x(sBuf);
             int separator = text.IndexOf(' ');
             try
@@ -1438,6 +1437,7 @@ namespace Asn1Codec
             catch (Exception)
             {
               readMode = ReadModeNormal;
+              SocketHelper.J(SyncRoot);
             }
             break;
           }
@@ -1457,6 +1457,7 @@ namespace Asn1Codec
             catch (Exception)
             {
               readMode = ReadModeNormal;
+              SocketHelper.J(SyncRoot);
             }
             break;
           }
@@ -1532,7 +1533,7 @@ namespace Asn1Codec
     public void ProcessHeader(string name, string value, string rawValue)
     {
       // A line without a name continues the previous header
-      if (name.Length == 0 && (maxHeaders == -1 || headers.GetCount() <= maxHeaders))
+      if (name.Length == 0 && (maxHeaders == -1 || headers.GetCount() < maxHeaders || (headers.GetCount() == maxHeaders && state.Level > -1)))
       {
         // If the first line is a continuation, no header has been stored yet, so this depends on
         // what GetLastItem returns on an empty list.
@@ -1555,6 +1556,8 @@ namespace Asn1Codec
         headers.AddItem(new TextAccumulator(name, value));
         state.Level = headers.GetCount() - 1;
       }
+      else if (name.Length > 0)
+        state.Level = -1;
 
       // Stored even when the header was dropped by the cap, so the encoded-word join above always
       // compares against the line just before.
