@@ -95,7 +95,7 @@ namespace Asn1Codec
 								xmlParser.CheckXPath(MessageFormatter2.r<object, object, object>("/MelmeTroGlobalProfile/[", i, "]", 'ǘ', 'Ǒ'));
 								string name = (string)(object)xmlParser.GetNodeValueText();
 								string value = (string)(object)xmlParser.GetNodeContent();
-								((ObjectHashtable)hashtable).Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 917, 930), value);
+								((ObjectHashtable)hashtable).Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(System.Xml.XmlConvert.DecodeName(name), 917, 930), value);
 								xmlParser.CheckXPath("/MelmeTroGlobalProfile/");
 							}
 						}
@@ -166,11 +166,11 @@ namespace Asn1Codec
 							{
 								str,
 								"<",
-								text,
+								System.Xml.XmlConvert.EncodeLocalName(text),
 								">",
 								Utilities2.XmlEscape((string)c.Get(text)),
 								"</",
-								text,
+								System.Xml.XmlConvert.EncodeLocalName(text),
 								">\n"
 							}, 842, 855);
 						}
