@@ -2289,7 +2289,7 @@ namespace Asn1Codec
 				{
 					if (proxyState.Key[9] == 50)
 						CompleteConnection();
-					else if (proxyState.Key[9] == 52)
+					else
 						throw new OpmlException(FirewallError, MessageFormatter.y<string, string, string>("Firewall error. ", BufferHelper.hT(proxyState.Key, httpErrorEncoding), ".", 'Ȏ', 546));
 				}
 				catch (Exception)
