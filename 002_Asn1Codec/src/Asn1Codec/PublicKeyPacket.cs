@@ -435,9 +435,9 @@ namespace Asn1Codec
             ValidateVersion(Offset);
             OpenPgpPacket.WriteNumber(output, Offset, 1);
             OpenPgpPacket.WriteTimestamp(output, creationTime);
-            // Only version 3 writes the 2-byte expiry field on output, while parsing reads it for
-            // versions 2 and 3, so a version 2 packet is not written back in the form it was read.
-            if (Offset == 3)
+            // Versions 2 and 3 write the 2-byte expiry field on output, matching the fields that
+            // parsing reads for those versions.
+            if (Offset == 2 || Offset == 3)
             {
                 OpenPgpPacket.WriteNumber(output, expireDays, 2);
             }
