@@ -281,8 +281,8 @@ namespace Asn1Codec
       }
       builder.Write("MIRORELPushKeyWord.Exec(");
       builder.WriteConstructorCall("MIRORELPushKeyWord", new object[] { itemName, title, this.state.Secondary, this.state.Tertiary, this.state.Primary });
-      object children = this.node.GetDescendants();
-      if ((((ObjectStack2)(children)).GetCount() > 0))
+      object children = (this.node != null) ? this.node.GetDescendants() : null;
+      if ((children != null && ((ObjectStack2)(children)).GetCount() > 0))
       {
         // Backspace(1) drops the last character written by the constructor call, so the children
         // block can be added inside the same argument list.
