@@ -296,7 +296,7 @@ namespace Asn1Codec {
                 if (oc is SqlGeneralColumn)
                 {
                     object stable = oc.GetTable();
-                    ISqlCloneable tableObj = (SqlTable)stable;
+                    ISqlCloneable tableObj = stable as ISqlCloneable;
                     if (stable is SqlTable)
                     {
                         string resolvedName = (string)select.GetResolvedTableName(((SqlTable)stable).GetName());
