@@ -101,10 +101,12 @@ namespace Asn1Codec
         {
             S3Location location = GetLocation(c);
             S3Request request = new S3Request(location);
-            HttpWebResponse response = request.PerformHeadRequest();
-            DateTime lastModified = CacheCommandBase.GetLastModified<HttpWebResponse>(response, 816, '̣');
-            lastModified = AsymmetricKeyBase2.ParseUtcTime(ref lastModified, 'ͤ', 'ͤ');
-            return PathUtil.ConvertTicks(lastModified.Ticks);
+            using (HttpWebResponse response = request.PerformHeadRequest())
+            {
+                DateTime lastModified = CacheCommandBase.GetLastModified<HttpWebResponse>(response, 816, '̣');
+                lastModified = AsymmetricKeyBase2.ParseUtcTime(ref lastModified, 'ͤ', 'ͤ');
+                return PathUtil.ConvertTicks(lastModified.Ticks);
+            }
         }
 
         /// <summary>
@@ -168,6 +170,7 @@ namespace Asn1Codec
             private string host;
             private string accessKey;
             private string contentType;
+            private string scheme = Uri.UriSchemeHttp;
 
             private SymmetricCipher2.PendingState state;
 
@@ -180,6 +183,7 @@ namespace Asn1Codec
                 state.Alias = "";
                 Uri lth = new Uri(d);
                 this.host = lth.Host;
+                this.scheme = lth.Scheme;
                 state.Position = lth.Port;
                 ExtractUriInfo(UriPathElement.GetUriPath<System.Uri>(lth, 799, 871));
                 ParseQueryString(lth);
@@ -234,6 +238,14 @@ namespace Asn1Codec
                 }
             }
 
+            public bool VirtualHosted
+            {
+                get
+                {
+                    return state.Enabled;
+                }
+            }
+
             public string ContentType
             {
                 get
@@ -270,6 +282,8 @@ namespace Asn1Codec
                 llbk.state.Iv = state.Iv;
                 llbk.accessKey = AccessKey;
                 llbk.host = this.host;
+                llbk.scheme = this.scheme;
+                llbk.state.Enabled = state.Enabled;
                 llbk.state.Alias = "/";
                 return llbk;
             }
@@ -277,6 +291,7 @@ namespace Asn1Codec
             public Uri GetUri()
             {
                 UriBuilder ltb = new UriBuilder();
+                ltb.Scheme = this.scheme;
                 ltb.Host = this.host;
                 ltb.Port = state.Position;
                 ltb.Path = state.Alias;
@@ -426,6 +441,7 @@ namespace Asn1Codec
             {
                 exchange.Request.Method = "DELETE";
                 PerformCommonRequestChanges();
+                exchange.Response.Close();
             }
 
             public void CreateFolder()
@@ -435,6 +451,7 @@ namespace Asn1Codec
                 exchange.Request.Headers.Add(AmzAclHeader, "public-read");
                 exchange.Request.ContentLength = 0L;
                 PerformCommonRequestChanges();
+                exchange.Response.Close();
             }
 
             public void PerformCommonRequestChanges()
@@ -508,12 +525,13 @@ namespace Asn1Codec
             }
 
             /// <summary>
-            /// For example, bucket "logs" with Resource "/a/b.txt" gives "/logs/a/b.txt"; a path
-            /// without a leading '/' gets one added.
+            /// For example, virtual-hosted bucket "logs" with Resource "/a/b.txt" gives
+            /// "/logs/a/b.txt"; a path-style Resource already holds the bucket and is used as it
+            /// is; a path without a leading '/' gets one added.
             /// </summary>
             private string GetCanonicalResource()
             {
-                string resource = "/" + location.Bucket;
+                string resource = location.VirtualHosted ? "/" + location.Bucket : "";
                 string path = location.Resource;
                 if (!string.IsNullOrEmpty(path))
                 {
