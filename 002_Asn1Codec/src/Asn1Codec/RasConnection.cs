@@ -394,9 +394,8 @@ namespace Asn1Codec {
 							Ras.RasHangUp.Invoke(Handle);
 							do {
 								WaitUntilDeadline();
-								// Polls _wrap.P, the handle saved after a successful dial, but
-								// hangs up Handle. The two are equal once a dial has finished.
-								disconnected = InvalidHandleError == Ras.RasGetConnectStatus.Invoke(this._wrap.P, RawPcapSniffer.ToHandle<StructBase>(status, 296, 342));
+								// Polls Handle, the same handle that was just hung up.
+								disconnected = InvalidHandleError == Ras.RasGetConnectStatus.Invoke(Handle, RawPcapSniffer.ToHandle<StructBase>(status, 296, 342));
 								if (disconnected) {
 									RaiseProgress(8193, 0, "Disconnected", "OK");
 								}
