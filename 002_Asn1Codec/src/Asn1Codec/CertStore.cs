@@ -76,7 +76,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				SendBytes(FormatCode, data, KeyComment);
+				SendBytes(FormatCode, ScratchBuffer, KeyComment);
 			}
 		}
 
