@@ -425,9 +425,9 @@ namespace Asn1Codec {
         public void ReleaseDataNodes() {
             EvdeFen.Sql.IDataNode node = GetDataAccess();
             try {
-                // Walks the data-access chain and authorizes the first OAuthConnection that still
-                // has a next node, then stops.
-                while ((node as EvdeFen.Sql.IDataAccess).GetNext() != null) {
+                // Walks the data-access chain, the last node included, and authorizes the first
+                // OAuthConnection, then stops.
+                while (node != null) {
                     if ((node as EvdeFen.Sql.IDataAccess) is OAuthConnection) {
                         ((OAuthConnection)(node as EvdeFen.Sql.IDataAccess)).Authorize();
                         break;
