@@ -368,7 +368,8 @@ public class CronScheduler {
         // initialize calendar with date
         object  dateCalendar =   new CronMoment(date);
         // calculate a date
-        return NextRun(dateCalendar as CronMoment, cronExpression as CronExpression).ToDateTime();
+        object d = NextRun(dateCalendar as CronMoment, cronExpression as CronExpression);
+        return d is null ? new CronMoment(1970, 1, 1, 0, 0, 0).ToDateTime() : (d as CronMoment).ToDateTime();
     }
 
     /**
