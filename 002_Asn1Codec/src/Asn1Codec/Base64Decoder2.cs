@@ -113,6 +113,14 @@ namespace Asn1Codec
 				// The final flag is set only for this last, leftover batch.
 				this.Decompress(this.buffer, 0, this.state.Position, true);
 			}
+			else if (this.state.IsOpen)
+			{
+				this.state.Source.ProcessOutputChunk(this.buffer, 0, 0, true);
+			}
+			else
+			{
+				this.state.Source.ProcessDecompressChunk(this.buffer, 0, 0, true);
+			}
 			// Throws when the input ended before the parser saw complete content.
 			if (!this.contentReader.complete)
 			{
