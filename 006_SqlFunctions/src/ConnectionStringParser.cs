@@ -255,7 +255,7 @@ namespace SqlFunctions {
                 while (start < end && char.IsWhiteSpace(builder.CharAt(start))) {
                     start++;
                 }
-                while (0 < end && char.IsWhiteSpace(builder.CharAt(end - 1))) {
+                while (start < end && char.IsWhiteSpace(builder.CharAt(end - 1))) {
                     end--;
                 }
             }
