@@ -1275,6 +1275,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PssParametersDecodeWithTheTrailerFieldLeftOut()
+    {
+      // DER leaves out the trailer field when it has its default value 1.
+      var sha256 = new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(Org.BouncyCastle.Asn1.Nist.NistObjectIdentifiers.IdSha256, Org.BouncyCastle.Asn1.DerNull.Instance);
+      var mgf = new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdMgf1, sha256);
+      byte[] der = new Org.BouncyCastle.Asn1.Pkcs.RsassaPssParameters(sha256, mgf, new Org.BouncyCastle.Asn1.DerInteger(32), new Org.BouncyCastle.Asn1.DerInteger(1)).GetEncoded("DER");
+      var decoded = new Asn1Codec.DigestAndSaltParams();
+      decoded.DecodeAll(der);
+      Assert.Equal("2.16.840.1.101.3.4.2.1", decoded.HashAlgorithm.Identifier.oid);
+      Assert.Equal(32, decoded.SaltLength.value);
+      Assert.Equal(1, decoded.TrailerField.value);
+    }
+
+    [Fact]
     public void KeyedHashDerivesThePbkdf2Key()
     {
       byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
