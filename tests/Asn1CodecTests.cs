@@ -1289,6 +1289,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ConnectionStringWithABlankValueIsReadToTheEnd()
+    {
+      var parser = new Asn1Codec.ConnectionStringParser("User=a;Password= ;Server=b");
+      var values = new System.Collections.Generic.List<string>();
+      for (Asn1Codec.ConnectionStringEntry entry; (entry = parser.NextEntry()) != null; )
+        values.Add(entry.Key + "=" + entry.Value);
+      Assert.Equal(new[] { "User=a", "Password=", "Server=b" }, values);
+    }
+
+    [Fact]
     public void KeyedHashDerivesThePbkdf2Key()
     {
       byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
