@@ -180,7 +180,7 @@ namespace SqlFunctions {
 			// "abcdefgh9". When the digits no longer fit, the stem is shortened again and the
 			// search recurses.
 			string started = StringUtil.Substring(name, 0, name.Length - 1);
-			int allowed = maxLength - started.Length;
+			int allowed = maxLength > 0 ? maxLength - started.Length : int.MaxValue;
 			int i = 0;
 			while(true){
 				if (string.Concat(i).Length > allowed) {
