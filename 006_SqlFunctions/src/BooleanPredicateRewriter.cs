@@ -48,13 +48,18 @@ namespace SqlFunctions {
                 if (!q) {
                     m = (SqlConditionNot)c;
                     n = m.GetCondition();
-                    // A NOT that already wraps a condition is kept unchanged; it is not descended
-                    // into, so operands below it get no IS TRUE test.
+                    // A NOT that already wraps a condition is descended into, and rebuilt only when
+                    // its operand changes.
                     q = n is SqlConditionNode;
                     if (!q) {
                         i = new SqlValue(SqlValueType.BOOLEAN, "TRUE");
                         c = new SqlConditionNot(new SqlCriteria(n, ComparisonType.IS, "PREDICT TRUE",
                             new SqlValueExpression(i)));
+                    } else {
+                        l = RewriteConditionNode((SqlConditionNode)n);
+                        if (l != n) {
+                            c = new SqlConditionNot(l);
+                        }
                     }
 
                     p = c;
