@@ -38,16 +38,23 @@ internal sealed class ReplicateGate  : StatusSink {
             // A new entry starts signaled, so the caller that creates it passes straight through.
             Entries.Replace(name, entry);
          }
-         if (entry.IsSignaled) {
-            entry.IsSignaled = false;
-            return;
+         lock (entry) {
+            if (entry.IsSignaled) {
+               entry.IsSignaled = false;
+               return;
+            }
          }
       }
 
       // Monitor.Wait needs the entry's own lock; SyncRoot is released first so Reset can take it.
       lock (entry) {
          try {
-            WaitFor(entry, timeout);
+            while (!entry.IsSignaled) {
+               if (!WaitFor(entry, timeout)) {
+                  throw new ReplicateBusyException("Replicate is busy.");
+               }
+            }
+            entry.IsSignaled = false;
          } catch (Exception) {
             // Any failure while waiting surfaces as ReplicateBusyException, and the original
             // exception is dropped.
@@ -65,8 +72,8 @@ internal sealed class ReplicateGate  : StatusSink {
          string key = name;
          if (Entries.ContainsKey(key)) {
             entry = Entries.Get(name);
-            entry.IsSignaled = true;
             lock (entry) {
+               entry.IsSignaled = true;
                Signal(entry);
             }
          }
@@ -76,8 +83,8 @@ internal sealed class ReplicateGate  : StatusSink {
    private static readonly object SyncRoot = new object();
    private static readonly TypedHashtable<string, GateEntry> Entries = new TypedHashtable<string, GateEntry>();
 
-   private static void WaitFor(object target, int timeout) {
-      Monitor.Wait(target, timeout);
+   private static bool WaitFor(object target, int timeout) {
+      return Monitor.Wait(target, timeout);
    }
 
 
