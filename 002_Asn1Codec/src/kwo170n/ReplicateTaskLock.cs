@@ -27,10 +27,13 @@ namespace kwo170n
 					_SyncTasks.t(Key, task);
 				}
 
-				if (task.IsFree)
+				lock (task)
 				{
-					task.IsFree = false;
-					return;
+					if (task.IsFree)
+					{
+						task.IsFree = false;
+						return;
+					}
 				}
 			}
 
@@ -39,7 +42,14 @@ namespace kwo170n
 			{
 				try
 				{
-					Wait(task, timeout);
+					while (!task.IsFree)
+					{
+						if (!Wait(task, timeout))
+						{
+							throw new Asn1Codec.ReplicationBusyException("Replicate is busy.");
+						}
+					}
+					task.IsFree = false;
 				}
 				catch (Exception)
 				{
@@ -58,17 +68,17 @@ namespace kwo170n
 				if (_SyncTasks.ContainsKey(Key))
 				{
 					SyncTask task = (SyncTask)_SyncTasks.e(Key);
-					task.IsFree = true;
 
 					lock (task)
 					{
+						task.IsFree = true;
 						Signal(task);
 					}
 				}
 			}
 		}
 
-		private static void Wait(object task, int timeout) { ROw.d<object>(task, timeout, '̪', 'ͱ'); }
+		private static bool Wait(object task, int timeout) { return ROw.d<object>(task, timeout, '̪', 'ͱ'); }
 
 		private static void Signal(object task) { FgZ.M<object>(task, '͵', 787); }
 
