@@ -748,6 +748,21 @@ namespace MelmeTro.Tests
       Assert.Equal("p", new SqlTable(null, "s", "p", "a").Resolve().GetName());
       Assert.False(new SqlTable(null, "s", "p", "a").Resolve().HasAlias());
     }
+
+    /// <summary>
+    /// A CACHE statement's column aliases with no size limit (ColumnNameMaxSize not set): a name
+    /// that clashes with one the table already has gets a number.
+    /// </summary>
+    [Fact]
+    public void CacheColumnAliasThatClashesGetsANumberWithoutASizeLimit()
+    {
+      SqlTable table = new SqlTable("people");
+      var names = new Asn1Codec.TypedHashtable<string, string>();
+      string first = Asn1Codec.ColumnResolver.ResolveColumnName(names, table, "Name", -1, true);
+      names.Put(Asn1Codec.StringUtil.ToKey(table.GetFullName() + "[Name]"), first);
+      Assert.Equal("Nm", first);
+      Assert.Equal("N0", Asn1Codec.ColumnResolver.ResolveColumnName(names, table, "Nome", -1, true));
+    }
       /// <summary>
     /// The provider's job as far as its licence check lets it: a query through the project's own
     /// provider name (registered in melmetro.exe.config) against the local MariaDB is refused, as
