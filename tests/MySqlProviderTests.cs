@@ -763,6 +763,27 @@ namespace MelmeTro.Tests
       Assert.Equal("Nm", first);
       Assert.Equal("N0", Asn1Codec.ColumnResolver.ResolveColumnName(names, table, "Nome", -1, true));
     }
+
+    /// <summary>
+    /// An updategram's batched delete: the statement that deletes the rows staged in the #Temp
+    /// table is one the parser reads.
+    /// </summary>
+    [Fact]
+    public void UpdategramBatchedDeleteIsReadByTheParser()
+    {
+      var changes = new Asn1Codec.ChangeSet();
+      foreach (string id in new[] { "1", "2" })
+      {
+        Asn1Codec.RowChange row = changes.AddRow();
+        row.tableName = "people";
+        row.afterColumns.Add(new Asn1Codec.ColumnValue("id", id));
+      }
+      var groups = Asn1Codec.MergeStatementBuilder.GroupCommands(changes);
+      Assert.Equal(1, groups.GetCount());
+      SqlParser parser = SqlParser.Parse(groups.Get(0).BuildStatement());
+      Assert.Null(parser.GetFailedParseException());
+      Assert.IsType<SqlDeleteStatement>(parser.GetStatement());
+    }
       /// <summary>
     /// The provider's job as far as its licence check lets it: a query through the project's own
     /// provider name (registered in melmetro.exe.config) against the local MariaDB is refused, as
