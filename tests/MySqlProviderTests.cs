@@ -784,6 +784,30 @@ namespace MelmeTro.Tests
       Assert.Null(parser.GetFailedParseException());
       Assert.IsType<SqlDeleteStatement>(parser.GetStatement());
     }
+
+    /// <summary>
+    /// REPLICATE's lock on a table: a caller that waited for the table holds it once it is free,
+    /// so the next caller is told the table is busy.
+    /// </summary>
+    [Fact]
+    public void ReplicationWaiterHoldsTheTableOnceItIsFree()
+    {
+      string name = "t" + Guid.NewGuid().ToString("N");
+      Asn1Codec.ReplicationJob first = Asn1Codec.ReplicationJobFactory.CreateJob(name, Asn1Codec.LockMode.Exclusive);
+      first.Execute(1000);
+      Exception waited = null;
+      var waiter = new System.Threading.Thread(() =>
+      {
+        try { Asn1Codec.ReplicationJobFactory.CreateJob(name, Asn1Codec.LockMode.Exclusive).Execute(10000); }
+        catch (Exception e) { waited = e; }
+      });
+      waiter.Start();
+      System.Threading.Thread.Sleep(300);
+      first.Reset();
+      Assert.True(waiter.Join(15000));
+      Assert.Null(waited);
+      Assert.Throws<Asn1Codec.ReplicationBusyException>(() => Asn1Codec.ReplicationJobFactory.CreateJob(name, Asn1Codec.LockMode.Exclusive).Execute(200));
+    }
       /// <summary>
     /// The provider's job as far as its licence check lets it: a query through the project's own
     /// provider name (registered in melmetro.exe.config) against the local MariaDB is refused, as
