@@ -85,6 +85,7 @@ namespace SqlFunctions {
                 // also stops at the sentinel and would pop it, so an unmatched ")" breaks the
                 // final drain.
                 while ((pending = PopInt(operators)) > 10) {
+                  lastOperator = pending;
                   ApplyOperator(operands, pending, flags);
                 }
               }
@@ -158,7 +159,7 @@ namespace SqlFunctions {
       else if ((token.Equals("-"))) {
         // Reads the operand kind and the previous operator code to decide between minus and
         // negation.
-        return (previousKind == 2 || previousCode < 10) ? 42 : 11;
+        return (previousKind == 2 || previousKind == 3 || (previousKind == 1 && previousCode == 2)) ? 42 : 11;
       }
       else if ((token.Equals("!"))) {
         return 12;
