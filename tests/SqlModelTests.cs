@@ -255,5 +255,11 @@ namespace MelmeTro.Tests
       Assert.Equal("a;b" + System.Environment.NewLine, new EvdeFen.Functions.XML_EXTRACT().Evaluate(new object[] { "<r><i>a</i><i>b</i></r>", "i", ";" }));
       Assert.Equal("7", new EvdeFen.Functions.EXPR().Evaluate(new object[] { "1+2*3" }));
     }
+
+    [Fact]
+    public void ExprTakesAMinusAfterAnOpeningParenthesisAsASign()
+    {
+      Assert.Equal("3", new EvdeFen.Functions.EXPR().Evaluate(new object[] { "(-2)+5" }));
+    }
   }
 }
