@@ -196,6 +196,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ExprFormatterGivesAComparisonInParenthesesAsTrueOrFalse()
+    {
+      string s = Script("expr.mirorel",
+        "<mirorel:set attr=\"v\" value=\"[_ | expr('(2 &gt; 1)')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-@json");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Contains("\"v\":\"true\"", r.output);
+    }
+
+    [Fact]
     public void LooseTextAndPrintReachTheConsole()
     {
       // The help pages' mirorel:enum / mirorel:print examples print text, not items.
