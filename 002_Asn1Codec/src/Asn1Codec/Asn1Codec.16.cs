@@ -715,14 +715,17 @@ namespace Asn1Codec
 				// compared.
 				byte[] array2 = new byte[this.j.secondary.Length];
 				GaloisCounterMode.CompleteTag(this.a, array2);
-				// Any mismatching byte throws with code 2001, and decrypted data is returned only
+				// Every byte is compared, so the time taken does not depend on where the tags first
+				// differ. A mismatch throws with code 2001, and decrypted data is returned only
 				// after the whole tag matches.
+				int diff = 0;
 				for (int i = 0; i < this.j.secondary.Length; i++)
 				{
-					if (array2[i] != this.j.secondary[i])
-					{
-						throw new MimeCodecException(2001, "Failed to decrypt: invalid cipher/tag.");
-					}
+					diff |= array2[i] ^ this.j.secondary[i];
+				}
+				if (diff != 0)
+				{
+					throw new MimeCodecException(2001, "Failed to decrypt: invalid cipher/tag.");
 				}
 				return result;
 			}
