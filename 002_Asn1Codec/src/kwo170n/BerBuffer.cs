@@ -380,9 +380,7 @@ namespace kwo170n
                 }
             }
             var value = ((Peek() & 0x80) != 0) ? -1 : 0;
-            // After the extra bytes are skipped, this loop still runs for the full length. A
-            // 5-byte value therefore reads past its own content.
-            for (int i = 0; i < this.length; i++)
+            for (int i = 0; i < Math.Min(this.length, 4); i++)
             {
                 value = value << 8 | ReadByte();
             }
@@ -735,6 +733,7 @@ namespace kwo170n
             }
             else
             {
+                indefiniteLength = false;
                 this.length = first;
             }
             if (this.length < 0)
