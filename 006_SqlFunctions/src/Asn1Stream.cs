@@ -541,6 +541,7 @@ namespace	SqlFunctions
 			}
 			else
 			{
+				this.Indefinite = false;
 				Length = lengthByte;
 			}
 
