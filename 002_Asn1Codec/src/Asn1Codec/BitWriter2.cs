@@ -29,6 +29,7 @@ namespace Asn1Codec {
 		{
 			this.readPosition = 0;
 			writePosition = 0;
+			pendingBits = 0;
 			bitCount = 0;
 		}
 
