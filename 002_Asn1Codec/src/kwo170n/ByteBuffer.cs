@@ -110,7 +110,7 @@ namespace kwo170n {
 
         public Fpd SetOrAppend(byte[] data, int start, int end)
         {
-            return (this.state.A == 0) ? this.Set(data, start, end) : this.Append(data, start, end);
+            return (this.state.A == 0) ? this.Set(data, start, end - start) : this.Append(data, start, end);
         }
 
         public Fpd Append(Fpd other)
