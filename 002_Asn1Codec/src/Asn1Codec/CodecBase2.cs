@@ -163,7 +163,7 @@ namespace Asn1Codec {
 
 		internal int ReadByte()
 		{
-			if (!this.IsAtBlockEnd())
+			if (inputPosition < inputEnd)
 			{
 				int value;
 				// Masking with 0xff keeps byte values in 0..255, so they never equal EndOfInput
