@@ -1423,6 +1423,16 @@ namespace MelmeTro.Tests
       Assert.Throws<System.Security.Cryptography.CryptographicException>(() => des.SetKeyBytes(new byte[] { 1, 1, 1, 1, 1, 1, 1, 1 }));
     }
 
+    [Fact]
+    public void BerReaderReadsADefiniteElementAfterAnIndefiniteOne()
+    {
+      // An indefinite-length constructed OCTET STRING ("AB" in one segment), then a definite
+      // OCTET STRING "C" (X.690 8.1.3.6 and 8.7.3).
+      var reader = new Asn1Codec.BerCodec(new byte[] { 0x24, 0x80, 0x04, 0x02, 0x41, 0x42, 0x00, 0x00, 0x04, 0x01, 0x43 });
+      Assert.Equal(new byte[] { 0x41, 0x42 }, reader.ReadContent());
+      Assert.Equal(new byte[] { 0x43 }, reader.ReadContent());
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
