@@ -1433,6 +1433,13 @@ namespace MelmeTro.Tests
       Assert.Equal(new byte[] { 0x43 }, reader.ReadContent());
     }
 
+    [Fact]
+    public void Base64DecoderDecodesTheRangeFromItsOffset()
+    {
+      byte[] input = System.Text.Encoding.ASCII.GetBytes("--TWFueQ==");
+      Assert.Equal("Many", System.Text.Encoding.ASCII.GetString(new Asn1Codec.Base64Decoder().Decode(input, 2, 8)));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
