@@ -135,6 +135,7 @@ namespace Ciphers {
 
 			HttpWebResponse resp = s3connection.Head();
 			DateTime result = resp.LastModified;
+			resp.Close();
 			// The HEAD response time is converted to local time before its ticks are passed on.
 			result = result.ToLocalTime();
 
