@@ -280,6 +280,7 @@ namespace Ciphers {
 		internal sealed class StreamFileOptions {
 			private const string BUCKET_SUFFIX = ".s3.amazonaws.com";
 
+			private string _scheme;
 			private string _host;
 			private string _bucket;
 			private string _secretKey;
@@ -296,6 +297,7 @@ namespace Ciphers {
 			public StreamFileOptions(string url) {
 				_vMD.Path = "";
 				var uri = new Uri(url);
+				_scheme = uri.Scheme;
 				_host = uri.Host;
 				_vMD.Port = uri.Port;
 				this.SetBucketAndKey(uri.AbsolutePath);
@@ -316,6 +318,7 @@ namespace Ciphers {
 				result._vMD.Port = _vMD.Port;
 				result._secretKey = this._secretKey;
 				result._vMD.AccessKeyFC = this.AccessKey;
+				result._scheme = _scheme;
 				result._host = _host;
 				result._vMD.AWSDefaultName = _vMD.AWSDefaultName;
 				result._vMD.Path = "/";
@@ -371,6 +374,7 @@ namespace Ciphers {
 
 			public Uri ToUri() {
 				UriBuilder builder = new UriBuilder();
+				builder.Scheme = this._scheme;
 				builder.Host = this._host;
 				builder.Port = this._vMD.Port;
 				builder.Path = (_vMD.AWSDefaultName || _bucket == null ? "" : "/" + _bucket) + this._vMD.Path;
