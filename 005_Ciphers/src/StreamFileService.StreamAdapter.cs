@@ -21,6 +21,7 @@ namespace Ciphers {
 				if ((disposing && stream != null)) {
 					stream.Close();
 					handle.SendRequest();
+					handle.CloseResponse();
 					stream = null;
 				}
 			}

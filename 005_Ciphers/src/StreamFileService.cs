@@ -489,6 +489,7 @@ namespace Ciphers {
 			public void DeleteObject() {
 				_request.Method = "DELETE";
 				SendRequest();
+				_response.Close();
 			}
 
 			public void CreateBucket() {
@@ -498,6 +499,11 @@ namespace Ciphers {
 				_request.Headers[AclHeader] = "public-read";
 				_request.ContentLength = 0L;
 				SendRequest();
+				_response.Close();
+			}
+
+			public void CloseResponse() {
+				_response.Close();
 			}
 
 			public void SendRequest() {
