@@ -514,6 +514,9 @@ namespace Ciphers {
 				try {
 					_response = (HttpWebResponse)_request.GetResponse();
 				} catch (WebException ex) {
+					if (ex.Response == null) {
+						throw;
+					}
 					throw this.ParseError(ex.Response);
 				}
 			}
