@@ -590,7 +590,7 @@ namespace Ciphers {
 						// in external content.
 						reader.DtdProcessing = DtdProcessing.Ignore;
 						reader.XmlResolver = null;
-						while (reader.Read()) {
+						while (ReadNext(reader)) {
 							if (reader.NodeType == XmlNodeType.Element) {
 								string name = reader.LocalName;
 								// The element name is matched in both cases; the text of the
@@ -608,6 +608,15 @@ namespace Ciphers {
 				}
 
 				return new MIRORELException("s3:FileService", string.Format("({0}) {1}", code, message));
+			}
+
+			// An empty or malformed body ends the read
+			private static bool ReadNext(XmlReader reader) {
+				try {
+					return reader.Read();
+				} catch (XmlException) {
+					return false;
+				}
 			}
 		}
 	}
