@@ -362,6 +362,9 @@ namespace Ciphers {
 					webRequest.Response = response;
 				}
 				catch (WebException e) {
+					if (e.Response == null) {
+						throw new MIRORELException("rd:FileService", e.Message);
+					}
 					throw this.ParseErrorResponse(e.Response);
 				}
 			}
