@@ -39,7 +39,7 @@ namespace Asn1Codec {
         /// Creates the default HMAC provider.
         /// </summary>
         public static System.Security.Cryptography.HashAlgorithm CreateDefault () {
-            object algorithm = CreateByName("HMAC");
+            object algorithm = CreateByName("HMACSHA1");
             return (System.Security.Cryptography.HashAlgorithm)algorithm;
         }
 
