@@ -3123,7 +3123,7 @@ namespace Asn1Codec
 					{
 						CompleteConnection();
 					}
-					else if (proxyResponse[9] == 52)
+					else
 					{
 						throw new MimeCodecException(FirewallErrorCode, "Firewall error. " + PemEncodingHelper.DecodeWithCharsetStrict(proxyResponse, errorEncoding) + ".");
 					}
