@@ -92,6 +92,7 @@ namespace Asn1Codec
 		private string messageFlags;
 		private string messageFrom;
 		private int headerLimit;
+		private bool headerDropped;
 		private EntryList headers;
 		private string messageUid;
 		private string messageInReplyTo;
@@ -3721,13 +3722,18 @@ namespace Asn1Codec
 			// A header line with no name continues the previous header unless the limit has been
 			// passed. A new header is added only while fewer than headerLimit are stored, and -1
 			// means no limit.
-			if (StringLengthHelper.LengthOf<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
+			if (StringLengthHelper.LengthOf<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit) && !this.headerDropped)
 			{
 				((TextAccumulator)this.headers.GetLastItem()).AppendSegment(value, unchanged);
 			}
 			else if (this.headerLimit == -1 || this.headers.GetCount() < this.headerLimit)
 			{
 				this.headers.AddItem(new TextAccumulator(name, value));
+				this.headerDropped = false;
+			}
+			else
+			{
+				this.headerDropped = true;
 			}
 
 			OnFlagChanged(name, value);
