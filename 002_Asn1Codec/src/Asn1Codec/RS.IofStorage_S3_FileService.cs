@@ -271,7 +271,8 @@ namespace Asn1Codec
             }
 
             /// <summary>
-            /// Copies the bucket, port, keys and host, and points Resource at "/" so the request
+            /// Copies the bucket, port, keys and host, and points Resource at the bucket root ("/",
+            /// or "/bucket/" when the bucket is in the path) so the request
             /// targets the bucket itself; content type and Comp are not copied.
             /// </summary>
             public S3Location CreateRoot()
@@ -284,7 +285,7 @@ namespace Asn1Codec
                 llbk.host = this.host;
                 llbk.scheme = this.scheme;
                 llbk.state.Enabled = state.Enabled;
-                llbk.state.Alias = "/";
+                llbk.state.Alias = state.Enabled ? "/" : "/" + state.Key + "/";
                 return llbk;
             }
 
