@@ -271,6 +271,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AnS3RequestThatGetsNoAnswerReportsTheNetworkError()
+    {
+      var r = Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:1/bucket/a.txt?AccessKey=AK&SecretKey=SK");
+      Assert.Equal(1, r.code);
+      Assert.Contains("Connection refused", r.error);
+    }
+
+    [Fact]
     public void FileReadTakesAnMscsUrlToTheAzureFileServiceWhichSignsItsRequest()
     {
       (int code, string output, string error) r;
