@@ -405,6 +405,26 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void S3UploadsAndDeletesOfOneRunEachGiveBackTheirConnection()
+    {
+      using (var storage = new StorageListener())
+      {
+        string url = "s3://127.0.0.1:" + storage.Port + "/bucket/{0}.txt?AccessKey=AK&SecretKey=SK";
+        var service = new Ciphers.StreamFileService();
+        // two connections a host: a third request behind two open answers would wait for its 500 s timeout
+        var run = System.Threading.Tasks.Task.Run(() =>
+        {
+          for (int i = 0; i < 3; i++)
+            using (var stream = service.OpenWrite(string.Format(url, i), "", false)) stream.WriteByte((byte)'x');
+          for (int i = 0; i < 3; i++) service.Delete(string.Format(url, i));
+        });
+        Assert.True(run.Wait(60000));
+        Assert.Empty(storage.Objects);
+        Assert.Empty(storage.Refused);
+      }
+    }
+
+    [Fact]
     public void TemplatePanelOnAPageRendersItsTemplateForEachItemTheFeedPushes()
     {
       string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
