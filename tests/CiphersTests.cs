@@ -425,6 +425,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AnS3sUrlIsNeverSentAsPlainHttp()
+    {
+      using (var storage = new StorageListener())
+      {
+        var r = Melmetro.Run("fileCreate", "-file", "s3s://127.0.0.1:" + storage.Port + "/bucket/a.txt?AccessKey=AK&SecretKey=SK", "-data", "secret");
+        Assert.Equal(1, r.code);
+        Assert.Empty(storage.Objects);
+      }
+    }
+
+    [Fact]
     public void TemplatePanelOnAPageRendersItsTemplateForEachItemTheFeedPushes()
     {
       string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
