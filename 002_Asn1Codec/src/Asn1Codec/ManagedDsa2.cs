@@ -79,8 +79,13 @@ namespace Asn1Codec
 				}
 				while (j.gy(BigNumber.X) == 0 || j.gy(base.a) >= 0);
 				BigNumber obj = new BigNumber(1, c);
+				int excessBits = c.Length * 8 - base.a.U();
+				if (excessBits > 0)
+				{
+					obj = obj.divide(Two.pow(excessBits));
+				}
 				// r = (g^k mod p) mod q and s = k^-1 * (H + x*r) mod q, with the hash read as an
-				// unsigned big-endian integer.
+				// unsigned big-endian integer and cut to its leftmost q-length bits.
 				BigNumber signatureR = generator.v(j, M).e(base.a);
 				BigNumber obj2 = j.z(base.a);
 				BigNumber obj3 = obj2.h(obj.J(L.h(signatureR))).e(base.a);
@@ -105,11 +110,13 @@ namespace Asn1Codec
 					// The six extra bytes are the SEQUENCE tag and length plus a tag and length
 					// for each INTEGER. Every length fits one byte only while r and s are short,
 					// so 20-byte halves give a 46-byte signature.
+					array2 = ManagedDsa2.ToDerInteger(array2);
+					array3 = ManagedDsa2.ToDerInteger(array3);
 					array4 = new byte[array2.Length + array3.Length + 6];
 					int num = 0;
 					array4[num++] = 48;
-					// No zero byte is prepended when the top bit is set, so r and s are written
-					// exactly as their unsigned bytes.
+					// A zero byte is prepended to r or s when its top bit is set, so each INTEGER
+					// stays positive.
 					array4[num++] = (byte)(array2.Length + array3.Length + 4 & 255);
 					array4[num++] = 2;
 					array4[num++] = (byte)(array2.Length & 255);
@@ -337,6 +344,14 @@ namespace Asn1Codec
 			{
 				L = new BigNumber(1, c.X);
 			}
+			else
+			{
+				L = null;
+			}
+			if (c.Y == null)
+			{
+				base.b = generator.v(L, M);
+			}
 		}
 		public byte[] SignStream(Stream c)
 		{
@@ -398,8 +413,8 @@ namespace Asn1Codec
 			{
 				throw new CryptographicException("DSA parameters not set.");
 			}
-			// A raw signature must be longer than the hash. Its first hash-length bytes are read
-			// as r and the remainder as s.
+			// A raw signature must be longer than the hash. Its first q-length bytes are read as
+			// r and the remainder as s.
 			if (e.Length < c.Length)
 			{
 				return false;
@@ -431,15 +446,16 @@ namespace Asn1Codec
 			}
 			else
 			{
-				array = new byte[c.Length];
-				Clock.c(e, 0, array, 0, c.Length);
-				int num3 = e.Length - c.Length;
+				int qLen = (base.a.U() + 7) / 8;
+				int num3 = e.Length - qLen;
 				if (num3 <= 0)
 				{
 					return false;
 				}
+				array = new byte[qLen];
+				Clock.c(e, 0, array, 0, qLen);
 				array2 = new byte[num3];
-				Clock.c(e, c.Length, array2, 0, e.Length - c.Length);
+				Clock.c(e, qLen, array2, 0, e.Length - qLen);
 			}
 			BigNumber obj = new BigNumber(1, array);
 			BigNumber obj2 = new BigNumber(1, array2);
@@ -453,6 +469,11 @@ namespace Asn1Codec
 				return false;
 			}
 			BigNumber obj3 = new BigNumber(1, c);
+			int excessHashBits = c.Length * 8 - base.a.U();
+			if (excessHashBits > 0)
+			{
+				obj3 = obj3.divide(Two.pow(excessHashBits));
+			}
 			// w = s^-1 mod q, u1 = H*w mod q, u2 = r*w mod q. The signature holds when ((g^u1 *
 			// y^u2) mod p) mod q equals r.
 			BigNumber obj4 = obj2.z(base.a);
@@ -529,6 +550,16 @@ namespace Asn1Codec
 				return false;
 			}
 			return num + (c[num] & 255) < c.Length;
+		}
+		private static byte[] ToDerInteger(byte[] value)
+		{
+			if (value.Length == 0 || (value[0] & 128) == 0)
+			{
+				return value;
+			}
+			byte[] result = new byte[value.Length + 1];
+			Clock.c(value, 0, result, 1, value.Length);
+			return result;
 		}
 		private sealed class SecureRandom : Random
 		{
