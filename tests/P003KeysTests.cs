@@ -27,6 +27,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ManagedRsaPublicExportHoldsNoPrivatePart()
+    {
+      var rsa = (CustomRsa)CryptoHelper.CreateAsymmetricAlgorithm("rsa");
+      var full = (System.Security.Cryptography.RSAParameters)CryptoHelper.ExportParameters(rsa, true);
+      var exported = (System.Security.Cryptography.RSAParameters)CryptoHelper.ExportParameters(rsa, false);
+      Assert.Equal(full.Modulus, exported.Modulus);
+      Assert.Equal(full.Exponent, exported.Exponent);
+      Assert.True(exported.P == null && exported.Q == null && exported.DP == null && exported.DQ == null && exported.InverseQ == null && exported.D == null);
+    }
+
+    [Fact]
     public void ComponentErrorKeepsTheEngineCodeAndDropsTheEngineException()
     {
       var random = new RandomGenerator();
