@@ -739,6 +739,27 @@ namespace MelmeTro.Tests
       Assert.False(verifier.Verify());
     }
 
+    [Fact]
+    public void DsaComponentDerSignatureHoldsPositiveIntegers()
+    {
+      var signer = new Asn1Codec.CertificateStoreWrapper();
+      signer.GenerateKeyPair();
+      signer.QueryProperty("HashSignatureFormat=1");
+      byte[] data = System.Text.Encoding.ASCII.GetBytes("signed text");
+      byte[] hash = System.Security.Cryptography.SHA256.Create().ComputeHash(data).Take(20).ToArray();
+      var group = new Org.BouncyCastle.Crypto.Parameters.DsaParameters(new Org.BouncyCastle.Math.BigInteger(1, signer.GetKeyP()), new Org.BouncyCastle.Math.BigInteger(1, signer.GetKeyQ()), new Org.BouncyCastle.Math.BigInteger(1, signer.GetKeyG()));
+      var check = new Org.BouncyCastle.Crypto.Signers.DsaSigner();
+      check.Init(false, new Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters(new Org.BouncyCastle.Math.BigInteger(1, signer.GetKeyY()), group));
+      // r or s has its top bit set in most signatures; DER then needs a leading zero byte to keep the INTEGER positive.
+      for (int i = 0; i < 8; i++)
+      {
+        signer.SetDataBuffer(data);
+        signer.Sign();
+        var sequence = (Org.BouncyCastle.Asn1.Asn1Sequence)Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(signer.GetSignature());
+        Assert.True(check.VerifySignature(hash, Org.BouncyCastle.Asn1.DerInteger.GetInstance(sequence[0]).Value, Org.BouncyCastle.Asn1.DerInteger.GetInstance(sequence[1]).Value));
+      }
+    }
+
     private sealed class StoreEvents : Asn1Codec.CipherEventSource
     {
       internal string Listed = "";
