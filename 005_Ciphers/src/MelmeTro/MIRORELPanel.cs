@@ -361,7 +361,10 @@ namespace MelmeTro
 			{
 				// we just push the control onto the writer to get
 				// the HTML into the output stream
-				control.RenderControl(_childTextWriter);
+				StringWriter tw = new StringWriter();
+				control.RenderControl(new HtmlTextWriter(tw));
+				byte[] html = EncodingUtilities.EncodeUtf8(tw.ToString());
+				os.Write(html, 0, html.Length);
 			}
 		}
 
