@@ -569,5 +569,26 @@ namespace MelmeTro.Tests
       Assert.DoesNotContain("run 2", second.output);
       Assert.Contains("run 3", updated.output);
     }
+
+    [Fact]
+    public void CallsWithOtherInputsGetTheirOwnCacheEntry()
+    {
+      // The cache key of a mirorel:call comes from the call's own input item.
+      string text =
+        "<mirorel:set item=\"a\" attr=\"path\" value=\"[dir]/a\"/>\n" +
+        "<mirorel:set item=\"b\" attr=\"path\" value=\"[dir]/b\"/>\n" +
+        "<mirorel:call op=\"fileListDir\" input=\"a\" cache=\"x\"/>\n" +
+        "<mirorel:set item=\"k\" attr=\"a\" value=\"[_feeds.x]\"/>\n" +
+        "<mirorel:call op=\"fileListDir\" input=\"b\" cache=\"x\"/>\n" +
+        "<mirorel:set item=\"k\" attr=\"b\" value=\"[_feeds.x]\"/>\n" +
+        "<mirorel:push item=\"k\"/>\n";
+      Directory.CreateDirectory(Path.Combine(dir, "a"));
+      Directory.CreateDirectory(Path.Combine(dir, "b"));
+      var r = Melmetro.Run(Script("keys.mirorel", text), "-dir", dir, "-@json");
+      Assert.Equal(0, r.code);
+      var keys = System.Text.RegularExpressions.Regex.Matches(r.output, "\"[ab]\":\"([^\"]+)\"");
+      Assert.Equal(2, keys.Count);
+      Assert.NotEqual(keys[0].Groups[1].Value, keys[1].Groups[1].Value);
+    }
   }
 }
