@@ -485,6 +485,26 @@ namespace MelmeTro.Tests
         Directory.Delete(dir, true);
       }
     }
+    [Fact]
+    public void ScriptPanelRendersItsOtherControlsForEachItem()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005panelc" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+      string head = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n";
+      try
+      {
+        WithSite(new[] {
+          "list.aspx", head + "<m:MIRORELPanel id=\"p\" runat=\"server\" Feed=\"fileListDir\">([file:name])<asp:Literal runat=\"server\" Text=\"!\"/></m:MIRORELPanel>" }, site =>
+        {
+          Assert.Equal("(a.txt)!", Body((HttpWebRequest)WebRequest.Create(site + "/list.aspx?path=" + System.Uri.EscapeDataString(dir))));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
+    }
     private static (int code, string output, string error) ReadItem(string ext, string text, params string[] args)
     {
       string file = Path.Combine(Path.GetTempPath(), "p005item" + Process.GetCurrentProcess().Id + ext);
