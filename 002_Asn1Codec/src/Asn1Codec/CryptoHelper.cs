@@ -816,10 +816,9 @@ namespace Asn1Codec
                 written = transform.TransformBlock(buffer, offset, available, buffer, 0);
                 ChunkWriter.WriteChunks<Stream>(output, buffer, 0, written, 299, 370);
                 totalWritten += written;
-                // Bytes the transform did not consume are moved to the front of the buffer and
-                // prefixed to the next read.
-                ArrayCopier.s<Array, Array>(buffer, offset + available - written, buffer, 0, available - written, 'ƴ', 440);
-                offset = available - written;
+                // The transform consumes all of its input even when it returns fewer bytes, so the
+                // next read starts at the buffer front.
+                offset = 0;
             }
             // At end of input the held bytes, from 0 to one block, go through TransformFinalBlock,
             // even when the input was empty.
