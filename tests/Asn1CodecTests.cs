@@ -1336,6 +1336,24 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PasswordKeyDerivationGivesTheSameEncodedKeyOnEachRead()
+    {
+      byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
+      var kdf = new Asn1Codec.PasswordKeyDerivation(new object(), new object());
+      kdf.SetHashAlgorithm(0);
+      kdf.SetIterations(1);
+      kdf.SetKeyLength(1000);
+      kdf.SetSaltLength(160);
+      kdf.SetSalt(System.Text.Encoding.ASCII.GetBytes("password"));
+      kdf.SetPassword(salt);
+      kdf.SetUsePbkdf1(true);
+      kdf.DeriveKey();
+      string expected = BitConverter.ToString(new System.Security.Cryptography.Rfc2898DeriveBytes("password", salt, 1000).GetBytes(20)).Replace("-", "").ToLowerInvariant();
+      Assert.Equal(expected, System.Text.Encoding.ASCII.GetString(kdf.ThrowPendingErrors()));
+      Assert.Equal(expected, System.Text.Encoding.ASCII.GetString(kdf.ThrowPendingErrors()));
+    }
+
+    [Fact]
     public void CryptoHelperHmacMatchesThePlatformsWithALongKey()
     {
       byte[] key = new byte[100];
