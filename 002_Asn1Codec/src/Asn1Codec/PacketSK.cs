@@ -220,6 +220,14 @@ namespace Asn1Codec
             if (parameters is RSAParameters)
             {
                 RSAParameters rsaParameters = (RSAParameters)parameters;
+                // OpenPGP stores p < q (u is p^-1 mod q, and gpg's CRT relies on it), while the
+                // platform may give P > Q, so the smaller prime is stored as p.
+                if (new BigNumber(1, rsaParameters.P).CompareTo(new BigNumber(1, rsaParameters.Q)) > 0)
+                {
+                    byte[] larger = rsaParameters.P;
+                    rsaParameters.P = rsaParameters.Q;
+                    rsaParameters.Q = larger;
+                }
                 SetSubprime(rsaParameters.D, rsaParameters.D.Length);
                 SetPrime(rsaParameters.P, rsaParameters.P.Length);
                 base.SetSubprime(rsaParameters.Q, rsaParameters.Q.Length);
