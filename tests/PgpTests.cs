@@ -105,6 +105,22 @@ namespace MelmeTro.Tests
     });
 
     /// <summary>
+    /// A new RSA key's secret packet holds its primes in OpenPGP's order, p below q and u = p^-1 mod q, though Mono
+    /// exports P above Q: gpg's signing relies on that order, and with the primes the other way round some of its
+    /// signatures by the key come out bad.
+    /// </summary>
+    [Fact]
+    public void NewRsaSecretKeyStoresSmallerPrimeFirst()
+    {
+      var packet = new SecretKeyPacket();
+      packet.SetPublicKeyParameters(CryptoHelper4.CreateAsymmetricKey(1, 1024));
+      var p = new BigNumber(1, packet.ReadPacket());
+      var q = new BigNumber(1, ((PublicKeyPacket)packet).GetDivFlag());
+      Assert.True(p.CompareTo(q) < 0);
+      Assert.Equal(new BigNumber(1, new byte[] { 1 }), p.multiply(new BigNumber(1, packet.GetDivFlag())).mod(q));
+    }
+
+    /// <summary>
     /// The revocation certificate the key manager signs with the key it loaded from gpg's keyring revokes that key in gpg.
     /// </summary>
     [Fact]
