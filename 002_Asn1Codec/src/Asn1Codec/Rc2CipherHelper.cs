@@ -165,6 +165,11 @@ namespace Asn1Codec
 			{
 				while ((num = result.Read((byte[])obj2)) > 0)
 				{
+					int read;
+					while (num < ((byte[])obj2).Length && (read = result.ReadBlock((byte[])obj2, num, ((byte[])obj2).Length - num)) > 0)
+					{
+						num += read;
+					}
 					object obj3 = new byte[((ICryptoTransform)disposable).OutputBlockSize * 1000];
 					if (num != ((byte[])obj2).Length)
 					{
