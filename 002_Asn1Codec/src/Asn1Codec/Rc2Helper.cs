@@ -85,7 +85,7 @@ namespace Asn1Codec
             }
             // Reads top up the buffer after whatever prefix bytes are already in it; the loop ends
             // on an empty read or a short chunk.
-            while ((count += input.n(inputBuffer, count, inputBuffer.Length - count)) > 0)
+            while ((count += System.Math.Max(input.n(inputBuffer, count, inputBuffer.Length - count), 0)) > 0)
             {
                 // A short chunk is the tail; it is left for TransformFinalBlock so padding is
                 // applied exactly once.
