@@ -299,7 +299,7 @@ namespace Asn1Codec
                         }
                         catch (System.IO.IOException)
                         {
-                            this.SetError(new OpmlException(SessionBase.RecordWriteErrorCode, "Cannot write to file \"" + ((FileTransferClient)this).GetRecordFile() + "\"."));
+                            throw new OpmlException(SessionBase.RecordWriteErrorCode, "Cannot write to file \"" + ((FileTransferClient)this).GetRecordFile() + "\".");
                         }
                         // From here on the host sends raw file bytes, so no line feed may be
                         // appended to them.
@@ -439,9 +439,15 @@ namespace Asn1Codec
             }
             else
             {
+                byte[] aw = ac;
+                if (ac.Length > this.remainingBytes)
+                {
+                    aw = new byte[this.remainingBytes];
+                    Array.Copy(ac, aw, this.remainingBytes);
+                }
                 try
                 {
-                    this.localFile.WriteBytes(ac);
+                    this.localFile.WriteBytes(aw);
                 }
                 catch (System.IO.IOException)
                 {
@@ -456,7 +462,7 @@ namespace Asn1Codec
 
                     return;
                 }
-                this.remainingBytes = this.remainingBytes - ac.Length;
+                this.remainingBytes = this.remainingBytes - aw.Length;
 
                 // Once the announced size has arrived, a NUL acknowledges the file and the
                 // connection is closed. Failures at this step are ignored.
