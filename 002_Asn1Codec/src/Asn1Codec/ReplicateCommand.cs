@@ -280,10 +280,10 @@ namespace Asn1Codec{
 
       for (var i = 0; i < ((ColumnInfoCollection) rtcol).Count (); i++) {
         var j = ((ColumnInfoCollection) rtcol).ColumnAt (i);
-        // A column counts as a pseudo-column only when ISPSEUDOCOLUMN is non-empty and does not
-        // compare equal to "true". Non-key columns that meet this test are left out of the
+        // A column counts as a pseudo-column only when ISPSEUDOCOLUMN is non-empty and compares
+        // equal to "true". Non-key columns that meet this test are left out of the
         // selects.
-        System.Boolean z = !StringUtil.IsNullOrEmpty ((String) ((ColumnInfo) j).GetExtraInfo ("ISPSEUDOCOLUMN")) && !MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(MelmeTro.includes.infoModal_rst.GetPathPart<System.String>((String) ((ColumnInfo)j).GetExtraInfo ("ISPSEUDOCOLUMN"), 620, 603), "true", 571, 582);
+        System.Boolean z = !StringUtil.IsNullOrEmpty ((String) ((ColumnInfo) j).GetExtraInfo ("ISPSEUDOCOLUMN")) && MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(MelmeTro.includes.infoModal_rst.GetPathPart<System.String>((String) ((ColumnInfo)j).GetExtraInfo ("ISPSEUDOCOLUMN"), 620, 603), "true", 571, 582);
 
         if (((ColumnInfo) j).GetIsKey ()) { // primary key column
           pk.Add(new SqlGeneralColumn((j as ColumnInfo).GetColumnName()));
