@@ -216,6 +216,7 @@ namespace Asn1Codec {
       t.Statement = Statement;
       t.Columns = Columns;
       t.DbOptions = DbOptions;
+      t.IgnoredTypeErrorColumns = IgnoredTypeErrorColumns;
 
       if(ReadState != null) {
         t.ReadState = ReadState.Clone();
