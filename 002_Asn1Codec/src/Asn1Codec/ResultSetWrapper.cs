@@ -62,7 +62,7 @@ namespace Asn1Codec
 		public TypedList<MelmeTro.MIRORELItem> GetLastResults(String name) {
 			TypedList<MelmeTro.MIRORELItem> lastItem = GetItems();
 			if(!StringUtil.IsNullOrEmpty(name) && lastItem is TypedList<MelmeTro.MIRORELItem> && lastItem.GetCount() > 0) {
-				if(name != null && !(name == "") && !ByteConverter.EqualsOrdinalIgnoreCase(name, name)) {
+				if(name != null && !(name == "") && ByteConverter.EqualsOrdinalIgnoreCase(name, GetTableName())) {
 					int m= this.context.Connection.GetConnectionInt("Verbosity", 1);
 					String logFile= this.context.Connection.GetLogFile();
 					// The last item's attributes are logged only at verbosity 5 or above and only
