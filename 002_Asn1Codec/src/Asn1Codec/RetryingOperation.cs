@@ -12,8 +12,8 @@ namespace Asn1Codec {
 		#region Decorator methods
 
 		/// <summary>
-		/// The retry wait and limit are read once here, so both the doubling wait and the attempt
-		/// counter persist across calls to Execute and ReadItems on the same instance.
+		/// The retry wait and limit are read here; the doubling wait and the attempt counter are
+		/// reset at the start of each call to Execute and ReadItems on the same instance.
 		/// </summary>
 		public RetryingOperation(EvdeFen.Sql.IDataConnection conn, Asn1Codec.IItemSource parent) {
 			this._conn = conn;
@@ -31,6 +31,8 @@ namespace Asn1Codec {
 		/// once the limit is reached the loop ends without rethrowing.
 		/// </summary>
 		public void Execute() {
+			this._currentRequestAttempt = 0;
+			this._retryWaitTime = this.getRetryWaitTime();
 			bool didOp = false;
 			while (!this.isRetryLimitReached()) {
 				try {
@@ -59,6 +61,8 @@ namespace Asn1Codec {
 
 		public TypedList<MelmeTro.MIRORELItem> ReadItems() {
 			object retVal = null;
+			this._currentRequestAttempt = 0;
+			this._retryWaitTime = this.getRetryWaitTime();
 			bool didOp = false;
 			while (!this.isRetryLimitReached()) {
 				try {
