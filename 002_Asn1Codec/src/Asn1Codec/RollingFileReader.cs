@@ -206,7 +206,7 @@ namespace Asn1Codec
 
         public override bool IsAvailable()
         {
-            return Sibling.IsAvailable();
+            return Sibling != null && Sibling.IsAvailable();
         }
 
 		public int CurrentIndex()
