@@ -96,27 +96,27 @@ namespace Asn1Codec{
 					} else if (TextSearch.IndexOfText<string, string>(docType, "xml", 891, 779) > -1) {
 						XmlParser filter = new XmlParser();
 						filter.LoadXml(document);
-						if (locationPaths != null) {
-							if (conditions != null) {
-								for (int i = 0; i < conditions.GetCount(); i++) {
-									FilterCondition3 column = conditions.ReadAt(i);
-									if (filter.HasPath(column.GetPath())) {
-										filter.SetPath(column.GetPath());
-										String value = StringHelper.CleanText(filter.GetCurrentValue(), true);
-										if (StringHelper.EqualsIgnoreCase(column.GetOperator(), "CONTAINS")) {
-											if (DsaSubjectKey.ContainsText<string, string>(value, column.GetValue(), 553, 590)) {
-												ret = column;
-												break;
-											}
-										} else {
-											if (MelmeTro.unauth_rst.StringsEqual<string, string>(value, column.GetValue(), 614, 539)) {
-												ret = column;
-												break;
-											}
+						if (conditions != null) {
+							for (int i = 0; i < conditions.GetCount(); i++) {
+								FilterCondition3 column = conditions.ReadAt(i);
+								if (filter.HasPath(column.GetPath())) {
+									filter.SetPath(column.GetPath());
+									String value = StringHelper.CleanText(filter.GetCurrentValue(), true);
+									if (StringHelper.EqualsIgnoreCase(column.GetOperator(), "CONTAINS")) {
+										if (DsaSubjectKey.ContainsText<string, string>(value, column.GetValue(), 553, 590)) {
+											ret = column;
+											break;
+										}
+									} else {
+										if (MelmeTro.unauth_rst.StringsEqual<string, string>(value, column.GetValue(), 614, 539)) {
+											ret = column;
+											break;
 										}
 									}
 								}
 							}
+						}
+						if (locationPaths != null) {
 							IEnumerator locations = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(locationPaths, 'ź', 381);
 							try {
 								while (locations.MoveNext()) {
@@ -628,7 +628,7 @@ namespace Asn1Codec{
 			String prefix = "";
 			String name = "";
 			if (ResponseState.FindCharIndex<string>(attrPath, '@', 'ǂ', 'Ǿ') == -1) {
-				attrPath = MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(attrPath, "/", 481, 457) ? "" : MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("/", attrPath, 914, 'Ϋ');
+				attrPath = MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(attrPath, "/", 481, 457) ? attrPath : MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("/", attrPath, 914, 'Ϋ');
 			}
 			SetPath(rowPath);
 			if (ResponseState.FindCharIndex<string>(attrPath, '/', 'ɵ', 'ɉ') == -1) {
@@ -700,7 +700,7 @@ namespace Asn1Codec{
 					isAttribute = false;
 				}
 				if (AuthenticatedAesStream.CheckSuffix<string, string>(rowPath, "/", 547, 540)) {
-					rowPath = ByteConverter.Substring(rowPath, 0, ValueHelper.MeasureStringLength<string>(rowPath, 291, 310) - 2);
+					rowPath = ByteConverter.Substring(rowPath, 0, ValueHelper.MeasureStringLength<string>(rowPath, 291, 310) - 1);
 				}
 				if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(path, "/", 599, 639)) {
 					path = ByteConverter.SubstringFrom(path, 1);
