@@ -630,8 +630,11 @@ namespace Asn1Codec
 				{
 					return;
 				}
-				worker.NextKey = (obj as string);
-				this.PendingPages.Enqueue(obj as string);
+				lock (this.SyncLock)
+				{
+					worker.NextKey = (obj as string);
+					this.PendingPages.Enqueue(obj as string);
+				}
 				this.PageSignal.Release();
 			}
 		}
@@ -960,6 +963,7 @@ namespace Asn1Codec
 			{
 				return false;
 			}
+			this.pending.source.Reset();
 			this.queryIndex++;
 			object obj = this.pending.queries[this.queryIndex];
 			this.pending.source = (this.dataAccess.CreateIterator(obj as EvdeFen.Sql.SQLQuery, this.parameters, this.pending.rowCount, this.behavior, this.pending.tableName, this.properties) as IItemReader);
