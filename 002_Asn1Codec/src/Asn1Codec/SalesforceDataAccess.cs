@@ -279,13 +279,14 @@ namespace Asn1Codec {
     private void CreateTable(SqlCreateTableStatement statement) {
       SqlTable sSqlTable = (SqlTable)statement.GetTable();
       string tableKey = MelmeTro.includes.infoModal_rst.GetPathPart(sSqlTable.GetName(), 464, 487);
-      // With IF NOT EXISTS the statement does not throw. It continues, and AddTable puts a new
-      // empty table under the same key.
+      // With IF NOT EXISTS the statement does not throw. It returns and leaves the existing
+      // table as it is.
       if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(store.handlers, tableKey, 876, 851)) {
         if (!statement.GetCreateIfNotExists()) {
           throw ErrorFactory2.CreateException("ExecuteException", "The table [{0}] already exists.",
             new object[] { sSqlTable.GetName() });
         }
+        return;
       }
 
       TypedList<ColumnInfo> columns = new TypedList<ColumnInfo>();
