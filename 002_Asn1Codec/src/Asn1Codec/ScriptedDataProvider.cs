@@ -441,7 +441,7 @@ namespace Asn1Codec
 											  is_key,
 											  indexType,
 											  "A",
-											  ++i, extraOpts
+											  i, extraOpts
 											 )
 						);
 					}
@@ -841,7 +841,7 @@ namespace Asn1Codec
 					table = item.GetAttr("TableName");
 				}
 
-				if(item.GetAttr("ColumnName") != null)
+				if(item.GetAttr("ColumnName") != null && !connection.Uh())
 				{
 					columnName = item.GetAttr("ColumnName");
 				}
