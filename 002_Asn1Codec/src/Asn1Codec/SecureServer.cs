@@ -475,10 +475,10 @@ namespace Asn1Codec
 			try
 			{
 				// An invalid culture name is ignored and the worker keeps its current culture.
-				if (!BufferHelper.IsNullOrEmpty(((ScriptSession)this).GetThreadUICulture()))
-					Thread.CurrentThread.CurrentCulture = new CultureInfo(((ScriptSession)this).GetThreadUICulture());
 				if (!BufferHelper.IsNullOrEmpty(((ScriptSession)this).GetThreadCulture()))
-					Thread.CurrentThread.CurrentUICulture = new CultureInfo(((ScriptSession)this).GetThreadCulture());
+					Thread.CurrentThread.CurrentCulture = new CultureInfo(((ScriptSession)this).GetThreadCulture());
+				if (!BufferHelper.IsNullOrEmpty(((ScriptSession)this).GetThreadUICulture()))
+					Thread.CurrentThread.CurrentUICulture = new CultureInfo(((ScriptSession)this).GetThreadUICulture());
 			}
 			catch {}
 			SocketClient hconnection = (SocketClient) hparam;
