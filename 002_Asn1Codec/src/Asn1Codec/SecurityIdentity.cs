@@ -141,10 +141,10 @@ namespace Asn1Codec
                         int offset = 0;
                         string sid = "S";
                         sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[offset++], 'Ø', 'Ñ') as string;
-                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[offset++], 'Ɵ', 'Ɩ') as string;
-                        // Only the last authority byte is kept, and it appears as part of the
-                        // first 32-bit group rather than as its own field.
-                        offset += 6;
+                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[7], 'Ɵ', 'Ɩ') as string;
+                        // Only the last authority byte is kept and shown as its own field;
+                        // the sub-authority count byte is not shown.
+                        offset += 7;
                         sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ϒ', 'ϛ') as string;
                         offset += 4;
                         sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ŏ', 'ņ') as string;
@@ -187,7 +187,6 @@ namespace Asn1Codec
                         {
                             int offset = 0;
                             byte[] sid = new byte[28];
-                            result = sid;
                             for (int index = 1; index < 8; index++)
                             {
                                 if (index == 1)
@@ -196,8 +195,8 @@ namespace Asn1Codec
                                 }
                                 else if (index == 2)
                                 {
-                                    sid[offset++] = (byte)(IntParser.ParseInt<string>(fields[index], 'ϟ', 992) & 255);
-                                    // Field 2 fills byte 1 and byte 7, skipping five zero bytes in
+                                    sid[offset++] = (byte)((sid.Length - 8) / 4);
+                                    // Byte 1 holds the sub-authority count and field 2 fills byte 7, skipping five zero bytes in
                                     // between, so the uint32 parts start at offset 8 and fill the
                                     // 28-byte buffer.
                                     offset += 5;
@@ -209,6 +208,7 @@ namespace Asn1Codec
                                     offset += 4;
                                 }
                             }
+                            result = sid;
                         }
                     }
                 }
