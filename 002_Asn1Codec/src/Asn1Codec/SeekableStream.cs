@@ -98,6 +98,7 @@ namespace Asn1Codec
 						this.InnerStream.Seek(offsetOrCapacity, SeekOrigin.End);
 						break;
 				}
+				Position = this.InnerStream.Position;
 			}
 			else
 			{
