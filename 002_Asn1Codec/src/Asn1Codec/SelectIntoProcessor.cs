@@ -60,10 +60,12 @@ namespace Asn1Codec
             {
                 return ((IResultSet)source);
             }
-            // The target connection is opened per statement and closed only after the last row; an
-            // exception in between skips Disconnect.
+            // The target connection is opened per statement and closed after the last row or when
+            // an exception ends the export.
             object access = CreateTargetDataAccess(target.aliasName, target.columnName);
             (access as IDataAccess).Connect();
+            try
+            {
             object columns = (source as IResultSet).GetMetadata();
             // The target table is created from the source metadata before any insert, so the
             // column list and types match the SELECT.
@@ -88,8 +90,12 @@ namespace Asn1Codec
                 // rows.
                 rowsAffected += ((inserted as IResultSet).GetRowsAffected());
             }
-            (access as IDataAccess).Disconnect();
             return (new EmptyResultSet(rowsAffected));
+            }
+            finally
+            {
+                (access as IDataAccess).Disconnect();
+            }
         }
         /// <summary>
         /// Each column definition reuses alias, size, scale, type name and key flag from the source
