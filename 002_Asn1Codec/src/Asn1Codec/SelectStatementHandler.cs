@@ -42,6 +42,9 @@ namespace Asn1Codec {
 				tableName = ParameterHandlerBase.ConcatStrings<string, string, string, string> (tableName, "[", (session as ResultSetWrapper).GetTable ().GetSchema (), "].", '\u03DC', 1013);
 			}
 
+			if (tableName.EndsWith ("]"))
+				tableName = tableName + ".";
+
 			tableName = ParameterHandlerBase.ConcatStrings<string, string, string, string> (tableName, "[", (session as ResultSetWrapper).GetTableName (), "]", '\u015C', 373);
 
 			// With an empty table name no query is built and the result is an empty item list.
