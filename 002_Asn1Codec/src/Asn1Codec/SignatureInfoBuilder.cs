@@ -171,10 +171,11 @@ namespace Asn1Codec
 		}
 		public object Clone()
 		{
-			// The include-signature flag is not carried by the constructor, so a clone always has
-			// it false.
+			// The include-signature flag is not carried by the constructor, so it is copied
+			// separately.
 			SignatureInfoBuilder copy = new SignatureInfoBuilder(this.basePath.GetText(), this.referenceId.GetText(), this.digestAlgorithm.GetText(), this.state.Header.GetText(), this.canonicalizationMethod.GetText());
 			copy.SetInclusiveNamespaces(this.GetInclusiveNamespaces());
+			copy.SetSignatureIncluded(this.IsSignatureIncluded());
 			return copy;
 		}
 		internal static string FormatValue<T0>(ref uint d, T0 f, short j, int l) where T0 : class
