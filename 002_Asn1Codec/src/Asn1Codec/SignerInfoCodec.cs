@@ -100,6 +100,10 @@ namespace Asn1Codec
 						if (CertificateAuthority.IsEmptyAllowed() == true)
 						{
 								offset = CertificateAuthority.ReadFrom(data, offset);
+								if (CertificateAuthority.complete == false)
+								{
+										return offset;
+								}
 						}
 						offset = DigestAlgorithm.ReadFrom(data, offset);
 						if (DigestAlgorithm.complete == false)
