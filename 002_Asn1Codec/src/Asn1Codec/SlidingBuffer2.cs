@@ -71,7 +71,9 @@ namespace Asn1Codec
 		{
 			int f = d;
 			// All e bytes are appended first; fields are then cut from the accumulated buffer.
-			buffer.S(c, e);
+			byte[] g = new byte[e];
+			System.Array.Copy(c, d, g, 0, e);
+			buffer.S(g, e);
 
 			// A subclass's WriteChunk sets the next count, so several fields can complete from one
 			// call.
