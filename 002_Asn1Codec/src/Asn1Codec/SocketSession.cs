@@ -534,6 +534,7 @@ namespace Asn1Codec
                     this.payload = new byte[af];
                     ArrayCopier2.CopyArray(ac, ad, this.payload, 0, af);
                 }
+                this.SetSendPayload(this.payload);
                 an = this.errorChannel == null;
                 if (!an)
                 {
