@@ -229,7 +229,7 @@ namespace Asn1Codec
 					else
 					{
 						EcCurve2 other = (EcCurve2)obj;
-						result = (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.field, other.field, 469, 426) && MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.coefficientA.Value, other.coefficientA.Value, 138, 245) && this.coefficientB.Equals(other.coefficientB) && object.Equals(this.seed, other.seed));
+						result = (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.field, other.field, 469, 426) && MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.coefficientA.Value, other.coefficientA.Value, 138, 245) && this.coefficientB.Equals(other.coefficientB) && System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.seed, other.seed));
 					}
 				}
 			}
