@@ -135,11 +135,9 @@ namespace Asn1Codec
 			{
 				statements.Put(key, entry);
 			}
-			// Items are recorded before the staging insert runs, so a row whose insert throws
-			// still keeps an index in the result list.
+			// Items are recorded only after the staging insert succeeds, so each item's position
+			// matches its staged row.
 			BatchItem item = new BatchItem(insertParser, parameters);
-			entry.AddItem(item);
-			state.Observers.Add(item);
 			BaseDataStatement query = new MetadataQuery();
 			query.ConnectionContext = state.Settings;
 			query.Behavior = 0;
@@ -157,6 +155,8 @@ namespace Asn1Codec
 			{
 				query.CloseResources();
 			}
+			entry.AddItem(item);
+			state.Observers.Add(item);
 			// Columns are merged across rows, so the final bulk statement lists every column any
 			// row used, in first-seen order.
 			entry.IncrementExecutionCount();
@@ -339,7 +339,7 @@ namespace Asn1Codec
 				MIRORELItem[] results;
 				// Result rows are matched to items by position; items beyond the returned rows get
 				// code 0 and, unless the statement failed, no error.
-				if (store.TableExists("LastResultInfo"))
+				if (failure == null && store.TableExists("LastResultInfo"))
 				{
 					results = (MIRORELItem[])store.SelectRows("LastResultInfo");
 				}
