@@ -138,8 +138,8 @@ namespace Asn1Codec
               v = "";
             }
 
-            // Attribute names are taken from tp, which keeps the reader's column names.
-            String nj = StringUtil.aF(tp[i]);
+            // Attribute names are taken from name, which holds the mapped column names.
+            String nj = StringUtil.aF(name[i]);
 
             object value = StringUtil.RQ(v);
             if (v is DateTime)
@@ -409,7 +409,7 @@ namespace Asn1Codec
 
 
       BaseDataStatement cached = new CacheStatementFactory().CreateStatement(state.Source, 1, sql) as BaseDataStatement;
-      IResultSet rs;
+      IResultSet rs = null;
       try
       {
         rs = (IResultSet)cached.ExecuteQuery2(parameters);
@@ -440,6 +440,13 @@ namespace Asn1Codec
         // Any error discards the change set before the exception is rethrown.
         access.FinishChangeSet(false);
         throw nx;
+      }
+      finally
+      {
+        if (rs != null)
+        {
+          rs.Close();
+        }
       }
 
       return new EmptyResultSet(n);
@@ -1380,7 +1387,7 @@ namespace Asn1Codec
       }
       // Transactions live in a static table shared by all managers. An id can be opened only once
       // until it is committed or rolled back.
-      if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(transactions, statement.GetTransactionId(), 896, 959))
+      if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(transactions, MelmeTro.unauth_rst.NormalizeName<string>(statement.GetTransactionId(), 987, 909), 896, 959))
       {
         throw ErrorFactory2.Y("ExecutionException", "Transaction [{0}] is already open.", new object[] { statement.GetTransactionId() });
       }
