@@ -230,14 +230,17 @@ namespace Asn1Codec
                     }
                 }
                 object right = operation.GetRight();
-                // Non-null right operands are always wrapped as STRING, whatever their runtime
-                // type, unlike the typed left side.
+                // Right operands are wrapped the same way, typed by their runtime value.
                 if (right is EvdeFen.Sql.SqlColumn || right is EvdeFen.Sql.SqlOperationExpression) {
                     var rightValue = EvaluateExpression(operation.GetRight(), formula, row, tableColumns);
                     if (rightValue == null) {
                         right = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValue.GetNullValueInstance());
-                    } else {
+                    } else if (rightValue is string) {
                         right = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.STRING, ValueHelper2.ConvertToString<object>(rightValue, '\u0159', 378));
+                    } else if (rightValue is bool) {
+                        right = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.BOOLEAN, ValueHelper2.ConvertToString<object>(rightValue, '\u0159', 378));
+                    } else {
+                        right = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.NUMBER, ValueHelper2.ConvertToString<object>(rightValue, '\u0159', 378));
                     }
                 }
                 try {
