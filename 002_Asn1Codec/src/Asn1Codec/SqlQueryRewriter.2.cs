@@ -50,7 +50,7 @@ namespace Asn1Codec {
 				// to join C, then A is rebuilt to join that new B, and lefttable ends as the
 				// rebuilt A.
 				for(int i = nestedTables.GetCount() - 1; i >= 1; i--){
-					SqlTable righttable = (SqlTable)nestedTables.ReadAt(i);
+					SqlTable righttable = (i == nestedTables.GetCount() - 1) ? (SqlTable)nestedTables.ReadAt(i) : lefttable;
 					SqlTable leftnested1t = (SqlTable)nestedTables.ReadAt(i - 1);
 					SqlJoin j = ((SqlTable)leftnested1t).GetJoin();
 					leftnested1t = new SqlTable(((SqlTable)leftnested1t).GetCatalog(), ((SqlTable)leftnested1t).GetSchema(), ((SqlTable)leftnested1t).GetName(), ((SqlTable)leftnested1t).GetAlias(), (SqlJoin)new SqlJoin(((SqlJoin)j).GetJoinType(), (SqlTable)righttable, ((SqlJoin)j).GetCondition(), ((SqlJoin)j).IsEach(), ((SqlJoin)j).HasOuter()), ((SqlTable)leftnested1t).GetNestedJoin(), ((SqlTable)leftnested1t).GetQuery(), ((SqlTable)leftnested1t).GetTableValueFunction());
