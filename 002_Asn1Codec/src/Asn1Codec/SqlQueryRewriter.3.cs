@@ -60,20 +60,20 @@ namespace Asn1Codec {
 				SqlExpression right = condition.GetRight() as SqlExpression;
 				if ( condition.GetLogicOp() == SqlLogicalOperator.And ) {
 					// In an AND, an evaluatable true operand leaves only the other side. A false
-					// one also yields null, which is the same result as a removed condition.
+					// one turns the whole AND into an explicit FALSE comparison.
 					if ( left.IsEvaluatable() ) {
 						SqlValue value = left.Evaluate() as SqlValue;
 						if ( value.GetValueAsBool( true ) ) {
 							result = SimplifyExpression( right );
 						} else {
-							result = null;
+							result = new SqlCriteria( ( SqlExpression ) null, ComparisonType.FALSE, ( SqlExpression ) null );
 						}
 					} else if ( right.IsEvaluatable() ) {
 						SqlValue value = right.Evaluate() as SqlValue;
 						if ( value.GetValueAsBool( true ) ) {
 							result = SimplifyExpression( left );
 						} else {
-							result = null;
+							result = new SqlCriteria( ( SqlExpression ) null, ComparisonType.FALSE, ( SqlExpression ) null );
 						}
 					} else {
 						SqlExpression simplifiedLeft = SimplifyExpression( left );
@@ -147,10 +147,13 @@ namespace Asn1Codec {
 				}
 			} else if ( expression is SqlCriteria ) {
 				SqlCriteria criteria = ( SqlCriteria ) expression;
-				// A comparison that can be evaluated up front is removed outright, whatever its
-				// value, so it reads as no condition to the caller.
+				// A comparison that can be evaluated up front and is true is removed outright,
+				// so it reads as no condition to the caller. A false one is kept.
 				if ( criteria.IsEvaluatable() ) {
-					result = null;
+					SqlValue value = criteria.Evaluate() as SqlValue;
+					if ( value.GetValueAsBool( true ) ) {
+						result = null;
+					}
 				}
 			}
 			return result;
