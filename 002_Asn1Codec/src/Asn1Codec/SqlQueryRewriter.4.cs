@@ -127,7 +127,7 @@ namespace Asn1Codec {
                     // The first table is rebuilt with the new inner join attached and the possibly
                     // suffixed alias, keeping its nested join, query and table-valued function as
                     // they were.
-                    table = new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlTable)table).GetCatalog(), ((EvdeFen.Sql.SqlTable)table).GetSchema(), ((EvdeFen.Sql.SqlTable)table).GetName(), outerAlias, (EvdeFen.Sql.SqlJoin)join, ((EvdeFen.Sql.SqlTable)table).GetNestedJoin(), ((EvdeFen.Sql.SqlTable)table).GetQuery(), ((EvdeFen.Sql.SqlTable)table).GetTableValueFunction());
+                    table = AppendJoin(new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlTable)table).GetCatalog(), ((EvdeFen.Sql.SqlTable)table).GetSchema(), ((EvdeFen.Sql.SqlTable)table).GetName(), outerAlias, ((EvdeFen.Sql.SqlTable)table).GetJoin(), ((EvdeFen.Sql.SqlTable)table).GetNestedJoin(), ((EvdeFen.Sql.SqlTable)table).GetQuery(), ((EvdeFen.Sql.SqlTable)table).GetTableValueFunction()), (EvdeFen.Sql.SqlTable)innerTable, ((EvdeFen.Sql.SqlJoin)join).GetJoinType(), (EvdeFen.Sql.SqlConditionNode)joinCriteria);
                     tables[0] = (EvdeFen.Sql.SqlTable)table;
                     // The sub-query's own WHERE replaces the original criteria node, rebound to
                     // the inner alias; the membership test itself now lives in the join condition
