@@ -268,7 +268,8 @@ namespace Asn1Codec {
         }
       } else {
         SqlJoin join = table.GetJoin();
-        result = (SqlTable)AppendJoin(result, join.GetTable(), join.GetJoinType(), join.GetCondition());
+        if (join != null)
+          result = (SqlTable)AppendJoin(result, join.GetTable(), join.GetJoinType(), join.GetCondition());
       }
       return result;
     }
@@ -318,11 +319,11 @@ namespace Asn1Codec {
     }
     /// <summary>
     /// Searches the nested join first, then the join chain, recursively. It stops at the first
-    /// RIGHT join found. A null table or a table without a join yields false.
+    /// RIGHT join found. A null table, or a table with neither a join nor a nested join, yields false.
     /// </summary>
     static bool HasRightJoin(SqlTable table) {
       bool found = false;
-      if (table != null && table.HasJoin()) {
+      if (table != null && (table.HasJoin() || table.IsNestedJoinTable())) {
         if (table.IsNestedJoinTable())
           found = HasRightJoin(table.GetNestedJoin());
         
