@@ -683,6 +683,7 @@ namespace Asn1Codec
         }
         catch (Exception)
         {
+          throw new MIRORELException("", ErrorFactory2.a("Error parsing date value [{0}].", new object[] { s }));
         }
       }
 
