@@ -688,7 +688,7 @@ namespace Asn1Codec
 					throw new MimeCodecException("Error decoding MAGIC.");
 				}
 
-				buffer.ReadDefaultString();
+				string cipherName = buffer.ReadDefaultString();
 				string kdfName = buffer.ReadDefaultString();
 				// With kdf "none" the options field is an empty string. Otherwise the code reads
 				// its length, then the salt, then the round count.
@@ -749,10 +749,18 @@ namespace Asn1Codec
 						throw new MimeCodecException(271, MimeCodecException.GetExceptionText(ex));
 					}
 
-					CryptoHelper3.SetCipherMode(aes, CipherMode.CBC);
-					CryptoHelper3.SetPaddingMode(aes, PaddingMode.None);
-					ICryptoTransform decryptor = FeedRequestHandler.DecryptWith<SymmetricAlgorithm>(aes, cipherKey, iv, 71, 56) as ICryptoTransform;
-					byte[] decrypted = decryptor.TransformFinalBlock(buffer.ReadBytes(privateLength), 0, privateLength);
+					byte[] decrypted;
+					if (cipherName != null && cipherName.EndsWith("-ctr", StringComparison.OrdinalIgnoreCase))
+					{
+						decrypted = AesCtrDecrypt(aes, cipherKey, iv, buffer.ReadBytes(privateLength), privateLength);
+					}
+					else
+					{
+						CryptoHelper3.SetCipherMode(aes, CipherMode.CBC);
+						CryptoHelper3.SetPaddingMode(aes, PaddingMode.None);
+						ICryptoTransform decryptor = FeedRequestHandler.DecryptWith<SymmetricAlgorithm>(aes, cipherKey, iv, 71, 56) as ICryptoTransform;
+						decrypted = decryptor.TransformFinalBlock(buffer.ReadBytes(privateLength), 0, privateLength);
+					}
 					buffer.Reset();
 					buffer.SetBufferRange(decrypted, 0, decrypted.Length);
 				}
@@ -818,6 +826,37 @@ namespace Asn1Codec
 			}
 
 			return key;
+		}
+
+		//Decrypts data with AES in counter mode built on single-block ECB encryption
+		private static byte[] AesCtrDecrypt(SymmetricAlgorithm aes, byte[] key, byte[] iv, byte[] input, int length)
+		{
+			aes.Mode = CipherMode.ECB;
+			aes.Padding = PaddingMode.None;
+			byte[] counter = (byte[])iv.Clone();
+			byte[] stream = new byte[16];
+			byte[] output = new byte[length];
+			using (ICryptoTransform encryptor = aes.CreateEncryptor(key, new byte[16]))
+			{
+				for (int offset = 0; offset < length; offset += 16)
+				{
+					encryptor.TransformBlock(counter, 0, 16, stream, 0);
+					for (int i = 0; i < 16 && offset + i < length; i++)
+					{
+						output[offset + i] = (byte)(input[offset + i] ^ stream[i]);
+					}
+
+					for (int j = 15; j >= 0; j--)
+					{
+						if (++counter[j] != 0)
+						{
+							break;
+						}
+					}
+				}
+			}
+
+			return output;
 		}
 
 		//PKCS8 specific structures for extracting raw key
