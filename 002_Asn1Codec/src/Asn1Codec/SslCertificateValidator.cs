@@ -243,10 +243,10 @@ namespace Asn1Codec {
         var logFile = this.context.GetInput("logfile");
         if (!(StringUtil.IsEmpty((logFile as string)))) {
           var channel = LogChannel.Find((logFile as string)) as LogChannel;
-          if (!(StringUtil.IsEmpty(this.context.GetInput("connectionid")))) {
+          if (channel != null && !(StringUtil.IsEmpty(this.context.GetInput("connectionid")))) {
             channel.LogFormat(5, "[Connection {0}] [SSLStatus]: {1}",
             new string[] { this.context.GetInput("connectionid"), status });
-          } else {
+          } else if (channel != null) {
             channel.LogFormat(5, "[SSLStatus]: {1}", new string[] {
             this.context.GetInput("connectionid"), status});
           }
