@@ -347,6 +347,10 @@ namespace Asn1Codec {
                     {
                         ph = decryptReceivedData();
                     }
+                    else
+                    {
+                        ph = false;
+                    }
                 }
             }
             // A renegotiation raised during this pass is started here after the loop; a client
@@ -415,7 +419,7 @@ namespace Asn1Codec {
                         // sendType 3 reports with no data; other values report nothing.
                         if (sendType == 2)
                         {
-                            byte[] sent = new byte[size];
+                            byte[] sent = new byte[toEncrypt];
                             Array.Copy(buffer, offset, sent, 0, toEncrypt);
                             state.Formatter.NotifyStatus(sent);
                         }
