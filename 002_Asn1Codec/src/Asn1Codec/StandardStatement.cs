@@ -47,8 +47,8 @@ base.OnInitialize();
 bool e = Parser.GetSelect() == null || Parser.GetSelect().GetJoins().Size() <= 0 || AppConfig.ConfigReader.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.IsJoinSupport);
 if (!e)
 {
-// The exception for joins without join support is created here.
-SqlErrors.CreateException(402);
+// A join without join support is refused here.
+throw SqlErrors.CreateException(402);
 }
 }
 protected internal override IResultSet WrapResultSet(IResultSet e)
