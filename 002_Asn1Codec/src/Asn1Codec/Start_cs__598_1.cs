@@ -268,6 +268,10 @@ namespace Asn1Codec
                 case 7: //iPAddress
                     t = new ByteStringField();
                     break;
+
+                default:
+                    t = new AsnValue();
+                    break;
             }
 
             // The tag is rebuilt as context-specific (0x80 | kind), so a later Encode of this
@@ -530,8 +534,8 @@ namespace Asn1Codec
 
             if (OtherPrimes.GetFlag() == true)
             {
-                // The prime list is written with tag 160 rather than its own 0x30.
-                OtherPrimes.SetExpectedTag(160);
+                // The prime list is written with its own 0x30 tag.
+                OtherPrimes.SetExpectedTag(48);
                 OtherPrimes.Encode(p);
             }
 
