@@ -112,8 +112,8 @@ namespace Asn1Codec
 
         public override int GetHashCode()
         {
-            // The hash code comes from the base, so equal pairs may still differ in hash code.
-            int hash = base.GetHashCode();
+            // The hash code comes from the count, which equal pairs always share.
+            int hash = this.state.Y.GetHashCode();
             return hash;
         }
     }
