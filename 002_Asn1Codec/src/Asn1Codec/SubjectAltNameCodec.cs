@@ -58,7 +58,7 @@ namespace Asn1Codec
 			}
 			var start = offset;
 			var inner = (BerReader)null;
-			// An unknown type leaves inner null, and the next line then fails.
+			// An unknown type is rejected with an error.
 			int tag = this.ReadByte(data, offset) & 15;
 			this.ValueTag = tag;
 			switch (tag)
@@ -78,6 +78,8 @@ namespace Asn1Codec
 				case 7:
 					inner = new AsnPrimitive();
 					break;
+				default:
+					throw new OpmlException("SubjectAltName:" + tag + " not supported.");
 			}
 			// Stores the type back as a context tag, for example type 2 becomes 0x82.
 			expectedTag = tag | 0x80;
