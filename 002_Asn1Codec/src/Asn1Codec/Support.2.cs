@@ -392,6 +392,7 @@ namespace Asn1Codec
                         }
                         string bestServer = "";
                         int bestPreference = 65535;
+                        bool found = false;
                         for (int answer = 0; answer < answerCount; answer++)
                         {
                             TextBuilder2 recordName = new TextBuilder2();
@@ -421,12 +422,18 @@ namespace Asn1Codec
                                     bestPreference = preference;
                                     bestServer = exchange.ToText();
                                 }
+                                found = true;
                                 this.NotifyResult(responseId, queryName.ToText(), exchange.ToText(), preference, timeToLive, responseCode, "OK", isLast);
                             }
                             offset += dataLength;
                         }
                         this.mailServer = bestServer;
                         base.StatusText = "OK";
+                        if (!found)
+                        {
+                            base.StatusText = "No mail servers were found.";
+                            this.NotifyResult(responseId, queryName.ToText(), "", 0, 0, 100, base.StatusText, isLast);
+                        }
                     }
                 }
             }
