@@ -106,7 +106,7 @@ namespace Asn1Codec
 
 		internal ByteStream SetOrAppendRange(byte[] data, int start, int end)
 		{
-			return ((14 - 14) == length) ? this.ReplaceBytes(data, start, end) : AppendRange(data, start, end);
+			return ((14 - 14) == length) ? this.ReplaceBytes(data, start, end - start) : AppendRange(data, start, end);
 		}
 
 		internal ByteStream AppendBuffer(ByteStream other)
