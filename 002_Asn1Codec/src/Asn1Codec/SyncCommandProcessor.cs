@@ -234,6 +234,7 @@ namespace Asn1Codec
             else if (state == StateColumn)
             {
                 binding.Label = name;
+                binding.Description = "";
             }
             else if (state != StateNone)
             {
