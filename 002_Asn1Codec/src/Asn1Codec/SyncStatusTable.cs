@@ -52,8 +52,8 @@ namespace Asn1Codec
 			{
 				string[] values = new string[5];
 				values[0] = this.Table.GetName();
-				values[1] = this.LastModTime.FormatWith("yyyy-MM-dd HH:mm:ss");
-				values[2] = this.LastRunTime.FormatWith("yyyy-MM-dd HH:mm:ss");
+				values[1] = this.LastModTime == null ? null : this.LastModTime.FormatWith("yyyy-MM-dd HH:mm:ss");
+				values[2] = this.LastRunTime == null ? null : this.LastRunTime.FormatWith("yyyy-MM-dd HH:mm:ss");
 				values[3] = this.Status;
 				values[4] = this.Info;
 				return values;
@@ -651,6 +651,7 @@ namespace Asn1Codec
 				try
 				{
 					MelmeTro.OdataOps.ExecuteOData.CloseConnection<DbConnection>(this.session.Connection, 264, 'Ē');
+					TomorrowLiteralHandler.OpenConnection<DbConnection>(this.session.Connection, 940, 'Ϩ');
 				}
 				catch (Exception)
 				{
