@@ -44,6 +44,7 @@ namespace Asn1Codec
 				if (!flag)
 				{
 					this.CreateBackup();
+					this.EnsureOpen();
 				}
 				this.context.Source.PrepareCommand(this.BuildCopyStatement(false), false);
 				this.context.Source.Execute();
