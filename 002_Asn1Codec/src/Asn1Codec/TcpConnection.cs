@@ -124,8 +124,8 @@ namespace Asn1Codec
                         {
                             host.GetSyncRoot();
                             MelmeTro.help.odata.pg_mathvalueformatters_rst.y<object, WaitCallback>(this.resolveRemoteCallback, this.connState.Context, '\u0149', '\u0163');
-                            // Waits until the worker has set an address. Unlike SetText, this loop
-                            // does not stop on PendingError.
+                            // Waits until the worker has set an address. An error the worker
+                            // records in PendingError is thrown by WaitUntilDeadline.
                             while (this.remoteAddress == null)
                             {
                                 host.WaitUntilDeadline();
@@ -439,7 +439,7 @@ namespace Asn1Codec
             {
                 if (this.IsReadingState())
                 {
-                    return (((int) this.activeSocket.GetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.OutOfBandInline)) != 0);
+                    return (((int) this.activeSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline)) != 0);
                 }
                 flag = false;
             }
@@ -642,7 +642,7 @@ namespace Asn1Codec
             {
                 if (this.activeSocket != null)
                 {
-                    return MelmeTro.AppOps.WebEnd.IsSocketReady(this.activeSocket, 521, '\u0230');
+                    return this.activeSocket.Blocking;
                 }
                 result = this.blockingMode;
             }
