@@ -523,7 +523,7 @@ namespace Asn1Codec
 		{
 			lock (bcs)
 			{
-				if (socket != null) return socket.Connected;
+				if (IsWaitingForData()) return socket.Blocking;
 				return blockingMode;
 			}
 		}
