@@ -469,7 +469,7 @@ namespace Asn1Codec {
             }
             gfq.Reset();
             byte mask = 0x80;
-            for (int port = 0; pos < this.F.Length; pos++) {
+            for (int port = 0; pos < offset + fieldState.Length; pos++) {
               for (int bit = 0; bit < 8; bit++, port++) {
                 if ((this.F [pos] & (mask >> bit)) != 0) {
                   if (gfq.GetLength() > 0) {
@@ -520,19 +520,25 @@ namespace Asn1Codec {
               break;
             }
 
-            pos = ReadName(this.F, pos, gfq);
+            gfq.Reset();
+            gfq.Append(BufferHelper.F(this.F, pos + 1, this.F [pos] & 0xff));
+            pos += ((this.F [pos] & 0xff) + 1);
 
             if (index == 2) {
               break;
             }
 
-            pos = ReadName(this.F, pos, gfq);
+            gfq.Reset();
+            gfq.Append(BufferHelper.F(this.F, pos + 1, this.F [pos] & 0xff));
+            pos += ((this.F [pos] & 0xff) + 1);
 
             if (index == 3) {
               break;
             }
 
-            pos = ReadName(this.F, pos, gfq);
+            gfq.Reset();
+            gfq.Append(BufferHelper.F(this.F, pos + 1, this.F [pos] & 0xff));
+            pos += ((this.F [pos] & 0xff) + 1);
 
             if (index == 4) {
               break;
@@ -579,13 +585,14 @@ namespace Asn1Codec {
 
             pos ++;
             gfq.Reset();
-            gfq.Append(BufferHelper.Ux("" + BufferHelper.GF(this.F, pos, 16 - prefixLength)));  // ADDRESS_SUFFIX
+            gfq.Append(BufferHelper.Ux("" + BufferHelper.GF(this.F, pos, (128 - prefixLength + 7) / 8)));  // ADDRESS_SUFFIX
 
             if (index == 1) {
               break;
             }
 
-            pos = ReadName(this.F, 16, gfq);  // PREFIX_NAME
+            pos += (128 - prefixLength + 7) / 8;
+            pos = ReadName(this.F, pos, gfq);  // PREFIX_NAME
 
             break;
           default:
