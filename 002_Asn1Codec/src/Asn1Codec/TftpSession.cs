@@ -299,8 +299,19 @@ namespace Asn1Codec
             // port; the server's reply port is adopted later in OnDataReceived.
             if (operation != StateIdle)
             {
-                this.SetLocalPort(0);
-                this.SetRemotePort(settings.Start);
+                try
+                {
+                    this.SetLocalPort(0);
+                    this.SetRemotePort(settings.Start);
+                }
+                catch
+                {
+                    lock (SyncRoot)
+                    {
+                        Timeout = StateIdle;
+                    }
+                    throw;
+                }
                 SetMasterThreadEnabled(true);
             }
 
@@ -807,6 +818,7 @@ namespace Asn1Codec
                 string option = BufferHelper.z(receiveBuffer, 2, 7) as string;
                 if (!BufferHelper.EqualsOrdinal(option, BlockSizeOption))
                 {
+                    settings.IsEmpty = false;
                     OnErrorReported(ErrUnknownBlockSize, "Unknown blocksize ack package.");
                     return;
                 }
@@ -832,6 +844,7 @@ namespace Asn1Codec
                 }
                 catch (Exception)
                 {
+                    settings.IsEmpty = false;
                     this.OnErrorReported(ErrUnknownBlockSize, "Unknown blocksize number.");
                     return;
                 }
