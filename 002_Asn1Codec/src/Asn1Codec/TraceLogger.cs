@@ -32,9 +32,8 @@ namespace Asn1Codec
 			// are dropped.
 			var variMaxVb = maxVerbosity != -1 ? maxVerbosity : DefaultLevel;
 
-			// An empty log file turns logging off, so the DefaultSource fallback below never
-			// applies.
-			if(StringUtil.IsNullOrEmpty(logFile))
+			// An empty log file turns logging off; a null log file falls back to DefaultSource.
+			if(StringUtil.IsNullOrEmpty(logFile != null ? logFile : DefaultSource))
 			{
 				return;
 			}
