@@ -329,7 +329,7 @@ namespace Asn1Codec {
                 case 3:
                 case 11:
                     if (!base.IsWindowsPlatform() && !GetSyncRoot()) {
-                        if (data.Length < 32)
+                        if (data.Length < 32 + (useIPv6 ? 20 : 0))
                             return;
                         // Error replies quote the original packet. The offset skips the headers,
                         // plus 20 more bytes when IPv6 is used, to reach the id of the quoted
