@@ -74,7 +74,7 @@ namespace Asn1Codec
 			checked
 			{
 				// A prefix copied from content counts toward filling the first buffer.
-				while ((num += result.ReadBlock((byte[])inputBuffer, num, ((byte[])inputBuffer).Length - num)) > 0)
+				while ((num += Math.Max(result.ReadBlock((byte[])inputBuffer, num, ((byte[])inputBuffer).Length - num), 0)) > 0)
 				{
 					flag = (num == ((byte[])inputBuffer).Length);
 					if (!flag)
