@@ -63,7 +63,7 @@ namespace Asn1Codec
             }
             // A read shorter than the remaining space ends the loop; the partial chunk goes to
             // TransformFinalBlock.
-            while ((count += input.n(inputBuffer, count, inputBuffer.Length - count)) > 0)
+            while ((count += System.Math.Max(0, input.n(inputBuffer, count, inputBuffer.Length - count))) > 0)
             {
                 if (count != inputBuffer.Length)
                 {
