@@ -105,7 +105,7 @@ namespace Asn1Codec
             text.Append("UPDATE ").Append(table as string)
                 .Append(" (").Append(columnStr as string)
                 .Append(") (SELECT ").Append(columnStr as string)
-                .Append(" FROM ").Append("[").Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(Table.GetFullName(), "#TEMP", 834, 'ͻ')).Append("]")
+                .Append(" FROM ").Append("[").Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(Table.GetName(), "#TEMP", 834, 'ͻ')).Append("]")
                 .Append(")");
 
             return text.ToString();
