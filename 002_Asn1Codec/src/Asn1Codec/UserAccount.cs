@@ -601,9 +601,9 @@ namespace Asn1Codec
             string oldname = user.GetUserName();
             string newname = user.GetNewUserName();
 
-            // A rename is detected when StringUtil.rP reports the current and new names as
-            // different. Only then are the SET clause and the matching parameter added.
-            bool bnamechange = (!StringUtil.rP(oldname, newname));
+            // A rename is detected when a new name is set and StringUtil.rP reports the current
+            // and new names as different. Only then are the SET clause and the matching parameter added.
+            bool bnamechange = (newname != null && !StringUtil.rP(oldname, newname));
 
             object storage = DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
 
