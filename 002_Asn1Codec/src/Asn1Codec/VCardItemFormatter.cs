@@ -245,7 +245,7 @@ namespace Asn1Codec {
       while (keys.HasNext())
       {
         string key = (string)keys.Next();
-        if (key.StartsWith(name))
+        if (key.StartsWith(name) && key.Length > name.Length && char.IsLetterOrDigit(key[name.Length]) == false)
         {
           ArrayList values = (ObjectStack2)Attributes.Get(key);
           // Skips occurrences past the end of the list. Also skips keys with nothing after the
@@ -500,7 +500,11 @@ namespace Asn1Codec {
         {
           tokens.SetSeparator(':');
           tokens.SetText(value);
-          this.AddOutput(context, "geo#" + counter.Index, VCardValues.ToStringOrEmpty(tokens.ReadToken()));
+          if (VCardValues.ToStringOrEmpty(value).IndexOf(':') > -1)
+          {
+            tokens.ReadToken();
+          }
+          this.AddOutput(context, "geo#" + counter.Index, VCardValues.ToStringOrEmpty(tokens.ReadRemainder()));
         }
         else if (name.Equals("CLIENTPIDMAP"))
         {
