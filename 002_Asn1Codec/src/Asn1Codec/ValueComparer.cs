@@ -22,9 +22,13 @@ namespace Asn1Codec
 
 		public void AddValue(IValue value)
 		{
-			if (!this.ContainsValue(value))
+			if (normalizeValues && !value.GetIsNull())
 			{
-				// Stores the value unnormalized, but the membership test uses normalized text, so
+				value = new Value((object)QueryContext.DataConverter(false).FormatAsString(value.GetValue()));
+			}
+			if (!ContainsKey(value))
+			{
+				// Stores the value in the same form the membership test uses, so
 				// a later value whose formatted text matches an earlier one is skipped.
 				Replace(value, Present);
 			}
