@@ -102,13 +102,14 @@ namespace Asn1Codec {
 		public static bool MatchesSemiWeakKey(byte[] key, int offset) {
 			var j = 0;
 			var l = 0;
-			// Compares the first 8 bytes of the key against each table entry; a key shorter than
-			// offset + 8 throws IndexOutOfRangeException rather than returning false.
+			// Compares the first 8 bytes of the key against each table entry, ignoring the
+			// low-order parity bit of each byte; a key shorter than offset + 8 throws
+			// IndexOutOfRangeException rather than returning false.
 			for (j = 0; j < SemiWeakKeys.Length; j++) {
 				// check for the current semi-weak key
 				for (l = 0; l < 8; l++) {
 					// stop at the first byte that differs
-					if (SemiWeakKeys[j][l] != key[l + offset])
+					if ((SemiWeakKeys[j][l] & 0xFE) != (key[l + offset] & 0xFE))
 						break;
 				}
 				// if a semi-weak key is found, return true
@@ -137,13 +138,13 @@ namespace Asn1Codec {
 		public static bool MatchesWeakKey(byte[] key, int offset) {
 			var j = 0;
 			var l = 0;
-			// Same matching rule as for semi-weak keys: exact equality on 8 bytes starting at
-			// offset, with no masking of any bit.
+			// Compares 8 bytes starting at offset, ignoring the low-order parity bit of each
+			// byte.
 			for (j = 0; j < WeakKeys.Length; j++) {
 				// check for the current weak key
 				for (l = 0; l < 8; l++) {
 					// stop at the first byte that differs
-					if (WeakKeys[j][l] != key[l + offset])
+					if ((WeakKeys[j][l] & 0xFE) != (key[l + offset] & 0xFE))
 						break;
 				}
 				// if a weak key is found, return true
