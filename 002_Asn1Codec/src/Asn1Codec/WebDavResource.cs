@@ -502,13 +502,11 @@ namespace Asn1Codec
             {
                 for (int i = 0; i < metadata.Info.GetCount(); i++)
                 {
-                    // The loop variable is overwritten with the search result, so the loop ends
-                    // when the first free entry has a non-empty owner. If that happens, a new
-                    // property is appended.
-                    i = IndexOfFreeResource();
-                    if (i == -1)
+                    // Entries with a non-empty href are skipped. If no free entry has an empty
+                    // owner, a new property is appended.
+                    if (!BufferHelper.EqualsOrdinal("", GetProperty(i).GetHref()))
                     {
-                        break;
+                        continue;
                     }
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(GetProperty(i).GetOwner(), "", 944, 973))
                     {
@@ -607,9 +605,9 @@ namespace Asn1Codec
                 @is("");
                 hd(SessionBase.EmptyBytes);
             }
-            // Only a 200 reply is parsed. Any other status, including other 2xx codes, raises
-            // UnknownResponseCode.
-            if (MelmeTro.unauth_rst.StringsEqual<string, string>(hK(Qf()), "200", 241, 140))
+            // Only a 200 or 201 reply is parsed. Any other status, including other 2xx codes,
+            // raises UnknownResponseCode.
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(hK(Qf()), "200", 241, 140) || MelmeTro.unauth_rst.StringsEqual<string, string>(hK(Qf()), "201", 241, 140))
             {
                 XmlParser parser = new XmlParser(null, SyncRoot);
                 parser.ParseElement(((SessionBase)this).Settings.x(Qo()), true);
