@@ -702,19 +702,27 @@ namespace Asn1Codec {
 			{
 				// isActive keeps frames from different callers from interleaving. It is cleared in
 				// finally so that a failed send does not block later sends.
-				while (state.isActive)
-				{
-					WaitUntilDeadline();
-				}
 				object syncLock = SyncRoot;
-				ItemForwarder.EnterLock<object>(syncLock, 'Ɏ', 550);
-				try
+				bool acquired = false;
+				while (!acquired)
 				{
-					state.isActive = true;
-				}
-				finally
-				{
-					MelmeTro.ApiOps.Delete.ExitMonitor<object>(syncLock, 808, 800);
+					ItemForwarder.EnterLock<object>(syncLock, 'Ɏ', 550);
+					try
+					{
+						if (!state.isActive)
+						{
+							state.isActive = true;
+							acquired = true;
+						}
+					}
+					finally
+					{
+						MelmeTro.ApiOps.Delete.ExitMonitor<object>(syncLock, 808, 800);
+					}
+					if (!acquired)
+					{
+						WaitUntilDeadline();
+					}
 				}
 				try
 				{
