@@ -148,11 +148,14 @@ namespace Asn1Codec
                         tokenizer.EnsureNextToken("TYPE");
                         ParsedDataType datatypeDefinition = DataTypeHelper.ParseDataType(tokenizer, dataTypeNames);
                         columnDefinition.DataType = datatypeDefinition.GetDataType();
-                        // Only the first size is kept when altering a type, so any scale given in
-                        // SET DATA TYPE is not stored.
+                        // The first size is the length or precision, and the second is the scale.
                         if (datatypeDefinition.GetSizes().Length >= 1)
                         {
                             columnDefinition.ColumnSize = datatypeDefinition.GetSizes()[0];
+                        }
+                        if (datatypeDefinition.GetSizes().Length >= 2)
+                        {
+                            columnDefinition.Scale = datatypeDefinition.GetSizes()[1];
                         }
 
                         sqlColumnDefinitionArray_2.Add(columnDefinition);
