@@ -129,7 +129,7 @@ namespace Asn1Codec
 
                     // Skips to the closing bracket; an unclosed set steps back so the following
                     // increment lands at the end of the mask.
-                    while (mask[maskIndex] != CloseBracket)
+                    while ((mask.Length == maskIndex) || (mask[maskIndex] != CloseBracket))
                     {
                         if ((mask.Length == maskIndex))
                         {
