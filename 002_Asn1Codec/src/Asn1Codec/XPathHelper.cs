@@ -296,7 +296,7 @@ namespace Asn1Codec
                   {
                     rightValue = ByteConverter.Substring((string)right, 1, ValueHelper.MeasureStringLength<string>(right as string, 189, 168) - 1);
                   }
-                  else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(left as string, "@", 492, 452))
+                  else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(right as string, "@", 492, 452))
                   {
                     rightValue = handler.GetNodeValue(ByteConverter.SubstringFrom((string)right, 1));
                   }
