@@ -242,7 +242,7 @@ namespace Asn1Codec
 									existing.SetKind(JsonElement.Array);
 									existing.AddChild(wrapped);
 								}
-								if (!MelmeTro.unauth_rst.StringsEqual<string, string>(existing.GetChild(0).GetName(), "Row", 705, 700))
+								if (existing.GetChildren().GetCount() == 0 || !MelmeTro.unauth_rst.StringsEqual<string, string>(existing.GetChild(0).GetName(), "Row", 705, 700))
 								{
 									existing.AddChild(new JsonElement("", value, k));
 								}
@@ -401,12 +401,15 @@ namespace Asn1Codec
 						throw new MelmeTro.MIRORELException("Invalid Xpath", "XPath index is invalid.  You have skipped a repeated element.");
 					}
 				}
-				// The cursor is reset so the next path starts again from the top level.
-				this.tree.B = null;
 			}
 			catch (MelmeTro.MIRORELException ex)
 			{
 				throw new LocalizedException("Error adding XPath: " + ex.GetDetails());
+			}
+			finally
+			{
+				// The cursor is reset so the next path starts again from the top level.
+				this.tree.B = null;
 			}
 		}
 
