@@ -185,6 +185,8 @@ throw new MelmeTro.MIRORELException("Invalid Xpath", "XPath index is invalid.  Y
 this.current = null; }
 catch (MelmeTro.MIRORELException ex) {
 throw new LocalizedException("Error adding XPath: " + ex.GetDetails()); }
+finally {
+this.current = null; }
 }
 public void ResetDocument() {
 int i = 0;
