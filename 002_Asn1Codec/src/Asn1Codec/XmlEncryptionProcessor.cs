@@ -245,6 +245,7 @@ namespace Asn1Codec
 		{
 			ReportInfo("Starting to decrypt XML.");
 			base.GetPosition();
+			bool usedTempFile = false;
 			try
 			{
 				// Input from a stream or from progress events is first given a temporary file
@@ -255,6 +256,7 @@ namespace Asn1Codec
 					ByteBuffer3 buffer = new ByteBuffer3();
 					ReadTempName(buffer);
 					base.SetPrefix(buffer.o());
+					usedTempFile = true;
 				}
 				WriteRange(0, 100, 0, 0);
 				ReadEncryptedElements();
@@ -264,8 +266,11 @@ namespace Asn1Codec
 			finally
 			{
 				ReportInfo("Finished decrypting XML.");
-				TryCleanupFile(((XmlOutputWriter)this).IsSecurityBypassed());
-				base.SetPrefix("");
+				if (usedTempFile)
+				{
+					TryCleanupFile(((XmlOutputWriter)this).IsSecurityBypassed());
+					base.SetPrefix("");
+				}
 			}
 		}
 
