@@ -925,7 +925,7 @@ namespace Asn1Codec
 			{
 				if (ValueHelper.MeasureStringLength<string>(repeatPath, 448, 469) <= pathBuffer.Length)
 				{
-					f = ByteConverter.SuffixOfBuilder(pathBuffer, ValueHelper.MeasureStringLength<string>(currentPath, 936, 957) + 1);
+					f = ByteConverter.SuffixOfBuilder(pathBuffer, ValueHelper.MeasureStringLength<string>(currentPath, 936, 957) + (MelmeTro.unauth_rst.StringsEqual<string, string>(currentPath, "/", 658, 751) ? 0 : 1));
 				}
 			}
 			else if (isInsideRepeat)
@@ -1104,7 +1104,10 @@ namespace Asn1Codec
 					TableInfoCollection.ClearList<ArrayList>(attrDepthStack, 154, 189);
 					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(attrDepthStack, (object)fragmentPath.Length, 132, '\u0092');
 					fragmentPath.Append("/").Append(useNamespaces ? MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespacePrefix, ":", 369, 'ň') : "").Append(localName);
-					TrackRepeat(localName);
+					if (!useLocalBuffer)
+					{
+						TrackRepeat(localName);
+					}
 					if (outputMode == XmlMode)
 					{
 						if (xmlFragmentBuilder == null)
@@ -1371,7 +1374,7 @@ namespace Asn1Codec
 						// end of a repeated element's column. It is cut off when the element has
 						// text, so all occurrences write to one column. For example, "item_2"
 						// becomes "item" when the index is 2.
-						string val = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("_", StringUtil.RG(indexWithinRepeat), 936, 'Α');
+						string val = emitEmpty ? "[" + StringUtil.RG(indexWithinRepeat) + "]" : MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("_", StringUtil.RG(indexWithinRepeat), 936, 'Α');
 						if (indexWithinRepeat > 0)
 						{
 							// Trimming uses the length of "_" plus the index digits. This assumes
@@ -1493,7 +1496,7 @@ namespace Asn1Codec
 					// Once valueLists reaches the batch size, the batch is emitted. EmitItems
 					// clears valueLists only when batchSize is positive, so -1 keeps every row
 					// until FlushItems.
-					if (batchSize > 0 && valueLists.GetCount() == batchSize)
+					if (batchSize > 0 && valueLists.GetCount() >= batchSize)
 					{
 						EmitItems();
 					}
