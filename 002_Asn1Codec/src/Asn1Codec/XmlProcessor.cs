@@ -34,7 +34,7 @@ using MelmeTro.BeldeVio;
             try
             {
                 XmlParser parser = new XmlParser(this, this);
-                parser.WriteName("<xmlInput>" + buf + "<xmlInput>");
+                parser.WriteName("<xmlInput>" + buf + "</xmlInput>");
             }
             catch (Exception ex)
             {
