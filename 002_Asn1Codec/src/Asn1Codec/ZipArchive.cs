@@ -675,7 +675,7 @@ namespace Asn1Codec {
 					if(new FileItem(ArchivePath).Size + TotalSize > ZipFormat.Zip64Threshold) {
 						((ZipFileWriter)Engine).SetZip64(true);
 					}
-					if(Items.GetCount() + Items.GetCount() > 65534) {
+					if(Engine.EntryCount + appendedCount > 65534) {
 						((ZipFileWriter)Engine).SetZip64(true);
 					}
 
