@@ -970,7 +970,7 @@ namespace Asn1Codec
                     }
                 }
                 (output as FileOutputStream).WriteBytes(entries[i].GetExtraData());
-                stream.Skip(extraLength);
+                stream.Skip(extraLength + commentLength);
                 ((FileOutputStream)output).WriteBytes(commentBytes as byte[]);
                 centralSize += 46 + ((byte[]) nameBytes).Length + ((byte[]) commentBytes).Length + entries[i].GetExtraData().Length + zip64Length;
             }
