@@ -1016,9 +1016,9 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                     ((ZipArchiveFile)Engine).SetZip64(true);
                 }
 
-                // Zip64 is forced once the doubled entry count passes 65534. This stays under the
-                // 16-bit entry-count field, which tops out at 65535.
-                if (Entries.GetCount() + Entries.GetCount() > 65534)
+                // Zip64 is forced once the existing plus added entry count passes 65534. This stays
+                // under the 16-bit entry-count field, which tops out at 65535.
+                if (Engine.entryCount + added > 65534)
                 {
                     ((ZipArchiveFile)Engine).SetZip64(true);
                 }
@@ -1363,6 +1363,18 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
         // An aborted run deletes the partly written archive file and resets all settings.
         if (IsAborted)
         {
+            try
+            {
+                if (ActiveWriter != null && (OutputStream == null || CloseStreamAfterCompress))
+                {
+                    ActiveWriter.Close();
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            ActiveWriter = null;
             try
             {
                 new FileNode(ArchivePath).TryRemove();
