@@ -467,15 +467,15 @@ namespace Asn1Codec
             if (format == 2)
             {
                 this.record.Script = 1;
-                if ((algorithm & 26126) != 0)
+                if (algorithm == 26126)
                 {
                     this.aesStrength = 1;
                 }
-                else if ((algorithm & 26127) != 0)
+                else if (algorithm == 26127)
                 {
                     this.aesStrength = 2;
                 }
-                else if ((algorithm & 26128) != 0)
+                else if (algorithm == 26128)
                 {
                     this.aesStrength = 3;
                 }
