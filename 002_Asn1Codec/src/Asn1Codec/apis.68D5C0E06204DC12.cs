@@ -205,7 +205,8 @@ namespace Asn1Codec
             IEnumerator enumerator = (IEnumerator)KeyValueEntry.EnumerateCollection<NameObjectCollectionBase>(MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.a<HttpRequest>(state.request, 80, 109), 'ď', 341);
             try {
                 while (enumerator.MoveNext()) {
-                    names[index++] = ProviderEventsBase.N<HttpCookie>((HttpCookie)enumerator.Current, 'ʁ', 649);
+                    names[index] = ProviderEventsBase.N<HttpCookie>(state.request.Cookies.Get(index), 'ʁ', 649);
+                    index++;
                 }
             } finally {
                 IDisposable disposable = enumerator as IDisposable;
