@@ -194,9 +194,10 @@ namespace Asn1Codec
                         newgroupby.Add((SqlExpression)c);
                     }
 
-                    // The inner copy keeps every clause of the original but has distinct set to
-                    // false. The outer statement is then rewritten in place.
-                    SqlSelectStatement selectStmt_ = new SqlSelectStatement(innerColumns, ssec.GetHavingClause(), ssec.GetCriteria(), ssec.GetOrderBy(), ssec.GetGroupBy(), ssec.GetEachGroupBy(), ssec.GetTable(), ssec.GetParameterList(), ssec.GetFromLast(), ssec.GetLimitExpr(), ssec.GetOffsetExpr(), false, ssec.GetDialectProcessor());
+                    // The inner copy keeps the clauses of the original except limit and offset,
+                    // which stay on the outer query, and has distinct set to false. The outer
+                    // statement is then rewritten in place.
+                    SqlSelectStatement selectStmt_ = new SqlSelectStatement(innerColumns, ssec.GetHavingClause(), ssec.GetCriteria(), ssec.GetOrderBy(), ssec.GetGroupBy(), ssec.GetEachGroupBy(), ssec.GetTable(), ssec.GetParameterList(), ssec.GetFromLast(), null, null, false, ssec.GetDialectProcessor());
                     // The derived table reuses the original table's alias, so qualified references
                     // in the outer columns still resolve.
                     SqlTable newtable = new SqlTable((SqlQueryStatement)selectStmt_, ssec.GetTable().GetAlias());
@@ -204,6 +205,7 @@ namespace Asn1Codec
                     ssec.SetColumns(newcolumns);
                     ssec.SetGroupByClause(newgroupby, ssec.GetEachGroupBy());
                     ssec.SetTable(newtable);
+                    ssec.SetCriteria(null);
                     ssec.SetDistinct(false);
 
                     return (SqlQueryStatement)ssec;
@@ -303,10 +305,8 @@ namespace Asn1Codec
                     if (((SqlTable)tableseek).IsNestedQueryTable())
                     {
                         SqlStatement virtualquery = ((SqlTable)tableseek).GetQuery();
-                        // Derived tables are passed to RewriteSelect here, not
-                        // RewriteCountDistinct, so COUNT(DISTINCT) inside a derived table is not
-                        // rewritten by this pass.
-                        RewriteSelect((SqlQueryStatement)virtualquery);
+                        // Derived tables are rewritten recursively by this pass too.
+                        RewriteCountDistinct((SqlQueryStatement)virtualquery);
                     }
                     else if (((SqlTable)tableseek).IsNestedJoinTable())
                     {
