@@ -100,12 +100,12 @@ namespace Asn1Codec
                 }
                 catch (Exception e)
                 {
-                    // Failures anywhere in the transfer are logged at info level and not rethrown,
-                    // including a rolled-back merge. If the rows were inserted but the merge
-                    // failed, info still holds the count inserted into the temporary table.
+                    // Failures anywhere in the transfer are logged at info level and then rethrown,
+                    // including a rolled-back merge, so no partial count is returned to the caller.
                     if (this.Logger != null)
                         this.Logger.Log(RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ",
                             "Unable to transfer rows. " + StringUtil.GetErrorMessage(e));
+                    throw;
                 }
             }
             finally
