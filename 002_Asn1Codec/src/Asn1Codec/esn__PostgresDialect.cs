@@ -287,7 +287,7 @@ namespace Asn1Codec
 
 		public override string GetDecimalTypeName(int c, int d)
 		{
-			return "DECIMAL";
+			return base.GetDecimalTypeName(c, d);
 		}
 		protected internal override int GetMaxDecimalPrecision()
 		{
