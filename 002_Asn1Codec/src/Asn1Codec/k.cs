@@ -212,6 +212,10 @@ namespace Asn1Codec
                     match = current;
                 }
             }
+            if (match == null)
+            {
+                return "";
+            }
             return (string)SshCertificateStore.GetIssuerName(match.Certificate);
         }
 
