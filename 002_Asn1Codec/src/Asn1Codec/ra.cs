@@ -223,8 +223,8 @@ namespace Asn1Codec
 			int num1 = this.source.Read(c, d, p);
 			if (num1 > 0)
 			{
-				// The position advances by the clamped request p, not by the count actually read.
-				this.position += (long)p;
+				// The position advances by the count actually read.
+				this.position += (long)num1;
 			}
 			num = num1;
 			return num;
@@ -864,7 +864,7 @@ namespace Asn1Codec
 				{
 					num1 = num1 | 8;
 				}
-				if (!PemEncodingHelper.IsNullOrZeroLength(this.encodingName))
+				if (!PemEncodingHelper.IsNullOrZeroLength(this.encodingName) && (string.Equals(this.encodingName, "UTF-8", StringComparison.OrdinalIgnoreCase) || string.Equals(this.encodingName, "UTF8", StringComparison.OrdinalIgnoreCase)))
 				{
 					num1 = num1 | FlagUtf8;
 				}
@@ -1095,6 +1095,10 @@ namespace Asn1Codec
 			this.entryOffset = this.CurrentEntry.GetUncompressedSize();
 			if (this.CurrentEntry.GetIsDirty() || !z)
 			{
+				if (z)
+				{
+					this.Output.Truncate();
+				}
 				this.WriteInt(134695760);
 				this.WriteInt((int)this.CurrentEntry.GetCompressedSize());
 				if (!this.zip64)
@@ -1205,6 +1209,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			return;
 		}
