@@ -185,7 +185,9 @@ namespace Asn1Codec
         {
             try
             {
-                Pipeline.K(data, count);
+                byte[] range = new byte[count];
+                System.Array.Copy(data, offset, range, 0, count);
+                Pipeline.K(range, count);
             }
             catch (System.IO.IOException)
             {
