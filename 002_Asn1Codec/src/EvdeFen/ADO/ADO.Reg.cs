@@ -529,7 +529,7 @@ namespace EvdeFen.ADO {
         ThrowAsTypeCastException();
       }
 
-      return (char)value;
+      return (char)(byte)value;
     }
 
     public override DateTime GetDateTime(int ordinal) {
