@@ -17,7 +17,7 @@ namespace EvdeFen.ADO {
 
     public const int METADATA_CALL_INFO = 5;
 
-    static ObjectStack2 dataSourceInformation = null;
+    ObjectStack2 dataSourceInformation = null;
     static ObjectStack2 sqlTypes = null;
     static ObjectStack2 safeCollections = null;
 
@@ -606,9 +606,9 @@ namespace EvdeFen.ADO {
     private IResultSet GetDataSourceInformation() {
       InnerConnection.LogMessage("ADOConnectionImpl.GetDataSourceInformation()", METADATA_CALL_INFO);
 
-      // This row is cached in a static field on first use and shared by every connection in the
-      // process. The quote characters, outer join flags and group-by flags come from whichever
-      // connection fills it first, and the field is never reset. The order of the added values
+      // This row is cached in an instance field on first use and reused by this connection. The
+      // quote characters, outer join flags and group-by flags come from the first call, and the
+      // field is never reset. The order of the added values
       // must match SchemaInfo2.ColumnNameDefinitions.
       if (dataSourceInformation == null) {
         var row = new ObjectStack2();
