@@ -30,9 +30,8 @@ namespace EvdeFen.Functions
 			}
 
 
-			// Fewer than two arguments returns null, even though the function is registered to
-			// accept one.
-			if (parms.Length < 2 || parms[0] == null)
+			// Missing arguments return null; a single argument is accepted, as registered.
+			if (parms.Length < 1 || parms[0] == null)
 				return null;
 			
 			ArrayList values = JSON_SUM.GetValues(parms);
