@@ -114,11 +114,11 @@ namespace EvdeFen.Functions
 								// A quoted bracket such as ['name'] becomes a plain path segment;
 								// numbers, last(), "@" and "*" keep their brackets.
 								if (lastchar == '\'')
-									tagPath.Append(val);
+									tagPath.Append((tagPath[tagPath.Length-1] != '/' ? "/" : "") + val);
 								else if (StringUtil.Fc(val) || val.StartsWith("last()") || val.StartsWith("@") || val == "*")
 									tagPath.Append("[" + idxval + "]");
 								else
-									tagPath.Append(val);
+									tagPath.Append((tagPath[tagPath.Length-1] != '/' ? "/" : "") + val);
 							}
 							else
 							{
