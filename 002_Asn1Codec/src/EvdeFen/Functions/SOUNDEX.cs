@@ -26,9 +26,9 @@ namespace EvdeFen.Functions
                 return value0;
             }
 
-			// Only surrounding whitespace is trimmed; case is not changed, so lowercase letters
-			// match no case below.
-			string value1 = Converter.GetValueAsString(parameters[0], null).Trim();
+			// Surrounding whitespace is trimmed and the text is upper-cased so that every letter
+			// can match a case below.
+			string value1 = Converter.GetValueAsString(parameters[0], null).Trim().ToUpperInvariant();
 
 			if (value1.Length == 0)
 				return "0000";
@@ -37,9 +37,11 @@ namespace EvdeFen.Functions
 
 			// The first character is kept as is and the loop stops once four characters are built;
 			// letters outside the cases add nothing.
-			for (int i = 1; i < value1.Length && value.Length < 4; i++)
+			char last = '0';
+			for (int i = 0; i < value1.Length && value.Length < 4; i++)
 			{
 				char next = value1[i];
+				char code = '0';
 
 				switch (next)
 				{
@@ -47,7 +49,7 @@ namespace EvdeFen.Functions
 					case 'F':
 					case 'P':
 					case 'V':
-						value = value + '1';
+						code = '1';
 						break;
 					case 'C':
 					case 'G':
@@ -57,23 +59,28 @@ namespace EvdeFen.Functions
 					case 'S':
 					case 'X':
 					case 'Z':
-						value = value + '2';
+						code = '2';
 						break;
 					case 'D':
 					case 'T':
-						value = value + '3';
+						code = '3';
 						break;
 					case 'L':
-						value = value + '4';
+						code = '4';
 						break;
 					case 'M':
 					case 'N':
-						value = value + '5';
+						code = '5';
 						break;
 					case 'R':
-						value = value + '6';
+						code = '6';
 						break;
 				}
+
+				if (i > 0 && code != '0' && code != last)
+					value = value + code;
+				if (next != 'H' && next != 'W')
+					last = code;
 			}
 
 			// Short codes are padded with zeros, so "BOB" gives "B100".
