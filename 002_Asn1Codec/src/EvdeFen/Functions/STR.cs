@@ -110,7 +110,7 @@ namespace EvdeFen.Functions
 			{
 				length--;
 
-				value = value + ".";
+				value = ToText(ToLong(Math.Floor(Round(decimals, number)))) + ".";
 
 				var fraction = number % 1;
 				fraction = Round(decimals, fraction);
@@ -118,7 +118,7 @@ namespace EvdeFen.Functions
 
 				// Adding 1 keeps leading zeros: fraction 0.05 with 2 digits gives 105, and
 				// Substring(1) yields "05".
-				return sign + value + ToText(ToLong((fraction + 1) * Math.Pow(10, min))).Substring(1);
+				return sign + value + ToText(ToLong(Math.Round((fraction + 1) * Math.Pow(10, min)))).Substring(1);
 			}
 		}
 
