@@ -168,6 +168,8 @@ namespace EvdeFen.Internal.Data
                             {
                                 foundExponent = true;
                                 foundDecimal = true;
+                                _isInt = false;
+                                _isLong = false;
                             }
                             else
                             {
@@ -265,6 +267,14 @@ namespace EvdeFen.Internal.Data
                         _isDouble = false;
                         _isCurrency = false;
                     }
+                }
+                // A value without any digit is not a number
+                if ((_isInt || _isLong || _isDouble || _isCurrency) && !foundDigit)
+                {
+                    _isInt = false;
+                    _isLong = false;
+                    _isDouble = false;
+                    _isCurrency = false;
                 }
                 // Checking the numerical categories
                 if (_isInt)
