@@ -436,6 +436,10 @@ namespace EvdeFen
             {
                 throw new EHB("Error adding XPath: " + e.H());
             }
+            finally
+            {
+                currentNode = null;
+            }
         }
 
         int ParseIndex(string key)
