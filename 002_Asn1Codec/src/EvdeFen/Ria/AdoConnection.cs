@@ -11,7 +11,7 @@ namespace EvdeFen.Ria {
 
 		public const int MAX_EXPLICIT_TABLE_NAME_LENGTH = 5;
 
-		static private ValueList _dataSourceInfo = null;
+		private ValueList _dataSourceInfo = null;
 		static private ValueList _dataTypesInfo = null;
 		static private ValueList _dataHolderCollection = null;
 		static private string[] _connectionlessCollections = new string[] {
@@ -201,8 +201,13 @@ namespace EvdeFen.Ria {
 				AdoDbCallback.PropertyName), false);
 
 			if (isANDBCallback) {
-				if (AdoDbCallback.Factory != null) {
-					AdoDbCallback.Factory.ReleasePermissableConnection(_adoConnection);
+				if (_adoConnection != _placeholderConnection) {
+					string connectionString = _adoConnection.GetConnectionString(false, false);
+					if (AdoDbCallback.Factory != null) {
+						AdoDbCallback.Factory.ReleasePermissableConnection(_adoConnection);
+					}
+					_placeholderConnection.SetConnectionString(connectionString);
+					_adoConnection = _placeholderConnection;
 				}
 			} else {
 				_adoConnection.Close();
@@ -678,9 +683,9 @@ namespace EvdeFen.Ria {
 		private IAdoResult GetDataSourceInformation() {
 			_adoConnection.Log("ADOConnectionImpl.GetDataSourceInformation()", 5);
 
-			// Built once per process and cached in a static field, so the quote chars, join
-			// capabilities, product name and version, and group-by behaviour all come from the
-			// first connection that asks for them. The values are added in the order of the
+			// Built once per connection and cached in an instance field, so the quote chars, join
+			// capabilities, product name and version, and group-by behaviour come from this
+			// connection. The values are added in the order of the
 			// GetDataSourceInformation column definitions, so inserting or moving one shifts every
 			// column after it.
 			if (_dataSourceInfo == null) {
