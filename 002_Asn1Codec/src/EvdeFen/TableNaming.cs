@@ -171,6 +171,7 @@ namespace EvdeFen {
 			cloneObj.multipartNames = multipartNames;
 			cloneObj.escapeSchemas = escapeSchemas;
 			cloneObj.wholeName = wholeName;
+			cloneObj.IsReservedWordEscaped = IsReservedWordEscaped;
 			return cloneObj;
 		}
 
