@@ -322,6 +322,10 @@ namespace EvdeFen.UDF {
 
       prms[0] = prms[0].Trim();
 
+      if (prms[0].Length == 0) {
+        return "0000";
+      }
+
       // The first character is kept as it is and is never coded. Coding starts at index 1.
       object result = "" + prms[0].Substring(0, 1);
 
@@ -333,9 +337,9 @@ namespace EvdeFen.UDF {
 
         var actual = prms[0].Substring(i, 1);
 
-        // The match is case-sensitive, so only uppercase letters produce digits. Lowercase
-        // letters, vowels and other characters add nothing.
-        switch (actual) {
+        // The match ignores case, so letters of either case produce digits. Vowels and other
+        // characters add nothing.
+        switch (actual.ToUpperInvariant()) {
           case "B":
           case "F":
           case "P":
