@@ -79,6 +79,10 @@ namespace evdefen.api
 				nLength --;
 			}
 
+			if (nDecPoints > 0)
+			{
+				dblValue = nToInt(Math.Min(nDecPoints, 15), dblValue);
+			}
 			long lIntPart = RoundDown (dblValue);
 			string sIntPart = "";
 			// If the integer digits alone do not fit, the result is a row of asterisks as long as
@@ -543,7 +547,8 @@ namespace evdefen.api
 			}
 			else 
 			{
-				retVal = (int)Converter.ToStr(givenParams[0], null)[0];
+				string sVal = Converter.ToStr(givenParams[0], null);
+				retVal = string.IsNullOrEmpty(sVal) ? null : (object)(int)sVal[0];
 			}
 
 			return retVal;
