@@ -678,6 +678,24 @@ namespace EvdeFen.jdbc
 						}
 					}
 				}
+				else
+				{
+					tokenizer.Expect(Token.OpenParen.Value);
+					NodeList<ColumnNode> assignments = new NodeList<ColumnNode>();
+					for (int i = 0; i < columns.Count(); i++)
+					{
+						if (i > 0)
+						{
+							tokenizer.Expect(",");
+						}
+						object value = SqlParser.ParseExpression(tokenizer, this);
+						assignments.Add(new ColumnAssignment(columns.Get(i).GetName(), value as Expression));
+					}
+					tokenizer.Expect(Token.CloseParen.Value);
+					columns = assignments;
+					where = SqlParser.ParseWhere(tokenizer, this);
+					SqlParser.ParseClauses(this, tokenizer);
+				}
 			}
 			else
 			{
