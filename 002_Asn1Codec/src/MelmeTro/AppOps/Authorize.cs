@@ -158,7 +158,7 @@ namespace MelmeTro.AppOps
             }
             // The roles are tried only when the user is not named in the allowed users. A
             // non-empty roles list that matches nothing denies the request.
-            if (!allow && !StringUtil.IsNullOrEmpty(allowedRoles))
+            if ((!allow || StringUtil.IsNullOrEmpty(allowedUsersObj)) && !StringUtil.IsNullOrEmpty(allowedRoles))
             {
               string[] roles = StringUtil.SplitTokens(allowedRoles, true, new char[] { ',', ';', ' ', '\t', '\n' }, true, true);
               if (roles != null)
