@@ -20,8 +20,8 @@ namespace MelmeTro.AppOps
 			comps_1.Put("bytes", "long");
 			appRequestColumns = new Asn1Codec.TypedStack<string>();
 			appRequestColumns.Add("id");
-			// Exec maps "id" to int while QueryRequests maps "filesize" instead, so the two paths
-			// type columns differently.
+			// Exec and QueryRequests both map "id" to int, so the two paths
+			// type columns the same way.
 			ExecuteODataSelect(context, "requests", "app_requests", appRequestColumns, comps_1);
 		}
 		/// <summary>
@@ -35,7 +35,7 @@ namespace MelmeTro.AppOps
 			op.EnsureInitialized(context);
 			Asn1Codec.TypedHashtable<string, string> comps_1 = new Asn1Codec.TypedHashtable<string, string>();
 			comps_1.Put("timestamp", "datetime");
-			comps_1.Put("filesize", "int");
+			comps_1.Put("id", "int");
 			comps_1.Put("bytes", "long");
 			Asn1Codec.TypedStack<string> appRequestColumns_1 = new Asn1Codec.TypedStack<string>();
 			appRequestColumns_1.Add("id");
