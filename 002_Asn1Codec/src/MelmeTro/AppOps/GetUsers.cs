@@ -15,8 +15,8 @@ namespace MelmeTro.AppOps
 			// external user of the same name.
 			var result = new Asn1Codec.ObjectHashtable();
 			System.Boolean includeExternalUsers = Asn1Codec.StringUtil.ToBoolean(context.GetInput("includeExternalUsers"), false);
-			// Stays -1 unless a count was requested; it is not written to the output in the
-			// listing path.
+			// Stays -1 unless a count was requested; when set, it is the count written with each
+			// row in the listing path.
 			System.Int32 cnt = -1;
 			// A given userName skips all OData paging, filtering and external-user logic.
 			if (!Asn1Codec.StringUtil.IsNullOrEmpty(context.GetInput("userName")))
@@ -151,9 +151,9 @@ namespace MelmeTro.AppOps
 					context.SetOutput("maxrequest", Asn1Codec.StringUtil.RG(user.GetMaxRequest()));
 					context.SetOutput("maxconcurrent", Asn1Codec.StringUtil.RG(user.GetMaxConcurrent()));
 					context.SetOutput("isgroup", Asn1Codec.StringUtil.BoolToString(user.IsGroup()));
-					// Every row repeats the number of users in the map, which includes external
-					// users and can differ from cnt.
-					context.SetOutput("count", result.GetCount() + "");
+					// Every row repeats the requested total when a count was computed, otherwise the
+					// number of users in the map, which includes external users.
+					context.SetOutput("count", (cnt > -1 ? cnt : result.GetCount()) + "");
 					context.PushItem();
 				}
 			}
