@@ -18,7 +18,8 @@ namespace MelmeTro.AppOps
 		public void Exec(MelmeTro.MIRORELContext context)
 		{
 			string userlist = context.GetInput("UserList");
-			string privilege = context.GetInput("Privilege");
+			string privilege = context.GetInput("privileges");
+			if(Asn1Codec.StringUtil.IsNullOrEmpty(privilege)) privilege = context.GetInput("Privilege");
 			string activeState = context.GetInput("Active");
 			string maxrequest = context.GetInput("maxRequest");
 			string maxconcurrent = context.GetInput("maxConcurrent");
@@ -55,13 +56,12 @@ namespace MelmeTro.AppOps
 				//Read CSV line by line
 				string usrList = Asn1Codec.StringUtil.Q(userlist);
 				
-				// Lines are split on CRLF only, so a file with bare LF endings comes through as a
-				// single row naming one user.
-				string[] users = Asn1Codec.StringUtil.Split(usrList, "\r\n");
+				// Lines are split on LF and any trailing CR is removed, so CRLF and LF files both work.
+				string[] users = Asn1Codec.StringUtil.Split(usrList, "\n");
 				string row = "";
 				for(int i = 0; i < users.Length; i++)
 				{
-					row = users[i];
+					row = Asn1Codec.StringUtil.Replace(users[i], "\r", "");
 					//check for empty rows & comments
 					if(Asn1Codec.StringUtil.IsNullOrEmpty(row) || row[0] == '#') continue;
 					
@@ -86,8 +86,8 @@ namespace MelmeTro.AppOps
 						// An empty or unparsable limit becomes -1 for both request limits.
 						user.SetMaxRequest(Asn1Codec.StringUtil.ToInt(maxrequest, -1));
 						user.SetMaxConcurrent(Asn1Codec.StringUtil.ToInt(maxconcurrent, -1));
-						// Imported accounts are marked as groups unless isgroup parses as false.
-						user.SetIsGroup(Asn1Codec.StringUtil.ToBool(isgroup, true));
+						// Imported accounts are marked as groups only when isgroup parses as true.
+						user.SetIsGroup(Asn1Codec.StringUtil.ToBool(isgroup, false));
 						Asn1Codec.UserAccount.InsertUser(context, user);
 						successfulImports++;
 						if(verbose)
