@@ -603,7 +603,7 @@ namespace MelmeTro.BeldeVio
                                 }
                                 else
                                 {
-                                    text.Append("{").Append(property).Append(":").Append(value).Append("}");
+                                    text.Append("{\"").Append(HttpUtility.JavaScriptStringEncode(property)).Append("\":\"").Append(HttpUtility.JavaScriptStringEncode(value)).Append("\"}");
                                 }
                             }
                             else
