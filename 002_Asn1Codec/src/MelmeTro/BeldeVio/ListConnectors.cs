@@ -96,8 +96,10 @@ namespace MelmeTro.BeldeVio {
             Asn1Codec.CallInfo connectorInfo = (Asn1Codec.CallInfo)infoLib.Operations[cname];
             string library = connectorInfo.Namespace;
             object connInfo = null;
-            if (bListInfo)
-                connInfo = infoLib.BuildConnectorXml(connectorMask);
+            // The connector is the namespace of the operation's type, as auth_push names it.
+            int dot = connectorInfo.Payload.LastIndexOf('.');
+            if (bListInfo && dot != -1)
+                connInfo = infoLib.BuildConnectorXml(connectorInfo.Payload.Substring(0, dot));
             auth_push(mirorelContext, connectorInfo.Operation, connectorInfo.Payload, (Asn1Codec.ItemAttributes2)infoLib.Assemblies[library], (string)connInfo);
         }
 		}
