@@ -41,7 +41,7 @@ partial class ListConnectors
     }
 
     /// <summary>
-    /// The byte[] branch casts the value to string, so it can only run once the string branch has
+    /// The byte[] branch passes the value on as bytes, so it can only run once the string branch has
     /// not matched.
     /// </summary>
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
@@ -49,7 +49,7 @@ partial class ListConnectors
       if (value is string)
         return MirorelUtil.ParseString(1, (string)value);
       if (value is byte[])
-        return MirorelUtil.ParseBytes(1, MirorelUtil.ToBytes((string)value));
+        return MirorelUtil.ParseBytes(1, (byte[])value);
       return base.ConvertFrom(context, culture, value);
     }
 
