@@ -95,6 +95,7 @@ namespace MelmeTro.BeldeVio {
          finfo.Action = usage;
          finfo.Namespace = library;
 
+         ctx.GetOutputItem().ClearAttrs("mirorel");
          Process(ctx, finfo);
       }
 
