@@ -51,20 +51,21 @@ namespace MelmeTro.BeldeVio {
                      cmp = false;
                }
 
-               if (saveto != null) {
-                  FileInfo fInfo = new FileInfo(saveto);
-
-                  if (fInfo.Exists) {
-                     fInfo.Delete();
-                  }
-
-                  soutput = new FileStream(saveto, FileMode.Create);
-                  soutput.Write(outbytes, 0, outbytes.Length);
-               }
-
                if (!cmp) {
                   res = "The output and the expected output do not match.";
                }
+            }
+
+            if (saveto != null) {
+               byte[] savebytes = output.ToArray();
+               FileInfo fInfo = new FileInfo(saveto);
+
+               if (fInfo.Exists) {
+                  fInfo.Delete();
+               }
+
+               soutput = new FileStream(saveto, FileMode.Create);
+               soutput.Write(savebytes, 0, savebytes.Length);
             }
          } catch (Exception x) {
             res = x.Message;
