@@ -141,6 +141,13 @@ namespace MelmeTro.Data
 				// Reset the state of the database.
 				lock (lockObject)
 				{		
+					if (!IsPooled(prop))
+					{
+						// Unpooled connections are not in the table, so close them here.
+						prop.SetState(EvdeFenPooledConnection.STATE_DBCONN_EXPIRED);
+						prop.ClosePermanently();
+						return;
+					}
 					prop.ExpireTimeMillis(this.poolProperties.idleTimeout + CommonFunctions.CurrentTimeMillis());
 				    prop.SetState(EvdeFenPooledConnection.STATE_DBCONN_INACTIVE);
 				    prop.GetConnection().Reset();
@@ -176,6 +183,16 @@ namespace MelmeTro.Data
 					}
 				}
 			}
+		}
+
+		private static bool IsPooled(EvdeFenPooledConnection conn)
+		{
+			for (int i = 0; i < poolTable.Count; i++)
+			{
+				if (Object.ReferenceEquals(poolTable.Get(i), conn))
+					return true;
+			}
+			return false;
 		}
 
 		private static void CleanupCallback(Object o)
