@@ -344,14 +344,19 @@ namespace MelmeTro.Data
 
 		public string SetConnectionProperty(string pName, string pValue)
 		{
-			// Only underscore names other than "_hashcode" are stored, and they go to the internal
-			// property store. Any other name is ignored and returns null.
+			// Underscore names other than "_hashcode" go to the internal property store, names
+			// without an underscore go to the manager, and "_hashcode" is ignored and returns null.
 			if (pName.StartsWith("_") && pName != "_hashcode")
 			{
 				// If this is being called internally (with the "_" before it)
 				// then we do _not_ want to call the setconnectionproperty
 				// method.
 				dbMgr.SetInternalProperty(pName, pValue);
+				return pValue;
+			}
+			else if (!pName.StartsWith("_"))
+			{
+				dbMgr.SetConnectionProperty(pName, pValue);
 				return pValue;
 			}
 			else
