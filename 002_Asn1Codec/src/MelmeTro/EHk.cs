@@ -144,8 +144,8 @@ namespace MelmeTro
                             if (nOp > PREC_UNARY)
                             {
                                 int nLimit = (nOp / PREC_UNARY + 1) * PREC_UNARY;
-                                // ** gets limit 10 so nothing is popped before it, which makes it
-                                // right-associative: 2**3**2 is 2**9.
+                                // The unary operators (limit 20) get limit 10 so nothing is popped
+                                // before them; ** pops a pending ** and is left-associative.
                                 if (nLimit == PREC_EXP)
                                 {
                                     nLimit = PREC_UNARY;
@@ -169,6 +169,7 @@ namespace MelmeTro
                                 // dropped here.
                                 while ((nTop = getTokenVal(opStack)) > PREC_UNARY)
                                 {
+                                    nTopOp = nTop;
                                     OpStackProcessCompute(valStack, nTop, nConstructorFlags);
                                 }
                             }
@@ -296,7 +297,7 @@ namespace MelmeTro
             {
                 // A minus directly after a value token is binary. In other positions the previous
                 // operator code decides.
-                nTokenKind = (nPrevTokenKind == 2 || nPrevOp < PREC_UNARY) ? AOP_SUB : AOP_NEG;
+                nTokenKind = (nPrevTokenKind == 2 || (nPrevOp < PREC_UNARY && (nPrevOp != TK_LPAR || nPrevTokenKind != 1))) ? AOP_SUB : AOP_NEG;
             }
             else if (op.Equals("!"))
             {
