@@ -62,8 +62,8 @@ namespace MelmeTro.FeedOps
 				n.ExecuteCall();
 			}
 			m.ExecuteCall();
-			// This error check runs before base has finished. An error that is set later is only
-			// seen by the collection loop that follows.
+			// This error check runs before base has finished. An error that is set later is
+			// checked again after waiting for base.
 			if(k && (n as Asn1Codec.AuthenticatedFeedHandler).error != null)
 			{
 				throw new MIRORELException("feed:diff", Asn1Codec.MimeCodecException.GetExceptionText((n as Asn1Codec.AuthenticatedFeedHandler).error));
@@ -78,9 +78,13 @@ namespace MelmeTro.FeedOps
 			if(k)
 			{
 				n.completed.WaitOne();
+				if((n as Asn1Codec.AuthenticatedFeedHandler).error != null)
+				{
+					throw new MIRORELException("feed:diff", Asn1Codec.MimeCodecException.GetExceptionText((n as Asn1Codec.AuthenticatedFeedHandler).error));
+				}
 			}
 			// From here on, base items only remove matching groups and never add new ones.
-			itemCounter = 0;
+			itemCounter = (m.collectedItems.CountItems());
 			collectFeedItems = false;
 			for(int q = 0; q < ((n as Asn1Codec.AuthenticatedFeedHandler).collectedItems.CountItems()); q++)
 			{
