@@ -121,7 +121,12 @@ namespace MelmeTro.FeedOps {
                   break;
                case 34:
                case 39:
-                  inQuote = !inQuote;
+                  if (i + 1 < message.Length && message[i + 1] == letter) {
+                     word = word + letter;
+                     i++;
+                  }
+                  else
+                     inQuote = !inQuote;
                   break;
                default:
                   word = word + letter;
