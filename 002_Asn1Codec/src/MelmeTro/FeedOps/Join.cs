@@ -77,7 +77,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 			// The cache is shared by all comparisons, so each distinct value text is parsed once
 			// per join.
 			ObjectHashtable cache=new ObjectHashtable();
-			// Keeps the detail-attribute renaming the same for every output item of this join.
+			// Reuses the detail-attribute renaming across output items of this join while the renamed name is free.
 			ObjectHashtable parseCache = new ObjectHashtable();
 			
 			for(int i=0; i<masteritems.Count; i++){
@@ -88,7 +88,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 					// several times.
 					if (compare(master,detail, jointype, conditions,cache)){
 						resultSet.Add(join(master, (MIRORELItem)detailitems[k],ctx, parseCache));
-						joinedM.Add(master);
+						if (!joinedM.Contains(master)) joinedM.Add(master);
 						if (!joinedD.Contains(detail)) {
 							joinedD.Add(detail);
 						}
@@ -135,7 +135,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 					String aname=attrList[i];
 					
 					//in case attribute name has been used we add an _detail to it
-					if (cache.ContainsKey(aname)) {
+					if (cache.ContainsKey(aname) && rst.GetAttrCount((String)cache[aname])==0) {
 						aname=(String)cache[aname];
 					} else {
 						// The suffix repeats until the name is free. For example, "id" becomes
