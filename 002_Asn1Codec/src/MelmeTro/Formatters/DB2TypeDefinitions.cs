@@ -462,6 +462,10 @@ namespace MelmeTro.Formatters
         /// </summary>
         public override string Format(string[] param)
         {
+            if (param.Length < 2 || param[1] == null)
+            {
+                return null;
+            }
             if (param[0] != null && param[0].Length > 0)
             {
                 string text = param[0];
@@ -479,7 +483,7 @@ namespace MelmeTro.Formatters
                 // stripped and the regex is left unanchored.
                 if (flag && flag2)
                 {
-                    text = ByteConverter.Substring(text, 1, text.Length - 1);
+                    text = Regex.Escape(ByteConverter.Substring(text, 1, text.Length - 1));
                 }
                 else
                 {
@@ -487,7 +491,7 @@ namespace MelmeTro.Formatters
                     // anchored to the end with $.
                     if (flag && !flag2)
                     {
-                        text = ByteConverter.SubstringFrom(text, 1) + "$";
+                        text = Regex.Escape(ByteConverter.SubstringFrom(text, 1)) + "$";
                     }
                     else
                     {
@@ -495,7 +499,7 @@ namespace MelmeTro.Formatters
                         // regex is anchored to the start with ^.
                         if (!flag && flag2)
                         {
-                            text = "^" + ByteConverter.Substring(text, 0, text.Length - 1);
+                            text = "^" + Regex.Escape(ByteConverter.Substring(text, 0, text.Length - 1));
                         }
                         else
                         {
