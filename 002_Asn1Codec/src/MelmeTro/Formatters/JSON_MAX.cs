@@ -30,11 +30,11 @@ namespace MelmeTro.Formatters
       {
         return null;
       }
-      // With no values selected, max stays at Double.MinValue and that value is returned, not
-      // null.
+      // With no values selected, null is returned.
       ObjectStack2 values = json_sum.GetValues(param);
 
       double max = Double.MinValue;
+      bool found = false;
       foreach (object numbor in values)
       {
         string s = (string)numbor;
@@ -45,6 +45,7 @@ namespace MelmeTro.Formatters
             // Null or empty entries, where a path matched nothing, are skipped so they do not
             // count as 0.
             double v = StringUtil.ToDouble(s, 0d);
+            found = true;
             if (v > max)
             {
               max = v;
@@ -56,7 +57,7 @@ namespace MelmeTro.Formatters
           }
         }
       }
-      return StringUtil.FormatDouble(max);
+      return found ? StringUtil.FormatDouble(max) : null;
     }
   }
 }
