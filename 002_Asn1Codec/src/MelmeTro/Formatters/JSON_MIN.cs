@@ -31,10 +31,10 @@ namespace MelmeTro.Formatters
         return null;
       }
 
-      // With no values selected, min stays at Double.MaxValue and that value is returned, not
-      // null.
+      // With no values selected, null is returned.
       ObjectStack2 values = json_sum.GetValues(param);
       double min = Double.MaxValue;
+      bool found = false;
       foreach (object numbor in values)
       {
         string s = (string)numbor;
@@ -49,6 +49,7 @@ namespace MelmeTro.Formatters
             {
               min = v;
             }
+            found = true;
           }
           catch (Exception e)
           {
@@ -56,7 +57,7 @@ namespace MelmeTro.Formatters
           }
         }
       }
-      return StringUtil.FormatDouble(min);
+      return found ? StringUtil.FormatDouble(min) : null;
     }
   }
 }
