@@ -33,8 +33,8 @@ namespace MelmeTro.Formatters {
                     EvdeFen.Sql.SqlConditionNode criteria = parser.Statement.GetCriteria();
                     if (criteria is EvdeFen.Sql.SqlCondition) {
                         EvdeFen.Sql.SqlCondition condition = (EvdeFen.Sql.SqlCondition)criteria;
-                        EvdeFen.Sql.SqlCriteria left = (EvdeFen.Sql.SqlCriteria)condition.GetLeft();
-                        EvdeFen.Sql.SqlCriteria right = (EvdeFen.Sql.SqlCriteria)condition.GetRight();
+                        EvdeFen.Sql.SqlCriteria left = condition.GetLeft() as EvdeFen.Sql.SqlCriteria;
+                        EvdeFen.Sql.SqlCriteria right = condition.GetRight() as EvdeFen.Sql.SqlCriteria;
                         if (left != null && StringUtil.rP(left.GetResolvedLeftName(), param[0])) {
                             result = left.GetOperatorAsString();
                             return result;
