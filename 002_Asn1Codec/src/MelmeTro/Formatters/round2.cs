@@ -32,6 +32,11 @@ namespace MelmeTro.Formatters
 				throw Asn1Codec.MessageFactory.CreateException("ROUND", "You can set at most three parameters.", new object[0]);
 			}
 
+			if (param[0] == null)
+			{
+				return null;
+			}
+
 			// The decimal places come from the literal input text. "1.2500" counts 4, so the
 			// output keeps four digits after the point.
 			int first_dot = param[0].IndexOf('.');
@@ -85,14 +90,14 @@ namespace MelmeTro.Formatters
 				result = Asn1Codec.ValueConverter.RoundToDecimals(precisionParsed[0], result);
 			}
 
-			// A zero result uses "0" so that the integer part is not printed as empty. "#" would
-			// drop a leading zero, so 0.5 formats as ".5".
-			string formatting = (result == 0) ? "0" : "#";
+			// The integer part uses "0" so that it is never printed as empty. "#" would
+			// drop a leading zero, so 0.5 would format as ".5".
+			string formatting = "0";
 
 			if (decimal_places > 0)
 			{
 				// This builds the "0" padding through REPLICATE. With decimal_places 2 the pattern
-				// becomes "#.00".
+				// becomes "0.00".
 				formatting += "." + new replicate().Format(new string[] { "0", "" + decimal_places });
 			}
 
