@@ -30,18 +30,19 @@ namespace MelmeTro.Formatters
             if (param[0] == null)
                 return "0000";
 
-            // Only leading spaces and tabs are stripped. An empty or all-blank string would fail
-            // on [0] below.
+            // Only leading spaces and tabs are stripped. An empty or all-blank string gives "0000".
             param[0] = param[0].TrimStart(new char[] { ' ', '\t' });
+            if (param[0].Length == 0)
+                return "0000";
             string result = "" + param[0][0];
 
             int i = 1;
 
-            // Letters are matched uppercase only, so lowercase letters and vowels add nothing.
+            // Letters are matched regardless of case; vowels add nothing.
             // Adjacent duplicate codes are not collapsed; for example, "BFF" gives "B110".
             while (result.Length < 4 && i < param[0].Length)
             {
-                char cur = param[0][i];
+                char cur = char.ToUpperInvariant(param[0][i]);
 
                 switch (cur)
                 {
