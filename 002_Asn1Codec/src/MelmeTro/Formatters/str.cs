@@ -98,6 +98,7 @@ namespace MelmeTro.Formatters
 				total_length--;
 			}
 
+			num = Math.Round(num, Math.Max(0, Math.Min(space_for_decimals, 15)), MidpointRounding.AwayFromZero);
 			long whole = D2l(Math.Floor(num));
 
 			string dstr = "";
