@@ -102,12 +102,13 @@ namespace MelmeTro.Formatters
     {
       if (param.Length != 1)
         throw MessageFactory.CreateException("ASIN", "You must set one parameter.", new object[0]);
-      // No range check is made here; Math.Asin returns NaN for inputs outside -1 to 1, and that
-      // prints as text.
+      // Inputs outside -1 to 1 return null, not an error.
       double[] param_val1 = new double[1];
       if (!ValueConverter.TryParseDouble(param[0], param_val1))
         ValueConverter.ThrowNumberCastError("ASIN", param[0]);
 
+      if (param_val1[0] < -1.0 || param_val1[0] > 1.0)
+        return null;
       string val = "" + Math.Asin(param_val1[0]);
       return val;
     }
