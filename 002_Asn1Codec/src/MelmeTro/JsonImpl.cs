@@ -1037,7 +1037,7 @@ namespace MelmeTro
             {
                 // A full batch is flushed only once the next row has started, so the batch that is
                 // flushed never includes the row being built.
-                if (_inRow && _batchSize > 0 && _rows.Count == _batchSize)
+                if (_inRow && _batchSize > 0 && _rows.Count >= _batchSize)
                 {
                     FlushRows();
                 }
