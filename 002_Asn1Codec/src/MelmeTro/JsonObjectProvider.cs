@@ -314,8 +314,10 @@ namespace MelmeTro {
                 this.state.T = null;
             } catch (ua error) {
                 // Only this exception type is wrapped. Other exceptions pass through unchanged,
-                // and in that case state.T is not reset.
+                // and in either case state.T is reset.
                 throw new EHB("Error adding XPath: " + error.H());
+            } finally {
+                this.state.T = null;
             }
         }
 
@@ -391,6 +393,16 @@ namespace MelmeTro {
 
                     if (node == null) {
                         return;
+                    }
+
+                    if (indexes[0] >= 0) {
+                        for (int i = 0; i < indexes.Length; i++) {
+                            if (indexes[i] >= node.Q().x()) {
+                                return;
+                            }
+
+                            node = node.f(indexes[i]);
+                        }
                     }
                 }
                 else {
