@@ -445,8 +445,7 @@ namespace MelmeTro
                         > AbortWait)
                     {
                         thread.Interrupt();
-                        // Clearing thread lets a later StartThreadIfNecessary start a new worker.
-                        thread = null;
+                        // The thread stays set, so a later StartThreadIfNecessary starts no new worker.
                         SetGlobalState(StateFinished);
                         break;
                     }
@@ -614,7 +613,12 @@ namespace MelmeTro
             }
             catch (MirorelException exception)
             {
-                Abort(exception);
+                // This runs on the worker, so it marks Aborting and lets Write unwind the call.
+                if (fields.State == StateRunning)
+                {
+                    SetErrorObject(exception);
+                    SetGlobalState(StateAborting);
+                }
                 return ;
             }
         }
@@ -764,6 +768,10 @@ namespace MelmeTro
                 {
                     WriteResult(exception);
                 }
+            }
+            catch (ThreadInterruptedException)
+            {
+                // Abort interrupted the worker; the state is set to Finished below.
             }
             finally
             {
