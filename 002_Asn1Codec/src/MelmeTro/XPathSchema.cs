@@ -184,7 +184,7 @@ namespace MelmeTro
 						{
 							foreach (string path in messagePaths)
 							{
-								if (doc.hasXPath(path))
+								if (doc.hasXPath(path) || path.IndexOf('@') > -1)
 								{
 									string elementPath = path;
 									string attribute = null;
@@ -607,7 +607,7 @@ namespace MelmeTro
 					}
 					// Values read through "rawxml#" inputs keep their markup: attributes are
 					// written as name="value" and elements as outer XML.
-					String[] _outputPaths = this.rssDriver.getInputs().getNames("rawxml#"); 
+					String[] _outputPaths = this.rssDriver != null ? this.rssDriver.getInputs().getNames("rawxml#") : new String[0]; 
 					for (int j = 0; j < _outputPaths.Length; j++)
 						addXPathData(paths.getString(i), this.rssDriver.getInput(_outputPaths[j]), true, j, temp);
 					if (_outputAttrs == null || _outputAttrs.Length == 0)
@@ -686,6 +686,8 @@ namespace MelmeTro
 			// The declarations are inserted just before the first ">" of the outer XML, so that
 			// the fragment carries the namespaces in scope at the node.
 			int pos = xml.IndexOf('>');
+			if (pos > 0 && xml[pos - 1] == '/')
+				pos--;
 			String start = xml.Substring(0, pos);
 			String end = xml.Substring(pos);
 			RSSMap namespaces = this.getNamespaces();
@@ -794,7 +796,7 @@ namespace MelmeTro
 			String prefix = "";
 			String name = "";
 			if (outputPath.IndexOf('@') == -1)
-				outputPath = outputPath.StartsWith("/") ? "" : "/" + outputPath;
+				outputPath = outputPath.StartsWith("/") ? outputPath : "/" + outputPath;
 			setXPath(path);
 			if (outputPath.IndexOf('/') == -1)
 			{
@@ -1057,7 +1059,7 @@ namespace MelmeTro
 				name = path.Substring(path.IndexOf("[@") + 2);
 				String value = name.Substring(name.IndexOf('=') + 2, name.IndexOf(']') - 1 - (name.IndexOf('=') + 2));
 				name = name.Substring(0, name.IndexOf('='));
-				String[] previousAttrs = _outputAttrs;
+				String[] previousAttrs = _outputAttrs != null ? _outputAttrs : new String[0];
 				_outputAttrs = new String[previousAttrs.Length + 1];
 				_outputAttrs[0] = "@" + name;
 				for (int i = 1; i < _outputAttrs.Length; i++)
