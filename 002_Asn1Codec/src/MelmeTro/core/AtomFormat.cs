@@ -122,9 +122,9 @@ namespace MelmeTro.Core
 			}
 
 			buffer.Append(">");
-			// The element value is appended without XML escaping, while attribute values are
+			// The element value is appended with XML escaping, as attribute values are
 			// escaped.
-			buffer.Append(value);
+			buffer.Append(value != null ? FeedFormat.EscapeXml(value) : value);
 			buffer.Append("</" + tag + ">");
 		}
 	}
