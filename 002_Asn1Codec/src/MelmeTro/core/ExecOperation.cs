@@ -136,9 +136,9 @@ internal sealed class ExecOperation : MIRORELOperation {
 			ctx.SetOutput("@isschema", "true");				
 			ctx.SetOutput("IsKey", ((EvdeFen.Sql.ColumnInfo)ci).GetIsKey() ? "true" : "false");
 			ctx.SetOutput("NumericScale", Asn1Codec.ColumnVisitor.ConcatToString<object, object>(((EvdeFen.Sql.ColumnInfo)ci).GetScale(), "", 44, 96));
-			// NumericPrecision is set as an object rather than an output, unlike the neighbouring
+			// NumericPrecision is set as an output, like the neighbouring
 			// schema fields.
-			ctx.SetObject("NumericPrecision", Asn1Codec.ColumnVisitor.ConcatToString<object, object>((ci as EvdeFen.Sql.ColumnInfo).GetPrecision(), "", 114, 62));
+			ctx.SetOutput("NumericPrecision", Asn1Codec.ColumnVisitor.ConcatToString<object, object>((ci as EvdeFen.Sql.ColumnInfo).GetPrecision(), "", 114, 62));
 			ctx.SetOutput("ColumnSize", Asn1Codec.ColumnVisitor.ConcatToString<object, object>(((EvdeFen.Sql.ColumnInfo)ci).GetColumnSize(), "", 217, 149));
 			ctx.SetOutput("SystemDataType", Asn1Codec.SqlMetadataHelper.TypeNameFromCode(((EvdeFen.Sql.ColumnInfo)ci).GetDataType()));
 			ctx.SetOutput("Description", (ci as EvdeFen.Sql.ColumnInfo).GetDescription());
