@@ -11,7 +11,7 @@ namespace MelmeTro.Core
 	{
 		public string Info()
 		{
-			return String.Concat("<mirorel:info title='[rss:attr | ", FormatterUtil.GetName(this), "([path])]' desc='Make an absolute file path relative to the web application root.'><ns prefix='Path'           name=http://www.melmetro.com/formatters/path /><input name='path' desc='The path that will be used to get the relative path.'/><output desc='Relative URL path.'/></mirorel:info>");
+			return String.Concat("<mirorel:info title='[rss:attr | ", FormatterUtil.GetName(this), "([path])]' desc='Make an absolute file path relative to the web application root.'><ns prefix='Path'           name='http://www.melmetro.com/formatters/path' /><input name='path' desc='The path that will be used to get the relative path.'/><output desc='Relative URL path.'/></mirorel:info>");
 		}
 
 		public override string Format(string value, string[] args)
