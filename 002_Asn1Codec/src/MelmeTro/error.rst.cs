@@ -28,7 +28,7 @@ internal sealed class error_rst : KeywordBase, IMirorelPage
 
     // Code and description must be set before the include, which renders the shared error layout
     // from them.
-    SetElement.ApplyTo(new SetElement(null, "_code", "Internal Server Error", null, null), ctx);
+    SetElement.ApplyTo(new SetElement(null, "_code", "500", null, null), ctx);
     SetElement.ApplyTo(new SetElement(null, "_description", "Internal Server Error", null, null), ctx);
     IncludeTag.ExecuteScript(new IncludeTag("includes/genericError.rst", null, GetScriptPath()), ctx);
   }
