@@ -3117,7 +3117,7 @@ namespace Asn1Codec
 				try 
 				{
 					// Offset 9 is the first digit of the status code after "HTTP/1.x ". 50 is '2'
-					// (tunnel established) and 52 is '4'. A status line too short to index lands
+					// (tunnel established); any other status is an error. A status line too short to index lands
 					// in the catch and is reported as a firewall error.
 					if (proxyResponse[9] == 50)
 					{
