@@ -139,10 +139,15 @@ namespace Asn1Codec
             cryptoTransform = FeedRequestHandler.DecryptWith(symmetricAlgorithm, key, iv, 808, 855);
             byte[] buffer = new byte[cryptoTransform.InputBlockSize * 1000];
             int count = 0;
-            // j is expected to fill the whole buffer except at end of stream; a short read before
-            // the end would send a partial chunk to the final block and break decryption.
+            // A short read is topped up until the buffer is full or the stream ends, so only the
+            // true tail goes to the final block.
             while ((count = input.j(buffer)) > 0)
             {
+                int read;
+                while (count < buffer.Length && (read = input.n(buffer, count, buffer.Length - count)) > 0)
+                {
+                    count += read;
+                }
                 byte[] outputBuffer = new byte[cryptoTransform.OutputBlockSize * 1000];
                 int written;
                 if (count == buffer.Length)
