@@ -105,7 +105,7 @@ namespace Asn1Codec
 				// inputCount accumulates the prefix plus the bytes read. Only a completely full
 				// buffer goes through TransformBlock. A short read ends the loop, and its bytes
 				// are left for the final block.
-				while ((inputCount += resultEncoder.ReadBlock((byte[])obj2, inputCount, ((byte[])obj2).Length - inputCount)) > 0)
+				while ((inputCount += Math.Max(resultEncoder.ReadBlock((byte[])obj2, inputCount, ((byte[])obj2).Length - inputCount), 0)) > 0)
 				{
 					flag2 = (inputCount == ((byte[])obj2).Length);
 					if (!flag2)
