@@ -141,8 +141,8 @@ namespace Asn1Codec
 		}
 		
 		/// <summary>
-		/// Seek, AtEnd and Available use the reader unchecked and throw once a series has ended and
-		/// the reader is null.
+		/// Seek and Available use the reader unchecked and throw once a series has ended and the
+		/// reader is null; AtEnd then reports the end.
 		/// </summary>
 		public override long Seek(long position)
         {
@@ -169,7 +169,7 @@ namespace Asn1Codec
 		
 		public override bool AtEnd()
 		{
-			bool atEnd = this.reader.AtEnd();
+			bool atEnd = this.reader == null || this.reader.AtEnd();
 			return atEnd;
 		}
 		
