@@ -1479,6 +1479,16 @@ namespace MelmeTro.Tests
       Assert.Equal("Many", System.Text.Encoding.ASCII.GetString(new Asn1Codec.Base64Decoder().Decode(input, 2, 8)));
     }
 
+    [Fact]
+    public void CreateTableIfNotExistsKeepsTheStoredTable()
+    {
+      var store = new Asn1Codec.DelegatingDataAccess2(null);
+      var none = new EvdeFen.Sql.QueryParameterCollection();
+      store.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("CREATE TABLE t (id INT, name VARCHAR(20))"), 1), none, 0);
+      store.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("CREATE TABLE IF NOT EXISTS t (id INT)"), 1), none, 0);
+      Assert.Equal(2, store.GetColumns(null, null, "t").Length);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
