@@ -318,6 +318,10 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                 {
                     flag = this.DecryptReceived();
                 }
+                else
+                {
+                    flag = false;
+                }
             }
         }
         if (this.renegotiationRequested)
@@ -381,7 +385,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                     // Mode 2 keeps a copy of the chunk that was just sent; mode 3 clears the copy.
                     if (mode == 2)
                     {
-                        byte[] numArray = new byte[count];
+                        byte[] numArray = new byte[num1];
                         Array.Copy(buffer, offset, numArray, 0, num1);
                         this.state.source.SetBuffer(numArray);
                     }
