@@ -61,14 +61,14 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Returns true when the eight bytes starting at offset equal any table row. rgbKey needs
-		/// at least offset + 8 bytes.
+		/// Returns true when the eight bytes starting at offset equal any table row, the low-order
+		/// parity bit of each byte aside. rgbKey needs at least offset + 8 bytes.
 		/// </summary>
 		public static bool IsWeakKey(byte[] rgbKey, int offset) {
 			int row = 0, column = 0;
 			while(row < semiWeakKeys.Length) {
 				for(column = 0; column < 8; column++) {
-					if(semiWeakKeys[row][column] != rgbKey[column + offset])
+					if((semiWeakKeys[row][column] & 0xFE) != (rgbKey[column + offset] & 0xFE))
 						break;
 				}
 
@@ -90,7 +90,7 @@ namespace Asn1Codec
 			int row = 0, column = 0;
 			while(row < weakKeys.Length) {
 				for(column = 0; column < 8; column++) {
-					if(weakKeys[row][column] != rgbKey[column + offset])
+					if((weakKeys[row][column] & 0xFE) != (rgbKey[column + offset] & 0xFE))
 						break;
 				}
 
