@@ -837,9 +837,9 @@ namespace Asn1Codec
                     throw new OpmlException("Error decoding MAGIC.");
                 }
 
-                // This read skips the cipher name. Decryption below always uses AES-CBC with a
-                // 32-byte key, whatever cipher the blob names.
-                reader.ReadDefaultString();
+                // The cipher name picks AES-CTR for the "-ctr" ciphers, AES-CBC otherwise, with a
+                // 32-byte key.
+                string cipherName = reader.ReadDefaultString();
                 string kdfName = reader.ReadDefaultString();
                 bool noKdf = BufferHelper.EqualsOrdinal(kdfName, "none");
                 if (noKdf)
@@ -916,12 +916,20 @@ namespace Asn1Codec
                         throw new OpmlException(271, OpmlException.GetErrorText(ex));
                     }
 
-                    CryptoHelper.SetCipherMode(aes, CipherMode.CBC);
-                    // No padding mode is set, because the private section is already padded to the
-                    // cipher block size. The decrypted length equals `length`.
-                    CryptoHelper.SetPadding(aes, PaddingMode.None);
-                    ICryptoTransform decryptor = FeedRequestHandler.DecryptWith(aes, cipherKey, iv, 946, 973);
-                    byte[] plain = decryptor.TransformFinalBlock(reader.ReadBytes(length), 0, length);
+                    byte[] plain;
+                    if (cipherName != null && cipherName.EndsWith("-ctr", StringComparison.OrdinalIgnoreCase))
+                    {
+                        plain = AesCtrDecrypt(aes, cipherKey, iv, reader.ReadBytes(length), length);
+                    }
+                    else
+                    {
+                        CryptoHelper.SetCipherMode(aes, CipherMode.CBC);
+                        // No padding mode is set, because the private section is already padded to the
+                        // cipher block size. The decrypted length equals `length`.
+                        CryptoHelper.SetPadding(aes, PaddingMode.None);
+                        ICryptoTransform decryptor = FeedRequestHandler.DecryptWith(aes, cipherKey, iv, 946, 973);
+                        plain = decryptor.TransformFinalBlock(reader.ReadBytes(length), 0, length);
+                    }
                     // The reader is pointed at the plaintext, so the reads that follow work the
                     // same way whether or not the key was encrypted.
                     reader.Reset();
@@ -999,6 +1007,39 @@ namespace Asn1Codec
             }
 
             return key as AsymmetricKeyBase;
+        }
+
+        /// <summary>
+        /// Decrypts data with AES in counter mode built on single-block ECB encryption.
+        /// </summary>
+        private static byte[] AesCtrDecrypt(SymmetricAlgorithm aes, byte[] key, byte[] iv, byte[] input, int length)
+        {
+            aes.Mode = CipherMode.ECB;
+            aes.Padding = PaddingMode.None;
+            byte[] counter = (byte[])iv.Clone();
+            byte[] stream = new byte[16];
+            byte[] output = new byte[length];
+            using (ICryptoTransform encryptor = aes.CreateEncryptor(key, new byte[16]))
+            {
+                for (int offset = 0; offset < length; offset += 16)
+                {
+                    encryptor.TransformBlock(counter, 0, 16, stream, 0);
+                    for (int i = 0; i < 16 && offset + i < length; i++)
+                    {
+                        output[offset + i] = (byte)(input[offset + i] ^ stream[i]);
+                    }
+
+                    for (int j = 15; j >= 0; j--)
+                    {
+                        if (++counter[j] != 0)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+
+            return output;
         }
 
         /// <summary>
