@@ -1463,6 +1463,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void WeakKeyMatchingIgnoresTheParityBits()
+    {
+      // Eight zero bytes are the weak key 0101010101010101 with its parity bits cleared, E1FFE1FFF0FFF0FF the
+      // semi-weak key E0FEE0FEF1FEF1FE with each parity bit flipped.
+      Assert.True(Asn1Codec.WeakKeyDesAlgorithm.IsWeakKey(new byte[8]));
+      Assert.True(Asn1Codec.WeakKeyDesAlgorithm.IsSemiWeakKey(new byte[] { 0xE1, 0xFF, 0xE1, 0xFF, 0xF0, 0xFF, 0xF0, 0xFF }));
+      Assert.Throws<System.Security.Cryptography.CryptographicException>(() => new Asn1Codec.WeakKeyDes().SetKeyBytes(new byte[8]));
+    }
+
+    [Fact]
     public void BerReaderReadsADefiniteElementAfterAnIndefiniteOne()
     {
       // An indefinite-length constructed OCTET STRING ("AB" in one segment), then a definite
