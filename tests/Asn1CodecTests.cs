@@ -1473,6 +1473,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SeekableStreamMovesOnFromWhereASeekLeftIt()
+    {
+      var stream = new Asn1Codec.SeekableStream(new System.IO.MemoryStream(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }));
+      stream.Seek(4, Asn1Codec.SeekDirection.Begin);
+      stream.MoveForward(2);
+      var read = new byte[1];
+      stream.Read(read);
+      Assert.Equal(6, read[0]);
+      Assert.Equal(3, stream.GetRemainingLength());
+    }
+
+    [Fact]
     public void BerReaderReadsADefiniteElementAfterAnIndefiniteOne()
     {
       // An indefinite-length constructed OCTET STRING ("AB" in one segment), then a definite
