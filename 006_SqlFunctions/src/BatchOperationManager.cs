@@ -138,10 +138,6 @@ namespace SqlFunctions
 				groups.Replace(batchJobKey, batchJobInfo);
 			}
 			BatchEntry insInfo = new BatchEntry(insQ, queryParameters);
-			batchJobInfo.AddEntry(insInfo);
-			// The same entry sits in its group and in the flat list. The group fills in the
-			// result, and the flat list gives it back in queue order.
-			entries.Add(insInfo);
 			{
 				StatementBase cmd = new SqliteTempTableCommand();
 				cmd.Context = connection;
@@ -151,7 +147,7 @@ namespace SqlFunctions
 				try
 				{
 					// The row is written at once with the caller's parameters, so a bad row throws
-					// here and is never added to the run. The entry is already listed, though.
+					// here and is never added to the run, nor listed.
 					cmd.Execute(queryParameters);
 				}
 				catch (Exception ex)
@@ -163,6 +159,10 @@ namespace SqlFunctions
 					cmd.ClearState();
 				}
 			}
+			batchJobInfo.AddEntry(insInfo);
+			// The same entry sits in its group and in the flat list. The group fills in the
+			// result, and the flat list gives it back in queue order.
+			entries.Add(insInfo);
 			batchJobInfo.IncrementUse();
 			// Columns are merged per group, so the set-based statement covers the union of all
 			// columns seen for that table and operation.
@@ -356,7 +356,7 @@ namespace SqlFunctions
 					// The per-row outcome is read from a "LastResultInfo" table by position. Row i
 					// is matched to entry i in the group, and entries with no matching row get
 					// status 0 and no row error.
-					if (c.TableExists("LastResultInfo"))
+					if (bgEx == null && c.TableExists("LastResultInfo"))
 					{
 						results = c.QueryRows("LastResultInfo");
 					}
