@@ -677,6 +677,7 @@ namespace SqlFunctions {
 				}
 			} else if (state == 3) {
 				columnName = localName;
+				columnValue = "";
 			} else if (state != 0) {
 				error = new Exception("Unexpected element encountered: [" + prefix + "]");
 			}
