@@ -221,6 +221,7 @@ namespace WelviVel
             else if (state.t == Column)
             {
                 currentColumn = nameOnly;
+                state.P = "";
             }
             else
             {
