@@ -1656,7 +1656,7 @@ namespace kwo170n
                 throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
             }
 
-            if (nQi.b<object, Hashtable>(transactionCaches, criteria.nF(), 447, 'ƻ'))
+            if (nQi.b<object, Hashtable>(transactionCaches, EdE.F<string>(criteria.nF(), 847, 'Ͳ'), 447, 'ƻ'))
             {
                 throw npu.T("ExecutionException", "Transaction [{0}] is already open.",
                     new object[] { criteria.nF() });
