@@ -87,7 +87,7 @@ namespace SqlFunctions
             var table = builder.BuildTable(Table);
             sb.Append("UPDATE ").Append(table).Append(" (").Append(columns)
                 .Append(") (").Append("SELECT ").Append(columns).Append(" FROM ")
-                .Append("[").Append(Table.GetFullName() + "#TEMP").Append("]").Append(")");
+                .Append("[").Append(Table.GetName() + "#TEMP").Append("]").Append(")");
 
             // Update the table using the results from the select statement
             var sql = sb.ToString();
