@@ -82,7 +82,7 @@ internal class nQR : nQE
 			.l(text)
 			.l(" FROM ")
 			.l("[")
-			.l(FLZ.B(x.L(), "#TEMP", '͘', 840))
+			.l(FLZ.B(x.f(), "#TEMP", '͘', 840))
 			.l("]")
 			.l(")");
 		return eF.ToString();
