@@ -24,7 +24,7 @@ namespace SqlFunctions
 
         public override string GetDecimalTypeName(int precision, int scale)
         {
-            return "DECIMAL";
+            return base.GetDecimalTypeName(precision, scale);
         }
 
         protected internal override int GetMaxLength()
