@@ -261,5 +261,15 @@ namespace MelmeTro.Tests
     {
       Assert.Equal("3", new EvdeFen.Functions.EXPR().Evaluate(new object[] { "(-2)+5" }));
     }
+
+    [Fact]
+    public void MinimizedCriteriaKeepAFalseConditionOfAnAnd()
+    {
+      SqlStatement query = SqlParser.Parse("SELECT * FROM t WHERE a = 1 AND 1 = 2").GetStatement();
+      SqlSelectStatement select = (SqlSelectStatement) Asn1Codec.SqlQueryRewriter.NormalizeOrThrow(NormalizationOption.BuildNormalizationOption(new[] { "MinimizeCriteria" }), query);
+
+      SqlCriteria where = Assert.IsType<SqlCriteria>(select.GetCriteria());
+      Assert.Equal(ComparisonType.FALSE, where.GetOperator());
+    }
   }
 }
