@@ -186,7 +186,7 @@ namespace Ciphers {
       ListEnumerator keys = (ListEnumerator)this.card.owner.GetKeyEnumerator();
       while (keys.HasNext()) {
         String key = (String)keys.Next();
-        if (ZipEntryMetadata.EvaluateStringCondition(key, attribute, 205, 188)) {
+        if (ZipEntryMetadata.EvaluateStringCondition(key, attribute, 205, 188) && key.Length > attribute.Length && !char.IsLetterOrDigit(key[attribute.Length])) {
           ObjectList values = (ObjectList)this.card.owner.Get(key);
           if (!(((position >= values.GetCount())) || !((AtomFeedWriter3.GetStringLength(attribute, '\u0157', 299) + 1) < AtomFeedWriter3.GetStringLength(key, '\u0354', 808)))) {
             StringLiteral parameter = new StringLiteral();
@@ -376,7 +376,10 @@ namespace Ciphers {
         } else if (name.Equals("GEO")) {
           scanner.SetSeparator(':');
           scanner.SetText(value);
-          AddOutput(context, "geo#" + counter.Index, StringUtil2.ToStringOrEmpty(scanner.ReadToken()));
+          if (StringUtil2.ToStringOrEmpty(value).IndexOf(':') > -1) {
+            scanner.ReadToken();
+          }
+          AddOutput(context, "geo#" + counter.Index, StringUtil2.ToStringOrEmpty(scanner.ReadRemainder()));
         } else if (name.Equals("CLIENTPIDMAP")) {
           scanner.SetSeparator(';');
           scanner.SetText(value);
