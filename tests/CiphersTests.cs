@@ -559,6 +559,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ReadItemKeepsTheGeoCoordinatesOfAVCard()
+    {
+      var r = ReadItem(".vcf", "BEGIN:VCARD\r\nVERSION:4.0\r\nFN:Ann\r\nGEO:geo:37.38,-122.08\r\nEND:VCARD\r\n", "-format", "VCARD");
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"mirorel:geo\":\"37.38,-122.08\"", r.output);
+    }
+
+    [Fact]
     public void ReadItemRefusesAMissingFile()
     {
       var missing = Melmetro.Run("mirorelReadItem", "-file", "/nonexistent/p005.xml");
