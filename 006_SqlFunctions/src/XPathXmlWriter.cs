@@ -239,6 +239,10 @@ namespace SqlFunctions
 				// rethrow
 				throw new LocalizedFailure("Error adding XPath: " + tIAE.GetFullMessage());
 			}
+			finally
+			{
+				mLastElement = null;
+			}
 		} // SetValueAtPathWithFlag
 
 
