@@ -731,7 +731,7 @@ namespace kwo170n
 					// the path has reached the sub-row path.
 					if (this.w.Length <= this.fba.x)
 					{
-						ab = this.fba.ToString().Substring(this.fbe.Length + 1);
+						ab = this.fba.ToString().Substring(this.fbe.Length + (this.fbe == "/" ? 0 : 1));
 					}
 				}
 				else if (this.W)
@@ -901,7 +901,10 @@ namespace kwo170n
 							this.fbk.Clear();
 							this.fbk.Add(this.fragmentPath.x);
 							this.fragmentPath.l("/").l(this.o ? this.G + ":" : "").l(ac);
-							this.CountSibling(ac);
+							if (!this.state.o)
+							{
+								this.CountSibling(ac);
+							}
 							if (this.outputFormat == FormatXml)
 							{
 								if (this.state.t == null)
@@ -1171,7 +1174,7 @@ namespace kwo170n
 								// Text-bearing repeated elements get their "[n]" converted to "_n"
 								// by BuildColumnName; this cuts that suffix off, e.g. "item_2"
 								// becomes "item" when U is 2, so repeats share one column.
-								string suffix = "_" + this.U.ToString();
+								string suffix = this.keepBrackets ? "[" + this.U.ToString() + "]" : "_" + this.U.ToString();
 								if (this.U > 0)
 								{
 									column = column.Substring(0, column.Length - suffix.Length);
@@ -1280,10 +1283,9 @@ namespace kwo170n
 								this.fav.Add(this.fax);
 							}
 						}
-						// With a positive batch size, a flush happens exactly when the row count
-						// reaches it; FlushRows then clears the rows, so the count starts again at
-						// zero.
-						if (this.batchSize > 0 && this.fav.Count == this.batchSize)
+						// With a positive batch size, a flush happens once the row count reaches
+						// it; FlushRows then clears the rows, so the count starts again at zero.
+						if (this.batchSize > 0 && this.fav.Count >= this.batchSize)
 						{
 							this.FlushRows();
 						}
