@@ -377,7 +377,7 @@ namespace SqlFunctions
             {
                 if (this.PendingPath.Length <= this.PathBuffer.W())
                 {
-                    result = StringUtil.g(this.PathBuffer, this.CurrentPath.Length + 1);
+                    result = StringUtil.g(this.PathBuffer, this.CurrentPath.Length + (this.CurrentPath.Equals("/") ? 0 : 1));
                 }
             }
             else if (this.InRow)
@@ -553,7 +553,10 @@ namespace SqlFunctions
                             this.DepthStack.Clear();
                             this.DepthStack.Add(this.fragmentPath.W());
                             this.fragmentPath.TO("/").TO(this.UsePrefixes ? this.CurrentPrefix + ":" : "").TO(localName);
-                            this.UpdateRepeatIndex(localName);
+                            if (!this.trackAltPath)
+                            {
+                                this.UpdateRepeatIndex(localName);
+                            }
                             if (this.fragmentFormat == FormatXml)
                             {
                                 if (this.xmlFragment == null)
@@ -837,7 +840,7 @@ namespace SqlFunctions
                             // cut from the key. Index 0 removes nothing.
                             if (this.TextBuffer.W() > 0)
                             {
-                                str4 = "_" + Utilities.IntToString(this.RepeatIndex);
+                                str4 = this.bracketsAsSeparators ? "[" + Utilities.IntToString(this.RepeatIndex) + "]" : "_" + Utilities.IntToString(this.RepeatIndex);
                                 if (this.RepeatIndex > 0)
                                 {
                                     key = StringUtil.h(key, 0, key.Length - str4.Length);
@@ -956,7 +959,7 @@ namespace SqlFunctions
                         }
                         // In batch mode rows are flushed as soon as the batch is full, and
                         // FlushRows clears RootNodes afterwards.
-                        if ((this.batchSize > 0) && (this.RootNodes.GetCount() == this.batchSize))
+                        if ((this.batchSize > 0) && (this.RootNodes.GetCount() >= this.batchSize))
                         {
                             this.FlushRows();
                         }
