@@ -9,7 +9,7 @@ namespace kwo170n
 			try
 			{
 				vY parser = new vY(this, this);
-				parser.aa("<xmlInput>" + b + "<xmlInput>");
+				parser.aa("<xmlInput>" + b + "</xmlInput>");
 			}
 			catch (Exception)
 			{
