@@ -27,7 +27,7 @@ internal sealed class XmlInputHandler : ConnectionHandler {
 		state.Text = "";
 		try {
 			ComponentBase parser = new SgmlParser(this, this);
-			((SgmlParser)parser).WriteTextString("<xmlInput>" + b + "<xmlInput>");
+			((SgmlParser)parser).WriteTextString("<xmlInput>" + b + "</xmlInput>");
 		} catch (Exception) {
 			state.Text = b;
 		}
