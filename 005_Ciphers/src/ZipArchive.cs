@@ -958,7 +958,7 @@ namespace Ciphers
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
 
-					if (this.Entries.GetCount() + this.Entries.GetCount() > 65534)
+					if (this.archiveWriter.entryCount + added > 65534)
 					{
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
