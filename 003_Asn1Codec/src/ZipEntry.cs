@@ -563,21 +563,21 @@ namespace Asn1Codec
 			if (headerId == 2)
 			{
 				this.encryptionMode = 1;
-				// Tests run in order, so the first mask with any matching bit wins; masks overlap,
-				// meaning later branches are reached only when earlier bits are all clear.
-				if ((flags & 26126) != 0)
+				// The algorithm id is compared whole: 26126 is AES-128, 26127 AES-192 and 26128
+				// AES-256.
+				if (flags == 26126)
 				{
 					this.aesStrength = 1;
 				}
 				else
 				{
-					if ((flags & 26127) != 0)
+					if (flags == 26127)
 					{
 						this.aesStrength = 2;
 					}
 					else
 					{
-						if ((flags & 26128) != 0)
+						if (flags == 26128)
 						{
 							this.aesStrength = 3;
 						}
