@@ -206,8 +206,7 @@ namespace Asn1Codec
 		public override string GetSessionText(string ac, byte[] ad)
 		{
 
-			// If nothing matches, af stays null and the serial-number lookup below is reached with
-			// a null entry.
+			// If nothing matches, af stays null and an empty string is returned.
 			object af = null;
 			int aj = 0;
 
@@ -233,6 +232,10 @@ namespace Asn1Codec
 				aj++;
 			}
 
+			if (af == null)
+			{
+				return "";
+			}
 
 			System.IComparable ap= CertificateStore.GetSerialNumber(((CertificateEntry)af).Certificate);
 			return ap as string;
