@@ -201,7 +201,7 @@ namespace Asn1Codec
 			int read = source.Read(buffer, offset, count);
 			if (read > 0)
 			{
-				position += count;
+				position += read;
 			}
 			return read;
 		}
@@ -697,7 +697,7 @@ namespace Asn1Codec
 			{
 				flags |= 8;
 			}
-			if (!BufferHelper.IsNullOrEmpty(encodingName))
+			if (!BufferHelper.IsNullOrEmpty(encodingName) && (string.Equals(encodingName, "UTF-8", StringComparison.OrdinalIgnoreCase) || string.Equals(encodingName, "UTF8", StringComparison.OrdinalIgnoreCase)))
 			{
 				flags |= 2048;
 			}
