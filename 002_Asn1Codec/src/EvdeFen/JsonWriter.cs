@@ -246,9 +246,9 @@ namespace EvdeFen
                                         test.AddNode(newChild);
                                     }
 
-                                    // GetChild(0) relies on the node having at least one child,
-                                    // which the conversion just above ensures for scalar nodes.
-                                    if (test.GetChild(0).GetName() != "Row")
+                                    // An array node with no children yet takes the value as its
+                                    // first element.
+                                    if (test.GetChildren().Count == 0 || test.GetChild(0).GetName() != "Row")
                                     {
                                         EnameChanger nr = new EnameChanger("", value, type);
                                         test.AddNode(nr);
