@@ -33,7 +33,7 @@ namespace MelmeTro.AppOps
             (_contex as GetAppLogs).EnsureInitialized(context);
             object _typemaps = new TypedHashtable<string, string>();
             (_typemaps as TypedHashtable<string, string>).Put("timestamp", "datetime");
-            (_typemaps as TypedHashtable<string, string>).Put("filesize", "int");
+            (_typemaps as TypedHashtable<string, string>).Put("id", "int");
             object _keys = new TypedStack<string>();
             EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(_keys as TypedStack<string>, "id", 295, 'ı');
             object _result = (_contex).SelectItems(context, "app_logs", "app_logs", select, filter, top, skip, orderby,
