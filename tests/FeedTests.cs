@@ -163,6 +163,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void FeedDiffKeepsFeedItemsThatLackTheFilterAttribute()
+    {
+      // No item has rss:author, so no feed item matches a base item.
+      using (var s = new Server("feed.rss", Rss, "other.rss", Rss2))
+      {
+        var r = Melmetro.Run("feedDiff", "-feed", s.Url + "feed.rss", "-base", s.Url + "other.rss", "-filter", "rss:author", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("Beta", r.output);
+        Assert.Contains("Alpha", r.output);
+      }
+    }
+
+    [Fact]
     public void FeedSaveWritesTheFeedToAFile()
     {
       using (var s = new Server("feed.rss", Rss))
