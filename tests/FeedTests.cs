@@ -176,6 +176,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void LeftOuterJoinKeepsAnUnmatchedMasterWhenAnotherMatchesTwice()
+    {
+      const string Rss3 = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>T</title><link>http://example.com/</link><description>d</description>"
+        + "<item><title>A1</title><guid>a</guid></item><item><title>A2</title><guid>a</guid></item></channel></rss>";
+      using (var s = new Server("feed.rss", Rss, "two.rss", Rss3))
+      {
+        var r = Melmetro.Run("feedJoin", "-master", s.Url + "feed.rss", "-detail", s.Url + "two.rss", "-jointype", "Left Outer Join",
+          "-master:attr", "rss:guid", "-detail:attr", "rss:guid", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"rss:title\":\"Beta\"", r.output);
+      }
+    }
+
+    [Fact]
     public void FeedSaveWritesTheFeedToAFile()
     {
       using (var s = new Server("feed.rss", Rss))
