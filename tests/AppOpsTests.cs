@@ -207,6 +207,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AuthorizeChecksTheAllowedRolesWhenNoUserIsListed()
+    {
+      App(dir, "appCreateUser", "-user", "gina", "-privileges", "GET");
+      Assert.Contains("\"allow\":\"false\"", App(dir, "appAuthorize", "-user", "gina", "-script", "/pets.rsd", "-method", "GET", "-ipaddress", "127.0.0.1", "-allowedroles", "sales", "-@json").output);
+      Assert.Contains("\"allow\":\"true\"", App(dir, "appAuthorize", "-user", "gina", "-script", "/pets.rsd", "-method", "GET", "-ipaddress", "127.0.0.1", "-allowedusers", "gina", "-allowedroles", "sales", "-@json").output);
+    }
+
+    [Fact]
     public void TheApiListsEveryScriptOfTheApiFolder()
     {
       // appGetAPI reads each script's info through another operation's feed; that feed's channel
