@@ -42,11 +42,12 @@ namespace EvdeFen.Functions {
 			 else
 				value = roundFractionalValue(decimalPoint, value);
 
-			// A zero result formats as "0" so it is not rendered as an empty string by "#".
-			IComparable dataPlaces = (value == (0D) ? "0" : "#");
+			// The integer part formats as "0" so it is never rendered as empty, as "#" would
+			// render 0.5 as ".5".
+			IComparable dataPlaces = "0";
 
 			// The format pads with zeros to the input's fractional digit count, for example 2
-			// places gives "#.00".
+			// places gives "0.00".
 			if (datePlaces > 0)
 				dataPlaces = ((string)dataPlaces) + "." + ((string)new REPLICATE().Evaluate(new object[] { "0", ("" + datePlaces) }));
 
