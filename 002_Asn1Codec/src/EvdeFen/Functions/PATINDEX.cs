@@ -36,11 +36,11 @@ namespace EvdeFen.Functions
 			// anchors the rest at the end of the text, and a single trailing % anchors it at the
 			// start.
 			if (beginsWithWildcard && endsWithWildcard) {
-				pattern = pattern.ToString().Substring(1, pattern.ToString().Length - 1 - 1);
+				pattern = Regex.Escape(pattern.ToString().Substring(1, pattern.ToString().Length - 1 - 1));
 			} else if (beginsWithWildcard) {
-				pattern = pattern.ToString().Substring(pattern.ToString().IndexOf("%") + 1) + "$";
+				pattern = Regex.Escape(pattern.ToString().Substring(pattern.ToString().IndexOf("%") + 1)) + "$";
 			} else if (endsWithWildcard) {
-				pattern = "^" + pattern.ToString().Substring(0, pattern.ToString().LastIndexOf("%"));
+				pattern = "^" + Regex.Escape(pattern.ToString().Substring(0, pattern.ToString().LastIndexOf("%")));
 			}else {
 				return 0;
 			}
