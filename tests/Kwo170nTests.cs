@@ -91,6 +91,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void StrRoundsToTheDecimalsAsked()
+    {
+      Assert.Equal("3", new MelmeTro.Formatters.str().Format(new[] { "2.5" }));
+      Assert.Equal("2.00", new MelmeTro.Formatters.str().Format(new[] { "1.999", "5", "2" }));
+      Assert.Equal("123.5", new MelmeTro.Formatters.str().Format(new[] { "123.45", "6", "1" }));
+    }
+
+    [Fact]
     public void ObjectIdentifierElementReadsBackTheOidItsWriterWrote()
     {
       var writer = new kwo170n.RdF();
