@@ -99,6 +99,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SoundexCodesLowercaseLetters()
+    {
+      Assert.Equal("R163", new MelmeTro.Formatters.soundex().Format(new[] { "Robert" }));
+    }
+
+    [Fact]
     public void ObjectIdentifierElementReadsBackTheOidItsWriterWrote()
     {
       var writer = new kwo170n.RdF();
