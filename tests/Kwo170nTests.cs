@@ -105,6 +105,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void JsonMaxOfAPathSelectingNothingIsNull()
+    {
+      Assert.Null(new MelmeTro.Formatters.json_max().Format(new[] { "{\"a\":[1,5]}", "$.b[0..1]" }));
+      Assert.Equal("5", new MelmeTro.Formatters.json_max().Format(new[] { "{\"a\":[1,5]}", "$.a[0..1]" }));
+    }
+
+    [Fact]
     public void ObjectIdentifierElementReadsBackTheOidItsWriterWrote()
     {
       var writer = new kwo170n.RdF();
