@@ -54,7 +54,7 @@ namespace kwo170n {
             RgT inner = null;
             int nameType = B(data, offset) & 15;
             this.NameType = nameType;
-            // Choices without a case leave inner null, and the following inner.T call then throws.
+            // Choices without a case of their own are read as plain elements.
             switch (nameType) {
             case 0:
                 inner = new OtherName();
@@ -70,6 +70,9 @@ namespace kwo170n {
                 break;
             case 7:
                 inner = new RgM();
+                break;
+            default:
+                inner = new RgT();
                 break;
             }
             // Stores the tag as context-specific (bit 0x80) while keeping the choice number.
