@@ -166,10 +166,10 @@ namespace Asn1Codec
 			IConvertible convertible2 = userConnection.GetNewUserName();
 			IEnumerable enumerable = userConnection.GetConnectionName();
 			IEnumerable enumerable2 = userConnection.GetNewConnectionName();
-			// A column is renamed only when its new value differs from the current one. This keeps
-			// each SET clause matched to the parameters actually added.
-			bool flag = !StringUtil.AreEqual((string)convertible, (string)convertible2);
-			bool flag2 = !StringUtil.AreEqual((string)enumerable, (string)enumerable2);
+			// A column is renamed only when a new value is set and differs from the current one.
+			// This keeps each SET clause matched to the parameters actually added.
+			bool flag = convertible2 != null && !StringUtil.AreEqual((string)convertible, (string)convertible2);
+			bool flag2 = enumerable2 != null && !StringUtil.AreEqual((string)enumerable, (string)enumerable2);
 			object obj = (ApiSession)DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
 			try
 			{
