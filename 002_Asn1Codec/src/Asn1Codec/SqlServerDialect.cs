@@ -89,9 +89,11 @@ namespace Asn1Codec
         column.ColumnName = DataTypeHelper.i(token, this);
         ParsedDataType dataType = DataTypeHelper.l(tokenizer, (string[])null);
         column.DataType = dataType.J();
-        // Only the first size value is kept; a second value such as scale is not stored here.
+        // The first size is the length or precision, and the second is the scale.
         if (dataType.P().Length >= 1)
           column.ColumnSize = dataType.P()[0];
+        if (dataType.P().Length >= 2)
+          column.Scale = dataType.P()[1];
         columns.Add(column);
         result = new AlterColumnAction(columns);
       }
