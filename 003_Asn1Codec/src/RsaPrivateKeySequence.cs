@@ -46,10 +46,9 @@ namespace Asn1Codec {
       Exponent1.Encode(codec);
       Exponent2.Encode(codec);
       Coefficient.Encode(codec);
-      // Other primes are written only when marked valid, and they are tagged 0xa0 rather than the
-      // list's default 0x30.
+      // Other primes are written only when marked valid, with the list's own 0x30 tag.
       if (OtherPrimes.ReadIsValid()) {
-        OtherPrimes.SetTag(0xa0);
+        OtherPrimes.SetTag(0x30);
         OtherPrimes.Encode(codec);
       }
       codec.SetTag(ExpectedTag);
