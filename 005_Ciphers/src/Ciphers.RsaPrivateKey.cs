@@ -37,11 +37,11 @@ internal sealed class RsaPrivateKey : Asn1Element {
     Exponent1.Encode((BerStream)k);
     Exponent2.Encode((BerStream)k);
     Coefficient.Encode((BerStream)k);
-    // The extra-prime list is written only when flagged, and then under context tag 160, so a
+    // The extra-prime list is written only when flagged, and then under its own tag 48, so a
     // two-prime key omits it entirely.
     if (OtherPrimes.GetBer())
      {
-      OtherPrimes.SetTag(160);
+      OtherPrimes.SetTag(48);
       OtherPrimes.Encode((BerStream)k);
     }
     k.SetTag(Tag);
