@@ -451,9 +451,8 @@ namespace Asn1Codec
             {
                 if (this.IsConnecting())
                 {
-                    // The setter writes this option at Socket level, but this reads it at Tcp
-                    // level.
-                    return ((int) this.ActiveSocket.GetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.OutOfBandInline)) != 0;
+                    // Read at Socket level, where the setter writes it.
+                    return ((int) this.ActiveSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline)) != 0;
                 }
             }
             return false;
