@@ -582,7 +582,7 @@ namespace kwo170n
                 case 11:
                     if (!(P() || u()))
                     {
-                        if (data.Length < 32)
+                        if (data.Length < 32 + (gry ? PayloadLength : 0))
                         {
                             return;
                         }
