@@ -79,6 +79,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void Db2DialectKeepsTheScaleOfAnAlteredColumnType()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("IBM.Data.DB2");
+      string sql = provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t ALTER price SET DATA TYPE DECIMAL(10,2)", provider.GetDialect()));
+      Assert.EndsWith(" SET DATA TYPE DECIMAL(10,2)", sql);
+    }
+
+    [Fact]
     public void OleDbDialectIsFoundByProviderNameAndPagesAsSqlServerDoes()
     {
       ProviderBase provider = ProviderBase.ForProviderName("system.data.oledb");
