@@ -41,6 +41,18 @@ namespace MelmeTro.Tests
       Assert.Equal("10", dns.ReadRecord(0, "PREFERENCE"));
     }
 
+    /// <summary>A NAPTR record's flags, services and regexp are character strings, each read on its own.</summary>
+    [Fact]
+    public void DnsNaptrRecordReadsItsCharacterStrings()
+    {
+      byte[] data = new byte[] { 0, 10, 0, 100, 1, (byte)'U', 7 }.Concat(Encoding.ASCII.GetBytes("E2U+sip"))
+        .Concat(new byte[] { 14 }).Concat(Encoding.ASCII.GetBytes("!^.*$!sip:a@b!")).Concat(new byte[] { 0 }).ToArray();
+      var record = new Asn1Codec.DnsResourceRecord(data, 0, data.Length, "", 0, 35);
+      Assert.Equal("U", Encoding.ASCII.GetString(record.GetFieldBytes("FLAGS")));
+      Assert.Equal("E2U+sip", Encoding.ASCII.GetString(record.GetFieldBytes("SERVICES")));
+      Assert.Equal("!^.*$!sip:a@b!", Encoding.ASCII.GetString(record.GetFieldBytes("REGEXP")));
+    }
+
     /// <summary>The XMPP component logs in to the prosody that .ci/run starts on 127.0.0.1:15222 (user alice on
     /// melmetro.test, SASL PLAIN): it reads the server's stream features by relative paths. The accessor names are the
     /// first commit's: SetLocalAddress sets the server, SetLocalPort its port, SetBody the domain, SetKeepAliveInterval
