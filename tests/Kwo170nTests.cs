@@ -67,6 +67,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DateTime2FromPartsReadsTheFractionAtItsPrecision()
+    {
+      object tenth = new EvdeFen.Functions.DATETIME2FROMPARTS().Evaluate(new object[] { 2024, 1, 1, 10, 0, 0, 5, 1 });
+      Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0, 500), ((Asn1Codec.FlexDate)tenth).ToDateTime());
+      object seventh = new EvdeFen.Functions.DATETIME2FROMPARTS().Evaluate(new object[] { 2024, 1, 1, 10, 0, 0, 1234567, 7 });
+      Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0, 123), ((Asn1Codec.FlexDate)seventh).ToDateTime());
+    }
+
+    [Fact]
     public void CeilingRoundsUp()
     {
       Assert.Equal(2.0, Convert.ToDouble(new EvdeFen.Functions.CEILING().Evaluate(new object[] { 1.2 })));
