@@ -76,6 +76,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void StrKeepsTheIntegerPartAndTheLastDecimal()
+    {
+      Assert.Equal("1.60", new EvdeFen.Functions.STR().Evaluate(new object[] { 1.6, 10, 2 }));
+      Assert.Equal("1.15", new EvdeFen.Functions.STR().Evaluate(new object[] { 1.15, 10, 2 }));
+    }
+
+    [Fact]
     public void CeilingRoundsUp()
     {
       Assert.Equal(2.0, Convert.ToDouble(new EvdeFen.Functions.CEILING().Evaluate(new object[] { 1.2 })));
