@@ -83,6 +83,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SoundexCodesLowercaseLettersAndJoinsRepeatedCodes()
+    {
+      Assert.Equal("R163", new EvdeFen.Functions.SOUNDEX().Evaluate(new object[] { "robert" }));
+      Assert.Equal("A261", new EvdeFen.Functions.SOUNDEX().Evaluate(new object[] { "Ashcraft" }));
+    }
+
+    [Fact]
     public void CeilingRoundsUp()
     {
       Assert.Equal(2.0, Convert.ToDouble(new EvdeFen.Functions.CEILING().Evaluate(new object[] { 1.2 })));
