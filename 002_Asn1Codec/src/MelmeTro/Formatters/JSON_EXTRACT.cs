@@ -98,7 +98,7 @@ namespace MelmeTro.Formatters
             TextBuilder predicate = new TextBuilder();
             char prev = '/';
             // Rewrites dots as slashes and sorts bracket contents. Example: "a.b[0].c" becomes
-            // "/a/b[0]/c", and "a['k']" becomes "/ak" because a quoted key is appended bare.
+            // "/a/b[0]/c", and "a['k']" becomes "/a/k": a bracket name is a path segment of its own.
             for (int i = 0; i < path.Length; i++)
             {
               if (path[i] == '.')
@@ -127,7 +127,7 @@ namespace MelmeTro.Formatters
                 String ps = predicate.ToString();
                 if (prev == '\'')
                 {
-                  nxp.Append(ps);
+                  nxp.Append(nxp[nxp.Length - 1] != '/' ? "/" : "").Append(ps);
                 }
                 else
                 {
@@ -140,7 +140,7 @@ namespace MelmeTro.Formatters
                   }
                   else
                   {
-                    nxp.Append(ps);
+                    nxp.Append(nxp[nxp.Length - 1] != '/' ? "/" : "").Append(ps);
                   }
                 }
               }
