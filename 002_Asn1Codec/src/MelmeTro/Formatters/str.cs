@@ -142,7 +142,7 @@ namespace MelmeTro.Formatters
 
 						// Adding 1 before scaling keeps the leading zeros of the fraction. For
 						// 0.05 at 2 places, 1.05*100=105, and Substring(1) gives "05".
-						dstr = result + dstr + L2a(D2l((round_to + 1) * Math.Pow(10, decimals_to_print))).Substring(1);
+						dstr = result + dstr + L2a(D2l(Math.Round((round_to + 1) * Math.Pow(10, decimals_to_print)))).Substring(1);
 					}
 				}
 			}
