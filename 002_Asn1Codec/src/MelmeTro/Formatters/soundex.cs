@@ -36,13 +36,15 @@ namespace MelmeTro.Formatters
                 return "0000";
             string result = "" + param[0][0];
 
-            int i = 1;
+            int i = 0;
+            string last = "";
 
-            // Letters are matched regardless of case; vowels add nothing.
-            // Adjacent duplicate codes are not collapsed; for example, "BFF" gives "B110".
+            // Letters are matched regardless of case; vowels add nothing. A code equal to the one
+            // before it (also across H or W, and the first letter's) is written once: "Ashcraft" gives "A261".
             while (result.Length < 4 && i < param[0].Length)
             {
                 char cur = char.ToUpperInvariant(param[0][i]);
+                string code = "";
 
                 switch (cur)
                 {
@@ -50,7 +52,7 @@ namespace MelmeTro.Formatters
                     case 'F':
                     case 'P':
                     case 'V':
-                        result += '1';
+                        code = "1";
                         break;
                     case 'C':
                     case 'G':
@@ -60,27 +62,29 @@ namespace MelmeTro.Formatters
                     case 'S':
                     case 'X':
                     case 'Z':
-                        result += '2';
+                        code = "2";
                         break;
                     case 'D':
                     case 'T':
-                        // Appending the int 3 adds the text "3", the same result as the char cases
-                        // above.
-                        result += 3;
+                        code = "3";
                         break;
                     case 'L':
-                        result += 4;
+                        code = "4";
                         break;
                     case 'M':
                     case 'N':
-                        result += 5;
+                        code = "5";
                         break;
                     case 'R':
-                        result += 6;
+                        code = "6";
                         break;
                     default:
                         break;
                 }
+                if (i > 0 && code != last)
+                    result += code;
+                if (cur != 'H' && cur != 'W')
+                    last = code;
                 ++i;
             }
 
