@@ -15,7 +15,8 @@ namespace SqlFunctions
 
         public const int DefaultTraceLevel = 5;
 
-        static ObjectList dataSourceInformation = null, dataTypes = null;
+        ObjectList dataSourceInformation = null;
+        static ObjectList dataTypes = null;
         static ObjectList metadataCollections = null;
         static string[] offlineCollections = new string[] { MetaDataCollectionNames.DataSourceInformation, MetaDataCollectionNames.ConnectionProperties, MetaDataCollectionNames.Restrictions, MetaDataCollectionNames.MetaDataCollections, };
 
@@ -670,8 +671,8 @@ namespace SqlFunctions
         {
             ActiveConnection.SetAttribute("ADOConnectionImpl.GetDataSourceInformation()", DefaultTraceLevel);
 
-            // The row is built once and cached in a static field for every connection, so the
-            // quote characters, join and GROUP BY flags come from whichever connection first asks.
+            // The row is built once and cached in an instance field, so the quote characters, join
+            // and GROUP BY flags come from this connection.
             if (dataSourceInformation == null)
             {
                 // Value order must match SchemaHelper2.ColumnMetaColumns, because BuildResultSet
