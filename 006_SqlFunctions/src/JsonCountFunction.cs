@@ -20,8 +20,8 @@ namespace SqlFunctions
 		  i++;
 		}
 
-		// With no path argument the count is null, not the number of elements.
-		if (arr.Length < 2)
+		// Missing arguments give null; a single argument is accepted, as registered.
+		if (arr.Length < 1)
 		{
 		  return null;
 		}
