@@ -459,7 +459,7 @@ namespace Asn1Codec
 			return signature != null && signature.Length >= 6 && (signature[num = 0] == 48 && ++num + (int)(signature[num++] & 255) <= signature.Length && signature[num++] == 2 && (num += (int)(signature[num] & 255) + 1) < signature.Length && signature[num++] == 2 && num + (int)(signature[num] & 255) < signature.Length);
 		}
 
-		private static byte[] ToAsn1Integer(byte[] value)
+		internal static byte[] ToAsn1Integer(byte[] value)
 		{
 			if (value.Length == 0 || (value[0] & 128) == 0)
 			{

@@ -110,8 +110,8 @@ namespace Asn1Codec
 					// The six extra bytes are the SEQUENCE tag and length plus a tag and length
 					// for each INTEGER. Every length fits one byte only while r and s are short,
 					// so 20-byte halves give a 46-byte signature.
-					array2 = ManagedDsa2.ToDerInteger(array2);
-					array3 = ManagedDsa2.ToDerInteger(array3);
+					array2 = ManagedDsa.ToAsn1Integer(array2);
+					array3 = ManagedDsa.ToAsn1Integer(array3);
 					array4 = new byte[array2.Length + array3.Length + 6];
 					int num = 0;
 					array4[num++] = 48;
@@ -550,16 +550,6 @@ namespace Asn1Codec
 				return false;
 			}
 			return num + (c[num] & 255) < c.Length;
-		}
-		private static byte[] ToDerInteger(byte[] value)
-		{
-			if (value.Length == 0 || (value[0] & 128) == 0)
-			{
-				return value;
-			}
-			byte[] result = new byte[value.Length + 1];
-			Clock.c(value, 0, result, 1, value.Length);
-			return result;
 		}
 		private sealed class SecureRandom : Random
 		{
