@@ -182,7 +182,7 @@ this.current = added; } }
 throw new MelmeTro.MIRORELException("Invalid Xpath", "XPath index is invalid.  You have skipped a repeated element.");
 }
 } } } } }
-this.current = null; }
+}
 catch (MelmeTro.MIRORELException ex) {
 throw new LocalizedException("Error adding XPath: " + ex.GetDetails()); }
 finally {
