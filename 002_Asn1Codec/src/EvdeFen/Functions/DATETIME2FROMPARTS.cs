@@ -158,11 +158,7 @@ namespace EvdeFen.Functions
 			}
 			// AddTicks adds milliseconds, so the digits are fitted to three: "5" is 500 ms and
 			// "1234567" is 123 ms.
-			for (int i = 3 - prec.Length; i > 0; i--)
-			{
-				prec += "0";
-			}
-			prec = prec.Substring(0, 3);
+			prec = prec.PadRight(3, '0').Substring(0, 3);
 
 			long l = 0;
 			
