@@ -132,12 +132,12 @@ PrintTagHandler.WriteOutput(new PrintTagHandler(@"<! -- END CONTENT -->", false,
 		}
 		
 		/// <summary>
-		/// Uses the base Exec, so the frame header and all the markup above are not written on this
-		/// path.
+		/// Runs the page through KeywordBase.B, which reaches this page's Exec, so the frame header
+		/// and all the markup above are written on this path.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			base.Exec(ctx);
+			KeywordBase.B(this, ctx);
 		}
 	}
 } // MelmeTro.help.odata
