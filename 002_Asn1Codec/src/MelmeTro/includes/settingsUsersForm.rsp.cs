@@ -195,7 +195,7 @@ namespace MelmeTro.includes {
       "     $(\"#editUserForm :input\\[name='User'\\], #editUserForm :input\\[name='NewUser'\\]\").val(selectedRow.find(\"td:eq(1)\").text());\r\n" +
       "     $(\"#editUserForm :input\\[name='Authtoken'\\]\").val(selectedRow.find(\"td:eq(2)\").text());\r\n" +
       "     var privileges = selectedRow.find(\"td:eq(3)\").text().split(\",\");\r\n     for (i = 0; i < privileges.length; i++) {\r\n" +
-      "       if (privileges\\[i\\] == \"*\") {\r\n         $(\"#editUserForm :input\\[id='All'\\]\").prop(\"checked\", \"checked\");\r\n       } else {\r\n" +
+      "       if (privileges\\[i\\] == \"*\") {\r\n         $(\"#editUserForm :input\\[name='Privileges'\\]\").prop(\"checked\", \"checked\");\r\n       } else {\r\n" +
       "         $(\"#editUserForm :input\\[id='\" + privileges\\[i\\] + \"']\").prop(\"checked\", \"checked\");\r\n       }\r\n     }\r\n" +
       "     var maxrequest = selectedRow.find(\"td:eq(4)\").text();\r\n     var maxconcurrent = selectedRow.find(\"td:eq(5)\").text();\r\n\r\n" +
       "     if(maxrequest == defaultMaxRequest) {\r\n       maxrequest = \"\";\r\n     }\r\n\r\n" +
