@@ -36,9 +36,9 @@ internal sealed class uiCheckBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 	protected internal override void Exec(Asn1Codec.RequestContext ctx)   {
 		Asn1Codec.WebContext res = Asn1Codec.ContextHolder.J();
 		Asn1Codec.HttpRequestWrapper req;
-		// Rejects with 403 a request whose referer is empty or does not contain "://" plus the
+		// Rejects with 403 a request whose referer is empty or whose authority does not equal the
 		// Host header, but only at the outermost output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.DsaSubjectKey.ContainsText(((string)(req.GetHeader("referer"))), "://" + (req.GetHeader("host") ?? ""), 120, 31)))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -97,6 +97,11 @@ internal sealed class uiCheckBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		}
 		
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </label>\r\n</div>", false, false), ctx);
+	}
+	private static bool RefererMatchesHost(string referer, string host)   {
+		System.Uri uri;
+		return System.Uri.TryCreate(referer, System.UriKind.Absolute, out uri)
+			&& string.Equals(uri.Authority, host, System.StringComparison.OrdinalIgnoreCase);
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {
 		return ((Asn1Codec.KeywordBase)this);
