@@ -99,7 +99,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 				// is also appended to the public URL, so page.url, composed below, points at that
 				// port.
 				Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "_meta.connect:portid", "[_input.portid]", null, null), ctx);
-				Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "page.puburl", "[page.puburl]port/[_input.portid]/", null, null), ctx);
+				Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "page.puburl", "[page.puburl]port/[_input.portid | urlencode]/", null, null), ctx);
 			}
 
 			Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "tmp.getapioperation", "appGetAPI", null, null), ctx);
