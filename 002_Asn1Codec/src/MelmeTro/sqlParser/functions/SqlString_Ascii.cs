@@ -27,12 +27,12 @@ namespace MelmeTro.sqlParser.functions
         public override string Evaluate(String[] parameters) {
 
             // No argument or a null argument gives "0" instead of an error.
-            if (parameters.Length == 0 || parameters[0] == null) 
+            if (parameters.Length == 0 || parameters[0] == null || parameters[0].Length == 0) 
             {
                 return "" + 0;
             }
 
-            // An empty string has no first character, so indexing it throws. The result is the
+            // An empty string has no first character, so it also gives "0" above. The result is the
             // UTF-16 code unit, so it can be above 127.
             return ((int)parameters[0][0]) + "";
         }
