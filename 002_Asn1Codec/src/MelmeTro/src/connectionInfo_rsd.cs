@@ -38,11 +38,11 @@ namespace MelmeTro.src {
       Asn1Codec.HttpRequestWrapper request;
       string referer;
       string host;
-      // A request is refused with 403 when its Referer is empty or does not contain "://" followed
-      // by the Host header, so a browser call from another site gets no data. A missing Host is
+      // A request is refused with 403 when its Referer is empty or its parsed authority does not
+      // equal the Host header, so a browser call from another site gets no data. A missing Host is
       // compared as an empty string. The check is skipped when there is no web context or no
       // request, and when ctx.output.V.E() is above 1.
-      if ((pc = Asn1Codec.ContextHolder.J()) != null && ctx.output.V.E() <= 1 && (request = pc.GetRequest()) != null && ((Utilities2.IsEmpty(referer = request.GetHeader("referer")) || (referer.Contains("://" + ((host = request.GetHeader("host")) == null ? "":host)) == false)))) {
+      if ((pc = Asn1Codec.ContextHolder.J()) != null && ctx.output.V.E() <= 1 && (request = pc.GetRequest()) != null && ((Utilities2.IsEmpty(referer = request.GetHeader("referer")) || (RefererMatchesHost(referer, ((host = request.GetHeader("host")) == null ? "":host)) == false)))) {
         if ((httpresponse = pc.GetResponse()) != null) {
           httpresponse.SetStatusCode(403);
         }
@@ -120,6 +120,11 @@ namespace MelmeTro.src {
     ///  Execute this keyword.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) { KeywordBase.B(this, ctx); }
+
+    private static bool RefererMatchesHost(string referer, string host) {
+      Uri uri;
+      return Uri.TryCreate(referer, UriKind.Absolute, out uri) && string.Equals(uri.Authority, host, StringComparison.OrdinalIgnoreCase);
+    }
 
   }
 
