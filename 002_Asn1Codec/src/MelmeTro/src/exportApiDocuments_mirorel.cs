@@ -1,3 +1,4 @@
+using System;
 using System.Management;
 using System.Runtime.CompilerServices;
 using System.Security.Authentication;
@@ -38,10 +39,10 @@ namespace MelmeTro.src{
           oHTTPRequest.GetHeader("referer");
           string host =
           oHTTPRequest.GetHeader("host");
-          // A request is refused with 403 unless a non-empty Referer contains "://" followed by
-          // this request's Host. A missing Referer, or one from another host, fails the check. A
-          // missing Host becomes "" and only "://" is searched for.
-          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (host == null ? "" : (host)), 669, 'ʤ'), 117, 18))){
+          // A request is refused with 403 unless a non-empty Referer has its first "://" followed
+          // by this request's Host and then the end, '/', '?' or '#'. A missing Referer, or one
+          // from another host, fails the check. A missing Host becomes "" and only "://" is searched for.
+          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && RefererMatchesHost(referer, (host == null ? "" : (host))))){
             Asn1Codec.ResponseWriter oHTTPResponse =
             oHTTP.GetResponse();
             if (oHTTPResponse != null){
@@ -150,6 +151,17 @@ namespace MelmeTro.src{
       , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), false, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(( (( fileEntryAction )) != (( null ))) ? (( fileEntryAction )) : (( fileEntryAction = new Asn1Codec.ContextAction(writeFileEntry) )))), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null))
       , ((Asn1Codec.ErrorHandler)(null))))
       , ctx);
+    }
+    private static bool RefererMatchesHost(string referer, string host){
+      int start = referer.IndexOf("://", StringComparison.Ordinal);
+      if (start < 0) return false;
+      if (host.Length == 0) return true;
+      string prefix = "://" + host;
+      if (string.Compare(referer, start, prefix, 0, prefix.Length, StringComparison.OrdinalIgnoreCase) != 0) return false;
+      int end = start + prefix.Length;
+      if (end == referer.Length) return true;
+      char next = referer[end];
+      return next == '/' || next == '?' || next == '#';
     }
     public Asn1Codec.KeywordBase GetRootKeyWord(){
       Asn1Codec.KeywordBase root =
