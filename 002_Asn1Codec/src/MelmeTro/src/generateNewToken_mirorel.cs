@@ -1,3 +1,4 @@
+using System;
 using System.Management;
 using System.Runtime.CompilerServices;
 using System.Security.Authentication;
@@ -29,9 +30,9 @@ namespace MelmeTro.src{
           oHTTPRequest.GetHeader("referer");
           string host =
           oHTTPRequest.GetHeader("host");
-          // Refuses the request with 403 unless the Referer is non-empty and contains "://" plus
-          // this request's Host. This stops other sites from making this request to mint tokens.
-          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (host == null ? "" : (host)), 916, 'έ'), 128, 231))){
+          // Refuses the request with 403 unless the Referer is a non-empty absolute address whose
+          // authority is this request's Host. This stops other sites from making this request to mint tokens.
+          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, (host == null ? "" : (host)), StringComparison.OrdinalIgnoreCase))){
             Asn1Codec.ResponseWriter oHTTPResponse =
             oHTTP.GetResponse();
             if (oHTTPResponse != null){
