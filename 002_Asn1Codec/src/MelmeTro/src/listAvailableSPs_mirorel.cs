@@ -40,9 +40,9 @@ namespace MelmeTro.src
                 {
                     referer = hreq.GetHeader("referer");
                     host = hreq.GetHeader("host");
-                    // A nonempty Referer must contain "://host" for the current Host header,
-                    // otherwise the request is refused with 403. An empty Referer is allowed.
-                    _g0 = !Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 224, 'Ù'), 763, 668);
+                    // The Referer must be nonempty and have the current Host header as its
+                    // authority, otherwise the request is refused with 403.
+                    _g0 = !Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase));
                     if (!_g0)
                     {
                         hres = _curpage0.GetResponse();
