@@ -40,9 +40,9 @@ namespace MelmeTro.src
                 {
                     referer = hreq.GetHeader("referer");
                     host = hreq.GetHeader("host");
-                    // A nonempty Referer has to contain "://" plus the Host header, otherwise the
-                    // response is 403. An empty Referer is let through.
-                    _g0 = !Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 13, '4'), 677, 706);
+                    // The Referer has to be nonempty and have the Host header as its authority,
+                    // otherwise the response is 403.
+                    _g0 = !Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase));
                     if (!_g0)
                     {
                         hres = _curpage0.GetResponse();
