@@ -38,7 +38,7 @@ namespace MelmeTro.src
             bool _g0 = false;
             _curpage0 = ContextHolder.J();
             // The Referer/Host guard applies only at top level with a web context. An empty
-            // Referer passes, and a mismatched one ends with 403.
+            // Referer, or one whose authority is not the Host, ends with 403.
             _g0 = _curpage0 == null || ctx.output.V.E() > 1;
             if (!_g0)
             {
@@ -48,7 +48,7 @@ namespace MelmeTro.src
                 {
                     referer = hreq.GetHeader("referer");
                     host = hreq.GetHeader("host");
-                    _g0 = !Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 348, 'ť'), 214, 177);
+                    _g0 = !Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase));
                     if (!_g0)
                     {
                         hres = _curpage0.GetResponse();
