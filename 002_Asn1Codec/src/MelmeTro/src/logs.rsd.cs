@@ -47,10 +47,10 @@ namespace MelmeTro.src
                     // The expected fragment is "://" plus the Host header, e.g. "://example.com".
                     // Without a Host header it becomes "://".
                     string text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (httpHost == null) ? "" : httpHost, 351, 'Ŧ');
-                    // Rejects a missing or empty referrer, and any referrer that does not contain
-                    // that fragment.
+                    // Rejects a missing or empty referrer, and any referrer whose authority is not
+                    // exactly that fragment.
                     if ((((Asn1Codec.Utilities2.IsEmpty(httpReferrer) == false) 
-                                && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(httpReferrer, text, 4, 99)) 
+                                && logs_rsd.ReferrerMatchesHost(httpReferrer, text)) 
                                 == false)) {
                         Asn1Codec.ResponseWriter httpResp;
                         httpResp = httpResponse.GetResponse();
@@ -99,6 +99,15 @@ namespace MelmeTro.src
         
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
             Asn1Codec.KeywordBase.B(this, ctx);
+        }
+        
+        private static bool ReferrerMatchesHost(string referrer, string fragment) {
+            int at = referrer.IndexOf("://", StringComparison.Ordinal);
+            if ((at <= 0) || (string.Compare(referrer, at, fragment, 0, fragment.Length, StringComparison.OrdinalIgnoreCase) != 0) || (referrer.Length < at + fragment.Length)) {
+                return false;
+            }
+            int end = at + fragment.Length;
+            return (end == referrer.Length) || (referrer[end] == '/') || (referrer[end] == '?') || (referrer[end] == '#');
         }
         
         private static void PushOutput(Asn1Codec.RequestContext ctx2) {
