@@ -275,6 +275,10 @@ namespace RSSPlugInJson
                                 // "*" stays as an index in brackets.
                                 if (previous == '\'')
                                 {
+                                    if (builder[builder.x - 1] != '/')
+                                    {
+                                        builder.l("/");
+                                    }
                                     builder.l(content);
                                 }
                                 else if (Epn.FY(content) || Fwa.K<string, string>(content, "last()", '¢', 225) || Fwa.K<string, string>(content, "@", 'ε', 1014) || Fkj.Q<string, string>(content, "*", 398, 436))
@@ -283,6 +287,10 @@ namespace RSSPlugInJson
                                 }
                                 else
                                 {
+                                    if (builder[builder.x - 1] != '/')
+                                    {
+                                        builder.l("/");
+                                    }
                                     builder.l(content);
                                 }
                             }
