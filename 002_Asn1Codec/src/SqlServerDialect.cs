@@ -94,11 +94,14 @@ internal class SqlServerDialect : BaseSqlDialect
             c1.Name = ParseColumnDefinitionUtil.ParseQuotedName(token, this);
             DataTypeInfo type = ParseColumnDefinitionUtil.ParseDataType(context, null);
             c1.DataType = type.GetDataType();
-            // Only the first type argument is kept as the length, so a second argument such as a
-            // scale is dropped on ALTER.
+            // The first type argument is kept as the length and a second argument as the scale.
             if (type.GetArguments().Length >= 1)
             {
                 c1.TypeLength = type.GetArguments()[0];
+            }
+            if (type.GetArguments().Length >= 2)
+            {
+                c1.Scale = type.GetArguments()[1];
             }
             change.Add(c1);
             return new etable_alter_columns(change);
