@@ -850,11 +850,11 @@ namespace WelviVel.Common
 			}
 			length = Math.Min(length, array.Length - offset);
 			StringBuilder result = new StringBuilder();
-			// The loop bound is the clamped length, not offset + length, and no separator goes
-			// before index 0 only.
-			for (int cell = offset; cell < length; cell++)
+			// The loop bound is offset plus the clamped length, and no separator goes
+			// before the first element taken.
+			for (int cell = offset; cell < offset + length; cell++)
 			{
-				if (cell != 0)
+				if (cell != offset)
 				{
 					result.Append(theSeperator);
 				}
