@@ -315,8 +315,8 @@ namespace WelviVel.Connector
    						// dropped, ".example.com" is found at index 3, and hostVal becomes
    						// ".example.com", which then equals the rest of the pattern.
    						while (hostVal.Length > 0 && pattern.Length > 0) {
-   							// A trailing '*' accepts whatever is left of the host.
-   							if (pattern.EndsWith("*")) {
+   							// A pattern of only '*' accepts whatever is left of the host.
+   							if (pattern.Trim('*').Length == 0) {
    								foundMatch = true;
    								break;
    							}
@@ -370,6 +370,7 @@ namespace WelviVel.Connector
    	private void updateAuthorizationValue() {
    		if (_httpUser.Length == 0 || _options.Password.Length == 0) {
    			AuthorizationValue = "";
+   			return;
    		}
    		switch (_authScheme) {
    			case CRED_PASS:
