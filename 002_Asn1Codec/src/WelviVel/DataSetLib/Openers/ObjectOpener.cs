@@ -21,7 +21,7 @@ namespace WelviVel.DataSetLib.Openers
             this.Filename = "";
             this.BytesWritten = 0;
             this.CurrentFilenameIndex = 0;
-            this.MaxSize = maxSize;
+            this.MaxSize = cn.IndexOf("?") > 0 ? maxSize : 0;
             this.Filename = cn;
             this.Overwrite = overwrite;
             // Opens the first file right away, so a name clash or create failure surfaces from the
