@@ -94,7 +94,7 @@ namespace WelviVel.DataSetLib.Openers
             catch (IOException e)
             {
                     //if the next part can't be opened, stop switching and step back the file index
-                    if(CurrentFilenameIndex > 0)
+                    if(CurrentFilenameIndex > 1)
                     {
                         this.Stream_Structure1=null;
                         this.SwitchOnError=false;
