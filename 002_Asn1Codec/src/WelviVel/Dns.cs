@@ -423,45 +423,58 @@ namespace WelviVel
 							offset = readName(data, offset, domain) + 4;
 							i++;
 						}
-						string best = "";
-						int bestPreference = 65535;
-						int n = 0;
-						while (n < answers)
+						lock (SyncRoot)
 						{
-							TextBuffer record = new TextBuffer();
-							offset = readName(data, offset, record);
-							// Ten bytes of type, class, TTL and data length must follow the name
-							// or parsing stops.
-							if (offset + 10 > data.Length)
+							string best = "";
+							bool found = false;
+							int bestPreference = 65535;
+							int n = 0;
+							while (n < answers)
 							{
-								break;
-							}
-							int type = ByteUtil.ReadInt(data, offset, 2);
-							offset += 2;
-							int recordClass = ByteUtil.ReadInt(data, offset, 2);
-							offset += 2;
-							int ttl = ByteUtil.ReadInt(data, offset, 4);
-							offset += 4;
-							int length = ByteUtil.ReadInt(data, offset, 2);
-							offset += 2;
-							if (type == 15 && recordClass == 1 && offset + 2 <= data.Length)
-							{
-								int preference = ByteUtil.ReadInt(data, offset, 2);
-								record = new TextBuffer();
-								readName(data, offset + 2, record);
-								// Lower preference wins; on ties the first record seen is kept.
-								if (preference < bestPreference)
+								TextBuffer record = new TextBuffer();
+								offset = readName(data, offset, record);
+								// Ten bytes of type, class, TTL and data length must follow the name
+								// or parsing stops.
+								if (offset + 10 > data.Length)
 								{
-									bestPreference = preference;
-									best = record.Text();
+									break;
 								}
-								OnResponse(id, domain.Text(), record.Text(), preference, ttl, code, "OK", last);
+								int type = ByteUtil.ReadInt(data, offset, 2);
+								offset += 2;
+								int recordClass = ByteUtil.ReadInt(data, offset, 2);
+								offset += 2;
+								int ttl = ByteUtil.ReadInt(data, offset, 4);
+								offset += 4;
+								int length = ByteUtil.ReadInt(data, offset, 2);
+								offset += 2;
+								if (type == 15 && recordClass == 1 && offset + 2 <= data.Length)
+								{
+									int preference = ByteUtil.ReadInt(data, offset, 2);
+									record = new TextBuffer();
+									readName(data, offset + 2, record);
+									found = true;
+									// Lower preference wins; on ties the first record seen is kept.
+									if (preference < bestPreference)
+									{
+										bestPreference = preference;
+										best = record.Text();
+									}
+									OnResponse(id, domain.Text(), record.Text(), preference, ttl, code, "OK", last);
+								}
+								offset += length;
+								n++;
 							}
-							offset += length;
-							n++;
+							mailServer = best;
+							if (!found)
+							{
+								lastError = "No mail servers were found.";
+								OnResponse(id, domain.Text(), "", 0, 0, 100, lastError, last);
+							}
+							else
+							{
+								lastError = "OK";
+							}
 						}
-						mailServer = best;
-						lastError = "OK";
 					}
 				}
 			}
@@ -490,7 +503,13 @@ namespace WelviVel
 		public override void OnError(int code, string message)
 		{
 			// Any error ends the wait regardless of which request it belongs to.
+			lastError = message;
 			pendingId = 0;
+			// An error can come outside the receive lock (from activation), so the wake-up takes it.
+			lock (SyncRoot)
+			{
+				ThreadUtil.NotifyAll(SyncRoot);
+			}
 			if (events.Target != null)
 			{
 				events.Target.OnError(code, message);
