@@ -2,7 +2,7 @@ using kwo170n;
 namespace WelviVel
 {
     /// <summary>
-    /// Byte buffer used as a stream. A is the read position, and writes go in starting at A.
+    /// Byte buffer used as a stream. A is the read position, and writes are appended at the end.
     /// </summary>
     internal sealed class FST : RdX
     {
@@ -27,16 +27,17 @@ namespace WelviVel
 
         public override void ck(byte[] data, int offset, int count)
         {
-            // Grows the array to exactly count + A when the write would go past the end. For
-            // example, with a length of 10, A at 8 and a count of 5, the array grows to 13.
-            if ((count + this.A) > this.x.Length)
+            // Grows the array to exactly count + the current length so the write lands after the
+            // unread data. For example, with a length of 10 and a count of 5, the array grows to 15.
+            int end = this.x.Length;
+            if ((count + end) > this.x.Length)
             {
                 byte[] previous = new byte[this.x.Length];
                 RMO.y(this.x, 0, previous, 0, this.x.Length);
-                this.x = new byte[count + this.A];
+                this.x = new byte[count + end];
                 RMO.y(previous, 0, this.x, 0, previous.Length);
             }
-            RMO.y(data, offset, this.x, this.A, count);
+            RMO.y(data, offset, this.x, end, count);
         }
 
         public override int bM()
