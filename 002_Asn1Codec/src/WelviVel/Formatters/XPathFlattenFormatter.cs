@@ -36,9 +36,9 @@ using execmodel;
 				try {
 					System.Xml.XmlDocument xmlobj = new System.Xml.XmlDocument();
 					xmlobj.LoadXml(Attr);
-					// The XPath is evaluated relative to FirstChild, which can be an XML
-					// declaration or a comment rather than the root element.
-					System.Xml.XmlNode node = xmlobj.FirstChild;
+					// The XPath is evaluated relative to the root element, skipping any XML
+					// declaration or comment that precedes it.
+					System.Xml.XmlNode node = xmlobj.DocumentElement;
 					System.Xml.XmlNodeList nl = node.SelectNodes(((string)(parameters[0])));
 
 					foreach (System.Xml.XmlNode n in nl) {
