@@ -594,6 +594,13 @@ namespace WelviVel.Functions {
           rest.Append(xx2);
           range = path.Substring(pos1 + 1, pos2 - pos1 - 1);
         }
+        else
+        {
+          var xx = path.Replace('.', '/');
+          jsonpath.Append(xx);
+          if (!xx.EndsWith("/") && xx.Length > 0)
+            jsonpath.Append("/");
+        }
 
         var matchAll = false;
         var isRange = false;
