@@ -222,7 +222,7 @@ namespace WelviVel.XmlToolkit
 		public void SetDigestMethod(String uri)
 		{
 			digest.Algorithm.Set(uri);
-			if(digest.Algorithm.EqualsIgnoreCase("SHA1"))
+			if(digest.Algorithm.EqualsIgnoreCase("SHA1") || digest.Algorithm.EqualsIgnoreCase("http://www.w3.org/2000/09/xmldsig#sha1"))
 			{
 				hasher.SetAlgorithm(0);
 			} else if(digest.Algorithm.EqualsIgnoreCase(DigestUri2))
