@@ -39,8 +39,8 @@ namespace WelviVel
             }
             if (operation.A == DeleteOperation)
             {
-                sql.l("DELETE FROM [").l(QuoteIdentifier(S)).l("] WHERE EXISTS SELECT ");
-                sql.l(nXk.Y<object>(columnList, 718, 'ʃ')).l(" FROM [").l(QuoteIdentifier(S)).l("#Temp]");
+                sql.l("DELETE FROM [").l(QuoteIdentifier(S)).l("] WHERE EXISTS (SELECT ");
+                sql.l(nXk.Y<object>(columnList, 718, 'ʃ')).l(" FROM [").l(QuoteIdentifier(S)).l("#Temp])");
                 result = nXk.Y<object>(sql, 913, 'Ϝ');
             }
             else if (operation.A == InsertOperation || operation.A == UpsertOperation)
