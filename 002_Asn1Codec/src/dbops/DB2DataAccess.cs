@@ -87,7 +87,7 @@ namespace dbops
 			Log(StringUtil.Format("Invoking getColumns({0}, {1}, {2})", new string[3] { catalog, schema, table }), VERBOSITY_INFO);
 			// Must run before GetColumnInfosFromResultSet, because GetColumnInfo compares each
 			// column name against dataSourceName to flag the identity column.
-			dataSourceName = GetIdentityColumn(table);
+			dataSourceName = GetIdentityColumn(schema, table);
 			SafeResultSet results = new SafeResultSet(connection.GetSchema("Columns", new string[3] { catalog, schema, QuoteIdentifier(table) }));
 			TypedList<string> pKeys = GetPrimaryKeys(catalog, schema, table);
 			return GetColumnInfosFromResultSet(results, pKeys, catalog, schema, table);
@@ -275,17 +275,21 @@ namespace dbops
 
 		#region  Methods
 
-		private string GetIdentityColumn(string table)
+		private string GetIdentityColumn(string schema, string table)
 		{
 			// Doubling single quotes keeps the table name inside the SQL string literal. The
-			// lookup filters on TABNAME only, so a same-named table in another schema can also
-			// match.
+			// lookup filters on TABNAME, and on TABSCHEMA when a schema was given.
 			string safeTable = table == null ? null : table.Replace("'", "''");
-			string sql = StringUtil.Format("SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}' AND IDENTITY = 'Y' ORDER BY COLNO", new string[] { safeTable });
+			string sql = StringUtil.Format("SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}'{1} AND IDENTITY = 'Y' ORDER BY COLNO", new string[] { safeTable, String.IsNullOrEmpty(schema) ? "" : " AND TABSCHEMA = ?" });
+			QueryParameterCollection parameters = new QueryParameterCollection();
+			if (!String.IsNullOrEmpty(schema))
+			{
+				parameters.Add(new QueryParameter("schema", schema));
+			}
 			SafeResultSet results = null;
 			try
 			{
-				results = ExecuteSimpleQuery(sql, null);
+				results = ExecuteSimpleQuery(sql, parameters);
 				// Only the first row is read. Returns null when the table has no identity column.
 				// The finally block closes the result set on every path, including the early
 				// return.
@@ -349,9 +353,9 @@ namespace dbops
 
 		protected internal override string GetIdentityValueSql(string identityColumn, string catalog, string schema, string table)
 		{
-			// The identity value is taken as MAX of the column, so it reflects the highest
-			// existing value and is null for an empty table. The table name is inserted as given.
-			return StringUtil.Format("SELECT MAX({0}) AS {1} FROM {2}", new string[] { identityColumn, identityColumn, table });
+			// The identity value is the one most recently generated in this session, read with
+			// IDENTITY_VAL_LOCAL.
+			return StringUtil.Format("SELECT IDENTITY_VAL_LOCAL() AS {0} FROM SYSIBM.SYSDUMMY1", new string[] { identityColumn });
 		}
 
 		#endregion
