@@ -104,7 +104,7 @@ namespace dbops
             CheckConnection();
 
             // The catalog is upper-cased before it is compared, so the comparison with the fixed
-            // catalog name is case-sensitive after that step. A null catalog is treated as a match
+            // catalog name ignores case. A null catalog is treated as a match
             // and lists every user.
             catalog = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper(catalog) : catalog;
 
@@ -112,7 +112,7 @@ namespace dbops
 
             // This provider always exposes a single catalog; any other catalog name returns no
             // schemas.
-            if (catalog != null && (!StringUtil.AreEqual(catalog, "EvdeFen")))
+            if (catalog != null && (!StringUtil.EqualsIgnoreCase(catalog, "EvdeFen")))
             {
                 return new SchemaInfo[] {};
             }
@@ -970,7 +970,7 @@ namespace dbops
             if (select as SqlQueryStatement != null)
             {
                 // A select with neither limit nor offset greater than zero leaves this template
-                // unformatted, and the raw template text is returned as it stands.
+                // unused, and the plain built statement is returned.
                 sql = "SELECT * FROM ( SELECT sql.*, rownum row_number FROM ({0}) sql ) WHERE row_number {1}";
 
                 // The paging wraps the statement and numbers its rows with rownum. With limit 10
@@ -998,6 +998,10 @@ namespace dbops
                         IEnumerable <char> limit = ColumnVisitor.ConcatToString<object, object>("<= ", ((SqlQueryStatement) select).GetLimit(), 700, 752);
                         sql = StringUtil.Format(sql as string, new string[] {((SqlBuilder) builder).Build(sqlParser.GetStatement()), limit as string});
                     }
+                }
+                else
+                {
+                    sql = ((SqlBuilder) builder).Build(sqlParser.GetStatement());
                 }
             }
             else
@@ -1067,6 +1071,7 @@ namespace dbops
         		object tableInfo = new TableInfo(GetCatalogNameFromResultSet(rs as SafeResultSet), table_owner as string, table_name as string, "TABLE", null, null, false, (ObjectHashtable) extra);
         		(temp as TypedList<TableInfo>).Add(tableInfo as TableInfo);
         	}
+        	(rs as SafeResultSet).Close();
 
         	object re = (temp as TypedList<TableInfo>).ToArrayOf(typeof(TableInfo));
         	return re as TableInfo[];
@@ -1156,11 +1161,11 @@ namespace dbops
                 // with the leading underscore the suffix is five characters long.
                 uint hashValue = (uint) RdnSequenceElement.GetHashCodeOf<object>(name as string, 907, 983) % 65535u;
                 IEnumerable <char> hash = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(truncatedTableName, SignatureInfoBuilder.FormatValue<string>(ref hashValue, "X4", 263, 273), 118, 'O');
-                // The kept prefix length is measured against the internal maximum rather than
-                // against max, so a shortened name always comes out at the internal maximum
-                // length. For example, a 40-character name with the limit at 30 keeps its first 25
+                // The kept prefix length is measured against max, so a shortened name always
+                // comes out at max length. For example, a 40-character name with the limit at 30
+                // keeps its first 25
                 // characters and gains "_" plus four hex digits, giving 30 characters.
-                name = ByteConverter.Substring(name as string, 0, INTERNAL_TABLE_NAME_MAX_SIZE - ValueHelper.MeasureStringLength<string>(hash as string, 882, 871));
+                name = ByteConverter.Substring(name as string, 0, max - ValueHelper.MeasureStringLength<string>(hash as string, 882, 871));
                 name = (name as string) + (hash as string);
             }
             object nameOr = name as string;
