@@ -62,6 +62,7 @@ namespace dbops {
             // Order matters. Known providers are checked first, then any name starting with
             // "System.Data.CData.". Anything else, including a null provider name, falls through
             // to GenericDataAccess.
+            this.ownerUserName = null;
             if (SQLServerDataAccess.ProviderEquals(providerName)) {
                 this.supportCatalog = true;
                 this.supportSchema = true;
