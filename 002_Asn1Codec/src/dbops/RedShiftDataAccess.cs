@@ -249,6 +249,7 @@ namespace dbops
             {
                 
                 primaryKeysResultSet = ExecuteSimpleQuery(getPrimaryKeysSql, parameters);
+                primaryKeys = GetPrimaryKeysFromResultSet((SafeResultSet)primaryKeysResultSet, catalog, schema, table);
             }
             catch (Exception e)
             {
@@ -263,7 +264,7 @@ namespace dbops
                     ((SafeResultSet)primaryKeysResultSet).Close();
                 }
             }
-            return GetPrimaryKeysFromResultSet((SafeResultSet)primaryKeysResultSet, catalog, schema, table);
+            return primaryKeys;
 
         }
 
@@ -544,9 +545,9 @@ namespace dbops
 
         private string GetIdentityColumnName(string table)
         {
-            // Only the first row returned is used, and it is taken as the identity column; a table
-            // with no rows gives null. The query filters by table name only, not by schema.
-            string identColumnSql = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = @table";
+            // Only the first column whose default is an identity expression is used; a table
+            // with no such column gives null. The query filters by table name only, not by schema.
+            string identColumnSql = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = @table AND column_default LIKE '\"identity\"%'";
             QueryParameterCollection parameters = new QueryParameterCollection();
             // A null table is sent as an empty string so that the parameter always has a value.
             parameters.Add(new QueryParameter("table", table ?? ""));
