@@ -289,17 +289,16 @@ namespace execmodel
             }
 
             /// <summary>
-            /// This reads t's rank, writes it into this instance's holder, and returns it. It
-            /// changes the rank of the receiver, which shifts its row and column in the matrix for
-            /// every value of that kind.
+            /// This compares this instance's rank with t's rank and returns the result. Neither
+            /// rank is changed, so every kind keeps its row and column in the matrix.
             /// </summary>
             public int CompareTo(InternalType t)
             {
                 InternalType current = this;
                 int result, counter1, counter2;
-                counter1 = counter2 = t.holder.Value;
-                current.holder.Value = counter1;
-                result = counter2;
+                counter1 = current.holder.Value;
+                counter2 = t.holder.Value;
+                result = counter1.CompareTo(counter2);
                 return result;
             }
 
