@@ -356,9 +356,8 @@ namespace execmodel
 
             public void SeekRow(IRow leftRow)
             {
-                // An empty cache leaves the previous bucket selected, so ReadNextRow can return
-                // rows from an earlier seek.
-                if (GetRowCount() == 0) { return; }
+                // An empty cache selects no bucket, so ReadNextRow returns null.
+                if (GetRowCount() == 0) { currentRowBlock = null; return; }
 
                 IHashedRowBlock plain = BuildSeekBlock(leftRow);
 
