@@ -273,9 +273,9 @@ namespace execmodel {
         }
 
         public int CompareTo(IValue value) {
-            // A null argument sorts this list last. The difference of two hash values can overflow
-            // and reverse the sign, and it tells nothing about real order.
-            int result = value == null ? int.MaxValue : kwo170n.Fgp.K<object>(this, 'ͪ', 817) - kwo170n.Fgp.K<object>(value, 'Ǹ', 419);
+            // A null argument sorts this list last. Another column list is compared by its values;
+            // any other value is ordered by its hash value.
+            int result = value == null ? int.MaxValue : value is ColumnList ? CompareToList((ColumnList)value) : kwo170n.Fgp.K<object>(this, 'ͪ', 817).CompareTo(kwo170n.Fgp.K<object>(value, 'Ǹ', 419));
 
             return result;
         }
