@@ -136,7 +136,7 @@ namespace execmodel {
     /// Regex metacharacters that must be literal in a LIKE pattern. % and _ are not listed because
     /// they are translated separately.
     /// </summary>
-    private static Regex SPEC_CHARS = new Regex("[\\{\\}\\(\\)\\[\\]\\.\\+\\*\\?\\^\\$\\|]");
+    private static Regex SPEC_CHARS = new Regex("[\\\\\\{\\}\\(\\)\\[\\]\\.\\+\\*\\?\\^\\$\\|]");
 
     /// <summary>
     /// Base for per-operator evaluation. A NULL operand gives a NULL boolean unless a subclass
