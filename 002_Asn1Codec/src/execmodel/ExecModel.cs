@@ -5,6 +5,7 @@ using Asn1Codec;
 
 namespace execmodel {
     public class ExecModel : IDataAccessExt, IDataAccess, IDataNode {
+        [ThreadStatic]
         private static CorrelationMap s_correlationMap = null;
 
         private IDataConnection dataConnection = null;
@@ -463,7 +464,7 @@ namespace execmodel {
             return (ColumnInfo[]) res;
         }
 
-        protected IndexInfo[] OnGetIndexes(string catalog, string schema, string table)
+        protected virtual IndexInfo[] OnGetIndexes(string catalog, string schema, string table)
         {
             Debug.Assert(innerSource != null, "You should override the method: onGetIndexes");
 
