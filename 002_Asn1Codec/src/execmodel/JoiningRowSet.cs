@@ -884,8 +884,10 @@ namespace execmodel {
 					m_dwLimit = m_nFetchingLimit;
 					if( m_nFetchingOffset >= 0 ) {
 						m_dwLimit += m_nFetchingOffset;
-						olset = m_nFetchingOffset;
                     }
+                }
+				if( m_nFetchingOffset >= 0 ) {
+					olset = m_nFetchingOffset;
                 }
             }
 			TypedList<IRow> newRows = FetchNext((TypedList<IRow>)null);
