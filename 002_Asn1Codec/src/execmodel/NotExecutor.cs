@@ -42,8 +42,8 @@ namespace execmodel
 
 		protected override IValue CalcFunction(IValue arg)
 		{
-			// Only a true argument maps to false; false, null or any other value gives true.
-			return (BooleanValue.TrueValue.Equals(arg) ? BooleanValue.FalseValue : BooleanValue.TrueValue);
+			// A true argument maps to false and a false one to true; null or any other value is passed through as unknown.
+			return (BooleanValue.TrueValue.Equals(arg) ? BooleanValue.FalseValue : (BooleanValue.FalseValue.Equals(arg) ? BooleanValue.TrueValue : arg));
 		}
 
 		public override bool IsCriteria()
