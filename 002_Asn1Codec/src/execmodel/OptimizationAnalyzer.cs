@@ -196,6 +196,7 @@ namespace execmodel {
             PushedCriteria obj = CreateWhereClauseFromOperator(target, table, builder);
 
             if (obj == null) {
+              accept = false;
               continue;
             }
 
@@ -317,7 +318,7 @@ namespace execmodel {
     }
 
     private TypedList<object> GetPushOptimizationNotSupportedList(PushOptimizationContext.OperationalRank rank) {
-      object pushOptimizationNotSupportedList = pushOptimizationContext.GetNonSupportedList(rank);
+      object pushOptimizationNotSupportedList = (pushOptimizationContext != null) ? pushOptimizationContext.GetNonSupportedList(rank) : null;
       return pushOptimizationNotSupportedList as TypedList<object>;
     }
 
