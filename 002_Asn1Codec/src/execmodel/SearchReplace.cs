@@ -125,11 +125,12 @@ namespace execmodel {
 
         /// <summary>
         /// An index of -1 puts the cursor before the first row of the page. The row count of the
-        /// page is returned, or -1 if positioning fails. Unlike the next-page path, this does not
-        /// set canRead.
+        /// page is returned, or -1 if positioning fails. Like the next-page path, a successful
+        /// rewind sets canRead.
         /// </summary>
         protected override int OnRewindToFirstSourcePage(EvdeFen.Sql.IResultSet sourceTable) {
             if (((EvdeFen.Sql.IPageResult)sourceTable).SetIndexWithinPage(-1)) {
+                canRead = true;
                 return ((EvdeFen.Sql.IPageResult)sourceTable).GetRowsInPage();
             }
 
