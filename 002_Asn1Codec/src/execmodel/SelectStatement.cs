@@ -155,15 +155,15 @@ namespace execmodel
                 string table = nestedPath.SourceTable().GetName();
                 if (string.Equals(column, "*"))
                 {//Expand the star by the columns of the nested query.
+                    // The rank is read before the star path is removed because RemovePath
+                    // detaches that path from the map.
+                    int rank = nestedPath.GetTargetRank();
+                    left.RemovePath(nestedPath);
+
                     foreach (SourceMap.SourceNode resolvedNode in right.Values)
                     {
                         if (resolvedNode.IsMulptiple())
                             RaiseAmbiguousColumn(nestedPath.SourcColumn(), nestedPath.SourceTable());
-
-                        // The rank is read before the star path is removed because RemovePath
-                        // detaches that path from the map.
-                        int rank = nestedPath.GetTargetRank();
-                        left.RemovePath(nestedPath);
 
                         foreach (IPlugOperand resolvedPath in resolvedNode.Paths())
                         {
@@ -830,9 +830,9 @@ namespace execmodel
 
             int tmpValue = -1;
             // The pattern allows digit strings too long for int; TryParse then fails and returns
-            // 0, so the column at index 0 is used.
+            // 0, so no column index is used.
             int.TryParse(argin, out tmpValue);
-            return tmpValue;
+            return tmpValue - 1;
         }
 
         /**
