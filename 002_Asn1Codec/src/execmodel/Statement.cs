@@ -60,14 +60,14 @@ namespace execmodel {
         }
 
         /// <summary>
-        /// Any exception thrown by OnInit is swallowed, so a failed init leaves the children in
-        /// whatever state OnInit reached.
+        /// Any exception thrown by OnInit is passed on to the caller; a failed init leaves the
+        /// children in whatever state OnInit reached.
         /// </summary>
         protected void Init() {
             try {
                 OnInit(mChildren);
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         /// <summary>
