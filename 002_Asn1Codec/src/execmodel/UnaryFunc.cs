@@ -105,8 +105,8 @@ namespace execmodel
 
     public override IValue Finalize(IRow target)
     {
-      // The operand must also implement IOperator, or this cast throws InvalidCastException.
-      return CalcFinalizeFunction(((IOperator)operand).Finalize(target));
+      // The operand's own finalize result is passed to the final-stage function.
+      return CalcFinalizeFunction(operand.Finalize(target));
     }
     #endregion
 
