@@ -345,7 +345,7 @@ namespace kwo170n
 		public ESn[] GetColumns(string catalog, string schema, string table)
 		{
 			var entry = GetInfo(table);
-			return (ESn[])entry.TableConnection.GetColumns(catalog, schema, table);
+			return (ESn[])entry.TableConnection.GetColumns(catalog, schema, entry.Name);
 		}
 
 		public void Close()
