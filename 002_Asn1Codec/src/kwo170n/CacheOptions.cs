@@ -218,6 +218,10 @@ namespace kwo170n
 			{
 				((EF)obj).l("ContinueOnError").l(",");
 			}
+			else
+			{
+				((EF)obj).l("ContinueOnError").l("=False").l(",");
+			}
 			flag = this.ReplaceInvalidDatesWithNull;
 			if (flag)
 			{
@@ -278,6 +282,11 @@ namespace kwo170n
 			if (flag)
 			{
 				((EF)obj).l("ReplicateStartDate").l("=").l(this.ReplicateStartDate).l(",");
+			}
+			flag = !Epn.jd(this.ReplicateEndDate);
+			if (flag)
+			{
+				((EF)obj).l("ReplicateEndDate").l("=").l(this.ReplicateEndDate).l(",");
 			}
 			// Removes the trailing separator, for example "UseTempTable,BatchSize=100," becomes
 			// "UseTempTable,BatchSize=100".
