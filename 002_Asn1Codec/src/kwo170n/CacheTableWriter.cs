@@ -214,7 +214,7 @@ namespace kwo170n
             return table;
         }
         /// <summary>
-        /// Returns true when a column was added, renamed or resized.
+        /// Returns true when a column was added, renamed, resized or dropped.
         /// </summary>
         protected internal virtual bool UpdateSchema(EgF table, ESn[] sourceColumns, ESn[] cachedColumns, niS options)
         {
@@ -338,6 +338,7 @@ namespace kwo170n
                     try
                     {
                         DropColumn(table, column);
+                        modified = true;
                         if (Logger != null)
                         {
                             Logger.q(RealDbDataAccess.VERBOSITY_INFO, "", "The column [{0}] has been drop from the schema.", new string[] { column.r() });
