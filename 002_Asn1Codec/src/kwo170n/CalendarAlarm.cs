@@ -230,7 +230,7 @@ namespace kwo170n
                 {
                     case 1:
                         RdZ.O((Fpd)writer, "ACTION", "AUDIO");
-                        RdZ.r((Fpd)writer, "ATTACHMENT", GetAttachment(), (string)typeParameter);
+                        RdZ.r((Fpd)writer, "ATTACH", GetAttachment(), (string)typeParameter);
                         break;
                     case 2:
                         RdZ.O((Fpd)writer, "ACTION", "DISPLAY");
@@ -241,7 +241,7 @@ namespace kwo170n
                         RdZ.O((Fpd)writer, "SUMMARY", GetSummary());
                         RdZ.O((Fpd)writer, "DESCRIPTION", GetDescription());
                         RdZ.O((Fpd)writer, "ATTENDEE", GetAttendee());
-                        RdZ.r((Fpd)writer, "ATTACHMENT", GetAttachment(), (string)typeParameter);
+                        RdZ.r((Fpd)writer, "ATTACH", GetAttachment(), (string)typeParameter);
                         break;
                     // SetAction keeps action within 0 to 3, so this case is reached only if that
                     // range changes.
