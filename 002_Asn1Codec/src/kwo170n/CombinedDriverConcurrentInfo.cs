@@ -10,6 +10,7 @@ namespace kwo170n
 	internal sealed class CombinedDriverConcurrentInfo : CombinedDriverInfo
 	{
 		internal bool reentrant = false;
+		private volatile bool initialized = false;
 		public CombinedDriverConcurrentInfo(string Version, int Type, string Driver, string[] Types, DynamicDriverInfo[] Infos, ConnectionProperty ConnectionStringTypeProperty) : base(Version, Type, Driver, Types, (DriverInfo[])Infos, ConnectionStringTypeProperty){}
 		public override T<ConnectionProperty> ValidateConnection(string str_ConnectionString)
 		{
@@ -22,7 +23,7 @@ namespace kwo170n
 		{
 			// Checked again under the lock so only the first caller fills the drivers; later calls
 			// skip the lock.
-			if(!reentrant)
+			if(!initialized)
 			{
 				object defaultdriverInfo;
 				object thisLock = this;
@@ -93,6 +94,7 @@ namespace kwo170n
 						{
 							this.ex = new ApiException("GetProperties", StringOps.GetExceptionMessage(e), e);
 						}
+						initialized = true;
 					}
 				}
 				finally
