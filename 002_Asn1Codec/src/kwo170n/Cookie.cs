@@ -133,7 +133,7 @@ namespace kwo170n
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return l == null ? 0 : l.GetHashCode();
 		}
 
 		public override string ToString()
