@@ -34,8 +34,8 @@ namespace kwo170n
         public const int PaddingISO10126=4;
 
         /// <summary>
-        /// This stays null if the RZO constructor throws, and again after Dispose. Any later member
-        /// call then throws NullReferenceException, which is not wrapped in FpO.
+        /// This is null again after Dispose. Any later member call then throws
+        /// NullReferenceException, which is not wrapped in FpO.
         /// </summary>
         private RZO engine=null;
 
@@ -63,8 +63,8 @@ namespace kwo170n
 
             try
             {
-                // Once this line succeeds, engine is assigned. A failure in a later setter still
-                // leaves a working engine, but with only part of the defaults applied.
+                // Once this line succeeds, engine is assigned. A failure here or in a later setter
+                // is rethrown as FpO, so no half-configured object is returned.
                 engine=new RZO(this, this);
 
                 engine.J(ModeCBC);
@@ -78,8 +78,9 @@ namespace kwo170n
                 engine.a(PaddingPKCS7);
                 engine.HK(false);
             }
-            catch (RjR)
+            catch (RjR e)
             {
+                throw new FpO(e);
             }
         }
 
