@@ -171,9 +171,9 @@ namespace kwo170n {
                     result.x(rows);
                 }
 
-                // Sorting needs more than two rows. The passes start after the header row, so the
+                // Sorting needs at least two data rows. The passes start after the header row, so the
                 // header always stays at position 0.
-                if (result.R() > 2 && sortOrders.R() > 0) {
+                if (result.R() > HeaderRowCount() + 1 && sortOrders.R() > 0) {
                     int count = result.R();
 
                     // This is a bubble sort that moves smaller elements toward the front. It is
