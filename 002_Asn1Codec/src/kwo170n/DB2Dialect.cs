@@ -243,8 +243,8 @@ namespace kwo170n
 			{
 				((EF)obj).l(" PRIMARY KEY");
 			}
-			// NOT NULL is left out for primary key columns.
-			flag = (b.K && !b.H);
+			// K is the nullable flag; a primary key column is always written NOT NULL.
+			flag = (!b.K || b.H);
 			if (flag)
 			{
 				((EF)obj).l(" NOT NULL");
