@@ -20,7 +20,7 @@ namespace kwo170n
         private niC.adb data = new niC.adb();
 
         /// <summary>
-        /// Name, namespace, status, value and tag live in the shared data record, while the detail
+        /// Name, namespace, status, value and tag live in the data record, while the detail
         /// text goes to the inherited E member.
         /// </summary>
         public DavProperty(string nameSpace, string name, int status, string value, string detail, string tag)
@@ -115,13 +115,20 @@ namespace kwo170n
 
 
         /// <summary>
-        /// MemberwiseClone is shallow, so the clone and the original share the same data record and
-        /// a setter on one is seen by the other.
+        /// The clone gets its own copy of the data record, so a setter on one is not seen by the
+        /// other.
         /// </summary>
         public override object Clone()
         {
             object result;
             result = base.MemberwiseClone();
+            DavProperty copy = (DavProperty)result;
+            copy.data = new niC.adb();
+            copy.data.C = data.C;
+            copy.data.i = data.i;
+            copy.data.l = data.l;
+            copy.data.j = data.j;
+            copy.data.k = data.k;
             return result;
         }
 
