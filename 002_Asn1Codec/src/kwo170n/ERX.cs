@@ -125,8 +125,8 @@ namespace kwo170n {
                 if (EEw.t == this._operator) {
                     return (EgX)falsehood;
                 }
-                // IS and IS NOT look only at the type of the right side: a null literal tests the
-                // left value for null, a boolean tests its truth, and any other type gives FALSE.
+                // IS and IS NOT branch on the type of the right side: a null literal tests the
+                // left value for null, a boolean compares truth with it, and any other type gives FALSE.
                 if(EEw.P == this._operator || EEw.k == this._operator) {
                     //IS and IS NOT operators
                     try {
@@ -149,10 +149,10 @@ namespace kwo170n {
                                 isTrue = _terms.i.nn().S(false); //nostrict as booleans can be intp or boolean
                             }
                             if (EEw.k == this._operator) {
-                                return !isTrue ? (EgX)truth : (EgX)falsehood;
+                                return (isTrue != _terms.p.nn().S(false)) ? (EgX)truth : (EgX)falsehood;
                             }
                             else {
-                                return isTrue ? (EgX)truth : (EgX)falsehood;
+                                return (isTrue == _terms.p.nn().S(false)) ? (EgX)truth : (EgX)falsehood;
                             }
                         }
                         return (EgX)falsehood;
