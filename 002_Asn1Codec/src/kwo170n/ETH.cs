@@ -32,7 +32,7 @@ namespace kwo170n {
 					if(settings.W < 0) {
 						settings.W=0;
 					}
-					result=y(command, schema, reader, columns, options);
+					result=y(command, schema, reader, columns, settings);
 				} finally {
 					FYj.e<object>(connection, 622, 'Ț');
 				}
