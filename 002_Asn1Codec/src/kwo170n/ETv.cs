@@ -266,10 +266,14 @@ namespace kwo170n
 							// on.
 							result.v(this.P(dataAdapter, table, options.Y));
 						}
-						// Transaction boundaries are counted in rows, so with the batch size
-						// raised above, each commit lands just after a batch has been sent.
+						// Transaction boundaries are counted in rows; any rows still pending are
+						// sent before each commit.
 						if (options.dlz && transactionSize > 0 && rowCount % transactionSize == 0)
 						{
+							if (table.Rows.Count > 0)
+							{
+								result.v(this.P(dataAdapter, table, options.Y));
+							}
 							this.P(ref transaction);
 							if (this.ear != null)
 							{
@@ -301,14 +305,14 @@ namespace kwo170n
 					{
 						this.ear.xx(0, "", message.ToString());
 					}
-					// When failures are tolerated, the error is kept in the result and the open
-					// transaction is neither committed nor rolled back here.
+					// When failures are tolerated, the error is kept in the result; the open
+					// transaction is rolled back either way.
+					if (options.dlz)
+					{
+						this.a(ref transaction);
+					}
 					if (!options.Y)
 					{
-						if (options.dlz)
-						{
-							this.a(ref transaction);
-						}
 						throw result.Q;
 					}
 				}
