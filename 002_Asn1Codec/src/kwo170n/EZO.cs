@@ -395,6 +395,10 @@ namespace kwo170n
 					base.u  =  new byte[parameters.j.Length];
 					nFj.x<Array, Array>(parameters.j, 0, base.u, 0, base.u.Length, 339, 259);
 				}
+				else
+				{
+					base.u  =  null;
+				}
 				fz  =  parameters.K;
 				curve  =  parameters.R;
 			}
@@ -475,7 +479,7 @@ namespace kwo170n
 
 		public byte[] Fa(byte[] hash)
 		{
-			if (base.U && IsEdwardsCurve())
+			if (IsEdwardsCurve())
 			{
 				return this.RQ(hash);
 			}
@@ -500,7 +504,7 @@ namespace kwo170n
 
 		public bool w(byte[] hash, byte[] signature)
 		{
-			if (base.U && IsEdwardsCurve())
+			if (IsEdwardsCurve())
 			{
 				return D(hash, signature);
 			}
@@ -1421,7 +1425,7 @@ namespace kwo170n
 			Rnv.T(hash, 0, hash.Length, hashValue);
 			Rnv.T(parts.y, 0, parts.y.Length, signatureR);
 			Rnv.T(parts.D, 0, parts.D.Length, signatureS);
-			if (!isEncoded && base.s)
+			if (isEncoded && base.s)
 			{
 				if (Rnv.yy(hashValue, order))
 				{
@@ -1499,6 +1503,14 @@ namespace kwo170n
 			else
 			{
 				HashAlgorithm hash  =  CreateHashAlgorithm(kdf);
+				if (label == null)
+				{
+					label  =  EmptyBytes;
+				}
+				if (seed == null)
+				{
+					seed  =  EmptyBytes;
+				}
 				if (kdf >= 7 && kdf <= 11)
 				{
 					Rkj.R<KeyedHashAlgorithm>((KeyedHashAlgorithm)hash, hmacKey, 84, '\u007F');
@@ -1949,7 +1961,7 @@ namespace kwo170n
 				{
 					output  =  new byte[blocks * blockSize];
 					int outputOffset  =  0;
-					ETd.W<HashAlgorithm>(fvm, input, inputOffset, output.Length, input, 0, 'ʄ', 641);
+					ETd.W<HashAlgorithm>(fvm, input, inputOffset, output.Length, input, inputOffset, 'ʄ', 641);
 					while (blocks > 0)
 					{
 						int written;
