@@ -770,13 +770,13 @@ namespace kwo170n
 
                 // The held-back bytes are the last ones in etb. They are taken from its end before
                 // available is reduced.
-                Array.Copy(etb, available - held, ptb, 0, held);
+                Array.Copy(etb, offset + available - held, ptb, 0, held);
                 available -= held;
 
                 pending = true;
 
                 // Write all etb data to output stream
-                written = transform.TransformBlock(etb, offset, available, etb, 0);
+                written = available > 0 ? transform.TransformBlock(etb, offset, available, etb, 0) : 0;
                 output.Write(etb, 0, written);
                 total += written;
 
@@ -943,6 +943,10 @@ namespace kwo170n
             // The first INTEGER length is read as a single byte, so only the short form is
             // handled. Lengths above 127 are taken as raw byte values.
             rv = data[i++] & 0xFF; // length
+
+            if (i + rv > length)
+                return false;
+
             result.y = new byte[rv];
             Array.Copy(data, i, result.y, 0, rv);
             i += rv;
