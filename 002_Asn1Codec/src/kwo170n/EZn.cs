@@ -100,14 +100,15 @@ namespace kwo170n
                 fun = true;
                 fuo = true;
                 fuv = true;
-                // Any failure while setting up the cipher is swallowed, so the transform is
-                // returned even if initialisation did not complete.
+                // Any failure while setting up the cipher is passed on to the caller, so no
+                // transform is returned if initialisation did not complete.
                 try
                 {
                     x.f(key, nonce, associatedData, (byte[])null, tagSize, counter, true);
                 }
                 catch (System.Exception)
                 {
+                    throw;
                 }
             }
 
@@ -155,13 +156,14 @@ namespace kwo170n
                 fun = true;
                 fuo = true;
                 fuv = true;
-                // Setup failures such as a wrong key or nonce length are swallowed here as well.
+                // Setup failures such as a wrong key or nonce length are passed on here as well.
                 try
                 {
                     cipher.f(key, nonce, associatedData, tag, 16, counter, false);
                 }
                 catch (System.Exception)
                 {
+                    throw;
                 }
             }
 
