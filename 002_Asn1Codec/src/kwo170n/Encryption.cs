@@ -525,8 +525,9 @@ namespace kwo170n
         {
             FnR currentRecipient = null;
 
-            // The key XPath is cleared before each EncryptedData is built, so a key place from an
-            // earlier element is not used again.
+            // The key XPath is read and then cleared before each EncryptedData is built, so a key
+            // place from an earlier element is not used again.
+            string keyXPath = V.Vk();
             V.Vq("");
 
             if (this.activeRecipientIndex != -1)
@@ -662,7 +663,7 @@ namespace kwo170n
 
                 // With no key XPath, the EncryptedKey is placed inside the EncryptedData.
                 // Otherwise it is saved with its XPath, and Fnk inserts it in a second pass.
-                if (yx(V.Vk()) == 0)
+                if (yx(keyXPath) == 0)
                 {
                     R.n.A.m(encryptedKeyElement.i());
                 }
@@ -670,7 +671,7 @@ namespace kwo170n
                 {
                     // Stores xpath positions and contents.
                     this.keys.C(encryptedKeyElement.i());
-                    this.state.M.C(V.Vk());
+                    this.state.M.C(keyXPath);
                 }
 
             }
