@@ -150,7 +150,7 @@ namespace kwo170n {
             } else {
 
                 double r = Math.Pow(10, -decimals);
-                ret = Math.Floor(value / r) * r;
+                ret = Math.Round(value / r) * r;
             }
 
             return ret;
