@@ -106,11 +106,14 @@ namespace kwo170n
                 if ((string)n == "..")
                 {
                     builder = new EF();
+                    var parentPath = new T<String>();
                     for (var j = 0; j < xpath.x() - 1; ++j)
                     {
                         builder.l(
                             xpath.x(j)).l("/");
+                        parentPath.Add(xpath.x(j));
                     }
+                    xpath = parentPath;
                 }
                 else if ((string)n != ".")
                 {
