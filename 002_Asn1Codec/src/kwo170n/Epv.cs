@@ -1099,6 +1099,7 @@ namespace kwo170n
 					rsc.lV("transactionid", transactionId);
 					rsc.lz("End the transaction successfully.", "The transaction id is " + transactionId);
 				}
+				transactionId = null;
 			}
 			else
 			{
@@ -1322,7 +1323,7 @@ namespace kwo170n
 		/// <returns>受影响行数.</returns>
 		public int O(ZS rsc, String tableName)
 		{
-			int result = this.O(rsc, tableName, new nk());
+			int result = this.O(rsc, tableName, this.dataTypes);
 			return result;
 		}
 
@@ -1923,7 +1924,7 @@ namespace kwo170n
 								fields[i] = result.pM(i).Replace(" ", "").ToLower();
 								if ("" == fields[i])
 								{
-									fields[i] = "column" + columnCount;
+									fields[i] = "column" + (i + 1);
 								}
 								fields[i] = Epn.jM(fields[i]);
 							}
