@@ -29,8 +29,8 @@ namespace kwo170n {
         }
 
         public override void GenerateIV() {
-            // Draws one feedback unit of bytes, 8 with the 64-bit default.
-            base.Gl(EZd.yR(FeedbackSizeValue / 8));
+            // Draws one block of bytes, 8 for the 64-bit block.
+            base.Gl(EZd.yR(BlockSizeValue / 8));
         }
 
         public override void Gx(byte[] key) {
