@@ -313,10 +313,23 @@ namespace kwo170n
         internal int blockWords;
         internal int keyWords;
         internal uint[] whitening;
+        private int streamPosition; // bytes of the current OFB/CFB keystream block already used
+        private byte[] originalVector; // IV to restore when the transform is reused
         protected abstract void EncryptBlock();
 
         protected BlockModeTransform(byte[] iv, int iBS, int oBS, System.Security.Cryptography.CipherMode cm, System.Security.Cryptography.PaddingMode pm) : base(iv, iBS, oBS, cm, pm)
         {
+            originalVector = iv != null ? (byte[])iv.Clone() : null;
+        }
+
+        private void ResetChaining()
+        {
+            if (originalVector != null)
+            {
+                System.Array.Copy(originalVector, initVector, originalVector.Length);
+            }
+            ctsBufferLength = 0;
+            streamPosition = 0;
         }
 
         /// <summary>
@@ -363,13 +376,17 @@ namespace kwo170n
             nFj.x<System.Array, System.Array>(initVector, 0, block, 0, inputBlockSize, 219, 139);
             while (inputCount > 0)
             {
-                this.EncryptBlock();
-                int num = FFC.j(inputCount, inputBlockSize, 607, 557);
-                for (int i = 0; i < num; i++)
+                if (streamPosition == 0)
+                {
+                    this.EncryptBlock();
+                }
+                int num = FFC.j(inputCount, inputBlockSize - streamPosition, 607, 557);
+                for (int i = streamPosition; i < streamPosition + num; i++)
                 {
                     outputBuffer[outputOffset++] = (byte)(block[i] ^ inputBuffer[inputOffset++]);
                     inputCount--;
                 }
+                streamPosition = (streamPosition + num) % inputBlockSize;
             }
 
             // update ivec
@@ -428,9 +445,12 @@ namespace kwo170n
             nFj.x<System.Array, System.Array>(initVector, 0, block, 0, inputBlockSize, 621, 573);
             while (inputCount > 0)
             {
-                this.EncryptBlock();
-                int num = FFC.j(inputCount, inputBlockSize, 872, 794);
-                for (int i = 0; i < num; i++)
+                if (streamPosition == 0)
+                {
+                    this.EncryptBlock();
+                }
+                int num = FFC.j(inputCount, inputBlockSize - streamPosition, 872, 794);
+                for (int i = streamPosition; i < streamPosition + num; i++)
                 {
                     byte b = (byte)(block[i] ^ inputBuffer[inputOffset++]);
                     // Writing the ciphertext back into block makes the next EncryptBlock run on
@@ -439,6 +459,7 @@ namespace kwo170n
                     outputBuffer[outputOffset++] = b;
                     inputCount--;
                 }
+                streamPosition = (streamPosition + num) % inputBlockSize;
             }
 
             // update ivec with last set of ciphertext bytes
@@ -518,6 +539,7 @@ namespace kwo170n
             if (!flag)
             {
                 object actual = this.TransformFinalCts(inputBuffer, inputOffset, inputCount);
+                ResetChaining();
                 return (byte[])actual;
             }
 
@@ -598,6 +620,7 @@ namespace kwo170n
             // The output array is exactly inputCount long.
             this.TransformBlocks(inputBuffer, inputOffset, inputCount, result as byte[], 0);
             object actual2 = result as byte[];
+            ResetChaining();
             return (byte[])actual2;
         }
     }
@@ -616,8 +639,8 @@ namespace kwo170n
             // the 10 set on the line above.
             rounds = EuT.D(key, this.roundKeys, new uint[64]);
             canTransformMultipleBlocks = true;
-            // canReuseTransform is true, but initVector and block are not reset after
-            // TransformFinalBlock. A reused transform continues its chaining from the last call.
+            // canReuseTransform is true; initVector and the buffered state are reset after
+            // TransformFinalBlock, so a reused transform starts each message from the original IV.
             canReuseTransform = true;
         }
         protected override void EncryptBlock()
