@@ -1492,7 +1492,7 @@ namespace kwo170n
                                 aoProperties.Add( oDataSourceProperty );
                                 aoProperties.Add( oDriverProperty );
                                 aoProperties.Add( new ELE( "User", "", "text", "Uid=", ";" ) );
-                                aoProperties.Add( new ELE( "Password", "", "text", "Pwd=", ";" ) );
+                                aoProperties.Add( new ELE( "Password", "", "password", "Pwd=", ";" ) );
                                 aoProperties.Add( oOtherProperty );
 
                                 // The generic ODBC entry is the fallback that GetDriverInfo
@@ -1536,7 +1536,7 @@ namespace kwo170n
             if ( Epn.jd( sDriverClass ) || asKeys == null || asKeys.Length <= 0 )
                 return;
 
-            lock ( _allKeyWords )
+            lock ( _syncLoadHelper )
             {
                 String sDriverStringKey = GetDriverStringKey( "*", iDriverType, sDriverClass );
                 T<String> asKeyWords = new T<String>();
