@@ -248,7 +248,11 @@ namespace kwo170n
                 // starting with this byte.
                 if (count < 1 || !FgL.pu((byte) (first[0] & 0xff)))
                 {
-                    this.context.V[bufferLength++] = (byte) (first[0] & 0xff);
+                    if (count > 0)
+                    {
+                        this.context.V[bufferLength++] = (byte) (first[0] & 0xff);
+                    }
+
                     this.context.G = FEY.ixf;
                     return;
                 }
@@ -706,7 +710,7 @@ namespace kwo170n
                     this.context.G = FEY.ixd;
                     while (this.context.G < FEY.e)
                     {
-                        if (line.Sv(ArmorName(this.context.G)))
+                        if (line.Sv(ArmorName(this.context.G)) && !(this.context.G == FEY.ixd && line.Sv(ArmorName(FEY.Y))))
                         {
                             // Both part types share the name "PGP MESSAGE, PART "; a "/" after it
                             // (as in "x/y") selects Y, otherwise ixe.
