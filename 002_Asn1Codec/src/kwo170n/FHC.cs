@@ -283,16 +283,16 @@ namespace kwo170n
 			joi = 0;
 			state.F = b;
 			base.t.i();
-			// Methods 8, 98 and 12 use a compressor; all other methods reset it here.
+			// Methods 8, 98 and 12 use a compressor, which is reset here for each new entry.
 			switch (method)
 			{
 				case 8: 
 				case 98: 
 				case 12: 
+					base.S.zR();
 					break;
 				
 				default: 
-					base.S.zR();
 					break;
 				
 			}
@@ -401,6 +401,10 @@ namespace kwo170n
 			// flag is set.
 			if (state.F.S() || !canPatchHeader)
 			{
+				if (canPatchHeader)
+				{
+					A.zd();
+				}
 				base.Q(0x08074b50);
 				base.Q((int) (state.F.g()));
 				if (useZip64)
