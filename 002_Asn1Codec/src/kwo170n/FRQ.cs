@@ -622,6 +622,10 @@ namespace kwo170n
             }
             var signature = new FFS();
             int index = IndexOfKeyId(keyId);
+            if (index < 0)
+            {
+                throw new RjR(128, FgL.pH(128));
+            }
             bool isSubkey = index >= 1;
             signature.g(isSubkey ? 40 : 32);
             signature.E(isSubkey ? 40 : 32);
@@ -988,9 +992,8 @@ namespace kwo170n
                 return;
             }
             FRj primary = null;
-            // The scan starts at 1, so entry 0 only wins if no later entry is chosen, which this
-            // loop never allows once any later entry exists.
-            for (int i = 1; i < W.v(); i++)
+            // The scan starts at 0, so every entry, including the first, is considered.
+            for (int i = 0; i < W.v(); i++)
             {
                 var userId = (FRj)W.r(i);
                 if (primary == null || userId.r(primary))
