@@ -122,7 +122,7 @@ namespace kwo170n
 
         public bool S()
         {
-            return FFn.Q(m_signature) && m_signature.ah();
+            return false == FFn.Q(m_signature) && m_signature.ah();
         }
 
 
