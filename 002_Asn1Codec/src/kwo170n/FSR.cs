@@ -58,7 +58,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Any IOException from G.T is swallowed, so the caller gets no failure signal; offset is
+		/// Any IOException from G.T propagates to the caller; offset is
 		/// not passed on.
 		/// </summary>
 		public void YI(byte[] buffer, int offset, int count)
@@ -69,6 +69,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
+				throw;
 			}
 		}
 
