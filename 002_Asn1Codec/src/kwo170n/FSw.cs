@@ -470,6 +470,16 @@ internal const int l=1;
 			}
 			catch (IOException)
 			{
+				if (archive != izt)
+				{
+					try
+					{
+						archive.bF();
+					}
+					catch (IOException)
+					{
+					}
+				}
 				throw new RjR(111, RvB.J<string, string, string>("File ", outputFileName, " not found.", '\u001A', 44));
 			}
 		}
