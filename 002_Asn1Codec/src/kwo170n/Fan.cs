@@ -57,8 +57,8 @@ namespace kwo170n
 			// The listener is stored before RpH is built because RpH gets this object for both
 			// arguments. Any event raised during construction already finds W set.
 			state = new FnH.F();
-			// If the RpH constructor throws RjR, o stays null here and the catch below hides the
-			// failure.
+			// If the RpH constructor throws RjR, o stays null here and the catch below rethrows
+			// the failure as FpB.
 			state.o = null;
 			state.W = listener;
 			try
@@ -80,8 +80,10 @@ namespace kwo170n
 				state.o.YX(3);
 				state.o.de(60);
 			}
-			catch (RjR)
+			catch (RjR ex)
 			{
+				RjR ex2 = ex;
+				throw new FpB(ex2);
 			}
 		}
 
