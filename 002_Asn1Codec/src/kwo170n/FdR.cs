@@ -614,7 +614,7 @@ using System.Security.Cryptography.X509Certificates;
         // base64 decoder then applies to all later data.
         if (this.checkTransferEncoding)
         {
-            if (MelmeTro.OdataOps.DeleteTable.t<string, string>(this.headers, "content-transfer-encoding", 262, 332) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(this.headers, "base64", 377, 307) != -1)
+            if (MelmeTro.OdataOps.DeleteTable.t<string, string>(this.headers.ToLowerInvariant(), "content-transfer-encoding", 262, 332) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(this.headers.ToLowerInvariant(), "base64", 377, 307) != -1)
             {
                 this.decoder = new FdF();
             }
