@@ -216,7 +216,7 @@ internal sealed class FdS : RaM
 								part = ToCanonicalLineEndings(part);
 							}
 							UpdateDigests(part);
-							buffer.w(0, part.Length);
+							buffer.w(0, buffer.X() - (boundary.Length + 2));
 							context.b.xF(part, 0, part.Length, false);
 						}
 						return 0;
@@ -499,6 +499,7 @@ internal sealed class FdS : RaM
 							try
 							{
 								certificate.Q(issuer, serialHex);
+								break;
 							}
 							catch (Exception)
 							{
