@@ -1766,7 +1766,7 @@ namespace kwo170n
 
         /// <summary>
         /// Decrypts and verifies in one pass. Needs a digital id for decryption, and reads the
-        /// outer headers from jgo rather than from the input header list T.
+        /// outer headers from the input header list T.
         /// </summary>
         public void BM()
         {
@@ -1795,7 +1795,7 @@ namespace kwo170n
                 ((FdR)fdR).g(this.A);
                 ((FdR)fdR).ft(this.jgv);
                 ((FdR)fdR).fP(this.GetSignerCertificates());
-                ((FdR)fdR).P(this.fu(this.jgo), this.inputStream);
+                ((FdR)fdR).P(this.fu(this.T), this.inputStream);
                 this.fE(((FdR)fdR).r());
                 this.jhb = ((FdR)fdR).J();
                 this.p = ((FdR)fdR).vt();
