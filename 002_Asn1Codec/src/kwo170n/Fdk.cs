@@ -153,11 +153,11 @@ namespace kwo170n
         {
             algorithm = EdE.F<string>(algorithm, 235, 'Ö');
             settings.k = Rjk.H(algorithm);
-            if (Fkj.Q<string, string>(settings.k, "RC2CBC40", 279, 301) || Fkj.Q<string, string>(settings.k, "1.2.840.113549.3.2", 497, 459))
+            if (Fkj.Q<string, string>(settings.k, "RC2CBC40", 279, 301))
             {
                 settings.t = 40;
             }
-            else if (Fkj.Q<string, string>(settings.k, "RC2CBC64", 162, 152) || Fkj.Q<string, string>(settings.k, "1.2.840.113549.3.2", 99, 89))
+            else if (Fkj.Q<string, string>(settings.k, "RC2CBC64", 162, 152))
             {
                 settings.t = 64;
             }
@@ -357,12 +357,15 @@ namespace kwo170n
 
             contentReader = new FgC(source, header, hashAlgorithm);
             stream = contentReader;
+            // The input's header is the outer header until a stage replaces it, so the first stage
+            // gets it whichever stage that is.
+            settings.Y = header;
             // Compressing before signing lets the signature cover the compressed part. Base64 is
             // used only when this is the outermost stage, meaning it is neither signed nor
             // encrypted.
             if (compress && settings.e)
             {
-                stream = new Fga(stream, settings.Y);
+                stream = new Fga(stream, header);
                 useBase64 = encode && !sign && !encrypt;
                 settings.Y = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
                 settings.Y = FLZ.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=smime.p7z\r\n", '_', 79);
