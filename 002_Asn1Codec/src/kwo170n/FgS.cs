@@ -127,9 +127,9 @@ namespace kwo170n {
 				offset = this.state.L.O() + base.a + 2;
 				output.SN(this.state.L);
 				output.D(this.state.h.TransformFinalBlock(this.m(), offset, this.B() - offset));
-				// The trailer's two header bytes are hashed, but not the 20-byte hash itself. The
-				// last 22 bytes are then split off for X to verify.
-				FgL.r(this.A, output.w(), output.O() - 20);
+				// Only the data before the trailer is hashed here; X hashes the trailer's two header
+				// bytes. The last 22 bytes are then split off for X to verify.
+				FgL.f(this.A, output.w(), output.O() - 22);
 				this.state.e.g(output.Sm(output.O() - 22), 22);
 				output.SI(output.O() - 22);
 			} catch (Exception ex) {
