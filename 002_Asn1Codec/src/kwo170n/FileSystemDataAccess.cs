@@ -341,9 +341,9 @@ namespace kwo170n
         nwg cachedTable = this.GetMemoryTable((String)tableName, false);
         if (cachedTable != null)
         {
-          // The row list is read under the lock, but filtering afterwards runs outside it on that
-          // same list.
-          MergedRows = cachedTable.P() as ng<nna>;
+          // The row list is read and filtered under the lock, so later steps work on a separate
+          // list.
+          MergedRows = this.FilterRows(cachedTable.P() as ng<nna>, ResultSet.nU());
           columns = cachedTable.i() as ESn[];
         }
       }
