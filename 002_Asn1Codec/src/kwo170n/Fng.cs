@@ -105,7 +105,7 @@ namespace kwo170n
 			reader.DK(true);
 			reader.DD(W.i());
 
-			N(reader, "/Signature", "id", a);
+			N(reader, "/Signature", "Id", a);
 			N(reader, "/Signature/SignedInfo/CanonicalizationMethod", "Algorithm", L);
 			N(reader, "/Signature/SignedInfo/CanonicalizationMethod/InclusiveNamespaces", "PrefixList", ivn);
 			N(reader, "/Signature/SignedInfo/SignatureMethod", "Algorithm", h);
@@ -315,6 +315,7 @@ namespace kwo170n
 						reader.XX(transformsPath);
 
 						int transCount = reader.pX();
+						int transAdded = 0;
 						for (int j = 0; j < transCount; j++)
 						{
 							reader.XX(wU(baseElement.i(), "/Transforms"));
@@ -331,10 +332,10 @@ namespace kwo170n
 							N(reader, queryTransformNode.i(), "Algorithm", transId);
 							base.i(transId.i(), transId);
 
-							// Separators go in only after the first child, so transform and prefix
+							// Separators go in only after the first transform, so transform and prefix
 							// lists stay aligned by position, with an empty prefix entry for
 							// transforms lacking one.
-							if (j > 0)
+							if (transAdded++ > 0)
 							{
 								queryTrans.S(",");
 								CanNamespaces.S(",");
