@@ -76,7 +76,7 @@ namespace kwo170n
 		
 		/// <summary>
 		/// Output is forwarded to the attached sink when there is one, and failures there are
-		/// swallowed. The byte total grows by count either way.
+		/// passed on to the caller. The byte total grows by count only when the write succeeds.
 		/// </summary>
 		public void YI(byte[] buffer, int offset, int count)
 		{
@@ -88,6 +88,7 @@ namespace kwo170n
 				}
 				catch (System.Exception)
 				{
+					throw;
 				}
 			}
 			jkv += count;
