@@ -479,7 +479,7 @@ namespace kwo170n
 				{
 					throw new RjR("The Enum string value can't be null.");
 				}
-				string upper = text.ToUpper(CultureInfo.CurrentCulture);
+				string upper = text.ToUpper(CultureInfo.InvariantCulture);
 				// Padding names are matched one by one; an unmatched name reaches the error below.
 				if (upper != null)
 				{
