@@ -19,7 +19,7 @@ namespace kwo170n {
 		int bufferCount;
 		private nkO.k state;
 		public static new HashAlgorithm Create() {
-			return(HashAlgorithm)Create("HMAC");
+			return(HashAlgorithm)Create("HMACSHA1");
 		}
 		
 		public static new HashAlgorithm Create(string algName) {
