@@ -277,7 +277,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
                 x = this.memory[i];
@@ -288,7 +288,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
                 x = this.memory[i];
@@ -297,7 +297,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
                 x = this.memory[i];
@@ -306,7 +306,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
             }
@@ -320,7 +320,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
                 x = this.memory[i];
@@ -329,7 +329,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
                 x = this.memory[i];
@@ -338,7 +338,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
                 x = this.memory[i];
@@ -347,7 +347,7 @@ namespace kwo170n
                 j++;
                 y = this.memory[(x & mask) >> 2] + this.accumulator.A + this.lastResult;
                 this.memory[i] = y;
-                this.lastResult = this.memory[(y & mask) >> 2] + x;
+                this.lastResult = this.memory[((y >> SizeLog) & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
             }
