@@ -683,8 +683,9 @@ namespace kwo170n
 		    {
 			    Fpd decodedKey = new Fpd();
 			    decodedKey.u(keyState.H.w(), keyState.H.O());
-			    keyState.H.D();
-			    Fnp.X(decodedKey.w(), decodedKey.O(), keyState.H);
+			    Fpd encodedKey = new Fpd();
+			    Fnp.X(decodedKey.w(), decodedKey.O(), encodedKey);
+			    return ((byte[]) encodedKey.w());
 		    }
 		    return ((byte[]) keyState.H.w());
 		}
