@@ -320,6 +320,10 @@ namespace kwo170n {
         }
 
         public override void lM(nnH b, bool c) {
+            if (h is nEn && !((nEn) h).y()) {
+                ((nEn) h).T(b);
+            }
+
             b.cty.cnr.y(h.Rl());
             object i;
             i = b.yk("_input");
