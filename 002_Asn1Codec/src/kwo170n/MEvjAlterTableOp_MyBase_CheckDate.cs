@@ -346,6 +346,10 @@ namespace kwo170n {
             var present = Includes(value);
 
             if (!present) {
+                if (this.options.o && !value.GetIsNull()) {
+                    value = (IValue)(object)new execmodel.Value((object)execmodel.QueryContext.DataConverter(false).X(value.GetValue()));
+                }
+
                 x(value, Present);
             }
         }
