@@ -33,9 +33,9 @@ namespace kwo170n
         }
         public override void GenerateIV()
         {
-            // The IV length comes from the feedback size, not the block size: 128 / 8 = 16 bytes.
-            // The two match only while both stay at 128.
-            SetIV(EZd.yR(FeedbackSizeValue / 8));
+            // The IV length comes from the block size, not the feedback size: 128 / 8 = 16 bytes.
+            // It stays the same whatever feedback size is set.
+            SetIV(EZd.yR(BlockSizeValue / 8));
         }
         public override System.Security.Cryptography.ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV)
         {
