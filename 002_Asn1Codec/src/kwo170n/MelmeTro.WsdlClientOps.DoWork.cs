@@ -280,7 +280,11 @@ namespace kwo170n
             // With no closing comma the value runs to the end of the text.
             if (end == -1)
             {
-                end = text.Length - 1;
+                end = text.Length;
+                if (end > start && text[end - 1] == '"')
+                {
+                    end--;
+                }
             }
             return Rjk.Sk(text, start, end);
         }
