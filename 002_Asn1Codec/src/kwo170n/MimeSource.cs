@@ -140,7 +140,10 @@ namespace kwo170n
 			settings.o = false;
 			this.SetContentType("text/plain");
 			this.SetHeaderText(headerText);
-			SetEncodingIndex(encodingIndex);
+			if (encodingIndex >= 0)
+			{
+				SetEncodingIndex(encodingIndex);
+			}
 			this.SetData(data);
 		}
 		
@@ -654,6 +657,7 @@ namespace kwo170n
 				SetFileName("");
 				transferEncoding = "";
 				contentType = "";
+				filePath = "";
 			}
 			
 			if (aR.h<string>(transferEncoding, 'ŧ', 'Ă') == 0 && aR.h<string>(contentType, '˔', 'ʱ') == 0)
