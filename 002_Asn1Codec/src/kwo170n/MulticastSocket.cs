@@ -41,7 +41,7 @@ namespace kwo170n
                     try
                     {
                         // A failed read is ignored and the last stored value is returned.
-                        this.loopback = (bool)this.gsh.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback);
+                        this.loopback = Convert.ToBoolean(this.gsh.GetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback));
                     }
                     catch
                     {
@@ -61,7 +61,7 @@ namespace kwo170n
                 {
                     try
                     {
-                        this.gsh.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, value);
+                        this.gsh.SetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, value);
                     }
                     catch (Exception ex)
                     {
