@@ -848,7 +848,8 @@ namespace kwo170n
                 else if (_signaturemethod == SIGNATURE_METHOD_RSA_SHA1)
                 {
                     //Sign the base string with RSA-SHA1 unless a signature was given
-                    if (CertificateBlob == null)
+                    byte[] signature = CertificateBlob;
+                    if (signature == null)
                     {
                         FwS rsasign = new FwS();
 
@@ -861,12 +862,12 @@ namespace kwo170n
                         rsasign.tu(Epn.FI(CertSubject, "*"));
                         rsasign.De();
 
-                        CertificateBlob = rsasign.OB();
+                        signature = rsasign.OB();
                     }
 
                     try
                     {
-                        AddOauthParameter("oauth_signature", Epn.uF(CertificateBlob));
+                        AddOauthParameter("oauth_signature", Epn.uF(signature));
                     }
                     catch (Exception)
                     {
@@ -1299,7 +1300,7 @@ namespace kwo170n
                             // A POST value supplied under the same encoded name replaces the
                             // parameter's value unencoded, and its name is recorded so it is not
                             // written a second time below.
-                            if (nQi.b<object, Hashtable>(additionalPOSTHTTPheaders, k, 632, 'ɼ'))
+                            if (additionalPOSTHTTPheaders != null && nQi.b<object, Hashtable>(additionalPOSTHTTPheaders, k, 632, 'ɼ'))
                             {
                                 param = (String)additionalPOSTHTTPheaders.K(k);
                                 parameters.Add(k);
@@ -1315,7 +1316,7 @@ namespace kwo170n
                     }
 
                     // Are there extra name value pairs required for the request
-                    for (a e = (a)additionalPOSTHTTPheaders.k(); e.l(); )
+                    for (a e = additionalPOSTHTTPheaders == null ? null : (a)additionalPOSTHTTPheaders.k(); e != null && e.l(); )
                     {
                         string sn = (String)e.A();
                         if (!RXu.K<ArrayList, object>(parameters, sn, 'ȣ', 533))
