@@ -54,7 +54,7 @@ namespace kwo170n
 				string checkreqsql = "SELECT * FROM " + logSet.GetSyntax().AddQualifier("app_requests") + " WHERE 0=1";
 				// An existing app_requests without the time column gets time, error and status
 				// added together.
-				string checkreqtimesql = "SELECT time FROM " + logSet.GetSyntax().AddQualifier("app_requests") + " WHERE 0=1";
+				string checkreqtimesql = "SELECT " + logSet.GetSyntax().AddQualifier("time") + " FROM " + logSet.GetSyntax().AddQualifier("app_requests") + " WHERE 0=1";
 				try
 				{
 					conn.ExecuteQuery(checkreqsql).Dispose();
