@@ -322,14 +322,14 @@ namespace kwo170n
                 for (int index = 0; index < keys.Count(); index++)
                 {
                     string name = keys.GetAt(index);
-                    if (!this.ContainsName(names, name))
+                    if (!Epn.Fb(name, NextPageKey) && !this.ContainsName(names, name))
                     {
                         columns.Add(nwZ.A(catalog, schema, table, name, "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                         names.Add(name);
                     }
                 }
             }
-            else
+            else if (rows != null)
             {
                 nS<nna> enumerator = rows.x();
                 try
