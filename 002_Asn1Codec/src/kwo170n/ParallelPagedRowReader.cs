@@ -161,7 +161,10 @@ namespace kwo170n
                 return;
             }
             worker.NextPage = nextPage;
-            this.pendingPages.Enqueue(nextPage);
+            lock (this.SyncRoot)
+            {
+                this.pendingPages.Enqueue(nextPage);
+            }
             FdZ.j<Semaphore>(this.pageSignal, 1, 872, 814);
         }
 
