@@ -341,7 +341,7 @@ namespace kwo170n
 			{
 				ThrowNullValue();
 			}
-			return(char)value;
+			return(char)(byte)value;
 		}
 
 		public override System.DateTime GetDateTime(int ordinal)
