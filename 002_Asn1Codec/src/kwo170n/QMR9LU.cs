@@ -311,9 +311,18 @@ namespace kwo170n {
             {
                 string content = this.ReadAll();
                 nn<string, nna> entries = this.Parse(content);
-                // Unlike the in-process store, a null set is stored rather than treated as a
-                // removal.
-                entries.t(b, c);
+                // As in the in-process store, a null set is treated as a removal.
+                if (c == null)
+                {
+                    if (nQi.b<object, System.Collections.Hashtable>(entries, b, 629, 'ɱ'))
+                    {
+                        entries.K(b);
+                    }
+                }
+                else
+                {
+                    entries.t(b, c);
+                }
                 content = this.Serialize(entries);
                 this.WriteAll(content);
             }
@@ -956,7 +965,7 @@ namespace kwo170n {
                         {
                             try
                             {
-                                index = aR.h<string>(name, '˅', 'ʣ');
+                                index = int.Parse(name);
                                 // The procedure's parameter list is fetched only when at least one
                                 // positional name is found.
                                 if (procedureParameters == null)
