@@ -67,8 +67,8 @@ namespace kwo170n
             if (!flag)
             {
                offset = R.a(data, offset, new RBO());
-               // Success is read from Q.P after the value is parsed, not from R.
-               flag = Q.P;
+               // Success is read from R.P after the value is parsed.
+               flag = R.P;
                if (!flag)
                {
                   return offset;
@@ -80,7 +80,7 @@ namespace kwo170n
                if (!flag)
                {
                   offset = R.a(data, offset, new RBM());
-                  flag = Q.P;
+                  flag = R.P;
                   if (!flag)
                   {
                      return offset;
