@@ -797,10 +797,9 @@ namespace kwo170n
                 "SetPhonebookEntry:{0}",
                 state.d);
 
-            // Reads value.Length directly, so the stored name and this check only agree for a
-            // non-null value.
+            // Checks the stored name, so a null value is handled the same as an empty one.
             if (
-                value.Length == 0
+                entryName.Length == 0
                 )
             {
                 // An empty name means "use the first entry". The entry names are listed, the first
