@@ -275,7 +275,7 @@ namespace kwo170n
 					pcapHeader.v.u(buffer.f(offset, offset + 16));
 					// Y is the captured length of the record, which is the number of bytes
 					// consumed by state 2.
-					pcapHeader.v.w(12);
+					pcapHeader.v.w(8);
 					pcapHeader.Y = pcapHeader.v.m();
 					// At least 14 bytes are needed because state 2 reads the EtherType at offsets
 					// 12..13 and the IP data starts at offset 14.
