@@ -74,8 +74,8 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Must run before the first HashCore call, because the constructor leaves the state words
-		/// at zero.
+		/// Sets the standard initial state words; the constructor calls it through RSn.x before the
+		/// first HashCore call.
 		/// </summary>
 		public override void Initialize()
 		{
