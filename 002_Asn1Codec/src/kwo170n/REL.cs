@@ -692,13 +692,13 @@ namespace kwo170n
 			System.Security.Cryptography.RSAParameters parameters = default(System.Security.Cryptography.RSAParameters);
 			parameters.Modulus = keyData.T.ys();
 			parameters.Exponent = EZd.yI(exponent);
-			parameters.P = EZd.yI(primeP);
-			parameters.Q = EZd.yI(keyData.x);
-			parameters.DP = EZd.yI(keyData.L);
-			parameters.DQ = EZd.yI(keyData.d);
-			parameters.InverseQ = EZd.yI(inverseQ);
 			if (includePrivateParameters)
 			{
+				parameters.P = EZd.yI(primeP);
+				parameters.Q = EZd.yI(keyData.x);
+				parameters.DP = EZd.yI(keyData.L);
+				parameters.DQ = EZd.yI(keyData.d);
+				parameters.InverseQ = EZd.yI(inverseQ);
 				parameters.D = EZd.yI(keyData.B);
 			}
 			return parameters;
@@ -745,6 +745,11 @@ namespace kwo170n
 			this.keyData.T = modulus;
 			exponent = publicExponent;
 			this.keyData.B = privateExponent;
+			primeP = null;
+			this.keyData.x = null;
+			this.keyData.L = null;
+			this.keyData.d = null;
+			inverseQ = null;
 			if (parameters.P != null && parameters.P.Length > 0)
 			{
 				primeP = new Asn1Codec.BigNumber(1, parameters.P);
