@@ -172,10 +172,10 @@ public virtual object jl()
 			byte[] pad = new byte[paddedLength];
 			nFj.x<System.Array, System.Array>(array, 0, pad, 0, length, 218, 138);
 			// When only one byte of the block is left, the domain byte and the final 0x80 bit
-			// share it as 129.
+			// share it.
 			if (length % gct > gct - 2)
 			{
-				pad[length] = 129;
+				pad[length] = (byte)((j == 2 ? t : f) | 128);
 			}
 			else
 			{
