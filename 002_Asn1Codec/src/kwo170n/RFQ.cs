@@ -139,13 +139,13 @@ namespace kwo170n
 
 			public override int GetHashCode()
 			{
-				int n = base.GetHashCode();
+				int n = this.publicValue == null ? 0 : this.publicValue.GetHashCode();
 				return n;
 			}
 
 			/// <summary>
-			/// Matches any RFw with the same p, q, g and public value; equal hash codes are not
-			/// implied.
+			/// Matches any RFw with the same p, q, g and public value; equal keys share a hash
+			/// code.
 			/// </summary>
 			public override bool Equals(object obj)
 			{
@@ -217,7 +217,7 @@ namespace kwo170n
 
 			public override int GetHashCode()
 			{
-				int n = base.GetHashCode();
+				int n = this.privateValue == null ? 0 : this.privateValue.GetHashCode();
 				return n;
 			}
 
