@@ -564,7 +564,10 @@ namespace kwo170n
                 connection.O(u());
                 // The connection is registered before its work item is queued, so events raised
                 // from the worker thread always find it in A.
-                A[connectionId] = connection;
+                lock (((Rdd)this).A)
+                {
+                    A[connectionId] = connection;
+                }
                 // Per-connection startup runs on a pool thread so the accept path returns without
                 // waiting on it.
                 ThreadPool.QueueUserWorkItem(new WaitCallback(eT), connection);
@@ -733,9 +736,12 @@ namespace kwo170n
                 this.f((string) connectionId, statusCode, description);
 
                 // The handler may already have removed the entry, hence the second check.
-                if (statusCode != 0 && this.A.ContainsKey(connectionId))
+                lock (((Rdd)this).A)
                 {
-                    this.A.Remove(connectionId);
+                    if (statusCode != 0 && this.A.ContainsKey(connectionId))
+                    {
+                        this.A.Remove(connectionId);
+                    }
                 }
             }
         }
