@@ -39,7 +39,7 @@ internal sealed class RLC : RLM
 	public void r(byte[] buffer, int offset, int count)
 	{
 		content.R = new byte[count];
-		RMO.y(buffer, 0, content.R, 0, count);
+		RMO.y(buffer, offset, content.R, 0, count);
 	}
 
 	public int f()
@@ -100,7 +100,7 @@ internal sealed class RLC : RLM
 			num -= padLength;
 			// If the padding takes up the whole payload, the frame is rejected as a protocol
 			// error.
-			if (f() >= num)
+			if (f() >= T())
 			{
 				throw new RjR(1, RiF.B(new object[]
 				{
