@@ -299,8 +299,8 @@ namespace kwo170n
 
                                     if (m_state.t != null)
                                     {
-                                        buffer = m_state.t.g(buffer, 0, bytesRead);
-                                        D(buffer, 0, buffer.Length, 3);
+                                        byte[] converted = m_state.t.g(buffer, 0, bytesRead);
+                                        D(converted, 0, converted.Length, 3);
                                     }
                                     else
                                     {
@@ -329,8 +329,9 @@ namespace kwo170n
                             string message = FLZ.B<string, string>("Could not read LocalFile: ", RjR.P(ex), 'ņ', 342);
                             b.dl(new RjR(Rdd.c, message));
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            b.dl(ex);
                         }
                     }
                     finally
