@@ -443,6 +443,11 @@ internal sealed class RLi : RLM
 				value = RLi.K(obj as Rvp);
 				table.P(62, name, value);
 			}
+			else if ((num & 32) == 32)
+			{
+				RLi.P(obj as Rvp, 5);
+				continue;
+			}
 			else if ((num & 16) == RLi.Y)
 			{
 				if (num != RLi.Y)
