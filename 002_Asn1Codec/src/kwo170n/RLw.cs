@@ -156,7 +156,7 @@ namespace kwo170n
 					previous = param;
 					param.g(Rjk.Sk(paramName, 0, continuation));
 				}
-				if (paramName.Contains("*"))
+				if (paramName.EndsWith("*", StringComparison.Ordinal))
 				{
 					// Only single starred names lose their last char here, so "title*" becomes
 					// "title".
