@@ -77,10 +77,13 @@ namespace kwo170n
                 c.HY(d.Jt());
             }
             //
-            d = new RdF();
-            y.GF(d);
-            d.Hc(162);
-            c.HY(d.Jt());
+            if (!string.IsNullOrEmpty(y.x.R))
+            {
+                d = new RdF();
+                y.GF(d);
+                d.Hc(162);
+                c.HY(d.Jt());
+            }
             //
             c.Hc(base.x);
             b.HY(c.Jt());
