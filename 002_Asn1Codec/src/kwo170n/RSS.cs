@@ -35,7 +35,7 @@ namespace kwo170n {
 			// them so the block can be written separately.
 			if(parent != null && Fkj.Q<string, string>(RLO.T<string>(parent.J(), 503, 'ǐ'), "image", 603, 609)) {
 				nameHolder.F = FLZ.B<string, string>("image/", nameHolder.F, 'Ǹ', 488) as string;
-			} else if(parent != null && Fkj.Q<string, string>(parent.J(), "textinput", 282, 288)) {
+			} else if(parent != null && Fkj.Q<string, string>(RLO.T<string>(parent.J(), 503, 'ǐ'), "textinput", 282, 288)) {
 				nameHolder.F = FLZ.B<string, string>("textInput/", nameHolder.F, '͍', 861) as string;
 			}
 			attributes = reader.p;
@@ -581,15 +581,15 @@ namespace kwo170n {
 
 		public void WriteImage(Riw builder) {
 			// The image block is written only when title, url and link are all non-empty. The
-			// optional fields are written only when present, and none of the values is escaped.
+			// optional fields are written only when present. Height and width are not escaped.
 			if(aR.h<string>(GetImageTitle(), 'ŷ', 'Ē') != 0 &&
 				aR.h<string>(GetImageUrl(), 'È', '\u00AD') != 0 &&
 				aR.h<string>(GetImageLink(), 'Ƅ', 'ǡ') != 0) {
-				builder.Fz(RvB.J<string, string, string>("<image>\r\n<title>", GetImageTitle(), "</title>\r\n", 'Ə', 441));
-				builder.Fz(RvB.J<string, string, string>("<url>", GetImageUrl(), "</url>\r\n", 'γ', 901));
-				builder.Fz(RvB.J<string, string, string>("<link>", GetImageLink(), "</link>\r\n", 'Ȧ', 528));
+				builder.Fz(RvB.J<string, string, string>("<image>\r\n<title>", EscapeValue(GetImageTitle()), "</title>\r\n", 'Ə', 441));
+				builder.Fz(RvB.J<string, string, string>("<url>", EscapeValue(GetImageUrl()), "</url>\r\n", 'γ', 901));
+				builder.Fz(RvB.J<string, string, string>("<link>", EscapeValue(GetImageLink()), "</link>\r\n", 'Ȧ', 528));
 				if(aR.h<string>(GetImageDescription(), 'Ƃ', 'ǧ') > 0) { 
-					builder.Fz(RvB.J<string, string, string>("<description>", GetImageDescription(), "</description>\r\n", 'Ɔ', 432));
+					builder.Fz(RvB.J<string, string, string>("<description>", EscapeValue(GetImageDescription()), "</description>\r\n", 'Ɔ', 432));
 				}
 				if(aR.h<string>(GetImageHeight(), 'æ', '\u0083') > 0) { 
 					builder.Fz("<height>" + GetImageHeight() + "</height>\r\n");
@@ -607,17 +607,22 @@ namespace kwo170n {
 				aR.h<string>(GetTextInputLink(), 'å', '\u0080') != 0 &&
 				aR.h<string>(GetTextInputName(), '¼', 'Ù') != 0 &&
 				aR.h<string>(GetTextInputTitle(), 'Ǧ', 'ƃ') != 0) { 
-				builder.Fz(RvB.J<string, string, string>("<textinput>\r\n<description>", GetTextInputDescription(), "</description>\r\n", 'ʖ', 672));
-				builder.Fz(RvB.J<string, string, string>("<link>", GetTextInputLink(), "</link>\r\n", 'ǣ', 469));
-				builder.Fz("<name>" + GetTextInputName() + "</name>\r\n");
-				builder.Fz("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+				builder.Fz(RvB.J<string, string, string>("<textinput>\r\n<description>", EscapeValue(GetTextInputDescription()), "</description>\r\n", 'ʖ', 672));
+				builder.Fz(RvB.J<string, string, string>("<link>", EscapeValue(GetTextInputLink()), "</link>\r\n", 'ǣ', 469));
+				builder.Fz("<name>" + EscapeValue(GetTextInputName()) + "</name>\r\n");
+				builder.Fz("<title>" + EscapeValue(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
 			}
 		}
 
+		private static string EscapeValue(string value) {
+			return new RssElement("", value).GetInnerXml();
+		}
+
 		public override object Clone() {
-			// The copy starts from the constructor defaults, generator and docs, and the cloned
-			// children are appended after them. Attributes and text are not copied.
+			// The constructor defaults of the copy are cleared, and the cloned children are
+			// appended to it. Attributes and text are not copied.
 			RssElement copy = new RssChannel();
+			RXH.a<ArrayList>(copy, 650, 758);
 			for(int n = 0; n < v(); n++) {
 				if(this.i(n) is ICloneable) {
 					ROQ.R<object, ArrayList>((RssChannel)copy, gM.u<ArrayList>((RssElement)this.i(n), 227, 208), 806, 837);
@@ -781,7 +786,7 @@ namespace kwo170n {
 		public bool GetGuidIsPermaLink() {
 			// When the attribute is present, any value other than "true" (as compared by Fkj.Q)
 			// reads as false. When it is absent or empty, the last flag value is returned.
-			if(aR.h<string>(GetValue(GuidIsPermaLink), 'ȅ', 'ɠ') > 0) {
+			if(GetValue(GuidIsPermaLink) != null && aR.h<string>(GetValue(GuidIsPermaLink), 'ȅ', 'ɠ') > 0) {
 				permaLinkFlag.o = Fkj.Q<string, string>(GetValue(GuidIsPermaLink), "true", 940, 918);
 			}
 
@@ -885,6 +890,7 @@ namespace kwo170n {
 		
 		public override object Clone() {
 			RssItem copy = new RssItem();
+			RXH.a<ArrayList>(copy, 650, 758);
 			for(int n = 0; n < v(); n++) {
 				if(this.i(n) is ICloneable) {
 					ROQ.R<object, ArrayList>(copy, gM.u<ArrayList>((RssElement)this.i(n), 933, 918), 452, 423);
@@ -893,8 +899,8 @@ namespace kwo170n {
 				}
 			}
 			// SetTail leaves the copy marked dirty, so its XML is rebuilt and does not reuse this
-			// item's cache. As with the channel, only the children are copied, after the title,
-			// description and link elements that the constructor creates.
+			// item's cache. As with the channel, only the children are copied, and the title,
+			// description and link elements that the constructor creates are cleared first.
 			copy.SetTail(tail);
 			return copy;
 		}
