@@ -372,9 +372,9 @@ namespace kwo170n
                     annotationIndex = EMd.V<string>(propertyName, '@', '͆', 779);
                     if (annotationIndex > 0)
                     {
-                        pendingName = Rjk.Sk(propertyName, 0, annotationIndex);
                         if (Fkj.Q<string, string>(Rjk.BI(propertyName, annotationIndex), "@odata.type", 945, 907))
                         {
+                            pendingName = Rjk.Sk(propertyName, 0, annotationIndex);
                             pendingType = child.D();
                         }
 
@@ -693,7 +693,7 @@ namespace kwo170n
 
         {
             RTa oWriter = new RTa();
-            this.a();
+            this.S();
             Rdj xOResultDataList = new Rdj();
             // Only name, value and type of each property go into the binary form. Null flags and
             // attributes are left out.
