@@ -1442,6 +1442,7 @@ namespace kwo170n
                     ds(1);
                     this.props.Q = ModeBody;
                     this.lineCount = 0L;
+                    this.lastLineComplete = true;
                     if (line.Length != 0)
                     {
                         ReceiveBodyLine(line, endOfLine);
