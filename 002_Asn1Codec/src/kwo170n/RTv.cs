@@ -55,11 +55,13 @@ namespace kwo170n {
 		}
 
 		/// <summary>
-		/// MemberwiseClone makes a shallow copy, so the copy shares the same value holder object as
-		/// this one.
+		/// MemberwiseClone makes a shallow copy, so the copy is then given its own value holder
+		/// holding the same value as this one.
 		/// </summary>
 		public override object Clone() {
-			object copy = MemberwiseClone();
+			RTv copy = (RTv) MemberwiseClone();
+			copy.valueHolder = new EdY.adl();
+			copy.valueHolder.F = valueHolder.F;
 			return copy;
 		}
 	}
