@@ -583,6 +583,7 @@ namespace kwo170n
             this.ha = 0;
             this.state.O = 0;
             RXH.a<ArrayList>(this.ibu, 65, 61);
+            this.state.u.Clear();
             this.namespaceScopes.P();
             this.ica = null;
             this.icb = null;
@@ -2375,7 +2376,7 @@ namespace kwo170n
                                 this.state.O = this.position - 1;
                                 this.FlushText(FlushPlainText);
                                 text = this.ResolveEntity(c);
-                                this.hb = this.position;
+                                this.hb = c == ';' ? this.position : this.position - 1;
                                 this.EmitEntityText(text);
                                 this.hF = TextState;
                                 if (c != ';')
@@ -2923,7 +2924,7 @@ namespace kwo170n
                                     }
                                     else
                                     {
-                                        this.hF = AfterAttributeNameState;
+                                        this.hF = InTagState;
                                     }
                                 }
 
@@ -3047,6 +3048,13 @@ namespace kwo170n
                             isClose = c == '>';
                             if (c == '&')
                             {
+                                if (!this.state.n)
+                                {
+                                    this.state.n = true;
+                                    this.state.L.O(0);
+                                }
+
+                                this.hX = this.position - 1;
                                 this.hF = UnquotedValueEntityState;
                                 this.ha = this.position;
                                 break;
