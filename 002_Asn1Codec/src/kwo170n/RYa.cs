@@ -73,7 +73,7 @@ namespace kwo170n {
             return state.K==0?this.J(data):this.m(data);
         }
         internal RYa m(Byte[] data, int offset, int count) {
-            return state.K==0?this.a(data, offset, count):this.B(data, offset, count);
+            return state.K==0?this.a(data, offset, count):this.B(data, offset, offset + count);
         }
         internal RYa P(RYa other) {
             this.m(other.D());
@@ -203,7 +203,7 @@ namespace kwo170n {
             return true;
         }
         internal static int D(Byte[] data, Byte[] pattern, int start) {
-            return RYa.C(data, pattern, start, data.Length - pattern.Length);
+            return RYa.C(data, pattern, start, data.Length);
         }
         /// <summary>
         /// The end index is exclusive. Limit is one past the last position where a whole match
