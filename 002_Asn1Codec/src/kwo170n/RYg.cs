@@ -811,7 +811,7 @@ namespace kwo170n
 					throw new RjR("Error decoding MAGIC.");
 				}
 
-				encoder.a();
+				string cipherName = encoder.a();
 				string kdfName = encoder.a();
 				// With kdf "none" there is one more string to skip. Otherwise a length, the salt
 				// and the round count follow.
@@ -869,9 +869,9 @@ namespace kwo170n
 
 				int privateLength = encoder.m();
 
-				// Decryption uses AES-CBC with no padding, so privateLength must be a multiple of
-				// 16. Any other length raises a CryptographicException, which is reported as a
-				// decode failure.
+				// Decryption uses AES-CTR for "aes256-ctr" and otherwise AES-CBC with no padding,
+				// so for CBC privateLength must be a multiple of 16. Any other length raises a
+				// CryptographicException, which is reported as a decode failure.
 				if (Rjk.Be(kdfName, "bcrypt"))
 				{
 					SymmetricAlgorithm aes = null;
@@ -883,10 +883,18 @@ namespace kwo170n
 					{
 						throw new RjR(271, RjR.P(e));
 					}
-					EZd.a(aes, CipherMode.CBC);
-					EZd.L(aes, PaddingMode.None);
-					ICryptoTransform decryptor = (ICryptoTransform)ESn.I<SymmetricAlgorithm>(aes, aesKey, aesIv, 667, 688);
-					byte[] decrypted = decryptor.TransformFinalBlock(encoder.uh(privateLength), 0, privateLength);
+					byte[] decrypted;
+					if (Rjk.Be(cipherName, "aes256-ctr"))
+					{
+						decrypted = DecryptCtr(aes, aesKey, aesIv, encoder.uh(privateLength));
+					}
+					else
+					{
+						EZd.a(aes, CipherMode.CBC);
+						EZd.L(aes, PaddingMode.None);
+						ICryptoTransform decryptor = (ICryptoTransform)ESn.I<SymmetricAlgorithm>(aes, aesKey, aesIv, 667, 688);
+						decrypted = decryptor.TransformFinalBlock(encoder.uh(privateLength), 0, privateLength);
+					}
 					// The encoder is reset and refilled with the plaintext, so the reads below see
 					// decrypted data whether or not a kdf was used.
 					encoder.H();
@@ -947,6 +955,30 @@ namespace kwo170n
 			}
 
 			return privateKey;
+		}
+
+		private static byte[] DecryptCtr(SymmetricAlgorithm aes, byte[] key, byte[] iv, byte[] data)
+		{
+			aes.Mode = CipherMode.ECB;
+			aes.Padding = PaddingMode.None;
+			byte[] counter = (byte[])iv.Clone();
+			byte[] block = new byte[16];
+			byte[] output = new byte[data.Length];
+			using (ICryptoTransform encryptor = aes.CreateEncryptor(key, new byte[16]))
+			{
+				for (int i = 0; i < data.Length; i += 16)
+				{
+					encryptor.TransformBlock(counter, 0, 16, block, 0);
+					for (int j = 0; j < 16 && i + j < data.Length; j++)
+					{
+						output[i + j] = (byte)(data[i + j] ^ block[j]);
+					}
+					for (int k = 15; k >= 0 && ++counter[k] == 0; k--)
+					{
+					}
+				}
+			}
+			return output;
 		}
 
 		/// <summary>
@@ -1423,7 +1455,7 @@ namespace kwo170n
 					ctr++;
 				}
 
-				publicKey = GetPublicKey(certStruct.w);
+				publicKey = GetPublicKey(certStruct != null ? certStruct.w : null);
 			}
 			return publicKey as RRZ;
 		}
