@@ -57,7 +57,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// This uses the same last-match-wins selection as kA. A null dereference occurs if nothing
+        /// This uses the same last-match-wins selection as kA. An empty string is returned if nothing
         /// matches.
         /// </summary>
         public override string ke(string certificateName, byte[] certificateData)
@@ -78,6 +78,10 @@ namespace kwo170n
                 {
                     match = entry;
                 }
+            }
+            if (match == null)
+            {
+                return "";
             }
             object obj5 = RYg.hj(match.w);
             return obj5 as string;
