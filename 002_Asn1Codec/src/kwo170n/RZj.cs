@@ -263,7 +263,13 @@ namespace kwo170n
                     }
                     catch (System.IO.FileNotFoundException ex)
                     {
+                        CloseStreams();
                         throw new RjR(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ƙ', 393));
+                    }
+                    catch (System.Exception)
+                    {
+                        CloseStreams();
+                        throw;
                     }
                 }
                 else
@@ -510,9 +516,9 @@ namespace kwo170n
                 ParseHeader(segments.w(0), token.q);
                 token.V.D();
                 Fnp.J(segments.w(1), token.V);
+                token.U.D();
                 if (segments.r() == 3)
                 {
-                    token.U.D();
                     Fnp.J(segments.w(2), token.U);
                 }
             }
