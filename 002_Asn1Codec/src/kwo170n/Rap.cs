@@ -174,12 +174,12 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The hash comes from the object's identity, so instances that Equals treats as equal can
-        /// still hash differently.
+        /// The hash comes from the bare form j, so instances that Equals treats as equal hash
+        /// alike.
         /// </summary>
         public override int GetHashCode()
         {
-            int result = base.GetHashCode();
+            int result = j == null ? 0 : j.ToLowerInvariant().GetHashCode();
             return result;
         }
     }
@@ -1276,7 +1276,7 @@ namespace kwo170n
             // short read leaves the tail in the buffer. The loop stops at the first read that does
             // not fill the buffer, and that tail goes to TransformFinalBlock below. Only full
             // buffers go through TransformBlock, so padding is applied once, at the end.
-            while ((num = num + input.cY(array, num, array.Length - num)) > 0)
+            while ((num = num + Math.Max(0, input.cY(array, num, array.Length - num))) > 0)
             {
                 flag = (num == array.Length);
                 if (!flag)
