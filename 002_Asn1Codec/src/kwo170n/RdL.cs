@@ -2822,7 +2822,7 @@ namespace kwo170n
                     {
                         this.CompleteConnection();
                     }
-                    else if (tunnelResponse[9] == 52)
+                    else
                     {
                         throw new RjR(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ȡ', 535));
                     }
