@@ -1864,7 +1864,7 @@ namespace kwo170n
 			}
 			else
 			{
-				builder.S(">" + value + "</" + prefix + name + ">\r\n");
+				builder.S(">" + value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + prefix + name + ">\r\n");
 			}
 		}
 
