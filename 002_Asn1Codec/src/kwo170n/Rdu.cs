@@ -412,7 +412,7 @@ namespace kwo170n
             }
             if (state.U.i(index) == null)
             {
-                state.U.f(new RvQ(), index);
+                state.U.f(new Rva(), index);
             }
         }
 
@@ -530,6 +530,18 @@ namespace kwo170n
             return -1;
         }
 
+        private int NextNameless(int start)
+        {
+            for (int i = start; i < state.U.v(); i++)
+            {
+                if (Rjk.Be("", TT(i).w()))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
         public int Fj()
         {
             for (int i = 0; i < state.U.v(); i++)
@@ -556,7 +568,7 @@ namespace kwo170n
                 candidate = 0;
                 while (candidate < state.U.v())
                 {
-                    candidate = Fj();
+                    candidate = NextNameless(candidate);
                     if (candidate == -1)
                     {
                         break;
@@ -894,6 +906,10 @@ namespace kwo170n
             {
                 headers.Fz("Overwrite: " + "T" + "\r\n");
             }
+            else
+            {
+                headers.Fz("Overwrite: " + "F" + "\r\n");
+            }
             if (state.W.Length > 0)
             {
                 headers.Fz("If: (<" + state.W + ">)\r\n");
@@ -1131,27 +1147,27 @@ namespace kwo170n
             if (events != null)
             {
                 events.xW(direction, position, gja[direction].u(position), data);
-                try
+            }
+            try
+            {
+                // Only incoming data (direction 1) of a property query whose status starts
+                // with "2" reaches the parser. Parse errors are handed to B rather than
+                // thrown, so one bad chunk does not abort the transfer callback.
+                if (direction == 1 && parseState == 1 && br(Ks()).StartsWith("2"))
                 {
-                    // Only incoming data (direction 1) of a property query whose status starts
-                    // with "2" reaches the parser. Parse errors are handed to B rather than
-                    // thrown, so one bad chunk does not abort the transfer callback.
-                    if (direction == 1 && parseState == 1 && br(Ks()).StartsWith("2"))
+                    try
                     {
-                        try
-                        {
-                            string text = Rjk.Hu(data);
-                            state.i.hU(text);
-                        }
-                        catch (RjR error)
-                        {
-                            B(error);
-                        }
+                        string text = Rjk.Hu(data);
+                        state.i.hU(text);
+                    }
+                    catch (RjR error)
+                    {
+                        B(error);
                     }
                 }
-                catch (RjR)
-                {
-                }
+            }
+            catch (RjR)
+            {
             }
         }
 
