@@ -373,8 +373,8 @@ namespace kwo170n
 		public static int GetFieldMaxLength(IDataReader reader, int index)
 		{
 			index--;
-			DataColumn column = (reader.GetSchemaTable()).Columns[index];
-			var i = column.MaxLength;
+			DataRow column = (reader.GetSchemaTable()).Rows[index];
+			var i = (int)column["ColumnSize"];
 
 			return i;
 		}
