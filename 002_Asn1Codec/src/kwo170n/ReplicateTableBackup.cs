@@ -4,8 +4,8 @@ using System.Data.Common;
 namespace kwo170n
 {
 	/// <summary>
-	/// Renames a target table to a backup name and back, each step in its own transaction when none
-	/// is already open.
+	/// Renames a target table to a backup name and back, on a connection of its own that each step
+	/// opens and closes.
 	/// </summary>
 	sealed class ReplicateTableBackup
 	{
@@ -41,10 +41,12 @@ namespace kwo170n
 
 			BeginTransaction();
 
-			// An existing backup is dropped first so the rename does not collide with it.
+			// An existing backup is dropped first so the rename does not collide with it. DropBackup
+			// closes the connection, so it is opened again for the rename.
 			if (nuS.T(state.G, state.L))
 			{
 				DropBackup();
+				BeginTransaction();
 			}
 
 			state.G.f(GetRenameSql(false), false);
@@ -108,8 +110,8 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// A transaction is started only when the check reports one may be opened; the commit is
-		/// skipped in the opposite case, so the pair stays balanced.
+		/// Opens this object's own connection when it is closed; CommitTransaction closes it when
+		/// it is open (IsClosed, Open and Dispose in the twin TableReplicator).
 		/// </summary>
 		private void BeginTransaction()
 		{
