@@ -130,6 +130,8 @@ namespace kwo170n
         public void sd(RHB stream) {
             m_State.J = stream;
             m_State.s = new byte[Rdd.b];
+            m_BytesReceived = 0;
+            m_State.t = 0;
             base.r = false;
             m_State.E = false;
             m_Connected = false;
@@ -253,6 +255,8 @@ namespace kwo170n
                         more = ProcessHandshake();
                     } else if (m_Connected) {
                         more = DecryptRecord();
+                    } else {
+                        more = false;
                     }
                 }
             }
