@@ -90,15 +90,15 @@ internal sealed class RjM
 		string value;
 		if (header == null || header.Length == 0 || IsSpaceOrTab(header[0]))
 		{
-			// A null header passes the first test and reaches Substring here.
-			value = header.Substring(0);
+			// A null header gives an empty value; a folded line keeps its whole text.
+			value = header == null ? string.Empty : header.Substring(0);
 		}
 		else
 		{
 			// Prefer ": " so the single space after the colon is dropped; "A: b" gives "b", "A:b"
 			// gives "b".
-			index = header.IndexOf(": ");
-			if (index != -1)
+			index = header.IndexOf(':');
+			if (index != -1 && index + 1 < header.Length && header[index + 1] == ' ')
 			{
 				value = header.Substring(index + 2);
 			}
