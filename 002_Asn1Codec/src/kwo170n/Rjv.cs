@@ -1691,9 +1691,9 @@ public override void YW(int direction, string text)
 // Add a header line.
 public void m(string name, string value, string rawValue)
 {
-    // An empty name means a continuation line; once the header count has passed vf, continuations
-    // are dropped along with their headers.
-    if (Rjk.i(name) == 0 && !(vf != -1 && state.P.v() > vf)) // continuation of the previous header.
+    // An empty name means a continuation line; once a header is dropped because of vf, its
+    // continuations are dropped along with it.
+    if (Rjk.i(name) == 0 && !(vf != -1 && state.r == -1)) // continuation of the previous header.
     {
         RLj msgElement = (RLj)state.P.g();
 
@@ -1718,6 +1718,10 @@ public void m(string name, string value, string rawValue)
             // New header.
             state.P.u(new RLj(name, value));
             state.r = state.P.v() - 1;
+        }
+        else
+        {
+            state.r = -1;
         }
     }
 
