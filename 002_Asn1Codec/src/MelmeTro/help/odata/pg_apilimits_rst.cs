@@ -122,11 +122,12 @@ PrintTagHandler.WriteOutput(new PrintTagHandler(@"<! -- END CONTENT -->", false,
 		}
 		
 		/// <summary>
-		/// Uses the base Exec only, so none of the markup above is produced on this path.
+		/// Runs the page through KeywordBase.B, which reaches this page's Exec, so the markup above
+		/// is produced on this path.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			base.Exec(ctx);
+			KeywordBase.B(this, ctx);
 		}
 
 	}
