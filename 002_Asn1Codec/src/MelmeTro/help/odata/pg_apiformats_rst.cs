@@ -102,11 +102,12 @@ PrintTagHandler.WriteOutput(new PrintTagHandler(@"<! -- END CONTENT -->", false,
 		}
 		
 		/// <summary>
-		/// Calls the base Exec, skipping this page's header and content output.
+		/// Runs the page through KeywordBase.B, which reaches this page's Exec and its header and
+		/// content output.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			base.Exec(ctx);
+			KeywordBase.B(this, ctx);
 		}
 
 	}
