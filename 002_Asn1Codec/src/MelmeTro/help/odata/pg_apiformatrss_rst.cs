@@ -138,12 +138,12 @@ PrintTagHandler.WriteOutput(new PrintTagHandler(@"<! -- END CONTENT -->", false,
 		}
 		
 		/// <summary>
-		/// Runs the base Exec rather than this override, so the frame header and page HTML above
-		/// are not written on this path.
+		/// Runs the page through KeywordBase.B, which reaches this override, so the frame header and
+		/// page HTML above are written on this path.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			base.Exec(ctx);
+			KeywordBase.B(this, ctx);
 		}
 
 	}
