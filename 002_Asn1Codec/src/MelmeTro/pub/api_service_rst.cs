@@ -42,7 +42,7 @@ namespace MelmeTro.pub
         // Appends the port segment after the base URL is resolved, so the port-specific address
         // builds on whichever base was chosen above, e.g. a base ending in "/" plus port "p1"
         // gives "port/p1/".
-        SetElement.ApplyTo(new SetElement((string)null, "page.puburl", "[page.puburl]port/[_input.portid]/", (string)null, (string)null), ctx);
+        SetElement.ApplyTo(new SetElement((string)null, "page.puburl", "[page.puburl]port/[_input.portid | urlencode]/", (string)null, (string)null), ctx);
       }
 
       // Must run after every page.puburl change, since page.url copies the value at this point;
