@@ -44,7 +44,7 @@ namespace MelmeTro.pub {
 					Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("_meta.connect:portid"), ("[_input.portid]"), (string)null, (string)null)), ctx);
 					// This prefixes the port segment to page.puburl. page.url is built from it
 					// just below, so this must run first.
-					Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.puburl"), ("[page.puburl]port/[_input.portid]/"), (string)null, (string)null)), ctx);
+					Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.puburl"), ("[page.puburl]port/[_input.portid | urlencode]/"), (string)null, (string)null)), ctx);
 				}
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("tmp.getapioperation"), ("appGetAPI"), (string)null, (string)null)), ctx);
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("tmp.apiurl"), ("api.rsc"), (string)null, (string)null)), ctx);
