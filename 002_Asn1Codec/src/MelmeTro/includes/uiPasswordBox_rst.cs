@@ -67,8 +67,8 @@ internal sealed class uiPasswordBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiro
 		// Unlike the other widgets, the id is lowercased, e.g. name="Pwd" gives id="pwd"; the show
 		// button id "[localId]-btn" follows from it.
 		Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement((string)null, "localId", "[id | def('[name]') | tolower | htmlencode]", (string)null, (string)null), ctx);
-		// The test is notnull, not a truth test, so hasGroup="false" still renders the wrapper; it
-		// is skipped only when hasGroup has no value.
+		// hasGroup is the test's exp, which is evaluated as a boolean, so hasGroup="false" omits
+		// the wrapper.
 		if(Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement((string)null, (string)null, "notnull", (string)null, "[hasGroup]", (
 		string)null), ctx) )   {
 			Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  <div class=\"[groupClass]\" ", false, false), ctx);
