@@ -120,7 +120,7 @@ namespace SqlFunctions
 				// added as a plain step.
 				if (last == '\'')
 				{
-				  sb.TO(a);
+				  sb.TO(sb.S(sb.W() - 1) != '/' ? "/" : "").TO(a);
 				}
 				else if (Utilities.IsAllDigits(a) || a.StartsWith("last()") || a.StartsWith("@") || a.Equals("*"))
 				{
@@ -128,7 +128,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-				  sb.TO(a);
+				  sb.TO(sb.S(sb.W() - 1) != '/' ? "/" : "").TO(a);
 				}
 			  }
 			  else
