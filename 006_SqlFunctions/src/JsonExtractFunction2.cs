@@ -70,9 +70,9 @@ internal class JsonExtractFunction2 : FunctionBase, RssFormatterBase, Collection
         string text5 = index.ToString();
         index.SetLength( 0);
         if (c == '\'') {
-         builder.Append( text5);
+         builder.Append( builder.CharAt( builder.GetLength() - 1) != '/' ? "/" : "").Append( text5);
         } else if (!Utilities.IsAllDigits( text5) && !text5.StartsWith( "last()") && !text5.StartsWith( "@") && !text5.Equals( "*")) {
-         builder.Append( text5);
+         builder.Append( builder.CharAt( builder.GetLength() - 1) != '/' ? "/" : "").Append( text5);
         } else {
          builder.Append( "[").Append( text5).Append( "]");
         }
