@@ -82,7 +82,7 @@ namespace WelviVel.Functions {
                 // The previous character was a quote, as in ['name'], so the bracket held a quoted
                 // name and is written as a plain path step without brackets.
                 if (precedChar == '\'')
-                  jsonpath.Append(br);
+                  jsonpath.Append((jsonpath[jsonpath.Length - 1] != '/' ? "/" : "") + br);
                 else
                 {
                   // Only integers, last() forms, @ filters and * stay in brackets as an index. Any
@@ -90,7 +90,7 @@ namespace WelviVel.Functions {
                   if (br.IsIntegerValue() || br.StartsWith("last()") || br.StartsWith("@") || br.Equals("*"))
                     jsonpath.Append("[" + inBr + "]");
                   else
-                    jsonpath.Append(br);
+                    jsonpath.Append((jsonpath[jsonpath.Length - 1] != '/' ? "/" : "") + br);
                 }
               }
               else
