@@ -29,14 +29,14 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 	protected internal override void Exec(RequestContext mirorelContext) {
 			WebContext ss = ContextHolder.J();
 			// Same-origin check, done only at the top render level. The request is rejected with
-			// 403 unless a Referer is present and contains "://" followed by the Host header. A
-			// missing Host is treated as empty.
+			// 403 unless a Referer is present and its authority (host and port) is the Host header.
+			// A missing Host is treated as empty.
 			if (ss != null && mirorelContext.output.V.E() <= 1) {
 				HttpRequestWrapper request = ss.GetRequest();
 				if (request != null) {
 					string referer = request.GetHeader("referer");
 					string host = request.GetHeader("host");
-					if (!(!Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 1, '8'), 813, 842))) {
+					if (!(!Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase)))) {
 					ResponseWriter httpResponse = ss.GetResponse();
 					if (httpResponse != null) {
 						// The status is set only when a response object exists, but the method
