@@ -22,14 +22,14 @@ internal sealed partial class apiRequestActivity_mirorel : KeywordBase, IMirorel
 	
 	protected internal override void Exec(RequestContext mirorelContext) {
 			WebContext ss = ContextHolder.J();
-			// The referer must contain "://" followed by the host, or the response is 403 and
+			// The referer's authority must be the host, or the response is 403 and
 			// nothing runs. Requests without a Referer are rejected too.
 			if (ss != null && mirorelContext.output.V.E() <= 1) {
 				HttpRequestWrapper request = ss.GetRequest();
 				if (request != null) {
 					string referer = request.GetHeader("referer");
 					string host = request.GetHeader("host");
-					if (!(!Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 1003, 'ϒ'), 448, 423))) {
+					if (!(!Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase)))) {
 					ResponseWriter httpResponse = ss.GetResponse();
 					if (httpResponse != null) {
 						httpResponse.SetStatusCode(403);
