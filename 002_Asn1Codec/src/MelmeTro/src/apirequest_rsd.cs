@@ -37,11 +37,11 @@ namespace MelmeTro.src {
        Asn1Codec.HttpRequestWrapper request = context.GetRequest();
        string referer = request.GetHeader("referer");
        string host = request.GetHeader("host");
-       // Rejects with 403 unless the referer is non-empty and contains "://" followed by the Host
+       // Rejects with 403 unless the referer is non-empty and its authority is the Host
        // header, so a missing referer or one from another host is refused. A null Host is compared
        // as an empty string.
        if (((Asn1Codec.Utilities2.IsEmpty(referer) == false) 
-                   && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 88, 'a'), 192, 167)) == false) {
+                   && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) == false) {
          Asn1Codec.ResponseWriter response;
          if (((response = context.GetResponse()) != null)) {
            response.SetStatusCode(403);
