@@ -36,10 +36,10 @@ namespace MelmeTro.src
 				{
 					string text = request.GetHeader("referer");
 					string text2 = request.GetHeader("host");
-					// Rejects with 403 when the referer is missing or does not contain the scheme
-					// separator plus this request's host, so form posts from other sites never
+					// Rejects with 403 when the referer is missing or its authority is not this
+					// request's host, so form posts from other sites never
 					// reach the schema save.
-					if (Utilities2.IsEmpty(text) || !DsaSubjectKey.ContainsText(text, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", text2 ?? "", 562, 'ȋ'), 547, 580))
+					if (Utilities2.IsEmpty(text) || !(Uri.TryCreate(text, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, text2 ?? "", StringComparison.OrdinalIgnoreCase)))
 					{
 						ResponseWriter response = miroRel.GetResponse();
 						if (response != null)
