@@ -31,9 +31,9 @@ namespace MelmeTro.src {
         if (httpRequest != null) {
           string referer = httpRequest.GetHeader("referer");
           string host = httpRequest.GetHeader("host");
-          // A missing referer, or one not containing "://" followed by the Host header, ends the
+          // A missing referer, or one whose authority is not the Host header, ends the
           // request with 403 before any output is written.
-          if (Asn1Codec.Utilities2.IsEmpty(referer) || !Asn1Codec.DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 532, '\u022D'), 369, 278)) {
+          if (Asn1Codec.Utilities2.IsEmpty(referer) || !(System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) {
             Asn1Codec.ResponseWriter forbidden = request.GetResponse();
             if (forbidden != null) {
               forbidden.SetStatusCode(403);
