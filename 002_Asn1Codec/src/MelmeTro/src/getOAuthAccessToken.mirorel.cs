@@ -13,7 +13,7 @@ namespace MelmeTro.src {
     }
 
     /// <summary>
-    /// Refuses with 403 any request whose referer lacks "://" plus this Host, before the token call
+    /// Refuses with 403 any request whose referer's authority is not this Host, before the token call
     /// can run.
     /// </summary>
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
@@ -23,7 +23,7 @@ namespace MelmeTro.src {
         if (httpRequest != null) {
           string referer = httpRequest.GetHeader("referer");
           string host = httpRequest.GetHeader("host");
-          if (Asn1Codec.Utilities2.IsEmpty(referer) || !Asn1Codec.DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 443, '\u0182'), 207, 168)) {
+          if (Asn1Codec.Utilities2.IsEmpty(referer) || !(System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) {
             Asn1Codec.ResponseWriter forbidden = request.GetResponse();
             if (forbidden != null) {
               forbidden.SetStatusCode(403);
