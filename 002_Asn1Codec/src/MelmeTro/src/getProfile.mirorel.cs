@@ -12,7 +12,7 @@ namespace MelmeTro.src {
     }
 
     /// <summary>
-    /// Refused with 403 when the referer is empty or lacks "://" plus the Host header; nested calls
+    /// Refused with 403 when the referer is empty or its authority is not the Host header; nested calls
     /// bypass the check.
     /// </summary>
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
@@ -22,7 +22,7 @@ namespace MelmeTro.src {
         if (httpRequest != null) {
           string referer = httpRequest.GetHeader("referer");
           string host = httpRequest.GetHeader("host");
-          if (Asn1Codec.Utilities2.IsEmpty(referer) || !Asn1Codec.DsaSubjectKey.ContainsText<string, string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 817, '\u0308'), 426, 461)) {
+          if (Asn1Codec.Utilities2.IsEmpty(referer) || !(System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) {
             Asn1Codec.ResponseWriter forbidden = request.GetResponse();
             if (forbidden != null) {
               forbidden.SetStatusCode(403);
