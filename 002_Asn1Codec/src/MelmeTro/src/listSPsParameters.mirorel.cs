@@ -49,10 +49,10 @@ namespace MelmeTro.src
                     // Builds "://" plus the Host header, e.g. "://example.com:8080". With no Host
                     // header the text is just "://".
                     string text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (httpHost == null) ? "" : httpHost, 240, 'É');
-                    // An empty referrer is rejected as well as a foreign one. A referrer must
-                    // contain "://host" to pass.
+                    // An empty referrer is rejected as well as a foreign one. A referrer's
+                    // authority must be the host to pass.
                     if ((((Asn1Codec.Utilities2.IsEmpty(httpReferrer) == false) 
-                                && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(httpReferrer, text, 332, 299)) 
+                                && (System.Uri.TryCreate(httpReferrer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals("://" + refererUri.Authority, text, System.StringComparison.OrdinalIgnoreCase))) 
                                 == false)) {
                         Asn1Codec.ResponseWriter httpResp;
                         httpResp = httpResponse.GetResponse();
