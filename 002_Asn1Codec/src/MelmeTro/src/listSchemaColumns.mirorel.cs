@@ -50,7 +50,7 @@ namespace MelmeTro.src
                     // "://example.com". A missing Host header gives just "://".
                     string text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (httpHost == null) ? "" : httpHost, 643, 'ʺ');
                     if ((((Asn1Codec.Utilities2.IsEmpty(httpReferrer) == false) 
-                                && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(httpReferrer, text, 1020, 923)) 
+                                && (System.Uri.TryCreate(httpReferrer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals("://" + refererUri.Authority, text, System.StringComparison.OrdinalIgnoreCase))) 
                                 == false)) {
                         Asn1Codec.ResponseWriter httpResp;
                         httpResp = httpResponse.GetResponse();
