@@ -44,10 +44,10 @@ namespace MelmeTro.src
                     // Builds the expected origin fragment, e.g. host "srv:8153" gives
                     // "://srv:8153".
                     string text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (httpHost == null) ? "" : httpHost, 477, 'Ǥ');
-                    // Rejects the request when the referrer is empty or does not contain that
-                    // fragment.
+                    // Rejects the request when the referrer is empty or its "://" plus authority
+                    // is not that fragment.
                     if ((((Asn1Codec.Utilities2.IsEmpty(httpReferrer) == false) 
-                                && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(httpReferrer, text, 965, 930)) 
+                                && (System.Uri.TryCreate(httpReferrer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals("://" + refererUri.Authority, text, System.StringComparison.OrdinalIgnoreCase))) 
                                 == false)) {
                         Asn1Codec.ResponseWriter httpResp;
                         httpResp = httpResponse.GetResponse();
