@@ -36,7 +36,7 @@ namespace MelmeTro.src {
                     string host;
                     caller = req.GetHeader("referer");
                     host = req.GetHeader("host");
-                    if ((!Asn1Codec.Utilities2.IsEmpty(caller) && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(caller, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (host == null ? "" : host), 449, 'Ǹ'), 707, 676)) == false) {
+                    if ((!Asn1Codec.Utilities2.IsEmpty(caller) && (Uri.TryCreate(caller, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, (host == null ? "" : host), StringComparison.OrdinalIgnoreCase))) == false) {
                         Asn1Codec.ResponseWriter out_res = res.GetResponse();
                         if ((out_res == null) == false) {
                             out_res.SetStatusCode(403);
