@@ -31,10 +31,10 @@ namespace MelmeTro.src {
                 string referer = request.GetHeader("referer");
                 string host = request.GetHeader("host");
                 // Same referer rule as the other scripts: the request is refused with 403 when the
-                // referer is empty or lacks "://" followed by the host header.
+                // referer is empty or its authority is not the host header.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || (DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", ((host == null) 
-                                    ? "" : host), 407, 'Ʈ'), 188, 219) != true))) {
+                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
+                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         // Returns without running the operation, and with no status code if there
