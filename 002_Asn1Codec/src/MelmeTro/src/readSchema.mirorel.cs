@@ -30,12 +30,11 @@ namespace MelmeTro.src {
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
                 string host = request.GetHeader("host");
-                // An empty or absent referer is refused outright. Otherwise the referer must
-                // contain the text built from "://" and the host header, and a missing host header
-                // counts as empty.
+                // An empty or absent referer is refused outright. Otherwise the referer's
+                // authority must be the host header, and a missing host header counts as empty.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || (DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", ((host == null) 
-                                    ? "" : host), 962, 'ϻ'), 152, 255) != true))) {
+                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
+                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         // This refusal ends the script with no output written. A null response
