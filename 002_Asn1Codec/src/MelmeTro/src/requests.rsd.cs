@@ -37,11 +37,10 @@ namespace MelmeTro.src {
                 string referer = request.GetHeader("referer");
                 string host = request.GetHeader("host");
                 // Same rule as the other scripts: the request gets 403 when the referer is empty
-                // or does not contain "://" plus the host header, with a null host treated as
-                // empty.
+                // or its authority is not the host header, with a null host treated as empty.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || (DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", ((host == null) 
-                                    ? "" : host), 298, 'ē'), 293, 322) != true))) {
+                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
+                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         response.SetStatusCode(403);
