@@ -39,11 +39,11 @@ namespace MelmeTro.src {
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
                 string host = request.GetHeader("host");
-                // The request is refused with 403 when the referer is empty or does not contain
-                // "://" followed by the host header.
+                // The request is refused with 403 when the referer is empty or its authority is
+                // not the host header.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || (DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", ((host == null) 
-                                    ? "" : host), 961, 'ϸ'), 960, 935) != true))) {
+                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
+                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         response.SetStatusCode(403);
