@@ -34,11 +34,11 @@ namespace MelmeTro.src {
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
                 string host = request.GetHeader("host");
-                // Refuses with 403 when the referer is empty or lacks "://" plus the host header;
+                // Refuses with 403 when the referer is empty or its authority is not the host header;
                 // a null host is treated as empty.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || (DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", ((host == null) 
-                                    ? "" : host), 74, 's'), 188, 219) != true))) {
+                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
+                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         response.SetStatusCode(403);
