@@ -33,11 +33,11 @@ namespace MelmeTro.src {
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
                 string host = request.GetHeader("host");
-                // A request with an empty referer, or one without "://" plus the host header, is
+                // A request with an empty referer, or one whose authority is not the host header, is
                 // refused with 403.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || (DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", ((host == null) 
-                                    ? "" : host), 105, 'P'), 594, 565) != true))) {
+                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
+                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         response.SetStatusCode(403);
