@@ -51,9 +51,9 @@ namespace MelmeTro.src
                 {
                     referer = httpRequestO.GetHeader("referer");
                     hostname = httpRequestO.GetHeader("host");
-                    // A request whose referer is empty or contains "://" followed by this host
+                    // A request whose referer is nonempty and has this host as its authority
                     // continues. Any other referer gets a 403 and nothing is written.
-                    tokenz1 = !Asn1Codec.Utilities2.IsEmpty(referer) && Asn1Codec.DsaSubjectKey.ContainsText<string,string>(referer, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string,string>("://", null == hostname ? (""):(hostname), 451, 'Ǻ'), 519, 608);
+                    tokenz1 = !Asn1Codec.Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, null == hostname ? (""):(hostname), System.StringComparison.OrdinalIgnoreCase));
                     if (!tokenz1)
                     {
                         httpResponseO = httpConnectionO.GetResponse();
