@@ -35,9 +35,9 @@ namespace MelmeTro.src
                 {
                     string _refereer = req.GetHeader("referer");
                     string _host = req.GetHeader("host");
-                    // This is a substring match, not a parse. A referer that embeds "://host"
-                    // anywhere in its text, for example in a query string, also passes.
-                    if (Utilities2.IsEmpty(_refereer) || !_refereer.Contains("://" + (_host == null ? "" : _host)))
+                    // The referer is parsed, and its authority must be the host: a referer that
+                    // only embeds "://host" in its text, for example in a query string, is refused.
+                    if (Utilities2.IsEmpty(_refereer) || !(Uri.TryCreate(_refereer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, _host == null ? "" : _host, StringComparison.OrdinalIgnoreCase)))
                     {
                         ResponseWriter res__ = webCtx.GetResponse();
 
