@@ -33,7 +33,7 @@ namespace MelmeTro.src
                 {
                     string _refereer = req.GetHeader("referer");
                     string _host = req.GetHeader("host");
-                    if (Utilities2.IsEmpty(_refereer) || !_refereer.Contains("://" + (_host == null ? "" : _host)))
+                    if (Utilities2.IsEmpty(_refereer) || !(Uri.TryCreate(_refereer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, _host == null ? "" : _host, StringComparison.OrdinalIgnoreCase)))
                     {
                         ResponseWriter res__ = webCtx.GetResponse();
 
