@@ -219,10 +219,12 @@ namespace execmodel
 
             public void ResetEnumerator(IRow externalLeftRow)
             {
-                // If the cache is empty, this returns early and keeps the previous bucket
-                // selection.
+                // An empty cache selects no bucket, so GetNextBlockRow returns null.
                 if (this.Count() == 0)
+                {
+                    this.__blockerState.keySortedRows = null;
                     return;
+                }
                 IHashedRowBlock bKeyRow = GenerateRow(externalLeftRow) as IHashedRowBlock;
                 // find the key, if it exists
                 int keyCode = bKeyRow.GetHashCode();
