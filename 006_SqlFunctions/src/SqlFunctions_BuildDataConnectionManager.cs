@@ -658,10 +658,10 @@ namespace SqlFunctions {
 
             public void SelectGroup(DataRow2 updateRow)
             {
-                // With no rows buffered there is nothing to select, and the previous group stays
-                // current.
+                // With no rows buffered there is nothing to select, so no group is current.
                 if (GetRowCount() == 0)
                 {
+                    currentUpdate = null;
                     return;
                 }
                 
