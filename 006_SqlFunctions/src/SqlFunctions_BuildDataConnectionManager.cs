@@ -1381,10 +1381,10 @@ namespace SqlFunctions {
         {
             try 
             {
-                // Errors while clearing children are ignored so cleanup never throws.
+                // Errors while clearing children are passed on to the caller.
                 ResetChildren(subqueries);
             }
-            catch (Exception) { /* ignore */ }
+            catch (Exception) { throw; }
         }
 
         protected virtual void ResetChildren(
