@@ -382,9 +382,9 @@ namespace SqlFunctions
 
         public int CompareHash(DynamicValue other)
         {
-            // A plain difference of hash codes can overflow, so for extreme values the sign is not
-            // dependable. Null sorts as int.MaxValue.
-            int result = other == null ? int.MaxValue : GetHashCode() - other.GetHashCode();
+            // Null sorts as int.MaxValue. Another group is compared by its values; any other value
+            // is ordered by its hash code.
+            int result = other == null ? int.MaxValue : other is ExpressionGroup ? CompareStructure((ExpressionGroup)other) : GetHashCode().CompareTo(other.GetHashCode());
             return result;
         }
 
