@@ -337,7 +337,7 @@ namespace SqlFunctions
 		/// These are the regex metacharacters that get escaped before the LIKE wildcards are
 		/// translated.
 		/// </summary>
-		private static Regex specialChars = new Regex ("[\\{\\}\\(\\)\\[\\]\\.\\+\\*\\?\\^\\$\\|]");
+		private static Regex specialChars = new Regex ("[\\\\\\{\\}\\(\\)\\[\\]\\.\\+\\*\\?\\^\\$\\|]");
 		/// <summary>
 		/// The matcher is chosen once from the operator; an IN subquery takes priority over the
 		/// operator type. CONTAINS is treated as EQUAL.
