@@ -21,8 +21,9 @@ namespace SqlFunctions
 
         /// <summary>
         /// Hands the value cache from ExecuteWithProvider to the nested ExecuteQuery call. It is
-        /// static, so it is shared by every instance and every thread.
+        /// static and per thread, so it is shared by every instance on one thread.
         /// </summary>
+        [ThreadStatic]
         private static SqlValueCache ruleSet = null;
 
         public ExecutionModel(IDataAccess output)
@@ -478,7 +479,7 @@ namespace SqlFunctions
             return result;
         }
 
-        protected IndexInfo[] GetIndexesCore(string catalogName, string schemaName, string tableName)
+        protected virtual IndexInfo[] GetIndexesCore(string catalogName, string schemaName, string tableName)
         {
             Assertions.Assert(this.next != null, "You should override the method: onGetIndexes");
             IndexInfo[] result = this.next.GetIndexes(catalogName, schemaName, tableName);
