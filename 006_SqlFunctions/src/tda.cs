@@ -1548,8 +1548,10 @@ namespace SqlFunctions {
 		    bl = rowOffset < 0;
 		    if (!bl) {
 			remainingRows += rowOffset;
-			dep = rowOffset;
 		    }
+		}
+		if (rowOffset >= 0) {
+		    dep = rowOffset;
 		}
 	    }
 
