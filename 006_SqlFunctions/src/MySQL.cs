@@ -53,11 +53,11 @@ namespace SqlFunctions {
 			joinAlias = table != null ? table.GetAlias() : null;
 		}
 		/// <summary>
-		/// Anything other than True maps to True, so an unknown or null operand becomes True rather
-		/// than staying unknown.
+		/// True maps to False and False to True; an unknown or null operand is passed through and
+		/// stays unknown.
 		/// </summary>
 		protected override DynamicValue ApplyDistinct(DynamicValue value) {
-			return (value.Equals(TruthValue.True) ? TruthValue.False : TruthValue.True);
+			return (value.Equals(TruthValue.True) ? TruthValue.False : (value.Equals(TruthValue.False) ? TruthValue.True : value));
 		}
 		public override bool HasNoRows() {
 			return true;
