@@ -145,8 +145,9 @@ namespace SqlFunctions {
 							EvdeFen.Sql.SqlTable table = cursor.Current;
 							TriStateCondition condition = TranslateCondition(criterion, table, builder);
 							// A null result means the condition cannot be expressed for this
-							// table. It is skipped, and paging is kept.
+							// table. It is skipped and filtered afterwards, so paging is dropped.
 							if (condition == null) {
+								pageable = false;
 								continue;
 							} else if (condition.Equals(TriStateCondition.Unknown) && condition.GetText() != null) {
 								// Replace keeps only the last condition per table. Earlier
@@ -229,7 +230,7 @@ namespace SqlFunctions {
 			}
 		}
 		private ExpressionList<object> GetGroup(WartyMetadataType group) {
-			return planner.GetGroup(group);
+			return (planner != null) ? planner.GetGroup(group) : null;
 		}
 		/// <summary>
 		/// True when every leaf belongs to this table or passes HasAggregate() and no node is in
