@@ -152,14 +152,16 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Returns -1 when the current page cannot be positioned before its first row. The cast
-        /// assumes every result passed here implements IPageResult.
+        /// Returns -1 when the current page cannot be positioned before its first row; on success
+        /// reading is enabled again. The cast assumes every result passed here implements
+        /// IPageResult.
         /// </summary>
         protected override int GetTotalRows(IResultSet isawebRs)
         {
             int result;
             if (((IPageResult)isawebRs).SetIndexWithinPage(-1))
             {
+                this.hasRows = true;
                 result = ((IPageResult)isawebRs).GetRowsInPage();
             }
             else
