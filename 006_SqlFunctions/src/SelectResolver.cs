@@ -221,13 +221,13 @@ internal class SelectResolver : QueryNode<IDataConnection> {
 
       // '*': extend it to the inner columns
       if (columnName.Equals("*")) {
+        // The star's order is read and the star removed once, before the inner columns take
+        // consecutive orders from it.
+        int selFrom = column.Uc();
+        first.RemoveNode(column);
         foreach (ColumnNodeMap.NodeGroup occur in second.Values) {
           if (occur.HasMultipleVisible())
             ThrowDuplicateColumn(column.GetName2(), column.GetTable());
-          int selFrom = column.Uc();
-          // The star is removed once per inner group; RemoveNode asserts that the node has a
-          // group, so at least one inner group is expected.
-          first.RemoveNode(column);
           foreach (BaseQueryNode extColumn in occur.GetNodes()) {
             if (extColumn.HasNoRows())
               continue;
