@@ -576,8 +576,8 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       BaseQueryNode column = (BaseQueryNode) node;
       // Aliased as columns
       int selFrom = -1;
-      // A numeric ORDER BY term such as "2" is taken as a zero-based index into the select list,
-      // used directly by columns.Get; a non-numeric name falls back to an alias lookup below.
+      // A numeric ORDER BY term such as "2" is taken as a position in the select list, counted
+      // from 1; a non-numeric name falls back to an alias lookup below.
       if (column.IsSimple())
         selFrom = ParseOrdinal(column.UG());
       if ((selFrom < 0) &&
@@ -760,8 +760,9 @@ internal class SelectResolver : QueryNode<IDataConnection> {
   }
 
   /// <summary>
-  /// The regular expression admits digits only, so negative numbers and signs give -1. TryParse
-  /// still leaves 0 when the digits overflow Int32.
+  /// The regular expression admits digits only, so negative numbers and signs give -1. A position
+  /// counted from 1 becomes an index from 0; TryParse leaves 0 when the digits overflow Int32, which
+  /// also gives -1.
   /// </summary>
   private int ParseOrdinal(string v) {
     if (v == null
@@ -769,7 +770,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       return -1;
     int rss = -1;
     Int32.TryParse(v, out rss);
-    return rss;
+    return rss - 1;
   }
 
   private void ResolveCondition(SqlConditionNode expression,
