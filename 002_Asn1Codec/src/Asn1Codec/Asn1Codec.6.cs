@@ -81,7 +81,7 @@ namespace Asn1Codec
             {
                 this.name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("image/", this.name, 87, 'n');
             }
-            else if (((PathNode2) parent != null) && MelmeTro.unauth_rst.StringsEqual<string, string>(((PathNode2) parent).GetDotNetVersionLabel(), "textinput", 952, 965))
+            else if (((PathNode2) parent != null) && MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(((PathNode2) parent).GetDotNetVersionLabel(), 530, 549), "textinput", 952, 965))
             {
                 this.name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("textInput/", this.name, 380, '\u0145');
             }
