@@ -796,18 +796,18 @@ namespace Asn1Codec
 
         /// <summary>
         /// The image block is written only when title, url and link are all non-empty; description,
-        /// height and width are optional. Values are written without escaping.
+        /// height and width are optional. Height and width are written without escaping.
         /// </summary>
         public void WriteImage(TextBuilder2 output)
         {
             if ((ValueHelper.MeasureStringLength<string>(this.GetImageTitle(), 554, 575) != 0) && (ValueHelper.MeasureStringLength<string>(this.GetImageUrl(), 647, 658) != 0) && (ValueHelper.MeasureStringLength<string>(this.GetLastItem(), 123, 110) != 0))
             {
-                output.Append(MessageFormatter.Concat<string, string, string>("<image>\r\n<title>", this.GetImageTitle(), "</title>\r\n", '\u0252', 638));
-                output.Append(MessageFormatter.Concat<string, string, string>("<url>", this.GetImageUrl(), "</url>\r\n", '\u039A', 950));
-                output.Append(MessageFormatter.Concat<string, string, string>("<link>", this.GetLastItem(), "</link>\r\n", '\u025C', 624));
+                output.Append(MessageFormatter.Concat<string, string, string>("<image>\r\n<title>", EscapeValue(this.GetImageTitle()), "</title>\r\n", '\u0252', 638));
+                output.Append(MessageFormatter.Concat<string, string, string>("<url>", EscapeValue(this.GetImageUrl()), "</url>\r\n", '\u039A', 950));
+                output.Append(MessageFormatter.Concat<string, string, string>("<link>", EscapeValue(this.GetLastItem()), "</link>\r\n", '\u025C', 624));
                 if (ValueHelper.MeasureStringLength<string>(this.GetImageDescription(), 138, 159) > 0)
                 {
-                    output.Append(MessageFormatter.Concat<string, string, string>("<description>", this.GetImageDescription(), "</description>\r\n", '\u03CB', 999));
+                    output.Append(MessageFormatter.Concat<string, string, string>("<description>", EscapeValue(this.GetImageDescription()), "</description>\r\n", '\u03CB', 999));
                 }
                 if (ValueHelper.MeasureStringLength<string>(this.GetImageHeight(), 397, 408) > 0)
                 {
@@ -823,17 +823,22 @@ namespace Asn1Codec
 
         /// <summary>
         /// The text-input block needs all four values non-empty; if any is missing, nothing is
-        /// written. Values are written without escaping.
+        /// written. Values are escaped.
         /// </summary>
         public void WriteTextInput(TextBuilder2 output)
         {
             if ((ValueHelper.MeasureStringLength<string>(this.GetTextInputDescription(), 551, 562) != 0) && (ValueHelper.MeasureStringLength<string>(this.GetTextInputLink(), 337, 324) != 0) && (ValueHelper.MeasureStringLength<string>(this.GetTextInputName(), 70, 83) != 0) && (ValueHelper.MeasureStringLength<string>(this.GetTextInputTitle(), 236, 249) != 0))
             {
-                output.Append(MessageFormatter.Concat<string, string, string>("<textinput>\r\n<description>", this.GetTextInputDescription(), "</description>\r\n", '\u00F6', 218));
-                output.Append(MessageFormatter.Concat<string, string, string>("<link>", this.GetTextInputLink(), "</link>\r\n", '\u0129', 261));
-                output.Append("<name>" + this.GetTextInputName() + "</name>\r\n");
-                output.Append("<title>" + this.GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+                output.Append(MessageFormatter.Concat<string, string, string>("<textinput>\r\n<description>", EscapeValue(this.GetTextInputDescription()), "</description>\r\n", '\u00F6', 218));
+                output.Append(MessageFormatter.Concat<string, string, string>("<link>", EscapeValue(this.GetTextInputLink()), "</link>\r\n", '\u0129', 261));
+                output.Append("<name>" + EscapeValue(this.GetTextInputName()) + "</name>\r\n");
+                output.Append("<title>" + EscapeValue(this.GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
             }
+        }
+
+        private static string EscapeValue(string value)
+        {
+            return new RssElement("", value).ToXmlString();
         }
 
         /// <summary>
