@@ -1049,7 +1049,7 @@ namespace Asn1Codec
         /// </summary>
         public bool IsGuidPermaLink()
         {
-            if (ValueHelper.MeasureStringLength<string>(this.GetValueByPath("guid@isPermaLink"), 98, 119) > 0)
+            if (this.GetValueByPath("guid@isPermaLink") != null && ValueHelper.MeasureStringLength<string>(this.GetValueByPath("guid@isPermaLink"), 98, 119) > 0)
             {
                 bool flag = MelmeTro.unauth_rst.StringsEqual<string, string>(this.GetValueByPath("guid@isPermaLink"), "true", 99, 30);
                 this.guidPermaLink.IsEnabled = flag;
