@@ -63,14 +63,13 @@ namespace Asn1Codec
 
                   ConnectionBase parent = element.GetParent();
 
-                  // Only the image test lower-cases the parent name; the textinput test compares
-                  // the name exactly as written.
+                  // Both tests lower-case the parent name, so "textInput" is matched too.
                   if ((parent is XmlElement) && (FileServer.ToLowerText<string>(((XmlElement)parent).GetLocation(), 982, 'Ϛ') == "image"))
                   {
 
                         elementName.M = AtomFeed.ConcatValues<string, string>("image/", elementName.M, 40, 17);
                   }
-                  else if ((parent != null) && ((parent as XmlElement).GetLocation() == "textinput"))
+                  else if ((parent != null) && (FileServer.ToLowerText<string>((parent as XmlElement).GetLocation(), 982, 'Ϛ') == "textinput"))
                   {
                         elementName.M = AtomFeed.ConcatValues<string, string>("textInput/", elementName.M, 637, 580);
                   }
