@@ -323,14 +323,15 @@ namespace Asn1Codec
                         return;
                   }
 
-                  // These values are written without escaping, unlike the normal element output.
-                  builder.Append("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-                  builder.Append("<url>" + GetValue() + "</url>\r\n");
-                  builder.Append("<link>" + GetImageLink() + "</link>\r\n");
+                  // The text values are escaped as in the normal element output; height and width
+                  // are not.
+                  builder.Append("<image>\r\n<title>" + EscapeValue(GetImageTitle()) + "</title>\r\n");
+                  builder.Append("<url>" + EscapeValue(GetValue()) + "</url>\r\n");
+                  builder.Append("<link>" + EscapeValue(GetImageLink()) + "</link>\r\n");
 
                   if (StringLengthHelper.J<string>(GetEscapeMode(), 623, 588) > 0)
                   {
-                        builder.Append("<description>" + GetEscapeMode() + "</description>\r\n");
+                        builder.Append("<description>" + EscapeValue(GetEscapeMode()) + "</description>\r\n");
                   }
 
                   if (StringLengthHelper.J<string>(ToXmlString(), 462, 493) > 0)
@@ -357,10 +358,15 @@ namespace Asn1Codec
                         return;
                   }
 
-                  builder.Append("<textinput>\r\n<description>" + this.GetTextInputDescription() + "</description>\r\n");
-                  builder.Append("<link>" + this.GetTextInputLink() + "</link>\r\n");
-                  builder.Append("<name>" + this.GetTextInputName() + "</name>\r\n");
-                  builder.Append("<title>" + this.GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+                  builder.Append("<textinput>\r\n<description>" + EscapeValue(this.GetTextInputDescription()) + "</description>\r\n");
+                  builder.Append("<link>" + EscapeValue(this.GetTextInputLink()) + "</link>\r\n");
+                  builder.Append("<name>" + EscapeValue(this.GetTextInputName()) + "</name>\r\n");
+                  builder.Append("<title>" + EscapeValue(this.GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+            }
+
+            private static String EscapeValue(String value)
+            {
+                  return new FeedElement("", value).ToXmlString();
             }
             public override object Clone()
             {
