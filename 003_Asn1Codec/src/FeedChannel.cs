@@ -370,9 +370,10 @@ namespace Asn1Codec
             }
             public override object Clone()
             {
-                  // The new channel comes from the default constructor, so it already carries the
-                  // reset defaults before the children are copied in.
+                  // The new channel comes from the default constructor; its reset defaults are
+                  // cleared before the children are copied in.
                   FeedChannel channel = new FeedChannel();
+                  HashWriter.ClearArrayList<ArrayList>(channel, 345, 314);
 
                   for (int index = 0, length = base.ItemCount(); index < length; index++)
                   {
