@@ -350,8 +350,10 @@ namespace Asn1Codec
             public override object Clone()
             {
                   // Trailing text is copied with the children; the permalink field and cached
-                  // markup are not, and the copy starts dirty.
+                  // markup are not, and the copy starts dirty. The constructor's empty title,
+                  // description and link are cleared first.
                   FeedElement przNews = new FeedItem();
+                  HashWriter.ClearArrayList<ArrayList>(przNews, 345, 314);
                   for (int index = 0, length = base.ItemCount(); index < length; index++)
                   {
                         if (GetItem(index) is ICloneable)
