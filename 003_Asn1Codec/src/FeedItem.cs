@@ -216,7 +216,7 @@ namespace Asn1Codec
 
                   // A stored attribute value overrides the field and also updates it; any value
                   // other than "true" reads as false.
-                  if (StringLengthHelper.J<string>(base.GetPathValue(ItemGuidIsPermaLinkKey), 740, 711) > 0)
+                  if (base.GetPathValue(ItemGuidIsPermaLinkKey) != null && StringLengthHelper.J<string>(base.GetPathValue(ItemGuidIsPermaLinkKey), 740, 711) > 0)
                   {
                         isPermaLink = base.GetPathValue(ItemGuidIsPermaLinkKey) == "true";
                   }
