@@ -1631,6 +1631,23 @@ namespace MelmeTro.Tests
       }
     }
     [Fact]
+    public void ODataClientReadsAPropertyThatCarriesAnAnnotationOtherThanItsType()
+    {
+      const string prices = "{\"@odata.context\":\"http://svc.test/$metadata#Items\",\"value\":["
+        + "{\"@odata.id\":\"Items(1)\",\"Id\":1,\"Price@Measures.ISOCurrency\":\"EUR\",\"Price\":9}]}";
+      using (var server = new FeedServer("application/json", prices))
+      using (var odata = new Asn1Codec.ODataRequestClient(null, new object()))
+      {
+        odata.SetServiceRoot(server.Url + "svc");
+        odata.SetResourcePath("Items");
+        odata.SendActionRequest();
+        odata.SetEntryIndex(0);
+        var names = new System.Collections.Generic.List<string>();
+        foreach (Asn1Codec.EdmTypeInfo property in odata.GetEntryProperties()) names.Add(property.ContributorUri() + "=" + property.GetPassword());
+        Assert.Equal(new[] { "Id=1", "Price=9" }, names);
+      }
+    }
+    [Fact]
     public void ODataClientTurnsAnErrorReplyIntoAServerResponseError()
     {
       System.Net.HttpListener http;

@@ -306,9 +306,10 @@ namespace Asn1Codec {
 					int marker = ResponseState.FindCharIndex<string>(name, '@', '$', '\u0018');
 					if (marker > 0) {
 						// property annotation, e.g. Price@odata.type
-						annotatedName = BufferHelper.o(name, 0, marker);
-						if (MelmeTro.unauth_rst.StringsEqual<string, string>(BufferHelper.Substring2(name, marker), "@odata.type", 306, 335))
+						if (MelmeTro.unauth_rst.StringsEqual<string, string>(BufferHelper.Substring2(name, marker), "@odata.type", 306, 335)) {
+							annotatedName = BufferHelper.o(name, 0, marker);
 							annotatedType = child.GetName();
+						}
 						child = child.GetPreviousSibling() as PathNode;
 						continue;
 					}
