@@ -491,12 +491,11 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// Forces the JSON property list to be built. It assumes JSON mode with a tree, otherwise
-		/// properties stays null.
+		/// Forces the property list to be built, from the JSON tree or from the Atom XML.
 		/// </summary>
 		public byte[] SerializeProperties() {
 			JsonWriter2 u = new JsonWriter2();
-			EnsureProperties();
+			GetProperties();
 			EntryList Rk = new EntryList();
 			int SP = 0;
 
