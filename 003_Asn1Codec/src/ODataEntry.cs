@@ -270,8 +270,8 @@ namespace Asn1Codec {
 					int typeInfoPos = EntryAttributes.IndexOfChar<string>(nodeName, '@', 106, 's');
 					if (typeInfoPos > 0)
 					{
-						propType = TextCodec3.SubstringRange(nodeName, 0, typeInfoPos);
 						if (XmlName.AreEqual<string, string>(TextCodec3.SubstringFrom(nodeName, typeInfoPos), "@odata.type", 971, 956)) {
+							propType = TextCodec3.SubstringRange(nodeName, 0, typeInfoPos);
 							typeReference = child.GetText();
 						}
 
