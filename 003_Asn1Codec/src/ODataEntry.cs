@@ -494,7 +494,7 @@ namespace Asn1Codec {
 		public byte[] GetAuthorUri()
 		{
 			JsonWriter values = new JsonWriter();
-			EnsureProperties();
+			GetParent();
 
 			NamespaceList list = new NamespaceList();
 
