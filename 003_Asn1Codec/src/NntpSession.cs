@@ -1033,6 +1033,7 @@ namespace Asn1Codec {
 					OpenMime(1);
 					base.ReceiveState = 3;
 					base.BodyLineCount = 0L;
+					state.AtLineStart = true;
 					if (aa.Length == 0) {
 						break;
 					}
