@@ -67,11 +67,15 @@ public sealed class TextValue : KeyBase
 	}
 
 	/// <summary>
-	/// Shallow copy: the clone shares the same inner holder, so SetInner on one changes the other.
+	/// Shallow copy, given its own inner holder with the same value, so SetInner on one leaves
+	/// the other alone.
 	/// </summary>
 	public override Object Clone()
 	{
-		return MemberwiseClone();
+		TextValue copy = (TextValue) MemberwiseClone();
+		copy.inner = new FtpSession.ScratchHolder();
+		copy.inner.Payload = this.inner.Payload;
+		return copy;
 	}
 }
 }
