@@ -215,7 +215,7 @@ namespace SqlFunctions
 		{
 			state = 0; inScript = false; elementName = ""; attributeName = ""; position = 0; tagStart = 0;
 			rawStart = 0; rawEnd = 0; textStart = 0; textEnd = 0; tokenStart = 0; tokenEnd = 0; entityStart = 0; entityEnd = 0;
-			openElements.Clear(); namespaceScopes.ResetScopes(); currentNode = null;
+			openElements.Clear(); nameStack.Clear(); namespaceScopes.ResetScopes(); currentNode = null;
 			selectedNode = null; attributes.Clear(); namespaceDeclarations.Clear(); stringCache = new StringCache();
 			textBuffer = new StringBuilder(); SetEncoding("utf-8");
 		}
@@ -771,7 +771,7 @@ namespace SqlFunctions
 						if ((charClasses[c] & 4) == 0 && c != '#')
 						{
 							rawEnd = position; entityEnd = position - 1; FlushText(0);
-							string text = ResolveEntity(c); textEnd = position; EmitEntityText(text);
+							string text = ResolveEntity(c); textEnd = c == ';' ? position : position - 1; EmitEntityText(text);
 							state = 0; if (c != ';') position--;
 						}
 						else { if (position == end) return; c = textBuffer[position++]; }
@@ -968,7 +968,7 @@ namespace SqlFunctions
 								if (textBuffer[position - 2] == '/') HandleEmptyElement(); else HandleStartTag(false);
 								state = 8;
 							}
-							else state = 5;
+							else state = 3;
 						}
 					}
 					break;
@@ -1011,7 +1011,11 @@ namespace SqlFunctions
 					while (state == 7)
 					{
 						bool isEnd = c == '>';
-						if (c == '&') { state = 15; entityStart = position; }
+						if (c == '&')
+						{
+							if (!hasEntityValue) { hasEntityValue = true; valueBuilder.q(0); }
+							tokenEnd = position - 1; state = 15; entityStart = position;
+						}
 						else if ((charClasses[c] & 1) != 0 || isEnd)
 						{
 							tokenEnd = position - 1; bool selfClosing = textBuffer[position - 2] == '/';
