@@ -632,6 +632,7 @@ namespace Asn1Codec {
 			this.entityStart = 0;
 			this.context.I = 0;
 			this.openElementNames.Clear();
+			this.elementNameStack.Clear();
 			this.scopeStack.Reset();
 			this.currentNode = null;
 			this.contextNode = null;
@@ -2045,7 +2046,7 @@ namespace Asn1Codec {
 							this.context.I = (this.PQ - 1);
 							this.FlushText(0);
 							string entity = this.ResolveEntity(c);
-							this.PD = this.PQ;
+							this.PD = (c == ';') ? this.PQ : (this.PQ - 1);
 							this.AppendEntityText(entity);
 							this.parserState = StateText;
 							if (c != ';')
@@ -2464,7 +2465,7 @@ namespace Asn1Codec {
 								}
 								else
 								{
-									this.parserState = StateAfterAttributeName;
+									this.parserState = StateInTag;
 								}
 							}
 							break;
@@ -2568,6 +2569,12 @@ namespace Asn1Codec {
 						bool isClose = (c == '>');
 						if (c == '&')
 						{
+							if (!this.context.x)
+							{
+								this.context.x = true;
+								this.attributeValue.SetLength(0);
+							}
+							this.context.t = (this.PQ - 1);
 							this.parserState = StateUnquotedEntity;
 							this.entityStart = this.PQ;
 							break;
