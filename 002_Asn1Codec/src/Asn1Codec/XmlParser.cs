@@ -2151,7 +2151,7 @@ namespace Asn1Codec
 							state = StateTagClosed;
 							break;
 						}
-						state = c == '=' ? StateBeforeValue : StateAfterAttributeName;
+						state = c == '=' ? StateBeforeValue : StateInTag;
 					}
 					else
 					{
