@@ -1273,9 +1273,9 @@ namespace SqlFunctions
 							CloseStartTag();
 							break;
 						}
-						// '=' leads to value parsing. '/' goes to state 5, and the attribute has
+						// '=' leads to value parsing. '/' goes to state 3, and the attribute has
 						// already been completed as a name without a value.
-						state = c == '=' ? 6 : 5;
+						state = c == '=' ? 6 : 3;
 					}
 					else
 					{
