@@ -1885,7 +1885,7 @@ namespace Ciphers
 							state = StateAfterTag;
 							break;
 						}
-						state = c == '=' ? StateBeforeAttributeValue : StateAfterAttributeName;
+						state = c == '=' ? StateBeforeAttributeValue : StateInTag;
 					}
 					else
 					{
