@@ -97,7 +97,7 @@ namespace Asn1Codec
 		}
 		internal ByteBuilder PutSegment(byte[] data, int offset, int count)
 		{
-			return ((this.length == 0) ? this.AssignSegment(data, offset, count) : this.AppendSegment(data, offset, count));
+			return ((this.length == 0) ? this.AssignSegment(data, offset, count) : this.AppendSegment(data, offset, offset + count));
 		}
 		internal ByteBuilder AppendBuilder(ByteBuilder other)
 		{
