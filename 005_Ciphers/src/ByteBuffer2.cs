@@ -110,7 +110,7 @@ namespace Ciphers
 
         public ByteBuffer2 Put(byte[] e, int i, int k)
         {
-            return this.count == 0 ? this.SetContents(e, i, k) : this.Append(e, i, k);
+            return this.count == 0 ? this.SetContents(e, i, k) : this.Append(e, i, i + k);
         }
 
         public ByteBuffer2 SetFrom(ByteBuffer2 e)
