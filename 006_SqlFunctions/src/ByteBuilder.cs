@@ -73,7 +73,7 @@ namespace SqlFunctions {
         }
 
         internal ByteBuilder AppendRange(byte[] data, int offset, int size) {
-            return count == 0 ? Replace(data, offset, size) : AppendSegment(data, offset, size);
+            return count == 0 ? Replace(data, offset, size) : AppendSegment(data, offset, offset + size);
         }
 
         internal ByteBuilder AppendText(string text) {
