@@ -112,7 +112,7 @@ namespace Asn1Codec
 
 		internal ByteBuffer AssignOrAppendRange(byte[] buff, int offset, int count)
 		{
-			return (this.length == 0) ? this.SetContent(buff, offset, count) : this.AppendRange(buff, offset, count);
+			return (this.length == 0) ? this.SetContent(buff, offset, count) : this.AppendRange(buff, offset, offset + count);
 		}
 
 		internal ByteBuffer AppendBuffer(ByteBuffer buff)
