@@ -116,7 +116,7 @@ namespace Ciphers
 
         internal ByteBuffer AssignOrAppendRange(byte[] value_data, int srcoffset, int msglen)
         {
-            var parent = _length == 0 ? SetContent(value_data, srcoffset, msglen) : AppendRange(value_data, srcoffset, msglen);
+            var parent = _length == 0 ? SetContent(value_data, srcoffset, msglen) : AppendRange(value_data, srcoffset, srcoffset + msglen);
             return parent as ByteBuffer;
         }
 
