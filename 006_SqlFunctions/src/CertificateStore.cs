@@ -738,9 +738,9 @@ namespace SqlFunctions
 				{
 					throw new AuthException("Error decoding MAGIC.");
 				}
-				// The cipher name is read and discarded. Decryption below always uses AES-CBC with
-				// a 32-byte key whenever the KDF is "bcrypt".
-				buffer.ReadStringField();
+				// Decryption below uses AES-CTR for "aes256-ctr" and otherwise AES-CBC, with a
+				// 32-byte key whenever the KDF is "bcrypt".
+				string cipherName = buffer.ReadStringField();
 				string kdfName = buffer.ReadStringField();
 				if (ByteUtils.S(kdfName, "none"))
 				{
@@ -806,13 +806,21 @@ namespace SqlFunctions
 					{
 						throw new AuthException(271, AuthException.D(ex));
 					}
-					// No padding is applied, so privateLength must be a multiple of the AES block
-					// size (16). Otherwise TransformFinalBlock fails, and that failure is reported
-					// as a decode error below.
-					CryptoHelper.SetCipherMode(aes, System.Security.Cryptography.CipherMode.CBC);
-					CryptoHelper.SetPadding(aes, System.Security.Cryptography.PaddingMode.None);
-					System.Security.Cryptography.ICryptoTransform decryptor = aes.CreateDecryptor(aesKey, aesIv);
-					byte[] decrypted = decryptor.TransformFinalBlock(buffer.ReadBytesExact(privateLength), 0, privateLength);
+					byte[] decrypted;
+					if (ByteUtils.S(cipherName, "aes256-ctr"))
+					{
+						decrypted = DecryptCtr(aes, aesKey, aesIv, buffer.ReadBytesExact(privateLength));
+					}
+					else
+					{
+						// No padding is applied, so privateLength must be a multiple of the AES
+						// block size (16). Otherwise TransformFinalBlock fails, and that failure is
+						// reported as a decode error below.
+						CryptoHelper.SetCipherMode(aes, System.Security.Cryptography.CipherMode.CBC);
+						CryptoHelper.SetPadding(aes, System.Security.Cryptography.PaddingMode.None);
+						System.Security.Cryptography.ICryptoTransform decryptor = aes.CreateDecryptor(aesKey, aesIv);
+						decrypted = decryptor.TransformFinalBlock(buffer.ReadBytesExact(privateLength), 0, privateLength);
+					}
 					// Replaces the buffer contents with the plaintext, so the reads that follow
 					// start at the beginning of the decrypted private section.
 					buffer.Reset();
@@ -871,6 +879,29 @@ namespace SqlFunctions
 				throw new AuthException(271, "Failed to decode OpenSSH private key: " + AuthException.D(ex));
 			}
 			return key;
+		}
+		private static byte[] DecryptCtr(System.Security.Cryptography.SymmetricAlgorithm aes, byte[] key, byte[] iv, byte[] data)
+		{
+			aes.Mode = System.Security.Cryptography.CipherMode.ECB;
+			aes.Padding = System.Security.Cryptography.PaddingMode.None;
+			byte[] counter = (byte[])iv.Clone();
+			byte[] block = new byte[16];
+			byte[] output = new byte[data.Length];
+			using (System.Security.Cryptography.ICryptoTransform encryptor = aes.CreateEncryptor(key, new byte[16]))
+			{
+				for (int i = 0; i < data.Length; i += 16)
+				{
+					encryptor.TransformBlock(counter, 0, 16, block, 0);
+					for (int j = 0; j < 16 && i + j < data.Length; j++)
+					{
+						output[i + j] = (byte)(data[i + j] ^ block[j]);
+					}
+					for (int k = 15; k >= 0 && ++counter[k] == 0; k--)
+					{
+					}
+				}
+			}
+			return output;
 		}
 		private static AsymmetricKeyBase ParsePkcs8PrivateKey(byte[] data, bool prependZero, bool encrypted, string password, string label)
 		{
