@@ -658,9 +658,9 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("Error decoding MAGIC.");
 				}
-				// The cipher name is skipped; when the KDF is bcrypt the private section is always
-				// decrypted as AES-CBC with the derived 32-byte key and 16-byte IV.
-				buffer.Be();
+				// When the KDF is bcrypt the private section is decrypted with the derived 32-byte
+				// key and 16-byte IV, as AES-CTR for "aes256-ctr" and otherwise as AES-CBC.
+				string cipherName = buffer.Be();
 				string kdfName = buffer.Be();
 				if (PemEncodingHelper.EqualsIgnoreCase(kdfName, "none"))
 				{
@@ -714,13 +714,22 @@ namespace Asn1Codec
 					{
 						throw new OpmlException(271, OpmlException.GetErrorText(ex));
 					}
-					CryptoHelper.SetCipherMode(aes, CipherMode.CBC);
-					CryptoHelper.SetPaddingMode(aes, PaddingMode.None);
-					ICryptoTransform decryptor = (ICryptoTransform)MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(aes, cipherKey, iv, 107, 38);
-					// No padding is removed; the private section's length is expected to be a
-					// whole number of AES blocks. The decrypted bytes are then written back into
-					// the buffer so the reads below parse the plain text.
-					byte[] plain = decryptor.TransformFinalBlock(buffer.yq(encryptedLength), 0, encryptedLength);
+					byte[] plain;
+					if (PemEncodingHelper.EqualsIgnoreCase(cipherName, "aes256-ctr"))
+					{
+						plain = DecryptCtr(aes, cipherKey, iv, buffer.yq(encryptedLength));
+					}
+					else
+					{
+						CryptoHelper.SetCipherMode(aes, CipherMode.CBC);
+						CryptoHelper.SetPaddingMode(aes, PaddingMode.None);
+						ICryptoTransform decryptor = (ICryptoTransform)MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(aes, cipherKey, iv, 107, 38);
+						// No padding is removed; the private section's length is expected to be a
+						// whole number of AES blocks.
+						plain = decryptor.TransformFinalBlock(buffer.yq(encryptedLength), 0, encryptedLength);
+					}
+					// The decrypted bytes are written back into the buffer so the reads below
+					// parse the plain text.
 					buffer.HasValidTerminator();
 					buffer.r(plain, 0, plain.Length);
 				}
@@ -781,6 +790,30 @@ namespace Asn1Codec
 				throw new OpmlException(271, "Failed to decode OpenSSH private key: " + OpmlException.GetErrorText(ex));
 			}
 			return key as KeyBase;
+		}
+
+		private static byte[] DecryptCtr(SymmetricAlgorithm aes, byte[] key, byte[] iv, byte[] data)
+		{
+			aes.Mode = CipherMode.ECB;
+			aes.Padding = PaddingMode.None;
+			byte[] counter = (byte[])iv.Clone();
+			byte[] block = new byte[16];
+			byte[] output = new byte[data.Length];
+			using (ICryptoTransform encryptor = aes.CreateEncryptor(key, new byte[16]))
+			{
+				for (int i = 0; i < data.Length; i += 16)
+				{
+					encryptor.TransformBlock(counter, 0, 16, block, 0);
+					for (int j = 0; j < 16 && i + j < data.Length; j++)
+					{
+						output[i + j] = (byte)(data[i + j] ^ block[j]);
+					}
+					for (int k = 15; k >= 0 && ++counter[k] == 0; k--)
+					{
+					}
+				}
+			}
+			return output;
 		}
 
 		private static KeyBase DecodePkcs8Key(byte[] data, bool decodeText, bool encrypted, string passphrase, string keyName)
