@@ -505,8 +505,9 @@ namespace Ciphers {
                 if (!ByteConverter.EqualsIgnoreCase(magic, OpenSshMagic)) {
                     throw new CodecException("Error decoding MAGIC.");
                 }
-                // The cipher name is skipped; a bcrypt KDF is always decrypted as AES in CBC mode.
-                reader.ReadDefaultString();
+                // A bcrypt KDF is decrypted as AES in CTR mode for "aes256-ctr", otherwise in CBC
+                // mode.
+                string cipherName = reader.ReadDefaultString();
                 string kdfName = reader.ReadDefaultString();
                 if (ByteConverter.EqualsIgnoreCase(kdfName, "none")) {
                     // With no KDF the options field is an empty string, so it is skipped as a
@@ -550,12 +551,17 @@ namespace Ciphers {
                     } catch (Exception e) {
                         throw new CodecException(271, CodecException.GetMessage(e));
                     }
-                    CryptoBridge.SetCipherMode(aesAlg, CipherMode.CBC);
-                    // No padding: the private section is a whole number of AES blocks and its own
-                    // padding stays in the decrypted data.
-                    CryptoBridge.SetPadding(aesAlg, PaddingMode.None);
-                    ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesKey, aesIv);
-                    byte[] decrypted = decryptor.TransformFinalBlock(reader.ReadBytesOf(length), 0, length);
+                    byte[] decrypted;
+                    if (ByteConverter.EqualsIgnoreCase(cipherName, "aes256-ctr")) {
+                        decrypted = DecryptCtr(aesAlg, aesKey, aesIv, reader.ReadBytesOf(length));
+                    } else {
+                        CryptoBridge.SetCipherMode(aesAlg, CipherMode.CBC);
+                        // No padding: the private section is a whole number of AES blocks and its
+                        // own padding stays in the decrypted data.
+                        CryptoBridge.SetPadding(aesAlg, PaddingMode.None);
+                        ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesKey, aesIv);
+                        decrypted = decryptor.TransformFinalBlock(reader.ReadBytesOf(length), 0, length);
+                    }
                     // The reader is pointed at the decrypted bytes, so the reads below use them
                     // instead of the ciphertext.
                     reader.Reset();
@@ -603,6 +609,25 @@ namespace Ciphers {
                 throw new CodecException(271, MelmeTro.BeldeVio.ListFeeds.ConcatStrings("Failed to decode OpenSSH private key: ", CodecException.GetMessage(e), Asn1Codec.SessionBase.SetupFailureCode, 391));
             }
             return key;
+        }
+
+        private static byte[] DecryptCtr(SymmetricAlgorithm aes, byte[] key, byte[] iv, byte[] data) {
+            aes.Mode = CipherMode.ECB;
+            aes.Padding = PaddingMode.None;
+            byte[] counter = (byte[])iv.Clone();
+            byte[] block = new byte[16];
+            byte[] output = new byte[data.Length];
+            using (ICryptoTransform encryptor = aes.CreateEncryptor(key, new byte[16])) {
+                for (int i = 0; i < data.Length; i += 16) {
+                    encryptor.TransformBlock(counter, 0, 16, block, 0);
+                    for (int j = 0; j < 16 && i + j < data.Length; j++) {
+                        output[i + j] = (byte)(data[i + j] ^ block[j]);
+                    }
+                    for (int k = 15; k >= 0 && ++counter[k] == 0; k--) {
+                    }
+                }
+            }
+            return output;
         }
 
         /// <summary>
