@@ -1165,7 +1165,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				// found stays null when nothing matches, and the next call then dereferences it.
+				// found stays null when nothing matches, and null is then returned.
 				SignerEntry found = null;
 				for (int i = 0; i < Entries.ItemCount(); i++)
 				{
@@ -1187,7 +1187,7 @@ namespace Asn1Codec
 						found = entry;
 					}
 				}
-				result = GetPublicKeyData(found.SignerCertificate);
+				result = GetPublicKeyData(found != null ? found.SignerCertificate : null);
 			}
 			return result as KeyData2;
 		}
