@@ -158,8 +158,7 @@ namespace Ciphers
 		
 		/// <summary>
 		/// Later matches overwrite earlier ones, so the last matching certificate wins; a match on
-		/// rawData can override a subject match. With no match, selected stays null and the
-		/// dereference below throws.
+		/// rawData can override a subject match. With no match an empty string is returned.
 		/// </summary>
 		public override string Encode(string subject, byte[] rawData)
 		{
@@ -179,6 +178,10 @@ namespace Ciphers
 				{
 					selected = entry;
 				}
+			}
+			if (selected == null)
+			{
+				return "";
 			}
 			return (string)CertificateStore2.GetSerialNumber((CertificateChoice)selected.Certificate);
 		}
