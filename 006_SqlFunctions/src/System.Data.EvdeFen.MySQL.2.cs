@@ -294,6 +294,9 @@ namespace SqlFunctions {
                     found = entry;
                 }
             }
+            if (found == null) {
+                return "";
+            }
             return GetCommonName(found.certificate);
         }
 
