@@ -604,10 +604,10 @@ namespace Asn1Codec
 				this.ParseHeader(parts.J(0), context.Header);
 				context.Payload.l();
 				SignatureCryptoHelper.DecodeStringToBuffer(parts.J(1), context.Payload);
+				context.Signature.l();
 
 				if (parts.v() == 3)
 				{
-					context.Signature.l();
 					SignatureCryptoHelper.DecodeStringToBuffer(parts.J(2), context.Signature);
 				}
 			}
