@@ -321,7 +321,13 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex1)
 					{
+						CleanupOutput();
 						throw new PgpException(306, "An I/O exception has occurred: " + PgpException.GetMessage(ex1));
+					}
+					catch (Exception)
+					{
+						CleanupOutput();
+						throw;
 					}
 				}
 				else
