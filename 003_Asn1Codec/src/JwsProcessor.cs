@@ -538,9 +538,9 @@ namespace Asn1Codec
 				ParseCompact(parser.GetString(0), parts.Header);
 				parts.Payload.Clear();
 				PemEncoder.Base64UrlDecode(parser.GetString(1), parts.Payload);
+				parts.Signature.Clear();
 				if (parser.Count() == 3)
 				{
-					parts.Signature.Clear();
 					PemEncoder.Base64UrlDecode(parser.GetString(2), parts.Signature);
 				}
 			}
