@@ -167,9 +167,8 @@ namespace Asn1Codec
 
 		public override int GetHashCode()
 		{
-			// The hash comes from the base object, so two equal addresses can hash differently;
-			// lookups by value in a hash table will miss.
-			return base.GetHashCode();
+			// The hash comes from Origin, which Equals compares, so equal addresses hash alike.
+			return Origin == null ? 0 : Origin.GetHashCode();
 		}
 	}
 }
