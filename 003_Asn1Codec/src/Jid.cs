@@ -112,7 +112,7 @@ namespace Asn1Codec {
     }
 
     public override int GetHashCode() {
-      int h = base.GetHashCode();
+      int h = BareJid == null ? 0 : BareJid.ToLowerInvariant().GetHashCode();
       return h;
     }
   }
