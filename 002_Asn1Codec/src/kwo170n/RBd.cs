@@ -81,8 +81,8 @@ namespace kwo170n
          // Reads accumulate into the buffer after any prefix bytes. Only a completely full buffer
          // goes through TransformBlock; a short read ends the loop so the final call can pad the
          // remainder.
-         while ((filled += input.cY
-            ((byte[]) inputBuffer, filled, ((byte[]) inputBuffer).Length - filled)) > 0)
+         while ((filled += Math.Max(0, input.cY
+            ((byte[]) inputBuffer, filled, ((byte[]) inputBuffer).Length - filled))) > 0)
          {
             // Breaking here leaves the partial data in the buffer for TransformFinalBlock below.
             if (filled != ((byte[]) inputBuffer).Length)
