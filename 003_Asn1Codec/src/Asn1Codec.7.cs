@@ -77,7 +77,7 @@ namespace Asn1Codec
 				// the tail, plus any prefix bytes, in the buffer for TransformFinalBlock. Since
 				// count accumulates, the read starts after the prefix, so prefix and input go
 				// through the cipher as one run.
-				while ((count += input.ReadRange(inputBuffer, count, inputBuffer.Length - count)) > 0 && count == inputBuffer.Length)
+				while ((count += Math.Max(0, input.ReadRange(inputBuffer, count, inputBuffer.Length - count))) > 0 && count == inputBuffer.Length)
 				{
 					written = ((ICryptoTransform)transform).TransformBlock(inputBuffer, 0, count, outputBuffer, 0);
 					for (int k = 0; k < hashes.Length; k++)
@@ -271,7 +271,7 @@ namespace Asn1Codec
 			}
 			// Same accumulate-and-flush loop as the RC2 stream decryptor: only full buffers go
 			// through TransformBlock, and the final partial buffer goes to TransformFinalBlock.
-			while ((count += input.ReadRange(inputBuffer, count, inputBuffer.Length - count)) > 0 && count == inputBuffer.Length)
+			while ((count += Math.Max(0, input.ReadRange(inputBuffer, count, inputBuffer.Length - count))) > 0 && count == inputBuffer.Length)
 			{
 				written = ((ICryptoTransform)transform).TransformBlock(inputBuffer, 0, count, outputBuffer, 0);
 				for (int k = 0; k < hashes.Length; k++)
