@@ -78,9 +78,8 @@ namespace Ciphers
             }
             // Reads keep appending after any bytes already in input, including the prefix, until
             // the buffer holds exactly 1000 blocks. A short read ends the loop, so the leftover
-            // bytes go only to the final block. If the source reports -1 while count is 0, the
-            // loop exits with count -1, which the final calls map to a length of 0.
-            while ((count = count + source.ReadBlock(input, count, input.Length - count)) > 0)
+            // bytes go only to the final block. A -1 from the source adds nothing.
+            while ((count = count + Math.Max(0, source.ReadBlock(input, count, input.Length - count))) > 0)
             {
                 // Only a completely full buffer goes through TransformBlock. Any partial tail must
                 // reach TransformFinalBlock so padding is applied exactly once, at the end.
@@ -344,7 +343,7 @@ namespace Ciphers
             }
             // This is the same fill-until-full loop as the RC2 stream method. A partial buffer
             // ends the loop and is handled as the padded final block.
-            while ((count = count + source.ReadBlock(input, count, input.Length - count)) > 0)
+            while ((count = count + Math.Max(0, source.ReadBlock(input, count, input.Length - count))) > 0)
             {
                 if (count != input.Length)
                 {
