@@ -2213,15 +2213,14 @@ namespace SqlFunctions
 				{
 					// Byte 9 of the status line is the first digit of the status code, just after
 					// "HTTP/1.x ". For "HTTP/1.0 200 Connection established" it is '2' (50), which
-					// opens the tunnel. A '4' (52) is turned into a firewall error. Any other
-					// first digit, such as a 3xx, neither completes nor throws here. A status line
-					// shorter than 10 bytes throws inside the try and is reported as the same
-					// firewall error.
+					// opens the tunnel. Any other first digit, such as a 4xx or 3xx, is turned into
+					// a firewall error. A status line shorter than 10 bytes throws inside the try
+					// and is reported as the same firewall error.
 					if (proxyStatusLine[9] == 50)
 					{
 						CompleteConnection();
 					}
-					else if (proxyStatusLine[9] == 52)
+					else
 					{
 						throw new AuthException(118, "Firewall error. " + ByteUtils.Decode(proxyStatusLine, httpErrorEncoding) + ".");
 					}
