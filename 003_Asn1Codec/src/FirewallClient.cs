@@ -2544,7 +2544,7 @@ namespace Asn1Codec
 					{
 						OnFirewallConnected();
 					}
-					else if (aqw[9] == 52)
+					else
 					{
 						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
 					}
