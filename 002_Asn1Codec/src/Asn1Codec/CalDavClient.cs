@@ -1646,7 +1646,7 @@ namespace Asn1Codec
         ac.l(an);
       }
       if (aj != null && ValueHelper.MeasureStringLength<string>(aj, 45, 56) != 0)
-        ac.l(">" + aj + "</" + ad + af + ">\r\n");
+        ac.l(">" + aj.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + ad + af + ">\r\n");
       else
         ac.l("/>\r\n");
     }
