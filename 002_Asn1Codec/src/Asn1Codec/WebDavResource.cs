@@ -361,7 +361,7 @@ namespace Asn1Codec
             return metadata.Info.GetItem(index) as DavProperty;
         }
         /// <summary>
-        /// Rejects indexes outside 0..count-1. A null slot is filled with a new ResourceLocator
+        /// Rejects indexes outside 0..count-1. A null slot is filled with a new DavProperty
         /// inserted at that index, which pushes the null back one place instead of replacing it.
         /// </summary>
         internal void EnsureProperty(int index)
@@ -372,7 +372,7 @@ namespace Asn1Codec
             }
             if (metadata.Info.GetItem(index) == null)
             {
-                metadata.Info.InsertAtIndex((object)new ResourceLocator(), index);
+                metadata.Info.InsertAtIndex((object)new DavProperty(), index);
             }
         }
         internal void GetAttendeeList()
