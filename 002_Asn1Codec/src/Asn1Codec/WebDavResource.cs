@@ -61,8 +61,7 @@ namespace Asn1Codec
         /// </summary>
         private int maxResources;
         /// <summary>
-        /// When true, "Overwrite: T" is sent on COPY and MOVE. When false, no Overwrite header is
-        /// sent at all.
+        /// "Overwrite: T" is sent on COPY and MOVE when true, "Overwrite: F" when false.
         /// </summary>
         private bool overwrite;
         protected internal string LockScopeValue;
@@ -842,6 +841,10 @@ namespace Asn1Codec
             if (overwrite)
             {
                 headers.Append("Overwrite: ").Append("T").Append("\r\n");
+            }
+            else
+            {
+                headers.Append("Overwrite: ").Append("F").Append("\r\n");
             }
             if (ValueHelper.MeasureStringLength<string>(metadata.Caption, 66, 87) > 0)
             {
