@@ -1083,26 +1083,26 @@ namespace Asn1Codec
             if (gny != null)
             {
                 gny.OnLongEvent(index, position, percent, data);
-                try
+            }
+            try
+            {
+                // Only body chunks (index 1) of an XML request with a 2xx status are parsed.
+                // Parse errors are reported, not thrown, so the transfer keeps going.
+                if (index == 1 && parseState == 1 && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(hK(Qf()), "2", 813, 773))
                 {
-                    // Only body chunks (index 1) of an XML request with a 2xx status are parsed.
-                    // Parse errors are reported, not thrown, so the transfer keeps going.
-                    if (index == 1 && parseState == 1 && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(hK(Qf()), "2", 813, 773))
+                    try
                     {
-                        try
-                        {
-                            string text = BufferHelper.UI(data);
-                            multiStatusHandler.WriteRaw(text);
-                        }
-                        catch (OpmlException ex)
-                        {
-                            this.ReportError(ex);
-                        }
+                        string text = BufferHelper.UI(data);
+                        multiStatusHandler.WriteRaw(text);
+                    }
+                    catch (OpmlException ex)
+                    {
+                        this.ReportError(ex);
                     }
                 }
-                catch (OpmlException)
-                {
-                }
+            }
+            catch (OpmlException)
+            {
             }
         }
         public override void RaiseStatus(string field, int code, string value, string extra)
