@@ -464,11 +464,10 @@ if (i == -1)
 {
 for (int j = 0; j < axs.ItemCount(); j++)
 {
-// The loop variable is overwritten by the search, so this loop runs at most once in practice.
-j = FindEmptyPropertyIndex();
-if (j == -1)
+// Slots with a name are passed over.
+if (!PemEncodingHelper.EqualsIgnoreCase("", GetProperty(j).GetOsMajor()))
 {
-break;
+continue;
 }
 if (GetProperty(j).GetEtag() == "")
 {
