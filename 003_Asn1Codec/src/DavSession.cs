@@ -772,8 +772,8 @@ if (xV().GetHost().Length > 0)
 return (TextBuilder2)aa;
 }
 /// <summary>
-/// Sends COPY or MOVE to the Destination. Overwrite is sent only when true, so the server's default
-/// applies otherwise. A 207 multi-status reply is treated as a failure.
+/// Sends COPY or MOVE to the Destination, with Overwrite T or F. A 207 multi-status reply is
+/// treated as a failure.
 /// </summary>
 private void TransferResource(string aa, string ac, string ad)
 {
@@ -783,6 +783,10 @@ AppendDepthHeader((TextBuilder2)a);
 if (overwrite)
 {
 ((TextBuilder2)a).Append("Overwrite: ").Append("T").Append("\r\n");
+}
+else
+{
+((TextBuilder2)a).Append("Overwrite: ").Append("F").Append("\r\n");
 }
 if (lockToken.Length > 0)
 {
