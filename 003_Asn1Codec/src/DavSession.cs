@@ -1021,6 +1021,7 @@ public override void OnDataReceived(int aa, long ac, byte[] ad)
 if (eventSink != null)
 {
 eventSink.A(aa, ac, Buffers[aa].Q(ac), ad);
+}
 try
 {
 // Only buffer 1 data is parsed, only while an XML request is in progress, and only when the status
@@ -1040,7 +1041,6 @@ Y(e);
 }
 catch (OpmlException)
 {
-}
 }
 }
 public override void OnElementStart(string aa, int ac, string ad, string ae)
