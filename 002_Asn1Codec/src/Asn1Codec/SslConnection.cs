@@ -186,6 +186,8 @@ namespace Asn1Codec {
         {
             state.Formatter = value as ApplicationSinkBase;
             dataBuffer = new byte[EmptyByteArrays.m];
+            state.Length = 0;
+            state.Offset = 0;
             state.IsOuter = false;
             state.HasGroup = state.HasOrder = false;
             state.Alias = "";
