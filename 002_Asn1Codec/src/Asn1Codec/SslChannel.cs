@@ -146,6 +146,8 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
 	{
         this.state.source = stream;
         this.receiveBuffer = new byte[SessionBase.DefaultBufferSize];
+        this.state.length = 0;
+        this.state.position = 0;
         this.state.isOptional = false;
         this.IsInteractive = false;
         this.state.hasValue = false;
