@@ -211,6 +211,8 @@ namespace Asn1Codec {
 			// Each session starts with a fresh 64 KB receive buffer. WriteData grows it when input
 			// does not fit, so this is only an initial size.
 			this.receiveBuffer = new byte[0x10000];
+			bufferedLength = 0;
+			session.t = 0;
 			SecureChannel channel2 = this;
 			bool flag = false;
 			// Resets the per-session state: no close-notify seen (m), no encryption yet (y, X),
