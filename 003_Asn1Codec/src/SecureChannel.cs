@@ -413,6 +413,10 @@ namespace Asn1Codec {
 					{
 						flag = this.DecryptIncoming();
 					}
+					else
+					{
+						flag = false;
+					}
 				}
 			}
 			// When the peer requested renegotiation, the side that started the original handshake
