@@ -179,6 +179,8 @@ namespace Ciphers
 			// a previous connection on this object would otherwise be read as new handshake bytes.
 			object byteArrayObject = new byte[Asn1Codec.SessionBase.ChunkSize];
 			state.Token = (byte[])byteArrayObject;
+			state.ThirdIndex = 0;
+			state.SecondIndex = 0;
 			SecureChannel am = this;
 			bool ai = false;
 			am.state.IsSecure = ai;
