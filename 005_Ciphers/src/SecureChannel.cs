@@ -423,6 +423,10 @@ namespace Ciphers
 						{
 							am2 = DecryptReceived();
 						}
+						else
+						{
+							am2 = false;
+						}
 					}
 				}
 			}
