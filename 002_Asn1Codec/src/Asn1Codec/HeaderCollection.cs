@@ -102,7 +102,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				value = BufferHelper.Substring2(line, 0);
+				value = line == null ? "" : BufferHelper.Substring2(line, 0);
 			}
 			return (string)value;
 		}
