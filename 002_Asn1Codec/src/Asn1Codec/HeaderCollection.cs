@@ -87,10 +87,10 @@ namespace Asn1Codec
 			object value;
 			if (line != null && ValueHelper.MeasureStringLength<string>(line, 106, 127) != 0 && !shiftOn(ColumnVisitor.ReadCharAt<string>(line, 0, '¥', 'Ê')))
 			{
-				// The form "name: value" is tried first so that the single space after the colon
-				// is dropped. A continuation line returns the whole line as its value.
-				int i = StringIndexer.Find<string, string>(line, ": ", 860, 812);
-				if (i != -1)
+				// When the first colon is followed by a space, that single space is dropped. A
+				// continuation line returns the whole line as its value.
+				int i = ResponseState.FindCharIndex<string>(line, ':', 'õ', 'É');
+				if (i != -1 && i + 1 < ValueHelper.MeasureStringLength<string>(line, 106, 127) && ColumnVisitor.ReadCharAt<string>(line, i + 1, '¥', 'Ê') == ' ')
 				{
 					value = BufferHelper.Substring2(line, i + 2);
 				}
