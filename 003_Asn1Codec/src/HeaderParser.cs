@@ -70,7 +70,7 @@ namespace Asn1Codec {
 			object valueObj;
 
 			if(s == null || s.Length<1 || IsWhiteSpace(s[0]))
-				valueObj = s.Substring(0);
+				valueObj = (s == null) ? "" : s.Substring(0);
 			else
 			{
 				// ": " is preferred so "a: b" gives "b" without its leading space; a bare ":"
