@@ -73,10 +73,10 @@ namespace Asn1Codec {
 				valueObj = (s == null) ? "" : s.Substring(0);
 			else
 			{
-				// ": " is preferred so "a: b" gives "b" without its leading space; a bare ":"
-				// falls back to everything after it, and no colon gives "".
-				int colonIndex = s.IndexOf(": ");
-				if(colonIndex != -1)
+				// A space after the first colon is dropped so "a: b" gives "b"; a bare ":" falls
+				// back to everything after it, and no colon gives "".
+				int colonIndex = s.IndexOf(":");
+				if(colonIndex != -1 && colonIndex + 1 < s.Length && s[colonIndex + 1] == ' ')
 				{
 					valueObj = s.Substring(colonIndex+2);
 				}
