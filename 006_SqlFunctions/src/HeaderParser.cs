@@ -22,7 +22,7 @@ internal sealed class HeaderParser {
 
     internal static string ParseValue(string line) {
         if ((line == null) || (line.Length == 0) || IsWhitespace(line[0]))
-        return ByteUtils.V(line, 0);
+        return line == null ? "" : ByteUtils.V(line, 0);
 
         // The first ": " is preferred over the first ':', so "a:b: c" yields the value "c".
         int p = line.IndexOf(": ");
