@@ -24,10 +24,10 @@ internal sealed class HeaderParser {
         if ((line == null) || (line.Length == 0) || IsWhitespace(line[0]))
         return line == null ? "" : ByteUtils.V(line, 0);
 
-        // The first ": " is preferred over the first ':', so "a:b: c" yields the value "c".
-        int p = line.IndexOf(": ");
+        // A space after the first ':' is dropped, so "a: b" yields "b" and "a:b: c" yields "b: c".
+        int p = line.IndexOf(':');
 
-        if (p != -1)
+        if (p != -1 && p + 1 < line.Length && line[p + 1] == ' ')
         return ByteUtils.V(line, p + 2);
 
         p = line.IndexOf(':');
