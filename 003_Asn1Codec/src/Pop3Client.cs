@@ -1498,8 +1498,8 @@ namespace Asn1Codec
 		public virtual void AddParsedHeader(string name, string value, string rawValue)
 		{
 			// A line with no name is a folded continuation and is added to the last header; once
-			// the MaxHeaders cap is passed, continuations are dropped.
-			if (!(name.Length != 0 || (state.MaxHeaders != -1 && state.Headers.ItemCount() > state.MaxHeaders)))
+			// a header is dropped by the MaxHeaders cap, its continuations are dropped with it.
+			if (!(name.Length != 0 || (state.MaxHeaders != -1 && lastHeaderIndex == -1)))
 			{
 				TokenBuilder header = (TokenBuilder)state.Headers.GetLast();
 				rawValue = rawValue.Trim();
@@ -1518,6 +1518,10 @@ namespace Asn1Codec
 			{
 				state.Headers.AddItem(new TokenBuilder(name, value));
 				lastHeaderIndex = state.Headers.ItemCount() - 1;
+			}
+			else
+			{
+				lastHeaderIndex = -1;
 			}
 			lastRawValue = rawValue;
 			if (eventSink != null)
