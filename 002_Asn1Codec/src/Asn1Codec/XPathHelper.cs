@@ -135,7 +135,8 @@ namespace Asn1Codec
           {
             (current as TextBuilder).Append((visited as TypedStack<String>).ReadAt(j)).Append("/");
           }
-
+          // the segment left is dropped too, so a later ".." goes up from here
+          (visited as TypedStack<String>).Resize(j);
         }
         else
         {
