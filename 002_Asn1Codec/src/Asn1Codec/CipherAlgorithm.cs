@@ -31,9 +31,8 @@ namespace Asn1Codec
         }
         public override void GenerateIV()
         {
-            // The IV length is taken from FeedbackSizeValue. At the default of 64 bits, that is 8
-            // bytes, one block.
-            this.y(CryptoHelper3.GenerateRandomBytes(FeedbackSizeValue / 8));
+            // The IV is one block, 8 bytes, whatever the feedback size.
+            this.y(CryptoHelper3.GenerateRandomBytes(BlockSizeValue / 8));
         }
         public override void SetKey(byte[] key)
         {
