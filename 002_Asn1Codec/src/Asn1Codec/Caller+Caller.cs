@@ -531,8 +531,8 @@ namespace Asn1Codec {
 		}
 
 		public override void GenerateIV() {
-			// The IV length follows FeedbackSizeValue, which is 8 bytes here.
-			this.SetIVBytes(CryptoHelper.GenerateRandomBytes(this.FeedbackSizeValue / 8));
+			// The IV is one block, 8 bytes, whatever the feedback size.
+			this.SetIVBytes(CryptoHelper.GenerateRandomBytes(this.BlockSizeValue / 8));
 		}
 
 		public override void SetKeyBytes(byte[] key) {
