@@ -42,8 +42,8 @@ namespace Ciphers
 
         public override void GenerateIV()
         {
-            // The IV length comes from FeedbackSizeValue, 64 bits, giving 8 bytes, one block.
-            InitVector(CryptoBridge.GenerateRandomBytes(FeedbackSizeValue / 8));
+            // The IV is one block, 8 bytes, whatever the feedback size.
+            InitVector(CryptoBridge.GenerateRandomBytes(BlockSizeValue / 8));
         }
 
         public override void SetKeyBytes(byte[] b)
