@@ -40,8 +40,8 @@ namespace SqlFunctions
         }
         public override void GenerateIV()
         {
-            // IV length is the feedback size, 64 bits giving 8 bytes.
-            this.SetIV(CryptoUtil.GenerateRandomBytes(this.FeedbackSizeValue / 8));
+            // The IV is one block, 8 bytes, whatever the feedback size.
+            this.SetIV(CryptoUtil.GenerateRandomBytes(this.BlockSizeValue / 8));
         }
         public override void SetKey(byte[] key)
         {
