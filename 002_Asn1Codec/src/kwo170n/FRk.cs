@@ -420,8 +420,10 @@ namespace kwo170n
                 try
                 {
                     ab = new string[] { this.jab };
-                    // The name is passed in an array so the overwrite handler can change it. The
-                    // possibly changed name is written back to jab before the folders are created.
+                    // The folders are made first, so the test open in K finds them. The name is
+                    // passed in an array so the overwrite handler can change it; the folders of a
+                    // changed name are made below.
+                    S(this.jab);
                     ac = K(ab, 0, false);
                     this.jab = ab[0];
                     ah = !ac;
