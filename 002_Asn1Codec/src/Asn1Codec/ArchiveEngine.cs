@@ -636,13 +636,14 @@ namespace Asn1Codec
 			try
 			{
 				String[] fileName = new String[] { ArchivePath };
+				// Parent directories are created first, so the trial open in ProcessFile finds
+				// them; those of a path the overwrite listener replaces are created below.
+				SetCharset(ArchivePath);
 				bool ok = ProcessFile(fileName, 0, false);
 				// The path is taken back because the overwrite listener may have replaced it.
 				ArchivePath = fileName[0];
 				if (ok)
 				{
-					// Parent directories are created only after the target has been cleared for
-					// writing.
 					SetCharset(ArchivePath);
 				}
 
