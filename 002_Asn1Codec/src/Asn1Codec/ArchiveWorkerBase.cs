@@ -122,7 +122,8 @@ internal abstract class ArchiveWorkerBase : ExpectSession {
         if (MelmeTro.unauth_rst.StringsEqual<string, string>(ArchivePath, "", 959, 962)) { if (this.OutputArchive == null) { if (StreamingEnabled == false) { ThrowError(119, "No output would be produced. Specify an archive or enable streaming."); } } return true; }
         // EnsureOutputFile may rename the path, so ArchivePath is updated before the parent
         // folders are created.
-        try { object paths = new string[1] { ArchivePath }; var proceed = EnsureOutputFile(paths as string[], 0, false); ArchivePath = ((string[])paths)[0]; if (proceed) { CreateParentDirectories(ArchivePath); } return proceed; } catch (IOException error) {
+        // The folders are made before EnsureOutputFile's test open, which fails in a folder not made yet.
+        try { object paths = new string[1] { ArchivePath }; CreateParentDirectories(ArchivePath); var proceed = EnsureOutputFile(paths as string[], 0, false); ArchivePath = ((string[])paths)[0]; if (proceed) { CreateParentDirectories(ArchivePath); } return proceed; } catch (IOException error) {
             ThrowWrapped(error); return false; } }
     protected internal void CreateParentDirectories(string path) { object directory = GetDirectoryName(path);
         // An empty directory part means the path is relative to the current folder, so nothing
