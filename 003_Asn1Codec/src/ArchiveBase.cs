@@ -280,6 +280,8 @@ namespace Asn1Codec {
             try {
                 string[] path = new string[1];
                 path[0] = fileName;
+                // The folders are made before the test open, which fails in a folder not made yet.
+                EnsureDirectory(fileName);
                 bool proceed = ValidateOutputFile(path, 0, false);
                 fileName = path[0];
                 if (proceed) {
