@@ -366,6 +366,8 @@ namespace Ciphers
             try
             {
                 string[] strArray = new string[] { this.ArchiveName };
+                // The folders are made before the test open, which fails in a folder not made yet.
+                this.CreateParentDirectories(this.ArchiveName);
                 bool flag = this.PrepareOutputFile(strArray, 0, false);
                 // PrepareOutputFile may have renamed the target through the listener, so the
                 // possibly changed name is kept.
