@@ -711,6 +711,7 @@ namespace Asn1Codec {
 					rbfOut.SetOutput("transactionid", transactionId);
 					rbfOut.PushItem("End the transaction successfully.", "The transaction id is " + transactionId);
 				}
+				transactionId = null;
 			}
 			else
 			{
@@ -879,7 +880,7 @@ namespace Asn1Codec {
 
 		public int InsertRecord(MIRORELContext rbfOut, string tableName)
 		{
-			return InsertRecordCore(rbfOut, tableName, new ObjectHashtable());
+			return InsertRecordCore(rbfOut, tableName, fieldTypes);
 		}
 
 		/// <summary>
@@ -1408,10 +1409,8 @@ namespace Asn1Codec {
 							names[n] = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ItemCollector2.ReplaceText<string, string, string>(records.GetName(n), " ", "", 33, 105), 623, 600);
 							if (names[n] == "")
 							{
-								// Every unnamed column gets the same name, built from the field
-								// count rather than the index, so a second unnamed column
-								// overwrites the first in the output.
-								names[n] = "column" + fieldCount;
+								// Unnamed columns are numbered by position, from 1.
+								names[n] = "column" + (n + 1);
 							}
 							names[n] = StringUtil.aF(names[n]);
 						}
