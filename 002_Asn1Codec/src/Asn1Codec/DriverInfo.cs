@@ -1368,7 +1368,7 @@ namespace Asn1Codec
         {
             if (!StringUtil.IsEmpty(providerName) && usedProperties != null && usedProperties.Length > 0)
             {
-                lock (DriverNameRegistry)
+                lock (RegistryLock)
                 {
                     string str = BuildKey("*", type, providerName);
                     TypedStack<string> properties = new TypedStack<string>();
