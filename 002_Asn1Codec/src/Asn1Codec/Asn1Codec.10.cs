@@ -887,6 +887,11 @@ namespace Asn1Codec
 			bytesWrittenInEntry = header.GetCompressedSize();
 			if (header.HasDataDescriptorFlag() || !tag)
 			{
+				// Back to the end of the data first, so the descriptor follows it.
+				if (tag)
+				{
+					output.Truncate();
+				}
 				WriteInt32(134695760);
 				WriteInt32((int)header.GetLocalHeaderOffset());
 				if (zip64)
