@@ -298,6 +298,10 @@ namespace Asn1Codec {
 			// The descriptor record is the 16-byte form: signature, CRC and two 4-byte sizes.
 			// ZIP64 adds 8 bytes to it because the sizes become 8 bytes each.
 			if (!n) {
+				// Back to the end of the data first, so the descriptor follows it.
+				if (f) {
+					base.F.Rewind();
+				}
 				base.K(134695760);
 				base.K((int)S.GetCompressedSize());
 				if (base.h) {
