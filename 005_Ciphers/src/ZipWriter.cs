@@ -314,6 +314,10 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 		long k = currentEntry.GetCrc32();
 		entryBytesWritten = currentEntry.GetCompressedSize();
 		if (currentEntry.HasDescriptor() || !descriptorFound) {
+			// Back to the end of the data first, so the descriptor follows it.
+			if (descriptorFound) {
+				Output.ClearBuffer();
+			}
 			WriteInt32(134695760);
 			WriteInt32((int) currentEntry.GetStreamOffset());
 			if (UseZip64) {
