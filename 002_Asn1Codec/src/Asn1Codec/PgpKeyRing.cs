@@ -373,6 +373,8 @@ namespace Asn1Codec
 				throw new OpmlException(128, CryptoHelper4.UR(128));
 			SignaturePacket signature = new SignaturePacket();
 			int index = FindKeyIndex(keyId);
+			if (index < 0)
+				throw new OpmlException(128, CryptoHelper4.UR(128));
 			bool isSubkey = (index >= 1);
 			signature.SetSignatureType(isSubkey ? 0x28 : 0x20);
 			signature.AddDefaultSubpackets(isSubkey ? 0x28 : 0x20);
@@ -641,9 +643,9 @@ namespace Asn1Codec
 				return ;
 			}
 			PgpKey primary = null;
-			// The scan starts at index 1 and keeps replacing the candidate whenever IsSameKey
+			// The scan starts at index 0 and keeps replacing the candidate whenever IsSameKey
 			// holds against it.
-			for (int i = 1; i < base.Entries.GetCount(); i++) {
+			for (int i = 0; i < base.Entries.GetCount(); i++) {
 				key = (PgpKey)base.Entries.PeekItem(i);
 				if ((primary == null) || (key.IsSameKey(primary)))
 					primary = key;
