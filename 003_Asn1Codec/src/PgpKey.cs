@@ -428,7 +428,9 @@ namespace Asn1Codec {
 			}
 			SignaturePacket revocation = new SignaturePacket();
 			int index = FindSubkeyIndex(keyId);
-			// Index 0, the primary key, or -1, no match, both give a key revocation here.
+			if (index < 0) {
+				throw new PgpException(128, CryptoHelper.qW(128));
+			}
 			bool isSubkey = index >= 1;
 			revocation.SetSignatureType(isSubkey ? 40 : 32);
 			revocation.BuildSubpackets(isSubkey ? 40 : 32);
@@ -721,9 +723,8 @@ namespace Asn1Codec {
 				return;
 			}
 			PgpKey2 primary = null;
-			// The scan starts at 1, so entry 0 is never picked as primary when there are two or
-			// more user ids. It still appears in the others list.
-			for (int i = 1; i < userIds.ItemCount(); i++) {
+			// The scan starts at 0, so every entry, including the first, is considered.
+			for (int i = 0; i < userIds.ItemCount(); i++) {
 				entry = (PgpKey2)userIds.GetItemAt(i);
 				if (primary == null || entry.IsSameKey(primary)) {
 					primary = entry;
