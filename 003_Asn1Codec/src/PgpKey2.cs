@@ -81,8 +81,7 @@ internal sealed class PgpKey2 : ConnectionBase, System.ICloneable {
 	}
 
 	public bool HasSecretKey() {
-		// Per the shown code, this is true only while the primary signature is empty.
-		return ValueSerializer.IsEmpty(primaryKey) && primaryKey.HasKeyFlags();
+		return !ValueSerializer.IsEmpty(primaryKey) && primaryKey.HasKeyFlags();
 	}
 
 	public void SetKeyPacket(SignaturePacket packet, int flag) {
