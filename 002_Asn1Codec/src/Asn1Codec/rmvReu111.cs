@@ -178,8 +178,7 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// IOExceptions from the pipeline are dropped here; callers get no signal that the write
-        /// failed.
+        /// IOExceptions from the pipeline are passed on to the caller.
         /// </summary>
         public void WriteSafely(byte[] data, int offset, int count)
         {
@@ -191,6 +190,7 @@ namespace Asn1Codec
             }
             catch (System.IO.IOException)
             {
+                throw;
             }
         }
     }
