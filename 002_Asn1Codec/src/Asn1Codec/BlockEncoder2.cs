@@ -91,7 +91,7 @@ namespace Asn1Codec {
 		}
 
 		   /// <summary>
-		   /// Passes encoded data to the output, ignoring its errors, and counts it.
+		   /// Passes encoded data to the output, passing its errors on, and counts it.
 		   /// </summary>
 		   ///
 		public void WriteSafely(byte[] buffer, int offset, int count)
@@ -105,10 +105,11 @@ namespace Asn1Codec {
 				}
 				catch (System.Exception ex) {
 					error = ex;
+					throw;
 				}
 			}
-			// totalBytes is counted even when there is no sink or when the sink throws, so it
-			// reflects bytes produced rather than bytes delivered.
+			// totalBytes is counted even when there is no sink, so it reflects bytes produced;
+			// when the sink throws, the error goes to the caller and nothing is counted.
 			totalBytes += count;
 		}
 	}
