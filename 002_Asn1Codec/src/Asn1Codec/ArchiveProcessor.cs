@@ -474,6 +474,17 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
+					// The archive opened above is closed before the error goes out.
+					if (output != base.OutputStream)
+					{
+						try
+						{
+							output.Close();
+						}
+						catch (IOException)
+						{
+						}
+					}
 					throw new OpmlException(111, MessageFormatter.FormatMessage("File ", sourcePath, " not found.", 'Ϙ', 1012));
 				}
 			}
