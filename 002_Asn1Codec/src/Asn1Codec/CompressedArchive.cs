@@ -172,6 +172,17 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
+					// The archive opened above is closed before the error goes out.
+					if (ad != this.OutputStream)
+					{
+						try
+						{
+							(ad as StreamAdapter).Close();
+						}
+						catch (IOException)
+						{
+						}
+					}
 					throw new OpmlException(111, MessageFormatter.y<string, string, string>("File ", data.Text, " not found.", '%', 9));
 				}
 			}
