@@ -156,6 +156,17 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
+					// The archive opened above is closed before the error goes out.
+					if (archive != workStream)
+					{
+						try
+						{
+							archive.Close();
+						}
+						catch (IOException)
+						{
+						}
+					}
 					throw new OpmlException(111, MessageBuilder.Format<string, string, string>("File ", archiveName, " not found.", 654, '\u02EF'));
 				}
 			}
