@@ -488,6 +488,17 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
+					// The archive opened above is closed before the error goes out.
+					if (output != base.U)
+					{
+						try
+						{
+							output.Close();
+						}
+						catch (IOException)
+						{
+						}
+					}
 					throw new OpmlException(111, "File " + entryName + " not found.");
 				}
 			}
