@@ -45,9 +45,8 @@ namespace Asn1Codec
             // while it is being set up can already reach it.
             dataSource.Options = o;
 
-            // An OpmlException during setup is swallowed, so construction never fails for that
-            // reason. If the client constructor itself throws, Settings stays null and every later
-            // member that reads it will fail.
+            // An OpmlException during setup is passed on as AgentWrapperException, as the other
+            // members do, so no instance is left without its client.
             try
             {
                 dataSource.Settings = new LdapConnection(this, this);
@@ -74,8 +73,10 @@ namespace Asn1Codec
                 // The starting timeout is 60.
                 dataSource.Settings.SetTimeoutValue(60);
             }
-            catch (OpmlException)
-            { }
+            catch (OpmlException exception)
+            {
+                throw new AgentWrapperException(exception);
+            }
         }
 
         /// <summary>
