@@ -540,6 +540,7 @@ namespace Asn1Codec
 								try
 								{
 									certificate.a(subject, serialNumber);
+									break;
 								}
 								catch (Exception)
 								{
