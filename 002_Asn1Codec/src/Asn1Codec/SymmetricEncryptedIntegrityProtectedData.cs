@@ -136,9 +136,9 @@ namespace Asn1Codec
                 int offset = (base.Output.Q() + this.state.Remaining) + 2;
                 output.hB(base.Output);
                 output.h(this.state.Encryptor.TransformFinalBlock(this.ContributorUri(), offset, (this.GetLength() - offset)));
-                // The hash covers everything up to the 20-byte digest, including 0xD3 0x14. Data
+                // The hash covers the data before the trailer; Reset hashes its 0xD3 0x14. Data
                 // before the prefix was already hashed in DecryptPrefix.
-                CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[])output.r(), output.Q() - 20);
+                CryptoHelper4.HashBlock(this.Hasher, (byte[])output.r(), output.Q() - 22);
                 // The last 22 bytes are the trailer checked by Reset, and they are removed from
                 // the output.
                 this.Staging2.B((byte[])output.hs(output.Q() - 22), 22);
