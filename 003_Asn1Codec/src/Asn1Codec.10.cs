@@ -572,9 +572,8 @@ namespace Asn1Codec
 				output.jX(this.Trailer);
 				output.j(this.cipher.TransformFinalBlock(this.GetCritical(), start, this.HasReceiver() - start));
 				// The last 22 bytes of plaintext form the trailer: two marker bytes followed by a
-				// 20-byte digest. Hashing stops 20 bytes before the end so the marker is included
-				// in the hash and the digest itself is not.
-				CryptoHelper4.Do(this.hasher, output.j(), output.S() - 20);
+				// 20-byte digest. Hashing stops before the trailer; the check hashes the marker.
+				CryptoHelper4.Dx(this.hasher, output.j(), output.S() - 22);
 				this.decrypted.X(output.jM(output.S() - 22), 22);
 				// The trailer is moved into decrypted for HasSink to check, and removed from the
 				// returned plaintext.
