@@ -51,7 +51,7 @@ namespace Asn1Codec {
             this.ReportWarning(SignatureXml.o());
             parser.SetBuildDom(true);
             parser.WriteText(SignatureXml.o());
-            CopyOptionalString(parser, "/Signature", "id", SignatureIdText);
+            CopyOptionalString(parser, "/Signature", "Id", SignatureIdText);
             CopyOptionalString(parser, "/Signature/SignedInfo/CanonicalizationMethod", "Algorithm", CanonicalizationText);
             CopyOptionalString(parser, "/Signature/SignedInfo/CanonicalizationMethod/InclusiveNamespaces", "PrefixList", InclusiveNamespacesText);
             CopyOptionalString(parser, "/Signature/SignedInfo/SignatureMethod", "Algorithm", SignatureMethodText);
@@ -232,6 +232,7 @@ namespace Asn1Codec {
                     if (parser.HasXPathMatch(transformsPath)) {
                         parser.CheckXPath(transformsPath);
                         transformCount = parser.GetNodeCount();
+                        int transformsAdded = 0;
                         for (transformIndex = 0; transformIndex < transformCount; transformIndex++) {
                             parser.CheckXPath(FormatWithSingleArg(referencePath.o(), "/Transforms"));
                             if (!StartsWithText(GetLocalNodeName(parser, transformIndex), "Transform"))
@@ -241,9 +242,9 @@ namespace Asn1Codec {
                             parser.CheckXPath(transformPath.o());
                             CopyOptionalString(parser, transformPath.o(), "Algorithm", algorithm);
                             MapCanonicalUriToName(algorithm.o(), algorithm);
-                            // Both lists get a separator together, so transform n and prefix list
-                            // n stay at the same position.
-                            if (transformIndex > 0) {
+                            // Both lists get a separator together, after the first transform, so
+                            // transform n and prefix list n stay at the same position.
+                            if (transformsAdded++ > 0) {
                                 transformList.l(",");
                                 prefixLists.l(",");
                             }
