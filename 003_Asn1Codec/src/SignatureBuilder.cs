@@ -49,7 +49,7 @@ namespace Asn1Codec {
 			r(signatureXml.Q());
 			parser.SetBuildDom(true);
 			parser.WriteName(signatureXml.Q());
-			X(parser, "/Signature", "id", signatureId);
+			X(parser, "/Signature", "Id", signatureId);
 			X(parser, "/Signature/SignedInfo/CanonicalizationMethod", "Algorithm", canonicalizationMethod);
 			X(parser, "/Signature/SignedInfo/CanonicalizationMethod/InclusiveNamespaces", "PrefixList", inclusiveNamespaces);
 			X(parser, "/Signature/SignedInfo/SignatureMethod", "Algorithm", signatureMethod);
@@ -189,6 +189,7 @@ namespace Asn1Codec {
 				if (parser.HasXPathNode(transformsPath)) {
 					parser.ValidateXPath(transformsPath);
 					int transformCount = parser.GetNodeIndex();
+					int transformsAdded = 0;
 					for (int position = 0; position < transformCount; position++) {
 						parser.ValidateXPath(jc(referencePath.Q(), "/Transforms"));
 						if (!jO(GetLocalNameAt(parser, position), "Transform")) continue;
@@ -197,10 +198,9 @@ namespace Asn1Codec {
 						parser.ValidateXPath(transformPath.Q());
 						X(parser, transformPath.Q(), "Algorithm", transform);
 						O(transform.Q(), transform);
-						// The commas go on position, not on how many transforms were kept.
-						// Transforms and prefix lists therefore always keep the same number of
-						// fields, so their positions match in BuildSignatureXml.
-						if (position > 0) {
+						// The commas go after the first transform kept, in both lists together,
+						// so their positions match in BuildSignatureXml.
+						if (transformsAdded++ > 0) {
 							transforms.O(",");
 							prefixLists.O(",");
 						}
