@@ -20,7 +20,7 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
 
     public static HashAlgorithm CreateDefault()
     {
-        object algorithm = Create("HMAC");
+        object algorithm = Create("HMACSHA1");
         return (HashAlgorithm)algorithm;
     }
 
