@@ -907,6 +907,12 @@ namespace Asn1Codec
 
 		public override void Run(RequestContext context, Boolean keepSource)
 		{
+			// A compiled page is loaded on first use, as the base Run does.
+			if (page is CompiledPage && !((CompiledPage)page).IsLoaded())
+			{
+				((CompiledPage)page).Load(context);
+			}
+
 			context.output.V.Push(page.GetRootKeyWord());
 			Object inputItem = context.GetOrAddItem("_input");
 			(inputItem as FeedElement).RemoveChild(input);
