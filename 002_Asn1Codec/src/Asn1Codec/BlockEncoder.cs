@@ -75,6 +75,8 @@ namespace Asn1Codec
                 }
                 catch (Exception)
                 {
+                    // A failed write reaches the caller and is not counted.
+                    throw;
                 }
             }
             TotalIn += j;
