@@ -278,6 +278,10 @@ namespace Asn1Codec
 			{
 				builder.Append("ReplicateStartDate").Append("=").Append(this.ReplicateStartDateValue).Append(",");
 			}
+			if (!StringUtil.aR(this.ReplicateEndDateValue))
+			{
+				builder.Append("ReplicateEndDate").Append("=").Append(this.ReplicateEndDateValue).Append(",");
+			}
 			// Drops the single trailing comma left by the last appended option.
 			if (AuthenticatedAesStream.CheckSuffix<string, string>(ValueHelper2.ConvertToString<object>(builder, 'Ʃ', 394), ",", 272, 303))
 			{
