@@ -298,6 +298,7 @@ namespace Asn1Codec {
 
 				try {
 					DropColumn(table, column);
+					modified = true;
 					if (logger != null) {
 						logger.Log(RealDbDataAccess.VERBOSITY_INFO, "", "The column [{0}] has been drop from the schema.", new string[] { column.GetColumnAlias() });
 					}
