@@ -330,12 +330,13 @@ namespace SqlFunctions {
                     }
                 }
             }
-            // Cache-only columns are removed only with scope 4, and a successful drop does not set
-            // modified, so the columns are not reloaded for drops alone.
+            // Cache-only columns are removed only with scope 4; a successful drop sets modified, so
+            // the columns are reloaded.
             foreach (ColumnInfo column in diff.addedColumns) {
                 if (options.HasScope(4)) {
                     try {
                         DropColumn(table, column);
+                        modified = true;
                         if (logger != null) {
                             logger.Log(DataAccessBase3.InfoLogLevel, "", "The column [{0}] has been drop from the schema.", new string[] { column.GetColumnAlias() });
                         }
