@@ -261,7 +261,7 @@ namespace Asn1Codec
             {
                 case 1:
                     CalendarClient.WriteProperty(buffer, "ACTION", "AUDIO");
-                    CalendarClient.WritePropertyWithParams(buffer, "ATTACHMENT", Attachment(), formatParameter);
+                    CalendarClient.WritePropertyWithParams(buffer, "ATTACH", Attachment(), formatParameter);
                     break;
                 case 2:
                     CalendarClient.WriteProperty(buffer, "ACTION", "DISPLAY");
@@ -272,7 +272,7 @@ namespace Asn1Codec
                     CalendarClient.WriteProperty(buffer, "SUMMARY", Summary());
                     CalendarClient.WriteProperty(buffer, "DESCRIPTION", Description());
                     CalendarClient.WriteProperty(buffer, "ATTENDEE", Attendee());
-                    CalendarClient.WritePropertyWithParams(buffer, "ATTACHMENT", Attachment(), formatParameter);
+                    CalendarClient.WritePropertyWithParams(buffer, "ATTACH", Attachment(), formatParameter);
                     break;
                 default:
                     // Reaching this branch would take an action value that SetAction never
