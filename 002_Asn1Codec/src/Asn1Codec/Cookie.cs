@@ -127,7 +127,7 @@ namespace Asn1Codec
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return name == null ? 0 : name.GetHashCode();
         }
 
         public override string ToString()
