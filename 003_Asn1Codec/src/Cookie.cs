@@ -153,12 +153,11 @@ namespace Asn1Codec
         }
         
         /// <summary>
-        /// This returns the base hash, which does not follow the name, domain and path that Equals
-        /// compares.
+        /// The hash follows the name, which Equals compares.
         /// </summary>
         public override int GetHashCode()
 		{
-			int num = base.GetHashCode();
+			int num = Origin == null ? 0 : Origin.GetHashCode();
 			return num;
 		}
 		public override string ToString()
