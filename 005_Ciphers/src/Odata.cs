@@ -75,7 +75,7 @@ namespace Ciphers
     return (bool)result;
     }
 
-    public override int GetHashCode() { int hash = base.GetHashCode(); return hash;
+    public override int GetHashCode() { int hash = nameContext.Text == null ? 0 : nameContext.Text.GetHashCode(); return hash;
     }
 
     public override string ToString() {
