@@ -41,8 +41,8 @@ namespace Asn1Codec {
 			this.cipher = null;
 			this.listener = listener;
 			try {
-				// Defaults are applied in order. A failure in any step is swallowed, which leaves
-				// the later defaults unset.
+				// Defaults are applied in order. A failure in any step is rethrown as
+				// CryptoWrapperException, so no half-configured object is returned.
 				cipher = new CipherBlock128(this, this);
 				cipher.SetCipherMode(0);
 				cipher.ParseInteger("");
@@ -54,7 +54,8 @@ namespace Asn1Codec {
 				cipher.SetOverwrite(false);
 				cipher.SetPaddingIndex(0);
 				cipher.SetBufferedMode(false);
-			} catch (OpmlException) {
+			} catch (OpmlException ex) {
+				throw new CryptoWrapperException(ex);
 			}
 		}
 		public void Dispose() {
