@@ -109,12 +109,14 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Shallow copy: the clone shares the same sourceHolder instance, so SetSourceText on
-		/// either object is seen by both.
+		/// The clone gets its own sourceHolder, so SetSourceText on one is not seen by the other.
 		/// </summary>
 		public override object Clone()
 		{
-			return base.MemberwiseClone();
+			DavProperty copy = (DavProperty)base.MemberwiseClone();
+			copy.sourceHolder = new FtpSession.ScratchHolder();
+			copy.sourceHolder.Payload = this.sourceHolder.Payload;
+			return copy;
 		}
 
 		/// <summary>
