@@ -32,7 +32,7 @@ namespace kwo170n {
 					}
 					// Exceptions are not caught in M; they propagate after the command cleanup in
 					// the outer finally.
-					result=y(command, schema, reader, columns, options);
+					result=y(command, schema, reader, columns, settings);
 				} finally {
 					FYj.e<object>(connection, 749, 'ʙ');
 				}
