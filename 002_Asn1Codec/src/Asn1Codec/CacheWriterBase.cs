@@ -303,14 +303,13 @@ namespace Asn1Codec
         if (Logger != null)
           Logger.Log(0, "", write_error_message.ToString() );
 
-        // When IsEnabled is set the error is only stored in the returned status and any open
-        // transaction is left uncommitted; otherwise the open transaction is rolled back and the
-        // error is rethrown.
+        // The open transaction is rolled back either way. When IsEnabled is set the error is
+        // only stored in the returned status; otherwise it is rethrown.
+        if (loadOptions.IsActive)
+          this.RollbackTransaction(ref transaction);
+
         if (!loadOptions.IsEnabled)
         {
-          if (loadOptions.IsActive)
-            this.RollbackTransaction(ref transaction);
-
           throw meta.Error;
         }
       }
