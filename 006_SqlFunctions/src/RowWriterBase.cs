@@ -197,6 +197,8 @@ namespace SqlFunctions
                     if (rowCount % batchSize == 0) result.Merge(FlushBatch(adapter, table, options.IsEnabled));
                     if (options.AllowNull && commitInterval > 0 && rowCount % commitInterval == 0)
                     {
+                        // Rows still pending are sent before the commit.
+                        if (table.Rows.Count > 0) result.Merge(FlushBatch(adapter, table, options.IsEnabled));
                         CommitTransaction(ref transaction);
                         if (!(Logger is null)) Logger.Log(DataAccessBase3.InfoLogLevel, "", ResourceMessages.Format("Ended transaction", new object[] { }));
                     }
@@ -217,12 +219,12 @@ namespace SqlFunctions
                 message.TO("Failed to cache row [").TO((object)rowCount).TO("] ").TO(Utilities.GetMessage(ex)).TO(System.Environment.NewLine);
                 result.Error = new Exception(message.ToString(), ex);
                 if (!(Logger is null)) Logger.Log(0, "", message.ToString());
-                // When continue-on-error is set the error is only kept in the result and the rows
-                // already committed stay. Otherwise the owned transaction is rolled back and the
-                // error is rethrown.
+                // The owned transaction is rolled back either way. When continue-on-error is set
+                // the error is only kept in the result and the rows already committed stay;
+                // otherwise it is rethrown.
+                if (options.AllowNull) RollbackTransaction(ref transaction);
                 if (!options.IsEnabled)
                 {
-                    if (options.AllowNull) RollbackTransaction(ref transaction);
                     throw result.Error;
                 }
             }
