@@ -453,6 +453,8 @@ namespace Asn1Codec {
 			if (arg.PointX != null) {
 				base.keyBlob = new byte[arg.PointX.Length];
 				ArrayCopier.s<Array, Array>(arg.PointX, 0, base.keyBlob, 0, base.keyBlob.Length, 'ɍ', 577);
+			} else {
+				base.keyBlob = null;
 			}
 
 			keySizeBits = arg.CurveType;
