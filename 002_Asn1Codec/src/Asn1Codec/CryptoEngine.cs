@@ -1570,6 +1570,9 @@ namespace Asn1Codec {
 					CacheEntry4.TransformBlocks<HashAlgorithm>(hash, clientRandom, 0, clientRandom.Length, clientRandom, 0, 'ê', 153);
 				}
 				CacheEntry4.TransformBlocks<HashAlgorithm>(hash, secret, 0, secret.Length, secret, 0, 'ʅ', 758);
+				if (serverRandom == null) {
+					serverRandom = EmptyBytes;
+				}
 				MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hash, serverRandom, 0, serverRandom.Length, 414, 492);
 				result = CryptoHelper.GetHashValue(hash);
 			}
