@@ -2068,7 +2068,7 @@ namespace Asn1Codec {
 				if (sAfterPass > 0) {
 					stack4H = new byte[sAfterPass * xUnder];
 					int UnderThis7 = 0;
-					CacheEntry4.TransformBlocks<HashAlgorithm>(base.curveParameters, UnderThis6, UnderThis5, stack4H.Length, UnderThis6, 0, 'ͤ', 791);
+					CacheEntry4.TransformBlocks<HashAlgorithm>(base.curveParameters, UnderThis6, UnderThis5, stack4H.Length, UnderThis6, UnderThis5, 'ͤ', 791);
 					while (sAfterPass > 0) {
 						try {
 							UnderThis3 = this.transform.TransformBlock (UnderThis6, UnderThis5, stack4H.Length, stack4H, UnderThis7);
