@@ -813,7 +813,7 @@ namespace Asn1Codec
                 ArrayCopier.s<Array, Array>(buffer, offset + available - pendingCount, lastBlock, 0, pendingCount, '\u0088', 132);
                 available -= pendingCount;
                 hasPending = true;
-                written = transform.TransformBlock(buffer, offset, available, buffer, 0);
+                written = available > 0 ? transform.TransformBlock(buffer, offset, available, buffer, 0) : 0;
                 ChunkWriter.WriteChunks<Stream>(output, buffer, 0, written, 299, 370);
                 totalWritten += written;
                 // The transform consumes all of its input even when it returns fewer bytes, so the
