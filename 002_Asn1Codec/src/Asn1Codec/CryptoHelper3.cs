@@ -569,7 +569,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			s = true;
 			// TransformBlock writes its output to the start of the same buffer; ad may be smaller
 			// than aj when the transform keeps bytes back.
-			ad = c.TransformBlock( l as byte[], z, aj, (byte[]) l, 0);
+			ad = aj > 0 ? c.TransformBlock( l as byte[], z, aj, (byte[]) l, 0) : 0;
 			e.A((byte[]) l, 0, ad);
 			ac = ac + ad;
 			// The transform consumes all of its input even when it reports fewer output bytes
