@@ -381,10 +381,10 @@ namespace Ciphers
 				if (outPos == 0) {
 					outPos = Math.Min(tlen, outBuffer.Length);
 				}
-				Array.Copy(input, tlen - outPos, outBuffer, 0, outPos);
+				Array.Copy(input, ostart + tlen - outPos, outBuffer, 0, outPos);
 				tlen -= outPos;
 				encoded = true;
-				outCount = tr.TransformBlock(input, ostart, tlen, input, 0);
+				outCount = tlen > 0 ? tr.TransformBlock(input, ostart, tlen, input, 0) : 0;
 				ioout.WriteRange(input, 0, outCount);
 				total += outCount;
 				// Input that TransformBlock did not consume is moved to the start of the buffer,
