@@ -277,6 +277,8 @@ namespace Asn1Codec
         {
             EncryptionEntry currentXMLElement = null; 
             
+            // The key XPath is read and then cleared, so it is not used again for a later element.
+            string keyXPath = this.Parent.GetPath();
             this.Parent.SetPath("");
             
             if (this.elementIndex != -1)
@@ -401,14 +403,14 @@ namespace Asn1Codec
                 this.ReportWarning("EncryptedKey element generated.");
                 this.ReportError(this.FormatWithOne("EncryptedKey element: ", encryptedKeyContent.GetString()));
 				
-				if (CountChars(this.Parent.GetPath()) == 0)
+				if (CountChars(keyXPath) == 0)
 				{
 					this.encryptedElement.KeyInfo.ExtraXml.Assign(encryptedKeyContent.GetString());
 				}
 				else
 				{
 					this.keyState.keyStream.Add(encryptedKeyContent.GetString());
-					this.encryptedKeyPaths.Add(this.Parent.GetPath());
+					this.encryptedKeyPaths.Add(keyXPath);
 				}
 		    }
 		    else
