@@ -954,11 +954,11 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// tagValue is not used; tag 6 is always written.
+        /// The object identifier is written with the given tagValue.
         /// </summary>
         internal void WriteOid(string text, int tagValue)
         {
-            WriteOidValue(ParseOid(text), 6);
+            WriteOidValue(ParseOid(text), tagValue);
         }
 
         internal void Hn(string text)
