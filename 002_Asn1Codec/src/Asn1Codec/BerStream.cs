@@ -1003,11 +1003,11 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// The tag argument is ignored; the OBJECT IDENTIFIER tag 6 is always written.
+		/// The object identifier is written with the given tag.
 		/// </summary>
 		internal void WriteObjectIdentifierTagged(string objectId, int tag)
 		{
-			this.WriteObjectIdComponents(BerStream.ParseObjectId(objectId), 6);
+			this.WriteObjectIdComponents(BerStream.ParseObjectId(objectId), tag);
 		}
 
 		internal void WriteObjectIdentifier(string objectId)
