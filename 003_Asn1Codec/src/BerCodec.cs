@@ -792,7 +792,7 @@ namespace Asn1Codec
 		}
 
 		internal void WriteObjectIdWithTag(string f, int n) {
-			this.WriteObjectIdentifierValue(BerCodec.ParseOidString(f), 6);
+			this.WriteObjectIdentifierValue(BerCodec.ParseOidString(f), n);
 		}
 
 		internal void WriteObjectIdentifier(string f) {
