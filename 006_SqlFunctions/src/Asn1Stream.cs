@@ -716,8 +716,7 @@ namespace	SqlFunctions
 		
 		internal	void	WriteOidText(string text, int tag)
 		{
-			// Always writes with tag 6; the tag parameter is not used.
-			this.WriteOidArcs(ParseOidArcs(text), 6);
+			this.WriteOidArcs(ParseOidArcs(text), tag);
 		}
 
 		///<summary>Encodes an OID.</summary>
