@@ -463,6 +463,10 @@ namespace Asn1Codec
 				privateKey = new byte[parameters.Modulus.Length];
 				Clock.c(parameters.Modulus, 0, privateKey, 0, privateKey.Length);
 			}
+			else
+			{
+				privateKey = null;
+			}
 			KeySizeBits = parameters.KeyKind;
 			base.CurveSpec = parameters.CurveInfo;
 		}
