@@ -1937,7 +1937,7 @@ namespace Asn1Codec
 			int blocks = inputCount / blockSize - 1;
 			byte[] output = new byte[blocks * blockSize];
 			int outputOffset = 0;
-			CacheEntry4.TransformBlocks<HashAlgorithm>(base.PointFormat, input, inputOffset, output.Length, input, 0, 'ý', 142);
+			CacheEntry4.TransformBlocks<HashAlgorithm>(base.PointFormat, input, inputOffset, output.Length, input, inputOffset, 'ý', 142);
 			while (blocks > 0)
 			{
 				int written;
