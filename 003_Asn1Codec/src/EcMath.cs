@@ -379,6 +379,9 @@ namespace Asn1Codec {
                     privateKey = new byte[z.j.Length];
                     Buffer.BlockCopy(z.j, 0, privateKey, 0, privateKey.Length);
                 }
+                else {
+                    privateKey = null;
+                }
                 context.Offset = z.S;
                 context.Transform = z.F;
             }
@@ -448,7 +451,7 @@ namespace Asn1Codec {
 
         public byte[] SignHash(byte[] bHash) {
             byte[] bRet;
-            if ((context.Done) && IsEdDsaCurve()) {
+            if (IsEdDsaCurve()) {
                 bRet = ComputeSharedSecret(bHash);
             }
             else {
@@ -471,7 +474,7 @@ namespace Asn1Codec {
 
         public bool VerifyHash(byte[] bHash, byte[] bSignature) {
             bool bRet;
-            if ((context.Done) && IsEdDsaCurve()) {
+            if (IsEdDsaCurve()) {
                 bRet = VerifyWithPoint(bHash, bSignature);
             }
             else {
@@ -1350,6 +1353,10 @@ namespace Asn1Codec {
                 if (!(hashAlgorithm < 7 || hashAlgorithm > KdfHmacMd5)) {
                     ((KeyedHashAlgorithm)hash).Key = pbHmacKey;
                 }
+                if (pbLabel == null)
+                    pbLabel = EmptyBytes;
+                if (pbSeed == null)
+                    pbSeed = EmptyBytes;
                 hash.TransformBlock(pbLabel, 0, pbLabel.Length, pbLabel, 0);
                 hash.TransformBlock(secret, 0, secret.Length, secret, 0);
                 hash.TransformFinalBlock(pbSeed, 0, pbSeed.Length);
