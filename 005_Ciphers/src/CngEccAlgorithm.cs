@@ -377,6 +377,10 @@ namespace Ciphers
 				this.privateKey = new byte[parameters.D.Length];
 				ArrayUtil.Copy(parameters.D, 0, this.privateKey, 0, this.privateKey.Length);
 			}
+			else
+			{
+				this.privateKey = null;
+			}
 			this.CurveId = parameters.CurveIndex;
 			this.curveParameters = parameters.Curve;
 		}
@@ -1467,6 +1471,14 @@ namespace Ciphers
 				if (kdfHash >= 7 && kdfHash <= 11)
 				{
 					((KeyedHashAlgorithm)hash).Key = hmacKey;
+				}
+				if (secretPrepend == null)
+				{
+					secretPrepend = EmptyBytes;
+				}
+				if (secretAppend == null)
+				{
+					secretAppend = EmptyBytes;
 				}
 				hash.TransformBlock(secretPrepend, 0, secretPrepend.Length, secretPrepend, 0);
 				hash.TransformBlock(secret, 0, secret.Length, secret, 0);
