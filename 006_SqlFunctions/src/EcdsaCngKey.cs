@@ -287,6 +287,10 @@ namespace SqlFunctions
                 privateKey = new byte[parameters.D.Length];
                 Array.Copy(parameters.D, 0, privateKey, 0, privateKey.Length);
             }
+            else
+            {
+                privateKey = null;
+            }
             curveId = parameters.CurveId;
             curve = parameters.Curve;
         }
@@ -360,9 +364,9 @@ namespace SqlFunctions
 
         public byte[] SignHash(byte[] rgbHash)
         {
-            // The Edwards path is taken only when prehash is set. In that case the argument is
-            // handed to SignEdDsa as the message, before any of the checks below.
-            if (edDsaPrehash && IsEdDsaCurve())
+            // An Edwards-curve key takes the EdDSA path, which handles the prehash flag. The
+            // argument is handed to SignEdDsa as the message, before any of the checks below.
+            if (IsEdDsaCurve())
             {
                 return SignEdDsa(rgbHash);
             }
@@ -387,9 +391,8 @@ namespace SqlFunctions
 
         public bool VerifyHash(byte[] rgbHash, byte[] rgbSignature)
         {
-            // This mirrors SignHash: the Edwards path with prehash set skips the null and
-            // parameter checks.
-            if (edDsaPrehash && IsEdDsaCurve())
+            // This mirrors SignHash: the Edwards path skips the null and parameter checks.
+            if (IsEdDsaCurve())
             {
                 return VerifyEdDsa(rgbHash, rgbSignature);
             }
