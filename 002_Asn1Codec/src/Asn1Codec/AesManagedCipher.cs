@@ -26,8 +26,9 @@ namespace Asn1Codec {
         }
         
         public override void GenerateIV() {
-            // The IV is sized from the feedback size, 128 bits, so it is 16 bytes, one block.
-            SetIVBytes(CryptoHelper.GenerateRandomBytes(FeedbackSizeValue / 8));
+            // The IV is sized from the block size, 128 bits, so it is 16 bytes, one block,
+            // whatever feedback size is set.
+            SetIVBytes(CryptoHelper.GenerateRandomBytes(BlockSizeValue / 8));
         }
         
         public override ICryptoTransform CreateDecryptor(byte[] array, byte[] array2) {
