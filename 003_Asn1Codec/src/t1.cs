@@ -90,8 +90,8 @@ namespace Asn1Codec {
       SetKeyBytes(CryptoHelper.GenerateRandomBytes(KeySizeValue / 8));
     }
     public override void GenerateIV() {
-      // FeedbackSizeValue is 128, so this yields a 16-byte IV.
-      SetIVBytes(CryptoHelper.GenerateRandomBytes(FeedbackSizeValue / 8));
+      // BlockSizeValue is 128, so this yields a 16-byte IV whatever the feedback size.
+      SetIVBytes(CryptoHelper.GenerateRandomBytes(BlockSizeValue / 8));
     }
 
     public override ICryptoTransform CreateDecryptor(
