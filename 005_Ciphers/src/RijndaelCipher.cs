@@ -29,8 +29,8 @@ namespace Ciphers
 
         public override void GenerateIV()
         {
-            // The IV length follows FeedbackSize. At 128 bits that is 16 bytes, one block.
-            InitVector(CryptoBridge.GenerateRandomBytes(FeedbackSizeValue / 8));
+            // The IV length follows the block size. At 128 bits that is 16 bytes, one block.
+            InitVector(CryptoBridge.GenerateRandomBytes(BlockSizeValue / 8));
         }
 
         /// <summary>
