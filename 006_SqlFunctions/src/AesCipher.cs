@@ -43,9 +43,9 @@ namespace SqlFunctions
 		/// </summary>
 		public override void GenerateIV()
 		{
-			// The IV length follows FeedbackSize; the default 128 gives 16 bytes, matching the
-			// block size.
-			SetIV(CryptoHelper.GenerateRandomBytes(FeedbackSize / 8));
+			// The IV length follows the block size, 128 bits, so 16 bytes whatever the feedback
+			// size.
+			SetIV(CryptoHelper.GenerateRandomBytes(BlockSizeValue / 8));
 		}
 
 		/// <summary>
