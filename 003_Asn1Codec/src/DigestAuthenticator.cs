@@ -283,10 +283,13 @@ namespace Asn1Codec {
                 }
             }
 
-            // With no ending comma the value runs to the last character; a quoted final value
-            // thereby loses its closing quote.
-            if (end == -1)
-                end = text.Length - 1;
+            // With no ending comma the value runs to the end of the text, and a closing quote at
+            // the end is dropped.
+            if (end == -1) {
+                end = text.Length;
+                if (end > start && text[end - 1] == '"')
+                    end--;
+            }
 
             return (string)TextCodec3.SubstringRange(text, start, end);
         }
