@@ -307,10 +307,15 @@ namespace Ciphers
 					i++;
 				}
 				bool flag5 = num2 == -1;
-				// With no comma found the value runs to the end of the challenge.
+				// With no comma found the value runs to the end of the challenge, and a closing
+				// quote at the end is dropped.
 				if (flag5)
 				{
-					num2 = challenge.Length - 1;
+					num2 = challenge.Length;
+					if (num2 > num && challenge[num2 - 1] == '"')
+					{
+						num2--;
+					}
 				}
 				result = ByteConverter.Substring(challenge, num, num2);
 			}
