@@ -347,7 +347,11 @@ namespace Asn1Codec
 			// SetBody sees a type already set and does not guess one.
 			SetMediaType("text/plain");
 			LoadHeaderText(headerText);
-			SetTransferEncodingIndex(transferEncodingIndex);
+			// A negative index keeps the transfer encoding the header text gave.
+			if (transferEncodingIndex >= 0)
+			{
+				SetTransferEncodingIndex(transferEncodingIndex);
+			}
 			SetBody(body);
 		}
 
