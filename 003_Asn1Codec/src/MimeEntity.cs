@@ -151,7 +151,9 @@ namespace Asn1Codec {
 			// clear the type.
 			SetContentType("text/plain");
 			SetHeaderText(headers);
-			SetEncodingIndex(encoding);
+			// A negative index keeps the transfer encoding the header text gave.
+			if (encoding >= 0)
+				SetEncodingIndex(encoding);
 			SetData(contentBytes);
 		}
 
@@ -521,15 +523,16 @@ namespace Asn1Codec {
 		public void SetData(byte[] value) {
 			Data = value != null ? value : Defaults.EmptyBytes;
 
-			// Bytes replace a file source, so the file-derived name, disposition, file name, type
-			// and encoding are reset here. That lets the content sniffing below run. SourcePath
-			// itself is left as it is.
+			// Bytes replace a file source, so the file-derived name, disposition, file name, type,
+			// encoding and the source path itself are reset here. That lets the content sniffing
+			// below run.
 			if (SourcePath.Length != 0) {
 				SetName("");
 				SetContentDisposition("");
 				SetFileName("");
 				TransferEncoding = "";
 				ContentType = "";
+				SourcePath = "";
 			}
 
 			if (TransferEncoding.Length == 0 && ContentType.Length == 0) {
