@@ -49,7 +49,7 @@ namespace Asn1Codec
 					try
 					{
 						// On a read failure the cached value is returned unchanged.
-						loopback.IsEnabled = (bool)socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback);
+						loopback.IsEnabled = Convert.ToBoolean(socket.GetSocketOption(useIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback));
 					}
 					catch {}
 				}
