@@ -30,7 +30,7 @@ internal sealed class MulticastUdpClient : UdpSocket
     lock (syncRoot) {
       if (socket != null) {
         try {
-          state.Loopback = (bool)socket.GetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.MulticastLoopback);
+          state.Loopback = Convert.ToBoolean(socket.GetSocketOption(useIPv6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastLoopback));
         }
         catch {
         }
@@ -46,7 +46,7 @@ internal sealed class MulticastUdpClient : UdpSocket
       state.Loopback = loopback;
       if (socket != null) {
         try {
-          socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.MulticastLoopback, loopback);
+          socket.SetSocketOption(useIPv6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastLoopback, loopback);
         }
         catch (Exception ex) {
           throw new PgpException(109, "Could not set Loopback: " + PgpException.GetMessage(ex));
