@@ -1101,8 +1101,7 @@ namespace Asn1Codec
 				}
 				// A bodyParameters entry whose key matches an encoded OAuth parameter name
 				// replaces that value without being encoded. Any other entries are appended
-				// unencoded, after the OAuth parameters. bodyParameters must not be null on this
-				// path.
+				// unencoded, after the OAuth parameters. A null bodyParameters adds nothing.
 				TypedStack<string> overridden = new TypedStack<string>();
 				for (int i = 0; i < this.parameters.GetCount(); i++)
 				{
@@ -1113,7 +1112,7 @@ namespace Asn1Codec
 						body.Append(name);
 						body.Append('=');
 						string value;
-						if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(bodyParameters, name, 166, 153))
+						if (bodyParameters != null && MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(bodyParameters, name, 166, 153))
 						{
 							value = (string)bodyParameters.Get(name);
 							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(overridden, name, 294, 'İ');
@@ -1126,8 +1125,8 @@ namespace Asn1Codec
 						body.Append('&');
 					}
 				}
-				ArrayListEnumerator bodyKeys = (ArrayListEnumerator)bodyParameters.GetKeyList();
-				while (bodyKeys.HasNext())
+				ArrayListEnumerator bodyKeys = bodyParameters == null ? null : (ArrayListEnumerator)bodyParameters.GetKeyList();
+				while (bodyKeys != null && bodyKeys.HasNext())
 				{
 					string key = (string)bodyKeys.Next();
 					if (!ResultSetAdapter.ProbeState<ArrayList, object>(overridden, key, 720, 757))
