@@ -104,7 +104,7 @@ namespace Asn1Codec {
 				array2 = array;
 				@object = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(array2[1] as string[], 147, 142);
 				comparable = MessageFormatter.y("SELECT * FROM ", (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"), " WHERE 0=1", 'Ϟ', 1010);
-				IEnumerable<char> enumerable = MessageFormatter.y("SELECT time FROM ", (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"), " WHERE 0=1", 'İ', 284);
+				IEnumerable<char> enumerable = MessageFormatter.y("SELECT " + (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("time") + " FROM ", (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"), " WHERE 0=1", 'İ', 284);
 				try {
 					this.Connection.QueryRows(comparable as string).Close();
 					try {
