@@ -339,17 +339,18 @@ namespace Asn1Codec
 				for (int j = 0; j < names.Count(); j++)
 				{
 					string text = names.GetAt(j);
-					if (!this.ContainsName(obj2 as TypedList<string>, text))
+					// The next-page key is paging state, not data, so it never becomes a column.
+					if (!StringUtil.AreEqual(text, NextPageKey) && !this.ContainsName(obj2 as TypedList<string>, text))
 					{
 						(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog as string, schema as string, table, names.GetAt(j), "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
 						(obj2 as TypedList<string>).Add(text as string);
 					}
 				}
 			}
-			else
+			else if (items != null)
 			{
 				// Otherwise every row is scanned, so a column appears if any row has that
-				// attribute.
+				// attribute; a missing page gives no columns from the data.
 				object obj3 = items.GetTypedEnumerator();
 				try
 				{
