@@ -347,12 +347,13 @@ internal abstract class PagedQueryBase : IRowQueue {
             keys.Sort();
             for (index = 0; index < keys.Count(); index++) {
                 key = keys.GetAt(index);
-                if (!this.ContainsName(names, key)) {
+                // The paging token column is never exposed as metadata.
+                if (!Utilities.EqualsIgnoreCase(key, "rows@next") && !this.ContainsName(names, key)) {
                     columns.Add(SqlMetadataHelper.CreateColumnFull(catalogName, schemaName, table, keys.GetAt(index), "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     names.Add(key);
                 }
             }
-        } else {
+        } else if (rows != null) {
             ItemEnumerator<Binding> cursor = rows.GetCursor();
             try {
                 while (cursor.MoveNext()) {
