@@ -173,7 +173,10 @@ namespace SqlFunctions {
 
                     worker.NextToken = nextToken;
                     
-                    pendingTokens.Enqueue(nextToken);
+                    lock (queueLock)
+                    {
+                        pendingTokens.Enqueue(nextToken);
+                    }
                     dispatchSignal.Release(1);
                 }
             }
