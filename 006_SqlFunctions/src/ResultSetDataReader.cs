@@ -142,7 +142,7 @@ Object e = this.resultSet.GetValue(c, 2); Byte m; Boolean n = !(e == null); if((
 }
 public override char GetChar(Int32 c)
 {
-Object e = this.resultSet.GetValue(c, 2); char m; Boolean n = !(e == null); if((! n)) {ThrowNullValueError();} m = (char) e; { return m; }
+Object e = this.resultSet.GetValue(c, 2); char m; Boolean n = !(e == null); if((! n)) {ThrowNullValueError();} m = (char)(byte) e; { return m; }
 }
 public override DateTime GetDateTime(Int32 c)
 {
