@@ -126,7 +126,7 @@ namespace Asn1Codec
             if(XmlName.AreEqual<string, string>(bagId.ObjectId, "1.2.840.113549.1.12.10.1.2", 250, 141))
             {
                 offset = attributes.DecodeWithChild(data, offset, new KeyBag());
-                if(!bagId.IsComplete)
+                if(!attributes.IsComplete)
                 {
                     return offset;
                 }
@@ -134,7 +134,7 @@ namespace Asn1Codec
             else if(XmlName.AreEqual<string, string>(bagId.ObjectId, "1.2.840.113549.1.12.10.1.3", 754, 645))
             {
                 offset = attributes.DecodeWithChild(data, offset, new CertificateBag());
-                if(!bagId.IsComplete)
+                if(!attributes.IsComplete)
                 {
                     return offset;
                 }
