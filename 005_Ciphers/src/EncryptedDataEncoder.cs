@@ -37,13 +37,13 @@ protected internal override int ReadValue(byte[] data, int offset) {
     if (ObjectStack.AreStringsEqual<string, string>(this.identifier.OidText, "1.2.840.113549.1.12.10.1.2", 278, 360))
     {
       offset = this.parameters.ReadWithContext(data, offset, new SystemInfoHelper());
-      if (!this.identifier.IsDone)
+      if (!this.parameters.IsDone)
         return offset;
     }
     else if (ObjectStack.AreStringsEqual<string, string>(this.identifier.OidText, "1.2.840.113549.1.12.10.1.3", 631, 521))
     {
       offset = this.parameters.ReadWithContext(data, offset, new ContentTypeCodec());
-      if (!this.identifier.IsDone)
+      if (!this.parameters.IsDone)
         return offset;
     }
     else
