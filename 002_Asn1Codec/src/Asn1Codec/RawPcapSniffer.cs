@@ -183,10 +183,10 @@ namespace Asn1Codec
 							return;
 						}
 						state.m.SetData(data.Slice(offset, offset + PcapRecordHeaderSize));
-						// Reads the 4-byte field at offset 12 of the 16-byte record header, in the
-						// byte order chosen from the magic number. It is kept in sequence as the
-						// length of the packet that follows.
-						state.m.SetPosition(12);
+						// Reads the 4-byte captured length at offset 8 of the 16-byte record
+						// header, in the byte order chosen from the magic number. It is kept in
+						// sequence as the length of the packet that follows.
+						state.m.SetPosition(8);
 						sequence = state.m.ReadInt32();
 						// A negative length can only come from a corrupt record, so parsing stops
 						// here instead of slicing with a bad length.
