@@ -293,10 +293,10 @@ namespace Asn1Codec
 					case 1:
 						if (remaining >= 16)
 						{
-							// The record header is 16 bytes. The value read at offset 12 becomes
-							// the length of the record body that follows.
+							// The record header is 16 bytes. The captured length read at offset 8
+							// becomes the length of the record body that follows.
 							this.recordState.X.X(data.d(offset, offset + 16));
-							this.recordState.X.r(12);
+							this.recordState.X.r(8);
 							this.recordState.ame = this.recordState.X.BB();
 							offset += 16;
 							remaining -= 16;
