@@ -642,13 +642,14 @@ namespace Ciphers
             parameters = new RSAParameters();
             parameters.Modulus = modulus.Yd();
             parameters.Exponent = CryptoBridge.ToUnsignedByteArray(publicExponent);
-            parameters.P = CryptoBridge.ToUnsignedByteArray(primeP);
-            parameters.Q = CryptoBridge.ToUnsignedByteArray(crtParams.FirstElement);
-            parameters.DP = CryptoBridge.ToUnsignedByteArray(crtParams.ThirdElement);
-            parameters.DQ = CryptoBridge.ToUnsignedByteArray(crtParams.FourthElement);
-            parameters.InverseQ = CryptoBridge.ToUnsignedByteArray(crtParams.SecondElement);
             if (includePrivateParameters)
             {
+                // D and the CRT parts are included only on request.
+                parameters.P = CryptoBridge.ToUnsignedByteArray(primeP);
+                parameters.Q = CryptoBridge.ToUnsignedByteArray(crtParams.FirstElement);
+                parameters.DP = CryptoBridge.ToUnsignedByteArray(crtParams.ThirdElement);
+                parameters.DQ = CryptoBridge.ToUnsignedByteArray(crtParams.FourthElement);
+                parameters.InverseQ = CryptoBridge.ToUnsignedByteArray(crtParams.SecondElement);
                 parameters.D = CryptoBridge.ToUnsignedByteArray(privateExponent);
             }
             return parameters;
@@ -699,7 +700,13 @@ namespace Ciphers
             modulus = modulusValue;
             publicExponent = exponentValue;
             privateExponent = privateValue;
-            // Empty arrays count as absent for every CRT part.
+            // CRT parts from an earlier import or generation are cleared first. Empty arrays
+            // count as absent for every CRT part.
+            primeP = null;
+            crtParams.FirstElement = null;
+            crtParams.SecondElement = null;
+            crtParams.ThirdElement = null;
+            crtParams.FourthElement = null;
             if (parameters.P != null && parameters.P.Length > 0)
             {
                 primeP = new CipherKey(1, parameters.P);
