@@ -716,13 +716,14 @@ namespace SqlFunctions
             // leading sign byte.
             e.Modulus = modulus.ToByteArray();
             e.Exponent = CryptoHelper.ToUnsignedBytes(publicExponent);
-            e.P = CryptoHelper.ToUnsignedBytes(primeP);
-            e.Q = CryptoHelper.ToUnsignedBytes(primeQ);
-            e.DP = CryptoHelper.ToUnsignedBytes(this.exponentP);
-            e.DQ = CryptoHelper.ToUnsignedBytes(exponentQ);
-            e.InverseQ = CryptoHelper.ToUnsignedBytes(inverseQ);
             if (c)
             {
+                // D and the CRT parts are included only on request.
+                e.P = CryptoHelper.ToUnsignedBytes(primeP);
+                e.Q = CryptoHelper.ToUnsignedBytes(primeQ);
+                e.DP = CryptoHelper.ToUnsignedBytes(this.exponentP);
+                e.DQ = CryptoHelper.ToUnsignedBytes(exponentQ);
+                e.InverseQ = CryptoHelper.ToUnsignedBytes(inverseQ);
                 e.D = CryptoHelper.ToUnsignedBytes(privateExponent);
             }
             g = e;
@@ -774,6 +775,12 @@ namespace SqlFunctions
             modulus = e;
             publicExponent = g;
             privateExponent = v;
+            // CRT parts from an earlier import or generation are cleared first.
+            primeP = null;
+            primeQ = null;
+            exponentP = null;
+            exponentQ = null;
+            inverseQ = null;
             if (c.P != null && c.P.Length > 0)
             {
                 primeP = new BigNumber(1, c.P);
