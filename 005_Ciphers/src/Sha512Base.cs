@@ -412,11 +412,11 @@ namespace Ciphers {
 			int paddedLength = length + RateBytes - length % RateBytes;
 			byte[] padded = new byte[paddedLength];
 			ArrayUtil.m(data, 0, padded, 0, length);
-			// When only one byte is left in the block, the domain byte and the final 0x80 bit
-			// share that byte as 129 (0x81). This covers the Keccak pad byte, not the SHA-3 one.
+			// When only one byte is left in the block, the domain byte of the version and the
+			// final 0x80 bit share that byte.
 			if (length % RateBytes > RateBytes - 2)
 			{
-				padded[length] = 129;
+				padded[length] = (byte)((Version == Sha3Version ? Sha3PadByte : KeccakPadByte) | 128);
 			}
 			else
 			{
