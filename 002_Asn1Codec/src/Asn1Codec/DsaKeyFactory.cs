@@ -130,12 +130,12 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return y == null ? 0 : y.GetHashCode();
             }
 
             /// <summary>
             /// Compares parameters before the key value; equality requires all three parameters and
-            /// y to match. The hash code is the object default, so equal keys need not hash alike.
+            /// y to match. The hash code is y's, so equal keys hash alike.
             /// </summary>
             public override bool Equals(object obj)
             {
@@ -204,7 +204,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return x == null ? 0 : x.GetHashCode();
             }
 
             /// <summary>
