@@ -916,7 +916,7 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = base.GetHashCode();
+            int c = publicValue == null ? 0 : publicValue.GetHashCode();
             return c;
         }
 
@@ -1012,7 +1012,7 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = base.GetHashCode();
+            int c = privateValue == null ? 0 : privateValue.GetHashCode();
             return c;
         }
 
