@@ -135,7 +135,7 @@ namespace Asn1Codec
 			
 			public override int GetHashCode()
 			{
-				int hash = base.GetHashCode();
+				int hash = y == null ? 0 : y.GetHashCode();
 				return hash;
 			}
 			
@@ -212,7 +212,7 @@ namespace Asn1Codec
 			
 			public override int GetHashCode()
 			{
-				int hash = base.GetHashCode();
+				int hash = keyHolder.r == null ? 0 : keyHolder.r.GetHashCode();
 				return hash;
 			}
 			
