@@ -121,7 +121,7 @@ namespace Ciphers {
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return y == null ? 0 : y.GetHashCode();
             }
 
             public override bool Equals(object o)
@@ -205,7 +205,7 @@ namespace Ciphers {
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return x == null ? 0 : x.GetHashCode();
             }
 
             public override bool Equals(object o)
