@@ -462,7 +462,9 @@ namespace Asn1Codec
 
 				// The connection is stored before its thread is queued, so events it raises can
 				// already find it by id.
-				Connections[hid] = hconnection;
+				lock(SyncRoot){
+					Connections[hid] = hconnection;
+				}
 
 				ThreadPool.QueueUserWorkItem(new WaitCallback(RunConnectionThread), hconnection);
 			}
@@ -609,9 +611,11 @@ namespace Asn1Codec
 				RaiseClosed((string) q, h, f);
 				// The closed handler may already have removed the entry, so the key is checked
 				// again.
-				if (h != 0 && Connections.ContainsKey(q) == true)
-				{
-					Connections.Remove(q);
+				lock(SyncRoot){
+					if (h != 0 && Connections.ContainsKey(q) == true)
+					{
+						Connections.Remove(q);
+					}
 				}
 			}
 		}
