@@ -511,7 +511,10 @@ namespace Asn1Codec
                 ((FirewallClient) connection).b(GetBacklog());
                 // The connection is registered before its worker is queued, so GetConnection can
                 // already find it when processing starts.
-                HashtableUtil.Y(Connections, connectionId, (FirewallClient) connection);
+                lock (aqf)
+                {
+                    HashtableUtil.Y(Connections, connectionId, (FirewallClient) connection);
+                }
                 // Each accepted connection is processed on a thread-pool thread, so
                 // HandleConnection returns without waiting on the client.
                 NotationPacket.S<WaitCallback, object>(new WaitCallback(ProcessConnection), connection as FirewallClient, 691, 'ʨ');
@@ -711,9 +714,12 @@ namespace Asn1Codec
                 RaiseLogEvent((string) connectionId, code, description);
                 // The key is checked again because the log handler may already have removed the
                 // connection.
-                if (code != 0 && XmlAttribute.HasKey(Connections, connectionId, 655, '˭'))
+                lock (aqf)
                 {
-                    Connections.Remove(connectionId);
+                    if (code != 0 && XmlAttribute.HasKey(Connections, connectionId, 655, '˭'))
+                    {
+                        Connections.Remove(connectionId);
+                    }
                 }
             }
         }
