@@ -24,7 +24,7 @@ namespace Asn1Codec
 		public void CopyData(byte[] source, int offset, int length)
 		{
 			data = new byte[length];
-			Clock.c(source, 0, data, 0, length);
+			Clock.c(source, offset, data, 0, length);
 		}
 
 		public new int GetFrameType()
@@ -79,7 +79,8 @@ namespace Asn1Codec
 			{
 				padding.Value = buffer.ReadByte();
 				length = length - 1 - padding.Value;
-				if (!(GetFrameType() < length))
+				// Padding as long as the whole payload or longer is an error.
+				if (!(GetFrameType() < GetPayloadLength()))
 				{
 					object[] parts = new object[5];
 					parts[0] = "PROTOCOL_ERROR: Receive Data Frame with PadLength ";
