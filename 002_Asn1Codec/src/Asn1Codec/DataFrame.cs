@@ -114,9 +114,9 @@ namespace Asn1Codec
 				// Example: length 20 with pad 4 gives 20 - 1 - 4 = 15 data bytes.
 				dataLength = dataLength - 1 - padLength;
 				
-				// Rejects padding that is as large as or larger than the data that remains, with
+				// Rejects padding that is as large as or larger than the whole payload, with
 				// error code 1 (PROTOCOL_ERROR).
-				if (GetPadLength() >= dataLength) {
+				if (GetPadLength() >= GetLength()) {
 					object[] parts = new object[5];
 					parts[0] = "PROTOCOL_ERROR: Receive Data Frame with PadLength ";
 					parts[1] = GetPadLength();
