@@ -43,7 +43,7 @@ namespace Asn1Codec
       if ((this.GetFlags() & 8) == 8) {
         this.padLength = buffer.GetSequence();
         length = length - 1 - this.padLength;
-        if (this.GetPadLength() >= length) throw new PgpException(1, "PROTOCOL_ERROR: Receive Data Frame with PadLength "+this.GetPadLength()+" more than dataLen "+length+".");
+        if (this.GetPadLength() >= this.GetPayloadLength()) throw new PgpException(1, "PROTOCOL_ERROR: Receive Data Frame with PadLength "+this.GetPadLength()+" more than dataLen "+length+".");
       }
       this.data = buffer.yq(length);
     }
