@@ -78,7 +78,7 @@ namespace Ciphers
 			{
 				this.frameData.Length = buffer.ReadByte();
 				num -= 1 + this.frameData.Length;
-				flag = this.GetDataLength() >= num;
+				flag = this.GetDataLength() >= this.GetLength();
 				if (flag)
 				{
 					throw new CodecException(1, "PROTOCOL_ERROR: Receive Data Frame with PadLength " + this.GetDataLength() + " more than dataLen " + num + ".");
