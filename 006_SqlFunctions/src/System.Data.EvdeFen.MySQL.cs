@@ -566,7 +566,7 @@ namespace SqlFunctions {
 			if ((GetFlags() & 8) == 8) {
 				padLength = buffer.ReadByte();
 				dataLength = dataLength - 1 - padLength;
-				if (GetPadLength() >= dataLength) {
+				if (GetPadLength() >= GetLength()) {
 					throw new AuthException(1, "PROTOCOL_ERROR: Receive Data Frame with PadLength " + GetPadLength() + " more than dataLen " + dataLength + ".");
 				}
 			}
