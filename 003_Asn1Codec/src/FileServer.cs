@@ -305,8 +305,9 @@ namespace Asn1Codec
 				string message = AtomFeed.ConcatValues<string, string>("Could not read LocalFile: ", OpmlException.GetErrorText(ex), 93, 100);
 				Owner.ReportError(new OpmlException(SessionBase.t, message));
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Owner.ReportError(ex);
 			}
 			finally
 			{
