@@ -511,6 +511,10 @@ namespace Asn1Codec
 					// Inserting at 62, the first dynamic index, keeps this table in step with the
 					// encoder on the peer.
 					table.InsertField(62, name, value);
+				} else if ((first & 32) == 32) {
+					// A dynamic table size update carries no header; its size is read and skipped.
+					DecodeInteger(buffer, 5);
+					continue;
 				} else if ((first & NeverIndexFlag) == NeverIndexFlag) {
 					if (first != NeverIndexFlag) {
 						index = DecodeInteger(buffer, 4);
