@@ -350,6 +350,12 @@ namespace Asn1Codec
 					value = ReadString(buffer);
 					table.AddField(name, value);
 				}
+				else if ((first & 32) == 32)
+				{
+					// A dynamic table size update carries no header; its size is read and skipped.
+					DecodeInteger(buffer, 5);
+					continue;
+				}
 				else if ((first & 16) == 16)
 				{
 					if (first == 16)
