@@ -198,6 +198,10 @@ namespace Asn1Codec
           }
           value = HeadersFrame.ReadString(buffer);
           table.InsertEntry(62, name, value);
+        } else if ((first & 32) == 32) {
+          // A dynamic table size update carries no header; its size is read and skipped.
+          HeadersFrame.DecodeInteger(buffer, 5);
+          continue;
         } else if ((first & 16) == 16) {
           if (first != 16) {
             index = HeadersFrame.DecodeInteger(buffer, 4);
