@@ -359,6 +359,13 @@ namespace Ciphers
 						text2 = HeadersFrame.ReadString(buffer);
 						_myStaticHeaderTable.Add(text, text2);
 					}
+					else if ((num & 32) == 32)
+					{
+						// A dynamic table size update carries no header; its size is read and
+						// skipped.
+						HeadersFrame.DecodeInteger(buffer, 5);
+						continue;
+					}
 					else
 					{
 						bool flag4 = (num & 16) == 16;
