@@ -786,6 +786,10 @@ namespace SqlFunctions {
 					}
 					value = ReadString(buffer);
 					table.J(62, name, value);
+				} else if ((first & 32) == 32) {
+					// A dynamic table size update carries no header; its size is read and skipped.
+					DecodeInteger(buffer, 5);
+					continue;
 				} else if ((first & 16) == 16) {
 					if (first != 16) {
 						index = DecodeInteger(buffer, 4);
