@@ -225,7 +225,8 @@ namespace Asn1Codec {
         
         /// <summary>
         /// Fields equal to the default SHA-1 identifier are left out when writing, matching DER's
-        /// rule of omitting default values. The third field is always written.
+        /// rule of omitting default values. The third field is written only when it names an
+        /// algorithm.
         /// </summary>
         public override void WriteTo(BerCodec c) {
             object obj0 = new BerCodec();
@@ -241,10 +242,12 @@ namespace Asn1Codec {
                 obj2.SetIdentifier(161);
                 ((BerCodec)obj0).WriteContentPart(obj2.BuildContentPart());
             }
-            BerCodec obj3 = new BerCodec();
-            this.Digest.WriteTo(obj3);
-            obj3.SetIdentifier(162);
-            ((BerCodec)obj0).WriteContentPart(obj3.BuildContentPart());
+            if (!string.IsNullOrEmpty(this.Digest.Oid.Value)) {
+                BerCodec obj3 = new BerCodec();
+                this.Digest.WriteTo(obj3);
+                obj3.SetIdentifier(162);
+                ((BerCodec)obj0).WriteContentPart(obj3.BuildContentPart());
+            }
             ((BerCodec)obj0).SetIdentifier(this.expectedTag);
             c.WriteContentPart(((BerCodec)obj0).BuildContentPart());
         }
