@@ -65,10 +65,13 @@ namespace Asn1Codec
                 part.SetTag(161);
                 sequence.WriteEncoded(part.EncodeValue());
             }
-            part = new BerCodec();
-            Parameters.Encode(part);
-            part.SetTag(162);
-            sequence.WriteEncoded(part.EncodeValue());
+            if (!string.IsNullOrEmpty(Parameters.Algorithm.ObjectId))
+            {
+                part = new BerCodec();
+                Parameters.Encode(part);
+                part.SetTag(162);
+                sequence.WriteEncoded(part.EncodeValue());
+            }
             sequence.SetTag(ExpectedTag);
             writer.WriteEncoded(sequence.EncodeValue());
         }
