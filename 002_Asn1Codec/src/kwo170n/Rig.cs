@@ -537,8 +537,12 @@ namespace kwo170n
                 O(hop + 1, 0, entry.K());
             }
 
-            // Counted for every callback so the completion count matches the lookups started.
-            l++;
+            // Counted for every callback so the completion count matches the lookups started,
+            // under the lock the trace thread counts and waits under.
+            lock (A)
+            {
+                l++;
+            }
         }
 
         public override void lb(int type, int code, byte[] data, bool flag, string address)
