@@ -300,7 +300,10 @@ namespace Asn1Codec {
                 }
                 NotifyComplete((int)(hopIndex + 1), 0, (string)(hop.GetTarget()));
             }
-            isp.v = isp.v + 1;
+            // Counted under the lock the trace thread counts and waits under.
+            lock (SyncRoot) {
+                isp.v = isp.v + 1;
+            }
         }
         public override void RaiseReceived(int type, int code, byte[] data, bool truncated, string address) {
             int hopIndex = 0;
