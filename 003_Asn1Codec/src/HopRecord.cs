@@ -486,8 +486,11 @@ namespace Asn1Codec {
 				ReportStatus(index + 1, 0, hop.GetDetailText());
 			}
             // Counted even for stale callbacks, because it feeds the wait in SetLocalHost's
-            // finally block.
-            state.Retries++;
+            // finally block; counted under the lock that wait holds.
+            lock(this.aqf)
+            {
+                state.Retries++;
+            }
 		}
 
 		public override void RaiseDataIn(int type, int code, byte[] data, bool truncated, string source)
