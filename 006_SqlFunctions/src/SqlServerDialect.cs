@@ -85,10 +85,12 @@ internal class SqlServerDialect : EvdeFen.Sql.Dialect {
          coldef.ColumnName = DataTypeParser.J(colnameToken, this);
          NamedValues dmi = DataTypeParser.W(tokenizer, null);
          coldef.DataType = dmi.GetName();
-         // Only the first type argument becomes the size; a scale given in the parsed type is
-         // dropped.
+         // The first type argument becomes the size and a second one the scale.
          if (dmi.GetValues().Length > 0) {
             coldef.ColumnSize = dmi.GetValues()[0];
+         }
+         if (dmi.GetValues().Length > 1) {
+            coldef.Scale = dmi.GetValues()[1];
          }
          coldefs.Add(coldef);
 
