@@ -172,11 +172,14 @@ namespace SqlFunctions
                         tokenizer.EnsureNextToken("TYPE");
                         var variableList = DataTypeParser.W(tokenizer, dataTypeNames);
                         columnDefinition.DataType = variableList.GetName();
-                        // Only the size is kept for SET DATA TYPE; a second value such as a
-                        // decimal scale is dropped.
+                        // The first value is the size and a second one the decimal scale.
                         if (variableList.GetValues().Length >= 1)
                         {
                             columnDefinition.ColumnSize = variableList.GetValues()[0];
+                        }
+                        if (variableList.GetValues().Length >= 2)
+                        {
+                            columnDefinition.Scale = variableList.GetValues()[1];
                         }
 
                         columnDefinitions.Add(columnDefinition);
