@@ -163,6 +163,11 @@ namespace kwo170n
 						{
 							((ERw)obj4).v = ((nTj)obj5).Ud()[0];
 						}
+						flag2 = ((nTj)obj5).Ud().Length >= 2;
+						if (flag2)
+						{
+							((ERw)obj4).n = ((nTj)obj5).Ud()[1];
+						}
 						((ERv<ERw>)obj3).Add((ERw)obj4);
 						return new EEj((ERv<ERw>)obj3);
 					}
