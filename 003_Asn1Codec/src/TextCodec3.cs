@@ -663,16 +663,17 @@ internal class TextCodec3 : ProtocolConstants {
         return TextCodec3.JoinStrings(s, array, 0, array == null ? 0 : array.Length);
     }
     /// <summary>
-    /// n is capped at array.Length - offset and then compared with the index offset itself, so a
-    /// non-zero offset stops early. The separator is skipped only when the index is 0.
+    /// n is capped at array.Length - offset and the loop runs from offset to offset + n. The
+    /// separator is skipped only before the first element taken.
     /// </summary>
     public static System.String JoinStrings(System.String s, System.String[] array, int offset, int n) {
         if (array == null)
             return "";
-        n = ClampHelper.Min(n, array.Length - offset, '{', 82);
+        n = ClampHelper.Min(n, array.Length - offset, '{', 82) + offset;
+        int first = offset;
         var strBuff = new TextBuilder();
         while (offset < n) {
-            if (offset != 0) {
+            if (offset != first) {
                 strBuff.Append(s);
             }
             strBuff.Append(array[offset]);
