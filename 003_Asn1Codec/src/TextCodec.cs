@@ -323,12 +323,13 @@ namespace Asn1Codec {
 			if (null == items) {
 				return TextTokens.EmptyText;
 			}
-			count = ClampHelper.Min(count, items.Length - start, '͂', 875);
+			count = ClampHelper.Min(count, items.Length - start, '͂', 875) + start;
+			int first = start;
 			TextBuffer result = new TextBuffer();
-			// The loop bound compares start against a count, so it behaves as an end index only
-			// when start is 0. The separator goes before every item except the one at index 0.
+			// The loop runs from start to start + count. The separator goes before every item
+			// except the first one taken.
 			while (start < count) {
-				if (start != 0) {
+				if (start != first) {
 					result.AppendString(separator);
 				}
 				result.AppendString(items[start]);
