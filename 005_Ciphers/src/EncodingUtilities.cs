@@ -858,12 +858,13 @@ namespace Ciphers
             {
                 return "";
             }
-            count = Math.Min(count, parts.Length - start);
+            count = Math.Min(count, parts.Length - start) + start;
+            int first = start;
             TextBuilder builder = new TextBuilder();
             while (start < count)
             {
-                // A separator goes before every element except index 0.
-                if (start != 0)
+                // A separator goes before every element except the first one taken.
+                if (start != first)
                 {
                     builder.AppendString(separator);
                 }
