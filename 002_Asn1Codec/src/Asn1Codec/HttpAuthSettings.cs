@@ -397,12 +397,12 @@ namespace Asn1Codec
 
 		private void UpdateAuthorization()
 		{
-			// When the username or password is empty the header is cleared, but the switch below
-			// still builds a Basic value for the Basic scheme.
+			// When the username or password is empty the header is cleared and no value is built.
 			bool flag = ValueHelper.MeasureStringLength<string>(base.Name, 955, 942) != 0 && ValueHelper.MeasureStringLength<string>(this.endpoint.Source, 470, 451) != 0;
 			if (!flag)
 			{
 				this.Authorization = "";
+				return;
 			}
 			switch (this.authType)
 			{
