@@ -526,6 +526,7 @@ namespace Ciphers
             if (!bo0)
             {
                 this.AuthorizationHeader = "";
+                return;
             }
 
             int i0 = this.scheme.Offset;
