@@ -307,10 +307,10 @@ return false;
 }
 		
 		private void UpdateAuthorization() {
-// Empty credentials clear the header, but for scheme 0 the switch below still builds "Basic " over
-// "user:" or ":password".
+// Empty credentials clear the header and no value is built.
 if (((this.username.Length == 0) || (this.password.Length == 0))) {
 this.Authorization = "";
+return;
 }
 switch (this.scheme) {
 case 0:
