@@ -25,7 +25,7 @@ namespace Asn1Codec
 			long start = 0L;
 			this.written.Ticks = start;
 			s = 0;
-			base.l = maxLength;
+			base.l = path.IndexOf('?') > 0 ? maxLength : 0L;
 			fileName = path;
             overwrite = overwriteExisting;
             this.OpenFile(path);
