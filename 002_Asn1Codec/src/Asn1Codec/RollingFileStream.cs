@@ -28,7 +28,7 @@ namespace Asn1Codec
 			maxFileSize = 0L;
 			Digest = 0L;
 			fileInfo.a = 0;
-			maxFileSize = fileSize;
+			maxFileSize = path.IndexOf('?') > 0 ? fileSize : 0L;
 			this.fileInfo.y = path;
 			this.overwrite = overwrite;
 			OpenNextFile(path);
@@ -56,7 +56,7 @@ namespace Asn1Codec
 			// The byte count restarts for each file so the limit applies per file.
 			this.Digest = 0L;
 			// Numbering applies only when a size limit is set and the path has a '?' after its
-			// first character; otherwise the same path is reopened each time.
+			// first character; without a '?' the constructor keeps no limit, so one file takes all.
 			flag = maxFileSize > 0L && path.IndexOf('?') > 0;
 			if (flag)
 			{
