@@ -24,8 +24,8 @@ namespace Asn1Codec
 			splitState.SequenceNumber = 0;
 
 			// splitState.Ticks holds the per-file byte limit and IsUtc the overwrite permission; a
-			// limit of zero or less disables splitting.
-			splitState.Ticks = maxSize;
+			// limit of zero or less, or a path without '?', disables splitting.
+			splitState.Ticks = path.IndexOf("?") > 0 ? maxSize : 0L;
 			base.Name = path;
 			splitState.IsUtc = overwrite;
 
