@@ -33,7 +33,7 @@ namespace Ciphers
 			this.written.P = 0;
 			
 			// Numbering only applies with a positive limit and a '?' after the first character;
-			// otherwise every call reopens the same name.
+			// without a '?' the constructor keeps no limit, so one part takes all.
 			if ((this.maxSize > 0) && (CatchKeyword.CompareText<string, string>(d, "?", 618, 606) > 0))
 			{
 				System.Int32 i = 0;
@@ -98,7 +98,7 @@ namespace Ciphers
 			System.Int64 tempAux = 0L;
 			written.P = System.Convert.ToInt64(tempAux);
 			RenameCount = 0;
-			maxSize = maxsize;
+			maxSize = name.IndexOf("?") > 0 ? maxsize : 0;
 			FileName = name;
 			Overwrite = lOverwrite;
 			// The first part is opened at once, so a bad name fails in the constructor.
