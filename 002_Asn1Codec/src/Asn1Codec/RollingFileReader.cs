@@ -69,7 +69,7 @@ namespace Asn1Codec
 			}
 			exists = new FileNode(inputFilePath).IsAccessible();
 			// Once Position has been incremented a missing file is not reported here; the open
-			// below fails and is treated as the end of the series.
+			// below fails, an error for the first file and the end of the series after it.
 			flag = state.Position != 0 || exists;
 			if (!flag)
 			{
@@ -83,7 +83,7 @@ namespace Asn1Codec
 			{
 				// A failed open past the first file ends the series: Sibling becomes null, further
 				// rolling stops and Position is stepped back to the number of files actually read.
-				flag = state.Position > 0;
+				flag = state.Position > 1;
 				if (flag)
 				{
 					Sibling = null;
