@@ -84,7 +84,7 @@ namespace Asn1Codec
 				// A failed open after the first file is treated as end of series: the stream
 				// becomes empty and the counter is rolled back so it reflects files actually
 				// opened.
-				if (state.size > 0)
+				if (state.size > 1)
 				{
 					state.v = null;
 					state.flag = false;
