@@ -82,7 +82,7 @@ namespace Ciphers
 			{
 				// Failing to open a later part is treated as the end of the sequence, not an
 				// error; InnerStream becomes null and reads return -1.
-				if (this.Attempts > 0)
+				if (this.Attempts > 1)
 				{
 					// then mark the "last" part as being reached
 					this.InnerStream = null;
