@@ -312,6 +312,7 @@ namespace Asn1Codec
                         // 65535 is the highest 16-bit preference, so the first MX record below it
                         // becomes the current best.
                         at = ""; au = 65535;
+                        bool found = false;
                         for (av = 0; av < an; av++) {
                             aw = new TextBuilder2(); aj = this.ReadName (aa, aj, aw as TextBuilder2);
                             bu = aj + 10 <= aa.Length;
@@ -326,6 +327,7 @@ namespace Asn1Codec
                             bu = ax != 15 || !(az == 1) || aj + 2 > aa.Length;
                             if (!bu) {
                                 bs = PemEncodingHelper.ReadInt32(aa, aj, 2); aw = new TextBuilder2(); this.ReadName (aa, aj + 2, aw as TextBuilder2);
+                                found = true;
                                 // Lower preference wins; when two preferences are equal the
                                 // earlier record is kept.
                                 bu = bs >= au;
@@ -339,6 +341,10 @@ namespace Asn1Codec
                         }
                         base.Server = (object) at as string;
                         base.StatusText = "OK";
+                        if (!found) {
+                            base.StatusText = "No mail servers were found.";
+                            OnResult(ag, ((TextBuilder2)ae).ToText(), "", 0, 0, 100, base.StatusText, al);
+                        }
                     }
                 }
             }
