@@ -988,21 +988,20 @@ namespace Asn1Codec
 				}
 				public override void WriteRange(byte[] data, int offset, int count)
 				{
-						// Grows the buffer only when the write would pass its end; the new length
-						// is exactly position + count, so repeated small writes reallocate and
-						// copy each time.
-						bool flag = count + this.position <= this.buffer.Length;
+						// Grows the buffer to exactly its length + count, so repeated small writes
+						// reallocate and copy each time.
+						int end = this.buffer.Length;
+						bool flag = count + end <= this.buffer.Length;
 						if (!flag)
 						{
 								byte[] sourceArray = new byte[this.buffer.Length];
 								Array.Copy(this.buffer, 0, sourceArray, 0, this.buffer.Length);
-								this.buffer = new byte[count + this.position];
+								this.buffer = new byte[count + end];
 								Array.Copy(sourceArray, 0, this.buffer, 0, sourceArray.Length);
 						}
-						// Writes at the read position, so bytes not yet read at or past that
-						// position are overwritten rather than appended, and position is not
-						// advanced.
-						Array.Copy(data, offset, this.buffer, this.position, count);
+						// Appends after the stored bytes, so bytes not yet read are kept; position
+						// is not advanced.
+						Array.Copy(data, offset, this.buffer, end, count);
 				}
 				public override int ReadByte()
 				{
