@@ -1075,21 +1075,20 @@ namespace Asn1Codec
         public override void WriteRange(byte[] data, int offset, int count)
         {
             byte[] previous;
-            // Grows only when the write would run past the end: the new array is exactly position
-            // + count long, so with 10 bytes at position 8 a 16-byte buffer becomes 18 bytes. The
-            // old contents are kept at the same offsets.
-            if (!(count + this.position <= this.buffer.Length))
+            // Grows to exactly the stored length + count, so with 10 stored bytes a 5-byte write
+            // makes 15 bytes. The old contents are kept at the same offsets.
+            int end = this.buffer.Length;
+            if (!(count + end <= this.buffer.Length))
             {
                 previous = new byte[this.buffer.Length];
                 ArrayCopier.Copy(this.buffer, 0, previous, 0, this.buffer.Length);
-                this.buffer = new byte[count + this.position];
+                this.buffer = new byte[count + end];
                 ArrayCopier.Copy(previous, 0, this.buffer, 0, previous.Length);
             }
 
-            // The data is copied at the current read position, not after the last stored byte, and
-            // position is not advanced, so written bytes overwrite any unread bytes from that
-            // point on.
-            ArrayCopier.Copy(data, offset, this.buffer, this.position, count);
+            // The data is copied after the last stored byte and position is not advanced, so unread
+            // bytes are kept.
+            ArrayCopier.Copy(data, offset, this.buffer, end, count);
         }
 
         public override int ReadByte(
