@@ -122,6 +122,17 @@ namespace EvdeFen.Functions
                     // Takes the text between the brackets, e.g. "2", "1..3", "x" or empty.
                     arrayIndex = path.Substring(i1 + 1, end - (i1 + 1));
                 }
+                else
+                {
+                    path1 = path.Replace('.', '/');
+
+                    rawPath += path1;
+
+                    if (!path1.EndsWith("/", StringComparison.Ordinal) && path1.Length > 0)
+                    {
+                        rawPath += "/";
+                    }
+                }
 
 
                 bool ArrayAll = false; //"[]" or "[x]"
