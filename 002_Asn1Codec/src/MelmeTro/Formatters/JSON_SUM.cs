@@ -102,6 +102,15 @@ namespace MelmeTro.Formatters
           predicate.Append(restPath);
           pred = ByteConverter.Substring(path, pos1 + 1, pos2);
         }
+        else
+        {
+          String childPath = path.Replace('.', '/');
+          sb.Append(childPath);
+          if (!childPath.EndsWith("/") && childPath.Length > 0)
+          {
+            sb.Append("/");
+          }
+        }
 
         bool edge = false;
         bool doubleDot = false;
