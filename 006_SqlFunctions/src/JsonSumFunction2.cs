@@ -74,6 +74,12 @@ internal class JsonSumFunction2 : FunctionBase, RssFormatterBase {
     }
     suffix.Append( text4);
     text2 = StringUtil.Substring( text, num + 1, num2);
+   } else {
+    string text3 = text.Replace( '.', '/');
+    prefix.Append( text3);
+    if (!text3.EndsWith( "/") && text3.Length > 0) {
+     prefix.Append( "/");
+    }
    }
    bool flag2 = false;
    bool flag3 = false;
