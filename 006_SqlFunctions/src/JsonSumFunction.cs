@@ -112,6 +112,16 @@ namespace SqlFunctions
 			siblingBuilder.TO(siblingPath);
 			index = StringUtil.h(xpath, S1 + 1, S2);
 		  }
+		  else
+		  {
+			// Without brackets the whole path, dots turned into slashes, is the array path.
+			string value = xpath.Replace('.', '/');
+			pathBuilder.TO(value);
+			if (!value.EndsWith("/") && value.Length > 0)
+			{
+			  pathBuilder.TO("/");
+			}
+		  }
 
 		  bool bAll = false; //그냥 배열상태로 사용자가 요구데이터가 포함되는 경우.
 		  bool bRange = false; //연속된 데이터가 요구되는 경우.
