@@ -139,7 +139,7 @@ namespace Asn1Codec
                     {
                         builder = new TextBuilder();
                         builder.Append("DELETE FROM ").Append(tableName).Append(" ");
-                        builder.Append("WHERE EXISTS SELECT ").Append(ValueHelper2.ConvertToString<object>(columnList, '\u0353', 880)).Append(" FROM ").Append(info.y);
+                        builder.Append("WHERE EXISTS (SELECT ").Append(ValueHelper2.ConvertToString<object>(columnList, '\u0353', 880)).Append(" FROM ").Append(info.y).Append(")");
                         sql = ValueHelper2.ConvertToString<object>(builder, '\u02BD', 670);
                     }
                     else
