@@ -124,7 +124,7 @@ namespace SqlFunctions
 			{
 				TextBuilder sb = new TextBuilder();
 				sb.Append("DELETE FROM ").Append(this.sourceTableName).Append(" ");
-				sb.Append("WHERE EXISTS SELECT ").Append(cols.ToString()).Append(" FROM ").Append(tempTableName);
+				sb.Append("WHERE EXISTS (SELECT ").Append(cols.ToString()).Append(" FROM ").Append(tempTableName).Append(")");
 				result = sb.ToString();
 			}
 			else if (operation == 4)
