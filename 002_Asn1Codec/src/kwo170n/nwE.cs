@@ -121,7 +121,7 @@ namespace kwo170n
             {
                 EF exp = new EF();
                 exp.l("DELETE FROM ").l(this.destTable).l(" ");
-                exp.l("WHERE EXISTS SELECT ").l(nXk.Y<object>(columnList, 15, 'B')).l(" FROM ").l(this.srcTable);
+                exp.l("WHERE EXISTS (SELECT ").l(nXk.Y<object>(columnList, 15, 'B')).l(" FROM ").l(this.srcTable).l(")");
                 statement = nXk.Y<object>(exp, 187, 'ö');
             }
             else if (this.type == 4)
