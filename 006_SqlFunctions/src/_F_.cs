@@ -985,8 +985,8 @@ namespace SqlFunctions {
 			if (this.changeType == DeleteType) {
 				TextBuilder ds = new TextBuilder();
 
-				ds.Append("DELETE FROM [").Append(BulkChangeBuilder.EscapeName(TableName)).Append("] WHERE EXISTS SELECT ");
-				ds.Append(collist.ToString()).Append(" FROM [").Append(BulkChangeBuilder.EscapeName(TableName)).Append("#Temp]");
+				ds.Append("DELETE FROM [").Append(BulkChangeBuilder.EscapeName(TableName)).Append("] WHERE EXISTS (SELECT ");
+				ds.Append(collist.ToString()).Append(" FROM [").Append(BulkChangeBuilder.EscapeName(TableName)).Append("#Temp])");
 
 				return ds.ToString();
 			} else if (this.changeType == InsertType || this.changeType == UpsertType) {
