@@ -179,7 +179,7 @@ namespace SqlFunctions {
 			// The identity name is stored on the instance before columns are built because
 			// CreateColumnInfo compares each column against it; this makes GetColumns stateful and
 			// not safe to run concurrently on one provider.
-			provider.identityColumn = provider.GetIdentityColumn(table);
+			provider.identityColumn = provider.GetIdentityColumn(schema, table);
 			ExpressionList<string> keyNames;
 			DataRowReader db2SchemaReader = new DataRowReader(provider.dbConnection.GetSchema("Columns", new string[3]{catalog, schema, provider.QuoteName(table)}));
 			keyNames = provider.CreateNameSet(catalog, schema, table);
@@ -345,15 +345,18 @@ namespace SqlFunctions {
 		// ---------------------------------------------------------------
 		// Retrieve identity column from source.
 		// ---------------------------------------------------------------
-		private string GetIdentityColumn(string tableName) {
+		private string GetIdentityColumn(string schema, string tableName) {
 			// Single quotes are doubled because the name is embedded in a SQL string literal. The
-			// lookup filters on TABNAME only, so a table of the same name in another schema can
-			// supply the identity column.
+			// lookup filters on TABNAME, and on TABSCHEMA when a schema was given.
 			string escapedName = tableName == null ? null : tableName.Replace("'", "''");
-			string query = Utilities.FormatWith("SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}' AND IDENTITY = 'Y' ORDER BY COLNO", new string[1]{escapedName});
+			string query = Utilities.FormatWith("SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}'{1} AND IDENTITY = 'Y' ORDER BY COLNO", new string[2]{escapedName, String.IsNullOrEmpty(schema) ? "" : " AND TABSCHEMA = ?"});
+			QueryParameterCollection parms = new QueryParameterCollection();
+			if (!String.IsNullOrEmpty(schema)) {
+				parms.Add(new QueryParameter("schema", schema));
+			}
 			DataRowReader db2SchemaReader = null;
 			try {
-				db2SchemaReader = this.ExecuteQueryReader(query, null);
+				db2SchemaReader = this.ExecuteQueryReader(query, parms);
 				// Only the first identity column by COLNO is used; null means the table has none.
 				if (db2SchemaReader.MoveNext()) {
 					return db2SchemaReader.GetString("COLNAME");
@@ -416,10 +419,9 @@ namespace SqlFunctions {
 		// database, so individual drivers we override and append.
 		// ---------------------------------------------------------------
 		protected internal override string GetIdentitySql(string column, string catalog, string schema, string table) {
-			// The new identity value is read back as the column maximum rather than from a session
-			// function, so a concurrent insert can be returned in its place. Catalog and schema
-			// are not used in the query.
-			return Utilities.FormatWith("SELECT MAX({0}) AS {1} FROM {2}", new string[3]{column, column, table});
+			// The new identity value is the one most recently generated in this session, read with
+			// IDENTITY_VAL_LOCAL.
+			return Utilities.FormatWith("SELECT IDENTITY_VAL_LOCAL() AS {0} FROM SYSIBM.SYSDUMMY1", new string[1]{column});
 		}
 
 		// ---------------------------------------------------------------
