@@ -323,7 +323,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 				return "SELECT last_insert_rowid()";
 			}
 			if (unauth_rst.StringsEqual<string, string>("IBM.Data.DB2", provider, 924, 993)) {
-				return "SELECT MAX(" + columnName + ") FROM {0}";
+				return "SELECT IDENTITY_VAL_LOCAL() FROM SYSIBM.SYSDUMMY1";
 			}
 			return null;
 		}
