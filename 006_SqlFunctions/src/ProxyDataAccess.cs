@@ -88,6 +88,7 @@ namespace SqlFunctions
             // Order matters: the first matching test wins. The later IsMySqlProvider test repeats
             // an earlier one with the same argument, so the legacy branch below it is reached only
             // if that test can answer differently on a second call.
+            this.defaultSchema = null;
             if (SqlServerSchemaProvider.IsSqlServer(providerNameProp))
             {
                 supportsCatalogs = true;
