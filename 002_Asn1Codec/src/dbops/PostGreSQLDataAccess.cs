@@ -331,15 +331,15 @@ namespace dbops
 
 		private string getIdentitySequenceName(string table)
 		{
-			String query = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = @table";
+			String query = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = @table AND (column_default LIKE 'nextval%' OR is_identity = 'YES')";
 			QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
 			queryParameterCollection.Add(new QueryParameter("table", table));
 			object obj = null;
 			try
 			{
 				obj = this.ExecuteSimpleQuery(query, queryParameterCollection);
-				// Only the first row is read, so this returns the first column listed for the
-				// table, from any schema; null when the table has no columns.
+				// Only the first row is read, so this returns the first serial or identity column of
+				// the table, from any schema; null when the table has none.
 				if (((SafeResultSet)obj).Next())
 				{
 					return ((SafeResultSet)obj).GetString("column_name");
