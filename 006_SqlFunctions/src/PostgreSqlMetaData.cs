@@ -314,7 +314,7 @@ namespace SqlFunctions
 
         private string GetIdentityColumn(string tableName)
         {
-            string keysSql = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = @table";
+            string keysSql = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = @table AND (column_default LIKE 'nextval%' OR is_identity = 'YES')";
             QueryParameterCollection parms = new QueryParameterCollection();
             parms.Add(new QueryParameter("table", tableName));
             DataRowReader resultSet = null;
