@@ -169,6 +169,7 @@ namespace dbops
 			try
 			{
 				resultSet = ExecuteSimpleQuery(select, queryParameterCollection);
+				primaryKeys = GetPrimaryKeysFromResultSet((SafeResultSet)resultSet, catalog, schema, table);
 			}
 			catch (Exception ex)
 			{
@@ -176,14 +177,13 @@ namespace dbops
 			}
 			finally
 			{
-				// The result set is closed here before GetPrimaryKeysFromResultSet reads it below;
-				// that mapper receives an already-closed set.
+				// The result set is closed once GetPrimaryKeysFromResultSet has read it.
 				if (resultSet != null)
 				{
 					((SafeResultSet)resultSet).Close();
 				}
 			}
-			return GetPrimaryKeysFromResultSet((SafeResultSet)resultSet, catalog, schema, table);
+			return primaryKeys;
 		}
 
 		public override void MergeTableRows(SqlTable source, SqlTable destination)
