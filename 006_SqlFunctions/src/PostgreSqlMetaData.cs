@@ -141,6 +141,7 @@ namespace SqlFunctions
         try
         {
             resultSet = ExecuteQueryReader(sqlString, parms);
+            pkList = GetPrimaryKeyNames(resultSet, catalog, schemaPattern, tableName);
         }
         catch (Exception ex)
         {
@@ -152,7 +153,6 @@ namespace SqlFunctions
             resultSet.Release();
         }
 
-        pkList = GetPrimaryKeyNames(resultSet, catalog, schemaPattern, tableName);
         return pkList;
       }
 
