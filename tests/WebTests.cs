@@ -200,6 +200,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheCheckBoxWidgetRefusesAReferrerFromAnotherSiteThatNamesThisHostInItsQuery()
+    {
+      Assert.Equal(403, Send("GET", "/includes/uiCheckBox.rst?name=x", null, "http://elsewhere.example/?from=http://127.0.0.1:" + port + "/").Item1.status);
+      Assert.Equal(200, Admin("GET", "/includes/uiCheckBox.rst?name=x", null).status);
+    }
+
+    [Fact]
     public void TheConnectionAndAllowedIPResourcesKeepWhatTheyAreGiven()
     {
       string conn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
