@@ -425,6 +425,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheMetadataHelpPageWritesItsContent()
+    {
+      Assert.Contains("<pre lang=\"\">http://localhost:8032/api.rsc/Cars/$metadata</pre>", Page("/help/odata/pg_apimetadata.rst"));
+    }
+
+    [Fact]
     public void TheApiPagesListTheServiceMetadataAndSwaggerLinks()
     {
       Assert.Contains("/api.rsc/$metadata</a>", Page("/api.rst"));
