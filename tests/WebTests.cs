@@ -199,6 +199,13 @@ namespace MelmeTro.Tests
       Assert.Equal(403, Send("GET", "/src/connectionInfo.rsd?@json", null, "http://elsewhere.example/admin.rst").Item1.status);
     }
 
+    // A page of another site stays another site when its address names this host further on.
+    [Fact]
+    public void TheConnectionResourceRefusesAnotherSitesPageWhoseAddressNamesThisHost()
+    {
+      Assert.Equal(403, Send("GET", "/src/connectionInfo.rsd?@json", null, "http://elsewhere.example/?from=http://127.0.0.1:" + port + "/admin.rst").Item1.status);
+    }
+
     [Fact]
     public void TheCheckBoxWidgetRefusesAReferrerFromAnotherSiteThatNamesThisHostInItsQuery()
     {
