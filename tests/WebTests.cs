@@ -214,6 +214,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheLogResourceAnswersThisSitesPageButNotAnotherSitesPageWhoseAddressNamesThisHost()
+    {
+      Assert.Equal(200, Admin("GET", "/src/logs.rsd?@json", null).status);
+      Assert.Equal(403, Send("GET", "/src/logs.rsd?@json", null, "http://elsewhere.example/?from=http://127.0.0.1:" + port + "/admin.rst").Item1.status);
+    }
+
+    [Fact]
     public void TheConnectionAndAllowedIPResourcesKeepWhatTheyAreGiven()
     {
       string conn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
