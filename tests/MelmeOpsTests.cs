@@ -536,6 +536,43 @@ namespace MelmeTro.Tests
       }
     }
 
+    /// <summary>
+    /// The first column of each row the API server's connection answers for the SQL, joined with
+    /// commas, over a people script of three rows (ids 1 to 3; the name of 2 is null).
+    /// </summary>
+    private string SelectPeople(string sql)
+    {
+      File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\">" +
+        "<mirorel:set attr=\"a.id\" value=\"1\"/><mirorel:set attr=\"a.name\" value=\"C:\\temp\"/><mirorel:push item=\"a\"/>" +
+        "<mirorel:set attr=\"b.id\" value=\"2\"/><mirorel:push item=\"b\"/>" +
+        "<mirorel:set attr=\"c.id\" value=\"3\"/><mirorel:set attr=\"c.name\" value=\"Bo\"/><mirorel:push item=\"c\"/>" +
+        "</mirorel:script>\n</mirorel:script>\n");
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));
+      connection.OpenConnection();
+      try
+      {
+        EvdeFen.Sql.IResultSet rows = connection.CreateDataContext().CreateStatement(connection, 1, sql).ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        var values = new System.Collections.Generic.List<string>();
+        while (rows.Next())
+          values.Add(Convert.ToString(rows.GetValue(0), CultureInfo.InvariantCulture));
+        return string.Join(",", values);
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
+    public void ApiServerSelectWithAnOffsetAndNoLimitSkipsTheOffsetRows()
+    {
+      Assert.Equal("2,3", SelectPeople("SELECT id FROM people OFFSET 1"));
+    }
+
     [Fact]
     public void GetProfileListsTheProfileEntriesTheOperationsUse()
     {
