@@ -574,6 +574,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ApiServerSelectNotOfAComparisonWithNullLeavesTheRowOut()
+    {
+      // NOT of unknown is unknown: the row whose name is null passes neither the comparison nor its NOT.
+      Assert.Equal("1", SelectPeople("SELECT id FROM people WHERE NOT (name = 'Bo')"));
+    }
+
+    [Fact]
     public void GetProfileListsTheProfileEntriesTheOperationsUse()
     {
       // mirorelGetProfile reads the request's _profile item (which runs mirorelProfile) and the
