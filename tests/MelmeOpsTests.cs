@@ -546,7 +546,7 @@ namespace MelmeTro.Tests
         "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
         "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
         "<mirorel:script method=\"GET\">" +
-        "<mirorel:set attr=\"a.id\" value=\"1\"/><mirorel:set attr=\"a.name\" value=\"C:\\temp\"/><mirorel:push item=\"a\"/>" +
+        "<mirorel:set attr=\"a.id\" value=\"1\"/><mirorel:set attr=\"a.name\" value=\"C:\\data\"/><mirorel:push item=\"a\"/>" +
         "<mirorel:set attr=\"b.id\" value=\"2\"/><mirorel:push item=\"b\"/>" +
         "<mirorel:set attr=\"c.id\" value=\"3\"/><mirorel:set attr=\"c.name\" value=\"Bo\"/><mirorel:push item=\"c\"/>" +
         "</mirorel:script>\n</mirorel:script>\n");
@@ -578,6 +578,12 @@ namespace MelmeTro.Tests
     {
       // NOT of unknown is unknown: the row whose name is null passes neither the comparison nor its NOT.
       Assert.Equal("1", SelectPeople("SELECT id FROM people WHERE NOT (name = 'Bo')"));
+    }
+
+    [Fact]
+    public void ApiServerSelectLikeTakesABackslashAsItself()
+    {
+      Assert.Equal("1", SelectPeople("SELECT id FROM people WHERE name LIKE 'C:\\data'"));
     }
 
     [Fact]
