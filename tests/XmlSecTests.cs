@@ -293,6 +293,21 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CalDavMakeCalendarSendsItsNameAndDescriptionEscaped()
+    {
+      using (var s = new Dav((m, p, b) => m == "MKCALENDAR" ? (201, null) : (405, null)))
+      {
+        var cal = new Asn1Codec.CalDavClient(null, new object());
+        cal.SetClientName("Sales & Marketing");
+        cal.SetDescription("Meetings <team>");
+        cal.MakeCalendar(s.Url + "cal/sales/");
+        Assert.StartsWith("MKCALENDAR /cal/sales/", s.Seen[0]);
+        Assert.Contains(">Sales &amp; Marketing</", s.Seen[0]);
+        Assert.Contains(">Meetings &lt;team&gt;</", s.Seen[0]);
+      }
+    }
+
+    [Fact]
     public void CalDavReportAnswerOtherThanMultistatusIsRefused()
     {
       using (var s = new Dav((m, p, b) => (207, "<?xml version=\"1.0\"?><error xmlns=\"DAV:\"/>")))
