@@ -1568,6 +1568,18 @@ namespace MelmeTro.Tests
       }
     }
     [Fact]
+    public void RssFeedReadsTheTextInputBlockApartFromTheChannel()
+    {
+      using (var feed = new Asn1Codec.RssFeed(null, new object()))
+      {
+        feed.LoadText("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<rss version=\"2.0\"><channel><title>News</title><link>http://news.test/</link>"
+          + "<description>Daily</description><textInput><title>Search</title><description>Find</description><name>q</name>"
+          + "<link>http://news.test/find</link></textInput></channel></rss>");
+        Assert.Equal(new[] { "News", "http://news.test/", "Search", "http://news.test/find" },
+          new[] { feed.GetProperty("title"), feed.GetProperty("link"), feed.GetProperty("textInput/title"), feed.GetProperty("textInput/link") });
+      }
+    }
+    [Fact]
     public void AtomFeedWriterFetchesAnAtomFeedAndReadsItsEntries()
     {
       const string feedXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Notes</title><id>urn:feed</id>"
