@@ -15,6 +15,28 @@ namespace MelmeTro.Tests
       Assert.Equal(folder + Asn1Codec.FileItem.Separator + "logs/a.txt", resolved);
     }
 
+    private sealed class PathHandler : Asn1Codec.IXPathHandler
+    {
+      public System.Collections.Generic.List<string> Nodes = new System.Collections.Generic.List<string>();
+      private string current = "";
+      public string GetXPath() { return current; }
+      public void SetXPath(string path) { current = path; }
+      public bool HasNode(string path) { return Nodes.Contains(path); }
+      public string GetNodeValue(string path) { return null; }
+      public string GetNodeName() { return current; }
+      public bool MoveTo(string path) { current = path; return true; }
+    }
+
+    [Fact]
+    public void XPathParentStepsGoUpFromTheNodeReachedLast()
+    {
+      var xml = new PathHandler();
+      xml.Nodes.AddRange(new[] { "a/", "a/b/", "a/c/" });
+      // up from c goes back to a, so a/b is found again
+      Assert.True(Asn1Codec.XPathResolver.HasValidPath(xml, "a/b/../c/../b"));
+      Assert.Equal("a/b/", xml.GetXPath());
+    }
+
     [Fact]
     public void TokenNotFollowedBySeparatorLeavesPathAsGiven()
     {
