@@ -49,6 +49,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheProviderBlowfishMakesAWholeBlockIvForEightBitFeedback()
+    {
+      var cipher = Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm("blowfish");
+      cipher.Mode = System.Security.Cryptography.CipherMode.CFB;
+      cipher.FeedbackSize = 8;
+      cipher.GenerateIV();
+      Assert.Equal(8, cipher.IV.Length);
+    }
+
+    [Fact]
     public void AttributeFormatterGivesTheSingleValue()
     {
       var formatter = new Ciphers.AttributeFormatter();
