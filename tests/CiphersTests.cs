@@ -756,6 +756,32 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheZipComponentWritesAnArchiveIntoAFolderThatDoesNotExistYet()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-zip-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        string text = Path.Combine(folder, "fox.txt");
+        File.WriteAllText(text, FoxText());
+        string archive = Path.Combine(folder, "new", "fox.zip");
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetRecordFile(text);
+        zip.Validate();
+        var again = new Asn1Codec.ZipArchiveWriter(null, new object());
+        again.SetArchivePath(archive);
+        again.SetBasePath(Path.Combine(folder, "out"));
+        again.Extract();
+        Assert.Equal(FoxText(), File.ReadAllText(Path.Combine(folder, "out", "fox.txt")));
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
+    [Fact]
     public void TheZipComponentReportsAPpmdEntryCutShortAsAnErrorNotALoop()
     {
       byte[] whole = System.Convert.FromBase64String(PpmdZip);
