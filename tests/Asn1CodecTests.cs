@@ -384,10 +384,9 @@ namespace MelmeTro.Tests
       var plain = new Asn1Codec.ByteBuffer3();
       data.DecryptTo(key.r(), key.Q(), sessionKeyPacket.HasSubpacketFlag(), plain);
       // DecryptTo keeps back the modification detection packet (0xD3 0x14 and the SHA-1 of the
-      // prefix, the data and those two bytes); the hash it ran over the data matches it.
-      var digest = new Asn1Codec.ByteBuffer3();
-      Asn1Codec.CryptoHelper4.WriteHashDigest(data.Hasher, digest);
-      Assert.Equal(data.Staging2.r().Skip(2).ToArray(), digest.r());
+      // prefix, the data and those two bytes); Reset hashes the two bytes and finds the digest
+      // matches (it throws when it does not), as the in-memory decryption runs them.
+      data.Reset();
       var inner = new Asn1Codec.EntryList();
       Asn1Codec.PacketFactory.ReadAll(inner, plain.r(), plain.Q());
       var literal = (Asn1Codec.LiteralDataPacket)inner[0];
