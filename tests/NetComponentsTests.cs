@@ -193,6 +193,37 @@ namespace MelmeTro.Tests
       finally { icmp.SetMasterThreadEnabled(false); }
     }
 
+    private sealed class PacketLog : Asn1Codec.IPacketHandler
+    {
+      public readonly System.Collections.Generic.List<string> Lines = new System.Collections.Generic.List<string>();
+      public void OnTrace(string message) { }
+      public void OnError(int code, string description) { Lines.Add("error " + code + " " + description); }
+      public void OnPacket(string host, int port, string community, int requestId, int errorStatus, int errorIndex,
+        int version, int securityLevel, int messageId, int maxSize, int flags, int length, byte[] data) { Lines.Add("packet " + host); }
+    }
+
+    [Fact]
+    public void PcapFileWithARecordCutBySnapLengthReportsEachFrame()
+    {
+      // Two 60-byte ARP frames; the first was cut by the snap length from 100 bytes on the wire.
+      var pcap = new MemoryStream();
+      var w = new BinaryWriter(pcap);
+      w.Write(0xa1b2c3d4u); w.Write((ushort)2); w.Write((ushort)4); w.Write(0); w.Write(0); w.Write(60); w.Write(1);
+      foreach (int wireLength in new[] { 100, 60 })
+      {
+        w.Write(0); w.Write(0); w.Write(60); w.Write(wireLength);
+        var frame = new byte[60];
+        for (int i = 0; i < 12; i++) frame[i] = 0xff;
+        frame[12] = 0x08; frame[13] = 0x06;
+        w.Write(frame);
+      }
+      File.WriteAllBytes(trace, pcap.ToArray());
+      var log = new PacketLog();
+      new Asn1Codec.RawPcapSniffer(log, new object()).QueryProperty(trace);
+      string arp = "error 652 Invalid IP packet: (0x0806)Address Resolution Protocol (ARP).";
+      Assert.Equal(new[] { arp, arp }, log.Lines);
+    }
+
     /// <summary>Records the TCP server component's events and echoes each data chunk back, prefixed with "echo:".</summary>
     private sealed class EchoListener : APIServer.Sockets.ITcpServerListener
     {
