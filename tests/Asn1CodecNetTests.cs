@@ -1926,6 +1926,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void OAuthSessionTokenRequestWithNoExtraPostPairsIsSent()
+    {
+      System.Net.HttpListener http;
+      string tokenBody = null;
+      string url = StartHttpListener(c => { tokenBody = BodyOf(c.Request); Answer(c, 200, "{\"access_token\":\"tok456\",\"token_type\":\"bearer\"}"); }, out http);
+      using (http)
+      {
+        var session = new Asn1Codec.OAuthSession(null);
+        session.SetOAuthVersionFromString("2.0");
+        session.SetClientId("app");
+        session.SetClientSecret("s3cret");
+        session.SetGrantTypeFromName("client");
+        session.RequestAccessToken(url + "token", null, null, false, false, null, null, null);
+        Assert.Equal("tok456", session.GetToken());
+      }
+      Assert.Contains("grant_type=client_credentials", tokenBody);
+    }
+
+    [Fact]
     public void OAuthSessionTokenRequestRefusedByTheServerIsAnErrorAndSetsNoToken()
     {
       System.Net.HttpListener http;
