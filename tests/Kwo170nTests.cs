@@ -162,6 +162,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void OaepAlgorithmIdentifierWithDefaultParametersIsWrittenAsAnEmptySequence()
+    {
+      var written = new kwo170n.ROH();
+      written.x.R = "1.2.840.113549.1.1.7";
+      written.iha = new kwo170n.ROL();
+      // SEQUENCE { id-RSAES-OAEP, SEQUENCE {} }: every field of the parameters has its default.
+      Assert.Equal(new byte[] { 0x30, 0x0D, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x07, 0x30, 0x00 }, written.u());
+    }
+
+    [Fact]
     public void IntegerElementIsSignedBothWays()
     {
       var negative = new kwo170n.Rga();
