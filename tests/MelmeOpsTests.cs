@@ -413,6 +413,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void JsonSumAddsTheElementsOfAPathWithoutBrackets()
+    {
+      EvdeFen.Sql.IFunction f = EvdeFen.Functions.DbFunctions.GetFunctions().Get2("JSON_SUM");
+      Assert.Equal(30d, f.Evaluate(new object[] { "{\"a\":[1,2,3],\"b\":[10,20]}", "$.b" }));
+    }
+
+    [Fact]
     public void OdataWebStartPreparesTheAppFolderAndStopsAtNoLicence()
     {
       // The drivers' OAuth clients are looked up, the app folders made, and the licence check,
