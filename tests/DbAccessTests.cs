@@ -159,6 +159,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PostgresMarksNoColumnOfATableWithoutSerialAsAutoIncrement()
+    {
+      var pg = Postgres();
+      string plain = Pets + "_plain";
+      foreach (var sql in new[] { "DROP TABLE IF EXISTS " + plain, "CREATE TABLE " + plain + " (code INTEGER PRIMARY KEY, name VARCHAR(40))" })
+      {
+        using (var cmd = pg.GetDbConnection().CreateCommand()) { cmd.CommandText = sql; cmd.ExecuteNonQuery(); }
+      }
+      Assert.DoesNotContain(pg.GetColumns(null, "public", plain), c => c.GetIsAutoIncrement());
+      pg.Disconnect();
+    }
+
+    [Fact]
     public void MariaDbColumnsCarryTheirTypesAndKeys()
     {
       var my = MariaDb();
