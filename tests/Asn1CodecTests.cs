@@ -1532,6 +1532,17 @@ namespace MelmeTro.Tests
       Assert.Equal(2, store.GetColumns(null, null, "t").Length);
     }
 
+    [Fact]
+    public void RollingWriterKeepsEveryByteOfANameWithoutPlaceholder()
+    {
+      // A size limit with no '?' run in the name has nothing to number: the one file takes all.
+      string path = System.IO.Path.GetTempFileName();
+      var writer = new Asn1Codec.RollingFileWriter(path, 4, true);
+      writer.Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
+      writer.Close();
+      Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, System.IO.File.ReadAllBytes(path));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
