@@ -217,6 +217,22 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DataAccessProxyForgetsAnEarlierOracleOwnerWhenSetToPostgreSql()
+    {
+      var proxy = new dbops.RealDbDataAccessProxy();
+      proxy.SetConnection(new SettingsConnection("Oracle.DataAccess.Client", "User Id=scott;Password=tiger;Data Source=orcl"));
+      proxy.SetConnection(new SettingsConnection("Npgsql", "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;"));
+      proxy.Connect();
+      try
+      {
+        proxy.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("CREATE TABLE IF NOT EXISTS proxy_owner_t (id INT)"), 1), new EvdeFen.Sql.QueryParameterCollection(), 0);
+        // With no schema asked, the table is looked for in PostgreSQL's own schemas, not in the Oracle owner's.
+        Assert.Single(proxy.GetColumns(null, null, "proxy_owner_t"));
+      }
+      finally { proxy.Disconnect(); }
+    }
+
+    [Fact]
     public void DataAccessProxySendsResetToMariaDbAndAnswersItItselfForPostgreSql()
     {
       var statement = EvdeFen.Sql.SqlParser.Parse("RESET QUERY CACHE");
