@@ -35,6 +35,13 @@ namespace Asn1Codec
 			return f == null || !(ValueHelper.MeasureStringLength<string>(f, 566, 547) > 0);
 		}
 
+		// True when the referer parses as an absolute address whose authority is the given host (the admin pages' check).
+		internal static bool RefererMatchesHost(string referer, string host)
+		{
+			Uri uri;
+			return Uri.TryCreate(referer, UriKind.Absolute, out uri) && string.Equals(uri.Authority, host, StringComparison.OrdinalIgnoreCase);
+		}
+
 		public static bool IsSameText(string f, string j)
 		{
 			if (f == null)

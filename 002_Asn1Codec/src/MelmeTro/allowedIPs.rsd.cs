@@ -36,7 +36,7 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				if (request != null) {
 					string referer = request.GetHeader("referer");
 					string host = request.GetHeader("host");
-					if (!(!Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase)))) {
+					if (!(!Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host))) {
 					ResponseWriter httpResponse = ss.GetResponse();
 					if (httpResponse != null) {
 						// The status is set only when a response object exists, but the method

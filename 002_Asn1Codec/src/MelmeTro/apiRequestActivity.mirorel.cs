@@ -29,7 +29,7 @@ internal sealed partial class apiRequestActivity_mirorel : KeywordBase, IMirorel
 				if (request != null) {
 					string referer = request.GetHeader("referer");
 					string host = request.GetHeader("host");
-					if (!(!Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase)))) {
+					if (!(!Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host))) {
 					ResponseWriter httpResponse = ss.GetResponse();
 					if (httpResponse != null) {
 						httpResponse.SetStatusCode(403);

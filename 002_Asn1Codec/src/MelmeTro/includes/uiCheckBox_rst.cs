@@ -38,7 +38,7 @@ internal sealed class uiCheckBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		Asn1Codec.HttpRequestWrapper req;
 		// Rejects with 403 a request whose referer is empty or whose authority does not equal the
 		// Host header, but only at the outermost output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -97,11 +97,6 @@ internal sealed class uiCheckBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		}
 		
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </label>\r\n</div>", false, false), ctx);
-	}
-	private static bool RefererMatchesHost(string referer, string host)   {
-		System.Uri uri;
-		return System.Uri.TryCreate(referer, System.UriKind.Absolute, out uri)
-			&& string.Equals(uri.Authority, host, System.StringComparison.OrdinalIgnoreCase);
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {
 		return ((Asn1Codec.KeywordBase)this);

@@ -39,7 +39,7 @@ internal sealed partial class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.
 		Asn1Codec.HttpRequestWrapper req;
 		// Same referer and Host check as the other pages: an empty or foreign referer gets 403 at
 		// the outermost output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -91,11 +91,6 @@ internal sealed partial class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.
 		Asn1Codec.EnumKeyword.Enumerate(new Asn1Codec.EnumKeyword((string)null, "other:*", (string)null, (string)null, (string)null, (
 		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)otherAttributeAction == null ? (Asn1Codec.ContextAction)(otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    />\r\n  </div>\r\n</div>", false, false), ctx);
-	}
-	private static bool RefererMatchesHost(string referer, string host)   {
-		System.Uri uri;
-		return System.Uri.TryCreate(referer, System.UriKind.Absolute, out uri)
-			&& string.Equals(uri.Authority, host, System.StringComparison.OrdinalIgnoreCase);
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {
 		return ((Asn1Codec.KeywordBase)this);

@@ -41,7 +41,7 @@ internal sealed class uiPasswordBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiro
 		Asn1Codec.HttpRequestWrapper req;
 		// Empty or cross-host referers get 403 and no markup; the check runs only at the outermost
 		// output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -119,11 +119,6 @@ internal sealed class uiPasswordBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiro
 			Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </div>", false, false), ctx);
 		}
 		
-	}
-	private static bool RefererMatchesHost(string referer, string host)   {
-		System.Uri uri;
-		return System.Uri.TryCreate(referer, System.UriKind.Absolute, out uri)
-			&& string.Equals(uri.Authority, host, System.StringComparison.OrdinalIgnoreCase);
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {
 		return ((Asn1Codec.KeywordBase)this);

@@ -19,7 +19,7 @@ namespace MelmeTro.src {
         if (_path != null) {
           string referer = _path.GetHeader("referer");
           string origin = _path.GetHeader("host");
-          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && (Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, (origin == null) ? "" : origin, StringComparison.OrdinalIgnoreCase)))) {
+          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, (origin == null) ? "" : origin))) {
             Asn1Codec.ResponseWriter _resp = _reqctx.GetResponse();
             if (_resp != null) {
               _resp.SetStatusCode(403);

@@ -41,7 +41,7 @@ namespace MelmeTro.src {
        // header, so a missing referer or one from another host is refused. A null Host is compared
        // as an empty string.
        if (((Asn1Codec.Utilities2.IsEmpty(referer) == false) 
-                   && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) == false) {
+                   && Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host)) == false) {
          Asn1Codec.ResponseWriter response;
          if (((response = context.GetResponse()) != null)) {
            response.SetStatusCode(403);

@@ -42,7 +42,7 @@ namespace MelmeTro.src {
       // equal the Host header, so a browser call from another site gets no data. A missing Host is
       // compared as an empty string. The check is skipped when there is no web context or no
       // request, and when ctx.output.V.E() is above 1.
-      if ((pc = Asn1Codec.ContextHolder.J()) != null && ctx.output.V.E() <= 1 && (request = pc.GetRequest()) != null && ((Utilities2.IsEmpty(referer = request.GetHeader("referer")) || (RefererMatchesHost(referer, ((host = request.GetHeader("host")) == null ? "":host)) == false)))) {
+      if ((pc = Asn1Codec.ContextHolder.J()) != null && ctx.output.V.E() <= 1 && (request = pc.GetRequest()) != null && ((Utilities2.IsEmpty(referer = request.GetHeader("referer")) || (Asn1Codec.Utilities2.RefererMatchesHost(referer, ((host = request.GetHeader("host")) == null ? "":host)) == false)))) {
         if ((httpresponse = pc.GetResponse()) != null) {
           httpresponse.SetStatusCode(403);
         }
@@ -120,11 +120,6 @@ namespace MelmeTro.src {
     ///  Execute this keyword.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) { KeywordBase.B(this, ctx); }
-
-    private static bool RefererMatchesHost(string referer, string host) {
-      Uri uri;
-      return Uri.TryCreate(referer, UriKind.Absolute, out uri) && string.Equals(uri.Authority, host, StringComparison.OrdinalIgnoreCase);
-    }
 
   }
 

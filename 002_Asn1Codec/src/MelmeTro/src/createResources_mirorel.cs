@@ -39,7 +39,7 @@ namespace MelmeTro.src
 					// Rejects with 403 when the referer is missing or its authority is not this
 					// request's host, so form posts from other sites never
 					// reach the schema save.
-					if (Utilities2.IsEmpty(text) || !(Uri.TryCreate(text, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, text2 ?? "", StringComparison.OrdinalIgnoreCase)))
+					if (Utilities2.IsEmpty(text) || !Asn1Codec.Utilities2.RefererMatchesHost(text, text2 ?? ""))
 					{
 						ResponseWriter response = miroRel.GetResponse();
 						if (response != null)

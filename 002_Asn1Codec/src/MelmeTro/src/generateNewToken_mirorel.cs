@@ -1,4 +1,3 @@
-using System;
 using System.Management;
 using System.Runtime.CompilerServices;
 using System.Security.Authentication;
@@ -32,7 +31,7 @@ namespace MelmeTro.src{
           oHTTPRequest.GetHeader("host");
           // Refuses the request with 403 unless the Referer is a non-empty absolute address whose
           // authority is this request's Host. This stops other sites from making this request to mint tokens.
-          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, (host == null ? "" : (host)), StringComparison.OrdinalIgnoreCase))){
+          if (!(!Asn1Codec.Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, (host == null ? "" : (host))))){
             Asn1Codec.ResponseWriter oHTTPResponse =
             oHTTP.GetResponse();
             if (oHTTPResponse != null){

@@ -33,7 +33,7 @@ namespace MelmeTro.src {
           string host = httpRequest.GetHeader("host");
           // A missing referer, or one whose authority is not the Host header, ends the
           // request with 403 before any output is written.
-          if (Asn1Codec.Utilities2.IsEmpty(referer) || !(System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) {
+          if (Asn1Codec.Utilities2.IsEmpty(referer) || !Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host)) {
             Asn1Codec.ResponseWriter forbidden = request.GetResponse();
             if (forbidden != null) {
               forbidden.SetStatusCode(403);

@@ -23,7 +23,7 @@ namespace MelmeTro.src {
         if (httpRequest != null) {
           string referer = httpRequest.GetHeader("referer");
           string host = httpRequest.GetHeader("host");
-          if (Asn1Codec.Utilities2.IsEmpty(referer) || !(System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase))) {
+          if (Asn1Codec.Utilities2.IsEmpty(referer) || !Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host)) {
             Asn1Codec.ResponseWriter forbidden = request.GetResponse();
             if (forbidden != null) {
               forbidden.SetStatusCode(403);

@@ -42,7 +42,7 @@ namespace MelmeTro.src
                     host = hreq.GetHeader("host");
                     // The Referer must be nonempty and have the current Host header as its
                     // authority, otherwise the request is refused with 403.
-                    _g0 = !Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase));
+                    _g0 = !Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host);
                     if (!_g0)
                     {
                         hres = _curpage0.GetResponse();

@@ -48,7 +48,7 @@ namespace MelmeTro.src
                 {
                     referer = hreq.GetHeader("referer");
                     host = hreq.GetHeader("host");
-                    _g0 = !Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, host == null ? "" : host, System.StringComparison.OrdinalIgnoreCase));
+                    _g0 = !Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, host == null ? "" : host);
                     if (!_g0)
                     {
                         hres = _curpage0.GetResponse();

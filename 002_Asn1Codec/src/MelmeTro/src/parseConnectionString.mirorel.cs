@@ -36,7 +36,7 @@ namespace MelmeTro.src {
                     string host;
                     caller = req.GetHeader("referer");
                     host = req.GetHeader("host");
-                    if ((!Asn1Codec.Utilities2.IsEmpty(caller) && (Uri.TryCreate(caller, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, (host == null ? "" : host), StringComparison.OrdinalIgnoreCase))) == false) {
+                    if ((!Asn1Codec.Utilities2.IsEmpty(caller) && Asn1Codec.Utilities2.RefererMatchesHost(caller, (host == null ? "" : host))) == false) {
                         Asn1Codec.ResponseWriter out_res = res.GetResponse();
                         if ((out_res == null) == false) {
                             out_res.SetStatusCode(403);

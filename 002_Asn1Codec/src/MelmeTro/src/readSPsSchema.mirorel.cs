@@ -33,8 +33,8 @@ namespace MelmeTro.src {
                 // Same referer rule as the other scripts: the request is refused with 403 when the
                 // referer is empty or its authority is not the host header.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
-                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
+                            || (Asn1Codec.Utilities2.RefererMatchesHost(referer, ((host == null) 
+                                    ? "" : host)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         // Returns without running the operation, and with no status code if there

@@ -33,8 +33,8 @@ namespace MelmeTro.src {
                 // An empty or absent referer is refused outright. Otherwise the referer's
                 // authority must be the host header, and a missing host header counts as empty.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
-                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
+                            || (Asn1Codec.Utilities2.RefererMatchesHost(referer, ((host == null) 
+                                    ? "" : host)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         // This refusal ends the script with no output written. A null response

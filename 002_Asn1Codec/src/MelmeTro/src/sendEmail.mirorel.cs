@@ -37,8 +37,8 @@ namespace MelmeTro.src {
                 // Refuses with 403 when the referer is empty or its authority is not the host header;
                 // a null host is treated as empty.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
-                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
+                            || (Asn1Codec.Utilities2.RefererMatchesHost(referer, ((host == null) 
+                                    ? "" : host)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         response.SetStatusCode(403);

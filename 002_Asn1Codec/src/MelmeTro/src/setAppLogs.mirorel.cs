@@ -36,8 +36,8 @@ namespace MelmeTro.src {
                 // A request with an empty referer, or one whose authority is not the host header, is
                 // refused with 403.
                 if (((Utilities2.IsEmpty(referer) == true) 
-                            || ((Uri.TryCreate(referer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, ((host == null) 
-                                    ? "" : host), StringComparison.OrdinalIgnoreCase)) != true))) {
+                            || (Asn1Codec.Utilities2.RefererMatchesHost(referer, ((host == null) 
+                                    ? "" : host)) != true))) {
                     ResponseWriter response = webContext.GetResponse();
                     if ((response != null)) {
                         response.SetStatusCode(403);

@@ -53,7 +53,7 @@ namespace MelmeTro.src
                     hostname = httpRequestO.GetHeader("host");
                     // A request whose referer is nonempty and has this host as its authority
                     // continues. Any other referer gets a 403 and nothing is written.
-                    tokenz1 = !Asn1Codec.Utilities2.IsEmpty(referer) && (System.Uri.TryCreate(referer, System.UriKind.Absolute, out System.Uri refererUri) && string.Equals(refererUri.Authority, null == hostname ? (""):(hostname), System.StringComparison.OrdinalIgnoreCase));
+                    tokenz1 = !Asn1Codec.Utilities2.IsEmpty(referer) && Asn1Codec.Utilities2.RefererMatchesHost(referer, null == hostname ? (""):(hostname));
                     if (!tokenz1)
                     {
                         httpResponseO = httpConnectionO.GetResponse();

@@ -26,7 +26,7 @@ internal sealed class testConnection_mirorel : Asn1Codec.KeywordBase, Asn1Codec.
 		// Only checked while at most one output level is open, so the referer check applies to the
 		// top-level request and not to nested includes. A missing referer, or one whose authority
 		// is not this request's Host header, gets a 403 and no output.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -48,11 +48,6 @@ internal sealed class testConnection_mirorel : Asn1Codec.KeywordBase, Asn1Codec.
 		// "_meta".
 		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]TestConnection", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, this.GetScriptPath(), this.GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
 		
-	}
-	private static bool RefererMatchesHost(string referer, string host)   {
-		System.Uri uri;
-		return System.Uri.TryCreate(referer, System.UriKind.Absolute, out uri)
-			&& string.Equals(uri.Authority, host, System.StringComparison.OrdinalIgnoreCase);
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {
 		return ((Asn1Codec.KeywordBase)this);

@@ -37,7 +37,7 @@ namespace MelmeTro.src
                     string _host = req.GetHeader("host");
                     // The referer is parsed, and its authority must be the host: a referer that
                     // only embeds "://host" in its text, for example in a query string, is refused.
-                    if (Utilities2.IsEmpty(_refereer) || !(Uri.TryCreate(_refereer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, _host == null ? "" : _host, StringComparison.OrdinalIgnoreCase)))
+                    if (Utilities2.IsEmpty(_refereer) || !Asn1Codec.Utilities2.RefererMatchesHost(_refereer, _host == null ? "" : _host))
                     {
                         ResponseWriter res__ = webCtx.GetResponse();
 

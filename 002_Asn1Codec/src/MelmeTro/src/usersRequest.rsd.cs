@@ -33,7 +33,7 @@ namespace MelmeTro.src
                 {
                     string _refereer = req.GetHeader("referer");
                     string _host = req.GetHeader("host");
-                    if (Utilities2.IsEmpty(_refereer) || !(Uri.TryCreate(_refereer, UriKind.Absolute, out Uri refererUri) && string.Equals(refererUri.Authority, _host == null ? "" : _host, StringComparison.OrdinalIgnoreCase)))
+                    if (Utilities2.IsEmpty(_refereer) || !Asn1Codec.Utilities2.RefererMatchesHost(_refereer, _host == null ? "" : _host))
                     {
                         ResponseWriter res__ = webCtx.GetResponse();
 
