@@ -86,20 +86,19 @@ namespace SqlFunctions
 		  /// pathBuilder 안에 들어갈 문자열 생성
 		  int S1 = xpath.IndexOf("[");
 		  int S2 = xpath.IndexOf("]");
+		  // Only the part before the first bracket becomes the array path, with dots turned into
+		  // slashes, so "$.a.b[1].c" gives "/json/a/b/"; without brackets the whole path does.
+		  string value = (S1 != -1 && S2 != -1 ? StringUtil.h(xpath, 0, S1) : xpath).Replace('.', '/');
+		  pathBuilder.TO(value);
+		  if (!value.EndsWith("/"))
+		  {
+			if (value.Length > 0)
+			{
+			  pathBuilder.TO("/");
+			}
+		  }
 		  if (S1 != -1 && S2 != -1)
 		  {
-			// Only the part before the first bracket becomes the array path, with dots turned into
-			// slashes, so "$.a.b[1].c" gives "/json/a/b/".
-			string value = StringUtil.h(xpath, 0, S1).Replace('.', '/');
-			pathBuilder.TO(value);
-			if (!value.EndsWith("/"))
-			{
-			  if (value.Length > 0)
-			  {
-				pathBuilder.TO("/");
-			  }
-			}
-
 			// The text after "]" is the path inside each element, so ".c" becomes "/c".
 			string siblingPath = StringUtil.u(xpath, S2 + 1).Replace('.', '/');
 			if (!siblingPath.StartsWith("/"))
@@ -111,16 +110,6 @@ namespace SqlFunctions
 			}
 			siblingBuilder.TO(siblingPath);
 			index = StringUtil.h(xpath, S1 + 1, S2);
-		  }
-		  else
-		  {
-			// Without brackets the whole path, dots turned into slashes, is the array path.
-			string value = xpath.Replace('.', '/');
-			pathBuilder.TO(value);
-			if (!value.EndsWith("/") && value.Length > 0)
-			{
-			  pathBuilder.TO("/");
-			}
 		  }
 
 		  bool bAll = false; //그냥 배열상태로 사용자가 요구데이터가 포함되는 경우.

@@ -62,24 +62,18 @@ internal class JsonSumFunction2 : FunctionBase, RssFormatterBase {
    prefix.Append( "/json/");
    int num = text.IndexOf( "[");
    int num2 = text.IndexOf( "]");
+   string text3 = (num != -1 && num2 != -1 ? StringUtil.Substring( text, 0, num) : text).Replace( '.', '/');
+   prefix.Append( text3);
+   if (!text3.EndsWith( "/") && text3.Length > 0) {
+    prefix.Append( "/");
+   }
    if (num != -1 && num2 != -1) {
-    string text3 = StringUtil.Substring( text, 0, num).Replace( '.', '/');
-    prefix.Append( text3);
-    if (!text3.EndsWith( "/") && text3.Length > 0) {
-     prefix.Append( "/");
-    }
     string text4 = StringUtil.Substring( text, num2 + 1).Replace( '.', '/');
     if (!text4.StartsWith( "/") && text4.Length > 0) {
      suffix.Append( "/");
     }
     suffix.Append( text4);
     text2 = StringUtil.Substring( text, num + 1, num2);
-   } else {
-    string text3 = text.Replace( '.', '/');
-    prefix.Append( text3);
-    if (!text3.EndsWith( "/") && text3.Length > 0) {
-     prefix.Append( "/");
-    }
    }
    bool flag2 = false;
    bool flag3 = false;

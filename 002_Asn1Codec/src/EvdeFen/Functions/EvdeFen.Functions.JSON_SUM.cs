@@ -97,19 +97,20 @@ namespace EvdeFen.Functions
                 string path2 = "";
                 string arrayIndex = "";
 
+                // Dots become '/' separators, e.g. "$.items[2].price" gives "/json/items/"
+                // before the index and "/price" after it; without brackets the whole path is the
+                // array path.
+                path1 = (i1 != -1 && end != -1 ? path.Substring(0, i1) : path).Replace('.', '/');
+
+                rawPath += path1;
+
+                if (!path1.EndsWith("/", StringComparison.Ordinal) && path1.Length > 0)
+                {
+                    rawPath += "/";
+                }
+
                 if (i1 != -1 && end != -1)
                 {
-                    // Dots become '/' separators, e.g. "$.items[2].price" gives "/json/items/"
-                    // before the index and "/price" after it.
-                    path1 = path.Substring(0, i1).Replace('.', '/');
-
-                    rawPath += path1;
-
-                    if (!path1.EndsWith("/", StringComparison.Ordinal) && path1.Length > 0)
-                    {
-                        rawPath += "/";
-                    }
-
                     string path2_Trim = path.Substring(end + 1).Replace('.', '/');
 
                     if (!path2_Trim.StartsWith("/", StringComparison.Ordinal) && path2_Trim.Length > 0)
@@ -121,17 +122,6 @@ namespace EvdeFen.Functions
 
                     // Takes the text between the brackets, e.g. "2", "1..3", "x" or empty.
                     arrayIndex = path.Substring(i1 + 1, end - (i1 + 1));
-                }
-                else
-                {
-                    path1 = path.Replace('.', '/');
-
-                    rawPath += path1;
-
-                    if (!path1.EndsWith("/", StringComparison.Ordinal) && path1.Length > 0)
-                    {
-                        rawPath += "/";
-                    }
                 }
 
 

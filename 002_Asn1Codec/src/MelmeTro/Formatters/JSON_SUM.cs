@@ -85,15 +85,15 @@ namespace MelmeTro.Formatters
         // after it becomes the per-element subpath.
         int pos1 = path.IndexOf("[");
         int pos2 = path.IndexOf("]");
+        // Without brackets the whole path is the array path.
+        String childPath = (pos1 >= 0 && pos2 >= 0 ? ByteConverter.Substring(path, 0, pos1) : path).Replace('.', '/');
+        sb.Append(childPath);
+        if (!childPath.EndsWith("/") && childPath.Length > 0)
+        {
+          sb.Append("/");
+        }
         if (pos1 >= 0 && pos2 >= 0)
         {
-          String childPath = ByteConverter.Substring(path, 0, pos1).Replace('.', '/');
-          sb.Append(childPath);
-          if (!childPath.EndsWith("/") && childPath.Length > 0)
-          {
-            sb.Append("/");
-          }
-
           String restPath = ByteConverter.SubstringFrom(path, pos2 + 1).Replace('.', '/');
           if (!restPath.StartsWith("/") && restPath.Length > 0)
           {
@@ -101,15 +101,6 @@ namespace MelmeTro.Formatters
           }
           predicate.Append(restPath);
           pred = ByteConverter.Substring(path, pos1 + 1, pos2);
-        }
-        else
-        {
-          String childPath = path.Replace('.', '/');
-          sb.Append(childPath);
-          if (!childPath.EndsWith("/") && childPath.Length > 0)
-          {
-            sb.Append("/");
-          }
         }
 
         bool edge = false;
