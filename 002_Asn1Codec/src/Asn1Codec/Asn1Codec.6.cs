@@ -1049,9 +1049,10 @@ namespace Asn1Codec
         /// </summary>
         public bool IsGuidPermaLink()
         {
-            if (this.GetValueByPath("guid@isPermaLink") != null && ValueHelper.MeasureStringLength<string>(this.GetValueByPath("guid@isPermaLink"), 98, 119) > 0)
+            string isPermaLink = this.GetValueByPath("guid@isPermaLink");
+            if (isPermaLink != null && ValueHelper.MeasureStringLength<string>(isPermaLink, 98, 119) > 0)
             {
-                bool flag = MelmeTro.unauth_rst.StringsEqual<string, string>(this.GetValueByPath("guid@isPermaLink"), "true", 99, 30);
+                bool flag = MelmeTro.unauth_rst.StringsEqual<string, string>(isPermaLink, "true", 99, 30);
                 this.guidPermaLink.IsEnabled = flag;
             }
             return this.guidPermaLink.IsEnabled;

@@ -725,8 +725,9 @@ namespace Asn1Codec
 			// is made once from the headers current at that point.
 			if (state.IsVerified)
 			{
-				bool base64 = StringIndexer.N(MelmeTro.includes.infoModal_rst.GetPathPart(headers, 611, 598), "content-transfer-encoding", 27, 107) != -1
-					&& StringIndexer.N(MelmeTro.includes.infoModal_rst.GetPathPart(headers, 611, 598), "base64", 904, 1016) != -1;
+				string lowerHeaders = MelmeTro.includes.infoModal_rst.GetPathPart(headers, 611, 598);
+				bool base64 = StringIndexer.N(lowerHeaders, "content-transfer-encoding", 27, 107) != -1
+					&& StringIndexer.N(lowerHeaders, "base64", 904, 1016) != -1;
 				if (base64)
 				{
 					state.Result = new Base64Decoder();

@@ -991,7 +991,7 @@ namespace Asn1Codec
 						// Grows the buffer to exactly its length + count, so repeated small writes
 						// reallocate and copy each time.
 						int end = this.buffer.Length;
-						bool flag = count + end <= this.buffer.Length;
+						bool flag = count <= 0;
 						if (!flag)
 						{
 								byte[] sourceArray = new byte[this.buffer.Length];

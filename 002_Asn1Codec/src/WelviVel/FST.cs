@@ -30,7 +30,7 @@ namespace WelviVel
             // Grows the array to exactly count + the current length so the write lands after the
             // unread data. For example, with a length of 10 and a count of 5, the array grows to 15.
             int end = this.x.Length;
-            if ((count + end) > this.x.Length)
+            if (count > 0)
             {
                 byte[] previous = new byte[this.x.Length];
                 RMO.y(this.x, 0, previous, 0, this.x.Length);
