@@ -139,11 +139,15 @@ namespace kwo170n
 
          Byte[] block = new Byte[64];
 
+         this.ChaCha20.Clear();
+
          this.ChaCha20.Init(key, nonce, cipherLength);
 
          this.ChaCha20.Encrypt(block);
 
          this.Poly1305.Init(block);
+
+         this.iPara.F = 0L;
 
          this.iPara.w = 0;
       }
@@ -271,7 +275,7 @@ namespace kwo170n
 
             // On a mismatch the exception is raised after the data has already been decrypted. The
             // returned buffer is never handed back in that case.
-            if (!iV.SequenceEqual(this.Poly1305.Tag())) {
+            if (!RnY.TagEquals(iV, this.Poly1305.Tag())) {
 
                throw new AppSignException(2001, "Failed to decrypt: invalid cipher/tag.");
             }
@@ -294,6 +298,22 @@ namespace kwo170n
          Byte[] cd = (Byte[])subData;
 
          return (Byte[])cd;
+      }
+
+      /// <summary>
+      /// Compares both arrays in time that does not depend on where they differ. Arrays of different
+      /// lengths never match.
+      /// </summary>
+      private static Boolean TagEquals(Byte[] expected, Byte[] tag) {
+
+         Int32 diff = expected.Length ^ tag.Length;
+
+         for (Int32 n = 0; n < expected.Length && n < tag.Length; ++n) {
+
+            diff |= expected[n] ^ tag[n];
+         }
+
+         return diff == 0;
       }
 
       /// <summary>
