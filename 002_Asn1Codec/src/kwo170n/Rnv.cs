@@ -389,9 +389,8 @@ namespace kwo170n
             }
             int num = c >> 5;
             int num2 = c & 31;
-            // A shift by more whole words than the number has gives zero. A shift of exactly N
-            // words falls through to the loops below.
-            if (num > b.N)
+            // A shift by as many whole words as the number has, or more, gives zero.
+            if (num >= b.N)
             {
                 b.N = 1;
                 b.gbc[0] = 0;
@@ -410,12 +409,12 @@ namespace kwo170n
             {
                 b.gbc[i] = ((b.gbc[i + num + 1] << 32 - num2) | (b.gbc[i + num] >> num2));
             }
-            // The top word, shifted alone, can become zero, and then N drops by one. This assumes
-            // the value had no leading zero digit.
+            // The top word, shifted alone, can become zero, and then N drops by one, but never
+            // below one word. This assumes the value had no leading zero digit.
             b.gbc[b.N - num - 1] = b.gbc[b.N - 1] >> num2;
             if (b.gbc[b.N - num - 1] == 0)
             {
-                b.N = b.N - num - 1;
+                b.N = Math.Max(b.N - num - 1, 1);
                 return;
             }
             b.N -= num;
@@ -452,6 +451,10 @@ namespace kwo170n
                 {
                     e.gbc[i] = b.gbc[i] + 1u;
                     i++;
+                    for (; i < b.N; i++)
+                    {
+                        e.gbc[i] = b.gbc[i];
+                    }
                 }
                 else
                 {
@@ -622,6 +625,7 @@ namespace kwo170n
                     }
                     else
                     {
+                        bool flip = !b.r || !c.r;
                         Rnv gnf = e;
                         // When c > b in magnitude, the computation becomes -(c - b), so the word
                         // loop below never borrows out of the top digit.
@@ -667,7 +671,7 @@ namespace kwo170n
                             gnf.r = true;
                         }
                         // Both operands negative is handled here by negating the magnitude result.
-                        if (!b.r || !c.r)
+                        if (flip)
                         {
                             gnf.r = (gnf.r == false);
                         }
