@@ -76,8 +76,8 @@ namespace kwo170n {
             bool wide = ((counter > 0) 
                         && (high != 0));
             if (wide) {
-                this.state[12] = high;
-                this.state[13] = low;
+                this.state[12] = low;
+                this.state[13] = high;
             }
             else {
                 this.state[12] = low;
@@ -217,8 +217,8 @@ namespace kwo170n {
             else {
                 matches = (nonce.Length == 8);
                 if (matches) {
-                    state[12] = ((uint)((counter >> 32)));
-                    state[13] = ((uint)(counter));
+                    state[12] = ((uint)(counter));
+                    state[13] = ((uint)((counter >> 32)));
                     state[14] = ReadUInt32(nonce, 0);
                     state[15] = ReadUInt32(nonce, 4);
                 }
