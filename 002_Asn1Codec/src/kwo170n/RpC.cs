@@ -316,13 +316,13 @@ namespace kwo170n
                 dl(new RjR(Rdd.V, message));
             }
 
-            utcTime = utc.ToString("MM/dd/yyyy HH:mm:ss");
+            utcTime = utc.ToString("MM/dd/yyyy HH:mm:ss", culture);
             // The fraction suffix appears only when ReturnSecondsFraction is on and stays 0000 for
             // the time protocol.
             if (A)
                 utcTime = utcTime + "." + fraction.ToString("d4");
 
-            state.jkh = local.ToString("MM/dd/yyyy HH:mm:ss");
+            state.jkh = local.ToString("MM/dd/yyyy HH:mm:ss", culture);
         }
     }
 }
