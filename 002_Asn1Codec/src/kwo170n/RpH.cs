@@ -372,7 +372,7 @@ namespace kwo170n
                         ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), Rdd.s, 337);
                         // memberOf values after the first come as entries with empty names, and
                         // the loop collects them until the next named attribute.
-                        for (index++; Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, Rdd.s); index++)
+                        for (index++; index < ldapState.g.v() && Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, Rdd.s); index++)
                         {
                             ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), 59, 88);
                         }
@@ -692,6 +692,7 @@ namespace kwo170n
             // A fresh action starts without a paging cookie; only a searchResDone that carries one
             // keeps a paged search going.
             pageCookie = Rdd.gfr;
+            uO();
             try
             {
                 switch (action)
@@ -1020,7 +1021,7 @@ namespace kwo170n
                     // The request value is omitted when empty, so StartTLS sends the OID only.
                     if (ldapState.w != null && ldapState.w.Length > 0)
                     {
-                        operation.O(ldapState.w, ContextTag0);
+                        operation.O(ldapState.w, ContextTag1);
                     }
                     break;
             }
@@ -1635,6 +1636,10 @@ namespace kwo170n
             {
                 encoder.u((byte[])values.i(index));
                 encoder.vu(2);
+                if (index > 0)
+                {
+                    text.Fz(' ');
+                }
                 text.Fz(Asn1Codec.PemEncodingHelper.DecodeAsciiText((byte[])oids.i(index)));
                 text.Fz(' ');
                 byte[] encoded = encoder.P();
