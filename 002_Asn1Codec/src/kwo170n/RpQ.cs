@@ -113,7 +113,7 @@ namespace kwo170n
 		}
 		public override int GetHashCode()
 		{
-			int result = base.GetHashCode();
+			int result = this.kind;
 			return result;
 		}
 		public override object Clone()
