@@ -539,6 +539,8 @@ namespace kwo170n
                 // When the anchor was the tail, the new node becomes lastChild.
                 if (tempNextNode == null) {
                     lastChild = n;
+                } else {
+                    tempNextNode.links.d = n;
                 }
             }
         }
@@ -632,7 +634,8 @@ namespace kwo170n
 
         public void O(RpR node, int idx) {
             // The new node is inserted after the child at idx, or at the front when no child
-            // exists there; unlike uu, this does not set the node's parent.
+            // exists there; like uu, this sets the node's parent.
+            node.links.a = this;
             InsertAfter(this.uk(idx), node);
         }
 
