@@ -198,6 +198,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
+				result = text;
 			}
 			return result;
 		}
