@@ -58,7 +58,7 @@ namespace kwo170n
 				position = RYa.C(buffer, state.l, position, dataEnd);
 				// In strict mode a match only counts when the byte after it is '-', CR, LF, space
 				// or tab; otherwise searching resumes past the false match.
-				if (!strictBoundary || position == - 1 || !(buffer.Length > position + state.l.Length))
+				if (!strictBoundary || position == - 1 || !(dataEnd > position + state.l.Length))
 					break;
 				next = buffer[position + state.l.Length];
 				if (next == (int) ('-') || next == (int) ('\r') || next == (int) ('\n') || next == (int) (' ') || next == (int) ('\t'))
