@@ -440,7 +440,7 @@ namespace kwo170n
             {
                 // The raw buffer slice is used only when rawContent is set, the node has no
                 // collected text, and its value start lies after its own start.
-                if (!rawContent || hdm.hcs.k_ > 0 || hdm.M <= hdm.j)
+                if (!rawContent || !cacheContent || hdm.hcs.k_ > 0 || hdm.M <= hdm.j)
                     return hdm.hcs.B();
                 else
                     return (string) Rjk.Sk(buffer, hdm.M, hdm.t);
