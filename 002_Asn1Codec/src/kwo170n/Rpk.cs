@@ -230,8 +230,8 @@ namespace kwo170n
 
         /// <summary>
         /// Restores every property to its default and empties both the reader and the writer stack,
-        /// so a later write starts again at state 0. Stream references are left in place; only the
-        /// ownership flags are cleared.
+        /// so a later write starts again at state 0. An owned output stream is closed and dropped;
+        /// other stream references are left in place and the ownership flags are cleared.
         /// </summary>
         public void WB()
         {
@@ -243,6 +243,17 @@ namespace kwo170n
             this.overwrite = false;
             this.validate = true;
             this.ownsInputStream = false;
+            if (this.ownsOutputStream && this.outputStream != null)
+            {
+                try
+                {
+                    this.outputStream.bF();
+                }
+                catch (IOException)
+                {
+                }
+                this.outputStream = null;
+            }
             this.ownsOutputStream = false;
             this.state.F.i();
             this.state.K.a();
@@ -1019,6 +1030,10 @@ namespace kwo170n
                 {
                     if (yx(this.state.X) > 0)
                     {
+                        if (!this.overwrite && File.Exists(this.state.X))
+                        {
+                            throw new IOException("File already exists.");
+                        }
                         this.outputStream = new RiM(this.state.X);
                         this.ownsOutputStream = true;
                     }
