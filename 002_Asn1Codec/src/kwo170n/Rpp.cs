@@ -100,7 +100,7 @@ namespace kwo170n
 			{
 				type = Rjk.Sk(attribute, 0, index);
 				// Skips the four characters of ":dn:" to reach the rule.
-				matchingRule = Rjk.BI(attribute, index + 4);
+				matchingRule = Rjk.BI(attribute, Math.Min(index + 4, attribute.Length));
 			}
 			else
 			{
