@@ -16,6 +16,7 @@ private bool expectedBlankLineSeen;
 private bool blocking;
 private Rup currentRecord;
 private Timer flushTimer;
+private readonly object sync = new object();
 private MelmeTro.OdataOps.SaveSPSchema.R state;
 internal RuY(Ruw recording, bool strict) : base((object)null) {
 state = new MelmeTro.OdataOps.SaveSPSchema.R();
@@ -193,6 +194,7 @@ return done;
 }
 public override System.IAsyncResult M(byte[] buffer, int offset, int size, SocketFlags flags, System.AsyncCallback callback, object asyncState) {
 Rua read = new Rua(callback, asyncState, buffer, offset, size);
+lock (sync) {
 if (this.FillRead(read))     {
 this.CompletePendingReads();
 read.ihr = read.y = true;
@@ -201,6 +203,7 @@ ZY.J(callback, read as Rua, 'æ', 248);
 else     {
 nvT.f(o, read as Rua, 199, '¤');
 }
+}
 return read as System.IAsyncResult;
 }
 public override int FF(System.IAsyncResult asyncResult) {
@@ -208,6 +211,10 @@ Rua read = (Rua)asyncResult;
 return read.Position - read.Offset;
 }
 private void OnFlushTimer(object timerState) {
+lock (sync) {
+if (flushTimer == null)     {
+return;
+}
 v++;
 // The timer stops after 30 ticks of 100 ms, or once the received partial line is at least as long
 // as the expected one, then retries queued reads.
@@ -216,6 +223,7 @@ FnF.y(flushTimer, 526, 522);
 flushTimer = null;
 v = 0;
 this.CompletePendingReads();
+}
 }
 }
 /// <summary>
@@ -241,6 +249,7 @@ count--;
 }
 }
 public override int xG(byte[] buffer, int offset, int size, SocketFlags flags) {
+lock (sync) {
 int start = offset;
 int end = offset + size;
 ArrayList sentLines = SplitLines(buffer, offset, end);
@@ -332,6 +341,7 @@ flushTimer = new System.Threading.Timer(new System.Threading.TimerCallback(OnFlu
 this.CompletePendingReads();
 int sent = offset - start;
 return sent;
+}
 }
 public override bool T {
 get     {
