@@ -451,9 +451,12 @@ namespace kwo170n
         {
             try
             {
-                if (closeInput && R != null)
+                if (R != null)
                 {
-                    R.bF();
+                    if (closeInput)
+                    {
+                        R.bF();
+                    }
                     R = null;
                 }
             }
