@@ -321,11 +321,12 @@ namespace kwo170n
                 }
                 this.OpenConnection();
                 int questionType = base.g;
+                String queryName = this.state.r;
                 // Type 100 is the reverse-lookup pseudo type. The address is rewritten into its
                 // arpa name and sent as a PTR (12) question.
                 if (questionType == 100)
                 {
-                    this.state.r = this.ReverseAddress(this.state.r);
+                    queryName = this.ReverseAddress(this.state.r);
                     questionType = 12;
                 }
                 RYa packet = new RYa();
@@ -350,7 +351,7 @@ namespace kwo170n
                 // example, "a.bc" becomes 1 'a' 2 'b' 'c', then the terminating zero written
                 // below.
                 byte position = 0;
-                byte[] name = (byte[])Rjk.HP(this.state.r);
+                byte[] name = (byte[])Rjk.HP(queryName);
                 while (position < name.Length)
                 {
                     byte start = position;
