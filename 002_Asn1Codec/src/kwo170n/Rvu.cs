@@ -333,6 +333,7 @@ namespace kwo170n {
 			string[] names = typeInfo[BJ].i;
 			for(int l = 0; l < names.Length; l++) {
 				if(string.Equals(name, names[l])) {
+					O(l);
 					return B(l);
 				}
 			}
@@ -521,7 +522,7 @@ namespace kwo170n {
 						buffer.y();
 						byte mask = (byte)128;
 						int port = 0;
-						for(; pos < data.Length; pos++) {
+						for(; pos < offset + BA; pos++) {
 							for(int bit = 0; bit < 8; bit++, port++) {
 								if((data[pos] & mask >> bit) != 0) {
 									if(buffer.X() > 0) {
@@ -565,15 +566,21 @@ namespace kwo170n {
 					    if(index == 1) {
 					    	break;
 					    }
-					    pos = ReadName(data, pos, buffer);
+					    buffer.y();
+					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    pos += (data[pos] & 255) + 1;
 					    if(index == 2) {
 					    	break;
 					    }
-					    pos = ReadName(data, pos, buffer);
+					    buffer.y();
+					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    pos += (data[pos] & 255) + 1;
 					    if(index == 3) {
 					    	break;
 					    }
-					    pos = ReadName(data, pos, buffer);
+					    buffer.y();
+					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    pos += (data[pos] & 255) + 1;
 					    if(index == 4) {
 					    	break;
 					    }
@@ -602,6 +609,7 @@ namespace kwo170n {
 						break;
 					case 38: //A6
 						int prefixLength = Rjk.u(data, pos, 1);
+						int suffixLength = (W * 8 - prefixLength + 7) / 8;
 						buffer.y();
 						buffer.m(Rjk.HP("" + prefixLength));
 						if(index == 0) {
@@ -609,11 +617,11 @@ namespace kwo170n {
 						}
 						pos++;
 						buffer.y();
-						buffer.m(Rjk.HP("" + Rjk.Sj(data, pos, W - prefixLength)));
+						buffer.m(Rjk.HP("" + Rjk.Sj(data, pos, suffixLength)));
 						if(index == 1) {
 							break;
 						}
-						ReadName(data, W, buffer);
+						ReadName(data, pos + suffixLength, buffer);
 						break;
 					default : 
 						throw new RjR(223, "Unknown record type (can't parse fields).");
