@@ -176,7 +176,21 @@ namespace kwo170n
 
 		public override long jI(long n)
 		{
-			long result = this.source.jI(n);
+			long result = 0;
+			while (result < n)
+			{
+				if (this.state.D >= this.state.A)
+				{
+					this.FillBuffer();
+					if (this.state.A <= 0)
+					{
+						break;
+					}
+				}
+				int chunk = (int)Math.Min(n - result, (long)(this.state.A - this.state.D));
+				this.state.D += chunk;
+				result += chunk;
+			}
 			return result;
 		}
 
