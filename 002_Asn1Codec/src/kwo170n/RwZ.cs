@@ -676,7 +676,7 @@ namespace kwo170n
 		}
 		private void Se()
 		{
-			bool q = G == null;
+			bool q = hzm.a == null;
 			if (!q)
 			{
 				hzm.a.sF();
@@ -4925,7 +4925,7 @@ namespace kwo170n
 			bool ao = hzm.M.hxp.i.fl();
 			if (!ao)
 			{
-				af = "MD5SHA1";
+				af = hzm.M.hxp.i.fa() ? "MD5SHA1" : "SHA1";
 				ao = !hzm.M.S();
 				if (!ao)
 				{
@@ -5399,6 +5399,8 @@ namespace kwo170n
 			{
 				aq = bd;
 				this.T(I, Ega.K<object, object>("Error verifying certificate chain: ", (object)aq as System.Exception, 'ι', 'φ'));
+				ab = RwX.hws;
+				ac = "Error verifying certificate chain.";
 			}
 			ba = !hzm.j;
 			if (!ba)
