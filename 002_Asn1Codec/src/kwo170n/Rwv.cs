@@ -213,7 +213,11 @@ namespace kwo170n
 				Rdj parts = (Rdj)(object)RLw.f(challenge, ',');
 				if (this.state.f == 1)
 				{
-					this.charset = RLw.C(parts, "charset");
+					string serverCharset = RLw.C(parts, "charset");
+					if (!string.IsNullOrEmpty(serverCharset))
+					{
+						this.charset = serverCharset;
+					}
 					this.qop = RLw.C(parts, "qop");
 					this.state.E = RLw.C(parts, "algorithm");
 					if (this.state.E == "")
