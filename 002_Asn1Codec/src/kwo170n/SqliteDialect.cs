@@ -281,7 +281,7 @@ namespace kwo170n
 
         public override string Wp(EFX selectStmt)
         {
-            object d = BuildSelect(selectStmt, false);
+            object d = BuildSelect(selectStmt, true);
             return (string)d;
         }
 
