@@ -63,7 +63,7 @@ namespace kwo170n
         /// (.|\n) also matches newlines, which "." alone does not, so wildcards can span lines.
         /// </summary>
         private const string MultiCharPattern = "(.|\n)*";
-        private const string SingleCharPattern = "(.|\n)?";
+        private const string SingleCharPattern = "(.|\n)";
 
         // The field the filter applies to.
         private int _field;
@@ -165,8 +165,8 @@ namespace kwo170n
 
                 // Only % and ? are translated; other regex metacharacters in the value are not
                 // escaped and keep their regex meaning. For example, "a%b?" becomes
-                // ^a(.|\n)*b(.|\n)?$. Because the single-character pattern is optional, ? also
-                // matches no character at all.
+                // ^a(.|\n)*b(.|\n)$. The single-character pattern is not optional, so ? matches
+                // exactly one character.
                 string template = EQS.i(_value.F, "%", MultiCharPattern);
                 template = EQS.i(template, "?", SingleCharPattern);
 
