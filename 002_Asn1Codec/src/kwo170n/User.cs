@@ -249,10 +249,9 @@ namespace kwo170n
     {
       String userName = user.GetUserName();
       String newUserName = user.GetNewUserName();
-      // The rename path is taken whenever the new name differs from the current one, so a user
-      // whose new name was never set also counts as renamed. Both the SQL and the file branch
-      // below depend on this flag.
-      bool bname = !Epn.Fg(userName, newUserName);
+      // The rename path is taken only when a new name is set and differs from the current one.
+      // Both the SQL and the file branch below depend on this flag.
+      bool bname = !Epn.jd(newUserName) && !Epn.Fg(userName, newUserName);
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // lock storage
       try
