@@ -221,10 +221,10 @@ namespace kwo170n
       String connName = connection.GetConnection();
       String newConnName = connection.GetNewConnection();
       // A connection counts as renamed or moved whenever the new values differ from the current
-      // ones. Unset new values therefore count as changes too.
-      bool bname = !Epn.Fg(userName, newUserName);
+      // ones. Unset new values leave the current ones in place.
+      bool bname = newUserName != null && !Epn.Fg(userName, newUserName);
       // check
-      bool bconn = !Epn.Fg(connName, newConnName);
+      bool bconn = newConnName != null && !Epn.Fg(connName, newConnName);
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       try
       {
