@@ -939,6 +939,7 @@ namespace kwo170n
 						throw new RjR(271, RjR.P(e));
 					}
 					EZd.a(algo, CipherMode.CBC);
+					EZd.L(algo, PaddingMode.None);
 					try
 					{
 						byte[] passBytes = Rjk.HP(sPassword);
@@ -1341,7 +1342,7 @@ namespace kwo170n
 			{
 				RSAParameters key = (RSAParameters)getKey(caCert);
 
-				result = EZd.L(key, req.f.t, req.Q.u(), getHashAlg(req.T.x.R));
+				result = EZd.L(key, Rjk.S(req.f.t, 1, req.f.t.Length - 1), req.Q.u(), getHashAlg(req.T.x.R));
 			}
 			else if (caCert.Dv() == 2)
 			{
