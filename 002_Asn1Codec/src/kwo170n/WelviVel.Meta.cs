@@ -45,7 +45,7 @@ namespace kwo170n
 				if(pos > 0)
 				{
 					if(StringOps.Find(attributes, ";") > 0)
-						Name = attributes.Substring(1, pos);
+						Name = attributes.Substring(1, pos - 1);
 					else
 						Name = attributes.Substring(0, pos);
 					Key = ConvertToName(Name);
@@ -126,6 +126,7 @@ namespace kwo170n
 			(returnCp as ConnectionProperty).NormalizedName = af.NormalizedName;
 			(returnCp as ConnectionProperty).Type = af.Type;
 			(returnCp as ConnectionProperty).IsSecret = af.IsSecret;
+			(returnCp as ConnectionProperty).Visible = af.Visible;
 			object retCp = returnCp as ConnectionProperty;
 			return (retCp as ConnectionProperty);
 		}
@@ -164,10 +165,9 @@ namespace kwo170n
 			int ret = StringOps.Compare((csca as ConnectionProperty).Category, (cscb as ConnectionProperty).Category);
 			if(ret != 0)
 			{
-				// A category found at index 0 or missing from ConnectionCategories counts as
-				// unknown and is placed after known ones; two unknown categories are both ordered
-				// after each other.
-				ret = ((ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) > 0 && ConnectionCategories.IndexOf((cscb as ConnectionProperty).Category) > 0)? ret : ((ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) > 0) ? -1 : 1)); 
+				// A category missing from ConnectionCategories counts as unknown and is placed
+				// after known ones; two unknown categories are ordered by their names.
+				ret = ((ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) >= 0 && ConnectionCategories.IndexOf((cscb as ConnectionProperty).Category) >= 0)? ret : ((ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) >= 0) ? -1 : ((ConnectionCategories.IndexOf((cscb as ConnectionProperty).Category) >= 0) ? 1 : ret))); 
 			}
 			else 
 			{
