@@ -604,7 +604,7 @@ namespace kwo170n {
 		private bool FillBuffer() {
 			byte[] data = new byte[65536];
 			int read = state.T.cY(data, 0, data.Length);
-			if (read < 0) {
+			if (read <= 0) {
 				return false;
 			}
 			bytesRead += read;
