@@ -295,8 +295,11 @@ namespace kwo170n
 				{
 					state.W++;
 				}
-				// At end of stream -1 is cast to 0xFF here, so the caller cannot tell end of input
-				// from real data. Only the array source throws at its end.
+				// At end of stream this throws, as the array source does at its end.
+				if (value < 0)
+				{
+					throw new System.IO.IOException("End of input reached.");
+				}
 				return (byte)value;
 			}
 			if (state.f == state.t.Length)
