@@ -235,10 +235,14 @@ namespace kwo170n
     public int D(byte[] buffer, int offset, int count)
     {
       var read = new char[count];
-      count = Read(read, offset, count);
+      count = Read(read, 0, count);
       if(count != -1)
       {
-        byte[] source = null;
+        byte[] source = new byte[count];
+        for(var i = 0; i < count; i++)
+        {
+          source[i] = (byte) read[i];
+        }
         nFj.x<Array, Array>(source, 0, buffer, offset, count, 241, 161);
         return count;
       } else {
@@ -595,7 +599,7 @@ namespace kwo170n
     internal System.Net.Sockets.Socket L()
     {
       object accepted;
-      var timedOut = !dB.G<System.Net.Sockets.Socket>(listener.a, this.timeout * 1000, System.Net.Sockets.SelectMode.SelectRead, 448, 401);
+      var timedOut = !dB.G<System.Net.Sockets.Socket>(listener.a, this.timeout == 0 ? -1 : this.timeout * 1000, System.Net.Sockets.SelectMode.SelectRead, 448, 401);
       if(!timedOut)
       {
         accepted = FYM.e<System.Net.Sockets.Socket>(listener.a, 'ǽ', 409);
