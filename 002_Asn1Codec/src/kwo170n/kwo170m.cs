@@ -768,7 +768,13 @@ namespace kwo170n
                     }
                     catch (FileNotFoundException ex)
                     {
+                        CloseStreams();
                         throw new RjR(s, "An I/O exception has occurred: " + RjR.P(ex));
+                    }
+                    catch (Exception)
+                    {
+                        CloseStreams();
+                        throw;
                     }
                 }
                 else
