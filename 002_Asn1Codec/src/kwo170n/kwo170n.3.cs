@@ -64,14 +64,14 @@ namespace kwo170n {
             EHa date = new EHa(year, month, day, hour, minute, second);
             string result = date.lv("yyyy-MM-dd HH:mm:ss");
             string fractionText = Ega.K<object, object>("", (object) fraction, '\u0382', 'Ͻ');
-            // A precision wider than the fraction's digit count right-pads with zeros, a narrower
+            // A precision wider than the fraction's digit count left-pads with zeros, a narrower
             // one truncates to the leading digits, and zero or negative drops the fraction
-            // entirely. Example: fraction 5 with precision 3 gives "500"; fraction 1234 with
+            // entirely. Example: fraction 5 with precision 3 gives "005"; fraction 1234 with
             // precision 2 gives "12".
             if (precision > aR.h<string>(fractionText, 'ϴ', 'Α')) {
                 int padding = precision - aR.h<string>(fractionText, 'ț', 'ɾ');
                 while (padding > 0) {
-                    fractionText = FLZ.B<string, string>(fractionText, "0", 'ɡ', 625) as string;
+                    fractionText = "0" + fractionText;
                     padding--;
                 }
             } else if (precision > 0) {
