@@ -375,8 +375,8 @@ namespace kwo170n
                     if (node is ERB)
                     {
                         ERB eRB = (ERB)node;
-                        ERX left = (ERX)eRB.v();
-                        ERX right = (ERX)eRB.X();
+                        ERX left = eRB.v() as ERX;
+                        ERX right = eRB.X() as ERX;
                         // In a two-sided expression the left side is checked first, so when both
                         // sides name the column, the left operator wins.
                         if (left != null && Epn.Fg(left.O(), args[0]))
