@@ -731,6 +731,7 @@ namespace kwo170n
 			// is returned in preference to the main reader.
 			if (!objContainNamedRecordset.w())
 			{
+				drRow.Close();
 				return objContainNamedRecordset;
 			}
 			return new EpT(drRow);
@@ -770,8 +771,8 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Runs the command without a reader and returns the affected-row count. Unlike K(), the
-		/// type is cast directly with no 101/5 mapping and no return value is bound. The command is
+		/// Runs the command without a reader and returns the affected-row count. As in K(), type
+		/// 101 and 5 map to StoredProcedure and Text, but no return value is bound. The command is
 		/// disposed even on failure.
 		/// </summary>
 		public int P()
@@ -786,7 +787,7 @@ namespace kwo170n
 					cmdCommand.Transaction = this.F;
 				}
 				cmdCommand.CommandText = this.qt();
-				cmdCommand.CommandType = (CommandType)this.commandInfo.g;
+				cmdCommand.CommandType = (this.commandInfo.g == 101) ? CommandType.StoredProcedure : ((this.commandInfo.g == 5) ? CommandType.Text : (CommandType)this.commandInfo.g);
 				cmdCommand.CommandTimeout = (this.timeout == -1) ? 30 : this.timeout;
 				this.BindParameters(cmdCommand, false);
 				funcResult = cmdCommand.ExecuteNonQuery();
