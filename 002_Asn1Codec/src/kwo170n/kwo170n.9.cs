@@ -407,10 +407,10 @@ namespace kwo170n
                 (hmac as RZd).u(false);
                 ((RZd)hmac).C(11);
                 (hmac as RZd).w(signedData);
-                // With a zero-length HMAC key no key is set, so the digest is computed without
-                // one.
-                if(keys.J.K() > 0)
-                    (hmac as RZd).N(keys.J.u());
+                // With a zero-length HMAC key the signature cannot be verified.
+                if(keys.J.K() <= 0)
+                    throw new RjR(604, "Failed to verify signature.");
+                (hmac as RZd).N(keys.J.u());
                 (hmac as RZd).yx();
                 (computed as Fpd).m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(((RZd)hmac).a(), false)));
 
