@@ -195,7 +195,7 @@ namespace kwo170n {
 					return Rjk.Hi(Rjk.r(keyInfo.u(), "RSA PRIVATE KEY"));
 				}
 				if (RRX.K<X509Certificate2>(match, '̢', 823) is DSA) {
-					DSAParameters parameters = Ekd.t<DSA>((DSACryptoServiceProvider)RRX.K<X509Certificate2>(match, 'ǩ', 508), true, 752, '˕');
+					DSAParameters parameters = Ekd.t<DSA>((DSA)RRX.K<X509Certificate2>(match, 'ǩ', 508), true, 752, '˕');
 					RMp domainParameters = new RMp();
 					domainParameters.F.t = new Asn1Codec.BigNumber(1, parameters.P).ys();
 					domainParameters.w.t = new Asn1Codec.BigNumber(1, parameters.Q).ys();
@@ -246,9 +246,9 @@ namespace kwo170n {
 				}
 			}
 			if (match != null) {
-				// Throws if the public key object does not expose CSP container information; no
+				// Throws if the private key object does not expose CSP container information; no
 				// type check is made here.
-				return ((ICspAsymmetricAlgorithm)match.PublicKey.Key).CspKeyContainerInfo.KeyContainerName;
+				return ((ICspAsymmetricAlgorithm)match.PrivateKey).CspKeyContainerInfo.KeyContainerName;
 			} else {
 				return "";
 			}
@@ -635,9 +635,9 @@ namespace kwo170n {
 			REL signer = new REL();
 			kwo170n.Hi.B<RSA>(signer, parameters, 'Ψ', 959);
 			byte[] signature = (byte[])signer.i(certificate.Q.u(), (object)EZS.K().GR(hashAlgorithm));
-			// A leading zero byte is added as the unused-bits count for the BIT STRING, but only
-			// when the first signature byte is non-zero; otherwise the signature is stored as is.
-			if (signature != null && signature.Length > 0 && signature[0] != 0) {
+			// A leading zero byte is added as the unused-bits count for the BIT STRING; an empty
+			// signature is stored as is.
+			if (signature != null && signature.Length > 0) {
 				byte[] bitString = new byte[signature.Length + 1];
 				RMO.y(signature, 0, bitString, 1, signature.Length);
 				certificate.f.t = bitString;
