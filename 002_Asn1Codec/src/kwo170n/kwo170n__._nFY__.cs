@@ -284,16 +284,17 @@ namespace kwo170n
 		{
 			if (K is object)
 			{
-				// Each pair must contain "="; a pair without it throws on data[1], and text after
-				// a second "=" is dropped. This parsing runs before the catch below, so such an
-				// error is not shown inline.
+				// A pair without "=" is skipped, and text after a second "=" is dropped.
 				string[] result = K.Split(new char[] { '&' });
 				int counter = 0;
 				while (counter < result.Length)
 				{
 					string pair = result[counter];
 					string[] data = pair.Split(new char[] { '=' });
-					y(data[0], data[1]);
+					if (data.Length > 1)
+					{
+						y(data[0], data[1]);
+					}
 					++counter;
 				}
 			}
