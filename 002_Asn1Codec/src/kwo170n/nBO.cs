@@ -157,9 +157,9 @@ namespace kwo170n
 				}
 				object leftValue = Converter.C(left, null);
 				object rightValue = Converter.C(right, null);
-				// Only the right side is checked after conversion; a left value that does not
-				// convert to EHa reaches yF() on null.
-				if (rightValue as EHa == null)
+				// Both sides are checked after conversion; a value that does not convert to EHa
+				// gives false.
+				if (leftValue as EHa == null || rightValue as EHa == null)
 				{
 					return false;
 				}
@@ -209,7 +209,7 @@ namespace kwo170n
 			{
 				object leftValue = Converter.C(left, null);
 				object rightValue = Converter.C(right, null);
-				if ((EHa)rightValue == null)
+				if ((EHa)rightValue == null || leftValue as EHa == null)
 				{
 					return false;
 				}
@@ -259,7 +259,7 @@ namespace kwo170n
 			{
 				object leftValue = Converter.C(left, null);
 				object rightValue = Converter.C(right, null);
-				if (rightValue as EHa == null)
+				if (rightValue as EHa == null || leftValue as EHa == null)
 				{
 					return false;
 				}
