@@ -43,8 +43,13 @@ namespace kwo170n
 
 		public bool Absolute(int row)
 		{
-			// Does not move; it only reports whether row lies before the current position.
-			return row >= 0 && row < this.rowIndex;
+			// Moves to row when it is one of the gathered rows.
+			if (row < 0 || row >= this.i.T.h())
+			{
+				return false;
+			}
+			this.rowIndex = row;
+			return true;
 		}
 
 		public void Close()
