@@ -109,18 +109,18 @@ namespace kwo170n
 			double result;
 			if (digits == 0)
 			{
-				result = RCS.F(value, 'ȉ', 612);
+				result = Math.Truncate(value);
 			}
 			else if (digits > 0)
 			{
 				double factor = Raw.d(10.0, (double)digits, 948, 'ϴ');
-				result = RCS.F(value * factor, 'Ȝ', 625) / factor;
+				result = Math.Truncate(value * factor) / factor;
 			}
 			else
 			{
-				// Negative digits floor at a power of ten, for example 129 at -1 gives 120.
+				// Negative digits truncate at a power of ten, for example 129 at -1 gives 120.
 				double factor2 = Math.Pow(10.0, (double)C.a(digits, '\u035D', 830));
-				result = Math.Floor(value / factor2) * factor2;
+				result = Math.Truncate(value / factor2) * factor2;
 			}
 			return result;
 		}
