@@ -21,6 +21,10 @@ namespace kwo170n
 			}
 			IComparable<string> text = nvi.b.w(args[0], null);
 			text = EdE.F<string>(text as string, 550, 'ț');
+			if (((string)text).Length == 0)
+			{
+				return "0000";
+			}
 			object code = Ega.K<object, object>("", RBg.m<string>((string)text, 0, 'ˁ', 'ˍ'), '.', 'Q');
 			for (int i = 1; i < ((string)text).Length; i++)
 			{
