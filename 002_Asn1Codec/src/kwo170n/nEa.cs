@@ -245,8 +245,8 @@ namespace kwo170n
                     {
                         this.httpClient.ll(host.N);
                     }
-                    // A proxy named on the host entry is applied here, but the context-wide
-                    // settings below call Qi or Qp afterwards and run later.
+                    // A proxy named on the host entry is applied here, and the context-wide
+                    // proxy settings below are then skipped so it is kept.
                     if (host.c != null)
                     {
                         jg proxy = new jg();
@@ -278,7 +278,7 @@ namespace kwo170n
                 {
                     this.ApplyFirewallSettings(context.cty, this.httpClient);
                 }
-                else
+                else if (host == null || host.c == null)
                 {
                     this.ApplyProxySettings(context.cty, this.httpClient);
                 }
