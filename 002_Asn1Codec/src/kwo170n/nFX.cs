@@ -100,14 +100,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Results are cached per type, name and argument count, so two overloads with the same
-        /// count share one entry.
+        /// Results are cached per type, name, argument count and parameter strings, so overloads
+        /// with the same count keep separate entries.
         /// </summary>
         public MethodInfo GetFunction(string type, string name, string[] parameters, nnH Engine)
         {
-            // Key example: type "Fn", name "Add", two parameters gives "Fn.Add:2"; null parameters
-            // count as 0.
-            string str = type + "." + name + ":" + (parameters == null ? 0 : parameters.Length);
+            // Key example: type "Fn", name "Add", two parameters gives "Fn.Add:2:" followed by the
+            // parameter strings; null parameters count as 0.
+            string str = type + "." + name + ":" + (parameters == null ? 0 : parameters.Length) + ":" + (parameters == null ? "" : string.Join("\0", parameters));
             // The lock is released before the lookup, so two threads may both resolve the same
             // key; the second write just overwrites with an equal result.
             Monitor.Enter(fnCacheFlock);
