@@ -177,6 +177,7 @@ namespace kwo170n {
         Uri uri = new Uri(b);
         this.resource.i = uri.Host;
         this.port = uri.Port;
+        this.scheme = uri.Scheme;
         this.ParsePath(uri.AbsolutePath);
         this.ParseQuery(uri);
       }
@@ -251,6 +252,7 @@ namespace kwo170n {
         HP result = new HP();
         result.account = this.account;
         result.port = this.port;
+        result.scheme = this.scheme;
         result.sharedKey = this.sharedKey;
         result.resource.i = this.resource.i;
         int num = this.resource.w.LastIndexOf('/');
@@ -270,6 +272,7 @@ namespace kwo170n {
       {
         UriBuilder uriBuilder = new UriBuilder();
         uriBuilder.Host = this.resource.i;
+        uriBuilder.Scheme = this.scheme;
         uriBuilder.Port = this.port;
         uriBuilder.Path = this.resource.w;
         uriBuilder.Query = this.a().TrimStart('?');
@@ -365,6 +368,8 @@ namespace kwo170n {
       private string comp;
 
       private bool hostHasAccount;
+
+      private string scheme = Uri.UriSchemeHttp;
 
       private nuZ.YJ.B resource;
     }
