@@ -77,6 +77,7 @@ namespace kwo170n
                     if (!Epn.jd(si))
                     {
                         nQY.y(si);
+                        cacheInfo.F = null;
                     } // if
                 } // finally
             } // if
@@ -93,6 +94,7 @@ namespace kwo170n
                     if (!Epn.jd(si))
                     {
                         nQY.y(si);
+                        cacheInfo.F = null;
                     } // if
                 } // finally
             } // else if
@@ -144,8 +146,8 @@ namespace kwo170n
             if (Epn.jd(cacheInfo.F))
             {
                 cacheInfo.F = nQY.C(this, EHa.y()) as string;
-                // The new file path is stored in cacheInfo.F, so later calls reuse it until a
-                // caller resets the value through f.
+                // The new file path is stored in cacheInfo.F for this execution and is cleared
+                // once the file is deleted.
                 nQY.N(cacheInfo.F, true);
                 return cacheInfo.F;
             }
