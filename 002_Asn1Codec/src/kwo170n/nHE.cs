@@ -939,9 +939,9 @@ namespace kwo170n {
             {
                 string name = (string)keys.A();
                 nHn entry = state.a.e(name);
-                // The stored value is cast to ng<nna> here, while D stores ESn[]. This summary
+                // The stored value is cast to ESn[] here, matching what D stores. This summary
                 // depends on what is actually held in that slot.
-                int columnCount = ((ng<nna>)entry.x).h();
+                int columnCount = ((ESn[])entry.x).Length;
                 text.Append(string.Concat(new object[] { " ", name, "(Columns:", columnCount, ", Time:", new EHa(entry.L), ")" }));
             }
             text.Append(string.Concat("\nTable Info accumulated: ", (object)state.h.f(), " Items"));
