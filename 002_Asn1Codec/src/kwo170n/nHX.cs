@@ -146,11 +146,11 @@ namespace kwo170n
                 if (nQi.b<object, System.Collections.Hashtable>(G, tname, 715, 'ˏ'))
                 {
                     nn<string, string> tmpcolumns = G.e(tname);
-                    if (nQi.b<object, System.Collections.Hashtable>(tmpcolumns, node.f(), 640, 'ʄ'))
+                    if (nQi.b<object, System.Collections.Hashtable>(tmpcolumns, realName, 640, 'ʄ'))
                     {
                         // The original name is replaced by the shortened, collision-free name
                         // recorded for that table.
-                        realName = tmpcolumns.e(node.f());
+                        realName = tmpcolumns.e(realName);
                     }
                 } // if
 
@@ -199,6 +199,7 @@ namespace kwo170n
         private nn<string, nn<string, string>> buildCachedSchema(nn<string, npw> cachedModClmns, ERE c)
         {
             var schema = new nn<string, nn<string, string>>();
+            var ht = new nn<string, ng<string>>();
 
             //
             // Populate from cached column list.
@@ -215,6 +216,7 @@ namespace kwo170n
                     var cache = new ng<string>();
                     var locNameSet = new nn<string, string>();
                     schema.t(de, locNameSet);
+                    ht.t(de, cache);
                     for (int i = 0; i < mc.y(); i++)
                     {
                         var column = (ESn)mc.L(i);
@@ -227,7 +229,6 @@ namespace kwo170n
                 }
             } // add from cache.
 
-            var ht = new nn<string, ng<string>>();
             var cols = (ERv<ERj>)c.nt();
 
             //
@@ -256,16 +257,15 @@ namespace kwo170n
                     nn<string, string> nameSet;
                     if (nQi.b<object, System.Collections.Hashtable>(ht, tName, 1021, 'Ϲ'))
                     {
-                        // ht and schema receive keys together in this loop, so a table found in ht
+                        // ht and schema receive keys together, so a table found in ht
                         // is also present in schema.
                         tSet = ht.e(tName);
                         nameSet = schema.e(tName);
                     }
                     else
                     {
-                        // A table already filled from the cache gets a fresh taken-names list
-                        // here, so select-list names are checked for clashes only with each other
-                        // and may match a name used in the cache.
+                        // A table seen for the first time gets a fresh taken-names list and
+                        // name map.
                         tSet = new ng<string>();
                         ht.t(tName, tSet);
                         nameSet = new nn<string, string>();
@@ -310,7 +310,9 @@ namespace kwo170n
                         {
                             string firstPart = Ek.M(name, 0, niB.o<string>(name, '_', 349, 360));
                             string lastPart = Ek.n(name, niB.o<string>(name, '_', 561, 516));
-                            tableName = FLZ.B<string, string>(Ek.M(firstPart, 0, qualifier.j - aR.h<string>(lastPart, 'ț', 'ɾ')), lastPart, 'ă', 275);
+                            tableName = FLZ.B<string, string>(Ek.M(firstPart, 0, System.Math.Max(0, qualifier.j - aR.h<string>(lastPart, 'ț', 'ɾ'))), lastPart, 'ă', 275);
+                            if (tableName.Length > qualifier.j)
+                                tableName = Ek.M(tableName, 0, qualifier.j);
                         }
                         else
                         {
@@ -385,8 +387,9 @@ namespace kwo170n
             } // if
 
             // Each collision cuts one more character and then tries the suffixes 0, 1, ... while
-            // the suffix still fits in the room freed by the cuts.
-            int ndx = maxLength - 1;
+            // the suffix still fits under the limit.
+            int limit = maxLength == -1 ? int.MaxValue : maxLength;
+            int ndx = System.Math.Min(limit - 1, clmnName.Length);
             while (containsName(names, clmnName))
             {
                 // Once the name can no longer be cut, the column cannot be given a unique name and
@@ -400,7 +403,7 @@ namespace kwo170n
                 }
                 --ndx;
                 clmnName = Ek.M(clmnName, 0, ndx);
-                for (int i = 0; (maxLength - 1) - ndx >= aR.h<string>(Ega.K<object, object>(i, "", 'Œ', 'ĭ'), '˥', 'ʀ'); ++i)
+                for (int i = 0; (limit - 1) - ndx >= aR.h<string>(Ega.K<object, object>(i, "", 'Œ', 'ĭ'), '˥', 'ʀ'); ++i)
                 {
                     if (!containsName(names, Ega.K<object, object>(clmnName, i, 'É', '¶')))
                     {
