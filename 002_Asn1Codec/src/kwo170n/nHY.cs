@@ -189,7 +189,7 @@ namespace kwo170n
                 {
                     value = ((ERY) obj).w.T(null);
                     object db = ((ERY) obj).y();
-                    if (targetType == -1)
+                    if (targetType == -1 || targetType == -99)
                     {
                         targetType = (db as ESn).m();
                     }
@@ -486,7 +486,7 @@ namespace kwo170n
                                 {
                                     var efc = ((ERj) pj).no();
                                     if (efc == null)
-                                        efc = (EgF) stringT;
+                                        efc = stringT as EgF;
 
                                     if (efc is EgF)
                                     {
