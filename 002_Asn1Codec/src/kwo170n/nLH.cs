@@ -57,7 +57,7 @@ namespace kwo170n
 		protected override ERj Visit(ERj d)
 		{
 			npT<ESn> columns = null;
-			if (dbf == nvg.cV.a && d is EFg && !d.nG())
+			if (dbf == nvg.cV.a && d is EFg && !d.nG() && parameters != null)
 			{
 				Object value = d.r();
 				EgC valueType = (value as EgX).J();
