@@ -61,6 +61,7 @@ namespace kwo170n
                                                 // owner's columns are not found.
                                                 string ownerName = RLO.T<string>(outColumn.no().P(), 949, 'Β');
                                                 npw columns = pseudoColumns.e(ownerName);
+                                                if (columns == null) continue;
                                                 // The owning table is rebuilt from the first
                                                 // metadata row, so that every expanded column of
                                                 // this owner refers to one table built from
@@ -207,7 +208,8 @@ namespace kwo170n
             }
             else if (table.yW() == true)
             {
-                ExpandTableColumns(table.J(), pseudoColumns, provider, tableColumns, tableNames);
+                EgF nestedTable = ExpandTableColumns(table.J(), pseudoColumns, provider, tableColumns, tableNames);
+                result = new EgF(table.y(), table.v(), table.f(), table.N(), table.S(), nestedTable, table.u(), table.Q());
             }
             else
             {
