@@ -95,7 +95,14 @@ namespace kwo170n
                     this.RegisterRetry(error);
                     // Runs the child's WA again before the next Wl attempt, so the child is set up
                     // fresh before it is read again.
-                    this.m();
+                    try
+                    {
+                        this.m();
+                    }
+                    catch (EHM setupError)
+                    {
+                        state.E.Add(setupError);
+                    }
                 }
             }
             if (call)
