@@ -188,6 +188,7 @@ namespace kwo170n
         {
             int result = 0;
             Semaphore semaphore = null;
+            nQC slots = null;
             string value = connection.GetConnectionProperty("_userconnection") as string;
             // A user connection key is needed. Without one, there is no pool or semaphore to
             // choose, so the call throws.
@@ -212,7 +213,7 @@ namespace kwo170n
             }
             lock (nQM.iteratorSlots)
             {
-                nQC slots = null;
+                slots = null;
                 if (nQi.b<object, Hashtable>(nQM.iteratorSlots, value, 731, '˟'))
                 {
                     slots = nQM.iteratorSlots.e(value);
@@ -232,7 +233,7 @@ namespace kwo170n
             try
             {
                 // The slot is already taken at this point. If the wait times out or fails, this
-                // method does not give the slot back.
+                // method gives the slot back before throwing.
                 if (!semaphore.WaitOne(AcquireTimeout))
                 {
                     throw new ua("mirorel:iterator", "Timeout.");
@@ -240,6 +241,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
+                slots.T(result);
                 throw new ua("mirorel:iterator", "semaphore acquire failed.");
             }
             int result2 = result;
