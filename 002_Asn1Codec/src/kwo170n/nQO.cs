@@ -120,7 +120,7 @@ namespace kwo170n
             this.K.GetContext().xe("behavior", behavior);
             this.K.GetContext().xe("connection", connection);
             this.K.GetContext().xe("queryid", queryid);
-            this.K.GetContext().xe("dataaccess", this.Q);
+            this.K.GetContext().xe("dataaccess", this.m);
             this.K.GetContext().xe("logger", connection.GetLogger());
             this.K.SetSpecialItems(new nRQ[]
             {
