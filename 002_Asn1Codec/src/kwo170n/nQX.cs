@@ -72,7 +72,7 @@ namespace kwo170n
         {
             // If the node never ran or nothing was sent to the callback, an empty list is
             // returned, never null.
-            return (this.responseCallBack.g() == null) ? new ng<nna>() : (this.responseCallBack.g() as ng<nna>);
+            return (this.responseCallBack == null || this.responseCallBack.g() == null) ? new ng<nna>() : (this.responseCallBack.g() as ng<nna>);
         }
 
         private void RunStoredQuery(string query)
