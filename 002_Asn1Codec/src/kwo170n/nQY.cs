@@ -45,7 +45,7 @@ namespace kwo170n
           while (((a) local2).l())
           {
             nQa entry = nQY.registry.e((string) ((a) local2).A());
-            if (user != null && !Epn.Fb(user, entry.v) || id != null && !Epn.Fb(id, entry.R))
+            if (user != null && !Epn.Fb(user, entry.v) || !Epn.jd(id) && !Epn.Fb(id, entry.R))
               continue;
             ((ng<nQa>) local1).Add(entry.P());
           }
