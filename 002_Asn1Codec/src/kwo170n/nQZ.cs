@@ -297,9 +297,9 @@ if(nQi.b<object,Hashtable>(indexCounts,indexName,189,'¸')){ordinal=indexCounts.
 else{ordinal=1;}
 indexCounts.t(indexName,ordinal);
 nk specificValues=new nk();
-// The stored ordinal is the count plus one, so the first column of an index is recorded as 2 and
-// the second as 3.
-indexes.Add(new ESv(base.f(catalogName),this.v(schemaName),table,indexName,columnName,isUnique,isKey,indexType,"A",ordinal+1,specificValues));
+// The stored ordinal is the count, so the first column of an index is recorded as 1 and the
+// second as 2.
+indexes.Add(new ESv(base.f(catalogName),this.v(schemaName),table,indexName,columnName,isUnique,isKey,indexType,"A",ordinal,specificValues));
 }
 }finally{
 if(enumerator!=null){((IDisposable)enumerator).Dispose();}
@@ -559,7 +559,7 @@ if(supportsSchema&&row.YY("BaseSchemaName")!=null){schemaName=row.YY("BaseSchema
 }
 // As in GetIndexes, tableName carries over from the previous row when a row has no TableName.
 if(row.YY("TableName")!=null){tableName=row.YY("TableName");}
-if(row.YY("ColumnName")!=null){columnName=row.YY("ColumnName");}
+if(columnName==null){columnName=row.YY("ColumnName");}
 bool isKey=Epn.FV(row.YY("IsKey"),false);
 bool isReadOnly=Epn.FV(row.YY("IsReadOnly"),false);
 bool isDbGenerated=Epn.FV(row.YY("IsDBGenerated"),false);
