@@ -146,10 +146,10 @@ namespace kwo170n
         ERM local3 = (ERM)(object)md;
         nQw.AddExpression(cols, local3.Q());
         EEa local4 = local3.J();
-        // The check is against ERT but the cast is to EgR, so this branch expects the J() value to
-        // be an EgR.
+        // When the J() value is an ERT it is walked as an expression, so subqueries and other
+        // expressions are both handled.
         if (local4 is ERT)
-          nQw.AddSource(cols, ((EgR)(object)local4).v());
+          nQw.AddExpression(cols, (ERT)(object)local4);
       }
       else
       {
