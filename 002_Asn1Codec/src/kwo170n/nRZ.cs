@@ -119,7 +119,7 @@ internal sealed class nRZ : nEd {
     foreach (nFk connector in state.Q.v()) {
       // Every entry is listed twice: once here for logging and again for the return value, so a
       // connector added in between appears only in the returned list.
-      state.W.m("verbose", "Reporting assembly " + connector.w.FullName);
+      if (state.W != null) state.W.m("verbose", "Reporting assembly " + connector.w.FullName);
     }
     return state.Q.v();
   }
@@ -168,11 +168,17 @@ internal sealed class nFk : nES, nEd {
   public nEH ee(String name, int callType) {
     nEH handle = new nEH();
     if (w != null) {
-      Type[] types = MelmeTro.AppOps.Authorize.b<Assembly>(w, 439, 'ǥ') as Type[];
+      Type[] types;
+      try {
+        types = MelmeTro.AppOps.Authorize.b<Assembly>(w, 439, 'ǥ') as Type[];
+      } catch (ReflectionTypeLoadException e) {
+        types = e.Types;
+      }
       // Types are scanned in the order the assembly reports them; the first name match whose role
       // fits callType wins.
       for (int index = 0; index < types.Length; ++index) {
         Type type = types[index];
+        if (type == null) continue;
         if (!FRC.F<string, string>(nui.R<Type>(type, 465, 337), name, 681, 659)) continue;
         if (EwB.p<Type, string>(type, nui.R<Type>(typeof(nRM), 248, 120), '`', 118) != null && callType == 1) { handle.G = type; break; }
         if (EwB.p<Type, string>(type, nui.R<Type>(typeof(iw), 265, 393), 'ƣ', 437) != null && callType == 2) { handle.G = type; break; }
