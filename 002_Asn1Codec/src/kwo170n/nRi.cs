@@ -59,8 +59,7 @@ namespace kwo170n
 					foreach (string name in zp.crn.y())
 					{
 						// Only the first matching connector's attributes go on the opening tag,
-						// because the break leaves just the inner loop. If a later connector also
-						// matches, its attributes are appended onto the same tag again.
+						// because both loops stop once a match is found.
 						if (name.ToLower().StartsWith(moduleName.ToLower()))
 						{
 							str = string.Concat(str, " company=\"", CO.X(zp.K), "\"");
@@ -75,8 +74,8 @@ namespace kwo170n
 							{
 								// Derives the jar name from the library name, for example
 								// "Acme.Data.dll" becomes "Acme.Data.jar". A library name without
-								// ".dll" makes IndexOf return -1, and Substring then throws.
-								str = string.Concat(str, " jar=\"", CO.X(zp.C.Substring(0, zp.C.IndexOf(".dll")) + ".jar"), "\"");
+								// ".dll" is used as it is.
+								str = string.Concat(str, " jar=\"", CO.X(zp.C.IndexOf(".dll") >= 0 ? zp.C.Substring(0, zp.C.IndexOf(".dll")) + ".jar" : zp.C), "\"");
 							}
 							str = string.Concat(str, " library=\"", CO.X(zp.C), "\"");
 							str = string.Concat(str, " keywords=\"", CO.X(zp.f), "\"");
@@ -85,6 +84,10 @@ namespace kwo170n
 							found = true;
 							break;
 						}
+					}
+					if (found)
+					{
+						break;
 					}
 				}
 			}
@@ -452,7 +455,7 @@ namespace kwo170n
 		/// <summary>
 		/// Publishes the three tables to the shared cache. The tables are stored as references, so
 		/// later changes to K, H or c show up through the cache. A second call with the same suffix
-		/// fails on Add for the module table, and that exception is swallowed.
+		/// replaces all three entries.
 		/// </summary>
 		public void O()
 		{
@@ -464,7 +467,7 @@ namespace kwo170n
 				{
 					Cache["_opcache" + this.cacheKeySuffix] = this.K;
 					Cache["_formatcache" + this.cacheKeySuffix] = this.H;
-					Cache.Add("_modcache" + this.cacheKeySuffix, this.c);
+					Cache["_modcache" + this.cacheKeySuffix] = this.c;
 				}
 				finally
 				{
@@ -483,9 +486,9 @@ namespace kwo170n
 		public bool g()
 		{
 			bool flag;
-			this.K.Clear();
-			this.H.Clear();
-			this.c.Clear();
+			this.K = new SortedList();
+			this.H = new SortedList();
+			this.c = new SortedList();
 			int num1 = 0;
 			try
 			{
@@ -520,13 +523,13 @@ namespace kwo170n
 			catch (Exception)
 			{
 			}
-			// Partial success also lands here. Clearing may empty lists that are shared through
-			// the cache, because they were assigned by reference above.
+			// Partial success also lands here. Fresh lists are assigned so that lists shared
+			// through the cache are left intact.
 			if (num1 != 3)
 			{
-				this.K.Clear();
-				this.H.Clear();
-				this.c.Clear();
+				this.K = new SortedList();
+				this.H = new SortedList();
+				this.c = new SortedList();
 				flag = false;
 			}
 			else
