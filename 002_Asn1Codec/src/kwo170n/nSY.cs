@@ -492,7 +492,7 @@ namespace kwo170n
                 new nvF(nSY.LI, "FALSE", 255, 3),
                 new nvF(nSY.Le, nSY.Le, 255, 1001),
                 new nvF(nSY.Ls, nSY.Le, 255, 1001),
-                new nvF(nSY.LH, "CASE WHEN IsNullable = 1 THEN 'YES' ELSE 'NO' END", 255, 3),
+                new nvF(nSY.LH, "CAST(IsNullable AS BOOL)", 255, 3),
                 new nvF(nSY.LF, nSY.Le, 255, 1001),
                 new nvF(nSY.LW, "FALSE", 255, 3),
                 new nvF(nSY.LM, nSY.LM, 255, 3),
