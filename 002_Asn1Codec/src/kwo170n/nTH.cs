@@ -6,7 +6,7 @@ namespace kwo170n
 
     /// <summary>
     /// Connection wrapper that runs the OAuth token check before each delegated operation. On an
-    /// EHp from the wrapped connection it retries once more per failure, but only when initiate
+    /// EHp from the wrapped connection it retries the operation once, but only when initiate
     /// mode is not OFF.
     /// </summary>
     internal class nTH : nTv, nTL
@@ -60,6 +60,27 @@ namespace kwo170n
 
         private REQ.h settings = null;
 
+        private bool retrying = false;
+
+        private T RetryOnce<T>(Func<T> h)
+        {
+            base.j.Q(nTH.c, "1");
+            this.retrying = true;
+            try
+            {
+                return h();
+            }
+            finally
+            {
+                this.retrying = false;
+            }
+        }
+
+        private void RetryOnceVoid(Action h)
+        {
+            this.RetryOnce<bool>(() => { h(); return true; });
+        }
+
         public nTH(nvp h)
             : base(h)
         {
@@ -102,14 +123,12 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
                     // Writing "1" to expiresin makes the token look nearly expired on the next
-                    // check, which forces a refresh or new request before the retry. Each
-                    // authorization failure recurses again, so a failure that keeps happening is
-                    // retried without limit.
-                    base.j.Q(nTH.c, "1");
-                    result = this.GetAutoCommit();
+                    // check, which forces a refresh or new request before the retry. The retry
+                    // runs once, and a failure during it is rethrown.
+                    result = this.RetryOnce(() => this.GetAutoCommit());
                 }
                 else
                 {
@@ -132,10 +151,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.SetAutoCommit(h);
+                    this.RetryOnceVoid(() => this.SetAutoCommit(h));
                 }
                 else
                 {
@@ -157,10 +175,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.BeginTransaction();
+                    this.RetryOnceVoid(() => this.BeginTransaction());
                 }
                 else
                 {
@@ -182,10 +199,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.CommitTransaction();
+                    this.RetryOnceVoid(() => this.CommitTransaction());
                 }
                 else
                 {
@@ -207,10 +223,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.RollbackTransaction();
+                    this.RetryOnceVoid(() => this.RollbackTransaction());
                 }
                 else
                 {
@@ -225,21 +240,19 @@ namespace kwo170n
             int result;
             try
             {
+                // Without a wrapped connection the method reports -1.
+                result = -1;
                 if (base.Y != null)
                 {
-                    // This calls RollbackTransaction rather than reading an isolation level, and
-                    // the method always reports -1.
-                    base.Y.RollbackTransaction();
+                    result = base.Y.GetIsolationLevel();
                 }
-                result = -1;
             }
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    result = this.GetIsolationLevel();
+                    result = this.RetryOnce(() => this.GetIsolationLevel());
                 }
                 else
                 {
@@ -262,10 +275,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.SetIsolationLevel(h);
+                    this.RetryOnceVoid(() => this.SetIsolationLevel(h));
                 }
                 else
                 {
@@ -304,10 +316,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    return this.GetTables(h, s, ab);
+                    return this.RetryOnce(() => this.GetTables(h, s, ab));
                 }
                 throw ((EHp)obj);
             }
@@ -331,10 +342,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    result = this.GetViews(h, s, ab);
+                    result = this.RetryOnce(() => this.GetViews(h, s, ab));
                 }
                 else
                 {
@@ -358,10 +368,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    return this.GetColumns(h, s, ab);
+                    return this.RetryOnce(() => this.GetColumns(h, s, ab));
                 }
                 throw ((EHp)obj);
             }
@@ -381,10 +390,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    return this.GetIndexes(h, s, ab);
+                    return this.RetryOnce(() => this.GetIndexes(h, s, ab));
                 }
                 throw ((EHp)obj);
             }
@@ -404,10 +412,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    return this.GetProcedures(h, s, ab);
+                    return this.RetryOnce(() => this.GetProcedures(h, s, ab));
                 }
                 throw ((EHp)obj);
             }
@@ -427,10 +434,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    return this.GetProcedureParameters(h, s, ab);
+                    return this.RetryOnce(() => this.GetProcedureParameters(h, s, ab));
                 }
                 throw ((EHp)obj);
             }
@@ -458,10 +464,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj2 = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    result = this.ExecuteQuery(h, s, ab);
+                    result = this.RetryOnce(() => this.ExecuteQuery(h, s, ab));
                 }
                 else
                 {
@@ -484,10 +489,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.TestConnection();
+                    this.RetryOnceVoid(() => this.TestConnection());
                 }
                 else
                 {
@@ -511,10 +515,9 @@ namespace kwo170n
             catch (EHp eHp)
             {
                 object obj = eHp;
-                if (this.GetInitiateMode() != 0)
+                if (this.GetInitiateMode() != 0 && !this.retrying)
                 {
-                    base.j.Q(nTH.c, "1");
-                    this.Connect();
+                    this.RetryOnceVoid(() => this.Connect());
                 }
                 else
                 {
@@ -764,10 +767,10 @@ namespace kwo170n
                 string text = (string)enumerator.A();
                 object obj2 = this.V.e(text);
                 // Only persisted keys with a non-empty value are written. The file stores each
-                // value under its persisted key, read from the mapped live property.
+                // value under its persisted key.
                 if (!Epn.jd(this.ReadProperty(text)))
                 {
-                    eF.l(text).l("=").l(this.ReadProperty((string)obj2)).l((string)obj);
+                    eF.l(text).l("=").l(this.ReadProperty(text)).l((string)obj);
                 }
             }
             return (string)nXk.Y(eF, 576, 'ȍ');
