@@ -155,7 +155,7 @@ namespace kwo170n
 										ERv<ERj> selected = new ERv<ERj>();
 										selected.Add((ERj)argument);
 										subquery.Wd(selected);
-										subquery.Wh(query.nk());
+										subquery.Wh(table);
 										this.Collect(subquery, tables);
 									}
 								}
