@@ -165,7 +165,7 @@ namespace kwo170n
 			if (statement is EFZ)
 			{
 				ERv<EgF> tables = ((EFZ)statement).r() as ERv<EgF>;
-				if (tables != null && tables.v() > 1 && I)
+				if (tables != null && tables.v() > 1 && !I)
 				{
 					_result.a(EST.W);
 				}
