@@ -80,13 +80,13 @@ namespace kwo170n
 				switch (mode) 
 				{
 					case nBn.p:
-						oStream.Seek(offset, System.IO.SeekOrigin.Current);
+						position = oStream.Seek(offset, System.IO.SeekOrigin.Current);
 						break;
 					case nBn.i:
-						oStream.Seek(offset, System.IO.SeekOrigin.Begin);
+						position = oStream.Seek(offset, System.IO.SeekOrigin.Begin);
 						break;
 					case nBn.Q:
-						oStream.Seek(offset, System.IO.SeekOrigin.End);
+						position = oStream.Seek(offset, System.IO.SeekOrigin.End);
 						break;
 				}
 			}
