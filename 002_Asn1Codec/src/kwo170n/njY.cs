@@ -332,7 +332,9 @@ namespace kwo170n
 							object toParse = itemData.N();
 							if (toParse is string)
 							{
-								if (data.m() == 7 || data.m() == 8 || data.m() == 15 || data.m() == 6 || data.m() == 5)
+								// A numeric column's value is parsed and written back as a number, as a
+								// numeric literal is below.
+								if (data.m() == 7 || data.m() == 8 || data.m() == 15 || data.m() == 6 || data.m() == 5 || itemType == EgC.s)
 								{
 									object deserialized = ((npZ)mappingMgr).y((string)toParse, data.m(), data.X());
 									itemValue = ((npZ)dataMgr).X(deserialized) as string;
