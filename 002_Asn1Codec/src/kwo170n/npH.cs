@@ -29,6 +29,8 @@ namespace kwo170n {
           str1 = FLZ.B<string, string>((object)str1 as string, ".", 'ľ', 302);
         str1 = FL.t<string, string, string, string>((object)str1 as string, "[", ((nju)g).g().v(), "].", 378, 'Į');
       }
+      if (str1.Length > 0 && !str1.EndsWith("."))
+        str1 += ".";
       string str2 = FL.t<string, string, string, string>((string)(object)str1, "[", ((nju)g).O(), "]", 484, 'ư');
       if (!Epn.jd(((nju)g).O())) {
         EEa selectAll = EFX.m("SELECT * FROM " + (string)(object)str2);
