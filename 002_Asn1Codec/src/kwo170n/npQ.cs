@@ -328,7 +328,7 @@ namespace kwo170n
 					entry.t = npQ.TrimValue(this.buffer, true);
 					// An unquoted value may not end in a quote, which would point to a broken
 					// quoted value such as a=b'.
-					char last = RBg.m<string>(entry.t, aR.h<string>(entry.t, '\u0091', 'ô') - 1, 'ė', 'ě');
+					char last = entry.t.Length > 0 ? RBg.m<string>(entry.t, aR.h<string>(entry.t, '\u0091', 'ô') - 1, 'ė', 'ě') : '\0';
 					if (last == '\'' || last == '"')
 					{
 						throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
