@@ -34,6 +34,7 @@ namespace kwo170n {
 
     public void P() {
       this.dex.O(new Comparison<npj>(this.eo));
+      this.a();
     }
 
     public void C(int b, string c) {
@@ -130,6 +131,7 @@ namespace kwo170n {
 
     public void u(npj b) {
       this.dex.Remove(b);
+      this.a();
     }
 
     public virtual string eq(int b, string c) {
@@ -224,13 +226,13 @@ namespace kwo170n {
     }
 
     /// <summary>
-    /// Null sorts first: (null, x) gives -1, (x, null) gives 0, and (null, null) gives 0.
+    /// Null sorts first: (null, x) gives -1, (x, null) gives 1, and (null, null) gives 0.
     /// </summary>
     protected internal int i(string b, string c) {
       if (b == null)
         return c == null ? 0 : -1;
       if (c == null)
-        return 0;
+        return 1;
       return HY.f<string, string>(RLO.T<string>(b, 214, 'ñ'), RLO.T<string>(c, 303, 'Ĉ'), 589, 'ɷ');
     }
 
