@@ -685,7 +685,7 @@ namespace kwo170n
 			string result = FLZ.B<string, string>(name, suffix, '¾', 174) as string;
 			// The name is cut to fit maxLength while keeping the suffix intact, and only when the
 			// provider's uQ() is true.
-			if (provider.uQ() && maxLength > 0 && aR.h<string>(result, 'J', '/') < maxLength)
+			if (provider.uQ() && maxLength > 0 && aR.h<string>(result, 'J', '/') > maxLength)
 			{
 				result = FLZ.B<string, string>(Ek.M(name, 0, maxLength - aR.h<string>(suffix, 'Ģ', 'Ň')), suffix, 'ο', 943) as string;
 			}
