@@ -1293,6 +1293,7 @@ namespace kwo170n
                 ng<nud> parameters = (ng<nud>)this.state.w.O();
                 this.ExecuteCommandReader(command, this.state.w.v(), CommandBehavior.Default, parameters, 5);
                 result = this.database.ur();
+                this.database.ut();
             }
             else
             {
