@@ -114,9 +114,9 @@ namespace kwo170n
 
 		/// <summary>
 		/// A cache hit returns the stored rows. On a miss, or when the cache handle cannot be
-		/// opened, the list comes from the next provider and is written to the cache. The mask
-		/// filters only that fetch, so later cached reads for the same catalog and schema return
-		/// every cached row, whatever the mask.
+		/// opened, the list comes from the next provider and is written to the cache only when no
+		/// mask is given, so later cached reads for the same catalog and schema return every cached
+		/// row, whatever the mask.
 		/// </summary>
 		public ESQ[] GetTables(string catalogName, string schemaName, string mask)
 		{
@@ -145,7 +145,8 @@ namespace kwo170n
 				if (result == null)
 				{
 					result = next.GetTables(catalogName, schemaName, mask);
-					CreateBuiltInTable(handle, "sys_tables", sysQuery, result as ESQ[]);
+					if (string.IsNullOrEmpty(mask))
+						CreateBuiltInTable(handle, "sys_tables", sysQuery, result as ESQ[]);
 				}
 				return result as ESQ[];
 			}
@@ -182,7 +183,8 @@ namespace kwo170n
 				if (result == null)
 				{
 					result = next.GetViews(catalogName, schemaName, mask);
-					CreateBuiltInTable(handle, "sys_views", sysQuery, result);
+					if (string.IsNullOrEmpty(mask))
+						CreateBuiltInTable(handle, "sys_views", sysQuery, result);
 				}
 				return result as ESQ[];
 			}
@@ -259,7 +261,8 @@ namespace kwo170n
 				if (result == null)
 				{
 					result = next.GetProcedures(catalogName, schemaName, mask);
-					CreateBuiltInTable(handle, "sys_sps", sysQuery, result as ESw[]);
+					if (string.IsNullOrEmpty(mask))
+						CreateBuiltInTable(handle, "sys_sps", sysQuery, result as ESw[]);
 				}
 				return result as ESw[];
 			}
@@ -284,8 +287,9 @@ namespace kwo170n
 				var sysParameters = new ESp();
 				var sysSpparamsQuery = new EF();
 
-				// Only the procedure name filters the cached parameters; catalog and schema are
-				// passed to the next provider but not to the cache query.
+				// Catalog, schema and procedure name filter the cached parameters.
+				AppendEqual(sysSpparamsQuery, sysParameters, "catalogname", catalogName);
+				AppendEqual(sysSpparamsQuery, sysParameters, "schemaname", schemaName);
 				AppendEqual(sysSpparamsQuery, sysParameters, "procedurename", name);
 
 				if (ExecuteReader(handle, "sys_spparams", sysSpparamsQuery.ToString(), sysParameters))
