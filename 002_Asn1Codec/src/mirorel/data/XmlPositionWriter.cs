@@ -418,7 +418,11 @@ namespace mirorel.data
 			// Only the repeated indices are taken from the node; every other position keeps the
 			// base value.
 			foreach (int index in repeat)
+			{
+				if (index >= merged.R())
+					merged.A(index + 1);
 				merged.E(nodePositions.c(index), index);
+			}
 
 			return merged;
 		}
@@ -437,6 +441,9 @@ namespace mirorel.data
 			FLS.K<System.Collections.Hashtable>(state.u, 610, 533);
 
 			RXH.a<System.Collections.ArrayList>(repeatIndices, 877, 785);
+
+			pendingPositions = new T<int>();
+			hasPendingPositions = false;
 
 			current.Free();
 
