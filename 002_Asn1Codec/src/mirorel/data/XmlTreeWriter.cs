@@ -261,6 +261,7 @@ namespace mirorel.data
 			catch (ua ex)
 			{
 				// Path errors are rethrown as a single error type with the message prefixed.
+				insertion.x = null;
 				throw new EHB("Error adding XPath: " + ex.H());
 			}
 		}
