@@ -20,9 +20,9 @@ namespace Asn1Codec
 
 		public static string NormalizeAddress(string address, string domain)
 		{
-			// Checking for a result > 0 means a '<' in the very first position is not treated as a
+			// Checking for a result >= 0 means a '<' in any position, the first included, is treated as a
 			// bracket.
-			bool hasBracket = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 273, 'ĺ') > 0;
+			bool hasBracket = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 273, 'ĺ') >= 0;
 			if (hasBracket)
 			{
 				int start = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 778, '̡') + 1;
