@@ -384,7 +384,10 @@ namespace Asn1Codec
 				// pass the input through unchanged.
 				if (read < 1 || !CryptoHelper.X((byte)(((byte[])firstByte)[0] & 0xFF)))
 				{
-					state.d[state.X++] = (byte)(((byte[])firstByte)[0] & 0xFF);
+					if (read > 0)
+					{
+						state.d[state.X++] = (byte)(((byte[])firstByte)[0] & 0xFF);
+					}
 					ArmoredStream self3 = this;
 					int noArmor = 99;
 					self3.state.K = noArmor;
