@@ -271,7 +271,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Percent-decodes d as ASCII/Latin-1 bytes into a buffer set up with charset f; every
 		/// "%XY" becomes one byte and other bytes pass through. A '%' in the last two positions
-		/// reads past the data, so the input must be well-formed.
+		/// is kept as a literal byte.
 		/// </summary>
 		private static string DecodeExtended(string d, string f, string g)
 		{
@@ -281,7 +281,7 @@ namespace Asn1Codec
 			for (int i = 0; i < ((byte[])array).Length; )
 			{
 				byte b = ((byte[])(object)array)[i++];
-				if (b == 37)
+				if (b == 37 && i + 1 < ((byte[])array).Length)
 				{
 					b = StreamCodec.GetHexByteAt(((object)array) as byte[], i);
 					i += 2;
