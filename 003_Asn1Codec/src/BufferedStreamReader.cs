@@ -85,7 +85,7 @@ namespace Asn1Codec
 				{
 					return (totalRead == 0) ? (-1) : totalRead;
 				}
-				int n = ClampHelper.d(this.BufferLength - this.BufferOffset, count - index, 'Ϟ', 1015);
+				int n = ClampHelper.d(this.BufferLength - this.BufferOffset, count - totalRead, 'Ϟ', 1015);
 				ArrayCopier.F(this.Buffer, this.BufferOffset, buf, index, n);
 				this.BufferOffset += n;
 				index += n;
