@@ -102,15 +102,15 @@ namespace Asn1Codec
 				}
 				arpAddress = setting.b();
 			}
-			else if (setting.X("AdapterDadState") && setting.t())
+			else if (setting.X("AdapterDadState") && !setting.t())
 			{
 				return new StringBuilder().Append(GetSelectedAdapter().DadState).ToString();
 			}
-			else if (setting.X("AdapterIPv6DadState") && setting.t())
+			else if (setting.X("AdapterIPv6DadState") && !setting.t())
 			{
 				return new StringBuilder().Append(GetSelectedAdapter().IpV6DadState).ToString();
 			}
-			else if (setting.X("AdapterOtherDadStates") && setting.t())
+			else if (setting.X("AdapterOtherDadStates") && !setting.t())
 			{
 				return new StringBuilder().Append(GetSelectedAdapter().OtherDadStates).ToString();
 			}
