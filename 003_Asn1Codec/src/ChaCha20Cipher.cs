@@ -47,6 +47,7 @@ namespace Asn1Codec {
         // 设置密钥、nonce和计数器，供外部调用
         public void SetKeyNonce(byte[] key, byte[] nonce, long counter) {
             InitializeState(state, key, nonce, counter);
+            position = 0;
         }
 
         // 用密钥流与数据异或
