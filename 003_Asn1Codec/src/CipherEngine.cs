@@ -430,7 +430,8 @@ namespace Asn1Codec
 
         public string GetAuthTagHex()
         {
-            if (settings.AuthTagText.Length() <= 0 && authTag.Length() > 0)
+            settings.AuthTagText.Clear();
+            if (authTag.Length() > 0)
             {
                 PemEncoder.EncodeHex(authTag.ToArray(), authTag.Length(), settings.AuthTagText);
             }
@@ -453,6 +454,7 @@ namespace Asn1Codec
 
         public void SetAdditionalAuthDataBytes(byte[] value)
         {
+            additionalAuthDataText.Clear();
             additionalAuthData.SetBytes(value);
         }
 
