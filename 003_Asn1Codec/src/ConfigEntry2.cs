@@ -38,7 +38,7 @@ namespace Asn1Codec
 						int ePos = entryValue.Length;
 						// Without a closing quote, only the opening quote is removed: "\"abc"
 						// becomes "abc", and "\"abc\"" also becomes "abc".
-						if ((CryptoHelpers.GetCharAt(entryValue, ePos - 1, 321, 362) == '"')) ePos--;
+						if (ePos > 1 && (CryptoHelpers.GetCharAt(entryValue, ePos - 1, 321, 362) == '"')) ePos--;
 						entryValue = entryValue.Substring(1, (ePos - 1));
 						if (dequote_value)
 						{
