@@ -540,8 +540,7 @@ namespace Asn1Codec
         public static int TransformStream(ICryptoTransform transform, Stream input, Stream output)
         {
             int blockSize = GetInputBlockSize(transform);
-            // The buffer holds whole blocks. Bytes the transform did not consume are carried to
-            // the front of the buffer for the next read.
+            // The buffer holds whole blocks.
             byte[] buffer = new byte[blockSize * 1000];
             byte[] pending = new byte[blockSize];
             bool hasPending = false;
@@ -605,10 +604,9 @@ namespace Asn1Codec
                 written = available > 0 ? transform.TransformBlock(buffer, carry, available, buffer, 0) : 0;
                 PacketCapture.WriteToStream<Stream>(output, buffer, 0, written, 'δ', 'Ϣ');
                 total += written;
-                // Moves the untransformed tail to the front of the buffer. The next read appends
-                // after it at the carry offset.
-                ServerEventForwarder.CopyArray<Array, Array>(buffer, carry + available - written, buffer, 0, available - written, 191, 'è');
-                carry = available - written;
+                // TransformBlock consumes all the input it is given, even when it returns fewer
+                // bytes, so nothing is carried to the next read.
+                carry = 0;
             }
 
             if (hasPending)
@@ -647,7 +645,7 @@ namespace Asn1Codec
             // halves the candidates to test.
             if (modulus.TestBit(0))
             {
-                return FindPrime(low, high, BigNumber.One.Subtract(residue).Multiply(modulus).Mod(two).Add(residue), modulus.Multiply(two));
+                return FindPrime(low, high, BigNumber.One.Subtract(residue).Mod(two).Multiply(modulus).Add(residue), modulus.Multiply(two));
             }
 
             // Raises low to the smallest value that is ≥ low and ≡ residue (mod modulus). For
@@ -796,6 +794,10 @@ namespace Asn1Codec
                 return false;
             }
 
+            if (index >= length)
+            {
+                return false;
+            }
             size = data[index++] & 255;
             if (index + size > length)
             {
