@@ -691,7 +691,7 @@ namespace Asn1Codec
 
         public static void AppendResolvedPath(string directory, string fileName, ByteBuffer2 output)
         {
-            if (!CryptoHelper.IsNullOrEmpty(directory))
+            if (CryptoHelper.IsNullOrEmpty(directory))
             {
                 output.i(fileName);
             }
