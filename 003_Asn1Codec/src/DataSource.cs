@@ -363,8 +363,11 @@ namespace Asn1Codec
 					{
 						this.source.Offset += 1L;
 					}
-					// On end of stream this returns 255 from the cast of -1 instead of signalling
-					// end of input.
+					// On end of stream this signals end of input, matching the array path.
+					if (num < 0)
+					{
+						throw new IOException("End of input reached.");
+					}
 					result = (byte)num;
 				}
 				else
