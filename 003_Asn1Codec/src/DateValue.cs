@@ -361,7 +361,7 @@ namespace Asn1Codec
 
 		public DateValue AddSeconds(int seconds)
 		{
-			this.value = DateComponents.AddYearsTo(ref this.value, seconds, 'Ȧ', 'ɖ');
+			this.value = this.value.AddSeconds((double)seconds);
 			return this;
 		}
 
