@@ -51,8 +51,7 @@ namespace Asn1Codec {
             // generator, in CreateSymmetric a cipher object.
             this.randomNames.Add("rc4");
             this.symmetricNames.Add("aes");
-            // "aesgcm" is advertised, but CreateSymmetric accepts only "aes-gcm", so asking for
-            // "aesgcm" throws.
+            // "aesgcm" is advertised, and CreateSymmetric accepts it as well as "aes-gcm".
             this.symmetricNames.Add("aesgcm");
             this.symmetricNames.Add("3des");
             this.symmetricNames.Add("tripledes");
@@ -248,7 +247,7 @@ namespace Asn1Codec {
             if (key.Equals("rijndael")) {
                 return new KeyExpander();
             }
-            if (key.Equals("aes-gcm")) {
+            if (key.Equals("aes-gcm") || key.Equals("aesgcm")) {
                 return new AesGcmAlgorithm();
             }
             if (key.Equals("chacha20")) {
