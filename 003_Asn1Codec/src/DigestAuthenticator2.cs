@@ -215,6 +215,10 @@ namespace Asn1Codec
 			if (this.stage == InitialChallengeStage)
 			{
 				this.charset = Cookie2.FindValue(parts, "charset");
+				if (string.IsNullOrEmpty(this.charset))
+				{
+					this.charset = "utf-8";
+				}
 				this.Qop = Cookie2.FindValue(parts, "qop");
 				// An absent algorithm falls back to MD5, matching the constructor default.
 				this.fields.FirstText = Cookie2.FindValue(parts, "algorithm");
