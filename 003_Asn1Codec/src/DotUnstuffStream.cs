@@ -55,13 +55,13 @@ namespace Asn1Codec
             {
                 if (base.Key[state.count] == Dot && state.active)
                 {
-                    buffer[written++] = Dot;
+                    buffer[offset + written++] = Dot;
                     state.active = false;
                     continue;
                 }
 
                 state.active = base.Key[state.count] == LineFeed;
-                buffer[written++] = base.Key[state.count++];
+                buffer[offset + written++] = base.Key[state.count++];
             }
 
             Tail = end - state.count;
