@@ -57,13 +57,13 @@ namespace Asn1Codec
                 // next pass the same dot is copied normally, which gives the second dot.
                 if (pending[base.Offset] == 46 && AtLineStart)
                 {
-                    buffer[written++] = 46;
+                    buffer[offset + written++] = 46;
                     AtLineStart = false;
                 }
                 else
                 {
                     AtLineStart = (pending[base.Offset] == 10);
-                    buffer[written++] = pending[base.Offset++];
+                    buffer[offset + written++] = pending[base.Offset++];
                 }
             }
             // Whatever was not emitted because buffer filled stays pending for the next call.
