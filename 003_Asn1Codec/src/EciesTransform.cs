@@ -1002,6 +1002,7 @@ namespace Asn1Codec
 			// Encryption needs only the recipient's public parameters; decryption loads the
 			// private key instead.
 			state.k.GetParameters(ref keyData);
+			SetCurve(state.k.GetCurve());
 
 			try
 			{
