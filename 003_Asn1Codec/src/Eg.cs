@@ -589,6 +589,7 @@ namespace Asn1Codec
             else
             {
                 node.OutputBuffer = firstChild;
+                node.previousSibling = null;
                 firstChild.previousSibling = node;
                 firstChild = node;
             }
@@ -657,8 +658,8 @@ namespace Asn1Codec
         public PathNode GetChildAt(int index)
         {
             PathNode node = firstChild;
-            // Steps forward index times; past the end it gives null. InsertChildAt then adds the
-            // node at the front, not at the end.
+            // Steps forward index times; past the end it gives null. InsertChildAt looks up
+            // index - 1 and adds the node at the front when that lookup gives null.
             while (index-- > 0 && node != null)
             {
                 node = node.OutputBuffer as PathNode;
@@ -669,7 +670,8 @@ namespace Asn1Codec
 
         public void InsertChildAt(PathNode node, int index)
         {
-            InsertAfter(GetChildAt(index), node);
+            node.InputBuffer = this;
+            InsertAfter(index > 0 ? GetChildAt(index - 1) : null, node);
         }
 
         public void AddChildAt(PathNode node, int index)
