@@ -97,7 +97,15 @@ namespace Asn1Codec
 
 		public override object Clone()
 		{
-			return MemberwiseClone();
+			EncodedText copy = (EncodedText)MemberwiseClone();
+			int length = GetLength();
+			copy.holder = new CertificateHeader.StringHolder();
+			copy.holder.Owner = new ByteBuffer3();
+			copy.holder.Text = holder.Text;
+			copy.holder.Owner.f("UTF-8");
+			copy.holder.Owner.r(GetBytes(0, length), length);
+			copy.holder.Label = holder.Label;
+			return copy;
 		}
 	}
 }
