@@ -172,11 +172,12 @@ namespace Asn1Codec
 						return result;
 					}
 					// A definite length of zero completes the value at once, with no content read
-					// and no tag check or OnContentDecoded call.
+					// and no tag check, but OnContentDecoded still runs.
 					flag = this.IsIndefinite || this.Length != 0;
 					if (!flag)
 					{
 						this.IsComplete = true;
+						this.OnContentDecoded();
 						result = b;
 						return result;
 					}
