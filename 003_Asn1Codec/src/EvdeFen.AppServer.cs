@@ -398,7 +398,7 @@ namespace Asn1Codec
                 CbcCipher.TransformHashBlock<System.Security.Cryptography.HashAlgorithm>(md5 as System.Security.Cryptography.HashAlgorithm, secret, 0, secret.Length, secret, 0, 'l', 28);
                 ReadWriteBuffer.TransformData<System.Security.Cryptography.HashAlgorithm>(md5 as System.Security.Cryptography.HashAlgorithm, inner as byte[], 0, (inner as byte[]).Length, 839, 886);
                 object outer = CryptoHelper.GetHashValue(md5 as System.Security.Cryptography.HashAlgorithm);
-                ServerEventForwarder.o<System.Array, System.Array>((byte[])outer, 0, output as byte[], k, (outer as byte[]).Length, 51, 'd');
+                ServerEventForwarder.o<System.Array, System.Array>((byte[])outer, 0, output as byte[], k, System.Math.Min((outer as byte[]).Length, j), 51, 'd');
                 // The remaining count drops by a whole digest each round, so the loop ends once at
                 // least length bytes have been produced.
                 j -= ((byte[])outer).Length;
