@@ -71,7 +71,7 @@ namespace Asn1Codec
       if (dnAttributes)
       { // with dn attributes
         attributeType = TextCodec3.SubstringRange(attribute, 0, index);
-        matchingRule = TextCodec3.SubstringFrom(attribute, index + 4);
+        if (index + 4 <= attribute.Length) matchingRule = TextCodec3.SubstringFrom(attribute, index + 4);
       }
       else
       {
