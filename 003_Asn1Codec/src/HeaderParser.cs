@@ -163,10 +163,11 @@ namespace Asn1Codec {
 						colonPos++;
 					object value = (bufHeader.Substring(colonPos)).Trim();
 					// An empty name before the colon extends the previous entry rather than
-					// starting a new one, so this needs at least one entry already added.
-					if(((string)key).Length == 0)
+					// starting a new one; with no previous entry it is added as its own entry.
+					TokenBuilder last = ((string)key).Length == 0 && headers.ItemCount() > 0 ? (TokenBuilder)headers.GetLast() : null;
+					if(last != null)
 					{
-						((TokenBuilder)headers.GetLast()).AppendToken((string)value);
+						last.AppendToken((string)value);
 					}
 					else 
 					{
