@@ -124,9 +124,9 @@ namespace Asn1Codec
 					treeSize += end - start >> 16 - bits;
 				}
 			}
-			// The total must be a multiple of 32768. A complete code totals 65536; any other
-			// remainder means the lengths do not form a valid code.
-			if ((code & 32767) != 0)
+			// A complete code totals 65536; an empty code (0) or a lone 1-bit code (32768) is also
+			// accepted. Any other total means the lengths do not form a valid code.
+			if (code != 65536 && code != 0 && !(code == 32768 && lengthCounts[1] == 1))
 			{
 				throw new OpmlException(101, "Code lengths don't add up ");
 			}
@@ -191,6 +191,11 @@ namespace Asn1Codec
 			if (lookahead >= 0)
 			{
 				int node = (int)this.tree[lookahead];
+				if (node == 0)
+				{
+					// An empty entry is a code that an incomplete code set leaves unused.
+					throw new OpmlException(101, "Invalid code");
+				}
 				if (node >= 0)
 				{
 					input.DropBits(node & 15);
@@ -232,6 +237,10 @@ namespace Asn1Codec
 				int available = input.GetBitCount();
 				lookahead = input.PeekBits(available);
 				entry = (int)this.tree[lookahead];
+				if (entry == 0)
+				{
+					throw new OpmlException(101, "Invalid code");
+				}
 				if (entry >= 0 && (entry & 15) <= available)
 				{
 					input.DropBits(entry & 15);
