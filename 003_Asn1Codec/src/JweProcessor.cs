@@ -425,7 +425,13 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex)
 					{
+						CloseStreams();
 						throw new PgpException(306, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 1020, 965));
+					}
+					catch
+					{
+						CloseStreams();
+						throw;
 					}
 				}
 				else
