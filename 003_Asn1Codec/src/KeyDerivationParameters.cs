@@ -87,12 +87,25 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies only the references, so a clone shares the password and salt
-		/// buffers with its source.
+		/// The clone gets its own password and salt buffers holding copies of the source's values.
 		/// </summary>
 		public override object Clone()
 		{
-			return this.MemberwiseClone();
+			KeyDerivationParameters copy = (KeyDerivationParameters)this.MemberwiseClone();
+			copy.IsOpen = new Block16CipherTransform.PlaceholderI();
+			copy.IsOpen.T = new ByteBuffer2();
+			copy.salt = new ByteBuffer2();
+			string password = this.GetPassword();
+			if (password != null)
+			{
+				copy.IsOpen.T.i(password);
+			}
+			string saltText = this.GetSalt();
+			if (saltText != null)
+			{
+				copy.salt.i(saltText);
+			}
+			return copy;
 		}
 
 		public override bool Equals(object value)
