@@ -8,6 +8,7 @@ namespace Asn1Codec
         private PendingChunk currentChunk;
         private byte[] sentLine;
         private TextCodec2.Worker worker;
+        private readonly object syncRoot = new object();
 
         internal MailSocket(TraceReader reader, bool strict) : base((object)null)
         {
@@ -242,15 +243,18 @@ namespace Asn1Codec
             SendOperation operation = new SendOperation(callback, state, buffer, offset, size);
             // Reads that cannot be served yet are queued. Send or the timer retries them through
             // ProcessBacklog.
-            if (this.FillBuffer(operation))
+            lock (this.syncRoot)
             {
-                this.ProcessBacklog();
-                operation.ddd = (operation.dde = true);
-                callback(operation);
-            }
-            else
-            {
-                this.worker.Backlog.Enqueue(operation);
+                if (this.FillBuffer(operation))
+                {
+                    this.ProcessBacklog();
+                    operation.ddd = (operation.dde = true);
+                    callback(operation);
+                }
+                else
+                {
+                    this.worker.Backlog.Enqueue(operation);
+                }
             }
             return operation as System.IAsyncResult;
         }
@@ -266,13 +270,20 @@ namespace Asn1Codec
         /// </summary>
         private void OnTimer(object state)
         {
-            base.N++;
-            if (base.N == 30 || this.sentLine.Length >= worker.Buffer.Length)
+            lock (this.syncRoot)
             {
-                this.worker.Ticker.Dispose();
-                this.worker.Ticker = null;
-                base.N = 0;
-                this.ProcessBacklog();
+                if (this.worker.Ticker == null)
+                {
+                    return;
+                }
+                base.N++;
+                if (base.N == 30 || this.sentLine.Length >= worker.Buffer.Length)
+                {
+                    this.worker.Ticker.Dispose();
+                    this.worker.Ticker = null;
+                    base.N = 0;
+                    this.ProcessBacklog();
+                }
             }
         }
         /// <summary>
@@ -308,6 +319,8 @@ namespace Asn1Codec
         /// </summary>
         public override int Send(byte[] buffer, int offset, int size, System.Net.Sockets.SocketFlags socketFlags)
         {
+            lock (this.syncRoot)
+            {
             int start = offset;
             int end = offset + size;
             System.Collections.ArrayList lines = this.SplitLines(buffer, offset, end);
@@ -423,6 +436,7 @@ namespace Asn1Codec
             // Returns only the bytes consumed. This can be fewer than the requested size when the
             // recording runs out or a line is held back.
             return offset - start;
+            }
         }
         public override bool Blocking
         {
