@@ -133,13 +133,16 @@ namespace Asn1Codec
         {
             Reset();
             builder.Append(GetCurrentText());
-            bool more;
-            do
+            bool more = state.HasMatch;
+            while (more)
             {
                 AppendMatchTo(builder, replacement);
                 more = Advance();
+                if (more)
+                {
+                    builder.Append(GetCurrentText());
+                }
             }
-            while (more);
             builder.Append(GetRemainder());
             // The enumerator is rewound afterwards, so it is left on the first match again and
             // Replace can be called repeatedly.
