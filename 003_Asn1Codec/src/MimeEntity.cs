@@ -749,12 +749,12 @@ namespace Asn1Codec {
 			InvalidFileNameChars = new char[] { '\\', '/', '"', ':', '?', '*', '<', '>', '|' };
 			ExtensionTypes = new Hashtable();
 			ExtensionTypes.Add("avi", new string[] { "video/avi", EncodingNames[2] });
-			ExtensionTypes.Add("bmp", new string[] { "image/bmp", EncodingNames[1] });
+			ExtensionTypes.Add("bmp", new string[] { "image/bmp", EncodingNames[2] });
 			ExtensionTypes.Add("com", new string[] { "application/octet-stream", EncodingNames[2] });
 			ExtensionTypes.Add("css", new string[] { "text/css", EncodingNames[1] });
 			ExtensionTypes.Add("doc", new string[] { "application/msword", EncodingNames[2] });
 			ExtensionTypes.Add("exe", new string[] { "application/octet-stream", EncodingNames[2] });
-			ExtensionTypes.Add("gif", new string[] { "image/gif", EncodingNames[1] });
+			ExtensionTypes.Add("gif", new string[] { "image/gif", EncodingNames[2] });
 			ExtensionTypes.Add("htm", new string[] { "text/html", EncodingNames[1] });
 			ExtensionTypes.Add("html", new string[] { "text/html", EncodingNames[1] });
 			ExtensionTypes.Add("jpg", new string[] { "image/jpeg", EncodingNames[2] });
