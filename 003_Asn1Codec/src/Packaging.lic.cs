@@ -595,7 +595,15 @@ namespace Asn1Codec
 	}
 	internal abstract class CipherModeTransform : CipherTransformBase
 	{
-		protected CipherModeTransform(byte[] iv, int inputSize, int outputSize, CipherMode mode, PaddingMode padding) : base(iv, inputSize, outputSize, mode, padding) {}
+		private readonly byte[] startVector;
+
+		protected CipherModeTransform(byte[] iv, int inputSize, int outputSize, CipherMode mode, PaddingMode padding) : base(iv, inputSize, outputSize, mode, padding) { startVector = ((iv != null) ? (byte[])iv.Clone() : null); }
+
+		private void ResetChainState()
+		{
+			initVector = ((startVector != null) ? (byte[])startVector.Clone() : null);
+			pendingCount = 0;
+		}
 
 		/// <summary>
 		/// Assumes inputCount is a multiple of the block size; a partial block would read past the
@@ -790,10 +798,10 @@ namespace Asn1Codec
 			else
 			{
 				if (cipherMode == CipherMode.CTS)
-				{ return EncryptCts(input, inputOffset, inputCount); }
+				{ var ctsResult = EncryptCts(input, inputOffset, inputCount); ResetChainState(); return ctsResult; }
 				else
 				{
-					// With padding other than None and input that is already block-aligned,
+					// With padding other than None or Zeros and input that is already block-aligned,
 					// missingBits equals the full block size, so a whole block of padding is
 					// added, as in PKCS7.
 					int partialBlock = inputCount % inputBlockSize;
@@ -802,7 +810,7 @@ namespace Asn1Codec
 						if (!(partialBlock <= 0 || paddingMode != PaddingMode.None)) { throw new Exception("Length is not a multiple of InputBlockSize and Padding is set to None."); }
 						if (!(paddingMode == PaddingMode.None))
 						{
-							var missingBits = inputBlockSize - partialBlock;
+							var missingBits = (paddingMode == PaddingMode.Zeros && partialBlock == 0) ? 0 : inputBlockSize - partialBlock;
 							if (missingBits > 0)
 							{
 								var tmp = new byte[inputCount + missingBits];
@@ -844,6 +852,7 @@ namespace Asn1Codec
 					}
 					var buf = new byte[inputCount];
 					TransformCore(input, inputOffset, inputCount, buf, 0);
+					ResetChainState();
 					return buf;
 				}
 			}
