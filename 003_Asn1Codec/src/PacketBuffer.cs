@@ -269,14 +269,14 @@ namespace Asn1Codec
 			byte[] tmp = TextCodec3.EncodeDefault(value_Renamed);
 			int l = 0;
 			
-			// Output stops at the first zero byte of the encoding; a terminator is appended only
+			// Output stops after the first zero byte of the encoding; a terminator is appended only
 			// when no zero byte was found, so the written string always ends at exactly one zero.
 			while (l < tmp.Length && tmp[l] != 0)
             {
                 l++;
             }
 			
-			PutBytes(tmp, 0, l);
+			PutBytes(tmp, 0, l < tmp.Length ? l + 1 : l);
 			
 			if (l == tmp.Length)
             {
