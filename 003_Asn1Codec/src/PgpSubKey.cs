@@ -119,9 +119,10 @@ internal sealed class PgpSubKey : ConnectionBase, System.ICloneable
 			else {
 				object i = new ByteBuffer2();
 				signingKey.WriteKeyId((i as ByteBuffer2));
-				// Only signatures whose first 8 bytes match the signing key's ID are checked. The
-				// others are skipped, not rejected.
-				if (((i as ByteBuffer2).u(Options.GetNetVersion(), 8)) && (!Options.VerifyWithKey(signingKey, (Packet)entry.Stream))) {
+				// The binding signature must verify with the signing key. Of the further signatures,
+				// only those whose first 8 bytes match the signing key's ID are checked; the others
+				// are skipped, not rejected.
+				if (!Options.VerifyWithKey(signingKey, (Packet)entry.Stream)) {
 					throw new PgpException(119, "Subkey signature is not valid!");
 				}
 				int j = 0;
