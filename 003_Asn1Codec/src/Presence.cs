@@ -57,11 +57,10 @@ namespace Asn1Codec {
     }
 
     /// <summary>
-    /// Uses identity hashing, which does not follow Equals. Equal presences can land in different
-    /// hash buckets.
+    /// Hashes by the Jid object, so that it follows Equals.
     /// </summary>
     public override int GetHashCode() {
-      int h = base.GetHashCode();
+      int h = (Jid == null) ? 0 : Jid.GetHashCode();
       return h;
     }
 
