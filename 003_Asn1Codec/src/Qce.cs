@@ -550,7 +550,7 @@ namespace Asn1Codec
                 }
                 if (result == 0)
                 {
-                    mode = 2;
+                    mode = steps.ItemCount() > 0 ? 2 : 3;
                 }
             }
             else
@@ -604,7 +604,7 @@ namespace Asn1Codec
                         return true;
                     }
                 }
-                else
+                else if ((cursor as NamespaceCursor).GetIndex() < steps.ItemCount())
                 {
                     Object step = (NamespacePath) steps.GetItemAt((cursor as NamespaceCursor).GetIndex());
                     if (((NamespaceCursor)cursor).Matches(node, (NamespacePath)step))
@@ -660,9 +660,9 @@ namespace Asn1Codec
                     (cursor as NamespaceCursor).SetIndex(1);
                     started = true;
                 }
-                if (steps.ItemCount() > 1)
+                if (steps.ItemCount() > ((NamespaceCursor)cursor).GetIndex())
                 {
-                    Object second = (NamespacePath)steps.GetItemAt(1);
+                    Object second = (NamespacePath)steps.GetItemAt(((NamespaceCursor)cursor).GetIndex());
                     ((NamespaceCursor)cursor).AddName(((NamespacePath) second).GetPath());
                 }
                 if (started)
