@@ -94,7 +94,8 @@ namespace Asn1Codec
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			int hash = (namespaceUri == null) ? 0 : namespaceUri.GetHashCode();
+			return (hash * 31) + ((localName == null) ? 0 : localName.GetHashCode());
 		}
 
 		public override string ToString()
