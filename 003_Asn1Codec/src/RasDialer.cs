@@ -507,7 +507,7 @@ internal sealed class RasDialer : CodecBase
     LogDebug("SetPhonebookEntry:{0}", new object[1] { settings.e });
     bool isEmpty = StringLengthHelper.J<string>(value, 145, 178) == 0;
     // An empty name loads the entry bound to the first autodial address. A 603 result is retried
-    // once with the size the first call reported.
+    // once with the structure's own size.
     if (isEmpty)
     {
       LogDebug("value.Length = 0", new object[0]);
@@ -520,7 +520,10 @@ internal sealed class RasDialer : CodecBase
       settings.e = TextBoxScrollSetter.b<RASAUTODIALENTRY>(autodial, 1023, 980) as string;
       result = Ras.RasGetEntryProperties.Invoke(null, settings.e, CertificateSet.ToHandle<StructBase>(entry, 899, 'ψ'), ref entrySize, 0, 0);
       if (result == 603)
+      {
+        entrySize = NativeStructHeader.ReadStructSize<StructBase>(entry, 272, 378);
         result = Ras.RasGetEntryProperties.Invoke(null, settings.e, CertificateSet.ToHandle<StructBase>(entry, 895, '\u0334'), ref entrySize, 0, 0);
+      }
 
       return;
     }
@@ -535,11 +538,13 @@ internal sealed class RasDialer : CodecBase
     if (!failed)
     {
       entry = new RASENTRY();
+      probeSize = NativeStructHeader.ReadStructSize<StructBase>(entry, 352, 266);
       status = Ras.RasGetEntryProperties.Invoke(GetPhonebook(), settings.e, CertificateSet.ToHandle<StructBase>(entry, 1023, 'δ'), ref probeSize, 0, 0);
       LogDebug("1GetEP={0} size:{1}", new object[2] { status, probeSize });
       bool tooSmall = status == 603;
       if (tooSmall)
       {
+        probeSize = NativeStructHeader.ReadStructSize<StructBase>(entry, 352, 266);
         status = Ras.RasGetEntryProperties.Invoke(GetPhonebook(), settings.e, (IntPtr)entry, ref probeSize, 0, 0);
         LogDebug("2GetEP={0} size:{1}", new object[2] { status, probeSize });
       }
