@@ -214,7 +214,7 @@ namespace Asn1Codec
                                 }
                                 catch (IOException)
                                 {
-                                    ReportError(new PgpException(304, "Cannot write to file \"" + base.GetTargetPath() + "\"."));
+                                    throw new PgpException(304, "Cannot write to file \"" + base.GetTargetPath() + "\".");
                                 }
 
                                 SetHttpPolicy(BufferDefaults.v as byte[]);
