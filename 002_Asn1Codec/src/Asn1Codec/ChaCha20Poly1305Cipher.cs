@@ -153,9 +153,11 @@ namespace Asn1Codec
 		private void InitializeMac(byte[] keyBytes, byte[] nonceBytes, long counter)
 		{
 			object macKey = new byte[64];
+			cipher.Reset();
 			cipher.SetKeyNonce(keyBytes, nonceBytes, counter);
 			cipher.Update(macKey as byte[]);
 			mac.LoadKey(macKey as byte[]);
+			header.Length = 0L;
 			ChaCha20Poly1305Cipher self = this;
 			int state;
 			int value = (state = 0);
@@ -279,7 +281,7 @@ namespace Asn1Codec
 				}
 				// Decryption has already written the plaintext into the output by this point. The
 				// exception is the only signal that the tag did not match.
-				if (!BufferHelper.BytesEqual(expectedTag, mac.GetTag()))
+				if (!TagEquals(expectedTag, mac.GetTag()))
 				{
 					throw new OpmlException(2001, "Failed to decrypt: invalid cipher/tag.");
 				}
@@ -290,6 +292,20 @@ namespace Asn1Codec
 			self2.header.Version = state;
 			object result = output;
 			return result as byte[];
+		}
+
+		/// <summary>
+		/// Compares both tags in time that does not depend on where they differ. Tags of different
+		/// lengths never match.
+		/// </summary>
+		private static bool TagEquals(byte[] expected, byte[] tag)
+		{
+			int diff = expected.Length ^ tag.Length;
+			for (int i = 0; i < expected.Length && i < tag.Length; i++)
+			{
+				diff |= expected[i] ^ tag[i];
+			}
+			return diff == 0;
 		}
 
 		/// <summary>
