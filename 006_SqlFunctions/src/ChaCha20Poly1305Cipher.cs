@@ -96,9 +96,11 @@ namespace SqlFunctions {
         /// </summary>
         private void InitMacKey(byte[] key, byte[] nonce, long counter) {
             byte[] macKey = new byte[0x40];
+            this.cipher.Reset();
             this.cipher.SetKeyAndNonce(key, nonce, counter);
             this.cipher.XorKeyStream(macKey);
             this.mac.SetKey(macKey);
+            this.dataLength = 0L;
             this.state = 0;
         }
 
@@ -183,12 +185,24 @@ namespace SqlFunctions {
                 if ((expectedTag == null) || (expectedTag.Length == 0)) {
                     throw new CryptographicException("tag not exists.");
                 }
-                if (!ByteUtils.t(expectedTag, this.mac.GetTag())) {
+                if (!TagEquals(expectedTag, this.mac.GetTag())) {
                     throw new AuthException(0x7d1, "Failed to decrypt: invalid cipher/tag.");
                 }
             }
             this.state = 0;
             return bytesToProcess;
+        }
+
+        /// <summary>
+        /// Compares both tags in time that does not depend on where they differ; tags of different
+        /// lengths never match.
+        /// </summary>
+        private static bool TagEquals(byte[] expected, byte[] tag) {
+            int diff = expected.Length ^ tag.Length;
+            for (int i = 0; (i < expected.Length) && (i < tag.Length); i++) {
+                diff |= expected[i] ^ tag[i];
+            }
+            return diff == 0;
         }
 
         /// <summary>
