@@ -210,6 +210,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ChaCha20Poly1305SealsTwoMessagesInARow()
+    {
+      var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
+      for (int n = 0; n < 2; n++)
+      {
+        cipher.Initialize(AeadKey, AeadNonce, AeadData, null, 128, 0, true);
+        cipher.ProcessBlock(AeadPlaintext, 0, AeadPlaintext.Length);
+        Assert.Equal(Hex("1AE10B594F09E26A7E902ECBD0600691"), cipher.GetTag());
+      }
+    }
+
+    [Fact]
     public void ChaCha20Poly1305RefusesAWrongTag()
     {
       var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
