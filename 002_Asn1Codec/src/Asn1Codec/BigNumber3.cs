@@ -250,7 +250,7 @@ namespace Asn1Codec
                 }
                 value.Words[value.Length - wordShift - 1] = value.Words[value.Length - 1] >> bitShift;
                 if (value.Words[value.Length - wordShift - 1] == 0)
-                    value.Length = value.Length - wordShift - 1;
+                    value.Length = Math.Max(value.Length - wordShift - 1, 1);
                 else
                     value.Length -= wordShift;
             }
