@@ -291,7 +291,7 @@ namespace Asn1Codec
           number.Words[index] = number.Words[index + wordShift + 1] << 32 - bitShift | number.Words[index + wordShift] >> bitShift;
         number.Words[number.Length - wordShift - 1] = number.Words[number.Length - 1] >> bitShift;
         if (number.Words[number.Length - wordShift - 1] == 0U)
-          number.Length = number.Length - wordShift - 1;
+          number.Length = Math.Max(number.Length - wordShift - 1, 1);
         else
           number.Length -= wordShift;
       }
