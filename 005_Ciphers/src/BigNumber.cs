@@ -259,7 +259,7 @@ if ( (number.Length > MaxWords) )
 wordShift = bits >> 5;
 bitShift = bits & 31;
 // Shifting out every word yields zero with Length 1.
-if ( wordShift > number.Length ) {
+if ( wordShift >= number.Length ) {
 number.Length = 1;
 number.Words[0] = 0;
 return;
@@ -277,7 +277,7 @@ for ( index = 0; index < number.Length - wordShift - 1; index++ )
 number.Words[number.Length - wordShift - 1] = number.Words[number.Length - 1] >> bitShift;
 // The top result word may become zero after the shift, in which case it is dropped from Length.
 if ( number.Words[number.Length - wordShift - 1] == 0 )
-    number.Length = number.Length - wordShift - 1;
+    number.Length = Math.Max(number.Length - wordShift - 1, 1);
 else
     number.Length = number.Length - wordShift;
 }
@@ -302,7 +302,8 @@ for ( index = 1; index < number.Length && number.Words[index] == uint.MaxValue; 
     result.Words[index] = 0;
 if ( index < number.Length ) {
 result.Words[index] = number.Words[index] + 1;
-index++;
+for ( index++; index < number.Length; index++ )
+    result.Words[index] = number.Words[index];
 }
 else {
 if ( result.Length >= MaxWords )
