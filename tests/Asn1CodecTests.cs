@@ -235,6 +235,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void BigNumberShiftedToZeroStaysOneWord()
+    {
+      var one = new Asn1Codec.BigNumber3();
+      Asn1Codec.BigNumber3.ShiftRight(one, 1);
+      var five = new Asn1Codec.BigNumber3();
+      Asn1Codec.BigNumber3.AddWord(one, 5u, five);
+      Assert.Equal(1, five.Length);
+      Assert.Equal(5u, five.Words[0]);
+    }
+
+    [Fact]
     public void Ed25519SignsTheRfc8032FirstVector()
     {
       byte[] secret = Hex("9d61b19deffd5a60ba844af492ec2cc44449c5697b326919703bac031cae7f60"), pub = new byte[32], sig = new byte[64];
