@@ -84,7 +84,7 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// A value with non-zero high 32 bits fills words 12 and 13 (high, then low). Otherwise
+		/// A value with non-zero high 32 bits fills words 12 and 13 (low, then high). Otherwise
 		/// only word 12 is set and word 13 is left unchanged.
 		/// </summary>
 		public int SetLength(ulong value)
@@ -94,8 +94,8 @@ namespace Asn1Codec
 			int result;
 			if (value > 0 && high != 0)
 			{
-				state[12] = high;
-				state[13] = low;
+				state[12] = low;
+				state[13] = high;
 			}
 			else
 			{
@@ -219,7 +219,7 @@ namespace Asn1Codec
 
 		/// <summary>
 		/// The key must be at least 32 bytes; it fills words 4 to 11. A 12-byte nonce gets a 32-bit
-		/// counter in word 12. An 8-byte nonce gets a 64-bit counter, high half in word 12 and low
+		/// counter in word 12. An 8-byte nonce gets a 64-bit counter, low half in word 12 and high
 		/// half in word 13. Any other nonce length leaves words 12 to 15 unchanged.
 		/// </summary>
 		public static void SetupState(uint[] input, byte[] key, byte[] nonce, long counter)
@@ -243,8 +243,8 @@ namespace Asn1Codec
 			}
 			else if (nonce.Length == 8)
 			{
-				input[12] = (uint)((ulong)counter >> 32);
-				input[13] = (uint)counter;
+				input[12] = (uint)counter;
+				input[13] = (uint)((ulong)counter >> 32);
 				input[14] = ReadLeUInt32(nonce, 0);
 				input[15] = ReadLeUInt32(nonce, 4);
 			}
