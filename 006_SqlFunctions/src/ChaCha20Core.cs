@@ -175,8 +175,8 @@ namespace SqlFunctions {
                 state[14] = ReadUInt32LE(nonce, 4);
                 state[15] = ReadUInt32LE(nonce, 8);
             } else if (nonce.Length == 8) {
-                state[12] = (uint) (counter >> 0x20);
-                state[13] = (uint) counter;
+                state[12] = (uint) counter;
+                state[13] = (uint) (counter >> 0x20);
                 state[14] = ReadUInt32LE(nonce, 0);
                 state[15] = ReadUInt32LE(nonce, 4);
             }
