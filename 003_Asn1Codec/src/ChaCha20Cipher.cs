@@ -82,8 +82,8 @@ namespace Asn1Codec {
             var lo = (uint)cnt;
 
             if (cnt > 0 && hi > 0) {
-                state[12] = hi;
-                state[13] = lo;
+                state[12] = lo;
+                state[13] = hi;
             } else {
                 state[12] = lo;
             }
@@ -219,7 +219,7 @@ namespace Asn1Codec {
             state[11] = ReadUInt32LE(key, 28); // 共256位
             
             // A 12-byte nonce gives a 32-bit counter in word 12. An 8-byte nonce gives a 64-bit
-            // counter, high word in 12 and low word in 13. Any other length leaves words 12 to 15
+            // counter, low word in 12 and high word in 13. Any other length leaves words 12 to 15
             // unchanged.
             if (nonce.Length == 12) {
                 state[12] = (uint)counter;   
@@ -227,8 +227,8 @@ namespace Asn1Codec {
                 state[14] = ReadUInt32LE(nonce, 4);
                 state[15] = ReadUInt32LE(nonce, 8); // 共96位
             } else if (nonce.Length == 8) {
-                state[12] =  (uint)(counter >> 32);
-                state[13] = (uint)counter;      
+                state[12] = (uint)counter;
+                state[13] = (uint)(counter >> 32);
                 state[14] = ReadUInt32LE(nonce, 0);
                 state[15] = ReadUInt32LE(nonce, 4); // 共128位
             }
