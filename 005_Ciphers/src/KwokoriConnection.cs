@@ -351,7 +351,7 @@ namespace Ciphers
 			state[10] = Ciphers.ChaCha20Core.ReadLittleEndian32(key, 24);
 			state[11] = Ciphers.ChaCha20Core.ReadLittleEndian32(key, 28);
 			// A 12-byte nonce gives a 32-bit counter in word 12 and three nonce words. An 8-byte
-			// nonce splits the 64-bit counter across words 12 and 13 with the high half first. Any
+			// nonce splits the 64-bit counter across words 12 and 13 with the low half first. Any
 			// other length leaves words 12 to 15 unchanged.
 			if(nonce.Length == 12)
 			{
@@ -364,8 +364,8 @@ namespace Ciphers
 			{
 				if(nonce.Length == 8)
 				{
-					state[12] = (uint)(counter >> 32);
-					state[13] = (uint)counter;
+					state[12] = (uint)counter;
+					state[13] = (uint)(counter >> 32);
 					state[14] = Ciphers.ChaCha20Core.ReadLittleEndian32(nonce, 0);
 					state[15] = Ciphers.ChaCha20Core.ReadLittleEndian32(nonce, 4);
 				}
