@@ -210,6 +210,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ChaCha20CounterWithAnEightByteNonceCountsBlocks()
+    {
+      byte[] nonce = Hex("0001020304050607"), twoBlocks = new byte[128], secondBlock = new byte[64];
+      var fromZero = new Asn1Codec.ChaCha20Core();
+      fromZero.SetKeyNonce(AeadKey, nonce, 0);
+      fromZero.Update(twoBlocks);
+      var fromOne = new Asn1Codec.ChaCha20Core();
+      fromOne.SetKeyNonce(AeadKey, nonce, 1);
+      fromOne.Update(secondBlock);
+      Assert.Equal(twoBlocks.Skip(64).ToArray(), secondBlock);
+    }
+
+    [Fact]
     public void ChaCha20Poly1305SealsTwoMessagesInARow()
     {
       var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
