@@ -328,13 +328,13 @@ namespace Asn1Codec
 				object left = global::MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Could not set system time: ", OpmlException.GetErrorText(value), 697, 'ʀ');
 				this.SetError(new OpmlException(700, (string)left));
 			}
-			base.ServerName = CertificateStoreManager.FormatTimestamp<string>(ref dateTime, "MM/dd/yyyy HH:mm:ss", 96, 'P');
+			base.ServerName = dateTime.ToString("MM/dd/yyyy HH:mm:ss", (CultureInfo)arg_147_0);
 			flag = this.IsEnabled;
 			if (flag)
 			{
 				base.ServerName = base.ServerName + "." + num4.ToString("d4");
 			}
-			this.localTimeText = dateTime2.ToString("MM/dd/yyyy HH:mm:ss");
+			this.localTimeText = dateTime2.ToString("MM/dd/yyyy HH:mm:ss", (CultureInfo)arg_147_0);
 		}
 	}
 }
