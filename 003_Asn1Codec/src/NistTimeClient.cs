@@ -322,14 +322,14 @@ namespace Asn1Codec
 				string reason = ex.Message;
 				this.DD(new PgpException(BufferDefaults.l, "Could not set system time: " + reason));
 			}
-			this.Detail = serverTime.ToString("MM/dd/yyyy HH:mm:ss");
+			this.Detail = serverTime.ToString("MM/dd/yyyy HH:mm:ss", (System.Globalization.CultureInfo)culture);
 			bool withFraction = this.Closing;
 			if (withFraction)
 			{
 				// The fraction goes only on server time and is always four digits, e.g. ".0500".
 				this.Detail = this.Detail + "." + fraction.ToString("d4");
 			}
-			this.Greeting = localTime.ToString("MM/dd/yyyy HH:mm:ss");
+			this.Greeting = localTime.ToString("MM/dd/yyyy HH:mm:ss", (System.Globalization.CultureInfo)culture);
 		}
 		private static long EpochOffsetEasternMs = 2208970800000L;
 		private static long EasternOffsetMs = 18000000L;
