@@ -1140,7 +1140,7 @@ namespace MelmeTro.Tests
           thread.Join(5000);
           Assert.Equal("time?", Encoding.ASCII.GetString(request));
           Assert.Equal("01/01/2024 00:00:00", time.ReadServerName());
-          Assert.Equal(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"), time.ReadLocalAddress());
+          Assert.Equal(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), time.ReadLocalAddress());
         }
       }
     }
