@@ -409,7 +409,7 @@ namespace Asn1Codec
                     {
                         groups.Add(this.DecodeText(this.GetAttributeBytes((SecurityIdentity)this.attributes.GetItem(i), false)));
                         i++;
-                        while (((SecurityIdentity)this.attributes.GetItem(i)).GetSid() == "")
+                        while (i < this.attributes.GetCount() && ((SecurityIdentity)this.attributes.GetItem(i)).GetSid() == "")
                         {
                             groups.Add(this.DecodeText(this.GetAttributeBytes((SecurityIdentity)this.attributes.GetItem(i), false)));
                             i++;
@@ -773,6 +773,7 @@ namespace Asn1Codec
                 this.state.passwordText = "";
                 this.state.flags = 0;
                 this.pageCookie = SessionBase.EmptyBytes;
+                this.BuildPageControl();
                 try
                 {
                     switch (action)
@@ -1110,7 +1111,7 @@ namespace Asn1Codec
                     request.WriteTaggedRaw(this.state.rawData, ContextTag0);
                     if ((this.extendedValue != null) && (this.extendedValue.Length > 0))
                     {
-                        request.WriteTaggedRaw(this.extendedValue, ContextTag0);
+                        request.WriteTaggedRaw(this.extendedValue, ContextTag1);
                     }
                     break;
             }
@@ -1791,6 +1792,10 @@ namespace Asn1Codec
             {
                 codec.SetInputBytes((byte[])values.GetItem(i));
                 codec.RunOperation(2);
+                if (i > 0)
+                {
+                    text.Append(' ');
+                }
                 text.Append(BufferHelper.Uk((byte[])names.GetItem(i)));
                 text.Append(' ');
                 byte[] encoded = (byte[])codec.GetOutputBytes();
