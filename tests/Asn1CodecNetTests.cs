@@ -1251,6 +1251,7 @@ namespace MelmeTro.Tests
       private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
       private readonly System.Threading.Thread thread;
       public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
+      public readonly System.Collections.Generic.List<byte[]> Messages = new System.Collections.Generic.List<byte[]>();
 
       public LdapServer()
       {
@@ -1302,8 +1303,10 @@ namespace MelmeTro.Tests
               int id = message[3];
               int op = message[4];
               lock (Requests) Requests.Add(op.ToString("X2") + " " + Encoding.UTF8.GetString(message, 5, message.Length - 5).Replace("\0", ""));
+              lock (Messages) Messages.Add(message);
               byte[] answer;
               if (op == 0x60) answer = Result(id, 0x61);
+              else if (op == 0x77) answer = Result(id, 0x78);
               else if (op == 0x63)
                 answer = Tlv(0x30, new byte[] { 2, 1, (byte)id }, Tlv(0x64, Text(4, "uid=alice,dc=test"),
                   Tlv(0x30, Tlv(0x30, Text(4, "cn"), Tlv(0x31, Text(4, "Alice Liddell"))), Tlv(0x30, Text(4, "mail"), Tlv(0x31, Text(4, "alice@mail.test"))))))
@@ -1375,6 +1378,28 @@ namespace MelmeTro.Tests
         Assert.StartsWith("60 ", server.Requests[0]);
         Assert.Contains("cn=admin,dc=test", server.Requests[0]);
         Assert.StartsWith("63 ", server.Requests[1]);
+      }
+    }
+
+    [Fact]
+    public void LdapClientSendsTheExtendedRequestValueAsTag1()
+    {
+      using (var server = new LdapServer())
+      {
+        var events = new LdapEntries();
+        using (var ldap = new Asn1Codec.LdapConnection2(events))
+        {
+          events.Client = ldap;
+          ldap.SetServerName("127.0.0.1");
+          ldap.SetServerPort(server.Port);
+          ldap.SetDn("cn=admin,dc=test");
+          ldap.SetPassword("secret");
+          ldap.Bind();
+          ldap.ExtendedRequest("1.2.3", new byte[] { 0x2A });
+          ldap.Unbind();
+        }
+        string sent = BitConverter.ToString(server.Messages.Single(m => m[4] == 0x77));
+        Assert.EndsWith("80-05-31-2E-32-2E-33-81-01-2A", sent);
       }
     }
 
