@@ -731,8 +731,7 @@ namespace Asn1Codec
         /// <param name="child">The child.</param>
         public void Append(PathNode3 child)
         {
-            // Append sets the parent; InsertAt and Insert do not set it, so Unlink ignores such a
-            // child until its parent is set.
+            // Append sets the parent, as InsertAt and Insert do.
             child.ReadChannel = this;
             this.InsertAfter(this.lastChild, child);
         }
@@ -763,6 +762,10 @@ namespace Asn1Codec
                 if (next == null)
                 {
                     this.lastChild = child;
+                }
+                else
+                {
+                    next.WriteChannel = child;
                 }
             }
         }
@@ -897,6 +900,7 @@ namespace Asn1Codec
         public void InsertAt(PathNode3 child, int index)
         {
             // A missing index gives null, which InsertAfter treats as inserting at the front.
+            child.ReadChannel = this;
             var obj = this.GetChildAt(index);
             this.InsertAfter(obj, child);
         }
