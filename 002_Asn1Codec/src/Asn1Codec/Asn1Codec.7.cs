@@ -530,6 +530,7 @@ return node;
 } // GetChildAt
 public void InsertAt(XPathNode node, int index)
 {
+node.links.Primary = this as XPathNode;
 XPathNode anchor = this.GetChildAt(index);
 this.InsertAfter(anchor, node);
 } // InsertAt
