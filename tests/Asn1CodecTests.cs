@@ -259,6 +259,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PathNodeInsertedBetweenChildrenIsLinkedBothWays()
+    {
+      var root = new Asn1Codec.PathNode3();
+      Asn1Codec.PathNode3 a = new Asn1Codec.PathNode3(), b = new Asn1Codec.PathNode3(), c = new Asn1Codec.PathNode3();
+      root.Append(a);
+      root.Append(b);
+      root.InsertAt(c, 0);
+      Assert.Same(c, b.GetPreviousSibling());
+      root.RemoveAt(1);
+      Assert.Equal(2, root.GetChildCount());
+      Assert.Same(a, b.GetPreviousSibling());
+    }
+
+    [Fact]
     public void Ed25519SignsTheRfc8032FirstVector()
     {
       byte[] secret = Hex("9d61b19deffd5a60ba844af492ec2cc44449c5697b326919703bac031cae7f60"), pub = new byte[32], sig = new byte[64];
