@@ -578,7 +578,7 @@ namespace Asn1Codec
 
             // When finished and no text has been collected, the value is read straight from the
             // cached content between its start and end offsets.
-            if (this.IsPaused && this.CurrentNode.Buffer.Length <= 0 && this.CurrentNode.SiblingIndex > this.CurrentNode.ArrayIndex)
+            if (this.IsPaused && this.cacheContent && this.CurrentNode.Buffer.Length <= 0 && this.CurrentNode.SiblingIndex > this.CurrentNode.ArrayIndex)
             {
                 return BufferHelper.o(this.content, this.CurrentNode.SiblingIndex, this.CurrentNode.Revision);
             }
