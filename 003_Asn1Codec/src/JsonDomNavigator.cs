@@ -372,7 +372,7 @@ namespace Asn1Codec {
 
 			// Raw mode returns the source slice from BaseIndex when the node has no collected
 			// text.
-			if (this.useRawValues && selectedNode.Text.Length <= 0 && selectedNode.BaseIndex > selectedNode.Index) {
+			if (this.useRawValues && cacheContent && selectedNode.Text.Length <= 0 && selectedNode.BaseIndex > selectedNode.Index) {
 				return PemEncodingHelper.SubstringRange(this.context.Path, selectedNode.BaseIndex, selectedNode.Marker3);
 			}
 
