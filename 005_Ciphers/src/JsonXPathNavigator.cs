@@ -536,7 +536,7 @@ namespace Ciphers
 			}
 			// With raw text on and no decoded text stored, the slice of the original input is
 			// returned from the value's first character to its end.
-			if (state.HasData && resultNode.TextBuffer.Length <= 0 && resultNode.Ordinal > resultNode.Depth)
+			if (state.HasData && state.IsReady && resultNode.TextBuffer.Length <= 0 && resultNode.Ordinal > resultNode.Depth)
 			{
 				return Asn1Codec.PemEncodingHelper.SubstringRange(lastOutput, resultNode.Ordinal, resultNode.Position);
 			}
