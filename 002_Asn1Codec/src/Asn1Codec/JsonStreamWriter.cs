@@ -401,6 +401,14 @@ namespace Asn1Codec {
 			this.settings.L = false;
 			this.settings.S = true;
 			this.settings.k = false;
+			// An owned output file still open is closed, so later output does not go into it.
+			if (this.settings.b && this.settings.o != null) {
+				try {
+					this.settings.o.Close();
+				} catch (System.IO.IOException) {
+				}
+				this.settings.o = null;
+			}
 			this.settings.b = false;
 			this.EventDispatcher.IsAbsoluteTimeout();
 			this.stateTracker.Reset();
@@ -758,6 +766,9 @@ namespace Asn1Codec {
 			if (this.settings.o != null || this.GetLength(this.settings.w) > 0) {
 				try {
 					if (this.GetLength(this.settings.w) > 0) {
+						if (!this.settings.L && System.IO.File.Exists(this.settings.w)) {
+							throw new System.IO.IOException("File already exists.");
+						}
 						this.settings.o = new FileOutputStream(this.settings.w);
 						this.settings.b = true;
 					}
