@@ -242,8 +242,8 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// Clears paths, text, options and the write state. The stream close flags and any stream
-        /// already assigned are left as they are.
+        /// Clears paths, text, options and the write state. An output file opened here is closed
+        /// and dropped; any other stream already assigned is left as it is.
         /// </summary>
         public void Reset()
         {
@@ -255,6 +255,17 @@ namespace Asn1Codec
             settings.l = false;
             autoFlush = true;
             base.s = false;
+            if (settings.R && arf != null)
+            {
+                try
+                {
+                    arf.Close();
+                }
+                catch (IOException)
+                {
+                }
+                arf = null;
+            }
             settings.R = false;
             navigator.GetCompressionLevel();
             scopes.ResetScopes();
@@ -857,6 +868,10 @@ namespace Asn1Codec
                 {
                     if (!string.IsNullOrEmpty(settings.W))
                     {
+                        if (!settings.l && File.Exists(settings.W))
+                        {
+                            throw new IOException("File already exists.");
+                        }
                         arf = new FileOutputStream(settings.W);
                         settings.R = true;
                     }
