@@ -500,11 +500,14 @@ namespace Asn1Codec
         {
             try
             {
-                // InputSource3 is cleared after closing, so the next OpenInput rebuilds it from
-                // the file name or data buffer.
-                if (this.closeInput && (this.InputSource3 != null))
+                // InputSource3 is cleared, closed or not, so the next OpenInput rebuilds it from
+                // the file name or data buffer or takes a newly set stream.
+                if (this.InputSource3 != null)
                 {
-                    this.InputSource3.Close();
+                    if (this.closeInput)
+                    {
+                        this.InputSource3.Close();
+                    }
                     this.InputSource3 = null;
                 }
             }
