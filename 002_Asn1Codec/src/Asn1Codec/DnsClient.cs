@@ -320,10 +320,11 @@ namespace Asn1Codec
 				}
 				this.PrepareConnection();
 				int queryType = TypeCode;
+				string queryName = this.Domain;
 				switch (queryType)
 				{
 					case 100:
-						this.Domain = this.ToReverseName(this.Domain);
+						queryName = this.ToReverseName(this.Domain);
 						queryType = 12;
 						break;
 				}
@@ -343,7 +344,7 @@ namespace Asn1Codec
 				packet.AppendByte((byte)0);
 				packet.AppendByte((byte)0);
 				int end = 0;
-				byte[] nameBytes = BufferHelper.Ux(this.Domain);
+				byte[] nameBytes = BufferHelper.Ux(queryName);
 				while ((end < nameBytes.Length))
 				{
 					int start = end;
