@@ -270,11 +270,12 @@ private void doQuery(string q)
     int i;
 
     i = Mode;
+    string name = Tag;
 
     switch (i)
     {
       case 100:
-        Tag = BuildReverseName(Tag);
+        name = BuildReverseName(Tag);
         i = 12;
         break;
     }
@@ -305,7 +306,7 @@ private void doQuery(string q)
     m_Header.u((byte) 0);
 
     int TempCount = 0;
-    byte[] Temp = PemEncodingHelper.EncodeDefault(Tag);
+    byte[] Temp = PemEncodingHelper.EncodeDefault(name);
     byte LocalStart;
 
     for (; TempCount < Temp.Length; TempCount++)
