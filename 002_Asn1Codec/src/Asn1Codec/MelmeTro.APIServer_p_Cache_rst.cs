@@ -106,9 +106,26 @@ namespace Asn1Codec
 			return (num > 0) ? num : 0;
 		}
 
+		/// <summary>
+		/// Skips decrypted bytes, taking buffered plaintext first, so the cipher chain stays intact.
+		/// </summary>
 		public override long Seek(long offset)
 		{
-			long num = this.state.E.Seek(offset);
+			long num = 0;
+			while (num < offset)
+			{
+				if (this.Offset >= this.state.cjh)
+				{
+					this.FillBuffer();
+					if (this.state.cjh <= 0)
+					{
+						break;
+					}
+				}
+				int num2 = (int)Math.Min(offset - num, (long)(this.state.cjh - this.Offset));
+				this.Offset += num2;
+				num += num2;
+			}
 			return num;
 		}
 
