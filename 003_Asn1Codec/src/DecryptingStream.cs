@@ -160,9 +160,26 @@ namespace Asn1Codec
 			return result;
 		}
 
+		/// <summary>
+		/// Skips decrypted bytes, taking buffered plaintext first, so the cipher chain stays intact.
+		/// </summary>
 		public override long Seek(long v)
 		{
-			long result = this.state.Owner.Seek(v);
+			long result = 0;
+			while (result < v)
+			{
+				if (this.state.Offset >= base.Capacity)
+				{
+					this.FillBuffer();
+					if (base.Capacity <= 0)
+					{
+						break;
+					}
+				}
+				int num = (int)Math.Min(v - result, (long)(base.Capacity - this.state.Offset));
+				this.state.Offset += num;
+				result += num;
+			}
 			return result;
 		}
 
