@@ -4168,7 +4168,7 @@ namespace SqlFunctions
 			if (!flag)
 			{
 				int algID = 2;
-				string signature = "MD5SHA1";
+				string signature = pendingContext.PrimaryState.transport.IsRsaKeyExchange() ? "MD5SHA1" : "SHA1";
 				flag = pendingContext.IsTls12();
 				if (flag)
 				{
