@@ -215,9 +215,11 @@ internal sealed class GcmCipher
   void InitializeKeyStream(byte[] a, byte[] b, long  f)
   {
     byte[] array=new byte[64];
+(chacha).Reset();
 (chacha).SetKeyNonce(a,b,f);
     (chacha).Update(array);
     (context.A).Finish(array);
+    this.context.k=0L;
     {
     (this.context).B=0;
     }
@@ -328,7 +330,7 @@ internal sealed class GcmCipher
       {
         throw new System.Security.Cryptography.CryptographicException("tag not exists.");
       }
-      if(!PemEncodingHelper.BytesEqual(g,(context.A).GetTag()))
+      if(!GcmCipher.TagEquals(g,(context.A).GetTag()))
       {
         throw new OpmlException(2001,"Failed to decrypt: invalid cipher/tag.");
       }
@@ -337,6 +339,20 @@ internal sealed class GcmCipher
     (this.context).B=0;
     }
     return (byte[])obj2 as byte[];
+  }
+
+  /// <summary>
+  /// Compares both tags in time that does not depend on where they differ; tags of different
+  /// lengths never match.
+  /// </summary>
+  static bool TagEquals(byte[] a, byte[] b)
+  {
+    int diff=a.Length^b.Length;
+    for(int i=0;i<a.Length&&i<b.Length;i++)
+    {
+      diff|=a[i]^b[i];
+    }
+    return diff==0;
   }
 
   /// <summary>
