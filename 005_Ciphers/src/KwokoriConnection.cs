@@ -181,6 +181,7 @@ namespace Ciphers
 				// The Poly1305 instance is static and shared by every context, so two operations
 				// running at once would corrupt each other's tag.
 				Ciphers.AeadEngine.mac.SetKey(context.keystream);
+				context.ByteCount = 0uL;
 				context.State = StateIdle;
 			}
 			catch(System.Security.Cryptography.CryptographicException)
@@ -272,7 +273,7 @@ namespace Ciphers
 				{
 					throw new System.Security.Cryptography.CryptographicException("tag not exists.");
 				}
-				if(Ciphers.EncodingUtilities.ArraysEqual(tag, Ciphers.AeadEngine.mac.GetTag()) == false)
+				if(Ciphers.AeadEngine.TagEquals(tag, Ciphers.AeadEngine.mac.GetTag()) == false)
 				{
 					throw new Ciphers.CodecException(AeadAlgorithmBase.N, "Failed to decrypt: invalid cipher/tag.");
 				}
@@ -280,6 +281,20 @@ namespace Ciphers
 			// Returning to idle means FinalizeTag cannot run twice without another data step.
 			context.State = StateIdle;
 		}//FinalizeTag
+
+		/// <summary>
+		/// Compares both tags in time that does not depend on where they differ; tags of
+		/// different lengths never match.
+		/// </summary>
+		private static bool TagEquals(byte[] expected, byte[] tag)
+		{
+			int diff = expected.Length ^ tag.Length;
+			for(int i = 0; i < expected.Length && i < tag.Length; i++)
+			{
+				diff |= expected[i] ^ tag[i];
+			}
+			return diff == 0;
+		}//TagEquals
 
 		private static void WriteLength(byte[] buffer, ulong value)
 		{
