@@ -380,6 +380,7 @@ namespace kwo170n
 					if (index == segments.Length - 1 && segment.IndexOf('[') > 0)
 					{
 						int bracket = segment.IndexOf('[');
+						colon = segment.IndexOf(':', 0, bracket);
 						ab = ab + "/" + segment.Substring(colon + 1, bracket - (colon + 1));
 						string filter = Regex.Replace(segment.Substring(bracket), "\\s+|&quot;", "");
 						ab = ab + filter;
@@ -931,6 +932,7 @@ namespace kwo170n
 							}
 						}
 					}
+					this.state.l = "";
 					for (int index = 0; index < this.fbm; index++)
 					{
 						string column = null;
@@ -1172,12 +1174,13 @@ namespace kwo170n
 							if (this.fay.x > 0)
 							{
 								// Text-bearing repeated elements get their "[n]" converted to "_n"
-								// by BuildColumnName; this cuts that suffix off, e.g. "item_2"
-								// becomes "item" when U is 2, so repeats share one column.
-								string suffix = this.keepBrackets ? "[" + this.U.ToString() + "]" : "_" + this.U.ToString();
-								if (this.U > 0)
+								// by BuildColumnName; this cuts that suffix off, taken from the
+								// element's own indexed path, e.g. "item_2" becomes "item", so
+								// repeats share one column.
+								int open = current.LastIndexOf('[');
+								if (current.EndsWith("]") && open > current.LastIndexOf('/'))
 								{
-									column = column.Substring(0, column.Length - suffix.Length);
+									column = column.Substring(0, column.Length - (current.Length - open - (this.keepBrackets ? 0 : 1)));
 								}
 							}
 							if (this.o && !string.IsNullOrEmpty(this.G))
