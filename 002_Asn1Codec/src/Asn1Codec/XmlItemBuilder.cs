@@ -519,6 +519,7 @@ namespace Asn1Codec
 					if (num == array.Length - 1 && ResponseState.FindCharIndex<string>(array[num], '[', 'ψ', 'ϴ') > 0)
 					{
 						int num3 = ResponseState.FindCharIndex<string>(array[num], '[', '̙', '̥');
+						num2 = obj.IndexOf(':', 0, num3);
 						f = MessageFormatter.y<string, string, string>(f, "/", ByteConverter.Substring(obj, num2 + 1, num3), 'Ċ', 294);
 						object filter = StringUtil.gR(ByteConverter.SubstringFrom(obj, num3), "\\s+|&quot;", "");
 						f = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(f, filter as string, 128, '¹');
@@ -1136,6 +1137,7 @@ namespace Asn1Codec
 				// lastIndex is the attribute count reported by the record writer for this element.
 				// Every attribute is matched against the path map, the lookup table and the root
 				// table, in that order.
+				options.KeyUsage = "";
 				for (int k = 0; k < lastIndex; k++)
 				{
 					string obj3 = null;
@@ -1373,13 +1375,11 @@ namespace Asn1Codec
 						// The text "_n" is the escaped "[n]" that BuildColumnName leaves at the
 						// end of a repeated element's column. It is cut off when the element has
 						// text, so all occurrences write to one column. For example, "item_2"
-						// becomes "item" when the index is 2.
-						string val = emitEmpty ? "[" + StringUtil.RG(indexWithinRepeat) + "]" : MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("_", StringUtil.RG(indexWithinRepeat), 936, 'Α');
-						if (indexWithinRepeat > 0)
+						// becomes "item". The suffix is taken from the element's own path.
+						int open = obj.LastIndexOf('[');
+						if (obj.EndsWith("]") && open > obj.LastIndexOf('/'))
 						{
-							// Trimming uses the length of "_" plus the index digits. This assumes
-							// the column ends with exactly that suffix.
-							obj2 = ByteConverter.Substring(obj2, 0, ValueHelper.MeasureStringLength<string>(obj2, 495, 506) - ValueHelper.MeasureStringLength<string>(val, 680, 701));
+							obj2 = ByteConverter.Substring(obj2, 0, ValueHelper.MeasureStringLength<string>(obj2, 495, 506) - (obj.Length - open - (emitEmpty ? 0 : 1)));
 						}
 					}
 					if (useNamespaces && !StringUtil.aR(namespacePrefix))
