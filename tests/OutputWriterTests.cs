@@ -21,6 +21,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void XmlItemBuilderKeepsAColonThatStandsOnlyInTheLastSegmentsFilter()
+    {
+      var builder = new Asn1Codec.XmlItemBuilder(new Asn1Codec.MirorelRequestHandler(System.IO.Path.GetTempPath(), "").CreateContext(new Asn1Codec.FeedRequestHandler(null), null, null));
+      Assert.Equal("/a/b[@k='x:y']", builder.NormalizePath("/a/b[@k = 'x:y']"));
+      Assert.Equal("/a/b[@k='x:y']", builder.NormalizePath("ns:a/ns:b[@k='x:y']"));
+    }
+
+    [Fact]
     public void DataClientWritesAnXmlDocument()
     {
       // DataClient, the writer component over OutputWriter and IndentingXmlWriter, by its own
