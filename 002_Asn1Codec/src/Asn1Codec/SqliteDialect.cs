@@ -183,7 +183,7 @@ namespace Asn1Codec {
         }
 
         public override string BuildStatement(SqlParser parser) {
-            return this.BuildStatementSql(parser, false);
+            return this.BuildStatementSql(parser, true);
         }
 
         private SqlFormulaColumn ConvertFormula(SqlFormulaColumn formula) {
