@@ -194,7 +194,7 @@ namespace SqlFunctions
 
         public override string BuildStatement(SqlParser parser)
         {
-            return BuildSqlText(parser, false);
+            return BuildSqlText(parser, true);
         }
 
         private SqlFormulaColumn RewriteFormulaColumn(SqlFormulaColumn sFormulaColumn)
