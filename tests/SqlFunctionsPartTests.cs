@@ -21,6 +21,18 @@ namespace MelmeTro.Tests
       Assert.Equal("\"x[1]\"", provider.FormatValue("x[1]"));
       Assert.Null(ProviderBase.ForProviderName("No.Such.Provider"));
     }
+
+    [Fact]
+    public void SqliteDialectsWriteDatePartAsStrftime()
+    {
+      // SQLite has no DATEPART: the select list's DATEPART(year, d) is written as strftime('%Y', d).
+      ProviderBase provider = ProviderBase.ForProviderName("system.data.sqlite");
+      Assert.Equal("SELECT strftime('%Y', [d]) AS [y], [a] FROM [t]",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT DATEPART(year, d) AS y, a FROM t", provider.GetDialect())));
+      Assert.Equal("SELECT strftime('%Y', [d]) AS [y], [a] FROM [t]",
+        new Asn1Codec.SqliteDialect().BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT DATEPART(year, d) AS y, a FROM t")));
+    }
+
       // SubjectPublicKeyInfo of an RSA key (modulus 197, exponent 65537), parameters NULL.
     private static readonly byte[] RsaKeyInfo = {
       0x30, 0x1D,
