@@ -233,7 +233,7 @@ namespace Asn1Codec
 		private const string RegexStart = "^";
 		private const string RegexEnd = "$";
 		private const string AnyCharsPattern = "(.|\n)*";
-		private const string AnyCharPattern = "(.|\n)?";
+		private const string AnyCharPattern = "(.|\n)";
 
 		private execmodel.ConditionExecutor.ConditionState state;
 
@@ -306,7 +306,7 @@ namespace Asn1Codec
 		{
 			bool result;
 			// LIKE treats a null value as an empty string. % matches any run of characters,
-			// including newlines, and ? matches at most one character. Other regex metacharacters
+			// including newlines, and ? matches exactly one character. Other regex metacharacters
 			// in the pattern are not escaped.
 			if (Like.Equals(state.Name))
 			{
