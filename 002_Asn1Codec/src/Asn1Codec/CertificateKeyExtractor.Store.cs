@@ -240,6 +240,7 @@ namespace Asn1Codec
 				throw new OpmlException(271, OpmlException.GetErrorText(ex));
 			}
 			CryptoHelper.SetCipherMode(cipher, CipherMode.CBC);
+			CryptoHelper.SetPadding(cipher, PaddingMode.None);
 			try
 			{
 				byte[] secret = ByteConverter.EncodeDefault(passphrase);
