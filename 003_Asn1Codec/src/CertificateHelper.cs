@@ -971,6 +971,7 @@ namespace Asn1Codec
 						throw new OpmlException(271, OpmlException.GetErrorText(an));
 					}
 					CryptoHelper.SetCipherMode(y as SymmetricAlgorithm, CipherMode.CBC);
+					CryptoHelper.SetPaddingMode(y as SymmetricAlgorithm, PaddingMode.None);
 
 					try
 					{
@@ -1441,7 +1442,7 @@ namespace Asn1Codec
 			{
 				// RSA signature
 				RSAParameters t = (RSAParameters)GetRsaParameters(p);
-				bool aa = CryptoHelper.VerifySignature(t, g.Footer.Data, g.Header.GetBytes(), GetRsaHashName(g.Body.X.ObjectId));
+				bool aa = CryptoHelper.VerifySignature(t, new ByteBuffer3(g.Footer.Data, 1, g.Footer.Data.Length - 1).r(), g.Header.GetBytes(), GetRsaHashName(g.Body.X.ObjectId));
 				return aa;
 			}
 			else if(p.fh() == 2) // DSA
