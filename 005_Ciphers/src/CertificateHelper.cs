@@ -523,6 +523,7 @@ public static byte[] DecryptAes256(byte[] data,string password,string cipher){
 	    throw new CodecException(271, CodecException.GetMessage(e));
 	}
 	CryptoBridge.SetCipherMode((SymmetricAlgorithm)algorithm,CipherMode.CBC);
+	CryptoBridge.SetPadding((SymmetricAlgorithm)algorithm, PaddingMode.None);
 	try{
 	    byte[] passwordBytes=EncodingUtilities.EncodeUtf8(password);
 	    byte[] key=new byte[32];
@@ -1817,7 +1818,7 @@ public static bool VerifySignedCertificate(Certificate2 certificate,Certificate 
 	GetRsaOrDsaParameters(issuer);
 	PaddedRsaAlgorithm rsa=new PaddedRsaAlgorithm();
 	CertificateStore2.k<RSA>(rsa, parameters, 911, 'φ');
-	return rsa.VerifyDigest(certificate.TbsCertificate.DecodeValue(),GetHashForSignatureOid(certificate.SignatureAlgorithm.Core.OidText),certificate.SignatureValue.Value);
+	return rsa.VerifyDigest(certificate.TbsCertificate.DecodeValue(),GetHashForSignatureOid(certificate.SignatureAlgorithm.Core.OidText),Asn1Codec.PemEncodingHelper.CopyRange(certificate.SignatureValue.Value, 1, certificate.SignatureValue.Value.Length - 1));
     }else if(issuer.JY()==2){
 	DSAParameters parameters=(DSAParameters)
 	GetDsaParametersFromKey(issuer);
