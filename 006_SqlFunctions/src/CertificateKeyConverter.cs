@@ -736,6 +736,7 @@ namespace SqlFunctions
 						throw new AuthException(271, AuthException.GetMessage(ex));
 					}
 					CryptoHelper.SetCipherMode(cipher, CipherMode.CBC);
+					CryptoHelper.SetPadding(cipher, PaddingMode.None);
 					try
 					{
 						byte[] passphraseBytes = ByteUtils.GetUtf8Bytes(passphrase);
@@ -1198,7 +1199,7 @@ namespace SqlFunctions
 				RSAParameters rsaParameters = (RSAParameters)CertificateKeyConverter.ExtractKeyObject(issuer);
 				PaddedRsa rsa = new PaddedRsa();
 				rsa.ImportParameters(rsaParameters);
-				return rsa.VerifyData(certificate.TbsPart.ToBytes(), CertificateKeyConverter.CreateRsaHash(CertificateKeyConverter.GetSignatureOid(certificate.SignatureAlgorithm.ObjectId.Oid)), certificate.SignatureValue.Content);
+				return rsa.VerifyData(certificate.TbsPart.ToBytes(), CertificateKeyConverter.CreateRsaHash(CertificateKeyConverter.GetSignatureOid(certificate.SignatureAlgorithm.ObjectId.Oid)), new ByteBuilder(certificate.SignatureValue.Content, 1, certificate.SignatureValue.Content.Length - 1).ToArray());
 			}
 			if (issuer.GetKeyType() == 2)
 			{
