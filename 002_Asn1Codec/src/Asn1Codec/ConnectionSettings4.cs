@@ -74,6 +74,7 @@ namespace Asn1Codec {
 			((ConnectionSettings4)obj).Signature = source.Signature;
 			(obj as ConnectionSettings4).Format = source.Format;
 			((ConnectionSettings4)obj).HasSecret = source.HasSecret;
+			((ConnectionSettings4)obj).Active = source.Active;
 			object @object = (ConnectionSettings4)obj;
 			return (ConnectionSettings4)@object;
 		}
