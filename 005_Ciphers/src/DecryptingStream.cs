@@ -151,7 +151,7 @@ public override int ReadByte() {
 bool FillBuffer() {
     byte[] encrypted = new byte[16 * 4096];
     int read = source.ReadBlock(encrypted, 0, encrypted.Length);
-    if (read < 0) return false;
+    if (read <= 0) return false;
     state.offset += read;
     if (state.offset == Position)
     {
