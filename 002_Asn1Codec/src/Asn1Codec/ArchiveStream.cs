@@ -284,10 +284,14 @@ namespace Asn1Codec
                 {
                     entry.Offset += 1L;
                 }
+                // At the end of a stream this throws, as the array does at its end.
+                if (value < 0)
+                {
+                    throw new IOException("End of input reached.");
+                }
                 return (byte)value;
             }
-            // Unlike ReadByte, this returns the raw byte. For a stream at its end, the -1 is cast
-            // to 255.
+            // Unlike ReadByte, this returns the raw byte.
             if (this.position == entry.Buffer.Length)
             {
                 throw new IOException("End of input reached.");
