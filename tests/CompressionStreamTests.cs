@@ -74,6 +74,15 @@ namespace MelmeTro.Tests
 
     /// <summary>Zlib data read through the component's stream: a wrong Adler-32 in the trailer is refused on close.</summary>
     [Fact]
+    public void ArchiveStreamReadsNoByteBeyondTheEndOfAStream()
+    {
+      // As over a byte array, reading past the end of a stream is an error, not a byte 0xFF.
+      var source = new ArchiveStream(new ByteStream2(new byte[] { 7 }));
+      Assert.Equal(7, source.ReadRawByte());
+      Assert.Throws<IOException>(() => source.ReadRawByte());
+    }
+
+    [Fact]
     public void ZlibStreamRefusesAWrongChecksum()
     {
       byte[] data = Text();
