@@ -270,8 +270,7 @@ namespace Ciphers {
             }
         }
         /// <summary>
-        /// In the reader branch, end of input gives (byte)-1 = 255, which looks like a real byte;
-        /// only the array branch throws.
+        /// End of input throws in the reader branch as in the array branch.
         /// </summary>
         public byte ReadUnsignedByte() {
             int read;
@@ -286,6 +285,8 @@ namespace Ciphers {
                     flag = read <= -1;
                     if (!flag) {
                         consumed += 1L;
+                    } else {
+                        throw new System.IO.IOException("End of input reached.");
                     }
                     result = (byte)read;
                 } else {
