@@ -340,12 +340,11 @@ namespace Asn1Codec {
 		}
 		/// <summary>
 		/// Polls for a pending connection first and throws SocketInterruptedException when none is
-		/// reported within the timeout. With the default timeout of 0, a connection must already be
-		/// waiting.
+		/// reported within the timeout. The default timeout of 0 waits until a connection arrives.
 		/// </summary>
 		internal System.Net.Sockets.Socket Accept() {
 			object client;
-			bool timedOut = !MelmeTro.help.odata.Connection_rst.PollSocket<System.Net.Sockets.Socket>(this.state.Socket, this.state.BytesSent * 1000, System.Net.Sockets.SelectMode.SelectRead, 'ý', 141);
+			bool timedOut = !MelmeTro.help.odata.Connection_rst.PollSocket<System.Net.Sockets.Socket>(this.state.Socket, this.state.BytesSent == 0 ? -1 : this.state.BytesSent * 1000, System.Net.Sockets.SelectMode.SelectRead, 'ý', 141);
 			if (!timedOut) {
 				client = MelmeTro.Formatters.tourl.AcceptSocket<System.Net.Sockets.Socket>(this.state.Socket, 545, 526);
 			} else {
