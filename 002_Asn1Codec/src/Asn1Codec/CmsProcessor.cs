@@ -705,7 +705,13 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex)
 					{
+						this.CloseStreams();
 						throw new OpmlException(306, smalldatetimefromparts.ConcatPair<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 43, '\u0012'));
+					}
+					catch (Exception)
+					{
+						this.CloseStreams();
+						throw;
 					}
 				}
 				else
