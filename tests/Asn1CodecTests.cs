@@ -410,6 +410,38 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void RsaSessionReadsTheNewInputFileAfterAnOutputFileFailed()
+    {
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(folder);
+      try
+      {
+        string first = System.IO.Path.Combine(folder, "first.txt"), second = System.IO.Path.Combine(folder, "second.txt");
+        System.IO.File.WriteAllText(first, "invoice 42");
+        System.IO.File.WriteAllText(second, "invoice 43");
+        var signer = new Asn1Codec.CmsProcessor(null, new object());
+        signer.GenerateKeyPair();
+        signer.SetInputFileName(first);
+        signer.SetOutputFileName(System.IO.Path.Combine(folder, "missing", "out.bin"));
+        Assert.ThrowsAny<Exception>(() => signer.SignHash());
+        // The next operation reads its own input file, not the one left open by the failed one.
+        signer.SetInputFileName(second);
+        signer.SetOutputFileName("");
+        signer.SignHash();
+
+        var verifier = new Asn1Codec.CmsProcessor(null, new object());
+        verifier.SetSignerKey(signer.GetKey());
+        verifier.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 43"));
+        verifier.SetSignature(signer.GetSignature());
+        Assert.True(verifier.VerifyHash());
+      }
+      finally
+      {
+        System.IO.Directory.Delete(folder, true);
+      }
+    }
+
+    [Fact]
     public void RsaSessionRefusesToEncryptWithoutARecipientKey()
     {
       var sender = new Asn1Codec.CmsProcessor(null, new object());
