@@ -135,7 +135,7 @@ namespace EvdeFen.Functions
 			object date = new Asn1Codec.FlexDate(year, month, day, hour, minutes, seconds);
 			
 			// The fraction digits are fitted to precision. Fractions 5 with precision 3 pads to
-			// "500". Fractions 12345 with precision 2 keeps only "12". A negative fraction keeps
+			// "005". Fractions 12345 with precision 2 keeps only "12". A negative fraction keeps
 			// its "-" sign as one of the digits.
 			string prec = milliseconds.ToString();
 			// This test comes before the precision <= 0 test. A negative precision is always
@@ -144,7 +144,7 @@ namespace EvdeFen.Functions
 			{
 				for (int i = precision - prec.Length; i > 0; i--)
 				{
-					prec += "0";
+					prec = "0" + prec;
 				}
 			}
 			else if (precision <= 0)
