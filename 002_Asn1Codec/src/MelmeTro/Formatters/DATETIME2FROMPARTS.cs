@@ -88,7 +88,7 @@ namespace MelmeTro.Formatters {
       string fractionStr = ""+fraction;
       if (precision > fractionStr.Length) {
         for (int i=precision-fractionStr.Length;i>0;i--)
-          fractionStr = fractionStr + "0";
+          fractionStr = "0" + fractionStr;
       } else {
         if (precision > 0)
           fractionStr = fractionStr.Substring(0, precision);
