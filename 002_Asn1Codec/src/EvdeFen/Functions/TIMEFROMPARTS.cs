@@ -104,14 +104,14 @@ namespace EvdeFen.Functions
 
 
 
-			// The fraction is padded with zeros on the right or cut to the precision; fraction 5
-			// with precision 3 gives "500", and 12345 with precision 2 gives "12".
+			// The fraction is padded with zeros on the left or cut to the precision; fraction 5
+			// with precision 3 gives "005", and 12345 with precision 2 gives "12".
 			if (precision > value2.Length)
 			{
 				int x = precision - value2.Length;
 				while (x > 0)
 				{
-					value2 = value2 + "0";
+					value2 = "0" + value2;
 					x--;
 				}
 			}
