@@ -76,6 +76,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void FromPartsFunctionsReadAShortFractionAtItsPrecision()
+    {
+      // Fraction 5 at precision 3 is .005, as in SQL Server.
+      object date = new EvdeFen.Functions.DATETIME2FROMPARTS().Evaluate(new object[] { 2024, 1, 1, 10, 0, 0, 5, 3 });
+      Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0, 5), ((Asn1Codec.FlexDate)date).ToDateTime());
+      Assert.Equal("10:0:0.005", new EvdeFen.Functions.TIMEFROMPARTS().Evaluate(new object[] { 10, 0, 0, 5, 3 }));
+      Assert.Equal("2024-01-01 10:00:00.005", new MelmeTro.Formatters.datetime2fromparts().Format(new[] { "2024", "1", "1", "10", "0", "0", "5", "3" }));
+    }
+
+    [Fact]
     public void StrKeepsTheIntegerPartAndTheLastDecimal()
     {
       Assert.Equal("1.60", new EvdeFen.Functions.STR().Evaluate(new object[] { 1.6, 10, 2 }));
