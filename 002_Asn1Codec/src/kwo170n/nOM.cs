@@ -93,7 +93,7 @@ namespace kwo170n
                 padding = precision - ((string)fractionText).Length;
                 while (padding > 0)
                 {
-                    fractionText = ((string)fractionText) + "0";
+                    fractionText = "0" + ((string)fractionText);
                     padding--;
                 }
             }
