@@ -68,11 +68,11 @@ namespace kwo170n {
             string timeTok = "" + hour + ":" + minute + ":" + second;
 
             string fractionStr = "" + fraction;
-            // A short fraction is right-padded with zeros up to the precision, e.g. 5 with
-            // precision 3 gives "500".
+            // A short fraction is left-padded with zeros up to the precision, e.g. 5 with
+            // precision 3 gives "005".
             if (precision > fractionStr.Length) {
                 for ( int i=precision - fractionStr.Length; i>0; i-- ) {
-                    fractionStr = fractionStr + "0";
+                    fractionStr = "0" + fractionStr;
                 }
             }
             else if (precision <= 0 ) {
