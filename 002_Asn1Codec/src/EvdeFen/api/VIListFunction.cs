@@ -451,12 +451,12 @@ namespace evdefen.api
             // The parts are not zero-padded. Example: 9, 5, 7 gives "9:5:7".
             string toReturn = hour + ":" + minute + ":" + seconds;
             string padded = fraction.ToString();
-            // The fraction is right-padded with zeros up to the precision, or cut to its first
-            // digits. Example: fraction 5 with precision 3 gives "500", and fraction 12345 with
+            // The fraction is left-padded with zeros up to the precision, or cut to its first
+            // digits. Example: fraction 5 with precision 3 gives "005", and fraction 12345 with
             // precision 2 gives "12". A precision of 0 drops the fraction entirely.
             if(precision > padded.Length)
             {
-                for(int i = precision - padded.Length ; i> 0; padded += "0", i--);
+                for(int i = precision - padded.Length ; i> 0; padded = "0" + padded, i--);
             }else
             {
                 padded = precision > 0 ? padded.Substring(0, precision) : "" ;
