@@ -111,11 +111,11 @@ namespace SqlFunctions {
 			// Check if the fraction is too large for the precision
 			//
 			string fractionText = Convert.ToString(fraction);
-			// The fraction is padded or cut to exactly precision digits, e.g. fraction 5 with
-			// precision 3 becomes "500", and 12345 with precision 2 becomes "12".
+			// The fraction is padded on the left or cut to exactly precision digits, e.g. fraction 5
+			// with precision 3 becomes "005", and 12345 with precision 2 becomes "12".
 			if (precision >= fractionText.Length) {
 				for (int i = precision - fractionText.Length; i > 0; i--) {
-					fractionText = fractionText + "0";
+					fractionText = "0" + fractionText;
 				}
 			}
 			else {
