@@ -993,13 +993,13 @@ namespace SqlFunctions {
       // Parts are not zero-padded, so 9:5:3 gives "9:5:3".
       string time = hour + ":" + minute + ":" + second;
       string fractionText = fraction + "";
-      // The fraction digits are padded on the right up to the precision, so 5 with precision 3
-      // gives "500". Longer digits are cut to the precision, not rounded, and a precision of 0
+      // The fraction digits are padded on the left up to the precision, so 5 with precision 3
+      // gives "005". Longer digits are cut to the precision, not rounded, and a precision of 0
       // drops the fraction.
       if (precision > fractionText.Length) {
         int padding = precision - fractionText.Length;
         while (padding > 0) {
-          fractionText = fractionText + "0";
+          fractionText = "0" + fractionText;
           padding--;
         }
       }
