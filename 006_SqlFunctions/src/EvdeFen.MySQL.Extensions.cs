@@ -262,7 +262,7 @@ namespace SqlFunctions
 				int num9;
 				for (int i = num8 - text.Length; i > 0; i = num9)
 				{
-					text += "0";
+					text = "0" + text;
 					num9 = i - 1;
 				}
 			}
