@@ -832,7 +832,7 @@ namespace Asn1Codec
 
         /// <summary>
         /// Uses its own short-lived command and leaves Command untouched. Parameters always bind by
-        /// position, and commandType is cast directly, so 101 and 5 are not remapped here.
+        /// position; as in ExecuteReader3, 101 and 5 map to StoredProcedure and Text.
         /// </summary>
         public int ExecuteNonQuery2()
         {
@@ -845,7 +845,7 @@ namespace Asn1Codec
                 }
 
                 cmd.CommandText = ResolveCommandText();
-                cmd.CommandType = (CommandType)commandType;
+                cmd.CommandType = commandType == 101 ? CommandType.StoredProcedure : (commandType == 5 ? CommandType.Text : (CommandType)commandType);
                 cmd.CommandTimeout = options.Position == -1 ? 30 : options.Position;
 
                 BindParameters(cmd, false);  //Don't bind by named for text mode.
