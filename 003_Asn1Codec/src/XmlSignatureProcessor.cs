@@ -653,11 +653,12 @@ namespace Asn1Codec
 					hmac.SetInitialized(false);
 					hmac.SetAlgorithm(11);
 					hmac.SetKeyBytes(data);
-					flag = (this.keyBuffer.P() > 0);
+					flag = (this.keyBuffer.P() <= 0);
 					if (flag)
 					{
-						hmac.SetBuffer(this.keyBuffer.t());
+						throw new PgpException(PipeBase.StateError, "Failed to verify signature: HMAC key is not set.");
 					}
+					hmac.SetBuffer(this.keyBuffer.t());
 					hmac.Process();
 					expected.i(TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ConvertBytesWithFlag(hmac.GetSignerCertificate(), false)));
 					flag = !expected.jj(this.context.Owner.signatureValue.Q());
