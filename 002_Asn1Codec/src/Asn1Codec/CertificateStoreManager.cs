@@ -224,7 +224,7 @@ namespace Asn1Codec {
                 }
 
                 if (WriterScope.GetPrivateKey<X509Certificate2>(found, 975, 1013) is DSA) {
-                    DSAParameters dsaParameters = MelmeTro.help.odata.pg_RSBbreak_rst.ExportDsaParameters<DSA>((DSACryptoServiceProvider)WriterScope.GetPrivateKey<X509Certificate2>(found, 423, 413), true, 610, 581);
+                    DSAParameters dsaParameters = MelmeTro.help.odata.pg_RSBbreak_rst.ExportDsaParameters<DSA>((DSA)WriterScope.GetPrivateKey<X509Certificate2>(found, 423, 413), true, 610, 581);
                     DssParameters domain = new DssParameters();
 
                     domain.Prime.content = new BigNumber(1, dsaParameters.P).HE();
@@ -785,9 +785,9 @@ namespace Asn1Codec {
                 byte[] signature = rsa.SignHash(certificate.Content.ToBytes(), CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(hashAlgorithm)) as byte[];
 
                 // A leading zero byte is added to the signature bytes, matching the unused-bits
-                // prefix of a DER BIT STRING. A 256-byte signature becomes 257 bytes. A signature
-                // that already starts with zero, or is empty or null, is stored unchanged.
-                if (signature != null && signature.Length > 0 && signature[0] != 0) {
+                // prefix of a DER BIT STRING. A 256-byte signature becomes 257 bytes. An empty or
+                // null signature is stored unchanged.
+                if (signature != null && signature.Length > 0) {
                     byte[] paddedSignature = new byte[signature.Length + 1];
 
                     ArrayCopier2.CopyArray(signature, 0, paddedSignature, 1, signature.Length);
