@@ -293,9 +293,9 @@ namespace Ciphers
             }
             if (certificate != null)
             {
-                // This assumes a CSP-backed public key. It returns the key container name, or an
+                // This assumes a CSP-backed private key. It returns the key container name, or an
                 // empty string when no certificate matches.
-                return ((ICspAsymmetricAlgorithm) certificate.PublicKey.Key).CspKeyContainerInfo.KeyContainerName;
+                return ((ICspAsymmetricAlgorithm) certificate.PrivateKey).CspKeyContainerInfo.KeyContainerName;
             }
             return "";
         }
@@ -749,10 +749,9 @@ namespace Ciphers
                 PaddedRsaAlgorithm signer = new PaddedRsaAlgorithm();
                 signer.ImportParameters(parameters);
                 object obj2 = signer.SignDigest(requestInfo.TbsCertificate.DecodeValue(), CryptoProvider.GetDefaultProvider().CreateHashAlgorithm(am));
-                // A signature whose first byte is nonzero gets one zero byte added in front, so a
-                // 256-byte value becomes 257 bytes. A value that already starts with zero, or that
-                // is empty or not a byte array, is stored unchanged.
-                if (((obj2 is byte[]) && (((byte[]) obj2).Length > 0)) && (((byte[]) obj2)[0] != 0))
+                // A signature gets one zero byte added in front, so a 256-byte value becomes 257
+                // bytes. A value that is empty or not a byte array is stored unchanged.
+                if ((obj2 is byte[]) && (((byte[]) obj2).Length > 0))
                 {
                     byte[] destinationArray = new byte[((byte[]) obj2).Length + 1];
                     Array.Copy((byte[]) obj2, 0, destinationArray, 1, ((byte[]) obj2).Length);
