@@ -35,8 +35,8 @@ namespace EvdeFen.Functions {
 			// from the double conversion.
 			double value = roundFractionalValue(datePlaces, rawValue);
 
-			// A nonzero third argument truncates by flooring instead of rounding. Flooring moves
-			// negatives down, so -1.5 at 0 places gives -2.
+			// A nonzero third argument truncates toward zero instead of rounding, so -1.5 at 0
+			// places gives -1.
 			if (truncate)
 				value = performTruncation(decimalPoint, value);
 			 else
@@ -85,14 +85,14 @@ namespace EvdeFen.Functions {
 			double? adjust;
 			double returnVal = 0;
 			if (decimalPoint == 0) {
-				returnVal = Math.Floor(value);
+				returnVal = Math.Truncate(value);
 			} else if (decimalPoint > 0) {
-				// For example 3.456 at 2 places gives floor(345.6)/100, which is 3.45.
+				// For example 3.456 at 2 places gives truncate(345.6)/100, which is 3.45.
 				adjust = Math.Pow(10, (double)decimalPoint);
-				returnVal = (double)Math.Floor(value * (double) adjust) / (double) adjust;
+				returnVal = (double)Math.Truncate(value * (double) adjust) / (double) adjust;
 			} else {
 				adjust = Math.Pow(10, (double)Math.Abs((int)decimalPoint));
-				returnVal = Math.Floor(value / (double ) adjust) * (double) adjust;
+				returnVal = Math.Truncate(value / (double ) adjust) * (double) adjust;
 			}
 			return returnVal;
 		}
