@@ -322,27 +322,27 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// This uses Floor, so negative values move toward minus infinity, not toward zero. With 1
-        /// digit, -1.25 becomes -12.5, then -13, then -1.3.
+        /// This truncates toward zero, so negative values move up. With 1 digit, -1.25 becomes
+        /// -12.5, then -12, then -1.2.
         /// </summary>
         public static double RoundTruncated(int digits, double arg)
         {
             double result;
             if (digits == 0)
             {
-                result = Math.Floor(arg);
+                result = Math.Truncate(arg);
             }
             else
             {
                 if (digits <= 0)
                 {
                     double val2 = Math.Pow(10.0, Math.Abs(digits));
-                    result = Math.Floor(arg / val2) * val2;
+                    result = Math.Truncate(arg / val2) * val2;
                 }
                 else
                 {
                     double val = Math.Pow(10.0, digits);
-                    result = Math.Floor(arg * val) / val;
+                    result = Math.Truncate(arg * val) / val;
                 }
             }
             return result;
