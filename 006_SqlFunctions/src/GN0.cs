@@ -456,18 +456,17 @@ namespace SqlFunctions {
         
     private double TruncateToDigits(int digits, double value) {
       if (digits == 0) {
-        // Floor goes toward negative infinity, so a negative value drops by one step: -2.5 at 0
-        // digits gives -3.
-        return Math.Floor(value);
+        // Truncation goes toward zero: -2.5 at 0 digits gives -2.
+        return Math.Truncate(value);
       }
       else if (digits > 0) {
         double factor = Math.Pow(10.0, digits);
-        return Math.Floor(value*factor)/(double)factor;
+        return Math.Truncate(value*factor)/(double)factor;
       }
       else {
         // Negative digits truncate to the left of the point: 1234 at -2 gives 1200.
         double factor = Math.Pow(10.0, Math.Abs(digits));
-        return Math.Floor(value/factor)*factor;
+        return Math.Truncate(value/factor)*factor;
       }
     }
   }
