@@ -588,11 +588,14 @@ namespace SqlFunctions {
     public override object Evaluate(object[] args) {
       this.ValidateArguments(args);
       if (args[0] == null) {
-        // A null input gives "0000". An empty string reaches text[0] and throws.
+        // A null or empty input gives "0000".
         return "0000";
       }
       string text = ValidatedFunctionBase.converter.ToStringValue(args[0], null);
       text = text.ToUpper();
+      if (text.Length == 0) {
+        return "0000";
+      }
       // The first letter is kept as it is. Vowels, H, W, Y and characters with no case entry add
       // nothing, and repeated codes are not merged, so "BB" gives "B100".
       string code = text[0]+"";
