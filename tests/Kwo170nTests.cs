@@ -93,6 +93,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void RoundWithTruncationCutsANegativeValueTowardZero()
+    {
+      Assert.Equal("-2.0", new EvdeFen.Functions.ROUND().Evaluate(new object[] { "-2.5", 0, 1 }));
+      Assert.Equal("-1.20", new MelmeTro.Formatters.round2().Format(new[] { "-1.25", "1", "1" }));
+    }
+
+    [Fact]
     public void SoundexCodesLowercaseLettersAndJoinsRepeatedCodes()
     {
       Assert.Equal("R163", new EvdeFen.Functions.SOUNDEX().Evaluate(new object[] { "robert" }));
