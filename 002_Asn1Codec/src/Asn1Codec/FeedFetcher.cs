@@ -246,12 +246,12 @@ namespace Asn1Codec
         client.nk(4032);
         var type = context.output.Referer;
         // A non-"http" string in the output's Referer selects firewall settings. Anything else,
-        // including null, goes through the proxy settings.
+        // including null, goes through the proxy settings, unless the host entry named its own proxy.
         if (((type is string) && !ByteConverter.EqualsOrdinalIgnoreCase(type as string, "http")))
         {
           ApplyFirewall(context.output, client);
         }
-        else
+        else if (settings == null || settings.CustomHeader == null)
         {
           ApplyProxy(context.output, client);
         }
