@@ -222,8 +222,8 @@ namespace Ciphers
                     {
                         this.connection.KeyProvider.SetCacheAge(options.CacheMinutes);
                     }
-                    // A proxy in the options is set here, before the context's own proxy or
-                    // firewall settings are applied below.
+                    // A proxy in the options is set here, and the context's own proxy settings
+                    // below are then skipped so it is kept.
                     if (options.Template != null)
                     {
                         ProxySettings proxy = new ProxySettings();
@@ -255,7 +255,7 @@ namespace Ciphers
                 {
                     this.ApplyFirewall(context.OutputOptions, this.connection.KeyProvider);
                 }
-                else
+                else if (options == null || options.Template == null)
                 {
                     this.ApplyProxy(context.OutputOptions, this.connection.KeyProvider);
                 }
