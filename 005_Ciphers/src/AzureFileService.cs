@@ -164,12 +164,14 @@ namespace Ciphers {
 		internal sealed class StorageAccount {
 			private const String StorageDomainSuffix = ".core.windows.net";
 			private bool isAzureHost;
+			private String scheme = Uri.UriSchemeHttp;
 			private BusException.ErrorDetails state;
 			public StorageAccount(String b) {
 				state.Hint = "";
 				Uri uri = new Uri(b);
 				state.Source = uri.Host;
 				state.Code = uri.Port;
+				scheme = uri.Scheme;
 				SetPathAndAccount(uri.AbsolutePath);
 				ParseQuery(uri);
 			}
@@ -224,6 +226,7 @@ namespace Ciphers {
 				StorageAccount file = new StorageAccount();
 				file.state.Target = state.Target as String;
 				file.state.Code = state.Code;
+				file.scheme = scheme;
 				file.state.Message = state.Message as String;
 				file.state.Source = state.Source as String;
 				int index = state.Hint.IndexOf('/', isAzureHost ? 1 : state.Hint.IndexOf('/', 1) + 1);
@@ -238,6 +241,7 @@ namespace Ciphers {
 			public Uri BuildUri() {
 				UriBuilder uriBuilder = new UriBuilder();
 				uriBuilder.Host = state.Source;
+				uriBuilder.Scheme = scheme;
 				uriBuilder.Port = state.Code;
 				uriBuilder.Path = state.Hint;
 				uriBuilder.Query = GetQueryString();
