@@ -446,6 +446,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AnMscssUrlIsNeverSentAsPlainHttp()
+    {
+      using (var storage = new StorageListener())
+      {
+        var r = Melmetro.Run("fileCreate", "-file", "mscss://127.0.0.1:" + storage.Port + "/acct/cont/a.txt?SharedKey=a2V5a2V5", "-data", "secret");
+        Assert.Equal(1, r.code);
+        Assert.Empty(storage.Objects);
+      }
+    }
+
+    [Fact]
     public void TemplatePanelOnAPageRendersItsTemplateForEachItemTheFeedPushes()
     {
       string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
