@@ -153,6 +153,7 @@ namespace Asn1Codec
 		{
 			private const string HostSuffix = ".core.windows.net";
 			private string host;
+			private string scheme = System.Uri.UriSchemeHttp;
 			private string shareName;
 			private bool isHostStyle;
 			private execmodel.ServerSourcePath.LocationData data;
@@ -164,6 +165,7 @@ namespace Asn1Codec
 				System.Uri uri = new System.Uri(url);
 				this.host = ProviderSession.ExtractHost<System.Uri>(uri, 607, 585);
 				data.Port = SessionBase2.GetPort<System.Uri>(uri, 246, 'Ý');
+				this.scheme = uri.Scheme;
 				SetPath(UriPathElement.GetUriPath<System.Uri>(uri, 348, 292));
 				this.ParseQuery(uri);
 			}
@@ -234,6 +236,7 @@ namespace Asn1Codec
 				copy.data.Port = data.Port;
 				copy.data.AccountKey = data.AccountKey;
 				copy.host = this.host;
+				copy.scheme = this.scheme;
 				// The copy keeps everything up to the last '/', so "/a/b/c.txt" becomes "/a/b". A
 				// path with no '/' past the first character gives "". The query settings
 				// ContentType and Component are not copied.
@@ -253,6 +256,7 @@ namespace Asn1Codec
 			{
 				System.UriBuilder builder = new System.UriBuilder();
 				NamedList.SetHost<System.UriBuilder, string>(builder, this.host, 'æ', 218);
+				builder.Scheme = this.scheme;
 				MelmeTro.Formatters.odataFilterHasColumn.SetUriPort<System.UriBuilder>(builder, data.Port, '˼', 713);
 				AsnNode.SetPath<string, System.UriBuilder>(builder, data.Path, 345, 'ļ');
 				builder.Query = BuildQueryString();
