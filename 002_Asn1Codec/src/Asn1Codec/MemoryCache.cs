@@ -193,7 +193,7 @@ namespace Asn1Codec
                       pg_datevalueformatters_rst.ConcatStrings(new string[]
                       {
                           "CACHE WITH TRUNCATE SELECT * FROM ",
-                          !StringUtil.IsNullOrEmpty(schema as string) ? MessageFormatter.FormatMessage<string, string, string>("[", EscapeIdentifier(schema as string), "]", '7', 27) : "",
+                          !StringUtil.IsNullOrEmpty(schema as string) ? MessageFormatter.FormatMessage<string, string, string>("[", EscapeIdentifier(schema as string), "].", '7', 27) : "",
                           "[",
                           EscapeIdentifier(tableName), "]"
                       }, 666, 647);
