@@ -223,7 +223,7 @@ internal class QueryCache2 {
    }
    else
    {
-    string[] am = new string[]{"CACHE WITH TRUNCATE SELECT * FROM ", !Utilities.IsNullOrEmpty(r) ? "[" + EscapeName(r) + "]" : "", "[" , EscapeName(p), "]"}; s = EvdeFen.Sql.SqlParser.Parse(String.Concat(am));
+    string[] am = new string[]{"CACHE WITH TRUNCATE SELECT * FROM ", !Utilities.IsNullOrEmpty(r) ? "[" + EscapeName(r) + "]." : "", "[" , EscapeName(p), "]"}; s = EvdeFen.Sql.SqlParser.Parse(String.Concat(am));
    }
    v = null;
    w = 0;
