@@ -329,7 +329,11 @@ namespace Asn1Codec
           {
             string trash = ByteConverter.Substring(value, 0, value.LastIndexOf('_'));
             string rename = ByteConverter.SubstringFrom(value, value.LastIndexOf('_'));
-            name = ByteConverter.Substring(trash, 0, maxColumnLength - rename.Length) + rename;
+            name = ByteConverter.Substring(trash, 0, Math.Max(0, maxColumnLength - rename.Length)) + rename;
+            if (name.Length > maxColumnLength)
+            {
+              name = ByteConverter.Substring(name, 0, maxColumnLength);
+            }
           }
           else
           {
@@ -387,10 +391,10 @@ namespace Asn1Codec
         col_name = ByteConverter.Substring(col_name, 0, maxLength - 1);
       }
 
-      int length = maxLength - 1;
-      // On a clash, one more character is cut and a numeric suffix is tried in the freed space. A
-      // suffix is accepted only while its digit count fits within maxLength - 1 - length, so one
-      // cut frees room for 0 to 9, and two cuts allow up to 99.
+      int limit = maxLength == -1 ? int.MaxValue : maxLength;
+      int length = Math.Min(limit - 1, col_name.Length);
+      // On a clash, one more character is cut and a numeric suffix is tried while its digit count
+      // fits within limit - 1 - length.
       while (ContainsName(used, col_name))
       {
         // Throws when the name cannot be cut any further, so a table with too many clashing short
@@ -407,7 +411,7 @@ namespace Asn1Codec
         // digits than were freed. In the second case the outer loop cuts again and retries.
         for (int i = 0; ; i++)
         {
-          if (maxLength - 1 - length < i.ToString().Length)
+          if (limit - 1 - length < i.ToString().Length)
           {
             break;
           }
