@@ -130,6 +130,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CacheModifierGivesClashingShortColumnNamesASuffixWithNoLengthLimit()
+    {
+      // Without vowels Rate and Rte both shorten to Rt; the default ColumnNameMaxSize is -1, no limit.
+      var config = new Asn1Codec.CacheConfig();
+      config.ColumnNameIncludesVowels = false;
+      SqlParser parser = SqlParser.Parse("SELECT Rate, Rte FROM t");
+      new Asn1Codec.CacheSqlModifier(null, parser.GetStatement(), false, "", config, false).Modify(parser);
+      Assert.Equal(new[] { "Rt", "R0" }, new[] { parser.GetSelect().GetColumns().Get(0).GetColumnName(), parser.GetSelect().GetColumns().Get(1).GetColumnName() });
+    }
+
+    [Fact]
     public void CreateTableReadsTypesAndTheKeyConstraint()
     {
       SqlParser parser = SqlParser.Parse("CREATE TABLE IF NOT EXISTS people (id INT NOT NULL, name NVARCHAR(50), price DECIMAL(10, 2) DEFAULT 0, PRIMARY KEY (id))");
