@@ -175,7 +175,8 @@ namespace Asn1Codec
 			}
 			else if (table.IsNestedJoinTable())
 			{
-				PopulateColumns(table.GetNestedJoin(), p_hashCatalog, dataStatement, tables, schema);
+				var nestedJoin = PopulateColumns(table.GetNestedJoin(), p_hashCatalog, dataStatement, tables, schema);
+				temp = new EvdeFen.Sql.SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), table.GetJoin(), nestedJoin, table.GetQuery(), ((EvdeFen.Sql.SqlTable) table).GetTableValueFunction());
 			}
 			else {
 				var tableName = StringUtil.Rl(table.GetName());
