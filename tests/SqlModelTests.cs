@@ -141,6 +141,22 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AsteriskExpanderExpandsAWildcardInsideANestedJoin()
+    {
+      var columns = new Asn1Codec.TypedHashtable<string, Asn1Codec.ColumnInfoCollection>();
+      foreach (string table in new[] { "t1", "t2" })
+      {
+        var info = new Asn1Codec.ColumnInfoCollection();
+        info.Add(new ColumnInfo("id", 16, 10));
+        columns.Put(table, info);
+      }
+      SqlParser parser = Asn1Codec.AsteriskExpander.ExpandParser(SqlParser.Parse("SELECT * FROM (t1 AS a JOIN (SELECT * FROM t2) AS s ON a.id = s.id)"), columns, null);
+      SqlBuilder builder = SqlBuilder.CreateBuilder();
+      builder.SetStatement(parser.GetStatement());
+      Assert.Equal("SELECT [a].[id], [s].[id] FROM ([t1] AS [a] INNER JOIN (SELECT [t2].[id] FROM [t2]) AS [s] ON [a].[id] = [s].[id])", builder.Build());
+    }
+
+    [Fact]
     public void CreateTableReadsTypesAndTheKeyConstraint()
     {
       SqlParser parser = SqlParser.Parse("CREATE TABLE IF NOT EXISTS people (id INT NOT NULL, name NVARCHAR(50), price DECIMAL(10, 2) DEFAULT 0, PRIMARY KEY (id))");
