@@ -64,9 +64,10 @@ namespace SqlFunctions
                     if (wildcardColumn is SqlWildcardColumn && wildcardColumn.GetTable() != null)
                     {
                       string tableName = wildcardColumn.GetTable().GetValidName().ToLower();
-                      // Assumes every qualified wildcard in the list has a map entry; Count() on a
-                      // missing entry would be called on whatever Get returns for an absent key.
+                      // A qualified wildcard whose table has no map entry adds no columns.
                       ColumnInfoCollection infos = columnMetadata.Get(tableName);
+                      if (infos == null)
+                        continue;
                       if (infos.Count() > 0)
                       {
                         // The generated columns are qualified with the catalog, schema, table and
@@ -181,7 +182,7 @@ namespace SqlFunctions
         _resultTable = new SqlTable(_table.GetCatalog(), _table.GetSchema(), _table.GetName(), _table.GetAlias(), _table.GetJoin(), _table.GetNestedJoin(), _resolvedNestedQuery, _table.GetTableValueFunction());
       }
       else if (_table.IsNestedJoinTable())
-        WildcardExpander.ResolveTable(_table.GetNestedJoin(), _metadata, _mdstate, _columnMap, _aliases);
+        _resultTable = new SqlTable(_table.GetCatalog(), _table.GetSchema(), _table.GetName(), _table.GetAlias(), _table.GetJoin(), WildcardExpander.ResolveTable(_table.GetNestedJoin(), _metadata, _mdstate, _columnMap, _aliases), _table.GetQuery(), _table.GetTableValueFunction());
       else
       {
         string _normalizedTableName = Utilities.ToLowerInvariant(_table.GetName());
