@@ -72,9 +72,13 @@ namespace Asn1Codec {
 				} catch (Asn1Codec.FilterCondition3 ex) {
 					Thread.Sleep(this._retryWaitTime);
 					logErrorAndRetry(ex);
-					// Runs the parent once more before the next read, outside the try, so a
-					// failure here is not retried and escapes this method.
-					this.ExecuteOnce();
+					// Runs the parent once more before the next read; a failure here is kept with
+					// the other errors and the next attempt still runs.
+					try {
+						this.ExecuteOnce();
+					} catch (Asn1Codec.FilterCondition3 setupError) {
+						this._httpExceptions.Add(setupError);
+					}
 					continue;
 				}
 			}
