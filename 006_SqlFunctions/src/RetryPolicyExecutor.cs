@@ -66,8 +66,12 @@ namespace SqlFunctions {
 					Thread.Sleep(this.waitTime);
 					this.RecordFailure(ex);
 					// A failed fetch re-runs Prepare before the next attempt. An error thrown
-					// there is not caught by this loop.
-					this.ExecuteOnce();
+					// there is kept with the other errors and the next attempt still runs.
+					try {
+						this.ExecuteOnce();
+					} catch (FieldCondition setupError) {
+						this.errors.Add(setupError);
+					}
 					continue;
 				}
 				break;
