@@ -670,5 +670,27 @@ namespace MelmeTro.Tests
         connection.CloseConnection();
       }
     }
+
+    [Fact]
+    public void RetryingReadGoesOnWhenTheRepeatedSetupFailsOnce()
+    {
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("RetryWaitTime", "0");
+      var source = new FlakySource();
+      Assert.NotNull(new Asn1Codec.RetryingOperation(connection, source).ReadItems());
+      Assert.Equal(2, source.Reads);
+    }
+
+    /// <summary>Its first read and its first setup fail; later ones succeed.</summary>
+    private sealed class FlakySource : Asn1Codec.IItemSource
+    {
+      public int Reads, Setups;
+      public void Execute() { if (++Setups == 1) throw new Asn1Codec.FilterCondition3("setup failed"); }
+      public Asn1Codec.TypedList<MIRORELItem> ReadItems()
+      {
+        if (++Reads == 1) throw new Asn1Codec.FilterCondition3("read failed");
+        return new Asn1Codec.TypedList<MIRORELItem>();
+      }
+    }
   }
 }
