@@ -503,9 +503,10 @@ namespace kwo170n
             object table = criteria.nk();
 
             object command = new nLT().lV(connection, 1, sql as string);
+            object reader = null;
             try
             {
-                object reader = ((nLX) command).tA(parameters);
+                reader = ((nLX) command).tA(parameters);
                 if (cache.N(table as EgF) == false)
                 {
                     return new nBB(0);
@@ -534,6 +535,13 @@ namespace kwo170n
             {
                 cache.P(false);
                 throw;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    ((nLC) reader).Close();
+                }
             }
             return new nBB(rowsAffected);
         }
@@ -643,8 +651,10 @@ namespace kwo170n
                             tableFilter = RvB.J<string, string, string>("tablename = '", tableFilter.Replace("'", "''"), "'", 'Ʊ', 391) as string;
                         }
 
-                        string deleteSql =
-                            Epn.RO("DELETE FROM {0} WHERE ({1})", new string[] { database.Du(table), tableFilter }) as string;
+                        // With no filter every row of the table is deleted.
+                        string deleteSql = string.IsNullOrEmpty(tableFilter)
+                            ? "DELETE FROM " + database.Du(table)
+                            : Epn.RO("DELETE FROM {0} WHERE ({1})", new string[] { database.Du(table), tableFilter }) as string;
                         nuS.w(database, deleteSql);
                     }
 
