@@ -552,11 +552,11 @@ namespace Asn1Codec
             // = 'O''Brien'.
             tableName = "tablename = '" + tableName.Replace("'", "''") + "'";
           }
-          String deleteQuery = "DELETE FROM {0} WHERE ({1})";
+          String deleteQuery = String.IsNullOrEmpty(tableName) ? "DELETE FROM {0}" : "DELETE FROM {0} WHERE ({1})";
 
           object deleteSql = StringUtil.FM(deleteQuery, new string[] { cc.GetTableName(table), tableName });
           // Only the matching rows are deleted, and the table structure is kept. An empty filter
-          // leaves the WHERE clause as "()".
+          // deletes every row.
           CacheDatabaseHelper.J(cc, deleteSql as string);
         }
 
