@@ -240,10 +240,10 @@ namespace Asn1Codec {
 				MelmeTro.ApiOps.Delete.ExitMonitor<object>(blocksLock, 69, 77);
 			}
 
+			object orIterator = null;
 			object iteratorsLock = _mirorelConnectionIterators;
 			ItemForwarder.EnterLock<object>(iteratorsLock, 'Ń', 299);
 			try {
-				object orIterator = null;
 				if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(_mirorelConnectionIterators, connectionString, 205, 242)) {
 					orIterator = _mirorelConnectionIterators.Get2(connectionString);
 				} else {
@@ -263,14 +263,15 @@ namespace Asn1Codec {
 				MelmeTro.ApiOps.Delete.ExitMonitor<object>(iteratorsLock, 1015, 1023);
 			}
 
-			// The slot is taken before waiting on the semaphore; on timeout the exception leaves
-			// that slot held.
+			// The slot is taken before waiting on the semaphore; on timeout or failure it is
+			// given back before throwing.
 			try {
 				if (!((System.Threading.Semaphore)semaphore).WaitOne(LockTimeout)) {
 					throw new MelmeTro.MIRORELException("mirorel:iterator", "Timeout.");
 				}
 			}
 			catch (System.Exception) {
+				((SlotPool)orIterator).Release(iteratorKey);
 				throw new MelmeTro.MIRORELException("mirorel:iterator", "semaphore acquire failed.");
 			}
 			return iteratorKey;
