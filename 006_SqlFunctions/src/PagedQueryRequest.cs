@@ -177,10 +177,10 @@ namespace SqlFunctions {
 			} finally {
 				Monitor.Exit(semaphoreLock);
 			}
+			ConcurrencySlots slots = null;
 			object slotsLock;
 			Monitor.Enter(slotsLock = PagedQueryRequest.slotsByConnection);
 			try {
-				ConcurrencySlots slots = null;
 				bool known = PagedQueryRequest.slotsByConnection.ContainsKey(connectionProperty);
 				if (!known) {
 					int maxThreads = PagedQueryRequest.GetMaxThreads(connection);
@@ -199,12 +199,13 @@ namespace SqlFunctions {
 			try {
 				// Times out after 120000 ms, which is two minutes. Any failure, the timeout
 				// included, is rethrown as a generic acquire failure, and the slot taken above is
-				// not given back.
+				// given back.
 				bool timedOut = !semaphore.WaitOne(120000);
 				if (timedOut) {
 					throw new NamedException("mirorel:iterator", "Timeout.");
 				}
 			} catch (Exception) {
+				slots.Release(slot);
 				throw new NamedException("mirorel:iterator", "semaphore acquire failed.");
 			}
 			int result = slot;
