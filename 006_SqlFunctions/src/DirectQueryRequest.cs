@@ -60,7 +60,7 @@ namespace SqlFunctions {
 		public override ExpressionList<Binding> GetRows() {
 			// GetRows returns an empty list rather than null, which keeps callers free of null
 			// checks.
-			ExpressionList<Binding> rows = this.rowSet.GetRows();
+			ExpressionList<Binding> rows = this.rowSet == null ? null : this.rowSet.GetRows();
 			bool empty = rows == null;
 			ExpressionList<Binding> result;
 			if (empty) {
