@@ -66,7 +66,7 @@ namespace Asn1Codec
                         var value = (CacheEntry3)cache.Get2((string)enu.Next());
 
                         if ((connectionId == null || StringUtil.ru(connectionId, value.TableName)) &&
-                            (key == null || StringUtil.ru(key, value.Key)))
+                            (StringUtil.aR(key) || StringUtil.ru(key, value.Key)))
                         {
                             ret.Add(value.Clone());
                         }
