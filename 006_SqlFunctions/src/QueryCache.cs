@@ -65,7 +65,7 @@ namespace SqlFunctions
 							continue;
 
 						// skip over when queried ID does not match the entry's ID
-						if (id != null && !Utilities.EqualsIgnoreCase(id, conn.Id))
+						if (!Utilities.IsNullOrEmpty(id) && !Utilities.EqualsIgnoreCase(id, conn.Id))
 							continue;
 
 						// add otherwise
