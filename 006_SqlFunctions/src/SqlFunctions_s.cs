@@ -272,14 +272,21 @@ namespace SqlFunctions {
 			BoundType result = new BoundType();
 			if (this.assembly != null)
 			{
-				// GetTypes throws ReflectionTypeLoadException if any type in the assembly cannot
-				// be loaded.
-				Type[] types = this.assembly.GetTypes();
+				// When some types cannot be loaded, the ones that did load are searched.
+				Type[] types;
+				try
+				{
+					types = this.assembly.GetTypes();
+				}
+				catch (ReflectionTypeLoadException e)
+				{
+					types = e.Types;
+				}
 				int i = 0;
 				while (i < types.Length)
 				{
 					Type type = types[i];
-					if (type.FullName.EndsWith(name))
+					if (type != null && type.FullName.EndsWith(name))
 					{
 						if (type.GetInterface(typeof(Definition).FullName) != null && kind == 1)
 						{
