@@ -216,7 +216,8 @@ namespace Ciphers
         {
             foreach (AssemblyProbeResult probeResult in this.cache.l())
             {
-                O.c.LogMessage("verbose", "Reporting assembly " + ItemCallbackForwarder.GetAssemblyName(probeResult.I, 466, 417));
+                if (O.c != null)
+                    O.c.LogMessage("verbose", "Reporting assembly " + ItemCallbackForwarder.GetAssemblyName(probeResult.I, 466, 417));
             }
             return this.cache.l();
         }
