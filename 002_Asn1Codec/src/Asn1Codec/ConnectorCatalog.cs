@@ -70,12 +70,12 @@ namespace Asn1Codec
 							xml = xml + " title=\"" + Utilities2.XmlEscape( attributes.Width ) + "\"";
 							xml = xml + " version=\"" + Utilities2.XmlEscape( attributes.Header ) + "\"";
 							xml = xml + " platforms=\"" + Utilities2.XmlEscape( attributes.Json ) + "\"";
-							// When platforms contains "JAVA", Owner must contain ".dll", because
-							// IndexOf would return -1 and Substring would throw. For example,
+							// When platforms contains "JAVA", ".dll" in Owner becomes ".jar"; an
+							// Owner without ".dll" is used as it is. For example,
 							// "Acme.Ftp.dll" becomes "Acme.Ftp.jar".
 							if ( attributes.Json.IndexOf( "JAVA" ) >= 0 )
 							{
-								xml = xml + " jar=\"" + Utilities2.XmlEscape( attributes.Owner.Substring( 0, attributes.Owner.IndexOf( "." + "dll" ) ) + ".jar" ) + "\"";
+								xml = xml + " jar=\"" + Utilities2.XmlEscape( attributes.Owner.IndexOf( "." + "dll" ) >= 0 ? attributes.Owner.Substring( 0, attributes.Owner.IndexOf( "." + "dll" ) ) + ".jar" : attributes.Owner ) + "\"";
 							}
 							xml = xml + " library=\"" + Utilities2.XmlEscape( attributes.Owner ) + "\"";
 							xml = xml + " keywords=\"" + Utilities2.XmlEscape( attributes.Title ) + "\"";
