@@ -254,7 +254,7 @@ namespace MelmeTro.BeldeVio
 							
 							if (s.Caption.IndexOf("JAVA") >= 0)
 							{
-								str += " jar=\"" + StringUtil.EscapeXml(s.Query.Substring(0, s.Query.LastIndexOf(".dll")) + ".jar") + "\"";
+								str += " jar=\"" + StringUtil.EscapeXml(s.Query.LastIndexOf(".dll") >= 0 ? s.Query.Substring(0, s.Query.LastIndexOf(".dll")) + ".jar" : s.Query) + "\"";
 							}
 							
 							str += " library=\"" + StringUtil.EscapeXml(s.Query) + "\"";
@@ -268,6 +268,8 @@ namespace MelmeTro.BeldeVio
 							break;
 						}
 					}
+					if (found)
+						break;
 				}
 			}
 			
@@ -333,9 +335,9 @@ namespace MelmeTro.BeldeVio
 		
 		public bool updateFromMem()
 		{
-			olist.Clear();
-			elist.Clear();
-			mlist.Clear();
+			olist = new SortedList();
+			elist = new SortedList();
+			mlist = new SortedList();
 			
 			int count = 0;
 			
@@ -372,9 +374,9 @@ namespace MelmeTro.BeldeVio
 			
 			if (count != 3)
 			{
-				olist.Clear();
-				elist.Clear();
-				mlist.Clear();
+				olist = new SortedList();
+				elist = new SortedList();
+				mlist = new SortedList();
 				return false;
 			}
 			else
