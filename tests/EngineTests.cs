@@ -196,6 +196,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ConnectorDescriptionOfAJavaLibraryWithoutDllKeepsItsName()
+    {
+      var catalog = new Asn1Codec.ConnectorCatalog();
+      var attributes = new Asn1Codec.ItemAttributes2 { Owner = "Acme.Ftp.jar", Json = "JAVA" };
+      attributes.Details["Acme.Ftp"] = "Acme.Ftp";
+      catalog.Assemblies.Add(attributes.Owner, attributes);
+      Assert.Contains(" jar=\"Acme.Ftp.jar\"", catalog.BuildConnectorXml("Acme.Ftp"));
+    }
+
+    [Fact]
     public void GetInfoDescribesAnOperation()
     {
       var r = Melmetro.Run("mirorelGetInfo", "-name", "fileListDir");
