@@ -259,7 +259,7 @@ namespace Asn1Codec {
              new ColumnMapping(SchemaInfo2.IsRowVersionField, "FALSE", 255, 3),
              new ColumnMapping(SchemaInfo2.DataTypeField, SchemaInfo2.DataTypeField, 255, 1001),
              new ColumnMapping(SchemaInfo2.NonVersionedProviderTypeField, SchemaInfo2.DataTypeField, 255, 1001),
-             new ColumnMapping(SchemaInfo2.AllowDBNullField, "CASE WHEN IsNullable = 1 THEN 'YES' ELSE 'NO' END", 255, 3),
+             new ColumnMapping(SchemaInfo2.AllowDBNullField, "CAST(IsNullable AS BOOL)", 255, 3),
              new ColumnMapping(SchemaInfo2.ProviderTypeField, SchemaInfo2.DataTypeField, 255, 1001),
              new ColumnMapping(SchemaInfo2.IsExpressionField, "FALSE", 255, 3),
              new ColumnMapping(SchemaInfo2.IsHiddenField, SchemaInfo2.IsHiddenField, 255, 3),
