@@ -6,6 +6,8 @@ namespace SqlFunctions
 {
     internal partial class OAuthConnection : DataAccessBase, INextPageWatcher
     {
+        private bool retrying = false;
+
         public override void SetConnection(IDataConnection c)
         {
             base.SetConnection(c);
@@ -22,9 +24,10 @@ namespace SqlFunctions
             catch (ProviderException e)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw e;
+                if (r == 0 || retrying) throw e;
                 connection.B("expiresin", "1");
-                return GetAutoCommit();
+                retrying = true;
+                try { return GetAutoCommit(); } finally { retrying = false; }
             }
             return true;
         }
@@ -40,9 +43,10 @@ namespace SqlFunctions
             catch (ProviderException e)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw e;
+                if (r == 0 || retrying) throw e;
                 connection.B("expiresin", "1");
-                SetAutoCommit(c);
+                retrying = true;
+                try { SetAutoCommit(c); } finally { retrying = false; }
             }
         }
 
@@ -57,9 +61,10 @@ namespace SqlFunctions
             catch (ProviderException c)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw c;
+                if (r == 0 || retrying) throw c;
                 connection.B("expiresin", "1");
-                BeginTransaction();
+                retrying = true;
+                try { BeginTransaction(); } finally { retrying = false; }
             }
         }
 
@@ -74,9 +79,10 @@ namespace SqlFunctions
             catch (ProviderException e)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw e;
+                if (r == 0 || retrying) throw e;
                 connection.B("expiresin", "1");
-                CommitTransaction();
+                retrying = true;
+                try { CommitTransaction(); } finally { retrying = false; }
             }
         }
 
@@ -91,9 +97,10 @@ namespace SqlFunctions
             catch (ProviderException e)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw e;
+                if (r == 0 || retrying) throw e;
                 connection.B("expiresin", "1");
-                RollbackTransaction();
+                retrying = true;
+                try { RollbackTransaction(); } finally { retrying = false; }
             }
         }
 
@@ -108,9 +115,10 @@ namespace SqlFunctions
             catch (ProviderException e)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw e;
+                if (r == 0 || retrying) throw e;
                 connection.B("expiresin", "1");
-                return GetIsolationLevel();
+                retrying = true;
+                try { return GetIsolationLevel(); } finally { retrying = false; }
             }
             return -1;
         }
@@ -126,9 +134,10 @@ namespace SqlFunctions
             catch (ProviderException e)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw e;
+                if (r == 0 || retrying) throw e;
                 connection.B("expiresin", "1");
-                SetIsolationLevel(c);
+                retrying = true;
+                try { SetIsolationLevel(c); } finally { retrying = false; }
             }
         }
 
@@ -157,9 +166,10 @@ namespace SqlFunctions
             catch (ProviderException p)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw p;
+                if (r == 0 || retrying) throw p;
                 connection.B("expiresin", "1");
-                return GetTables(c, e, g);
+                retrying = true;
+                try { return GetTables(c, e, g); } finally { retrying = false; }
             }
             return new TableInfo[0];
         }
@@ -175,9 +185,10 @@ namespace SqlFunctions
             catch (ProviderException p)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw p;
+                if (r == 0 || retrying) throw p;
                 connection.B("expiresin", "1");
-                return GetViews(c, e, g);
+                retrying = true;
+                try { return GetViews(c, e, g); } finally { retrying = false; }
             }
             return new TableInfo[0];
         }
@@ -193,9 +204,10 @@ namespace SqlFunctions
             catch (ProviderException p)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw p;
+                if (r == 0 || retrying) throw p;
                 connection.B("expiresin", "1");
-                return GetColumns(c, e, g);
+                retrying = true;
+                try { return GetColumns(c, e, g); } finally { retrying = false; }
             }
             return new ColumnInfo[0];
         }
@@ -211,9 +223,10 @@ namespace SqlFunctions
             catch (ProviderException p)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw p;
+                if (r == 0 || retrying) throw p;
                 connection.B("expiresin", "1");
-                return GetIndexes(c, e, g);
+                retrying = true;
+                try { return GetIndexes(c, e, g); } finally { retrying = false; }
             }
             return new IndexInfo[0];
         }
@@ -229,9 +242,10 @@ namespace SqlFunctions
             catch (ProviderException p)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw p;
+                if (r == 0 || retrying) throw p;
                 connection.B("expiresin", "1");
-                return GetProcedures(c, e, g);
+                retrying = true;
+                try { return GetProcedures(c, e, g); } finally { retrying = false; }
             }
             return new SpInfo[0];
         }
@@ -247,9 +261,10 @@ namespace SqlFunctions
             catch (ProviderException p)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw p;
+                if (r == 0 || retrying) throw p;
                 connection.B("expiresin", "1");
-                return GetProcedureParameters(c, e, g);
+                retrying = true;
+                try { return GetProcedureParameters(c, e, g); } finally { retrying = false; }
             }
             return new SpParameterInfo[0];
         }
@@ -270,9 +285,10 @@ namespace SqlFunctions
             catch (ProviderException v)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw v;
+                if (r == 0 || retrying) throw v;
                 connection.B("expiresin", "1");
-                return ExecuteQuery(c, e, g);
+                retrying = true;
+                try { return ExecuteQuery(c, e, g); } finally { retrying = false; }
             }
             return null;
         }
@@ -288,9 +304,10 @@ namespace SqlFunctions
             catch (ProviderException c)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw c;
+                if (r == 0 || retrying) throw c;
                 connection.B("expiresin", "1");
-                TestConnection();
+                retrying = true;
+                try { TestConnection(); } finally { retrying = false; }
             }
         }
 
@@ -305,9 +322,10 @@ namespace SqlFunctions
             catch (ProviderException c)
             {
                 var r = this.GetInitiateMode();
-                if (r == 0) throw c;
+                if (r == 0 || retrying) throw c;
                 connection.B("expiresin", "1");
-                Connect();
+                retrying = true;
+                try { Connect(); } finally { retrying = false; }
             }
         }
 
@@ -470,7 +488,7 @@ namespace SqlFunctions
             {
                 var p = (string)g.NextItem();
                 var v = SettingsNames.J(p);
-                if (!Utilities.IsNullOrEmpty(GetProperty(p))) c.TO(p).TO("=").TO(GetProperty(v)).TO(e);
+                if (!Utilities.IsNullOrEmpty(GetProperty(p))) c.TO(p).TO("=").TO(GetProperty(p)).TO(e);
             }
 
             var w = c.ToString();
