@@ -332,7 +332,9 @@ namespace Asn1Codec{
 
 							if(originalValue is string)
 							{
-								if(7 == colInfoObj.GetDataType() || 8 == colInfoObj.GetDataType() || 15 == colInfoObj.GetDataType() || 6 == colInfoObj.GetDataType() || 5 == colInfoObj.GetDataType())
+								// A numeric column's value is parsed and written back as a number, as a
+								// numeric literal is below.
+								if(7 == colInfoObj.GetDataType() || 8 == colInfoObj.GetDataType() || 15 == colInfoObj.GetDataType() || 6 == colInfoObj.GetDataType() || 5 == colInfoObj.GetDataType() || variType == EvdeFen.Sql.SqlValueType.NUMBER)
 								{
 									colValue = converter.ConvertValue((string)originalValue, colInfoObj.GetDataType(), colInfoObj.GetScale());
 									valueText = formatter.FormatAsString(colValue);
