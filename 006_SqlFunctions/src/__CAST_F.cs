@@ -319,7 +319,7 @@ namespace SqlFunctions {
                             vType = SchemaHelper.ToSqlValueType(ci.GetDataType());
                             Object originalValue = param.GetOriginalValue();
                             if (originalValue is String) {
-                                if (7 == ci.GetDataType() || 8 == ci.GetDataType() || 15 == ci.GetDataType() || 6 == ci.GetDataType() || 5 == ci.GetDataType()) {
+                                if (7 == ci.GetDataType() || 8 == ci.GetDataType() || 15 == ci.GetDataType() || 6 == ci.GetDataType() || 5 == ci.GetDataType() || EvdeFen.Sql.SqlValueType.NUMBER == vType) {
                                     Object oo;
                                     oo = outFormatter.ConvertValue((string) originalValue, ci.GetDataType(), ci.GetScale());
                                     valStr = formatter.FormatValue(oo);
