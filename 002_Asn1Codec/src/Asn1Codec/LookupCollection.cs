@@ -33,6 +33,7 @@ namespace Asn1Codec {
 		/// </summary>
 		public void Sort () {
 			Items.Sort ((System.Comparison<T>)Compare);
+			ClearIndex ();
 		}
 
 		public abstract int Compare (T zp, T yp);
@@ -138,8 +139,7 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// Add2 and Remove do not clear the index, so positions found by key can be stale
-		/// afterwards.
+		/// Add2 does not clear the index, so a key added by it can be missed afterwards.
 		/// </summary>
 		public void Add2 (T c) {
 			Items.Add (c);
@@ -147,6 +147,7 @@ namespace Asn1Codec {
 
 		public void Remove (T c) {
 			Items.Remove (c);
+			ClearIndex ();
 		}
 
 		public virtual String GetKeyName (int c, String f) {
@@ -239,15 +240,15 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// Null sorts before a non-null key and two nulls are equal, but a non-null key against a
-		/// null one also gives 0.
+		/// Null sorts before a non-null key and two nulls are equal, so a non-null key against a
+		/// null one gives 1.
 		/// </summary>
 		protected internal int CompareKeys (String c, String f) {
 			c = c != null ? MelmeTro.includes.infoModal_rst.GetPathPart<string> (c, 294, 273) : null;
 			f = f != null ? MelmeTro.includes.infoModal_rst.GetPathPart<string> (f, 757, 706) : null;
 
 			if (c != null)
-				return (f == null) ? 0 : SetElement.CompareValues<string, string> (c, f, '"', 64);
+				return (f == null) ? 1 : SetElement.CompareValues<string, string> (c, f, '"', 64);
 			else
 				return (f == null) ? 0 : -1;
 		}
