@@ -30,6 +30,7 @@ namespace SqlFunctions
         public void Sort()
         {
             items.Sort(Compare);
+            nameIndex = null;
         }
 
         /// <summary>
@@ -122,6 +123,7 @@ namespace SqlFunctions
         public void Remove(TItem obj)
         {
             items.Remove(obj);
+            nameIndex = null;
         }
 
         public virtual string GetColumnName3(int columnIndex, string property)
