@@ -58,6 +58,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ColumnFoundByNameAfterTheCollectionIsSorted()
+    {
+      var columns = new Asn1Codec.ColumnInfoCollection(new[] { new EvdeFen.Sql.ColumnInfo("b", 16, 40), new EvdeFen.Sql.ColumnInfo("a", 16, 40) });
+      Assert.Equal("a", columns.ColumnByName("a").GetColumnName());
+      columns.Sort();
+      Assert.Equal("a", columns.ColumnByName("a").GetColumnName());
+    }
+
+    [Fact]
     public void XmlElementEncodesItsAttributesAndText()
     {
       var element = new Asn1Codec.XmlElement2("row", "a & b");
