@@ -1065,7 +1065,9 @@ namespace SqlFunctions
 			}
 			ExpressionList<QueryParameter2> parameters = commandBuilder.GetResultColumns();
 			ExecuteReaderCommand(command, commandBuilder.GetSelectSql(), CommandBehavior.Default, parameters, 5);
-			return this.session.ReadRow();
+			bool exists = this.session.ReadRow();
+			this.session.CloseReader();
+			return exists;
 		}
 		private int UpdateRow(IResultSet resultSet)
 		{
