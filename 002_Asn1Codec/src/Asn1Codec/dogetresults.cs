@@ -215,7 +215,9 @@ namespace Asn1Codec
 					// This line assumes inner is set; unlike the forwarding methods, the cache
 					// path has no null check for it.
 					tables = inner.GetTables(catalog, schema, table);
-					SaveToCache(connection, "sys_tables", mapper, tables);
+					if (string.IsNullOrEmpty(table)) {
+						SaveToCache(connection, "sys_tables", mapper, tables);
+					}
 				}
 			} finally {
 				if (connection != null) {
@@ -249,7 +251,9 @@ namespace Asn1Codec
 				}
 				if (views == null) {
 					views = inner.GetViews(catalog, schema, view);
-					SaveToCache(connection, "sys_views", mapper, views);
+					if (string.IsNullOrEmpty(view)) {
+						SaveToCache(connection, "sys_views", mapper, views);
+					}
 				}
 			} finally {
 				if (connection != null) {
@@ -318,7 +322,9 @@ namespace Asn1Codec
 				}
 				if (procedures == null) {
 					procedures = inner.GetProcedures(catalog, schema, procedure);
-					SaveToCache(connection, "sys_sps", mapper, procedures);
+					if (string.IsNullOrEmpty(procedure)) {
+						SaveToCache(connection, "sys_sps", mapper, procedures);
+					}
 				}
 			} finally {
 				if (connection != null) {
@@ -345,8 +351,9 @@ namespace Asn1Codec
 				RecordMapper mapper = new SpParameterInfoSerializer();
 				EvdeFen.Sql.QueryParameterCollection parameters = new EvdeFen.Sql.QueryParameterCollection();
 				TextBuilder where = new TextBuilder();
-				// Only the procedure name filters the cached parameters; catalog and schema are
-				// passed to the inner source but are not part of the cache lookup.
+				// Catalog, schema and procedure name filter the cached parameters.
+				AppendCondition(where, parameters, "catalogname", catalog);
+				AppendCondition(where, parameters, "schemaname", schema);
 				AppendCondition(where, parameters, "procedurename", procedure);
 				if (QueryCache(connection, "sys_spparams", ValueHelper2.ConvertToString<object>(where, 'ɷ', 596), parameters)) {
 					procedureParameters = ReadProcedureParameters(connection, mapper);
