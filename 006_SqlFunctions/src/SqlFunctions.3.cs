@@ -97,7 +97,9 @@ namespace SqlFunctions {
 				}
 				if (result == null) {
 					result = next.GetTables (catalog, schema, table) ;
-					StoreRows (session, "sys_tables", mapper, result) ;
+					if (string.IsNullOrEmpty (table)) {
+						StoreRows (session, "sys_tables", mapper, result) ;
+					}
 				}
 				return result ;
 			} finally {
@@ -121,7 +123,9 @@ namespace SqlFunctions {
 				}
 				if (result == null) {
 					result = next.GetViews (catalog, schema, view) ;
-					StoreRows (session, "sys_views", mapper, result) ;
+					if (string.IsNullOrEmpty (view)) {
+						StoreRows (session, "sys_views", mapper, result) ;
+					}
 				}
 				return result ;
 			} finally {
@@ -177,7 +181,9 @@ namespace SqlFunctions {
 				}
 				if (result == null) {
 					result = next.GetProcedures (catalog, schema, procedure) ;
-					StoreRows (session, "sys_sps", mapper, result) ;
+					if (string.IsNullOrEmpty (procedure)) {
+						StoreRows (session, "sys_sps", mapper, result) ;
+					}
 				}
 				return result ;
 			} finally {
@@ -186,10 +192,6 @@ namespace SqlFunctions {
 				}
 			}
 		}
-		/// <summary>
-		/// Cached parameter rows are filtered by procedure name only; catalog and schema go only to
-		/// the next layer.
-		/// </summary>
 		public SpParameterInfo[] GetProcedureParameters (string catalog, string schema, string procedure) {
 			CacheManager2 cache = connection.GetSchemaCache() ;
 			DbSession session = OpenCacheSession (cache.GetCacheProviderName(), cache.GetCacheConnectionString()) ;
@@ -198,6 +200,8 @@ namespace SqlFunctions {
 				SpParameterInfoMapper mapper = new SpParameterInfoMapper () ;
 				QueryParameterCollection parameters = new QueryParameterCollection () ;
 				TextBuilder filter = new TextBuilder () ;
+				AddFilter (filter, parameters, "catalogname", catalog) ;
+				AddFilter (filter, parameters, "schemaname", schema) ;
 				AddFilter (filter, parameters, "procedurename", procedure) ;
 				if (QueryCache (session, "sys_spparams", filter.ToString (), parameters)) {
 					result = ReadProcedureParameters (session, mapper) ;
