@@ -31,13 +31,13 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// When d contains "&lt;" after its first character, it is cut to the text inside the angle
+		/// When d contains "&lt;", it is cut to the text inside the angle
 		/// brackets. If c has no "@", the domain from d, or d itself with "@" in front, is added to
 		/// c unless c already contains it.
 		/// </summary>
 		public static string NormalizeMailAddress(string c, string d)
 		{
-			if (StringIndexer.N<string, string>(d, "<", 179, 195) > 0)
+			if (StringIndexer.N<string, string>(d, "<", 179, 195) >= 0)
 			{
 				int e = StringIndexer.N<string, string>(d, "<", 902, 1014) + 1;
 				if (e > 0)
