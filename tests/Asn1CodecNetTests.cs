@@ -715,6 +715,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SmtpSendMessageTakesTheMessageIdDomainFromABracketedSender()
+    {
+      using (var server = new SmtpListener())
+      {
+        var result = Melmetro.Run("smtpSendMessage", "-smtpserver", "127.0.0.1", "-smtpport", server.Port.ToString(),
+          "-from", "<sender@mail.example>", "-to", "ann@mail.example", "-subject", "Hello", "-text", "Hi Ann.");
+        server.Dispose();
+        Assert.Equal(0, result.code);
+        Assert.Matches(@"\r\nMessage-Id: <[^<>@\r\n]+@mail\.example>\r\n", server.Data);
+      }
+    }
+
+    [Fact]
     public void SmtpSendMessageReportsAServerThatIsNotThere()
     {
       var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
