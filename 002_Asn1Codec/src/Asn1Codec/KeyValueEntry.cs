@@ -59,10 +59,10 @@ namespace Asn1Codec
 			int i = 0;
 			while (i < array.Length)
 			{
-				// '%' is followed by two hex digits that form one byte. Every other byte is
-				// appended unchanged.
+				// '%' is followed by two hex digits that form one byte; a '%' in the last two
+				// positions and every other byte are appended unchanged.
 				byte b = array[i++];
-				bool flag = b == 37;
+				bool flag = b == 37 && i + 1 < array.Length;
 				bool flag2 = flag;
 				if (flag2)
 				{
