@@ -75,7 +75,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Percent-decodes the ASCII form of cur, taking the two characters after each % as one
 		/// byte, then turns the bytes into text in the given charset. language is not used. A %
-		/// near the end reads past the data the same way, with no bounds check here.
+		/// in the last two positions is kept as a literal byte.
 		/// </summary>
 		private static String Decode(String cur, String encode, String language)
 		{
@@ -87,7 +87,7 @@ namespace Asn1Codec
 			while (index < nbytes.Length)
 			{
 				var b = nbytes[index++];
-				if (b == '%')
+				if (b == '%' && index + 1 < nbytes.Length)
 				{
 					b = TextCodec2.ParseHexByte(nbytes, index);
 					index += 2;
