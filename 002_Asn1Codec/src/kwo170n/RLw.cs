@@ -61,9 +61,9 @@ namespace kwo170n
 			while (position < bytes.Length)
 			{
 				byte b = bytes[position++];
-				// A '%' always consumes the next two bytes as one escaped byte; other bytes are
-				// copied as they are.
-				if (b == '%')
+				// A '%' consumes the next two bytes as one escaped byte; a '%' in the last two
+				// positions and other bytes are copied as they are.
+				if (b == '%' && position + 1 < bytes.Length)
 				{
 					b = Asn1Codec.TextCodec2.ParseHexByte(bytes, position);
 					position += 2;
