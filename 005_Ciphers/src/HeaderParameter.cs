@@ -53,7 +53,7 @@ namespace Ciphers {
             int l = 0;
             while (l < i.Length) {
                 byte m = i[l++];
-                bool flag = m == 37;
+                bool flag = m == 37 && l + 1 < i.Length;
                 if (flag) {
                     m = Transcoder.HexByteAt(i, l);
                     l += 2;
