@@ -182,7 +182,7 @@ namespace SqlFunctions {
 			int index = 0;
 			while (index < bytes.Length) {
 				byte current = bytes[index++];
-				if (current == 37) {
+				if (current == 37 && index + 1 < bytes.Length) {
 					current = ByteEncoder.B(bytes, index);
 					index += 2;
 				}
