@@ -238,6 +238,14 @@ namespace MelmeTro.Tests
       Assert.Equal("Wed, 21 Oct 2026 07:28:00 GMT", cookie.GetExpires());
     }
 
+    [Fact]
+    public void HeaderParameterWithAPercentSignAtItsEndKeepsItAsText()
+    {
+      // An RFC 2231 value: charset'language'percent-encoded text.
+      var items = Asn1Codec.KeyValueEntry.Parse("attachment; filename*=utf-8''caf%C3%A9 100%");
+      Assert.Equal("caf\u00e9 100%", Asn1Codec.KeyValueEntry.FindValue(items, "filename"));
+    }
+
     private sealed class Progress : Asn1Codec.IListener
     {
       public readonly System.Collections.Generic.List<int> Percents = new System.Collections.Generic.List<int>();
