@@ -57,6 +57,7 @@ namespace Asn1Codec
 		public void SetKeyNonce(byte[] key, byte[] nonce, long counter)
 		{
 			SetupState(state, key, nonce, counter);
+			buffer.used = 0;
 		}
 
 		/// <summary>
