@@ -347,7 +347,8 @@ namespace Asn1Codec
 		public string GetAuthTagText()
 		{
 			string text;
-			bool skip = authTagText.Q() > 0 || !(authTag.Q() > 0);
+			authTagText.l();
+			bool skip = !(authTag.Q() > 0);
 			if (!skip)
 			{
 				SignatureCryptoHelper.AppendBase64(authTag.r(), authTag.Q(), authTagText);
@@ -372,6 +373,7 @@ namespace Asn1Codec
 		}
 		public void SetAdditionalAuthData(byte[] value)
 		{
+			additionalAuthDataText.l();
 			additionalAuthData.F(value);
 		}
 		public byte[] GetAdditionalAuthData()
