@@ -459,7 +459,8 @@ namespace kwo170n
 
 		public string dr()
 		{
-			if (settings.J.O() <= 0 && authTag.O() > 0)
+			settings.J.D();
+			if (authTag.O() > 0)
 			{
 				Fnp.X(authTag.w(), authTag.O(), settings.J);
 			}
@@ -482,6 +483,7 @@ namespace kwo170n
 
 		public void Ht(byte[] value)
 		{
+			settings.g.D();
 			additionalAuthData.SR(value);
 		}
 
