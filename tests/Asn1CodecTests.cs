@@ -984,6 +984,29 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AesGcmComponentGivesEachEncryptionsOwnAuthTag()
+    {
+      // CipherMode 6 is GCM; the AuthTag setting reads the tag of the last encryption as hex.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("attack at dawn");
+      var aes = new Asn1Codec.PlainStream(null, new object());
+      aes.SetCipherMode(6);
+      aes.SetKey(key);
+      foreach (byte start in new byte[] { 100, 200 })
+      {
+        byte[] iv = Enumerable.Range(start, 12).Select(i => (byte)i).ToArray();
+        aes.SetResult(iv);
+        aes.SetKeyMaterial(plain);
+        aes.EncryptStream();
+        var gcm = new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine());
+        gcm.Init(true, new Org.BouncyCastle.Crypto.Parameters.AeadParameters(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), 128, iv));
+        byte[] sealedText = new byte[gcm.GetOutputSize(plain.Length)];
+        gcm.DoFinal(sealedText, gcm.ProcessBytes(plain, 0, plain.Length, sealedText, 0));
+        Assert.Equal(BitConverter.ToString(gcm.GetMac()).Replace("-", ""), ((Asn1Codec.SessionBase)aes).QueryProperty("AuthTag"), true);
+      }
+    }
+
+    [Fact]
     public void XteaComponentStandardVariantMatchesXtea()
     {
       // IntValue, the TEA-family component: variant 1 (XTEA), 32 cycles and the standard
