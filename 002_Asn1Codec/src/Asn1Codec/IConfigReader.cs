@@ -38,7 +38,7 @@ sealed internal partial class IConfigReader
                 if (this.value.StartsWith("\""))
                 {
                     int end = (this.value.Length);
-                    if (this.value[end - 1] == '\"')
+                    if (end > 1 && this.value[end - 1] == '\"')
                         end--;
                     this.value = this.value.Substring(1, end - 1);
                     if (unescape)
