@@ -63,7 +63,7 @@ namespace Asn1Codec
 			        if(pair.Value != null && pair.Value.Length > 0 && pair.Value[0] == '"')
 			        {
 				        j = pair.Value.Length;
-				        if(pair.Value[j - 1] == '"')
+				        if(j > 1 && pair.Value[j - 1] == '"')
 					        j--;
 				        pair.Value = ByteConverter.Substring(pair.Value, 1, j);
 
