@@ -34,7 +34,7 @@ namespace SqlFunctions {
           // unclosed quote keeps the rest of the text.
           if (value.StartsWith("\"")) {
             int end = value.Length;
-            if (value[end - 1] == '"') {
+            if (end > 1 && value[end - 1] == '"') {
               end--;
             }
             value = ByteUtils.B(value, 1, end);
