@@ -202,6 +202,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ConfigReaderTakesALoneQuoteAsAnEmptyValue()
+    {
+      Assert.Equal("", new Asn1Codec.IConfigReader("Comment=\"").GetValue());
+    }
+
+    [Fact]
     public void JoseSegmentsGoOutAndComeBackAsBase64Url()
     {
       byte[] header = Encoding.ASCII.GetBytes("{\"alg\":\"RSA1_5\"}>?");
