@@ -52,7 +52,7 @@ namespace Ciphers
 					int lenValue = paramValue.Length;
 
 					// The closing quote is optional: "\"abc\"" and "\"abc" both give abc.
-					if (paramValue[lenValue-1] == '"')
+					if (lenValue > 1 && paramValue[lenValue-1] == '"')
 					{
 						lenValue--;
 					}
