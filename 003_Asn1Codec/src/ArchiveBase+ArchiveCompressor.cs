@@ -230,6 +230,10 @@ namespace Asn1Codec
             {
                 this.ReadOutputBytes();
                 this.PrepareArchive();
+                if (this.State == 1)
+                {
+                    break;
+                }
             }
 
             try
@@ -261,7 +265,8 @@ namespace Asn1Codec
             this.ReadOutputBytes();
             this.ExtractNext();
             // While more entries remain, state goes back to 0 and the reader stays open for the
-            // next call. After the last entry the reader is closed.
+            // next call. After the last entry the reader is closed and dropped, so a later call
+            // opens the archive again.
             if (this.IsFlagSet())
             {
                 this.State = 0;
@@ -272,6 +277,7 @@ namespace Asn1Codec
             if (entry.Info != null)
             {
                 entry.Info.Close();
+                entry.Info = null;
             }
 
         }
