@@ -221,6 +221,10 @@ namespace Asn1Codec
 						{
 								this.ValidateAndOpen();
 								this.GetArchivePath();
+								if (this.State == 1)
+								{
+										break;
+								}
 						}
 						try
 						{
@@ -245,7 +249,8 @@ namespace Asn1Codec
 						this.ValidateAndOpen();
 						this.ExtractNext();
 						// State goes back to 0 while more entries remain and to 1 when the archive
-						// is exhausted, at which point the reader is closed.
+						// is exhausted, at which point the reader is closed and dropped, so a later
+						// call opens the archive again.
 						flag = this.GetFileHashAlgorithm();
 						if (flag)
 						{
@@ -258,6 +263,7 @@ namespace Asn1Codec
 								if (flag)
 								{
 										this.state.Reader.Close();
+										this.state.Reader = null;
 								}
 						}
 				}
