@@ -836,6 +836,23 @@ namespace MelmeTro.Tests
       Assert.Equal("first part\n", File.ReadAllText(Path.Combine(folder, "notes.txt")));
       Assert.Equal("second part\n", File.ReadAllText(Path.Combine(folder, "1_notes.txt")));
     }
+    [Fact]
+    public void Bzip2ArchiveExtractsAgainAfterItsLastStream()
+    {
+      Directory.CreateDirectory(root);
+      string archive = Path.Combine(root, "again.txt.bz2");
+      File.WriteAllBytes(archive, Bzip2("only part\n"));
+      string folder = Path.Combine(root, "again");
+      Directory.CreateDirectory(folder);
+      var bzip2 = new Asn1Codec.ArchiveCompressor(null, new object());
+      bzip2.SetArchivePath(archive);
+      bzip2.SetThreadCulture(folder);
+      bzip2.AreEventsSynchronized();
+      File.Delete(Path.Combine(folder, "again.txt"));
+      bzip2.AreEventsSynchronized();
+      Assert.Equal("only part\n", File.ReadAllText(Path.Combine(folder, "again.txt")));
+    }
+
       [Fact]
     public void Bzip2ArchiveRefusesAFileWithoutTheBzip2Signature()
     {
