@@ -198,6 +198,10 @@ namespace WelviVel
             {
                 this.g();
                 this.f();
+                if (this.w == 1)
+                {
+                    break;
+                }
             }
             try
             {
@@ -220,7 +224,8 @@ namespace WelviVel
             this.F = false;
             this.g();
             // After a disk is processed, w becomes 0 when more disks remain and 1 when none
-            // remain. The reader is closed only on the last disk.
+            // remain. The reader is closed and dropped only on the last disk, so a later call
+            // opens the archive again.
             this.DoNextMultiDiskCore();
             if (this.i())
             {
@@ -231,6 +236,7 @@ namespace WelviVel
             if (this.state.g != null)
             {
                 this.state.g.bF();
+                this.state.g = null;
             }
         }
 
