@@ -337,7 +337,7 @@ namespace Asn1Codec
 			// The result is sign-extended from the first content byte: FF gives -1 and 00 FF gives
 			// 255.
 			int num = ((this.PeekByte() & 128) == 0) ? 0 : -1;
-			for (int j = 0; j < this.ContentLength; j++) {
+			for (int j = 0; j < Math.Min(this.ContentLength, 4); j++) {
 				num = (num << 8 | this.ReadByte());
 			}
 			return num;
