@@ -28,8 +28,8 @@ namespace kwo170n
 
         public static string QualifyAddress(string address, string reference)
         {
-            // A '<' at index 0 is ignored; only a later one selects the bracketed part.
-            if (reference.IndexOf("<") > 0)
+            // A '<' anywhere, the first place included, selects the bracketed part.
+            if (reference.IndexOf("<") >= 0)
             {
                 int start = reference.IndexOf("<") + 1;
                 if (start > 0)
