@@ -358,6 +358,8 @@ IEnumerator enumerator = (IEnumerator)MelmeTro.help.odata.pg_op_xmlclose_rst.Get
 try {
 while (enumerator.MoveNext()) {
 int index = (int)enumerator.Current;
+if (index >= row.GetCount()) {
+row.Resize(index + 1); }
 row.PlaceItem(values.ReadAt(index), index);
 }
 } finally {
@@ -379,7 +381,9 @@ ConnectionObserver.ResetTable<Hashtable>(indexByPath, 329, 277);
 
 ConnectionObserver.ResetTable<Hashtable>(childIndexes, 697, 741);
 
-TableInfoCollection.ClearList<ArrayList>(this.state.Depths, 202, 237); this.current.ClearChildren(); this.current = new XmlNode2(); }
+TableInfoCollection.ClearList<ArrayList>(this.state.Depths, 202, 237);
+pendingIndexes = new TypedStack<int>();
+mergePending = false; this.current.ClearChildren(); this.current = new XmlNode2(); }
 
 /// <summary>
 /// Gives the part of the path below the current element with its first segment dropped, or "/" when
