@@ -79,6 +79,21 @@ namespace MelmeTro.Tests
       Assert.Equal(new[] { "a=1;b.c=x", "a=2;b.c=" }, sink.Items.ToArray());
     }
 
+    [Fact]
+    public void XmlPathWriterForgetsAPendingNullOnReset()
+    {
+      // A null value waits for a second value at its column; Reset starts the columns over.
+      var writer = new Asn1Codec.XmlPathWriter();
+      writer.PushPath("/r");
+      writer.AddValue("/r/a", null);
+      writer.CloseElement("/r");
+      writer.Reset();
+      writer.PushPath("/r");
+      writer.AddValue("/r/b", "x");
+      writer.CloseElement("/r");
+      Assert.Equal("x", writer.PopNodes().ReadAt(0));
+    }
+
     private static string Sh(string command, string args)
     {
       using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(command, args)
