@@ -297,6 +297,7 @@ namespace SqlFunctions
 			catch (NamedException e)
 			{
 				// Parse errors come back as a failure that includes the full message.
+				current = null;
 				throw new LocalizedFailure("Error adding XPath: " + e.GetFullMessage());
 			}
 		}
@@ -1158,6 +1159,8 @@ namespace SqlFunctions
 			foreach(var kd in dup)
 			{
 				int k = (int)kd;
+				if (k >= merged.GetCount())
+					merged.SetSize(k + 1);
 				merged.Overwrite(y.PeekAt(k), k);
 			}
 			ObjectList c = merged;
@@ -1174,6 +1177,8 @@ namespace SqlFunctions
 			columnIndexes.Clear();
 			nodeColumns.Clear();
 			currentColumns.Clear();
+			NullIndexes = new TypedList<int>();
+			PendingNull = false;
 			current.Detach();
 			current = new PathTreeNode();
 		}
