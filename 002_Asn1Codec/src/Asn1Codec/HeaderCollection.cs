@@ -179,8 +179,8 @@ namespace Asn1Codec
 
 				string value = BufferHelper.Substring2(line, j).Trim();
 				// An empty name, as in ":value", appends to the previous header. If that line
-				// comes first there is no previous header to append to.
-				if (name.Length == 0)
+				// comes first it is added as its own entry.
+				if (name.Length == 0 && _tokens.GetCount() > 0)
 					((TextAccumulator)_tokens.GetLastItem()).AppendToken(value);
 				else
 					_tokens.AddItem(new TextAccumulator(name, value));
