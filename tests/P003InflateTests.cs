@@ -75,6 +75,17 @@ namespace MelmeTro.Tests
       Assert.Equal(data, InflateByteByByte(deflated.ToArray(), 0, (int)deflated.Length, 1));
     }
 
+    /// <summary>
+    /// A dynamic block whose literal/length code is two 2-bit codes ('a' and end of block: half the code space left
+    /// unused; zlib says "invalid literal/lengths set") is refused rather than decoded.
+    /// </summary>
+    [Fact]
+    public void InflaterRefusesIncompleteCodeLengths()
+    {
+      byte[] data = { 0x05, 0xc0, 0x81, 0x08, 0x00, 0x00, 0x00, 0xc0, 0x30, 0xd6, 0xfb, 0x4b, 0x7c, 0x08 };
+      Assert.Throws<MimeCodecException>(() => InflateByteByByte(data, 0, data.Length, 100));
+    }
+
     /// <summary>Inflates data[offset..end) handed over a byte at a time whenever the input is empty, size bytes a call.</summary>
     private static byte[] InflateByteByByte(byte[] data, int offset, int end, int size)
     {
