@@ -125,8 +125,9 @@ namespace kwo170n
 				}
 			}
 
-			// Check for an incomplete set of lengths
-			if ((code & 32767) != 0)
+			// A complete code totals 65536; an empty code (0) or a lone 1-bit code (32768) is also
+			// accepted. Any other total means the lengths do not form a valid code.
+			if (code != 65536 && code != 0 && !(code == 32768 && lengthCounts[1] == 1))
 			{
 				throw new RjR(101, "Code lengths don't add up ");
 			}
@@ -195,6 +196,11 @@ namespace kwo170n
 			if (lookahead >= 0)
 			{
 				int entry = table.x[lookahead];
+				if (entry == 0)
+				{
+					// An empty entry is a code that an incomplete code set leaves unused.
+					throw new RjR(101, "Invalid code");
+				}
 				if (entry >= 0)
 				{
 					b.r(entry & FLF.y);
@@ -235,6 +241,10 @@ namespace kwo170n
 				int available = b.i();
 				lookahead = b.f(available);
 				int entry = table.x[lookahead];
+				if (entry == 0)
+				{
+					throw new RjR(101, "Invalid code");
+				}
 				// A negative entry points to a subtable, whose codes are longer than the bits that
 				// remain.
 				if (entry < 0 || (entry & FLF.y) > available)
