@@ -68,9 +68,8 @@ int code=0;
 int treeSize=512;
 for(int bits=1;bits<=MaxCodeBits;bits++) {
 nextCodes[bits]=code;
-// Codes are kept left-aligned in 16 bits. A complete code set sums to exactly 0x10000, so its low
-// 15 bits end up zero, which the check on line 76 relies on. For example, two 1-bit codes give 2
-// << 15 = 0x10000.
+// Codes are kept left-aligned in 16 bits. A complete code set sums to exactly 0x10000. For
+// example, two 1-bit codes give 2 << 15 = 0x10000.
 code+=lengthCounts[bits]<<(16-bits);
 if(bits>=10) {
 // Codes of 10 or more bits get a subtable for each 9-bit prefix. The 0x1ff80 mask keeps those top
@@ -80,7 +79,8 @@ int end=code&0x1ff80;
 treeSize+=(end-start)>>(16-bits);
 }
 }
-if((code&0x7fff)!=0){
+// An empty code (0) or a lone 1-bit code (0x8000) is also accepted.
+if(code!=0x10000&&code!=0&&!(code==0x8000&&lengthCounts[1]==1)){
 throw new CodecException(101,"Code lengths don't add up ");
 }
 table.Values=new short[treeSize];
@@ -128,6 +128,10 @@ int available;
 // available.
 if(lookahead>=0){
 symbol=table.Values[lookahead];
+// An empty entry is a code that an incomplete code set leaves unused.
+if(symbol==0){
+throw new CodecException(101,"Invalid code");
+}
 if(symbol>=0){
 input.SkipBits(symbol&0xf);
 return symbol>>4;
@@ -153,6 +157,9 @@ return symbol>>4;
 available=input.GetBitCount();
 lookahead=input.PeekBits(available);
 symbol=table.Values[lookahead];
+if(symbol==0){
+throw new CodecException(101,"Invalid code");
+}
 if((symbol<0)||((symbol&0x0f)>available)){
 return -1;
 }
