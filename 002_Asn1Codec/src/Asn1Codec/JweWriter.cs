@@ -395,7 +395,13 @@ namespace Asn1Codec
                     }
                     catch (FileNotFoundException ex3)
                     {
+                        this.CloseStreams();
                         throw new OpmlException(306, "An I/O exception has occurred: " + OpmlException.GetErrorText((FileNotFoundException)ex3));
+                    }
+                    catch
+                    {
+                        this.CloseStreams();
+                        throw;
                     }
                 }
                 else
