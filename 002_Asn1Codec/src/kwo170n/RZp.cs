@@ -390,7 +390,13 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
+						CloseFiles();
 						throw new RjR(s, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ⱥ', 554));
+					}
+					catch
+					{
+						CloseFiles();
+						throw;
 					}
 				}
 				else
