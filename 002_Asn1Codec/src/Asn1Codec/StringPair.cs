@@ -90,9 +90,20 @@ namespace Asn1Codec
 
         public override object Clone()
         {
-            // A shallow copy shares the state's buffers with the source object, so a setter on the
-            // copy can also change the original.
-            object copy = this.MemberwiseClone();
+            // The copy gets its own buffers holding copies of the source's strings.
+            StringPair copy = (StringPair)this.MemberwiseClone();
+            copy.state.O = new ByteBuffer3();
+            copy.state.x = new ByteBuffer3();
+            string first = this.GetRoot();
+            if (first != null)
+            {
+                copy.state.O.x(first);
+            }
+            string second = this.GetSecondValue();
+            if (second != null)
+            {
+                copy.state.x.x(second);
+            }
             return copy;
         }
 
