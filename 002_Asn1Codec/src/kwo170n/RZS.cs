@@ -68,12 +68,21 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// This is a shallow copy, so the clone shares the name and value holders with the
-		/// original.
+		/// The clone gets its own name and value holders with copies of the original's strings.
 		/// </summary>
 		public override object Clone()
 		{
-			object copy = this.MemberwiseClone();
+			RZS copy = (RZS)this.MemberwiseClone();
+			copy.name = new Fpd();
+			copy.value = new Fpd();
+			if (this.S() != null)
+			{
+				copy.name.m(this.S());
+			}
+			if (this.P() != null)
+			{
+				copy.value.m(this.P());
+			}
 			return copy;
 		}
 
