@@ -69,7 +69,7 @@ namespace Asn1Codec
 			exists = new FileSource2(path).b();
 			// Only the first file must exist; later missing files are handled by the open failure
 			// below.
-			allowed = state.size != 0 || exists;
+			allowed = state.size > 1 || exists;
 			if (!allowed)
 			{
 				throw new CryptoException(4, MessageFormatter.Format<string, string, string>("File \"", path, "\" does not exist.", 575, '\u025E'));
