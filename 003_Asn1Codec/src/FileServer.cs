@@ -181,11 +181,12 @@ namespace Asn1Codec
 				string[] array = PemEncodingHelper.SplitString(text, "\r\n");
 				for (int i = 0; i < array.Length; i++)
 				{
-					// A final piece without a trailing CRLF is held back and prepended to the
-					// first line of the next block, so lines split across packets arrive whole.
+					// A final piece without a trailing CRLF is held back (after any piece held
+					// before it) and prepended to the first line of the next block, so lines split
+					// across packets arrive whole.
 					if (i == array.Length - 1 && !Poly1305Mac.EndsWithText<string, string>(text, "\r\n", 'ƛ', 'Ƴ'))
 					{
-						PendingLine = array[i];
+						PendingLine = (i == 0 && PendingLine != null) ? AtomFeed.ConcatValues<string, string>(PendingLine, array[i], 780, 821) : array[i];
 						continue;
 					}
 					if (i == 0 && PendingLine != null)
