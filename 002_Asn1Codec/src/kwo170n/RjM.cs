@@ -214,8 +214,8 @@ internal sealed class RjM
 
 				value = line.Substring(index).Trim();
 				// A line starting with a colon has an empty name; its value goes to the header
-				// returned by headers.g().
-				if (name.Length == 0)
+				// returned by headers.g(), or, with no header yet, to a header of its own.
+				if (name.Length == 0 && headers.v() > 0)
 				{
 					((RLj)headers.g()).Q(value);
 				}
