@@ -136,8 +136,8 @@ namespace Ciphers {
 					}
 					string value = ByteConverter.SubstringFromIndex(line, index).Trim();
 					// An entry whose name is blank after trimming adds its value to the last entry
-					// in the list instead of making a new one.
-					if (name.Length == 0) {
+					// in the list instead of making a new one; with no entry yet it is its own entry.
+					if (name.Length == 0 && list.GetCount() > 0) {
 						((ArgumentList)list.Pop()).AppendArgument(value);
 					} else {
 						list.AddItem(new ArgumentList(name, value));
