@@ -107,9 +107,9 @@ internal sealed class HeaderParser {
 
             string v = ByteUtils.V(line, p).Trim();
 
-            // An empty name (line starting with ':') appends its value to the previous entry; this
-            // cast assumes an earlier entry exists.
-            if (nn.Length == 0) {
+            // An empty name (line starting with ':') appends its value to the previous entry; with
+            // no earlier entry it is added as its own entry.
+            if (nn.Length == 0 && lines.C() > 0) {
             ((HeaderLine)lines.q()).AppendValue(v);
             } else {
             lines.S(new HeaderLine(nn, v));
