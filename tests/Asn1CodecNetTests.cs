@@ -278,6 +278,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void HeaderBlockWhoseFirstLineHasAnEmptyNameIsParsed()
+    {
+      // ": value" extends the header before it; as the first line there is none, so it is a header of its own.
+      var headers = new Asn1Codec.EntryList();
+      Asn1Codec.HeaderCollection.ParseInto(headers, ": first\r\nSubject: hi\r\n");
+      Assert.Equal(2, headers.GetCount());
+      Assert.Equal("first", ((Asn1Codec.TextAccumulator)headers.GetItem(0)).GetValue());
+      Assert.Equal("hi", ((Asn1Codec.TextAccumulator)headers.GetItem(1)).GetValue());
+    }
+
+    [Fact]
     public void MimeMessageSplitsIntoPartsThatDecodeByTheirTransferEncoding()
     {
       var mime = new Asn1Codec.MimeMultipartWriter(null, new object());
