@@ -1067,6 +1067,40 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void JweWriterReadsTheNewInputFileAfterTheOutputFileFailed()
+    {
+      // The output file can't be made (its folder is missing): the input file opened for it is closed, so the
+      // next Encrypt reads the input file set then.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jwe-" + Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(dir);
+      try
+      {
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "a.txt"), "first");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "b.txt"), "second");
+        var writer = new Asn1Codec.JweWriter(null, new object());
+        writer.SetEncryptionAlgorithm(6);
+        writer.SetContentEncryptionAlgorithm(3);
+        writer.SetKeyBytes(key);
+        writer.SetInputPath(System.IO.Path.Combine(dir, "a.txt"));
+        writer.SetOutputPath(System.IO.Path.Combine(dir, "missing", "a.jwe"));
+        Assert.ThrowsAny<Exception>(() => writer.Encrypt());
+        writer.SetInputPath(System.IO.Path.Combine(dir, "b.txt"));
+        writer.SetOutputPath(System.IO.Path.Combine(dir, "b.jwe"));
+        writer.Encrypt();
+        var reader = new Asn1Codec.JweWriter(null, new object());
+        reader.SetKeyBytes(key);
+        reader.WriteProtectedHeader(System.IO.File.ReadAllBytes(System.IO.Path.Combine(dir, "b.jwe")));
+        reader.Decrypt();
+        Assert.Equal("second", System.Text.Encoding.UTF8.GetString(reader.GetSecondaryHeader()));
+      }
+      finally
+      {
+        System.IO.Directory.Delete(dir, true);
+      }
+    }
+
+    [Fact]
     public void JweTokenWithAlteredCiphertextIsRefused()
     {
       // A128CBC-HS256: the HMAC tag covers the ciphertext, so one changed byte fails decryption.
