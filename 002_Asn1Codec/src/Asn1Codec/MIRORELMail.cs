@@ -15,6 +15,7 @@ namespace Asn1Codec {
 		private byte[] pendingSent;
 		private Queue pendingReceives;
 		private int tickCount;
+		private readonly object syncRoot = new object();
 		[StructLayout(LayoutKind.Auto)]
 		internal struct MapWorkState
 		{
@@ -240,13 +241,15 @@ namespace Asn1Codec {
 		/// </summary>
 		public override IAsyncResult BeginReceive(byte[] buffer, int offset, int size, SocketFlags flags, AsyncCallback callback, object asyncState) {
 			AsyncSendState result = new AsyncSendState(callback, asyncState, buffer, offset, size);
-			if (this.FillReceive(result)) {
-				this.CompleteReceives();
-				result.SyncFlag = result.DoneFlag = true;
-				callback(result);
-			}
-			else {
-				this.pendingReceives.Enqueue(result);
+			lock (this.syncRoot) {
+				if (this.FillReceive(result)) {
+					this.CompleteReceives();
+					result.SyncFlag = result.DoneFlag = true;
+					callback(result);
+				}
+				else {
+					this.pendingReceives.Enqueue(result);
+				}
 			}
 
 			return result;
@@ -264,13 +267,17 @@ namespace Asn1Codec {
 		/// releases waiting requests.
 		/// </summary>
 		private void OnTimer(object o) {
-			this.tickCount++;
-			if (this.tickCount == 30 || this.pendingSent.Length >= base.k.Length) {
-				this.state.timer.Dispose();
+			lock (this.syncRoot) {
+				if (this.state.timer == null)
+					return;
+				this.tickCount++;
+				if (this.tickCount == 30 || this.pendingSent.Length >= base.k.Length) {
+					this.state.timer.Dispose();
 
-				this.state.timer = null;
-				this.tickCount = 0;
-				this.CompleteReceives();
+					this.state.timer = null;
+					this.tickCount = 0;
+					this.CompleteReceives();
+				}
 			}
 		}
 
@@ -291,6 +298,7 @@ namespace Asn1Codec {
 		}
 
 		public override int Send(byte[] buffer, int offset, int size, SocketFlags flags) {
+			lock (this.syncRoot) {
 			int start = offset;
 			int end = offset + size;
 			ArrayList lines = this.SplitLines(buffer, offset, end);
@@ -373,6 +381,7 @@ namespace Asn1Codec {
 			// or when no expected data remains.
 			int result = offset - start;
 			return result;
+			}
 		}
 		#endregion Asynchronous Operations
 
