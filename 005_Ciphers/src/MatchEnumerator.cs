@@ -130,9 +130,9 @@ namespace Ciphers
             // Rewinds so output starts from the first match. The closing Reset leaves the cursor
             // there again for later callers.
             this.Reset();
-            builder.AppendString(this.SliceText());
             do
             {
+                builder.AppendString(this.SliceText());
                 this.AppendGroup(builder, replacement);
             }
             while (this.MoveNext());
