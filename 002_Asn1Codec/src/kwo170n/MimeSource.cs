@@ -55,12 +55,12 @@ namespace kwo170n
 			string[][] types =
 			{
 				new string[] {"avi", "video/avi", TransferEncodings[2]},
-				new string[] {"bmp", "image/bmp", TransferEncodings[1]},
+				new string[] {"bmp", "image/bmp", TransferEncodings[2]},
 				new string[] {"com", "application/octet-stream", TransferEncodings[2]},
 				new string[] {"css", "text/css", TransferEncodings[1]},
 				new string[] {"doc", "application/msword", TransferEncodings[2]},
 				new string[] {"exe", "application/octet-stream", TransferEncodings[2]},
-				new string[] {"gif", "image/gif", TransferEncodings[1]},
+				new string[] {"gif", "image/gif", TransferEncodings[2]},
 				new string[] {"htm", "text/html", TransferEncodings[1]},
 				new string[] {"html", "text/html", TransferEncodings[1]},
 				new string[] {"jpg", "image/jpeg", TransferEncodings[2]},
