@@ -156,8 +156,8 @@ namespace Asn1Codec {
 							if (XmlName.AreEqual<string, string>(node_name, EditLinkKey, 48, 71)) {
 								editLink = value;
 
-								// The tag is looked for from the link key forward, so an
-								// "@odata.etag" placed before "@odata.editLink" is not found.
+								// The tag is looked for from the link key forward; an
+								// "@odata.etag" placed elsewhere is read by its own branch below.
 								string mediaOrTagVal = FindSiblingValue(node, EtagKey);
 								// The first non-empty tag wins. A tag already held is never
 								// overwritten by the edit or media link.
@@ -166,6 +166,9 @@ namespace Asn1Codec {
 							} else if (XmlName.AreEqual<string, string>(node_name, MediaEditLinkKey, 808, 863)) {
 								string mediaOrTagVal = FindSiblingValue(node, MediaEtagKey);
 								if (!ODataClient.IsNullOrEmpty(mediaOrTagVal) && ODataClient.IsNullOrEmpty(state.ServiceName)) state.ServiceName = mediaOrTagVal;
+
+							} else if (XmlName.AreEqual<string, string>(node_name, EtagKey, 48, 71)) {
+								if (!ODataClient.IsNullOrEmpty(value) && ODataClient.IsNullOrEmpty(state.ServiceName)) state.ServiceName = value;
 
 							}
 						}
@@ -400,6 +403,8 @@ namespace Asn1Codec {
 			base.LoadXml(name);
 			state.Record = null;
 			links = null;
+			editLink = null;
+			state.ServiceName = null;
 		}
 
 		public string FormatName(int position)
