@@ -199,8 +199,8 @@ namespace kwo170n
                             if (Fkj.Q<string, string>(propertyName, ODataEditLinkAnnotation, 541, 551))
                             {
                                 state.W = propertyValue;
-                                // The etag is searched from the edit-link annotation onward, so it
-                                // is found only if it comes after that annotation.
+                                // The etag is searched from the edit-link annotation onward; one
+                                // placed elsewhere is read by its own branch below.
                                 sPValue = FindAnnotationValue(iPObject, ODataEtagAnnotation);
                                 // An etag is taken only when none is set yet, so the first edit or
                                 // media etag found is kept.
@@ -215,6 +215,13 @@ namespace kwo170n
                                 if (!(RTL.Do(sPValue) || !RTL.Do(F)))
                                 {
                                     F = sPValue;
+                                }
+                            }
+                            else if (Fkj.Q<string, string>(propertyName, ODataEtagAnnotation, 541, 551))
+                            {
+                                if (!(RTL.Do(propertyValue) || !RTL.Do(F)))
+                                {
+                                    F = propertyValue;
                                 }
                             }
                         }
@@ -553,6 +560,8 @@ namespace kwo170n
             base.jc(s);
             state.Q = null;
             gmm = null;
+            state.W = null;
+            F = null;
 
         }
 
