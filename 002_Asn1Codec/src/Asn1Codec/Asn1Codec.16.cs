@@ -6,8 +6,20 @@ namespace Asn1Codec
 {
 	internal abstract partial class EncryptModeBase : CipherTransformBase
 	{
+		private byte[] startIv;
+
 		protected EncryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
+			this.startIv = (this.att != null) ? (byte[])this.att.Clone() : null;
+		}
+
+		/// <summary>
+		/// After a final block the transform starts again from its IV, ready for the next message.
+		/// </summary>
+		private void ResetChain()
+		{
+			this.att = (this.startIv != null) ? (byte[])this.startIv.Clone() : null;
+			this.aty = 0;
 		}
 
 		/// <summary>
@@ -204,12 +216,14 @@ namespace Asn1Codec
 			else if (this.atu == CipherMode.CTS)
 			{
 				result = this.u(inputBuffer, inputOffset, inputCount);
+				this.ResetChain();
 			}
 			else
 			{
 				// num2 = atq - num, so input that is already aligned still gets a full block of
-				// padding. With 16-byte blocks, 20 bytes gives num 4 and num2 12, and 32 bytes
-				// gives num2 16. None is rejected when the length is unaligned.
+				// padding, except with Zeros, which adds nothing then. With 16-byte blocks, 20 bytes
+				// gives num 4 and num2 12, and 32 bytes gives num2 16. None is rejected when the
+				// length is unaligned.
 				int num = inputCount % this.atq;
 				// CFB and OFB are stream modes, so they take any length without padding.
 				if (this.atu != CipherMode.CFB && this.atu != CipherMode.OFB)
@@ -220,7 +234,7 @@ namespace Asn1Codec
 					}
 					if (this.atv != PaddingMode.None)
 					{
-						int num2 = this.atq - num;
+						int num2 = (this.atv == PaddingMode.Zeros && num == 0) ? 0 : this.atq - num;
 						byte[] array = new byte[inputCount + num2];
 						Clock.c(inputBuffer, inputOffset, array, 0, inputCount);
 						byte b = 0;
@@ -265,6 +279,7 @@ namespace Asn1Codec
 				byte[] array3 = new byte[inputCount];
 				this.o(inputBuffer, inputOffset, inputCount, array3, 0);
 				result = array3;
+				this.ResetChain();
 			}
 			return result;
 		}
@@ -293,8 +308,11 @@ namespace Asn1Codec
 
 	internal abstract partial class DecryptModeBase : CipherTransformBase
 	{
+		private byte[] startIv;
+
 		protected DecryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
+			this.startIv = (this.att != null) ? (byte[])this.att.Clone() : null;
 		}
 
 		protected override void G(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
@@ -511,6 +529,9 @@ namespace Asn1Codec
 				}
 				paramArray = array2;
 			}
+			// As on the encrypt side, the next message starts again from the IV.
+			this.att = (this.startIv != null) ? (byte[])this.startIv.Clone() : null;
+			this.aty = 0;
 			return paramArray;
 		}
 
