@@ -101,6 +101,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void RijndaelEncryptorPadsZerosAndStartsAgainAsAes()
+    {
+      byte[] key = new byte[16], iv = new byte[16], data = new byte[32];
+      for (int i = 0; i < 32; i++) { data[i] = (byte)(i + 1); if (i < 16) { key[i] = (byte)(i * 7); iv[i] = (byte)(255 - i); } }
+      var aes = System.Security.Cryptography.Aes.Create();
+      aes.Mode = System.Security.Cryptography.CipherMode.CBC;
+      aes.Padding = System.Security.Cryptography.PaddingMode.Zeros;
+      byte[] expected = aes.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
+      var rijndael = new Asn1Codec.RijndaelAlgorithm();
+      rijndael.Padding = System.Security.Cryptography.PaddingMode.Zeros;
+      var encryptor = rijndael.CreateEncryptor(key, iv);
+      Assert.Equal(expected, encryptor.TransformFinalBlock(data, 0, data.Length));
+      Assert.Equal(expected, encryptor.TransformFinalBlock(data, 0, data.Length));
+      var decryptor = rijndael.CreateDecryptor(key, iv);
+      Assert.Equal(data, decryptor.TransformFinalBlock(expected, 0, expected.Length));
+      Assert.Equal(data, decryptor.TransformFinalBlock(expected, 0, expected.Length));
+    }
+
+    [Fact]
     public void TripleDesHelperDecryptsWhatItEncrypts()
     {
       byte[] key = new byte[24], iv = new byte[8];
