@@ -560,9 +560,9 @@ namespace kwo170n
                 if (!flag)
                 {
                     // When the input is already aligned, num is 0 and num2 is a full block. Every
-                    // padding mode other than None then adds a whole extra block, so 32 bytes of
-                    // input produce 48.
-                    int num2 = inputBlockSize - num;
+                    // padding mode other than None and Zeros then adds a whole extra block, so 32
+                    // bytes of input produce 48.
+                    int num2 = (paddingMode == System.Security.Cryptography.PaddingMode.Zeros && num == 0) ? 0 : inputBlockSize - num;
                     flag = num2 > 0;
                     if (flag)
                     {
