@@ -366,8 +366,18 @@ namespace Ciphers
 
 	internal abstract partial class EncryptionModeBase : CipherModeBase
 	{
+		private byte[] startIv;
+
 		protected EncryptionModeBase(byte[] iv, int blockSize, int feedbackSize, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv, blockSize, feedbackSize, mode, padding)
 		{
+			this.startIv = (this.agp != null) ? (byte[]) this.agp.Clone() : null;
+		}
+
+		// After a final block the transform starts again from its IV, ready for the next message.
+		private void ResetChain()
+		{
+			this.agp = (this.startIv != null) ? (byte[]) this.startIv.Clone() : null;
+			this.L = 0;
 		}
 
 		protected override void ProcessEcb(byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
@@ -537,7 +547,9 @@ namespace Ciphers
 			{
 				if (this.agq == System.Security.Cryptography.CipherMode.CTS)
 				{
-					return this.ProcessCtsTail(input, inputOffset, count);
+					byte[] tail = this.ProcessCtsTail(input, inputOffset, count);
+					this.ResetChain();
+					return tail;
 				}
 				else
 				{
@@ -552,10 +564,10 @@ namespace Ciphers
 						if (this.agr != System.Security.Cryptography.PaddingMode.None)
 						{
 							// A remainder of 0 gives a full extra block of padding (padLength =
-							// agm), so when padding is not None the padded length always grows.
-							// With 16-byte blocks and count 20, padLength is 12 and the output is
-							// 32 bytes.
-							int padLength = this.agm - remainder;
+							// agm), so when padding is not None or Zeros the padded length always
+							// grows. With 16-byte blocks and count 20, padLength is 12 and the
+							// output is 32 bytes.
+							int padLength = (this.agr == System.Security.Cryptography.PaddingMode.Zeros && remainder == 0) ? 0 : this.agm - remainder;
 							if (padLength > 0)
 							{
 								byte[] padded = new byte[count + padLength];
@@ -601,6 +613,7 @@ namespace Ciphers
 					}
 					byte[] output = new byte[count];
 					this.ProcessBlocks(input, inputOffset, count, output, 0);
+					this.ResetChain();
 					return output;
 				}
 			}
