@@ -234,11 +234,11 @@ namespace Asn1Codec {
 		public void WriteCString(string value) {
 			byte[] bytes = BufferHelper.GetBytes(value);
 			int length = 0;
-			// Stops at the first zero byte, so text after an embedded zero is not written.
+			// Stops after the first zero byte, so text after an embedded zero is not written.
 			while (length < bytes.Length && bytes[length] != 0) {
 				length++;
 			}
-			this.WriteBytesRange(bytes, 0, length);
+			this.WriteBytesRange(bytes, 0, length < bytes.Length ? length + 1 : length);
 			// Write terminating null.
 			if (length == bytes.Length) {
 				this.WriteUByte(0);
