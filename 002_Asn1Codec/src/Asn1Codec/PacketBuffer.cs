@@ -370,13 +370,13 @@ namespace Asn1Codec
         {
             byte[] bytes = PemEncodingHelper.EncodeDefault(text);
             int count = 0;
-            // Stops at the first zero byte in the encoded text, so anything after an embedded zero
-            // is not written.
+            // Stops after the first zero byte in the encoded text, so anything after an embedded
+            // zero is not written.
             while (count < bytes.Length && bytes[count] != 0)
             {
                 count++;
             }
-            WriteBytesRange(bytes, 0, count); // don't include null terminator
+            WriteBytesRange(bytes, 0, count < bytes.Length ? count + 1 : count);
             if (count == bytes.Length)
             {
                 // Appends the terminator only when the whole encoding was written with no zero
