@@ -245,14 +245,14 @@ namespace Ciphers
 		{
 			byte[] bytes = EncodingUtilities.EncodeUtf8(text);
 			int length = 0;
-			// The string is cut at the first zero byte. One terminator is then added only if none
-			// was found. When a zero was found, the terminator itself is not written.
+			// The string is cut after the first zero byte. One terminator is then added only if
+			// none was found.
 			while (length < bytes.Length && bytes[length] != 0)
 			{
 				length++;
 			}
 
-			WriteBytesRange(bytes, 0, length);
+			WriteBytesRange(bytes, 0, length < bytes.Length ? length + 1 : length);
 			bool hasNull = !(length == bytes.Length);
 			if (!hasNull)
 			{
