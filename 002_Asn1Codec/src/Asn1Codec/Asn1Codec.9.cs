@@ -527,8 +527,9 @@ namespace Asn1Codec {
             return this.bindingSignature.KeyExpirationTime();
         }
         public void VerifySubkeys(PublicKeyPacket p) {
-            // Only signatures whose 8-byte issuer ID matches p are verified. Others are skipped,
-            // and the state still becomes 2 if none fail.
+            // The binding signature must verify with p. Of the others, only signatures whose
+            // 8-byte issuer ID matches p are verified; the rest are skipped, and the state still
+            // becomes 2 if none fail.
             if (this.state.y != 2 && this.state.y != 4) {
                 ByteBuffer3 p2;
                 if (PacketFactory.IsEmptyPacket(this.bindingSignature)) {
@@ -536,8 +537,7 @@ namespace Asn1Codec {
                 } else {
                     p2 = new ByteBuffer3();
                     p.WriteKeyId(p2);
-                    if (p2.z(this.bindingSignature.IsComplete(), 8) &&
-                        !this.bindingSignature.VerifyWithKey(p, this.keyPacket)) {
+                    if (!this.bindingSignature.VerifyWithKey(p, this.keyPacket)) {
                         throw new OpmlException(119,
                                       "Subkey signature is not valid!");
                     }
