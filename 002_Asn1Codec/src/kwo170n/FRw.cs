@@ -167,14 +167,12 @@ namespace kwo170n
             }
             Fpd keyId = new Fpd();
             key.X(keyId);
-            // Only signatures whose 8-byte value matches the given key's ID are checked; all
-            // others are passed over.
-            if (keyId.X(this.m_info.y.ab(), 8))
+            // The binding signature must verify with the given key. Of the others, only
+            // signatures whose 8-byte value matches the given key's ID are checked; all others
+            // are passed over.
+            if (!this.m_info.y.D(key, (FRS)this.m_key))
             {
-                if (!this.m_info.y.D(key, (FRS)this.m_key))
-                {
-                    throw new RjR(119, "Subkey signature is not valid!");
-                }
+                throw new RjR(119, "Subkey signature is not valid!");
             }
             for (int index = 0; index < this.m_signatures.v(); index++)
             {
