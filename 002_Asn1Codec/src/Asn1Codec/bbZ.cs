@@ -391,7 +391,7 @@ namespace Asn1Codec
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return Address == null ? 0 : Address.GetHashCode();
 		}
 
 		public string GetText7()
