@@ -690,7 +690,7 @@ namespace kwo170n
 
         public override int GetHashCode()
         {
-            int result = base.GetHashCode();
+            int result = igs == null ? 0 : igs.GetHashCode();
             return result;
         }
 
