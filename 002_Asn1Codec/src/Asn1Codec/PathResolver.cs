@@ -152,7 +152,7 @@ namespace Asn1Codec
 					return true;
 				}
 			}
-			else
+			else if (current.GetDepth() < this.state.Left.GetCount())
 			{
 				PathSegment2 segment = (PathSegment2)this.state.Left.PeekItem(current.GetDepth());
 				if (current.Matches(node, segment))
