@@ -38,6 +38,21 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void OneStepPathMatchesTheRootButNotItsChild()
+    {
+      var resolver = new Asn1Codec.PathResolver();
+      Assert.Equal(0, resolver.ParsePath("/root"));
+      var root = new Asn1Codec.NameMatchSet();
+      root.SetText("root");
+      var child = new Asn1Codec.NameMatchSet();
+      child.SetText("item");
+      resolver.UpdateNode(null, root);
+      Assert.True(resolver.MatchNode(root));
+      resolver.UpdateNode(root, child);
+      Assert.False(resolver.MatchNode(child));
+    }
+
+    [Fact]
     public void TokenNotFollowedBySeparatorLeavesPathAsGiven()
     {
       Assert.Equal("%APPDATA%x/a.txt", Asn1Codec.FolderResolver.ResolveFolderPath("%APPDATA%x/a.txt"));
