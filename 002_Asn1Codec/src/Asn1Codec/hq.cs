@@ -58,7 +58,8 @@ namespace Asn1Codec
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			int hash = (Category == null) ? 0 : Category.GetHashCode();
+			return (hash * 31) + ((Name3 == null) ? 0 : Name3.GetHashCode());
 		}
 		public override string ToString()
 		{
