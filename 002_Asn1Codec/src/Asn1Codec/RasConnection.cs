@@ -309,9 +309,10 @@ namespace Asn1Codec {
 				int result = Ras.RasGetAutodialAddress.Invoke(null, 0, RawPcapSniffer.ToHandle<StructBase>(autoDial, 476, 418), ref autoDialSize, out entryCount);
 				this._wrap.C = EnumCache.Xa<RASAUTODIALENTRY>(autoDial, 374, 'ĥ');
 				result = Ras.RasGetEntryProperties.Invoke(null, this._wrap.C, RawPcapSniffer.ToHandle<StructBase>(this._entry, 350, 288), ref entrySize, 0, 0);
-				// 603 means the first call reported the size it needs in entrySize, so the call is
-				// repeated once.
+				// 603 means the first call reported the size it needs in entrySize; the call is
+				// repeated once with the structure's own size.
 				if (result == 603) {
+					entrySize = MelmeTro.includes.footer_rst.GetStructSize<StructBase>(this._entry, '\u0379', '͝');
 					result = Ras.RasGetEntryProperties.Invoke(null, this._wrap.C, RawPcapSniffer.ToHandle<StructBase>(this._entry, 15, 113), ref entrySize, 0, 0);
 				}
 			}
@@ -326,10 +327,12 @@ namespace Asn1Codec {
 				{
 					this._entry = new RASENTRY();
 
+					size = MelmeTro.includes.footer_rst.GetStructSize<StructBase>(this._entry, 'Ĺ', 'ĝ');
 					result = Ras.RasGetEntryProperties.Invoke(GetPhonebookPath(), this._wrap.C, RawPcapSniffer.ToHandle<StructBase>(this._entry, 639, 513), ref size, 0, 0);
 					this.LogDebug("1GetEP={0} size:{1}", new object[] {result, size});
 
 					if (result == 603) {
+						size = MelmeTro.includes.footer_rst.GetStructSize<StructBase>(this._entry, 'Ĺ', 'ĝ');
 						result = Ras.RasGetEntryProperties.Invoke(GetPhonebookPath(), this._wrap.C, (IntPtr)(StructBase)this._entry, ref size, 0, 0);
 						this.LogDebug("2GetEP={0} size:{1}", new object[] {result, size});
 					}
