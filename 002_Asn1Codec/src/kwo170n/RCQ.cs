@@ -831,12 +831,13 @@ namespace kwo170n
                         default(int),
                         0
                     );
-                // 603 means the buffer was too small. entrySize was updated through ref, so the
-                // same call is tried once more with the new size.
+                // 603 means the buffer was too small. The same call is tried once more with the
+                // structure's own size.
                 if (
                     result == 603
                     )
                 {
+                    entrySize = state.l.q;
                     result =
                         EMZ.frq(
                             null,
@@ -878,6 +879,7 @@ namespace kwo170n
                 {
                     state.l =
                         new EiH();
+                    propertiesSize = state.l.q;
                     result =
                         EMZ.frq(
                             GetPhonebookPath(),
@@ -893,11 +895,12 @@ namespace kwo170n
                         result,
                         propertiesSize
                     );
-                    // Second try, after the ref size was corrected by the call above.
+                    // Second try, with the structure's own size.
                     if (
                         result == 603
                     )
                     {
+                        propertiesSize = state.l.q;
                         result = EMZ.frq
                             (
                                 GetPhonebookPath(),
