@@ -854,7 +854,7 @@ namespace Asn1Codec
             {
                 if (modulus.hi(0))
                 {
-                    return CryptoHelper.FindPrimeCandidate(lower, upper, BigNumber.geq.d(remainder).g(modulus).F(two).i(remainder), modulus.g(two));
+                    return CryptoHelper.FindPrimeCandidate(lower, upper, BigNumber.geq.d(remainder).F(two).g(modulus).i(remainder), modulus.g(two));
                 }
                 // Moves lower up to the first value at or above lower that is congruent to
                 // remainder modulo modulus.
