@@ -505,7 +505,7 @@ namespace SqlFunctions
 			}
 			else if (modulus.hi(0))
 			{
-				result = CryptoHelper.FindInRange(lower, upper, BigNumber.ONE.subtract(value).multiply(modulus).mod(two).add(value), modulus.multiply(two));
+				result = CryptoHelper.FindInRange(lower, upper, BigNumber.ONE.subtract(value).mod(two).multiply(modulus).add(value), modulus.multiply(two));
 			}
 			else
 			{
@@ -638,7 +638,7 @@ namespace SqlFunctions
 			{
 				return false;
 			}
-			if (data[pos++] != 2)
+			if (data[pos++] != 2 || pos >= length)
 			{
 				return false;
 			}
