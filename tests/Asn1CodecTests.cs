@@ -1627,6 +1627,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PrimeForAnEvenResidueOfAnOddModulusKeepsTheResidue()
+    {
+      // 32750 is even and 1 mod the odd prime 32749, so the prime found must be 1 mod 32749.
+      var modulus = Asn1Codec.BigNumber.valueOf(32749);
+      var prime = Asn1Codec.CryptoHelper.GeneratePrime(Asn1Codec.BigNumber.valueOf(40000), Asn1Codec.BigNumber.valueOf(10000000), Asn1Codec.BigNumber.valueOf(32750), modulus, new Random(1));
+      Assert.NotNull(prime);
+      Assert.Equal("1", prime.mod(modulus).ToString());
+      Assert.True(prime.isProbablePrime(20));
+    }
+
+    [Fact]
     public void Poly1305TagMatchesTheRfc8439Vector()
     {
       byte[] key = Enumerable.Range(0, 32).Select(i => Convert.ToByte("85d6be7857556d337f4452fe42d506a80103808afb0db2fd4abff6af4149f51b".Substring(i * 2, 2), 16)).ToArray();
