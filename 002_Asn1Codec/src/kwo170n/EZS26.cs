@@ -374,9 +374,6 @@ namespace kwo170n
             algorithmLists.D.Add("rc4");
 
             SymmetricAlgorithms.Add("aes");
-            // The list says "aesgcm" while CreateSymmetricAlgorithm matches "aes-gcm". The two
-            // spellings differ, so a name that passes the check is not necessarily one that can be
-            // created.
             SymmetricAlgorithms.Add("aesgcm");
             SymmetricAlgorithms.Add("3des");
             SymmetricAlgorithms.Add("tripledes");
@@ -661,7 +658,7 @@ namespace kwo170n
             else if (name.Equals("rijndael")) {
                 result = new RES();
             }
-            else if (name.Equals("aes-gcm")) {
+            else if (name.Equals("aes-gcm") || name.Equals("aesgcm")) {
                 result = new Eua();
             }
             else if (name.Equals("chacha20")) {
