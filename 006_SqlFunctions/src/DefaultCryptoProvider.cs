@@ -316,7 +316,7 @@ namespace SqlFunctions
             {
                 result = new RijndaelCipher();
             }
-            else if (lowerName.Equals("aes-gcm"))
+            else if (lowerName.Equals("aes-gcm") || lowerName.Equals("aesgcm"))
             {
                 result = new GcmCore();
             }
