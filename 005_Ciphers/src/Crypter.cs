@@ -558,7 +558,7 @@ namespace Ciphers
             {
                 algorithm = new Asn1Codec.ir();
             }
-            else if (key.Equals("aes-gcm"))
+            else if (key.Equals("aes-gcm") || key.Equals("aesgcm"))
             {
                 algorithm = new GcmMode();
             }
