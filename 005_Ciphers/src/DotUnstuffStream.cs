@@ -98,7 +98,7 @@ namespace Ciphers
                     {
                         // The offset is not advanced, so the same '.' is copied again on the next
                         // pass with the line-start flag cleared. This emits the second dot.
-                        destination[i1++] = (byte)46;
+                        destination[offset + i1++] = (byte)46;
                         b2 = false;
                         this.readBuffer.IsComplete = b2;
                         continue;
@@ -109,7 +109,7 @@ namespace Ciphers
                 b2 = this.readBuffer.Data[this.readBuffer.Offset] == 10;
                 this.readBuffer.IsComplete = b2;
                 byte[] al1 = destination;
-                int i6 = i1++;
+                int i6 = offset + i1++;
                 byte[] al2 = this.readBuffer.Data;
                 int i7 = (i3 = this.readBuffer.Offset);
                 i4 = i3 + 1;
