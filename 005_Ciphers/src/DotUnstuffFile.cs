@@ -78,7 +78,7 @@ namespace Ciphers
                     {
                         // The offset stays on the '.' so the next pass copies it again with
                         // AtLineStart false. This produces the doubled dot.
-                        destination[i1++] = (byte)46;
+                        destination[offset + i1++] = (byte)46;
                         b2 = false;
                         this.AtLineStart = b2;
                         continue;
@@ -89,7 +89,7 @@ namespace Ciphers
                 this.AtLineStart = b2;
                 
                 byte[] al1 = destination;
-                int i6 = i1++;
+                int i6 = offset + i1++;
                 
                 byte[] al2 = this.pending;
                 int i7 = this.pendingOffset;
