@@ -436,12 +436,12 @@ namespace Asn1Codec {
         }
 
         public byte[] HashDataSha256(byte[] bData) {
-            HashAlgorithm hashAlgorithm = new Sha1Hash();
+            HashAlgorithm hashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA256");
             return SignHash(hashAlgorithm.ComputeHash(bData));
         }
 
         public bool VerifyDataSha256(byte[] bData, byte[] bSignature) {
-            HashAlgorithm hashAlgorithm = new Sha1Hash();
+            HashAlgorithm hashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA256");
             return VerifyHash(hashAlgorithm.ComputeHash(bData), bSignature);
         }
 
