@@ -563,6 +563,7 @@ namespace Asn1Codec
 			else
 			{
 				child.nextSibling = firstChild;
+				child.previousSibling = null;
 				firstChild.previousSibling = child;
 				firstChild = child;
 			}
@@ -633,8 +634,7 @@ namespace Asn1Codec
 		public PathNode GetChildAt(int index)
 		{
 			PathNode node = firstChild;
-			// An index past the end yields null, which makes InsertAfter prepend rather than
-			// append.
+			// An index past the end yields null.
 			while (index-- > 0 && node != null)
 			{
 				node = node.nextSibling;
@@ -644,7 +644,8 @@ namespace Asn1Codec
 
 		public void InsertAtPosition(PathNode child, int index)
 		{
-			PathNode after = GetChildAt(index);
+			child.parent = this;
+			PathNode after = index > 0 ? GetChildAt(index - 1) : null;
 			this.InsertAfter(after, child);
 		}
 
