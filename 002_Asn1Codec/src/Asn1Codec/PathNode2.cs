@@ -511,6 +511,7 @@ namespace Asn1Codec
 				else
 				{
           newNode.nextSibling.Value = Encoder;
+          newNode.previousSibling = null;
           Encoder.previousSibling = newNode;
           Encoder = newNode;
 				}			
@@ -589,7 +590,8 @@ namespace Asn1Codec
 
 			public void InsertAt(PathNode2 newNode, int position)
 			{
-				PathNode2 curNode = GetChildAt(position);
+				newNode.parent = this;
+				PathNode2 curNode = position > 0 ? GetChildAt(position - 1) : null;
                 InsertAfter(curNode, newNode);
 			}
 
