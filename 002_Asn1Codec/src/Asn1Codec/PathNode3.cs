@@ -788,6 +788,7 @@ namespace Asn1Codec
             else
             {
                 child.ControlChannel = this.firstChild;
+                child.WriteChannel = null;
                 this.firstChild.WriteChannel = child;
                 this.firstChild = child;
             }
