@@ -459,6 +459,7 @@ node.links.Secondary = null as XPathNode;
 else
 {
 node.links.Tertiary = (XPathNode)this.firstChild;
+node.links.Secondary = null as XPathNode;
 this.firstChild.links.Secondary = node as XPathNode;
 this.firstChild = node;
 }
@@ -531,7 +532,7 @@ return node;
 public void InsertAt(XPathNode node, int index)
 {
 node.links.Primary = this as XPathNode;
-XPathNode anchor = this.GetChildAt(index);
+XPathNode anchor = index > 0 ? this.GetChildAt(index - 1) : null;
 this.InsertAfter(anchor, node);
 } // InsertAt
 public void InsertChildAt(XPathNode node, int index)
