@@ -53,6 +53,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PathNodeInsertedAtTheFrontIsFirstAndCanBeRemoved()
+    {
+      var root = new Asn1Codec.PathNode(null, "feed", 0);
+      Asn1Codec.PathNode a = new Asn1Codec.PathNode(null, "a", 0), b = new Asn1Codec.PathNode(null, "b", 0), c = new Asn1Codec.PathNode(null, "c", 0);
+      root.AddChild(a);
+      root.AddChild(b);
+      root.InsertChild(c, 0);
+      Assert.Same(c, root.GetChildAt(0));
+      root.Remove(c);
+      Assert.Equal(2, root.GetChildCount());
+      Assert.Same(a, root.GetChildAt(0));
+    }
+
+    [Fact]
     public void TokenNotFollowedBySeparatorLeavesPathAsGiven()
     {
       Assert.Equal("%APPDATA%x/a.txt", Asn1Codec.FolderResolver.ResolveFolderPath("%APPDATA%x/a.txt"));
