@@ -455,6 +455,7 @@ namespace Ciphers {
             }
             else {
                 node.NextNode = this.firstChild;
+                node.PreviousNode = null;
                 this.firstChild.PreviousNode = node;
                 this.firstChild = node;
             }
@@ -518,12 +519,9 @@ namespace Ciphers {
             }
             return child;
         }
-        /// <summary>
-        /// Inserts after the child at the index, so index 0 places the node second. An index past
-        /// the end, or an empty list, puts the node first.
-        /// </summary>
         public void InsertChildAt(FeedNode node, int index) {
-            FeedNode before = this.GetChildAt(index);
+            node.ParentNode = this;
+            FeedNode before = index > 0 ? this.GetChildAt(index - 1) : null;
             this.InsertAfter(before, node);
         }
         public void AddChildAt(FeedNode node, int index) {
