@@ -567,6 +567,7 @@ namespace Ciphers
 			else
 			{
 				child.nextSibling = links.FirstChild as TreeNode;
+				child.links.Previous = null;
 				TreeNode first = links.FirstChild as TreeNode;
 				first.links.Previous = child;
 				links.FirstChild = child;
@@ -647,13 +648,10 @@ namespace Ciphers
 			return result;
 		}
 
-		/// <summary>
-		/// The child goes after the child at the given index, so it lands at index+1. An index past
-		/// the end makes the after node null, and the child is then placed first.
-		/// </summary>
 		public void InsertAt(TreeNode child, int index)
 		{
-			TreeNode after = GetChildAt(index);
+			child.Input = this;
+			TreeNode after = index > 0 ? GetChildAt(index - 1) : null;
 			InsertAfter(after, child);
 		}
 
