@@ -95,13 +95,15 @@ namespace Asn1Codec
 			base.d = tag;
 		}
 
-		/// <summary>
-		/// The copy is shallow, so the clone shares the same buffer and holder, and appends through
-		/// either object are seen by both.
-		/// </summary>
 		public override object Clone()
 		{
-			object copy = base.MemberwiseClone();
+			TextPayload copy = (TextPayload)base.MemberwiseClone();
+			int length = GetLength();
+			copy.holder = new FtpSession.ScratchHolder();
+			copy.holder.Payload = holder.Payload;
+			copy.buffer = new ByteBuilder();
+			copy.buffer.SetEncoding("UTF-8");
+			copy.buffer.AssignPrefix(GetBytes(0, length), length);
 			return copy;
 		}
 	}
