@@ -92,6 +92,7 @@ namespace Asn1Codec
                 if (!this.indefinite && this.length == 0)
                 {
                     this.complete = true;
+                    this.OnContentRead();
                     return offset;
                 }
                 if (this.requireEnd)
