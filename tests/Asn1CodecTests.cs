@@ -1641,6 +1641,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void EmptyElementReadWholeIsWrittenBackUnderItsTag()
+    {
+      var reader = new Asn1Codec.BerPrimitiveReader();
+      reader.ReadComplete(new byte[] { 0xA1, 0x00 });
+      var codec = new Asn1Codec.BerCodec();
+      reader.WriteTo(codec);
+      Assert.Equal(new byte[] { 0xA1, 0x00 }, codec.ToBytes());
+    }
+
+    [Fact]
     public void PrimeForAnEvenResidueOfAnOddModulusKeepsTheResidue()
     {
       // 32750 is even and 1 mod the odd prime 32749, so the prime found must be 1 mod 32749.
