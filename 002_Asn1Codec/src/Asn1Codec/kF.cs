@@ -545,11 +545,12 @@ namespace Asn1Codec
                 if (this.headerRead == false)
                     return offset;
 
-                // A definite zero-length element completes here without running DecodeValue,
-                // CheckTag or OnDecoded.
+                // A definite zero-length element completes here without running DecodeValue or
+                // CheckTag; OnDecoded still runs.
                 if (this.indefinite == false && this.contentLength == 0)
                 {
                     this.complete = true;
+                    this.OnDecoded();
                     return offset;
                 }
                 if (this.definite == true)
