@@ -87,11 +87,11 @@ namespace kwo170n
                 {
                     return offset;
                 }
-                // A zero-length definite element is complete right after its header, so Yd is never
-                // called for it.
+                // A zero-length definite element is complete right after its header; jM still runs.
                 if (!M && m == 0)
                 {
                     P = true;
+                    jM();
                     return offset;
                 }
                 if (checkTag)
