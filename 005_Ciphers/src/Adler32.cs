@@ -628,11 +628,12 @@ namespace Ciphers
 				{
 					return offset;
 				}
-				// A definite length of 0 finishes the element with Value left empty, and AfterRead
-				// is not called.
+				// A definite length of 0 finishes the element with Value left empty; AfterRead still
+				// runs.
 				if (!IsEndMarked && Length == 0)
 				{
 					IsDone = true;
+					AfterRead();
 					return offset;
 				}
 				if (ValidateTag)
