@@ -70,12 +70,13 @@ namespace	SqlFunctions
 				{
 					return offset;
 				}
-				// A zero-length definite element is complete right after its header, so
-				// ParseContent is never called for it.
+				// A zero-length definite element is complete right after its header; ParseContent
+				// still runs.
 				cmpVal = Indefinite || (this.ContentLength != 0);
 				if (!cmpVal)
 				{
 					Complete = true;
+					this.ParseContent();
 					return offset;
 				}
 				cmpVal = !CheckTag;
