@@ -75,7 +75,7 @@ namespace Asn1Codec
 				CacheEntry4.TransformBlocks<HashAlgorithm>((HashAlgorithm)md5, secret, 0, secret.Length, secret, 0, '\u001f', 108);
 				MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>((HashAlgorithm)md5, innerHash, 0, innerHash.Length, 443, 457);
 				byte[] outerHash = CryptoHelper3.GetHashValue((HashAlgorithm)md5);
-				Clock.c(outerHash, 0, result, offset, outerHash.Length);
+				Clock.c(outerHash, 0, result, offset, Math.Min(outerHash.Length, remaining));
 				remaining -= outerHash.Length;
 				offset += outerHash.Length;
 				count++;
