@@ -85,9 +85,7 @@ namespace kwo170n
 				md5.TransformBlock(key, 0, key.Length, key, 0);
 				md5.TransformFinalBlock(digest, 0, digest.Length);
 				digest = md5.Hash;
-				// Copies the full 16-byte digest, so a length that is not a multiple of 16
-				// overruns the result on the last round.
-				nFj.x<System.Array, System.Array>(digest, 0, result, offset, digest.Length, 387, 467);
+				nFj.x<System.Array, System.Array>(digest, 0, result, offset, System.Math.Min(digest.Length, remaining), 387, 467);
 				remaining -= digest.Length;
 				offset += digest.Length;
 				count++;
