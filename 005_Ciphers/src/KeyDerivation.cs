@@ -111,9 +111,7 @@ namespace Ciphers
 				HashBlockWriter.Q<HashAlgorithm> (md5, secret, 0, secret.Length, secret, 0, 315, 347);
 				ZipEntryMetadata.FinalizeTransform<HashAlgorithm> (md5, inner, 0, inner.Length, 258, 299);
 				byte[] block = (byte[])CryptoBridge.GetHashValue (md5);
-				// Copies the whole block, so length must be a multiple of 16 or the final copy
-				// runs past output.
-				ArrayUtil.m (block, 0, output, offset, block.Length);
+				ArrayUtil.m (block, 0, output, offset, System.Math.Min (block.Length, remaining));
 				remaining -= block.Length;
 				offset += block.Length;
 				count++;
