@@ -115,6 +115,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void Ssl3KeyBlockOfAnyLengthIsThePrefixOfALongerOne()
+    {
+      byte[] secret = Enumerable.Range(1, 48).Select(i => (byte)i).ToArray(), seed = Enumerable.Range(100, 64).Select(i => (byte)i).ToArray();
+      byte[] inner = System.Security.Cryptography.SHA1.Create().ComputeHash(new byte[] { 65 }.Concat(secret).Concat(seed).ToArray());
+      byte[] full = Asn1Codec.KeyDerivation2.DeriveLegacyPbkdf1(secret, seed, 32);
+      Assert.Equal(System.Security.Cryptography.MD5.Create().ComputeHash(secret.Concat(inner).ToArray()), full.Take(16).ToArray());
+      Assert.Equal(full.Take(20).ToArray(), Asn1Codec.KeyDerivation2.DeriveLegacyPbkdf1(secret, seed, 20));
+    }
+
+    [Fact]
     public void RijndaelAlgorithmEncryptsAsAesCbc()
     {
       byte[] key = new byte[16], iv = new byte[16], data = new byte[32];
