@@ -780,9 +780,8 @@ namespace kwo170n
                 output.Write(etb, 0, written);
                 total += written;
 
-                // Copy data left to the beginning etb
-                Array.Copy(etb, offset + available - written, etb, 0, available - written);
-                offset = available - written;
+                // TransformBlock consumes all it is given, so the next read starts at the front
+                offset = 0;
             }
 
             if (pending)
@@ -821,7 +820,7 @@ namespace kwo170n
             // When vn(0) holds for the exponent, both values are rewritten and the search recurses
             // with the exponent multiplied by 2.
             if (exponent.vn(0))
-                return SearchCandidate(lower, upper, Asn1Codec.BigNumber.gdi.L(baseValue).P(exponent).u(t2).T(baseValue), exponent.P(t2));
+                return SearchCandidate(lower, upper, Asn1Codec.BigNumber.gdi.L(baseValue).u(t2).P(exponent).T(baseValue), exponent.P(t2));
 
             lower = baseValue.L(lower).u(exponent).T(lower);
 
