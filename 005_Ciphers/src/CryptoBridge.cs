@@ -387,10 +387,9 @@ namespace Ciphers
 				outCount = tlen > 0 ? tr.TransformBlock(input, ostart, tlen, input, 0) : 0;
 				ioout.WriteRange(input, 0, outCount);
 				total += outCount;
-				// Input that TransformBlock did not consume is moved to the start of the buffer,
-				// and ostart makes the next read go after it.
-				Array.Copy(input, ostart + tlen - outCount, input, 0, tlen - outCount);
-				ostart = tlen - outCount;
+				// TransformBlock consumes all the input it is given, so the next read starts at
+				// the front of the buffer.
+				ostart = 0;
 			}
 			// If nothing was ever read, TransformFinalBlock is not called, so empty input produces
 			// no output, not even a padding block.
@@ -416,7 +415,7 @@ namespace Ciphers
 			// the modulus halved.
 			if (modulus.iD(0)) 
 			{
-				return FindRootInRange(low, high, CipherKey.P.a(value).D(modulus).U(two).E(value), modulus.D(two));
+				return FindRootInRange(low, high, CipherKey.P.a(value).U(two).D(modulus).E(value), modulus.D(two));
 			}
 			low = value.a(low).U(modulus).E(low);
 			if (low.iM(high) == 1)
