@@ -299,6 +299,20 @@ namespace MelmeTro.Tests
         cipher.ProcessBlock(AeadPlaintext, 0, AeadPlaintext.Length);
         Assert.Equal(Hex("1AE10B594F09E26A7E902ECBD0600691"), cipher.GetTag());
       }
+      // A final block that follows another without Initialize (a transform's TransformFinalBlock
+      // called twice) seals a new message under the same key and nonce, so it gets the same tag.
+      for (int n = 0; n < 2; n++)
+      {
+        cipher.ProcessBlock(AeadPlaintext, 0, AeadPlaintext.Length);
+        Assert.Equal(Hex("1AE10B594F09E26A7E902ECBD0600691"), cipher.GetTag());
+      }
+      var sqlCipher = new SqlFunctions.ChaCha20Poly1305Cipher();
+      sqlCipher.Initialize(AeadKey, AeadNonce, AeadData, null, 128, 0, true);
+      for (int n = 0; n < 2; n++)
+      {
+        sqlCipher.ProcessSegment(AeadPlaintext, 0, AeadPlaintext.Length);
+        Assert.Equal(Hex("1AE10B594F09E26A7E902ECBD0600691"), sqlCipher.GetTag());
+      }
     }
 
     [Fact]

@@ -97,6 +97,7 @@ namespace SqlFunctions {
         private void InitMacKey(byte[] key, byte[] nonce, long counter) {
             byte[] macKey = new byte[0x40];
             this.cipher.Reset();
+            this.mac.Reset();
             this.cipher.SetKeyAndNonce(key, nonce, counter);
             this.cipher.XorKeyStream(macKey);
             this.mac.SetKey(macKey);

@@ -154,6 +154,7 @@ namespace Asn1Codec
 		{
 			object macKey = new byte[64];
 			cipher.Reset();
+			mac.Reset();
 			cipher.SetKeyNonce(keyBytes, nonceBytes, counter);
 			cipher.Update(macKey as byte[]);
 			mac.LoadKey(macKey as byte[]);
