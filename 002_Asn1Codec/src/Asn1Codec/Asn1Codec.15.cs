@@ -767,6 +767,7 @@ namespace Asn1Codec {
 			mode=cipherMode;
 			padding=paddingMode;
 			att=key!=null?(byte[])EncryptingStream.CloneValue<Array>(key, 592, 535):null;
+			startIv=att!=null?(byte[])att.Clone():null;
 			// The IV buffer is exactly one block long.
 			iv=new byte[blockSize];
 			// Sized for two blocks because TransformCts holds back up to 2*blockSize bytes between

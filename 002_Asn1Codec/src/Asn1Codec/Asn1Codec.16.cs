@@ -6,20 +6,8 @@ namespace Asn1Codec
 {
 	internal abstract partial class EncryptModeBase : CipherTransformBase
 	{
-		private byte[] startIv;
-
 		protected EncryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
-			this.startIv = (this.att != null) ? (byte[])this.att.Clone() : null;
-		}
-
-		/// <summary>
-		/// After a final block the transform starts again from its IV, ready for the next message.
-		/// </summary>
-		private void ResetChain()
-		{
-			this.att = (this.startIv != null) ? (byte[])this.startIv.Clone() : null;
-			this.aty = 0;
 		}
 
 		/// <summary>
@@ -308,11 +296,8 @@ namespace Asn1Codec
 
 	internal abstract partial class DecryptModeBase : CipherTransformBase
 	{
-		private byte[] startIv;
-
 		protected DecryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
-			this.startIv = (this.att != null) ? (byte[])this.att.Clone() : null;
 		}
 
 		protected override void G(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
@@ -530,8 +515,7 @@ namespace Asn1Codec
 				paramArray = array2;
 			}
 			// As on the encrypt side, the next message starts again from the IV.
-			this.att = (this.startIv != null) ? (byte[])this.startIv.Clone() : null;
-			this.aty = 0;
+			this.ResetChain();
 			return paramArray;
 		}
 

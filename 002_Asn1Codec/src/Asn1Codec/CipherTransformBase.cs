@@ -21,6 +21,8 @@ namespace Asn1Codec
         protected internal byte[] iv;
         /// <summary>The chaining value: the IV at first, then the last block of the chain.</summary>
         protected internal byte[] att;
+        /// <summary>A copy of the IV as given, which ResetChain puts back into att.</summary>
+        private byte[] startIv;
         protected internal CipherMode mode;
         protected internal PaddingMode padding;
         /// <summary>When set, the whole input is transformed as one unit (X).</summary>
@@ -64,6 +66,15 @@ namespace Asn1Codec
         protected virtual void C()
         {
             throw new NotSupportedException("This transform does not decrypt.");
+        }
+
+        /// <summary>
+        /// After a final block the transform starts again from its IV, ready for the next message.
+        /// </summary>
+        protected void ResetChain()
+        {
+            this.att = (this.startIv != null) ? (byte[])this.startIv.Clone() : null;
+            this.aty = 0;
         }
 
         protected int o(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
