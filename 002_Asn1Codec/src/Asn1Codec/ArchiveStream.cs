@@ -280,15 +280,12 @@ namespace Asn1Codec
             if (this.stream != null)
             {
                 int value = this.stream.ReadByte();
-                if (value > -1)
-                {
-                    entry.Offset += 1L;
-                }
                 // At the end of a stream this throws, as the array does at its end.
                 if (value < 0)
                 {
                     throw new IOException("End of input reached.");
                 }
+                entry.Offset += 1L;
                 return (byte)value;
             }
             // Unlike ReadByte, this returns the raw byte.
