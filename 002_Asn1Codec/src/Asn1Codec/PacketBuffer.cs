@@ -370,20 +370,14 @@ namespace Asn1Codec
         {
             byte[] bytes = PemEncodingHelper.EncodeDefault(text);
             int count = 0;
-            // Stops after the first zero byte in the encoded text, so anything after an embedded
-            // zero is not written.
+            // Writes the encoded text up to its first zero byte and then one zero, so anything
+            // after an embedded zero is not written and the string always ends in a zero.
             while (count < bytes.Length && bytes[count] != 0)
             {
                 count++;
             }
-            WriteBytesRange(bytes, 0, count < bytes.Length ? count + 1 : count);
-            if (count == bytes.Length)
-            {
-                // Appends the terminator only when the whole encoding was written with no zero
-                // found.
-                WriteByteValue(0);
-                return;
-            }
+            WriteBytesRange(bytes, 0, count);
+            WriteByteValue(0);
         }
 
         /// <summary>
