@@ -20,23 +20,18 @@ namespace Asn1Codec
 
 		public static string NormalizeAddress(string address, string domain)
 		{
-			// Checking for a result >= 0 means a '<' in any position, the first included, is treated as a
-			// bracket.
-			bool hasBracket = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 273, 'ĺ') >= 0;
-			if (hasBracket)
+			// Adding 1 to the index of '<' gives a result > 0 for a '<' in any position, the first included.
+			int start = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 778, '̡') + 1;
+			if (start > 0)
 			{
-				int start = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 778, '̡') + 1;
-				if (start > 0)
+				int end = ArticleInfo.FindIndex<string, string>(domain, ">", start, 'Ĭ', 'Ŝ');
+				if (end > start)
 				{
-					int end = ArticleInfo.FindIndex<string, string>(domain, ">", start, 'Ĭ', 'Ŝ');
-					if (end > start)
-					{
-						domain = PemEncodingHelper.SubstringRange(domain, start, end);
-					}
-					else
-					{
-						domain = PemEncodingHelper.SubstringFrom(domain, start);
-					}
+					domain = PemEncodingHelper.SubstringRange(domain, start, end);
+				}
+				else
+				{
+					domain = PemEncodingHelper.SubstringFrom(domain, start);
 				}
 			}
 			bool lacksAt = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(address, "@", 370, 'ř') < 0;

@@ -143,20 +143,17 @@ namespace Ciphers
     public static string CreateTokenOfLength(CryptoProviderBase provider, int length) { long seed = ArrayUtil.GetTickCount() + FeedFetchState2.ComputeHash<object>(provider, 734, 'ˏ') + FeedFetchState2.ComputeHash<object>(new object(), 444, 'ƭ'); var bytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(FeedSource.ConcatParts<object, object, object>("", FeedFetchState2.ComputeHash<object>(provider, 983, 'φ'), seed, '+', 121)); string rv = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.RunTransformAll(8, Asn1Codec.PemEncodingHelper.RunTransformAll(length, bytes))) as string; return rv; }
     public static string NormalizeAddress(string address, string sender)
     {
-      if (sender.IndexOf("<") >= 0)
+      int start = sender.IndexOf("<") + 1;
+      if (start > 0)
       {
-        int start = sender.IndexOf("<") + 1;
-        if (start > 0)
+        int end = sender.IndexOf(">", start);
+        if (end > start)
         {
-          int end = sender.IndexOf(">", start);
-          if (end > start)
-          {
-            sender = sender.Substring(start, end - start);
-          }
-          else
-          {
-            sender = sender.Substring(start);
-          }
+          sender = sender.Substring(start, end - start);
+        }
+        else
+        {
+          sender = sender.Substring(start);
         }
       }
       if (address.IndexOf("@") < 0)

@@ -37,20 +37,17 @@ namespace Asn1Codec
 		/// </summary>
 		public static string NormalizeMailAddress(string c, string d)
 		{
-			if (StringIndexer.N<string, string>(d, "<", 179, 195) >= 0)
+			int e = StringIndexer.N<string, string>(d, "<", 902, 1014) + 1;
+			if (e > 0)
 			{
-				int e = StringIndexer.N<string, string>(d, "<", 902, 1014) + 1;
-				if (e > 0)
+				int f = XmlNamespaceDeclaration.E(d, ">", e, 745, 657);
+				if (f > e)
 				{
-					int f = XmlNamespaceDeclaration.E(d, ">", e, 745, 657);
-					if (f > e)
-					{
-						d = BufferHelper.o(d, e, f);
-					}
-					else
-					{
-						d = BufferHelper.Substring2(d, e);
-					}
+					d = BufferHelper.o(d, e, f);
+				}
+				else
+				{
+					d = BufferHelper.Substring2(d, e);
 				}
 			}
 			if (StringIndexer.N<string, string>(c, "@", 601, 553) < 0)

@@ -29,20 +29,17 @@ namespace kwo170n
         public static string QualifyAddress(string address, string reference)
         {
             // A '<' anywhere, the first place included, selects the bracketed part.
-            if (reference.IndexOf("<") >= 0)
+            int start = reference.IndexOf("<") + 1;
+            if (start > 0)
             {
-                int start = reference.IndexOf("<") + 1;
-                if (start > 0)
+                int end = reference.IndexOf(">", start);
+                if (end > start)
                 {
-                    int end = reference.IndexOf(">", start);
-                    if (end > start)
-                    {
-                        reference = Rjk.Sk(reference, start, end);
-                    }
-                    else
-                    {
-                        reference = Rjk.BI(reference, start);
-                    }
+                    reference = Rjk.Sk(reference, start, end);
+                }
+                else
+                {
+                    reference = Rjk.BI(reference, start);
                 }
             }
             // An address that already holds '@' is returned unchanged. A reference with no '@', or
