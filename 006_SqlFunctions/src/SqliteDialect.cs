@@ -123,13 +123,13 @@ namespace SqlFunctions
             return new SqliteDialect();
         }
 
-        protected internal String BuildSqlText(SqlParser parser, bool rewriteColumns)
+        protected internal String BuildSqlText(SqlParser parser)
         {
             SqlBuilder builder = SqlBuilder.CreateBuilder(this.GetDialect());
             builder.SetBuildOptions(GetRebuildOptions());
             builder.SetStatement(parser.GetStatement());
             SqlCollection<SqlColumn> columns = null;
-            if (rewriteColumns && parser.GetSelect() != null)
+            if (parser.GetSelect() != null)
             {
                 columns = new SqlCollection<SqlColumn>();
                 foreach (SqlColumn column in parser.GetSelect().GetColumns())
@@ -194,7 +194,7 @@ namespace SqlFunctions
 
         public override string BuildStatement(SqlParser parser)
         {
-            return BuildSqlText(parser, true);
+            return BuildSqlText(parser);
         }
 
         private SqlFormulaColumn RewriteFormulaColumn(SqlFormulaColumn sFormulaColumn)

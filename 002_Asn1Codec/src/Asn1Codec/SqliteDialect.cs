@@ -108,15 +108,15 @@ namespace Asn1Codec {
             return (ConnectionProvider)new SqliteDialect();
         }
 
-        protected internal string BuildStatementSql(SqlParser parser, bool changeType) {
+        protected internal string BuildStatementSql(SqlParser parser) {
              SqlBuilder  builder         = (SqlBuilder)SqlBuilder.CreateBuilder(this.GetDialect());
                          builder.SetBuildOptions(GetRebuildOptions());
                          builder.SetStatement(parser.GetStatement());
 
             SqlCollection<SqlColumn> newCols = null;
-            // Formula columns are rewritten only when changeType is set and the statement has a
-            // select; this keeps the original column order.
-            if (changeType && parser.GetSelect() != null) {
+            // Formula columns are rewritten only when the statement has a select; this keeps the
+            // original column order.
+            if (parser.GetSelect() != null) {
                 newCols = new SqlCollection<SqlColumn>();
                 foreach (SqlColumn col in parser.GetSelect().GetColumns()) {
                     if (col is SqlFormulaColumn) {
@@ -183,7 +183,7 @@ namespace Asn1Codec {
         }
 
         public override string BuildStatement(SqlParser parser) {
-            return this.BuildStatementSql(parser, true);
+            return this.BuildStatementSql(parser);
         }
 
         private SqlFormulaColumn ConvertFormula(SqlFormulaColumn formula) {
