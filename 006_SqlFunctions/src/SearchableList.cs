@@ -30,7 +30,7 @@ namespace SqlFunctions
         public void Sort()
         {
             items.Sort(Compare);
-            nameIndex = null;
+            ClearIndex();
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace SqlFunctions
         public void Remove(TItem obj)
         {
             items.Remove(obj);
-            nameIndex = null;
+            ClearIndex();
         }
 
         public virtual string GetColumnName3(int columnIndex, string property)
