@@ -684,6 +684,24 @@ namespace Asn1Codec
             return (string)commandText;
         }
 
+        // 101 and 5 are mapped explicitly; any other value is cast straight to CommandType, so
+        // it must already be a valid CommandType number.
+        private CommandType ResolveCommandType()
+        {
+            if (commandType == 101)
+            {
+                return CommandType.StoredProcedure;
+            }
+            else if (commandType == 5)
+            {
+                return CommandType.Text;
+            }
+            else
+            {
+                return (CommandType)commandType;
+            }
+        }
+
         public void SetTransaction(IDbTransaction value)
         {
             Transaction = value;
@@ -717,21 +735,7 @@ namespace Asn1Codec
             }
 
             Command.CommandText = ResolveCommandText();
-
-            // 101 and 5 are mapped explicitly; any other value is cast straight to CommandType, so
-            // it must already be a valid CommandType number.
-            if (commandType == 101)
-            {
-                Command.CommandType = CommandType.StoredProcedure;
-            }
-            else if (commandType == 5)
-            {
-                Command.CommandType = CommandType.Text;
-            }
-            else
-            {
-                Command.CommandType = (CommandType)commandType;
-            }
+            Command.CommandType = ResolveCommandType();
 
             // -1 means no timeout was set, so 30 seconds is used, for example SetTimeout(-1) gives
             // CommandTimeout 30. Any other value, including 0, is passed through as is.
@@ -845,7 +849,7 @@ namespace Asn1Codec
                 }
 
                 cmd.CommandText = ResolveCommandText();
-                cmd.CommandType = commandType == 101 ? CommandType.StoredProcedure : (commandType == 5 ? CommandType.Text : (CommandType)commandType);
+                cmd.CommandType = ResolveCommandType();
                 cmd.CommandTimeout = options.Position == -1 ? 30 : options.Position;
 
                 BindParameters(cmd, false);  //Don't bind by named for text mode.
