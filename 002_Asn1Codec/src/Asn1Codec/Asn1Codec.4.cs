@@ -392,7 +392,7 @@ namespace Asn1Codec
       }
 
       int limit = maxLength == -1 ? int.MaxValue : maxLength;
-      int length = Math.Min(limit - 1, col_name.Length);
+      int length = col_name.Length;
       // On a clash, one more character is cut and a numeric suffix is tried while its digit count
       // fits within limit - 1 - length.
       while (ContainsName(used, col_name))
