@@ -65,8 +65,7 @@ namespace Asn1Codec
                     {
                         var value = (CacheEntry3)cache.Get2((string)enu.Next());
 
-                        if ((connectionId == null || StringUtil.ru(connectionId, value.TableName)) &&
-                            (StringUtil.aR(key) || StringUtil.ru(key, value.Key)))
+                        if (connectionId == null || StringUtil.ru(connectionId, value.TableName))
                         {
                             ret.Add(value.Clone());
                         }
