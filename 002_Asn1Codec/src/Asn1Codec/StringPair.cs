@@ -92,18 +92,8 @@ namespace Asn1Codec
         {
             // The copy gets its own buffers holding copies of the source's strings.
             StringPair copy = (StringPair)this.MemberwiseClone();
-            copy.state.O = new ByteBuffer3();
-            copy.state.x = new ByteBuffer3();
-            string first = this.GetRoot();
-            if (first != null)
-            {
-                copy.state.O.x(first);
-            }
-            string second = this.GetSecondValue();
-            if (second != null)
-            {
-                copy.state.x.x(second);
-            }
+            copy.state.O = new ByteBuffer3(this.GetRoot());
+            copy.state.x = new ByteBuffer3(this.GetSecondValue());
             return copy;
         }
 
