@@ -547,12 +547,13 @@ namespace Asn1Codec
       {
         if (CacheDatabaseHelper.U(cc, table, GetCacheSchema()))
         { /* table exists in result, delete contents (not whole table) */
+          String deleteQuery = "DELETE FROM {0}";
           if (tableName != null && tableName.Length > 0) {
             // Single quotes are doubled inside the literal. For example, O'Brien becomes tablename
             // = 'O''Brien'.
             tableName = "tablename = '" + tableName.Replace("'", "''") + "'";
+            deleteQuery = "DELETE FROM {0} WHERE ({1})";
           }
-          String deleteQuery = String.IsNullOrEmpty(tableName) ? "DELETE FROM {0}" : "DELETE FROM {0} WHERE ({1})";
 
           object deleteSql = StringUtil.FM(deleteQuery, new string[] { cc.GetTableName(table), tableName });
           // Only the matching rows are deleted, and the table structure is kept. An empty filter

@@ -644,17 +644,19 @@ namespace kwo170n
                 {
                     if (nuS.Q(database, table, wn()))
                     {
+                        string deleteSql;
                         if (tableFilter != null && aR.h<string>(tableFilter, 'ϛ', 'ξ') > 0)
                         {
                             // Single quotes are doubled so that the filter value stays inside the
                             // SQL string literal: O'Brien becomes 'O''Brien'.
                             tableFilter = RvB.J<string, string, string>("tablename = '", tableFilter.Replace("'", "''"), "'", 'Ʊ', 391) as string;
+                            deleteSql = Epn.RO("DELETE FROM {0} WHERE ({1})", new string[] { database.Du(table), tableFilter }) as string;
                         }
-
-                        // With no filter every row of the table is deleted.
-                        string deleteSql = string.IsNullOrEmpty(tableFilter)
-                            ? "DELETE FROM " + database.Du(table)
-                            : Epn.RO("DELETE FROM {0} WHERE ({1})", new string[] { database.Du(table), tableFilter }) as string;
+                        else
+                        {
+                            // With no filter every row of the table is deleted.
+                            deleteSql = "DELETE FROM " + database.Du(table);
+                        }
                         nuS.w(database, deleteSql);
                     }
 
