@@ -56,8 +56,8 @@ namespace Asn1Codec
 			int count = 1;
 			int remaining = result.Length;
 			int offset = 0;
-			// Each round appends one 16-byte MD5 digest; the final round can write past a length
-			// that is not a multiple of 16 and overflow the result.
+			// Each round appends one 16-byte MD5 digest; the final round copies only the bytes
+			// still wanted, so a length that is not a multiple of 16 gets a prefix of that digest.
 			while (remaining > 0)
 			{
 				// Round n prefixes n copies of the label byte, so round 1 uses one byte 65, round

@@ -204,13 +204,13 @@ namespace Asn1Codec
 				AppendCondition(where, parameters, "catalogname", catalog);
 				AppendCondition(where, parameters, "schemaname", schema);
 				// A true result only means the cache table exists and the select ran; an empty
-				// match still leaves tables null, so the call falls through to the inner source
-				// and refreshes the cache.
+				// match still leaves tables null, so the call falls through to the inner source.
 				if (QueryCache(connection, "sys_tables", ValueHelper2.ConvertToString<object>(where, 'Ϥ', 967), parameters)) {
 					tables = ReadTables(connection, mapper);
 				}
 				// Null means either a cache miss, an empty cached result or a read failure; in
-				// every case the inner source is asked and its answer is written back.
+				// every case the inner source is asked. Its answer is written back to the cache
+				// only when no table name narrows the lookup.
 				if (tables == null) {
 					// This line assumes inner is set; unlike the forwarding methods, the cache
 					// path has no null check for it.
