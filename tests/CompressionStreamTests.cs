@@ -72,7 +72,6 @@ namespace MelmeTro.Tests
       Assert.Equal(data, Pieces(1, Run("python3", "-c \"import sys,zlib; sys.stdout.buffer.write(zlib.compress(sys.stdin.buffer.read()))\"", data), false).Inflated.ToArray());
     }
 
-    /// <summary>Zlib data read through the component's stream: a wrong Adler-32 in the trailer is refused on close.</summary>
     [Fact]
     public void ArchiveStreamReadsNoByteBeyondTheEndOfAStream()
     {
@@ -82,6 +81,7 @@ namespace MelmeTro.Tests
       Assert.Throws<IOException>(() => source.ReadRawByte());
     }
 
+    /// <summary>Zlib data read through the component's stream: a wrong Adler-32 in the trailer is refused on close.</summary>
     [Fact]
     public void ZlibStreamRefusesAWrongChecksum()
     {
