@@ -557,6 +557,7 @@ namespace kwo170n
                 node.links.d = null;
             } else {
                 ((RdE) node).X = firstChild;
+                node.links.d = null;
                 firstChild.links.d = node;
                 firstChild = node;
             }
