@@ -559,7 +559,6 @@ if(supportsSchema&&row.YY("BaseSchemaName")!=null){schemaName=row.YY("BaseSchema
 }
 // As in GetIndexes, tableName carries over from the previous row when a row has no TableName.
 if(row.YY("TableName")!=null){tableName=row.YY("TableName");}
-if(columnName==null){columnName=row.YY("ColumnName");}
 bool isKey=Epn.FV(row.YY("IsKey"),false);
 bool isReadOnly=Epn.FV(row.YY("IsReadOnly"),false);
 bool isDbGenerated=Epn.FV(row.YY("IsDBGenerated"),false);
