@@ -765,12 +765,12 @@ namespace kwo170n
             while (enumerator.l())
             {
                 string text = (string)enumerator.A();
-                object obj2 = this.V.e(text);
+                string value = this.ReadProperty(text);
                 // Only persisted keys with a non-empty value are written. The file stores each
                 // value under its persisted key.
-                if (!Epn.jd(this.ReadProperty(text)))
+                if (!Epn.jd(value))
                 {
-                    eF.l(text).l("=").l(this.ReadProperty(text)).l((string)obj);
+                    eF.l(text).l("=").l(value).l((string)obj);
                 }
             }
             return (string)nXk.Y(eF, 576, 'ȍ');
