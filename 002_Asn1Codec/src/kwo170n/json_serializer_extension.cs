@@ -238,12 +238,10 @@ namespace kwo170n
       count = Read(read, 0, count);
       if(count != -1)
       {
-        byte[] source = new byte[count];
         for(var i = 0; i < count; i++)
         {
-          source[i] = (byte) read[i];
+          buffer[offset + i] = (byte) read[i];
         }
-        nFj.x<Array, Array>(source, 0, buffer, offset, count, 241, 161);
         return count;
       } else {
         return -1;
