@@ -167,7 +167,9 @@ namespace kwo170n
 			{
 				// A category missing from ConnectionCategories counts as unknown and is placed
 				// after known ones; two unknown categories are ordered by their names.
-				ret = ((ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) >= 0 && ConnectionCategories.IndexOf((cscb as ConnectionProperty).Category) >= 0)? ret : ((ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) >= 0) ? -1 : ((ConnectionCategories.IndexOf((cscb as ConnectionProperty).Category) >= 0) ? 1 : ret))); 
+				bool aKnown = ConnectionCategories.IndexOf((csca as ConnectionProperty).Category) >= 0;
+				bool bKnown = ConnectionCategories.IndexOf((cscb as ConnectionProperty).Category) >= 0;
+				ret = (aKnown && bKnown) ? ret : (aKnown ? -1 : (bKnown ? 1 : ret));
 			}
 			else 
 			{
