@@ -213,7 +213,6 @@ namespace kwo170n
             }
             lock (nQM.iteratorSlots)
             {
-                slots = null;
                 if (nQi.b<object, Hashtable>(nQM.iteratorSlots, value, 731, '˟'))
                 {
                     slots = nQM.iteratorSlots.e(value);
