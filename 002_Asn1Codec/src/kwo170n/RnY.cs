@@ -1,7 +1,6 @@
 namespace kwo170n
 {
    using System;
-   using System.Linq;
    using System.Text;
    using System.Security.Cryptography;
 
