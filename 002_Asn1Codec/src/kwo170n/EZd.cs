@@ -727,8 +727,9 @@ namespace kwo170n
             bool pending = false;
             int read = 0, offset = 0, written = 0, total = 0, held = ptb.Length;
 
-            // Reads append after any bytes left at the front of etb by the previous pass (offset).
-            // A read of zero ends the loop, and the held-back block goes to the final step.
+            // Each read fills etb from its front: offset is 0 at every read, as no bytes are left
+            // in etb by the previous pass. A read of zero ends the loop, and the held-back block
+            // goes to the final step.
             while ((read = input.Read(etb, offset, etb.Length - offset)) > 0)
             {
                 int available = offset + read;
