@@ -359,15 +359,12 @@ namespace Asn1Codec
 				if (this.source.Origin != null)
 				{
 					int num = this.source.Origin.ReadByte();
-					if (num > -1)
-					{
-						this.source.Offset += 1L;
-					}
 					// On end of stream this signals end of input, matching the array path.
 					if (num < 0)
 					{
 						throw new IOException("End of input reached.");
 					}
+					this.source.Offset += 1L;
 					result = (byte)num;
 				}
 				else
