@@ -164,10 +164,9 @@ namespace Asn1Codec {
 					object value = (bufHeader.Substring(colonPos)).Trim();
 					// An empty name before the colon extends the previous entry rather than
 					// starting a new one; with no previous entry it is added as its own entry.
-					TokenBuilder last = ((string)key).Length == 0 && headers.ItemCount() > 0 ? (TokenBuilder)headers.GetLast() : null;
-					if(last != null)
+					if(((string)key).Length == 0 && headers.ItemCount() > 0)
 					{
-						last.AppendToken((string)value);
+						((TokenBuilder)headers.GetLast()).AppendToken((string)value);
 					}
 					else 
 					{
