@@ -184,15 +184,15 @@ namespace Asn1Codec
 					// A final piece without a trailing CRLF is held back (after any piece held
 					// before it) and prepended to the first line of the next block, so lines split
 					// across packets arrive whole.
-					if (i == array.Length - 1 && !Poly1305Mac.EndsWithText<string, string>(text, "\r\n", 'ƛ', 'Ƴ'))
-					{
-						PendingLine = (i == 0 && PendingLine != null) ? AtomFeed.ConcatValues<string, string>(PendingLine, array[i], 780, 821) : array[i];
-						continue;
-					}
 					if (i == 0 && PendingLine != null)
 					{
 						array[i] = AtomFeed.ConcatValues<string, string>(PendingLine, array[i], 780, 821);
 						PendingLine = null;
+					}
+					if (i == array.Length - 1 && !Poly1305Mac.EndsWithText<string, string>(text, "\r\n", 'ƛ', 'Ƴ'))
+					{
+						PendingLine = array[i];
+						continue;
 					}
 					Owner.N(array[i], mode);
 				}
