@@ -545,16 +545,17 @@ namespace Asn1Codec
             byte[] pending = new byte[blockSize];
             bool hasPending = false;
             int read;
-            int carry = 0;
             int total = 0;
             int written = 0;
             int pendingLength = pending.Length;
 
             // A read of zero ends the loop. Any block still pending is then finalized below.
-            while ((read = ReflectiveCryptoConfig.ReadFromStream<Stream>(input, buffer, carry, buffer.Length - carry, 108, 'u')) > 0)
+            // TransformBlock consumes all the input it is given, even when it returns fewer bytes,
+            // so nothing is carried to the next read and each read fills the buffer from its start.
+            while ((read = ReflectiveCryptoConfig.ReadFromStream<Stream>(input, buffer, 0, buffer.Length, 108, 'u')) > 0)
             {
-                int available = carry + read;
-                carry = 0;
+                int available = read;
+                int consumed = 0;
 
                 // A block held back from the previous chunk is not the last one, because more
                 // input has arrived. It can now go through TransformBlock.
@@ -577,7 +578,7 @@ namespace Asn1Codec
 
                         // Marks how many leading buffer bytes were consumed into the pending
                         // block, so later copies start after them.
-                        carry = take;
+                        consumed = take;
                     }
 
                     written = transform.TransformBlock(pending, 0, pendingLength, pending, 0);
@@ -596,17 +597,14 @@ namespace Asn1Codec
                     pendingLength = ClampHelper.Min(available, pending.Length, '+', 2);
                 }
 
-                ServerEventForwarder.CopyArray<Array, Array>(buffer, carry + available - pendingLength, pending, 0, pendingLength, 290, 'ŵ');
+                ServerEventForwarder.CopyArray<Array, Array>(buffer, consumed + available - pendingLength, pending, 0, pendingLength, 290, 'ŵ');
                 available -= pendingLength;
                 hasPending = true;
                 // The transform may return fewer bytes than it was given, for example a decryptor
                 // that buffers a block. It may also return zero.
-                written = available > 0 ? transform.TransformBlock(buffer, carry, available, buffer, 0) : 0;
+                written = available > 0 ? transform.TransformBlock(buffer, consumed, available, buffer, 0) : 0;
                 PacketCapture.WriteToStream<Stream>(output, buffer, 0, written, 'δ', 'Ϣ');
                 total += written;
-                // TransformBlock consumes all the input it is given, even when it returns fewer
-                // bytes, so nothing is carried to the next read.
-                carry = 0;
             }
 
             if (hasPending)

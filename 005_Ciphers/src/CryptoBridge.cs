@@ -349,11 +349,13 @@ namespace Ciphers
 			byte[] input = (byte[])Array.CreateInstance(typeof(byte), inBlockSize * 1000);
 			byte[] outBuffer = (byte[])Array.CreateInstance(typeof(byte), inBlockSize);
 			bool encoded = false;
-			int len = 0, ostart = 0, total = 0, outCount = 0, outPos = outBuffer.Length;
-			while ((len = iostream.ReadBlock(input, ostart, input.Length - ostart)) > 0) 
+			int len = 0, total = 0, outCount = 0, outPos = outBuffer.Length;
+			// TransformBlock consumes all the input it is given, so each read fills the buffer
+			// from its start.
+			while ((len = iostream.ReadBlock(input, 0, input.Length)) > 0) 
 			{
-				int tlen = ostart + len;
-				ostart = 0;
+				int tlen = len;
+				int ostart = 0;
 				if (encoded) 
 				{
 					// The blocks held back in the last round are topped up to a whole block from
@@ -387,9 +389,6 @@ namespace Ciphers
 				outCount = tlen > 0 ? tr.TransformBlock(input, ostart, tlen, input, 0) : 0;
 				ioout.WriteRange(input, 0, outCount);
 				total += outCount;
-				// TransformBlock consumes all the input it is given, so the next read starts at
-				// the front of the buffer.
-				ostart = 0;
 			}
 			// If nothing was ever read, TransformFinalBlock is not called, so empty input produces
 			// no output, not even a padding block.
