@@ -126,22 +126,18 @@ namespace Asn1Codec
             return text as string;
         }
         /// <summary>
-        /// Output is built as the leading text, then each match's replacement in order, then the
-        /// text after the last match.
+        /// Output is built as the text before each match followed by the match's replacement, in
+        /// order, then the text after the last match (the whole input when nothing matches).
         /// </summary>
         public void ReplaceInto(TextBuilder2 builder, string replacement)
         {
             Reset();
-            builder.Append(GetCurrentText());
             bool more = state.HasMatch;
             while (more)
             {
+                builder.Append(GetCurrentText());
                 AppendMatchTo(builder, replacement);
                 more = Advance();
-                if (more)
-                {
-                    builder.Append(GetCurrentText());
-                }
             }
             builder.Append(GetRemainder());
             // The enumerator is rewound afterwards, so it is left on the first match again and
