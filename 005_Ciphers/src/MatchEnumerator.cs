@@ -130,12 +130,13 @@ namespace Ciphers
             // Rewinds so output starts from the first match. The closing Reset leaves the cursor
             // there again for later callers.
             this.Reset();
-            do
+            bool more = this.hasMatch;
+            while (more)
             {
                 builder.AppendString(this.SliceText());
                 this.AppendGroup(builder, replacement);
+                more = this.MoveNext();
             }
-            while (this.MoveNext());
             builder.AppendString(this.TailText());
             this.Reset();
         }
