@@ -269,19 +269,14 @@ namespace Asn1Codec
 			byte[] tmp = TextCodec3.EncodeDefault(value_Renamed);
 			int l = 0;
 			
-			// Output stops after the first zero byte of the encoding; a terminator is appended only
-			// when no zero byte was found, so the written string always ends at exactly one zero.
+			// Output stops before the first zero byte of the encoding; one zero ends the string.
 			while (l < tmp.Length && tmp[l] != 0)
             {
                 l++;
             }
 			
-			PutBytes(tmp, 0, l < tmp.Length ? l + 1 : l);
-			
-			if (l == tmp.Length)
-            {
-                PutByte(0);
-            }
+			PutBytes(tmp, 0, l);
+			PutByte(0);
 		}
 
 		public void PutBoolean(bool value_Renamed)

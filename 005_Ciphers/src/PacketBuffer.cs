@@ -245,19 +245,14 @@ namespace Ciphers
 		{
 			byte[] bytes = EncodingUtilities.EncodeUtf8(text);
 			int length = 0;
-			// The string is cut after the first zero byte. One terminator is then added only if
-			// none was found.
+			// The string is cut before the first zero byte; one zero ends the string.
 			while (length < bytes.Length && bytes[length] != 0)
 			{
 				length++;
 			}
 
-			WriteBytesRange(bytes, 0, length < bytes.Length ? length + 1 : length);
-			bool hasNull = !(length == bytes.Length);
-			if (!hasNull)
-			{
-				WriteByte(0);
-			}
+			WriteBytesRange(bytes, 0, length);
+			WriteByte(0);
 		}
 
 		public void WriteBool(bool value)
