@@ -487,7 +487,6 @@ namespace SqlFunctions
             while (g.HasMore())
             {
                 var p = (string)g.NextItem();
-                var v = SettingsNames.J(p);
                 if (!Utilities.IsNullOrEmpty(GetProperty(p))) c.TO(p).TO("=").TO(GetProperty(p)).TO(e);
             }
 
