@@ -242,8 +242,9 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// Clears paths, text, options and the write state. An output file opened here is closed
-        /// and dropped; any other stream already assigned is left as it is.
+        /// Clears paths, text, options and the write state. An output stream the writer owns (a
+        /// file it opened, or a given stream while closeOutputStream is set) is closed and dropped;
+        /// a stream it does not own stays assigned.
         /// </summary>
         public void Reset()
         {

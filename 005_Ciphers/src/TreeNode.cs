@@ -585,8 +585,8 @@ namespace Ciphers
 
 		public void RemoveChild(TreeNode child)
 		{
-			// Only acts on nodes whose parent link is this node. AppendChild sets that link;
-			// InsertAt does not.
+			// Only acts on nodes whose parent link is this node, as AppendChild and InsertAt
+			// set it.
 			if ((object)child.Input != (object)this)
 			{
 				return;

@@ -77,8 +77,8 @@ namespace SqlFunctions {
 		/// <summary>
 		/// Only catalog and schema narrow the cached rows; the table argument is passed only to the
 		/// next layer. A cache hit returns every cached table for that catalog and schema. A miss,
-		/// an empty cache result or a read failure all fall through to the next layer, and its
-		/// answer is stored.
+		/// an empty cache result or a read failure all fall through to the next layer; its answer
+		/// is stored only when no table name (null or empty) narrowed the lookup.
 		/// </summary>
 		public TableInfo[] GetTables (string catalog, string schema, string table) {
 			CacheManager2 cache = connection.GetSchemaCache() ;
