@@ -186,7 +186,7 @@ namespace Asn1Codec
             return result;
         }
         /// <summary>
-        /// This tries the same factory as CreateHash, so the fallback repeats the call. If both
+        /// This tries the TLS hash factory first and falls back to CreateHash. If both
         /// fail, the caller sees the error worded as "hash algorithm".
         /// </summary>
         public override HashAlgorithm CreateLegacyHash(string name)
@@ -194,7 +194,7 @@ namespace Asn1Codec
             HashAlgorithm result;
             try
             {
-                result = (HashAlgorithm)CreateInstance(this.providerState, "getHashAlgorithm", name, "tls hash algorithm");
+                result = (HashAlgorithm)CreateInstance(this.providerState, "getTLSHashAlgorithm", name, "tls hash algorithm");
             }
             catch (CryptographicException)
             {
