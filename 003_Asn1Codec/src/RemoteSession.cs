@@ -245,7 +245,18 @@ namespace Asn1Codec
 
                 CurrentCommand = "";
                 Stderr.Offset = 0;
+                SocketServer server = StderrServer as SocketServer;
                 StderrServer = null;
+                if (server != null)
+                {
+                    try
+                    {
+                        server.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
         }
 
@@ -487,6 +498,12 @@ namespace Asn1Codec
                 server.Close();
             }
             catch (IOException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            catch (SocketException)
             {
             }
         }
