@@ -743,9 +743,21 @@ namespace Asn1Codec
 
 		public override object Clone()
 		{
-			// MemberwiseClone is shallow, so the clone shares its buffers and component holder
-			// with this instance, and a change through one is seen by the other.
-			object copy = MemberwiseClone();
+			// MemberwiseClone is shallow, so the clone gets its own buffers and component holder
+			// below, and the key parts are then copied into them.
+			RsaKeyContainer copy = (RsaKeyContainer)MemberwiseClone();
+			copy.components = new RsaKeyFromParameters.KeyComponents();
+			copy.components.Exponent = new ByteBuffer();
+			copy.ThirdLink = new ByteBuffer();
+			copy.components.Modulus = new ByteBuffer();
+			copy.components.PrivateExponentPart = new ByteBuffer();
+			copy.components.PrimeP = new ByteBuffer();
+			copy.dq = new ByteBuffer();
+			copy.inverseQ = new ByteBuffer();
+			copy.FourthLink = new ByteBuffer();
+			copy.components.PrimeQ = new ByteBuffer();
+			copy.components.InverseQ = new ByteBuffer();
+			copy.CopyFrom(this);
 			return copy;
 		}
 	}
