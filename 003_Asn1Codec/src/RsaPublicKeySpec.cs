@@ -250,7 +250,7 @@ namespace Asn1Codec
             }
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return this.modulus.d == null ? 0 : this.modulus.d.GetHashCode();
             }
             public override bool Equals(object a)
             {
@@ -298,7 +298,7 @@ namespace Asn1Codec
             }
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return this.pair.First == null ? 0 : this.pair.First.GetHashCode();
             }
             public override bool Equals(object a)
             {
@@ -417,7 +417,7 @@ namespace Asn1Codec
             }
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return this.modulus == null ? 0 : this.modulus.GetHashCode();
             }
             /// <summary>
             /// All eight values must match. Any ITransformFactory can compare equal.
