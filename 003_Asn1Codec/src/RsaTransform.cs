@@ -781,7 +781,13 @@ namespace Asn1Codec
                     }
                     catch (FileNotFoundException ex)
                     {
+                        CloseStreams();
                         throw new PgpException(306, (string)AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 727, 750));
+                    }
+                    catch (Exception)
+                    {
+                        CloseStreams();
+                        throw;
                     }
                 }
                 else
