@@ -490,11 +490,11 @@ namespace Asn1Codec {
 						}
 						session.L.SendWithSequence(session.r, 0, num4, 1, num3);
 						// The eom value 2 passes a copy of the plaintext record to ResendPacket, 3
-						// passes null, and other values skip the call. The copy is len bytes long,
-						// but only num3 bytes are filled.
+						// passes null, and other values skip the call. The copy holds the num3
+						// bytes of this record.
 						if (eom == 2)
 						{
-							byte[] dest = new byte[len];
+							byte[] dest = new byte[num3];
 							ServerEventForwarder.o<Array, Array>(big, pos, dest, 0, num3, 826, 'ͭ');
 							session.L.ResendPacket(dest);
 						}
@@ -647,6 +647,7 @@ namespace Asn1Codec {
 				session.N = false;
 				this.CompleteHandshake(new PgpException(276, (string) message));
 				this.AbortConnection();
+				return false;
 			}
 			// Leftover input that Schannel reported as extra is moved back to the front of the
 			// buffer, and bufferedLength is updated to match.
@@ -691,7 +692,9 @@ namespace Asn1Codec {
 						{
 							session.h.SetLinesFromText(AtomFeed.ConcatValues<string, string>((string) convertible, " certificate verification failed. Aborting connection...", 675, 666));
 							SystemException error = new SystemException(AtomFeed.ConcatValues<string, string>(convertible as string, " certificate verification failed. Connection aborted.", 526, 567));
+							session.N = false;
 							this.CompleteHandshake(error);
+							this.AbortConnection();
 							return false;
 						}
 					}
