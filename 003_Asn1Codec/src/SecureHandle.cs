@@ -96,9 +96,8 @@ namespace Asn1Codec
 
         public override int GetHashCode()
         {
-            // Based on object identity, not on dwLower and dwUpper, so two objects that are Equals
-            // can still hash differently.
-            int Id = base.GetHashCode();
+            // Based on dwLower and dwUpper, so two objects that are Equals hash the same.
+            int Id = (this.state.Context == null) ? 0 : (this.state.Context.dwLower.GetHashCode() ^ this.state.Context.dwUpper.GetHashCode());
 
             return Id;
         }
