@@ -13,7 +13,7 @@ namespace Asn1Codec
 		{
 			CharAppender.R<Random>(this, buffer, '\u0244', 570);
 			int result = TransportBase.ReadInt32(buffer, 0, 614, 605);
-			return result;
+			return (result & int.MaxValue) % int.MaxValue;
 		}
 
 		public override int Next(int maxValue)
