@@ -30,8 +30,8 @@ namespace Asn1Codec
     public void SetEnablePush(int n) { this.values.B = n; }
     public void SetMaxConcurrentStreams(int n) { maxConcurrentStreams = n; }
     public void SetInitialWindowSize(int n) { this.values.k = n; }
-    public new void SetFlags(int n) { this.values.e = n; }
-    public new void SetFrameType(int n) { maxHeaderListSize = n; }
+    public void SetMaxFrameSize(int n) { this.values.e = n; }
+    public void SetMaxHeaderListSize(int n) { maxHeaderListSize = n; }
     public Boolean IsAck() { return (this.GetFlags() & 1) == 1; }
     public void SetAck() { base.SetFlags(this.GetFlags() | 1); }
     private Sha384Hash.j values;
