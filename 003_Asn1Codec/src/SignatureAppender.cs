@@ -4,7 +4,7 @@ namespace Asn1Codec {
 	/// selects. It throws if that element is never reached.
 	/// </summary>
 	internal sealed class SignatureAppender : NamespaceXmlWriter {
-		private ExtensionChecks info = null;
+		private ExtensionChecks info = new ExtensionChecks();
 		private bool fin = false;
 		public void AppendSignature(XmlDocumentWriter writer, string xpath, int position, bool isEmpty, bool isWritten, SignatureBuilder builder, ByteSource source, ExtensionChecks extensions) {
 			w.s = writer;
