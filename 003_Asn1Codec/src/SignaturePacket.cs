@@ -578,12 +578,12 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Unhashed subpackets are searched before hashed ones, so an unhashed subpacket of the
-		/// same type hides a hashed one.
+		/// Hashed subpackets are searched before unhashed ones, so a hashed subpacket of the
+		/// same type hides an unhashed one.
 		/// </summary>
 		private Packet FindSubpacket(int type)
 		{
-			NamespaceList list = UnhashedSubpackets();
+			NamespaceList list = Start();
 			for (int index = 0; index < list.ItemCount(); index++)
 			{
 				Packet subpacket = (Packet)list.GetItemAt(index);
@@ -592,7 +592,7 @@ namespace Asn1Codec
 					return subpacket;
 				}
 			}
-			list = Start();
+			list = UnhashedSubpackets();
 			for (int index = 0; index < list.ItemCount(); index++)
 			{
 				Packet subpacket = (Packet)list.GetItemAt(index);
