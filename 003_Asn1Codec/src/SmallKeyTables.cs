@@ -92,9 +92,8 @@ namespace Asn1Codec
 				SymbolCoder.HS(ref point, current);
 				SymbolCoder.R(ref records[1], point.Record);
 				SymbolCoder.Ax(ref tables[1], point.Certificate);
-				// The bound parses as 1 << (bits - 1), so with 5 bits this fills entries 2 through
-				// 16 only.
-				for (num = 2; num <= 1 << bits - 1; num++)
+				// The remaining entries 2 through 2^bits - 1 are filled here.
+				for (num = 2; num < 1 << bits; num++)
 				{
 					SymbolCoder.AJ(ref current, step);
 					SymbolCoder.HS(ref point, current);
@@ -103,7 +102,7 @@ namespace Asn1Codec
 				}
 			}
 			SymbolCoder.xi(ref inverses, records, 1 << bits);
-			for (num = 0; num <= 1 << bits - 1; num++)
+			for (num = 0; num < 1 << bits; num++)
 			{
 				SymbolCoder.U(ref record, tables[num].Primary, inverses[num]);
 				SymbolCoder.t(ref record);
