@@ -30,7 +30,7 @@ namespace Asn1Codec
 
 		internal string NextToken() 
 		{
-			this.start = this.state.j + 1;
+			this.start = (this.state.j < 0) ? 0 : this.state.j + Math.Max(this.state.F.Length, 1);
 			if (this.start < this.state.X.Length) 
 			{
     			// With an empty delimiter, IndexOf returns start, so each call returns an empty
