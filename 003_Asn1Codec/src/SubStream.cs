@@ -32,8 +32,11 @@ namespace Asn1Codec {
       } else {
         // The source is repositioned on every read because it may be shared with other streams.
         Source.Seek(Position2);
-        Position2++;
-        value = (Source.ReadNextByte() & 0xff);
+        value = Source.ReadNextByte();
+        if (value != -1) {
+          Position2++;
+          value = (value & 0xff);
+        }
       }
       return value;
     }
@@ -52,9 +55,8 @@ namespace Asn1Codec {
       Source.Seek(Position2);
       read = Source.ReadBlock(buffer, offset, count);
       if (read > 0) {
-        // Advances by the requested count rather than by the bytes actually read, so the position
-        // assumes a full read.
-        Position2 = Position2 + count;
+        // Advances by the bytes actually read.
+        Position2 = Position2 + read;
       }
       result = read;
       return result;
