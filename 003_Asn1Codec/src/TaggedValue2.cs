@@ -131,9 +131,8 @@ namespace Asn1Codec
 
     public override int GetHashCode()
     {
-      // The hash stays that of the base class, so equal instances can hash differently and may not
-      // be found in hash-based collections.
-      return base.GetHashCode();
+      // The hash uses only the count, which Equals compares exactly, so equal instances hash alike.
+      return header.j;
     }
 
     public override object Clone() {
