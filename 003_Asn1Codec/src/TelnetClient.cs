@@ -370,7 +370,9 @@ namespace Asn1Codec {
 			}
 
 			// Check we have any socket data.
-			FlushData();
+			if (state.Number != STATE_SB && state.Number != STATE_SB_ESC) {
+				FlushData();
+			}
 		}
 
 		// This function is called when a telnet command occurs.
