@@ -84,7 +84,7 @@ namespace Asn1Codec {
 			// while the value is sliced from the original text to keep its case. Both strings must
 			// therefore keep the same length and offsets.
 			string lowerHeaders = FileServer.ToLowerText<string>(headers, 162, '®');
-			name = AtomFeed.ConcatValues<string, string>(name, ": ", 339, 362);
+			name = AtomFeed.ConcatValues<string, string>(FileServer.ToLowerText<string>(name, 162, '®'), ": ", 339, 362);
 			// A name at the very start of the block matches at 0. Otherwise the search looks for a
 			// line break followed by the name, and adds 2 to step over the break. A miss gives -1
 			// + 2 = 1, which the next check treats as not found.
