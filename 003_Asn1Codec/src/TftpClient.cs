@@ -893,7 +893,7 @@ namespace Asn1Codec
 				long deadline = ArrayCopier.P() + this.timeoutSeconds * 1000;
 				// Each wait is bounded by the timeout. The packet is resent when the deadline
 				// passes, until a matching reply arrives or the retries run out.
-				while (!this.responseReceived && retries > 0) 
+				while (!this.responseReceived) 
 				{
 				    this.IsFlagSet();
 					lock (this.aqf)
@@ -903,6 +903,10 @@ namespace Asn1Codec
 
 			    	if (ArrayCopier.P() >= deadline) 
 			    	{
+						if (retries <= 0)
+						{
+							break;
+						} //if
 						// resend the packet
 		    			SendData(this.SendBuffer, 0, this.sendLength);
 			    		deadline = ArrayCopier.P() + this.timeoutSeconds * 1000;
