@@ -123,7 +123,7 @@ namespace Asn1Codec
             }
             else
             {
-                bool flag2 = !HasUsableRsaKey();
+                bool flag2 = HasUsableRsaKey();
                 if (flag2)
                 {
                     result = 512;
