@@ -170,7 +170,7 @@ namespace Asn1Codec
 				// and doesn't move it.
 				int close = CharFinder.LastIndexOfChar<string>(this.state.Name, '"', 53, (char)110);
 				int open = Sha512Digest.h<string>(this.state.Name, '"', close - 1, 901, 929);
-				while (CryptoHelpers.GetCharAt<string>(this.state.Name, open - 1, 342, 381) == '\\')
+				while (open > 0 && CryptoHelpers.GetCharAt<string>(this.state.Name, open - 1, 342, 381) == '\\')
 				{
 					open = Sha512Digest.h<string>(this.state.Name, '"', open - 1, 364, 328);
 				}
