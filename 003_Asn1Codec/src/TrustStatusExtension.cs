@@ -43,6 +43,9 @@ namespace Asn1Codec {
       }
       if (ChainField.ReadIsValid()) {
         offset = ChainField.Decode(data, offset);
+        if (!ChainField.IsComplete) {
+          return offset;
+        }
       }
       offset = PolicyField.Decode(data, offset);
       if (!PolicyField.IsComplete) {
