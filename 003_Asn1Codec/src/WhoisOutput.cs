@@ -529,7 +529,7 @@ namespace Asn1Codec
 				return parser.ApplySetting(cmds);
 			}
 
-			else if (cmds.Is("HasXPath") && !cmds.HasValue())
+			else if (cmds.Is("HasXPath") && cmds.HasValue())
 			{
 				return "" + parser.HasXPathNode(cmds.GetValue());
 			}
