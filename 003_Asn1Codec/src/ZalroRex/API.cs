@@ -145,8 +145,8 @@ namespace ZalroRex
 				string text = "";
 				text = Asn1Codec.AtomFeed.ConcatValues<string, string>(text, "<?xml version=\"1.0\" encoding=\"UTF-8\" ?>\n", 613, 516);
 				text = Asn1Codec.AtomFeed.ConcatValues<string, string>(text, "<WelviVel>\n", 435, 498);
-				// Values are inserted without XML escaping, so a value containing '<' or '&' is
-				// written as-is.
+				// Values are XML-escaped before insertion, so a value containing '<' or '&' is
+				// written as an entity reference.
 				foreach (string key in this.settings.Keys)
 				{
 					string text2 = key;
@@ -161,7 +161,7 @@ namespace ZalroRex
 						"<",
 						text2,
 						">",
-						this.settings[key],
+						System.Security.SecurityElement.Escape(this.settings[key]),
 						"</",
 						text2,
 						">\n"
