@@ -900,10 +900,14 @@ namespace Asn1Codec
 					{
 						zip64Size += 4;
 					}
-					// Copies the 30 bytes before the extra length field, writes the new extra
-					// length, then copies the next 10 bytes up to the offset field, which is
-					// replaced with the new offset.
-					CopyBytes(ArchiveStream, sink, 30, null);
+					// Copies the 20 bytes before the size fields, writes the sizes, copies the
+					// name length, writes the new extra length, then copies the next 10 bytes up
+					// to the offset field, which is replaced with the new offset.
+					CopyBytes(ArchiveStream, sink, 20, null);
+					WriteLittleEndian(sink, Entries[index].GetLocalHeaderOffset() > ZipConstants.MaxSizeLimit ? -1L : Entries[index].GetLocalHeaderOffset(), 4);
+					WriteLittleEndian(sink, Entries[index].GetOffset() > ZipConstants.MaxSizeLimit ? -1L : Entries[index].GetOffset(), 4);
+					ArchiveStream.SkipBytes(8);
+					CopyBytes(ArchiveStream, sink, 2, null);
 					WriteLittleEndian(sink, (long) (zip64Size + Entries[index].GetExtraField().Length), 2);
 					ArchiveStream.SkipBytes(2);
 					CopyBytes(ArchiveStream, sink, 10, null);
@@ -1185,6 +1189,8 @@ namespace Asn1Codec
 				int nameLength = ReadWord();
 				ArchiveStream.Seek(recordStart + 30);
 				int extraLength = ReadWord();
+				ArchiveStream.Seek(recordStart + 32);
+				int oldCommentLength = ReadWord();
 				ArchiveStream.Seek(recordStart + 42);
 				ArchiveStream.SkipBytes(4);
 				ArchiveStream.SkipBytes(nameLength);
@@ -1206,7 +1212,7 @@ namespace Asn1Codec
 					}
 				}
 				sink.Write(Entries[index].GetExtraField());
-				ArchiveStream.SkipBytes(extraLength);
+				ArchiveStream.SkipBytes(extraLength + oldCommentLength);
 				sink.Write(commentBytes);
 				centralSize += 46 + nameBytes.Length + commentBytes.Length + Entries[index].GetExtraField().Length + zip64Size;
 			}
