@@ -33,7 +33,7 @@ namespace Asn1Codec {
         // them.
         Writer.AddEntries(Entries);
       }
-      catch (PgpException ex) {
+      catch (Exception ex) {
         try {
           ArchiveStream.Flush();
         }
@@ -55,10 +55,10 @@ namespace Asn1Codec {
 
     #region IChannelWriter Members
     public override void Close() {
-      // The base class is closed first, and then the writer flushes its data and directory.
-      base.Close();
-
+      // The writer flushes its data and directory first, and then the base class is closed.
       Writer.Close(); // flush data
+
+      base.Close();
     }
     public void PutEntry(ZipEntry entry) {
       // The first new entry truncates the file at the old central directory, so new data
