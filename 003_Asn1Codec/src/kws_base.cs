@@ -426,16 +426,20 @@ namespace Asn1Codec
             {
               throw new PgpException(4003, "Invalid data packet.");
             }
+            if (!IsBitSet(value, 7))
+            {
+              break;
+            }
 
-            // If the length digits run past the buffer, offset is returned unchanged, so the next
-            // call rereads the digits from the start. State is already StateExtendedLength, so the
-            // lead byte is not read again.
+            // If the length digits run past the buffer, the offset of the first digit is returned,
+            // so the next call rereads the digits from the start. State is already
+            // StateExtendedLength, so the lead byte is not read again.
             if (position >= data.Length)
             {
-              return offset;
+              return offset - 1;
             }
             value = data[position++];
-          } while (IsBitSet(value, 7));
+          } while (true);
           offset = position;
         }
 
@@ -478,7 +482,8 @@ namespace Asn1Codec
           }
           this.Digest = (byte[])buffer.r();
 
-          this.state.sequence = buffer.j();
+          if (this.Limit == WebSocketFrame.StateDone)
+            this.state.sequence = buffer.j();
         }
       }
       return offset;
@@ -938,6 +943,7 @@ namespace Asn1Codec
           index++;
         }
       }
+      fileFields.TruncateTo(count);
     }
 
     public void AppendFileField(FormDataPart field)
@@ -1021,8 +1027,7 @@ namespace Asn1Codec
         {
           case ActionClear:
           {
-            // SetFileFieldCount only grows the list, so a count of 0 leaves the file entries in
-            // place. Only the form fields are truncated.
+            // A count of 0 removes all form fields and all file fields.
             SetFormFieldCount(0);
             SetFileFieldCount(0);
 
