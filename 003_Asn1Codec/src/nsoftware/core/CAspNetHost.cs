@@ -143,12 +143,14 @@ namespace nsoftware.core
             // this doesnt allow directory listing
             if (!pathStarted)
             {
+                var appPath = (VirtualPath ?? "").TrimEnd('/');
+                var relPath = filePath.StartsWith(appPath, StringComparison.OrdinalIgnoreCase) ? filePath.Substring(appPath.Length) : filePath;
                 // Returns 404 for a missing directory, for paths under /bin, /app_code or
                 // /app_data, and for any .config file, so these are never served.
                 if (!Directory.Exists(directory) ||
-                    filePath.StartsWith("/bin", StringComparison.OrdinalIgnoreCase) ||
-                    filePath.StartsWith("/app_code", StringComparison.OrdinalIgnoreCase) ||
-                    filePath.StartsWith("/app_data", StringComparison.OrdinalIgnoreCase) ||
+                    relPath.StartsWith("/bin", StringComparison.OrdinalIgnoreCase) ||
+                    relPath.StartsWith("/app_code", StringComparison.OrdinalIgnoreCase) ||
+                    relPath.StartsWith("/app_data", StringComparison.OrdinalIgnoreCase) ||
                     path.EndsWith(".config", StringComparison.OrdinalIgnoreCase))
                 {
                     Send404(worker, path);
