@@ -23,6 +23,11 @@ namespace nsoftware.core {
         [DllImport("advapi32.dll", SetLastError = true)]
         public static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword, int dwLogonType, int dwLogonProvider, out IntPtr phToken);
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
+        private long m_bodyPosition;
+
         public CHTTPContextWrapper(Asn1Codec.ByteLookupTablesB cIPServerListener, HttpListenerContext context, int authscheme, string abasicrealm, bool security, bool windowsImpersonate) {
             m_certinfo = new Asn1Codec.SnppPagerClient.CertificateHolder();
             m_disposed = false;
@@ -63,7 +68,11 @@ namespace nsoftware.core {
                     // no impersonated identity.
                     bool loggedIn = CHTTPContextWrapper.LogonUser(username, domain, ident.Password, 8, 0, out IntPtr accessToken);
                     if (loggedIn) {
-                        m_impersonatedIdentity = new WindowsIdentity(accessToken);
+                        try {
+                            m_impersonatedIdentity = new WindowsIdentity(accessToken);
+                        } finally {
+                            CloseHandle(accessToken);
+                        }
                     }
                 }
             }
@@ -279,11 +288,12 @@ namespace nsoftware.core {
             // Returns the number of bytes actually read, which may be less than count. Zero means
             // the body is exhausted.
             var bytesRead = m_innerContext.Request.InputStream.Read(buffer, offset, count);
+            m_bodyPosition += bytesRead;
             return bytesRead;
         }
 
         public long GetPosition() {
-            var position = m_innerContext.Request.InputStream.Position;
+            var position = m_bodyPosition;
             return position;
         }
 
