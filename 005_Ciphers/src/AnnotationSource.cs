@@ -227,7 +227,7 @@ namespace Ciphers
 				if (this.vectorFlag)
 					tempCloneVectorItem.SetAttribute((string)k1, new ObjectList((ICollection)ResolveValues((string)k1, copyChildren)));
 				else
-					tempCloneVectorItem.AppendValue(this.Name, ResolveValue((string)k1, copyChildren));
+					tempCloneVectorItem.AppendValue((string)k1, ResolveValue((string)k1, copyChildren));
 			}
 			AnnotationSource tempVar = (AnnotationSource) tempCloneVectorItem;
 			return (AnnotationSource) tempVar;
