@@ -5,14 +5,14 @@ public AssemblyFileLoader(StreamWrapper stream,FeedInflater inflater,int bufferS
 inflater.SetInputSource(this);
 }
 /// <summary>
-/// An IOException during the fill is swallowed, and decoding carries on with the input already
-/// buffered.
+/// An IOException during the fill is passed on to the caller.
 /// </summary>
 public void FillInputBuffer(){
 try{
 base.FillInputBuffer();
 }
 catch(System.IO.IOException){
+throw;
 }
 }
 internal static System.Net.IPAddress GetEndPointAddress<T0>(T0 endPoint,short key1,int key2) where T0:System.Net.IPEndPoint{
