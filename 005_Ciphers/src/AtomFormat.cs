@@ -39,7 +39,7 @@ namespace Ciphers
             AddAttributeRow(builder, "title", (string)title);
             AddAttributeRow(builder, "content", content as string);
             WriteElements((MIRORELItem)item, builder, "atom:category", new string[] { "label", "scheme", "term" });
-            WriteElements((MIRORELItem)item, builder, "atom:link", new string[] { "href", "rel", "type", "title=" });
+            WriteElements((MIRORELItem)item, builder, "atom:link", new string[] { "href", "rel", "type", "title" });
             writer.Write(builder.ToString());
         }
 
