@@ -2127,7 +2127,8 @@ namespace Ciphers
       {
         // For x = 0 the equation gives y^2 = b, so y = b^(2^(m-1)), the unique square root in
         // characteristic 2.
-        BigNumber.ShiftLeftBits(temp, BigNumber.BitLength(modulus) - 1);
+        BinaryFieldArithmetic.SetOneValue(ref temp, modulus);
+        BigNumber.ShiftLeftBits(temp, BigNumber.BitLength(modulus) - 2);
         BinaryFieldArithmetic.SquareRepeated(curveB, temp, modulus, reductionId, ref result);
         return true;
       }
