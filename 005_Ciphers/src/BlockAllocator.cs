@@ -220,8 +220,8 @@ namespace Ciphers
 					if (Head.GetOffset() - model.TextArea.GetOffset() > bytes)
 					{
 						Head.Advance(-bytes);
-						// This is Head itself, not a copy.
-						return Head;
+						// This is a copy of Head, so later Head moves leave it in place.
+						return Head.Copy();
 					}
 					return null;
 				}
