@@ -32,9 +32,8 @@ namespace Ciphers
 
 		public override void GenerateIV()
 		{
-			// The IV length follows FeedbackSizeValue and not a changed BlockSize, so it stays 8
-			// bytes.
-			this.InitVector(CryptoBridge.GenerateRandomBytes(this.FeedbackSizeValue / 8));
+			// The IV length follows the current BlockSize, so it is always one full block.
+			this.InitVector(CryptoBridge.GenerateRandomBytes(this.BlockSizeValue / 8));
 		}
 
 		public override System.Security.Cryptography.ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV)
