@@ -134,7 +134,7 @@ namespace Ciphers {
     /// </summary>
     internal TokenMessage(PacketBuffer reader) {
       Version = reader.ReadInt16();
-      int length = reader.ReadInt16();
+      int length = reader.ReadInt16() & 0xFFFF;
       Payload = reader.ReadBytesOf(length);
     }
 
