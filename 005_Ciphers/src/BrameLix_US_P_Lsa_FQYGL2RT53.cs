@@ -88,7 +88,7 @@ namespace Ciphers
                     
                     if (ch == '=')
                     {
-                        if (KeyParser.GetCharAt<string>(text, i + 1, 105, 'o') == '"')
+                        if (i + 1 < text.Length && KeyParser.GetCharAt<string>(text, i + 1, 105, 'o') == '"')
                         {
                             i++;
                             
