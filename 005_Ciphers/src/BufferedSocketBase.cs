@@ -565,7 +565,7 @@ namespace Ciphers {
             if (GetVF() > 0) {
                 limit = SpecialFolderEntry.Minimum(GetVF(), limit, 846, 857);
             }
-            if (WrapIndex(writePos, -lineStart) >= limit) {
+            if (limit > 0 && WrapIndex(writePos, -lineStart) >= limit) {
                 result = new byte[limit];
                 CopyFromBuffer(result, limit);
                 readPos = WrapIndex(lineStart, limit);
