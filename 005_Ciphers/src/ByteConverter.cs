@@ -449,9 +449,9 @@ namespace Ciphers
                 return EmptyString;
             }
 
-            // end is cut to the count of items left after start. Any start other than 0 also puts
+            // end is cut to the array length. Any start other than 0 also puts
             // a separator before the first item.
-            end = Math.Min(end, parts.Length - start);
+            end = Math.Min(end, parts.Length);
 
             TextBuilder builder = new TextBuilder();
             while (start < end)
@@ -514,11 +514,28 @@ namespace Ciphers
                 }
             }
 
-            // The trailing token is added without trimming or the empty check, and a text ending
+            // The trailing token is trimmed and checked like the others, and a text ending
             // in a separator adds nothing here.
             if (tokenStart < text.Length)
             {
-                parts.Add(SubstringFromIndex(text, tokenStart));
+                int start = tokenStart;
+                int end = text.Length;
+                if (trim)
+                {
+                    while (start < end && char.IsWhiteSpace(chars[start]))
+                    {
+                        ++start;
+                    }
+                    while (start < end && char.IsWhiteSpace(chars[end - 1]))
+                    {
+                        --end;
+                    }
+                }
+
+                if (!(start == end && !keepEmpty))
+                {
+                    parts.Add(Substring(text, start, end));
+                }
             }
 
             return (string[])parts.ToArray(typeof(string));
