@@ -6,14 +6,17 @@ namespace Ciphers{
 /// </summary>
 sealed class ByteReader{
 byte[] input;
-int bitBuffer;
+long bitBuffer;
 LockGate.LockState state;
 /// <summary>
 /// Refills two bytes at a time, or one when a single byte is left. It returns -1 without changing
 /// state if count bits cannot be supplied. count must stay below 32 for the mask on line 178.
 /// </summary>
 public int PeekBits(int count){
-if(state.Total<count){
+if(state.Total+((state.Limit-state.Depth)<<3)<count){
+return -1;
+}
+while(state.Total<count){
 if(state.Depth==state.Limit){
 return -1;
 }
@@ -21,14 +24,14 @@ if(state.Depth==(state.Limit-1)){
 if(state.Total+8<count){
 return -1;
 }
-bitBuffer=bitBuffer|((input[state.Depth++]&0xff)<<state.Total);
+bitBuffer=bitBuffer|((long)(input[state.Depth++]&0xff)<<state.Total);
 state.Total+=8;
 }else {
-bitBuffer=bitBuffer|(((input[state.Depth++]&0xff)|((input[state.Depth++]&0xff)<<8))<<state.Total);
+bitBuffer=bitBuffer|((long)((input[state.Depth++]&0xff)|((input[state.Depth++]&0xff)<<8))<<state.Total);
 state.Total+=16;
 }
 }
-return bitBuffer&((1<<count)-1);
+return (int)(bitBuffer&((1L<<count)-1));
 }
 /// <summary>
 /// There is no bounds check, so skip only bits that were just peeked.
@@ -136,7 +139,7 @@ throw new CodecException(199,"Argument out of range");
 }
 // An odd length puts the first byte into the bit buffer, leaving an even count for PeekBits.
 if((((length&1)!=0))){
-bitBuffer=bitBuffer| ((data[offset++]&0xff)<<state.Total);
+bitBuffer=bitBuffer| ((long)(data[offset++]&0xff)<<state.Total);
 state.Total+=8;
 }
 input=data;
