@@ -355,13 +355,11 @@ namespace Ciphers {
 
 		protected internal override int ReadValue(byte[] g, int i) {
 			i = ObjectIdentifier.ReadElement(g, i);
-			System.Exception k;
 			int m;
 			bool n = ObjectIdentifier.IsDone;
 			if (!n) {
 				m = i;
 			} else {
-				k = null;
 				n = !ObjectStack.AreStringsEqual<string, string>(ObjectIdentifier.OidText, "1.3.6.1.4.1.311.20.2.3", 858, 804);
 				if (!n) {
 					// The identifier decides how Content is parsed, so it must be read first.
@@ -379,12 +377,18 @@ namespace Ciphers {
 							return i;
 						}
 					} else {
-						k = new CodecException(224, "Unrecognized Content-Type object identifier " + ObjectIdentifier.OidText);
+						// Any other identifier has its value read as it stands, so decoding goes on
+						// after it; SubjectAltNameExtension decodes it as plain text.
+						i = this.Content.ReadWithContext(g, i, new Asn1ConstructedElement());
+						n = this.Content.IsDone;
+						if (!n) {
+							return i;
+						}
 					}
 				}
 
-				// A recognised identifier whose content is still incomplete returns early and
-				// skips the end-marker step.
+				// An identifier whose content is still incomplete returns early and skips the
+				// end-marker step.
 				i = this.SkipEndMarker(g, i);
 				m = i;
 			}
