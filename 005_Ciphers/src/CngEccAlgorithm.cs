@@ -1302,10 +1302,17 @@ namespace Ciphers
 			}
 			else
 			{
-				array3 = new byte[array.Length + array2.Length + 6];
+				array = DerUnsigned(array);
+				array2 = DerUnsigned(array2);
+				int seqLength = array.Length + array2.Length + 4;
+				array3 = new byte[seqLength + ((seqLength > 127) ? 3 : 2)];
 				int num3 = 0;
 				array3[num3++] = 48;
-				array3[num3++] = (byte)((array.Length + array2.Length + 4) & 255);
+				if (seqLength > 127)
+				{
+					array3[num3++] = 129;
+				}
+				array3[num3++] = (byte)(seqLength & 255);
 				array3[num3++] = 2;
 				array3[num3++] = (byte)(array.Length & 255);
 				ArrayUtil.Copy(array, 0, array3, num3, array.Length);
@@ -1315,6 +1322,17 @@ namespace Ciphers
 				ArrayUtil.Copy(array2, 0, array3, num3, array2.Length);
 			}
 			return array3;
+		}
+
+		private static byte[] DerUnsigned(byte[] value)
+		{
+			if (value.Length > 0 && (value[0] & 128) == 0)
+			{
+				return value;
+			}
+			byte[] result = new byte[value.Length + 1];
+			ArrayUtil.Copy(value, 0, result, 1, value.Length);
+			return result;
 		}
 
 		private bool VerifyHashManaged(byte[] hash, byte[] signature)
@@ -1329,6 +1347,12 @@ namespace Ciphers
 			{
 				int totalLength = signature[1];
 				int offset = 3;
+				// Past 127 bytes the sequence length takes the long form: 129, then the length.
+				if (totalLength == 129)
+				{
+					totalLength = signature[2];
+					offset = 4;
+				}
 				rBytes = new byte[(int)signature[offset++]];
 				ArrayUtil.Copy(signature, offset, rBytes, 0, rBytes.Length);
 				offset += rBytes.Length + 1;
@@ -1346,15 +1370,15 @@ namespace Ciphers
 			}
 			else
 			{
-				rBytes = new byte[hash.Length];
-				ArrayUtil.Copy(signature, 0, rBytes, 0, hash.Length);
-				sLength = signature.Length - hash.Length;
+				rBytes = new byte[signature.Length / 2];
+				ArrayUtil.Copy(signature, 0, rBytes, 0, signature.Length / 2);
+				sLength = signature.Length - signature.Length / 2;
 				if (sLength <= 0)
 				{
 					return false;
 				}
 				sBytes = new byte[sLength];
-				ArrayUtil.Copy(signature, hash.Length, sBytes, 0, signature.Length - hash.Length);
+				ArrayUtil.Copy(signature, signature.Length / 2, sBytes, 0, signature.Length - signature.Length / 2);
 			}
 			byte[] order = this.curveParameters.Order;
 			byte[] prime = this.curveParameters.Prime;
@@ -1405,7 +1429,7 @@ namespace Ciphers
 			BigNumber.SetFromByteRange(hash, 0, hash.Length, e);
 			BigNumber.SetFromByteRange(rBytes, 0, rBytes.Length, r);
 			BigNumber.SetFromByteRange(sBytes, 0, sBytes.Length, s);
-			if (!isDer)
+			if (isDer)
 			{
 				if (BigNumber.IsGreater(orderValue, e))
 				{
@@ -2269,7 +2293,7 @@ namespace Ciphers
 					}
 					else
 					{
-						BinaryFieldArithmetic.ComputeChainStep(gx, gy, a, b, prime, dValue, curve.ReductionType, ref gx, ref py);
+						BinaryFieldArithmetic.ComputeChainStep(gx, gy, a, b, prime, dValue, curve.ReductionType, ref px, ref py);
 						flag = (BinaryFieldArithmetic.CompareElements(xValue, px, prime) == 0 && BinaryFieldArithmetic.CompareElements(yValue, py, prime) == 0);
 					}
 				}

@@ -476,8 +476,10 @@ namespace Ciphers
 			if (buf[pos++] != 48) {
 				return false;
 			}
-			// Only the short length form is handled; a multi-byte length byte is read as a plain
-			// count.
+			// A length past 127 takes the long form: 129, then one length byte.
+			if (buf[pos] == 129) {
+				pos++;
+			}
 			if (pos + (buf[pos++] & 0xFF) > buf.Length) {
 				return false;
 			}
