@@ -111,7 +111,7 @@ namespace Ciphers
 		internal int ReadByte()
 		{
 			int value;
-			if (!IsInputExhausted())
+			if (inputPos < inputLimit)
 			{
 				byte[] data = inputData;
 				int n;
