@@ -304,7 +304,7 @@ namespace Ciphers
 		{
 			// Restores defaults and releases every stream; I/O errors during close are ignored so
 			// that the reset always completes.
-			this.closing = true;
+			this.closing = false;
 			state.Length = 4;
 			this.Mode = 0;
 
@@ -349,6 +349,7 @@ namespace Ciphers
 			}
 
 			state.Bytes = null;
+			state.Settings = null;
 			state.Buffer.O();
 			capturing = false;
 		}
