@@ -27,8 +27,7 @@ namespace Ciphers {
       if (!ContentTypeOid.IsDone) {
         return nCurrOffset;
       }
-      object oTmp = null;
-      // Only this OID has its payload read; it is read with a FolderPathProvider as context.
+      // An X.509 certificate payload is read with a FolderPathProvider as context.
       if (ObjectStack.AreStringsEqual(ContentTypeOid.OidText, "1.2.840.113549.1.9.22.1", 168, 214)) {
         nCurrOffset = ContentPayload.ReadWithContext(cbArr, nCurrOffset, new FolderPathProvider());
 
@@ -36,9 +35,13 @@ namespace Ciphers {
           return nCurrOffset;
         }
       } else {
-        // For any other OID the exception is built but not thrown, and decoding goes on to skip
-        // the end marker.
-        oTmp = new CodecException(224, "Unrecognized Content-Type object identifier " + ContentTypeOid.OidText);
+        // Any other certificate type is read as it stands, so decoding goes on after it; the
+        // store keeps only X.509 certificates.
+        nCurrOffset = ContentPayload.ReadWithContext(cbArr, nCurrOffset, new Asn1ConstructedElement());
+
+        if (!ContentPayload.IsDone) {
+          return nCurrOffset;
+        }
       }
 
       nCurrOffset = SkipEndMarker(cbArr, nCurrOffset);
