@@ -60,7 +60,7 @@ namespace Ciphers {
         // Both the cookie and its value collection are checked, so a missing cookie or subkey
         // yields an empty string, never null.
         if(!(BlobState.GetCookie<HttpCookieCollection, string>(context.Request.Cookies, cookieName, 260, 269) == null || context.Request.Cookies[cookieName].Values == null)) {
-          value = context.Request.Cookies[cookieName].Values[key];
+          value = context.Request.Cookies[cookieName].Values[key] ?? "";
         }
       }
 
