@@ -169,9 +169,9 @@ namespace Ciphers
 			HashAlgorithm result;
 			try
 			{
-				// This calls the same backend method as CreateHashAlgorithm, so the fallback below
-				// only retries the identical call and gives the same result or error.
-				result = (HashAlgorithm)CreateInstance(ProviderTag, "getHashAlgorithm", algname, "tls hash algorithm");
+				// Backends without the TLS-specific factory fall back to the general hash factory
+				// below instead of failing.
+				result = (HashAlgorithm)CreateInstance(ProviderTag, "getTLSHashAlgorithm", algname, "tls hash algorithm");
 			}
 			catch (CryptographicException)
 			{
