@@ -661,6 +661,7 @@ namespace Ciphers
             }
             else
             {
+                isIndefinite = false;
                 contentLength = lengthByte;
             }
             // Four length bytes can carry the sign bit, for example 84 80 00 00 00, which makes
