@@ -371,7 +371,7 @@ namespace Ciphers
         /// </summary>
         private void FillWindow()
         {
-            if (((this.Phase + base.inputLimit) - base.inputPos) >= MaxValue)
+            if ((((this.Phase + base.inputLimit) - base.inputPos) >= MaxValue) && (base.Ready > 0x8000))
             {
                 // Everything older than 0x8000 bytes behind Ready is dropped, and the hash
                 // positions, Ready and Phase are all shifted by the same amount.
@@ -381,7 +381,7 @@ namespace Ciphers
                 base.Ready -= srcOffset;
                 this.Phase -= srcOffset;
             }
-            int count = SpecialFolderEntry.Minimum(MaxValue - base.Ready, base.inputLimit - base.inputPos, 0x3ef, 0x3f8);
+            int count = SpecialFolderEntry.Minimum(MaxValue - this.Phase, base.inputLimit - base.inputPos, 0x3ef, 0x3f8);
             ArrayUtil.m(base.inputData, base.inputPos, base.Spare, this.Phase, count);
             this.Phase += count;
             base.inputPos += count;
