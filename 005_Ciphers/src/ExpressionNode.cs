@@ -240,7 +240,7 @@ namespace Ciphers {
 
       if (token.Equals("-")) {
         // A minus after an operand or a closing paren is binary; elsewhere it is unary.
-        return (prev == TokenText || upper < 10) ? Subtract : UnaryMinus;
+        return (prev == TokenText || upper == CloseParen) ? Subtract : UnaryMinus;
       }
 
       if (token.Equals("!"))
