@@ -41,7 +41,10 @@ namespace Ciphers
       transformer = context.GetTransformer(this.inner.FeedName);
 
       this.inner.Data = transformer as CompiledScript;
-      ExternalFeed.ReportOutcome(context, this.inner.Data, this.basePath, this.path);
+      if (this.inner.Data != null)
+      {
+        ExternalFeed.ReportOutcome(context, this.inner.Data, this.basePath, this.path);
+      }
     }
 
     public ODataSessionInfo GetInnerResult()
