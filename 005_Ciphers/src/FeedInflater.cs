@@ -45,6 +45,10 @@ namespace Ciphers
                     case StateInit:
                         break;
                     case StateFinished:
+                        if (reader != null)
+                        {
+                            break;
+                        }
                         state = ModeDone;
                         return true;
                     case ModeDone:
@@ -71,6 +75,11 @@ namespace Ciphers
                 // more is supplied.
                 if (ex.GetCode() == 130)
                 {
+                    if (state == StateFinished)
+                    {
+                        state = ModeDone;
+                        return true;
+                    }
                     return false;
                 }
                 throw;
@@ -83,7 +92,7 @@ namespace Ciphers
 
         public override void OnEndOfStream()
         {
-            // End of input is not an error here; the next step finishes decoding.
+            // End of input is not an error here; later steps drain the reader and finish decoding.
             this.state = StateFinished;
         }
 
