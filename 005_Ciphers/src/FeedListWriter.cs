@@ -93,7 +93,7 @@ namespace Ciphers
                             string fe = sn[ag];
                             ParseState jo = (ParseState)StringUtil.ParseRoute(fe);
                             state.Target.Add(fe);
-                            state.Value = state.Value + format_name(jo.Owner);
+                            state.Value = state.Value + format_name(System.Object.ReferenceEquals(jo, null) ? fe : jo.Owner);
                             rows = rows + format_name(format_value(i.fW(fe, true)));
                             itemCount++;
                         }
