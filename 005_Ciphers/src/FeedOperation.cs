@@ -95,7 +95,10 @@ namespace Ciphers
       if (this.operation == null)
       {
         this.operation = context.GetOperation(this.operationName);
-        // The query is parsed again here only when the operation was resolved by name, combining
+      }
+      if (!StringUtil.IsNullOrEmpty(this.source))
+      {
+        // The query is parsed again here only when the operation was given by path, combining
         // the stored path with any suffix set through SetSource.
         StringUtil.ParseQueryString(MelmeTro.BeldeVio.ListFeeds.ConcatStrings(this.source, this.entry.Oid, 435, 456), this.entry.Parameters, null);
       }
