@@ -216,6 +216,7 @@ namespace Ciphers
         if (this.itemPushed)
         {
           this.context.PopItem();
+          this.itemPushed = false;
         }
         this.context.OutputOptions.NodeStack.Pop();
         if (keepStreams)
@@ -241,6 +242,10 @@ namespace Ciphers
       if (top != current)
       {
         top.Merge(current);
+      }
+      if (this.itemPushed)
+      {
+        this.context.PopItem();
       }
       this.context.PushItem(top);
       this.itemPushed = true;
