@@ -155,12 +155,19 @@ namespace Ciphers
 		}
 
 		/// <summary>
-		/// Only Offset moves. The cursor behind ReadKey and the other accessors keeps its old
-		/// position.
+		/// Keeps the cursor behind ReadKey and the other accessors in step with Offset.
 		/// </summary>
 		public void SkipSlots(int count)
 		{
 			Offset += count * 6;
+			if (cursor == null)
+			{
+				cursor = new BlockCursor(Store, Offset);
+			}
+			else
+			{
+				cursor.offset = Offset;
+			}
 		}
 
 		public BlockCursor GetCursor()
