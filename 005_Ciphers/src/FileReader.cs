@@ -212,7 +212,7 @@ namespace Ciphers
 		public override bool CanRead()
 		{
 			bool tempIsAvailable;
-			tempIsAvailable = (this.InnerStream.CanRead());
+			tempIsAvailable = (this.InnerStream != null) && (this.InnerStream.CanRead());
 			return tempIsAvailable;
 		}
 
