@@ -208,7 +208,7 @@ namespace Ciphers {
 			} catch (Exception e) {
 				// This replaces the formatter text for the message only; the method throws right
 				// after.
-				if (this.formatter == null) this.formatter = "[] - ValueOf";
+				string shownFormatter = (this.formatter == null ? "[] - ValueOf" : this.formatter);
 
 				string fnparams = "";
 				if (this.fmt.Source != null) {
@@ -224,7 +224,7 @@ namespace Ciphers {
 					}
 				}
 			
-				throw new LocatedMirorelException("mirorel:format", "Formatter " + this.formatter + " failed in the evaluation of " + this.formatterType.Trim() + ". The error was:\n" + CodecException.GetMessage(e) + "\n" + 
+				throw new LocatedMirorelException("mirorel:format", "Formatter " + shownFormatter + " failed in the evaluation of " + this.formatterType.Trim() + ". The error was:\n" + CodecException.GetMessage(e) + "\n" + 
 					"Value: " + val + "\n" +
 					"Parameters: " + fnparams, fmt.Options);
 			}
