@@ -88,6 +88,7 @@ namespace Ciphers {
             try {
               if (reader != null) {
                 reader.Flush();
+                reader.Finish();
               }
             }
             catch (Exception) {
