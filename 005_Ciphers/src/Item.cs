@@ -378,10 +378,10 @@ namespace Ciphers
 
 			if (ind == -1)
 			{
-				// A new name gets the next free index, which is the current map count. For
-				// example, with three names it gets index 3. This matches the values list only
-				// while no names have been removed.
-				ind = m_attributesMap.Count;
+				// A new name gets the next free index, which is the larger of the map count and
+				// the values list length. For example, with three names it gets index 3. Slots
+				// kept by removed names are not reused.
+				ind = Math.Max(m_attributesMap.Count, m_holder.Context.GetCount());
 				m_attributesMap[att] = ind;
 				PutValue(val, ind);
 				if (val == null)
@@ -498,7 +498,7 @@ namespace Ciphers
 
 			if (attIdx == -1)
 			{
-				attIdx = m_attributesMap.Count;
+				attIdx = Math.Max(m_attributesMap.Count, m_holder.Context.GetCount());
 				m_attributesMap[att] = attIdx;
 			}
 			PutValue(val, attIdx);
@@ -517,6 +517,18 @@ namespace Ciphers
 				{
 					// The name is removed from the map but its value slot is only set to null. The
 					// indexes of the other names stay valid.
+					if (m_attributesMap[val_obj] == null && val_obj.IndexOf(':') == -1)
+					{
+						for (int p = 0; p < m_prefixes.GetCount(); ++p)
+						{
+							string pfxKey = (string)m_prefixes.ItemAt(p) + ":" + val_obj;
+							if (m_attributesMap[pfxKey] != null)
+							{
+								val_obj = pfxKey;
+								break;
+							}
+						}
+					}
 					m_attributesMap.Remove(val_obj);
 					if (m_holder.Context.GetCount() > i_att_idx)
 						m_holder.Context.InsertChecked(null, i_att_idx);
@@ -530,7 +542,8 @@ namespace Ciphers
 			// Each entry is written as "[index]=value" followed by CRLF.
 			for (int i = 0; i < m_holder.Context.GetCount(); ++i)
 			{
-				string val = (string)m_holder.Context.ItemAt(i);
+				object valObj = m_holder.Context.ItemAt(i);
+				string val = (valObj == null) ? null : valObj.ToString();
 
 				xml.AppendString("[").AppendObject(i).AppendString("]").AppendString("=");
 				xml.AppendString(val);
