@@ -554,13 +554,13 @@ namespace Ciphers
 			{
 				lastOutput = text;
 			}
-			else if (state.IsReady)
+			else if (state.IsReady || state.HasData)
 			{
 				lastOutput = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(lastOutput, text, 706, 697);
 			}
 			else
 			{
-				// When string escapes are off, consumed text is not kept. Only the text from one
+				// When string escapes and raw text are off, consumed text is not kept. Only the text from one
 				// character before the token start onward is retained, and the index is rebased.
 				// Example: with 100 buffered characters and Length 90, characters 89 to 99 are
 				// kept, Length becomes 1 and Index becomes 11.
