@@ -16,10 +16,11 @@ namespace Ciphers
         private bool hashing;
         private string hashName;
         private byte[] innerKey;
+        private byte[] rawKey;
         private HashState state;
         public static System.Security.Cryptography.HashAlgorithm CreateDefault()
         {
-            return CreateNamed("HMAC");
+            return CreateNamed("HMACSHA1");
         }
 
         /// <summary>
@@ -174,6 +175,8 @@ namespace Ciphers
                 throw new CryptographicException("Cannot set key once hashing has begun.");
             }
 
+            rawKey = key == null ? null : (byte[])key.Clone();
+
             if (key == null)
             {
                 KeyValue = new byte[0];
@@ -213,7 +216,9 @@ namespace Ciphers
 
             set
             {
+                ConfigureHash(value);
                 InitializeTransforms(value);
+                SetKey(rawKey);
             }
         }
         
