@@ -171,7 +171,7 @@ namespace MelmeTro.FileOps
                     {
                         // When a mask is set, a file is copied only if its name matches the mask;
                         // with no mask every file is copied.
-                        condition = _smask != null && !StringUtil.AreEqualNormalized(entry.Subject, _smask); if (!condition)
+                        condition = _smask != null && !Asn1Codec.Utilities2.PathsMatchInfo(entry.Subject, _smask); if (!condition)
                         {
                             CopyFile(entry.Issuer, target);
                         }
