@@ -18,8 +18,8 @@ namespace MelmeTro.BeldeVio {
         string connector = "";
 
         if (opDetail.FullName.IndexOf('.') != -1) {
-          // check only with the dll name (before the .)
-          connector = opDetail.FullName.Substring(0, opDetail.FullName.IndexOf('.'));
+          // the connector is the namespace (before the last .)
+          connector = opDetail.FullName.Substring(0, opDetail.FullName.LastIndexOf('.'));
         }
 
         if ((StringUtil.AreEqualNormalized(opDetail.FullName, namePat) || StringUtil.AreEqualNormalized(opDetail.ShortName, namePat)) &&
