@@ -99,6 +99,7 @@ public class ListFormatters : MIRORELOperation {
         odet.ShortName = StringUtil.ResolveFormatterName(tinfo.TypeName, tinfo.NameLength);
         odet.Location = df;
         odet.Key = assembly;
+        ctx.GetOutputItem().ClearAttrs("mirorel");
         PushFormatterInfo(ctx, odet);
 
 	}
