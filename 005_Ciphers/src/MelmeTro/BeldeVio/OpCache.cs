@@ -192,7 +192,7 @@ namespace MelmeTro.BeldeVio
 			{
 				foreach (string con in s.Options.Keys)
 				{
-					serialize(cpath, con);
+					serialize(pat, con);
 				}
 			}
 		}
@@ -284,7 +284,7 @@ namespace MelmeTro.BeldeVio
 				{
 					CacheEntry d = (CacheEntry)olist[key];
 					
-					if (d.FullName.ToLower().Equals(conname.ToLower()))
+					if (d.FullName.ToLower().StartsWith(conname.ToLower()))
 					{		
 						str += "<mirorel:operation name=\"" + StringUtil.EscapeXml(d.FullName) + "\" shortname=\"" + StringUtil.EscapeXml(d.ShortName) + "\" modname=\"" + StringUtil.EscapeXml(d.Key) + "\">\n";
 						
