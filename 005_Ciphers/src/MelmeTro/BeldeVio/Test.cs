@@ -81,6 +81,12 @@ namespace MelmeTro.BeldeVio
 						result = "The output and the expected output do not match.";
 					}
 				}
+				else if (saveOutput != null)
+				{
+					byte[] produced = output_stream.ToArray();
+					outfos = new FileStream(saveOutput, FileMode.Create);
+					outfos.Write(produced, 0, produced.Length);
+				}
 			}
 			catch(Exception e)
 			{
