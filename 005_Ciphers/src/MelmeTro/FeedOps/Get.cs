@@ -280,7 +280,8 @@ namespace MelmeTro.FeedOps
 						// One output row is produced per matching pair, so a master item matching
 						// 3 details yields 3 rows.
 						result.Add(MergeItem(master, detail, ctx, nameMaps));
-						masterJoinItems.Add(master);
+						if (!masterJoinItems.Contains(master))
+							masterJoinItems.Add(master);
 						// Each detail item is recorded once even if it matches several masters.
 						// The recorded set then marks which details need no outer-join row.
 						if (!detailJoinItems.Contains(detail))
@@ -345,10 +346,12 @@ namespace MelmeTro.FeedOps
 					string attrName = attrNames[i];
 					// nameMaps is shared across every merge in one join. A detail attribute
 					// therefore gets the same output name on all rows, even on rows where its base
-					// name would not clash.
+					// name would not clash, unless that name is already taken on the row.
 					if (nameMaps.Contains(attrName))
 					{
 							attrName = (string)nameMaps[attrName];
+							while(item.GetAttrCount(attrName) > 0)
+								attrName = String.Concat(attrName, "_detail");
 					}
 					else
 					{
