@@ -236,11 +236,11 @@ namespace MelmeTro.FeedOps
 				{
 					case ' ': 
 					{
-						// Leading spaces are kept as part of the next word rather than splitting,
-						// so " a" yields the word " a".
-						if(inQuote || st.Length <= 0)
+						// Leading and repeated spaces outside quotes are skipped rather than
+						// kept, so " a" yields the word "a".
+						if(inQuote)
 							st = st+ch;
-						else 
+						else if(st.Length > 0)
 						{
 							AddSearchelement(st);
 							st="";
