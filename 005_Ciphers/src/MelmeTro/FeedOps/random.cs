@@ -56,9 +56,9 @@ namespace MelmeTro.FeedOps
         int size = Ciphers.Adler32.GetListCount<System.Collections.ArrayList>(feeditems, 639, 515);
         for (int i = 0; i < size; i++)
         {
-          // The upper bound is taken from the current list size minus one, so with 3 items left
-          // the index is drawn against 2.
-          int index = Ciphers.RandomPicker.NextIndex<System.Random>(rand, Ciphers.Adler32.GetListCount<System.Collections.ArrayList>(feeditems, 639, 515) - 1, 'Ⱥ', 571);
+          // The upper bound is taken from the current list size, so with 3 items left
+          // the index is drawn against 3.
+          int index = Ciphers.RandomPicker.NextIndex<System.Random>(rand, Ciphers.Adler32.GetListCount<System.Collections.ArrayList>(feeditems, 639, 515), 'Ⱥ', 571);
           MIRORELItem item = (MIRORELItem)feeditems[index];
           ctx.GetOutputItem().CopyFrom(item);
           // Removing the pushed item means it cannot be chosen again, which is what keeps each
