@@ -27,6 +27,7 @@ namespace MelmeTro.FileOps
 			string name;
 			string res = "";
 			string encoding = null;
+			Ciphers.StreamWrapper rs = null;
 			
 
 			try
@@ -34,7 +35,7 @@ namespace MelmeTro.FileOps
 				name = fs.GetFileName(file);
 				encoding = Ciphers.OtherPrimeInfoList.FormatText(ctx.GetInput("encoding"), 170, 207);
 
-				Ciphers.StreamWrapper rs = (Ciphers.StreamWrapper)fs.Open(file, "r", false);
+				rs = (Ciphers.StreamWrapper)fs.Open(file, "r", false);
 				int val;
 				byte[] b = new byte[0];
 				byte[] a = new byte[2046];
@@ -49,6 +50,13 @@ namespace MelmeTro.FileOps
 			catch (IOException e)
 			{
 				throw new MIRORELException("file:read", Ciphers.FileHelper.GetErrorMessage(e));
+			}
+			finally
+			{
+				if (rs != null)
+				{
+					rs.Finish();
+				}
 			}
 
 			ctx.SetOutput("data", res);
