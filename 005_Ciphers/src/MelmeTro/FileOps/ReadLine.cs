@@ -78,6 +78,7 @@ namespace MelmeTro.FileOps
 					if (rs != null)
 					{
 						rs.Flush();
+						rs.Finish();
 					}
 				}
 				catch
