@@ -78,6 +78,10 @@ namespace MelmeTro.FileOps
 					}
 					catch (IOException)
 					{ }
+					finally
+					{
+						rs.Finish();
+					}
 				}
 			}
 		}
