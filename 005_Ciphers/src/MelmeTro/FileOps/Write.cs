@@ -63,8 +63,15 @@ namespace MelmeTro.FileOps
 				byte[] bdata = Ciphers.CacheKeywordHandler.GetEncodedBytes(Ciphers.SecureRandom.GetEncodingByName(encoding, '\u01BE', 473), data, 982, 1014);
 
 				Ciphers.StreamWrapper dos = (Ciphers.StreamWrapper)fs.OpenWrite(file, mode, overwrite);
-				dos.Write(bdata);
-				dos.Flush();
+				try
+				{
+					dos.Write(bdata);
+					dos.Flush();
+				}
+				finally
+				{
+					dos.Finish();
+				}
 			}
 			catch(IOException e)
 			{
