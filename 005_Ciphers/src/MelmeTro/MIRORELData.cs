@@ -46,7 +46,7 @@ namespace MelmeTro
 			}
 			else
 			{
-				string tpath = Context.Request.RawUrl.Replace("~/", "");
+				string tpath = Context.Request.AppRelativeCurrentExecutionFilePath.Replace("~/", "");
 				string ext = CodeBuilder.GetClassName(tpath);
 				if(rh.GetRenderer().ResolveType(CodeBuilder.GetFileName(tpath)+"."+ext, 5) != null)
 					session.Engine.Call("compiled://" + tpath);
