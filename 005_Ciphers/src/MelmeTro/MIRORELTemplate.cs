@@ -65,7 +65,7 @@ namespace MelmeTro
 			if (template != null)
 				template_resource = template + ".rst";
 
-			string rw = Context.Request.RawUrl.Replace("~/", "");
+			string rw = Context.Request.AppRelativeCurrentExecutionFilePath.Replace("~/", "");
 			// For example rw "a/b.mirorel" gives "a/b.mirorel.rst", and the compiled lookup uses its file
 			// name plus "._rst".
 			string res_path = rw + ".rst";
