@@ -83,8 +83,8 @@ namespace MelmeTro
         public event EventHandler<MIRORELItemEventArgs> ItemCreated;
 
         /// <summary>
-        /// Returns -1 when not data binding or when ItemTemplate is null, 0 or more when the feed
-        /// ran; the empty template is used only for an exact 0.
+        /// Returns -1 when data binding with a null ItemTemplate, otherwise the number of items
+        /// (0 or more); the empty template is used only for an exact 0.
         /// </summary>
         protected override int CreateChildControls(IEnumerable dataSource, bool dataBinding)
         {
@@ -96,9 +96,11 @@ namespace MelmeTro
 
             if (!dataBinding)
             {
+                count = 0;
                 // Validation mode... make a MIRORELDataItem for each item.
                 foreach (object cur in dataSource)
                 {
+                    count++;
                     // Rebuild pass: one unbound item per source entry keeps the control tree the
                     // same shape as when it was bound. RenderItem also adds the item to the list,
                     // so each item is listed twice here.
