@@ -334,6 +334,7 @@ namespace Ciphers
 					}
 					catch (Exception)
 					{
+						throw;
 					}
 				}
 			}
