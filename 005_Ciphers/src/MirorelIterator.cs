@@ -422,7 +422,7 @@ namespace Ciphers {
 					Item.SetIsBackground(state.Worker, true, 711, 641);
 					SetState(StateRunning);
 					TouchLastRead();
-					DsaKeyFactory.JoinThread(state.Worker, '\u027B', '\u023A');
+					state.Worker.Start();
 				}
 				if (millis == 0) {
 					return;
