@@ -188,11 +188,24 @@ namespace Ciphers
 		
 		private byte[] DecryptWithFallback(byte[] data, string algorithmOid, Asn1Element parameters)
 		{
-			object obj = this.DecryptPbe(data, algorithmOid, parameters);
+			object obj = null;
+			CodecException firstError = null;
+			try
+			{
+				obj = this.DecryptPbe(data, algorithmOid, parameters);
+			}
+			catch (CodecException ex)
+			{
+				if (this.KeyType != "" && this.KeyType != "\0")
+				{
+					throw;
+				}
+				firstError = ex;
+			}
 			// An empty password and a single NUL password are handled differently by PKCS#12
-			// implementations, so when one gives output that is not valid BER the other is tried.
-			// The stored password is always restored afterwards.
-			if ((this.KeyType == "" || this.KeyType == "\0") && !BerStream.IsValidEncoding((byte[])obj))
+			// implementations, so when one fails or gives output that is not valid BER the other
+			// is tried. The stored password is always restored afterwards.
+			if ((this.KeyType == "" || this.KeyType == "\0") && (obj == null || !BerStream.IsValidEncoding((byte[])obj)))
 			{
 				string text = this.KeyType;
 				try
@@ -211,6 +224,10 @@ namespace Ciphers
 				{
 					this.KeyType = text;
 				}
+			}
+			if (obj == null && firstError != null)
+			{
+				throw firstError;
 			}
 			return (byte[])obj;
 		}
