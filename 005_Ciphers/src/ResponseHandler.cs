@@ -131,8 +131,8 @@ namespace Ciphers {
         }
       } else if(ObjectStack.AreStringsEqual<string, string>(key, "writebase64", 420, 474)) {
         if(this.host != null) {
-          // The text is turned into bytes and written raw to the response body.
-          byte[] data = StringUtil.GetBytesFromText(value);
+          // The base64 text is decoded and the bytes written raw to the response body.
+          byte[] data = Convert.FromBase64String(value);
 
           try {
             this.host.GetResponse().Write(data, 0, data.Length);
