@@ -59,7 +59,7 @@ namespace Ciphers {
             // Values containing a comma are wrapped in double quotes so the comma is not read as a
             // list separator.
             if (DotIndexFinder.IndexOfChar<string>(value, ',', 330, 300) > -1) {
-                FormatPart.ReplaceText<string, string, string>(value, "\"", "\\\"", 782, 888);
+                value = FormatPart.ReplaceText<string, string, string>(value, "\"", "\\\"", 782, 888);
                 value = Pbkdf2.JoinStrings<string, string, string>("\"", value, "\"", 'ġ', 'ĩ');
             }
             return value;
