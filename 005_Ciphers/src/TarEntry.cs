@@ -416,6 +416,7 @@ namespace Ciphers {
 
         public void SetPayload(byte[] g) {
             record.Data = g;
+            record.Info = null;
         }
 
         /// <summary>
@@ -424,6 +425,7 @@ namespace Ciphers {
         /// </summary>
         public void WriteBytes(byte[] g, int v, int z) {
             record.Data = new byte[z];
+            record.Info = null;
             ArrayUtil.m(g, v, record.Data, 0, z);
         }
 
