@@ -1594,8 +1594,16 @@ namespace Ciphers {
 							result.AppendChar('"');
 						} else if (ByteConverter.EqualsIgnoreCase(name, "amp")) {
 							result.AppendChar('&');
+						} else {
+							result.AppendChar('&');
+							result.AppendString(name);
+							result.AppendChar(';');
 						}
 						inEntity = false;
+						entity.SetLength(0);
+					} else if (c == '&') {
+						result.AppendChar('&');
+						result.AppendString(entity.ToString());
 						entity.SetLength(0);
 					} else {
 						entity.AppendChar(c);
@@ -1606,7 +1614,8 @@ namespace Ciphers {
 					result.AppendChar(c);
 				}
 			}
-			if (entity.Length > 0) {
+			if (inEntity) {
+				result.AppendChar('&');
 				result.AppendString(entity.ToString());
 			}
 			output.Write(stateLock.g(result.ToString()));
