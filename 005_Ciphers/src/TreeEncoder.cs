@@ -38,6 +38,7 @@ namespace Ciphers
         public void EncodeLengths()
         {
             int index = 0;
+            this.EncodedCount = 0;
             this.EncodedLengths = new byte[base.CodeLengths.Length];
             this.ExtraBits = new int[base.CodeLengths.Length];
             this.ExtraBitLengths = new int[base.CodeLengths.Length];
