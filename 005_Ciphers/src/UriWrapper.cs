@@ -23,7 +23,7 @@ namespace Ciphers
 
 		public string ToAbsoluteString()
 		{
-			string value = UriHelpers.GetHost(uri, '¡', '·');
+			string value = uri.AbsoluteUri;
 			return value as string;
 		}
 
