@@ -172,6 +172,12 @@ namespace Ciphers {
 						this.options.IsInitialized = false;
 					}
 				}
+				if (!seenDigit) {
+					this.options.IsAttribute = false;
+					this.options.IsPrivate = false;
+					this.options.IsDirty = false;
+					this.options.IsInitialized = false;
+				}
 				if (this.options.IsAttribute) {
 					// Ten digits cover any int (int.MaxValue is 2147483647), plus one for a
 					// leading minus. A shorter text can't overflow, so only a text of exactly this
@@ -247,7 +253,7 @@ namespace Ciphers {
 						}
 					}
 				} else if (MelmeTro.MIRORELHttpModule.TryParseDate<string>(text, ref parsed, 897, '\u0384')) {
-					if (!(ChaCha20Algorithm.ExtractSecond(ref parsed, '\u01AB', '\u01BA') == 0 && DateParts.GetMinute(ref parsed, '\u01F4', 428) == 0 && ChaCha20Algorithm.ExtractSecond(ref parsed, 'Q', 'C') == 0)) {
+					if (!(parsed.Hour == 0 && DateParts.GetMinute(ref parsed, '\u01F4', 428) == 0 && ChaCha20Algorithm.ExtractSecond(ref parsed, 'Q', 'C') == 0)) {
 						this.isDate = false;
 					}
 					if (this.checkNumericPrefix) {
