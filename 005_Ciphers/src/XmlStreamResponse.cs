@@ -175,21 +175,21 @@ namespace Ciphers
 			try
 			{
 				TextBuilder builder = new TextBuilder();
-				builder.AppendString("<mirorel:info description=\"").AppendString((string)description);
-				builder.AppendString("\" keywords=\"").AppendString(keywords as string);
-				builder.AppendString("\" title=\"").AppendString(title as string);
-				builder.AppendString("\" treatas=\"").AppendString(treatAs as string);
-				builder.AppendString("\" url=\"").AppendString((string)url);
-				builder.AppendString("\" properties=\"").AppendString((string)properties);
-				builder.AppendString("\" compileoptions=\"").AppendString((string)compileOptions);
-				builder.AppendString("\" connection=\"").AppendString((string)connection);
-				builder.AppendString("\" restrictuser=\"").AppendString(restrictUser as string);
-				builder.AppendString("\" restrictrole=\"").AppendString((string)restrictRole);
+				builder.AppendString("<mirorel:info description=\"").AppendString(EscapeAttribute((string)description));
+				builder.AppendString("\" keywords=\"").AppendString(EscapeAttribute(keywords as string));
+				builder.AppendString("\" title=\"").AppendString(EscapeAttribute(title as string));
+				builder.AppendString("\" treatas=\"").AppendString(EscapeAttribute(treatAs as string));
+				builder.AppendString("\" url=\"").AppendString(EscapeAttribute((string)url));
+				builder.AppendString("\" properties=\"").AppendString(EscapeAttribute((string)properties));
+				builder.AppendString("\" compileoptions=\"").AppendString(EscapeAttribute((string)compileOptions));
+				builder.AppendString("\" connection=\"").AppendString(EscapeAttribute((string)connection));
+				builder.AppendString("\" restrictuser=\"").AppendString(EscapeAttribute(restrictUser as string));
+				builder.AppendString("\" restrictrole=\"").AppendString(EscapeAttribute((string)restrictRole));
 				ListEnumerator keys = otherAttributes.M();
 				while (keys.HasNext())
 				{
 					string key = (string)keys.Next();
-					builder.AppendString("\" ").AppendString(key).AppendString("=\"").AppendString(otherAttributes.I(key));
+					builder.AppendString("\" ").AppendString(key).AppendString("=\"").AppendString(EscapeAttribute(otherAttributes.I(key)));
 				}
 				builder.AppendString("\" ");
 				// The validate attribute is emitted only when it was set, so an absent setting
@@ -240,6 +240,15 @@ namespace Ciphers
 		public OperationInfo GetResult()
 		{
 			return info;
+		}
+
+		private static string EscapeAttribute(string text)
+		{
+			if (text == null)
+			{
+				return text;
+			}
+			return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace("\"", "&quot;");
 		}
 
 		public void SetResult(OperationInfo result)
