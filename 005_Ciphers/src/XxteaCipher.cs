@@ -28,7 +28,8 @@ namespace Ciphers
 		}
 
 		/// <summary>
-		/// Encrypts the whole buffer in place as big-endian 32-bit words. Fewer than 4 bytes makes
+		/// Encrypts the whole buffer in place as big-endian 32-bit words; a buffer holding a single
+		/// word is left as it is. Fewer than 4 bytes makes
 		/// num 0, so 52 / num throws DivideByZeroException. Trailing bytes past a multiple of 4 are
 		/// left as they are.
 		/// </summary>
@@ -38,6 +39,10 @@ namespace Ciphers
 			// The round count shrinks as words are added: 2 words give 52/2+6 = 32 rounds, and 8
 			// words give 52/8+6 = 12.
 			int num2 = 52 / num + 6;
+			if (num < 2)
+			{
+				return;
+			}
 			uint num3 = 2654435769u;
 			uint num4 = 0u;
 			uint[] array = new uint[num];
@@ -75,6 +80,10 @@ namespace Ciphers
 		{
 			int num = data.Length >> 2;
 			int num2 = 52 / num + 6;
+			if (num < 2)
+			{
+				return;
+			}
 			uint num3 = 2654435769u;
 			// Starts the sum at delta times rounds, the value encryption reaches at its end; the
 			// loop ends when it has been brought back to 0.
