@@ -514,7 +514,7 @@ namespace Ciphers
 			long dataOffset = headerOffset + 30L + (long)nameLength + (long)extraLength;
 			long uncompressedSize = 0L;
 			long compressedSize = 0L;
-			if ((flags & 8) != 8)
+			if ((flags & 8) == 8)
 			{
 				return dataOffset;
 			}
