@@ -1022,32 +1022,32 @@ namespace SqlFunctions
 				{
 					case State_Ready:
 						{
-							this.Invoke(new SetMessageHandler(this.SetMessage), new object[] { ReadyMessage });
-							this.Invoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Finish" });
+							this.BeginInvoke(new SetMessageHandler(this.SetMessage), new object[] { ReadyMessage });
+							this.BeginInvoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Finish" });
 							break;
 						}
 					case State_Running:
 						{
-							this.Invoke(new SetMessageHandler(this.SetMessage), new object[] { RunningMessage });
-							this.Invoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Cancel" });
+							this.BeginInvoke(new SetMessageHandler(this.SetMessage), new object[] { RunningMessage });
+							this.BeginInvoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Cancel" });
 							break;
 						}
 					case State_Canceling:
 						{
-							this.Invoke(new SetMessageHandler(this.SetMessage), new object[] { CancelingMessage });
-							this.Invoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { false, "&Finish" });
+							this.BeginInvoke(new SetMessageHandler(this.SetMessage), new object[] { CancelingMessage });
+							this.BeginInvoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { false, "&Finish" });
 							break;
 						}
 					case State_Succeeded:
 						{
-							this.Invoke(new SetMessageHandler(this.SetMessage), new object[] { SucceededMessage });
-							this.Invoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Finish" });
+							this.BeginInvoke(new SetMessageHandler(this.SetMessage), new object[] { SucceededMessage });
+							this.BeginInvoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Finish" });
 							break;
 						}
 					case State_Failed:
 						{
-							this.Invoke(new ShowErrorHandler(this.ShowErrorMessage), new object[] { this.m_strErrMessage });
-							this.Invoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Close" });
+							this.BeginInvoke(new ShowErrorHandler(this.ShowErrorMessage), new object[] { this.m_strErrMessage });
+							this.BeginInvoke(new SetCloseButtonHandler(this.SetCloseButton), new object[] { true, "&Close" });
 							break;
 						}
 				}
