@@ -116,7 +116,7 @@ namespace SqlFunctions
         private bool IsValidTagLength(int length)
         {
             // Scans every legal size from MinSize to MaxSize in SkipSize steps; a SkipSize of 0
-            // with MinSize below MaxSize would never end.
+            // checks MinSize only.
             for (int index = 0; index < LegalTagSizes.Length; index++)
             {
                 KeySizes sizes = LegalTagSizes[index];
@@ -125,6 +125,10 @@ namespace SqlFunctions
                     if (size == length)
                     {
                         return true;
+                    }
+                    if (sizes.SkipSize == 0)
+                    {
+                        break;
                     }
                 }
             }
