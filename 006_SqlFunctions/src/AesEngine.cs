@@ -265,8 +265,11 @@ namespace SqlFunctions
                         encryptKeys[source + 7] = encryptKeys[source + 1] ^ encryptKeys[source + 6];
                         encryptKeys[source + 8] = encryptKeys[source + 2] ^ encryptKeys[source + 7];
                         encryptKeys[source + 9] = encryptKeys[source + 3] ^ encryptKeys[source + 8];
-                        encryptKeys[source + 10] = encryptKeys[source + 4] ^ encryptKeys[source + 9];
-                        encryptKeys[source + 11] = encryptKeys[source + 5] ^ encryptKeys[source + 10];
+                        if (step < 7)
+                        {
+                            encryptKeys[source + 10] = encryptKeys[source + 4] ^ encryptKeys[source + 9];
+                            encryptKeys[source + 11] = encryptKeys[source + 5] ^ encryptKeys[source + 10];
+                        }
                     }
 
                     break;
@@ -284,15 +287,18 @@ namespace SqlFunctions
                         encryptKeys[source + 9] = encryptKeys[source + 1] ^ encryptKeys[source + 8];
                         encryptKeys[source + 10] = encryptKeys[source + 2] ^ encryptKeys[source + 9];
                         encryptKeys[source + 11] = encryptKeys[source + 3] ^ encryptKeys[source + 10];
-                        // The 256-bit schedule applies SubWord without rotation or round constant
-                        // to the middle word of each group.
-                        encryptKeys[source + 12] = encryptKeys[source + 4] ^ ((uint)SBox[(int)(encryptKeys[source + 11] >> 24) & 0xFF] << 24)
-                            ^ ((uint)SBox[(int)(encryptKeys[source + 11] >> 16) & 0xFF] << 16)
-                            ^ ((uint)SBox[(int)(encryptKeys[source + 11] >> 8) & 0xFF] << 8)
-                            ^ ((uint)SBox[(int)(encryptKeys[source + 11]) & 0xFF]);
-                        encryptKeys[source + 13] = encryptKeys[source + 5] ^ encryptKeys[source + 12];
-                        encryptKeys[source + 14] = encryptKeys[source + 6] ^ encryptKeys[source + 13];
-                        encryptKeys[source + 15] = encryptKeys[source + 7] ^ encryptKeys[source + 14];
+                        if (step < 6)
+                        {
+                            // The 256-bit schedule applies SubWord without rotation or round constant
+                            // to the middle word of each group.
+                            encryptKeys[source + 12] = encryptKeys[source + 4] ^ ((uint)SBox[(int)(encryptKeys[source + 11] >> 24) & 0xFF] << 24)
+                                ^ ((uint)SBox[(int)(encryptKeys[source + 11] >> 16) & 0xFF] << 16)
+                                ^ ((uint)SBox[(int)(encryptKeys[source + 11] >> 8) & 0xFF] << 8)
+                                ^ ((uint)SBox[(int)(encryptKeys[source + 11]) & 0xFF]);
+                            encryptKeys[source + 13] = encryptKeys[source + 5] ^ encryptKeys[source + 12];
+                            encryptKeys[source + 14] = encryptKeys[source + 6] ^ encryptKeys[source + 13];
+                            encryptKeys[source + 15] = encryptKeys[source + 7] ^ encryptKeys[source + 14];
+                        }
                     }
 
                     break;
