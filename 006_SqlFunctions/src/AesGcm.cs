@@ -137,8 +137,9 @@ namespace SqlFunctions
                 {
                     throw new Exception("Offset and length combination goes beyond bounds of array.");
                 }
-                // Decryption refuses to run without an expected tag to compare against.
-                flag = this.expectedTag.Length <= 0;
+                // Decryption refuses to run without an expected tag of at least the minimum legal
+                // tag size (96 bits) to compare against.
+                flag = this.expectedTag.Length < 96 / 8;
                 if (flag)
                 {
                     throw new ErrorFormatter("Tag must be specified.");
@@ -151,13 +152,15 @@ namespace SqlFunctions
                 GcmCore.FinishTag(this.state, computedTag);
                 // Returns plaintext only if every tag byte matches; any mismatch throws before
                 // output is released.
+                int diff = 0;
                 for(int i = 0; i < this.expectedTag.Length; i++)
                 {
-                    flag = computedTag[i] != this.expectedTag[i];
-                    if (flag)
-                    {
-                        throw new ErrorFormatter(2001, "Failed to decrypt: invalid cipher/tag.");
-                    }
+                    diff |= computedTag[i] ^ this.expectedTag[i];
+                }
+                flag = diff != 0;
+                if (flag)
+                {
+                    throw new ErrorFormatter(2001, "Failed to decrypt: invalid cipher/tag.");
                 }
                 return output;
             }
