@@ -253,6 +253,10 @@ namespace SqlFunctions
                 {
                     throw new AuthException("Tag must be specified.");
                 }
+                if (tag.Length < 96 / 8 || tag.Length > 128 / 8)
+                {
+                    throw new AuthException("Tag length is not valid.");
+                }
 
                 block = new byte[count];
                 Array.Copy(buffer, offset, block, 0, count);
