@@ -28,7 +28,7 @@ namespace SqlFunctions
 				int middle = (numbers.Length - 1) / 2;
 				median = numbers[middle];
 			}
-			else
+			else if (numbers.Length > 0)
 			{
 				int middle = numbers.Length / 2;
 				median = (numbers[middle - 1] + numbers[middle]) / 2.0;
