@@ -63,7 +63,9 @@ namespace	SqlFunctions
 				}
 				// Child tags are not checked; after decoding, each child takes on the tag it read.
 				child.SetCheckTag(false);
+				int start = offset;
 				offset = child.ReadFrom(data, offset);
+				this.consumedLength += offset - start;
 
 				cmpVal = child.Complete;
 				if(!cmpVal)
@@ -73,9 +75,9 @@ namespace	SqlFunctions
 				else
 				{
 					child.AdoptDecodedTag();
-					// Counts the child's full encoded size (header plus content) against this
-					// element's length.
-					offset = AdvanceChild(child.HeaderLength + child.ContentLength, data, offset);
+					// The child's full encoded size was counted as its bytes were read; this only
+					// checks whether this element has ended.
+					offset = AdvanceChild(0, data, offset);
 				}
 
 			}
