@@ -630,7 +630,7 @@ namespace SqlFunctions {
         /// false. Asking for the current kind does nothing.
         /// </summary>
         public void ConvertStorage(bool vectorBased) {
-            if (isHashBased == !vectorBased) {
+            if (isHashBased == vectorBased) {
                 isHashBased = !vectorBased;
                 if (isHashBased) {
                     this.hashItem = new MirorelItem(false);
