@@ -117,6 +117,10 @@ namespace SqlFunctions
                     {
                         return true;
                     }
+                    if (keySizes.SkipSize == 0)
+                    {
+                        break;
+                    }
                     num += keySizes.SkipSize;
                 }
             }
