@@ -89,6 +89,7 @@ internal sealed class AzureFileSystem : FileService {
 		HttpWebResponse response = request.Head();
 		long millis;
 		DateTime modified = response.LastModified;
+		response.Close();
 		// Converted to local time before turning ticks into Unix milliseconds.
 		modified = modified.ToLocalTime();
 		millis = UnixTime.ToUnixMillis(modified.Ticks);
@@ -140,6 +141,7 @@ internal sealed class AzureFileSystem : FileService {
 	/// </summary>
 	internal sealed class AzureFileLocation {
 		private string host;
+		private string scheme = Uri.UriSchemeHttp;
 		private int port;
 		private string account;
 		private string sharedKey;
@@ -150,6 +152,7 @@ internal sealed class AzureFileSystem : FileService {
 		public AzureFileLocation(string url) {
 			Uri uri = new Uri(url);
 			host = uri.Host;
+			scheme = uri.Scheme;
 			this.port = uri.Port;
 			this.ParsePath(uri.AbsolutePath);
 			this.ParseQuery(uri);
@@ -201,6 +204,7 @@ internal sealed class AzureFileSystem : FileService {
 			parent.port = this.port;
 			parent.sharedKey = this.sharedKey;
 			parent.host = host;
+			parent.scheme = scheme;
 			int slash = path.LastIndexOf('/');
 			// A path with no slash after the first character gives an empty parent path, e.g. "/a"
 			// -> "".
@@ -216,6 +220,7 @@ internal sealed class AzureFileSystem : FileService {
 
 		public Uri ToUri() {
 			UriBuilder builder = new UriBuilder();
+			builder.Scheme = scheme;
 			builder.Host = host;
 			builder.Port = this.port;
 			builder.Path = path;
@@ -333,6 +338,7 @@ internal sealed class AzureFileSystem : FileService {
 		public void Delete() {
 			request.Method = "DELETE";
 			this.Execute();
+			this.CloseResponse();
 		}
 
 		public void CreateContainer() {
@@ -340,6 +346,13 @@ internal sealed class AzureFileSystem : FileService {
 			request.Headers["x-ms-prop-publicaccess"] = "true";
 			request.ContentLength = 0L;
 			this.Execute();
+			this.CloseResponse();
+		}
+
+		public void CloseResponse() {
+			if (this.response != null) {
+				this.response.Close();
+			}
 		}
 
 		public void Execute() {
@@ -508,6 +521,7 @@ internal sealed class AzureFileSystem : FileService {
 			if (open) {
 				stream.Close();
 				request.Execute();
+				request.CloseResponse();
 				stream = null;
 			}
 
