@@ -37,7 +37,7 @@ namespace SqlFunctions {
 			// The source result set is closed once its rows are copied, and errors from closing
 			// are ignored.
 			try {
-				result = new EmptyDataReader(this.ToBindings(results), this.rowsAffected);
+				result = new EmptyDataReader(results == null ? new ExpressionList<Binding>() : this.ToBindings(results), this.rowsAffected);
 			} finally {
 				try {
 					results.Close();
