@@ -736,9 +736,9 @@ namespace Asn1Codec
 
                 long deadline = ArrayCopier2.x() + this.timeoutSeconds * 1000;
 
-                // A retry count of 0 skips waiting altogether and leads straight to the timeout
-                // error.
-                while (!settings.IsEmpty && retries > 0)
+                // Each wait is bounded by the timeout. The packet is resent when the deadline
+                // passes, until a matching reply arrives or the retries run out.
+                while (!settings.IsEmpty)
                 {
                     ThrowPendingErrors();
 
@@ -757,6 +757,8 @@ namespace Asn1Codec
 
                     if (ArrayCopier2.x() >= deadline) // timeout
                     {
+                        if (retries <= 0)
+                            break;
                         SendData(sendBuffer, 0, MaxRetries);
                         deadline = ArrayCopier2.x() + this.timeoutSeconds * 1000;
                         retries--;
