@@ -695,8 +695,9 @@ namespace kwo170n
 				}
 				long deadline = RMO.v() + this.vb * 1000;
 				// Each timeout period without a matching reply resends the same packet and uses up
-				// one retry. When retries reach 0, the wait ends with a Timeout error.
-				while (!this.state.u && retries > 0)
+				// one retry. When retries reach 0 and the last wait passes, the wait ends with a
+				// Timeout error.
+				while (!this.state.u)
 				{
 					(this as Rdd).B();
 					System.Threading.Monitor.Enter((this as Rdd).A);
@@ -712,6 +713,10 @@ namespace kwo170n
 					}
 					if (RMO.v() >= deadline)
 					{
+						if (retries <= 0)
+						{
+							break;
+						}
 						this.cU(this.state.x, 0, this.z);
 						deadline = RMO.v() + this.vb * 1000;
 						--retries;
