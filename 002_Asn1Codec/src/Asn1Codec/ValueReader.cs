@@ -147,7 +147,7 @@ namespace Asn1Codec
                 // move the position.
                 last = text.LastIndexOf('"');
                 first = text.LastIndexOf('"', last - 1);
-                while (text[first - 1] == '\\') first = text.LastIndexOf('"', first - 1);
+                while (first > 0 && text[first - 1] == '\\') first = text.LastIndexOf('"', first - 1);
                 return (text.Substring(first + 1, last - first - 1));
             }
             catch (Exception) { return (""); }
