@@ -1793,5 +1793,11 @@ namespace MelmeTro.Tests
       public void ProcessOutputChunk(byte[] buffer, int offset, int size, bool last) { }
       public void SetContent(string content) { }
     }
+
+    [Fact]
+    public void ValueReaderReadsAQuotedStringAtTheStartOfTheText()
+    {
+      Assert.Equal("INBOX", new Asn1Codec.ValueReader("\"INBOX\"").ReadQuoted());
+    }
   }
 }
