@@ -73,6 +73,10 @@ namespace Asn1Codec
                 if (Marker.GetFlag() == true)
                 {
                     n = Marker.DecodeContents(d, n);
+                    if (Marker.complete == false)
+                    {
+                        return n;
+                    }
                 }
 
                 n = this.Body.DecodeContents(d, n);
