@@ -48,6 +48,9 @@ namespace kwo170n {
             }
             if (this.Critical.K()) {
                 offset = this.Critical.Ye(data, offset);
+                if (!this.Critical.P) {
+                    return offset;
+                }
             }
             offset = ExtensionValue.Ye(data, offset);
             if (!ExtensionValue.P) {
