@@ -45,6 +45,9 @@ namespace SqlFunctions {
 
                 if (Critical.IsDefinite()) {
                     e = Critical.ReadFrom(c, e);
+                    if (!Critical.Complete) {
+                        return e;
+                    }
                 }
 
                 e = Value.ReadFrom(c, e);
