@@ -599,7 +599,7 @@ namespace Asn1Codec
 
 		public const string EmailAddressOid = "1.2.840.113549.1.9.1";
 
-		public const string DomainComponentOid = "0.9.2342.19200300.100.1.2.25";
+		public const string DomainComponentOid = "0.9.2342.19200300.100.1.25";
 
 		public const string SubjectKeyIdentifierOid = "2.5.29.14";
 
