@@ -300,7 +300,7 @@ namespace Asn1Codec
 		{
 			int p;
 			if(XmlName.AreEqual<string, string>(g, "1.2.840.113549.1.9.1", 795, 876) ||
-			   XmlName.AreEqual<string, string>(g, "0.9.2342.19200300.100.1.2.25", 602, 557) ||
+			   XmlName.AreEqual<string, string>(g, "0.9.2342.19200300.100.1.25", 602, 557) ||
 			   XmlName.AreEqual<string, string>(g, "0.9.2342.19200300.100.1.3", 401, 486) ||
 			   XmlName.AreEqual<string, string>(g, "1.2.840.113549.1.9.2", 878, 793))
 			{
