@@ -174,7 +174,7 @@ private static string FindOidByName(string name){
 }
 private static int GetStringTag(string oid){
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.9.1", 459, 437) ||
-	    ObjectStack.AreStringsEqual<string, string>(oid, "0.9.2342.19200300.100.1.2.25", 421, 475) ||
+	    ObjectStack.AreStringsEqual<string, string>(oid, "0.9.2342.19200300.100.1.25", 421, 475) ||
 	    ObjectStack.AreStringsEqual<string, string>(oid, "0.9.2342.19200300.100.1.3", 771, 893) ||
 	    ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.9.2", 566, 584))
 	return 22;
