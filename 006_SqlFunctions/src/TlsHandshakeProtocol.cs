@@ -5656,7 +5656,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-					flag = (oid.Equals("1.2.840.113549.1.9.1") || oid.Equals("0.9.2342.19200300.100.1.2.25") || oid.Equals("0.9.2342.19200300.100.1.3") || oid.Equals("1.2.840.113549.1.9.2"));
+					flag = (oid.Equals("1.2.840.113549.1.9.1") || oid.Equals("0.9.2342.19200300.100.1.25") || oid.Equals("0.9.2342.19200300.100.1.3") || oid.Equals("1.2.840.113549.1.9.2"));
 					if (flag)
 					{
 						result = 22;
@@ -5673,7 +5673,7 @@ namespace SqlFunctions
 			{
 				oidNames = new Hashtable();
 				HashtableUtils.E(oidNames, "E", "1.2.840.113549.1.9.1");
-				HashtableUtils.E(oidNames, "DC", "0.9.2342.19200300.100.1.2.25");
+				HashtableUtils.E(oidNames, "DC", "0.9.2342.19200300.100.1.25");
 				HashtableUtils.E(oidNames, "CN", "2.5.4.3");
 				HashtableUtils.E(oidNames, "C", "2.5.4.6");
 				HashtableUtils.E(oidNames, "L", "2.5.4.7");
