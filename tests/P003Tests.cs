@@ -149,6 +149,21 @@ namespace MelmeTro.Tests
       try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
+    /// <summary>A setting whose value holds '&' or '<' is saved as well-formed XML that reads back the same.</summary>
+    [Fact]
+    public void XmlConfigSavesAValueWithAnAmpersand()
+    {
+      string path = Path.Combine(Path.GetTempPath(), "melmetro-config-" + Guid.NewGuid().ToString("N") + ".xml");
+      var config = new ZalroRex.XmlConfig();
+      config.SERVER_CONFIG = path;
+      config.SetValue("note", "a&b<c");
+      config.SaveSettings();
+      var doc = new System.Xml.XmlDocument();
+      doc.Load(path);
+      Assert.Equal("a&b<c", doc.DocumentElement["note"].InnerText);
+      File.Delete(path);
+    }
+
     private static byte[] Oid(string oid)
     {
       var codec = new BerCodec();
