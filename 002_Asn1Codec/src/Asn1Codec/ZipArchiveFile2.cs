@@ -697,7 +697,11 @@ namespace Asn1Codec
                 {
                     zip64Length += 4;
                 }
-                CopyBytes(stream, output as FileOutputStream, 30, null);
+                CopyBytes(stream, output as FileOutputStream, 20, null);
+                WriteLittleEndian((FileOutputStream)output, entries[i].GetUncompressedSize() > ZipConstants.Zip64SizeThreshold ? -1 : entries[i].GetUncompressedSize(), 4);
+                WriteLittleEndian((FileOutputStream)output, entries[i].GetCompressedSize() > ZipConstants.Zip64SizeThreshold ? -1 : entries[i].GetCompressedSize(), 4);
+                stream.Skip(8);
+                CopyBytes(stream, (FileOutputStream)output, 2, null);
                 WriteLittleEndian((FileOutputStream)output, (long)(zip64Length + entries[i].GetExtraData().Length), 2);
                 stream.Skip(2);
                 CopyBytes(stream, (FileOutputStream)output, 10, null);
