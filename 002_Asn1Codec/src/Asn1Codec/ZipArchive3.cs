@@ -759,7 +759,11 @@ namespace Asn1Codec
 					{
 						zip64Size += 4;
 					}
-					this.CopyBytes(this.ArchiveStream, writer, 30L, null);
+					this.CopyBytes(this.ArchiveStream, writer, 20L, null);
+					this.WriteLittleEndian(writer, this.Entries[i].GetDataOffset() > ZipFormat.Zip32Maximum ? -1L : this.Entries[i].GetDataOffset(), 4);
+					this.WriteLittleEndian(writer, this.Entries[i].GetUncompressedSize() > ZipFormat.Zip32Maximum ? -1L : this.Entries[i].GetUncompressedSize(), 4);
+					this.ArchiveStream.Skip(8);
+					this.CopyBytes(this.ArchiveStream, writer, 2L, null);
 					this.WriteLittleEndian(writer, (long)(zip64Size + this.Entries[i].GetExtraData().Length), 2);
 					this.ArchiveStream.Skip(2);
 					this.CopyBytes(this.ArchiveStream, writer, 10L, null);
