@@ -737,7 +737,11 @@ namespace kwo170n
 				{
 					zip64Length += 4;
 				}
-				CopyData(G, output, 30L, null);
+				CopyData(G, output, 20L, null);
+				WriteBytes(output, this.E[index].f() > FHO.a ? -1L : this.E[index].f(), 4);
+				WriteBytes(output, this.E[index].J() > FHO.a ? -1L : this.E[index].J(), 4);
+				G.m(8);
+				CopyData(G, output, 2L, null);
 				// The central header is copied with a new extra length, the old Zip64 field is
 				// dropped, and a new one is built from the new offsets. 4 bytes of Zip64 header
 				// plus 8 bytes for each large value; for example, a large size and a large offset
