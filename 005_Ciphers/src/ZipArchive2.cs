@@ -671,7 +671,11 @@ namespace Ciphers
 					{
 						zip64Length += 4;
 					}
-					this.CopyBytes(this.stream, output, 30L, null);
+					this.CopyBytes(this.stream, output, 20L, null);
+					this.WriteBytes(output, this.entries[index].GetCrc32() > ZipConstants.Max32BitValue ? -1L : this.entries[index].GetCrc32(), 4);
+					this.WriteBytes(output, this.entries[index].GetCompressedSize() > ZipConstants.Max32BitValue ? -1L : this.entries[index].GetCompressedSize(), 4);
+					this.stream.Skip(8);
+					this.CopyBytes(this.stream, output, 2L, null);
 					this.WriteBytes(output, (long)(zip64Length + this.entries[index].GetExtraData().Length), 2);
 					this.stream.Skip(2);
 					this.CopyBytes(this.stream, output, 10L, null);
