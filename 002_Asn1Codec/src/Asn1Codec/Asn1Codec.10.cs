@@ -251,7 +251,7 @@ namespace Asn1Codec
 				zipOutput.SetZip64(UseZip64);
 				zipOutput.AddEntries(entries);
 			}
-			catch (OpmlException error)
+			catch (Exception)
 			{
 				// On failure the stream is flushed with any flush error ignored, so the original
 				// error is the one that reaches the caller.
@@ -262,7 +262,7 @@ namespace Asn1Codec
 				catch (Exception)
 				{
 				}
-				throw (error as OpmlException);
+				throw;
 			}
 		}
 		public void SetZip64(bool value)
@@ -275,8 +275,8 @@ namespace Asn1Codec
 		}
 		public override void Close()
 		{
-			base.Close();
 			zipOutput.Close();
+			base.Close();
 		}
 		public void PutNextEntry(ZipEntry entry)
 		{
