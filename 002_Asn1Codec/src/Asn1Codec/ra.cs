@@ -288,9 +288,9 @@ namespace Asn1Codec
 					this.writer.SetZip64(this.ForceZip64);
 					this.writer.AddEntries(this.Entries);
 				}
-				catch (MimeCodecException qu)
+				catch (Exception qu)
 				{
-					MimeCodecException qu1 = qu;
+					Exception qu1 = qu;
 					try
 					{
 						this.ArchiveStream.Flush();
@@ -318,8 +318,8 @@ namespace Asn1Codec
 
 		public override void Close()
 		{
-			base.Close();
 			this.writer.Close();
+			base.Close();
 			return;
 		}
 
