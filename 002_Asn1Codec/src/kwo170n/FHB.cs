@@ -35,7 +35,7 @@ namespace kwo170n
 				W.zn(base.jnt);
 				W.f(base.E);
 			}
-			catch (RjR ex)
+			catch (System.Exception ex)
 			{
 				// Closing on failure is best effort; the original error is the one rethrown.
 				try
@@ -58,8 +58,8 @@ namespace kwo170n
 		}
 		public override void bF()
 		{
-			base.bF();
 			W.bF();
+			base.bF();
 		}
 		public void  zo(FHp entry)
 		{
