@@ -324,11 +324,11 @@ namespace Ciphers
 				this.Writer.SetEnabled(this.isZip64);
 				this.Writer.AddEntries(this.entries);
 			}
-			catch (CodecException error)
+			catch (Exception error)
 			{
 				try
 				{
-					// On a format error the stream is flushed best-effort, and its own failure is
+					// On an error the stream is flushed best-effort, and its own failure is
 					// ignored so the original error is rethrown.
 					this.stream.Flush();
 				}
@@ -353,8 +353,8 @@ namespace Ciphers
 
 		public override void Flush()
 		{
-			base.Flush();
 			this.Writer.Flush();
+			base.Flush();
 		}
 
 		public void SetHandler(ZipEntryMetadata entry)
