@@ -424,11 +424,14 @@ namespace Asn1Codec {
             if (m_payloadLength > int.MaxValue) {
               throw new OpmlException(ErrorCodeFourth, "Invalid data packet.");
             }
+            if (!IsBitSet(value, 7)) {
+              break;
+            }
             if (position >= data.Length) {
-              return offset;
+              return offset - 1;
             }
             value = data[position++];
-          } while (IsBitSet(value, 7));
+          } while (true);
           offset = position;
         }
         m_state = StatePayload;
@@ -453,7 +456,9 @@ namespace Asn1Codec {
             offset++;
           }
           m_payload = (byte[])builder.ToArray();
-          m_payloadLength = builder.GetLength();
+          if (m_state == StateDone) {
+            m_payloadLength = builder.GetLength();
+          }
         }
       }
       return offset;
