@@ -271,6 +271,7 @@ namespace Asn1Codec {
       for (int i = m_action.Descriptor.GetCount(); i < count; i++) {
         EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(m_action.Descriptor, new FileAttachment(), 616, '\u027E');
       }
+      m_action.Descriptor.TruncateTo(count);
     }
 
     private void PerformAction(int action) {
