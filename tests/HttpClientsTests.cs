@@ -225,6 +225,17 @@ namespace MelmeTro.Tests
       public override void OnBinaryFlagged(int format, byte[] data, bool last) { Received += Encoding.UTF8.GetString(data); }
     }
 
+    /// <summary>An older-format frame: a 0xFF lead byte, a one-byte length, then that many payload bytes.</summary>
+    [Fact]
+    public void AnOlderFormatFrameReadsItsOneByteLength()
+    {
+      var frame = new Asn1Codec.WebSocketFrame();
+      frame.SetOpcode(0);
+      Assert.Equal(5, frame.Parse(new byte[] { 0xFF, 3, (byte)'a', (byte)'b', (byte)'c' }, 0));
+      Assert.True(frame.IsComplete());
+      Assert.Equal("abc", frame.GetPayloadText());
+    }
+
     /// <summary>The WebSocket component connects to the host given for a URL naming another, and gets its text echoed.</summary>
     [Fact]
     public void WebSocketComponentConnectsToAHostAndEchoes()
