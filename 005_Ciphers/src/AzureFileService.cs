@@ -84,6 +84,7 @@ namespace Ciphers {
 			StorageRequest request = new StorageRequest(oriFile);
 			HttpWebResponse response = request.GetProperties();
 			DateTime time = response.LastModified;
+			response.Close();
 			time = AesKeyDeriver.ToLocalTimeValue(ref time, '\u03FB', '\u03A4');
 			long num = YxS.E(time.Ticks);
 			return num;
@@ -350,12 +351,14 @@ namespace Ciphers {
 			public void Delete2() {
 				webRequest.Request.Method = "DELETE";
 				Execute();
+				webRequest.Response.Close();
 			}
 			public void CreateContainer() {
 				webRequest.Request.Method = "PUT";
 				webRequest.Request.Headers.Set("x-ms-prop-publicaccess", "true");
 				webRequest.Request.ContentLength = 0;
 				Execute();
+				webRequest.Response.Close();
 			}
 			public void Execute() {
 				String value = DateTime.UtcNow.ToString("R");
