@@ -353,7 +353,7 @@ return;
 }
 carry = 0;
 sum = 0;
-target.IsNegative = true;
+target.IsNegative = a.IsNegative;
 for ( index = 0; index < b.Length; index++ ) {
 // Sums are done in 64 bits; anything above 2^32 - 1 becomes the carry into the next word.
 sum = (a.Words[index] & 0xFFFFFFFFL) + (b.Words[index] & 0xFFFFFFFFL) + (carry & 0xFFFFFFFFL);
@@ -643,7 +643,7 @@ uint top;
 int bits;
 if ( (number.Length > MaxWords) )
     throw new CryptographicException(TooLargeMessage);
-for ( index = number.Length - 1; index > 1 && number.Words[index] == 0; --index )
+for ( index = number.Length - 1; index > 0 && number.Words[index] == 0; --index )
     ;
 top = number.Words[index];
 for ( index <<= 5;
