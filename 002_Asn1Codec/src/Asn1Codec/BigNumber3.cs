@@ -632,7 +632,7 @@ namespace Asn1Codec
             if (value.Length > MaxWords)
                 throw new System.Security.Cryptography.CryptographicException(TooLargeMessage);
             int i = value.Length - 1;
-            while ((i > 1) && (value.Words[i] == 0))
+            while ((i > 0) && (value.Words[i] == 0))
                 i--;
             uint top = value.Words[i];
             i <<= 5;
