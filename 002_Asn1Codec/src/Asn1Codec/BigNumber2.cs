@@ -664,7 +664,7 @@ namespace Asn1Codec
       if (number.Length > (int) BigNumber2.MaxWords)
         throw new CryptographicException(BigNumber2.NumberTooLargeMessage);
       int index = number.Length - 1;
-      while (index > 1 && number.Words[index] == 0U)
+      while (index > 0 && number.Words[index] == 0U)
         --index;
       uint topWord = number.Words[index];
       int bits = index << 5;
