@@ -959,9 +959,7 @@ namespace kwo170n
                 throw new CryptographicException(Rnv.S);
             }
             int num = b.N - 1;
-            // The scan stops at index 1, not 0, so a value with two zero digits reports 32 bits
-            // instead of 0.
-            while (num > 1 && b.gbc[num] == 0u)
+            while (num > 0 && b.gbc[num] == 0u)
             {
                 num--;
             }
