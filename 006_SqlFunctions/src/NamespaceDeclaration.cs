@@ -91,7 +91,7 @@ internal sealed class NamespaceDeclaration
                 {
                     // A leading quote after '=' is skipped, and shrinking len drops the last
                     // character, which is taken to be the closing quote.
-                    if (ns[(i + 1)] == '"')
+                    if (i + 1 < ns.Length && ns[(i + 1)] == '"')
                     {
                         i++;
                         len--;
