@@ -661,7 +661,7 @@ namespace Asn1Codec
 			byte[] ak;
 			if (GetSize() > 0)
 				ad = (MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(GetSize(), ad, 672, 'ʜ'));
-			if (WrapIndex(dataEnd, -dataStart) >= ad)
+			if (ad > 0 && WrapIndex(dataEnd, -dataStart) >= ad)
 			{
 				ac = new byte [ad];
 				CopyFromBuffer(ac, ad);
