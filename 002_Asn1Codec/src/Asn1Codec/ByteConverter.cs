@@ -500,10 +500,18 @@ namespace Asn1Codec
                 }
             }
 
-            // The text after the last delimiter is added untrimmed and only if it is not empty, so
-            // a trailing delimiter adds no empty element even with keepEmpty.
+            // The text after the last delimiter is trimmed and checked like the others, and a
+            // trailing delimiter adds no empty element even with keepEmpty.
             if (aStart < value.Length)
-                v.Add(SubstringFrom(value, aStart));
+            {
+                int aBegin = aStart, aFinish = cs.Length;
+                while (trim && aBegin < aFinish && EcCurve.IsValidCharacter(cs[aBegin], 646, '˔'))
+                    ++aBegin;
+                while (trim && aBegin < aFinish && EcCurve.IsValidCharacter(cs[aFinish - 1], 616, 'Ⱥ'))
+                    --aFinish;
+                if (aBegin != aFinish || keepEmpty)
+                    v.Add(Substring(value, aBegin, aFinish));
+            }
             return (string[])v.ToArray(typeof(string));
         }
 
