@@ -73,10 +73,23 @@ namespace SqlFunctions
                     }
                 }
 
-                // The text after the last separator is added only when it is non-empty.
+                // The text after the last separator is trimmed and checked like the other pieces.
                 if (prevPos < s.Length)
                 {
-                    al.Add(TailOf(s, prevPos));
+                    int startPos = prevPos;
+                    int endPos = chars.Length;
+                    while (trim && startPos < endPos && Char.IsWhiteSpace(chars[startPos]))
+                    {
+                        startPos++;
+                    }
+                    while (trim && startPos < endPos && Char.IsWhiteSpace(chars[endPos - 1]))
+                    {
+                        endPos--;
+                    }
+                    if (startPos != endPos || keepEmpty)
+                    {
+                        al.Add(SliceOf(s, startPos, endPos));
+                    }
                 }
 
                 v = (string[])al.ToArray(typeof(string));
