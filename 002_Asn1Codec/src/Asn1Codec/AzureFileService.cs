@@ -101,6 +101,7 @@ namespace Asn1Codec
 			AzureFileService.StorageRequest request = new AzureFileService.StorageRequest(this.ParseLocation(path));
 			System.Net.HttpWebResponse response = request.GetProperties();
 			System.DateTime modified = CacheCommandBase.GetLastModified<System.Net.HttpWebResponse>(response, 86, 'E');
+			response.Close();
 			// The Last-Modified value is normalised to UTC before its ticks are converted, so
 			// results do not depend on the server's local zone.
 			modified = AsymmetricKeyBase2.ParseUtcTime(ref modified, 'Ů', 'Ů');
@@ -393,6 +394,7 @@ namespace Asn1Codec
 			{
 				dbops.DB2DataAccess.Db2DdlModifier.SetRequestMethod<string, System.Net.WebRequest>(exchange.Request, "DELETE", '\u0380', 962);
 				Send();
+				exchange.Response.Close();
 			}
 
 			public void CreateShare()
@@ -403,6 +405,7 @@ namespace Asn1Codec
 				// content.
 				exchange.Request.ContentLength = 0L;
 				Send();
+				exchange.Response.Close();
 			}
 
 			public void Send()
