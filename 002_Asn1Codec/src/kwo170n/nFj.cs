@@ -110,6 +110,7 @@ namespace kwo170n {
       nFj.Hr hr = new nFj.Hr(location);
       HttpWebResponse httpWebResponse = hr.S();
       DateTime dateTime = httpWebResponse.LastModified;
+      httpWebResponse.Close();
       dateTime = dateTime.ToUniversalTime();
       long result = g.T(dateTime.Ticks);
       return result;
@@ -424,6 +425,7 @@ namespace kwo170n {
       {
         this.request.Method = "DELETE";
         this.w();
+        this.response.Close();
       }
 
       /// <summary>
@@ -435,6 +437,7 @@ namespace kwo170n {
         this.request.Headers.Add(nFj.Hr.L, "true");
         this.request.ContentLength = 0L;
         this.w();
+        this.response.Close();
       }
 
       /// <summary>
