@@ -340,6 +340,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void BigNumberBitLengthCountsWordZeroOfAnUntrimmedNumber()
+    {
+      var n = new Asn1Codec.BigNumber3();
+      Asn1Codec.BigNumber3.FillRandom(n, 3);
+      n.Words[0] = 5u;
+      n.Words[1] = 0u;
+      n.Words[2] = 0u;
+      Assert.Equal(3, Asn1Codec.BigNumber3.BitLength(n));
+    }
+
+    [Fact]
     public void PathNodeInsertedBetweenChildrenIsLinkedBothWays()
     {
       var root = new Asn1Codec.PathNode3();
