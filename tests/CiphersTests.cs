@@ -823,5 +823,11 @@ namespace MelmeTro.Tests
         Directory.Delete(folder, true);
       }
     }
+
+    [Fact]
+    public void SplitWithTrimTrimsTheLastTokenToo()
+    {
+      Assert.Equal(new[] { "a", "b", "c" }, Ciphers.ByteConverter.SplitString(" a , b , c ", ",", true, false));
+    }
   }
 }
