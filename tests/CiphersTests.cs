@@ -435,6 +435,29 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AzureLookupsAndDeletesOfOneRunEachGiveBackTheirConnection()
+    {
+      using (var storage = new StorageListener())
+      {
+        string url = "mscs://127.0.0.1:" + storage.Port + "/acct/cont/{0}.txt?SharedKey=a2V5a2V5";
+        var service = new Ciphers.AzureFileService();
+        for (int i = 0; i < 3; i++) storage.Objects["/acct/cont/" + i + ".txt"] = "x";
+        // two connections a host: a third request behind two open answers would wait for its 500 s timeout
+        var run = System.Threading.Tasks.Task.Run(() =>
+        {
+          for (int i = 0; i < 3; i++)
+          {
+            service.GetLastModified(string.Format(url, i));
+            service.Delete(string.Format(url, i));
+          }
+        });
+        Assert.True(run.Wait(60000));
+        Assert.Empty(storage.Objects);
+        Assert.Empty(storage.Refused);
+      }
+    }
+
+    [Fact]
     public void AnS3sUrlIsNeverSentAsPlainHttp()
     {
       using (var storage = new StorageListener())
