@@ -68,7 +68,7 @@ namespace Asn1Codec
 					flag = this.J;
 					if (flag)
 					{
-						c[num2++] = 46;
+						c[d + num2++] = 46;
 						this.J = false;
 						continue;
 					}
@@ -76,7 +76,7 @@ namespace Asn1Codec
 				// J is set only after a '\n' (10), so only a dot following a line feed counts as
 				// line-leading.
 				this.J = (this.pending[this.M] == 10);
-				c[num2++] = this.pending[this.M++];
+				c[d + num2++] = this.pending[this.M++];
 			}
 			this.U = num3 - this.M;
 			return num2;
