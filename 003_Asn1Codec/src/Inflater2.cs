@@ -38,9 +38,13 @@ namespace Asn1Codec
 					break;
 				case 1:
 					break;
-				// An early end passes through here once, returning true, then settles in state 7
-				// where further calls return false.
+				// An early end first drains the reader, then settles in state 7 where further calls
+				// return false.
 				case 14:
+					if (this.Pending != null)
+					{
+						break;
+					}
 					this.State = 7;
 					return true;
 				case 7:
@@ -66,6 +70,11 @@ namespace Asn1Codec
 				// Exception code 130 is treated as needing more input rather than as a failure.
 				if (ex.GetCode() == 130)
 				{
+					if (this.State == 14)
+					{
+						this.State = 7;
+						return true;
+					}
 					return false;
 				}
 				throw;
