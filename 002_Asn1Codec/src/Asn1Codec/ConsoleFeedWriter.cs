@@ -96,7 +96,7 @@ namespace Asn1Codec {
 							object metadata = Utilities2.ParseEndpoint(columnName);
 
 							data.Format.Add(columnName);
-							data.Label = data.Label + qFormat(((ParseState)metadata).Source);
+							data.Label = data.Label + qFormat(metadata is ParseState ? ((ParseState)metadata).Source : columnName);
 							data.Name = data.Name + qFormat(joinValues(item.FindValues(columnName, true)));
 
 							rowsRead++;
