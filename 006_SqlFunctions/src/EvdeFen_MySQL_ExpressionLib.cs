@@ -1123,7 +1123,7 @@ namespace SqlFunctions
 							name = keys[index];
 							state = StringHelpers2.ParseUri(name);
 							columnKeys.Add((object)name);
-							header += FormatCell(state.ParentName);
+							header += FormatCell(state != null ? state.ParentName : name);
 							this.row += FormatCell(this.JoinValues(item.FindValues(name, true)));
 							columnCount++;
 							index++;
