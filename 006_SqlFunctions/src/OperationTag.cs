@@ -82,9 +82,8 @@ namespace SqlFunctions
         }
 		
         /// <summary>
-        /// Inputs are reset on every call. They are parsed from location plus suffix only when the
-        /// Definition still has to be resolved. A tag built from a Definition, or one already
-        /// resolved, therefore runs with empty inputs on the second and later calls.
+        /// Inputs are reset on every call and parsed again from location plus suffix. A tag built
+        /// from a Definition has no location and runs with empty inputs.
         /// </summary>
         public void Process(RequestContext context, bool isolated)
         {
@@ -92,6 +91,9 @@ namespace SqlFunctions
             if (this.definition == null)
             {
                 this.definition = context.CreateProvider(this.operationName);
+            }
+            if (!string.IsNullOrEmpty(this.location))
+            {
                 StringHelpers2.ParseQueryInto(this.location + this.suffix, this.input, null);
             }
             this.Run(this.definition, context);
