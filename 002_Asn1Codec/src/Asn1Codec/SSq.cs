@@ -385,11 +385,14 @@ namespace Asn1Codec
 			Object obj = new FeedElement();
 			state.Input = obj as FeedElement;
 			
-			// Path and method arguments are parsed only when the operation is resolved here by
-			// name. A directly supplied operation gets no URL arguments.
+			// Path and method arguments are parsed on every run of an operation given by name. A
+			// directly supplied operation gets no URL arguments.
 			if (operation == null)
 			{
 				operation = context.GetOperation(state.Name);
+			}
+			if (!Utilities2.IsEmpty(path))
+			{
 				Utilities2.ParseUrlArguments(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(path, method, 546, (char)539), state.Input, null);
 			}
 			
