@@ -745,6 +745,7 @@ namespace Asn1Codec
 				if (state.Pushed)
 				{
 					callerContext.PopItem();
+					state.Pushed = false;
 				}
 				callerContext.output.V.Pop();
 
@@ -769,7 +770,9 @@ namespace Asn1Codec
 				(current as FeedElement).RemoveChild((FeedElement)top);
 
 			// Pushing the current item onto the caller sets Pushed, so Run pops it in its finally
-			// block.
+			// block. The item pushed for an earlier entry is popped first.
+			if (state.Pushed)
+				callerContext.PopItem();
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
 			parentWriter.WriteEntry(callerContext, sourceItem);
