@@ -522,8 +522,7 @@ namespace Asn1Codec {
             catch (Exception e) {
                 // The placeholder name only shapes the error message; the exception is still
                 // rethrown below.
-                if (function == null)
-                    function = "[] - ValueOf";
+                string shownFunction = function == null ? "[] - ValueOf" : function;
 
                 string fargs = "";
 
@@ -543,7 +542,7 @@ namespace Asn1Codec {
                     }
                 }
 
-                string emsg = "Formatter " + function + " failed in the evaluation of " + fmt1.Trim() + ". The error was:\n" + MimeCodecException.GetExceptionText(e);
+                string emsg = "Formatter " + shownFunction + " failed in the evaluation of " + fmt1.Trim() + ". The error was:\n" + MimeCodecException.GetExceptionText(e);
 
                 // The value being formatted and each argument, one per line, are appended so the
                 // failing input is visible.
