@@ -243,9 +243,8 @@ namespace MelmeTro.BeldeVio
       }
       catch(Exception ex)
       {
-        // This assigns the field itself, so later messages from this instance keep this text.
-        if(funcString==null)
-          funcString = "[] - ValueOf";
+        // The placeholder name only shapes the error message; the field stays as it was.
+        string shownFunc = (funcString==null) ? "[] - ValueOf" : funcString;
         string params1 = "";
         if (children != null)
         {
@@ -261,7 +260,7 @@ namespace MelmeTro.BeldeVio
             }
           }
         }
-        throw new MirorelFormatException("mirorel:format", "Formatter " + funcString + " failed in the evaluation of " + expression.Trim() + ". The error was:\n" + Errors.GetMessage(ex) + "\nValue: " + curValue + "\nParameters: " + params1, source);
+        throw new MirorelFormatException("mirorel:format", "Formatter " + shownFunc + " failed in the evaluation of " + expression.Trim() + ". The error was:\n" + Errors.GetMessage(ex) + "\nValue: " + curValue + "\nParameters: " + params1, source);
       }
       return result;
     }
