@@ -1059,11 +1059,8 @@ namespace SqlFunctions
 			}
 			catch ( System.Exception i ) {
 				bool u = ! ( this.formatterName == null );
-				// The formatter name is overwritten so the message names the default; this changes
-				// the field for later calls on this instance.
-				if ( ! u ) {
-					this.formatterName = "[] - ValueOf";
-				}
+				// The message names the default where no formatter is given; the field stays as it was.
+				string shownName = u ? this.formatterName : "[] - ValueOf";
 				m = "";
 				u = this.parameters == null;
 				if ( ! u ) {
@@ -1080,7 +1077,7 @@ namespace SqlFunctions
 				string ag = "mirorel:format";
 				string [] v = new string [ 10 ];
 				v [ 0 ] = "Formatter ";
-				v [ 1 ] = this.formatterName;
+				v [ 1 ] = shownName;
 				v [ 2 ] = " failed in the evaluation of ";
 				v [ 3 ] = this.expression.Trim();
 				v [ 4 ] = ". The error was:\n";
