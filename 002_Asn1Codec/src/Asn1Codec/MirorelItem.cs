@@ -617,6 +617,19 @@ namespace Asn1Codec
 					int key = FindIndex(s, !_CaseSensitive);
 					if(key != -1)
 					{
+						// A key found only under a namespace prefix is removed by its prefixed name.
+						if(_DATA.aIndex.Get(s) == null && s.IndexOf(':') == -1)
+						{
+							for(int nind = 0; nind < namespacePrefixes.GetCount(); nind++)
+							{
+								string prefixed = (string) namespacePrefixes.GetAt(nind) + ":" + s;
+								if(_DATA.aIndex.Get(prefixed) != null)
+								{
+									s = prefixed;
+									break;
+								}
+							}
+						}
 						_DATA.aIndex.RemoveAndReturn(s);
 						if(_DATA.al.GetCount() > key)
 							_DATA.al.PlaceItem(null, key);
