@@ -639,14 +639,14 @@ namespace Asn1Codec
 			{
 				this.cursor.Text = text;
 			}
-			else if (cacheContent)
+			else if (cacheContent || this.cursor.IsNull)
 			{
 				this.cursor.Text = this.cursor.Text + text;
 			}
 			else
 			{
 				StringBuilder buffer = new StringBuilder();
-				// Without cached content, the text consumed before the current token start is
+				// Without cached content or raw text, the text consumed before the current token start is
 				// discarded; A becomes 1, and U is moved to the length of the kept tail so
 				// scanning resumes there.
 				buffer.Append(PemEncodingHelper.SubstringFrom(this.cursor.Text, this.cursor.Size - 1));
