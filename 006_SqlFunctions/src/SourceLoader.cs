@@ -207,11 +207,12 @@ namespace SqlFunctions
             }
             finally
             {
-                // ApplySchema pushes an input onto the context at most once per run; this pops it
-                // only if that push happened.
+                // ApplySchema leaves at most one input pushed onto the context; this pops it only
+                // if one is.
                 if (this.inputPushed)
                 {
                     this.context.PopInput();
+                    this.inputPushed = false;
                 }
 				
                 this.context.response.axn.q();
@@ -241,7 +242,11 @@ namespace SqlFunctions
                 currentInput.AddParent(currentOutput);
             }
 			
-            // The push is undone in Process's finally block.
+            // An earlier entry's push is undone first; the last is undone in Process's finally block.
+            if (this.inputPushed)
+            {
+                this.context.PopInput();
+            }
             this.context.PushInput(currentInput);
             this.inputPushed = true;
             this.handler.ApplySchema(this.context, this.metaItem);
