@@ -185,6 +185,7 @@ namespace kwo170n {
                 // signalled after the run.
                 if (cvf) {
                     this.T.bF();
+                    cvf = false;
                 }
 
                 this.T.cty.cnr.C();
@@ -211,6 +212,10 @@ namespace kwo170n {
                 (e as ZC).RU(l as ZC);
             }
 
+            // The item pushed for an earlier result is popped first.
+            if (cvf) {
+                this.T.bF();
+            }
             this.T.yR((ZC) e);
             cvf = true;
             q.p.lq(this.T, q.Q);
