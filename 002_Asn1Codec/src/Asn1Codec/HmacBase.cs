@@ -25,6 +25,7 @@ namespace Asn1Codec {
         private System.Security.Cryptography.HashAlgorithm innerHash;
         private System.Security.Cryptography.HashAlgorithm outerHash;
         private byte[] outerPadKey;
+        private byte[] rawKey;
         /// <summary>
         /// state.Payload holds the inner-pad key block. state.Digest buffers input until a whole
         /// block is ready, and state.Flags counts the bytes in that buffer.
@@ -225,6 +226,7 @@ namespace Asn1Codec {
             if (!flag1) {
                 throw new CryptographicException("Cannot set key once hashing has begun.");
             }
+            rawKey = value == null ? null : (byte[])value.Clone();
             flag1 = !(value == null);
             if (!flag1) {
                 // A null key is treated as empty, which makes both pads consist purely of their
@@ -265,7 +267,9 @@ namespace Asn1Codec {
                 return name;
             }
             set {
+                SetBlockSize(value);
                 SetAlgorithmName(value);
+                SetKey(rawKey);
             }
         }
 
