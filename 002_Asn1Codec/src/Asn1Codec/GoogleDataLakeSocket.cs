@@ -332,6 +332,7 @@ abstract class HmacAlgorithmBase : KeyedHashAlgorithm {
   bool hashing;
   HashAlgorithm innerHash;
   byte[] innerPad;
+  byte[] rawKey;
   LicenseWriter.HashContext context;
   int blockSize = 64;
 
@@ -447,6 +448,7 @@ abstract class HmacAlgorithmBase : KeyedHashAlgorithm {
     // mix two keys.
     if (hashing)
       throw new CryptographicException("Cannot set key once hashing has begun.");
+    rawKey = rgbKey == null ? null : (byte[])rgbKey.Clone();
     if (rgbKey == null) {
       KeyValue = new byte[0];
     }
@@ -477,7 +479,9 @@ abstract class HmacAlgorithmBase : KeyedHashAlgorithm {
     }
 
     set {
+      SetBlockSize(value);
       SetHashName(value);
+      SetKey(rawKey);
     }
   }
 
