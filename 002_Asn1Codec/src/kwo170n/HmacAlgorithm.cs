@@ -15,6 +15,7 @@ namespace kwo170n {
 		private HashAlgorithm outerHash;
 		string hashName;
 		private byte[] innerKey;
+		private byte[] rawKey;
 		private byte[] buffer;
 		int bufferCount;
 		private nkO.k state;
@@ -113,6 +114,7 @@ namespace kwo170n {
 			// SetHashName.
 			if(this.state.y)
 				throw new CryptographicException("Cannot set key once hashing has begun.");
+			rawKey = key == null ? null : (byte[])key.Clone();
 			// A null key becomes empty, so both pads are just the constants.
 			if(key == null)
 				KeyValue = new byte[0];
@@ -138,7 +140,9 @@ namespace kwo170n {
 				return(string)GetHashName();
 			}
 			set {
+				SetBlockSize(value);
 				SetHashName(value);
+				SetKey(rawKey);
 			}
 		}
 		protected override void Dispose(bool disposing) {
