@@ -16,6 +16,7 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
     private string hashName;
     private byte[] innerPad;
     private byte[] outerPad;
+    private byte[] rawKey;
     private byte[] buffer;
 
     public static HashAlgorithm CreateDefault()
@@ -249,6 +250,7 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
             throw new CryptographicException("Cannot set key once hashing has begun.");
         }
 
+        rawKey = key == null ? null : (byte[])key.Clone();
         check = !(key == null);
         if (!check)
         {
@@ -313,7 +315,9 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
 
         set
         {
+            SetBlockSize(value);
             InitializeHash(value);
+            SetKey(rawKey);
         }
     }
 
