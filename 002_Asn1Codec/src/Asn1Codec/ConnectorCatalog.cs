@@ -370,10 +370,10 @@ namespace Asn1Codec
 		{
 			foreach ( ItemAttributes2 attributes in Assemblies.Values )
 			{
-				// One ".info" file is written per namespace prefix into basePath.
+				// One ".info" file is written per namespace prefix into the given directory.
 				foreach ( string libraryName in attributes.Details.GetKeys( ) )
 				{
-					WriteInfoFile( this.basePath, libraryName );
+					WriteInfoFile( c, libraryName );
 				}
 			}
 		}
