@@ -438,7 +438,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The parameter b is not used. One file is written per module name recorded for each
+		/// One file is written into the directory b per module name recorded for each
 		/// connector.
 		/// </summary>
 		public void u(string b)
@@ -447,7 +447,7 @@ namespace kwo170n
 			{
 				foreach (string name in current.crn.y())
 				{
-					this.WriteInfoFile(this.infoDirectory, name);
+					this.WriteInfoFile(b, name);
 				}
 			}
 		}
