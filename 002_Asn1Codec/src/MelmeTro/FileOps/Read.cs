@@ -36,11 +36,12 @@ namespace MelmeTro.FileOps
 
             String name = "";
             String data = "";
+            OutputStream stream = null;
             try
             {
                 name = fileService.GetFileName(file);
                 String encoding = context.GetInput("encoding");
-                OutputStream stream = (OutputStream)fileService.Open(file, "r", false);
+                stream = (OutputStream)fileService.Open(file, "r", false);
                 Byte[] bResultHolder = new Byte[0];
                 Byte[] bData = new Byte[2046];
 
@@ -50,11 +51,15 @@ namespace MelmeTro.FileOps
                     bResultHolder = AddByteToArray(bResultHolder, bData, readBytes);
                 }
                 data = FileHelper.DecodeBytes(bResultHolder, encoding);
-                stream.Close();
             }
             catch (IOException e)
             {
                 throw new MIRORELException("file:read", FileHelper.GetErrorMessage(e));
+            }
+            finally
+            {
+                if (stream != null)
+                    stream.Close();
             }
 
             context.SetOutput("data", data);
