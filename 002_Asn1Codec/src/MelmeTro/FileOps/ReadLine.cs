@@ -276,8 +276,14 @@ namespace MelmeTro.FileOps
                 {
                     byte[] inbuf = Encoding.GetEncoding(encoding).GetBytes((string)data);
                     OutputStream fop = (OutputStream)((MIRORELFileService)fs).OpenWrite(fname, mode, truncate);
-                    fop.Write(inbuf);
-                    fop.Close();
+                    try
+                    {
+                        fop.Write(inbuf);
+                    }
+                    finally
+                    {
+                        fop.Close();
+                    }
                 }               
                 catch (IOException e)
                 {
