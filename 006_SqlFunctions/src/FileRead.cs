@@ -33,13 +33,14 @@ namespace SqlFunctions
 
             string data = "";
             string encoding = null;
+            StreamWrapper stream = null;
 
             try
             {
                 fileName = fileService.GetFileName(path);
                 encoding = request.pN("encoding").ToUpper();
 
-                StreamWrapper stream = (StreamWrapper)fileService.OpenRead(path, "r", false);
+                stream = (StreamWrapper)fileService.OpenRead(path, "r", false);
                 byte[] buf = new byte[0];
                 byte[] read = new byte[2046];
                 int len;
@@ -50,12 +51,15 @@ namespace SqlFunctions
                 }
 
                 data = FileHelper.X(buf, encoding);
-
-                stream.Close();
             }
             catch (IOException ex)
             {
                 throw new NamedException("file:read", FileHelper.u(ex));
+            }
+            finally
+            {
+                if (stream != null)
+                    stream.Close();
             }
             request.HH("data", data);
             request.Hr("File read.", "File data for " + fileName);
