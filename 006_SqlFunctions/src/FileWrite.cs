@@ -63,8 +63,14 @@ namespace SqlFunctions
             {
                 byte[] fileBytes = System.Text.Encoding.GetEncoding(encoding).GetBytes(data);
                 StreamWrapper stream = (StreamWrapper)fileService.OpenStream(path, mode, truncate);
-                stream.Write(fileBytes);
-                stream.Close();
+                try
+                {
+                    stream.Write(fileBytes);
+                }
+                finally
+                {
+                    stream.Close();
+                }
             }
             catch (IOException ex)
             {
