@@ -197,7 +197,7 @@ namespace MelmeTro
 				output += ">\r\n";
 				// With no feed, endCall stays empty and the children are merged in without a
 				// surrounding call.
-				endCall = "<mirorel:push></mirorel:call>\r\n";
+				endCall = "<mirorel:push/></mirorel:call>\r\n";
 			}
 
 			//then walk through the children
