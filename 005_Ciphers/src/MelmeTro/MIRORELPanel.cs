@@ -458,7 +458,7 @@ namespace MelmeTro
 			base.RenderControl(hw);
 
 			//replace the output
-			string output = Regex.Replace(sb.ToString(), "href=\"[^\"]*", String.Format("href=\"javascript:{0}\"", Page.GetPostBackEventReference(this.Parent, CommandName +"::"+ CommandArgument)));
+			string output = Regex.Replace(sb.ToString(), "href=\"[^\"]*\"", String.Format("href=\"javascript:{0}\"", Page.GetPostBackEventReference(this.Parent, CommandName +"::"+ CommandArgument)));
 			writer.Write(output);
 		}
 
