@@ -567,9 +567,8 @@ namespace Asn1Codec
 			// Replace
 			string strReplace = "href=\"javascript:" + this.Page.GetPostBackEventReference(this.Parent, this.CommandName + "::" + 
 				this.CommandArgument) + "" + "\"";
-			// Replaces the value of every href attribute in the rendered markup; the closing quote
-			// is kept because the pattern stops before it.
-			string s = Regex.Replace(newStr.ToString(), "href=\"[^\"]*", strReplace);
+			// Replaces every href attribute in the rendered markup, its closing quote included.
+			string s = Regex.Replace(newStr.ToString(), "href=\"[^\"]*\"", strReplace);
 			output.Write(s);
 		}
 	}
