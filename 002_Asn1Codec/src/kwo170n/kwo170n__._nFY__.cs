@@ -468,7 +468,7 @@ namespace kwo170n
 			// "CommandName::CommandArgument", which RaisePostBackEvent splits at the first "::".
 			string href = string.Format("href=\"javascript:{0}\"", Page.GetPostBackEventReference(Parent, CommandName + "::" + CommandArgument));
 			// Rewrites the value of every href attribute in the rendered markup.
-			string html = Regex.Replace(builder.ToString(), "href=\"[^\"]*", href);
+			string html = Regex.Replace(builder.ToString(), "href=\"[^\"]*\"", href);
 			writer.Write(html);
 		}
 	}
