@@ -159,11 +159,12 @@ namespace Asn1Codec
 			{
 				// Cleared first because createTemplateItem appends to items on every call.
 				items.Clear();
-				// Stays -1 on the postback path and when no ItemTemplate is set, so the empty
-				// template is shown only after a binding run that produced zero items.
+				// Stays -1 when binding with no ItemTemplate set; otherwise it is the number of
+				// items, so the empty template is shown for zero items, on postback too.
 				int returnValue = -1;
 				if (!dataBinding) 
 				{
+					returnValue = 0;
 					// On postback, controls are rebuilt one per data source entry without binding
 					// data or raising ItemCreated.
 					foreach (Object o in dataSource) 
@@ -172,6 +173,7 @@ namespace Asn1Codec
 						// records each control twice.
 						ItemControl container = createTemplateItem(this.ItemTemplate, null, false);
 						items.Add(container as ItemControl);
+						returnValue++;
 					}
 				} 
 				else 
