@@ -347,6 +347,7 @@ namespace Asn1Codec
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
             }
