@@ -268,9 +268,9 @@ internal sealed class Rjn : Rjk {
 
           start = chunkSize;
 
-          // A failed chunk leaves start unchanged, so the same chunk is retried on the next pass.
           d.J(Rdn.X);
         } catch (Exception) {
+          throw;
         }
       }
     }
