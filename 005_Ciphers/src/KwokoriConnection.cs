@@ -178,9 +178,9 @@ namespace Ciphers
 				// Poly1305 key; this consumes one counter value, so data encryption starts at the
 				// following block.
 				Ciphers.ChaCha20Core.EncryptBytes(context.keystream, context.keyWords, context.stateWords, new byte[64], 0);
-				// The Poly1305 instance is static and shared by every context, so two operations
-				// running at once would corrupt each other's tag.
-				Ciphers.AeadEngine.mac.SetKey(context.keystream);
+				// Each context keeps its own Poly1305 instance, so operations on different
+				// contexts do not share MAC state.
+				context.mac.SetKey(context.keystream);
 				context.ByteCount = 0uL;
 				context.State = StateIdle;
 			}
@@ -195,11 +195,11 @@ namespace Ciphers
 			// bytes.
 			int remainder = aad.Length % 16;
 			context.Aad = aad;
-			Ciphers.AeadEngine.mac.Update(aad, 0, aad.Length);
+			context.mac.Update(aad, 0, aad.Length);
 			if(remainder > 0)
 			{
 				System.Array padding = new byte[16 - remainder];
-				Ciphers.AeadEngine.mac.Update(padding as byte[], 0, (padding as byte[]).Length);
+				context.mac.Update(padding as byte[], 0, (padding as byte[]).Length);
 			}
 			context.State = StateAad;
 		}//UpdateAad
@@ -220,20 +220,21 @@ namespace Ciphers
 			{
 				data = new byte[0];
 			}
+			int offset = (int)(context.ByteCount % 64uL);
 			context.ByteCount += (ulong)data.Length;
 			if(true == encrypt)
 			{
 				// When encrypting, the MAC is taken over the ciphertext, so the data is
 				// transformed in place before it is authenticated.
-				Ciphers.ChaCha20Core.EncryptBytes(data, context.keyWords, context.stateWords, context.keystream, 0);
-				Ciphers.AeadEngine.mac.Update(data, 0, data.Length);
+				Ciphers.ChaCha20Core.EncryptBytes(data, context.keyWords, context.stateWords, context.keystream, offset);
+				context.mac.Update(data, 0, data.Length);
 			}
 			else
 			{
 				// When decrypting, the incoming bytes are still ciphertext, so they are
 				// authenticated before being turned into plaintext in place.
-				Ciphers.AeadEngine.mac.Update(data, 0, data.Length);
-				Ciphers.ChaCha20Core.EncryptBytes(data, context.keyWords, context.stateWords, context.keystream, 0);
+				context.mac.Update(data, 0, data.Length);
+				Ciphers.ChaCha20Core.EncryptBytes(data, context.keyWords, context.stateWords, context.keystream, offset);
 			}
 		}//EncryptUpdate
 
@@ -252,19 +253,19 @@ namespace Ciphers
 			if(remainder > 0)
 			{
 				byte[] padding = new byte[16 - remainder];
-				Ciphers.AeadEngine.mac.Update(padding, 0, padding.Length);
+				context.mac.Update(padding, 0, padding.Length);
 			}
 			// The 8-byte buffer is reused: first the AAD length, then the data length, each
 			// little-endian, as the final 16 bytes of MAC input.
 			Ciphers.AeadEngine.WriteLength(array as byte[], (ulong)context.Aad.Length);
-			Ciphers.AeadEngine.mac.Update(array as byte[], 0, (array as byte[]).Length);
+			context.mac.Update(array as byte[], 0, (array as byte[]).Length);
 			Ciphers.AeadEngine.WriteLength(array as byte[], context.ByteCount);
-			Ciphers.AeadEngine.mac.Finish(array as byte[], 0, (array as byte[]).Length);
+			context.mac.Finish(array as byte[], 0, (array as byte[]).Length);
 			if(true == encrypt)
 			{
 				// Copies GetBlockSize()/8 bytes of tag into the caller's array, which must be at
 				// least that long.
-				Ciphers.ArrayUtil.m(Ciphers.AeadEngine.mac.GetTag(), 0, tag, 0, Ciphers.AeadEngine.mac.GetBlockSize() / 8);
+				Ciphers.ArrayUtil.m(context.mac.GetTag(), 0, tag, 0, context.mac.GetBlockSize() / 8);
 			}
 			else
 			{
@@ -273,7 +274,7 @@ namespace Ciphers
 				{
 					throw new System.Security.Cryptography.CryptographicException("tag not exists.");
 				}
-				if(Ciphers.AeadEngine.TagEquals(tag, Ciphers.AeadEngine.mac.GetTag()) == false)
+				if(Ciphers.AeadEngine.TagEquals(tag, context.mac.GetTag()) == false)
 				{
 					throw new Ciphers.CodecException(AeadAlgorithmBase.N, "Failed to decrypt: invalid cipher/tag.");
 				}
@@ -317,8 +318,6 @@ namespace Ciphers
 				buffer[4 + i] = (byte)(high >> 8 * i);
 			}
 		}//WriteLength
-
-		private static Poly1305 mac = new Poly1305();
 	}//AeadEngine
 
 	internal sealed class CipherContext
@@ -340,6 +339,8 @@ namespace Ciphers
 		public byte[] keystream = new byte[64];
 
 		public ulong ByteCount = 0uL;
+
+		public Poly1305 mac = new Poly1305();
 	}//CipherContext
 
 	internal sealed class ChaCha20Core : ChaCha20Algorithm
