@@ -7,8 +7,7 @@ namespace Asn1Codec
     {
         /// <summary>
         /// ChaCha20-Poly1305 encryption through AeadProcessor. The data is held until the final
-        /// block and then enciphered in one piece (AeadProcessor starts each data call on a fresh
-        /// keystream block); the tag is ready from GetBlock afterwards.
+        /// block and then enciphered in one piece; the tag is ready from GetBlock afterwards.
         /// </summary>
         internal sealed class AesGcmEncryptor : IBlockTransform
         {

@@ -142,7 +142,7 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
             // KeyStreamBlock, which then keys the MAC. That uses up one counter value, so data
             // starts on the next block.
             ChaCha20Engine.EncryptBytes(state.KeyStreamBlock, state.ChaChaState, state.ChaChaInitialState, new byte[64], 0);
-            Mac.SetKey(state.KeyStreamBlock);
+            state.Mac.SetKey(state.KeyStreamBlock);
             state.State = 0;
         } catch (System.Security.Cryptography.CryptographicException ex) {
         }
@@ -153,10 +153,10 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
         // 12 zero bytes, and a 32-byte input gets none.
         int num = aad.Length % 16;
         x.Aad = aad;
-        Mac.TransformBlock(aad, 0, aad.Length);
+        x.Mac.TransformBlock(aad, 0, aad.Length);
         if (num > 0) {
             byte[] datagram = new byte[16 - num];
-            Mac.TransformBlock(datagram, 0, datagram.Length);
+            x.Mac.TransformBlock(datagram, 0, datagram.Length);
         }
         x.State = 1;
     }
@@ -178,17 +178,17 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
         }
         // This is the running byte count of all data calls, and FinishTag uses it for padding and
         // the length block.
+        int offset = (int)(x.DataLength % 64UL);
         x.DataLength += (ulong)((long)data.Length);
         if (encrypt) {
-            // Each call passes offset 0, so every call starts on a new keystream block and drops
-            // whatever is left of the last one. Chunks that are not multiples of 64 bytes give
-            // output that differs from one call over the joined data.
-            ChaCha20Engine.EncryptBytes(data, x.ChaChaState, x.ChaChaInitialState, x.KeyStreamBlock, 0);
-            Mac.TransformBlock(data, 0, data.Length);
+            // Each call continues where the last one stopped in the keystream block, so chunks
+            // give the same output as one call over the joined data.
+            ChaCha20Engine.EncryptBytes(data, x.ChaChaState, x.ChaChaInitialState, x.KeyStreamBlock, offset);
+            x.Mac.TransformBlock(data, 0, data.Length);
             return;
         }
-        Mac.TransformBlock(data, 0, data.Length);
-        ChaCha20Engine.EncryptBytes(data, x.ChaChaState, x.ChaChaInitialState, x.KeyStreamBlock, 0);
+        x.Mac.TransformBlock(data, 0, data.Length);
+        ChaCha20Engine.EncryptBytes(data, x.ChaChaState, x.ChaChaInitialState, x.KeyStreamBlock, offset);
     }
 
     public static void FinishTag(AeadState x, byte[] tag, bool encrypt) {
@@ -201,24 +201,24 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
         int num = (int)(x.DataLength % 16UL);
         if (num > 0) {
             byte[] datagram = new byte[16 - num];
-            Mac.TransformBlock(datagram, 0, datagram.Length);
+            x.Mac.TransformBlock(datagram, 0, datagram.Length);
         }
         // The MAC input ends with two 8-byte little-endian lengths, the extra-data length and then
         // the data length. The buffer is reused for both, and only the second goes to ComputeHash.
         AeadProcessor.WriteUInt64(array, (ulong)((long)x.Aad.Length));
-        Mac.TransformBlock(array, 0, array.Length);
+        x.Mac.TransformBlock(array, 0, array.Length);
         AeadProcessor.WriteUInt64(array, x.DataLength);
-        Mac.ComputeHash(array, 0, array.Length);
+        x.Mac.ComputeHash(array, 0, array.Length);
         if (encrypt) {
             // GetKeyBits() / 8 bytes are copied, so tag must be at least that long.
-            Clock.Copy(Mac.GetTag(), 0, tag, 0, Mac.GetKeyBits() / 8);
+            Clock.Copy(x.Mac.GetTag(), 0, tag, 0, x.Mac.GetKeyBits() / 8);
         } else {
             if (tag == null || tag.Length == 0) {
                 throw new System.Security.Cryptography.CryptographicException("tag not exists.");
             }
             // On decrypt the given tag is compared with the computed one, and a mismatch throws
             // MimeCodecException. The state is reset to 0 only when they match.
-            if (!PemEncodingHelper.BytesEqual(tag, Mac.GetTag())) {
+            if (!PemEncodingHelper.BytesEqual(tag, x.Mac.GetTag())) {
                 throw new MimeCodecException(ErrorCode, "Failed to decrypt: invalid cipher/tag.");
             }
         }
@@ -242,8 +242,6 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
             buffer[4 + j] = (byte)(num >> 8 * j);
         }
     }
-
-    private static Poly1305Mac Mac = new Poly1305Mac();
 
     public const int StateIdle = 0;
 
@@ -270,6 +268,8 @@ internal sealed class AeadState {
 	public byte[] KeyStreamBlock = new byte[64];
 
 	public ulong DataLength = 0UL;
+
+	public Poly1305Mac Mac = new Poly1305Mac();
 }
 
 // chacha20内部加密部分
