@@ -549,6 +549,26 @@ namespace MelmeTro.Tests
         Directory.Delete(dir, true);
       }
     }
+    [Fact]
+    public void ScriptPanelRunsTheFeedOfAPanelNestedInIt()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005paneln" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+      string head = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n";
+      try
+      {
+        WithSite(new[] {
+          "nested.aspx", head + "<m:MIRORELPanel id=\"p\" runat=\"server\"><m:MIRORELPanel id=\"c\" runat=\"server\" Feed=\"fileListDir\">([file:name])</m:MIRORELPanel></m:MIRORELPanel>" }, site =>
+        {
+          Assert.Equal("(a.txt)", Body((HttpWebRequest)WebRequest.Create(site + "/nested.aspx?path=" + System.Uri.EscapeDataString(dir))));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
+    }
     private static (int code, string output, string error) ReadItem(string ext, string text, params string[] args)
     {
       string file = Path.Combine(Path.GetTempPath(), "p005item" + Process.GetCurrentProcess().Id + ext);
