@@ -569,6 +569,16 @@ namespace MelmeTro.Tests
         Directory.Delete(dir, true);
       }
     }
+    [Fact]
+    public void ScriptPanelLinkButtonPostsBackThroughItsHref()
+    {
+      string head = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n";
+      WithSite(new[] {
+        "link.aspx", head + "<form id=\"f\" runat=\"server\"><m:MIRORELPanel id=\"p\" runat=\"server\"><asp:LinkButton id=\"b\" runat=\"server\" CommandName=\"go\" Text=\"Go\"/></m:MIRORELPanel></form>" }, site =>
+      {
+        Assert.Contains("href=\"javascript:__doPostBack('p','go::')\">Go</a>", Body((HttpWebRequest)WebRequest.Create(site + "/link.aspx")));
+      });
+    }
     private static (int code, string output, string error) ReadItem(string ext, string text, params string[] args)
     {
       string file = Path.Combine(Path.GetTempPath(), "p005item" + Process.GetCurrentProcess().Id + ext);
