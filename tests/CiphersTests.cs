@@ -506,6 +506,41 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TemplatePanelKeepsItsEmptyTemplateOnPostBack()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005panele" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      string page = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n" +
+        "<script runat=\"server\">void Page_Load(object sender, System.EventArgs e) { if (!IsPostBack) panel.DataBind(); }</script>\n" +
+        "<form id=\"f\" runat=\"server\"><m:MIRORELTemplatePanel id=\"panel\" runat=\"server\" Feed=\"fileListDir\" ReadRequestParams=\"true\">" +
+        "<ItemTemplate>[<%# ((MelmeTro.MIRORELDataItem)Container)[\"file:name\"] %>]</ItemTemplate><EmptyTemplate>none</EmptyTemplate></m:MIRORELTemplatePanel></form>";
+      try
+      {
+        WithSite(new[] { "empty.aspx", page }, site =>
+        {
+          string url = site + "/empty.aspx?path=" + System.Uri.EscapeDataString(dir);
+          string first = Body((HttpWebRequest)WebRequest.Create(url));
+          Assert.Contains("<span id=\"panel\">none</span>", first);
+          // The postback carries the page's view state back, and the panel is not bound again.
+          string form = "";
+          foreach (System.Text.RegularExpressions.Match field in System.Text.RegularExpressions.Regex.Matches(first, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            form += (form == "" ? "" : "&") + field.Groups[1].Value + "=" + System.Uri.EscapeDataString(System.Net.WebUtility.HtmlDecode(field.Groups[2].Value));
+          var post = (HttpWebRequest)WebRequest.Create(url);
+          post.Method = "POST";
+          post.ContentType = "application/x-www-form-urlencoded";
+          byte[] body = System.Text.Encoding.ASCII.GetBytes(form);
+          using (Stream request = post.GetRequestStream())
+            request.Write(body, 0, body.Length);
+          Assert.Contains("<span id=\"panel\">none</span>", Body(post));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
+    }
+
+    [Fact]
     public void ScriptPanelOnAPageRunsItsScriptAroundTheFeedAndShowsAFailureInline()
     {
       string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
