@@ -189,6 +189,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void MimeHeaderCodecReportsACharsetItCannotEncodeIn()
+    {
+      // The error of an encoded word ends the call instead of retrying the same text forever.
+      var run = System.Threading.Tasks.Task.Run(() => Asn1Codec.MimeHeaderCodec.EncodeHeader("Subject: ", "Gr\u00fc\u00dfe", 76, "x-no-such-charset"));
+      Assert.Equal(0, System.Threading.Tasks.Task.WaitAny(new System.Threading.Tasks.Task[] { run }, 30000));
+      Assert.True(run.IsFaulted);
+    }
+
+    [Fact]
     public void ConfigReaderSplitsKeyIndexAndValue()
     {
       var reader = new Asn1Codec.IConfigReader("port[2] = 0x1F");
