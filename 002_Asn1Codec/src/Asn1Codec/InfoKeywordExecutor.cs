@@ -98,24 +98,24 @@ namespace Asn1Codec
             try
             {
                 TextBuilder cs = new TextBuilder();
-                // Values are inserted raw with no escaping, so a value containing a quote or angle
-                // bracket breaks the markup built here.
-                _ = cs.Append("<mirorel:info description=\"").Append(@desc as string);
-                _ = cs.Append("\" keywords=\"").Append(@keywords);
-                _ = cs.Append("\" title=\"").Append(@title as string);
-                _ = cs.Append("\" treatas=\"").Append(@treatas as string);
-                _ = cs.Append("\" url=\"").Append(@url);
-                _ = cs.Append("\" properties=\"").Append(@properties as string);
-                _ = cs.Append("\" compileoptions=\"").Append(@compileoptions);
-                _ = cs.Append("\" connection=\"").Append(@connection);
-                _ = cs.Append("\" restrictuser=\"").Append(@restrictuser as string);
-                _ = cs.Append("\" restrictrole=\"").Append(@restrictrole);
+                // Values are escaped, so a value containing a quote or angle bracket keeps the
+                // markup built here well formed.
+                _ = cs.Append("<mirorel:info description=\"").Append(Utilities2.XmlEscape(@desc as string));
+                _ = cs.Append("\" keywords=\"").Append(Utilities2.XmlEscape(@keywords));
+                _ = cs.Append("\" title=\"").Append(Utilities2.XmlEscape(@title as string));
+                _ = cs.Append("\" treatas=\"").Append(Utilities2.XmlEscape(@treatas as string));
+                _ = cs.Append("\" url=\"").Append(Utilities2.XmlEscape(@url));
+                _ = cs.Append("\" properties=\"").Append(Utilities2.XmlEscape(@properties as string));
+                _ = cs.Append("\" compileoptions=\"").Append(Utilities2.XmlEscape(@compileoptions));
+                _ = cs.Append("\" connection=\"").Append(Utilities2.XmlEscape(@connection));
+                _ = cs.Append("\" restrictuser=\"").Append(Utilities2.XmlEscape(@restrictuser as string));
+                _ = cs.Append("\" restrictrole=\"").Append(Utilities2.XmlEscape(@restrictrole));
 
                 ArrayListEnumerator it = (ArrayListEnumerator)others.GetKeyList();
                 while (it.HasNext())
                 {
                     string attr = (string)it.Next();
-                    _ = cs.Append("\" " + attr + "=\"").Append(others.Get2(attr));
+                    _ = cs.Append("\" " + attr + "=\"").Append(Utilities2.XmlEscape(others.Get2(attr)));
                 }
 
 
