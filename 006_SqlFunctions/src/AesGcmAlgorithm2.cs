@@ -267,13 +267,16 @@ namespace SqlFunctions
                 computedTag = new byte[tag.Length];
                 GcmCore.h(state, computedTag);
 
-                // Any mismatch throws before the decrypted output is returned.
+                // Any mismatch throws before the decrypted output is returned. Every byte is
+                // compared, so the time taken does not depend on where the tags first differ.
+                int diff = 0;
                 for (index = 0; index < tag.Length; index++)
                 {
-                    if (computedTag[index] != tag[index])
-                    {
-                        throw new AuthException(2001, "Failed to decrypt: invalid cipher/tag.");
-                    }
+                    diff |= computedTag[index] ^ tag[index];
+                }
+                if (diff != 0)
+                {
+                    throw new AuthException(2001, "Failed to decrypt: invalid cipher/tag.");
                 }
 
                 result = output;
