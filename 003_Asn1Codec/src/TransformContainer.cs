@@ -258,15 +258,17 @@ namespace Asn1Codec
 				byte[] tag			= new byte[this.tag.Length];
 
 				AesGcmAlgorithm.L(this.gcmh.ern,tag);
-                // The loop stops at the first differing byte, so its run time depends on where the
-                // mismatch is.
+                // Every byte is compared, so the run time does not depend on where the tags first
+                // differ.
+                int diff = 0;
                 for (int i = 0; i < this.tag.Length; i++)
 				{
-                        if (tag[i] != this.tag[i])
-                        {
-                                throw new OpmlException(2001, protoError);
-                        }
+                        diff |= tag[i] ^ this.tag[i];
 				}
+                if (diff != 0)
+                {
+                        throw new OpmlException(2001, protoError);
+                }
 
                 return data;
 			}
