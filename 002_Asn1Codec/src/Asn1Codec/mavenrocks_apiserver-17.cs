@@ -446,7 +446,9 @@ namespace Asn1Codec
 				// Members sit inside the set's content, so an item must not require the buffer to
 				// end where it ends.
 				cky.SetRequireEnd(false);
+				int start = d;
 				d = cky.ReadFrom(c, d);
+				this.consumedLength += d - start;
 
 				flag = cky.complete;
 				if (!flag)
@@ -455,9 +457,9 @@ namespace Asn1Codec
 				}
 				cky.CaptureTag();
 
-				// Header and content length of each finished member count toward the set's own
-				// length.
-				d = this.Advance(cky.headerLength + cky.length, c, d);
+				// Each member's bytes were counted toward the set's own length as they were read;
+				// this only checks whether the set has ended.
+				d = this.Advance(0, c, d);
 			}
 			return d;
 		}
