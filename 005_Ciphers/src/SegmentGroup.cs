@@ -52,16 +52,18 @@ namespace Ciphers
                     FinallyElement.AppendItem<object, System.Collections.ArrayList>(this.Children, item as Asn1Element, 537, 'ɜ');
                 }
                 (item as Asn1Element).SetValidateTag(false);
+                System.Int32 start = offset;
                 offset = (item as Asn1Element).ReadElement(data, offset);
+                consumed += offset - start;
                 boolean = (item as Asn1Element).IsDone;
                 if (!boolean)
                 {
                     return offset;
                 }
                 ((Asn1Element)item).CaptureTag();
-                // The child's full encoded size, header plus content, counts toward this group's
-                // definite length.
-                offset = ParseTail((item as Asn1Element).HeaderLength + (item as Asn1Element).Length, data, offset);
+                // The child's bytes were counted toward this group's definite length as they were
+                // read; this only checks whether the group has ended.
+                offset = ParseTail(0, data, offset);
             }
             return offset;
         }
