@@ -24,6 +24,7 @@ namespace Ciphers {
 				if ((disposing && holder.Data != null)) {
 					holder.Data.Close();
 					request.Execute();
+					request.CloseResponse();
 					holder.Data = null;
 				}
 			}

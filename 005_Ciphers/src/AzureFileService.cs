@@ -351,14 +351,19 @@ namespace Ciphers {
 			public void Delete2() {
 				webRequest.Request.Method = "DELETE";
 				Execute();
-				webRequest.Response.Close();
+				CloseResponse();
 			}
 			public void CreateContainer() {
 				webRequest.Request.Method = "PUT";
 				webRequest.Request.Headers.Set("x-ms-prop-publicaccess", "true");
 				webRequest.Request.ContentLength = 0;
 				Execute();
-				webRequest.Response.Close();
+				CloseResponse();
+			}
+			public void CloseResponse() {
+				if (webRequest.Response != null) {
+					webRequest.Response.Close();
+				}
 			}
 			public void Execute() {
 				String value = DateTime.UtcNow.ToString("R");
