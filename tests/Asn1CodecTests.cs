@@ -15,6 +15,16 @@ namespace MelmeTro.Tests
       Assert.Equal(folder + Asn1Codec.FileItem.Separator + "logs/a.txt", resolved);
     }
 
+    [Fact]
+    public void DefiniteSetHoldingAnIndefiniteLengthMemberIsRead()
+    {
+      // A 12-byte SET whose one member, a common-name SEQUENCE, has an indefinite length.
+      byte[] ber = { 0x31, 0x0C, 0x30, 0x80, 0x06, 0x03, 0x55, 0x04, 0x03, 0x0C, 0x01, 0x41, 0x00, 0x00 };
+      var set = new Asn1Codec.RdnSequence();
+      set.ReadComplete(ber);
+      Assert.Equal(1, set.Items.GetCount());
+    }
+
     private sealed class PathHandler : Asn1Codec.IXPathHandler
     {
       public System.Collections.Generic.List<string> Nodes = new System.Collections.Generic.List<string>();
