@@ -176,6 +176,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DefiniteSequenceHoldingAnIndefiniteLengthChildIsDecoded()
+    {
+      // A 13-byte SEQUENCE whose one extension has an indefinite length.
+      byte[] ber = { 0x30, 0x0D, 0x30, 0x80, 0x06, 0x03, 0x55, 0x1D, 0x13, 0x04, 0x02, 0x30, 0x00, 0x00, 0x00 };
+      var extensions = new ExtensionSet();
+      extensions.Decode(ber);
+      Assert.Equal(1, extensions.Children.C());
+    }
+
+    [Fact]
     public void ParserReadsTheCacheControlStatements()
     {
       var kill = EvdeFen.Sql.SqlParser.Parse("KILL QUERY 'q-17'");
