@@ -186,6 +186,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void MedianOfNoValuesIsZero()
+    {
+      Assert.Equal("0", new ArrayMedianFormatter().Format(new string[0], new string[0]));
+    }
+
+    [Fact]
     public void ParserReadsTheCacheControlStatements()
     {
       var kill = EvdeFen.Sql.SqlParser.Parse("KILL QUERY 'q-17'");
