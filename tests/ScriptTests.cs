@@ -60,6 +60,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void HelpKeepsAQuoteInTheScriptsDescription()
+    {
+      string s = Script("quote.mirorel",
+        "<mirorel:info title=\"Quote\" desc=\"Says &quot;hi&quot; &amp; waves.\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "--help");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Says \"hi\" & waves.", r.output);
+    }
+
+    [Fact]
     public void InfoInputsTakeTheirDefaultsAndAreRequired()
     {
       string s = Script("hello.mirorel",
