@@ -115,21 +115,21 @@ namespace SqlFunctions
 			try
 			{
 				SqlFunctions.TextBuilder  cResponse = new SqlFunctions.TextBuilder();
-				cResponse.Append("<mirorel:info description=\"").Append(description);
-				cResponse.Append("\" keywords=\"").Append(keywords);
-				cResponse.Append("\" title=\"").Append(title);
-				cResponse.Append("\" treatas=\"").Append(treatas);
-				cResponse.Append("\" url=\"").Append(url);
-				cResponse.Append("\" properties=\"").Append(proper);
-				cResponse.Append("\" compileoptions=\"").Append(compile);
-				cResponse.Append("\" connection=\"").Append(conn);
-				cResponse.Append("\" restrictuser=\"").Append(rsu);
-				cResponse.Append("\" restrictrole=\"").Append(rsr);
+				cResponse.Append("<mirorel:info description=\"").Append(Utilities.EscapeXml(description));
+				cResponse.Append("\" keywords=\"").Append(Utilities.EscapeXml(keywords));
+				cResponse.Append("\" title=\"").Append(Utilities.EscapeXml(title));
+				cResponse.Append("\" treatas=\"").Append(Utilities.EscapeXml(treatas));
+				cResponse.Append("\" url=\"").Append(Utilities.EscapeXml(url));
+				cResponse.Append("\" properties=\"").Append(Utilities.EscapeXml(proper));
+				cResponse.Append("\" compileoptions=\"").Append(Utilities.EscapeXml(compile));
+				cResponse.Append("\" connection=\"").Append(Utilities.EscapeXml(conn));
+				cResponse.Append("\" restrictuser=\"").Append(Utilities.EscapeXml(rsu));
+				cResponse.Append("\" restrictrole=\"").Append(Utilities.EscapeXml(rsr));
 				SqlFunctions.ListEnumerator index = others.GetKeyList();
 				while(index.HasMore())
 				{
 					String key=(String)index.NextItem();
-					cResponse.Append("\" ").Append(key).Append("=\"").Append(others.Get(key));
+					cResponse.Append("\" ").Append(key).Append("=\"").Append(Utilities.EscapeXml(others.Get(key)));
 				}
 				cResponse.Append("\" ");
 
