@@ -62,23 +62,23 @@ namespace kwo170n {
 
       try {
         EF builder = new EF();
-        builder.l("<mirorel:info description=\"").l(description);
-        builder.l("\" keywords=\"").l(keywords);
-        builder.l("\" title=\"").l(title);
-        builder.l("\" treatas=\"").l(treatAs);
-        builder.l("\" url=\"").l(url);
-        builder.l("\" properties=\"").l(properties);
-        builder.l("\" compileoptions=\"").l(compileOptions);
-        builder.l("\" connection=\"").l(connection);
-        builder.l("\" restrictuser=\"").l(restrictUser);
-        builder.l("\" restrictrole=\"").l(restrictRole);
+        builder.l("<mirorel:info description=\"").l(System.Security.SecurityElement.Escape(description));
+        builder.l("\" keywords=\"").l(System.Security.SecurityElement.Escape(keywords));
+        builder.l("\" title=\"").l(System.Security.SecurityElement.Escape(title));
+        builder.l("\" treatas=\"").l(System.Security.SecurityElement.Escape(treatAs));
+        builder.l("\" url=\"").l(System.Security.SecurityElement.Escape(url));
+        builder.l("\" properties=\"").l(System.Security.SecurityElement.Escape(properties));
+        builder.l("\" compileoptions=\"").l(System.Security.SecurityElement.Escape(compileOptions));
+        builder.l("\" connection=\"").l(System.Security.SecurityElement.Escape(connection));
+        builder.l("\" restrictuser=\"").l(System.Security.SecurityElement.Escape(restrictUser));
+        builder.l("\" restrictrole=\"").l(System.Security.SecurityElement.Escape(restrictRole));
 
         // Each extra attribute is written under its prefixed key, closing the previous value's
         // quote before opening its own.
         object keys = others.c();
         while (((a) keys).l()) {
           string key = (string) ((a) keys).A();
-          builder.l("\" ").l(key).l("=\"").l(others.e(key));
+          builder.l("\" ").l(key).l("=\"").l(System.Security.SecurityElement.Escape(others.e(key)));
         }
         // The closing quote of the last value is written here, after the extras, so every
         // attribute value stays quoted.
