@@ -396,9 +396,8 @@ namespace Ciphers
 				end++;
 			}
 
-			// end never goes past Limit, so this check never throws. If no zero byte is found, the
-			// text runs to Limit and Position ends at Limit + 1.
-			bool found = end <= Limit;
+			// If no zero byte is found before Limit, end equals Limit and this check throws.
+			bool found = end < Limit;
 			if (!found)
 			{
 				throw new CodecException(0, "Could not find null terminator for string.");
