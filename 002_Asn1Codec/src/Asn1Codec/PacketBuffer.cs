@@ -595,19 +595,18 @@ namespace Asn1Codec
         {
             int index = 0;
             index = ReadPosition;
-            // Scans only the written data; when no zero is found the string runs to WrittenLength.
+            // Scans only the written data; when no zero is found before WrittenLength this throws.
             while (index < WrittenLength && Buffer[index] != 0)
             {
                 index++;
             }
-            if (index > WrittenLength)
+            if (index >= WrittenLength)
             {
                 Object message = "Could not find null terminator for string.";
                 throw new MimeCodecException(0, (string)message);
             }
             Object obj = PemEncodingHelper.DecodeRangeDefault(Buffer, ReadPosition, index - ReadPosition);
-            // Moves past the terminator; with no terminator this leaves ReadPosition one beyond
-            // WrittenLength.
+            // Moves past the terminator.
             ReadPosition = index + 1;
             return (string)obj;
         }
