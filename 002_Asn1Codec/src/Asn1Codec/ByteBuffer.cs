@@ -364,11 +364,11 @@ namespace Asn1Codec {
 		}
 		public string ReadString() {
 			int end = Position;
-			// Scans for the zero terminator, or to Limit when none is present.
+			// Scans for the zero terminator; when none is present before Limit this throws.
 			while (end < Limit && Data[end] != 0) {
 				end++;
 			}
-			if (end > Limit) {
+			if (end >= Limit) {
 				throw new OpmlException(0, "Could not find null terminator for string.");
 			}
 			string result = BufferHelper.DecodeRange(Data, Position, end - Position) as string;
