@@ -392,9 +392,8 @@ namespace SqlFunctions {
             for (idx = Position; idx < Length && Buffer[idx] != 0; idx++)
             {
             }
-            // A missing terminator leaves idx equal to Length, so this check never fires and
-            // Position moves one past the end.
-            if (idx > Length) throw new AuthException(0, "Could not find null terminator for string.");
+            // A missing terminator leaves idx equal to Length, and this check throws.
+            if (idx >= Length) throw new AuthException(0, "Could not find null terminator for string.");
 
             var ssl = ByteUtils.GetString(Buffer, Position, idx - Position);
             Position = idx + 1;
