@@ -427,12 +427,12 @@ namespace Asn1Codec
 			int nextnull = 0;
 
 			// Scans for a zero byte without going past packetLen; when none is found nextnull ends
-			// at packetLen and the cursor moves one past it.
+			// at packetLen and this throws.
 			for (nextnull = reading; nextnull < packetLen && packet[nextnull] != 0; nextnull++)
             {
             }
 
-			if (nextnull > packetLen)
+			if (nextnull >= packetLen)
             {
 				String strMsg = "Could not find null terminator for string.";
 				throw new PgpException(0, (string)strMsg);
