@@ -184,7 +184,7 @@ namespace Ciphers
             if (result.Length < KeySizeValue / 8)
             {
                 byte[] padded = new byte[KeySizeValue / 8];
-                NetworkHelpers.CopyBytes(result, 0, padded, 1, result.Length);
+                NetworkHelpers.CopyBytes(result, 0, padded, padded.Length - result.Length, result.Length);
                 result = padded;
             }
             return result;
@@ -338,7 +338,7 @@ namespace Ciphers
                 }
                 else
                 {
-                    labelHash = Sha1EmptyHash;
+                    labelHash = SHA1.Create().ComputeHash(label);
                 }
             }
             // The first hashLength bytes of the unmasked db must equal the label hash.
@@ -504,7 +504,7 @@ namespace Ciphers
                 }
                 else
                 {
-                    labelHash = Sha1EmptyHash;
+                    labelHash = SHA1.Create().ComputeHash(label);
                 }
             }
             int position = 0;
