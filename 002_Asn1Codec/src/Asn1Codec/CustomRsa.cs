@@ -296,7 +296,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    labelHash = emptySha1Hash;
+                    labelHash = SHA1.Create().ComputeHash(label);
                 }
             }
             else
@@ -451,7 +451,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    labelHash = emptySha1Hash;
+                    labelHash = SHA1.Create().ComputeHash(label);
                 }
             }
             else
