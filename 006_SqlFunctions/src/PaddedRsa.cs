@@ -222,7 +222,7 @@ namespace SqlFunctions
             if (g.Length < KeySizeValue / 8)
             {
                 v = new byte[KeySizeValue / 8];
-                HashtableUtils.Copy(g, 0, v, 1, g.Length);
+                HashtableUtils.Copy(g, 0, v, v.Length - g.Length, g.Length);
                 g = v;
             }
             z = g;
@@ -399,7 +399,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    bm = Sha1EmptyHash;
+                    bm = SHA1.Create().ComputeHash(e);
                 }
             }
             for (aw = 0; aw < z; aw++)
@@ -584,7 +584,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    ap = Sha1EmptyHash;
+                    ap = SHA1.Create().ComputeHash(v);
                 }
             }
             aq = 0;
