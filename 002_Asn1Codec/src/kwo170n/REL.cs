@@ -397,7 +397,7 @@ namespace kwo170n
 				}
 				else
 				{
-					labelHash = emptySha1Hash;
+					labelHash = System.Security.Cryptography.SHA1.Create().ComputeHash(label);
 				}
 			}
 			for (index = 0; index < hashLength; index++)
@@ -566,7 +566,7 @@ namespace kwo170n
 				}
 				else
 				{
-					labelHash = emptySha1Hash;
+					labelHash = System.Security.Cryptography.SHA1.Create().ComputeHash(label);
 				}
 			}
 			int position = 0;
