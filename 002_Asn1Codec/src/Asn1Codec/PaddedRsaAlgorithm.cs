@@ -358,15 +358,14 @@ namespace Asn1Codec
             }
             else
             {
-                // A non-empty label with no hash object is compared against the empty-label table,
-                // not against a hash of the label.
+                // A non-empty label is hashed with the hash object, or with SHA-1 when there is none.
                 if (hashAlgorithm != null)
                 {
                     labelHash = ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hashAlgorithm, label, 131, 137);
                 }
                 else
                 {
-                    labelHash = EmptySha1Hash;
+                    labelHash = SHA1.Create().ComputeHash(label);
                 }
             }
             for (int index = 0;
@@ -548,7 +547,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    labelHash = EmptySha1Hash;
+                    labelHash = SHA1.Create().ComputeHash(label);
                 }
             }
             int offset = 0;
