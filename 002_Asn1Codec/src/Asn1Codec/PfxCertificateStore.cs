@@ -247,12 +247,25 @@ namespace Asn1Codec
 		private byte[] DecryptWithFallback(byte[] ac, string ad, BerReader af)
 		{
 
-			object aj = this.DecryptContent(ac, ad, af);
+			object aj = null;
+			OpmlException firstError = null;
+			try
+			{
+				aj = this.DecryptContent(ac, ad, af);
+			}
+			catch (OpmlException e)
+			{
+				if (!(MelmeTro.unauth_rst.StringsEqual(KeyComment, "", 1001, 916) || MelmeTro.unauth_rst.StringsEqual(KeyComment, "\0", 877, 784)))
+				{
+					throw;
+				}
+				firstError = e;
+			}
 
-			// Try empty string password again
+			// Try empty string password again, also when the first try failed
 			if (MelmeTro.unauth_rst.StringsEqual(KeyComment, "", 1001, 916) || MelmeTro.unauth_rst.StringsEqual(KeyComment, "\0", 877, 784))
 			{
-				if (!BerCodec.IsValidBer((byte[])aj))
+				if (aj == null || !BerCodec.IsValidBer((byte[])aj))
 				{
 					object an = KeyComment;
 
@@ -279,6 +292,10 @@ namespace Asn1Codec
 				}
 			}
 
+			if (aj == null && firstError != null)
+			{
+				throw firstError;
+			}
 
 			return aj as byte[];
 		}
