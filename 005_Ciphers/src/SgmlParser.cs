@@ -1585,7 +1585,7 @@ namespace Ciphers
 						entityBuffer.AppendChar(c);
 						break;
 					}
-					// When text recording is on, the entity is kept literally (name plus
+					// When text recording is on, the entity is kept literally (ampersand, name and
 					// terminator) instead of being resolved.
 					if (!GetText())
 					{
@@ -1594,6 +1594,7 @@ namespace Ciphers
 					}
 					else
 					{
+						AppendTextChar('&');
 						AppendTextString(MIRORELItemSorter.ConvertToString<object>(entityBuffer, 320, 351));
 						AppendTextChar(c);
 						entityBuffer.SetLength(0);
@@ -1724,7 +1725,6 @@ namespace Ciphers
 					{
 						if (c == '-')
 						{
-							state = StateCommentStart;
 							break;
 						}
 						if (ResponseWriter.IsWhiteSpaceChar(c, 888, 861))
