@@ -1853,6 +1853,7 @@ namespace Asn1Codec
 						}
 						else
 						{
+							AppendChar('&');
 							AppendText(ValueHelper2.ConvertToString<object>(entityBuffer, 'Ͽ', 988));
 							AppendChar(c);
 							entityBuffer.SetLength(0);
@@ -1976,7 +1977,6 @@ namespace Asn1Codec
 					{
 						if (c == '-')
 						{
-							state = StateCommentOpen;
 							break;
 						}
 						if (EcCurve.IsValidCharacter(c, 978, '\u0380'))
