@@ -1440,9 +1440,8 @@ namespace SqlFunctions
 					}
 					else
 					{
-						// When a mirror buffer exists, entities in text are not resolved. Their
-						// name and terminator are appended as they stand. The leading '&' is not
-						// re-added here, unlike in state 16.
+						// When a mirror buffer exists, entities in text are not resolved. The '&',
+						// name and terminator are appended as they stand, as in state 16.
 						if (!HasMirrorBuffer())
 						{
 							ResolveEntity(c);
@@ -1450,6 +1449,7 @@ namespace SqlFunctions
 						}
 						else
 						{
+							AppendChar('&');
 							AppendText(entityBuffer.ToString());
 							AppendChar(c);
 							entityBuffer.h(0);
@@ -1713,7 +1713,6 @@ namespace SqlFunctions
 					{
 						if (c == '-')
 						{
-							state = 19;
 							break;
 						}
 						if (char.IsWhiteSpace(c))
