@@ -467,6 +467,7 @@ namespace Asn1Codec
         public void SetData(byte[] value)
         {
             fields.q = value;
+            bufferReader = null;
         }
 
         /// <summary>
@@ -476,6 +477,7 @@ namespace Asn1Codec
         public void LoadData(byte[] source, int offset, int count)
         {
             fields.q = new byte[count];
+            bufferReader = null;
             ArrayCopier2.CopyArray(source, offset, fields.q, 0, count);
         }
 
@@ -544,8 +546,7 @@ namespace Asn1Codec
             if (fields.q != null && fields.q.Length > 0)
             {
                 // The stream over the buffer is created once and reused, so later readers share
-                // its position. SetData does not reset it, so a reader made earlier keeps wrapping
-                // the old array.
+                // its position. SetData and LoadData reset it, so a new payload gets a new stream.
                 if (bufferReader == null)
                 {
                     bufferReader = new ByteStream2(fields.q);
