@@ -2170,8 +2170,18 @@ namespace Asn1Codec {
 						else if (ByteConverter.EqualsOrdinalIgnoreCase((string)aw, "amp")) {
 							(an as TextBuilder).Append('&');
 						}
+						else {
+							(an as TextBuilder).Append('&');
+							(an as TextBuilder).Append((string)aw);
+							(an as TextBuilder).Append(';');
+						}
 
 						@as = false;
+						(ap as TextBuilder).SetLength(0);
+					}
+					else if (av == '&') {
+						(an as TextBuilder).Append('&');
+						(an as TextBuilder).Append((ap as TextBuilder).ToString());
 						(ap as TextBuilder).SetLength(0);
 					}
 					else {
@@ -2188,7 +2198,8 @@ namespace Asn1Codec {
 				}
 			}
 
-			if ((ap as TextBuilder).Length > 0) {
+			if (@as) {
+				(an as TextBuilder).Append('&');
 				(an as TextBuilder).Append((ap as TextBuilder).ToString());
 			}
 
