@@ -8,6 +8,16 @@ namespace MelmeTro.Tests
   public class Asn1CodecTests
   {
     [Fact]
+    public void HtmlDecodeKeepsAPlainAmpersand()
+    {
+      var codec = new Asn1Codec.TextCodec2(null, new object());
+      codec.SetProgressState(9); // HTML
+      codec.SetOutputBytes(System.Text.Encoding.ASCII.GetBytes("fish & chips &lt;3")); // the coded side
+      codec.Encode(); // decodes from the coded side into the plain side, as FileTransfer2 calls it
+      Assert.Equal("fish & chips <3", System.Text.Encoding.ASCII.GetString(codec.GetInputBytes()));
+    }
+
+    [Fact]
     public void AppDataTokenBecomesTheSystemFolder()
     {
       string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData).TrimEnd('/', '\\');
