@@ -87,6 +87,13 @@ namespace MelmeTro.Tests
       Assert.False(entry.IsBareKey());
     }
 
+    [Fact]
+    public void StringLiteralQuoteEscapesTheQuotesOfAValueWithAComma()
+    {
+      var parameter = new Ciphers.StringLiteral { Key = "label", RawValue = "Main St, \"B\"" };
+      Assert.Equal("\"Main St, \\\"B\\\"\"", parameter.Quote());
+    }
+
     /// <summary>
     /// Serves the shipped site's handler (site/web.config) with melmetro.exe in its bin by the xsp4 stand-in, with the given
     /// scripts, and calls use with the site's address.
