@@ -354,13 +354,22 @@ namespace kwo170n
 
         /// <summary>
         /// An empty password and a single NUL password are both tried. PKCS#12 tools disagree on
-        /// how an empty password is encoded, so if the first result fails the RdF.HP check, the
-        /// other form is tried. q is always restored.
+        /// how an empty password is encoded, so if the first try throws or its result fails the
+        /// RdF.HP check, the other form is tried. q is always restored.
         /// </summary>
         private byte[] DecryptWithPasswordFallback(byte[] data, string algorithm, RgT parameters)
         {
-            byte[] obj2 = this.DecryptPbe(data, algorithm, parameters);
-            if (((Operators.CompareString(this.q, "", false) == 0) || (Operators.CompareString(this.q, "\0", false) == 0)) && !RdF.HP(obj2))
+            byte[] obj2 = null;
+            Exception firstError = null;
+            try
+            {
+                obj2 = this.DecryptPbe(data, algorithm, parameters);
+            }
+            catch (Exception ex)
+            {
+                firstError = ex;
+            }
+            if (((Operators.CompareString(this.q, "", false) == 0) || (Operators.CompareString(this.q, "\0", false) == 0)) && (obj2 == null || !RdF.HP(obj2)))
             {
                 string q = this.q;
                 try
@@ -379,6 +388,10 @@ namespace kwo170n
                 {
                     this.q = q;
                 }
+            }
+            if (obj2 == null && firstError != null)
+            {
+                throw firstError;
             }
             return obj2;
         }
