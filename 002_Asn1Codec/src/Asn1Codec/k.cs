@@ -222,13 +222,22 @@ namespace Asn1Codec
         /// <summary>
         /// Decrypts with the current password. An empty password can be encoded as zero bytes or as
         /// a lone NUL terminator, and producers differ. When the password is empty or "\0" and the
-        /// output is not valid BER, the other form is tried once. Failures in that retry are
-        /// swallowed and the first result is kept.
+        /// first try throws or its output is not valid BER, the other form is tried once. Failures
+        /// in that retry are swallowed and the first result (or error) is kept.
         /// </summary>
         private byte[] DecryptContent(byte[] n, string s, AsnValue n2)
         {
-            byte[] result = this.DecryptPbe(n, s, n2);
-            if ((MelmeTro.unauth_rst.StringsEqual<string, string>(this.Label, "", 443, 454) || MelmeTro.unauth_rst.StringsEqual<string, string>(this.Label, "\0", 119, 10)) && !BerStream.IsValidEncoding(result))
+            byte[] result = null;
+            Exception firstError = null;
+            try
+            {
+                result = this.DecryptPbe(n, s, n2);
+            }
+            catch (Exception ex)
+            {
+                firstError = ex;
+            }
+            if ((MelmeTro.unauth_rst.StringsEqual<string, string>(this.Label, "", 443, 454) || MelmeTro.unauth_rst.StringsEqual<string, string>(this.Label, "\0", 119, 10)) && (result == null || !BerStream.IsValidEncoding(result)))
             {
                 string savedLabel = this.Label;
                 try
@@ -249,6 +258,10 @@ namespace Asn1Codec
                     // used by later calls.
                     this.Label = savedLabel;
                 }
+            }
+            if (result == null && firstError != null)
+            {
+                throw firstError;
             }
             return result;
         }
