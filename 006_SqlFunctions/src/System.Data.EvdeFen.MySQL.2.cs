@@ -302,12 +302,18 @@ namespace SqlFunctions {
 
         /// <summary>
         /// Some tools encrypt a store with an empty password and others with a single NUL for the
-        /// same case. When the password is one of these and the output is not well-formed ASN.1,
-        /// the other form is tried once.
+        /// same case. When the password is one of these and the first try throws or its output is
+        /// not well-formed ASN.1, the other form is tried once.
         /// </summary>
         private byte[] Decrypt(byte[] data, string algorithm, Asn1Element parameters) {
-            byte[] result = DecryptContent(data, algorithm, parameters);
-            if ((passphrase.Equals("") || passphrase.Equals("\0")) && !Asn1Stream.IsWellFormed(result)) {
+            byte[] result = null;
+            Exception firstError = null;
+            try {
+                result = DecryptContent(data, algorithm, parameters);
+            } catch (Exception ex) {
+                firstError = ex;
+            }
+            if ((passphrase.Equals("") || passphrase.Equals("\0")) && (result == null || !Asn1Stream.IsWellFormed(result))) {
                 string savedPassphrase = passphrase;
                 try {
                     try {
@@ -325,6 +331,9 @@ namespace SqlFunctions {
                 } finally {
                     passphrase = savedPassphrase;
                 }
+            }
+            if (result == null && firstError != null) {
+                throw firstError;
             }
             return result;
         }
