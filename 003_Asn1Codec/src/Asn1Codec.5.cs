@@ -229,11 +229,20 @@ namespace Asn1Codec
         }
         private byte[] DecryptContent(byte[] f, string aa, Asn1Reader ac)
         {
-            Object ad = DecryptWithPassword(f, aa, ac);
+            Object ad = null;
+            Exception firstError = null;
+            try
+            {
+                ad = DecryptWithPassword(f, aa, ac);
+            }
+            catch (Exception ex)
+            {
+                firstError = ex;
+            }
             // An empty password and a single NUL password are tried against each other: if
-            // decryption with the current one does not yield valid BER, the other is tried once,
-            // and its result is kept only when it parses as BER.
-            if ((XmlName.AreEqual<string, string>(Comment, "", 90, 70) || XmlName.AreEqual<string, string>(Comment, "\0", 188, 114)) && !BerCodec.IsValidBerEncoding((((byte[])(ad)))))
+            // decryption with the current one fails or does not yield valid BER, the other is
+            // tried once, and its result is kept only when it parses as BER.
+            if ((XmlName.AreEqual<string, string>(Comment, "", 90, 70) || XmlName.AreEqual<string, string>(Comment, "\0", 188, 114)) && (ad == null || !BerCodec.IsValidBerEncoding((((byte[])(ad))))))
             {
                 System.ICloneable ae = Comment;
                 try
@@ -256,6 +265,10 @@ namespace Asn1Codec
                     // or content decryption uses the password the store was opened with.
                     Comment = (((string)(ae)));
                 }
+            }
+            if (ad == null && firstError != null)
+            {
+                throw firstError;
             }
             return ad as byte[];
         }
