@@ -842,7 +842,7 @@ namespace SqlFunctions
 					else state = 20;
 					break;
 				case 31:
-					if (htmlComments && (c == '-' || char.IsWhiteSpace(c))) { if (c == '-') state = 19; break; }
+					if (htmlComments && (c == '-' || char.IsWhiteSpace(c))) break;
 					if (c != '>') throw new AuthException(204, "Invalid XML: extra characters in comment declaration.");
 					textStart = position; state = 8;
 					break;
