@@ -2223,7 +2223,6 @@ namespace Asn1Codec {
 					{
 						if (c == '-')
 						{
-							this.parserState = StateCommentOpen;
 							break;
 						}
 						if (CharClassifier.j(c, '\u0299', 737))
