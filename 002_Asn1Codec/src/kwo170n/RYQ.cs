@@ -2573,14 +2573,13 @@ namespace kwo170n
 
                         break;
                     case CommentEndState:
-                        // With HTML-style comments allowed, extra dashes reopen a comment and one
-                        // class of characters (tested by the helper) is skipped. Without it,
-                        // anything other than '>' after "--" is an error.
+                        // With HTML-style comments allowed, extra dashes and one class of
+                        // characters (tested by the helper) are skipped. Without it, anything
+                        // other than '>' after "--" is an error.
                         if (this.state.h)
                         {
                             if (c == '-')
                             {
-                                this.hF = CommentOpenState;
                                 break;
                             }
 
