@@ -60,6 +60,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void HtmlCommentClosedByMoreThanTwoDashesEndsAtTheBracket()
+    {
+      var parser = new Asn1Codec.ConnectionOptions6();
+      parser.LookupKey("HTMLComments=true");
+      parser.RemoveTag("<a><!-- note ---->x</a>");
+      parser.SetSummary("/a");
+      Assert.Equal("x", parser.GetMarker());
+    }
+
+    [Fact]
     public void SoapClientKeepsWhitespaceAroundAResultWhenAsked()
     {
       // SoapClient passes PreserveWhitespace to its parser (XmlParser.ApplySetting); ProcessFault
