@@ -807,6 +807,13 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PacketBufferRefusesACStringWithNoTerminator()
+    {
+      var packet = new Asn1Codec.PacketBuffer(System.Text.Encoding.ASCII.GetBytes("NTLMSSP"));
+      Assert.Throws<Asn1Codec.MimeCodecException>(() => packet.ReadCString());
+    }
+
+    [Fact]
     public void PfxStoreRefusesAWrongPassword()
     {
       var store = new Asn1Codec.PfxCertificateStore();
