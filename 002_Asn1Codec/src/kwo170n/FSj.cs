@@ -466,6 +466,7 @@ namespace kwo170n
 		public void WJ(byte[] value)
 		{
 			this.state.a = value;
+			this.state.C = null;
 		}
 
 		/// <summary>
@@ -474,6 +475,7 @@ namespace kwo170n
 		public void K(byte[] source, int offset, int count)
 		{
 			this.state.a = new byte[count];
+			this.state.C = null;
 			RMO.y(source, offset, this.state.a, 0, count);
 		}
 
