@@ -388,6 +388,7 @@ namespace Asn1Codec
         public void SetContent(byte[] value)
         {
             content = value;
+            contentStream = null;
         }
 
         /// <summary>
@@ -396,6 +397,7 @@ namespace Asn1Codec
         public void SetContentRange(byte[] data, int offset, int count)
         {
             content = new byte[count];
+            contentStream = null;
             ArrayCopier.Copy(data, offset, content, 0, count);
         }
 
@@ -454,8 +456,8 @@ namespace Asn1Codec
 
         /// <summary>
         /// Non-empty content takes priority over the source stream. The memory stream is created
-        /// once and reused, so its read position carries over between calls, and replacing the
-        /// content afterwards does not rebuild it.
+        /// once and reused, so its read position carries over between calls; replacing the
+        /// content drops it, so the next call wraps the new content.
         /// </summary>
         internal BufferedStreamBase GetReadableSource()
         {
