@@ -108,9 +108,9 @@ namespace Asn1Codec {
 
 		public override HashAlgorithm CreateDefaultHashAlgorithm(string name) {
 			try {
-				return (HashAlgorithm) CreateByName(provider, "getHashAlgorithm", name, "tls hash algorithm");
+				return (HashAlgorithm) CreateByName(provider, "getTLSHashAlgorithm", name, "tls hash algorithm");
 			} catch (CryptographicException) {
-				// Repeats the same provider call with a different message kind, so a second
+				// Falls back to the ordinary hash factory, so a second
 				// failure surfaces as a plain hash algorithm error.
 				return CreateHashAlgorithm(name);
 			}
