@@ -99,7 +99,7 @@ namespace kwo170n
         {
             HashAlgorithm result;
             try {
-                result = (HashAlgorithm)EZH.CreateInstance(this.provider, "getHashAlgorithm", algorithm, "tls hash algorithm");
+                result = (HashAlgorithm)EZH.CreateInstance(this.provider, "getTLSHashAlgorithm", algorithm, "tls hash algorithm");
             } catch (CryptographicException) {
                 result = this.GR(algorithm);
             }
