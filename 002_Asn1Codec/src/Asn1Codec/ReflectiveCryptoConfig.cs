@@ -78,7 +78,7 @@ namespace Asn1Codec {
 			object b;
 
 			try {
-				b = (HashAlgorithm)CreateInstance(_crypto, "getHashAlgorithm", name, "tls hash algorithm");
+				b = (HashAlgorithm)CreateInstance(_crypto, "getTLSHashAlgorithm", name, "tls hash algorithm");
 			}
 			catch(CryptographicException cryptoE) {
 				b = CreateHashAlgorithm(name);
