@@ -310,7 +310,7 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// Drops the standard error channel and listener. listener is nulled so that a late
+        /// Drops the standard error channel and closes the listener. listener is nulled so that a late
         /// OnAccept for the old listener no longer attaches a channel.
         /// </summary>
         internal override void RaiseInterrupted()
@@ -335,7 +335,18 @@ namespace Asn1Codec
                 }
                 this.remoteFileName = "";
                 this.stderrPort = 0;
+                SocketWrapper server = this.listener as SocketWrapper;
                 this.listener = null;
+                if (server != null)
+                {
+                    try
+                    {
+                        server.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
             finally
             {
@@ -676,6 +687,12 @@ namespace Asn1Codec
                 (ad as SocketWrapper).Close();
             }
             catch (System.IO.IOException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            catch (SocketException)
             {
             }
         }
