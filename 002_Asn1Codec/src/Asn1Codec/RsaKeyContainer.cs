@@ -589,9 +589,22 @@ namespace Asn1Codec
 
 		public override object Clone()
 		{
-			// Shallow copy: the clone shares the same buffer objects, so changing a component on
-			// either one changes both.
-			object copy = this.MemberwiseClone();
+			// MemberwiseClone is shallow, so the clone gets its own buffers below, and the key
+			// parts are then copied into them.
+			RsaKeyContainer copy = (RsaKeyContainer)this.MemberwiseClone();
+			copy.buffers = new SZl.KeyBuffers();
+			copy.buffers.F = new ByteBuffer3();
+			copy.buffers.d = new ByteBuffer3();
+			copy.buffers.H = new ByteBuffer3();
+			copy.buffers.x = new ByteBuffer3();
+			copy.buffers.b = this.buffers.b;
+			copy.primeP = new ByteBuffer3();
+			copy.primeQ = new ByteBuffer3();
+			copy.L = new ByteBuffer3();
+			copy.inverseQ = new ByteBuffer3();
+			copy.privateExponent = new ByteBuffer3();
+			copy.exportBuffer = new ByteBuffer3();
+			copy.CopyFrom(this);
 			return copy;
 		}
 
