@@ -138,7 +138,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                int hash = base.GetHashCode();
+                int hash = Y.H == null ? 0 : Y.H.GetHashCode();
                 return hash;
             }
 
@@ -202,7 +202,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                int hash = base.GetHashCode();
+                int hash = n.H == null ? 0 : n.H.GetHashCode();
                 return hash;
             }
 
@@ -336,7 +336,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                int hash = base.GetHashCode();
+                int hash = parts.First == null ? 0 : parts.First.GetHashCode();
                 return hash;
             }
 
