@@ -375,7 +375,7 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = base.GetHashCode();
+            int c = values.O == null ? 0 : values.O.GetHashCode();
             return c;
         }
 
@@ -440,7 +440,7 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = base.GetHashCode();
+            int c = modulus == null ? 0 : modulus.GetHashCode();
             return c;
         }
 
@@ -590,7 +590,7 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = base.GetHashCode();
+            int c = this.modulus == null ? 0 : this.modulus.GetHashCode();
             return c;
         }
 
