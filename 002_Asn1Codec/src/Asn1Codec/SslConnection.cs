@@ -571,14 +571,14 @@ namespace Asn1Codec {
                 return false;
             }
 
-            // After a failure the method goes on to adjust the buffer and returns whether bytes
-            // remain, so the caller loop may run again with inHandshake already false.
+            // After a failure the connection is closed and the method stops the receive loop.
             if (cbMessage < 0)
             {
                 string message = string.Format("Error during handshake: {0}", WrapperNode.BuildMessage(cbMessage, '\u0187', '\u01C1'));
                 inHandshake = false;
                 completeHandshake(new MimeCodecException(276, message));
                 disconnectCore();
+                return false;
             }
 
             // Length is reset to the start of unconsumed data before SaveExtraBuffers re-extends
@@ -626,14 +626,16 @@ namespace Asn1Codec {
                         bool[] accept = new bool[1];
                         accept[0] = result == 0;
                         alertSink.Authorize(PemEncodingHelper.EncodeAsciiOrLatin(certChain), subject, issuer, statusText, accept);
-                        // On rejection the method returns before inHandshake is cleared and before
+                        // On rejection the handshake ends and the connection is closed before
                         // HasGroup and HasOrder are set, so no application data is ever encrypted
                         // or decrypted on this context.
                         if (!accept[0])    // Application wants to reject the connection attempt.
                         {
                             alertSink.AddCookies(certKind + " certificate verification failed. Aborting connection...");
                             Exception failure = new System.SystemException(certKind + " certificate verification failed. Connection aborted.");
+                            inHandshake = false;
                             completeHandshake(failure);
+                            disconnectCore();
                             return false;
                         }
                     }
