@@ -548,6 +548,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             this.state.isEscaped = false;
             this.CompleteHandshake(new OpmlException(276, str1));
             this.Disconnect();
+            return false;
         }
 
         // Marks everything up to the current position as consumed, then moves any unprocessed
@@ -594,7 +595,9 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                     if (!accepted[0])
                     {
                         this.Interpreter.WriteBase(str + " certificate verification failed. Aborting connection...");
+                        this.state.isEscaped = false;
                         this.CompleteHandshake(new SystemException(str + " certificate verification failed. Connection aborted."));
+                        this.Disconnect();
                         return false;
                     }
                 }
