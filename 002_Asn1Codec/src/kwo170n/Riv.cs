@@ -421,6 +421,7 @@ namespace kwo170n
                 m_State.b = false;
                 CompleteHandshake(new RjR(276, message));
                 Abort();
+                return false;
             }
             // m_State.t is the count of decrypted bytes at the front of the buffer. The call below
             // compacts the buffer past the consumed handshake bytes, starting from that count.
@@ -457,7 +458,9 @@ namespace kwo170n
                         if (!accept[0]) {
                             m_State.c.nU(party + " certificate verification failed. Aborting connection...");
                             Exception error = new SystemException(party + " certificate verification failed. Connection aborted.");
+                            m_State.b = false;
                             CompleteHandshake(error);
+                            Abort();
                             return false;
                         }
                     } finally {
