@@ -694,6 +694,7 @@ namespace Ciphers
 					isHandshaking = false;
 					NotifyHandshakeDone(new CodecException(276, (object)huf4 as string));
 					CloseConnection();
+					return false;
 				}
 				SecureChannel cn = this;
 				int zeroPaddedLength = state.SecondIndex;
@@ -751,7 +752,9 @@ namespace Ciphers
 							{
 								state.Session.AddCookies(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>((string)@as, " certificate verification failed. Aborting connection...", 1012, 911));
 								System.Exception module = new SystemException(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>((object)@as as string, " certificate verification failed. Connection aborted.", 239, 148));
+								isHandshaking = false;
 								NotifyHandshakeDone((System.SystemException)(object)module);
+								CloseConnection();
 								return false;
 							}
 						}
