@@ -309,9 +309,8 @@ namespace kwo170n
                         }
                         m_State.J.lp(m_State.l, 0, length, 1, chunk);
                         if (kind == 2) {
-                            // The copy is sized for the whole remaining count, but only the
-                            // current chunk is filled.
-                            byte[] copy = new byte[count];
+                            // The copy holds the current chunk.
+                            byte[] copy = new byte[chunk];
                             Array.Copy(data, offset, copy, 0, chunk);
                             m_State.J.jh(copy);
                         } else if (kind == 3) {
