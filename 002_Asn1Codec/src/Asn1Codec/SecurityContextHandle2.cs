@@ -83,9 +83,8 @@ namespace Asn1Codec {
 		}
 
 		public override int GetHashCode() {
-			// The hash stays per instance, so two wrappers that are equal by handle values may
-			// still hash differently.
-			int hash = base.GetHashCode();
+			// Based on the handle values, so two wrappers that are equal hash the same.
+			int hash = state.Handle == null ? 0 : (state.Handle.dwLower.GetHashCode() ^ state.Handle.dwUpper.GetHashCode());
 			return hash;
 		}
 
