@@ -85,8 +85,8 @@ namespace Ciphers {
 			}
 			public override int GetHashCode()
 			{
-				// Equal handles can hash differently, since the hash ignores the handle words.
-				int hash = base.GetHashCode();
+				// Based on the handle words, so equal handles hash the same.
+				int hash = secHandle == null ? 0 : (secHandle.dwLower.GetHashCode() ^ secHandle.dwUpper.GetHashCode());
 				return hash;
 			}
 			public void SetOptions(int attempts, bool isActive, bool flag, bool isCompleted, int level, string label, string target, IntPtr handle)
