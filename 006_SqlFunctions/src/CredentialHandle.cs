@@ -79,12 +79,11 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Uses the object's own hash rather than dwLower and dwUpper, so two equal handles may
-        /// still hash differently.
+        /// Uses dwLower and dwUpper, so two equal handles hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.handle == null ? 0 : (this.handle.dwLower.GetHashCode() ^ this.handle.dwUpper.GetHashCode());
         }
 
         public void SetState(int mode, bool firstFlag, bool secondFlag, bool thirdFlag, int level, string firstName, string secondName, IntPtr context)
