@@ -59,7 +59,7 @@ namespace Asn1Codec {
         }
         public override int GetHashCode()
         {
-          return base.GetHashCode();
+          return handle == null ? 0 : (handle.dwLower.GetHashCode() ^ handle.dwUpper.GetHashCode());
         }
         public void Configure(int flags, bool server, bool delegation, bool valid, int length, string target, string package, nint credentials) {
             contextFlags = flags;
