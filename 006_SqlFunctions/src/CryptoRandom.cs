@@ -15,7 +15,7 @@ namespace SqlFunctions
             // each other's bytes.
             NextBytes(bytes);
             int next = BitConverter.ToInt32(bytes, 0);
-            return next;
+            return (next & int.MaxValue) % int.MaxValue;
         }
         public override int Next(int maxValue)
         {
