@@ -9,7 +9,7 @@ namespace SqlFunctions
 		public override int Next()
 		{
 			this.NextBytes(this.bytes);
-			return BitConverter.ToInt32(this.bytes, 0);
+			return (BitConverter.ToInt32(this.bytes, 0) & int.MaxValue) % int.MaxValue;
 		}
 
 		public override int Next(int maxValue)
