@@ -63,7 +63,7 @@ namespace Asn1Codec
 			frame.settings.length = enabled;
 		}
 
-		public new void SetFrameType(int value)
+		public void SetMaxConcurrentStreams(int value)
 		{
 			this.maxConcurrentStreams = value;
 		}
