@@ -247,9 +247,8 @@ namespace Ciphers
 			int cjf = this.Source.Read(c, l, M);
 			if (cjf > 0)
 			{
-				// Position advances by the clamped request size M, not the count read, so a short
-				// read from the source skips the unread bytes.
-				Position2 += M;
+				// Position advances by the count read.
+				Position2 += cjf;
 			}
 
 			mZt = cjf;
