@@ -348,8 +348,11 @@ namespace Asn1Codec
 				num++;
 			}
 			// Plain data gathered in this call is delivered once at the end rather than byte by
-			// byte.
-			this.FlushData();
+			// byte; sub-negotiation bytes stay buffered until SE.
+			if(y_machineState.Position!=3&&y_machineState.Position!=4)
+			{
+				this.FlushData();
+			}
 		}
 
 		public void NotifyOption(int command)
