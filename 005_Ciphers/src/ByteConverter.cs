@@ -107,11 +107,11 @@ namespace Ciphers
 
         internal static string GetHeaderValue(string headers, string name)
         {
-            // Matching runs on a lowercased copy, so the name must be passed in lowercase; values
-            // are still cut from the original text, which has the same offsets.
+            // Matching runs on a lowercased copy, with the name lowercased too; values are still
+            // cut from the original text, which has the same offsets.
             string lowered = headers.ToLower();
 
-            name = name + ": ";
+            name = name.ToLower() + ": ";
             // IndexOf returning -1 becomes 1 after the +2 skip over the line break, so 1 means
             // "not found"; -1 is checked as well for safety.
             int start = lowered.StartsWith(name)
