@@ -106,7 +106,7 @@ namespace kwo170n
 
 			public override int GetHashCode()
 			{
-				int n = base.GetHashCode();
+				int n = this.values.i == null ? 0 : this.values.i.GetHashCode();
 				return n;
 			}
 
@@ -164,7 +164,7 @@ namespace kwo170n
 
 			public override int GetHashCode()
 			{
-				int n = base.GetHashCode();
+				int n = this.values.n == null ? 0 : this.values.n.GetHashCode();
 				return n;
 			}
 
@@ -302,7 +302,7 @@ namespace kwo170n
 
 			public override int GetHashCode()
 			{
-				int n = base.GetHashCode();
+				int n = this.values.a == null ? 0 : this.values.a.GetHashCode();
 				return n;
 			}
 
