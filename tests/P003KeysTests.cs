@@ -47,5 +47,13 @@ namespace MelmeTro.Tests
       Assert.Equal(105, e.GetErrorCode());
       Assert.Null(e.InnerException);
     }
+
+    [Fact]
+    public void SecureRandomNextIsNeverNegative()
+    {
+      var random = new SecureRandom2();
+      for (int i = 0; i < 64; i++)
+        Assert.InRange(random.Next(), 0, int.MaxValue - 1);
+    }
   }
 }
