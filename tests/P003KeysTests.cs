@@ -55,5 +55,15 @@ namespace MelmeTro.Tests
       for (int i = 0; i < 64; i++)
         Assert.InRange(random.Next(), 0, int.MaxValue - 1);
     }
+
+    [Fact]
+    public void ClonedRsaKeyChangesLeaveTheOriginal()
+    {
+      var key = new RsaKeyContainer(new byte[] { 0xC5, 0x01, 0x02 }, new byte[] { 0x01, 0x00, 0x01 });
+      var copy = (RsaKeyContainer)key.Clone();
+      copy.SetModulus(new byte[] { 0xD7, 0x03 });
+      Assert.Equal(new byte[] { 0xC5, 0x01, 0x02 }, key.GetModulus());
+      Assert.Equal(new byte[] { 0xD7, 0x03 }, copy.GetModulus());
+    }
   }
 }
