@@ -827,6 +827,38 @@ namespace MelmeTro.Tests
       Assert.Equal("Welcome\r\n", Encoding.ASCII.GetString(events.Data.ToArray()));
       Assert.Equal("hello", line);
     }
+
+    [Fact]
+    public void SecureChannelKeepsASplitSubnegotiationOutOfTheData()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var server = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          // IAC SB TERMINAL-TYPE SEND, and its IAC SE in a later packet, then a greeting.
+          stream.Write(new byte[] { 255, 250, 24, 1 }, 0, 4);
+          System.Threading.Thread.Sleep(500);
+          byte[] rest = new byte[] { 255, 240 }.Concat(Encoding.ASCII.GetBytes("Welcome\r\n")).ToArray();
+          stream.Write(rest, 0, rest.Length);
+          System.Threading.Thread.Sleep(1000);
+        }
+      }) { IsBackground = true };
+      server.Start();
+      var events = new TelnetEvents();
+      using (var telnet = new Asn1Codec.SecureChannel(events))
+      {
+        telnet.SetRemoteAddress("127.0.0.1");
+        telnet.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        telnet.SetLogging(true);
+        for (int i = 0; i < 100 && events.Data.Length < 9; i++) telnet.Terminate();
+        server.Join(5000);
+        listener.Stop();
+      }
+      Assert.Equal("Welcome\r\n", Encoding.ASCII.GetString(events.Data.ToArray()));
+    }
       private static byte[] Bzip2(string text)
     {
       var output = new MemoryStream();
