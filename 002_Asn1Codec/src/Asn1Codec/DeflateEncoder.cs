@@ -316,7 +316,7 @@ namespace Asn1Codec
         /// </summary>
         private void FillWindow()
         {
-            if (this.Level + InputEnd - InputPos >= MaxChunk)
+            if (this.Level + InputEnd - InputPos >= MaxChunk && Step > 32768)
             {
                 int offset = Step - 32768;
                 Clock.c(Window, offset, Window, 0, this.Level - offset);
