@@ -73,6 +73,22 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DeflatesInputOf64KiBOrMoreGivenAtOnce()
+    {
+      byte[] data = Text().Take(70000).ToArray();
+      var encoder = new DeflateEncoder();
+      encoder.SetInput(data);
+      var deflated = new MemoryStream();
+      var buffer = new byte[4096];
+      for (int round = 0; round < 10000 && !encoder.IsInputEmpty(); round++)
+        deflated.Write(buffer, 0, encoder.Process(buffer, 0, buffer.Length));
+      encoder.Begin();
+      for (int round = 0; round < 10000 && !encoder.IsDone(); round++)
+        deflated.Write(buffer, 0, encoder.Process(buffer, 0, buffer.Length));
+      Assert.Equal(data, Run("python3", "-c \"import sys,zlib; sys.stdout.buffer.write(zlib.decompress(sys.stdin.buffer.read(), -15))\"", deflated.ToArray()));
+    }
+
+    [Fact]
     public void ArchiveStreamReadsNoByteBeyondTheEndOfAStream()
     {
       // As over a byte array, reading past the end of a stream is an error, not a byte 0xFF.
