@@ -193,7 +193,7 @@ namespace Asn1Codec
             }
         }
         public void Reset5() {
-            closeUnderlying = true;
+            closeUnderlying = false;
             Port = 4;
             Mode = 0;
             if (buffers.connection != null) {
@@ -229,6 +229,7 @@ namespace Asn1Codec
                  inflateSource = null;
              }
              buffers.buffer = null;
+             headerParser = null;
              buffers.parameters.Clear();
              capturing = false;
         }
