@@ -89,6 +89,23 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DecompressesASecondGzipStreamAfterReset()
+    {
+      byte[] data = Text().Take(20000).ToArray();
+      byte[] gz = Run("gzip", "-9 -c", data);
+      var sink = new Sink();
+      var stream = new CompressionStream(sink, new object());
+      stream.SetMode(2);
+      stream.SetInput(gz);
+      stream.Process();
+      stream.Reset5();
+      stream.SetMode(2);
+      stream.SetInput(gz);
+      stream.Process();
+      Assert.Equal(data.Concat(data).ToArray(), sink.Inflated.ToArray());
+    }
+
+    [Fact]
     public void ArchiveStreamReadsNoByteBeyondTheEndOfAStream()
     {
       // As over a byte array, reading past the end of a stream is an error, not a byte 0xFF.
