@@ -672,7 +672,12 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 		if (( (c[d++] != 48) )) {
 			return false;
 		}
-		// The declared sequence length must fit in the array; d has already moved past the tag.
+		// A length past 127 takes the long form: 129, then one length byte.
+		if (( (c[d] == 129) )) {
+			d++;
+		}
+		// The declared sequence length must fit in the array; d has already moved past the tag
+		// (and the 129).
 		if (( ((d + (c[d++] & 255)) > c.Length) )) {
 			return false;
 		}

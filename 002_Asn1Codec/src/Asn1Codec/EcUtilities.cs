@@ -1329,10 +1329,17 @@ namespace Asn1Codec
 			}
 			else
 			{
-				signature = new byte[rBytes.Length + sBytes.Length + 6];
+				rBytes = DerUnsigned(rBytes);
+				sBytes = DerUnsigned(sBytes);
+				int sequenceLength = rBytes.Length + sBytes.Length + 4;
+				signature = new byte[sequenceLength + ((sequenceLength > 127) ? 3 : 2)];
 				int position = 0;
 				signature[position++] = 48;
-				signature[position++] = (byte)(rBytes.Length + sBytes.Length + 4 & 255);
+				if (sequenceLength > 127)
+				{
+					signature[position++] = 129;
+				}
+				signature[position++] = (byte)(sequenceLength & 255);
 				signature[position++] = 2;
 				signature[position++] = (byte)(rBytes.Length & 255);
 				Clock.c(rBytes, 0, signature, position, rBytes.Length);
@@ -1342,6 +1349,17 @@ namespace Asn1Codec
 				Clock.c(sBytes, 0, signature, position, sBytes.Length);
 			}
 			return signature;
+		}
+
+		private static byte[] DerUnsigned(byte[] value)
+		{
+			if (value.Length > 0 && (value[0] & 128) == 0)
+			{
+				return value;
+			}
+			byte[] result = new byte[value.Length + 1];
+			Clock.c(value, 0, result, 1, value.Length);
+			return result;
 		}
 
 		private bool VerifyHashManaged(byte[] hash, byte[] signature)
@@ -1355,6 +1373,12 @@ namespace Asn1Codec
 			{
 				int totalLength = signature[1];
 				int offset = 3;
+				// Past 127 bytes the sequence length takes the long form: 129, then the length.
+				if (totalLength == 129)
+				{
+					totalLength = signature[2];
+					offset = 4;
+				}
 				rBytes = new byte[signature[offset++]];
 				Clock.c(signature, offset, rBytes, 0, rBytes.Length);
 				offset += rBytes.Length + 1;
@@ -1372,15 +1396,15 @@ namespace Asn1Codec
 			}
 			else
 			{
-				rBytes = new byte[hash.Length];
-				Clock.c(signature, 0, rBytes, 0, hash.Length);
-				int sLength = signature.Length - hash.Length;
+				rBytes = new byte[signature.Length / 2];
+				Clock.c(signature, 0, rBytes, 0, signature.Length / 2);
+				int sLength = signature.Length - signature.Length / 2;
 				if (sLength <= 0)
 				{
 					return false;
 				}
 				sBytes = new byte[sLength];
-				Clock.c(signature, hash.Length, sBytes, 0, signature.Length - hash.Length);
+				Clock.c(signature, signature.Length / 2, sBytes, 0, signature.Length - signature.Length / 2);
 			}
 			byte[] order = base.CurveSpec.ayg;
 			byte[] prime = base.CurveSpec.ayc;
@@ -2255,7 +2279,7 @@ namespace Asn1Codec
 					}
 					else
 					{
-						ll.o(baseX, baseY, curveA, curveB, prime, d, curve.cP, ref baseX, ref pointY);
+						ll.o(baseX, baseY, curveA, curveB, prime, d, curve.cP, ref pointX, ref pointY);
 						valid = ll.R(qx, pointX, prime) == 0 && ll.R(qy, pointY, prime) == 0;
 					}
 				}
