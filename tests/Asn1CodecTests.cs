@@ -257,6 +257,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void EcdsaDerSignatureHoldsPositiveIntegers()
+    {
+      var ec = new Asn1Codec.EcUtilities();
+      ec.SetUseNativeProvider(false);
+      ec.SetCurve(Asn1Codec.EcUtilities.CurveP256);
+      ec.ExportKeyParameters(true);
+      ec.SetRawSignature(false);
+      byte[] hash = System.Security.Cryptography.SHA256.Create().ComputeHash(new byte[] { 1, 2, 3 });
+      for (int i = 0; i < 16; i++)
+      {
+        // SEQUENCE { INTEGER r, INTEGER s }: an INTEGER whose first byte has its top bit set is negative.
+        byte[] signature = ec.SignHash(hash);
+        Assert.True(signature[4] < 0x80);
+        Assert.True(signature[4 + signature[3] + 2] < 0x80);
+        Assert.True(ec.VerifyHash(hash, signature));
+      }
+    }
+
+    [Fact]
     public void PublicKeyInfoOfAnotherAlgorithmIsNoEcKey()
     {
       var error = Assert.ThrowsAny<Exception>(() => new Asn1Codec.EcSubjectPublicKey(P256SubjectPublicKeyInfo(OidRsaEncryption), null));
