@@ -32,9 +32,6 @@ namespace Asn1Codec
 						{
 								return offset;
 						}
-						// An unrecognized identifier is not thrown; the body is left unread and
-						// decoding goes on to end-of-contents.
-						object unrecognized = null;
 						if ((Header.Value == "1.3.6.1.4.1.311.20.2.3"))
 						{
 								offset = this.Body.DecodeWith(data, offset, new PolicyCodec());
@@ -53,7 +50,15 @@ namespace Asn1Codec
 						}
 						else
 						{
-								unrecognized = new OpmlException(224, "Unrecognized Content-Type object identifier " + Header.Value);
+								// Any other identifier has its body read as it stands, so decoding goes on
+								// after it.
+								var other = new AsnPrimitive();
+								other.SetRequireEnd(false);
+								offset = this.Body.DecodeWith(data, offset, other);
+								if (this.Body.complete == false)
+								{
+										return offset;
+								}
 						}
 						offset = ReadEndOfContents(data, offset);
 						return offset;
