@@ -1709,6 +1709,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SubjectAltNamesAreReadPastAnOtherNameOfAnotherType()
+    {
+      // An XMPP address (1.3.6.1.5.5.7.8.5) other name, then a DNS name.
+      byte[] otherName = Der(0xA0, Der(0x06, Hex("2B06010505070805")), Der(0xA0, Der(0x0C, System.Text.Encoding.ASCII.GetBytes("me@example.com"))));
+      byte[] der = Der(0x30, otherName, Der(0x82, System.Text.Encoding.ASCII.GetBytes("www.example.com")));
+      var names = new Asn1Codec.ExtensionsSetCodec();
+      names.ReadComplete(der);
+      Assert.Equal(2, names.Items.GetCount());
+      Assert.Equal("www.example.com", ((Asn1Codec.SubjectAltNameCodec)names.Items.PeekItem(1)).Value);
+    }
+
+    [Fact]
     public void DssParametersAreReadAndWrittenBack()
     {
       var group = new Org.BouncyCastle.Asn1.X509.DsaParameter(Org.BouncyCastle.Math.BigInteger.ValueOf(283), Org.BouncyCastle.Math.BigInteger.ValueOf(47), Org.BouncyCastle.Math.BigInteger.ValueOf(60));
