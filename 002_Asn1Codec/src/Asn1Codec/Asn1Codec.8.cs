@@ -410,6 +410,17 @@ namespace Asn1Codec
 						return offset;
 					}
 				}
+				else
+				{
+					// Any other certificate type is read as it stands, so decoding goes on after it.
+					var other = new AsnPrimitive();
+					other.SetRequireEnd(false);
+					offset = Value.DecodeWith(data, offset, other);
+					if (!Value.complete)
+					{
+						return offset;
+					}
+				}
 				offset = ReadEndOfContents(data, offset);
 				return offset;
 			}
