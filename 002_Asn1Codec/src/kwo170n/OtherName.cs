@@ -22,9 +22,6 @@ namespace kwo170n {
             if (!this.TypeId.P) {
                 return offset;
             }
-            // The error built for an unknown identifier is never thrown, so decoding still goes on
-            // through E.
-            object error = null;
             // The identifier decides which element type the wrapped value is read into.
             if (Fkj.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.20.2.3", 1016, 962)) {
                 offset = Value.a(data, offset, new Rgi());
@@ -37,7 +34,13 @@ namespace kwo170n {
                     return offset;
                 }
             } else {
-                error = new RjR(224, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", this.TypeId.R, 'Ȱ', 544));
+                // Any other identifier has its value read as it stands, so decoding goes on after it.
+                RgT other = new RgM();
+                other.B(false);
+                offset = Value.a(data, offset, other);
+                if (!Value.P) {
+                    return offset;
+                }
             }
             return this.E(data, offset);
         }
