@@ -8,8 +8,8 @@ using StringBuilder = System.Text.StringBuilder;
 namespace kwo170n
 {
     /// <summary>
-    /// Sequence that pairs a content type identifier with its content; only the
-    /// 1.2.840.113549.1.9.22.1 type has its content read.
+    /// Sequence that pairs a content type identifier with its content; the
+    /// 1.2.840.113549.1.9.22.1 type has its content read as an RBi.
     /// </summary>
     internal sealed partial class RBM : RgT
     {
@@ -38,9 +38,6 @@ namespace kwo170n
                 return c;
             }
             //
-            object rgt = null;
-            // Any other identifier builds an error object that is never thrown, so decoding goes
-            // on and skips whatever follows.
             if (y.R == "1.2.840.113549.1.9.22.1")
             {
                 c = W.a(b, c, new RBi());
@@ -51,10 +48,17 @@ namespace kwo170n
             }
             else
             {
-                rgt = new RjR(224, "Unrecognized Content-Type object identifier " + y.R + ".");
+                // Any other certificate type is read as it stands, so decoding goes on after it.
+                RgT other = new RgM();
+                other.B(false);
+                c = W.a(b, c, other);
+                if (!W.P)
+                {
+                    return c;
+                }
             }
             //
-            c = E(b, c);   // Just ignore it
+            c = E(b, c);
             return c;
         }
         //
