@@ -106,7 +106,6 @@ namespace Asn1Codec
         protected internal override int DecodeValue(byte[] data, int offset)
         {
             offset = this.ExtensionIdentifier.DecodeContents(data, offset);
-            object error;
             int result;
             bool ok = this.ExtensionIdentifier.complete;
             if (!ok)
@@ -115,7 +114,6 @@ namespace Asn1Codec
             }
             else
             {
-                error = null;
                 ok = !MelmeTro.unauth_rst.StringsEqual<string, string>(this.ExtensionIdentifier.oid, ObjectIdentifiers.X509Certificate, 207, 178);
                 if (!ok)
                 {
@@ -128,7 +126,14 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    error = new MimeCodecException(224, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Unrecognized Content-Type object identifier ", this.ExtensionIdentifier.oid, 35, '\u001A'));
+                    // Any other certificate type is read as it stands, so decoding goes on after it.
+                    var other = new ByteStringField();
+                    other.SetDefinite(false);
+                    offset = ExtensionValue.DecodeWith(data, offset, other);
+                    if (!ExtensionValue.complete)
+                    {
+                        return offset;
+                    }
                 }
                 offset = DecodeEndOfContents(data, offset);
                 result = offset;
