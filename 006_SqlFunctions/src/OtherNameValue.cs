@@ -25,8 +25,8 @@ namespace SqlFunctions {
             if (!TypeId.Complete) {
                 n = e;
             } else {
-                // Only two identifiers decode the value; for any other the value is not read
-                // before the end-of-contents step.
+                // Two identifiers decode the value; any other has its value read as it stands,
+                // so decoding goes on after it.
                 if (TypeId.Oid.Equals("1.3.6.1.4.1.311.20.2.3")) {
                     e = Value.ReadWithContext(c, e, new Asn1Utf8String());
                     if (!Value.Complete) {
@@ -34,6 +34,13 @@ namespace SqlFunctions {
                     }
                 } else if (TypeId.Oid.Equals("1.3.6.1.4.1.311.25.1")) {
                     e = Value.ReadWithContext(c, e, new Asn1OctetString());
+                    if (!Value.Complete) {
+                        return e;
+                    }
+                } else {
+                    Asn1OctetString other = new Asn1OctetString();
+                    other.SetCheckTag(false);
+                    e = Value.ReadWithContext(c, e, other);
                     if (!Value.Complete) {
                         return e;
                     }
