@@ -24,8 +24,8 @@ namespace Asn1Codec {
       if (!NamesField.IsComplete) {
         return offset;
       }
-      // Only these two identifiers decode the child; for any other, the child is left unread
-      // before the end marker is skipped.
+      // These two identifiers decode the child; any other has its child read as it stands, so
+      // decoding goes on after it.
       if (XmlName.AreEqual(NamesField.ObjectId, "1.3.6.1.4.1.311.20.2.3", 712, 703)) {
         offset = BytesField.DecodeWithChild(data, offset, new Asn1DigestReader());
         if (!BytesField.IsComplete) {
@@ -33,6 +33,13 @@ namespace Asn1Codec {
         }
       } else if (XmlName.AreEqual(NamesField.ObjectId, "1.3.6.1.4.1.311.25.1", 447, 456)) {
         offset = BytesField.DecodeWithChild(data, offset, new Asn1BytesReader());
+        if (!BytesField.IsComplete) {
+          return offset;
+        }
+      } else {
+        Asn1BytesReader other = new Asn1BytesReader();
+        other.SetDefinite(false);
+        offset = BytesField.DecodeWithChild(data, offset, other);
         if (!BytesField.IsComplete) {
           return offset;
         }
