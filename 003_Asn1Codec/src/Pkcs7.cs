@@ -533,9 +533,8 @@ namespace Asn1Codec
                 return offset;
             }
 
-            object error = null;
             // The ASN.1 object identifier for an X.509 certificate held in a certificate bag. This
-            // is the only certificate type this reader parses.
+            // is the only certificate type this reader parses into a certificate.
             if(XmlName.AreEqual<string, string>(BagId.ObjectId, "1.2.840.113549.1.9.22.1", 860, 811))
             {
                 offset = BagValue.DecodeWithChild(data, offset, new NetworkAdapterHelper());
@@ -546,7 +545,14 @@ namespace Asn1Codec
             }
             else
             {
-                error = new OpmlException(224, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", BagId.ObjectId, 369, 328));
+                // Any other certificate type is read as it stands, so decoding goes on after it.
+                Asn1BytesReader other = new Asn1BytesReader();
+                other.SetDefinite(false);
+                offset = BagValue.DecodeWithChild(data, offset, other);
+                if(!BagValue.IsComplete)
+                {
+                    return offset;
+                }
             }
 
             offset = SkipEndOfContents(data, offset);
