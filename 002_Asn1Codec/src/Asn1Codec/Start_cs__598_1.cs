@@ -386,9 +386,19 @@ namespace Asn1Codec
                         return n;
                     }
                 }
+                else
+                {
+                    // Any other OID has its [0] value read as it stands, so decoding goes on
+                    // after it.
+                    var other = new ByteStringField();
+                    other.SetDefinite(false);
+                    n = Content.DecodeWith(d, n, other);
+                    if (Content.complete == false)
+                    {
+                        return n;
+                    }
+                }
 
-                // For any other OID the [0] value is not decoded into Content. Only the end of
-                // this sequence is consumed.
                 n = DecodeEndOfContents(d, n);
 
                 t = n;
