@@ -620,6 +620,7 @@ namespace Asn1Codec
 				}
 			}
 			else {
+				this.IsIndefinite = false;
 				this.ContentLength = num;
 			}
 			if (this.ContentLength < 0) {
