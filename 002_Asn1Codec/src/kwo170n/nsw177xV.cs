@@ -1066,7 +1066,7 @@ namespace kwo170n
 
 		private void  FillWindow()
 		{
-			if (R + n - this.L >= Fva.i)
+			if (R + n - this.L >= Fva.i && F > 32768)
 			{
 				// Slides the buffer so the current position sits 32768 bytes from its start,
 				// keeping that much history.
@@ -1077,7 +1077,7 @@ namespace kwo170n
 				R -= offset;
 			}
 
-			int count = FFC.j(Fva.i - F, n - this.L, 425, 475);
+			int count = FFC.j(Fva.i - R, n - this.L, 425, 475);
 			RMO.y(this.d, this.L, jku, R, count);
 			R += count;
 			this.L += count;
