@@ -60,7 +60,7 @@ namespace Asn1Codec
                 // A named cookie is read only when it exists and has a Values collection;
                 // otherwise the result stays the empty string set above.
                 if (NodeCursor.GetByName<string, System.Web.HttpCookieCollection>(MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.GetCookies<System.Web.HttpRequest>(RangeChecker.GetRequest<System.Web.HttpContext>(t, 353, 352), 408, 421), j, 343, 'Ľ') != null && MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.GetCookies<System.Web.HttpRequest>(RangeChecker.GetRequest<System.Web.HttpContext>(t, 885, 884), 750, 723)[j].Values != null)
-                    n = t.Request.Cookies[j].Values[k];
+                    n = t.Request.Cookies[j].Values[k] ?? "";
             }
             return (string)n;
         }
