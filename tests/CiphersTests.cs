@@ -165,6 +165,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ASubkeyACookieLacksReadsAsEmpty()
+    {
+      WithSite(new[] { "read.rsd", "<mirorel:set attr=\"lang\" value=\"[_cookies.prefs:lang]\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        var read = (HttpWebRequest)WebRequest.Create(site + "/read.rsd?@json");
+        read.Headers.Add("Cookie", "prefs=font=mono");
+        Assert.Equal("{\"items\":[{\"lang\":\"\"}]}", Body(read));
+      });
+    }
+
+    [Fact]
     public void TheSessionItemOfAWebRequestKeepsWhatTheScriptSetsInIt()
     {
       WithSite(new[] {
