@@ -935,5 +935,20 @@ namespace MelmeTro.Tests
     {
       Assert.Equal(new[] { "a", "b", "c" }, Ciphers.ByteConverter.SplitString(" a , b , c ", ",", true, false));
     }
+
+    [Fact]
+    public void ItemKeepsAValueWhenANameIsAddedAfterARemoval()
+    {
+      var item = new Ciphers.Item(true);
+      item.SetNamedValue("a", "1");
+      item.SetNamedValue("b", "2");
+      item.SetNamedValue("c", "3");
+      var removed = new Ciphers.ObjectList();
+      removed.Add("a");
+      item.RemoveNames(removed);
+      item.SetNamedValue("d", "4");
+      Assert.Equal("3", item.GetByName("c"));
+      Assert.Equal("4", item.GetByName("d"));
+    }
   }
 }
