@@ -8,12 +8,7 @@ inflater.SetInputSource(this);
 /// An IOException during the fill is passed on to the caller.
 /// </summary>
 public void FillInputBuffer(){
-try{
 base.FillInputBuffer();
-}
-catch(System.IO.IOException){
-throw;
-}
 }
 internal static System.Net.IPAddress GetEndPointAddress<T0>(T0 endPoint,short key1,int key2) where T0:System.Net.IPEndPoint{
 return endPoint.Address;
