@@ -176,9 +176,9 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
         if (data == null) {
             data = new byte[0];
         }
+        int offset = (int)(x.DataLength % 64UL);
         // This is the running byte count of all data calls, and FinishTag uses it for padding and
         // the length block.
-        int offset = (int)(x.DataLength % 64UL);
         x.DataLength += (ulong)((long)data.Length);
         if (encrypt) {
             // Each call continues where the last one stopped in the keystream block, so chunks
