@@ -17,13 +17,7 @@ if(state.Total+((state.Limit-state.Depth)<<3)<count){
 return -1;
 }
 while(state.Total<count){
-if(state.Depth==state.Limit){
-return -1;
-}
 if(state.Depth==(state.Limit-1)){
-if(state.Total+8<count){
-return -1;
-}
 bitBuffer=bitBuffer|((long)(input[state.Depth++]&0xff)<<state.Total);
 state.Total+=8;
 }else {
