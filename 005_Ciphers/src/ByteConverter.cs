@@ -488,26 +488,7 @@ namespace Ciphers
                         continue;
                     }
 
-                    int start = tokenStart;
-                    int end = i;
-                    if (trim)
-                    {
-                        while (start < end && char.IsWhiteSpace(chars[start]))
-                        {
-                            ++start;
-                        }
-                        while (start < end && char.IsWhiteSpace(chars[end - 1]))
-                        {
-                            --end;
-                        }
-                    }
-
-                    // With trim set, a blank token becomes empty and is dropped unless keepEmpty
-                    // is set.
-                    if (!(start == end && !keepEmpty))
-                    {
-                        parts.Add(Substring(text, start, end));
-                    }
+                    AddToken(parts, text, chars, tokenStart, i, trim, keepEmpty);
 
                     tokenStart = i + 1;
                     break;
@@ -518,27 +499,32 @@ namespace Ciphers
             // in a separator adds nothing here.
             if (tokenStart < text.Length)
             {
-                int start = tokenStart;
-                int end = text.Length;
-                if (trim)
-                {
-                    while (start < end && char.IsWhiteSpace(chars[start]))
-                    {
-                        ++start;
-                    }
-                    while (start < end && char.IsWhiteSpace(chars[end - 1]))
-                    {
-                        --end;
-                    }
-                }
-
-                if (!(start == end && !keepEmpty))
-                {
-                    parts.Add(Substring(text, start, end));
-                }
+                AddToken(parts, text, chars, tokenStart, text.Length, trim, keepEmpty);
             }
 
             return (string[])parts.ToArray(typeof(string));
+        }
+
+        private static void AddToken(ObjectList parts, string text, char[] chars, int start, int end, bool trim, bool keepEmpty)
+        {
+            if (trim)
+            {
+                while (start < end && char.IsWhiteSpace(chars[start]))
+                {
+                    ++start;
+                }
+                while (start < end && char.IsWhiteSpace(chars[end - 1]))
+                {
+                    --end;
+                }
+            }
+
+            // With trim set, a blank token becomes empty and is dropped unless keepEmpty
+            // is set.
+            if (!(start == end && !keepEmpty))
+            {
+                parts.Add(Substring(text, start, end));
+            }
         }
         public static string[] SplitStringSimple(string text, string separators, bool trim)
         {
