@@ -20,6 +20,13 @@ namespace Asn1Codec
 		/// </summary>
 		public RsaKeyContainer()
 		{
+			CreateBuffers();
+			ClearKeys();
+			keyFormat = 0;
+		}
+
+		private void CreateBuffers()
+		{
 			components = new RsaKeyFromParameters.KeyComponents();
 			components.Exponent = new ByteBuffer();
 			ThirdLink = new ByteBuffer();
@@ -31,8 +38,6 @@ namespace Asn1Codec
 			FourthLink = new ByteBuffer();
 			components.PrimeQ = new ByteBuffer();
 			components.InverseQ = new ByteBuffer();
-			ClearKeys();
-			keyFormat = 0;
 		}
 
 		/// <summary>
@@ -746,17 +751,7 @@ namespace Asn1Codec
 			// MemberwiseClone is shallow, so the clone gets its own buffers and component holder
 			// below, and the key parts are then copied into them.
 			RsaKeyContainer copy = (RsaKeyContainer)MemberwiseClone();
-			copy.components = new RsaKeyFromParameters.KeyComponents();
-			copy.components.Exponent = new ByteBuffer();
-			copy.ThirdLink = new ByteBuffer();
-			copy.components.Modulus = new ByteBuffer();
-			copy.components.PrivateExponentPart = new ByteBuffer();
-			copy.components.PrimeP = new ByteBuffer();
-			copy.dq = new ByteBuffer();
-			copy.inverseQ = new ByteBuffer();
-			copy.FourthLink = new ByteBuffer();
-			copy.components.PrimeQ = new ByteBuffer();
-			copy.components.InverseQ = new ByteBuffer();
+			copy.CreateBuffers();
 			copy.CopyFrom(this);
 			return copy;
 		}
