@@ -175,21 +175,21 @@ namespace Ciphers
 			try
 			{
 				TextBuilder builder = new TextBuilder();
-				builder.AppendString("<mirorel:info description=\"").AppendString(EscapeAttribute((string)description));
-				builder.AppendString("\" keywords=\"").AppendString(EscapeAttribute(keywords as string));
-				builder.AppendString("\" title=\"").AppendString(EscapeAttribute(title as string));
-				builder.AppendString("\" treatas=\"").AppendString(EscapeAttribute(treatAs as string));
-				builder.AppendString("\" url=\"").AppendString(EscapeAttribute((string)url));
-				builder.AppendString("\" properties=\"").AppendString(EscapeAttribute((string)properties));
-				builder.AppendString("\" compileoptions=\"").AppendString(EscapeAttribute((string)compileOptions));
-				builder.AppendString("\" connection=\"").AppendString(EscapeAttribute((string)connection));
-				builder.AppendString("\" restrictuser=\"").AppendString(EscapeAttribute(restrictUser as string));
-				builder.AppendString("\" restrictrole=\"").AppendString(EscapeAttribute((string)restrictRole));
+				builder.AppendString("<mirorel:info description=\"").AppendString(StringUtil.EscapeXml((string)description));
+				builder.AppendString("\" keywords=\"").AppendString(StringUtil.EscapeXml(keywords as string));
+				builder.AppendString("\" title=\"").AppendString(StringUtil.EscapeXml(title as string));
+				builder.AppendString("\" treatas=\"").AppendString(StringUtil.EscapeXml(treatAs as string));
+				builder.AppendString("\" url=\"").AppendString(StringUtil.EscapeXml((string)url));
+				builder.AppendString("\" properties=\"").AppendString(StringUtil.EscapeXml((string)properties));
+				builder.AppendString("\" compileoptions=\"").AppendString(StringUtil.EscapeXml((string)compileOptions));
+				builder.AppendString("\" connection=\"").AppendString(StringUtil.EscapeXml((string)connection));
+				builder.AppendString("\" restrictuser=\"").AppendString(StringUtil.EscapeXml(restrictUser as string));
+				builder.AppendString("\" restrictrole=\"").AppendString(StringUtil.EscapeXml((string)restrictRole));
 				ListEnumerator keys = otherAttributes.M();
 				while (keys.HasNext())
 				{
 					string key = (string)keys.Next();
-					builder.AppendString("\" ").AppendString(key).AppendString("=\"").AppendString(EscapeAttribute(otherAttributes.I(key)));
+					builder.AppendString("\" ").AppendString(key).AppendString("=\"").AppendString(StringUtil.EscapeXml(otherAttributes.I(key)));
 				}
 				builder.AppendString("\" ");
 				// The validate attribute is emitted only when it was set, so an absent setting
@@ -240,15 +240,6 @@ namespace Ciphers
 		public OperationInfo GetResult()
 		{
 			return info;
-		}
-
-		private static string EscapeAttribute(string text)
-		{
-			if (text == null)
-			{
-				return text;
-			}
-			return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace("\"", "&quot;");
 		}
 
 		public void SetResult(OperationInfo result)
