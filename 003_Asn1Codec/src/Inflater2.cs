@@ -67,7 +67,8 @@ namespace Asn1Codec
 			}
 			catch (OpmlException ex)
 			{
-				// Exception code 130 is treated as needing more input rather than as a failure.
+				// Exception code 130 is treated as needing more input rather than as a failure; after
+				// an early end no more input comes, so it finishes decoding instead.
 				if (ex.GetCode() == 130)
 				{
 					if (this.State == 14)
