@@ -26,8 +26,6 @@ namespace kwo170n
 
 		private nEE logger;
 
-		private string infoDirectory;
-
 		private string cacheKeySuffix;
 
 		public SortedList K = new SortedList();
@@ -241,7 +239,6 @@ namespace kwo170n
 			this.currentEntry = null;
 			this.state.R = null;
 			this.logger = null;
-			this.infoDirectory = null;
 			this.cacheKeySuffix = "";
 			this.K = new SortedList();
 			this.H = new SortedList();
@@ -251,18 +248,13 @@ namespace kwo170n
 			this.state.D = "http://www.ops.example/ns?BeldeVio/v2/";
 			this.state.A = new UTF8Encoding();
 			this.inputStream = null;
-			this.infoDirectory = directory;
 		}
 
-		/// <summary>
-		/// With no directory, u later passes a null directory to WriteInfoFile.
-		/// </summary>
 		public nRi()
 		{
 			this.currentEntry = null;
 			this.state.R = null;
 			this.logger = null;
-			this.infoDirectory = null;
 			this.cacheKeySuffix = "";
 			this.K = new SortedList();
 			this.H = new SortedList();
@@ -272,7 +264,6 @@ namespace kwo170n
 			this.state.D = "http://www.ops.example/ns?BeldeVio/v2/";
 			this.state.A = new UTF8Encoding();
 			this.inputStream = null;
-			this.infoDirectory = null;
 		}
 
 		internal nRi(string directory, nEd source)
@@ -280,7 +271,6 @@ namespace kwo170n
 			this.currentEntry = null;
 			this.state.R = null;
 			this.logger = null;
-			this.infoDirectory = null;
 			this.cacheKeySuffix = "";
 			this.K = new SortedList();
 			this.H = new SortedList();
@@ -290,7 +280,6 @@ namespace kwo170n
 			this.state.D = "http://www.ops.example/ns?BeldeVio/v2/";
 			this.state.A = new UTF8Encoding();
 			this.inputStream = null;
-			this.infoDirectory = directory;
 			// The double cast lets an nEd be stored as the nRZ that v enumerates. It throws
 			// InvalidCastException if the object is not an nRZ.
 			this.state.R = (nRZ)(object)source;
