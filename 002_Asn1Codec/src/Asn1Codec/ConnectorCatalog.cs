@@ -25,7 +25,6 @@ namespace Asn1Codec
 		void IItemSink.OnEndAttribute(string name, string value) { this.OnCommentEnd(name, value); }
 		private CallInfo currentItem = null;
 		private DiagnosticLogger logger = null;
-		private string basePath = null;
 
 		public SortedList Operations = new SortedList();
 		public SortedList Formatters = new SortedList();
@@ -219,7 +218,6 @@ namespace Asn1Codec
 			state.U = "";
 			state.n = "http://www.connectorops.example/ns?BeldeVio/v2/";
 			state.O = null;
-			this.basePath = basePath;
 		}
 
 		public ConnectorCatalog() : this( null )
