@@ -249,13 +249,14 @@ namespace Asn1Codec
 
 			object aj = null;
 			OpmlException firstError = null;
+			bool emptyPassword = MelmeTro.unauth_rst.StringsEqual(KeyComment, "", 1001, 916) || MelmeTro.unauth_rst.StringsEqual(KeyComment, "\0", 877, 784);
 			try
 			{
 				aj = this.DecryptContent(ac, ad, af);
 			}
 			catch (OpmlException e)
 			{
-				if (!(MelmeTro.unauth_rst.StringsEqual(KeyComment, "", 1001, 916) || MelmeTro.unauth_rst.StringsEqual(KeyComment, "\0", 877, 784)))
+				if (!emptyPassword)
 				{
 					throw;
 				}
@@ -263,7 +264,7 @@ namespace Asn1Codec
 			}
 
 			// Try empty string password again, also when the first try failed
-			if (MelmeTro.unauth_rst.StringsEqual(KeyComment, "", 1001, 916) || MelmeTro.unauth_rst.StringsEqual(KeyComment, "\0", 877, 784))
+			if (emptyPassword)
 			{
 				if (aj == null || !BerCodec.IsValidBer((byte[])aj))
 				{
