@@ -1396,15 +1396,16 @@ namespace Asn1Codec
 			}
 			else
 			{
-				rBytes = new byte[signature.Length / 2];
-				Clock.c(signature, 0, rBytes, 0, signature.Length / 2);
-				int sLength = signature.Length - signature.Length / 2;
+				int half = signature.Length / 2;
+				rBytes = new byte[half];
+				Clock.c(signature, 0, rBytes, 0, half);
+				int sLength = signature.Length - half;
 				if (sLength <= 0)
 				{
 					return false;
 				}
 				sBytes = new byte[sLength];
-				Clock.c(signature, signature.Length / 2, sBytes, 0, signature.Length - signature.Length / 2);
+				Clock.c(signature, half, sBytes, 0, sLength);
 			}
 			byte[] order = base.CurveSpec.ayg;
 			byte[] prime = base.CurveSpec.ayc;
