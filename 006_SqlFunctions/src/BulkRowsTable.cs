@@ -329,9 +329,8 @@ namespace SqlFunctions
             Object value;
             if (3 == dataType)
             {
-                // A null value for a type 3 column throws here, because Equals is called on the
-                // text.
-                if (!text.Equals("1") && !StringUtil.EqualsIgnoreCase(text, "y") && !StringUtil.EqualsIgnoreCase(text, "yes") && !StringUtil.EqualsIgnoreCase(text, "true") && !StringUtil.EqualsIgnoreCase(text, "T"))
+                // A null value for a type 3 column gives false.
+                if (text == null || !text.Equals("1") && !StringUtil.EqualsIgnoreCase(text, "y") && !StringUtil.EqualsIgnoreCase(text, "yes") && !StringUtil.EqualsIgnoreCase(text, "true") && !StringUtil.EqualsIgnoreCase(text, "T"))
                 {
                     value = false;
                 }
