@@ -49,7 +49,7 @@ namespace SqlFunctions
         /// </summary>
         public override void Mark()
         {
-            markPosition = position;
+            markPosition = position + 1;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace SqlFunctions
             // Without a mark, Reset leaves the position as it is but still clears the mark.
             if (markPosition > -1)
             {
-                position = markPosition;
+                position = markPosition - 1;
             }
 
             markPosition = -1;
