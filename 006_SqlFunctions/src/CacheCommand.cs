@@ -285,9 +285,9 @@ namespace SqlFunctions {
 		{
 			bool offline = this.Context.GetBooleanProperty("offline", false);
 			CacheManager2 cache = this.Context.GetSchemaCache();
-			// Expects a SELECT. The cache is not used when offline, for schema-only requests, or
-			// when the query has joins.
-			return cache.QueryCacheSettings != null && !offline && !CacheFlags.HasBitTwo(this.Behavior) && !(this.ParsedQuery.GetSelect().GetJoins().Size() > 0);
+			// Only a SELECT can use the cache. The cache is not used when offline, for schema-only
+			// requests, or when the query has joins.
+			return cache.QueryCacheSettings != null && !offline && !CacheFlags.HasBitTwo(this.Behavior) && this.ParsedQuery.GetSelect() != null && !(this.ParsedQuery.GetSelect().GetJoins().Size() > 0);
 		}
 		
 		/// <summary>
