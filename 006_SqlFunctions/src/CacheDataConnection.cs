@@ -116,7 +116,7 @@ namespace SqlFunctions {
       if ( !isOpen && schemaname == null ) {
         schemaname = "MySQL";
       }
-      if ( IsUpperCaseIdentifiers() == true) {
+      if ( IsUpperCaseIdentifiers() == true && schemaname != null) {
         schemaname = schemaname.ToUpper();
       }
       return schemaname;
@@ -416,7 +416,7 @@ namespace SqlFunctions {
               int c = 0;
               foreach (EvdeFen.Sql.ColumnInfo col in cols) {
                 String tempTable = col.GetTableName();
-                if (Utilities.IsNullOrEmpty(table)) tempTable = table;
+                if (Utilities.IsNullOrEmpty(tempTable)) tempTable = table;
                 String tempTable2 = tempTable.ToLower();
                 List<EvdeFen.Sql.ColumnInfo> tempCol;
                 if (colsDictionary.ContainsKey(tempTable2)) {
