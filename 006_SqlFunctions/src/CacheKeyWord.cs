@@ -95,7 +95,7 @@ namespace SqlFunctions
                 {
                   // Lower-cased first, so the comparison is case-insensitive.
                   value = value.ToLower();
-                  ok = value.Equals("low") || value.Equals("belownormal") || value.Equals("normal") || value.Equals("abovenormal") || value.Equals("high") || value.Equals("notremoveable");
+                  ok = value.Equals("low") || value.Equals("belownormal") || value.Equals("normal") || value.Equals("abovenormal") || value.Equals("high") || value.Equals("notremovable") || value.Equals("notremoveable");
                   if (!ok)
                   {
                     throw new LocatedMirorelException("mirorel:cache", "Cache priority must be one of the following: Low, BelowNormal, Normal, AboveNormal, High, NotRemovable.", element);
