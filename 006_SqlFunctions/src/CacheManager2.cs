@@ -80,8 +80,8 @@ namespace SqlFunctions {
           names[i] = reader.GetName(i);
           originalNames[i] = names[i];
         }
-        // The internal-name mapping changes only names[], and rows are keyed by originalNames[].
-        // The mapped names therefore do not change the output field names.
+        // The internal-name mapping changes only names[], and rows are keyed by names[].
+        // The mapped names therefore become the output field names.
         if (MySqlDbOptions.Config.GetConfigAsBoolean(DbOptions.UseInternalName)) {
           TypedHashtable<string, TypedHashtable<string, string>> internalNames = new TypedHashtable<string, TypedHashtable<string, string>>();
           for (int i = 0; i < names.Length; i++) {
@@ -125,7 +125,7 @@ namespace SqlFunctions {
             }
             // The field name is derived again for each row. The same column always gives the same
             // name, so duplicate column names overwrite one another within a row.
-            string fieldName = Utilities.ToSnakeCase(originalNames[i]);
+            string fieldName = Utilities.ToSnakeCase(names[i]);
             string fieldValue = Utilities.ToInvariantString(value);
             // The GMT reformatting is on unless the option is set to false. Non-DateTime values go
             // through invariant-culture formatting instead.
@@ -284,7 +284,7 @@ namespace SqlFunctions {
             object propValue = this.connection.GetPropertyValue(propName);
             // Non-string properties are added only by their hash code. They take part in the key
             // without their values being exposed.
-            if (!(propValue is string)) {
+            if (propValue != null && !(propValue is string)) {
               // propValue must not be null here, or GetHashCode throws.
               connectionHash = connectionHash + ";" + propName + "=" + propValue.GetHashCode();
             }
@@ -440,6 +440,10 @@ namespace SqlFunctions {
         translationConnection.EndCaching(false);
         // "throw e" resets the stack trace to this line.
         throw e;
+      } finally {
+        if (resultSet != null) {
+          resultSet.Close();
+        }
       }
       return new EmptyDataReader(rows);
     }
