@@ -35,7 +35,7 @@ namespace SqlFunctions
                 if(rows != null && rows.GetCount() > 0)
                 {
                     Binding first = rows.GetAt(0);
-                    if(tableInfo != null && ParsedQuery.GetSelect().GetColumns().Size() > 0)
+                    if(tableInfo != null)
                     {
                         // A selected column that the cached rows lack requires the rows to be queried again
                         foreach(SqlColumn column in ParsedQuery.GetSelect().GetColumns())
@@ -61,8 +61,7 @@ namespace SqlFunctions
                     }
                     else
                     {
-                        // Reached when cached rows exist but the table has no metadata or no
-                        // columns are selected.
+                        // Reached when cached rows exist but the table has no metadata.
                         throw new NamedException("", ErrorFactory.Format("The table '{0}' was not found in the metadata database.", new object[] { tableName }));
                     }
                 }
@@ -123,14 +122,13 @@ namespace SqlFunctions
         private static SqlParser BuildKeyQuery(string tableName, ColumnInfoCollection tableInfo, Binding row)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("SELECT * FROM [").Append(tableName).Append("] WHERE ");
+            sb.Append("SELECT * FROM [").Append(tableName).Append("]");
             bool first = true;
             for(int i = 0; i < tableInfo.Count(); i++)
             {
                 if(tableInfo.IsKeyAt(i))
                 {
-                    if(!first)
-                        sb.Append(" AND ");
+                    sb.Append(first ? " WHERE " : " AND ");
                     string columnName = tableInfo.GetColumnNameAt(i);
                     sb.Append("[").Append(columnName).Append("] = ");
                     Type type = SchemaHelper.ResolveType(tableInfo.GetDataTypeNameAt(i));
