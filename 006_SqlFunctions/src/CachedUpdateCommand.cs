@@ -532,7 +532,14 @@ namespace SqlFunctions
 
                 var updateQry = whereStmt.ToString();
                 var result = this.ExecuteSelect(SqlParser.Parse(updateQry), tempParams);
-                rowsAffected += result.GetRowsAffected();
+                try
+                {
+                    rowsAffected += result.GetRowsAffected();
+                }
+                finally
+                {
+                    result.Close();
+                }
             }
 
             var updateResults = new EmptyDataReader(rowsAffected);
