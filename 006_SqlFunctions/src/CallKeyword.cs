@@ -982,6 +982,7 @@ namespace SqlFunctions
             // template reaches it.
             SeparatorWritten = false;
             IsCompleted = false;
+            CacheHit = false;
             PendingException = null;
             ItemIndex = 0;
             // These four flags record which scopes were actually pushed. Run's finally block pops
