@@ -53,11 +53,11 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// FeedbackSizeValue is 512, so this makes a 64-byte IV, but InitState only loads a nonce
+		/// Makes a 12-byte IV, since InitState only loads a nonce
 		/// of 12 or 8 bytes.
 		/// </summary>
 		public override void GenerateIV() {
-			SetIVValue(CryptoUtil.GenerateRandomBytes(FeedbackSizeValue / 8));
+			SetIVValue(CryptoUtil.GenerateRandomBytes(12));
 		}
 
 		public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv) {
