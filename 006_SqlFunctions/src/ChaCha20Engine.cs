@@ -30,8 +30,8 @@ namespace SqlFunctions
             }
             else if (nonce.Length == 8)
             {
-                state[12] = (uint)(counter >> 32);
-                state[13] = (uint)counter;
+                state[12] = (uint)counter;
+                state[13] = (uint)(counter >> 32);
                 state[14] = ChaCha20Engine.LoadUInt32LE(nonce, 0);
                 state[15] = ChaCha20Engine.LoadUInt32LE(nonce, 4);
             }
