@@ -195,14 +195,17 @@ namespace SqlFunctions {
       } else if (column is EvdeFen.Sql.SqlOperationColumn) {
         resolveSqlOpertionColumnMetaData(position, column);
       } else if (column is EvdeFen.Sql.SqlSubQueryColumn) {
-        // The nested query is walked with this same visitor, so currentStatement points to the
-        // inner statement once the walk returns.
+        // The nested query is walked with this same visitor; currentStatement is set back to the
+        // outer statement once the walk returns.
         EvdeFen.Sql.SqlSubQueryExpression exp = (EvdeFen.Sql.SqlSubQueryExpression)((EvdeFen.Sql.SqlSubQueryColumn)column).GetExpr();
         if (exp != null) {
+          EvdeFen.Sql.SqlStatement outerStatement = this.currentStatement;
           try {
             exp.GetQuery().Accept(this);
           } catch (System.Exception exception) {
             throw new NamedException("", ErrorFormatter.k(exception));
+          } finally {
+            this.currentStatement = outerStatement;
           }
         }
         // Subquery columns always get type -99 with size 2000, whatever the inner query projects.
@@ -250,7 +253,7 @@ namespace SqlFunctions {
       if (Utilities.IsNullOrEmpty(tableName)) {
         tableName = currentStatement.GetTableName();
       }
-      if (connection != null && !Utilities.IsNullOrEmpty(tableName) && MySqlDbOptions.optionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.UseInternalName)) {
+      if (connection != null && colNamesOfCurrTable != null && !Utilities.IsNullOrEmpty(tableName) && MySqlDbOptions.optionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.UseInternalName)) {
         // Tables named with the "sys_" prefix, in any case, keep their names and skip the
         // internal-name lookup.
         if (!tableName.ToLower().StartsWith("sys_")) {
@@ -334,13 +337,15 @@ namespace SqlFunctions {
     /// </summary>
     private void resolveJoinedGeneralSqlColumnMetaData(int position, EvdeFen.Sql.SqlColumn sqlColumn, TypedHashtable<string, ColumnInfoCollection> allColumnInfo) {
       string alias = sqlColumn.GetTable() != null ? sqlColumn.GetTable().GetAlias() : null;
+      if (Utilities.IsNullOrEmpty(alias)) {
+        alias = defaultTableName;
+      }
       EvdeFen.Sql.SqlTable resolvedTable = this.currentStatement.GetResolvedTable(alias);
       if (resolvedTable != null) {
         alias = resolvedTable.GetValidName();
       }
 
-      // The qualifier must be non-null here, because a column with no table and no resolved table
-      // leaves alias null and ToLower throws.
+      // A column with no table qualifier falls back to the default table name, as in Visit.
       string normalizedAlias = alias.ToLower();
 
       string tableName = null;
