@@ -17,11 +17,11 @@ namespace SqlFunctions {
 			Monitor.Enter(lockObj = ConcurrencySlots.slotLock);
 			try {
 				bool hasFree = this.HasFreeSlot();
-				if (!hasFree) {
-					// The wait lasts up to two minutes and nothing in this class pulses it. If no
-					// slot is free afterwards, FindFreeSlot returns -1 and the write below throws
-					// an index exception.
+				while (!hasFree) {
+					// Each wait lasts up to two minutes and is pulsed by Release and ReleaseAll.
+					// It repeats until a slot is free.
 					Monitor.Wait(ConcurrencySlots.slotLock, 120000);
+					hasFree = this.HasFreeSlot();
 				}
 				slot = this.FindFreeSlot();
 				this.slots[slot] = true;
@@ -38,6 +38,7 @@ namespace SqlFunctions {
 				// The modulo keeps the index in range. For example, with 5 slots, slot 7 clears
 				// index 2.
 				this.slots[slot % this.slots.Length] = false;
+				Monitor.PulseAll(lockObj);
 			} finally {
 				Monitor.Exit(lockObj);
 			}
@@ -50,6 +51,7 @@ namespace SqlFunctions {
 				for (int i = 0; i < this.slots.Length; i++) {
 					this.slots[i] = false;
 				}
+				Monitor.PulseAll(lockObj);
 			} finally {
 				Monitor.Exit(lockObj);
 			}
