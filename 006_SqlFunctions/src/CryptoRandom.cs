@@ -55,7 +55,7 @@ namespace SqlFunctions
         }
         public override double NextDouble()
         {
-            NextBytes(bytes);
+            generator.GetBytes(bytes);
             uint value = BitConverter.ToUInt32(bytes, 0);
             // Divides by 2^32, so the result lies in [0, 1) and never reaches 1.
             double next = value / 4294967296.0;
