@@ -36,7 +36,7 @@ namespace SqlFunctions
 			{
 				throw new ArgumentOutOfRangeException("buffer");
 			}
-			CryptoUtil.FillNonZeroRandom(this.rng, buffer, 0, buffer.Length);
+			this.rng.GetBytes(buffer);
 		}
 
 		public override double NextDouble()
