@@ -362,7 +362,7 @@ namespace SqlFunctions {
         ExpressionList<Binding> clientCols = st.GetCompleted();
 
         String resInfo = GetDbOption().GetResultsIncludeSchema();
-        if (Utilities.IsNullOrEmpty(resInfo) && !queryInfo) {
+        if (!Utilities.IsNullOrEmpty(resInfo) || queryInfo) {
           if (clientCols != null) {
             if (queryInfo) {
               resInfo = "FullSchema";
