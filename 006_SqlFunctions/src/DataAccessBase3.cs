@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.Common;
 using System.Data.OleDb;
+using System.Globalization;
 
 using EvdeFen.Sql;
 using StatementType = EvdeFen.Sql.StatementType;
@@ -534,6 +535,8 @@ namespace SqlFunctions
 					}
 					catch (Exception ex)
 					{
+						this.dbConnection.Dispose();
+						this.dbConnection = null;
 						throw new NamedException(@"EnsureConnection", Utilities.FormatWith(@"Connection open failed: {0}", ex.Message));
 					}
 				}
@@ -1685,9 +1688,23 @@ namespace SqlFunctions
 					case 5:
 					case 6:
 						break;
+					// Code 7 is converted to decimal and code 8 to double; unparsable text becomes
+					// zero and empty text becomes null.
 					case 7:
-					// Codes 7 and 8 are both converted to double, so decimal values are passed as
-					// double; unparsable text becomes 0.0 and empty text becomes null.
+						if (!( originalValue is decimal ))
+						{
+							valueAsString = i.GetValueAsString();
+							if (Utilities.IsNullOrEmpty( valueAsString ))
+							{
+								originalValue = null;
+							}
+							else
+							{
+								decimal decimalValue;
+								originalValue = decimal.TryParse( valueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out decimalValue ) ? decimalValue : 0m;
+							}
+						}
+						break;
 					case 8:
 						if (!( originalValue is double ))
 						{
