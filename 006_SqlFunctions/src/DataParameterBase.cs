@@ -55,9 +55,9 @@ string c; Boolean e = ! (String.IsNullOrEmpty(this.ParameterName)); if((! e)) {c
 }
 internal void AssignValue(Object c)
 {
-// Byte arrays are first cut to the parameter size when longer; shorter arrays are resized to their
-// own length. The type is inferred only when not set explicitly: null gives Object, Stream or byte
+// Byte arrays are first cut to the parameter size when a size is set and they are longer; otherwise
+// they are kept whole. The type is inferred only when not set explicitly: null gives Object, Stream or byte
 // array gives Binary, and byte arrays get wrapped in a StreamWrapper.
-byte[] e; Int32 l; Boolean n = !(c == (null) || (! (c is byte[]))); if(n) {e = (byte[]) c; n = e.Length == this.size; if((!n)) {l = this.size < e.Length ? this.size : e.Length; System.Array.Resize<byte>(ref e, l); c = e;} }this.paramValue = c; n = this.dbTypeExplicit; if((!n)) { n = !(c == (null)); if((!n)) {this.dbType = System.Data.DbType.Object;} else { n = c is Stream; if(n) {this.dbType = System.Data.DbType.Binary;} else { n = c is byte[]; if(n) {this.dbType = System.Data.DbType.Binary; this.paramValue = new StreamWrapper((byte[]) c); } else {this.dbType = SchemaHelper.ToDbType(c.GetType());} } } }}
+byte[] e; Int32 l; Boolean n = !(c == (null) || (! (c is byte[]))); if(n) {e = (byte[]) c; n = this.size <= 0 || e.Length <= this.size; if((!n)) {l = this.size < e.Length ? this.size : e.Length; System.Array.Resize<byte>(ref e, l); c = e;} }this.paramValue = c; n = this.dbTypeExplicit; if((!n)) { n = !(c == (null)); if((!n)) {this.dbType = System.Data.DbType.Object;} else { n = c is Stream; if(n) {this.dbType = System.Data.DbType.Binary;} else { n = c is byte[]; if(n) {this.dbType = System.Data.DbType.Binary; this.paramValue = new StreamWrapper((byte[]) c); } else {this.dbType = SchemaHelper.ToDbType(c.GetType());} } } }}
 }
 }
