@@ -1,5 +1,6 @@
 using EvdeFen.Sql;
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 // Date-literal registry/resolver: maintains an ordered list of handlers
@@ -75,6 +76,7 @@ namespace SqlFunctions
 					bool flag2 = Utilities.EqualsIgnoreCase(c.GetColumnName(), literal.Keyword());
 					if (flag2)
 					{
+						literal = (DateLiteral)Activator.CreateInstance(literal.GetType(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { e }, null);
 						// Evaluate optional literal parameters
 						SqlCollection<SqlExpression> parameters = c.GetParameters();
 						bool flag3 = parameters.Size() > 0;
@@ -93,8 +95,8 @@ namespace SqlFunctions
 								throw new Exception(string.Format(Localizer.R("Invalid parameter in literal '{0}'", new object[0]), c.GetColumnName()));
 							}
 						}
-						// The shared registered instance is returned, so SetAmount changes the
-						// state seen by the next caller of this handler.
+						// A new instance bound to the caller's connection is returned, so SetAmount
+						// does not change the state seen by the next caller of this handler.
 						return literal;
 					}
 					i++;
