@@ -218,10 +218,10 @@ namespace SqlFunctions {
         if (sqlTable == null) {
           sqlTable = new SqlTable("");
         }
-        if (query.GetSelect() != null) {
+        if (query.GetSelect() != null && resultSet != null) {
           TypedHashtable<string, ColumnInfoCollection> dictionary = new TypedHashtable<string, ColumnInfoCollection>();
-          // Assumes an inner layer exists for SELECTs; with none, resultSet is null and this call
-          // throws.
+          // Reached only with a result set from the inner layer; otherwise the null result set is
+          // returned as is.
           ColumnInfo[] metadata = resultSet.GetMetadata();
           for (int i = 0; i < metadata.Length; i++) {
             ColumnInfo columnInfo = metadata[i];
@@ -328,6 +328,9 @@ namespace SqlFunctions {
       SqlParser query = sqlQuery.GetQuery();
       if (innerAccess != null) {
         resultSet = innerAccess.ExecuteQuery(sqlQuery, parameters, flags);
+      }
+      if (resultSet == null) {
+        return null;
       }
       SqlCollection<SqlColumn> sqlCollection = new SqlCollection<SqlColumn>();
       ColumnInfo[] metadata = resultSet.GetMetadata();
