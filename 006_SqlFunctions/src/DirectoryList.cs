@@ -58,7 +58,7 @@ namespace SqlFunctions
                     if (separatorIndex != -1)
                     {
                         path = request.pT(StringUtil.h(rawPath, 0, separatorIndex));
-                        mask = StringUtil.h(rawPath, 0, rawPath.Length);
+                        mask = StringUtil.h(rawPath, separatorIndex + 1, rawPath.Length);
                     }
                     else
                         FileHelper.J("Can't find parent path and mask");
