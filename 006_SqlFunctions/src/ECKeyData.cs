@@ -42,8 +42,9 @@ namespace SqlFunctions {
 
         public override int KeySize()
         {
-            // A private key reports the bit length of its scalar, so leading zero bits make it
-            // smaller than the curve size.
+            // The key size is the bit length of the curve's field prime; the scalar or the X
+            // coordinate is used only when no curve is known.
+            if (Curve != null) return ((EcFieldElement)Curve.GetCurve().GetField()).GetValue().BitLength();
             if (PrivateValue != null) return PrivateValue.BitLength();
             if (PublicPoint != null) return PublicPoint.GetX().BitLength();
 
