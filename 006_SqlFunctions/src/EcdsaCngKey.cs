@@ -1045,7 +1045,7 @@ namespace SqlFunctions
             BigNumber2.FromBytes(parts.S, 0, parts.S.Length, s);
             // The hash is treated the same way as in SignHashManaged, so that a signature made
             // with reduceHash set verifies with the same setting.
-            if (!isDer && reduceHash)
+            if (isDer && reduceHash)
             {
                 if (BigNumber2.IsGreater(hash, order))
                 {
@@ -1103,8 +1103,8 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// The peer curve is loaded from CurveId when it is missing. The peer's X and Y are used
-        /// without checking that the point is on the curve.
+        /// The peer curve is loaded from CurveId when it is missing. The peer's X and Y must lie
+        /// on the curve, or the derivation is rejected.
         /// </summary>
         public static byte[] DeriveSecret(byte[] privateKey, KeyBlob peerKey, bool useCofactor)
         {
@@ -1133,6 +1133,10 @@ namespace SqlFunctions
             BigNumber2 d = new BigNumber2();
             BigNumber2 sharedX = new BigNumber2();
             BigNumber2 sharedY = new BigNumber2();
+            if (!ValidatePublicKey(parameters, null, xBytes, yBytes))
+            {
+                throw new CryptographicException("The key is invalid");
+            }
             BigNumber2.FromBytes(xBytes, 0, xBytes.Length, x);
             BigNumber2.FromBytes(yBytes, 0, yBytes.Length, y);
             BigNumber2.FromBytes(orderBytes, 0, orderBytes.Length, order);
@@ -1141,13 +1145,13 @@ namespace SqlFunctions
             BigNumber2.FromBytes(aBytes, 0, aBytes.Length, a);
             BigNumber2.FromBytes(bBytes, 0, bBytes.Length, b);
             // Adding d to itself (cofactor - 1) more times yields d * cofactor. For example, a
-            // cofactor of 4 runs the loop twice after the copy, giving 4d.
+            // cofactor of 4 runs the loop three times after the copy, giving 4d.
             if (useCofactor && parameters.Cofactor > 1)
             {
                 BigNumber2 original = new BigNumber2();
                 BigNumber2.Copy(ref original, d);
-                // The loop starts at 2 because d already counts once before the first addition.
-                for (int step = 2; step < parameters.Cofactor; step++)
+                // The loop starts at 1 because d already counts once before the first addition.
+                for (int step = 1; step < parameters.Cofactor; step++)
                 {
                     BigNumber2.Add(d, original, d);
                 }
