@@ -193,9 +193,9 @@ namespace SqlFunctions
             ProjectivePoint check = new ProjectivePoint();
             HashAlgorithm hashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
             // 224 is 0b11100000. A signature whose last byte has any of its top three bits set is
-            // rejected before any curve work. An undecodable public key also returns false rather
-            // than throwing.
-            bool invalidInput = (signature[63] & 224) != 0 || !CurveMath.DecodePoint(ref point, publicKey);
+            // rejected before any curve work, as is a scalar half not below the group order. An
+            // undecodable public key also returns false rather than throwing.
+            bool invalidInput = (signature[63] & 224) != 0 || !EdDsa.IsScalarBelowOrder(signature, 32) || !CurveMath.DecodePoint(ref point, publicKey);
             bool result;
             if (invalidInput)
             {
@@ -251,7 +251,7 @@ namespace SqlFunctions
             ExtendedPoint point = new ExtendedPoint();
             ProjectivePoint check = new ProjectivePoint();
             HashAlgorithm hashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
-            bool invalidInput = (signature[63] & 224) != 0 || !CurveMath.DecodePoint(ref point, publicKey);
+            bool invalidInput = (signature[63] & 224) != 0 || !EdDsa.IsScalarBelowOrder(signature, 32) || !CurveMath.DecodePoint(ref point, publicKey);
             bool result;
             if (invalidInput)
             {
@@ -305,7 +305,7 @@ namespace SqlFunctions
             }
             ExtendedPoint point = new ExtendedPoint();
             ProjectivePoint check = new ProjectivePoint();
-            bool invalidInput = (signature[63] & 224) != 0 || !CurveMath.DecodePoint(ref point, publicKey);
+            bool invalidInput = (signature[63] & 224) != 0 || !EdDsa.IsScalarBelowOrder(signature, 32) || !CurveMath.DecodePoint(ref point, publicKey);
             bool result;
             if (invalidInput)
             {
@@ -803,6 +803,23 @@ namespace SqlFunctions
                 result = publicKey;
             }
             return result;
+        }
+
+        private static bool IsScalarBelowOrder(byte[] data, int offset)
+        {
+            byte[] order = new byte[]
+            {
+                0xED, 0xD3, 0xF5, 0x5C, 0x1A, 0x63, 0x12, 0x58, 0xD6, 0x9C, 0xF7, 0xA2, 0xDE, 0xF9, 0xDE, 0x14,
+                0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x10
+            };
+            for (int index = 31; index >= 0; index--)
+            {
+                if (data[offset + index] != order[index])
+                {
+                    return data[offset + index] < order[index];
+                }
+            }
+            return false;
         }
 
         public static string KeyLengthError = "Bad key parameter length";
