@@ -1053,8 +1053,8 @@ namespace SqlFunctions {
 		/// <summary>
 		/// Joins the map entries as key=value pairs separated by "&amp;", in the order the map
 		/// enumerates them. The separator goes before every pair except the first, so there is no
-		/// leading or trailing "&amp;". Only values pass through EscapeSingleQuote; keys are
-		/// written as they are. An empty map yields "".
+		/// leading or trailing "&amp;". Keys are URL-encoded, and values through EscapeSingleQuote.
+		/// An empty map yields "".
 		/// </summary>
 		protected internal string BuildQueryString(ExtraInfoMap n) {
 			TextBuilder q = new TextBuilder();
@@ -1065,7 +1065,7 @@ namespace SqlFunctions {
 				if ((!(ah))) {
 					q.TO("&");
 				}
-				q.TO(z);
+				q.TO(Uri.EscapeDataString(z ?? ""));
 				q.TO("=");
 				q.TO(Utilities.EscapeSingleQuote(((string)(n.l(z)))));
 			}
