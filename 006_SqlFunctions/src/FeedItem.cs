@@ -48,7 +48,7 @@ internal sealed class FeedItem
         for (; i < op.Children.GetCount(); i++) {
             newop.Children.AddItem(op.Children.GetAt(i));
         }
-        ListEnumerator ie = op.Lookup.Keys();
+        ListEnumerator ie = op.Lookup.GetKeys();
         while (ie.HasMore()) {
             Object k = ie.NextItem();
             // Only Lookup entries present when the copy is made are carried over; the copy's map
