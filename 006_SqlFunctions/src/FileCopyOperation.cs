@@ -219,9 +219,9 @@ namespace SqlFunctions
 				}
 				else if (e.Kind.Equals("file"))
 				{
-					// A file is copied only when mask is null or the file name equals mask,
-					// ignoring case.
-					if (mask == null || StringHelpers2.EqualsIgnoreCase(e.Name, mask))
+					// A file is copied only when mask is null or the file name matches the mask
+					// pattern, ignoring case.
+					if (mask == null || WildcardMatcher.Match(e.Name, mask, true))
 					{
                         copyFile(e.FullPath, path);
 					}
