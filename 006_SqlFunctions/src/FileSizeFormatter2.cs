@@ -35,7 +35,7 @@ namespace SqlFunctions {
 				} else if (size >= 1024) {
 					result = string.Format("{0:##.##}", (size / 1024)) + " KB";
 				} else {
-					result = string.Format("{0:##}", size) + " Bytes";
+					result = string.Format("{0:0}", size) + " Bytes";
 				}
 			}
 			catch(Exception ex) {
