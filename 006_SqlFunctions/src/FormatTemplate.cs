@@ -1540,9 +1540,9 @@ namespace SqlFunctions
 		for (int i = 0; i < attrs.Length; ++i)
 		{
 		  string attr = attrs[i];
-		  // The pattern is matched by equality ignoring case, not as a wildcard, so the default
-		  // "*" matches only a name that is "*" itself.
-		  if (StringHelpers2.EqualsIgnoreCase(attr, like))
+		  // The name is matched against the pattern as a wildcard, ignoring case, so the default
+		  // "*" matches every name.
+		  if (WildcardMatcher.Match(attr, like, true))
 		  {
 			v.Add(attr);
 		  }
