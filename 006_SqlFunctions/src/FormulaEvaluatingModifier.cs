@@ -96,8 +96,13 @@ namespace SqlFunctions
                 // matters.
                 stringQueryProcessor = new StatementFactory().CreateStatement(this.system, 1, stringQueryStr);
                 resultSet = stringQueryProcessor.Execute(null);
-                if (resultSet.Next()) {
-                    return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.BOOLEAN, "true");
+                try {
+                    if (resultSet.Next()) {
+                        return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.BOOLEAN, "true");
+                    }
+                }
+                finally {
+                    resultSet.Close();
                 }
                 
                 return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.BOOLEAN, "false");
