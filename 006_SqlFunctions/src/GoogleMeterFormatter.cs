@@ -37,9 +37,9 @@ namespace SqlFunctions
 				if (args.Length > 0) label = args[0];
 
 				result += "<img src='";
-				// Values and labels go into the query without URL encoding. The whole URL is
+				// Values go into the query without URL encoding; the label is URL-encoded. The whole URL is
 				// HTML-encoded, so each & is written as &amp; inside the attribute.
-				result += WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + values[index] + "&chl=" + label + "");
+				result += WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + values[index] + "&chl=" + WebUtility.UrlEncode(label) + "");
 				result += "'>";
 			}
 			return result;
