@@ -81,7 +81,7 @@ internal sealed class HttpFileSystem : FileService {
 			bool open = disposing && stream != null;
 			if (open) {
 				stream.Dispose();
-				request.GetResponse();
+				request.GetResponse().Close();
 				stream = null;
 			}
 
