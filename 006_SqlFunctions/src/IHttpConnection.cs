@@ -1229,14 +1229,15 @@ namespace SqlFunctions {
                                 CheckAborted(request);
                                 bytesTransferred += read;
                                 if (contentMode == 1) {
+                                    int kept = read;
                                     if (transferredDataLimit > 0) {
                                         // The limit applies to the bytes kept. For example, a
                                         // limit of 100 with 120 transferred gives 100 - 120 = -20,
                                         // so nothing is appended.
-                                        read = System.Math.Min(read, (int)(transferredDataLimit - bytesTransferred));
+                                        kept = System.Math.Min(read, (int)(transferredDataLimit - (bytesTransferred - read)));
                                     }
-                                    if (read > 0) {
-                                        transferredData.AppendRange(buffer, 0, read);
+                                    if (kept > 0) {
+                                        transferredData.AppendRange(buffer, 0, kept);
                                     }
                                     this.OnSegment(1, bytesTransferred, ByteUtils.q(buffer, 0, read));
                                 } else if (contentMode == 2) {
@@ -1529,7 +1530,7 @@ namespace SqlFunctions {
                     }
                     NodeList headers = BuildHttp2Headers(method);
                     // The stream is opened with end-of-stream set only when no body follows.
-                    http2.OpenStream(headers, uploadSize == 0);
+                    http2.OpenStream(headers, uploadSize <= 0 && (!useChunked || base.Sink == null));
                     cv = uploadSize <= 0 && (!useChunked || base.Sink == null);
                     if (!cv) {
                         LogDetail("Upload Size: " + uploadSize, "Info");
