@@ -3,10 +3,10 @@ using System;
 namespace SqlFunctions {
 	internal class IdGenerator {
 		/// <summary>
-		/// The hash of a GUID is only 32 bits of hex, so two ids can collide.
+		/// The full 128-bit GUID is written as hex, so ids are unique in practice.
 		/// </summary>
 		public static string NewId() {
-			string s = Guid.NewGuid().GetHashCode().ToString("x");
+			string s = Guid.NewGuid().ToString("N");
 			return s;
 		}
 	}
