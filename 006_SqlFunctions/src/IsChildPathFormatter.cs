@@ -30,10 +30,10 @@ namespace SqlFunctions
 			bool isChild = false;
 
 			try {
-				// This tests whether the full path of the attribute value starts with the full
-				// path of the argument. It is a plain string prefix test, so C:\ab passes against
+				// This tests whether the full path of the argument starts with the full
+				// path of the attribute value. It is a plain string prefix test, so C:\ab passes against
 				// C:\a.
-				isChild = parent.GetFullPath().StartsWith(child.GetFullPath());
+				isChild = child.GetFullPath().StartsWith(parent.GetFullPath());
 			} catch(Exception) {
 				// Any failure while resolving either path is treated as not a child.
 				isChild = false;
