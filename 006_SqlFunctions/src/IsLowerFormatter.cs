@@ -27,17 +27,21 @@ namespace SqlFunctions
 
 			int index = 0;
 			char current;
+			bool hasLetter = false;
 			while (index < value.Length) {
 				current = value[index];
-				// Every character must be lowercase, not only the letters. So "abc1" or "a b"
-				// returns ifnotlower.
-				if (!Char.IsLower(current))
-					return ifNotLower;
+				// Only the letters must be lowercase. So "abc1" or "a b"
+				// returns iflower.
+				if (Char.IsLetter(current)) {
+					if (!Char.IsLower(current))
+						return ifNotLower;
+					hasLetter = true;
+				}
 
 				index++;
 			}
 
-			return ifLower;
+			return hasLetter ? ifLower : ifNotLower;
 		}
 	}
 }
