@@ -51,12 +51,11 @@ namespace SqlFunctions
                         }
                     }
                 }
-				// When no values are found, the sum 0 is returned instead of null, despite the
-				// help text.
+				// When no values are found, null is returned, as the help text states.
 				flag = (num2 == 0);
 				if (flag)
 				{
-					result = Utilities.DoubleToString(num);
+					result = null;
 				}
 				else
 				{
