@@ -15,7 +15,7 @@ namespace SqlFunctions
 		while (i < parms.Length)
 		{
 		  object o = parms[i];
-		  // Null arguments become "", so the arr[0] null check below never takes effect.
+		  // Null arguments become "", so the null check below tests the original argument.
 		  arr[i] = converter.W(o, "");
 		  i++;
 		}
@@ -26,7 +26,7 @@ namespace SqlFunctions
 		  return null;
 		}
 
-		if (arr[0] == null)
+		if (parms[0] == null)
 		{
 		  return null;
 		}
