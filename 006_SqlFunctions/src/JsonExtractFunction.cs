@@ -107,6 +107,7 @@ namespace SqlFunctions
 			  else if (data[i] == '[')
 			  {
 				pathMode = true;
+				pBuild = new TextBuilder();
 			  }
 			  else if (pathMode && data[i] == '\'')
 			  {
