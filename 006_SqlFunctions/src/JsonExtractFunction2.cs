@@ -220,7 +220,7 @@ internal class JsonExtractFunction2 : FunctionBase, RssFormatterBase, Collection
     throw new NamedException( "JSON_EXTRACT", "Invalid index value specified.");
    }
   }
-  if (num >= node.GetChildNodes().GetCount()) {
+  if (num < 0 || num >= node.GetChildNodes().GetCount()) {
    throw new NamedException( "JSON_EXTRACT", "Invalid index value specified.");
   }
   return node.GetChild( num);
