@@ -374,6 +374,10 @@ namespace SqlFunctions {
                             }
 
                             this.CopyContent(0);
+                            if (this.tempPosition > this.parserSource.Length) {
+                                this.tempPosition = this.parserSource.Length;
+                                this.beginMarkup = this.tempPosition;
+                            }
                             this.parserState = 13;
                             return;
                         }
@@ -393,6 +397,10 @@ namespace SqlFunctions {
                             // Anything else throws.
                             if( temp.Equals("true") || temp.Equals("false") || temp.Equals("null") ){
                                 this.CopyContent(0);
+                                if (this.tempPosition > this.parserSource.Length) {
+                                    this.tempPosition = this.parserSource.Length;
+                                    this.beginMarkup = this.tempPosition;
+                                }
                                 this.parserState = 13;
                             } else {
                                 throw new ErrorFormatter(10232, "Invalid JSON markup.");
