@@ -444,6 +444,10 @@ namespace SqlFunctions
 							cls = ClassOf(ch);
 						}
 						FlushToken(0);
+						if (position > buffer.Length)
+						{
+							position = buffer.Length;
+						}
 						state = 13;
 						return false;
 					}
@@ -465,6 +469,10 @@ namespace SqlFunctions
 						if (token.Equals("true") || token.Equals("false") || token.Equals("null"))
 						{
 							FlushToken(0);
+							if (position > buffer.Length)
+							{
+								position = buffer.Length;
+							}
 							state = 13;
 						}
 						else
