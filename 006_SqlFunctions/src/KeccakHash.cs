@@ -160,7 +160,7 @@ namespace SqlFunctions
 				{
 					// Top up the partial buffer to one full block before absorbing it.
 					l = BlockSize - BufferLength;
-					Array.Copy(c, 0, this.Buffer, BufferLength, l);
+					Array.Copy(c, e, this.Buffer, BufferLength, l);
 					AbsorbBlock(this.Buffer, BlockSize);
 				}
 				// proceed rest of the message - aligned to blocksize
@@ -170,14 +170,14 @@ namespace SqlFunctions
 					// Round the remaining length down to whole blocks, e.g. 300 bytes at 136
 					// leaves 272 to absorb and 28 to buffer.
 					byte[] m = new byte[(h - l) -((h - l) % BlockSize)];
-					Array.Copy(c, l, m, 0, m.Length);
+					Array.Copy(c, e + l, m, 0, m.Length);
 					AbsorbBlock(m, m.Length);
 				}
 				// keep the tail in the buffer for the next block or the final digest
 				BufferLength = (h - l) % BlockSize;
 				if (BufferLength > 0)
 				{
-					Array.Copy(c, h - BufferLength, this.Buffer, 0, BufferLength);
+					Array.Copy(c, e + h - BufferLength, this.Buffer, 0, BufferLength);
 				}
 			}
 		}
