@@ -193,8 +193,8 @@ namespace SqlFunctions
 				}
 				else
 				{
-					byte[] array2 = new byte[array.Length + 1];
-					ArrayUtils.g(array, 0, array2, 1, array.Length);
+					byte[] array2 = new byte[num];
+					ArrayUtils.g(array, 0, array2, num - array.Length, array.Length);
 					array2[0] = 0;
 					result = array2;
 				}
