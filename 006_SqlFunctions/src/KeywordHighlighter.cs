@@ -22,14 +22,14 @@ namespace SqlFunctions
 			// An empty keyword returns the input unchanged, without escaping.
 			if(Utilities.IsNullOrEmpty(args[0])) return value;
 
-			// The dollar sign is doubled so that Regex.Replace does not read $ in the keyword as a
-			// group substitution.
-			string replacement = "<span style='background-color:#FFFF00'>" + WebUtility.HtmlEncode(args[0]).Replace("$", "$$") + "</span>";
+			// Each match is HTML-encoded and placed in the span with its original casing, so $ in the
+			// text is not read as a group substitution.
+			string replacement = "<span style='background-color:#FFFF00'>{0}</span>";
 			// The keyword is escaped so that regex metacharacters match literally. The \b anchors
 			// restrict matches to whole words, and the match ignores case.
 			string pattern = "\\b" + Utilities.EscapeRegex(args[0]) + "\\b";
 			
-			return System.Text.RegularExpressions.Regex.Replace(value, pattern, replacement, RegexOptions.IgnoreCase);
+			return System.Text.RegularExpressions.Regex.Replace(value, pattern, m => string.Format(replacement, WebUtility.HtmlEncode(m.Value)), RegexOptions.IgnoreCase);
 		}
 	}
 }
