@@ -20,7 +20,7 @@ namespace SqlFunctions {
             }
             string[] parts = new string[5];
             parts[0] = "<a href=\"";
-            parts[1] = parameters[0];
+            parts[1] = System.Net.WebUtility.HtmlEncode(parameters[0]);
             parts[2] = "\">";
             parts[3] = value;
             parts[4] = "</a>";
