@@ -143,8 +143,10 @@ internal sealed class LocalFileService : FileService2, FileService
      */
     public void CopyFile(String url1, String url2, String flags)
     {
-        // Overwriting is allowed only when flags contains "f". The paths are used as given,
-        // without ResolvePath.
+        // Overwriting is allowed only when flags contains "f". The paths are resolved with
+        // ResolvePath.
+        url1 = ResolvePath(url1);
+        url2 = ResolvePath(url2);
         bool overwrite = true;
         if (flags.IndexOf("f") < 0) {
             overwrite = false;
@@ -360,8 +362,8 @@ internal sealed class LocalFileService : FileService2, FileService
         String orig = url;
         FileHandle f = new FileHandle(ResolvePath(url));
         if (f.IsFile()) {
-            // The parent is worked out from the original url, not from the resolved path.
-            url = System.IO.Path.GetDirectoryName(url);
+            // The parent is worked out from the resolved path.
+            url = System.IO.Path.GetDirectoryName(ResolvePath(url));
             url = System.IO.Path.GetFullPath(url);
         }
         return url;
