@@ -23,9 +23,9 @@ namespace SqlFunctions {
             if (!check) {
                 parts = new string[7];
                 parts[0] = "<a href=\"mailto:";
-                parts[1] = parameters[0];
+                parts[1] = System.Net.WebUtility.HtmlEncode(parameters[0]);
                 parts[2] = "?subject=";
-                parts[3] = parameters[1];
+                parts[3] = System.Uri.EscapeDataString(parameters[1] ?? System.String.Empty);
                 parts[4] = "\">";
                 parts[5] = value;
                 parts[6] = "</a>";
@@ -33,7 +33,7 @@ namespace SqlFunctions {
             } else {
                 parts = new string[5];
                 parts[0] = "<a href=\"mailto:";
-                parts[1] = parameters[0];
+                parts[1] = System.Net.WebUtility.HtmlEncode(parameters[0]);
                 parts[2] = "\">";
                 parts[3] = value;
                 parts[4] = "</a>";
