@@ -841,8 +841,9 @@ namespace SqlFunctions
 			if (buildDom)
 			{
 				// The new node takes over the current attribute and namespace lists. For that
-				// reason a fresh attribute list is created right after.
+				// reason fresh attribute and namespace lists are created right after.
 				CurrentNode = new XmlElementNode(CurrentNode, route, Attributes, NamespaceDecls, elementStart, Position, this, LineNumber);
+				NamespaceDecls = new ObjectList();
 			}
 			Attributes = new ObjectList();
 			elementName = "";
