@@ -172,7 +172,7 @@ namespace SqlFunctions {
 						String tableName = tables.TableNameAt(i);
 						String catalogName = tables.CatalogNameAt(i);
 						String schemaName = tables.SchemaNameAt(i);
-						ColumnInfoCollection columns = Context.GetColumnSet(schemaName, catalogName, tableName);
+						ColumnInfoCollection columns = Context.GetColumnSet(catalogName, schemaName, tableName);
 						AddTableMetadata(access, catalogName, schemaName, tableName, true, columns);
 					}
 
@@ -695,7 +695,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class NullStreamWriter : IBlockStream {
 
-		private System.IO.Stream stream;
+		private System.IO.Stream stream = System.IO.Stream.Null;
 
 		public Boolean CanSeek() {
 			return Convert.ToBoolean(false);
@@ -732,8 +732,7 @@ namespace SqlFunctions {
 		}
 
 		public void WriteRange(Byte[] buffer, Int32 offset, Int32 count) {
-			// The stream field is never assigned here, so it must be set before writing or
-			// closing.
+			// The stream field is a null stream, so written data is discarded.
 			stream.Write(buffer, offset, count);
 		}
 
