@@ -44,12 +44,11 @@ namespace SqlFunctions
         //     A System.EventArgs object that contains the event data.
         protected override void OnSelectedObjectsChanged(EventArgs e)
         {
-            // Any new selection clears the required filter and forgets the attribute. From then on
-            // ApplyBrowsableFilters does nothing, because requiredAttribute is null. The button
-            // checked states are left as they were.
+            // Any new selection clears the required filter and then reapplies it from the current
+            // button checked states, which are left as they were.
             base.OnSelectedObjectsChanged(e);
             RemoveBrowsableAttribute(requiredAttribute);
-            requiredAttribute = null;
+            ApplyBrowsableFilters();
         }
 
         /// <summary>
@@ -147,6 +146,7 @@ namespace SqlFunctions
                     showPasswordMenuItem.Text = ResXValue(resources, "showPaswordToolStripMenuItem.Text", "Show Password"
                         );
                     showPasswordMenuItem.Click += new EventHandler(ShowPasswordMenuItem_Click);
+                    ContextMenuStrip = passwordContextMenu;
                     // This runs only when the grid has a ToolStrip. With Show Required unchecked
                     // and the required attribute not yet present, no change is made here.
                     ApplyBrowsableFilters();
