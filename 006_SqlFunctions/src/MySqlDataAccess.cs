@@ -987,11 +987,16 @@ namespace SqlFunctions {
                 throw new NamedException("DataContext", "The connection is already open.");
             }
 
+            ServerConnection conn = null;
             try {
-                m_conn = make_connection(this);
-                m_conn.Connect();
+                conn = make_connection(this);
+                conn.Connect();
+                m_conn = conn;
             } catch (NamedException sqle) {
                 throw new NamedException("DataContext", ErrorFormatter.GetFullString(sqle));
+            } finally {
+                if (conn != null && m_conn != conn)
+                    conn.Close();
             }
         }
         public void Disconnect() {
