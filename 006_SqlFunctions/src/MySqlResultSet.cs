@@ -205,7 +205,7 @@ namespace SqlFunctions
 
 		public bool HasResultRows()
 		{
-			return (state == 1);
+			return (state == 3);
 		}
 
 		public ColumnMetadata GetColumnField(int index)
@@ -666,7 +666,7 @@ namespace SqlFunctions
 					num5 = value.LastIndexOf('.');
 
 					if (num5 > 0 & num5 < (num6 - 1)) {
-						num4 = int.Parse(StringUtil.u(value, num5 + 1));
+						num4 = int.Parse((StringUtil.u(value, num5 + 1) + "00").Substring(0, 3));
 						num3 = int.Parse(StringUtil.h(value, num5 - 2, num5));
 						num2 = int.Parse(StringUtil.h(value, num5 - 5, num5 - 3));
 						num = int.Parse(StringUtil.h(value, 0, num5 - 6));
@@ -675,7 +675,7 @@ namespace SqlFunctions
 						num2 = int.Parse(StringUtil.h(value, num6 - 5, num6 - 3));
 						num = int.Parse(StringUtil.h(value, 0, num6 - 6));
 					}
-					if (num < 0) {
+					if (num < 0 || value[0] == '-') {
 						num2 = -num2;
 						num3 = -num3;
 						num4 = -num4;
