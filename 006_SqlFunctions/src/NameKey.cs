@@ -5,13 +5,13 @@ using System.Resources;
 
 namespace SqlFunctions {
   /// <summary>
-  /// Equality compares names, but the hash is reference-based. Two equal keys can still land in
-  /// different hash buckets.
+  /// Equality compares names, and the hash is name-based. Two equal keys land in the same
+  /// hash bucket.
   /// </summary>
   internal class NameKey {
     private string name;
     public override int GetHashCode() {
-      return base.GetHashCode();
+      return name == null ? 0 : name.GetHashCode();
     }
     public override bool Equals(object other) {
       // The cast throws for a non-NameKey argument. A null argument throws too.
