@@ -54,8 +54,8 @@ namespace SqlFunctions
                 if (current == 0)
                 {
                     bool terminated = true;
-                    // If a zero is followed by a nonzero byte, that byte is consumed and not
-                    // stored. Only the first zero goes into the buffer here, and once more below.
+                    // If a zero is followed by a nonzero byte, the zeros read so far go into the
+                    // buffer here, and the nonzero byte goes in below.
                     for (int index = 1; index < terminatorLength; index++)
                     {
                         int next = this.ReadByte();
@@ -63,6 +63,12 @@ namespace SqlFunctions
                         {
                             terminated = false;
                             buffer.pj(current);
+                            for (int zero = 1; zero < index; zero++)
+                            {
+                                buffer.pj(0);
+                            }
+
+                            current = next;
                             break;
                         }
                     }
