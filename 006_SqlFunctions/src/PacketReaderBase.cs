@@ -265,7 +265,7 @@ namespace SqlFunctions
         /// <returns>The 4-byte single-precision floating-point value.</returns>
         public float ReadSingleScaled()
         {
-            byte[] buffer = ReadChunk(4);
+            byte[] buffer = ReadBytes(4);
             // Converted through a reversed copy so BitConverter sees little-endian order.
             float result = GetSingleBE(buffer, 0);
             return result;
@@ -277,7 +277,7 @@ namespace SqlFunctions
         /// <returns>The eight-byte floating point value.</returns>
         public double ReadDoubleScaled()
         {
-            byte[] buffer = ReadChunk(8);
+            byte[] buffer = ReadBytes(8);
             double result = GetDoubleBE(buffer, 0);
             return result;
         }
