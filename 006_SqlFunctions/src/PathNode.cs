@@ -246,7 +246,7 @@ namespace SqlFunctions {
        }
       }
       found = lastChild;
-      int lastIndex = found.parent.childCount - offset;
+      int lastIndex = found.parent.childCount - offset - 1;
       while (found != null) {
        if (found.MatchesName(segment)) {
         if (offset == 0) {
