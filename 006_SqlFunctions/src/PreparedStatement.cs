@@ -405,6 +405,7 @@ namespace SqlFunctions
                     call.E("@");
                     call.E(name);
                 }
+                else if(null == parameter.GetValueText()) {call.E("NULL");}
                 else if(parameter.IsStringType())
                 {
                     call.E("'");
