@@ -72,6 +72,7 @@ namespace SqlFunctions
 				}
 				c++;
 			}
+			index = c;
 			
 			// After a window runs out, advance current past it and rebuild; null when the bound is
 			// passed.
