@@ -861,6 +861,7 @@ private bool LoadNextPage()
   if (pageCache != null && this.pageIndex < pageCache.GetPageCount())
   {
     CachedPage page = (CachedPage)pageCache.GetPage(this.pageIndex);
+    this.pageRowStart += (pageRows == null) ? 0 : pageRows.GetCount();
     columnBindings = page.bindings;
     pageRows = page.rows;
     rowIndex = 0;
