@@ -35,7 +35,7 @@ namespace SqlFunctions
 
 			for (int index = 0; index < values.Length; index++) {
 				result += "<img src='";
-				result += WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + values[index] + "&choe=" + encoding + "");
+				result += WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + WebUtility.UrlEncode(values[index]) + "&choe=" + encoding + "");
 				result += "'>";
 			}
 			return result;
