@@ -20,9 +20,9 @@ namespace SqlFunctions {
             SqlColumn i;
             bool l = !(c is SqlWildcardColumn);
             if (!l) {
-                // Outside of function arguments a wildcard is mapped even with no match found.
+                // Outside of function arguments a wildcard is mapped when a match is found.
                 l = !(State == RewriteState.Formula);
-                if (l) {
+                if (l && g != null) {
                     e = MapColumn(g, c);
                 }
             } else {
