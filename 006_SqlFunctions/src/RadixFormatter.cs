@@ -33,9 +33,15 @@ using System.Data.CData.MySQL;
             long remaining = number;
             Asn1Codec.TypedStack2<string> digits = new Asn1Codec.TypedStack2<string>();
             TextBuilder builder = new TextBuilder(0);
+            if (radix < 2) {
+                throw new ArgumentOutOfRangeException("radix");
+            }
             while (remaining != 0L) {
-                digits.Push(Digits[(int)(remaining % radix)].ToString());
+                digits.Push(Digits[(int)Math.Abs(remaining % radix)].ToString());
                 remaining /= radix;
+            }
+            if (number < 0L) {
+                digits.Push("-");
             }
             while (digits.Count() > 0) {
                 builder.Append(digits.Pop());
@@ -51,6 +57,12 @@ using System.Data.CData.MySQL;
             long multiplier = 1L;
             for (int index = chars.Length - 1; index >= 0; index--) {
                 int digit = Digits.IndexOf(chars[index]);
+                if (digit >= 36 && radix <= 36) {
+                    digit -= 26;
+                }
+                if (digit < 0 || digit >= radix) {
+                    throw new FormatException("Invalid digit for the input radix.");
+                }
                 result += digit * multiplier;
                 multiplier *= radix;
             }
