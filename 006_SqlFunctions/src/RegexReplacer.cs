@@ -86,8 +86,8 @@ return result;
 		/// </summary>
 		public void ReplaceAll(SpecWriter writer, String replacement) {
 this.Reset();
-writer.wb(this.TextBeforeMatch());
 do {
+writer.wb(this.TextBeforeMatch());
 this.AppendReplacement(writer, replacement);
 }
 while (this.MoveNext());
@@ -97,7 +97,12 @@ this.Reset();
 		
 		public String Replace(String replacement) {
 SpecWriter writer = new SpecWriter();
+if (this.HasMatch()) {
 this.ReplaceAll(writer, replacement);
+}
+else {
+writer.wb(this.RemainingText());
+}
 String result = writer.P();
 return result;
 }
