@@ -1517,7 +1517,7 @@ namespace SqlFunctions
 				EvdeFen.Sql.SqlCacheStatement cache = new EvdeFen.Sql.SqlCacheStatement(null);
 				cache.SetTable(this.GetDestinationTable());
 				cache.SetUseTempTable(this.settings.UseTempTable);
-				EvdeFen.Sql.SqlStatement source = this.GetSourceStatement();
+				EvdeFen.Sql.SqlStatement source = (EvdeFen.Sql.SqlStatement)this.GetSourceStatement().Clone();
 				EvdeFen.Sql.SqlConditionNode lower = null;
 				EvdeFen.Sql.SqlConditionNode upper = null;
 				EvdeFen.Sql.SqlColumn column = this.GetTimeColumn();
@@ -1569,8 +1569,8 @@ namespace SqlFunctions
 							criteria = new EvdeFen.Sql.SqlCondition(criteria, EvdeFen.Sql.SqlLogicalOperator.And, upper);
 						}
 					}
-					// The source statement object is changed in place, so its criteria now include
-					// the time bounds for every later use of the same statement.
+					// The time bounds are set on a copy of the source statement, so the original
+					// keeps only the user's own criteria.
 					source.SetCriteria(criteria);
 				}
 				cache.SetCacheStatement(source);
@@ -1631,19 +1631,8 @@ namespace SqlFunctions
 				{
 					parser = this.BuildQuery(previous, null);
 				}
-				// Only the slice times are converted to UTC here. The first request's times come
-				// from startDate and endDate, which PrepareQuery already converted.
-				if (this.owner.Context.GetBooleanProperty("convertdatetimetogmt", false))
-				{
-					if (minTime != null)
-					{
-						minTime = minTime.ToUtcValue();
-					}
-					if (maxTime != null)
-					{
-						maxTime = maxTime.ToUtcValue();
-					}
-				}
+				// The slice times come from the previous upper bound and endDate, which are
+				// already in the converted zone, so they are used as they are.
 				ReplicateCommand.ReplicateRequest request = new ReplicateCommand.ReplicateRequest(parser, minTime, maxTime, hasMore);
 				return request;
 			}
@@ -1659,6 +1648,18 @@ namespace SqlFunctions
 				// The cache statement is cloned so that replacing its criteria does not change the
 				// previous request's query.
 				EvdeFen.Sql.SqlCacheStatement cache = (EvdeFen.Sql.SqlCacheStatement)((EvdeFen.Sql.SqlStatement)request.Query.GetCache()).Clone();
+				EvdeFen.Sql.SqlConditionNode filter = this.GetSourceStatement().GetCriteria();
+				if (filter != null)
+				{
+					if (criteria == null)
+					{
+						criteria = filter;
+					}
+					else
+					{
+						criteria = new EvdeFen.Sql.SqlCondition(filter, EvdeFen.Sql.SqlLogicalOperator.And, criteria);
+					}
+				}
 				cache.GetCacheStatement().SetCriteria(criteria);
 				cache.SetUseTempTable(this.settings.UseTempTable);
 				EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
