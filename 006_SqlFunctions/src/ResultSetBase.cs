@@ -242,6 +242,7 @@ namespace SqlFunctions {
       target.Statement = Statement;
       target.Columns = Columns;
       target.Options = Options;
+      target.IgnoredTypeCodes = IgnoredTypeCodes;
       if (ValueFormat != null) {
         target.ValueFormat = ValueFormat.Clone ();
       }
