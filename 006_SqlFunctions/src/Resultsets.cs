@@ -338,11 +338,11 @@ namespace SqlFunctions {
 						ColumnInfo info = colMeta.GetInfo();
 						// Conversion runs only when a type was asked for, or found in metadata,
 						// and it differs from def. It goes through a string form and uses the
-						// metadata scale, so info must not be null at this point.
+						// metadata scale, or no scale when the column has no metadata.
 						bool needsConversion = (dataType != NoValue && dataType != def);
 						if(needsConversion){
 							retVal = ValueConverter2.Instance.FormatValue(retVal);
-							int scale = info.GetScale();
+							int scale = info != null ? info.GetScale() : 0;
 							retVal = ValueConverter2.Instance.ConvertValue((string)retVal, dataType, scale);
 						}
 					}
@@ -361,9 +361,8 @@ namespace SqlFunctions {
 				else if(colMeta.SqlConstant != null && colMeta.EvaluateConstant) {
 					retVal = colMeta.SqlConstant.GetValueAsString((string)null);
 					ColumnInfo info = colMeta.GetInfo();
-					// This branch checks for -1 and not NoValue, so a constant read without a type
-					// converts to NoValue and not to the metadata's type.
-					if(dataType == -1){
+					// A constant read without a type converts to the metadata's type.
+					if(dataType == -1 || dataType == NoValue){
 						dataType = info.GetDataType();
 					}
 					int scale = info.GetScale();
