@@ -119,7 +119,8 @@ namespace SqlFunctions
 			try
 			{
 				S3Request s3 = new S3Request(url);
-				s3.SetPublicRead();
+				s3.OpenWriteStream().Close();
+				s3.Send();
 			}
 			catch (Exception)
 			{
@@ -249,6 +250,7 @@ namespace SqlFunctions
 				rtn.secretKey = secretKey;
 				rtn.accessKey = GetAccessKey();
 				rtn.host = host;
+				rtn.virtualHost = virtualHost;
 				rtn.path = "/";
 				return rtn;
 			}
@@ -259,7 +261,7 @@ namespace SqlFunctions
 				bldr.Scheme = scheme;
 				bldr.Host = host;
 				bldr.Port = port;
-				bldr.Path = path;
+				bldr.Path = (virtualHost || bucket == null) ? path : "/" + bucket + path;
 				bldr.Query = GetSubResourceQuery();
 				Uri uri = bldr.Uri;
 				return uri;
@@ -283,6 +285,7 @@ namespace SqlFunctions
 					if (idx > 0)
 					{
 						bucket = path.Substring(0, idx);
+						this.path = path.Substring(idx);
 					}
 				}
 			}
