@@ -70,18 +70,21 @@ internal sealed class SchemaCache : TimedCacheNode {
   {
    tablesState = 1;
    TablesByName.Clear();
+   missingTables.Clear();
    tablesState = 1;
   }
   if (HasElapsed(tableSummariesLoadedAt, c))
   {
    tableSummariesState = 1;
    TableSummariesByName.Clear();
+   missingTableSummaries.Clear();
    tableSummariesState = 1;
   }
   if (HasElapsed(proceduresLoadedAt, c))
   {
    proceduresState = 1;
    Procedures.Clear();
+   missingProcedures.Clear();
    proceduresState = 1;
   }
  }
