@@ -826,7 +826,7 @@ namespace SqlFunctions
 				new ColumnDefinition("IsRowVersion", "FALSE", 255, 3),
 				new ColumnDefinition("DataType", "DataType", 255, 1001),
 				new ColumnDefinition("NonVersionedProviderType", "DataType", 255, 1001),
-				new ColumnDefinition("AllowDBNull", "CASE WHEN IsNullable = 1 THEN 'YES' ELSE 'NO' END", 255, 3),
+				new ColumnDefinition("AllowDBNull", "CAST(IsNullable AS BOOL)", 255, 3),
 				new ColumnDefinition("ProviderType", "DataType", 255, 1001),
 				new ColumnDefinition("IsExpression", "FALSE", 255, 3),
 				new ColumnDefinition("IsHidden", "IsHidden", 255, 3),
