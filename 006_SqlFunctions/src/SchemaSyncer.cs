@@ -63,8 +63,8 @@ namespace SqlFunctions {
         /// <param name="options">The caching options.</param>
         /// <returns>The batch result.</returns>
         public virtual BatchResult ExecuteBulkCopy(IResultSet resultSet, SqlTable table, ExecutionOptions options) {
-            // The state is created once and kept for the life of this instance, so created,
-            // truncated and backup flags carry over between calls.
+            // The state is created once and kept for the life of this instance, so created and
+            // truncated flags carry over between calls; a cleaned-up backup does not.
             if (cacheState == null) {
                 cacheState = new TableCacheState();
             }
@@ -82,6 +82,7 @@ namespace SqlFunctions {
             // has already restored it and rethrown, so this line is not reached.
             if (!options.IsReadOnly && cacheState.backupTable != null) {
                 cacheState.backupTable.Cleanup(table);
+                cacheState.backupTable = null;
             }
             return result;
         }
