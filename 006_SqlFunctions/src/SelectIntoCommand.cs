@@ -55,6 +55,7 @@ namespace SqlFunctions {
 			// Only the "csv" provider is accepted; any other throws.
 			EvdeFen.Sql.IDataAccess access = SelectIntoCommand.CreateExportAccess(this.exportProvider, this.exportConnectionString);
 			access.Connect();
+			try {
 			EvdeFen.Sql.ColumnInfo[] columns = results.GetMetadata();
 			// The target table is created from the result metadata before any row is inserted. The
 			// insert is prepared once and reused for every row.
@@ -75,9 +76,11 @@ namespace SqlFunctions {
 				}
 				rowsAffected += access.ExecuteQuery(insertQuery, parameters, 0).GetRowsAffected();
 			}
-			access.Disconnect();
 			// The caller receives only the inserted row count, not the selected rows.
 			return new EmptyDataReader(rowsAffected);
+			} finally {
+				access.Disconnect();
+			}
 		}
 		
 		private static string BuildCreateTableSql(EvdeFen.Sql.SqlTable table, EvdeFen.Sql.ColumnInfo[] columns)
