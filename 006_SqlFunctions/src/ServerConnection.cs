@@ -431,8 +431,9 @@ namespace SqlFunctions
                                     "Invalid authentication switch request packet", new object[0]);
                     }
 
-                    // The length passed here is the first response's length, not the new packet's.
-                    status = PacketHelpers.ReadMarkerByte(network.GetResponseQueue().Read(true), response.Length);
+                    // The reply to the password replaces the first response.
+                    response = network.GetResponseQueue().Read(true);
+                    status = PacketHelpers.ReadMarkerByte(response, response.Length);
                 }
                 // Any status other than 0 (OK) fails the login. On 255, the server's code and
                 // message go into the exception text.
@@ -790,7 +791,7 @@ namespace SqlFunctions
                                     NextToken(
                                         tokenizer);
                             }
-                            if (type.EqualsIgnoreCase("DECIMAL")) {
+                            if (type.EqualsIgnoreCase("DECIMAL") && !token.Equals(")")) {
                                 scale =
                                     token.Value;
                             }
