@@ -16,7 +16,9 @@ namespace SqlFunctions {
             }
             args[0] = args[0].ToUpper();
             string code = args[0][0].ToString();
-            for (int index = 1; index < args[0].Length && code.Length < 4; index++) {
+            char last = '\0';
+            for (int index = 0; index < args[0].Length && code.Length < 4; index++) {
+                int before = code.Length;
                 switch (args[0][index]) {
                     case 'B':
                     case 'F':
@@ -48,6 +50,13 @@ namespace SqlFunctions {
                     case 'R':
                         code += '6';
                         break;
+                }
+                char current = code.Length > before ? code[code.Length - 1] : '\0';
+                if (current != '\0' && (index == 0 || current == last)) {
+                    code = code.Substring(0, before);
+                }
+                if (current != '\0' || (args[0][index] != 'H' && args[0][index] != 'W')) {
+                    last = current;
                 }
             }
             while (code.Length < 4) {
