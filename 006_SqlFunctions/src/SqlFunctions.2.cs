@@ -451,9 +451,9 @@ namespace SqlFunctions
 				if (flag3)
 				{
 					ColumnInfoCollection columns = columnsByTable.Get(text);
-					// Remove takes the column out of the collection, so the shared map changes on
-					// every visit and a second reference to the same column name finds nothing.
-					ColumnInfo columnInfo = columns.Remove(column.GetColumnName());
+					// The lookup leaves the collection as it is, so the shared map stays intact for
+					// later references to the same column name and for later queries.
+					ColumnInfo columnInfo = columns.Get(column.GetColumnName());
 					bool flag4 = false;
 					bool flag5 = columnInfo != null && columnInfo.GetIsKey();
 					if (flag5)
