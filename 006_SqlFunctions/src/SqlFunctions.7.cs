@@ -73,15 +73,15 @@ namespace SqlFunctions
                 for (int index = 0; index < value.Length; index++)
                 {
                     char character = value[index];
-                    //If this one character is not uppercase then the string is not uppercase.
-                    if (!char.IsUpper(character))
+                    //If this one letter is not uppercase then the string is not uppercase.
+                    if (char.IsLetter(character) && !char.IsUpper(character))
                     {
                         return ifFalse;
                     }
                 }
             }
 
-            return ifTrue;
+            return value.Any(char.IsLetter) ? ifTrue : ifFalse;
         }
     }
 
