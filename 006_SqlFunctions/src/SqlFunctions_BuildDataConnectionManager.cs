@@ -145,8 +145,8 @@ namespace SqlFunctions {
 
 
             var defaultCulture = CultureInfo.CurrentCulture;
-            // This copies the current culture, so both converters format with the current culture.
-            CultureInfo InvariantCulture = defaultCulture;
+            // The first converter formats with the current culture, the second with the invariant culture.
+            CultureInfo InvariantCulture = CultureInfo.InvariantCulture;
             factory = ValueConverter2.Instance.Clone();
             // Neither converter converts to GMT on read; GMT on write follows the connection
             // property.
