@@ -187,6 +187,10 @@ namespace SqlFunctions
     /// </summary>
     public static int ParseBinaryFormat(string dataType)
     {
+      if (dataType == null)
+      {
+        return 0;
+      }
       int length = dataType.Length;
       if (length > 6 && Utilities.EqualsIgnoreCase("binary", StringUtil.h(dataType, 0, 6)))
       {
