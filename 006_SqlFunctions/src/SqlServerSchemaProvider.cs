@@ -405,8 +405,8 @@ namespace SqlFunctions {
       // then 2000.
       columnSize = reader.GetIntOrDefault("datetime_precision", reader.GetIntOrDefault("numeric_precision", reader.GetIntOrDefault("character_maximum_length", 2000)));
       isKey = reader.GetIntOrDefault("IS_KEY", 0) == 1;
-      // This condition is always true, so columnSize is never reset to 4000 here.
-      flag = columnSize != 16 || !(columnSize < 0);
+      // A size of 16 or a negative size, such as that of nvarchar(max), becomes 4000.
+      flag = columnSize != 16 && !(columnSize < 0);
       if (!flag) {
         columnSize = 4000;
       }
