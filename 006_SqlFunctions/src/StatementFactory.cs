@@ -189,7 +189,7 @@ namespace SqlFunctions
                 {
                     create = new CacheSelectCommand();
                 }
-                else if (config.GetBooleanProperty("IncludeDualTable", false) && parser.GetSelect().GetTableName().ToLower().Equals("dual"))
+                else if (config.GetBooleanProperty("IncludeDualTable", false) && parser.GetSelect().GetTableName() != null && parser.GetSelect().GetTableName().ToLower().Equals("dual"))
                 {               
                     create = new DualTableCommand();
                 }
