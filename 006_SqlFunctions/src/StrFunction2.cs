@@ -73,6 +73,10 @@ namespace SqlFunctions {
             text += ".";
             double fraction = number % 1d;
             fraction = RoundTo(decimals, fraction);
+            if (fraction >= 1d) {
+                fraction -= 1d;
+                text = ToText(integerPart + 1) + ".";
+            }
             int digits = System.Math.Min(length, decimals);
             return sign + text + ToText(ToLong((fraction + 1d) * System.Math.Pow(10d, digits))).Substring(1);
         }
