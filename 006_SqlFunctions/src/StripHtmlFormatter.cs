@@ -23,15 +23,15 @@ namespace SqlFunctions {
 			if (value.Length > 0) {
 
 				int start = result.IndexOf('<');
-				int end = result.IndexOf('>');
+				int end = start >= 0 ? result.IndexOf('>', start) : -1;
 				
-				// Each pass removes the first '<' through the first '>'. The loop stops when no
+				// Each pass removes the first '<' through the first '>' after it. The loop stops when no
 				// '>' follows a '<'. For example, "a<b>c" gives "ac".
 				while (start >= 0 && end > 0 && end > start) {
 				
 					result = StringUtil.Substring(result, 0, start) + StringUtil.Substring(result, (end+1));
 					start = result.IndexOf('<');
-					end = result.IndexOf('>');
+					end = start >= 0 ? result.IndexOf('>', start) : -1;
 				}
 			}
 
