@@ -19,7 +19,7 @@ namespace SqlFunctions
 			{
 				throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");
 			}
-			string result = "<span style=" + parameters[0] + ">" + value + "</span>";
+			string result = "<span style=\"" + parameters[0] + "\">" + value + "</span>";
 			return result;
 		}
 	}
