@@ -64,7 +64,7 @@ namespace SqlFunctions
 			// A comment is recognised when the element is "!--" and the tag ends with -->. It is
 			// then coloured as a single span instead of being split into its parts.
 			if (element == "!--" && endTag == "-->") {
-				result += "<span style='color:" + colors["comment"] + "'>&lt;--" + EscapeMarkup(arguments) + "--&gt; </span>";
+				result += "<span style='color:" + colors["comment"] + "'>&lt;!--" + EscapeMarkup(arguments) + "--&gt;</span>";
 			}
 			else {
 				result += "<span style='color:" + colors["tag"] + "'>" + startTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
