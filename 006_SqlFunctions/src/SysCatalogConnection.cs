@@ -593,7 +593,7 @@ namespace SqlFunctions
                 ExtraInfoMap native_properties = new ParameterBuilder(connection).Build(stmt, command_type, parameters);
                 native_properties.a("Table", virtual_table);
 
-                result = base.ExecuteInternal(query, parameters, options, sys_file, native_properties);
+                result = this.ExecuteInternal(query, parameters, options, sys_file, native_properties);
             }
 
             // A null result means no script handled the statement, for example when sys_tables.rsd
