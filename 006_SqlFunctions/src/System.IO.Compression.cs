@@ -662,10 +662,10 @@ namespace SqlFunctions
         public static TruthValue And(DynamicValue expr1, DynamicValue expr2)
         {
             TruthValue returnValue;
-            if (expr1.Equals(True) || expr2.Equals(True))
-                returnValue = True;
-            else if (expr1.Equals(False) && expr2.Equals(False))
+            if (expr1.Equals(False) || expr2.Equals(False))
                 returnValue = False;
+            else if (expr1.Equals(True) && expr2.Equals(True))
+                returnValue = True;
             else
                 returnValue = Unknown;
             return returnValue;
@@ -674,9 +674,9 @@ namespace SqlFunctions
         public static TruthValue Or(DynamicValue expr1, DynamicValue expr2)
         {
             TruthValue returnValue;
-            if (expr1.Equals(True) && expr2.Equals(True))
+            if (expr1.Equals(True) || expr2.Equals(True))
                 returnValue = True;
-            else if (expr1.Equals(False) || expr2.Equals(False))
+            else if (expr1.Equals(False) && expr2.Equals(False))
                 returnValue = False;
             else
                 returnValue = Unknown;
