@@ -488,11 +488,12 @@ public class MySQLConnectionStringBuilder: DbConnectionStringBuilder {
     }
   }
   /// <summary>
-  /// This resets only the backing fields and the hidden option store, setting each field to the
-  /// same default as its DefaultValue attribute. Setting the store to null lets
+  /// This resets the base collection, the backing fields and the hidden option store, setting each
+  /// field to the same default as its DefaultValue attribute. Setting the store to null lets
   /// UndocumentedProperties create a fresh dictionary on its next read.
   /// </summary>
   public override void Clear() {
+    base.Clear();
     _Database = "";
     _IntegratedSecurity = false;
     _Location = "";
