@@ -254,11 +254,14 @@ namespace SqlFunctions
         {
             SqlTable table = statement.GetTable();
             string key = table.GetName().ToLower();
-            // With IF NOT EXISTS, no error is raised. RegisterTable then puts a new empty table in
-            // place of the existing one, and its rows are dropped.
+            // With IF NOT EXISTS, no error is raised and the existing table is kept with its rows.
             if (tables.ContainsKey(key) && !statement.GetCreateIfNotExists())
             {
                 throw ErrorFactory.W("ExecuteException", "The table [{0}] already exists.", new object[] { table.GetName() });
+            }
+            if (tables.ContainsKey(key))
+            {
+                return;
             }
             ExpressionList<ColumnInfo> columns = new ExpressionList<ColumnInfo>();
             // Ordinals count from zero in the order of the column definitions.
