@@ -526,7 +526,7 @@ namespace SqlFunctions
 			}
 			else
 			{
-				state = true;
+				state = alerttype == (uint)TlsProtocolUtilities.ZeroValue;
 			}
 			return state;
 		}
@@ -986,8 +986,12 @@ namespace SqlFunctions
 						Fail(47, "Unsupported extension: EXT_HEARTBEAT");
 						break;
 					case 16:
-						Fail(47, "Unsupported extension: EXT_ALPN");
+					{
+						ByteBuffer2 alpnBuf = new ByteBuffer2((byte[])tev.f(extId));
+						alpnBuf.ReadInt16();
+						negotiatedProtocol = ByteUtils.wC(alpnBuf.ReadBytesExact(alpnBuf.ReadByte()));
 						break;
+					}
 					default:
 						Fail(47, "Unsupported extension: " + id);
 						break;
