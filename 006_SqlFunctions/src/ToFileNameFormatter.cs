@@ -44,7 +44,7 @@ namespace SqlFunctions {
                         cleaned += "_";
                     }
                 }
-                result = cleaned.ToLower();
+                result = cleaned;
             }
             return result;
         }
