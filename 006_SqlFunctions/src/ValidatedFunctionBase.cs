@@ -90,7 +90,7 @@ namespace SqlFunctions {
     protected void ValidateArguments(object[] args) {
       // A null argument array is counted as zero arguments.
       int len = args == null ? 0 : args.Length;
-      // Fixed-count functions get a specific message; counts 6 and above 8 have no check here, so
+      // Fixed-count functions get a specific message; counts above 8 have no check here, so
       // those lengths are never rejected.
       if(_min == _max) {
         if(_min == 0 && len != 0)
@@ -105,6 +105,8 @@ namespace SqlFunctions {
           throw ErrorMessages.CreateError("Function", ErrorMessages.Format("You must set four parameters.", new object[0]), new object[0]);
         if(_min == 5 && len != 5)
           throw ErrorMessages.CreateError("Function", ErrorMessages.Format("You must set five parameters.", new object[0]), new object[0]);
+        if(_min == 6 && len != 6)
+          throw ErrorMessages.CreateError("Function", ErrorMessages.Format("You must set six parameters.", new object[0]), new object[0]);
         if(_min == 7 && len != 7)
           throw ErrorMessages.CreateError("Function", ErrorMessages.Format("You must set seven parameters.", new object[0]), new object[0]);
         if(_min == 8 && len != 8)
