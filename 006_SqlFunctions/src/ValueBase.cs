@@ -1119,8 +1119,14 @@ namespace SqlFunctions
             }
             public override int CompareValues(DynamicValue left, DynamicValue right)
             {
-                // int subtraction is unchecked by default, so differences beyond the int range
-                // wrap around before the sign is taken.
+                // Two int values are compared directly, so differences beyond the int range
+                // cannot wrap around.
+                object leftRaw = left.GetValue();
+                object rightRaw = right.GetValue();
+                if (leftRaw is int && rightRaw is int)
+                {
+                    return ((int)leftRaw).CompareTo((int)rightRaw);
+                }
                 int difference = (int)SubtractValues(left, right);
                 int sign = difference == 0 ? 0 : difference > 0 ? 1 : -1;
                 return sign;
