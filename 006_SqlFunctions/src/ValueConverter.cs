@@ -79,7 +79,7 @@ namespace SqlFunctions
     		if (obj is string)
         	    return (int)GetValueConverter().ConvertValue(obj.ToString(), 11, 0);
     		if (obj is DateValue)
-        	    return (int)((DateValue)obj).Ticks();
+        	    return System.Convert.ToInt32(((DateValue)obj).Ticks());
     		if (obj is DateTime)
         	    return System.Convert.ToInt32(((DateTime)obj).Ticks);
     	    if (obj is TimeSpan)
