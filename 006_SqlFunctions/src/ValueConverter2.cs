@@ -203,7 +203,7 @@ namespace SqlFunctions {
 						result = ParseBinary(value);
 						break;
 					default:
-						if (replaceInvalidDatesWithNull) {
+						if (replaceInvalidTypesWithNull) {
 							result = null;
 						} else {
 							result = value;
