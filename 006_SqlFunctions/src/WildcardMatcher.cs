@@ -54,8 +54,8 @@ namespace SqlFunctions
                         {
                             return false;
                         }
-                        char low = pattern[patternIndex];
-                        char current = text[textIndex];
+                        char low = ignoreCase ? char.ToUpper(pattern[patternIndex]) : pattern[patternIndex];
+                        char current = ignoreCase ? char.ToUpper(text[textIndex]) : text[textIndex];
                         if (low == current)
                         {
                             matched = true;
@@ -68,7 +68,7 @@ namespace SqlFunctions
                                 {
                                     return false;
                                 }
-                                char high = pattern[patternIndex + 2];
+                                char high = ignoreCase ? char.ToUpper(pattern[patternIndex + 2]) : pattern[patternIndex + 2];
                                 if (((low <= current) && (high >= current)) || ((low >= current) && (high <= current)))
                                 {
                                     matched = true;
