@@ -43,28 +43,43 @@ using System.Data.CData.MySQL;
             script.Append("</div>\r\n");
             script.Append("<script>\r\n");
             script.Append("    YAHOO.util.Event.onDOMReady(function(){\r\n");
-            script.Append("        var " + id + "Button = new YAHOO.widget.Button({\r\n");
+            script.Append("        var button = new YAHOO.widget.Button({\r\n");
             script.Append("            type: '" + buttonType + "',\r\n");
-            script.Append("            label: '" + label + "',\r\n");
-            script.Append("            id: '" + id + "',\r\n");
-            script.Append("            name: '" + id + "',\r\n");
+            script.Append("            label: '" + EscapeJs(label) + "',\r\n");
+            script.Append("            id: '" + EscapeJs(id) + "',\r\n");
+            script.Append("            name: '" + EscapeJs(id) + "',\r\n");
             check = !buttonType.ToLower().Equals("link");
             if (!check) {
-                script.Append(" href: '" + href + "',\r\n");
+                script.Append(" href: '" + EscapeJs(href) + "',\r\n");
             } else {
-                script.Append(" value: '" + id + "value',\r\n");
+                script.Append(" value: '" + EscapeJs(id) + "value',\r\n");
             }
-            script.Append("container: '" + id + "Holder'\r\n");
+            script.Append("container: '" + EscapeJs(id) + "Holder'\r\n");
             script.Append("});\r\n");
             check = Utilities.IsNullOrEmpty(callback);
             if (!check) {
-                script.Append(id + "Button.on('click', '" + callback + "');\r\n");
+                script.Append("button.on('click', '" + EscapeJs(callback) + "');\r\n");
             }
             script.Append("});\r\n");
             script.Append("</script>\r\n");
-            script.Append("<div id='" + id + "Holder'></div>\r\n");
+            script.Append("<div id='" + EscapeHtml(id) + "Holder'></div>\r\n");
             string result = resourceTags + script.ToString();
             return result;
+        }
+        private static string EscapeJs(string s) {
+            if (s == null) {
+                return "";
+            }
+            return s.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"")
+                .Replace("<", "\\x3C").Replace(">", "\\x3E").Replace("\r", "\\r").Replace("\n", "\\n")
+                .Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
+        }
+        private static string EscapeHtml(string s) {
+            if (s == null) {
+                return "";
+            }
+            return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")
+                .Replace("'", "&#39;").Replace("\"", "&quot;");
         }
     }
 }
