@@ -46,12 +46,12 @@ namespace SqlFunctions {
             // The value is converted from its string form, whatever its original type.
             string sVal = System.Convert.ToString(o);
             hasValue= o is DateValue;
+            ValueConverter2 converter = castConverter.Clone();
             if (hasValue){
-                // The GMT-on-write flag lives on the shared static clone. It is set only for date
-                // values and keeps its last setting for later non-date calls.
-                castConverter.SetGmtOnWrite(((DateValue) o).ToDateTime().Kind == System.DateTimeKind.Utc);
+                // The GMT-on-write flag is set on a per-call copy, and only for date values.
+                converter.SetGmtOnWrite(((DateValue) o).ToDateTime().Kind == System.DateTimeKind.Utc);
             }
-            return castConverter.ConvertValue(sVal, dataType, scale);       
+            return converter.ConvertValue(sVal, dataType, scale);       
         }
     }
 
