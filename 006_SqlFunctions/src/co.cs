@@ -699,9 +699,10 @@ namespace SqlFunctions
 						else
 						{
 							record.keyValues[index] = (string)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR);
-							// Key values are joined with no separator. For example, "1" + "23" and
-							// "12" + "3" both give the key "123".
-							key += record.keyValues[index];
+							// Each key value is prefixed with its length, so "1" + "23" and "12" + "3"
+							// give different keys. A null value is written as "N".
+							string keyValue = record.keyValues[index];
+							key += keyValue == null ? "N" : keyValue.Length + ":" + keyValue;
 						}
 					}
 					// Rows with the same key end up as one entry, and the later row replaces the
