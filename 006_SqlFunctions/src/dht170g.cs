@@ -521,7 +521,7 @@ namespace SqlFunctions
 				}
 				else if (this.expectedLength == -1)
 				{
-					result = true;
+					result = this.buffer.n() == 0L;
 				}
 				else if (this.buffer.n() < this.expectedLength)
 				{
