@@ -89,20 +89,24 @@ namespace SqlFunctions
                     }
                     // The six header bytes are SEQUENCE tag+length plus two INTEGER tag+length
                     // pairs. The single length byte only holds short-form DER, so the sequence
-                    // content (r+s+4) must stay below 128. For 20-byte halves that is 44, so the
-                    // total is 46 bytes.
-                    signature = new byte[rBytes.Length + sBytes.Length + 6];
+                    // content (r+s+4) must stay below 128. For 20-byte halves that is 44 to 46, so
+                    // the total is 46 to 48 bytes.
+                    int rPad = (rBytes[0] & 128) != 0 ? 1 : 0;
+                    int sPad = (sBytes[0] & 128) != 0 ? 1 : 0;
+                    signature = new byte[rBytes.Length + sBytes.Length + rPad + sPad + 6];
                     int offset = 0;
                     signature[offset++] = 48;
-                    signature[offset++] = (byte)((rBytes.Length + sBytes.Length + 4) & 255);
+                    signature[offset++] = (byte)((rBytes.Length + sBytes.Length + rPad + sPad + 4) & 255);
                     signature[offset++] = 2;
-                    signature[offset++] = (byte)(rBytes.Length & 255);
-                    // Because r is copied without a leading zero, an r whose top bit is set
-                    // encodes as a negative DER INTEGER. The same applies to s.
+                    signature[offset++] = (byte)((rBytes.Length + rPad) & 255);
+                    // An r whose top bit is set gets a leading zero byte so it encodes as a
+                    // positive DER INTEGER. The same applies to s.
+                    offset += rPad;
                     SystemHelper.CopyArray(rBytes, 0, signature, offset, rBytes.Length);
                     offset += rBytes.Length;
                     signature[offset++] = 2;
-                    signature[offset++] = (byte)(sBytes.Length & 255);
+                    signature[offset++] = (byte)((sBytes.Length + sPad) & 255);
+                    offset += sPad;
                     SystemHelper.CopyArray(sBytes, 0, signature, offset, sBytes.Length);
                 }
                 else
@@ -253,8 +257,7 @@ namespace SqlFunctions
             this.prime = primeValue;
             this.subgroupOrder = orderValue;
             this.generator = new BigNumber(1, parameters.G);
-            // Fields missing from the import keep their previous values, so a stale private key
-            // can survive an import of only a public key.
+            // A missing Y keeps its previous value, while a missing X clears the private key.
             if (parameters.Y != null)
             {
                 this.publicKey = new BigNumber(1, parameters.Y);
@@ -262,6 +265,10 @@ namespace SqlFunctions
             if (parameters.X != null)
             {
                 this.privateKey = new BigNumber(1, parameters.X);
+            }
+            else
+            {
+                this.privateKey = null;
             }
             return;
         }
@@ -316,18 +323,17 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    // In the raw form, r is assumed to be as long as the hash, and the remainder
-                    // is s. This matches signing only when the hash length equals the order's byte
-                    // length, for example a 20-byte SHA-1 hash with a 160-bit q.
-                    rBytes = new byte[rgbHash.Length];
-                    SystemHelper.CopyArray(rgbSignature, 0, rBytes, 0, rgbHash.Length);
-                    sLength = rgbSignature.Length - rgbHash.Length;
+                    // In the raw form, r is the first half of the signature and the remainder
+                    // is s, matching the fixed equal widths used when signing.
+                    rBytes = new byte[rgbSignature.Length / 2];
+                    SystemHelper.CopyArray(rgbSignature, 0, rBytes, 0, rBytes.Length);
+                    sLength = rgbSignature.Length - rBytes.Length;
                     if (sLength <= 0)
                     {
                         return false;
                     }
                     sBytes = new byte[sLength];
-                    SystemHelper.CopyArray(rgbSignature, rgbHash.Length, sBytes, 0, rgbSignature.Length - rgbHash.Length);
+                    SystemHelper.CopyArray(rgbSignature, rBytes.Length, sBytes, 0, sLength);
                 }
                 BigNumber r = new BigNumber(1, rBytes);
                 BigNumber s = new BigNumber(1, sBytes);
