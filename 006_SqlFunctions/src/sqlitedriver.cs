@@ -221,9 +221,9 @@ internal class SqliteDriver : DataAccessBase3
 				int dataTypeID = 16;
 				int columnSize = 4000;
 				int iOrdinal = rs.GetInt("cid");
-				// The "notnull" value is passed in the slot where the other driver passes
-				// is_nullable.
-				EvdeFen.Sql.ColumnInfo info = new EvdeFen.Sql.ColumnInfo(iOrdinal, Utilities.FormatWith("[{0}].[{1}].[{2}].[{3}]", new String[]{tableCatalog, tableSchema, tableName, columnName}), tableCatalog, tableSchema, tableName, (String)null, columnName, (String)null, dataTypeID, columnSize, 0, 0, DataAccessBase3.MapCodeToTypeName(dataTypeID), false, true, false, rs.GetBoolOrFalse("notnull"), false, rs.GetBoolOrFalse("pk"), false, (String)null, (String)null, (ExtraInfoMap)null);
+				// The inverse of the "notnull" value is passed in the slot where the other driver
+				// passes is_nullable.
+				EvdeFen.Sql.ColumnInfo info = new EvdeFen.Sql.ColumnInfo(iOrdinal, Utilities.FormatWith("[{0}].[{1}].[{2}].[{3}]", new String[]{tableCatalog, tableSchema, tableName, columnName}), tableCatalog, tableSchema, tableName, (String)null, columnName, (String)null, dataTypeID, columnSize, 0, 0, DataAccessBase3.MapCodeToTypeName(dataTypeID), false, true, false, !rs.GetBoolOrFalse("notnull"), false, rs.GetBoolOrFalse("pk"), false, (String)null, (String)null, (ExtraInfoMap)null);
 				if (info != null)
 				{
 					System.String msg = Utilities.FormatWith("GetColumnInfosFromResultSet Name:{0}, Type:{1}, TypeCode:{2}", new String[]{info.GetColumnName(), info.GetDataTypeName(), info.GetDataType().ToString()});
