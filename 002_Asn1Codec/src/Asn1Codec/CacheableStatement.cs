@@ -290,8 +290,8 @@ protected internal bool ShouldCache()
 {
 bool e = ConnectionContext.GetConnectionBool("offline", false);
 object f = ConnectionContext.GetSchemaCache();
-// Parser.GetSelect() is dereferenced here, so this assumes a select statement.
-bool j = (f as SqlCacheManager).schemaCache != null && !e && !CacheOptionFlags.IsOptionAlpha(Behavior) && !(Parser.GetSelect().GetJoins().Size() > 0);
+// Only a select statement can use the cache.
+bool j = (f as SqlCacheManager).schemaCache != null && !e && !CacheOptionFlags.IsOptionAlpha(Behavior) && Parser.GetSelect() != null && !(Parser.GetSelect().GetJoins().Size() > 0);
 return j;
 }
 /// <summary>
