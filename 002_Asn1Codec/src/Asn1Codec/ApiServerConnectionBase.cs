@@ -301,7 +301,7 @@ namespace Asn1Codec {
             if (!isOpen && schemaName == null) {
                 schemaName = "APIServer";
             }
-            if (UsesUpperCaseIdentifiers()) {
+            if (UsesUpperCaseIdentifiers() && schemaName != null) {
                 schemaName = MelmeTro.unauth_rst.NormalizeName<string>(schemaName, 527, 601);
             }
             return schemaName;
