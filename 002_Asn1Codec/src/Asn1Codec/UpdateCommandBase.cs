@@ -608,6 +608,7 @@ namespace Asn1Codec
                 var result = ExecuteParser(SqlParser.Parse(statement), rowParameters);
                 // The total counts rows affected over all per-row statements.
                 rowsAffected += result.GetRowsAffected();
+                result.Close();
             }
 
             return new EmptyResultSet(rowsAffected);
