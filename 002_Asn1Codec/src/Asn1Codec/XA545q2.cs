@@ -57,8 +57,8 @@ internal class ChaChaSymmetricAlgorithm : CipherAlgorithmBase {
     }
     
     public override void GenerateIV() {
-        // FeedbackSizeValue 512 >> 3 gives a 64-byte random IV.
-        this.SetIV(CryptoHelper3.GenerateRandomBytes(FeedbackSizeValue >> 3));
+        // The 12-byte nonce matches the 12-byte branch of ChaCha20Engine.InitState.
+        this.SetIV(CryptoHelper3.GenerateRandomBytes(12));
     }
     
     public override System.Security.Cryptography.ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
