@@ -293,7 +293,7 @@ internal sealed class ChaCha20Engine : ChaChaSymmetricAlgorithm {
         state[10] = ReadLeUInt32(key, 24);
         state[11] = ReadLeUInt32(key, 28);
         // A 12-byte nonce puts the low 32 bits of counter in word 12 and the nonce in words 13-15.
-        // An 8-byte nonce puts the counter's high half in word 12, its low half in word 13, and
+        // An 8-byte nonce puts the counter's low half in word 12, its high half in word 13, and
         // the nonce in words 14-15. With any other length, words 12-15 are left as they were.
         bool flag = nonce.Length == 12;
         if (flag) {
@@ -305,8 +305,8 @@ internal sealed class ChaCha20Engine : ChaChaSymmetricAlgorithm {
         else {
             bool flag2 = nonce.Length == 8;
             if (flag2) {
-                state[12] = (uint)((ulong)counter >> 32);
-                state[13] = (uint)counter;
+                state[12] = (uint)counter;
+                state[13] = (uint)((ulong)counter >> 32);
                 state[14] = ReadLeUInt32(nonce, 0);
                 state[15] = ReadLeUInt32(nonce, 4);
             }
