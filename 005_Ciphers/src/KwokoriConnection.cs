@@ -62,8 +62,8 @@ namespace Ciphers
 
 		public override void GenerateIV()
 		{
-			// 512/8 gives a 64-byte IV here.
-			this.InitVector(Ciphers.CryptoBridge.GenerateRandomBytes(base.FeedbackSizeValue / 8));
+			// A 12-byte nonce selects the 32-bit counter layout in SetupState.
+			this.InitVector(Ciphers.CryptoBridge.GenerateRandomBytes(12));
 		}//GenerateIV
 
 		public override System.Security.Cryptography.ICryptoTransform CreateDecryptor(byte[] key, byte[] iv)
