@@ -329,6 +329,21 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ChaCha20EngineWithAnEightByteNonceStartsAtItsCounter()
+    {
+      // The engine the crypto provider makes for "chacha20", from block 1, against the second
+      // block of the original ChaCha20 (64-bit counter, 8-byte nonce) from block 0.
+      byte[] nonce = Hex("0001020304050607"), twoBlocks = new byte[128];
+      var peer = new Org.BouncyCastle.Crypto.Engines.ChaChaEngine();
+      peer.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(AeadKey), nonce));
+      peer.ProcessBytes(new byte[128], 0, 128, twoBlocks, 0);
+      var engine = new Asn1Codec.ChaCha20Engine();
+      engine.SetCounter(1);
+      byte[] secondBlock = engine.CreateEncryptor(AeadKey, nonce).TransformFinalBlock(new byte[64], 0, 64);
+      Assert.Equal(twoBlocks.Skip(64).ToArray(), secondBlock);
+    }
+
+    [Fact]
     public void ChaCha20Poly1305SealsTwoMessagesInARow()
     {
       var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
