@@ -344,6 +344,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ChaCha20GenerateIVGivesEachMessageItsOwnKeyStream()
+    {
+      var first = new Asn1Codec.ChaCha20Engine();
+      first.GenerateIV();
+      var second = new Asn1Codec.ChaCha20Engine();
+      second.GenerateIV();
+      byte[] firstStream = first.CreateEncryptor(AeadKey, first.IV).TransformFinalBlock(new byte[64], 0, 64);
+      byte[] secondStream = second.CreateEncryptor(AeadKey, second.IV).TransformFinalBlock(new byte[64], 0, 64);
+      Assert.NotEqual(firstStream, secondStream);
+    }
+
+    [Fact]
     public void ChaCha20Poly1305SealsTwoMessagesInARow()
     {
       var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
