@@ -283,6 +283,8 @@ namespace Asn1Codec
     private void ResolveMultiTableColumn(int ordinal, SqlColumn col, TypedHashtable<string, ColumnInfoCollection> tabs)
     {
       string tableName = col.GetTable() != null ? col.GetTable().GetAlias() : (string) null;
+      if (StringUtil.IsNullOrEmpty(tableName))
+        tableName = this.defaultTableName;
       SqlTable resolvedTable = this.state.Content.GetResolvedTable(tableName);
       if (resolvedTable != null)
         tableName = resolvedTable.GetValidName();
