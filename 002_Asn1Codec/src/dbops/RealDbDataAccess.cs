@@ -387,6 +387,8 @@ namespace dbops
                 }
                 catch (Exception e)
                 {
+                    connection.Dispose();
+                    connection = null;
                     throw new MIRORELException("EnsureConnection", string.Format("Connection open failed: {0}", e.Message));
                 }
             }
