@@ -50,6 +50,8 @@ namespace dbops
 				}
 				catch (Exception e)
 				{
+					connection.Dispose();
+					connection = null;
 					throw new MIRORELException("EnsureConnection", StringUtil.Format("Connection open failed: {0}", new string[] { e.Message }));
 				}
 			}
