@@ -1296,9 +1296,23 @@ namespace dbops
                 case 6:
                     break;
                 case 7:
+                    // Code 7 ends up as decimal and code 8 as double. An empty string gives null
+                    // and an unparseable one gives 0.
+                    if (!(value is decimal))
+                    {
+                        string sValue = p.GetValueAsString();
+                        if (StringUtil.IsNullOrEmpty(sValue))
+                        {
+                            value = null;
+                        }
+                        else
+                        {
+                            decimal number;
+                            value = decimal.TryParse(sValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number) ? number : 0m;
+                        }
+                    }
+                    break;
                 case 8:
-                    // Codes 7 and 8 both end up as double, so decimal values are sent as double.
-                    // An empty string gives null and an unparseable one gives 0.
                     if (!(value is double))
                     {
                         string sValue = p.GetValueAsString();
