@@ -1145,10 +1145,9 @@ namespace EvdeFen.ADO {
 
       if (obj != null && obj is byte[]) {
         var arr = (byte[])obj;
-        // A byte array whose length differs from Size is cut down to the smaller of the two. With
-        // Size 4, a 10-byte array keeps its first 4 bytes; Array.Resize to a larger length would
-        // pad with zeros, but the minimum keeps it from growing. A Size of 0 empties the array.
-        if (arr.Length != size) {
+        // A byte array longer than a set Size is cut down to it. With Size 4, a 10-byte array
+        // keeps its first 4 bytes; with no Size set, the array is kept whole.
+        if (size > 0 && arr.Length > size) {
           var n = size < arr.Length ? size : arr.Length;
           Array.Resize(ref arr, n);
 
