@@ -160,8 +160,8 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// A byte array is resized to Size, truncating or shrinking: with Size 4 and 6 bytes, 4
-		/// remain. With Size 0, any array becomes empty.
+		/// A byte array longer than a set Size is cut to it: with Size 4 and 6 bytes, 4 remain.
+		/// With Size 0, the array is kept whole.
 		/// </summary>
 		internal void SetValue(object value)
 		{
@@ -169,7 +169,7 @@ namespace kwo170n
 				value is byte[]))
 			{
 				byte[] bytes=(byte[])value;
-				if(bytes.Length!=size)
+				if(size>0 && bytes.Length>size)
 				{
 					int newLength=(size<bytes.Length)
 						? size
