@@ -401,9 +401,9 @@ namespace Asn1Codec
         /// </summary>
         protected internal static void EnsureHandlers(ApiServerConnectionBase connection)
         {
-            // Built lazily on first lookup and kept in a static list, so every handler holds the
-            // connection passed on that first call and later connections do not replace it. There
-            // is no locking, so two first calls at once can each build a list.
+            // Built lazily on first lookup and kept in a static list; FindHandler returns a new
+            // handler of the matched type on the caller's connection. There is no locking, so two
+            // first calls at once can each build a list.
             if (Handlers == null)
             {
                 Handlers = new TypedList<DateLiteralHandler>();
@@ -446,11 +446,12 @@ namespace Asn1Codec
                 {
                     var handler = Handlers.Get(i);
                     // Only the first handler whose literal equals the function name is used, so
-                    // each literal must be unique across the registry. A match returns that
-                    // handler even when no parameters are given, in which case its DayOffset keeps
-                    // whatever an earlier match set.
+                    // each literal must be unique across the registry. A match returns a new
+                    // handler of that type on the caller's connection, so its DayOffset is this
+                    // call's alone.
                     if (column.GetColumnName().Equals((handler as DateLiteralHandler).GetLiteral()))
                     {
+                        handler = (DateLiteralHandler)Activator.CreateInstance(handler.GetType(), new object[] { connection });
                         var parameters = column.GetParameters();
                         if (((SqlCollection<SqlExpression>)parameters).Size() > 0)
                         {
