@@ -261,7 +261,7 @@ namespace Asn1Codec
                 table = new SqlTable("");
             }
 
-            if (((SqlParser)parsed).GetSelect() != null)
+            if (((SqlParser)parsed).GetSelect() != null && result != null)
             {
                 var tableColumns = new TypedHashtable<string, ColumnInfoCollection>();
 
@@ -437,9 +437,13 @@ namespace Asn1Codec
                 result = this.inner.ExecuteQuery(query, parameters, options);
             }
 
+            if (result == null)
+            {
+                return null;
+            }
+
             var columns = new SqlCollection<SqlColumn>();
 
-            // A null inner layer leaves result null, and this loop then throws.
             foreach (var info in result.GetMetadata() as ColumnInfo[])
             {
                 var column = new SqlGeneralColumn(
