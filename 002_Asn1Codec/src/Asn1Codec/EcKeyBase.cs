@@ -62,12 +62,16 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Prefers the private value's size over the public X coordinate; returns 0 when neither is
-		/// set.
+		/// The bit length of the curve's field prime; without domain parameters, the private
+		/// value's size, else the public X coordinate's; 0 when neither is set.
 		/// </summary>
 		public override Int32 KeySize()
 		{
 			int size;
+			if (DomainParameters != null)
+			{
+				return ((PrimeField2)DomainParameters.GetCurve().GetField()).GetPrime().U();
+			}
 			bool present = PrivateValue != null;
 			if (present)
 			{
