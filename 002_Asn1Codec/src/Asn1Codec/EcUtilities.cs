@@ -1638,7 +1638,7 @@ namespace Asn1Codec
 			{
 				BigNumber3 original = new BigNumber3();
 				BigNumber3.CopyFrom(ref original, d);
-				for (int i = 2; i < curve.nV; i++)
+				for (int i = 1; i < curve.nV; i++)
 				{
 					BigNumber3.Add(d, original, d);
 				}
