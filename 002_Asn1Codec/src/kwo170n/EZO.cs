@@ -1636,7 +1636,7 @@ namespace kwo170n
 			{
 				Rnv original  =  new Rnv();
 				Rnv.yF(ref original, privateKey);
-				for (int step  =  2; step < keyCurve.YZ; step++)
+				for (int step  =  1; step < keyCurve.YZ; step++)
 				{
 					Rnv.L(privateKey, original, privateKey);
 				}
