@@ -1460,7 +1460,7 @@ namespace Asn1Codec {
             if (useCofactor && curve.Cofactor > 1) {
                 var copy = new BigNumber();
                 BigNumber.CopyFrom(ref copy, d);
-                for (int i = 2; i < curve.Cofactor; i++)
+                for (int i = 1; i < curve.Cofactor; i++)
                     BigNumber.Add(d, copy, d);
             }
 
