@@ -1626,7 +1626,7 @@ namespace Ciphers
 			{
 				BigNumber original = new BigNumber();
 				BigNumber.Assign(ref original, scalar);
-				for (int i = 2; i < curve.Cofactor; i++)
+				for (int i = 1; i < curve.Cofactor; i++)
 				{
 					BigNumber.Add(scalar, original, scalar);
 				}
