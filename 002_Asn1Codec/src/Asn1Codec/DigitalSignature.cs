@@ -213,10 +213,10 @@ namespace Asn1Codec
 			ProcessState signP = new ProcessState();
 			HashAlgorithm sha512 = CryptoHelper.CreateHashAlgorithm("SHA512");
 
-			// A signature whose last byte has any of its top three bits set is rejected before any
-			// hashing, as is a public key that FieldMath.ON does not accept; both cases return
-			// false rather than throwing.
-			if ((signature[63] & 224) != 0 || !FieldMath.ON(ref publicP, publicKey))
+			// A signature whose last byte has any of its top three bits set, or whose scalar half is
+			// not below the group order, is rejected before any hashing, as is a public key that
+			// FieldMath.ON does not accept; these cases return false rather than throwing.
+			if ((signature[63] & 224) != 0 || !IsScalarBelowOrder(signature, 32) || !FieldMath.ON(ref publicP, publicKey))
 			{
 				//Signature is invalid
 				return false;
@@ -274,7 +274,7 @@ namespace Asn1Codec
 			ProcessState signP = new ProcessState();
 			HashAlgorithm sha512 = CryptoHelper.CreateHashAlgorithm("SHA512");
 
-			if ((signature[63] & 224) != 0 || !FieldMath.ON(ref publicP, publicKey))
+			if ((signature[63] & 224) != 0 || !IsScalarBelowOrder(signature, 32) || !FieldMath.ON(ref publicP, publicKey))
 			{
 				//Invalid
 				return false;
@@ -334,7 +334,7 @@ namespace Asn1Codec
 			QuadPartSet publicP = new QuadPartSet();
 			ProcessState signP = new ProcessState();
 
-			if ((signature[63] & 224) != 0 || !FieldMath.ON(ref publicP, publicKey))
+			if ((signature[63] & 224) != 0 || !IsScalarBelowOrder(signature, 32) || !FieldMath.ON(ref publicP, publicKey))
 			{
 				//Invalid
 				return false;
@@ -385,6 +385,23 @@ namespace Asn1Codec
 
 			//Valid
 			return true;
+		}
+
+		private static bool IsScalarBelowOrder(byte[] data, int offset)
+		{
+			byte[] order = new byte[]
+			{
+				0xED, 0xD3, 0xF5, 0x5C, 0x1A, 0x63, 0x12, 0x58, 0xD6, 0x9C, 0xF7, 0xA2, 0xDE, 0xF9, 0xDE, 0x14,
+				0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x10
+			};
+			for (int index = 31; index >= 0; index--)
+			{
+				if (data[offset + index] != order[index])
+				{
+					return data[offset + index] < order[index];
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
