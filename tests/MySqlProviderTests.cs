@@ -289,6 +289,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ByteArrayValueIsKeptWholeWithoutASize()
+    {
+      MySQLParameter parameter = new MySQLParameter("data", new byte[] { 1, 2, 3 });
+      Assert.Equal(System.Data.DbType.Binary, parameter.DbType);
+      Assert.Equal(3, ((System.IO.Stream)(StreamWrapper)parameter.Value).Length);
+    }
+
+    [Fact]
     public void HandshakeV10AndNativePasswordLoginAreAccepted()
     {
       using (Session session = Open())
