@@ -23,6 +23,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AcquireOnFullSlotsGoesOnWhenASlotIsReleased()
+    {
+      var slots = new ConcurrencySlots(1);
+      Assert.Equal(0, slots.Acquire());
+      var second = System.Threading.Tasks.Task.Run(() => slots.Acquire());
+      System.Threading.Thread.Sleep(200);
+      slots.Release(0);
+      Assert.True(second.Wait(10000));
+      Assert.Equal(0, second.Result);
+    }
+
+    [Fact]
     public void SqliteDialectsWriteDatePartAsStrftime()
     {
       // SQLite has no DATEPART: the select list's DATEPART(year, d) is written as strftime('%Y', d).
