@@ -257,6 +257,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void EcKeySizeIsTheCurveSize()
+    {
+      // The base point's X begins with 0x6B, seven bits, yet the key is a 256-bit P-256 key.
+      var key = new Asn1Codec.EcSubjectPublicKey(P256SubjectPublicKeyInfo(OidEcPublicKey), null);
+      Assert.Equal(256, key.KeySize());
+    }
+
+    [Fact]
     public void EcdsaDerSignatureHoldsPositiveIntegers()
     {
       var ec = new Asn1Codec.EcUtilities();
