@@ -260,5 +260,14 @@ namespace MelmeTro.Tests
       e = Assert.Throws<MIRORELException>(() => Open(new MySQLDataAccess(), "MySql.Data.MySqlClient", "Server=127.0.0.1;Port=1;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;"));
       Assert.Contains("Connection open failed", e.Message);
     }
+
+    [Fact]
+    public void ConnectAfterARefusedConnectionTriesAgain()
+    {
+      var access = new PostGreSQLDataAccess();
+      Assert.Throws<MIRORELException>(() => Open(access, "Npgsql", "Host=127.0.0.1;Port=1;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;"));
+      var e = Assert.Throws<MIRORELException>(() => access.Connect());
+      Assert.Contains("Connection open failed", e.Message);
+    }
   }
 }
