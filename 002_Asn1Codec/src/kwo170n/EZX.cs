@@ -266,10 +266,11 @@ namespace kwo170n
             point = new Rkn();
             check = new Rkk();
             object hash = EZd.yW("SHA512");
-            // If the top three bits of the last signature byte are set, the method rejects at
-            // once. Worked example: 0x20 & 224 = 0x20, so the result is false. A public key that
-            // EZi.lg refuses also returns false rather than throwing.
-            valid = (signature[63] & 224) == 0 && EZi.lg(ref point, publicKey);
+            // If the top three bits of the last signature byte are set, or the scalar half is not
+            // below the group order, the method rejects at once. Worked example: 0x20 & 224 =
+            // 0x20, so the result is false. A public key that EZi.lg refuses also returns false
+            // rather than throwing.
+            valid = (signature[63] & 224) == 0 && IsScalarBelowOrder(signature, 32) && EZi.lg(ref point, publicKey);
             bool result;
             if (!valid)
             {
@@ -333,7 +334,7 @@ namespace kwo170n
             point = new Rkn();
             check = new Rkk();
             System.IDisposable hash = EZd.yW("SHA512");
-            valid = (signature[63] & 224) == 0 && EZi.lg(ref point, publicKey);
+            valid = (signature[63] & 224) == 0 && IsScalarBelowOrder(signature, 32) && EZi.lg(ref point, publicKey);
             bool result;
             if (!valid)
             {
@@ -398,7 +399,7 @@ namespace kwo170n
             check = new Rkk();
             // The format checks run before the hash is created. A rejected signature or key
             // returns false without ever checking count.
-            valid = (signature[63] & 224) == 0 && EZi.lg(ref point, publicKey);
+            valid = (signature[63] & 224) == 0 && IsScalarBelowOrder(signature, 32) && EZi.lg(ref point, publicKey);
             bool result;
             if (!valid)
             {
@@ -1223,6 +1224,23 @@ namespace kwo170n
         private static byte[] SignNonceTag = new byte[8] {
             0x73, 0x69, 0x67, 0x6e, 0x6f, 0x6e, 0x63, 0x65
         };
+
+        private static bool IsScalarBelowOrder(byte[] data, int offset)
+        {
+            byte[] order = new byte[]
+            {
+                0xED, 0xD3, 0xF5, 0x5C, 0x1A, 0x63, 0x12, 0x58, 0xD6, 0x9C, 0xF7, 0xA2, 0xDE, 0xF9, 0xDE, 0x14,
+                0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x10
+            };
+            for (int index = 31; index >= 0; index--)
+            {
+                if (data[offset + index] != order[index])
+                {
+                    return data[offset + index] < order[index];
+                }
+            }
+            return false;
+        }
 
 
     }
