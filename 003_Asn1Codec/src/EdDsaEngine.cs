@@ -268,9 +268,9 @@ namespace Asn1Codec
             }
             hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             // Signature bytes 32..63 hold the scalar. If any of the top 3 bits of byte 63 are set,
-            // the scalar is out of range and the signature is rejected. A public key that does not
-            // decode also gives false.
-            invalid = (signature[63] & 224) != 0 || !SymbolCoder.i(ref publicPoint, publicKey);
+            // or the scalar is not below the group order, the scalar is out of range and the
+            // signature is rejected. A public key that does not decode also gives false.
+            invalid = (signature[63] & 224) != 0 || !IsScalarBelowOrder(signature, 32) || !SymbolCoder.i(ref publicPoint, publicKey);
             if (!invalid)
             {
                 scalar = new byte[Ed25519KeySize];
@@ -331,7 +331,7 @@ namespace Asn1Codec
             publicPoint = new ProfileSet();
             checkPoint = new ConfigSet();
             hash = CryptoHelper.CreateHashAlgorithm("SHA512");
-            invalid = (signature[63] & 224) != 0 || !SymbolCoder.i(ref publicPoint, publicKey);
+            invalid = (signature[63] & 224) != 0 || !IsScalarBelowOrder(signature, 32) || !SymbolCoder.i(ref publicPoint, publicKey);
             if (invalid)
             {
                 return false;
@@ -396,7 +396,7 @@ namespace Asn1Codec
             }
             publicPoint = new ProfileSet();
             checkPoint = new ConfigSet();
-            invalid = (signature[63] & 224) != 0 || !SymbolCoder.i(ref publicPoint, publicKey);
+            invalid = (signature[63] & 224) != 0 || !IsScalarBelowOrder(signature, 32) || !SymbolCoder.i(ref publicPoint, publicKey);
             if (invalid)
             {
                 return false;
@@ -1198,6 +1198,23 @@ namespace Asn1Codec
                 ComputeCurvePublicKey(secretKey, publicKey);
             }
             return publicKey;
+        }
+
+        private static bool IsScalarBelowOrder(byte[] data, int offset)
+        {
+            byte[] order = new byte[]
+            {
+                0xED, 0xD3, 0xF5, 0x5C, 0x1A, 0x63, 0x12, 0x58, 0xD6, 0x9C, 0xF7, 0xA2, 0xDE, 0xF9, 0xDE, 0x14,
+                0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x10
+            };
+            for (int index = 31; index >= 0; index--)
+            {
+                if (data[offset + index] != order[index])
+                {
+                    return data[offset + index] < order[index];
+                }
+            }
+            return false;
         }
     }
 }
