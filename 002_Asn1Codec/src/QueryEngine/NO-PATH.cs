@@ -669,12 +669,12 @@ namespace QueryEngine
 				for (int i = 0; i < ExpressionPreEvaluator.m_functionTable.Count; i++)
 				{
 					FunctionPreEvaluator evaluator = ExpressionPreEvaluator.m_functionTable[i];
-					// The first evaluator whose name matches, ignoring case, is returned.
-					// Evaluators are shared instances, so SetCount changes state seen by every
-					// later lookup.
+					// The first evaluator whose name matches, ignoring case, is returned as a new
+					// instance on the caller's context, so SetCount changes this lookup's alone.
 					bool flag2 = StringUtils.EqualsIgnoreCase(func.getName(), evaluator.GetName());
 					if (flag2)
 					{
+						evaluator = (FunctionPreEvaluator)Activator.CreateInstance(evaluator.GetType(), new object[] { context });
 						ExpressionList<Expression> parameters = func.getParams();
 						bool flag3 = parameters.getCount() > 0;
 						if (flag3)
