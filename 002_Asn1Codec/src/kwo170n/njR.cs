@@ -269,7 +269,7 @@ namespace kwo170n
 					// below still have a target.
 					table = new EgF("");
 				}
-				if ((query as EFX).a() != null)
+				if ((query as EFX).a() != null && reader != null)
 				{
 					nn<string, npw> tables = new nn<string, npw>();
 					ESn[] metadata = (reader as nLC).GetMetadata();
@@ -399,6 +399,10 @@ namespace kwo170n
 			if (this.Q != null)
 			{
 				reader = this.Q.ExecuteQuery(statement, parameters, behavior);
+			}
+			if (reader == null)
+			{
+				return null;
 			}
 			object columns = new ERv<ERj>();
 			ESn[] metadata = (reader as nLC).GetMetadata();
