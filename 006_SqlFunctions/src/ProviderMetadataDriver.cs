@@ -45,6 +45,8 @@ internal class ProviderMetadataDriver : DataAccessBase3, BaseSyncer
 			}
 			catch (System.Exception e)
 			{
+				dbConnection.Dispose();
+				dbConnection = null;
 				// The open failure is rethrown with only its message, so the provider's exception
 				// type and stack are not kept.
 				throw new NamedException("EnsureConnection", Utilities.FormatWith("Connection open failed: {0}", new string[] { e.Message }));
