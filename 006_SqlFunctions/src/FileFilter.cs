@@ -4,8 +4,7 @@ namespace SqlFunctions
 {
 
 /// <summary>
-/// Matches only files whose name equals the mask, compared without case; "*" is compared as a
-/// literal string.
+/// Matches only files whose name matches the mask pattern, compared without case.
 /// </summary>
 internal sealed class FileFilter : IEntryFilter
 {
@@ -23,7 +22,7 @@ internal sealed class FileFilter : IEntryFilter
 	public bool Matches(FileHandle f, String fname)
 	{
 		FileHandle g = new FileHandle(f.GetPath(), fname);
-		bool ext = g.IsFile() && StringHelpers2.EqualsIgnoreCase(fname, mask);
+		bool ext = g.IsFile() && WildcardMatcher.Match(fname, mask, true);
 
 		return ext;
 	}
