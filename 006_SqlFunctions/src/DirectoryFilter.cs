@@ -4,8 +4,7 @@ namespace SqlFunctions
 {
 
 /// <summary>
-/// Matches only subdirectories whose name equals the wildcard, compared without case; no pattern
-/// matching is done.
+/// Matches only subdirectories whose name matches the wildcard, compared without case.
 /// </summary>
 internal sealed class DirectoryFilter : IEntryFilter
 {
@@ -26,7 +25,7 @@ internal sealed class DirectoryFilter : IEntryFilter
 	public bool Matches(FileHandle f, String fname)
 	{
 		FileHandle g = new FileHandle(f.GetPath(), fname);
-		bool ext = g.IsDirectory() && StringHelpers2.EqualsIgnoreCase(fname, wildcard);
+		bool ext = g.IsDirectory() && WildcardMatcher.Match(fname, wildcard, true);
 
 		return ext;
 	}
