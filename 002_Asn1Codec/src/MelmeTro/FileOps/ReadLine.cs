@@ -39,7 +39,7 @@ namespace MelmeTro.FileOps
                 {        
                     //Copy    
                     bytes = add_arrays (bytes, read) ;        
-                            int index = get_index (bytes, separator);        
+                            int index = get_index (bytes, separator, encoding);        
                             if (index != -1)        
                             {                    
                                 context.SetOutput("data",         
@@ -69,9 +69,9 @@ namespace MelmeTro.FileOps
                 
 		   }
 
-                int get_index (byte[] byte_array, string separator)    
+                int get_index (byte[] byte_array, string separator, String encoding)    
                 {        
-                    UTF8Encoding enc = new UTF8Encoding ();        
+                    Encoding enc = Encoding.GetEncoding (encoding);        
                     byte[] sep = enc.GetBytes (separator);        
                     int i = -1; //index        
                     int j = 0;        
