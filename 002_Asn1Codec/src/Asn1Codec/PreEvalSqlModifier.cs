@@ -92,7 +92,9 @@ namespace Asn1Codec
                     // a first row exists is checked, and no values are read.
                     IDataNode pro = connect.CreateStatement(_sp, 1, sql);
                     IResultSet resultSet = (pro as BaseDataStatement).ExecuteQuery2(null) as IResultSet;
-                    if (resultSet.Next())
+                    bool found = resultSet.Next();
+                    resultSet.Close();
+                    if (found)
                     {
                         return new SqlValueExpression(SqlValueType.BOOLEAN, "true");
                     }
