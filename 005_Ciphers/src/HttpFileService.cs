@@ -88,7 +88,7 @@ namespace Ciphers
 				// Dispose calls from sending twice.
 				if ((disposing && requestStream != null)) {
 					requestStream.Close();
-					ExtendedCertificate.FetchResponse<WebRequest>(request, 799, 885);
+					ExtendedCertificate.FetchResponse<WebRequest>(request, 799, 885).Close();
 					requestStream = null;
 				}
 			}
