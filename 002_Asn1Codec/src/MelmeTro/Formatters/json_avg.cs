@@ -60,10 +60,10 @@ public class json_avg : function, MIRORELFormatter
 			}
 		}
 		
-		// With no values, the division is skipped and the result is the sum, which is still 0.
+		// With no values, the division is skipped and the result is null, as the help text states.
 		if(count==0)
 		{
-		    return StringUtil.FormatDouble(sum);
+		    return null;
 		}
 		else
 		{
