@@ -31,7 +31,7 @@ namespace EvdeFen.Functions
 
 
 			// Missing arguments return null; a single argument is accepted, as registered.
-			if (parms.Length < 1 || parms[0] == null)
+			if (parms.Length < 1 || parameters[0] == null)
 				return null;
 			
 			ArrayList values = JSON_SUM.GetValues(parms);
