@@ -371,9 +371,9 @@ namespace MelmeTro.Formatters
           }
         }
 
-        // Only the upper bound is checked here. A negative index, such as from "last()-9" on three
-        // children, goes to GetChild as it is.
-        if (index >= parentNode.GetChildren().GetCount())
+        // An index past the end or a negative one, such as from "last()-9" on three children, is
+        // refused.
+        if (index < 0 || index >= parentNode.GetChildren().GetCount())
         {
           throw new MIRORELException("JSON_EXTRACT", "Invalid index value specified.");
         }
