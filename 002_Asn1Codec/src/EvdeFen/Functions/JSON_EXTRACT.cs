@@ -316,9 +316,8 @@ namespace EvdeFen.Functions
 					}
 				}
 
-				// Indexes past the end are rejected here; a negative index is passed on to
-				// GetChild unchanged.
-				if (index >= node.GetChildren().GetCount())
+				// Indexes past the end and negative ones are rejected here.
+				if (index < 0 || index >= node.GetChildren().GetCount())
 				{
 					throw new MIRORELException("JSON_EXTRACT", "Invalid index value specified.");
 				}
