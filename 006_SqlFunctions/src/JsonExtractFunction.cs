@@ -353,8 +353,8 @@ namespace SqlFunctions
 			}
 		  }
 
-		  // Negative indexes are not caught here, and GetChild decides what happens to them.
-		  if (p >= parent.GetChildNodes().E())
+		  // Indexes past the end and negative ones are refused here.
+		  if (p < 0 || p >= parent.GetChildNodes().E())
 		  {
 			throw new NamedException("JSON_EXTRACT", "Invalid index value specified.");
 		  }
