@@ -64,6 +64,7 @@ internal class JsonExtractFunction2 : FunctionBase, RssFormatterBase, Collection
        }
       } else if (text4[i] == '[') {
        flag = true;
+       index = new TextBuilder();
       } else if (!flag || text4[i] != '\'') {
        if (text4[i] == ']') {
         flag = false;
