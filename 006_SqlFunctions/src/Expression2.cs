@@ -64,8 +64,8 @@ namespace SqlFunctions {
                 // operators in groups 1 to 4 are applied first. Everything at or below 10
                 // (parentheses and the sentinel) stops the loop.
                 int limit = (operatorCode / 10 + 1) * 10;
-                // The ** group (21) is lowered to limit 10, so no pending operator is applied
-                // before it. That makes ** right-associative.
+                // The unary operators (11-13) get limit 20, lowered to 10, so no pending operator
+                // is applied before them; ** pops a pending ** and is left-associative.
                 if (limit == 20) {
                   limit = 10;
                 }
