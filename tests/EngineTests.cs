@@ -62,6 +62,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ReadLineSplitsAUtf16FileInItsEncoding()
+    {
+      File.WriteAllText(P("u16.txt"), "first line\nsecond line", new System.Text.UnicodeEncoding(false, false));
+      var r = Melmetro.Run("fileReadLine", "-file", P("u16.txt"), "-encoding", "UTF-16");
+      Assert.Equal(0, r.code);
+      Assert.Contains("first line", r.output);
+      Assert.Contains("second line", r.output);
+    }
+
+    [Fact]
     public void CreateWritesTheFile()
     {
       var r = Melmetro.Run("fileCreate", "-file", P("new.txt"), "-data", "hello");
