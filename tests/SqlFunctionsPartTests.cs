@@ -152,6 +152,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void IsChildPathFormatterTellsAPathUnderTheAttributePath()
+    {
+      // The attribute value is the parent; the argument is the path tested as its child.
+      IsChildPathFormatter ischild = new IsChildPathFormatter();
+      Assert.Equal("true", ischild.Format("/tmp/a", new[] { "/tmp/a/b.txt" }));
+      Assert.Equal("false", ischild.Format("/tmp/a/b.txt", new[] { "/tmp/a" }));
+    }
+
+    [Fact]
     public void DateFormattersWriteFileTimesAndRfc1123InUtc()
     {
       // 2024-02-29T10:00:00Z as a Windows file time (100 ns ticks since 1601-01-01 UTC).
