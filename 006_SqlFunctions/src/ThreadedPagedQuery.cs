@@ -19,6 +19,7 @@ namespace SqlFunctions {
     // For the simple thread pool.
     private int pageIndex = 0;
     private int nextWorker = 0;
+    private int startedPage = 0;
     private int maxThreads = 0;
     private System.Collections.Generic.Queue<String> pendingTokens = null;
     private Object queueLock = new Object();
@@ -78,6 +79,9 @@ namespace SqlFunctions {
 
             WorkerSlot currThread = this.workers[slot];
             lock (currThread) {
+                // Later pages wait until the dispatcher has started this slot's request.
+                while (pageIndex > 0 && startedPage < pageIndex && !stopped)
+                    System.Threading.Monitor.Wait(currThread, 200);
                 // Only the first page is started here; later slots are started by the dispatcher.
                 // State 2 means this slot's page was already consumed.
                 if (currThread.State == 0)
@@ -214,6 +218,8 @@ namespace SqlFunctions {
                     worker.Reader.ExecuteOnce();
                     worker.Command = request;
                     worker.State = 1;
+                    startedPage = this.nextWorker;
+                    System.Threading.Monitor.PulseAll(worker);
                 }
             }
         }
