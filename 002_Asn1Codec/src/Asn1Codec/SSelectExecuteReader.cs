@@ -504,6 +504,8 @@ namespace Asn1Codec
 
 		private int CurrentPage;
 
+		private int StartedPage;
+
 		private Semaphore PageSignal;
 
 		private ConnectionOptions6.WorkerState workerState;
@@ -549,6 +551,9 @@ namespace Asn1Codec
 			object result;
 			lock (worker)
 			{
+				// A later page waits until the worker loop has started its request.
+				while (this.CurrentPage > 0 && this.StartedPage < this.CurrentPage && !this.workerState.Stopped)
+					Monitor.Wait(worker, 200);
 				// Only the very first page is started here; later pages were already started by
 				// the worker loop.
 				if (worker.State == StateIdle)
@@ -666,6 +671,8 @@ namespace Asn1Codec
 						worker.Reader.ExecuteOnce();
 						worker.Source = (CommandBase)obj4;
 						worker.State = StateStarted;
+						this.StartedPage = this.RoundRobinIndex;
+						Monitor.PulseAll(worker);
 					}
 				}
 			}
