@@ -271,13 +271,14 @@ namespace kwo170n
       EgF selectableTable = (EgF)createTable.nk();
       String cacheKey = (String)RLO.T<string>(selectableTable.f(), 110, 'I');
       // An existing table is an error unless the statement allows it, in which case the table is
-      // rebuilt and its stored rows are replaced with an empty list.
+      // kept with its stored rows.
       if (nQi.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 37, '!'))
       {
         if (!createTable.T())
         {
           throw npu.T("ExecuteException", "The table [{0}] already exists.", new object[] { selectableTable.f() });
         }
+        return;
       }
 
       ng<ESn> columnDefinitions = new ng<ESn>();
@@ -302,8 +303,7 @@ namespace kwo170n
           ((IDisposable)columns).Dispose();
       }
 
-      // AddTable requires that the key be absent; when the table already existed and was allowed,
-      // that requirement is not met at this point.
+      // AddTable requires that the key be absent.
       this.AddTable(new nwg(selectableTable.f(), columnDefinitions, new ng<nna>()));
     }
 
