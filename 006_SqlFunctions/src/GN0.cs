@@ -788,10 +788,13 @@ namespace SqlFunctions {
       result = result + ".";
       double fraction = value % 1;
       fraction = RoundFraction(decimals, fraction);
+      if (fraction >= 1.0) {
+        fraction -= 1.0;
+        result = ToText(integerPart + 1) + ".";
+      }
       int digits = Math.Min(length, decimals);
       // Adding 1 before scaling keeps leading zeros in the fraction. The leading "1" is then cut
-      // off. With 0.05 and 2 digits: 1.05*100 = 105, and "105" becomes "05". If rounding carries
-      // the fraction to 1.0, the text gains a digit and the integer part is not raised.
+      // off. With 0.05 and 2 digits: 1.05*100 = 105, and "105" becomes "05".
       return sign + result + ToText(ToLong((fraction + 1) * Math.Pow(10.0, digits))).Substring(1);
     }
         
