@@ -14,6 +14,7 @@ namespace kwo170n
         public const int Running = 1;
         public const int Completed = 2;
         private bool stopped;
+        private int startedPage;
         private Queue<string> pendingPages;
         private Thread prefetchThread;
         private Semaphore pageSignal;
@@ -60,6 +61,9 @@ namespace kwo170n
             Yd.w<object>(worker, 882, 837);
             try
             {
+                // A later page waits until prefetch has started its query.
+                while (this.PageIndex > 0 && this.startedPage < this.PageIndex && !this.stopped)
+                    Monitor.Wait(worker, 200);
                 if (worker.Status == Idle)
                 {
                     // Takes a concurrency slot before starting a query; the slot is released below
@@ -196,6 +200,8 @@ namespace kwo170n
                         next.Reader.m();
                         next.Query = query;
                         next.Status = Running;
+                        this.startedPage = this.counters.A;
+                        Monitor.PulseAll(next);
                     }
                     finally
                     {
