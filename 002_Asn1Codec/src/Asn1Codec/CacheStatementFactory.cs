@@ -131,7 +131,7 @@ namespace Asn1Codec
 					statement = new FilteredTable();
 				else if (IsScopeIdentityQuery(parser, parser.GetSelect().GetTableName()))
 					statement = new SelectWithRewrite();
-				else if (connection.GetConnectionBool("IncludeDualTable", false) && parser.GetSelect().GetTableName().Trim().Equals("dual", StringComparison.InvariantCultureIgnoreCase) == true)
+				else if (connection.GetConnectionBool("IncludeDualTable", false) && parser.GetSelect().GetTableName() != null && parser.GetSelect().GetTableName().Trim().Equals("dual", StringComparison.InvariantCultureIgnoreCase) == true)
 					statement = new DualTableStatement();
 				else
 					statement = new StandardStatement();
