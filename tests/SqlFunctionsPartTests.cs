@@ -207,6 +207,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void StripHtmlRemovesTheTagsAfterAStrayGreaterThan()
+    {
+      Assert.Equal("a > b x", new StripHtmlFormatter().Format("a > b <b>x</b>", new string[0]));
+    }
+
+    [Fact]
     public void MedianOfNoValuesIsZero()
     {
       Assert.Equal("0", new ArrayMedianFormatter().Format(new string[0], new string[0]));
