@@ -399,6 +399,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SubQueryInFromGetsAQueryStatementWithTheDualTableOn()
+    {
+      // A sub-query in FROM gives the statement a table without a name.
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("IncludeDualTable", "true");
+      Assert.IsType<Asn1Codec.StandardStatement>(connection.CreateDataContext().CreateStatement(connection, 1, "SELECT t.a FROM (SELECT 'x' AS a) t"));
+    }
+
+    [Fact]
     public void SystemTablesAreQueriedThroughTheQueryEngine()
     {
       var connection = ScriptConnection();
