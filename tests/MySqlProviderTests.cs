@@ -270,6 +270,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ConnectionStringSetAgainKeepsNoKeyOfTheOldOne()
+    {
+      MySQLConnectionStringBuilder settings = new MySQLConnectionStringBuilder("Server=127.0.0.1; Database=melmetro_test");
+      settings.ConnectionString = "Server=db2";
+      Assert.Equal("db2", settings.Server);
+      Assert.Equal("", settings.Database);
+      Assert.False(settings.ContainsKey("Database"));
+      Assert.DoesNotContain("database", settings.ConnectionString);
+    }
+
+    [Fact]
     public void ConnectionStringRefusesAnUnknownKey()
     {
       Assert.Throws<ArgumentException>(() => new MySQLConnectionStringBuilder("Server=127.0.0.1;Colour=blue"));
