@@ -173,7 +173,7 @@ namespace kwo170n
                 {
                     statement = new nQS();
                 }
-                else if (connection.m("IncludeDualTable", false) && string.Compare(((ERE)query.a()).E().ToLower(), "dual", StringComparison.Ordinal) == 0)
+                else if (connection.m("IncludeDualTable", false) && ((ERE)query.a()).E() != null && string.Compare(((ERE)query.a()).E().ToLower(), "dual", StringComparison.Ordinal) == 0)
                 {
                     statement = new nTO();
                 }
