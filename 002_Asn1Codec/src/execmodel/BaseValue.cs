@@ -978,9 +978,14 @@ namespace execmodel
             }
             public override int Compare(IValue a, IValue b)
             {
-                // The difference wraps when the operands are far apart, for example int.MinValue
-                // minus 1, which flips the sign of the comparison. Only near-range values compare
-                // correctly.
+                // Two int values are compared directly, so differences beyond the int range
+                // cannot wrap around.
+                object aRaw = a.GetValue();
+                object bRaw = b.GetValue();
+                if (aRaw is int && bRaw is int)
+                {
+                    return ((int)aRaw).CompareTo((int)bRaw);
+                }
                 int dif = (int)Subtract(a, b);
                 int result = dif == 0 ? 0 : (dif) > 0 ? 1 : -1;
                 return result;
