@@ -68,8 +68,8 @@ namespace EvdeFen.Functions
         }
 
         /// <summary>
-        /// FlexDate ticks are cast to int without a range check, so large tick counts wrap rather
-        /// than throw.
+        /// FlexDate ticks are converted to int with a range check, so large tick counts throw rather
+        /// than wrap.
         /// </summary>
         public int GetValueAsInt(object objVal, int nullVal)
         {
@@ -79,7 +79,7 @@ namespace EvdeFen.Functions
           else if (objVal is string)
             valueAsInt = (int) GetConverter().ConvertValue(Asn1Codec.ValueHelper2.ConvertToString<object>(objVal, 'Ğ', 317), 11, 0);
           else if (objVal is Asn1Codec.FlexDate)
-            valueAsInt = (int) ((Asn1Codec.FlexDate) objVal).GetTicks();
+            valueAsInt = Convert.ToInt32(((Asn1Codec.FlexDate) objVal).GetTicks());
           else if (objVal is DateTime)
           {
             DateTime dateTime = (DateTime) objVal;
