@@ -282,7 +282,7 @@ namespace Asn1Codec
           case 1: return ToByteArray(s);
 
           default:
-            if (replaceInvalidDatesWithNull)
+            if (replaceInvalidTypesWithNull)
               return null;
             else
               return s;
