@@ -401,9 +401,12 @@ namespace SqlFunctions
               ColumnInfo columnHeader = columnHeaders[colIdx];
               string columnTableName = columnHeader.GetTableName();
               string columnInternalTableName = columnHeader.GetExtraInfo("InternalTableName");
-              // Headers without a table name, such as expressions, are skipped.
+              // Headers without a table name, such as expressions, are skipped before a run starts
+              // and end the run once it has started.
               if (columnTableName == null && columnInternalTableName == null)
               {
+                if (colIdx > iNextColumn)
+                  break;
                 ++iNextColumn;
               }
               else
