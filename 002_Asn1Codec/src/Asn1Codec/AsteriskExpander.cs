@@ -395,9 +395,13 @@ namespace Asn1Codec
 								var tableName = ((EvdeFen.Sql.ColumnInfo) resultSetColumn).GetTableName();
 								Object internalTableName = ((EvdeFen.Sql.ColumnInfo) resultSetColumn).GetExtraInfo("InternalTableName");
 								// A metadata column with neither a table name nor an
-								// InternalTableName cannot be attributed to any table, so it is
-								// skipped and the run's start moves past it.
+								// InternalTableName cannot be attributed to any table, so before
+								// a run starts it is skipped and the run's start moves past it,
+								// and once a run has started it ends the run.
 								if (tableName == null && !(internalTableName as string != null)) {
+									if (i > index) {
+										break;
+									}
 									index += 1;
 									continue;
 								}
