@@ -583,6 +583,7 @@ namespace SqlFunctions
                             }
                         }
                     }
+                    this.attributePredicate = "";
                     for (int j = 0; j < this.PathCount; j++)
                     {
                         string str6;
@@ -920,6 +921,10 @@ namespace SqlFunctions
                                         item = merged.PeekAt(num4);
                                         if (item is ObjectList)
                                         {
+                                            ObjectList copy = new ObjectList();
+                                            copy.AddItems((ObjectList)item);
+                                            merged.Overwrite(copy, num4);
+                                            item = copy;
                                             if (pending.PeekAt(num4) is ObjectList)
                                             {
                                                 ((ObjectList)item).AddItems((ObjectList)pending.PeekAt(num4));
