@@ -1453,6 +1453,10 @@ namespace Asn1Codec
 									object obj3 = val2.ReadAt(j);
 									if (obj3 is ObjectStack2)
 									{
+										ObjectStack2 copy = new ObjectStack2();
+										copy.AppendCollection((ObjectStack2)obj3);
+										val2.PlaceItem(copy, j);
+										obj3 = copy;
 										if (val3.ReadAt(j) is ObjectStack2)
 										{
 											((ObjectStack2)obj3).AppendCollection((ObjectStack2)val3.ReadAt(j));
