@@ -832,6 +832,16 @@ namespace SqlFunctions {
 				}
 			}
 
+			// With every value unchanged, the first after column is set to its own value, so the
+			// statement stays valid SQL.
+			if (setClause.GetLength() == 0) {
+				NameValuePair first = this.AfterColumns.GetAt(0);
+				int vi = this.Parameters.GetCount();
+
+				setClause.Append("[").Append(ChangeRecord.EscapeName(ChangeRecord.Quote(first.Name))).Append("]").Append("=").Append("@_").Append(vi);
+				this.Parameters.Add(new NameValuePair("_" + vi, ChangeRecord.Quote(first.Value)));
+			}
+
 			TextBuilder update = new TextBuilder();
 
 			update.Append("UPDATE ").Append("[").Append(ChangeRecord.EscapeName(this.TableName)).Append("]").Append(" SET ").Append(setClause).Append(" WHERE ").Append(where);
