@@ -84,8 +84,16 @@ namespace Asn1Codec
                 j.Append("[").Append(EscapeBracket(QuoteIdentifier(v.ColumnName))).Append("]").Append("=").Append("@_").Append((object)a);
                 parameters.Add(new ColumnValue("_" + a, QuoteIdentifier(v.Value)));
             }
+            // If every value is unchanged, the first column is set to its own value, so the
+            // statement stays valid SQL.
+            if (j.Length == 0)
+            {
+                ColumnValue v = beforeColumns.Get(0);
+                int a = parameters.GetCount();
+                j.Append("[").Append(EscapeBracket(QuoteIdentifier(v.ColumnName))).Append("]").Append("=").Append("@_").Append((object)a);
+                parameters.Add(new ColumnValue("_" + a, QuoteIdentifier(v.Value)));
+            }
             TextBuilder m = new TextBuilder();
-            // If every value is unchanged the SET list is empty.
             m.Append("UPDATE ").Append("[").Append(EscapeBracket(tableName)).Append("]").Append(" SET ").Append(j).Append(" WHERE ").Append(k);
             return m.ToString();
         }
