@@ -223,7 +223,7 @@ namespace dbops {
               false,
               true,
               false,
-              resultSet.GetBool("notnull"),
+              !resultSet.GetBool("notnull"),
               false,
               resultSet.GetBool("pk"),
               false,
