@@ -633,6 +633,21 @@ namespace MelmeTro.Tests
       }
     }
 
+    /// <summary>
+    /// The messenger's packet assembler: a read that ends inside the next packet's 3-byte length
+    /// leaves the answer incomplete, as a read that ends inside a packet's body does.
+    /// </summary>
+    [Fact]
+    public void PacketAssemblerWaitsForAPacketLengthSplitAcrossReads()
+    {
+      PacketAssembler assembler = new PacketAssembler();
+      // A whole packet (length 1, sequence 0, body 00), then two bytes of the next one's length.
+      assembler.Append(new byte[] { 1, 0, 0, 0, 0, 1, 0 });
+      Assert.False(assembler.IsPacketComplete());
+      assembler.Append(new byte[] { 0, 1, 0xFE });
+      Assert.True(assembler.IsPacketComplete());
+    }
+
     [Fact]
     public void NetworkConnectionReportsARefusedConnectAndAnUnknownSslModeAsProviderErrors()
     {
