@@ -820,6 +820,23 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// An updategram's update whose new values equal the old ones is still an UPDATE the parser
+    /// reads.
+    /// </summary>
+    [Fact]
+    public void UpdategramUpdateWithUnchangedValuesIsReadByTheParser()
+    {
+      var changes = new Asn1Codec.ChangeSet();
+      Asn1Codec.RowChange row = changes.AddRow();
+      row.tableName = "people";
+      row.afterColumns.Add(new Asn1Codec.ColumnValue("id", "1"));
+      row.beforeColumns.Add(new Asn1Codec.ColumnValue("id", "1"));
+      SqlParser parser = SqlParser.Parse(row.BuildSqlStatement(false));
+      Assert.Null(parser.GetFailedParseException());
+      Assert.IsType<SqlUpdateStatement>(parser.GetStatement());
+    }
+
+    /// <summary>
     /// REPLICATE's lock on a table: a caller that waited for the table holds it once it is free,
     /// so the next caller is told the table is busy.
     /// </summary>
