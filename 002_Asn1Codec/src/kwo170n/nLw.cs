@@ -507,10 +507,15 @@ namespace kwo170n
                                 object name = item.v();
                                 string internalName = (string)item.v("InternalTableName");
                                 // Rows with neither a string table name nor an internal table name
-                                // advance j as well as k. The next usable row then still counts as
-                                // the first of the run.
+                                // advance j as well as k before a run starts, so the next usable
+                                // row still counts as the first of the run; once a run has started
+                                // they end it.
                                 if ((name is string == false) && (internalName == null))
                                 {
+                                    if (k > j)
+                                    {
+                                        break;
+                                    }
                                     j++;
                                 }
                                 else
