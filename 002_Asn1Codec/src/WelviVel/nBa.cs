@@ -52,7 +52,8 @@ namespace WelviVel
                             if (Fkj.Q<string, string>(before.A, after.A, 760, 706))
                             {
                                 // A column whose after value equals its before value is left out
-                                // of SET. If every column is unchanged, SET ends up empty.
+                                // of SET. If every column is unchanged, the first after column is
+                                // set to its own value below.
                                 if (Fkj.Q<string, string>(before.e, after.e, 529, 555))
                                 {
                                     unchanged = true;
@@ -85,6 +86,15 @@ namespace WelviVel
             {
                 if (afterItems != null)
                     ((System.IDisposable)afterItems).Dispose();
+            }
+            if (assignments.x == 0)
+            {
+                nS<nBY> firstItems = S.x() as nS<nBY>;
+                firstItems.MoveNext();
+                nBY first = firstItems.i;
+                int index = D.h();
+                assignments.l("[").l(QuoteIdentifier(Q(first.A))).l("]").l("=").l("@_").l((object)index);
+                D.Add(new nBY(Ega.K<object, object>("_", index, 'Ŋ', 'ĵ'), Q(first.e)));
             }
             EF sql = new EF();
             sql.l("UPDATE ").l("[").l(QuoteIdentifier(n)).l("]").l(" SET ").l(assignments).l(" WHERE ").l(where);
