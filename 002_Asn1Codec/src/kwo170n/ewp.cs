@@ -1246,6 +1246,10 @@ namespace kwo170n
 										object existing = merged[position];
 										if (existing is p)
 										{
+											p copy = new p();
+											copy.AddRange((p) existing);
+											merged[position] = copy;
+											existing = copy;
 											if (subRow[position] is p)
 											{
 												((p) existing).AddRange((p) subRow[position]);
