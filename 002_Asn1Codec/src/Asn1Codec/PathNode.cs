@@ -439,7 +439,7 @@ namespace Asn1Codec
 						}
 					}
 					node = lastChild;
-					int lastPosition = node.parent.childCount - offset;
+					int lastPosition = node.parent.childCount - offset - 1;
 					while (node != null)
 					{
 						if (node.MatchesName(step))
