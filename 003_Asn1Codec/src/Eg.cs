@@ -452,7 +452,7 @@ namespace Asn1Codec
                         }
 
                         node = lastChild;
-                        int last = node.InputBuffer.childCount - offset;
+                        int last = node.InputBuffer.childCount - offset - 1;
                         while (node != null)
                         {
                             if (node.MatchesName(part))
