@@ -25,7 +25,7 @@ namespace Asn1Codec
 			{
 				// In formula context a wildcard is returned unchanged, because it cannot be
 				// expanded inside a formula parameter.
-				if (this.Context != ExpressionRewriterBase.RewriteContext.Formula)
+				if (this.Context != ExpressionRewriterBase.RewriteContext.Formula && match != null)
 				{
 					result = ColumnRewriter.MapColumn(match as SqlColumn, column);
 				}
