@@ -406,7 +406,7 @@ namespace Asn1Codec
 					object ac = new SqlCacheStatement(null);
 					((SqlCacheStatement)ac).SetTable(GetCacheTable());
 					((SqlCacheStatement)ac).SetUseTempTable(options.TempTableEnabled);
-					object ad = GetStatement();
+					object ad = GetStatement().Clone();
 					SqlExpression a = null;
 					SqlExpression b = null;
 					ISqlElement af = GetKeyColumn();
@@ -569,12 +569,17 @@ namespace Asn1Codec
 			}
 
 			/// <summary>
-			/// Clones the previous cache statement and replaces its whole WHERE clause with j. A
-			/// null j removes all criteria.
+			/// Clones the previous cache statement and replaces its WHERE clause with the user's own
+			/// criteria and j. A null j leaves only the user's criteria.
 			/// </summary>
 			private SqlParser BuildRangeParser(ReplicateRequest f, SqlConditionNode j)
 			{
 				object n = (SqlCacheStatement)f.parser.GetCache().Clone();
+				SqlConditionNode filter = GetStatement().GetCriteria();
+				if (filter != null)
+				{
+					j = j == null ? filter : new SqlCondition(filter, SqlLogicalOperator.And, j);
+				}
 				((SqlCacheStatement)n).GetCacheStatement().SetCriteria(j);
 				((SqlCacheStatement)n).SetUseTempTable(options.TempTableEnabled);
 				object p = SqlBuilder.CreateBuilder();
