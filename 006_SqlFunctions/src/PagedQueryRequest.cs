@@ -27,15 +27,16 @@ namespace SqlFunctions {
 		}
 
 		public override void Prepare() {
-			// The slot is taken first and is released only in GetRows. A Prepare failure, or an
-			// early return after this point, keeps the slot held until GetRows or a reset.
-			this.slotKey = PagedQueryRequest.AcquireSlot(base.connection, this.queryId, base.headers);
-			this.LoadDefinition();
-			SqlParser parser = (base.query == null) ? null : base.query.GetQuery();
+			// The slot is taken before the definition is loaded and is released only in GetRows. A
+			// Prepare failure, or an early return after this point, keeps the slot held until
+			// GetRows or a reset.
 			bool noHeaders = base.headers == null;
 			if (noHeaders) {
 				base.headers = new ExtraInfoMap();
 			}
+			this.slotKey = PagedQueryRequest.AcquireSlot(base.connection, this.queryId, base.headers);
+			this.LoadDefinition();
+			SqlParser parser = (base.query == null) ? null : base.query.GetQuery();
 			this.PrepareRequest(base.query, base.parameters, parser, base.behaviorFlags, base.headers, base.pageNumber, null);
 			bool hasDefinition = base.cachedDefinition != null;
 			if (hasDefinition) {
@@ -189,13 +190,13 @@ namespace SqlFunctions {
 				} else {
 					slots = PagedQueryRequest.slotsByConnection.Get(connectionProperty);
 				}
-				// This call can block for up to two minutes while the slots lock is held, which
-				// stalls other acquires on every connection.
-				slot = slots.Acquire();
-				headers.a("iterator@key", slot + "");
 			} finally {
 				Monitor.Exit(slotsLock);
 			}
+			// The wait for a free slot runs outside the slots lock, so acquires on other
+			// connections go on.
+			slot = slots.Acquire();
+			headers.a("iterator@key", slot + "");
 			try {
 				// Times out after 120000 ms, which is two minutes. Any failure, the timeout
 				// included, is rethrown as a generic acquire failure, and the slot taken above is
