@@ -253,15 +253,14 @@ namespace Asn1Codec {
 					orIterator = new SlotPool(maxLocks);
 					_mirorelConnectionIterators.Put(connectionString, (SlotPool)orIterator);
 				}
-				// Acquire can block while the shared table lock is held, stalling other
-				// connections until a slot frees.
-				iteratorKey = ((SlotPool)orIterator).Acquire();
-				// The slot index is passed to the request through the request options.
-				requestOptions.Put("iterator@key", iteratorKey.ToString());
 			}
 			finally {
 				MelmeTro.ApiOps.Delete.ExitMonitor<object>(iteratorsLock, 1015, 1023);
 			}
+			// Acquire waits outside the shared table lock, so other connections go on.
+			iteratorKey = ((SlotPool)orIterator).Acquire();
+			// The slot index is passed to the request through the request options.
+			requestOptions.Put("iterator@key", iteratorKey.ToString());
 
 			// The slot is taken before waiting on the semaphore; on timeout or failure it is
 			// given back before throwing.
@@ -317,13 +316,13 @@ namespace Asn1Codec {
 		#region Public Methods
 
 		public override void Execute() {
-			// The lock is taken before anything else; ReadItems releases it, so every Execute must
-			// be followed by ReadItems.
+			// The lock is taken before the operation is loaded; ReadItems releases it, so every
+			// Execute must be followed by ReadItems.
+			this.requestOptions = this.requestOptions == null ? new ObjectHashtable() : this.requestOptions;
 			this.slotIndex = PagedQueryCommand.GetLock(this.connection, this.queryId, this.requestOptions);
 
 			this.LoadOperation();
 			ISqlCloneable query = this.query == null ? null : this.query.GetQuery();
-			this.requestOptions = this.requestOptions == null ? new ObjectHashtable() : this.requestOptions;
 			this.BindQuery(this.query, this.queryParameters, query as SqlParser, 
 					this.behavior, this.requestOptions, this.httpMethod, null);
 
