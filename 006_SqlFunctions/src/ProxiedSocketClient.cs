@@ -2373,6 +2373,11 @@ namespace SqlFunctions
 						proxyStep = 3;
 						Transport.SetDeleted(false);
 						Transport.SetData(SessionBase.EmptyBytes);
+						if (contentLength == 0)
+						{
+							proxyStep = 4;
+							goto case 4;
+						}
 					}
 					headerName = HeaderParser.ParseName(line);
 					headerValue = HeaderParser.ParseValue(line);
