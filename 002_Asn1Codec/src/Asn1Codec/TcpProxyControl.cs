@@ -3365,6 +3365,11 @@ namespace Asn1Codec
 						firewallStage = 3;
 						Transport2.SetQueueBusy(false);
 						Transport2.SetPendingBuffer(EmptyByteArrays.bcg);
+						if (contentLength == 0)
+						{
+							firewallStage = 4;
+							SendDigestAuthorization();
+						}
 					}
 					string ak = HeaderCollection.GetHeaderName(ae);
 					string al = HeaderCollection.GetHeaderValue(ae);
