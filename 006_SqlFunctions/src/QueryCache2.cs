@@ -331,9 +331,16 @@ internal class QueryCache2 {
     dataAccess.OpenConnection();
     s = EvdeFen.Sql.SqlBuilder.CreateBuilder("Sqlite").Build(n.GetStatement());
     u = dataAccess.ExecuteReader(s, (System.Data.CommandBehavior)g.GetBehavior(), g.GetCommandParameters());
-    v = CacheManager2.ReadRows(u, r);
-    w = new DataReaderSchemaVisitor(r, u, p);
-    n.GetStatement().Accept(w);
+    try
+    {
+     v = CacheManager2.ReadRows(u, r);
+     w = new DataReaderSchemaVisitor(r, u, p);
+     n.GetStatement().Accept(w);
+    }
+    finally
+    {
+     u.Close();
+    }
     if (v != null)
     {
      return new PagedResultSet(v, n.GetStatement(), r, g);
