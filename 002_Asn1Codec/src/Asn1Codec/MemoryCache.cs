@@ -313,9 +313,17 @@ namespace Asn1Codec
               string sql = SqlBuilder.CreateBuilder("Sqlite").Build(query.GetStatement());
               var reader = dataAccess.ExecuteReader(sql, (System.Data.CommandBehavior) statement.GetBehavior(),
                   (statement as BaseDataStatement).GetCommandParameters());
-              var rows = SqlCacheManager.ReadRecords(reader, connection as ApiServerConnectionBase);
-              var visitor = new CacheSchemaManager(connection as ApiServerConnectionBase, reader, tableName as string);
-              query.GetStatement().Accept((CacheSchemaManager) visitor);
+              TypedList<MIRORELItem> rows;
+              try
+              {
+                  rows = SqlCacheManager.ReadRecords(reader, connection as ApiServerConnectionBase);
+                  var visitor = new CacheSchemaManager(connection as ApiServerConnectionBase, reader, tableName as string);
+                  query.GetStatement().Accept((CacheSchemaManager) visitor);
+              }
+              finally
+              {
+                  reader.Close();
+              }
               if (rows as TypedList<MIRORELItem> != null)
               {
                   return new PagedResultSet(rows as TypedList<MIRORELItem>, (query as SqlParser).GetStatement(), connection as ApiServerConnectionBase, statement);
