@@ -908,6 +908,36 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// TIME values read through the data access: a fraction of a second is read as such, and a
+    /// negative time under an hour keeps its sign.
+    /// </summary>
+    [Fact]
+    public void DataAccessReadsTimeFractionsAndNegativeTimes()
+    {
+      var connection = new Asn1Codec.PooledConnection("MySQL");
+      connection.SetConnectionProperty("server", Host);
+      connection.SetConnectionProperty("port", Port.ToString());
+      connection.SetConnectionProperty("database", Database);
+      connection.SetConnectionProperty("user", User);
+      connection.SetConnectionProperty("password", Password);
+      var access = new MySqlDataAccess();
+      access.SetConnection(connection);
+      access.Connect();
+      try
+      {
+        IResultSet rows = access.ExecuteQuery(new SQLQuery(SqlParser.Parse("SELECT SEC_TO_TIME(45005.5) AS a, SEC_TO_TIME(-1805) AS b"), 1), new QueryParameterCollection(), 0);
+        Assert.Equal("a", rows.GetMetadata()[0].GetColumnName());
+        Assert.True(rows.Next());
+        Assert.Equal(new TimeSpan(0, 12, 30, 5, 500), rows.GetValue(0));
+        Assert.Equal(new TimeSpan(0, 0, -30, -5), rows.GetValue(1));
+      }
+      finally
+      {
+        access.Disconnect();
+      }
+    }
+
+    /// <summary>
     /// A command run with no connection is refused with the provider's error before anything is
     /// parsed or sent.
     /// </summary>
