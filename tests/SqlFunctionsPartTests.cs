@@ -161,6 +161,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void RadixFormatterConvertsNegativeNumbersAndLowercaseDigits()
+    {
+      RadixFormatter radix = new RadixFormatter();
+      Assert.Equal("-FF", radix.Format("-255", new[] { "16" }));
+      Assert.Equal("255", radix.Format("ff", new[] { "10", "16" }));
+    }
+
+    [Fact]
     public void DateFormattersWriteFileTimesAndRfc1123InUtc()
     {
       // 2024-02-29T10:00:00Z as a Windows file time (100 ns ticks since 1601-01-01 UTC).
