@@ -764,6 +764,11 @@ namespace Asn1Codec
 								}
 
 								FlushToken(TokenValue);
+								if (this.cursor.Position > this.cursor.Text.Length)
+								{
+									this.cursor.Position = this.cursor.Text.Length;
+									this.cursor.Size = this.cursor.Position;
+								}
 								this.cursor.Length = StateEnd;
 								return;
 							}
@@ -790,6 +795,11 @@ namespace Asn1Codec
 							}
 
 							FlushToken(TokenValue);
+							if (this.cursor.Position > this.cursor.Text.Length)
+							{
+								this.cursor.Position = this.cursor.Text.Length;
+								this.cursor.Size = this.cursor.Position;
+							}
 							this.cursor.Length = StateEnd;
 							break;
 					}
