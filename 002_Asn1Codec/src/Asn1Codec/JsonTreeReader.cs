@@ -712,6 +712,10 @@ namespace Asn1Codec
                         }
 
                         this.FlushToken(TokenText);
+                        if (this.position > this.content.Length)
+                        {
+                            this.position = this.content.Length;
+                        }
                         this.state = StateDone;
                         return;
                     }
@@ -735,6 +739,10 @@ namespace Asn1Codec
                         if (MelmeTro.unauth_rst.StringsEqual<string, string>(token, "true", 669, 736) || MelmeTro.unauth_rst.StringsEqual<string, string>(token, "false", 448, 445) || MelmeTro.unauth_rst.StringsEqual<string, string>(token, "null", 852, 809))
                         {
                             this.FlushToken(TokenText);
+                            if (this.position > this.content.Length)
+                            {
+                                this.position = this.content.Length;
+                            }
                             this.state = StateDone;
                         }
                         else
