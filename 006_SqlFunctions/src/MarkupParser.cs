@@ -249,8 +249,8 @@ namespace SqlFunctions
 		{
 			if (c == null || c.Length == 0) return;
 			EnsureOwnCharClasses();
-			// Marks the characters with bit 1, which the state machine reads as whitespace.
-			for (int i = 0; i < c.Length; i++) charClasses[c[i]] |= 1;
+			// Marks the characters with bit 4, which the state machine reads as name continuation.
+			for (int i = 0; i < c.Length; i++) charClasses[c[i]] |= 4;
 			extraNameChars = c;
 		}
 
@@ -456,10 +456,11 @@ namespace SqlFunctions
 			{
 				try
 				{
-					// Only hex or decimal values that fit a char are cast; parse errors are
-					// swallowed.
-					if (c[i + 1] == 'x') ag.wb((char)ByteUtils.wn(c.ToString(i + 2, z - (i + 2))));
-					else ag.wb((char)int.Parse(c.ToString(i + 1, z - (i + 1))));
+					// Hex or decimal values above 0xFFFF are written as their surrogate pair;
+					// parse errors are swallowed.
+					long v = c[i + 1] == 'x' ? ByteUtils.wn(c.ToString(i + 2, z - (i + 2))) : int.Parse(c.ToString(i + 1, z - (i + 1)));
+					if (v > 0xFFFF) foreach (char u in char.ConvertFromUtf32((int)v)) ag.wb(u);
+					else ag.wb((char)v);
 				}
 				catch (Exception) { }
 			}
