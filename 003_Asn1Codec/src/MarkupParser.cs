@@ -1027,7 +1027,7 @@ namespace Asn1Codec {
 			this.CopyCharClasses();
 			for (int i = 0; i < value.Length; i++)
 			{
-				this.charClasses[value[i]] |= 1;
+				this.charClasses[value[i]] |= 4;
 			}
 			this.extraNameChars = value;
 		}
@@ -1553,13 +1553,14 @@ namespace Asn1Codec {
 			{
 				try
 				{
-					if (buffer[start + 1] == 'x')
+					long code = buffer[start + 1] == 'x' ? PemEncodingHelper.ParseHexLong(buffer.ToString((start + 2), (end - (start + 2)))) : int.Parse(buffer.ToString((start + 1), (end - (start + 1))));
+					if (code > 0xFFFF)
 					{
-						output.Append((char)PemEncodingHelper.ParseHexLong(buffer.ToString((start + 2), (end - (start + 2)))));
+						output.Append(char.ConvertFromUtf32((int)code));
 					}
 					else
 					{
-						output.Append((char)int.Parse(buffer.ToString((start + 1), (end - (start + 1)))));
+						output.Append((char)code);
 					}
 				}
 				catch (System.Exception)
