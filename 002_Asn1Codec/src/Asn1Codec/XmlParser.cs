@@ -1363,16 +1363,16 @@ namespace Asn1Codec
 				{
 					try
 					{
-						char value;
+						long value;
 						if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, "#x", 464, 504))
 						{
-							value = (char)PemEncodingHelper.ParseHexLong(PemEncodingHelper.SubstringFrom(name, 2));
+							value = PemEncodingHelper.ParseHexLong(PemEncodingHelper.SubstringFrom(name, 2));
 						}
 						else
 						{
-							value = (char)IntParser.A<string>(PemEncodingHelper.SubstringFrom(name, 1), '°', 143);
+							value = IntParser.A<string>(PemEncodingHelper.SubstringFrom(name, 1), '°', 143);
 						}
-						entityValueBuffer.Append(value);
+						entityValueBuffer.Append(value > 0xFFFF ? char.ConvertFromUtf32((int)value) : ((char)value).ToString());
 					}
 					catch (Exception)
 					{
