@@ -21,6 +21,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ItemLoaderDecodesACharacterReferenceAboveFFFF()
+    {
+      MIRORELItem[] items = Asn1Codec.MirorelItemLoader.LoadItems(null,
+        "<data><Row><a>&#x1F600; &#128512;</a></Row></data>", "rows", "data", true, false);
+      Assert.Equal("\U0001F600 \U0001F600", items[0].GetAttr("a"));
+    }
+
+    [Fact]
     public void XmlItemBuilderKeepsAColonThatStandsOnlyInTheLastSegmentsFilter()
     {
       var builder = new Asn1Codec.XmlItemBuilder(new Asn1Codec.MirorelRequestHandler(System.IO.Path.GetTempPath(), "").CreateContext(new Asn1Codec.FeedRequestHandler(null), null, null));
