@@ -150,9 +150,8 @@ namespace SqlFunctions {
 								pageable = false;
 								continue;
 							} else if (condition.Equals(TriStateCondition.Unknown) && condition.GetText() != null) {
-								// Replace keeps only the last condition per table. Earlier
-								// criteria for the same table are overwritten, not ANDed.
-								conditions.Replace(table, condition);
+								// Earlier criteria for the same table are ANDed with this one.
+								conditions.Replace(table, conditions.ContainsKey(table) ? conditions.Get(table).Combine(condition, EvdeFen.Sql.SqlLogicalOperator.And) : condition);
 							} else if (condition.Equals(TriStateCondition.AlwaysFalse)) {
 								conditions.Replace(table, condition);
 							} else {
