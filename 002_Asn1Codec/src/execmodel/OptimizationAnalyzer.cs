@@ -200,13 +200,12 @@ namespace execmodel {
               continue;
             }
 
-            // An Unknown result that carries a chunk replaces the table's entry, and so does
-            // AlwaysFalse. Any other result, such as AlwaysTrue, leaves the condition for local
+            // An Unknown result that carries a chunk is ANDed into the table's entry, and
+            // AlwaysFalse replaces it. Any other result, such as AlwaysTrue, leaves the condition for local
             // evaluation and cancels paging.
             if (obj.Equals(PushedCriteria.Unknown)
               && obj.Chunk() != null) {
-              // where_clause에 연산자를 교체하여 넣는다.
-              whereClause.Put(table, obj);
+              whereClause.Put(table, whereClause.ContainsKey(table) ? whereClause.Get2(table).Combine(obj, SqlLogicalOperator.And) : obj);
             } else if (obj.Equals(PushedCriteria.AlwaysFalse)) {
               whereClause.Put(table, obj);
             } else {
