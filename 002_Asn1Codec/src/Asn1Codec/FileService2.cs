@@ -93,6 +93,8 @@ namespace Asn1Codec
 
 		public void MoveTo(string c, string d, string e)
 		{
+			c = this.ResolvePath(c);
+			d = this.ResolvePath(d);
 			bool overwrite = true;
 			if (StringIndexer.N<string, string>(e, "f", 39, 87) < 0)
 			{
