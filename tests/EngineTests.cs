@@ -97,6 +97,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CopyTakesASourceGivenAsAFileUri()
+    {
+      var r = Melmetro.Run("fileCopy", "-source", new Uri(P("a.txt")).AbsoluteUri, "-destination", P("b.txt"));
+      Assert.Equal(0, r.code);
+      Assert.Equal(File.ReadAllText(P("a.txt")), File.ReadAllText(P("b.txt")));
+    }
+
+    [Fact]
     public void MoveTakesTheSourceAway()
     {
       var r = Melmetro.Run("fileMove", "-source", P("a.txt"), "-destination", P("c.txt"));
