@@ -85,6 +85,8 @@ namespace Ciphers {
 		
 		// Copies an existing file to a new file. Overwriting a file of the same name is allowed when the mode contains "f".
 		public void CopyFile(string source, string destination, string mode) {
+			source = ResolvePath(source);
+			destination = ResolvePath(destination);
 			bool overwrite = true;
 			if ((mode.IndexOf("f") < 0)) {
 				overwrite = false;
