@@ -307,6 +307,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void HighlightWordKeepsTheCaseOfEachMatch()
+    {
+      string s = Script("highlight.mirorel",
+        "<mirorel:set attr=\"x\" value=\"Hello world, hello\"/>\n" +
+        "<mirorel:set attr=\"h\" value=\"[x | highlightword('hello')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-@json");
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"h\":\"<span style='background-color:#FFFF00'>Hello<\\/span> world, <span style='background-color:#FFFF00'>hello<\\/span>\"", r.output);
+    }
+
+    [Fact]
     public void ConditionalAndDefaultFormattersRunFromAScript()
     {
       string s = Script("conditions.mirorel",
