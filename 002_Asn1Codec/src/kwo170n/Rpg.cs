@@ -563,6 +563,10 @@ namespace kwo170n
                                         charForMatcher = (c < 128) ? CharClasses[c] : CharOther;
                                     }
                                     FlushToken(Rpg.tc);
+                                    if (state.W > buffer.Length)
+                                    {
+                                        state.W = buffer.Length;
+                                    }
                                     tQ = StateEnd;
                                     return;
                                 }
@@ -583,6 +587,9 @@ namespace kwo170n
                                     string literal = CurrentToken();
                                     if (Fkj.Q(literal, "true", 550, 540) || Fkj.Q(literal, "false", 752, 714) || Fkj.Q(literal, "null", 978, 1000)) {
                                         FlushToken(Rpg.tc);
+                                        if (state.W > buffer.Length) {
+                                            state.W = buffer.Length;
+                                        }
                                         tQ = StateEnd;
                                     }
                                     else
