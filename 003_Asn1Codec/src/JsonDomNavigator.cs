@@ -477,6 +477,9 @@ namespace Asn1Codec {
 						}
 
 						FlushToken(0);
+						if (position > this.context.Path.Length) {
+							position = this.context.Path.Length;
+						}
 						parseState = 13;
 						return;
 					} else {
@@ -495,6 +498,9 @@ namespace Asn1Codec {
 						// containers, state 9 compares without regard to case.
 						if (input == "true" || input == "false" || input == "null") {
 							FlushToken(0);
+							if (position > this.context.Path.Length) {
+								position = this.context.Path.Length;
+							}
 							parseState = 13;
 						} else {
 							throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
