@@ -650,6 +650,10 @@ namespace Ciphers
 									charClass = ch < 128 ? CharClasses[ch] : 8;
 								}
 								EmitToken(0);
+								if (state.Index > lastOutput.Length)
+								{
+									state.Index = lastOutput.Length;
+								}
 								pollInterval = StateEnd;
 								return;
 							}
@@ -669,6 +673,10 @@ namespace Ciphers
 								if (ObjectStack.AreStringsEqual<string, string>(token, "true", 572, 578) || ObjectStack.AreStringsEqual<string, string>(token, "false", 1021, 899) || ObjectStack.AreStringsEqual<string, string>(token, "null", 244, 138))
 								{
 									EmitToken(0);
+									if (state.Index > lastOutput.Length)
+									{
+										state.Index = lastOutput.Length;
+									}
 									pollInterval = StateEnd;
 								}
 								else
