@@ -704,19 +704,18 @@ namespace SqlFunctions
 									{
 										try
 										{
-											char ch;
+											long ch;
 											if (name.StartsWith("#x"))
 											{
-												ch = (char) ByteConverter.R(ByteConverter.V(name, 2));
+												ch = ByteConverter.R(ByteConverter.V(name, 2));
 											}
 											else
 											{
-												// A decimal reference is cast straight to char, so
-												// values above 65535 wrap around. For example "#65"
-												// gives 'A'.
-												ch = (char) int.Parse(ByteConverter.V(name, 1));
+												// A decimal reference above 65535 is written as a
+												// surrogate pair. For example "#65" gives 'A'.
+												ch = int.Parse(ByteConverter.V(name, 1));
 											}
-											entityValue.TO(ch);
+											entityValue.TO(ch > 0xFFFF ? char.ConvertFromUtf32((int) ch) : ((char) ch).ToString());
 										}
 										catch (System.Exception)
 										{
