@@ -1129,12 +1129,12 @@ namespace Ciphers
 				{
 					try
 					{
-						char value;
+						long value;
 						if (ZipEntryMetadata.EvaluateStringCondition<string, string>(entity, "#x", 255, 142))
-							value = (char)Asn1Codec.PemEncodingHelper.ParseHexLong(Asn1Codec.PemEncodingHelper.SubstringFrom(entity, 2));
+							value = Asn1Codec.PemEncodingHelper.ParseHexLong(Asn1Codec.PemEncodingHelper.SubstringFrom(entity, 2));
 						else
-							value = (char)GcmState.w<string>(Asn1Codec.PemEncodingHelper.SubstringFrom(entity, 1), 343, 379);
-						parseState.End.AppendChar(value);
+							value = GcmState.w<string>(Asn1Codec.PemEncodingHelper.SubstringFrom(entity, 1), 343, 379);
+						parseState.End.AppendString(value > 0xFFFF ? char.ConvertFromUtf32((int)value) : ((char)value).ToString());
 					}
 					catch (Exception)
 					{
