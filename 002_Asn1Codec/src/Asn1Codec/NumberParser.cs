@@ -305,11 +305,12 @@ namespace Asn1Codec
         {
           ColumnInfo info = meta.GetInfo();
           // Conversion happens only for a requested type that differs from the formula's return
-          // type. The value is formatted to a string, then parsed with the column's scale.
+          // type. The value is formatted to a string, then parsed with the column's scale, or
+          // with none when the column has no metadata.
           if (!(dataType == - 99 || dataType == returnType))
           {
             value = SqlValueConverter.Default.FormatAsString(value);
-            int scale = info.GetScale();
+            int scale = info != null ? info.GetScale() : 0;
             value = SqlValueConverter.Default.ConvertValue((string)value, dataType, scale);
           }
         }
