@@ -494,9 +494,6 @@ namespace Ciphers {
 
 			public void CreateBucket() {
 				_request.Method = "PUT";
-				// The ACL header is set before SendRequest so it is part of the signed x-amz
-				// headers.
-				_request.Headers[AclHeader] = "public-read";
 				_request.ContentLength = 0L;
 				SendRequest();
 				_response.Close();
