@@ -448,8 +448,7 @@ namespace Asn1Codec
             public void CreateFolder()
             {
                 exchange.Request.Method = "PUT";
-                // New folders are created with a public-read ACL and an empty body.
-                exchange.Request.Headers.Add(AmzAclHeader, "public-read");
+                // New folders are created with an empty body.
                 exchange.Request.ContentLength = 0L;
                 PerformCommonRequestChanges();
                 exchange.Response.Close();
