@@ -61,7 +61,8 @@ namespace execmodel
             clientConverter.SetReplaceInvalidDatesWithNull(GetBooleanProperty(connection, "replaceinvaliddateswithnull"));
             clientConverter.SetConvertDateTimeToGmt(GetBooleanProperty(connection, "convertdatetimetogmt"));
 
-            serverConverter.SetCulture(culture);
+            // The server converter writes the SQL literals, so it formats with the invariant culture.
+            serverConverter.SetCulture(CultureInfo.InvariantCulture);
             serverConverter.SetReplaceInvalidDatesWithNull(GetBooleanProperty(connection, "replaceinvaliddateswithnull"));
             serverConverter.SetConvertDateTimeToGmt(GetBooleanProperty(connection, "convertdatetimetogmt"));
         }
