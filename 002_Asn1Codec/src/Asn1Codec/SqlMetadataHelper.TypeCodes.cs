@@ -9,6 +9,9 @@ namespace Asn1Codec {
         /// (1), and any other suffix keeps 1. Example: "binary:stream" gives 3.
         /// </summary>
         public static int ParseBinaryFormat(string c) {
+            if (c == null) {
+                return 0;
+            }
             int d = ValueHelper.MeasureStringLength<string>(c, 940, 953);
             int e;
             if (d > 6 && StringUtil.EqualsIgnoreCase("binary", ByteConverter.Substring(c, 0, 6))) {
