@@ -326,16 +326,19 @@ namespace EvdeFen.UDF {
         return "0000";
       }
 
-      // The first character is kept as it is and is never coded. Coding starts at index 1.
+      // The first character is kept as it is. Its own code is only remembered, so a next letter
+      // of the same group adds nothing.
       object result = "" + prms[0].Substring(0, 1);
+      var last = "";
 
-      for (var i = 1; i < prms[0].Length; i++) {
+      for (var i = 0; i < prms[0].Length; i++) {
         // Stop once the letter plus three digits are collected.
         if (((string)result).Length >= 4) {
           break;
         }
 
         var actual = prms[0].Substring(i, 1);
+        var before = ((string)result).Length;
 
         // The match ignores case, so letters of either case produce digits. Vowels and other
         // characters add nothing.
@@ -372,6 +375,15 @@ namespace EvdeFen.UDF {
             break;
           default:
             break;
+        }
+
+        // A code equal to the one before it (also across H or W) is written once.
+        var code = ((string)result).Substring(before);
+        if (code.Length > 0 && (i == 0 || code == last)) {
+          result = ((string)result).Substring(0, before);
+        }
+        if (code.Length > 0 || (actual.ToUpperInvariant() != "H" && actual.ToUpperInvariant() != "W")) {
+          last = code;
         }
       }
 
