@@ -227,6 +227,21 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SchemaCacheFindsATableMissingEarlierOnceItsListExpiresAndLoadsAgain()
+    {
+      var cache = new SchemaCache(new EvdeFen.Sql.SchemaInfo("cat", "sch", null), null);
+      // The first lookup of t1 finds nothing: it is remembered as missing.
+      cache.LoadTables("t1", new EvdeFen.Sql.TableInfo[0]);
+      Assert.Equal(0, cache.GetTables("t1", 60).GetCount());
+      System.Threading.Thread.Sleep(20);
+      cache.Expire(0);
+      // t1 has been made since; the next load of the whole list holds it.
+      cache.MarkTablesState(null);
+      cache.LoadTables(null, new[] { new EvdeFen.Sql.TableInfo("cat", "sch", "t1", "TABLE", null, null, false, null) });
+      Assert.Equal(1, cache.GetTables("t1", 60).GetCount());
+    }
+
+    [Fact]
     public void ParserReadsTheCacheControlStatements()
     {
       var kill = EvdeFen.Sql.SqlParser.Parse("KILL QUERY 'q-17'");
