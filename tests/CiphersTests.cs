@@ -326,6 +326,7 @@ namespace MelmeTro.Tests
       public readonly int Port;
       public readonly System.Collections.Generic.Dictionary<string, string> Objects = new System.Collections.Generic.Dictionary<string, string>();
       public readonly System.Collections.Generic.List<string> Refused = new System.Collections.Generic.List<string>();
+      public readonly System.Collections.Generic.List<string> Acls = new System.Collections.Generic.List<string>();
       readonly HttpListener listener = new HttpListener();
 
       public StorageListener()
@@ -372,6 +373,7 @@ namespace MelmeTro.Tests
         c.Response.StatusCode = 200;
         lock (Objects)
         {
+          if (r.Headers["x-amz-acl"] != null) Acls.Add(r.HttpMethod + " " + path + " " + r.Headers["x-amz-acl"]);
           if (r.Headers["Authorization"] != Expected(r))
           {
             Refused.Add(r.HttpMethod + " " + r.RawUrl);
@@ -471,6 +473,19 @@ namespace MelmeTro.Tests
         });
         Assert.True(run.Wait(60000));
         Assert.Empty(storage.Objects);
+        Assert.Empty(storage.Refused);
+      }
+    }
+
+    [Fact]
+    public void S3FileCreateMakesItsBucketWithoutOpeningItToEveryone()
+    {
+      using (var storage = new StorageListener())
+      {
+        Assert.Equal(0, Melmetro.Run("fileCreate", "-file", "s3://127.0.0.1:" + storage.Port + "/bucket/a.txt?AccessKey=AK&SecretKey=SK", "-data", "hello").code);
+        Assert.Equal("hello", storage.Objects["/bucket/a.txt"]);
+        // the bucket PUT carries no public-read ACL
+        Assert.Empty(storage.Acls);
         Assert.Empty(storage.Refused);
       }
     }
