@@ -63,6 +63,7 @@ namespace Asn1Codec {
 			if ( !options.IsVerbose ) {
 				if ( this.state.Backup != null ) {
 					this.state.Backup.DropBackupTable(table);
+					this.state.Backup = null;
 				}
 			}
 
