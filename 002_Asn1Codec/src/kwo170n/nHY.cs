@@ -165,7 +165,7 @@ namespace kwo170n
                         if (targetType != -99 && targetType != type)
                         {
                             value = npZ.x.X(value);
-                            int length = (db as ESn).X();
+                            int length = db != null ? (db as ESn).X() : 0;
                             value = npZ.x.y((string) value, targetType, length);
                         }
                     }
