@@ -50,7 +50,7 @@ namespace MelmeTro.FileOps
 				{
 
 					b = ConcateByteArray(b, a);
-					int idx = IndexOfSeparator(b, separator);
+					int idx = IndexOfSeparator(b, separator, encoding);
 					if (idx != -1)
 					{
 						ctx.SetOutput("data", Ciphers.FileHelper.DecodeBytes(SubByteArray(b, idx), encoding));
@@ -86,10 +86,10 @@ namespace MelmeTro.FileOps
 			}
 		}
 
-		private int IndexOfSeparator(byte[] data, string separator)
+		private int IndexOfSeparator(byte[] data, string separator, string encoding)
 		{
 
-			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("UTF-8");
+			System.Text.Encoding enc = System.Text.Encoding.GetEncoding(encoding);
 		
 			byte[] s = enc.GetBytes(separator);
 
