@@ -2461,6 +2461,11 @@ namespace Asn1Codec
 						proxyState.Position = 3;
 						socketImpl.SetFlagG(false);
 						socketImpl.SetData(SessionBase.EmptyBytes);
+						if (InputLength == 0)
+						{
+							proxyState.Position = 4;
+							SendDigestAuthorization();
+						}
 					}
 					string name = (string)HeaderCollection.GetHeaderName(line);
 					string value = (string)HeaderCollection.GetHeaderValue(line);
