@@ -83,7 +83,9 @@ namespace Asn1Codec
 						{
 							return false;
 						}
-						if (e[f] == c[d])
+						l = j ? Char.ToUpper(e[f]) : e[f];
+						n = j ? Char.ToUpper(c[d]) : c[d];
+						if (l == n)
 						{
 							matched = true;
 						}
@@ -93,8 +95,8 @@ namespace Asn1Codec
 							{
 								return false;
 							}
-							k = e[f + 2];
-							if ((e[f] <= c[d] && k >= c[d]) || (e[f] >= c[d] && k <= c[d]))
+							k = j ? Char.ToUpper(e[f + 2]) : e[f + 2];
+							if ((l <= n && k >= n) || (l >= n && k <= n))
 							{
 								matched = true;
 							}
