@@ -1189,7 +1189,9 @@ namespace kwo170n
 			N(47, "Unsupported extension: EXT_HEARTBEAT");
 			goto L8;
 			L6: ;
-			N(47, "Unsupported extension: EXT_ALPN");
+			@as = new Rvp((byte[])((Rdj)(object)ab).r(ae));
+			((Rvp)@as).L();
+			hzf = Asn1Codec.PemEncodingHelper.DecodeAsciiText(((Rvp)@as).uh(((Rvp)@as).P()));
 			goto L8;
 			L7: ;
 			N(47, Ega.K<object, object>("Unsupported extension: ", (object)af, 'ŝ', 'Ģ'));
