@@ -101,7 +101,7 @@ namespace kwo170n
                 byte[] numS = EZd.yI(s);
                 // The components are not padded, so a short r or s makes the whole attempt start
                 // over with a new nonce. This keeps the concatenated form at a fixed width that Yl
-                // can split by hash length.
+                // can split in half.
                 if (numR.Length != numSize || numS.Length != numSize)
                 {
                     continue;
@@ -119,6 +119,9 @@ namespace kwo170n
                     // The six extra bytes are the SEQUENCE tag and length plus a tag and length
                     // for each INTEGER. For example, 20-byte r and s give 46 bytes with an outer
                     // length of 44. Single length bytes assume the content stays under 128 bytes.
+                    // An r or s whose top bit is set gets a leading zero byte, so it stays positive.
+                    numR = Asn1Codec.ManagedDsa.ToAsn1Integer(numR);
+                    numS = Asn1Codec.ManagedDsa.ToAsn1Integer(numS);
                     numSignature = new byte[numR.Length + numS.Length + 6];
                     int index = 0;
                     numSignature[index++] = 48;
@@ -362,8 +365,7 @@ namespace kwo170n
             this.state.t = num;
             base.h = num2;
             this.generator = new Asn1Codec.BigNumber(1, parameters.G);
-            // Y and X are each replaced only when supplied, so a value missing from parameters
-            // keeps whatever was loaded before.
+            // Y is replaced only when supplied, while a missing X clears the private key.
             if (parameters.Y != null)
             {
                 e = new Asn1Codec.BigNumber(1, parameters.Y);
@@ -371,6 +373,10 @@ namespace kwo170n
             if (parameters.X != null)
             {
                 I = new Asn1Codec.BigNumber(1, parameters.X);
+            }
+            else
+            {
+                I = null;
             }
         }
 
@@ -450,7 +456,7 @@ namespace kwo170n
             byte[] numR;
             byte[] numS;
             // DER is detected by its structure. Anything else is treated as r||s, with r taking
-            // exactly rgbHash.Length bytes.
+            // the first half.
             if (IsDerSignature(rgbSignature))
             {
                 int totalLength = rgbSignature[1];
@@ -474,15 +480,15 @@ namespace kwo170n
             }
             else
             {
-                numR = new byte[rgbHash.Length];
-                Buffer.BlockCopy(rgbSignature, 0, numR, 0, rgbHash.Length);
-                int sLength = rgbSignature.Length - rgbHash.Length;
+                numR = new byte[rgbSignature.Length / 2];
+                Buffer.BlockCopy(rgbSignature, 0, numR, 0, numR.Length);
+                int sLength = rgbSignature.Length - numR.Length;
                 if (sLength <= 0)
                 {
                     return false;
                 }
                 numS = new byte[sLength];
-                Buffer.BlockCopy(rgbSignature, rgbHash.Length, numS, 0, rgbSignature.Length - rgbHash.Length);
+                Buffer.BlockCopy(rgbSignature, numR.Length, numS, 0, sLength);
             }
             Asn1Codec.BigNumber r = new Asn1Codec.BigNumber(1, numR);
             Asn1Codec.BigNumber s = new Asn1Codec.BigNumber(1, numS);
