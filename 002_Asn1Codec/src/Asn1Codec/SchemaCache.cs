@@ -58,6 +58,7 @@ namespace Asn1Codec {
 
                 ConnectionObserver.ResetTable<Hashtable>(
                         this.PrimaryTables, 604, 512);
+                this.missingPrimaryTables.Clear();
 
                 this.status = 1;
             }
@@ -67,6 +68,7 @@ namespace Asn1Codec {
 
                 ConnectionObserver.ResetTable<Hashtable>(
                         this.SecondaryTables, 740, 696);
+                this.proxyMetadata.S.Clear();
 
                 this.secondaryStatus = 1;
             }
@@ -76,6 +78,7 @@ namespace Asn1Codec {
 
                 ConnectionObserver.ResetTable<Hashtable>(
                         this.Procedures, 747, 695);
+                this.missingProcedures.Clear();
 
                 this.proceduresStatus = 1;
             }
