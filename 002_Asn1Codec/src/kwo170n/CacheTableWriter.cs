@@ -31,8 +31,8 @@ namespace kwo170n
         }
         public virtual nid Write(nLC reader, EgF table, niS options)
         {
-            // State is created on first use and kept across calls, so TableCreated, TableTruncated
-            // and Backup carry over to later writes on this instance.
+            // State is created on first use and kept across calls, so TableCreated and TableTruncated
+            // carry over to later writes on this instance; a cleaned-up Backup does not.
             if (State == null)
             {
                 State = new ExportState();
@@ -53,6 +53,7 @@ namespace kwo170n
                 if (State.Backup != null)
                 {
                     State.Backup.v(table);
+                    State.Backup = null;
                 }
             }
             return result;
