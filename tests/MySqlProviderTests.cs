@@ -164,6 +164,21 @@ namespace MelmeTro.Tests
       return session;
     }
 
+    /// <summary>The provider's MySQL data access, connected to the local MariaDB.</summary>
+    private static MySqlDataAccess ConnectDataAccess()
+    {
+      var connection = new Asn1Codec.PooledConnection("MySQL");
+      connection.SetConnectionProperty("server", Host);
+      connection.SetConnectionProperty("port", Port.ToString());
+      connection.SetConnectionProperty("database", Database);
+      connection.SetConnectionProperty("user", User);
+      connection.SetConnectionProperty("password", Password);
+      var access = new MySqlDataAccess();
+      access.SetConnection(connection);
+      access.Connect();
+      return access;
+    }
+
     /// <summary>COM_QUERY of a statement without a result set; returns its OK packet.</summary>
     private static ResultSetInfo Execute(Session session, string sql)
     {
@@ -882,15 +897,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void DataAccessRunsAQueryWithAParameter()
     {
-      var connection = new Asn1Codec.PooledConnection("MySQL");
-      connection.SetConnectionProperty("server", Host);
-      connection.SetConnectionProperty("port", Port.ToString());
-      connection.SetConnectionProperty("database", Database);
-      connection.SetConnectionProperty("user", User);
-      connection.SetConnectionProperty("password", Password);
-      var access = new MySqlDataAccess();
-      access.SetConnection(connection);
-      access.Connect();
+      var access = ConnectDataAccess();
       try
       {
         var parameters = new QueryParameterCollection();
@@ -914,15 +921,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void DataAccessReadsTimeFractionsAndNegativeTimes()
     {
-      var connection = new Asn1Codec.PooledConnection("MySQL");
-      connection.SetConnectionProperty("server", Host);
-      connection.SetConnectionProperty("port", Port.ToString());
-      connection.SetConnectionProperty("database", Database);
-      connection.SetConnectionProperty("user", User);
-      connection.SetConnectionProperty("password", Password);
-      var access = new MySqlDataAccess();
-      access.SetConnection(connection);
-      access.Connect();
+      var access = ConnectDataAccess();
       try
       {
         IResultSet rows = access.ExecuteQuery(new SQLQuery(SqlParser.Parse("SELECT SEC_TO_TIME(45005.5) AS a, SEC_TO_TIME(-1805) AS b"), 1), new QueryParameterCollection(), 0);
