@@ -63,14 +63,13 @@ namespace Ciphers
                 ((Asn1Element)item).CaptureTag();
                 // The child's bytes were counted toward this group's definite length as they were
                 // read; this only checks whether the group has ended.
-                offset = ParseTail(0, data, offset);
+                offset = ParseTail(data, offset);
             }
             return offset;
         }
 
-        protected internal System.Int32 ParseTail(System.Int32 length, System.Byte[] data, System.Int32 offset)
+        protected internal System.Int32 ParseTail(System.Byte[] data, System.Int32 offset)
         {
-            consumed += length;
             System.Int32 result;
             bool boolean = !this.IsEndMarked;
             if (!boolean)

@@ -77,7 +77,7 @@ namespace	SqlFunctions
 					child.AdoptDecodedTag();
 					// The child's full encoded size was counted as its bytes were read; this only
 					// checks whether this element has ended.
-					offset = AdvanceChild(0, data, offset);
+					offset = AdvanceChild(data, offset);
 				}
 
 			}
@@ -85,10 +85,8 @@ namespace	SqlFunctions
 		}
 
 		
-		protected internal int	AdvanceChild(int length,byte[] data,int offset)
+		protected internal int	AdvanceChild(byte[] data,int offset)
 		{
-			this.consumedLength += length;
-
 			int value;
 			bool cmpVal = !this.Indefinite;
 			if(!cmpVal)
