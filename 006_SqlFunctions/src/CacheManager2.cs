@@ -75,10 +75,8 @@ namespace SqlFunctions {
         ExpressionList<Binding> rows = new ExpressionList<Binding>();
         DataTable schemaTable = reader.GetSchemaTable();
         string[] names = new string[reader.FieldCount];
-        string[] originalNames = new string[reader.FieldCount];
         for (int i = 0; i < names.Length; i++) {
           names[i] = reader.GetName(i);
-          originalNames[i] = names[i];
         }
         // The internal-name mapping changes only names[], and rows are keyed by names[].
         // The mapped names therefore become the output field names.
@@ -108,7 +106,6 @@ namespace SqlFunctions {
               internalNames.Replace(tableName, columnMap);
             }
             if (internalNames.ContainsKey(tableName) && internalNames.Get(tableName).ContainsKey(names[i])) {
-              originalNames[i] = names[i];
               names[i] = internalNames.Get(tableName).Get(names[i]);
             }
           }
