@@ -448,7 +448,6 @@ namespace Ciphers {
 			public const string AuthorizationHeader = "Authorization";
 			public const string AwsPrefix = "AWS";
 			public const string AmzHeaderPrefix = "x-amz-";
-			public const string AclHeader = "x-amz-acl";
 			public const string DateHeader = "x-amz-date";
 
 			private HttpWebRequest _request;
