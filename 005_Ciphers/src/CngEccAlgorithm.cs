@@ -1371,14 +1371,14 @@ namespace Ciphers
 			else
 			{
 				rBytes = new byte[signature.Length / 2];
-				ArrayUtil.Copy(signature, 0, rBytes, 0, signature.Length / 2);
+				ArrayUtil.Copy(signature, 0, rBytes, 0, rBytes.Length);
 				sLength = signature.Length - signature.Length / 2;
 				if (sLength <= 0)
 				{
 					return false;
 				}
 				sBytes = new byte[sLength];
-				ArrayUtil.Copy(signature, signature.Length / 2, sBytes, 0, signature.Length - signature.Length / 2);
+				ArrayUtil.Copy(signature, rBytes.Length, sBytes, 0, sLength);
 			}
 			byte[] order = this.curveParameters.Order;
 			byte[] prime = this.curveParameters.Prime;
