@@ -250,7 +250,7 @@ namespace Ciphers
                 this.connection.KeyProvider.SetSslFlags(4032);
                 string proxyKind = context.OutputOptions.Cookie;
                 // A proxy kind other than http goes through firewall settings; null or http goes
-                // through the HTTP proxy settings.
+                // through the HTTP proxy settings, unless the options have set a proxy above.
                 if (proxyKind != null && !ByteConverter.EqualsIgnoreCase(proxyKind, "http"))
                 {
                     this.ApplyFirewall(context.OutputOptions, this.connection.KeyProvider);
