@@ -625,7 +625,6 @@ namespace kwo170n
                     }
                     else
                     {
-                        bool flip = !b.r || !c.r;
                         Rnv gnf = e;
                         // When c > b in magnitude, the computation becomes -(c - b), so the word
                         // loop below never borrows out of the top digit.
@@ -669,11 +668,6 @@ namespace kwo170n
                                 gnf.N--;
                             }
                             gnf.r = true;
-                        }
-                        // Both operands negative is handled here by negating the magnitude result.
-                        if (flip)
-                        {
-                            gnf.r = (gnf.r == false);
                         }
                     }
                 }
