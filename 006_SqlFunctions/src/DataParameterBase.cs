@@ -58,6 +58,6 @@ internal void AssignValue(Object c)
 // Byte arrays are first cut to the parameter size when a size is set and they are longer; otherwise
 // they are kept whole. The type is inferred only when not set explicitly: null gives Object, Stream or byte
 // array gives Binary, and byte arrays get wrapped in a StreamWrapper.
-byte[] e; Int32 l; Boolean n = !(c == (null) || (! (c is byte[]))); if(n) {e = (byte[]) c; n = this.size <= 0 || e.Length <= this.size; if((!n)) {l = this.size < e.Length ? this.size : e.Length; System.Array.Resize<byte>(ref e, l); c = e;} }this.paramValue = c; n = this.dbTypeExplicit; if((!n)) { n = !(c == (null)); if((!n)) {this.dbType = System.Data.DbType.Object;} else { n = c is Stream; if(n) {this.dbType = System.Data.DbType.Binary;} else { n = c is byte[]; if(n) {this.dbType = System.Data.DbType.Binary; this.paramValue = new StreamWrapper((byte[]) c); } else {this.dbType = SchemaHelper.ToDbType(c.GetType());} } } }}
+byte[] e; Boolean n = !(c == (null) || (! (c is byte[]))); if(n) {e = (byte[]) c; n = this.size <= 0 || e.Length <= this.size; if((!n)) {System.Array.Resize<byte>(ref e, this.size); c = e;} }this.paramValue = c; n = this.dbTypeExplicit; if((!n)) { n = !(c == (null)); if((!n)) {this.dbType = System.Data.DbType.Object;} else { n = c is Stream; if(n) {this.dbType = System.Data.DbType.Binary;} else { n = c is byte[]; if(n) {this.dbType = System.Data.DbType.Binary; this.paramValue = new StreamWrapper((byte[]) c); } else {this.dbType = SchemaHelper.ToDbType(c.GetType());} } } }}
 }
 }

@@ -171,10 +171,7 @@ namespace kwo170n
 				byte[] bytes=(byte[])value;
 				if(size>0 && bytes.Length>size)
 				{
-					int newLength=(size<bytes.Length)
-						? size
-						: bytes.Length;
-					System.Array.Resize<byte>(ref bytes,newLength);
+					System.Array.Resize<byte>(ref bytes,size);
 					value=bytes;
 				}
 			}

@@ -1148,8 +1148,7 @@ namespace EvdeFen.ADO {
         // A byte array longer than a set Size is cut down to it. With Size 4, a 10-byte array
         // keeps its first 4 bytes; with no Size set, the array is kept whole.
         if (size > 0 && arr.Length > size) {
-          var n = size < arr.Length ? size : arr.Length;
-          Array.Resize(ref arr, n);
+          Array.Resize(ref arr, size);
 
           obj = arr;
         }
