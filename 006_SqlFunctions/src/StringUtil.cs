@@ -41,29 +41,7 @@ namespace SqlFunctions
                     {
                         if (chars[i] == tokChars[j])
                         {
-                            int startPos = prevPos;
-                            int endPos = i;
-
-                            if (trim)
-                            {
-                                // Trimming only moves the slice bounds. chars is never changed, so
-                                // later positions stay valid.
-                                while (startPos < endPos && Char.IsWhiteSpace(chars[startPos]))
-                                {
-                                    startPos++;
-                                }
-                                while (startPos < endPos && Char.IsWhiteSpace(chars[endPos - 1]))
-                                {
-                                    endPos--;
-                                }
-                            }
-
-                            // An empty piece is kept only with keepEmpty. With trim, a piece that
-                            // is all whitespace counts as empty.
-                            if (startPos != endPos || keepEmpty)
-                            {
-                                al.Add(SliceOf(s, startPos, endPos));
-                            }
+                            AddPiece(al, s, chars, prevPos, i, trim, keepEmpty);
 
                             // The break stops at the first matching token character, so each input
                             // character ends at most one piece.
@@ -76,26 +54,37 @@ namespace SqlFunctions
                 // The text after the last separator is trimmed and checked like the other pieces.
                 if (prevPos < s.Length)
                 {
-                    int startPos = prevPos;
-                    int endPos = chars.Length;
-                    while (trim && startPos < endPos && Char.IsWhiteSpace(chars[startPos]))
-                    {
-                        startPos++;
-                    }
-                    while (trim && startPos < endPos && Char.IsWhiteSpace(chars[endPos - 1]))
-                    {
-                        endPos--;
-                    }
-                    if (startPos != endPos || keepEmpty)
-                    {
-                        al.Add(SliceOf(s, startPos, endPos));
-                    }
+                    AddPiece(al, s, chars, prevPos, chars.Length, trim, keepEmpty);
                 }
 
                 v = (string[])al.ToArray(typeof(string));
             }
 
             return v;
+        }
+
+        private static void AddPiece(ObjectList al, string s, char[] chars, int startPos, int endPos, bool trim, bool keepEmpty)
+        {
+            if (trim)
+            {
+                // Trimming only moves the slice bounds. chars is never changed, so later positions
+                // stay valid.
+                while (startPos < endPos && Char.IsWhiteSpace(chars[startPos]))
+                {
+                    startPos++;
+                }
+                while (startPos < endPos && Char.IsWhiteSpace(chars[endPos - 1]))
+                {
+                    endPos--;
+                }
+            }
+
+            // An empty piece is kept only with keepEmpty. With trim, a piece that is all
+            // whitespace counts as empty.
+            if (startPos != endPos || keepEmpty)
+            {
+                al.Add(SliceOf(s, startPos, endPos));
+            }
         }
 
         public static string[] SplitTrimmed(string s, string token, bool trim)
