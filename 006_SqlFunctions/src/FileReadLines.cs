@@ -10,7 +10,6 @@ namespace SqlFunctions
     /// </summary>
     internal class FileReadLines : Definition
     {
-        private string separatorEncoding = "UTF-8";
         public string GetDescription()
         {
             string description = "<mirorel:info desc='Reads a text file and pushes the data out.'>" + "<ns prefix='file' name='http://www.fileops.example/ns?FileOps/2.0'/>" + "<input name=file desc='The name of the file to read.' required=true/>" + "<input name=separator desc='The separator of the file' default='\n' />" + "<input name=encoding desc='The encoding of the file.' default='UTF-8' />" + "<output name=line desc='The line number of the file.'/>" + "<output name=data desc='The file data.'/>" + "</mirorel:info>";
@@ -39,7 +38,6 @@ namespace SqlFunctions
                 stream = (StreamWrapper)fileService.OpenRead(path, "r", false);
                 separator = request.pN("separator");
                 encoding = request.pN("encoding").ToUpper();
-                separatorEncoding = encoding;
                 int lineNumber = 1;
                 int len;
 
@@ -49,7 +47,7 @@ namespace SqlFunctions
                 {
                     //collect bytes until the separator is found
                     lineContent = Concat(lineContent, curByte);
-                    int separatorPosition = FindSeparator(lineContent, separator);
+                    int separatorPosition = FindSeparator(lineContent, separator, encoding);
                     if (separatorPosition != -1)
                     {
                         request.HH("data", FileHelper.X(Truncate(lineContent, separatorPosition), encoding));
@@ -82,10 +80,10 @@ namespace SqlFunctions
             }
         }
 
-        private int FindSeparator(byte[] content, string separator)
+        private int FindSeparator(byte[] content, string separator, string encoding)
         {
-            System.Text.Encoding utf8 = System.Text.Encoding.GetEncoding(separatorEncoding);
-            byte[] separatorBytes = utf8.GetBytes(separator);
+            System.Text.Encoding fileEncoding = System.Text.Encoding.GetEncoding(encoding);
+            byte[] separatorBytes = fileEncoding.GetBytes(separator);
             int position;
             int separatorIndex = -1;
             int contentIndex = 0;
