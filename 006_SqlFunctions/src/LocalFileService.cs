@@ -360,10 +360,11 @@ internal sealed class LocalFileService : FileService2, FileService
     public String GetParentPath(String url)
     {
         String orig = url;
-        FileHandle f = new FileHandle(ResolvePath(url));
+        String resolved = ResolvePath(url);
+        FileHandle f = new FileHandle(resolved);
         if (f.IsFile()) {
             // The parent is worked out from the resolved path.
-            url = System.IO.Path.GetDirectoryName(ResolvePath(url));
+            url = System.IO.Path.GetDirectoryName(resolved);
             url = System.IO.Path.GetFullPath(url);
         }
         return url;
