@@ -46,9 +46,10 @@ namespace SqlFunctions {
             // The value is converted from its string form, whatever its original type.
             string sVal = System.Convert.ToString(o);
             hasValue= o is DateValue;
-            ValueConverter2 converter = castConverter.Clone();
+            ValueConverter2 converter = castConverter;
             if (hasValue){
-                // The GMT-on-write flag is set on a per-call copy, and only for date values.
+                // The GMT-on-write flag is set on a per-call copy, made only for date values.
+                converter = castConverter.Clone();
                 converter.SetGmtOnWrite(((DateValue) o).ToDateTime().Kind == System.DateTimeKind.Utc);
             }
             return converter.ConvertValue(sVal, dataType, scale);       
