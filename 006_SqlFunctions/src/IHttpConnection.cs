@@ -1232,8 +1232,8 @@ namespace SqlFunctions {
                                     int kept = read;
                                     if (transferredDataLimit > 0) {
                                         // The limit applies to the bytes kept. For example, a
-                                        // limit of 100 with 120 transferred gives 100 - 120 = -20,
-                                        // so nothing is appended.
+                                        // limit of 100 with 120 transferred before this read gives
+                                        // 100 - 120 = -20, so nothing is appended.
                                         kept = System.Math.Min(read, (int)(transferredDataLimit - (bytesTransferred - read)));
                                     }
                                     if (kept > 0) {
@@ -1530,8 +1530,8 @@ namespace SqlFunctions {
                     }
                     NodeList headers = BuildHttp2Headers(method);
                     // The stream is opened with end-of-stream set only when no body follows.
-                    http2.OpenStream(headers, uploadSize <= 0 && (!useChunked || base.Sink == null));
                     cv = uploadSize <= 0 && (!useChunked || base.Sink == null);
+                    http2.OpenStream(headers, cv);
                     if (!cv) {
                         LogDetail("Upload Size: " + uploadSize, "Info");
                         base.Segments[0].m = uploadSize;
