@@ -89,9 +89,7 @@ namespace WelviVel
             }
             if (assignments.x == 0)
             {
-                nS<nBY> firstItems = S.x() as nS<nBY>;
-                firstItems.MoveNext();
-                nBY first = firstItems.i;
+                nBY first = S.Get(0);
                 int index = D.h();
                 assignments.l("[").l(QuoteIdentifier(Q(first.A))).l("]").l("=").l("@_").l((object)index);
                 D.Add(new nBY(Ega.K<object, object>("_", index, 'Ŋ', 'ĵ'), Q(first.e)));
