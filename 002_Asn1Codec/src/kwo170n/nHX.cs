@@ -389,7 +389,7 @@ namespace kwo170n
             // Each collision cuts one more character and then tries the suffixes 0, 1, ... while
             // the suffix still fits under the limit.
             int limit = maxLength == -1 ? int.MaxValue : maxLength;
-            int ndx = System.Math.Min(limit - 1, clmnName.Length);
+            int ndx = clmnName.Length;
             while (containsName(names, clmnName))
             {
                 // Once the name can no longer be cut, the column cannot be given a unique name and
