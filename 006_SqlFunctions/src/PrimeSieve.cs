@@ -67,7 +67,6 @@ namespace SqlFunctions
 			{
 				if (!marks[c])
 				{
-					index = c;
 					break;
 				}
 				c++;
