@@ -5,10 +5,10 @@ using Xunit;
 namespace MelmeTro.Tests
 {
   /// <summary>
-  /// Components of 002_Asn1Codec/src/Asn1Codec that came in on a re-check of the files once
-  /// listed as called by nothing.
+  /// Components of 002_Asn1Codec/src/Asn1Codec that build though nothing in the program
+  /// calls them.
   /// </summary>
-  public class SweepTests
+  public class UncalledComponentsTests
   {
     [Fact]
     public void SymmetricCipher4EncryptsTheRc2TestVector()
