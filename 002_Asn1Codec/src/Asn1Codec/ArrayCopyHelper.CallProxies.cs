@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 
@@ -5,6 +8,23 @@ namespace Asn1Codec
 {
 	internal static partial class ArrayCopyHelper
 	{
+		/// <summary>Puts the value in the table under the key.</summary>
+		internal static void F(Hashtable table, object key, object value)
+		{
+			table[key] = value;
+		}
+
+		internal static void F(Array source, int sourceIndex, Array target, int targetIndex, int count)
+		{
+			Array.Copy(source, sourceIndex, target, targetIndex, count);
+		}
+
+		/// <summary>A reader of the stream's text.</summary>
+		internal static TextReader z(Stream stream)
+		{
+			return new StreamReader(stream);
+		}
+
 		/// <summary>The address of the socket's remote end.</summary>
 		internal static string U(Socket socket)
 		{
