@@ -17,5 +17,10 @@ namespace Asn1Codec
 					return null;
 			}
 		}
+
+		internal static float ConvertToFloat(long value, char key1, int key2)
+		{
+			return System.Convert.ToSingle(value);
+		}
 	}
 }

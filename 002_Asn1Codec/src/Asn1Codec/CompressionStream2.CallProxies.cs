@@ -22,5 +22,11 @@ namespace Asn1Codec
             // Returns the default encoding only when salt XOR key equals 65, otherwise null.
             return ((salt ^ key) - 65) == 0 ? Encoding.Default : null;
         }
+
+		/// <summary>Call proxy: UTF-8 with no byte order mark, the encoding files are written in when none is named.</summary>
+		internal static Encoding ResolveEncoding()
+		{
+			return new UTF8Encoding(false);
+		}
 	}
 }

@@ -5,5 +5,15 @@ namespace Asn1Codec
         {
                 public int H() { return ParseInt(); }
                 public long c() { return ParseLong(); }
+
+		public bool M(string name) { return MatchesName(name); }
+
+		public bool a() { return IsBare(); }
+
+		public bool U() { return ParseBool(); }
+
+		public string w() { return GetValue(); }
+
+		public string i() { return GetRawValue(); }
         }
 }

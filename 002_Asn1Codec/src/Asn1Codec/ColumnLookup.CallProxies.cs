@@ -6,5 +6,11 @@ namespace Asn1Codec
 		{
 			return string.Concat(parts);
 		}
+
+		/// <summary>Call proxy: the parts joined into one text.</summary>
+		internal static string a(object[] parts, int key1, int key2)
+		{
+			return string.Concat(parts);
+		}
 	}
 }
