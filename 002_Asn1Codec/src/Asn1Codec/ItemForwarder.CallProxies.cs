@@ -8,5 +8,11 @@ namespace Asn1Codec
 		{
 			Monitor.Enter(lockObject);
 		}
+
+		/// <summary>Call proxy: the length of a string builder.</summary>
+		internal static int s<T0>(T0 builder, int key1, int key2) where T0 : class
+		{
+			return ((System.Text.StringBuilder)(object)builder).Length;
+		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
-using System.Security.Cryptography;
 using System.Collections;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
 using Asn1Codec;
 
 namespace Asn1Codec
@@ -18,6 +20,11 @@ namespace Asn1Codec
         internal static object CreateInstanceOfType<T0>(T0 type_for_reflection, short guardValue, int guardState) where T0:Type
         {
             return Activator.CreateInstance(type_for_reflection);
+        }
+
+        internal static void AppendCollectionRange<T0, T1>(T1 target, T0 items, short guardValue, int guardState) where T0:ICollection where T1:ArrayList
+        {
+            target.AddRange(items);
         }
 	}
 }

@@ -6,5 +6,13 @@ namespace Asn1Codec
 		{
 			return string.Compare((string)left, (string)right, ignoreCase);
 		}
+
+		internal static void WaitWithMessagePump(int key1, int key2)
+		{
+			if (((key1 ^ key2) - 29) == 0)
+			{
+				System.Windows.Forms.Application.DoEvents();
+			}
+		}
 	}
 }
