@@ -289,5 +289,52 @@ namespace Asn1Codec
         internal static string EncodeBase64(int encoding, string text) { return r(encoding, text); }
         internal static string i(int encoding, string text) { return Encoding.UTF8.GetString(g(encoding, Encoding.ASCII.GetBytes(text))); }
         internal static string d(int encoding, string text) { return i(encoding, text); }
+
+        /// <summary>Stores the low count bytes of value into buffer at offset, big-endian (what Gs reads back).</summary>
+        internal static void F(long value, byte[] buffer, int offset, int count)
+        {
+            for (int i = count - 1; i >= 0; i--)
+            {
+                buffer[offset + i] = (byte)value;
+                value >>= 8;
+            }
+        }
+        /// <summary>Stores the low count bytes of value little-endian (what GB reads back).</summary>
+        internal static void d(long value, byte[] buffer, int offset, int count)
+        {
+            for (int i = 0; i < count; i++, value >>= 8) buffer[offset + i] = (byte)value;
+        }
+
+        /// <summary>The count bytes at offset read as a big-endian unsigned number.</summary>
+        internal static int a(byte[] data, int offset, int count)
+        {
+            int value = 0;
+            for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
+            return value;
+        }
+        /// <summary>The bytes in the given encoding (8 = hex), as Encode gives them.</summary>
+        internal static byte[] r(int encoding, byte[] data, bool unused) { return x(encoding, data); }
+
+        /// <summary>The text, or "" for null.</summary>
+        internal static string U(string text)
+        {
+            return text == null ? "" : text;
+        }
+
+        /// <summary>The value in hexadecimal, two digits for each of the bytes given (a hex dump's offset and byte columns).</summary>
+        internal static string U(long value, int bytes, bool upper)
+        {
+            return ToHexString(value, bytes * 2, upper);
+        }
+
+        /// <summary>The low count bytes of value, big-endian.</summary>
+        internal static byte[] F(int value, int count) { return hE(value, count); }
+        internal static string r(byte[] data, int offset, int count, string charset) { return Encoding.GetEncoding(charset).GetString(data, offset, count); }
+
+        /// <summary>The character at the index of the text being built.</summary>
+        internal static char hk(TextBuilder2 text, int index)
+        {
+            return text[index];
+        }
     }
 }

@@ -283,5 +283,26 @@ namespace Asn1Codec
             }
             return true;
         }
+
+        /// <summary>Whether the content ends with the text's bytes.</summary>
+        public bool z(string text)
+        {
+            byte[] suffix = Encode(text);
+            if (suffix.Length > this.length) return false;
+            for (int i = 0; i < suffix.Length; i++)
+            {
+                if (this.data[this.length - suffix.Length + i] != suffix[i]) return false;
+            }
+            return true;
+        }
+        /// <summary>Makes the content upper case, in place.</summary>
+        public ByteBuffer3 P() { return this.x(this.o().ToUpperInvariant()); }
+
+        // The names the XML signature classes (DigestPipe, TransformPipe, KeyInfoBuilder) call them by.
+        public string GetValue() { return this.o(); }
+        public ByteBuffer3 Set(string text) { return this.x(text); }
+        public bool Matches(string text) { return this.J(text); }
+        /// <summary>Keeps the first count bytes.</summary>
+        public ByteBuffer3 Truncate(int count) { return this.e(0, System.Math.Min(count, this.length)); }
     }
 }
