@@ -16,5 +16,11 @@ namespace Asn1Codec
         {
             return int.Parse(text as string);
         }
+
+        /// <summary>The whole number in the text, as the date formatters read their arguments.</summary>
+        internal static int Parse(string text)
+        {
+            return int.Parse(text);
+        }
     }
 }
