@@ -5,7 +5,7 @@ namespace Asn1Codec
 {
     /// <summary>
     /// The state and the per-mode block routines of CipherTransformBase (its constructor and
-    /// block dispatch stand in Asn1Codec.15.cs). The encryptor and decryptor bases fill in the
+    /// block dispatch stand in Asn1Codec.ListenersAndBaseTypes.cs). The encryptor and decryptor bases fill in the
     /// routines; the short names are the ones those subclasses use for the same state.
     /// </summary>
     internal abstract partial class CipherTransformBase
