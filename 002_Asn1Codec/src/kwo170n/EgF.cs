@@ -4,7 +4,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// A table of a statement: EvdeFen.Sql.SqlTable under the short names kwo170n's statement model calls.
-	/// EgF.2.cs adds that model's join (EFL), query (EFC) and table-valued function (EFR).
+	/// EgF.JoinQueryAndFunction.cs adds that model's join (EFL), query (EFC) and table-valued function (EFR).
 	/// </summary>
 	public partial class EgF : SqlTable
 	{
