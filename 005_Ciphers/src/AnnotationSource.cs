@@ -1205,7 +1205,7 @@ namespace Ciphers
         }
 
         #region The names the callers use
-        // The members above under the names their callers call them by (the roles of kwo170n's ZC
+        // The members above under the names their callers call them by (the roles of kwo170n's IFeedElement
         // members, as ContextForwarder pairs them).
         public void kT(string key, string value) { ReplaceAttribute(key, value); }
 

@@ -12,12 +12,12 @@ namespace WelviVel
         private RpE.q rowsAffected;
 
         public nBB(int recordsAffected)
-            : this((ng<nna>)null, recordsAffected)
+            : this((ng<IScriptItem>)null, recordsAffected)
         {
 
         }
         
-        public nBB(ng<nna> cols, int recordsAffected)
+        public nBB(ng<IScriptItem> cols, int recordsAffected)
         {
             rowsAffected = new RpE.q();
             G = cols;
@@ -79,9 +79,9 @@ namespace WelviVel
             return copy;
         }
 
-        internal ng<nna> P()
+        internal ng<IScriptItem> P()
         {
-            return G as ng<nna>;
+            return G as ng<IScriptItem>;
         }
     }
 }

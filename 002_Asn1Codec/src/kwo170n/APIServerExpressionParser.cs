@@ -284,6 +284,6 @@ namespace kwo170n
 
   internal interface IContextTarget
   {
-    void Attach(ZS context);
+    void Attach(IOperationContext context);
   }
 }

@@ -39,7 +39,7 @@ namespace kwo170n
 			return entry != null ? entry.TableConnection : null;
 		}
 
-		public nna[] Query(string objectName)
+		public IScriptItem[] Query(string objectName)
 		{
 			// Every public operation logs its table name at level 3 before resolving the entry.
 			context.H.et(FLZ.B("Query data from BulkRows table:", objectName, '̨', 824), 3);
@@ -52,11 +52,11 @@ namespace kwo170n
 			var reader = entry.TableConnection.ExecuteQuery(query, null, 0);
 			try
 			{
-				var rows = new ng<nna>();
+				var rows = new ng<IScriptItem>();
 				var columns = (ESn[])reader.GetMetadata();
 				while (reader.Next())
 				{
-					nna row = nBk.y();
+					IScriptItem row = nBk.y();
 					for (int i = 0; i < columns.Length; i++)
 					{
 						string columnName = columns[i].P();
@@ -82,7 +82,7 @@ namespace kwo170n
 					}
 					rows.Add(row);
 				}
-				return rows.m() as nna[];
+				return rows.m() as IScriptItem[];
 			}
 			finally
 			{
@@ -99,7 +99,7 @@ namespace kwo170n
 		/// Inserts one row, with one parameter per table column; columns absent from values still
 		/// get a parameter built from whatever YY returns for them.
 		/// </summary>
-		public void Insert(string objectName, nna values)
+		public void Insert(string objectName, IScriptItem values)
 		{
 			context.H.et(FLZ.B("Insert data to BulkRows table:", objectName, '\r', 29), 3);
 			var entry = GetInfo(objectName);
@@ -169,7 +169,7 @@ namespace kwo170n
 		/// Only value keys that match a table column go into SET, so stray keys are ignored.
 		/// keyName is quoted into WHERE and keyValue is bound as a text parameter.
 		/// </summary>
-		public void Update(string objectName, nna values, string keyName, string keyValue)
+		public void Update(string objectName, IScriptItem values, string keyName, string keyValue)
 		{
 			context.H.et(FLZ.B("Update data to BulkRows table:", objectName, 'ϱ', 993), 3);
 			var entry = GetInfo(objectName);

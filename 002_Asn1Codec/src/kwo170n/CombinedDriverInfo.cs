@@ -113,7 +113,7 @@ namespace kwo170n
 			return (nn<string, string>)connectionProperties;
 		}
 
-		public override void BrowseConnectionString(ZS properties, string str_url, bool getDBProperties)
+		public override void BrowseConnectionString(IOperationContext properties, string str_url, bool getDBProperties)
 		{
 			properties.AddProperty("connectionstringtypeDisplayName", ConnectionStringTypeProperty.DisplayName);
 			properties.AddProperty("connectionstringtypeName", ConnectionStringTypeProperty.Name);

@@ -60,13 +60,13 @@ namespace kwo170n {
             return (text == null || aR.h<string>(text, 'Ψ', 'ύ') < 1);
         }
 
-        public static void CheckNoColumnMappings(ZS context) {
+        public static void CheckNoColumnMappings(IOperationContext context) {
             if ((string[])context.Ib().Yt(MapInput) != null && ((string[])context.Ib().Yt(MapInput)).Length > 0) {
                 throw new Asn1Codec.LocalizedException("Column mappings are not supported in this version.");
             }
         }
 
-        public static string GetData(ZS context) {
+        public static string GetData(IOperationContext context) {
             string file = GetInput(context, FileInput);
             string data = context.Rx(DataInput);
 
@@ -91,7 +91,7 @@ namespace kwo170n {
         /// Does nothing when no file input is given. The data is written in full through the file
         /// service in "w" mode.
         /// </summary>
-        public static void WriteData(ZS context, string data) {
+        public static void WriteData(IOperationContext context, string data) {
             string file = GetInput(context, "file");
 
             if (IsEmpty(file)) {
@@ -106,7 +106,7 @@ namespace kwo170n {
             }
         }
 
-        public static void DeleteFile(ZS context) {
+        public static void DeleteFile(IOperationContext context) {
             string file = GetInput(context, FileInput);
 
             if (IsEmpty(file)) {
@@ -125,18 +125,18 @@ namespace kwo170n {
             }
         }
 
-        public static string GetInput(ZS context, string name) {
+        public static string GetInput(IOperationContext context, string name) {
             string value = context.Rx(name);
             // A missing or empty input becomes "", never null, so callers can use IsEmpty
             // consistently.
             return IsEmpty(value) ? "" : (SE.V<string>(value, 763, 715));
         }
 
-        public static string[] GetList(ZS context, string name) {
+        public static string[] GetList(IOperationContext context, string name) {
             return GetList(context, name, true);
         }
 
-        public static string[] GetList(ZS context, string name, bool removeEmpty) {
+        public static string[] GetList(IOperationContext context, string name, bool removeEmpty) {
             return GetList(context, name, removeEmpty, false, null);
         }
 
@@ -144,7 +144,7 @@ namespace kwo170n {
         /// Returns null, not an empty array, when the input is missing. Each item is processed
         /// individually, and with checkColumns set, an unknown column name throws.
         /// </summary>
-        public static string[] GetList(ZS context, string name, bool removeEmpty, bool checkColumns, p columns) {
+        public static string[] GetList(IOperationContext context, string name, bool removeEmpty, bool checkColumns, p columns) {
             string value = GetInput(context, name);
 
             if (IsEmpty(value)) {
@@ -164,11 +164,11 @@ namespace kwo170n {
             return items;
         }
 
-        public static nk GetPrefixedInputs(ZS context, string name) {
+        public static nk GetPrefixedInputs(IOperationContext context, string name) {
             return GetPrefixedInputs(context, name, false, null);
         }
 
-        public static nk GetPrefixedInputs(ZS context, string name, bool checkColumns, p columns) {
+        public static nk GetPrefixedInputs(IOperationContext context, string name, bool checkColumns, p columns) {
             object names = context.Ib().Yt(name);
 
             if (!(names is string[] && ((string[])names).Length > 0)) {
@@ -224,7 +224,7 @@ namespace kwo170n {
             throw new Asn1Codec.LocalizedException("The column name " + name + " could not be found in the data. ");
         }
 
-        public static MIRORELFileService GetFileService(ZS context) {
+        public static MIRORELFileService GetFileService(IOperationContext context) {
             MIRORELFileService service = (MIRORELFileService)context.RY(FileServiceName);
 
             if (service == null) {
@@ -270,7 +270,7 @@ namespace kwo170n {
             return Replace(nXk.Y<object>(builder, 16, ']'), "__", "_");
         }
 
-        public static string GetSeparator(ZS context) {
+        public static string GetSeparator(IOperationContext context) {
             string separator = GetInput(context, "separator");
 
             if (IsEmpty(separator)) {
@@ -288,12 +288,12 @@ namespace kwo170n {
             throw new Asn1Codec.LocalizedException("Invalid operator " + separator);
         }
 
-        public static bool IsTrue(ZS context, string name) {
+        public static bool IsTrue(IOperationContext context, string name) {
             string value = GetInput(context, name);
             return Fkj.Q<string, string>("TRUE", value, 877, 855);
         }
 
-        public static bool RequiresHeader(ZS context) {
+        public static bool RequiresHeader(IOperationContext context) {
             return IsTrue(context, "requireheader");
         }
 

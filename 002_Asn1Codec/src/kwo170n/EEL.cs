@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// YEAR hands the date string to one shared static MelmeTro.Formatters.YearFormatter with no options.
     /// </summary>
-    public class EEL : nZE, iw {
+    public class EEL : TemplateFunctionBase, iw {
         private static MelmeTro.Formatters.YearFormatter yearFormatter = new MelmeTro.Formatters.YearFormatter();
         public override string Wq(string[] args) {
             if (args.Length != 1) {

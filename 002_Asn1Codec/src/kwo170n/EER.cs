@@ -5,7 +5,7 @@ namespace kwo170n {
     /// TIMEFROMPARTS builds an "h:m:s[.fraction]" string without zero padding, e.g. 9,5,3,12,4
     /// gives "9:5:3.1200".
     /// </summary>
-    public class EER : nZE, iw {
+    public class EER : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length != 5) {
                 throw EkS.f(Epn.FA(this), "You must set five parameters.", new object[0]);

@@ -5,7 +5,7 @@ namespace kwo170n {
     /// UNICODE returns the UTF-16 code unit of the first character as a decimal string, e.g. "A"
     /// gives "65".
     /// </summary>
-    public class EEd : nZE, iw {
+    public class EEd : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length != 1) {
                 throw EkS.f(Epn.FA(this), "You must set one parameter.", new object[0]);

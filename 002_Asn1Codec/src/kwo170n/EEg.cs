@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// TRIM hands off to one shared static trim formatter, so that formatter is used by every call.
     /// </summary>
-    public class EEg : nZE, iw {
+    public class EEg : TemplateFunctionBase, iw {
         private static MelmeTro.Formatters.trim trimFormatter = new MelmeTro.Formatters.trim();
         public override string Wq(string[] args) {
             if (args.Length != 1) {

@@ -6,7 +6,7 @@ namespace kwo170n {
     /// SUBSTRING with a 1-based start; Wq returns null when the expression is null and an empty
     /// string when the start lies past the end.
     /// </summary>
-    public class EEk : nZE, iw {
+    public class EEk : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args == null || args.Length != 3) {
                 throw EkS.f(Epn.FA(this), "You must set three parameters.", new object[0]);

@@ -22,7 +22,7 @@ namespace kwo170n
 			}
 		}
 
-		public static string S(nFE provider, string key, object[] values)
+		public static string S(ILocalizer provider, string key, object[] values)
 		{
 			string text = key;
 			// In the default language the key text itself is the message.
@@ -37,7 +37,7 @@ namespace kwo170n
 			return text;
 		}
 
-		public static ua r(nFE provider, string code, string message, object[] values)
+		public static ua r(ILocalizer provider, string code, string message, object[] values)
 		{
 			return new ua(code, S(provider, message, values));
 		}

@@ -2,6 +2,6 @@ namespace kwo170n
 {
   public interface EQZ
   {
-    void e(nna[] items);
+    void e(IScriptItem[] items);
   }
 }

@@ -26,7 +26,7 @@ namespace kwo170n
 
 		protected internal bool fit;
 
-		protected internal ZS y;
+		protected internal IOperationContext y;
 
 		protected internal EYg W;
 
@@ -40,7 +40,7 @@ namespace kwo170n
 
 		internal int t;
 
-		public EaM(ZS context)
+		public EaM(IOperationContext context)
 		{
 			this.fip = null;
 			this.F = true;
@@ -398,9 +398,9 @@ namespace kwo170n
 			while (this.fir.S())
 			{
 				object item = this.y.Is();
-				(item as nna).Yp(true);
-				(item as nna).Yo(this.fir.v());
-				(item as nna).Yn(this.fir.f());
+				(item as IScriptItem).Yp(true);
+				(item as IScriptItem).Yo(this.fir.v());
+				(item as IScriptItem).Yn(this.fir.f());
 				if (this.x == null)
 				{
 					this.y.IF();

@@ -61,10 +61,10 @@ namespace kwo170n {
 		private nXn.R state = new nXn.R();
 
 		// Class constructors
-		public EaS() : this((nna) null) {}
-		public EaS(nna config) : this(config, null, null) {}
-		public EaS(nna config, string connId) : this(config, connId, config.YY("iterator@key")) {}
-		public EaS(nna config, string connId, string key) {
+		public EaS() : this((IScriptItem) null) {}
+		public EaS(IScriptItem config) : this(config, null, null) {}
+		public EaS(IScriptItem config, string connId) : this(config, connId, config.YY("iterator@key")) {}
+		public EaS(IScriptItem config, string connId, string key) {
 			state.G = null;
 			state.f = null;
 			state.w = null;
@@ -498,7 +498,7 @@ namespace kwo170n {
 		public void dT(string[] throwOnCustomError) {
 			customErrors = throwOnCustomError;
 		}
-		public void dw(nna httpListener){
+		public void dw(IScriptItem httpListener){
 			ReadErrorHandling(httpListener);
 		}
 		public bool bl() {
@@ -553,7 +553,7 @@ namespace kwo170n {
 		public static void bV() {
 			testEntryIndex = 0;
 		}
-		protected internal static string dz(nna config){
+		protected internal static string dz(IScriptItem config){
 			string connId = null;
 			if (config != null && Epn.FV(config.YY("connectionid"), false))
 				connId = config.YY("connectionid");
@@ -562,12 +562,12 @@ namespace kwo170n {
 		}
 
 		// Connection Methods
-		private void ReadUrl(nna config) {
+		private void ReadUrl(IScriptItem config) {
 			url = config.YY("url");
 			if (url != null && !Fwa.K<string, string>(RLO.T<string>(url, 51, '\u0014'), "http://", 'ʟ', 732) && !Fwa.K<string, string>(RLO.T<string>(url, 712, '˯'), "https://", 'S', 16))
 				throw Eav.y("HttpException", "The url must begin with http:// or https://", new object[0]);
 		}
-		private void ReadAuthentication(nna config) {
+		private void ReadAuthentication(IScriptItem config) {
 			object httpUser = config.YY("user");
 			object httpPass = config.YY("password");
 			object authScheme = config.YY("authscheme");
@@ -597,7 +597,7 @@ namespace kwo170n {
       if (!Epn.jd((string) httpPass))
 			  state.G.TK((string) httpPass);
 		}
-		private void ReadNetworkSettings(nna config) {
+		private void ReadNetworkSettings(IScriptItem config) {
 			// Handle the raw networking settings
 			if (config.Yk("internalconfig") > 0) {
 				int len = config.Yk("internalconfig");
@@ -625,7 +625,7 @@ namespace kwo170n {
           state.G.Jl("SSLEnabledProtocols=" + config.YY("SSLEnabledProtocols"));
       }
 		}
-		private void ReadErrorHandling(nna config) {
+		private void ReadErrorHandling(IScriptItem config) {
 			// Handle the response validation
 			if (config != null) {
 				// Validate the error messages
@@ -666,7 +666,7 @@ namespace kwo170n {
 			}
 		}
 
-		private void ReadHeaders(nna config) {
+		private void ReadHeaders(IScriptItem config) {
 			// Put the headers in from the config
 			if (config.Yk("header:name") > 0) {
 				int nameLen = config.Yk("header:name");
@@ -680,7 +680,7 @@ namespace kwo170n {
 				}
 			}
 		}
-		private void ReadProxy(nna config) {
+		private void ReadProxy(IScriptItem config) {
 			string proxyServer = null;
 			string proxyAuto = "false";
 			int proxyPort = -1;
@@ -752,7 +752,7 @@ namespace kwo170n {
 			}
 			// End proxy logic
 		}
-		private void ReadFirewall(nna config) {
+		private void ReadFirewall(IScriptItem config) {
 			// Start firewall logic
 			string firewallServer = config.YY("firewall_server");
 			if (!Epn.jd(firewallServer)) {
@@ -780,7 +780,7 @@ namespace kwo170n {
 			// End firewall logic
 		}
 
-		private void ReadLoggingAndTesting(nna config) {
+		private void ReadLoggingAndTesting(IScriptItem config) {
 			// Set up some connection-specific request variables -- the security settings are copied during the connection
 			object requestCharset = config.YY("charset");
   		if (!Epn.jd((string) requestCharset))
@@ -839,7 +839,7 @@ namespace kwo170n {
 			}
 		}
 
-		private void ApplyDefaults(nna config) {
+		private void ApplyDefaults(IScriptItem config) {
 			// Set up the standard config
 			state.G.Js(0L);
 			state.G.Jl("SynchronizeEvents=false");
@@ -855,7 +855,7 @@ namespace kwo170n {
       state.G.TN(1);
       state.G.JP(60);
 		}
-		private void ConfigureNew(nna config) {
+		private void ConfigureNew(IScriptItem config) {
 			// Set up the standard config
 			ApplyDefaults(config);
 
@@ -892,7 +892,7 @@ namespace kwo170n {
 			// Handle the logging and formatting
 			ReadLoggingAndTesting(config);
 		}
-		private void ConfigurePooled(nna config) {
+		private void ConfigurePooled(IScriptItem config) {
 			ReadUrl(config);
 
 			// Pass in headers

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// <summary>
 	/// JSON_COUNT ( json , jsonpath )
 	/// </summary>
-	public class Eka : nZE, iw
+	public class Eka : TemplateFunctionBase, iw
 	{
 		public string Iq()
 		{

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Returns the current system date and time as a UTC datetime value.
 	/// </summary>
-	public class EkH : nZE, iw
+	public class EkH : TemplateFunctionBase, iw
 	{
 		public virtual string Iq()
 		{

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// GETDATE() returns a datetime value containing the current time stamp of the database system. This value is equal to CURRENT_TIMESTAMP and SYSDATETIME.
 	/// </summary>
-	public class EkL : nZQ, iw
+	public class EkL : CurrentTimestampTemplateFunction, iw
 	{
 		public override string Iq()
 		{

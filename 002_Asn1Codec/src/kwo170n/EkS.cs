@@ -7,7 +7,7 @@ namespace kwo170n
 	/// <summary>
 	/// Error messages used by the SQL functions, with their localized translations.
 	/// </summary>
-	internal class EkS : nFE
+	internal class EkS : ILocalizer
 	{
 
         public const string M = "At least one parameter is required."; 

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// Returns the starting position of the specified expression in a character string (or -1 if the expression is not found). If start is specified, the search begins at the start position in expressionToSearch; otherwise, the search will begin from the first character of expressionToSearch.
 	/// </summary>
-	public class EkT : nZE, iw
+	public class EkT : TemplateFunctionBase, iw
 	{        private static ETi Y = new ETi();
 
 		public string Iq()

@@ -7,7 +7,7 @@ namespace kwo170n
 	/// <summary>
 	/// JSON_AVG ( json , jsonpath )
 	/// </summary>
-	public class EkY : nZE, iw
+	public class EkY : TemplateFunctionBase, iw
 	{
 		public string Iq()
 		{

@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// LOWER function; it takes exactly one argument and passes null through unchanged.
 /// </summary>
-public class EkZ : nZE, iw {
+public class EkZ : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='LOWER ( character_expression )' desc='Returns the character expression with the uppercase character data converted to lowercase.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The character expression.' required='true' /><output desc='The string in lowercase.'/></mirorel:info>";
         return getinfo;

@@ -5,7 +5,7 @@ namespace kwo170n {
 /// LOG function; with one argument it returns the natural logarithm, with two the logarithm in the
 /// given base.
 /// </summary>
-public class Eki : nZE, iw {
+public class Eki : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='LOG ( float_expression [, base ] )' desc='Returns the natural logarithm of the specified float expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The float expression.' required='true' /><input name='base' desc='The optional integer argument that sets the base for the logarithm.'/><output desc='The natural logarithm.' xs:type='double'/></mirorel:info>";
         return getinfo;

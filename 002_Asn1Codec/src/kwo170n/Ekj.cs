@@ -6,7 +6,7 @@ namespace kwo170n
 	/// <summary>
 	/// Determines whether an expression is a valid date. If an expression is a date, returns 1; otherwise 0.
 	/// </summary>
-	public class Ekj : nZE, iw
+	public class Ekj : TemplateFunctionBase, iw
 	{
 		public string Iq()
 		{

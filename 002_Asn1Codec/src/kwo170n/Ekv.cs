@@ -6,7 +6,7 @@ namespace kwo170n
 	/// <summary>
 	/// Returns a representation of the unix_timestamp argument as a value in 'YYYY-MM-DD HH:MM:SS' or YYYYMMDDHHMMSS format.  The default format value is expressed in the current time zone.
 	/// </summary>
-	public class Ekv : nZE, iw
+	public class Ekv : TemplateFunctionBase, iw
 	{
 		public string Iq()
 		{

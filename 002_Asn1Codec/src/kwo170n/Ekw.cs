@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// Replaces NULL with the specified replacement value.
 	/// </summary>
-	public class Ekw : nZE, iw
+	public class Ekw : TemplateFunctionBase, iw
 	{
 		public string Iq()
 		{

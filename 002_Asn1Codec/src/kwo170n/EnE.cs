@@ -5,7 +5,7 @@ namespace kwo170n {
     /// MONTH function; it checks for exactly one argument and delegates the date handling to the month formatter
     /// instance.
     /// </summary>
-    public class EnE : nZE, iw {
+    public class EnE : TemplateFunctionBase, iw {
         public string Iq() {
             string getinfo = "<mirorel:info title='MONTH(date)' desc='Returns the integer that represents the month of the specified date.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='date' desc='The datetime string.' req=true/><output desc='The integer that represents the month of the specified date.' xs:type='int'/></mirorel:info>";
             return getinfo;

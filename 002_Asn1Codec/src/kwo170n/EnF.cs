@@ -5,7 +5,7 @@ namespace kwo170n {
 /// PATINDEX function; it returns the 1-based position of the first match, or "0" when nothing
 /// matches.
 /// </summary>
-public class EnF : nZE, iw {
+public class EnF : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='PATINDEX(pattern, expression)' desc='Returns the starting position of the first occurrence of the pattern in the expression. Returns 0 if the pattern is not found.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='pattern' desc='The character expression that contains the sequence to be found. The wild-card character % can be used only at the start or end of the expression.' req='true'/><input name='expression' desc='The expression, typically a column, to search for the pattern.' req='true'/><output desc='The starting position of the first occurrence of the pattern in the expression.' xs:type='int'/></mirorel:info>";
         return getinfo;

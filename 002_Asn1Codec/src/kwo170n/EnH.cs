@@ -3,7 +3,7 @@ namespace kwo170n {
 /// REPLACE function; it needs exactly three arguments and delegates the replacement to the replace formatter
 /// instance.
 /// </summary>
-public class EnH : nZE, iw {
+public class EnH : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='REPLACE(string_expression, string_pattern, string_replacement)' desc='Replaces all occurrences of a string with another string.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='string_expression' desc='The string expression to be searched. Can be a character or binary data type.' req='true' /><input name='string_pattern' desc='The substring to be found. Cannot be an empty string.' req='true'/><input name='string_replacement' desc='The replacement string.' req='true'/><output desc='The new string.'/></mirorel:info>";
         return getinfo;

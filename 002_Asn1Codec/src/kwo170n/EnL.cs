@@ -2,7 +2,7 @@ namespace kwo170n {
 /// <summary>
 /// RAND function; with no argument it seeds from kwo170n.E.T(), otherwise from the given integer.
 /// </summary>
-public class EnL : nZE, iw {
+public class EnL : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='RAND ( [ integer_seed ] )' desc='Returns a pseudorandom float value from 0 through 1, exclusive.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='seed' desc='The optional integer expression that specifies the seed value. If seed is not specified, a seed value at random will be assigned.' /><output desc='The random number generated.' xs:type='double'/></mirorel:info>";
         return getinfo;

@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// NCHAR function; it maps an integer code to a single UTF-16 character.
 /// </summary>
-public partial class EnR : nZE, iw {
+public partial class EnR : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='NCHAR(integer_expression)' desc='Returns the Unicode character with the specified integer code as defined by the Unicode standard.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='integer_expression' desc='The integer from 0 through 255. ' req=true/><output desc='The Unicode character corresponding to the specified integer code.'/></mirorel:info>";
         return getinfo;

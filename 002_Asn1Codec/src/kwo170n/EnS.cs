@@ -2,7 +2,7 @@ namespace kwo170n {
 /// <summary>
 /// QUOTENAME function; it wraps a string in delimiters and doubles any closing delimiter inside it.
 /// </summary>
-public class EnS : nZE, iw {
+public class EnS : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='QUOTENAME(character_string [, quote_character])' desc='Returns a valid SQL Server-delimited identifier by adding the necessary delimiters to the specified Unicode string.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='character_string' desc='The string of Unicode character data. The string is limited to 128 characters. Inputs greater than 128 characters return null.' req='true' /><input name='quote_character' desc='The optional single character to be used as the delimiter. Can be a single quotation mark, a left or right bracket, or a double quotation mark. If quote_character is not specified brackets are used.' /><output desc='The quoted string.'/></mirorel:info>";
         return getinfo;

@@ -2,7 +2,7 @@ namespace kwo170n {
 /// <summary>
 /// REVERSE function; it takes exactly one argument and passes null through unchanged.
 /// </summary>
-public class EnT : nZE, iw {
+public class EnT : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='REVERSE ( string_expression )' desc='Returns the reverse order of the string expression.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='string_expression' desc='The string.' required='true' /><output desc='The reversed string.'/></mirorel:info>";
         return getinfo;

@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// POWER function; it needs exactly two numeric arguments.
 /// </summary>
-public class End : nZE, iw {
+public class End : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='POWER ( float_expression , y )' desc='Returns the value of the specified expression raised to the specified power.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The float expression.' required='true' /><input name='y' desc='The power to raise float_expression to.' required='true' /><output desc='The value of the specified expression raised to the specified power.' xs:type='double'/></mirorel:info>";
         return getinfo;

@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// PI function; it rejects any argument.
 /// </summary>
-public class Eng : nZE, iw {
+public class Eng : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='PI ( )' desc='Returns the constant value of pi.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><output desc='The constant value of pi.' xs:type='double'/></mirorel:info>";
         return getinfo;

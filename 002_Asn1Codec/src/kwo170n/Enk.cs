@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// LTRIM function; it checks for exactly one argument and hands the trimming to the trimstart formatter.
 /// </summary>
-public class Enk : nZE, iw {
+public class Enk : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='LTRIM(character_expression)' desc='Returns the character expression with leading blanks removed.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The character expression.' req='true'/><output desc='The character expression with leading blanks removed.'/></mirorel:info>";
         return getinfo;

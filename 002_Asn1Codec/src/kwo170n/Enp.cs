@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// REPLICATE function; it concatenates the string count times.
 /// </summary>
-public class Enp : nZE, iw {
+public class Enp : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='REPLICATE ( string_expression ,integer_expression ) ' desc='Repeats the string value the specified number of times.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='string_expression' desc='The string to replicate.' req='true' /><input name='integer_expression' desc='The repeat count.' req='true' /><output desc='The replicated string.'/></mirorel:info>";
         return getinfo;

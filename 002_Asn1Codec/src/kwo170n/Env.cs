@@ -2,7 +2,7 @@ namespace kwo170n {
 /// <summary>
 /// RADIANS function; it converts degrees to radians.
 /// </summary>
-public class Env : nZE, iw {
+public class Env : TemplateFunctionBase, iw {
     public string Iq() {
         string getinfo = "<mirorel:info title='RADIANS ( float_expression )' desc='Returns the angle in radians of the angle in degrees.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The degrees of the angle as a float expression.' required='true' /><output desc='The angle in radians.' xs:type='double'/></mirorel:info>";
         return getinfo;

@@ -186,24 +186,24 @@ namespace kwo170n {
         /// Used for paging, where maxrows defaults to -1, meaning all rows, and fromrow defaults to
         /// 0.
         /// </summary>
-        protected internal long GetLong(ZS input, String name, long defaultValue) {
+        protected internal long GetLong(IOperationContext input, String name, long defaultValue) {
             Object value = input.Rx(name);
             // A missing or empty value falls back to the default. Unlike GetInt and GetBool, a
             // non-string value is cast to String here, so a non-string object would throw
             // InvalidCastException instead of falling back.
             return (value != null) && (String) value != "" ? EBn.P((String) value) : defaultValue;
         }
-        protected internal int GetInt(ZS input, String name, int defaultValue) {
+        protected internal int GetInt(IOperationContext input, String name, int defaultValue) {
             Object value = input.Rx(name);
             // Only a non-empty string is parsed; null, empty or any non-string value gives the
             // default.
             return (value is String) && (String) value != "" ? EBn.y((String) value) : defaultValue;
         }
-        protected internal bool GetBool(ZS input, String name, bool defaultValue) {
+        protected internal bool GetBool(IOperationContext input, String name, bool defaultValue) {
             Object value = input.Rx(name);
             return (value is String) && (String) value != "" ? EBn.a((String) value) : defaultValue;
         }
-        protected internal String GetAccessConnectionString(ZS input) {
+        protected internal String GetAccessConnectionString(IOperationContext input) {
             // Null and empty database both give a null connection string, so callers must handle
             // null rather than an empty string.
             String database = (String) input.Rx("database");
@@ -242,91 +242,91 @@ namespace kwo170n {
             // "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=C:\data\a.mdb;".
             return String.Format("Provider={0};Data Source={1};", provider, database);
         }
-        protected internal String GetDatabase(ZS input) {
+        protected internal String GetDatabase(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx("database"));
             return (String) value;
         }
-        protected internal String GetProvider(ZS input) {
+        protected internal String GetProvider(IOperationContext input) {
             // The provider input wins over driver; driver is used only when Epn.jd reports
             // provider as empty.
             return Epn.jd(input.Rx("provider")) ? Asn1Codec.StringUtil.aI(input.Rx("driver")) : Asn1Codec.StringUtil.aI(input.Rx("provider"));
         }
-        protected internal String GetConnectionString(ZS input) {
+        protected internal String GetConnectionString(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx("conn"));
             return (String) value;
         }
-        protected internal String GetUser(ZS input) {
+        protected internal String GetUser(IOperationContext input) {
             Object value = input.Rx("user");
             return (String) value;
         }
-        protected internal String GetPassword(ZS input) {
+        protected internal String GetPassword(IOperationContext input) {
             Object value = input.Rx("password");
             return (String) value;
         }
-        protected internal String GetQuery(ZS input) {
+        protected internal String GetQuery(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx("query"));
             return (String) value;
         }
-        protected internal String GetTransactionId(ZS input) {
+        protected internal String GetTransactionId(IOperationContext input) {
             Object value = input.Rx("transactionid");
             return (String) value;
         }
-        protected internal String GetTransactionAction(ZS input) {
+        protected internal String GetTransactionAction(IOperationContext input) {
             Object value = input.Rx("transactionaction");
             return (String) value;
         }
-        protected internal String GetFeed(ZS input) {
+        protected internal String GetFeed(IOperationContext input) {
             Object value = input.Rx("feed");
             return (String) value;
         }
-        protected internal String GetBlobOutPath(ZS input) {
+        protected internal String GetBlobOutPath(IOperationContext input) {
             Object value = input.Rx("bloboutpath");
             return (String) value;
         }
-        protected internal int GetReturnValueType(int databaseKind, ZS input) {
+        protected internal int GetReturnValueType(int databaseKind, IOperationContext input) {
             return ResolveDataType(databaseKind, (String)input.Rx("returnvaluetype"));
         }
-        protected internal String GetQueryName(ZS input) {
+        protected internal String GetQueryName(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx("queryname"));
             return (String) value;
         }
-        protected internal String GetProcedureName(ZS input) {
+        protected internal String GetProcedureName(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx(DatabaseOperationBase.AttrProcedure));
             return (String) value;
         }
-        protected internal String[] GetSort(ZS input) {
+        protected internal String[] GetSort(IOperationContext input) {
             Object value = GetList(input, "sort");
             return (String[])value;
         }
-        protected internal String[] GetColumns(ZS input) {
+        protected internal String[] GetColumns(IOperationContext input) {
             Object value = GetList(input, "cols");
             return (String[])value;
         }
-        protected internal long GetMaxRows(ZS input) {
+        protected internal long GetMaxRows(IOperationContext input) {
             long value = GetLong(input, "maxrows", -1);
             return value;
         }
-        protected internal long GetFromRow(ZS input) {
+        protected internal long GetFromRow(IOperationContext input) {
             long value = GetLong(input, "fromrow", 0);
             return value;
         }
-        protected internal bool GetNullAsEmpty(ZS input) {
+        protected internal bool GetNullAsEmpty(IOperationContext input) {
             bool value = GetBool(input, "getNullAsEmpty", false);
             return value;
         }
-        protected internal bool GetPushReturn(ZS input) {
+        protected internal bool GetPushReturn(IOperationContext input) {
             bool value = GetBool(input, "pushreturn", true);
             return value;
         }
-        protected internal bool GetHasReturnValue(ZS input) {
+        protected internal bool GetHasReturnValue(IOperationContext input) {
             bool value = GetBool(input, "hasreturnvalue", true);
             return value;
         }
-        protected internal string GetTable(ZS input) {
+        protected internal string GetTable(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx(DatabaseOperationBase.AttrTable));
             return (String) value;
         }
-        protected internal String GetSchema(ZS input) {
+        protected internal String GetSchema(IOperationContext input) {
             Object value = input.Rx(DatabaseOperationBase.AttrSchema);
             return (String) value;
         }
@@ -355,7 +355,7 @@ namespace kwo170n {
         /// Returns 0 for yes, 1 for no, 2 for auto and -1 when the value is missing or
         /// unrecognised. Matching is case-insensitive, so "YES" and "yes" give 0.
         /// </summary>
-        protected internal int GetReturnRows(ZS input) {
+        protected internal int GetReturnRows(IOperationContext input) {
             Object value = input.Rx("returnrows");
 
             if(value != null)
@@ -371,23 +371,23 @@ namespace kwo170n {
             }
             return -1;
         }
-        protected internal nk GetParamTypes(int databaseKind, ZS input) {
+        protected internal nk GetParamTypes(int databaseKind, IOperationContext input) {
             return ResolveTypeMap(databaseKind, "paramtype", input);
         }
-        protected internal nk GetParamSizes(int databaseKind, ZS input) {
+        protected internal nk GetParamSizes(int databaseKind, IOperationContext input) {
             return ResolveSizeMap(databaseKind, "paramsize", input);
         }
-        protected internal nk GetRecordTypes(int databaseKind, ZS input) {
+        protected internal nk GetRecordTypes(int databaseKind, IOperationContext input) {
             return ResolveTypeMap(databaseKind, "rectype", input);
         }
-        protected internal nk GetNewTypes(int databaseKind, ZS input) {
+        protected internal nk GetNewTypes(int databaseKind, IOperationContext input) {
             return ResolveTypeMap(databaseKind, "newtype", input);
         }
         /// <summary>
         /// Maps each prefixed input name, lower-cased, to the numeric type that ResolveDataType
         /// gives for its value. If there are no prefixed inputs the map is empty, never null.
         /// </summary>
-        private nk ResolveTypeMap(int databaseKind, String prefix, ZS input) {
+        private nk ResolveTypeMap(int databaseKind, String prefix, IOperationContext input) {
             nk names = GetPrefixedValues(input, prefix, false);
             nk types = new nk();
 
@@ -411,7 +411,7 @@ namespace kwo170n {
         /// Keys are kept as given, not lower-cased as ResolveTypeMap does. An entry with an empty
         /// size gets the per-database default from Epn.KZ instead of being dropped.
         /// </summary>
-        private nk ResolveSizeMap(int databaseKind, String prefix, ZS input) {
+        private nk ResolveSizeMap(int databaseKind, String prefix, IOperationContext input) {
             nk sizes = GetPrefixedValues(input, prefix, false);
             nk result = new nk();
 
@@ -440,7 +440,7 @@ namespace kwo170n {
         /// <summary>
         /// The default timeout is 60 seconds, which matches the declared input; 0 means no timeout.
         /// </summary>
-        protected internal int GetCommandTimeout(ZS input) {
+        protected internal int GetCommandTimeout(IOperationContext input) {
             int value = GetInt(input, "commandtimeout", 60);
             return value;
         }
@@ -448,7 +448,7 @@ namespace kwo170n {
         /// Always returns a map, never null. Names listed in nullparams are added with NullMarker
         /// as their value, so the marker, not a null, is what tells callers the parameter is null.
         /// </summary>
-        protected internal nk GetInParams(ZS input) {
+        protected internal nk GetInParams(IOperationContext input) {
             nk values = GetPrefixedValues(input, "inparam", false);
 
             if(values == null)
@@ -467,31 +467,31 @@ namespace kwo170n {
             }
             return values;
         }
-        protected internal String[] GetOutParams(ZS input) {
+        protected internal String[] GetOutParams(IOperationContext input) {
             Object value = GetList(input, "outparams");
             return (String[]) value;
         }
-        protected internal bool GetDynamic(ZS input) {
+        protected internal bool GetDynamic(IOperationContext input) {
             bool value = GetBool(input, "dynamic", false);
             return value;
         }
-        protected internal nk GetNewValues(ZS input) {
+        protected internal nk GetNewValues(IOperationContext input) {
             return GetPrefixedValues(input, "new", true);
         }
-        protected internal nk GetRecordValues(ZS input) {
+        protected internal nk GetRecordValues(IOperationContext input) {
             return GetPrefixedValues(input, "rec", true);
         }
-        protected internal nk GetOperators(ZS input) {
+        protected internal nk GetOperators(IOperationContext input) {
             return GetPrefixedValues(input, "op", true);
         }
-        protected internal nk GetMappings(ZS input) {
+        protected internal nk GetMappings(IOperationContext input) {
             return GetPrefixedValues(input, "map", true);
         }
         /// <summary>
         /// Collects every input named prefix:suffix into a map keyed by the lower-cased suffix.
         /// Returns null, not an empty map, when there are none, so callers must check for null.
         /// </summary>
-        protected internal nk GetPrefixedValues(ZS input, String prefix, Boolean normalize) {
+        protected internal nk GetPrefixedValues(IOperationContext input, String prefix, Boolean normalize) {
             nk values = null;
             Object names = input.Ib().Yt(prefix + ":*");
 
@@ -519,11 +519,11 @@ namespace kwo170n {
             }
             return values;
         }
-        protected internal String[] GetParamValues(ZS input) {
+        protected internal String[] GetParamValues(IOperationContext input) {
             Object value = GetIndexedValues(input, "paramvalue");
             return (String[]) value;
         }
-        protected internal String[] GetParamNames(ZS input) {
+        protected internal String[] GetParamNames(IOperationContext input) {
             Object value = GetIndexedValues(input, "paramname");
             return (String[]) value;
         }
@@ -531,7 +531,7 @@ namespace kwo170n {
         /// Each indexed paramtype# value is resolved by ResolveDataType, and the result keeps the
         /// same order as the inputs.
         /// </summary>
-        protected internal int[] GetIndexedParamTypes(ZS input, int databaseKind) {
+        protected internal int[] GetIndexedParamTypes(IOperationContext input, int databaseKind) {
             String[] typeNames = GetIndexedValues(input, "paramtype");
             int[] types = new int[typeNames.Length];
 
@@ -545,7 +545,7 @@ namespace kwo170n {
         /// Returns the count-long list of indexed values for name, in index order. When there are
         /// none it is an empty array, never null.
         /// </summary>
-        protected internal String[] GetIndexedValues(ZS input, String name) {
+        protected internal String[] GetIndexedValues(IOperationContext input, String name) {
             int count = input.Ib().Yk(name);
             String[] values = new String[count];
 
@@ -560,7 +560,7 @@ namespace kwo170n {
         /// checks on its results never fire. Items are trimmed, so "a, b" gives ["a","b"], and ",,"
         /// gives three empty strings.
         /// </summary>
-        protected internal String[] GetList(ZS input, String name) {
+        protected internal String[] GetList(IOperationContext input, String name) {
             Object value = input.Rx(name);
 
             if(value is string == false)
@@ -578,7 +578,7 @@ namespace kwo170n {
             }
             return items;
         }
-        protected internal Boolean GetNormalizeQuery(ZS input) {
+        protected internal Boolean GetNormalizeQuery(IOperationContext input) {
             Boolean value = GetBool(input, "normalizequery", false);
             return value;
         }

@@ -702,7 +702,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="name">每行的标题.</param>
 		/// <param name="query">架构查询语句.</param>
-		public void v(ZS rsc, String name, String query)
+		public void v(IOperationContext rsc, String name, String query)
 		{
 			this.P(rsc, name, query, null, null);
 		}
@@ -735,7 +735,7 @@ namespace kwo170n
 		/// <param name="query">架构查询语句.</param>
 		/// <param name="paramNames">参数名.</param>
 		/// <param name="paramValues">参数值.</param>
-		public void P(ZS rsc, String name, String query, String[] paramNames, String[] paramValues)
+		public void P(IOperationContext rsc, String name, String query, String[] paramNames, String[] paramValues)
 		{
 			EpH dataTable = null;
 
@@ -822,7 +822,7 @@ namespace kwo170n
 		/// <returns>查询结果.</returns>
 		public EpH vA(String query)
 		{
-			return this.f((ZS)null, query) as EpH;
+			return this.f((IOperationContext)null, query) as EpH;
 		}
 
 		/// <summary>
@@ -831,7 +831,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="query">查询语句.</param>
 		/// <returns>查询结果或受影响行数.</returns>
-		public EpH f(ZS rsc, String query)
+		public EpH f(IOperationContext rsc, String query)
 		{
 			EpH result;
 			if (this.lE() == 0 || (this.lE() == 2 && query.ToLower().StartsWith("select")))
@@ -863,7 +863,7 @@ namespace kwo170n
 		/// <returns>查询结果.</returns>
 		public virtual EpH vj(String query)
 		{
-			return this.v((ZS)null, query) as EpH;
+			return this.v((IOperationContext)null, query) as EpH;
 		}
 
 		/// <summary>
@@ -872,7 +872,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="query">查询语句.</param>
 		/// <returns>查询结果.</returns>
-		public virtual EpH v(ZS rsc, String query)
+		public virtual EpH v(IOperationContext rsc, String query)
 		{
 			EpH result;
 
@@ -916,7 +916,7 @@ namespace kwo170n
 		/// <returns>受影响行数.</returns>
 		public virtual int vI(String query)
 		{
-			return this.y((ZS)null, query);
+			return this.y((IOperationContext)null, query);
 		}
 
 		/// <summary>
@@ -925,7 +925,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="query">语句.</param>
 		/// <returns>受影响行数.</returns>
-		public virtual int y(ZS rsc, String query)
+		public virtual int y(IOperationContext rsc, String query)
 		{
 			int result;
 
@@ -968,7 +968,7 @@ namespace kwo170n
 		/// <param name="id">事务ID, 为空时自动生成.</param>
 		public virtual void vM(String id)
 		{
-			this.P((ZS)null, id);
+			this.P((IOperationContext)null, id);
 		}
 
 		/// <summary>
@@ -976,7 +976,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="rsc">应答.</param>
 		/// <param name="id">事务ID, 为空时自动生成.</param>
-		public virtual void P(ZS rsc, String id)
+		public virtual void P(IOperationContext rsc, String id)
 		{
 			try
 			{
@@ -1057,7 +1057,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="rsc">应答.</param>
 		/// <param name="commit">true 提交, false 回滚.</param>
-		public virtual void r(ZS rsc, bool commit)
+		public virtual void r(IOperationContext rsc, bool commit)
 		{
 			TransactionEntry entry = FindTransaction(transactionId);
 			if (entry != null)
@@ -1116,7 +1116,7 @@ namespace kwo170n
 		/// <returns>执行结果.</returns>
 		public EpH vc(String query)
 		{
-			return this.L((ZS)null, query, ((int)4)) as EpH;
+			return this.L((IOperationContext)null, query, ((int)4)) as EpH;
 		}
 
 		/// <summary>
@@ -1127,7 +1127,7 @@ namespace kwo170n
 		/// <returns>执行结果.</returns>
 		public EpH m(String query, int pStatementType)
 		{
-			return this.L((ZS)null, query, pStatementType) as EpH;
+			return this.L((IOperationContext)null, query, pStatementType) as EpH;
 		}
 
 		/// <summary>
@@ -1135,7 +1135,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="rsc">应答.</param>
 		/// <param name="query">语句.</param>
-		public void J(ZS rsc, String query)
+		public void J(IOperationContext rsc, String query)
 		{
 			this.L(rsc, query, ((int)4));
 		}
@@ -1147,7 +1147,7 @@ namespace kwo170n
 		/// <param name="query">语句.</param>
 		/// <param name="pStatementType">语句类型.</param>
 		/// <returns>执行结果.</returns>
-		public EpH L(ZS rsc, String query, int pStatementType)
+		public EpH L(IOperationContext rsc, String query, int pStatementType)
 		{
 			EpH result;
 
@@ -1185,7 +1185,7 @@ namespace kwo170n
 		/// <param name="record">新值.</param>
 		/// <param name="types">数据类型.</param>
 		/// <returns>受影响行数.</returns>
-		public int H(ZS rsc, String tableName, nk record, nk types)
+		public int H(IOperationContext rsc, String tableName, nk record, nk types)
 		{
 			if (tableName == null)
 			{
@@ -1271,7 +1271,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="tableName">表名.</param>
 		/// <returns>受影响行数.</returns>
-		public int Q(ZS rsc, String tableName)
+		public int Q(IOperationContext rsc, String tableName)
 		{
 			if (tableName == null)
 			{
@@ -1321,7 +1321,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="tableName">表名.</param>
 		/// <returns>受影响行数.</returns>
-		public int O(ZS rsc, String tableName)
+		public int O(IOperationContext rsc, String tableName)
 		{
 			int result = this.O(rsc, tableName, this.dataTypes);
 			return result;
@@ -1334,7 +1334,7 @@ namespace kwo170n
 		/// <param name="tableName">表名.</param>
 		/// <param name="types">数据类型.</param>
 		/// <returns>受影响行数.</returns>
-		public int O(ZS rsc, String tableName, nk types)
+		public int O(IOperationContext rsc, String tableName, nk types)
 		{
 			if (tableName == null)
 			{
@@ -1418,7 +1418,7 @@ namespace kwo170n
 		/// <param name="tableName">表名.</param>
 		/// <param name="fields">查询字段.</param>
 		/// <param name="orders">排序字段, 以 - 开头为降序.</param>
-		public void F(ZS rsc, String tableName, String[] fields, String[] orders)
+		public void F(IOperationContext rsc, String tableName, String[] fields, String[] orders)
 		{
 			if (tableName == null)
 			{
@@ -1511,7 +1511,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="procedureName">存储过程名称.</param>
 		/// <param name="paramsCbj">参数值.</param>
-		public virtual void S(ZS rsc, String procedureName, Object[] paramsCbj)
+		public virtual void S(IOperationContext rsc, String procedureName, Object[] paramsCbj)
 		{
 			try
 			{
@@ -1545,7 +1545,7 @@ namespace kwo170n
 		/// <param name="procedureName">存储过程名称.</param>
 		/// <param name="pConn2">连接.</param>
 		/// <param name="paramsCbj">参数值.</param>
-		protected internal virtual void B(ZS rsc, String procedureName, EpL pConn2, Object[] paramsCbj)
+		protected internal virtual void B(IOperationContext rsc, String procedureName, EpL pConn2, Object[] paramsCbj)
 		{
 		}
 
@@ -1586,7 +1586,7 @@ namespace kwo170n
 		/// <param name="value">字段值.</param>
 		/// <param name="pDataType">数据类型.</param>
 		/// <returns>返回转化成功的值.</returns>
-		public Object a(ZS rsc, String value, int pDataType)
+		public Object a(IOperationContext rsc, String value, int pDataType)
 		{
 			if ((pDataType == 4) || (pDataType == 7) || (pDataType == 10) || (pDataType == 11) || (pDataType == 12))
 			{
@@ -1677,7 +1677,7 @@ namespace kwo170n
 		/// <param name="field">字段名.</param>
 		/// <param name="dataType">数据类型.</param>
 		/// <returns>返回一个转换成功的类型对象.</returns>
-		private object ConvertFieldValue(ZS rsc, nk record, String field, int dataType)
+		private object ConvertFieldValue(IOperationContext rsc, nk record, String field, int dataType)
 		{
 			return this.a(rsc, (String)record.K(field), dataType);
 		}
@@ -1902,7 +1902,7 @@ namespace kwo170n
 		/// <param name="statement">语句.</param>
 		/// <param name="rsc">应答.</param>
 		/// <returns>返回结果.</returns>
-		private EpH ExecuteStatement(Epw statement, ZS rsc)
+		private EpH ExecuteStatement(Epw statement, IOperationContext rsc)
 		{
 			long skip = this.offset;
 			long max = this.limit;
@@ -1996,7 +1996,7 @@ namespace kwo170n
 		/// <param name="column">列名.</param>
 		/// <param name="value">列值.</param>
 		/// <returns>已保存的文件路径, 不是二进制值时为 null.</returns>
-		private String SaveBinaryValue(ZS rsc, EpH table, String column, Object value)
+		private String SaveBinaryValue(IOperationContext rsc, EpH table, String column, Object value)
 		{
 			byte[] binaryData = null;
 			if (value is byte[])
@@ -2042,7 +2042,7 @@ namespace kwo170n
 		/// <param name="title">标题, 为空时取第一列的值.</param>
 		/// <param name="description">描述.</param>
 		/// <param name="withTypes">是否写入列类型.</param>
-		private void PushRow(ZS rsc, EpH table, String[] fields, String title, String description, bool withTypes)
+		private void PushRow(IOperationContext rsc, EpH table, String[] fields, String title, String description, bool withTypes)
 		{
 			rsc.Is().YU(this.oG());
 
@@ -2134,7 +2134,7 @@ namespace kwo170n
 		/// <param name="rsc">应答.</param>
 		/// <param name="path">路径.</param>
 		/// <returns>文件内容.</returns>
-		private static byte[] ReadFile(ZS rsc, String path)
+		private static byte[] ReadFile(IOperationContext rsc, String path)
 		{
 			iF service = GetFileService(rsc);
 
@@ -2167,7 +2167,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="rsc">应答.</param>
 		/// <returns>返回结果.</returns>
-		private static iF GetFileService(ZS rsc)
+		private static iF GetFileService(IOperationContext rsc)
 		{
 			iF service = (iF)rsc.RY("file.service");
 
@@ -2236,7 +2236,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="rsc">应答.</param>
 		/// <returns>如果开启返回<c>true</c>,else false</returns>
-		private bool IsParameterizedQueryEnforced(ZS rsc)
+		private bool IsParameterizedQueryEnforced(IOperationContext rsc)
 		{
 			if (rsc != null)
 			{

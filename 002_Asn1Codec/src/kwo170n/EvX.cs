@@ -290,7 +290,7 @@ namespace kwo170n
         //
         // 获取数据库连接属性
         //
-        public virtual void GetConnectionProperties( ZS oParent, String sDriverClass, bool bGetProperties )
+        public virtual void GetConnectionProperties( IOperationContext oParent, String sDriverClass, bool bGetProperties )
         {
 			// Without bGetProperties, no dynamic load is started and the current list may be null.
 			// The URL format then shows a placeholder.
@@ -587,7 +587,7 @@ namespace kwo170n
         //
         // 添加数据库连接属性
         //
-        protected virtual void OnAddConnectionProperties( ZS oParent, T<ELE> aoProperties )
+        protected virtual void OnAddConnectionProperties( IOperationContext oParent, T<ELE> aoProperties )
         {
 			foreach ( ELE oProperty in aoProperties )
 			{
@@ -981,7 +981,7 @@ namespace kwo170n
         //
         // 初始化缺省驱动程序信息
         //
-        public static void Initialize( ZS oContext )
+        public static void Initialize( IOperationContext oContext )
         {
             // Double-checked locking: the registry is built once. On failure the flag stays false,
             // so a later call clears the tables and starts again.

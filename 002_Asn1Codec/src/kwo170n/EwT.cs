@@ -9,7 +9,7 @@ namespace kwo170n {
         private p bodyNames;
         private p headerValues;
         private Rpv.t envelope;
-        public EwT(ZS owner) : base(owner) {
+        public EwT(IOperationContext owner) : base(owner) {
             this.envelope = new Rpv.t();
             this.fbw = new p();
             this.bodyNames = new p();

@@ -3,7 +3,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal class FBi : nFE
+    internal class FBi : ILocalizer
     {
         public const int N = 101;
 

@@ -128,16 +128,16 @@ origTables[i] = first;
 }
 }
 internal sealed class FOE {
-public static void D(ZS out_param) {
+public static void D(IOperationContext out_param) {
 J(out_param, new string[1], new byte[1][]);
 }
-public static void J(ZS out_param, string[] headerNames, byte[][] headerValues) {
+public static void J(IOperationContext out_param, string[] headerNames, byte[][] headerValues) {
 FOR.P(out_param, 0, (Type)null, new int[1], headerNames, headerValues, true);
 }
 internal static bool IsSupported() {
 return false;
 }
-public static void Q(ZS out_param, string value) {
+public static void Q(IOperationContext out_param, string value) {
 FOR.a(out_param, 0, (Type)null, value);
 }
 }

@@ -7,7 +7,7 @@ namespace kwo170n
         /// </summary>
         internal sealed class M {
             // Fields
-            internal ZC u;
+            internal IFeedElement u;
             internal Asn1Codec.PathNode2 t;
         }
     }

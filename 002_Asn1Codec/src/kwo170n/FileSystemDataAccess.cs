@@ -304,7 +304,7 @@ namespace kwo170n
       }
 
       // AddTable requires that the key be absent.
-      this.AddTable(new nwg(selectableTable.f(), columnDefinitions, new ng<nna>()));
+      this.AddTable(new nwg(selectableTable.f(), columnDefinitions, new ng<IScriptItem>()));
     }
 
     /// <summary>
@@ -331,7 +331,7 @@ namespace kwo170n
       EFC ResultSet = (EFC)theQuery.a();
       System.IConvertible tableName = ((ERE)ResultSet).E();
 
-      ng<nna> MergedRows = new ng<nna>();
+      ng<IScriptItem> MergedRows = new ng<IScriptItem>();
       ESn[] columns = null;
 
       Object gaurd = LockTarget;
@@ -343,7 +343,7 @@ namespace kwo170n
         {
           // The row list is read and filtered under the lock, so later steps work on a separate
           // list.
-          MergedRows = this.FilterRows(cachedTable.P() as ng<nna>, ResultSet.nU());
+          MergedRows = this.FilterRows(cachedTable.P() as ng<IScriptItem>, ResultSet.nU());
           columns = cachedTable.i() as ESn[];
         }
       }
@@ -375,7 +375,7 @@ namespace kwo170n
     {
       String targetTable = (String)insertTable.nk().f();
 
-      nna FinalRecord = (nna)nBk.y();
+      IScriptItem FinalRecord = (IScriptItem)nBk.y();
       ng<string> resultList = new ng<string>();
       npT<ESn> metadata = new npw();
       // Any failure while loading metadata is swallowed, leaving an empty column set; each column
@@ -495,7 +495,7 @@ namespace kwo170n
         return null;
       }
 
-      nwg k = new nwg(c, null, new ng<nna>());
+      nwg k = new nwg(c, null, new ng<IScriptItem>());
       this.m_MetadataCache.t(obj, k);
       return k;
     }
@@ -532,15 +532,15 @@ namespace kwo170n
     /// <summary>
     /// Filter the rows.
     /// </summary>
-    private ng<nna> FilterRows(ng<nna> c, ERQ e)
+    private ng<IScriptItem> FilterRows(ng<IScriptItem> c, ERQ e)
     {
-      ng<nna> returnedRows = new ng<nna>();
-      nS<nna> getDictionaryEnumerator = (nS<nna>)c.x();
+      ng<IScriptItem> returnedRows = new ng<IScriptItem>();
+      nS<IScriptItem> getDictionaryEnumerator = (nS<IScriptItem>)c.x();
       try
       {
         while (getDictionaryEnumerator.MoveNext())
         {
-          nna row = (nna)getDictionaryEnumerator.i;
+          IScriptItem row = (IScriptItem)getDictionaryEnumerator.i;
           if (this.Matches(row, (ERT)e))
           {
             returnedRows.Add(row);
@@ -560,7 +560,7 @@ namespace kwo170n
     /// Determine whether the row is qualified with the condition.
     /// <para>Evaluates only AND, OR and comparison expressions.</para>
     /// </summary>
-    private bool Matches(nna c, ERT e)
+    private bool Matches(IScriptItem c, ERT e)
     {
       if (e is ERB)
       {
@@ -699,7 +699,7 @@ namespace kwo170n
 
     private void CheckNullValue(int column)
     {
-      nna k = (nna)m_Cursor.j.w();
+      IScriptItem k = (IScriptItem)m_Cursor.j.w();
       ESn[] n = m_Cursor.j.GetMetadata() as ESn[];
       String a = (String)n[column].P();
       if (k.YY(FLZ.B<string, string>("null:", a, 'Ǖ', 453)) == null)

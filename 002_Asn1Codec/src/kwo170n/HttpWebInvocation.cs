@@ -14,7 +14,7 @@ namespace kwo170n
 	/// </summary>
 	internal abstract class HttpWebInvocation : EaF
     {
-         protected internal ZS activeParams;
+         protected internal IOperationContext activeParams;
 
         internal string label;
         protected internal abstract void Send();
@@ -311,7 +311,7 @@ namespace kwo170n
 		/// specific request parameters.
 		/// </summary>	
 		/// <param name="_activeParams">The request parameters.</param>
-		public HttpWebInvocation(ZS _activeParams) : base()
+		public HttpWebInvocation(IOperationContext _activeParams) : base()
 		{
 			this.activeParams = _activeParams;
 			LoadParams(_activeParams);
@@ -324,7 +324,7 @@ namespace kwo170n
 		/// </summary>	
 		/// <param name="url">The request URI.</param>
 		/// <param name="_activeParams">The request parameters</param>
-		public HttpWebInvocation(string url, ZS _activeParams) : base()
+		public HttpWebInvocation(string url, IOperationContext _activeParams) : base()
 		{
 			this.activeParams = _activeParams;
 			LoadParams(_activeParams) ;
@@ -358,7 +358,7 @@ namespace kwo170n
 		/// Initializes the request parameters.
 		/// </summary>
 		/// <param name="_activeParams">The request parameters.</param>
-		protected internal void LoadParams(ZS _activeParams)
+		protected internal void LoadParams(IOperationContext _activeParams)
 		{	object tmp;
 			this.activeParams = _activeParams;
 

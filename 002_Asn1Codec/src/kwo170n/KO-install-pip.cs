@@ -7,14 +7,14 @@ namespace kwo170n {
     /// </summary>
     internal class nnZ : uX, iu {
         private nnH T;
-        private ZC f;
-        private ZC d;
+        private IFeedElement f;
+        private IFeedElement d;
         private bool cvf;
         private string k;
 
         protected internal nkQ h;
         protected internal p S;
-        protected internal ZC X;
+        protected internal IFeedElement X;
         private Rgp.T q;
 
         public nnZ(nnH b, string c, string e) {
@@ -37,7 +37,7 @@ namespace kwo170n {
             this.k = "";
 
             S = new p();
-            X = new ZC();
+            X = new IFeedElement();
 
             l = false;
             m = false;
@@ -111,7 +111,7 @@ namespace kwo170n {
         }
 
         public void IM(string b) {
-            X = new ZC();
+            X = new IFeedElement();
             CO.V(FLZ.B<string, string>(this.k, b, 'δ', 932), X, (string[]) null);
         }
 
@@ -129,7 +129,7 @@ namespace kwo170n {
 
             // The caller's output target, source element and parent command are saved here. lq
             // needs them to forward each result the script produces.
-            w.q.Q = b.bm() as ZC;
+            w.q.Q = b.bm() as IFeedElement;
             nnZ x = this;
 
             x.f = b.bA();
@@ -166,8 +166,8 @@ namespace kwo170n {
 
             input = ((nnH) child).yk("_input");
 
-            ((ZC) input).RU(X);
-            ((ZC) input).RU(f);
+            ((IFeedElement) input).RU(X);
+            ((IFeedElement) input).RU(f);
             (child as nnH).bU();
             ((nnH) child).o = b.o;
             S = new p();
@@ -202,21 +202,21 @@ namespace kwo170n {
         /// the script has a cache command that is active and not yet filled, the result is recorded
         /// for it.
         /// </summary>
-        public virtual void lq(nnH b, ZC c) {
+        public virtual void lq(nnH b, IFeedElement c) {
             q.Q.RW(null);
             q.Q.xY(c, false);
 
             object e = b.X(), l = b.bb();
 
-            if ((object) (e as ZC) != (object) (l as ZC)) {
-                (e as ZC).RU(l as ZC);
+            if ((object) (e as IFeedElement) != (object) (l as IFeedElement)) {
+                (e as IFeedElement).RU(l as IFeedElement);
             }
 
             // The item pushed for an earlier result is popped first.
             if (cvf) {
                 this.T.bF();
             }
-            this.T.yR((ZC) e);
+            this.T.yR((IFeedElement) e);
             cvf = true;
             q.p.lq(this.T, q.Q);
             q.Q.RW(null);
@@ -228,10 +228,10 @@ namespace kwo170n {
                     // The first recorded entry is always the caller's data. Every later entry is
                     // one result, so N results produce N+1 entries.
                     if ((S.R()) == 0) {
-                        ROQ.R<object, System.Collections.ArrayList>(S, ZC.f(this.d, false), 388, 487);
+                        ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(this.d, false), 388, 487);
                     }
 
-                    ROQ.R<object, System.Collections.ArrayList>(S, ZC.f(c, false), 9, 106);
+                    ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(c, false), 9, 106);
                 }
             }
         }
@@ -333,7 +333,7 @@ namespace kwo170n {
             object i;
             i = b.yk("_input");
 
-            ((ZC) i).RU(X);
+            ((IFeedElement) i).RU(X);
             S = new p();
 
             try {
@@ -361,7 +361,7 @@ namespace kwo170n {
             }
         }
 
-        public override void lq(nnH b, ZC c) {
+        public override void lq(nnH b, IFeedElement c) {
             Q++;
 
             if (W.A != null) {
@@ -373,10 +373,10 @@ namespace kwo170n {
 
                 if (!((uu) wI).K() && ((uu) wI).x) {
                     if ((S.R()) == 0) {
-                        ROQ.R<object, System.Collections.ArrayList>(S, ZC.f(b.bb(), false), 823, 852);
+                        ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(b.bb(), false), 823, 852);
                     }
 
-                    ROQ.R<object, System.Collections.ArrayList>(S, ZC.f(c, false), 121, 26);
+                    ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(c, false), 121, 26);
                 }
             }
         }
@@ -575,16 +575,16 @@ namespace kwo170n {
 
                 object h;
 
-                h = new ZC();
+                h = new IFeedElement();
 
-                (h as ZC).xq("script", b);
-                ((ZC) h).xq("type", c);
-                (h as ZC).xq("message", e);
-                (h as ZC).xq("timestamp", v());
+                (h as IFeedElement).xq("script", b);
+                ((IFeedElement) h).xq("type", c);
+                (h as IFeedElement).xq("message", e);
+                (h as IFeedElement).xq("timestamp", v());
 
                 // Nothing is recorded when no sink was supplied.
                 if (G != null) {
-                    G.f(nnp.o, h as ZC, null);
+                    G.f(nnp.o, h as IFeedElement, null);
                 }
             }
         }

@@ -299,7 +299,7 @@ namespace kwo170n {
 	internal class EaH
 	{
 		protected internal p fge;
-		protected internal ZS fgf;
+		protected internal IOperationContext fgf;
 		protected internal byte[] R;
 		protected internal p fgg;
 		protected internal bool fgh;
@@ -392,7 +392,7 @@ namespace kwo170n {
 			}
 		}
 
-		public static void K(ZS settings, string sslCert, byte[] serverCert, bool accepted)
+		public static void K(IOperationContext settings, string sslCert, byte[] serverCert, bool accepted)
 		{
 			try
 			{
@@ -429,7 +429,7 @@ namespace kwo170n {
 			}
 		}
 
-		public static bool T(ZS settings, byte[] serverCert, bool accepted)
+		public static bool T(IOperationContext settings, byte[] serverCert, bool accepted)
 		{
 			bool result;
 			bool flag = settings == null;
@@ -666,7 +666,7 @@ namespace kwo170n {
 			}
 		}
 
-		public void i(ZS settings)
+		public void i(IOperationContext settings)
 		{
 			object logfile = settings.Rx("logfile");
 			int verbosity = Epn.FK(settings.Rx("verbosity"), 1);
@@ -690,7 +690,7 @@ namespace kwo170n {
 			}
 		}
 
-		protected virtual void f(ZS settings)
+		protected virtual void f(IOperationContext settings)
 		{
 		}
 
@@ -711,7 +711,7 @@ namespace kwo170n {
 		}
 	}
 
-	internal class Eav : nFE
+	internal class Eav : ILocalizer
 	{
 		private nn <string, string> localized = null;
 

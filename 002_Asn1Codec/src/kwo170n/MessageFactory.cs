@@ -26,7 +26,7 @@ namespace kwo170n
 			return result;
 		}
 
-		public static string GetLocalizedString(nFE localizer, string token, object[] args)
+		public static string GetLocalizedString(ILocalizer localizer, string token, object[] args)
 		{
 			string text = token;
 			// The lookup is skipped when no localizer is given or the language is the default,
@@ -44,12 +44,12 @@ namespace kwo170n
 			return text;
 		}
 
-		public static ua CreateMessage(nFE localizer, string code, string token, object[] args)
+		public static ua CreateMessage(ILocalizer localizer, string code, string token, object[] args)
 		{
 			return MessageFactory.CreateMessage(localizer, code, token, null, args);
 		}
 
-		public static ua CreateMessage(nFE localizer, string code, string token, Exception exception, object[] args)
+		public static ua CreateMessage(ILocalizer localizer, string code, string token, Exception exception, object[] args)
 		{
 			string localizedString = MessageFactory.GetLocalizedString(localizer, token, args);
 			// With an exception, the text from Epn.Fj is also passed to S on the result.

@@ -194,7 +194,7 @@ namespace kwo170n
 		/// </summary>
 		public static ESn CreateColumn(string catalogName, string schemaName, string tableName, string columnName, string length, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string nullableText, string description, string shortDescription, string precision, bool isUniqueColumn, string isKeyText, bool hasValuesContraint, bool isAutoIncrement, string defaultValue, nk dataObject)
 		{
-			var settings = new nnQ(new ZC());
+			var settings = new nnQ(new IFeedElement());
 			settings.L(true);
 
 			int type = GetDataType(dataType);
@@ -254,7 +254,7 @@ namespace kwo170n
 		/// <returns>Procedure</returns>
 		public static ESw CreateProcedure(string catalogName, string schemaName, string procedureName, string shortDescription, string description)
 		{
-			nna kv = (nna)nBk.y();
+			IScriptItem kv = (IScriptItem)nBk.y();
 			kv.xz("CatalogName", catalogName);
 			kv.xz("SchemaName", schemaName);
 			kv.xz("ProcedureName", procedureName);

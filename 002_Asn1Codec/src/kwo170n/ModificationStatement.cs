@@ -80,13 +80,13 @@ protected internal override nLC tl(nLC c)
 		// status message.
 		if (settings.u("LastResultInfo"))
 		{
-			ng<nna> rows = new ng<nna>();
-			nna[] lastResults = (nna[])A.y().Q("LastResultInfo");
+			ng<IScriptItem> rows = new ng<IScriptItem>();
+			IScriptItem[] lastResults = (IScriptItem[])A.y().Q("LastResultInfo");
 			if (lastResults != null)
 			{
 				for (int i = 0; i < lastResults.Length; i++)
 				{
-					nna row = lastResults[i];
+					IScriptItem row = lastResults[i];
 					object batchId = u("batchid");
 					if (batchId != null)
 					{
@@ -122,21 +122,21 @@ protected internal virtual bool ShouldReportResults()
 	return R != null && R.Z() != null && R.Z().D() != null;
 }
 
-private ng<nna> ReadRows(nLC data)
+private ng<IScriptItem> ReadRows(nLC data)
 {
-	ng<nna> rows;
+	ng<IScriptItem> rows;
 	// An nau already holds its rows in memory, while other results are read row by row and every
 	// value is stored as text (null stays null).
 	if (data is nau)
 	{
-		rows = (ng<nna>)((nau)data).Q();
+		rows = (ng<IScriptItem>)((nau)data).Q();
 	}
 	else
 	{
-		rows = new ng<nna>();
+		rows = new ng<IScriptItem>();
 		while (data.Next())
 		{
-			nna row = (nna)nBk.y();
+			IScriptItem row = (IScriptItem)nBk.y();
 			ESn[] metadata = (ESn[])data.GetMetadata();
 			for (int s = 0; s < metadata.Length; s++)
 			{
@@ -187,7 +187,7 @@ private string GetOperationName()
 	return operation;
 }
 
-private string GetMessage(nna row)
+private string GetMessage(IScriptItem row)
 {
 	string message = "";
 	string success = row.YY("Success");

@@ -33,9 +33,9 @@ namespace kwo170n
         /// Skips past empty results, including whole statements with no rows, so callers get an
         /// empty or null page only when every remaining statement is exhausted.
         /// </summary>
-        public ng<nna> Wp()
+        public ng<IScriptItem> Wp()
         {
-            ng<nna> rows = this.current.Wp();
+            ng<IScriptItem> rows = this.current.Wp();
             while ((rows == null || rows.h() == 0) && this.WW())
             {
                 rows = this.current.Wp();
@@ -43,7 +43,7 @@ namespace kwo170n
             return rows;
         }
 
-        public ng<nna> Wn()
+        public ng<IScriptItem> Wn()
         {
             return this.current.Wn();
         }

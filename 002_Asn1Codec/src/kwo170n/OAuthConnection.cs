@@ -74,7 +74,7 @@ namespace kwo170n
         /// <summary>
         /// OAuthConnection ctor
         /// </summary>
-        public OAuthConnection(ZS argConfig)
+        public OAuthConnection(IOperationContext argConfig)
         {
             ad_o = new execmodel.NotExecutor.ado();
             ArrayList arrayList = new p();
@@ -94,7 +94,7 @@ namespace kwo170n
             // read back null or false.
             if (argConfig != null)
             {
-                ad_o.t = (nna)argConfig.IM();
+                ad_o.t = (IScriptItem)argConfig.IM();
                 Epn.KJ(argConfig.Ib(), ad_o.t, false);
             }
             // Reset sets the defaults that were just assigned, and also empties the key, secret,

@@ -11,7 +11,7 @@ namespace kwo170n
 		/// </summary>
 		private static ServerInfo nologgingServerInfo = new ServerInfo("app_logs.db");
 		
-		protected internal override ServerInfo GetServerInfo(ZS properties)
+		protected internal override ServerInfo GetServerInfo(IOperationContext properties)
 		{
 			object ret = nologgingServerInfo;
 			return ret as ServerInfo;

@@ -59,7 +59,7 @@ namespace kwo170n
             this.StatementKind = statement.P();
         }
 
-        public ng<nna> Wn()
+        public ng<IScriptItem> Wn()
         {
             return this.djg;
         }
@@ -69,11 +69,11 @@ namespace kwo170n
             return this.Columns;
         }
 
-        public ng<nna> Wp()
+        public ng<IScriptItem> Wp()
         {
             if (this.djf == null)
             {
-                ng<nna> rows = this.Wd();
+                ng<IScriptItem> rows = this.Wd();
                 if (!this.SchemaLoaded)
                 {
                     // Column building is skipped only for statement kind 1 when the connection
@@ -85,11 +85,11 @@ namespace kwo170n
                         // Only a run of schema rows at the start counts; once a data row follows
                         // schema rows, later "@isschema" rows are treated as data.
                         bool leadingSchema = true;
-                        this.djg = new ng<nna>();
-                        ng<nna> dataRows = new ng<nna>();
+                        this.djg = new ng<IScriptItem>();
+                        ng<IScriptItem> dataRows = new ng<IScriptItem>();
                         for (int index = 0; index < rows.h(); index++)
                         {
-                            nna row = rows.Get(index);
+                            IScriptItem row = rows.Get(index);
                             if (leadingSchema && row.YY("@isschema") != null)
                             {
                                 this.djg.Add(row);
@@ -107,13 +107,13 @@ namespace kwo170n
                         }
                         if (npE.K(this.Behavior))
                         {
-                            this.djf = new ng<nna>();
+                            this.djf = new ng<IScriptItem>();
                         }
                         else if (npE.u(this.Behavior))
                         {
                             if (dataRows != null && dataRows.h() > 0)
                             {
-                                ng<nna> single = new ng<nna>();
+                                ng<IScriptItem> single = new ng<IScriptItem>();
                                 single.Add(dataRows.Get(0));
                                 this.djf = single;
                             }
@@ -150,13 +150,13 @@ namespace kwo170n
                         this.Columns = this.BuildColumns(table.y(), table.v(), table.f(), rows);
                         if (npE.K(this.Behavior))
                         {
-                            this.djf = new ng<nna>();
+                            this.djf = new ng<IScriptItem>();
                         }
                         else if (npE.u(this.Behavior))
                         {
                             if (rows != null && rows.h() > 0)
                             {
-                                ng<nna> single = new ng<nna>();
+                                ng<IScriptItem> single = new ng<IScriptItem>();
                                 single.Add(rows.Get(0));
                                 this.djf = single;
                             }
@@ -170,13 +170,13 @@ namespace kwo170n
                     {
                         if (npE.K(this.Behavior))
                         {
-                            this.djf = new ng<nna>();
+                            this.djf = new ng<IScriptItem>();
                         }
                         else if (npE.u(this.Behavior))
                         {
                             if (rows != null && rows.h() > 0)
                             {
-                                ng<nna> single = new ng<nna>();
+                                ng<IScriptItem> single = new ng<IScriptItem>();
                                 single.Add(rows.Get(0));
                                 this.djf = single;
                             }
@@ -213,9 +213,9 @@ namespace kwo170n
             }
         }
 
-        protected internal ng<nna> ReadRows(nQB reader)
+        protected internal ng<IScriptItem> ReadRows(nQB reader)
         {
-            ng<nna> rows = reader.Wl();
+            ng<IScriptItem> rows = reader.Wl();
             ng<EHM> errors = reader.N();
             if (errors.h() > 0)
             {
@@ -258,11 +258,11 @@ namespace kwo170n
         /// <summary>
         /// Only the first row is checked, and an lookup failure on it counts as no schema rows.
         /// </summary>
-        protected internal bool HasSchemaRows(ng<nna> rows)
+        protected internal bool HasSchemaRows(ng<IScriptItem> rows)
         {
             if (rows != null && rows.h() > 0)
             {
-                nna first = rows.Get(0);
+                IScriptItem first = rows.Get(0);
                 try
                 {
                     if (first.YY("@isschema") != null)
@@ -282,7 +282,7 @@ namespace kwo170n
         /// the data are added after them as strings, and a name already present is never added
         /// twice.
         /// </summary>
-        private npw BuildColumns(string catalog, string schema, string table, ng<nna> rows)
+        private npw BuildColumns(string catalog, string schema, string table, ng<IScriptItem> rows)
         {
             nBS known = (nBS)(object)this.Connection.C(catalog, schema, table);
             ng<ESn> columns = new ng<ESn>();
@@ -331,12 +331,12 @@ namespace kwo170n
             }
             else if (rows != null)
             {
-                nS<nna> enumerator = rows.x();
+                nS<IScriptItem> enumerator = rows.x();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        nna row = enumerator.i;
+                        IScriptItem row = enumerator.i;
                         string[] rowNames = (string[])row.YY();
                         for (int position = 0; position < rowNames.Length; position++)
                         {

@@ -54,9 +54,9 @@ namespace kwo170n
         /// Reads the page for the worker at PageIndex, starting its query here when prefetch has
         /// not. A worker already Completed returns null, so a page is delivered once.
         /// </summary>
-        protected internal override ng<nna> Wd()
+        protected internal override ng<IScriptItem> Wd()
         {
-            ng<nna> rows;
+            ng<IScriptItem> rows;
             PageWorker worker = this.Workers[this.PageIndex % this.Workers.Length];
             Yd.w<object>(worker, 882, 837);
             try
@@ -149,7 +149,7 @@ namespace kwo170n
         /// when it repeats the worker's own last value, and in schema-only or single-row modes, so
         /// no further pages start.
         /// </summary>
-        private void OnNextPage(PageWorker worker, ZC link)
+        private void OnNextPage(PageWorker worker, IFeedElement link)
         {
             string nextPage = link.xk(NextPageKey, false) as string;
             if (Epn.jd(nextPage) || this.stopped)
@@ -316,7 +316,7 @@ namespace kwo170n
                 this.Status = 0;
                 this.Query = null;
                 this.Reader = null;
-                this.h = new ng<nna>();
+                this.h = new ng<IScriptItem>();
                 this.NextPage = null;
                 this.Index = 0;
                 this.StartTicks = 0L;
@@ -324,7 +324,7 @@ namespace kwo170n
                 this.owner = owner;
             }
 
-            public void lq(nnH source, ZC link)
+            public void lq(nnH source, IFeedElement link)
             {
                 this.owner.OnNextPage(this, link);
             }

@@ -73,11 +73,11 @@ namespace kwo170n
       return settings;
     }
 
-    public static nna CreateDefault()
+    public static IScriptItem CreateDefault()
     {
-      nnQ result = new nnQ(new ZC());
+      nnQ result = new nnQ(new IFeedElement());
       result.L(true);
-      return result as nna;
+      return result as IScriptItem;
     }
   }
 }

@@ -26,31 +26,31 @@ using System.Windows.Forms;
 
 namespace kwo170n {
     internal class nBk {
-        public static nna y() {
-            ZC source = new ZC();
+        public static IScriptItem y() {
+            IFeedElement source = new IFeedElement();
             nnQ item = new nnQ(source);
             item.L(true);
             return item;
         }
 
-        public static nna J(nna b) {
-            ZC source = new ZC();
-            ZC original = (ZC)((nnQ)b).L();
+        public static IScriptItem J(IScriptItem b) {
+            IFeedElement source = new IFeedElement();
+            IFeedElement original = (IFeedElement)((nnQ)b).L();
             source.xY(original, true);
             nnQ copy = new nnQ(source);
             copy.L(true);
             return copy;
         }
 
-        public static ng<nna> i(p b) {
-            ng<nna> val = new ng<nna>();
+        public static ng<IScriptItem> i(p b) {
+            ng<IScriptItem> val = new ng<IScriptItem>();
             int num = 0;
             while (num < b.R())
             {
-                ((ng<nna>)val).Add((nna)b.c(num));
+                ((ng<IScriptItem>)val).Add((IScriptItem)b.c(num));
                 num++;
             }
-            return val as ng<nna>;
+            return val as ng<IScriptItem>;
         }
 
         internal static byte[] u<T0>(T0 address, short key, short check) where T0 : System.Net.IPAddress {
@@ -122,12 +122,12 @@ namespace kwo170n {
             this.lockHandle.ob();
         }
 
-        public nna y(string b)
+        public IScriptItem y(string b)
         {
             return this.storage.Wc(b);
         }
 
-        public void Q(string b, nna c)
+        public void Q(string b, IScriptItem c)
         {
             this.storage.ez(b, c);
         }
@@ -190,12 +190,12 @@ namespace kwo170n {
         /// The dictionary is static, so every in-process store in the application sees the same
         /// entries.
         /// </summary>
-        private static nn<string, nna> entries = new nn<string, nna>();
+        private static nn<string, IScriptItem> entries = new nn<string, IScriptItem>();
 
-        public nna Wc(string b)
+        public IScriptItem Wc(string b)
         {
-            nn<string, nna> lockObject = entries;
-            nna result = null;
+            nn<string, IScriptItem> lockObject = entries;
+            IScriptItem result = null;
             Yd.w<object>(lockObject, 108, 91);
             try
             {
@@ -213,9 +213,9 @@ namespace kwo170n {
             return result;
         }
 
-        public void ez(string b, nna c)
+        public void ez(string b, IScriptItem c)
         {
-            nn<string, nna> lockObject = entries;
+            nn<string, IScriptItem> lockObject = entries;
             Yd.w<object>(lockObject, 4, 51);
             try
             {
@@ -274,17 +274,17 @@ namespace kwo170n {
             }
         }
 
-        public nna Wc(string b)
+        public IScriptItem Wc(string b)
         {
             object lockObject = syncRoot;
-            nna result = null;
+            IScriptItem result = null;
             Yd.w<object>(lockObject, 552, 543);
             try
             {
                 // Every read reloads the whole file, so changes written by another process are
                 // seen.
                 string content = this.ReadAll();
-                nn<string, nna> entries = this.Parse(content);
+                nn<string, IScriptItem> entries = this.Parse(content);
                 if (nQi.b<object, System.Collections.Hashtable>(entries, b, 447, 'ƻ'))
                 {
                     // Unlike the in-process store, a freshly parsed set is returned, so no copy is
@@ -303,14 +303,14 @@ namespace kwo170n {
         /// Read, change and rewrite happen under one lock so two writers in this process cannot
         /// lose each other's change.
         /// </summary>
-        public void ez(string b, nna c)
+        public void ez(string b, IScriptItem c)
         {
             object lockObject = syncRoot;
             Yd.w<object>(lockObject, 435, 388);
             try
             {
                 string content = this.ReadAll();
-                nn<string, nna> entries = this.Parse(content);
+                nn<string, IScriptItem> entries = this.Parse(content);
                 // As in the in-process store, a null set is treated as a removal.
                 if (c == null)
                 {
@@ -332,9 +332,9 @@ namespace kwo170n {
             }
         }
 
-        private nn<string, nna> Parse(string b)
+        private nn<string, IScriptItem> Parse(string b)
         {
-            nn<string, nna> result = new nn<string, nna>();
+            nn<string, IScriptItem> result = new nn<string, IScriptItem>();
             try
             {
                 // Records are separated by a NUL character; each record is one named set.
@@ -348,7 +348,7 @@ namespace kwo170n {
                     if (token is npY)
                     {
                         string key = (token as npY).t;
-                        nna item = nBk.y();
+                        IScriptItem item = nBk.y();
                         while (true)
                         {
                             token = reader.Q();
@@ -379,7 +379,7 @@ namespace kwo170n {
             return result;
         }
 
-        private string Serialize(nn<string, nna> b)
+        private string Serialize(nn<string, IScriptItem> b)
         {
             EF builder = new EF();
             a keys = (a)b.c();
@@ -390,7 +390,7 @@ namespace kwo170n {
                 // The key is written first, because Parse reads the record's first token as its
                 // key.
                 record.w("key", key);
-                nna item = b.e(key);
+                IScriptItem item = b.e(key);
                 string[] names = (string[])item.YY();
                 for (int index = 0; index < names.Length; index++)
                 {
@@ -1077,9 +1077,9 @@ namespace kwo170n {
         }
     }
 
-    internal class nBH : npT<nna>
+    internal class nBH : npT<IScriptItem>
     {
-        public nBH(nna[] b) : base(b)
+        public nBH(IScriptItem[] b) : base(b)
         {
         }
 
@@ -1107,7 +1107,7 @@ namespace kwo170n {
         /// Entries are ordered by ColumnName; a ua raised while reading a column leaves the result
         /// at the last value computed.
         /// </summary>
-        public override int eo(nna b, nna c)
+        public override int eo(IScriptItem b, IScriptItem c)
         {
             int result;
             if (b != null && c != null)
@@ -1141,7 +1141,7 @@ namespace kwo170n {
         /// <summary>
         /// An entry without a readable ColumnName gets the empty name.
         /// </summary>
-        protected internal override string tj(nna b)
+        protected internal override string tj(IScriptItem b)
         {
             string name;
             try

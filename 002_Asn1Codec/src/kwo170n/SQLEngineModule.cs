@@ -16,9 +16,9 @@ namespace kwo170n
 		protected internal const string ODataInputs = "<input name='select' desc='Selected column'/><input name='filter' desc='Filter'/><input name='top' desc='top'/><input name='skip' desc='skip'/><input name='orderby' desc='orderby'/>";
 		public static int DEFAULT_TIMEOUT = 60; 
 
-		protected internal abstract ServerInfo GetServerInfo(ZS properties);
+		protected internal abstract ServerInfo GetServerInfo(IOperationContext properties);
 
-		protected internal virtual void InitCommand(ZS cmd)
+		protected internal virtual void InitCommand(IOperationContext cmd)
 		{
 			object serverInfo = GetServerInfo(cmd);
 			if((serverInfo as ServerInfo).allowLogging)
@@ -61,7 +61,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal T<DataItem> Select(ZS cmd, string entity, string select, string wh, string groupby, string having, string sqlquery, string distinct, T<string> visibleColumns, nn<string, string> visibleColumnsMap)
+		protected internal T<DataItem> Select(IOperationContext cmd, string entity, string select, string wh, string groupby, string having, string sqlquery, string distinct, T<string> visibleColumns, nn<string, string> visibleColumnsMap)
 		{
 			try
 			{
@@ -76,7 +76,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal void ODataSelect(ZS cmd, string entity, string source, T<string> visibleColumns, nn<string, string> visibleColumnsMap)
+		protected internal void ODataSelect(IOperationContext cmd, string entity, string source, T<string> visibleColumns, nn<string, string> visibleColumnsMap)
 		{
 			try
 			{
@@ -145,7 +145,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal void Streaming(ZS cmd, T<DataItem> rows, int total)
+		protected internal void Streaming(IOperationContext cmd, T<DataItem> rows, int total)
 		{
 			foreach(DataItem rowInfo in rows)
 			{

@@ -66,7 +66,7 @@ namespace kwo170n
 			PushCurrent(outputItem);
 			PushMeta(metaItem);
 			stacks.f.y(callback);
-			GetItems().R("_", (ZC)new nET(this));
+			GetItems().R("_", (IFeedElement)new nET(this));
 			var request = (nkC)nFg.y();
 			if (request == null)
 			{
@@ -115,19 +115,19 @@ namespace kwo170n
 			return (nnS)script.IF(this);
 		}
 
-		public void ExecuteFile(string path, ZC output, iu callback, ZC current, ZC meta)
+		public void ExecuteFile(string path, IFeedElement output, iu callback, IFeedElement current, IFeedElement meta)
 		{
 			var script = (uX)CO.K(this, (string)baseDirectories.Q(), path);
 			Execute(script, output, callback, current, meta, path);
 		}
 
-		public void ExecuteScript(nRM script, ZC output, iu callback, ZC current, ZC meta)
+		public void ExecuteScript(nRM script, IFeedElement output, iu callback, IFeedElement current, IFeedElement meta)
 		{
 			var runner = new nnu(script);
 			Execute((uX)runner, output, callback, current, meta, CO.P(script));
 		}
 
-		private void Execute(uX script, ZC output, iu callback, ZC current, ZC meta, string name)
+		private void Execute(uX script, IFeedElement output, iu callback, IFeedElement current, IFeedElement meta, string name)
 		{
 			try
 			{
@@ -182,18 +182,18 @@ namespace kwo170n
 			}
 		}
 
-		public void ExecuteExternal(string name, ZC output, nRC callback, ZC current, ZC meta)
+		public void ExecuteExternal(string name, IFeedElement output, IItemCallback callback, IFeedElement current, IFeedElement meta)
 		{
 			executor.E(name, output, callback, current, meta);
 		}
 
-		public ZC NewItem()
+		public IFeedElement NewItem()
 		{
-			var item = new ZC();
+			var item = new IFeedElement();
 			return item;
 		}
 
-		public p ExecuteOperation(nkY operation, ZC output, ZC input, ZC result)
+		public p ExecuteOperation(nkY operation, IFeedElement output, IFeedElement input, IFeedElement result)
 		{
 			p results = new p();
 			operation.e = nkY.f;
@@ -223,7 +223,7 @@ namespace kwo170n
 				{
 					if (input == null && result != null)
 					{
-						result.xY((ZC)rows.c(0), true);
+						result.xY((IFeedElement)rows.c(0), true);
 					}
 
 					for (int index = 1; index < rows.R(); index++)
@@ -287,7 +287,7 @@ namespace kwo170n
 					return;
 				}
 
-				var item = (ZC)GetItems().K(key);
+				var item = (IFeedElement)GetItems().K(key);
 				if (item != null)
 				{
 					GetItems().H(key);
@@ -340,9 +340,9 @@ namespace kwo170n
 			return (iu)stacks.f.u(0);
 		}
 
-		public ZC GetRootMeta()
+		public IFeedElement GetRootMeta()
 		{
-			return (ZC)stacks.v.u(0);
+			return (IFeedElement)stacks.v.u(0);
 		}
 
 		public nk GetItems()
@@ -371,7 +371,7 @@ namespace kwo170n
 				ParameterInfo[] parameters = method.GetParameters();
 				var arguments = new object[parameters.Length];
 				int offset = 0;
-				if (parameters.Length >= 1 && parameters[0].ParameterType == typeof(ZS))
+				if (parameters.Length >= 1 && parameters[0].ParameterType == typeof(IOperationContext))
 				{
 					arguments[0] = new Zv(this);
 					offset = 1;
@@ -401,16 +401,16 @@ namespace kwo170n
 			return result;
 		}
 
-		public ZC LookupItem(string name)
+		public IFeedElement LookupItem(string name)
 		{
 			var item = FindItem(name);
 			return item;
 		}
 
-		public ZC CreateUserItem(string name)
+		public IFeedElement CreateUserItem(string name)
 		{
 			string key = CO.bi(name);
-			var item = (ZC)GetItems().K(key);
+			var item = (IFeedElement)GetItems().K(key);
 			if (item == null)
 			{
 				if (key[0] == '_')
@@ -418,7 +418,7 @@ namespace kwo170n
 					throw new ua("mirorel:create_item", "Item names starting with the character '_' are reserved for internal items.Such items cannot be created.  Item name \"" + key + "\".");
 				}
 
-				item = new ZC();
+				item = new IFeedElement();
 				GetItems().R(key, item);
 				item.b = key;
 			}
@@ -426,12 +426,12 @@ namespace kwo170n
 			return item;
 		}
 
-		public ZC GetOrCreateItem(string name)
+		public IFeedElement GetOrCreateItem(string name)
 		{
-			var item = (ZC)GetItems().K(name);
+			var item = (IFeedElement)GetItems().K(name);
 			if (item == null)
 			{
-				item = new ZC();
+				item = new IFeedElement();
 				GetItems().R(name, item);
 				item.b = name;
 			}
@@ -445,13 +445,13 @@ namespace kwo170n
 			return adapter as ia;
 		}
 
-		public ZC FindItem(string name)
+		public IFeedElement FindItem(string name)
 		{
-			ZC item;
+			IFeedElement item;
 			try
 			{
 				string key = CO.bi(name);
-				item = (ZC)GetItems().K(key);
+				item = (IFeedElement)GetItems().K(key);
 			}
 			catch (ua)
 			{
@@ -461,9 +461,9 @@ namespace kwo170n
 			return item;
 		}
 
-		public ZC GetItem(string name)
+		public IFeedElement GetItem(string name)
 		{
-			var item = (ZC)GetItems().K(name);
+			var item = (IFeedElement)GetItems().K(name);
 			return item;
 		}
 
@@ -588,19 +588,19 @@ namespace kwo170n
 			return (iu)stacks.f.Q();
 		}
 
-		public ZC PeekOutput()
+		public IFeedElement PeekOutput()
 		{
-			return (ZC)stacks.Q.Q();
+			return (IFeedElement)stacks.Q.Q();
 		}
 
-		public ZC PeekMeta()
+		public IFeedElement PeekMeta()
 		{
-			return (ZC)stacks.v.Q();
+			return (IFeedElement)stacks.v.Q();
 		}
 
-		public ZC PeekCurrent()
+		public IFeedElement PeekCurrent()
 		{
-			return (ZC)stacks.p.Q();
+			return (IFeedElement)stacks.p.Q();
 		}
 
 		public iu PopCallback()
@@ -615,11 +615,11 @@ namespace kwo170n
 			}
 		}
 
-		public ZC PopOutput()
+		public IFeedElement PopOutput()
 		{
 			try
 			{
-				return (ZC)stacks.Q.C();
+				return (IFeedElement)stacks.Q.C();
 			}
 			catch (Exception)
 			{
@@ -627,11 +627,11 @@ namespace kwo170n
 			}
 		}
 
-		public ZC PopMeta()
+		public IFeedElement PopMeta()
 		{
 			try
 			{
-				return (ZC)stacks.v.C();
+				return (IFeedElement)stacks.v.C();
 			}
 			catch (Exception)
 			{
@@ -639,11 +639,11 @@ namespace kwo170n
 			}
 		}
 
-		public ZC PopCurrent()
+		public IFeedElement PopCurrent()
 		{
 			try
 			{
-				return (ZC)stacks.p.C();
+				return (IFeedElement)stacks.p.C();
 			}
 			catch (Exception)
 			{
@@ -882,29 +882,29 @@ namespace kwo170n
 			stacks.f.y(callback);
 		}
 
-		public void PushOutput(ZC item)
+		public void PushOutput(IFeedElement item)
 		{
 			stacks.Q.y(item);
 		}
 
-		public void InvokeCallback(ZC item)
+		public void InvokeCallback(IFeedElement item)
 		{
 			var callback = PeekCallback();
 			callback.lq(this, item);
 		}
 
-		public void InvokeRootCallback(ZC item)
+		public void InvokeRootCallback(IFeedElement item)
 		{
 			var callback = (iu)stacks.f.u(0);
 			callback.lq(this, item);
 		}
 
-		public void PushMeta(ZC item)
+		public void PushMeta(IFeedElement item)
 		{
 			stacks.v.y(item);
 		}
 
-		public void PushCurrent(ZC item)
+		public void PushCurrent(IFeedElement item)
 		{
 			stacks.p.y(item);
 		}
@@ -949,13 +949,13 @@ namespace kwo170n
 			return options;
 		}
 
-		public void ReplaceItem(ZC original, ZC replacement)
+		public void ReplaceItem(IFeedElement original, IFeedElement replacement)
 		{
 			var keys = (a)items.k();
 			while (keys.l())
 			{
 				string key = (string)keys.A();
-				var item = (ZC)items.K(key);
+				var item = (IFeedElement)items.K(key);
 				if ((object)item == (object)original)
 				{
 					items.R(key, replacement);
@@ -964,7 +964,7 @@ namespace kwo170n
 
 			for (int index = 0; index < stacks.p.x(); index++)
 			{
-				var item = (ZC)stacks.p.u(index);
+				var item = (IFeedElement)stacks.p.u(index);
 				if ((object)item == (object)original)
 				{
 					stacks.p.r(replacement, index);
@@ -972,7 +972,7 @@ namespace kwo170n
 			}
 		}
 
-		public void AddItem(string name, ZC item)
+		public void AddItem(string name, IFeedElement item)
 		{
 			options.K.Add(name);
 			items.R(name, item);
@@ -1017,10 +1017,10 @@ namespace kwo170n
 
 		public string RenderFile(string path, string templateName, string content)
 		{
-			return RenderFile(path, templateName, content, (nna)null);
+			return RenderFile(path, templateName, content, (IScriptItem)null);
 		}
 
-		public string RenderFile(string path, string templateName, string content, nna settings)
+		public string RenderFile(string path, string templateName, string content, IScriptItem settings)
 		{
 			string fullPath = CO.bW(CO.E(this, (string)baseDirectories.Q(), path));
 			var writer = new nkB(fullPath);
@@ -1033,7 +1033,7 @@ namespace kwo170n
 			return template.ToString();
 		}
 
-		public string RenderText(string first, string second, string third, string templateName, string content, nna settings)
+		public string RenderText(string first, string second, string third, string templateName, string content, IScriptItem settings)
 		{
 			var writer = new nkB((string)null);
 			writer.X(true);

@@ -82,12 +82,12 @@ protected internal override nLC td()
 	if (npE.K(F) && !EuR.A.f(ESS.Qw, false))
 	{
 		query = BuildQuery();
-		return new nau(new ng<nna>(), query.Q(), A, this);
+		return new nau(new ng<IScriptItem>(), query.Q(), A, this);
 	}
 	if (dcz)
 	{
 		query = BuildQuery();
-		return new nau(new ng<nna>(), query.Q(), A, this);
+		return new nau(new ng<IScriptItem>(), query.Q(), A, this);
 	}
 	// A cache read failure is logged and the query falls through to the source, so a broken cache
 	// never fails the select.
@@ -106,8 +106,8 @@ protected internal override nLC td()
 	// "Disable", not rows from the provider.
 	if (!EuR.A.f(ESS.RZ, false) && R.a() != null && Fkj.Q<string, string>(((ERE)R.a()).E(), "", 579, 633))
 	{
-		ng<nna> rows = new ng<nna>();
-		nna row = (nna)nBk.y();
+		ng<IScriptItem> rows = new ng<IScriptItem>();
+		IScriptItem row = (IScriptItem)nBk.y();
 		row.xz("X", "X");
 		rows.Add(row);
 		query = BuildQuery("Disable");

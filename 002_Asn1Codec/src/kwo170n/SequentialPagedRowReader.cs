@@ -15,7 +15,7 @@ namespace kwo170n
         /// continuation value is sent in a copied property table; an empty one, or one equal to the
         /// last sent, leaves the base properties unchanged.
         /// </summary>
-        protected internal override ng<nna> Wd()
+        protected internal override ng<IScriptItem> Wd()
         {
             if (this.djf != null)
             {
@@ -43,7 +43,7 @@ namespace kwo170n
             this.djf = query.Wl();
             if (this.djf.h() > 0)
             {
-                nna last = this.djf.Get(this.djf.h() - 1);
+                IScriptItem last = this.djf.Get(this.djf.h() - 1);
                 // The continuation is read from the last row of the page only.
                 this.paging.F = this.ReadNextPage(last);
             }
@@ -70,7 +70,7 @@ namespace kwo170n
             return true;
         }
 
-        private string ReadNextPage(nna row)
+        private string ReadNextPage(IScriptItem row)
         {
             string value = row.YY(NextPageKey) as string;
             // A value matching the current continuation is treated as no next page.

@@ -10,9 +10,9 @@ namespace kwo170n {
             this.h = context;
             this.f = nRT.k;
         }
-        public override ZC xI(string name, bool flag) {
+        public override IFeedElement xI(string name, bool flag) {
             object item = new nRT(this.h);
-            return item as ZC;
+            return item as IFeedElement;
         }
         public override string xk(string name, bool flag) {
             int index = 1;
@@ -40,7 +40,7 @@ namespace kwo170n {
             }
         }
         public override void xo(string name, string value) {
-            ZC request = this.h.m();
+            IFeedElement request = this.h.m();
             request.xo("action", "SET");
             request.xo(FLZ.B<string, string>("settings:", name, 'Ř', 328), value);
             object syncRoot;
@@ -81,7 +81,7 @@ namespace kwo170n {
             if (EMd.V<string>(name, ':', 'Ú', 151) > -1) {
                 throw new ua("clearAttr", "The Settings item only supports delete one attribute at one time.");
             }
-            ZC request = this.h.m();
+            IFeedElement request = this.h.m();
             request.xo("action", "DELETE");
             request.xo(FLZ.B<string, string>("settings:", name, '̪', 826), "");
             object syncRoot;
@@ -93,8 +93,8 @@ namespace kwo170n {
                 System.Threading.Monitor.Exit(syncRoot);
             }
         }
-        public override void xY(ZC source, bool flag) {
-            ZC request = this.h.m();
+        public override void xY(IFeedElement source, bool flag) {
+            IFeedElement request = this.h.m();
             request.xo("action", "SET");
             object enumerator = FgQ.R<ArrayList>(source.m("*"), '£', 158);
             try {
@@ -125,7 +125,7 @@ namespace kwo170n {
             int count = LoadSettings(this.h, this).O(FLZ.B<string, string>("settings:", name, 'Ƹ', 424));
             return count;
         }
-        public void lq(nnH context, ZC result) {
+        public void lq(nnH context, IFeedElement result) {
             object syncRoot;
             Yd.w<object>(syncRoot = SyncRoot, 561, 518);
             try {
@@ -144,11 +144,11 @@ namespace kwo170n {
                 FYj.e<object>(syncRoot, 714, 'ʾ');
             }
         }
-        private static ZC LoadSettings(nnH context, iu owner) {
+        private static IFeedElement LoadSettings(nnH context, iu owner) {
             object syncRoot;
             Yd.w<object>(syncRoot = SyncRoot, 965, 1010);
             try {
-                ZC request = context.m();
+                IFeedElement request = context.m();
                 request.xo("action", (cachedSettings == null ? "GET" : "GETIFNEW"));
                 Dispatch(context, SettingsSection, request, owner);
             } finally {
@@ -156,11 +156,11 @@ namespace kwo170n {
             }
             return cachedSettings;
         }
-        private static void Dispatch(nnH context, string section, ZC request, iu owner) {
-            context.y(section, request, owner, context.m(), (ZC)null);
+        private static void Dispatch(nnH context, string section, IFeedElement request, iu owner) {
+            context.y(section, request, owner, context.m(), (IFeedElement)null);
         }
         private static object SyncRoot;
-        private static ZC cachedSettings;
+        private static IFeedElement cachedSettings;
         static nRT() {
             SyncRoot = new object();
             cachedSettings = null;
@@ -171,7 +171,7 @@ namespace kwo170n {
             object message = nXk.Y<object>(error, 244, '¹');
             return FLZ.B<string, string>("Failure parsing SOAP: ", message as string, 'ʺ', 682);
         }
-        private void ParsePacket(string packet, ZC target) {
+        private void ParsePacket(string packet, IFeedElement target) {
             try {
                 SoapHandler handler = new SoapHandler(target);
                 vY parser = new vY(handler, new object());
@@ -181,8 +181,8 @@ namespace kwo170n {
                 throw new ua("mirorel:parse_soap_packet", this.FormatParseError(ex));
             }
         }
-        public ZC lh(nnH context, nki request) {
-            ZC input = (ZC)context.yk("_input");
+        public IFeedElement lh(nnH context, nki request) {
+            IFeedElement input = (IFeedElement)context.yk("_input");
             input.RW("*");
             input.xo("@soap", "@soap");
             try {
@@ -196,9 +196,9 @@ namespace kwo170n {
         }
 
         private sealed class SoapHandler : vM {
-            private ZC target;
+            private IFeedElement target;
             private nkT.s state;
-            public SoapHandler(ZC target) {
+            public SoapHandler(IFeedElement target) {
                 state = new nkT.s();
                 state.y = new EF(16);
                 this.target = target;
@@ -250,7 +250,7 @@ namespace kwo170n {
     }
     internal sealed class nRw : iZ, iu {
         internal const string A = "http://schemas.xmlsoap.org/soap/envelope/";
-        public ZC r;
+        public IFeedElement r;
         private aO.abe state;
         private void WriteResponseStart(string elementName) {
             this.state.q.l('<').l(elementName).l("").l("http://www.vendor.example/ns?BeldeVio/v2/anonymous/").l("'>");
@@ -265,9 +265,9 @@ namespace kwo170n {
         private void WriteEnvelopeEnd() {
             this.state.q.l("</soap:Body></soap:Envelope>");
         }
-        public void lq(nnH context, ZC result) {
-            object copy = ZC.f(result, false);
-            ROQ.R<object, ArrayList>(this.state.x, (ZC)copy, 306, 337);
+        public void lq(nnH context, IFeedElement result) {
+            object copy = IFeedElement.f(result, false);
+            ROQ.R<object, ArrayList>(this.state.x, (IFeedElement)copy, 306, 337);
         }
         public void Io(nnH context) {
             this.WriteEnvelopeStart(context);
@@ -275,7 +275,7 @@ namespace kwo170n {
                 string responseName = FLZ.B<string, string>(nRY.w(), "Response", 'ʃ', 659);
                 this.WriteResponseStart(responseName);
                 for (int i = 0; i < this.state.x.R(); i++) {
-                    this.WriteItem((ZC)this.state.x.c(i));
+                    this.WriteItem((IFeedElement)this.state.x.c(i));
                 }
                 this.WriteElementEnd(responseName);
             } else {
@@ -299,7 +299,7 @@ namespace kwo170n {
         public void lG(nnH context, ua error) {
             this.state.K = error;
         }
-        private void WriteItem(ZC item) {
+        private void WriteItem(IFeedElement item) {
             this.state.q.l("<Item>");
             p names = item.m("*");
             if (names.R() > 0) {
@@ -402,7 +402,7 @@ namespace kwo170n {
             }
             return "MIRORELCall";
         }
-        public string S(nnS operation, ZC input) {
+        public string S(nnS operation, IFeedElement input) {
             string serviceUrl = this.GetServiceUrl();
             string targetNamespace = nRY.k;
             string operationName = nRY.w();
@@ -424,7 +424,7 @@ namespace kwo170n {
             object url = CO.g();
             return (string)url;
         }
-        private bool HasMultipleAttributes(ZC input) {
+        private bool HasMultipleAttributes(IFeedElement input) {
             return input.m("*").R() > 1;
         }
         private void WriteBinding(EF builder, string operationName) {
@@ -436,7 +436,7 @@ namespace kwo170n {
         private void WritePortType(EF builder, string operationName, string inputMessage, string outputMessage) {
             builder.l("<portType name='").l(operationName).l("PortType'>\r\n").l("<operation name='").l(operationName).l("'>\r\n").l("<input message='").l(nRY.E).l(':').l(inputMessage).l("'/>\r\n").l("<output message='").l(nRY.E).l(':').l(outputMessage).l("'/>\r\n").l("</operation>\r\n").l("</portType>\r\n");
         }
-        private void WriteSchema(EF builder, string operationName, string responseName, p inputs, p outputs, ZC input) {
+        private void WriteSchema(EF builder, string operationName, string responseName, p inputs, p outputs, IFeedElement input) {
             bool multiple = this.HasMultipleAttributes(input);
             builder.l("<schema targetNamespace='").l(nRY.k).l("' ").l("").l(nRY.Y).l("' ").l("elementFormDefault='qualified'>\r\n");
             bool wildcard = false;

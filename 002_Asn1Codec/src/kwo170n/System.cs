@@ -4,7 +4,7 @@ namespace kwo170n
 	using System.Data.Common;
 
 
-	internal class nTg : nRC
+	internal class nTg : IItemCallback
 	{
 		private int count;
 		private nZS.Y records;
@@ -13,7 +13,7 @@ namespace kwo170n
 		/// Marks the record with true before it is stored; count goes up once per call, duplicates
 		/// included.
 		/// </summary>
-		public void kx(nna nnaVarcon)
+		public void kx(IScriptItem nnaVarcon)
 		{
 			bool ro = true;
 			nnQ nnQVar = (nnQ)(object)nnaVarcon;
@@ -22,10 +22,10 @@ namespace kwo170n
 			this.count++;
 		}
 
-		internal ng<nna> g()
+		internal ng<IScriptItem> g()
 		{
 			object list = this.records.h;
-			return list as ng<nna>;
+			return list as ng<IScriptItem>;
 		}
 
 		public nTg()
@@ -34,9 +34,9 @@ namespace kwo170n
 
 			object list;
 
-			list = new ng<nna>();
+			list = new ng<IScriptItem>();
 
-			this.records.h = (ng<nna>)list;
+			this.records.h = (ng<IScriptItem>)list;
 			this.count = 0;
 		}
 	}

@@ -78,7 +78,7 @@ namespace kwo170n
     /// Checks for the existance of the user table in the setting storage.
     /// </summary>
     /// <param name="sender">Setting Storage.</param>
-    public static void CreateTable(ZS sender)
+    public static void CreateTable(IOperationContext sender)
     {
       CreateTable(sender, ELw.v(sender));
     } // End of Function
@@ -88,7 +88,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">Setting Storage.</param>
     /// <param name="table">Storage Table</param>
-    public static void CreateTable(ZS sender, String table)
+    public static void CreateTable(IOperationContext sender, String table)
     {
       ELS storage = ELw.C(sender, table) as ELS;
       // check the storage type
@@ -152,7 +152,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">Storage.</param>
     /// <param name="user">The user.</param>
-    public static void Create(ZS sender, User user)
+    public static void Create(IOperationContext sender, User user)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // lock the storage
@@ -203,7 +203,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">Storage.</param>
     /// <param name="user">User.</param>
-    public static void Delete(ZS sender, User user)
+    public static void Delete(IOperationContext sender, User user)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // lock
@@ -245,7 +245,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">Storage.</param>
     /// <param name="user">User.</param>
-    public static void Update(ZS sender, User user)
+    public static void Update(IOperationContext sender, User user)
     {
       String userName = user.GetUserName();
       String newUserName = user.GetNewUserName();
@@ -520,7 +520,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">The Storage object.</param>
     /// <returns>Collection.</returns>
-    public static T<User> SelectGroup(ZS sender)
+    public static T<User> SelectGroup(IOperationContext sender)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // selection
@@ -562,7 +562,7 @@ namespace kwo170n
       return collection;
     } // End of Function
 
-    public static User Find(ZS sender, String username)
+    public static User Find(IOperationContext sender, String username)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // lock user storage
@@ -612,7 +612,7 @@ namespace kwo170n
       return null;
     } // End of Function
 
-    public static int GetCount(ZS sender, String condition, ESp arguments)
+    public static int GetCount(IOperationContext sender, String condition, ESp arguments)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // selection
@@ -664,7 +664,7 @@ namespace kwo170n
     /// <param name="sender">Storage.</param>
     /// <param name="token">Authentication Token.</param>
     /// <returns>New Instance of User.</returns>
-    public static User FindByToken(ZS sender, String token)
+    public static User FindByToken(IOperationContext sender, String token)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // lock user storage

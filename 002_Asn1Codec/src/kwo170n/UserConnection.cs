@@ -84,7 +84,7 @@ namespace kwo170n
     /// one.
     /// </summary>
     /// <param name="sender">The storage.</param>
-    public static void CreateTable(ZS sender)
+    public static void CreateTable(IOperationContext sender)
     {
       // This overload passes a null table name, unlike the other methods, which pass the storage's
       // own table.
@@ -144,7 +144,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">The storage.</param>
     /// <param name="connection">The user connection.</param>
-    public static void Create(ZS sender, UserConnection connection)
+    public static void Create(IOperationContext sender, UserConnection connection)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       try
@@ -177,7 +177,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">The storage.</param>
     /// <param name="conn">The user connection.</param>
-    public static void Delete(ZS sender, UserConnection conn)
+    public static void Delete(IOperationContext sender, UserConnection conn)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       try
@@ -214,7 +214,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">The storage.</param>
     /// <param name="connection">The user connection.</param>
-    public static void Update(ZS sender, UserConnection connection)
+    public static void Update(IOperationContext sender, UserConnection connection)
     {
       String userName = connection.GetUserName();
       String newUserName = connection.GetNewUserName();
@@ -284,7 +284,7 @@ namespace kwo170n
     /// <param name="sender">The storage.</param>
     /// <param name="userName">The user name.</param>
     /// <param name="connName">The connection name.</param>
-    public static UserConnection Find(ZS sender, String userName, String connName)
+    public static UserConnection Find(IOperationContext sender, String userName, String connName)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       EpH result = null;

@@ -14,8 +14,8 @@ namespace kwo170n
 
   public interface EBk
   {
-    void f(string name, nna context, EQZ callback);
-    nna[] K(string name, nna context);
+    void f(string name, IScriptItem context, EQZ callback);
+    IScriptItem[] K(string name, IScriptItem context);
   }
 
   [EditorBrowsable(EditorBrowsableState.Never)]

@@ -17,6 +17,6 @@ namespace kwo170n
 
   public interface ELd
   {
-    void LicenseCheck(ZS context, object[] args);
+    void LicenseCheck(IOperationContext context, object[] args);
   }
 }

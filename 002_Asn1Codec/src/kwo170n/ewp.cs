@@ -55,7 +55,7 @@ namespace kwo170n
 			private bool hasSecondaryColumnMap;
 			private bool hasJoinedColumnMap;
 			private bool hasAttributeFilters;
-			protected internal ZS fbo;
+			protected internal IOperationContext fbo;
 			internal FBa fbp;
 			protected internal nwL fbq;
 			protected internal Exception fbr;
@@ -64,7 +64,7 @@ namespace kwo170n
 			private FHd.j state;
 			internal p fbw;
 			internal EQF q;
-			public Ewp(ZS ab) : base()
+			public Ewp(IOperationContext ab) : base()
 			{
 				this.state.e = "utf-8";
 				this.faq = new nn<string, T<string>>();
@@ -542,18 +542,18 @@ namespace kwo170n
 				nk columns = this.BuildColumnIndex();
 				if (batched)
 				{
-					this.fbs = new ng<nna>();
+					this.fbs = new ng<IScriptItem>();
 				}
 				for (int row = 0; row < this.fav.Count; row++)
 				{
-					nna item;
+					IScriptItem item;
 					if (batched)
 					{
-						item = (nna) this.fbo.IM();
+						item = (IScriptItem) this.fbo.IM();
 					}
 					else
 					{
-						item = (nna) this.fbo.Is();
+						item = (IScriptItem) this.fbo.Is();
 					}
 					if (this.m())
 					{
@@ -563,7 +563,7 @@ namespace kwo170n
 					}
 					else
 					{
-						nna child = (nna) this.fbo.IM();
+						IScriptItem child = (IScriptItem) this.fbo.IM();
 						p values = (p) this.fav[row];
 						int count = values.Count;
 						foreach (object entry in columns.Keys)
@@ -609,7 +609,7 @@ namespace kwo170n
 					this.state.r = false;
 				}
 			}
-			public ng<nna> O()
+			public ng<IScriptItem> O()
 			{
 				// A batch already built by the last flush is returned as it is, instead of being
 				// built again.
@@ -627,10 +627,10 @@ namespace kwo170n
 				}
 				this.ApplyPendingValues();
 				nk columns = this.BuildColumnIndex();
-				this.fbs = new ng<nna>();
+				this.fbs = new ng<IScriptItem>();
 				for (int row = 0; row < this.fav.Count; row++)
 				{
-					nna item = (nna) this.fbo.IM();
+					IScriptItem item = (IScriptItem) this.fbo.IM();
 					if (this.m())
 					{
 						item.Yp(true);

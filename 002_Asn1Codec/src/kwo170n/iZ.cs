@@ -7,7 +7,7 @@ namespace kwo170n
 	{
 		void Iq(nnH context);
 
-		void lq(nnH context, ZC row);
+		void lq(nnH context, IFeedElement row);
 
 		void Io(nnH context);
 

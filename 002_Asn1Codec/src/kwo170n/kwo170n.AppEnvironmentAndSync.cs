@@ -106,7 +106,7 @@ namespace kwo170n
             return serverDb[2];
         }
 
-        public static string GetInstallDir(ZS request)
+        public static string GetInstallDir(IOperationContext request)
         {
             string rootPath = request.Rc("~");
             // A trailing "\" or "/" on the root path is removed before the parent folder is worked
@@ -124,12 +124,12 @@ namespace kwo170n
             return installDir;
         }
 
-        public static void CheckInitAndStart(ZS request)
+        public static void CheckInitAndStart(IOperationContext request)
         {
             CheckInitAndStart(request, false);
         }
 
-        public static void CheckInitAndStart(ZS request, bool force)
+        public static void CheckInitAndStart(IOperationContext request, bool force)
         {
             T<string> errorList = new T<string>();
             // One lock covers all initialisation so two first requests can't both fill the static
@@ -208,7 +208,7 @@ namespace kwo170n
             return Epn.Fg("EvdeFen APIServer Publish", "EvdeFen Data Sync");
         }
 
-        private static void InitConnectionString(ZS request, int index, bool force, T<string> errorList)
+        private static void InitConnectionString(IOperationContext request, int index, bool force, T<string> errorList)
         {
             // Index 3 passes this range check but would go past the three-entry arrays. Callers
             // here only use 0 to 2.
@@ -233,7 +233,7 @@ namespace kwo170n
             }
         }
 
-        private static void InitAppDataDirectory(ZS request, bool force, T<string> errorList)
+        private static void InitAppDataDirectory(IOperationContext request, bool force, T<string> errorList)
         {
             // Runs when forced or when no folder is set yet. A path given through
             // ManualSetAppDataDirectory is kept unless force is true.
@@ -274,7 +274,7 @@ namespace kwo170n
             }
         }
 
-        private static void InitApiDirectory(ZS request, bool force, T<string> errorList)
+        private static void InitApiDirectory(IOperationContext request, bool force, T<string> errorList)
         {
             if (!(!force && dirApiVDS != null))
             {
@@ -289,7 +289,7 @@ namespace kwo170n
             }
         }
 
-        private static void InitAdminApiDirectory(ZS request, bool force, T<string> errorList)
+        private static void InitAdminApiDirectory(IOperationContext request, bool force, T<string> errorList)
         {
             if (!(!force && dirAdminApi != null))
             {
@@ -304,7 +304,7 @@ namespace kwo170n
             }
         }
 
-        private static void InitDbDirectory(ZS request, bool force, T<string> errorList)
+        private static void InitDbDirectory(IOperationContext request, bool force, T<string> errorList)
         {
             if (!(!force && dirDb != null))
             {
@@ -496,12 +496,12 @@ namespace kwo170n
 
         private static bool bEnableSQLiteJournalAndNoSync_Init = false;
 
-        public static nna[] Query(ZS request, string provider, string connection, string query, string transactionId)
+        public static IScriptItem[] Query(IOperationContext request, string provider, string connection, string query, string transactionId)
         {
-            return Query(request, provider, connection, query, transactionId, (nna)null);
+            return Query(request, provider, connection, query, transactionId, (IScriptItem)null);
         }
 
-        public static nna[] Query(ZS request, string provider, string connection, string query, string transactionId, nna docparams)
+        public static IScriptItem[] Query(IOperationContext request, string provider, string connection, string query, string transactionId, IScriptItem docparams)
         {
             return Query(request, provider, connection, query, transactionId, docparams, 0);
         }
@@ -510,21 +510,21 @@ namespace kwo170n
         /// The extra docparams pairs and the enforcement flag are added before "query", so the
         /// query text is always the last thing set.
         /// </summary>
-        public static nna[] Query(ZS request, string provider, string connection, string query, string transactionId, nna docparams, int nQueryEnforcement)
+        public static IScriptItem[] Query(IOperationContext request, string provider, string connection, string query, string transactionId, IScriptItem docparams, int nQueryEnforcement)
         {
             string command = "Query";
-            nna ndocParams = request.IM();
+            IScriptItem ndocParams = request.IM();
             syncSetConnStrDocParams(ndocParams, provider, connection, transactionId, docparams, nQueryEnforcement);
             ndocParams.xz("query", query);
             return syncExecute(request, command, ndocParams, request.IM(), request.IM());
         }
 
-        public static nna[] Query(ZS request, string connection, string query, int nQueryEnforcement)
+        public static IScriptItem[] Query(IOperationContext request, string connection, string query, int nQueryEnforcement)
         {
-            return Query(request, connection, query, nQueryEnforcement, (nna)null);
+            return Query(request, connection, query, nQueryEnforcement, (IScriptItem)null);
         }
 
-        public static nna[] Query(ZS request, string connection, string query, int nQueryEnforcement, nna docparams)
+        public static IScriptItem[] Query(IOperationContext request, string connection, string query, int nQueryEnforcement, IScriptItem docparams)
         {
             return Query(request, connection, query, nQueryEnforcement, docparams, 0);
         }
@@ -533,12 +533,12 @@ namespace kwo170n
         /// nConnectionType goes in as the enforcement flag. An empty provider turns into
         /// System.Data.SQLite later, and the transaction id is empty.
         /// </summary>
-        public static nna[] Query(ZS request, string connection, string query, int nQueryEnforcement, nna docparams, int nConnectionType)
+        public static IScriptItem[] Query(IOperationContext request, string connection, string query, int nQueryEnforcement, IScriptItem docparams, int nConnectionType)
         {
             return Query(request, "", connection, query, "", docparams, nConnectionType);
         }
 
-        public static nna[] BeginTransaction(ZS request, string provider, string connection, string transactionId)
+        public static IScriptItem[] BeginTransaction(IOperationContext request, string provider, string connection, string transactionId)
         {
             // Transactions only run on System.Data.SQLite, and only when its assembly can be
             // loaded. Otherwise this returns null, not an empty array, so callers must check for
@@ -548,21 +548,21 @@ namespace kwo170n
                 return null;
             }
             string command = "BeginTransaction";
-            nna ndocParams = request.IM();
+            IScriptItem ndocParams = request.IM();
             // Enforcement 2 writes "enforceparameterizedquery=false" explicitly. Query's default
             // of 0 leaves the key out.
             syncSetConnStrDocParams(ndocParams, provider, connection, transactionId, null, 2);
             return syncExecute(request, command, ndocParams, request.IM(), request.IM());
         }
 
-        public static nna[] EndTransaction(ZS request, string provider, string connection, string transactionId, bool commit)
+        public static IScriptItem[] EndTransaction(IOperationContext request, string provider, string connection, string transactionId, bool commit)
         {
             if (provider == null || !Fkj.Q<string, string>(RLO.T<string>(provider, 179, '\u0094'), RLO.T<string>("System.Data.SQLite", 834, 'ͥ'), 720, 746) || !getSQLiteJournalAndNoSyncEnabled())
             {
                 return null;
             }
             string command = "EndTransaction";
-            nna ndocParams = request.IM();
+            IScriptItem ndocParams = request.IM();
             syncSetConnStrDocParams(ndocParams, provider, connection, transactionId, null, 2);
             if (commit)
             {
@@ -575,22 +575,22 @@ namespace kwo170n
             return syncExecute(request, command, ndocParams, request.IM(), request.IM());
         }
 
-        public static nna[] ListTables(ZS request, string provider, string connection)
+        public static IScriptItem[] ListTables(IOperationContext request, string provider, string connection)
         {
             string command = "ListTables";
-            nna ndocParams = request.IM();
+            IScriptItem ndocParams = request.IM();
             syncSetConnStrDocParams(ndocParams, provider, connection, "", null, 2);
             return syncExecute(request, command, ndocParams, request.IM(), request.IM());
         }
 
-        public static nna[] ListDatabases(ZS request, string serverconnection, int nEnforcementFlags)
+        public static IScriptItem[] ListDatabases(IOperationContext request, string serverconnection, int nEnforcementFlags)
         {
             // nEnforcementFlags is not used, and the server connection gets the default SQLite
             // provider.
             return ListTables(request, null, serverconnection);
         }
 
-        private static void syncSetConnStrDocParams(nna ndocParams, string provider, string connection, string transactionId, nna paramnameValuePairs, int nQueryEnforcement)
+        private static void syncSetConnStrDocParams(IScriptItem ndocParams, string provider, string connection, string transactionId, IScriptItem paramnameValuePairs, int nQueryEnforcement)
         {
             // An empty or null provider means System.Data.SQLite, which matches the provider
             // input's default.
@@ -625,7 +625,7 @@ namespace kwo170n
             }
         }
 
-        private static nna[] syncExecute(ZS request, string command, nna ndocParams, nna nResult, nna nSpecifcParams)
+        private static IScriptItem[] syncExecute(IOperationContext request, string command, IScriptItem ndocParams, IScriptItem nResult, IScriptItem nSpecifcParams)
         {
             string execMode = "db";
             // The connection string is rewritten just before running so every command gets the
@@ -685,15 +685,15 @@ namespace kwo170n
         }
     }
 
-    internal sealed class SyncResultCollector : nRC
+    internal sealed class SyncResultCollector : IItemCallback
     {
-        private ZS request;
+        private IOperationContext request;
 
         private p list = new p();
 
         private string execMode = null;
 
-        public SyncResultCollector(ZS request, string execMode)
+        public SyncResultCollector(IOperationContext request, string execMode)
         {
             this.request = request;
             this.execMode = execMode;
@@ -702,7 +702,7 @@ namespace kwo170n
         /// <summary>
         /// Called once per result row. Rows keep the order they arrived in.
         /// </summary>
-        public void kx(nna param)
+        public void kx(IScriptItem param)
         {
             var values = request.IM();
             // Only outputs prefixed with the mode (for example "db:") are kept, and the prefix is
@@ -723,12 +723,12 @@ namespace kwo170n
             list.Add(values);
         }
 
-        public nna[] f()
+        public IScriptItem[] f()
         {
-            var result = new nna[list.R()];
+            var result = new IScriptItem[list.R()];
             for (int i = 0; i < result.Length; i++)
             {
-                result[i] = (nna)list.c(i);
+                result[i] = (IScriptItem)list.c(i);
             }
             return result;
         }
@@ -736,7 +736,7 @@ namespace kwo170n
 
     internal class LockFile
     {
-        public static string LockWrite(ZS request, string directory, string filename)
+        public static string LockWrite(IOperationContext request, string directory, string filename)
         {
             string lockPath = Epn.T(directory, FLZ.B<string, string>(Epn.C(request, filename), ".lock", 'Ű', 352));
             // An existing lock file means someone else holds the lock. The empty string means the
@@ -775,7 +775,7 @@ namespace kwo170n
             return flag ? lockPath : "";
         }
 
-        public static void LockRemove(ZS request, string fullpath)
+        public static void LockRemove(IOperationContext request, string fullpath)
         {
             // Removing a lock that isn't there does nothing, so calling this twice is harmless.
             if (Epn.Kj(fullpath))

@@ -609,16 +609,16 @@ namespace kwo170n
 			columns.Add(CreateColumn("LAST_ERROR_CODE", 16, 50));
 			columns.Add(CreateColumn("LAST_ERROR_MESSAGE", 16, 2000));
 			(metadata as ERE).Wd(columns);
-			ng<nna> rows = new ng<nna>();
+			ng<IScriptItem> rows = new ng<IScriptItem>();
 			object row = nBk.y();
-			(row as nna).xz("LAST_RECORD_MAX_TIME", (summary.K == null) ? null : summary.K.lv(""));
-			(row as nna).xz("AFFECTED_ROWS", Ega.K<object, object>("", summary.R, 'Ǿ', 'Ɓ'));
+			(row as IScriptItem).xz("LAST_RECORD_MAX_TIME", (summary.K == null) ? null : summary.K.lv(""));
+			(row as IScriptItem).xz("AFFECTED_ROWS", Ega.K<object, object>("", summary.R, 'Ǿ', 'Ɓ'));
 			if (summary.Q != null)
 			{
-				(row as nna).xz("LAST_ERROR_CODE", "");
-				(row as nna).xz("LAST_ERROR_MESSAGE", Epn.FK(summary.Q));
+				(row as IScriptItem).xz("LAST_ERROR_CODE", "");
+				(row as IScriptItem).xz("LAST_ERROR_MESSAGE", Epn.FK(summary.Q));
 			}
-			rows.Add(row as nna);
+			rows.Add(row as IScriptItem);
 			object result = new nau(rows, metadata as ERE, connection, (nLX)null);
 			return result as nau;
 		}

@@ -7,7 +7,7 @@ namespace kwo170n {
     using System.Security.Cryptography;
     using System.Windows.Forms;
 
-    public partial class nZi : nZE, iw {
+    public partial class nZi : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='DATETIME2FROMPARTS(integer_year, integer_month, integer_day, integer_hour, integer_minute, integer_seconds, integer_fractions, integer_precision)' desc='Returns the datetime value for the specified year, month, and day.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><input name='year' desc='The integer expression specifying the year.' req=true/><input name='month' desc='The integer expression specifying the month.' req=true/><input name='day' desc='The integer expression specifying the day.' req=true/><input name='hour' desc='The integer expression specifying the hour.' req=true/><input name='minute' desc='The integer expression specifying the minute.' req=true/><input name='seconds' desc='The integer expression specifying the seconds.' req=true/><input name='fractions' desc='The integer expression specifying the fractions of the second.' req=true/><input name='precision' desc='The integer expression specifying the precision of the fraction.' req=true/><output desc='The datetime value for the specified date and time and with the specified precision.' xs:type='datetime'/></mirorel:info>";
         }
@@ -98,7 +98,7 @@ namespace kwo170n {
         }
     }
 
-    public class nZu : nZE, iw {
+    public class nZu : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='DATETIMEFROMPARTS(integer_year, integer_month, integer_day, integer_hour, integer_minute, integer_seconds, integer_milliseconds)' desc='Returns the datetime value for the specified year, month, and day.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><input name='year' desc='The integer expression specifying the year.' req=true/><input name='month' desc='The integer expression specifying the month.' req=true/><input name='day' desc='The integer expression specifying the day.' req=true/><input name='hour' desc='The integer expression specifying the hour.' req=true/><input name='minute' desc='The integer expression specifying the minute.' req=true/><input name='seconds' desc='The integer expression specifying the seconds.' req=true/><input name='milliseconds' desc='The integer expression specifying the milliseconds.' req=true/><output desc='The datetime value for the specified date and time.' xs:type='datetime'/></mirorel:info>";
         }
@@ -149,7 +149,7 @@ namespace kwo170n {
         }
     }
 
-    public class nZZ : nZE, iw {
+    public class nZZ : TemplateFunctionBase, iw {
         private static Ejk dayFormatter = new Ejk();
 
         public string Iq() {
@@ -167,7 +167,7 @@ namespace kwo170n {
         }
     }
 
-    public class Ekk : nZE, iw {
+    public class Ekk : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='DEGREES ( numeric_expression )' desc='Returns the angle in degrees for the angle specified in radians.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='numeric_expression' desc='The angle in radians, an expression of an indeterminate numeric data type except for the bit data type.' required='true' /><output desc='The angle in degrees for the angle specified in radians.' xs:type='double'/></mirorel:info>";
         }
@@ -191,7 +191,7 @@ namespace kwo170n {
         }
     }
 
-    public class Ekn : nZE, iw {
+    public class Ekn : TemplateFunctionBase, iw {
         private static Ejn endsWithFormatter = new Ejn();
 
         public string Iq() {
@@ -208,7 +208,7 @@ namespace kwo170n {
         }
     }
 
-    public partial class EkE : nZE, iw {
+    public partial class EkE : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='EOMONTH(start_date [, integer_month_to_add ])' desc='Returns the last day of the month that contains the specified date with an optional offset.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><input name='start_date' desc='The datetime expression specifying the date for which to return the last day of the month.' req=true /><input name='month_to_add' desc='The optional integer expression specifying the number of months to add to start_date.' /><output desc='The date of the last day of the month.' xs:type='date'/></mirorel:info>";
         }
@@ -270,7 +270,7 @@ namespace kwo170n {
         }
     }
 
-    public class EkR : nZE, iw {
+    public class EkR : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='EXP ( float_expression )' desc='Returns the exponential value of the specified float expression. For example, EXP(LOG(20)) is 20.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The float expression.' req=true /><output desc='The exponent of the float expression.' xs:type='float''/></mirorel:info>";
         }
@@ -295,7 +295,7 @@ namespace kwo170n {
         }
     }
 
-    public partial class EkF : nZE, iw {
+    public partial class EkF : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='EXPR ( expression )' desc='Evaluates the expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='expression' desc='The expression. Operators allowed are +, -, *, /, ==, !=, >, <, >=, and <=.' required='true' /><output desc='The value of the expression.' xs:type='string'/></mirorel:info>";
         }
@@ -339,7 +339,7 @@ namespace kwo170n {
         }
     }
 
-    public class Ekg : nZE, iw {
+    public class Ekg : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='FLOOR ( numeric_expression )' desc='Returns the largest integer less than or equal to the numeric expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='numeric_expression' desc='The expression of an indeterminate numeric data type except for the bit data type.' required='true' /><output desc='The largest integer less than or equal to the specified number.' xs:type='int'/></mirorel:info>";
         }
@@ -361,7 +361,7 @@ namespace kwo170n {
         }
     }
 
-    public class Ekd : nZE, iw {
+    public class Ekd : TemplateFunctionBase, iw {
         public string Iq() {
             return "<mirorel:info title='FORMAT(value, format)' desc='Returns the value formatted with the specified format.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='value' desc='The string to format.' req='true' /><input name='format' desc='The string specifying the syntax of the date format.' req='true'/><output desc='The formatted string.'/></mirorel:info>";
         }

@@ -10,7 +10,7 @@ namespace kwo170n
         protected internal EF path;
         internal nk pendingKeys;
 
-        public JsonPathStream(ZS context) : base(context)
+        public JsonPathStream(IOperationContext context) : base(context)
         {
             this.M = new FpF.c();
             keysContainBracket = false;
@@ -180,7 +180,7 @@ namespace kwo170n
         internal bool valueMapped;
         private ZY.W state;
 
-        public JsonIndexedPathStream(ZS context) : base(context)
+        public JsonIndexedPathStream(IOperationContext context) : base(context)
         {
             state.x = true;
             this.pendingKeys = null;
@@ -407,7 +407,7 @@ namespace kwo170n
         protected internal EF flattenPath;
         private nap.l pathLengths;
 
-        public JsonFlattenStream(ZS context) : base(context)
+        public JsonFlattenStream(IOperationContext context) : base(context)
         {
             flattenArrayLimit = 0;
             flattenObjects = true;

@@ -428,7 +428,7 @@ namespace kwo170n
     internal sealed class ELH : ELS
     {
         private nn<string, string> externalSettings = null;
-        public ELH(ZS context) : base()
+        public ELH(IOperationContext context) : base()
         {
             if (context == null)
             {
@@ -809,7 +809,7 @@ namespace kwo170n
                 }
             }
         }
-        public static void u(ZS context, object[] arguments)
+        public static void u(IOperationContext context, object[] arguments)
         {
             if (ELT.licenseHandler == null)
             {

@@ -10,7 +10,7 @@ internal sealed class nEp: iZ, iu
 	private const string JQueryMobileCssUrl = "http://code.jquery.com/mobile/1.0a2/jquery.mobile-1.0a2.min.css";
 	private EF output;
 	private EF detailPages;
-	private ZC parameters;
+	private IFeedElement parameters;
 	private int itemCounter;
 	private bool includeRssFields;
 	private EFY.j state;
@@ -52,7 +52,7 @@ internal sealed class nEp: iZ, iu
 		output.l("  </div>\n  <div data-role=\"content\">\n    <ul data-role=\"listview\" data-filter=\"true\">\n");
 		Flush(context);
 	}
-	public void lq(nnH context, ZC item)
+	public void lq(nnH context, IFeedElement item)
 	{
 		int number=itemCounter++;
 		string pageId="item"+number;
@@ -267,7 +267,7 @@ internal sealed class nEp: iZ, iu
 		includeRssFields=false;
 	}
 	}
-internal sealed class nET: ZC
+internal sealed class nET: IFeedElement
 	{
 	public nET(nnH context) 
 	{
@@ -277,123 +277,123 @@ internal sealed class nET: ZC
 	public override void xG(string name, string value)
 	{
 		object target=crt.bA();
-		(target as ZC).xG(name,value);
+		(target as IFeedElement).xG(name,value);
 	}
-	public override void RU(ZC other)
+	public override void RU(IFeedElement other)
 	{
 		object target=crt.bA();
-		(target as ZC).RU(other);
+		(target as IFeedElement).RU(other);
 	}
 	public override void xR(string name, string value)
 	{
 		object target=crt.bA();
-		(target as ZC).xR(name,value);
+		(target as IFeedElement).xR(name,value);
 	}
 	public override void RW(string name)
 	{
 		object target=crt.bA();
-		(target as ZC).RW(name);
+		(target as IFeedElement).RW(name);
 	}
 	public override void IV()
 	{
 		object target=crt.bA();
-		((ZC)target).IV();
+		((IFeedElement)target).IV();
 	}
-	public override ZC xI(string name, bool flag)
+	public override IFeedElement xI(string name, bool flag)
 	{
 		object target=crt.bA();
-		object result=(target as ZC).xI(name,flag);
-		return (ZC)result;
+		object result=(target as IFeedElement).xI(name,flag);
+		return (IFeedElement)result;
 	}
-	public override void xY(ZC other, bool flag)
+	public override void xY(IFeedElement other, bool flag)
 	{
 		object target=crt.bA();
-		(target as ZC).xY(other,flag);
+		(target as IFeedElement).xY(other,flag);
 	}
 	public override string xk(string name, bool flag)
 	{
 		object target=crt.bA();
-		string result=((ZC)target).xk(name,flag);
+		string result=((IFeedElement)target).xk(name,flag);
 		return result;
 	}
 	public override string lY(string name, bool flag, int index)
 	{
 		object target=crt.bA();
-		string result=((ZC)target).lY(name,flag,index);
+		string result=((IFeedElement)target).lY(name,flag,index);
 		return result;
 	}
 	public override int xt(string name, bool flag)
 	{
 		object target=crt.bA();
-		int result=((ZC)target).xt(name,flag);
+		int result=((IFeedElement)target).xt(name,flag);
 		return result;
 	}
 	public override p xU(string name, bool flag)
 	{
 		object target=crt.bA();
-		object result=(target as ZC).xU(name,flag);
+		object result=(target as IFeedElement).xU(name,flag);
 		return (p)result;
 	}
 	public override string xW(string name, bool flag)
 	{
 		object target=crt.bA();
-		string result=((ZC)target).xW(name,flag);
+		string result=((IFeedElement)target).xW(name,flag);
 		return result;
 	}
 	public override p Iz()
 	{
 		object target=crt.bA();
-		object result=((ZC)target).Iz();
+		object result=((IFeedElement)target).Iz();
 		return (p)result;
 	}
 	public override string Rn(string name)
 	{
 		object target=crt.bA();
-		string result=((ZC)target).Rn(name);
+		string result=((IFeedElement)target).Rn(name);
 		return result;
 	}
 	public override nk RA()
 	{
 		object target=crt.bA();
-		nk result=((ZC)target).RA();
+		nk result=((IFeedElement)target).RA();
 		return result;
 	}
 	public override p xp(string name, bool flag)
 	{
 		object target=crt.bA();
-		object result=(target as ZC).xp(name,flag);
+		object result=(target as IFeedElement).xp(name,flag);
 		return result as p;
 	}
 	public override void xd(string name, string value)
 	{
 		object target=crt.bA();
-		(target as ZC).xd(name,value);
+		(target as IFeedElement).xd(name,value);
 	}
 	public override bool xn(string name, string value)
 	{
 		object target=crt.bA();
-		bool result=((ZC)target).xn(name,value);
+		bool result=((IFeedElement)target).xn(name,value);
 		return result;
 	}
 	public override void xo(string name, string value)
 	{
 		object target=crt.bA();
-		(target as ZC).xo(name,value);
+		(target as IFeedElement).xo(name,value);
 	}
 	public override void xq(string name, string value)
 	{
 		object target=crt.bA();
-		(target as ZC).xq(name,value);
+		(target as IFeedElement).xq(name,value);
 	}
 	public override void xq(string name, p values)
 	{
 		object target=crt.bA();
-		((ZC)target).xq(name,values);
+		((IFeedElement)target).xq(name,values);
 	}
 	public override void Rp(p names)
 	{
 		object target=crt.bA();
-		(target as ZC).Rp(names);
+		(target as IFeedElement).Rp(names);
 	}
 	}
 internal sealed class nEj: uH
@@ -557,7 +557,7 @@ internal sealed class nEw: iZ, iu
 		buffer=new EF();
 		formatter.h=renderer;
 	}
-	public void lq(nnH context, ZC item)
+	public void lq(nnH context, IFeedElement item)
 	{
 		nnQ query=new nnQ(item);
 		query.f(false);
@@ -685,7 +685,7 @@ name+
 		}
 		if (keyword.state.f!=null)
 		{
-			keyword.state.V=(ZC)context.ys(keyword.state.f.v(context));
+			keyword.state.V=(IFeedElement)context.ys(keyword.state.f.v(context));
 			if (keyword.state.V==null)
 			{
 				throw new uQ("mirorel:push","No such item "+
@@ -694,7 +694,7 @@ keyword.state.f.v(context),keyword.node);
 		}
 		else
 		{
-			keyword.state.V=context.bm() as ZC;
+			keyword.state.V=context.bm() as IFeedElement;
 		}
 		if (keyword.state.O!=null)
 		{
@@ -753,10 +753,10 @@ keyword.state.f.v(context),keyword.node);
 		{
 			keyword.state.V.xq("_evdefen_description","true");
 		}
-		ZC metaItem=null;
+		IFeedElement metaItem=null;
 		if (keyword.meta!=null)
 		{
-			metaItem=(ZC)context.ys(keyword.meta.v(context));
+			metaItem=(IFeedElement)context.ys(keyword.meta.v(context));
 		}
 		if (metaItem!=null)
 		{

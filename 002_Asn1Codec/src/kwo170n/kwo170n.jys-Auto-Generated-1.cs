@@ -57,7 +57,7 @@ namespace kwo170n
             state.U = (EYO)null;
         }
 
-        public Ead(ZS t) : base(t)
+        public Ead(IOperationContext t) : base(t)
         {
             state = new nOM.i();
             state.F = (byte[])null;
@@ -68,7 +68,7 @@ namespace kwo170n
             state.U = (EYO)null;
         }
 
-        public Ead(string dv, ZS t) : base(dv, t)
+        public Ead(string dv, IOperationContext t) : base(dv, t)
         {
             state = new nOM.i();
             state.F = (byte[])null;

@@ -12,7 +12,7 @@ using System.Web.UI;
 namespace kwo170n
 {
 	[System.Web.UI.ControlBuilder(typeof(nFQ))]
-	public partial class nFY : System.Web.UI.WebControls.Panel, System.Web.UI.IPostBackEventHandler, nRC
+	public partial class nFY : System.Web.UI.WebControls.Panel, System.Web.UI.IPostBackEventHandler, IItemCallback
 	{
 		protected virtual void OnCommand(nFa e)
 		{
@@ -47,7 +47,7 @@ namespace kwo170n
 		private int pageSize;
 		private System.Collections.ArrayList deferredControls;
 		internal nk A;
-		internal ZS cxn;
+		internal IOperationContext cxn;
 		internal nnH cxo;
 		internal nnp cxp;
 		private nFY.Hs commandHandlers;
@@ -376,7 +376,7 @@ namespace kwo170n
 			}
 		}
 
-		public void kx(nna e)
+		public void kx(IScriptItem e)
 		{
 			if (itemProcessed is object)
 			{
@@ -389,7 +389,7 @@ namespace kwo170n
 			}
 		}
 
-		public delegate void HL(object p0, nna p1);
+		public delegate void HL(object p0, IScriptItem p1);
 
 		public event nFY.Hs a
 		{

@@ -2,9 +2,9 @@ namespace kwo170n
 {
     internal sealed class nEB : uj
     {
-        public ZC lh(nnH context, nki request)
+        public IFeedElement lh(nnH context, nki request)
         {
-            ZC input = (ZC)context.yk("_input");
+            IFeedElement input = (IFeedElement)context.yk("_input");
             // All earlier attributes are cleared so the input holds only this request's
             // parameters.
             input.RW("*");

@@ -190,14 +190,14 @@ namespace kwo170n {
                 nnH scope = (nnH)rx.P(rx.Z(), rx.cub, rx.cuf);
                 scope.cty = ik.L(rx.cty);
                 scope.cty.E = null;
-                ZS service = new Zv(scope);
+                IOperationContext service = new Zv(scope);
 
                 string sDirectory = CO.bd(state.f);
                 string sRootDirectory = CO.bd(rx.cty.m);
                 if (MelmeTro.OdataOps.DeleteTable.t<string, string>(sDirectory, sRootDirectory, 807, 877) != -1 && aR.h<string>(sRootDirectory, 'ç', '\u0082') < aR.h<string>(sDirectory, 'ų', 'Ė'))
                     sDirectory = Ek.n(sDirectory, aR.h<string>(sRootDirectory, 'ǽ', 'Ƙ'));
 
-                nna nnatemp = (nna)service.IM();
+                IScriptItem nnatemp = (IScriptItem)service.IM();
                 nnatemp.xz(CQ.x, sCurrentUser);
                 nnatemp.xz(CQ.F, "");
                 if (connection != null) {
@@ -211,9 +211,9 @@ namespace kwo170n {
                 nnatemp.xz(CQ.a, sUser);
                 nnatemp.xz(CQ.j, sRoles);
 
-                nna[] unnamedarray = service.lR(nnp.x, nnatemp, service.Ih()) as nna[];
+                IScriptItem[] unnamedarray = service.lR(nnp.x, nnatemp, service.Ih()) as IScriptItem[];
                 if (unnamedarray != null && unnamedarray.Length > 0) {
-                    nna nnaresult = unnamedarray[0];
+                    IScriptItem nnaresult = unnamedarray[0];
                     string valid = nnaresult.YY(CQ.o);
                     validRoles = nnaresult.YY(CQ.R);
                     authType = nnaresult.YY(CQ.L);
@@ -227,7 +227,7 @@ namespace kwo170n {
                     string sScheme = "";
 
                     if (connection != null) {
-                        ZC request = (ZC)rx.yx("");
+                        IFeedElement request = (IFeedElement)rx.yx("");
                         string sAuthorization = request.S("Authorization");
                         if (sAuthorization != null && aR.h<string>(sAuthorization, 'â', '\u0087') > 0) {
                             string[] asParts = (string[])Ek.C(sAuthorization, " ");
@@ -247,16 +247,16 @@ namespace kwo170n {
                     }
 
                     if (!(CO.m(sLoginUser) && CO.m(sAuthToken))) {
-                        nna nnalogin = (nna)service.IM();
+                        IScriptItem nnalogin = (IScriptItem)service.IM();
                         nnalogin.xz(CQ.x, sLoginUser);
                         nnalogin.xz(CQ.y, sPass);
                         nnalogin.xz(CQ.k, sScheme);
                         nnalogin.xz(CQ.s, sAuthToken);
                         nnalogin.xz(CQ.W, Ega.K<object, object>("", tokenInUrl, 'ͩ', '̖'));
 
-                        unnamedarray = service.lR(nnp.E, nnalogin, service.Ih()) as nna[];
+                        unnamedarray = service.lR(nnp.E, nnalogin, service.Ih()) as IScriptItem[];
                         if (unnamedarray != null && unnamedarray.Length > 0) {
-                            nna nnaresult = unnamedarray[0];
+                            IScriptItem nnaresult = unnamedarray[0];
                             string valid = nnaresult.YY(CQ.o);
                             validRoles = nnaresult.YY(CQ.R);
                             authType = nnaresult.YY(CQ.L);
@@ -270,7 +270,7 @@ namespace kwo170n {
                     }
 
                     if (!(CO.m(sCurrentUser) && CO.m(sAuthToken))) {
-                        nnatemp = (nna)service.IM();
+                        nnatemp = (IScriptItem)service.IM();
                         nnatemp.xz(CQ.x, sCurrentUser);
                         nnatemp.xz(CQ.F, "");
                         if (connection != null) {
@@ -283,9 +283,9 @@ namespace kwo170n {
                         nnatemp.xz(CQ.a, sUser);
                         nnatemp.xz(CQ.j, sRoles);
 
-                        unnamedarray = service.lR(nnp.x, nnatemp, service.Ih()) as nna[];
+                        unnamedarray = service.lR(nnp.x, nnatemp, service.Ih()) as IScriptItem[];
                         if (unnamedarray != null && unnamedarray.Length > 0) {
-                            nna nnaresult = unnamedarray[0];
+                            IScriptItem nnaresult = unnamedarray[0];
                             string valid = nnaresult.YY(CQ.o);
                             validRoles = nnaresult.YY(CQ.R);
                             authType = nnaresult.YY(CQ.L);
@@ -302,7 +302,7 @@ namespace kwo170n {
             }
 
             if (!bool0 && connection != null) {
-                ZC module2 = (ZC)rx.yx("");
+                IFeedElement module2 = (IFeedElement)rx.yx("");
                 string bind = state.t == null ? "Basic" : state.t.v(rx);
 
                 if (Epn.Fg(bind, "Basic"))
@@ -314,7 +314,7 @@ namespace kwo170n {
                 if (Epn.Fg(bind, "Digest"))
                     module2.xo("WWW-Authenticate", "Digest");
 
-                ZC response = (ZC)rx.yx("_response");
+                IFeedElement response = (IFeedElement)rx.yx("_response");
                 if (CO.m(sCurrentUser)) {
                     response.xo("statuscode", "401");
                     response.xo("statusdescription", "Unauthorized.");

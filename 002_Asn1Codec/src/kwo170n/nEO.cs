@@ -3,11 +3,11 @@ namespace kwo170n
 {
 	internal sealed class nEO
 	{
-		public ZC f(nnH requestInfo, nki request, bool other)
+		public IFeedElement f(nnH requestInfo, nki request, bool other)
 		{
 			object odatapath = request.YA();
 			System.Collections.Generic.IEnumerable<char> query = request.Yl();
-			var odatainfo = (ZC)requestInfo.bb();
+			var odatainfo = (IFeedElement)requestInfo.bb();
 			if (other && requestInfo.bA().S("") == null)
 			{
 				requestInfo.yx("_input").xo("@wsdl", (string)null);
@@ -81,7 +81,7 @@ namespace kwo170n
 						}
 					}
 			}
-			return null as ZC;
+			return null as IFeedElement;
 		}
 
 		public nEO()

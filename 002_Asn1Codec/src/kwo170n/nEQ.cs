@@ -9,7 +9,7 @@ namespace kwo170n
         private nkH template;
         private nkH target;
         internal nkO Q;
-        private ZC inputItem;
+        private IFeedElement inputItem;
         private bool runLocal;
         private Za finallyHandler;
         private EQp.W options;
@@ -23,7 +23,7 @@ namespace kwo170n
             this.options.G = new p();
             this.options.I = null;
             this.options.v = null;
-            this.inputItem = new ZC("mirorel:render input item");
+            this.inputItem = new IFeedElement("mirorel:render input item");
             this.options.b = null;
             this.options.Q = null;
             this.runLocal = true;
@@ -147,7 +147,7 @@ namespace kwo170n
                 }
                 renderContext.cty = context.cty;
                 renderContext.h = context.h;
-                ZC input = renderContext.yk("_input") as ZC;
+                IFeedElement input = renderContext.yk("_input") as IFeedElement;
                 // The fixed input item from the constructor is added first, then each item named
                 // in "in"; a missing name throws.
                 input.RU(keyword.inputItem);
@@ -156,7 +156,7 @@ namespace kwo170n
                     p names = (p)CO.Ug(Epn.KI(keyword.options.F.v(context)), null);
                     for (int index = 0; index < names.R(); index++)
                     {
-                        ZC item = (ZC)context.ys((string)names.e(index));
+                        IFeedElement item = (IFeedElement)context.ys((string)names.e(index));
                         if (item == null)
                         {
                             throw new uQ("mirorel:render", RvB.J<string, string, string>("Item ", (string)names.e(index), " used as an input item does not exist.", 'ʗ', 673), keyword.tag);
@@ -169,7 +169,7 @@ namespace kwo170n
                     p names = (p)CO.Ug(Epn.KI(keyword.options.h.v(context)), null);
                     for (int index = 0; index < names.R(); index++)
                     {
-                        ZC item = (ZC)context.yy((string)names.e(index));
+                        IFeedElement item = (IFeedElement)context.yy((string)names.e(index));
                         // Output items are registered by their own name so that the rendered
                         // script writes into the caller's items.
                         renderContext.ctz.R(item.b, item);
@@ -198,15 +198,15 @@ namespace kwo170n
                                         // first dot picks the item; with no dot, or a dot at
                                         // position 0, the current item gets the whole name.
                                         int dot = EMd.V<string>(targetName, '.', 'Ț', 599);
-                                        ZC targetItem = null;
+                                        IFeedElement targetItem = null;
                                         if (dot > 0)
                                         {
-                                            targetItem = context.yy(Ek.M(targetName, 0, dot)) as ZC;
+                                            targetItem = context.yy(Ek.M(targetName, 0, dot)) as IFeedElement;
                                             targetName = Ek.n(targetName, dot + 1);
                                         }
                                         else
                                         {
-                                            targetItem = context.bm() as ZC;
+                                            targetItem = context.bm() as IFeedElement;
                                         }
                                         targetItem.xo(targetName, Su.ho(data));
                                     }
@@ -440,7 +440,7 @@ namespace kwo170n
             }
         }
 
-        public void lq(nnH context, ZC item)
+        public void lq(nnH context, IFeedElement item)
         {
         }
 
@@ -453,7 +453,7 @@ namespace kwo170n
             this.options.G = new p();
             this.options.I = null;
             this.options.v = null;
-            this.inputItem = new ZC("mirorel:render input item");
+            this.inputItem = new IFeedElement("mirorel:render input item");
             this.options.b = null;
             this.options.Q = null;
             this.runLocal = true;

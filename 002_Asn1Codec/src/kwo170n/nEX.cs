@@ -5,7 +5,7 @@ namespace kwo170n
 	// which was requested by the client.
 	internal sealed class nEX : iu
 	{
-		private nRC resultSink;
+		private IItemCallback resultSink;
 
 		private ua formatError;
 
@@ -15,7 +15,7 @@ namespace kwo170n
 
 		private Egu.a state;
 
-		public nEX(nRC sink)
+		public nEX(IItemCallback sink)
 		{
 			state = new Egu.a();
 			this.resultSink = null;
@@ -43,7 +43,7 @@ namespace kwo170n
 		}
 
 		// Copy the data from connector to outputstream 
-		public void lq(nnH requestInfo, ZC output)
+		public void lq(nnH requestInfo, IFeedElement output)
 		{
 			if (!this.state.i)
 			{
@@ -51,7 +51,7 @@ namespace kwo170n
 				{
 					this.SelectFormatter(requestInfo);
 				}
-				var nexturi = (ZC)requestInfo.bb();
+				var nexturi = (IFeedElement)requestInfo.bb();
 				// look for _opname to be used 
 				var nexturi_output = nexturi.xW("_opname", false) as string;
 				if (nexturi_output != null)
@@ -68,10 +68,10 @@ namespace kwo170n
 					this.formatter.Iq(requestInfo);
 				}
 			}
-			ZC output_ziggy = null;
+			IFeedElement output_ziggy = null;
 			if (requestInfo.cty.W)
 			{
-				output_ziggy = ZC.r(output, false);
+				output_ziggy = IFeedElement.r(output, false);
 				output.RW("*");
 			}
 
@@ -79,7 +79,7 @@ namespace kwo170n
 			{
 				if (output_ziggy == null)
 				{
-					var newziggy = new ZC();
+					var newziggy = new IFeedElement();
 					if (output.g())
 					{
 						newziggy.K(true);

@@ -19,7 +19,7 @@ namespace kwo170n
             this.connectionName = name;
         }
 
-        private void SetPostData(ZC item)
+        private void SetPostData(IFeedElement item)
         {
             this.httpClient.Qp(Su.hd(CO.Fh(item)));
         }
@@ -290,7 +290,7 @@ namespace kwo170n
                 // with no host entry or no method the request is a plain fetch.
                 if (host != null && host.M != null && !Fkj.Q<string, string>("get", RLO.T<string>(host.M, 303, 'Ĉ'), 974, 1012))
                 {
-                    this.SetPostData((ZC)input);
+                    this.SetPostData((IFeedElement)input);
                     this.httpClient.uQ(host.M);
                     this.httpClient.QQ("application/x-www-form-urlencoded");
                     this.httpClient.a(url);

@@ -14,7 +14,7 @@ namespace kwo170n
     using System.Web.UI.WebControls;
 
     [Designer(typeof(MIRORELTemplatePanelDesigner))]
-    public partial class MIRORELTemplatePanel : CompositeDataBoundControl, nRC
+    public partial class MIRORELTemplatePanel : CompositeDataBoundControl, IItemCallback
     {
         private MelmeTro.MIRORELEngine Engine;
         private Arg[] arguments;
@@ -50,7 +50,7 @@ namespace kwo170n
         /// The item is added to Controls before DataBind so its template children get naming and
         /// binding context, and ItemCreated fires only after binding.
         /// </summary>
-        private MIRORELItem CreateItem(ITemplate template, nna data, bool dataBinding)
+        private MIRORELItem CreateItem(ITemplate template, IScriptItem data, bool dataBinding)
         {
             MIRORELItem item = new MIRORELItem(data);
             template.InstantiateIn(item);
@@ -69,11 +69,11 @@ namespace kwo170n
         /// <summary>
         /// Wraps the reader in a new engine item and appends it as a bound item using ItemTemplate.
         /// </summary>
-        public void AddItem(nna reader)
+        public void AddItem(IScriptItem reader)
         {
             object obj2 = this.Engine.CreateItem();
-            (obj2 as nna).YW(reader);
-            object obj3 = this.CreateItem(this.ItemTemplate, (nna) obj2, true);
+            (obj2 as IScriptItem).YW(reader);
+            object obj3 = this.CreateItem(this.ItemTemplate, (IScriptItem) obj2, true);
         }
 
         [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(MIRORELItem)), Browsable(false)]
@@ -332,11 +332,11 @@ namespace kwo170n
     {
         private nvT.t item = new nvT.t();
 
-        public nna Data
+        public IScriptItem Data
         {
             get
             {
-                return (this.item.j as nna);
+                return (this.item.j as IScriptItem);
             }
             set
             {
@@ -370,7 +370,7 @@ namespace kwo170n
             return ordinal;
         }
 
-        public MIRORELItem(nna reader)
+        public MIRORELItem(IScriptItem reader)
         {
             this.item.j = reader;
         }

@@ -8,7 +8,7 @@ namespace kwo170n
 	/// </summary>
 	internal class nHB : nSg
 	{
-		public nHB(nvL connection, string table, ng<nna> columns, ng<nna> dataColumns)
+		public nHB(nvL connection, string table, ng<IScriptItem> columns, ng<IScriptItem> dataColumns)
 		{
 			this.metadata = new nFM.HM.K();
 			this.metadata.b = columns;
@@ -52,7 +52,7 @@ namespace kwo170n
 			this.metadata.a = tableName;
 		}
 
-		public nHB(string table, ng<nna> columns, npw bridge)
+		public nHB(string table, ng<IScriptItem> columns, npw bridge)
 		{
 			this.metadata = new nFM.HM.K();
 			this.metadata.b = columns;
@@ -86,7 +86,7 @@ namespace kwo170n
 			return nn;
 		}
 
-		public ng<nna> P()
+		public ng<IScriptItem> P()
 		{
 			return this.metadata.b;
 		}

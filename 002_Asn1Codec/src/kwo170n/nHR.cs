@@ -238,8 +238,8 @@ namespace kwo170n {
 					object rows = nHk.i(reader as IDataReader, (nvL)connection);
 					nHO resultSet = new nHO((nvL)connection, reader as IDataReader, table as string);
 					(statement as EFX).Q().WG(resultSet);
-					if ((ng<nna>)rows != null) {
-						result = new nau((ng<nna>)rows, (statement as EFX).Q(), connection as nvL, query);
+					if ((ng<IScriptItem>)rows != null) {
+						result = new nau((ng<IScriptItem>)rows, (statement as EFX).Q(), connection as nvL, query);
 						return result;
 					}
 				} catch (Exception ex) {

@@ -101,15 +101,15 @@ namespace kwo170n
 	    /// <param name="reader"></param>
 	    /// <param name="connection"></param>
 	    /// <returns>List</returns>
-	    public static ng<nna> i(IDataReader reader, nvL connection)
+	    public static ng<IScriptItem> i(IDataReader reader, nvL connection)
 	    {
 	        // Turns every reader row into a record keyed by column name. Null and DBNull values
 	        // become empty strings. The reader is always closed, and a failure while closing is
 	        // ignored.
-	        ng<nna> records;
+	        ng<IScriptItem> records;
 	        try
 	        {
-	            records = new ng<nna>();
+	            records = new ng<IScriptItem>();
 	            DataTable schemaTable = reader.GetSchemaTable();
 
 	            string[] columnNames = new string[reader.FieldCount];
@@ -168,7 +168,7 @@ namespace kwo170n
 	            // Read each row
 	            while (reader.Read())
 	            {
-	                nnQ row = new nnQ(new ZC());
+	                nnQ row = new nnQ(new IFeedElement());
 	                row.L(true);
 
 	                for (int index = 0; index < columnNames.Length; index++)
@@ -624,7 +624,7 @@ namespace kwo170n
         /// <param name="rows"></param>
         /// <param name="tableFilter"></param>
         /// <returns>bool</returns>
-        public bool f(nug database, EgF table, ng<nna> rows, string tableFilter)
+        public bool f(nug database, EgF table, ng<IScriptItem> rows, string tableFilter)
         {
             bool isSuccess = false;
 
@@ -837,9 +837,9 @@ namespace kwo170n
         /// and an empty list when the table does not exist. On a read failure the list is emptied
         /// and the table is dropped, so a damaged table is not read again.
         /// </summary>
-        public ng<nna> C(nug database, EgF table, string tableFilter)
+        public ng<IScriptItem> C(nug database, EgF table, string tableFilter)
         {
-            ng<nna> items = new ng<nna>();
+            ng<IScriptItem> items = new ng<IScriptItem>();
 
             if (table == null || aR.h<string>(table.v(), 'Ĵ', 'ő') == 0 || database == null)
             {
@@ -883,7 +883,7 @@ namespace kwo170n
                         database.uE();
                         while (database.ur())
                         {
-                            nnQ row = new nnQ(new ZC());
+                            nnQ row = new nnQ(new IFeedElement());
                             row.L(true);
 
                             int columnCount = database.uY();
@@ -927,7 +927,7 @@ namespace kwo170n
         /// come from the first row, and every column is text with length 2000. On any failure the
         /// table is dropped and false is returned.
         /// </summary>
-        public bool H(nug database, EgF table, ng<nna> rows)
+        public bool H(nug database, EgF table, ng<IScriptItem> rows)
         {
             string tableName = table.f();
             if (wI().R)
@@ -991,12 +991,12 @@ namespace kwo170n
                     nuS.w(database, createSql);
                 }
 
-                nS<nna> enumerator = rows.x();
+                nS<IScriptItem> enumerator = rows.x();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        nna row = enumerator.i;
+                        IScriptItem row = enumerator.i;
                         p values = new p();
                         for (int column = 0; column < columns.R(); column++)
                         {

@@ -686,9 +686,9 @@ namespace kwo170n {
 	abstract class nLQ : nLa {
 		protected internal MelmeTro.MIRORELEngine G;
 
-		public abstract Eg lz(nvL connection, ESn input, nna output);
+		public abstract Eg lz(nvL connection, ESn input, IScriptItem output);
 
-		protected internal ZS v(nvL b) {
+		protected internal IOperationContext v(nvL b) {
 			if (G == null) {
 				G = nTv.i(b);
 			}
@@ -697,13 +697,13 @@ namespace kwo170n {
 			}
 
 			var o = G.GetContext();
-			(o as ZS).O().cty.i = true;
-			(o as ZS).O().cty.W = true;
-			(o as ZS).xe("connection", b);
+			(o as IOperationContext).O().cty.i = true;
+			(o as IOperationContext).O().cty.W = true;
+			(o as IOperationContext).xe("connection", b);
 			var array = new nRQ[1];
 			array[0] = new nvY(b);
 			G.SetSpecialItems(array);
-			var cntxt = (ZS)o;
+			var cntxt = (IOperationContext)o;
 
 			return cntxt;
 		}

@@ -318,7 +318,7 @@ namespace kwo170n
 
         internal sealed class B
         {
-            internal ZC w;
+            internal IFeedElement w;
 
             internal string F;
 

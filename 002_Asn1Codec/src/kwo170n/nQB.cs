@@ -77,7 +77,7 @@ namespace kwo170n
             state.K.WA();
         }
 
-        public ng<nna> Wl()
+        public ng<IScriptItem> Wl()
         {
             bool call = false;
             object retval = null;
@@ -110,7 +110,7 @@ namespace kwo170n
                 state.E.Clear();
             }
             // If every attempt failed, retval is still null and null is returned.
-            ng<nna> result = (ng<nna>)retval;
+            ng<IScriptItem> result = (ng<IScriptItem>)retval;
             return result;
         }
 

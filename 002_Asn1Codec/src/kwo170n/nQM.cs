@@ -111,12 +111,12 @@ namespace kwo170n
             }
         }
 
-        public override ng<nna> Wl()
+        public override ng<IScriptItem> Wl()
         {
-            ng<nna> vu2;
+            ng<IScriptItem> vu2;
             try
             {
-                ng<nna> y = new ng<nna>();
+                ng<IScriptItem> y = new ng<IScriptItem>();
                 if (base.t != null)
                 {
                     // Reads until the iterator reports it is finished or a fetch fails. A node
@@ -125,11 +125,11 @@ namespace kwo170n
                     {
                         y.Add(base.t.E());
                     }
-                    vu2 = (y as ng<nna>);
+                    vu2 = (y as ng<IScriptItem>);
                 }
                 else
                 {
-                    vu2 = (y as ng<nna>);
+                    vu2 = (y as ng<IScriptItem>);
                 }
             }
             finally

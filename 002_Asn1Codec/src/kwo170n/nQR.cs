@@ -364,7 +364,7 @@ internal class nQR : nQE
 		return selected.p(typeof(ESn)) as ESn[];
 	}
 
-	private nna AppendValues(ERv<ERj> columns, nna row)
+	private IScriptItem AppendValues(ERv<ERj> columns, IScriptItem row)
 	{
 		if (columns != null)
 		{
@@ -469,13 +469,13 @@ internal class nQR : nQE
 			string tempTable = FLZ.B(x.f(), "#TEMP", 'Ǭ', 508) as string;
 			tempStore.H(tempTable, columns);
 			npZ formatter = A.mD() as npZ;
-			nna template = AppendValues(setColumns, nBk.y());
+			IScriptItem template = AppendValues(setColumns, nBk.y());
 			ng<object> lastRow = new ng<object>();
 			int count = 0;
 			while (keys.Next())
 			{
 				lastRow.Clear();
-				nna row = nBk.J(template);
+				IScriptItem row = nBk.J(template);
 				for (int j = 0; j < keys.GetColumnCount(); j++)
 				{
 					object value = keys.GetValue(j);

@@ -11,7 +11,7 @@ internal sealed class nQS : nLX
 	{
 		base.tn();
 		o = new njE(A);
-		o.v(R, (ng<nna>)null);
+		o.v(R, (ng<IScriptItem>)null);
 		EFC statement = R.a() as EFC;
 		nwu context = new nwu(A, (nHT)o, (string)null, (string)null, (string)null, (nn<string, npw>)null);
 		statement.WG(context);
@@ -24,6 +24,6 @@ internal sealed class nQS : nLX
 		{
 			return new nTM();
 		}
-		return new nau(cache.J() as ng<nna>, R.Q(), A, this);
+		return new nau(cache.J() as ng<IScriptItem>, R.Q(), A, this);
 	}
 }

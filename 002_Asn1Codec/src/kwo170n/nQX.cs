@@ -68,11 +68,11 @@ namespace kwo170n
             }
         }
 
-        public override ng<nna> Wl()
+        public override ng<IScriptItem> Wl()
         {
             // If the node never ran or nothing was sent to the callback, an empty list is
             // returned, never null.
-            return (this.responseCallBack == null || this.responseCallBack.g() == null) ? new ng<nna>() : (this.responseCallBack.g() as ng<nna>);
+            return (this.responseCallBack == null || this.responseCallBack.g() == null) ? new ng<IScriptItem>() : (this.responseCallBack.g() as ng<IScriptItem>);
         }
 
         private void RunStoredQuery(string query)

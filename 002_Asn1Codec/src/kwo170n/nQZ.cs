@@ -30,7 +30,7 @@ if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","GETAUTOCOMMIT");
 string scriptPath=Epn.T(j.mR(),scriptName);
-ng<nna> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<nna>;
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 // A missing or unparsable "autocommit" value in the first row counts as true.
 if(rows!=null&&rows.h()>0){return Epn.FV(rows.Get(0).YY("autocommit"),true);}
 }else if(this.Y!=null){
@@ -149,12 +149,12 @@ for(int index=0;index<lowerCatalogs.Length;index++){catalogs.Add(lowerCatalogs[i
 string scriptName="sys_catalogs.rsd";// Catalog(Database) script file.
 if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=Epn.T(j.mR(),scriptName);
-ng<nna> rows=this.C(null,null,0,scriptPath,null,0,nTF.O) as ng<nna>;
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,null,0,nTF.O) as ng<IScriptItem>;
 if(rows!=null){
-nS<nna> enumerator=rows.x();
+nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
-nna row=enumerator.i;
+IScriptItem row=enumerator.i;
 catalogs.Add(row.YY("BaseCatalogName"));
 }
 }finally{
@@ -184,12 +184,12 @@ if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=Epn.T(j.mR(),scriptName);
 nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
-ng<nna> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.O) as ng<nna>;
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.O) as ng<IScriptItem>;
 if(rows!=null){
-nS<nna> enumerator=rows.x();
+nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
-nna row=enumerator.i;
+IScriptItem row=enumerator.i;
 nk specificValues=GetSpecificValues(row);
 schemas.Add(new ESj(row.YY("BaseCatalogName"),row.YY("BaseSchemaName"),specificValues));
 }
@@ -264,17 +264,17 @@ nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 if(table!=null){parameters.R("TableName",table);}
-ng<nna> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<nna>;
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 bool supportsSchema=EuR.A.i(ESS.QR);
 bool supportsCatalog=EuR.A.i(ESS.QF);
 // Counts the columns seen so far in each index name, so each column's position in its index
 // increases within that index.
 nn<string,int> indexCounts=new nn<string,int>();
 int ordinal=0;
-nS<nna> enumerator=rows.x();
+nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
-nna row=enumerator.i;
+IScriptItem row=enumerator.i;
 string catalogName=j.GetCatalogName();
 string schemaName=j.GetSchemaName();
 if(supportsSchema||supportsCatalog){
@@ -323,11 +323,11 @@ nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 if(procedure!=null){parameters.R("ProcedureName",procedure);}
-ng<nna> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<nna>;
-nS<nna> enumerator=rows.x();
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
+nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
-nna row=enumerator.i;
+IScriptItem row=enumerator.i;
 string catalogName=row.YY("BaseCatalogName");
 string schemaName=row.YY("BaseSchemaName");
 string procedureName=row.YY("ProcedureName");
@@ -366,18 +366,18 @@ Array result;
 if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 object listing=nBk.y();
-((nna)listing).xz("description","Stored procedure listing from sys script.");
+((IScriptItem)listing).xz("description","Stored procedure listing from sys script.");
 string scriptPath=Epn.T(j.mR(),scriptName);
 parameters.R("ProcedureName",procedure);
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
-ng<nna> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<nna>;
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 int ordinal=0;
 ng<ESY> procedureParameters=new ng<ESY>();
-nS<nna> enumerator=rows.x();
+nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
-nna row=enumerator.i;
+IScriptItem row=enumerator.i;
 string catalogName=row.YY("BaseCatalogName");
 string schemaName=row.YY("BaseSchemaName");
 string procedureName=row.YY("ProcedureName");
@@ -510,7 +510,7 @@ return (nLC)result;
 /// hidden ones (when includeHidden is set) are appended after with continuing ordinals and are
 /// marked hidden.
 /// </summary>
-internal ESn[] S(string tableName,ng<nna> rows,bool includeHidden){
+internal ESn[] S(string tableName,ng<IScriptItem> rows,bool includeHidden){
 ng<ESn> columns=new ng<ESn>();
 ng<ESn> hiddenColumns=new ng<ESn>();
 int ordinal=0;
@@ -520,7 +520,7 @@ bool supportsCatalog=EuR.A.i(ESS.QF);//Supported catalog.
 // blank value keeps the column visible.
 bool normalizeSchema=j.m("Normalizeschema",false);
 for(int index=0;index<rows.h();index++){
-nna row=rows.Get(index);
+IScriptItem row=rows.Get(index);
 string dataType=row.YY("SystemDataType");
 dataType=base.L(dataType);
 string scale=row.YY("NumericScale");
@@ -589,7 +589,7 @@ return (ESn[])columns.p(typeof(ESn));
 }// GetSchemaColumns
 
 private ESn[] GetScriptColumns(string catalog,string schema,string table){
-ng<nna> rows=new ng<nna>();
+ng<IScriptItem> rows=new ng<IScriptItem>();
 string scriptName="sys_tablecolumns.rsd";// Table Columns script.
 ESn[] columns;
 if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
@@ -600,7 +600,7 @@ if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 // With the "offline" property set, the script is not run and an empty column list is returned, not
 // null.
-if(rows.h()==0&&!j.m("offline",false)){rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<nna>;}
+if(rows.h()==0&&!j.m("offline",false)){rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;}
 columns=S(table,rows,true);
 }else{
 columns=null;
@@ -621,7 +621,7 @@ if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 if(table!=null){parameters.R("TableName",table);}
 ng<ESQ> tables=new ng<ESQ>();
-ng<nna> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<nna>;
+ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 nk deletedUnsupported=new nk();
 // Tables named in the RR setting are marked with SupportGetDeleted false even when their row says
 // true.
@@ -629,10 +629,10 @@ string[] names=EuR.A.J(ESS.RR) as string[];
 for(int index=0;index<names.Length;index++){
 deletedUnsupported.R(RLO.T<string>(names[index],220,'û'),(object)true);
 }
-nS<nna> enumerator=rows.x();
+nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
-nna row=enumerator.i;
+IScriptItem row=enumerator.i;
 string catalogName=row.YY("BaseCatalogName");
 string schemaName=row.YY("BaseSchemaName");
 string tableName=row.YY("TableName");
@@ -685,7 +685,7 @@ string operation=SE.V<string>(operations[index],762,714);
 if(Epn.Fb("CREATE",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
 }
 if(!supported){
-nna info=base.f(scriptName,true).Get(0);
+IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
 if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,948,'Γ'),"post",994,'ν'))){
 throw npu.T("ExecuteException","The query cannot be executed: [CREATE TABLE] is not supported.",new object[0]);
@@ -728,7 +728,7 @@ string operation=SE.V<string>(operations[index],230,214);
 if(Epn.Fb("DROP",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
 }
 if(!supported){
-nna info=base.f(scriptName,true).Get(0);
+IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
 if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,650,'ʭ'),"delete",591,'Ȑ'))){
 throw npu.T("ExecuteException","The query cannot be executed: [DROP TABLE] is not supported.",new object[0]);
@@ -781,7 +781,7 @@ string operation=SE.V<string>(operations[index],926,942);
 if(Epn.Fb("ALTER",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
 }
 if(!supported){
-nna info=base.f(scriptName,true).Get(0);
+IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
 if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,689,'ʖ'),"merge",200,'\u0097'))){
 throw npu.T("ExecuteException","The query cannot be executed: [ALTER TABLE] is not supported.",new object[0]);
@@ -855,7 +855,7 @@ parameters.R("autoincrement",autoIncrements);
 /// <summary>
 /// Copies every row field with a non-null value into the specific values.
 /// </summary>
-private static nk GetSpecificValues(nna row){
+private static nk GetSpecificValues(IScriptItem row){
 nk values=new nk();
 string[] keys=row.YY() as string[];
 for(int index=0;index<keys.Length;index++){

@@ -118,7 +118,7 @@ try {
 // Columns are built from the cached schema script only when the lookup status says the table has
 // one; any other status falls through to the underlying driver.
 if (methodstatus == nYE.j) {
-ng<nna> cache_schemas = this.f(tableName, true);
+ng<IScriptItem> cache_schemas = this.f(tableName, true);
 ESn[] columns = this.BuildColumns(tableName, cache_schemas);
 return columns;
 }
@@ -148,14 +148,14 @@ return new ESv[0];
 
 public override ESw[] GetProcedures(string catalog ,string schema ,string procName) {
 ng<ESw> procs = new ng<ESw>();
-ng<nna> cache_schemas = this.GetSchemaItems(nYR.f, null);
+ng<IScriptItem> cache_schemas = this.GetSchemaItems(nYR.f, null);
 ESj[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
 foreach (ESj cs in catalogsandschemas) {
 string tcat = cs.m();
 string tschm = cs.r();
-using (nS<nna> items = cache_schemas.x()) {
+using (nS<IScriptItem> items = cache_schemas.x()) {
 while (items.MoveNext()) {
-nna item = items.i;
+IScriptItem item = items.i;
 string btcat = item.YY("BaseCatalogName");
 if (Epn.jd(btcat)) {
 btcat = tcat;
@@ -195,18 +195,18 @@ procs.Add(proc3);
 }
 
 public override ESY[] GetProcedureParameters(string catalog,string schema,string procName) {
-ng<nna> cache_schemas = this.GetSchemaItems(nYR.f, null);
+ng<IScriptItem> cache_schemas = this.GetSchemaItems(nYR.f, null);
 ng<string> tableNames = new ng<string>();
-using (nS<nna> items = cache_schemas.x()) {
+using (nS<IScriptItem> items = cache_schemas.x()) {
 while (items.MoveNext()) {
-nna item = items.i;
+IScriptItem item = items.i;
 string proc = item.YY("TableName");
 if (!Epn.jd(proc)) {
 tableNames.Add(EdE.F<string>(proc, 479, 'Ǣ'));
 }
 }
 }
-ng<nna> schemaInfos;
+ng<IScriptItem> schemaInfos;
 try {
 // Parameters come from the script's own schema when procName names a cached script, and from the
 // session otherwise; a failure in either lookup yields no parameters.
@@ -214,18 +214,18 @@ if (tableNames.Contains(EdE.F<string>(procName, 622, 'ɓ'))) {
 schemaInfos = this.f(procName, false);
 }
 else {
-schemaInfos = (ng<nna>) this.a(procName);
+schemaInfos = (ng<IScriptItem>) this.a(procName);
 }
 }
 catch (Exception) {
-schemaInfos = new ng<nna>();
+schemaInfos = new ng<IScriptItem>();
 }
 ng<ESY> cparams = new ng<ESY>();
 string currentTable = procName;
 int ordinal = 0;
-using (nS<nna> items2 = schemaInfos.x()) {
+using (nS<IScriptItem> items2 = schemaInfos.x()) {
 while (items2.MoveNext()) {
-nna item2 = items2.i;
+IScriptItem item2 = items2.i;
 string infotype = item2.YY("info:type");
 // A "summary" item carries no parameter; its title becomes the table name given to every parameter
 // that follows it.
@@ -312,7 +312,7 @@ bool runScript = true;
 // are handed to the query as add-ons instead, with "set:a:b" stored under "b".
 if(type1 && standardschema) {
 try {
-nna sysschemah = this.ReadScriptHeaders(fullpath);
+IScriptItem sysschemah = this.ReadScriptHeaders(fullpath);
 if (sysschemah != null) {
 runScript = !Epn.jd(sysschemah.YY("mirorel:methods"));
 }
@@ -395,7 +395,7 @@ string tableName = part.Q().E();
 string schemaFile = FLZ.B<string, string>(tableName, ".rsd", 'o', 127);
 string schemaPath = Epn.T(j.mR(), schemaFile);
 if (Epn.Kj(schemaPath) || this.a().B(schemaFile)) {
-nna info = this.f(schemaFile, true).Get(0);
+IScriptItem info = this.f(schemaFile, true).Get(0);
 methods = info.YY("info:methods");
 }
 }
@@ -409,13 +409,13 @@ throw npu.T("ExecutionException", "Views cannot be updated.", new object[0]);
 }
 }
 
-private ESn[] BuildColumns(string tableNameArg, ng<nna> cache_schemas) {
+private ESn[] BuildColumns(string tableNameArg, ng<IScriptItem> cache_schemas) {
 ng<ESn> returnCols = new ng<ESn>();
 int pos = 0;
 bool Normalizeschema = j.m("Normalizeschema", false);
 for(int i=0;i<cache_schemas.h();i++) {
 string islist = "false";
-nna itemheaders = cache_schemas.Get(i);
+IScriptItem itemheaders = cache_schemas.Get(i);
 bool col_isPsuedo = false;
 string infotype = EdE.F<string>(itemheaders.YY("info:type"), 774, '̻');
 // Summary rows are skipped. OUTPUT and DATA rows become columns, INPUT rows become pseudo columns,
@@ -545,8 +545,8 @@ nkB reader = (nkB) rsbreader;
 return reader;
 }
 
-private nna ReadScriptHeaders(string f) {
-nna result = nBk.y();
+private IScriptItem ReadScriptHeaders(string f) {
+IScriptItem result = nBk.y();
 nkB reader = this.OpenReader(f);
 Object rsbheaders = reader.csn.P();
 if(rsbheaders is nnS) {
@@ -592,7 +592,7 @@ result.xz(FLZ.B<string, string>("set:", attr_key, 'ğ', 271), attr_value);
 }
 return result;
 }
- private ng<nna> ListSchemaFiles() {
+ private ng<IScriptItem> ListSchemaFiles() {
 object datapath = j.mF();
 object currentPath = "";
 if (!Epn.jd((string) datapath)) {
@@ -601,7 +601,7 @@ currentPath = Epn.Kv(j.mR());
 else {
 currentPath = Epn.Kv(j.mV());
 }
-ng<nna> csns = new ng<nna>();
+ng<IScriptItem> csns = new ng<IScriptItem>();
 // An empty directory path skips the scan and returns an empty list.
 if (currentPath is string && !Fkj.Q<string, string>((string) currentPath, "", 420, 414)) {
 DirectoryInfo dirinfo = new DirectoryInfo((string)currentPath);
@@ -610,15 +610,15 @@ foreach (FileInfo file in fileList) {
 string filename = RLO.T<string>(FgO.x<FileSystemInfo>(file, 508, 'Ƕ'), 402, 'Ƶ');
 // Only .mirorel and .rsd files are listed, and names beginning with sys_ are left out.
 if ((FRC.F<string, string>(filename, ".mirorel", 791, 813) || FRC.F<string, string>(filename, ".rsd", 802, 792)) && !Fwa.K<string, string>(filename, "sys_", 'ǘ', 411)) {
-nna csn = nBk.y();
+IScriptItem csn = nBk.y();
 csn.xz("mirorel:fullpath", Ekp.K<FileSystemInfo>(file, 839, 864));
 csn.xz("mirorel:filename", FgO.x<FileSystemInfo>(file, 473, 'Ǔ'));
 csns.Add(csn);
 }
 }
-using (nS<nna> items = csns.x()) {
+using (nS<IScriptItem> items = csns.x()) {
 while (items.MoveNext()) {
-nna item = items.i;
+IScriptItem item = items.i;
 string fullpath = item.YY("mirorel:fullpath");
 nkB reader = this.OpenReader(fullpath);
 Object rsbheaders = reader.csn.P();
@@ -651,13 +651,13 @@ nn<string, ESQ> sresult = new nn<string, ESQ>();
 // For tables, view keys are recorded first, so a driver table sharing a name with a local view is
 // not added a second time.
 if (methodtype == nYR.l) {
-ng<nna> table_cache_schemas = this.GetSchemaItems(nYR.K, null);
+ng<IScriptItem> table_cache_schemas = this.GetSchemaItems(nYR.K, null);
 foreach (ESj cs in catalogsandschemas) {
 string tcat = cs.m();
 string tschm = cs.r();
-using (nS<nna> items = table_cache_schemas.x()) {
+using (nS<IScriptItem> items = table_cache_schemas.x()) {
 while (items.MoveNext()) {
-nna item = items.i;
+IScriptItem item = items.i;
 string btcat = item.YY("BaseCatalogName");
 if (Epn.jd(btcat)) {
 btcat = tcat;
@@ -673,13 +673,13 @@ sresult.t(nQu.GetTableKey(content), content);
 }
 }
 }
-ng<nna> cache_schemas = this.GetSchemaItems(methodtype, null);
+ng<IScriptItem> cache_schemas = this.GetSchemaItems(methodtype, null);
 foreach (ESj cs in catalogsandschemas) {
 string tcat = cs.m();
 string tschm = cs.r();
-using (nS<nna> items = cache_schemas.x()) {
+using (nS<IScriptItem> items = cache_schemas.x()) {
 while (items.MoveNext()) {
-nna item = items.i;
+IScriptItem item = items.i;
 string btcat = item.YY("BaseCatalogName");
 if (Epn.jd(btcat)) {
 btcat = tcat;
@@ -856,10 +856,10 @@ catalogsandschemas.Add(new ESj(currentCatalog,currentSchema,null));
 
 return (ESj[]) catalogsandschemas.m();
 }
-private ng<nna> GetEmbeddedSchemas(string fname) {
+private ng<IScriptItem> GetEmbeddedSchemas(string fname) {
 nk headers = new nk();
 FOg session = this.a() as FOg;
-ng<nna> connschemas = new ng<nna>();
+ng<IScriptItem> connschemas = new ng<IScriptItem>();
 string[] allcataloglist = session.T() as string[];
 headers.R("@info","1");
 bool hasFilter = !Epn.jd(fname);
@@ -869,8 +869,8 @@ if (hasFilter && !Fkj.Q<string, string>(RLO.T<string>(tschmcatalog, 613, 'ɂ'), 
 continue;
 }
 
-ng<nna> schema_cache_schemas = (ng<nna>) this.C(null,null,0,tcatalog,headers,1,nTF.b);
-nna info;
+ng<IScriptItem> schema_cache_schemas = (ng<IScriptItem>) this.C(null,null,0,tcatalog,headers,1,nTF.b);
+IScriptItem info;
 // Every embedded schema must yield an info item; an empty result throws rather than skipping that
 // schema.
 if (schema_cache_schemas.h() > 0) {
@@ -896,20 +896,20 @@ break;
 }
 return connschemas;
 }
-private ng<nna> GetSchemaItems(nYR methodtype,string name) {
+private ng<IScriptItem> GetSchemaItems(nYR methodtype,string name) {
 // result is false only for procedures: procedures come from non-.rsd scripts, while tables and
 // views come from .rsd scripts whose methods give the requested type.
 bool result = methodtype != nYR.f;
 ng<string> table_names = new ng<string>();
-ng<nna> tablemeta = new ng<nna>();
-ng<nna> csns = new ng<nna>();
+ng<IScriptItem> tablemeta = new ng<IScriptItem>();
+ng<IScriptItem> csns = new ng<IScriptItem>();
 if (!Epn.jd(j.mV())) {
 csns = this.ListSchemaFiles();
 }
 bool mquery_match = false;
 bool hasName = !Epn.jd(name);
 for (int i=0;i<csns.h();i++) {
-nna csn = csns.Get(i);
+IScriptItem csn = csns.Get(i);
 string tablename = this.NormalizeName(csn.YY("mirorel:filename"));
 if (hasName && !Fkj.Q<string, string>(RLO.T<string>(tablename, 831, '̘'), RLO.T<string>(name, 1015, 'ϐ'), 1008, 970)) {
 continue;
@@ -920,7 +920,7 @@ tablename = EdE.F<string>(tablename, 500, 'ǉ');
 bool isrsd = nQu.IsRsdFile(csn.YY("mirorel:filename"));
 if (result && isrsd) {
 nYR mtype = nQu.ParseMethodType(csn.YY("mirorel:methods"));
-nna nschemah = nBk.y();
+IScriptItem nschemah = nBk.y();
 if (methodtype == mtype) {
 table_names.Add(EdE.F<string>(tablename, 85, 'h'));
 nschemah.xz("TableName", tablename);
@@ -934,7 +934,7 @@ tablemeta.Add(nschemah);
 }
 }
 else if ((result || isrsd)==false) {
-nna nschemah = nBk.y();
+IScriptItem nschemah = nBk.y();
 table_names.Add(EdE.F<string>(tablename, 703, 'ʂ'));
 nschemah.xz("TableName", tablename);
 nschemah.xz("Properties", csn.YY("mirorel:properties"));
@@ -953,7 +953,7 @@ break;
 }
 }
 if (mquery_match == false && j.m("ExcludeEmbeddedSchemas", false) == false) {
-ng<nna> embedschemas = this.GetEmbeddedSchemas(name);
+ng<IScriptItem> embedschemas = this.GetEmbeddedSchemas(name);
 for (int i = 0; i < embedschemas.h(); i++) {
 string tablename = embedschemas.Get(i).YY("embeddedname");
 string tablename1 = this.NormalizeName(tablename);
@@ -969,7 +969,7 @@ if (Fwa.K<string, string>(EdE.F<string>(tablename, 220, 'á'), "SYS_", 'ǣ', 416
 continue;
 }
 if (result && FRC.F<string, string>(tablename, ".RSD", 452, 510)) {
-nna nschemah = nBk.y();
+IScriptItem nschemah = nBk.y();
 nYR mtype = nQu.ParseMethodType(embedschemas.Get(i).YY("info:methods"));
 if (methodtype == mtype) {
 table_names.Add(EdE.F<string>(this.NormalizeName(tablename), 1020, 'ρ'));
@@ -979,7 +979,7 @@ tablemeta.Add(nschemah);
 }
 }
 else if ((result == false) && (FRC.F<string, string>(tablename, ".RSD", 862, 868)==false)) {
-nna nschemah = nBk.y();
+IScriptItem nschemah = nBk.y();
 table_names.Add(EdE.F<string>(this.NormalizeName(tablename), 369, 'Ō'));
 nschemah.xz("TableName", tablename1);
 nschemah.xz("Properties", embedschemas.Get(i).YY("info:properties"));

@@ -52,12 +52,12 @@ internal sealed class nQv : nQk
 		{
 			return;
 		}
-		ng<nna> rows = ReadCachedRows();
+		ng<IScriptItem> rows = ReadCachedRows();
 		if (rows == null || !(rows.h() > 0))
 		{
 			return;
 		}
-		nna firstRow = rows.Get(0);
+		IScriptItem firstRow = rows.Get(0);
 		// Falling back needs the table's key columns and an explicit column list; otherwise the
 		// table counts as missing from the metadata.
 		if (keyColumns != null && R.a().nt().v() > 0)
@@ -104,12 +104,12 @@ internal sealed class nQv : nQk
 		{
 			return base.td();
 		}
-		ng<nna> rows = (A.E() != null) ? ReadCachedRows() : new ng<nna>();
+		ng<IScriptItem> rows = (A.E() != null) ? ReadCachedRows() : new ng<IScriptItem>();
 		EFX query = (EFX)g();
 		return new nau(rows, query.Q(), A, this);
 	}
 
-	private ng<nna> ReadCachedRows()
+	private ng<IScriptItem> ReadCachedRows()
 	{
 		string tableName = (x == null) ? null : x.f();
 		nju cache = A.E() as nju;
@@ -119,16 +119,16 @@ internal sealed class nQv : nQk
 		}
 		if (x != null && !Epn.jd(tableName))
 		{
-			return cache.v(tableName) as ng<nna>;
+			return cache.v(tableName) as ng<IScriptItem>;
 		}
-		return cache.J() as ng<nna>;
+		return cache.J() as ng<IScriptItem>;
 	}
 
 	/// <summary>
 	/// Numeric keys whose text parses as a long are written bare; other values are quoted with
 	/// single quotes doubled, so O'Brien becomes 'O''Brien'.
 	/// </summary>
-	private static EFX BuildLookupQuery(string table, npw keyColumns, nna row)
+	private static EFX BuildLookupQuery(string table, npw keyColumns, IScriptItem row)
 	{
 		EF eF = new EF();
 		eF.l("SELECT * FROM [").l(table)

@@ -39,7 +39,7 @@ namespace kwo170n
             try
             {
                 Zv infoReader = new Zv(context);
-                nna[] results = (nna[])infoReader.xx("mirorelGetInfo?name=api.rsc", (nna)null);
+                IScriptItem[] results = (IScriptItem[])infoReader.xx("mirorelGetInfo?name=api.rsc", (IScriptItem)null);
 
                 if (!(results == null || results.Length <= 0 || Epn.jd(results[0].YY("info:title"))))
                 {
@@ -96,7 +96,7 @@ namespace kwo170n
             definitions.a();
         }
 
-        public void lq(nnH context, ZC element)
+        public void lq(nnH context, IFeedElement element)
         {
             string type = element.S("odata:type");
             if (Epn.Fg("action", type))
@@ -150,7 +150,7 @@ namespace kwo170n
             }
         }
 
-        private void WriteAction(ZC element)
+        private void WriteAction(IFeedElement element)
         {
             p parameterNames = element.xU("odata:pname", false) as p;
             string action = element.S("odata:action");
@@ -256,7 +256,7 @@ namespace kwo170n
             paths.r("/" + action, operation.ToString(), false);
         }
 
-        private void WriteEntity(ZC element, bool isSingleton)
+        private void WriteEntity(IFeedElement element, bool isSingleton)
         {
             p columns = (p)element.xU("odata:cname", false);
             string table = element.S("odata:table");
@@ -718,7 +718,7 @@ namespace kwo170n
             operation.H();
         }
 
-        private static string GetAttribute(ZC element, string name, int index)
+        private static string GetAttribute(IFeedElement element, string name, int index)
         {
             try
             {

@@ -34,9 +34,9 @@ namespace kwo170n
         this.state.j.Y = true;
     }
 
-    public void f(string script, ZC parameters, nRC context) => this.E(script, parameters, context, (ZC) null, (ZC) null);
+    public void f(string script, IFeedElement parameters, IItemCallback context) => this.E(script, parameters, context, (IFeedElement) null, (IFeedElement) null);
 
-    public void E(string script, ZC parameters, nRC context, ZC keys, ZC output)
+    public void E(string script, IFeedElement parameters, IItemCallback context, IFeedElement keys, IFeedElement output)
     {
       // When CO.E() is true, queued events are dropped.
       if (CO.E())
@@ -66,7 +66,7 @@ namespace kwo170n
         // the error script itself.
         if (Epn.jd(nnp.o) || script.ToLowerInvariant() == nnp.o.ToLowerInvariant())
           return;
-        ZC zc = new ZC();
+        IFeedElement zc = new IFeedElement();
         zc.xq("message", "Exception caused when trying to execute the event " + script + ".\n" + vk.L(ex));
         zc.xq("script", script);
         zc.xq("type", "error");

@@ -7,12 +7,12 @@ namespace kwo170n
   internal sealed class nRL
   {
     public string cwd = "";
-    public ZC f;
-    public ZC d;
-    public ZC r;
-    public nRC Q;
+    public IFeedElement f;
+    public IFeedElement d;
+    public IFeedElement r;
+    public IItemCallback Q;
 
-    public nRL(string script, ZC parameters, nRC context, ZC keys, ZC output)
+    public nRL(string script, IFeedElement parameters, IItemCallback context, IFeedElement keys, IFeedElement output)
     {
       this.f = parameters;
       this.cwd = script;

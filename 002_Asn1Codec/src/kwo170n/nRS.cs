@@ -60,7 +60,7 @@ namespace kwo170n
       bool flag = true;
       string str1 = "";
       string str2 = "";
-      ZC zc = (ZC) null;
+      IFeedElement zc = (IFeedElement) null;
       int index;
       if (keyword.i != null)
       {

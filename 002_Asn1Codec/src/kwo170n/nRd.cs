@@ -40,7 +40,7 @@ namespace kwo170n
 
     public static void v(nRd keyword, nnH context)
     {
-      ZC attrib = (ZC) null;
+      IFeedElement attrib = (IFeedElement) null;
       string str = (string) null;
       // Without an item name, the default item from bm is used.
       if (keyword.itemName != null)
@@ -71,7 +71,7 @@ namespace kwo170n
             throw new uQ("mirorel:unset", "Invalid namespace declaration: " + keyword.nsName.v(context), keyword.node);
         }
       }
-      if (!(attrib is ZC))
+      if (!(attrib is IFeedElement))
         return;
       // With an attribute name, only that attribute is removed. Otherwise the whole named item is
       // deleted. When neither item nor attr is given, nothing happens.

@@ -64,12 +64,12 @@ namespace kwo170n
             num1 = 0;
             try
             {
-              ZS zs = (ZS) this.engine.T((string) null, (string) null, (string) null);
+              IOperationContext zs = (IOperationContext) this.engine.T((string) null, (string) null, (string) null);
               string script = nRl.cwd;
-              nna scriptParams = nRl.f == null ? (nna) null : (nna) new nnQ(nRl.f);
-              nRC context = nRl.Q;
-              nna keys = nRl.d == null ? (nna) null : (nna) new nnQ(nRl.d);
-              nna output = nRl.r == null ? (nna) null : (nna) new nnQ(nRl.r);
+              IScriptItem scriptParams = nRl.f == null ? (IScriptItem) null : (IScriptItem) new nnQ(nRl.f);
+              IItemCallback context = nRl.Q;
+              IScriptItem keys = nRl.d == null ? (IScriptItem) null : (IScriptItem) new nnQ(nRl.d);
+              IScriptItem output = nRl.r == null ? (IScriptItem) null : (IScriptItem) new nnQ(nRl.r);
               zs.p(script, scriptParams, context, keys, output);
             }
             catch (Exception ex)
@@ -79,12 +79,12 @@ namespace kwo170n
               // comparison ignores case.
               if (!Epn.jd(nnp.o) && nRl.cwd.ToLowerInvariant() != nnp.o.ToLowerInvariant())
               {
-                ZC zc = new ZC();
+                IFeedElement zc = new IFeedElement();
                 zc.xq("message", "Exception caused when trying to execute the event " + nRl.cwd + ".\n" + vk.L(ex));
                 zc.xq("script", nRl.cwd);
                 zc.xq("type", "error");
                 zc.xq("timestamp", nEE.v());
-                nRL nRl2 = new nRL(nnp.o, zc, (nRC) null, (ZC) null, (ZC) null);
+                nRL nRl2 = new nRL(nnp.o, zc, (IItemCallback) null, (IFeedElement) null, (IFeedElement) null);
                 lock (this.queue)
                 {
                   this.queue.Add((object) nRl2);

@@ -1127,13 +1127,13 @@ namespace kwo170n
             }
             // Only the first result row is used. An empty result leaves the existing properties
             // unchanged.
-            if (((ng<nna>)response).h() > 0)
+            if (((ng<IScriptItem>)response).h() > 0)
             {
-                StoreTokenResult(((ng<nna>)response).Get(0));
+                StoreTokenResult(((ng<IScriptItem>)response).Get(0));
             }
         }
 
-        private void StoreTokenResult(nna h)
+        private void StoreTokenResult(IScriptItem h)
         {
             a enumerator = V.c();
             while (enumerator.l())

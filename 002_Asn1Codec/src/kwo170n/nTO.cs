@@ -33,10 +33,10 @@ namespace kwo170n
 			ERE table = R.a();
 			// Answers any query with a single row whose DUMMY column holds "X".
 			A.X();
-			ng<nna> rows = new ng<nna>();
+			ng<IScriptItem> rows = new ng<IScriptItem>();
 			object row = nBk.y();
-			((nna)row).xz("DUMMY", "X");
-			rows.Add(row as nna);
+			((IScriptItem)row).xz("DUMMY", "X");
+			rows.Add(row as IScriptItem);
 			object result = new nau(rows, (ERE)(table as EFC), A, this);
 			return (nLC)result;
 		}

@@ -105,21 +105,21 @@ namespace kwo170n
 			return prepared as nLC;
 		}
 
-		public ng<nna> f(string h, bool m)
+		public ng<IScriptItem> f(string h, bool m)
 		{
 			nk options = new nk();
 			options.R("@info", "1");
 			System.ICloneable path = K(h, m);
 			object result = C(null, null, 0, (string)path, options, 1, nTF.b);
-			return (ng<nna>) result;
+			return (ng<IScriptItem>) result;
 		}
 
-		public ng<nna> a(string h)
+		public ng<IScriptItem> a(string h)
 		{
 			System.Collections.Hashtable options = new nk();
 			((nk)options).R("@info", "1");
 			object result = this.C(null, null, 0, h, (nk) options, 1, nTF.b);
-			return (ng<nna>) result;
+			return (ng<IScriptItem>) result;
 		}
 
 		public njp tF(ESa h)
@@ -420,17 +420,17 @@ namespace kwo170n
 			{
 				int affected = 1;
 
-				if (rows is ng<nna> && ((ng<nna>)rows).h() > 0)
+				if (rows is ng<IScriptItem> && ((ng<IScriptItem>)rows).h() > 0)
 				{
-					if (((ng<nna>)rows).Get(0).YY("@isnonquery") != null)
+					if (((ng<IScriptItem>)rows).Get(0).YY("@isnonquery") != null)
 					{
-						affected = Epn.FK(((ng<nna>)rows).Get(0).YY("affectedrows"), 1);
+						affected = Epn.FK(((ng<IScriptItem>)rows).Get(0).YY("affectedrows"), 1);
 					}
-					object statement = nwu.r(((ng<nna>)rows).Get(0), table as EgF);
+					object statement = nwu.r(((ng<IScriptItem>)rows).Get(0), table as EgF);
 					object columns = j.C(((EFX)statement).Q());
 					object handler = new nwu(j, (nHT)null, ((EgF)table).y(), ((EgF)table).v(), ((EgF)table).f(), (nn<string, npw>)columns);
 					((EFX)statement).Q().WG(handler as nwu);
-					result = new nau(rows as ng<nna>, ((EFX)statement).Q(), j, h, affected, npE.X(s), false, true);
+					result = new nau(rows as ng<IScriptItem>, ((EFX)statement).Q(), j, h, affected, npE.X(s), false, true);
 				}
 				else
 				{
@@ -450,7 +450,7 @@ namespace kwo170n
 				// is forced to FullSchema.
 				if (!(Epn.jd(mode) && !fullSchema))
 				{
-					if (extra as ng<nna> != null)
+					if (extra as ng<IScriptItem> != null)
 					{
 						if (fullSchema)
 						{
@@ -494,9 +494,9 @@ namespace kwo170n
 						{
 							EF keyList = new EF();
 
-							if (((ng<nna>)rows).h() > 0)
+							if (((ng<IScriptItem>)rows).h() > 0)
 							{
-								object deleteBy = ((ng<nna>)rows).Get(0).YY("DELETEBY");
+								object deleteBy = ((ng<IScriptItem>)rows).Get(0).YY("DELETEBY");
 
 								if (!Epn.jd(deleteBy as string))
 								{
@@ -537,7 +537,7 @@ namespace kwo170n
 				}
 				else if (Ek.p(mode, "FullSchema"))
 				{
-					handler = new nHB(j, ((EgF)table).f(), (ng<nna>)rows, extra as ng<nna>);
+					handler = new nHB(j, ((EgF)table).f(), (ng<IScriptItem>)rows, extra as ng<IScriptItem>);
 					statement = nwu.O(((nHB)handler).J(), ((EgF)table).f(), false, m.Q());
 				}
 				else
@@ -557,7 +557,7 @@ namespace kwo170n
 			return result as nHj;
 		}
 
-		protected internal ng<nna> C(ESa h, ESp m, int q, object s, nk z, int ab, nTF ac)
+		protected internal ng<IScriptItem> C(ESa h, ESp m, int q, object s, nk z, int ab, nTF ac)
 		{
 			nQO query = x(h, m, ab, q, s, z, ac);
 			nQB runner = new nQB(query.L(), query);
@@ -570,7 +570,7 @@ namespace kwo170n
 				throw ((ng<EHM>)errors).Get(0);
 			}
 
-			return (ng<nna>) query.Wl();
+			return (ng<IScriptItem>) query.Wl();
 		}
 
 		/// <summary>
@@ -764,7 +764,7 @@ namespace kwo170n
 			return null;
 		}
 
-        private npw BuildColumns(string h, string m, string q, ng<nna> s)
+        private npw BuildColumns(string h, string m, string q, ng<IScriptItem> s)
 		{
 			object metadata = j.C(h, m, q);
 			object columns = new ng<ESn>();
@@ -835,17 +835,17 @@ namespace kwo170n
 
 				try
 				{
-					while ((enumerator as nS<nna>).MoveNext())
+					while ((enumerator as nS<IScriptItem>).MoveNext())
 					{
-						object row = ((nS<nna>)enumerator).i;
-						object fields = ((nna)row).YY();
+						object row = ((nS<IScriptItem>)enumerator).i;
+						object fields = ((IScriptItem)row).YY();
 
 						for (int i = 0; i < (fields as string[]).Length; i++)
 						{
 							object field = (fields as string[])[i];
 							// count is the number of values the row holds for this field. With a
 							// field map each field counts once.
-							int count = (Hashtable)fieldMap == null ? (row as nna).Yk(field as string) : 1;
+							int count = (Hashtable)fieldMap == null ? (row as IScriptItem).Yk(field as string) : 1;
 
 							// When j.H() is set, repeated values are flattened, so every field
 							// yields at most one column.
@@ -900,9 +900,9 @@ namespace kwo170n
 				}
 				finally
 				{
-					if (enumerator as nS<nna> != null)
+					if (enumerator as nS<IScriptItem> != null)
 					{
-						((System.IDisposable)(nS<nna>)enumerator).Dispose();
+						((System.IDisposable)(nS<IScriptItem>)enumerator).Dispose();
 					}
 				}
 			}
@@ -935,7 +935,7 @@ namespace kwo170n
 			return false;
 		}
 
-		private bool IsSchemaResult(ng<nna> h)
+		private bool IsSchemaResult(ng<IScriptItem> h)
 		{
 			if (h != null && h.h() > 0)
 			{
@@ -945,7 +945,7 @@ namespace kwo170n
 				{
 					// Only ua failures while reading @isschema are treated as "not a schema
 					// result".
-					if (((nna)first).YY("@isschema") != null)
+					if (((IScriptItem)first).YY("@isschema") != null)
 					{
 						return  true;
 					}

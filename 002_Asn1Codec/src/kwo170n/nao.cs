@@ -440,7 +440,7 @@ namespace kwo170n
 				formatterTypes.Add("MELMETRO.FORMATTERS.COS", typeof(nZw));
 				formatterTypes.Add("MELMETRO.FORMATTERS.COT", typeof(nZY));
 				formatterTypes.Add("MELMETRO.FORMATTERS.CURRENT_DATE", typeof(nZa));
-				formatterTypes.Add("MELMETRO.FORMATTERS.CURRENT_TIMESTAMP", typeof(nZQ));
+				formatterTypes.Add("MELMETRO.FORMATTERS.CURRENT_TIMESTAMP", typeof(CurrentTimestampTemplateFunction));
 				formatterTypes.Add("MELMETRO.FORMATTERS.DATEADD2", typeof(nZB));
 				formatterTypes.Add("MELMETRO.FORMATTERS.DATEDIFF2", typeof(nZO));
 				formatterTypes.Add("MELMETRO.FORMATTERS.DATEFROMPARTS", typeof(nZX));

@@ -85,11 +85,11 @@ internal sealed class nEu : uH, Zk {
       int dot = EMd.V<string>(attr, '.', 'ή', 995);
 
       if (dot != -1) {
-        ZC item = context.yy(Ek.M(attr, 0, dot)) as ZC;
+        IFeedElement item = context.yy(Ek.M(attr, 0, dot)) as IFeedElement;
         value = item.S(Ek.n(attr, dot + 1));
       }
       else {
-        ZC item = context.bA() as ZC;
+        IFeedElement item = context.bA() as IFeedElement;
         value = item.S(Ek.n(attr, dot + 1));
       }
     }

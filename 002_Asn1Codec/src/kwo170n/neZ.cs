@@ -97,12 +97,12 @@ internal class nEZ : uH {
   }
 
   public static void S(nEZ setter, nnH context) {
-    ZC item;
+    IFeedElement item;
 
     if (setter.itemName != null) {
-      item = context.yy(setter.itemName.v(context)) as ZC;
+      item = context.yy(setter.itemName.v(context)) as IFeedElement;
     } else {
-      item = context.bm() as ZC;
+      item = context.bm() as IFeedElement;
     }
 
     string attr = null;
@@ -124,7 +124,7 @@ internal class nEZ : uH {
       }
 
       if (dot != -1) {
-        ZC target = context.yy(Ek.M(attr, 0, dot)) as ZC;
+        IFeedElement target = context.yy(Ek.M(attr, 0, dot)) as IFeedElement;
         target.xo(Ek.n(attr, dot + 1), value);
       }
       else {
@@ -138,7 +138,7 @@ internal class nEZ : uH {
     }
 
     if (setter.sourceItem != null) {
-      ZC source = context.yx(setter.sourceItem.v(context)) as ZC;
+      IFeedElement source = context.yx(setter.sourceItem.v(context)) as IFeedElement;
 
       if (source == null) {
         throw new uQ(setter.Yh(),

@@ -5,7 +5,7 @@ namespace kwo170n {
 internal sealed class nEi : iZ, iu {
 
   private bool headerWritten;
-  public ZC t;
+  public IFeedElement t;
   public Eg T;
   private nnS operation;
   private CX namespaceInfo;
@@ -16,7 +16,7 @@ internal sealed class nEi : iZ, iu {
   public const string K = "MelmeTro - http://www.melmetro.com";
   public const string x = "application/xml";
 
-  private void WriteListInfo(ZC item) {
+  private void WriteListInfo(IFeedElement item) {
     bool isNull = item == null;
     if (isNull) { return; }
 
@@ -47,7 +47,7 @@ internal sealed class nEi : iZ, iu {
     state.y.l("</ls:listinfo>\n");
   }
 
-  private void WriteHeader(nnH context, ZC item) {
+  private void WriteHeader(nnH context, IFeedElement item) {
     headerWritten = true;
     state.y.l("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
     state.y.l("<rss version=\"2.0\" ");
@@ -113,7 +113,7 @@ internal sealed class nEi : iZ, iu {
     }
   }
 
-  public void lq(nnH context, ZC item) {
+  public void lq(nnH context, IFeedElement item) {
     if (!headerWritten) {
       WriteHeader(context, item);
       headerWritten = true;

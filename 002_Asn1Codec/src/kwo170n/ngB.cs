@@ -46,7 +46,7 @@ namespace kwo170n
 		public override void kc(StreamWriter b)
 		{
 			this.m();
-			nna result = (nna)this.K().Ib();
+			IScriptItem result = (IScriptItem)this.K().Ib();
 			try
 			{
 				string prefix = (string)result.YY("prefix");
@@ -252,7 +252,7 @@ namespace kwo170n
 
 		public void l(string b, string c, string h, bool n)
 		{
-			ZS context = this.K();
+			IOperationContext context = this.K();
 			try
 			{
 				int num = (int)this.G.K(c);
@@ -298,7 +298,7 @@ namespace kwo170n
 
 		public void x(string b, string c, string h, bool n)
 		{
-			ZS context = this.K();
+			IOperationContext context = this.K();
 			this.j = new EF();
 			try
 			{

@@ -37,11 +37,11 @@ namespace kwo170n
 			base.Yz();
 		}
 
-		public override void kx(nna b)
+		public override void kx(IScriptItem b)
 		{
 			object obj = this.L.IM();
-			((nna)obj).YW(b);
-			ROQ.R<object, ArrayList>(this.r, (nna)obj, 264, 363);
+			((IScriptItem)obj).YW(b);
+			ROQ.R<object, ArrayList>(this.r, (IScriptItem)obj, 264, 363);
 		}
 
 		public string C;

@@ -33,8 +33,8 @@ namespace kwo170n
 				int i = 0;
 				while (i < this.columns.Length)
 				{
-					IComparable left = ((nna)c).YY(this.columns[i]);
-					IComparable right = ((nna)e).YY(this.columns[i]);
+					IComparable left = ((IScriptItem)c).YY(this.columns[i]);
+					IComparable right = ((IScriptItem)e).YY(this.columns[i]);
 					if (left is string && (string)right != null)
 					{
 						int sortType = this.sortTypes.K[i];

@@ -10,7 +10,7 @@ namespace kwo170n
 
 		public abstract void kA();
 
-		public static ngQ f(ZS b)
+		public static ngQ f(IOperationContext b)
 		{
 			if (b == null)
 			{
@@ -48,16 +48,16 @@ namespace kwo170n
 			return (ngQ)result;
 		}
 
-		internal void P(ZS b)
+		internal void P(IOperationContext b)
 		{
 			object obj = b;
-			this.contextHolder.T = (ZS)obj;
+			this.contextHolder.T = (IOperationContext)obj;
 		}
 
-		internal ZS K()
+		internal IOperationContext K()
 		{
 			object obj = this.contextHolder.T;
-			return (ZS)obj;
+			return (IOperationContext)obj;
 		}
 
 		protected internal void m()

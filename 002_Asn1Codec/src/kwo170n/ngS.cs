@@ -3,7 +3,7 @@ namespace kwo170n
 {
 	internal sealed class ngS : ngk
 	{
-		internal ngS(ZS b, string c, string e)
+		internal ngS(IOperationContext b, string c, string e)
 		{
 			this.n = b;
 			this.L = b;
@@ -11,17 +11,17 @@ namespace kwo170n
 			this.cym = e;
 		}
 
-		public override void kx(nna b)
+		public override void kx(IScriptItem b)
 		{
 			object obj = this.L.IM();
 			try
 			{
-				((nna)obj).YW(b);
+				((IScriptItem)obj).YW(b);
 			}
 			catch (ua)
 			{
 			}
-			ROQ.R<object, ArrayList>(this.x, (nna)obj, 460, 431);
+			ROQ.R<object, ArrayList>(this.x, (IScriptItem)obj, 460, 431);
 		}
 
 		public override void Yz()

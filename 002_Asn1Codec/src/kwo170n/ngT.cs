@@ -1,9 +1,9 @@
 using System.Web.UI;
 namespace kwo170n
 {
-	internal sealed class ngT : nRC
+	internal sealed class ngT : IItemCallback
 	{
-		public void kx(nna b)
+		public void kx(IScriptItem b)
 		{
 			this.W = b.YY(this.o);
 		}

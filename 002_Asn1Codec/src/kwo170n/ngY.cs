@@ -1,11 +1,11 @@
 using System.Collections;
 namespace kwo170n
 {
-	internal sealed class ngY : nRC
+	internal sealed class ngY : IItemCallback
 	{
-		public void kx(nna b)
+		public void kx(IScriptItem b)
 		{
-			ZC zc = (ZC)((nnQ)(object)b).L();
+			IFeedElement zc = (IFeedElement)((nnQ)(object)b).L();
 			if (zc.xU("info:type", false) == null)
 			{
 				object obj = new ngj();

@@ -221,12 +221,12 @@ namespace kwo170n
 			object source = null;
 			if (CO.m(this.state.Y))
 			{
-				source = CO.B((ZS)null, path,
+				source = CO.B((IOperationContext)null, path,
 					MelmeTro.MIRORELEngine.usePlatformEncodedScripts);
 			}
 			else
 			{
-				source = CO.u((ZS)null, path, this.state.Y);
+				source = CO.u((IOperationContext)null, path, this.state.Y);
 			}
 			this.j(this.state.Q, path, (string)source, null, null);
 		}

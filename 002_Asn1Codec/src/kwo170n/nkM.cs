@@ -16,7 +16,7 @@ namespace kwo170n
 
 		private FRu.aks rowState;
 
-		private void AppendCells(ZC row)
+		private void AppendCells(IFeedElement row)
 		{
 			if (this.columns == null)
 			{
@@ -57,7 +57,7 @@ namespace kwo170n
 			}
 		}
 
-		private string FormatCell(ZC row, string name)
+		private string FormatCell(IFeedElement row, string name)
 		{
 			string format = this.g(name);
 			string value = this.JoinValues(row.xU(name, true));
@@ -76,7 +76,7 @@ namespace kwo170n
 			bool useDefaultStyle = true;
 			if (context != null)
 			{
-				ZC profile = (ZC)context.yP("_profile");
+				IFeedElement profile = (IFeedElement)context.yP("_profile");
 				if (profile != null)
 				{
 					try
@@ -103,7 +103,7 @@ namespace kwo170n
 			this.K.l("<body>\n");
 		}
 
-		public void lq(nnH context, ZC row)
+		public void lq(nnH context, IFeedElement row)
 		{
 			this.rowState.y = 0;
 			base.y++;

@@ -6,11 +6,11 @@ using System.Text;
 internal sealed class nnM : nnX, iZ, iu
 {
   public const string t = "application/javascript";
-  public ZC Q;
+  public IFeedElement Q;
   private bool includeAllColumns;
   private Fdu.w columnState;
 
-  public override void lq(nnH response, ZC item)
+  public override void lq(nnH response, IFeedElement item)
   {
     if (!this.columnState.W)
       this.K.l(",");
@@ -135,7 +135,7 @@ internal sealed class nnM : nnX, iZ, iu
     }
     if (((p) this.Q.Iz()).R() <= 0)
       return;
-    ZC first = (ZC) ((p) this.Q.Iz()).e(0);
+    IFeedElement first = (IFeedElement) ((p) this.Q.Iz()).e(0);
     p typeAttributes = (p) first.m("prov:*@type");
     if (typeAttributes.R() <= 0)
       return;
@@ -153,7 +153,7 @@ internal sealed class nnM : nnX, iZ, iu
   public nnM()
   {
     this.columnState = new Fdu.w();
-    this.Q = (ZC) null;
+    this.Q = (IFeedElement) null;
     this.T = (nnS) null;
     this.includeAllColumns = false;
     base.o = new p();

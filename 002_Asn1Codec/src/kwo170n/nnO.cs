@@ -4,17 +4,17 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
+internal sealed partial class nnO : nnB, IEnumerable<IScriptItem>, IEnumerable
 {
   private ZY.Q cursorState;
 
-  public nnO(Zv context, string name, nna parent)
+  public nnO(Zv context, string name, IScriptItem parent)
   {
     this.cursorState = new ZY.Q();
     this.cursorState.K = nnY.j(context, name, parent, null, null, false) as nnY;
   }
 
-  public nnO(Zv context, nRM source, nna parent)
+  public nnO(Zv context, nRM source, IScriptItem parent)
   {
     this.cursorState = new ZY.Q();
     this.cursorState.K = nnY.j(context, source, parent, null, null, false) as nnY;
@@ -65,17 +65,17 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
     return this.cursorState.K.S(count);
   }
 
-  public nna Yp()
+  public IScriptItem Yp()
   {
-    return (nna) this.cursorState.K.E();
+    return (IScriptItem) this.cursorState.K.E();
   }
 
-  public nna Yn()
+  public IScriptItem Yn()
   {
-    return this.cursorState.K.S() as nna;
+    return this.cursorState.K.S() as IScriptItem;
   }
 
-  public void Yd(ZS value)
+  public void Yd(IOperationContext value)
   {
     this.cursorState.K.a(value);
   }
@@ -90,9 +90,9 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
     this.cursorState.K.B(error);
   }
 
-  public nna Yq()
+  public IScriptItem Yq()
   {
-    return (nna) this.cursorState.K.O();
+    return (IScriptItem) this.cursorState.K.O();
   }
 
   public bool YG()
@@ -100,9 +100,9 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
     return this.cursorState.K.B();
   }
 
-  public IEnumerator<nna> GetEnumerator()
+  public IEnumerator<IScriptItem> GetEnumerator()
   {
-    return (IEnumerator<nna>) new nnO.Ha(this.cursorState.K);
+    return (IEnumerator<IScriptItem>) new nnO.Ha(this.cursorState.K);
   }
 
   IEnumerator IEnumerable.GetEnumerator()
@@ -110,7 +110,7 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
     return this.GetEnumerator() as IEnumerator;
   }
 
-  public sealed partial class Ha : IEnumerator<nna>, IDisposable, IEnumerator
+  public sealed partial class Ha : IEnumerator<IScriptItem>, IDisposable, IEnumerator
   {
     private nnY cursor;
     private nvT.t current;
@@ -118,7 +118,7 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
     public Ha(nnY cursor)
     {
       this.current = new nvT.t();
-      this.current.j = (nna) null;
+      this.current.j = (IScriptItem) null;
       this.cursor = cursor;
     }
 
@@ -140,10 +140,10 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
     {
       if (!this.cursor.S(-1))
       {
-        this.current.j = (nna) null;
+        this.current.j = (IScriptItem) null;
         return false;
       }
-      this.current.j = (nna) this.cursor.E();
+      this.current.j = (IScriptItem) this.cursor.E();
       return true;
     }
 
@@ -154,11 +154,11 @@ internal sealed partial class nnO : nnB, IEnumerable<nna>, IEnumerable
 
     /// <summary>The item at the current position the iterator.</summary>
     /// <returns>The item.</returns>
-    public nna i
+    public IScriptItem i
     {
       get
       {
-        return (nna) this.current.j;
+        return (IScriptItem) this.current.j;
       }
     }
 

@@ -4,10 +4,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-internal sealed class nnQ : nna
+internal sealed class nnQ : IScriptItem
 {
   private string keyPrefix;
-  private ZC    item;
+  private IFeedElement    item;
   private RYZ.aix flags;
 
   public Dictionary<string, string> K
@@ -33,7 +33,7 @@ internal sealed class nnQ : nna
     }
   }
 
-  public nnQ(ZC source)
+  public nnQ(IFeedElement source)
   {
     this.flags = new RYZ.aix();
     this.keyPrefix = (string) null;
@@ -44,7 +44,7 @@ internal sealed class nnQ : nna
     this.item = source;
   }
 
-  public nnQ(ZC source, bool editable)
+  public nnQ(IFeedElement source, bool editable)
   {
     this.flags = new RYZ.aix();
     this.keyPrefix = (string) null;
@@ -100,13 +100,13 @@ internal sealed class nnQ : nna
     this.item.RW(name);
   }
 
-  public void YW(nna other)
+  public void YW(IScriptItem other)
   {
     if (!this.flags.y)
       throw new ZY();
     if (!(other is nnQ))
       throw new ua("mirorel:item", "The item specified to copy the values from is not an MelmeTro item.");
-    ZC source = ((nnQ) other).L();
+    IFeedElement source = ((nnQ) other).L();
     if (source.g() ^ this.Yk())
       throw new ua("mirorel:item", "You can only copy from similar items.");
     if (source.g())
@@ -119,7 +119,7 @@ internal sealed class nnQ : nna
       {
         for (int index = 0; index < sourceChildren.R(); ++index)
         {
-          ZC child = (ZC) sourceChildren.e(index);
+          IFeedElement child = (IFeedElement) sourceChildren.e(index);
           targetChildren.Add(child);
         }
       }
@@ -165,7 +165,7 @@ internal sealed class nnQ : nna
     return this.item.L(index);
   }
 
-  public ZC L()
+  public IFeedElement L()
   {
     return this.item;
   }
@@ -236,7 +236,7 @@ internal sealed class nnQ : nna
     this.keyPrefix = prefix;
   }
 
-  public void X(ZC source)
+  public void X(IFeedElement source)
   {
     this.item = source;
   }

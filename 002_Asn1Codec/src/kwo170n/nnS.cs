@@ -44,7 +44,7 @@ namespace kwo170n {
       cta = c;
     }
 
-    public nnS (ZC c) {
+    public nnS (IFeedElement c) {
       b = new p();
       a = new p();
       csu = new p();
@@ -84,7 +84,7 @@ namespace kwo170n {
       return CO.m(csy) || "MIRORELOperation".Equals(cta) == false ? cta : csy;
     }
 
-    private void LoadAttributes (ZC source, string kind) {
+    private void LoadAttributes (IFeedElement source, string kind) {
       p target = null;
       string prefix = "info:input";
 
@@ -231,7 +231,7 @@ namespace kwo170n {
       return text;
     }
 
-    private string BuildExcelWorkbook (ZC c, string j) {
+    private string BuildExcelWorkbook (IFeedElement c, string j) {
       p names = new p();
       p values = new p();
       int columns = this.a.R();
@@ -530,7 +530,7 @@ namespace kwo170n {
           }
         }
 
-        ZC channel = (ZC) c.bb();
+        IFeedElement channel = (IFeedElement) c.bb();
         channel.xo ("rss:title", title);
         channel.xo ("rss:description", description);
         channel.xo ("info:methods", ctf);
@@ -542,7 +542,7 @@ namespace kwo170n {
         channel.xo ("info:restrictuser", ctl);
         channel.xo ("info:restrictrole", ctm);
 
-        ZC item = (ZC) c.bm();
+        IFeedElement item = (IFeedElement) c.bm();
         item.xG ("info", "http://www.melmetro.com/ns?BeldeVio/v2/info");
 
         if (e == o) {
@@ -1077,11 +1077,11 @@ namespace kwo170n {
       return text;
     }
 
-    public ZC K (ZC c, nnH j) {
-      ZC data = (ZC) j.bb();
-      ZC post = (ZC) j.yk("_postdata");
+    public IFeedElement K (IFeedElement c, nnH j) {
+      IFeedElement data = (IFeedElement) j.bb();
+      IFeedElement post = (IFeedElement) j.yk("_postdata");
       post.f (true);
-      ZC pathInfo = new ZC ("pathinfo_item");
+      IFeedElement pathInfo = new IFeedElement ("pathinfo_item");
 
       if (CO.UT (data.xW ("odata:path", false), pathInfo))
         CO.P ("FormatAsEntry", j.cty);
@@ -1102,7 +1102,7 @@ namespace kwo170n {
         CO.P ("FormatAsEntry", j.cty);
       }
 
-      ZC item = new ZC ("info_item");
+      IFeedElement item = new IFeedElement ("info_item");
       p keyNames = new p();
 
       for (int k = 0; k < csu.R(); k ++) {
@@ -1237,7 +1237,7 @@ namespace kwo170n {
       return item;
     }
 
-    private void CheckInputs (nnH request, ZC target, ZC source, string path) {
+    private void CheckInputs (nnH request, IFeedElement target, IFeedElement source, string path) {
       for (int q = 0; q < b.R(); q ++) {
         CL input = (CL) b.e(q);
         string fieldName = jO.G<string,string,string> (input.H, " ", "", 320, 'ş');
@@ -1382,12 +1382,12 @@ namespace kwo170n {
       }
     }
 
-    public ZC w (ZC c, nnH j) {
-      ZC namespaces = (ZC) j.bm();
-      ZC data = (ZC) j.bb();
+    public IFeedElement w (IFeedElement c, nnH j) {
+      IFeedElement namespaces = (IFeedElement) j.bm();
+      IFeedElement data = (IFeedElement) j.bb();
 
       string path = j.cty.m;
-      ZC item = new ZC ("info_item");
+      IFeedElement item = new IFeedElement ("info_item");
       CheckInputs (j, item, c, path);
       data.xq ("_opname", DisplayName());
 
@@ -1427,7 +1427,7 @@ namespace kwo170n {
       return item;
     }
 
-    public void K (ZC c) {
+    public void K (IFeedElement c) {
       c.xq ("info:operation", cta);
       c.xq ("info:operation@title", csy);
       c.xq ("info:operation@description", I);

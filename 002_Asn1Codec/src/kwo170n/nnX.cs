@@ -13,7 +13,7 @@ internal class nnX : iZ, iu
   internal nnS T;
   internal p o;
 
-  private void WriteAttributes(ZC item)
+  private void WriteAttributes(IFeedElement item)
   {
     p names = (p) item.xp(null, false);
     if (names.R() > 0)
@@ -49,7 +49,7 @@ internal class nnX : iZ, iu
     }
   }
 
-  public virtual void lq(nnH response, ZC item)
+  public virtual void lq(nnH response, IFeedElement item)
   {
     this.K.l(this.separator.F + "{");
     this.WriteAttributes(item);
@@ -174,7 +174,7 @@ internal class nnX : iZ, iu
     if (CO.K("ex_non_rss", response.cty))
       this.excludeNonRss = true;
     string fileName = "melmetro.json";
-    ZC feed = response.X();
+    IFeedElement feed = response.X();
     string title = feed.S("rss:title");
     if (title != null)
       fileName = title + ".json";

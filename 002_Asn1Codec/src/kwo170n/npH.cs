@@ -18,7 +18,7 @@ namespace kwo170n {
       object g = this.A.E();
       if ((g as nju) == null)
         return (nLC)null;
-      ng<nna> schemaCollection = new ng<nna>();
+      ng<IScriptItem> schemaCollection = new ng<IScriptItem>();
       string str1 = "";
       // The name is built as [a].[b].[table], and each prefix is added only when its setting is on
       // and its value is not empty.
@@ -48,14 +48,14 @@ namespace kwo170n {
         tables.t(RLO.T<string>(((nju)g).O(), 713, 'ˮ'), i);
         nwu nwu = new nwu(this.A, (nHT)null, (string)null, (string)null, ((nju)g).O(), tables);
         this.R.a().WG(nwu);
-        ng<nna> rows = ((nju)g).J();
+        ng<IScriptItem> rows = ((nju)g).J();
         // When there are no rows, the result is built from an empty collection.
         if (rows != null) {
           object rowEnumerator = rows.x();
           try {
-            while ((rowEnumerator as nS<nna>).MoveNext()) {
-              nna source = (rowEnumerator as nS<nna>).i;
-              ZC data = new ZC();
+            while ((rowEnumerator as nS<IScriptItem>).MoveNext()) {
+              IScriptItem source = (rowEnumerator as nS<IScriptItem>).i;
+              IFeedElement data = new IFeedElement();
               nnQ row = new nnQ(data);
               row.L(true);
               object columnEnumerator = this.R.a().nt().g();
@@ -75,13 +75,13 @@ namespace kwo170n {
             }
           }
           finally {
-            if ((rowEnumerator as nS<nna>) != null)
-              ((System.IDisposable)(nS<nna>)rowEnumerator).Dispose();
+            if ((rowEnumerator as nS<IScriptItem>) != null)
+              ((System.IDisposable)(nS<IScriptItem>)rowEnumerator).Dispose();
           }
         }
       }
       try {
-        return (nLC)new nau(schemaCollection as ng<nna>, (ERE)this.R.a(), this.A, (nLX)this);
+        return (nLC)new nau(schemaCollection as ng<IScriptItem>, (ERE)this.R.a(), this.A, (nLX)this);
       }
       catch (Exception ex) {
         this.A.et(vk.L(ex), (byte)0);

@@ -5,7 +5,7 @@ using System.Security.Permissions;
 
 namespace kwo170n
 {
-	internal partial class npO : npT<nna>
+	internal partial class npO : npT<IScriptItem>
 	{
 		/// <summary>
 		/// Uses J, the default column list, when no keys are given.
@@ -122,7 +122,7 @@ namespace kwo170n
 		/// Sorts by Category, then Name. If a lookup throws ua, the result of the last finished
 		/// comparison is kept, and a null entry compares as equal.
 		/// </summary>
-		public override int eo(nna first, nna second)
+		public override int eo(IScriptItem first, IScriptItem second)
 		{
 			checked
 			{
@@ -163,7 +163,7 @@ namespace kwo170n
 		/// <summary>
 		/// An entry with no readable Name gets an empty string instead of an exception.
 		/// </summary>
-		protected internal override string tj(nna entry)
+		protected internal override string tj(IScriptItem entry)
 		{
 			string result;
 			try

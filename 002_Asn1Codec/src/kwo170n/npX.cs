@@ -346,7 +346,7 @@ namespace kwo170n
             engine = new MIRORELEngine((string)null, svcPath, GetSessions());
         }
         
-        private ng<nna> ExecuteXFunctionRequest(string path, nk input)
+        private ng<IScriptItem> ExecuteXFunctionRequest(string path, nk input)
         {
             // The engine is created on first use and reset on later calls, so no input from the
             // previous request carries over.
@@ -385,7 +385,7 @@ namespace kwo170n
                         altJsonPath = RvB.J<string, string, string>(xfunctionApiPathPrefix, ".", (string)altJsonPath, '\u0083', 181);
                     
                     state.r.et(npi.E("Invalid object name '{0}'.", new object[] { altJsonPath }), 2);
-                    return new ng<nna>();
+                    return new ng<IScriptItem>();
                 }
 
                 object runtimeContext = engine.GetContext();
@@ -404,7 +404,7 @@ namespace kwo170n
 
             // The result is whatever the callback received. If an ua exception was swallowed, this
             // may be nothing.
-            return resEvent.g() as ng<nna>;
+            return resEvent.g() as ng<IScriptItem>;
         }
 
         private static nRB GetSessions()

@@ -492,7 +492,7 @@ namespace kwo170n
 				if (lastModified != null && tolerance > 0 && EHa.y().g(lastModified, 3) < tolerance)
 				{
 					j.et(RvB.J<string, string, string>("LastModifiedTime, '", nXk.Y<object>(lastModified, 747, 'ʦ'), "' is within Cache Tolerance. Skipping Replicate command.", 'Ú', 236), 2);
-					return (nHj)(object)new nBB((ng<nna>)null, 0);
+					return (nHj)(object)new nBB((ng<IScriptItem>)null, 0);
 				}
 				j.et(npi.E("Executed query: [{0}].", new object[] { dog.C() }), 2);
 				EHa upperBound = null;
@@ -616,11 +616,11 @@ namespace kwo170n
 				}));
 				j.et(nXk.Y<object>(log, 794, '͗'), 1);
 				status.nk();
-				return (nHj)(object)new nBB((ng<nna>)null, total);
+				return (nHj)(object)new nBB((ng<IScriptItem>)null, total);
 			}
 			catch (Asn1Codec.ReplicationBusyException)
 			{
-				return (nHj)(object)new nBB((ng<nna>)null, 0);
+				return (nHj)(object)new nBB((ng<IScriptItem>)null, 0);
 			}
 			catch (Exception ex)
 			{

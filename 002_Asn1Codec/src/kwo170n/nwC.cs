@@ -156,7 +156,7 @@ namespace kwo170n {
             }
             object filterValue = criteria.nU() == null ? null : criteria.nU().nn();
             // preprocessing of special data structures with unique WHERE clause requirements
-            ng<nna> rows = null;
+            ng<IScriptItem> rows = null;
             // When a WHERE clause is present and its value is null or passes this check, no
             // provider call is made; rows stays null and an empty recordset is returned.
             bool isFiltered = criteria.nU() != null && (filterValue == null || EwT.t<object, object>(filterValue, false, 284, 289));
@@ -213,11 +213,11 @@ namespace kwo170n {
                     rows = this.GetColumnRows(catalogName, schemaName, tableName, columnName, foreignKeysOnly ? ForeignKeyColumns : KeyColumns, null);
                 }
                 else if (Epn.Fb("sys_connection_props", select.E()) || Epn.Fb("sys_connection_properties", select.E())) {
-                    npT<nna> properties = FBZ.C();
+                    npT<IScriptItem> properties = FBZ.C();
                     ng<string> propertyNames = (ng<string>)this.connection.ListConnectionPropertyNames();
                     for (int i = 0; i < ((npO)properties).y(); ++i) {
                         object property = ((npO)properties).P(i);
-                        string propertyName = Epn.KI(((nna)property).YY("PropertyName"));
+                        string propertyName = Epn.KI(((IScriptItem)property).YY("PropertyName"));
                         // These three properties are skipped, so their Value column is never
                         // filled from the connection.
                         if (Ek.p(propertyName, "RTK") || Ek.p(propertyName, "OAuthClientId") || Ek.p(propertyName, "OAuthClientSecret")) {
@@ -251,7 +251,7 @@ namespace kwo170n {
                         }
                     }
                     ((npO)properties).P();
-                    rows = (ng<nna>)((npO)properties).C();
+                    rows = (ng<IScriptItem>)((npO)properties).C();
                 }
                 else if (Epn.Fb("sys_sqlinfo", select.E())) {
                     rows = GetSqlInfoRows(criteria.nU());
@@ -284,13 +284,13 @@ namespace kwo170n {
             }
             // A null rows value, from a filtered or unknown container, becomes an empty list so
             // the recordset is always built.
-            return (nLC)new nau(rows == null ? new ng<nna>() : rows, select, this.connection, this.FindParentContext());
+            return (nLC)new nau(rows == null ? new ng<IScriptItem>() : rows, select, this.connection, this.FindParentContext());
         }
 
         /// <summary>
         /// Loads the entire list of catalogs available in the EvdeFen ADO.NET Provider.
         /// </summary>
-        private ng<nna> GetCatalogRows() {
+        private ng<IScriptItem> GetCatalogRows() {
             System.Array catalogs = null;
             try {
                 catalogs = this.connection.C();
@@ -298,12 +298,12 @@ namespace kwo170n {
                 throw new ua("GetSchemas", Epn.FK(ex));
             }
 
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             string[] names = catalogs as string[];
             // A provider result that is not a string array produces no rows.
             if (names != null) {
                 for (int i = 0; i < names.Length; ++i) {
-                    nna row = (nna)nBk.y();
+                    IScriptItem row = (IScriptItem)nBk.y();
                     row.xz("CatalogName", names[i]);
                     rows.Add(row);
                 }
@@ -316,7 +316,7 @@ namespace kwo170n {
         /// <summary>
         /// Loads the entire list of schemas available in the EvdeFen ADO.NET Provider.
         /// </summary>
-        private ng<nna> GetSchemaRows(String catalog) {
+        private ng<IScriptItem> GetSchemaRows(String catalog) {
             System.Array schemas = null;
             try {
                 schemas = this.connection.B(catalog);
@@ -324,12 +324,12 @@ namespace kwo170n {
                 throw new ua("GetCatalogs", Epn.FK(ex));
             }
 
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             ESj[] items = (ESj[])schemas;
             if (items != null) {
                 for (int i = 0; i < items.Length; ++i) {
                     ESj item = items[i];
-                    nna row = (nna)nBk.y();
+                    IScriptItem row = (IScriptItem)nBk.y();
                     row.xz("CatalogName", item.m());
                     row.xz("SchemaName", item.r());
                     rows.Add(row);
@@ -346,7 +346,7 @@ namespace kwo170n {
         /// <param name="catalog">Catalog search criteria, optional or null.</param>
         /// <param name="schema">Schema search criteria, optional or null.</param>
         /// <param name="table">Table search criteria, optional or null.</param>
-        private ng<nna> GetTableRows(String catalog, String schema, String table) {
+        private ng<IScriptItem> GetTableRows(String catalog, String schema, String table) {
             object tables = this.connection.P(catalog, schema, table);
             if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBT)tables).T(5, this.schemaPattern, "SchemaName");
@@ -354,9 +354,9 @@ namespace kwo170n {
             if (Epn.Qp(base.x, null) && base.x != null) {
                 ((nBT)tables).T(5, base.x, "TableName");
             }
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBT)tables).y(); ++i) {
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 ESQ item = (ESQ)((nBT)tables).y(i);
                 row.xz("CatalogName", item.w());
                 row.xz("SchemaName", item.Q());
@@ -372,19 +372,19 @@ namespace kwo170n {
         /// <summary>
         /// Loads the identity rows reported by the provider connection.
         /// </summary>
-        private ng<nna> GetIdentityRows() {
+        private ng<IScriptItem> GetIdentityRows() {
             object identity = this.connection.E();
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             if (identity != null) {
                 string keyName = this.GetKeyColumnName(((nju)identity).g());
                 if (identity != null) {
-                    ng<nna> results = ((nju)identity).J() as ng<nna>;
+                    ng<IScriptItem> results = ((nju)identity).J() as ng<IScriptItem>;
                     if (results != null) {
-                        nS<nna> enumerator = (nS<nna>)results.x();
+                        nS<IScriptItem> enumerator = (nS<IScriptItem>)results.x();
                         try {
                             while (enumerator.MoveNext()) {
-                                nna item = (nna)enumerator.i;
-                                nna row = (nna)nBk.y();
+                                IScriptItem item = (IScriptItem)enumerator.i;
+                                IScriptItem row = (IScriptItem)nBk.y();
                                 row.xz("Id", item.YY(Epn.jd(keyName) ? "Id" : keyName));
                                 row.xz("Batch", item.YY("Batch"));
                                 row.xz("Operation", item.YY("Operation"));
@@ -407,7 +407,7 @@ namespace kwo170n {
         /// Loads the list of indexes available in the EvdeFen ADO.NET Provider for a 
         /// given catalog, schema or table.
         /// </summary>
-        private ng<nna> GetIndexRows(String catalog, String schema, String table) {
+        private ng<IScriptItem> GetIndexRows(String catalog, String schema, String table) {
             object indexes = this.connection.B(catalog, schema, table);
             if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((njw)indexes).T(5, this.schemaPattern, "SchemaName");
@@ -415,10 +415,10 @@ namespace kwo170n {
             if (Epn.Qp(base.x, null) && base.x != null) {
                 ((njw)indexes).T(5, base.x, "TableName");
             }
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((njw)indexes).y(); ++i) {
                 ESv index = (ESv)((njw)indexes).y(i);
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 row.xz("CatalogName", index.Q());
                 row.xz("SchemaName", index.J());
                 row.xz("TableName", index.i());
@@ -464,7 +464,7 @@ namespace kwo170n {
         /// <param name="catalog">Catalog search criteria, optional or null.</param>
         /// <param name="schema">Schema search criteria, optional or null.</param>
         /// <param name="view">View search criteria, optional or null.</param>
-        private ng<nna> GetViewRows(String catalog, String schema, String view) {
+        private ng<IScriptItem> GetViewRows(String catalog, String schema, String view) {
             object views = this.connection.a(catalog, schema, view);
             if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBT)views).T(5, this.schemaPattern, "SchemaName");
@@ -472,9 +472,9 @@ namespace kwo170n {
             if (Epn.Qp(base.x, null) && base.x != null) {
                 ((nBT)views).T(5, base.x, "TableName");
             }
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBT)views).y(); ++i) {
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 ESQ item = (ESQ)((nBT)views).y(i);
                 row.xz("CatalogName", item.w());
                 row.xz("SchemaName", item.Q());
@@ -495,7 +495,7 @@ namespace kwo170n {
         /// <param name="catalog">Catalog search criteria, optional or null.</param>
         /// <param name="schema">Schema search criteria, optional or null.</param>
         /// <param name="table">Table/view search criteria, optional or null.</param>
-        private ng<nna> GetTableAndViewRows(String catalog, String schema, String table) {
+        private ng<IScriptItem> GetTableAndViewRows(String catalog, String schema, String table) {
             object items = this.connection.yy(catalog, schema, table);
             if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBT)items).T(5, this.schemaPattern, "SchemaName");
@@ -508,9 +508,9 @@ namespace kwo170n {
             }
             // The provider's list may hold the same item twice; each item is emitted once.
             ng<ESQ> added = new ng<ESQ>();
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBT)items).y(); ++i) {
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 ESQ item = (ESQ)((nBT)items).y(i);
                 if (added.Contains(item) == false) {
                     row.xz("CatalogName", item.w());
@@ -537,7 +537,7 @@ namespace kwo170n {
         /// <param name="column">Column search criteria, optional or null.</param>
         /// <param name="mode">Which columns are returned: all, key columns, primary keys or foreign keys.</param>
         /// <param name="customColumns">Customized system table/view columns, optional or null.</param>
-        private ng<nna> GetColumnRows(String catalog, String schema, String table, String column, int mode, ng<cr> customColumns) {
+        private ng<IScriptItem> GetColumnRows(String catalog, String schema, String table, String column, int mode, ng<cr> customColumns) {
             object columns;
             // All three key modes (2, 3 and 4) need the provider call that carries primary and
             // foreign key information. Only AllColumns uses the plain column list.
@@ -558,9 +558,9 @@ namespace kwo170n {
             }
             object pseudoColumnsSetting = this.connection.GetConnectionProperty("PseudoColumns");
             ng<nYk> pseudoColumns = (ng<nYk>)nwZ.m(pseudoColumnsSetting as string, table);
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((npw)columns).y(); ++i) {
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 ESn col = (ESn)((npw)columns).L(i);
                 bool isPseudoColumn = Epn.FV(col.v("IsPseudoColumn"), false);
                 // Pseudo columns are reported only when they are named in the PseudoColumns
@@ -661,7 +661,7 @@ namespace kwo170n {
                             ERT item = references[k];
                             // Each reference row starts as a copy of the column's row, so it keeps
                             // every column value and only overrides the key fields.
-                            nna keyRow = (nna)nBk.J(row);
+                            IScriptItem keyRow = (IScriptItem)nBk.J(row);
                             string foreignKeyName = "";
                             string referencedCatalog = "";
                             string referencedSchema = "";
@@ -732,7 +732,7 @@ namespace kwo170n {
         /// <param name="catalog">Catalog search criteria, optional or null.</param>
         /// <param name="schema">Schema search criteria, optional or null.</param>
         /// <param name="procedure">Procedure search criteria, optional or null.</param>
-        private ng<nna> GetProcedureRows(String catalog, String schema, String procedure) {
+        private ng<IScriptItem> GetProcedureRows(String catalog, String schema, String procedure) {
             object procedures = this.connection.L(catalog, schema, procedure);
             if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBd)procedures).T(5, this.schemaPattern, "SchemaName");
@@ -740,9 +740,9 @@ namespace kwo170n {
             if (Epn.Qp(this.procedureFilter.F, null) && this.procedureFilter.F != null) {
                 ((nBd)procedures).T(5, this.procedureFilter.F, "ProcedureName");
             }
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBd)procedures).y(); ++i) {
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 ESw item = (ESw)((nBd)procedures).v(i);
                 row.xz("CatalogName", item.a());
                 row.xz("SchemaName", item.m());
@@ -761,7 +761,7 @@ namespace kwo170n {
         /// <param name="catalog">Catalog search criteria, optional or null.</param>
         /// <param name="schema">Schema search criteria, optional or null.</param>
         /// <param name="procedure">Procedure search criteria, optional or null.</param>
-        private ng<nna> GetProcedureParameterRows(String catalog, String schema, String procedure) {
+        private ng<IScriptItem> GetProcedureParameterRows(String catalog, String schema, String procedure) {
             object procedureParameters = this.connection.C(catalog, schema, procedure);
             if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBS)procedureParameters).T(5, this.schemaPattern, "SchemaName");
@@ -772,9 +772,9 @@ namespace kwo170n {
             if (Epn.Qp(base.L, null) && base.L != null) {
                 ((nBS)procedureParameters).T(5, base.L, "ColumnName");
             }
-            ng<nna> rows = new ng<nna>();
+            ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBS)procedureParameters).y(); ++i) {
-                nna row = (nna)nBk.y();
+                IScriptItem row = (IScriptItem)nBk.y();
                 ESY item = (ESY)((nBS)procedureParameters).m(i);
                 row.xz("CatalogName", item.u());
                 row.xz("SchemaName", item.v());
@@ -800,8 +800,8 @@ namespace kwo170n {
         /// </summary>
         /// <param name="connectionId">Connection id search criteria, optional or null.</param>
         /// <param name="id">Query id search criteria, optional or null.</param>
-        private ng<nna> GetQueryStatRows(String connectionId, String id) {
-            ng<nna> result = new ng<nna>();
+        private ng<IScriptItem> GetQueryStatRows(String connectionId, String id) {
+            ng<IScriptItem> result = new ng<IScriptItem>();
             nQa[] stats = (nQa[])nQY.Q(connectionId, id);
             for (int i = 0; i < stats.Length; ++i) {
                 result.Add(CreateQueryStatRow(stats[i]));
@@ -813,8 +813,8 @@ namespace kwo170n {
         /// Generates a sys_querystats row for a single query statistic.
         /// </summary>
         /// <param name="stat">Query statistic to place on a row.</param>
-        private static nna CreateQueryStatRow(nQa stat) {
-            nna row = (nna)nBk.y();
+        private static IScriptItem CreateQueryStatRow(nQa stat) {
+            IScriptItem row = (IScriptItem)nBk.y();
             row.xz("Id", stat.R);
             row.xz("ConnectionId", stat.v);
             row.xz("Sql", stat.n);
@@ -1224,14 +1224,14 @@ namespace kwo170n {
         /// <summary>
         /// Returns the rows whose value for the given key matches the given operator and value.
         /// </summary>
-        private static ng<nna> FilterRows(String key, String op, String value, ng<nna> rows) {
-            ng<nna> result = new ng<nna>();
-            nS<nna> enumerator = (nS<nna>)rows.x();
+        private static ng<IScriptItem> FilterRows(String key, String op, String value, ng<IScriptItem> rows) {
+            ng<IScriptItem> result = new ng<IScriptItem>();
+            nS<IScriptItem> enumerator = (nS<IScriptItem>)rows.x();
             try {
                 // Rows whose key value is not a string are dropped. Any operator other than LIKE
                 // or "=" matches nothing.
                 while (enumerator.MoveNext()) {
-                    nna row = (nna)enumerator.i;
+                    IScriptItem row = (IScriptItem)enumerator.i;
                     string text = row.YY(key) as string;
                     if (text != null) {
                         bool matches = false;
@@ -1258,8 +1258,8 @@ namespace kwo170n {
         /// <summary>
         /// Returns the sys_sqlinfo rows, filtered by a simple comparison when one is given.
         /// </summary>
-        private static ng<nna> GetSqlInfoRows(ERQ filter) {
-            ng<nna> info = GetSqlInfo();
+        private static ng<IScriptItem> GetSqlInfoRows(ERQ filter) {
+            ng<IScriptItem> info = GetSqlInfo();
             if (filter is ERX) {
                 ERX comparison = (ERX)filter;
                 // Only a comparison of a column with a non-null value filters the rows. Any other
@@ -1276,7 +1276,7 @@ namespace kwo170n {
         }
 
         private static String GetSqlInfoValue(String name) {
-            ng<nna> rows = GetSqlInfo();
+            ng<IScriptItem> rows = GetSqlInfo();
             rows = FilterRows("Name", "=", name, rows);
             // The first matching row wins. A missing name gives null.
             return rows.h() > 0 ? rows.Get(0).YY("Value") as string : null;
@@ -1285,8 +1285,8 @@ namespace kwo170n {
         /// <summary>
         /// Returns the sys_options rows, filtered by a simple comparison when one is given.
         /// </summary>
-        private static ng<nna> GetOptionRows(ERQ filter) {
-            ng<nna> options = GetOptions();
+        private static ng<IScriptItem> GetOptionRows(ERQ filter) {
+            ng<IScriptItem> options = GetOptions();
             if (filter is ERX) {
                 ERX comparison = (ERX)filter;
                 if (comparison.Q() is EFg && comparison.WJ() != null && comparison.J() != null) {
@@ -1326,12 +1326,12 @@ namespace kwo170n {
         /// <summary>
         /// Builds, once, the static list of SQL capability rows returned by sys_sqlinfo.
         /// </summary>
-        private static ng<nna> GetSqlInfo() {
+        private static ng<IScriptItem> GetSqlInfo() {
             // The capability rows are built once per process from the settings current at that
             // time. Later setting changes are not reflected.
             lock (SyncRoot) {
                 if (dhj == null) {
-                    dhj = new ng<nna>();
+                    dhj = new ng<IScriptItem>();
                     string aggregates = "";
                     if (IsSupported("aggs")) {
                         aggregates = "AVG, COUNT, MAX, MIN, SUM, DISTINCT";
@@ -1410,10 +1410,10 @@ namespace kwo170n {
         /// Builds, once, the static list of option rows returned by sys_options from all
         /// configured option values.
         /// </summary>
-        private static ng<nna> GetOptions() {
+        private static ng<IScriptItem> GetOptions() {
             lock (SyncRoot) {
                 if (dhk == null) {
-                    dhk = new ng<nna>();
+                    dhk = new ng<IScriptItem>();
                     // Every option is enumerated, but only string, bool, int and string[] values
                     // become rows. Null and other types are skipped.
                     System.Array options = (System.Array)RMB.n<System.Type>(typeof(ESS), 437, 385);
@@ -1518,8 +1518,8 @@ namespace kwo170n {
         /// <remarks>This method should only be called inside a lock.</remarks>
         /// <param name="name">The capability name.</param>
         /// <param name="value">The capability value.</param>
-        private static nna CreateSqlInfoRow(String name, String value) {
-            nna row = (nna)nBk.y();
+        private static IScriptItem CreateSqlInfoRow(String name, String value) {
+            IScriptItem row = (IScriptItem)nBk.y();
             row.xz("NAME", name);
             row.xz("VALUE", value);
             return row;
@@ -1531,8 +1531,8 @@ namespace kwo170n {
         /// <remarks>This method should only be called inside a lock.</remarks>
         /// <param name="name">The option name.</param>
         /// <param name="value">The option value.</param>
-        private static nna CreateOptionRow(String name, String value) {
-            nna row = (nna)nBk.y();
+        private static IScriptItem CreateOptionRow(String name, String value) {
+            IScriptItem row = (IScriptItem)nBk.y();
             row.xz("Name", name);
             row.xz("Value", value);
             return row;

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// CURRENT_TIMESTAMP and the functions equal to it: the current date and time in the date
 	/// function's default format.
 	/// </summary>
-	public abstract class nZQ : nZE
+	public abstract class CurrentTimestampTemplateFunction : TemplateFunctionBase
 	{
 		private static ETZ date = new ETZ();
 

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// What an operation of this namespace sees of the call that runs it: its inputs, its input,
 	/// output and meta items, the services of its host, and the way to call other operations.
 	/// </summary>
-	public interface ZS
+	public interface IOperationContext
 	{
 		string Rx(string name);
 
@@ -16,13 +16,13 @@ namespace kwo170n
 
 		void lz(string title, string body);
 
-		nna IM();
+		IScriptItem IM();
 
-		nna Ib();
+		IScriptItem Ib();
 
-		nna Is();
+		IScriptItem Is();
 
-		nna Ih();
+		IScriptItem Ih();
 
 		string Rc(string path);
 
@@ -30,8 +30,8 @@ namespace kwo170n
 
 		object Rk(string name);
 
-		nna[] lR(string operation, nna input, nna output);
+		IScriptItem[] lR(string operation, IScriptItem input, IScriptItem output);
 
-		void p(string operation, nna input, nRC callback, nna output, nna meta);
+		void p(string operation, IScriptItem input, IItemCallback callback, IScriptItem output, IScriptItem meta);
 	}
 }

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// An item of the script engine: named attributes with one or more values each.
 	/// </summary>
-	public interface nna
+	public interface IScriptItem
 	{
 		void f(bool value);
 
@@ -19,7 +19,7 @@ namespace kwo170n
 
 		void YU(string name);
 
-		void YW(nna other);
+		void YW(IScriptItem other);
 
 		int Yq(string name);
 
@@ -35,7 +35,7 @@ namespace kwo170n
 
 		int Yk(int index);
 
-		ZC L();
+		IFeedElement L();
 
 		string YR(string name);
 
@@ -55,7 +55,7 @@ namespace kwo170n
 
 		void r(string prefix);
 
-		void X(ZC source);
+		void X(IFeedElement source);
 
 		void xF(string name, string value);
 

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// A script item: named attributes with their values, as nET implements it.
 	/// </summary>
-	public interface ZC
+	public interface IFeedElement
 	{
 		void IV();
 
@@ -11,7 +11,7 @@ namespace kwo170n
 
 		nk RA();
 
-		void RU(ZC other);
+		void RU(IFeedElement other);
 
 		void RW(string name);
 
@@ -23,7 +23,7 @@ namespace kwo170n
 
 		void xG(string name, string value);
 
-		ZC xI(string name, bool flag);
+		IFeedElement xI(string name, bool flag);
 
 		void xR(string name, string value);
 
@@ -31,7 +31,7 @@ namespace kwo170n
 
 		string xW(string name, bool flag);
 
-		void xY(ZC other, bool flag);
+		void xY(IFeedElement other, bool flag);
 
 		void xd(string name, string value);
 

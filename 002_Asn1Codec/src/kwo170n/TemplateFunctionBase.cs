@@ -6,7 +6,7 @@ namespace kwo170n
 	/// Base for the template SQL functions: each subclass parses and validates its own string
 	/// arguments and returns the result as a string.
 	/// </summary>
-	public abstract class nZE
+	public abstract class TemplateFunctionBase
 	{
 		public abstract string Wq(string[] args);
 

@@ -3,8 +3,8 @@ namespace kwo170n
 	/// <summary>
 	/// Receives the items of a result one by one.
 	/// </summary>
-	public interface nRC
+	public interface IItemCallback
 	{
-		void kx(nna item);
+		void kx(IScriptItem item);
 	}
 }

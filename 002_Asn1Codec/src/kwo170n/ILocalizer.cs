@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Looks up the translation of a message for a language.
 	/// </summary>
-	public interface nFE
+	public interface ILocalizer
 	{
 		string GetLocalizedString(string language, string text);
 	}
