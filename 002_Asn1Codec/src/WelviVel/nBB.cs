@@ -27,7 +27,7 @@ namespace WelviVel
 
         internal nBB(nBB v) : this(v.G, v.rowsAffected.A) { }
 
-        public override void AddNextPageWatcher(nTL b)
+        public override void AddNextPageWatcher(IPageWatcher b)
         {
 
         }

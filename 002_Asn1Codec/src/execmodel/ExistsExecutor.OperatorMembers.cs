@@ -153,11 +153,11 @@ namespace execmodel {
             return dug;
         }
 
-        protected override bool OnValidateQueryResult(kwo170n.nLC subQueryResult) {
+        protected override bool OnValidateQueryResult(kwo170n.IResultCursor subQueryResult) {
             return subQueryResult != null;
         }
 
-        protected override IValue OnAcceptQueryResult(kwo170n.nLC subQueryResult) {
+        protected override IValue OnAcceptQueryResult(kwo170n.IResultCursor subQueryResult) {
             // EXISTS is true as soon as there is one row; the rest of the result is never read.
             if (subQueryResult.Next()) {
                 return BooleanValue.TrueValue;

@@ -9,7 +9,7 @@ namespace kwo170n
         {
             internal EgF First;
             internal EvdeFen.Sql.SqlParser Second;
-            internal nLC Third;
+            internal IResultCursor Third;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace kwo170n
         {
             writerOptions.o = value;
         }
-        public virtual nid Write(nLC reader, EgF table, niS options)
+        public virtual nid Write(IResultCursor reader, EgF table, niS options)
         {
             // State is created on first use and kept across calls, so TableCreated and TableTruncated
             // carry over to later writes on this instance; a cleaned-up Backup does not.
@@ -62,7 +62,7 @@ namespace kwo170n
         /// Row-write failures restore from the backup with nl before the original exception is
         /// rethrown; truncation failures happen before this try and skip that restore.
         /// </summary>
-        protected internal virtual nid WriteRows(nLC reader, EgF table, niS options)
+        protected internal virtual nid WriteRows(IResultCursor reader, EgF table, niS options)
         {
             int currentAction = action;
             // Skipped when PrepareSchema created the table in this state, since a new table has
@@ -200,7 +200,7 @@ namespace kwo170n
             }
             finally
             {
-                nLC resultReader = result as nLC;
+                IResultCursor resultReader = result as IResultCursor;
                 if (resultReader != null)
                 {
                     try
@@ -387,7 +387,7 @@ namespace kwo170n
             }
             finally
             {
-                nLC resultReader = result as nLC;
+                IResultCursor resultReader = result as IResultCursor;
                 if (resultReader != null)
                 {
                     try
@@ -419,7 +419,7 @@ namespace kwo170n
             }
             finally
             {
-                nLC resultReader = result as nLC;
+                IResultCursor resultReader = result as IResultCursor;
                 if (resultReader != null)
                 {
                     try
@@ -449,7 +449,7 @@ namespace kwo170n
             }
             finally
             {
-                nLC resultReader = result as nLC;
+                IResultCursor resultReader = result as IResultCursor;
                 if (resultReader != null)
                 {
                     try
@@ -487,7 +487,7 @@ namespace kwo170n
             }
             finally
             {
-                nLC resultReader = result as nLC;
+                IResultCursor resultReader = result as IResultCursor;
                 if (resultReader != null)
                 {
                     try

@@ -92,7 +92,7 @@ namespace kwo170n
             // string.
             try
             {
-                text = ((nSa)owner.T).kU(null);
+                text = ((IComputedColumn)owner.T).kU(null);
             }
             catch (System.Exception)
             {

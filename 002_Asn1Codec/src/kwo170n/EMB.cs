@@ -12,7 +12,7 @@ namespace kwo170n
     {
         internal sealed class t
         {
-            internal nLC T;
+            internal IResultCursor T;
             internal ESn[] B;
             internal ESO[] x;
         }

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// a run id.
     /// </summary>
     public class ESa {
-        private nLC agent;
+        private IResultCursor agent;
         private string runnerId = "";
         private Rku.X state = new Rku.X();
         private nn<string, object> responses;
@@ -40,7 +40,7 @@ namespace kwo170n {
             return state.a;
         }
 
-        public nLC a() {
+        public IResultCursor a() {
             return agent;
         }
 
@@ -48,7 +48,7 @@ namespace kwo170n {
             return (state.L as nn<string, ng<ESn>>);
         }
 
-        public void y(nLC agent, nn<string, ng<ESn>> callBack) {
+        public void y(IResultCursor agent, nn<string, ng<ESn>> callBack) {
             this.agent = agent;
             state.L = callBack;
         }

@@ -16,7 +16,7 @@ namespace kwo170n {
 		/// <summary>
 		///  A strategy to write the rows.
 		/// </summary>
-		public override nid M(nLC reader, EgF table, ESn[] columns, niS options){
+		public override nid M(IResultCursor reader, EgF table, ESn[] columns, niS options){
 			// regular execute
 			DataTable schema;
 			DbCommand command=null;

@@ -19,7 +19,7 @@ namespace kwo170n {
 		/// <summary>
 		///  A strategy to write the rows.
 		/// </summary>
-		public override nid M(nLC reader, EgF table, ESn[] columns, niS options){
+		public override nid M(IResultCursor reader, EgF table, ESn[] columns, niS options){
 			// temporary table
 			object result=null;
 			DbCommand command=null;

@@ -14,7 +14,7 @@ namespace kwo170n
 		protected bool x;
 		protected internal RealDbDataAccess eaq;
 		protected internal npM ear;
-		public abstract nid M(nLC p0, EgF p1, ESn[] p2, niS p3);
+		public abstract nid M(IResultCursor p0, EgF p1, ESn[] p2, niS p3);
 		protected internal abstract string cz(EgF p0, ESn[] p1);
 
 		protected internal ETv(RealDbDataAccess b, npM c)
@@ -29,7 +29,7 @@ namespace kwo170n
 			x = b;
 		}
 
-		protected internal nid y(DbCommand command, DataTable table, nLC reader, ESn[] targetColumns, niS options)
+		protected internal nid y(DbCommand command, DataTable table, IResultCursor reader, ESn[] targetColumns, niS options)
 		{
 			nid result = new nid();
 

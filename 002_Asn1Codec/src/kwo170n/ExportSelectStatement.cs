@@ -50,9 +50,9 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 	/// Without an export provider this acts as a normal streaming select. With one, it creates the
 	/// target table, then inserts each source row in order and returns the summed affected count.
 	/// </summary>
-	protected internal override nLC td()
+	protected internal override IResultCursor td()
 	{
-		nLC source = base.td();
+		IResultCursor source = base.td();
 
 		if (Epn.jd(exportProvider))
 		{
@@ -82,7 +82,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 				parameters.u(i).H(source.GetValue(i));
 			}
 
-			nLC inserted = (nLC)connection.ExecuteQuery(insertStatement, parameters, 0);
+			IResultCursor inserted = (IResultCursor)connection.ExecuteQuery(insertStatement, parameters, 0);
 			rowsAffected += inserted.GetRowsAffected();
 		}
 		// Disconnect is skipped if any insert throws.

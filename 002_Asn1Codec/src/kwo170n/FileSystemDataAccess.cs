@@ -188,12 +188,12 @@ namespace kwo170n
       return this._connection.K != null ? this._connection.K.GetProcedureParameters(catalog, schema, table) as ESY[] : new ESY[0];
     }
 
-    public nLC PrepareQuery(ESa theQuery)
+    public IResultCursor PrepareQuery(ESa theQuery)
     {
-      return this._connection.K != null ? (nLC)this._connection.K.PrepareQuery(theQuery) : null;
+      return this._connection.K != null ? (IResultCursor)this._connection.K.PrepareQuery(theQuery) : null;
     }
 
-    public nLC ExecuteQuery(ESa theQuery, ESp parameters, int maxrows)
+    public IResultCursor ExecuteQuery(ESa theQuery, ESp parameters, int maxrows)
     {
       EFX conversationQuery = (EFX)theQuery.y();
       int AppliedRows = 0;
@@ -211,7 +211,7 @@ namespace kwo170n
         this.DropTable(conversationQuery.T());
       }
 
-      return this.CreateRowsAffectedResult(AppliedRows) as nLC;
+      return this.CreateRowsAffectedResult(AppliedRows) as IResultCursor;
     }
 
     public void TestConnection()
@@ -326,7 +326,7 @@ namespace kwo170n
       finally { System.Threading.Monitor.Exit(gaurd); }
     }
 
-    private nLC SelectRows(EFX theQuery)
+    private IResultCursor SelectRows(EFX theQuery)
     {
       EFC ResultSet = (EFC)theQuery.a();
       System.IConvertible tableName = ((ERE)ResultSet).E();
@@ -620,7 +620,7 @@ namespace kwo170n
   }
 
 
-  sealed class MemoryResultSet : nLC
+  sealed class MemoryResultSet : IResultCursor
   {
     private EdE.g m_Cursor = new EdE.g();
 
@@ -692,7 +692,7 @@ namespace kwo170n
       return m_Cursor.j.GetRowsAffected();
     }
 
-    public void AddNextPageWatcher(nTL ses)
+    public void AddNextPageWatcher(IPageWatcher ses)
     {
       m_Cursor.j.AddNextPageWatcher(ses);
     }

@@ -13,7 +13,7 @@ private int rowsAffected = 0;
 /// <summary>
 /// A read-only connection rejects modifications unless A.w() holds.
 /// </summary>
-protected internal override nLC td()
+protected internal override IResultCursor td()
 {
 	if (A.m("readonly", false) && !A.w())
 	{
@@ -33,12 +33,12 @@ protected internal override nLC td()
 	}
 	// The cache is refreshed after every modification so that later cached selects do not return
 	// stale rows.
-	rowsAffected = result is nLC ? ((nLC)result).GetRowsAffected() : 0;
+	rowsAffected = result is IResultCursor ? ((IResultCursor)result).GetRowsAffected() : 0;
 	UpdateCache();
 	nBB output;
 	try
 	{
-		output = new nBB(ReadRows((nLC)result), rowsAffected);
+		output = new nBB(ReadRows((IResultCursor)result), rowsAffected);
 	}
 	finally
 	{
@@ -46,7 +46,7 @@ protected internal override nLC td()
 		// outcome.
 		try
 		{
-			(result as nLC).Close();
+			(result as IResultCursor).Close();
 		}
 		catch (Exception)
 		{
@@ -69,7 +69,7 @@ protected internal override void tq()
 	base.tq();
 }
 
-protected internal override nLC tl(nLC c)
+protected internal override IResultCursor tl(IResultCursor c)
 {
 	c = base.tl(c);
 	nju results = new nju(A, x, R);
@@ -122,7 +122,7 @@ protected internal virtual bool ShouldReportResults()
 	return R != null && R.Z() != null && R.Z().D() != null;
 }
 
-private ng<IScriptItem> ReadRows(nLC data)
+private ng<IScriptItem> ReadRows(IResultCursor data)
 {
 	ng<IScriptItem> rows;
 	// An nau already holds its rows in memory, while other results are read row by row and every

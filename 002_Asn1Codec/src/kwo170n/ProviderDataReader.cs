@@ -46,7 +46,7 @@ namespace kwo170n
 		/// The reader starts open with no result loaded; LoadResult must run before HasRows,
 		/// ordinals and column types are valid.
 		/// </summary>
-		internal ProviderDataReader(kwo170n.nLC cursor, string sourceName)
+		internal ProviderDataReader(kwo170n.IResultCursor cursor, string sourceName)
 		{
 			state = new kwo170n.ProviderEventArgs.ReaderState();
 			state.EndOfData = false;

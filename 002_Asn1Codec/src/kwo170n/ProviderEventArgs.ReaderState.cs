@@ -7,7 +7,7 @@ namespace kwo170n {
 		/// </summary>
 		internal sealed class ReaderState
 		{
-			internal kwo170n.nLC Cursor;
+			internal kwo170n.IResultCursor Cursor;
 
 			internal bool EndOfData;
 

@@ -917,12 +917,12 @@ namespace kwo170n {
             return this.d;
         }
 
-        protected internal override nLC td()
+        protected internal override IResultCursor td()
         {
             nvH executor = A.mm();
             ESa command = new ESa(R, tk());
             int option = tt();
-            return (nLC)((nvp)(object)executor).ExecuteQuery(command, l, option);
+            return (IResultCursor)((nvp)(object)executor).ExecuteQuery(command, l, option);
         }
 
         protected internal override void tq()

@@ -135,7 +135,7 @@ namespace kwo170n
 			return j.h();
 		}
 
-		public void SetValues(nLC record)
+		public void SetValues(IResultCursor record)
 		{
 			BindValues(record, null);
 		}
@@ -145,7 +145,7 @@ namespace kwo170n
 			BindValues(null, reader);
 		}
 
-		private void BindValues(nLC record, IDataReader reader)
+		private void BindValues(IResultCursor record, IDataReader reader)
 		{
 			parameterLog = new EF();
 

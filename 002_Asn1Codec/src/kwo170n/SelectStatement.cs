@@ -17,7 +17,7 @@ public const int CacheModeCacheQueryResult = 3;
 
 protected internal int cacheMode = 0;
 
-protected internal abstract nLC ExecuteSourceQuery();
+protected internal abstract IResultCursor ExecuteSourceQuery();
 
 /// <summary>
 /// Auto-cache is applied only when no cache mode was set explicitly, the connection enables
@@ -75,10 +75,10 @@ protected internal override void tn()
 /// Chooses one data path. A metadata-only path returns an empty row set, then the cache is tried,
 /// and after that a source path is picked.
 /// </summary>
-protected internal override nLC td()
+protected internal override IResultCursor td()
 {
 	EFX query;
-	nLC result;
+	IResultCursor result;
 	if (npE.K(F) && !EuR.A.f(ESS.Qw, false))
 	{
 		query = BuildQuery();
@@ -115,7 +115,7 @@ protected internal override nLC td()
 	}
 	else if (cacheMode == CacheModeCacheQueryResult)
 	{
-		nLC data = ExecuteSourceQuery();
+		IResultCursor data = ExecuteSourceQuery();
 		// The result is not stored in the cache when the source is an EFZ accepted by Edd.T.
 		if (!(R.Q() is EFZ) || !Edd.T((EFZ)R.a()))
 		{
@@ -196,9 +196,9 @@ private void CacheTables(ERv<EgF> tables)
 /// Wraps the data so each row is written to the cache as it is read, and the cache is told whether
 /// the read succeeded. It returns the data unchanged when there is no cache or no named source.
 /// </summary>
-protected internal nLC StoreInCache(nuT cache, nLC data)
+protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 {
-	nLC result;
+	IResultCursor result;
 	if (cache != null && R.a() != null && !Epn.jd(((ERE)R.a()).E()))
 	{
 		string name = nwZ.w(((ERE)R.a()).E()) as string;
@@ -245,11 +245,11 @@ protected internal nLC StoreInCache(nuT cache, nLC data)
 	return result;
 }
 
-protected internal nLC ReadFromCache()
+protected internal IResultCursor ReadFromCache()
 {
 	nHk cacheManager = (nHk)A.mE();
 	object reader = cacheManager.ddv;
-	return (reader as nHR).C(this) as nLC;
+	return (reader as nHR).C(this) as IResultCursor;
 }
 
 protected internal EFX BuildQuery()

@@ -24,7 +24,7 @@ namespace kwo170n
 
 		protected internal bool StatementFlag;
 
-		protected internal nLC Results;
+		protected internal IResultCursor Results;
 
 		protected internal EgF QueryInfo;
 
@@ -58,7 +58,7 @@ namespace kwo170n
 
 		internal nvp CacheConnection;
 
-		protected internal abstract nLC ExecuteCore();
+		protected internal abstract IResultCursor ExecuteCore();
 
 		protected internal StatementBase()
 		{
@@ -76,7 +76,7 @@ namespace kwo170n
 			return null;
 		}
 
-		public virtual nLC Execute(ESp parameters)
+		public virtual IResultCursor Execute(ESp parameters)
 		{
 			Logger = Connection.GetLogger();
 			Parameters = parameters;
@@ -118,7 +118,7 @@ namespace kwo170n
 					ResolveQuery();
 				}
 				MarkStart();
-				nLC result = ExecuteCore();
+				IResultCursor result = ExecuteCore();
 				// A null result means the subclass does not support this query kind, and it is
 				// reported as an error.
 				if (result == null)
@@ -156,12 +156,12 @@ namespace kwo170n
 			{
 				nvH connection = Connection.mm();
 				var query = new ESa(Query, QueryFlags);
-				nLC prepared = null;
+				IResultCursor prepared = null;
 				// Preparing runs only when the AllowPreparedStatement connection property is true.
 				// Otherwise PreparedQuery stays null and Execute resolves the query on each call.
 				if (Epn.FV(Connection.GetConnectionProperty("AllowPreparedStatement"), false))
 				{
-					prepared = (connection as nvp).PrepareQuery(query) as nLC;
+					prepared = (connection as nvp).PrepareQuery(query) as IResultCursor;
 				}
 				if (prepared == null)
 				{
@@ -287,7 +287,7 @@ namespace kwo170n
 			{
 				// Errors while closing the prepared handle are ignored so that Close always
 				// finishes clearing its state.
-				var prepared = PreparedQuery.a() as nLC;
+				var prepared = PreparedQuery.a() as IResultCursor;
 				if (prepared != null)
 				{
 					try
@@ -441,7 +441,7 @@ namespace kwo170n
 			StartTime = kwo170n.E.T();
 		}
 
-		protected internal virtual nLC WrapResults(nLC results)
+		protected internal virtual IResultCursor WrapResults(IResultCursor results)
 		{
 			return results;
 		}

@@ -60,7 +60,7 @@ protected internal override void tq()
 /// <summary>
 /// One result holder is created per connection and reused, and each result set is appended to it.
 /// </summary>
-protected internal override nLC tl(nLC c)
+protected internal override IResultCursor tl(IResultCursor c)
 {
 	c = base.tl(c);
 	nju results = (nju)A.E();
@@ -73,12 +73,12 @@ protected internal override nLC tl(nLC c)
 	return c;
 }
 
-protected internal override nLC ExecuteSourceQuery()
+protected internal override IResultCursor ExecuteSourceQuery()
 {
 	nvp connection = (nvp)A.mm();
 	ESa statement = new ESa(R, tk());
 	int maxRows = tt();
-	return connection.ExecuteQuery(statement, l, maxRows) as nLC;
+	return connection.ExecuteQuery(statement, l, maxRows) as IResultCursor;
 }
 
 public override bool tG()

@@ -125,7 +125,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal override nLC td()
+		protected internal override IResultCursor td()
 		{
 			ERg statement = PrepareCacheTarget(R.FR() as ERg);
 			object cacheQuery = statement.nV();
@@ -167,10 +167,10 @@ namespace kwo170n
 			{
 				ReleaseLock(lockId);
 			}
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
-		protected internal override nLC tl(nLC C)
+		protected internal override IResultCursor tl(IResultCursor C)
 		{
 			long count = nLj.vn(C);
 			if (R.FR() != null)
@@ -276,7 +276,7 @@ namespace kwo170n
 			return statement;
 		}
 
-		private nLC OpenTransaction(string transactionId)
+		private IResultCursor OpenTransaction(string transactionId)
 		{
 			if (Epn.jd(transactionId))
 			{
@@ -299,10 +299,10 @@ namespace kwo170n
 				h.xx(3, "", RvB.J<string, string, string>("The transaction '", transactionId, "' is opened.", 'Ȩ', 542));
 			}
 			object result = new nBB(0);
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
-		private nLC CommitTransaction(string transactionId)
+		private IResultCursor CommitTransaction(string transactionId)
 		{
 			if (Epn.jd(transactionId))
 			{
@@ -329,10 +329,10 @@ namespace kwo170n
 				h.xx(3, "", RvB.J<string, string, string>("The transaction '", transactionId, "' is committed.", '̟', 809));
 			}
 			object result = new nBB(0);
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
-		private nLC RollbackTransaction(string transactionId)
+		private IResultCursor RollbackTransaction(string transactionId)
 		{
 			if (Epn.jd(transactionId))
 			{
@@ -359,10 +359,10 @@ namespace kwo170n
 				h.xx(3, "", RvB.J<string, string, string>("The transaction '", transactionId, "' is rollbacked.", '̖', 800));
 			}
 			object result = new nBB(0);
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
-		private nLC RenameTable(EgF table, string newName)
+		private IResultCursor RenameTable(EgF table, string newName)
 		{
 			bool valid = table != null && !Epn.jd(table.f()) && !Epn.jd(newName);
 			if (!valid)
@@ -385,7 +385,7 @@ namespace kwo170n
 				{
 					h.xx(3, "", RvB.J<string, string, string>("Executed SQL: '", query.y().C(), "'.", 'ɚ', 620));
 				}
-				result = rows as nLC;
+				result = rows as IResultCursor;
 			}
 			catch (Exception ex)
 			{
@@ -395,10 +395,10 @@ namespace kwo170n
 				}
 				throw;
 			}
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
-		private nLC ExecuteSourceQuery(string sql, ESp parameters, int mode)
+		private IResultCursor ExecuteSourceQuery(string sql, ESp parameters, int mode)
 		{
 			nvH command = new nLT().lV(A, 1, sql);
 			nLX statement = command as nLX;
@@ -408,10 +408,10 @@ namespace kwo170n
 			}
 			statement.v(mode);
 			object result = statement.tA(parameters);
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
-		private nLC WriteToCache()
+		private IResultCursor WriteToCache()
 		{
 			nuF transfer = GetBulkTransfer();
 			ERg statement = R.FR() as ERg;
@@ -430,12 +430,12 @@ namespace kwo170n
 			if (transformer != null)
 			{
 				EFX target = new EFX(sql, (ERE)cacheQuery, EgZ.y);
-				source = new nLi(transformer, target, (nLC)source);
+				source = new nLi(transformer, target, (IResultCursor)source);
 			}
 			object result;
 			try
 			{
-				object summary = transfer.Write(source as nLC, statement.nk(), ddk);
+				object summary = transfer.Write(source as IResultCursor, statement.nk(), ddk);
 				result = CreateCacheResult((nid)summary, A);
 			}
 			catch (Exception ex)
@@ -450,19 +450,19 @@ namespace kwo170n
 			{
 				try
 				{
-					if (source as nLC != null)
+					if (source as IResultCursor != null)
 					{
-						((nLC)source).Close();
+						((IResultCursor)source).Close();
 					}
 				}
 				catch (Exception)
 				{
 				}
 			}
-			return (nLC)result;
+			return (IResultCursor)result;
 		}
 
-		public nLC T()
+		public IResultCursor T()
 		{
 			ERg statement = R.FR() as ERg;
 			object result;
@@ -473,13 +473,13 @@ namespace kwo170n
 				if (!(columns is ESn[]) || ((ESn[])columns).Length < 1)
 				{
 					result = new nBB(0);
-					return result as nLC;
+					return result as IResultCursor;
 				}
 			}
 			catch (Exception)
 			{
 				result = new nBB(0);
-				return result as nLC;
+				return result as IResultCursor;
 			}
 			nuF transfer = GetBulkTransfer();
 			object deleteQuery = statement.nV();
@@ -490,7 +490,7 @@ namespace kwo170n
 			object source = ExecuteSourceQuery(sql, l, F);
 			try
 			{
-				object summary = transfer.Write((nLC)source, statement.nk(), ddk);
+				object summary = transfer.Write((IResultCursor)source, statement.nk(), ddk);
 				result = new nBB(((nid)summary).R);
 			}
 			catch (Exception ex)
@@ -505,16 +505,16 @@ namespace kwo170n
 			{
 				try
 				{
-					if ((nLC)source != null)
+					if ((IResultCursor)source != null)
 					{
-						((nLC)source).Close();
+						((IResultCursor)source).Close();
 					}
 				}
 				catch (Exception)
 				{
 				}
 			}
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
 		private string AcquireLock()
@@ -626,7 +626,7 @@ namespace kwo170n
 }
 namespace kwo170n
 {
-	internal sealed class nLi : nLC
+	internal sealed class nLi : IResultCursor
 	{
 		private EFX target;
 
@@ -642,7 +642,7 @@ namespace kwo170n
 
 		private EMB.t cursor = new EMB.t();
 
-		public nLi(nSk transformer, EFX target, nLC reader)
+		public nLi(nSk transformer, EFX target, IResultCursor reader)
 		{
 			this.target = target;
 			this.transformer = transformer;
@@ -747,7 +747,7 @@ namespace kwo170n
 			return cursor.T.GetRowsAffected();
 		}
 
-		public void AddNextPageWatcher(nTL watcher)
+		public void AddNextPageWatcher(IPageWatcher watcher)
 		{
 		}
 

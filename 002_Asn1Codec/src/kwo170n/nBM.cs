@@ -10,7 +10,7 @@ namespace kwo170n
 	{
 		private Ha.aaj state;
 
-		public nBM(nvL connection, nLC resultSet)
+		public nBM(nvL connection, IResultCursor resultSet)
 		{
 			state = new Ha.aaj();
 			state.r = new nin();
@@ -98,7 +98,7 @@ namespace kwo170n
 			string sql = BuildUpdateSql(table.f(), state.q.GetMetadata(), pendingRow);
 			nLX statement = (nLX)new nLT().lV(state.L, 1, sql);
 			ESp parameters = BuildUpdateParameters(pendingRow, columns, state.q.GetMetadata());
-			nLC result = statement.tA(parameters) as nLC;
+			IResultCursor result = statement.tA(parameters) as IResultCursor;
 			// The pending edits are cleared only when a row was updated; otherwise they stay for a
 			// retry.
 			if (result != null && result.GetRowsAffected() > 0)
@@ -143,7 +143,7 @@ namespace kwo170n
 			string sql = BuildSelectSql(table.f(), metadata);
 			nLX statement = (nLX)new nLT().lV(state.L, 1, sql);
 			ESp parameters = BuildKeyParameters(row, columns, metadata);
-			nLC result = statement.tA(parameters) as nLC;
+			IResultCursor result = statement.tA(parameters) as IResultCursor;
 			try
 			{
 				if (result.Next())

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal partial class nBu : nLC
+	internal partial class nBu : IResultCursor
 	{
 		private int rowIndex;
 
@@ -94,7 +94,7 @@ namespace kwo170n
 			return -1;
 		}
 
-		public void AddNextPageWatcher(nTL watcher)
+		public void AddNextPageWatcher(IPageWatcher watcher)
 		{
 		}
 	}

@@ -26,7 +26,7 @@ namespace kwo170n
         }
 
         // Execute and return Result.
-        protected internal override nLC td()
+        protected internal override IResultCursor td()
         {
             EFX c = (EFX)base.R;
             // ae is true only for EFZ or EFd statement nodes, and tl uses it to decide whether to
@@ -105,11 +105,11 @@ namespace kwo170n
                             new object[] { nLX.m().qf(query.nV()) });
             } // else
 
-            return (nLC)z;
+            return (IResultCursor)z;
         } // execute()
 
         // Process results.
-        protected internal override nLC tl(nLC result)
+        protected internal override IResultCursor tl(IResultCursor result)
         {
             // The row count is read before base.tl runs and before the result may be closed.
             int count = result.GetRowsAffected();

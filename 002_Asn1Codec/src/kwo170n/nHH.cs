@@ -57,7 +57,7 @@ namespace kwo170n
 			public ct(nvL connection)
 			{
 				this.connection = connection;
-				this.functionColumns.R = new nn<string, nSa>();
+				this.functionColumns.R = new nn<string, IComputedColumn>();
 			}
 
 			public void w(EFZ query)
@@ -90,12 +90,12 @@ namespace kwo170n
 				}
 			}
 
-			public nSa tk(string name)
+			public IComputedColumn tk(string name)
 			{
 				string key = Epn.Kb(name) as string;
 				if (nQi.b<object, Hashtable>(this.functionColumns.R, key, 987, '\u03DF'))
 				{
-					return (nSa)this.functionColumns.R.e(key);
+					return (IComputedColumn)this.functionColumns.R.e(key);
 				}
 				return null;
 			}
@@ -216,7 +216,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal override nLC td()
+		protected internal override IResultCursor td()
 		{
 			if (this.R.a() != null)
 			{
@@ -228,7 +228,7 @@ namespace kwo170n
 		/// <summary>
 		/// After base processing, the result is recorded through PM on the connection.
 		/// </summary>
-		protected internal override nLC tl(nLC result)
+		protected internal override IResultCursor tl(IResultCursor result)
 		{
 			result = base.tl(result);
 			nju entry = new nju(this.A, this.g(), this.R);
@@ -237,10 +237,10 @@ namespace kwo170n
 			return result;
 		}
 
-		private nLC ExecuteDirect()
+		private IResultCursor ExecuteDirect()
 		{
 			object result = this.GetConnection().ExecuteQuery(new ESa(this.R, this.dcy), base.l, this.F);
-			return (nLC)result;
+			return (IResultCursor)result;
 		}
 
 		/// <summary>
@@ -248,7 +248,7 @@ namespace kwo170n
 		/// filtered, then limits applied, then the schema rewritten. Each step works on a copy made
 		/// by nY.
 		/// </summary>
-		private nLC ExecuteCached()
+		private IResultCursor ExecuteCached()
 		{
 			this.tj();
 			// A cached query cannot be resolved if no table has any columns.
@@ -260,7 +260,7 @@ namespace kwo170n
 			EFX query = nHH.ApplyFunctionFilter(this.parsedQuery, this.functionFilter);
 			query = nHH.ApplyLimit(query, this.queryLimits.T, this.queryLimits.D);
 			query = nHH.ApplySchema(query, this.A.GetConnectionProperty("cacheschema"));
-			nLC result = (nLC)this.GetConnection().ExecuteQuery(new ESa(query, 1), base.l, this.F);
+			IResultCursor result = (IResultCursor)this.GetConnection().ExecuteQuery(new ESa(query, 1), base.l, this.F);
 			// Columns are mapped back using the query before filtering, so JSON functions stay in
 			// the result query.
 			ERE resultQuery = this.BuildResultQuery((EFZ)(object)this.parsedQuery.Q(), result.GetMetadata());

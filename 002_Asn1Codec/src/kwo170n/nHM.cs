@@ -62,7 +62,7 @@ namespace kwo170n
             return dr;
         }
 
-        protected internal override nLC tl(nLC schemaStatement)
+        protected internal override IResultCursor tl(IResultCursor schemaStatement)
         {
             schemaStatement = base.tl(schemaStatement);
             // After the base processing, the statement is wrapped in an nju and handed to A.PM for
@@ -75,7 +75,7 @@ namespace kwo170n
 
         // Get a result set from the current execution.
         /// <exception cref="ua"> in case of failure.</exception>
-        protected internal nLC a(nuT source, string sql, System.Data.IDataReader dr)
+        protected internal IResultCursor a(nuT source, string sql, System.Data.IDataReader dr)
         {
             object dbEnum;
             try
@@ -89,7 +89,7 @@ namespace kwo170n
                 throw nvB.C(e);
             }
 
-            return (nLC)dbEnum;
+            return (IResultCursor)dbEnum;
         }
     } // nHM
 }

@@ -82,7 +82,7 @@ namespace kwo170n {
 			return this.state.W.e(RLO.T<string>(table, 972, '\u03EB')) as nHg;
 		}
 
-		public nLC C(nLX query) {
+		public IResultCursor C(nLX query) {
 			return this.y(0, query);
 		}
 
@@ -90,7 +90,7 @@ namespace kwo170n {
 		/// Returns null whenever the cache cannot answer, so the caller must then run the query
 		/// itself.
 		/// </summary>
-		public nLC y(int mode, nLX query) {
+		public IResultCursor y(int mode, nLX query) {
 			if (this.IsNotCacheable(query)) {
 				return null;
 			}
@@ -98,7 +98,7 @@ namespace kwo170n {
 			if (result == null) {
 				return null;
 			}
-			return (nLC)result;
+			return (IResultCursor)result;
 		}
 
 		/// <summary>
@@ -170,11 +170,11 @@ namespace kwo170n {
 					} else {
 						obj = (cacheType as nHk).T((string)null, this.state.J, (cacheStatement as EFX).FR(), parameters as ESp);
 					}
-					num = (obj as nLC).GetRowsAffected();
+					num = (obj as IResultCursor).GetRowsAffected();
 				} finally {
-					if (obj as nLC != null) {
+					if (obj as IResultCursor != null) {
 						try {
-							(obj as nLC).Close();
+							(obj as IResultCursor).Close();
 						} catch (Exception ex) {
 						}
 					}

@@ -9,7 +9,7 @@ namespace kwo170n
         /// Passes true for the alternate-name flag. The UY override below maps by position and does
         /// not read that flag.
         /// </summary>
-        public nHa(nLC lC, ERE e, nvL V) : base(lC, e, V, true) { }
+        public nHa(IResultCursor lC, ERE e, nvL V) : base(lC, e, V, true) { }
 
         /// <summary>
         /// Columns are mapped by ordinal: entry i points at result column i. EFR columns get -1 so
@@ -41,18 +41,18 @@ namespace kwo170n
         /* 
          * We don't need to hold a dataQuery here since this class is always initialized from one existing.
          */
-        protected internal nLC R;
+        protected internal IResultCursor R;
 
         protected internal cn[] K;
 
         private bool useAlternateName;
 
-        public nHY(nLC lC, ERE e, nvL V)
+        public nHY(IResultCursor lC, ERE e, nvL V)
             : this(lC, e, V, false)
         {
         }
 
-        public nHY(nLC lC, ERE e, nvL V, bool D)
+        public nHY(IResultCursor lC, ERE e, nvL V, bool D)
             :
             base(e, V, null)
         {
@@ -62,7 +62,7 @@ namespace kwo170n
             UY();
         }
 
-        public override void AddNextPageWatcher(nTL n)
+        public override void AddNextPageWatcher(IPageWatcher n)
         {
             R.AddNextPageWatcher(n);
         }

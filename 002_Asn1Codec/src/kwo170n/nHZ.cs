@@ -28,7 +28,7 @@ namespace kwo170n {
     /// Fails when no cache is configured, and every path out of the try ends in the finally
     /// cleanup.
     /// </summary>
-    protected internal override nLC td() {
+    protected internal override IResultCursor td() {
       object mE = this.A.mE();
       if ((mE as nHk).ddt == null)
         throw npu.T("ExecutionException", "Cannot execute command: Cache has not been configured.", new object[0]);

@@ -6,7 +6,7 @@ namespace kwo170n
     internal sealed class nHi : nHM
     {
         // Execute and return Result.
-        protected internal override nLC td()
+        protected internal override IResultCursor td()
         {
             object transformValue_000;
 
@@ -51,7 +51,7 @@ namespace kwo170n
                 transformValue_000 = ((nHk)dbConnection).s(null, (nuT)validatedDatabaseConnection, (tmp as EFX).FR(), l ?? new ESp());
             }
 
-            return (nLC)transformValue_000;
+            return (IResultCursor)transformValue_000;
         } // execute()
 
         internal static void W<T0, T1>(T0 document, T1 source, int first, int second) where T0 : System.Xml.XmlDocument where T1 : class

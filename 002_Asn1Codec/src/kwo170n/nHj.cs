@@ -6,7 +6,7 @@ namespace kwo170n
 	/// Base class for result sets. It builds per-column metadata from the query, and its subclasses
 	/// supply the values through xl.
 	/// </summary>
-	public abstract class nHj : nLC
+	public abstract class nHj : IResultCursor
 	{
 		internal sealed class d
 		{
@@ -51,7 +51,7 @@ namespace kwo170n
 
 		public abstract nHj Ul();
 
-		public abstract void AddNextPageWatcher(nTL watcher);
+		public abstract void AddNextPageWatcher(IPageWatcher watcher);
 
 		protected internal nHj(ERE query, nvL connection, nLX owner)
 		{

@@ -439,7 +439,7 @@ namespace kwo170n
         /// <param name="criteria"></param>
         /// <param name="parameters"></param>
         /// <returns>IDataReader</returns>
-        public nLC s(string queryId, nuT cache, ERg criteria, ESp parameters)
+        public IResultCursor s(string queryId, nuT cache, ERg criteria, ESp parameters)
         {
             object owner = connection.mE();
             object result;
@@ -483,7 +483,7 @@ namespace kwo170n
                 }
             }
 
-            return result as nLC;
+            return result as IResultCursor;
         }
 
 
@@ -495,7 +495,7 @@ namespace kwo170n
         /// <param name="criteria"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public nLC T(string queryId, nuT cache, ERg criteria, ESp parameters)
+        public IResultCursor T(string queryId, nuT cache, ERg criteria, ESp parameters)
         {
             int rowsAffected = 0;
             object builder = nTw.P();
@@ -514,12 +514,12 @@ namespace kwo170n
 
                 bool dropMissing = !criteria.nG() && (cache.N().dmd || criteria.nq());
                 bool cacheSchema = criteria.nd() || cache.N().w;
-                cache.S(table as EgF, ((nLX) command).tY().Q(), ((nLC) reader).GetMetadata(), dropMissing, cacheSchema);
+                cache.S(table as EgF, ((nLX) command).tY().Q(), ((IResultCursor) reader).GetMetadata(), dropMissing, cacheSchema);
 
                 int count = 0;
-                while (((nLC) reader).Next())
+                while (((IResultCursor) reader).Next())
                 {
-                    cache.K((nLC) reader);
+                    cache.K((IResultCursor) reader);
                     // Only rows for which the cache reports a nonzero result are counted as
                     // affected.
                     if (cache.K() > 0)
@@ -540,7 +540,7 @@ namespace kwo170n
             {
                 if (reader != null)
                 {
-                    ((nLC) reader).Close();
+                    ((IResultCursor) reader).Close();
                 }
             }
             return new nBB(rowsAffected);
@@ -1661,7 +1661,7 @@ namespace kwo170n
         /// Opens a cache transaction on a new cache database owned by the given connection and
         /// registers it under its id. Ids must be non-empty and not already open.
         /// </summary>
-        private nLC BeginCacheTransaction(nHk owner, ERg criteria)
+        private IResultCursor BeginCacheTransaction(nHk owner, ERg criteria)
         {
             if (criteria.nF() == null || aR.h<string>(criteria.nF(), '˂', 'ʧ') <= 0)
             {
@@ -1687,7 +1687,7 @@ namespace kwo170n
             return new nBB(0);
         }
 
-        private nLC CommitCacheTransaction(ERg criteria)
+        private IResultCursor CommitCacheTransaction(ERg criteria)
         {
             if (criteria.nF() == null || aR.h<string>(criteria.nF(), '̼', '͙') <= 0)
             {
@@ -1713,7 +1713,7 @@ namespace kwo170n
             return new nBB(0);
         }
 
-        private nLC RollbackCacheTransaction(ERg criteria)
+        private IResultCursor RollbackCacheTransaction(ERg criteria)
         {
             if (criteria.nF() == null || aR.h<string>(criteria.nF(), 'ç', '\u0082') <= 0)
             {
@@ -1755,7 +1755,7 @@ namespace kwo170n
         /// one pass over the reader. The cache is always finished with cache.P(!rolledBack), and
         /// the reader is always closed, whether the run succeeds or throws.
         /// </summary>
-        private nLC ReplicateQuery(string queryId, nuT cache, ERg criteria, ESp parameters)
+        private IResultCursor ReplicateQuery(string queryId, nuT cache, ERg criteria, ESp parameters)
         {
             int cachedRows = 0;
             object table = criteria.nk();
@@ -1766,7 +1766,7 @@ namespace kwo170n
             ((nTw) builder).S(criteria.nV());
             object sql = (builder as nTw).L();
 
-            nLC reader = OpenReader(sql as string, parameters,
+            IResultCursor reader = OpenReader(sql as string, parameters,
                 criteria.no() ? 2 : 0);
 
             niL properties = wI();
@@ -1981,7 +1981,7 @@ namespace kwo170n
             return new nBB(cachedRows);
         }
 
-        private nLC OpenReader(string sql, ESp parameters, int mode)
+        private IResultCursor OpenReader(string sql, ESp parameters, int mode)
         {
             object command = new nLT().lV(connection, 1, sql);
             if (command is naZ)
@@ -1994,14 +1994,14 @@ namespace kwo170n
 
             object reader =
                 ((nLX) command).tA(parameters);
-            return reader as nLC;
+            return reader as IResultCursor;
         }
 
         /// <summary>
         /// A reader that already carries a statement supplies it directly. Otherwise the SQL is
         /// parsed, and the parsed statement is resolved against the reader's metadata.
         /// </summary>
-        private ERE BuildStatement(string sql, nLC reader)
+        private ERE BuildStatement(string sql, IResultCursor reader)
         {
             EEa statement;
             if (reader is nHj)

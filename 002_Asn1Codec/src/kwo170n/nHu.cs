@@ -6,7 +6,7 @@ namespace kwo170n
     internal sealed class nHu : nHM
     {
         // Execute and return Result.
-        protected internal override nLC td()
+        protected internal override IResultCursor td()
         {
             var cacheDb = A.mE();
 
@@ -32,7 +32,7 @@ namespace kwo170n
                 F = 0;
                 object dr = y(validatedDatabaseConnection as nuT, (tmp as EFX).Fu().r(), F);
                 object result = this.a((nuT)validatedDatabaseConnection, (string)exec, dr as System.Data.IDataReader);
-                return result as nLC;
+                return result as IResultCursor;
             }
             catch (System.Exception e)
             {

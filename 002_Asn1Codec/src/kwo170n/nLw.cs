@@ -16,7 +16,7 @@ namespace kwo170n
         /// columns from the qualified wildcards that u collected. Non-wildcard items are kept in
         /// their original position.
         /// </summary>
-        public static EFX B(EFX statement, nLC provider)
+        public static EFX B(EFX statement, IResultCursor provider)
         {
             object ret;
             if (statement.a() != null)
@@ -432,7 +432,7 @@ namespace kwo170n
         /// unqualified wildcard with one qualified wildcard per source table (the first table, then
         /// each join). Returns an empty map when select is null or select.Q() is false.
         /// </summary>
-        public static nn<string, npw> u(EFC select, nLC provider, ng<ERj> outColumns)
+        public static nn<string, npw> u(EFC select, IResultCursor provider, ng<ERj> outColumns)
         {
             nn<string, npw> ret = new nn<string, npw>();
             int j;

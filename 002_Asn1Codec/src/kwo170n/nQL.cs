@@ -7,9 +7,9 @@ namespace kwo170n;
 /// </summary>
 internal sealed class nQL : nLX
 {
-	protected internal override nLC td()
+	protected internal override IResultCursor td()
 	{
 		ESa esa = new ESa(R, dcy);
-		return A.mm().ExecuteQuery(esa, l, F) as nLC;
+		return A.mm().ExecuteQuery(esa, l, F) as IResultCursor;
 	}
 }

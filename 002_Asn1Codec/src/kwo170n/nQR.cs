@@ -16,11 +16,11 @@ internal class nQR : nQE
 		return (EFX)k;
 	}
 
-	protected internal override nLC td()
+	protected internal override IResultCursor td()
 	{
 		// K is set by D only when a key selection query could be built; a null K means the
 		// statement runs as written.
-		nLC result = ((K != null) ? ExecuteForSelectedKeys() : base.td());
+		IResultCursor result = ((K != null) ? ExecuteForSelectedKeys() : base.td());
 		return result;
 	}
 
@@ -192,7 +192,7 @@ internal class nQR : nQE
 		return (query == null) ? null : EFX.m(query);
 	}
 
-	private nLC RunQuery(EFX query, ESp parameters)
+	private IResultCursor RunQuery(EFX query, ESp parameters)
 	{
 		EEQ statement = query.Q();
 		// The query is rewritten through the writer so it reaches the executor in its final text
@@ -200,7 +200,7 @@ internal class nQR : nQE
 		query = EFX.m(nTw.P().qf(statement as ERE));
 		nvH executor = A.mm();
 		ESa esa = new ESa(query, tk());
-		return (executor as nvp).ExecuteQuery(esa, parameters, tt()) as nLC;
+		return (executor as nvp).ExecuteQuery(esa, parameters, tt()) as IResultCursor;
 	}
 
 	/// <summary>
@@ -438,10 +438,10 @@ internal class nQR : nQE
 	/// The key reader is closed and K cleared even on failure, so the next call starts without a
 	/// stale key query.
 	/// </summary>
-	private nLC ExecuteForSelectedKeys()
+	private IResultCursor ExecuteForSelectedKeys()
 	{
-		nLC keys = null;
-		nLC result;
+		IResultCursor keys = null;
+		IResultCursor result;
 		try
 		{
 			keys = RunQuery((EFX)K, l as ESp);
@@ -458,7 +458,7 @@ internal class nQR : nQE
 		return result;
 	}
 
-	private nLC ExecuteWithTempTable(nLC keys)
+	private IResultCursor ExecuteWithTempTable(IResultCursor keys)
 	{
 		nLB tempStore = A.y() as nLB;
 		try
@@ -506,7 +506,7 @@ internal class nQR : nQE
 		}
 	}
 
-	private nLC ExecuteForEachRow(nLC keys, ng<object> pending)
+	private IResultCursor ExecuteForEachRow(IResultCursor keys, ng<object> pending)
 	{
 		ESn[] metadata = keys.GetMetadata();
 		ERv<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
@@ -573,7 +573,7 @@ internal class nQR : nQE
 				rowParameters.Add(item);
 				eF.l("=").l(FLZ.B("@", text, '\u0004', 20));
 			}
-			nLC result = RunQuery(EFX.m(nXk.Y<object>(eF, 796, '͑') as string), rowParameters);
+			IResultCursor result = RunQuery(EFX.m(nXk.Y<object>(eF, 796, '͑') as string), rowParameters);
 			num += result.GetRowsAffected();
 		}
 		return new nBB(num);

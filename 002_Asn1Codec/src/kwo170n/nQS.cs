@@ -17,7 +17,7 @@ internal sealed class nQS : nLX
 		statement.WG(context);
 	}
 
-	protected internal override nLC td()
+	protected internal override IResultCursor td()
 	{
 		nju cache = A.E() as nju;
 		if (cache == null)

@@ -6,7 +6,7 @@ namespace kwo170n
 {
   internal sealed class nQT : nQk
   {
-    protected internal override nLC td()
+    protected internal override IResultCursor td()
     {
       // The cache path is tried only when d is not 1 and y() allows it; any exception from it is
       // logged and the query then runs directly through Wh().
@@ -14,25 +14,25 @@ namespace kwo170n
       {
         try
         {
-          return (nLC)this.f();
+          return (IResultCursor)this.f();
         }
         catch (Exception ex)
         {
           this.A.et(npi.E("Cache failed: {0}", new object[] { Epn.FK(ex) }), 1);
         }
       }
-      return (nLC)this.Wh();
+      return (IResultCursor)this.Wh();
     }
 
     /// <summary>
     /// Passes the result through unchanged.
     /// </summary>
-    protected internal override nLC tl(nLC y)
+    protected internal override IResultCursor tl(IResultCursor y)
     {
       object obj;
-      obj = (nLC)y;
+      obj = (IResultCursor)y;
 
-      return obj as nLC;
+      return obj as IResultCursor;
     }
 
     internal static IList M(int seed, short salt)

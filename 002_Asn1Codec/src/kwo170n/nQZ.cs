@@ -410,7 +410,7 @@ return result as ESY[];
 /// CREATE, DROP and ALTER TABLE are routed to sys_tables.rsd. A select (kind 1 and u() false) goes
 /// to sys_data.rsd, and everything else goes to sys_call.rsd.
 /// </summary>
-public override nLC ExecuteQuery(ESa query,ESp parameters,int options){
+public override IResultCursor ExecuteQuery(ESa query,ESp parameters,int options){
 object result=null;
 object statement=query.y();
 // Parameter values are bound into the statement unless npE.K(options) says otherwise; dates are
@@ -434,10 +434,10 @@ Hashtable scriptParameters=new njY(j).K(statement as EFX,kind,parameters);
 ((nk)scriptParameters).R("Table",table);
 result=base.o(query,parameters,options,scriptPath,(nk)scriptParameters);
 }
-// Any path that produced no nLC, including the table DDL paths, is retried on the lower provider
+// Any path that produced no IResultCursor, including the table DDL paths, is retried on the lower provider
 // when one exists.
-if(result as nLC==null&&this.Y!=null){result=this.Y.ExecuteQuery(query,parameters,options);}
-return result as nLC;
+if(result as IResultCursor==null&&this.Y!=null){result=this.Y.ExecuteQuery(query,parameters,options);}
+return result as IResultCursor;
 }// ExecuteQuery
 
 /// <summary>
@@ -500,9 +500,9 @@ j.et(vk.L(ex),0);
 }// Disconnect
 
 /// <summary>Internal used for sub Providers.</summary>
-protected virtual nLC o(ESa query,ESp parameters,int options,string scriptPath,nk scriptParameters){
+protected virtual IResultCursor o(ESa query,ESp parameters,int options,string scriptPath,nk scriptParameters){
 object result=base.o(query,parameters,options,scriptPath,scriptParameters);
-return (nLC)result;
+return (IResultCursor)result;
 }// SendQuery
 
 /// <summary>

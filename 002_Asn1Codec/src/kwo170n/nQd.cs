@@ -8,10 +8,10 @@ namespace kwo170n;
 /// </summary>
 internal sealed class nQd : nQk
 {
-	protected internal override nLC Wh()
+	protected internal override IResultCursor Wh()
 	{
 		nvH executor = A.mm();
 		ESa esa = new ESa(R, tk());
-		return (executor as nvp).ExecuteQuery(esa, l, tt()) as nLC;
+		return (executor as nvp).ExecuteQuery(esa, l, tt()) as IResultCursor;
 	}
 }

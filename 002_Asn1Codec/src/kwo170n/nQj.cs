@@ -53,11 +53,11 @@ namespace kwo170n
       }
     }
 
-    protected internal override nLC td()
+    protected internal override IResultCursor td()
     {
       object provider = this.A.mE();
       object y = ((nHk)provider).y();
-      return (nLC)((nwF)y).ExecuteQuery(new ESa(this.R, this.dcy), this.l, this.F);
+      return (IResultCursor)((nwF)y).ExecuteQuery(new ESa(this.R, this.dcy), this.l, this.F);
     }
 
     internal static void Q<T0>(T0 adapter, int batchSize, char seedA, char seedB) where T0 : DbDataAdapter

@@ -5,13 +5,13 @@ namespace kwo170n
 {
   internal sealed class nQp : nLX
   {
-    protected internal override nLC td()
+    protected internal override IResultCursor td()
     {
       object request = new ESa(this.R, this.dcy);
       // Runs the stored statement and parameters directly through the data source's query
       // executor, with no cache path.
       object result = base.A.mm().ExecuteQuery(request as ESa, this.l, this.F);
-      return result as nLC;
+      return result as IResultCursor;
     }
 
     internal static byte[] A<T0, T1>(T0 algorithm, T1 stream, char seedA, char seedB)

@@ -287,7 +287,7 @@ return new ESY[]{};
 }
 }
 
-public override nLC ExecuteQuery(ESa query,ESp connectionProperties,int methodtype) {
+public override IResultCursor ExecuteQuery(ESa query,ESp connectionProperties,int methodtype) {
 EFX sc = query.y() as EFX;
 // This check runs before any script is resolved, so an update against a GET-only view fails before
 // any work is done.
@@ -350,14 +350,14 @@ catch (Exception) {
 if (runScript) {
 njY sys = new njY(j);
 nk sysHeaders = (nk) sys.K(sc,rst,connectionProperties);
-nLC schema = base.o(query,connectionProperties,methodtype,fullpath,sysHeaders) as nLC;
+IResultCursor schema = base.o(query,connectionProperties,methodtype,fullpath,sysHeaders) as IResultCursor;
 return schema;
 }
 }
 // Queries with no local schema, or whose .rsd declared no methods, go to the underlying driver, or
 // return null when there is none.
 if (this.Y != null) {
-nLC ret = this.Y.ExecuteQuery(query,connectionProperties,methodtype);
+IResultCursor ret = this.Y.ExecuteQuery(query,connectionProperties,methodtype);
 return ret;
 }
 return null;

@@ -98,7 +98,7 @@ internal sealed class nQv : nQk
 		throw new ua("", npu.f("The table '{0}' was not found in the metadata database.", new object[] { tableName }) as string);
 	}
 
-	protected internal override nLC td()
+	protected internal override IResultCursor td()
 	{
 		if (fallback.o)
 		{

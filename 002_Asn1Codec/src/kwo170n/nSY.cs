@@ -247,25 +247,25 @@ namespace kwo170n
         internal const string dz = "Required";
 
         internal const string uT = "Value";
-        private static nSa directionConverter;
+        private static IComputedColumn directionConverter;
 
-        private static nSa tableTypeConverter;
+        private static IComputedColumn tableTypeConverter;
 
-        private static nSa numericPrecisionConverter;
+        private static IComputedColumn numericPrecisionConverter;
 
-        private static nSa numericScaleConverter;
+        private static IComputedColumn numericScaleConverter;
 
-        private static nSa datetimePrecisionConverter;
+        private static IComputedColumn datetimePrecisionConverter;
 
-        private static nSa parameterPrecisionConverter;
+        private static IComputedColumn parameterPrecisionConverter;
 
-        private static nSa parameterScaleConverter;
+        private static IComputedColumn parameterScaleConverter;
 
-        private static nSa parameterDatetimePrecisionConverter;
+        private static IComputedColumn parameterDatetimePrecisionConverter;
 
-        private static nSa characterLengthConverter;
+        private static IComputedColumn characterLengthConverter;
 
-        private static nSa characterSetConverter;
+        private static IComputedColumn characterSetConverter;
 
         internal static nvn dan;
 
@@ -681,12 +681,12 @@ namespace kwo170n
 
         internal static object i(object reader, string columnName, int row)
         {
-            nLC dataReader = reader as nLC;
+            IResultCursor dataReader = reader as IResultCursor;
             if (dataReader != null)
             {
                 npw metadata = new npw(dataReader.GetMetadata());
                 // An index of -1 means the column was not found, and then null is returned. A
-                // reader that is not nLC also yields null.
+                // reader that is not IResultCursor also yields null.
                 int index = metadata.B(columnName, (string)null);
                 if (index > -1)
                 {
@@ -696,7 +696,7 @@ namespace kwo170n
             return null;
         }
 
-        internal static DataTable ek(nLC reader, string tableName)
+        internal static DataTable ek(IResultCursor reader, string tableName)
         {
             DataTable result = new DataTable();
             nFj.HP.c<DataTable, string>(result, tableName, '>', 104);

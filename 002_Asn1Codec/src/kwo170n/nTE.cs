@@ -265,7 +265,7 @@ namespace kwo170n
 		/// With no next connector the command is kept and null is returned, so ExecuteQuery later
 		/// reads the kept command instead of its own argument.
 		/// </summary>
-		public nLC PrepareQuery(ESa cmd)
+		public IResultCursor PrepareQuery(ESa cmd)
 		{
 			object result = null;
 			bool flag = this.state.X == null;
@@ -282,14 +282,14 @@ namespace kwo170n
 				result = null;
 			}
 
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
 		/// <summary>
 		/// Only a kept command makes row output happen; an insert is written either way. Returns 1
 		/// whatever was written.
 		/// </summary>
-		public nLC ExecuteQuery(ESa cmd, ESp rows, int iRows)
+		public IResultCursor ExecuteQuery(ESa cmd, ESp rows, int iRows)
 		{
 			// The kept command takes priority over cmd, so once PrepareQuery stores one, every
 			// later call uses it.
@@ -316,7 +316,7 @@ namespace kwo170n
 				}
 			}
 
-			var result = (nLC)new nBB(1);
+			var result = (IResultCursor)new nBB(1);
 			return result;
 		}
 

@@ -9,7 +9,7 @@ namespace kwo170n
     /// EHp from the wrapped connection it retries the operation once, but only when initiate
     /// mode is not OFF.
     /// </summary>
-    internal class nTH : nTv, nTL
+    internal class nTH : nTv, IPageWatcher
     {
         public const string dfq = "initiateoauth";
         public const string dfr = "xauthproperties";
@@ -442,19 +442,19 @@ namespace kwo170n
             }
         }
 
-        public override nLC ExecuteQuery(ESa h, ESp s, int ab)
+        public override IResultCursor ExecuteQuery(ESa h, ESp s, int ab)
         {
             // Queries and connection tests pass nTF.c. Only nTF.b and nTF.Y skip the token check
             // in i.
             this.i(nTF.c);
-            nLC result;
+            IResultCursor result;
             try
             {
                 if (base.Y != null)
                 {
                     object obj = base.Y.ExecuteQuery(h, s, ab);
-                    (obj as nLC).AddNextPageWatcher(this);
-                    result = (nLC)obj;
+                    (obj as IResultCursor).AddNextPageWatcher(this);
+                    result = (IResultCursor)obj;
                 }
                 else
                 {

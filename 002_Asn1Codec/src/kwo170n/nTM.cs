@@ -44,7 +44,7 @@ namespace kwo170n
 		/// <summary>
 		/// Nothing is ever delivered, so watchers are dropped.
 		/// </summary>
-		public override void AddNextPageWatcher(nTL watcher)
+		public override void AddNextPageWatcher(IPageWatcher watcher)
 		{
 		}
 

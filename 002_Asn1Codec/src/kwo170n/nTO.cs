@@ -28,7 +28,7 @@ namespace kwo170n
 			R.a().WG(new nwu(A, (nHT)schemaProvider, e.y(), e.v(), e.f(), ddb));
 		}
 
-		protected internal override nLC td()
+		protected internal override IResultCursor td()
 		{
 			ERE table = R.a();
 			// Answers any query with a single row whose DUMMY column holds "X".
@@ -38,7 +38,7 @@ namespace kwo170n
 			((IScriptItem)row).xz("DUMMY", "X");
 			rows.Add(row as IScriptItem);
 			object result = new nau(rows, (ERE)(table as EFC), A, this);
-			return (nLC)result;
+			return (IResultCursor)result;
 		}
 
 		protected internal virtual nn<string, npw> G(string catalog,string schema,string table,ng<EFL> columns)

@@ -32,11 +32,11 @@ namespace kwo170n
 			return (nn<string, npw>)tables;
 		}
 
-		protected internal override nLC td()
+		protected internal override IResultCursor td()
 		{
 			object query = new ESa(R, dcy);
 			object result = this.GetConnection().ExecuteQuery(query as ESa, l, base.F);
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
 		private nvp GetConnection()

@@ -24,7 +24,7 @@ namespace kwo170n
 		public abstract ESv[] GetIndexes(string p0, string p1, string p2);
 		public abstract ESw[]  GetProcedures(string p0, string p1, string p2);
 		public abstract ESY[] GetProcedureParameters(string p0, string p1, string p2);
-		public abstract nLC ExecuteQuery(ESa p0, ESp p1, int p2);
+		public abstract IResultCursor ExecuteQuery(ESa p0, ESp p1, int p2);
 		public abstract void TestConnection();
 		public abstract void Connect();
 		public abstract void Disconnect();
@@ -91,7 +91,7 @@ namespace kwo170n
 			return (nvp) Y;
 		}
 
-		public virtual nLC PrepareQuery(ESa h)
+		public virtual IResultCursor PrepareQuery(ESa h)
 		{
 			object prepared;
 			if (Y != null)
@@ -102,7 +102,7 @@ namespace kwo170n
 			{
 				prepared =  null;
 			}
-			return prepared as nLC;
+			return prepared as IResultCursor;
 		}
 
 		public ng<IScriptItem> f(string h, bool m)
@@ -321,7 +321,7 @@ namespace kwo170n
 			return schemaInfo;
 		}
 
-        protected virtual nLC o(ESa h, ESp m, int q, string s, nk z)
+        protected virtual IResultCursor o(ESa h, ESp m, int q, string s, nk z)
 		{
 			// kind codes are 0 when none applies, 2 for EgZ.n, 1 for EgZ.s or EgZ.P, 3 for EgZ.F
 			// and 4 for EgZ.a. They are only computed when the type is not 4 and u() is false.
@@ -379,7 +379,7 @@ namespace kwo170n
 				}
 			}
 			object result = r((nLX)context, (EFX)h.y(), type, q, results as njB);
-			return result as nLC;
+			return result as IResultCursor;
 		}
 
 		protected internal nHj r(nLX h, EFX m, int q, int s, njB z)

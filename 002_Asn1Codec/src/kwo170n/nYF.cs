@@ -76,7 +76,7 @@ namespace kwo170n {
 		/// Opens the connection, fills the meta tables if needed, then runs the request; on failure
 		/// every meta table is dropped so the next call rebuilds from scratch.
 		/// </summary>
-		protected internal override nLC td()
+		protected internal override IResultCursor td()
 		{
 			var evdefen = A.mE();
 			evdefen.C();
@@ -90,7 +90,7 @@ namespace kwo170n {
 				CreateMetaTable(evdefenConnection);
 
 				if (evdefenConnection != null) {
-					return (nLC)evdefenConnection.ExecuteQuery(new ESa(this.R, 1), this.l, 0);
+					return (IResultCursor)evdefenConnection.ExecuteQuery(new ESa(this.R, 1), this.l, 0);
 				}
 			}
 			catch (Exception err) {

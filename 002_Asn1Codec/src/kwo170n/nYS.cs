@@ -26,7 +26,7 @@ iRStatementIndex = 0;
 /// <summary>
 /// Runs the first statement and hands back the combined result that later advances from it.
 /// </summary>
-public override nLC tA(ESp c)
+public override IResultCursor tA(ESp c)
 {
 l = c;
 
@@ -36,11 +36,11 @@ throw new ua("EvdeFenStatement", npu.f("No statement to execute.", new object[0]
 }
 
 var result = currentRStatement.tA(l);
-this.msr.v = new nYd(this, result as nLC);
+this.msr.v = new nYd(this, result as IResultCursor);
 return msr.v;
 }
 
-protected internal override nLC td()
+protected internal override IResultCursor td()
 {
 return null;
 }

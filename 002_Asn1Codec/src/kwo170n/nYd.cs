@@ -8,13 +8,13 @@ namespace kwo170n {
 /// Presents several statements' results as one result set; row calls go to the current inner
 /// result, or give a neutral value when there is none.
 /// </summary>
-internal class nYd : nLC, nYg
+internal class nYd : IResultCursor, nYg
 {
 internal static byte[] t;
 
 private wk.aaz _evdefenResult = new wk.aaz();
 
-public nYd(nYS b, nLC c)
+public nYd(nYS b, IResultCursor c)
 {
 _evdefenResult.f = b;
 
@@ -44,10 +44,10 @@ throw new ua("EvdeFenStatement", npu.f("No statement to execute.", new object[0]
 }
 
 var currentResult = currentRCommand.tA(_rcommand.tU());
-if (currentResult as nLC == null) {
+if (currentResult as IResultCursor == null) {
 return false;
 }
-_evdefenResult.l = currentResult as nLC;
+_evdefenResult.l = currentResult as IResultCursor;
 return true;
 }
 catch (Exception ex) {
@@ -175,12 +175,12 @@ return -1;
 }
 }
 
-public void AddNextPageWatcher(nTL b)
+public void AddNextPageWatcher(IPageWatcher b)
 {
 _evdefenResult.l.AddNextPageWatcher(b);
 }
 
-public nLC K()
+public IResultCursor K()
 {
 return _evdefenResult.l;
 }

@@ -215,7 +215,7 @@ namespace kwo170n
 			}
 			return (ESY[])result;
 		}
-		public nLC PrepareQuery(ESa b)
+		public IResultCursor PrepareQuery(ESa b)
 		{
 			object result;
 			if (this.Q != null)
@@ -226,9 +226,9 @@ namespace kwo170n
 			{
 				result = null;
 			}
-			return result as nLC;
+			return result as IResultCursor;
 		}
-		public nLC ExecuteQuery(ESa b, ESp c, int e)
+		public IResultCursor ExecuteQuery(ESa b, ESp c, int e)
 		{
 			object query = b.y();
 			object result;
@@ -272,7 +272,7 @@ namespace kwo170n
 				if ((query as EFX).a() != null && reader != null)
 				{
 					nn<string, npw> tables = new nn<string, npw>();
-					ESn[] metadata = (reader as nLC).GetMetadata();
+					ESn[] metadata = (reader as IResultCursor).GetMetadata();
 					for (int i = 0; i < metadata.Length; i++)
 					{
 						ESn column = metadata[i];
@@ -314,7 +314,7 @@ namespace kwo170n
 					}
 					if (((EFX)rewritten).a() != null && ((EFX)rewritten).a().Q())
 					{
-						EEa resolved = nLw.B(query as EFX, (nLC)reader);
+						EEa resolved = nLw.B(query as EFX, (IResultCursor)reader);
 						// The resolved query replaces the original only when the two differ.
 						if (!EwT.t<object, object>((EFX)resolved, query as EFX, 305, 268))
 						{
@@ -327,14 +327,14 @@ namespace kwo170n
 					// the reader is wrapped, so the wrapper can evaluate the rewritten columns.
 					nSg context = new nwu(this.i, resolver, ((EgF)table).y(), (table as EgF).v(), ((EgF)table).P(), tables);
 					(query as EFX).Q().WG((nwu)context);
-					result = new nHY((nLC)reader, ((EFX)query).Q(), this.i, EuR.A.f(ESS.RV, false));
+					result = new nHY((IResultCursor)reader, ((EFX)query).Q(), this.i, EuR.A.f(ESS.RV, false));
 				}
 				else
 				{
-					result = (nLC)reader;
+					result = (IResultCursor)reader;
 				}
 			}
-			return (nLC)result;
+			return (IResultCursor)result;
 		}
 		public void TestConnection()
 		{
@@ -392,7 +392,7 @@ namespace kwo170n
 			}
 			return (EFX)result;
 		}
-		private nLC ExecuteWithColumns(ESa statement, ESp parameters, int behavior)
+		private IResultCursor ExecuteWithColumns(ESa statement, ESp parameters, int behavior)
 		{
 			object reader = null;
 			EEa query = statement.y();
@@ -405,7 +405,7 @@ namespace kwo170n
 				return null;
 			}
 			object columns = new ERv<ERj>();
-			ESn[] metadata = (reader as nLC).GetMetadata();
+			ESn[] metadata = (reader as IResultCursor).GetMetadata();
 			for (int i = 0; i < metadata.Length; i++)
 			{
 				ESn column = metadata[i];
@@ -420,8 +420,8 @@ namespace kwo170n
 			object table = ((query as EFX).Q() as ERE).nk();
 			EgF source = new EgF((table as EgF).f(), (table as EgF).N());
 			((ERE)select).Wh(source);
-			object result = new nHY((nLC)reader, (ERE)select, this.i, true);
-			return (nLC)result;
+			object result = new nHY((IResultCursor)reader, (ERE)select, this.i, true);
+			return (IResultCursor)result;
 		}
 	}
 }

@@ -6,18 +6,18 @@ namespace kwo170n {
       this.A = c;
     }
 
-    protected internal override nLC td() {
-      return (object)null as nLC;
+    protected internal override IResultCursor td() {
+      return (object)null as IResultCursor;
     }
 
     /// <summary>
     /// Builds a SELECT listing only the columns that i.IL accepts, then copies the rows from g into
     /// rows of the result. Returns null when g is not an nju or when building the result throws.
     /// </summary>
-    public override nLC tA(ESp c) {
+    public override IResultCursor tA(ESp c) {
       object g = this.A.E();
       if ((g as nju) == null)
-        return (nLC)null;
+        return (IResultCursor)null;
       ng<IScriptItem> schemaCollection = new ng<IScriptItem>();
       string str1 = "";
       // The name is built as [a].[b].[table], and each prefix is added only when its setting is on
@@ -81,12 +81,12 @@ namespace kwo170n {
         }
       }
       try {
-        return (nLC)new nau(schemaCollection as ng<IScriptItem>, (ERE)this.R.a(), this.A, (nLX)this);
+        return (IResultCursor)new nau(schemaCollection as ng<IScriptItem>, (ERE)this.R.a(), this.A, (nLX)this);
       }
       catch (Exception ex) {
         this.A.et(vk.L(ex), (byte)0);
       }
-      return (nLC)null;
+      return (IResultCursor)null;
     }
 
     internal sealed class N {

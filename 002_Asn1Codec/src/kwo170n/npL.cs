@@ -5,18 +5,18 @@ namespace kwo170n {
     protected internal override void tp() {
     }
 
-    protected internal nLC tl(nLC c) {
-      return (object)c as nLC;
+    protected internal IResultCursor tl(IResultCursor c) {
+      return (object)c as IResultCursor;
     }
 
     /// <summary>
     /// A non-empty value from the query is passed to nQY.N before the empty result is returned.
     /// </summary>
-    protected internal override nLC td() {
+    protected internal override IResultCursor td() {
       object a = ((EFH)(object)this.R.FC()).a();
       if (!Epn.jd(a as string))
         nQY.N(a as string, false);
-      return new nBB(0) as nLC;
+      return new nBB(0) as IResultCursor;
     }
   }
 }

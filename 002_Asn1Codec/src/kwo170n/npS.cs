@@ -6,12 +6,12 @@ namespace kwo170n {
     protected internal override void tp() {
     }
 
-    protected internal nLC tl(nLC c) {
-      return (object)c as nLC;
+    protected internal IResultCursor tl(IResultCursor c) {
+      return (object)c as IResultCursor;
     }
 
-    protected internal override nLC td() {
-      return (nLC)new nBB(0);
+    protected internal override IResultCursor td() {
+      return (IResultCursor)new nBB(0);
     }
   }
 }

@@ -36,8 +36,8 @@ namespace kwo170n
         public abstract ESQ[] GetViews(string catalog, string schema, string view);
         public abstract ESw[] GetProcedures(string catalog, string schema, string procedureNamePattern);
         public abstract ESY[] GetProcedureParameters(string catalog, string schema, string procedureName);
-        public abstract nLC PrepareQuery(ESa query);
-        public abstract nLC ExecuteQuery(ESa query, ESp parameters, int option);
+        public abstract IResultCursor PrepareQuery(ESa query);
+        public abstract IResultCursor ExecuteQuery(ESa query, ESp parameters, int option);
         public abstract void TestConnection();
         public abstract void Disconnect();
         public abstract nvp GetNext();

@@ -31,7 +31,7 @@ namespace kwo170n
 			string checkColumn = GetTimeCheckColumn(j, sourceTable.f());
 			return GetLastModified(cacheTable, source.E(), checkColumn);
 		}
-		private nLC ExecuteOnCache(string cacheKey, ESp parameters, string sql, bool flag)
+		private IResultCursor ExecuteOnCache(string cacheKey, ESp parameters, string sql, bool flag)
 		{
 			nLO command = new nLT().lV(j, 1, sql);
 			nLX executor = (object)command as nLX;
@@ -44,7 +44,7 @@ namespace kwo170n
 			{
 				((naZ)(object)executor).Q(1);
 			}
-			return (nLC)executor.tA(parameters);
+			return (IResultCursor)executor.tA(parameters);
 		}
 		private bool CacheTableExists(EgF table)
 		{
@@ -53,7 +53,7 @@ namespace kwo170n
 		private int CountCacheRows(EgF table, string column)
 		{
 			int result = 0;
-			nLC reader = null;
+			IResultCursor reader = null;
 			EF log = new EF();
 			long start = kwo170n.E.T();
 			try
@@ -63,7 +63,7 @@ namespace kwo170n
 					o.B();
 					string sql = BuildCountQuery(table, column);
 					log.l(FLZ.B<string, string>("Executed cache query: ", sql, 'Ē', 258));
-					reader = o.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0) as nLC;
+					reader = o.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0) as IResultCursor;
 					while (reader.Next())
 					{
 						result = (int)reader.GetValue(0, 11);
@@ -107,7 +107,7 @@ namespace kwo170n
 			{
 				return null;
 			}
-			nLC reader = null;
+			IResultCursor reader = null;
 			EF log = new EF();
 			long start = kwo170n.E.T();
 			nZk status = new nZk(o);
@@ -124,7 +124,7 @@ namespace kwo170n
 						o.B();
 						string sql = BuildMaxQuery(cacheTable, checkColumn);
 						log.l(npi.E("Get last modified datetime from '{0}' cache table.", new object[] { cacheTable.f() }));
-						reader = o.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0) as nLC;
+						reader = o.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0) as IResultCursor;
 						while (reader.Next())
 						{
 							lastModified = (EHa)reader.GetValue(0);
@@ -181,7 +181,7 @@ namespace kwo170n
 				return null;
 			}
 			string sql = BuildMinQuery(sourceTable, functionName, checkColumn);
-			nLC reader = null;
+			IResultCursor reader = null;
 			try
 			{
 				try
@@ -235,7 +235,7 @@ namespace kwo170n
 				from = limit;
 			}
 			string sql = BuildDeletedQuery(cacheTable, sourceTable, checkColumn, from);
-			nLC reader = null;
+			IResultCursor reader = null;
 			int affected = 0;
 			try
 			{
@@ -401,7 +401,7 @@ namespace kwo170n
 			statement.i(select);
 			nTw builder = nTw.P() as nTw;
 			builder.S(statement);
-			nLC reader = ExecuteOnCache(cacheKey, parameters, builder.L(), flag);
+			IResultCursor reader = ExecuteOnCache(cacheKey, parameters, builder.L(), flag);
 			int result;
 			try
 			{

@@ -179,26 +179,26 @@ namespace kwo170n
             return result;
         }
 
-        public nLC PrepareQuery(ESa statement)
+        public IResultCursor PrepareQuery(ESa statement)
         {
-            nLC result = null;
+            IResultCursor result = null;
             return result;
         }
 
-        public nLC ExecuteQuery(ESa statement, ESp parameters, int behavior)
+        public IResultCursor ExecuteQuery(ESa statement, ESp parameters, int behavior)
         {
             niL settings = this.N();
             this.v(settings);
             EFX query = (EFX)statement.y();
             string sql = query.C() as string;
-            nLC result;
+            IResultCursor result;
             if (query.FM() != null)
             {
                 // KeyInfo is always added so the reader exposes key columns to the result set.
                 IDataReader reader = this.f(query.FM().a(), (CommandBehavior)behavior | CommandBehavior.KeyInfo, parameters);
                 object resultSet = new dbops.RealDbSingleResultSet(reader, -1, (dbops.RealDbDataAccess)null);
                 ((dbops.RealDbSingleResultSet)resultSet).SetMetaDataIsReliable(false);
-                result = (nLC)resultSet;
+                result = (IResultCursor)resultSet;
             }
             else
             {
@@ -243,10 +243,10 @@ namespace kwo170n
                         {
                             nwu writer = new nwu(this.state.i, (nHT)checker, table.y(), table.v(), table.P(), schemas);
                             writer.kt(schema);
-                            resultSet = new nHY((nLC)resultSet, schema, this.state.i, true);
+                            resultSet = new nHY((IResultCursor)resultSet, schema, this.state.i, true);
                         }
                     }
-                    result = (nLC)resultSet;
+                    result = (IResultCursor)resultSet;
                 }
                 else
                 {
@@ -1262,7 +1262,7 @@ namespace kwo170n
             this.state.N++;
         }
 
-        public void f(nLC row)
+        public void f(IResultCursor row)
         {
             this.EnsureChangeSet();
             this.CountBatchedChange();
@@ -1271,7 +1271,7 @@ namespace kwo170n
             this.ExecuteCommand(command, this.state.w.f(), parameters);
         }
 
-        public void K(nLC row)
+        public void K(IResultCursor row)
         {
             this.EnsureChangeSet();
             this.CountBatchedChange();
@@ -1284,7 +1284,7 @@ namespace kwo170n
         /// Returns false without querying when there is no lookup command or keys are disabled (dmh
         /// off), so m then always inserts.
         /// </summary>
-        private bool RowExists(nLC row)
+        private bool RowExists(IResultCursor row)
         {
             DbCommand command = (DbCommand)this.state.w.f(row);
             bool result;
@@ -1302,7 +1302,7 @@ namespace kwo170n
             return result;
         }
 
-        private int UpdateRow(nLC row)
+        private int UpdateRow(IResultCursor row)
         {
             this.EnsureChangeSet();
             this.CountBatchedChange();
@@ -1348,7 +1348,7 @@ namespace kwo170n
         /// This is an upsert inside the active change set: the row is updated if it exists,
         /// otherwise it is inserted.
         /// </summary>
-        public void m(nLC row)
+        public void m(IResultCursor row)
         {
             this.EnsureChangeSet();
             if (this.RowExists(row))

@@ -126,7 +126,7 @@ namespace kwo170n
         /// compares them, and repairs the cache when the statement asks for it. The return value is
         /// the number of differences found.
         /// </summary>
-        public nLC P(ERS statement)
+        public IResultCursor P(ERS statement)
         {
             this.m_convertToGmt = m_state.f.m("convertdatetimetogmt", false);
             EEQ table = statement.nk();
@@ -142,7 +142,7 @@ namespace kwo170n
             ESn mappedKeyColumn = GetMappedKeyColumn(columns);
             ERv<ERj> cacheKeys;
             ERv<ERj> sourceKeys;
-            nLC result;
+            IResultCursor result;
             try
             {
                 m_state.f.mE().ddt.B();
@@ -236,7 +236,7 @@ namespace kwo170n
             nTw writer = nTw.P();
             writer.S(query);
             EFX sql = EFX.m(writer.L());
-            nLC reader = null;
+            IResultCursor reader = null;
             try
             {
                 reader = connection.ExecuteQuery(new ESa(sql, 1), parameters, 0);
@@ -484,7 +484,7 @@ namespace kwo170n
                 }
                 object command = new nLT().lV(m_state.f, 1, insertSql);
                 object result = (command as nLX).tA(parameters);
-                rowsAffected = rowsAffected + (result as nLC).GetRowsAffected();
+                rowsAffected = rowsAffected + (result as IResultCursor).GetRowsAffected();
             }
             return rowsAffected;
         }
@@ -513,7 +513,7 @@ namespace kwo170n
                 object command = new nLT().lV(m_state.f, 1, insertSql);
                 object result = (command as nLX).tA(parameters);
                 // Zero rows inserted is taken to mean the source no longer has this key.
-                if (((nLC)result).GetRowsAffected() < 1)
+                if (((IResultCursor)result).GetRowsAffected() < 1)
                 {
                     try
                     {
@@ -526,7 +526,7 @@ namespace kwo170n
                     }
                 }
                 // The count includes the rows deleted when the delete path ran.
-                rowsAffected = rowsAffected + ((nLC)result).GetRowsAffected();
+                rowsAffected = rowsAffected + ((IResultCursor)result).GetRowsAffected();
             }
             return rowsAffected;
         }

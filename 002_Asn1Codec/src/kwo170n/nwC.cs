@@ -114,7 +114,7 @@ namespace kwo170n {
         /// <param name="parameters">Optional input parameters or null.</param>
         /// <param name="limit">Optional positive integer LIMIT to user query or 0.</param>
         /// <returns>A recordset for the given query.</returns>
-        public override nLC ExecuteQuery(ESa query, ESp parameters, int limit) {
+        public override IResultCursor ExecuteQuery(ESa query, ESp parameters, int limit) {
             object statement = query.y();
             // Only SELECT statements have this part; anything else is rejected with status 400.
             if (((EFX)statement).a() == null) {
@@ -284,7 +284,7 @@ namespace kwo170n {
             }
             // A null rows value, from a filtered or unknown container, becomes an empty list so
             // the recordset is always built.
-            return (nLC)new nau(rows == null ? new ng<IScriptItem>() : rows, select, this.connection, this.FindParentContext());
+            return (IResultCursor)new nau(rows == null ? new ng<IScriptItem>() : rows, select, this.connection, this.FindParentContext());
         }
 
         /// <summary>

@@ -312,17 +312,17 @@ namespace kwo170n
 			}
 		}
 
-		public nLC PrepareQuery(ESa command)
+		public IResultCursor PrepareQuery(ESa command)
 		{
 			if (next != null)
-				return next.PrepareQuery(command) as nLC;
+				return next.PrepareQuery(command) as IResultCursor;
 			return null;
 		}
 
-		public nLC ExecuteQuery(ESa command, ESp param, int buffCount)
+		public IResultCursor ExecuteQuery(ESa command, ESp param, int buffCount)
 		{
 			if (next != null)
-				return next.ExecuteQuery(command,  param,  buffCount)  as nLC;
+				return next.ExecuteQuery(command,  param,  buffCount)  as IResultCursor;
 			return null;
 		}
 

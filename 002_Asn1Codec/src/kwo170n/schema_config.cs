@@ -185,11 +185,11 @@ namespace kwo170n
             {
                 // Closing runs even when the drop fails, and a failure while closing is swallowed
                 // so it cannot hide the drop error.
-                if(result is nLC)
+                if(result is IResultCursor)
                 {
                     try 
                     {
-                        (result as nLC).Close();
+                        (result as IResultCursor).Close();
                     }
                     catch(Exception) 
                     {
@@ -217,9 +217,9 @@ namespace kwo170n
             finally 
             {
                 // Unlike the other helpers, an error while closing here is not swallowed.
-                if(result is nLC)
+                if(result is IResultCursor)
                 {
-                    ((nLC)result).Close();
+                    ((IResultCursor)result).Close();
                 }
             }
         }
@@ -237,11 +237,11 @@ namespace kwo170n
             }
             finally 
             {
-                if(result is nLC)
+                if(result is IResultCursor)
                 {
                     try 
                     {
-                        ((nLC)result).Close();
+                        ((IResultCursor)result).Close();
                     }
                     catch(Exception) 
                     {
@@ -264,11 +264,11 @@ namespace kwo170n
             }
             finally 
             {
-                if(result is nLC)
+                if(result is IResultCursor)
                 {
                     try 
                     {
-                        ((nLC)result).Close();
+                        ((IResultCursor)result).Close();
                     }
                     catch(Exception) 
                     {
@@ -426,7 +426,7 @@ namespace kwo170n
         /// <param name="output_outputtable">The target table, which is the table being inserted.</param>
         /// <param name="options">The operations requested.</param>
         /// <returns></returns>
-        protected internal override nid xn(nLC statement, EgF output_outputtable, niS options)
+        protected internal override nid xn(IResultCursor statement, EgF output_outputtable, niS options)
         {
             object resolver=new ETp(this.Q, this.r);
             // The table is truncated only when requested and when it was not just created in this

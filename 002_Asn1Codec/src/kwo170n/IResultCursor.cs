@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// A result set: a cursor over rows with their column metadata.
 	/// </summary>
-	public interface nLC
+	public interface IResultCursor
 	{
 		bool Next();
 
@@ -11,7 +11,7 @@ namespace kwo170n
 
 		bool Absolute(int row);
 
-		void AddNextPageWatcher(nTL watcher);
+		void AddNextPageWatcher(IPageWatcher watcher);
 
 		ESn[] GetMetadata();
 

@@ -4,8 +4,8 @@ namespace kwo170n
 	/// A computed column: kU gives its value at the current row of the result set (null where
 	/// there is none).
 	/// </summary>
-	public interface nSa
+	public interface IComputedColumn
 	{
-		object kU(nLC resultSet);
+		object kU(IResultCursor resultSet);
 	}
 }

@@ -7,9 +7,9 @@ namespace kwo170n
 	/// Presents several results as one sequence, moving into the next or previous result when the
 	/// current one runs out.
 	/// </summary>
-	internal class nBX : nLC
+	internal class ChainedResultCursor : IResultCursor
 	{
-		private T<nLC> results;
+		private T<IResultCursor> results;
 
 		/// <summary>
 		/// Overall row position across all results; -1 means no row has been fetched yet.
@@ -18,7 +18,7 @@ namespace kwo170n
 
 		private RpE.q cursor;
 
-		public void S(nLC result)
+		public void S(IResultCursor result)
 		{
 			if (result == null)
 			{
@@ -27,7 +27,7 @@ namespace kwo170n
 			ROQ.R<object, ArrayList>(this.results, result, 484, 391);
 		}
 
-		private nLC MoveToNextResult()
+		private IResultCursor MoveToNextResult()
 		{
 			// Stops at the last result so cursor.A always stays a valid index while results exist.
 			if (this.cursor.A + 1 >= this.results.x())
@@ -39,7 +39,7 @@ namespace kwo170n
 			return this.results.x(current + 1);
 		}
 
-		private nLC MoveToPreviousResult()
+		private IResultCursor MoveToPreviousResult()
 		{
 			if (this.cursor.A - 1 < 0)
 			{
@@ -59,7 +59,7 @@ namespace kwo170n
 				bool moved = this.results.x(this.cursor.A).Previous();
 				while (!moved)
 				{
-					nLC previousResult = MoveToPreviousResult();
+					IResultCursor previousResult = MoveToPreviousResult();
 					if (previousResult == null)
 					{
 						break;
@@ -87,7 +87,7 @@ namespace kwo170n
 				bool moved = this.results.x() > 0 && this.results.x(this.cursor.A).Next();
 				while (!moved)
 				{
-					nLC nextResult = MoveToNextResult();
+					IResultCursor nextResult = MoveToNextResult();
 					if (nextResult == null)
 					{
 						break;
@@ -134,7 +134,7 @@ namespace kwo170n
 				{
 					while (enumerator.MoveNext())
 					{
-						((nLC)enumerator.Current).Close();
+						((IResultCursor)enumerator.Current).Close();
 					}
 				}
 				finally
@@ -212,17 +212,17 @@ namespace kwo170n
 			return this.results.x(this.cursor.A).GetRowsAffected();
 		}
 
-		public void AddNextPageWatcher(nTL watcher)
+		public void AddNextPageWatcher(IPageWatcher watcher)
 		{
 		}
 
 		/// <summary>
 		/// Starts before the first row, pointing at the first result.
 		/// </summary>
-		public nBX()
+		public ChainedResultCursor()
 		{
 			this.cursor = new RpE.q();
-			this.results = new T<nLC>();
+			this.results = new T<IResultCursor>();
 			rowIndex = -1;
 			this.cursor.A = 0;
 		}
