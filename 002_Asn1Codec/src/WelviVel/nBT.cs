@@ -243,12 +243,12 @@ namespace WelviVel
 
         protected internal override void tG(int index)
         {
-            throw new ua("SqlException", npu.f("Invalid table index [{0}].", new object[] { index }));
+            throw new ua("SqlException", ProviderMessages.f("Invalid table index [{0}].", new object[] { index }));
         }
 
         protected internal override void td(string tableName)
         {
-            throw new ua("SqlException", npu.f("Invalid table name '{0}'", new object[] { tableName }));
+            throw new ua("SqlException", ProviderMessages.f("Invalid table name '{0}'", new object[] { tableName }));
         }
 	}
 }

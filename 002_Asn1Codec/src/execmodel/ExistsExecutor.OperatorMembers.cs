@@ -39,7 +39,7 @@ namespace execmodel {
 
 
         protected override SourceColumn CreateNewInstance(kwo170n.EgR wrappedSql, string levelMappingAlias, IOperator parent,
-          IDataAccessExt queryExecutor, kwo170n.nvS connection) {
+          IDataAccessExt queryExecutor, kwo170n.IConnectionInfo connection) {
             // Only the correlated columns are copied into the new instance, each cast to
             // IPlugOperand.
             kwo170n.ng<IPlugOperand> correlatedColumns = new kwo170n.ng<IPlugOperand>();

@@ -123,7 +123,7 @@ namespace kwo170n
                     string msg = "Value [{0}] does not fall within the expected range,";
                     object[] d30 = new object[1];
                     d30[0] = nXk.Y<object>(value, 27, 'V');
-                    throw npu.T(methodName, msg, d30);
+                    throw ProviderMessages.T(methodName, msg, d30);
                 }
             }
             obj = value;

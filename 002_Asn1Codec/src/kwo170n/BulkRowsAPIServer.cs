@@ -161,7 +161,7 @@ namespace kwo170n
 			{
 				// An empty or null column list means the table cannot be described, so nothing is
 				// inserted.
-				throw npu.T("", "Unable to retrieve columns for table [{0}].", new object[] { entry.Name });
+				throw ProviderMessages.T("", "Unable to retrieve columns for table [{0}].", new object[] { entry.Name });
 			}
 		}
 
@@ -224,7 +224,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw npu.T("BulkRows", "Unable to retrieve columns for table [{0}].", new object[] { entry.Name });
+				throw ProviderMessages.T("BulkRows", "Unable to retrieve columns for table [{0}].", new object[] { entry.Name });
 			}
 		}
 
@@ -357,7 +357,7 @@ namespace kwo170n
 			// Splits "name#suffix" at the first '#'. Only the suffix CACHE switches connections;
 			// any other suffix is dropped and the default connection is used.
 			int index = Ekp.x(objectName, "#", 914, 937);
-			nvH connection = context.K;
+			IObjectTreeNode connection = context.K;
 			string name;
 			if (index > -1)
 			{

@@ -9,15 +9,15 @@ namespace kwo170n
         public const int ActionUpdate = 1;
         public const int ActionInsertOnly = 2;
         protected internal RealDbDataAccess DataAccess;
-        protected internal npM Logger;
+        protected internal IProviderLog Logger;
         protected internal ExportState State;
         private int action;
-        public CacheTableWriter(RealDbDataAccess dataAccess, npM logger)
+        public CacheTableWriter(RealDbDataAccess dataAccess, IProviderLog logger)
             : this(dataAccess, logger, ActionUpsert)
         {
         }
         private CH.w writerOptions = new CH.w();
-        public CacheTableWriter(RealDbDataAccess dataAccess, npM logger, int action)
+        public CacheTableWriter(RealDbDataAccess dataAccess, IProviderLog logger, int action)
         {
             DataAccess = dataAccess;
             Logger = logger;
@@ -235,7 +235,7 @@ namespace kwo170n
                 // added.
                 if (!options.r(2))
                 {
-                    throw npu.T("", "Unable to cache data. The table schema has been modified.", new object[0]);
+                    throw ProviderMessages.T("", "Unable to cache data. The table schema has been modified.", new object[0]);
                 }
                 try
                 {
@@ -586,7 +586,7 @@ namespace kwo170n
             }
             return nXk.Y<object>(text, 670, '˓');
         }
-        protected internal static void LogQuery(npM logger, int verbosity, EFX query, ESp parameters)
+        protected internal static void LogQuery(IProviderLog logger, int verbosity, EFX query, ESp parameters)
         {
             // Nothing is logged without both a logger and a query; the Args part is added only
             // when it is non-empty.
@@ -595,15 +595,15 @@ namespace kwo170n
                 return;
             }
             EF message = new EF();
-            message.l(npi.E("Executing cache query: [{0}]", new object[] { query.C() }));
+            message.l(ProviderLogMessages.E("Executing cache query: [{0}]", new object[] { query.C() }));
             string args = FormatParameters(parameters);
             if (!Epn.jd(args))
             {
-                message.l(" ").l(npi.E("Args: [{0}].", new object[] { args }));
+                message.l(" ").l(ProviderLogMessages.E("Args: [{0}].", new object[] { args }));
             }
             logger.xx(verbosity, "", nXk.Y<object>(message, 428, 'ǡ'));
         }
-        private static int ResolveAction(npM logger, EgF table, ExportState state, int action)
+        private static int ResolveAction(IProviderLog logger, EgF table, ExportState state, int action)
         {
             // A table created or truncated by this instance starts empty, so insert-only is chosen
             // without looking for a key column.

@@ -174,7 +174,7 @@ namespace kwo170n
 			// to the inner result.
 			if (rowIndex == -1)
 			{
-				throw new ua("WrapperResultSet", npu.f("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
+				throw new ua("WrapperResultSet", ProviderMessages.f("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
 			}
 			try
 			{
@@ -190,7 +190,7 @@ namespace kwo170n
 		{
 			if (rowIndex == -1)
 			{
-				throw new ua("WrapperResultSet", npu.f("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
+				throw new ua("WrapperResultSet", ProviderMessages.f("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
 			}
 			try
 			{

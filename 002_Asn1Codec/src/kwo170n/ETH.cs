@@ -10,7 +10,7 @@ namespace kwo170n {
 	///  with the database's upsert statement.
 	/// </summary>
 	internal sealed class ETH: ETv {
-		public ETH(dbops.RealDbDataAccess dataAccess, npM logger):
+		public ETH(dbops.RealDbDataAccess dataAccess, IProviderLog logger):
 		base(dataAccess, logger){ }
 
 		/// <summary>

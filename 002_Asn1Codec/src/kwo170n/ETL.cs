@@ -13,7 +13,7 @@ namespace kwo170n {
 	///  parameter "table").
 	/// </summary>
 	internal sealed class ETL: ETv {
-		public ETL(dbops.RealDbDataAccess dataAccess, npM logger):
+		public ETL(dbops.RealDbDataAccess dataAccess, IProviderLog logger):
 		base(dataAccess, logger){ }
 
 		/// <summary>

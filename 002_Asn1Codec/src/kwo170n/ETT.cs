@@ -6,7 +6,7 @@ namespace kwo170n
 {
     sealed class ETT : ETv
     {
-        public ETT(dbops.RealDbDataAccess a_Das, npM loggerDelegator)
+        public ETT(dbops.RealDbDataAccess a_Das, IProviderLog loggerDelegator)
           : base(a_Das, loggerDelegator)
         {
         }

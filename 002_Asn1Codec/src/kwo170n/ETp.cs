@@ -9,7 +9,7 @@ namespace kwo170n {
 	///  A class representing the "insert/update" strategy.
 	/// </summary>
 	internal sealed class ETp: ETv {
-		public ETp(dbops.RealDbDataAccess dataAccess, npM logger):
+		public ETp(dbops.RealDbDataAccess dataAccess, IProviderLog logger):
 		base(dataAccess, logger){ }
 
 		/// <summary>

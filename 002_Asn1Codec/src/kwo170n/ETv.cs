@@ -13,11 +13,11 @@ namespace kwo170n
 	{
 		protected bool x;
 		protected internal RealDbDataAccess eaq;
-		protected internal npM ear;
+		protected internal IProviderLog ear;
 		public abstract nid M(IResultCursor p0, EgF p1, ESn[] p2, niS p3);
 		protected internal abstract string cz(EgF p0, ESn[] p1);
 
-		protected internal ETv(RealDbDataAccess b, npM c)
+		protected internal ETv(RealDbDataAccess b, IProviderLog c)
 		{
 			eaq = b;
 			ear = c;

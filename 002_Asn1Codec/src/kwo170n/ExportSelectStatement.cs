@@ -148,7 +148,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 
 	private static nvp CreateExportConnection(string provider, string connectionString)
 	{
-		nvH connection;
+		IObjectTreeNode connection;
 		// Only the "csv" provider is accepted, and anything else throws.
 		if (Ek.p(provider, "csv"))
 		{
@@ -156,7 +156,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		}
 		else
 		{
-			throw new ua("", npu.f("Invalid database URL: '{0}'", new object[] { provider }));
+			throw new ua("", ProviderMessages.f("Invalid database URL: '{0}'", new object[] { provider }));
 		}
 
 		nvL settings = new nvw("Data Export Provider");

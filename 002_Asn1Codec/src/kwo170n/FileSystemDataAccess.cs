@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace kwo170n
 {
-  class FileSystemDataAccess : nvp, nvH
+  class FileSystemDataAccess : nvp, IObjectTreeNode
   {
     public const String LastResultInfo = "LastResultInfo";
     public const String Success = "Success";
@@ -41,7 +41,7 @@ namespace kwo170n
     /// </summary>
     private nn<string, nwg> m_MetadataCache;
 
-    private nvH m_Parent;
+    private IObjectTreeNode m_Parent;
 
     private RMH.N _connection;
 
@@ -52,17 +52,17 @@ namespace kwo170n
       _connection = new RMH.N();
       this.m_MetadataCache = new nn<string, nwg>();
 
-      nvH parent = connection;
+      IObjectTreeNode parent = connection;
 
       this._connection.K = (nvp)parent;
     }
 
-    public void SetParent(nvH parent)
+    public void SetParent(IObjectTreeNode parent)
     {
       this.m_Parent = parent;
     }
 
-    public nvH GetParent()
+    public IObjectTreeNode GetParent()
     {
       return this.m_Parent;
     }
@@ -72,7 +72,7 @@ namespace kwo170n
       return (ESg)this._connection.H.mS();
     }
 
-    public void SetConnection(nvS connection)
+    public void SetConnection(IConnectionInfo connection)
     {
       this._connection.H = (nvL)connection;
     }
@@ -276,7 +276,7 @@ namespace kwo170n
       {
         if (!createTable.T())
         {
-          throw npu.T("ExecuteException", "The table [{0}] already exists.", new object[] { selectableTable.f() });
+          throw ProviderMessages.T("ExecuteException", "The table [{0}] already exists.", new object[] { selectableTable.f() });
         }
         return;
       }
@@ -390,7 +390,7 @@ namespace kwo170n
         if (MaxRows == USE_CACHED_METADATA && nQi.b<object, Hashtable>(this.m_MetadataCache, (String)RLO.T<string>(unquotedTable, 167, '\u0080'), 656, 'ʔ'))
           metadata = new npw(this.m_MetadataCache.e((String)RLO.T<string>(unquotedTable, 93, 'z')).i());
         else
-          metadata = nLj.L((nvS)this._connection.H, insertTable.nk().y(), insertTable.nk().v(), baseTable);
+          metadata = nLj.L((IConnectionInfo)this._connection.H, insertTable.nk().y(), insertTable.nk().v(), baseTable);
       }
       catch (System.Exception)
       {
@@ -577,7 +577,7 @@ namespace kwo170n
         // rows and are rejected.
         if (comparison.Q() is EFR || comparison.J() is EFR)
         {
-          throw npu.T("", "This query expression is not supported.", new object[0]);
+          throw ProviderMessages.T("", "This query expression is not supported.", new object[0]);
         }
 
         Object I;

@@ -508,7 +508,7 @@ namespace kwo170n
 				// or with two throws for the whole option string.
 				if (pair.Length != 2)
 				{
-					throw npu.T("ConnectionStringException", "Invalid value for Pseudo Columns connection option [{0}]. Expected 'name=value' pairs.", new object[] { pseudoColumns });
+					throw ProviderMessages.T("ConnectionStringException", "Invalid value for Pseudo Columns connection option [{0}]. Expected 'name=value' pairs.", new object[] { pseudoColumns });
 				}
 
 				// A "*" key stops parsing at once and returns only the catch-all entry, so any
@@ -601,7 +601,7 @@ namespace kwo170n
 						// A "*" column is allowed only as the sole column; mixing it with others
 						// throws a 400 error.
 						if (query.nt().v() > 1)
-							throw nvB.K(400, npu.f("'*' must be the only column in the query when used.", new object[0]));
+							throw nvB.K(400, ProviderMessages.f("'*' must be the only column in the query when used.", new object[0]));
 						return true;
 					}
 				}
@@ -827,7 +827,7 @@ namespace kwo170n
 			}
 
 			// Reached only when neither the table columns nor any row entry matched.
-			throw npu.T("QueryException", "Unrecognized column [{0}] in query for table [{1}].", new object[] { columnName, tableName });
+			throw ProviderMessages.T("QueryException", "Unrecognized column [{0}] in query for table [{1}].", new object[] { columnName, tableName });
 		}
 
 		private static string GetUnqualifiedColumnName(string x)

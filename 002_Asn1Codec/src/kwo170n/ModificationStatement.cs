@@ -17,7 +17,7 @@ protected internal override IResultCursor td()
 {
 	if (A.m("readonly", false) && !A.w())
 	{
-		throw npu.T("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
+		throw ProviderMessages.T("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
 	}
 	nvp connection = (nvp)A.mm();
 	object result;

@@ -245,10 +245,10 @@ namespace kwo170n
         private static void LogPageResult(nvL connection, PageWorker worker)
         {
             EF message = new EF();
-            message.l(npi.E("Page successful: {0} results ({1} ms).", new object[] { worker.h.h(), worker.EndTicks - worker.StartTicks }));
+            message.l(ProviderLogMessages.E("Page successful: {0} results ({1} ms).", new object[] { worker.h.h(), worker.EndTicks - worker.StartTicks }));
             if (worker.NextPage != null)
             {
-                message.l(" ").l(npi.E("NextPage: [{0}].", new object[] { worker.NextPage }));
+                message.l(" ").l(ProviderLogMessages.E("NextPage: [{0}].", new object[] { worker.NextPage }));
             }
             connection.et(nXk.Y<object>(message, 727, '\u029A'), 2);
         }
@@ -256,18 +256,18 @@ namespace kwo170n
         private static void LogQuery(nvL connection, EFX query, int behavior, PageWorker worker, int previousRows)
         {
             EF message = new EF();
-            message.l(npi.E("Executed query: [{0}].", new object[] { query.C() }));
+            message.l(ProviderLogMessages.E("Executed query: [{0}].", new object[] { query.C() }));
             if (npE.K(behavior))
             {
-                message.l(" ").l(npi.E("Mode: [Schema Only].", new object[0]));
+                message.l(" ").l(ProviderLogMessages.E("Mode: [Schema Only].", new object[0]));
             }
             if (query.a() != null)
             {
-                message.l(" ").l(npi.E("Success: {0} results ({1} ms).", new object[] { previousRows + worker.h.h(), worker.EndTicks - worker.StartTicks }));
+                message.l(" ").l(ProviderLogMessages.E("Success: {0} results ({1} ms).", new object[] { previousRows + worker.h.h(), worker.EndTicks - worker.StartTicks }));
             }
             else
             {
-                message.l(" ").l(npi.E("Success: ({0} ms).", new object[] { worker.EndTicks - worker.StartTicks }));
+                message.l(" ").l(ProviderLogMessages.E("Success: ({0} ms).", new object[] { worker.EndTicks - worker.StartTicks }));
             }
             connection.et(nXk.Y<object>(message, 165, '\u00E8'), 1);
         }

@@ -200,7 +200,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw kwo170n.npu.T("DataException","The column [{0}] does not exist",
+				throw kwo170n.ProviderMessages.T("DataException","The column [{0}] does not exist",
 					new object[]{ name });
 			}
 		}
@@ -271,7 +271,7 @@ namespace kwo170n
 		{
 			if(null==values)
 			{
-				throw new System.ArgumentNullException(kwo170n.npu.f(
+				throw new System.ArgumentNullException(kwo170n.ProviderMessages.f(
 					"DataReader values are null.", new object[0]));
 			}
 			this.EnsureReadable();
@@ -490,7 +490,7 @@ namespace kwo170n
 		{
 			if(buffer==null)
 			{
-				throw new System.ArgumentNullException(kwo170n.npu.f(
+				throw new System.ArgumentNullException(kwo170n.ProviderMessages.f(
 					"DataReader buffer is null.", new object[0]));
 			}
 			object text=kwo170n.RZj.Y<System.Data.Common.DbDataReader>(this, ordinal, 81, 78);

@@ -596,7 +596,7 @@ namespace kwo170n {
 
         protected internal override void tG(int b)
         {
-            throw new ua("SqlException", npu.f("Invalid procedure index [{0}].", new object[1]
+            throw new ua("SqlException", ProviderMessages.f("Invalid procedure index [{0}].", new object[1]
             {
                 b
             }));
@@ -604,7 +604,7 @@ namespace kwo170n {
 
         protected internal override void td(string b)
         {
-            throw new ua("SqlException", npu.f("Invalid procedure name '{0}'", new object[1]
+            throw new ua("SqlException", ProviderMessages.f("Invalid procedure name '{0}'", new object[1]
             {
                 b
             }));
@@ -847,14 +847,14 @@ namespace kwo170n {
                     b,
                     K(0)
                 };
-                throw new ua(errorCode, npu.f(text, arguments));
+                throw new ua(errorCode, ProviderMessages.f(text, arguments));
             }
             string text2 = "Invalid parameter index [{0}].";
             object[] otherArguments = new object[1]
             {
                 b
             };
-            throw new ua(errorCode, npu.f(text2, otherArguments));
+            throw new ua(errorCode, ProviderMessages.f(text2, otherArguments));
         }
 
         protected internal override void td(string b)
@@ -868,14 +868,14 @@ namespace kwo170n {
                     b,
                     K(0)
                 };
-                throw new ua(errorCode, npu.f(text, arguments));
+                throw new ua(errorCode, ProviderMessages.f(text, arguments));
             }
             string text2 = "Invalid parameter name '{0}'.";
             object[] otherArguments = new object[1]
             {
                 b
             };
-            throw new ua(errorCode, npu.f(text2, otherArguments));
+            throw new ua(errorCode, ProviderMessages.f(text2, otherArguments));
         }
 
         internal static int h(short key, char check)
@@ -919,7 +919,7 @@ namespace kwo170n {
 
         protected internal override IResultCursor td()
         {
-            nvH executor = A.mm();
+            IObjectTreeNode executor = A.mm();
             ESa command = new ESa(R, tk());
             int option = tt();
             return (IResultCursor)((nvp)(object)executor).ExecuteQuery(command, l, option);
@@ -930,7 +930,7 @@ namespace kwo170n {
             // A read-only data source rejects this statement unless A.w() allows it.
             if (A.m("readonly", false) && !A.w())
             {
-                throw npu.T("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
+                throw ProviderMessages.T("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
             }
         }
 
@@ -1048,7 +1048,7 @@ namespace kwo170n {
                         ESH source = (ESH)nLj.C(l, sourceName);
                         if (source == null)
                         {
-                            throw npu.T("CommandException", "Unable to bind the parameter: {0}.", new object[1] { name });
+                            throw ProviderMessages.T("CommandException", "Unable to bind the parameter: {0}.", new object[1] { name });
                         }
                         value = source.N();
                     }

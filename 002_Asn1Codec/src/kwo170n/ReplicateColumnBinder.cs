@@ -238,7 +238,7 @@ namespace kwo170n
 						parameterLog.l(", ");
 					}
 
-					parameterLog.l(npi.E("[Parameter Column:{0}, DataType:{1}, Value:{2}]", new object[] { column.GetName(), column.GetDataType(), parameterValue }));
+					parameterLog.l(ProviderLogMessages.E("[Parameter Column:{0}, DataType:{1}, Value:{2}]", new object[] { column.GetName(), column.GetDataType(), parameterValue }));
 				}
 			}
 		}

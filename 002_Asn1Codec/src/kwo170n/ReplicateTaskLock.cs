@@ -82,7 +82,7 @@ namespace kwo170n
 
 		private static void Signal(object task) { FgZ.M<object>(task, '͵', 787); }
 
-		public static string GetQualifiedTableName(nvS connection, string catalog, string schema, string replicateFullTableName)
+		public static string GetQualifiedTableName(IConnectionInfo connection, string catalog, string schema, string replicateFullTableName)
 		{
 			string tableNamePrefix = "";
 			if (catalog != null)

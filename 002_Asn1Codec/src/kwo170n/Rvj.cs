@@ -22,7 +22,7 @@ namespace kwo170n
 			{
 			}
 
-			internal nvS w;
+			internal IConnectionInfo w;
 
 			internal bool F;
 		}

@@ -4,7 +4,7 @@ namespace kwo170n
 {
     sealed class ETw : ETj
     {
-        public ETw(dbops.RealDbDataAccess a_Das, npM loggerDelegator)
+        public ETw(dbops.RealDbDataAccess a_Das, IProviderLog loggerDelegator)
           : base(a_Das, loggerDelegator)
         {
         }
@@ -86,7 +86,7 @@ namespace kwo170n
 
     sealed class ETY : ETj
     {
-        public ETY(dbops.RealDbDataAccess a_Das, npM loggerDelegator)
+        public ETY(dbops.RealDbDataAccess a_Das, IProviderLog loggerDelegator)
           : base(a_Das, loggerDelegator)
         {
         }
@@ -171,7 +171,7 @@ namespace kwo170n
 
     sealed class ETX : ETd
     {
-        public ETX(dbops.RealDbDataAccess a_Das, npM loggerDelegator)
+        public ETX(dbops.RealDbDataAccess a_Das, IProviderLog loggerDelegator)
           : base(a_Das, loggerDelegator, 1)
         {
         }

@@ -65,7 +65,7 @@ protected internal override void tn()
 {
 	if (cacheMode == CacheModeAutoCacheTables && EuR.A.i(ESS.RC, new string[0]).Length == 0)
 	{
-		A.et(npu.f("Auto Cache is not supported in this provider unless you also set CacheQueryResult. This is because incremental updates are not possible.", new object[0]), 1);
+		A.et(ProviderMessages.f("Auto Cache is not supported in this provider unless you also set CacheQueryResult. This is because incremental updates are not possible.", new object[0]), 1);
 		throw new ua("SelectStatement", "Auto Cache is not supported in this provider unless you also set CacheQueryResult. This is because incremental updates are not possible.");
 	}
 	base.tn();
@@ -99,7 +99,7 @@ protected internal override IResultCursor td()
 		}
 		catch (Exception ex)
 		{
-			A.et(npi.E("Cache failed: {0}", new object[] { Epn.FK(ex) }), 1);
+			A.et(ProviderLogMessages.E("Cache failed: {0}", new object[] { Epn.FK(ex) }), 1);
 		}
 	}
 	// This path returns a single placeholder row ("X") wrapped around a query built with mode
@@ -140,7 +140,7 @@ protected internal override IResultCursor td()
 		for (int i = 0; i < tableCount; i++)
 		{
 			EgF table = (EgF)tables.u(i);
-			npw columns = (npw)nLj.L((nvS)A, table.y(), table.v(), table.f());
+			npw columns = (npw)nLj.L((IConnectionInfo)A, table.y(), table.v(), table.f());
 			int columnCount = columns.y();
 			for (int j = 0; j < columnCount; j++)
 			{

@@ -8,13 +8,13 @@ namespace kwo170n
 	/// Base for statements: it logs, resolves (binds and rewrites) and runs a query through
 	/// ExecuteCore, and wraps the results.
 	/// </summary>
-	public abstract class StatementBase : nLO, nvH
+	public abstract class StatementBase : nLO, IObjectTreeNode
 	{
 		protected internal ESp Parameters;
 
 		protected internal nvL Connection;
 
-		protected internal npM Logger;
+		protected internal IProviderLog Logger;
 
 		protected internal int ExecuteMode;
 
@@ -52,7 +52,7 @@ namespace kwo170n
 
 		internal njE Evaluator;
 
-		internal npM TraceLogger;
+		internal IProviderLog TraceLogger;
 
 		internal nvp JoinConnection;
 
@@ -67,11 +67,11 @@ namespace kwo170n
 			ExecuteMode = 0;
 		}
 
-		public void SetParent(nvH parent)
+		public void SetParent(IObjectTreeNode parent)
 		{
 		}
 
-		public nvH GetParent()
+		public IObjectTreeNode GetParent()
 		{
 			return null;
 		}
@@ -86,7 +86,7 @@ namespace kwo170n
 			if (Connection.mt() >= 2)
 			{
 				startTime = kwo170n.E.T();
-				Connection.et(npi.E("Executing query: [{0}].", new object[] { Query.C() }), 2);
+				Connection.et(ProviderLogMessages.E("Executing query: [{0}].", new object[] { Query.C() }), 2);
 				if (Parameters != null && Parameters.v() > 0)
 				{
 					var text = new EF();
@@ -102,10 +102,10 @@ namespace kwo170n
 						text.l(" = ");
 						text.l(parameter.N() == null ? "null" : parameter.N());
 					}
-					Connection.et(npi.E("Parameter: {0}", new object[] { nXk.Y<object>(text, 284, 'ő') }), 2);
+					Connection.et(ProviderLogMessages.E("Parameter: {0}", new object[] { nXk.Y<object>(text, 284, 'ő') }), 2);
 				}
 			}
-			nvH connection = Connection.mm();
+			IObjectTreeNode connection = Connection.mm();
 			(connection as nvp).SetParent(this);
 			try
 			{
@@ -123,7 +123,7 @@ namespace kwo170n
 				// reported as an error.
 				if (result == null)
 				{
-					throw npu.T("ExecuteException", "The query cannot be executed: {0} is not supported.", new object[] { Query.N() });
+					throw ProviderMessages.T("ExecuteException", "The query cannot be executed: {0} is not supported.", new object[] { Query.N() });
 				}
 				Results = WrapResults(result);
 				var summary = result as nHw;
@@ -154,7 +154,7 @@ namespace kwo170n
 			preparing = true;
 			try
 			{
-				nvH connection = Connection.mm();
+				IObjectTreeNode connection = Connection.mm();
 				var query = new ESa(Query, QueryFlags);
 				IResultCursor prepared = null;
 				// Preparing runs only when the AllowPreparedStatement connection property is true.
@@ -260,7 +260,7 @@ namespace kwo170n
 							}
 							catch (Exception)
 							{
-								throw new ua("Error", npu.f("Error parsing date value in parameter [{0}]", new object[] { parameter.S() }));
+								throw new ua("Error", ProviderMessages.f("Error parsing date value in parameter [{0}]", new object[] { parameter.S() }));
 							}
 						}
 					}
@@ -506,7 +506,7 @@ namespace kwo170n
 			catch (Exception ex)
 			{
 				// Failing to load extensions is only a warning, and the query runs without them.
-				Connection.et(npi.E("Warning: {0}", new object[] { Epn.FK(ex) }), 2);
+				Connection.et(ProviderLogMessages.E("Warning: {0}", new object[] { Epn.FK(ex) }), 2);
 			}
 		}
 
@@ -547,7 +547,7 @@ namespace kwo170n
 			bool readOnly = table.v(column.f()) && table.jZ(column.f());
 			if (readOnly && !allowReadOnly)
 			{
-				throw npu.T("ReadOnlyException", "Column [{0}] could not be updated. This column is read-only.", new object[] { column.f() });
+				throw ProviderMessages.T("ReadOnlyException", "Column [{0}] could not be updated. This column is read-only.", new object[] { column.f() });
 			}
 		}
 

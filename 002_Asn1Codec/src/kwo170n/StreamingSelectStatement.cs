@@ -18,7 +18,7 @@ protected internal override void tn()
 	{
 		new nLv(A).O(R);
 
-		nvH connection = A.mm();
+		IObjectTreeNode connection = A.mm();
 		ESn[] columns = null;
 		// Walks the connection chain to the first nQu and asks it for the table's columns. Any
 		// failure leaves the columns null, and the walk stops there either way.
@@ -144,7 +144,7 @@ public override void kV(EFX c)
 	}
 	catch (Exception ex)
 	{
-		A.et(npi.E("Warning: {0}", new object[] { Epn.FK(ex) }), 2);
+		A.et(ProviderLogMessages.E("Warning: {0}", new object[] { Epn.FK(ex) }), 2);
 	}
 }
 }

@@ -64,11 +64,11 @@ namespace kwo170n
 		{
 			if (R == null)
 			{
-				throw npu.T("ExecutionException", "Invalid query [{0}].", new object[] { "<NULL>" });
+				throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[] { "<NULL>" });
 			}
 			if (R.FR() == null)
 			{
-				throw npu.T("ExecutionException", "Invalid query [{0}].", new object[] { R.C() });
+				throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[] { R.C() });
 			}
 			ERg statement = R.FR() as ERg;
 			object cacheQuery = statement.nV();
@@ -76,13 +76,13 @@ namespace kwo170n
 			{
 				if (!statement.ol() && !statement.ox())
 				{
-					throw npu.T("ExecutionException", "Invalid query [{0}].", new object[] { R.C() });
+					throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[] { R.C() });
 				}
 				return;
 			}
 			if (!(cacheQuery is EFC) && !(cacheQuery is EFd))
 			{
-				throw npu.T("ExecutionException", "Unsupported cache query: {0}", new object[] { nLX.m().qf((ERE)cacheQuery) });
+				throw ProviderMessages.T("ExecutionException", "Unsupported cache query: {0}", new object[] { nLX.m().qf((ERE)cacheQuery) });
 			}
 			if (ddk.U < 1)
 			{
@@ -120,7 +120,7 @@ namespace kwo170n
 				this.M = FindTransaction(transactionId);
 				if (this.M == null)
 				{
-					throw npu.T("ExecutionException", "The transaction [{0}] does not exist.", new object[] { transactionId });
+					throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.", new object[] { transactionId });
 				}
 			}
 		}
@@ -160,7 +160,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw npu.T("CacheStatement", "Unsupported cache query: {0}", new object[] { nLX.m().qf(statement.nV()) });
+					throw ProviderMessages.T("CacheStatement", "Unsupported cache query: {0}", new object[] { nLX.m().qf(statement.nV()) });
 				}
 			}
 			finally
@@ -175,7 +175,7 @@ namespace kwo170n
 			long count = nLj.vn(C);
 			if (R.FR() != null)
 			{
-				A.et(npi.E("Cache: {0} rows inserted or updated.", new object[] { count }), 1);
+				A.et(ProviderLogMessages.E("Cache: {0} rows inserted or updated.", new object[] { count }), 1);
 			}
 			else if (A.m("offline", false))
 			{
@@ -280,14 +280,14 @@ namespace kwo170n
 		{
 			if (Epn.jd(transactionId))
 			{
-				throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
+				throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
 			lock (ddj)
 			{
 				string key = Epn.Kr(transactionId);
 				if (nQi.b<object, Hashtable>(ddj, key, 951, 'γ'))
 				{
-					throw npu.T("ExecutionException", "Transaction [{0}] is already open.", new object[] { transactionId });
+					throw ProviderMessages.T("ExecutionException", "Transaction [{0}] is already open.", new object[] { transactionId });
 				}
 				nvp connection = A.N(true) as nvp;
 				connection.Connect();
@@ -306,7 +306,7 @@ namespace kwo170n
 		{
 			if (Epn.jd(transactionId))
 			{
-				throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
+				throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
 			lock (ddj)
 			{
@@ -318,7 +318,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw npu.T("ExecutionException", "The transaction [{0}] does not exist.", new object[] { transactionId });
+					throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.", new object[] { transactionId });
 				}
 				((nvp)connection).CommitTransaction();
 				((nvp)connection).Disconnect();
@@ -336,7 +336,7 @@ namespace kwo170n
 		{
 			if (Epn.jd(transactionId))
 			{
-				throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
+				throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
 			lock (ddj)
 			{
@@ -348,7 +348,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw npu.T("ExecutionException", "The transaction [{0}] does not exist.", new object[] { transactionId });
+					throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.", new object[] { transactionId });
 				}
 				((nvp)connection).RollbackTransaction();
 				((nvp)connection).Disconnect();
@@ -400,7 +400,7 @@ namespace kwo170n
 
 		private IResultCursor ExecuteSourceQuery(string sql, ESp parameters, int mode)
 		{
-			nvH command = new nLT().lV(A, 1, sql);
+			IObjectTreeNode command = new nLT().lV(A, 1, sql);
 			nLX statement = command as nLX;
 			if (statement is naZ)
 			{

@@ -268,7 +268,7 @@ namespace kwo170n
 					int position = FindColumn(metadata, column.P());
 					if (position == -1)
 					{
-						throw npu.T("", npu.f("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table.", new object[0]), new object[0]);
+						throw ProviderMessages.T("", ProviderMessages.f("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table.", new object[0]), new object[0]);
 					}
 					// Key values come from the current row before the edit, so a row whose key was
 					// edited is still found by its old key.
@@ -293,7 +293,7 @@ namespace kwo170n
 					int position = FindColumn(metadata, column.P());
 					if (position == -1)
 					{
-						throw npu.T("", npu.f("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table.", new object[0]), new object[0]);
+						throw ProviderMessages.T("", ProviderMessages.f("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table.", new object[0]), new object[0]);
 					}
 					object value;
 					if (row != null && row.y(position))

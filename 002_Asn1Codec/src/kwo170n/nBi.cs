@@ -44,7 +44,7 @@ namespace kwo170n
 			{
 				// The check is zero-based, from 0 to length-1, and the message shows the bad index
 				// rather than the upper bound.
-				throw new ua("ResultSetCacheRow", npu.f("Index out of range: The index must be between 1 and {0}.", new object[] { index }));
+				throw new ua("ResultSetCacheRow", ProviderMessages.f("Index out of range: The index must be between 1 and {0}.", new object[] { index }));
 			}
 			object value = values[index];
 			if (value == null || type == -99)

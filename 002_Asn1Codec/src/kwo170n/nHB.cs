@@ -110,7 +110,7 @@ namespace kwo170n
 				object[] array = new object[2];
 				array[0] = ercExpr.f();
 				array[1] = "";
-				throw npu.T(sourceName, message, array);
+				throw ProviderMessages.T(sourceName, message, array);
 			}
 		}
 

@@ -44,7 +44,7 @@ namespace kwo170n
 
             if (cacheConnection == null)
             {
-                throw npu.T("ExecutionException", "Cannot execute command: Cache has not been configured.", new object[0]);
+                throw ProviderMessages.T("ExecutionException", "Cannot execute command: Cache has not been configured.", new object[0]);
             }
 
             ERg query = (ERg)base.R.Q();
@@ -54,7 +54,7 @@ namespace kwo170n
                 // then go down the EFZ path.
                 if (!(query.ol() || query.ox()))
                 {
-                    throw npu.T("ExecutionException", "Invalid query [{0}].", new object[] { base.R.C() });
+                    throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[] { base.R.C() });
                 }
             }
 
@@ -100,7 +100,7 @@ namespace kwo170n
             } // else if
             else
             {
-                throw npu.T("CacheStatement",
+                throw ProviderMessages.T("CacheStatement",
                             "Unsupported cache query: {0}",
                             new object[] { nLX.m().qf(query.nV()) });
             } // else
@@ -115,7 +115,7 @@ namespace kwo170n
             int count = result.GetRowsAffected();
             if (cacheInfo.g)
             {
-                A.et(npi.E("Cache: {0} rows inserted or updated.", new object[] { count }), 1);
+                A.et(ProviderLogMessages.E("Cache: {0} rows inserted or updated.", new object[] { count }), 1);
             }
             else if (A.m("offline", false))
             {

@@ -15,7 +15,7 @@ namespace kwo170n {
         /// The provider is kept for filling in default catalog and schema names when an item
         /// carries none, and is also handed to the tree root.
         /// </summary>
-        public nHE(nvS provider)
+        public nHE(IConnectionInfo provider)
         {
             state = new Lj.K();
             state.a = new nn<string, nHn>();

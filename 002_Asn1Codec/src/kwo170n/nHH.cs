@@ -191,14 +191,14 @@ namespace kwo170n
 		{
 			if (this.R == null)
 			{
-				throw npu.T("ExecutionException", "Invalid query [{0}].", new object[]
+				throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[]
 				{
 					"<NULL>"
 				});
 			}
 			if (this.R.Q() == null)
 			{
-				throw npu.T("ExecutionException", "Invalid query [{0}].", new object[]
+				throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[]
 				{
 					this.R.C()
 				});
@@ -254,7 +254,7 @@ namespace kwo170n
 			// A cached query cannot be resolved if no table has any columns.
 			if (this.w == null || this.w.K() == 0)
 			{
-				throw npu.T("ExecutionException", "Unable to get schema.", new object[0]);
+				throw ProviderMessages.T("ExecutionException", "Unable to get schema.", new object[0]);
 			}
 			this.parsedQuery = nLw.i(this.R, this.w, null);
 			EFX query = nHH.ApplyFunctionFilter(this.parsedQuery, this.functionFilter);
@@ -272,7 +272,7 @@ namespace kwo170n
 			// Result metadata and query columns are matched by position, so the counts must agree.
 			if (metadata != null && source != null && source.nt() != null && metadata.Length != source.nt().v())
 			{
-				throw npu.T("ExecutionException", "Invalid query [{0}].", new object[]
+				throw ProviderMessages.T("ExecutionException", "Invalid query [{0}].", new object[]
 				{
 					this.R.C()
 				});
@@ -370,7 +370,7 @@ namespace kwo170n
 
 		private nvp GetConnection()
 		{
-			nvH active = (this.connection == null) ? this.ddf : this.connection;
+			IObjectTreeNode active = (this.connection == null) ? this.ddf : this.connection;
 			return active as nvp;
 		}
 

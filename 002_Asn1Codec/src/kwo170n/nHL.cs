@@ -35,7 +35,7 @@ namespace kwo170n
 		/// Load times start at zero, so each cache counts as loaded at time zero and expires once
 		/// the first timeout has passed.
 		/// </summary>
-		public nHL(ESj metadata, nvS settings) : base(settings)
+		public nHL(ESj metadata, IConnectionInfo settings) : base(settings)
 		{
 			this.cacheState = new EX.G();
 			this.cacheState.B = 0L;

@@ -311,7 +311,7 @@ namespace kwo170n {
 				this.Reset();
 				// Setup failure clears the half-open connection before reporting the only
 				// supported driver.
-				throw npu.T("ConnectionException", "Unable to establish a connection. The following drivers are supported with QueryCache: [{0}].", new object[] {
+				throw ProviderMessages.T("ConnectionException", "Unable to establish a connection. The following drivers are supported with QueryCache: [{0}].", new object[] {
 					"Community.CsharpSqlite.SQLiteClient.SqliteConnection"
 				});
 			}

@@ -1,6 +1,6 @@
 namespace kwo170n {
 	internal sealed partial class nHS : nHd {
-		public nHS(nvS connection) : base(connection) {
+		public nHS(IConnectionInfo connection) : base(connection) {
 			this.t = new ng<nHv>();
 		}
 

@@ -88,7 +88,7 @@ namespace kwo170n
             // Q stays -1 until a Next, Previous or Absolute call has succeeded, so reading before
             // positioning on a row always throws instead of returning a stale value.
             if (Q == -1)
-                throw new ua("WrapperResultSet", npu.f("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
+                throw new ua("WrapperResultSet", ProviderMessages.f("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
             object value = null;
             var pj = t.nt().u(col);
             object obj = ((ERj) pj).a();
@@ -315,7 +315,7 @@ namespace kwo170n
             if (R is nHw)
                 return ((nHw) R).tp(index);
 
-            throw new ua("WrapperResultSet", npu.f("The method '{0}' is not supported yet.", new object[] { "setIndexWithinPage" }));
+            throw new ua("WrapperResultSet", ProviderMessages.f("The method '{0}' is not supported yet.", new object[] { "setIndexWithinPage" }));
         }
 
         public void tn(int size)
@@ -323,35 +323,35 @@ namespace kwo170n
             if (R is nHw)
                 ((nHw) R).tn(size);
             else
-                throw new ua("WrapperResultSet", npu.f("The method '{0}' is not supported yet.", new object[] { "setCacheSize" }));
+                throw new ua("WrapperResultSet", ProviderMessages.f("The method '{0}' is not supported yet.", new object[] { "setCacheSize" }));
         }
 
         public int Ux()
         {
             if (R is nHw)
                 return ((nHw) R).Ux();
-            throw new ua("WrapperResultSet", npu.f("The method '{0}' is not supported yet.", new object[] { "getRowsInPage" }));
+            throw new ua("WrapperResultSet", ProviderMessages.f("The method '{0}' is not supported yet.", new object[] { "getRowsInPage" }));
         }
 
         public int Ue()
         {
             if (R is nHw)
                 return ((nHw) R).Ue();
-            throw new ua("WrapperResultSet", npu.f("The method '{0}' is not supported yet.", new object[] { "getCacheSize" }));
+            throw new ua("WrapperResultSet", ProviderMessages.f("The method '{0}' is not supported yet.", new object[] { "getCacheSize" }));
         }
 
         public bool Uc()
         {
             if (R is nHw)
                 return ((nHw) R).Uc();
-            throw new ua("WrapperResultSet", npu.f("The method '{0}' is not supported yet.", new object[] { "moveToFirstPage" }));
+            throw new ua("WrapperResultSet", ProviderMessages.f("The method '{0}' is not supported yet.", new object[] { "moveToFirstPage" }));
         }
 
         public bool UI()
         {
             if (R is nHw)
                 return ((nHw) R).UI();
-            throw new ua("WrapperResultSet", npu.f("The method '{0}' is not supported yet.", new object[] { "nextPage" }));
+            throw new ua("WrapperResultSet", ProviderMessages.f("The method '{0}' is not supported yet.", new object[] { "nextPage" }));
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace kwo170n {
     protected internal override IResultCursor td() {
       object mE = this.A.mE();
       if ((mE as nHk).ddt == null)
-        throw npu.T("ExecutionException", "Cannot execute command: Cache has not been configured.", new object[0]);
+        throw ProviderMessages.T("ExecutionException", "Cannot execute command: Cache has not been configured.", new object[0]);
       object o = (object)(mE as nHk).ddt;
       (o as nuT).B();
       try {

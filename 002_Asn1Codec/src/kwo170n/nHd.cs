@@ -1,6 +1,6 @@
 namespace kwo170n {
 	internal abstract class nHd {
-		protected internal nHd(nvS connection) {
+		protected internal nHd(IConnectionInfo connection) {
 			this.ded = connection;
 			this.createdAt = E.T();
 		}
@@ -20,7 +20,7 @@ namespace kwo170n {
 
 		protected internal string T;
 
-		protected internal nvS ded;
+		protected internal IConnectionInfo ded;
 
 		internal int b;
 

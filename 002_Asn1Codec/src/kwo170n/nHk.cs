@@ -226,7 +226,7 @@ namespace kwo170n
             if (Ek.p(provider, DefaultCacheProvider) == false &&
                 Epn.jd(cacheConnection))
             {
-                throw npu.T("ConnectionException", "The Cache Connection property was not set.", new object[0]);
+                throw ProviderMessages.T("ConnectionException", "The Cache Connection property was not set.", new object[0]);
             }
 
             if (Epn.jd(cacheConnection) == false)
@@ -269,7 +269,7 @@ namespace kwo170n
                     string message =
                         FLZ.B<string, string>("Temp database failed to close. Error: ", Epn.FK(exception), 'Ɓ', 401) as string;
                     connection.et(message, 3);
-                    throw new Exception(npu.f("Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) }));
+                    throw new Exception(ProviderMessages.f("Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) }));
                 }
 
                 connection.et("Temp database closed successfully.", 3);
@@ -292,7 +292,7 @@ namespace kwo170n
                 }
                 catch (Exception exception)
                 {
-                    throw npu.T("CacheException",
+                    throw ProviderMessages.T("CacheException",
                         "The metadata used for additional design-time integration could not be loaded.",
                         new object[] { EYR.T<Exception>(exception, 861, '̽') });
                 }
@@ -316,7 +316,7 @@ namespace kwo170n
                 }
                 catch (Exception exception)
                 {
-                    throw npu.T("CacheException",
+                    throw ProviderMessages.T("CacheException",
                         "The metadata used for additional design-time integration could not be loaded.",
                         new object[] { EYR.T<Exception>(exception, 340, 'Ĵ') });
                 }
@@ -399,7 +399,7 @@ namespace kwo170n
                 }
                 catch (Exception)
                 {
-                    throw npu.T("ConnectionException", "The QueryCache property requires a numeric value.", new object[0]);
+                    throw ProviderMessages.T("ConnectionException", "The QueryCache property requires a numeric value.", new object[0]);
                 }
 
                 // The query cache is looked up by cacheKey, so S() must have run first for the
@@ -425,7 +425,7 @@ namespace kwo170n
                 catch (Exception)
                 {
                     // Translate to a cache connection exception
-                    throw npu.T("ConnectionException", "The SchemaCacheDuration property requires an integer value.", new object[0]);
+                    throw ProviderMessages.T("ConnectionException", "The SchemaCacheDuration property requires an integer value.", new object[0]);
                 }
             }
         }
@@ -463,7 +463,7 @@ namespace kwo170n
                     cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 89, 'd'));
                     if (cache == null)
                     {
-                        throw npu.T("ExecutionException", "The transaction [{0}] does not exist.",
+                        throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.",
                             new object[] { criteria.nF() });
                     }
                 }
@@ -796,7 +796,7 @@ namespace kwo170n
                 string message =
                     FLZ.B<string, string>("Temp database creation failed. Error: ", Epn.FK(exception), 'ψ', 984) as string;
                 connection.et(message, 3);
-                throw npu.T("ConnectionException",
+                throw ProviderMessages.T("ConnectionException",
                     "Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) });
             }
 
@@ -1231,7 +1231,7 @@ namespace kwo170n
                 return;
             }
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
             cache.m(catalogs);
 
             // A duration of 0 also writes to the cache local to this connection, because the
@@ -1256,7 +1256,7 @@ namespace kwo170n
             if (duration != 0)
             {
                 catalogs =
-                    GetSchemaCache(key, (nvS) connection).r(duration);
+                    GetSchemaCache(key, (IConnectionInfo) connection).r(duration);
             }
             else
             {
@@ -1322,7 +1322,7 @@ namespace kwo170n
             }
 
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
             cache.E(catalog, schemas);
 
 
@@ -1341,7 +1341,7 @@ namespace kwo170n
             if (duration != 0)
             {
                 items =
-                    GetSchemaCache(key, (nvS) connection).a(catalog, duration);
+                    GetSchemaCache(key, (IConnectionInfo) connection).a(catalog, duration);
             }
             else
             {
@@ -1365,7 +1365,7 @@ namespace kwo170n
             }
 
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
 
             // Only tables (nYR.l) and views (nYR.K) are stored. Any other type is ignored without
             // an error.
@@ -1408,7 +1408,7 @@ namespace kwo170n
             }
 
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
             cache.a(catalog, schema, filter, procedures);
 
 
@@ -1430,7 +1430,7 @@ namespace kwo170n
             }
 
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
             cache.D(EdE.F<string>(table.L(), 461, 'ǰ'), columns);
 
 
@@ -1450,7 +1450,7 @@ namespace kwo170n
             }
 
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
             cache.w(EdE.F<string>(table.L(), 869, '͘'), indexes);
 
 
@@ -1472,7 +1472,7 @@ namespace kwo170n
                 return;
             }
 
-            nHE cache = GetSchemaCache(key, (nvS) connection);
+            nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
             cache.y(EdE.F<string>(procedureName, 739, '˞'), parameters);
 
             if (duration == 0)
@@ -1500,7 +1500,7 @@ namespace kwo170n
                 if (duration != 0)
                 {
                     items =
-                        GetSchemaCache(key, (nvS) connection)
+                        GetSchemaCache(key, (IConnectionInfo) connection)
                             .N(schema.m(), schema.r(), filter, duration);
                 }
                 else
@@ -1513,7 +1513,7 @@ namespace kwo170n
                 if (duration != 0)
                 {
                     items =
-                        GetSchemaCache(key, (nvS) connection)
+                        GetSchemaCache(key, (IConnectionInfo) connection)
                             .q(schema.m(), schema.r(), filter, duration);
                 }
                 else
@@ -1545,7 +1545,7 @@ namespace kwo170n
             if (duration != 0)
             {
                 items =
-                    GetSchemaCache(key, (nvS) connection)
+                    GetSchemaCache(key, (IConnectionInfo) connection)
                         .X(schema.m(), schema.r(), filter, duration);
             }
             else
@@ -1570,7 +1570,7 @@ namespace kwo170n
             if (duration != 0)
             {
                 columns =
-                    GetSchemaCache(key, (nvS) connection)
+                    GetSchemaCache(key, (IConnectionInfo) connection)
                         .N(EdE.F<string>(table.L(), 630, 'ɋ'), duration);
             }
             else
@@ -1595,7 +1595,7 @@ namespace kwo170n
             if (duration != 0)
             {
                 indexes =
-                    GetSchemaCache(key, (nvS) connection)
+                    GetSchemaCache(key, (IConnectionInfo) connection)
                         .B(EdE.F<string>(table.L(), 790, '̫'), duration);
             }
             else
@@ -1621,7 +1621,7 @@ namespace kwo170n
             if (duration != 0)
             {
                 items =
-                    GetSchemaCache(key, (nvS) connection)
+                    GetSchemaCache(key, (IConnectionInfo) connection)
                         .f(EdE.F<string>(procedureName, 141, '°'), duration);
             }
             else
@@ -1665,12 +1665,12 @@ namespace kwo170n
         {
             if (criteria.nF() == null || aR.h<string>(criteria.nF(), '˂', 'ʧ') <= 0)
             {
-                throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
+                throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
             }
 
             if (nQi.b<object, Hashtable>(transactionCaches, EdE.F<string>(criteria.nF(), 847, 'Ͳ'), 447, 'ƻ'))
             {
-                throw npu.T("ExecutionException", "Transaction [{0}] is already open.",
+                throw ProviderMessages.T("ExecutionException", "Transaction [{0}] is already open.",
                     new object[] { criteria.nF() });
             }
 
@@ -1691,14 +1691,14 @@ namespace kwo170n
         {
             if (criteria.nF() == null || aR.h<string>(criteria.nF(), '̼', '͙') <= 0)
             {
-                throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
+                throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
             }
 
 
             nuT cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 553, 'Ȕ'));
             if (cache == null)
             {
-                throw npu.T("ExecutionException", "The transaction [{0}] does not exist.",
+                throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.",
                     new object[] { criteria.nF() });
             }
 
@@ -1717,14 +1717,14 @@ namespace kwo170n
         {
             if (criteria.nF() == null || aR.h<string>(criteria.nF(), 'ç', '\u0082') <= 0)
             {
-                throw npu.T("ExecutionException", "Transaction Id was missing.", new object[0]);
+                throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
             }
 
 
             nuT cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 150, '«'));
             if (cache == null)
             {
-                throw npu.T("ExecutionException", "The transaction [{0}] does not exist.",
+                throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.",
                     new object[] { criteria.nF() });
             }
 
@@ -2067,7 +2067,7 @@ namespace kwo170n
             }
             else
             {
-                throw npu.T("ConnectionException",
+                throw ProviderMessages.T("ConnectionException",
                     "The value for Cache DB Type was not recognized: [{0}]. Possible values are 'MySQL', 'SQLServer', 'Oracle', and 'Generic'.",
                     new object[] { cacheDBType as string });
             }
@@ -2079,7 +2079,7 @@ namespace kwo170n
         /// One shared schema cache per normalized key, created on first use under the shared lock.
         /// Entries are never removed.
         /// </summary>
-        private static nHE GetSchemaCache(string cacheKey, nvS owner)
+        private static nHE GetSchemaCache(string cacheKey, IConnectionInfo owner)
         {
             string key = RLO.T<string>(cacheKey, 878, '͉');
             nHE instance;

@@ -1,6 +1,6 @@
 namespace kwo170n {
 	internal sealed partial class nHv : nHd {
-		public nHv(string name, nvS connection) : base(connection) {
+		public nHv(string name, IConnectionInfo connection) : base(connection) {
 			base.f = name;
 			this.T = EdE.F<string>(name, 764, '\u02C1');
 			this.G = new ng<nHL>();

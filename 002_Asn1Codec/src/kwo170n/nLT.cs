@@ -6,7 +6,7 @@ namespace kwo170n
     {
         public nLX lV(nvL connection, int commandType, string commandText)
         {
-            nvH statement = null;
+            IObjectTreeNode statement = null;
             bool offline = connection.m("offline", false);
             bool escapedSql = connection.m("EscapedSQL", true);
             if (!escapedSql && commandText != null)
@@ -71,7 +71,7 @@ namespace kwo170n
             // zero statements; both are rejected with the command text in the message.
             if (statement as nLX == null)
             {
-                throw npu.T("EvdeFenStatement", "Invalid statement for the command type specified. " + commandText, new object[0]);
+                throw ProviderMessages.T("EvdeFenStatement", "Invalid statement for the command type specified. " + commandText, new object[0]);
             }
             if (!offline && !connection.w())
             {
@@ -242,7 +242,7 @@ namespace kwo170n
                 {
                     throw query.dps;
                 }
-                throw npu.T("EvdeFenStatement", "Invalid statement for the command type specified. " + query.C(), new object[0]);
+                throw ProviderMessages.T("EvdeFenStatement", "Invalid statement for the command type specified. " + query.C(), new object[0]);
             }
             (statement as nLX).xA(connection, query, 1);
             return (nLX)statement;

@@ -11,7 +11,7 @@ namespace kwo170n
     /// </summary>
     internal class nQB : njT
     {
-        private nvS connection;
+        private IConnectionInfo connection;
 
         private int attempts;
 
@@ -27,7 +27,7 @@ namespace kwo170n
         /// </summary>
         public const int e = 2000;
 
-        public nQB(nvS connection, njT child)
+        public nQB(IConnectionInfo connection, njT child)
         {
             state = new ROB.e();
             this.connection = connection;
@@ -135,7 +135,7 @@ namespace kwo170n
             state.E.Add(error);
             if (this.connection is nvL)
             {
-                ((nvL)this.connection).et(npi.E("Retrying the request attempt number [{0}] after finding error: {1}", new object[]
+                ((nvL)this.connection).et(ProviderLogMessages.E("Retrying the request attempt number [{0}] after finding error: {1}", new object[]
                 {
                     this.attempts,
                     Epn.FK((Exception)error)

@@ -88,7 +88,7 @@ namespace kwo170n
                             {
                                 name = (( mF as System.String) + "." + ( name));
                             }
-                            this.T.et(npi.E("Invalid object name '{0}'.", new object[]
+                            this.T.et(ProviderLogMessages.E("Invalid object name '{0}'.", new object[]
                             {
                                 name
                             }), 2);
@@ -168,7 +168,7 @@ namespace kwo170n
             return (nnY)nnY.j(context as Zv, v, null, request, externalResult, true);
         }
 
-        private static int GetMaxThreads(nvS connection)
+        private static int GetMaxThreads(IConnectionInfo connection)
         {
             int result = 5;
             object connectionProperty = connection.GetConnectionProperty("MaxThreads");
@@ -184,7 +184,7 @@ namespace kwo170n
             return result;
         }
 
-        private static int AcquireIterator(nvS connection, string queryid, nk request)
+        private static int AcquireIterator(IConnectionInfo connection, string queryid, nk request)
         {
             int result = 0;
             Semaphore semaphore = null;
@@ -247,7 +247,7 @@ namespace kwo170n
             return result2;
         }
 
-        private static void ReleaseIterator(nvS connection, string queryid, int iteratorId)
+        private static void ReleaseIterator(IConnectionInfo connection, string queryid, int iteratorId)
         {
             WaitHandle waitHandle = null;
             string value = connection.GetConnectionProperty("_userconnection") as string;
@@ -273,7 +273,7 @@ namespace kwo170n
         /// Removes every semaphore for this user connection and frees all of its slots, including
         /// slots held by reads still running.
         /// </summary>
-        public static void r(nvS connection)
+        public static void r(IConnectionInfo connection)
         {
             string value = connection.GetConnectionProperty("_userconnection") as string;
             lock (nQM.semaphores)
@@ -304,7 +304,7 @@ namespace kwo170n
         /// Removes the semaphore for a single query id, but it also frees every slot for the
         /// connection, because the slots are not tracked per query.
         /// </summary>
-        public static void Q(nvS connection, string queryid)
+        public static void Q(IConnectionInfo connection, string queryid)
         {
             string value = connection.GetConnectionProperty("_userconnection") as string;
             lock (nQM.semaphores)

@@ -198,7 +198,7 @@ internal class nQR : nQE
 		// The query is rewritten through the writer so it reaches the executor in its final text
 		// form.
 		query = EFX.m(nTw.P().qf(statement as ERE));
-		nvH executor = A.mm();
+		IObjectTreeNode executor = A.mm();
 		ESa esa = new ESa(query, tk());
 		return (executor as nvp).ExecuteQuery(esa, parameters, tt()) as IResultCursor;
 	}

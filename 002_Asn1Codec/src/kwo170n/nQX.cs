@@ -58,7 +58,7 @@ namespace kwo170n
                     {
                         name = (( mF as System.String) + "." + ( name));
                     }
-                    this.T.et(npi.E("Invalid object name '{0}'.", new object[]
+                    this.T.et(ProviderLogMessages.E("Invalid object name '{0}'.", new object[]
                     {
                         name
                     }), 2);

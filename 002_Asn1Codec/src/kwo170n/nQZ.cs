@@ -123,7 +123,7 @@ break;
 case (int)System.Data.IsolationLevel.Serializable:
 parameters.R("IsolationLevel","SERIALIZABLE");
 break;
-default: throw new ua("ConnectionException",npu.f("Feature is not supported.",new object[]{""}));
+default: throw new ua("ConnectionException",ProviderMessages.f("Feature is not supported.",new object[]{""}));
 }//switch
 string scriptPath=Epn.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,parameters,0,nTF.H);
@@ -162,7 +162,7 @@ if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }
 }
 }else{
-throw npu.T("ConnectionException","Invalid object name '{0}'.",new object[]{scriptName});
+throw ProviderMessages.T("ConnectionException","Invalid object name '{0}'.",new object[]{scriptName});
 }
 return catalogs.p(typeof(string)) as string[];
 }// GetCatalogs
@@ -198,7 +198,7 @@ if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }
 }
 }else{
-throw npu.T("ConnectionException","Invalid object name '{0}'.",new object[]{scriptName});
+throw ProviderMessages.T("ConnectionException","Invalid object name '{0}'.",new object[]{scriptName});
 }
 return schemas.p(typeof(ESj)) as ESj[];
 }// GetSchemas
@@ -451,7 +451,7 @@ if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=Epn.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,null,0,nTF.O);
 }else{
-throw npu.T("600","This provider does not support testing connections.",new object[0]);
+throw ProviderMessages.T("600","This provider does not support testing connections.",new object[0]);
 }
 }// TestConnection
 
@@ -688,12 +688,12 @@ if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
 if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,948,'Γ'),"post",994,'ν'))){
-throw npu.T("ExecuteException","The query cannot be executed: [CREATE TABLE] is not supported.",new object[0]);
+throw ProviderMessages.T("ExecuteException","The query cannot be executed: [CREATE TABLE] is not supported.",new object[0]);
 }
 object existing=j.P((string)null,(string)null,createTable.E());
 if(((nBT)existing).y()>0){
 if(!createTable.T()){
-throw npu.T("ExecuteException","The table [{0}] already exists.",new object[]{createTable.E()});
+throw ProviderMessages.T("ExecuteException","The table [{0}] already exists.",new object[]{createTable.E()});
 }
 result=new nTM();
 }
@@ -731,13 +731,13 @@ if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
 if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,650,'ʭ'),"delete",591,'Ȑ'))){
-throw npu.T("ExecuteException","The query cannot be executed: [DROP TABLE] is not supported.",new object[0]);
+throw ProviderMessages.T("ExecuteException","The query cannot be executed: [DROP TABLE] is not supported.",new object[0]);
 }
 object tableName=dropTable.nk();
 object existing=j.P(((EgF)tableName).y(),((EgF)tableName).v(),((EgF)tableName).f());
 if(!(((nBT)existing).y()>0)){
 if(!dropTable.P()){
-throw npu.T("ExecuteException","The table [{0}] does not exist.",new object[]{dropTable.E()});
+throw ProviderMessages.T("ExecuteException","The table [{0}] does not exist.",new object[]{dropTable.E()});
 }
 result=new nTM();
 }
@@ -784,13 +784,13 @@ if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
 if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,689,'ʖ'),"merge",200,'\u0097'))){
-throw npu.T("ExecuteException","The query cannot be executed: [ALTER TABLE] is not supported.",new object[0]);
+throw ProviderMessages.T("ExecuteException","The query cannot be executed: [ALTER TABLE] is not supported.",new object[0]);
 }
 object tableName=alterTable.nk();
 object existing=j.P(((EgF)tableName).y(),((EgF)tableName).v(),((EgF)tableName).f());
 if(!(((nBT)existing).y()>0)){
 if(!alterTable.T()){
-throw npu.T("ExecuteException","The table [{0}] does not exist.",new object[]{alterTable.E()});
+throw ProviderMessages.T("ExecuteException","The table [{0}] does not exist.",new object[]{alterTable.E()});
 }
 result=new nTM();
 }
@@ -876,7 +876,7 @@ if(methods==null||FRC.F<string,string>(methods,"",862,871)){
 schemaType=nYR.K;
 }else if(!FRH.f<string,string>(methods,",",74,'\u0015')){
 if(Ek.p(methods,"GET")){schemaType=nYR.K;}
-else{throw npu.T("ConnectionException","Invalid method {0} found in the script.",new object[]{methods});}
+else{throw ProviderMessages.T("ConnectionException","Invalid method {0} found in the script.",new object[]{methods});}
 }else{
 string[] parts=Epn.lZ(methods,true,", ") as string[];
 for(int index=0;index<parts.Length;index++){
@@ -886,7 +886,7 @@ if(RXu.K<ArrayList,object>(methodList,"GET",'\'',17)){
 if(methodList.R()<=1){schemaType=nYR.K;}
 else{schemaType=nYR.l;}
 }else{
-throw npu.T("ConnectionException","Invalid method {0} found in the script.",new object[]{methods});
+throw ProviderMessages.T("ConnectionException","Invalid method {0} found in the script.",new object[]{methods});
 }
 }
 return schemaType;

@@ -10,7 +10,7 @@ internal sealed class nQd : nQk
 {
 	protected internal override IResultCursor Wh()
 	{
-		nvH executor = A.mm();
+		IObjectTreeNode executor = A.mm();
 		ESa esa = new ESa(R, tk());
 		return (executor as nvp).ExecuteQuery(esa, l, tt()) as IResultCursor;
 	}

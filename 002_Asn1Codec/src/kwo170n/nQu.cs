@@ -70,7 +70,7 @@ if (this.Y != null) {
 catalogs = this.Y.GetCatalogs();
 }
 else {
-throw npu.T("ConnectionException", "Invalid object name '{0}'.", new object[] { "Catalog" });
+throw ProviderMessages.T("ConnectionException", "Invalid object name '{0}'.", new object[] { "Catalog" });
 }
 return catalogs;
 }
@@ -81,7 +81,7 @@ if (this.Y != null) {
 schemas = this.Y.GetSchemas(catalog);
 }
 else {
-throw npu.T("ConnectionException", "Invalid object name '{0}'.", new object[] { "Schema" });
+throw ProviderMessages.T("ConnectionException", "Invalid object name '{0}'.", new object[] { "Schema" });
 }
 return schemas;
 }
@@ -404,7 +404,7 @@ catch (Exception) {
 // The update is rejected only when the script lists methods and "get" is the whole list; a lookup
 // failure leaves the methods empty and the update allowed.
 if (methods != null && aR.h<string>(methods, '˚', 'ʿ') > 0 && Fkj.Q<string, string>("get", RLO.T<string>(methods, 740, '˃'), 1017, 963)) {
-throw npu.T("ExecutionException", "Views cannot be updated.", new object[0]);
+throw ProviderMessages.T("ExecutionException", "Views cannot be updated.", new object[0]);
 }
 }
 }
@@ -782,7 +782,7 @@ else if (!FRH.f<string, string>(method, ",", 896, 'ϟ')) {
 if (Ek.p(method,"GET")) {
 return nYR.K;
 }
-throw npu.T("ConnectionException", "Invalid method {0} found in the script.", new object[] { method });
+throw ProviderMessages.T("ConnectionException", "Invalid method {0} found in the script.", new object[] { method });
 }
 
 foreach (string meth in Epn.lZ(method,true,", ")) {
@@ -794,7 +794,7 @@ return nYR.l;
 }
 return nYR.K;
 }
-throw npu.T("ConnectionException", "Invalid method {0} found in the script.", new object[] { method });
+throw ProviderMessages.T("ConnectionException", "Invalid method {0} found in the script.", new object[] { method });
 }
 private ESj[] GetCatalogsAndSchemas(string catalog,string schema) {
 ng<ESj> catalogsandschemas = new ng<ESj>();
@@ -877,7 +877,7 @@ if (schema_cache_schemas.h() > 0) {
 info = schema_cache_schemas.Get(0);
 }
 else {
-throw npu.T("ConnectionException", "Unable to get the info item.", new object[0]);
+throw ProviderMessages.T("ConnectionException", "Unable to get the info item.", new object[0]);
 }
 string embeddedname = info.YY("info:name");
 embeddedname = jO.G<string, string, string>(embeddedname, " ", "", 727, 'ˈ');

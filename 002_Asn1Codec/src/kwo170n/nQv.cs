@@ -95,7 +95,7 @@ internal sealed class nQv : nQk
 			}
 			return;
 		}
-		throw new ua("", npu.f("The table '{0}' was not found in the metadata database.", new object[] { tableName }) as string);
+		throw new ua("", ProviderMessages.f("The table '{0}' was not found in the metadata database.", new object[] { tableName }) as string);
 	}
 
 	protected internal override IResultCursor td()

@@ -892,7 +892,7 @@ namespace kwo170n
                     result = typeof(Type);
                     break;
                 default:
-                    throw new SystemException(npu.f("Invalid data type", new object[0]));
+                    throw new SystemException(ProviderMessages.f("Invalid data type", new object[0]));
             }
             return result;
         }

@@ -6,11 +6,11 @@ namespace kwo170n
 	using System.Data.SqlTypes;
 	using System.Threading;
 
-	internal class nTE : nvp, nvH
+	internal class nTE : nvp, IObjectTreeNode
 	{
 		private static object SyncRoot = new object();
 
-		private nvH parent;
+		private IObjectTreeNode parent;
 		private string separator;
 		private RBL.ajb state;
 
@@ -35,18 +35,18 @@ namespace kwo170n
 			return this.state.v.mS() as ESg;
 		}
 
-		public void SetParent(nvH nvHVarinitParent)
+		public void SetParent(IObjectTreeNode nvHVarinitParent)
 		{
 			this.parent = nvHVarinitParent;
 		}
 
-		public nvH GetParent()
+		public IObjectTreeNode GetParent()
 		{
 			object current = this.parent;
-			return current as nvH;
+			return current as IObjectTreeNode;
 		}
 
-		public void SetConnection(nvS nvSVarinitCon)
+		public void SetConnection(IConnectionInfo nvSVarinitCon)
 		{
 			nTE nTEVar = this;
 			object connection = (nvL)(object)nvSVarinitCon;

@@ -105,7 +105,7 @@ namespace kwo170n
             this.V.t(nTH.A, nTH.O);
         }
 
-        public override void SetConnection(nvS h)
+        public override void SetConnection(IConnectionInfo h)
         {
             base.SetConnection(h);
         }
@@ -686,7 +686,7 @@ namespace kwo170n
                     {
                         if (this.settings.g)
                         {
-                            throw npu.T("OauthException", "An error was encountered when reading the OAuthSettings: [{0}]", new object[]
+                            throw ProviderMessages.T("OauthException", "An error was encountered when reading the OAuthSettings: [{0}]", new object[]
                             {
                                 Epn.FK(ex)
                             });
@@ -749,7 +749,7 @@ namespace kwo170n
                 object obj4 = ex;
                 if (this.settings.g)
                 {
-                    throw npu.T("OauthException", "An error was encountered when writing the OAuthSettings to disk: [{0}]", new object[]
+                    throw ProviderMessages.T("OauthException", "An error was encountered when writing the OAuthSettings to disk: [{0}]", new object[]
                     {
                         Epn.FK(obj4 as Exception)
                     });
@@ -817,7 +817,7 @@ namespace kwo170n
                     bool result = HasAuthProperties();
                     if (!result)
                     {
-                        throw npu.T("OauthException", "'OAuthClientId' and 'OAuthClientSecret' are needed to initiate OAuth.", new object[0]);
+                        throw ProviderMessages.T("OauthException", "'OAuthClientId' and 'OAuthClientSecret' are needed to initiate OAuth.", new object[0]);
                     }
                     else
                     {
@@ -1081,7 +1081,7 @@ namespace kwo170n
             // certificate makes a prompt unnecessary.
             if (flag && Ek.p(connectionProperty as string, "noprompt") && !h)
             {
-                throw npu.T("ConnectionException", "The driver requires a user prompt for OAuth authentication which is not allowed by this application. Please use the DSN manager to authenticate before using the driver in this application.", new object[0]);
+                throw ProviderMessages.T("ConnectionException", "The driver requires a user prompt for OAuth authentication which is not allowed by this application. Please use the DSN manager to authenticate before using the driver in this application.", new object[0]);
             }
             this.RequestToken(1);
         }

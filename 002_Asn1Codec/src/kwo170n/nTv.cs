@@ -5,7 +5,7 @@ namespace kwo170n
 
 	using MelmeTro;
 
-	internal abstract partial class nTv : nvp, nvH, nTS
+	internal abstract partial class nTv : nvp, IObjectTreeNode, nTS
 	{
 		internal static EHO dfp = new EHO(1, "GenerateSchemaFiles");
 		public abstract bool GetAutoCommit();
@@ -43,7 +43,7 @@ namespace kwo170n
 		public const System.Int32  e = 16777216;
 		private int maxPrecision;
 		private FOg schemaInfo;
-		protected internal nvH G;
+		protected internal IObjectTreeNode G;
 		protected internal nvL j;
 		protected internal nvp Y;
 		private MelmeTro.SchedulerOps.ListTasks.F engineState;
@@ -63,17 +63,17 @@ namespace kwo170n
 			}
 		}
 
-		public void  SetParent(nvH h)
+		public void  SetParent(IObjectTreeNode h)
 		{
 			G = h;
 		}
 
-		public nvH  GetParent()
+		public IObjectTreeNode  GetParent()
 		{
-			return (nvH) G;
+			return (IObjectTreeNode) G;
 		}
 
-		public virtual void  SetConnection(nvS h)
+		public virtual void  SetConnection(IConnectionInfo h)
 		{
 			j = (nvL) h;
 			if (Y != null)
@@ -129,9 +129,9 @@ namespace kwo170n
 			return (njp) info;
 		}
 
-		public nvS Up()
+		public IConnectionInfo Up()
 		{
-			return (nvS) j;
+			return (IConnectionInfo) j;
 		}
 
 		protected internal string K(string h, bool m)
@@ -232,7 +232,7 @@ namespace kwo170n
 					}
 					catch (System.Exception)
 					{
-						throw npu.T("InvalidConnectionProperty", "Incorrect value for the connection property Max Precision. It requires an integer. The following value was provided: {0}.", (System.Object[])new System.Object[]{(System.String)setting});
+						throw ProviderMessages.T("InvalidConnectionProperty", "Incorrect value for the connection property Max Precision. It requires an integer. The following value was provided: {0}.", (System.Object[])new System.Object[]{(System.String)setting});
 					}
 				}
 			}
@@ -276,7 +276,7 @@ namespace kwo170n
 					}
 					catch (System.Exception)
 					{
-						throw npu.T("InvalidConnectionProperty", "Incorrect value for the connection property Ignore Types. It must be a comma-separated string of types. The following value was provided: [{0}].", new object[]{ignoreTypes});
+						throw ProviderMessages.T("InvalidConnectionProperty", "Incorrect value for the connection property Ignore Types. It must be a comma-separated string of types. The following value was provided: [{0}].", new object[]{ignoreTypes});
 					}
 				}
 			}
@@ -354,7 +354,7 @@ namespace kwo170n
 			// holds.
 			if (context is nLX && statement as EFX != null && !Epn.Fb(((nLX)context).tY().C(), ((EFX)statement).C()))
 			{
-				j.et(npi.E("Executing query: [{0}].", new System.Object[]{((EFX)statement).C()}), 2);
+				j.et(ProviderLogMessages.E("Executing query: [{0}].", new System.Object[]{((EFX)statement).C()}), 2);
 			}
 			njO resolver = (njO)EuR.A.L(ESS.FO);
 			object results;
@@ -543,7 +543,7 @@ namespace kwo170n
 				else
 				{
 					// Any other schema mode value is rejected.
-					throw new ua("", npu.f("Keyword not supported: '{0}'", new object[] { mode }));
+					throw new ua("", ProviderMessages.f("Keyword not supported: '{0}'", new object[] { mode }));
 				}
 
 				if (((EFX)statement).a() != null)
@@ -687,7 +687,7 @@ namespace kwo170n
 					catch (System.Exception)
 					{
 						// Non-numeric size or scale is reported as a schema configuration error.
-						throw npu.T("InvalidConnectionProperty", "Invalid schema configuration: The scale and size (precision) must be numeric.", new object[0]);
+						throw ProviderMessages.T("InvalidConnectionProperty", "Invalid schema configuration: The scale and size (precision) must be numeric.", new object[0]);
 					}
 				}
 				else
@@ -750,7 +750,7 @@ namespace kwo170n
 		/// </summary>
 		private nLX FindQueryContext()
 		{
-			nvH node = this;
+			IObjectTreeNode node = this;
 
 			while (node.GetParent() != null)
 			{

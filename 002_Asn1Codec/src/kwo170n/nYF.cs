@@ -52,7 +52,7 @@ namespace kwo170n {
 			var queryStatement = EFX.m(R.FM().a());
 
 			if (queryStatement.a() == null) {
-				throw npu.T("MetaQueryStatement", "The '{0}' is invalid meta query.", new object[] { R.Fu().r() });
+				throw ProviderMessages.T("MetaQueryStatement", "The '{0}' is invalid meta query.", new object[] { R.Fu().r() });
 			}
 
 			string tableName = ((ERE)queryStatement.a()).E();
@@ -68,7 +68,7 @@ namespace kwo170n {
 			}
 
 			if (!isSupport) {
-				throw npu.T("MetaQueryStatement", "The '{0}' table is not supported in metaquery.", new object[] { tableName });
+				throw ProviderMessages.T("MetaQueryStatement", "The '{0}' table is not supported in metaquery.", new object[] { tableName });
 			}
 		}
 

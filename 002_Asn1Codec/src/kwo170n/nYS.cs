@@ -32,7 +32,7 @@ l = c;
 
 var currentRStatement = this.T();
 if (currentRStatement == null) {
-throw new ua("EvdeFenStatement", npu.f("No statement to execute.", new object[0]));
+throw new ua("EvdeFenStatement", ProviderMessages.f("No statement to execute.", new object[0]));
 }
 
 var result = currentRStatement.tA(l);

@@ -40,7 +40,7 @@ return false;
 
 var currentRCommand = _rcommand.T();
 if (currentRCommand == null) {
-throw new ua("EvdeFenStatement", npu.f("No statement to execute.", new object[0]));
+throw new ua("EvdeFenStatement", ProviderMessages.f("No statement to execute.", new object[0]));
 }
 
 var currentResult = currentRCommand.tA(_rcommand.tU());

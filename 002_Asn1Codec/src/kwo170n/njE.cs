@@ -215,7 +215,7 @@ namespace kwo170n
 							}
 							else
 							{
-								throw npu.T("Invalid column name '{0}'.", ((ERj)column).f(), new object[0]);
+								throw ProviderMessages.T("Invalid column name '{0}'.", ((ERj)column).f(), new object[0]);
 							}
 						}
 					}

@@ -528,18 +528,18 @@ namespace kwo170n
 			return V;
 		}
 
-		public void SetConnection(nvS connection)
+		public void SetConnection(IConnectionInfo connection)
 		{ 
 			dgr = connection;
 		}
 
-		public nvS Up()
+		public IConnectionInfo Up()
 		{
 			object connection = this.dgr;
-			return (nvS)connection;
+			return (IConnectionInfo)connection;
 		}
 
-		protected nvS dgr;
+		protected IConnectionInfo dgr;
 
 		protected internal virtual bool r(string value)
 		{

@@ -8,9 +8,9 @@ namespace kwo170n
 	/// When there is no next provider it returns neutral defaults: auto-commit on, isolation 0,
 	/// empty arrays, null reader.
 	/// </summary>
-	internal class njR : nvp, nvH
+	internal class njR : nvp, IObjectTreeNode
 	{
-		protected internal nvH t;
+		protected internal IObjectTreeNode t;
 		protected internal nvp Q;
 		protected internal nvL i;
 		public njR(nvp b)
@@ -23,16 +23,16 @@ namespace kwo170n
 				this.Q.SetParent(this);
 			}
 		}
-		public void SetParent(nvH b)
+		public void SetParent(IObjectTreeNode b)
 		{
 			this.t = b;
 		}
-		public nvH GetParent()
+		public IObjectTreeNode GetParent()
 		{
 			object parent = this.t;
-			return (nvH)parent;
+			return (IObjectTreeNode)parent;
 		}
-		public void SetConnection(nvS b)
+		public void SetConnection(IConnectionInfo b)
 		{
 			// The cast requires the connection to be an nvL. The same connection is pushed down to
 			// every later link.
@@ -359,7 +359,7 @@ namespace kwo170n
 		}
 		public nvp GetNext()
 		{
-			nvH next = this.Q;
+			IObjectTreeNode next = this.Q;
 			return (nvp)next;
 		}
 		/// <summary>

@@ -83,7 +83,7 @@ namespace kwo170n
 				// This statement kind is rejected outright before any parameters are built.
 				if (this.cmd.N() == EgZ.x)
 				{
-					throw npu.T("ConnectionException", "Invalid statement for the command type specified.", new object[0]);
+					throw ProviderMessages.T("ConnectionException", "Invalid statement for the command type specified.", new object[0]);
 				}
 
 				// procType selects the parsing path: 0 means no assigned columns are read, 2
@@ -469,13 +469,13 @@ namespace kwo170n
 			{
 				System.Array args_1 = new object[1];
 				((object[])args_1)[0] = entry.f();
-				throw npu.T("ColumnDoesNotExistException", "The column [{0}] does not exist", (object[])args_1);
+				throw ProviderMessages.T("ColumnDoesNotExistException", "The column [{0}] does not exist", (object[])args_1);
 			}
 			if (!cannnection.m("allowreadonlycolumnsinupdate", false) && columnCollection.jZ(entry.f()))
 			{
 				System.Array args_1 = new object[1];
 				((object[])args_1)[0] = entry.f();
-				throw npu.T("ReadOnlyException", "Column [{0}] could not be updated. This column is read-only.", (object[])args_1);
+				throw ProviderMessages.T("ReadOnlyException", "Column [{0}] could not be updated. This column is read-only.", (object[])args_1);
 			}
 		}
 

@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     ///  Writes log messages for a connection.
     /// </summary>
-    internal class npC : npM
+    internal class npC : IProviderLog
     {
         ESd.t mgr;
         internal bool fileMode;

@@ -74,7 +74,7 @@ namespace kwo170n {
       }
       else {
         if (npF.i(q1) > 1)
-          throw npu.T("ConnectionException", "Only one value can be specified. Possible values are ReadAsNull and ReadAsEmpty.", new object[0]);
+          throw ProviderMessages.T("ConnectionException", "Only one value can be specified. Possible values are ReadAsNull and ReadAsEmpty.", new object[0]);
       }
       int q2 = e.m();
       if (q2 == 0) {
@@ -82,7 +82,7 @@ namespace kwo170n {
       }
       else {
         if (npF.i(q2) > 1)
-          throw npu.T("ConnectionException", "Only one value can be specified. Possible values are UpdateToNull, UpdateToEmpty, and IgnoreInUpdate.", new object[0]);
+          throw ProviderMessages.T("ConnectionException", "Only one value can be specified. Possible values are UpdateToNull, UpdateToEmpty, and IgnoreInUpdate.", new object[0]);
       }
       int q3 = e.f();
       if (q3 == 0) {
@@ -90,7 +90,7 @@ namespace kwo170n {
       }
       else {
         if (npF.i(q3) > 1)
-          throw npu.T("ConnectionException", "Only one value can be specified. Possible values are InsertAsNull, InsertAsEmpty, and IgnoreInInsert.", new object[0]);
+          throw ProviderMessages.T("ConnectionException", "Only one value can be specified. Possible values are InsertAsNull, InsertAsEmpty, and IgnoreInInsert.", new object[0]);
       }
       return e;
     }
@@ -124,7 +124,7 @@ namespace kwo170n {
     private void v(string b) {
       object c = (object)EdE.F<string>(b, 116, 'I');
       if (!nQi.b<object, System.Collections.Hashtable>(npF.E, c as string, 196, 'À'))
-        throw npu.T("ConnectionException", "Unknown mode encountered: [{0}]", new object[1] { (object)b });
+        throw ProviderMessages.T("ConnectionException", "Unknown mode encountered: [{0}]", new object[1] { (object)b });
       this.y |= npF.E.e(c as string);
     }
 

@@ -179,7 +179,7 @@ namespace kwo170n
 
 		protected internal override void tG(int index)
 		{
-			throw new ua("SqlException", npu.f("Invalid porperty index [{0}].", new object[]
+			throw new ua("SqlException", ProviderMessages.f("Invalid porperty index [{0}].", new object[]
 			{
 				index
 			}));
@@ -187,7 +187,7 @@ namespace kwo170n
 
 		protected internal override void td(string name)
 		{
-			throw new ua("SqlException", npu.f("Invalid property name '{0}'.", new object[]
+			throw new ua("SqlException", ProviderMessages.f("Invalid property name '{0}'.", new object[]
 			{
 				name
 			}));

@@ -27,7 +27,7 @@ namespace kwo170n
 			{
 				if (flag)
 				{
-					throw npu.T("ConnectionStringException", "The connection string is invalid.", new object[0]);
+					throw ProviderMessages.T("ConnectionStringException", "The connection string is invalid.", new object[0]);
 				}
 				this.connectionString = cons;
 				this.cursor.W = 0;
@@ -131,14 +131,14 @@ namespace kwo170n
 							// character after the '='.
 							if (!(entry.u != null && aR.h<string>(entry.u, 'R', '7') != 0))
 							{
-								throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+								throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 								{
 									this.cursor.W
 								});
 							}
 							if (!npQ.IsValidKeyName(entry.u, this.cursor.o))
 							{
-								throw npu.T("ConnectionStringException", "Invalid connection string key name [{0}]", new object[]
+								throw ProviderMessages.T("ConnectionStringException", "Invalid connection string key name [{0}]", new object[]
 								{
 									entry.u
 								});
@@ -161,7 +161,7 @@ namespace kwo170n
 						{
 							if (c == '\0')
 							{
-								throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+								throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 								{
 									this.cursor.W
 								});
@@ -192,7 +192,7 @@ namespace kwo170n
 						{
 							if (c == '\0')
 							{
-								throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+								throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 								{
 									this.cursor.W
 								});
@@ -217,14 +217,14 @@ namespace kwo170n
 					case NullTerminated:
 						if (!(c == '\0' || nYQ.k(c, 84, 63)))
 						{
-							throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+							throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 							{
 								this.cursor.W
 							});
 						}
 						break;
 					default:
-						throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+						throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 						{
 							this.cursor.W
 						});
@@ -273,7 +273,7 @@ namespace kwo170n
 							}
 							if (c != '\0')
 							{
-								throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+								throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 								{
 									this.cursor.W
 								});
@@ -296,7 +296,7 @@ namespace kwo170n
 				case InKey:
 					if (!this.checkKeywords)
 					{
-						throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+						throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 						{
 							this.cursor.W
 						});
@@ -307,7 +307,7 @@ namespace kwo170n
 					break;
 				case InDoubleQuote:
 				case InSingleQuote:
-					throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+					throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 					{
 						this.cursor.W
 					});
@@ -317,7 +317,7 @@ namespace kwo170n
 					entry.u = Epn.KI(entry.n);
 					if (!(entry.u != null && aR.h<string>(entry.u, 'ɋ', 'Ȯ') > 0))
 					{
-						throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+						throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 						{
 							this.cursor.W
 						});
@@ -331,7 +331,7 @@ namespace kwo170n
 					char last = entry.t.Length > 0 ? RBg.m<string>(entry.t, aR.h<string>(entry.t, '\u0091', 'ô') - 1, 'ė', 'ě') : '\0';
 					if (last == '\'' || last == '"')
 					{
-						throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+						throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 						{
 							this.cursor.W
 						});
@@ -347,7 +347,7 @@ namespace kwo170n
 					entry.t = null;
 					break;
 				default:
-					throw npu.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
+					throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]
 					{
 						this.cursor.W
 					});

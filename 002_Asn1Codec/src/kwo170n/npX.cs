@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     ///  Offers the base implementation of the data access interface to API Server
     /// </summary>
-    internal abstract class npX : nvp, nvH
+    internal abstract class npX : nvp, IObjectTreeNode
     {
         /// <summary>
         /// Per-instance state: d guards against re-entering schema generation, r holds the
@@ -24,7 +24,7 @@ namespace kwo170n
         ///  Stores the connection used by this data access object. Do not override.
         /// </summary>
         /// <param name="c"> Connection to use.</param>
-        public virtual void SetConnection(nvS c)
+        public virtual void SetConnection(IConnectionInfo c)
         {
             this.state.r = (nvL)c;
         }
@@ -41,8 +41,8 @@ namespace kwo170n
         public abstract void TestConnection();
         public abstract void Disconnect();
         public abstract nvp GetNext();
-        public abstract void SetParent(nvH parent);
-        public abstract nvH GetParent();
+        public abstract void SetParent(IObjectTreeNode parent);
+        public abstract IObjectTreeNode GetParent();
         #endregion
 
         #region Default Methods, can be overriden
@@ -384,7 +384,7 @@ namespace kwo170n
                     if (xfunctionApiPathPrefix != null && aR.h<string>(xfunctionApiPathPrefix, 'b', '\u0007') > 0)
                         altJsonPath = RvB.J<string, string, string>(xfunctionApiPathPrefix, ".", (string)altJsonPath, '\u0083', 181);
                     
-                    state.r.et(npi.E("Invalid object name '{0}'.", new object[] { altJsonPath }), 2);
+                    state.r.et(ProviderLogMessages.E("Invalid object name '{0}'.", new object[] { altJsonPath }), 2);
                     return new ng<IScriptItem>();
                 }
 

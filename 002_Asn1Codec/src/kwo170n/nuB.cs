@@ -123,7 +123,7 @@ namespace kwo170n
 					{
 						o.B();
 						string sql = BuildMaxQuery(cacheTable, checkColumn);
-						log.l(npi.E("Get last modified datetime from '{0}' cache table.", new object[] { cacheTable.f() }));
+						log.l(ProviderLogMessages.E("Get last modified datetime from '{0}' cache table.", new object[] { cacheTable.f() }));
 						reader = o.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0) as IResultCursor;
 						while (reader.Next())
 						{
@@ -136,7 +136,7 @@ namespace kwo170n
 						{
 							log.l(" ");
 						}
-						log.l(npi.E("Error: {0}", new object[] { Epn.FK(ex) }));
+						log.l(ProviderLogMessages.E("Error: {0}", new object[] { Epn.FK(ex) }));
 						j.et(nXk.Y<object>(log, 336, 'ĝ'), 5);
 					}
 				}
@@ -163,7 +163,7 @@ namespace kwo170n
 			}
 			long end = kwo170n.E.T();
 			EF entry = log.l(" ");
-			entry.l(npi.E("Success: ({0} ms).", new object[] { end - start }));
+			entry.l(ProviderLogMessages.E("Success: ({0} ms).", new object[] { end - start }));
 			j.et(nXk.Y<object>(log, 438, 'ǻ'), 1);
 			if (lastModified != null)
 			{
@@ -252,7 +252,7 @@ namespace kwo170n
 					{
 						throw;
 					}
-					j.et(npi.E("Warning: ReplicateIgnoreDeletedErrors is set to true, an error occured in GETDELETED but was ignored.", new object[0]), 1);
+					j.et(ProviderLogMessages.E("Warning: ReplicateIgnoreDeletedErrors is set to true, an error occured in GETDELETED but was ignored.", new object[0]), 1);
 				}
 			}
 			finally
@@ -279,7 +279,7 @@ namespace kwo170n
 			int result = 0;
 			int keyCount = 0;
 			nn<string, npw> tableColumns = new nn<string, npw>();
-			npT<ESn> columns = nLj.L((nvS)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
+			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
 			tableColumns.t(RLO.T<string>(sourceTable.f(), 824, '̟'), (npw)(object)columns);
 			ERv<ERj> keyColumns = new ERv<ERj>();
 			ERv<ERj> otherColumns = new ERv<ERj>();
@@ -461,7 +461,7 @@ namespace kwo170n
 			// cachelocation is null or empty.
 			if (!(options.o || cacheProvider != null && !Fkj.Q<string, string>(cacheProvider, "", 456, 498) || cacheLocation == null || Fkj.Q<string, string>(cacheLocation, "", 45, 23)))
 			{
-				throw npu.T("Replicate", "The CacheProvider property is required for REPLICATE commands.", new object[0]);
+				throw ProviderMessages.T("Replicate", "The CacheProvider property is required for REPLICATE commands.", new object[0]);
 			}
 			int interval = o.N().K();
 			string minimumFunction = EuR.A.L(ESS.RF, (string)null) as string;
@@ -473,7 +473,7 @@ namespace kwo170n
 			string checkColumn = GetTimeCheckColumn(j, sourceTable.f());
 			object selectedColumns = source.r();
 			nn<string, npw> tableColumns = new nn<string, npw>();
-			npT<ESn> columns = nLj.L((nvS)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
+			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
 			tableColumns.t(RLO.T<string>(sourceTable.f(), 953, 'Ξ'), (npw)(object)columns);
 			ERv<ERj> replicateColumns = GetReplicateColumns((npw)(object)columns, source.nV(), selectedColumns as ERv<ERj>);
 			bool providerFlag = o.S().uQ();
@@ -494,7 +494,7 @@ namespace kwo170n
 					j.et(RvB.J<string, string, string>("LastModifiedTime, '", nXk.Y<object>(lastModified, 747, 'ʦ'), "' is within Cache Tolerance. Skipping Replicate command.", 'Ú', 236), 2);
 					return (nHj)(object)new nBB((ng<IScriptItem>)null, 0);
 				}
-				j.et(npi.E("Executed query: [{0}].", new object[] { dog.C() }), 2);
+				j.et(ProviderLogMessages.E("Executed query: [{0}].", new object[] { dog.C() }), 2);
 				EHa upperBound = null;
 				bool cacheExists = CacheTableExists(cacheTable);
 				bool fullReplicate = IsFullReplicate(cacheExists, sourceTable);
@@ -533,7 +533,7 @@ namespace kwo170n
 							}
 							catch (Exception)
 							{
-								throw npu.T("ReplicationException", "Failed to parse ReplicateStartDate.", new object[0]);
+								throw ProviderMessages.T("ReplicationException", "Failed to parse ReplicateStartDate.", new object[0]);
 							}
 						}
 					}
@@ -607,7 +607,7 @@ namespace kwo170n
 				}
 				EHa endTime = EHa.y();
 				EF log = new EF();
-				log.l(npi.E("Executed query: [{0}].  Success: {1} rows deleted {2}  rows inserted/updated ({3} ms).", new object[]
+				log.l(ProviderLogMessages.E("Executed query: [{0}].  Success: {1} rows deleted {2}  rows inserted/updated ({3} ms).", new object[]
 				{
 					dog.C(),
 					deletedCount,

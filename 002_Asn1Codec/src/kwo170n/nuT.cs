@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace kwo170n
 {
-    internal partial class nuT : nvp, nvH
+    internal partial class nuT : nvp, IObjectTreeNode
     {
         internal const int W = 1;
         internal const int dnk = 2;
@@ -57,11 +57,11 @@ namespace kwo170n
             // database object is created.
             if (driver == null || aR.h<string>(driver, '˩', 'ʌ') <= 0)
             {
-                throw npu.T("CacheException", "No driver for the cache database was configured. Set this with the CacheDriver property.", new object[0]);
+                throw ProviderMessages.T("CacheException", "No driver for the cache database was configured. Set this with the CacheDriver property.", new object[0]);
             }
             if (connectionString == null || aR.h<string>(connectionString, '˗', 'ʲ') <= 0)
             {
-                throw npu.T("CacheException", "The connection string to the cache was not configured. Set this with the CacheConnection property.", new object[0]);
+                throw ProviderMessages.T("CacheException", "The connection string to the cache was not configured. Set this with the CacheConnection property.", new object[0]);
             }
             this.database = new nug(driver, connectionString, option, settings, name);
             this.v(settings);
@@ -83,7 +83,7 @@ namespace kwo170n
             return (ESg)result;
         }
 
-        public void SetConnection(nvS connection)
+        public void SetConnection(IConnectionInfo connection)
         {
             this.state.i = (nvL)(object)connection;
         }
@@ -277,15 +277,15 @@ namespace kwo170n
             return result;
         }
 
-        public void SetParent(nvH parent)
+        public void SetParent(IObjectTreeNode parent)
         {
             this.state.l = parent;
         }
 
-        public nvH GetParent()
+        public IObjectTreeNode GetParent()
         {
             object parent = this.state.l;
-            return parent as nvH;
+            return parent as IObjectTreeNode;
         }
 
         public void S(EgF table, ERE schema, ESn[] columns, bool alter, bool commit)
@@ -301,7 +301,7 @@ namespace kwo170n
         {
             if (this.caching)
             {
-                throw npu.T("CacheException", "Cannot cache until the previous caching operation has completed.", new object[0]);
+                throw ProviderMessages.T("CacheException", "Cannot cache until the previous caching operation has completed.", new object[0]);
             }
             this.state.d = schema;
             this.state.t = table;
@@ -553,7 +553,7 @@ namespace kwo170n
             this.i(this.FormatQueryLog(sql, parameters), logLevel);
             if (this.database.P())
             {
-                throw npu.T("ExecuteException", "You must first connect.", new object[0]);
+                throw ProviderMessages.T("ExecuteException", "You must first connect.", new object[0]);
             }
             this.database.f(sql, false);
             if (parameters != null)
@@ -583,7 +583,7 @@ namespace kwo170n
             this.i(this.FormatQueryLog(sql, parameters), 4);
             if (this.database.P())
             {
-                throw npu.T("ExecuteException", "You must first connect.", new object[0]);
+                throw ProviderMessages.T("ExecuteException", "You must first connect.", new object[0]);
             }
             this.database.y(command);
             if (parameters != null)
@@ -613,7 +613,7 @@ namespace kwo170n
             this.i(this.FormatQueryLog(sql, parameters), logLevel);
             if (this.database.P())
             {
-                throw npu.T("ExecuteException", "You must first connect.", new object[0]);
+                throw ProviderMessages.T("ExecuteException", "You must first connect.", new object[0]);
             }
             this.database.y(command);
             this.database.K(behavior);
@@ -650,7 +650,7 @@ namespace kwo170n
             this.i(this.FormatQueryLog(sql, parameters), logLevel);
             if (this.database.P())
             {
-                throw npu.T("ExecuteException", "You must first connect.", new object[0]);
+                throw ProviderMessages.T("ExecuteException", "You must first connect.", new object[0]);
             }
             this.database.f(sql, false);
             this.database.K(behavior);
@@ -675,7 +675,7 @@ namespace kwo170n
         private string FormatQueryLog(string sql, ng<nud> parameters)
         {
             EF message = new EF();
-            message.l(npi.E("Executing cache query: [{0}]", new object[]
+            message.l(ProviderLogMessages.E("Executing cache query: [{0}]", new object[]
             {
                 sql
             }));
@@ -698,7 +698,7 @@ namespace kwo170n
                     args.l(name as string).l("=").l("'").l(value as string).l("'");
                     first = false;
                 }
-                message.l(" ").l(npi.E("Args: [{0}].", new object[]
+                message.l(" ").l(ProviderLogMessages.E("Args: [{0}].", new object[]
                 {
                     nXk.Y<object>(args, 8, 'E')
                 }));
@@ -889,7 +889,7 @@ namespace kwo170n
                 // caching.
                 if (!alter && addColumns)
                 {
-                    throw npu.T("EnsureSchemaException", "Unable to cache data. The table schema has been modified.", new object[0]);
+                    throw ProviderMessages.T("EnsureSchemaException", "Unable to cache data. The table schema has been modified.", new object[0]);
                 }
                 if (addColumns)
                 {
@@ -944,7 +944,7 @@ namespace kwo170n
             }
             catch (Exception ex)
             {
-                throw npu.T("EnsureSchemaException", "Unable to alter the table schema. Error: {0}", new object[]
+                throw ProviderMessages.T("EnsureSchemaException", "Unable to alter the table schema. Error: {0}", new object[]
                 {
                     Epn.FK(ex)
                 });
@@ -986,7 +986,7 @@ namespace kwo170n
                                 bool matches = dataType == cachedColumn.g() || (Fwa.K<string, string>(RLO.T<string>(dbType, 603, 'ɼ'), RLO.T<string>(cachedColumn.K(), 126, 'Y'), 'ƈ', 459) || Fwa.K<string, string>(RLO.T<string>(typeName, 590, 'ɩ'), RLO.T<string>(cachedColumn.K(), 453, 'Ǣ'), '\u0383', 960));
                                 if (!matches)
                                 {
-                                    this.i(npi.E("Column {0} datatype '{1}' does not match the datatype found in the cache.", new object[]
+                                    this.i(ProviderLogMessages.E("Column {0} datatype '{1}' does not match the datatype found in the cache.", new object[]
                                     {
                                         column.P(),
                                         typeName
@@ -995,7 +995,7 @@ namespace kwo170n
                                 else if (dataType == 16 && cachedColumn.J() < size && !ignoreSize)
                                 {
                                     resized.Add(column);
-                                    this.i(npi.E("Column {0} size ({1}) does not match the column size found in the cache ({2}).", new object[]
+                                    this.i(ProviderLogMessages.E("Column {0} size ({1}) does not match the column size found in the cache ({2}).", new object[]
                                     {
                                         column.P(),
                                         size,
@@ -1237,7 +1237,7 @@ namespace kwo170n
         {
             if (this.state.t == null)
             {
-                throw npu.T("EnsureChangeSetException", "Can only modify cache while in a changeset that is active", new object[0]);
+                throw ProviderMessages.T("EnsureChangeSetException", "Can only modify cache while in a changeset that is active", new object[0]);
             }
         }
 

@@ -136,7 +136,7 @@ namespace kwo170n
             {
                 table = statement.T().nk();
             }
-            ESn[] columns = (ESn[])(object)nLj.v((nvS)m_state.f, ((EgF)(object)table).y(), ((EgF)(object)table).v(), ((EgF)(object)table).f());
+            ESn[] columns = (ESn[])(object)nLj.v((IConnectionInfo)m_state.f, ((EgF)(object)table).y(), ((EgF)(object)table).v(), ((EgF)(object)table).f());
             ERv<ERj> keyColumns = GetKeyColumns(columns);
             string modifiedColumn = GetModifiedColumn(columns);
             ESn mappedKeyColumn = GetMappedKeyColumn(columns);

@@ -27,7 +27,7 @@ namespace kwo170n {
         /// Sets a reference to the Connection instance, so that connection-level metadata
         /// can be queried.
         /// </summary>
-        public override void SetConnection(nvS conn) {
+        public override void SetConnection(IConnectionInfo conn) {
             // A connection of another type leaves the stored connection unchanged but is still
             // passed to the base.
             if (conn is nvL) {
@@ -40,7 +40,7 @@ namespace kwo170n {
             return new nwi(EST.t);
         }
 
-        public nvS Up() {
+        public IConnectionInfo Up() {
             return this.connection;
         }
 
@@ -118,7 +118,7 @@ namespace kwo170n {
             object statement = query.y();
             // Only SELECT statements have this part; anything else is rejected with status 400.
             if (((EFX)statement).a() == null) {
-                throw nvB.K(400, npu.f("Only SELECT queries can be executed on metadata tables.", new object[0]));
+                throw nvB.K(400, ProviderMessages.f("Only SELECT queries can be executed on metadata tables.", new object[0]));
             }
             ERE select = ((EFX)statement).a();
             EFC criteria = (EFC)select;
@@ -645,7 +645,7 @@ namespace kwo170n {
                             EFZ context = new EFZ((njv)null);
                             parsed = Edd.N(parser, (ERE)context);
                         } catch (System.Exception) {
-                            throw new ua("ParseReference", npu.f("Reference value is invalid.", new object[0]));
+                            throw new ua("ParseReference", ProviderMessages.f("Reference value is invalid.", new object[0]));
                         }
                         EFE list;
                         if (parsed is EFE) {
@@ -681,7 +681,7 @@ namespace kwo170n {
                                     EgF targetTable = owner as EgF;
                                     // A target column not qualified by a table is rejected.
                                     if (targetTable == null) {
-                                        throw new ua("ParseReference", npu.f("Reference value is invalid.", new object[0]));
+                                        throw new ua("ParseReference", ProviderMessages.f("Reference value is invalid.", new object[0]));
                                     }
                                     referencedCatalog = targetTable.y();
                                     referencedSchema = targetTable.v();
@@ -693,7 +693,7 @@ namespace kwo170n {
                                 object owner = ((EFg)item).no();
                                 EgF targetTable = owner as EgF;
                                 if (targetTable == null) {
-                                    throw new ua("ParseReference", npu.f("Reference value is invalid.", new object[0]));
+                                    throw new ua("ParseReference", ProviderMessages.f("Reference value is invalid.", new object[0]));
                                 }
                                 referencedCatalog = targetTable.y();
                                 referencedSchema = targetTable.v();
@@ -1211,7 +1211,7 @@ namespace kwo170n {
                     parser.u("=");
                     string source = (string)parser.S().G;
                     if (!parser.v()) {
-                        throw new ua("ParseReference", npu.f("CustomizedSysTableOrViewColumns value is invalid.", new object[0]));
+                        throw new ua("ParseReference", ProviderMessages.f("CustomizedSysTableOrViewColumns value is invalid.", new object[0]));
                     }
                     if (Epn.jd(name) == false && Epn.jd(source) == false) {
                         result.Add(new cr(name, source));
@@ -1671,7 +1671,7 @@ namespace kwo170n {
                 // with status 400.
                 ESH parameter = (ESH)nLj.C(parameters, ((EgM)predicate).Q());
                 if (parameter == null) {
-                    throw nvB.K(400, npu.f("Parameter {0} was not found in the parameter collection.", new Object[] { ((EgM)predicate).Q() }));
+                    throw nvB.K(400, ProviderMessages.f("Parameter {0} was not found in the parameter collection.", new Object[] { ((EgM)predicate).Q() }));
                 }
                 value = parameter.a();
             }
@@ -1694,7 +1694,7 @@ namespace kwo170n {
         private nLX FindParentContext() {
             object current = this;
             // Returns null when no ancestor is an nLX.
-            while ((current = ((nvH)current).GetParent()) != null && (current is nLX) == false)
+            while ((current = ((IObjectTreeNode)current).GetParent()) != null && (current is nLX) == false)
                 ;
             return (nLX)current;
         }

@@ -133,7 +133,7 @@ namespace kwo170n
             }
             else
             {
-                throw new System.Exception(npu.f("Invalid query [{0}].", new object[] { this.destTable }));
+                throw new System.Exception(ProviderMessages.f("Invalid query [{0}].", new object[] { this.destTable }));
             }
             return statement;
         }

@@ -8,12 +8,12 @@ namespace kwo170n
 	/// fetched from the next provider only when the cache gives nothing, while connection,
 	/// transaction and query calls pass straight through to the next provider.
 	/// </summary>
-	internal class nwT : nvp, nvH
+	internal class nwT : nvp, IObjectTreeNode
 	{
 		private nvp next;
 		private HX.e dataSource;
 
-		public nwT(nvS connection, nvp next)
+		public nwT(IConnectionInfo connection, nvp next)
 		{
 			this.dataSource.f = (nvL)connection;
 			this.next = next;
@@ -28,14 +28,14 @@ namespace kwo170n
 			this.next = next;
 		}
 
-		public void SetParent(nvH parent)
+		public void SetParent(IObjectTreeNode parent)
 		{
-			this.dataSource.l = parent as nvH;
+			this.dataSource.l = parent as IObjectTreeNode;
 		}
 
-		public nvH GetParent()
+		public IObjectTreeNode GetParent()
 		{
-			return (nvH)this.dataSource.l;
+			return (IObjectTreeNode)this.dataSource.l;
 		}
 
 		public ESg GetDbOption()
@@ -43,7 +43,7 @@ namespace kwo170n
 			return this.dataSource.f.mS() as ESg;
 		}
 
-		public void SetConnection(nvS connection)
+		public void SetConnection(IConnectionInfo connection)
 		{
 			this.dataSource.f = (nvL)connection;
 		}

@@ -14,7 +14,7 @@ namespace kwo170n
         /// <summary>
         /// A reference to a logger object to use to log messages in.
         /// </summary>
-        protected internal npM R;
+        protected internal IProviderLog R;
         /// <summary>
         /// Signals what operations are to be executed.
         /// </summary>
@@ -33,7 +33,7 @@ namespace kwo170n
         /// </summary>
         /// <param name="database_connection"></param>
         /// <param name="log"></param>
-        public ETj(dbops.RealDbDataAccess database_connection, npM log)
+        public ETj(dbops.RealDbDataAccess database_connection, IProviderLog log)
         {
             // Only table alter operations are allowed at first; backup cleanup stays off until the
             // B bit is added to x.
@@ -316,7 +316,7 @@ namespace kwo170n
         /// </summary>
         /// <param name="local_dependencyDataAccess"></param>
         /// <param name="log"></param>
-        public ETB(dbops.EVDEFENDriverDataAccess local_dependencyDataAccess, npM log) :
+        public ETB(dbops.EVDEFENDriverDataAccess local_dependencyDataAccess, IProviderLog log) :
             base(local_dependencyDataAccess, log,2)
         {
         }

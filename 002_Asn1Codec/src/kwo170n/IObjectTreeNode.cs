@@ -3,10 +3,10 @@ namespace kwo170n
 	/// <summary>
 	/// A node of the data provider's object tree with its parent.
 	/// </summary>
-	internal interface nvH
+	internal interface IObjectTreeNode
 	{
-		nvH GetParent();
+		IObjectTreeNode GetParent();
 
-		void SetParent(nvH nvHVarinitParent);
+		void SetParent(IObjectTreeNode nvHVarinitParent);
 	}
 }

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Messages and errors of the data provider, with their arguments filled in.
 	/// </summary>
-	internal static class npu
+	internal static class ProviderMessages
 	{
 		internal static string f(string format, object[] args)
 		{

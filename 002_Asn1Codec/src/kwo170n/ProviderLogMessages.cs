@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Log messages of the data provider, with their arguments filled in.
 	/// </summary>
-	internal static class npi
+	internal static class ProviderLogMessages
 	{
 		internal static string E(string format, object[] args)
 		{

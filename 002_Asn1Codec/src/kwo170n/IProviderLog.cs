@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The provider's log: messages at a verbosity level, with details.
 	/// </summary>
-	internal interface npM
+	internal interface IProviderLog
 	{
 		void q(int verbosity, string message, string details, string[] keywords);
 
