@@ -22,7 +22,7 @@ namespace kwo170n {
 		public int Position = 0;
 		public int Index = -1;
 		internal sealed class Context {
-			internal nTC Value;
+			internal ValueTreeNode Value;
 		}
 		public CryptoState() {}
 	}

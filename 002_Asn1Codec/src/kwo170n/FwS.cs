@@ -44,7 +44,7 @@ namespace kwo170n
 		/// The listener sits in the holder's t field so that P can swap it at any time. pz and nA
 		/// read t again on every call.
 		/// </summary>
-		private nTi.R listenerHolder;
+		private NamedTreeNode.R listenerHolder;
 
 		public FwS() : this(null)
 		{
@@ -58,7 +58,7 @@ namespace kwo170n
 		/// </summary>
 		public FwS(Fwg listener) : base()
 		{
-			listenerHolder = new nTi.R();
+			listenerHolder = new NamedTreeNode.R();
 			inner = null;
 			listenerHolder.t = null;
 			listenerHolder.t = listener;

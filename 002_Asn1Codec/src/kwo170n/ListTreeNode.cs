@@ -6,18 +6,18 @@ namespace kwo170n
 	/// <summary>
 	/// With K above -1, the node stands for K copies of one prototype instead of stored children.
 	/// </summary>
-	internal sealed class nTu : nTC
+	internal sealed class ListTreeNode : ValueTreeNode
 	{
 		private RkO.a element = new RkO.a();
 
-		protected internal nTu(object value,nTC prototype,int count)
+		protected internal ListTreeNode(object value,ValueTreeNode prototype,int count)
 			: base(value, cD.P)
 		{
 			this.element.i = prototype;
 			K = count;
 		}
 
-		private nTu()
+		private ListTreeNode()
 		{
 		}
 
@@ -26,12 +26,12 @@ namespace kwo170n
 			return (K > -1) ? K : base.Uj();
 		}
 
-		public override nTC tV(int index)
+		public override ValueTreeNode tV(int index)
 		{
 			if (K > -1)
 			{
 				// Each child is a fresh clone whose value is its index, e.g. tV(3) has value 3.
-				nTC copy = this.element.i.Ub();
+				ValueTreeNode copy = this.element.i.Ub();
 				copy.t = index;
 				return copy;
 			}
@@ -41,13 +41,13 @@ namespace kwo170n
 		/// <summary>
 		/// Copies the count and the prototype reference as well; L alone does not carry them.
 		/// </summary>
-		public override nTC Ub()
+		public override ValueTreeNode Ub()
 		{
-			object copy = new nTu();
-			((nTu)copy).L(this);
-			(copy as nTu).K = K;
-			((nTu)copy).element.i = element.i;
-			return copy as nTC;
+			object copy = new ListTreeNode();
+			((ListTreeNode)copy).L(this);
+			(copy as ListTreeNode).K = K;
+			((ListTreeNode)copy).element.i = element.i;
+			return copy as ValueTreeNode;
 		}
 
 		/// <summary>

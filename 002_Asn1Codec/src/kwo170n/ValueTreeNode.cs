@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal partial class nTC
+	internal partial class ValueTreeNode
 	{
 		protected internal object t;
 
@@ -9,65 +9,65 @@ namespace kwo170n
 		internal int K;
 
 		/// <summary>The child nodes.</summary>
-		internal ng<nTC> Q;
+		internal ng<ValueTreeNode> Q;
 
-		protected internal nTC(object value,ESn column)
+		protected internal ValueTreeNode(object value,ESn column)
 		{
 			columnHolder = new EQv.R();
 			t = value;
 			columnHolder.G = (ESn)(object)column;
 			kind = cD.t;
-			Q = new ng<nTC>();
+			Q = new ng<ValueTreeNode>();
 		}
 
-		internal nTC(object value,cD nodeKind)
+		internal ValueTreeNode(object value,cD nodeKind)
 		{
 			columnHolder = new EQv.R();
 			t = value;
 			kind = nodeKind;
 			// Builds the column from the value, e.g. for names created by the subclasses.
 			columnHolder.G = new ESn(Ega.K<object, object>(value, "", 'ŧ', 'Ę'), Ega.K<object, object>(value, "", 'Ȉ', 'ɷ'));
-			Q = new ng<nTC>();
+			Q = new ng<ValueTreeNode>();
 		}
 
 		private EQv.R columnHolder = new EQv.R();
 
-		internal nTC()
+		internal ValueTreeNode()
 			: base()
 		{
 		}
 
-		public static nTC m(object value,ESn column)
+		public static ValueTreeNode m(object value,ESn column)
 		{
-			return (nTC)(new nTC(value, column));
+			return (ValueTreeNode)(new ValueTreeNode(value, column));
 		}
 
-		public static nTC O(string name)
+		public static ValueTreeNode O(string name)
 		{
-			return (nTC)(new nTi(name));
+			return (ValueTreeNode)(new NamedTreeNode(name));
 		}
 
-		public static nTC L(string name,nTC element,int count)
+		public static ValueTreeNode L(string name,ValueTreeNode element,int count)
 		{
-			return (nTC)(new nTu(name, element, count));
+			return (ValueTreeNode)(new ListTreeNode(name, element, count));
 		}
 
 		/// <summary>
 		/// Builds a node with the given children; -1 marks it as not repeating a prototype.
 		/// </summary>
-		public static nTC N(string name,nTC[] children)
+		public static ValueTreeNode N(string name,ValueTreeNode[] children)
 		{
-			nTu node = new nTu(name, null, -1);
+			ListTreeNode node = new ListTreeNode(name, null, -1);
 			for (int index = 0; index < children.Length; index++)
 			{
 				node.i(children[index]);
 			}
-			return node as nTC;
+			return node as ValueTreeNode;
 		}
 
-		public static nTC u(object value,nTC child)
+		public static ValueTreeNode u(object value,ValueTreeNode child)
 		{
-			return (nTC)(new nTZ(value, child));
+			return (ValueTreeNode)(new WrapperTreeNode(value, child));
 		}
 
 		/// <summary>
@@ -81,15 +81,15 @@ namespace kwo170n
 		/// <summary>
 		/// Returns the child at the specified index.
 		/// </summary>
-		public virtual nTC tV(int index)
+		public virtual ValueTreeNode tV(int index)
 		{
-			return Q.Get(index) as nTC;
+			return Q.Get(index) as ValueTreeNode;
 		}
 
 		/// <summary>
 		/// Adds the specified child to the receiver's array of children.
 		/// </summary>
-		public virtual void i(nTC child)
+		public virtual void i(ValueTreeNode child)
 		{
 			Q.Add(child);
 		}
@@ -131,17 +131,17 @@ namespace kwo170n
 		/// <summary>
 		/// clone method.
 		/// </summary>
-		public virtual nTC Ub()
+		public virtual ValueTreeNode Ub()
 		{
-			object copy = new nTC();
-			(copy as nTC).L(this);
-			return (nTC)copy;
+			object copy = new ValueTreeNode();
+			(copy as ValueTreeNode).L(this);
+			return (ValueTreeNode)copy;
 		}
 
 		/// <summary>
 		/// Q is shared, not copied, so adding a child to a clone also changes the source.
 		/// </summary>
-		protected internal void L(nTC source)
+		protected internal void L(ValueTreeNode source)
 		{
 			t = source.t;
 			columnHolder.G = (ESn)source.columnHolder.G;
