@@ -111,7 +111,7 @@ namespace kwo170n
 								}
 							}
 						}
-						else if (nHd.p<DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, 'ɼ', 573), 929, 'Ξ') == null)
+						else if (MetadataCacheNode.p<DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, 'ɼ', 573), 929, 'Ξ') == null)
 						{
 							EFH.W<DbTransaction, DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, 'ʅ', 708), this.eaq.GetDbTransaction(), 'ʇ', 648);
 						}

@@ -22,7 +22,7 @@ namespace kwo170n {
             detailCache = new nn<string, nHn>();
             state.L = new nn<string, nHn>();
             state.b = provider;
-            state.h = new nHS(state.b);
+            state.h = new MetadataCacheRoot(state.b);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace kwo170n {
         /// The tree root is locked for the whole check and prune, so writers that lock the same
         /// root wait until pruning has finished.
         /// </summary>
-        private void PruneSchemaTree(nHS tree, int maxAge)
+        private void PruneSchemaTree(MetadataCacheRoot tree, int maxAge)
         {
             lock (tree)
             {
@@ -182,12 +182,12 @@ namespace kwo170n {
                     }
                     // The first lookup runs without the tree lock. Only on a miss is the catalog
                     // created under the lock, which keeps the common path free of contention.
-                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    CatalogCacheNode catalog = state.h.Q(itemCatalog) as CatalogCacheNode;
                     if (catalog == null)
                     {
                         lock (state.h)
                         {
-                            catalog = state.h.f(itemCatalog) as nHv;
+                            catalog = state.h.f(itemCatalog) as CatalogCacheNode;
                         }
                     }
                     lock (catalog)
@@ -213,12 +213,12 @@ namespace kwo170n {
                 // Like the branch above, the catalog is read first without the lock and created on
                 // a miss. A new catalog is marked complete in the same locked step that creates
                 // it.
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null)
                 {
                     lock (state.h)
                     {
-                        catalog = state.h.f(catalogName) as nHv;
+                        catalog = state.h.f(catalogName) as CatalogCacheNode;
                         catalog.E(null);
                     }
                 }
@@ -252,7 +252,7 @@ namespace kwo170n {
                         }
                         for (int i = 0; i < names.Length; i++)
                         {
-                            nHv catalog = state.h.Q(names[i]) as nHv;
+                            CatalogCacheNode catalog = state.h.Q(names[i]) as CatalogCacheNode;
                             ng<ESj> schemas = catalog.v(maxAge);
                             if (schemas == null)
                             {
@@ -265,7 +265,7 @@ namespace kwo170n {
             }
             else
             {
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null)
                 {
                     return null;
@@ -313,18 +313,18 @@ namespace kwo170n {
                         // argument marks the tree as holding all catalogs.
                         state.h.N(catalogName);
                     }
-                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    CatalogCacheNode catalog = state.h.Q(itemCatalog) as CatalogCacheNode;
                     if (catalog == null)
                     {
                         lock (state.h)
                         {
                             state.h.N(catalogName);
-                            catalog = state.h.f(itemCatalog) as nHv;
+                            catalog = state.h.f(itemCatalog) as CatalogCacheNode;
                         }
                     }
                     // The schema is looked up before taking the catalog lock. The null check
                     // inside the lock then creates it only if it was absent at that moment.
-                    nHL schema = catalog.w(itemSchema) as nHL;
+                    SchemaCacheNode schema = catalog.w(itemSchema) as SchemaCacheNode;
                     lock (catalog)
                     {
                         // Records the caller's schemaName on the catalog. Null marks the catalog
@@ -333,7 +333,7 @@ namespace kwo170n {
                         catalog.E(schemaName);
                         if (schema == null)
                         {
-                            schema = catalog.Q(itemSchema) as nHL;
+                            schema = catalog.Q(itemSchema) as SchemaCacheNode;
                         }
                     }
                     lock (schema)
@@ -348,22 +348,22 @@ namespace kwo170n {
             }
             else
             {
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null)
                 {
                     lock (state.h)
                     {
                         state.h.N(catalogName);
-                        catalog = state.h.f(catalogName) as nHv;
+                        catalog = state.h.f(catalogName) as CatalogCacheNode;
                     }
                 }
-                nHL schema = catalog.w(schemaName) as nHL;
+                SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                 if (schema == null)
                 {
                     lock (catalog)
                     {
                         catalog.E(schemaName);
-                        schema = catalog.Q(schemaName) as nHL;
+                        schema = catalog.Q(schemaName) as SchemaCacheNode;
                     }
                 }
                 lock (schema)
@@ -391,10 +391,10 @@ namespace kwo170n {
                     {
                         return null;
                     }
-                    ng<nHv> catalogs = state.h.E();
+                    ng<CatalogCacheNode> catalogs = state.h.E();
                     for (int i = 0; i < catalogs.h(); i++)
                     {
-                        nHv catalog = catalogs.Get(i);
+                        CatalogCacheNode catalog = catalogs.Get(i);
                         // A single stale catalog invalidates the whole answer, because its tables
                         // could be missing from the combined list.
                         if (catalog.w(maxAge))
@@ -412,10 +412,10 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<nHL> schemas = catalog.u();
+                            ng<SchemaCacheNode> schemas = catalog.u();
                             for (int k = 0; k < schemas.h(); k++)
                             {
-                                nHL schema = schemas.Get(k);
+                                SchemaCacheNode schema = schemas.Get(k);
                                 if (schema.w(maxAge))
                                 {
                                     found = false;
@@ -436,7 +436,7 @@ namespace kwo170n {
                         }
                         else
                         {
-                            nHL schema = catalog.w(schemaName) as nHL;
+                            SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                             if (schema == null || schema.w(maxAge))
                             {
                                 found = false;
@@ -457,7 +457,7 @@ namespace kwo170n {
             {
                 // A named catalog is read without the tree lock and then locked by itself, so
                 // lookups in other catalogs do not block it.
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null || catalog.w(maxAge))
                 {
                     return null;
@@ -470,10 +470,10 @@ namespace kwo170n {
                         {
                             return null;
                         }
-                        ng<nHL> schemas = catalog.u();
+                        ng<SchemaCacheNode> schemas = catalog.u();
                         for (int k = 0; k < schemas.h(); k++)
                         {
-                            nHL schema = schemas.Get(k);
+                            SchemaCacheNode schema = schemas.Get(k);
                             if (schema.w(maxAge))
                             {
                                 found = false;
@@ -492,7 +492,7 @@ namespace kwo170n {
                     }
                     else
                     {
-                        nHL schema = catalog.w(schemaName) as nHL;
+                        SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                         if (schema == null || schema.w(maxAge))
                         {
                             return null;
@@ -536,22 +536,22 @@ namespace kwo170n {
                     {
                         state.h.N(catalogName);
                     }
-                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    CatalogCacheNode catalog = state.h.Q(itemCatalog) as CatalogCacheNode;
                     if (catalog == null)
                     {
                         lock (state.h)
                         {
                             state.h.N(catalogName);
-                            catalog = state.h.f(itemCatalog) as nHv;
+                            catalog = state.h.f(itemCatalog) as CatalogCacheNode;
                         }
                     }
-                    nHL schema = catalog.w(itemSchema) as nHL;
+                    SchemaCacheNode schema = catalog.w(itemSchema) as SchemaCacheNode;
                     lock (catalog)
                     {
                         catalog.E(schemaName);
                         if (schema == null)
                         {
-                            schema = catalog.Q(itemSchema) as nHL;
+                            schema = catalog.Q(itemSchema) as SchemaCacheNode;
                         }
                     }
                     lock (schema)
@@ -563,22 +563,22 @@ namespace kwo170n {
             }
             else
             {
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null)
                 {
                     lock (state.h)
                     {
                         state.h.N(catalogName);
-                        catalog = state.h.f(catalogName) as nHv;
+                        catalog = state.h.f(catalogName) as CatalogCacheNode;
                     }
                 }
-                nHL schema = catalog.w(schemaName) as nHL;
+                SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                 if (schema == null)
                 {
                     lock (catalog)
                     {
                         catalog.E(schemaName);
-                        schema = catalog.Q(schemaName) as nHL;
+                        schema = catalog.Q(schemaName) as SchemaCacheNode;
                     }
                 }
                 lock (schema)
@@ -605,10 +605,10 @@ namespace kwo170n {
                     {
                         return null;
                     }
-                    ng<nHv> catalogs = state.h.E();
+                    ng<CatalogCacheNode> catalogs = state.h.E();
                     for (int i = 0; i < catalogs.h(); i++)
                     {
-                        nHv catalog = catalogs.Get(i);
+                        CatalogCacheNode catalog = catalogs.Get(i);
                         if (catalog.w(maxAge))
                         {
                             found = false;
@@ -621,10 +621,10 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<nHL> schemas = catalog.u();
+                            ng<SchemaCacheNode> schemas = catalog.u();
                             for (int k = 0; k < schemas.h(); k++)
                             {
-                                nHL schema = schemas.Get(k);
+                                SchemaCacheNode schema = schemas.Get(k);
                                 if (schema.w(maxAge))
                                 {
                                     found = false;
@@ -643,7 +643,7 @@ namespace kwo170n {
                         }
                         else
                         {
-                            nHL schema = catalog.w(schemaName) as nHL;
+                            SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                             if (schema == null || schema.w(maxAge))
                             {
                                 found = false;
@@ -662,7 +662,7 @@ namespace kwo170n {
             }
             else
             {
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null || catalog.w(maxAge))
                 {
                     return null;
@@ -675,10 +675,10 @@ namespace kwo170n {
                         {
                             return null;
                         }
-                        ng<nHL> schemas = catalog.u();
+                        ng<SchemaCacheNode> schemas = catalog.u();
                         for (int k = 0; k < schemas.h(); k++)
                         {
-                            nHL schema = schemas.Get(k);
+                            SchemaCacheNode schema = schemas.Get(k);
                             if (schema.w(maxAge))
                             {
                                 found = false;
@@ -697,7 +697,7 @@ namespace kwo170n {
                     }
                     else
                     {
-                        nHL schema = catalog.w(schemaName) as nHL;
+                        SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                         if (schema == null || schema.w(maxAge))
                         {
                             return null;
@@ -738,22 +738,22 @@ namespace kwo170n {
                     {
                         state.h.N(catalogName);
                     }
-                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    CatalogCacheNode catalog = state.h.Q(itemCatalog) as CatalogCacheNode;
                     if (catalog == null)
                     {
                         lock (state.h)
                         {
                             state.h.N(catalogName);
-                            catalog = state.h.f(itemCatalog) as nHv;
+                            catalog = state.h.f(itemCatalog) as CatalogCacheNode;
                         }
                     }
-                    nHL schema = catalog.w(itemSchema) as nHL;
+                    SchemaCacheNode schema = catalog.w(itemSchema) as SchemaCacheNode;
                     lock (catalog)
                     {
                         catalog.E(schemaName);
                         if (schema == null)
                         {
-                            schema = catalog.Q(itemSchema) as nHL;
+                            schema = catalog.Q(itemSchema) as SchemaCacheNode;
                         }
                     }
                     lock (schema)
@@ -767,22 +767,22 @@ namespace kwo170n {
             }
             else
             {
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null)
                 {
                     lock (state.h)
                     {
                         state.h.N(catalogName);
-                        catalog = state.h.f(catalogName) as nHv;
+                        catalog = state.h.f(catalogName) as CatalogCacheNode;
                     }
                 }
-                nHL schema = catalog.w(schemaName) as nHL;
+                SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                 if (schema == null)
                 {
                     lock (catalog)
                     {
                         catalog.E(schemaName);
-                        schema = catalog.Q(schemaName) as nHL;
+                        schema = catalog.Q(schemaName) as SchemaCacheNode;
                     }
                 }
                 lock (schema)
@@ -808,10 +808,10 @@ namespace kwo170n {
                     {
                         return null;
                     }
-                    ng<nHv> catalogs = state.h.E();
+                    ng<CatalogCacheNode> catalogs = state.h.E();
                     for (int i = 0; i < catalogs.h(); i++)
                     {
-                        nHv catalog = catalogs.Get(i);
+                        CatalogCacheNode catalog = catalogs.Get(i);
                         if (catalog.w(maxAge))
                         {
                             found = false;
@@ -824,10 +824,10 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<nHL> schemas = catalog.u();
+                            ng<SchemaCacheNode> schemas = catalog.u();
                             for (int k = 0; k < schemas.h(); k++)
                             {
-                                nHL schema = schemas.Get(k);
+                                SchemaCacheNode schema = schemas.Get(k);
                                 if (schema.w(maxAge))
                                 {
                                     found = false;
@@ -846,7 +846,7 @@ namespace kwo170n {
                         }
                         else
                         {
-                            nHL schema = catalog.w(schemaName) as nHL;
+                            SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                             if (schema == null || schema.w(maxAge))
                             {
                                 found = false;
@@ -865,7 +865,7 @@ namespace kwo170n {
             }
             else
             {
-                nHv catalog = state.h.Q(catalogName) as nHv;
+                CatalogCacheNode catalog = state.h.Q(catalogName) as CatalogCacheNode;
                 if (catalog == null || catalog.w(maxAge))
                 {
                     return null;
@@ -878,10 +878,10 @@ namespace kwo170n {
                         {
                             return null;
                         }
-                        ng<nHL> schemas = catalog.u();
+                        ng<SchemaCacheNode> schemas = catalog.u();
                         for (int k = 0; k < schemas.h(); k++)
                         {
-                            nHL schema = schemas.Get(k);
+                            SchemaCacheNode schema = schemas.Get(k);
                             if (schema.w(maxAge))
                             {
                                 found = false;
@@ -900,7 +900,7 @@ namespace kwo170n {
                     }
                     else
                     {
-                        nHL schema = catalog.w(schemaName) as nHL;
+                        SchemaCacheNode schema = catalog.w(schemaName) as SchemaCacheNode;
                         if (schema == null || schema.w(maxAge))
                         {
                             return null;

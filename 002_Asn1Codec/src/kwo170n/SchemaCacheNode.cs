@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Holds three independent timed caches, each keyed by the value returned from EdE.F on the
 	/// item name, with its own load time and completeness state.
 	/// </summary>
-	internal sealed class nHL : nHd
+	internal sealed class SchemaCacheNode : MetadataCacheNode
 	{
 		private int secondState;
 
@@ -35,7 +35,7 @@ namespace kwo170n
 		/// Load times start at zero, so each cache counts as loaded at time zero and expires once
 		/// the first timeout has passed.
 		/// </summary>
-		public nHL(ESj metadata, IConnectionInfo settings) : base(settings)
+		public SchemaCacheNode(ESj metadata, IConnectionInfo settings) : base(settings)
 		{
 			this.cacheState = new EX.G();
 			this.cacheState.B = 0L;

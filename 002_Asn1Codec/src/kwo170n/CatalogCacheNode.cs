@@ -1,9 +1,9 @@
 namespace kwo170n {
-	internal sealed partial class nHv : nHd {
-		public nHv(string name, IConnectionInfo connection) : base(connection) {
+	internal sealed partial class CatalogCacheNode : MetadataCacheNode {
+		public CatalogCacheNode(string name, IConnectionInfo connection) : base(connection) {
 			base.f = name;
 			this.T = EdE.F<string>(name, 764, '\u02C1');
-			this.G = new ng<nHL>();
+			this.G = new ng<SchemaCacheNode>();
 		}
 
 		/// <summary>
@@ -24,8 +24,8 @@ namespace kwo170n {
 			return base.f as string;
 		}
 
-		public ng<nHL> u() {
-			return this.G as ng<nHL>;
+		public ng<SchemaCacheNode> u() {
+			return this.G as ng<SchemaCacheNode>;
 		}
 
 		public int K(string name) {
@@ -36,7 +36,7 @@ namespace kwo170n {
 			name = EdE.F<string>(name, 969, '\u03F4');
 			int result;
 			for (int i = 0; i < this.G.h(); i++) {
-				if (Fkj.Q<string, string>(EdE.F<string>(name, 297, '\u0114'), ((nHd)this.G.Get(i)).T, 447, 389)) {
+				if (Fkj.Q<string, string>(EdE.F<string>(name, 297, '\u0114'), ((MetadataCacheNode)this.G.Get(i)).T, 447, 389)) {
 					result = i;
 					return result;
 				}
@@ -59,10 +59,10 @@ namespace kwo170n {
 			return this.A;
 		}
 
-		public nHL w(string name) {
+		public SchemaCacheNode w(string name) {
 			int num = this.K(name);
 			if (num > -1) {
-				return (nHL)this.G.Get(num);
+				return (SchemaCacheNode)this.G.Get(num);
 			}
 			return null;
 		}
@@ -88,13 +88,13 @@ namespace kwo170n {
 			this.G.Clear();
 			this.A = 3;
 			for (int i = 0; i < tables.Length; i++) {
-				this.G.Add(new nHL(tables[i], base.ded));
+				this.G.Add(new SchemaCacheNode(tables[i], base.ded));
 			}
 		}
 
-		public nHL Q(string name) {
+		public SchemaCacheNode Q(string name) {
 			int num = -1;
-			object obj = new nHL(new ESj(base.f, name, null), base.ded);
+			object obj = new SchemaCacheNode(new ESj(base.f, name, null), base.ded);
 			// The entry is built before a null name falls back to the connection's schema name, so
 			// only the lookup uses that name.
 			if (name == null) {
@@ -102,7 +102,7 @@ namespace kwo170n {
 			}
 			name = EdE.F<string>(name, 994, '\u03DF');
 			for (int i = 0; i < this.G.h(); i++) {
-				if (Fkj.Q<string, string>(name, ((nHd)this.G.Get(i)).T, 542, 548)) {
+				if (Fkj.Q<string, string>(name, ((MetadataCacheNode)this.G.Get(i)).T, 542, 548)) {
 					num = i;
 					break;
 				}
@@ -112,11 +112,11 @@ namespace kwo170n {
 				this.A = 2;
 			}
 			if (num >= 0) {
-				this.G.x(num, obj as nHL);
+				this.G.x(num, obj as SchemaCacheNode);
 			} else {
-				this.G.Add(obj as nHL);
+				this.G.Add(obj as SchemaCacheNode);
 			}
-			return obj as nHL;
+			return obj as SchemaCacheNode;
 		}
 
 		private int A;

@@ -1,8 +1,8 @@
 namespace kwo170n {
-	internal sealed partial class nHS {
+	internal sealed partial class MetadataCacheRoot {
 		/// <summary>
 		/// The catalog's schema nodes (its declaration was missing; its users fill and read it).
 		/// </summary>
-		internal ng<nHv> t;
+		internal ng<CatalogCacheNode> t;
 	}
 }

@@ -1,6 +1,6 @@
 namespace kwo170n {
-	internal abstract class nHd {
-		protected internal nHd(IConnectionInfo connection) {
+	internal abstract class MetadataCacheNode {
+		protected internal MetadataCacheNode(IConnectionInfo connection) {
 			this.ded = connection;
 			this.createdAt = E.T();
 		}

@@ -1,7 +1,7 @@
 namespace kwo170n {
-	internal sealed partial class nHS : nHd {
-		public nHS(IConnectionInfo connection) : base(connection) {
-			this.t = new ng<nHv>();
+	internal sealed partial class MetadataCacheRoot : MetadataCacheNode {
+		public MetadataCacheRoot(IConnectionInfo connection) : base(connection) {
+			this.t = new ng<CatalogCacheNode>();
 		}
 
 		/// <summary>
@@ -23,10 +23,10 @@ namespace kwo170n {
 		public int f() {
 			int num = 0;
 			for (int i = 0; i < this.t.h(); i++) {
-				nHd schema = this.t.Get(i);
-				for (int j = 0; j < (schema as nHv).u().h(); j++) {
-					object table = (schema as nHv).u().Get(j);
-					num += (table as nHL).t.K();
+				MetadataCacheNode schema = this.t.Get(i);
+				for (int j = 0; j < (schema as CatalogCacheNode).u().h(); j++) {
+					object table = (schema as CatalogCacheNode).u().Get(j);
+					num += (table as SchemaCacheNode).t.K();
 				}
 			}
 			return num;
@@ -36,9 +36,9 @@ namespace kwo170n {
 			int num = 0;
 			for (int i = 0; i < this.t.h(); i++) {
 				object schema = this.t.Get(i);
-				for (int j = 0; j < (schema as nHv).u().h(); j++) {
-					object table = (schema as nHv).u().Get(j);
-					num += (table as nHL).j.K();
+				for (int j = 0; j < (schema as CatalogCacheNode).u().h(); j++) {
+					object table = (schema as CatalogCacheNode).u().Get(j);
+					num += (table as SchemaCacheNode).j.K();
 				}
 			}
 			return num;
@@ -48,15 +48,15 @@ namespace kwo170n {
 			int num = 0;
 			for (int i = 0; i < this.t.h(); i++) {
 				object schema = this.t.Get(i);
-				for (int j = 0; j < (schema as nHv).u().h(); j++) {
+				for (int j = 0; j < (schema as CatalogCacheNode).u().h(); j++) {
 					num++;
 				}
 			}
 			return num;
 		}
 
-		public ng<nHv> E() {
-			return this.t as ng<nHv>;
+		public ng<CatalogCacheNode> E() {
+			return this.t as ng<CatalogCacheNode>;
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace kwo170n {
 			return null;
 		}
 
-		public int w(nHv schema) {
+		public int w(CatalogCacheNode schema) {
 			int result;
 			if (schema == null) {
 				result = -1;
@@ -93,10 +93,10 @@ namespace kwo170n {
 			return result;
 		}
 
-		public nHv Q(string name) {
-			int num = this.w(new nHv(name, base.ded));
+		public CatalogCacheNode Q(string name) {
+			int num = this.w(new CatalogCacheNode(name, base.ded));
 			if (num > -1) {
-				return (nHv)this.t.Get(num);
+				return (CatalogCacheNode)this.t.Get(num);
 			}
 			return null;
 		}
@@ -126,22 +126,22 @@ namespace kwo170n {
 			this.t.Clear();
 			this.b = 3;
 			for (int i = 0; i < names.Length; i++) {
-				this.t.Add(new nHv(names[i], base.ded));
+				this.t.Add(new CatalogCacheNode(names[i], base.ded));
 			}
 		}
 
 		/// <summary>
 		/// Adds or replaces in place, keeping a schema's position in the list.
 		/// </summary>
-		public nHv f(string name) {
-			object obj = new nHv(name, base.ded);
-			int num = this.w(obj as nHv);
+		public CatalogCacheNode f(string name) {
+			object obj = new CatalogCacheNode(name, base.ded);
+			int num = this.w(obj as CatalogCacheNode);
 			if (num > -1) {
-				this.t.x(num, obj as nHv);
+				this.t.x(num, obj as CatalogCacheNode);
 			} else {
-				this.t.Add(obj as nHv);
+				this.t.Add(obj as CatalogCacheNode);
 			}
-			return obj as nHv;
+			return obj as CatalogCacheNode;
 		}
 	}
 }
