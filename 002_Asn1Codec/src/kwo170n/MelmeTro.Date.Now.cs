@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Class to provide the functionality for the MelmeTro.Date.Now() 
 	/// syntax provided by the evdefen API.
 	/// </summary>
-	public class ETu : ndS, iw
+	public class ETu : ExistingAttributeFormatter, iw
 	{
 		/// <summary>
 		/// Gets the help output for this function.

@@ -11,7 +11,7 @@ namespace kwo170n
 	/// Class to provide the functionality for the MelmeTro.String.Contains() 
 	/// syntax provided by the evdefen API.
 	/// </summary>
-	public class ETC : ndL, iw
+	public class ETC : SingleAttributeFormatter, iw
 	{
 		/// <summary>
 		/// Gets the help for this function.

@@ -11,7 +11,7 @@ namespace kwo170n
 	/// Class to provide the functionality for the MelmeTro.String.IndexOf() 
 	/// syntax provided by the evdefen API.
 	/// </summary>
-	public class ETi : ndL, iw
+	public class ETi : SingleAttributeFormatter, iw
 	{
 		/// <summary>
 		/// Gets the help output for this function.

@@ -350,7 +350,7 @@ namespace kwo170n
         }
     }
 
-    public class ODataFilterGetOperator : ndL, iw
+    public class ODataFilterGetOperator : SingleAttributeFormatter, iw
     {
         public string Iq()
         {
@@ -404,7 +404,7 @@ namespace kwo170n
         }
     }
 
-    public class ODataFilterGetValue : ndL, iw
+    public class ODataFilterGetValue : SingleAttributeFormatter, iw
     {
         public string Iq()
         {
@@ -439,7 +439,7 @@ namespace kwo170n
         }
     }
 
-    public class ODataFilterHasColumn : ndL, iw
+    public class ODataFilterHasColumn : SingleAttributeFormatter, iw
     {
         public string Iq()
         {

@@ -3,10 +3,10 @@ using System;
 namespace kwo170n
 {
 	/// <summary>
-	/// Base for formatters of one attribute value that must exist; any error comes back as ua
-	/// with the class name as its code.
+	/// Base for formatters of one attribute value; any error comes back as ua with the class name
+	/// as its code.
 	/// </summary>
-	public abstract class ndS
+	public abstract class SingleAttributeFormatter
 	{
 		public string lW(string[] values, string[] parameters)
 		{
@@ -16,9 +16,9 @@ namespace kwo170n
 				{
 					throw new ua(GetType().Name, "This formatter accepts only single valued attributes.");
 				}
-				if (values.Length < 1 || values[0] == null)
+				if (values.Length < 1)
 				{
-					throw new ua(GetType().Name, "The attribute does not exist. This formatter cannot be called with non-existent attributes.");
+					throw new ua(GetType().Name, "Attribute value is required.");
 				}
 				return lW(values[0], parameters);
 			}
