@@ -208,13 +208,13 @@ namespace RSSPlugInJson
 
             // Checked once without the lock and again after taking it, so concurrent callers
             // usually skip locking and only one thread converts and stores a given path.
-            if (!nQi.b<object, System.Collections.Hashtable>(pathCache, pathArgs.F, 522, 'Ȏ'))
+            if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(pathCache, pathArgs.F, 522, 'Ȏ'))
             {
                 string syncRoot = "";
                 Yd.w<object>(syncRoot, 500, 451);
                 try
                 {
-                    if (!nQi.b<object, System.Collections.Hashtable>(pathCache, pathArgs.F, 476, 'Ǚ'))
+                    if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(pathCache, pathArgs.F, 476, 'Ǚ'))
                     {
                         string path = pathArgs.F;
                         // A leading "$" or "x." loses one character and "/json" loses five; any

@@ -68,7 +68,7 @@ namespace kwo170n
 			})
 			{
 				string text = (string)obj3;
-				bool flag = nQi.b<object, Hashtable>((nn<string, string>)obj, text, 372, 'Ű');
+				bool flag = OrdinalKeyList.b<object, Hashtable>((nn<string, string>)obj, text, 372, 'Ű');
 				if (flag)
 				{
 					CacheOptions.ParseCacheOptions(((nn<string, string>)obj).e(text), (nn<string, string>)obj2);
@@ -307,7 +307,7 @@ namespace kwo170n
 		private static void ParseOptions(string text, nn<string, string> values)
 		{
 			npQ tokenizer = new npQ(text);
-			npY token = tokenizer.Q();
+			KeyValueToken token = tokenizer.Q();
 			while (token != null)
 			{
 				string key = token.u;
@@ -321,7 +321,7 @@ namespace kwo170n
 					}
 					else
 					{
-						flag = nQi.b<object, Hashtable>(values, key, 878, '\u036A');
+						flag = OrdinalKeyList.b<object, Hashtable>(values, key, 878, '\u036A');
 						if (!flag)
 						{
 							values.t(key, (token.t == null) ? "" : token.t);
@@ -341,7 +341,7 @@ namespace kwo170n
 			npQ tokenizer = new npQ(text);
 			tokenizer.N(',');
 			tokenizer.T(true);
-			npY token = tokenizer.Q();
+			KeyValueToken token = tokenizer.Q();
 			while (token != null)
 			{
 				bool flag = token.u != null;
@@ -360,7 +360,7 @@ namespace kwo170n
 						key = token.u;
 						arg = token.t;
 					}
-					flag = nQi.b<object, Hashtable>(values, key, 537, 'ȝ');
+					flag = OrdinalKeyList.b<object, Hashtable>(values, key, 537, 'ȝ');
 					if (!flag)
 					{
 						values.t(key, Asn1Codec.StringUtil.aI(arg));
@@ -442,7 +442,7 @@ namespace kwo170n
 		{
 			string key = RLO.T<string>(name, 577, 'ɦ');
 			string result = null;
-			bool flag = nQi.b<object, Hashtable>(values, key, 591, 'ɋ');
+			bool flag = OrdinalKeyList.b<object, Hashtable>(values, key, 591, 'ɋ');
 			if (flag)
 			{
 				result = values.e(key);

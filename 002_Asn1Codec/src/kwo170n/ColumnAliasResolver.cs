@@ -22,7 +22,7 @@ namespace kwo170n
                 {
                     object tableName = column.no().N();
                     object key = Epn.Kr((string) tableName);
-                    if (nQi.b<object, System.Collections.Hashtable>(this.tableColumns.T, key as string, 723, '\u02D7'))
+                    if (OrdinalKeyList.b<object, System.Collections.Hashtable>(this.tableColumns.T, key as string, 723, '\u02D7'))
                     {
                         ERj match = this.FindColumn(column, this.tableColumns.T.e(key as string));
                         // Columns with no match, or whose match carries no table, are left

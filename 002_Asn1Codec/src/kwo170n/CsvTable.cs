@@ -292,7 +292,7 @@ namespace kwo170n {
 
                     // When a name repeats, the running count is appended to make it unique. For
                     // example, headers a, a, a become a, a1, a2.
-                    if (nQi.b<object, Hashtable>(counts, (string)name, 598, 'ɒ')) {
+                    if (OrdinalKeyList.b<object, Hashtable>(counts, (string)name, 598, 'ɒ')) {
                         ROQ.R<object, ArrayList>(names, Ega.K<object, object>((string)name, counts.K((string)name), 'Ć', 'Ź'), 224, 131);
                         counts.R((string)name, CsvUtil.ToInt(counts.K((string)name)) + 1);
                     } else {

@@ -326,8 +326,8 @@ namespace kwo170n {
                 }
             } else {
 
-                var leftValue = nQi.b<object, Hashtable>(cache, left, 509, 'ǹ') ? cache.K(left) : ParseValue(left);
-                var rightValue = nQi.b<object, Hashtable>(cache, right, 500, 'ǰ') ? cache.K(right) : ParseValue(right);
+                var leftValue = OrdinalKeyList.b<object, Hashtable>(cache, left, 509, 'ǹ') ? cache.K(left) : ParseValue(left);
+                var rightValue = OrdinalKeyList.b<object, Hashtable>(cache, right, 500, 'ǰ') ? cache.K(right) : ParseValue(right);
 
                 if (leftValue is double && rightValue is double) {
                     result = ((double)leftValue).CompareTo((double)rightValue);
@@ -340,11 +340,11 @@ namespace kwo170n {
                 }
 
 
-                if (!nQi.b<object, Hashtable>(cache, left, 173, '©')) {
+                if (!OrdinalKeyList.b<object, Hashtable>(cache, left, 173, '©')) {
                     cache.R(left, leftValue);
                 }
 
-                if (!nQi.b<object, Hashtable>(cache, right, 481, 'ǥ')) {
+                if (!OrdinalKeyList.b<object, Hashtable>(cache, right, 481, 'ǥ')) {
                     cache.R(right, rightValue);
                 }
             }

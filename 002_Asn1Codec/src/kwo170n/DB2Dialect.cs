@@ -157,16 +157,16 @@ namespace kwo170n
 						b.S();
 						b.u("TYPE");
 						object obj5 = nTB.ej(b, DB2Dialect.dataTypeNames);
-						((ERw)obj4).p = ((nTj)obj5).UG();
-						bool flag2 = ((nTj)obj5).Ud().Length >= 1;
+						((ERw)obj4).p = ((ParsedTypeName)obj5).UG();
+						bool flag2 = ((ParsedTypeName)obj5).Ud().Length >= 1;
 						if (flag2)
 						{
-							((ERw)obj4).v = ((nTj)obj5).Ud()[0];
+							((ERw)obj4).v = ((ParsedTypeName)obj5).Ud()[0];
 						}
-						flag2 = ((nTj)obj5).Ud().Length >= 2;
+						flag2 = ((ParsedTypeName)obj5).Ud().Length >= 2;
 						if (flag2)
 						{
-							((ERw)obj4).n = ((nTj)obj5).Ud()[1];
+							((ERw)obj4).n = ((ParsedTypeName)obj5).Ud()[1];
 						}
 						((ERv<ERw>)obj3).Add((ERw)obj4);
 						return new EEj((ERv<ERw>)obj3);
@@ -264,16 +264,16 @@ namespace kwo170n
 			object obj2 = new ERw();
 			((ERw)obj2).R = this.UI((Egd)obj);
 			object obj3 = nTB.ej(b, DB2Dialect.dataTypeNames);
-			((ERw)obj2).p = ((nTj)obj3).UG();
-			bool flag = ((nTj)obj3).Ud().Length >= 1;
+			((ERw)obj2).p = ((ParsedTypeName)obj3).UG();
+			bool flag = ((ParsedTypeName)obj3).Ud().Length >= 1;
 			if (flag)
 			{
-				((ERw)obj2).v = ((nTj)obj3).Ud()[0];
+				((ERw)obj2).v = ((ParsedTypeName)obj3).Ud()[0];
 			}
-			flag = ((nTj)obj3).Ud().Length >= 2;
+			flag = ((ParsedTypeName)obj3).Ud().Length >= 2;
 			if (flag)
 			{
-				((ERw)obj2).n = ((nTj)obj3).Ud()[1];
+				((ERw)obj2).n = ((ParsedTypeName)obj3).Ud()[1];
 			}
 			obj = b.g();
 			flag = EwT.t<object, object>((Egd)obj, "PRIMARY", 153, 164);

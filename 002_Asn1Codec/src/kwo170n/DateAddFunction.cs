@@ -44,7 +44,7 @@ namespace kwo170n
 			object obj = nvi.b.C(c[2], new EHa());
 			object obj2 = (c[0] == null) ? "" : (nvi.b.w(c[0], "")).ToLower();
 			int num = -1;
-			if (nQi.b<object, Hashtable>(DateAddFunction.datePartMap, (string)obj2, 584, 'Ɍ'))
+			if (OrdinalKeyList.b<object, Hashtable>(DateAddFunction.datePartMap, (string)obj2, 584, 'Ɍ'))
 			{
 				num = (int)DateAddFunction.datePartMap.K((string)obj2);
 			}

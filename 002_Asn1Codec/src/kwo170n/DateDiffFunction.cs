@@ -88,7 +88,7 @@ namespace kwo170n
 			object obj2 = nvi.b.C(c[2], new EHa(0L));
 			IComparable comparable = (nvi.b.w(c[0], "")).ToLower();
 			int num = -1;
-			if (nQi.b<object, Hashtable>(DateDiffFunction.datePartMap, (comparable as string), 815, '̫'))
+			if (OrdinalKeyList.b<object, Hashtable>(DateDiffFunction.datePartMap, (comparable as string), 815, '̫'))
 			{
 				num = (int)DateDiffFunction.datePartMap.K((string)((object)comparable));
 			}

@@ -92,7 +92,7 @@ namespace kwo170n
 			IEnumerable<char> enumerable = nvi.b.w(c[1], null);
 			object obj = nvi.b.C(enumerable as string, new EHa());
 			int num = -1;
-			if (nQi.b<object, Hashtable>(DateNameFunction.datePartMap, (nvi.b.w(c[0], null)).ToLower(), 953, 'ν'))
+			if (OrdinalKeyList.b<object, Hashtable>(DateNameFunction.datePartMap, (nvi.b.w(c[0], null)).ToLower(), 953, 'ν'))
 			{
 				num = (int)DateNameFunction.datePartMap.K((nvi.b.w(c[0], null)).ToLower());
 			}

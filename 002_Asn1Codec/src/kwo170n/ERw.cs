@@ -69,7 +69,7 @@ namespace kwo170n
             object localObject1 = EdE.F<string>(typeName, 419, 'ƞ');
             // A name missing from the table raises a QueryException error that shows the name, so
             // the lookup below only runs for known types.
-            if (nQi.b<object, Hashtable>(DataTypes(), localObject1 as string, 912, 'Δ') == false)
+            if (OrdinalKeyList.b<object, Hashtable>(DataTypes(), localObject1 as string, 912, 'Δ') == false)
             {
                 throw Asn1Codec.ErrorFactory2.Y("QueryException", "The value [{0}] is not valid as a data type.",
                     new object[] { localObject1 });

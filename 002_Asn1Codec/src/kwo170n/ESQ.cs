@@ -79,7 +79,7 @@ namespace kwo170n {
         public string w(string key) {
             if (dsr != null && key != null) {
                 string lookupKey = EdE.F<string>(key, 774, '\u033B');
-                if (nQi.b<object, System.Collections.Hashtable>(dsr, lookupKey, 696, 'ʼ')) {
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dsr, lookupKey, 696, 'ʼ')) {
                     return (string)dsr.K(lookupKey);
                 }
                 // When the key is not found and does not already carry the prefix d, the lookup is

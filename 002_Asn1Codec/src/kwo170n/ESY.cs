@@ -137,7 +137,7 @@ namespace kwo170n {
         public string L(string key) {
             if (dso != null && key != null) {
                 string lookupKey = EdE.F<string>(key, 135, 'º');
-                if (nQi.b<object, System.Collections.Hashtable>(dso, lookupKey, 158, '\u009A')) {
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dso, lookupKey, 158, '\u009A')) {
                     return (string)dso.K(lookupKey);
                 }
             }

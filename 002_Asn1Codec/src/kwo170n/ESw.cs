@@ -71,7 +71,7 @@ namespace kwo170n {
         public string r(string key) {
             if (dsg != null && key != null) {
                 string lookupKey = EdE.F<string>(key, 77, 'p');
-                if (nQi.b<object, System.Collections.Hashtable>(dsg, lookupKey, 664, 'ʜ')) {
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dsg, lookupKey, 664, 'ʜ')) {
                     return (string)dsg.K(lookupKey);
                 }
             }

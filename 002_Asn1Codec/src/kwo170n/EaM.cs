@@ -362,7 +362,7 @@ namespace kwo170n
 		protected internal virtual void GA(string token)
 		{
 			string path = nXk.Y<object>(this.h, 490, '\u01A7') as string;
-			if (this.fis && nQi.b<object, System.Collections.Hashtable>(this.fip, path, 918, '\u0392'))
+			if (this.fis && OrdinalKeyList.b<object, System.Collections.Hashtable>(this.fip, path, 918, '\u0392'))
 			{
 				this.fir.v(path, (string)this.fip.K(path), this.g ? null : nXk.Y<object>(this.M, 733, '\u0290'));
 			}

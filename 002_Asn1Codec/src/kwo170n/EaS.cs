@@ -94,7 +94,7 @@ namespace kwo170n {
 				connectionKey = poolKey;
 
 				lock (pooledConnections) {
-					if (nQi.b<object, System.Collections.Hashtable>(pooledConnections, poolKey, 572, 'ȸ')) {
+					if (OrdinalKeyList.b<object, System.Collections.Hashtable>(pooledConnections, poolKey, 572, 'ȸ')) {
 						pooledConnection = pooledConnections.e(poolKey);
 						pooledConnection.Q();
 						state.G = pooledConnection.f;
@@ -1779,7 +1779,7 @@ namespace kwo170n {
 
 		// Connection cleanup
 		private static void ReleaseConnection(string conn) {
-			if (conn != null && nQi.b<object, System.Collections.Hashtable>(pooledConnections, conn, 251, 'ÿ')) {
+			if (conn != null && OrdinalKeyList.b<object, System.Collections.Hashtable>(pooledConnections, conn, 251, 'ÿ')) {
 				EaS.Wq wq = null;
 
 				lock (pooledConnections) {
@@ -1924,7 +1924,7 @@ namespace kwo170n {
 					_entry = _entry + "; path=" + _path;
 				if (secure == true)
 					_entry = _entry + "; secure";
-        if (nQi.b<object, System.Collections.Hashtable>(owner.T.responseCookies, name, 452, 'ǀ')) {
+        if (OrdinalKeyList.b<object, System.Collections.Hashtable>(owner.T.responseCookies, name, 452, 'ǀ')) {
           if (owner.T.responseCookies.K(name) is p) {
             ROQ.R<object, System.Collections.ArrayList>((p) owner.T.responseCookies.K(name), _entry, 742, 645);
           } else {

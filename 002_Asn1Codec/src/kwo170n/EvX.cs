@@ -458,7 +458,7 @@ namespace kwo170n
 			{
 		       	npQ oParser = new npQ( sConnectionString );
 				EF oOtherProperties = new EF();
-				npY oItem;
+				KeyValueToken oItem;
 
 				while ( ( oItem = oParser.Q() ) != null )
 				{
@@ -966,7 +966,7 @@ namespace kwo170n
                     // Each pair is stored as prefix + "other:" + name. For example, "a=1;" becomes
                     // "other:a" = "1" with no key prefix.
                     String sOtherPrefix = sKeyPrefix + CONST_OTHER_PREFIX;
-                    npY oItem;
+                    KeyValueToken oItem;
 
                     while ( ( oItem = oParser.Q() ) != null )
                         anProperties.t( sOtherPrefix + oItem.n, oItem.t );

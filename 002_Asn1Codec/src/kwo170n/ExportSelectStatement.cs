@@ -169,7 +169,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		{
 			try
 			{
-				npY property = (npY)parser.Q();
+				KeyValueToken property = (KeyValueToken)parser.Q();
 				if (property == null)
 				{
 					break;

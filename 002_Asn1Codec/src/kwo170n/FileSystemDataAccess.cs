@@ -272,7 +272,7 @@ namespace kwo170n
       String cacheKey = (String)RLO.T<string>(selectableTable.f(), 110, 'I');
       // An existing table is an error unless the statement allows it, in which case the table is
       // kept with its stored rows.
-      if (nQi.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 37, '!'))
+      if (OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 37, '!'))
       {
         if (!createTable.T())
         {
@@ -318,7 +318,7 @@ namespace kwo170n
       try
       {
         String cacheKey = (String)RLO.T<string>(selectableTable.f(), 123, '\\');
-        if (nQi.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 593, 'ɕ'))
+        if (OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 593, 'ɕ'))
         {
           this.m_MetadataCache.K(cacheKey);
         }
@@ -387,7 +387,7 @@ namespace kwo170n
         // The cached column metadata is used only when the caller passes USE_CACHED_METADATA and
         // the table is already in memory; otherwise metadata is fetched through the connection
         // using the table name without its statement suffix.
-        if (MaxRows == USE_CACHED_METADATA && nQi.b<object, Hashtable>(this.m_MetadataCache, (String)RLO.T<string>(unquotedTable, 167, '\u0080'), 656, 'ʔ'))
+        if (MaxRows == USE_CACHED_METADATA && OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, (String)RLO.T<string>(unquotedTable, 167, '\u0080'), 656, 'ʔ'))
           metadata = new npw(this.m_MetadataCache.e((String)RLO.T<string>(unquotedTable, 93, 'z')).i());
         else
           metadata = nLj.L((IConnectionInfo)this._connection.H, insertTable.nk().y(), insertTable.nk().v(), baseTable);
@@ -485,7 +485,7 @@ namespace kwo170n
     private nwg GetMemoryTable(String c, bool e)
     {
       String obj = (String)RLO.T<string>(c, 925, 'κ');
-      if (nQi.b<object, Hashtable>(this.m_MetadataCache, obj, 384, 'Ƅ'))
+      if (OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, obj, 384, 'Ƅ'))
       {
         return (nwg)this.m_MetadataCache.e(obj);
       }

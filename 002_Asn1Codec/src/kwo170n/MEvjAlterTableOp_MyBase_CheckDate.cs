@@ -99,7 +99,7 @@ namespace kwo170n {
             K.ReplaceChild(oldChild, newChild);
             // The map entry is moved only when the old child is in the map; for a null old child
             // or an unset map nothing is remapped.
-            var mapped = !(oldChild == null || mapping.b == null || !nQi.b<object, System.Collections.Hashtable>(mapping.b, oldChild, 553, 'ȭ'));
+            var mapped = !(oldChild == null || mapping.b == null || !OrdinalKeyList.b<object, System.Collections.Hashtable>(mapping.b, oldChild, 553, 'ȭ'));
 
             if (mapped) {
                 var element = (object)mapping.b.e(oldChild);
@@ -206,7 +206,7 @@ namespace kwo170n {
         public void RemoveOrderColumn(IOperand operand) {
             var canRemove = IsOrderBy() && mapping.b != null;
 
-            if (canRemove && nQi.b<object, System.Collections.Hashtable>(mapping.b, operand, 705, '˅')) {
+            if (canRemove && OrdinalKeyList.b<object, System.Collections.Hashtable>(mapping.b, operand, 705, '˅')) {
                 var element = (object)mapping.b.e(operand);
                 K.Remove(operand);
                 j.Remove(element as EFB);

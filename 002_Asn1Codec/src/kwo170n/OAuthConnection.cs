@@ -1300,7 +1300,7 @@ namespace kwo170n
                             // A POST value supplied under the same encoded name replaces the
                             // parameter's value unencoded, and its name is recorded so it is not
                             // written a second time below.
-                            if (additionalPOSTHTTPheaders != null && nQi.b<object, Hashtable>(additionalPOSTHTTPheaders, k, 632, 'ɼ'))
+                            if (additionalPOSTHTTPheaders != null && OrdinalKeyList.b<object, Hashtable>(additionalPOSTHTTPheaders, k, 632, 'ɼ'))
                             {
                                 param = (String)additionalPOSTHTTPheaders.K(k);
                                 parameters.Add(k);

@@ -78,7 +78,7 @@ namespace kwo170n
                 {
                     // Column building is skipped only for statement kind 1 when the connection
                     // property is set; a missing property counts as false.
-                    bool skipSchema = this.StatementKind == 1 && Epn.FV(this.Connection.GetConnectionProperty(npB.Uy), false);
+                    bool skipSchema = this.StatementKind == 1 && Epn.FV(this.Connection.GetConnectionProperty(ConnectionSettingNames.Uy), false);
                     bool buildColumns = !skipSchema && (this.Statement.y().FY() != null || this.Statement.y().FN() != null || this.Statement.y().Q() == null);
                     if (this.HasSchemaRows(rows))
                     {
@@ -105,11 +105,11 @@ namespace kwo170n
                                 dataRows.Add(row);
                             }
                         }
-                        if (npE.K(this.Behavior))
+                        if (ColumnFlagBits.K(this.Behavior))
                         {
                             this.djf = new ng<IScriptItem>();
                         }
-                        else if (npE.u(this.Behavior))
+                        else if (ColumnFlagBits.u(this.Behavior))
                         {
                             if (dataRows != null && dataRows.h() > 0)
                             {
@@ -148,11 +148,11 @@ namespace kwo170n
                             table = new EgF("DUMMY");
                         }
                         this.Columns = this.BuildColumns(table.y(), table.v(), table.f(), rows);
-                        if (npE.K(this.Behavior))
+                        if (ColumnFlagBits.K(this.Behavior))
                         {
                             this.djf = new ng<IScriptItem>();
                         }
-                        else if (npE.u(this.Behavior))
+                        else if (ColumnFlagBits.u(this.Behavior))
                         {
                             if (rows != null && rows.h() > 0)
                             {
@@ -168,11 +168,11 @@ namespace kwo170n
                     }
                     else
                     {
-                        if (npE.K(this.Behavior))
+                        if (ColumnFlagBits.K(this.Behavior))
                         {
                             this.djf = new ng<IScriptItem>();
                         }
-                        else if (npE.u(this.Behavior))
+                        else if (ColumnFlagBits.u(this.Behavior))
                         {
                             if (rows != null && rows.h() > 0)
                             {
@@ -317,7 +317,7 @@ namespace kwo170n
             }
             if (map != null)
             {
-                nQi keys = new nQi(map);
+                OrdinalKeyList keys = new OrdinalKeyList(map);
                 keys.Sort();
                 for (int index = 0; index < keys.Count(); index++)
                 {

@@ -160,7 +160,7 @@ namespace kwo170n
             {
                 return;
             }
-            if (npE.K(this.Behavior) || npE.u(this.Behavior))
+            if (ColumnFlagBits.K(this.Behavior) || ColumnFlagBits.u(this.Behavior))
             {
                 return;
             }
@@ -257,7 +257,7 @@ namespace kwo170n
         {
             EF message = new EF();
             message.l(ProviderLogMessages.E("Executed query: [{0}].", new object[] { query.C() }));
-            if (npE.K(behavior))
+            if (ColumnFlagBits.K(behavior))
             {
                 message.l(" ").l(ProviderLogMessages.E("Mode: [Schema Only].", new object[0]));
             }

@@ -34,7 +34,7 @@ namespace kwo170n
       string key = EdE.F<string>(name, 766, '˃');
       // A missing key also returns null, so callers cannot tell an absent setting from a rejected
       // name.
-      if (!nQi.b<object, Hashtable>(this.values, key, 258, 'Ć'))
+      if (!OrdinalKeyList.b<object, Hashtable>(this.values, key, 258, 'Ć'))
         return null;
       return this.values.e(key);
     }
@@ -68,7 +68,7 @@ namespace kwo170n
       string key = EdE.F<string>(product, 28, '!');
       ProductSettings settings = new ProductSettings();
       // An unknown product still gets an instance, but with its own empty value map.
-      if (nQi.b<object, Hashtable>(ProductSettings.settingsByProduct, key, 999, 'ϣ'))
+      if (OrdinalKeyList.b<object, Hashtable>(ProductSettings.settingsByProduct, key, 999, 'ϣ'))
         settings.values = ProductSettings.settingsByProduct.e(key);
       return settings;
     }

@@ -192,7 +192,7 @@ namespace kwo170n
 			{
 				return-1;
 			}
-			if(kwo170n.nQi.b<object,System.Collections.Hashtable>(state.Ordinals, key as string, 727,
+			if(kwo170n.OrdinalKeyList.b<object,System.Collections.Hashtable>(state.Ordinals, key as string, 727,
 			                                                      '\u02d3'))
 			{
 				return(int)kwo170n.Eku.S<System.Collections.Hashtable,object>(state.Ordinals, key as string,
@@ -640,7 +640,7 @@ namespace kwo170n
 					state.ColumnTypes[i]=((ESn[])metadata)[i].m();
 					object key=kwo170n.RLO.T<string>(((ESn[])metadata)[i].r(),
 					                                501, '\u01d2');
-					if(!kwo170n.nQi.b<object,System.Collections.Hashtable>(state.Ordinals, key as string,
+					if(!kwo170n.OrdinalKeyList.b<object,System.Collections.Hashtable>(state.Ordinals, key as string,
 					                                                       314,
 					                                                       '\u013e'))
 					{

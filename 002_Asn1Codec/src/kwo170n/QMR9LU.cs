@@ -199,7 +199,7 @@ namespace kwo170n {
             Yd.w<object>(lockObject, 108, 91);
             try
             {
-                if (nQi.b<object, System.Collections.Hashtable>(entries, b, 266, 'Ď'))
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(entries, b, 266, 'Ď'))
                 {
                     // A copy is returned, so changes the caller makes to the result do not reach
                     // the stored set until written back with ez.
@@ -222,7 +222,7 @@ namespace kwo170n {
                 // Passing null removes the key; removing a key that is absent does nothing.
                 if (c == null)
                 {
-                    if (nQi.b<object, System.Collections.Hashtable>(entries, b, 629, 'ɱ'))
+                    if (OrdinalKeyList.b<object, System.Collections.Hashtable>(entries, b, 629, 'ɱ'))
                     {
                         entries.K(b);
                     }
@@ -285,7 +285,7 @@ namespace kwo170n {
                 // seen.
                 string content = this.ReadAll();
                 nn<string, IScriptItem> entries = this.Parse(content);
-                if (nQi.b<object, System.Collections.Hashtable>(entries, b, 447, 'ƻ'))
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(entries, b, 447, 'ƻ'))
                 {
                     // Unlike the in-process store, a freshly parsed set is returned, so no copy is
                     // needed.
@@ -314,7 +314,7 @@ namespace kwo170n {
                 // As in the in-process store, a null set is treated as a removal.
                 if (c == null)
                 {
-                    if (nQi.b<object, System.Collections.Hashtable>(entries, b, 629, 'ɱ'))
+                    if (OrdinalKeyList.b<object, System.Collections.Hashtable>(entries, b, 629, 'ɱ'))
                     {
                         entries.K(b);
                     }
@@ -344,23 +344,23 @@ namespace kwo170n {
                     npQ reader = new npQ(records[index]);
                     object token = reader.Q();
                     // The first token of a record gives its key; records whose first token is not
-                    // a npY are skipped.
-                    if (token is npY)
+                    // a KeyValueToken are skipped.
+                    if (token is KeyValueToken)
                     {
-                        string key = (token as npY).t;
+                        string key = (token as KeyValueToken).t;
                         IScriptItem item = nBk.y();
                         while (true)
                         {
                             token = reader.Q();
-                            if (!(token is npY))
+                            if (!(token is KeyValueToken))
                             {
                                 break;
                             }
                             // Tokens without a value are skipped, so a property written as null is
                             // absent after reload.
-                            if ((token as npY).t != null)
+                            if ((token as KeyValueToken).t != null)
                             {
-                                item.xz((token as npY).u, (token as npY).t);
+                                item.xz((token as KeyValueToken).u, (token as KeyValueToken).t);
                             }
                         }
                         // A record whose key is null is dropped.

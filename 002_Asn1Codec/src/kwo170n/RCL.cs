@@ -1044,7 +1044,7 @@ namespace kwo170n {
                 Hashtable cache = bundleCache;
                 Yd.w<object>(cache, 685, 666);
                 try {
-                  if (nQi.b<object, Hashtable>(bundleCache, path, 654, 'ʊ')) {
+                  if (OrdinalKeyList.b<object, Hashtable>(bundleCache, path, 654, 'ʊ')) {
                     CachedBundle cached = (CachedBundle)Eku.S<Hashtable, object>(bundleCache, path, 'Ɍ', 634);
                     if (cached.Stamp == bundleFile.N()) {
                       bundle = cached.Store;
@@ -1056,7 +1056,7 @@ namespace kwo170n {
                     CachedBundle entry = new CachedBundle();
                     entry.Store = bundle;
                     entry.Stamp = bundleFile.N();
-                    if (nQi.b<object, Hashtable>(bundleCache, path, 777, '̍')) {
+                    if (OrdinalKeyList.b<object, Hashtable>(bundleCache, path, 777, '̍')) {
                       FSX.T<object, Hashtable, object>(bundleCache, path, entry, 996, 'έ');
                     } else {
                       nTB.F<object, Hashtable, object>(bundleCache, path, entry, 20, 4);

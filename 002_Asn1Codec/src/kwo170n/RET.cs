@@ -44,7 +44,7 @@ namespace kwo170n
 
 		internal sealed class Holder
 		{
-			internal nRR Value;
+			internal JsonTextBuilder Value;
 
 			internal Holder()
 			{

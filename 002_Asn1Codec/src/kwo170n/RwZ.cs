@@ -6305,7 +6305,7 @@ namespace kwo170n
 			}
 			public void d(byte[] q, string z, string ab, string ac, bool ae)
 			{
-				bool af = nQi.b<object, System.Collections.Hashtable>(f.v, z, 792, '̜');
+				bool af = OrdinalKeyList.b<object, System.Collections.Hashtable>(f.v, z, 792, '̜');
 				if (!af)
 				{
 					RjF.w(f.v, z, u(z));

@@ -114,7 +114,7 @@ namespace kwo170n
 				string key = EdE.F<string>(items[index].C(), 251, '\u00C6');
 				// An existing key is removed before the add so the newer item replaces it, where a
 				// plain add could clash with the old entry.
-				if (nQi.b<object, Hashtable>(this.j, key, 528, '\u0214'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.j, key, 528, '\u0214'))
 				{
 					this.j.K(key);
 					this.j.t(key, items[index]);
@@ -130,7 +130,7 @@ namespace kwo170n
 			// upper-cased key is removed from that set.
 			if (name != null)
 			{
-				if (!nQi.b<object, Hashtable>(this.j, EdE.F<string>(name, 188, '\u0081'), 95, '['))
+				if (!OrdinalKeyList.b<object, Hashtable>(this.j, EdE.F<string>(name, 188, '\u0081'), 95, '['))
 				{
 					base.e.t(EdE.F<string>(name, 755, '\u02CE'), name);
 				}
@@ -171,13 +171,13 @@ namespace kwo170n
 			else
 			{
 				name = EdE.F<string>(name, 154, '\u00A7');
-				if (nQi.b<object, Hashtable>(base.e, name, 487, '\u01E3'))
+				if (OrdinalKeyList.b<object, Hashtable>(base.e, name, 487, '\u01E3'))
 				{
 					// A name known to be absent gives an empty list, so the source is not asked
 					// again.
 					return new ng<ESQ>();
 				}
-				if (nQi.b<object, Hashtable>(this.j, name, 282, '\u011E'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.j, name, 282, '\u011E'))
 				{
 					ng<ESQ> list = new ng<ESQ>();
 					list.Add(this.j.e(name));
@@ -208,7 +208,7 @@ namespace kwo170n
 			while (index < items.Length)
 			{
 				string key = EdE.F<string>(items[index].C(), 245, '\u00C8');
-				if (nQi.b<object, Hashtable>(this.t, key, 241, '\u00F5'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.t, key, 241, '\u00F5'))
 				{
 					this.t.K(key);
 					this.t.t(key, items[index]);
@@ -221,7 +221,7 @@ namespace kwo170n
 			}
 			if (name != null)
 			{
-				if (!nQi.b<object, Hashtable>(this.t, EdE.F<string>(name, 938, '\u0397'), 463, '\u01CB'))
+				if (!OrdinalKeyList.b<object, Hashtable>(this.t, EdE.F<string>(name, 938, '\u0397'), 463, '\u01CB'))
 				{
 					this.K.t(EdE.F<string>(name, 681, '\u0294'), name);
 				}
@@ -259,11 +259,11 @@ namespace kwo170n
 			else
 			{
 				name = EdE.F<string>(name, 738, '\u02DF');
-				if (nQi.b<object, Hashtable>(this.K, name, 935, '\u03A3'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.K, name, 935, '\u03A3'))
 				{
 					return new ng<ESQ>();
 				}
-				if (nQi.b<object, Hashtable>(this.t, name, 579, '\u0247'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.t, name, 579, '\u0247'))
 				{
 					ng<ESQ> list = new ng<ESQ>();
 					list.Add(this.t.e(name));
@@ -293,7 +293,7 @@ namespace kwo170n
 			while (index < items.Length)
 			{
 				string key = EdE.F<string>(items[index].B(), 882, '\u034F');
-				if (nQi.b<object, Hashtable>(this.o, key, 385, '\u0185'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.o, key, 385, '\u0185'))
 				{
 					this.o.K(key);
 					this.o.t(key, items[index]);
@@ -306,7 +306,7 @@ namespace kwo170n
 			}
 			if (name != null)
 			{
-				if (!nQi.b<object, Hashtable>(this.o, EdE.F<string>(name, 122, 'G'), 357, '\u0161'))
+				if (!OrdinalKeyList.b<object, Hashtable>(this.o, EdE.F<string>(name, 122, 'G'), 357, '\u0161'))
 				{
 					this.cacheState.d.t(EdE.F<string>(name, 454, '\u01FB'), name);
 				}
@@ -344,11 +344,11 @@ namespace kwo170n
 			else
 			{
 				name = EdE.F<string>(name, 792, '\u0325');
-				if (nQi.b<object, Hashtable>(this.cacheState.d, name, 824, '\u033C'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.cacheState.d, name, 824, '\u033C'))
 				{
 					return new ng<ESw>();
 				}
-				if (nQi.b<object, Hashtable>(this.o, name, 56, '<'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.o, name, 56, '<'))
 				{
 					ng<ESw> list = new ng<ESw>();
 					list.Add(this.o.e(name));

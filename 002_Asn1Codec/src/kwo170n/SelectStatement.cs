@@ -79,7 +79,7 @@ protected internal override IResultCursor td()
 {
 	EFX query;
 	IResultCursor result;
-	if (npE.K(F) && !EuR.A.f(ESS.Qw, false))
+	if (ColumnFlagBits.K(F) && !EuR.A.f(ESS.Qw, false))
 	{
 		query = BuildQuery();
 		return new nau(new ng<IScriptItem>(), query.Q(), A, this);
@@ -296,7 +296,7 @@ protected internal bool CanReadFromCache()
 {
 	bool offline = A.m("offline", false);
 	nHk cacheManager = (nHk)A.mE();
-	bool canRead = cacheManager.ddv != null && !offline && !npE.K(F) && !(R.a().nV().v() > 0);
+	bool canRead = cacheManager.ddv != null && !offline && !ColumnFlagBits.K(F) && !(R.a().nV().v() > 0);
 	return canRead;
 }
 }

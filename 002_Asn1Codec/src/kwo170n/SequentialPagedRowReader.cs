@@ -58,7 +58,7 @@ namespace kwo170n
         /// </summary>
         public override bool WW()
         {
-            if (npE.K(this.Behavior) || npE.u(this.Behavior))
+            if (ColumnFlagBits.K(this.Behavior) || ColumnFlagBits.u(this.Behavior))
             {
                 return false;
             }

@@ -325,7 +325,7 @@ namespace kwo170n
 				string key = RLO.T<string>(name, 225, 'Æ');
 				// For a key that already exists, a null value removes it; for a new key, null is
 				// stored as is.
-				if (nQi.b<object, Hashtable>(properties.e, key, 397, 'Ɖ'))
+				if (OrdinalKeyList.b<object, Hashtable>(properties.e, key, 397, 'Ɖ'))
 				{
 					if (value == null)
 					{
@@ -512,8 +512,8 @@ namespace kwo170n
 
 		public void BindParameters()
 		{
-			// Binding is skipped while preparing and for execute modes that npE.K accepts.
-			if (!preparing && !npE.K(ExecuteMode))
+			// Binding is skipped while preparing and for execute modes that ColumnFlagBits.K accepts.
+			if (!preparing && !ColumnFlagBits.K(ExecuteMode))
 			{
 				nLj.D(Query, Parameters, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 			}

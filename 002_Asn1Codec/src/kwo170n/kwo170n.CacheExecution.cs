@@ -285,7 +285,7 @@ namespace kwo170n
 			lock (ddj)
 			{
 				string key = Epn.Kr(transactionId);
-				if (nQi.b<object, Hashtable>(ddj, key, 951, 'γ'))
+				if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 951, 'γ'))
 				{
 					throw ProviderMessages.T("ExecutionException", "Transaction [{0}] is already open.", new object[] { transactionId });
 				}
@@ -312,7 +312,7 @@ namespace kwo170n
 			{
 				string key = Epn.Kr(transactionId);
 				object connection;
-				if (nQi.b<object, Hashtable>(ddj, key, 907, 'Ώ'))
+				if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 907, 'Ώ'))
 				{
 					connection = ddj.e(key);
 				}
@@ -342,7 +342,7 @@ namespace kwo170n
 			{
 				string key = Epn.Kr(transactionId);
 				object connection;
-				if (nQi.b<object, Hashtable>(ddj, key, 251, 'ÿ'))
+				if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 251, 'ÿ'))
 				{
 					connection = ddj.e(key);
 				}
@@ -579,7 +579,7 @@ namespace kwo170n
 				string key = Epn.Kr(transactionId);
 				lock (ddj)
 				{
-					if (nQi.b<object, Hashtable>(ddj, key, 79, 'K'))
+					if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 79, 'K'))
 					{
 						object result = ddj.e(key);
 						return result as nvp;

@@ -308,7 +308,7 @@ namespace kwo170n {
             EHk expression = null;
             // Parsed expressions are cached by their exact text, so a repeated expression skips
             // parsing; texts differing only in spacing are cached separately.
-            if (nQi.b<object, System.Collections.Hashtable>(f, text, 146, '\u0096')) {
+            if (OrdinalKeyList.b<object, System.Collections.Hashtable>(f, text, 146, '\u0096')) {
                 expression = f.e(text);
             } else {
                 try {

@@ -126,7 +126,7 @@ namespace kwo170n
             {
                 int index = W.xi() - 1;
                 string key = RiF.B(new object[] { nXk.Y<object>(path, 197, '\u0088'), "[", W.xC(index), "]" }, 'ɐ', 628);
-                if (nQi.b<object, Hashtable>(fip, key, 539, 'ȟ'))
+                if (OrdinalKeyList.b<object, Hashtable>(fip, key, 539, 'ȟ'))
                 {
                     fir.v(key, (string)fip.K(key), this.g ? null : nXk.Y<object>(base.M, 741, 'ʨ'));
                 }
@@ -134,7 +134,7 @@ namespace kwo170n
             if (keysContainBracket)
             {
                 string key = nXk.Y<object>(path, 406, 'Ǜ');
-                if (nQi.b<object, Hashtable>(fip, key, 691, 'ʷ'))
+                if (OrdinalKeyList.b<object, Hashtable>(fip, key, 691, 'ʷ'))
                 {
                     fir.v(key, (string)fip.K(key), this.g ? null : nXk.Y<object>(base.M, 986, 'Η'));
                     // A bracketed full-path match is final. Without this return the value would
@@ -253,7 +253,7 @@ namespace kwo170n
                     if (fiv || fiu)
                     {
                         string key = nXk.Y<object>(h, 19, '^');
-                        if (nQi.b<object, Hashtable>(fip, key, 335, 'ŋ'))
+                        if (OrdinalKeyList.b<object, Hashtable>(fip, key, 335, 'ŋ'))
                         {
                             // A capture starts only when none is running or the key differs from
                             // the one in progress. This prevents the same subtree from starting
@@ -269,7 +269,7 @@ namespace kwo170n
                         if (keysContainBracket)
                         {
                             string indexedKey = nXk.Y<object>(path, 59, 'v');
-                            if (nQi.b<object, Hashtable>(fip, indexedKey, 98, 'f'))
+                            if (OrdinalKeyList.b<object, Hashtable>(fip, indexedKey, 98, 'f'))
                             {
                                 if (this.pathTracker.K() || !Fkj.Q<string, string>(this.pathTracker.v(), indexedKey, 44, 22))
                                 {
@@ -362,7 +362,7 @@ namespace kwo170n
                 {
                     int index = W.xi() - 1;
                     string key = RiF.B(new object[] { nXk.Y<object>(path, 911, 'ς'), "[", W.xC(index), "]" }, 'Ĩ', 268);
-                    if (nQi.b<object, Hashtable>(fip, key, 557, 'ȩ'))
+                    if (OrdinalKeyList.b<object, Hashtable>(fip, key, 557, 'ȩ'))
                     {
                         fir.v(key, (string)fip.K(key), this.g ? null : nXk.Y<object>(this.M, 744, 'ʥ'));
                     }
@@ -373,14 +373,14 @@ namespace kwo170n
                 if (state.x && this.pendingKeys != null)
                 {
                     string key = nXk.Y<object>(h, 781, '̀');
-                    if (nQi.b<object, Hashtable>(this.pendingKeys, key, 219, 'ß'))
+                    if (OrdinalKeyList.b<object, Hashtable>(this.pendingKeys, key, 219, 'ß'))
                     {
                         this.pendingKeys.H(key);
                     }
                     if (keysContainBracket)
                     {
                         string indexedKey = nXk.Y<object>(path, 1005, 'Π');
-                        if (nQi.b<object, Hashtable>(this.pendingKeys, indexedKey, 566, 'Ȳ'))
+                        if (OrdinalKeyList.b<object, Hashtable>(this.pendingKeys, indexedKey, 566, 'Ȳ'))
                         {
                             this.pendingKeys.H(indexedKey);
                         }

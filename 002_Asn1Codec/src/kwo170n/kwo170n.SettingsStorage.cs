@@ -636,7 +636,7 @@ namespace kwo170n
                 Yd.w<object>(lockObject = ELT.syncRoot, 689, 646);
                 try
                 {
-                    if (nQi.b<object, Hashtable>(ELT.properties, name, 407, 'Ɠ'))
+                    if (OrdinalKeyList.b<object, Hashtable>(ELT.properties, name, 407, 'Ɠ'))
                     {
                         result = ELT.properties.e(name);
                     }
@@ -793,7 +793,7 @@ namespace kwo170n
                 {
                     if (value == null)
                     {
-                        if (nQi.b<object, Hashtable>(ELT.properties, name, 692, 'ʰ'))
+                        if (OrdinalKeyList.b<object, Hashtable>(ELT.properties, name, 692, 'ʰ'))
                         {
                             ELT.properties.K(name);
                         }

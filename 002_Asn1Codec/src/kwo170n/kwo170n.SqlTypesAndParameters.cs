@@ -365,7 +365,7 @@ namespace kwo170n
 				// lookup finds the key under the same form it was stored in; a null name or a
 				// missing key returns null.
 				string key = EdE.F<string>(name, 856, 'ͥ');
-				if (nQi.b<object, Hashtable>(data.l, key, 1, '\u0005'))
+				if (OrdinalKeyList.b<object, Hashtable>(data.l, key, 1, '\u0005'))
 					value = (String)data.l.K(key);
 			}
 
@@ -738,7 +738,7 @@ namespace kwo170n
 
 		private void PutIfAbsent(ESS key, Object value)
 		{
-			if (!nQi.b<object, Hashtable>(this.entries, key, 273, 'ĕ'))
+			if (!OrdinalKeyList.b<object, Hashtable>(this.entries, key, 273, 'ĕ'))
 				this.entries.t(key, value);
 		}
 
@@ -748,7 +748,7 @@ namespace kwo170n
 		private Object Lookup(ESS key)
 		{
 			Object ret;
-			if (nQi.b<object, Hashtable>(this.entries, key, 278, 'Ē'))
+			if (OrdinalKeyList.b<object, Hashtable>(this.entries, key, 278, 'Ē'))
 			{
 				ret = this.entries.e(key);
 			}
@@ -887,7 +887,7 @@ namespace kwo170n
 			if ((properties != null) && (name != null))
 			{
 				string key = EdE.F<string>(name, 430, 'Ɠ');
-				if (nQi.b<object, Hashtable>(properties, key, 978, 'ϖ'))
+				if (OrdinalKeyList.b<object, Hashtable>(properties, key, 978, 'ϖ'))
 					value = (String)properties.K(key);
 			}
 
@@ -1188,7 +1188,7 @@ namespace kwo170n
 			if (properties != null && name != null)
 			{
 				string key = EdE.F<string>(name, 109, 'P');
-				if (nQi.b<object, Hashtable>(properties, key, 523, 'ȏ'))
+				if (OrdinalKeyList.b<object, Hashtable>(properties, key, 523, 'ȏ'))
 				{
 					o = (String)properties.K(key);
 				}

@@ -39,7 +39,7 @@ namespace kwo170n
 
 		public bool g(int row)
 		{
-			return nQi.b<object, Hashtable>(state.Y, (object)row, 679, 'ʣ');
+			return OrdinalKeyList.b<object, Hashtable>(state.Y, (object)row, 679, 'ʣ');
 		}
 
 		public nBi T(int row)

@@ -93,7 +93,7 @@ namespace kwo170n
 			public IComputedColumn tk(string name)
 			{
 				string key = Epn.Kb(name) as string;
-				if (nQi.b<object, Hashtable>(this.functionColumns.R, key, 987, '\u03DF'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.functionColumns.R, key, 987, '\u03DF'))
 				{
 					return (IComputedColumn)this.functionColumns.R.e(key);
 				}

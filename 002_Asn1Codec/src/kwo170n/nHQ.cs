@@ -34,7 +34,7 @@ namespace kwo170n
 				string column = expression.f() as string;
 				string key = Epn.Kb(FL.t<string, string, string, string>(table.L(), "[", column, "]", 755, 'ʧ'));
 				string columnName;
-				if (nQi.b<object, Hashtable>(this.columnNameCache, key, 350, 'Ś'))
+				if (OrdinalKeyList.b<object, Hashtable>(this.columnNameCache, key, 350, 'Ś'))
 				{
 					columnName = this.columnNameCache.e(key);
 				}

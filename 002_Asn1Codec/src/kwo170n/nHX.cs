@@ -67,7 +67,7 @@ namespace kwo170n
                 if (!Epn.Fb(realTableName, node.f()))
                 {
                     value = RLO.T<string>(node.f(), 886, '͑');
-                    if (!nQi.b<object, System.Collections.Hashtable>(qualifier.t, value, 1011, '϶'))
+                    if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(qualifier.t, value, 1011, '϶'))
                     {
                         qualifier.t.t(value, new EgF(null, n, realTableName,
                                                      null, null, null,
@@ -143,10 +143,10 @@ namespace kwo170n
                     // table, matching how buildCachedSchema stores such columns.
                     tname = RLO.T<string>(dbg.E(), 379, 'Ŝ');
                 }
-                if (nQi.b<object, System.Collections.Hashtable>(G, tname, 715, 'ˏ'))
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(G, tname, 715, 'ˏ'))
                 {
                     nn<string, string> tmpcolumns = G.e(tname);
-                    if (nQi.b<object, System.Collections.Hashtable>(tmpcolumns, realName, 640, 'ʄ'))
+                    if (OrdinalKeyList.b<object, System.Collections.Hashtable>(tmpcolumns, realName, 640, 'ʄ'))
                     {
                         // The original name is replaced by the shortened, collision-free name
                         // recorded for that table.
@@ -255,7 +255,7 @@ namespace kwo170n
 
                     ng<string> tSet;
                     nn<string, string> nameSet;
-                    if (nQi.b<object, System.Collections.Hashtable>(ht, tName, 1021, 'Ϲ'))
+                    if (OrdinalKeyList.b<object, System.Collections.Hashtable>(ht, tName, 1021, 'Ϲ'))
                     {
                         // ht and schema receive keys together, so a table found in ht
                         // is also present in schema.
@@ -283,7 +283,7 @@ namespace kwo170n
 
                     // A duplicate select-list column keeps the trimmed name from its first
                     // occurrence instead of getting a new one.
-                    if (!nQi.b<object, System.Collections.Hashtable>(nameSet, node.f(), 922, 'Ο'))
+                    if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(nameSet, node.f(), 922, 'Ο'))
                     {
                         var insensName = trimColumnName(tSet, node.f(), qualifier.j, dbi);
                         tSet.Add(insensName);

@@ -425,14 +425,14 @@ namespace kwo170n
                                 {
                                     metaColumnMap = RvB.J<string, string, string>(RLO.T<string>(tablePath, 542, 'ȹ'), ".", name, '\u0323', 789);
                                 }
-                                if (!nQi.b<object, Hashtable>(map, metaColumnMap, 364, 'Ũ'))
+                                if (!OrdinalKeyList.b<object, Hashtable>(map, metaColumnMap, 364, 'Ũ'))
                                 {
                                     map.R(metaColumnMap, kf);
                                 }
                             }
                             else
                             {
-                                if (!nQi.b<object, Hashtable>(map, name, 459, 'Ǐ'))
+                                if (!OrdinalKeyList.b<object, Hashtable>(map, name, 459, 'Ǐ'))
                                 {
                                     map.R(name, kf);
                                 }

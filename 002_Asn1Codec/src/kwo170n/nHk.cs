@@ -135,7 +135,7 @@ namespace kwo170n
 	                        Epn.jd(columnNames[index]) == false)
 	                    {
 	                        tableName = RLO.T<string>(tableName, 810, '̍');
-	                        if (nQi.b<object, Hashtable>(tableColumns, tableName, 531, 'ȗ') == false)
+	                        if (OrdinalKeyList.b<object, Hashtable>(tableColumns, tableName, 531, 'ȗ') == false)
 	                        {
 	                            npw metadata = (npw) connection.m((string) null, (string) null, tableName);
 	                            nn<string, string> aliases = new nn<string, string>();
@@ -153,8 +153,8 @@ namespace kwo170n
 	                            tableColumns.t(tableName, aliases);
 	                        }
 
-	                        if (nQi.b<object, Hashtable>(tableColumns, tableName, 1022, 'Ϻ') &&
-	                            nQi.b<object, Hashtable>(tableColumns.e(tableName), columnNames[index], 253, 'ù'))
+	                        if (OrdinalKeyList.b<object, Hashtable>(tableColumns, tableName, 1022, 'Ϻ') &&
+	                            OrdinalKeyList.b<object, Hashtable>(tableColumns.e(tableName), columnNames[index], 253, 'ù'))
 	                        {
 	                            // The visible name stays the record key, and the internal name
 	                            // becomes the column name.
@@ -600,7 +600,7 @@ namespace kwo170n
             {
                 string key = EdE.F<string>(database, 693, 'ʈ');
                 object lockObject;
-                if (nQi.b<object, Hashtable>(ddq, key, 835, '͇'))
+                if (OrdinalKeyList.b<object, Hashtable>(ddq, key, 835, '͇'))
                 {
                     lockObject = ddq.e(key);
                 }
@@ -1668,7 +1668,7 @@ namespace kwo170n
                 throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
             }
 
-            if (nQi.b<object, Hashtable>(transactionCaches, EdE.F<string>(criteria.nF(), 847, 'Ͳ'), 447, 'ƻ'))
+            if (OrdinalKeyList.b<object, Hashtable>(transactionCaches, EdE.F<string>(criteria.nF(), 847, 'Ͳ'), 447, 'ƻ'))
             {
                 throw ProviderMessages.T("ExecutionException", "Transaction [{0}] is already open.",
                     new object[] { criteria.nF() });

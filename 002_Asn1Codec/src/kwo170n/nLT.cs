@@ -230,7 +230,7 @@ namespace kwo170n
             {
                 statement = new nBv();
             }
-            else if (connection.m(npB.Uy, false))
+            else if (connection.m(ConnectionSettingNames.Uy, false))
             {
                 statement = new nQT();
             }

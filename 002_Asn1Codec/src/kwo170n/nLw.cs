@@ -40,7 +40,7 @@ namespace kwo170n
                                 if (table != null)
                                 {
                                     string tableName = Epn.Kb(table.P());
-                                    if (nQi.b<object, Hashtable>(pseudoColumns, tableName, 913, 'Ε'))
+                                    if (OrdinalKeyList.b<object, Hashtable>(pseudoColumns, tableName, 913, 'Ε'))
                                     {
                                         npw columns = pseudoColumns.e(tableName);
                                         for (int j = 0; j < columns.y(); j++)
@@ -219,7 +219,7 @@ namespace kwo170n
                     if (null != provider)
                         pseudoColumns = provider.tj();
                 }
-                if ((pseudoColumns != null) && (nQi.b<object, Hashtable>(pseudoColumns, tableName, 405, 'Ƒ') == true))
+                if ((pseudoColumns != null) && (OrdinalKeyList.b<object, Hashtable>(pseudoColumns, tableName, 405, 'Ƒ') == true))
                 {
                     npw metadata = pseudoColumns.e(tableName);
                     ERv<ERj> columns = new ERv<ERj>();
@@ -279,7 +279,7 @@ namespace kwo170n
                         {
                             string name = nameEnum.i;
                             ERv<ERj> columns = joinedColumns.e(name);
-                            if (false == nQi.b<object, Hashtable>(tableColumns, name, 463, 'ǋ'))
+                            if (false == OrdinalKeyList.b<object, Hashtable>(tableColumns, name, 463, 'ǋ'))
                             {
                                 tableColumns.t(name, columns);
                                 tableNames.Add(name);
@@ -375,12 +375,12 @@ namespace kwo170n
                     string ownerName = Epn.Kb(owner.N());
                     // A qualifier that is not a recorded alias is resolved through select.Ws to
                     // the alias of its table. A qualifier that still has no entry adds no columns.
-                    if (nQi.b<object, Hashtable>(tableColumns, ownerName, 543, 'ț') == false)
+                    if (OrdinalKeyList.b<object, Hashtable>(tableColumns, ownerName, 543, 'ț') == false)
                     {
                         ownerName = Epn.Kb(select.Ws(ownerName).N());
                     }
 
-                    if (nQi.b<object, Hashtable>(tableColumns, ownerName, 447, 'ƻ') == true)
+                    if (OrdinalKeyList.b<object, Hashtable>(tableColumns, ownerName, 447, 'ƻ') == true)
                     {
                         ERv<ERj> columns = tableColumns.e(ownerName);
                         using (ERH<ERj> columnEnum = columns.g())
@@ -575,7 +575,7 @@ namespace kwo170n
                                 // The first run stored under a key wins. A second wildcard on the
                                 // same table does not overwrite it, although j still moves past
                                 // its rows.
-                                if (nQi.b<object, Hashtable>(ret, key, 388, 'ƀ') == false)
+                                if (OrdinalKeyList.b<object, Hashtable>(ret, key, 388, 'ƀ') == false)
                                 {
                                     ret.t(key, tableMetadata);
                                 }

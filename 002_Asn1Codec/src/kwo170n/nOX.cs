@@ -116,7 +116,7 @@ namespace kwo170n
             }
             dateFirst = dateFirst % 7 + 1;
             partIndex = -1;
-            if (nQi.b<object, System.Collections.Hashtable>(datePartNames, (string)partName, 339, 'ŗ'))
+            if (OrdinalKeyList.b<object, System.Collections.Hashtable>(datePartNames, (string)partName, 339, 'ŗ'))
             {
                 partIndex = (int)datePartNames.K((string)partName);
             }

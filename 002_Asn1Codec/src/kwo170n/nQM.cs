@@ -198,7 +198,7 @@ namespace kwo170n
             }
             lock (nQM.semaphores)
             {
-                if (nQi.b<object, Hashtable>(nQM.semaphores, value + ":" + queryid, 554, 'Ȯ'))
+                if (OrdinalKeyList.b<object, Hashtable>(nQM.semaphores, value + ":" + queryid, 554, 'Ȯ'))
                 {
                     semaphore = nQM.semaphores.e(value + ":" + queryid);
                 }
@@ -213,7 +213,7 @@ namespace kwo170n
             }
             lock (nQM.iteratorSlots)
             {
-                if (nQi.b<object, Hashtable>(nQM.iteratorSlots, value, 731, '˟'))
+                if (OrdinalKeyList.b<object, Hashtable>(nQM.iteratorSlots, value, 731, '˟'))
                 {
                     slots = nQM.iteratorSlots.e(value);
                 }
@@ -252,11 +252,11 @@ namespace kwo170n
             WaitHandle waitHandle = null;
             string value = connection.GetConnectionProperty("_userconnection") as string;
             // This lookup runs without a lock, while r and Q can remove entries at the same time.
-            if (nQi.b<object, Hashtable>(nQM.semaphores, value + ":" + queryid, 737, '˥'))
+            if (OrdinalKeyList.b<object, Hashtable>(nQM.semaphores, value + ":" + queryid, 737, '˥'))
             {
                 waitHandle = nQM.semaphores.e(value + ":" + queryid);
             }
-            if (nQi.b<object, Hashtable>(nQM.iteratorSlots, value, 776, '̌'))
+            if (OrdinalKeyList.b<object, Hashtable>(nQM.iteratorSlots, value, 776, '̌'))
             {
                 nQC slots = nQM.iteratorSlots.e(value);
                 slots.T(iteratorId);
@@ -292,7 +292,7 @@ namespace kwo170n
             }
             lock (nQM.iteratorSlots)
             {
-                if (nQi.b<object, Hashtable>(nQM.iteratorSlots, value, 2, '\u0006'))
+                if (OrdinalKeyList.b<object, Hashtable>(nQM.iteratorSlots, value, 2, '\u0006'))
                 {
                     nQC slots = nQM.iteratorSlots.e(value);
                     slots.B();
@@ -309,14 +309,14 @@ namespace kwo170n
             string value = connection.GetConnectionProperty("_userconnection") as string;
             lock (nQM.semaphores)
             {
-                if (nQi.b<object, Hashtable>(nQM.semaphores, value + ":" + queryid, 405, 'Ƒ'))
+                if (OrdinalKeyList.b<object, Hashtable>(nQM.semaphores, value + ":" + queryid, 405, 'Ƒ'))
                 {
                     nQM.semaphores.K(value + ":" + queryid);
                 }
             }
             lock (nQM.iteratorSlots)
             {
-                if (nQi.b<object, Hashtable>(nQM.iteratorSlots, value, 481, 'ǥ'))
+                if (OrdinalKeyList.b<object, Hashtable>(nQM.iteratorSlots, value, 481, 'ǥ'))
                 {
                     nQC slots = nQM.iteratorSlots.e(value);
                     slots.B();

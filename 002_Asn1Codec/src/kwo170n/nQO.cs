@@ -69,7 +69,7 @@ namespace kwo170n
         protected internal void f()
         {
             this.a = null;
-            if (EuR.d != null && nQi.b<object, Hashtable>(EuR.d, this.dkh, 744, 'ˬ'))
+            if (EuR.d != null && OrdinalKeyList.b<object, Hashtable>(EuR.d, this.dkh, 744, 'ˬ'))
             {
                 this.a = (nRM)vn.fw(EuR.d.e((string)this.dkh));
             }

@@ -305,7 +305,7 @@ internal class nQR : nQE
 			while (keys.MoveNext())
 			{
 				ERj column = keys.i;
-				if (!nQi.b<object, Hashtable>(filterColumns, RLO.T<string>(column.f(), 753, '˖'), 627, 'ɷ'))
+				if (!OrdinalKeyList.b<object, Hashtable>(filterColumns, RLO.T<string>(column.f(), 753, '˖'), 627, 'ɷ'))
 				{
 					return false;
 				}

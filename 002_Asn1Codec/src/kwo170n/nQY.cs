@@ -100,7 +100,7 @@ namespace kwo170n
     {
       lock ((object) nQY.registry)
       {
-        if (!nQi.b<object, Hashtable>((nn<string, nQa>) nQY.registry, id, 474, 'Ǟ'))
+        if (!OrdinalKeyList.b<object, Hashtable>((nn<string, nQa>) nQY.registry, id, 474, 'Ǟ'))
           return;
         nQY.registry.K(id);
       }
@@ -129,7 +129,7 @@ namespace kwo170n
       lock ((object) nQY.registry)
       {
         object local;
-        if (!nQi.b<object, Hashtable>((nn<string, nQa>) nQY.registry, id, 97, 'e'))
+        if (!OrdinalKeyList.b<object, Hashtable>((nn<string, nQa>) nQY.registry, id, 97, 'e'))
           local = (object) null;
         else
           local = nQY.registry.e(id);

@@ -293,7 +293,7 @@ bool isUnique=Epn.FV(row.YY("IsUnique"),false);
 // An unnamed index gets a name derived from its column name, so every unnamed column counts as its
 // own index.
 if(Epn.jd(indexName)){indexName=FLZ.B<string,string>(columnName,"_Index",'ā',273);}
-if(nQi.b<object,Hashtable>(indexCounts,indexName,189,'¸')){ordinal=indexCounts.e(indexName)+1;}
+if(OrdinalKeyList.b<object,Hashtable>(indexCounts,indexName,189,'¸')){ordinal=indexCounts.e(indexName)+1;}
 else{ordinal=1;}
 indexCounts.t(indexName,ordinal);
 nk specificValues=new nk();
@@ -413,9 +413,9 @@ return result as ESY[];
 public override IResultCursor ExecuteQuery(ESa query,ESp parameters,int options){
 object result=null;
 object statement=query.y();
-// Parameter values are bound into the statement unless npE.K(options) says otherwise; dates are
+// Parameter values are bound into the statement unless ColumnFlagBits.K(options) says otherwise; dates are
 // formatted with the configured pattern, or an ISO-like pattern with an offset by default.
-if(!npE.K(options)){nLj.D(statement as EFX,parameters,EuR.A.L(ESS.Rx,"yyyy-MM-dd'T'HH:mm:ss.fffzzz"));}
+if(!ColumnFlagBits.K(options)){nLj.D(statement as EFX,parameters,EuR.A.L(ESS.Rx,"yyyy-MM-dd'T'HH:mm:ss.fffzzz"));}
 if((statement as EFX).E()!=null){
 result=SendTableCreate(query);
 }else if((statement as EFX).T()!=null){
@@ -646,7 +646,7 @@ nk specificValues=GetSpecificValues(row);
 bool supportGetDeleted=Epn.FV(row.YY("SupportGetDeleted"),true);
 if(supportGetDeleted){
 string key=Epn.Kb(tableName);
-if(nQi.b<object,Hashtable>(deletedUnsupported,key,457,'Ǎ')){supportGetDeleted=false;}
+if(OrdinalKeyList.b<object,Hashtable>(deletedUnsupported,key,457,'Ǎ')){supportGetDeleted=false;}
 }
 specificValues.R(RLO.T<string>("SupportGetDeleted",506,'ǝ'),supportGetDeleted?"true":"false");
 tables.Add(new ESQ(base.f(catalogName),this.v(schemaName),tableName,tableType,null,description,isHidden,specificValues));

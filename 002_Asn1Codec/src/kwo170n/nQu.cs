@@ -292,7 +292,7 @@ EFX sc = query.y() as EFX;
 // This check runs before any script is resolved, so an update against a GET-only view fails before
 // any work is done.
 this.CheckUpdatableView(sc);
-if (!npE.K(methodtype)) {
+if (!ColumnFlagBits.K(methodtype)) {
 nLj.D(sc, connectionProperties, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 }
 int rst = query.P();
@@ -719,7 +719,7 @@ tables2 = this.Y.GetTables(catalog,schema,tablename);
 if (null != tables2) {
 foreach (ESQ table2 in tables2) {
 // A driver item is added only when no local item has the same lower-cased key.
-if (nQi.b<object, Hashtable>(sresult,nQu.GetTableKey(table2),37,'!')==false) {
+if (OrdinalKeyList.b<object, Hashtable>(sresult,nQu.GetTableKey(table2),37,'!')==false) {
 tables.Add(table2);
 sresult.t(nQu.GetTableKey(table2),table2);
 }

@@ -42,7 +42,7 @@ internal sealed class nQv : nQk
 		if (ddb != null && tableName != null)
 		{
 			string key = RLO.T<string>(tableName, 191, '\u0098');
-			if (nQi.b<object, Hashtable>(ddb, key, 495, 'ǫ'))
+			if (OrdinalKeyList.b<object, Hashtable>(ddb, key, 495, 'ǫ'))
 			{
 				keyColumns = ddb.e(key);
 			}

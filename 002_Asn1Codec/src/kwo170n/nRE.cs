@@ -6,8 +6,8 @@ namespace kwo170n
     internal sealed class nRE : iZ, iu
     {
         protected internal double t;
-        private nRR paths;
-        private nRR definitions;
+        private JsonTextBuilder paths;
+        private JsonTextBuilder definitions;
         private RET.q document;
 
         public nRE()
@@ -15,10 +15,10 @@ namespace kwo170n
             document = new RET.q();
             t = uk.cov;
 
-            nRR root = new nRR();
+            JsonTextBuilder root = new JsonTextBuilder();
             document.V = root;
-            paths = new nRR();
-            definitions = new nRR();
+            paths = new JsonTextBuilder();
+            definitions = new JsonTextBuilder();
         }
 
         private static string DefaultResponse = "{" + "\"description\":\"Unexpected error\"," + "\"schema\":{" + "\"$ref\":\"#/definitions/_Error\"}}";
@@ -52,7 +52,7 @@ namespace kwo170n
 
             document.V.a().D("swagger", "2.0");
 
-            nRR info = new nRR();
+            JsonTextBuilder info = new JsonTextBuilder();
             info.a();
             info.D("title", title);
             info.D("version", "1.0.0");
@@ -155,7 +155,7 @@ namespace kwo170n
             p parameterNames = element.xU("odata:pname", false) as p;
             string action = element.S("odata:action");
 
-            nRR operation = new nRR();
+            JsonTextBuilder operation = new JsonTextBuilder();
             operation.a().Q("post").a();
 
             operation.D("summary", element.S("odata:description"));
@@ -163,9 +163,9 @@ namespace kwo170n
 
             operation.Q("tags").r().w(action).H();
 
-            nRR inputs = null;
-            nRR required = null;
-            nRR outputs = null;
+            JsonTextBuilder inputs = null;
+            JsonTextBuilder required = null;
+            JsonTextBuilder outputs = null;
 
             if (parameterNames != null && parameterNames.R() > 0)
             {
@@ -185,7 +185,7 @@ namespace kwo170n
                     {
                         if (inputs == null)
                         {
-                            inputs = new nRR();
+                            inputs = new JsonTextBuilder();
                         }
 
                         inputs.Q(name).a().D("type", "string").D("description", description);
@@ -194,7 +194,7 @@ namespace kwo170n
                         {
                             if (required == null)
                             {
-                                required = new nRR();
+                                required = new JsonTextBuilder();
                             }
 
                             required.w(name);
@@ -211,7 +211,7 @@ namespace kwo170n
                     {
                         if (outputs == null)
                         {
-                            outputs = new nRR();
+                            outputs = new JsonTextBuilder();
                         }
 
                         outputs.Q(name).a().D("type", "string").D("description", description).C();
@@ -270,8 +270,8 @@ namespace kwo170n
             T<string> keyNames = new T<string>();
             T<string> keyTypes = new T<string>();
 
-            nRR schema = new nRR();
-            nRR required = null;
+            JsonTextBuilder schema = new JsonTextBuilder();
+            JsonTextBuilder required = null;
             schema.a().D("type", "object");
 
             schema.Q("properties").a();
@@ -312,7 +312,7 @@ namespace kwo170n
                 {
                     if (required == null)
                     {
-                        required = new nRR();
+                        required = new JsonTextBuilder();
                         required.r();
                     }
 
@@ -338,7 +338,7 @@ namespace kwo170n
             schema.C();
             definitions.r(table, nXk.Y<object>(schema, 1022, 'γ'), false);
 
-            nRR path = new nRR();
+            JsonTextBuilder path = new JsonTextBuilder();
             path.a();
 
             for (int i = 0; i < methods.Length; i++)
@@ -514,7 +514,7 @@ namespace kwo170n
 
             string keyPath = RvB.J<string, string, string>("/", table, "(", 'ǻ', 461);
 
-            nRR keyParameters = new nRR();
+            JsonTextBuilder keyParameters = new JsonTextBuilder();
 
             for (int i = 0; i < keyNames.x(); i++)
             {
@@ -705,7 +705,7 @@ namespace kwo170n
             }
         }
 
-        private static void AddSecurity(nRR operation)
+        private static void AddSecurity(JsonTextBuilder operation)
         {
             operation.Q("security").r();
 

@@ -46,7 +46,7 @@ namespace kwo170n
         // An empty script name, or a missing engine, is silently ignored.
         if (script == null || script.Length < 1 || this.cwe == null)
           return;
-        nRL nRl = new nRL(script, parameters, context, keys, output);
+        QueuedScriptRun nRl = new QueuedScriptRun(script, parameters, context, keys, output);
         lock (this.state.t)
         {
           this.state.t.Add((object) nRl);

@@ -130,9 +130,9 @@ internal sealed class nRZ : nEd {
   }
 internal sealed class nFk : nES, nEd {
     public Assembly w { get {return (Assembly) assemblyHolder.j;} }
-    public IList<nRu> o { get {return callInfos;} }
+    public IList<RegisteredCallInfo> o { get {return callInfos;} }
     EMH.x assemblyHolder = new EMH.x();
-    IList<nRu> callInfos = new List<nRu>();
+    IList<RegisteredCallInfo> callInfos = new List<RegisteredCallInfo>();
   public nFk(Assembly assembly) { assemblyHolder.j = assembly; }
   public Zp Ys() {
     if (w != null) return DescribeAssembly(w);
@@ -142,20 +142,20 @@ internal sealed class nFk : nES, nEd {
   /// <summary>
   /// Lazy: the filter runs on enumeration, so infos added later by K(Type,int) or v are included.
   /// </summary>
-  public IEnumerable<nRu> K(int callType) {
-    foreach (nRu info in o) {
+  public IEnumerable<RegisteredCallInfo> K(int callType) {
+    foreach (RegisteredCallInfo info in o) {
       if (info.T != callType) continue;
       yield return info;
     }
   }
   public void K(Type type, int callType) {
-    nRu info = new nRu();
+    RegisteredCallInfo info = new RegisteredCallInfo();
     info.x = CO.H(nui.R<Type>(type, 519, 647), callType); info.y = nui.R<Type>(type, 159, 31); info.k = nui.R<Type>(type, 332, 307); info.T = callType;
     info.w = type; callInfos.Add(info);
   }
   public void v(String type, String name, String param) {
     String fullName = (String) CO.D(type, name);
-    nRu info = new nRu();
+    RegisteredCallInfo info = new RegisteredCallInfo();
     // Infos added by name are always recorded as call type 1, with the same full name used for
     // both names.
     info.x = CO.H(fullName, 1); info.y = fullName; info.k = fullName; info.T = 1;

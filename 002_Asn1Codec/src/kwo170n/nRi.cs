@@ -323,7 +323,7 @@ namespace kwo170n
 					// assembly is skipped.
 					continue;
 				}
-				foreach (nRu nRu1 in current.K(1))
+				foreach (RegisteredCallInfo nRu1 in current.K(1))
 				{
 					try
 					{
@@ -353,7 +353,7 @@ namespace kwo170n
 						}
 					}
 				}
-				foreach (nRu nRu2 in current.K(2))
+				foreach (RegisteredCallInfo nRu2 in current.K(2))
 				{
 					try
 					{
@@ -376,7 +376,7 @@ namespace kwo170n
 						}
 					}
 				}
-				foreach (nRu nRu3 in current.K(3))
+				foreach (RegisteredCallInfo nRu3 in current.K(3))
 				{
 					try
 					{
@@ -399,7 +399,7 @@ namespace kwo170n
 						}
 					}
 				}
-				foreach (nRu nRu4 in current.K(4))
+				foreach (RegisteredCallInfo nRu4 in current.K(4))
 				{
 					try
 					{

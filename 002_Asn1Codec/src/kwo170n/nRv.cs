@@ -26,7 +26,7 @@ namespace kwo170n
       int num1 = 0;
       while (!this.Y && num1 < 20)
       {
-        nRL nRl = (nRL) null;
+        QueuedScriptRun nRl = (QueuedScriptRun) null;
         if (this.engine.i() == null)
         {
           try
@@ -48,7 +48,7 @@ namespace kwo170n
             {
               // The head of the queue is removed while the lock is held. The script runs outside
               // the lock, so callers can keep adding work.
-              nRl = (nRL) this.queue.c(0);
+              nRl = (QueuedScriptRun) this.queue.c(0);
               this.queue.R(0);
             }
             else
@@ -84,7 +84,7 @@ namespace kwo170n
                 zc.xq("script", nRl.cwd);
                 zc.xq("type", "error");
                 zc.xq("timestamp", nEE.v());
-                nRL nRl2 = new nRL(nnp.o, zc, (IItemCallback) null, (IFeedElement) null, (IFeedElement) null);
+                QueuedScriptRun nRl2 = new QueuedScriptRun(nnp.o, zc, (IItemCallback) null, (IFeedElement) null, (IFeedElement) null);
                 lock (this.queue)
                 {
                   this.queue.Add((object) nRl2);

@@ -11,7 +11,7 @@ namespace kwo170n
 		/// <summary>
 		/// Splits the typeDefinition string into Size and Scale parameters
 		/// </summary>
-		public static nTj ej(EgS tokens,string[] knownTypes)
+		public static ParsedTypeName ej(EgS tokens,string[] knownTypes)
 		{
 			// Consumes the first type token; the next one is only peeked unless a two-word type
 			// matches.
@@ -80,7 +80,7 @@ namespace kwo170n
 					values.Add((token as Egd).G);
 				}
 			}
-			return new nTj(typeName, (string[])values.p(typeof(string)));
+			return new ParsedTypeName(typeName, (string[])values.p(typeof(string)));
 		}
 
 		/// <summary>
@@ -131,14 +131,14 @@ namespace kwo170n
 			object column = new ERw();
 			((ERw)column).R = nTB.es(token as Egd, dialect);
 			object type = nTB.ej(tokens, knownTypes);
-			((ERw)column).p = ((nTj)type).UG();
-			if (((nTj)type).Ud().Length >= 1)
+			((ERw)column).p = ((ParsedTypeName)type).UG();
+			if (((ParsedTypeName)type).Ud().Length >= 1)
 			{
-				(column as ERw).v = ((nTj)type).Ud()[0];
+				(column as ERw).v = ((ParsedTypeName)type).Ud()[0];
 			}
-			if (((nTj)type).Ud().Length >= 2)
+			if (((ParsedTypeName)type).Ud().Length >= 2)
 			{
-				(column as ERw).n = ((nTj)type).Ud()[1];
+				(column as ERw).n = ((ParsedTypeName)type).Ud()[1];
 			}
 			token = tokens.g();
 			if (EwT.t<object, object>((Egd)token, "PRIMARY", 796, 801))

@@ -407,9 +407,9 @@ namespace kwo170n
 				table = new EgF("DUMMY");
 			}
 			object rows = z.Wp();
-			// fullSchema can only be true when q equals W and the npB.Uy connection property is
+			// fullSchema can only be true when q equals W and the ConnectionSettingNames.Uy connection property is
 			// true.
-			bool fullSchema = q == W && Epn.FV((System.String) j.GetConnectionProperty(npB.Uy), false);
+			bool fullSchema = q == W && Epn.FV((System.String) j.GetConnectionProperty(ConnectionSettingNames.Uy), false);
 			bool fromRows = !fullSchema && (m.FY() != null || m.FN() != null || m.Q() == null);
 			object result;
 
@@ -430,7 +430,7 @@ namespace kwo170n
 					object columns = j.C(((EFX)statement).Q());
 					object handler = new nwu(j, (nHT)null, ((EgF)table).y(), ((EgF)table).v(), ((EgF)table).f(), (nn<string, npw>)columns);
 					((EFX)statement).Q().WG(handler as nwu);
-					result = new nau(rows as ng<IScriptItem>, ((EFX)statement).Q(), j, h, affected, npE.X(s), false, true);
+					result = new nau(rows as ng<IScriptItem>, ((EFX)statement).Q(), j, h, affected, ColumnFlagBits.X(s), false, true);
 				}
 				else
 				{
@@ -552,7 +552,7 @@ namespace kwo170n
 				}
 				bool useOption = EuR.A.f(ESS.w, false);
 				bool useDefault = EuR.A.f(ESS.F, true);
-				result = new nau(z, ((EFX)statement).Q(), j, h, -1, npE.X(s), useOption, useDefault);
+				result = new nau(z, ((EFX)statement).Q(), j, h, -1, ColumnFlagBits.X(s), useOption, useDefault);
 			}
 			return result as nHj;
 		}
@@ -821,7 +821,7 @@ namespace kwo170n
 
 			if (fieldMap as System.Collections.Hashtable != null)
 			{
-				nQi keys = new nQi((Hashtable)fieldMap);
+				OrdinalKeyList keys = new OrdinalKeyList((Hashtable)fieldMap);
 				keys.Sort();
 
 				for (int i = 0; i < keys.Count(); i++)

@@ -39,7 +39,7 @@ namespace kwo170n
 			string key = (name == null) ? "" : EdE.F<string>(name, 434, 'Ə');
 			// Ud() makes a new instance, so callers never share the registered prototype's emitter
 			// state.
-			return (!nQi.b<object, Hashtable>(Edg.Y, key, 825, '̽')) ? nTw.K("Sqlite") : (Edg.Y.e(key) as nTw).Ud();
+			return (!OrdinalKeyList.b<object, Hashtable>(Edg.Y, key, 825, '̽')) ? nTw.K("Sqlite") : (Edg.Y.e(key) as nTw).Ud();
 		}
 
 		/// <summary>

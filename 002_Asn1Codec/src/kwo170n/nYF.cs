@@ -335,7 +335,7 @@ namespace kwo170n {
 
 				string parameterName = EdE.F<string>(_procedureResult.T(i), 834, 'Ϳ');
 
-				if (nQi.b<object, System.Collections.Hashtable>(parameterNameMap, parameterName, 446, 'ƺ')) {
+				if (OrdinalKeyList.b<object, System.Collections.Hashtable>(parameterNameMap, parameterName, 446, 'ƺ')) {
 
 					var existingDirection = _procedureResult.bC(parameterNameMap.e(parameterName));
 

@@ -309,7 +309,7 @@ namespace kwo170n
 				else
 				{
 					int num = 1;
-					if (!nQi.b<object, Hashtable>(this.G, c, 541, 'ș'))
+					if (!OrdinalKeyList.b<object, Hashtable>(this.G, c, 541, 'ș'))
 					{
 						this.G.R(c, 1);
 					}

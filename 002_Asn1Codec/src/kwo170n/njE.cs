@@ -30,7 +30,7 @@ namespace kwo170n
 		{
 			object key = EdE.F<string>(c, 70, '{');
 			object result;
-			if (nQi.b<object, Hashtable>(state.y, key as string, 750, '˪'))
+			if (OrdinalKeyList.b<object, Hashtable>(state.y, key as string, 750, '˪'))
 			{
 				result = state.y.e(key as string);
 			}
@@ -48,7 +48,7 @@ namespace kwo170n
 		{
 			object key = EdE.F<string>(c, 863, '͢');
 			object result;
-			if (nQi.b<object, Hashtable>(literals, (string)key, 83, 'W'))
+			if (OrdinalKeyList.b<object, Hashtable>(literals, (string)key, 83, 'W'))
 			{
 				result = literals.e((string)key);
 			}
@@ -126,7 +126,7 @@ namespace kwo170n
 							// normalized key. Each table is then queried from the connection once
 							// per resolution, even across recursive calls.
 							object tableKey = RLO.T<string>((string)tableName, 625, 'ɖ');
-							if (nQi.b<object, Hashtable>(tables, tableKey as string, 382, 'ź'))
+							if (OrdinalKeyList.b<object, Hashtable>(tables, tableKey as string, 382, 'ź'))
 							{
 								tableColumns = tables.e(tableKey as string);
 							}

@@ -246,7 +246,7 @@ namespace kwo170n
 				if ((query as EFX).a() != null)
 				{
 					rewritten = this.a((EFX)query);
-					if (!npE.K(e))
+					if (!ColumnFlagBits.K(e))
 					{
 						nLj.D((EFX)rewritten, c, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 					}
@@ -293,7 +293,7 @@ namespace kwo170n
 						}
 						object key = RLO.T<string>(tableName as string, 685, 'ʊ');
 						npw columns;
-						if (nQi.b<object, Hashtable>(tables, key as string, 591, 'ɋ'))
+						if (OrdinalKeyList.b<object, Hashtable>(tables, key as string, 591, 'ɋ'))
 						{
 							columns = tables.e((string)key);
 						}

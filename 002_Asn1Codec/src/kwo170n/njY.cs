@@ -282,7 +282,7 @@ namespace kwo170n
 				ESH paramData = GetParamData(icurData, ((EgM)val).Q());
 				// A value already stored under this column name is not overwritten by a request
 				// value.
-				if (paramData != null && paramData.N() != null && !nQi.b<object, Hashtable>(pms, columnName, 219, 'ß'))
+				if (paramData != null && paramData.N() != null && !OrdinalKeyList.b<object, Hashtable>(pms, columnName, 219, 'ß'))
 				{
 					object toParse = paramData.N();
 					string paramValue;
@@ -326,7 +326,7 @@ namespace kwo170n
 					if (Edd.m(item))
 					{
 						ESH itemData = GetParamData(icurData, ((EgM)item).Q());
-						if (itemData != null && itemData.N() != null && !nQi.b<object, Hashtable>(pms, columnName, 578, 'Ɇ'))
+						if (itemData != null && itemData.N() != null && !OrdinalKeyList.b<object, Hashtable>(pms, columnName, 578, 'Ɇ'))
 						{
 							itemType = nLj.vg(data.m());
 							object toParse = itemData.N();
@@ -432,7 +432,7 @@ namespace kwo170n
 
 			// A second value for an existing name turns the single string into a list holding
 			// both, in arrival order; without append the new value replaces the old one.
-			if (nQi.b<object, Hashtable>(pms, paramCheck, 486, 'Ǣ') && append)
+			if (OrdinalKeyList.b<object, Hashtable>(pms, paramCheck, 486, 'Ǣ') && append)
 			{
 				object Params = pms.K(paramCheck);
 

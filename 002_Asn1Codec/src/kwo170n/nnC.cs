@@ -110,7 +110,7 @@ namespace kwo170n {
                     c = new nnF(b);
                 } else if (Ek.p((string)e, "validate") || Ek.p((string)(e as string), "assert")) {
                     c = new nRS(b);
-                } else if (nQi.b<object, System.Collections.Hashtable>(nnp.J(), e as string, 971, 'Ϗ')) {
+                } else if (OrdinalKeyList.b<object, System.Collections.Hashtable>(nnp.J(), e as string, 971, 'Ϗ')) {
                     c = new up(b);
                 } else {
                     throw new uQ("mirorel:parse", RvB.J<string, string, string>("Could not recognize the keyword '", (string)e, "'. Please verify the keyword name.", 'ʌ', 698), b);

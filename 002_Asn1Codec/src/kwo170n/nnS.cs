@@ -2058,7 +2058,7 @@ namespace kwo170n {
       string value = null;
 
       if (compileOptions != null && CO.m(c) == false &&
-          nQi.b<object, System.Collections.Hashtable> (compileOptions, RLO.T<string> (c, 541, 'Ⱥ'), 237, 'é') == true) {
+          OrdinalKeyList.b<object, System.Collections.Hashtable> (compileOptions, RLO.T<string> (c, 541, 'Ⱥ'), 237, 'é') == true) {
         value = compileOptions.e (RLO.T<string> (c, 1008, 'ϗ'));
       }
 

@@ -56,16 +56,16 @@ namespace kwo170n
 		/// Returns null once the cursor has passed the end of the string, so callers loop until
 		/// null.
 		/// </summary>
-		public npY Q()
+		public KeyValueToken Q()
 		{
-			npY result;
+			KeyValueToken result;
 			if (!(this.cursor.W < aR.h<string>(this.connectionString, 'ǲ', 'Ɨ')))
 			{
 				result = null;
 			}
 			else
 			{
-				npY entry = new npY();
+				KeyValueToken entry = new KeyValueToken();
 				// The buffer is cleared for each entry, since it is shared across calls.
 				this.buffer.j(0);
 				int state = KeyStart;
@@ -360,7 +360,7 @@ namespace kwo170n
 				}
 				result = entry;
 			}
-			return result as npY;
+			return result as KeyValueToken;
 		}
 
 		/// <summary>

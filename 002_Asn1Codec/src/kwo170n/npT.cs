@@ -159,7 +159,7 @@ namespace kwo170n {
     public bool v(string b) {
       try {
         this.m();
-        return nQi.b<object, System.Collections.Hashtable>(this.dey, b == null ? "" : EdE.F<string>(b, 199, 'ú'), 79, 'K');
+        return OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, b == null ? "" : EdE.F<string>(b, 199, 'ú'), 79, 'K');
       }
       catch (Exception ex) {
         return false;
@@ -176,7 +176,7 @@ namespace kwo170n {
     public int Q(string b) {
       this.m();
       object obj = b == null ? (object)"" : (object)EdE.F<string>(b, 856, 'ͥ');
-      if (nQi.b<object, System.Collections.Hashtable>(this.dey, obj as string, 425, 'ƭ'))
+      if (OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, obj as string, 425, 'ƭ'))
         return this.dey.e(obj as string);
       this.td(b);
       return -1;
@@ -217,7 +217,7 @@ namespace kwo170n {
     protected internal npj X(string b) {
       this.m();
       object obj1 = b == null ? (object)"" : (object)EdE.F<string>(b, 640, 'ʽ');
-      if (nQi.b<object, System.Collections.Hashtable>(this.dey, obj1 as string, 906, 'Ύ')) {
+      if (OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, obj1 as string, 906, 'Ύ')) {
         int index = this.dey.e((string)obj1);
         return this.dex.Get(index);
       }

@@ -770,7 +770,7 @@ namespace kwo170n
 			npQ parser = new npQ(value);
 			parser.T(true);
 			parser.N(separator);
-			npY item = parser.Q() as npY;
+			KeyValueToken item = parser.Q() as KeyValueToken;
 			while (item != null)
 			{
 				if (item.t == null)
@@ -797,7 +797,7 @@ namespace kwo170n
 						ROQ.R<object, ArrayList>(result, item.t, 46, 77);
 					}
 				}
-				item = parser.Q() as npY;
+				item = parser.Q() as KeyValueToken;
 			}
 			return result;
 		}

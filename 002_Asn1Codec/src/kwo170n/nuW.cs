@@ -392,7 +392,7 @@ namespace kwo170n
                 Ye sourceRecord = sourceRecords.e(key) as Ye;
                 // A matched cache entry is removed below, so whatever is left in cacheRecords
                 // after the loop exists only in the cache.
-                if (nQi.b<object, Hashtable>(cacheRecords, key, 325, 'Ł'))
+                if (OrdinalKeyList.b<object, Hashtable>(cacheRecords, key, 325, 'Ł'))
                 {
                     if (hasModifiedColumn)
                     {

@@ -66,7 +66,7 @@ namespace kwo170n
             string id = EdE.F<string>(col, 864, '͝') as string;
             // Columns are deduplicated by their converted id, and the first spelling is kept, so
             // the column list keeps the order of first use.
-            if (!nQi.b<object, System.Collections.Hashtable>(this.Predicates, id, 358, 'Ţ'))
+            if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(this.Predicates, id, 358, 'Ţ'))
             {
                 this.Predicates.t(id, col);
                 this.columns.Add(col);

@@ -10,27 +10,27 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class nwQ:nwj
 	{
-		public static readonly nwB OrdinalColumn = new nwB("Ordinal", 0);
-		public static readonly nwB IdColumn = new nwB("Id", 1);
-		public static readonly nwB CatalogNameColumn = new nwB("CatalogName", 2);
-		public static readonly nwB SchemaNameColumn = new nwB("SchemaName", 3);
-		public static readonly nwB ProcedureNameColumn = new nwB("ProcedureName", 4);
-		public static readonly nwB ParameterNameColumn = new nwB("ParameterName", 5);
-		public static readonly nwB ParamTypeColumn = new nwB("ParamType", 6);
-		public static readonly nwB DataTypeColumn = new nwB("DataType", 7);
-		public static readonly nwB ColumnSizeColumn = new nwB("ColumnSize", 8);
-		public static readonly nwB PrecisionColumn = new nwB("Precision", 9);
-		public static readonly nwB ScaleColumn = new nwB("Scale", 10);
-		public static readonly nwB IsNullableColumn = new nwB("IsNullable", 11);
-		public static readonly nwB DataTypeNameColumn = new nwB("DataTypeName", 12);
-		public static readonly nwB DescriptionColumn = new nwB("Description", 13);
+		public static readonly CacheTableColumn OrdinalColumn = new CacheTableColumn("Ordinal", 0);
+		public static readonly CacheTableColumn IdColumn = new CacheTableColumn("Id", 1);
+		public static readonly CacheTableColumn CatalogNameColumn = new CacheTableColumn("CatalogName", 2);
+		public static readonly CacheTableColumn SchemaNameColumn = new CacheTableColumn("SchemaName", 3);
+		public static readonly CacheTableColumn ProcedureNameColumn = new CacheTableColumn("ProcedureName", 4);
+		public static readonly CacheTableColumn ParameterNameColumn = new CacheTableColumn("ParameterName", 5);
+		public static readonly CacheTableColumn ParamTypeColumn = new CacheTableColumn("ParamType", 6);
+		public static readonly CacheTableColumn DataTypeColumn = new CacheTableColumn("DataType", 7);
+		public static readonly CacheTableColumn ColumnSizeColumn = new CacheTableColumn("ColumnSize", 8);
+		public static readonly CacheTableColumn PrecisionColumn = new CacheTableColumn("Precision", 9);
+		public static readonly CacheTableColumn ScaleColumn = new CacheTableColumn("Scale", 10);
+		public static readonly CacheTableColumn IsNullableColumn = new CacheTableColumn("IsNullable", 11);
+		public static readonly CacheTableColumn DataTypeNameColumn = new CacheTableColumn("DataTypeName", 12);
+		public static readonly CacheTableColumn DescriptionColumn = new CacheTableColumn("Description", 13);
 		/// <summary>
 		/// Extra info gets a 65535-size string column because it holds serialized data that can
 		/// exceed the default size.
 		/// </summary>
-		public static readonly nwB ExtraInfoColumn = new nwB("ExtraInfo", 14, "string", 65535);
+		public static readonly CacheTableColumn ExtraInfoColumn = new CacheTableColumn("ExtraInfo", 14, "string", 65535);
 
-		public static readonly nwB[] Columns = new nwB[] {
+		public static readonly CacheTableColumn[] Columns = new CacheTableColumn[] {
 			OrdinalColumn,
 			IdColumn,
 			CatalogNameColumn,
@@ -48,7 +48,7 @@ namespace kwo170n
 			ExtraInfoColumn
 		};
 
-		public override nwB[] Wq()
+		public override CacheTableColumn[] Wq()
 		{
 			return Columns;
 		}

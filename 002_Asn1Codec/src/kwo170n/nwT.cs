@@ -599,7 +599,7 @@ namespace kwo170n
 				var createColumns = new EF();
 				var createValues = new EF();
 
-				foreach (nwB column in sysQuery.Wq())
+				foreach (CacheTableColumn column in sysQuery.Wq())
 				{
 					if (createParameters.x > 0)
 					{

@@ -64,7 +64,7 @@ internal class nwX: nwO
   public T<string> m(string k)
   {
   	T<string> r = null;
-  	if(nQi.b(data.v,k,967,'σ'))
+  	if(OrdinalKeyList.b(data.v,k,967,'σ'))
   	{
   		object o = data.v.e(k);
   		r = o as T<string>;
@@ -115,7 +115,7 @@ internal class nwX: nwO
   		try
   		{
   			string s = (string)(nXk.Y(w,804,'ͩ'));
-  			if(nQi.b(data.v,s,528,'Ȕ'))
+  			if(OrdinalKeyList.b(data.v,s,528,'Ȕ'))
   			{
   				ROQ.R(data.v.e(s),nXk.Y(F,228,'©'),886,789);
   			}

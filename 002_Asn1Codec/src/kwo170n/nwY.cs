@@ -12,7 +12,7 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class nwY:nwj
 	{
-		public override nwB[] Wq()
+		public override CacheTableColumn[] Wq()
 		{
 			return Columns;
 		}
@@ -83,31 +83,31 @@ namespace kwo170n
 		/// Each ordinal must equal the field's index in Columns and in Uj, since reads go by
 		/// ordinal and inserts by position.
 		/// </summary>
-		public static readonly nwB OrdinalColumn = new nwB("Ordinal", 0);
-		public static readonly nwB IdColumn = new nwB("Id", 1);
-		public static readonly nwB CatalogNameColumn = new nwB("CatalogName", 2);
-		public static readonly nwB SchemaNameColumn = new nwB("SchemaName", 3);
-		public static readonly nwB TableNameColumn = new nwB("TableName", 4);
-		public static readonly nwB TableAliasColumn = new nwB("TableAlias", 5);
-		public static readonly nwB ColumnNameColumn = new nwB("ColumnName", 6);
-		public static readonly nwB ColumnAliasColumn = new nwB("ColumnAlias", 7);
-		public static readonly nwB DataTypeColumn = new nwB("DataType", 8);
-		public static readonly nwB ColumnSizeColumn = new nwB("ColumnSize", 9);
-		public static readonly nwB PrecisionColumn = new nwB("Precision", 10);
-		public static readonly nwB ScaleColumn = new nwB("Scale", 11);
-		public static readonly nwB DataTypeNameColumn = new nwB("DataTypeName", 12);
-		public static readonly nwB IsDbGeneratedColumn = new nwB("IsDbGenerated", 13);
-		public static readonly nwB IsOwnedByDbColumn = new nwB("IsOwnedByDB", 14);
-		public static readonly nwB IsHiddenColumn = new nwB("IsHidden", 15);
-		public static readonly nwB IsNullableColumn = new nwB("IsNullable", 16);
-		public static readonly nwB IsReadonlyColumn = new nwB("IsReadonly", 17);
-		public static readonly nwB IsKeyColumn = new nwB("IsKey", 18);
-		public static readonly nwB IsAutoIncrementColumn = new nwB("IsAutoIncrement", 19);
-		public static readonly nwB DescriptionColumn = new nwB("Description", 20);
-		public static readonly nwB ReferenceColumn = new nwB("Reference", 21);
-		public static readonly nwB ExtraInfoColumn = new nwB("ExtraInfo", 22, "string", 65535);
+		public static readonly CacheTableColumn OrdinalColumn = new CacheTableColumn("Ordinal", 0);
+		public static readonly CacheTableColumn IdColumn = new CacheTableColumn("Id", 1);
+		public static readonly CacheTableColumn CatalogNameColumn = new CacheTableColumn("CatalogName", 2);
+		public static readonly CacheTableColumn SchemaNameColumn = new CacheTableColumn("SchemaName", 3);
+		public static readonly CacheTableColumn TableNameColumn = new CacheTableColumn("TableName", 4);
+		public static readonly CacheTableColumn TableAliasColumn = new CacheTableColumn("TableAlias", 5);
+		public static readonly CacheTableColumn ColumnNameColumn = new CacheTableColumn("ColumnName", 6);
+		public static readonly CacheTableColumn ColumnAliasColumn = new CacheTableColumn("ColumnAlias", 7);
+		public static readonly CacheTableColumn DataTypeColumn = new CacheTableColumn("DataType", 8);
+		public static readonly CacheTableColumn ColumnSizeColumn = new CacheTableColumn("ColumnSize", 9);
+		public static readonly CacheTableColumn PrecisionColumn = new CacheTableColumn("Precision", 10);
+		public static readonly CacheTableColumn ScaleColumn = new CacheTableColumn("Scale", 11);
+		public static readonly CacheTableColumn DataTypeNameColumn = new CacheTableColumn("DataTypeName", 12);
+		public static readonly CacheTableColumn IsDbGeneratedColumn = new CacheTableColumn("IsDbGenerated", 13);
+		public static readonly CacheTableColumn IsOwnedByDbColumn = new CacheTableColumn("IsOwnedByDB", 14);
+		public static readonly CacheTableColumn IsHiddenColumn = new CacheTableColumn("IsHidden", 15);
+		public static readonly CacheTableColumn IsNullableColumn = new CacheTableColumn("IsNullable", 16);
+		public static readonly CacheTableColumn IsReadonlyColumn = new CacheTableColumn("IsReadonly", 17);
+		public static readonly CacheTableColumn IsKeyColumn = new CacheTableColumn("IsKey", 18);
+		public static readonly CacheTableColumn IsAutoIncrementColumn = new CacheTableColumn("IsAutoIncrement", 19);
+		public static readonly CacheTableColumn DescriptionColumn = new CacheTableColumn("Description", 20);
+		public static readonly CacheTableColumn ReferenceColumn = new CacheTableColumn("Reference", 21);
+		public static readonly CacheTableColumn ExtraInfoColumn = new CacheTableColumn("ExtraInfo", 22, "string", 65535);
 
-		public static readonly nwB[] Columns = new nwB[] {
+		public static readonly CacheTableColumn[] Columns = new CacheTableColumn[] {
 			OrdinalColumn,
 			IdColumn,
 			CatalogNameColumn,

@@ -22,7 +22,7 @@ namespace APIServer.Scheduling {
 			ndB trigger;
 			// The cache is static and keyed by the text as given, so expressions differing only in
 			// spacing get separate entries.
-			if(nQi.b<object,System.Collections.Hashtable>(expressionCache,expression,93,'Y')) {
+			if(OrdinalKeyList.b<object,System.Collections.Hashtable>(expressionCache,expression,93,'Y')) {
 				trigger=(ndB)(expressionCache.K(expression));
 			}else {
 				trigger=new ndB(expression);
@@ -44,7 +44,7 @@ namespace APIServer.Scheduling {
 			daysOfWeek=daysOfWeek.Trim();
 			string key=EkR.f(new string[] {minutes," ",hours," ",daysOfMonth," ",months," ",daysOfWeek},'\u030E',808);
 			ndB trigger;
-			if(nQi.b<object,System.Collections.Hashtable>(expressionCache,key,679,'ʣ')) {
+			if(OrdinalKeyList.b<object,System.Collections.Hashtable>(expressionCache,key,679,'ʣ')) {
 				trigger=(ndB)(expressionCache.K(key));
 			}else {
 				trigger=new ndB(minutes,hours,daysOfMonth,months,daysOfWeek);
@@ -537,7 +537,7 @@ namespace APIServer.Scheduling {
 				name=key;
 			}
 			ndi schedule;
-			if(nQi.b<object,System.Collections.Hashtable>(schedules,name,571,'ȿ')) {
+			if(OrdinalKeyList.b<object,System.Collections.Hashtable>(schedules,name,571,'ȿ')) {
 				schedule=(ndi)(schedules.K(name));
 				if(!Epn.jd(cronExpression)&&Fwa.K<string,string>(cronExpression,"@",'\u0092',209)) {
 					schedule.m(cronExpression);
@@ -576,7 +576,7 @@ namespace APIServer.Scheduling {
 		/// <summary>removes the schedule from the memory space.</summary>
 		/// <param name="name">name of schedule to remove</param>
 		public static void RemoveSchedule(string name) {
-			if(nQi.b<object,System.Collections.Hashtable>(schedules,name,685,'ʩ')) {
+			if(OrdinalKeyList.b<object,System.Collections.Hashtable>(schedules,name,685,'ʩ')) {
 				ndi schedule=(ndi)(schedules.K(name));
 				Yd.w<object>(schedules,316,267);
 				try {
@@ -591,7 +591,7 @@ namespace APIServer.Scheduling {
 		/// <summary>returns schedule by name if found.</summary>
 		/// <param name="name">schedule name</param>
 		public static ndi GetSchedule(string name) {
-			if(nQi.b<object,System.Collections.Hashtable>(schedules,name,203,'Ï')) {
+			if(OrdinalKeyList.b<object,System.Collections.Hashtable>(schedules,name,203,'Ï')) {
 				return (ndi)(schedules.K(name));
 			}
 			return null;

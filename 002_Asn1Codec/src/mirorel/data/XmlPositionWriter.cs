@@ -103,7 +103,7 @@ namespace mirorel.data
 			// An element name seen before reuses its repeat index list; if it is already the
 			// current element the call stops here, so a repeated start of the same element adds no
 			// child.
-			if (nQi.b<object, System.Collections.Hashtable>(state.u, name, 666, 'ʞ'))
+			if (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.u, name, 666, 'ʞ'))
 			{
 				repeatIndices = state.u.e(name);
 				if (Fkj.Q<string, string>(current.GetName(), name, 410, 416))
@@ -187,7 +187,7 @@ namespace mirorel.data
 
 			// A key is created only on the first value for an xpath; later values reuse the stored
 			// index.
-			if (!nQi.b<object, System.Collections.Hashtable>(xpathKeys, xpath, 991, 'ϛ'))
+			if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(xpathKeys, xpath, 991, 'ϛ'))
 			{
 				//if no name specified derive it from the xpath
 				if (Epn.jd(name))
@@ -200,7 +200,7 @@ namespace mirorel.data
 					name = RLO.T<string>(name, 639, 'ɘ');
 
 				//make the key unique by prefixing it with the current element
-				if (nQi.b<object, System.Collections.Hashtable>(state.m, name, 446, 'ƺ'))
+				if (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.m, name, 446, 'ƺ'))
 				{
 					// On a name clash the key is prefixed with the last step of the current
 					// element name, then the separator is appended until the key is unused.
@@ -209,7 +209,7 @@ namespace mirorel.data
 					if (state.b)
 						name = RLO.T<string>(name, 579, 'ɤ');
 
-					while (nQi.b<object, System.Collections.Hashtable>(state.m, name, 820, '̰'))
+					while (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.m, name, 820, '̰'))
 						name = Ega.K<object, object>(name, separator, 'Ǽ', 'ƃ');
 				}
 

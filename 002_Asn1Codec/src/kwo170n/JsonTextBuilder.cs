@@ -5,17 +5,17 @@ namespace kwo170n
   /// Writes JSON text into a buffer. state.x records that a value was just closed, so the next
   /// value, object, array or name is preceded by a comma.
   /// </summary>
-  internal sealed class nRR
+  internal sealed class JsonTextBuilder
   {
     private ZY.W state;
 
-    public nRR()
+    public JsonTextBuilder()
     {
       this.state.x = false;
       this.state.y = new EF();
     }
 
-    public nRR a()
+    public JsonTextBuilder a()
     {
       if (this.state.x)
         this.state.y.l(',');
@@ -25,7 +25,7 @@ namespace kwo170n
       return this;
     }
 
-    public nRR C()
+    public JsonTextBuilder C()
     {
       // A closed object counts as a finished value. A following sibling therefore gets a comma.
       this.state.y.l('}');
@@ -33,7 +33,7 @@ namespace kwo170n
       return this;
     }
 
-    public nRR r()
+    public JsonTextBuilder r()
     {
       if (this.state.x)
         this.state.y.l(',');
@@ -42,19 +42,19 @@ namespace kwo170n
       return this;
     }
 
-    public nRR H()
+    public JsonTextBuilder H()
     {
       this.state.y.l(']');
       this.state.x = true;
       return this;
     }
 
-    public nRR w(string text)
+    public JsonTextBuilder w(string text)
     {
       return this.S(text, true);
     }
 
-    public nRR S(string text, bool quote)
+    public JsonTextBuilder S(string text, bool quote)
     {
       if (this.state.x)
         this.state.y.l(',');
@@ -63,11 +63,11 @@ namespace kwo170n
       return this;
     }
 
-    public nRR D(string name, string value) => this.r(name, value, true);
+    public JsonTextBuilder D(string name, string value) => this.r(name, value, true);
 
-    public nRR r(string name, string value, bool quote) => this.Q(name).v(value, quote);
+    public JsonTextBuilder r(string name, string value, bool quote) => this.Q(name).v(value, quote);
 
-    public nRR Q(string name)
+    public JsonTextBuilder Q(string name)
     {
       if (this.state.x)
         this.state.y.l(',');
@@ -78,18 +78,18 @@ namespace kwo170n
       return this;
     }
 
-    public nRR v(string value, bool quote)
+    public JsonTextBuilder v(string value, bool quote)
     {
       // A null value becomes the bare literal null, even when quote is true.
       if (value == null)
         this.state.y.l("null");
       else
-        this.state.y.l(quote ? nRR.Quote(value) : value);
+        this.state.y.l(quote ? JsonTextBuilder.Quote(value) : value);
       this.state.x = true;
       return this;
     }
 
-    public nRR C(string value)
+    public JsonTextBuilder C(string value)
     {
       if (this.state.x)
         this.state.y.l(',');
@@ -99,7 +99,7 @@ namespace kwo170n
       return this;
     }
 
-    public nRR O()
+    public JsonTextBuilder O()
     {
       this.state.x = false;
       // This is not a full reset of the buffer. It passes 0 to j and clears the comma flag.

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Names of connection settings used as keys. Their casing varies, so any comparison with user
 	/// input has to be checked for case before adding more.
 	/// </summary>
-	internal class npB
+	internal class ConnectionSettingNames
 	{
 		/// <summary>
 		/// Every entry except Uy is a compile-time constant and is copied into the callers that use

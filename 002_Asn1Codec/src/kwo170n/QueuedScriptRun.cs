@@ -4,7 +4,7 @@ namespace kwo170n
   /// <summary>
   /// This holds one queued script run. Parameters, keys and output may be null.
   /// </summary>
-  internal sealed class nRL
+  internal sealed class QueuedScriptRun
   {
     public string cwd = "";
     public IFeedElement f;
@@ -12,7 +12,7 @@ namespace kwo170n
     public IFeedElement r;
     public IItemCallback Q;
 
-    public nRL(string script, IFeedElement parameters, IItemCallback context, IFeedElement keys, IFeedElement output)
+    public QueuedScriptRun(string script, IFeedElement parameters, IItemCallback context, IFeedElement keys, IFeedElement output)
     {
       this.f = parameters;
       this.cwd = script;

@@ -3,7 +3,7 @@ using System.Reflection;
 
 namespace kwo170n
 {
-	internal struct nRu
+	internal struct RegisteredCallInfo
 	{
 		public int T;
 

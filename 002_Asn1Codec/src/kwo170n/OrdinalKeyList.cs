@@ -6,14 +6,14 @@ namespace kwo170n
     /// Comparer that orders keys by the integer each one maps to in order. Both keys must be
     /// present and map to ints.
     /// </summary>
-    internal sealed partial class nQi : Asn1Codec.LookupCollection<string>
+    internal sealed partial class OrdinalKeyList : Asn1Codec.LookupCollection<string>
     {
         private Hashtable order;
 
         /// <summary>
         /// Holds the keys of order, to be sorted by the integer each maps to.
         /// </summary>
-        public nQi(Hashtable order) : base(KeysOf(order))
+        public OrdinalKeyList(Hashtable order) : base(KeysOf(order))
         {
             this.order = order;
         }

@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-	internal sealed class nTj
+	internal sealed class ParsedTypeName
 	{
 		private string typeName;
 
@@ -12,7 +12,7 @@ namespace kwo170n
 		/// Holds a parsed type name and its parenthesised parameters, e.g. "DECIMAL(10,2)" gives
 		/// "DECIMAL" and ["10","2"].
 		/// </summary>
-		public nTj(string name,string[] parameters)
+		public ParsedTypeName(string name,string[] parameters)
 		{
 			typeName = name;
 			typeParameters = parameters;

@@ -3,7 +3,7 @@ namespace kwo170n {
   /// Bit tests for column flag values: 2, 8 and 16 are separate bits, so a value such as 10 has
   /// both 2 and 8 set.
   /// </summary>
-  internal class npE {
+  internal class ColumnFlagBits {
     public const int i = 0;
     public const int w = 2;
     public const int j = 8;
@@ -18,7 +18,7 @@ namespace kwo170n {
     }
 
     public static bool X(int b) {
-      return (b & npE.D) > 0;
+      return (b & ColumnFlagBits.D) > 0;
     }
 
     internal sealed class p {

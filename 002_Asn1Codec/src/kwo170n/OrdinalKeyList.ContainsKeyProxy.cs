@@ -2,7 +2,7 @@ using System.Collections;
 
 namespace kwo170n
 {
-    internal sealed partial class nQi
+    internal sealed partial class OrdinalKeyList
     {
         /// <summary>
         /// A plain ContainsKey check. code and tag are not used.

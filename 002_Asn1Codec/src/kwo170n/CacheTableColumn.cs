@@ -7,14 +7,14 @@ namespace kwo170n
 	/// Describes one cache table column: its name, its position in the row, and the type and size
 	/// used for CREATE TABLE.
 	/// </summary>
-	internal sealed class nwB
+	internal sealed class CacheTableColumn
 	{
 		public readonly string Name;
 		public readonly int Ordinal;
 		public readonly string DataType;
 		public readonly int Size;
 
-		public nwB(string name, int ordinal)
+		public CacheTableColumn(string name, int ordinal)
 		{
 			this.Name = name;
 			this.Ordinal = ordinal;
@@ -23,7 +23,7 @@ namespace kwo170n
 			this.Size = 2000;
 		}
 
-		public nwB(string name, int ordinal, string dataType, int size)
+		public CacheTableColumn(string name, int ordinal, string dataType, int size)
 		{
 			this.Name = name;
 			this.Ordinal = ordinal;

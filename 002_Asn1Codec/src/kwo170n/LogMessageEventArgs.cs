@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// This class contains an individual message that will be logged into the log file
 	/// </summary>
-	internal sealed class njZ : System.EventArgs
+	internal sealed class LogMessageEventArgs : System.EventArgs
 	{
 		/// <summary>
 		/// The message to log.
@@ -22,7 +22,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="message"></param>
 		/// <param name="level">the message level. Use int for speed and simplicity as number of levels is likely to be small</param>
-		public njZ(string message, int level)
+		public LogMessageEventArgs(string message, int level)
 		{
 			// S holds the message text and M its level; smaller or larger values carry no fixed
 			// meaning here.
