@@ -2,7 +2,7 @@ namespace Asn1Codec
 {
     /// <summary>
     /// Call proxies of the inverse sine and cosine functions: the double argument is ASIN's, the
-    /// float argument ACOS's (as kwo170n's twin ndw reads them).
+    /// float argument ACOS's (as kwo170n's twin InverseTrigProxy reads them).
     /// </summary>
     internal static class MathHelper
     {

@@ -40,13 +40,13 @@ namespace kwo170n
             Array innerData = new byte[BlockSize + message.Length];
             E.T(innerKey as byte[], 0, (object)innerData as byte[], 0, BlockSize);
             E.T(message, 0, (byte[])(object)innerData, BlockSize, message.Length);
-            object innerHash = ngR.t<System.Security.Cryptography.HashAlgorithm>(algorithm, (byte[])(object)innerData, 534, 512);
+            object innerHash = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(algorithm, (byte[])(object)innerData, 534, 512);
             // The outer buffer is the outer masked key followed by the inner hash. With a 32-byte
             // digest it is 96 bytes.
             object outerData = new byte[BlockSize + (innerHash as byte[]).Length];
             E.T(outerKey as byte[], 0, (byte[])outerData, 0, BlockSize);
             E.T(innerHash as byte[], 0, outerData as byte[], BlockSize, ((byte[])innerHash).Length);
-            object result = ngR.t<System.Security.Cryptography.HashAlgorithm>(algorithm, (byte[])outerData, 823, 801);
+            object result = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(algorithm, (byte[])outerData, 823, 801);
             return result as byte[];
         }
 
@@ -56,7 +56,7 @@ namespace kwo170n
             // shorter.
             if (key.Length > BlockSize)
             {
-                key = ngR.t<System.Security.Cryptography.HashAlgorithm>(algorithm, key, 530, 516);
+                key = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(algorithm, key, 530, 516);
             }
             // The bytes after the copied key stay zero, which pads a short key out to a full
             // block.

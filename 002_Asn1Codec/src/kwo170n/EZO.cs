@@ -457,24 +457,24 @@ namespace kwo170n
 		public byte[] SignData(byte[] data, object hashAlgorithm)
 		{
 			HashAlgorithm hash  =  GetHashAlgorithm(hashAlgorithm);
-			return this.Fa(ngR.t<HashAlgorithm>(hash, data, 624, 614));
+			return this.Fa(ComputeHashProxy.t<HashAlgorithm>(hash, data, 624, 614));
 		}
 
 		public byte[] FK(byte[] data)
 		{
 			REH hash  =  new REH();
-			return this.Fa(ngR.t<HashAlgorithm>(hash, data, 887, 865));
+			return this.Fa(ComputeHashProxy.t<HashAlgorithm>(hash, data, 887, 865));
 		}
 
 		public bool i(byte[] data, byte[] signature)
 		{
 			REH hash  =  new REH();
-			return this.w(ngR.t<HashAlgorithm>(hash, data, 669, 651), signature);
+			return this.w(ComputeHashProxy.t<HashAlgorithm>(hash, data, 669, 651), signature);
 		}
 
 		public bool E(byte[] data, byte[] signature, HashAlgorithm hash)
 		{
-			return this.w(ngR.t<HashAlgorithm>(hash, data, 720, 710), signature);
+			return this.w(ComputeHashProxy.t<HashAlgorithm>(hash, data, 720, 710), signature);
 		}
 
 		public byte[] Fa(byte[] hash)

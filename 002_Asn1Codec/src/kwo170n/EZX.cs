@@ -131,7 +131,7 @@ namespace kwo170n
 
             // The expanded key is clamped exactly as in the no-context signer, with byte 31 here
             // written as R - 1.
-            System.Array expanded = ngR.t<System.Security.Cryptography.HashAlgorithm>((object)hash as System.Security.Cryptography.HashAlgorithm, privateKey, 131, 149);
+            System.Array expanded = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>((object)hash as System.Security.Cryptography.HashAlgorithm, privateKey, 131, 149);
             ((byte[])(object)expanded)[0] = (byte)(((byte[])(object)expanded)[0] & 248);
             ((object)expanded as byte[])[31] = (byte)((((object)expanded as byte[])[31] & 63) | 64);
 

@@ -99,7 +99,7 @@ namespace kwo170n
 					{
 						output.l("]");
 					}
-					else if (this.v() == EaQ<EaO>.l && (Epn.jd(this.O()) || niB.o<string>(this.O(), '}', 990, 1003) != aR.h<string>(this.O(), '\u013F', '\u015A') - 1))
+					else if (this.v() == EaQ<EaO>.l && (Epn.jd(this.O()) || CharIndexOfProxy.o<string>(this.O(), '}', 990, 1003) != aR.h<string>(this.O(), '\u013F', '\u015A') - 1))
 					{
 						output.l("}");
 					}

@@ -259,7 +259,7 @@ namespace kwo170n
 					{
 						output.l("]");
 					}
-					else if (this.S() == Eaa.D && (Epn.jd(this.u()) || niB.o<string>(this.u(), '}', 483, 470) != aR.h<string>(this.u(), '\u02DF', '\u02BA') - 1))
+					else if (this.S() == Eaa.D && (Epn.jd(this.u()) || CharIndexOfProxy.o<string>(this.u(), '}', 483, 470) != aR.h<string>(this.u(), '\u02DF', '\u02BA') - 1))
 					{
 						output.l("}");
 					}

@@ -344,14 +344,14 @@ namespace kwo170n
             byte[] newApplied = new byte[64 + applied.Length];
             E.T(ipad, 0, newApplied, 0, 64);
             E.T(applied, 0, newApplied, 64, applied.Length);
-            var hashValue = ngR.t<HashAlgorithm>(algorithm, newApplied, 466, 452);
+            var hashValue = ComputeHashProxy.t<HashAlgorithm>(algorithm, newApplied, 466, 452);
 
             // Append the opad to the hash value, 
             // and create hash value using the specfied algorithm.
             var o = new byte[64 + ((byte[])hashValue).Length];
             E.T(opad, 0, o, 0, 64);
             E.T((Array)hashValue, 0, o, 64, ((byte[])hashValue).Length);
-            return ngR.t<HashAlgorithm>(algorithm, (byte[])o, 848, 838);
+            return ComputeHashProxy.t<HashAlgorithm>(algorithm, (byte[])o, 848, 838);
         }
 
         // Hash the key if it is too long, then pad it with zeros to 64 bytes.
@@ -359,7 +359,7 @@ namespace kwo170n
         {
             if (key.Length > 64)
             {
-                key = ngR.t<HashAlgorithm>(algorithm, key, 972, 986);
+                key = ComputeHashProxy.t<HashAlgorithm>(algorithm, key, 972, 986);
             }
 
             var returnValue = new byte[64];

@@ -920,7 +920,7 @@ namespace kwo170n
         {
             // Everything up to and including the colon is dropped, then local separators are
             // turned into '/'.
-            var ac = niB.o<string>(ab, ':', 953, 908);
+            var ac = CharIndexOfProxy.o<string>(ab, ':', 953, 908);
             object ae;
             var af = ac == -1;
             if (!af)
@@ -987,8 +987,8 @@ namespace kwo170n
         // Returns -1 if no separators occur in the string
         protected internal int Fa(string ab)
         {
-            var ac = niB.o<string>(ab, '\\', 714, 767);
-            var ae = niB.o<string>(ab, '/', 59, 14);
+            var ac = CharIndexOfProxy.o<string>(ab, '\\', 714, 767);
+            var ae = CharIndexOfProxy.o<string>(ab, '/', 59, 14);
             int af;
             // Either separator may appear, so the larger of the two indices is used. It is -1 only
             // when neither is present.

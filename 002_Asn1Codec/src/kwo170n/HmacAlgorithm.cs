@@ -119,7 +119,7 @@ namespace kwo170n {
 			if(key == null)
 				KeyValue = new byte[0];
 			else if(key.Length > blockSize)
-				KeyValue = ngR.t<HashAlgorithm>(innerHash, key, 416, 438);
+				KeyValue = ComputeHashProxy.t<HashAlgorithm>(innerHash, key, 416, 438);
 			else
 				KeyValue = (byte[])ndF.T<System.Array>(key, 'ʿ', 'ʅ');
 			// Clear both pads first so bytes past the key are zero before the XOR. A 20-byte key

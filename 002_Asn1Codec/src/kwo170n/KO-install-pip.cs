@@ -483,7 +483,7 @@ namespace kwo170n {
 
                 try {
                     h = CO.bd(CO.E(b, e, h));
-                    j = niB.o<string>(h, '/', 694, 643);
+                    j = CharIndexOfProxy.o<string>(h, '/', 694, 643);
 
                     if (j > 0) {
                         e = Ek.M(h, 0, j);

@@ -832,10 +832,10 @@ namespace kwo170n
 
 		private static string GetUnqualifiedColumnName(string x)
 		{
-			int indexOfHash = niB.o<string>(x, '#', 320, 373);
+			int indexOfHash = CharIndexOfProxy.o<string>(x, '#', 320, 373);
 			if (indexOfHash > -1) return Ek.M(x, 0, indexOfHash);
 
-			int indexOfDot = niB.o<string>(x, '.', 25, 44);
+			int indexOfDot = CharIndexOfProxy.o<string>(x, '.', 25, 44);
 			if (indexOfDot > -1) return Ek.n(x, indexOfDot + 1);
 
 			return x;

@@ -430,7 +430,7 @@ namespace kwo170n
 		private void ApplyFileName(string value)
 		{
 			fileName = value;
-			int dot = niB.o<string>(value, '.', 284, 297);
+			int dot = CharIndexOfProxy.o<string>(value, '.', 284, 297);
 			
 			// The type is guessed from the extension only when no content type is set yet and the
 			// name has a dot; the text after the first dot found is used as the key.

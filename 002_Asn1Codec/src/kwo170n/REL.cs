@@ -393,7 +393,7 @@ namespace kwo170n
 			{
 				if (hash != null)
 				{
-					labelHash = ngR.t<System.Security.Cryptography.HashAlgorithm>(hash, label, 404, 386);
+					labelHash = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(hash, label, 404, 386);
 				}
 				else
 				{
@@ -562,7 +562,7 @@ namespace kwo170n
 			{
 				if (hash != null)
 				{
-					labelHash = ngR.t<System.Security.Cryptography.HashAlgorithm>(hash, label, 965, 979);
+					labelHash = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(hash, label, 965, 979);
 				}
 				else
 				{
@@ -920,7 +920,7 @@ namespace kwo170n
 		public byte[] i(byte[] buffer, object halg)
 		{
 			System.Security.Cryptography.HashAlgorithm hash = GetHashAlgorithm(halg);
-			byte[] result = this.SignPkcs1(ngR.t<System.Security.Cryptography.HashAlgorithm>(hash, buffer, 101, 115), GetDigestInfo(hash));
+			byte[] result = this.SignPkcs1(ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(hash, buffer, 101, 115), GetDigestInfo(hash));
 			return result;
 		}
 		public byte[] f(byte[] buffer, int offset, int count, object halg)
@@ -1211,11 +1211,11 @@ namespace kwo170n
 			bool result;
 			if (usePss)
 			{
-				result = VerifyPss(ngR.t<System.Security.Cryptography.HashAlgorithm>(hash, buffer, 815, 825), halg, mgf1HashAlg, signature, saltLength);
+				result = VerifyPss(ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(hash, buffer, 815, 825), halg, mgf1HashAlg, signature, saltLength);
 			}
 			else
 			{
-				result = VerifyPkcs1(ngR.t<System.Security.Cryptography.HashAlgorithm>(hash, buffer, 995, 1013), GetDigestInfo(hash), signature, checkDigestInfo);
+				result = VerifyPkcs1(ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(hash, buffer, 995, 1013), GetDigestInfo(hash), signature, checkDigestInfo);
 			}
 			return result;
 		}

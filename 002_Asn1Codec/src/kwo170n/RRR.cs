@@ -111,9 +111,9 @@ namespace kwo170n
 			int offset = 0;
 			while (remaining > 0)
 			{
-				byte[] next = (byte[])ndF.T<System.Array>(ngR.t<HashAlgorithm>(hash, current, 58, 44), 'ǃ', 'ǹ');
+				byte[] next = (byte[])ndF.T<System.Array>(ComputeHashProxy.t<HashAlgorithm>(hash, current, 58, 44), 'ǃ', 'ǹ');
 				nFj.x<System.Array, System.Array>(next, 0, buffer, 0, next.Length, 81, 1);
-				byte[] block = (byte[])ndF.T<System.Array>(ngR.t<HashAlgorithm>(hash, buffer, 581, 595), '˹', '˃');
+				byte[] block = (byte[])ndF.T<System.Array>(ComputeHashProxy.t<HashAlgorithm>(hash, buffer, 581, 595), '˹', '˃');
 				// The last block is cut to the bytes still needed.
 				int count = FFC.j(block.Length, remaining, 349, 303);
 				System.Array.Copy(block, 0, result, offset, count);

@@ -66,7 +66,7 @@ internal class RjR : Exception {
       return ((RjR)error).T();
     } else if (error is System.Net.Sockets.SocketException) {
       // Socket errors keep their own error code instead of a generic one.
-      return aS.J<System.Runtime.InteropServices.ExternalException>((System.Net.Sockets.SocketException)error, '´', 232);
+      return ExternalErrorCodeProxy.J<System.Runtime.InteropServices.ExternalException>((System.Net.Sockets.SocketException)error, '´', 232);
     }
     return 700;
   }

@@ -32,11 +32,11 @@ namespace kwo170n
 			byte[] innerData = new byte[BlockSize + message.Length];
 			RMO.y(innerPad, 0, innerData, 0, BlockSize);
 			RMO.y(message, 0, innerData, BlockSize, message.Length);
-			byte[] innerHash = ngR.t<HashAlgorithm>(algorithm, innerData, 826, 812);
+			byte[] innerHash = ComputeHashProxy.t<HashAlgorithm>(algorithm, innerData, 826, 812);
 			byte[] outerData = new byte[BlockSize + innerHash.Length];
 			RMO.y(outerPad, 0, outerData, 0, BlockSize);
 			RMO.y(innerHash, 0, outerData, BlockSize, innerHash.Length);
-			return ngR.t<HashAlgorithm>(algorithm, outerData, 739, 757);
+			return ComputeHashProxy.t<HashAlgorithm>(algorithm, outerData, 739, 757);
 		}
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace kwo170n
 		{
 			if (key.Length > BlockSize)
 			{
-				key = ngR.t<HashAlgorithm>(algorithm, key, 625, 615);
+				key = ComputeHashProxy.t<HashAlgorithm>(algorithm, key, 625, 615);
 			}
 			byte[] padded = new byte[BlockSize];
 			RMO.y(key, 0, padded, 0, FFC.j(BlockSize, key.Length, 520, 634));

@@ -688,7 +688,7 @@ namespace kwo170n
               this.gsi = IPAddress.Any;
           }
           this.gsj = (EndPoint) new IPEndPoint(this.gsi, this.ggr);
-          Tk.E<EndPoint, Socket>(this.gsh, this.gsj, 248, 131);
+          SocketBindProxy.E<EndPoint, Socket>(this.gsh, this.gsj, 248, 131);
           this.sY();
           if (this.connectedMode)
           {
@@ -1319,7 +1319,7 @@ namespace kwo170n
         {
           if (ex is SocketException)
           {
-            int code = aS.J<ExternalException>((SocketException) ex, 'ú', 166);
+            int code = ExternalErrorCodeProxy.J<ExternalException>((SocketException) ex, 'ú', 166);
             switch (code)
             {
               case 10035:

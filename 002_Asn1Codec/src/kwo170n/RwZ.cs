@@ -2892,7 +2892,7 @@ namespace kwo170n
 			NW("PSK", hzm.M.s);
 			ac = RwO.N(((RwO)z).fx(), hzm.M.s, (byte[])(object)ab);
 			NW("Tls13_EarlySecret", (byte[])ac);
-			ae = ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW(((RwO)z).fE()), Rdd.gfr, 312, 302);
+			ae = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW(((RwO)z).fE()), Rdd.gfr, 312, 302);
 			NW("h0", (object)ae as byte[]);
 			af = ac as byte[];
 			ah = hzm.M.x == 32530;
@@ -3558,7 +3558,7 @@ namespace kwo170n
 				}
 				else
 				{
-					ah = hzm.M.hxm.Dv() == 1 ? hzm.M.w((byte[])(object)ac) : ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("SHA1"), (object)ac as byte[], 604, 586);
+					ah = hzm.M.hxm.Dv() == 1 ? hzm.M.w((byte[])(object)ac) : ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("SHA1"), (object)ac as byte[], 604, 586);
 				}
 				NW("toVerify", (byte[])(object)ah);
 			}
@@ -5069,7 +5069,7 @@ namespace kwo170n
 				}
 				else
 				{
-					ab = hzm.M.hxo.Dv() == 1 ? hzm.M.w((byte[])z) : ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("SHA1"), (byte[])z, 345, 335);
+					ab = hzm.M.hxo.Dv() == 1 ? hzm.M.w((byte[])z) : ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("SHA1"), (byte[])z, 345, 335);
 				}
 			}
 			NW("Calc certificate verify, toVerify:", (byte[])(object)ab);
@@ -5626,14 +5626,14 @@ namespace kwo170n
 		}
 		private static byte[] Nr(string q, byte[] z)
 		{
-			System.Array ab = ngR.t<System.Security.Cryptography.HashAlgorithm>(EnR.Q<string>(q, 396, 435), z, 603, 589);
+			System.Array ab = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EnR.Q<string>(q, 396, 435), z, 603, 589);
 			return (byte[])(object)ab;
 		}
 		private void a(byte[] q, Rvp z, string ab)
 		{
 			System.Array ac = RwX.y(hzm.M.k, hzm.M.F, q);
 			object ae = this.g(ab);
-			ac = ngR.t<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)ae, (object)ac as byte[], 377, 367);
+			ac = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)ae, (object)ac as byte[], 377, 367);
 			object af = z.uh(z.L());
 			bool ah = hzm.M.m((object)ac as byte[], (byte[])af, ab);
 			if (!ah)
@@ -5645,7 +5645,7 @@ namespace kwo170n
 		private byte[] NU(byte[] q, string z)
 		{
 			System.Array ab = RwX.y(hzm.M.k, hzm.M.F, q);
-			ab = ngR.t<System.Security.Cryptography.HashAlgorithm>(this.g(z), (object)ab as byte[], 990, 968);
+			ab = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(this.g(z), (object)ab as byte[], 990, 968);
 			System.Array ac = hzm.M.g((object)ab as byte[]);
 			return (object)ac as byte[];
 		}

@@ -226,11 +226,11 @@ namespace kwo170n
 			object obj;
 			if (this.PrfAlgorithm == 2)
 			{
-				obj = ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW("SHA384"), L, 278, 256);
+				obj = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW("SHA384"), L, 278, 256);
 			}
 			else if (this.PrfAlgorithm == 1)
 			{
-				obj = ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW("SHA256"), L, 694, 672);
+				obj = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW("SHA256"), L, 694, 672);
 			}
 			else
 			{
@@ -238,7 +238,7 @@ namespace kwo170n
 				{
 					throw new RjR(276, "Unsupported TLS version.");
 				}
-				obj = ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("MD5SHA1"), L, 395, 413);
+				obj = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("MD5SHA1"), L, 395, 413);
 			}
 			return (byte[])obj;
 		}
@@ -273,7 +273,7 @@ namespace kwo170n
 			rYa.r((byte)0);
 			rYa.m(handshakeHash);
 			string hashName = RwX.B(K ? this.LocalSignatureAlgorithm : this.RemoteSignatureAlgorithm);
-			return (byte[])ngR.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW(hashName), rYa.D(), 842, 860);
+			return (byte[])ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW(hashName), rYa.D(), 842, 860);
 		}
 
 		public byte[] GetFinishedLabel(bool X)

@@ -711,7 +711,7 @@ namespace kwo170n
 			try
 			{
 				HashAlgorithm md = (HashAlgorithm)EnR.Q(hashAlg, 386, 445);
-				digest = (byte[])ngR.t<HashAlgorithm>(md, key, 176, 166);
+				digest = (byte[])ComputeHashProxy.t<HashAlgorithm>(md, key, 176, 166);
 			}
 			catch (Exception)
 			{
@@ -1618,7 +1618,7 @@ namespace kwo170n
 				byte[] key = (byte[])gen.O(1, 20);
 				KeyedHashAlgorithm hMac = (KeyedHashAlgorithm)EZd.yj("HMACSHA1");
 				EZd.yF(hMac, key);
-				hash = (byte[])ngR.t<HashAlgorithm>(hMac, data, 137, 159);
+				hash = (byte[])ComputeHashProxy.t<HashAlgorithm>(hMac, data, 137, 159);
 			}
 			catch (Exception)
 			{

@@ -530,7 +530,7 @@ namespace kwo170n {
 					}
 				}
 				REH hash = new REH();
-				byte[] first = ngR.t<HashAlgorithm>(hash, pad, 178, 164) as byte[];
+				byte[] first = ComputeHashProxy.t<HashAlgorithm>(hash, pad, 178, 164) as byte[];
 				RMO.y(first, 0, key, 0, first.Length);
 				pad = new byte[64];
 				for (int index = 0; index < pad.Length; index++) {
@@ -539,7 +539,7 @@ namespace kwo170n {
 						pad[index] ^= digest[index];
 					}
 				}
-				byte[] second = ngR.t<HashAlgorithm>(hash, pad, 350, 328) as byte[];
+				byte[] second = ComputeHashProxy.t<HashAlgorithm>(hash, pad, 350, 328) as byte[];
 				RMO.y(second, 0, key, first.Length, second.Length);
 			} catch (Exception) {
 				throw new RjR(199, "Error creating keys.");

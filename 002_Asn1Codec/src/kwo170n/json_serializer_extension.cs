@@ -552,7 +552,7 @@ namespace kwo170n
     {
       listener.a = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
       timeout = 0;
-      Tk.E<System.Net.EndPoint, System.Net.Sockets.Socket>(listener.a, new System.Net.IPEndPoint(address, port), 799, 868);
+      SocketBindProxy.E<System.Net.EndPoint, System.Net.Sockets.Socket>(listener.a, new System.Net.IPEndPoint(address, port), 799, 868);
       nav.t<System.Net.Sockets.Socket>(listener.a, backlog, 356, 'Ĵ');
     }
     internal Ruk(int port, int backlog, string address) : this(port, backlog, Asn1Codec.IpAddressResolver.ResolveHost(address))
@@ -626,7 +626,7 @@ namespace kwo170n
     }
     internal void S(int port, System.Net.IPAddress address)
     {
-      Tk.E<System.Net.EndPoint, System.Net.Sockets.Socket>(listener.a, new System.Net.IPEndPoint(address, port), 715, 688);
+      SocketBindProxy.E<System.Net.EndPoint, System.Net.Sockets.Socket>(listener.a, new System.Net.IPEndPoint(address, port), 715, 688);
     }
     internal void L(int backlog)
     {

@@ -21,7 +21,7 @@ namespace kwo170n
 			{
 				return null;
 			}
-			return ndw.j(value, 'Ǥ', 481);
+			return InverseTrigProxy.j(value, 'Ǥ', 481);
 		}
 	}
 }

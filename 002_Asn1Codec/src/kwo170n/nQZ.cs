@@ -897,7 +897,7 @@ string tableName;
 if(fieldName==null){
 tableName=null;
 }else{
-int dotIndex=niB.o<string>(fieldName,'.',129,180);
+int dotIndex=CharIndexOfProxy.o<string>(fieldName,'.',129,180);
 // A name with no dot gives an empty string, not null.
 if(dotIndex==-1){tableName="";}
 else{tableName=Ek.M(fieldName,dotIndex,aR.h<string>(fieldName,'ʹ','˜'));}

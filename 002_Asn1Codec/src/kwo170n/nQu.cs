@@ -753,7 +753,7 @@ private static string GetExtension(string fullname) {
 if (fullname == null) {
 return null;
 }
-int idx = niB.o<string>(fullname, '.', 476, 489);
+int idx = CharIndexOfProxy.o<string>(fullname, '.', 476, 489);
 if (idx == -1) {
 return "";
 }

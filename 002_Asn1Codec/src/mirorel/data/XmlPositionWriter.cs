@@ -204,7 +204,7 @@ namespace mirorel.data
 				{
 					// On a name clash the key is prefixed with the last step of the current
 					// element name, then the separator is appended until the key is unused.
-					name = RHa.K<object, object, object>(ToKey(RjB.m<string>(GetCurrentName(), niB.o<string>(GetCurrentName(), '/', 274, 295) + 1, 831, 780), separator), separator, name, 'ρ', 913);
+					name = RHa.K<object, object, object>(ToKey(RjB.m<string>(GetCurrentName(), CharIndexOfProxy.o<string>(GetCurrentName(), '/', 274, 295) + 1, 831, 780), separator), separator, name, 'ρ', 913);
 
 					if (state.b)
 						name = RLO.T<string>(name, 579, 'ɤ');
@@ -461,8 +461,8 @@ namespace mirorel.data
 
 			if (HasParent())
 			{
-				int currentEnd = niB.o<string>(current.GetName(), '/', 547, 534);
-				int last = niB.o<string>(xpath, '/', 344, 365);
+				int currentEnd = CharIndexOfProxy.o<string>(current.GetName(), '/', 547, 534);
+				int last = CharIndexOfProxy.o<string>(xpath, '/', 344, 365);
 
 				// A path is derived only when the xpath reaches below the current element and does
 				// not end in '/'; otherwise the key comes from "/".

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class ndw
+	internal static class InverseTrigProxy
 	{
 		internal static double j(double value, int key, int check)
 		{

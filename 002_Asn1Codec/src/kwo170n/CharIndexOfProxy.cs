@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class niB
+	internal static class CharIndexOfProxy
 	{
 		internal static int o<T0>(T0 text, char value, int key, int check)
 		{
