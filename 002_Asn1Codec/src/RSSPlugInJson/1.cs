@@ -172,13 +172,13 @@ namespace RSSPlugInJson
     {
         private EaO root;
         private int valueType;
-        private EdY.adl pathArgs;
+        private EdY.SharedText pathArgs;
 
         private static nn<string, string> pathCache = new nn<string, string>();
 
         public jsonFuncJSONEXTRACT() : base("JSON_EXTRACT", 16, 2, 2)
         {
-            pathArgs = new EdY.adl();
+            pathArgs = new EdY.SharedText();
             base.x = null;
             valueType = EaQ<EaO>.c;
             W = null;

@@ -15,7 +15,7 @@ namespace WelviVel
 		const char Backslash = '\\';
 		int limit;
 		internal RHw(string text) : this(text, false) { }
-		EdY.adl source = new EdY.adl();
+		EdY.SharedText source = new EdY.SharedText();
 		int position = 0;
 		internal RHw(string text, bool stripParens)
 		{

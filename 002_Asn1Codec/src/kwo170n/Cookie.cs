@@ -36,7 +36,7 @@ namespace kwo170n
 			return (Cookie)result;
 		}
 
-		private aae attributes = new aae();
+		private TextPair attributes = new TextPair();
 
 		/// <summary>
 		/// Every field starts as an empty string, not null, so the getters never return null for a

@@ -5,7 +5,7 @@ namespace kwo170n
     /// </summary>
     public class EFj : ERE
     {
-        private EdY.adl state = new EdY.adl();
+        private EdY.SharedText state = new EdY.SharedText();
 
         public EFj(string tableName, string text, njv context)
         : base(context)

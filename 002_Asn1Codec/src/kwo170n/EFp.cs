@@ -5,7 +5,7 @@ namespace kwo170n
     /// </summary>
     public class EFp : ERE
     {
-        private EdY.adl state = new EdY.adl();
+        private EdY.SharedText state = new EdY.SharedText();
 
         public EFp(string text, njv context)
         : base(context)

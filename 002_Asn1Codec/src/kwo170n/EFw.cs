@@ -5,7 +5,7 @@ namespace kwo170n
     /// </summary>
     public class EFw : ERE
     {
-        private EdY.adl state = new EdY.adl();
+        private EdY.SharedText state = new EdY.SharedText();
 
         public EFw(string text, njv context)
         : base(context)

@@ -7,7 +7,7 @@ namespace kwo170n
 	{
 		internal int G;
 
-		private adl literal = new adl();
+		private SharedText literal = new SharedText();
 
 		/// <summary>
 		/// Keeps the token type in G and the raw text; evaluation always returns that text

@@ -4,7 +4,7 @@ namespace kwo170n
 	{
 		private bool ascending;
 
-		private EdY.adl column = new EdY.adl();
+		private EdY.SharedText column = new EdY.SharedText();
 
 		/// <summary>
 		/// Parses "column [ASC|DESC]" split on single spaces. Empty text leaves the column unset

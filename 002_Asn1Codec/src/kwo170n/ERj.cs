@@ -2,7 +2,7 @@ namespace kwo170n
 {
     public abstract class ERj: ERT, EEQ
     {
-        private Lv.aae identifiers = new Lv.aae();
+        private Lv.TextPair identifiers = new Lv.TextPair();
 
         protected ERj(string name, string alias)
         {

@@ -10,7 +10,7 @@ namespace kwo170n {
         {
             private string secondFilter;
 
-            private Lv.aae filters = new Lv.aae();
+            private Lv.TextPair filters = new Lv.TextPair();
 
             public Yt(string c, string j, string m, string o) : base()
             {
@@ -41,7 +41,7 @@ namespace kwo170n {
 
         internal sealed class Yn : EdH
         {
-            private Lv.aae filters = new Lv.aae();
+            private Lv.TextPair filters = new Lv.TextPair();
 
             public Yn(string c, string j, string m, string o, string r) : base()
             {

@@ -5,7 +5,7 @@ namespace kwo170n
 		/// <summary>
 		/// A text value that its holders share and update in place.
 		/// </summary>
-		internal sealed class adl
+		internal sealed class SharedText
 		{
 			internal string F;
 		}

@@ -9,7 +9,7 @@ namespace kwo170n
     {
         #region Fields
 
-        private EdY.adl _text = new EdY.adl();
+        private EdY.SharedText _text = new EdY.SharedText();
 
         #endregion
 

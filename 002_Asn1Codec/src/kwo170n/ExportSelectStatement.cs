@@ -6,7 +6,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 {
 	private string exportConnection;
 
-	private EdY.adl exportTarget = new EdY.adl();
+	private EdY.SharedText exportTarget = new EdY.SharedText();
 
 	protected internal override void tn()
 	{

@@ -8,10 +8,10 @@ namespace kwo170n
     internal sealed class Fdn : RdX
     {
         private FdB trace;
-        private EdY.adl traceSettings;
+        private EdY.SharedText traceSettings;
         public Fdn(RdX inner, FdB traceTarget, string stageName, string header)
         {
-            traceSettings = new EdY.adl();
+            traceSettings = new EdY.SharedText();
             traceSettings.F = "";
             trace = null;
             // gnb is the inner stream; every read and close is delegated to it.

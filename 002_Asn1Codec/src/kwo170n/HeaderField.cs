@@ -2,14 +2,14 @@ namespace kwo170n
 {
 	internal sealed class HeaderField
 	{
-		private aae entry;
+		private TextPair entry;
 
 		/// <summary>
 		/// Name and value are set to empty first, then overwritten with the arguments.
 		/// </summary>
 		public HeaderField(string name, string value)
 		{
-			this.entry = new aae();
+			this.entry = new TextPair();
 			this.entry.j = "";
 			this.entry.t = "";
 			this.entry.j = name;

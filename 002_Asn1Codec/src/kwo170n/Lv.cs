@@ -6,7 +6,7 @@ namespace kwo170n
 		/// A pair of texts: a name and its alias (or value), as ERj, EdL, RLp, RSk, Rpa and the
 		/// multicast socket keep them.
 		/// </summary>
-		internal sealed class aae
+		internal sealed class TextPair
 		{
 			internal string j;
 

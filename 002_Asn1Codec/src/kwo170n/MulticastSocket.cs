@@ -9,12 +9,12 @@ namespace kwo170n
         private bool loopback;
         private String localHost;
         private RQR owner;
-        private Lv.aae settings;
+        private Lv.TextPair settings;
 
         internal MulticastSocket(Object owner, Object config)
             : base(config)
         {
-            this.settings = new Lv.aae();
+            this.settings = new Lv.TextPair();
             this.loopback = false;
             this.localHost = "";
             this.settings.j = "";

@@ -12,14 +12,14 @@ namespace kwo170n {
             internal b() {
             }
         }
-        private EdY.adl formatHolder;
+        private EdY.SharedText formatHolder;
         internal RCF() : this("") {
         } // RCF
         /// <summary>
         /// The pattern is kept exactly as given; an empty pattern only matches empty input.
         /// </summary>
         internal RCF(string c) {
-            formatHolder = new EdY.adl();
+            formatHolder = new EdY.SharedText();
             formatHolder.F = "";
             formatHolder.F = c;
         } // RCF

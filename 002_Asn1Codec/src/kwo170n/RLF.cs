@@ -10,7 +10,7 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class RLF : RLk
 	{
-        private EdY.adl contentInfo;
+        private EdY.SharedText contentInfo;
 		private RiB dataStream;
 
 		public RLF() : this("", "", (RdX)null, (byte[])null)
@@ -31,7 +31,7 @@ namespace kwo170n
 
 		public RLF(string name, string fileName, RdX stream, byte[] data) : base()
 		{
-            this.contentInfo = new EdY.adl();
+            this.contentInfo = new EdY.SharedText();
 			this.dataStream = null;
 			this.contentInfo.F = "";
 			bool flag = aR.h<string>(fileName, '\u0125', '\u0140') > 0;

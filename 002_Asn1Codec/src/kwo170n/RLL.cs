@@ -20,7 +20,7 @@ namespace kwo170n
         protected internal bool j;
         protected internal bool gwy;
         private int m_lastPort;
-        private EdY.adl m_portRange;
+        private EdY.SharedText m_portRange;
         internal RLS b;
         internal RdX gwz;
         internal bool gxa;
@@ -35,7 +35,7 @@ namespace kwo170n
         internal RLL(object owner, object cookie)
             : base(owner, cookie)
         {
-            m_portRange = new EdY.adl();
+            m_portRange = new EdY.SharedText();
             R = null;
             m_socket = null;
             e = true;

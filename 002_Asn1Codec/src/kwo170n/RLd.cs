@@ -10,7 +10,7 @@ namespace kwo170n
 	{
 		private bool contentTypeFlag = false;
 
-		private EdY.adl valueInfo = new EdY.adl();
+		private EdY.SharedText valueInfo = new EdY.SharedText();
 
 		public RLd() : this("", "")
 		{

@@ -11,7 +11,7 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class RLj : Asn1Codec.KeyBase
 	{
-		private EdY.adl key;
+		private EdY.SharedText key;
 
 		private string text;
 
@@ -22,7 +22,7 @@ namespace kwo170n
 
 		public RLj(string name, string value)
 		{
-			key = new EdY.adl();
+			key = new EdY.SharedText();
 			key.F = "";
 			text = "";
 			key.F = name;

@@ -17,11 +17,11 @@ namespace kwo170n
 
         private long m_fileSize;
 
-        private Lv.aae m_values;
+        private Lv.TextPair m_values;
 
         internal RLp(string fileAttr)
         {
-            m_values = new Lv.aae();
+            m_values = new Lv.TextPair();
             m_fieldNames = null;
             m_fileAttr = null;
             m_isDir = false;

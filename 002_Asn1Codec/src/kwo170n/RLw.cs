@@ -21,7 +21,7 @@ namespace kwo170n
 
 		private bool encoded;
 
-		private EdY.adl value;
+		private EdY.SharedText value;
 
 		private static string TrimToken(char[] chars, int start, int end, bool trim, bool unquote)
 		{
@@ -245,7 +245,7 @@ namespace kwo170n
 
 		public RLw(string paramName, string paramValue)
 		{
-			value = new EdY.adl();
+			value = new EdY.SharedText();
 			name = "";
 			value.F = "";
 			encoded = false;

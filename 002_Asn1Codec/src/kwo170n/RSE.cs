@@ -7,7 +7,7 @@ namespace kwo170n
 		private string third;
 		private string fourth;
 		private string fifth;
-		private EdY.adl extra;
+		private EdY.SharedText extra;
 
 		/// <summary>
 		/// Both the constructor and the reset method leave every string, including the one held in
@@ -15,7 +15,7 @@ namespace kwo170n
 		/// </summary>
 		public RSE()
 		{
-			extra = new EdY.adl();
+			extra = new EdY.SharedText();
 			first = "";
 			extra.F = "";
 			second = "";

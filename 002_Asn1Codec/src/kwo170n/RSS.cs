@@ -19,7 +19,7 @@ namespace kwo170n {
 
 		public int indent;
 
-		private EdY.adl nameHolder = new EdY.adl();
+		private EdY.SharedText nameHolder = new EdY.SharedText();
 
 		internal string cachedXml;
 

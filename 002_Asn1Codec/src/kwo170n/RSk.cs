@@ -13,7 +13,7 @@ namespace kwo170n
 
 		}
 
-		private Lv.aae values = new Lv.aae();
+		private Lv.TextPair values = new Lv.TextPair();
 
 		public RSk(string first, string second)
 		{

@@ -12,7 +12,7 @@ namespace kwo170n {
 			: this(name, value, true) {
 		}
 
-		private EdY.adl valueHolder = new EdY.adl();
+		private EdY.SharedText valueHolder = new EdY.SharedText();
 
 		/// <summary>
 		/// The value lives in a separate holder rather than a plain field.
@@ -60,7 +60,7 @@ namespace kwo170n {
 		/// </summary>
 		public override object Clone() {
 			RTv copy = (RTv) MemberwiseClone();
-			copy.valueHolder = new EdY.adl();
+			copy.valueHolder = new EdY.SharedText();
 			copy.valueHolder.F = valueHolder.F;
 			return copy;
 		}

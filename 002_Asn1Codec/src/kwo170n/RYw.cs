@@ -11,7 +11,7 @@ namespace kwo170n
 		private string separator;
 		private int start;
 		private int end = -1;
-		private EdY.adl source = new EdY.adl();
+		private EdY.SharedText source = new EdY.SharedText();
 		internal RYw(string text, string delimiter)
 		{
 			this.source.F = (text != null) ? text : "";

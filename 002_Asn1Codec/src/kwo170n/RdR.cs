@@ -11,7 +11,7 @@ namespace kwo170n
 
 		private long v;
 
-		private EdY.adl gel = new EdY.adl();
+		private EdY.SharedText gel = new EdY.SharedText();
 
 		public RdR(long _, string _0, string _1, string _2, string _3, string _4, long _5, long _6, string _7)
 		{

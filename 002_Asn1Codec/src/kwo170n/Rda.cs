@@ -90,7 +90,7 @@ namespace kwo170n
 
 		public bool gml;
 
-		private EdY.adl cache;
+		private EdY.SharedText cache;
 
 		internal Rdj gmm;
 
@@ -121,7 +121,7 @@ namespace kwo170n
 		
 		public Rda(RaF root, RaF parent, int index, string xml)
 		{
-			this.cache = new EdY.adl();
+			this.cache = new EdY.SharedText();
 			this.contentType = 0;
 			this.rightsType = 0;
 			this.summaryType = 0;

@@ -15,7 +15,7 @@ namespace kwo170n
     public const Int32 IgnoreCase = (byte) 4;
     private System.Text.RegularExpressions.RegexOptions
         options;
-    private EdY.adl
+    private EdY.SharedText
         holder;
 
     public RegexPattern(String
@@ -29,7 +29,7 @@ namespace kwo170n
         Int32
         flags)
     {
-      holder = new EdY.adl();
+      holder = new EdY.SharedText();
       options = System.Text.RegularExpressions.RegexOptions.None;
       String
           empty;

@@ -12,7 +12,7 @@ namespace kwo170n
 		private string sixthText;
 		private string eighthText;
 		private string ninthText;
-		private Lv.aae fields = new Lv.aae();
+		private Lv.TextPair fields = new Lv.TextPair();
 		public Rpa(string first, long second, string third, string fourth, string fifth, string sixth, string seventh, string eighth, string ninth)
 		{
 			this.fields.j = fifth;

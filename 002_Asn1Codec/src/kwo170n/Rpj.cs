@@ -6,7 +6,7 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class Rpj : Asn1Codec.KeyBase
 	{
-		private EdY.adl fields = new EdY.adl();
+		private EdY.SharedText fields = new EdY.SharedText();
 		public Rpj(string text)
 		{
 			this.fields.F = text;

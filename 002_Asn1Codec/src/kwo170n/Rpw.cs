@@ -7,7 +7,7 @@ namespace kwo170n
 	{
 		private string thirdPart;
 		private string secondPart;
-		private EdY.adl fields = new EdY.adl();
+		private EdY.SharedText fields = new EdY.SharedText();
 		public Rpw()
 		{
 			this.fields.F = "";

@@ -9,13 +9,13 @@ namespace kwo170n
 		/// </summary>
 		public RvS()
 		{
-			this.data = new EdY.adl();
+			this.data = new EdY.SharedText();
 			this.data.F = "";
 		}
 
 		public RvS(string value)
 		{
-			this.data = new EdY.adl();
+			this.data = new EdY.SharedText();
 			this.data.F = "";
 			this.data.F = value;
 		}
@@ -41,6 +41,6 @@ namespace kwo170n
 			return base.MemberwiseClone();
 		}
 
-		private EdY.adl data;
+		private EdY.SharedText data;
 	}
 }

@@ -3,7 +3,7 @@ namespace kwo170n
     internal sealed class SequentialPagedRowReader : PagedRowReader
     {
         private string lastPage;
-        private EdY.adl paging = new EdY.adl();
+        private EdY.SharedText paging = new EdY.SharedText();
 
         public SequentialPagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, ESp context, int behavior, object state, int flags, nTF settings, nk properties)
             : base(provider, connection, logContext, statement, context, behavior, state, flags, settings, properties)

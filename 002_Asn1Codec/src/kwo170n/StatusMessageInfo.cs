@@ -8,7 +8,7 @@ namespace kwo170n
 	{
 		public StatusMessageInfo(string MessageCode) : base("", MessageCode)
 		{
-			this._Message = new EdY.adl();
+			this._Message = new EdY.SharedText();
 			this._Message.F = "";
 			this.j = "";
 			// Both constructors overwrite the code passed to the base with MSG_EQUALS.
@@ -20,7 +20,7 @@ namespace kwo170n
 
 		public StatusMessageInfo(string MessageCode, string Message) : base(MessageCode, Message)
 		{
-			this._Message = new EdY.adl();
+			this._Message = new EdY.SharedText();
 			this._Message.F = "";
 			this.j = "";
 			this._MessageCode = StatusMessageInfo.MSG_EQUALS;
@@ -107,7 +107,7 @@ namespace kwo170n
 
 		private string _MessageCode;
 
-		private EdY.adl _Message;
+		private EdY.SharedText _Message;
 
 		private int R;
 

@@ -1,7 +1,7 @@
 namespace kwo170n
 {
     /// <summary>
-    /// Holds three strings; the second lives inside an EdY.adl instance rather than a plain field,
+    /// Holds three strings; the second lives inside an EdY.SharedText instance rather than a plain field,
     /// so copying rules differ per value.
     /// </summary>
     internal sealed class StringTriple
@@ -11,7 +11,7 @@ namespace kwo170n
         public StringTriple() : this("", "", "") { }
         public StringTriple(string first, string second) : this(first, second, "") { }
 
-        EdY.adl secondHolder = new EdY.adl();
+        EdY.SharedText secondHolder = new EdY.SharedText();
         public StringTriple(string first, string second, string third)
         {
             this.first = first;

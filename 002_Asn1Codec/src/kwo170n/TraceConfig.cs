@@ -72,7 +72,7 @@ namespace kwo170n
         private string _operator;
 
         // The value of the filter.
-        private EdY.adl _value;
+        private EdY.SharedText _value;
 
         // The field the filter applies to.
         public int K()
@@ -113,7 +113,7 @@ namespace kwo170n
 
         internal EQT()
         {
-            _value = new EdY.adl();
+            _value = new EdY.SharedText();
             _operator = Q;
             _value.F = "";
         }
@@ -125,7 +125,7 @@ namespace kwo170n
        */
         public EQT(int field, string value)
         {
-            _value = new EdY.adl();
+            _value = new EdY.SharedText();
             _operator = Q;
             _value.F = "";
             _field = field;
@@ -140,7 +140,7 @@ namespace kwo170n
            */
         public EQT(int field, string op, string value)
         {
-            _value = new EdY.adl();
+            _value = new EdY.SharedText();
             _operator = Q;
             _value.F = "";
             _field = field;

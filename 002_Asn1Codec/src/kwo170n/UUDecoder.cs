@@ -30,7 +30,7 @@ namespace kwo170n
             _results = value;
         }
 
-        private EdY.adl _status = new EdY.adl();
+        private EdY.SharedText _status = new EdY.SharedText();
 
         public string r()
         {

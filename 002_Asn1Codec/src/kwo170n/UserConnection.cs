@@ -17,7 +17,7 @@ namespace kwo170n
 
     private string m_newConnection;
 
-    private EdY.adl m_connectionData = new EdY.adl();
+    private EdY.SharedText m_connectionData = new EdY.SharedText();
 
     private static string m_space = " ";
 

@@ -22,7 +22,7 @@ namespace kwo170n
 
 		protected internal bool dzq;
 
-		private EdY.adl nameHolder;
+		private EdY.SharedText nameHolder;
 
 		public abstract bool qe();
 
@@ -90,7 +90,7 @@ namespace kwo170n
 
 		protected EpH()
 		{
-			this.nameHolder = new EdY.adl();
+			this.nameHolder = new EdY.SharedText();
 			this.nameHolder.F = null;
 			this.j = false;
 			this.t = new p();

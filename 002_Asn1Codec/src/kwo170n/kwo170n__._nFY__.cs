@@ -411,7 +411,7 @@ namespace kwo170n
 	public class nFa : System.EventArgs
 	{
 		private string commandName;
-		private EdY.adl argument = new EdY.adl();
+		private EdY.SharedText argument = new EdY.SharedText();
 		public nFa(string name, string value)
 		{
 			commandName = name;

@@ -69,10 +69,10 @@ namespace kwo170n
 
 		public ngH()
 		{
-			this.buffer = new EdY.adl();
+			this.buffer = new EdY.SharedText();
 			this.buffer.F = "";
 		}
 
-		private EdY.adl buffer;
+		private EdY.SharedText buffer;
 	}
 }

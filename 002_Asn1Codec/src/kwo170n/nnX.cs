@@ -9,7 +9,7 @@ internal class nnX : iZ, iu
   public const string R = "application/json;charset=utf-8";
   private bool excludeNonRss;
   protected internal EF K;
-  private EdY.adl separator;
+  private EdY.SharedText separator;
   internal nnS T;
   internal p o;
 
@@ -188,7 +188,7 @@ internal class nnX : iZ, iu
 
   public nnX()
   {
-    this.separator = new EdY.adl();
+    this.separator = new EdY.SharedText();
     this.excludeNonRss = false;
     string empty = "";
     this.separator.F = empty;

@@ -18,7 +18,7 @@ namespace kwo170n {
 
         private String schemaPattern;
         private nvL connection;
-        private EdY.adl procedureFilter = new EdY.adl();
+        private EdY.SharedText procedureFilter = new EdY.SharedText();
 
         public nwC() : base(null) {
         }

@@ -9,7 +9,7 @@ namespace evdefen.api{
 	sealed internal class RTC : RdE
 	{
 		private string property;
-		private EdY.adl referenced;
+		private EdY.SharedText referenced;
 
 		/// <summary>
 		/// Shallow copy: the referenced holder is shared with the clone.
@@ -34,7 +34,7 @@ namespace evdefen.api{
 
 		public RTC(string Name, string SourceRef)
 		{
-			this.referenced = new EdY.adl();
+			this.referenced = new EdY.SharedText();
 			this.property = "";
 			this.referenced.F = "";
 			

@@ -10,7 +10,7 @@ namespace evdefen.api{
 	{
 		private string roleType;
 		private string returnType;
-		private EdY.adl names = new EdY.adl();
+		private EdY.SharedText names = new EdY.SharedText();
 
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
 		internal struct NameList
