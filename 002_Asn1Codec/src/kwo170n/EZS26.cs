@@ -323,11 +323,11 @@ namespace kwo170n
         /// Holds the asymmetric list in F and the random-number-generator list in D. The hash,
         /// keyed-hash and symmetric lists live in the inherited fields instead.
         /// </summary>
-        FRH.ako algorithmLists;
+        FRH.ProviderAlgorithmLists algorithmLists;
 
         public DefaultCryptoProvider()
         {
-            algorithmLists = new FRH.ako();
+            algorithmLists = new FRH.ProviderAlgorithmLists();
             algorithmLists.F = new ArrayList();
             HashAlgorithms = new ArrayList();
             KeyedHashAlgorithms = new ArrayList();

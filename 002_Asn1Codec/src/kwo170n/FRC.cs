@@ -10,7 +10,7 @@ namespace kwo170n
 		/// <summary>
 		/// A list of names, held by nLH.
 		/// </summary>
-		internal sealed class akr
+		internal sealed class UsedNames
 		{
 			internal ng<string> T;
 		}

@@ -7,7 +7,7 @@ namespace kwo170n
 		/// <summary>
 		/// Holder of a crypto provider's asymmetric-algorithm list (F) and random-generator list (D).
 		/// </summary>
-		internal sealed class ako
+		internal sealed class ProviderAlgorithmLists
 		{
 			internal ArrayList F;
 			internal ArrayList D;

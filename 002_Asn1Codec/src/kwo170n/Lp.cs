@@ -5,7 +5,7 @@ namespace kwo170n
 		/// <summary>
 		/// Holder of a query's pending results (h) and the position in them (O).
 		/// </summary>
-		internal sealed class aag
+		internal sealed class PendingQueryResults
 		{
 			internal int O;
 			internal ng<nTT> h;

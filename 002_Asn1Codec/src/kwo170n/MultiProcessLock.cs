@@ -125,7 +125,7 @@ namespace kwo170n
 
 		private EventWaitHandle noReadersEvent;
 
-		private Rva.aic state = new Rva.aic();
+		private Rva.OwnedMutex state = new Rva.OwnedMutex();
 
 		private static int maxReaders = int.MaxValue;
 	}

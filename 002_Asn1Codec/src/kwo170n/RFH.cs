@@ -48,11 +48,11 @@ namespace kwo170n
 
 		private sealed class RsaPublicKey : RFF, RRZ, RRu, RFR
 		{
-			private RiR.ajt values;
+			private RiR.BigNumberPair values;
 
 			internal RsaPublicKey(RFS key)
 			{
-				this.values = new RiR.ajt();
+				this.values = new RiR.BigNumberPair();
 				object n = null;
 				this.values.i = n as Asn1Codec.BigNumber;
 				object h = null;

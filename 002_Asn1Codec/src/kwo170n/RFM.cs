@@ -9,11 +9,11 @@ namespace kwo170n
 	{
 		public static readonly RFM M = new RFM();
 
-		private RiR.ajt coordinates;
+		private RiR.BigNumberPair coordinates;
 
 		private RFM()
 		{
-			this.coordinates = new RiR.ajt();
+			this.coordinates = new RiR.BigNumberPair();
 			object n = null;
 			this.coordinates.i = n as Asn1Codec.BigNumber;
 			object h = null;
@@ -27,7 +27,7 @@ namespace kwo170n
 		/// </summary>
 		public RFM(Asn1Codec.BigNumber x, Asn1Codec.BigNumber y)
 		{
-			this.coordinates = new RiR.ajt();
+			this.coordinates = new RiR.BigNumberPair();
 			object n = null;
 			this.coordinates.i = n as Asn1Codec.BigNumber;
 			object h = null;

@@ -11,11 +11,11 @@ namespace kwo170n
 
 		private Asn1Codec.BigNumber subprime;
 
-		private RiR.ajt values;
+		private RiR.BigNumberPair values;
 
 		public RFa(Asn1Codec.BigNumber privateValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
 		{
-			this.values = new RiR.ajt();
+			this.values = new RiR.BigNumberPair();
 			this.privateValue = null;
 			object n = null;
 			this.values.i = n as Asn1Codec.BigNumber;

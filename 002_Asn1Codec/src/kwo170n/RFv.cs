@@ -5,7 +5,7 @@ namespace kwo170n
 	/// </summary>
 	internal class RFv : Asn1Codec.IKeySpec
 	{
-		private RiR.ajt values;
+		private RiR.BigNumberPair values;
 		internal Asn1Codec.BigNumber A;
 		internal Asn1Codec.BigNumber e;
 		internal Asn1Codec.BigNumber U;
@@ -13,7 +13,7 @@ namespace kwo170n
 
 		public RFv(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
 		{
-			this.values = new RiR.ajt();
+			this.values = new RiR.BigNumberPair();
 			object a = null;
 			this.values.i = a as Asn1Codec.BigNumber;
 			object h = null;

@@ -5,7 +5,7 @@ namespace kwo170n
 		/// <summary>
 		/// Holder of two big integers an RSA key spec keeps behind one field (modulus and exponent).
 		/// </summary>
-		internal sealed class ajt
+		internal sealed class BigNumberPair
 		{
 			internal Asn1Codec.BigNumber i;
 			internal Asn1Codec.BigNumber w;

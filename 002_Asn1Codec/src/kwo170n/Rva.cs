@@ -5,7 +5,7 @@ namespace kwo170n
 		/// <summary>
 		/// Holder of an owned flag and a mutex its owner keeps behind one field.
 		/// </summary>
-		internal sealed class aic
+		internal sealed class OwnedMutex
 		{
 			internal bool a;
 

@@ -1302,13 +1302,13 @@ namespace kwo170n
 			}
 		}
 
-		internal sealed class ako
+		internal sealed class ProviderAlgorithmLists
 		{
 			internal IList F;
 
 			internal IList D;
 
-			internal ako()
+			internal ProviderAlgorithmLists()
 			{
 			}
 		}

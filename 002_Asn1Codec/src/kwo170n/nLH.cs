@@ -10,11 +10,11 @@ namespace kwo170n
 			internal Rju K;
 		}
 		private ESp parameters;
-		private FRC.akr usedNames;
+		private FRC.UsedNames usedNames;
 		
 		public nLH(nvL b, ESp c)
 		{
-			this.usedNames=new FRC.akr();
+			this.usedNames=new FRC.UsedNames();
 			dbh = b;
 			parameters = c;
 

@@ -8,11 +8,11 @@ namespace kwo170n
     {
         private int memoryLimit = 0;
 
-        private Lp.aag queryState = null;
+        private Lp.PendingQueryResults queryState = null;
 
         public nTp()
         {
-            this.queryState = new Lp.aag();
+            this.queryState = new Lp.PendingQueryResults();
             // The limit defaults to 5. A value of 0 or less disables releasing.
             this.memoryLimit = EuR.A.v(ESS.FV, 5);
             this.queryState.h = new ng<nTT>();

@@ -5,7 +5,7 @@ namespace kwo170n
 		/// <summary>
 		/// The listening socket of the server Ruk.
 		/// </summary>
-		internal sealed class ajv
+		internal sealed class ListenerSocketHolder
 		{
 			internal System.Net.Sockets.Socket a;
 		}
