@@ -348,7 +348,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 			else
 			{
 				variance = (decimal)quotient.GetValue();
-				result = (decimal)(double)nad.g((double)MelmeTro.FileOps.Read.j(variance, 605, 612), 910, 'Ϫ');
+				result = (decimal)(double)SquareRootProxy.g((double)MelmeTro.FileOps.Read.j(variance, 605, 612), 910, 'Ϫ');
 			}
 			return result;
 		}
@@ -363,7 +363,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 		protected override object ConvertQuotient(IValue quotient)
 		{
 			decimal variance = (decimal)quotient.GetValue();
-			object result = (decimal)(double)nad.g((double)MelmeTro.FileOps.Read.j(variance, 257, 312), 2, 'f');
+			object result = (decimal)(double)SquareRootProxy.g((double)MelmeTro.FileOps.Read.j(variance, 257, 312), 2, 'f');
 			return result;
 		}
 	}

@@ -17,7 +17,7 @@ namespace kwo170n
 			{
 				return;
 			}
-			string[] parts = (string[])ndQ.g<string>(text, new char[1] { ' ' }, 564, '\u025B');
+			string[] parts = (string[])StringSplitProxy.g<string>(text, new char[1] { ' ' }, 564, '\u025B');
 			if (parts.Length == 1)
 			{
 				column.F = parts[0];

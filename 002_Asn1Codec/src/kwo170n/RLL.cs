@@ -388,7 +388,7 @@ namespace kwo170n
                     try
                     {
                         SocketBindProxy.E<EndPoint, Socket>(m_socket, new IPEndPoint(address, localPort), 654, 757);
-                        nav.t<Socket>(m_socket, gwx == 0 ? 50 : gwx, 207, '\u009F');
+                        SocketListenProxy.t<Socket>(m_socket, gwx == 0 ? 50 : gwx, 207, '\u009F');
                         m_lastPort = localPort;
                         break;
                     }

@@ -27,7 +27,7 @@ namespace kwo170n
 				{
 					break;
 				}
-				string[] fields = (string[])ndQ.g<string>(line, this.splitSettings.f, 262, 'ũ');
+				string[] fields = (string[])StringSplitProxy.g<string>(line, this.splitSettings.f, 262, 'ũ');
 				string method = Ruj.w("Method", fields);
 				bool isFailedConnect = (Fkj.Q<string, string>(method, "Connect", 469, 495) || Fkj.Q<string, string>(method, "BeginConnect", 165, 159)) && Ruj.w("Exception", fields) != null;
 				if (isFailedConnect)

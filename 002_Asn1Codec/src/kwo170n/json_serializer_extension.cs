@@ -469,7 +469,7 @@ namespace kwo170n
         var setting = ReadValue(Microsoft.Win32.Registry.CurrentUser, InternetSettingsKey, "ProxyServer");
         object separators = new char[1];
         (separators as char[])[0] = ';';
-        servers = ndQ.g<string>(setting, (char[]) separators, 132, 'ë');
+        servers = StringSplitProxy.g<string>(setting, (char[]) separators, 132, 'ë');
       }
       return servers as string[];
     }
@@ -553,7 +553,7 @@ namespace kwo170n
       listener.a = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
       timeout = 0;
       SocketBindProxy.E<System.Net.EndPoint, System.Net.Sockets.Socket>(listener.a, new System.Net.IPEndPoint(address, port), 799, 868);
-      nav.t<System.Net.Sockets.Socket>(listener.a, backlog, 356, 'Ĵ');
+      SocketListenProxy.t<System.Net.Sockets.Socket>(listener.a, backlog, 356, 'Ĵ');
     }
     internal Ruk(int port, int backlog, string address) : this(port, backlog, Asn1Codec.IpAddressResolver.ResolveHost(address))
     {
@@ -630,7 +630,7 @@ namespace kwo170n
     }
     internal void L(int backlog)
     {
-      nav.t<System.Net.Sockets.Socket>(listener.a, backlog, 676, '˴');
+      SocketListenProxy.t<System.Net.Sockets.Socket>(listener.a, backlog, 676, '˴');
     }
   }
   /// <summary>

@@ -19,7 +19,7 @@ namespace kwo170n
 				throw nXj.f("Function", nXj.S("The parameter is not a valid value.", new object[0]), new object[0]);
 			}
 			double value = nvi.b.g(args[0], 0.0);
-			return nad.g(value, 706, 'ʦ');
+			return SquareRootProxy.g(value, 706, 'ʦ');
 		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class nad
+	internal static class SquareRootProxy
 	{
 		internal static double g(double value, int key, int check)
 		{

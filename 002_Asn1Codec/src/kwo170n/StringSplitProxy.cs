@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class ndQ
+	internal static class StringSplitProxy
 	{
 		internal static string[] g<T0>(T0 text, char[] separators, int key, int check)
 		{
