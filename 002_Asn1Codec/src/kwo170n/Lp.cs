@@ -8,7 +8,7 @@ namespace kwo170n
 		internal sealed class PendingQueryResults
 		{
 			internal int O;
-			internal ng<nTT> h;
+			internal ng<ReleasableResult> h;
 		}
 	}
 }

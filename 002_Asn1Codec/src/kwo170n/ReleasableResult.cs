@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace kwo170n
 {
-	internal abstract class nTT
+	internal abstract class ReleasableResult
 	{
 		internal int x;
 
@@ -20,7 +20,7 @@ namespace kwo170n
 			return int.Parse((string)(object)text, styles, provider);
 		}
 
-		protected nTT()
+		protected ReleasableResult()
 		{
 		}
 	}

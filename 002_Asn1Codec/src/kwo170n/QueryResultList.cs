@@ -4,18 +4,18 @@ namespace kwo170n
     /// Holds query results and releases the oldest ones once their count exceeds memoryLimit. The
     /// released items stay in the list, and O is the index of the first item not yet released.
     /// </summary>
-    internal sealed class nTp
+    internal sealed class QueryResultList
     {
         private int memoryLimit = 0;
 
         private Lp.PendingQueryResults queryState = null;
 
-        public nTp()
+        public QueryResultList()
         {
             this.queryState = new Lp.PendingQueryResults();
             // The limit defaults to 5. A value of 0 or less disables releasing.
             this.memoryLimit = EuR.A.v(ESS.FV, 5);
-            this.queryState.h = new ng<nTT>();
+            this.queryState.h = new ng<ReleasableResult>();
             this.queryState.O = 0;
         }
 
@@ -35,13 +35,13 @@ namespace kwo170n
             return this.memoryLimit;
         }
 
-        public void D(nTT b)
+        public void D(ReleasableResult b)
         {
             this.queryState.h.Add(b);
             ReleaseOldResults();
         }
 
-        public nTT B(int b)
+        public ReleasableResult B(int b)
         {
             return this.queryState.h.Get(b);
         }
