@@ -156,7 +156,7 @@ namespace MelmeTro.Tests
     {
       var writer = new kwo170n.RdF();
       writer.WriteOid("1.2.840.113549.1.1.1", 6);
-      var element = new kwo170n.RgB();
+      var element = new kwo170n.ObjectIdentifierElement();
       element.Ye(writer.ToArray(), 0);
       Assert.Equal("1.2.840.113549.1.1.1", element.R);
     }
@@ -167,10 +167,10 @@ namespace MelmeTro.Tests
       var pss = new kwo170n.RXd();
       pss.G.H = 32;
       pss.Hash.x.R = "2.16.840.1.101.3.4.2.1";
-      var written = new kwo170n.ROH();
+      var written = new kwo170n.AlgorithmIdentifierElement();
       written.x.R = "1.2.840.113549.1.1.10";
       written.iha = pss;
-      var read = new kwo170n.ROH();
+      var read = new kwo170n.AlgorithmIdentifierElement();
       read.u(written.u());
       var parameters = Assert.IsType<kwo170n.RXd>(read.iha);
       Assert.Equal(32, parameters.G.H);
@@ -181,7 +181,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void OaepAlgorithmIdentifierWithDefaultParametersIsWrittenAsAnEmptySequence()
     {
-      var written = new kwo170n.ROH();
+      var written = new kwo170n.AlgorithmIdentifierElement();
       written.x.R = "1.2.840.113549.1.1.7";
       written.iha = new kwo170n.ROL();
       // SEQUENCE { id-RSAES-OAEP, SEQUENCE {} }: every field of the parameters has its default.
@@ -191,10 +191,10 @@ namespace MelmeTro.Tests
     [Fact]
     public void IntegerElementIsSignedBothWays()
     {
-      var negative = new kwo170n.Rga();
+      var negative = new kwo170n.IntegerElement();
       negative.u(new byte[] { 2, 1, 0xFF });
       Assert.Equal(-1, negative.H);
-      var positive = new kwo170n.Rga();
+      var positive = new kwo170n.IntegerElement();
       positive.H = 128;
       Assert.Equal(new byte[] { 2, 2, 0, 0x80 }, positive.u());
     }
@@ -244,7 +244,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void TimeElementTakesTheCurrentUtcTimeInTheShortFormBefore2050()
     {
-      var time = new kwo170n.RgX();
+      var time = new kwo170n.TimeElement();
       time.f();
       Assert.Equal(23, time.x);
       DateTime stamp = DateTime.ParseExact(time.e, "yyMMddHHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
@@ -351,7 +351,7 @@ namespace MelmeTro.Tests
       compressed.Content.x.R = "1.2.840.113549.1.9.16.3.8";
       compressed.Content.iha.L(false);
       compressed.Data.contentType.R = "1.2.840.113549.1.7.1";
-      compressed.Data.content.inner = new kwo170n.RgM { t = new byte[] { 0x78, 0x9c, 3, 0 } };
+      compressed.Data.content.inner = new kwo170n.OctetString { t = new byte[] { 0x78, 0x9c, 3, 0 } };
       written.content.inner = compressed;
       var sink = new ContentSink();
       var read = new APIServer.Cms.ContentInfo(sink);
@@ -365,7 +365,7 @@ namespace MelmeTro.Tests
     {
       var written = new APIServer.Cms.ContentInfo();
       written.contentType.R = "1.2.3.4";
-      written.content.inner = new kwo170n.RgM { t = new byte[] { 1 } };
+      written.content.inner = new kwo170n.OctetString { t = new byte[] { 1 } };
       var error = Assert.ThrowsAny<Exception>(() => new APIServer.Cms.ContentInfo(new ContentSink()).u(written.u()));
       Assert.Equal(224, kwo170n.RjR.u(error));
       Assert.Contains("1.2.3.4", error.Message);
@@ -384,7 +384,7 @@ namespace MelmeTro.Tests
       Assert.Equal(2048, pfx.n.A.H);
       Assert.Equal("1.2.840.113549.1.7.1", pfx.S.contentType.R);
       var safe = new kwo170n.RBL();
-      safe.u(((kwo170n.RgT)pfx.S.content.inner).t);
+      safe.u(((kwo170n.BerElement)pfx.S.content.inner).t);
       Assert.Equal(2, safe.f());
       var certificates = (APIServer.Cms.ContentInfo)safe.L(0);
       Assert.Equal("1.2.840.113549.1.7.6", certificates.contentType.R);
@@ -418,7 +418,7 @@ namespace MelmeTro.Tests
       written.y.t = new byte[] { 1, 2, 3 };
       var attribute = new kwo170n.RBj();
       attribute.n.R = "2.5.29.15";
-      attribute.i.a(new kwo170n.RgM { t = new byte[] { 7 } });
+      attribute.i.a(new kwo170n.OctetString { t = new byte[] { 7 } });
       written.N.L(true);
       written.N.a(attribute);
       var read = new kwo170n.RBa();

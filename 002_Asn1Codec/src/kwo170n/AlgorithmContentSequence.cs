@@ -6,7 +6,7 @@ namespace kwo170n {
     /// CompressedData (1.2.840.113549.1.9.16.1.9) of APIServer.Cms.ContentInfo (version, compression
     /// algorithm, encapsulated content, whose bytes go to the sink).
     /// </summary>
-    internal sealed class AlgorithmContentSequence : RgT {
+    internal sealed class AlgorithmContentSequence : BerElement {
         internal ROw Algorithm = new ROw();
         internal ContentObject Content = new ContentObject();
         internal APIServer.Cms.ContentInfo Data = new APIServer.Cms.ContentInfo();

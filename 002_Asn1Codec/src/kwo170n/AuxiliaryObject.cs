@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Element with no members of its own apart from the nested helpers.
     /// </summary>
-    internal sealed partial class AuxiliaryObject : ROH {
+    internal sealed partial class AuxiliaryObject : AlgorithmIdentifierElement {
         public AuxiliaryObject() {
         }
         /// <summary>

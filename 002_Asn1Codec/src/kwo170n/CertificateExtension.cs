@@ -4,16 +4,16 @@ namespace kwo170n {
     /// <summary>
     /// DER Extension SEQUENCE: identifier, optional critical flag, then the value octets.
     /// </summary>
-    internal sealed class CertificateExtension : RgT {
-        internal RgB ExtensionId;
-        internal RgT Critical;
-        internal RgM ExtensionValue;
+    internal sealed class CertificateExtension : BerElement {
+        internal ObjectIdentifierElement ExtensionId;
+        internal BerElement Critical;
+        internal OctetString ExtensionValue;
         private CH.w state;
         public CertificateExtension() {
             state = new CH.w();
-            ExtensionId = new RgB();
-            this.Critical = new RgT();
-            ExtensionValue = new RgM();
+            ExtensionId = new ObjectIdentifierElement();
+            this.Critical = new BerElement();
+            ExtensionValue = new OctetString();
             state.o = false;
             base.x = 48;
             // Tag 1 is the DER BOOLEAN used for the critical flag.

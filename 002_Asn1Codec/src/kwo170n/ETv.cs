@@ -66,7 +66,7 @@ namespace kwo170n
 			}
 			DbDataAdapter dataAdapter = adapter as DbDataAdapter;
 			RXQ.W<DbCommand, DbDataAdapter>(dataAdapter, command, 439, 472);
-			ROY.v<DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, 'Í', 140), options.dlu, 798, 791);
+			ROY.v<DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'Í', 140), options.dlu, 798, 791);
 			if (this.x)
 			{
 				nQj.Q<DbDataAdapter>(dataAdapter, cacheSize, 'Ǯ', 'Ʀ');
@@ -101,9 +101,9 @@ namespace kwo170n
 							if (transaction == null)
 							{
 								transaction = this.y();
-								if (RgB.x<DbDataAdapter>(dataAdapter, 'ż', 317) != null)
+								if (ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'ż', 317) != null)
 								{
-									EFH.W<DbTransaction, DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, '̪', 875), transaction, 'ē', 284);
+									EFH.W<DbTransaction, DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, '̪', 875), transaction, 'ē', 284);
 								}
 								if (this.ear != null)
 								{
@@ -111,9 +111,9 @@ namespace kwo170n
 								}
 							}
 						}
-						else if (MetadataCacheNode.p<DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, 'ɼ', 573), 929, 'Ξ') == null)
+						else if (MetadataCacheNode.p<DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'ɼ', 573), 929, 'Ξ') == null)
 						{
-							EFH.W<DbTransaction, DbCommand>(RgB.x<DbDataAdapter>(dataAdapter, 'ʅ', 708), this.eaq.GetDbTransaction(), 'ʇ', 648);
+							EFH.W<DbTransaction, DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'ʅ', 708), this.eaq.GetDbTransaction(), 'ʇ', 648);
 						}
 						EF parameterLog = null;
 						for (int i = 0; i < metadata.Length; i++)

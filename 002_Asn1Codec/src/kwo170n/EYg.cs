@@ -17,13 +17,13 @@ namespace kwo170n
         public const int fcu = 4;
         public const int h = 5;
         private Rpk inner;     
-        private RgT.p sink;
+        private BerElement.p sink;
     public EYg() : this((nXi) null) {
     }
 
     public EYg(nXi b) 
     {
-      this.sink = new RgT.p();
+      this.sink = new BerElement.p();
       this.inner = (Rpk) null;
       this.sink.i = b;
       try

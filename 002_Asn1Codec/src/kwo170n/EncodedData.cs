@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Element with no members of its own; everything comes from the base type.
     /// </summary>
-    internal sealed class EncodedData : ROH {
+    internal sealed class EncodedData : AlgorithmIdentifierElement {
         public EncodedData() {
         }
     }

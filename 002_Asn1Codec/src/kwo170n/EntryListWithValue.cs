@@ -5,7 +5,7 @@ namespace kwo170n {
     /// DER SEQUENCE holding the entry list followed by an octet string; tag 48 is 0x30, a
     /// constructed SEQUENCE.
     /// </summary>
-    internal sealed class EntryListWithValue : RgT {
+    internal sealed class EntryListWithValue : BerElement {
         internal RXp Entries = new RXp();
         internal OctetStringValue Value = new OctetStringValue();
         public EntryListWithValue() {

@@ -4,24 +4,24 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF object identifiers, one for each key purpose.
     /// </summary>
-    internal sealed class ExtendedKeyUsage : RgZ {
+    internal sealed class ExtendedKeyUsage : SetOfElement {
         public ExtendedKeyUsage() {
             x = 48;
         }
         public override void GF(RdF output) {
             RdF content = new RdF();
             for (int index = 0; index < K.v(); index++) {
-                // Every item must be an identifier (RgB); any other type throws code 222.
-                if (!(K.r(index) is RgB)) {
+                // Every item must be an identifier (ObjectIdentifierElement); any other type throws code 222.
+                if (!(K.r(index) is ObjectIdentifierElement)) {
                     throw new RjR(222, "Type validation error in ExtKeyUsage.");
                 }
-                ((RgB)K.r(index)).GF(content);
+                ((ObjectIdentifierElement)K.r(index)).GF(content);
             }
             content.Hc(x);
             output.HY(content.Jt());
         }
-        protected internal override RgT jF() {
-            return new RgB();
+        protected internal override BerElement jF() {
+            return new ObjectIdentifierElement();
         }
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct ByteData {

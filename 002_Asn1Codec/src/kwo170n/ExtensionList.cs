@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF CertificateExtension; jF supplies the element type used while decoding.
     /// </summary>
-    internal sealed class ExtensionList : RgZ {
+    internal sealed class ExtensionList : SetOfElement {
         public ExtensionList() {
             base.x = 48;
         }
@@ -21,7 +21,7 @@ namespace kwo170n {
             content.Hc(base.x);
             output.HY(content.Jt());
         }
-        protected internal override RgT jF() {
+        protected internal override BerElement jF() {
             return new CertificateExtension();
         }
         /// <summary>

@@ -626,8 +626,8 @@ internal sealed class FdS : RaM
 						{
 							throw new Fda(196, "Could not find Message Digest in authenticatedAttributes.");
 						}
-						RgM messageDigest = new RgM();
-						messageDigest.u(((RgT)digestValues.L(0)).u());
+						OctetString messageDigest = new OctetString();
+						messageDigest.u(((BerElement)digestValues.L(0)).u());
 						if (!S(messageDigest.t, contentDigest))
 						{
 							throw new Fda(196, "Message digest mismatch in signature.");
@@ -639,7 +639,7 @@ internal sealed class FdS : RaM
 						ROn capabilityValues = (ROn)attribute.i;
 						if (capabilityValues.f() >= 1)
 						{
-							result.p = ParseCapabilities(((RgT)capabilityValues.L(0)).t);
+							result.p = ParseCapabilities(((BerElement)capabilityValues.L(0)).t);
 						}
 					}
 				}
@@ -654,7 +654,7 @@ internal sealed class FdS : RaM
 				{
 					RXB digestInfo = new RXB();
 					digestInfo.u(decryptedDigest);
-					byte[] innerDigest = ((RgT)digestInfo.w).t;
+					byte[] innerDigest = ((BerElement)digestInfo.w).t;
 					if (!S(signedDigest, innerDigest))
 					{
 						throw new Fda(196, "Signature is not valid!");

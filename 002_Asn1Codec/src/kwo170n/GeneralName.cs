@@ -5,7 +5,7 @@ namespace kwo170n {
     /// One GeneralName choice, tagged context-specific. 160 is 0xA0; the low four bits give the
     /// choice number.
     /// </summary>
-    internal sealed class GeneralName : RgT {
+    internal sealed class GeneralName : BerElement {
         internal string Value = "";
         internal int NameType = 0;
         public GeneralName() {
@@ -51,7 +51,7 @@ namespace kwo170n {
                 return offset;
             }
             int start = offset;
-            RgT inner = null;
+            BerElement inner = null;
             int nameType = B(data, offset) & 15;
             this.NameType = nameType;
             // Choices without a case of their own are read as plain elements.
@@ -60,19 +60,19 @@ namespace kwo170n {
                 inner = new OtherName();
                 break;
             case 1:
-                inner = new RgC();
+                inner = new Ia5StringElement();
                 break;
             case 2:
-                inner = new RgC();
+                inner = new Ia5StringElement();
                 break;
             case 6:
-                inner = new RgC();
+                inner = new Ia5StringElement();
                 break;
             case 7:
-                inner = new RgM();
+                inner = new OctetString();
                 break;
             default:
-                inner = new RgT();
+                inner = new BerElement();
                 break;
             }
             // Stores the tag as context-specific (bit 0x80) while keeping the choice number.

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF GeneralName, for example the entries of a subject alternative name.
     /// </summary>
-    internal sealed class GeneralNameList : RgZ {
+    internal sealed class GeneralNameList : SetOfElement {
         public GeneralNameList() {
             x = 48;
         }
@@ -19,7 +19,7 @@ namespace kwo170n {
             content.Hc(x);
             output.HY(content.Jt());
         }
-        protected internal override RgT jF() {
+        protected internal override BerElement jF() {
             return new GeneralName();
         }
         /// <summary>

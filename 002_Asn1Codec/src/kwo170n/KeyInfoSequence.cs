@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE of an algorithm identifier followed by the key data.
     /// </summary>
-    internal sealed class KeyInfoSequence : RgT {
+    internal sealed class KeyInfoSequence : BerElement {
         internal ROw Algorithm = new ROw();
         internal ROO KeyData = new ROO();
         public KeyInfoSequence() {

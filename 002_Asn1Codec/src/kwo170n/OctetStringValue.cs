@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Octet string element with no members of its own; everything comes from the base type.
     /// </summary>
-    internal sealed partial class OctetStringValue : RgM {
+    internal sealed partial class OctetStringValue : OctetString {
         public OctetStringValue() {
         }
         /// <summary>

@@ -4,8 +4,8 @@ namespace kwo170n {
     /// <summary>
     /// Other-name SEQUENCE: type identifier, then a value wrapped in explicit tag 0xA0.
     /// </summary>
-    internal sealed class OtherName : RgT {
-        internal RgB TypeId = new RgB();
+    internal sealed class OtherName : BerElement {
+        internal ObjectIdentifierElement TypeId = new ObjectIdentifierElement();
         internal ROM Value = new ROM(160);
         public OtherName() {
             x = 48;
@@ -24,18 +24,18 @@ namespace kwo170n {
             }
             // The identifier decides which element type the wrapped value is read into.
             if (Fkj.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.20.2.3", 1016, 962)) {
-                offset = Value.a(data, offset, new Rgi());
+                offset = Value.a(data, offset, new Utf8StringElement());
                 if (!Value.P) {
                     return offset;
                 }
             } else if (Fkj.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.25.1", 470, 492)) {
-                offset = Value.a(data, offset, new RgM());
+                offset = Value.a(data, offset, new OctetString());
                 if (!Value.P) {
                     return offset;
                 }
             } else {
                 // Any other identifier has its value read as it stands, so decoding goes on after it.
-                RgT other = new RgM();
+                BerElement other = new OctetString();
                 other.B(false);
                 offset = Value.a(data, offset, other);
                 if (!Value.P) {

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF RBj attribute entries; jF supplies the element used for decoding.
     /// </summary>
-    internal sealed class PrivateKeyAttributeList : RgZ {
+    internal sealed class PrivateKeyAttributeList : SetOfElement {
         public PrivateKeyAttributeList() {
             x = 48;
         }
@@ -20,7 +20,7 @@ namespace kwo170n {
             content.Hc(x);
             output.HY(content.Jt());
         }
-        protected internal override RgT jF() {
+        protected internal override BerElement jF() {
             return new RBj();
         }
         /// <summary>

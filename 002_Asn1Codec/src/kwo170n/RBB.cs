@@ -14,11 +14,11 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE of u and then J, both required.
    /// </summary>
-   internal class RBB : RgT
+   internal class RBB : BerElement
    {
       internal RXC u = new RXC();
 
-      internal RgM J = new RgM();
+      internal OctetString J = new OctetString();
 
       public RBB()
       {

@@ -7,7 +7,7 @@ namespace kwo170n
     /// <summary>
     /// Object identifier element; its dotted text is read from R after a successful decode.
     /// </summary>
-    internal sealed partial class RBC : RgB
+    internal sealed partial class RBC : ObjectIdentifierElement
     {
         public RBC()
         {

@@ -15,7 +15,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE whose elements must all be RBp; any other type throws error 222 during writing.
    /// </summary>
-   internal sealed partial class RBH : RgZ
+   internal sealed partial class RBH : SetOfElement
    {
       public RBH()
       {
@@ -43,10 +43,10 @@ namespace kwo170n
       /// <summary>
       /// New elements parsed into this list are always created as RBp.
       /// </summary>
-      protected internal override RgT jF()
+      protected internal override BerElement jF()
       {
          object element = new RBp();
-         return element as RgT;
+         return element as BerElement;
       }
 
    }

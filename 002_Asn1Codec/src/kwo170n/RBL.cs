@@ -17,7 +17,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE whose elements must all be ContentInfo; jF makes each new element while parsing.
    /// </summary>
-   internal sealed partial class RBL : RgZ
+   internal sealed partial class RBL : SetOfElement
    {
       public RBL()
       {
@@ -44,10 +44,10 @@ namespace kwo170n
          output.HY((content as RdF).Jt());
       }
 
-      protected internal override RgT jF()
+      protected internal override BerElement jF()
       {
          object element = new ContentInfo();
-         return (RgT) element;
+         return (BerElement) element;
       }
    }
 }

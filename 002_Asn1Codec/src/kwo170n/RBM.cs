@@ -11,7 +11,7 @@ namespace kwo170n
     /// Sequence that pairs a content type identifier with its content; the
     /// 1.2.840.113549.1.9.22.1 type has its content read as an RBi.
     /// </summary>
-    internal sealed partial class RBM : RgT
+    internal sealed partial class RBM : BerElement
     {
         public RBM()
         {
@@ -49,7 +49,7 @@ namespace kwo170n
             else
             {
                 // Any other certificate type is read as it stands, so decoding goes on after it.
-                RgT other = new RgM();
+                BerElement other = new OctetString();
                 other.B(false);
                 c = W.a(b, c, other);
                 if (!W.P)

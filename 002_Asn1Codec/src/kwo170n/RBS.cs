@@ -15,7 +15,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE (tag 48) of two required fields and one optional SEQUENCE.
    /// </summary>
-   internal sealed class RBS : RgT
+   internal sealed class RBS : BerElement
    {
       internal ROw i;
 

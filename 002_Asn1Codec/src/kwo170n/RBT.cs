@@ -12,9 +12,9 @@ using MelmeTro;
 namespace kwo170n
 {
    /// <summary>
-   /// Adds nothing to RgB.
+   /// Adds nothing to ObjectIdentifierElement.
    /// </summary>
-   internal sealed class RBT : RgB
+   internal sealed class RBT : ObjectIdentifierElement
    {
       public RBT()
       {

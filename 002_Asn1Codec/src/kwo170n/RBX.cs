@@ -14,11 +14,11 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE of Q and then r, both required.
    /// </summary>
-   internal sealed class RBX : RgT
+   internal sealed class RBX : BerElement
    {
-      internal RgM Q = new RgM();
+      internal OctetString Q = new OctetString();
 
-      internal Rga r = new Rga();
+      internal IntegerElement r = new IntegerElement();
 
       public RBX()
       {

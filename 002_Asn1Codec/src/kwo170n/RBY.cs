@@ -15,7 +15,7 @@ namespace kwo170n
    /// <summary>
    /// A SET (tag 49) whose elements must all be RBw.
    /// </summary>
-   internal sealed class RBY : RgZ
+   internal sealed class RBY : SetOfElement
    {
       public RBY()
       {
@@ -44,10 +44,10 @@ namespace kwo170n
       /// <summary>
       /// Each new element created while parsing is an RBw.
       /// </summary>
-      protected internal override RgT jF()
+      protected internal override BerElement jF()
       {
          object element = new RBw();
-         return element as RgT;
+         return element as BerElement;
       }
    }
 }

@@ -9,7 +9,7 @@ namespace kwo170n
     /// <summary>
     /// Object identifier element whose decoded value is read through its P flag in ROk.
     /// </summary>
-    internal sealed class RBZ : RgB
+    internal sealed class RBZ : ObjectIdentifierElement
     {
         public RBZ()
         {

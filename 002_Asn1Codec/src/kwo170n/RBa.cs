@@ -14,7 +14,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE of three required fields and an optional field N with context tag 160.
    /// </summary>
-   internal class RBa : RgT
+   internal class RBa : BerElement
    {
       internal ROw igv;
 
@@ -36,7 +36,7 @@ namespace kwo170n
          bool initial = false;
          attributesChecked.o = initial;
          x = 48;
-         ((RgT)N).L(false);
+         ((BerElement)N).L(false);
          N.x = 160;
       }
 
@@ -135,7 +135,7 @@ namespace kwo170n
          bool absent = !(B(data, offset) == 160);
          if (!absent)
          {
-            ((RgT)N).L(true);
+            ((BerElement)N).L(true);
          }
 
          RBa self = this;

@@ -9,7 +9,7 @@ namespace kwo170n
     /// <summary>
     /// Plain element type used as the content of the 1.2.840.113549.1.9.22.1 branch in RBM.
     /// </summary>
-    internal sealed class RBi : RgM
+    internal sealed class RBi : OctetString
     {
         public RBi()
         {

@@ -14,7 +14,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE of n and then i, with no optional fields.
    /// </summary>
-   internal class RBj : RgT
+   internal class RBj : BerElement
    {
       internal RBZ n = new RBZ();
 

@@ -16,7 +16,7 @@ namespace kwo170n
    /// A bag made of an identifier, a value with context tag 160, and an optional SET (tag 49) of
    /// attributes.
    /// </summary>
-   internal sealed class RBp : RgT
+   internal sealed class RBp : BerElement
    {
       internal RBT Q = new RBT();
 
@@ -125,11 +125,11 @@ namespace kwo170n
          bool absent = !(B(data, offset) == 49);
          if (!absent)
          {
-            ((RgT)G).L(true);
+            ((BerElement)G).L(true);
          }
          else
          {
-            ((RgT)G).L(false);
+            ((BerElement)G).L(false);
          }
 
          attributesChecked = true;

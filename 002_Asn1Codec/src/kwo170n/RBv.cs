@@ -14,13 +14,13 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE of two required fields and an optional field that starts with an INTEGER.
    /// </summary>
-   internal sealed partial class RBv : RgT
+   internal sealed partial class RBv : BerElement
    {
       internal RXB F;
 
-      internal RgM l;
+      internal OctetString l;
 
-      internal Rga A;
+      internal IntegerElement A;
 
       private CH.w parametersChecked;
 
@@ -28,8 +28,8 @@ namespace kwo170n
       {
          parametersChecked = new CH.w();
          F = new RXB();
-         l = new RgM();
-         A = new Rga();
+         l = new OctetString();
+         A = new IntegerElement();
          bool initial = false;
          parametersChecked.o = initial;
          x = 48;

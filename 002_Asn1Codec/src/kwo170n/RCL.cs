@@ -576,7 +576,7 @@ namespace kwo170n {
         CspKeyContainerInfo containerInfo =
           new CspKeyContainerInfo(
             new CspParameters((int)providerType, provider, containerName));
-        if (Rgi.T<CspKeyContainerInfo>(containerInfo, 'Ω', 957)) {
+        if (Utf8StringElement.T<CspKeyContainerInfo>(containerInfo, 'Ω', 957)) {
           if (state.E) {
             this.gp(containerName);
           } else {
@@ -660,7 +660,7 @@ namespace kwo170n {
         byte[] encoded = new byte[size];
         try {
           if (!Rjk.ca(requestAltNames)) {
-            RgZ altNames = RSv.fn(requestAltNames);
+            SetOfElement altNames = RSv.fn(requestAltNames);
             RdF altNameExtension = new RdF();
             altNameExtension.ta();
             altNameExtension.Hn("2.5.29.17");
@@ -691,7 +691,7 @@ namespace kwo170n {
         uint providerType = Rug.T(ref provider);
         CspKeyContainerInfo containerInfo =
           new CspKeyContainerInfo(new CspParameters((int)providerType, provider, containerName));
-        if (!Rgi.T<CspKeyContainerInfo>(containerInfo, 'Ƚ', 553)) {
+        if (!Utf8StringElement.T<CspKeyContainerInfo>(containerInfo, 'Ƚ', 553)) {
           throw new RjR(
             221,
             "Could not find key: a key with that name does not exist.");
@@ -730,7 +730,7 @@ namespace kwo170n {
         }
 
         if (!Rjk.ca(requestAltNames)) {
-          RgZ altNames = RSv.fn(requestAltNames);
+          SetOfElement altNames = RSv.fn(requestAltNames);
 
           RdF altNameExtension = new RdF();
           altNameExtension.ta();

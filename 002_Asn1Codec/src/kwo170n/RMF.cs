@@ -2,9 +2,9 @@ namespace kwo170n
 {
     /// <summary>
     /// The private-key algorithm identifier of the PKCS#8 key info RBa (its users set x.R and the
-    /// parameters iha); written from its callers, nothing of its own beside ROH.
+    /// parameters iha); written from its callers, nothing of its own beside AlgorithmIdentifierElement.
     /// </summary>
-    internal sealed partial class RMF : ROH
+    internal sealed partial class RMF : AlgorithmIdentifierElement
     {
     }
 }

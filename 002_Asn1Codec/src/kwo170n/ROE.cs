@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// SET whose entries must all be RBj; decoded entries are created as RBj too.
     /// </summary>
-    internal sealed class ROE : RgZ
+    internal sealed class ROE : SetOfElement
     {
         public ROE()
         {
@@ -29,9 +29,9 @@ namespace kwo170n
             b.HY(c.Jt());
         }
         //
-        protected internal override RgT jF()
+        protected internal override BerElement jF()
         {
-            RgT n = new RBj();
+            BerElement n = new RBj();
             return n;
         }
     }

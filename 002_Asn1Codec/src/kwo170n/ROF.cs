@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// Full distinguished name: a SEQUENCE of ROR components, in order.
     /// </summary>
-    internal sealed class ROF : RgZ
+    internal sealed class ROF : SetOfElement
     {
         public ROF()
         {
@@ -29,9 +29,9 @@ namespace kwo170n
             b.HY(c.Jt());
         }
         //
-        protected internal override RgT jF()
+        protected internal override BerElement jF()
         {
-            RgT n = new ROR();
+            BerElement n = new ROR();
             return n;
         }
     }

@@ -8,7 +8,7 @@ namespace kwo170n
     /// Sequence of three optional explicitly tagged fields [0], [1], [2]; the defaults carry the
     /// 1.3.14.3.2.26 digest.
     /// </summary>
-    internal sealed class ROL : RgB
+    internal sealed class ROL : ObjectIdentifierElement
     {
         public ROL()
         {
@@ -22,21 +22,21 @@ namespace kwo170n
         //
         protected internal override int Yc(byte[] b, int c)
         {
-            RgT rgt;
+            BerElement rgt;
             // B peeks the next tag; each context tag is matched in turn, so the fields must appear
             // in [0], [1], [2] order.
             if (B(b, c) == 160)
             {
-                rgt = new RgT();
+                rgt = new BerElement();
                 rgt.T(160);
                 c = rgt.Ye(b, c);
-                x = new ROH();
+                x = new AlgorithmIdentifierElement();
                 x.u(rgt.t);
             }
 
             if (B(b, c) == 161)
             {
-                rgt = new RgT();
+                rgt = new BerElement();
                 rgt.T(161);
                 c = rgt.Ye(b, c);
                 igz = new RXg();
@@ -45,10 +45,10 @@ namespace kwo170n
 
             if (B(b, c) == 162)
             {
-                rgt = new RgT();
+                rgt = new BerElement();
                 rgt.T(162);
                 c = rgt.Ye(b, c);
-                y = new ROH();
+                y = new AlgorithmIdentifierElement();
                 y.u(rgt.t);
             }
             // Every field is optional, so decoding succeeds even when none is present.
@@ -89,11 +89,11 @@ namespace kwo170n
             b.HY(c.Jt());
         }
 
-        internal ROH x = new ROH();
+        internal AlgorithmIdentifierElement x = new AlgorithmIdentifierElement();
 
         internal RXg igz = new RXg();
 
-        internal ROH y = new ROH();
+        internal AlgorithmIdentifierElement y = new AlgorithmIdentifierElement();
 
     }
 }

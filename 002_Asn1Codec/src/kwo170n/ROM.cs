@@ -4,8 +4,8 @@ namespace kwo170n {
     /// constructed. Written from its callers (GeneralName, OtherName, the PKCS#7 holders), as the
     /// twin 006 SqlFunctions.ContextTaggedElement does it on its own element base.
     /// </summary>
-    internal sealed class ROM : RgT {
-        internal RgT b = null;
+    internal sealed class ROM : BerElement {
+        internal BerElement b = null;
 
         public ROM() {
             x = 160;
@@ -27,7 +27,7 @@ namespace kwo170n {
         /// </summary>
         protected internal override int Yc(byte[] data, int offset) {
             if (b == null) {
-                b = new RgT();
+                b = new BerElement();
                 b.B(false);
             }
             offset = b.Ye(data, offset);
@@ -41,7 +41,7 @@ namespace kwo170n {
         /// Reads with the inner element the caller picks from the content type; an inner set by an
         /// earlier partial read is kept, so reading resumes in it.
         /// </summary>
-        public int a(byte[] data, int offset, RgT element) {
+        public int a(byte[] data, int offset, BerElement element) {
             if (b == null) {
                 b = element;
             }

@@ -10,7 +10,7 @@ namespace kwo170n
     /// <summary>
     /// One distinguished name component: a SET of ROk type and value pairs.
     /// </summary>
-    internal sealed class ROR : RgZ
+    internal sealed class ROR : SetOfElement
     {
         public ROR()
         {
@@ -32,9 +32,9 @@ namespace kwo170n
             b.HY(c.Jt());
         }
         //
-        protected internal override RgT jF()
+        protected internal override BerElement jF()
         {
-            RgT n = new ROk();
+            BerElement n = new ROk();
             return n;
         }
     }

@@ -9,7 +9,7 @@ namespace kwo170n
     /// <summary>
     /// Issuer name followed by serial number, written in that order.
     /// </summary>
-    internal sealed partial class ROS : RgT
+    internal sealed partial class ROS : BerElement
     {
         public ROS()
         {

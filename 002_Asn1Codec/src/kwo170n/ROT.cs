@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Algorithm identifier subtype with no behavior of its own.
     /// </summary>
-    internal sealed class ROT : ROH
+    internal sealed class ROT : AlgorithmIdentifierElement
     {
         public ROT()
         {

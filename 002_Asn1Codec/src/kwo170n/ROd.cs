@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Element held in ROS after the name.
     /// </summary>
-    internal sealed class ROd : RgQ
+    internal sealed class ROd : IntegerBytesElement
     {
         public ROd()
         {

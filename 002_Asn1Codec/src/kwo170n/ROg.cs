@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Wrapper that encodes and decodes a name directly through v without adding its own tag.
     /// </summary>
-    internal sealed class ROg : RgT
+    internal sealed class ROg : BerElement
     {
         public override void GF(RdF b)
         {

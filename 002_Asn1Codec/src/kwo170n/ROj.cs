@@ -7,7 +7,7 @@ namespace kwo170n
     /// <summary>
     /// Generic element subtype with no behavior of its own.
     /// </summary>
-    internal sealed class ROj : RgM
+    internal sealed class ROj : OctetString
     {
         public ROj()
         {

@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Attribute type and value pair inside a distinguished name component.
     /// </summary>
-    internal sealed class ROk : RgT
+    internal sealed class ROk : BerElement
     {
         public ROk()
         {
@@ -38,13 +38,13 @@ namespace kwo170n
             {
                 return c;
             }
-            // Called once the value decodes, as ROH does after reading its parameters.
+            // Called once the value decodes, as AlgorithmIdentifierElement does after reading its parameters.
             V.v();
             c = E(b, c);   // Just ignore it
             return c;
         }
         //
         internal RBZ q = new RBZ();
-        internal RgT V = new RgT();
+        internal BerElement V = new BerElement();
     }
 }

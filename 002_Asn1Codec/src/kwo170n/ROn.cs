@@ -6,9 +6,9 @@ using StringBuilder = System.Text.StringBuilder;
 namespace kwo170n
 {
     /// <summary>
-    /// SET of values that must all be RgT; tag 49 is SET constructed.
+    /// SET of values that must all be BerElement; tag 49 is SET constructed.
     /// </summary>
-    internal sealed class ROn : RgZ
+    internal sealed class ROn : SetOfElement
     {
         public ROn()
         {
@@ -21,20 +21,20 @@ namespace kwo170n
             for (int e = 0; e < K.v(); e++)
             {
                 // Checks every entry before writing so a wrong type stops encoding with error 222.
-                if (!(K.r(e) is RgT))
+                if (!(K.r(e) is BerElement))
                 {
                     throw new RjR(222, "Type validation error in SetOfAttributeValues.");
                 }
-                ((RgT)K.r(e)).GF(c);
+                ((BerElement)K.r(e)).GF(c);
             }
             //
             c.Hc(x);
             b.HY(c.Jt());
         }
         //
-        protected internal override RgT jF()
+        protected internal override BerElement jF()
         {
-            RgT n = new RgT();
+            BerElement n = new BerElement();
             return n;
         }
     }

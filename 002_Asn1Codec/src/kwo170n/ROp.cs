@@ -7,7 +7,7 @@ namespace kwo170n
     /// <summary>
     /// Algorithm identifier subtype with no behavior of its own.
     /// </summary>
-    internal sealed class ROp : ROH
+    internal sealed class ROp : AlgorithmIdentifierElement
     {
         public ROp()
         {

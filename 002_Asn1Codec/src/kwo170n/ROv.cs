@@ -7,7 +7,7 @@ namespace kwo170n
     /// <summary>
     /// RC2 parameters: an integer version code followed by the IV element.
     /// </summary>
-    internal sealed class ROv : RgT
+    internal sealed class ROv : BerElement
     {
         public ROv()
         {
@@ -86,7 +86,7 @@ namespace kwo170n
             return c;
         }
         //
-        internal Rga x = new Rga();
-        internal RgM igy = new RgM();
+        internal IntegerElement x = new IntegerElement();
+        internal OctetString igy = new OctetString();
     }
 }

@@ -1,9 +1,9 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// INTEGER element (the version of the PKCS#12 PFX RBS and of RBa); its value is Rga's H.
+	/// INTEGER element (the version of the PKCS#12 PFX RBS and of RBa); its value is IntegerElement's H.
 	/// </summary>
-	internal sealed partial class ROw : Rga
+	internal sealed partial class ROw : IntegerElement
 	{
 		/// <summary>
 		/// Monitor.Wait on the object for up to the given milliseconds. key and check are not used.

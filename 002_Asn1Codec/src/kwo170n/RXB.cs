@@ -5,11 +5,11 @@ namespace kwo170n
 	/// from its callers (the PKCS#12 MAC data RBv, the signature check of FdS), in the pattern of
 	/// the kwo170n sequences beside it (RBB).
 	/// </summary>
-	internal sealed class RXB : RgT
+	internal sealed class RXB : BerElement
 	{
-		internal ROH t = new ROH();
+		internal AlgorithmIdentifierElement t = new AlgorithmIdentifierElement();
 
-		internal RgM w = new RgM();
+		internal OctetString w = new OctetString();
 
 		public RXB()
 		{

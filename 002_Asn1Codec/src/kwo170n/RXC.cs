@@ -2,10 +2,10 @@ namespace kwo170n
 {
 	/// <summary>
 	/// The encryption algorithm identifier of an encrypted private key (RBB): an algorithm
-	/// identifier that adds nothing to ROH, as its twin 005 Ciphers.RawExtension adds nothing to
+	/// identifier that adds nothing to AlgorithmIdentifierElement, as its twin 005 Ciphers.RawExtension adds nothing to
 	/// its algorithm identifier.
 	/// </summary>
-	internal sealed class RXC : ROH
+	internal sealed class RXC : AlgorithmIdentifierElement
 	{
 		public RXC()
 		{

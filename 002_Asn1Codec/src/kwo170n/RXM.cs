@@ -7,9 +7,9 @@ namespace kwo170n
     /// the element (no sink). Written from its caller APIServer.Cms.ContentInfo as the twin
     /// 006 SqlFunctions.EncryptedData does it.
     /// </summary>
-    internal sealed class RXM : RgT
+    internal sealed class RXM : BerElement
     {
-        internal Rga version = new Rga();
+        internal IntegerElement version = new IntegerElement();
 
         internal EncryptedContentInfo encryptedContentInfo = new EncryptedContentInfo();
 

@@ -8,9 +8,9 @@ namespace kwo170n
     /// APIServer.Cms.ContentInfo as the twin 006 SqlFunctions.SignedData does it; the sets are kept
     /// as their elements (ROn), the content goes to the sink through the inner ContentInfo.
     /// </summary>
-    internal sealed class RXa : RgT
+    internal sealed class RXa : BerElement
     {
-        internal Rga version = new Rga();
+        internal IntegerElement version = new IntegerElement();
 
         internal ROn digestAlgorithms = new ROn();
 
@@ -18,7 +18,7 @@ namespace kwo170n
 
         internal ROn certificates = new ROn();
 
-        internal RgT crls = new RgT();
+        internal BerElement crls = new BerElement();
 
         internal ROn signerInfos = new ROn();
 

@@ -3,18 +3,18 @@ namespace kwo170n
 	/// <summary>
 	/// RSASSA-PSS parameters (1.2.840.113549.1.1.10): hash [0], mask generation [1], salt length
 	/// [2] (G) and trailer field [3], each optional with the SHA-1, MGF1, 20 and 1 defaults. Written
-	/// from its callers (the algorithm identifier ROH reads it, the signed-data check FdS takes the
+	/// from its callers (the algorithm identifier AlgorithmIdentifierElement reads it, the signed-data check FdS takes the
 	/// salt length), as the twin 005 Ciphers.OaepParameters.
 	/// </summary>
-	internal sealed class RXd : RgT
+	internal sealed class RXd : BerElement
 	{
-		internal ROH Hash = new ROH();
+		internal AlgorithmIdentifierElement Hash = new AlgorithmIdentifierElement();
 
 		internal RXg MaskGeneration = new RXg();
 
-		internal Rga G = new Rga();
+		internal IntegerElement G = new IntegerElement();
 
-		internal Rga TrailerField = new Rga();
+		internal IntegerElement TrailerField = new IntegerElement();
 
 		public RXd()
 		{
@@ -27,31 +27,31 @@ namespace kwo170n
 
 		protected internal override int Yc(byte[] data, int offset)
 		{
-			RgT wrapper;
+			BerElement wrapper;
 			if (B(data, offset) == 160)
 			{
-				wrapper = new RgT();
+				wrapper = new BerElement();
 				wrapper.T(160);
 				offset = wrapper.Ye(data, offset);
 				Hash.u(wrapper.t);
 			}
 			if (B(data, offset) == 161)
 			{
-				wrapper = new RgT();
+				wrapper = new BerElement();
 				wrapper.T(161);
 				offset = wrapper.Ye(data, offset);
 				MaskGeneration.u(wrapper.t);
 			}
 			if (B(data, offset) == 162)
 			{
-				wrapper = new RgT();
+				wrapper = new BerElement();
 				wrapper.T(162);
 				offset = wrapper.Ye(data, offset);
 				G.u(wrapper.t);
 			}
 			if (B(data, offset) == 163)
 			{
-				wrapper = new RgT();
+				wrapper = new BerElement();
 				wrapper.T(163);
 				offset = wrapper.Ye(data, offset);
 				TrailerField.u(wrapper.t);

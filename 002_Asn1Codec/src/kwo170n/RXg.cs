@@ -5,9 +5,9 @@ namespace kwo170n
 	/// hash algorithm identifier i, SHA-1 by default. Written from its callers (the OAEP
 	/// parameters ROL), as the twin 005 Ciphers.MaskGenerationAlgorithm.
 	/// </summary>
-	internal sealed class RXg : ROH
+	internal sealed class RXg : AlgorithmIdentifierElement
 	{
-		internal ROH i = new ROH();
+		internal AlgorithmIdentifierElement i = new AlgorithmIdentifierElement();
 
 		public RXg()
 		{

@@ -89,10 +89,10 @@ namespace kwo170n
             };
             RXa a2 = new RXa();
             a.o.b = a2;
-            ((RgB) a2.ihi.R).R = "1.2.840.113549.1.7.1";
+            ((ObjectIdentifierElement) a2.ihi.R).R = "1.2.840.113549.1.7.1";
             a2.ihi.R.L(false);
             a2.ihi.o.L(false);
-            ((RgB) a.R).R = "1.2.840.113549.1.7.2";
+            ((ObjectIdentifierElement) a.R).R = "1.2.840.113549.1.7.2";
             return a;
         }
 
@@ -112,7 +112,7 @@ namespace kwo170n
             {
                 signedData = new RXa();
                 store.o.b = signedData;
-                ((RgB) signedData.ihi.R).R = "1.2.840.113549.1.7.1";
+                ((ObjectIdentifierElement) signedData.ihi.R).R = "1.2.840.113549.1.7.1";
                 signedData.ihi.R.L(false);
                 signedData.ihi.o.L(false);
             }
@@ -195,7 +195,7 @@ namespace kwo170n
         /// </summary>
         private void LoadCertificates(byte[] storeData)
         {
-            RgT a = new ROi();
+            BerElement a = new ROi();
             ((ROi) a).u(storeData);
             if (!(((ROi) a).o.b is RXa))
             {

@@ -133,7 +133,7 @@ namespace kwo170n
             if (keyBag != null)
             {
                 string str = keyBag.u.x.R;
-                decrypted = this.DecryptWithPasswordFallback(keyBag.J.t, str, keyBag.u.iha as RgT);
+                decrypted = this.DecryptWithPasswordFallback(keyBag.J.t, str, keyBag.u.iha as BerElement);
             }
             RBa info = new RBa();
             info.u(decrypted);
@@ -175,7 +175,7 @@ namespace kwo170n
             {
                 RBO y = ((RYL) this.keyContainer.e.r(0)).b;
                 string str = y.u.x.R;
-                byte[] obj3 = this.DecryptWithPasswordFallback(y.J.t, str, (RgT) y.u.iha);
+                byte[] obj3 = this.DecryptWithPasswordFallback(y.J.t, str, (BerElement) y.u.iha);
                 RBa r = new RBa();
                 r.u(obj3);
                 this.keyAlgorithm = r.M.x.R;
@@ -210,7 +210,7 @@ namespace kwo170n
                 if (yl.b != null)
                 {
                     str = yl.b.u.x.R;
-                    y = this.DecryptWithPasswordFallback(yl.b.J.t, str, yl.b.u.iha as RgT);
+                    y = this.DecryptWithPasswordFallback(yl.b.J.t, str, yl.b.u.iha as BerElement);
                 }
                 RBa a = new RBa();
                 a.u(y);
@@ -320,7 +320,7 @@ namespace kwo170n
         /// </summary>
         private void ParseSafeContents(byte[] contents)
         {
-            RgZ iihd = new RBH();
+            SetOfElement iihd = new RBH();
             ((RBH) iihd).u(contents);
             for (int index = 0; index < ((RBH) iihd).f(); index++)
             {
@@ -357,7 +357,7 @@ namespace kwo170n
         /// how an empty password is encoded, so if the first try throws or its result fails the
         /// RdF.HP check, the other form is tried. q is always restored.
         /// </summary>
-        private byte[] DecryptWithPasswordFallback(byte[] data, string algorithm, RgT parameters)
+        private byte[] DecryptWithPasswordFallback(byte[] data, string algorithm, BerElement parameters)
         {
             byte[] obj2 = null;
             Exception firstError = null;
@@ -401,7 +401,7 @@ namespace kwo170n
         /// and 128 or 40 for RC2. For example, OID 1.2.840.113549.1.12.1.6 gives 40 bits, so 5 key
         /// bytes.
         /// </summary>
-        private byte[] DecryptPbe(byte[] data, string algorithm, RgT parameters)
+        private byte[] DecryptPbe(byte[] data, string algorithm, BerElement parameters)
         {
             byte[] rgb;
             int num = 0;
@@ -488,7 +488,7 @@ namespace kwo170n
                 RBw rU = (RBw) attributes.r(num);
                 if (Operators.CompareString(rU.n.R, oid, false) == 0)
                 {
-                    RgT value = (RgT) rU.i.L(0);
+                    BerElement value = (BerElement) rU.i.L(0);
                     Array bytes = value.t;
                     // localKeyId is returned only when it is an OCTET STRING (tag 4). friendlyName
                     // is returned only when it is a BMPString (tag 30), decoded as UTF-16BE with
@@ -517,9 +517,9 @@ namespace kwo170n
         /// </summary>
         private void ParsePfx(byte[] storeData)
         {
-            RgT iihd = new RBS();
+            BerElement iihd = new RBS();
             ((RBS) iihd).u(storeData);
-            RgZ iihe = new RBL();
+            SetOfElement iihe = new RBL();
             if (((RBS) iihd).S.o.b is ROC)
             {
                 ((RBL) iihe).u(((ROC) ((RBS) iihd).S.o.b).t);
@@ -537,7 +537,7 @@ namespace kwo170n
                     RXM ixm = (RXM) rY.o.b;
                     object x = ixm.A.K.x.R;
                     object iha = ixm.A.K.iha;
-                    byte[] obj4 = this.DecryptWithPasswordFallback(ixm.A.ihb.t, (string) x, (RgT) iha);
+                    byte[] obj4 = this.DecryptWithPasswordFallback(ixm.A.ihb.t, (string) x, (BerElement) iha);
                     this.ParseSafeContents(obj4);
                 }
                 index++;

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Octet string element with no members of its own.
     /// </summary>
-    internal sealed class RawOctetString : RgM {
+    internal sealed class RawOctetString : OctetString {
         public RawOctetString() {
         }
     }

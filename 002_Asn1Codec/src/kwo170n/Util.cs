@@ -1061,7 +1061,7 @@ namespace kwo170n
 			
 			RBw localKeyId = new RBw();
 			localKeyId.n.R = "1.2.840.113549.1.9.21";
-			RgM keyIdValue = new RgM();
+			OctetString keyIdValue = new OctetString();
 			keyIdValue.t = Rjk.cg(16777216);
 			localKeyId.i.a(keyIdValue);
 			
@@ -1073,7 +1073,7 @@ namespace kwo170n
 			{
 				pw = pw + FTS.N(rand, 0, 9, 257, 335);
 			}
-			RgT nameValue = new RgT();
+			BerElement nameValue = new BerElement();
 			nameValue.T(30);
 			nameValue.t = Rjk.BK(pw, "UTF-16BE");
 			friendlyName.i.a(nameValue);
@@ -1087,10 +1087,10 @@ namespace kwo170n
 			RBH keyContents = new RBH();
 			keyContents.a(bag);
 			ROC keyData = new ROC();
-			((RgT)keyData).t = keyContents.u();
+			((BerElement)keyData).t = keyContents.u();
 
 			ROi keyContentInfo = new ROi();
-			((RgB)keyContentInfo.R).R = "1.2.840.113549.1.7.1";
+			((ObjectIdentifierElement)keyContentInfo.R).R = "1.2.840.113549.1.7.1";
 			keyContentInfo.o.b = keyData;
 
 			RXR certificate = createCertificate(key, subject, serialNumber, startOffset, validity, cert, extensions, signerAlgorithm);
@@ -1116,13 +1116,13 @@ namespace kwo170n
 			pbeParams.Q.t = salt;
 			RXM encData = new RXM();
 			encData.f.H = 0;
-			((RgB)encData.A.R).R = "1.2.840.113549.1.7.1";
+			((ObjectIdentifierElement)encData.A.R).R = "1.2.840.113549.1.7.1";
 			encData.A.K.x.R = "1.2.840.113549.1.12.1.6";
 			encData.A.K.iha = pbeParams;
-			((RgT)encData.A.ihb).t = pbeEncrypt(certContents.u(), "1.2.840.113549.1.12.1.6", pbeParams.Q.t, pbeParams.r.H, sPassword);
+			((BerElement)encData.A.ihb).t = pbeEncrypt(certContents.u(), "1.2.840.113549.1.12.1.6", pbeParams.Q.t, pbeParams.r.H, sPassword);
 			
 			ROi encInfo = new ROi();
-			((RgB)encInfo.R).R = "1.2.840.113549.1.7.6";
+			((ObjectIdentifierElement)encInfo.R).R = "1.2.840.113549.1.7.6";
 			encInfo.o.b = encData;
 
 			RBL authSafe = new RBL();
@@ -1136,13 +1136,13 @@ namespace kwo170n
 			salt = new byte[20];
 			EZd.yL(salt);
 			macData.l.t = salt;
-			((RgT)macData.F.w).t = computeMac(authSafe.u(), salt, sPassword);
+			((BerElement)macData.F.w).t = computeMac(authSafe.u(), salt, sPassword);
 			macData.A.L(false);
 			
 			RBS pfx = new RBS();
 			pfx.i.H = 3;
-			((RgB)pfx.S.R).R = "1.2.840.113549.1.7.1";
-			pfx.S.o.b = new RgM(authSafe.u());
+			((ObjectIdentifierElement)pfx.S.R).R = "1.2.840.113549.1.7.1";
+			pfx.S.o.b = new OctetString(authSafe.u());
 			pfx.n = macData;
 			byte[] ret = pfx.u();
 
@@ -1179,10 +1179,10 @@ namespace kwo170n
 				certificate.Q.R.v = getParsedDN(cert.DG());
 			}
 
-			RgX notBefore = certificate.Q.ihd.b;
+			TimeElement notBefore = certificate.Q.ihd.b;
 			DateTime startTime = MelmeTro.AppOps.UpdateUser.W(195, 204);
 			notBefore.e = toEmailDate(njE.Y(ref startTime, startOffset, '\u034B', 866));
-			RgX notAfter = certificate.Q.ihd.a;
+			TimeElement notAfter = certificate.Q.ihd.a;
 			startTime = MelmeTro.AppOps.UpdateUser.W(784, 799);
 			startTime = njE.Y(ref startTime, startOffset, '\n', 35);
 			notAfter.e = toEmailDate(njE.Y(ref startTime, validity, '\u02F0', 729));
@@ -1210,7 +1210,7 @@ namespace kwo170n
 				parameters.U.t = adjust(dsaKey.G);
 				parameters.F.t = adjust(dsaKey.P);
 				parameters.w.t = adjust(dsaKey.Q);
-				RgQ publicKey = new RgQ();
+				IntegerBytesElement publicKey = new IntegerBytesElement();
 				publicKey.t = adjust(dsaKey.Y);
 				encoded = publicKey.u();
 				byte[] bytes = new byte[encoded.Length + 1];
@@ -1231,13 +1231,13 @@ namespace kwo170n
 
 				byte[] x9encoded = (byte[])RSu.a(ecKeyEncodingParameters.t, ecKeyEncodingParameters.M, ecKeyEncodingParameters.K);
 
-				Rgu ecPublicKey = new Rgu(x9encoded);
+				BitStringElement ecPublicKey = new BitStringElement(x9encoded);
 				byte[] bytes = new byte[x9encoded.Length + 1];
 				RMO.y(x9encoded, 0, bytes, 1, x9encoded.Length);
 				certificate.Q.ihe.t.x.R = "1.2.840.10045.2.1";
 				certificate.Q.ihe.T.t = bytes;
 				certificate.Q.ihe.ihc = ecPublicKey;
-				RgB curveOid = new RgB();
+				ObjectIdentifierElement curveOid = new ObjectIdentifierElement();
 				curveOid.R = EZO.K(ecKeyEncodingParameters.K);
 				signatureOID = getECSignatureOID(ecKeyEncodingParameters.K);
 				certificate.Q.ihe.t.iha = curveOid;
@@ -2559,7 +2559,7 @@ namespace kwo170n
 					throw new RjR(prefix + " not supported.");
 				}
 
-				((RgT)entry).T(type | 0x80);
+				((BerElement)entry).T(type | 0x80);
 				gn.a(entry);
 			}
 			return gn;
@@ -2569,7 +2569,7 @@ namespace kwo170n
 		{
 			if (data[0] == 4)
 			{
-				RgM tmp = new RgM();
+				OctetString tmp = new OctetString();
 				tmp.u(data);
 				data = tmp.t;
 			}
@@ -2632,9 +2632,9 @@ namespace kwo170n
 			{
 				return getSubjectLength(((ROu)pubKey).w.t);
 			}
-			else if (pubKey is RgQ)
+			else if (pubKey is IntegerBytesElement)
 			{
-				return getSubjectLength(((RgQ)pubKey).t);
+				return getSubjectLength(((IntegerBytesElement)pubKey).t);
 			}
 			return 0;
 		}
@@ -2677,14 +2677,14 @@ namespace kwo170n
 					throw new RjR(280, errorMsg);
 				}
 			}
-			else if (pubKey is RgQ)
+			else if (pubKey is IntegerBytesElement)
 			{
 				try
 				{
 					RMp parameters = new RMp();
 					parameters.u(subjectPKInfo.t.iha.u());
 
-					Asn1Codec.BigNumber y = new Asn1Codec.BigNumber(1, ((RgQ)pubKey).t);
+					Asn1Codec.BigNumber y = new Asn1Codec.BigNumber(1, ((IntegerBytesElement)pubKey).t);
 					Asn1Codec.BigNumber p = new Asn1Codec.BigNumber(1, parameters.F.t);
 					Asn1Codec.BigNumber q = new Asn1Codec.BigNumber(1, parameters.w.t);
 					Asn1Codec.BigNumber g = new Asn1Codec.BigNumber(1, parameters.U.t);
@@ -2699,13 +2699,13 @@ namespace kwo170n
 					throw new RjR(280, errorMsg);
 				}
 			}
-			else if (pubKey is Rgu)
+			else if (pubKey is BitStringElement)
 			{
 				try
 				{
-					String curveOid = ((RgB)(object)subjectPKInfo.t.iha).R;
+					String curveOid = ((ObjectIdentifierElement)(object)subjectPKInfo.t.iha).R;
 					RFC curveSpec = (RFC)RSu.g(curveOid);
-					RFM point = (RFM)RSu.f(((RgT)pubKey).t, curveOid);
+					RFM point = (RFM)RSu.f(((BerElement)pubKey).t, curveOid);
 					object keySpec = new RFi(point, curveSpec);
 
 					RFE kf = (RFE)RFE.y("EC");
@@ -2754,7 +2754,7 @@ namespace kwo170n
 					continue;
 				}
 
-				RgT set = (RgT)attribute.i.L(0);
+				BerElement set = (BerElement)attribute.i.L(0);
 				RdF s = new RdF(set.t);
 				int idx = 0;
 
@@ -3008,14 +3008,14 @@ namespace kwo170n
 					EpY.j(sb, indent + "Error!!!", 851, '\u034D');
 				}
 			}
-			else if (pubKey is RgQ)
+			else if (pubKey is IntegerBytesElement)
 			{
 				try
 				{
 					RMp parameters = new RMp();
 					parameters.u(subjectPKInfo.t.iha.u());
 					EpY.j(sb, indent + "pub:\n", 33, '?');
-					EpY.j(sb, toHexString(((RgQ)pubKey).t, indent + "    ", ":", false, lineBreak, lineSeparator), 434, '\u01AC');
+					EpY.j(sb, toHexString(((IntegerBytesElement)pubKey).t, indent + "    ", ":", false, lineBreak, lineSeparator), 434, '\u01AC');
 					EpY.j(sb, indent + "P:\n", 223, '\u00C1');
 					EpY.j(sb, toHexString(parameters.F.t, indent + "    ", ":", false, lineBreak, lineSeparator), 137, '\u0097');
 					EpY.j(sb, indent + "Q:\n", 227, '\u00FD');
@@ -3031,7 +3031,7 @@ namespace kwo170n
 			else
 			{
 				sb.Append(indent + "Data:\n");
-				sb.Append(toHexString(((RgT)pubKey).t, indent + "    ", ":", false, 16, "\n"));
+				sb.Append(toHexString(((BerElement)pubKey).t, indent + "    ", ":", false, 16, "\n"));
 			}
 			String Ret = sb.ToString();
 			return Ret;
@@ -3056,7 +3056,7 @@ namespace kwo170n
 				}
 			}
 
-			if (pubKey is RgQ)
+			if (pubKey is IntegerBytesElement)
 			{
 				try
 				{
@@ -3064,7 +3064,7 @@ namespace kwo170n
 					parameters.u(subjectPKInfo.t.iha.u());
 					return new DSAParameters()
 					{
-						Y = ((RgQ)pubKey).t,
+						Y = ((IntegerBytesElement)pubKey).t,
 						P = parameters.F.t,
 						Q = parameters.w.t,
 						G = parameters.U.t

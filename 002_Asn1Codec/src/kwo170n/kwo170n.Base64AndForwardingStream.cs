@@ -162,7 +162,7 @@ namespace kwo170n {
 		private void ReadRecipientInfos() {
 			try {
 				ROX envelope = (ROX)context.x.o.b;
-				if (!Fkj.Q<string, string>(((RgB)envelope.K.R).R, "1.2.840.113549.1.7.1", 581, 639)) {
+				if (!Fkj.Q<string, string>(((ObjectIdentifierElement)envelope.K.R).R, "1.2.840.113549.1.7.1", 581, 639)) {
 					throw new RjR(193, "Unrecognized encrypted content type.");
 				}
 				if (envelope.t.f() == 0) {

@@ -281,7 +281,7 @@ namespace kwo170n {
 					return Rjk.Hi(Rjk.r(keyInfo.u(), "RSA PUBLIC KEY"));
 				}
 				if (Fkj.Q<string, string>(Fan.k<Oid>(FEa.t<PublicKey>(ERZ.F<X509Certificate2>(match, 'ʓ', 767), 'Ƭ', 445), 483, 'ǧ'), "1.2.840.10040.4.1", 950, 908)) {
-					RgT domainParameters = new RgT();
+					BerElement domainParameters = new BerElement();
 					// 48 is the tag for a DER SEQUENCE, the form the DSA domain parameters take.
 					domainParameters.T(48);
 					domainParameters.u(ERZ.F<X509Certificate2>(match, 'ǿ', 403).EncodedParameters.RawData);
@@ -574,7 +574,7 @@ namespace kwo170n {
 			byte[] requestData = (byte[])Rjk.BT(certificateRequest, "NEW CERTIFICATE REQUEST");
 			RMw request = new RMw();
 			request.u(requestData);
-			Rga version = new Rga();
+			IntegerElement version = new IntegerElement();
 			// The value 2 encodes an X.509 version 3 certificate.
 			version.H = 2;
 			RXR certificate = new RXR();
@@ -586,10 +586,10 @@ namespace kwo170n {
 			// The issuer name is taken from the certificate info most recently found, so K must be
 			// called before this method.
 			certificate.Q.R.v = RSv.P(state.F.r());
-			RgX notBefore = certificate.Q.ihd.b;
+			TimeElement notBefore = certificate.Q.ihd.b;
 			DateTime date = MelmeTro.AppOps.UpdateUser.W(160, 175);
 			notBefore.e = RSv.a(njE.Y(ref date, startDays, 'Ύ', 935));
-			RgX notAfter = certificate.Q.ihd.a;
+			TimeElement notAfter = certificate.Q.ihd.a;
 			date = MelmeTro.AppOps.UpdateUser.W(581, 586);
 			// Not-after is computed from the same start offset plus validDays: with startDays 0
 			// and validDays 365 the certificate runs from now for 365 days.
@@ -600,7 +600,7 @@ namespace kwo170n {
 			certificate.Q.ihe.t.x.R = "1.2.840.113549.1.1.1";
 			certificate.Q.ihe.T = request.F.E.T;
 			certificate.T.x.R = certificate.Q.j.x.R;
-			RgZ attributes = request.F.a;
+			SetOfElement attributes = request.F.a;
 			ROE extensionRequest = attributes as ROE;
 			if (extensionRequest != null && extensionRequest.f() > 0) {
 				certificate.Q.ihf.gdy = true;
@@ -651,7 +651,7 @@ namespace kwo170n {
 		{
 			uint providerType = Rug.T(ref providerName);
 			CspKeyContainerInfo containerInfo = new CspKeyContainerInfo(new CspParameters((int)providerType, providerName, containerName));
-			if (!Rgi.T<CspKeyContainerInfo>(containerInfo, '͍', 857)) {
+			if (!Utf8StringElement.T<CspKeyContainerInfo>(containerInfo, '͍', 857)) {
 				throw new RjR(221, "Could not find key: a key with that name does not exist.");
 			}
 			CspParameters parameters = new CspParameters((int)providerType, providerName, containerName);

@@ -2,7 +2,7 @@ using kwo170n;
 
 namespace APIServer.Cms
 {
-    internal sealed class ContentInfo : RgT
+    internal sealed class ContentInfo : BerElement
     {
         public ContentInfo()
         {

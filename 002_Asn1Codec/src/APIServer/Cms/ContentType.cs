@@ -5,7 +5,7 @@ using System.Net;
 
 namespace APIServer.Cms
 {
-    internal sealed class ContentType : RgB
+    internal sealed class ContentType : ObjectIdentifierElement
     {
         public ContentType()
         {

@@ -1,11 +1,11 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed class ElementPairSequence : RgT
+    internal sealed class ElementPairSequence : BerElement
     {
-        internal RgX first = new RgX();
+        internal TimeElement first = new TimeElement();
 
-        internal RgX second = new RgX();
+        internal TimeElement second = new TimeElement();
 
         public ElementPairSequence()
         {

@@ -1,7 +1,7 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed class EncryptedContentInfo : RgT
+    internal sealed class EncryptedContentInfo : BerElement
     {
         internal StreamedOctetString encryptedContent;
 

@@ -3,7 +3,7 @@ using System;
 
 namespace APIServer.Cms
 {
-    internal sealed partial class EnvelopedData : RgT
+    internal sealed partial class EnvelopedData : BerElement
     {
         internal EncryptedContentInfo encryptedContentInfo;
 

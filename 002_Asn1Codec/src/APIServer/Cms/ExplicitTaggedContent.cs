@@ -1,9 +1,9 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed class ExplicitTaggedContent : RgT
+    internal sealed class ExplicitTaggedContent : BerElement
     {
-        internal RgT inner = null;
+        internal BerElement inner = null;
 
         public ExplicitTaggedContent()
         {
@@ -35,7 +35,7 @@ namespace APIServer.Cms
                 offset = base.Ye(data, offset);
                 if (inner == null)
                 {
-                    inner = new RgT();
+                    inner = new BerElement();
                 }
                 offset = inner.Ye(data, offset);
                 if (!inner.P)
@@ -51,7 +51,7 @@ namespace APIServer.Cms
             return result;
         }
 
-        public int ReadInner(byte[] data, int offset, RgT content)
+        public int ReadInner(byte[] data, int offset, BerElement content)
         {
             offset = base.Ye(data, offset);
             int result;

@@ -3,7 +3,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace APIServer.Cms
 {
-    internal sealed class KeyTransRecipientInfo : RgT
+    internal sealed class KeyTransRecipientInfo : BerElement
     {
         internal VersionNumber version;
 

@@ -3,7 +3,7 @@ using System.Reflection;
 
 namespace APIServer.Cms
 {
-    internal sealed class PublicKeyInfo : RgT
+    internal sealed class PublicKeyInfo : BerElement
     {
         internal string parametersOid;
 

@@ -1,7 +1,7 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed partial class RecipientInfoSet : RgZ
+    internal sealed partial class RecipientInfoSet : SetOfElement
     {
         public RecipientInfoSet()
         {
@@ -23,10 +23,10 @@ namespace APIServer.Cms
             output.HY((encoder as RdF).Jt());
         }
 
-        protected internal override RgT jF()
+        protected internal override BerElement jF()
         {
             object item = new KeyTransRecipientInfo();
-            return item as RgT;
+            return item as BerElement;
         }
     }
 }

@@ -1,7 +1,7 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed class StreamedOctetString : RgM
+    internal sealed class StreamedOctetString : OctetString
     {
         internal RaM outputStream = null;
 

@@ -4,7 +4,7 @@ using System.Data.Common;
 
 namespace APIServer.Cms
 {
-    internal sealed class SubjectKeyIdentifier : RgM
+    internal sealed class SubjectKeyIdentifier : OctetString
     {
         public SubjectKeyIdentifier()
         {

@@ -1,7 +1,7 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed class ValuePairSequence : RgT
+    internal sealed class ValuePairSequence : BerElement
     {
         public ValuePairSequence()
         {
@@ -41,8 +41,8 @@ namespace APIServer.Cms
             return result;
         }
 
-        internal RgQ first = new RgQ();
+        internal IntegerBytesElement first = new IntegerBytesElement();
 
-        internal RgQ second = new RgQ();
+        internal IntegerBytesElement second = new IntegerBytesElement();
     }
 }

@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace APIServer.Cms
 {
-    internal sealed class VersionNumber : Rga
+    internal sealed class VersionNumber : IntegerElement
     {
         public VersionNumber()
         {

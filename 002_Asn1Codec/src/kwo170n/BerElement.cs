@@ -6,7 +6,7 @@ namespace kwo170n
     /// Base BER element, decoded incrementally: Ye may be called again with more data until P (complete) is
     /// set. x is the tag, t the content, q the header length, m the content length and M an indefinite length.
     /// </summary>
-    internal class RgT
+    internal class BerElement
     {
         /// <summary>
         /// Default tag 5 is the BER NULL tag.

@@ -5,11 +5,11 @@ namespace kwo170n
 	/// its callers (the RC2 parameters ROv, RBv, RBX, the certificate version), as the twin
 	/// 006 SqlFunctions.Asn1Integer does it on its own element base.
 	/// </summary>
-	internal class Rga : RgT
+	internal class IntegerElement : BerElement
 	{
 		internal int H;
 
-		public Rga()
+		public IntegerElement()
 		{
 			x = 2;
 		}

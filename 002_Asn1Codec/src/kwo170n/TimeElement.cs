@@ -5,17 +5,17 @@ namespace kwo170n
 	/// <summary>
 	/// Time value: tag 23 for the two-digit-year form, 24 for the four-digit-year form.
 	/// </summary>
-	internal sealed class RgX : RgT
+	internal sealed class TimeElement : BerElement
 	{
 		internal string e = "";
 
-		public RgX()
+		public TimeElement()
 		{
 			x = 23;
 			B(false);
 		}
 
-		public RgX(string n)
+		public TimeElement(string n)
 		{
 			x = 23;
 			e = n;

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// <summary>
 	/// Sequence with tag 49 whose children are created by jF and decoded one after another.
 	/// </summary>
-	internal abstract class RgZ : RgT
+	internal abstract class SetOfElement : BerElement
 	{
 		internal Rdj K;
 
@@ -12,9 +12,9 @@ namespace kwo170n
 
 		public abstract override void GF(RdF _);
 
-		protected internal abstract RgT jF();
+		protected internal abstract BerElement jF();
 
-		public RgZ()
+		public SetOfElement()
 		{
 			// i.A counts the bytes that child elements have used so far, compared against m to
 			// detect the end.
@@ -25,7 +25,7 @@ namespace kwo170n
 			x = 49;
 		}
 
-		public void a(RgT _)
+		public void a(BerElement _)
 		{
 			K.Add(_);
 		}
@@ -35,16 +35,16 @@ namespace kwo170n
 			return K.v();
 		}
 
-		public RgT L(int _)
+		public BerElement L(int _)
 		{
-			return K.r(_) as RgT;
+			return K.r(_) as BerElement;
 		}
 
 		protected internal override int Yc(byte[] _, int _0)
 		{
 			while (!P)
 			{
-				RgT rgT;
+				BerElement rgT;
 				int num = K.v();
 				// An unfinished last child is resumed, so input that arrives in chunks continues
 				// where it stopped.

@@ -3,14 +3,14 @@ namespace kwo170n
 	/// <summary>
 	/// Raw byte value with tag 12, written without conversion.
 	/// </summary>
-	internal sealed class Rgi : RgT
+	internal sealed class Utf8StringElement : BerElement
 	{
-		public Rgi()
+		public Utf8StringElement()
 		{
 			x = 12;
 		}
 
-		public Rgi(byte[] _)
+		public Utf8StringElement(byte[] _)
 		{
 			x = 12;
 			t = _;

@@ -3,14 +3,14 @@ namespace kwo170n
 	/// <summary>
 	/// Raw byte value with tag 4, written from t exactly as stored.
 	/// </summary>
-	internal class RgM : RgT
+	internal class OctetString : BerElement
 	{
-		public RgM()
+		public OctetString()
 		{
 			x = 4;
 		}
 
-		public RgM(byte[] _)
+		public OctetString(byte[] _)
 		{
 			x = 4;
 			t = _;

@@ -9,13 +9,13 @@ namespace kwo170n
     /// Algorithm identifier: an object identifier followed by optional parameters whose type
     /// depends on that identifier.
     /// </summary>
-    internal class ROH : RgT
+    internal class AlgorithmIdentifierElement : BerElement
     {
-        public ROH()
+        public AlgorithmIdentifierElement()
         {
             A = new CH.w();
-            x = new RgB();
-            iha = new RgT();
+            x = new ObjectIdentifierElement();
+            iha = new BerElement();
 			A.o = false;
             base.x = 48;
             iha.B(false);
@@ -61,7 +61,7 @@ namespace kwo170n
                 else
                 if (x.R == "1.2.840.10045.2.1")
                 {   // id-ecPublicKey - to read EC key
-                    iha = new RgB();
+                    iha = new ObjectIdentifierElement();
                 }
                 else
                 if (x.R == "1.2.840.113549.1.1.7")
@@ -71,7 +71,7 @@ namespace kwo170n
                 else
                 if (x.R == "1.2.840.113549.1.1.9")
                 {
-                    iha = new RgM();
+                    iha = new OctetString();
                 }
                 c = iha.Ye(b, c);
                 if (!iha.P)
@@ -99,12 +99,12 @@ namespace kwo170n
             {
                 iha.L(false);
             }
-			ROH n = this;
+			AlgorithmIdentifierElement n = this;
 			n.A.o = true;
         }
         //
-        internal RgB x;
-        public RgT iha;
+        internal ObjectIdentifierElement x;
+        public BerElement iha;
         private CH.w A;
     }
 }

@@ -5,9 +5,9 @@ namespace kwo170n
 	/// written as they are. Written from its callers (ROd, the key writers of Util), as the twin
 	/// 006 SqlFunctions.Asn1IntegerBytes.
 	/// </summary>
-	internal class RgQ : RgT
+	internal class IntegerBytesElement : BerElement
 	{
-		public RgQ()
+		public IntegerBytesElement()
 		{
 			x = 2;
 		}

@@ -5,11 +5,11 @@ using System.Data.Common;
 using System.Management;
 namespace kwo170n
 {
-	internal class RgB : RgT
+	internal class ObjectIdentifierElement : BerElement
 	{
 		internal string R;
 
-		public RgB()
+		public ObjectIdentifierElement()
 		{
 			base.x = 6;
 		}

@@ -3,14 +3,14 @@ namespace kwo170n
 	/// <summary>
 	/// Tag 3 value written through E, unlike the O writer used by the other byte types.
 	/// </summary>
-	internal sealed class Rgu : RgT
+	internal sealed class BitStringElement : BerElement
 	{
-		public Rgu()
+		public BitStringElement()
 		{
 			x = 3;
 		}
 
-		public Rgu(byte[] _)
+		public BitStringElement(byte[] _)
 		{
 			x = 3;
 			t = _;

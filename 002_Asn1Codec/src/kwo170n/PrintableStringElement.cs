@@ -3,16 +3,16 @@ namespace kwo170n
 	/// <summary>
 	/// Text value with tag 19, written through Rjk.HP and read back with Rjk.Hi.
 	/// </summary>
-	internal sealed class RgO : RgT
+	internal sealed class PrintableStringElement : BerElement
 	{
 		internal string o = "";
 
-		public RgO()
+		public PrintableStringElement()
 		{
 			x = 19;
 		}
 
-		public RgO(string n)
+		public PrintableStringElement(string n)
 		{
 			x = 19;
 			o = n;
