@@ -164,7 +164,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void PssAlgorithmIdentifierReadsBackItsSaltLengthAndHash()
     {
-      var pss = new kwo170n.RXd();
+      var pss = new kwo170n.PssParametersElement();
       pss.G.H = 32;
       pss.Hash.x.R = "2.16.840.1.101.3.4.2.1";
       var written = new kwo170n.AlgorithmIdentifierElement();
@@ -172,7 +172,7 @@ namespace MelmeTro.Tests
       written.iha = pss;
       var read = new kwo170n.AlgorithmIdentifierElement();
       read.u(written.u());
-      var parameters = Assert.IsType<kwo170n.RXd>(read.iha);
+      var parameters = Assert.IsType<kwo170n.PssParametersElement>(read.iha);
       Assert.Equal(32, parameters.G.H);
       Assert.Equal("2.16.840.1.101.3.4.2.1", parameters.Hash.x.R);
       Assert.Equal("1.2.840.113549.1.1.8", parameters.MaskGeneration.x.R);
@@ -183,7 +183,7 @@ namespace MelmeTro.Tests
     {
       var written = new kwo170n.AlgorithmIdentifierElement();
       written.x.R = "1.2.840.113549.1.1.7";
-      written.iha = new kwo170n.ROL();
+      written.iha = new kwo170n.OaepParametersElement();
       // SEQUENCE { id-RSAES-OAEP, SEQUENCE {} }: every field of the parameters has its default.
       Assert.Equal(new byte[] { 0x30, 0x0D, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x07, 0x30, 0x00 }, written.u());
     }
@@ -324,7 +324,7 @@ namespace MelmeTro.Tests
       var sink = new ContentSink();
       var info = new APIServer.Cms.ContentInfo(sink);
       info.u(Convert.FromBase64String(SignedMessage));
-      var signed = (kwo170n.RXa)info.content.inner;
+      var signed = (kwo170n.CmsSignedDataElement)info.content.inner;
       Assert.Equal("hello cms", System.Text.Encoding.ASCII.GetString(sink.Bytes.ToArray()));
       Assert.Equal(1, signed.certificates.f());
       Assert.False(signed.crls.K());
@@ -337,7 +337,7 @@ namespace MelmeTro.Tests
       // openssl cms -EncryptedData_encrypt -aes128 of "hello cms"
       var info = new APIServer.Cms.ContentInfo(new ContentSink());
       info.u(Convert.FromBase64String("MFAGCSqGSIb3DQEHBqBDMEECAQAwPAYJKoZIhvcNAQcBMB0GCWCGSAFlAwQBAgQQ1/z0zerhcrJHRjBlzGzP3IAQc/t0m6vGVhw9l2cYlJ0uAg=="));
-      var encrypted = (kwo170n.RXM)info.content.inner;
+      var encrypted = (kwo170n.CmsEncryptedDataElement)info.content.inner;
       Assert.Equal("2.16.840.1.101.3.4.1.2", encrypted.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
       Assert.Equal(16, encrypted.encryptedContentInfo.encryptedContent.t.Length);
     }
@@ -376,19 +376,19 @@ namespace MelmeTro.Tests
     public void Pkcs12FileReadsItsVersionMacAndSafeContents()
     {
       // openssl pkcs12 -export (P-256 key and certificate, password "kwo"): PBES2/AES-256 bags, SHA-256 MAC
-      var pfx = new kwo170n.RBS();
+      var pfx = new kwo170n.PfxElement();
       pfx.u(Convert.FromBase64String("MIID/AIBAzCCA7IGCSqGSIb3DQEHAaCCA6MEggOfMIIDmzCCAlIGCSqGSIb3DQEHBqCCAkMwggI/AgEAMIICOAYJKoZIhvcNAQcBMFcGCSqGSIb3DQEFDTBKMCkGCSqGSIb3DQEFDDAcBAiQT7MMOQ8C7QICCAAwDAYIKoZIhvcNAgkFADAdBglghkgBZQMEASoEEFG2mKuPKFeJxxZraY4xUG6AggHQkpYj5dIdhYFtzQZ9ZwTVVFTffyvuYFpZpvjy8QPyd+co1KpA7wgINRgs50oGzL+k7Hi4n70jv1Vex9KeiSeuVzwoyZiYneJ2AxY9X258Ho1J1uEMgPZw7c+vWVV0P+HdEVQIm0ORshgPKVgItXJMZgiRLJ2I1l2KANGgERSiBl5UxCnb7UZJ3LTw/MbQK/Q9IgZN0h0JGuyDo8XM+dsaUza03a1xejOBcH3njYrs1TT0qBZhD2Evsi2S90BosjKtW8i+5fBVwCMZaMXKFd3SD+KTVt9TXO8+6pgZI2qYC4gpgCsXlBcrFH53QaGDIA5ET8TTGwfHWMwAMFIK61usm+UCpxA+jM4NzAi26gfom8+hetXHaS+akEixULnmrKESfwM5n/Z2r5fmUDBlYWCkhJJCow7vNjFtCZjvFPL7xZq0tbZr+dZdfmM0SkqczuFIGJAOuNBm13GPRL3xhtGw1klEf2khUDoa74c0mfKh6E6SULL9bmO0+nqY723IfFvhCfFHm+FXT3LZcq/nzawl105+2VLtOwqQ4Mj7M8efokRPwOvQY2qwACId3yzKu1LCfK+bmGcWHqqD7AeJr1aDNlNLJ+LQjPFj9XZoh3P258UwggFBBgkqhkiG9w0BBwGgggEyBIIBLjCCASowggEmBgsqhkiG9w0BDAoBAqCB7zCB7DBXBgkqhkiG9w0BBQ0wSjApBgkqhkiG9w0BBQwwHAQIefDKfVaSst4CAggAMAwGCCqGSIb3DQIJBQAwHQYJYIZIAWUDBAEqBBCiWpYmSVx0E4sVLIvlwu18BIGQhMre7OMk0WIjXnpB5/2m/6fJzKFbdCGXo3mCI2fnYc7g3qgtrcVLQm1ABvjGRciUnqeNqF8LSmLuXd9hwzUKJU0tZE0wLPq7d4TG24wsYGUj/zyX8X4pwmEyI8ft1gqzjv3yz6siGQ2I5EMQtvU1+QckqA+jmhEJrVwKiGoXdV9RaNrphy0bHP/eDyc/n9IjMSUwIwYJKoZIhvcNAQkVMRYEFP2BmXRU/D3xc+GvE6C4ibViVPf7MEEwMTANBglghkgBZQMEAgEFAAQggYTF5nFR4Q0D/1yF7QwOKI8srqOD5hVJ8lOqdVCdMwsECBv/hTRmXxdqAgIIAA=="));
       Assert.Equal(3, pfx.i.H);
       Assert.Equal("2.16.840.1.101.3.4.2.1", pfx.n.F.t.x.R);
       Assert.Equal(8, pfx.n.l.t.Length);
       Assert.Equal(2048, pfx.n.A.H);
       Assert.Equal("1.2.840.113549.1.7.1", pfx.S.contentType.R);
-      var safe = new kwo170n.RBL();
+      var safe = new kwo170n.AuthenticatedSafeElement();
       safe.u(((kwo170n.BerElement)pfx.S.content.inner).t);
       Assert.Equal(2, safe.f());
       var certificates = (APIServer.Cms.ContentInfo)safe.L(0);
       Assert.Equal("1.2.840.113549.1.7.6", certificates.contentType.R);
-      Assert.Equal("1.2.840.113549.1.5.13", ((kwo170n.RXM)certificates.content.inner).encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal("1.2.840.113549.1.5.13", ((kwo170n.CmsEncryptedDataElement)certificates.content.inner).encryptedContentInfo.contentEncryptionAlgorithm.x.R);
       Assert.Equal("1.2.840.113549.1.7.1", ((APIServer.Cms.ContentInfo)safe.L(1)).contentType.R);
     }
   
@@ -400,7 +400,7 @@ namespace MelmeTro.Tests
     public void PrivateKeyInfoReadsAPkcs8KeyAndWritesItBack()
     {
       byte[] der = Convert.FromBase64String(Pkcs8EcKey);
-      var key = new kwo170n.RBa();
+      var key = new kwo170n.PrivateKeyInfoElement();
       key.u(der);
       Assert.Equal(0, key.igv.H);
       Assert.Equal("1.2.840.10045.2.1", key.M.x.R);
@@ -412,19 +412,19 @@ namespace MelmeTro.Tests
     [Fact]
     public void PrivateKeyInfoReadsItsAttributesWhenTheContextTagFollows()
     {
-      var written = new kwo170n.RBa();
+      var written = new kwo170n.PrivateKeyInfoElement();
       written.M.x.R = "1.2.840.113549.1.1.1";
       written.M.iha.L(false);
       written.y.t = new byte[] { 1, 2, 3 };
-      var attribute = new kwo170n.RBj();
+      var attribute = new kwo170n.AttributeElement();
       attribute.n.R = "2.5.29.15";
       attribute.i.a(new kwo170n.OctetString { t = new byte[] { 7 } });
       written.N.L(true);
       written.N.a(attribute);
-      var read = new kwo170n.RBa();
+      var read = new kwo170n.PrivateKeyInfoElement();
       read.u(written.u());
       Assert.True(read.N.K());
-      Assert.Equal("2.5.29.15", ((kwo170n.RBj)read.N.L(0)).n.R);
+      Assert.Equal("2.5.29.15", ((kwo170n.AttributeElement)read.N.L(0)).n.R);
       Assert.Equal(new byte[] { 1, 2, 3 }, read.y.t);
     }
   

@@ -7,7 +7,7 @@ namespace kwo170n {
     /// algorithm, encapsulated content, whose bytes go to the sink).
     /// </summary>
     internal sealed class AlgorithmContentSequence : BerElement {
-        internal ROw Algorithm = new ROw();
+        internal VersionNumberElement Algorithm = new VersionNumberElement();
         internal ContentObject Content = new ContentObject();
         internal APIServer.Cms.ContentInfo Data = new APIServer.Cms.ContentInfo();
         public AlgorithmContentSequence() {

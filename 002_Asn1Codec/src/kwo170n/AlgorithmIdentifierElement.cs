@@ -56,7 +56,7 @@ namespace kwo170n
                 // the generic element.
                 if (x.R == "1.2.840.113549.1.1.10")
                 {   // pss
-                    iha = new RXd();
+                    iha = new PssParametersElement();
                 }
                 else
                 if (x.R == "1.2.840.10045.2.1")
@@ -66,7 +66,7 @@ namespace kwo170n
                 else
                 if (x.R == "1.2.840.113549.1.1.7")
                 {
-                    iha = new ROL();
+                    iha = new OaepParametersElement();
                 }
                 else
                 if (x.R == "1.2.840.113549.1.1.9")

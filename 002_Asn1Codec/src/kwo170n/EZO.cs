@@ -658,7 +658,7 @@ namespace kwo170n
 					if (hmacKey != null && hmacKey.Length > 0)
 					{
 						hmacKeyPtr  =  Fgu.B(hmacKey.Length, 938, 921);
-						ROT.t(hmacKey, 0, hmacKeyPtr, hmacKey.Length, 405, 'ƺ');
+						ContentEncryptionAlgorithmIdentifier.t(hmacKey, 0, hmacKeyPtr, hmacKey.Length, 405, 'ƺ');
 					}
 					buffers[index].Data  =  hmacKeyPtr;
 					index++;
@@ -668,7 +668,7 @@ namespace kwo170n
 				if (label != null && label.Length > 0)
 				{
 					labelPtr  =  Fgu.B(label.Length, 695, 644);
-					ROT.t(label, 0, labelPtr, label.Length, 763, '˔');
+					ContentEncryptionAlgorithmIdentifier.t(label, 0, labelPtr, label.Length, 763, '˔');
 				}
 				buffers[index].Data  =  labelPtr;
 				index++;
@@ -677,7 +677,7 @@ namespace kwo170n
 				if (seed != null && seed.Length > 0)
 				{
 					seedPtr  =  Fgu.B(seed.Length, 111, 92);
-					ROT.t(seed, 0, seedPtr, seed.Length, 515, 'Ȭ');
+					ContentEncryptionAlgorithmIdentifier.t(seed, 0, seedPtr, seed.Length, 515, 'Ȭ');
 				}
 				buffers[index].Data  =  seedPtr;
 				index++;
@@ -752,19 +752,19 @@ namespace kwo170n
 			{
 				secret  =  CreateSecretAgreement(otherKey);
 				algorithmIdPtr  =  Fgu.B(algorithmId.Length, 813, 798);
-				ROT.t(algorithmId, 0, algorithmIdPtr, algorithmId.Length, 679, 'ʈ');
+				ContentEncryptionAlgorithmIdentifier.t(algorithmId, 0, algorithmIdPtr, algorithmId.Length, 679, 'ʈ');
 				buffers[index].Type  =  fu;
 				buffers[index].Size  =  algorithmId.Length;
 				buffers[index].Data  =  algorithmIdPtr;
 				index++;
 				partyUInfoPtr  =  Fgu.B(partyUInfo.Length, 172, 159);
-				ROT.t(partyUInfo, 0, partyUInfoPtr, partyUInfo.Length, 950, 'Ι');
+				ContentEncryptionAlgorithmIdentifier.t(partyUInfo, 0, partyUInfoPtr, partyUInfo.Length, 950, 'Ι');
 				buffers[index].Type  =  fn;
 				buffers[index].Size  =  partyUInfo.Length;
 				buffers[index].Data  =  partyUInfoPtr;
 				index++;
 				partyVInfoPtr  =  Fgu.B(partyVInfo.Length, 876, 863);
-				ROT.t(partyVInfo, 0, partyVInfoPtr, partyVInfo.Length, 624, 'ɟ');
+				ContentEncryptionAlgorithmIdentifier.t(partyVInfo, 0, partyVInfoPtr, partyVInfo.Length, 624, 'ɟ');
 				buffers[index].Type  =  fs;
 				buffers[index].Size  =  partyVInfo.Length;
 				buffers[index].Data  =  partyVInfoPtr;
@@ -772,7 +772,7 @@ namespace kwo170n
 				if (suppPubInfo != null && suppPubInfo.Length > 0)
 				{
 					suppPubInfoPtr  =  Fgu.B(suppPubInfo.Length, 394, 441);
-					ROT.t(suppPubInfo, 0, suppPubInfoPtr, suppPubInfo.Length, 987, 'ϴ');
+					ContentEncryptionAlgorithmIdentifier.t(suppPubInfo, 0, suppPubInfoPtr, suppPubInfo.Length, 987, 'ϴ');
 					buffers[index].Type  =  fM;
 					buffers[index].Size  =  suppPubInfo.Length;
 					buffers[index].Data  =  suppPubInfoPtr;
@@ -781,7 +781,7 @@ namespace kwo170n
 				if (suppPrivInfo != null && suppPrivInfo.Length > 0)
 				{
 					suppPrivInfoPtr  =  Fgu.B(suppPrivInfo.Length, 502, 453);
-					ROT.t(suppPrivInfo, 0, suppPrivInfoPtr, suppPrivInfo.Length, 5, '*');
+					ContentEncryptionAlgorithmIdentifier.t(suppPrivInfo, 0, suppPrivInfoPtr, suppPrivInfo.Length, 5, '*');
 					buffers[index].Type  =  fQ;
 					buffers[index].Size  =  suppPrivInfo.Length;
 					buffers[index].Data  =  suppPrivInfoPtr;

@@ -10,11 +10,11 @@ namespace kwo170n
     internal sealed class EZj : EuH
     {
 
-        private RBZ.F keySchedule;
+        private AttributeTypeIdentifier.F keySchedule;
 
         internal EZj(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding)
         {
-            this.keySchedule = new RBZ.F();
+            this.keySchedule = new AttributeTypeIdentifier.F();
             this.keySchedule.m = new uint[32];
             EZw.ce(key, 0, this.keySchedule.m);
             base.fun = true;

@@ -363,11 +363,11 @@ internal sealed class FdS : RaM
 		{
 			throw new Fda(447, "No more data.");
 		}
-		if (!(reader.o.b is RXa))
+		if (!(reader.o.b is CmsSignedDataElement))
 		{
 			throw new Fda(196, "Signature is not a correct PKCS7 signature.");
 		}
-		RXa signedData = (RXa)reader.o.b;
+		CmsSignedDataElement signedData = (CmsSignedDataElement)reader.o.b;
 		if (signedData.T.f() <= 0)
 		{
 			throw new Fda(196, "Message was signed by multiple signers, or none.");
@@ -404,7 +404,7 @@ internal sealed class FdS : RaM
 		try
 		{
 			result = new Fdv();
-			RXa signedData = (RXa)reader.o.b;
+			CmsSignedDataElement signedData = (CmsSignedDataElement)reader.o.b;
 			RXp digestAlgorithmId = (RXp)signedData.o.L(0);
 			RXw signerInfo = (RXw)signedData.T.L(signerIndex);
 			if (!Fkj.Q<string, string>(signerInfo.Q.x.R, digestAlgorithmId.x.R, 75, 113))
@@ -416,7 +416,7 @@ internal sealed class FdS : RaM
 			int saltLength = -1;
 			if (isPss)
 			{
-				RXd pssParameters = (RXd)signerInfo.i.iha;
+				PssParametersElement pssParameters = (PssParametersElement)signerInfo.i.iha;
 				saltLength = pssParameters.G.H;
 			}
 			else if (pssRequired)
@@ -438,11 +438,11 @@ internal sealed class FdS : RaM
 			string issuer = "";
 			for (int i = 0; i < rdns.v(); i++)
 			{
-				ROR rdn = (ROR)rdns.r(i);
+				RelativeDistinguishedNameElement rdn = (RelativeDistinguishedNameElement)rdns.r(i);
 				Rdj rdnAttributes = (Rdj)rdn.K;
 				for (int k = 0; k < rdnAttributes.v(); k++)
 				{
-					ROk rdnAttribute = (ROk)rdnAttributes.r(k);
+					AttributeTypeAndValueElement rdnAttribute = (AttributeTypeAndValueElement)rdnAttributes.r(k);
 					string name = rdnAttribute.q.R;
 					string value;
 					if (rdnAttribute.V.x == 30)
@@ -618,10 +618,10 @@ internal sealed class FdS : RaM
 				bool digestFound = false;
 				for (int i = 0; i < signerInfo.R.f(); i++)
 				{
-					RBj attribute = (RBj)signerInfo.R.L(i);
+					AttributeElement attribute = (AttributeElement)signerInfo.R.L(i);
 					if (Fkj.Q<string, string>(attribute.n.R, "1.2.840.113549.1.9.4", 183, 141))
 					{
-						ROn digestValues = (ROn)attribute.i;
+						ElementSet digestValues = (ElementSet)attribute.i;
 						if (digestValues.f() != 1)
 						{
 							throw new Fda(196, "Could not find Message Digest in authenticatedAttributes.");
@@ -636,7 +636,7 @@ internal sealed class FdS : RaM
 					}
 					else if (Fkj.Q<string, string>(attribute.n.R, "1.2.840.113549.1.9.15", 468, 494))
 					{
-						ROn capabilityValues = (ROn)attribute.i;
+						ElementSet capabilityValues = (ElementSet)attribute.i;
 						if (capabilityValues.f() >= 1)
 						{
 							result.p = ParseCapabilities(((BerElement)capabilityValues.L(0)).t);
@@ -652,7 +652,7 @@ internal sealed class FdS : RaM
 			{
 				if (!S(signedDigest, decryptedDigest))
 				{
-					RXB digestInfo = new RXB();
+					DigestInfoElement digestInfo = new DigestInfoElement();
 					digestInfo.u(decryptedDigest);
 					byte[] innerDigest = ((BerElement)digestInfo.w).t;
 					if (!S(signedDigest, innerDigest))

@@ -2,7 +2,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// INTEGER element (tag 2) holding an int value H, of at most four content bytes. Written from
-	/// its callers (the RC2 parameters ROv, RBv, RBX, the certificate version), as the twin
+	/// its callers (the RC2 parameters Rc2ParametersElement, MacDataElement, PbeParametersElement, the certificate version), as the twin
 	/// 006 SqlFunctions.Asn1Integer does it on its own element base.
 	/// </summary>
 	internal class IntegerElement : BerElement

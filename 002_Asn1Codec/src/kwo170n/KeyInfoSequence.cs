@@ -5,7 +5,7 @@ namespace kwo170n {
     /// SEQUENCE of an algorithm identifier followed by the key data.
     /// </summary>
     internal sealed class KeyInfoSequence : BerElement {
-        internal ROw Algorithm = new ROw();
+        internal VersionNumberElement Algorithm = new VersionNumberElement();
         internal ROO KeyData = new ROO();
         public KeyInfoSequence() {
             x = 48;

@@ -18,7 +18,7 @@ namespace kwo170n {
     /// set.
     /// </summary>
     internal sealed class SortGroupOperator : BaseOperator, IOperator, IProjectedSqlCollection {
-        private RBC.ajg mapping;
+        private CertIdElement.ajg mapping;
         /// <summary>
         /// The base name is "ORDER BY" only when no group columns are given, even if order columns
         /// are also absent.

@@ -6,7 +6,7 @@ namespace kwo170n {
     /// </summary>
     internal sealed class OtherName : BerElement {
         internal ObjectIdentifierElement TypeId = new ObjectIdentifierElement();
-        internal ROM Value = new ROM(160);
+        internal ExplicitTaggedElement Value = new ExplicitTaggedElement(160);
         public OtherName() {
             x = 48;
         }

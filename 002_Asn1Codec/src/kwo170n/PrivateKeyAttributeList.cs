@@ -2,7 +2,7 @@
 
 namespace kwo170n {
     /// <summary>
-    /// SEQUENCE OF RBj attribute entries; jF supplies the element used for decoding.
+    /// SEQUENCE OF AttributeElement attribute entries; jF supplies the element used for decoding.
     /// </summary>
     internal sealed class PrivateKeyAttributeList : SetOfElement {
         public PrivateKeyAttributeList() {
@@ -11,17 +11,17 @@ namespace kwo170n {
         public override void GF(RdF output) {
             RdF content = new RdF();
             for (int index = 0; index < K.v(); index++) {
-                // Any item that is not an RBj throws code 222 before it is written.
-                if (!(K.r(index) is RBj)) {
+                // Any item that is not an AttributeElement throws code 222 before it is written.
+                if (!(K.r(index) is AttributeElement)) {
                     throw new RjR(222, "Type validation error in PrivateKeyAttributes.");
                 }
-                ((RBj)K.r(index)).GF(content);
+                ((AttributeElement)K.r(index)).GF(content);
             }
             content.Hc(x);
             output.HY(content.Jt());
         }
         protected internal override BerElement jF() {
-            return new RBj();
+            return new AttributeElement();
         }
         /// <summary>
         /// Returns null unless key2 XOR key1 equals 66; the index is not checked here.

@@ -442,7 +442,7 @@ namespace kwo170n {
                 // no old bytes behind.
                 SY.k<System.IO.Stream>(this.file.b, 0L, 255, 176);
                 byte[] data = (byte[])EFY.L<System.Text.Encoding, string>(nHC.T(882, '͖'), b, 29, 127);
-                RMF.p<System.IO.Stream>(this.file.b, data, 0, data.Length, 838, 862);
+                PrivateKeyAlgorithmIdentifier.p<System.IO.Stream>(this.file.b, data, 0, data.Length, 838, 862);
             }
             catch (System.IO.IOException ex)
             {

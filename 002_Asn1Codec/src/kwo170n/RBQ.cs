@@ -12,9 +12,9 @@ using MelmeTro;
 namespace kwo170n
 {
    /// <summary>
-   /// Adds nothing to RBa.
+   /// Adds nothing to PrivateKeyInfoElement.
    /// </summary>
-   internal sealed class RBQ : RBa
+   internal sealed class RBQ : PrivateKeyInfoElement
    {
       public RBQ()
       {

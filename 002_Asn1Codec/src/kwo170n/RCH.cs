@@ -35,7 +35,7 @@ namespace kwo170n
 		private bool mMessageReceived;
 		private int mMulticastTTL;
 		private System.Threading.WaitCallback mICMPDLLThread;
-		private RMF.Q mObj;
+		private PrivateKeyAlgorithmIdentifier.Q mObj;
 
 		internal byte[] w;
 		internal RiT iih;
@@ -46,7 +46,7 @@ namespace kwo170n
 		public RCH (Object owner, Object sem)
 			: base(sem)
 		{
-			mObj = new RMF.Q();
+			mObj = new PrivateKeyAlgorithmIdentifier.Q();
 			mObj.f = 0;
 			mObj.d = 0;
 			mObj.r = false;

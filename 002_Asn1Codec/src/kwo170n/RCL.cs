@@ -746,7 +746,7 @@ namespace kwo170n {
         }
 
         if (extensions != null) {
-          RBj extensionRequest = new RBj();
+          AttributeElement extensionRequest = new AttributeElement();
           Rgj extensionValue = new Rgj();
           extensionValue.u(extensions.JW());
           extensionRequest.n.R = "1.2.840.113549.1.9.14";

@@ -10,10 +10,10 @@ namespace kwo170n {
 
         private RFM generator_;
         private int cofactor_;
-        private RBM.aje holder_;
+        private CertBagElement.aje holder_;
 
         public RFC(RFZ curve, RFM generator, Asn1Codec.BigNumber order, int cofactor) {
-            this.holder_=new RBM.aje();
+            this.holder_=new CertBagElement.aje();
             this.holder_.m=null;
             generator_=null;
             this.holder_.W=null;

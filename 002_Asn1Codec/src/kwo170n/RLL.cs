@@ -278,7 +278,7 @@ namespace kwo170n
                         // A literal address is parsed first. DNS is used only when parsing fails,
                         // and a resolved address matching the wanted family is preferred over the
                         // first entry.
-                        bool notParsed = !ROT.u<string>(SE.V<string>(localHost, 99, 83), ref address, 'Σ', 'Γ');
+                        bool notParsed = !ContentEncryptionAlgorithmIdentifier.u<string>(SE.V<string>(localHost, 99, 83), ref address, 'Σ', 'Γ');
                         IPHostEntry hostEntry = notParsed ? (IPHostEntry)nnv.K<string>(localHost, '̜', '̌') : null;
                         if (hostEntry != null && EHS.T<IPHostEntry>(hostEntry, 'ʥ', 709).Length > 0)
                         {

@@ -99,7 +99,7 @@ namespace kwo170n {
         private bool useMlsd;
         private bool checkTotalEntry;
         private int dataLocalPort;
-        private ROS.R state;
+        private IssuerAndSerialNumberElement.R state;
         public RLS(object owner, object lockObject) : base(owner, lockObject) {
             state.t = false;
             state.f = false;

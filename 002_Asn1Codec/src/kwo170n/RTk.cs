@@ -60,7 +60,7 @@ namespace kwo170n
         private int headerLimit;
         private int articleInfoLimit;
         private int groupInfoLimit;
-        private RBH.ajc props;
+        private SafeContentsElement.ajc props;
 
         /// <summary>
         /// Defaults: the port is the plain NNTP port, the timeout is 5000, and the limits are -1,
@@ -70,7 +70,7 @@ namespace kwo170n
         /// </summary>
         public RTk(object owner, object context) : base(owner, context)
         {
-            this.props = new RBH.ajc();
+            this.props = new SafeContentsElement.ajc();
             this.props.f = 0;
             We = 0;
             this.props.Q = ModeNone;

@@ -7,7 +7,7 @@ namespace kwo170n
     internal sealed class RYL
     {
         internal string K = "";
-        internal RBO b = null;
+        internal ShroudedKeyBagElement b = null;
         internal string x = "";
     }
 }

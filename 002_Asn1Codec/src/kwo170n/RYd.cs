@@ -85,9 +85,9 @@ namespace kwo170n
         public static ROi f()
         {
             ROi a = new ROi {
-                o = new ROM()
+                o = new ExplicitTaggedElement()
             };
-            RXa a2 = new RXa();
+            CmsSignedDataElement a2 = new CmsSignedDataElement();
             a.o.b = a2;
             ((ObjectIdentifierElement) a2.ihi.R).R = "1.2.840.113549.1.7.1";
             a2.ihi.R.L(false);
@@ -105,12 +105,12 @@ namespace kwo170n
         {
             if (store.o == null)
             {
-                store.o = new ROM();
+                store.o = new ExplicitTaggedElement();
             }
-            RXa signedData = (RXa) store.o.b;
+            CmsSignedDataElement signedData = (CmsSignedDataElement) store.o.b;
             if (signedData == null)
             {
-                signedData = new RXa();
+                signedData = new CmsSignedDataElement();
                 store.o.b = signedData;
                 ((ObjectIdentifierElement) signedData.ihi.R).R = "1.2.840.113549.1.7.1";
                 signedData.ihi.R.L(false);
@@ -197,11 +197,11 @@ namespace kwo170n
         {
             BerElement a = new ROi();
             ((ROi) a).u(storeData);
-            if (!(((ROi) a).o.b is RXa))
+            if (!(((ROi) a).o.b is CmsSignedDataElement))
             {
                 throw new RjR(0x10f, "Blob is not a correct PKCS7 structure.");
             }
-            RXa b = (RXa) ((ROi) a).o.b;
+            CmsSignedDataElement b = (CmsSignedDataElement) ((ROi) a).o.b;
             for (int i = 0; i < b.t.f(); i++)
             {
                 RYS rys = new RYS();

@@ -1374,7 +1374,7 @@ namespace kwo170n
 		{
 			string strCertVersion;
 			object version = certificate.j.Q.t.b;
-			switch (((ROw)version).H)
+			switch (((VersionNumberElement)version).H)
 			{
 			case 0:
 				strCertVersion = "V1";

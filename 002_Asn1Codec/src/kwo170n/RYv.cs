@@ -127,7 +127,7 @@ namespace kwo170n
         /// For RSA, the PKCS#8 wrapper is rebuilt with version 0 around the inner key. For DSA, the
         /// decrypted bytes are returned as-is. keyAlgorithm is updated as a side effect.
         /// </summary>
-        private byte[] ExportPrivateKey(RBO keyBag)
+        private byte[] ExportPrivateKey(ShroudedKeyBagElement keyBag)
         {
             byte[] decrypted = null;
             if (keyBag != null)
@@ -135,13 +135,13 @@ namespace kwo170n
                 string str = keyBag.u.x.R;
                 decrypted = this.DecryptWithPasswordFallback(keyBag.J.t, str, keyBag.u.iha as BerElement);
             }
-            RBa info = new RBa();
+            PrivateKeyInfoElement info = new PrivateKeyInfoElement();
             info.u(decrypted);
             this.keyAlgorithm = info.M.x.R;
             if (Operators.CompareString(this.keyAlgorithm, "1.2.840.113549.1.1.1", false) == 0)
             {
                 byte[] privateKey = (byte[]) Rjk.J(info.y.t);
-                info = new RBa();
+                info = new PrivateKeyInfoElement();
                 info.igv.H = 0;
                 info.M.x.R = this.keyAlgorithm;
                 info.y.t = privateKey;
@@ -173,10 +173,10 @@ namespace kwo170n
         {
             if (this.keyContainer.e.v() > 0)
             {
-                RBO y = ((RYL) this.keyContainer.e.r(0)).b;
+                ShroudedKeyBagElement y = ((RYL) this.keyContainer.e.r(0)).b;
                 string str = y.u.x.R;
                 byte[] obj3 = this.DecryptWithPasswordFallback(y.J.t, str, (BerElement) y.u.iha);
-                RBa r = new RBa();
+                PrivateKeyInfoElement r = new PrivateKeyInfoElement();
                 r.u(obj3);
                 this.keyAlgorithm = r.M.x.R;
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.113549.1.1.1", false) == 0)
@@ -212,7 +212,7 @@ namespace kwo170n
                     str = yl.b.u.x.R;
                     y = this.DecryptWithPasswordFallback(yl.b.J.t, str, yl.b.u.iha as BerElement);
                 }
-                RBa a = new RBa();
+                PrivateKeyInfoElement a = new PrivateKeyInfoElement();
                 a.u(y);
                 this.keyAlgorithm = a.M.x.R;
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.113549.1.1.1", false) == 0)
@@ -320,18 +320,18 @@ namespace kwo170n
         /// </summary>
         private void ParseSafeContents(byte[] contents)
         {
-            SetOfElement iihd = new RBH();
-            ((RBH) iihd).u(contents);
-            for (int index = 0; index < ((RBH) iihd).f(); index++)
+            SetOfElement iihd = new SafeContentsElement();
+            ((SafeContentsElement) iihd).u(contents);
+            for (int index = 0; index < ((SafeContentsElement) iihd).f(); index++)
             {
-                RBp rU = (RBp) ((RBH) iihd).L(index);
-                if (rU.R.b is RBM)
+                SafeBagElement rU = (SafeBagElement) ((SafeContentsElement) iihd).L(index);
+                if (rU.R.b is CertBagElement)
                 {
-                    RBM ibm = (RBM) rU.R.b;
+                    CertBagElement ibm = (CertBagElement) rU.R.b;
                     if (Operators.CompareString(ibm.y.R, "1.2.840.113549.1.9.22.1", false) == 0)
                     {
                         RXL iha = new RXL();
-                        iha.u(((RBi) ibm.W.b).t);
+                        iha.u(((CertificateValueElement) ibm.W.b).t);
                         RYS rys2 = new RYS {
                             K = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.21"),
                             H = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.20"),
@@ -340,12 +340,12 @@ namespace kwo170n
                         ROQ.R<object, ArrayList>(this.t, rys2, 697, 730);
                     }
                 }
-                else if (rU.R.b is RBO)
+                else if (rU.R.b is ShroudedKeyBagElement)
                 {
                     RYL yl = new RYL {
                         K = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.21"),
                         x = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.20"),
-                        b = (RBO) rU.R.b
+                        b = (ShroudedKeyBagElement) rU.R.b
                     };
                     ROQ.R<object, ArrayList>(this.keyContainer.e, yl, 281, 378);
                 }
@@ -430,7 +430,7 @@ namespace kwo170n
                 num = 40;
             }
             byte[] r = parameters.u();
-            RBX rbx = new RBX();
+            PbeParametersElement rbx = new PbeParametersElement();
             rbx.u(r);
             RnB iihfb = new RnB();
             iihfb.u(rbx.Q.t);
@@ -485,7 +485,7 @@ namespace kwo170n
         {
             for (int num = 0; num < attributes.v(); num++)
             {
-                RBw rU = (RBw) attributes.r(num);
+                Pkcs12AttributeElement rU = (Pkcs12AttributeElement) attributes.r(num);
                 if (Operators.CompareString(rU.n.R, oid, false) == 0)
                 {
                     BerElement value = (BerElement) rU.i.L(0);
@@ -517,24 +517,24 @@ namespace kwo170n
         /// </summary>
         private void ParsePfx(byte[] storeData)
         {
-            BerElement iihd = new RBS();
-            ((RBS) iihd).u(storeData);
-            SetOfElement iihe = new RBL();
-            if (((RBS) iihd).S.o.b is ROC)
+            BerElement iihd = new PfxElement();
+            ((PfxElement) iihd).u(storeData);
+            SetOfElement iihe = new AuthenticatedSafeElement();
+            if (((PfxElement) iihd).S.o.b is ROC)
             {
-                ((RBL) iihe).u(((ROC) ((RBS) iihd).S.o.b).t);
+                ((AuthenticatedSafeElement) iihe).u(((ROC) ((PfxElement) iihd).S.o.b).t);
             }
             int index = 0;
-            while (index < ((RBL) iihe).f())
+            while (index < ((AuthenticatedSafeElement) iihe).f())
             {
-                ROi rY = (ROi) ((RBL) iihe).L(index);
+                ROi rY = (ROi) ((AuthenticatedSafeElement) iihe).L(index);
                 if (rY.o.b is ROC)
                 {
                     this.ParseSafeContents(((ROC) rY.o.b).t);
                 }
-                else if (rY.o.b is RXM)
+                else if (rY.o.b is CmsEncryptedDataElement)
                 {
-                    RXM ixm = (RXM) rY.o.b;
+                    CmsEncryptedDataElement ixm = (CmsEncryptedDataElement) rY.o.b;
                     object x = ixm.A.K.x.R;
                     object iha = ixm.A.K.iha;
                     byte[] obj4 = this.DecryptWithPasswordFallback(ixm.A.ihb.t, (string) x, (BerElement) iha);

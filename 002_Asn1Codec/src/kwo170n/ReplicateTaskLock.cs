@@ -78,7 +78,7 @@ namespace kwo170n
 			}
 		}
 
-		private static bool Wait(object task, int timeout) { return ROw.d<object>(task, timeout, '̪', 'ͱ'); }
+		private static bool Wait(object task, int timeout) { return VersionNumberElement.d<object>(task, timeout, '̪', 'ͱ'); }
 
 		private static void Signal(object task) { FgZ.M<object>(task, '͵', 787); }
 

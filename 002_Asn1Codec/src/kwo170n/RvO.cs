@@ -993,7 +993,7 @@ namespace kwo170n
         this.localHost = ab != null ? ab : "";
         if (aR.h<string>(this.localHost, 'ũ', 'Č') == 0)
           return;
-        if (ROT.u<string>(ab, ref this.gsi, '\u0080', '°'))
+        if (ContentEncryptionAlgorithmIdentifier.u<string>(ab, ref this.gsi, '\u0080', '°'))
         {
           if (this.grz == 2)
             this.gry = pC.r<IPAddress>(this.gsi, 901, 994) == AddressFamily.InterNetworkV6;
@@ -1134,7 +1134,7 @@ namespace kwo170n
               MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1, 67, 9);
           }
         }
-        else if (ROT.u<string>(this.remoteHost, ref this.gsk, 'ş', 'ů'))
+        else if (ContentEncryptionAlgorithmIdentifier.u<string>(this.remoteHost, ref this.gsk, 'ş', 'ů'))
         {
           if (this.grz == 2)
           {

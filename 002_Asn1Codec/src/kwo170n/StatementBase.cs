@@ -38,7 +38,7 @@ namespace kwo170n
 
 		public long StartTime;
 
-		private RBj.o properties;
+		private AttributeElement.o properties;
 
 		internal nvp TargetConnection;
 
@@ -62,7 +62,7 @@ namespace kwo170n
 
 		protected internal StatementBase()
 		{
-			properties = new RBj.o();
+			properties = new AttributeElement.o();
 			Parameters = new ESp();
 			ExecuteMode = 0;
 		}

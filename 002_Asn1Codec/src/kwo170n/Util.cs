@@ -160,10 +160,10 @@ namespace kwo170n
 			return (String)MAP_OID_DN[id];
 		}
 
-		public static ROF getParsedDN(String name)
+		public static DistinguishedNameSequence getParsedDN(String name)
 		{
-			ROF dn = new ROF();
-			ROk prop = null;
+			DistinguishedNameSequence dn = new DistinguishedNameSequence();
+			AttributeTypeAndValueElement prop = null;
 			Riw sbProp = new Riw();
 			Riw sbValue = new Riw();
 			bool isProperty = true;
@@ -227,13 +227,13 @@ namespace kwo170n
 
 					if (isValue)
 					{
-						prop = new ROk();
+						prop = new AttributeTypeAndValueElement();
 						String oid = getDNOid(sbProp.B());
 						prop.q.R = oid;
 						prop.V.x = getValueType(oid);
 						prop.V.t = Rjk.HW(sbValue.B());
 
-						ROR rdn = new ROR();
+						RelativeDistinguishedNameElement rdn = new RelativeDistinguishedNameElement();
 						rdn.a(prop);
 						dn.a(rdn);
 
@@ -246,18 +246,18 @@ namespace kwo170n
 			return dn;
 		}
 
-		public static String getDNString(ROF dn)
+		public static String getDNString(DistinguishedNameSequence dn)
 		{
 			ArrayList rdns = dn.K;
 			String strDN = "";
 
 			for (int i = 0; i < rdns.Count; i++) 
 			{
-				ROR rdn = (ROR)rdns[i];
+				RelativeDistinguishedNameElement rdn = (RelativeDistinguishedNameElement)rdns[i];
 				ArrayList attrTypeAndValues = rdn.K;
 				for (int j = 0; j < attrTypeAndValues.Count; j++) 
 				{
-					ROk attrValue = (ROk)attrTypeAndValues[j];
+					AttributeTypeAndValueElement attrValue = (AttributeTypeAndValueElement)attrTypeAndValues[j];
 					String prop = attrValue.q.R;
 					String name = "";
 
@@ -976,7 +976,7 @@ namespace kwo170n
 			return data;
 		}
 
-		private static RBa getPrivateKeyInfo(RSAParameters key)
+		private static PrivateKeyInfoElement getPrivateKeyInfo(RSAParameters key)
 		{
 			RMd rsaKey = new RMd();
 			rsaKey.T.H = 0;
@@ -990,7 +990,7 @@ namespace kwo170n
 			rsaKey.b.t = adjust(key.InverseQ);
 			rsaKey.S.gdy = false;
 
-			RBa keyInfo = new RBa();
+			PrivateKeyInfoElement keyInfo = new PrivateKeyInfoElement();
 			keyInfo.igv.H = 0;
 			keyInfo.M.x.R = "1.2.840.113549.1.1.1";
 			keyInfo.y.t = rsaKey.u();
@@ -998,7 +998,7 @@ namespace kwo170n
 			return keyInfo;
 		}
 
-		private static RBa getPrivateKeyInfo(DSAParameters key)
+		private static PrivateKeyInfoElement getPrivateKeyInfo(DSAParameters key)
 		{
 			RMp parameters = new RMp();
 			parameters.U.t = adjust(key.G);
@@ -1007,7 +1007,7 @@ namespace kwo170n
 			RML dsaKey = new RML();
 			dsaKey.t = adjust(key.X);
 
-			RBa keyInfo = new RBa();
+			PrivateKeyInfoElement keyInfo = new PrivateKeyInfoElement();
 			keyInfo.igv.H = 0;
 			keyInfo.M.x.R = "1.2.840.10040.4.1";
 			keyInfo.M.iha = parameters;
@@ -1030,7 +1030,7 @@ namespace kwo170n
 
 			AsymmetricAlgorithm generator = null;
 			Object key = null;
-			RBa privateKeyInfo = null;
+			PrivateKeyInfoElement privateKeyInfo = null;
 			if (Fkj.Q(publicKeyEncryptionOID, "1.2.840.113549.1.1.1", 359, 349))
 			{
 				generator = (AsymmetricAlgorithm)EZd.yo("RSA");
@@ -1048,24 +1048,24 @@ namespace kwo170n
 				key = dsaSpec;
 			}
 
-			RBX pbeParams = new RBX();
+			PbeParametersElement pbeParams = new PbeParametersElement();
 			byte[] salt = (byte[])EZd.yR(8);
 			EZd.yL(salt);
 			pbeParams.Q.t = salt;
 			pbeParams.r.H = 2000;
 
-			RBO shroudedKey = new RBO();
+			ShroudedKeyBagElement shroudedKey = new ShroudedKeyBagElement();
 			shroudedKey.u.x.R = "1.2.840.113549.1.12.1.3";
 			shroudedKey.u.iha = pbeParams;
 			shroudedKey.J.t = pbeEncrypt(privateKeyInfo.u(), "1.2.840.113549.1.12.1.3", pbeParams.Q.t, pbeParams.r.H, sPassword);
 			
-			RBw localKeyId = new RBw();
+			Pkcs12AttributeElement localKeyId = new Pkcs12AttributeElement();
 			localKeyId.n.R = "1.2.840.113549.1.9.21";
 			OctetString keyIdValue = new OctetString();
 			keyIdValue.t = Rjk.cg(16777216);
 			localKeyId.i.a(keyIdValue);
 			
-			RBw friendlyName = new RBw();
+			Pkcs12AttributeElement friendlyName = new Pkcs12AttributeElement();
 			friendlyName.n.R = "1.2.840.113549.1.9.20";
 			String pw = "";
 			Random rand = new Random();
@@ -1078,13 +1078,13 @@ namespace kwo170n
 			nameValue.t = Rjk.BK(pw, "UTF-16BE");
 			friendlyName.i.a(nameValue);
 			
-			RBp bag = new RBp();
+			SafeBagElement bag = new SafeBagElement();
 			bag.Q.R = "1.2.840.113549.1.12.10.1.2";
 			bag.R.b = shroudedKey;
 			bag.G.a(localKeyId);
 			bag.G.a(friendlyName);
 
-			RBH keyContents = new RBH();
+			SafeContentsElement keyContents = new SafeContentsElement();
 			keyContents.a(bag);
 			ROC keyData = new ROC();
 			((BerElement)keyData).t = keyContents.u();
@@ -1095,10 +1095,10 @@ namespace kwo170n
 
 			RXR certificate = createCertificate(key, subject, serialNumber, startOffset, validity, cert, extensions, signerAlgorithm);
 
-			RBi certBag = new RBi();
+			CertificateValueElement certBag = new CertificateValueElement();
 			certBag.t = certificate.u();
 
-			RBH certContents = new RBH();
+			SafeContentsElement certContents = new SafeContentsElement();
 			addCertBag(certContents, localKeyId, certBag);
 
 			if (cert != null)
@@ -1106,7 +1106,7 @@ namespace kwo170n
 				RSS[] chain = (RSS[])cert.B();
 				for (int i = 0; i < chain.Length; i++)
 				{
-					RBi chainItem = new RBi();
+					CertificateValueElement chainItem = new CertificateValueElement();
 					chainItem.t = chain[i].DA();
 					addCertBag(certContents, null, chainItem);
 				}
@@ -1114,7 +1114,7 @@ namespace kwo170n
 			
 			EZd.yL(salt);
 			pbeParams.Q.t = salt;
-			RXM encData = new RXM();
+			CmsEncryptedDataElement encData = new CmsEncryptedDataElement();
 			encData.f.H = 0;
 			((ObjectIdentifierElement)encData.A.R).R = "1.2.840.113549.1.7.1";
 			encData.A.K.x.R = "1.2.840.113549.1.12.1.6";
@@ -1125,11 +1125,11 @@ namespace kwo170n
 			((ObjectIdentifierElement)encInfo.R).R = "1.2.840.113549.1.7.6";
 			encInfo.o.b = encData;
 
-			RBL authSafe = new RBL();
+			AuthenticatedSafeElement authSafe = new AuthenticatedSafeElement();
 			authSafe.a(keyContentInfo);
 			authSafe.a(encInfo);
 			
-			RBv macData = new RBv();
+			MacDataElement macData = new MacDataElement();
 			macData.F.t.x.R = "1.3.14.3.2.26";
 			macData.F.t.iha.L(false);
 
@@ -1139,7 +1139,7 @@ namespace kwo170n
 			((BerElement)macData.F.w).t = computeMac(authSafe.u(), salt, sPassword);
 			macData.A.L(false);
 			
-			RBS pfx = new RBS();
+			PfxElement pfx = new PfxElement();
 			pfx.i.H = 3;
 			((ObjectIdentifierElement)pfx.S.R).R = "1.2.840.113549.1.7.1";
 			pfx.S.o.b = new OctetString(authSafe.u());
@@ -1164,7 +1164,7 @@ namespace kwo170n
 				signatureOID = "1.2.840.10045.4.3.2";
 			}
 
-			ROw version = new ROw();
+			VersionNumberElement version = new VersionNumberElement();
 			version.H = 2;
 			RXR certificate = new RXR();
 			certificate.Q.t.b = version;
@@ -1589,13 +1589,13 @@ namespace kwo170n
 			return data;
 		}
 
-		private static void addCertBag(RBH contentType, RBw attributes, RBi certInfo)
+		private static void addCertBag(SafeContentsElement contentType, Pkcs12AttributeElement attributes, CertificateValueElement certInfo)
 		{
-			RBM secretBag = new RBM();
+			CertBagElement secretBag = new CertBagElement();
 			secretBag.y.R = "1.2.840.113549.1.9.22.1";
 			secretBag.W.b = certInfo;
 
-			RBp bag = new RBp();
+			SafeBagElement bag = new SafeBagElement();
 			bag.Q.R = "1.2.840.113549.1.12.10.1.3";
 			bag.R.b = secretBag;
 
@@ -2740,13 +2740,13 @@ namespace kwo170n
 			return Ret;
 		}
 
-		public static RXu getAttrSequence(ROE attrSet)
+		public static RXu getAttrSequence(AttributeSetElement attrSet)
 		{
 			RXu seq = new RXu();
 			
 			for (int i = 0; i < attrSet.f(); ++i)
 			{
-				RBj attribute = (RBj)attrSet.L(i);
+				AttributeElement attribute = (AttributeElement)attrSet.L(i);
 
 				String oid = attribute.n.R;
 				if (!Fkj.Q(oid, "1.2.840.113549.1.9.14", 293, 287))

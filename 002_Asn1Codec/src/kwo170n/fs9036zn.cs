@@ -1153,11 +1153,11 @@ namespace kwo170n
 
 		protected internal int jbm = 0;
 
-		private RBM.ajf target;
+		private CertBagElement.ajf target;
 
 		internal FRH(FRL packet)
 		{
-			target = new RBM.ajf();
+			target = new CertBagElement.ajf();
 			x = new byte[131072];
 			target.W = packet;
 		}

@@ -178,9 +178,9 @@ namespace kwo170n {
 					Rdj issuer = recipient.j.h.v.K as Rdj;
 					string subject = "";
 					for (int n = 0; n < issuer.v(); n++) {
-						Rdj attributes = ((ROR)issuer.r(n)).K as Rdj;
+						Rdj attributes = ((RelativeDistinguishedNameElement)issuer.r(n)).K as Rdj;
 						for (int s = 0; s < attributes.v(); s++) {
-							ROk attribute = (ROk)attributes.r(s);
+							AttributeTypeAndValueElement attribute = (AttributeTypeAndValueElement)attributes.r(s);
 							string oid = attribute.q.R;
 							string value;
 							// Tag 30 is a BMPString, which holds UTF-16 big-endian text.

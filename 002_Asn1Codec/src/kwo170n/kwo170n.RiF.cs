@@ -52,7 +52,7 @@ namespace kwo170n {
 				// through to the subject and encoding tests instead of matching on one field
 				// alone.
 				if (aR.h<string>(issuer, 'ʠ', '˅') > 0 && aR.h<string>(serialNumber, 'Ţ', 'ć') > 0) {
-					if (Fkj.Q<string, string>(issuer, RXB.G<X509Certificate>(certificate, 49, '\u001D'), 727, 749) && Fkj.Q<string, string>(serialNumber, ROa.i<X509Certificate2>(certificate, 'Ȓ', 616), 611, 601)) {
+					if (Fkj.Q<string, string>(issuer, DigestInfoElement.G<X509Certificate>(certificate, 49, '\u001D'), 727, 749) && Fkj.Q<string, string>(serialNumber, ROa.i<X509Certificate2>(certificate, 'Ȓ', 616), 611, 601)) {
 						match = certificate;
 					}
 				} else if (aR.h<string>(subject, 'ư', 'Ǖ') > 0 && Fkj.Q<string, string>(subject, FQM.R<X509Certificate>(certificate, 156, 154), 599, 621)) {
@@ -75,7 +75,7 @@ namespace kwo170n {
 			info.B(S(match));
 			info.w(X(match));
 			info.O(m(match));
-			info.f(FormatDistinguishedName(RXB.G<X509Certificate>(match, 136, '¤')));
+			info.f(FormatDistinguishedName(DigestInfoElement.G<X509Certificate>(match, 136, '¤')));
 			info.S(P(match));
 			info.i(v(match));
 			info.N(execmodel.JoiningRowCache.h<AsymmetricAlgorithm>(aw.R<PublicKey>(ERZ.F<X509Certificate2>(match, 'ƶ', 474), 'À', 'Ã'), 235, '\u009E'));
@@ -187,7 +187,7 @@ namespace kwo170n {
 					privateKey.x.t = new Asn1Codec.BigNumber(1, parameters.DQ).ys();
 					privateKey.b.t = new Asn1Codec.BigNumber(1, parameters.InverseQ).ys();
 					privateKey.S.gdy = false;
-					RBa keyInfo = new RBa();
+					PrivateKeyInfoElement keyInfo = new PrivateKeyInfoElement();
 					keyInfo.igv.H = 0;
 					keyInfo.M.x.R = "1.2.840.113549.1.1.1";
 					keyInfo.y.t = privateKey.u();
@@ -202,7 +202,7 @@ namespace kwo170n {
 					domainParameters.U.t = new Asn1Codec.BigNumber(1, parameters.G).ys();
 					RML privateValue = new RML();
 					privateValue.t = new Asn1Codec.BigNumber(1, parameters.X).ys();
-					RBa keyInfo = new RBa();
+					PrivateKeyInfoElement keyInfo = new PrivateKeyInfoElement();
 					keyInfo.igv.H = 0;
 					keyInfo.M.x.R = "1.2.840.10040.4.1";
 					// The parameters field is marked present before the domain parameters are
@@ -451,7 +451,7 @@ namespace kwo170n {
 		private void AddIssuerChain(X509Certificate2 certificate, Rdj chain)
 		{
 			string subject = FQM.R<X509Certificate>(certificate, 827, 829);
-			string issuer = RXB.G<X509Certificate>(certificate, 871, '͋');
+			string issuer = DigestInfoElement.G<X509Certificate>(certificate, 871, '͋');
 			// A self-signed certificate ends the chain, which also ends the recursion.
 			if (Fkj.Q<string, string>(subject, issuer, 409, 419)) {
 				return;
@@ -601,7 +601,7 @@ namespace kwo170n {
 			certificate.Q.ihe.T = request.F.E.T;
 			certificate.T.x.R = certificate.Q.j.x.R;
 			SetOfElement attributes = request.F.a;
-			ROE extensionRequest = attributes as ROE;
+			AttributeSetElement extensionRequest = attributes as AttributeSetElement;
 			if (extensionRequest != null && extensionRequest.f() > 0) {
 				certificate.Q.ihf.gdy = true;
 				RXu extensions = (RXu)RSv.Pf(extensionRequest);

@@ -75,7 +75,7 @@ namespace kwo170n {
             }
 
             public override void Write(byte[] buffer, int offset, int count) {
-                RMF.p<Stream>(this.inner, buffer, offset, count, 70, 94);
+                PrivateKeyAlgorithmIdentifier.p<Stream>(this.inner, buffer, offset, count, 70, 94);
             }
 
             public override void WriteByte(byte value) {

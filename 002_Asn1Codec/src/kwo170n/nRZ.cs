@@ -27,7 +27,7 @@ internal sealed class nRZ : nEd {
       } catch (Exception) {
         if (FQZ.x<string>(name, '¾', 165)) {
           try {
-            return LoadConnectorAssembly(RBZ.w<string>(name, 827, '̳') as Assembly);
+            return LoadConnectorAssembly(AttributeTypeIdentifier.w<string>(name, 827, '̳') as Assembly);
           } catch {
           }
         }

@@ -12,7 +12,7 @@ namespace kwo170n
 
 		private IObjectTreeNode parent;
 		private string separator;
-		private RBL.ajb state;
+		private AuthenticatedSafeElement.ajb state;
 
 		/// <summary>
 		/// Starts with no writer; Connect opens the log file, and until then WriteToLog drops every
@@ -20,7 +20,7 @@ namespace kwo170n
 		/// </summary>
 		public nTE(nvp nvpVarinitParent)
 		{
-			this.state = new RBL.ajb();
+			this.state = new AuthenticatedSafeElement.ajb();
 
 			object columns = new nn<string, nwg>();
 			this.state.Y = (nn<string, nwg>)columns;

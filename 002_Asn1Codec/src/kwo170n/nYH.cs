@@ -83,7 +83,7 @@ namespace kwo170n
 
 		public void xc(byte[] b, int c, int e)
 		{
-			RMF.p<Stream>(_output.eaw, b, c, e, 402, 394);
+			PrivateKeyAlgorithmIdentifier.p<Stream>(_output.eaw, b, c, e, 402, 394);
 		}
 
 		public void Un(long b)

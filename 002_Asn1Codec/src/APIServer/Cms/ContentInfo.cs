@@ -62,7 +62,7 @@ namespace APIServer.Cms
                     }
                     else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.2", 707, 761))
                     {
-                        offset = content.ReadInner(data, offset, new RXa(contentStream));
+                        offset = content.ReadInner(data, offset, new CmsSignedDataElement(contentStream));
                     }
                     else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.1", 1007, 981))
                     {
@@ -74,7 +74,7 @@ namespace APIServer.Cms
                     }
                     else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.6", 864, 858))
                     {
-                        offset = content.ReadInner(data, offset, new RXM());
+                        offset = content.ReadInner(data, offset, new CmsEncryptedDataElement());
                     }
                     else
                     {

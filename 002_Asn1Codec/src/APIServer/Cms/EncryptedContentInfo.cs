@@ -7,7 +7,7 @@ namespace APIServer.Cms
 
         internal ContentType contentType = new ContentType();
 
-        internal ROT contentEncryptionAlgorithm = new ROT();
+        internal ContentEncryptionAlgorithmIdentifier contentEncryptionAlgorithm = new ContentEncryptionAlgorithmIdentifier();
 
         public EncryptedContentInfo()
         {

@@ -7,22 +7,22 @@ namespace APIServer.Cms
     {
         internal VersionNumber version;
 
-        internal ROS issuerAndSerialNumber;
+        internal IssuerAndSerialNumberElement issuerAndSerialNumber;
 
         internal SubjectKeyIdentifier subjectKeyIdentifier;
 
-        internal ROp keyEncryptionAlgorithm;
+        internal KeyEncryptionAlgorithmIdentifier keyEncryptionAlgorithm;
 
-        internal ROj encryptedKey;
+        internal EncryptedKeyElement encryptedKey;
 
         public KeyTransRecipientInfo()
         {
             x = 48;
             version = new VersionNumber();
-            issuerAndSerialNumber = new ROS();
+            issuerAndSerialNumber = new IssuerAndSerialNumberElement();
             subjectKeyIdentifier = new SubjectKeyIdentifier();
-            keyEncryptionAlgorithm = new ROp();
-            encryptedKey = new ROj();
+            keyEncryptionAlgorithm = new KeyEncryptionAlgorithmIdentifier();
+            encryptedKey = new EncryptedKeyElement();
         }
 
         public override void GF(RdF output)

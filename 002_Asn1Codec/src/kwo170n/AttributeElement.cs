@@ -1,0 +1,74 @@
+#pragma warning disable
+
+using System.Data.SqlClient;
+using System.Management;
+using System.Resources;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Web;
+using System.Windows.Forms;
+using MelmeTro;
+
+namespace kwo170n
+{
+   /// <summary>
+   /// A SEQUENCE of n and then i, with no optional fields.
+   /// </summary>
+   internal class AttributeElement : BerElement
+   {
+      internal AttributeTypeIdentifier n = new AttributeTypeIdentifier();
+
+      internal ElementSet i = new ElementSet();
+
+      public AttributeElement()
+      {
+         x = 48;
+      }
+
+      public override void GF(RdF output)
+      {
+         object content = new RdF();
+         n.GF(content as RdF);
+         i.GF(content as RdF);
+         (content as RdF).ta();
+         output.HY((content as RdF).Jt());
+      }
+
+      protected internal override int Yc(byte[] data, int offset)
+      {
+         // If n fails, i is not read and the offset after n is returned.
+         offset = n.Ye(data, offset);
+         int result;
+         bool flag = n.P;
+         if (!flag)
+         {
+            result = offset;
+         }
+         else
+         {
+            offset = i.Ye(data, offset);
+            flag = i.P;
+            if (!flag)
+            {
+               result = offset;
+            }
+            else
+            {
+               offset = E(data, offset);
+               result = offset;
+            }
+         }
+
+         return result;
+      }
+
+      internal sealed class o
+      {
+         internal nn<string, object> e;
+
+         internal o()
+         {
+         }
+      }
+   }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Security.Cryptography;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// SET whose entries must all be AttributeElement; decoded entries are created as AttributeElement too.
+    /// </summary>
+    internal sealed class AttributeSetElement : SetOfElement
+    {
+        public AttributeSetElement()
+        {
+			x = 49;
+        }
+        //
+        public override void GF(RdF b)
+        {
+            RdF c = new RdF();
+            for (int e = 0; e < K.v(); e++)
+            {
+                if (!(K.r(e) is AttributeElement))
+                {
+                    throw new RjR(222, "Type validation error in SetOfAttributeValues.");
+                }
+                ((AttributeElement)K.r(e)).GF(c);
+            }
+            //
+            c.Hc(x);
+            b.HY(c.Jt());
+        }
+        //
+        protected internal override BerElement jF()
+        {
+            BerElement n = new AttributeElement();
+            return n;
+        }
+    }
+}

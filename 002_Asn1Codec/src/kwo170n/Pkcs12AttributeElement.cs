@@ -1,0 +1,23 @@
+#pragma warning disable
+
+using System.Data.SqlClient;
+using System.Management;
+using System.Resources;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Web;
+using System.Windows.Forms;
+using MelmeTro;
+
+namespace kwo170n
+{
+   /// <summary>
+   /// Adds nothing to AttributeElement, so it parses the same way.
+   /// </summary>
+   internal sealed class Pkcs12AttributeElement : AttributeElement
+   {
+      public Pkcs12AttributeElement()
+      {
+      }
+   }
+}

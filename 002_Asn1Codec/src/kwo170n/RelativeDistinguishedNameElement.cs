@@ -1,0 +1,41 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using StringBuilder = System.Text.StringBuilder;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// One distinguished name component: a SET of AttributeTypeAndValueElement type and value pairs.
+    /// </summary>
+    internal sealed class RelativeDistinguishedNameElement : SetOfElement
+    {
+        public RelativeDistinguishedNameElement()
+        {
+			x = 49;
+        }
+        //
+        public override void GF(RdF b)
+        {
+            RdF c = new RdF();
+            for (int e = 0; e < K.v(); e++)
+            {
+                if (!(K.r(e) is AttributeTypeAndValueElement))
+                {
+                    throw new RjR(222, "Type validation error in RDNSequence.");
+                }
+                ((AttributeTypeAndValueElement)K.r(e)).GF(c);
+            }
+            c.Hc(x);
+            b.HY(c.Jt());
+        }
+        //
+        protected internal override BerElement jF()
+        {
+            BerElement n = new AttributeTypeAndValueElement();
+            return n;
+        }
+    }
+}
