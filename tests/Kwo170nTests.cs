@@ -367,7 +367,7 @@ namespace MelmeTro.Tests
       written.contentType.R = "1.2.3.4";
       written.content.inner = new kwo170n.OctetString { t = new byte[] { 1 } };
       var error = Assert.ThrowsAny<Exception>(() => new APIServer.Cms.ContentInfo(new ContentSink()).u(written.u()));
-      Assert.Equal(224, kwo170n.RjR.u(error));
+      Assert.Equal(224, kwo170n.CodedException.u(error));
       Assert.Contains("1.2.3.4", error.Message);
     }
   

@@ -54,7 +54,7 @@ namespace WelviVel
                 component.bs("");
                 component.Ym("");
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -84,7 +84,7 @@ namespace WelviVel
             {
                 component.YJ(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -101,7 +101,7 @@ namespace WelviVel
             {
                 component.Yf(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -136,10 +136,10 @@ namespace WelviVel
                     case 6:
                         return "OAUTH";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'Ȅ', 596));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'Ȅ', 596));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -151,7 +151,7 @@ namespace WelviVel
             {
                 component.YX(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -163,7 +163,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 1014, 'ϋ');
@@ -212,9 +212,9 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '͝', 875));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '͝', 875));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -231,7 +231,7 @@ namespace WelviVel
             {
                 component.Ft(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -248,7 +248,7 @@ namespace WelviVel
             {
                 component.bz(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -300,7 +300,7 @@ namespace WelviVel
             {
                 ((RHS)MM.E<System.Collections.ArrayList>(component.El(), b, 705, 719)).H(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -327,9 +327,9 @@ namespace WelviVel
             {
                 ((RHS)MM.E<System.Collections.ArrayList>(component.El(), b, 459, 453)).O(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -379,9 +379,9 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 821, 827)).jU(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -396,7 +396,7 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 271, 257)).a(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -408,9 +408,9 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 505, 503)).i((c != null) ? (byte[])ndF.T<System.Array>(c, 'ϯ', 'ϕ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -420,7 +420,7 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 958, 944)).i(Rjk.S(c, e, l));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -432,9 +432,9 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 647, 649)).i(Rjk.HP(c));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -449,9 +449,9 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 105, 103)).L((RdX)c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -466,9 +466,9 @@ namespace WelviVel
             {
                 ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 577, 591)).jW(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -478,9 +478,9 @@ namespace WelviVel
             {
                 component.Fe(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -490,7 +490,7 @@ namespace WelviVel
             {
                 component.Fe(new RLg());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -507,7 +507,7 @@ namespace WelviVel
             {
                 component.mN().w(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -536,12 +536,12 @@ namespace WelviVel
                     case 3:
                         return "SOCKS5";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ʀ', 720));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ʀ', 720));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -551,7 +551,7 @@ namespace WelviVel
             {
                 component.mN().v(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -563,7 +563,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 258, 'Ŀ');
@@ -594,9 +594,9 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -613,7 +613,7 @@ namespace WelviVel
             {
                 component.mN().u(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -630,7 +630,7 @@ namespace WelviVel
             {
                 component.mN().X(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -648,7 +648,7 @@ namespace WelviVel
             {
                 component.mN().S(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -665,7 +665,7 @@ namespace WelviVel
             {
                 component.mN().g(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -692,12 +692,12 @@ namespace WelviVel
                     case 2:
                         return "SAME_SCHEME";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ͦ', 822));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ͦ', 822));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -707,7 +707,7 @@ namespace WelviVel
             {
                 component.pJ(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -719,7 +719,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 441, 'Ƅ');
@@ -744,9 +744,9 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -788,7 +788,7 @@ namespace WelviVel
             {
                 ((RLd)MM.E<System.Collections.ArrayList>(component.f(), b, 770, 780)).jU(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -805,7 +805,7 @@ namespace WelviVel
             {
                 ((RLd)MM.E<System.Collections.ArrayList>(component.f(), b, 53, 59)).jW(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -822,7 +822,7 @@ namespace WelviVel
             {
                 ((RLd)MM.E<System.Collections.ArrayList>(component.f(), b, 366, 352)).Q(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -839,7 +839,7 @@ namespace WelviVel
             {
                 component.pE(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -861,9 +861,9 @@ namespace WelviVel
             {
                 component.T(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -878,7 +878,7 @@ namespace WelviVel
             {
                 component.dn(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -895,7 +895,7 @@ namespace WelviVel
             {
                 component.pm(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -917,9 +917,9 @@ namespace WelviVel
             {
                 ((RLj)MM.E<System.Collections.ArrayList>(component.EE(), b, 603, 597)).T(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -934,9 +934,9 @@ namespace WelviVel
             {
                 ((RLj)MM.E<System.Collections.ArrayList>(component.EE(), b, 288, 302)).f(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -951,9 +951,9 @@ namespace WelviVel
             {
                 component.Yi(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -963,9 +963,9 @@ namespace WelviVel
             {
                 component.bJ(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -975,9 +975,9 @@ namespace WelviVel
             {
                 component.bJ(new RjL());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -987,7 +987,7 @@ namespace WelviVel
             {
                 component.bJ(new RjL(b, c));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -999,7 +999,7 @@ namespace WelviVel
             {
                 component.bJ(new RjL(b, c, e, l));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1032,12 +1032,12 @@ namespace WelviVel
                     case 5:
                         return "NEGOTIATE";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ǧ', 439));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ǧ', 439));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -1047,7 +1047,7 @@ namespace WelviVel
             {
                 component.KK().B(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1059,7 +1059,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 84, 'i');
@@ -1104,11 +1104,11 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '£', 149));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '£', 149));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -1123,9 +1123,9 @@ namespace WelviVel
             {
                 component.KK().K(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -1140,7 +1140,7 @@ namespace WelviVel
             {
                 component.KK().u(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1158,9 +1158,9 @@ namespace WelviVel
             {
                 component.KK().v(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -1175,7 +1175,7 @@ namespace WelviVel
             {
                 component.KK().J(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1204,10 +1204,10 @@ namespace WelviVel
                     case 3:
                         return "TUNNEL";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'X', 8));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'X', 8));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1219,7 +1219,7 @@ namespace WelviVel
             {
                 component.KK().N(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1231,7 +1231,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 618, 'ɗ');
@@ -1262,11 +1262,11 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -1281,9 +1281,9 @@ namespace WelviVel
             {
                 component.KK().C(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1298,7 +1298,7 @@ namespace WelviVel
             {
                 component.pr(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1310,7 +1310,7 @@ namespace WelviVel
             {
                 component.YN(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1322,7 +1322,7 @@ namespace WelviVel
             {
                 component.YN(new RSS());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1334,7 +1334,7 @@ namespace WelviVel
             {
                 component.YN(new RSS(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1346,9 +1346,9 @@ namespace WelviVel
             {
                 component.YN(new RSS(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1358,9 +1358,9 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, c));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1370,7 +1370,7 @@ namespace WelviVel
             {
                 component.YN(new RSS((b != null) ? (byte[])ndF.T<System.Array>(b, 'ϣ', 'ϙ') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1382,9 +1382,9 @@ namespace WelviVel
             {
                 component.YN(new RSS((b != null) ? (byte[])ndF.T<System.Array>(b, 'ƹ', 'ƃ') : null, c));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1394,9 +1394,9 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, c, e, l));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1406,7 +1406,7 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, c, e, l, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1418,9 +1418,9 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, c, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'ì', 'Ö') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1430,7 +1430,7 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, c, e, (l != null) ? (byte[])ndF.T<System.Array>(l, '®', '\u0094') : null, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1442,7 +1442,7 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, 'ʤ', 'ʞ') : null, e, l));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1454,7 +1454,7 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, 'ϱ', 'ϋ') : null, e, l, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1466,9 +1466,9 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, 'ˠ', '˚') : null, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'Ǟ', 'Ǥ') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1478,7 +1478,7 @@ namespace WelviVel
             {
                 component.YN(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, 'ȱ', 'ȋ') : null, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'ȼ', 'Ȇ') : null, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1500,7 +1500,7 @@ namespace WelviVel
             {
                 component.mT().a((b != null) ? (byte[])ndF.T<System.Array>(b, 'σ', 'Ϲ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1512,7 +1512,7 @@ namespace WelviVel
             {
                 component.mT().a(Rjk.S(b, c, e));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1524,9 +1524,9 @@ namespace WelviVel
             {
                 component.mT().a(Rjk.HP(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1546,7 +1546,7 @@ namespace WelviVel
             {
                 component.mT().r(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1593,7 +1593,7 @@ namespace WelviVel
             {
                 component.mT().L(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1625,9 +1625,9 @@ namespace WelviVel
             {
                 component.mT().O((b != null) ? (byte[])ndF.T<System.Array>(b, 'ˋ', '˱') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1637,9 +1637,9 @@ namespace WelviVel
             {
                 component.mT().O(Rjk.S(b, c, e));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1649,9 +1649,9 @@ namespace WelviVel
             {
                 component.mT().O(Rjk.HP(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1666,9 +1666,9 @@ namespace WelviVel
             {
                 component.mT().g(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1722,12 +1722,12 @@ namespace WelviVel
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ó', 163));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ó', 163));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -1737,7 +1737,7 @@ namespace WelviVel
             {
                 component.mT().H(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1749,7 +1749,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 879, '͒');
@@ -1842,11 +1842,11 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", 'ǋ', 509));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", 'ǋ', 509));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1861,7 +1861,7 @@ namespace WelviVel
             {
                 component.mT().J(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1898,9 +1898,9 @@ namespace WelviVel
             {
                 component.mT().Z(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1915,9 +1915,9 @@ namespace WelviVel
             {
                 component.mT().HK(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1932,9 +1932,9 @@ namespace WelviVel
             {
                 component.dW(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1944,9 +1944,9 @@ namespace WelviVel
             {
                 component.dW(new RSS());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1956,7 +1956,7 @@ namespace WelviVel
             {
                 component.dW(new RSS(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1968,7 +1968,7 @@ namespace WelviVel
             {
                 component.dW(new RSS(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1980,9 +1980,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, c));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -1992,7 +1992,7 @@ namespace WelviVel
             {
                 component.dW(new RSS((b != null) ? (byte[])ndF.T<System.Array>(b, 'μ', 'Ά') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2004,7 +2004,7 @@ namespace WelviVel
             {
                 component.dW(new RSS((b != null) ? (byte[])ndF.T<System.Array>(b, 'ɾ', 'Ʉ') : null, c));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2016,9 +2016,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, c, e, l));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2028,7 +2028,7 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, c, e, l, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2040,9 +2040,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, c, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'ζ', 'Ό') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2052,9 +2052,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, c, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'ƶ', 'ƌ') : null, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2064,9 +2064,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, 'ī', 'đ') : null, e, l));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2076,7 +2076,7 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, '\\', 'f') : null, e, l, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2088,9 +2088,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, 'Ș', 'Ȣ') : null, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'Ɖ', 'Ƴ') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2100,9 +2100,9 @@ namespace WelviVel
             {
                 component.dW(new RSS(b, (c != null) ? (byte[])ndF.T<System.Array>(c, '%', '\u001F') : null, e, (l != null) ? (byte[])ndF.T<System.Array>(l, 'j', 'P') : null, n));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2122,9 +2122,9 @@ namespace WelviVel
             {
                 component.bW().a((b != null) ? (byte[])ndF.T<System.Array>(b, 'ń', 'ž') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2134,7 +2134,7 @@ namespace WelviVel
             {
                 component.bW().a(Rjk.S(b, c, e));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2146,9 +2146,9 @@ namespace WelviVel
             {
                 component.bW().a(Rjk.HP(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2168,7 +2168,7 @@ namespace WelviVel
             {
                 component.bW().r(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2215,7 +2215,7 @@ namespace WelviVel
             {
                 component.bW().L(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2247,9 +2247,9 @@ namespace WelviVel
             {
                 component.bW().O((b != null) ? (byte[])ndF.T<System.Array>(b, 'Ġ', 'Ě') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2259,9 +2259,9 @@ namespace WelviVel
             {
                 component.bW().O(Rjk.S(b, c, e));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2271,9 +2271,9 @@ namespace WelviVel
             {
                 component.bW().O(Rjk.HP(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2288,7 +2288,7 @@ namespace WelviVel
             {
                 component.bW().g(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2345,10 +2345,10 @@ namespace WelviVel
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ˬ', 700));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ˬ', 700));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2360,7 +2360,7 @@ namespace WelviVel
             {
                 component.bW().H(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2372,7 +2372,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 104, 'U');
@@ -2465,11 +2465,11 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '˧', 721));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '˧', 721));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2484,7 +2484,7 @@ namespace WelviVel
             {
                 component.bW().J(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2521,9 +2521,9 @@ namespace WelviVel
             {
                 component.bW().Z(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2538,7 +2538,7 @@ namespace WelviVel
             {
                 component.bW().HK(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2565,9 +2565,9 @@ namespace WelviVel
             {
                 component.mj().a((b != null) ? (byte[])ndF.T<System.Array>(b, 'ʫ', 'ʑ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2577,7 +2577,7 @@ namespace WelviVel
             {
                 component.mj().a(Rjk.S(b, c, e));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2589,7 +2589,7 @@ namespace WelviVel
             {
                 component.mj().a(Rjk.HP(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2611,9 +2611,9 @@ namespace WelviVel
             {
                 component.mj().r(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -2658,7 +2658,7 @@ namespace WelviVel
             {
                 component.mj().L(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2690,7 +2690,7 @@ namespace WelviVel
             {
                 component.mj().O((b != null) ? (byte[])ndF.T<System.Array>(b, 'x', 'B') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2702,7 +2702,7 @@ namespace WelviVel
             {
                 component.mj().O(Rjk.S(b, c, e));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2714,9 +2714,9 @@ namespace WelviVel
             {
                 component.mj().O(Rjk.HP(b));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2731,9 +2731,9 @@ namespace WelviVel
             {
                 component.mj().g(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2788,12 +2788,12 @@ namespace WelviVel
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", '\u001B', 75));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", '\u001B', 75));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2803,7 +2803,7 @@ namespace WelviVel
             {
                 component.mj().H(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2815,7 +2815,7 @@ namespace WelviVel
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string text = EdE.F<string>(b, 619, 'ɖ');
@@ -2908,11 +2908,11 @@ namespace WelviVel
                     }
                 }
 
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '§', 145));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", '§', 145));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2927,7 +2927,7 @@ namespace WelviVel
             {
                 component.mj().J(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2964,9 +2964,9 @@ namespace WelviVel
             {
                 component.mj().Z(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -2981,9 +2981,9 @@ namespace WelviVel
             {
                 component.mj().HK(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -3008,7 +3008,7 @@ namespace WelviVel
             {
                 component.de(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3030,9 +3030,9 @@ namespace WelviVel
             {
                 component.UE(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -3052,7 +3052,7 @@ namespace WelviVel
             {
                 component.bs(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3069,7 +3069,7 @@ namespace WelviVel
             {
                 component.Ym(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3081,9 +3081,9 @@ namespace WelviVel
             {
                 component.v(b, c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -3093,7 +3093,7 @@ namespace WelviVel
             {
                 component.L(b, c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3105,9 +3105,9 @@ namespace WelviVel
             {
                 component.S(b, c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -3117,9 +3117,9 @@ namespace WelviVel
             {
                 return (string)((Rdd)component).m(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -3129,9 +3129,9 @@ namespace WelviVel
             {
                 component.tP();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB((RjR)ex);
+                throw new FpB((CodedException)ex);
             }
         }
 
@@ -3141,7 +3141,7 @@ namespace WelviVel
             {
                 component.K();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3153,7 +3153,7 @@ namespace WelviVel
             {
                 component.bp();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3165,7 +3165,7 @@ namespace WelviVel
             {
                 component.m();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3177,7 +3177,7 @@ namespace WelviVel
             {
                 component.S(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }

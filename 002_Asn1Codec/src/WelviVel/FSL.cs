@@ -268,7 +268,7 @@ namespace WelviVel
                     }
                     catch (Exception ex)
                     {
-                        throw new RjR(ex);
+                        throw new CodedException(ex);
                     }
                 }
                 finally
@@ -284,10 +284,10 @@ namespace WelviVel
             {
                 this.OpenArchive();
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
-            // Returns false when the archive cannot be opened, because the RjR thrown by
+            // Returns false when the archive cannot be opened, because the CodedException thrown by
             // OpenArchive is swallowed here.
             return ((this.state.g == null) ? false : this.state.g.u());
         }
@@ -317,7 +317,7 @@ namespace WelviVel
                     }
                     this.jad = true;
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     if (this.state.g != null)
                     {
@@ -618,7 +618,7 @@ namespace WelviVel
                     catch (Exception)
                     {
                     }
-                    throw new RjR(ex);
+                    throw new CodedException(ex);
                 }
                 // Opening an archive restarts disk numbering at 0.
                 this.state.E = 0;

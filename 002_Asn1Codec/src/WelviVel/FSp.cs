@@ -55,7 +55,7 @@ namespace WelviVel
             }
             catch (IOException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -69,7 +69,7 @@ namespace WelviVel
             }
             catch (IOException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             return (byte[]) nap.A<MemoryStream>(this.streams.S, 304, '\u0157');
         }
@@ -109,7 +109,7 @@ namespace WelviVel
             }
             catch (IOException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -121,7 +121,7 @@ namespace WelviVel
             }
             catch (IOException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -140,7 +140,7 @@ namespace WelviVel
             }
             catch (IOException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 

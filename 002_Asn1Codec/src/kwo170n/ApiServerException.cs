@@ -2,9 +2,9 @@ namespace kwo170n {
     using System.Runtime.CompilerServices;
 
     /// <summary>
-    /// Sealed error type; code and message, plus any inner exception, pass unchanged to RjR.
+    /// Sealed error type; code and message, plus any inner exception, pass unchanged to CodedException.
     /// </summary>
-    internal sealed class ApiServerException : RjR {
+    internal sealed class ApiServerException : CodedException {
         internal ApiServerException(int code, string message) : base(code, message) {
         }
         /// <summary>

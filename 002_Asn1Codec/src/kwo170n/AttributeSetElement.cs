@@ -20,7 +20,7 @@ namespace kwo170n
             {
                 if (!(K.r(e) is AttributeElement))
                 {
-                    throw new RjR(222, "Type validation error in SetOfAttributeValues.");
+                    throw new CodedException(222, "Type validation error in SetOfAttributeValues.");
                 }
                 ((AttributeElement)K.r(e)).GF(c);
             }

@@ -34,7 +34,7 @@ namespace kwo170n
             bool valid = K.r(index) is ContentInfo;
             if (!valid)
             {
-               throw new RjR(222, "Type validation error in ContentInfos.");
+               throw new CodedException(222, "Type validation error in ContentInfos.");
             }
 
             (K.r(index) as ContentInfo).GF(content as RdF);

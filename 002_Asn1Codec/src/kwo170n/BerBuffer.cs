@@ -221,7 +221,7 @@ namespace kwo170n
                     result = false;
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 if (error.T() == x)
                 {
@@ -261,7 +261,7 @@ namespace kwo170n
             ReadHeader();
             if ((position + this.length) > data.Length)
             {
-                throw new RjR(x, "No more data.");
+                throw new CodedException(x, "No more data.");
             }
             var trimmed = new byte[this.length];
             Array.Copy(data, position, trimmed, 0, this.length);
@@ -339,7 +339,7 @@ namespace kwo170n
                 }
                 return (new RdF(bytes, tag));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 if (error.T() != errorCode)
                 {
@@ -375,7 +375,7 @@ namespace kwo170n
                 {
                     if (ReadByte() != 0)
                     {
-                        throw new RjR(446, "Error decoding.");
+                        throw new CodedException(446, "Error decoding.");
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace kwo170n
             // The result is masked to 32 bits, so 00 FF FF FF FF gives 4294967295.
             if (this.length > 5 || (this.length == 5 && first != 0))
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
             var value = ((first & 0x80) != 0) ? -1 : 0;
             for (int i = 0; i < this.length; i++)
@@ -433,7 +433,7 @@ namespace kwo170n
             // 64-bit value.
             if (this.length > 9 || (this.length == 9 && first != 0))
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
             var value = ((first & 0x80) != 0) ? -1L : 0L;
             for (int i = 0; i < this.length; i++)
@@ -465,7 +465,7 @@ namespace kwo170n
                 var bytes = ReadOctetString();
                 return bytes;
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 if (error.T() != errorCode)
                 {
@@ -503,7 +503,7 @@ namespace kwo170n
         {
             if (!(AtEnd()))
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
             if (insideIndefinite)
             {
@@ -527,7 +527,7 @@ namespace kwo170n
             {
                 if ((position + this.length) > data.Length)
                 {
-                    throw new RjR(x, "No more data.");
+                    throw new CodedException(x, "No more data.");
                 }
                 var bytes = new byte[this.length];
                 Array.Copy(data, position, bytes, 0, this.length);
@@ -536,7 +536,7 @@ namespace kwo170n
             }
             if ((tag & 0x20) == 0)
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
             // Assumes the tag and the 0x80 length byte took exactly two bytes, which holds because
             // only single-byte tags are accepted.
@@ -556,7 +556,7 @@ namespace kwo170n
             var bytes = GetBytesAt(index);
             if (bytes.Length != 4)
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
             return string.Concat(new object[] { bytes[0] & 0xFF, ".", bytes[1] & 0xFF, ".", bytes[2] & 0xFF, ".", bytes[3] & 0xFF });
         }
@@ -570,7 +570,7 @@ namespace kwo170n
             var bytes = ReadOctetString();
             if (this.length == 0 || bytes[0] > 7)
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
 
 
@@ -616,7 +616,7 @@ namespace kwo170n
                     // shift would lose them, so longer subidentifiers are rejected.
                     if ((value & 0xFE000000L) != 0)
                     {
-                        throw new RjR(446, "Error decoding: subidentifier too long.");
+                        throw new CodedException(446, "Error decoding: subidentifier too long.");
                     }
                     value = (value << 7) + (current & ~0x80);
                     --remaining;
@@ -626,7 +626,7 @@ namespace kwo170n
                 // decoded.
                 if (count == 0xFF)
                 {
-                    throw new RjR(446, "Error decoding: MaxObjID value (" + 0xFF + ") has been reached.");
+                    throw new CodedException(446, "Error decoding: MaxObjID value (" + 0xFF + ") has been reached.");
                 }
                 parts[count++] = value;
             }
@@ -655,7 +655,7 @@ namespace kwo170n
 
             if (this.length != 0)
             {
-                throw new RjR(446, "Error decoding: malformed NULL.");
+                throw new CodedException(446, "Error decoding: malformed NULL.");
             }
         }
 
@@ -677,7 +677,7 @@ namespace kwo170n
             {
                 return Peek();
             }
-            catch (RjR)
+            catch (CodedException)
             {
                 return -1;
             }
@@ -692,7 +692,7 @@ namespace kwo170n
             tag = ReadByte();
             if ((tag & 0x1F) == 0x1F)
             {
-                throw new RjR(305, "Unsupported version.");
+                throw new CodedException(305, "Unsupported version.");
             }
             ReadLength();
         }
@@ -723,7 +723,7 @@ namespace kwo170n
                 // negative and is caught below.
                 if (first > 4)
                 {
-                    throw new RjR(446, "Error decoding.");
+                    throw new CodedException(446, "Error decoding.");
                 }
                 this.length = 0;
                 for (int i = 0; i < first; i++)
@@ -738,7 +738,7 @@ namespace kwo170n
             }
             if (this.length < 0)
             {
-                throw new RjR(446, "Error decoding.");
+                throw new CodedException(446, "Error decoding.");
             }
         }
 
@@ -752,7 +752,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(x, "No more data.");
+                throw new CodedException(x, "No more data.");
             }
             return value;
         }
@@ -772,7 +772,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(x, "No more data.");
+                throw new CodedException(x, "No more data.");
             }
             return value;
         }
@@ -869,7 +869,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -881,7 +881,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -914,7 +914,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -1002,7 +1002,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
 
 
@@ -1045,7 +1045,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
             // The pad byte counts toward the length but not toward the shifted-out bytes, so size
             // is reduced by one before the loop.
@@ -1087,7 +1087,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
             if (padded)
             {
@@ -1108,7 +1108,7 @@ namespace kwo170n
         {
             if (bytes == null)
             {
-                throw new RjR(T, "Error encoding.");
+                throw new CodedException(T, "Error encoding.");
             }
             try
             {
@@ -1117,7 +1117,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -1130,7 +1130,7 @@ namespace kwo170n
         {
             if (bytes == null)
             {
-                throw new RjR(T, "Error encoding.");
+                throw new CodedException(T, "Error encoding.");
             }
             // A leading 00 is added only for arrays of two or more bytes whose first byte is 0x80
             // or above. A single byte such as 0x80 is written as is.
@@ -1146,7 +1146,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -1158,7 +1158,7 @@ namespace kwo170n
         {
             if (bytes == null || bytes.Length == 0)
             {
-                throw new RjR(T, "Error encoding.");
+                throw new CodedException(T, "Error encoding.");
             }
             var padded = new byte[bytes.Length + 1];
             padded[0] = 0;
@@ -1170,7 +1170,7 @@ namespace kwo170n
         {
             if (bytes == null || bytes.Length == 0 || bytes[0] > 7)
             {
-                throw new RjR(T, "Error encoding.");
+                throw new CodedException(T, "Error encoding.");
             }
             O(bytes, tagValue);
         }
@@ -1183,7 +1183,7 @@ namespace kwo170n
             }
             catch (Asn1Codec.UnknownHostException)
             {
-                throw new RjR(T, "Error encoding: IPAddress not known.");
+                throw new CodedException(T, "Error encoding: IPAddress not known.");
             }
         }
 
@@ -1195,7 +1195,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -1271,7 +1271,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -1290,7 +1290,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException error)
             {
-                throw new RjR(error);
+                throw new CodedException(error);
             }
         }
 
@@ -1383,7 +1383,7 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException error)
                 {
-                    throw new RjR(error);
+                    throw new CodedException(error);
                 }
             }
             else

@@ -66,7 +66,7 @@ namespace kwo170n
             Ye(data, 0);
             if (!P)
             {
-                throw new RjR(447, "No more data.");
+                throw new CodedException(447, "No more data.");
             }
         }
 
@@ -112,7 +112,7 @@ namespace kwo170n
             if (M)
             {
                 // Indefinite content is only read by overriding classes.
-                throw new RjR(702, "Not implemented.");
+                throw new CodedException(702, "Not implemented.");
             }
             // Waits until all declared content bytes are present; a partial body consumes nothing.
             if (!gdz || offset + m > data.Length)
@@ -142,7 +142,7 @@ namespace kwo170n
             // High-tag-number form (low five bits all set) is rejected.
             if ((h & 31) == 31)
             {
-                throw new RjR(305, "Unsupported version.");
+                throw new CodedException(305, "Unsupported version.");
             }
             int lengthByte = B(data, offset++);
             headerLength++;
@@ -169,7 +169,7 @@ namespace kwo170n
                 // At most four length bytes, so the length fits in an int.
                 if (lengthByte > 4)
                 {
-                    throw new RjR(446, "Error decoding.");
+                    throw new CodedException(446, "Error decoding.");
                 }
                 m = 0;
                 if (offset + lengthByte > data.Length)
@@ -212,7 +212,7 @@ namespace kwo170n
             // tag match.
             if ((h & -33) != (x & -33))
             {
-                throw new RjR(222, string.Concat("ASN type mismatch. Expected: ", x, " Found: ", h));
+                throw new CodedException(222, string.Concat("ASN type mismatch. Expected: ", x, " Found: ", h));
             }
         }
 
@@ -235,7 +235,7 @@ namespace kwo170n
                 }
                 if (B(data, offset) != 0 || B(data, offset + 1) != 0)
                 {
-                    throw new RjR(446, "Error decoding.");
+                    throw new CodedException(446, "Error decoding.");
                 }
                 offset += 2;
             }

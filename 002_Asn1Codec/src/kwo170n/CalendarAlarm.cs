@@ -64,10 +64,10 @@ namespace kwo170n
 
         public void SetAction(int value)
         {
-            // Accepts 0 to 3 only; anything else throws RjR 222.
+            // Accepts 0 to 3 only; anything else throws CodedException 222.
             if (value < 0 || value >= 4)
             {
-                throw new RjR(222, "Invalid value for AlarmAction.");
+                throw new CodedException(222, "Invalid value for AlarmAction.");
             }
             action = value;
         }
@@ -177,13 +177,13 @@ namespace kwo170n
                     }
                 }
             }
-            // An RjR from either call is ignored.
+            // An CodedException from either call is ignored.
             try
             {
                 document.XX(path);
                 SetAttachmentType(document.Z("FMTTYPE"));
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -202,17 +202,17 @@ namespace kwo170n
             {
                 if (trigger.Length == 0)
                 {
-                    throw new RjR(702, "A Trigger is required for each alarm.");
+                    throw new CodedException(702, "A Trigger is required for each alarm.");
                 }
                 // Duration and repeat go together: duration "PT5M" with repeat 0, or repeat 2 with
-                // no duration, throws RjR 703.
+                // no duration, throws CodedException 703.
                 if (duration.Length > 0 && repeat == 0)
                 {
-                    throw new RjR(703, "Alarm Duration and Repeat must both have a value, or both be 0.");
+                    throw new CodedException(703, "Alarm Duration and Repeat must both have a value, or both be 0.");
                 }
                 if (duration.Length == 0 && repeat > 0)
                 {
-                    throw new RjR(703, "Alarm Duration and Repeat must both have a value, or both be 0.");
+                    throw new CodedException(703, "Alarm Duration and Repeat must both have a value, or both be 0.");
                 }
                 typeParameter = "";
                 if (GetAttachmentType().Length > 0)
@@ -246,7 +246,7 @@ namespace kwo170n
                     // SetAction keeps action within 0 to 3, so this case is reached only if that
                     // range changes.
                     default:
-                        throw new RjR(222, "Invalid action encountered when building an alarm.");
+                        throw new CodedException(222, "Invalid action encountered when building an alarm.");
                 }
                 RdZ.O((Fpd)writer, "END", "VALARM");
                 result = ((Fpd)writer).i();

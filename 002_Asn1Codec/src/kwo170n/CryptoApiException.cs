@@ -4,7 +4,7 @@ namespace kwo170n
     /// Exception that carries a CryptoAPI error code together with its text. Both are passed on to
     /// the base constructor.
     /// </summary>
-    internal sealed class CryptoApiException : RjR
+    internal sealed class CryptoApiException : CodedException
     {
         /// <summary>
         /// The codes are consecutive HRESULTs one apart, from 0x80090001 (-2146893823) through

@@ -78,7 +78,7 @@ namespace kwo170n
                 engine.a(PaddingPKCS7);
                 engine.HK(false);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpO(e);
             }
@@ -123,7 +123,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Maps the engine's mode code to its name. An unknown code raises RjR, which is rethrown
+        /// Maps the engine's mode code to its name. An unknown code raises CodedException, which is rethrown
         /// as FpO.
         /// </summary>
         public string ModeString()
@@ -141,10 +141,10 @@ namespace kwo170n
                     case ModeCTS: return "CTS";
                     case Mode8OFB: return "8OFB";
                     case Mode8CFB: return "8CFB";
-                    default: throw new RjR("The Enum value '" + m + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + m + "' is invalid.");
                 }       
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace kwo170n
             {
                 engine.J(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace kwo170n
             try
             {
                 if (value==null)
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
 
                 // Only a string result from EdE.F is looked up. Any other result falls through to
                 // the invalid-value error.
@@ -208,9 +208,9 @@ namespace kwo170n
                     }
                 }
                 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR e) { throw new FpO(e); }
+            catch (CodedException e) { throw new FpO(e); }
         }
         #endregion     
 
@@ -232,7 +232,7 @@ namespace kwo170n
             {
                 engine.r(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace kwo170n
             {
                 engine.P(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace kwo170n
             {   
                 engine.P(Rjk.S(value, offset, len));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace kwo170n
             {
                 engine.P(Rij.T(value, engine.bl()));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         #endregion  
@@ -299,7 +299,7 @@ namespace kwo170n
             {
                 engine.K(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         public void SetIVat(byte[] value, int offset, int len)
@@ -309,7 +309,7 @@ namespace kwo170n
                 // Same slicing as SetKeyBinAt, applied to the IV.
                 engine.K(Rjk.S(value, offset, len));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         public void SetIVString(string value)
@@ -318,7 +318,7 @@ namespace kwo170n
             {
                 engine.K(Rij.T(value, engine.bl()));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         #endregion
@@ -339,7 +339,7 @@ namespace kwo170n
             {
                 engine.H(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         public void SetTextAt(byte[] value, int offset, int len)
@@ -348,7 +348,7 @@ namespace kwo170n
             {
                 engine.H(Rjk.S(value, offset, len));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         public void SetTextString(string value)
@@ -358,7 +358,7 @@ namespace kwo170n
                 // Uses the same Rij.T conversion as SetKeyString.
                 engine.H(Rij.T(value, engine.bl()));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace kwo170n
             {
                 engine.Hb(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion
 
@@ -393,7 +393,7 @@ namespace kwo170n
             {
                 engine.L(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion  
 
@@ -424,7 +424,7 @@ namespace kwo170n
             {
                 engine.HH(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion        
 
@@ -436,7 +436,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Reverse of SetPaddingString. An unknown code raises RjR, which is rethrown as FpO.
+        /// Reverse of SetPaddingString. An unknown code raises CodedException, which is rethrown as FpO.
         /// </summary>
         public string PaddingString()
         {
@@ -451,10 +451,10 @@ namespace kwo170n
                     case PaddingNone: return "NONE";
                     case PaddingANSIX923: return "ANSIX923";
                     case PaddingISO10126: return "ISO10126";
-                    default: throw new RjR("The Enum value '" + m + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + m + "' is invalid.");
                 }       
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         
         public void SetPadding(int value)
@@ -463,7 +463,7 @@ namespace kwo170n
             {
                 engine.a(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace kwo170n
             try
             {
                 if (value==null)
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
 
                 // A result that is not a string skips every comparison and goes straight to the
                 // invalid-value error.
@@ -490,9 +490,9 @@ namespace kwo170n
                     else if (FRC.F<string, string>((string)svalue, "ISO10126", 522, 563)) { SetPadding(PaddingISO10126); return; }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion
 
@@ -512,7 +512,7 @@ namespace kwo170n
             {
                 engine.HK(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion        
 
@@ -522,7 +522,7 @@ namespace kwo170n
         #region Hashing / HMAC
 
         /// <summary>
-        /// Wraps only RjR. The hard cast on return can still throw InvalidCastException.
+        /// Wraps only CodedException. The hard cast on return can still throw InvalidCastException.
         /// </summary>
         public string HMAC(string param)
         {
@@ -532,7 +532,7 @@ namespace kwo170n
             {
                 val = engine.m(param);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
 
             return (string)val;
         }
@@ -545,7 +545,7 @@ namespace kwo170n
             {
                 engine.dZ();
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -560,7 +560,7 @@ namespace kwo170n
             {
                 val = engine.u(data, lastBlock);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
 
             return val as byte[];
         }
@@ -571,7 +571,7 @@ namespace kwo170n
             {
                 engine.dQ();
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -586,7 +586,7 @@ namespace kwo170n
             {
                 val = engine.y(data, lastBlock);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
 
             return (byte[])val;
         }
@@ -597,7 +597,7 @@ namespace kwo170n
             {
                 engine.Fb();
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion        
         
@@ -616,7 +616,7 @@ namespace kwo170n
             {
                 engine.Hi((RdX)stream);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
@@ -628,7 +628,7 @@ namespace kwo170n
             {
                 engine.HD((RdX)stream);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(CodedException e) { throw new FpO(e); }
         }
         #endregion        
 

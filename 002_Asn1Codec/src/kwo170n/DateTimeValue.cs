@@ -163,14 +163,14 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                // Null text and format mismatches both surface as RjR 202.
-                throw new RjR(202, "Date string is in an unknown format.");
+                // Null text and format mismatches both surface as CodedException 202.
+                throw new CodedException(202, "Date string is in an unknown format.");
             }
             return parsed;
         }
 
         /// <summary>
-        /// Any failure here, including a bad format string, becomes RjR 202.
+        /// Any failure here, including a bad format string, becomes CodedException 202.
         /// </summary>
         internal static string Format(DateTime date, string format)
         {
@@ -183,7 +183,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                throw new RjR(202, "Could not understand date format string.");
+                throw new CodedException(202, "Could not understand date format string.");
             }
             return result;
         }
@@ -245,7 +245,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Goes through Parse, so the daylight-saving shift applies and unknown formats throw RjR
+        /// Goes through Parse, so the daylight-saving shift applies and unknown formats throw CodedException
         /// 202.
         /// </summary>
         public EHa(string text) : this(Parse(text))

@@ -20,7 +20,7 @@ namespace kwo170n
             {
                 if (!(K.r(e) is RelativeDistinguishedNameElement))
                 {
-                    throw new RjR(222, "Type validation error in RDNSequence.");
+                    throw new CodedException(222, "Type validation error in RDNSequence.");
                 }
                 ((RelativeDistinguishedNameElement)K.r(e)).GF(c);
             }

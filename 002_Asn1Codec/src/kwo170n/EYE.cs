@@ -8,8 +8,8 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Wraps one RdL instance and hands it this object twice, so the component's events come back
-	/// through the virtual methods at the end of this class. Setters and actions catch RjR and
-	/// rethrow it as FpB. Plain getters have no try block, so an RjR raised while reading a value
+	/// through the virtual methods at the end of this class. Setters and actions catch CodedException and
+	/// rethrow it as FpB. Plain getters have no try block, so an CodedException raised while reading a value
 	/// reaches the caller unwrapped.
 	/// </summary>
 	internal class EYE : EYn, Ewa, IDisposable
@@ -37,7 +37,7 @@ namespace kwo170n
 				// on either one lands in the forwarding methods below.
 				component = new RdL(this, this);
 				// These defaults are applied one after another on the new component. If any call
-				// throws RjR, the catch below ends the sequence there, and the later defaults are
+				// throws CodedException, the catch below ends the sequence there, and the later defaults are
 				// not applied.
 				component.Fr(new byte[0]);
 				component.jW(false);
@@ -48,7 +48,7 @@ namespace kwo170n
 				component.YX(3);
 				component.de(60);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -83,7 +83,7 @@ namespace kwo170n
 			{
 				component.Fh(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -102,7 +102,7 @@ namespace kwo170n
 			{
 				component.Ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -113,7 +113,7 @@ namespace kwo170n
 			{
 				component.FU(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -127,7 +127,7 @@ namespace kwo170n
 			{
 				component.FU(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -140,7 +140,7 @@ namespace kwo170n
 				// through bl(), so changing that setting changes the bytes stored here.
 				component.FU(Rij.T(text, component.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -158,7 +158,7 @@ namespace kwo170n
 			{
 				component.Fr(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -169,7 +169,7 @@ namespace kwo170n
 			{
 				component.Fr(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -182,7 +182,7 @@ namespace kwo170n
 				// the bytes.
 				component.Fr(Rij.T(text, component.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -193,7 +193,7 @@ namespace kwo170n
 			{
 				component.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -204,7 +204,7 @@ namespace kwo170n
 			{
 				component.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -219,7 +219,7 @@ namespace kwo170n
 			{
 				component.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -229,7 +229,7 @@ namespace kwo170n
 			return component.mN().m();
 		}
 		/// <summary>
-		/// This maps the proxy code from yx to its name. A code outside 0 to 3 raises RjR, which
+		/// This maps the proxy code from yx to its name. A code outside 0 to 3 raises CodedException, which
 		/// the catch turns into FpB, so callers never get a name for an unknown code.
 		/// </summary>
 		public string yy()
@@ -248,10 +248,10 @@ namespace kwo170n
 				case 3:
 					return "SOCKS5";
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", proxyType, "' is invalid.", '\n', 90));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", proxyType, "' is invalid.", '\n', 90));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -262,14 +262,14 @@ namespace kwo170n
 			{
 				component.mN().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 		}
 		/// <summary>
 		/// This turns a proxy-type name into its code, the reverse of yy: NONE gives 0, TUNNEL 1,
-		/// SOCKS4 2 and SOCKS5 3. A null name, or one that matches none of these, throws RjR inside
+		/// SOCKS4 2 and SOCKS5 3. A null name, or one that matches none of these, throws CodedException inside
 		/// the try block, so it reaches the caller as FpB.
 		/// </summary>
 		public void nz(string value)
@@ -278,7 +278,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// The name is passed through EdE.F before it is compared. If the result is not a
 				// string, every match is skipped and the invalid-value error is raised.
@@ -308,9 +308,9 @@ namespace kwo170n
 					}
 				}
 				// The message quotes the caller's original text, not the converted name.
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -325,7 +325,7 @@ namespace kwo170n
 			{
 				component.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -340,7 +340,7 @@ namespace kwo170n
 			{
 				component.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -355,7 +355,7 @@ namespace kwo170n
 			{
 				component.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -370,7 +370,7 @@ namespace kwo170n
 			{
 				component.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -385,7 +385,7 @@ namespace kwo170n
 			{
 				component.jW(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -400,7 +400,7 @@ namespace kwo170n
 			{
 				component.Fv(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -415,7 +415,7 @@ namespace kwo170n
 			{
 				component.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -430,7 +430,7 @@ namespace kwo170n
 			{
 				component.@do(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -449,7 +449,7 @@ namespace kwo170n
 			{
 				component.FN(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -464,7 +464,7 @@ namespace kwo170n
 			{
 				component.Fk(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -479,7 +479,7 @@ namespace kwo170n
 			{
 				component.FP(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -494,7 +494,7 @@ namespace kwo170n
 			{
 				component.WN(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -509,7 +509,7 @@ namespace kwo170n
 			{
 				component.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -520,7 +520,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -531,7 +531,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -542,7 +542,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -553,7 +553,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -566,7 +566,7 @@ namespace kwo170n
 				// to RSS.
 				component.YN(new RSS(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'ơ', 'ƛ')))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -577,7 +577,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'ĩ', 'ē'))), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -588,7 +588,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -599,7 +599,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -610,7 +610,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, store, password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'ʺ', 'ʀ')))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -621,7 +621,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, store, password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'ƹ', 'ƃ'))), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -632,7 +632,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ā', 'Ļ'))), password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -643,7 +643,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ͫ', '͑'))), password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -654,7 +654,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ω', 'ϳ'))), password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'Ŧ', 'Ŝ')))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -665,7 +665,7 @@ namespace kwo170n
 			{
 				component.YN(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, '˱', 'ˋ'))), password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'ʺ', 'ʀ'))), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -684,7 +684,7 @@ namespace kwo170n
 			{
 				component.mT().a(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'ő', 'ū'))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -695,7 +695,7 @@ namespace kwo170n
 			{
 				component.mT().a(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -708,7 +708,7 @@ namespace kwo170n
 				// data.
 				component.mT().a(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -727,7 +727,7 @@ namespace kwo170n
 			{
 				component.mT().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -766,7 +766,7 @@ namespace kwo170n
 			{
 				component.mT().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -793,7 +793,7 @@ namespace kwo170n
 			{
 				component.mT().O(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'ǉ', 'ǳ'))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -804,7 +804,7 @@ namespace kwo170n
 			{
 				component.mT().O(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -815,7 +815,7 @@ namespace kwo170n
 			{
 				component.mT().O(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -830,7 +830,7 @@ namespace kwo170n
 			{
 				component.mT().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -887,10 +887,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ͻ', 941));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ͻ', 941));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -901,7 +901,7 @@ namespace kwo170n
 			{
 				component.mT().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -912,7 +912,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object name = EdE.F<string>(value, 935, 'Κ');
 				if (name is string)
@@ -1068,11 +1068,11 @@ namespace kwo170n
 						}
 					}
 				}
-				// This RjR is raised inside the try block, so the catch below wraps it. Callers
+				// This CodedException is raised inside the try block, so the catch below wraps it. Callers
 				// only ever see FpB for a bad name.
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ħ', 273));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ħ', 273));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1087,7 +1087,7 @@ namespace kwo170n
 			{
 				component.mT().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1118,7 +1118,7 @@ namespace kwo170n
 			{
 				component.mT().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1133,7 +1133,7 @@ namespace kwo170n
 			{
 				component.mT().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1151,7 +1151,7 @@ namespace kwo170n
 			{
 				component.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1162,7 +1162,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1173,7 +1173,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1184,7 +1184,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1195,7 +1195,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1206,7 +1206,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'Ϥ', 'Ϟ')))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1217,7 +1217,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'ŧ', 'ŝ'))), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1228,7 +1228,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1239,7 +1239,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1250,7 +1250,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, store, password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'ȋ', 'ȱ')))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1261,7 +1261,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, store, password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'Ʉ', 'ɾ'))), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1272,7 +1272,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ĩ', 'ē'))), password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1283,7 +1283,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ě', 'ġ'))), password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1294,7 +1294,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ȷ', 'ȍ'))), password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'Ũ', 'Œ')))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1305,7 +1305,7 @@ namespace kwo170n
 			{
 				component.dW(new RSS(storeType, ((store == null) ? null : ((byte[])ndF.T<Array>(store, 'ʺ', 'ʀ'))), password, ((encoded == null) ? null : ((byte[])ndF.T<Array>(encoded, 'ó', 'É'))), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1324,7 +1324,7 @@ namespace kwo170n
 			{
 				component.bW().a(((data == null) ? null : ((byte[])ndF.T<Array>(data, '\u0088', '²'))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1335,7 +1335,7 @@ namespace kwo170n
 			{
 				component.bW().a(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1346,7 +1346,7 @@ namespace kwo170n
 			{
 				component.bW().a(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1365,7 +1365,7 @@ namespace kwo170n
 			{
 				component.bW().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1404,7 +1404,7 @@ namespace kwo170n
 			{
 				component.bW().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1431,7 +1431,7 @@ namespace kwo170n
 			{
 				component.bW().O(((data == null) ? null : ((byte[])ndF.T<Array>(data, 'Ť', 'Ş'))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1442,7 +1442,7 @@ namespace kwo170n
 			{
 				component.bW().O(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1453,7 +1453,7 @@ namespace kwo170n
 			{
 				component.bW().O(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1468,7 +1468,7 @@ namespace kwo170n
 			{
 				component.bW().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1525,10 +1525,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'ϳ', 931));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'ϳ', 931));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1539,7 +1539,7 @@ namespace kwo170n
 			{
 				component.bW().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1550,7 +1550,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object name = EdE.F<string>(value, 912, 'έ');
 				if (name is string)
@@ -1699,9 +1699,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ƥ', 403));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ƥ', 403));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1716,7 +1716,7 @@ namespace kwo170n
 			{
 				component.bW().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1747,7 +1747,7 @@ namespace kwo170n
 			{
 				component.bW().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1762,7 +1762,7 @@ namespace kwo170n
 			{
 				component.bW().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1781,7 +1781,7 @@ namespace kwo170n
 			{
 				component.YD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1800,7 +1800,7 @@ namespace kwo170n
 			{
 				component.mj().a(((data == null) ? null : ((byte[])ndF.T<Array>(data, '˷', 'ˍ'))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1811,7 +1811,7 @@ namespace kwo170n
 			{
 				component.mj().a(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1822,7 +1822,7 @@ namespace kwo170n
 			{
 				component.mj().a(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1841,7 +1841,7 @@ namespace kwo170n
 			{
 				component.mj().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1880,7 +1880,7 @@ namespace kwo170n
 			{
 				component.mj().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1907,7 +1907,7 @@ namespace kwo170n
 			{
 				component.mj().O(((data == null) ? null : ((byte[])ndF.T<Array>(data, '˄', '˾'))));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1918,7 +1918,7 @@ namespace kwo170n
 			{
 				component.mj().O(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1929,7 +1929,7 @@ namespace kwo170n
 			{
 				component.mj().O(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1944,7 +1944,7 @@ namespace kwo170n
 			{
 				component.mj().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2001,10 +2001,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ǜ', 395));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ǜ', 395));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2015,7 +2015,7 @@ namespace kwo170n
 			{
 				component.mj().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2026,7 +2026,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object name = EdE.F<string>(value, 71, 'z');
 				if (name is string)
@@ -2174,9 +2174,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ȿ', 521));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ȿ', 521));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2191,7 +2191,7 @@ namespace kwo170n
 			{
 				component.mj().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2222,7 +2222,7 @@ namespace kwo170n
 			{
 				component.mj().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2237,7 +2237,7 @@ namespace kwo170n
 			{
 				component.mj().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2270,10 +2270,10 @@ namespace kwo170n
 				case 3:
 					return "NONE";
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", startMode, "' is invalid.", 'ȧ', 631));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", startMode, "' is invalid.", 'ȧ', 631));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2284,7 +2284,7 @@ namespace kwo170n
 			{
 				component.YX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2299,7 +2299,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object converted = EdE.F<string>(value, 752, 'ˍ');
 				string name = converted as string;
@@ -2326,9 +2326,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2343,7 +2343,7 @@ namespace kwo170n
 			{
 				component.de(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2360,13 +2360,13 @@ namespace kwo170n
 				// coming back null.
 				return (string)((Rdd)component).m(name);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 		}
 		/// <summary>
-		/// This sets a named integer value on the component, with RjR wrapped as FpB.
+		/// This sets a named integer value on the component, with CodedException wrapped as FpB.
 		/// </summary>
 		public void P(string name, int value)
 		{
@@ -2374,7 +2374,7 @@ namespace kwo170n
 			{
 				component.J(name, value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2385,7 +2385,7 @@ namespace kwo170n
 			{
 				component.me();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2396,7 +2396,7 @@ namespace kwo170n
 			{
 				component.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2407,7 +2407,7 @@ namespace kwo170n
 			{
 				return component.mS() as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2418,7 +2418,7 @@ namespace kwo170n
 			{
 				component.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2429,7 +2429,7 @@ namespace kwo170n
 			{
 				component.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2444,7 +2444,7 @@ namespace kwo170n
 			{
 				component.FF(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2455,7 +2455,7 @@ namespace kwo170n
 			{
 				component.FL(path);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2466,7 +2466,7 @@ namespace kwo170n
 			{
 				component.Fj(path);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2475,11 +2475,11 @@ namespace kwo170n
 		{
 			try
 			{
-				// A Stream that is not an RdX fails this cast with InvalidCastException. Only RjR
+				// A Stream that is not an RdX fails this cast with InvalidCastException. Only CodedException
 				// is caught here, so that error reaches the caller as it is, not as FpB.
 				component.Fo((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2489,10 +2489,10 @@ namespace kwo170n
 			try
 			{
 				// The same rule applies as in GU: the Stream must be an RdX, or the cast throws
-				// outside the RjR catch.
+				// outside the CodedException catch.
 				component.Fi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2503,7 +2503,7 @@ namespace kwo170n
 			{
 				component.mb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

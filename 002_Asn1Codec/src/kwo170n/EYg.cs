@@ -41,7 +41,7 @@ namespace kwo170n
         this.inner.m("");
         this.inner.P("");
       }
-      catch (RjR)
+      catch (CodedException)
       {
       }
     }
@@ -70,7 +70,7 @@ namespace kwo170n
       {
         this.inner.f(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -87,7 +87,7 @@ namespace kwo170n
       {
         this.inner.w(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -104,7 +104,7 @@ namespace kwo170n
       {
         this.inner.J(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -117,7 +117,7 @@ namespace kwo170n
       {
         this.inner.C(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -130,7 +130,7 @@ namespace kwo170n
       {
         this.inner.u(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -143,7 +143,7 @@ namespace kwo170n
       {
         this.inner.S(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -156,7 +156,7 @@ namespace kwo170n
       {
         this.inner.D(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -180,7 +180,7 @@ namespace kwo170n
       {
         ((RvS) MM.E<ArrayList>(this.inner.B(), b, 0, 14)).S(c);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -193,7 +193,7 @@ namespace kwo170n
       {
         this.inner.O(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -220,10 +220,10 @@ namespace kwo170n
           case 5:
             return "NULL";
           default:
-            throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '¹', 233));
+            throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '¹', 233));
         }
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -236,7 +236,7 @@ namespace kwo170n
       {
         this.inner.L(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -250,7 +250,7 @@ namespace kwo170n
       {
         this.inner.m(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -264,7 +264,7 @@ namespace kwo170n
       {
         this.inner.P(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -276,7 +276,7 @@ namespace kwo170n
       {
         return (string) ((Rdd) this.inner).m(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -288,7 +288,7 @@ namespace kwo170n
       {
         this.inner.tS();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -300,7 +300,7 @@ namespace kwo170n
       {
         this.inner.tL();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -312,7 +312,7 @@ namespace kwo170n
       {
         this.inner.tJ();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -324,7 +324,7 @@ namespace kwo170n
       {
         return this.inner.fe(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -336,7 +336,7 @@ namespace kwo170n
       {
         return (string) this.inner.fJ(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -348,7 +348,7 @@ namespace kwo170n
       {
         return this.inner.tB();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -360,7 +360,7 @@ namespace kwo170n
       {
         return this.inner.fV(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -372,7 +372,7 @@ namespace kwo170n
       {
         this.inner.fw(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -384,7 +384,7 @@ namespace kwo170n
       {
         this.inner.tQ();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -396,7 +396,7 @@ namespace kwo170n
       {
         this.inner.ff(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -408,7 +408,7 @@ namespace kwo170n
       {
         this.inner.Z(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -420,7 +420,7 @@ namespace kwo170n
       {
         this.inner.T(b, c, e);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -432,7 +432,7 @@ namespace kwo170n
       {
         this.inner.fG(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -444,7 +444,7 @@ namespace kwo170n
       {
         this.inner.y(b, c);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -456,7 +456,7 @@ namespace kwo170n
       {
         this.inner.ta();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -468,7 +468,7 @@ namespace kwo170n
       {
         this.inner.WB();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -480,7 +480,7 @@ namespace kwo170n
       {
         this.inner.ti();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -492,7 +492,7 @@ namespace kwo170n
       {
         this.inner.fI((RdX) b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -504,7 +504,7 @@ namespace kwo170n
       {
         this.inner.fC((RdX) b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -516,7 +516,7 @@ namespace kwo170n
       {
         this.inner.tO();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -528,7 +528,7 @@ namespace kwo170n
       {
         this.inner.tv();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }
@@ -540,7 +540,7 @@ namespace kwo170n
       {
         return this.inner.fb(b);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         throw new FpB(ex);
       }

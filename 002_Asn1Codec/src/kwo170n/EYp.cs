@@ -2,8 +2,8 @@ using System;
 namespace kwo170n
 {
 	/// <summary>
-	/// Facade over an RLE instance. Setters rethrow RjR as FpB, so callers only ever see FpB from
-	/// them. Plain getters do not wrap and let RjR through unchanged.
+	/// Facade over an RLE instance. Setters rethrow CodedException as FpB, so callers only ever see FpB from
+	/// them. Plain getters do not wrap and let CodedException through unchanged.
 	/// </summary>
 	internal class EYp
 		: EYH, Ewa, IDisposable
@@ -102,7 +102,7 @@ namespace kwo170n
 				client.dZ("");
 				client.de(60);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -140,7 +140,7 @@ namespace kwo170n
 			{
 				client.oC(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -152,7 +152,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Maps the current code to its name. A code outside 0, 1, 2, 4, 6, 7 raises RjR, which
+		/// Maps the current code to its name. A code outside 0, 1, 2, 4, 6, 7 raises CodedException, which
 		/// leaves as FpB.
 		/// </summary>
 		public string X()
@@ -175,10 +175,10 @@ namespace kwo170n
 					case 7:
 						return "XOAUTH2";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '¤', 244));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '¤', 244));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -190,7 +190,7 @@ namespace kwo170n
 			{
 				client.db(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -207,7 +207,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Each recognised name goes through P(int), so the numeric setter's own checks
 				// still apply.
@@ -232,9 +232,9 @@ namespace kwo170n
 						P(7);
 						return;
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ͦ', 848));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ͦ', 848));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -251,7 +251,7 @@ namespace kwo170n
 			{
 				client.dH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -268,7 +268,7 @@ namespace kwo170n
 			{
 				client.dC(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -280,7 +280,7 @@ namespace kwo170n
 			{
 				client.@or(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -297,7 +297,7 @@ namespace kwo170n
 			{
 				client.Ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -314,7 +314,7 @@ namespace kwo170n
 			{
 				client.oQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -329,7 +329,7 @@ namespace kwo170n
 			{
 				client.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -341,7 +341,7 @@ namespace kwo170n
 			{
 				client.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -362,7 +362,7 @@ namespace kwo170n
 			{
 				client.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -389,10 +389,10 @@ namespace kwo170n
 					case 3:
 						return "SOCKS5";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'U', 5));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'U', 5));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -404,7 +404,7 @@ namespace kwo170n
 			{
 				client.mN().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -419,7 +419,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 338, 'ů') as string)
 				{
@@ -436,9 +436,9 @@ namespace kwo170n
 						this.uu(3);
 						return;
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -455,7 +455,7 @@ namespace kwo170n
 			{
 				client.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -472,7 +472,7 @@ namespace kwo170n
 			{
 				client.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -489,7 +489,7 @@ namespace kwo170n
 			{
 				client.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -506,7 +506,7 @@ namespace kwo170n
 			{
 				client.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -523,7 +523,7 @@ namespace kwo170n
 			{
 				client.YZ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -540,7 +540,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Priority names. An unknown code raises RjR, which is rethrown as FpB.
+		/// Priority names. An unknown code raises CodedException, which is rethrown as FpB.
 		/// </summary>
 		public string hR()
 		{
@@ -558,10 +558,10 @@ namespace kwo170n
 					case 3:
 						return "LOW";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ŗ', 263));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ŗ', 263));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -573,7 +573,7 @@ namespace kwo170n
 			{
 				client.oZ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -588,7 +588,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 893, '̀') as string)
 				{
@@ -605,9 +605,9 @@ namespace kwo170n
 						ur(3);
 						return;
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -629,7 +629,7 @@ namespace kwo170n
 			{
 				client.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -646,7 +646,7 @@ namespace kwo170n
 			{
 				client.YQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -663,7 +663,7 @@ namespace kwo170n
 			{
 				client.Yf(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -680,7 +680,7 @@ namespace kwo170n
 			{
 				client.eH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -696,7 +696,7 @@ namespace kwo170n
 			{
 				client.eH(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -712,7 +712,7 @@ namespace kwo170n
 			{
 				client.eH(Rij.T(value, client.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -729,7 +729,7 @@ namespace kwo170n
 			{
 				client.dQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -746,7 +746,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// The index is resolved by MM.E, and the element is cast to RLj. Getters do not wrap
-		/// failures; setters wrap only RjR.
+		/// failures; setters wrap only CodedException.
 		/// </summary>
 		public string uh(int index)
 		{
@@ -759,7 +759,7 @@ namespace kwo170n
 			{
 				((RLj)MM.E<System.Collections.ArrayList>(client.L(), index, 629, 635)).T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -776,7 +776,7 @@ namespace kwo170n
 			{
 				((RLj)MM.E<System.Collections.ArrayList>(client.L(), index, 637, 627)).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -798,7 +798,7 @@ namespace kwo170n
 			{
 				client.xr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -844,7 +844,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Index setters for SW() entries. Only RjR is converted to FpB; a failed cast to RpQ or an
+		/// Index setters for SW() entries. Only CodedException is converted to FpB; a failed cast to RpQ or an
 		/// index failure is not.
 		/// </summary>
 		public void y(int index, string value)
@@ -853,7 +853,7 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 313, 311)).Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -870,7 +870,7 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 483, 493)).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -887,7 +887,7 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 148, 154)).v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -904,7 +904,7 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 927, 913)).N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -921,7 +921,7 @@ namespace kwo170n
 			{
 				client.eJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -938,7 +938,7 @@ namespace kwo170n
 			{
 				client.er(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -955,7 +955,7 @@ namespace kwo170n
 			{
 				client.YJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -986,10 +986,10 @@ namespace kwo170n
 					case 3:
 						return "NON_URGENT";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˿', 687));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˿', 687));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1001,7 +1001,7 @@ namespace kwo170n
 			{
 				client.oJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1013,7 +1013,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 151, 'ª') as string)
 				{
@@ -1030,9 +1030,9 @@ namespace kwo170n
 						tP(3);
 						return;
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1049,7 +1049,7 @@ namespace kwo170n
 			{
 				client.xC(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1066,7 +1066,7 @@ namespace kwo170n
 			{
 				client.df(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1083,7 +1083,7 @@ namespace kwo170n
 			{
 				client.dJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1100,7 +1100,7 @@ namespace kwo170n
 			{
 				client.dr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1130,10 +1130,10 @@ namespace kwo170n
 					case 3:
 						return "COMPANY_CONFIDENTIAL";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϊ', 922));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϊ', 922));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1145,7 +1145,7 @@ namespace kwo170n
 			{
 				client.of(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1157,7 +1157,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 794, '̧') as string)
 				{
@@ -1174,9 +1174,9 @@ namespace kwo170n
 						tS(3);
 						return;
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1192,7 +1192,7 @@ namespace kwo170n
 			{
 				client.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1204,7 +1204,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1216,7 +1216,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1228,7 +1228,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(encoded));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1240,7 +1240,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(encoded, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1256,7 +1256,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(encoded != null ? (byte[])ndF.T<Array>(encoded, '́', 'ͻ') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1268,7 +1268,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(encoded != null ? (byte[])ndF.T<Array>(encoded, 'ʑ', 'ʫ') : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1283,7 +1283,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1295,7 +1295,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1307,7 +1307,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, 'ɛ', 'ɡ') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1319,7 +1319,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, '˛', 'ˡ') : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1331,7 +1331,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'ɉ', 'ɳ') : null, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1343,7 +1343,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, '7', '\r') : null, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1355,7 +1355,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'ʿ', 'ʅ') : null, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, 'Č', 'Ķ') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1367,7 +1367,7 @@ namespace kwo170n
 			{
 				client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'ʴ', 'ʎ') : null, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, '̆', '̼') : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1394,7 +1394,7 @@ namespace kwo170n
 			{
 				client.mT().a(value != null ? (byte[])ndF.T<Array>(value, '̓', '̩') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1409,7 +1409,7 @@ namespace kwo170n
 			{
 				client.mT().a(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1424,7 +1424,7 @@ namespace kwo170n
 			{
 				client.mT().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1446,7 +1446,7 @@ namespace kwo170n
 			{
 				client.mT().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1493,7 +1493,7 @@ namespace kwo170n
 			{
 				client.mT().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1525,7 +1525,7 @@ namespace kwo170n
 			{
 				client.mT().O(value != null ? (byte[])ndF.T<Array>(value, 'Ơ', 'ƚ') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1537,7 +1537,7 @@ namespace kwo170n
 			{
 				client.mT().O(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1549,7 +1549,7 @@ namespace kwo170n
 			{
 				client.mT().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1566,7 +1566,7 @@ namespace kwo170n
 			{
 				client.mT().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1625,10 +1625,10 @@ namespace kwo170n
 					case 17:
 						return "XMLBLOB";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0085', 213));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0085', 213));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1640,7 +1640,7 @@ namespace kwo170n
 			{
 				client.mT().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1656,7 +1656,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 924, 'Ρ') as string)
 				{
@@ -1715,9 +1715,9 @@ namespace kwo170n
 						this.da(17);
 						return;
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'π', 1014));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'π', 1014));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1734,7 +1734,7 @@ namespace kwo170n
 			{
 				client.mT().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1771,7 +1771,7 @@ namespace kwo170n
 			{
 				client.mT().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1788,7 +1788,7 @@ namespace kwo170n
 			{
 				client.mT().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1805,7 +1805,7 @@ namespace kwo170n
 			{
 				client.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1817,7 +1817,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1829,7 +1829,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1841,7 +1841,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(encoded));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1853,7 +1853,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(encoded, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1865,7 +1865,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(encoded != null ? (byte[])ndF.T<Array>(encoded, 'ʹ', '͎') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1877,7 +1877,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(encoded != null ? (byte[])ndF.T<Array>(encoded, 't', 'N') : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1889,7 +1889,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1901,7 +1901,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1913,7 +1913,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, 'Φ', 'Μ') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1925,7 +1925,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, 'Ȕ', 'Ȯ') : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1937,7 +1937,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'ʑ', 'ʫ') : null, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1949,7 +1949,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'Ʒ', 'ƍ') : null, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1961,7 +1961,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'é', 'Ó') : null, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, 'õ', 'Ï') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1973,7 +1973,7 @@ namespace kwo170n
 			{
 				client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<Array>(store, 'Δ', 'ή') : null, storePassword, encoded != null ? (byte[])ndF.T<Array>(encoded, 'Ͱ', '͊') : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1998,7 +1998,7 @@ namespace kwo170n
 			{
 				client.bW().a(value != null ? (byte[])ndF.T<Array>(value, '˾', '˄') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2010,7 +2010,7 @@ namespace kwo170n
 			{
 				client.bW().a(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2022,7 +2022,7 @@ namespace kwo170n
 			{
 				client.bW().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2044,7 +2044,7 @@ namespace kwo170n
 			{
 				client.bW().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2091,7 +2091,7 @@ namespace kwo170n
 			{
 				client.bW().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2123,7 +2123,7 @@ namespace kwo170n
 			{
 				client.bW().O(value != null ? (byte[])ndF.T<Array>(value, 'Ǣ', 'ǘ') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2135,7 +2135,7 @@ namespace kwo170n
 			{
 				client.bW().O(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2147,7 +2147,7 @@ namespace kwo170n
 			{
 				client.bW().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2164,7 +2164,7 @@ namespace kwo170n
 			{
 				client.bW().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2222,10 +2222,10 @@ namespace kwo170n
 					case 17:
 						return "XMLBLOB";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ù', 169));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ù', 169));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2237,7 +2237,7 @@ namespace kwo170n
 			{
 				client.bW().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2252,7 +2252,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 654, 'ʳ') as string)
 				{
@@ -2311,9 +2311,9 @@ namespace kwo170n
 						this.En(17);
 						return;
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Κ', 940));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Κ', 940));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2330,7 +2330,7 @@ namespace kwo170n
 			{
 				client.bW().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2367,7 +2367,7 @@ namespace kwo170n
 			{
 				client.bW().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2384,7 +2384,7 @@ namespace kwo170n
 			{
 				client.bW().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2406,7 +2406,7 @@ namespace kwo170n
 			{
 				client.YD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2431,7 +2431,7 @@ namespace kwo170n
 			{
 				client.mj().a(value != null ? (byte[])ndF.T<Array>(value, '˅', '˿') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2443,7 +2443,7 @@ namespace kwo170n
 			{
 				client.mj().a(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2455,7 +2455,7 @@ namespace kwo170n
 			{
 				client.mj().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2477,7 +2477,7 @@ namespace kwo170n
 			{
 				client.mj().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2524,7 +2524,7 @@ namespace kwo170n
 			{
 				client.mj().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2556,7 +2556,7 @@ namespace kwo170n
 			{
 				client.mj().O(value != null ? (byte[])ndF.T<Array>(value, 'Ĭ', 'Ė') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2568,7 +2568,7 @@ namespace kwo170n
 			{
 				client.mj().O(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2580,7 +2580,7 @@ namespace kwo170n
 			{
 				client.mj().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2597,7 +2597,7 @@ namespace kwo170n
 			{
 				client.mj().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2652,10 +2652,10 @@ namespace kwo170n
 					case 17:
 						return "XMLBLOB";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0094', 196));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0094', 196));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2667,7 +2667,7 @@ namespace kwo170n
 			{
 				client.mj().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2682,7 +2682,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 27, '&') as string)
 				{
@@ -2741,9 +2741,9 @@ namespace kwo170n
 						EG(17);
 						return;
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɤ', 594));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɤ', 594));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2760,7 +2760,7 @@ namespace kwo170n
 			{
 				client.mj().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2797,7 +2797,7 @@ namespace kwo170n
 			{
 				client.mj().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2814,7 +2814,7 @@ namespace kwo170n
 			{
 				client.mj().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2850,10 +2850,10 @@ namespace kwo170n
 					case 3:
 						return "NONE";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '5', 101));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '5', 101));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2865,7 +2865,7 @@ namespace kwo170n
 			{
 				client.YX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2880,7 +2880,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 746, '˗') as string)
 				{
@@ -2897,9 +2897,9 @@ namespace kwo170n
 						this.Ej(3);
 						return;
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2916,7 +2916,7 @@ namespace kwo170n
 			{
 				client.dZ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2937,7 +2937,7 @@ namespace kwo170n
 			{
 				client.de(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2954,7 +2954,7 @@ namespace kwo170n
 			{
 				client.YH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2969,7 +2969,7 @@ namespace kwo170n
 			{
 				return ((Rdd)client).m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2981,7 +2981,7 @@ namespace kwo170n
 			{
 				client.D();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2993,7 +2993,7 @@ namespace kwo170n
 			{
 				client.v();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3005,7 +3005,7 @@ namespace kwo170n
 			{
 				client.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3017,7 +3017,7 @@ namespace kwo170n
 			{
 				client.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3029,7 +3029,7 @@ namespace kwo170n
 			{
 				client.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3041,7 +3041,7 @@ namespace kwo170n
 			{
 				client.C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3053,7 +3053,7 @@ namespace kwo170n
 			{
 				return client.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3065,7 +3065,7 @@ namespace kwo170n
 			{
 				client.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3077,7 +3077,7 @@ namespace kwo170n
 			{
 				client.T();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3089,7 +3089,7 @@ namespace kwo170n
 			{
 				client.sd();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3101,7 +3101,7 @@ namespace kwo170n
 			{
 				client.X();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3113,7 +3113,7 @@ namespace kwo170n
 			{
 				client.y();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3125,7 +3125,7 @@ namespace kwo170n
 			{
 				client.N();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3141,7 +3141,7 @@ namespace kwo170n
 			{
 				client.f((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3153,7 +3153,7 @@ namespace kwo170n
 			{
 				client.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

@@ -4,7 +4,7 @@ using System.IO;
 namespace kwo170n
 {
 	/// <summary>
-	/// Adapter over the Rjv component: every setter and operation catches RjR and rethrows it
+	/// Adapter over the Rjv component: every setter and operation catches CodedException and rethrows it
 	/// wrapped in FpB. Component callbacks are passed on to the EYu listener when one is set.
 	/// </summary>
 	internal class EYv : EYS, Ewa, IDisposable
@@ -63,7 +63,7 @@ namespace kwo170n
 				this.holder.Q.de(60);
 				this.holder.Q.SS("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -116,10 +116,10 @@ namespace kwo170n
 				case 6:
 					return "KERBEROS";
 				default:
-					throw new RjR("The Enum value '" + num.ToString() + "' is invalid.");
+					throw new CodedException("The Enum value '" + num.ToString() + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -130,7 +130,7 @@ namespace kwo170n
 			{
 				this.holder.Q.db(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -145,7 +145,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = value;
 				if (obj != null)
@@ -195,9 +195,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value.ToString() + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value.ToString() + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -208,13 +208,13 @@ namespace kwo170n
 			{
 				this.holder.Q.Sj(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 		}
 		/// <summary>
-		/// Getters like this one are not wrapped. An RjR thrown here reaches the caller unchanged.
+		/// Getters like this one are not wrapped. An CodedException thrown here reaches the caller unchanged.
 		/// </summary>
 		public bool i()
 		{
@@ -226,7 +226,7 @@ namespace kwo170n
 			{
 				this.holder.Q.Ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -240,7 +240,7 @@ namespace kwo170n
 			{
 				this.holder.Q.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -251,7 +251,7 @@ namespace kwo170n
 			{
 				this.holder.Q.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -266,7 +266,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -295,10 +295,10 @@ namespace kwo170n
 				case 3:
 					return "SOCKS5";
 				default:
-					throw new RjR("The Enum value '" + num.ToString() + "' is invalid.");
+					throw new CodedException("The Enum value '" + num.ToString() + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -309,7 +309,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mN().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -324,7 +324,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = value;
 				if (text == "NONE")
@@ -339,7 +339,7 @@ namespace kwo170n
 						{
 							if (!(text == "SOCKS5"))
 							{
-								throw new RjR("The Enum string value '" + value + "' is invalid.");
+								throw new CodedException("The Enum string value '" + value + "' is invalid.");
 							}
 							this.u(3);
 						}
@@ -354,7 +354,7 @@ namespace kwo170n
 					}
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -369,7 +369,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -384,7 +384,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -399,7 +399,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -414,7 +414,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -433,7 +433,7 @@ namespace kwo170n
 			{
 				this.holder.Q.Sc(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -452,7 +452,7 @@ namespace kwo170n
 			{
 				this.holder.Q.T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -467,7 +467,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -482,7 +482,7 @@ namespace kwo170n
 			{
 				this.holder.Q.SR(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -497,7 +497,7 @@ namespace kwo170n
 			{
 				this.holder.Q.m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -512,7 +512,7 @@ namespace kwo170n
 			{
 				this.holder.Q.Sk(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -560,7 +560,7 @@ namespace kwo170n
 			{
 				((RLj)this.holder.Q.aQ()[index]).T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -575,7 +575,7 @@ namespace kwo170n
 			{
 				((RLj)this.holder.Q.aQ()[index]).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -594,7 +594,7 @@ namespace kwo170n
 			{
 				this.holder.Q.SA(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -619,7 +619,7 @@ namespace kwo170n
 			{
 				((RpQ)this.holder.Q.aW()[index]).Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -634,7 +634,7 @@ namespace kwo170n
 			{
 				((RpQ)this.holder.Q.aW()[index]).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -649,7 +649,7 @@ namespace kwo170n
 			{
 				((RpQ)this.holder.Q.aW()[index]).v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -664,7 +664,7 @@ namespace kwo170n
 			{
 				((RpQ)this.holder.Q.aW()[index]).N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -703,7 +703,7 @@ namespace kwo170n
 			{
 				this.holder.Q.SD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -717,7 +717,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -728,7 +728,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -739,7 +739,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -750,7 +750,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -761,7 +761,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(text, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -774,7 +774,7 @@ namespace kwo170n
 				// component. A null array stays null.
 				this.holder.Q.YN(new RSS((data != null) ? ((byte[])data.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -785,7 +785,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS((data != null) ? ((byte[])data.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -800,7 +800,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -811,7 +811,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -822,7 +822,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, store, password, (subject != null) ? ((byte[])subject.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -833,7 +833,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, store, password, (subject != null) ? ((byte[])subject.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -844,7 +844,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -855,7 +855,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -866,7 +866,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, (subject != null) ? ((byte[])subject.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -877,7 +877,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YN(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, (subject != null) ? ((byte[])subject.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -900,7 +900,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().a((value != null) ? ((byte[])value.Clone()) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -914,7 +914,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -929,7 +929,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -948,7 +948,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -987,7 +987,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1014,7 +1014,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().O((value != null) ? ((byte[])value.Clone()) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1025,7 +1025,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1036,7 +1036,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1051,7 +1051,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1109,10 +1109,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR("The Enum value '" + num.ToString() + "' is invalid.");
+					throw new CodedException("The Enum value '" + num.ToString() + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1123,7 +1123,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1137,7 +1137,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = value;
 				if (obj != null)
@@ -1227,9 +1227,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value.ToString() + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value.ToString() + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1244,7 +1244,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1275,7 +1275,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1290,7 +1290,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mT().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1309,7 +1309,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1320,7 +1320,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1331,7 +1331,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1342,7 +1342,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1353,7 +1353,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(text, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1364,7 +1364,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS((data != null) ? ((byte[])data.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1375,7 +1375,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS((data != null) ? ((byte[])data.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1386,7 +1386,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1397,7 +1397,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1408,7 +1408,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, store, password, (subject != null) ? ((byte[])subject.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1419,7 +1419,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, store, password, (subject != null) ? ((byte[])subject.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1430,7 +1430,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1441,7 +1441,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1452,7 +1452,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, (subject != null) ? ((byte[])subject.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1463,7 +1463,7 @@ namespace kwo170n
 			{
 				this.holder.Q.dW(new RSS(storeType, (store != null) ? ((byte[])store.Clone()) : null, password, (subject != null) ? ((byte[])subject.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1482,7 +1482,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().a((value != null) ? ((byte[])value.Clone()) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1493,7 +1493,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1504,7 +1504,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1523,7 +1523,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1562,7 +1562,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1589,7 +1589,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().O((value != null) ? ((byte[])value.Clone()) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1600,7 +1600,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1611,7 +1611,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1626,7 +1626,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1680,10 +1680,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR("The Enum value '" + num.ToString() + "' is invalid.");
+					throw new CodedException("The Enum value '" + num.ToString() + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1694,7 +1694,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1705,7 +1705,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = value;
 				if (obj != null)
@@ -1797,9 +1797,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value.ToString() + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value.ToString() + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1814,7 +1814,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1845,7 +1845,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1860,7 +1860,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bW().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1883,7 +1883,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1902,7 +1902,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().a((value != null) ? ((byte[])value.Clone()) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1913,7 +1913,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1924,7 +1924,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1943,7 +1943,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1982,7 +1982,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2009,7 +2009,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().O((value != null) ? ((byte[])value.Clone()) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2020,7 +2020,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2031,7 +2031,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2046,7 +2046,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2100,10 +2100,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR("The Enum value '" + num.ToString() + "' is invalid.");
+					throw new CodedException("The Enum value '" + num.ToString() + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2114,7 +2114,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2125,7 +2125,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = value;
 				if (obj != null)
@@ -2215,9 +2215,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value.ToString() + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value.ToString() + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2232,7 +2232,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2263,7 +2263,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2278,7 +2278,7 @@ namespace kwo170n
 			{
 				this.holder.Q.mj().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2312,10 +2312,10 @@ namespace kwo170n
 				case 3:
 					return "NONE";
 				default:
-					throw new RjR("The Enum value '" + num.ToString() + "' is invalid.");
+					throw new CodedException("The Enum value '" + num.ToString() + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2326,7 +2326,7 @@ namespace kwo170n
 			{
 				this.holder.Q.YX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2341,12 +2341,12 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string obj = value;
 				if (obj == null)
 				{
-					throw new RjR("The Enum string value '" + value + "' is invalid.");
+					throw new CodedException("The Enum string value '" + value + "' is invalid.");
 				}
 				if (obj != "AUTOMATIC")
 				{
@@ -2356,7 +2356,7 @@ namespace kwo170n
 						{
 							if (!(obj == "NONE"))
 							{
-								throw new RjR("The Enum string value '" + value + "' is invalid.");
+								throw new CodedException("The Enum string value '" + value + "' is invalid.");
 							}
 							this.WJ(3);
 						}
@@ -2375,7 +2375,7 @@ namespace kwo170n
 					this.WJ(0);
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2390,7 +2390,7 @@ namespace kwo170n
 			{
 				this.holder.Q.de(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2409,7 +2409,7 @@ namespace kwo170n
 			{
 				this.holder.Q.SS(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2424,14 +2424,14 @@ namespace kwo170n
 			{
 				result = ((Rdd)this.holder.Q).m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 			return result;
 		}
 		/// <summary>
-		/// The operations below only forward to the component and wrap RjR. They add no state
+		/// The operations below only forward to the component and wrap CodedException. They add no state
 		/// checks of their own.
 		/// </summary>
 		public void Fn()
@@ -2440,7 +2440,7 @@ namespace kwo170n
 			{
 				this.holder.Q.a();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2451,7 +2451,7 @@ namespace kwo170n
 			{
 				this.holder.Q.L();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2462,7 +2462,7 @@ namespace kwo170n
 			{
 				this.holder.Q.i();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2473,7 +2473,7 @@ namespace kwo170n
 			{
 				this.holder.Q.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2484,7 +2484,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2495,7 +2495,7 @@ namespace kwo170n
 			{
 				this.holder.Q.y();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2506,7 +2506,7 @@ namespace kwo170n
 			{
 				this.holder.Q.P();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2518,7 +2518,7 @@ namespace kwo170n
 			{
 				result = this.holder.Q.S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2530,7 +2530,7 @@ namespace kwo170n
 			{
 				this.holder.Q.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2541,7 +2541,7 @@ namespace kwo170n
 			{
 				this.holder.Q.f();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2552,7 +2552,7 @@ namespace kwo170n
 			{
 				this.holder.Q.v();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2567,7 +2567,7 @@ namespace kwo170n
 			{
 				this.holder.Q.D((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

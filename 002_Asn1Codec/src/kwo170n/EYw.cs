@@ -1,7 +1,7 @@
 namespace kwo170n {
     /// <summary>
     /// This class keeps one inner component, which it creates and owns, and an optional listener
-    /// that receives its events. Setters and actions rethrow the component's RjR errors wrapped in
+    /// that receives its events. Setters and actions rethrow the component's CodedException errors wrapped in
     /// FpB. Plain getters do not catch, so their errors reach the caller unchanged.
     /// </summary>
     internal class EYw : EYj, Ewa, System.IDisposable {
@@ -46,7 +46,7 @@ namespace kwo170n {
             this.state.f = null;
             this.state.Q = sink;
             // The defaults are applied in this order right after the component is built. Because
-            // an RjR is caught and swallowed, this constructor never fails with RjR. Any defaults
+            // an CodedException is caught and swallowed, this constructor never fails with CodedException. Any defaults
             // after the failing call are simply not applied.
             try {
                 // The component gets this object twice, so this object serves as both of the roles
@@ -71,7 +71,7 @@ namespace kwo170n {
                 this.state.f.de(60);
                 this.state.f.N("");
                 this.state.f.D("");
-            } catch (RjR) {
+            } catch (CodedException) {
             }
         }
         /// <summary>
@@ -102,7 +102,7 @@ namespace kwo170n {
         public void i(string value) {
             try {
                 this.state.f.w(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -112,7 +112,7 @@ namespace kwo170n {
         public void P(string value) {
             try {
                 this.state.f.lC(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -137,7 +137,7 @@ namespace kwo170n {
         public void K(int index, string value) {
             try {
                 ((Raw)MM.E<System.Collections.ArrayList>(this.state.f.KA(), index, 621, 611)).y(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -150,7 +150,7 @@ namespace kwo170n {
         public void m(int index, string value) {
             try {
                 ((Raw)MM.E<System.Collections.ArrayList>(this.state.f.KA(), index, 400, 414)).P(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -166,7 +166,7 @@ namespace kwo170n {
         public void D(bool value) {
             try {
                 this.state.f.jf(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -177,14 +177,14 @@ namespace kwo170n {
         public void X() {
             try {
                 this.state.f.Fe(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void y() {
             try {
                 this.state.f.Fe(new RLg());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -194,7 +194,7 @@ namespace kwo170n {
         public void a(bool value) {
             try {
                 this.state.f.mN().w(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -217,19 +217,19 @@ namespace kwo170n {
                     return "SOCKS4";
                 case 3:
                     return "SOCKS5";
-                // An unknown code is raised as RjR inside the try, so the caller sees it wrapped
+                // An unknown code is raised as CodedException inside the try, so the caller sees it wrapped
                 // in FpB like any other component error.
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void u(int value) {
             try {
                 this.state.f.mN().v(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -240,7 +240,7 @@ namespace kwo170n {
         public void v(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // The switch compares the result of EdE.F, not the raw value, so the accepted
                 // spellings depend on that helper. The error message still quotes the caller's
@@ -261,9 +261,9 @@ namespace kwo170n {
                 // The name is checked against the same four entries as u(). A name added to only
                 // one of the two switches would not round-trip.
                 default:
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -273,7 +273,7 @@ namespace kwo170n {
         public void m(string value) {
             try {
                 this.state.f.mN().u(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -283,7 +283,7 @@ namespace kwo170n {
         public void S(string value) {
             try {
                 this.state.f.mN().X(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -293,7 +293,7 @@ namespace kwo170n {
         public void Z(int value) {
             try {
                 this.state.f.mN().S(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -303,7 +303,7 @@ namespace kwo170n {
         public void iJ(string value) {
             try {
                 this.state.f.mN().g(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -313,7 +313,7 @@ namespace kwo170n {
         public void ii(int value) {
             try {
                 this.state.f.lB(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -323,7 +323,7 @@ namespace kwo170n {
         public void iP(string value) {
             try {
                 this.state.f.lD(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -333,7 +333,7 @@ namespace kwo170n {
         public void iC(string value) {
             try {
                 this.state.f.jC(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -343,7 +343,7 @@ namespace kwo170n {
         public void iH(string value) {
             try {
                 this.state.f.ji(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -353,7 +353,7 @@ namespace kwo170n {
         public void it(string value) {
             try {
                 this.state.f.dn(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -363,7 +363,7 @@ namespace kwo170n {
         public void iE(string value) {
             try {
                 this.state.f.lQ(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -373,7 +373,7 @@ namespace kwo170n {
         public void ig(string value) {
             try {
                 this.state.f.lw(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -383,7 +383,7 @@ namespace kwo170n {
         public void il(string value) {
             try {
                 this.state.f.ly(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -393,7 +393,7 @@ namespace kwo170n {
         public void ik(string value) {
             try {
                 this.state.f.la(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -403,7 +403,7 @@ namespace kwo170n {
         public void iF(string value) {
             try {
                 this.state.f.lf(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -425,23 +425,23 @@ namespace kwo170n {
                 case 4:
                     return "ERROR";
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʔ', 708));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʔ', 708));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void iX(int value) {
             try {
                 this.state.f.lE(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void @in(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 switch (EdE.F<string>(value, 712, '˵')) {
                 case "NORMAL":
@@ -460,9 +460,9 @@ namespace kwo170n {
                     this.iX(4);
                     break;
                 default:
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -472,7 +472,7 @@ namespace kwo170n {
         public void iD(string value) {
             try {
                 this.state.f.f(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -498,16 +498,16 @@ namespace kwo170n {
                 case 4:
                     return "DND";
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ƒ', 450));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ƒ', 450));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void ia(int value) {
             try {
                 this.state.f.a(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -517,7 +517,7 @@ namespace kwo170n {
         public void iR(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 switch (EdE.F<string>(value, 592, 'ɭ')) {
                 case "OFFLINE":
@@ -536,9 +536,9 @@ namespace kwo170n {
                     this.ia(4);
                     break;
                 default:
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -548,7 +548,7 @@ namespace kwo170n {
         public void iY(string value) {
             try {
                 this.state.f.y(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -558,7 +558,7 @@ namespace kwo170n {
         public void iu(string value) {
             try {
                 this.state.f.B(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -569,14 +569,14 @@ namespace kwo170n {
         public void SF() {
             try {
                 this.state.f.YN(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Sb() {
             try {
                 this.state.f.YN(new RSS());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -587,21 +587,21 @@ namespace kwo170n {
         public void io(bool flag) {
             try {
                 this.state.f.YN(new RSS(flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void iv(string encoded) {
             try {
                 this.state.f.YN(new RSS(encoded));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void f(string encoded, bool flag) {
             try {
                 this.state.f.YN(new RSS(encoded, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -612,14 +612,14 @@ namespace kwo170n {
         public void iq(byte[] encoded) {
             try {
                 this.state.f.YN(new RSS(encoded != null ? (byte[])ndF.T<System.Array>(encoded, '˷', 'ˍ') : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void C(byte[] encoded, bool flag) {
             try {
                 this.state.f.YN(new RSS(encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'z', '@') : null, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -629,28 +629,28 @@ namespace kwo170n {
         public void f(int storeType, string store, string password, string subject) {
             try {
                 this.state.f.YN(new RSS(storeType, store, password, subject));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void f(int storeType, string store, string password, string subject, bool flag) {
             try {
                 this.state.f.YN(new RSS(storeType, store, password, subject, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Q(int storeType, string store, string password, byte[] encoded) {
             try {
                 this.state.f.YN(new RSS(storeType, store, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'ϼ', 'φ') : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Q(int storeType, string store, string password, byte[] encoded, bool flag) {
             try {
                 this.state.f.YN(new RSS(storeType, store, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'ŉ', 'ų') : null, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -661,14 +661,14 @@ namespace kwo170n {
         public void v(int storeType, byte[] store, string password, string subject) {
             try {
                 this.state.f.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'Ɠ', 'Ʃ') : null, password, subject));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void v(int storeType, byte[] store, string password, string subject, bool flag) {
             try {
                 this.state.f.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'Ƈ', 'ƽ') : null, password, subject, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -679,14 +679,14 @@ namespace kwo170n {
         public void N(int storeType, byte[] store, string password, byte[] encoded) {
             try {
                 this.state.f.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, '4', '\u000E') : null, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, '̰', '̊') : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void N(int storeType, byte[] store, string password, byte[] encoded, bool flag) {
             try {
                 this.state.f.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ħ', 'ĝ') : null, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'ã', 'Ù') : null, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -704,18 +704,18 @@ namespace kwo170n {
         public void iW(byte[] value) {
             try {
                 this.state.f.mT().a(value != null ? (byte[])ndF.T<System.Array>(value, 'ƿ', 'ƅ') : null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         /// <summary>
         /// Only the given range of data, from offset for count bytes, is taken, through Rjk.S.
-        /// Range checking depends on that helper; any RjR it raises is wrapped.
+        /// Range checking depends on that helper; any CodedException it raises is wrapped.
         /// </summary>
         public void K(byte[] data, int offset, int count) {
             try {
                 this.state.f.mT().a(Rjk.S(data, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -726,7 +726,7 @@ namespace kwo170n {
         public void im(string value) {
             try {
                 this.state.f.mT().a(Rjk.HP(value));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -739,7 +739,7 @@ namespace kwo170n {
         public void ib(string value) {
             try {
                 this.state.f.mT().r(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -767,7 +767,7 @@ namespace kwo170n {
         public void iS(string value) {
             try {
                 this.state.f.mT().L(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -786,7 +786,7 @@ namespace kwo170n {
         public void iZ(byte[] value) {
             try {
                 this.state.f.mT().O(value != null ? (byte[])ndF.T<System.Array>(value, 'Ü', 'æ') : null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -797,14 +797,14 @@ namespace kwo170n {
         public void u(byte[] data, int offset, int count) {
             try {
                 this.state.f.mT().O(Rjk.S(data, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PJ(string value) {
             try {
                 this.state.f.mT().O(Rjk.HP(value));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -814,7 +814,7 @@ namespace kwo170n {
         public void Pi(string value) {
             try {
                 this.state.f.mT().g(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -867,16 +867,16 @@ namespace kwo170n {
                 case 17:
                     return "XMLBLOB";
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0012', 66));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0012', 66));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PP(int value) {
             try {
                 this.state.f.mT().H(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -886,7 +886,7 @@ namespace kwo170n {
         public void PC(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 switch (EdE.F<string>(value, 804, '̙')) {
                 case "USER":
@@ -944,11 +944,11 @@ namespace kwo170n {
                     PP(17);
                     break;
                 // Unlike the shorter parsers, this message is built through RvB.J rather than by
-                // string concatenation. It is still raised as RjR and wrapped.
+                // string concatenation. It is still raised as CodedException and wrapped.
                 default:
-                    throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Ψ', 926));
+                    throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Ψ', 926));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -958,7 +958,7 @@ namespace kwo170n {
         public void PH(string value) {
             try {
                 this.state.f.mT().J(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -980,7 +980,7 @@ namespace kwo170n {
         public void Pt(string value) {
             try {
                 this.state.f.mT().Z(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -990,7 +990,7 @@ namespace kwo170n {
         public void PE(int value) {
             try {
                 this.state.f.mT().HK(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1004,49 +1004,49 @@ namespace kwo170n {
         public void Dm() {
             try {
                 this.state.f.dW(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Dp() {
             try {
                 this.state.f.dW(new RSS());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Pg(bool flag) {
             try {
                 this.state.f.dW(new RSS(flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Pl(string encoded) {
             try {
                 this.state.f.dW(new RSS(encoded));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void S(string encoded, bool flag) {
             try {
                 this.state.f.dW(new RSS(encoded, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Pk(byte[] encoded) {
             try {
                 this.state.f.dW(new RSS(encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'ɇ', 'ɽ') : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void v(byte[] encoded, bool flag) {
             try {
                 this.state.f.dW(new RSS(encoded != null ? (byte[])ndF.T<System.Array>(encoded, '&', '\u001C') : null, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1057,56 +1057,56 @@ namespace kwo170n {
         public void m(int storeType, string store, string password, string subject) {
             try {
                 this.state.f.dW(new RSS(storeType, store, password, subject));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void m(int storeType, string store, string password, string subject, bool flag) {
             try {
                 this.state.f.dW(new RSS(storeType, store, password, subject, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void r(int storeType, string store, string password, byte[] encoded) {
             try {
                 this.state.f.dW(new RSS(storeType, store, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'ɍ', 'ɷ') : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void r(int storeType, string store, string password, byte[] encoded, bool flag) {
             try {
                 this.state.f.dW(new RSS(storeType, store, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'û', 'Á') : null, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void w(int storeType, byte[] store, string password, string subject) {
             try {
                 this.state.f.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, '˼', 'ˆ') : null, password, subject));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void w(int storeType, byte[] store, string password, string subject, bool flag) {
             try {
                 this.state.f.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'Ė', 'Ĭ') : null, password, subject, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void T(int storeType, byte[] store, string password, byte[] encoded) {
             try {
                 this.state.f.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'İ', 'Ċ') : null, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, 'Û', 'á') : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void T(int storeType, byte[] store, string password, byte[] encoded, bool flag) {
             try {
                 this.state.f.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ä', 'Þ') : null, password, encoded != null ? (byte[])ndF.T<System.Array>(encoded, '̰', '̊') : null, flag));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1123,21 +1123,21 @@ namespace kwo170n {
         public void PF(byte[] value) {
             try {
                 this.state.f.bW().a(value != null ? (byte[])ndF.T<System.Array>(value, '̳', '̉') : null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void X(byte[] data, int offset, int count) {
             try {
                 this.state.f.bW().a(Rjk.S(data, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PX(string value) {
             try {
                 this.state.f.bW().a(Rjk.HP(value));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1150,7 +1150,7 @@ namespace kwo170n {
         public void Pn(string value) {
             try {
                 this.state.f.bW().r(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1178,7 +1178,7 @@ namespace kwo170n {
         public void PD(string value) {
             try {
                 this.state.f.bW().L(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1197,21 +1197,21 @@ namespace kwo170n {
         public void Pa(byte[] value) {
             try {
                 this.state.f.bW().O(value != null ? (byte[])ndF.T<System.Array>(value, 'ȑ', 'ȫ') : null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void S(byte[] data, int offset, int count) {
             try {
                 this.state.f.bW().O(Rjk.S(data, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PR(string value) {
             try {
                 this.state.f.bW().O(Rjk.HP(value));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1221,7 +1221,7 @@ namespace kwo170n {
         public void PY(string value) {
             try {
                 this.state.f.bW().g(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1273,16 +1273,16 @@ namespace kwo170n {
                 case 17:
                     return "XMLBLOB";
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Υ', 1013));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Υ', 1013));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Pu(int value) {
             try {
                 this.state.f.bW().H(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1292,7 +1292,7 @@ namespace kwo170n {
         public void Po(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 switch (EdE.F<string>(value, 376, 'Ņ')) {
                 case "USER":
@@ -1350,9 +1350,9 @@ namespace kwo170n {
                     Pu(17);
                     break;
                 default:
-                    throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ʒ', 676));
+                    throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ʒ', 676));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1362,7 +1362,7 @@ namespace kwo170n {
         public void Pv(string value) {
             try {
                 this.state.f.bW().J(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1384,7 +1384,7 @@ namespace kwo170n {
         public void Pq(string value) {
             try {
                 this.state.f.bW().Z(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1394,7 +1394,7 @@ namespace kwo170n {
         public void PW(int value) {
             try {
                 this.state.f.bW().HK(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1407,7 +1407,7 @@ namespace kwo170n {
         public void Pm(bool value) {
             try {
                 this.state.f.YD(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1424,21 +1424,21 @@ namespace kwo170n {
         public void Pb(byte[] value) {
             try {
                 this.state.f.mj().a(value != null ? (byte[])ndF.T<System.Array>(value, '&', '\u001C') : null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void v(byte[] data, int offset, int count) {
             try {
                 this.state.f.mj().a(Rjk.S(data, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PS(string value) {
             try {
                 this.state.f.mj().a(Rjk.HP(value));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1451,7 +1451,7 @@ namespace kwo170n {
         public void PZ(string value) {
             try {
                 this.state.f.mj().r(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1479,7 +1479,7 @@ namespace kwo170n {
         public void CJ(string value) {
             try {
                 this.state.f.mj().L(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1498,21 +1498,21 @@ namespace kwo170n {
         public void Ci(byte[] value) {
             try {
                 this.state.f.mj().O(value != null ? (byte[])ndF.T<System.Array>(value, 'ƺ', 'ƀ') : null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void g(byte[] data, int offset, int count) {
             try {
                 this.state.f.mj().O(Rjk.S(data, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void CP(string value) {
             try {
                 this.state.f.mj().O(Rjk.HP(value));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1522,7 +1522,7 @@ namespace kwo170n {
         public void CC(string value) {
             try {
                 this.state.f.mj().g(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1573,16 +1573,16 @@ namespace kwo170n {
                 case 17:
                     return "XMLBLOB";
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̕', 837));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̕', 837));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void CH(int value) {
             try {
                 this.state.f.mj().H(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1592,7 +1592,7 @@ namespace kwo170n {
         public void Ct(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 switch (EdE.F<string>(value, 190, '\u0083')) {
                 case "USER":
@@ -1650,9 +1650,9 @@ namespace kwo170n {
                     this.CH(17);
                     break;
                 default:
-                    throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɲ', 580));
+                    throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɲ', 580));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1662,7 +1662,7 @@ namespace kwo170n {
         public void CE(string value) {
             try {
                 this.state.f.mj().J(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1684,7 +1684,7 @@ namespace kwo170n {
         public void Cg(string value) {
             try {
                 this.state.f.mj().Z(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1694,7 +1694,7 @@ namespace kwo170n {
         public void Cl(int value) {
             try {
                 this.state.f.mj().HK(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1721,16 +1721,16 @@ namespace kwo170n {
                 case 3:
                     return "NONE";
                 default:
-                    throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '"', 114));
+                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '"', 114));
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ck(int value) {
             try {
                 this.state.f.YX(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1741,7 +1741,7 @@ namespace kwo170n {
         public void CF(string value) {
             try {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 switch (EdE.F<string>(value, 545, 'Ȝ')) {
                 case "AUTOMATIC":
@@ -1757,9 +1757,9 @@ namespace kwo170n {
                     this.Ck(3);
                     break;
                 default:
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1769,7 +1769,7 @@ namespace kwo170n {
         public void CX(string value) {
             try {
                 this.state.f.li(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1783,7 +1783,7 @@ namespace kwo170n {
         public void Cn(int value) {
             try {
                 this.state.f.de(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1793,7 +1793,7 @@ namespace kwo170n {
         public void CD(string value) {
             try {
                 this.state.f.N(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1803,7 +1803,7 @@ namespace kwo170n {
         public void Ca(string value) {
             try {
                 this.state.f.D(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1846,13 +1846,13 @@ namespace kwo170n {
             return ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'ɞ', 616)).m();
         }
         /// <summary>
-        /// Only the setter is wrapped in the RjR catch. The lookup and cast before it still fail
+        /// Only the setter is wrapped in the CodedException catch. The lookup and cast before it still fail
         /// unwrapped when the key is missing.
         /// </summary>
         public void O(object key, string value) {
             try {
                 ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'ʖ', 672)).Q(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1862,148 +1862,148 @@ namespace kwo170n {
         public void L(object key, string value) {
             try {
                 ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, '^', 104)).J(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Q(string first, string second, string third) {
             try {
                 this.state.f.B(first, second, third);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Cv(string value) {
             try {
                 this.state.f.Cj(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Cq(string value) {
             try {
                 this.state.f.Co(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void i(int code, string value) {
             try {
                 this.state.f.S(code, value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         /// <summary>
-        /// This call goes through a cast of the component to Rdd. A failed cast is not an RjR, so
+        /// This call goes through a cast of the component to Rdd. A failed cast is not an CodedException, so
         /// it escapes unwrapped.
         /// </summary>
         public string CW(string value) {
             try {
                 return ((Rdd)this.state.f).m(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void g(string first, string second) {
             try {
                 this.state.f.w(first, second);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void jT() {
             try {
                 this.state.f.Kr();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void jX() {
             try {
                 this.state.f.tP();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void jy() {
             try {
                 this.state.f.bx();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Cm(string value) {
             try {
                 this.state.f.Ct(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Cb(string value) {
             try {
                 this.state.f.jy(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void CS(string value) {
             try {
                 this.state.f.jE(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void r(string first, string second, string third) {
             try {
                 this.state.f.L(first, second, third);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void jN() {
             try {
                 this.state.f.bp();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void jL() {
             try {
                 this.state.f.jv();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void CZ(string value) {
             try {
                 this.state.f.Ci(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void HJ(string value) {
             try {
                 this.state.f.CR(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public string Hi(string value) {
             try {
                 return this.state.f.jQ(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         /// <summary>
         /// The stream must really be an RdX. Any other Stream fails the cast with
-        /// InvalidCastException, which the RjR catch does not intercept.
+        /// InvalidCastException, which the CodedException catch does not intercept.
         /// </summary>
         public void HP(System.IO.Stream stream) {
             try {
                 this.state.f.Cp((RdX)stream);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -2013,35 +2013,35 @@ namespace kwo170n {
         public void B(System.IO.Stream stream, string value) {
             try {
                 this.state.f.i((RdX)stream, value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void u(string first, string second) {
             try {
                 this.state.f.O(first, second);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void HC(string value) {
             try {
                 this.state.f.CC(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void ju() {
             try {
                 this.state.f.KZ();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void HH(string value) {
             try {
                 this.state.f.Ck(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }

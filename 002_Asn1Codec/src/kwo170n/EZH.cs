@@ -181,7 +181,7 @@ namespace kwo170n
                     " \"",
                     algorithm,
                     "\": ",
-                    RjR.P(ex)
+                    CodedException.P(ex)
                 }, 'ȏ', 553));
             }
             return result;

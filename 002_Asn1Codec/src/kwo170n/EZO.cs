@@ -175,7 +175,7 @@ namespace kwo170n
 			byte[] point  =  new byte[pointX.Length + pointY.Length + 1];
 			if (compressed)
 			{
-				throw new RjR("Unsupported compressed point.");
+				throw new CodedException("Unsupported compressed point.");
 			}
 			point[0]  =  4;
 			nFj.x<Array, Array>(pointX, 0, point, 1, pointX.Length, 618, 570);
@@ -198,7 +198,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR("Unsupported compressed point.");
+				throw new CodedException("Unsupported compressed point.");
 			}
 		}
 
@@ -868,7 +868,7 @@ namespace kwo170n
 			int length  =  (blob.Length - 8) / parts;
 			if (length < 32)
 			{
-				throw new RjR("Invalid CNGKey");
+				throw new CodedException("Invalid CNGKey");
 			}
 			publicX  =  new byte[length];
 			publicY  =  new byte[length];
@@ -922,7 +922,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(702, "Not supported curve.");
+				throw new CodedException(702, "Not supported curve.");
 			}
 			blob.Fz(Rjk.Br(size, 4));
 			blob.Fz(O(pointX, size));
@@ -988,17 +988,17 @@ namespace kwo170n
 			}
 			if (status == 0x80090026u)
 			{
-				throw new RjR("Inner Error: The supplied handle is invalid.");
+				throw new CodedException("Inner Error: The supplied handle is invalid.");
 			}
 			if (status == 0x80090028u || status == 0x80090029u)
 			{
-				throw new RjR("Inner Error: The buffer supplied to a function was too small.");
+				throw new CodedException("Inner Error: The buffer supplied to a function was too small.");
 			}
 			if (status == 0x80090027u)
 			{
-				throw new RjR("Inner Error: The parameter is incorrect.");
+				throw new CodedException("Inner Error: The parameter is incorrect.");
 			}
-			throw new RjR(FLZ.B<string, string>("Inner Error: 0x", En.h(status, 16, 701, '˘'), 'T', 68));
+			throw new CodedException(FLZ.B<string, string>("Inner Error: 0x", En.h(status, 16, 701, '˘'), 'T', 68));
 		}
 
 		private byte[] SignHashCng(byte[] hash)

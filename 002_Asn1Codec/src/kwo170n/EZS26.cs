@@ -165,7 +165,7 @@ namespace kwo170n
                         defaultProvider = new EZH(name);
                     }
                     catch (Exception e) {
-                        throw new RjR(e, 202, FLZ.B<string, string>("Could not set default crypto provider: ", RjR.P(e), '\u01BE', 430));
+                        throw new CodedException(e, 202, FLZ.B<string, string>("Could not set default crypto provider: ", CodedException.P(e), '\u01BE', 430));
                     }
                 }
             }

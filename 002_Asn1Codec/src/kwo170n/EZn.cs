@@ -143,7 +143,7 @@ namespace kwo170n
             /// </summary>
             public void Gc(byte[] tag)
             {
-                throw new RjR("Encrypt can not set tag.");
+                throw new CodedException("Encrypt can not set tag.");
             }
         }
 

@@ -205,7 +205,7 @@ internal sealed class EccKey : RdE {
     } else {
       // Example: offset 4 and count 10 on an 12-byte array gives 14 > 12, so error 105 is thrown.
       if (offset + count > value.Length) {
-        throw new RjR(105, "ECC key parameters incorrect.");
+        throw new CodedException(105, "ECC key parameters incorrect.");
       }
       buffer.SR(Rjk.S(value, offset, count));
     }
@@ -344,20 +344,20 @@ internal sealed class EccKey : RdE {
         order.Sz(1);
       }
       curveParameters.fxi = order.w();
-    } catch (RjR) {
-      throw new RjR(105, "Cannot decode the key.");
+    } catch (CodedException) {
+      throw new CodedException(105, "Cannot decode the key.");
     }
 
     // A public PEM must carry the EC public key algorithm OID.
     if (!isPrivate && !algorithmOid.Sj(EZO.fwa)) {
-      throw new RjR(105, "Cannot find EC public key.");
+      throw new CodedException(105, "Cannot find EC public key.");
     }
 
     // Only curves matching one of the known parameter sets are accepted; explicit custom curves
     // are rejected.
     int curveIndex = EZO.C(curveParameters);
     if (curveIndex < 0) {
-      throw new RjR(105, "Unsupported Ellipse curve.");
+      throw new CodedException(105, "Unsupported Ellipse curve.");
     }
     curve = curveIndex;
 
@@ -389,7 +389,7 @@ internal sealed class EccKey : RdE {
       valid = valid || buffer.Sv("-----BEGIN PUBLIC KEY-----");
     }
     if (!valid) {
-      throw new RjR(122, "The specified key is invalid.");
+      throw new CodedException(122, "The specified key is invalid.");
     }
   }
 

@@ -160,7 +160,7 @@ internal sealed class ElGamalCrypt : Rdd {
       object parameters = algorithm.g(true, false);
       key.FromParameters((RkB)parameters);
     } catch (CryptographicException e) {
-      throw new RjR(e);
+      throw new CodedException(e);
     }
   }
 
@@ -180,7 +180,7 @@ internal sealed class ElGamalCrypt : Rdd {
         }
         // Ciphertext is two blocks of equal size; an odd length cannot be split evenly.
         if (input.O() % 2 == 1) {
-          throw new RjR(112, "Invalid input message length.");
+          throw new CodedException(112, "Invalid input message length.");
         }
         // Example: 256 input bytes give two 128-byte halves, which are the two ciphertext parts.
         half = input.O() / 2;
@@ -193,9 +193,9 @@ internal sealed class ElGamalCrypt : Rdd {
         output.D(algorithm.GG(parts));
         outputStream.jY(output.w());
       } catch (IOException e) {
-        throw new RjR(104, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(e), 'ȥ', 565));
+        throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'ȥ', 565));
       } catch (CryptographicException e) {
-        throw new RjR(e);
+        throw new CodedException(e);
       }
     } finally {
       // Streams are closed even when decryption fails, so any memory output is copied to
@@ -243,9 +243,9 @@ internal sealed class ElGamalCrypt : Rdd {
           outputStream.jY(buffer.w());
         }
       } catch (IOException e) {
-        throw new RjR(104, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(e), 'Ƙ', 392));
+        throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'Ƙ', 392));
       } catch (CryptographicException e) {
-        throw new RjR(e);
+        throw new CodedException(e);
       }
     } finally {
       CloseStreams();
@@ -279,14 +279,14 @@ internal sealed class ElGamalCrypt : Rdd {
 
   private void LoadKey() {
     if (key.IsEmpty()) {
-      throw new RjR(102, "No Key specified.");
+      throw new CodedException(102, "No Key specified.");
     }
     RkB parameters = new RkB();
     key.ToParameters(parameters);
     try {
       algorithm.Gb(parameters);
     } catch (CryptographicException e) {
-      throw new RjR(e);
+      throw new CodedException(e);
     }
     // The loaded key's size replaces the configured KeySize.
     keySize = GetAlgorithmKeySize();
@@ -294,14 +294,14 @@ internal sealed class ElGamalCrypt : Rdd {
 
   private void LoadRecipientKey() {
     if (recipientKey.IsEmpty()) {
-      throw new RjR(102, "No RecipientKey specified.");
+      throw new CodedException(102, "No RecipientKey specified.");
     }
     RkB parameters = new RkB();
     recipientKey.ToParameters(parameters);
     try {
       algorithm.Gb(parameters);
     } catch (CryptographicException e) {
-      throw new RjR(e);
+      throw new CodedException(e);
     }
     keySize = GetAlgorithmKeySize();
   }
@@ -310,7 +310,7 @@ internal sealed class ElGamalCrypt : Rdd {
     // The existence check applies only to file output; a stream given by the caller is never
     // checked.
     if (outputStream == null && outputFile.O() > 0 && !overwrite && Fnp.E(outputFile.i())) {
-      throw new RjR(111, "OutputFile already exists and Overwrite is False.");
+      throw new CodedException(111, "OutputFile already exists and Overwrite is False.");
     }
     closeOutputStream = false;
     closeInputStream = false;
@@ -322,7 +322,7 @@ internal sealed class ElGamalCrypt : Rdd {
         try {
           inputStream = new RiX(inputFile.i());
         } catch (FileNotFoundException e) {
-          throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(e), 'O', 95));
+          throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'O', 95));
         }
       } else {
         // With no stream and no input file, the input comes from the in-memory data.
@@ -337,7 +337,7 @@ internal sealed class ElGamalCrypt : Rdd {
         try {
           outputStream = new RiM(outputFile.i());
         } catch (FileNotFoundException e) {
-          throw new RjR(s, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(e), 'ˆ', 726));
+          throw new CodedException(s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'ˆ', 726));
         }
       } else {
         // With no stream and no output file, output goes to memory and is copied to outputData
@@ -365,7 +365,7 @@ internal sealed class ElGamalCrypt : Rdd {
         outputStream = null;
       }
     } catch (IOException) {
-      throw new RjR(304, "Error writing data.");
+      throw new CodedException(304, "Error writing data.");
     }
   }
 
@@ -385,7 +385,7 @@ internal sealed class ElGamalCrypt : Rdd {
     try {
       return EZd.yx((AsymmetricAlgorithm)algorithm);
     } catch (CryptographicException e) {
-      throw new RjR(e);
+      throw new CodedException(e);
     }
   }
 
@@ -393,7 +393,7 @@ internal sealed class ElGamalCrypt : Rdd {
     try {
       EZd.yx((AsymmetricAlgorithm)algorithm, size);
     } catch (CryptographicException e) {
-      throw new RjR(e);
+      throw new CodedException(e);
     }
   }
 

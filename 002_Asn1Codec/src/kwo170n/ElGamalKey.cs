@@ -179,7 +179,7 @@ internal sealed class ElGamalKey : RdE {
     } else {
       // Example: offset 2 and count 8 on a 9-byte array gives 10 > 9, so error 105 is thrown.
       if (offset + count > value.Length) {
-        throw new RjR(105, "ElGamal key parameters incorrect.");
+        throw new CodedException(105, "ElGamal key parameters incorrect.");
       }
       buffer.SR(Rjk.S(value, offset, count));
     }
@@ -224,7 +224,7 @@ internal sealed class ElGamalKey : RdE {
       header = "-----BEGIN ELGAMAL";
     }
     if (!buffer.Sv(header)) {
-      throw new RjR(122, "The specified key is invalid.");
+      throw new CodedException(122, "The specified key is invalid.");
     }
   }
 

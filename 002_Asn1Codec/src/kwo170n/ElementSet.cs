@@ -23,7 +23,7 @@ namespace kwo170n
                 // Checks every entry before writing so a wrong type stops encoding with error 222.
                 if (!(K.r(e) is BerElement))
                 {
-                    throw new RjR(222, "Type validation error in SetOfAttributeValues.");
+                    throw new CodedException(222, "Type validation error in SetOfAttributeValues.");
                 }
                 ((BerElement)K.r(e)).GF(c);
             }

@@ -422,7 +422,7 @@ namespace kwo170n
                     {
                         if (this.activeRecipientIndex != recipientIndex)
                         {
-                            throw new RjR(610, "Invalid encrypted data.");
+                            throw new CodedException(610, "Invalid encrypted data.");
                         }
                     }
                 }
@@ -681,7 +681,7 @@ namespace kwo170n
                 // either, there is nothing to encrypt with, so an exception is thrown.
                 if (this.state.t.K() == 0)
                 {
-                    throw new RjR(612, "SymmetricKey or RecipientCert must be set.");
+                    throw new CodedException(612, "SymmetricKey or RecipientCert must be set.");
                 }
                 symmetricKey = this.state.t;
                 if (yx(V.VY()) > 0)
@@ -789,7 +789,7 @@ namespace kwo170n
                 if (this.recipientStates.K(i) == 0)
                 {
                     FnR recipient = (FnR)this.state.j.r(i);
-                    throw new RjR(610, wD("Failed to encrypt data: Cannot find XMLElement: \"{0}\".", recipient.X()));
+                    throw new CodedException(610, wD("Failed to encrypt data: Cannot find XMLElement: \"{0}\".", recipient.X()));
                 }
             }
 
@@ -986,7 +986,7 @@ namespace kwo170n
                 base.x = false;
                 this.Fx();
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -1315,7 +1315,7 @@ namespace kwo170n
             // Decryption needs at least one EncryptedData element, or an exception is thrown.
             if (this.options.h.r() == 0)
             {
-                throw new RjR(609, "Required element \"<EncryptedData>\" is missing.");
+                throw new CodedException(609, "Required element \"<EncryptedData>\" is missing.");
             }
 
             RXH.a<System.Collections.ArrayList>(this.encryptedDataInfos, 0x38, 0x44);

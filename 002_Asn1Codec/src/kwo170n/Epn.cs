@@ -214,7 +214,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// The text as an int read with the culture (the current one where none is given); empty
-		/// text gives the default and text that is no number an RjR.
+		/// text gives the default and text that is no number an CodedException.
 		/// </summary>
 		public static int lE(string text, int defaultValue, System.Globalization.CultureInfo culture)
 		{
@@ -225,7 +225,7 @@ namespace kwo170n
 			}
 			if (!(culture == null ? int.TryParse(text, out value) : int.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
 			{
-				throw new RjR("Error parsing int value [" + text + "].");
+				throw new CodedException("Error parsing int value [" + text + "].");
 			}
 			return value;
 		}
@@ -239,7 +239,7 @@ namespace kwo170n
 			}
 			if (!(culture == null ? long.TryParse(text, out value) : long.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
 			{
-				throw new RjR("Error parsing long value [" + text + "].");
+				throw new CodedException("Error parsing long value [" + text + "].");
 			}
 			return value;
 		}
@@ -253,7 +253,7 @@ namespace kwo170n
 			}
 			if (!(culture == null ? double.TryParse(text, out value) : double.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
 			{
-				throw new RjR("Error parsing double value [" + text + "].");
+				throw new CodedException("Error parsing double value [" + text + "].");
 			}
 			return value;
 		}
@@ -267,7 +267,7 @@ namespace kwo170n
 			}
 			if (!(culture == null ? float.TryParse(text, out value) : float.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
 			{
-				throw new RjR("Error parsing float value [" + text + "].");
+				throw new CodedException("Error parsing float value [" + text + "].");
 			}
 			return value;
 		}

@@ -1,7 +1,7 @@
 namespace kwo170n
 {
     /// <summary>
-    /// Wraps one RLB client and passes its callbacks to an optional EYa listener. RjR failures from
+    /// Wraps one RLB client and passes its callbacks to an optional EYa listener. CodedException failures from
     /// setters and actions are rethrown as FpB with the original as the inner exception. Plain
     /// getters and the list helpers let whatever they throw pass through unchanged.
     /// </summary>
@@ -56,7 +56,7 @@ namespace kwo170n
         public EwB(EYa events)
         {
             listener = events;
-            // Any RjR thrown while the client is created or seeded is discarded, so this
+            // Any CodedException thrown while the client is created or seeded is discarded, so this
             // constructor never throws it. If creation itself fails, the client stays null. If a
             // seeding call fails, the settings after it keep whatever RLB gave them.
             try
@@ -84,7 +84,7 @@ namespace kwo170n
                 client.dZ("");
                 client.de(60);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -177,7 +177,7 @@ namespace kwo170n
             {
                 ((RLn)MM.E<System.Collections.ArrayList>(client.r(), index, 119, 121)).r(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -194,7 +194,7 @@ namespace kwo170n
             {
                 ((RLn)MM.E<System.Collections.ArrayList>(client.r(), index, 699, 693)).C((RdX)stream);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -211,7 +211,7 @@ namespace kwo170n
             {
                 ((RLn)MM.E<System.Collections.ArrayList>(client.r(), index, 675, 685)).jW(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -249,10 +249,10 @@ namespace kwo170n
                     case 7:
                         return "XOAUTH2";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ǳ', 417));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ǳ', 417));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -264,7 +264,7 @@ namespace kwo170n
             {
                 client.db(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -281,7 +281,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (EdE.F<string>(value, 5, '8'))
@@ -305,10 +305,10 @@ namespace kwo170n
                         f(7);
                         break;
                     default:
-                        throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '̱', 775));
+                        throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '̱', 775));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -325,7 +325,7 @@ namespace kwo170n
             {
                 client.dH(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -342,7 +342,7 @@ namespace kwo170n
             {
                 client.dC(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -354,7 +354,7 @@ namespace kwo170n
             {
                 client.@or(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -371,7 +371,7 @@ namespace kwo170n
             {
                 client.Ft(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -388,7 +388,7 @@ namespace kwo170n
             {
                 client.oQ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -403,7 +403,7 @@ namespace kwo170n
             {
                 client.Fe(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -415,7 +415,7 @@ namespace kwo170n
             {
                 client.Fe(new RLg());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -432,7 +432,7 @@ namespace kwo170n
             {
                 client.mN().w(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -463,10 +463,10 @@ namespace kwo170n
                     case 3:
                         return "SOCKS5";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̿', 879));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̿', 879));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -478,7 +478,7 @@ namespace kwo170n
             {
                 client.mN().v(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -494,7 +494,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string key = EdE.F<string>(value, 914, 'ί');
@@ -525,9 +525,9 @@ namespace kwo170n
                     }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -544,7 +544,7 @@ namespace kwo170n
             {
                 client.mN().u(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -561,7 +561,7 @@ namespace kwo170n
             {
                 client.mN().X(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -578,7 +578,7 @@ namespace kwo170n
             {
                 client.mN().S(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -595,7 +595,7 @@ namespace kwo170n
             {
                 client.mN().g(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -612,7 +612,7 @@ namespace kwo170n
             {
                 client.YZ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -629,7 +629,7 @@ namespace kwo170n
             {
                 client.BE(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -684,7 +684,7 @@ namespace kwo170n
             {
                 return (string)Rij.B(((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 368, 382)).r(), client.bl());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -699,7 +699,7 @@ namespace kwo170n
             {
                 ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 358, 360)).T(data != null ? (byte[])ndF.T<System.Array>(data, 'ͪ', '͐') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -714,7 +714,7 @@ namespace kwo170n
             {
                 ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 667, 661)).T(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -730,7 +730,7 @@ namespace kwo170n
             {
                 ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 55, 57)).T(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -747,7 +747,7 @@ namespace kwo170n
             {
                 ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 463, 449)).g(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -764,7 +764,7 @@ namespace kwo170n
             {
                 ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 70, 72)).u(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -781,7 +781,7 @@ namespace kwo170n
             {
                 ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 137, 135)).m(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -812,10 +812,10 @@ namespace kwo170n
                     case 3:
                         return "LOW";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ő', 256));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ő', 256));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -827,7 +827,7 @@ namespace kwo170n
             {
                 client.oZ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -843,7 +843,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string key = EdE.F<string>(value, 254, 'Ã');
@@ -874,9 +874,9 @@ namespace kwo170n
                     }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -898,7 +898,7 @@ namespace kwo170n
             {
                 client.dn(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -915,7 +915,7 @@ namespace kwo170n
             {
                 client.YQ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -932,7 +932,7 @@ namespace kwo170n
             {
                 client.Yf(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -949,7 +949,7 @@ namespace kwo170n
             {
                 client.dQ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -966,7 +966,7 @@ namespace kwo170n
             {
                 client.BB(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -983,7 +983,7 @@ namespace kwo170n
             {
                 client.xr(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1037,7 +1037,7 @@ namespace kwo170n
             {
                 ((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 970, 964)).Q(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1054,7 +1054,7 @@ namespace kwo170n
             {
                 ((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 1000, 998)).f(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1071,7 +1071,7 @@ namespace kwo170n
             {
                 ((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 47, 33)).v(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1088,7 +1088,7 @@ namespace kwo170n
             {
                 ((RpQ)MM.E<System.Collections.ArrayList>(client.SW(), index, 405, 411)).N(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1105,7 +1105,7 @@ namespace kwo170n
             {
                 client.BW(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1122,7 +1122,7 @@ namespace kwo170n
             {
                 client.er(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1139,7 +1139,7 @@ namespace kwo170n
             {
                 client.BN(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1156,7 +1156,7 @@ namespace kwo170n
             {
                 client.YJ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1187,10 +1187,10 @@ namespace kwo170n
                     case 3:
                         return "NON_URGENT";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ȣ', 627));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ȣ', 627));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1202,7 +1202,7 @@ namespace kwo170n
             {
                 client.oJ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1217,7 +1217,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string key = EdE.F<string>(value, 491, 'ǖ');
@@ -1248,9 +1248,9 @@ namespace kwo170n
                     }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1267,7 +1267,7 @@ namespace kwo170n
             {
                 client.xC(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1284,7 +1284,7 @@ namespace kwo170n
             {
                 client.df(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1301,7 +1301,7 @@ namespace kwo170n
             {
                 client.dr(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1331,10 +1331,10 @@ namespace kwo170n
                     case 3:
                         return "COMPANY_CONFIDENTIAL";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", ' ', 112));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", ' ', 112));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1346,7 +1346,7 @@ namespace kwo170n
             {
                 client.of(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1362,7 +1362,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string key = EdE.F<string>(value, 184, '\u0085');
@@ -1393,9 +1393,9 @@ namespace kwo170n
                     }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1411,7 +1411,7 @@ namespace kwo170n
             {
                 client.YN(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1423,7 +1423,7 @@ namespace kwo170n
             {
                 client.YN(new RSS());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1435,7 +1435,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1447,7 +1447,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1459,7 +1459,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(value, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1475,7 +1475,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(data != null ? (byte[])ndF.T<System.Array>(data, 'ˀ', '˺') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1487,7 +1487,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(data != null ? (byte[])ndF.T<System.Array>(data, '̟', '̥') : null, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1502,7 +1502,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store, password, subject));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1514,7 +1514,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store, password, subject, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1526,7 +1526,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'ǁ', 'ǻ') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1538,7 +1538,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'Ĥ', 'Ğ') : null, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1550,7 +1550,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ŵ', 'ŏ') : null, password, subject));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1562,7 +1562,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'Ű', 'Ŋ') : null, password, subject, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1574,7 +1574,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ʕ', 'ʯ') : null, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'ɾ', 'Ʉ') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1586,7 +1586,7 @@ namespace kwo170n
             {
                 client.YN(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ĩ', 'ē') : null, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'Ǜ', 'ǡ') : null, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1613,7 +1613,7 @@ namespace kwo170n
             {
                 client.mT().a(data != null ? (byte[])ndF.T<System.Array>(data, '3', '\t') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1625,7 +1625,7 @@ namespace kwo170n
             {
                 client.mT().a(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1637,7 +1637,7 @@ namespace kwo170n
             {
                 client.mT().a(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1659,7 +1659,7 @@ namespace kwo170n
             {
                 client.mT().r(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1706,7 +1706,7 @@ namespace kwo170n
             {
                 client.mT().L(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1738,7 +1738,7 @@ namespace kwo170n
             {
                 client.mT().O(data != null ? (byte[])ndF.T<System.Array>(data, 'Ɏ', 'ɴ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1750,7 +1750,7 @@ namespace kwo170n
             {
                 client.mT().O(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1762,7 +1762,7 @@ namespace kwo170n
             {
                 client.mT().O(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1779,7 +1779,7 @@ namespace kwo170n
             {
                 client.mT().g(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1838,10 +1838,10 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˵', 677));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˵', 677));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1853,7 +1853,7 @@ namespace kwo170n
             {
                 client.mT().H(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1869,7 +1869,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (EdE.F<string>(value, 62, '\u0003'))
@@ -1929,10 +1929,10 @@ namespace kwo170n
                         Cf(17);
                         break;
                     default:
-                        throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ř', 367));
+                        throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ř', 367));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1949,7 +1949,7 @@ namespace kwo170n
             {
                 client.mT().J(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1986,7 +1986,7 @@ namespace kwo170n
             {
                 client.mT().Z(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2003,7 +2003,7 @@ namespace kwo170n
             {
                 client.mT().HK(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2024,7 +2024,7 @@ namespace kwo170n
             {
                 client.dW(null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2036,7 +2036,7 @@ namespace kwo170n
             {
                 client.dW(new RSS());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2048,7 +2048,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2060,7 +2060,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2072,7 +2072,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(value, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2084,7 +2084,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(data != null ? (byte[])ndF.T<System.Array>(data, '˪', 'ː') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2096,7 +2096,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(data != null ? (byte[])ndF.T<System.Array>(data, 'ʗ', 'ʭ') : null, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2108,7 +2108,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store, password, subject));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2120,7 +2120,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store, password, subject, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2132,7 +2132,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store, password, subject != null ? (byte[])ndF.T<System.Array>(subject, '¡', '\u009B') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2144,7 +2144,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'r', 'H') : null, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2156,7 +2156,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'z', '@') : null, password, subject));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2168,7 +2168,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ċ', 'ı') : null, password, subject, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2180,7 +2180,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, 'ʔ', 'ʮ') : null, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'ɜ', 'ɦ') : null));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2192,7 +2192,7 @@ namespace kwo170n
             {
                 client.dW(new RSS(storeType, store != null ? (byte[])ndF.T<System.Array>(store, '̓', '\u0379') : null, password, subject != null ? (byte[])ndF.T<System.Array>(subject, 'ǌ', 'Ƕ') : null, flag));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2217,7 +2217,7 @@ namespace kwo170n
             {
                 client.bW().a(data != null ? (byte[])ndF.T<System.Array>(data, 'Ĳ', 'Ĉ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2229,7 +2229,7 @@ namespace kwo170n
             {
                 client.bW().a(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2241,7 +2241,7 @@ namespace kwo170n
             {
                 client.bW().a(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2263,7 +2263,7 @@ namespace kwo170n
             {
                 client.bW().r(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2310,7 +2310,7 @@ namespace kwo170n
             {
                 client.bW().L(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2342,7 +2342,7 @@ namespace kwo170n
             {
                 client.bW().O(data != null ? (byte[])ndF.T<System.Array>(data, 'ϴ', 'ώ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2354,7 +2354,7 @@ namespace kwo170n
             {
                 client.bW().O(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2366,7 +2366,7 @@ namespace kwo170n
             {
                 client.bW().O(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2383,7 +2383,7 @@ namespace kwo170n
             {
                 client.bW().g(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2438,10 +2438,10 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ƒ', 449));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ƒ', 449));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2453,7 +2453,7 @@ namespace kwo170n
             {
                 client.bW().H(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2468,7 +2468,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (EdE.F<string>(value, 912, 'έ'))
@@ -2528,10 +2528,10 @@ namespace kwo170n
                         kw(17);
                         break;
                     default:
-                        throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Ò', 228));
+                        throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Ò', 228));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2548,7 +2548,7 @@ namespace kwo170n
             {
                 client.bW().J(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2585,7 +2585,7 @@ namespace kwo170n
             {
                 client.bW().Z(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2602,7 +2602,7 @@ namespace kwo170n
             {
                 client.bW().HK(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2624,7 +2624,7 @@ namespace kwo170n
             {
                 client.YD(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2649,7 +2649,7 @@ namespace kwo170n
             {
                 client.mj().a(data != null ? (byte[])ndF.T<System.Array>(data, 'ȱ', 'ȋ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2661,7 +2661,7 @@ namespace kwo170n
             {
                 client.mj().a(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2673,7 +2673,7 @@ namespace kwo170n
             {
                 client.mj().a(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2695,7 +2695,7 @@ namespace kwo170n
             {
                 client.mj().r(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2742,7 +2742,7 @@ namespace kwo170n
             {
                 client.mj().L(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2774,7 +2774,7 @@ namespace kwo170n
             {
                 client.mj().O(data != null ? (byte[])ndF.T<System.Array>(data, 'ɴ', 'Ɏ') : null);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2786,7 +2786,7 @@ namespace kwo170n
             {
                 client.mj().O(Rjk.S(data, offset, count));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2798,7 +2798,7 @@ namespace kwo170n
             {
                 client.mj().O(Rjk.HP(value));
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2815,7 +2815,7 @@ namespace kwo170n
             {
                 client.mj().g(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2870,10 +2870,10 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̫', 891));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̫', 891));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2885,7 +2885,7 @@ namespace kwo170n
             {
                 client.mj().H(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2900,7 +2900,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (EdE.F<string>(value, 900, 'ι'))
@@ -2960,10 +2960,10 @@ namespace kwo170n
                         Vo(17);
                         break;
                     default:
-                        throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɞ', 616));
+                        throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɞ', 616));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -2980,7 +2980,7 @@ namespace kwo170n
             {
                 client.mj().J(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3017,7 +3017,7 @@ namespace kwo170n
             {
                 client.mj().Z(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3034,7 +3034,7 @@ namespace kwo170n
             {
                 client.mj().HK(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3070,10 +3070,10 @@ namespace kwo170n
                     case 3:
                         return "NONE";
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʻ', 747));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʻ', 747));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3085,7 +3085,7 @@ namespace kwo170n
             {
                 client.YX(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3100,7 +3100,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string key = EdE.F<string>(value, 498, 'Ǐ');
@@ -3131,9 +3131,9 @@ namespace kwo170n
                     }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3150,7 +3150,7 @@ namespace kwo170n
             {
                 client.dZ(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3167,7 +3167,7 @@ namespace kwo170n
             {
                 client.de(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3184,7 +3184,7 @@ namespace kwo170n
             {
                 client.YH(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3196,7 +3196,7 @@ namespace kwo170n
             {
                 client.y(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3208,7 +3208,7 @@ namespace kwo170n
             {
                 return ((Rdd)client).m(value) as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3220,7 +3220,7 @@ namespace kwo170n
             {
                 client.D();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3232,7 +3232,7 @@ namespace kwo170n
             {
                 ((RLE)client).v();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3244,7 +3244,7 @@ namespace kwo170n
             {
                 client.tP();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3256,7 +3256,7 @@ namespace kwo170n
             {
                 client.u();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3268,7 +3268,7 @@ namespace kwo170n
             {
                 client.C(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3280,7 +3280,7 @@ namespace kwo170n
             {
                 return (string)client.H(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3292,7 +3292,7 @@ namespace kwo170n
             {
                 client.bp();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3304,7 +3304,7 @@ namespace kwo170n
             {
                 client.T();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3316,7 +3316,7 @@ namespace kwo170n
             {
                 client.sd();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -3332,7 +3332,7 @@ namespace kwo170n
             {
                 client.a((RdX)stream);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }

@@ -62,7 +62,7 @@ namespace kwo170n
 			m_WrappedObject.bs("");
 			m_WrappedObject.Ym("");
 			}
-		catch (RjR)
+		catch (CodedException)
       {
       }
 		}
@@ -93,7 +93,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YJ(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -109,7 +109,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Yg(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -125,7 +125,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.L(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -141,7 +141,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Yf(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -173,10 +173,10 @@ namespace kwo170n
 				case 6:
 					return "OAUTH";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -187,7 +187,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YX(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -197,7 +197,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 162, '\u009F'))
 			{
 				case "BASIC":
@@ -222,10 +222,10 @@ namespace kwo170n
 					P(6);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -241,7 +241,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Ft(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -257,7 +257,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bz(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -304,7 +304,7 @@ namespace kwo170n
 		{
 			((RHS)MM.E<ArrayList>(m_WrappedObject.El(), index, 152, 150)).H(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -330,7 +330,7 @@ namespace kwo170n
 		{
 			((RHS)MM.E<ArrayList>(m_WrappedObject.El(), index, 928, 942)).O(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -341,7 +341,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Fe(null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -352,7 +352,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Fe(new RLg());
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -368,7 +368,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mN().w(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -394,10 +394,10 @@ namespace kwo170n
 				case 3:
 					return "SOCKS5";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -408,7 +408,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mN().v(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -418,7 +418,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 466, 'ǯ'))
 			{
 				case "NONE":
@@ -434,10 +434,10 @@ namespace kwo170n
 					Tc(3);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -453,7 +453,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mN().u(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -469,7 +469,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mN().X(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -485,7 +485,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mN().S(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -501,7 +501,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mN().g(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -525,10 +525,10 @@ namespace kwo170n
 				case 2:
 					return "SAME_SCHEME";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -539,7 +539,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pJ(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -549,7 +549,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 697, 'ʄ'))
 			{
 				case "NEVER":
@@ -562,10 +562,10 @@ namespace kwo170n
 					TN(2);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -581,7 +581,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pE(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -597,7 +597,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Um(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -613,7 +613,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pX(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -634,7 +634,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pO(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -650,7 +650,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.T(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -666,7 +666,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dn(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -682,7 +682,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pm(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -703,7 +703,7 @@ namespace kwo170n
 		{
 			((RLj)MM.E<ArrayList>(m_WrappedObject.EE(), index, 811, 805)).T(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -719,7 +719,7 @@ namespace kwo170n
 		{
 			((RLj)MM.E<ArrayList>(m_WrappedObject.EE(), index, 123, 117)).f(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -735,7 +735,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Yi(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -751,7 +751,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bc(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -762,7 +762,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bc(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -773,7 +773,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bc(Rij.T(aValue, m_WrappedObject.bl()));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -789,7 +789,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pw(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -800,7 +800,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bJ(null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -811,7 +811,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bJ(new RjL());
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -822,7 +822,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bJ(new RjL(aName, aFlags));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -833,7 +833,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bJ(new RjL(aName, aFlags, aText1, aText2));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -863,10 +863,10 @@ namespace kwo170n
 				case 5:
 					return "NEGOTIATE";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -877,7 +877,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().B(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -887,7 +887,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 158, '£'))
 			{
 				case "BASIC":
@@ -909,10 +909,10 @@ namespace kwo170n
 					Te(5);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -928,7 +928,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().K(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -944,7 +944,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().u(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -960,7 +960,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().v(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -976,7 +976,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().J(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1002,10 +1002,10 @@ namespace kwo170n
 				case 3:
 					return "TUNNEL";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1016,7 +1016,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().N(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1026,7 +1026,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 143, '²'))
 			{
 				case "AUTOMATIC":
@@ -1042,10 +1042,10 @@ namespace kwo170n
 					cw(3);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1061,7 +1061,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.KK().C(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1077,7 +1077,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.g(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1093,7 +1093,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.pr(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1104,7 +1104,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1115,7 +1115,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS());
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1126,7 +1126,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1137,7 +1137,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aText));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1148,7 +1148,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aText, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1159,7 +1159,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aData != null ? (byte[]) ndF.T<System.Array>(aData, '̗', '̭') : null));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1170,7 +1170,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aData != null ? (byte[]) ndF.T<System.Array>(aData, '¸', '\u0082') : null, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1181,7 +1181,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aText1, aText2, aText3));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1192,7 +1192,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aText1, aText2, aText3, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1203,7 +1203,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aText1, aText2, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'ɔ', 'ɮ') : null));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1214,7 +1214,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aText1, aText2, aData != null ? (byte[]) ndF.T<System.Array>(aData, '˵', 'ˏ') : null, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1225,7 +1225,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'ĭ', 'ė') : null, aText1, aText2));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1236,7 +1236,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Ū', 'Ő') : null, aText1, aText2, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1247,7 +1247,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'ϡ', 'ϛ') : null, aText, aData2 != null ? (byte[]) ndF.T<System.Array>(aData2, 'Ȭ', 'Ȗ') : null));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1258,7 +1258,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.YN(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'ʇ', 'ʽ') : null, aText, aData2 != null ? (byte[]) ndF.T<System.Array>(aData2, 'Ɔ', 'Ƽ') : null, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1279,7 +1279,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().a(aValue != null ? (byte[]) ndF.T<System.Array>(aValue, 'Ŧ', 'Ŝ') : null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1290,7 +1290,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().a(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1301,7 +1301,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().a(Rjk.HP(aValue));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1322,7 +1322,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().r(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1368,7 +1368,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().L(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1399,7 +1399,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().O(aValue != null ? (byte[]) ndF.T<System.Array>(aValue, 'ώ', 'ϴ') : null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1410,7 +1410,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().O(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1421,7 +1421,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().O(Rjk.HP(aValue));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1437,7 +1437,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().g(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1491,10 +1491,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1505,7 +1505,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().H(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1515,7 +1515,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 793, '̤'))
 			{
 				case "USER":
@@ -1573,10 +1573,10 @@ namespace kwo170n
 					VV(17);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1592,7 +1592,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().J(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1628,7 +1628,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().Z(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1644,7 +1644,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mT().HK(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1660,7 +1660,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1671,7 +1671,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS());
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1682,7 +1682,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1693,7 +1693,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aText));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1704,7 +1704,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aText, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1715,7 +1715,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Ř', 'Ţ') : null));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1726,7 +1726,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Ŗ', 'Ŭ') : null, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1737,7 +1737,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aText1, aText2, aText3));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1748,7 +1748,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aText1, aText2, aText3, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1759,7 +1759,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aText1, aText2, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Ļ', 'ā') : null));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1770,7 +1770,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aText1, aText2, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Ξ', 'Τ') : null, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1781,7 +1781,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Λ', 'Ρ') : null, aText1, aText2));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1792,7 +1792,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'Ƶ', 'Ə') : null, aText1, aText2, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1803,7 +1803,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, 'e', '_') : null, aText, aData2 != null ? (byte[]) ndF.T<System.Array>(aData2, 'ȶ', 'Ȍ') : null));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1814,7 +1814,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dW(new RSS(aCode, aData != null ? (byte[]) ndF.T<System.Array>(aData, '\u001C', '&') : null, aText, aData2 != null ? (byte[]) ndF.T<System.Array>(aData2, 'h', 'R') : null, aFlag));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1835,7 +1835,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().a(aValue != null ? (byte[]) ndF.T<System.Array>(aValue, 'ɹ', 'Ƀ') : null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1846,7 +1846,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().a(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1857,7 +1857,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().a(Rjk.HP(aValue));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1878,7 +1878,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().r(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1924,7 +1924,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().L(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1955,7 +1955,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().O(aValue != null ? (byte[]) ndF.T<System.Array>(aValue, 'ϒ', 'Ϩ') : null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1966,7 +1966,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().O(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1977,7 +1977,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().O(Rjk.HP(aValue));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -1993,7 +1993,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().g(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2047,10 +2047,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2061,7 +2061,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().H(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2071,7 +2071,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 92, 'a'))
 			{
 				case "USER":
@@ -2129,10 +2129,10 @@ namespace kwo170n
 					VX(17);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2148,7 +2148,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().J(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2184,7 +2184,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().Z(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2200,7 +2200,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bW().HK(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2226,7 +2226,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().a(aValue != null ? (byte[]) ndF.T<System.Array>(aValue, 'ϔ', 'Ϯ') : null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2237,7 +2237,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().a(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2248,7 +2248,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().a(Rjk.HP(aValue));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2269,7 +2269,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().r(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2315,7 +2315,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().L(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2346,7 +2346,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().O(aValue != null ? (byte[]) ndF.T<System.Array>(aValue, 'Ɂ', 'ɻ') : null);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2357,7 +2357,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().O(Rjk.S(aValue, index, length));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2368,7 +2368,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().O(Rjk.HP(aValue));
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2384,7 +2384,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().g(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2438,10 +2438,10 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new RjR("The Enum value '" + result2 + "' is invalid.");
+					throw new CodedException("The Enum value '" + result2 + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2452,7 +2452,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().H(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2462,7 +2462,7 @@ namespace kwo170n
 		try
 		{
 			if (eValue == null)
-				throw new RjR("The Enum string value can't be null.");
+				throw new CodedException("The Enum string value can't be null.");
 			switch (EdE.F<string>(eValue, 87, 'j'))
 			{
 				case "USER":
@@ -2520,10 +2520,10 @@ namespace kwo170n
 					JJ(17);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + eValue + "' is invalid.");
+					throw new CodedException("The Enum string value '" + eValue + "' is invalid.");
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2539,7 +2539,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().J(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2575,7 +2575,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().Z(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2591,7 +2591,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.mj().HK(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2617,7 +2617,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.de(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2638,7 +2638,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.UE(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2659,7 +2659,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bs(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2675,7 +2675,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bh(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2691,7 +2691,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bA(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2707,7 +2707,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bl(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2723,7 +2723,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bV(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2739,7 +2739,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.Ym(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2750,7 +2750,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.v(aName, aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2762,7 +2762,7 @@ namespace kwo170n
 		{
 			result6 = ((Rdd)m_WrappedObject).m(value);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2774,7 +2774,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dM(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2785,7 +2785,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.tP();
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2796,7 +2796,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dF(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2807,7 +2807,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dV(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2818,7 +2818,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bx();
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2829,7 +2829,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.dz(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2840,7 +2840,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.jA(aValue);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2851,7 +2851,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.bp();
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2862,7 +2862,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.g();
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2873,7 +2873,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.X((RdX) sinkStream);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}
@@ -2884,7 +2884,7 @@ namespace kwo170n
 		{
 			m_WrappedObject.f((RdX) sinkStream);
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			throw new FpB(ex);
 		}

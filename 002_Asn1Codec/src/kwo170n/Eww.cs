@@ -2,7 +2,7 @@ namespace kwo170n
 {
     /// <summary>
     /// Wraps the certificate component held in componentHolder.f. It forwards calls and turns the
-    /// component's RjR failures into FpB. It also passes the component's callbacks on to an
+    /// component's CodedException failures into FpB. It also passes the component's callbacks on to an
     /// optional FYd sink.
     /// </summary>
     internal class Eww: Ewj, System.IDisposable
@@ -38,10 +38,10 @@ namespace kwo170n
                 componentHolder.f.O(1);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                // Unlike the other members, the constructor rethrows RjR unwrapped, so callers of
-                // new Eww see RjR rather than FpB.
+                // Unlike the other members, the constructor rethrows CodedException unwrapped, so callers of
+                // new Eww see CodedException rather than FpB.
                 throw; 
             } 
         }
@@ -56,7 +56,7 @@ namespace kwo170n
 
                 componentHolder.f.Dispose();
                 // After Dispose, members that reach componentHolder.f fail with
-                // NullReferenceException. That is not RjR, so it is not wrapped in FpB.
+                // NullReferenceException. That is not CodedException, so it is not wrapped in FpB.
                 componentHolder.f = null;
             
             }
@@ -88,7 +88,7 @@ namespace kwo170n
                 componentHolder.f.E(null);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -101,7 +101,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS());
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -114,7 +114,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -127,7 +127,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(value));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -140,7 +140,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(value, flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -156,7 +156,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(data != null ? (byte[])ndF.T<System.Array>(data, 'ʋ', 'ʱ') : null));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -170,7 +170,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(data != null ? (byte[])ndF.T<System.Array>(data, 'Ǔ', 'ǩ') : null, flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -184,7 +184,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, first, second, third));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -197,7 +197,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, first, second, third, flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -211,7 +211,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, first, second, data != null ? (byte[])ndF.T<System.Array>(data, 'ȥ', 'ȟ') : null));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex); 
             }
@@ -225,7 +225,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, first, second, data != null ? (byte[])ndF.T<System.Array>(data, 'ʪ', 'ʐ') : null, flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -239,7 +239,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, data != null ? (byte[])ndF.T<System.Array>(data, '͍', 'ͷ') : null, first, second));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -253,7 +253,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, data != null ? (byte[])ndF.T<System.Array>(data, 'Δ', 'ή') : null, first, second, flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -269,7 +269,7 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, data != null ? (byte[])ndF.T<System.Array>(data, 'ƍ', 'Ʒ') : null, first, secondData != null ? (byte[])ndF.T<System.Array>(secondData, '͊', 'Ͱ') : null));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -282,14 +282,14 @@ namespace kwo170n
                 componentHolder.f.E(new RSS(type, data != null ? (byte[])ndF.T<System.Array>(data, ':', '\0') : null, first, secondData != null ? (byte[])ndF.T<System.Array>(secondData, '\u0382', 'θ') : null, flag));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
         }
 
         /// <summary>
-        /// Getters on L() are not inside try/catch, so failures there surface as raw RjR, not FpB.
+        /// Getters on L() are not inside try/catch, so failures there surface as raw CodedException, not FpB.
         /// </summary>
         public string C()
         {
@@ -309,7 +309,7 @@ namespace kwo170n
                 componentHolder.f.L().a(data != null ? (byte[])ndF.T<System.Array>(data, 'ˉ', '˳') : null);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -324,7 +324,7 @@ namespace kwo170n
                 componentHolder.f.L().a(Rjk.S(data, offset, length));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -339,7 +339,7 @@ namespace kwo170n
                 componentHolder.f.L().a(Rjk.HP(value));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -364,7 +364,7 @@ namespace kwo170n
                 componentHolder.f.L().r(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -412,7 +412,7 @@ namespace kwo170n
                 componentHolder.f.L().L(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -445,7 +445,7 @@ namespace kwo170n
                 componentHolder.f.L().O(data != null ? (byte[])ndF.T<System.Array>(data, 'Ť', 'Ş') : null);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -458,7 +458,7 @@ namespace kwo170n
                 componentHolder.f.L().O(Rjk.S(data, offset, length));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -471,7 +471,7 @@ namespace kwo170n
                 componentHolder.f.L().O(Rjk.HP(value));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -489,7 +489,7 @@ namespace kwo170n
                 componentHolder.f.L().g(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -550,10 +550,10 @@ namespace kwo170n
                     default:
                         // This is thrown inside the try, so an out-of-range code reaches callers
                         // as FpB.
-                        throw new RjR("The Enum value '" + ((int)storeType).ToString() + "' is invalid.");
+                        throw new CodedException("The Enum value '" + ((int)storeType).ToString() + "' is invalid.");
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex); 
             }
@@ -566,7 +566,7 @@ namespace kwo170n
                 componentHolder.f.L().H(storeType);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -584,7 +584,7 @@ namespace kwo170n
                 {
                     // The null check has to come before ndF.F and before the string concatenation
                     // in the error message.
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // The dictionary uses the default comparer, which is case-sensitive. A match
                 // therefore depends on the form ndF.F returns, and "USER" matches only if
@@ -688,10 +688,10 @@ namespace kwo170n
                         return;
                     }
                 }
-                throw new RjR("The Enum string value '" + name + "' is invalid.");
+                throw new CodedException("The Enum string value '" + name + "' is invalid.");
             
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -709,7 +709,7 @@ namespace kwo170n
                 componentHolder.f.L().J(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -747,7 +747,7 @@ namespace kwo170n
                 componentHolder.f.L().Z(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -765,7 +765,7 @@ namespace kwo170n
                 componentHolder.f.L().HK(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -833,7 +833,7 @@ namespace kwo170n
                 // f.bl() stays the same.
                 return Rij.B(item.C(), componentHolder.f.bl()) as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -852,7 +852,7 @@ namespace kwo170n
                 componentHolder.f.K(data);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -865,7 +865,7 @@ namespace kwo170n
                 componentHolder.f.K(Rjk.S(data, offset, length));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -880,7 +880,7 @@ namespace kwo170n
                 componentHolder.f.K(Rij.T(value, componentHolder.f.bl()));
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -897,7 +897,7 @@ namespace kwo170n
             {
                 componentHolder.f.C(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -959,10 +959,10 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR("The Enum value '" + System.Convert.ToString(storeType) + "' is invalid.");
+                        throw new CodedException("The Enum value '" + System.Convert.ToString(storeType) + "' is invalid.");
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -974,7 +974,7 @@ namespace kwo170n
             {
                 componentHolder.f.O(storeType);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -990,7 +990,7 @@ namespace kwo170n
             {
                 if (name == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // The normalized value is used only for the lookup. The error message quotes the
                 // caller's original string.
@@ -1085,9 +1085,9 @@ namespace kwo170n
                         return;
                     }
                 }
-                throw new RjR("The Enum string value '" + name + "' is invalid.");
+                throw new CodedException("The Enum string value '" + name + "' is invalid.");
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1099,7 +1099,7 @@ namespace kwo170n
             {
                 return (string)componentHolder.f.m(name);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1112,7 +1112,7 @@ namespace kwo170n
                 componentHolder.f.a(name, value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1126,7 +1126,7 @@ namespace kwo170n
                 componentHolder.f.gA(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1140,7 +1140,7 @@ namespace kwo170n
                 componentHolder.f.yU();
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1154,7 +1154,7 @@ namespace kwo170n
                 componentHolder.f.gp(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1168,7 +1168,7 @@ namespace kwo170n
                 componentHolder.f.B(first, second);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1182,7 +1182,7 @@ namespace kwo170n
                 return (string)componentHolder.f.X(first, second);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1195,7 +1195,7 @@ namespace kwo170n
                 componentHolder.f.P(first, second, third);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1208,7 +1208,7 @@ namespace kwo170n
                 componentHolder.f.C(data, value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1221,7 +1221,7 @@ namespace kwo170n
                 componentHolder.f.m(name, value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1233,7 +1233,7 @@ namespace kwo170n
             {
                 return componentHolder.f.ya() as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1245,7 +1245,7 @@ namespace kwo170n
             {
                 return componentHolder.f.yq() as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1257,7 +1257,7 @@ namespace kwo170n
             {
                 return componentHolder.f.yj() as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1269,7 +1269,7 @@ namespace kwo170n
             {
                 return (string)componentHolder.f.yo();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1281,7 +1281,7 @@ namespace kwo170n
             {
                 componentHolder.f.gh(value);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1294,7 +1294,7 @@ namespace kwo170n
             {
                 return componentHolder.f.gO(name) as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1308,7 +1308,7 @@ namespace kwo170n
                 componentHolder.f.yt();
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1322,7 +1322,7 @@ namespace kwo170n
                 componentHolder.f.gj(value);
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1334,7 +1334,7 @@ namespace kwo170n
             {
                 return (string)componentHolder.f.yI();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -1351,7 +1351,7 @@ namespace kwo170n
                 return componentHolder.f.D(data, count) as string;
 
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }

@@ -13,7 +13,7 @@ namespace kwo170n {
             for (int index = 0; index < K.v(); index++) {
                 // Every item must be an identifier (ObjectIdentifierElement); any other type throws code 222.
                 if (!(K.r(index) is ObjectIdentifierElement)) {
-                    throw new RjR(222, "Type validation error in ExtKeyUsage.");
+                    throw new CodedException(222, "Type validation error in ExtKeyUsage.");
                 }
                 ((ObjectIdentifierElement)K.r(index)).GF(content);
             }

@@ -14,7 +14,7 @@ namespace kwo170n {
                 // Every item must be a CertificateExtension; anything else throws with code 222
                 // and nothing is written.
                 if (!(base.K.r(index) is CertificateExtension)) {
-                    throw new RjR(222, "Type validation error in Extensions.");
+                    throw new CodedException(222, "Type validation error in Extensions.");
                 }
                 ((CertificateExtension)base.K.r(index)).GF(content);
             }

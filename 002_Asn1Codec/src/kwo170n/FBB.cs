@@ -26,7 +26,7 @@ namespace kwo170n
                 this.inner.Dv(true);
                 this.inner.XX("");
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -56,9 +56,9 @@ namespace kwo170n
             {
                 this.inner.DK(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -73,9 +73,9 @@ namespace kwo170n
             {
                 this.inner.Dn(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -90,9 +90,9 @@ namespace kwo170n
             {
                 this.inner.Dm(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -107,9 +107,9 @@ namespace kwo170n
             {
                 this.inner.DG(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -129,9 +129,9 @@ namespace kwo170n
             {
                 ((Rag)MM.E<ArrayList>(this.inner.Yg(), b, 904, 902)).B(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -146,9 +146,9 @@ namespace kwo170n
             {
                 ((Rag)MM.E<ArrayList>(this.inner.Yg(), b, 804, 810)).T(c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -168,9 +168,9 @@ namespace kwo170n
             {
                 this.inner.Dv(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -250,9 +250,9 @@ namespace kwo170n
             {
                 this.inner.XX(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -277,9 +277,9 @@ namespace kwo170n
             {
                 return this.inner.Dy(b) as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -289,9 +289,9 @@ namespace kwo170n
             {
                 return this.inner.m(b) as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -301,10 +301,10 @@ namespace kwo170n
             {
                 this.inner.bi();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 object error = ex;
-                throw new FpB(error as RjR);
+                throw new FpB(error as CodedException);
             }
         }
 
@@ -314,9 +314,9 @@ namespace kwo170n
             {
                 return this.inner.De(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -326,9 +326,9 @@ namespace kwo170n
             {
                 this.inner.DD(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -338,9 +338,9 @@ namespace kwo170n
             {
                 this.inner.DO(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -350,9 +350,9 @@ namespace kwo170n
             {
                 this.inner.DH(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -362,9 +362,9 @@ namespace kwo170n
             {
                 this.inner.Fx();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -374,9 +374,9 @@ namespace kwo170n
             {
                 this.inner.DR(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -386,9 +386,9 @@ namespace kwo170n
             {
                 return this.inner.DI(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 

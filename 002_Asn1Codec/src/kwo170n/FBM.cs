@@ -27,7 +27,7 @@ namespace kwo170n
                 this.holder.a.X("\t");
                 this.holder.a.u("");
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -59,9 +59,9 @@ namespace kwo170n
             {
                 this.holder.a.S(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -76,9 +76,9 @@ namespace kwo170n
             {
                 this.holder.a.X(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -98,9 +98,9 @@ namespace kwo170n
             {
                 this.holder.a.u(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -110,10 +110,10 @@ namespace kwo170n
             {
                 this.holder.a.m();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 object error = ex;
-                throw new FpB(error as RjR);
+                throw new FpB(error as CodedException);
             }
         }
 
@@ -123,9 +123,9 @@ namespace kwo170n
             {
                 return ((Rdd)this.holder.a).m(b) as string;
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -135,9 +135,9 @@ namespace kwo170n
             {
                 this.holder.a.Q();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -147,9 +147,9 @@ namespace kwo170n
             {
                 this.holder.a.r();
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -159,9 +159,9 @@ namespace kwo170n
             {
                 this.holder.a.w((RdX)b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -171,9 +171,9 @@ namespace kwo170n
             {
                 this.holder.a.f(b, c);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -183,10 +183,10 @@ namespace kwo170n
             {
                 this.holder.a.P(b, c, e);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 object error = ex;
-                throw new FpB((RjR)error);
+                throw new FpB((CodedException)error);
             }
         }
 
@@ -196,10 +196,10 @@ namespace kwo170n
             {
                 this.holder.a.Z(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 object error = ex;
-                throw new FpB((RjR)error);
+                throw new FpB((CodedException)error);
             }
         }
 
@@ -209,9 +209,9 @@ namespace kwo170n
             {
                 this.holder.a.C(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -221,9 +221,9 @@ namespace kwo170n
             {
                 this.holder.a.f(b, c, e);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -233,9 +233,9 @@ namespace kwo170n
             {
                 this.holder.a.r(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -245,9 +245,9 @@ namespace kwo170n
             {
                 this.holder.a.Q(b);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 
@@ -257,9 +257,9 @@ namespace kwo170n
             {
                 this.holder.a.D(b, c, e);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                throw new FpB(ex as RjR);
+                throw new FpB(ex as CodedException);
             }
         }
 

@@ -830,21 +830,21 @@ namespace kwo170n
 						}
 					}
 				}
-				catch (RjR ax)
+				catch (CodedException ax)
 				{
 					aq = ax;
-					ao = aq as RjR;
+					ao = aq as CodedException;
 				}
 			}
 			finally
 			{
-				// Only RjR failures are reported to the listener through FF before being rethrown.
+				// Only CodedException failures are reported to the listener through FF before being rethrown.
 				// Other exceptions pass through unreported.
-				bool at = ao as RjR == null;
+				bool at = ao as CodedException == null;
 				if (!at)
 				{
-					this.FF(((RjR)ao).T(), ((RjR)ao).B());
-					throw ao as RjR;
+					this.FF(((CodedException)ao).T(), ((CodedException)ao).B());
+					throw ao as CodedException;
 				}
 			}
 			// Operations that produce no text return an empty string, never null.
@@ -996,12 +996,12 @@ namespace kwo170n
 			bool aq = !(settings.i == null);
 			if (!aq)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			aq = settings.i.f();
 			if (!aq)
 			{
-				throw new RjR(114, "The secret key is not available in the current key.");
+				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
 			am = FgL.Qu(settings.D.i());
 			aq = !settings.O;
@@ -1023,7 +1023,7 @@ namespace kwo170n
 			aq = FgL.S(ac);
 			if (!aq)
 			{
-				throw new RjR(121, FgL.pH(121));
+				throw new CodedException(121, FgL.pH(121));
 			}
 			// This check runs after any automatic change, so it tests the hash that will actually
 			// be used.
@@ -1033,7 +1033,7 @@ namespace kwo170n
 				((Fpd)al).m("Unsupported hash: ");
 				(al as Fpd).S(FgL.QW(am));
 				((Fpd)al).S(".");
-				throw new RjR(126, ((Fpd)al).i());
+				throw new CodedException(126, ((Fpd)al).i());
 			}
 			settings.i.nR(ac, am);
 			VM("Current key:");
@@ -1055,12 +1055,12 @@ namespace kwo170n
 			bool ar = !(settings.i == null);
 			if (!ar)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			ar = settings.i.f();
 			if (!ar)
 			{
-				throw new RjR(114, "The secret key is not available in the current key.");
+				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
 			ao = new Fpd();
 			VM("Exporting current key");
@@ -1099,7 +1099,7 @@ namespace kwo170n
 			bool at = !(settings.i == null);
 			if (!at)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			ao = FgL.Qu(settings.D.i());
 			at = !settings.O;
@@ -1122,7 +1122,7 @@ namespace kwo170n
 				(am as Fpd).m("Unsupported hash: ");
 				(am as Fpd).S(FgL.QW(ao));
 				(am as Fpd).S(".");
-				throw new RjR(126, (am as Fpd).i());
+				throw new CodedException(126, (am as Fpd).i());
 			}
 			ar = new Fpd();
 			((Fpd)ar).m(ac);
@@ -1130,7 +1130,7 @@ namespace kwo170n
 			at = ((Fpd)ar).Sc("*") || settings.i.JJ(ac);
 			if (!at)
 			{
-				throw new RjR(114, "The UserId does not exist in the current key.");
+				throw new CodedException(114, "The UserId does not exist in the current key.");
 			}
 			@as = base.f.J(al);
 			// The issuer must be found in the keyring and must hold its secret key. A public-only
@@ -1138,7 +1138,7 @@ namespace kwo170n
 			at = @as is FEa && ((FEa)@as).f();
 			if (!at)
 			{
-				throw new RjR(114, "The secret key is not available in the issuer key.");
+				throw new CodedException(114, "The secret key is not available in the issuer key.");
 			}
 			VM("Issuer key:");
 			Yl((FEa)@as, true, true);
@@ -1155,12 +1155,12 @@ namespace kwo170n
 			bool al = !(settings.i == null);
 			if (!al)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			al = settings.i.f();
 			if (!al)
 			{
-				throw new RjR(114, "The secret key is not available in the current key.");
+				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
 			settings.i.tv(FgL.y(ac));
 			VM("Current key:");
@@ -1173,17 +1173,17 @@ namespace kwo170n
 			bool al = !FgL.pa(ac);
 			if (!al)
 			{
-				throw new RjR(122, FgL.pH(122));
+				throw new CodedException(122, FgL.pH(122));
 			}
 			al = !(settings.i == null);
 			if (!al)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			al = settings.i.f();
 			if (!al)
 			{
-				throw new RjR(114, "The secret key is not available in the current key.");
+				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
 			settings.i.tO(ac);
 		}
@@ -1204,7 +1204,7 @@ namespace kwo170n
 			bool ar = settings.i != null && (settings.i.w() || settings.i.f());
 			if (!ar)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			ao = new Fpd();
 			VM("Exporting current key");
@@ -1230,7 +1230,7 @@ namespace kwo170n
 			bool al = settings.i != null && (settings.i.w() || settings.i.f());
 			if (!al)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			iyb.D();
 			VM("Current key:");
@@ -1248,7 +1248,7 @@ namespace kwo170n
 			bool al = settings.i != null && (settings.i.w() || settings.i.f());
 			if (!al)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			iyb.D();
 			VM("Current key:");
@@ -1266,7 +1266,7 @@ namespace kwo170n
 			bool ao = !(settings.i == null);
 			if (!ao)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			al = "";
 			Vh("Starting verify passphrase of current key");
@@ -1296,12 +1296,12 @@ namespace kwo170n
 			bool ax = !(settings.i == null);
 			if (!ax)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			ax = settings.i.f();
 			if (!ax)
 			{
-				throw new RjR(114, "The secret key is not available in the current key.");
+				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
 			am = FgL.Qu(settings.D.i());
 			ax = !settings.O;
@@ -1324,7 +1324,7 @@ namespace kwo170n
 				(al as Fpd).m("Unsupported hash: ");
 				(al as Fpd).S(FgL.QW(am));
 				((Fpd)al).S(".");
-				throw new RjR(126, (al as Fpd).i());
+				throw new CodedException(126, (al as Fpd).i());
 			}
 			aq = new Fpd();
 			(aq as Fpd).m(ac);
@@ -1353,7 +1353,7 @@ namespace kwo170n
 			ax = !((object)ar as FEa == null);
 			if (!ax)
 			{
-				throw new RjR(114, "Target key is not found.");
+				throw new CodedException(114, "Target key is not found.");
 			}
 			VM("Current key:");
 			Yl(settings.i, true, true);
@@ -1382,19 +1382,19 @@ namespace kwo170n
 			bool ar = !(settings.i == null);
 			if (!ar)
 			{
-				throw new RjR(114, "The key is empty.");
+				throw new CodedException(114, "The key is empty.");
 			}
 			ar = settings.i.f();
 			if (!ar)
 			{
-				throw new RjR(114, "The secret key is not available in the current key.");
+				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
 			// A key cannot name itself as designated revoker. This is checked before any hash
 			// work.
 			ar = !settings.i.JJ(ac);
 			if (!ar)
 			{
-				throw new RjR(138, "You cannot appoint a key as its own designated revoker.");
+				throw new CodedException(138, "You cannot appoint a key as its own designated revoker.");
 			}
 			am = FgL.Qu(settings.D.i());
 			ar = !settings.O;
@@ -1417,14 +1417,14 @@ namespace kwo170n
 				(al as Fpd).m("Unsupported hash: ");
 				((Fpd)al).S(FgL.QW(am));
 				((Fpd)al).S(".");
-				throw new RjR(126, ((Fpd)al).i());
+				throw new CodedException(126, ((Fpd)al).i());
 			}
 			// The revoker must be in the loaded keyring. Its public key alone is enough.
 			aq = Vs(ac);
 			ar = !(aq as FEa == null);
 			if (!ar)
 			{
-				throw new RjR(114, "Revoker public key is not found.");
+				throw new CodedException(114, "Revoker public key is not found.");
 			}
 			VM("Revoker key:");
 			Yl((FEa)aq, true, true);
@@ -1513,7 +1513,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// An IOException on open or write is wrapped in RjR so Execute reports it.
+		/// An IOException on open or write is wrapped in CodedException so Execute reports it.
 		/// </summary>
 		private void WriteToFile(string ac, Fpd al)
 		{
@@ -1528,7 +1528,7 @@ namespace kwo170n
 				catch (System.IO.IOException aq)
 				{
 					object ao = aq;
-					throw new RjR((System.Exception)(ao as System.IO.IOException));
+					throw new CodedException((System.Exception)(ao as System.IO.IOException));
 				}
 			}
 			finally
@@ -1569,7 +1569,7 @@ namespace kwo170n
 				// Vb is not called through Execute, so it reports the error to the listener itself
 				// before throwing.
 				this.FF(114, FgL.pH(114));
-				throw new RjR(114, FgL.pH(114));
+				throw new CodedException(114, FgL.pH(114));
 			}
 			Vh("Finished changing key");
 			this.a((FEa)am);

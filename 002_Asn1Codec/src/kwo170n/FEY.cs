@@ -101,7 +101,7 @@ namespace kwo170n
         {
             if (input.O() <= 0)
             {
-                throw new RjR(101, FgL.pH(101));
+                throw new CodedException(101, FgL.pH(101));
             }
 
             ResetState();
@@ -136,7 +136,7 @@ namespace kwo170n
                         ComputeChecksum(armorData, checksum);
                         if (!checksum.Sc(decoded.i()))
                         {
-                            throw new RjR(103, FgL.pH(103));
+                            throw new CodedException(103, FgL.pH(103));
                         }
 
                         break;
@@ -149,7 +149,7 @@ namespace kwo170n
             // StateBegin (blank or empty) is also accepted.
             if (!(parseState == StateDone || partial && parseState == StateBegin))
             {
-                throw new RjR(101, FgL.pH(101));
+                throw new CodedException(101, FgL.pH(101));
             }
 
             // In partial mode the consumed prefix is removed from input, so the caller can parse
@@ -239,7 +239,7 @@ namespace kwo170n
                 int count = this.context.J.cY(first, 0, 1);
                 if (!allowEmpty && count < 1)
                 {
-                    throw new RjR(141, FgL.pH(141));
+                    throw new CodedException(141, FgL.pH(141));
                 }
 
                 ReportProgress(count);
@@ -259,7 +259,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), '\u029E', 654));
+                throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u029E', 654));
             }
             // push the byte already read back in front of the header line
             var line = new Fpd();
@@ -272,7 +272,7 @@ namespace kwo170n
                 result = ReadLine(line);
                 if (result < 0)
                 {
-                    throw new RjR(101, FgL.pH(101));
+                    throw new CodedException(101, FgL.pH(101));
                 }
 
                 ParseLine(line, decoded);
@@ -478,8 +478,8 @@ namespace kwo170n
             {
                 var message = new Fpd();
                 message.m("An I/O exception has occurred: ");
-                message.S(RjR.P(ex));
-                throw new RjR(ex, 116, message.i());
+                message.S(CodedException.P(ex));
+                throw new CodedException(ex, 116, message.i());
             }
         }
 
@@ -523,14 +523,14 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), '\u021C', 524));
+                    throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u021C', 524));
                 }
             }
             else
             {
                 if (this.context.J == null)
                 {
-                    throw new RjR(101, FgL.pH(101));
+                    throw new CodedException(101, FgL.pH(101));
                 }
 
                 if (base.D.O() >= 1572864)
@@ -573,7 +573,7 @@ namespace kwo170n
                         }
                         else
                         {
-                            throw new RjR(101, FgL.pH(101));
+                            throw new CodedException(101, FgL.pH(101));
                         }
                     }
 
@@ -624,7 +624,7 @@ namespace kwo170n
                     EncodeChecksum(this.context.e, expected);
                     if (!checksumText.Sc(expected.i()))
                     {
-                        throw new RjR(103, FgL.pH(103));
+                        throw new CodedException(103, FgL.pH(103));
                     }
                 }
             }
@@ -665,7 +665,7 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), '>', 46));
+                    throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '>', 46));
                 }
 
                 // At end of input, a pending partial line is returned as a line; -1 means there
@@ -703,7 +703,7 @@ namespace kwo170n
 
                     if (!line.Sv(BeginPrefix))
                     {
-                        throw new RjR(101, FgL.pH(101));
+                        throw new CodedException(101, FgL.pH(101));
                     }
 
                     line.Sk(FgL.pJ(BeginPrefix));
@@ -727,7 +727,7 @@ namespace kwo170n
 
                     if (this.context.G >= FEY.e)
                     {
-                        throw new RjR(102, FgL.pH(102));
+                        throw new CodedException(102, FgL.pH(102));
                     }
 
                     parseState = StateHeaders;
@@ -742,7 +742,7 @@ namespace kwo170n
                         int separator = line.So(HeaderSeparator);
                         if (separator < 0)
                         {
-                            throw new RjR(101, FgL.pH(101));
+                            throw new CodedException(101, FgL.pH(101));
                         }
 
                         var key = new Fpd();
@@ -758,7 +758,7 @@ namespace kwo170n
                             // several Hash lines are joined with commas.
                             if (!key.Sc(HashHeader))
                             {
-                                throw new RjR(104, FgL.pH(104));
+                                throw new CodedException(104, FgL.pH(104));
                             }
 
                             if (hashValues.O() > 0)
@@ -795,7 +795,7 @@ namespace kwo170n
                 case StateSignedText:
                     if (this.context.G != FEY.V)
                     {
-                        throw new RjR(101, FgL.pH(101));
+                        throw new CodedException(101, FgL.pH(101));
                     }
 
                     if (line.Sv(BeginPrefix))
@@ -803,7 +803,7 @@ namespace kwo170n
                         line.Sk(FgL.pJ(BeginPrefix));
                         if (!line.Sv(ArmorName(FEY.b)))
                         {
-                            throw new RjR(104, FgL.pH(104));
+                            throw new CodedException(104, FgL.pH(104));
                         }
 
                         this.context.G = FEY.b;
@@ -853,13 +853,13 @@ namespace kwo170n
 
                     if (!line.Sv(EndPrefix))
                     {
-                        throw new RjR(101, FgL.pH(101));
+                        throw new CodedException(101, FgL.pH(101));
                     }
 
                     line.Sk(FgL.pJ(EndPrefix));
                     if (!line.Sv(ArmorName(this.context.G)))
                     {
-                        throw new RjR(101, FgL.pH(101));
+                        throw new CodedException(101, FgL.pH(101));
                     }
 
                     parseState = StateDone;
@@ -943,8 +943,8 @@ namespace kwo170n
             {
                 var message = new Fpd();
                 message.m("An I/O exception has occurred: ");
-                message.S(RjR.P(ex));
-                throw new RjR(ex, 116, message.i());
+                message.S(CodedException.P(ex));
+                throw new CodedException(ex, 116, message.i());
             }
         }
 
@@ -958,8 +958,8 @@ namespace kwo170n
             {
                 var message = new Fpd();
                 message.m("An I/O exception has occurred: ");
-                message.S(RjR.P(ex));
-                throw new RjR(ex, 116, message.i());
+                message.S(CodedException.P(ex));
+                throw new CodedException(ex, 116, message.i());
             }
         }
 

@@ -89,7 +89,7 @@ namespace kwo170n {
             bool loaded = !(found == null);
 
             if (!loaded) {
-                throw new RjR(114, FgL.pH(114));
+                throw new CodedException(114, FgL.pH(114));
 
             }
 
@@ -110,7 +110,7 @@ namespace kwo170n {
             bool loaded = !(found == null);
 
             if (!loaded) {
-                throw new RjR(114, FgL.pH(114));
+                throw new CodedException(114, FgL.pH(114));
 
             }
 
@@ -423,7 +423,7 @@ namespace kwo170n {
                 bool loaded = !(found == null);
 
                 if (!loaded) {
-                    throw new RjR(114, FgL.pH(114));
+                    throw new CodedException(114, FgL.pH(114));
 
                 }
 
@@ -538,7 +538,7 @@ namespace kwo170n {
             bool loaded = !(found == null);
 
             if (!loaded) {
-                throw new RjR(114, FgL.pH(114));
+                throw new CodedException(114, FgL.pH(114));
 
             }
 
@@ -663,7 +663,7 @@ namespace kwo170n {
             bool hasSecret = this.f();
 
             if (!hasSecret) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
             }
 
             this.qH().f(code, item);
@@ -686,7 +686,7 @@ namespace kwo170n {
             bool hasSecret = this.f();
 
             if (!hasSecret) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
 
             }
 
@@ -715,7 +715,7 @@ namespace kwo170n {
                 bool hasKey = w() || this.f();
 
                 if (!hasKey) {
-                    throw new RjR(114, "The public key is not available in the current key.");
+                    throw new CodedException(114, "The public key is not available in the current key.");
 
                 }
 
@@ -752,7 +752,7 @@ namespace kwo170n {
             bool hasSecret = this.f();
 
             if (!hasSecret) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
             }
 
             passphrase = new Fpd();
@@ -772,7 +772,7 @@ namespace kwo170n {
             bool hasKey = w() || this.f();
 
             if (!hasKey) {
-                throw new RjR(114, "The public key is not available in the current key.");
+                throw new CodedException(114, "The public key is not available in the current key.");
 
             }
 
@@ -786,7 +786,7 @@ namespace kwo170n {
             bool issuerHasSecret = issuer.f();
 
             if (!issuerHasSecret) {
-                throw new RjR(114, "The secret key is not available in the issuer key.");
+                throw new CodedException(114, "The secret key is not available in the issuer key.");
             }
 
             passphrase = new Fpd();
@@ -816,7 +816,7 @@ namespace kwo170n {
             bool hasMonitor = !(monitor == null);
 
             if (!hasMonitor) {
-                throw new RjR(508, "No UserIdSetMonitor, should not happen!");
+                throw new CodedException(508, "No UserIdSetMonitor, should not happen!");
             }
 
             Fpd timeText = new Fpd();
@@ -848,7 +848,7 @@ namespace kwo170n {
             bool hasMonitor = !(monitor == null);
 
             if (!hasMonitor) {
-                throw new RjR(508, "No UserIdSetMonitor, should not happen!");
+                throw new CodedException(508, "No UserIdSetMonitor, should not happen!");
             }
 
             Fpd timeText = new Fpd();
@@ -973,7 +973,7 @@ namespace kwo170n {
             bool hasSecret = this.f();
 
             if (!hasSecret) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
 
             }
 
@@ -1002,13 +1002,13 @@ namespace kwo170n {
             bool valid = this.f();
 
             if (!valid) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
             }
 
             valid = FgL.S(userId);
 
             if (!valid) {
-                throw new RjR(121, FgL.pH(121));
+                throw new CodedException(121, FgL.pH(121));
 
             }
 
@@ -1041,13 +1041,13 @@ namespace kwo170n {
             bool valid = this.f();
 
             if (!valid) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
             }
 
             valid = !qH().OC(fingerprint.i());
 
             if (!valid) {
-                throw new RjR(114, "This key has already been designated as a revoker");
+                throw new CodedException(114, "This key has already been designated as a revoker");
 
             }
 
@@ -1069,7 +1069,7 @@ namespace kwo170n {
             bool valid = revocation.O() && revocation.w();
 
             if (!valid) {
-                throw new RjR(508, "Not revocation cert key, should not happen!");
+                throw new CodedException(508, "Not revocation cert key, should not happen!");
 
             }
 
@@ -1095,7 +1095,7 @@ namespace kwo170n {
             bool issuerHasSecret = issuer.f();
 
             if (!issuerHasSecret) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
 
             }
 
@@ -1126,7 +1126,7 @@ namespace kwo170n {
             bool found = this.Ji(keyId);
 
             if (!found) {
-                throw new RjR(508, "Cannot generate revocation cert, should not happen!");
+                throw new CodedException(508, "Cannot generate revocation cert, should not happen!");
             }
 
             qO().w(keyId, output);
@@ -1143,7 +1143,7 @@ namespace kwo170n {
             bool hasSecret = this.f();
 
             if (!hasSecret) {
-                throw new RjR(114, "The secret key is not available in the current key.");
+                throw new CodedException(114, "The secret key is not available in the current key.");
 
             }
 
@@ -1323,7 +1323,7 @@ namespace kwo170n {
                         key = secretKey;
 
                     } else {
-                        throw new RjR(508, "No PGPKey, should not happen!");
+                        throw new CodedException(508, "No PGPKey, should not happen!");
 
                     }
                 }
@@ -1400,7 +1400,7 @@ namespace kwo170n {
             bool noKeyring = keyring == null;
 
             if (noKeyring) {
-                throw new RjR(508, "keyring is null, should not happen!");
+                throw new CodedException(508, "keyring is null, should not happen!");
             }
 
             keyring.g(directory, publicFileName, secretFileName);
@@ -1411,7 +1411,7 @@ namespace kwo170n {
             bool hasKeyring = !(keyring == null);
 
             if (!hasKeyring) {
-                throw new RjR(508, "keyring is null, should not happen!");
+                throw new CodedException(508, "keyring is null, should not happen!");
             }
 
             keyring.S(keyringBuffer, bufferLength);
@@ -1420,7 +1420,7 @@ namespace kwo170n {
         internal FEa JM(string searchPattern) {
             bool noKeyring = keyring == null;
             if (noKeyring) {
-                throw new RjR(508, "keyring is null, should not happen!");
+                throw new CodedException(508, "keyring is null, should not happen!");
             }
 
             FEa found = (FEa)keyring.J(searchPattern);

@@ -381,9 +381,9 @@ namespace kwo170n
 
 		private void RunOperation(int operation) {
 			if (currentOperation != OperationNone) {
-				throw new RjR(129, FgL.pH(129));
+				throw new CodedException(129, FgL.pH(129));
 			}
-			RjR error = null;
+			CodedException error = null;
 			try {
 				try {
 					currentOperation = operation;
@@ -425,7 +425,7 @@ namespace kwo170n
 						LogInfo("Finished PGP message decoding");
 						break;
 					}
-				} catch (RjR ex) {
+				} catch (CodedException ex) {
 					error = ex;
 				}
 			} finally {
@@ -495,11 +495,11 @@ namespace kwo170n
 			x = 0L;
 			readCancelled = false;
 			if (!base.Q && base.T == null && b.O() > 0 && !overwrite && FgL.pB(b.i())) {
-				throw new RjR(135, "OutputFile already exists and Overwrite is False.");
+				throw new CodedException(135, "OutputFile already exists and Overwrite is False.");
 			}
 			if (base.m.O() > 0 && (currentOperation == OperationEncrypt || currentOperation == OperationSign || currentOperation == OperationSignAndEncrypt)) {
 				if (inputFile.O() > 0 && !overwrite && FgL.pB(inputFile.i())) {
-					throw new RjR(135, "PGPZip temp file already exists and Overwrite is False.");
+					throw new CodedException(135, "PGPZip temp file already exists and Overwrite is False.");
 				}
 				pgpZip.O();
 				pgpZip.S(overwrite);
@@ -532,7 +532,7 @@ namespace kwo170n
 						LogInfo(RvB.J<string, string, string>("Starting to read data from \"", inputFile.i(), "\"", 'ǂ', 500));
 						inputStream = new RiX(inputFile.i());
 					} catch (FileNotFoundException ex) {
-						throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ă', 274));
+						throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ă', 274));
 					}
 				} else {
 					LogVerbose("Starting to read data from InputMessage property");
@@ -558,7 +558,7 @@ namespace kwo170n
 						LogInfo(RvB.J<string, string, string>("Starting to write data to \"", b.i(), "\"", '\u009B', 173));
 						base.T = new RiM(b.i());
 					} catch (FileNotFoundException ex) {
-						throw new RjR(116, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ǳ', 481));
+						throw new CodedException(116, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ǳ', 481));
 					}
 				} else {
 					LogVerbose("Starting to write data to OutputMessage property");
@@ -604,7 +604,7 @@ namespace kwo170n
 					base.T = null;
 				}
 			} catch (IOException) {
-				throw new RjR(116, "Error writing data.");
+				throw new CodedException(116, "Error writing data.");
 			}
 			if (base.m.O() > 0 && (currentOperation == OperationDecrypt || currentOperation == OperationVerify || currentOperation == OperationDecryptAndVerify)) {
 				pgpZip.O();
@@ -627,7 +627,7 @@ namespace kwo170n
 				try {
 					pgpZip.Vd();
 					extracted = true;
-				} catch (RjR) {
+				} catch (CodedException) {
 				}
 				if (extracted) {
 					LogInfo(text.i());
@@ -737,7 +737,7 @@ namespace kwo170n
 					armor.E(settings.djr, false);
 					LogVerbose("ASCII armored decoding complete");
 					if (armor.O() != 5) {
-						throw new RjR(119, "Not a signature message.");
+						throw new CodedException(119, "Not a signature message.");
 					}
 					VerifyDetached(armor.Q(), armor.E());
 				} else {
@@ -775,7 +775,7 @@ namespace kwo170n
 					clearSigned = true;
 					VerifyClearSignedStream(armor);
 				} else if (armor.O() == 5) {
-					throw new RjR(119, "No signed message.");
+					throw new CodedException(119, "No signed message.");
 				}
 			}
 			if (!detached && !clearSigned) {
@@ -832,7 +832,7 @@ namespace kwo170n
 					} else if (type == 10) {
 						LogInfo("Skip marker packet");
 					} else {
-						throw new RjR(123, "Unknown PGP message type");
+						throw new CodedException(123, "Unknown PGP message type");
 					}
 				}
 				switch (state) {
@@ -884,14 +884,14 @@ namespace kwo170n
 												FgL.f(hash, buffer, 0, read);
 											}
 										} catch (CryptographicException ex) {
-											throw new RjR(ex);
+											throw new CodedException(ex);
 										}
 									}
 									base.T.ck(buffer, 0, read);
 								}
 							} while (read >= 0);
 						} catch (IOException ex) {
-							throw new RjR(ex, 116, "Error writing data.");
+							throw new CodedException(ex, 116, "Error writing data.");
 						}
 						base.d.m(literal.P());
 						LogInfo("Finished outputting message");
@@ -943,7 +943,7 @@ namespace kwo170n
 				}
 			}
 			if (context.t > 0 || pendingSignatures.v() > 0) {
-				throw new RjR(134, "Unsupported signature structure.");
+				throw new CodedException(134, "Unsupported signature structure.");
 			}
 		}
 
@@ -1006,14 +1006,14 @@ namespace kwo170n
 				}
 			}
 			if (sessionKey.O() <= 0) {
-				throw new RjR(130, "The required decryption key was not specified.");
+				throw new CodedException(130, "The required decryption key was not specified.");
 			}
 			if (!FgL.w(FRT.k, 8, algorithm)) {
 				Fpd message = new Fpd();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(FgL.Qx(algorithm));
 				message.S(".");
-				throw new RjR(125, message.i());
+				throw new CodedException(125, message.i());
 			}
 			return algorithm;
 		}
@@ -1072,9 +1072,9 @@ namespace kwo170n
 						}
 					}
 				} catch (IOException ex) {
-					throw new RjR(ex, 116, "Error writing data.");
+					throw new CodedException(ex, 116, "Error writing data.");
 				} catch (CryptographicException ex) {
-					throw new RjR(ex);
+					throw new CodedException(ex);
 				}
 			} while (read >= 0);
 			Fpd signatureData = new Fpd();
@@ -1110,10 +1110,10 @@ namespace kwo170n
 			}
 			if (settings.L) {
 				if (status == SignatureKeyNotFound) {
-					throw new RjR(114, "The required signer key could not be found.");
+					throw new CodedException(114, "The required signer key could not be found.");
 				}
 				if (status == SignatureInvalid) {
-					throw new RjR(119, "The signature could not be verified.");
+					throw new CodedException(119, "The signature could not be verified.");
 				}
 			}
 			y(keyId.i(), status);
@@ -1149,12 +1149,12 @@ namespace kwo170n
 					Vz(read);
 				}
 				if (!base.a && !hasInput) {
-					throw new RjR(141, FgL.pH(141));
+					throw new CodedException(141, FgL.pH(141));
 				}
 			} catch (IOException ex) {
-				throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ʰ', 672));
+				throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ʰ', 672));
 			} catch (CryptographicException ex) {
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			int hashIndex = 0;
 			for (int i = 0; i < packets.v(); i++) {
@@ -1180,7 +1180,7 @@ namespace kwo170n
 			} else {
 				ReadAll(inputStream, data);
 				if (!base.a && data.O() <= 0) {
-					throw new RjR(141, FgL.pH(141));
+					throw new CodedException(141, FgL.pH(141));
 				}
 			}
 			if (data.O() <= 0) {
@@ -1203,7 +1203,7 @@ namespace kwo170n
 					if (detached) {
 						VerifyDetached(armor.Q(), armor.E());
 					} else {
-						throw new RjR(119, "Not a signed message.");
+						throw new CodedException(119, "Not a signed message.");
 					}
 					return;
 				}
@@ -1261,7 +1261,7 @@ namespace kwo170n
 					} else if (type == 10) {
 						LogInfo("Skip marker packet");
 					} else {
-						throw new RjR(123, "Unknown PGP message type");
+						throw new CodedException(123, "Unknown PGP message type");
 					}
 					if (state != PacketStateNone) {
 						start = index;
@@ -1309,7 +1309,7 @@ namespace kwo170n
 									}
 								}
 								if (literal == null || position >= packets.v()) {
-									throw new RjR(134, "Unsupported signature structure.");
+									throw new CodedException(134, "Unsupported signature structure.");
 								}
 								VerifyLiteral((FFS)packets.r(position), literal);
 								packets.je(position);
@@ -1377,7 +1377,7 @@ namespace kwo170n
 							try {
 								base.T.ck(literal.Q(), 0, literal.N());
 							} catch (IOException ex) {
-								throw new RjR(ex, 116, "Error writing data.");
+								throw new CodedException(ex, 116, "Error writing data.");
 							}
 							base.d.m(literal.P());
 							LogInfo("Finished outputing message");
@@ -1396,7 +1396,7 @@ namespace kwo170n
 					return;
 				}
 			}
-			throw new RjR(119, "Cannot find hash value.");
+			throw new CodedException(119, "Cannot find hash value.");
 		}
 
 		private void VerifyLiteral(FFS signature, FRO literal) {
@@ -1404,7 +1404,7 @@ namespace kwo170n
 			try {
 				FgL.f(hash, literal.Q(), literal.N());
 			} catch (CryptographicException ex) {
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			VerifySignature(signature, hash);
 		}
@@ -1416,7 +1416,7 @@ namespace kwo170n
 			try {
 				base.T.ck(text.w(), 0, text.O());
 			} catch (IOException ex) {
-				throw new RjR(ex, 116, "Error writing data.");
+				throw new CodedException(ex, 116, "Error writing data.");
 			}
 			Rdj packets = new Rdj();
 			FFn.v(packets, data, length);
@@ -1534,7 +1534,7 @@ namespace kwo170n
 					message.m("Unsupported signing algorithm: ");
 					message.S(yo());
 					message.S(".");
-					throw new RjR(126, message.i());
+					throw new CodedException(126, message.i());
 				}
 				Fpd packetData = new Fpd();
 				Rdj signaturePackets = new Rdj();
@@ -1561,7 +1561,7 @@ namespace kwo170n
 				try {
 					read = inputStream.cY(buffer, 0, 131072);
 				} catch (IOException ex) {
-					throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), '͕', 837));
+					throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '͕', 837));
 				}
 				if (read > 0) {
 					hasInput = true;
@@ -1570,14 +1570,14 @@ namespace kwo170n
 						try {
 							FgL.f(hash, buffer, read);
 						} catch (CryptographicException ex) {
-							throw new RjR(ex);
+							throw new CodedException(ex);
 						}
 					}
 				}
 				Vz(read);
 			} while (read >= 0);
 			if (!base.a && !hasInput) {
-				throw new RjR(141, FgL.pH(141));
+				throw new CodedException(141, FgL.pH(141));
 			}
 			literal.Vd(false);
 			LogInfo("Finished writing PGPLiteralDataPacket");
@@ -1612,7 +1612,7 @@ namespace kwo170n
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(B());
 				message.S(".");
-				throw new RjR(125, message.i());
+				throw new CodedException(125, message.i());
 			}
 			Fpd sessionKey = new Fpd();
 			Rdj keyPackets = new Rdj();
@@ -1635,7 +1635,7 @@ namespace kwo170n
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
 				message.S(".");
-				throw new RjR(126, message.i());
+				throw new CodedException(126, message.i());
 			}
 			FEY armor = new FEY();
 			AddHeaders(armor);
@@ -1654,7 +1654,7 @@ namespace kwo170n
 				try {
 					read = inputStream.cY(buffer, 0, 131072);
 				} catch (IOException ex) {
-					throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ă', 274));
+					throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ă', 274));
 				}
 				if (read > 0) {
 					hasInput = true;
@@ -1666,7 +1666,7 @@ namespace kwo170n
 						FgL.lF(converted.w(), converted.O(), false, canonical, pending);
 						FgL.f(hash, canonical.w(), canonical.O());
 					} catch (CryptographicException ex) {
-						throw new RjR(ex);
+						throw new CodedException(ex);
 					}
 				} else {
 					Fpd rest = new Fpd();
@@ -1677,14 +1677,14 @@ namespace kwo170n
 						try {
 							FgL.f(hash, rest.w(), rest.O());
 						} catch (CryptographicException ex) {
-							throw new RjR(ex);
+							throw new CodedException(ex);
 						}
 					}
 				}
 				Vz(read);
 			} while (read >= 0);
 			if (!base.a && !hasInput) {
-				throw new RjR(141, FgL.pH(141));
+				throw new CodedException(141, FgL.pH(141));
 			}
 			LogInfo("Finished writing message");
 			Fpd text = new Fpd();
@@ -1706,7 +1706,7 @@ namespace kwo170n
 				return;
 			}
 			if (onePass && finish) {
-				throw new RjR(508, "Should not happen!");
+				throw new CodedException(508, "Should not happen!");
 			}
 			byte hashId = FgL.Qu(yo());
 			int count = 0;
@@ -1736,7 +1736,7 @@ namespace kwo170n
 				}
 			}
 			if (count == 0) {
-				throw new RjR(120, "A signing key was not specified.");
+				throw new CodedException(120, "A signing key was not specified.");
 			}
 		}
 
@@ -1762,7 +1762,7 @@ namespace kwo170n
 				LogInfo("Starting to build PGPLiteralDataPacket");
 				ReadAll(inputStream, data);
 				if (!base.a && data.O() <= 0) {
-					throw new RjR(141, FgL.pH(141));
+					throw new CodedException(141, FgL.pH(141));
 				}
 				if (base.d.O() > 0) {
 					literal.P(base.d.i());
@@ -1828,8 +1828,8 @@ namespace kwo170n
 			} catch (IOException ex) {
 				Fpd message = new Fpd();
 				message.m("An I/O exception has occurred: ");
-				message.S(RjR.P(ex));
-				throw new RjR(116, message.i());
+				message.S(CodedException.P(ex));
+				throw new CodedException(116, message.i());
 			}
 			LogInfo("Finished writing output");
 		}
@@ -1855,7 +1855,7 @@ namespace kwo170n
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
 				message.S(".");
-				throw new RjR(126, message.i());
+				throw new CodedException(126, message.i());
 			}
 			Rdj signers = settings.Q;
 			int count = 0;
@@ -1874,7 +1874,7 @@ namespace kwo170n
 				}
 			}
 			if (count == 0) {
-				throw new RjR(120, "A signing key was not specified.");
+				throw new CodedException(120, "A signing key was not specified.");
 			}
 			try {
 				byte[] buffer = new byte[131072];
@@ -1891,12 +1891,12 @@ namespace kwo170n
 					Vz(read);
 				}
 				if (!base.a && !hasInput) {
-					throw new RjR(141, FgL.pH(141));
+					throw new CodedException(141, FgL.pH(141));
 				}
 			} catch (IOException ex) {
-				throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'μ', 940));
+				throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'μ', 940));
 			} catch (CryptographicException ex) {
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			for (int i = 0; i < signers.v(); i++) {
 				FEa key = (FEa)signers.r(i);
@@ -1918,7 +1918,7 @@ namespace kwo170n
 			FgL.a(data.w(), data.O(), converted);
 			FgL.WJ(converted, canonical);
 			if (!base.a && canonical.O() <= 0) {
-				throw new RjR(141, FgL.pH(141));
+				throw new CodedException(141, FgL.pH(141));
 			}
 			literal.C(canonical.w(), canonical.O());
 			literal.S(116);
@@ -1948,8 +1948,8 @@ namespace kwo170n
 			} catch (IOException ex) {
 				Fpd message = new Fpd();
 				message.m("An I/O exception has occurred: ");
-				message.S(RjR.P(ex));
-				throw new RjR(ex, 116, message.i());
+				message.S(CodedException.P(ex));
+				throw new CodedException(ex, 116, message.i());
 			}
 		}
 
@@ -1960,7 +1960,7 @@ namespace kwo170n
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
 				message.S(".");
-				throw new RjR(126, message.i());
+				throw new CodedException(126, message.i());
 			}
 			Rdj signers = settings.Q;
 			int count = 0;
@@ -1976,7 +1976,7 @@ namespace kwo170n
 				try {
 					FgL.f(hash, literal.Q(), literal.N());
 				} catch (CryptographicException ex) {
-					throw new RjR(ex);
+					throw new CodedException(ex);
 				}
 				FFS signature = new FFS();
 				key.Jt(this);
@@ -1994,7 +1994,7 @@ namespace kwo170n
 				}
 			}
 			if (count == 0) {
-				throw new RjR(120, "A signing key was not specified.");
+				throw new CodedException(120, "A signing key was not specified.");
 			}
 		}
 
@@ -2008,7 +2008,7 @@ namespace kwo170n
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(B());
 				message.S(".");
-				throw new RjR(125, message.i());
+				throw new CodedException(125, message.i());
 			}
 			Fpd data = new Fpd();
 			FFn.r(packets, data);
@@ -2051,7 +2051,7 @@ namespace kwo170n
 					}
 				}
 				if (count == 0) {
-					throw new RjR(123, "An encryption key was not specified.");
+					throw new CodedException(123, "An encryption key was not specified.");
 				}
 			}
 		}
@@ -2161,7 +2161,7 @@ namespace kwo170n
 					output.u(buffer, read);
 				}
 			} catch (IOException ex) {
-				throw new RjR(115, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Υ', 949));
+				throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Υ', 949));
 			}
 		}
 
@@ -2178,7 +2178,7 @@ namespace kwo170n
 				return;
 			}
 			if (!base.V) {
-				throw new RjR(508, "ReadFromProgressEvent is false, should not happen");
+				throw new CodedException(508, "ReadFromProgressEvent is false, should not happen");
 			}
 			bool[] cancel = new bool[1];
 			cancel[0] = readCancelled;
@@ -2190,7 +2190,7 @@ namespace kwo170n
 
 		public void zl(Fpd data) {
 			if (!base.Q) {
-				throw new RjR(508, "WriteToProgressEvent is false, should not happen");
+				throw new CodedException(508, "WriteToProgressEvent is false, should not happen");
 			}
 			settings.U.u(data.w(), data.O());
 			bool[] cancel = new bool[1];

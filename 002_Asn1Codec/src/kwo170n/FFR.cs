@@ -249,7 +249,7 @@ namespace kwo170n
 		
 		public object Bd()
 		{
-			// Throws RjR 108 for an unsupported version and RjR 109 for an unknown algorithm.
+			// Throws CodedException 108 for an unsupported version and CodedException 109 for an unknown algorithm.
 			CheckVersion(T());
 			
 			switch (u())
@@ -276,7 +276,7 @@ namespace kwo170n
 					Fpd message = new Fpd();
 					message.m("Unsupport public-key algorithms: ");
 					message.S(FgL.QN((int) u()));
-					throw new RjR(109, message.i());
+					throw new CodedException(109, message.i());
 				}
 
 			}
@@ -325,7 +325,7 @@ namespace kwo170n
 				// This message reports the stored algorithm ID, not the type of the object that
 				// was passed in.
 				message.S(FgL.QN((int) u()));
-				throw new RjR(109, message.i());
+				throw new CodedException(109, message.i());
 			}
 		}
 		
@@ -387,7 +387,7 @@ namespace kwo170n
 				}
 				catch (CryptographicException ex)
 				{
-					throw new RjR(ex);
+					throw new CodedException(ex);
 				}
 			}
 			
@@ -402,7 +402,7 @@ namespace kwo170n
 				message.m("Do not support version ");
 				message.T(packetVersion);
 				message.S(" public key or public-subkey packet");
-				throw new RjR(108, message.i());
+				throw new CodedException(108, message.i());
 			}
 		}
 		
@@ -451,7 +451,7 @@ namespace kwo170n
 					Fpd message = new Fpd();
 					message.S("Unsupport public-key algorithms: ");
 					message.S(FgL.QN(jdg));
-					throw new RjR(109, message.i());
+					throw new CodedException(109, message.i());
 			}
 		}
 		

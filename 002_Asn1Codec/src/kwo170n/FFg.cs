@@ -230,7 +230,7 @@ namespace kwo170n
 					object message = new Fpd();
 					((Fpd)message).m("Unsupport public-key algorithms: ");
 					((Fpd)message).S(FgL.QN(this.u()));
-					throw new RjR(109, ((Fpd)message).i());
+					throw new CodedException(109, ((Fpd)message).i());
 				}
 				}
 				return result;
@@ -284,7 +284,7 @@ namespace kwo170n
 							object message = new Fpd();
 							((Fpd)message).m("Unsupport public-key algorithms: ");
 							((Fpd)message).S(FgL.QN(this.u()));
-							throw new RjR(109, ((Fpd)message).i());
+							throw new CodedException(109, ((Fpd)message).i());
 						}
 					}
 				}
@@ -303,14 +303,14 @@ namespace kwo170n
 			{
 				if (flag)
 				{
-					throw new RjR(508, "Have not decrypted, should not happen!");
+					throw new CodedException(508, "Have not decrypted, should not happen!");
 				}
 				// A passphrase is required whenever the usage asks for protection; only usage 0
 				// accepts an empty one.
 				flag = (FgL.pa(passphrase) && this.J() != 0);
 				if (flag)
 				{
-					throw new RjR(122, FgL.pH(122));
+					throw new CodedException(122, FgL.pH(122));
 				}
 				// Version 3 keys are protected per number with their lengths left in clear, so
 				// they take a separate path.
@@ -344,7 +344,7 @@ namespace kwo170n
 							object message = new Fpd();
 							((Fpd)message).m("Unsupport public-key algorithms: ");
 							((Fpd)message).S(FgL.QN(this.u()));
-							throw new RjR(109, ((Fpd)message).i());
+							throw new CodedException(109, ((Fpd)message).i());
 						}
 						}
 						// Usage 254 appends a 20-byte hash of the plain numbers; any other usage
@@ -399,7 +399,7 @@ namespace kwo170n
 					}
 					catch (Exception ex)
 					{
-						throw new RjR(ex, 123, FgL.pH(123));
+						throw new CodedException(ex, 123, FgL.pH(123));
 					}
 				}
 			}
@@ -417,12 +417,12 @@ namespace kwo170n
 			{
 				if (flag)
 				{
-					throw new RjR(508, "No secret key data, should not happen!");
+					throw new CodedException(508, "No secret key data, should not happen!");
 				}
 				flag = (FgL.pa(passphrase) && this.J() != 0);
 				if (flag)
 				{
-					throw new RjR(122, FgL.pH(122));
+					throw new CodedException(122, FgL.pH(122));
 				}
 				flag = (this.T() == 3);
 				if (flag)
@@ -477,7 +477,7 @@ namespace kwo170n
 							flag = !(checksum as Fpd).X((computed as Fpd).w(), (computed as Fpd).O());
 							if (flag)
 							{
-								throw new RjR(122, FgL.pH(122));
+								throw new CodedException(122, FgL.pH(122));
 							}
 						}
 						else
@@ -489,7 +489,7 @@ namespace kwo170n
 							flag = !(computed as Fpd).X((checksum as Fpd).w(), (checksum as Fpd).O());
 							if (flag)
 							{
-								throw new RjR(122, FgL.pH(122));
+								throw new CodedException(122, FgL.pH(122));
 							}
 						}
 						object reader = new FRS();
@@ -521,13 +521,13 @@ namespace kwo170n
 							object message = new Fpd();
 							(message as Fpd).m("Unsupport public-key algorithms: ");
 							((Fpd)message).S(FgL.QN(this.u()));
-							throw new RjR(109, ((Fpd)message).i());
+							throw new CodedException(109, ((Fpd)message).i());
 						}
 						}
 					}
 					catch (Exception ex)
 					{
-						throw new RjR(ex, 122, FgL.pH(122));
+						throw new CodedException(ex, 122, FgL.pH(122));
 					}
 				}
 			}
@@ -546,7 +546,7 @@ namespace kwo170n
 			{
 				if (flag)
 				{
-					throw new RjR(109, "Version 3 key packet only support RSA public-key algorithm.");
+					throw new CodedException(109, "Version 3 key packet only support RSA public-key algorithm.");
 				}
 				try
 				{
@@ -616,7 +616,7 @@ namespace kwo170n
 						flag = (!((privateExponent as Fpd).O() % 8 != 0) || !this.IsPrivateExponentValid((privateExponent as Fpd).w()));
 						if (flag)
 						{
-							throw new RjR(122, FgL.pH(122));
+							throw new CodedException(122, FgL.pH(122));
 						}
 						(primeP as Fpd).D();
 						(primeQ as Fpd).D();
@@ -629,7 +629,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(ex, 122, FgL.pH(122));
+					throw new CodedException(ex, 122, FgL.pH(122));
 				}
 			}
 		}
@@ -685,7 +685,7 @@ namespace kwo170n
 			{
 				if (flag)
 				{
-					throw new RjR(109, "Version 3 key packet only support RSA public-key algorithm.");
+					throw new CodedException(109, "Version 3 key packet only support RSA public-key algorithm.");
 				}
 				// Version 3 keys store the symmetric algorithm in the usage byte, so the usage is
 				// set to the algorithm id before the packet is written.
@@ -743,7 +743,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(ex, 123, FgL.pH(123));
+					throw new CodedException(ex, 123, FgL.pH(123));
 				}
 			}
 		}
@@ -762,7 +762,7 @@ namespace kwo170n
 					((Fpd)message).m("Do not support version ");
 					((Fpd)message).T(version);
 					((Fpd)message).S(" secret key or secret-subkey packet");
-					throw new RjR(108, ((Fpd)message).i());
+					throw new CodedException(108, ((Fpd)message).i());
 				}
 			}
 		}
@@ -801,7 +801,7 @@ namespace kwo170n
 				flag = (this.encryptedKeyData.O() <= 0);
 				if (flag)
 				{
-					throw new RjR(113, FgL.pH(113));
+					throw new CodedException(113, FgL.pH(113));
 				}
 				buffer.u(this.encryptedKeyData.w(), this.encryptedKeyData.O());
 			}

@@ -205,21 +205,21 @@ namespace kwo170n
 				// archive without the entry that was in progress.
 				if (!((FHu) (object) A).zh("restore"))
 				{
-					throw new RjR(199, "Unable to restore file.");
+					throw new CodedException(199, "Unable to restore file.");
 				}
 				((FHu) (object) A).r();
 				
 				this.zY();
 				return ;
 			}
-			throw new RjR(199, "No restore point marked.");
+			throw new CodedException(199, "No restore point marked.");
 		}
 
 		public void K(FHp b)
 		{
 			if (state.R == null)
 			{
-				throw new RjR(199, "Can't put another zip entry -- stream was finished!");
+				throw new CodedException(199, "Can't put another zip entry -- stream was finished!");
 			}
 			int method = b.B();
 			// Stored entries take their compressed size from their uncompressed size.
@@ -339,7 +339,7 @@ namespace kwo170n
 		{
 			if (state.F == null)
 			{
-				throw new RjR(199, "current entry is null");
+				throw new CodedException(199, "current entry is null");
 			}
 			
 			if (state.F.B() == 8 || state.F.B() == 98 || state.F.B() == 12)
@@ -458,7 +458,7 @@ namespace kwo170n
 		{
 			if (state.F == null)
 			{
-				throw new RjR(199, "current entry is null");
+				throw new CodedException(199, "current entry is null");
 			}
 			
 			// The CRC covers plain data, except for traditional encryption that checks the time,
@@ -518,7 +518,7 @@ namespace kwo170n
 					result = (byte[]) Rjk.BK(value, H);
 				}
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				throw new System.IO.IOException("Invalid encoding " + H + ".");
 			}

@@ -26,7 +26,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new System.IO.IOException(RjR.P(ex));
+				throw new System.IO.IOException(CodedException.P(ex));
 			}
 		}
 		
@@ -64,7 +64,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new System.IO.IOException(RjR.P(ex));
+				throw new System.IO.IOException(CodedException.P(ex));
 			}
 			
 			// need to write out the salt and the password verification to the output stream.
@@ -142,7 +142,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new System.IO.IOException(RjR.P(ex));
+				throw new System.IO.IOException(CodedException.P(ex));
 			}
 		}
 		
@@ -184,7 +184,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new System.IO.IOException(RjR.P(ex));
+				throw new System.IO.IOException(CodedException.P(ex));
 			}
 		}
 		

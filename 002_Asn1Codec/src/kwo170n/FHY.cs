@@ -56,7 +56,7 @@ namespace kwo170n
 				// not supported here.
 				if (r.Mo() != (uint) C)
 				{
-					throw new RjR(127, "The CRC checksum is incorrect.");
+					throw new CodedException(127, "The CRC checksum is incorrect.");
 				}
 			}
 		}

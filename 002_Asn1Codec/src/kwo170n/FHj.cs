@@ -157,14 +157,14 @@ namespace kwo170n
 			{
 				if (--position < 0 || G.l_ - position > 65557L)
 				{
-					throw new RjR(101, "The central directory was not found.");
+					throw new CodedException(101, "The central directory was not found.");
 				}
 				G.S(position);
 			}
 			while (zd() != 117853008);
 			if (zd() != 0)
 			{
-				throw new RjR(101, "Archives spanning multiple disks are not supported.");
+				throw new CodedException(101, "Archives spanning multiple disks are not supported.");
 			}
 			long directoryEnd = zj();
 			// In lenient mode the total disk count is not checked; otherwise the locator must
@@ -175,7 +175,7 @@ namespace kwo170n
 				// 101075792 is the Zip64 end of central directory record signature.
 				if (zd() != 101075792)
 				{
-					throw new RjR(101, "The Zip64 central directory was not found.");
+					throw new CodedException(101, "The Zip64 central directory was not found.");
 				}
 				zj();
 				zG();
@@ -186,7 +186,7 @@ namespace kwo170n
 					long diskNumber = zj();
 					if (diskNumber != 0L)
 					{
-						throw new RjR(101, "Archives spanning multiple disks are not supported.");
+						throw new CodedException(101, "Archives spanning multiple disks are not supported.");
 					}
 					zj();
 					long totalEntries = zj();
@@ -195,16 +195,16 @@ namespace kwo170n
 					// is allocated.
 					if (totalEntries < 0L || totalEntries > G.l_ / 46L)
 					{
-						throw new RjR(101, "Invalid number of entries in the Zip64 central directory.");
+						throw new CodedException(101, "Invalid number of entries in the Zip64 central directory.");
 					}
 					jnz = (int)totalEntries;
 					zj();
 					jnv = zj();
 					return;
 				}
-				throw new RjR(101, "The archive was created using an unsupported version of Zip.");
+				throw new CodedException(101, "The archive was created using an unsupported version of Zip.");
 			}
-			throw new RjR(101, "Archives spanning multiple disks are not supported.");
+			throw new CodedException(101, "Archives spanning multiple disks are not supported.");
 		}
 		private byte[] TakeZip64Extra()
 		{
@@ -224,7 +224,7 @@ namespace kwo170n
 			}
 			if (extra.Length < 4)
 			{
-				throw new RjR(101, "Invalid format for extra data.");
+				throw new CodedException(101, "Invalid format for extra data.");
 			}
 			int position = 0;
 			while (true)
@@ -235,7 +235,7 @@ namespace kwo170n
 				}
 				if (extra.Length < position + 4)
 				{
-					throw new RjR(101, "Invalid format for extra data.");
+					throw new CodedException(101, "Invalid format for extra data.");
 				}
 				int id = i(extra, position);
 				int length = i(extra, position + 2);
@@ -249,7 +249,7 @@ namespace kwo170n
 				byte[] field = new byte[length];
 				if (position + 4 + length > extra.Length)
 				{
-					throw new RjR(101, "Unexpected end to extra data.");
+					throw new CodedException(101, "Unexpected end to extra data.");
 				}
 				RMO.y(extra, position + 4, field, 0, field.Length);
 				if (!remove)
@@ -312,7 +312,7 @@ namespace kwo170n
 			position += 8;
 			if (position != zip64.Length)
 			{
-				throw new RjR(101, "Invalid Zip64 Local Extra Data Header. [" + position + "]");
+				throw new CodedException(101, "Invalid Zip64 Local Extra Data Header. [" + position + "]");
 			}
 			return entry;
 		}
@@ -362,7 +362,7 @@ namespace kwo170n
 			{
 				if (position < 0 || G.l_ - position > 65557L)
 				{
-					throw new RjR(101, "The central directory was not found.");
+					throw new CodedException(101, "The central directory was not found.");
 				}
 				G.S(position--);
 			}
@@ -370,7 +370,7 @@ namespace kwo170n
 			long endRecord = G.w() - 4L;
 			if (zG() != 0)
 			{
-				throw new RjR(101, "Archives spanning multiple disks are not supported.");
+				throw new CodedException(101, "Archives spanning multiple disks are not supported.");
 			}
 			G.S(endRecord + 10L);
 			jnz = zG();
@@ -402,7 +402,7 @@ namespace kwo170n
 				{
 					if (recovered)
 					{
-						throw new RjR(101, "Wrong central directory signature.");
+						throw new CodedException(101, "Wrong central directory signature.");
 					}
 					recovered = true;
 					long found = this.O(position);
@@ -413,7 +413,7 @@ namespace kwo170n
 						index--;
 						continue;
 					}
-					throw new RjR(101, "Wrong central directory signature.");
+					throw new CodedException(101, "Wrong central directory signature.");
 				}
 				G.S(headerStart + 6L);
 				int versionMadeBy = zG();
@@ -517,7 +517,7 @@ namespace kwo170n
 			FHp entry = E[index];
 			return entry;
 		}
-		protected internal void f(bool ignorable, RjR error, int index)
+		protected internal void f(bool ignorable, CodedException error, int index)
 		{
 			bool[] handled = new bool[]{ignorable};
 			archiveOwner.lM(error.B(), 0, index, j, handled);
@@ -538,23 +538,23 @@ namespace kwo170n
 			G.S(headerStart);
 			if (zd() != 67324752)
 			{
-				f(false, new RjR(101, "Wrong local header signature"), index);
+				f(false, new CodedException(101, "Wrong local header signature"), index);
 			}
 			G.S(headerStart + 6L);
 			int flags = zG();
 			if (entry.Q() != ((flags & 1) == 1))
 			{
-				f(false, new RjR(101, "Encryption bit mismatch"), index);
+				f(false, new CodedException(101, "Encryption bit mismatch"), index);
 			}
 			if (entry.m() != zG())
 			{
-				f(false, new RjR(101, "Compression method mismatch"), index);
+				f(false, new CodedException(101, "Compression method mismatch"), index);
 			}
 			long dosTime = zd();
 			// A local time of zero is not compared.
 			if (dosTime != 0L && entry.rr() != dosTime)
 			{
-				f(true, new RjR(101, "Dos time mismatch"), index);
+				f(true, new CodedException(101, "Dos time mismatch"), index);
 			}
 			G.S(headerStart + 26L);
 			int nameLength = zG();
@@ -575,7 +575,7 @@ namespace kwo170n
 				G.S(headerStart + 14L);
 				if (entry.g() != (zd() & 4294967295L))
 				{
-					f(false, new RjR(101, "CRC mismatch"), index);
+					f(false, new CodedException(101, "CRC mismatch"), index);
 				}
 				long localCompressed = (long)zd() & 4294967295L;
 				long localSize = (long)zd() & 4294967295L;
@@ -601,11 +601,11 @@ namespace kwo170n
 				}
 				if (size != entry.J())
 				{
-					f(false, new RjR(101, "Decompressed size mismatch in local header"), index);
+					f(false, new CodedException(101, "Decompressed size mismatch in local header"), index);
 				}
 				if (compressedSize != entry.f())
 				{
-					f(false, new RjR(101, "Ccompressed size mismatch in local header"), index);
+					f(false, new CodedException(101, "Ccompressed size mismatch in local header"), index);
 				}
 				result = dataStart;
 			}
@@ -1166,7 +1166,7 @@ namespace kwo170n
 					encoded = Rjk.BK(text, jnw);
 				}
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				throw new System.IO.IOException("Invalid encoding " + jnw + ".");
 			}
@@ -1181,7 +1181,7 @@ namespace kwo170n
 		{
 			if (E == null)
 			{
-				throw new RjR(199, "Zip file has closed");
+				throw new CodedException(199, "Zip file has closed");
 			}
 			FHp entry = this.i(index);
 			long dataStart = this.ValidateLocalHeader(entry, index);
@@ -1191,7 +1191,7 @@ namespace kwo170n
 			{
 				if (jny.Length == 0)
 				{
-					throw new RjR(105, "A password is required, but was not supplied.");
+					throw new CodedException(105, "A password is required, but was not supplied.");
 				}
 				if (entry.P())
 				{
@@ -1227,7 +1227,7 @@ namespace kwo170n
 				result = new FLd((RdX)stream, new FLE(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
 				break;
 			default:
-				throw new RjR(199, "Unsupported compression method");
+				throw new CodedException(199, "Unsupported compression method");
 			}
 			return (RdX)result;
 		}

@@ -41,7 +41,7 @@ namespace kwo170n
 					// value, since a writer may use the time when the CRC is not yet known.
 					if (check != crch && check != timeh)
 					{
-						throw new RjR(105, "The password supplied is incorrect.");
+						throw new CodedException(105, "The password supplied is incorrect.");
 					}
 				}
 				

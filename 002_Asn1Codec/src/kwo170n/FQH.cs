@@ -16,7 +16,7 @@ namespace kwo170n
         public FQH() : this(null) {}
         public FQH(FQv m)
         {
-            // Q is set to null before the try block, so if the RwY constructor throws RjR, Q stays
+            // Q is set to null before the try block, so if the RwY constructor throws CodedException, Q stays
             // null and Dispose does nothing.
             this._holder = new Rkn.P();
             this._holder.Q = null;
@@ -38,7 +38,7 @@ namespace kwo170n
                 // The initial value is 60. HA changes it through de, and ta reads it back.
                 _holder.Q.de(60);
             }
-            catch (RjR)
+            catch (CodedException)
             {
                 /// NOP
             }
@@ -72,7 +72,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Setters wrap RjR in FpB, so callers only see FpB. Getters such as y do not wrap, so
+        /// Setters wrap CodedException in FpB, so callers only see FpB. Getters such as y do not wrap, so
         /// their failures reach the caller unchanged.
         /// </summary>
         public void N(string p)
@@ -81,7 +81,7 @@ namespace kwo170n
             {
                 _holder.Q.E(p); 
             } 
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -93,7 +93,7 @@ namespace kwo170n
             {
                 _holder.Q.vR(p); 
             } 
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -110,7 +110,7 @@ namespace kwo170n
             {
                 _holder.Q.Ft(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -126,7 +126,7 @@ namespace kwo170n
             {
                 _holder.Q.Fe(null);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -138,7 +138,7 @@ namespace kwo170n
             {
                 _holder.Q.Fe(new RLg());
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -155,7 +155,7 @@ namespace kwo170n
             {
                 _holder.Q.mN().w(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -183,14 +183,14 @@ namespace kwo170n
                     case 1                    : s = "TUNNEL"; break;
                     case 2                    : s = "SOCKS4"; break;
                     case 3                    : s = "SOCKS5"; break;
-                    // The RjR thrown here is caught just below and rethrown as FpB, so an
+                    // The CodedException thrown here is caught just below and rethrown as FpB, so an
                     // out-of-range value such as 4 reaches the caller as FpB.
-                    default                   : throw new RjR("The Enum value '" + e + "' is invalid.");
+                    default                   : throw new CodedException("The Enum value '" + e + "' is invalid.");
                 }
 
                 return s;
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -202,7 +202,7 @@ namespace kwo170n
             {
                 _holder.Q.mN().v(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -218,7 +218,7 @@ namespace kwo170n
             {
                 if (p == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // The switch compares EdE.F's result, not p itself, so a name passes only if that
@@ -230,12 +230,12 @@ namespace kwo170n
                     case "TUNNEL"             : { this.E(1); break; }
                     case "SOCKS4"             : { this.E(2); break; }
                     case "SOCKS5"             : { this.E(3); break; }
-                    // This throws an unknown name as RjR, and the outer catch converts it to FpB
+                    // This throws an unknown name as CodedException, and the outer catch converts it to FpB
                     // like every other failure here.
-                    default                   : throw new RjR("The Enum string value '" + p + "' is invalid."); 
+                    default                   : throw new CodedException("The Enum string value '" + p + "' is invalid."); 
                 }
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -252,7 +252,7 @@ namespace kwo170n
             {
                 _holder.Q.mN().u(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -269,7 +269,7 @@ namespace kwo170n
             {
                 _holder.Q.mN().X(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -286,7 +286,7 @@ namespace kwo170n
             {
                 _holder.Q.mN().S(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -303,7 +303,7 @@ namespace kwo170n
             { 
                 _holder.Q.mN().g(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -330,7 +330,7 @@ namespace kwo170n
             { 
                 _holder.Q.dn(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -347,7 +347,7 @@ namespace kwo170n
             { 
                 _holder.Q.Q(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -364,7 +364,7 @@ namespace kwo170n
             {
                 _holder.Q.w(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -381,7 +381,7 @@ namespace kwo170n
             {
                 _holder.Q.u(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -398,7 +398,7 @@ namespace kwo170n
             {
                 _holder.Q.X(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -414,7 +414,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(null);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -426,7 +426,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS());
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -438,7 +438,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(p));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -450,7 +450,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(p)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -462,7 +462,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(s, o)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -478,7 +478,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(d != null ? (byte[])d.Clone() : null)); 
             } 
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -490,7 +490,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(d != null ? (byte[])d.Clone() : null, co));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -502,7 +502,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(l, s, sp, v)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -514,7 +514,7 @@ namespace kwo170n
             { 
                 _holder.Q.YN(new RSS(l, s, sp, v, c)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -526,7 +526,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(l, s, sp, d != null ? (byte[])d.Clone() : null));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -538,7 +538,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(l, s, sp, d != null ? (byte[])d.Clone() : null, c));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -550,7 +550,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(l, d != null ? (byte[])d.Clone() : null, s, v));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -562,7 +562,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(l, d != null ? (byte[])d.Clone() : null, s, v, c));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -576,7 +576,7 @@ namespace kwo170n
                 // other.
                 _holder.Q.YN(new RSS(l, d != null ? (byte[])d.Clone() : null, s, p != null ? (byte[])p.Clone() : null)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -588,7 +588,7 @@ namespace kwo170n
             {
                 _holder.Q.YN(new RSS(l, d != null ? (byte[])d.Clone() : null, s, p != null ? (byte[])p.Clone() : null, c));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -611,7 +611,7 @@ namespace kwo170n
                 // This stores a copy, so the caller's array can be reused afterwards.
                 _holder.Q.mT().a(d != null ? (byte[])d.Clone() : null); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -625,7 +625,7 @@ namespace kwo170n
                 // length rather than from the whole array.
                 _holder.Q.mT().a(Rjk.S(d, i, l)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -639,7 +639,7 @@ namespace kwo170n
                 // as NB and f.
                 _holder.Q.mT().a(Rjk.HP(s)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -661,7 +661,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().r(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -708,7 +708,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().L(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -740,7 +740,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().O(p != null ? (byte[])p.Clone() : null); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -752,7 +752,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().O(Rjk.S(d, s, p)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -764,7 +764,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().O(Rjk.HP(s)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -781,7 +781,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().g(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -824,12 +824,12 @@ namespace kwo170n
                     case 16                   : s = "XMLFILE"; break;
                     case 17                   : s = "XMLBLOB"; break;
                     // Any value outside 0 to 17 ends here and reaches the caller as FpB.
-                    default                   : throw new RjR("The Enum value '" + e + "' is invalid.");
+                    default                   : throw new CodedException("The Enum value '" + e + "' is invalid.");
                 }
 
                 return s;
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -841,7 +841,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().H(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -857,7 +857,7 @@ namespace kwo170n
             {
                 if (p == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string u = EdE.F<string>(p, 711, '\u02FA');
@@ -881,10 +881,10 @@ namespace kwo170n
                     case "PPKBLOB"            : { this.NM(15); break; }
                     case "XMLFILE"            : { this.NM(16); break; }
                     case "XMLBLOB"            : { this.NM(17); break; }
-                    default                   : throw new RjR("The Enum string value '" + p + "' is invalid."); 
+                    default                   : throw new CodedException("The Enum string value '" + p + "' is invalid."); 
                 }
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -901,7 +901,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().J(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -938,7 +938,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().Z(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -955,7 +955,7 @@ namespace kwo170n
             {
                 _holder.Q.mT().HK(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -976,7 +976,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(null);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -988,7 +988,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS());
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1000,7 +1000,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(p));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1012,7 +1012,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(p));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1024,7 +1024,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(s, o)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1036,7 +1036,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(d != null ? (byte[])d.Clone() : null)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1048,7 +1048,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(d != null ? (byte[])d.Clone() : null, co)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1060,7 +1060,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, s, sp, v)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1072,7 +1072,7 @@ namespace kwo170n
             { 
                 _holder.Q.dW(new RSS(l, s, sp, v, c)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1084,7 +1084,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, s, sp, d != null ? (byte[])d.Clone() : null)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1096,7 +1096,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, s, sp, d != null ? (byte[])d.Clone() : null, c));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1108,7 +1108,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, d != null ? (byte[])d.Clone() : null, s, v));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1124,7 +1124,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, d != null ? (byte[])d.Clone() : null, s, sp, c));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1136,7 +1136,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, d != null ? (byte[])d.Clone() : null, s, p != null ? (byte[])p.Clone() : null)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1148,7 +1148,7 @@ namespace kwo170n
             {
                 _holder.Q.dW(new RSS(l, d != null ? (byte[])d.Clone() : null, s, p != null ? (byte[])p.Clone() : null, c)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1170,7 +1170,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().a(p != null ? (byte[])p.Clone() : null); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1182,7 +1182,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().a(Rjk.S(d, i, l)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1194,7 +1194,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().a(Rjk.HP(s));
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1216,7 +1216,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().r(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1263,7 +1263,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().L(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1295,7 +1295,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().O(p != null ? (byte[])p.Clone() : null); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1307,7 +1307,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().O(Rjk.S(d, i, l)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1319,7 +1319,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().O(Rjk.HP(s)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1336,7 +1336,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().g(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1378,12 +1378,12 @@ namespace kwo170n
                     case 15                   : s = "PPKBLOB"; break;
                     case 16                   : s = "XMLFILE"; break;
                     case 17                   : s = "XMLBLOB"; break;
-                    default                   : throw new RjR("The Enum value '" + e + "' is invalid.");
+                    default                   : throw new CodedException("The Enum value '" + e + "' is invalid.");
                 }
 
                 return s;
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1395,7 +1395,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().H(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1411,7 +1411,7 @@ namespace kwo170n
             {
                 if (p == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string u = EdE.F<string>(p, 835, '\u037E');
@@ -1435,10 +1435,10 @@ namespace kwo170n
                     case "PPKBLOB"            : { this.Hp(15); break; }
                     case "XMLFILE"            : { this.Hp(16); break; }
                     case "XMLBLOB"            : { this.Hp(17); break; }
-                    default                   : throw new RjR("The Enum string value '" + p + "' is invalid."); 
+                    default                   : throw new CodedException("The Enum string value '" + p + "' is invalid."); 
                 }
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1455,7 +1455,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().J(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1492,7 +1492,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().Z(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1509,7 +1509,7 @@ namespace kwo170n
             {
                 _holder.Q.bW().HK(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1531,7 +1531,7 @@ namespace kwo170n
             {
                 _holder.Q.YD(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1553,7 +1553,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().a(p != null ? (byte[])p.Clone() : null); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1565,7 +1565,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().a(Rjk.S(d, i, l)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1577,7 +1577,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().a(Rjk.HP(s)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1599,7 +1599,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().r(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1646,7 +1646,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().L(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1678,7 +1678,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().O(p != null ? (byte[])p.Clone() : null); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1690,7 +1690,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().O(Rjk.S(d, i, l)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1702,7 +1702,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().O(Rjk.HP(s)); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1719,7 +1719,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().g(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1761,12 +1761,12 @@ namespace kwo170n
                     case 15                   : s = "PPKBLOB"; break;
                     case 16                   : s = "XMLFILE"; break;
                     case 17                   : s = "XMLBLOB"; break;
-                    default                   : throw new RjR("The Enum value '" + e + "' is invalid.");
+                    default                   : throw new CodedException("The Enum value '" + e + "' is invalid.");
                 }
 
                 return s;
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1778,7 +1778,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().H(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1793,7 +1793,7 @@ namespace kwo170n
             {
                 if (p == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string u = EdE.F<string>(p, 323, '\u017E');
@@ -1817,10 +1817,10 @@ namespace kwo170n
                     case "PPKBLOB"            : { this.HK(15); break; }
                     case "XMLFILE"            : { this.HK(16); break; }
                     case "XMLBLOB"            : { this.HK(17); break; }
-                    default                   : throw new RjR("The Enum string value '" + p + "' is invalid."); 
+                    default                   : throw new CodedException("The Enum string value '" + p + "' is invalid."); 
                 }
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1837,7 +1837,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().J(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1874,7 +1874,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().Z(p); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1891,7 +1891,7 @@ namespace kwo170n
             {
                 _holder.Q.mj().HK(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -1924,12 +1924,12 @@ namespace kwo170n
                     case 1                     : s = "IMPLICIT"; break;
                     case 2                     : s = "EXPLICIT"; break;
                     case 3                     : s = "NONE"; break;
-                    default                    : throw new RjR("The Enum value '" + e + "' is invalid.");
+                    default                    : throw new CodedException("The Enum value '" + e + "' is invalid.");
                 }
 
                 return s;
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1941,7 +1941,7 @@ namespace kwo170n
             {
                 _holder.Q.YX(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1957,7 +1957,7 @@ namespace kwo170n
             {
                 if (p == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 string u = EdE.F<string>(p, 913, '\u03AC');
@@ -1967,10 +1967,10 @@ namespace kwo170n
                     case "IMPLICIT"              : { this.HX(1); break; }
                     case "EXPLICIT"              : { this.HX(2); break; }
                     case "NONE"                  : { this.HX(3); break; }
-                    default                      : throw new RjR("The Enum string value '" + p + "' is invalid."); 
+                    default                      : throw new CodedException("The Enum string value '" + p + "' is invalid."); 
                 }
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -1991,14 +1991,14 @@ namespace kwo170n
             {
                 _holder.Q.de(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
         } 
 
         /// <summary>
-        /// This casts to Rdd, and only the RjR raised by m is turned into FpB. A failed cast is not
+        /// This casts to Rdd, and only the CodedException raised by m is turned into FpB. A failed cast is not
         /// caught here.
         /// </summary>
         public string HL(string p)
@@ -2007,7 +2007,7 @@ namespace kwo170n
             {
                 return ((Rdd)_holder.Q).m(p);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -2019,7 +2019,7 @@ namespace kwo170n
             {
                 _holder.Q.v();
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e);
             }
@@ -2031,7 +2031,7 @@ namespace kwo170n
             {
                 _holder.Q.O();
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -2043,7 +2043,7 @@ namespace kwo170n
             {
                 _holder.Q.tP(); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -2055,7 +2055,7 @@ namespace kwo170n
             {
                 _holder.Q.bx(); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -2067,7 +2067,7 @@ namespace kwo170n
             {
                 _holder.Q.bp();
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }
@@ -2079,7 +2079,7 @@ namespace kwo170n
             {
                 _holder.Q.g(); 
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpB(e); 
             }

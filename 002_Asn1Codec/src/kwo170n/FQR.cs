@@ -6,7 +6,7 @@ namespace kwo170n
 {
     /// <summary>
     /// Thin facade over one component held in component.K. Setters, actions and enum converters
-    /// turn the component's RjR into FpB, so callers see FpB from those paths. Plain getters and
+    /// turn the component's CodedException into FpB, so callers see FpB from those paths. Plain getters and
     /// the list helpers do not catch anything, so whatever they throw reaches the caller unchanged.
     /// </summary>
     internal class FQR: RQY, Ewa, IDisposable
@@ -53,12 +53,12 @@ namespace kwo170n
         /// </summary>
         public FQR(FQn acct)
         {
-            // K is cleared first so that, if building Rju throws RjR, K is left null and Dispose
+            // K is cleared first so that, if building Rju throws CodedException, K is left null and Dispose
             // skips it instead of touching a half-made component.
             this.component.K = null;
 
             this.listener = acct;
-            // Every RjR thrown while building or seeding the component is swallowed. If Rju itself
+            // Every CodedException thrown while building or seeding the component is swallowed. If Rju itself
             // fails, K stays null and every later call on this wrapper fails. If a later setter
             // fails, K keeps the defaults applied up to that point.
             try
@@ -85,7 +85,7 @@ namespace kwo170n
                 component.K.UE(0);
                 component.K.Ym("");
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -124,9 +124,9 @@ namespace kwo170n
             {
                 component.K.YJ(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -143,9 +143,9 @@ namespace kwo170n
             {
                 component.K.Yf(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -158,8 +158,8 @@ namespace kwo170n
 
         /// <summary>
         /// The code order here must match C. For example, NTLM is 4 in both, and a change to one
-        /// list without the other breaks round-tripping. The RjR thrown for an unknown code is
-        /// caught just below, so the caller gets FpB, not RjR.
+        /// list without the other breaks round-tripping. The CodedException thrown for an unknown code is
+        /// caught just below, so the caller gets FpB, not CodedException.
         /// </summary>
         public string u()
         {
@@ -184,11 +184,11 @@ namespace kwo170n
                         return "OAUTH";
                 }
                 // Reached only when no case returned. Any code outside 0 to 6 ends up here.
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -199,16 +199,16 @@ namespace kwo170n
             {
                 component.K.YX(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
 
         /// <summary>
         /// The names are exact and case-sensitive, so "basic" is rejected. Null and unknown names
-        /// throw RjR, which the catch wraps into FpB. L is called inside the try, so its own FpB
+        /// throw CodedException, which the catch wraps into FpB. L is called inside the try, so its own FpB
         /// passes straight through without being wrapped twice, because FpB is not caught here.
         /// </summary>
         public void C(string enumString)
@@ -217,7 +217,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -244,12 +244,12 @@ namespace kwo170n
                         L(6);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -264,9 +264,9 @@ namespace kwo170n
             {
                 component.K.m(null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -280,9 +280,9 @@ namespace kwo170n
             {
                 component.K.m(new Rwn());
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -293,9 +293,9 @@ namespace kwo170n
             {
                 component.K.m(new Rwn(username, password));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -312,9 +312,9 @@ namespace kwo170n
             {
                 component.K.N().m(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -331,9 +331,9 @@ namespace kwo170n
             {
                 component.K.N().r(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -350,9 +350,9 @@ namespace kwo170n
             {
                 component.K.N().a(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -369,9 +369,9 @@ namespace kwo170n
             {
                 component.K.N().i(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -388,9 +388,9 @@ namespace kwo170n
             {
                 component.K.N().X(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -407,9 +407,9 @@ namespace kwo170n
             {
                 component.K.N().y(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -426,9 +426,9 @@ namespace kwo170n
             {
                 component.K.N().N(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -445,9 +445,9 @@ namespace kwo170n
             {
                 component.K.N().u(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -464,9 +464,9 @@ namespace kwo170n
             {
                 component.K.N().J(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -483,9 +483,9 @@ namespace kwo170n
             {
                 component.K.N().B(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -502,9 +502,9 @@ namespace kwo170n
             {
                 component.K.N().K(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -521,9 +521,9 @@ namespace kwo170n
             {
                 component.K.N().E(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -540,9 +540,9 @@ namespace kwo170n
             {
                 component.K.N().D(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -559,9 +559,9 @@ namespace kwo170n
             {
                 component.K.N().C(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -578,9 +578,9 @@ namespace kwo170n
             {
                 component.K.N().H(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -597,9 +597,9 @@ namespace kwo170n
             {
                 component.K.N().L(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -616,9 +616,9 @@ namespace kwo170n
             {
                 component.K.N().Z(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -635,9 +635,9 @@ namespace kwo170n
             {
                 component.K.N().Wm(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -654,9 +654,9 @@ namespace kwo170n
             {
                 component.K.N().Wr(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -673,9 +673,9 @@ namespace kwo170n
             {
                 component.K.N().WN(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -692,9 +692,9 @@ namespace kwo170n
             {
                 component.K.N().Wu(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -711,9 +711,9 @@ namespace kwo170n
             {
                 component.K.N().WJ(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -730,9 +730,9 @@ namespace kwo170n
             {
                 component.K.Ft(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -795,7 +795,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Only RjR from the element setter is wrapped. An out-of-range index or a bad cast escapes
+        /// Only CodedException from the element setter is wrapped. An out-of-range index or a bad cast escapes
         /// as its own exception type.
         /// </summary>
         public void S(int index, string newValue)
@@ -804,9 +804,9 @@ namespace kwo170n
             {
                 ((RHS)((ArrayList)component.K.El())[index]).H(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -835,9 +835,9 @@ namespace kwo170n
             {
                 ((RHS)((ArrayList)component.K.El())[index]).O(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -851,9 +851,9 @@ namespace kwo170n
             {
                 component.K.Fe(null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -864,9 +864,9 @@ namespace kwo170n
             {
                 component.K.Fe(new RLg());
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -883,9 +883,9 @@ namespace kwo170n
             {
                 component.K.mN().w(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -915,11 +915,11 @@ namespace kwo170n
                     case 3:
                         return "SOCKS5";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -930,9 +930,9 @@ namespace kwo170n
             {
                 component.K.mN().v(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -946,7 +946,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -964,12 +964,12 @@ namespace kwo170n
                         kL(3);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -986,9 +986,9 @@ namespace kwo170n
             {
                 component.K.mN().u(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1005,9 +1005,9 @@ namespace kwo170n
             {
                 component.K.mN().X(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1024,9 +1024,9 @@ namespace kwo170n
             {
                 component.K.mN().S(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1043,9 +1043,9 @@ namespace kwo170n
             {
                 component.K.mN().g(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1074,11 +1074,11 @@ namespace kwo170n
                     case 2:
                         return "SAME_SCHEME";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1093,9 +1093,9 @@ namespace kwo170n
             {
                 component.K.pJ(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1109,7 +1109,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -1124,12 +1124,12 @@ namespace kwo170n
                         Fa(2);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1152,9 +1152,9 @@ namespace kwo170n
             {
                 component.K.pO(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1209,9 +1209,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).f(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1228,9 +1228,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).O(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1247,9 +1247,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).i(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1266,9 +1266,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).J(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1285,9 +1285,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).g(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1304,9 +1304,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).L(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1323,9 +1323,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).K(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1342,9 +1342,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).r(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1361,9 +1361,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).y(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1380,9 +1380,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).S(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1399,9 +1399,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).Q(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1418,9 +1418,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).N(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1437,9 +1437,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).E(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1456,9 +1456,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).C(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1475,9 +1475,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).D(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1494,9 +1494,9 @@ namespace kwo170n
             {
                 ((RwE)((ArrayList)component.K.i())[index]).Z(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1517,9 +1517,9 @@ namespace kwo170n
             {
                 component.K.T(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1536,9 +1536,9 @@ namespace kwo170n
             {
                 component.K.dn(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1587,9 +1587,9 @@ namespace kwo170n
             {
                 ((Rag)((ArrayList)component.K.Q())[index]).B(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1606,9 +1606,9 @@ namespace kwo170n
             {
                 ((Rag)((ArrayList)component.K.Q())[index]).T(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1625,9 +1625,9 @@ namespace kwo170n
             {
                 component.K.pm(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1657,9 +1657,9 @@ namespace kwo170n
             {
                 ((RLj)((ArrayList)component.K.EE())[index]).T(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1676,9 +1676,9 @@ namespace kwo170n
             {
                 ((RLj)((ArrayList)component.K.EE())[index]).f(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1695,9 +1695,9 @@ namespace kwo170n
             {
                 component.K.Yi(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1712,9 +1712,9 @@ namespace kwo170n
             {
                 component.K.bJ(null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1725,9 +1725,9 @@ namespace kwo170n
             {
                 component.K.bJ(new RjL());
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1738,9 +1738,9 @@ namespace kwo170n
             {
                 component.K.bJ(new RjL(address, port));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1751,9 +1751,9 @@ namespace kwo170n
             {
                 component.K.bJ(new RjL(address, port, username, password));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1788,11 +1788,11 @@ namespace kwo170n
                     case 5:
                         return "NEGOTIATE";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1803,9 +1803,9 @@ namespace kwo170n
             {
                 component.K.KK().B(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1820,7 +1820,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -1844,12 +1844,12 @@ namespace kwo170n
                         PG(5);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1866,9 +1866,9 @@ namespace kwo170n
             {
                 component.K.KK().K(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1885,9 +1885,9 @@ namespace kwo170n
             {
                 component.K.KK().u(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1904,9 +1904,9 @@ namespace kwo170n
             {
                 component.K.KK().v(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1923,9 +1923,9 @@ namespace kwo170n
             {
                 component.K.KK().J(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1956,11 +1956,11 @@ namespace kwo170n
                     case 3:
                         return "TUNNEL";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1971,9 +1971,9 @@ namespace kwo170n
             {
                 component.K.KK().N(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -1987,7 +1987,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -2005,12 +2005,12 @@ namespace kwo170n
                         Pm(3);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2027,9 +2027,9 @@ namespace kwo170n
             {
                 component.K.KK().C(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2046,9 +2046,9 @@ namespace kwo170n
             {
                 component.K.pr(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2065,9 +2065,9 @@ namespace kwo170n
             {
                 component.K.f(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2098,11 +2098,11 @@ namespace kwo170n
                     case 3:
                         return "VERSION_200";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2117,9 +2117,9 @@ namespace kwo170n
             {
                 component.K.r(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2130,7 +2130,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -2148,12 +2148,12 @@ namespace kwo170n
                         na(3);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2167,9 +2167,9 @@ namespace kwo170n
             {
                 component.K.YN(null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2180,9 +2180,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS());
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2193,9 +2193,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2206,9 +2206,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(name));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2219,9 +2219,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(name, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2236,9 +2236,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(bytes != null ? (byte[]) bytes.Clone() : null));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2249,9 +2249,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(bytes != null ? (byte[]) bytes.Clone() : null, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2262,9 +2262,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, fingerprint, pubKeyPassword, privKeyPassword));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2275,9 +2275,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, fingerprint, pubKeyPassword, privKeyPassword, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2291,9 +2291,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, fingerprint, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2304,9 +2304,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, fingerprint, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2322,9 +2322,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, privKeyPassword, fingerprint));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2335,9 +2335,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, privKeyPassword, fingerprint, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2351,9 +2351,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2364,9 +2364,9 @@ namespace kwo170n
             {
                 component.K.YN(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2393,9 +2393,9 @@ namespace kwo170n
             {
                 component.K.mT().a(keyData != null ? (byte[]) keyData.Clone() : null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2410,9 +2410,9 @@ namespace kwo170n
             {
                 component.K.mT().a(Rjk.S(bytes, offset, length));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2427,9 +2427,9 @@ namespace kwo170n
             {
                 component.K.mT().a(Rjk.HP(pubkey));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2452,9 +2452,9 @@ namespace kwo170n
             {
                 component.K.mT().r(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2507,9 +2507,9 @@ namespace kwo170n
             {
                 component.K.mT().L(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2544,9 +2544,9 @@ namespace kwo170n
             {
                 component.K.mT().O(newValue != null ? (byte[]) newValue.Clone() : null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2557,9 +2557,9 @@ namespace kwo170n
             {
                 component.K.mT().O(Rjk.S(bytes, offset, length));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2570,9 +2570,9 @@ namespace kwo170n
             {
                 component.K.mT().O(Rjk.HP(pubkey));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2589,9 +2589,9 @@ namespace kwo170n
             {
                 component.K.mT().g(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2651,11 +2651,11 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2666,9 +2666,9 @@ namespace kwo170n
             {
                 component.K.mT().H(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2683,7 +2683,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -2743,12 +2743,12 @@ namespace kwo170n
                         qy(17);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2765,9 +2765,9 @@ namespace kwo170n
             {
                 component.K.mT().J(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2808,9 +2808,9 @@ namespace kwo170n
             {
                 component.K.mT().Z(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2827,9 +2827,9 @@ namespace kwo170n
             {
                 component.K.mT().HK(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2850,9 +2850,9 @@ namespace kwo170n
             {
                 component.K.dW(null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2863,9 +2863,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS());
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2876,9 +2876,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2889,9 +2889,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(name));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2902,9 +2902,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(name, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2915,9 +2915,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(bytes != null ? (byte[]) bytes.Clone() : null));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2928,9 +2928,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(bytes != null ? (byte[]) bytes.Clone() : null, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2941,9 +2941,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, fingerprint, pubKeyPassword, privKeyPassword));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2954,9 +2954,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, fingerprint, pubKeyPassword, privKeyPassword, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2967,9 +2967,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, fingerprint, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2980,9 +2980,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, fingerprint, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -2997,9 +2997,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, privKeyPassword, fingerprint));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3010,9 +3010,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, privKeyPassword, fingerprint, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3023,9 +3023,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3036,9 +3036,9 @@ namespace kwo170n
             {
                 component.K.dW(new RSS(encodingMode, pubKey != null ? (byte[]) pubKey.Clone() : null, pubKeyPassword, privKey != null ? (byte[]) privKey.Clone() : null, blnInArmor));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3065,9 +3065,9 @@ namespace kwo170n
             {
                 component.K.bW().a(keyData != null ? (byte[]) keyData.Clone() : null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3078,9 +3078,9 @@ namespace kwo170n
             {
                 component.K.bW().a(Rjk.S(bytes, offset, length));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3091,9 +3091,9 @@ namespace kwo170n
             {
                 component.K.bW().a(Rjk.HP(pubkey));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3116,9 +3116,9 @@ namespace kwo170n
             {
                 component.K.bW().r(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3171,9 +3171,9 @@ namespace kwo170n
             {
                 component.K.bW().L(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3208,9 +3208,9 @@ namespace kwo170n
             {
                 component.K.bW().O(newValue != null ? (byte[]) newValue.Clone() : null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3221,9 +3221,9 @@ namespace kwo170n
             {
                 component.K.bW().O(Rjk.S(bytes, offset, length));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3234,9 +3234,9 @@ namespace kwo170n
             {
                 component.K.bW().O(Rjk.HP(pubkey));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3253,9 +3253,9 @@ namespace kwo170n
             {
                 component.K.bW().g(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3313,11 +3313,11 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3328,9 +3328,9 @@ namespace kwo170n
             {
                 component.K.bW().H(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3344,7 +3344,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -3404,12 +3404,12 @@ namespace kwo170n
                         WP(17);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3426,9 +3426,9 @@ namespace kwo170n
             {
                 component.K.bW().J(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3469,9 +3469,9 @@ namespace kwo170n
             {
                 component.K.bW().Z(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3488,9 +3488,9 @@ namespace kwo170n
             {
                 component.K.bW().HK(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3522,9 +3522,9 @@ namespace kwo170n
             {
                 component.K.mj().a(keyData != null ? (byte[]) keyData.Clone() : null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3535,9 +3535,9 @@ namespace kwo170n
             {
                 component.K.mj().a(Rjk.S(bytes, offset, length));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3548,9 +3548,9 @@ namespace kwo170n
             {
                 component.K.mj().a(Rjk.HP(pubkey));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3573,9 +3573,9 @@ namespace kwo170n
             {
                 component.K.mj().r(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3628,9 +3628,9 @@ namespace kwo170n
             {
                 component.K.mj().L(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3665,9 +3665,9 @@ namespace kwo170n
             {
                 component.K.mj().O(newValue != null ? (byte[]) newValue.Clone() : null);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3678,9 +3678,9 @@ namespace kwo170n
             {
                 component.K.mj().O(Rjk.S(bytes, offset, length));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3691,9 +3691,9 @@ namespace kwo170n
             {
                 component.K.mj().O(Rjk.HP(pubkey));
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3710,9 +3710,9 @@ namespace kwo170n
             {
                 component.K.mj().g(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3770,11 +3770,11 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                 }
-                throw new RjR("The Enum value '" + error + "' is invalid.");
+                throw new CodedException("The Enum value '" + error + "' is invalid.");
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3785,9 +3785,9 @@ namespace kwo170n
             {
                 component.K.mj().H(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3801,7 +3801,7 @@ namespace kwo170n
             {
                 if (enumString == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (enumString)
@@ -3861,12 +3861,12 @@ namespace kwo170n
                         an(17);
                         break;
                     default:
-                        throw new RjR("The Enum string value '" + enumString + "' is invalid.");
+                        throw new CodedException("The Enum string value '" + enumString + "' is invalid.");
                 }
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3883,9 +3883,9 @@ namespace kwo170n
             {
                 component.K.mj().J(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3926,9 +3926,9 @@ namespace kwo170n
             {
                 component.K.mj().Z(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3945,9 +3945,9 @@ namespace kwo170n
             {
                 component.K.mj().HK(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -3975,9 +3975,9 @@ namespace kwo170n
             {
                 component.K.de(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4003,9 +4003,9 @@ namespace kwo170n
             {
                 component.K.UE(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4028,9 +4028,9 @@ namespace kwo170n
             {
                 component.K.Ym(newValue);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4041,9 +4041,9 @@ namespace kwo170n
             {
                 component.K.v(file, password);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4054,9 +4054,9 @@ namespace kwo170n
             {
                 component.K.y(file, password, fingerprint);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4067,16 +4067,16 @@ namespace kwo170n
             {
                 component.K.N(certFile, password);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
 
         /// <summary>
         /// The call goes through a cast to Rdd. A failed cast throws InvalidCastException outside
-        /// the catch, which only handles RjR.
+        /// the catch, which only handles CodedException.
         /// </summary>
         public string aR(string filename)
         {
@@ -4085,9 +4085,9 @@ namespace kwo170n
             {
                 result = (string) ((Rdd)component.K).m(filename);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
             return result;
@@ -4099,9 +4099,9 @@ namespace kwo170n
             {
                 component.K.tP();
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4112,9 +4112,9 @@ namespace kwo170n
             {
                 component.K.w(token);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4126,9 +4126,9 @@ namespace kwo170n
             {
                 result = (string) component.K.i(otp);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
             return result;
@@ -4140,9 +4140,9 @@ namespace kwo170n
             {
                 component.K.B(remoteFile);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4153,9 +4153,9 @@ namespace kwo170n
             {
                 component.K.bx();
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4167,9 +4167,9 @@ namespace kwo170n
             {
                 result = (string) component.K.dX(key);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
             return result;
@@ -4181,9 +4181,9 @@ namespace kwo170n
             {
                 component.K.H(userData);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4194,9 +4194,9 @@ namespace kwo170n
             {
                 component.K.dm(xml);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4207,9 +4207,9 @@ namespace kwo170n
             {
                 component.K.dL(xml);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4220,9 +4220,9 @@ namespace kwo170n
             {
                 component.K.bp();
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4233,9 +4233,9 @@ namespace kwo170n
             {
                 component.K.y(keyset, xmlPassphrase);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }
@@ -4246,9 +4246,9 @@ namespace kwo170n
             {
                 component.K.dS(xml);
             }
-            catch (RjR em)
+            catch (CodedException em)
             {
-                RjR inner = em;
+                CodedException inner = em;
                 throw new FpB(inner);
             }
         }

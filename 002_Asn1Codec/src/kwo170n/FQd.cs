@@ -16,7 +16,7 @@ namespace kwo170n
     /// <summary>
     /// Wraps one RwL instance held in state.t and passes it this object twice, so calls made back
     /// through RQa and Ewa land in the virtual methods at the end of this class. Setters translate
-    /// RjR into FpB. Plain getters do not, so an RjR thrown inside one reaches the caller
+    /// CodedException into FpB. Plain getters do not, so an CodedException thrown inside one reaches the caller
     /// unchanged.
     /// </summary>
     internal class FQd : RQa, Ewa, IDisposable
@@ -64,7 +64,7 @@ namespace kwo170n
 
         /// <summary>
         /// Sets the wrapped client's defaults one by one. The whole sequence sits in a single try,
-        /// so an RjR from any setter stops the remaining ones and is swallowed. The object is still
+        /// so an CodedException from any setter stops the remaining ones and is swallowed. The object is still
         /// built, with state.t possibly only partly configured.
         /// </summary>
         public FQd(FQF oEvents)
@@ -116,7 +116,7 @@ namespace kwo170n
                     state.t.de(60);
                     state.t.O("");
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -166,7 +166,7 @@ namespace kwo170n
                 state.t.Fe(null);
 
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -181,7 +181,7 @@ namespace kwo170n
             {
                 state.t.Fe(new RLg());
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -204,7 +204,7 @@ namespace kwo170n
             {
                 state.t.mN().w(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -219,7 +219,7 @@ namespace kwo170n
 
         /// <summary>
         /// Converts the code from S into its name. Codes 0 to 3 map to NONE, TUNNEL, SOCKS4 and
-        /// SOCKS5. Any other code raises RjR, which comes out as FpB. For example, code 2 gives
+        /// SOCKS5. Any other code raises CodedException, which comes out as FpB. For example, code 2 gives
         /// "SOCKS4".
         /// </summary>
         public string v()
@@ -249,13 +249,13 @@ namespace kwo170n
 
                     default:
                         {
-                            // The RjR raised here is caught by the catch below and rethrown as
+                            // The CodedException raised here is caught by the catch below and rethrown as
                             // FpB, so callers see the same exception type as for a failed setter.
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -270,7 +270,7 @@ namespace kwo170n
             {
                 state.t.mN().v(iType);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -288,7 +288,7 @@ namespace kwo170n
                 // would fall through to the default branch and report as an invalid value.
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -320,11 +320,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -343,7 +343,7 @@ namespace kwo170n
             {
                 state.t.mN().u(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -362,7 +362,7 @@ namespace kwo170n
             {
                 state.t.mN().X(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -381,7 +381,7 @@ namespace kwo170n
             {
                 state.t.mN().S(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -400,7 +400,7 @@ namespace kwo170n
             {
                 state.t.mN().g(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -430,7 +430,7 @@ namespace kwo170n
             {
                 state.t.dn(a);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -449,7 +449,7 @@ namespace kwo170n
             {
                 state.t.HK(ssUsername);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -503,11 +503,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -523,7 +523,7 @@ namespace kwo170n
             {
                 state.t.Hc(iMessagePriority);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -539,7 +539,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -571,11 +571,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -594,7 +594,7 @@ namespace kwo170n
             {
                 state.t.g(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -632,11 +632,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -651,7 +651,7 @@ namespace kwo170n
             {
                 state.t.Hs(iType);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -667,7 +667,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -687,11 +687,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -753,7 +753,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Only RjR from the entry's setter is wrapped. A bad index or cast escapes unchanged.
+        /// Only CodedException from the entry's setter is wrapped. A bad index or cast escapes unchanged.
         /// </summary>
         public void u(int i, string s)
         {
@@ -761,7 +761,7 @@ namespace kwo170n
             {
                 ((RwT)((ArrayList)state.t.Bu())[i]).v(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -775,7 +775,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Same index rules as u(int, string). Only RjR raised by P is converted.
+        /// Same index rules as u(int, string). Only CodedException raised by P is converted.
         /// </summary>
         public void L(int i, int iLog_Level)
         {
@@ -783,7 +783,7 @@ namespace kwo170n
             {
                 ((RwT)((ArrayList)state.t.Bu())[i]).P(iLog_Level);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -802,7 +802,7 @@ namespace kwo170n
             {
                 state.t.HH(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -821,7 +821,7 @@ namespace kwo170n
             {
                 state.t.Hq(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -884,11 +884,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -903,7 +903,7 @@ namespace kwo170n
             {
                 state.t.HY(iService);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -919,7 +919,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -975,11 +975,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1001,7 +1001,7 @@ namespace kwo170n
             {
                 state.t.a(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1020,7 +1020,7 @@ namespace kwo170n
             {
                 state.t.J(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1063,11 +1063,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1079,7 +1079,7 @@ namespace kwo170n
             {
                 state.t.P(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1094,7 +1094,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -1120,11 +1120,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1140,7 +1140,7 @@ namespace kwo170n
             {
                 state.t.YN(null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1152,7 +1152,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS());
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1164,7 +1164,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1176,7 +1176,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(sStorageType));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1188,7 +1188,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(sCertStoreType, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1204,7 +1204,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(bytes != null ? (byte[])((Array)bytes).Clone() : null));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1216,7 +1216,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(bytes != null ? (byte[])((Array)bytes).Clone() : null, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1233,7 +1233,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, sCertStorePassword, sCertStore, sCertSubject));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1245,7 +1245,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, sCertStorePassword, sCertStore, sCertSubject, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1258,7 +1258,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, sCertStorePassword, sCertStore, bytes != null ? (byte[])((Array)bytes).Clone() : null));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1270,7 +1270,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, sCertStorePassword, sCertStore, bytes != null ? (byte[])((Array)bytes).Clone() : null, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1286,7 +1286,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, sCertSubject));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1298,7 +1298,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, sCertSubject, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1314,7 +1314,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, bytes != null ? (byte[])((Array)bytes).Clone() : null));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1326,7 +1326,7 @@ namespace kwo170n
             {
                 state.t.YN(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, bytes != null ? (byte[])((Array)bytes).Clone() : null, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1365,7 +1365,7 @@ namespace kwo170n
             {
                 state.t.mT().a(arrayInput != null ? (byte[])((Array)arrayInput).Clone() : null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1374,7 +1374,7 @@ namespace kwo170n
 
         /// <summary>
         /// Rjk.S is given the array, offset and length together. Range checks, if any, happen
-        /// there, and only an RjR from them is converted to FpB.
+        /// there, and only an CodedException from them is converted to FpB.
         /// </summary>
         public void T(byte[] arrayInput, int ipOffset, int ipLength)
         {
@@ -1382,7 +1382,7 @@ namespace kwo170n
             {
                 state.t.mT().a(Rjk.S(arrayInput, ipOffset, ipLength));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1397,7 +1397,7 @@ namespace kwo170n
             {
                 state.t.mT().a(Rjk.HP(sInput));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1423,7 +1423,7 @@ namespace kwo170n
             {
                 state.t.mT().r(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
 
@@ -1485,7 +1485,7 @@ namespace kwo170n
             {
                 state.t.mT().L(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1528,7 +1528,7 @@ namespace kwo170n
             {
                 state.t.mT().O(arrayInput != null ? (byte[])((Array)arrayInput).Clone() : null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1544,7 +1544,7 @@ namespace kwo170n
             {
                 state.t.mT().O(Rjk.S(arrayInput, ipOffset, ipLength));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1556,7 +1556,7 @@ namespace kwo170n
             {
                 state.t.mT().O(Rjk.HP(sInput));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1575,7 +1575,7 @@ namespace kwo170n
             {
                 state.t.mT().g(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1676,11 +1676,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1695,7 +1695,7 @@ namespace kwo170n
             {
                 state.t.mT().H(iForm);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1711,7 +1711,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -1827,11 +1827,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1850,7 +1850,7 @@ namespace kwo170n
             {
                 state.t.mT().J(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1897,7 +1897,7 @@ namespace kwo170n
             {
                 state.t.mT().Z(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1919,7 +1919,7 @@ namespace kwo170n
             {
                 state.t.mT().HK(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1942,7 +1942,7 @@ namespace kwo170n
             {
                 state.t.dW(null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1954,7 +1954,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS());
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1966,7 +1966,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1978,7 +1978,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(sStorageType));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -1990,7 +1990,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(sCertStoreType, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2002,7 +2002,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(bytes != null ? (byte[])((Array)bytes).Clone() : null));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2014,7 +2014,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(bytes != null ? (byte[])((Array)bytes).Clone() : null, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2026,7 +2026,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, sCertStorePassword, sCertStore, sCertSubject));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2038,7 +2038,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, sCertStorePassword, sCertStore, sCertSubject, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2051,7 +2051,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, sCertStorePassword, sCertStore, bytes != null ? (byte[])((Array)bytes).Clone() : null));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2063,7 +2063,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, sCertStorePassword, sCertStore, bytes != null ? (byte[])((Array)bytes).Clone() : null, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2075,7 +2075,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, sCertSubject));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2087,7 +2087,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, sCertSubject, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2099,7 +2099,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, bytes != null ? (byte[])((Array)bytes).Clone() : null));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2111,7 +2111,7 @@ namespace kwo170n
             {
                 state.t.dW(new RSS(iCertStore, bytesStore != null ? (byte[])((Array)bytesStore).Clone() : null, sCertStorePassword, bytes != null ? (byte[])((Array)bytes).Clone() : null, iOptions));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2141,7 +2141,7 @@ namespace kwo170n
             {
                 state.t.bW().a(arrayInput != null ? (byte[])((Array)arrayInput).Clone() : null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2154,7 +2154,7 @@ namespace kwo170n
             {
                 state.t.bW().a(Rjk.S(arrayInput, ipOffset, ipLength));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2166,7 +2166,7 @@ namespace kwo170n
             {
                 state.t.bW().a(Rjk.HP(sInput));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2192,7 +2192,7 @@ namespace kwo170n
             {
                 state.t.bW().r(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
 
@@ -2254,7 +2254,7 @@ namespace kwo170n
             {
                 state.t.bW().L(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2294,7 +2294,7 @@ namespace kwo170n
             {
                 state.t.bW().O(arrayInput != null ? (byte[])((Array)arrayInput).Clone() : null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2306,7 +2306,7 @@ namespace kwo170n
             {
                 state.t.bW().O(Rjk.S(arrayInput, ipOffset, ipLength));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2318,7 +2318,7 @@ namespace kwo170n
             {
                 state.t.bW().O(Rjk.HP(sInput));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2337,7 +2337,7 @@ namespace kwo170n
             {
                 state.t.bW().g(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2436,11 +2436,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2452,7 +2452,7 @@ namespace kwo170n
             {
                 state.t.bW().H(iForm);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2467,7 +2467,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -2583,11 +2583,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2606,7 +2606,7 @@ namespace kwo170n
             {
                 state.t.bW().J(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2653,7 +2653,7 @@ namespace kwo170n
             {
                 state.t.bW().Z(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2672,7 +2672,7 @@ namespace kwo170n
             {
                 state.t.bW().HK(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2701,7 +2701,7 @@ namespace kwo170n
             {
                 state.t.YD(b);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2730,7 +2730,7 @@ namespace kwo170n
             {
                 state.t.mj().a(arrayInput != null ? (byte[])((Array)arrayInput).Clone() : null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2743,7 +2743,7 @@ namespace kwo170n
             {
                 state.t.mj().a(Rjk.S(arrayInput, ipOffset, ipLength));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2755,7 +2755,7 @@ namespace kwo170n
             {
                 state.t.mj().a(Rjk.HP(sInput));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2781,7 +2781,7 @@ namespace kwo170n
             {
                 state.t.mj().r(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
 
@@ -2843,7 +2843,7 @@ namespace kwo170n
             {
                 state.t.mj().L(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2883,7 +2883,7 @@ namespace kwo170n
             {
                 state.t.mj().O(arrayInput != null ? (byte[])((Array)arrayInput).Clone() : null);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2895,7 +2895,7 @@ namespace kwo170n
             {
                 state.t.mj().O(Rjk.S(arrayInput, ipOffset, ipLength));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2907,7 +2907,7 @@ namespace kwo170n
             {
                 state.t.mj().O(Rjk.HP(sInput));
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -2926,7 +2926,7 @@ namespace kwo170n
             {
                 state.t.mj().g(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3025,11 +3025,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3041,7 +3041,7 @@ namespace kwo170n
             {
                 state.t.mj().H(iForm);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3056,7 +3056,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -3172,11 +3172,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3195,7 +3195,7 @@ namespace kwo170n
             {
                 state.t.mj().J(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3242,7 +3242,7 @@ namespace kwo170n
             {
                 state.t.mj().Z(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3261,7 +3261,7 @@ namespace kwo170n
             {
                 state.t.mj().HK(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3315,11 +3315,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum value '" + iValue + "' is invalid."));
+                            throw (new CodedException("The Enum value '" + iValue + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3331,7 +3331,7 @@ namespace kwo170n
             {
                 state.t.YX(iType);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3346,7 +3346,7 @@ namespace kwo170n
             {
                 if (s == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 switch (s)
@@ -3378,11 +3378,11 @@ namespace kwo170n
 
                     default:
                         {
-                            throw (new RjR("The Enum string value '" + s + "' is invalid."));
+                            throw (new CodedException("The Enum string value '" + s + "' is invalid."));
                         }
                 }
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3401,7 +3401,7 @@ namespace kwo170n
             {
                 state.t.HO(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3427,7 +3427,7 @@ namespace kwo170n
             {
                 state.t.de(i);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3446,14 +3446,14 @@ namespace kwo170n
             {
                 state.t.O(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
         }
 
         /// <summary>
-        /// Passes the type code and address straight to T with no conversion. Only RjR raised by
+        /// Passes the type code and address straight to T with no conversion. Only CodedException raised by
         /// the client is converted to FpB.
         /// </summary>
         public void f(int iType, string sAddress)
@@ -3462,7 +3462,7 @@ namespace kwo170n
             {
                 state.t.T(iType, sAddress);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3474,7 +3474,7 @@ namespace kwo170n
             {
                 state.t.cg(sMessage);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3486,7 +3486,7 @@ namespace kwo170n
             {
                 state.t.Lx();
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3498,7 +3498,7 @@ namespace kwo170n
             {
                 state.t.cO(sFile);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3516,7 +3516,7 @@ namespace kwo170n
             {
                 ret_val = ((Rdd)state.t).m(s);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3534,7 +3534,7 @@ namespace kwo170n
             {
                 state.t.B(sKey, sValue);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3546,7 +3546,7 @@ namespace kwo170n
             {
                 state.t.LB();
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3558,7 +3558,7 @@ namespace kwo170n
             {
                 state.t.tP();
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3570,7 +3570,7 @@ namespace kwo170n
             {
                 state.t.bx();
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3582,7 +3582,7 @@ namespace kwo170n
             {
                 state.t.C(sKey, sValue);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3594,7 +3594,7 @@ namespace kwo170n
             {
                 state.t.bp();
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3612,7 +3612,7 @@ namespace kwo170n
                 ret_val = (byte[])state.t.L(iFormat, bytes);
 
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3628,7 +3628,7 @@ namespace kwo170n
             {
                 ret_val = state.t.cK(bytes);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }
@@ -3644,7 +3644,7 @@ namespace kwo170n
             {
                 ret_val = state.t.HM(sInput);
             }
-            catch (RjR x)
+            catch (CodedException x)
             {
                 throw new FpB(x);
             }

@@ -79,7 +79,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(508, "Unknown version, should not happen!");
+                throw new CodedException(508, "Unknown version, should not happen!");
             }
         }
 
@@ -291,7 +291,7 @@ namespace kwo170n
             }
             catch (Exception ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -313,7 +313,7 @@ namespace kwo170n
         {
             if (!L())
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             var secretKey = (FFg)keyParts.T;
             secretKey.N(password);
@@ -326,7 +326,7 @@ namespace kwo170n
         {
             if (!L())
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             var secretKey = (FFg)keyParts.T;
             secretKey.N(oldPassword);
@@ -337,7 +337,7 @@ namespace kwo170n
         {
             if (!(signer != null && signer.L()))
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             var primaryUserId = (FRj)W.r(0);
             // The new user id is signed with the signer's secret key, using this key's combined
@@ -354,13 +354,13 @@ namespace kwo170n
         {
             if (!(signer != null && signer.L()))
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             signer.EnsureNotRevoked(0L);
             var signingKey = (FFg)signer.FindKey("*", false, true);
             if (signingKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             for (int i = 0; i < W.v(); i++)
             {
@@ -378,14 +378,14 @@ namespace kwo170n
         {
             if (!L())
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             // Signing fails on a revoked key, whatever the reason. A zero time never permits use.
             EnsureNotRevoked(0L);
             var signingKey = (FFg)FindKey("*", false, true);
             if (signingKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             var keyId = new Fpd();
             onePassSignature.N(hashAlgorithm);
@@ -400,13 +400,13 @@ namespace kwo170n
         {
             if (!L())
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             EnsureNotRevoked(0L);
             var signingKey = (FFg)FindKey("*", false, true);
             if (signingKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             signature.g(0);
             signature.E(0);
@@ -425,7 +425,7 @@ namespace kwo170n
             FFR key = FindKey(keyId, false, true);
             if (key == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             return signature.P(key, hash);
         }
@@ -440,7 +440,7 @@ namespace kwo170n
             FFR key = FindKey("*", true, false);
             if (key == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             var keyId = new Fpd();
             key.X(keyId);
@@ -453,7 +453,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR(ex, 123, "Cannot encrypt secret key.");
+                throw new CodedException(ex, 123, "Cannot encrypt secret key.");
             }
         }
 
@@ -461,7 +461,7 @@ namespace kwo170n
         {
             if (!L())
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             var keyId = new Fpd();
             // The session key packet carries an 8-byte key id, formatted here to look up the
@@ -471,7 +471,7 @@ namespace kwo170n
             var secretKey = (FFg)FindKey(keyId.i(), true, false);
             if (secretKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             try
             {
@@ -480,7 +480,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR(ex, 130, "Cannot decrypt secret key.");
+                throw new CodedException(ex, 130, "Cannot decrypt secret key.");
             }
         }
 
@@ -492,7 +492,7 @@ namespace kwo170n
         {
             if (!(signer != null && signer.L()))
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             signer.EnsureNotRevoked(0L);
             int first;
@@ -509,7 +509,7 @@ namespace kwo170n
                 first = IndexOfUserId(userId);
                 if (first <= -1)
                 {
-                    throw new RjR(508, "No user id, should not happen!");
+                    throw new CodedException(508, "No user id, should not happen!");
                 }
                 end = first + 1;
             }
@@ -517,7 +517,7 @@ namespace kwo170n
             var signingKey = (FFg)signer.FindKey("*", false, true);
             if (signingKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             for (int i = first; i < end; i++)
             {
@@ -597,14 +597,14 @@ namespace kwo170n
         {
             if (IndexOfRevocation() >= 0)
             {
-                throw new RjR(139, "The key is revoked already.");
+                throw new CodedException(139, "The key is revoked already.");
             }
             // This runs before the null check, so a null revoker fails with a null reference
-            // rather than the RjR below.
+            // rather than the CodedException below.
             revoker.EnsureNotRevoked(0L);
             if (!(revoker != null && revoker.L()))
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             if (!revoker.OO(keyId))
             {
@@ -612,19 +612,19 @@ namespace kwo170n
                 revoker.L(revokerKeyId);
                 if (!OC(revokerKeyId.i()))
                 {
-                    throw new RjR(140, "The secret key is not revoker of target key.");
+                    throw new CodedException(140, "The secret key is not revoker of target key.");
                 }
             }
             var signingKey = (FFg)revoker.FindKey("*", false, true);
             if (signingKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             var signature = new FFS();
             int index = IndexOfKeyId(keyId);
             if (index < 0)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             bool isSubkey = index >= 1;
             signature.g(isSubkey ? 40 : 32);
@@ -676,7 +676,7 @@ namespace kwo170n
             bool canExport = index >= 0 && (isSubkey || J()) && (!isSubkey || subkey.g());
             if (!canExport)
             {
-                throw new RjR(508, "Cannot generate revocation cert, should not happen!");
+                throw new CodedException(508, "Cannot generate revocation cert, should not happen!");
             }
             bool exportWholeKey = true;
             if (!isSubkey)
@@ -705,21 +705,21 @@ namespace kwo170n
         {
             if (!(signer != null && signer.L()))
             {
-                throw new RjR(508, "No secret key, should not happen!");
+                throw new CodedException(508, "No secret key, should not happen!");
             }
             if (FgL.pa(revokerFingerprint))
             {
-                throw new RjR(508, "Revoker is empty, should not happen!");
+                throw new CodedException(508, "Revoker is empty, should not happen!");
             }
             if (OC(revokerFingerprint))
             {
-                throw new RjR(508, "Revoker already exist, should not happen!");
+                throw new CodedException(508, "Revoker already exist, should not happen!");
             }
             signer.EnsureNotRevoked(0L);
             var signingKey = (FFg)signer.FindKey("*", false, true);
             if (signingKey == null)
             {
-                throw new RjR(128, FgL.pH(128));
+                throw new CodedException(128, FgL.pH(128));
             }
             var signature = new FFS();
             var fingerprint = new Fpd();
@@ -766,7 +766,7 @@ namespace kwo170n
             int index = revocationCertificate.IndexOfRevocation();
             if (index < 0)
             {
-                throw new RjR(508, "Not revocation cert key, should not happen!");
+                throw new CodedException(508, "Not revocation cert key, should not happen!");
             }
             var source = (FRa)revocationCertificate.revocations.r(index);
             var revocation = new FRa();
@@ -825,7 +825,7 @@ namespace kwo170n
             // Bit 2 is the sign flag. A key without it cannot self-sign a user id.
             if ((keyFlags & 2) == 0)
             {
-                throw new RjR(508, "The key cannot be used to signature, should not happen!");
+                throw new CodedException(508, "The key cannot be used to signature, should not happen!");
             }
             EnsureNotRevoked(0L);
             var userIdPacket = new FRC();
@@ -951,7 +951,7 @@ namespace kwo170n
             }
             if (revoked)
             {
-                throw new RjR(139, "The key is revoked.");
+                throw new CodedException(139, "The key is revoked.");
             }
         }
 
@@ -1098,11 +1098,11 @@ namespace kwo170n
             }
             if (keyParts.T == null)
             {
-                throw new RjR(119, "Missing Primary key packet.");
+                throw new CodedException(119, "Missing Primary key packet.");
             }
             if (keyParts.amt.v() <= 0)
             {
-                throw new RjR(119, "Missing User Id packet.");
+                throw new CodedException(119, "Missing User Id packet.");
             }
             var subkey = (FRw)keyParts.amt.r(keyParts.amt.v() - 1);
             if (signature.L() == 24 || signature.L() == 25)
@@ -1123,11 +1123,11 @@ namespace kwo170n
             }
             if (keyParts.T == null)
             {
-                throw new RjR(119, "Missing Primary key packet.");
+                throw new CodedException(119, "Missing Primary key packet.");
             }
             if (W.v() <= 0)
             {
-                throw new RjR(119, "Missing User Id packet.");
+                throw new CodedException(119, "Missing User Id packet.");
             }
             var userId = (FRj)W.r(W.v() - 1);
             var keyId = new Fpd();
@@ -1209,7 +1209,7 @@ namespace kwo170n
                                 error.m("Invalid key data. Unexpected packet type.");
                                 if (!continueOnError)
                                 {
-                                    throw new RjR(117, error.i());
+                                    throw new CodedException(117, error.i());
                                 }
                             }
                             break;
@@ -1254,7 +1254,7 @@ namespace kwo170n
                                 error.m("Invalid key data. Expected User Id packet.");
                                 if (!continueOnError)
                                 {
-                                    throw new RjR(117, error.i());
+                                    throw new CodedException(117, error.i());
                                 }
                             }
                             else
@@ -1273,7 +1273,7 @@ namespace kwo170n
                             else if (packet.u() == 2)
                             {
                                 // This assumes a user attribute came first. A signature here with
-                                // none before it makes r(-1) fail, which is not an RjR and so is
+                                // none before it makes r(-1) fail, which is not an CodedException and so is
                                 // not caught below.
                                 var attribute = (FRY)key.userAttributes.r(key.userAttributes.v() - 1);
                                 attribute.Q((FFS)packet);
@@ -1312,7 +1312,7 @@ namespace kwo170n
                             break;
                     }
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     if (!continueOnError)
                     {
@@ -1361,7 +1361,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(117, "Invalid key data.");
+                throw new CodedException(117, "Invalid key data.");
             }
         }
 
@@ -1395,7 +1395,7 @@ namespace kwo170n
         {
             if (validate && key.keyParts.T == null)
             {
-                throw new RjR(118, "Invalid key structure. Key must has primary key packet.");
+                throw new CodedException(118, "Invalid key structure. Key must has primary key packet.");
             }
             ROQ.R<object, ArrayList>(packets, key.keyParts.T, 875, 776);
             for (int i = 0; i < key.revocations.v(); i++)
@@ -1405,7 +1405,7 @@ namespace kwo170n
             }
             if (validate && key.W.v() <= 0)
             {
-                throw new RjR(118, "Invalid key structure. Key must has one user id packet at least.");
+                throw new CodedException(118, "Invalid key structure. Key must has one user id packet at least.");
             }
             for (int i = 0; i < key.W.v(); i++)
             {

@@ -157,7 +157,7 @@ namespace kwo170n
             {
                 if (!this.m_signature.D(key, (FRS)this.m_info.G))
                 {
-                    throw new RjR(119, "Revocation signature is not valid!");
+                    throw new CodedException(119, "Revocation signature is not valid!");
                 }
                 this.m_status = 2;
             }

@@ -264,7 +264,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= m_signatures.v())
             {
-                throw new RjR(508, "Invalid index, should not happen!");
+                throw new CodedException(508, "Invalid index, should not happen!");
             }
 
             return (FFS)m_signatures.r(index);
@@ -275,7 +275,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= m_info.D.O())
             {
-                throw new RjR(508, "Invalid index, should not happen!");
+                throw new CodedException(508, "Invalid index, should not happen!");
             }
 
             return m_info.D.w()[index];
@@ -286,7 +286,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= m_info.D.O())
             {
-                throw new RjR(508, "Invalid index, should not happen!");
+                throw new CodedException(508, "Invalid index, should not happen!");
             }
 
             m_info.D.Q(index, (byte)(value & 0xff));
@@ -309,7 +309,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= m_info.X.r())
             {
-                throw new RjR(508, "Invalid index, should not happen!");
+                throw new CodedException(508, "Invalid index, should not happen!");
             }
 
             return m_info.X.w(index) as string;
@@ -320,7 +320,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= m_info.X.r())
             {
-                throw new RjR(508, "Invalid index, should not happen!");
+                throw new CodedException(508, "Invalid index, should not happen!");
             }
 
             m_info.X.D(index, value);
@@ -379,7 +379,7 @@ namespace kwo170n
             // A failed check throws and leaves the status unchanged.
             if (m_signature.D(key, (FRS)m_info.y) == false)
             {
-                throw new RjR(119, "UserId signature is not valid!");
+                throw new CodedException(119, "UserId signature is not valid!");
             }
 
             m_status = 2;

@@ -148,28 +148,28 @@ namespace kwo170n
         protected internal void X(int ab, string ac)
         {
            v();
-           throw new RjR(ab, ac);
+           throw new CodedException(ab, ac);
         }
         // Version of XWriteArchiveException that uses defaults when code isn't supplied
         protected internal void u()
         {
           v();
-          throw new RjR(0, "Unspecified error.");
+          throw new CodedException(0, "Unspecified error.");
         }
         // XMethod to raise an archive exception
         protected internal void X(Exception ab)
         {
           v();
-          // An RjR is thrown again as is, so its error code is kept. Any other exception is
-          // wrapped in a new RjR.
-          var ac = !(((object)ab) is RjR);
+          // An CodedException is thrown again as is, so its error code is kept. Any other exception is
+          // wrapped in a new CodedException.
+          var ac = !(((object)ab) is CodedException);
           if (!ac)
           {
-              throw (RjR)ab;
+              throw (CodedException)ab;
           }
           else
           {
-              throw new RjR(ab);
+              throw new CodedException(ab);
           }
         }
         protected internal void K(string ab, int ac, int ae, string af)
@@ -180,13 +180,13 @@ namespace kwo170n
         {
             // The error handler gets a flag that says whether to continue. It starts as true when
             // s is set, otherwise it starts as the caller's ah. If the handler leaves it false,
-            // the error becomes an RjR carrying code ac.
+            // the error becomes an CodedException carrying code ac.
             var al = new bool[] { (!s ? ah : true) };
             u(ab, ac, ae, af, al);
             var am = al[0];
             if (!am)
             {
-                throw new RjR(ac, ab);
+                throw new CodedException(ac, ab);
             }
         }
         private void v()
@@ -377,7 +377,7 @@ namespace kwo170n
                 }
                 catch (IOException ar)
                 {
-                    K(FLZ.B<string, string>("Unable to write file: ", RjR.P(ar), '\u008E', 158), 112, ac, ab[0]);
+                    K(FLZ.B<string, string>("Unable to write file: ", CodedException.P(ar), '\u008E', 158), 112, ac, ab[0]);
                     // After a failed test open the file is skipped, even when the error handler
                     // lets processing continue.
                     return false;
@@ -623,7 +623,7 @@ namespace kwo170n
                     ae.bF();
                 }
             }
-            catch (RjR bb)
+            catch (CodedException bb)
             {
                 try
                 {
@@ -637,7 +637,7 @@ namespace kwo170n
                 {
                 }
                 // Only error 127 (bad CRC) is handled here, and it is not reported after an abort.
-                // Every other RjR is thrown again unchanged.
+                // Every other CodedException is thrown again unchanged.
                 bh = !(bb.T() == 127);
                 if (!bh)
                 {

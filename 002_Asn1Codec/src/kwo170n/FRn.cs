@@ -357,7 +357,7 @@ namespace kwo170n
 				{
 					if (!FRC.F<string, string>(name, "/", 683, 657))
 					{
-						throw new RjR(112, RvB.J<string, string, string>("Can't write file ", path, ": a directory of that name already exists.", 'ǘ', 494));
+						throw new CodedException(112, RvB.J<string, string, string>("Can't write file ", path, ": a directory of that name already exists.", 'ǘ', 494));
 					}
 
 					if (base.n)
@@ -431,7 +431,7 @@ namespace kwo170n
 			{
 				if (aR.h<string>(((FSj)i.i(index)).B(), 'ŝ', 'ĸ') == 0)
 				{
-					throw new RjR(124, "Must specify a compressed name when using the InputStream functionality.");
+					throw new CodedException(124, "Must specify a compressed name when using the InputStream functionality.");
 				}
 
 				result = false;
@@ -534,7 +534,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Calls zI for every entry that is not skipped, either by the v event or by an excluded
-		/// attribute. An RjR from one entry is reported and the loop goes on; state 3 is dropped to
+		/// attribute. An CodedException from one entry is reported and the loop goes on; state 3 is dropped to
 		/// 1 only while K reports, so handlers see the component as not busy.
 		/// </summary>
 		private void ProcessEntries(bool filtered)
@@ -568,7 +568,7 @@ namespace kwo170n
 
 						zI(index);
 					}
-					catch (RjR ex)
+					catch (CodedException ex)
 					{
 						base.w = 1;
 						K(ex.B(), ex.T(), index, ((FSj)i.i(index)).yF());

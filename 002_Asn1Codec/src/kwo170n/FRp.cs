@@ -93,7 +93,7 @@ namespace kwo170n
             // Refilling without a source is an error.
             if (m_stream == null)
             {
-                throw new RjR(0x69, FgL.pH(0x69));
+                throw new CodedException(0x69, FgL.pH(0x69));
             }
 
             // Position and length are reset before reading, so a failed or empty read leaves an

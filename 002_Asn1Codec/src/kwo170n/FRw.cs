@@ -172,7 +172,7 @@ namespace kwo170n
             // are passed over.
             if (!this.m_info.y.D(key, (FRS)this.m_key))
             {
-                throw new RjR(119, "Subkey signature is not valid!");
+                throw new CodedException(119, "Subkey signature is not valid!");
             }
             for (int index = 0; index < this.m_signatures.v(); index++)
             {
@@ -181,7 +181,7 @@ namespace kwo170n
                 {
                     if (!signature.D(key, (FRS)this.m_key))
                     {
-                        throw new RjR(119, "Subkey signature is not valid!");
+                        throw new CodedException(119, "Subkey signature is not valid!");
                     }
                 }
             }

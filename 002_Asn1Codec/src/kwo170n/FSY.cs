@@ -261,7 +261,7 @@ internal sealed class FSY
 
     if ( value < 0 )
     {
-      throw new RjR( 102, "Unable to read magic number" );
+      throw new CodedException( 102, "Unable to read magic number" );
     }
 
     position++;
@@ -271,7 +271,7 @@ internal sealed class FSY
 
     if ( value < 0 )
     {
-      throw new RjR( 102, "Unable to read magic number" );
+      throw new CodedException( 102, "Unable to read magic number" );
     }
 
     magic += ( value & 255 );
@@ -279,7 +279,7 @@ internal sealed class FSY
     // 8093 is 31 << 8 | 157, the two magic bytes the compressor writes.
     if ( magic != 8093 )
     {
-      throw new RjR( 102, "Invalid input magic number." );
+      throw new CodedException( 102, "Invalid input magic number." );
     }
 
     position++;
@@ -288,7 +288,7 @@ internal sealed class FSY
 
     if ( header < 0 )
     {
-      throw new RjR( 102, "Unable to read header" );
+      throw new CodedException( 102, "Unable to read header" );
     }
 
     var blockMode = ( ( header & 128 ) > 0 );
@@ -296,17 +296,17 @@ internal sealed class FSY
 
     if ( maxBits > MaxBits )
     {
-      throw new RjR( 102, "Data compressed with " + maxBits + " but can only handle " + MaxBits + "." );
+      throw new CodedException( 102, "Data compressed with " + maxBits + " but can only handle " + MaxBits + "." );
     }
 
     if ( ( header & 32 ) > 0 )
     {
-      throw new RjR( 102, "Header extension bit set" );
+      throw new CodedException( 102, "Header extension bit set" );
     }
 
     if ( ( header & 64 ) > 0 )
     {
-      throw new RjR( 102, "Header bit 6 set" );
+      throw new CodedException( 102, "Header bit 6 set" );
     }
 
     int bits = 9;
@@ -362,7 +362,7 @@ internal sealed class FSY
         // KwKwK case).
         if ( code > 255 && ( code >= table.Length || code > nextCode ) )
         {
-          throw new RjR( 102, "Invalid code in compressed data." );
+          throw new CodedException( 102, "Invalid code in compressed data." );
         }
 
         byte[] entry = null;

@@ -431,7 +431,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Accepts exactly three ASCII digits '0' to '7' (bytes 48 to 55). Anything else throws RjR
+		/// Accepts exactly three ASCII digits '0' to '7' (bytes 48 to 55). Anything else throws CodedException
 		/// with code 129, and the stored mode then stays unchanged.
 		/// </summary>
 		public void WC(string permissions)
@@ -440,14 +440,14 @@ namespace kwo170n
 			bool invalidLength = digits.Length != 3;
 			if (invalidLength)
 			{
-				throw new RjR(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
+				throw new CodedException(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
 			}
 			for (int i = 0; i < 3; i++)
 			{
 				bool invalidDigit = digits[i] < 48 || digits[i] > 55;
 				if (invalidDigit)
 				{
-					throw new RjR(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
+					throw new CodedException(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
 				}
 			}
 			this.state.O = FSj.r(digits);

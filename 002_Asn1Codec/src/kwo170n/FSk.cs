@@ -31,7 +31,7 @@ namespace kwo170n
 				// with error 105.
 				if (!Rjk.Bx(verifier, this.Q))
 				{
-					throw new RjR(105, "The password is missing or incorrect.");
+					throw new CodedException(105, "The password is missing or incorrect.");
 				}
 				this.h = new FdZ(this.v);
 				this.n = new Rki(this.p);
@@ -39,7 +39,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException)
 			{
-				throw new RjR(199, "Error creating keys.");
+				throw new CodedException(199, "Error creating keys.");
 			}
 			// T is the total entry length including header and footer; q counts the salt and
 			// verifier bytes already consumed.
@@ -148,7 +148,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new IOException(RjR.P(ex));
+				throw new IOException(CodedException.P(ex));
 			}
 			this.h.a(this.x, start, decryptLength);
 			available = this.r - this.d;

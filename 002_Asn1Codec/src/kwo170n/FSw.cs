@@ -163,7 +163,7 @@ internal const int l=1;
 			catch (IOException)
 			{
 			}
-			throw new RjR(ex);
+			throw new CodedException(ex);
 		}
 		entryIndex = 0;
 		R = false;
@@ -175,7 +175,7 @@ internal const int l=1;
 		{
 			OpenReader();
 		}
-		catch (RjR)
+		catch (CodedException)
 		{
 		}
 		return reader != null && !reader.T ? reader.L() : false;
@@ -238,7 +238,7 @@ internal const int l=1;
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			finally
 			{
@@ -458,7 +458,7 @@ internal const int l=1;
 			}
 			catch (IOException)
 			{
-				throw new RjR(112, "Unable to write to specified archive file.");
+				throw new CodedException(112, "Unable to write to specified archive file.");
 			}
 		}
 		RdX source = inputStream;
@@ -480,7 +480,7 @@ internal const int l=1;
 					{
 					}
 				}
-				throw new RjR(111, RvB.J<string, string, string>("File ", outputFileName, " not found.", '\u001A', 44));
+				throw new CodedException(111, RvB.J<string, string, string>("File ", outputFileName, " not found.", '\u001A', 44));
 			}
 		}
 		try
@@ -499,7 +499,7 @@ internal const int l=1;
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(150, EYR.T<Exception>(ex, 722, '\u02B2'));
+				throw new CodedException(150, EYR.T<Exception>(ex, 722, '\u02B2'));
 			}
 		}
 		finally
@@ -542,7 +542,7 @@ internal const int l=1;
 				H();
 			}
 		}
-		catch (RjR ex)
+		catch (CodedException ex)
 		{
 			if (entryIndex > 0 && ex.T() == 102)
 			{
@@ -723,7 +723,7 @@ internal const int l=1;
 			{
 			}
 			reader = null;
-			throw new RjR(ex);
+			throw new CodedException(ex);
 		}
 	}
 
@@ -820,7 +820,7 @@ internal const int l=1;
 		}
 		catch (IOException)
 		{
-			throw new RjR(119, RvB.J<string, string, string>("Archive file ", jab, " was not found.", '\u000E', 56));
+			throw new CodedException(119, RvB.J<string, string, string>("Archive file ", jab, " was not found.", '\u000E', 56));
 		}
 		try
 		{
@@ -838,7 +838,7 @@ internal const int l=1;
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 		finally
@@ -864,7 +864,7 @@ internal const int l=1;
 	{
 		if (compressionMethod == 1)
 		{
-			throw new RjR(Rdd.r, "Append is not supported by the UnixCompress compression method.");
+			throw new CodedException(Rdd.r, "Append is not supported by the UnixCompress compression method.");
 		}
 		if (!(jac == null || jac.Length == 0))
 		{
@@ -1000,7 +1000,7 @@ internal const int l=1;
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			finally
 			{

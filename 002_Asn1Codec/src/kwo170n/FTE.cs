@@ -82,7 +82,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Builds the engine with this object as both callbacks, then sets mode 0 (CBC), padding 0
-		/// (PKCS7), empty key material, empty strings and both flags false. An RjR thrown during
+		/// (PKCS7), empty key material, empty strings and both flags false. An CodedException thrown during
 		/// this setup is swallowed, so construction never fails on it.
 		/// </summary>
 		public FTE(FTk b)
@@ -102,7 +102,7 @@ namespace kwo170n
 				Y.a(0);
 				Y.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -129,7 +129,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The getters below read Y directly. Unlike the setters, they do not turn RjR into FpO.
+		/// The getters below read Y directly. Unlike the setters, they do not turn CodedException into FpO.
 		/// </summary>
 		public int K()
 		{
@@ -163,12 +163,12 @@ namespace kwo170n
 					case 7:
 						return "8CFB";
 					default:
-						// Raised as RjR so the catch below rethrows it as FpO, the only exception
+						// Raised as CodedException so the catch below rethrows it as FpO, the only exception
 						// type callers see.
-						throw new RjR("The Enum value '" + x + "' is invalid.");
+						throw new CodedException("The Enum value '" + x + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -180,7 +180,7 @@ namespace kwo170n
 			{
 				Y.J(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -195,7 +195,7 @@ namespace kwo170n
 			{
 				if (b == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value = b;
 				if (value is string)
@@ -246,9 +246,9 @@ namespace kwo170n
 				}
 
 				// Reached for any name missing from the table.
-				throw new RjR("The Enum string value '" + b + "' is invalid.");
+				throw new CodedException("The Enum string value '" + b + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -266,7 +266,7 @@ namespace kwo170n
 			{
 				Y.r(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -284,7 +284,7 @@ namespace kwo170n
 			{
 				Y.P(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -300,7 +300,7 @@ namespace kwo170n
 			{
 				Y.P(Rjk.S(b, c, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -316,7 +316,7 @@ namespace kwo170n
 			{
 				Y.P(Rij.T(b, Y.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -334,7 +334,7 @@ namespace kwo170n
 			{
 				Y.K(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -346,7 +346,7 @@ namespace kwo170n
 			{
 				Y.K(Rjk.S(b, c, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -358,7 +358,7 @@ namespace kwo170n
 			{
 				Y.K(Rij.T(b, Y.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -380,7 +380,7 @@ namespace kwo170n
 			{
 				Y.H(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -392,7 +392,7 @@ namespace kwo170n
 			{
 				Y.H(Rjk.S(b, c, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -404,7 +404,7 @@ namespace kwo170n
 			{
 				Y.H(Rij.T(b, Y.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -422,7 +422,7 @@ namespace kwo170n
 			{
 				Y.Hb(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -440,7 +440,7 @@ namespace kwo170n
 			{
 				Y.L(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -464,7 +464,7 @@ namespace kwo170n
 			{
 				Y.HH(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -498,10 +498,10 @@ namespace kwo170n
 					case 4:
 						return "ISO10126";
 					default:
-						throw new RjR("The Enum value '" + x + "' is invalid.");
+						throw new CodedException("The Enum value '" + x + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -513,7 +513,7 @@ namespace kwo170n
 			{
 				Y.a(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -529,7 +529,7 @@ namespace kwo170n
 			{
 				if (b == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value = b;
 				if (value != null)
@@ -554,9 +554,9 @@ namespace kwo170n
 					}
 				}
 
-				throw new RjR("The Enum string value '" + b + "' is invalid.");
+				throw new CodedException("The Enum string value '" + b + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -574,7 +574,7 @@ namespace kwo170n
 			{
 				Y.HK(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -587,7 +587,7 @@ namespace kwo170n
 			{
 				result = Y.m(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -600,7 +600,7 @@ namespace kwo170n
 			{
 				Y.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -613,7 +613,7 @@ namespace kwo170n
 			{
 				result = Y.u(b, c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -626,7 +626,7 @@ namespace kwo170n
 			{
 				Y.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -639,7 +639,7 @@ namespace kwo170n
 			{
 				result = Y.y(b, c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -652,7 +652,7 @@ namespace kwo170n
 			{
 				Y.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -668,7 +668,7 @@ namespace kwo170n
 			{
 				Y.Hi((RdX)b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -680,7 +680,7 @@ namespace kwo170n
 			{
 				Y.HD((RdX)b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

@@ -1,7 +1,7 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// Wraps an RZE component and rethrows each RjR it raises as FpO, so callers handle a single
+	/// Wraps an RZE component and rethrows each CodedException it raises as FpO, so callers handle a single
 	/// exception type.
 	/// </summary>
 	internal class FTQ : FnX, System.IDisposable
@@ -36,7 +36,7 @@ namespace kwo170n
 				state.K.L(false);
 				state.K.C(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -71,16 +71,16 @@ namespace kwo170n
 
 		public void J(string value)
 		{
-			// Every setter in this class follows the same pattern: an RjR becomes FpO with the
+			// Every setter in this class follows the same pattern: an CodedException becomes FpO with the
 			// original as its inner cause. Other exception types pass through unchanged.
 			try
 			{
 				state.K.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -100,10 +100,10 @@ namespace kwo170n
 			{
 				state.K.y(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -117,10 +117,10 @@ namespace kwo170n
 			{
 				state.K.y(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -134,10 +134,10 @@ namespace kwo170n
 			{
 				state.K.y(Rij.T(value, state.K.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -151,10 +151,10 @@ namespace kwo170n
 			{
 				state.K.m(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -164,10 +164,10 @@ namespace kwo170n
 			{
 				state.K.m(new RZR());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -181,10 +181,10 @@ namespace kwo170n
 			{
 				state.K.m(new RZR(part1 != null ? ((System.Array)part1.Clone()) as byte[] : null, part2 != null ? ((System.Array)part2.Clone()) as byte[] : null, part3 != null ? ((System.Array)part3.Clone()) as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -194,10 +194,10 @@ namespace kwo170n
 			{
 				state.K.m(new RZR(part1 != null ? ((System.Array)part1.Clone()) as byte[] : null, part2 != null ? ((System.Array)part2.Clone()) as byte[] : null, part3 != null ? ((System.Array)part3.Clone()) as byte[] : null, part4 != null ? ((System.Array)part4.Clone()) as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -217,10 +217,10 @@ namespace kwo170n
 			{
 				state.K.i().Q(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -230,10 +230,10 @@ namespace kwo170n
 			{
 				state.K.i().Q(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -247,10 +247,10 @@ namespace kwo170n
 			{
 				state.K.i().Q(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -274,10 +274,10 @@ namespace kwo170n
 			{
 				state.K.i().f(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -287,10 +287,10 @@ namespace kwo170n
 			{
 				state.K.i().f(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -300,10 +300,10 @@ namespace kwo170n
 			{
 				state.K.i().f(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -319,10 +319,10 @@ namespace kwo170n
 			{
 				state.K.i().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -338,10 +338,10 @@ namespace kwo170n
 			{
 				state.K.i().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -357,10 +357,10 @@ namespace kwo170n
 			{
 				state.K.i().O(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -370,10 +370,10 @@ namespace kwo170n
 			{
 				state.K.i().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -383,10 +383,10 @@ namespace kwo170n
 			{
 				state.K.i().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -402,10 +402,10 @@ namespace kwo170n
 			{
 				state.K.i().i(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -415,10 +415,10 @@ namespace kwo170n
 			{
 				state.K.i().i(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -428,10 +428,10 @@ namespace kwo170n
 			{
 				state.K.i().i(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -451,10 +451,10 @@ namespace kwo170n
 			{
 				state.K.a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -476,10 +476,10 @@ namespace kwo170n
 			{
 				state.K.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -492,10 +492,10 @@ namespace kwo170n
 			{
 				state.K.B(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -505,10 +505,10 @@ namespace kwo170n
 			{
 				state.K.B(new RZR());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -522,10 +522,10 @@ namespace kwo170n
 			{
 				state.K.B(new RZR(part1 != null ? ((System.Array)part1.Clone()) as byte[] : null, part2 != null ? ((System.Array)part2.Clone()) as byte[] : null, part3 != null ? ((System.Array)part3.Clone()) as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -535,10 +535,10 @@ namespace kwo170n
 			{
 				state.K.B(new RZR(part1 != null ? ((System.Array)part1.Clone()) as byte[] : null, part2 != null ? ((System.Array)part2.Clone()) as byte[] : null, part3 != null ? ((System.Array)part3.Clone()) as byte[] : null, part4 != null ? ((System.Array)part4.Clone()) as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -554,10 +554,10 @@ namespace kwo170n
 			{
 				state.K.N().Q(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -567,10 +567,10 @@ namespace kwo170n
 			{
 				state.K.N().Q(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -580,10 +580,10 @@ namespace kwo170n
 			{
 				state.K.N().Q(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -599,10 +599,10 @@ namespace kwo170n
 			{
 				state.K.N().f(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -612,10 +612,10 @@ namespace kwo170n
 			{
 				state.K.N().f(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -625,10 +625,10 @@ namespace kwo170n
 			{
 				state.K.N().f(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -644,10 +644,10 @@ namespace kwo170n
 			{
 				state.K.N().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -663,10 +663,10 @@ namespace kwo170n
 			{
 				state.K.N().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -682,10 +682,10 @@ namespace kwo170n
 			{
 				state.K.N().O(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -695,10 +695,10 @@ namespace kwo170n
 			{
 				state.K.N().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -708,10 +708,10 @@ namespace kwo170n
 			{
 				state.K.N().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -727,10 +727,10 @@ namespace kwo170n
 			{
 				state.K.N().i(data != null ? ((System.Array)data.Clone()) as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -740,10 +740,10 @@ namespace kwo170n
 			{
 				state.K.N().i(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -753,10 +753,10 @@ namespace kwo170n
 			{
 				state.K.N().i(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -772,10 +772,10 @@ namespace kwo170n
 			{
 				state.K.C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -790,10 +790,10 @@ namespace kwo170n
 				System.ICloneable result = state.K.m(configuration);
 				return (string)result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -803,10 +803,10 @@ namespace kwo170n
 			{
 				state.K.L();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -816,10 +816,10 @@ namespace kwo170n
 			{
 				state.K.T();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -829,10 +829,10 @@ namespace kwo170n
 			{
 				state.K.u();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -842,10 +842,10 @@ namespace kwo170n
 			{
 				state.K.Z();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -859,10 +859,10 @@ namespace kwo170n
 			{
 				state.K.yx((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 

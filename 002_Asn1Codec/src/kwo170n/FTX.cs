@@ -2,7 +2,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Wraps an RZF component. The constants below are the integer codes accepted by the cipher,
-	/// mode and padding setters, and an RjR from the component is rethrown as FpO.
+	/// mode and padding setters, and an CodedException from the component is rethrown as FpO.
 	/// </summary>
 	internal class FTX : FnM, FnT, System.IDisposable
 	{
@@ -55,7 +55,7 @@ namespace kwo170n
 			listener = null;
 			listener = eventListener;
 			// Every property is given a blank start value: code 0, empty strings and arrays, and
-			// false flags. An RjR raised here is swallowed.
+			// false flags. An CodedException raised here is swallowed.
 			try
 			{
 				state.o = new RZF(this, this);
@@ -71,7 +71,7 @@ namespace kwo170n
 				state.o.a(0);
 				state.o.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -101,7 +101,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Maps the stored code 0 to 11 to its name. Any other code throws, and the resulting RjR
+		/// Maps the stored code 0 to 11 to its name. Any other code throws, and the resulting CodedException
 		/// is rewrapped as FpO.
 		/// </summary>
 		public string u()
@@ -173,14 +173,14 @@ namespace kwo170n
 					}
 					default:
 					{
-						throw new RjR("The Enum value '" + value + "' is invalid.");
+						throw new CodedException("The Enum value '" + value + "' is invalid.");
 					}
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -190,10 +190,10 @@ namespace kwo170n
 			{
 				state.o.y(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace kwo170n
 			{
 				if (name == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				System.ICloneable normalized = EdE.F<string>(name, 98, '_');
 				if (normalized is string)
@@ -303,12 +303,12 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + name + "' is invalid.");
+				throw new CodedException("The Enum string value '" + name + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -366,14 +366,14 @@ namespace kwo170n
 					}
 					default:
 					{
-						throw new RjR("The Enum value '" + value + "' is invalid.");
+						throw new CodedException("The Enum value '" + value + "' is invalid.");
 					}
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -383,10 +383,10 @@ namespace kwo170n
 			{
 				state.o.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -399,7 +399,7 @@ namespace kwo170n
 			{
 				if (name == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				System.Collections.Generic.IEnumerable<char> normalized = EdE.F<string>(name, 236, 'Ñ');
 				if (normalized != null)
@@ -460,12 +460,12 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + name + "' is invalid.");
+				throw new CodedException("The Enum string value '" + name + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -481,10 +481,10 @@ namespace kwo170n
 			{
 				state.o.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -500,10 +500,10 @@ namespace kwo170n
 			{
 				state.o.P(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -516,10 +516,10 @@ namespace kwo170n
 			{
 				state.o.P(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -533,10 +533,10 @@ namespace kwo170n
 			{
 				state.o.P(Rij.T(value, state.o.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -552,10 +552,10 @@ namespace kwo170n
 			{
 				state.o.K(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -565,10 +565,10 @@ namespace kwo170n
 			{
 				state.o.K(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -578,10 +578,10 @@ namespace kwo170n
 			{
 				state.o.K(Rij.T(value, state.o.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -597,10 +597,10 @@ namespace kwo170n
 			{
 				state.o.H(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -610,10 +610,10 @@ namespace kwo170n
 			{
 				state.o.H(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -623,10 +623,10 @@ namespace kwo170n
 			{
 				state.o.H(Rij.T(value, state.o.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -642,10 +642,10 @@ namespace kwo170n
 			{
 				state.o.Hb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -661,10 +661,10 @@ namespace kwo170n
 			{
 				state.o.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -686,10 +686,10 @@ namespace kwo170n
 			{
 				state.o.HH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -736,14 +736,14 @@ namespace kwo170n
 					}
 					default:
 					{
-						throw new RjR("The Enum value '" + value + "' is invalid.");
+						throw new CodedException("The Enum value '" + value + "' is invalid.");
 					}
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -753,10 +753,10 @@ namespace kwo170n
 			{
 				state.o.a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -770,7 +770,7 @@ namespace kwo170n
 			{
 				if (name == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				System.ICloneable normalized = EdE.F<string>(name, 84, 'i');
 				if (normalized is string)
@@ -814,12 +814,12 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + name + "' is invalid.");
+				throw new CodedException("The Enum string value '" + name + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -835,10 +835,10 @@ namespace kwo170n
 			{
 				state.o.HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -853,10 +853,10 @@ namespace kwo170n
 				System.ICloneable result = state.o.m(configuration);
 				return result as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -866,10 +866,10 @@ namespace kwo170n
 			{
 				state.o.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -884,10 +884,10 @@ namespace kwo170n
 				System.Array result = state.o.u(data, isLast);
 				return result as byte[];
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -897,10 +897,10 @@ namespace kwo170n
 			{
 				state.o.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -914,10 +914,10 @@ namespace kwo170n
 				System.Array result = state.o.y(data, isLast);
 				return result as byte[];
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -927,10 +927,10 @@ namespace kwo170n
 			{
 				state.o.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -944,10 +944,10 @@ namespace kwo170n
 			{
 				state.o.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 
@@ -957,10 +957,10 @@ namespace kwo170n
 			{
 				state.o.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				System.Exception error = ex;
-				throw new FpO(error as RjR);
+				throw new FpO(error as CodedException);
 			}
 		}
 

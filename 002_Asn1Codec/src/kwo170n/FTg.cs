@@ -19,7 +19,7 @@ internal class FTg : Ewj, IDisposable
             this.ApiProxy.C("");
             this.ApiProxy.O(0);
         }
-        catch (RjR)
+        catch (CodedException)
         {
         }
     }
@@ -44,7 +44,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(null);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -56,7 +56,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS());
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -68,7 +68,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -80,7 +80,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(configurationString));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -92,7 +92,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(configurationString, settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -104,7 +104,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS((configurationBytes != null) ? (byte[])ndF.T<Array>(configurationBytes, '\u0129', '\u0113') : null));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -116,7 +116,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(((configurationBytes != null) ? ((byte[])ndF.T<Array>(configurationBytes, '\u01DB', '\u01E1')) : null), settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -128,7 +128,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, configurationString, settingName, value));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -140,7 +140,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, configurationString, settingName, value, settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -152,7 +152,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, configurationString, settingName, ((value != null) ? ((byte[])ndF.T<Array>(value, '3', '\t')) : null)));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -164,7 +164,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, configurationString, settingName, ((value != null) ? ((byte[])ndF.T<Array>(value, '\u024E', '\u0274')) : null), settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -176,7 +176,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, ((configurationBytes != null) ? ((byte[])ndF.T<Array>(configurationBytes, '\u02CF', '\u02F5')) : null), settingName, value));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -188,7 +188,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, ((configurationBytes != null) ? ((byte[])ndF.T<Array>(configurationBytes, '9', '\u0003')) : null), settingName, value, settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -200,7 +200,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, ((configurationBytes != null) ? ((byte[])ndF.T<Array>(configurationBytes, '\u0155', '\u016F')) : null), settingName, ((value != null) ? ((byte[])ndF.T<Array>(value, '\u02EA', '\u02D0')) : null)));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -212,7 +212,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.E(new RSS(settingOptionInt, ((configurationBytes != null) ? ((byte[])ndF.T<Array>(configurationBytes, '\u0297', '\u02AD')) : null), settingName, ((value != null) ? ((byte[])ndF.T<Array>(value, '\u00A1', '\u009B')) : null), settingOption));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -234,7 +234,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().a((value != null) ? ((byte[])ndF.T<Array>(value, 'r', 'H')) : null);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -246,7 +246,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().a(Rjk.S(value, off, len));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -258,7 +258,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().a(Rjk.HP(value));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -280,7 +280,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().r(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -327,7 +327,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().L(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -359,7 +359,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().O((value != null) ? ((byte[])ndF.T<Array>(value, 'z', '@')) : null);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -371,7 +371,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().O(Rjk.S(value, off, len));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -383,7 +383,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().O(Rjk.HP(value));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -400,7 +400,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().g(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -456,10 +456,10 @@ internal class FTg : Ewj, IDisposable
             case 17:
                 return "XMLBLOB";
             default:
-                throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0131', 353));
+                throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0131', 353));
             }
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -471,7 +471,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().H(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -483,7 +483,7 @@ internal class FTg : Ewj, IDisposable
         {
             if (value == null)
             {
-                throw new RjR("The Enum string value can't be null.");
+                throw new CodedException("The Enum string value can't be null.");
             }
             object obj = EdE.F<string>(value, 659, '\u02AE');
             switch (obj as string)
@@ -543,10 +543,10 @@ internal class FTg : Ewj, IDisposable
                 this.StoreType(17);
                 break;
             default:
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u0250', 614));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u0250', 614));
             }
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -563,7 +563,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().J(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -595,7 +595,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().Z(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -617,7 +617,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.L().HK(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -669,7 +669,7 @@ internal class FTg : Ewj, IDisposable
         {
             return Rij.B(((RSg)MM.E<System.Collections.ArrayList>(this.ApiProxy.a(), eventIndex, 523, 517)).C(), this.ApiProxy.bl()) as string;
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -686,7 +686,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.K(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -698,7 +698,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.K(Rjk.S(value, off, len));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -710,7 +710,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.K(Rij.T(value, this.ApiProxy.bl()));
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -727,7 +727,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.C(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -783,10 +783,10 @@ internal class FTg : Ewj, IDisposable
             case 17:
                 return "XMLBLOB";
             default:
-                throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u024E', 542));
+                throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u024E', 542));
             }
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -798,7 +798,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.O(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -810,7 +810,7 @@ internal class FTg : Ewj, IDisposable
         {
             if (value == null)
             {
-                throw new RjR("The Enum string value can't be null.");
+                throw new CodedException("The Enum string value can't be null.");
             }
             object obj = EdE.F<string>(value, 790, '\u032B');
             switch (obj as string)
@@ -870,10 +870,10 @@ internal class FTg : Ewj, IDisposable
                 this.KeyOwner(17);
                 break;
             default:
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u038F', 953));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u038F', 953));
             }
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -885,7 +885,7 @@ internal class FTg : Ewj, IDisposable
         {
             return (string)this.ApiProxy.m(hash);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -897,7 +897,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.a(subject, number);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -909,7 +909,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.gA(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -921,7 +921,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.yU();
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -933,7 +933,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.gp(value);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -945,7 +945,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.B(path, password);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -957,7 +957,7 @@ internal class FTg : Ewj, IDisposable
         {
             return (string)this.ApiProxy.X(path, password);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -969,7 +969,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.P(path, password, subject);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -981,7 +981,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.C(data, name);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -993,7 +993,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.m(subject, number);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1005,7 +1005,7 @@ internal class FTg : Ewj, IDisposable
         {
             return (string)this.ApiProxy.ya();
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1017,7 +1017,7 @@ internal class FTg : Ewj, IDisposable
         {
             return this.ApiProxy.yq() as string;
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1029,7 +1029,7 @@ internal class FTg : Ewj, IDisposable
         {
             return this.ApiProxy.yj() as string;
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1041,7 +1041,7 @@ internal class FTg : Ewj, IDisposable
         {
             return (string)this.ApiProxy.yo();
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1053,7 +1053,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.gh(path);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1065,7 +1065,7 @@ internal class FTg : Ewj, IDisposable
         {
             return this.ApiProxy.gO(request) as string;
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1077,7 +1077,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.yt();
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1089,7 +1089,7 @@ internal class FTg : Ewj, IDisposable
         {
             this.ApiProxy.gj(path);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1101,7 +1101,7 @@ internal class FTg : Ewj, IDisposable
         {
             return this.ApiProxy.yI() as string;
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }
@@ -1113,7 +1113,7 @@ internal class FTg : Ewj, IDisposable
         {
             return (string)this.ApiProxy.D(request, number);
         }
-        catch (RjR ex)
+        catch (CodedException ex)
         {
             throw new FpO(ex);
         }

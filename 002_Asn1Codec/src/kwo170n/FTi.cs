@@ -49,7 +49,7 @@ namespace kwo170n
         this.state.t.B(16);
         this.state.t.u(new byte[0]);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
       }
     }
@@ -82,7 +82,7 @@ namespace kwo170n
     public int P() => this.state.t.O();
 
     /// <summary>
-    /// Returns the name of the current generator code. A code outside 0 to 4 raises RjR, which the
+    /// Returns the name of the current generator code. A code outside 0 to 4 raises CodedException, which the
     /// catch block rethrows as FpO.
     /// </summary>
     public string u()
@@ -113,13 +113,13 @@ namespace kwo170n
             name = rc4Random;
             break;
           default:
-            throw new RjR("The Enum value '" + (object) this.P() + "' is invalid.");
+            throw new CodedException("The Enum value '" + (object) this.P() + "' is invalid.");
         }
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
       return name;
     }
@@ -130,10 +130,10 @@ namespace kwo170n
       {
         this.state.t.L(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -146,7 +146,7 @@ namespace kwo170n
       try
       {
         if (value == null)
-          throw new RjR("The Enum string value can't be null.");
+          throw new CodedException("The Enum string value can't be null.");
         object normalized = EdE.F<string>(value, 274, 'į');
         if (normalized is string)
         {
@@ -178,12 +178,12 @@ namespace kwo170n
         }
         // Reached when EdE.F returns something other than a string, or when no name matched. The
         // message quotes the caller's original text.
-        throw new RjR("The Enum string value '" + value + "' is invalid.");
+        throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object error = (object) ex;
-        throw new FpO(error as RjR);
+        throw new FpO(error as CodedException);
       }
     }
 
@@ -195,10 +195,10 @@ namespace kwo170n
       {
         this.state.t.f(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -210,10 +210,10 @@ namespace kwo170n
       {
         this.state.t.K(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -227,10 +227,10 @@ namespace kwo170n
       {
         this.state.t.B(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -244,10 +244,10 @@ namespace kwo170n
       {
         this.state.t.u(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -261,10 +261,10 @@ namespace kwo170n
       {
         this.state.t.u(Rjk.S(buffer, index, count));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -278,10 +278,10 @@ namespace kwo170n
       {
         this.state.t.u(Rij.T(value, this.state.t.bl()));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -296,10 +296,10 @@ namespace kwo170n
       {
         result = (ICloneable) this.state.t.m(prefix);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
       return (string) result;
     }
@@ -310,10 +310,10 @@ namespace kwo170n
       {
         this.state.t.P();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -323,10 +323,10 @@ namespace kwo170n
       {
         this.state.t.B();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -336,10 +336,10 @@ namespace kwo170n
       {
         this.state.t.H();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 

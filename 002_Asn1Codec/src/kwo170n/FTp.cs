@@ -58,7 +58,7 @@ namespace kwo170n
 			try
 			{
 				// Defaults are mode 0 (CBC) and padding 0 (PKCS7), with empty keys and strings. An
-				// RjR during setup is swallowed, so cipher may be null afterwards.
+				// CodedException during setup is swallowed, so cipher may be null afterwards.
 				cipher = new RuC(this, this);
 				cipher.J(0);
 				cipher.r("");
@@ -71,7 +71,7 @@ namespace kwo170n
 				cipher.a(0);
 				cipher.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -100,7 +100,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Maps the numeric mode to its name. An unknown code throws RjR, and that is rethrown as
+		/// Maps the numeric mode to its name. An unknown code throws CodedException, and that is rethrown as
 		/// FpO.
 		/// </summary>
 		public string m()
@@ -134,10 +134,10 @@ namespace kwo170n
 					result = "8CFB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", mode, "' is invalid.", '\u0310', 832));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", mode, "' is invalid.", '\u0310', 832));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -154,7 +154,7 @@ namespace kwo170n
 			{
 				cipher.J(mode);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -169,7 +169,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = EdE.F<string>(value, 901, 'θ') as string;
 				if (text != null)
@@ -244,9 +244,9 @@ namespace kwo170n
 					}
 				}
 				// Reached when the name is not in the table, or when EdE.F returns null.
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u0016', 32));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u0016', 32));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -264,7 +264,7 @@ namespace kwo170n
 			{
 				cipher.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -282,7 +282,7 @@ namespace kwo170n
 			{
 				cipher.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -294,7 +294,7 @@ namespace kwo170n
 			{
 				cipher.P(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -306,7 +306,7 @@ namespace kwo170n
 			{
 				cipher.P(Rij.T(value, cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -324,7 +324,7 @@ namespace kwo170n
 			{
 				cipher.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -336,7 +336,7 @@ namespace kwo170n
 			{
 				cipher.K(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -348,7 +348,7 @@ namespace kwo170n
 			{
 				cipher.K(Rij.T(value, cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -366,7 +366,7 @@ namespace kwo170n
 			{
 				cipher.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -378,7 +378,7 @@ namespace kwo170n
 			{
 				cipher.H(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -390,7 +390,7 @@ namespace kwo170n
 			{
 				cipher.H(Rij.T(value, cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -408,7 +408,7 @@ namespace kwo170n
 			{
 				cipher.Hb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -426,7 +426,7 @@ namespace kwo170n
 			{
 				cipher.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -450,7 +450,7 @@ namespace kwo170n
 			{
 				cipher.HH(enabled);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -463,7 +463,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Maps the numeric padding code to its name. An unknown code throws RjR, wrapped as FpO.
+		/// Maps the numeric padding code to its name. An unknown code throws CodedException, wrapped as FpO.
 		/// </summary>
 		public string u()
 		{
@@ -490,10 +490,10 @@ namespace kwo170n
 					result = "ISO10126";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", padding, "' is invalid.", '\u0085', 213));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", padding, "' is invalid.", '\u0085', 213));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -506,7 +506,7 @@ namespace kwo170n
 			{
 				cipher.a(padding);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -522,7 +522,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = EdE.F<string>(value, 546, 'ȟ') as string;
 				if (text != null)
@@ -557,9 +557,9 @@ namespace kwo170n
 					}
 				}
 				// Reached when no known name matches, or when EdE.F returns null.
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -577,7 +577,7 @@ namespace kwo170n
 			{
 				cipher.HK(enabled);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -590,7 +590,7 @@ namespace kwo170n
 			{
 				result = cipher.m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -603,7 +603,7 @@ namespace kwo170n
 			{
 				cipher.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -620,7 +620,7 @@ namespace kwo170n
 			{
 				result = cipher.u(input, last);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -633,7 +633,7 @@ namespace kwo170n
 			{
 				cipher.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -646,7 +646,7 @@ namespace kwo170n
 			{
 				result = cipher.y(input, last);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -659,7 +659,7 @@ namespace kwo170n
 			{
 				cipher.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -675,7 +675,7 @@ namespace kwo170n
 			{
 				cipher.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -687,7 +687,7 @@ namespace kwo170n
 			{
 				cipher.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

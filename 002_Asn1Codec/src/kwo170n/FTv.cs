@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace kwo170n
 {
 	/// <summary>
-	/// Wraps an RuM engine. Engine RjR errors are rethrown as FpO, and engine error and progress
+	/// Wraps an RuM engine. Engine CodedException errors are rethrown as FpO, and engine error and progress
 	/// callbacks are forwarded to an optional FTd listener.
 	/// </summary>
 	[ComVisible(false)]
@@ -40,7 +40,7 @@ namespace kwo170n
 				state.j.Hn(false);
 				state.j.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -82,7 +82,7 @@ namespace kwo170n
 			{
 				state.j.Ht(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -98,7 +98,7 @@ namespace kwo170n
 			{
 				state.j.Ht(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -112,7 +112,7 @@ namespace kwo170n
 				// setting. Changing that setting before this call changes the bytes produced.
 				state.j.Ht(Rij.T(value, state.j.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -132,7 +132,7 @@ namespace kwo170n
 			{
 				state.j.VA(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -144,7 +144,7 @@ namespace kwo170n
 			{
 				state.j.VA(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -156,7 +156,7 @@ namespace kwo170n
 			{
 				state.j.VA(Rij.T(value, state.j.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -174,7 +174,7 @@ namespace kwo170n
 			{
 				state.j.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -192,7 +192,7 @@ namespace kwo170n
 			{
 				state.j.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -204,7 +204,7 @@ namespace kwo170n
 			{
 				state.j.P(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -216,7 +216,7 @@ namespace kwo170n
 			{
 				state.j.P(Rij.T(value, state.j.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -234,7 +234,7 @@ namespace kwo170n
 			{
 				state.j.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -246,7 +246,7 @@ namespace kwo170n
 			{
 				state.j.K(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -258,7 +258,7 @@ namespace kwo170n
 			{
 				state.j.K(Rij.T(value, state.j.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -276,7 +276,7 @@ namespace kwo170n
 			{
 				state.j.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -288,7 +288,7 @@ namespace kwo170n
 			{
 				state.j.H(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -300,7 +300,7 @@ namespace kwo170n
 			{
 				state.j.H(Rij.T(value, state.j.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -318,7 +318,7 @@ namespace kwo170n
 			{
 				state.j.Hb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -336,7 +336,7 @@ namespace kwo170n
 			{
 				state.j.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -360,7 +360,7 @@ namespace kwo170n
 			{
 				state.j.HH(enabled);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -378,7 +378,7 @@ namespace kwo170n
 			{
 				state.j.Hn(enabled);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -396,7 +396,7 @@ namespace kwo170n
 			{
 				state.j.HK(enabled);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -409,7 +409,7 @@ namespace kwo170n
 			{
 				result = state.j.m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -422,7 +422,7 @@ namespace kwo170n
 			{
 				state.j.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -438,7 +438,7 @@ namespace kwo170n
 			{
 				result = state.j.u(input, last);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -451,7 +451,7 @@ namespace kwo170n
 			{
 				state.j.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -464,7 +464,7 @@ namespace kwo170n
 			{
 				result = state.j.y(input, last);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -477,7 +477,7 @@ namespace kwo170n
 			{
 				state.j.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -485,7 +485,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// The stream must actually be an RdX. Any other Stream throws InvalidCastException, which
-		/// is outside the RjR catch and so is not wrapped as FpO.
+		/// is outside the CodedException catch and so is not wrapped as FpO.
 		/// </summary>
 		public void ya(Stream stream)
 		{
@@ -493,7 +493,7 @@ namespace kwo170n
 			{
 				state.j.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -505,7 +505,7 @@ namespace kwo170n
 			{
 				state.j.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

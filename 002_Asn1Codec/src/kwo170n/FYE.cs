@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 namespace kwo170n
 {
 	/// <summary>
-	/// Wrapper over the instance held in component.w. Setters and actions turn RjR into FpB,
+	/// Wrapper over the instance held in component.w. Setters and actions turn CodedException into FpB,
 	/// numeric option codes are converted to and from names, and the virtual event methods pass
 	/// events on to an optional FYk listener.
 	/// </summary>
@@ -43,8 +43,8 @@ namespace kwo170n
 			this.component.w = null;
 			this.listener = null;
 			this.listener = listener;
-			// An RjR thrown while creating or priming the instance is swallowed, so construction
-			// never fails with RjR. If one of the priming calls throws, the calls after it are
+			// An CodedException thrown while creating or priming the instance is swallowed, so construction
+			// never fails with CodedException. If one of the priming calls throws, the calls after it are
 			// skipped and their settings keep whatever RdT gave them.
 			try
 			{
@@ -72,7 +72,7 @@ namespace kwo170n
 				this.component.w.X("");
 				this.component.w.Ym("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -98,15 +98,15 @@ namespace kwo170n
 			this.listener = listener;
 		}
 		/// <summary>
-		/// Plain getters like this one call straight through without a try. An RjR from the
-		/// instance reaches the caller unwrapped, whereas setters and actions convert RjR into FpB.
+		/// Plain getters like this one call straight through without a try. An CodedException from the
+		/// instance reaches the caller unwrapped, whereas setters and actions convert CodedException into FpB.
 		/// </summary>
 		public string y()
 		{
 			return this.component.w.Kg();
 		}
 		/// <summary>
-		/// This is the setter pattern used throughout the class. An RjR is rethrown as an FpB
+		/// This is the setter pattern used throughout the class. An CodedException is rethrown as an FpB
 		/// wrapping it, and exceptions of any other type pass through unchanged.
 		/// </summary>
 		public void J(string value)
@@ -115,7 +115,7 @@ namespace kwo170n
 			{
 				this.component.w.YJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -134,7 +134,7 @@ namespace kwo170n
 			{
 				this.component.w.w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -144,10 +144,10 @@ namespace kwo170n
 			try
 			{
 				// data, start and length reach Rjk.S unchecked. Any bounds or null failure comes
-				// from Rjk.S and is wrapped only if it is an RjR.
+				// from Rjk.S and is wrapped only if it is an CodedException.
 				this.component.w.w(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -160,7 +160,7 @@ namespace kwo170n
 				// that value changes later, bytes already stored are not converted again.
 				this.component.w.w(Rij.T(value, this.component.w.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -175,7 +175,7 @@ namespace kwo170n
 			{
 				this.component.w.Yf(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -186,7 +186,7 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// Codes 0 to 6 map to BASIC, DIGEST, PROPRIETARY, NONE, NTLM, NEGOTIATE and OAUTH, so NONE
-		/// is 3, not 0. Any other code throws. For example, 7 produces RjR "The Enum value '7' is
+		/// is 3, not 0. Any other code throws. For example, 7 produces CodedException "The Enum value '7' is
 		/// invalid.", which the catch below turns into FpB.
 		/// </summary>
 		public string C()
@@ -229,9 +229,9 @@ namespace kwo170n
 				}
 				// This is reached only for codes outside the cases above. It is thrown inside the
 				// try, so it leaves the method as FpB like every other failure here.
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -246,7 +246,7 @@ namespace kwo170n
 			{
 				this.component.w.YX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -262,7 +262,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Matching is done on what EdE.F returns, not on value itself. A null result skips
 				// the lookup and ends in the invalid-value error. That error still quotes the
@@ -340,9 +340,9 @@ namespace kwo170n
 				}
 				// This is also reached when the lookup finds no entry, so an unknown name and a
 				// null EdE.F result give the same error.
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -357,7 +357,7 @@ namespace kwo170n
 			{
 				this.component.w.T((RdY)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -372,7 +372,7 @@ namespace kwo170n
 			{
 				this.component.w.T(new RdY());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -391,7 +391,7 @@ namespace kwo170n
 			{
 				this.component.w.X().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -406,7 +406,7 @@ namespace kwo170n
 			{
 				this.component.w.X().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -421,7 +421,7 @@ namespace kwo170n
 			{
 				this.component.w.X().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -436,7 +436,7 @@ namespace kwo170n
 			{
 				this.component.w.X().Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -451,7 +451,7 @@ namespace kwo170n
 			{
 				this.component.w.X().E(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -466,7 +466,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vR(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -481,7 +481,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -496,7 +496,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vp(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -511,7 +511,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vY(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -526,7 +526,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vd(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -541,7 +541,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vO(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -556,7 +556,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vF(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -571,7 +571,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vt(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -586,7 +586,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vg(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -601,7 +601,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vA(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -616,7 +616,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vj(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -631,7 +631,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vI(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -646,7 +646,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vM(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -661,7 +661,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -676,7 +676,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vc(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -711,9 +711,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -724,7 +724,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vl(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -741,7 +741,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// null is already rejected above, so EdE.F always receives a non-null string here.
 				object obj = EdE.F<string>(value, 357, 'Ř');
@@ -767,9 +767,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -784,7 +784,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vh(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -815,9 +815,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -828,7 +828,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vu(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -840,7 +840,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 103, 'Z');
 				bool flag2 = obj != null;
@@ -865,9 +865,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -882,7 +882,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vk(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -913,9 +913,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -926,7 +926,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -938,7 +938,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 840, '͵');
 				bool flag2 = obj != null;
@@ -963,9 +963,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -980,7 +980,7 @@ namespace kwo170n
 			{
 				this.component.w.X().vw(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -995,7 +995,7 @@ namespace kwo170n
 			{
 				this.component.w.Ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1010,7 +1010,7 @@ namespace kwo170n
 			{
 				this.component.w.C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1052,7 +1052,7 @@ namespace kwo170n
 		{
 			ArrayList arrayList = this.component.w.El();
 			// The (RHS) cast throws InvalidCastException for an item of another type. Item getters
-			// convert neither that nor RjR into FpB.
+			// convert neither that nor CodedException into FpB.
 			RHS item = (RHS)MM.E<ArrayList>(arrayList, index, 60, 50);
 			return item.sz();
 		}
@@ -1069,7 +1069,7 @@ namespace kwo170n
 			return (string)item.sM();
 		}
 		/// <summary>
-		/// The item lookup sits inside the try, so an RjR raised while fetching the item is wrapped
+		/// The item lookup sits inside the try, so an CodedException raised while fetching the item is wrapped
 		/// in FpB too, not only one raised by the setter.
 		/// </summary>
 		public void C(int index, string value)
@@ -1080,7 +1080,7 @@ namespace kwo170n
 				RHS item = (RHS)MM.E<ArrayList>(arrayList, index, 906, 900);
 				item.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1111,7 +1111,7 @@ namespace kwo170n
 				RHS item = (RHS)MM.E<ArrayList>(arrayList, index, 164, 170);
 				item.O(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1174,7 +1174,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 186, 180);
 				item.m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1193,7 +1193,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 1007, 993);
 				item.C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1212,7 +1212,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 182, 184);
 				item.g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1231,7 +1231,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 722, 732);
 				item.S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1250,7 +1250,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 132, 138);
 				item.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1269,7 +1269,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 182, 184);
 				item.f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1288,7 +1288,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 631, 633);
 				item.Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1311,7 +1311,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 734, 720);
 				item.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1330,7 +1330,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 704, 718);
 				item.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1349,7 +1349,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 118, 120);
 				item.Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1368,7 +1368,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 714, 708);
 				item.Wr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1387,7 +1387,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 234, 228);
 				item.WD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1406,7 +1406,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 992, 1006);
 				item.WB(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1425,7 +1425,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 384, 398);
 				item.jc(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1444,7 +1444,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 663, 665);
 				item.Wy(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1463,7 +1463,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 69, 75);
 				item.Wm(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1482,7 +1482,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 589, 579);
 				item.WC(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1501,7 +1501,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 662, 664);
 				item.Wg(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1520,7 +1520,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 926, 912);
 				item.WS(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1539,7 +1539,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 448, 462);
 				item.WJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1558,7 +1558,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 43, 37);
 				item.Wf(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1577,7 +1577,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 774, 776);
 				item.WQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1596,7 +1596,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 777, 775);
 				item.WP(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1615,7 +1615,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 557, 547);
 				item.WK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1634,7 +1634,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 988, 978);
 				item.WZ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1653,7 +1653,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 450, 460);
 				item.ro(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1672,7 +1672,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 981, 987);
 				item.rW(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1691,7 +1691,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 78, 64);
 				item.rr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1710,7 +1710,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 136, 134);
 				item.rh(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1729,7 +1729,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 448, 462);
 				item.rD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1748,7 +1748,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 115, 125);
 				item.re(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1767,7 +1767,7 @@ namespace kwo170n
 				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 572, 562);
 				item.rI(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1778,7 +1778,7 @@ namespace kwo170n
 			{
 				this.component.w.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1789,7 +1789,7 @@ namespace kwo170n
 			{
 				this.component.w.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1804,7 +1804,7 @@ namespace kwo170n
 			{
 				this.component.w.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1842,9 +1842,9 @@ namespace kwo170n
                         return "SOCKS5";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1855,7 +1855,7 @@ namespace kwo170n
 			{
 				this.component.w.mN().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1867,7 +1867,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 12, '1');
 				// Only a string result is matched. Anything else, including null, ends in the
@@ -1900,9 +1900,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1917,7 +1917,7 @@ namespace kwo170n
 			{
 				this.component.w.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1932,7 +1932,7 @@ namespace kwo170n
 			{
 				this.component.w.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1947,7 +1947,7 @@ namespace kwo170n
 			{
 				this.component.w.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1962,7 +1962,7 @@ namespace kwo170n
 			{
 				this.component.w.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1997,9 +1997,9 @@ namespace kwo170n
                         return "SAME_SCHEME";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2010,7 +2010,7 @@ namespace kwo170n
 			{
 				this.component.w.pJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2022,7 +2022,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 261, 'ĸ');
 				bool flag2 = obj is string;
@@ -2047,9 +2047,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2068,7 +2068,7 @@ namespace kwo170n
 			{
 				this.component.w.pO(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2087,7 +2087,7 @@ namespace kwo170n
 			{
 				this.component.w.T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2102,7 +2102,7 @@ namespace kwo170n
 			{
 				this.component.w.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2150,7 +2150,7 @@ namespace kwo170n
 				Rag item = (Rag)MM.E<ArrayList>(arrayList, index, 392, 390);
 				item.B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2169,7 +2169,7 @@ namespace kwo170n
 				Rag item = (Rag)MM.E<ArrayList>(arrayList, index, 752, 766);
 				item.T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2184,7 +2184,7 @@ namespace kwo170n
 			{
 				this.component.w.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2212,7 +2212,7 @@ namespace kwo170n
 				RLj item = (RLj)MM.E<ArrayList>(arrayList, index, 801, 815);
 				item.T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2231,7 +2231,7 @@ namespace kwo170n
 				RLj item = (RLj)MM.E<ArrayList>(arrayList, index, 460, 450);
 				item.f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2246,7 +2246,7 @@ namespace kwo170n
 			{
 				this.component.w.Yi(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2261,7 +2261,7 @@ namespace kwo170n
 			{
 				this.component.w.bJ(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2272,7 +2272,7 @@ namespace kwo170n
 			{
 				this.component.w.bJ(new RjL());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2283,7 +2283,7 @@ namespace kwo170n
 			{
 				this.component.w.bJ(new RjL(host, port));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2294,7 +2294,7 @@ namespace kwo170n
 			{
 				this.component.w.bJ(new RjL(host, port, user, password));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2341,9 +2341,9 @@ namespace kwo170n
                         return "NEGOTIATE";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2354,7 +2354,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2371,7 +2371,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 314, 'ć');
 				bool flag2 = obj is string;
@@ -2428,9 +2428,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2445,7 +2445,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2460,7 +2460,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2475,7 +2475,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2490,7 +2490,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2530,9 +2530,9 @@ namespace kwo170n
                         return "TUNNEL";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2543,7 +2543,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2555,7 +2555,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 616, 'ɕ');
 				bool flag2 = obj is string;
@@ -2586,9 +2586,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2603,7 +2603,7 @@ namespace kwo170n
 			{
 				this.component.w.KK().C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2618,7 +2618,7 @@ namespace kwo170n
 			{
 				this.component.w.pr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2633,7 +2633,7 @@ namespace kwo170n
 			{
 				this.component.w.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2644,7 +2644,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2655,7 +2655,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2666,7 +2666,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2677,7 +2677,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2688,7 +2688,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(text, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2703,7 +2703,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS((data != null) ? ((byte[])ndF.T<Array>(data, 'Ā', 'ĺ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2714,7 +2714,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS((data != null) ? ((byte[])ndF.T<Array>(data, 'ɭ', 'ɗ')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2729,7 +2729,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, store, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2740,7 +2740,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, store, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2751,7 +2751,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, store, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'Ⱦ', 'Ȅ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2762,7 +2762,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, store, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, '̋', '̱')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2773,7 +2773,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'ɾ', 'Ʉ')) : null, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2784,7 +2784,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'Ȥ', 'Ȟ')) : null, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2795,7 +2795,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'ɡ', 'ɛ')) : null, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ɘ', 'ɢ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2806,7 +2806,7 @@ namespace kwo170n
 			{
 				this.component.w.YN(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, '̢', '̘')) : null, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ã', 'Ù')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2830,7 +2830,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().a((value != null) ? ((byte[])ndF.T<Array>(value, 'Ɲ', 'Ƨ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2844,7 +2844,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().a(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2855,7 +2855,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2874,7 +2874,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2913,7 +2913,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2940,7 +2940,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().O((value != null) ? ((byte[])ndF.T<Array>(value, 'ȴ', 'Ȏ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2951,7 +2951,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().O(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2962,7 +2962,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2977,7 +2977,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3073,9 +3073,9 @@ namespace kwo170n
                         return "XMLBLOB";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3086,7 +3086,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3103,7 +3103,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 340, 'ũ');
 				bool flag2 = obj != null;
@@ -3233,9 +3233,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3250,7 +3250,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3281,7 +3281,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3296,7 +3296,7 @@ namespace kwo170n
 			{
 				this.component.w.mT().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3315,7 +3315,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3326,7 +3326,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3337,7 +3337,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3348,7 +3348,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3359,7 +3359,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(text, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3370,7 +3370,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS((data != null) ? ((byte[])ndF.T<Array>(data, 'e', '_')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3381,7 +3381,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS((data != null) ? ((byte[])ndF.T<Array>(data, 'Ƥ', 'ƞ')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3392,7 +3392,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, store, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3403,7 +3403,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, store, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3414,7 +3414,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, store, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, '͂', '\u0378')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3425,7 +3425,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, store, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ȭ', 'ȗ')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3436,7 +3436,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'ĩ', 'ē')) : null, storePassword, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3447,7 +3447,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'ͺ', '̀')) : null, storePassword, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3458,7 +3458,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'î', 'Ô')) : null, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'Ī', 'Đ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3469,7 +3469,7 @@ namespace kwo170n
 			{
 				this.component.w.dW(new RSS(storeType, (storeData != null) ? ((byte[])ndF.T<Array>(storeData, 'Ē', 'Ĩ')) : null, storePassword, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ʅ', 'ʿ')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3491,7 +3491,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().a((value != null) ? ((byte[])ndF.T<Array>(value, 'ƒ', 'ƨ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3502,7 +3502,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().a(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3513,7 +3513,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3532,7 +3532,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3571,7 +3571,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3598,7 +3598,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().O((value != null) ? ((byte[])ndF.T<Array>(value, 'τ', 'Ͼ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3609,7 +3609,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().O(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3620,7 +3620,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3635,7 +3635,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3726,9 +3726,9 @@ namespace kwo170n
                         return "XMLBLOB";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3739,7 +3739,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3755,7 +3755,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 512, 'Ƚ');
 				bool flag2 = obj is string;
@@ -3884,9 +3884,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3901,7 +3901,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3932,7 +3932,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3947,7 +3947,7 @@ namespace kwo170n
 			{
 				this.component.w.bW().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3973,7 +3973,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().a((value != null) ? ((byte[])ndF.T<Array>(value, 'ΰ', 'Ί')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3984,7 +3984,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().a(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3995,7 +3995,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4014,7 +4014,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4053,7 +4053,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4080,7 +4080,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().O((value != null) ? ((byte[])ndF.T<Array>(value, 'b', 'X')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4091,7 +4091,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().O(Rjk.S(data, start, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4102,7 +4102,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4117,7 +4117,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4208,9 +4208,9 @@ namespace kwo170n
                         return "XMLBLOB";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4221,7 +4221,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4237,7 +4237,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 425, 'Ɣ');
 				bool flag2 = obj != null;
@@ -4366,9 +4366,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4383,7 +4383,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4414,7 +4414,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4429,7 +4429,7 @@ namespace kwo170n
 			{
 				this.component.w.mj().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4452,7 +4452,7 @@ namespace kwo170n
 			{
 				this.component.w.de(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4471,7 +4471,7 @@ namespace kwo170n
 			{
 				this.component.w.UE(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4489,7 +4489,7 @@ namespace kwo170n
 			{
 				this.component.w.y((Rda)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4500,7 +4500,7 @@ namespace kwo170n
 			{
 				this.component.w.y(new Rda());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4511,7 +4511,7 @@ namespace kwo170n
 			{
 				this.component.w.y(new Rda(first));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4522,7 +4522,7 @@ namespace kwo170n
 			{
 				this.component.w.y(new Rda(first, second));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4533,7 +4533,7 @@ namespace kwo170n
 			{
 				this.component.w.y(new Rda(first, second, third));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4552,7 +4552,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4567,7 +4567,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4582,7 +4582,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4597,7 +4597,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4612,7 +4612,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4627,7 +4627,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4642,7 +4642,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4673,9 +4673,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4686,7 +4686,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4702,7 +4702,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 515, 'Ⱦ');
 				bool flag2 = obj is string;
@@ -4727,9 +4727,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4744,7 +4744,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4759,7 +4759,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4774,7 +4774,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Wr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4789,7 +4789,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4804,7 +4804,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WB(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4819,7 +4819,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().jc(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4834,7 +4834,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Wy(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4849,7 +4849,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Wm(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4864,7 +4864,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WC(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4879,7 +4879,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Wg(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4894,7 +4894,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WS(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4909,7 +4909,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4924,7 +4924,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().Wf(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4939,7 +4939,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4954,7 +4954,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WP(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4969,7 +4969,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4984,7 +4984,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().WZ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5015,9 +5015,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5028,7 +5028,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().ro(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5040,7 +5040,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 165, '\u0098');
 				bool flag2 = obj != null;
@@ -5065,9 +5065,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5082,7 +5082,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().rW(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5097,7 +5097,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().rr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5128,9 +5128,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5141,7 +5141,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().rh(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5153,7 +5153,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 831, '̂');
 				bool flag2 = obj is string;
@@ -5178,9 +5178,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5195,7 +5195,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().rD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5226,9 +5226,9 @@ namespace kwo170n
                         return "XHTML";
 					}
 				}
-				throw new RjR("The Enum value '" + num + "' is invalid.");
+				throw new CodedException("The Enum value '" + num + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5239,7 +5239,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().re(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5251,7 +5251,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 378, 'Ň');
 				bool flag2 = obj is string;
@@ -5276,9 +5276,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5293,7 +5293,7 @@ namespace kwo170n
 			{
 				this.component.w.SD().rI(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5308,7 +5308,7 @@ namespace kwo170n
 			{
 				this.component.w.X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5323,7 +5323,7 @@ namespace kwo170n
 			{
 				this.component.w.Ym(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5334,7 +5334,7 @@ namespace kwo170n
 			{
 				this.component.w.v(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5345,13 +5345,13 @@ namespace kwo170n
 			{
 				this.component.w.L(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 		}
 		/// <summary>
-		/// This reads through an Rdd cast inside the try. An RjR is wrapped in FpB, but an
+		/// This reads through an Rdd cast inside the try. An CodedException is wrapped in FpB, but an
 		/// InvalidCastException from the cast is not.
 		/// </summary>
 		public string Ma(string value)
@@ -5361,7 +5361,7 @@ namespace kwo170n
 			{
 				result = (string)((Rdd)this.component.w).m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5373,7 +5373,7 @@ namespace kwo170n
 			{
 				this.component.w.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5384,7 +5384,7 @@ namespace kwo170n
 			{
 				this.component.w.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5395,7 +5395,7 @@ namespace kwo170n
 			{
 				this.component.w.wn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5411,7 +5411,7 @@ namespace kwo170n
 			{
 				result = (string)this.component.w.Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5423,7 +5423,7 @@ namespace kwo170n
 			{
 				this.component.w.wF(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5434,7 +5434,7 @@ namespace kwo170n
 			{
 				this.component.w.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5445,7 +5445,7 @@ namespace kwo170n
 			{
 				this.component.w.ww(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5456,7 +5456,7 @@ namespace kwo170n
 			{
 				this.component.w.jA(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5467,7 +5467,7 @@ namespace kwo170n
 			{
 				this.component.w.wU(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5478,7 +5478,7 @@ namespace kwo170n
 			{
 				this.component.w.wP(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5489,7 +5489,7 @@ namespace kwo170n
 			{
 				this.component.w.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5500,7 +5500,7 @@ namespace kwo170n
 			{
 				this.component.w.K(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -5511,7 +5511,7 @@ namespace kwo170n
 			{
 				this.component.w.wI(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

@@ -72,7 +72,7 @@ namespace kwo170n
         {
             this.state = new RSk.D();
             this.state.h = messageEventHandler;
-            // If the engine constructor throws RjR, the error is swallowed and state.G stays null,
+            // If the engine constructor throws CodedException, the error is swallowed and state.G stays null,
             // so later calls that use G without a check will fail with a null reference.
             try
             {
@@ -80,7 +80,7 @@ namespace kwo170n
                 //1-minute timeout
                 this.state.G.de(60);
             }
-            catch (RjR) { }
+            catch (CodedException) { }
         }
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace kwo170n
 
         /// <summary>
         /// Engine errors are rethrown wrapped in FpB, the pattern used by every setter in this
-        /// class, so callers catch FpB rather than RjR.
+        /// class, so callers catch FpB rather than CodedException.
         /// </summary>
         public void CreateCopy(int handle)
 		{
@@ -124,7 +124,7 @@ namespace kwo170n
             {
                 this.state.G.v(handle);
             }
-            catch (RjR q)
+            catch (CodedException q)
             {
                 throw new FpB(q);
             }
@@ -146,7 +146,7 @@ namespace kwo170n
             {
                 this.state.G.f(text);
             }
-            catch (RjR q)
+            catch (CodedException q)
             {
                 throw new FpB(q);
             }
@@ -155,7 +155,7 @@ namespace kwo170n
         public bool Contains()
         {
             // The cast assumes the engine also implements RvM; if it does not, an
-            // InvalidCastException escapes, since only RjR is wrapped.
+            // InvalidCastException escapes, since only CodedException is wrapped.
             bool result = ((RvM)this.state.G).E();
             return result;
         }
@@ -173,7 +173,7 @@ namespace kwo170n
             {
                 ((RvO)this.state.G).S(text);
             }
-            catch (RjR q)
+            catch (CodedException q)
             {
                 throw new FpB(q);
             }
@@ -278,10 +278,10 @@ namespace kwo170n
                         break;
                     default:
                         // Thrown inside the try so that it is wrapped as FpB like engine errors.
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", eNUM, "' is invalid.", 'Ϣ', 946));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", eNUM, "' is invalid.", 'Ϣ', 946));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -294,7 +294,7 @@ namespace kwo170n
             {
                 this.state.G.r(reqType);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -310,7 +310,7 @@ namespace kwo170n
             {
                 if (reqType == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // The input is passed through EdE.F before matching; a null result is treated the
                 // same as an unknown name.
@@ -401,9 +401,9 @@ namespace kwo170n
                             return;
                     }
                 }
-                throw new RjR(RvB.J<string, string, string>("The Enum string value '", reqType, "' is invalid.", 'ʛ', 685));
+                throw new CodedException(RvB.J<string, string, string>("The Enum string value '", reqType, "' is invalid.", 'ʛ', 685));
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -446,7 +446,7 @@ namespace kwo170n
             {
                 ((Rvu)MM.E<ArrayList>(this.state.G.E(), recordIndex, 871, 873)).O(recordClass);
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -473,7 +473,7 @@ namespace kwo170n
                 // result depends on that engine setting.
                 data = Rij.B(((Rvu)MM.E<ArrayList>(this.state.G.E(), recordIndex, 779, 773)).H(), this.state.G.bl());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -495,7 +495,7 @@ namespace kwo170n
                 // returns raw.
                 info = Rij.B(((Rvu)MM.E<ArrayList>(this.state.G.E(), recordIndex, 129, 143)).O(), this.state.G.bl());
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -552,10 +552,10 @@ namespace kwo170n
                         type = "ADDITIONAL_RECORDS_SECTION";
                         break;
                     default:
-                        throw new RjR(RHa.K<object, object, object>("The Enum value '", recordTypeNUM, "' is invalid.", 'ͫ', 827));
+                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", recordTypeNUM, "' is invalid.", 'ͫ', 827));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -568,7 +568,7 @@ namespace kwo170n
             {
                 this.state.G.m(recordType);
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -584,7 +584,7 @@ namespace kwo170n
             {
                 if (recordType == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 string text = EdE.F<string>(recordType, 59, '\u0006') as string;
                 if (text != null)
@@ -607,9 +607,9 @@ namespace kwo170n
                 }
                 // Uses plain concatenation, unlike the equivalent throw in SetReqTypeStr; the
                 // resulting message text is what callers see.
-                throw new RjR("The Enum string value '" + recordType + "' is invalid.");
+                throw new CodedException("The Enum string value '" + recordType + "' is invalid.");
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -627,7 +627,7 @@ namespace kwo170n
             {
                 this.state.G.X(isEnabled);
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -646,7 +646,7 @@ namespace kwo170n
             {
                 ((RvM)this.state.G).m(returnCode);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -684,7 +684,7 @@ namespace kwo170n
             {
                 this.state.G.de(responseTimeout);
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -700,7 +700,7 @@ namespace kwo170n
             {
                 value = ((Rdd)this.state.G).m(lcid);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw new FpB(ex);
             }
@@ -714,7 +714,7 @@ namespace kwo170n
             {
                 this.state.G.tP();
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -727,7 +727,7 @@ namespace kwo170n
             {
                 val = this.state.G.T(code, lcid);
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -744,7 +744,7 @@ namespace kwo170n
             {
                 this.state.G.a();
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -756,7 +756,7 @@ namespace kwo170n
             {
                 this.state.G.g(customURL);
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }
@@ -768,7 +768,7 @@ namespace kwo170n
             {
                 this.state.G.sI();
             }
-            catch (RjR value)
+            catch (CodedException value)
             {
                 throw new FpB(value);
             }

@@ -4,7 +4,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Wraps one RHj instance, held in inner.j, and exposes its settings and operations. Setters
-	/// and operations rethrow RjR as FpB. Getters let errors through unwrapped. The events listener
+	/// and operations rethrow CodedException as FpB. Getters let errors through unwrapped. The events listener
 	/// may be null, and then the callbacks do nothing.
 	/// </summary>
 	internal class FYM : RaZ, Ewa, System.IDisposable
@@ -43,7 +43,7 @@ namespace kwo170n
 			inner.j = empty as RHj;
 			events = null;
 			events = handler;
-			// Exceptions of type RjR thrown while the defaults are applied are swallowed.
+			// Exceptions of type CodedException thrown while the defaults are applied are swallowed.
 			// Construction never fails on them, but the defaults after the one that failed stay
 			// unset.
 			try
@@ -69,7 +69,7 @@ namespace kwo170n
 				inner.j.de(60);
 				inner.j.Qw("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -139,15 +139,15 @@ namespace kwo170n
 					name = "XOAUTH2";
 					break;
 				default:
-					// This RjR is caught by the handler just below and surfaces as FpB.
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ǧ', 439));
+					// This CodedException is caught by the handler just below and surfaces as FpB.
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ǧ', 439));
 				}
 				outcome = name;
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				outcome = (RjR)error;
-				throw new FpB((RjR)outcome);
+				outcome = (CodedException)error;
+				throw new FpB((CodedException)outcome);
 			}
 			return outcome as string;
 		}
@@ -161,10 +161,10 @@ namespace kwo170n
 			{
 				inner.j.db(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		/// <summary>
@@ -179,7 +179,7 @@ namespace kwo170n
 				bool valid = !(value == null);
 				if (!valid)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 88, 'e');
 				if (normalized is string)
@@ -232,12 +232,12 @@ namespace kwo170n
 					}
 				}
 				// Also reached when EdE.F returns something that is not a string.
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'υ', 1011));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'υ', 1011));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
 				cause = (System.Exception)error;
-				throw new FpB((object)cause as RjR);
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public bool g()
@@ -251,10 +251,10 @@ namespace kwo170n
 			{
 				inner.j.QQ(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void S(string value)
@@ -263,10 +263,10 @@ namespace kwo170n
 			{
 				inner.j.xQ(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public bool u()
@@ -280,10 +280,10 @@ namespace kwo170n
 			{
 				inner.j.Ft(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public long X()
@@ -297,10 +297,10 @@ namespace kwo170n
 			{
 				inner.j.L(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		/// <summary>
@@ -312,10 +312,10 @@ namespace kwo170n
 			{
 				inner.j.Fe(null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void Q()
@@ -324,10 +324,10 @@ namespace kwo170n
 			{
 				inner.j.Fe(new RLg());
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public bool E()
@@ -341,10 +341,10 @@ namespace kwo170n
 			{
 				inner.j.mN().w(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public int vR()
@@ -379,14 +379,14 @@ namespace kwo170n
 					name = "SOCKS5";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '̑', 833));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '̑', 833));
 				}
 				outcome = (object)name;
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				outcome = (RjR)error;
-				throw new FpB(outcome as RjR);
+				outcome = (CodedException)error;
+				throw new FpB(outcome as CodedException);
 			}
 			return (string)outcome;
 		}
@@ -399,10 +399,10 @@ namespace kwo170n
 			{
 				inner.j.mN().v(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		/// <summary>
@@ -417,7 +417,7 @@ namespace kwo170n
 				bool valid = !(value == null);
 				if (!valid)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 130, '¿');
 				if (normalized is string)
@@ -455,12 +455,12 @@ namespace kwo170n
 					}
 				}
 				// Unlike T, this message is built by plain concatenation and quotes the raw input.
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
 				cause = (System.Exception)error;
-				throw new FpB((object)cause as RjR);
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		/// <summary>
@@ -479,10 +479,10 @@ namespace kwo170n
 			{
 				inner.j.mN().u(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string vp()
@@ -496,10 +496,10 @@ namespace kwo170n
 			{
 				inner.j.mN().X(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public int vY()
@@ -513,10 +513,10 @@ namespace kwo170n
 			{
 				inner.j.mN().S(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string vd()
@@ -531,10 +531,10 @@ namespace kwo170n
 			{
 				inner.j.mN().g(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public bool vO()
@@ -558,10 +558,10 @@ namespace kwo170n
 			{
 				((RdH)inner.j).T(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string vg()
@@ -575,10 +575,10 @@ namespace kwo170n
 			{
 				inner.j.dn(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string vA()
@@ -592,10 +592,10 @@ namespace kwo170n
 			{
 				inner.j.xN(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string vj()
@@ -641,10 +641,10 @@ namespace kwo170n
 			{
 				inner.j.xD(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string vb()
@@ -658,10 +658,10 @@ namespace kwo170n
 			{
 				inner.j.xv(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public byte[] vc()
@@ -675,15 +675,15 @@ namespace kwo170n
 			{
 				inner.j.Nu(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		/// <summary>
 		/// Only the slice of data from offset to offset + count is passed on, after being built by
-		/// Rjk.S. Errors from Rjk.S are wrapped only if they are RjR.
+		/// Rjk.S. Errors from Rjk.S are wrapped only if they are CodedException.
 		/// </summary>
 		public void K(byte[] data, int offset, int count)
 		{
@@ -691,10 +691,10 @@ namespace kwo170n
 			{
 				inner.j.Nu(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -707,10 +707,10 @@ namespace kwo170n
 			{
 				inner.j.Nu(Rij.T(value, inner.j.bl()));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string vl()
@@ -749,10 +749,10 @@ namespace kwo170n
 			{
 				inner.j.xL(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string vQ()
@@ -808,10 +808,10 @@ namespace kwo170n
 			{
 				((RLj)MM.E<System.Collections.ArrayList>(inner.j.BF(), index, 735, 721)).T(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string bZ(int index)
@@ -825,10 +825,10 @@ namespace kwo170n
 			{
 				((RLj)MM.E<System.Collections.ArrayList>(inner.j.BF(), index, 325, 331)).f(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string nv()
@@ -842,10 +842,10 @@ namespace kwo170n
 			{
 				inner.j.xK(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public string nO()
@@ -974,10 +974,10 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(inner.j.mG(), index, 835, 845)).Q(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string mq(int index)
@@ -991,10 +991,10 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(inner.j.mG(), index, 883, 893)).f(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string mO(int index)
@@ -1008,10 +1008,10 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(inner.j.mG(), index, 651, 645)).v(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public int mY(int index)
@@ -1025,10 +1025,10 @@ namespace kwo170n
 			{
 				((RpQ)MM.E<System.Collections.ArrayList>(inner.j.mG(), index, 259, 269)).N(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string nE()
@@ -1052,10 +1052,10 @@ namespace kwo170n
 			{
 				inner.j.QC(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public long pg()
@@ -1079,10 +1079,10 @@ namespace kwo170n
 			{
 				inner.j.Qx(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public bool pw()
@@ -1096,10 +1096,10 @@ namespace kwo170n
 			{
 				inner.j.QR(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string pQ()
@@ -1113,10 +1113,10 @@ namespace kwo170n
 			{
 				inner.j.QG(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public bool pE()
@@ -1130,10 +1130,10 @@ namespace kwo170n
 			{
 				inner.j.a(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public int Yv()
@@ -1152,10 +1152,10 @@ namespace kwo170n
 			{
 				inner.j.QY(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		/// <summary>
@@ -1168,10 +1168,10 @@ namespace kwo170n
 			{
 				inner.j.YN(null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void Yu()
@@ -1180,10 +1180,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS());
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void gA(bool value)
@@ -1192,10 +1192,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void gb(string value)
@@ -1204,10 +1204,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void L(string value, bool option)
@@ -1216,10 +1216,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(value, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -1232,10 +1232,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS((value != null) ? ((byte[])ndF.T<System.Array>(value, 'ļ', 'Ć')) : null));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void i(byte[] value, bool option)
@@ -1244,10 +1244,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS((value != null) ? ((byte[])ndF.T<System.Array>(value, 'È', 'ò')) : null, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		/// <summary>
@@ -1260,10 +1260,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void a(int storeType, string store, string password, string subject, bool option)
@@ -1272,10 +1272,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, store, password, subject, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void B(int storeType, string store, string password, byte[] subject)
@@ -1284,10 +1284,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, store, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, 'Ę', 'Ģ')) : null));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void L(int storeType, string store, string password, byte[] subject, bool option)
@@ -1296,10 +1296,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, store, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, '«', '\u0091')) : null, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void L(int storeType, byte[] store, string password, string subject)
@@ -1308,10 +1308,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, 'p', 'J')) : null, password, subject));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void i(int storeType, byte[] store, string password, string subject, bool option)
@@ -1320,10 +1320,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, 'ϗ', 'ϭ')) : null, password, subject, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void u(int storeType, byte[] store, string password, byte[] subject)
@@ -1332,10 +1332,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, 'Β', 'Ψ')) : null, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, '\u0098', '¢')) : null));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void f(int storeType, byte[] store, string password, byte[] subject, bool option)
@@ -1344,10 +1344,10 @@ namespace kwo170n
 			{
 				inner.j.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, '\u0019', '#')) : null, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, 'ɬ', 'ɖ')) : null, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string YX()
@@ -1366,10 +1366,10 @@ namespace kwo170n
 			{
 				inner.j.mT().a((value != null) ? ((byte[])ndF.T<System.Array>(value, 'Ͽ', 'υ')) : null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		/// <summary>
@@ -1381,10 +1381,10 @@ namespace kwo170n
 			{
 				inner.j.mT().a(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -1397,10 +1397,10 @@ namespace kwo170n
 			{
 				inner.j.mT().a(Rjk.HP(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string YQ()
@@ -1419,10 +1419,10 @@ namespace kwo170n
 			{
 				inner.j.mT().r(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string dv()
@@ -1466,10 +1466,10 @@ namespace kwo170n
 			{
 				inner.j.mT().L(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public int dE()
@@ -1498,10 +1498,10 @@ namespace kwo170n
 			{
 				inner.j.mT().O((value != null) ? ((byte[])ndF.T<System.Array>(value, 'ͭ', '͗')) : null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void X(byte[] data, int offset, int count)
@@ -1510,10 +1510,10 @@ namespace kwo170n
 			{
 				inner.j.mT().O(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void gC(string value)
@@ -1522,10 +1522,10 @@ namespace kwo170n
 			{
 				inner.j.mT().O(Rjk.HP(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string Op()
@@ -1539,10 +1539,10 @@ namespace kwo170n
 			{
 				inner.j.mT().g(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public int OY()
@@ -1620,14 +1620,14 @@ namespace kwo170n
 					name = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '\u0383', 979));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '\u0383', 979));
 				}
 				outcome = (object)name;
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				outcome = (RjR)error;
-				throw new FpB((RjR)outcome);
+				outcome = (CodedException)error;
+				throw new FpB((CodedException)outcome);
 			}
 			return outcome as string;
 		}
@@ -1637,10 +1637,10 @@ namespace kwo170n
 			{
 				inner.j.mT().H(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		/// <summary>
@@ -1655,7 +1655,7 @@ namespace kwo170n
 				bool valid = !(value == null);
 				if (!valid)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				System.IEquatable<string> normalized = EdE.F<string>(value, 534, 'ȫ');
 				if ((string)normalized != null)
@@ -1747,12 +1747,12 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ǐ', 486));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ǐ', 486));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
 				cause = (System.Exception)error;
-				throw new FpB((object)cause as RjR);
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string OO()
@@ -1766,10 +1766,10 @@ namespace kwo170n
 			{
 				inner.j.mT().J(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public string OF()
@@ -1803,10 +1803,10 @@ namespace kwo170n
 			{
 				inner.j.mT().Z(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public int OI()
@@ -1820,10 +1820,10 @@ namespace kwo170n
 			{
 				inner.j.mT().HK(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public string OM()
@@ -1841,10 +1841,10 @@ namespace kwo170n
 			{
 				inner.j.dW(null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void Oc()
@@ -1853,10 +1853,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS());
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void gh(bool value)
@@ -1865,10 +1865,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void gK(string value)
@@ -1877,10 +1877,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void g(string value, bool option)
@@ -1889,10 +1889,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(value, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void gq(byte[] value)
@@ -1901,10 +1901,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS((value != null) ? ((byte[])ndF.T<System.Array>(value, 'ʲ', 'ʈ')) : null));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void B(byte[] value, bool option)
@@ -1913,10 +1913,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS((value != null) ? ((byte[])ndF.T<System.Array>(value, 'ȼ', 'Ȇ')) : null, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void v(int storeType, string store, string password, string subject)
@@ -1925,10 +1925,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void v(int storeType, string store, string password, string subject, bool option)
@@ -1937,10 +1937,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, store, password, subject, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void J(int storeType, string store, string password, byte[] subject)
@@ -1949,10 +1949,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, store, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, 'ɤ', 'ɞ')) : null));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void y(int storeType, string store, string password, byte[] subject, bool option)
@@ -1961,10 +1961,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, store, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, 'Ŝ', 'Ŧ')) : null, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void N(int storeType, byte[] store, string password, string subject)
@@ -1973,10 +1973,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, '\u038D', 'η')) : null, password, subject));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void P(int storeType, byte[] store, string password, string subject, bool option)
@@ -1985,10 +1985,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, 'ų', 'ŉ')) : null, password, subject, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void C(int storeType, byte[] store, string password, byte[] subject)
@@ -1997,10 +1997,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, 'Ȓ', 'Ȩ')) : null, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, 'ʔ', 'ʮ')) : null));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void r(int storeType, byte[] store, string password, byte[] subject, bool option)
@@ -2009,10 +2009,10 @@ namespace kwo170n
 			{
 				inner.j.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<System.Array>(store, 'd', '^')) : null, password, (subject != null) ? ((byte[])ndF.T<System.Array>(subject, 'ξ', '΄')) : null, option));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		/// <summary>
@@ -2034,10 +2034,10 @@ namespace kwo170n
 			{
 				inner.j.bW().a((value != null) ? ((byte[])ndF.T<System.Array>(value, 'δ', 'Ύ')) : null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void S(byte[] data, int offset, int count)
@@ -2046,10 +2046,10 @@ namespace kwo170n
 			{
 				inner.j.bW().a(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void gY(string value)
@@ -2058,10 +2058,10 @@ namespace kwo170n
 			{
 				inner.j.bW().a(Rjk.HP(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public string Ou()
@@ -2080,10 +2080,10 @@ namespace kwo170n
 			{
 				inner.j.bW().r(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string OX()
@@ -2127,10 +2127,10 @@ namespace kwo170n
 			{
 				inner.j.bW().L(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public int FO()
@@ -2159,10 +2159,10 @@ namespace kwo170n
 			{
 				inner.j.bW().O((value != null) ? ((byte[])ndF.T<System.Array>(value, '˺', 'ˀ')) : null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void v(byte[] data, int offset, int count)
@@ -2171,10 +2171,10 @@ namespace kwo170n
 			{
 				inner.j.bW().O(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void gD(string value)
@@ -2183,10 +2183,10 @@ namespace kwo170n
 			{
 				inner.j.bW().O(Rjk.HP(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string Fw()
@@ -2200,10 +2200,10 @@ namespace kwo170n
 			{
 				inner.j.bW().g(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public int FQ()
@@ -2281,13 +2281,13 @@ namespace kwo170n
 					outcome = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ʵ', 741));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ʵ', 741));
 				}
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
 				cause = (System.Exception)error;
-				throw new FpB((RjR)(object)cause);
+				throw new FpB((CodedException)(object)cause);
 			}
 			return outcome as string;
 		}
@@ -2297,10 +2297,10 @@ namespace kwo170n
 			{
 				inner.j.bW().H(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -2314,7 +2314,7 @@ namespace kwo170n
 				bool valid = !(value == null);
 				if (!valid)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string normalized = EdE.F<string>(value, 698, 'ʇ');
 				if ((object)normalized != null)
@@ -2404,12 +2404,12 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'û', 205));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'û', 205));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
 				cause = (System.Exception)error;
-				throw new FpB((object)cause as RjR);
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string tv()
@@ -2423,10 +2423,10 @@ namespace kwo170n
 			{
 				inner.j.bW().J(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public string tO()
@@ -2460,10 +2460,10 @@ namespace kwo170n
 			{
 				inner.j.bW().Z(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public int tQ()
@@ -2477,10 +2477,10 @@ namespace kwo170n
 			{
 				inner.j.bW().HK(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public string tE()
@@ -2499,10 +2499,10 @@ namespace kwo170n
 			{
 				inner.j.YD(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -2525,10 +2525,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().a((value != null) ? ((byte[])ndF.T<System.Array>(value, 'ǵ', 'Ǐ')) : null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void g(byte[] data, int offset, int count)
@@ -2537,10 +2537,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().a(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void Tj(string value)
@@ -2549,10 +2549,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().a(Rjk.HP(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string gp()
@@ -2571,10 +2571,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().r(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string gd()
@@ -2618,10 +2618,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().L(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public int gI()
@@ -2650,10 +2650,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().O((value != null) ? ((byte[])ndF.T<System.Array>(value, 'ú', 'À')) : null);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void w(byte[] data, int offset, int count)
@@ -2662,10 +2662,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().O(Rjk.S(data, offset, count));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void TS(string value)
@@ -2674,10 +2674,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().O(Rjk.HP(value));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string gl()
@@ -2691,10 +2691,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().g(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public int gh()
@@ -2771,14 +2771,14 @@ namespace kwo170n
 					name = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Χ', 1015));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Χ', 1015));
 				}
 				outcome = name;
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				outcome = (RjR)error;
-				throw new FpB((RjR)outcome);
+				outcome = (CodedException)error;
+				throw new FpB((CodedException)outcome);
 			}
 			return (string)outcome;
 		}
@@ -2788,10 +2788,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().H(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		/// <summary>
@@ -2805,7 +2805,7 @@ namespace kwo170n
 				bool valid = !(value == null);
 				if (!valid)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				System.IComparable<string> normalized = EdE.F<string>(value, 887, '͊');
 				if ((string)normalized != null)
@@ -2895,12 +2895,12 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ˌ', 762));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ˌ', 762));
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string gk()
@@ -2914,10 +2914,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().J(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public string gX()
@@ -2951,10 +2951,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().Z(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public int gz()
@@ -2968,10 +2968,10 @@ namespace kwo170n
 			{
 				((RdL)inner.j).mj().HK(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public string AR()
@@ -3012,14 +3012,14 @@ namespace kwo170n
 					name = "NONE";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Ĭ', 380));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Ĭ', 380));
 				}
 				outcome = (object)name;
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				outcome = (RjR)error;
-				throw new FpB(outcome as RjR);
+				outcome = (CodedException)error;
+				throw new FpB(outcome as CodedException);
 			}
 			return (string)outcome;
 		}
@@ -3029,10 +3029,10 @@ namespace kwo170n
 			{
 				inner.j.YX(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -3047,7 +3047,7 @@ namespace kwo170n
 				bool valid = !(value == null);
 				if (!valid)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string normalized = EdE.F<string>(value, 713, '˴');
 				if ((object)normalized != null)
@@ -3082,12 +3082,12 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public long Ap()
@@ -3101,10 +3101,10 @@ namespace kwo170n
 			{
 				inner.j.v(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -3122,10 +3122,10 @@ namespace kwo170n
 			{
 				inner.j.de(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public bool Ad()
@@ -3139,10 +3139,10 @@ namespace kwo170n
 			{
 				inner.j.Qi(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public string AO()
@@ -3161,10 +3161,10 @@ namespace kwo170n
 			{
 				inner.j.Qw(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void TD(string value)
@@ -3173,10 +3173,10 @@ namespace kwo170n
 			{
 				inner.j.u(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void At()
@@ -3185,10 +3185,10 @@ namespace kwo170n
 			{
 				inner.j.X();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void Ag()
@@ -3197,10 +3197,10 @@ namespace kwo170n
 			{
 				inner.j.D();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void AA()
@@ -3209,10 +3209,10 @@ namespace kwo170n
 			{
 				inner.j.C();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		/// <summary>
@@ -3227,10 +3227,10 @@ namespace kwo170n
 			{
 				result = ((Rdd)inner.j).m(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
 				cause = (System.Exception)error;
-				throw new FpB((object)cause as RjR);
+				throw new FpB((object)cause as CodedException);
 			}
 			return (string)result;
 		}
@@ -3240,10 +3240,10 @@ namespace kwo170n
 			{
 				inner.j.y();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void AI()
@@ -3252,10 +3252,10 @@ namespace kwo170n
 			{
 				inner.j.E();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void AM()
@@ -3264,10 +3264,10 @@ namespace kwo170n
 			{
 				inner.j.Q();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void Ab()
@@ -3276,10 +3276,10 @@ namespace kwo170n
 			{
 				inner.j.L();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void Ac()
@@ -3288,10 +3288,10 @@ namespace kwo170n
 			{
 				inner.j.H();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void TZ(string value)
@@ -3300,10 +3300,10 @@ namespace kwo170n
 			{
 				inner.j.C(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void Al()
@@ -3312,10 +3312,10 @@ namespace kwo170n
 			{
 				inner.j.O();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void Ah()
@@ -3324,10 +3324,10 @@ namespace kwo170n
 			{
 				inner.j.tP();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void Au()
@@ -3336,10 +3336,10 @@ namespace kwo170n
 			{
 				inner.j.w();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void Ak()
@@ -3348,10 +3348,10 @@ namespace kwo170n
 			{
 				inner.j.ma();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void AX()
@@ -3360,10 +3360,10 @@ namespace kwo170n
 			{
 				inner.j.mm();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void Aw()
@@ -3372,10 +3372,10 @@ namespace kwo170n
 			{
 				inner.j.mB();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void Fm(string value)
@@ -3384,10 +3384,10 @@ namespace kwo170n
 			{
 				inner.j.Q(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void Fg(string value)
@@ -3396,10 +3396,10 @@ namespace kwo170n
 			{
 				inner.j.T(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void AQ()
@@ -3408,10 +3408,10 @@ namespace kwo170n
 			{
 				inner.j.mX();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void AE()
@@ -3420,10 +3420,10 @@ namespace kwo170n
 			{
 				inner.j.u();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void As()
@@ -3432,10 +3432,10 @@ namespace kwo170n
 			{
 				inner.j.bx();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void Az()
@@ -3444,10 +3444,10 @@ namespace kwo170n
 			{
 				inner.j.mk();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void jv()
@@ -3456,10 +3456,10 @@ namespace kwo170n
 			{
 				inner.j.mD();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		/// <summary>
@@ -3473,10 +3473,10 @@ namespace kwo170n
 			{
 				result = inner.j.N(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 			return result as string;
 		}
@@ -3486,10 +3486,10 @@ namespace kwo170n
 			{
 				inner.j.mC();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void jg()
@@ -3498,10 +3498,10 @@ namespace kwo170n
 			{
 				inner.j.my();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void FC(string value)
@@ -3510,10 +3510,10 @@ namespace kwo170n
 			{
 				inner.j.i(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void ju()
@@ -3522,10 +3522,10 @@ namespace kwo170n
 			{
 				inner.j.bp();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void jX()
@@ -3534,10 +3534,10 @@ namespace kwo170n
 			{
 				inner.j.mE();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void FS(string value)
@@ -3546,10 +3546,10 @@ namespace kwo170n
 			{
 				inner.j.w(value);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void jw()
@@ -3558,10 +3558,10 @@ namespace kwo170n
 			{
 				inner.j.mp();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void u(string source, string target)
@@ -3570,15 +3570,15 @@ namespace kwo170n
 			{
 				inner.j.f(source, target);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		/// <summary>
 		/// The stream must actually be an RdX. Any other Stream throws InvalidCastException, which
-		/// the RjR catch does not convert.
+		/// the CodedException catch does not convert.
 		/// </summary>
 		public void FX(System.IO.Stream stream)
 		{
@@ -3586,10 +3586,10 @@ namespace kwo170n
 			{
 				inner.j.O((RdX)stream);
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void jQ()
@@ -3598,10 +3598,10 @@ namespace kwo170n
 			{
 				inner.j.m();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((RjR)(object)cause);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((CodedException)(object)cause);
 			}
 		}
 		public void jE()
@@ -3610,10 +3610,10 @@ namespace kwo170n
 			{
 				inner.j.B();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB((RjR)cause);
+				object cause = (CodedException)error;
+				throw new FpB((CodedException)cause);
 			}
 		}
 		public void Iv()
@@ -3622,10 +3622,10 @@ namespace kwo170n
 			{
 				inner.j.mQ();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		public void IO()
@@ -3634,10 +3634,10 @@ namespace kwo170n
 			{
 				inner.j.mV();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				System.Exception cause = (RjR)error;
-				throw new FpB((object)cause as RjR);
+				System.Exception cause = (CodedException)error;
+				throw new FpB((object)cause as CodedException);
 			}
 		}
 		public void Ig()
@@ -3646,10 +3646,10 @@ namespace kwo170n
 			{
 				inner.j.mR();
 			}
-			catch (RjR error)
+			catch (CodedException error)
 			{
-				object cause = (RjR)error;
-				throw new FpB(cause as RjR);
+				object cause = (CodedException)error;
+				throw new FpB(cause as CodedException);
 			}
 		}
 		/// <summary>

@@ -46,7 +46,7 @@ namespace kwo170n
 			
             {
 				this.listener = listener;
-				// Any RjR thrown during setup is swallowed, so construction never fails because of
+				// Any CodedException thrown during setup is swallowed, so construction never fails because of
 				// it. If RLS's own constructor throws, client stays null and every later member
 				// call throws NullReferenceException. If a later default throws instead, the
 				// defaults after it are left as the client's own values.
@@ -69,7 +69,7 @@ namespace kwo170n
   this.client.wp("");
             
 				}
-				catch ( RjR ){
+				catch ( CodedException ){
 					
 				}
 			}
@@ -97,7 +97,7 @@ namespace kwo170n
 			}
 
 		/// <summary>
-		/// Getters like this one call the client outside any try block. An RjR they raise reaches
+		/// Getters like this one call the client outside any try block. An CodedException they raise reaches
 		/// the caller unwrapped, not as FpB. A direct cast like this one also throws
 		/// InvalidCastException if the value is not a string.
 		/// </summary>
@@ -114,7 +114,7 @@ namespace kwo170n
   this.client.wT(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -126,7 +126,7 @@ namespace kwo170n
   this.client.wn(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -144,7 +144,7 @@ namespace kwo170n
   this.client.wg(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -224,7 +224,7 @@ namespace kwo170n
   this.client.Fe(null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -236,7 +236,7 @@ namespace kwo170n
   this.client.Fe(new RLg());
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -254,7 +254,7 @@ namespace kwo170n
   this.client.mN().w(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -267,7 +267,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Maps the numeric proxy code to its name: 0 NONE, 1 TUNNEL, 2 SOCKS4, 3 SOCKS5. Any other
-		/// code raises RjR inside the try block, so the caller gets it as FpB.
+		/// code raises CodedException inside the try block, so the caller gets it as FpB.
 		/// </summary>
 		public string Qf()
 			
@@ -279,10 +279,10 @@ namespace kwo170n
                 case FYa.jtw: return "TUNNEL";
                 case FYa.jtx: return "SOCKS4";
                 case FYa.U: return "SOCKS5";
-                default: throw new RjR("The Enum value '" + comparisonKey + "' is invalid.");}
+                default: throw new CodedException("The Enum value '" + comparisonKey + "' is invalid.");}
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -294,7 +294,7 @@ namespace kwo170n
   this.client.mN().v(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -310,7 +310,7 @@ namespace kwo170n
 				try{
   if((value == null))
   {
-		throw new RjR("The Enum string value can\'t be null.");
+		throw new CodedException("The Enum string value can\'t be null.");
   }
   // The string is boxed as object and cast back for each comparison. The cast keeps == as string
   // equality and not reference equality.
@@ -341,7 +341,7 @@ namespace kwo170n
           } 
           else 
           {
-		    throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		    throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
           }
         }
       }
@@ -349,11 +349,11 @@ namespace kwo170n
   } 
   else 
   {
-		throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
   }
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -371,7 +371,7 @@ namespace kwo170n
   this.client.mN().u(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -389,7 +389,7 @@ namespace kwo170n
   this.client.mN().X(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -407,7 +407,7 @@ namespace kwo170n
   this.client.mN().S(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -425,7 +425,7 @@ namespace kwo170n
   this.client.mN().g(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -455,7 +455,7 @@ namespace kwo170n
   this.client.wj(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -473,7 +473,7 @@ namespace kwo170n
   this.client.dn(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -491,7 +491,7 @@ namespace kwo170n
   this.client.wb(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -509,7 +509,7 @@ namespace kwo170n
   this.client.wY(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -527,7 +527,7 @@ namespace kwo170n
   this.client.wl(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -545,7 +545,7 @@ namespace kwo170n
   this.client.wX(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -563,7 +563,7 @@ namespace kwo170n
   this.client.D(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -581,7 +581,7 @@ namespace kwo170n
   this.client.wS(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -599,7 +599,7 @@ namespace kwo170n
   this.client.FP(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -616,7 +616,7 @@ namespace kwo170n
   this.client.YN(null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -628,7 +628,7 @@ namespace kwo170n
   this.client.YN(new RSS());
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -640,7 +640,7 @@ namespace kwo170n
   this.client.YN(new RSS(flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -652,7 +652,7 @@ namespace kwo170n
   this.client.YN(new RSS(encoded));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -664,7 +664,7 @@ namespace kwo170n
   this.client.YN(new RSS(encoded, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -681,7 +681,7 @@ namespace kwo170n
   this.client.YN(new RSS(encoded != null ? (byte[])encoded.Clone() : null));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -693,7 +693,7 @@ namespace kwo170n
   this.client.YN(new RSS(encoded != null ? (byte[])encoded.Clone() : null, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -708,7 +708,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store, password, subject));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -720,7 +720,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store, password, subject, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -732,7 +732,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store, password, subject != null ? (byte[])subject.Clone() : null));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -744,7 +744,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store, password, subject != null ? (byte[])subject.Clone() : null, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -756,7 +756,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -768,7 +768,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -780,7 +780,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject != null ? (byte[])subject.Clone() : null));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -792,7 +792,7 @@ namespace kwo170n
   this.client.YN(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject != null ? (byte[])subject.Clone() : null, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -819,7 +819,7 @@ namespace kwo170n
   this.client.mT().a(value != null ? (byte[])value.Clone() : null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -835,7 +835,7 @@ namespace kwo170n
   this.client.mT().a(Rjk.S(data, offset, length));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -851,7 +851,7 @@ namespace kwo170n
   this.client.mT().a(Rjk.HP(value));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -875,7 +875,7 @@ namespace kwo170n
   this.client.mT().r(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -929,7 +929,7 @@ namespace kwo170n
   this.client.mT().L(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -965,7 +965,7 @@ namespace kwo170n
   this.client.mT().O(value != null ? (byte[])value.Clone() : null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -977,7 +977,7 @@ namespace kwo170n
   this.client.mT().O(Rjk.S(data, offset, length));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -989,7 +989,7 @@ namespace kwo170n
   this.client.mT().O(Rjk.HP(value));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1007,7 +1007,7 @@ namespace kwo170n
   this.client.mT().g(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1049,10 +1049,10 @@ namespace kwo170n
                 case 15: return "PPKBLOB";
                 case 16: return "XMLFILE";
                 case 17: return "XMLBLOB";
-                default: throw new RjR("The Enum value \'" + comparisonKey + "\' is invalid.");}
+                default: throw new CodedException("The Enum value \'" + comparisonKey + "\' is invalid.");}
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1064,7 +1064,7 @@ namespace kwo170n
   this.client.mT().H(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1079,7 +1079,7 @@ namespace kwo170n
 				try{
   if((value == null))
   {
-		throw new RjR("The Enum string value can\'t be null.");
+		throw new CodedException("The Enum string value can\'t be null.");
   }
   object comparisonKey = value;
   if( comparisonKey != null )
@@ -1192,7 +1192,7 @@ namespace kwo170n
                                       } 
                                       else 
                                       {
-		                                throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		                                throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
                                       }
                                     }
                                   }
@@ -1214,11 +1214,11 @@ namespace kwo170n
   } 
   else 
   {
-		throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
   }
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1236,7 +1236,7 @@ namespace kwo170n
   this.client.mT().J(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1278,7 +1278,7 @@ namespace kwo170n
   this.client.mT().Z(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1296,7 +1296,7 @@ namespace kwo170n
   this.client.mT().HK(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1318,7 +1318,7 @@ namespace kwo170n
   this.client.dW(null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1330,7 +1330,7 @@ namespace kwo170n
   this.client.dW(new RSS());
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1342,7 +1342,7 @@ namespace kwo170n
   this.client.dW(new RSS(flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1354,7 +1354,7 @@ namespace kwo170n
   this.client.dW(new RSS(encoded));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1366,7 +1366,7 @@ namespace kwo170n
   this.client.dW(new RSS(encoded, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1378,7 +1378,7 @@ namespace kwo170n
   this.client.dW(new RSS(encoded != null ? (byte[])encoded.Clone() : null));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1390,7 +1390,7 @@ namespace kwo170n
   this.client.dW(new RSS(encoded != null ? (byte[])encoded.Clone() : null, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1402,7 +1402,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store, password, subject));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1414,7 +1414,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store, password, subject, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1426,7 +1426,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store, password, subject != null ? (byte[])subject.Clone() : null));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1438,7 +1438,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store, password, subject != null ? (byte[])subject.Clone() : null, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1450,7 +1450,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1462,7 +1462,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1474,7 +1474,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject != null ? (byte[])subject.Clone() : null));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1486,7 +1486,7 @@ namespace kwo170n
   this.client.dW(new RSS(storeType, store != null ? (byte[])store.Clone() : null, password, subject != null ? (byte[])subject.Clone() : null, flag));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1510,7 +1510,7 @@ namespace kwo170n
   this.client.bW().a(value != null ? (byte[])value.Clone() : null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1522,7 +1522,7 @@ namespace kwo170n
   this.client.bW().a(Rjk.S(data, offset, length));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1534,7 +1534,7 @@ namespace kwo170n
   this.client.bW().a(Rjk.HP(value));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1558,7 +1558,7 @@ namespace kwo170n
   this.client.bW().r(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1612,7 +1612,7 @@ namespace kwo170n
   this.client.bW().L(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1648,7 +1648,7 @@ namespace kwo170n
   this.client.bW().O(value != null ? (byte[])value.Clone() : null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1660,7 +1660,7 @@ namespace kwo170n
   this.client.bW().O(Rjk.S(data, offset, length));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1672,7 +1672,7 @@ namespace kwo170n
   this.client.bW().O(Rjk.HP(value));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1690,7 +1690,7 @@ namespace kwo170n
   this.client.bW().g(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1728,10 +1728,10 @@ namespace kwo170n
                 case 15: return "PPKBLOB";
                 case 16: return "XMLFILE";
                 case 17: return "XMLBLOB";
-                default: throw new RjR("The Enum value \'" + comparisonKey + "\' is invalid.");}
+                default: throw new CodedException("The Enum value \'" + comparisonKey + "\' is invalid.");}
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1743,7 +1743,7 @@ namespace kwo170n
   this.client.bW().H(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1757,7 +1757,7 @@ namespace kwo170n
 				try{
   if((value == null))
   {
-		throw new RjR("The Enum string value can\'t be null.");
+		throw new CodedException("The Enum string value can\'t be null.");
   }
   object comparisonKey = value;
   if( comparisonKey != null )
@@ -1870,7 +1870,7 @@ namespace kwo170n
                                       } 
                                       else 
                                       {
-		                                throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		                                throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
                                       }
                                     }
                                   }
@@ -1892,11 +1892,11 @@ namespace kwo170n
   } 
   else 
   {
-		throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
   }
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1914,7 +1914,7 @@ namespace kwo170n
   this.client.bW().J(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1956,7 +1956,7 @@ namespace kwo170n
   this.client.bW().Z(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1974,7 +1974,7 @@ namespace kwo170n
   this.client.bW().HK(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -1998,7 +1998,7 @@ namespace kwo170n
   this.client.YD(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2022,7 +2022,7 @@ namespace kwo170n
   this.client.mj().a(value != null ? (byte[])value.Clone() : null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2034,7 +2034,7 @@ namespace kwo170n
   this.client.mj().a(Rjk.S(data, offset, length));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2046,7 +2046,7 @@ namespace kwo170n
   this.client.mj().a(Rjk.HP(value));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2070,7 +2070,7 @@ namespace kwo170n
   this.client.mj().r(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2124,7 +2124,7 @@ namespace kwo170n
   this.client.mj().L(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2160,7 +2160,7 @@ namespace kwo170n
   this.client.mj().O(value != null ? (byte[])value.Clone() : null);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2172,7 +2172,7 @@ namespace kwo170n
   this.client.mj().O(Rjk.S(data, offset, length));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2184,7 +2184,7 @@ namespace kwo170n
   this.client.mj().O(Rjk.HP(value));
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2202,7 +2202,7 @@ namespace kwo170n
   this.client.mj().g(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2240,10 +2240,10 @@ namespace kwo170n
                 case 15: return "PPKBLOB";
                 case 16: return "XMLFILE";
                 case 17: return "XMLBLOB";
-                default: throw new RjR("The Enum value \'" + comparisonKey + "\' is invalid.");}
+                default: throw new CodedException("The Enum value \'" + comparisonKey + "\' is invalid.");}
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2255,7 +2255,7 @@ namespace kwo170n
   this.client.mj().H(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2269,7 +2269,7 @@ namespace kwo170n
 				try{
   if((value == null))
   {
-		throw new RjR("The Enum string value can\'t be null.");
+		throw new CodedException("The Enum string value can\'t be null.");
   }
   object comparisonKey = value;
   if( comparisonKey != null )
@@ -2382,7 +2382,7 @@ namespace kwo170n
                                       } 
                                       else 
                                       {
-		                                throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		                                throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
                                       }
                                     }
                                   }
@@ -2404,11 +2404,11 @@ namespace kwo170n
   } 
   else 
   {
-		throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
   }
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2426,7 +2426,7 @@ namespace kwo170n
   this.client.mj().J(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2468,7 +2468,7 @@ namespace kwo170n
   this.client.mj().Z(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2486,7 +2486,7 @@ namespace kwo170n
   this.client.mj().HK(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2517,10 +2517,10 @@ namespace kwo170n
                 case FYa.jtw: return "IMPLICIT";
                 case FYa.jtx: return "EXPLICIT";
                 case FYa.U: return "NONE";
-                default: throw new RjR("The Enum value \'" + comparisonKey + "\' is invalid.");}
+                default: throw new CodedException("The Enum value \'" + comparisonKey + "\' is invalid.");}
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2532,7 +2532,7 @@ namespace kwo170n
   this.client.YX(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2547,7 +2547,7 @@ namespace kwo170n
 				try{
   if((value == null))
   {
-		throw new RjR("The Enum string value can\'t be null.");
+		throw new CodedException("The Enum string value can\'t be null.");
   }
   object comparisonKey = value;
   if( comparisonKey != null )
@@ -2576,7 +2576,7 @@ namespace kwo170n
           } 
           else 
           {
-		    throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		    throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
           }
         }
       }
@@ -2584,11 +2584,11 @@ namespace kwo170n
   } 
   else 
   {
-		throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
   }
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2606,7 +2606,7 @@ namespace kwo170n
   this.client.wv(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2628,7 +2628,7 @@ namespace kwo170n
   this.client.de(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2652,10 +2652,10 @@ namespace kwo170n
   case FYa.t: return "DEFAULT";
                 case FYa.jtw: return "ASCII";
                 case FYa.jtx: return "BINARY";
-                default: throw new RjR("The Enum value \'" + comparisonKey + "\' is invalid.");}
+                default: throw new CodedException("The Enum value \'" + comparisonKey + "\' is invalid.");}
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2667,7 +2667,7 @@ namespace kwo170n
   this.client.wf(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2682,7 +2682,7 @@ namespace kwo170n
 				try{
   if((value == null))
   {
-		throw new RjR("The Enum string value can\'t be null.");
+		throw new CodedException("The Enum string value can\'t be null.");
   }
   object comparisonKey = value;
   if( comparisonKey != null )
@@ -2705,18 +2705,18 @@ namespace kwo170n
         } 
         else 
         {
-		  throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		  throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
         }
       }
     }
   } 
   else 
   {
-		throw new RjR("The Enum string value \'" + value + "\' is invalid.");
+		throw new CodedException("The Enum string value \'" + value + "\' is invalid.");
   }
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2734,7 +2734,7 @@ namespace kwo170n
   this.client.wp(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2746,7 +2746,7 @@ namespace kwo170n
   this.client.E();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2758,14 +2758,14 @@ namespace kwo170n
   this.client.vR();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
 
 		/// <summary>
 		/// Goes through the Rdd view of the client. If client is not an Rdd, the
-		/// InvalidCastException is thrown inside the try block but is not an RjR, so it is not
+		/// InvalidCastException is thrown inside the try block but is not an CodedException, so it is not
 		/// wrapped.
 		/// </summary>
 		public string NK(string value)
@@ -2775,7 +2775,7 @@ namespace kwo170n
   return (string)((Rdd)this.client).m(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2787,7 +2787,7 @@ namespace kwo170n
   this.client.H(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2799,7 +2799,7 @@ namespace kwo170n
   this.client.tP();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2811,7 +2811,7 @@ namespace kwo170n
   this.client.vv();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2823,7 +2823,7 @@ namespace kwo170n
   this.client.bx();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2835,7 +2835,7 @@ namespace kwo170n
   this.client.vn();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2847,7 +2847,7 @@ namespace kwo170n
   this.client.vp();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2859,7 +2859,7 @@ namespace kwo170n
   this.client.vY();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2871,7 +2871,7 @@ namespace kwo170n
   this.client.vd();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2883,7 +2883,7 @@ namespace kwo170n
   this.client.f(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2895,7 +2895,7 @@ namespace kwo170n
   this.client.v(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2907,7 +2907,7 @@ namespace kwo170n
   this.client.g(value);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2919,7 +2919,7 @@ namespace kwo170n
   this.client.bp();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2935,7 +2935,7 @@ namespace kwo170n
   this.client.ww((RdX)stream);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2950,7 +2950,7 @@ namespace kwo170n
   this.client.K((RdX)stream);
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2962,7 +2962,7 @@ namespace kwo170n
   this.client.vO();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}
@@ -2974,7 +2974,7 @@ namespace kwo170n
   this.client.vF();
             
 				}
-				catch ( RjR ex ){
+				catch ( CodedException ex ){
 					throw new FpB(ex);
 				}
 			}

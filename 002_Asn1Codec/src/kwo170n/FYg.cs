@@ -91,7 +91,7 @@ namespace kwo170n
 				this.calDav.fc("");
 				this.calDav.N("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -148,7 +148,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 211, 221)).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -166,7 +166,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 487, 489)).w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -184,7 +184,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 558, 544)).C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -202,7 +202,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 275, 285)).J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -220,7 +220,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 35, 45)).u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -238,7 +238,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 382, 368)).S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -256,7 +256,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 877, 867)).L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -274,7 +274,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 504, 502)).D(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -292,7 +292,7 @@ namespace kwo170n
 			{
 				((RdC)MM.E<ArrayList>(this.calDav.g(), index, 589, 579)).O(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -310,7 +310,7 @@ namespace kwo170n
 			{
 				this.calDav.ff(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -328,7 +328,7 @@ namespace kwo170n
 			{
 				this.calDav.Yf(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -370,10 +370,10 @@ namespace kwo170n
 					result = "OAUTH";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u008F', 223));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u008F', 223));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -386,7 +386,7 @@ namespace kwo170n
 			{
 				this.calDav.YX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -398,7 +398,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 476, 'ǡ');
 				if (normalized is string)
@@ -445,9 +445,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɵ', 579));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɵ', 579));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -465,7 +465,7 @@ namespace kwo170n
 			{
 				this.calDav.fP(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -483,7 +483,7 @@ namespace kwo170n
 			{
 				this.calDav.fW(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -501,7 +501,7 @@ namespace kwo170n
 			{
 				this.calDav.fD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -519,7 +519,7 @@ namespace kwo170n
 			{
 				this.calDav.Ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -575,7 +575,7 @@ namespace kwo170n
 			{
 				((RHS)MM.E<ArrayList>(this.calDav.El(), index, 427, 421)).H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -605,7 +605,7 @@ namespace kwo170n
 			{
 				((RHS)MM.E<ArrayList>(this.calDav.El(), index, 59, 53)).O(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -623,7 +623,7 @@ namespace kwo170n
 			{
 				this.calDav.fh(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -672,7 +672,7 @@ namespace kwo170n
 			{
 				((Rdi)MM.E<ArrayList>(this.calDav.K(), index, 101, 107)).w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -690,7 +690,7 @@ namespace kwo170n
 			{
 				((Rdi)MM.E<ArrayList>(this.calDav.K(), index, 839, 841)).N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -708,7 +708,7 @@ namespace kwo170n
 			{
 				((Rdi)MM.E<ArrayList>(this.calDav.K(), index, 668, 658)).u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -741,10 +741,10 @@ namespace kwo170n
 					result = "INFINITY";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ʀ', 502));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ʀ', 502));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -757,7 +757,7 @@ namespace kwo170n
 			{
 				this.calDav.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -769,7 +769,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 525, 'Ȱ');
 				if (normalized is string)
@@ -795,9 +795,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -815,7 +815,7 @@ namespace kwo170n
 			{
 				this.calDav.fV(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -833,7 +833,7 @@ namespace kwo170n
 			{
 				this.calDav.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -851,7 +851,7 @@ namespace kwo170n
 			{
 				this.calDav.fo(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -869,7 +869,7 @@ namespace kwo170n
 			{
 				this.calDav.fY(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -887,7 +887,7 @@ namespace kwo170n
 			{
 				this.calDav.fb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -905,7 +905,7 @@ namespace kwo170n
 			{
 				this.calDav.fn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -938,10 +938,10 @@ namespace kwo170n
 					result = "FREE_BUSY";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '̀', 848));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '̀', 848));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -954,7 +954,7 @@ namespace kwo170n
 			{
 				this.calDav.Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -966,7 +966,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 860, '͡');
 				if (normalized is string)
@@ -992,9 +992,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1006,7 +1006,7 @@ namespace kwo170n
 			{
 				this.calDav.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1018,7 +1018,7 @@ namespace kwo170n
 			{
 				this.calDav.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1036,7 +1036,7 @@ namespace kwo170n
 			{
 				this.calDav.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1069,10 +1069,10 @@ namespace kwo170n
 					result = "SOCKS5";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '%', 117));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '%', 117));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1085,7 +1085,7 @@ namespace kwo170n
 			{
 				this.calDav.mN().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1097,7 +1097,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 396, 'Ʊ');
 				if (normalized is string)
@@ -1123,9 +1123,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1143,7 +1143,7 @@ namespace kwo170n
 			{
 				this.calDav.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1161,7 +1161,7 @@ namespace kwo170n
 			{
 				this.calDav.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1179,7 +1179,7 @@ namespace kwo170n
 			{
 				this.calDav.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1197,7 +1197,7 @@ namespace kwo170n
 			{
 				this.calDav.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1227,10 +1227,10 @@ namespace kwo170n
 					result = "SAME_SCHEME";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ŵ', 293));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ŵ', 293));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1243,7 +1243,7 @@ namespace kwo170n
 			{
 				this.calDav.pJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1255,7 +1255,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 530, 'ȯ');
 				if (normalized is string)
@@ -1276,9 +1276,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1320,7 +1320,7 @@ namespace kwo170n
 			{
 				this.calDav.fE(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1338,7 +1338,7 @@ namespace kwo170n
 			{
 				this.calDav.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1356,7 +1356,7 @@ namespace kwo170n
 			{
 				this.calDav.fx(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1368,7 +1368,7 @@ namespace kwo170n
 			{
 				this.calDav.f(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1380,7 +1380,7 @@ namespace kwo170n
 			{
 				this.calDav.f(new RSn());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1398,7 +1398,7 @@ namespace kwo170n
 			{
 				this.calDav.i().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1416,7 +1416,7 @@ namespace kwo170n
 			{
 				this.calDav.i().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1434,7 +1434,7 @@ namespace kwo170n
 			{
 				this.calDav.i().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1452,7 +1452,7 @@ namespace kwo170n
 			{
 				this.calDav.i().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1470,7 +1470,7 @@ namespace kwo170n
 			{
 				this.calDav.i().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1488,7 +1488,7 @@ namespace kwo170n
 			{
 				this.calDav.fr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1506,7 +1506,7 @@ namespace kwo170n
 			{
 				this.calDav.Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1530,7 +1530,7 @@ namespace kwo170n
 			{
 				((RLj)MM.E<ArrayList>(this.calDav.EE(), index, 432, 446)).T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1548,7 +1548,7 @@ namespace kwo170n
 			{
 				((RLj)MM.E<ArrayList>(this.calDav.EE(), index, 750, 736)).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1566,7 +1566,7 @@ namespace kwo170n
 			{
 				this.calDav.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1584,7 +1584,7 @@ namespace kwo170n
 			{
 				this.calDav.g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1596,7 +1596,7 @@ namespace kwo170n
 			{
 				this.calDav.bJ(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1608,7 +1608,7 @@ namespace kwo170n
 			{
 				this.calDav.bJ(new RjL());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1620,7 +1620,7 @@ namespace kwo170n
 			{
 				this.calDav.bJ(new RjL(host, port));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1632,7 +1632,7 @@ namespace kwo170n
 			{
 				this.calDav.bJ(new RjL(host, port, user, password));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1671,10 +1671,10 @@ namespace kwo170n
 					result = "NEGOTIATE";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ɉ', 537));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ɉ', 537));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1687,7 +1687,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1699,7 +1699,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 55, '\n');
 				if (normalized is string)
@@ -1742,9 +1742,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '̓', 805));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '̓', 805));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1762,7 +1762,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1780,7 +1780,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1798,7 +1798,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1816,7 +1816,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1849,10 +1849,10 @@ namespace kwo170n
 					result = "TUNNEL";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ô', 164));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ô', 164));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1865,7 +1865,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1877,7 +1877,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 1016, 'υ');
 				if (normalized is string)
@@ -1903,9 +1903,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1923,7 +1923,7 @@ namespace kwo170n
 			{
 				this.calDav.KK().C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1935,7 +1935,7 @@ namespace kwo170n
 			{
 				this.calDav.D((RSE)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1947,7 +1947,7 @@ namespace kwo170n
 			{
 				this.calDav.D(new RSE());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1965,7 +1965,7 @@ namespace kwo170n
 			{
 				this.calDav.D().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1983,7 +1983,7 @@ namespace kwo170n
 			{
 				this.calDav.D().D(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2001,7 +2001,7 @@ namespace kwo170n
 			{
 				this.calDav.D().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2019,7 +2019,7 @@ namespace kwo170n
 			{
 				this.calDav.D().T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2037,7 +2037,7 @@ namespace kwo170n
 			{
 				this.calDav.D().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2049,7 +2049,7 @@ namespace kwo170n
 			{
 				this.calDav.P((RSR)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2061,7 +2061,7 @@ namespace kwo170n
 			{
 				this.calDav.P(new RSR());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2079,7 +2079,7 @@ namespace kwo170n
 			{
 				this.calDav.L().i(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2097,7 +2097,7 @@ namespace kwo170n
 			{
 				this.calDav.L().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2115,7 +2115,7 @@ namespace kwo170n
 			{
 				this.calDav.L().WQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2133,7 +2133,7 @@ namespace kwo170n
 			{
 				this.calDav.L().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2169,10 +2169,10 @@ namespace kwo170n
 					result = "ALL";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ğ', 334));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ğ', 334));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2185,7 +2185,7 @@ namespace kwo170n
 			{
 				this.calDav.L().WJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2197,7 +2197,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 462, 'ǳ');
 				if (normalized is string)
@@ -2228,9 +2228,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2248,7 +2248,7 @@ namespace kwo170n
 			{
 				this.calDav.L().a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2266,7 +2266,7 @@ namespace kwo170n
 			{
 				this.calDav.L().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2284,7 +2284,7 @@ namespace kwo170n
 			{
 				this.calDav.L().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2302,7 +2302,7 @@ namespace kwo170n
 			{
 				this.calDav.L().Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2320,7 +2320,7 @@ namespace kwo170n
 			{
 				this.calDav.L().O(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2338,7 +2338,7 @@ namespace kwo170n
 			{
 				this.calDav.L().B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2356,7 +2356,7 @@ namespace kwo170n
 			{
 				this.calDav.ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2368,7 +2368,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2380,7 +2380,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2392,7 +2392,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2404,7 +2404,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(encoded));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2416,7 +2416,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(encoded, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2428,7 +2428,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS((encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ȓ', 'ȩ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2440,7 +2440,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS((encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ȡ', 'ț')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2452,7 +2452,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2464,7 +2464,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, store, password, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2476,7 +2476,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, store, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, '˻', 'ˁ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2488,7 +2488,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, store, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, '\u0014', '.')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2500,7 +2500,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, 'ʳ', 'ʉ')) : null, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2512,7 +2512,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, 'ǫ', 'Ǒ')) : null, password, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2524,7 +2524,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, 'β', 'Έ')) : null, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'Ɉ', 'ɲ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2536,7 +2536,7 @@ namespace kwo170n
 			{
 				this.calDav.YN(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, '͢', '͘')) : null, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ɗ', 'ɭ')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2560,7 +2560,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().a((value != null) ? ((byte[])ndF.T<Array>(value, 'ͳ', '͉')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2572,7 +2572,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2584,7 +2584,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2608,7 +2608,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2662,7 +2662,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2698,7 +2698,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().O((value != null) ? ((byte[])ndF.T<Array>(value, '˗', '˭')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2710,7 +2710,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2722,7 +2722,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2740,7 +2740,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2815,10 +2815,10 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'u', 37));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'u', 37));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2831,7 +2831,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2843,7 +2843,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 732, 'ˡ');
 				if (normalized is string)
@@ -2934,9 +2934,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ò', 196));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ò', 196));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2954,7 +2954,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2996,7 +2996,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3014,7 +3014,7 @@ namespace kwo170n
 			{
 				this.calDav.mT().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3032,7 +3032,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3044,7 +3044,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3056,7 +3056,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3068,7 +3068,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(encoded));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3080,7 +3080,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(encoded, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3092,7 +3092,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS((encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'Ɗ', 'ư')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3104,7 +3104,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS((encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'P', 'j')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3116,7 +3116,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3128,7 +3128,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, store, password, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3140,7 +3140,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, store, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'â', 'Ø')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3152,7 +3152,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, store, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'Ã', 'ù')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3164,7 +3164,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, 'Έ', 'β')) : null, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3176,7 +3176,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, 'Å', 'ÿ')) : null, password, subject, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3188,7 +3188,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, '\u0086', '¼')) : null, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'H', 'r')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3200,7 +3200,7 @@ namespace kwo170n
 			{
 				this.calDav.dW(new RSS(storeType, (store != null) ? ((byte[])ndF.T<Array>(store, '͊', 'Ͱ')) : null, password, (encoded != null) ? ((byte[])ndF.T<Array>(encoded, 'ŧ', 'ŝ')) : null, option));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3224,7 +3224,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().a((value != null) ? ((byte[])ndF.T<Array>(value, 'ˁ', '˻')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3236,7 +3236,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3248,7 +3248,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3272,7 +3272,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3326,7 +3326,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3362,7 +3362,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().O((value != null) ? ((byte[])ndF.T<Array>(value, ' ', '\u001a')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3374,7 +3374,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3386,7 +3386,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3404,7 +3404,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3479,10 +3479,10 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Đ', 320));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Đ', 320));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3495,7 +3495,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3507,7 +3507,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 523, 'ȶ');
 				if (normalized is string)
@@ -3598,9 +3598,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'l', 90));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'l', 90));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3618,7 +3618,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3660,7 +3660,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3678,7 +3678,7 @@ namespace kwo170n
 			{
 				this.calDav.bW().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3708,7 +3708,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().a((value != null) ? ((byte[])ndF.T<Array>(value, 'ϥ', 'ϟ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3720,7 +3720,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3732,7 +3732,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3756,7 +3756,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3810,7 +3810,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3846,7 +3846,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().O((value != null) ? ((byte[])ndF.T<Array>(value, '΅', 'ο')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3858,7 +3858,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3870,7 +3870,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3888,7 +3888,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3963,10 +3963,10 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ϭ', 957));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ϭ', 957));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3979,7 +3979,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3991,7 +3991,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object normalized = EdE.F<string>(value, 136, 'µ');
 				if (normalized is string)
@@ -4082,9 +4082,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '~', 72));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '~', 72));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4102,7 +4102,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4144,7 +4144,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4162,7 +4162,7 @@ namespace kwo170n
 			{
 				this.calDav.mj().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4186,7 +4186,7 @@ namespace kwo170n
 			{
 				this.calDav.fl(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4204,7 +4204,7 @@ namespace kwo170n
 			{
 				this.calDav.fa(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4228,7 +4228,7 @@ namespace kwo170n
 			{
 				this.calDav.fI(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4246,7 +4246,7 @@ namespace kwo170n
 			{
 				this.calDav.de(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4264,7 +4264,7 @@ namespace kwo170n
 			{
 				this.calDav.fj(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4276,7 +4276,7 @@ namespace kwo170n
 			{
 				this.calDav.E((RSF)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4288,7 +4288,7 @@ namespace kwo170n
 			{
 				this.calDav.E(new RSF());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4306,7 +4306,7 @@ namespace kwo170n
 			{
 				this.calDav.X().vY(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4324,7 +4324,7 @@ namespace kwo170n
 			{
 				this.calDav.X().Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4342,7 +4342,7 @@ namespace kwo170n
 			{
 				this.calDav.X().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4360,7 +4360,7 @@ namespace kwo170n
 			{
 				this.calDav.X().C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4378,7 +4378,7 @@ namespace kwo170n
 			{
 				this.calDav.X().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4396,7 +4396,7 @@ namespace kwo170n
 			{
 				this.calDav.X().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4414,7 +4414,7 @@ namespace kwo170n
 			{
 				this.calDav.X().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4432,7 +4432,7 @@ namespace kwo170n
 			{
 				this.calDav.X().a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4450,7 +4450,7 @@ namespace kwo170n
 			{
 				this.calDav.X().i(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4468,7 +4468,7 @@ namespace kwo170n
 			{
 				this.calDav.X().f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4486,7 +4486,7 @@ namespace kwo170n
 			{
 				this.calDav.X().D(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4504,7 +4504,7 @@ namespace kwo170n
 			{
 				this.calDav.X().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4522,7 +4522,7 @@ namespace kwo170n
 			{
 				this.calDav.X().P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4540,7 +4540,7 @@ namespace kwo170n
 			{
 				this.calDav.fK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4558,7 +4558,7 @@ namespace kwo170n
 			{
 				this.calDav.fc(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4582,7 +4582,7 @@ namespace kwo170n
 			{
 				this.calDav.N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4594,7 +4594,7 @@ namespace kwo170n
 			{
 				((Rdp)this.calDav).v(name, value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4606,7 +4606,7 @@ namespace kwo170n
 			{
 				this.calDav.T(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4619,7 +4619,7 @@ namespace kwo170n
 			{
 				result = ((Rdd)this.calDav).m(value) as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4632,7 +4632,7 @@ namespace kwo170n
 			{
 				this.calDav.H(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4644,7 +4644,7 @@ namespace kwo170n
 			{
 				this.calDav.fM(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4656,7 +4656,7 @@ namespace kwo170n
 			{
 				this.calDav.PD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4668,7 +4668,7 @@ namespace kwo170n
 			{
 				this.calDav.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4681,7 +4681,7 @@ namespace kwo170n
 			{
 				result = this.calDav.Om() as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4694,7 +4694,7 @@ namespace kwo170n
 			{
 				this.calDav.fg(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4706,7 +4706,7 @@ namespace kwo170n
 			{
 				this.calDav.fz(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4718,7 +4718,7 @@ namespace kwo170n
 			{
 				this.calDav.Pt(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4730,7 +4730,7 @@ namespace kwo170n
 			{
 				this.calDav.Pf(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4742,7 +4742,7 @@ namespace kwo170n
 			{
 				this.calDav.Ph(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4754,7 +4754,7 @@ namespace kwo170n
 			{
 				this.calDav.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4766,7 +4766,7 @@ namespace kwo170n
 			{
 				this.calDav.PW(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4778,7 +4778,7 @@ namespace kwo170n
 			{
 				this.calDav.u(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4790,7 +4790,7 @@ namespace kwo170n
 			{
 				this.calDav.fQ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4802,7 +4802,7 @@ namespace kwo170n
 			{
 				this.calDav.ON();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4814,7 +4814,7 @@ namespace kwo170n
 			{
 				this.calDav.PP(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

@@ -4,7 +4,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Wraps one RTL instance and passes itself to it twice in the constructor, so this object
-	/// receives the callbacks that the th..xc methods forward to the listener. Setters turn an RjR
+	/// receives the callbacks that the th..xc methods forward to the listener. Setters turn an CodedException
 	/// into an FpB. Getters and list accessors do not catch anything.
 	/// </summary>
 	internal class FaC : RQH, Ewa, IDisposable
@@ -24,7 +24,7 @@ namespace kwo170n
 		public FaC(FaX xx)
 		{
 			this.events = xx;
-			// Any RjR thrown while creating or presetting the component is swallowed, so this
+			// Any CodedException thrown while creating or presetting the component is swallowed, so this
 			// constructor never fails because of one. In that case component can stay null, and no
 			// member below checks for null.
 			try
@@ -39,7 +39,7 @@ namespace kwo170n
 				this.component.de(60);
 				this.component.Ym("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -97,7 +97,7 @@ namespace kwo170n
 			{
 				this.component.Yf(str);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -110,7 +110,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// This is the inverse of B(string). A stored code outside 0 to 6 raises RjR, which is
+		/// This is the inverse of B(string). A stored code outside 0 to 6 raises CodedException, which is
 		/// rethrown as FpB, rather than returning a default name.
 		/// </summary>
 		public string B()
@@ -144,10 +144,10 @@ namespace kwo170n
 					result = "OAUTH";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʊ', 323));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʊ', 323));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -164,7 +164,7 @@ namespace kwo170n
 			{
 				this.component.YX(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -193,7 +193,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 426, 'Ɨ');
 				bool flag2 = obj != null;
@@ -226,9 +226,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", n, "' is invalid.", 'ʰ', 309));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", n, "' is invalid.", 'ʰ', 309));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -243,7 +243,7 @@ namespace kwo170n
 			{
 				this.component.K((RdY) null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -255,7 +255,7 @@ namespace kwo170n
 			{
 				this.component.K(new RdY());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -273,7 +273,7 @@ namespace kwo170n
 			{
 				this.component.v().u(username);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -291,7 +291,7 @@ namespace kwo170n
 			{
 				this.component.v().X(password);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -309,7 +309,7 @@ namespace kwo170n
 			{
 				this.component.v().w(id);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -327,7 +327,7 @@ namespace kwo170n
 			{
 				this.component.v().Q(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -345,7 +345,7 @@ namespace kwo170n
 			{
 				this.component.v().E(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -363,7 +363,7 @@ namespace kwo170n
 			{
 				this.component.v().vR(region);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -381,7 +381,7 @@ namespace kwo170n
 			{
 				this.component.v().vn(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -399,7 +399,7 @@ namespace kwo170n
 			{
 				this.component.v().vp(bucket);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -417,7 +417,7 @@ namespace kwo170n
 			{
 				this.component.v().vY(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -435,7 +435,7 @@ namespace kwo170n
 			{
 				this.component.v().vd(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -453,7 +453,7 @@ namespace kwo170n
 			{
 				this.component.v().vO(query);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -471,7 +471,7 @@ namespace kwo170n
 			{
 				this.component.v().vF(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -489,7 +489,7 @@ namespace kwo170n
 			{
 				this.component.v().vt(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -507,7 +507,7 @@ namespace kwo170n
 			{
 				this.component.v().vg(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -525,7 +525,7 @@ namespace kwo170n
 			{
 				this.component.v().vA(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -543,7 +543,7 @@ namespace kwo170n
 			{
 				this.component.v().vj(text);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -561,7 +561,7 @@ namespace kwo170n
 			{
 				this.component.v().vI(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -579,7 +579,7 @@ namespace kwo170n
 			{
 				this.component.v().vM(saveas);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -597,7 +597,7 @@ namespace kwo170n
 			{
 				this.component.v().vb(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -615,7 +615,7 @@ namespace kwo170n
 			{
 				this.component.v().vc(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -650,10 +650,10 @@ namespace kwo170n
 					result = "XHTML";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŋ', 282));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŋ', 282));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -666,7 +666,7 @@ namespace kwo170n
 			{
 				this.component.v().vl(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -683,7 +683,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 586, 'ɷ');
 				bool flag2 = obj is string;
@@ -710,17 +710,17 @@ namespace kwo170n
 							}
 							else
 							{
-								throw new RjR("The Enum string value '" + n + "' is invalid.");
+								throw new CodedException("The Enum string value '" + n + "' is invalid.");
 							}
 						}
 					}
 				}
 				else
 				{
-					throw new RjR("The Enum string value '" + n + "' is invalid.");
+					throw new CodedException("The Enum string value '" + n + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -738,7 +738,7 @@ namespace kwo170n
 			{
 				this.component.v().vh(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -773,10 +773,10 @@ namespace kwo170n
 					result = "XHTML";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ū', 314));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ū', 314));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -789,7 +789,7 @@ namespace kwo170n
 			{
 				this.component.v().vu(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -802,7 +802,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 437, 'ƈ');
 				bool flag2 = obj as string != null;
@@ -829,17 +829,17 @@ namespace kwo170n
 							}
 							else
 							{
-								throw new RjR("The Enum string value '" + n + "' is invalid.");
+								throw new CodedException("The Enum string value '" + n + "' is invalid.");
 							}
 						}
 					}
 				}
 				else
 				{
-					throw new RjR("The Enum string value '" + n + "' is invalid.");
+					throw new CodedException("The Enum string value '" + n + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -857,7 +857,7 @@ namespace kwo170n
 			{
 				this.component.v().vk(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -891,10 +891,10 @@ namespace kwo170n
 					result = "XHTML";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ō', 284));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ō', 284));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -907,7 +907,7 @@ namespace kwo170n
 			{
 				this.component.v().vX(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -920,7 +920,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 52, '\t');
 				bool flag2 = obj is string;
@@ -947,17 +947,17 @@ namespace kwo170n
 							}
 							else
 							{
-								throw new RjR("The Enum string value '" + n + "' is invalid.");
+								throw new CodedException("The Enum string value '" + n + "' is invalid.");
 							}
 						}
 					}
 				}
 				else
 				{
-					throw new RjR("The Enum string value '" + n + "' is invalid.");
+					throw new CodedException("The Enum string value '" + n + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -975,7 +975,7 @@ namespace kwo170n
 			{
 				this.component.v().vw(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1035,7 +1035,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Only the write to the entry is guarded. An index fault from MM.E occurs in the same try,
-		/// but only RjR is converted to FpB.
+		/// but only CodedException is converted to FpB.
 		/// </summary>
 		public void g(int n, string str)
 		{
@@ -1043,7 +1043,7 @@ namespace kwo170n
 			{
 				((RHS) MM.E<System.Collections.ArrayList>(((Rdp) this.component).El(), n, 520, 518)).H(str);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1073,7 +1073,7 @@ namespace kwo170n
 			{
 				((RHS) MM.E<System.Collections.ArrayList>(((Rdp) this.component).El(), n, 629, 635)).O(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1091,7 +1091,7 @@ namespace kwo170n
 			{
 				this.component.y(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1115,7 +1115,7 @@ namespace kwo170n
 			{
 				this.component.H(p);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1133,7 +1133,7 @@ namespace kwo170n
 			{
 				this.component.w(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1151,7 +1151,7 @@ namespace kwo170n
 			{
 				this.component.J(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1241,7 +1241,7 @@ namespace kwo170n
 			{
 				((RTX) MM.E<System.Collections.ArrayList>(this.component.lf(), n, 123, 117)).sp(str);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1259,7 +1259,7 @@ namespace kwo170n
 			{
 				((RTX) MM.E<System.Collections.ArrayList>(this.component.lf(), n, 866, 876)).sG(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1277,7 +1277,7 @@ namespace kwo170n
 			{
 				((RTX) MM.E<System.Collections.ArrayList>(this.component.lf(), n, 966, 968)).sn(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1295,7 +1295,7 @@ namespace kwo170n
 			{
 				((RTX) MM.E<System.Collections.ArrayList>(this.component.lf(), n, 598, 600)).sd(i);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1313,7 +1313,7 @@ namespace kwo170n
 			{
 				((RTX) MM.E<System.Collections.ArrayList>(this.component.lf(), n, 207, 193)).so(t);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1337,7 +1337,7 @@ namespace kwo170n
 			{
 				this.component.Q(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1355,7 +1355,7 @@ namespace kwo170n
 			{
 				this.component.B(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1373,7 +1373,7 @@ namespace kwo170n
 			{
 				this.component.m(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1397,7 +1397,7 @@ namespace kwo170n
 			{
 				this.component.S(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1413,7 +1413,7 @@ namespace kwo170n
 			{
 				this.component.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1425,7 +1425,7 @@ namespace kwo170n
 			{
 				this.component.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1443,7 +1443,7 @@ namespace kwo170n
 			{
 				this.component.mN().w(bridge);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1481,10 +1481,10 @@ namespace kwo170n
 					result = "SOCKS5";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u009E', 206));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u009E', 206));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1497,7 +1497,7 @@ namespace kwo170n
 			{
 				this.component.mN().v(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1510,7 +1510,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 294, 'ě');
 				bool flag2 = obj is string;
@@ -1544,7 +1544,7 @@ namespace kwo170n
 								}
 								else
 								{
-									throw new RjR("The Enum string value '" + n + "' is invalid.");
+									throw new CodedException("The Enum string value '" + n + "' is invalid.");
 								}
 							}
 						}
@@ -1552,10 +1552,10 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR("The Enum string value '" + n + "' is invalid.");
+					throw new CodedException("The Enum string value '" + n + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1573,7 +1573,7 @@ namespace kwo170n
 			{
 				this.component.mN().u(host);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1591,7 +1591,7 @@ namespace kwo170n
 			{
 				this.component.mN().X(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1609,7 +1609,7 @@ namespace kwo170n
 			{
 				this.component.mN().S(port);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1627,7 +1627,7 @@ namespace kwo170n
 			{
 				this.component.mN().g(username);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1651,7 +1651,7 @@ namespace kwo170n
 			{
 				this.component.dn(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1688,10 +1688,10 @@ namespace kwo170n
 					result = "AUTO";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ȗ', 583));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ȗ', 583));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1704,7 +1704,7 @@ namespace kwo170n
 			{
 				this.component.DK(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1717,7 +1717,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 169, '\u0094');
 				bool flag2 = obj is string;
@@ -1751,7 +1751,7 @@ namespace kwo170n
 								}
 								else
 								{
-									throw new RjR("The Enum string value '" + n + "' is invalid.");
+									throw new CodedException("The Enum string value '" + n + "' is invalid.");
 								}
 							}
 						}
@@ -1759,10 +1759,10 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR("The Enum string value '" + n + "' is invalid.");
+					throw new CodedException("The Enum string value '" + n + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1780,7 +1780,7 @@ namespace kwo170n
 			{
 				this.component.D(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1798,7 +1798,7 @@ namespace kwo170n
 			{
 				this.component.v(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1822,7 +1822,7 @@ namespace kwo170n
 			{
 				((RLj) MM.E<System.Collections.ArrayList>(((Rdp) this.component).EE(), n, 489, 487)).T(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1840,7 +1840,7 @@ namespace kwo170n
 			{
 				((RLj) MM.E<System.Collections.ArrayList>(((Rdp) this.component).EE(), n, 984, 982)).f(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1858,7 +1858,7 @@ namespace kwo170n
 			{
 				this.component.Yi(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1874,7 +1874,7 @@ namespace kwo170n
 			{
 				this.component.bJ(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1886,7 +1886,7 @@ namespace kwo170n
 			{
 				this.component.bJ(new RjL());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1898,7 +1898,7 @@ namespace kwo170n
 			{
 				this.component.bJ(new RjL(t, tp));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1910,7 +1910,7 @@ namespace kwo170n
 			{
 				this.component.bJ(new RjL(host, port, user, n));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1923,7 +1923,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// This table stops at 5 NEGOTIATE. Unlike the 0 to 6 table used by B(), code 6 raises RjR
+		/// This table stops at 5 NEGOTIATE. Unlike the 0 to 6 table used by B(), code 6 raises CodedException
 		/// here, and pv accepts no OAUTH.
 		/// </summary>
 		public string De()
@@ -1954,10 +1954,10 @@ namespace kwo170n
 					result = "NEGOTIATE";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǿ', 431));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǿ', 431));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1970,7 +1970,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().B(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1987,7 +1987,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 426, 'Ɨ');
 				bool flag2 = obj is string;
@@ -2015,9 +2015,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR(RHa.Q<string>("The Enum string value '", n, "' is invalid.", 'ǯ', 477));
+				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", 'ǯ', 477));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2035,7 +2035,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().K(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2053,7 +2053,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().u(host);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2071,7 +2071,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().v(port);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2089,7 +2089,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().J(username);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2127,10 +2127,10 @@ namespace kwo170n
 					result = "TUNNEL";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", ',', 124));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", ',', 124));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2143,7 +2143,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().N(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2156,7 +2156,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 290, 'ğ');
 				bool flag2 = obj is string;
@@ -2190,7 +2190,7 @@ namespace kwo170n
 								}
 								else
 								{
-									throw new RjR("The Enum string value '" + n + "' is invalid.");
+									throw new CodedException("The Enum string value '" + n + "' is invalid.");
 								}
 							}
 						}
@@ -2198,10 +2198,10 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR("The Enum string value '" + n + "' is invalid.");
+					throw new CodedException("The Enum string value '" + n + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2219,7 +2219,7 @@ namespace kwo170n
 			{
 				((Rdp) this.component).KK().C(url);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2237,7 +2237,7 @@ namespace kwo170n
 			{
 				this.component.DF(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2255,7 +2255,7 @@ namespace kwo170n
 			{
 				this.component.DD(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2273,7 +2273,7 @@ namespace kwo170n
 			{
 				this.component.DA(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2291,7 +2291,7 @@ namespace kwo170n
 			{
 				this.component.Du(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2309,7 +2309,7 @@ namespace kwo170n
 			{
 				this.component.X(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2327,7 +2327,7 @@ namespace kwo170n
 			{
 				this.component.DX(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2345,14 +2345,14 @@ namespace kwo170n
 			{
 				this.component.De(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 		}
 
 		/// <summary>
-		/// The KK() getters from here down have no try block, so any RjR they throw reaches the
+		/// The KK() getters from here down have no try block, so any CodedException they throw reaches the
 		/// caller unwrapped.
 		/// </summary>
 		public bool DA()
@@ -2413,10 +2413,10 @@ namespace kwo170n
 					result = "MANY";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ȅ', 596));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ȅ', 596));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2473,10 +2473,10 @@ namespace kwo170n
 					result = "SET_DEFAULT";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƴ', 484));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƴ', 484));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2507,7 +2507,7 @@ namespace kwo170n
 			{
 				this.component.KK().X(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2580,10 +2580,10 @@ namespace kwo170n
 					result = "MANY";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǽ', 429));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǽ', 429));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2620,7 +2620,7 @@ namespace kwo170n
 			{
 				this.component.Dw(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2662,7 +2662,7 @@ namespace kwo170n
 			{
 				this.component.DH(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2734,7 +2734,7 @@ namespace kwo170n
 			{
 				this.component.Dt(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2800,7 +2800,7 @@ namespace kwo170n
 			{
 				this.component.DJ(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2818,7 +2818,7 @@ namespace kwo170n
 			{
 				this.component.Dc(body);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2834,7 +2834,7 @@ namespace kwo170n
 			{
 				this.component.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2846,7 +2846,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2858,7 +2858,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2870,7 +2870,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(password));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2882,7 +2882,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(password, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2898,7 +2898,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, '̨', '̒') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2910,7 +2910,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'x', 'B') : null, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2926,7 +2926,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, privateKeyFile, password, f));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2938,7 +2938,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, privateKeyFile, password, saveToFile, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2950,7 +2950,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, privateKeyFile, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'Ì', 'ö') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2962,7 +2962,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, privateKeyFile, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'Ƀ', 'ɹ') : null, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2974,7 +2974,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'G', '}') : null, password, f));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2986,7 +2986,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'ƪ', 'Ɛ') : null, password, saveToFile, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2998,7 +2998,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'ɼ', 'Ɇ') : null, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'à', 'Ú') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3010,7 +3010,7 @@ namespace kwo170n
 			{
 				this.component.YN(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'ς', 'ϸ') : null, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'ſ', 'Ņ') : null, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3034,7 +3034,7 @@ namespace kwo170n
 			{
 				this.component.mT().a(publicKeyBytes != null ? (byte[]) ndF.T<System.Array>(publicKeyBytes, 'Ȃ', 'ȸ') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3050,7 +3050,7 @@ namespace kwo170n
 			{
 				this.component.mT().a(Rjk.S(publicKeyBytes, startPos, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3066,7 +3066,7 @@ namespace kwo170n
 			{
 				this.component.mT().a(Rjk.HP(publicKeyStr));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3090,7 +3090,7 @@ namespace kwo170n
 			{
 				this.component.mT().r(f);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3144,7 +3144,7 @@ namespace kwo170n
 			{
 				this.component.mT().L(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3180,7 +3180,7 @@ namespace kwo170n
 			{
 				this.component.mT().O(b != null ? (byte[]) ndF.T<System.Array>(b, 'ɥ', 'ɟ') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3192,7 +3192,7 @@ namespace kwo170n
 			{
 				this.component.mT().O(Rjk.S(b, startPos, numBytes));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3204,7 +3204,7 @@ namespace kwo170n
 			{
 				this.component.mT().O(Rjk.HP(b));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3222,7 +3222,7 @@ namespace kwo170n
 			{
 				this.component.mT().g(password);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3302,10 +3302,10 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʢ', 754));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʢ', 754));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3318,7 +3318,7 @@ namespace kwo170n
 			{
 				this.component.mT().H(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3335,7 +3335,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 682, 'ʗ');
 				bool flag2 = obj is string;
@@ -3399,9 +3399,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '̉', 821));
+				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '̉', 821));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3419,7 +3419,7 @@ namespace kwo170n
 			{
 				this.component.mT().J(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3461,7 +3461,7 @@ namespace kwo170n
 			{
 				this.component.mT().Z(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3479,7 +3479,7 @@ namespace kwo170n
 			{
 				this.component.mT().HK(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3501,7 +3501,7 @@ namespace kwo170n
 			{
 				this.component.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3513,7 +3513,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3525,7 +3525,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3537,7 +3537,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(password));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3549,7 +3549,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(password, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3561,7 +3561,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, '̽', '̇') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3573,7 +3573,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'Φ', 'Μ') : null, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3585,7 +3585,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, privateKeyFile, password, f));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3597,7 +3597,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, privateKeyFile, password, saveToFile, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3609,7 +3609,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, privateKeyFile, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'ª', '\u0090') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3621,7 +3621,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, privateKeyFile, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'Ϡ', 'Ϛ') : null, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3633,7 +3633,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'ɓ', 'ɩ') : null, password, f));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3645,7 +3645,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'ʗ', 'ʭ') : null, password, saveToFile, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3657,7 +3657,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'ƹ', 'ƃ') : null, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'm', 'W') : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3669,7 +3669,7 @@ namespace kwo170n
 			{
 				this.component.dW(new RSS(keyType, pk != null ? (byte[]) ndF.T<System.Array>(pk, 'Ϝ', 'Ϧ') : null, password, privateKeyBytes != null ? (byte[]) ndF.T<System.Array>(privateKeyBytes, 'ˉ', '˳') : null, onlyValidate));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3697,7 +3697,7 @@ namespace kwo170n
 			{
 				this.component.bW().a(publicKeyBytes != null ? (byte[]) ndF.T<System.Array>(publicKeyBytes, '̦', '̜') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3709,7 +3709,7 @@ namespace kwo170n
 			{
 				this.component.bW().a(Rjk.S(publicKeyBytes, startPos, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3721,7 +3721,7 @@ namespace kwo170n
 			{
 				this.component.bW().a(Rjk.HP(publicKeyStr));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3745,7 +3745,7 @@ namespace kwo170n
 			{
 				this.component.bW().r(f);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3799,7 +3799,7 @@ namespace kwo170n
 			{
 				this.component.bW().L(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3835,7 +3835,7 @@ namespace kwo170n
 			{
 				this.component.bW().O(b != null ? (byte[]) ndF.T<System.Array>(b, 'ͅ', 'Ϳ') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3847,7 +3847,7 @@ namespace kwo170n
 			{
 				this.component.bW().O(Rjk.S(b, startPos, numBytes));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3859,7 +3859,7 @@ namespace kwo170n
 			{
 				this.component.bW().O(Rjk.HP(b));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3877,7 +3877,7 @@ namespace kwo170n
 			{
 				this.component.bW().g(password);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3953,10 +3953,10 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƾ', 494));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƾ', 494));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3969,7 +3969,7 @@ namespace kwo170n
 			{
 				this.component.bW().H(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3982,7 +3982,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 146, '¯');
 				bool flag2 = obj is string;
@@ -4046,9 +4046,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '˚', 765));
+				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '˚', 765));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4066,7 +4066,7 @@ namespace kwo170n
 			{
 				this.component.bW().J(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4108,7 +4108,7 @@ namespace kwo170n
 			{
 				this.component.bW().Z(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4126,7 +4126,7 @@ namespace kwo170n
 			{
 				this.component.bW().HK(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4159,7 +4159,7 @@ namespace kwo170n
 			{
 				this.component.mj().a(publicKeyBytes != null ? (byte[]) ndF.T<System.Array>(publicKeyBytes, '¹', '\u0083') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4171,7 +4171,7 @@ namespace kwo170n
 			{
 				this.component.mj().a(Rjk.S(publicKeyBytes, startPos, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4183,7 +4183,7 @@ namespace kwo170n
 			{
 				this.component.mj().a(Rjk.HP(publicKeyStr));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4207,7 +4207,7 @@ namespace kwo170n
 			{
 				this.component.mj().r(f);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4261,7 +4261,7 @@ namespace kwo170n
 			{
 				this.component.mj().L(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4297,7 +4297,7 @@ namespace kwo170n
 			{
 				this.component.mj().O(b != null ? (byte[]) ndF.T<System.Array>(b, '̱', '̋') : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4309,7 +4309,7 @@ namespace kwo170n
 			{
 				this.component.mj().O(Rjk.S(b, startPos, numBytes));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4321,7 +4321,7 @@ namespace kwo170n
 			{
 				this.component.mj().O(Rjk.HP(b));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4339,7 +4339,7 @@ namespace kwo170n
 			{
 				this.component.mj().g(password);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4415,10 +4415,10 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'c', 51));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'c', 51));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4431,7 +4431,7 @@ namespace kwo170n
 			{
 				this.component.mj().H(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4444,7 +4444,7 @@ namespace kwo170n
 				bool flag = n == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(n, 683, 'ʖ');
 				bool flag2 = obj is string;
@@ -4508,9 +4508,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '˘', 870));
+				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '˘', 870));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4528,7 +4528,7 @@ namespace kwo170n
 			{
 				this.component.mj().J(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4570,7 +4570,7 @@ namespace kwo170n
 			{
 				this.component.mj().Z(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4588,7 +4588,7 @@ namespace kwo170n
 			{
 				this.component.mj().HK(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4616,7 +4616,7 @@ namespace kwo170n
 			{
 				this.component.de(n);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4640,14 +4640,14 @@ namespace kwo170n
 			{
 				this.component.Ym(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
 		}
 
 		/// <summary>
-		/// This calls through the Rdd view of the component. Any RjR becomes FpB, and no result is
+		/// This calls through the Rdd view of the component. Any CodedException becomes FpB, and no result is
 		/// returned in that case.
 		/// </summary>
 		public string GN(string v)
@@ -4657,7 +4657,7 @@ namespace kwo170n
 			{
 				result = ((Rdd) this.component).m(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4670,7 +4670,7 @@ namespace kwo170n
 			{
 				this.component.KZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4682,7 +4682,7 @@ namespace kwo170n
 			{
 				this.component.X(n, v, p);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4694,7 +4694,7 @@ namespace kwo170n
 			{
 				this.component.Ef();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4707,7 +4707,7 @@ namespace kwo170n
 			{
 				result = this.component.Dm(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4720,7 +4720,7 @@ namespace kwo170n
 			{
 				this.component.El();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4733,7 +4733,7 @@ namespace kwo170n
 			{
 				result = this.component.AF(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4746,7 +4746,7 @@ namespace kwo170n
 			{
 				this.component.EK();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4758,7 +4758,7 @@ namespace kwo170n
 			{
 				this.component.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4770,7 +4770,7 @@ namespace kwo170n
 			{
 				this.component.B(b, f);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4782,7 +4782,7 @@ namespace kwo170n
 			{
 				this.component.DS(headerValue);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4794,7 +4794,7 @@ namespace kwo170n
 			{
 				this.component.Dv(reference);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4806,7 +4806,7 @@ namespace kwo170n
 			{
 				this.component.Dz(v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4818,7 +4818,7 @@ namespace kwo170n
 			{
 				this.component.EE();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -4830,7 +4830,7 @@ namespace kwo170n
 			{
 				this.component.yx(id, v);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

@@ -26,7 +26,7 @@ namespace kwo170n {
                 component.O("");
                 component.K("");
                 component.de((int)60);
-            } catch (RjR) {
+            } catch (CodedException) {
             }
         }
         public FaO() : this((FaQ)null) {
@@ -46,7 +46,7 @@ namespace kwo170n {
         public void g (string b) {
             try {
                 component.T(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -56,7 +56,7 @@ namespace kwo170n {
         public void S (string b) {
             try {
                 component.B(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -66,7 +66,7 @@ namespace kwo170n {
         public void v (string b) {
             try {
                 component.L(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -76,7 +76,7 @@ namespace kwo170n {
         public void L (string b) {
             try {
                 component.u(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -101,22 +101,22 @@ namespace kwo170n {
                     case 5:
                         return "JWT";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void H (int b) {
             try {
                 component.v(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void T (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 477, '\u01E0');
                 if (text != null) {
                     if (FOS.hQ == null) {
@@ -166,8 +166,8 @@ namespace kwo170n {
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -177,7 +177,7 @@ namespace kwo170n {
         public void w (string b) {
             try {
                 component.J(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -187,7 +187,7 @@ namespace kwo170n {
         public void a (bool b) {
             try {
                 component.Ft(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -218,7 +218,7 @@ namespace kwo170n {
         public void P (int b, string c) {
             try {
                 ((RHS)MM.E(component.El(), b, (int)32, (int)46)).H(c);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -234,21 +234,21 @@ namespace kwo170n {
         public void T (int b, string c) {
             try {
                 ((RHS)MM.E(component.El(), b, (int)554, (int)548)).O(c);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Z () {
             try {
                 component.Fe(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void jL () {
             try {
                 component.Fe(new RLg());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -258,7 +258,7 @@ namespace kwo170n {
         public void Z (bool b) {
             try {
                 component.mN().w(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -279,22 +279,22 @@ namespace kwo170n {
                     case 3:
                         return "SOCKS5";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void nE (int b) {
             try {
                 component.mN().v(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void ng (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 882, '\u034F');
                 if (text != null) {
                     if (FRC.F((string)text, "NONE", (int)438, (int)399)) {
@@ -314,8 +314,8 @@ namespace kwo170n {
                         return;
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -325,7 +325,7 @@ namespace kwo170n {
         public void nS (string b) {
             try {
                 component.mN().u(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -335,7 +335,7 @@ namespace kwo170n {
         public void nv (string b) {
             try {
                 component.mN().X(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -345,7 +345,7 @@ namespace kwo170n {
         public void nL (int b) {
             try {
                 component.mN().S(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -355,7 +355,7 @@ namespace kwo170n {
         public void nH (string b) {
             try {
                 component.mN().g(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -374,22 +374,22 @@ namespace kwo170n {
                     case 2:
                         return "SAME_SCHEME";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void nT (int b) {
             try {
                 component.pJ(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void nw (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 556, '\u0211');
                 if (text is string) {
                     if (FRC.F((string)text, "NEVER", (int)190, (int)135)) {
@@ -405,8 +405,8 @@ namespace kwo170n {
                         return;
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -419,7 +419,7 @@ namespace kwo170n {
         public void na (string b) {
             try {
                 component.dn(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -429,7 +429,7 @@ namespace kwo170n {
         public void nQ (string b) {
             try {
                 component.pm(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -454,7 +454,7 @@ namespace kwo170n {
         public void D (int b, string c) {
             try {
                 ((RTv)MM.E(component.O(), b, (int)236, (int)226)).u(c);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -464,35 +464,35 @@ namespace kwo170n {
         public void L (int b, string c) {
             try {
                 ((RTv)MM.E(component.O(), b, (int)687, (int)673)).E(c);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Iu () {
             try {
                 component.bJ(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ia () {
             try {
                 component.bJ(new RjL());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void K (string b, int c) {
             try {
                 component.bJ(new RjL(b, c));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void T (string b, int c, string l, string n) {
             try {
                 component.bJ(new RjL(b, c, l, n));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -517,22 +517,22 @@ namespace kwo170n {
                     case 5:
                         return "NEGOTIATE";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void nC (int b) {
             try {
                 component.KK().B(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void ni (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 763, '\u02C6');
                 if (text is string) {
                     if (FOS.hP == null) {
@@ -582,8 +582,8 @@ namespace kwo170n {
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -593,7 +593,7 @@ namespace kwo170n {
         public void nu (bool b) {
             try {
                 component.KK().K(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -603,7 +603,7 @@ namespace kwo170n {
         public void nZ (string b) {
             try {
                 component.KK().u(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -613,7 +613,7 @@ namespace kwo170n {
         public void Ek (int b) {
             try {
                 component.KK().v(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -623,7 +623,7 @@ namespace kwo170n {
         public void En (string b) {
             try {
                 component.KK().J(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -644,22 +644,22 @@ namespace kwo170n {
                     case 3:
                         return "TUNNEL";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EE (int b) {
             try {
                 component.KK().N(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void ER (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 928, '\u039D');
                 if (text is string) {
                     if (FRC.F((string)text, "AUTOMATIC", (int)190, (int)135)) {
@@ -679,8 +679,8 @@ namespace kwo170n {
                         return;
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -690,7 +690,7 @@ namespace kwo170n {
         public void EF (string b) {
             try {
                 component.KK().C(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -700,7 +700,7 @@ namespace kwo170n {
         public void Eg (string b) {
             try {
                 component.N(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -710,7 +710,7 @@ namespace kwo170n {
         public void Ed (string b) {
             try {
                 component.C(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -720,7 +720,7 @@ namespace kwo170n {
         public void ES (string b) {
             try {
                 component.O(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -730,112 +730,112 @@ namespace kwo170n {
         public void Ev (string b) {
             try {
                 component.K(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void pO () {
             try {
                 component.YN(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void pm () {
             try {
                 component.YN(new RSS());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EL (bool b) {
             try {
                 component.YN(new RSS(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EH (string b) {
             try {
                 component.YN(new RSS(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void r (string b, bool c) {
             try {
                 component.YN(new RSS(b, c));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ep (byte[] b) {
             try {
                 component.YN(new RSS((byte[])(b != null ? b.Clone() : null)));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void y (byte[] b, bool c) {
             try {
                 component.YN(new RSS((byte[])(b != null ? b.Clone() : null), c));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void B (int b, string c, string l, string n) {
             try {
                 component.YN(new RSS(b, c, l, n));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void a (int b, string c, string l, string n, bool q) {
             try {
                 component.YN(new RSS(b, c, l, n, q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void L (int b, string c, string l, byte[] n) {
             try {
                 component.YN(new RSS(b, c, l, (byte[])(n != null ? n.Clone() : null)));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void L (int b, string c, string l, byte[] n, bool q) {
             try {
                 component.YN(new RSS(b, c, l, (byte[])(n != null ? n.Clone() : null), q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void u (int b, byte[] c, string l, string n) {
             try {
                 component.YN(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, n));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void i (int b, byte[] c, string l, string n, bool q) {
             try {
                 component.YN(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, n, q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void v (int b, byte[] c, string l, byte[] n) {
             try {
                 component.YN(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, (byte[])(n != null ? n.Clone() : null)));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void f (int b, byte[] c, string l, byte[] n, bool q) {
             try {
                 component.YN(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, (byte[])(n != null ? n.Clone() : null), q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -848,21 +848,21 @@ namespace kwo170n {
         public void ET (byte[] b) {
             try {
                 component.mT().a((byte[])(b != null ? b.Clone() : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void r (byte[] b, int c, int l) {
             try {
                 component.mT().a(Rjk.S(b, (int)c, (int)l));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ej (string b) {
             try {
                 component.mT().a(Rjk.HP(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -875,7 +875,7 @@ namespace kwo170n {
         public void Ew (string b) {
             try {
                 component.mT().r(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -903,7 +903,7 @@ namespace kwo170n {
         public void EY (string b) {
             try {
                 component.mT().L(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -922,21 +922,21 @@ namespace kwo170n {
         public void Ea (byte[] b) {
             try {
                 component.mT().O((byte[])(b != null ? b.Clone() : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void C (byte[] b, int c, int l) {
             try {
                 component.mT().O(Rjk.S(b, (int)c, (int)l));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EQ (string b) {
             try {
                 component.mT().O(Rjk.HP(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -946,7 +946,7 @@ namespace kwo170n {
         public void EB (string b) {
             try {
                 component.mT().g(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -995,22 +995,22 @@ namespace kwo170n {
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EO (int b) {
             try {
                 component.mT().H(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EX (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 806, '\u031B');
                 if (text is string) {
                     if (FOS.hl == null) {
@@ -1132,8 +1132,8 @@ namespace kwo170n {
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1143,7 +1143,7 @@ namespace kwo170n {
         public void EM (string b) {
             try {
                 component.mT().J(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1165,7 +1165,7 @@ namespace kwo170n {
         public void EC (string b) {
             try {
                 component.mT().Z(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1175,7 +1175,7 @@ namespace kwo170n {
         public void Ei (int b) {
             try {
                 component.mT().HK(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1185,105 +1185,105 @@ namespace kwo170n {
         public void GZ () {
             try {
                 component.dW(null);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void VL () {
             try {
                 component.dW(new RSS());
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Eu (bool b) {
             try {
                 component.dW(new RSS(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EZ (string b) {
             try {
                 component.dW(new RSS(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void X (string b, bool c) {
             try {
                 component.dW(new RSS(b, c));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void RE (byte[] b) {
             try {
                 component.dW(new RSS((byte[])(b != null ? b.Clone() : null)));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void J (byte[] b, bool c) {
             try {
                 component.dW(new RSS((byte[])(b != null ? b.Clone() : null), c));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void J (int b, string c, string l, string n) {
             try {
                 component.dW(new RSS(b, c, l, n));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void v (int b, string c, string l, string n, bool q) {
             try {
                 component.dW(new RSS(b, c, l, n, q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void N (int b, string c, string l, byte[] n) {
             try {
                 component.dW(new RSS(b, c, l, (byte[])(n != null ? n.Clone() : null)));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void y (int b, string c, string l, byte[] n, bool q) {
             try {
                 component.dW(new RSS(b, c, l, (byte[])(n != null ? n.Clone() : null), q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void C (int b, byte[] c, string l, string n) {
             try {
                 component.dW(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, n));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void P (int b, byte[] c, string l, string n, bool q) {
             try {
                 component.dW(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, n, q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void O (int b, byte[] c, string l, byte[] n) {
             try {
                 component.dW(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, (byte[])(n != null ? n.Clone() : null)));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void r (int b, byte[] c, string l, byte[] n, bool q) {
             try {
                 component.dW(new RSS(b, (byte[])(c != null ? c.Clone() : null), l, (byte[])(n != null ? n.Clone() : null), q));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1296,21 +1296,21 @@ namespace kwo170n {
         public void Rg (byte[] b) {
             try {
                 component.bW().a((byte[])(b != null ? b.Clone() : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void H (byte[] b, int c, int l) {
             try {
                 component.bW().a(Rjk.S(b, (int)c, (int)l));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void RS (string b) {
             try {
                 component.bW().a(Rjk.HP(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1323,7 +1323,7 @@ namespace kwo170n {
         public void Rv (string b) {
             try {
                 component.bW().r(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1351,7 +1351,7 @@ namespace kwo170n {
         public void RL (string b) {
             try {
                 component.bW().L(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1370,21 +1370,21 @@ namespace kwo170n {
         public void RH (byte[] b) {
             try {
                 component.bW().O((byte[])(b != null ? b.Clone() : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void J (byte[] b, int c, int l) {
             try {
                 component.bW().O(Rjk.S(b, (int)c, (int)l));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void RT (string b) {
             try {
                 component.bW().O(Rjk.HP(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1394,7 +1394,7 @@ namespace kwo170n {
         public void Rw (string b) {
             try {
                 component.bW().g(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1443,22 +1443,22 @@ namespace kwo170n {
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ra (int b) {
             try {
                 component.bW().H(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void RQ (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 977, '\u03EC');
                 if (text is string) {
                     if (FOS.hK == null) {
@@ -1580,8 +1580,8 @@ namespace kwo170n {
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1591,7 +1591,7 @@ namespace kwo170n {
         public void RB (string b) {
             try {
                 component.bW().J(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1613,7 +1613,7 @@ namespace kwo170n {
         public void RO (string b) {
             try {
                 component.bW().Z(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1623,7 +1623,7 @@ namespace kwo170n {
         public void RX (int b) {
             try {
                 component.bW().HK(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1639,21 +1639,21 @@ namespace kwo170n {
         public void RC (byte[] b) {
             try {
                 component.mj().a((byte[])(b != null ? b.Clone() : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void f (byte[] b, int c, int l) {
             try {
                 component.mj().a(Rjk.S(b, (int)c, (int)l));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ri (string b) {
             try {
                 component.mj().a(Rjk.HP(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1666,7 +1666,7 @@ namespace kwo170n {
         public void Ru (string b) {
             try {
                 component.mj().r(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1694,7 +1694,7 @@ namespace kwo170n {
         public void RZ (string b) {
             try {
                 component.mj().L(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1713,21 +1713,21 @@ namespace kwo170n {
         public void FE (byte[] b) {
             try {
                 component.mj().O((byte[])(b != null ? b.Clone() : null));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Q (byte[] b, int c, int l) {
             try {
                 component.mj().O(Rjk.S(b, (int)c, (int)l));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Fg (string b) {
             try {
                 component.mj().O(Rjk.HP(b));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1737,7 +1737,7 @@ namespace kwo170n {
         public void FS (string b) {
             try {
                 component.mj().g(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1786,22 +1786,22 @@ namespace kwo170n {
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Fv (int b) {
             try {
                 component.mj().H(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void FL (string b) {
             try {
-                if (b == null) throw new RjR("The Enum string value can't be null.");
+                if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 295, '\u011A');
                 if (text is string) {
                     if (FOS.hZ == null) {
@@ -1923,8 +1923,8 @@ namespace kwo170n {
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1934,7 +1934,7 @@ namespace kwo170n {
         public void FH (string b) {
             try {
                 component.mj().J(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1956,7 +1956,7 @@ namespace kwo170n {
         public void FT (string b) {
             try {
                 component.mj().Z(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1966,7 +1966,7 @@ namespace kwo170n {
         public void Fw (int b) {
             try {
                 component.mj().HK(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1979,7 +1979,7 @@ namespace kwo170n {
         public void Fa (int b) {
             try {
                 component.de(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
@@ -1992,70 +1992,70 @@ namespace kwo170n {
         public void Z (string b, string c) {
             try {
                 component.v(b, c);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void wF (string b, string c) {
             try {
                 component.N(b, c);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public string FQ (string b) {
             try {
                 return (string)((Rdd)component).m(b);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void YE () {
             try {
                 component.tP();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public string YO () {
             try {
                 return (string)component.xJ();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public string Ym () {
             try {
                 return (string)component.xw();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void YD () {
             try {
                 component.bx();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Yw () {
             try {
                 component.bp();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void YZ () {
             try {
                 component.xZ();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void cL () {
             try {
                 component.qK();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }

@@ -51,7 +51,7 @@ namespace kwo170n
                 this.component.K.de(60);
                 this.component.K.Z("");
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -104,7 +104,7 @@ namespace kwo170n
             {
                 this.component.K.lK(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -191,9 +191,9 @@ namespace kwo170n
             {
                 this.component.K.lu(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -208,7 +208,7 @@ namespace kwo170n
             {
                 this.component.K.lE(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -225,7 +225,7 @@ namespace kwo170n
             {
                 this.component.K.lw(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -242,9 +242,9 @@ namespace kwo170n
             {
                 this.component.K.la(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -259,9 +259,9 @@ namespace kwo170n
             {
                 this.component.K.L(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -276,9 +276,9 @@ namespace kwo170n
             {
                 this.component.K.lZ(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -288,9 +288,9 @@ namespace kwo170n
             {
                 this.component.K.Kt(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -306,9 +306,9 @@ namespace kwo170n
             {
                 this.component.K.Ft(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -323,9 +323,9 @@ namespace kwo170n
             {
                 this.component.K.Kl(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -340,9 +340,9 @@ namespace kwo170n
             {
                 this.component.K.Kf(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -352,9 +352,9 @@ namespace kwo170n
             {
                 this.component.K.Fe(null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -364,9 +364,9 @@ namespace kwo170n
             {
                 this.component.K.Fe(new RLg());
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -386,9 +386,9 @@ namespace kwo170n
             {
                 this.component.K.mN().w(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -422,10 +422,10 @@ namespace kwo170n
                         return "SOCKS5";
                 }
                 // The error is thrown inside the try, so the catch below wraps it. Callers always
-                // see FpB, never RjR.
-                throw new RjR("The Enum value '" + num + "' is invalid.");
+                // see FpB, never CodedException.
+                throw new CodedException("The Enum value '" + num + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -437,9 +437,9 @@ namespace kwo170n
             {
                 this.component.K.mN().v(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -452,14 +452,14 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // The raw value passes through the helper before matching. A null result is
                 // reported with the caller's original text, not the transformed one.
                 IComparable<string> comparable = EdE.F<string>(value, 920, 'Υ');
                 if ((string)comparable == null)
                 {
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
                 // Names are tried in code order 0 to 3. Only an exact match through the helper
                 // compare selects a code, and anything else falls to the final throw.
@@ -481,12 +481,12 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -501,9 +501,9 @@ namespace kwo170n
             {
                 this.component.K.mN().u(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -518,9 +518,9 @@ namespace kwo170n
             {
                 this.component.K.mN().X(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -536,9 +536,9 @@ namespace kwo170n
             {
                 this.component.K.mN().S(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -553,9 +553,9 @@ namespace kwo170n
             {
                 this.component.K.mN().g(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -626,9 +626,9 @@ namespace kwo170n
             {
                 this.component.K.T(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -643,9 +643,9 @@ namespace kwo170n
             {
                 this.component.K.dn(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -661,9 +661,9 @@ namespace kwo170n
             {
                 this.component.K.KR(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -678,9 +678,9 @@ namespace kwo170n
             {
                 this.component.K.lv(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -696,9 +696,9 @@ namespace kwo170n
             {
                 this.component.K.a(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -713,9 +713,9 @@ namespace kwo170n
             {
                 this.component.K.J(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -730,9 +730,9 @@ namespace kwo170n
             {
                 this.component.K.lQ(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -747,9 +747,9 @@ namespace kwo170n
             {
                 this.component.K.lg(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -764,9 +764,9 @@ namespace kwo170n
             {
                 this.component.K.KK(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -795,9 +795,9 @@ namespace kwo170n
             {
                 ((RLj) MM.E<ArrayList>(this.component.K.xQ(), index, 0x2d7, 0x2d9)).T(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -812,9 +812,9 @@ namespace kwo170n
             {
                 ((RLj) MM.E<ArrayList>(this.component.K.xQ(), index, 0x83, 0x8d)).f(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -829,9 +829,9 @@ namespace kwo170n
             {
                 this.component.K.lf(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -846,9 +846,9 @@ namespace kwo170n
             {
                 this.component.K.KI(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -863,9 +863,9 @@ namespace kwo170n
             {
                 this.component.K.Kb(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -880,9 +880,9 @@ namespace kwo170n
             {
                 this.component.K.Kh(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -896,9 +896,9 @@ namespace kwo170n
             {
                 this.component.K.YN(null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -908,9 +908,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS());
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -920,9 +920,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -932,9 +932,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(store));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -944,9 +944,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(store, flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -958,9 +958,9 @@ namespace kwo170n
                 // buffer do not reach the client. A null array is passed on as null.
                 this.component.K.YN(new RSS(((store != null) ? ((byte[]) store.Clone()) : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -970,9 +970,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(((store != null) ? ((byte[]) store.Clone()) : null), flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -985,9 +985,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, store, password, subject));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -997,9 +997,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, store, password, subject, flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1009,9 +1009,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, store, password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1021,9 +1021,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, store, password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null), flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1033,9 +1033,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, subject));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1045,9 +1045,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, subject, flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1057,9 +1057,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1069,9 +1069,9 @@ namespace kwo170n
             {
                 this.component.K.YN(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null), flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1098,9 +1098,9 @@ namespace kwo170n
             {
                 this.component.K.mT().a((value != null) ? ((byte[]) value.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1110,9 +1110,9 @@ namespace kwo170n
             {
                 this.component.K.mT().a(Rjk.S(data, offset, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1122,9 +1122,9 @@ namespace kwo170n
             {
                 this.component.K.mT().a(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1144,9 +1144,9 @@ namespace kwo170n
             {
                 this.component.K.mT().r(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1192,9 +1192,9 @@ namespace kwo170n
             {
                 this.component.K.mT().L(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1225,9 +1225,9 @@ namespace kwo170n
             {
                 this.component.K.mT().O((value != null) ? ((byte[]) value.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1237,9 +1237,9 @@ namespace kwo170n
             {
                 this.component.K.mT().O(Rjk.S(data, offset, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1249,9 +1249,9 @@ namespace kwo170n
             {
                 this.component.K.mT().O(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1266,9 +1266,9 @@ namespace kwo170n
             {
                 this.component.K.mT().g(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1344,9 +1344,9 @@ namespace kwo170n
                     case 0x11:
                         return "XMLBLOB";
                 }
-                throw new RjR("The Enum value '" + num2 + "' is invalid.");
+                throw new CodedException("The Enum value '" + num2 + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -1358,9 +1358,9 @@ namespace kwo170n
             {
                 this.component.K.mT().H(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1374,7 +1374,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 ICloneable cloneable = EdE.F<string>(value, 0x2f7, 'ˊ');
                 // Parsing only goes on when the helper gives back a string. Any other result falls
@@ -1490,11 +1490,11 @@ namespace kwo170n
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1509,9 +1509,9 @@ namespace kwo170n
             {
                 this.component.K.mT().J(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1546,9 +1546,9 @@ namespace kwo170n
             {
                 this.component.K.mT().Z(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1564,9 +1564,9 @@ namespace kwo170n
             {
                 this.component.K.mT().HK(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1584,9 +1584,9 @@ namespace kwo170n
             {
                 this.component.K.dW(null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1596,9 +1596,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS());
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1608,9 +1608,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1620,9 +1620,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(store));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1632,9 +1632,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(store, flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1644,9 +1644,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(((store != null) ? ((byte[]) store.Clone()) : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1656,9 +1656,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(((store != null) ? ((byte[]) store.Clone()) : null), flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1668,9 +1668,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, store, password, subject));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1680,9 +1680,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, store, password, subject, flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1692,9 +1692,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, store, password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1704,9 +1704,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, store, password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null), flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1716,9 +1716,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, subject));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1728,9 +1728,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, subject, flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1740,9 +1740,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1752,9 +1752,9 @@ namespace kwo170n
             {
                 this.component.K.dW(new RSS(storeType, ((store != null) ? ((byte[]) store.Clone()) : null), password, ((encoded != null) ? ((byte[]) encoded.Clone()) : null), flag));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1774,9 +1774,9 @@ namespace kwo170n
             {
                 this.component.K.bW().a((value != null) ? ((byte[]) value.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1786,9 +1786,9 @@ namespace kwo170n
             {
                 this.component.K.bW().a(Rjk.S(data, offset, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1798,9 +1798,9 @@ namespace kwo170n
             {
                 this.component.K.bW().a(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1820,9 +1820,9 @@ namespace kwo170n
             {
                 this.component.K.bW().r(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1868,9 +1868,9 @@ namespace kwo170n
             {
                 this.component.K.bW().L(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1901,9 +1901,9 @@ namespace kwo170n
             {
                 this.component.K.bW().O((value != null) ? ((byte[]) value.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1913,9 +1913,9 @@ namespace kwo170n
             {
                 this.component.K.bW().O(Rjk.S(data, offset, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1925,9 +1925,9 @@ namespace kwo170n
             {
                 this.component.K.bW().O(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -1942,9 +1942,9 @@ namespace kwo170n
             {
                 this.component.K.bW().g(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2019,11 +2019,11 @@ namespace kwo170n
                     case 0x11:
                         return "XMLBLOB";
                 }
-                throw new RjR("The Enum value '" + num2 + "' is invalid.");
+                throw new CodedException("The Enum value '" + num2 + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2033,9 +2033,9 @@ namespace kwo170n
             {
                 this.component.K.bW().H(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2045,7 +2045,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 IConvertible convertible = EdE.F<string>(value, 0x18c, 'Ʊ');
                 // Same null-or-string guard as the first certificate store parser. A non-string
@@ -2156,11 +2156,11 @@ namespace kwo170n
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2175,9 +2175,9 @@ namespace kwo170n
             {
                 this.component.K.bW().J(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2212,9 +2212,9 @@ namespace kwo170n
             {
                 this.component.K.bW().Z(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2230,9 +2230,9 @@ namespace kwo170n
             {
                 this.component.K.bW().HK(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2253,9 +2253,9 @@ namespace kwo170n
             {
                 this.component.K.YD(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2275,9 +2275,9 @@ namespace kwo170n
             {
                 this.component.K.mj().a((value != null) ? ((byte[]) value.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2287,9 +2287,9 @@ namespace kwo170n
             {
                 this.component.K.mj().a(Rjk.S(data, offset, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2299,9 +2299,9 @@ namespace kwo170n
             {
                 this.component.K.mj().a(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2321,9 +2321,9 @@ namespace kwo170n
             {
                 this.component.K.mj().r(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2369,9 +2369,9 @@ namespace kwo170n
             {
                 this.component.K.mj().L(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2402,9 +2402,9 @@ namespace kwo170n
             {
                 this.component.K.mj().O((value != null) ? ((byte[]) value.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2414,9 +2414,9 @@ namespace kwo170n
             {
                 this.component.K.mj().O(Rjk.S(data, offset, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2426,9 +2426,9 @@ namespace kwo170n
             {
                 this.component.K.mj().O(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2443,9 +2443,9 @@ namespace kwo170n
             {
                 this.component.K.mj().g(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2520,9 +2520,9 @@ namespace kwo170n
                     case 0x11:
                         return "XMLBLOB";
                 }
-                throw new RjR("The Enum value '" + num2 + "' is invalid.");
+                throw new CodedException("The Enum value '" + num2 + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -2534,9 +2534,9 @@ namespace kwo170n
             {
                 this.component.K.mj().H(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2546,7 +2546,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 IEnumerable enumerable = EdE.F<string>(value, 0x361, '͜');
                 // Third copy of the lazy name table. This one serves the store set through nm.
@@ -2654,11 +2654,11 @@ namespace kwo170n
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2673,9 +2673,9 @@ namespace kwo170n
             {
                 this.component.K.mj().J(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2710,9 +2710,9 @@ namespace kwo170n
             {
                 this.component.K.mj().Z(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2728,9 +2728,9 @@ namespace kwo170n
             {
                 this.component.K.mj().HK(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2768,11 +2768,11 @@ namespace kwo170n
                     case 3:
                         return "NONE";
                 }
-                throw new RjR("The Enum value '" + num2 + "' is invalid.");
+                throw new CodedException("The Enum value '" + num2 + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2782,9 +2782,9 @@ namespace kwo170n
             {
                 this.component.K.YX(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2794,14 +2794,14 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 ICloneable cloneable = EdE.F<string>(value, 0x30d, '̰');
                 // The mode name must come back from the helper as a string. Otherwise the original
                 // value is reported as invalid.
                 if (!(cloneable is string))
                 {
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
                 // Maps AUTOMATIC, IMPLICIT, EXPLICIT and NONE to codes 0 to 3. These are the same
                 // codes hw maps back to names.
@@ -2823,12 +2823,12 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2846,9 +2846,9 @@ namespace kwo170n
             {
                 this.component.K.de(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2863,9 +2863,9 @@ namespace kwo170n
             {
                 this.component.K.Z(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2879,7 +2879,7 @@ namespace kwo170n
             {
                 return (string)((Rdd)this.component.K).m(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpB(exception);
             }
@@ -2891,9 +2891,9 @@ namespace kwo170n
             {
                 this.component.K.u();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2903,9 +2903,9 @@ namespace kwo170n
             {
                 this.component.K.L();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2915,9 +2915,9 @@ namespace kwo170n
             {
                 ((RdS)this.component.K).tP();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2927,9 +2927,9 @@ namespace kwo170n
             {
                 this.component.K.i();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2939,9 +2939,9 @@ namespace kwo170n
             {
                 this.component.K.r();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2951,9 +2951,9 @@ namespace kwo170n
             {
                 this.component.K.Q();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2963,9 +2963,9 @@ namespace kwo170n
             {
                 this.component.K.y();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2975,9 +2975,9 @@ namespace kwo170n
             {
                 this.component.K.f();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2987,9 +2987,9 @@ namespace kwo170n
             {
                 this.component.K.bx();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -2999,9 +2999,9 @@ namespace kwo170n
             {
                 this.component.K.H();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -3011,9 +3011,9 @@ namespace kwo170n
             {
                 this.component.K.E();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -3023,9 +3023,9 @@ namespace kwo170n
             {
                 return (string)this.component.K.f(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -3035,9 +3035,9 @@ namespace kwo170n
             {
                 this.component.K.a();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -3047,9 +3047,9 @@ namespace kwo170n
             {
                 this.component.K.bp();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
@@ -3059,15 +3059,15 @@ namespace kwo170n
             {
                 this.component.K.w();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 
         /// <summary>
         /// The stream must actually be an RdX. Any other Stream fails the cast with an
-        /// InvalidCastException, which the RjR catch does not wrap.
+        /// InvalidCastException, which the CodedException catch does not wrap.
         /// </summary>
         public void qa(System.IO.Stream stream)
         {
@@ -3075,9 +3075,9 @@ namespace kwo170n
             {
                 this.component.K.K((RdX)stream);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new FpB((RjR) exception);
+                throw new FpB((CodedException) exception);
             }
         }
 

@@ -52,7 +52,7 @@ namespace kwo170n
 				this.encoder.vv(false);
 				this.encoder.v(1);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -84,10 +84,10 @@ namespace kwo170n
 			{
 				this.encoder.u(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		/// <summary>
@@ -100,10 +100,10 @@ namespace kwo170n
 			{
 				this.encoder.u(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void w(string text)
@@ -114,10 +114,10 @@ namespace kwo170n
 				// change that setting before passing text.
 				this.encoder.u(Rij.T(text, this.encoder.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public string C()
@@ -131,10 +131,10 @@ namespace kwo170n
 			{
 				this.encoder.w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public byte[] N()
@@ -148,10 +148,10 @@ namespace kwo170n
 			{
 				this.encoder.X(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void N(byte[] data, int offset, int count)
@@ -160,10 +160,10 @@ namespace kwo170n
 			{
 				this.encoder.X(Rjk.S(data, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void i(string text)
@@ -172,10 +172,10 @@ namespace kwo170n
 			{
 				this.encoder.X(Rij.T(text, this.encoder.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public string D()
@@ -189,10 +189,10 @@ namespace kwo170n
 			{
 				this.encoder.Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public int B()
@@ -211,10 +211,10 @@ namespace kwo170n
 			{
 				this.encoder.g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public int f()
@@ -318,13 +318,13 @@ namespace kwo170n
 				default:
 					// Any format outside 0 to 15 is reported as an invalid enum value, wrapped
 					// like every other encoder error.
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", format, "' is invalid.", 'Ç', 151));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", format, "' is invalid.", 'Ç', 151));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void S(int format)
@@ -333,10 +333,10 @@ namespace kwo170n
 			{
 				this.encoder.vp(format);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		/// <summary>
@@ -349,7 +349,7 @@ namespace kwo170n
 				bool notNull = !(name == null);
 				if (!notNull)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// The name is normalized before lookup, and if that does not give a string it is
 				// treated as unknown.
@@ -442,12 +442,12 @@ namespace kwo170n
 				}
 				// The error message quotes the name as the caller gave it, not the normalized
 				// form.
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", name, "' is invalid.", '͟', 873));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", name, "' is invalid.", '͟', 873));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public string E()
@@ -461,10 +461,10 @@ namespace kwo170n
 			{
 				this.encoder.vt(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public bool a()
@@ -478,10 +478,10 @@ namespace kwo170n
 			{
 				this.encoder.vv(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public int Q()
@@ -495,10 +495,10 @@ namespace kwo170n
 			{
 				this.encoder.v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public string J(string name)
@@ -511,10 +511,10 @@ namespace kwo170n
 				// as a string.
 				result = ((Rdd) this.encoder).m(name);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 			return (string) result;
 		}
@@ -524,10 +524,10 @@ namespace kwo170n
 			{
 				this.encoder.g();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void lC()
@@ -536,10 +536,10 @@ namespace kwo170n
 			{
 				this.encoder.J();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void lN()
@@ -548,10 +548,10 @@ namespace kwo170n
 			{
 				this.encoder.H();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void lD()
@@ -560,10 +560,10 @@ namespace kwo170n
 			{
 				this.encoder.O();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void B(global::System.IO.Stream stream)
@@ -574,10 +574,10 @@ namespace kwo170n
 				// is not wrapped as FpB.
 				this.encoder.E((RdX) stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		public void Z(global::System.IO.Stream stream)
@@ -586,10 +586,10 @@ namespace kwo170n
 			{
 				this.encoder.vR((RdX) stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				Exception error = ex;
-				throw new FpB((RjR) error);
+				throw new FpB((CodedException) error);
 			}
 		}
 		/// <summary>

@@ -7,7 +7,7 @@ using Microsoft.VisualBasic.CompilerServices;
 namespace kwo170n
 {
 	/// <summary>
-	/// Thin wrapper around one RpH instance. Setters and operations turn an RjR into an FpB that
+	/// Thin wrapper around one RpH instance. Setters and operations turn an CodedException into an FpB that
 	/// wraps the original, so callers only see FpB from these members. Plain getters have no try
 	/// block, so whatever they throw reaches the caller unchanged.
 	/// </summary>
@@ -57,7 +57,7 @@ namespace kwo170n
 			// The listener is stored before RpH is built because RpH gets this object for both
 			// arguments. Any event raised during construction already finds W set.
 			state = new FnH.F();
-			// If the RpH constructor throws RjR, o stays null here and the catch below rethrows
+			// If the RpH constructor throws CodedException, o stays null here and the catch below rethrows
 			// the failure as FpB.
 			state.o = null;
 			state.W = listener;
@@ -80,9 +80,9 @@ namespace kwo170n
 				state.o.YX(3);
 				state.o.de(60);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -121,9 +121,9 @@ namespace kwo170n
 			{
 				state.o.u(flag);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -176,9 +176,9 @@ namespace kwo170n
 			{
 				((RpT)MM.E(state.o.C(), index, 133, 139)).H(attribute);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -195,9 +195,9 @@ namespace kwo170n
 			{
 				((RpT)MM.E(state.o.C(), index, 588, 578)).K(op);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -217,9 +217,9 @@ namespace kwo170n
 				// at call time, so changing that setting changes how existing values read.
 				result = (string)(object)Rij.B(((RpT)MM.E(state.o.C(), index, 890, 884)).v(), state.o.bl());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result;
@@ -231,9 +231,9 @@ namespace kwo170n
 			{
 				((RpT)MM.E(state.o.C(), index, 702, 688)).g(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -244,9 +244,9 @@ namespace kwo170n
 			{
 				((RpT)MM.E(state.o.C(), index, 904, 902)).g(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -257,9 +257,9 @@ namespace kwo170n
 			{
 				((RpT)MM.E(state.o.C(), index, 935, 937)).g(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -272,7 +272,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Turns the numeric login method into its name. Any code other than 0, 1, 2 or 6 raises
-		/// RjR, which reaches the caller as FpB.
+		/// CodedException, which reaches the caller as FpB.
 		/// </summary>
 		public string K()
 		{
@@ -298,15 +298,15 @@ namespace kwo170n
 				{
 					if (num != 6)
 					{
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ͥ', 821));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ͥ', 821));
 					}
 					result = "KERBEROS";
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -318,9 +318,9 @@ namespace kwo170n
 			{
 				state.o.db(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -336,7 +336,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 149, '¨');
 				if (Operators.CompareString(value2, "SIMPLE", TextCompare: false) != 0)
@@ -347,7 +347,7 @@ namespace kwo170n
 						{
 							if (Operators.CompareString(value2, "KERBEROS", TextCompare: false) != 0)
 							{
-								throw new RjR("The Enum string value '" + value + "' is invalid.");
+								throw new CodedException("The Enum string value '" + value + "' is invalid.");
 							}
 							// KERBEROS maps to 6, not 3, to match the jum constant.
 							K(6);
@@ -367,9 +367,9 @@ namespace kwo170n
 					K(0);
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -386,9 +386,9 @@ namespace kwo170n
 			{
 				state.o.Ft(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -405,9 +405,9 @@ namespace kwo170n
 			{
 				state.o.SL(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -424,9 +424,9 @@ namespace kwo170n
 			{
 				state.o.SN(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -439,9 +439,9 @@ namespace kwo170n
 				// are not the same call.
 				state.o.Fe(default(RLg));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -452,9 +452,9 @@ namespace kwo170n
 			{
 				state.o.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -471,9 +471,9 @@ namespace kwo170n
 			{
 				state.o.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -485,7 +485,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Turns the proxy type into its name. Codes outside 0 to 3 raise RjR, which reaches the
+		/// Turns the proxy type into its name. Codes outside 0 to 3 raise CodedException, which reaches the
 		/// caller as FpB.
 		/// </summary>
 		public string Fw()
@@ -512,15 +512,15 @@ namespace kwo170n
 				{
 					if (num != 3)
 					{
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '*', 122));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '*', 122));
 					}
 					result = "SOCKS5";
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -532,9 +532,9 @@ namespace kwo170n
 			{
 				state.o.mN().v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -548,7 +548,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 522, 'ȷ');
 				if (Operators.CompareString(value2, "NONE", TextCompare: false) != 0)
@@ -559,7 +559,7 @@ namespace kwo170n
 						{
 							if (Operators.CompareString(value2, "SOCKS5", TextCompare: false) != 0)
 							{
-								throw new RjR("The Enum string value '" + value + "' is invalid.");
+								throw new CodedException("The Enum string value '" + value + "' is invalid.");
 							}
 							pQ(3);
 						}
@@ -578,9 +578,9 @@ namespace kwo170n
 					pQ(0);
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -597,9 +597,9 @@ namespace kwo170n
 			{
 				state.o.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -616,9 +616,9 @@ namespace kwo170n
 			{
 				state.o.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -635,9 +635,9 @@ namespace kwo170n
 			{
 				state.o.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -654,9 +654,9 @@ namespace kwo170n
 			{
 				state.o.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -679,9 +679,9 @@ namespace kwo170n
 			{
 				state.o.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -698,9 +698,9 @@ namespace kwo170n
 			{
 				state.o.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -717,9 +717,9 @@ namespace kwo170n
 			{
 				state.o.Su(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -736,9 +736,9 @@ namespace kwo170n
 			{
 				state.o.DA(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -755,9 +755,9 @@ namespace kwo170n
 			{
 				state.o.SF(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -799,7 +799,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Turns the code into its name for four values, 0 to 3. Any other value raises RjR, which
+		/// Turns the code into its name for four values, 0 to 3. Any other value raises CodedException, which
 		/// reaches the caller as FpB.
 		/// </summary>
 		public string RN()
@@ -826,15 +826,15 @@ namespace kwo170n
 				{
 					if (num != 3)
 					{
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ˢ', 690));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ˢ', 690));
 					}
 					result = "ALWAYS";
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -846,9 +846,9 @@ namespace kwo170n
 			{
 				state.o.Sb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -863,7 +863,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 180, '\u0089');
 				if (Operators.CompareString(value2, "NEVER", TextCompare: false) != 0)
@@ -874,7 +874,7 @@ namespace kwo170n
 						{
 							if (Operators.CompareString(value2, "ALWAYS", TextCompare: false) != 0)
 							{
-								throw new RjR("The Enum string value '" + value + "' is invalid.");
+								throw new CodedException("The Enum string value '" + value + "' is invalid.");
 							}
 							Qi(3);
 						}
@@ -893,9 +893,9 @@ namespace kwo170n
 					Qi(0);
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -912,9 +912,9 @@ namespace kwo170n
 			{
 				state.o.Sm(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -948,15 +948,15 @@ namespace kwo170n
 				{
 					if (num != 2)
 					{
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŕ', 260));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŕ', 260));
 					}
 					result = "WHOLE_SUBTREE";
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -968,9 +968,9 @@ namespace kwo170n
 			{
 				state.o.Sp(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -984,7 +984,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 292, 'ę');
 				if (Operators.CompareString(value2, "BASE_OBJECT", TextCompare: false) != 0)
@@ -993,7 +993,7 @@ namespace kwo170n
 					{
 						if (Operators.CompareString(value2, "WHOLE_SUBTREE", TextCompare: false) != 0)
 						{
-							throw new RjR("The Enum string value '" + value + "' is invalid.");
+							throw new CodedException("The Enum string value '" + value + "' is invalid.");
 						}
 						Qu(2);
 					}
@@ -1007,9 +1007,9 @@ namespace kwo170n
 					Qu(0);
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1026,9 +1026,9 @@ namespace kwo170n
 			{
 				state.o.SI(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1045,9 +1045,9 @@ namespace kwo170n
 			{
 				state.o.Sz(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1064,9 +1064,9 @@ namespace kwo170n
 			{
 				state.o.DR(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1083,9 +1083,9 @@ namespace kwo170n
 			{
 				state.o.DS(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1102,9 +1102,9 @@ namespace kwo170n
 			{
 				state.o.DD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1120,9 +1120,9 @@ namespace kwo170n
 			{
 				state.o.YN(default(RSS));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1133,9 +1133,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1146,9 +1146,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1159,9 +1159,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1172,9 +1172,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1187,9 +1187,9 @@ namespace kwo170n
 				// bytes afterwards. A null array stays null.
 				state.o.YN(new RSS(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1200,9 +1200,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1213,9 +1213,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, Dn, cookie, atRoot));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1226,9 +1226,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, Dn, cookie, atRoot, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1239,9 +1239,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, Dn, cookie, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1252,9 +1252,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, Dn, cookie, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1265,9 +1265,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, atRoot));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1278,9 +1278,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, atRoot, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1293,9 +1293,9 @@ namespace kwo170n
 				// other being affected.
 				state.o.YN(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, val != null ? (byte[])Utils.CopyArray((Array)val, (Array)new byte[checked(val.Length - 1 + 1)]) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1306,9 +1306,9 @@ namespace kwo170n
 			{
 				state.o.YN(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, val != null ? (byte[])Utils.CopyArray((Array)val, (Array)new byte[checked(val.Length - 1 + 1)]) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1336,9 +1336,9 @@ namespace kwo170n
 			{
 				state.o.mT().a(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1349,9 +1349,9 @@ namespace kwo170n
 			{
 				state.o.mT().a(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1362,9 +1362,9 @@ namespace kwo170n
 			{
 				state.o.mT().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1387,9 +1387,9 @@ namespace kwo170n
 			{
 				state.o.mT().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1442,9 +1442,9 @@ namespace kwo170n
 			{
 				state.o.mT().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1479,9 +1479,9 @@ namespace kwo170n
 			{
 				state.o.mT().O(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1492,9 +1492,9 @@ namespace kwo170n
 			{
 				state.o.mT().O(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1505,9 +1505,9 @@ namespace kwo170n
 			{
 				state.o.mT().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1524,9 +1524,9 @@ namespace kwo170n
 			{
 				state.o.mT().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1606,13 +1606,13 @@ namespace kwo170n
 						result = "XMLBLOB";
 						break;
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˲', 674));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˲', 674));
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -1624,9 +1624,9 @@ namespace kwo170n
 			{
 				state.o.mT().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1637,7 +1637,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 774, '̻');
 				// The name-to-code table is built the first time it is needed and kept in FOS.hx
@@ -1667,7 +1667,7 @@ namespace kwo170n
 					FOS.hx = dictionary;
 				}
 				// Only the 18 names in the table succeed. Anything else, including a name that
-				// differs only in case, raises RjR, which is rethrown as FpB.
+				// differs only in case, raises CodedException, which is rethrown as FpB.
 				if (FOS.hx.TryGetValue(value2, out int value3))
 				{
 					// Every key maps to the same code that is then passed to QV. No default branch
@@ -1732,12 +1732,12 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Ϝ', 1002));
+					throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'Ϝ', 1002));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1754,9 +1754,9 @@ namespace kwo170n
 			{
 				state.o.mT().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1797,9 +1797,9 @@ namespace kwo170n
 			{
 				state.o.mT().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1816,9 +1816,9 @@ namespace kwo170n
 			{
 				state.o.mT().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1838,9 +1838,9 @@ namespace kwo170n
 			{
 				state.o.dW(default(RSS));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1851,9 +1851,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1864,9 +1864,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1877,9 +1877,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1890,9 +1890,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1903,9 +1903,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1916,9 +1916,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1929,9 +1929,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, Dn, cookie, atRoot));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1942,9 +1942,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, Dn, cookie, atRoot, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1955,9 +1955,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, Dn, cookie, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1968,9 +1968,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, Dn, cookie, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1981,9 +1981,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, atRoot));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -1994,9 +1994,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, atRoot, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2007,9 +2007,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, val != null ? (byte[])Utils.CopyArray((Array)val, (Array)new byte[checked(val.Length - 1 + 1)]) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2020,9 +2020,9 @@ namespace kwo170n
 			{
 				state.o.dW(new RSS(scope, bytes != null ? (byte[])Utils.CopyArray((Array)bytes, (Array)new byte[checked(bytes.Length - 1 + 1)]) : null, cookie, val != null ? (byte[])Utils.CopyArray((Array)val, (Array)new byte[checked(val.Length - 1 + 1)]) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2045,9 +2045,9 @@ namespace kwo170n
 			{
 				state.o.bW().a(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2058,9 +2058,9 @@ namespace kwo170n
 			{
 				state.o.bW().a(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2071,9 +2071,9 @@ namespace kwo170n
 			{
 				state.o.bW().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2096,9 +2096,9 @@ namespace kwo170n
 			{
 				state.o.bW().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2151,9 +2151,9 @@ namespace kwo170n
 			{
 				state.o.bW().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2188,9 +2188,9 @@ namespace kwo170n
 			{
 				state.o.bW().O(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2201,9 +2201,9 @@ namespace kwo170n
 			{
 				state.o.bW().O(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2214,9 +2214,9 @@ namespace kwo170n
 			{
 				state.o.bW().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2233,9 +2233,9 @@ namespace kwo170n
 			{
 				state.o.bW().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2311,13 +2311,13 @@ namespace kwo170n
 						result = "XMLBLOB";
 						break;
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ɖ', 518));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ɖ', 518));
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -2329,9 +2329,9 @@ namespace kwo170n
 			{
 				state.o.bW().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2342,7 +2342,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 541, 'Ƞ');
 				// A separate cached table, FOS.hC, is used for this setter. It has the same
@@ -2432,12 +2432,12 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɤ', 594));
+					throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ɤ', 594));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2454,9 +2454,9 @@ namespace kwo170n
 			{
 				state.o.bW().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2497,9 +2497,9 @@ namespace kwo170n
 			{
 				state.o.bW().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2516,9 +2516,9 @@ namespace kwo170n
 			{
 				state.o.bW().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2541,9 +2541,9 @@ namespace kwo170n
 			{
 				state.o.YD(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2566,9 +2566,9 @@ namespace kwo170n
 			{
 				state.o.mj().a(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2579,9 +2579,9 @@ namespace kwo170n
 			{
 				state.o.mj().a(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2592,9 +2592,9 @@ namespace kwo170n
 			{
 				state.o.mj().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2617,9 +2617,9 @@ namespace kwo170n
 			{
 				state.o.mj().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2672,9 +2672,9 @@ namespace kwo170n
 			{
 				state.o.mj().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2709,9 +2709,9 @@ namespace kwo170n
 			{
 				state.o.mj().O(value != null ? (byte[])Utils.CopyArray((Array)value, (Array)new byte[checked(value.Length - 1 + 1)]) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2722,9 +2722,9 @@ namespace kwo170n
 			{
 				state.o.mj().O(Rjk.S(value, start, endpos));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2735,9 +2735,9 @@ namespace kwo170n
 			{
 				state.o.mj().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2754,9 +2754,9 @@ namespace kwo170n
 			{
 				state.o.mj().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2832,13 +2832,13 @@ namespace kwo170n
 						result = "XMLBLOB";
 						break;
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŝ', 268));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŝ', 268));
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -2850,9 +2850,9 @@ namespace kwo170n
 			{
 				state.o.mj().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2863,7 +2863,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 653, 'ʰ');
 				// Third copy of the store-type table, kept in FOS.hg for the mj() object.
@@ -2952,12 +2952,12 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ƨ', 414));
+					throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ƨ', 414));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -2974,9 +2974,9 @@ namespace kwo170n
 			{
 				state.o.mj().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3017,9 +3017,9 @@ namespace kwo170n
 			{
 				state.o.mj().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3036,9 +3036,9 @@ namespace kwo170n
 			{
 				state.o.mj().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3082,15 +3082,15 @@ namespace kwo170n
 				{
 					if (num != 3)
 					{
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u009d', 205));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u009d', 205));
 					}
 					result = "NONE";
 				}
 				result2 = result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result2;
@@ -3102,9 +3102,9 @@ namespace kwo170n
 			{
 				state.o.YX(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3118,7 +3118,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 893, '̀');
 				if (Operators.CompareString(value2, "AUTOMATIC", TextCompare: false) != 0)
@@ -3129,7 +3129,7 @@ namespace kwo170n
 						{
 							if (Operators.CompareString(value2, "NONE", TextCompare: false) != 0)
 							{
-								throw new RjR("The Enum string value '" + value + "' is invalid.");
+								throw new CodedException("The Enum string value '" + value + "' is invalid.");
 							}
 							tQ(3);
 						}
@@ -3148,9 +3148,9 @@ namespace kwo170n
 					tQ(0);
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3168,9 +3168,9 @@ namespace kwo170n
 			{
 				state.o.de(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3181,9 +3181,9 @@ namespace kwo170n
 			{
 				state.o.D(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3194,9 +3194,9 @@ namespace kwo170n
 			{
 				state.o.u();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3207,12 +3207,12 @@ namespace kwo170n
 			try
 			{
 				// The result is cast through object to string; a result that is not a string fails
-				// with InvalidCastException, which is outside the RjR handling.
+				// with InvalidCastException, which is outside the CodedException handling.
 				result = (string)(object)state.o.S(dir);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return result;
@@ -3224,9 +3224,9 @@ namespace kwo170n
 			{
 				state.o.B();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3237,9 +3237,9 @@ namespace kwo170n
 			{
 				state.o.E();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3252,9 +3252,9 @@ namespace kwo170n
 				// Called through the Rdd view of state.o.
 				result = ((Rdd)state.o).m(dn);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 			return (string)result;
@@ -3266,9 +3266,9 @@ namespace kwo170n
 			{
 				state.o.P();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3279,9 +3279,9 @@ namespace kwo170n
 			{
 				state.o.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3292,9 +3292,9 @@ namespace kwo170n
 			{
 				state.o.r(Dn, value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3305,9 +3305,9 @@ namespace kwo170n
 			{
 				state.o.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3318,9 +3318,9 @@ namespace kwo170n
 			{
 				state.o.g();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3331,9 +3331,9 @@ namespace kwo170n
 			{
 				state.o.v(path);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3344,9 +3344,9 @@ namespace kwo170n
 			{
 				state.o.T(path);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3357,9 +3357,9 @@ namespace kwo170n
 			{
 				state.o.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3370,9 +3370,9 @@ namespace kwo170n
 			{
 				state.o.X(path);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}
@@ -3383,9 +3383,9 @@ namespace kwo170n
 			{
 				state.o.i();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				RjR ex2 = ex;
+				CodedException ex2 = ex;
 				throw new FpB(ex2);
 			}
 		}

@@ -357,7 +357,7 @@ using System.Security.Cryptography.X509Certificates;
             if (this.requireEncryption)
             {
                 string text1 = "Encryption was expected, and an unencrypted message was received.";
-                throw new RjR(773, text1);
+                throw new CodedException(773, text1);
             }
         }
         this.Log(t, "\r\n\r\n==Input Content==\r\n");
@@ -428,7 +428,7 @@ using System.Security.Cryptography.X509Certificates;
                 {
                     // Write failures on closing the output surface as error 304 with the IO
                     // message.
-                    throw new RjR(304, RvB.J<string, string, string>("Error writing data (", RjR.T(e, true), ").", '̯', 793));
+                    throw new CodedException(304, RvB.J<string, string, string>("Error writing data (", CodedException.T(e, true), ").", '̯', 793));
                 }
             }
         }
@@ -438,9 +438,9 @@ using System.Security.Cryptography.X509Certificates;
             // Rjk.ca over the message.
             if (Rjk.ca(ex1.Message))
             {
-                throw new RjR(ex1, ex1.ToString());
+                throw new CodedException(ex1, ex1.ToString());
             }
-            throw new RjR(ex1);
+            throw new CodedException(ex1);
         }
     }
     
@@ -524,7 +524,7 @@ using System.Security.Cryptography.X509Certificates;
                 if (this.ggu)
                 {
                     string text1 = "A signature was expected and not provided.";
-                    throw new RjR(773, text1);
+                    throw new CodedException(773, text1);
                 }
             }
         }
@@ -642,7 +642,7 @@ using System.Security.Cryptography.X509Certificates;
         }
         catch (IOException e)
         {
-            throw new RjR(304, "Error writing data (" + RjR.T(e, true) + ").");
+            throw new CodedException(304, "Error writing data (" + CodedException.T(e, true) + ").");
         }
     }
     
@@ -656,7 +656,7 @@ using System.Security.Cryptography.X509Certificates;
             }
             catch (IOException e)
             {
-                throw new RjR(304, RvB.J<string, string, string>("Error writing data (", RjR.T(e, true), ").", 'Ʋ', 388));
+                throw new CodedException(304, RvB.J<string, string, string>("Error writing data (", CodedException.T(e, true), ").", 'Ʋ', 388));
             }
         }
     }
@@ -706,7 +706,7 @@ using System.Security.Cryptography.X509Certificates;
         }
         catch (Exception ex1)
         {
-            throw new RjR(220, FLZ.B<string, string>("Unknown crypto error: ", RjR.P(ex1), '3', 35));
+            throw new CodedException(220, FLZ.B<string, string>("Unknown crypto error: ", CodedException.P(ex1), '3', 35));
         }
     }
     

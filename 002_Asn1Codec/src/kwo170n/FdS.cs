@@ -111,7 +111,7 @@ internal sealed class FdS : RaM
 		}
 		catch (System.Security.Cryptography.CryptographicException ex)
 		{
-			throw new RjR(220, ex.Message);
+			throw new CodedException(220, ex.Message);
 		}
 	}
 
@@ -291,14 +291,14 @@ internal sealed class FdS : RaM
 			{
 				throw;
 			}
-			RjR error = ex as RjR;
+			CodedException error = ex as CodedException;
 			if (error != null && error.T() == 447)
 			{
 				throw new Fda(ex, 447, "Missing data.");
 			}
 			if (error != null && error.T() == 304)
 			{
-				throw new Fda(ex, 304, RjR.P(ex));
+				throw new Fda(ex, 304, CodedException.P(ex));
 			}
 			throw new Fda(ex, 196, "Signature is not a correct PKCS7 signature.");
 		}
@@ -327,12 +327,12 @@ internal sealed class FdS : RaM
 		}
 		catch (Exception ex)
 		{
-			RjR error = ex as RjR;
+			CodedException error = ex as CodedException;
 			if (error != null)
 			{
 				throw new Fda(error, error.T(), error.B());
 			}
-			throw new Fda(ex, 196, RjR.P(ex));
+			throw new Fda(ex, 196, CodedException.P(ex));
 		}
 	}
 
@@ -347,12 +347,12 @@ internal sealed class FdS : RaM
 		}
 		catch (Exception ex)
 		{
-			RjR error = ex as RjR;
+			CodedException error = ex as CodedException;
 			if (error != null)
 			{
 				throw new Fda(error, error.T(), error.B());
 			}
-			throw new Fda(ex, 196, RjR.P(ex));
+			throw new Fda(ex, 196, CodedException.P(ex));
 		}
 		return result;
 	}
@@ -421,7 +421,7 @@ internal sealed class FdS : RaM
 			}
 			else if (pssRequired)
 			{
-				throw new RjR(192, "S/MIME message was not signed with RSASSA-PSS.");
+				throw new CodedException(192, "S/MIME message was not signed with RSASSA-PSS.");
 			}
 			if (!(Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.1", 569, 515) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.4", 812, 790) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.5", 110, 84) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.11", 473, 483) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.12", 966, 1020) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.13", 600, 610) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.14", 165, 159) || isPss))
 			{
@@ -676,12 +676,12 @@ internal sealed class FdS : RaM
 		}
 		catch (Exception ex)
 		{
-			RjR error = ex as RjR;
+			CodedException error = ex as CodedException;
 			if (error != null)
 			{
 				throw new Fda(error, error.T(), error.B());
 			}
-			throw new Fda(ex, 196, RjR.P(ex));
+			throw new Fda(ex, 196, CodedException.P(ex));
 		}
 		return result;
 	}
@@ -829,7 +829,7 @@ internal sealed class FdS : RaM
 		}
 		catch (System.Security.Cryptography.CryptographicException ex)
 		{
-			throw new RjR(ex);
+			throw new CodedException(ex);
 		}
 	}
 
@@ -886,7 +886,7 @@ internal sealed class FdS : RaM
 		}
 		catch (Exception)
 		{
-			throw new RjR(220, "Unable to calculate message digest.");
+			throw new CodedException(220, "Unable to calculate message digest.");
 		}
 	}
 
@@ -902,7 +902,7 @@ internal sealed class FdS : RaM
 		}
 		catch (Exception)
 		{
-			throw new RjR(220, "Unable to calculate message digest.");
+			throw new CodedException(220, "Unable to calculate message digest.");
 		}
 		return EZd.yP(hash);
 	}

@@ -251,7 +251,7 @@ namespace kwo170n
                 flag = base.u();
                 if (!flag)
                 {
-                    throw new RjR(204, "Generating timestamps is not configurable when using the Crypto API.");
+                    throw new CodedException(204, "Generating timestamps is not configurable when using the Crypto API.");
                 }
                 flag = !ab.a();
                 if (!flag)
@@ -576,7 +576,7 @@ namespace kwo170n
                                                                         flag = !base.u();
                                                                         if (!flag)
                                                                         {
-                                                                            throw new RjR(204, "Getting the CSP is not available when not using the Crypto API.");
+                                                                            throw new CodedException(204, "Getting the CSP is not available when not using the Crypto API.");
                                                                         }
                                                                         flag = !ab.a();
                                                                         if (!flag)
@@ -1176,7 +1176,7 @@ namespace kwo170n
         /// <summary>
         /// Hashes ab with the algorithm selected by d: 1 sha1, 2 md5, 3 sha-224, 4 sha-256, 5
         /// sha-384, 6 sha-512. Any other value leaves l unchanged, and a crypto failure is rethrown
-        /// as RjR.
+        /// as CodedException.
         /// </summary>
         protected internal void fz(byte[] ab)
         {
@@ -1236,7 +1236,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -1320,9 +1320,9 @@ namespace kwo170n
                         break;
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
-                // On an RjR failure, streams opened here are closed before rethrowing; streams the
+                // On an CodedException failure, streams opened here are closed before rethrowing; streams the
                 // caller passed in (jgd and h false) are left open for the caller.
                 flag = this.UseAlternateProcessor();
                 if (flag)
@@ -1438,7 +1438,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(220, "Unable to encrypt stream (" + RjR.T(ex, true) + ").");
+                    throw new CodedException(220, "Unable to encrypt stream (" + CodedException.T(ex, true) + ").");
                 }
             }
         }
@@ -1516,7 +1516,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(220, "Unable to encrypt stream (" + RjR.T(ex, true) + ").");
+                    throw new CodedException(220, "Unable to encrypt stream (" + CodedException.T(ex, true) + ").");
                 }
             }
         }
@@ -1601,7 +1601,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(220, "Unable to encrypt stream (" + RjR.T(ex, true) + ").");
+                    throw new CodedException(220, "Unable to encrypt stream (" + CodedException.T(ex, true) + ").");
                 }
             }
         }
@@ -1650,7 +1650,7 @@ namespace kwo170n
                 flag = ((FdR)fdR).vU();
                 if (flag)
                 {
-                    throw new RjR(192, "Unable to decrypt message.");
+                    throw new CodedException(192, "Unable to decrypt message.");
                 }
             }
         }
@@ -1691,20 +1691,20 @@ namespace kwo170n
                 }
                 catch (System.Exception ex)
                 {
-                    flag = ex is RjR;
+                    flag = ex is CodedException;
                     if (flag)
                     {
-                        int num = (ex as RjR).T();
+                        int num = (ex as CodedException).T();
                         flag = num != 201;
                         if (flag)
                         {
                             num = 196;
                         }
                         // Error 201 from verification is passed on with its own code; every other
-                        // RjR code, and every non-RjR exception, becomes 196.
-                        throw new Fda(ex, num, "Unable to verify signature: " + RjR.P(ex));
+                        // CodedException code, and every non-CodedException exception, becomes 196.
+                        throw new Fda(ex, num, "Unable to verify signature: " + CodedException.P(ex));
                     }
-                    throw new Fda(ex, 196, "Unable to verify signature: " + RjR.P(ex));
+                    throw new Fda(ex, 196, "Unable to verify signature: " + CodedException.P(ex));
                 }
             }
         }
@@ -1728,18 +1728,18 @@ namespace kwo170n
             {
                 // Same error code mapping as in BP: 201 is kept, everything else is reported as
                 // 196.
-                bool flag = ex is RjR;
+                bool flag = ex is CodedException;
                 if (flag)
                 {
-                    int num = (ex as RjR).T();
+                    int num = (ex as CodedException).T();
                     flag = num != 201;
                     if (flag)
                     {
                         num = 196;
                     }
-                    throw new Fda(ex, num, "Unable to verify signature: " + RjR.P(ex));
+                    throw new Fda(ex, num, "Unable to verify signature: " + CodedException.P(ex));
                 }
-                throw new Fda(ex, 196, "Unable to verify signature: " + RjR.P(ex));
+                throw new Fda(ex, 196, "Unable to verify signature: " + CodedException.P(ex));
             }
         }
 
@@ -1802,7 +1802,7 @@ namespace kwo170n
                 flag = ((FdR)fdR).vU();
                 if (flag)
                 {
-                    throw new RjR(192, "Unable to decrypt message.");
+                    throw new CodedException(192, "Unable to decrypt message.");
                 }
             }
         }
@@ -1840,7 +1840,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(0, "Error reading data:" + RjR.P(ex));
+                throw new CodedException(0, "Error reading data:" + CodedException.P(ex));
             }
             return result;
         }
@@ -1898,7 +1898,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(0, "Error reading data:" + RjR.P(ex));
+                throw new CodedException(0, "Error reading data:" + CodedException.P(ex));
             }
         }
 
@@ -1956,7 +1956,7 @@ namespace kwo170n
                     }
                     catch (FileNotFoundException ex)
                     {
-                        throw new RjR(ex);
+                        throw new CodedException(ex);
                     }
                 }
                 this.jgd = true;
@@ -1978,7 +1978,7 @@ namespace kwo170n
                     }
                     catch (FileNotFoundException ex2)
                     {
-                        throw new RjR(ex2);
+                        throw new CodedException(ex2);
                     }
                 }
                 this.h = true;
@@ -2043,7 +2043,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(0, "Error writing data (" + RjR.T(ex, true) + ").");
+                throw new CodedException(0, "Error writing data (" + CodedException.T(ex, true) + ").");
             }
         }
 
@@ -2052,7 +2052,7 @@ namespace kwo170n
             bool flag = this.jha == null || !this.jha.Do();
             if (flag)
             {
-                throw new RjR(222, "No digital id was specified.");
+                throw new CodedException(222, "No digital id was specified.");
             }
         }
 
@@ -2101,7 +2101,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(220, "Unable to encrypt stream(" + RjR.T(ex, true) + ").");
+                    throw new CodedException(220, "Unable to encrypt stream(" + CodedException.T(ex, true) + ").");
                 }
             }
             finally
@@ -2192,7 +2192,7 @@ namespace kwo170n
             bool flag2 = num == 0;
             if (flag2)
             {
-                throw new RjR(199, "An encryption certificate was not specified.");
+                throw new CodedException(199, "An encryption certificate was not specified.");
             }
         }
 

@@ -2,9 +2,9 @@ using System;
 
 namespace kwo170n {
     /// <summary>
-    /// Sealed; adds no state or behaviour beyond RjR, only code and message.
+    /// Sealed; adds no state or behaviour beyond CodedException, only code and message.
     /// </summary>
-    internal sealed class FdY : RjR {
+    internal sealed class FdY : CodedException {
         internal FdY(int code, string message) : base(code, message) {
         }
 

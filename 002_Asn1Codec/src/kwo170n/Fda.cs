@@ -1,7 +1,7 @@
 using System;
 
 namespace kwo170n {
-    internal sealed partial class Fda : RjR {
+    internal sealed partial class Fda : CodedException {
         internal Fda(int code, string message) : base(code, message) {
         }
 

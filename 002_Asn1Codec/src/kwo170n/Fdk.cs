@@ -489,7 +489,7 @@ namespace kwo170n
 
         /// <summary>
         /// Hashes data with the algorithm named in settings.U, then signs the digest. Crypto
-        /// failures are rethrown as RjR.
+        /// failures are rethrown as CodedException.
         /// </summary>
         public byte[] gp(byte[] data)
         {
@@ -501,7 +501,7 @@ namespace kwo170n
             }
             catch (CryptographicException exception)
             {
-                throw new RjR(exception);
+                throw new CodedException(exception);
             }
         }
 
@@ -541,7 +541,7 @@ namespace kwo170n
                 return 3;
             }
 
-            throw new RjR(194, "Unrecognized hash algorithm.");
+            throw new CodedException(194, "Unrecognized hash algorithm.");
         }
 
         /// <summary>
@@ -588,14 +588,14 @@ namespace kwo170n
             byte[] seed = Rjk.HH(Fgp.K<object>(this, '̵', 878));
             Rpi hasher = new Rpi(null, new object());
             hasher.u(seed);
-            // RjR from these calls is swallowed, and the boundary is built from whatever state the
+            // CodedException from these calls is swallowed, and the boundary is built from whatever state the
             // hasher holds.
             try
             {
                 hasher.vp(1);
                 hasher.vu(2);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
 

@@ -2,9 +2,9 @@ using System;
 
 namespace kwo170n {
     /// <summary>
-    /// Sealed; adds no state or behaviour beyond RjR, only code and message.
+    /// Sealed; adds no state or behaviour beyond CodedException, only code and message.
     /// </summary>
-    internal sealed class Fdw : RjR {
+    internal sealed class Fdw : CodedException {
         internal Fdw(int code, string message) : base(code, message) {
         }
 

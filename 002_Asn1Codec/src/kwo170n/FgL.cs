@@ -235,7 +235,7 @@ namespace kwo170n
                 Fpd message = new Fpd();
                 message.m(QW(A));
                 message.S(" is not a FIPS compliant algorithm.");
-                throw new RjR(126, message.i());
+                throw new CodedException(126, message.i());
             }
             object hash;
             try
@@ -244,7 +244,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             // If the created object is not a HashAlgorithm, the caller gets null rather than an
             // exception.
@@ -253,7 +253,7 @@ namespace kwo170n
 
         /// <summary>
         /// Makes a copy through the method that belongs to each known hash type. Any failure is
-        /// rethrown as RjR, including the 126 raised here for an unknown type, because that throw
+        /// rethrown as CodedException, including the 126 raised here for an unknown type, because that throw
         /// sits inside this try and is caught and wrapped again.
         /// </summary>
         public static HashAlgorithm J(HashAlgorithm hash)
@@ -284,12 +284,12 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(126, "Cannot create hash algorithm.");
+                    throw new CodedException(126, "Cannot create hash algorithm.");
                 }
             }
             catch (Exception ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             return copy;
         }
@@ -306,7 +306,7 @@ namespace kwo170n
             signature.u(D, d);
             if (A is RkB)
             {
-                throw new RjR(134, "Could not create asymmetric algorithm: \"ElGamal\" signature not supported.");
+                throw new CodedException(134, "Could not create asymmetric algorithm: \"ElGamal\" signature not supported.");
             }
             // A DSA hash shorter than Q cannot be accepted. A longer one is cut to its leftmost
             // Q.Length bytes, and this must happen before the padding below, because the padding
@@ -316,7 +316,7 @@ namespace kwo170n
                 DSAParameters parameters = (DSAParameters)A;
                 if (parameters.Q.Length > hashLength)
                 {
-                    throw new RjR(120, RHa.K<object, object, object>("Incorrect hash size for DSA.  Requires a ", parameters.Q.Length * 8, " bit or larger hash.", '\u03F5', 933));
+                    throw new CodedException(120, RHa.K<object, object, object>("Incorrect hash size for DSA.  Requires a ", parameters.Q.Length * 8, " bit or larger hash.", '\u03F5', 933));
                 }
                 if (parameters.Q.Length < hashLength)
                 {
@@ -352,7 +352,7 @@ namespace kwo170n
         {
             if (key is RkB)
             {
-                throw new RjR(134, "Could not create asymmetric algorithm: \"ElGamal\" signature not supported.");
+                throw new CodedException(134, "Could not create asymmetric algorithm: \"ElGamal\" signature not supported.");
             }
             if (key is DSAParameters)
             {
@@ -363,7 +363,7 @@ namespace kwo170n
                     message.m("Incorrect hash size for DSA.  Requires a ");
                     message.T(parameters.Q.Length * 8);
                     message.S(" bit or larger hash.");
-                    throw new RjR(120, message.i());
+                    throw new CodedException(120, message.i());
                 }
                 if (parameters.Q.Length < hashLength)
                 {
@@ -389,7 +389,7 @@ namespace kwo170n
                 // the hash unchanged. An unknown hash code in the DSA branch still throws from Qy.
                 algorithm = Qt(publicKeyAlgorithm);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
             byte result;
@@ -440,7 +440,7 @@ namespace kwo170n
                 Fpd message = new Fpd();
                 message.m(Qx(algorithm));
                 message.S(" is not a FIPS compliant algorithm.");
-                throw new RjR(125, message.i());
+                throw new CodedException(125, message.i());
             }
             SymmetricAlgorithm cipher;
             try
@@ -453,7 +453,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             return cipher;
         }
@@ -507,7 +507,7 @@ namespace kwo170n
                 // ElGamal is refused in FIPS mode before any key work starts.
                 if (fipsMode)
                 {
-                    throw new RjR(109, "ElGamal is not a FIPS compliant algorithm.");
+                    throw new CodedException(109, "ElGamal is not a FIPS compliant algorithm.");
                 }
                 Rka elGamal = (Rka)EZd.yo("ElGamal");
                 Rku.Y<AsymmetricAlgorithm>(elGamal, W, '\u02C0', '\u0289');
@@ -519,7 +519,7 @@ namespace kwo170n
                 message.m("Unsupported public key algorithm: ");
                 message.T(A);
                 message.S(".");
-                throw new RjR(109, message.i());
+                throw new CodedException(109, message.i());
             }
             return key;
         }
@@ -700,7 +700,7 @@ namespace kwo170n
                 }
                 catch (IOException exception)
                 {
-                    throw new RjR(115, FLZ.B<string, string>("Read key file error: ", RjR.P(exception), '\u0004', 20));
+                    throw new CodedException(115, FLZ.B<string, string>("Read key file error: ", CodedException.P(exception), '\u0004', 20));
                 }
             }
             finally
@@ -1253,7 +1253,7 @@ namespace kwo170n
             {
                 return 11;
             }
-            throw new RjR(126, RvB.J<string, string, string>("Unknown hash: ", A, ".", '\u0303', 821));
+            throw new CodedException(126, RvB.J<string, string, string>("Unknown hash: ", A, ".", '\u0303', 821));
         }
 
         /// <summary>
@@ -1288,7 +1288,7 @@ namespace kwo170n
             {
                 return 0x11;
             }
-            throw new RjR(109, RvB.J<string, string, string>("Unknown public-key algorithm: ", A, ".", '\u00B5', 131));
+            throw new CodedException(109, RvB.J<string, string, string>("Unknown public-key algorithm: ", A, ".", '\u00B5', 131));
         }
 
         /// <summary>
@@ -1340,7 +1340,7 @@ namespace kwo170n
             {
                 return 10;
             }
-            throw new RjR(109, RvB.J<string, string, string>("Unknown symmetric algorithm: ", A, ".", '\u0149', 383));
+            throw new CodedException(109, RvB.J<string, string, string>("Unknown symmetric algorithm: ", A, ".", '\u0149', 383));
         }
 
         /// <summary>
@@ -1456,7 +1456,7 @@ namespace kwo170n
                 case 11:
                     return 0xe0;
             }
-            throw new RjR(126, RvB.J<string, string, string>("Unknown hash: ", QW(A), ".", '\u01F6', 448));
+            throw new CodedException(126, RvB.J<string, string, string>("Unknown hash: ", QW(A), ".", '\u01F6', 448));
         }
 
         public static string QW(int A)
@@ -1541,7 +1541,7 @@ namespace kwo170n
             {
                 return 3;
             }
-            throw new RjR(109, RvB.J<string, string, string>("Unknown compression algorithm: ", A, ".", '\u0167', 337));
+            throw new CodedException(109, RvB.J<string, string, string>("Unknown compression algorithm: ", A, ".", '\u0167', 337));
         }
 
         public static string QB(int algorithm)

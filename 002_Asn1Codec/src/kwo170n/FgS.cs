@@ -95,7 +95,7 @@ namespace kwo170n {
 					FgL.lV(this.m(), 0, header, 0, length);
 				}
 				if (length < prefixLength) {
-					throw new RjR(130, "No enought data.");
+					throw new CodedException(130, "No enought data.");
 				}
 				
 				byte[] output;
@@ -103,7 +103,7 @@ namespace kwo170n {
 				this.state.h.TransformBlock(header, 0, length, output, 0);
 				decryptedHeader.SR(output);
 				if ((decryptedHeader.Sp(prefixLength - 3) != decryptedHeader.Sp(prefixLength - 1)) || (decryptedHeader.Sp(prefixLength - 4) != decryptedHeader.Sp(prefixLength - 2))) {
-					throw new RjR(130, "The key is invalid.");
+					throw new CodedException(130, "The key is invalid.");
 				}
 				this.A = FgL.B(2);
 				// The hash covers the whole block+2 prefix, not just the data.
@@ -116,7 +116,7 @@ namespace kwo170n {
 					this.state.L.D();
 				}
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		public   void Q(byte[] key, int reserved, int algorithmId, Fpd output) {
@@ -133,7 +133,7 @@ namespace kwo170n {
 				this.state.e.g(output.Sm(output.O() - 22), 22);
 				output.SI(output.O() - 22);
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		public   void u(byte[] key, int reserved, int algorithmId) {
@@ -155,7 +155,7 @@ namespace kwo170n {
 				this.state.h = EnB.C<SymmetricAlgorithm>(algorithm, key, new byte[base.a], 'Ε', 1012);
 				this.A = FgL.B(2);
 			} catch (CryptographicException ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		public   void v(byte[] key, int reserved, int algorithmId, byte[] data, int length) {
@@ -179,7 +179,7 @@ namespace kwo170n {
 				FgL.v(this.A, plain);
 				this.t.SR(this.state.h.TransformFinalBlock(plain.w(), 0, plain.O()));
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		/// <summary>
@@ -195,7 +195,7 @@ namespace kwo170n {
 					try {
 						FgL.r(this.A, this.state.e.w(), this.state.e.O() - 20);
 					} catch (Exception ex) {
-						throw new RjR(ex, 130, FgL.pH(130));
+						throw new CodedException(ex, 130, FgL.pH(130));
 					}
 					// Drops the 2 header bytes, leaving the 20-byte digest to compare.
 					this.state.e.Sz(2);
@@ -208,14 +208,14 @@ namespace kwo170n {
 				}
 			}
 			if (modified) {
-				throw new RjR(123, "The decrypted data was modified.");
+				throw new CodedException(123, "The decrypted data was modified.");
 			}
 			this.state.e.D();
 		}
 		protected internal override   void zY(Fpd output) {
 			FRS.O(output, this.state.G, 1);
 			if (!base.B() && (this.t.O() <= 0)) {
-				throw new RjR(113, FgL.pH(113));
+				throw new CodedException(113, FgL.pH(113));
 			}
 			output.u(this.t.w(), this.t.O());
 		}
@@ -228,7 +228,7 @@ namespace kwo170n {
 				message.m("Do not support version ");
 				message.T(this.state.G);
 				message.S(" symmetrically encrypted integrity protected data packet.");
-				throw new RjR(108, message.i());
+				throw new CodedException(108, message.i());
 			}
 			this.t.D();
 			this.N(this.t, -1);
@@ -274,7 +274,7 @@ namespace kwo170n {
 						}
 					}
 				} catch (Exception ex) {
-					throw new RjR(ex, 130, FgL.pH(130));
+					throw new CodedException(ex, 130, FgL.pH(130));
 				}
 			}
 			// The last 22 decrypted bytes may be the trailer, so they are held back. Only earlier
@@ -285,7 +285,7 @@ namespace kwo170n {
 				try {
 					FgL.f(this.A, this.state.e.w(), this.state.e.O() - 22);
 				} catch (CryptographicException ex) {
-					throw new RjR(ex, 130, FgL.pH(130));
+					throw new CodedException(ex, 130, FgL.pH(130));
 				}
 				this.state.e.Sz(this.state.e.O() - 22);
 			}
@@ -318,7 +318,7 @@ namespace kwo170n {
 					FgL.f(this.A, data, blockBytes);
 					this.state.h.TransformBlock(data, 0, blockBytes, output, 0);
 				} catch (Exception ex) {
-					throw new RjR(ex, 123, FgL.pH(123));
+					throw new CodedException(ex, 123, FgL.pH(123));
 				}
 				
 				this.J(output, blockBytes);
@@ -351,7 +351,7 @@ namespace kwo170n {
 				FgL.v(this.A, remaining);
 				result.SR(this.state.h.TransformFinalBlock(remaining.w(), 0, remaining.O()));
 			} catch (Exception ex) {
-				throw new RjR(ex, 123, FgL.pH(123));
+				throw new CodedException(ex, 123, FgL.pH(123));
 			}
 			this.J(result.w(), result.O());
 		}

@@ -77,7 +77,7 @@ namespace kwo170n {
 				}
 				// Fewer than block+2 bytes gives nothing to check, so the key cannot be verified.
 				if (length < prefixLength) {
-					throw new RjR(130, "No enought data.");
+					throw new CodedException(130, "No enought data.");
 				}
 				
 				Fpd decryptedHeader;
@@ -90,7 +90,7 @@ namespace kwo170n {
 				// The last two prefix bytes must repeat the two before them. A mismatch means a
 				// wrong key or algorithm.
 				if ((decryptedHeader.Sp(prefixLength - 3) != decryptedHeader.Sp(prefixLength - 1)) || (decryptedHeader.Sp(prefixLength - 4) != decryptedHeader.Sp(prefixLength - 2))) {
-					throw new RjR(130, "The key is invalid.");
+					throw new CodedException(130, "The key is invalid.");
 				}
 				// Re-creates the transform from the header bytes at offset 2. Decryption then
 				// continues from that point, not from the zero IV.
@@ -106,7 +106,7 @@ namespace kwo170n {
 					this.prefix.D();
 				}
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		public   void r(byte[] key, int reserved, int algorithmId, Fpd output) {
@@ -115,7 +115,7 @@ namespace kwo170n {
 				// Skips the block+2 prefix in the stored ciphertext before decrypting the rest.
 				output.SR(this.transform.TransformFinalBlock(this.v(), this.cipherSettings.A + 2, ((FRS)this).O() - this.cipherSettings.A - 2));
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		public   void D(byte[] key, int reserved, int algorithmId) {
@@ -140,7 +140,7 @@ namespace kwo170n {
 				// the decrypt side.
 				this.transform = EnB.C<SymmetricAlgorithm>(algorithm, key, Rjk.S(base.r.w(), 2, this.cipherSettings.A), 'Þ', 191);
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		public   void w(byte[] key, int reserved, int algorithmId, byte[] data, int length) {
@@ -148,7 +148,7 @@ namespace kwo170n {
 				this.D(key, reserved, algorithmId);
 				base.r.D(this.transform.TransformFinalBlock(data, 0, length));
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		/// <summary>
@@ -193,7 +193,7 @@ namespace kwo170n {
 						this.P = this.P + blockBytes;
 					}
 				} catch (Exception ex) {
-					throw new RjR(ex, 130, FgL.pH(130));
+					throw new CodedException(ex, 130, FgL.pH(130));
 				}
 			}
 		}
@@ -215,7 +215,7 @@ namespace kwo170n {
 				try {
 					this.transform.TransformBlock(this.L, 0, blockBytes, output, 0);
 				} catch (Exception ex) {
-					throw new RjR(ex, 123, FgL.pH(123));
+					throw new CodedException(ex, 123, FgL.pH(123));
 				}
 				
 				this.J(output, blockBytes);
@@ -239,14 +239,14 @@ namespace kwo170n {
 				}
 				result.SR(this.transform.TransformFinalBlock(remaining.w(), 0, remaining.O()));
 			} catch (Exception ex) {
-				throw new RjR(ex, 123, FgL.pH(123));
+				throw new CodedException(ex, 123, FgL.pH(123));
 			}
 			this.J(result.w(), result.O());
 		}
 		protected internal override   void zY(Fpd output) {
 			// Without a stream source, an empty body cannot be written.
 			if (!this.B() && (base.r.O() <= 0)) {
-				throw new RjR(113, FgL.pH(113));
+				throw new CodedException(113, FgL.pH(113));
 			}
 			output.u(base.r.w(), base.r.O());
 		}

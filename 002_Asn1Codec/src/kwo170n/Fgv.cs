@@ -90,7 +90,7 @@ namespace kwo170n {
 					sessionKey.SR(decryptor.TransformFinalBlock(this.i(), 0, this.r()));
 				}
 			} catch (Exception ex) {
-				throw new RjR(ex, 130, FgL.pH(130));
+				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
 		protected internal override   void zY(Fpd output) {
@@ -114,7 +114,7 @@ namespace kwo170n {
 				message.m("Do not support version ");
 				message.T(this.keyInfo.j);
 				message.S(" symmetric key encrypted session key packet.");
-				throw new RjR(108, message.i());
+				throw new CodedException(108, message.i());
 			}
 		}
 		public override   string ToString() {

@@ -4,7 +4,7 @@ namespace kwo170n {
     
     /// <summary>
     /// Wraps an RZQ worker and exposes its algorithm, key, salt and length settings. Worker
-    /// failures of type RjR are rethrown as FpO, so callers only ever see FpO from the setters.
+    /// failures of type CodedException are rethrown as FpO, so callers only ever see FpO from the setters.
     /// </summary>
     internal class FjB : FEn, IDisposable {
         
@@ -106,7 +106,7 @@ namespace kwo170n {
             state.a = EventHandler;
 	    
             // Defaults: algorithm jqs (0), a(10000), L(1024), empty key and salt, and derivation s
-            // (PBKDF2). If any setter throws RjR, the rest are skipped silently, leaving a partly
+            // (PBKDF2). If any setter throws CodedException, the rest are skipped silently, leaving a partly
             // configured worker.
             try {
                 state.h = new RZQ(this, this);
@@ -119,7 +119,7 @@ namespace kwo170n {
                 state.h.m(new byte[0]);
                 state.h.P(FjB.s);
             }
-            catch (RjR) {
+            catch (CodedException) {
             }
         }
         
@@ -219,11 +219,11 @@ namespace kwo170n {
                         value = "MD2";
                         break;
                     default:
-                        // Values outside 0..9 are reported as RjR and then wrapped as FpO by the
+                        // Values outside 0..9 are reported as CodedException and then wrapped as FpO by the
                         // catch below.
-                        throw new RjR("The Enum value \'" + enumValue + "\' is invalid.");
+                        throw new CodedException("The Enum value \'" + enumValue + "\' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
             return value;
@@ -247,10 +247,10 @@ namespace kwo170n {
         /// </param>
         public void u(Int32 enumValue) {
             try {
-                // Range checking of the number is left to the worker; only RjR failures are
+                // Range checking of the number is left to the worker; only CodedException failures are
                 // translated.
                 state.h.y(enumValue);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -276,7 +276,7 @@ namespace kwo170n {
                 // A null name is rejected up front, so it fails as FpO instead of with a lookup
                 // exception.
                 if (enumValue == null) {
-                    throw new RjR("The Enum string value can\'t be null.");
+                    throw new CodedException("The Enum string value can\'t be null.");
                 }
                 Object convertedValue = EdE.F<System.String>(enumValue, 640, 'ʽ');
                 if (convertedValue != null) {
@@ -337,8 +337,8 @@ namespace kwo170n {
                         }
                     }
                 }
-                throw new RjR("The Enum string value \'" + enumValue + "\' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value \'" + enumValue + "\' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -360,7 +360,7 @@ namespace kwo170n {
         public void i(Int32 value) {
             try {
                 state.h.a(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -398,7 +398,7 @@ namespace kwo170n {
         public void r(Int32 value) {
             try {
                 state.h.L(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -421,7 +421,7 @@ namespace kwo170n {
         public void Q(Byte[] key) {
             try {
                 state.h.C(key);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -437,7 +437,7 @@ namespace kwo170n {
                 // Only the count bytes starting at offset are used. For example, with offset 2 and
                 // count 4 of a 10-byte array, bytes 2 to 5 become the key.
                 state.h.C(Rjk.S(key, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -451,7 +451,7 @@ namespace kwo170n {
                 // The string is turned into bytes using the worker's bl() setting, so the same
                 // text can give different key bytes if that setting changes.
                 state.h.C(Rij.T(key, state.h.bl()));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -472,7 +472,7 @@ namespace kwo170n {
         public void f(Byte[] value) {
             try {
                 state.h.m(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -486,7 +486,7 @@ namespace kwo170n {
         public void H(Byte[] value, Int32 offset, Int32 count) {
             try {
                 state.h.m(Rjk.S(value, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -499,7 +499,7 @@ namespace kwo170n {
             try {
                 // The same string-to-bytes conversion as the string key, using bl().
                 state.h.m(Rij.T(salt, state.h.bl()));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -540,9 +540,9 @@ namespace kwo170n {
                         break;
                     default:
                         // Only 0 and 1 are valid here; anything else becomes FpO.
-                        throw new RjR("The Enum value \'" + enumValue + "\' is invalid.");
+                        throw new CodedException("The Enum value \'" + enumValue + "\' is invalid.");
                 }
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
             return value;
@@ -559,7 +559,7 @@ namespace kwo170n {
         public void E(Int32 enumValue) {
             try {
                 state.h.P(enumValue);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -575,7 +575,7 @@ namespace kwo170n {
         public void a(String enumValue) {
             try {
                 if (enumValue == null) {
-                    throw new RjR("The Enum string value can\'t be null.");
+                    throw new CodedException("The Enum string value can\'t be null.");
                 }
                 // Only a string result is compared, so a null or non-string conversion is rejected
                 // as invalid.
@@ -589,8 +589,8 @@ namespace kwo170n {
                         return;
                     }
                 }
-                throw new RjR("The Enum string value \'" + enumValue + "\' is invalid.");
-            } catch (RjR ex) {
+                throw new CodedException("The Enum string value \'" + enumValue + "\' is invalid.");
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -606,7 +606,7 @@ namespace kwo170n {
                 // Assumes the worker is also an Rdd. If it is not, the cast throws
                 // InvalidCastException, which the catch does not translate.
                 returnValue = (System.String)((Rdd)state.h).m(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
             return returnValue;
@@ -617,9 +617,9 @@ namespace kwo170n {
         /// </summary>
         public void D() {
             try {
-                // Wraps the worker's yF step. Any RjR failure from it surfaces as FpO.
+                // Wraps the worker's yF step. Any CodedException failure from it surfaces as FpO.
                 state.h.yF();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -630,7 +630,7 @@ namespace kwo170n {
         public void v() {
             try {
                 state.h.yk();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }

@@ -73,7 +73,7 @@ namespace kwo170n
 
             this.state.O = listener;
 
-            // Setup failures of type RjR are swallowed, so the object can be left with state.q
+            // Setup failures of type CodedException are swallowed, so the object can be left with state.q
             // null or only partly set; later calls that use state.q will then fail.
             try
             {
@@ -95,7 +95,7 @@ namespace kwo170n
 
                 this.state.q.O(false);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -179,12 +179,12 @@ namespace kwo170n
                     // Any mode outside 0 to 12 is reported as invalid; the names here must stay in
                     // the same order as the constants and the table in zz so a round trip from
                     // name to number and back gives the same name.
-                    default: throw new RjR("The Enum value '" + value + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                // Library errors of type RjR are rethrown wrapped in FpO, so callers only ever see
+                // Library errors of type CodedException are rethrown wrapped in FpO, so callers only ever see
                 // FpO from this method.
                 throw new FpO(exception);
             }
@@ -203,7 +203,7 @@ namespace kwo170n
             {
                 this.state.q.S(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -222,7 +222,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // The name is passed through EdE.F before lookup, and only a string result is
@@ -230,7 +230,7 @@ namespace kwo170n
                 object obj = EdE.F<string>(value, 805, '\u0318');
 
                 if (!(obj is string)) {
-                    throw new RjR(
+                    throw new CodedException(
                       "The Enum string value '"
                       + value + "' is invalid.");
                 }
@@ -311,10 +311,10 @@ namespace kwo170n
 
                 // Reached both when the name is not in the table and when the switch falls
                 // through, so every unknown name ends here with the same message.
-                throw new RjR("The Enum string value '" + value
+                throw new CodedException("The Enum string value '" + value
                   + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -329,7 +329,7 @@ namespace kwo170n
             {
                 this.state.q.i(null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -344,7 +344,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS());
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -363,7 +363,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(force));
             }
-            catch (RjR exception) {
+            catch (CodedException exception) {
                 throw new FpO(exception);
             }
         }
@@ -381,7 +381,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(algorithm));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -404,7 +404,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(algorithm, force));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -425,7 +425,7 @@ namespace kwo170n
                 // caller do not alter the stored key; a null array is passed on as null.
                 this.state.q.i(new RSS((key != null ? (byte[])key.Clone() : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -448,7 +448,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS((key != null ? (byte[])key.Clone() : null), force));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -479,7 +479,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(storeType, storeLocation, storePassword, storeSubject));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -515,7 +515,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(storeType, storeLocation, storePassword, storeSubject, force));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -546,7 +546,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(storeType, storeLocation, storePassword, (key != null ? (byte[])key.Clone() : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -581,7 +581,7 @@ namespace kwo170n
             {
                 this.state.q.i(new RSS(storeType, storeLocation, storePassword, (key != null ? (byte[])key.Clone() : null), force));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -614,7 +614,7 @@ namespace kwo170n
                 this.state.q.i(new RSS(storeType, (storeData != null ? (byte[])storeData.Clone() : null),
                   storePassword, storeSubject));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -650,7 +650,7 @@ namespace kwo170n
                 this.state.q.i(new RSS(storeType, (storeData != null ? (byte[])storeData.Clone() : null),
                   storePassword, storeSubject, force));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -682,7 +682,7 @@ namespace kwo170n
                 this.state.q.i(new RSS(storeType, (storeData != null ? (byte[])storeData.Clone() : null),
                   storePassword, (key != null ? (byte[])key.Clone() : null)));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -718,7 +718,7 @@ namespace kwo170n
                 this.state.q.i(new RSS(storeType, (storeData != null ? (byte[])storeData.Clone() : null),
                   storePassword, (key != null ? (byte[])key.Clone() : null), force));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -759,7 +759,7 @@ namespace kwo170n
             {
                 this.state.q.i().a((value != null ? (byte[])value.Clone() : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -788,7 +788,7 @@ namespace kwo170n
                 // here.
                 this.state.q.i().a(Rjk.S(value, index, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -807,7 +807,7 @@ namespace kwo170n
             {
                 this.state.q.i().a(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -846,7 +846,7 @@ namespace kwo170n
             {
                 this.state.q.i().r(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -935,7 +935,7 @@ namespace kwo170n
             {
                 this.state.q.i().L(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -994,7 +994,7 @@ namespace kwo170n
             {
                 this.state.q.i().O((data != null ? (byte[])data.Clone() : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1021,7 +1021,7 @@ namespace kwo170n
             {
                 this.state.q.i().O(Rjk.S(value, index, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1040,7 +1040,7 @@ namespace kwo170n
             {
                 this.state.q.i().O(Rjk.HP(value));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1069,7 +1069,7 @@ namespace kwo170n
             {
                 this.state.q.i().g(data);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1136,10 +1136,10 @@ namespace kwo170n
 
                     // Store types run from 0 to 17 and must stay in step with the table in lAW;
                     // any other number is reported as invalid.
-                    default: throw new RjR("The Enum value '" + value + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1158,7 +1158,7 @@ namespace kwo170n
             {
                 this.state.q.i().H(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1177,7 +1177,7 @@ namespace kwo170n
             {
                 if (value == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // Works like zz for store types: the name goes through EdE.F, and only a string
@@ -1279,10 +1279,10 @@ namespace kwo170n
 
                 // Reached for a non-string result, an unknown name or a switch fall-through, all
                 // with the same message.
-                throw new RjR("The Enum string value '" + value
+                throw new CodedException("The Enum string value '" + value
                   + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1311,7 +1311,7 @@ namespace kwo170n
             {
                 this.state.q.i().J(data);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1380,7 +1380,7 @@ namespace kwo170n
             {
                 this.state.q.i().Z(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1409,7 +1409,7 @@ namespace kwo170n
             {
                 this.state.q.i().HK(keyStorage);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1436,7 +1436,7 @@ namespace kwo170n
         public void lAq(int index)
         {
             // Index checks for the store location list are done by the helper; this method, unlike
-            // most setters, does not wrap RjR in FpO.
+            // most setters, does not wrap CodedException in FpO.
             RHn.j<ArrayList>(this.state.q.a(), index, 250, '\u00F3');
         }
 
@@ -1535,7 +1535,7 @@ namespace kwo170n
             {
                 ((RZS)MM.E<ArrayList>(this.state.q.a(), index, 277, 283)).f(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1572,7 +1572,7 @@ namespace kwo170n
             {
                 ((RZS)MM.E<ArrayList>(this.state.q.a(), index, 233, 231)).K(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1609,7 +1609,7 @@ namespace kwo170n
             {
                 ((RZS)MM.E<ArrayList>(this.state.q.a(), index, 480, 494)).m(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1638,7 +1638,7 @@ namespace kwo170n
             {
                 this.state.q.m(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1669,7 +1669,7 @@ namespace kwo170n
                 // cloning it, so the caller's later changes can reach the stored value.
                 this.state.q.K(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1696,7 +1696,7 @@ namespace kwo170n
             {
                 this.state.q.K(Rjk.S(value, index, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1717,7 +1717,7 @@ namespace kwo170n
                 // stored as the public key bytes.
                 this.state.q.K(Rij.T(value, this.state.q.bl()));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1747,7 +1747,7 @@ namespace kwo170n
                 // Stores the caller's array without cloning it, the same as lAs.
                 this.state.q.v(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1774,7 +1774,7 @@ namespace kwo170n
             {
                 this.state.q.v(Rjk.S(value, index, length));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1794,7 +1794,7 @@ namespace kwo170n
                 // The private key text is converted the same way as the public key text in lAh.
                 this.state.q.v(Rij.T(value, this.state.q.bl()));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1823,7 +1823,7 @@ namespace kwo170n
             {
                 this.state.q.C(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1852,7 +1852,7 @@ namespace kwo170n
             {
                 this.state.q.f(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1891,7 +1891,7 @@ namespace kwo170n
             {
                 this.state.q.O(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1918,7 +1918,7 @@ namespace kwo170n
             {
                 this.state.q.RM(storeSubject, storePassword, storeVersion);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1941,7 +1941,7 @@ namespace kwo170n
                 // InvalidCastException, which is not wrapped in FpO.
                 result = ((Rdd)this.state.q).m(value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1958,7 +1958,7 @@ namespace kwo170n
             {
                 this.state.q.Z();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1973,7 +1973,7 @@ namespace kwo170n
             {
                 this.state.q.B();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1994,7 +1994,7 @@ namespace kwo170n
                 // InvalidCastException, which is not wrapped in FpO.
                 this.state.q.g((RdX)value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2014,7 +2014,7 @@ namespace kwo170n
                 // Same rule as llx: only an RdX stream is accepted.
                 this.state.q.B((RdX)value);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2031,7 +2031,7 @@ namespace kwo170n
                 // store section.
                 this.state.q.H();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2046,7 +2046,7 @@ namespace kwo170n
             {
                 this.state.q.w();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }

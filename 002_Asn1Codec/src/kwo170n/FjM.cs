@@ -3,7 +3,7 @@ using System;
 namespace kwo170n {
     
     /// <summary>
-    /// Wraps an RZB worker for keyed hashing. RjR failures from setters and compute calls are
+    /// Wraps an RZB worker for keyed hashing. CodedException failures from setters and compute calls are
     /// rethrown as FpO.
     /// </summary>
     internal class FjM : FEE, IDisposable {
@@ -27,7 +27,7 @@ namespace kwo170n {
             handler = eventHandler;
             try {
                 // Defaults: bit inversion on, the output format set to an empty string, and empty
-                // arrays for both byte settings. An RjR here is ignored, which can leave the later
+                // arrays for both byte settings. An CodedException here is ignored, which can leave the later
                 // defaults unset.
                 hash = new RZB(this, this);
                 hash.u(true);
@@ -35,7 +35,7 @@ namespace kwo170n {
                 hash.T(new byte[0]);
                 hash.L(new byte[0]);
             }
-            catch (RjR) {
+            catch (CodedException) {
             }
         }
         
@@ -79,7 +79,7 @@ namespace kwo170n {
         public void S(Boolean value) {
             try {
                 hash.u(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -108,7 +108,7 @@ namespace kwo170n {
         public void X(System.String value) {
             try {
                 hash.B(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -131,7 +131,7 @@ namespace kwo170n {
         public void m(Byte[] value) {
             try {
                 hash.T(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -146,7 +146,7 @@ namespace kwo170n {
             try {
                 // Only the slice from offset of length count is stored.
                 hash.T(Rjk.S(value, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -159,7 +159,7 @@ namespace kwo170n {
             try {
                 // The text is encoded with the worker's bl() setting before being stored.
                 hash.T(Rij.T(value, hash.bl()));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -182,7 +182,7 @@ namespace kwo170n {
         public void v(Byte[] value) {
             try {
                 hash.L(value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -197,7 +197,7 @@ namespace kwo170n {
         public void B(Byte[] value, Int32 offset, Int32 count) {
             try {
                 hash.L(Rjk.S(value, offset, count));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -211,7 +211,7 @@ namespace kwo170n {
             try {
                 // The text is encoded with the worker's bl() setting before being stored.
                 hash.L(Rij.T(value, hash.bl()));
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -229,7 +229,7 @@ namespace kwo170n {
         public void g() {
             try {
                 hash.N();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -249,11 +249,11 @@ namespace kwo170n {
             System.Object error;
             try {
                 returnValue = hash.y(value, rawOutput);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 error = ex;
                 // The exception is stored in an object only to be cast back; the effect is the
                 // same as wrapping ex directly.
-                throw new FpO((RjR)error);
+                throw new FpO((CodedException)error);
             }
             return ((Byte[])(returnValue));
         }
@@ -269,9 +269,9 @@ namespace kwo170n {
             System.Object result;
             try {
                 result = hash.m(value);
-            } catch (RjR ex1) {
+            } catch (CodedException ex1) {
                 ex = ex1;
-                throw new FpO((RjR)(ex));
+                throw new FpO((CodedException)(ex));
             }
             // A non-string result comes back as null instead of throwing.
             returnValue = result as System.String;
@@ -284,7 +284,7 @@ namespace kwo170n {
         public void w() {
             try {
                 hash.L();
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }
@@ -298,7 +298,7 @@ namespace kwo170n {
                 // The stream must actually be an RdX; any other Stream throws
                 // InvalidCastException, which is not translated to FpO.
                 hash.v((RdX)value);
-            } catch (RjR ex) {
+            } catch (CodedException ex) {
                 throw new FpO(ex);
             }
         }

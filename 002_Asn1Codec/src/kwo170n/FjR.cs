@@ -34,7 +34,7 @@ namespace kwo170n
 
     /// <summary>
     /// Defaults: mode 0 (CBC), empty strings and byte arrays, false flags and padding 0 (PKCS7). An
-    /// RjR thrown during setup is swallowed.
+    /// CodedException thrown during setup is swallowed.
     /// </summary>
     public FjR(Fjn listener)
     {
@@ -58,7 +58,7 @@ namespace kwo170n
         this.state.R.a(0);
         this.state.R.HK(false);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
       }
     }
@@ -86,7 +86,7 @@ namespace kwo170n
     public int K() => this.state.R.f();
 
     /// <summary>
-    /// Names the current mode. Code 6, or any other unlisted code, raises RjR, which is rethrown as
+    /// Names the current mode. Code 6, or any other unlisted code, raises CodedException, which is rethrown as
     /// FpO.
     /// </summary>
     public string H()
@@ -125,13 +125,13 @@ namespace kwo170n
             name = cfb8;
             break;
           default:
-            throw new RjR("The Enum value '" + (object) this.K() + "' is invalid.");
+            throw new CodedException("The Enum value '" + (object) this.K() + "' is invalid.");
         }
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
       return name;
     }
@@ -142,10 +142,10 @@ namespace kwo170n
       {
         this.state.R.J(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -158,7 +158,7 @@ namespace kwo170n
       try
       {
         if (value == null)
-          throw new RjR("The Enum string value can't be null.");
+          throw new CodedException("The Enum string value can't be null.");
         object normalized = EdE.F<string>(value, 786, '̯');
         if (normalized is string)
         {
@@ -207,12 +207,12 @@ namespace kwo170n
           }
         }
         // Reached for a null result from EdE.F, a non-string result, or an unknown name.
-        throw new RjR("The Enum string value '" + value + "' is invalid.");
+        throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object error = (object) ex;
-        throw new FpO(error as RjR);
+        throw new FpO(error as CodedException);
       }
     }
 
@@ -224,10 +224,10 @@ namespace kwo170n
       {
         this.state.R.r(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -239,10 +239,10 @@ namespace kwo170n
       {
         this.state.R.P(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -255,10 +255,10 @@ namespace kwo170n
       {
         this.state.R.P(Rjk.S(buffer, index, count));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -271,10 +271,10 @@ namespace kwo170n
       {
         this.state.R.P(Rij.T(value, this.state.R.bl()));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -286,10 +286,10 @@ namespace kwo170n
       {
         this.state.R.K(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -299,10 +299,10 @@ namespace kwo170n
       {
         this.state.R.K(Rjk.S(buffer, index, count));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -312,10 +312,10 @@ namespace kwo170n
       {
         this.state.R.K(Rij.T(value, this.state.R.bl()));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -327,10 +327,10 @@ namespace kwo170n
       {
         this.state.R.H(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -340,10 +340,10 @@ namespace kwo170n
       {
         this.state.R.H(Rjk.S(buffer, index, count));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -353,10 +353,10 @@ namespace kwo170n
       {
         this.state.R.H(Rij.T(value, this.state.R.bl()));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -368,10 +368,10 @@ namespace kwo170n
       {
         this.state.R.Hb(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -383,10 +383,10 @@ namespace kwo170n
       {
         this.state.R.L(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -400,17 +400,17 @@ namespace kwo170n
       {
         this.state.R.HH(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
     public int r() => this.state.R.Q();
 
     /// <summary>
-    /// Names the current padding code 0 to 4. Any other code raises RjR, which is rethrown as FpO.
+    /// Names the current padding code 0 to 4. Any other code raises CodedException, which is rethrown as FpO.
     /// </summary>
     public string L()
     {
@@ -440,13 +440,13 @@ namespace kwo170n
             name = iso10126;
             break;
           default:
-            throw new RjR("The Enum value '" + (object) this.r() + "' is invalid.");
+            throw new CodedException("The Enum value '" + (object) this.r() + "' is invalid.");
         }
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
       return name;
     }
@@ -457,10 +457,10 @@ namespace kwo170n
       {
         this.state.R.a(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -472,7 +472,7 @@ namespace kwo170n
       try
       {
         if (value == null)
-          throw new RjR("The Enum string value can't be null.");
+          throw new CodedException("The Enum string value can't be null.");
         object normalized = EdE.F<string>(value, 241, 'Ì');
         if (normalized is string)
         {
@@ -502,12 +502,12 @@ namespace kwo170n
             return;
           }
         }
-        throw new RjR("The Enum string value '" + value + "' is invalid.");
+        throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object error = (object) ex;
-        throw new FpO(error as RjR);
+        throw new FpO(error as CodedException);
       }
     }
 
@@ -519,10 +519,10 @@ namespace kwo170n
       {
         this.state.R.HK(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -533,10 +533,10 @@ namespace kwo170n
       {
         obj = (object) (string) this.state.R.m(prefix);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object error = (object) ex;
-        throw new FpO((RjR) error);
+        throw new FpO((CodedException) error);
       }
       return (string) obj;
     }
@@ -547,10 +547,10 @@ namespace kwo170n
       {
         this.state.R.dZ();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -565,10 +565,10 @@ namespace kwo170n
       {
         obj = (object) (byte[]) this.state.R.u(rgbData, fFinalBlock);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
       return (byte[]) obj;
     }
@@ -579,10 +579,10 @@ namespace kwo170n
       {
         this.state.R.dQ();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -596,10 +596,10 @@ namespace kwo170n
       {
         obj = (object) (byte[]) this.state.R.y(rgbData, fFinalBlock);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
       return obj as byte[];
     }
@@ -610,10 +610,10 @@ namespace kwo170n
       {
         this.state.R.Fb();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -627,10 +627,10 @@ namespace kwo170n
       {
         this.state.R.Hi((RdX) stream);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -640,10 +640,10 @@ namespace kwo170n
       {
         this.state.R.HD((RdX) stream);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 

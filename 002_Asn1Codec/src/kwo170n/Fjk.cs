@@ -43,7 +43,7 @@ namespace kwo170n
 
     /// <summary>
     /// Defaults: algorithm code 2, flag u set to true, an empty string, and two empty byte arrays.
-    /// An RjR thrown while setting them is swallowed.
+    /// An CodedException thrown while setting them is swallowed.
     /// </summary>
     public Fjk(FTu listener)
     {
@@ -57,7 +57,7 @@ namespace kwo170n
         this.hash.w(new byte[0]);
         this.hash.N(new byte[0]);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
       }
     }
@@ -78,7 +78,7 @@ namespace kwo170n
     public int f() => this.hash.L();
 
     /// <summary>
-    /// Maps the current code to its name. An unknown code raises RjR, which is rethrown as FpO.
+    /// Maps the current code to its name. An unknown code raises CodedException, which is rethrown as FpO.
     /// </summary>
     public string K()
     {
@@ -156,13 +156,13 @@ namespace kwo170n
             string sha512_256 = "SHA512_256";
             return sha512_256;
           default:
-            throw new RjR("The Enum value '" + (object) this.f() + "' is invalid.");
+            throw new CodedException("The Enum value '" + (object) this.f() + "' is invalid.");
         }
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -172,10 +172,10 @@ namespace kwo170n
       {
         this.hash.C(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -188,7 +188,7 @@ namespace kwo170n
       try
       {
         if (value == null)
-          throw new RjR("The Enum string value can't be null.");
+          throw new CodedException("The Enum string value can't be null.");
         object normalized = EdE.F<string>(value, 960, 'Ͻ');
         if (normalized != null)
         {
@@ -303,12 +303,12 @@ namespace kwo170n
           }
         }
         // Reached when EdE.F returns null or the name is not in the table.
-        throw new RjR("The Enum string value '" + value + "' is invalid.");
+        throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object error = (object) ex;
-        throw new FpO(error as RjR);
+        throw new FpO(error as CodedException);
       }
     }
 
@@ -320,10 +320,10 @@ namespace kwo170n
       {
         this.hash.u(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -337,10 +337,10 @@ namespace kwo170n
       {
         this.hash.Q(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -352,10 +352,10 @@ namespace kwo170n
       {
         this.hash.w(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -368,10 +368,10 @@ namespace kwo170n
       {
         this.hash.w(Rjk.S(buffer, index, count));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO((RjR) obj);
+        throw new FpO((CodedException) obj);
       }
     }
 
@@ -384,10 +384,10 @@ namespace kwo170n
       {
         this.hash.w(Rij.T(value, this.hash.bl()));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -399,10 +399,10 @@ namespace kwo170n
       {
         this.hash.N(value);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -412,10 +412,10 @@ namespace kwo170n
       {
         this.hash.N(Rjk.S(buffer, index, count));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -425,10 +425,10 @@ namespace kwo170n
       {
         this.hash.N(Rij.T(value, this.hash.bl()));
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
     }
 
@@ -438,10 +438,10 @@ namespace kwo170n
       {
         this.hash.yx();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         object obj = (object) ex;
-        throw new FpO(obj as RjR);
+        throw new FpO(obj as CodedException);
       }
     }
 
@@ -452,10 +452,10 @@ namespace kwo170n
       {
         result = (ICloneable) this.hash.m(prefix);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
       return (string) result;
     }
@@ -471,10 +471,10 @@ namespace kwo170n
       {
         obj = (object) (byte[]) this.hash.r(rgbData, fFinalBlock);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((RjR) exception);
+        throw new FpO((CodedException) exception);
       }
       return (byte[]) obj;
     }
@@ -485,10 +485,10 @@ namespace kwo170n
       {
         this.hash.yy();
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 
@@ -502,10 +502,10 @@ namespace kwo170n
       {
         this.hash.K((RdX) stream);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         Exception exception = (Exception) ex;
-        throw new FpO((object) exception as RjR);
+        throw new FpO((object) exception as CodedException);
       }
     }
 

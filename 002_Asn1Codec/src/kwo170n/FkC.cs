@@ -82,7 +82,7 @@ namespace kwo170n
     {
       object iv = (object) new byte[this.IvLength];
       if (input.jR((byte[]) iv) != ((byte[]) iv).Length)
-        throw new RjR("Can not read IV");
+        throw new CodedException("Can not read IV");
       if (this.f())
       {
         this.Stream.K((byte[]) iv);

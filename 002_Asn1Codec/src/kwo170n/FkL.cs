@@ -68,7 +68,7 @@ namespace kwo170n
 			{
 				this.Fx();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}

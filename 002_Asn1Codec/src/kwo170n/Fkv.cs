@@ -34,7 +34,7 @@ namespace kwo170n
 			{
 				this.Fx();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -63,7 +63,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 305, RjR.P(ex));
+				throw new CodedException(ex, 305, CodedException.P(ex));
 			}
 		}
 		public string L()
@@ -246,7 +246,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new RjR(ex, Rdd.c, "Could not parse XML file: " + RjR.P(ex));
+					throw new CodedException(ex, Rdd.c, "Could not parse XML file: " + CodedException.P(ex));
 				}
 			}
 			finally
@@ -322,10 +322,10 @@ namespace kwo170n
 						{
 						}
 						this.state.e = null;
-						throw new RjR(607, this.v("Failed to write XML to file \"{0}\": {1}.", new string[]
+						throw new CodedException(607, this.v("Failed to write XML to file \"{0}\": {1}.", new string[]
 						{
 							(string)obj,
-							RjR.P(ex)
+							CodedException.P(ex)
 						}));
 					}
 				}
@@ -452,9 +452,9 @@ namespace kwo170n
 					}
 					catch (Exception ex)
 					{
-						throw new RjR(607, this.wD("Failed to write XML to output stream \"{0}\".", new string[]
+						throw new CodedException(607, this.wD("Failed to write XML to output stream \"{0}\".", new string[]
 						{
-							RjR.P(ex)
+							CodedException.P(ex)
 						}));
 					}
 					if (this.keepOutputText)
@@ -475,7 +475,7 @@ namespace kwo170n
 				{
 					if (this.state.D == null && !this.D() && new RMM(this.outputFile.i()).i())
 					{
-						throw new RjR(111, "OutputFile already exists and Overwrite is False.");
+						throw new CodedException(111, "OutputFile already exists and Overwrite is False.");
 					}
 					try
 					{
@@ -490,10 +490,10 @@ namespace kwo170n
 					catch (Exception ex2)
 					{
 						this.jf();
-						throw new RjR(607, this.v("Failed to write XML to file \"{0}\": {1}.", new string[]
+						throw new CodedException(607, this.v("Failed to write XML to file \"{0}\": {1}.", new string[]
 						{
 							(string)this.outputFile.i(),
-							RjR.P(ex2)
+							CodedException.P(ex2)
 						}));
 					}
 					if (this.keepOutputText)

@@ -61,7 +61,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(602, wD("Signature algorithm '{0}' is not supported.", signatureMethod));
+				throw new CodedException(602, wD("Signature algorithm '{0}' is not supported.", signatureMethod));
 			}
 
 			// The canonical text is converted to bytes once and the same bytes feed whichever

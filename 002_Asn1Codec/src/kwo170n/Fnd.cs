@@ -199,7 +199,7 @@ namespace kwo170n
 
 			if (!iun)
 			{
-                throw new RjR(FkS.R, "Invalid SignatureXPath value.");
+                throw new CodedException(FkS.R, "Invalid SignatureXPath value.");
 			}
 		}
 
@@ -402,7 +402,7 @@ namespace kwo170n
                     VM(wb("Error matching digest {0} value:", i));
 					VM(msg.i());
 
-					throw new RjR(603, msg.i());
+					throw new CodedException(603, msg.i());
 				}
 			}
 		}
@@ -446,7 +446,7 @@ namespace kwo170n
 					msg.uy("{0}", info.w());
                     msg.uy("{1}", info.B());
 
-					throw new RjR(603, msg.i());
+					throw new CodedException(603, msg.i());
 				}
 			}
 		}

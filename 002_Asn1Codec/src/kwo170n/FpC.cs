@@ -6,7 +6,7 @@ namespace kwo170n
 {
     /// <summary>
     /// Facade over the RuB engine that maps numeric and named cipher and padding modes, routes key,
-    /// IV, data, files and streams to the engine, and rethrows engine RjR errors as FpO. It passes
+    /// IV, data, files and streams to the engine, and rethrows engine CodedException errors as FpO. It passes
     /// itself to the engine twice, so engine callbacks arrive in pU and pW.
     /// </summary>
     internal class SymmetricCipher : Fnj, FnT, IDisposable
@@ -69,7 +69,7 @@ namespace kwo170n
                 engine.a(0);
                 engine.HK(false);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -117,12 +117,12 @@ namespace kwo170n
                     case O8OFB: return "8OFB";
                     case GCM: return "GCM";
                     case O8CFB: return "8CFB";
-                    // An unmapped mode becomes an RjR so the catch below wraps it the same way as
+                    // An unmapped mode becomes an CodedException so the catch below wraps it the same way as
                     // engine errors.
-                    default: throw new RjR("The Enum value '" + mode + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + mode + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -134,7 +134,7 @@ namespace kwo170n
             {
                 engine.J(mode);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -149,7 +149,7 @@ namespace kwo170n
             try
             {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // EdE.F turns the constant arguments into the comparison value; the result goes
@@ -168,10 +168,10 @@ namespace kwo170n
                     case "GCM": SetCipherMode(GCM); break;
                     case "8CFB": SetCipherMode(O8CFB); break;
                     // The message quotes the caller's raw value, not the normalized one.
-                    default: throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    default: throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -189,7 +189,7 @@ namespace kwo170n
             {
                 engine.r(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -210,7 +210,7 @@ namespace kwo170n
             {
                 engine.P(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -225,7 +225,7 @@ namespace kwo170n
             {
                 engine.P(Rjk.S(value, offset, length));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -239,7 +239,7 @@ namespace kwo170n
                 // text can yield different bytes if that setting changes.
                 engine.P(Rij.T(value, engine.bl()));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -257,7 +257,7 @@ namespace kwo170n
             {
                 engine.K(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -269,7 +269,7 @@ namespace kwo170n
             {
                 engine.K(Rjk.S(value, offset, length));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -282,7 +282,7 @@ namespace kwo170n
                 // The IV text is encoded the same way as the input text, through engine.bl().
                 engine.K(Rij.T(value, engine.bl()));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -299,7 +299,7 @@ namespace kwo170n
             {
                 engine.H(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -311,7 +311,7 @@ namespace kwo170n
             {
                 engine.H(Rjk.S(value, offset, length));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -324,7 +324,7 @@ namespace kwo170n
                 // Key text gets the same encoding step as the IV and input text.
                 engine.H(Rij.T(value, engine.bl()));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -342,7 +342,7 @@ namespace kwo170n
             {
                 engine.Hb(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -362,7 +362,7 @@ namespace kwo170n
             {
                 engine.L(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -385,7 +385,7 @@ namespace kwo170n
             {
                 engine.HH(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -409,10 +409,10 @@ namespace kwo170n
                     case NONE: return "NONE";
                     case ANSIX923: return "ANSIX923";
                     case ISO10126: return "ISO10126";
-                    default: throw new RjR("The Enum value '" + mode + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + mode + "' is invalid.");
                 }
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpO(e);
             }
@@ -424,7 +424,7 @@ namespace kwo170n
             {
                 engine.a(mode);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 throw new FpO(e);
             }
@@ -435,7 +435,7 @@ namespace kwo170n
             try
             {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // Padding names are normalized by the same EdE.F call with different constant
@@ -449,10 +449,10 @@ namespace kwo170n
                     case "NONE": SetPaddingMode(NONE); break;
                     case "ANSIX923": SetPaddingMode(ANSIX923); break;
                     case "ISO10126": SetPaddingMode(ISO10126); break;
-                    default: throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    default: throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -469,7 +469,7 @@ namespace kwo170n
             {
                 engine.HK(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -487,7 +487,7 @@ namespace kwo170n
             {
                 result = this.engine.m(setting);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -501,7 +501,7 @@ namespace kwo170n
             {
                 engine.dZ();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -518,7 +518,7 @@ namespace kwo170n
             {
                 result = this.engine.u(data, lastBlock);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -532,7 +532,7 @@ namespace kwo170n
             {
                 engine.dQ();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -546,7 +546,7 @@ namespace kwo170n
             {
                 result = this.engine.y(data, lastBlock);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -560,7 +560,7 @@ namespace kwo170n
             {
                 engine.Fb();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -574,7 +574,7 @@ namespace kwo170n
                 // and that exception is not wrapped in FpO.
                 engine.Hi((RdX) stream);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -586,7 +586,7 @@ namespace kwo170n
             {
                 engine.HD((RdX) stream);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }

@@ -85,7 +85,7 @@ namespace kwo170n
 				if (drainOutput(result) <= 0) {
 					if (!deflater.y())
 					{
-						throw new RjR(199, "Unable to deflate all input.");
+						throw new CodedException(199, "Unable to deflate all input.");
 					}
 				}
 			}

@@ -62,7 +62,7 @@ namespace kwo170n
                 engine.a(0);
                 engine.HK(false);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -105,10 +105,10 @@ namespace kwo170n
                     case O8CFB: return "8CFB";
                     // A mode value of 6 read back from the engine ends up here and throws as
                     // invalid.
-                    default: throw new RjR("The Enum value '" + mode + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + mode + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -120,7 +120,7 @@ namespace kwo170n
             {
                 engine.J(mode);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -131,7 +131,7 @@ namespace kwo170n
             try
             {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // The normalizing arguments differ from those in SymmetricCipher, so each class
@@ -148,10 +148,10 @@ namespace kwo170n
                     case "8OFB": SetCipherMode(O8OFB); break;
                     // "GCM" is not a case here, so it is rejected as invalid.
                     case "8CFB": SetCipherMode(O8CFB); break;
-                    default: throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    default: throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -169,7 +169,7 @@ namespace kwo170n
             {
                 engine.r(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -188,7 +188,7 @@ namespace kwo170n
             {
                 engine.P(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -200,7 +200,7 @@ namespace kwo170n
             {
                 engine.P(Rjk.S(value, offset, length));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -213,7 +213,7 @@ namespace kwo170n
                 // Input text is encoded using the engine's bl() setting.
                 engine.P(Rij.T(value, engine.bl()));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -231,7 +231,7 @@ namespace kwo170n
             {
                 engine.K(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -243,7 +243,7 @@ namespace kwo170n
             {
                 engine.K(Rjk.S(value, offset, length));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -255,7 +255,7 @@ namespace kwo170n
             {
                 engine.K(Rij.T(value, engine.bl()));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -273,7 +273,7 @@ namespace kwo170n
             {
                 engine.H(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -285,7 +285,7 @@ namespace kwo170n
             {
                 engine.H(Rjk.S(value, offset, length));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -298,7 +298,7 @@ namespace kwo170n
                 // Key text is encoded the same way as the IV and input text.
                 engine.H(Rij.T(value, engine.bl()));
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -316,7 +316,7 @@ namespace kwo170n
             {
                 engine.Hb(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -334,7 +334,7 @@ namespace kwo170n
             {
                 engine.L(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -358,7 +358,7 @@ namespace kwo170n
             {
                 engine.HH(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -382,10 +382,10 @@ namespace kwo170n
                     case NONE: return "NONE";
                     case ANSIX923: return "ANSIX923";
                     case ISO10126: return "ISO10126";
-                    default: throw new RjR("The Enum value '" + mode + "' is invalid.");
+                    default: throw new CodedException("The Enum value '" + mode + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -397,7 +397,7 @@ namespace kwo170n
             {
                 engine.a(mode);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -408,7 +408,7 @@ namespace kwo170n
             try
             {
                 if (value == null) {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
 
                 // Padding names are normalized through EdE.F with this class's own constant
@@ -422,10 +422,10 @@ namespace kwo170n
                     case "NONE": SetPaddingMode(NONE); break;
                     case "ANSIX923": SetPaddingMode(ANSIX923); break;
                     case "ISO10126": SetPaddingMode(ISO10126); break;
-                    default: throw new RjR("The Enum string value '" + value + "' is invalid.");
+                    default: throw new CodedException("The Enum string value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -442,7 +442,7 @@ namespace kwo170n
             {
                 engine.HK(value);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -456,7 +456,7 @@ namespace kwo170n
             {
                 result = this.engine.m(setting);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -470,7 +470,7 @@ namespace kwo170n
             {
                 engine.dZ();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -484,7 +484,7 @@ namespace kwo170n
             {
                 result = this.engine.u(data, lastBlock);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -498,7 +498,7 @@ namespace kwo170n
             {
                 engine.dQ();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -512,7 +512,7 @@ namespace kwo170n
             {
                 result = this.engine.y(data, lastBlock);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -528,7 +528,7 @@ namespace kwo170n
             {
                 engine.Fb();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -541,7 +541,7 @@ namespace kwo170n
                 // Streams that are not RdX throw InvalidCastException outside the FpO wrapping.
                 engine.Hi((RdX) stream);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }
@@ -553,7 +553,7 @@ namespace kwo170n
             {
                 engine.HD((RdX) stream);
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 throw new FpO(error);
             }

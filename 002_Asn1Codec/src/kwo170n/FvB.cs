@@ -65,7 +65,7 @@ namespace kwo170n
 			}
 			catch (System.Exception)
 			{
-				throw new RjR(104, "Error encoding data.");
+				throw new CodedException(104, "Error encoding data.");
 			}
 		}
 

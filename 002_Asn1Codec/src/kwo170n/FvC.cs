@@ -106,7 +106,7 @@ namespace kwo170n
             {
                 if ((long) (uint) b != this.M.Mo())
                 {
-                    throw new RjR(127, "The CRC checksum is incorrect.");
+                    throw new CodedException(127, "The CRC checksum is incorrect.");
                 }
             }
             if (h.f())
@@ -206,7 +206,7 @@ namespace kwo170n
                             return 0;
                         }
                     }
-                    catch (RjR error)
+                    catch (CodedException error)
                     {
                         if (read > 0)
                         {
@@ -220,7 +220,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(199, "Internal error.");
+                    throw new CodedException(199, "Internal error.");
                 }
             }
         }
@@ -303,7 +303,7 @@ namespace kwo170n
         {
             if (jkz.bM() == - 1)
             {
-                throw new RjR(102, "The header is invalid.");
+                throw new CodedException(102, "The header is invalid.");
             }
             S++;
         }
@@ -328,7 +328,7 @@ namespace kwo170n
                         S++;
                         if (value == - 1)
                         {
-                            throw new RjR(127, "The footer is truncated or absent.");
+                            throw new CodedException(127, "The footer is truncated or absent.");
                         }
                         result[index] = (byte) value;
                         index++;
@@ -336,7 +336,7 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException)
                 {
-                    throw new RjR(127, "The footer is truncated or absent.");
+                    throw new CodedException(127, "The footer is truncated or absent.");
                 }
             }
             return result;

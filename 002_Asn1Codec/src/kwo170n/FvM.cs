@@ -47,7 +47,7 @@ namespace kwo170n
 		                this.model = new FLi(order, parameters.A);
 						if (!this.model.S(0))
 						{
-							throw new RjR(153, "Memory allocation for PPMd failed!");
+							throw new CodedException(153, "Memory allocation for PPMd failed!");
 						}
 						e = 3;
 						break;
@@ -69,7 +69,7 @@ namespace kwo170n
                             this.model = new FLi(order, parameters.A);
 							if (!this.model.S(0))
 							{
-								throw new RjR(153, "Memory allocation for PPMd failed!");
+								throw new CodedException(153, "Memory allocation for PPMd failed!");
 							}
 						}
                         // A fresh, unbound context here ends the PPMd stream before the pending
@@ -99,7 +99,7 @@ namespace kwo170n
 			}
 			catch (System.Exception)
 			{
-				throw new RjR(101, "Error encoding data.");
+				throw new CodedException(101, "Error encoding data.");
 			}
 		}
 	}

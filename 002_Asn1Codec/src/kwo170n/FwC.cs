@@ -30,7 +30,7 @@ namespace kwo170n
                 this.F.n.Vp("3DES");
                 this.F.n.tP(false);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -54,9 +54,9 @@ namespace kwo170n
             {
                 this.F.n.D((RSS) null);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -67,10 +67,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS());
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -80,10 +80,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -93,10 +93,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(text));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -106,10 +106,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(text, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -119,10 +119,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'ŕ', 'ů') : (byte[]) null));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -132,9 +132,9 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'Ʌ', 'ɿ') : (byte[]) null, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -145,10 +145,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, first, second, third));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -158,10 +158,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, first, second, third, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -171,10 +171,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, first, second, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'ǒ', 'Ǩ') : (byte[]) null));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR obj = (RjR) Ex;
-                throw new FpO(obj as RjR);
+                CodedException obj = (CodedException) Ex;
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -184,10 +184,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, first, second, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'Ŋ', 'Ű') : (byte[]) null, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -197,10 +197,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'Ǎ', 'Ƿ') : (byte[]) null, first, second));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR obj = (RjR) Ex;
-                throw new FpO(obj as RjR);
+                CodedException obj = (CodedException) Ex;
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -210,10 +210,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'Ƅ', 'ƾ') : (byte[]) null, first, second, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR obj = (RjR) Ex;
-                throw new FpO(obj as RjR);
+                CodedException obj = (CodedException) Ex;
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -223,10 +223,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'Ώ', 'ε') : (byte[]) null, text, extra != null ? (byte[]) ndF.T<System.Array>((System.Array) extra, '¹', '\u0083') : (byte[]) null));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR obj = (RjR) Ex;
-                throw new FpO(obj as RjR);
+                CodedException obj = (CodedException) Ex;
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -236,10 +236,10 @@ namespace kwo170n
             {
                 this.F.n.D(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '̝', '̧') : (byte[]) null, text, extra != null ? (byte[]) ndF.T<System.Array>((System.Array) extra, '̱', '̋') : (byte[]) null, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR obj = (RjR) Ex;
-                throw new FpO(obj as RjR);
+                CodedException obj = (CodedException) Ex;
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -261,10 +261,10 @@ namespace kwo170n
             {
                 this.F.n.g().a(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '\u0089', '³') : (byte[]) null);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR obj = (RjR) Ex;
-                throw new FpO(obj as RjR);
+                CodedException obj = (CodedException) Ex;
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -274,10 +274,10 @@ namespace kwo170n
             {
                 this.F.n.g().a(Rjk.S(data, offset, length));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -287,10 +287,10 @@ namespace kwo170n
             {
                 this.F.n.g().a(Rjk.HP(text));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -312,9 +312,9 @@ namespace kwo170n
             {
                 this.F.n.g().r(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -367,9 +367,9 @@ namespace kwo170n
             {
                 this.F.n.g().L(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -404,10 +404,10 @@ namespace kwo170n
             {
                 this.F.n.g().O(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '°', '\u008A') : (byte[]) null);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -417,10 +417,10 @@ namespace kwo170n
             {
                 this.F.n.g().O(Rjk.S(data, offset, length));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -430,10 +430,10 @@ namespace kwo170n
             {
                 this.F.n.g().O(Rjk.HP(text));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -449,10 +449,10 @@ namespace kwo170n
             {
                 this.F.n.g().g(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -507,13 +507,13 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR("The Enum value '" + sourceType + "' is invalid.");
+                        throw new CodedException("The Enum value '" + sourceType + "' is invalid.");
                 }
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -523,9 +523,9 @@ namespace kwo170n
             {
                 this.F.n.g().H(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -535,7 +535,7 @@ namespace kwo170n
             try
             {
                 if (value == null)
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 ICloneable iCloneable = EdE.F<string>(value, 964, 'Ϲ');
                 if (iCloneable != null)
                 {
@@ -624,11 +624,11 @@ namespace kwo170n
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -645,9 +645,9 @@ namespace kwo170n
             {
                 this.F.n.g().J(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -688,9 +688,9 @@ namespace kwo170n
             {
                 this.F.n.g().Z(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -707,9 +707,9 @@ namespace kwo170n
             {
                 this.F.n.g().HK(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -758,10 +758,10 @@ namespace kwo170n
             {
                 ((FnR) MM.E<System.Collections.ArrayList>(this.F.n.S(), index, 988, 978)).f(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -777,10 +777,10 @@ namespace kwo170n
             {
                 ((FnR) MM.E<System.Collections.ArrayList>(this.F.n.S(), index, 526, 512)).C(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -796,9 +796,9 @@ namespace kwo170n
             {
                 ((FnR) MM.E<System.Collections.ArrayList>(this.F.n.S(), index, 331, 325)).K(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -815,9 +815,9 @@ namespace kwo170n
             {
                 ((FnR) MM.E<System.Collections.ArrayList>(this.F.n.S(), index, 360, 358)).m(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -834,10 +834,10 @@ namespace kwo170n
             {
                 this.F.n.Vp(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -853,10 +853,10 @@ namespace kwo170n
             {
                 this.F.n.i(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -872,9 +872,9 @@ namespace kwo170n
             {
                 this.F.n.Q(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -891,10 +891,10 @@ namespace kwo170n
             {
                 this.F.n.r(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -910,10 +910,10 @@ namespace kwo170n
             {
                 ((Fkv) this.F.n).y(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -929,9 +929,9 @@ namespace kwo170n
             {
                 this.F.n.tP(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -942,9 +942,9 @@ namespace kwo170n
             {
                 this.F.n.r((RSS) null);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -955,9 +955,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS());
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -968,10 +968,10 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -981,9 +981,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(text));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -994,9 +994,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(text, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1007,9 +1007,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '̝', '̧') : (byte[]) null));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1020,10 +1020,10 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'ί', 'Ε') : (byte[]) null, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1033,10 +1033,10 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, first, second, third));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -1046,9 +1046,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, first, second, third, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1059,10 +1059,10 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, first, second, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'ĕ', 'į') : (byte[]) null));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1072,9 +1072,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, first, second, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'ʍ', 'ʷ') : (byte[]) null, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1085,10 +1085,10 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '\u009E', '¤') : (byte[]) null, first, second));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -1098,9 +1098,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'Ϲ', 'σ') : (byte[]) null, first, second, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1111,9 +1111,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'į', 'ĕ') : (byte[]) null, text, extra != null ? (byte[]) ndF.T<System.Array>((System.Array) extra, 'y', 'C') : (byte[]) null));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1124,9 +1124,9 @@ namespace kwo170n
             {
                 this.F.n.r(new RSS(kind, data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '̀', 'ͺ') : (byte[]) null, text, extra != null ? (byte[]) ndF.T<System.Array>((System.Array) extra, '̷', '̍') : (byte[]) null, flag));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1149,10 +1149,10 @@ namespace kwo170n
             {
                 this.F.n.m().a(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, '\u0095', '¯') : (byte[]) null);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -1162,9 +1162,9 @@ namespace kwo170n
             {
                 this.F.n.m().a(Rjk.S(data, offset, length));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1175,9 +1175,9 @@ namespace kwo170n
             {
                 this.F.n.m().a(Rjk.HP(text));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1200,9 +1200,9 @@ namespace kwo170n
             {
                 this.F.n.m().r(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1255,9 +1255,9 @@ namespace kwo170n
             {
                 this.F.n.m().L(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1292,10 +1292,10 @@ namespace kwo170n
             {
                 this.F.n.m().O(data != null ? (byte[]) ndF.T<System.Array>((System.Array) data, 'e', '_') : (byte[]) null);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1305,9 +1305,9 @@ namespace kwo170n
             {
                 this.F.n.m().O(Rjk.S(data, offset, length));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1318,10 +1318,10 @@ namespace kwo170n
             {
                 this.F.n.m().O(Rjk.HP(text));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -1337,10 +1337,10 @@ namespace kwo170n
             {
                 this.F.n.m().g(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1395,13 +1395,13 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new RjR("The Enum value '" + sourceType + "' is invalid.");
+                        throw new CodedException("The Enum value '" + sourceType + "' is invalid.");
                 }
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1411,9 +1411,9 @@ namespace kwo170n
             {
                 this.F.n.m().H(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1423,7 +1423,7 @@ namespace kwo170n
             try
             {
                 if (value == null)
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 IEquatable<string> equatable = EdE.F<string>(value, 978, 'ϯ');
                 if (equatable != null)
                 {
@@ -1512,11 +1512,11 @@ namespace kwo170n
                         }
                     }
                 }
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new CodedException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1533,10 +1533,10 @@ namespace kwo170n
             {
                 this.F.n.m().J(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1576,9 +1576,9 @@ namespace kwo170n
             {
                 this.F.n.m().Z(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1595,9 +1595,9 @@ namespace kwo170n
             {
                 this.F.n.m().HK(value);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1620,10 +1620,10 @@ namespace kwo170n
             {
                 this.F.n.B(data);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -1633,9 +1633,9 @@ namespace kwo170n
             {
                 this.F.n.B(Rjk.S(data, offset, length));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1646,10 +1646,10 @@ namespace kwo170n
             {
                 this.F.n.B(Rij.T(text, this.F.n.bl()));
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1660,9 +1660,9 @@ namespace kwo170n
                 IEquatable<string> equatable = ((Rdd) this.F.n).m(text);
                 return equatable as string;
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1673,9 +1673,9 @@ namespace kwo170n
             {
                 this.F.n.O();
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1686,10 +1686,10 @@ namespace kwo170n
             {
                 ((FkY) this.F.n).C();
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         
@@ -1699,10 +1699,10 @@ namespace kwo170n
             {
                 this.F.n.K();
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO(obj as RjR);
+                throw new FpO(obj as CodedException);
             }
         }
         
@@ -1712,9 +1712,9 @@ namespace kwo170n
             {
                 this.F.n.Fx();
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1725,9 +1725,9 @@ namespace kwo170n
             {
                 this.F.n.P((RdX) stream);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
-                RjR error = Ex;
+                CodedException error = Ex;
                 throw new FpO(error);
             }
         }
@@ -1738,10 +1738,10 @@ namespace kwo170n
             {
                 this.F.n.u((RdX) stream);
             }
-            catch (RjR Ex)
+            catch (CodedException Ex)
             {
                 object obj = (object) Ex;
-                throw new FpO((RjR) obj);
+                throw new FpO((CodedException) obj);
             }
         }
         

@@ -7,7 +7,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Wraps the cipher component and reports its error and progress callbacks to one optional
-	/// listener; component errors of type RjR leave every wrapped call as FpO.
+	/// listener; component errors of type CodedException leave every wrapped call as FpO.
 	/// </summary>
 	internal class FwF : FEg, FnT, IDisposable
 	{
@@ -83,7 +83,7 @@ namespace kwo170n
 				this.cipher.a(0);
 				this.cipher.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -145,13 +145,13 @@ namespace kwo170n
 					default:
 						// A number that the component returns without a name here, including 6, is
 						// reported as invalid.
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŗ', 262));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŗ', 262));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -161,10 +161,10 @@ namespace kwo170n
 			{
 				this.cipher.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 755, 'ˎ');
 				if (obj is string)
@@ -249,12 +249,12 @@ namespace kwo170n
 					}
 				}
 				// Reached for an unknown name, and also when the normalised value is not a string.
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ʆ', 688));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'ʆ', 688));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj2 = ex;
-				throw new FpO(obj2 as RjR);
+				throw new FpO(obj2 as CodedException);
 			}
 		}
 
@@ -270,10 +270,10 @@ namespace kwo170n
 			{
 				this.cipher.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -289,10 +289,10 @@ namespace kwo170n
 			{
 				this.cipher.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -306,10 +306,10 @@ namespace kwo170n
 			{
 				this.cipher.P(Rjk.S(value, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -321,10 +321,10 @@ namespace kwo170n
 				// changing that setting changes the key bytes for the same text.
 				this.cipher.P(Rij.T(value, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -340,10 +340,10 @@ namespace kwo170n
 			{
 				this.cipher.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -353,10 +353,10 @@ namespace kwo170n
 			{
 				this.cipher.K(Rjk.S(value, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -366,10 +366,10 @@ namespace kwo170n
 			{
 				this.cipher.K(Rij.T(value, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -385,10 +385,10 @@ namespace kwo170n
 			{
 				this.cipher.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -398,10 +398,10 @@ namespace kwo170n
 			{
 				this.cipher.H(Rjk.S(value, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -411,10 +411,10 @@ namespace kwo170n
 			{
 				this.cipher.H(Rij.T(value, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -430,10 +430,10 @@ namespace kwo170n
 			{
 				this.cipher.Hb(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -449,10 +449,10 @@ namespace kwo170n
 			{
 				this.cipher.L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -474,10 +474,10 @@ namespace kwo170n
 			{
 				this.cipher.HH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -505,13 +505,13 @@ namespace kwo170n
 					case 4:
 						return "ISO10126";
 					default:
-						throw new RjR(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ɣ', 452));
+						throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ɣ', 452));
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -521,10 +521,10 @@ namespace kwo170n
 			{
 				this.cipher.a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -535,7 +535,7 @@ namespace kwo170n
 				bool flag = value == null;
 				if (flag)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(value, 723, 'ˮ');
 				if (obj is string)
@@ -567,12 +567,12 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj2 = ex;
-				throw new FpO(obj2 as RjR);
+				throw new FpO(obj2 as CodedException);
 			}
 		}
 
@@ -588,10 +588,10 @@ namespace kwo170n
 			{
 				this.cipher.HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -606,10 +606,10 @@ namespace kwo170n
 			{
 				result = this.cipher.m(name);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 			return result as string;
 		}
@@ -620,10 +620,10 @@ namespace kwo170n
 			{
 				this.cipher.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -639,10 +639,10 @@ namespace kwo170n
 			{
 				result = this.cipher.u(data, final);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 			return result as byte[];
 		}
@@ -653,10 +653,10 @@ namespace kwo170n
 			{
 				this.cipher.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -667,10 +667,10 @@ namespace kwo170n
 			{
 				result = this.cipher.y(data, final);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO((RjR)obj);
+				throw new FpO((CodedException)obj);
 			}
 			return (byte[])result;
 		}
@@ -681,10 +681,10 @@ namespace kwo170n
 			{
 				this.cipher.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -696,10 +696,10 @@ namespace kwo170n
 				// InvalidCastException, which is not wrapped.
 				this.cipher.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 
@@ -709,10 +709,10 @@ namespace kwo170n
 			{
 				this.cipher.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				object obj = ex;
-				throw new FpO(obj as RjR);
+				throw new FpO(obj as CodedException);
 			}
 		}
 

@@ -5,7 +5,7 @@ namespace kwo170n
     using System.IO;
 
     /// <summary>
-    /// Wraps the component held in core.x. Almost every setter and action catches RjR and rethrows
+    /// Wraps the component held in core.x. Almost every setter and action catches CodedException and rethrows
     /// it wrapped in FpO, so callers only need to handle FpO. Plain getters and the indexed list
     /// accessors are not wrapped, so any exception they throw reaches the caller unchanged.
     /// </summary>
@@ -27,7 +27,7 @@ namespace kwo170n
             this.eventTarget = null;
             this.eventTarget = b;
             // The defaults are applied in this order right after the component is created. If any
-            // step throws RjR, the exception is swallowed, so the object is still built and the
+            // step throws CodedException, the exception is swallowed, so the object is still built and the
             // later defaults are not applied.
             try
             {
@@ -46,7 +46,7 @@ namespace kwo170n
                 this.core.x.Ph("");
                 this.core.x.fr("SHA256");
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -112,7 +112,7 @@ namespace kwo170n
             {
                 this.core.x.a((RSS) null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -124,7 +124,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS());
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -136,7 +136,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -148,7 +148,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -160,7 +160,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -176,7 +176,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS((b != null) ? ((byte[])b.Clone()) : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -188,7 +188,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS((b != null) ? ((byte[])b.Clone()) : null, c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -200,7 +200,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, c, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -212,7 +212,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, c, e, h, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -224,7 +224,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, c, e, (h != null) ? ((byte[])h.Clone()) : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -236,7 +236,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, c, e, (h != null) ? ((byte[])h.Clone()) : null, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -248,7 +248,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -260,7 +260,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, h, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -272,7 +272,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, (h != null) ? ((byte[])h.Clone()) : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -284,7 +284,7 @@ namespace kwo170n
             {
                 this.core.x.a(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, (h != null) ? ((byte[])h.Clone()) : null, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -306,7 +306,7 @@ namespace kwo170n
             {
                 this.core.x.N().a((b != null) ? ((byte[])b.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -322,7 +322,7 @@ namespace kwo170n
             {
                 this.core.x.N().a(Rjk.S(b, c, e));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -338,7 +338,7 @@ namespace kwo170n
             {
                 this.core.x.N().a(Rjk.HP(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -360,7 +360,7 @@ namespace kwo170n
             {
                 this.core.x.N().r(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -407,7 +407,7 @@ namespace kwo170n
             {
                 this.core.x.N().L(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -439,7 +439,7 @@ namespace kwo170n
             {
                 this.core.x.N().O((b != null) ? ((byte[])b.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -451,7 +451,7 @@ namespace kwo170n
             {
                 this.core.x.N().O(Rjk.S(b, c, e));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -463,7 +463,7 @@ namespace kwo170n
             {
                 this.core.x.N().O(Rjk.HP(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -480,7 +480,7 @@ namespace kwo170n
             {
                 this.core.x.N().g(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -493,7 +493,7 @@ namespace kwo170n
 
         /// <summary>
         /// Turns the numeric value from ng() into its name. Only 0 through 0x11 (18 values) have
-        /// names. Any other value throws RjR, which is rethrown as FpO like everything else. For
+        /// names. Any other value throws CodedException, which is rethrown as FpO like everything else. For
         /// example, 2 gives "PFXFILE" and 0x10 gives "XMLFILE".
         /// </summary>
         public string nS()
@@ -560,10 +560,10 @@ namespace kwo170n
                         return "XMLBLOB";
 
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -575,7 +575,7 @@ namespace kwo170n
             {
                 this.core.x.N().H(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -583,7 +583,7 @@ namespace kwo170n
 
         /// <summary>
         /// Does the reverse of nS(). Null is rejected before any lookup. An unknown name ends at
-        /// the RjR at the bottom, which then becomes FpO.
+        /// the CodedException at the bottom, which then becomes FpO.
         /// </summary>
         public void E(string b)
         {
@@ -591,7 +591,7 @@ namespace kwo170n
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // The input goes through EdE.F first. Only a string result is looked up, so any
                 // other result type falls through to the invalid-value error.
@@ -709,9 +709,9 @@ namespace kwo170n
                 }
                 // This is reached for non-string conversion results, unknown names, and dictionary
                 // values that have no case in the switch.
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -728,7 +728,7 @@ namespace kwo170n
             {
                 this.core.x.N().J(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -765,7 +765,7 @@ namespace kwo170n
             {
                 this.core.x.N().Z(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -782,7 +782,7 @@ namespace kwo170n
             {
                 this.core.x.N().HK(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -804,7 +804,7 @@ namespace kwo170n
             {
                 this.core.x.ft(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -821,7 +821,7 @@ namespace kwo170n
             {
                 this.core.x.fP(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -838,7 +838,7 @@ namespace kwo170n
             {
                 this.core.x.fW(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -855,7 +855,7 @@ namespace kwo170n
             {
                 this.core.x.fh(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -872,7 +872,7 @@ namespace kwo170n
             {
                 this.core.x.PW(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -893,7 +893,7 @@ namespace kwo170n
             {
                 this.core.x.PD(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -905,7 +905,7 @@ namespace kwo170n
             {
                 this.core.x.PD(Rjk.S(b, c, e));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -921,7 +921,7 @@ namespace kwo170n
             {
                 this.core.x.PD(Rij.T(b, this.core.x.bl()));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -969,7 +969,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Only RjR from the element's setter is wrapped. A bad index or a failed cast escapes
+        /// Only CodedException from the element's setter is wrapped. A bad index or a failed cast escapes
         /// unwrapped.
         /// </summary>
         public void N(int b, string c)
@@ -978,7 +978,7 @@ namespace kwo170n
             {
                 ((RLj) this.core.x.tK()[b]).T(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -995,7 +995,7 @@ namespace kwo170n
             {
                 ((RLj) this.core.x.tK()[b]).f(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1012,7 +1012,7 @@ namespace kwo170n
             {
                 this.core.x.fY(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1029,7 +1029,7 @@ namespace kwo170n
             {
                 this.core.x.fD(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1056,7 +1056,7 @@ namespace kwo170n
             {
                 this.core.x.Ph(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1087,7 +1087,7 @@ namespace kwo170n
             {
                 ((RLj) this.core.x.ta()[b]).T(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1104,7 +1104,7 @@ namespace kwo170n
             {
                 ((RLj) this.core.x.ta()[b]).f(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1227,7 +1227,7 @@ namespace kwo170n
             {
                 return (Rij.B(((RSS) this.core.x.tS()[b]).S(), this.core.x.bl()) as string);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1239,7 +1239,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).a((c != null) ? ((byte[])c.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1251,7 +1251,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).a(Rjk.S(c, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1263,7 +1263,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).a(Rjk.HP(c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1285,7 +1285,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).r(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1332,7 +1332,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).L(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1364,7 +1364,7 @@ namespace kwo170n
             {
                 return (Rij.B(((RSS) this.core.x.tS()[b]).J(), this.core.x.bl()) as string);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1376,7 +1376,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).O((c != null) ? ((byte[])c.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1388,7 +1388,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).O(Rjk.S(c, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1400,7 +1400,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).O(Rjk.HP(c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1417,7 +1417,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).g(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1434,7 +1434,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).H(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1451,7 +1451,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).J(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1488,7 +1488,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).Z(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1505,7 +1505,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tS()[b]).HK(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1526,7 +1526,7 @@ namespace kwo170n
             {
                 this.core.x.Q(null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1538,7 +1538,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS());
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1550,7 +1550,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1562,7 +1562,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1574,7 +1574,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1586,7 +1586,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS((b != null) ? ((byte[])b.Clone()) : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1598,7 +1598,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS((b != null) ? ((byte[])b.Clone()) : null, c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1610,7 +1610,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, c, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1622,7 +1622,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, c, e, h, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1634,7 +1634,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, c, e, (h != null) ? ((byte[])h.Clone()) : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1646,7 +1646,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, c, e, (h != null) ? ((byte[])h.Clone()) : null, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1658,7 +1658,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1670,7 +1670,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, h, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1682,7 +1682,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, (h != null) ? ((byte[])h.Clone()) : null));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1694,7 +1694,7 @@ namespace kwo170n
             {
                 this.core.x.Q(new RSS(b, (c != null) ? ((byte[])c.Clone()) : null, e, (h != null) ? ((byte[])h.Clone()) : null, j));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1720,7 +1720,7 @@ namespace kwo170n
             {
                 this.core.x.H().a((b != null) ? ((byte[])b.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1732,7 +1732,7 @@ namespace kwo170n
             {
                 this.core.x.H().a(Rjk.S(b, c, e));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1744,7 +1744,7 @@ namespace kwo170n
             {
                 this.core.x.H().a(Rjk.HP(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1766,7 +1766,7 @@ namespace kwo170n
             {
                 this.core.x.H().r(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1813,7 +1813,7 @@ namespace kwo170n
             {
                 this.core.x.H().L(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1845,7 +1845,7 @@ namespace kwo170n
             {
                 this.core.x.H().O((b != null) ? ((byte[])b.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1857,7 +1857,7 @@ namespace kwo170n
             {
                 this.core.x.H().O(Rjk.S(b, c, e));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1869,7 +1869,7 @@ namespace kwo170n
             {
                 this.core.x.H().O(Rjk.HP(b));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1886,7 +1886,7 @@ namespace kwo170n
             {
                 this.core.x.H().g(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1963,10 +1963,10 @@ namespace kwo170n
                         return "XMLBLOB";
 
                     default:
-                        throw new RjR("The Enum value '" + value + "' is invalid.");
+                        throw new CodedException("The Enum value '" + value + "' is invalid.");
                 }
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1978,7 +1978,7 @@ namespace kwo170n
             {
                 this.core.x.H().H(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -1994,7 +1994,7 @@ namespace kwo170n
             {
                 if (b == null)
                 {
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new CodedException("The Enum string value can't be null.");
                 }
                 // Passes different arguments to EdE.F than E(string) does. Only a string result
                 // goes on to the lookup.
@@ -2104,9 +2104,9 @@ namespace kwo170n
                     }
                 }
                 // This is reached for null-free input that does not resolve to a known name.
-                throw new RjR("The Enum string value '" + b + "' is invalid.");
+                throw new CodedException("The Enum string value '" + b + "' is invalid.");
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2123,7 +2123,7 @@ namespace kwo170n
             {
                 this.core.x.H().J(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2160,7 +2160,7 @@ namespace kwo170n
             {
                 this.core.x.H().Z(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2177,7 +2177,7 @@ namespace kwo170n
             {
                 this.core.x.H().HK(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2216,7 +2216,7 @@ namespace kwo170n
             {
                 return (Rij.B(((RSS) this.core.x.tO()[b]).S(), this.core.x.bl()) as string);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2228,7 +2228,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).a((c != null) ? ((byte[])c.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2240,7 +2240,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).a(Rjk.S(c, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2252,7 +2252,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).a(Rjk.HP(c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2274,7 +2274,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).r(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2321,7 +2321,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).L(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2353,7 +2353,7 @@ namespace kwo170n
             {
                 return (Rij.B(((RSS) this.core.x.tO()[b]).J(), this.core.x.bl()) as string);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2365,7 +2365,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).O((c != null) ? ((byte[])c.Clone()) : null);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2377,7 +2377,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).O(Rjk.S(c, e, h));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2389,7 +2389,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).O(Rjk.HP(c));
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2406,7 +2406,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).g(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2423,7 +2423,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).H(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2440,7 +2440,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).J(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2477,7 +2477,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).Z(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2494,7 +2494,7 @@ namespace kwo170n
             {
                 ((RSS) this.core.x.tO()[b]).HK(c);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2516,7 +2516,7 @@ namespace kwo170n
             {
                 this.core.x.fr(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2531,7 +2531,7 @@ namespace kwo170n
             {
                 this.core.x.E(b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2543,7 +2543,7 @@ namespace kwo170n
             {
                 return (this.core.x.m(b) as string);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2555,7 +2555,7 @@ namespace kwo170n
             {
                 this.core.x.P();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2567,7 +2567,7 @@ namespace kwo170n
             {
                 this.core.x.y();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2579,7 +2579,7 @@ namespace kwo170n
             {
                 this.core.x.u();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2591,7 +2591,7 @@ namespace kwo170n
             {
                 this.core.x.Bq();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2603,7 +2603,7 @@ namespace kwo170n
             {
                 this.core.x.a();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2619,14 +2619,14 @@ namespace kwo170n
             {
                 this.core.x.P((RdX) b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
         }
 
         /// <summary>
-        /// Has the same cast rule as wJ. Only RjR from the component is wrapped.
+        /// Has the same cast rule as wJ. Only CodedException from the component is wrapped.
         /// </summary>
         public void wB(Stream b)
         {
@@ -2634,7 +2634,7 @@ namespace kwo170n
             {
                 this.core.x.D((RdX) b);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2646,7 +2646,7 @@ namespace kwo170n
             {
                 this.core.x.B();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2658,7 +2658,7 @@ namespace kwo170n
             {
                 this.core.x.f();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }
@@ -2670,7 +2670,7 @@ namespace kwo170n
             {
                 this.core.x.K();
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
                 throw new FpO(exception);
             }

@@ -40,7 +40,7 @@ namespace kwo170n
 			this.state = new FkF.y();
 			this.state.Q = null;
 			this.state.T = listener;
-			// An RjR thrown while applying the defaults is swallowed, so construction never fails
+			// An CodedException thrown while applying the defaults is swallowed, so construction never fails
 			// on it; Q may then be only partly configured.
 			try
 			{
@@ -57,7 +57,7 @@ namespace kwo170n
 				this.state.Q.a(0);
 				this.state.Q.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -119,10 +119,10 @@ namespace kwo170n
 				default:
 					// A stored mode outside the known values is reported as an error rather than
 					// returned as a name.
-					throw new RjR("The Enum value '" + mode + "' is invalid.");
+					throw new CodedException("The Enum value '" + mode + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -135,7 +135,7 @@ namespace kwo170n
 			{
 				this.state.Q.J(num);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -148,7 +148,7 @@ namespace kwo170n
 				// A null name is rejected here because ToUpper cannot be called on null.
 				if (text == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Names are matched after upper-casing with the current culture, so "cbc" and
 				// "CBC" select the same mode.
@@ -202,9 +202,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + text + "' is invalid.");
+				throw new CodedException("The Enum string value '" + text + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -222,7 +222,7 @@ namespace kwo170n
 			{
 				this.state.Q.r(text);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -240,7 +240,7 @@ namespace kwo170n
 			{
 				this.state.Q.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -253,7 +253,7 @@ namespace kwo170n
 				// Only count bytes starting at index are passed on, not the whole buffer.
 				this.state.Q.P(Rjk.S(buffer, index, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -269,7 +269,7 @@ namespace kwo170n
 			{
 				this.state.Q.P(Rij.T(text, this.state.Q.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -287,7 +287,7 @@ namespace kwo170n
 			{
 				this.state.Q.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -299,7 +299,7 @@ namespace kwo170n
 			{
 				this.state.Q.K(Rjk.S(buffer, index, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -311,7 +311,7 @@ namespace kwo170n
 			{
 				this.state.Q.K(Rij.T(text, this.state.Q.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -329,7 +329,7 @@ namespace kwo170n
 			{
 				this.state.Q.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -341,7 +341,7 @@ namespace kwo170n
 			{
 				this.state.Q.H(Rjk.S(buffer, index, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -353,7 +353,7 @@ namespace kwo170n
 			{
 				this.state.Q.H(Rij.T(text, this.state.Q.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -371,7 +371,7 @@ namespace kwo170n
 			{
 				this.state.Q.Hb(text);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -389,7 +389,7 @@ namespace kwo170n
 			{
 				this.state.Q.L(text);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -413,7 +413,7 @@ namespace kwo170n
 			{
 				this.state.Q.HH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -449,10 +449,10 @@ namespace kwo170n
 					result = "ISO10126";
 					break;
 				default:
-					throw new RjR("The Enum value '" + padding + "' is invalid.");
+					throw new CodedException("The Enum value '" + padding + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -465,7 +465,7 @@ namespace kwo170n
 			{
 				this.state.Q.a(num);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -477,7 +477,7 @@ namespace kwo170n
 			{
 				if (text == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string upper = text.ToUpper(CultureInfo.InvariantCulture);
 				// Padding names are matched one by one; an unmatched name reaches the error below.
@@ -509,9 +509,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + text + "' is invalid.");
+				throw new CodedException("The Enum string value '" + text + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -529,7 +529,7 @@ namespace kwo170n
 			{
 				this.state.Q.HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -542,7 +542,7 @@ namespace kwo170n
 			{
 				result = this.state.Q.m(text);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -555,7 +555,7 @@ namespace kwo170n
 			{
 				this.state.Q.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -571,7 +571,7 @@ namespace kwo170n
 			{
 				result = this.state.Q.u(data, lastBlock);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -584,7 +584,7 @@ namespace kwo170n
 			{
 				this.state.Q.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -597,7 +597,7 @@ namespace kwo170n
 			{
 				result = this.state.Q.y(data, lastBlock);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -610,7 +610,7 @@ namespace kwo170n
 			{
 				this.state.Q.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -620,11 +620,11 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream is cast to RdX before the call; a cast failure is not an RjR, so it
+				// The stream is cast to RdX before the call; a cast failure is not an CodedException, so it
 				// is not wrapped in FpO.
 				this.state.Q.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -636,7 +636,7 @@ namespace kwo170n
 			{
 				this.state.Q.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

@@ -4,8 +4,8 @@ using System.IO;
 namespace kwo170n
 {
 	/// <summary>
-	/// Wraps a single RZC instance. Setters and actions catch RjR and rethrow it as an FpO built
-	/// from the original. Most plain getters have no handler, so an RjR raised by one of them
+	/// Wraps a single RZC instance. Setters and actions catch CodedException and rethrow it as an FpO built
+	/// from the original. Most plain getters have no handler, so an CodedException raised by one of them
 	/// reaches the caller unchanged. Whole-array arguments are cloned before they are handed on, so
 	/// a caller can reuse its buffer afterwards.
 	/// </summary>
@@ -52,7 +52,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Builds inner with this object passed for both arguments, then gives it a fixed starting
-		/// state: hash code 2, empty byte arrays and strings, and both flags false. An RjR from any
+		/// state: hash code 2, empty byte arrays and strings, and both flags false. An CodedException from any
 		/// step is swallowed, so the constructor never fails on it. The steps after the failing one
 		/// are skipped, and if RZC itself throws, inner stays null.
 		/// </summary>
@@ -77,7 +77,7 @@ namespace kwo170n
 				inner.S(false);
 				inner.O(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -110,7 +110,7 @@ namespace kwo170n
 				// Passes a null RSS, whereas i() passes a newly built one.
 				inner.E((RSS)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -122,7 +122,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -134,7 +134,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -146,7 +146,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -158,7 +158,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -172,7 +172,7 @@ namespace kwo170n
 				// was handed to inner. A null array stays null.
 				inner.E(new RSS(value != null ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -184,7 +184,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(value != null ? ((byte[])value.Clone()) : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -200,7 +200,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -212,7 +212,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -224,7 +224,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, store, password, (byte[])(data != null ? ((byte[])data.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -236,7 +236,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, store, password, (byte[])(data != null ? ((byte[])data.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -251,7 +251,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -263,7 +263,7 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -277,7 +277,7 @@ namespace kwo170n
 				// and is passed as null.
 				inner.E(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, (byte[])(data != null ? ((byte[])data.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -289,14 +289,14 @@ namespace kwo170n
 			{
 				inner.E(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, (byte[])(data != null ? ((byte[])data.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
 		}
 
 		/// <summary>
-		/// There is no handler here, so an RjR from inner reaches the caller as RjR, not FpO. The
+		/// There is no handler here, so an CodedException from inner reaches the caller as CodedException, not FpO. The
 		/// direct cast throws InvalidCastException if inner returns a non-string.
 		/// </summary>
 		public string L()
@@ -317,7 +317,7 @@ namespace kwo170n
 			{
 				inner.vd().a((byte[])(value != null ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -331,7 +331,7 @@ namespace kwo170n
 				// Rjk.S on directly, with no clone here.
 				inner.vd().a(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -344,7 +344,7 @@ namespace kwo170n
 				// The text goes through Rjk.HP first and then to the same setter that r and K use.
 				inner.vd().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -366,7 +366,7 @@ namespace kwo170n
 			{
 				inner.vd().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -417,7 +417,7 @@ namespace kwo170n
 			{
 				inner.vd().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -451,7 +451,7 @@ namespace kwo170n
 			{
 				inner.vd().O((byte[])(value != null ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -463,7 +463,7 @@ namespace kwo170n
 			{
 				inner.vd().O(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -475,7 +475,7 @@ namespace kwo170n
 			{
 				inner.vd().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -492,7 +492,7 @@ namespace kwo170n
 			{
 				inner.vd().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -504,7 +504,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Maps OV's code back to its name. A code outside 0 to 17 raises RjR inside the try, which
+		/// Maps OV's code back to its name. A code outside 0 to 17 raises CodedException inside the try, which
 		/// the caller receives as FpO. For example, 18 gives "The Enum value '18' is invalid."
 		/// wrapped in FpO. Case 1 comes last, but the order of cases does not change the result.
 		/// </summary>
@@ -552,9 +552,9 @@ namespace kwo170n
 				case 1:
 					return "MACHINE";
 				}
-				throw new RjR("The Enum value '" + value + "' is invalid.");
+				throw new CodedException("The Enum value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -570,7 +570,7 @@ namespace kwo170n
 			{
 				inner.vd().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -578,7 +578,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Turns a name from the table Oi uses into its code and passes that code to w. Null and
-		/// unknown names raise RjR inside the try, so the caller only ever sees them as FpO.
+		/// unknown names raise CodedException inside the try, so the caller only ever sees them as FpO.
 		/// </summary>
 		public void tP(string value)
 		{
@@ -586,7 +586,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// The switch compares the result of EdE.F, not the raw input, but the error
 				// message below quotes the raw input. Null is rejected before EdE.F is reached.
@@ -647,10 +647,10 @@ namespace kwo170n
 					w(17);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + value + "' is invalid.");
+					throw new CodedException("The Enum string value '" + value + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -667,7 +667,7 @@ namespace kwo170n
 			{
 				inner.vd().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -709,7 +709,7 @@ namespace kwo170n
 			{
 				inner.vd().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -726,7 +726,7 @@ namespace kwo170n
 			{
 				inner.vd().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -772,9 +772,9 @@ namespace kwo170n
 				case 8:
 					return "MD5SHA1";
 				}
-				throw new RjR("The Enum value '" + value + "' is invalid.");
+				throw new CodedException("The Enum value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -790,7 +790,7 @@ namespace kwo170n
 			{
 				inner.w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -806,7 +806,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 572, 'ȁ'))
 				{
@@ -838,10 +838,10 @@ namespace kwo170n
 					tr(8);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + value + "' is invalid.");
+					throw new CodedException("The Enum string value '" + value + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -862,7 +862,7 @@ namespace kwo170n
 			{
 				inner.P(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -874,7 +874,7 @@ namespace kwo170n
 			{
 				inner.P(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -889,7 +889,7 @@ namespace kwo170n
 				// which takes no such second input.
 				inner.P(Rij.T(value, inner.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -910,7 +910,7 @@ namespace kwo170n
 			{
 				inner.v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -922,7 +922,7 @@ namespace kwo170n
 			{
 				inner.v(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -934,7 +934,7 @@ namespace kwo170n
 			{
 				inner.v(Rij.T(value, inner.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -952,7 +952,7 @@ namespace kwo170n
 			{
 				inner.f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -974,7 +974,7 @@ namespace kwo170n
 			{
 				inner.i(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -986,7 +986,7 @@ namespace kwo170n
 			{
 				inner.i(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -998,7 +998,7 @@ namespace kwo170n
 			{
 				inner.i(Rij.T(value, inner.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1013,7 +1013,7 @@ namespace kwo170n
 			{
 				inner.Z(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1025,7 +1025,7 @@ namespace kwo170n
 			{
 				inner.Z(new RZu());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1039,7 +1039,7 @@ namespace kwo170n
 				// passed as null.
 				inner.Z(new RZu((byte[])((first != null) ? ((byte[])first.Clone()) : null), (byte[])((second != null) ? ((byte[])second.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1054,7 +1054,7 @@ namespace kwo170n
 				// byte[] and a swap would not fail to compile.
 				inner.Z(new RZu((byte[])((part1 != null) ? ((byte[])part1.Clone()) : null), (byte[])((part2 != null) ? ((byte[])part2.Clone()) : null), (byte[])((part3 != null) ? ((byte[])part3.Clone()) : null), (byte[])((part4 != null) ? ((byte[])part4.Clone()) : null), (byte[])((part5 != null) ? ((byte[])part5.Clone()) : null), (byte[])((part6 != null) ? ((byte[])part6.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1077,7 +1077,7 @@ namespace kwo170n
 			{
 				inner.vt().J((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1089,7 +1089,7 @@ namespace kwo170n
 			{
 				inner.vt().J(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1101,7 +1101,7 @@ namespace kwo170n
 			{
 				inner.vt().J(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1122,7 +1122,7 @@ namespace kwo170n
 			{
 				inner.vt().y((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1134,7 +1134,7 @@ namespace kwo170n
 			{
 				inner.vt().y(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1146,7 +1146,7 @@ namespace kwo170n
 			{
 				inner.vt().y(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1164,7 +1164,7 @@ namespace kwo170n
 			{
 				inner.vt().N((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1176,7 +1176,7 @@ namespace kwo170n
 			{
 				inner.vt().N(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1188,7 +1188,7 @@ namespace kwo170n
 			{
 				inner.vt().N(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1206,7 +1206,7 @@ namespace kwo170n
 			{
 				inner.vt().i((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1218,7 +1218,7 @@ namespace kwo170n
 			{
 				inner.vt().i(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1230,7 +1230,7 @@ namespace kwo170n
 			{
 				inner.vt().i(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1247,7 +1247,7 @@ namespace kwo170n
 			{
 				inner.vt().B((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1259,7 +1259,7 @@ namespace kwo170n
 			{
 				inner.vt().B(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1271,7 +1271,7 @@ namespace kwo170n
 			{
 				inner.vt().B(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1289,7 +1289,7 @@ namespace kwo170n
 			{
 				inner.vt().Q((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1301,7 +1301,7 @@ namespace kwo170n
 			{
 				inner.vt().Q(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1313,7 +1313,7 @@ namespace kwo170n
 			{
 				inner.vt().Q(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1331,7 +1331,7 @@ namespace kwo170n
 			{
 				inner.vt().L((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1343,7 +1343,7 @@ namespace kwo170n
 			{
 				inner.vt().L(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1355,7 +1355,7 @@ namespace kwo170n
 			{
 				inner.vt().L(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1373,7 +1373,7 @@ namespace kwo170n
 			{
 				inner.vt().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1391,7 +1391,7 @@ namespace kwo170n
 			{
 				inner.vt().a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1409,7 +1409,7 @@ namespace kwo170n
 			{
 				inner.vt().u((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1421,7 +1421,7 @@ namespace kwo170n
 			{
 				inner.vt().u(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1433,7 +1433,7 @@ namespace kwo170n
 			{
 				inner.vt().u(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1451,7 +1451,7 @@ namespace kwo170n
 			{
 				inner.K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1473,7 +1473,7 @@ namespace kwo170n
 			{
 				inner.S(flag);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1489,7 +1489,7 @@ namespace kwo170n
 			{
 				inner.B(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1501,7 +1501,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1513,7 +1513,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1525,7 +1525,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1537,7 +1537,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1549,7 +1549,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS((byte[])((value != null) ? ((byte[])value.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1561,7 +1561,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS((byte[])((value != null) ? ((byte[])value.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1576,7 +1576,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1588,7 +1588,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1600,7 +1600,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, store, password, (byte[])(data != null ? ((byte[])data.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1612,7 +1612,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, store, password, (byte[])(data != null ? ((byte[])data.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1624,7 +1624,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1636,7 +1636,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1648,7 +1648,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, (byte[])(data != null ? ((byte[])data.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1660,7 +1660,7 @@ namespace kwo170n
 			{
 				inner.B(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, (byte[])(data != null ? ((byte[])data.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1688,7 +1688,7 @@ namespace kwo170n
 			{
 				inner.vF().a((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1700,7 +1700,7 @@ namespace kwo170n
 			{
 				inner.vF().a(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1712,7 +1712,7 @@ namespace kwo170n
 			{
 				inner.vF().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1734,7 +1734,7 @@ namespace kwo170n
 			{
 				inner.vF().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1787,7 +1787,7 @@ namespace kwo170n
 			{
 				inner.vF().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1822,7 +1822,7 @@ namespace kwo170n
 			{
 				inner.vF().O((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1834,7 +1834,7 @@ namespace kwo170n
 			{
 				inner.vF().O(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1846,7 +1846,7 @@ namespace kwo170n
 			{
 				inner.vF().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1864,7 +1864,7 @@ namespace kwo170n
 			{
 				inner.vF().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1942,11 +1942,11 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR("The Enum value '" + value + "' is invalid.");
+					throw new CodedException("The Enum value '" + value + "' is invalid.");
 				}
 				return result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1961,7 +1961,7 @@ namespace kwo170n
 			{
 				inner.vF().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1976,7 +1976,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// As in tP, the switch tests the EdE.F result while the error message quotes the
 				// raw input.
@@ -2037,10 +2037,10 @@ namespace kwo170n
 					PL(17);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + value + "' is invalid.");
+					throw new CodedException("The Enum string value '" + value + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2058,7 +2058,7 @@ namespace kwo170n
 			{
 				inner.vF().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2099,7 +2099,7 @@ namespace kwo170n
 			{
 				inner.vF().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2116,7 +2116,7 @@ namespace kwo170n
 			{
 				inner.vF().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2136,7 +2136,7 @@ namespace kwo170n
 			{
 				inner.vv((RZu)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2148,7 +2148,7 @@ namespace kwo170n
 			{
 				inner.vv(new RZu());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2161,7 +2161,7 @@ namespace kwo170n
 				// Both arrays are cloned independently, and null stays null.
 				inner.vv(new RZu((byte[])((first != null) ? ((byte[])first.Clone()) : null), (byte[])((second != null) ? ((byte[])second.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2173,7 +2173,7 @@ namespace kwo170n
 			{
 				inner.vv(new RZu((byte[])((part1 != null) ? ((byte[])part1.Clone()) : null), (byte[])((part2 != null) ? ((byte[])part2.Clone()) : null), (byte[])((part3 != null) ? ((byte[])part3.Clone()) : null), (byte[])((part4 != null) ? ((byte[])part4.Clone()) : null), (byte[])((part5 != null) ? ((byte[])part5.Clone()) : null), (byte[])((part6 != null) ? ((byte[])part6.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2191,7 +2191,7 @@ namespace kwo170n
 			{
 				inner.vA().J((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2203,7 +2203,7 @@ namespace kwo170n
 			{
 				inner.vA().J(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2215,7 +2215,7 @@ namespace kwo170n
 			{
 				inner.vA().J(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2233,7 +2233,7 @@ namespace kwo170n
 			{
 				inner.vA().y((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2245,7 +2245,7 @@ namespace kwo170n
 			{
 				inner.vA().y(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2257,7 +2257,7 @@ namespace kwo170n
 			{
 				inner.vA().y(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2275,7 +2275,7 @@ namespace kwo170n
 			{
 				inner.vA().N((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2287,7 +2287,7 @@ namespace kwo170n
 			{
 				inner.vA().N(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2299,7 +2299,7 @@ namespace kwo170n
 			{
 				inner.vA().N(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2317,7 +2317,7 @@ namespace kwo170n
 			{
 				inner.vA().i((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2329,7 +2329,7 @@ namespace kwo170n
 			{
 				inner.vA().i(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2341,7 +2341,7 @@ namespace kwo170n
 			{
 				inner.vA().i(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2359,7 +2359,7 @@ namespace kwo170n
 			{
 				inner.vA().B((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2371,7 +2371,7 @@ namespace kwo170n
 			{
 				inner.vA().B(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2383,7 +2383,7 @@ namespace kwo170n
 			{
 				inner.vA().B(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2401,7 +2401,7 @@ namespace kwo170n
 			{
 				inner.vA().Q((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2413,7 +2413,7 @@ namespace kwo170n
 			{
 				inner.vA().Q(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2425,7 +2425,7 @@ namespace kwo170n
 			{
 				inner.vA().Q(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2443,7 +2443,7 @@ namespace kwo170n
 			{
 				inner.vA().L((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2455,7 +2455,7 @@ namespace kwo170n
 			{
 				inner.vA().L(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2467,7 +2467,7 @@ namespace kwo170n
 			{
 				inner.vA().L(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2485,7 +2485,7 @@ namespace kwo170n
 			{
 				inner.vA().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2503,7 +2503,7 @@ namespace kwo170n
 			{
 				inner.vA().a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2520,7 +2520,7 @@ namespace kwo170n
 			{
 				inner.vA().u((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2532,7 +2532,7 @@ namespace kwo170n
 			{
 				inner.vA().u(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2544,7 +2544,7 @@ namespace kwo170n
 			{
 				inner.vA().u(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2560,7 +2560,7 @@ namespace kwo170n
 			{
 				inner.J(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2572,7 +2572,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2584,7 +2584,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2596,7 +2596,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2608,7 +2608,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2620,7 +2620,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS((byte[])((value != null) ? ((byte[])value.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2632,7 +2632,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS((byte[])((value != null) ? ((byte[])value.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2644,7 +2644,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2656,7 +2656,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2668,7 +2668,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, store, password, (byte[])(data != null ? ((byte[])data.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2680,7 +2680,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, store, password, (byte[])(data != null ? ((byte[])data.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2692,7 +2692,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2704,7 +2704,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2716,7 +2716,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, (byte[])(data != null ? ((byte[])data.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2728,7 +2728,7 @@ namespace kwo170n
 			{
 				inner.J(new RSS(storeType, (byte[])(store != null ? ((byte[])store.Clone()) : null), password, (byte[])(data != null ? ((byte[])data.Clone()) : null), flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2751,7 +2751,7 @@ namespace kwo170n
 			{
 				inner.vO().a((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2763,7 +2763,7 @@ namespace kwo170n
 			{
 				inner.vO().a(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2775,7 +2775,7 @@ namespace kwo170n
 			{
 				inner.vO().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2798,7 +2798,7 @@ namespace kwo170n
 			{
 				inner.vO().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2848,7 +2848,7 @@ namespace kwo170n
 			{
 				inner.vO().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2883,7 +2883,7 @@ namespace kwo170n
 			{
 				inner.vO().O((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2895,7 +2895,7 @@ namespace kwo170n
 			{
 				inner.vO().O(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2907,7 +2907,7 @@ namespace kwo170n
 			{
 				inner.vO().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -2925,7 +2925,7 @@ namespace kwo170n
 			{
 				inner.vO().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3002,11 +3002,11 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new RjR("The Enum value '" + value + "' is invalid.");
+					throw new CodedException("The Enum value '" + value + "' is invalid.");
 				}
 				return result;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3021,7 +3021,7 @@ namespace kwo170n
 			{
 				inner.vO().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3036,7 +3036,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				switch (EdE.F<string>(value, 46, '\u0013'))
 				{
@@ -3095,10 +3095,10 @@ namespace kwo170n
 					uQ(17);
 					break;
 				default:
-					throw new RjR("The Enum string value '" + value + "' is invalid.");
+					throw new CodedException("The Enum string value '" + value + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3116,7 +3116,7 @@ namespace kwo170n
 			{
 				inner.vO().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3156,7 +3156,7 @@ namespace kwo170n
 			{
 				inner.vO().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3173,7 +3173,7 @@ namespace kwo170n
 			{
 				inner.vO().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3194,7 +3194,7 @@ namespace kwo170n
 			{
 				inner.vt((RZu)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3206,7 +3206,7 @@ namespace kwo170n
 			{
 				inner.vt(new RZu());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3218,7 +3218,7 @@ namespace kwo170n
 			{
 				inner.vt(new RZu((byte[])((first != null) ? ((byte[])first.Clone()) : null), (byte[])((second != null) ? ((byte[])second.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3230,7 +3230,7 @@ namespace kwo170n
 			{
 				inner.vt(new RZu((byte[])((part1 != null) ? ((byte[])part1.Clone()) : null), (byte[])((part2 != null) ? ((byte[])part2.Clone()) : null), (byte[])((part3 != null) ? ((byte[])part3.Clone()) : null), (byte[])((part4 != null) ? ((byte[])part4.Clone()) : null), (byte[])((part5 != null) ? ((byte[])part5.Clone()) : null), (byte[])((part6 != null) ? ((byte[])part6.Clone()) : null)));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3249,7 +3249,7 @@ namespace kwo170n
 			{
 				inner.vg().J((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3261,7 +3261,7 @@ namespace kwo170n
 			{
 				inner.vg().J(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3273,7 +3273,7 @@ namespace kwo170n
 			{
 				inner.vg().J(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3291,7 +3291,7 @@ namespace kwo170n
 			{
 				inner.vg().y((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3303,7 +3303,7 @@ namespace kwo170n
 			{
 				inner.vg().y(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3315,7 +3315,7 @@ namespace kwo170n
 			{
 				inner.vg().y(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3333,7 +3333,7 @@ namespace kwo170n
 			{
 				inner.vg().N((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3345,7 +3345,7 @@ namespace kwo170n
 			{
 				inner.vg().N(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3357,7 +3357,7 @@ namespace kwo170n
 			{
 				inner.vg().N(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3375,7 +3375,7 @@ namespace kwo170n
 			{
 				inner.vg().i((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3387,7 +3387,7 @@ namespace kwo170n
 			{
 				inner.vg().i(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3399,7 +3399,7 @@ namespace kwo170n
 			{
 				inner.vg().i(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3417,7 +3417,7 @@ namespace kwo170n
 			{
 				inner.vg().B((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3429,7 +3429,7 @@ namespace kwo170n
 			{
 				inner.vg().B(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3441,7 +3441,7 @@ namespace kwo170n
 			{
 				inner.vg().B(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3459,7 +3459,7 @@ namespace kwo170n
 			{
 				inner.vg().Q((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3471,7 +3471,7 @@ namespace kwo170n
 			{
 				inner.vg().Q(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3483,7 +3483,7 @@ namespace kwo170n
 			{
 				inner.vg().Q(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3501,7 +3501,7 @@ namespace kwo170n
 			{
 				inner.vg().L((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3513,7 +3513,7 @@ namespace kwo170n
 			{
 				inner.vg().L(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3525,7 +3525,7 @@ namespace kwo170n
 			{
 				inner.vg().L(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3543,7 +3543,7 @@ namespace kwo170n
 			{
 				inner.vg().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3561,7 +3561,7 @@ namespace kwo170n
 			{
 				inner.vg().a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3579,7 +3579,7 @@ namespace kwo170n
 			{
 				inner.vg().u((byte[])((value != null) ? ((byte[])value.Clone()) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3591,7 +3591,7 @@ namespace kwo170n
 			{
 				inner.vg().u(Rjk.S(buffer, offset, count));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3603,14 +3603,14 @@ namespace kwo170n
 			{
 				inner.vg().u(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
 		}
 
 		/// <summary>
-		/// Unwrapped like the other plain getters, so an RjR comes through as RjR.
+		/// Unwrapped like the other plain getters, so an CodedException comes through as CodedException.
 		/// </summary>
 		public bool Di()
 		{
@@ -3623,14 +3623,14 @@ namespace kwo170n
 			{
 				inner.O(flag);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
 		}
 
 		/// <summary>
-		/// The cast of inner to Rdd throws InvalidCastException, which the RjR handler does not
+		/// The cast of inner to Rdd throws InvalidCastException, which the CodedException handler does not
 		/// catch, so that failure is not turned into FpO.
 		/// </summary>
 		public string Lj(string value)
@@ -3639,7 +3639,7 @@ namespace kwo170n
 			{
 				return (string)((Rdd)inner).m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3655,7 +3655,7 @@ namespace kwo170n
 			{
 				inner.vj();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3667,7 +3667,7 @@ namespace kwo170n
 			{
 				inner.vM();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3679,7 +3679,7 @@ namespace kwo170n
 			{
 				inner.vb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3691,7 +3691,7 @@ namespace kwo170n
 			{
 				inner.vI();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3699,7 +3699,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// The Stream is cast to RdX before the call. Any other Stream type throws
-		/// InvalidCastException, which is not an RjR, so it reaches the caller unwrapped. A null
+		/// InvalidCastException, which is not an CodedException, so it reaches the caller unwrapped. A null
 		/// Stream casts to null and is passed on.
 		/// </summary>
 		public void Lt(Stream stream)
@@ -3708,7 +3708,7 @@ namespace kwo170n
 			{
 				inner.vP((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3724,7 +3724,7 @@ namespace kwo170n
 			{
 				inner.vU((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -3736,14 +3736,14 @@ namespace kwo170n
 			{
 				inner.vc();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
 		}
 
 		/// <summary>
-		/// Unlike the plain getters, this one is wrapped, so an RjR from it surfaces as FpO.
+		/// Unlike the plain getters, this one is wrapped, so an CodedException from it surfaces as FpO.
 		/// </summary>
 		public bool Dg()
 		{
@@ -3751,7 +3751,7 @@ namespace kwo170n
 			{
 				return inner.vl();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

@@ -42,7 +42,7 @@ namespace kwo170n
 				// Turned off right after construction; vN can turn it back on later.
 				this.state.d.tP(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -110,10 +110,10 @@ namespace kwo170n
 						// Any code outside 0 to 5 is reported as an invalid enum value rather than
 						// returned as a name, so a new engine code needs a matching case here and
 						// an entry in the table used by w(string).
-						throw new RjR("The Enum value '" + method + "' is invalid.");
+						throw new CodedException("The Enum value '" + method + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				// Engine errors are always rethrown wrapped in FpO, so callers only need to catch
 				// that one type from the members that do the wrapping.
@@ -131,7 +131,7 @@ namespace kwo170n
 			{
 				this.state.d.B(method);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -148,7 +148,7 @@ namespace kwo170n
 				// null key.
 				if (name == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// The name is first passed through EdE.F; only a string result is looked up, so
 				// any other result falls through to the invalid-value error below.
@@ -178,9 +178,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + name + "' is invalid.");
+				throw new CodedException("The Enum string value '" + name + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -194,7 +194,7 @@ namespace kwo170n
 				// build a new RSS from the given store type, store, password and subject.
 				this.state.d.D((RSS)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -206,7 +206,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -218,7 +218,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -230,7 +230,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -242,7 +242,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -256,7 +256,7 @@ namespace kwo170n
 				// not reach the engine. A null array passes through as null.
 				this.state.d.D(new RSS(data != null ? (byte[])data.Clone() : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -268,7 +268,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(data != null ? (byte[])data.Clone() : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -280,7 +280,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first, second, third));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -292,7 +292,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first, second, third, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -304,7 +304,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first, second, third != null ? (byte[])third.Clone() : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -316,7 +316,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first, second, third != null ? (byte[])third.Clone() : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -328,7 +328,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -340,7 +340,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -352,7 +352,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third != null ? (byte[])third.Clone() : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -364,7 +364,7 @@ namespace kwo170n
 			{
 				this.state.d.D(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third != null ? (byte[])third.Clone() : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -390,7 +390,7 @@ namespace kwo170n
 			{
 				this.state.d.a().a(data != null ? (byte[])data.Clone() : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -404,7 +404,7 @@ namespace kwo170n
 				// holding more data than the key can be passed without slicing.
 				this.state.d.a().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -418,7 +418,7 @@ namespace kwo170n
 				// overloads write the same field.
 				this.state.d.a().a(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -442,7 +442,7 @@ namespace kwo170n
 			{
 				this.state.d.a().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -496,7 +496,7 @@ namespace kwo170n
 			{
 				this.state.d.a().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -532,7 +532,7 @@ namespace kwo170n
 			{
 				this.state.d.a().O(data != null ? (byte[])data.Clone() : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -544,7 +544,7 @@ namespace kwo170n
 			{
 				this.state.d.a().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -556,7 +556,7 @@ namespace kwo170n
 			{
 				this.state.d.a().O(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -574,7 +574,7 @@ namespace kwo170n
 			{
 				this.state.d.a().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -654,10 +654,10 @@ namespace kwo170n
 						name = "XMLBLOB";
 						break;
 					default:
-						throw new RjR("The Enum value '" + type + "' is invalid.");
+						throw new CodedException("The Enum value '" + type + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -670,7 +670,7 @@ namespace kwo170n
 			{
 				this.state.d.a().H(type);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -682,7 +682,7 @@ namespace kwo170n
 			{
 				if (name == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Works the same as w(string) but with the 18-entry store type table, cached
 				// separately in FOS.rg.
@@ -719,9 +719,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + name + "' is invalid.");
+				throw new CodedException("The Enum string value '" + name + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -739,7 +739,7 @@ namespace kwo170n
 			{
 				this.state.d.a().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -781,7 +781,7 @@ namespace kwo170n
 			{
 				this.state.d.a().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -799,7 +799,7 @@ namespace kwo170n
 			{
 				this.state.d.a().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -823,7 +823,7 @@ namespace kwo170n
 			{
 				this.state.d.J(data);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -835,7 +835,7 @@ namespace kwo170n
 			{
 				this.state.d.J(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -849,7 +849,7 @@ namespace kwo170n
 				// setting from bl(), so the byte result depends on current engine state.
 				this.state.d.J(Rij.T(text, this.state.d.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -869,7 +869,7 @@ namespace kwo170n
 			{
 				this.state.d.i(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -887,7 +887,7 @@ namespace kwo170n
 			{
 				this.state.d.Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -905,7 +905,7 @@ namespace kwo170n
 			{
 				this.state.d.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -923,7 +923,7 @@ namespace kwo170n
 			{
 				((Fkv)this.state.d).y(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -941,7 +941,7 @@ namespace kwo170n
 			{
 				this.state.d.tP(flag);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -991,7 +991,7 @@ namespace kwo170n
 			{
 				((FnH)this.state.d.y()[index]).w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1015,7 +1015,7 @@ namespace kwo170n
 			{
 				((FnH)this.state.d.y()[index]).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1033,7 +1033,7 @@ namespace kwo170n
 			{
 				((FnH)this.state.d.y()[index]).B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1051,7 +1051,7 @@ namespace kwo170n
 			{
 				((FnH)this.state.d.y()[index]).a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1069,7 +1069,7 @@ namespace kwo170n
 			{
 				this.state.d.S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1083,7 +1083,7 @@ namespace kwo170n
 				// r() and P() on the engine.
 				this.state.d.r((RSS)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1095,7 +1095,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1107,7 +1107,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1119,7 +1119,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1131,7 +1131,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(value, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1143,7 +1143,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(data != null ? (byte[])data.Clone() : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1155,7 +1155,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(data != null ? (byte[])data.Clone() : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1167,7 +1167,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first, second, third));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1179,7 +1179,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first, second, third, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1191,7 +1191,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first, second, third != null ? (byte[])third.Clone() : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1203,7 +1203,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first, second, third != null ? (byte[])third.Clone() : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1215,7 +1215,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1227,7 +1227,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1239,7 +1239,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third != null ? (byte[])third.Clone() : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1251,7 +1251,7 @@ namespace kwo170n
 			{
 				this.state.d.r(new RSS(type, first != null ? (byte[])first.Clone() : null, second, third != null ? (byte[])third.Clone() : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1275,7 +1275,7 @@ namespace kwo170n
 			{
 				this.state.d.P().a(data != null ? (byte[])data.Clone() : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1287,7 +1287,7 @@ namespace kwo170n
 			{
 				this.state.d.P().a(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1299,7 +1299,7 @@ namespace kwo170n
 			{
 				this.state.d.P().a(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1323,7 +1323,7 @@ namespace kwo170n
 			{
 				this.state.d.P().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1377,7 +1377,7 @@ namespace kwo170n
 			{
 				this.state.d.P().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1413,7 +1413,7 @@ namespace kwo170n
 			{
 				this.state.d.P().O(data != null ? (byte[])data.Clone() : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1425,7 +1425,7 @@ namespace kwo170n
 			{
 				this.state.d.P().O(Rjk.S(data, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1437,7 +1437,7 @@ namespace kwo170n
 			{
 				this.state.d.P().O(Rjk.HP(text));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1455,7 +1455,7 @@ namespace kwo170n
 			{
 				this.state.d.P().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1531,10 +1531,10 @@ namespace kwo170n
 						name = "XMLBLOB";
 						break;
 					default:
-						throw new RjR("The Enum value '" + type + "' is invalid.");
+						throw new CodedException("The Enum value '" + type + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1547,7 +1547,7 @@ namespace kwo170n
 			{
 				this.state.d.P().H(type);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1559,7 +1559,7 @@ namespace kwo170n
 			{
 				if (name == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// The third store type name table is cached in FOS.rS, separate from FOS.rg,
 				// although both hold the same 18 entries.
@@ -1596,9 +1596,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + name + "' is invalid.");
+				throw new CodedException("The Enum string value '" + name + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1616,7 +1616,7 @@ namespace kwo170n
 			{
 				this.state.d.P().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1658,7 +1658,7 @@ namespace kwo170n
 			{
 				this.state.d.P().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1676,7 +1676,7 @@ namespace kwo170n
 			{
 				this.state.d.P().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1700,7 +1700,7 @@ namespace kwo170n
 			{
 				this.state.d.y(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1713,7 +1713,7 @@ namespace kwo170n
 			{
 				result = ((Rdd)this.state.d).m(name);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1726,7 +1726,7 @@ namespace kwo170n
 			{
 				((FkY)this.state.d).C();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1738,7 +1738,7 @@ namespace kwo170n
 			{
 				this.state.d.Fx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1752,7 +1752,7 @@ namespace kwo170n
 				// with InvalidCastException before the engine is reached.
 				this.state.d.P((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1764,7 +1764,7 @@ namespace kwo170n
 			{
 				this.state.d.u((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1776,7 +1776,7 @@ namespace kwo170n
 			{
 				this.state.d.yF();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1788,7 +1788,7 @@ namespace kwo170n
 			{
 				this.state.d.ys();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

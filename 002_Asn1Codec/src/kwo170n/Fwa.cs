@@ -4,7 +4,7 @@ using System.IO;
 namespace kwo170n
 {
 	/// <summary>
-	/// Wraps an Fkk block cipher behind string and integer setters; every RjR raised by Fkk is
+	/// Wraps an Fkk block cipher behind string and integer setters; every CodedException raised by Fkk is
 	/// rethrown as FpO so callers see one exception type.
 	/// </summary>
 	internal partial class Fwa : FEv, FnT, IDisposable
@@ -72,7 +72,7 @@ namespace kwo170n
 				this.cipher.a(0);
 				this.cipher.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -132,12 +132,12 @@ namespace kwo170n
 					result = "8CFB";
 					break;
 				default:
-					// Raised as RjR so the catch below wraps it into FpO the same way as a failure
+					// Raised as CodedException so the catch below wraps it into FpO the same way as a failure
 					// from Fkk.
-					throw new RjR("The Enum value '" + num + "' is invalid.");
+					throw new CodedException("The Enum value '" + num + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -150,7 +150,7 @@ namespace kwo170n
 			{
 				this.cipher.J(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -161,10 +161,10 @@ namespace kwo170n
 			try
 			{
 				// Null is checked explicitly because Trim would otherwise throw a
-				// NullReferenceException, which escapes the RjR catch.
+				// NullReferenceException, which escapes the CodedException catch.
 				if (e == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Matching ignores case and surrounding spaces, so " cbc " selects mode 0.
 				string text = e.Trim().ToUpperInvariant();
@@ -193,9 +193,9 @@ namespace kwo170n
 					return;
 				}
 				// The message shows the caller's original text, not the trimmed, upper-cased form.
-				throw new RjR("The Enum string value '" + e + "' is invalid.");
+				throw new CodedException("The Enum string value '" + e + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -213,7 +213,7 @@ namespace kwo170n
 			{
 				this.cipher.r(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -231,7 +231,7 @@ namespace kwo170n
 			{
 				this.cipher.P(iv);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -247,7 +247,7 @@ namespace kwo170n
 			{
 				this.cipher.P(Rjk.S(iv, iOffset, iLen));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -261,7 +261,7 @@ namespace kwo170n
 				// meaning depends on that setting rather than on this method.
 				this.cipher.P(Rij.T(h, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -279,7 +279,7 @@ namespace kwo170n
 			{
 				this.cipher.K(k);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -291,7 +291,7 @@ namespace kwo170n
 			{
 				this.cipher.K(Rjk.S(k, kOffset, kLen));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -303,7 +303,7 @@ namespace kwo170n
 			{
 				this.cipher.K(Rij.T(h, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -321,7 +321,7 @@ namespace kwo170n
 			{
 				this.cipher.H(r);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -333,7 +333,7 @@ namespace kwo170n
 			{
 				this.cipher.H(Rjk.S(r, rOffset, rLen));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -345,7 +345,7 @@ namespace kwo170n
 			{
 				this.cipher.H(Rij.T(h, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -365,7 +365,7 @@ namespace kwo170n
 			{
 				this.cipher.Hb(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -383,7 +383,7 @@ namespace kwo170n
 			{
 				this.cipher.L(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -407,7 +407,7 @@ namespace kwo170n
 			{
 				this.cipher.HH(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -443,10 +443,10 @@ namespace kwo170n
 					result = "ISO10126";
 					break;
 				default:
-					throw new RjR("The Enum value '" + num + "' is invalid.");
+					throw new CodedException("The Enum value '" + num + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -459,7 +459,7 @@ namespace kwo170n
 			{
 				this.cipher.a(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -471,7 +471,7 @@ namespace kwo170n
 			{
 				if (e == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = e.Trim().ToUpperInvariant();
 				switch (text)
@@ -492,9 +492,9 @@ namespace kwo170n
 					this.WL(4);
 					return;
 				}
-				throw new RjR("The Enum string value '" + e + "' is invalid.");
+				throw new CodedException("The Enum string value '" + e + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -512,7 +512,7 @@ namespace kwo170n
 			{
 				this.cipher.HK(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -529,7 +529,7 @@ namespace kwo170n
 			{
 				value = this.cipher.m(password);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -542,7 +542,7 @@ namespace kwo170n
 			{
 				this.cipher.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -559,7 +559,7 @@ namespace kwo170n
 			{
 				value = this.cipher.u(b, isFinal);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -572,7 +572,7 @@ namespace kwo170n
 			{
 				this.cipher.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -585,7 +585,7 @@ namespace kwo170n
 			{
 				value = this.cipher.y(b, isFinal);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -598,7 +598,7 @@ namespace kwo170n
 			{
 				this.cipher.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -609,10 +609,10 @@ namespace kwo170n
 			try
 			{
 				// The stream must actually be an RdX; any other Stream throws
-				// InvalidCastException, which is outside the RjR catch and so is not wrapped.
+				// InvalidCastException, which is outside the CodedException catch and so is not wrapped.
 				this.cipher.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -624,7 +624,7 @@ namespace kwo170n
 			{
 				this.cipher.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

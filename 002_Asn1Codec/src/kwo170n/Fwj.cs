@@ -67,7 +67,7 @@ namespace kwo170n
 			{
 				this.cipher = new RZZ(this, this);
 				// Sets the algorithm first, then the mode and the other defaults as Fwa does; any
-				// RjR raised here is swallowed.
+				// CodedException raised here is swallowed.
 				this.cipher.S(0);
 				this.cipher.J(0);
 				this.cipher.r("");
@@ -80,7 +80,7 @@ namespace kwo170n
 				this.cipher.a(0);
 				this.cipher.HK(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -123,10 +123,10 @@ namespace kwo170n
 					result = "TEA";
 					break;
 				default:
-					throw new RjR("The Enum value '" + num + "' is invalid.");
+					throw new CodedException("The Enum value '" + num + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -141,7 +141,7 @@ namespace kwo170n
 				// swapped.
 				this.cipher.S(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -153,7 +153,7 @@ namespace kwo170n
 			{
 				if (e == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Case and surrounding whitespace are ignored, so "xtea" selects code 1.
 				string text = e.Trim().ToUpperInvariant();
@@ -169,9 +169,9 @@ namespace kwo170n
 					this.m(2);
 					return;
 				}
-				throw new RjR("The Enum string value '" + e + "' is invalid.");
+				throw new CodedException("The Enum string value '" + e + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -213,10 +213,10 @@ namespace kwo170n
 					result = "8CFB";
 					break;
 				default:
-					throw new RjR("The Enum value '" + num + "' is invalid.");
+					throw new CodedException("The Enum value '" + num + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -229,7 +229,7 @@ namespace kwo170n
 			{
 				this.cipher.J(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -241,7 +241,7 @@ namespace kwo170n
 			{
 				if (e == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string key = e.Trim().ToUpperInvariant();
 				switch (key)
@@ -268,9 +268,9 @@ namespace kwo170n
 					this.C(7);
 					return;
 				}
-				throw new RjR("The Enum string value '" + e + "' is invalid.");
+				throw new CodedException("The Enum string value '" + e + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -292,7 +292,7 @@ namespace kwo170n
 			{
 				this.cipher.r(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -314,7 +314,7 @@ namespace kwo170n
 			{
 				this.cipher.P(k);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -326,7 +326,7 @@ namespace kwo170n
 			{
 				this.cipher.P(Rjk.S(k, kOffset, kLen));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -338,7 +338,7 @@ namespace kwo170n
 			{
 				this.cipher.P(Rij.T(h, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -356,7 +356,7 @@ namespace kwo170n
 			{
 				this.cipher.K(iv);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -368,7 +368,7 @@ namespace kwo170n
 			{
 				this.cipher.K(Rjk.S(iv, iOffset, iLen));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -380,7 +380,7 @@ namespace kwo170n
 			{
 				this.cipher.K(Rij.T(h, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -398,7 +398,7 @@ namespace kwo170n
 			{
 				this.cipher.H(ck);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -413,7 +413,7 @@ namespace kwo170n
 			{
 				this.cipher.H(Rjk.S(ck, kcOffset, kclen));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -425,7 +425,7 @@ namespace kwo170n
 			{
 				this.cipher.H(Rij.T(sCK, this.cipher.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -443,7 +443,7 @@ namespace kwo170n
 			{
 				this.cipher.Hb(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -461,7 +461,7 @@ namespace kwo170n
 			{
 				this.cipher.L(s);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -485,7 +485,7 @@ namespace kwo170n
 			{
 				this.cipher.HH(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -521,10 +521,10 @@ namespace kwo170n
 					result = "ISO10126";
 					break;
 				default:
-					throw new RjR("The Enum value '" + num + "' is invalid.");
+					throw new CodedException("The Enum value '" + num + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -537,7 +537,7 @@ namespace kwo170n
 			{
 				this.cipher.a(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -549,7 +549,7 @@ namespace kwo170n
 			{
 				if (e == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = e.Trim().ToUpperInvariant();
 				switch (text)
@@ -570,9 +570,9 @@ namespace kwo170n
 					this.Z(4);
 					return;
 				}
-				throw new RjR("The Enum string value '" + e + "' is invalid.");
+				throw new CodedException("The Enum string value '" + e + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -590,7 +590,7 @@ namespace kwo170n
 			{
 				this.cipher.HK(b);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -603,7 +603,7 @@ namespace kwo170n
 			{
 				value = this.cipher.m(password);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -617,7 +617,7 @@ namespace kwo170n
 			{
 				this.cipher.dZ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -630,7 +630,7 @@ namespace kwo170n
 			{
 				array = this.cipher.u(b, isFinal);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -644,7 +644,7 @@ namespace kwo170n
 			{
 				this.cipher.dQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -657,7 +657,7 @@ namespace kwo170n
 			{
 				array = this.cipher.y(b, isFinal);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -670,7 +670,7 @@ namespace kwo170n
 			{
 				this.cipher.Fb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -684,7 +684,7 @@ namespace kwo170n
 				// which is not wrapped.
 				this.cipher.Hi((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -696,7 +696,7 @@ namespace kwo170n
 			{
 				this.cipher.HD((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

@@ -27,7 +27,7 @@ namespace kwo170n {
             case 7:
                 string[] parts = Rjk.Bv(Value, ".") as string[];
                 if (parts.Length != 4) {
-                    throw new RjR(FLZ.B<string, string>(Value, " not supported", 'ʼ', 684));
+                    throw new CodedException(FLZ.B<string, string>(Value, " not supported", 'ʼ', 684));
                 }
                 byte[] address = new byte[4];
                 // Each part is masked to its low byte, so a value of 256 is written as 0.
@@ -41,7 +41,7 @@ namespace kwo170n {
             case 0:
             case 8:
             default:
-                throw new RjR(string.Concat("SubjectAltName:", x, " not supported."));
+                throw new CodedException(string.Concat("SubjectAltName:", x, " not supported."));
             }
             output.HY(content.Jt());
         }
@@ -96,7 +96,7 @@ namespace kwo170n {
             } else if (nameType == 7) {
                 // Address choice must be exactly four bytes; anything else is a decoding error.
                 if (inner.t.Length != 4) {
-                    throw new RjR(446, "Error decoding.");
+                    throw new CodedException(446, "Error decoding.");
                 }
                 object[] parts = new object[7];
                 parts[0] = inner.t[0] & 255;

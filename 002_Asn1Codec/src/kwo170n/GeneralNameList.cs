@@ -12,7 +12,7 @@ namespace kwo170n {
             RdF content = new RdF();
             for (int index = 0; index < K.v(); index++) {
                 if (!(K.r(index) is GeneralName)) {
-                    throw new RjR(222, "Type validation error in Extensions.");
+                    throw new CodedException(222, "Type validation error in Extensions.");
                 }
                 ((GeneralName)K.r(index)).GF(content);
             }

@@ -73,14 +73,14 @@ internal sealed class IPInfoEngine : RdS
 		try
 		{
 			// Defaults, including the adapter list, are loaded only when Rdd.i() is false. The
-			// other calls here throw RjR when it is true, and any RjR thrown by SetDefaults is
+			// other calls here throw CodedException when it is true, and any CodedException thrown by SetDefaults is
 			// ignored.
 			if (!Rdd.i())
 			{
 				SetDefaults();
 			}
 		}
-		catch (RjR) {}							// ignore anything that we catch here
+		catch (CodedException) {}							// ignore anything that we catch here
 	}
 
 	protected internal override string dx(RTZ attribute)
@@ -208,10 +208,10 @@ internal sealed class IPInfoEngine : RdS
 	}
 	public void setCurrentAdapter(int i)
 	{
-		// The index must satisfy 0 <= i < adapter count. Otherwise RjR is thrown with AdapterError
+		// The index must satisfy 0 <= i < adapter count. Otherwise CodedException is thrown with AdapterError
 		// and the current selection is left unchanged.
 		if (i < 0 || i >= adapterList.v())
-			throw new RjR(AdapterError, "Adapter index out of range.");
+			throw new CodedException(AdapterError, "Adapter index out of range.");
 		this.state.W = i;
 		currentAdapter = (AdapterInfo)adapterList.i(i);
 	}
@@ -359,7 +359,7 @@ internal sealed class IPInfoEngine : RdS
 	{
 		if (Rdd.i())
 		{
-			throw new RjR(Rdd.r, "This functionality is not available on Mono.");
+			throw new CodedException(Rdd.r, "This functionality is not available on Mono.");
 		}
 		if (netParams == null)
 		{
@@ -375,7 +375,7 @@ internal sealed class IPInfoEngine : RdS
 	{
 		if (Rdd.i())
 		{
-			throw new RjR(Rdd.r, "This functionality is not available on Mono.");
+			throw new CodedException(Rdd.r, "This functionality is not available on Mono.");
 		}
 		RXH.a<System.Collections.ArrayList>(adapterList, 525, 625);
 		System.Collections.ArrayList entries = new System.Collections.ArrayList();
@@ -385,7 +385,7 @@ internal sealed class IPInfoEngine : RdS
 		}
 		catch (EMB e)
 		{
-			throw new RjR(AdapterError, "Adapter information is unavailable. Error: " + EYR.T<System.Exception>(e, 37, 'E'));
+			throw new CodedException(AdapterError, "Adapter information is unavailable. Error: " + EYR.T<System.Exception>(e, 37, 'E'));
 		}
 		foreach (ECR entry in entries)
 		{
@@ -444,7 +444,7 @@ internal sealed class IPInfoEngine : RdS
 		{
 			if (requestQueue.Count > 0)
 			{
-				throw new RjR(QueueNotEmptyError, "Request queue must be empty for this operation.");
+				throw new CodedException(QueueNotEmptyError, "Request queue must be empty for this operation.");
 			}
 			maxRequests = value;
 		}
@@ -463,11 +463,11 @@ internal sealed class IPInfoEngine : RdS
 	{
 		if (currentAdapter == null)
 		{
-			throw new RjR(202, "You must select an adapter before calling DHCPRelease.");
+			throw new CodedException(202, "You must select an adapter before calling DHCPRelease.");
 		}
 		if (!currentAdapter.dhcpEnabled)
 		{
-			throw new RjR(202, "The selected adapter does not support DHCP.");
+			throw new CodedException(202, "The selected adapter does not support DHCP.");
 		}
 		currentAdapter.ReleaseDHCPLease();
 		// The adapter is re-read after the lease change so that its addresses and lease times are
@@ -479,11 +479,11 @@ internal sealed class IPInfoEngine : RdS
 	{
 		if (currentAdapter == null)
 		{
-			throw new RjR(202, "You must select an adapter before calling DHCPRenew.");
+			throw new CodedException(202, "You must select an adapter before calling DHCPRenew.");
 		}
 		if (!currentAdapter.dhcpEnabled)
 		{
-			throw new RjR(202, "This adapter does not support DHCP.");
+			throw new CodedException(202, "This adapter does not support DHCP.");
 		}
 		currentAdapter.RenewDHCPLease();
 		RefreshCurrentAdapter();
@@ -500,14 +500,14 @@ internal sealed class IPInfoEngine : RdS
 		{
 			if (Rdd.i())
 			{
-				throw new RjR(Rdd.r, "This functionality is not available on Mono.");
+				throw new CodedException(Rdd.r, "This functionality is not available on Mono.");
 			}
 
 			return EMi.D(ipAddr, arpAddress);
 		}
 		catch (EMB e)
 		{
-			throw new RjR(Rdd.V, EYR.T<System.Exception>(e, 444, 'ǜ'));
+			throw new CodedException(Rdd.V, EYR.T<System.Exception>(e, 444, 'ǜ'));
 		}
 	}
 
@@ -546,7 +546,7 @@ internal sealed class IPInfoEngine : RdS
 			// empty queue, so the count cannot already be above the limit.
 			if (this.requestQueue.Count == maxRequests)
 			{
-				throw new RjR(QueueFullError, "Request queue is full.");
+				throw new CodedException(QueueFullError, "Request queue is full.");
 			}
 			// Request numbers start at 1 and rise by one per queued request. ReportResult passes
 			// this number to the callback.
@@ -605,7 +605,7 @@ internal sealed class IPInfoEngine : RdS
 		}
 		catch (System.Exception ex)
 		{
-			RjR error = new RjR(ResolveError, "Could not resolve remote host: " + RjR.P(ex));
+			CodedException error = new CodedException(ResolveError, "Could not resolve remote host: " + CodedException.P(ex));
 			EndRequest(request, error);
 			return;
 		}
@@ -691,7 +691,7 @@ internal sealed class IPInfoEngine : RdS
 	/// </summary>
 	/// <param name="request">Request to remove from the queue.</param>
 	/// <param name="exp">If non-null, the error of the request.</param>
-	private void EndRequest(ResolveRequest request, RjR exp)
+	private void EndRequest(ResolveRequest request, CodedException exp)
 	{
 		// An error is passed to B before the request leaves the queue and before it is reported.
 		if (exp != null)
@@ -913,7 +913,7 @@ internal sealed class IPInfoEngine : RdS
 	/// </summary>
 	/// <param name="requestNumb">Number of the request.</param>
 	/// <param name="exp">Error of the request, or null on success.</param>
-	internal void ReportResult(int requestNumb, RjR exp)
+	internal void ReportResult(int requestNumb, CodedException exp)
 	{
 		// Results are reported only when a callback object was given and gga is null.
 		if (callBack != null && gga == null)

@@ -200,7 +200,7 @@ namespace kwo170n {
             mailboxNameCodec.vI(true);
             try {
                 FP(DefaultPort);
-            } catch (RjR) {
+            } catch (CodedException) {
             }
             base.k = DefaultPort;
         }
@@ -303,13 +303,13 @@ namespace kwo170n {
 
         public void StartIdle() {
             if (Pn != 0) {
-                throw new RjR(ErrorBusy, "Busy performing current action.");
+                throw new CodedException(ErrorBusy, "Busy performing current action.");
             }
             gju = !base.mI();
             try {
                 DoAction(ActionCapability);
                 if (!capabilities.Contains("IDLE")) {
-                    throw new RjR(ErrorProtocol, "The IMAP server does not support IDLE.");
+                    throw new CodedException(ErrorProtocol, "The IMAP server does not support IDLE.");
                 }
                 DoAction(ActionSelect);
                 SendCommand("IDLE", null, null, null, false);
@@ -319,7 +319,7 @@ namespace kwo170n {
                 if (!(Pn == ActionIdling || !base.mI() || !gju)) {
                     try {
                         v(false, false);
-                    } catch (RjR) {
+                    } catch (CodedException) {
                     }
                 }
             }
@@ -328,7 +328,7 @@ namespace kwo170n {
         public void StopIdle() {
             if (Pn == 0) return;
             if (Pn != ActionIdling) {
-                throw new RjR(ErrorProtocol, "IDLE has not yet started. Please wait and retry the action.");
+                throw new CodedException(ErrorProtocol, "IDLE has not yet started. Please wait and retry the action.");
             }
             SendCommand("DONE", null, null, null, false);
             Fh(false);
@@ -336,7 +336,7 @@ namespace kwo170n {
             if (gju) {
                 try {
                     v(false, false);
-                } catch (RjR) {
+                } catch (CodedException) {
                 }
             }
         }
@@ -427,7 +427,7 @@ namespace kwo170n {
         public void FetchMessagePart(string part) {
             if (!settings.W && giw.Length > 0) {
                 if (new RMM(giw).i()) {
-                    throw new RjR(ErrorFileExists, "LocalFile already exists and Overwrite is False.");
+                    throw new CodedException(ErrorFileExists, "LocalFile already exists and Overwrite is False.");
                 }
             }
             SetPartId(part);
@@ -442,7 +442,7 @@ namespace kwo170n {
                         if (giw.Length != 0) {
                             O(0L);
                         }
-                    } catch (RjR e) {
+                    } catch (CodedException e) {
                         dl(e);
                         B(e);
                     }
@@ -457,7 +457,7 @@ namespace kwo170n {
         public void FetchMessageText() {
             if (!settings.W && giw.Length > 0) {
                 if (new RMM(giw).i()) {
-                    throw new RjR(ErrorFileExists, "LocalFile already exists and Overwrite is False.");
+                    throw new CodedException(ErrorFileExists, "LocalFile already exists and Overwrite is False.");
                 }
             }
             try {
@@ -466,7 +466,7 @@ namespace kwo170n {
                         if (giw.Length != 0) {
                             O(0L);
                         }
-                    } catch (RjR e) {
+                    } catch (CodedException e) {
                         dl(e);
                         B(e);
                     }
@@ -616,7 +616,7 @@ namespace kwo170n {
 
         internal void EnsureRecipient(int index) {
             if (!(index >= 0 && index < settings.M.v())) {
-                throw new RjR(202, "Invalid RecipientIndex.");
+                throw new CodedException(202, "Invalid RecipientIndex.");
             }
             if (settings.M.i(index) == null) {
                 settings.M.f(new RpQ(), index);
@@ -673,7 +673,7 @@ namespace kwo170n {
 
         internal void EnsureMailboxInfo(int index) {
             if (!(index >= 0 && index < settings.V.v())) {
-                throw new RjR(202, "Invalid MailboxIndex.");
+                throw new CodedException(202, "Invalid MailboxIndex.");
             }
             if (settings.V.i(index) == null) {
                 settings.V.f(new Rpw(), index);
@@ -806,7 +806,7 @@ namespace kwo170n {
                 }
                 return gfz.K(settings.t.D());
             } catch (Exception e) {
-                RjR error = new RjR(e);
+                CodedException error = new CodedException(e);
                 YI(error.T(), error.B());
                 return Rjk.BO(settings.t.D(), null);
             }
@@ -1451,7 +1451,7 @@ namespace kwo170n {
                 if (includeHeaders && T()) {
                     try {
                         u(Rjk.BK(lines[i], gfz.E()), Rdd.U);
-                    } catch (RjR e) {
+                    } catch (CodedException e) {
                         dl(e);
                         B(e);
                     }
@@ -1476,7 +1476,7 @@ namespace kwo170n {
             if (includeHeaders && T()) {
                 try {
                     u(Rdd.gfr, Rdd.U);
-                } catch (RjR e) {
+                } catch (CodedException e) {
                     dl(e);
                     B(e);
                 }
@@ -1495,7 +1495,7 @@ namespace kwo170n {
             mailboxNameCodec.vp(encoding);
             try {
                 mailboxNameCodec.g();
-            } catch (RjR) {
+            } catch (CodedException) {
                 return Rdd.gfr;
             }
             return mailboxNameCodec.u();
@@ -1526,7 +1526,7 @@ namespace kwo170n {
                         YI(ErrorUnknownEncoding, "Unknown content encoding \"" + encoding + "\".");
                     }
                 }
-            } catch (RjR e) {
+            } catch (CodedException e) {
                 B(e);
                 dl(e);
                 return;
@@ -1544,7 +1544,7 @@ namespace kwo170n {
             if (T()) {
                 try {
                     u(data, Rdd.gfr);
-                } catch (RjR e) {
+                } catch (CodedException e) {
                     dl(e);
                     B(e);
                 }
@@ -1593,7 +1593,7 @@ namespace kwo170n {
                     if (giw.Length != 0) {
                         O(0L);
                     }
-                } catch (RjR e) {
+                } catch (CodedException e) {
                     dl(e);
                     B(e);
                 }
@@ -1640,7 +1640,7 @@ namespace kwo170n {
             Q(response, "\r\n");
             YW(1, base.b);
             if (checkResult && !base.b.StartsWith(Pu + " OK ")) {
-                throw new RjR(ErrorProtocol, "IMAP protocol error. " + base.b + ".");
+                throw new CodedException(ErrorProtocol, "IMAP protocol error. " + base.b + ".");
             }
         }
 
@@ -1726,7 +1726,7 @@ namespace kwo170n {
                     if (Pn == ActionConnect) return;
                 } else if (base.b.StartsWith(tag)) {
                     if (base.b.StartsWith(tag + " OK ")) return;
-                    throw new RjR(ErrorProtocol, "IMAP protocol error. " + base.b + ".");
+                    throw new CodedException(ErrorProtocol, "IMAP protocol error. " + base.b + ".");
                 }
                 bj();
             }
@@ -1750,14 +1750,14 @@ namespace kwo170n {
 
         internal void CheckMailboxSelected() {
             if (!mailboxSelected) {
-                throw new RjR(ErrorNoMailboxSelected, "Please select a mailbox first.");
+                throw new CodedException(ErrorNoMailboxSelected, "Please select a mailbox first.");
             }
         }
 
         private void CheckMessageSet() {
             PerformSort();
             if (messageSet.Length == 0) {
-                throw new RjR(ErrorInvalidArgument, "MessageSet cannot be empty for this Action.");
+                throw new CodedException(ErrorInvalidArgument, "MessageSet cannot be empty for this Action.");
             }
         }
 
@@ -1799,7 +1799,7 @@ namespace kwo170n {
             }
             lock (((Rdd)this).A) {
                 if (!(Pn == 0 || action == ActionNone || Pn == ActionIdleCommand)) {
-                    throw new RjR(ErrorBusy, "Busy performing current action.");
+                    throw new CodedException(ErrorBusy, "Busy performing current action.");
                 }
                 if (Pn == ActionIdleCommand) {
                     J("DONE\r\n");
@@ -1894,7 +1894,7 @@ namespace kwo170n {
                                     detail = detail.Trim();
                                     detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.P(detail));
                                     SendAuthResponse("\r\n", false);
-                                    throw new RjR(ErrorProtocol, "IMAP protocol error.  Invalid SASL XOAUTH2 credentials. " + detail + ".");
+                                    throw new CodedException(ErrorProtocol, "IMAP protocol error.  Invalid SASL XOAUTH2 credentials. " + detail + ".");
                                 }
                                 break;
                             }
@@ -2117,7 +2117,7 @@ namespace kwo170n {
                     case ActionFetchPartHeaders:
                         CheckMailboxSelected();
                         if (partId.Length == 0 || settings.p < startByte) {
-                            throw new RjR(ErrorInvalidArgument, "A valid PartId is required for this Action.");
+                            throw new CodedException(ErrorInvalidArgument, "A valid PartId is required for this Action.");
                         }
                         item = "BODY[" + partId + ".MIME]";
                         SendCommand(useUid ? "UID FETCH" : "FETCH", messageSet, item);
@@ -2125,7 +2125,7 @@ namespace kwo170n {
                     case ActionFetchPart:
                         CheckMailboxSelected();
                         if (partId.Length == 0 || settings.p < startByte) {
-                            throw new RjR(ErrorInvalidArgument, "A valid PartId is required for this Action.");
+                            throw new CodedException(ErrorInvalidArgument, "A valid PartId is required for this Action.");
                         }
                         item = string.Concat(new string[] { "BODY", peekMode ? ".PEEK" : "", "[", partId, "]" });
                         if (startByte > 0L || settings.p > 0L) {
@@ -2187,7 +2187,7 @@ namespace kwo170n {
                         if (gga.T() == 201) {
                             try {
                                 v(false, false);
-                            } catch (RjR) {
+                            } catch (CodedException) {
                             }
                         }
                         ((Rdd)this).B();
@@ -2220,7 +2220,7 @@ namespace kwo170n {
                 try {
                     name = mailboxNameCodec.nX(name);
                 } catch (System.IO.IOException e) {
-                    throw new RjR(e);
+                    throw new CodedException(e);
                 }
             }
             return name;
@@ -2231,7 +2231,7 @@ namespace kwo170n {
                 try {
                     name = mailboxNameCodec.nu(name);
                 } catch (System.IO.IOException e) {
-                    throw new RjR(e);
+                    throw new CodedException(e);
                 }
             }
             return name;

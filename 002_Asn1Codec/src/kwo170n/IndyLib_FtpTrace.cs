@@ -60,7 +60,7 @@ namespace kwo170n
 				this.state.J.H("");
 				this.state.J.pi("");
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 			}
 		}
@@ -104,10 +104,10 @@ namespace kwo170n
 			{
 				this.state.J.K(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) c);
+				throw new FpB((CodedException) c);
 			}
 		}
 		
@@ -123,10 +123,10 @@ namespace kwo170n
 			{
 				this.state.J.a(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((RjR) c);
+				throw new FpB((CodedException) c);
 			}
 		}
 		
@@ -142,10 +142,10 @@ namespace kwo170n
 			{
 				this.state.J.H(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -161,10 +161,10 @@ namespace kwo170n
 			{
 				this.state.J.S(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) c);
+				throw new FpB((CodedException) (object) c);
 			}
 		}
 		
@@ -177,10 +177,10 @@ namespace kwo170n
 			{
 				this.state.J.S(Rjk.S(b, c, e));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception h = (System.Exception) ExceptionObject;
-				throw new FpB((h as RjR));
+				throw new FpB((h as CodedException));
 			}
 		}
 		
@@ -195,10 +195,10 @@ namespace kwo170n
 			{
 				this.state.J.S(Rij.T(b, this.state.J.bl()));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) c);
+				throw new FpB((CodedException) (object) c);
 			}
 		}
 		
@@ -244,10 +244,10 @@ namespace kwo170n
 			{
 				((RLj) MM.E<ArrayList>(this.state.J.uI(), b, 1021, 1011)).T(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -263,10 +263,10 @@ namespace kwo170n
 			{
 				((RLj) MM.E<ArrayList>(this.state.J.uI(), b, 351, 337)).f(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -282,10 +282,10 @@ namespace kwo170n
 			{
 				this.state.J.pi(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -350,10 +350,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 347, 341)).B(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -369,10 +369,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 865, 879)).X(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object e = ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -388,10 +388,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 633, 631)).y(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -407,10 +407,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 524, 514)).jU(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -426,10 +426,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 706, 716)).E(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -445,10 +445,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 204, 194)).w(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object e = ExceptionObject;
-				throw new FpB((RjR) e);
+				throw new FpB((CodedException) e);
 			}
 		}
 		
@@ -468,10 +468,10 @@ namespace kwo170n
 				// setting changes how existing parts read back.
 				e = Rij.B(((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 741, 747)).Z(), this.state.J.bl());
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 			return (e as string);
 		}
@@ -482,10 +482,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 933, 939)).ma((c != null) ? ((byte[]) ndF.T<Array>(c, (char) 308, (char) 270)) : null);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception l = (System.Exception) ExceptionObject;
-				throw new FpB((l as RjR));
+				throw new FpB((l as CodedException));
 			}
 		}
 		
@@ -495,10 +495,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 570, 564)).ma(Rjk.S(c, e, h));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception l = (System.Exception) ExceptionObject;
-				throw new FpB((l as RjR));
+				throw new FpB((l as CodedException));
 			}
 		}
 		
@@ -508,10 +508,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 271, 257)).ma(Rjk.HP(c));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -527,10 +527,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 977, 991)).Q(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -546,10 +546,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 277, 283)).L(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object e = ExceptionObject;
-				throw new FpB((RjR) e);
+				throw new FpB((CodedException) e);
 			}
 		}
 		
@@ -565,10 +565,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 253, 243)).O(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object e = ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -584,10 +584,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 603, 597)).jW(c);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object e = ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -603,10 +603,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 151, 153)).mB(unchecked((RdX) c));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -622,10 +622,10 @@ namespace kwo170n
 			{
 				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 654, 640)).mX(unchecked((RdX) c));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((e as RjR));
+				throw new FpB((e as CodedException));
 			}
 		}
 		
@@ -646,10 +646,10 @@ namespace kwo170n
 			{
 				e = ((Rdd) this.state.J).m(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 			return (e as string);
 		}
@@ -660,10 +660,10 @@ namespace kwo170n
 			{
 				this.state.J.S();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((RjR) b);
+				throw new FpB((CodedException) b);
 			}
 		}
 		
@@ -673,10 +673,10 @@ namespace kwo170n
 			{
 				this.state.J.N((RdX) b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) c);
+				throw new FpB((CodedException) (object) c);
 			}
 		}
 		
@@ -686,10 +686,10 @@ namespace kwo170n
 			{
 				this.state.J.un();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((b as RjR));
+				throw new FpB((b as CodedException));
 			}
 		}
 		
@@ -699,10 +699,10 @@ namespace kwo170n
 			{
 				this.state.J.uu();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception b = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) b);
+				throw new FpB((CodedException) (object) b);
 			}
 		}
 		
@@ -712,10 +712,10 @@ namespace kwo170n
 			{
 				this.state.J.B((RdX) b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -725,10 +725,10 @@ namespace kwo170n
 			{
 				this.state.J.ut();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((RjR) b);
+				throw new FpB((CodedException) b);
 			}
 		}
 		
@@ -738,10 +738,10 @@ namespace kwo170n
 			{
 				this.state.J.E();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception b = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) b);
+				throw new FpB((CodedException) (object) b);
 			}
 		}
 		
@@ -751,10 +751,10 @@ namespace kwo170n
 			{
 				this.state.J.ud();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((RjR) b);
+				throw new FpB((CodedException) b);
 			}
 		}
 		
@@ -836,7 +836,7 @@ namespace kwo170n
 				RvM q = this.component = new RvM(this, unchecked(this));
 				q.de(60);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 			}
 		}
@@ -872,10 +872,10 @@ namespace kwo170n
 			{
 				this.component.v(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((RjR) c);
+				throw new FpB((CodedException) c);
 			}
 		}
 		
@@ -891,10 +891,10 @@ namespace kwo170n
 			{
 				this.component.N(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -916,10 +916,10 @@ namespace kwo170n
 			{
 				this.component.S(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) c);
+				throw new FpB((CodedException) (object) c);
 			}
 		}
 		
@@ -941,10 +941,10 @@ namespace kwo170n
 			{
 				this.component.m(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) c);
+				throw new FpB((CodedException) (object) c);
 			}
 		}
 		
@@ -966,10 +966,10 @@ namespace kwo170n
 			{
 				this.component.de(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception c = (System.Exception) ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -981,10 +981,10 @@ namespace kwo170n
 			{
 				e = ((Rdd) this.component).m(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 			return (e as string);
 		}
@@ -995,10 +995,10 @@ namespace kwo170n
 			{
 				this.component.tP();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((b as RjR));
+				throw new FpB((b as CodedException));
 			}
 		}
 		
@@ -1008,10 +1008,10 @@ namespace kwo170n
 			{
 				this.component.bx();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception b = (System.Exception) ExceptionObject;
-				throw new FpB((b as RjR));
+				throw new FpB((b as CodedException));
 			}
 		}
 		
@@ -1021,10 +1021,10 @@ namespace kwo170n
 			{
 				this.component.sI();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((b as RjR));
+				throw new FpB((b as CodedException));
 			}
 		}
 		
@@ -1034,10 +1034,10 @@ namespace kwo170n
 			{
 				this.component.Q(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -1121,7 +1121,7 @@ namespace kwo170n
 				this.state.i.de(60);
 				this.state.i.u("time.nist.gov");
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 			}
 		}
@@ -1165,10 +1165,10 @@ namespace kwo170n
 			{
 				this.state.i.S(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -1202,12 +1202,12 @@ namespace kwo170n
 				case 1:
 					return "SNTP";
 				}
-				throw new RjR(RHa.K<object, object, object>("The Enum value '", b, "' is invalid.", '\u02fb', 683));
+				throw new CodedException(RHa.K<object, object, object>("The Enum value '", b, "' is invalid.", '\u02fb', 683));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((RjR) c);
+				throw new FpB((CodedException) c);
 			}
 		}
 		
@@ -1217,10 +1217,10 @@ namespace kwo170n
 			{
 				this.state.i.v(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception e = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) e);
+				throw new FpB((CodedException) (object) e);
 			}
 		}
 		
@@ -1236,7 +1236,7 @@ namespace kwo170n
 			{
 				if (b == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string e = (string) (object) EdE.F<string>(b, 406, 'ƫ');
 				if (e != null && FRC.F<string, string>(e, "TIME", 104, 81))
@@ -1250,13 +1250,13 @@ namespace kwo170n
 					return;
 				}
 				// This throw and the null throw above are caught by the handler below, so callers
-				// always see FpB, never RjR.
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", 'Â', 244));
+				// always see FpB, never CodedException.
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", b, "' is invalid.", 'Â', 244));
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -1278,10 +1278,10 @@ namespace kwo170n
 			{
 				this.state.i.de(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 		}
 		
@@ -1297,10 +1297,10 @@ namespace kwo170n
 			{
 				this.state.i.L(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((RjR) c);
+				throw new FpB((CodedException) c);
 			}
 		}
 		
@@ -1316,10 +1316,10 @@ namespace kwo170n
 			{
 				this.state.i.u(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object c = ExceptionObject;
-				throw new FpB((RjR) c);
+				throw new FpB((CodedException) c);
 			}
 		}
 		
@@ -1331,10 +1331,10 @@ namespace kwo170n
 			{
 				e = ((Rdd) this.state.i).m(b);
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				c = ExceptionObject;
-				throw new FpB((c as RjR));
+				throw new FpB((c as CodedException));
 			}
 			return (string) e;
 		}
@@ -1345,10 +1345,10 @@ namespace kwo170n
 			{
 				this.state.i.tP();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((b as RjR));
+				throw new FpB((b as CodedException));
 			}
 		}
 		
@@ -1358,10 +1358,10 @@ namespace kwo170n
 			{
 				this.state.i.J();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((b as RjR));
+				throw new FpB((b as CodedException));
 			}
 		}
 		
@@ -1371,10 +1371,10 @@ namespace kwo170n
 			{
 				this.state.i.i();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((RjR) b);
+				throw new FpB((CodedException) b);
 			}
 		}
 		
@@ -1384,10 +1384,10 @@ namespace kwo170n
 			{
 				this.state.i.bx();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				System.Exception b = (System.Exception) ExceptionObject;
-				throw new FpB((RjR) (object) b);
+				throw new FpB((CodedException) (object) b);
 			}
 		}
 		
@@ -1397,10 +1397,10 @@ namespace kwo170n
 			{
 				this.state.i.sI();
 			}
-			catch (RjR ExceptionObject)
+			catch (CodedException ExceptionObject)
 			{
 				object b = ExceptionObject;
-				throw new FpB((RjR) b);
+				throw new FpB((CodedException) b);
 			}
 		}
 		

@@ -27,7 +27,7 @@ namespace kwo170n
 		{
 			if (m > 4)
 			{
-				throw new RjR(446, "Error decoding.");
+				throw new CodedException(446, "Error decoding.");
 			}
 			H = ((t[0] & 0x80) != 0) ? -1 : 0;
 			for (int index = 0; index < m; index++)

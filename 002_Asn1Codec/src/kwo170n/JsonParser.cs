@@ -513,7 +513,7 @@ namespace kwo170n
     
     /// <summary>
     /// Copies the input in 128 KiB chunks until the read returns zero or less. An IOException is
-    /// rethrown as RjR code 113.
+    /// rethrown as CodedException code 113.
     /// </summary>
     public static void m(RdX input, Fpd output)
     {
@@ -529,7 +529,7 @@ namespace kwo170n
 	    }
 	    catch (System.IO.IOException ioEx)
 	    {
-	      throw new RjR(113, (("An I/O exception has occurred: " + RjR.P(ioEx))));
+	      throw new CodedException(113, (("An I/O exception has occurred: " + CodedException.P(ioEx))));
 	    }
     }
     
@@ -716,7 +716,7 @@ namespace kwo170n
     }
     
     /// <summary>
-    /// Validation runs before any derivation, so bad settings fail with RjR codes 116, 108 or 118
+    /// Validation runs before any derivation, so bad settings fail with CodedException codes 116, 108 or 118
     /// and never reach the KDF.
     /// </summary>
     public void yF()
@@ -739,8 +739,8 @@ namespace kwo170n
 	    }
 	    catch (System.Security.Cryptography.CryptographicException cryptoEx)
 	    {
-	      // Library crypto failures are rethrown as RjR code 117 with the same message.
-	      throw new RjR(117, cryptoEx.Message);
+	      // Library crypto failures are rethrown as CodedException code 117 with the same message.
+	      throw new CodedException(117, cryptoEx.Message);
 	    }
     }
     
@@ -788,13 +788,13 @@ namespace kwo170n
 	    // An empty password is rejected unless allowEmptyPassword is set.
 	    if ((!allowEmptyPassword && (password.O() <= 0)))
 	    {
-	      throw new RjR(116, "No password specified.");
+	      throw new CodedException(116, "No password specified.");
 	    }
 	    // The key length is in bits and must be a positive multiple of 8. For example, 1024
 	    // passes, while 0 and 100 fail.
 	    if (((keyState.K % 8 != 0) || (keyState.K < 1)))
 	    {
-	      throw new RjR(108, "Invalid key length, the value must be divisible by 8.");
+	      throw new CodedException(108, "Invalid key length, the value must be divisible by 8.");
 	    }
 	    // PBKDF1 accepts only the plain hashes 7, 8 and 9. Its output cannot be longer than the
 	    // digest: 160 bits for SHA1 and 128 bits for MD5 and MD2.
@@ -802,19 +802,19 @@ namespace kwo170n
 	    {
 	      if (((hashAlg != 7) && (hashAlg != 8) && (hashAlg != 9)))
 	      {
-	        throw new RjR(118, "Invalid hash algorithm for PBKDF1.");
+	        throw new CodedException(118, "Invalid hash algorithm for PBKDF1.");
 	      }
 	      else
 	      {
 	        if ((((hashAlg == 8) || (hashAlg == 9)) && (keyState.K > 128)))
 	        {
-	          throw new RjR(108, "Invalid key length, the maximum value is 128.");
+	          throw new CodedException(108, "Invalid key length, the maximum value is 128.");
 	        }
 	        else
 	        {
 	          if (((hashAlg == 7) && (keyState.K > 160)))
 	          {
-	            throw new RjR(108, "Invalid key length, the maximum value is 160.");
+	            throw new CodedException(108, "Invalid key length, the maximum value is 160.");
 	          }
 	        }
 	      }
@@ -826,7 +826,7 @@ namespace kwo170n
 	        // PBKDF2 takes the HMAC names 0 to 6, so the plain hashes are rejected here.
 	        if ((((hashAlg == 7) || (hashAlg == 8)) || (hashAlg == 9)))
 	        {
-	          throw new RjR(118, "Invalid hash algorithm for PBKDF2.");
+	          throw new CodedException(118, "Invalid hash algorithm for PBKDF2.");
 	        }
 	      }
 	    }
@@ -1060,7 +1060,7 @@ namespace kwo170n
 	    }
 	    catch (System.IO.IOException ioEx)
 	    {
-	      throw new RjR(104, (("An I/O exception has occurred: " + RjR.P(ioEx))));
+	      throw new CodedException(104, (("An I/O exception has occurred: " + CodedException.P(ioEx))));
 	    }
 	    finally
 	    {
@@ -1089,7 +1089,7 @@ namespace kwo170n
 	      // exactly 32 bytes.
 	      if ((polyKey.K() != 32))
 	      {
-	        throw new RjR(108, "Poly1305 requires a 32 byte key.");
+	        throw new CodedException(108, "Poly1305 requires a 32 byte key.");
 	      }
 	      poly1305.a(polyKey.u());
 	      macState.W = 1;
@@ -1108,7 +1108,7 @@ namespace kwo170n
 	      }
 	      catch (System.Exception e)
 	      {
-	        throw new RjR(0, RjR.P(e));
+	        throw new CodedException(0, CodedException.P(e));
 	      }
 	    }
 	    else
@@ -1122,7 +1122,7 @@ namespace kwo170n
 	      }
 	      catch (System.Exception e)
 	      {
-	        throw new RjR(0, RjR.P(e));
+	        throw new CodedException(0, CodedException.P(e));
 	      }
 	    }
 	    return ((byte[]) macState.Q.w());
@@ -1202,7 +1202,7 @@ namespace kwo170n
 	          }
 	          catch (System.IO.FileNotFoundException ioEx)
 	          {
-	            throw new RjR(305, ("An I/O exception has occurred: " + RjR.P(ioEx)));
+	            throw new CodedException(305, ("An I/O exception has occurred: " + CodedException.P(ioEx)));
 	          }
 	        }
 	        else
@@ -1245,8 +1245,8 @@ namespace kwo170n
 	    }
 	    catch (System.IO.IOException)
 	    {
-	      // A failure while closing the input is rethrown as RjR code 304.
-	      throw new RjR(304, "Error writing data.");
+	      // A failure while closing the input is rethrown as CodedException code 304.
+	      throw new CodedException(304, "Error writing data.");
 	    }
     }
     

@@ -26,7 +26,7 @@ namespace kwo170n
 
 		private object syncRoot;
 
-		private RjR request;
+		private CodedException request;
 
 		private string name;
 
@@ -46,20 +46,20 @@ namespace kwo170n
 			this.syncRoot = ((Rdd)connection).A;
 		}
 
-		internal void S(RjR packet)
+		internal void S(CodedException packet)
 		{
 			this.pending.F = PendingRequest;
 			this.request = packet;
 		}
 
-		internal void Q(string packetName, RjR packet)
+		internal void Q(string packetName, CodedException packet)
 		{
 			this.pending.F = PendingNamed;
 			this.name = packetName;
 			this.request = packet;
 		}
 
-		internal void D(RjR packet)
+		internal void D(CodedException packet)
 		{
 			this.pending.F = PendingEnd;
 			this.request = packet;
@@ -81,7 +81,7 @@ namespace kwo170n
 			this.text = message;
 		}
 
-		internal void w(RjR packet, object target, object value)
+		internal void w(CodedException packet, object target, object value)
 		{
 			this.pending.F = PendingCall;
 			this.request = packet;
@@ -89,7 +89,7 @@ namespace kwo170n
 			this.pending.g = value;
 		}
 
-		internal void T(RjR packet)
+		internal void T(CodedException packet)
 		{
 			this.pending.F = PendingReset;
 			this.request = packet;

@@ -10,16 +10,16 @@ namespace kwo170n {
 		public RHC(RdL connection, System.Net.Sockets.Socket socket, object tag) : base(connection, socket, tag) {
 			this.R = connection;
 		}
-		public override void bp(RjR packet) {
+		public override void bp(CodedException packet) {
 			this.R.jP(packet);
 		}
-		public override void bn(RjR packet) {
+		public override void bn(CodedException packet) {
 			this.R.jt(packet);
 		}
 		public override void Ys(byte[] data, bool flag) {
 			this.R.Wi(data, flag);
 		}
-		public override void bo(RjR packet) {
+		public override void bo(CodedException packet) {
 			this.R.jB(packet);
 		}
 		public override void hq() {

@@ -795,7 +795,7 @@ namespace kwo170n
 			catch (System.IO.IOException ex)
 			{
 				// Only IO errors are wrapped; other exceptions pass through unchanged.
-				throw new RjR(304, FLZ.B<string, string>("Cannot write to file: ", RjR.P(ex), 'ċ', 283));
+				throw new CodedException(304, FLZ.B<string, string>("Cannot write to file: ", CodedException.P(ex), 'ċ', 283));
 			}
 		}
 		

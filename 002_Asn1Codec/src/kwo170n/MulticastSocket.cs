@@ -65,7 +65,7 @@ namespace kwo170n
                     }
                     catch (Exception ex)
                     {
-                        throw new RjR(Rdd.V, "Could not set Loopback: " + RjR.P(ex));
+                        throw new CodedException(Rdd.V, "Could not set Loopback: " + CodedException.P(ex));
                     }
                 }
             }
@@ -121,13 +121,13 @@ namespace kwo170n
                             value = value.Length == 0 ? "0" : value;
                         }
                         // The first resolved address is taken; an empty address list throws and is
-                        // reported as an RjR error.
+                        // reported as an CodedException error.
                         Object addressBytes = Asn1Codec.IpAddressResolver.GetAddressBytes(Dns.GetHostEntry(value).AddressList[0]);
                         this.gsh.SetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastInterface, addressBytes as byte[]);
                     }
                     catch (Exception ex)
                     {
-                        throw new RjR(Rdd.V, "Could not set SendInterface: " + RjR.P(ex));
+                        throw new CodedException(Rdd.V, "Could not set SendInterface: " + CodedException.P(ex));
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace kwo170n
                 }
                 if (this.gsh == null)
                 {
-                    throw new RjR(109, "Control must be Active for this operation.");
+                    throw new CodedException(109, "Control must be Active for this operation.");
                 }
                 Int32 start = 0;
                 SocketOptionName optionName = SocketOptionName.AddMembership;
@@ -181,7 +181,7 @@ namespace kwo170n
                     }
                 }
                 // Resolving the local host happens before the group is parsed, so a failed lookup
-                // or an unparsable group throws here, unwrapped by the RjR handler below, and
+                // or an unparsable group throws here, unwrapped by the CodedException handler below, and
                 // leaves the stored group unchanged.
                 IPAddress[] localAddressList = Dns.GetHostEntry(this.localHost).AddressList;
                 IPAddress groupAddress = IPAddress.Parse(group.Substring(start));
@@ -258,7 +258,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    throw new RjR(Rdd.V, "Could not not modify Membership socket option: " + RjR.P(ex));
+                    throw new CodedException(Rdd.V, "Could not not modify Membership socket option: " + CodedException.P(ex));
                 }
                 // The group is stored without its leading '+' or '-', and only after the option
                 // was set, so a failed join or leave keeps the previous value.
@@ -302,7 +302,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    throw new RjR(Rdd.V, "Could not set TimeToLive: " + RjR.P(ex));
+                    throw new CodedException(Rdd.V, "Could not set TimeToLive: " + CodedException.P(ex));
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace kwo170n
 		{
 			if (m == 0)
 			{
-				throw new RjR(446, "Error decoding.");
+				throw new CodedException(446, "Error decoding.");
 			}
 			int val = default(int);
 			// Slot 0 is left empty here; after parsing, slot 1 holds the first combined
@@ -47,7 +47,7 @@ namespace kwo170n
 					// int, so the value is rejected.
 					if ((val & 0xFE000000u) != 0)
 					{
-						throw new RjR(446, "Error decoding: subidentifier too loong.");
+						throw new CodedException(446, "Error decoding: subidentifier too loong.");
 					}
 					val = (val << 7) + (num4 & 0x7F);
 					num3--;
@@ -55,7 +55,7 @@ namespace kwo170n
 				while ((num4 & 0x80) != 0);
 				if (num == 255)
 				{
-					throw new RjR(446, "Error decoding: MaxObjID value (" + 255 + ") has been reached.");
+					throw new CodedException(446, "Error decoding: MaxObjID value (" + 255 + ") has been reached.");
 				}
 				array[num++] = val;
 			}

@@ -31,7 +31,7 @@ namespace kwo170n
             if (!valid)
             {
                // Any element that is not Pkcs12AttributeElement aborts writing with error 222.
-               throw new RjR(222, "Type validation error in PKCS12AttrSet.");
+               throw new CodedException(222, "Type validation error in PKCS12AttrSet.");
             }
 
             (K.r(index) as Pkcs12AttributeElement).GF(content as RdF);

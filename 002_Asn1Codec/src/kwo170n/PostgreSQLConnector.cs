@@ -70,7 +70,7 @@ namespace kwo170n
 				this.state.K.Q("");
 				this.state.K.de(60);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -99,7 +99,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Getters do not wrap errors, unlike setters; an RjR thrown here reaches the caller as is.
+		/// Getters do not wrap errors, unlike setters; an CodedException thrown here reaches the caller as is.
 		/// </summary>
 		public string O()
 		{
@@ -113,11 +113,11 @@ namespace kwo170n
 			{
 				this.state.K.C(server);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				// Component errors of type RjR are rethrown wrapped in FpB; other exception types
+				// Component errors of type CodedException are rethrown wrapped in FpB; other exception types
 				// pass through unwrapped. The same pattern holds in every wrapping member below.
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -135,9 +135,9 @@ namespace kwo170n
 				// L and B differ only in that argument.
 				this.state.K.Fe((RdL)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -147,9 +147,9 @@ namespace kwo170n
 			{
 				this.state.K.Fe((RdL)new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -165,9 +165,9 @@ namespace kwo170n
 			{
 				this.state.K.mN().w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Maps the numeric proxy type from S to its name: 0 NONE, 1 TUNNEL, 2 SOCKS4, 3 SOCKS5.
-		/// Any other number raises RjR, which the catch below turns into FpB.
+		/// Any other number raises CodedException, which the catch below turns into FpB.
 		/// </summary>
 		public string Q()
 		{
@@ -199,12 +199,12 @@ namespace kwo170n
 					default:
 						// Thrown inside the try so it reaches callers as FpB, consistent with
 						// component errors.
-						throw new RjR("The Enum value '" + firewallType + "' is invalid.");
+						throw new CodedException("The Enum value '" + firewallType + "' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -217,9 +217,9 @@ namespace kwo170n
 			{
 				this.state.K.mN().v(firewallType);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -234,13 +234,13 @@ namespace kwo170n
 			{
 				if (firewallType == null)
 				{
-					throw new RjR("The Enum string value can\'t be null.");
+					throw new CodedException("The Enum string value can\'t be null.");
 				}
 				switch (firewallType)
 				{
 					case "NONE":
 						// Goes through r so the numeric setter's error wrapping applies; r wraps
-						// once, and the outer catch wraps that FpB only if it were an RjR, which
+						// once, and the outer catch wraps that FpB only if it were an CodedException, which
 						// it is not, so no double wrapping occurs.
 						this.r(0);
 						break;
@@ -254,12 +254,12 @@ namespace kwo170n
 						this.r(3);
 						break;
 					default:
-						throw new RjR("The Enum string value \'" + firewallType + "\' is invalid.");
+						throw new CodedException("The Enum string value \'" + firewallType + "\' is invalid.");
 				}
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -275,9 +275,9 @@ namespace kwo170n
 			{
 				this.state.K.mN().u(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -293,9 +293,9 @@ namespace kwo170n
 			{
 				this.state.K.mN().X(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -311,9 +311,9 @@ namespace kwo170n
 			{
 				this.state.K.mN().S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -329,9 +329,9 @@ namespace kwo170n
 			{
 				this.state.K.mN().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -353,9 +353,9 @@ namespace kwo170n
 			{
 				this.state.K.dn(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -371,9 +371,9 @@ namespace kwo170n
 			{
 				this.state.K.Q(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -389,9 +389,9 @@ namespace kwo170n
 			{
 				this.state.K.N(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -409,9 +409,9 @@ namespace kwo170n
 			{
 				this.state.K.de(timeout);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -424,7 +424,7 @@ namespace kwo170n
 				// string; an invalid cast on a non-string reply is not wrapped.
 				result = ((Rdd)this.state.K).m(command);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -437,9 +437,9 @@ namespace kwo170n
 			{
 				this.state.K.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -449,9 +449,9 @@ namespace kwo170n
 			{
 				this.state.K.bx();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -461,9 +461,9 @@ namespace kwo170n
 			{
 				this.state.K.w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -473,9 +473,9 @@ namespace kwo170n
 			{
 				this.state.K.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -624,7 +624,7 @@ namespace kwo170n
 				this.state.A.v("");
 				this.state.A.T("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -656,9 +656,9 @@ namespace kwo170n
 			{
 				this.state.A.a(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -674,9 +674,9 @@ namespace kwo170n
 			{
 				this.state.A.C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -692,9 +692,9 @@ namespace kwo170n
 			{
 				this.state.A.H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -743,7 +743,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Only setters on list entries wrap RjR; index errors from the lookup helper are not
+		/// Only setters on list entries wrap CodedException; index errors from the lookup helper are not
 		/// caught here.
 		/// </summary>
 		public void u(int index, string value)
@@ -752,9 +752,9 @@ namespace kwo170n
 			{
 				((Rag)MM.E<System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vt(), index, 630, 632)).B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -770,9 +770,9 @@ namespace kwo170n
 			{
 				((Rag)MM.E<System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vt(), index, 779, 773)).T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -788,9 +788,9 @@ namespace kwo170n
 			{
 				this.state.A.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -806,9 +806,9 @@ namespace kwo170n
 			{
 				this.state.A.O(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -824,9 +824,9 @@ namespace kwo170n
 			{
 				this.state.A.i(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -842,9 +842,9 @@ namespace kwo170n
 			{
 				this.state.A.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -979,9 +979,9 @@ namespace kwo170n
 			{
 				((RvS)MM.E<System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vR(), index, 137, 135)).S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -997,9 +997,9 @@ namespace kwo170n
 			{
 				this.state.A.y(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1013,9 +1013,9 @@ namespace kwo170n
 			{
 				this.state.A.B((RaR)null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1025,9 +1025,9 @@ namespace kwo170n
 			{
 				this.state.A.B((RaR)new RaR());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1037,9 +1037,9 @@ namespace kwo170n
 			{
 				this.state.A.B((RaR)new RaR(first, second, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1055,9 +1055,9 @@ namespace kwo170n
 			{
 				this.state.A.vA().C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1073,9 +1073,9 @@ namespace kwo170n
 			{
 				this.state.A.vA().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1091,9 +1091,9 @@ namespace kwo170n
 			{
 				this.state.A.vA().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1109,9 +1109,9 @@ namespace kwo170n
 			{
 				this.state.A.w(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1133,9 +1133,9 @@ namespace kwo170n
 			{
 				this.state.A.S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1151,9 +1151,9 @@ namespace kwo170n
 			{
 				this.state.A.v(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1175,9 +1175,9 @@ namespace kwo170n
 			{
 				this.state.A.T(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1192,9 +1192,9 @@ namespace kwo170n
 			{
 				result = this.state.A.m(command);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 			return result as string;
 		}
@@ -1205,9 +1205,9 @@ namespace kwo170n
 			{
 				this.state.A.vb();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1217,9 +1217,9 @@ namespace kwo170n
 			{
 				this.state.A.vl();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1230,9 +1230,9 @@ namespace kwo170n
 			{
 				result = this.state.A.dB(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 			return (string)result;
 		}
@@ -1243,9 +1243,9 @@ namespace kwo170n
 			{
 				return this.state.A.dw(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1255,9 +1255,9 @@ namespace kwo170n
 			{
 				this.state.A.dJ(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1267,9 +1267,9 @@ namespace kwo170n
 			{
 				this.state.A.di(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1279,9 +1279,9 @@ namespace kwo170n
 			{
 				this.state.A.vI();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1291,9 +1291,9 @@ namespace kwo170n
 			{
 				this.state.A.f(first, second, third);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1303,9 +1303,9 @@ namespace kwo170n
 			{
 				this.state.A.da(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1315,9 +1315,9 @@ namespace kwo170n
 			{
 				this.state.A.dC(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1327,9 +1327,9 @@ namespace kwo170n
 			{
 				this.state.A.P(first, second, third);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1339,9 +1339,9 @@ namespace kwo170n
 			{
 				this.state.A.dr(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1351,9 +1351,9 @@ namespace kwo170n
 			{
 				this.state.A.dH(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1363,9 +1363,9 @@ namespace kwo170n
 			{
 				this.state.A.dO(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1375,9 +1375,9 @@ namespace kwo170n
 			{
 				this.state.A.vc();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1387,9 +1387,9 @@ namespace kwo170n
 			{
 				this.state.A.vj();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1399,9 +1399,9 @@ namespace kwo170n
 			{
 				this.state.A.vM();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1411,9 +1411,9 @@ namespace kwo170n
 			{
 				this.state.A.dy(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1427,9 +1427,9 @@ namespace kwo170n
 			{
 				this.state.A.dS((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1439,9 +1439,9 @@ namespace kwo170n
 			{
 				this.state.A.dT((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1451,9 +1451,9 @@ namespace kwo170n
 			{
 				this.state.A.w(first, second);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
-				throw new FpB((RjR)ex);
+				throw new FpB((CodedException)ex);
 			}
 		}
 
@@ -1463,7 +1463,7 @@ namespace kwo170n
 			{
 				return this.state.A.dv(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

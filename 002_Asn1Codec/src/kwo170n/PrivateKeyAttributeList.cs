@@ -13,7 +13,7 @@ namespace kwo170n {
             for (int index = 0; index < K.v(); index++) {
                 // Any item that is not an AttributeElement throws code 222 before it is written.
                 if (!(K.r(index) is AttributeElement)) {
-                    throw new RjR(222, "Type validation error in PrivateKeyAttributes.");
+                    throw new CodedException(222, "Type validation error in PrivateKeyAttributes.");
                 }
                 ((AttributeElement)K.r(index)).GF(content);
             }

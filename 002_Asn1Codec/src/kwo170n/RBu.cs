@@ -221,7 +221,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR("Unknown hash oid:" + b);
+                throw new CodedException("Unknown hash oid:" + b);
             }
 
         }
@@ -259,7 +259,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR("Unknown hash oid:" + b);
+                throw new CodedException("Unknown hash oid:" + b);
             }
         }
         //

@@ -123,8 +123,8 @@ namespace kwo170n
 			}
 			catch(Exception sock_excep)
 			{
-				string errMsg = "Could not set ReceiveAll: " + RjR.P(sock_excep);
-				throw new RjR(202, errMsg);
+				string errMsg = "Could not set ReceiveAll: " + CodedException.P(sock_excep);
+				throw new CodedException(202, errMsg);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace kwo170n
 			if(null == gsl)
 			{
 				if(null == gsk)
-					throw new RjR(102, "The RemoteHost address is invalid.");
+					throw new CodedException(102, "The RemoteHost address is invalid.");
 
 				gsl = new IPEndPoint(gsk, this.Bd());
 			}
@@ -315,7 +315,7 @@ namespace kwo170n
 				if(IntPtr.Zero == mIcmpDLLHandle)
 				{
 					string value = "Can't create ICMP handle: " + EMY.B();
-					throw new RjR(0, value);
+					throw new CodedException(0, value);
 				}
 			}
 			else
@@ -380,17 +380,17 @@ namespace kwo170n
 				{
 					if(true == gry)
 					{
-						throw new RjR(Rdd.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
+						throw new CodedException(Rdd.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
 					}
 					SendICMPDLLMsg(buffer, index, size);
 					return;
 				}
 
 				if( false == ((RvO)this).L())
-					throw new RjR(109, "Control must be Active for this operation."); 
+					throw new CodedException(109, "Control must be Active for this operation."); 
 
 				if( size > this.O() )
-					throw new RjR(o, "Message can't be longer than MaxMessageSize."); 
+					throw new CodedException(o, "Message can't be longer than MaxMessageSize."); 
 
 				byte[] pseudoHeader = null;
 
@@ -445,13 +445,13 @@ namespace kwo170n
 		private void SendICMPDLLMsg(byte[] buffer, int index, int size)
 		{
 			if(null == gsk)
-				throw new RjR(102, "The RemoteHost address is invalid."); 
+				throw new CodedException(102, "The RemoteHost address is invalid."); 
 
 			if(IntPtr.Zero == mIcmpDLLHandle)
-				throw new RjR(109, "Control must be Active for this operation."); 
+				throw new CodedException(109, "Control must be Active for this operation."); 
 
 			if( size > Q() )
-				throw new RjR(o, "Message can't be longer than MaxMessageSize."); 
+				throw new CodedException(o, "Message can't be longer than MaxMessageSize."); 
 
 			RCp rt = new RCp();
 			rt.e = Rjk.S(buffer, index, size);
@@ -568,11 +568,11 @@ namespace kwo170n
 
 					if(le == IP_REQ_TIMED_OUT)
 					{
-						rt.t = new RjR(201, "Timeout.");
+						rt.t = new CodedException(201, "Timeout.");
 					}
 					else
 					{
-						rt.t = new RjR(Rdd.V, EMY.B());
+						rt.t = new CodedException(Rdd.V, EMY.B());
 					}
 				}
 			}
@@ -620,7 +620,7 @@ namespace kwo170n
 				}
 				catch(Exception excep)
 				{
-					throw new RjR(Rdd.V, "Could not set TimeToLive [" + excep.Message + "].");
+					throw new CodedException(Rdd.V, "Could not set TimeToLive [" + excep.Message + "].");
 				}
 			}
 		}
@@ -652,7 +652,7 @@ namespace kwo170n
 				}
 				catch(Exception excep)
 				{
-					throw new RjR(Rdd.V, "Could not set Multicast TimeToLive [" + excep.Message + "].");
+					throw new CodedException(Rdd.V, "Could not set Multicast TimeToLive [" + excep.Message + "].");
 				}
 			}
 		}
@@ -725,7 +725,7 @@ namespace kwo170n
 
 				if (actualSize < 8) 
 				{
-					RjR error = new RjR(W, "Message too short.");
+					CodedException error = new CodedException(W, "Message too short.");
 					YI(error.T(), error.B());
 				}
 				else 

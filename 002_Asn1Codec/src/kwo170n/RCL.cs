@@ -140,7 +140,7 @@ namespace kwo170n {
 
     internal void gv(int keyType) {
       if (keyType != 2 && keyType != 1) {
-        throw new RjR(
+        throw new CodedException(
           202, "KeyType must be either 1 or 2.");
       }
       state.H = keyType;
@@ -359,7 +359,7 @@ namespace kwo170n {
 
     internal void gj(String fileName) {
       if (certificate == null) {
-        throw new RjR(
+        throw new CodedException(
           272,
           "A certificate must be specified prior to this operation.");
       }
@@ -431,7 +431,7 @@ namespace kwo170n {
           output = certificate.v();
           break;
         default:
-          throw new RjR(202,
+          throw new CodedException(202,
             FRp.T<object, String>("CertificateOutputFormat \"{0}\" not supported.", format, 'ɞ', 'ɪ'));
       }
 
@@ -439,11 +439,11 @@ namespace kwo170n {
       try {
         file = new RiM(fileName);
         file.jY(output);
-      } catch (RjR) {
+      } catch (CodedException) {
         if (file == null) {
-          throw new RjR(Rdd.c, "Can't open certificate file.");
+          throw new CodedException(Rdd.c, "Can't open certificate file.");
         }
-        throw new RjR(305, "Can't read from certificate file.");
+        throw new CodedException(305, "Can't read from certificate file.");
       } finally {
         if (file != null) {
           file.bF();
@@ -493,7 +493,7 @@ namespace kwo170n {
 
     internal void yU() {
       if (certificate == null) {
-        throw new RjR(
+        throw new CodedException(
           272,
           "A certificate must be specified prior to this operation.");
       }
@@ -522,8 +522,8 @@ namespace kwo170n {
           ES.F<String>(fileName, state.S, 766, 646);
         }
       } catch (Exception ex) {
-        throw new RjR(288,
-          FLZ.B<String, String>("Cannot export certificate: ", RjR.P(ex), 'ȴ', 548));
+        throw new CodedException(288,
+          FLZ.B<String, String>("Cannot export certificate: ", CodedException.P(ex), 'ȴ', 548));
       }
     }
 
@@ -539,7 +539,7 @@ namespace kwo170n {
           if (!EMj.frf.Invoke(ref context, containerName, provider, providerType, 0u)) {
             // New keyset
             if (!EMj.frf.Invoke(ref context, containerName, provider, providerType, 8u)) {
-              throw new RjR(221,
+              throw new CodedException(221,
                 FRp.T<object, String>("Could not create new keyset: {0}", EMY.B(), '\u0080', '´'));
             }
           }
@@ -548,13 +548,13 @@ namespace kwo170n {
             if (state.E) {
               this.gp(containerName);
             } else {
-              throw new RjR(221, "Could not generate key: a key with that name already exists.");
+              throw new CodedException(221, "Could not generate key: a key with that name already exists.");
             }
           }
 
           // Generate key
           if (!EMj.frg.Invoke(context, state.H, (uint)(state.N << 16 | 1), ref key)) {
-            throw new RjR(222,
+            throw new CodedException(222,
               FLZ.B<String, String>(
                   "Could not generate key: ",
                   EMY.B(),
@@ -580,7 +580,7 @@ namespace kwo170n {
           if (state.E) {
             this.gp(containerName);
           } else {
-            throw new RjR(221, "Could not generate key: a key with that name already exists.");
+            throw new CodedException(221, "Could not generate key: a key with that name already exists.");
           }
         }
 
@@ -600,7 +600,7 @@ namespace kwo170n {
 
         try {
           if (!EMj.frf.Invoke(ref context, containerName, provider, providerType, 16u)) {
-            throw new RjR(221, "Could not delete keyset.");
+            throw new CodedException(221, "Could not delete keyset.");
           }
         } finally {
           // Close context
@@ -634,7 +634,7 @@ namespace kwo170n {
         try {
           subjectName.Gx(subject);
         } catch (EMp ex) {
-          throw new RjR(
+          throw new CodedException(
             ex,
             283,
             EYR.T<Exception>(ex, 665, '˹'));
@@ -648,7 +648,7 @@ namespace kwo170n {
         try {
           EMO.r(bufferSize, context.D(), state.H, ref requestInfo.a);
         } catch (EMp ex) {
-          throw new RjR(
+          throw new CodedException(
             ex,
             283,
             EYR.T<Exception>(ex, 190, 'Þ'));
@@ -677,7 +677,7 @@ namespace kwo170n {
             EMO.u(context.D(), state.H, algorithmId, requestInfo, encoded, ref size);
           }
         } catch (EMp ex) {
-          throw new RjR(
+          throw new CodedException(
             ex,
             285,
             EYR.T<Exception>(ex, 691, '˓'));
@@ -692,7 +692,7 @@ namespace kwo170n {
         CspKeyContainerInfo containerInfo =
           new CspKeyContainerInfo(new CspParameters((int)providerType, provider, containerName));
         if (!Utf8StringElement.T<CspKeyContainerInfo>(containerInfo, 'Ƚ', 553)) {
-          throw new RjR(
+          throw new CodedException(
             221,
             "Could not find key: a key with that name does not exist.");
         }
@@ -805,7 +805,7 @@ namespace kwo170n {
 
     internal String yq() {
       if (!y()) {
-        throw new RjR(
+        throw new CodedException(
           r,
           RvB.J<String, String, String>(
               "Functionality not available on ",
@@ -894,7 +894,7 @@ namespace kwo170n {
       if (y()) {
         if (!EMj.O(b, IntPtr.Zero, IntPtr.Zero, storeListed)) {
           base.B();
-          throw new RjR(
+          throw new CodedException(
             279,
             FRp.T<object, String>("Error enumerating certificate stores: {0}", EMY.B(), 'Ģ', 'Ė'));
         }
@@ -910,7 +910,7 @@ namespace kwo170n {
       if (y()) {
         if (!EMj.O(131072, IntPtr.Zero, IntPtr.Zero, storeListed)) {
           base.B();
-          throw new RjR(
+          throw new CodedException(
             279,
             FRp.T<object, String>(
               "Error enumerating certificate stores: {0}",
@@ -963,7 +963,7 @@ namespace kwo170n {
       } else if (state.c == 3 || state.c == 2) {
         store = new RYv();
       } else {
-        throw new RjR(
+        throw new CodedException(
           271,
           "Store type not supported.");
       }
@@ -983,7 +983,7 @@ namespace kwo170n {
             errorStatus = trustStatus.y;
             infoStatus = trustStatus.D;
           } catch (EMp ex) {
-            throw new RjR(
+            throw new CodedException(
               ex,
               274,
               EYR.T<Exception>(ex, 320, 'Ġ'));
@@ -1006,7 +1006,7 @@ namespace kwo170n {
 
     internal String yI() {
       if (certificate == null) {
-        throw new RjR(
+        throw new CodedException(
           272,
           "A certificate must be specified prior to this operation.");
       }
@@ -1166,9 +1166,9 @@ namespace kwo170n {
                 35));
         }
       } catch (Exception ex) {
-        throw new RjR(
+        throw new CodedException(
           288,
-          "Cannot export certificate: " + RjR.P(ex));
+          "Cannot export certificate: " + CodedException.P(ex));
       }
       RYF store = (RYF)certificate.y();
       return store.hI(password);

@@ -1219,7 +1219,7 @@ namespace kwo170n
 
                             // Reported with code 303, the same value as the public constant M.
                             dl(
-                                new RjR
+                                new CodedException
                                     (
                                         303,
                                         message

@@ -151,8 +151,8 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					string text = "Could not set ReceiveAllMode: " + RjR.P(ex);
-					throw new RjR(202, text);
+					string text = "Could not set ReceiveAllMode: " + CodedException.P(ex);
+					throw new CodedException(202, text);
 				}
 			}
 		}
@@ -171,7 +171,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Reads the file in 10000-byte chunks and parses each chunk as soon as it is read. IO
-		/// failures are rethrown as RjR with the path in the message.
+		/// failures are rethrown as CodedException with the path in the message.
 		/// </summary>
 		public void m(string path)
 		{
@@ -190,12 +190,12 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, Rdd.c, string.Concat(new string[]
+				throw new CodedException(ex, Rdd.c, string.Concat(new string[]
 				{
 					"Failed to read pcap file \"",
 					path,
 					"\": ",
-					RjR.P(ex)
+					CodedException.P(ex)
 				}));
 			}
 			finally
@@ -255,7 +255,7 @@ namespace kwo170n
 								212
 							}))
 							{
-								throw new RjR(651, "Invalid magic number : 0x" + BitConverter.ToString(magic).Replace("-", string.Empty) + " find in Pcap data.");
+								throw new CodedException(651, "Invalid magic number : 0x" + BitConverter.ToString(magic).Replace("-", string.Empty) + " find in Pcap data.");
 							}
 							pcapHeader.v = new Rvp();
 						}
@@ -281,7 +281,7 @@ namespace kwo170n
 					// 12..13 and the IP data starts at offset 14.
 					if (pcapHeader.Y < 14)
 					{
-						throw new RjR(652, "Invalid packet length " + pcapHeader.Y + " in Pcap data.");
+						throw new CodedException(652, "Invalid packet length " + pcapHeader.Y + " in Pcap data.");
 					}
 					offset += 16;
 					remaining -= 16;
@@ -711,7 +711,7 @@ namespace kwo170n
 		{
 			if (position + 2 > packetData.Length)
 			{
-				throw new RjR(650, "Can't read packet.");
+				throw new CodedException(650, "Can't read packet.");
 			}
 			// The two bytes go into positions 2..3 of a 4-byte buffer, so the network-order
 			// conversion yields the 16-bit value. For example, 01 02 gives 258.
@@ -724,7 +724,7 @@ namespace kwo170n
 		{
 			if (position + 4 > packetData.Length)
 			{
-				throw new RjR(650, "Can't read packet.");
+				throw new CodedException(650, "Can't read packet.");
 			}
 			return new IPAddress(Rjk.S(packetData, position, 4)).ToString();
 		}
@@ -751,7 +751,7 @@ namespace kwo170n
 				// error 650.
 				if (packetData == null || packetData.Length < 20)
 				{
-					throw new RjR(650, "Can't read packet.");
+					throw new CodedException(650, "Can't read packet.");
 				}
 				int version = (int)((packetData[i] >> 4 & 15));
 				// Only IPv4 is reported. Other versions pass without any callback.
@@ -762,7 +762,7 @@ namespace kwo170n
 					int headerLength = (int)((packetData[i++] & 15) * 4);
 					if (headerLength < 20 || headerLength > packetData.Length)
 					{
-						throw new RjR(650, "Can't read packet.");
+						throw new CodedException(650, "Can't read packet.");
 					}
 					int typeOfService = (int)packetData[i++];
 					// Total length is the big-endian 16-bit value at bytes 2..3. It must cover the
@@ -770,7 +770,7 @@ namespace kwo170n
 					int totalLength = (int)(packetData[i++] << 8 | packetData[i++]);
 					if (totalLength < headerLength || totalLength > packetData.Length)
 					{
-						throw new RjR(650, "Can't read packet.");
+						throw new CodedException(650, "Can't read packet.");
 					}
 					int identification = (int)(packetData[i++] << 8 | packetData[i++]);
 					// Flags are the top 3 bits of byte 6. The fragment offset is the low 13 bits
@@ -793,7 +793,7 @@ namespace kwo170n
 					{
 						if (headerLength + 4 > packetData.Length)
 						{
-							throw new RjR(650, "Can't read packet.");
+							throw new CodedException(650, "Can't read packet.");
 						}
 						sourcePort = (int)(packetData[i++] << 8 | packetData[i++]);
 						destinationPort = (int)(packetData[i++] << 8 | packetData[i++]);

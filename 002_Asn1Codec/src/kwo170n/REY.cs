@@ -48,7 +48,7 @@ public void K(int value)
 			// other value is rejected.
 			if (value != 1 && value != 2)
 			{
-				throw new RjR("Invalid version.");
+				throw new CodedException("Invalid version.");
 			}
 			j = value;
 		}
@@ -197,7 +197,7 @@ protected void Q(byte[] array, int length)
 			// Absorb works only on whole rate blocks; callers must pad first.
 			if (length % gct != 0)
 			{
-				throw new RjR("The message size must be an integral multiple of the block size.");
+				throw new CodedException("The message size must be an integral multiple of the block size.");
 			}
 			int laneCount = gct / 8;
 			for (int block = 0; block < length / gct; block++)

@@ -50,7 +50,7 @@ namespace kwo170n
                     // Failure of this call is swallowed so that construction still succeeds.
                     this.YX(3);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                     //do nothing;
                 }
@@ -160,7 +160,7 @@ namespace kwo170n
                 {
                     jp(false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                     //do nothing;
                 }
@@ -648,7 +648,7 @@ namespace kwo170n
             }
             if (value == null)
             {
-                throw new RjR(C, "Invalid connectionID.");
+                throw new CodedException(C, "Invalid connectionID.");
             }
 
             return (RdL)value;

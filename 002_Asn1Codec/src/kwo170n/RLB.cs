@@ -214,7 +214,7 @@ namespace kwo170n
           }
           catch (System.IO.IOException)
           {
-            throw new RjR(Rdd.s, "Error creating temporary file.");
+            throw new CodedException(Rdd.s, "Error creating temporary file.");
           }
         }
         else
@@ -455,7 +455,7 @@ namespace kwo170n
         try
         {
           if (m_cState != STATE_START)
-            throw new RjR(166, "Busy performing current action.");
+            throw new CodedException(166, "Busy performing current action.");
 
           this.Sk();
 
@@ -487,7 +487,7 @@ namespace kwo170n
             }
             catch (System.Exception)
             {
-              B(new RjR(304, RvB.J<string, string, string>("Could not delete temporary file \"", h.r(), "\".", 'ǩ', 479)));
+              B(new CodedException(304, RvB.J<string, string, string>("Could not delete temporary file \"", h.r(), "\".", 'ǩ', 479)));
             }
             h = null;
           }
@@ -622,7 +622,7 @@ namespace kwo170n
     {
       if (!new RMM(filename).i())
       {
-        throw new RjR(Rdd.c, RvB.J<string, string, string>("File '", filename, "' does not exist.", 'Ə', 441));
+        throw new CodedException(Rdd.c, RvB.J<string, string, string>("File '", filename, "' does not exist.", 'Ə', 441));
       }
     }
 
@@ -645,7 +645,7 @@ namespace kwo170n
 
       if (!valid)
       {
-        throw new RjR(202, "Invalid AttachmentIndex.");
+        throw new CodedException(202, "Invalid AttachmentIndex.");
       }
 
       if (m_oAttachments.i(index) == null)
@@ -776,7 +776,7 @@ namespace kwo170n
       }
       catch (System.IO.IOException)
       {
-        throw new RjR(305, "Cannot read file.");
+        throw new CodedException(305, "Cannot read file.");
       }
 
       m_data.c.DZ(false);
@@ -795,7 +795,7 @@ namespace kwo170n
 
       if (!valid)
       {
-        throw new RjR(202, "Inavlid ImageIndex.");
+        throw new CodedException(202, "Inavlid ImageIndex.");
       }
 
       if (guy.i(index) == null)

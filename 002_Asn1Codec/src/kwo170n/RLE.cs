@@ -197,7 +197,7 @@ namespace kwo170n
 				dq(4096);
 				FP(G);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 			sj();
@@ -349,7 +349,7 @@ namespace kwo170n
 			queueDir = directory.Z();
 			if (!directory.i())
 			{
-				throw new RjR(202, RvB.J<string, string, string>("Could not find QueueDir \"", queueDir, "\".", 'Ǖ', 483));
+				throw new CodedException(202, RvB.J<string, string, string>("Could not find QueueDir \"", queueDir, "\".", 'Ǖ', 483));
 			}
 			string[] files = directory.i(new Rww());
 			if (files.Length != 0)
@@ -389,7 +389,7 @@ namespace kwo170n
 					file = new RMM(path);
 					if (!file.E(new RMM(FLZ.B<string, string>(baseName, ".sending", 'þ', 238))))
 					{
-						throw new RjR(Rdd.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sending\".", 'ͮ', 856));
+						throw new CodedException(Rdd.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sending\".", 'ͮ', 856));
 					}
 					file = new RMM(FLZ.B<string, string>(baseName, ".sending", 'ν', 941));
 					reader = new Rja(file.Z(), "r");
@@ -419,7 +419,7 @@ namespace kwo170n
 				}
 				catch (System.IO.IOException)
 				{
-					throw new RjR(305, "Could not read file.");
+					throw new CodedException(305, "Could not read file.");
 				}
 			}
 			finally
@@ -440,14 +440,14 @@ namespace kwo170n
 					{
 						if (!file.E(new RMM(FLZ.B<string, string>(baseName, ".sent", '͜', 844))))
 						{
-							throw new RjR(Rdd.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sent\".", '\0', 54));
+							throw new CodedException(Rdd.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sent\".", '\0', 54));
 						}
 					}
 					else
 					{
 						if (!file.X())
 						{
-							throw new RjR(304, "Could not delete file \"" + baseName + ".sending\".");
+							throw new CodedException(304, "Could not delete file \"" + baseName + ".sending\".");
 						}
 					}
 				}
@@ -455,7 +455,7 @@ namespace kwo170n
 				{
 					if (!file.E(new RMM(baseName + ".failed")))
 					{
-						throw new RjR(Rdd.s, "Could not create file \"" + baseName + ".failed\".");
+						throw new CodedException(Rdd.s, "Could not create file \"" + baseName + ".failed\".");
 					}
 				}
 			}
@@ -563,7 +563,7 @@ namespace kwo170n
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new RjR(304, EYR.T<System.Exception>(ex, 427, 'ǋ'));
+					throw new CodedException(304, EYR.T<System.Exception>(ex, 427, 'ǋ'));
 				}
 			}
 			else
@@ -616,7 +616,7 @@ namespace kwo170n
 					}
 					if (failed)
 					{
-						throw new RjR(161, "SMTP protocol error. " + b + ".");
+						throw new CodedException(161, "SMTP protocol error. " + b + ".");
 					}
 					bj();
 				}
@@ -861,7 +861,7 @@ namespace kwo170n
 		{
 			if (aR.h<string>(mailFrom, 'ĭ', 'ň') == 0)
 			{
-				throw new RjR(164, "Please specify a sender (From).");
+				throw new CodedException(164, "Please specify a sender (From).");
 			}
 			bool hasTo = false;
 			for (int index = 0; index < gjr.v(); index++)
@@ -874,7 +874,7 @@ namespace kwo170n
 			}
 			if (!hasTo && !allowEmptyTo)
 			{
-				throw new RjR(165, "Please specify a recepient (To).");
+				throw new CodedException(165, "Please specify a recepient (To).");
 			}
 			if (gjq == null && settings.I)
 			{
@@ -893,7 +893,7 @@ namespace kwo170n
 					string options = aR.h<string>(recipient.u(), '˭', 'ʈ') > 0 ? FLZ.B<string, string>(" ", recipient.u(), 'Ǒ', 449) : "";
 					P(kwo170n.FL.t<string, string, string, string>("RCPT TO: <", recipient.Q(), ">", options, 899, 'ϗ'), gjq);
 				}
-				catch (RjR ex)
+				catch (CodedException ex)
 				{
 					bool stop = (recipient.L() != 0 || settings.T) && (recipient.L() != 1 || settings.B) && (recipient.L() != 2 || base.F);
 					if (!stop)
@@ -1092,7 +1092,7 @@ namespace kwo170n
 								detail = SE.V<string>(detail, 927, 943);
 								detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.P(detail));
 								SendRawLine("\r\n");
-								throw new RjR(161, RvB.J<string, string, string>("SMTP protocol error.  Invalid SASL XOAUTH2 credentials. ", detail, ".", 'ʽ', 651));
+								throw new CodedException(161, RvB.J<string, string, string>("SMTP protocol error.  Invalid SASL XOAUTH2 credentials. ", detail, ".", 'ʽ', 651));
 							}
 							break;
 						}
@@ -1105,7 +1105,7 @@ namespace kwo170n
 						}
 					}
 				}
-				catch (RjR)
+				catch (CodedException)
 				{
 					Disconnect();
 					throw;
@@ -1159,7 +1159,7 @@ namespace kwo170n
 				{
 					if (currentAction != 0)
 					{
-						throw new RjR(o, "Busy performing current action.");
+						throw new CodedException(o, "Busy performing current action.");
 					}
 					this.Sk();
 					currentAction = action;
@@ -1225,7 +1225,7 @@ namespace kwo170n
 				}
 				finally
 				{
-					RjR error = (RjR)gga;
+					CodedException error = (CodedException)gga;
 					if (!stayConnected)
 					{
 						Disconnect();
@@ -1273,7 +1273,7 @@ namespace kwo170n
 		{
 			if (!(index >= 0 && index < gjr.v()))
 			{
-				throw new RjR(202, "Invalid MessageRecipientIndex");
+				throw new CodedException(202, "Invalid MessageRecipientIndex");
 			}
 			if (gjr.i(index) == null)
 			{
@@ -1317,7 +1317,7 @@ namespace kwo170n
 			{
 				this.Fk(value);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				throw;
 			}
@@ -1450,7 +1450,7 @@ namespace kwo170n
 				{
 					messageBytes = gfz.S(messageText);
 				}
-				catch (RjR)
+				catch (CodedException)
 				{
 					messageBytes = Rdd.gfr;
 				}
@@ -1472,7 +1472,7 @@ namespace kwo170n
 				{
 					text = Rjk.BO(messageBytes, gfz.r());
 				}
-				catch (RjR)
+				catch (CodedException)
 				{
 					text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(messageBytes);
 				}
@@ -1549,7 +1549,7 @@ namespace kwo170n
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new RjR(Rdd.c, EYR.T<System.Exception>(ex, 924, 'ϼ'));
+					throw new CodedException(Rdd.c, EYR.T<System.Exception>(ex, 924, 'ϼ'));
 				}
 			}
 			finally
@@ -1688,7 +1688,7 @@ namespace kwo170n
 			}
 			else
 			{
-				base.B(new RjR(162, "Error communicating with server."));
+				base.B(new CodedException(162, "Error communicating with server."));
 			}
 		}
 
@@ -1700,7 +1700,7 @@ namespace kwo170n
 			}
 			else
 			{
-				base.B(new RjR(162, "Error communicating with server."));
+				base.B(new CodedException(162, "Error communicating with server."));
 			}
 		}
 

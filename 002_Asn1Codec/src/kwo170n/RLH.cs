@@ -326,8 +326,8 @@ namespace kwo170n
                         }
                         catch (IOException ex)
                         {
-                            string message = FLZ.B<string, string>("Could not read LocalFile: ", RjR.P(ex), 'ņ', 342);
-                            b.dl(new RjR(Rdd.c, message));
+                            string message = FLZ.B<string, string>("Could not read LocalFile: ", CodedException.P(ex), 'ņ', 342);
+                            b.dl(new CodedException(Rdd.c, message));
                         }
                         catch (Exception ex)
                         {
@@ -389,8 +389,8 @@ namespace kwo170n
                     }
                     catch (IOException ex)
                     {
-                        string message = FLZ.B<string, string>("Can't write to LocalFile: ", RjR.P(ex), 'ˋ', 731);
-                        throw new RjR(304, message);
+                        string message = FLZ.B<string, string>("Can't write to LocalFile: ", CodedException.P(ex), 'ˋ', 731);
+                        throw new CodedException(304, message);
                     }
 
                     break;

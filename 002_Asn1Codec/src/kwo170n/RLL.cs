@@ -110,7 +110,7 @@ namespace kwo170n
             {
                 if (K)
                 {
-                    throw new RjR(106, "Cannot change LocalPort when Listening is true.");
+                    throw new CodedException(106, "Cannot change LocalPort when Listening is true.");
                 }
 
                 base.@do(value);
@@ -129,7 +129,7 @@ namespace kwo170n
             {
                 if (K)
                 {
-                    throw new RjR(107, "Cannot change LocalHost when Listening is true.");
+                    throw new CodedException(107, "Cannot change LocalHost when Listening is true.");
                 }
 
                 base.W = value;
@@ -258,7 +258,7 @@ namespace kwo170n
                 {
                     if (bW() == null)
                     {
-                        throw new RjR(282, "A valid certificate is required before the server can be activated.");
+                        throw new CodedException(282, "A valid certificate is required before the server can be activated.");
                     }
 
                     WU(((Rdd)this).u(), mU());
@@ -323,14 +323,14 @@ namespace kwo170n
                     string message = "Could not create server socket";
                     if (createError != null)
                     {
-                        message = RvB.J<string, string, string>(message, ": ", RjR.P(createError), '¨', 158);
+                        message = RvB.J<string, string, string>(message, ": ", CodedException.P(createError), '¨', 158);
                     }
                     else
                     {
                         message = FLZ.B<string, string>(message, ".", 'Ͷ', 870);
                     }
 
-                    throw new RjR(createError is SocketException ? RjR.u(createError) : 0, message);
+                    throw new CodedException(createError is SocketException ? CodedException.u(createError) : 0, message);
                 }
 
                 try
@@ -365,8 +365,8 @@ namespace kwo170n
                 catch (Exception ex)
                 {
                     m_socket = null;
-                    string message = FLZ.B<string, string>("Could not configure server socket: ", RjR.P(ex), '\t', 25);
-                    throw new RjR(ex is SocketException ? RjR.u(ex) : 0, message);
+                    string message = FLZ.B<string, string>("Could not configure server socket: ", CodedException.P(ex), '\t', 25);
+                    throw new CodedException(ex is SocketException ? CodedException.u(ex) : 0, message);
                 }
 
                 // With a port range, the configured port is ignored. Binding resumes at the last
@@ -394,12 +394,12 @@ namespace kwo170n
                     }
                     catch (Exception ex)
                     {
-                        int errorCode = RjR.u(ex);
-                        string message = FLZ.B<string, string>("Could not bind server socket: ", RjR.P(ex), 'Μ', 908);
+                        int errorCode = CodedException.u(ex);
+                        string message = FLZ.B<string, string>("Could not bind server socket: ", CodedException.P(ex), 'Μ', 908);
                         if (m_portRange.F == null || aR.h<string>(m_portRange.F, 'ȡ', 'Ʉ') == 0 || (m_lastPort = NextPortInRange(m_portRange.F, m_lastPort)) == -1)
                         {
                             m_socket = null;
-                            throw new RjR(errorCode, message);
+                            throw new CodedException(errorCode, message);
                         }
 
                         localPort = m_lastPort;
@@ -418,7 +418,7 @@ namespace kwo170n
                         tK();
                     }
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     D();
                     throw ex;
@@ -637,7 +637,7 @@ namespace kwo170n
                                 {
                                 }
 
-                                string message = FLZ.B<string, string>("Listening error: ", RjR.P(ex), 'Α', 897);
+                                string message = FLZ.B<string, string>("Listening error: ", CodedException.P(ex), 'Α', 897);
                                 YI(0, message);
                                 dl(ex);
                             }
@@ -656,7 +656,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    YI(0, RjR.P(ex));
+                    YI(0, CodedException.P(ex));
                 }
             }
 

@@ -68,7 +68,7 @@ namespace kwo170n
 				// that step.
 				ROQ.R<object, ArrayList>(this.message.o.uQ(), new RLk(), 456, 427);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -171,7 +171,7 @@ namespace kwo170n
 			bool flag = this.message.r;
 			if (flag)
 			{
-				throw new RjR(166, "Busy performing current action.");
+				throw new CodedException(166, "Busy performing current action.");
 			}
 			this.T(new RLn(fileName, "", (RdX)null, ""));
 		}
@@ -237,7 +237,7 @@ namespace kwo170n
 			bool flag = this.message.r;
 			if (flag)
 			{
-				throw new RjR(166, "Busy performing current action.");
+				throw new CodedException(166, "Busy performing current action.");
 			}
 			this.message.o.Qt(1);
 			ArrayList parts = this.message.o.uQ();
@@ -317,7 +317,7 @@ namespace kwo170n
 						flag = this.currentAction != 0;
 						if (flag)
 						{
-							throw new RjR(166, "Busy performing current action.");
+							throw new CodedException(166, "Busy performing current action.");
 						}
 						this.Sk();
 						this.currentAction = action;
@@ -349,7 +349,7 @@ namespace kwo170n
 							{
 								// A temporary file that cannot be deleted is reported through B
 								// instead of being thrown, so currentAction is still reset.
-								this.B(new RjR(304, RvB.J<string, string, string>("Could not delete temporary file \"", this.gux.r(), "\".", '\u0329', 799)));
+								this.B(new CodedException(304, RvB.J<string, string, string>("Could not delete temporary file \"", this.gux.r(), "\".", '\u0329', 799)));
 							}
 							this.gux = null;
 						}
@@ -388,7 +388,7 @@ namespace kwo170n
 			bool flag = index >= 0 && index < this.message.h.v();
 			if (!flag)
 			{
-				throw new RjR(202, "Invalid FileAttachmentIndex.");
+				throw new CodedException(202, "Invalid FileAttachmentIndex.");
 			}
 			flag = this.message.h.i(index) == null;
 			if (flag)
@@ -436,7 +436,7 @@ namespace kwo170n
 			{
 				result = Rjk.BO(this.message.o.pr(0), gfz.r());
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				result = "";
 			}
@@ -448,7 +448,7 @@ namespace kwo170n
 			bool r = this.message.r;
 			if (r)
 			{
-				throw new RjR(166, "Busy performing current action.");
+				throw new CodedException(166, "Busy performing current action.");
 			}
 			// For ISO-2022-JP the body part's encoding is forced to 0 and message.D is not used.
 			// For any other non-empty charset, message.D is applied.

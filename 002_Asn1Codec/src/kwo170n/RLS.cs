@@ -840,7 +840,7 @@ namespace kwo170n {
         private void ReadReply(bool acceptPreliminary, bool throwOnError) {
             char[] multilineCode = new char[5];
             bool done = false;
-            RjR error = null;
+            CodedException error = null;
             while (!done) {
                 do {
                     bj();
@@ -889,13 +889,13 @@ namespace kwo170n {
                         throwOnError = false;
                     }
                     if (throwOnError) {
-                        error = new RjR(141, FLZ.B<string, string>("FTP protocol error: ", base.b, ':', 42));
+                        error = new CodedException(141, FLZ.B<string, string>("FTP protocol error: ", base.b, ':', 42));
                     }
                     done = true;
                     break;
                 default:
                     if (throwOnError) {
-                        error = new RjR(141, "Unexpected server response: " + base.b);
+                        error = new CodedException(141, "Unexpected server response: " + base.b);
                     }
                     done = true;
                     break;
@@ -926,7 +926,7 @@ namespace kwo170n {
         }
         public void wS(string path) {
             if (ym != 0) {
-                throw new RjR(143, "Busy performing current action.");
+                throw new CodedException(143, "Busy performing current action.");
             }
             if (path == null) {
                 path = "";
@@ -1159,7 +1159,7 @@ namespace kwo170n {
                         if (extendedPassive) {
                             string[] parts = Rjk.g(reply, "|", true, true);
                             if (parts.Length < 4) {
-                                throw new RjR(141, "FTP protocol error: invalid server response to EPSV command.");
+                                throw new CodedException(141, "FTP protocol error: invalid server response to EPSV command.");
                             }
                             if (aR.h<string>(parts[1], '˴', 'ʑ') > 0) {
                                 host = parts[2];
@@ -1169,12 +1169,12 @@ namespace kwo170n {
                             try {
                                 port = aR.h<string>(parts[3], 'ͪ', '̌');
                             } catch (System.FormatException ex) {
-                                throw new RjR(141, RvB.J<string, string, string>("FTP protocol error: cannot parse port (", RjR.P(ex), ").", 'ʐ', 678));
+                                throw new CodedException(141, RvB.J<string, string, string>("FTP protocol error: cannot parse port (", CodedException.P(ex), ").", 'ʐ', 678));
                             }
                         } else {
                             string[] parts = Rjk.SR(reply, ",", true);
                             if (parts.Length < 6) {
-                                throw new RjR(141, "FTP protocol error: invalid server response to PASV command.");
+                                throw new CodedException(141, "FTP protocol error: invalid server response to PASV command.");
                             }
                             try {
                                 for (int i = 0; i < 2; i++) {
@@ -1182,7 +1182,7 @@ namespace kwo170n {
                                     port += aR.h<string>(parts[4 + i], 'Ņ', 'ģ');
                                 }
                             } catch (System.FormatException ex) {
-                                throw new RjR(141, RvB.J<string, string, string>("FTP protocol error: cannot parse port (", RjR.P(ex), ").", 'ə', 623));
+                                throw new CodedException(141, RvB.J<string, string, string>("FTP protocol error: cannot parse port (", CodedException.P(ex), ").", 'ə', 623));
                             }
                             if (autoSelectDataIp) {
                                 host = SelectPassiveHost(mV(), Rjk.C(".", parts, 0, 4));
@@ -1202,7 +1202,7 @@ namespace kwo170n {
                         ConfigureDataLog(port, null, false);
                         try {
                             state.D.f();
-                        } catch (RjR ex) {
+                        } catch (CodedException ex) {
                             YI(ex.T(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
                             state.D.dn("");
                             state.D.f();
@@ -1245,7 +1245,7 @@ namespace kwo170n {
                 }
             } catch (System.Exception ex) {
                 state.D.B(0);
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
         internal override void dI(int timeout) {
@@ -1387,7 +1387,7 @@ namespace kwo170n {
             try {
                 if (ym != 0) {
                     if (action != ActionAbort && action != ActionIdle) {
-                        throw new RjR(143, "Busy performing current action.");
+                        throw new CodedException(143, "Busy performing current action.");
                     }
                     bool waitForIdle = action == ActionAbort;
                     bool abortSent = false;
@@ -1398,8 +1398,8 @@ namespace kwo170n {
                             this.FQ(interrupt);
                             SendCommand("ABOR", null, false, false);
                             abortSent = true;
-                        } catch (RjR ex) {
-                            YI(141, FLZ.B<string, string>("Failed to send ABOR command: ", RjR.P(ex), 'ľ', 302));
+                        } catch (CodedException ex) {
+                            YI(141, FLZ.B<string, string>("Failed to send ABOR command: ", CodedException.P(ex), 'ľ', 302));
                             action = ActionIdle;
                         }
                     }
@@ -1412,7 +1412,7 @@ namespace kwo170n {
                         RdQ deadline = new RdQ().m(ggi > 0 ? ggi * ggj : 10000);
                         while (ym != 0) {
                             if (deadline.vt(RdQ.T()) < 0) {
-                                throw new RjR(201, "Timeout.");
+                                throw new CodedException(201, "Timeout.");
                             }
                             RjF.P(((Rdd)this).A, 20);
                         }
@@ -1427,7 +1427,7 @@ namespace kwo170n {
                 }
                 if (action == ActionReset) {
                     if (mI()) {
-                        throw new RjR(143, "Busy performing current action.");
+                        throw new CodedException(143, "Busy performing current action.");
                     }
                     Initialize();
                     return;
@@ -1453,10 +1453,10 @@ namespace kwo170n {
                     startByte = FFZ.t<string>(state.h, 104, 35);
                 }
             } catch (System.FormatException ex) {
-                throw new RjR(202, FLZ.B<string, string>("Invalid StartByte: ", RjR.P(ex), 'ͺ', 874));
+                throw new CodedException(202, FLZ.B<string, string>("Invalid StartByte: ", CodedException.P(ex), 'ͺ', 874));
             }
             state.D.K(startByte);
-            RjR error = null;
+            CodedException error = null;
             try {
                 Yd.w<object>(syncRoot = ((Rdd)this).A, 33, 22);
                 try {
@@ -1509,7 +1509,7 @@ namespace kwo170n {
                             try {
                                 try {
                                     SendCommand("QUIT");
-                                } catch (RjR ex) {
+                                } catch (CodedException ex) {
                                     if (ex.T() == 301) {
                                         YW(2, "Forcing disconnection from FTP server.");
                                     }
@@ -1525,17 +1525,17 @@ namespace kwo170n {
                         break;
                     case ActionDownload:
                         if (!state.l && localFile != null && localFile.i() && !state.a) {
-                            throw new RjR(148, "LocalFile already exists and Overwrite is False.");
+                            throw new CodedException(148, "LocalFile already exists and Overwrite is False.");
                         }
                         if (remoteFile == null || aR.h<string>(remoteFile, 'Ť', 'ā') == 0) {
-                            throw new RjR(146, "Please specify a remote file for download.");
+                            throw new CodedException(146, "Please specify a remote file for download.");
                         }
                         if (localFile != null) {
                             if (startByte > 0L && !localFile.i()) {
-                                throw new RjR(145, "Local file does not exist and StartByte > 0");
+                                throw new CodedException(145, "Local file does not exist and StartByte > 0");
                             }
                             if (state.a && !localFile.i()) {
-                                throw new RjR(145, "Local file does not exist and AppendToLocalFile=True");
+                                throw new CodedException(145, "Local file does not exist and AppendToLocalFile=True");
                             }
                             downloadStream = (RdX)(System.IO.Stream)new RCd((System.IO.Stream)(RdX)new RiM(localFile, startByte > 0L || state.a));
                             closeStreams = true;
@@ -1547,7 +1547,7 @@ namespace kwo170n {
                             try {
                                 SendCommand("SIZE", remoteFile);
                                 gja[1].q = FFZ.t<string>(Rjk.BI(base.b, 4), 396, 455);
-                            } catch (RjR) {
+                            } catch (CodedException) {
                             }
                         }
                         state.D.B(downloadStream != null ? 3 : 1);
@@ -1565,10 +1565,10 @@ namespace kwo170n {
                     case ActionAppend:
                     case ActionStoreUnique:
                         if (action != ActionStoreUnique && (remoteFile == null || aR.h<string>(remoteFile, 'Ʀ', 'ǃ') == 0)) {
-                            throw new RjR(146, "Please specify a remote file for upload.");
+                            throw new CodedException(146, "Please specify a remote file for upload.");
                         }
                         if (localFile == null && base.t == null) {
-                            throw new RjR(145, "Please specify a local file for upload.");
+                            throw new CodedException(145, "Please specify a local file for upload.");
                         }
                         uploadStream = base.t;
                         gja[1].q = 0L;
@@ -1684,14 +1684,14 @@ namespace kwo170n {
                     FYj.e<object>(syncRoot, 510, 'Ɗ');
                 }
             } catch (System.IO.IOException ex) {
-                error = new RjR(Rdd.c, FLZ.B<string, string>("Could not open LocalFile: ", RjR.P(ex), '̢', 818));
-            } catch (RjR ex) {
-                error = new RjR((System.Exception)ex);
+                error = new CodedException(Rdd.c, FLZ.B<string, string>("Could not open LocalFile: ", CodedException.P(ex), '̢', 818));
+            } catch (CodedException ex) {
+                error = new CodedException((System.Exception)ex);
             } catch (System.Exception ex) {
-                error = new RjR(ex, 0, FLZ.B<string, string>("Unknown error: ", RjR.P(ex), ',', 60));
+                error = new CodedException(ex, 0, FLZ.B<string, string>("Unknown error: ", CodedException.P(ex), ',', 60));
             }
             if (error == null) {
-                error = ((Rdd)this).N() as RjR;
+                error = ((Rdd)this).N() as CodedException;
             }
             dl(null);
             try {
@@ -1711,7 +1711,7 @@ namespace kwo170n {
                     }
                 } catch (System.Exception ex) {
                     if (error == null) {
-                        error = new RjR(ex);
+                        error = new CodedException(ex);
                     }
                 }
             } finally {
@@ -1752,7 +1752,7 @@ namespace kwo170n {
                         SendCommand("MFMT", RvB.J<string, string, string>(formattedTime, " ", remoteFile, 'Ɠ', 421), true, true);
                     }
                 } catch (System.Exception ex) {
-                    YI(142, FLZ.B<string, string>("Failed to preserve file time. Error: ", RjR.P(ex), 'Ǫ', 506));
+                    YI(142, FLZ.B<string, string>("Failed to preserve file time. Error: ", CodedException.P(ex), 'Ǫ', 506));
                 }
             }
             if (error != null) {
@@ -1760,11 +1760,11 @@ namespace kwo170n {
                     localFile.X();
                 }
                 if (error.T() == 301) {
-                    error = new RjR((System.Exception)error, error.T(), mI() ? "Interrupted." : "Timeout.");
+                    error = new CodedException((System.Exception)error, error.T(), mI() ? "Interrupted." : "Timeout.");
                 }
             }
             if (error == null) {
-                error = ((Rdd)this).N() as RjR;
+                error = ((Rdd)this).N() as CodedException;
             }
             dl(null);
             try {
@@ -1774,7 +1774,7 @@ namespace kwo170n {
                     }
                 } catch (System.Exception ex) {
                     if (error == null) {
-                        error = new RjR(ex);
+                        error = new CodedException(ex);
                     }
                 }
             } finally {
@@ -1801,7 +1801,7 @@ namespace kwo170n {
         }
         internal void jw(int index) {
             if (index < 0 || index >= dirEntries.v()) {
-                throw new RjR(202, "Invalid DirEntry index.");
+                throw new CodedException(202, "Invalid DirEntry index.");
             }
             if (dirEntries.i(index) == null) {
                 dirEntries.f(new RvB(), index);

@@ -115,7 +115,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall Authorization while connected.");
+				throw new CodedException(211, "Cannot change Firewall Authorization while connected.");
 			}
 			this.settings.v = ((value != null) ? value : "");
 		}
@@ -125,7 +125,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall Host while connected.");
+				throw new CodedException(211, "Cannot change Firewall Host while connected.");
 			}
 			this.host = ((value != null) ? value : "");
 		}
@@ -135,7 +135,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall Password while connected.");
+				throw new CodedException(211, "Cannot change Firewall Password while connected.");
 			}
 			this.password = ((value != null) ? value : "");
 			this.UpdateAuthorization();
@@ -146,7 +146,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall Port while connected.");
+				throw new CodedException(211, "Cannot change Firewall Port while connected.");
 			}
 			this.settings.n = value;
 		}
@@ -156,7 +156,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall Type while connected.");
+				throw new CodedException(211, "Cannot change Firewall Type while connected.");
 			}
 			base.g = value;
 			// Choosing a non-zero type while the port is 0 fills in a default: type 1 gets 80 and
@@ -173,7 +173,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall User while connected.");
+				throw new CodedException(211, "Cannot change Firewall User while connected.");
 			}
 			base.m = ((value != null) ? value : "");
 			this.UpdateAuthorization();
@@ -184,7 +184,7 @@ namespace kwo170n
 			bool flag = this.connected;
 			if (flag)
 			{
-				throw new RjR(211, "Cannot change Firewall AutoDetect while connected.");
+				throw new CodedException(211, "Cannot change Firewall AutoDetect while connected.");
 			}
 			this.settings.W = value;
 		}
@@ -222,7 +222,7 @@ namespace kwo170n
 				{
 					((Rpi)encoder).vu(2);
 				}
-				catch (RjR)
+				catch (CodedException)
 				{
 				}
 				this.settings.v = Asn1Codec.PemEncodingHelper.DecodeAsciiText(((Rpi)encoder).P());

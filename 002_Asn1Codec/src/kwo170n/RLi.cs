@@ -200,7 +200,7 @@ internal sealed class RLi : RLM
 			padLength = (int)(obj as Rvp).P();
 			if (padLength >= T())
 			{
-				throw new RjR(1, "PROTOCOL_ERROR: Received HeadersFrame has padLength greater than dataLength");
+				throw new CodedException(1, "PROTOCOL_ERROR: Received HeadersFrame has padLength greater than dataLength");
 			}
 		}
 		// The PRIORITY fields come right after the pad-length byte. The trailing padLength bytes
@@ -259,13 +259,13 @@ internal sealed class RLi : RLM
 			{
 				if (num3 > 28)
 				{
-					throw new RjR(9, "COMPRESSION_ERROR: Header integer exceeds maximum size.");
+					throw new CodedException(9, "COMPRESSION_ERROR: Header integer exceeds maximum size.");
 				}
 				num4 = (int)(reader.P() & 255);
 				long next = (long)num2 + (long)(num4 & 127) * (1L << num3);
 				if (next > int.MaxValue)
 				{
-					throw new RjR(9, "COMPRESSION_ERROR: Header integer exceeds maximum size.");
+					throw new CodedException(9, "COMPRESSION_ERROR: Header integer exceeds maximum size.");
 				}
 				num2 = (int)next;
 				num3 += 7;
@@ -393,7 +393,7 @@ internal sealed class RLi : RLM
 		int length = RLi.P(reader, 7);
 		if (length > reader.T())
 		{
-			throw new RjR(9, "COMPRESSION_ERROR: Header string length exceeds remaining data.");
+			throw new CodedException(9, "COMPRESSION_ERROR: Header string length exceeds remaining data.");
 		}
 		object result;
 		if (flag)

@@ -96,7 +96,7 @@ namespace kwo170n
 			// before the stored type changes.
 			bool valid = value >= 0 && value < 5;
 			if (!valid)
-				throw new RjR(222, "Invalid EventType enumeration.");
+				throw new CodedException(222, "Invalid EventType enumeration.");
 			eventType = value;
 		}
 

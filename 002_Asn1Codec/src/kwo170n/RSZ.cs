@@ -71,7 +71,7 @@ namespace kwo170n
 			catch (Exception)
 			{
 				string message = "Error decoding key: password was incorrect.";
-				throw new RjR(280, message);
+				throw new CodedException(280, message);
 			}
 			try
 			{
@@ -80,7 +80,7 @@ namespace kwo170n
 			catch (Exception)
 			{
 				string message2 = "Error decoding key: password was incorrect.";
-				throw new RjR(280, message2);
+				throw new CodedException(280, message2);
 			}
 			object element = null;
 			if (!reader.v())

@@ -913,7 +913,7 @@ namespace kwo170n
 
             if (RTL.Do(name))
             {
-                throw new RjR(906, "Name cannot be empty.");
+                throw new CodedException(906, "Name cannot be empty.");
             }
 
             pathComponents = Rjk.Bv(name, "/") as string[];

@@ -119,7 +119,7 @@ namespace kwo170n
 			{
 				return false;
 			}
-			throw new RjR(202, "Error parsing boolean value \"" + key + "\": [" + value + "]");
+			throw new CodedException(202, "Error parsing boolean value \"" + key + "\": [" + value + "]");
 		}
 
 		/// <summary>
@@ -134,7 +134,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(202, "Error parsing integer value \"" + key + "\": [" + value + "]");
+				throw new CodedException(202, "Error parsing integer value \"" + key + "\": [" + value + "]");
 			}
 		}
 
@@ -146,7 +146,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(202, "Error parsing long value \"" + key + "\": [" + value + "]");
+				throw new CodedException(202, "Error parsing long value \"" + key + "\": [" + value + "]");
 			}
 		}
 

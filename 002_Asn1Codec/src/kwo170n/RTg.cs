@@ -380,7 +380,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 		private void Split(string text, string separator, Fpv parts)
@@ -403,11 +403,11 @@ namespace kwo170n
 		{
 			if (RTg.IsEmpty(this.settings.D))
 			{
-				throw new RjR(803, "The ClientId property must be set before calling this method.");
+				throw new CodedException(803, "The ClientId property must be set before calling this method.");
 			}
 			if (RTg.IsEmpty(this.settings.B))
 			{
-				throw new RjR(t, "The ServerAuthURL property must be set before calling this method.");
+				throw new CodedException(t, "The ServerAuthURL property must be set before calling this method.");
 			}
 			Fpd fpd = new Fpd();
 			fpd.S("client_id=");
@@ -430,19 +430,19 @@ namespace kwo170n
 		{
 			if (RTg.IsEmpty(this.settings.D))
 			{
-				throw new RjR(803, "The ClientId property must be set before calling this method.");
+				throw new CodedException(803, "The ClientId property must be set before calling this method.");
 			}
 			if (RTg.IsEmpty(this.clientSecret))
 			{
-				throw new RjR(x, "The ClientSecret property must be set before calling this method.");
+				throw new CodedException(x, "The ClientSecret property must be set before calling this method.");
 			}
 			if (RTg.IsEmpty(this.serverTokenUrl))
 			{
-				throw new RjR(s, "The ServerTokenURL property must be set before calling this method.");
+				throw new CodedException(s, "The ServerTokenURL property must be set before calling this method.");
 			}
 			if (RTg.IsEmpty(this.settings.r))
 			{
-				throw new RjR(809, "No AuthorizationCode specified. Call GetAuthorizationURL first to populate AuthorizationCode automatically.");
+				throw new CodedException(809, "No AuthorizationCode specified. Call GetAuthorizationURL first to populate AuthorizationCode automatically.");
 			}
 			Fpd fpd = new Fpd();
 			fpd.S("code=");
@@ -466,7 +466,7 @@ namespace kwo170n
 			}
 			if (!RTg.IsEmpty(status))
 			{
-				throw new RjR(o, "Error: " + status);
+				throw new CodedException(o, "Error: " + status);
 			}
 		}
 		private void RequestToken(bool refresh)
@@ -475,20 +475,20 @@ namespace kwo170n
 			{
 				if (RTg.IsEmpty(this.settings.D))
 				{
-					throw new RjR(803, "The ClientId property must be set before calling this method.");
+					throw new CodedException(803, "The ClientId property must be set before calling this method.");
 				}
 				if (RTg.IsEmpty(this.clientSecret))
 				{
-					throw new RjR(x, "The ClientSecret property must be set before calling this method.");
+					throw new CodedException(x, "The ClientSecret property must be set before calling this method.");
 				}
 				if (!refresh && RTg.IsEmpty(this.settings.r))
 				{
-					throw new RjR(809, "No AuthorizationCode specified.");
+					throw new CodedException(809, "No AuthorizationCode specified.");
 				}
 			}
 			if (RTg.IsEmpty(this.serverTokenUrl))
 			{
-				throw new RjR(s, "The ServerTokenURL property must be set before calling this method.");
+				throw new CodedException(s, "The ServerTokenURL property must be set before calling this method.");
 			}
 			Fpd fpd = new Fpd();
 			if (base.tt == 5)
@@ -539,7 +539,7 @@ namespace kwo170n
 		}
 		private void DiscoverOffice365Service()
 		{
-			RjR error = null;
+			CodedException error = null;
 			string savedAuthorization = this.Kx();
 			string resourceId = null;
 			try
@@ -549,7 +549,7 @@ namespace kwo170n
 				this.bs("https://api.office.com/discovery/v2.0/me/services");
 				this.bq(1);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				error = ex;
 			}
@@ -597,7 +597,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(o, FLZ.B("Unexpected response: ", response, 'ʟ', 655));
+				throw new CodedException(o, FLZ.B("Unexpected response: ", response, 'ʟ', 655));
 			}
 			if (error != null)
 			{
@@ -609,7 +609,7 @@ namespace kwo170n
 				this.RequestToken(true);
 				return;
 			}
-			throw new RjR(V, "An Office 365 service matching the specified capability and API version could not be found.");
+			throw new CodedException(V, "An Office 365 service matching the specified capability and API version could not be found.");
 		}
 		private string GetJsonValue(string name)
 		{
@@ -624,7 +624,7 @@ namespace kwo170n
 		}
 		private void PostTokenRequest(string url, string body, bool checkError)
 		{
-			RjR error = null;
+			CodedException error = null;
 			try
 			{
 				this.bc(Rjk.HW(body));
@@ -632,7 +632,7 @@ namespace kwo170n
 				this.bs(url);
 				this.bq(2);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				error = ex;
 			}
@@ -659,7 +659,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(o, FLZ.B("Unexpected response: ", response, '¾', 174));
+				throw new CodedException(o, FLZ.B("Unexpected response: ", response, '¾', 174));
 			}
 			for (int index = 0; index < this.settings.e.v(); index++)
 			{
@@ -694,7 +694,7 @@ namespace kwo170n
 				string message = this.GetResponseParam("error");
 				if (!RTg.IsEmpty(message))
 				{
-					throw new RjR(o, "Error: " + message);
+					throw new CodedException(o, "Error: " + message);
 				}
 			}
 		}
@@ -762,7 +762,7 @@ namespace kwo170n
 						{
 							this.webServer.f(false);
 							this.qK();
-							throw new RjR(201, "Timeout.");
+							throw new CodedException(201, "Timeout.");
 						}
 					}
 					if (!this.reuseWebServer)
@@ -772,7 +772,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR(809, "The AuthorizationCode property must be set before calling this method.");
+					throw new CodedException(809, "The AuthorizationCode property must be set before calling this method.");
 				}
 			}
 			this.RequestToken(false);
@@ -790,7 +790,7 @@ namespace kwo170n
 					this.settings.h = this.xw();
 				}
 				this.autoAuthorizationUrl = true;
-				throw new RjR(809, "The AuthorizationCode property must be set before calling this method.");
+				throw new CodedException(809, "The AuthorizationCode property must be set before calling this method.");
 			}
 			this.RequestToken(false);
 		}
@@ -824,7 +824,7 @@ namespace kwo170n
 				this.RequestToken(false);
 				return;
 			}
-			throw new RjR(814, "Invalid JWT signature algorithm.");
+			throw new CodedException(814, "Invalid JWT signature algorithm.");
 		}
 		private void AuthorizeImplicit()
 		{
@@ -888,7 +888,7 @@ namespace kwo170n
 					{
 						this.webServer.f(false);
 						this.qK();
-						throw new RjR(201, "Timeout.");
+						throw new CodedException(201, "Timeout.");
 					}
 				}
 				if (!this.reuseWebServer)
@@ -970,7 +970,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex, 815, "The JWT signature operation failed: " + RjR.P(ex));
+				throw new CodedException(ex, 815, "The JWT signature operation failed: " + CodedException.P(ex));
 			}
 			return (byte[]) result;
 		}
@@ -1100,7 +1100,7 @@ namespace kwo170n
 			if (RTg.IsEmpty(this.settings.r))
 			{
 				this.settings.h = this.xw();
-				throw new RjR(809, "DeviceUserCode must be set before calling this method.");
+				throw new CodedException(809, "DeviceUserCode must be set before calling this method.");
 			}
 			this.PollDeviceToken();
 		}
@@ -1118,7 +1118,7 @@ namespace kwo170n
 				}
 				this.autoAuthorizationUrl = true;
 			}
-			throw new RjR(809, "GetAuthorization is not supported when ClientProfile is set to cfBrowser.");
+			throw new CodedException(809, "GetAuthorization is not supported when ClientProfile is set to cfBrowser.");
 		}
 		private void SetResource(string resource)
 		{
@@ -1204,11 +1204,11 @@ namespace kwo170n
 			}
 			if (RTg.IsEmpty(this.settings.W))
 			{
-				throw new RjR(j, "The server did not return an access token.");
+				throw new CodedException(j, "The server did not return an access token.");
 			}
 			if (this.tx != 0)
 			{
-				throw new RjR(806, "Unsupported token type. Only the Bearer token type is allowed.");
+				throw new CodedException(806, "Unsupported token type. Only the Bearer token type is allowed.");
 			}
 			return "Bearer " + Rjk.N(3, this.settings.W);
 		}
@@ -1216,11 +1216,11 @@ namespace kwo170n
 		{
 			if (RTg.IsEmpty(this.settings.B))
 			{
-				throw new RjR(t, "The ServerAuthURL property must be set before calling this method.");
+				throw new CodedException(t, "The ServerAuthURL property must be set before calling this method.");
 			}
 			if (RTg.IsEmpty(this.settings.D))
 			{
-				throw new RjR(803, "The ClientId property must be set before calling this method.");
+				throw new CodedException(803, "The ClientId property must be set before calling this method.");
 			}
 			if (base.tt == 2)
 			{
@@ -1285,14 +1285,14 @@ namespace kwo170n
 		{
 			RXH.a<ArrayList>(this.settings.g, 281, 357);
 			RXH.a<ArrayList>(this.settings.C, 19, 111);
-			RjR error = null;
+			CodedException error = null;
 			try
 			{
 				this.bc(Rdd.gfr);
 				this.bs(this.tokenInfoUrl + "?access_token=" + this.K());
 				this.bq(1);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				error = ex;
 			}
@@ -1326,11 +1326,11 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(o, "Unexpected response: " + response);
+				throw new CodedException(o, "Unexpected response: " + response);
 			}
 			if (error != null)
 			{
-				throw new RjR(error.T(), message);
+				throw new CodedException(error.T(), message);
 			}
 		}
 		public bool qf()

@@ -120,7 +120,7 @@ namespace kwo170n
                 dq(5000);
                 FP(NntpPort);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
             ResetState();
@@ -360,7 +360,7 @@ namespace kwo170n
                 }
                 if (failed)
                 {
-                    throw new RjR(o, RvB.J<string, string, string>("NNTP protocol error. ", this.b, ".", '̶', RdL.xi));
+                    throw new CodedException(o, RvB.J<string, string, string>("NNTP protocol error. ", this.b, ".", '̶', RdL.xi));
                 }
                 bj();
             }
@@ -398,7 +398,7 @@ namespace kwo170n
             {
                 if (!mI())
                 {
-                    throw new RjR(xK, "Connection closed.");
+                    throw new CodedException(xK, "Connection closed.");
                 }
                 tK();
             }
@@ -456,13 +456,13 @@ namespace kwo170n
                         SendCommand(FLZ.B<string, string>("AUTHINFO PASS ", this.props.Y, 'Ȋ', 538));
                     }
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     try
                     {
                         Disconnect();
                     }
-                    catch (RjR)
+                    catch (CodedException)
                     {
                     }
                     throw ex;
@@ -499,15 +499,15 @@ namespace kwo170n
         {
             if (aR.h<string>(this.fromAddress, '\u038B', 'Ϯ') == 0)
             {
-                throw new RjR(184, "Please specify a sender (From).");
+                throw new CodedException(184, "Please specify a sender (From).");
             }
             if (aR.h<string>(this.subject, 'Ǖ', 'ư') == 0)
             {
-                throw new RjR(185, "Please specify a subject (Subject).");
+                throw new CodedException(185, "Please specify a subject (Subject).");
             }
             if (aR.h<string>(this.newsgroups, 'ȳ', 'ɖ') == 0 && aR.h<string>(this.props.o, 'Ƿ', 'ƒ') == 0)
             {
-                throw new RjR(e, "Please specify at least a newsgroup to post to (CurrentGroup or Newsgroups).");
+                throw new CodedException(e, "Please specify at least a newsgroup to post to (CurrentGroup or Newsgroups).");
             }
             string destination = aR.h<string>(this.newsgroups, 'Ì', '©') > 0 ? this.newsgroups : this.props.o;
             SendCommand("POST");
@@ -606,9 +606,9 @@ namespace kwo170n
             catch (FormatException)
             {
                 this.props.o = "";
-                throw new RjR(o, "NNTP protocol error.");
+                throw new CodedException(o, "NNTP protocol error.");
             }
-            catch (RjR)
+            catch (CodedException)
             {
                 this.props.o = "";
                 throw;
@@ -687,7 +687,7 @@ namespace kwo170n
 
         /// <summary>
         /// An XPAT result line is the article number followed by the matched header value. Any
-        /// parse failure is wrapped in RjR, so the listing loop reports it and moves on.
+        /// parse failure is wrapped in CodedException, so the listing loop reports it and moves on.
         /// </summary>
         private void ParseSearchLine(string line)
         {
@@ -699,7 +699,7 @@ namespace kwo170n
             }
             catch (Exception ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -734,7 +734,7 @@ namespace kwo170n
             }
             if (We != 0)
             {
-                throw new RjR(I, "Busy performing current action.");
+                throw new CodedException(I, "Busy performing current action.");
             }
             tf();
             if (!(mI() || action == ActionConnect || action == ActionDisconnect))
@@ -812,7 +812,7 @@ namespace kwo170n
                             break;
                     }
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     dl(ex);
                 }
@@ -855,7 +855,7 @@ namespace kwo170n
             {
                 Fk(command);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw ex;
             }
@@ -872,7 +872,7 @@ namespace kwo170n
             {
                 FP(port);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 throw ex;
             }
@@ -1216,7 +1216,7 @@ namespace kwo170n
         {
             if (!(index >= 0 && index < this.headers.v()))
             {
-                throw new RjR(202, "Invalid HeaderIndex.");
+                throw new CodedException(202, "Invalid HeaderIndex.");
             }
         }
 
@@ -1244,7 +1244,7 @@ namespace kwo170n
         {
             if (!(index >= 0 && index < this.articles.v()))
             {
-                throw new RjR(202, "Invalid ArticleInfoIndex.");
+                throw new CodedException(202, "Invalid ArticleInfoIndex.");
             }
             if (this.articles.i(index) == null)
             {
@@ -1275,7 +1275,7 @@ namespace kwo170n
         {
             if (!(index >= 0 && index < this.groups.v()))
             {
-                throw new RjR(202, "Invalid GroupInfoIndex.");
+                throw new CodedException(202, "Invalid GroupInfoIndex.");
             }
             if (this.groups.i(index) == null)
             {
@@ -1299,7 +1299,7 @@ namespace kwo170n
             }
             else
             {
-                B(new RjR(W, "Error communicating with server."));
+                B(new CodedException(W, "Error communicating with server."));
             }
         }
 
@@ -1311,7 +1311,7 @@ namespace kwo170n
             }
             else
             {
-                B(new RjR(W, "Error communicating with server."));
+                B(new CodedException(W, "Error communicating with server."));
             }
         }
 
@@ -1342,7 +1342,7 @@ namespace kwo170n
                                 {
                                     this.O(0L);
                                 }
-                                catch (RjR ex)
+                                catch (CodedException ex)
                                 {
                                     dl(ex);
                                     B(ex);
@@ -1478,7 +1478,7 @@ namespace kwo170n
                                     break;
                             }
                         }
-                        catch (RjR ex)
+                        catch (CodedException ex)
                         {
                             B(ex);
                         }
@@ -1514,7 +1514,7 @@ namespace kwo170n
             {
                 u(line, endOfLine ? Rdd.U : Rdd.gfr);
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 dl(ex);
                 B(ex);

@@ -75,7 +75,7 @@ for (int index = 0; index < this.ibz.v(); index++)
           builder.Fz(attribute.C());
           builder.Fz("\"");
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         B(ex);
       }
@@ -226,7 +226,7 @@ return (string)result;
                  for (int index = this.ici; index < this.context.V.FR(); index++)
                      this.context.V.TT(index).r(message);
             }
-            catch (RjR)
+            catch (CodedException)
             {}
           }
           this.context.P = new Riw();
@@ -299,7 +299,7 @@ return (string)result;
                   this.context.o = null;
                 }
               }
-              catch (RjR)
+              catch (CodedException)
               {}
             }
             else

@@ -149,7 +149,7 @@ internal sealed class RYO :
        {
        if (formState.Q != 0)
           throw
-    new RjR(143, "Busy performing other action.");
+    new CodedException(143, "Busy performing other action.");
          this.lQ ();
       formState.Q = action;
        }
@@ -252,7 +252,7 @@ public void i(int newMode)
     int index)
   {
     if (index < 0 || index > formState.W.v() - 1)
-        throw new RjR(202, "Invalid FormVarIndex.");
+        throw new CodedException(202, "Invalid FormVarIndex.");
     if (formState.W.i(index) == null)
         formState.W.f(new RLd(), index);
   } // end of kwo170n_RYO.y()
@@ -273,7 +273,7 @@ public void i(int newMode)
     public void N(int count)
     {
       if (count <  0)
-        throw new RjR(
+        throw new CodedException(
             202, "Invalid FormVarCount.");
       formState.W.P(count);
     }

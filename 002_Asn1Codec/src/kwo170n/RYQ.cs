@@ -626,7 +626,7 @@ namespace kwo170n
 
             if (this.state.R)
             {
-                throw new RjR(107, "Attribute does not exist.");
+                throw new CodedException(107, "Attribute does not exist.");
             }
 
             return "";
@@ -650,7 +650,7 @@ namespace kwo170n
 
             if (this.state.R)
             {
-                throw new RjR(107, "Attribute does not exist.");
+                throw new CodedException(107, "Attribute does not exist.");
             }
 
             return "";
@@ -803,7 +803,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(ex, 305, RjR.P(ex));
+                throw new CodedException(ex, 305, CodedException.P(ex));
             }
         }
 
@@ -852,7 +852,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(ex, Rdd.c, FLZ.B<string, string>("Could not parse XML file: ", RjR.P(ex), 'ǣ', 499));
+                throw new CodedException(ex, Rdd.c, FLZ.B<string, string>("Could not parse XML file: ", CodedException.P(ex), 'ǣ', 499));
             }
             finally
             {
@@ -910,7 +910,7 @@ namespace kwo170n
         {
             if (!(this.state.x && this.ica != null))
             {
-                throw new RjR(210, "BuildDOM must have been enabled when parsing the file");
+                throw new CodedException(210, "BuildDOM must have been enabled when parsing the file");
             }
 
             Ran updater = new Ran();
@@ -954,7 +954,7 @@ namespace kwo170n
         {
             if (!(index >= 0 && index < this.icb.T()))
             {
-                throw new RjR(h, "Invalid ElementIndex.");
+                throw new CodedException(h, "Invalid ElementIndex.");
             }
         }
 
@@ -988,7 +988,7 @@ namespace kwo170n
         {
             if (!(index >= 0 && index < this.ibw.v()))
             {
-                throw new RjR(h, "Invalid NamespaceIndex.");
+                throw new CodedException(h, "Invalid NamespaceIndex.");
             }
         }
 
@@ -1250,17 +1250,17 @@ namespace kwo170n
             this.FlushText(FlushBeforeMarkup);
             if (this.validate && this.ibu.v() > 0)
             {
-                throw new RjR(206, "Document contains unbalanced elements.");
+                throw new CodedException(206, "Document contains unbalanced elements.");
             }
 
             if (this.state.x && requireDom && this.ica == null)
             {
-                throw new RjR(210, "DOM tree unavailable: no XML markup was found in input text.");
+                throw new CodedException(210, "DOM tree unavailable: no XML markup was found in input text.");
             }
 
             if (!(this.hF == TextState || this.hF == AfterMarkupState))
             {
-                throw new RjR(205, "Invalid end state for parser.");
+                throw new CodedException(205, "Invalid end state for parser.");
             }
         }
 
@@ -1445,7 +1445,7 @@ namespace kwo170n
             {
                 if (!this.XC(xpath))
                 {
-                    throw new RjR(b, "Invalid XPath.");
+                    throw new CodedException(b, "Invalid XPath.");
                 }
             }
         }
@@ -1465,7 +1465,7 @@ namespace kwo170n
 
             if (this.ica == null)
             {
-                throw new RjR(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
+                throw new CodedException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
             }
 
             RaF match = this.XD(xpath);
@@ -1808,7 +1808,7 @@ namespace kwo170n
                 {
                     attribute = this.CreateAttribute(this.state.K);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                     attribute = new Rad(this.state.K);
                 }
@@ -1959,7 +1959,7 @@ namespace kwo170n
                     // closing name. For example, "<a><b></a>" fails here.
                     if (this.ibu.S() || !EwT.t<object, object>(name, this.ibu.g(), 186, 135))
                     {
-                        throw new RjR(201, FLZ.B<string, string>(UnbalancedTagMessage, name, 'ũ', 377));
+                        throw new CodedException(201, FLZ.B<string, string>(UnbalancedTagMessage, name, 'ũ', 377));
                     }
 
                     this.ibu.je(this.ibu.v() - 1);
@@ -2097,7 +2097,7 @@ namespace kwo170n
                 }
                 catch (Exception)
                 {
-                    throw new RjR(201, FLZ.B<string, string>(UnbalancedTagMessage, name, '͆', 854));
+                    throw new CodedException(201, FLZ.B<string, string>(UnbalancedTagMessage, name, '͆', 854));
                 }
 
                 if (Fkj.Q<string, string>(element.X, name, 586, 624))
@@ -2149,7 +2149,7 @@ namespace kwo170n
             string message = "Unknown element prefix (can't find namespace).";
             if (!this.X())
             {
-                throw new RjR(h, message);
+                throw new CodedException(h, message);
             }
 
             this.YI(h, message);
@@ -2175,7 +2175,7 @@ namespace kwo170n
             string message = "Unknown attribute prefix (can't find namespace).";
             if (!this.f())
             {
-                throw new RjR(203, message);
+                throw new CodedException(203, message);
             }
 
             this.YI(203, message);
@@ -2591,7 +2591,7 @@ namespace kwo170n
 
                         if (c != '>')
                         {
-                            throw new RjR(G, "Invalid XML: extra characters in comment declaration.");
+                            throw new CodedException(G, "Invalid XML: extra characters in comment declaration.");
                         }
 
                         this.state.v = this.position;
@@ -3001,7 +3001,7 @@ namespace kwo170n
                                 // attribute gets an empty value and the tag closes.
                                 if (this.validate)
                                 {
-                                    throw new RjR(G, "Invalid XML markup.");
+                                    throw new CodedException(G, "Invalid XML markup.");
                                 }
 
                                 this.tokenEnd = this.position;
@@ -3218,7 +3218,7 @@ namespace kwo170n
                     case AfterEndTagState:
                         if (this.validate)
                         {
-                            throw new RjR(G, "Invalid XML markup.");
+                            throw new CodedException(G, "Invalid XML markup.");
                         }
 
                         if (c == '>')

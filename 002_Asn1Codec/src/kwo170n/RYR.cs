@@ -15,13 +15,13 @@ internal sealed class RYR
         ROQ.R<object, ArrayList>(items, item, 289, 322);
     }
     /// <summary>
-    /// Pops the top item; throws RjR with code e when empty.
+    /// Pops the top item; throws CodedException with code e when empty.
     /// </summary>
     public object Q()
     {
         if (w())
         {
-            throw new RjR(e, "Stack is empty.");
+            throw new CodedException(e, "Stack is empty.");
         }
         int index = J() - 1;
         object obj = items.r(index);
@@ -34,7 +34,7 @@ internal sealed class RYR
     {
         if (w())
         {
-            throw new RjR(e, "Stack is empty.");
+            throw new CodedException(e, "Stack is empty.");
         }
         int index = J() - 1;
         return items.r(index);

@@ -120,7 +120,7 @@ namespace kwo170n
 				// first.
 				if (state.S == StateOpen)
 				{
-					throw new RjR(104, "Already connected. If you want to reconnect, close the current connection first.");
+					throw new CodedException(104, "Already connected. If you want to reconnect, close the current connection first.");
 				}
 				bytesSent = 0;
 				state.S = StateConnecting;
@@ -180,9 +180,9 @@ namespace kwo170n
 					{
 						SendFrame(RYM.f(WebSocketVersion, state.k, state.c, true));
 					}
-					catch (RjR error)
+					catch (CodedException error)
 					{
-						throw new RjR(4002, error.B());
+						throw new CodedException(4002, error.B());
 					}
 					// After the close frame is sent, this loop keeps pumping events until the
 					// server's close reply arrives or the link drops. The finally block always
@@ -226,7 +226,7 @@ namespace kwo170n
 			}
 			if (state.S != StateOpen)
 			{
-				throw new RjR(RdL.e, "Action impossible while not connected.");
+				throw new CodedException(RdL.e, "Action impossible while not connected.");
 			}
 			int opcode;
 			// Message type 0 picks text or binary by looking at the data. Types 1 and 2 force text
@@ -313,7 +313,7 @@ namespace kwo170n
 			}
 			if (state.S != StateOpen)
 			{
-				throw new RjR(RdL.e, "Action impossible while not connected.");
+				throw new CodedException(RdL.e, "Action impossible while not connected.");
 			}
 			bytesSent = 0;
 			byte[] data = Rjk.HW(message) as byte[];
@@ -585,7 +585,7 @@ namespace kwo170n
 			}
 			catch (Exception error)
 			{
-				dl(error is RjR ? (RjR)error : new RjR(error));
+				dl(error is CodedException ? (CodedException)error : new CodedException(error));
 			}
 		}
 
@@ -596,7 +596,7 @@ namespace kwo170n
 		{
 			if (state.S != StateOpen)
 			{
-				throw new RjR(RdL.e, "Action impossible while not connected.");
+				throw new CodedException(RdL.e, "Action impossible while not connected.");
 			}
 
 			try
@@ -605,7 +605,7 @@ namespace kwo170n
 				{
 					if (!(ghv.Ml() || ((RdS)this).H() != 0))
 					{
-						throw new RjR(Rdd.r, "This operation cannot be performed in a non-blocking manner.");
+						throw new CodedException(Rdd.r, "This operation cannot be performed in a non-blocking manner.");
 					}
 
 					// Each frame carries at most MaxFrameSize bytes. That size defaults to 131072.
@@ -668,7 +668,7 @@ namespace kwo170n
 				}
 				catch (IOException error)
 				{
-					throw new RjR(305, FLZ.B<string, string>("Cannot read from stream: ", RjR.P(error), 'ĳ', 291));
+					throw new CodedException(305, FLZ.B<string, string>("Cannot read from stream: ", CodedException.P(error), 'ĳ', 291));
 				}
 			}
 			finally
@@ -786,7 +786,7 @@ namespace kwo170n
 						// A failed write drops the connection before the error is raised, because
 						// a partly written frame leaves the stream unusable.
 						v(false, false);
-						throw new RjR(error, 4001, FLZ.B<string, string>("Error sending packet: ", RjR.P(error), '.', 62));
+						throw new CodedException(error, 4001, FLZ.B<string, string>("Error sending packet: ", CodedException.P(error), '.', 62));
 					}
 				}
 				finally
@@ -806,7 +806,7 @@ namespace kwo170n
 						catch (Exception error)
 						{
 							v(false, false);
-							throw new RjR(error, 4001, FLZ.B<string, string>("Error sending packet: ", RjR.P(error), '\u008E', 158));
+							throw new CodedException(error, 4001, FLZ.B<string, string>("Error sending packet: ", CodedException.P(error), '\u008E', 158));
 						}
 					}
 					finally

@@ -50,7 +50,7 @@ namespace kwo170n
             {
                 vj();
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -152,7 +152,7 @@ namespace kwo170n
         {
             if (!Rjk.ca(value))
             {
-                throw new RjR(Rdd.r, "Not yet implemented.");
+                throw new CodedException(Rdd.r, "Not yet implemented.");
             }
         }
 
@@ -185,7 +185,7 @@ namespace kwo170n
         {
             if (!Rjk.ca(value))
             {
-                throw new RjR(Rdd.r, "Not yet implemented.");
+                throw new CodedException(Rdd.r, "Not yet implemented.");
             }
         }
 
@@ -198,7 +198,7 @@ namespace kwo170n
         {
             if (!Rjk.ca(value))
             {
-                throw new RjR(Rdd.r, "Not yet implemented.");
+                throw new CodedException(Rdd.r, "Not yet implemented.");
             }
         }
 
@@ -211,7 +211,7 @@ namespace kwo170n
         {
             if (!Rjk.ca(value))
             {
-                throw new RjR(Rdd.r, "Not yet implemented.");
+                throw new CodedException(Rdd.r, "Not yet implemented.");
             }
         }
 
@@ -281,7 +281,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(305, FL.t<string, string, string, string>("Can't read file \"", data.U, "\": ", RjR.P(ex), 784, '\u0344'));
+                    throw new CodedException(305, FL.t<string, string, string, string>("Can't read file \"", data.U, "\": ", CodedException.P(ex), 784, '\u0344'));
                 }
             }
             finally
@@ -356,17 +356,17 @@ namespace kwo170n
 
         public void dO(string text)
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         public void vc()
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         public void di(string text)
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         public void dJ(string text)
@@ -626,7 +626,7 @@ namespace kwo170n
                     RMM outputFile = new RMM(q);
                     if (!overwrite && outputFile.i())
                     {
-                        throw new RjR(304, "OutputFile already exists and Overwrite is False.");
+                        throw new CodedException(304, "OutputFile already exists and Overwrite is False.");
                     }
                 }
                 data.t.u(q);

@@ -24,7 +24,7 @@ namespace kwo170n
                 RMM file = new RMM(Rjk.Hu(storeData));
                 if (!file.i())
                 {
-                    throw new RjR(c, "Could not open file (" + file.r() + ").");
+                    throw new CodedException(c, "Could not open file (" + file.r() + ").");
                 }
                 RYa contents = new RYa();
                 byte[] chunk = new byte[Rdd.b];
@@ -42,7 +42,7 @@ namespace kwo170n
                 }
                 catch (Exception)
                 {
-                    throw new RjR(305, "Could not read file (" + file.r() + ").");
+                    throw new CodedException(305, "Could not read file (" + file.r() + ").");
                 }
                 storeData = contents.D();
             }
@@ -63,7 +63,7 @@ namespace kwo170n
                 num3 = RYa.i(storeData, (byte[]) array2);
                 if (num3 < 0)
                 {
-                    throw new RjR(0, "Cannot find '-----END PKCS7-----' in the P7B file.");
+                    throw new CodedException(0, "Cannot find '-----END PKCS7-----' in the P7B file.");
                 }
                 // num3 is moved to the byte just before the END marker, and trailing CR/LF is then
                 // stripped. The slice length (num3 - num2) + 1 therefore covers only the base64
@@ -199,7 +199,7 @@ namespace kwo170n
             ((ROi) a).u(storeData);
             if (!(((ROi) a).o.b is CmsSignedDataElement))
             {
-                throw new RjR(0x10f, "Blob is not a correct PKCS7 structure.");
+                throw new CodedException(0x10f, "Blob is not a correct PKCS7 structure.");
             }
             CmsSignedDataElement b = (CmsSignedDataElement) ((ROi) a).o.b;
             for (int i = 0; i < b.t.f(); i++)
@@ -242,7 +242,7 @@ namespace kwo170n
             Raa a = new Raa();
             if (match == null)
             {
-                throw new RjR(0x110, "Cannot find specified certificate.");
+                throw new CodedException(0x110, "Cannot find specified certificate.");
             }
             this.h = hF(match.w);
             byte[] buffer = (byte[]) this.hn(match.w);

@@ -115,7 +115,7 @@ namespace kwo170n
 						case 7:
 						case 8:
 						case 9: // SshPublicKeyBlob
-							throw new RjR(271, "Cannot open certificate store: public key encoding method is unknown.");
+							throw new CodedException(271, "Cannot open certificate store: public key encoding method is unknown.");
 						case 10: // PppPrivateKey
 						case 13: // PppPublicKeyOnly
 							keyType = FLZ.B<string, string>("SSH2 ", keyKind, '?', 47);
@@ -162,9 +162,9 @@ namespace kwo170n
 						certStruct.K = GetSubject(certStruct.w);
 						ROQ.R<object, ArrayList>(m_certificateCache, certStruct, 736, 643);
 					}
-					catch(RjR ex)
+					catch(CodedException ex)
 					{
-						throw new RjR(ex, 271, "Invalid certificate.");
+						throw new CodedException(ex, 271, "Invalid certificate.");
 					}
 				}
 				else
@@ -193,7 +193,7 @@ namespace kwo170n
 							}
 							else
 							{
-								throw new RjR(271, "Cannot open certificate store: PPK encoding method is unknown.");
+								throw new CodedException(271, "Cannot open certificate store: PPK encoding method is unknown.");
 							}
 						}
 						else
@@ -212,7 +212,7 @@ namespace kwo170n
 									ParseXmlKey(xc.ica, m_store, m_certificateCache, xp);
 									if(!(m_certificateCache.v() > 0 || xp.v() > 0))
 									{
-										throw new RjR(271, "Cannot open certificate store: XML encoding method is unknown.");
+										throw new CodedException(271, "Cannot open certificate store: XML encoding method is unknown.");
 									}
 									if(xp.v() > 0)
 									{
@@ -223,7 +223,7 @@ namespace kwo170n
 								}
 								else
 								{
-									throw new RjR(271, "Cannot open certificate store: XML encoding method is unknown.");
+									throw new CodedException(271, "Cannot open certificate store: XML encoding method is unknown.");
 								}
 							}
 							else
@@ -237,14 +237,14 @@ namespace kwo170n
 										certStruct.K = GetSubject(certStruct.w);
 										ROQ.R<object, ArrayList>(m_certificateCache, certStruct, 900, 999);
 									}
-									catch(RjR)
+									catch(CodedException)
 									{
-										throw new RjR(271, "Cannot open certificate store: could not read store data.");
+										throw new CodedException(271, "Cannot open certificate store: could not read store data.");
 									}
 								}
 								else
 								{
-									throw new RjR(271, "Cannot open certificate store: could not read store data.");
+									throw new CodedException(271, "Cannot open certificate store: could not read store data.");
 								}
 							}
 						}
@@ -298,7 +298,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 
 			return certificate;
@@ -472,9 +472,9 @@ namespace kwo170n
 			{
 				hashAlgorithm = encoder.a();
 			}
-			catch(RjR e)
+			catch(CodedException e)
 			{
-				throw new RjR(e, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
+				throw new CodedException(e, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 			}
 
 			if (Rjk.Be(hashAlgorithm, "ssh-rsa"))
@@ -489,7 +489,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
+					throw new CodedException(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
 				}
 			}
 
@@ -547,7 +547,7 @@ namespace kwo170n
 				// is read and skipped.
 				if (outerEncoder.m() != 1064303083)
 				{
-					throw new RjR(271, RvB.J<string, string, string>("Cannot open certificate store: invalid header in \"", keyType, "\" data.", 'ȼ', 522) as string);
+					throw new CodedException(271, RvB.J<string, string, string>("Cannot open certificate store: invalid header in \"", keyType, "\" data.", 'ȼ', 522) as string);
 				}
 				outerEncoder.m();
 				string algorithm = outerEncoder.a();
@@ -586,9 +586,9 @@ namespace kwo170n
 					{
 						algorithm = encoder.a();
 					}
-					catch (RjR e)
+					catch (CodedException e)
 					{
-						throw new RjR(e, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
+						throw new CodedException(e, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 					}
 
 					if (Rjk.Be(algorithm, "ssh-rsa"))
@@ -609,7 +609,7 @@ namespace kwo170n
 							}
 							else
 							{
-								throw new RjR(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
+								throw new CodedException(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
 							}
 						}
 					}
@@ -691,7 +691,7 @@ namespace kwo170n
 
 			if (pkcsKeyStruct == null)
 			{
-				throw new RjR(271, "Cannot open certificate store: the private key format is unknown.");
+				throw new CodedException(271, "Cannot open certificate store: the private key format is unknown.");
 			}
 
 			return pkcsKeyStruct;
@@ -808,7 +808,7 @@ namespace kwo170n
 				string magic = encoder.C();
 				if (!Rjk.Be(magic, "openssh-key-v1"))
 				{
-					throw new RjR("Error decoding MAGIC.");
+					throw new CodedException("Error decoding MAGIC.");
 				}
 
 				string cipherName = encoder.a();
@@ -881,7 +881,7 @@ namespace kwo170n
 					}
 					catch (Exception e)
 					{
-						throw new RjR(271, RjR.P(e));
+						throw new CodedException(271, CodedException.P(e));
 					}
 					byte[] decrypted;
 					if (Rjk.Be(cipherName, "aes256-ctr"))
@@ -941,17 +941,17 @@ namespace kwo170n
 					}
 				}
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				throw;
 			}
 			catch (CryptographicException cryptoExc)
 			{
-				throw new RjR(271, FLZ.B<string, string>("Failed to decode OpenSSH private key: ", RjR.P(cryptoExc), 'Ċ', 282));
+				throw new CodedException(271, FLZ.B<string, string>("Failed to decode OpenSSH private key: ", CodedException.P(cryptoExc), 'Ċ', 282));
 			}
 			catch (Exception e)
 			{
-				throw new RjR(271, FLZ.B<string, string>("Failed to decode OpenSSH private key: ", RjR.P(e), '˾', 750));
+				throw new CodedException(271, FLZ.B<string, string>("Failed to decode OpenSSH private key: ", CodedException.P(e), '˾', 750));
 			}
 
 			return privateKey;
@@ -1014,12 +1014,12 @@ namespace kwo170n
 					// The OIDs are those of PKCS#5 PBKDF2 and PBES2.
 					if (!(Fkj.Q<string, string>(type2, "1.2.840.113549.1.5.12", 589, 631) && Fkj.Q<string, string>(type, "1.2.840.113549.1.5.13", 769, 827)))
 					{
-						throw new RjR(271, "Failed to decode PKCS8 private key: we only support pkcs5PBKDF2 & pkcs5PBES2.");
+						throw new CodedException(271, "Failed to decode PKCS8 private key: we only support pkcs5PBKDF2 & pkcs5PBES2.");
 					}
 
 					if (!Fkj.Q<string, string>(enAlgOID, "1.2.840.113549.3.7", 938, 912))
 					{
-						throw new RjR(271, "Failed to decode PKCS8 private key: we only support DES-EDE3-CBC encryption schema.");
+						throw new CodedException(271, "Failed to decode PKCS8 private key: we only support DES-EDE3-CBC encryption schema.");
 					}
 
 					enAlgOID = "DES-EDE3-CBC";
@@ -1049,18 +1049,18 @@ namespace kwo170n
 						}
 						else
 						{
-							throw new RjR(271, FLZ.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", algOID, 'é', 249));
+							throw new CodedException(271, FLZ.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", algOID, 'é', 249));
 						}
 					}
 				}
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				throw;
 			}
 			catch (Exception e)
 			{
-				throw new RjR(271, "Failed to decode PKCS8 private key: " + RjR.P(e));
+				throw new CodedException(271, "Failed to decode PKCS8 private key: " + CodedException.P(e));
 			}
 
 			return pkcsKeyStruct;
@@ -1094,18 +1094,18 @@ namespace kwo170n
 						}
 						else
 						{
-							throw new RjR(271, FLZ.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", outerSequence, 'ƣ', 435));
+							throw new CodedException(271, FLZ.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", outerSequence, 'ƣ', 435));
 						}
 					}
 				}
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				throw;
 			}
 			catch (Exception e)
 			{
-				throw new RjR(271, "Failed to decode public key: " + RjR.P(e));
+				throw new CodedException(271, "Failed to decode public key: " + CodedException.P(e));
 			}
 
 			return pkcsKeyStruct;
@@ -1260,7 +1260,7 @@ namespace kwo170n
 					// empty result is returned.
 					if (m_keyManager == null)
 					{
-						throw new RjR(272, "Cannot find specified certificate.");
+						throw new CodedException(272, "Cannot find specified certificate.");
 					}
 				}
 			}
@@ -1271,7 +1271,7 @@ namespace kwo170n
 
 		public virtual void hc(string Algorithm)
 		{
-			throw new RjR(r, "Not implemented.");
+			throw new CodedException(r, "Not implemented.");
 		}
 
 		protected internal byte[] GetEncoded(RXL certificate)
@@ -1760,42 +1760,42 @@ namespace kwo170n
 
 		public virtual void I(string Algorithm, int PathLenConstraint, int KeySize, int validityInDays, RSS certificate, Raa certExtensions, Rdj chainCertificates, string signatureAlgorithm, int privateKeyFormat, string password)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual byte[] hI(string Algorithm)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual void lo(string path, string alias, string password, int keyFormat)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual void lq(byte[] encodedCSR, string pathOut, string alias, int keyFormat)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual void R(string Algorithm, int PathLenConstraint, int KeySize, int validityInDays, RSS certificate, Raa certExtensions, Rdj chainCertificates, string signatureAlgorithm, int privateKeyFormat, string password)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual string lo(byte[] pfxData, long expectedSize, int nameOrPassword, int storeCertificateTypeOrSignHash, string CertificateName)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual IntPtr Mz()
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public virtual void ht(IntPtr certContext)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 	}
 }

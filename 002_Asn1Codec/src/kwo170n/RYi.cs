@@ -41,7 +41,7 @@ namespace kwo170n
                 N(WhoisPort);
                 WN(true);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -76,7 +76,7 @@ namespace kwo170n
             {
                 if (state != StateIdle)
                 {
-                    throw new RjR(B, "Busy performing current action.");
+                    throw new CodedException(B, "Busy performing current action.");
                 }
                 u();
                 state = StateBusy;
@@ -155,7 +155,7 @@ namespace kwo170n
                         reply.T.Fz(b).Fz("\r\n");
                     }
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     if (ex.T() != xK)
                     {
@@ -172,7 +172,7 @@ namespace kwo170n
                     {
                         v(false, true);
                     }
-                    catch (RjR)
+                    catch (CodedException)
                     {
                     }
                     state = StateIdle;
@@ -184,7 +184,7 @@ namespace kwo170n
                 }
                 if (server.Length == 0)
                 {
-                    throw new RjR(T, "Can't find registrar server for domain. Please supply in the Server property.");
+                    throw new CodedException(T, "Can't find registrar server for domain. Please supply in the Server property.");
                 }
             }
         }
@@ -207,7 +207,7 @@ namespace kwo170n
             {
                 if (state != StateIdle)
                 {
-                    throw new RjR(B, "Busy performing current action.");
+                    throw new CodedException(B, "Busy performing current action.");
                 }
                 server = value != null ? value : "";
             }
@@ -230,7 +230,7 @@ namespace kwo170n
             {
                 if (state != StateIdle)
                 {
-                    throw new RjR(B, "Busy performing current action.");
+                    throw new CodedException(B, "Busy performing current action.");
                 }
                 rootServer = value != null ? value : "";
             }

@@ -314,7 +314,7 @@ namespace kwo170n
 				{
 					// A second transfer is refused while one is running. The running transfer is
 					// not disturbed.
-					throw new RjR(k, "Busy performing current action.");
+					throw new CodedException(k, "Busy performing current action.");
 				}
 				else
 				{
@@ -341,7 +341,7 @@ namespace kwo170n
 						{
 							if (aR.h<string>(base.j, '\u01FE', '\u019B') == 0)
 							{
-								throw new RjR(s, "A valid local file must be provided for put operations.");
+								throw new CodedException(s, "A valid local file must be provided for put operations.");
 							}
 							try
 							{
@@ -349,8 +349,8 @@ namespace kwo170n
 							}
 							catch (System.IO.IOException ex)
 							{
-								string message = FLZ.B<string, string>("Cannot open local file: ", RjR.P(ex), 'E', 85);
-								throw new RjR(n, message);
+								string message = FLZ.B<string, string>("Cannot open local file: ", CodedException.P(ex), 'E', 85);
+								throw new CodedException(n, message);
 							}
 						}
 						else
@@ -369,7 +369,7 @@ namespace kwo170n
 						}
 						if (this.vs != OpData)
 						{
-							throw new RjR(X, "Wrong response from server.");
+							throw new CodedException(X, "Wrong response from server.");
 						}
 						System.Threading.Monitor.Enter((this as Rdd).A);
 						try
@@ -396,8 +396,8 @@ namespace kwo170n
 								}
 								catch (System.IO.IOException ex)
 								{
-									string message = FLZ.B<string, string>("Cannot write to local file: ", RjR.P(ex), '\u0361', 881);
-									throw new RjR(o, message);
+									string message = FLZ.B<string, string>("Cannot write to local file: ", CodedException.P(ex), '\u0361', 881);
+									throw new CodedException(o, message);
 								}
 							}
 							else
@@ -427,7 +427,7 @@ namespace kwo170n
 							this.r(waitForReply);
 							if (this.vs != OpData)
 							{
-								throw new RjR(X, "Wrong response from server.");
+								throw new CodedException(X, "Wrong response from server.");
 							}
 						}
 						System.Threading.Monitor.Enter((this as Rdd).A);
@@ -449,7 +449,7 @@ namespace kwo170n
 						{
 							if (aR.h<string>(base.j, '\u038B', '\u03EE') == 0)
 							{
-								throw new RjR(s, "A valid local file must be provided for put operations.");
+								throw new CodedException(s, "A valid local file must be provided for put operations.");
 							}
 							try
 							{
@@ -457,8 +457,8 @@ namespace kwo170n
 							}
 							catch (System.IO.IOException ex)
 							{
-								string message = FLZ.B<string, string>("Cannot open local file: ", RjR.P(ex), '\u0279', 617);
-								throw new RjR(n, message);
+								string message = FLZ.B<string, string>("Cannot open local file: ", CodedException.P(ex), '\u0279', 617);
+								throw new CodedException(n, message);
 							}
 						}
 						else
@@ -479,7 +479,7 @@ namespace kwo170n
 						// block 0. For ACK, bytes 2 and 3 hold the big-endian block number.
 						if (!(this.vs == OpOptionAck || (this.vs == OpAck && base.u[2] * 256 + base.u[3] == 0)))
 						{
-							throw new RjR(b, "Invalid server response.");
+							throw new CodedException(b, "Invalid server response.");
 						}
 						System.Threading.Monitor.Enter((this as Rdd).A);
 						try
@@ -518,14 +518,14 @@ namespace kwo170n
 							}
 							catch (System.IO.IOException ex)
 							{
-								string message = FLZ.B<string, string>("Cannot read from local file: ", RjR.P(ex), '\u0198', 392);
-								throw new RjR(j, message);
+								string message = FLZ.B<string, string>("Cannot read from local file: ", CodedException.P(ex), '\u0198', 392);
+								throw new CodedException(j, message);
 							}
 							this.z = HeaderLength + length;
 							this.BT(waitForReply);
 							if (this.vs != OpAck)
 							{
-								throw new RjR(b, "Invalid server response.");
+								throw new CodedException(b, "Invalid server response.");
 							}
 							byte[] block = new byte[length];
 							RMO.y(this.state.x, HeaderLength, block, 0, block.Length);
@@ -570,8 +570,8 @@ namespace kwo170n
 					}
 					catch (System.IO.IOException ex)
 					{
-						string message = FLZ.B<string, string>("Cannot write to local file: ", RjR.P(ex), '\u01BE', 430);
-						throw new RjR(o, message);
+						string message = FLZ.B<string, string>("Cannot write to local file: ", CodedException.P(ex), '\u01BE', 430);
+						throw new CodedException(o, message);
 					}
 				}
 				if ((this.state.B == null || this.closeStreamAfterTransfer) && uploadStream != null)
@@ -647,7 +647,7 @@ namespace kwo170n
 				string message = RHa.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u01D2', 386);
 				// The error text runs from byte 4 and leaves out its terminating zero byte.
 				message = RvB.J<string, string, string>(message, Rjk.Sj(base.u, HeaderLength, this.state.L - HeaderLength - 1), ".", '\u01E9', 479);
-				throw new RjR(iak, message);
+				throw new CodedException(iak, message);
 			}
 		}
 		internal void r(bool wait)
@@ -671,7 +671,7 @@ namespace kwo170n
 					int errorCode = Rjk.N(base.u, 2, 2);
 					string message = RHa.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u03ED', 957);
 					message = RvB.J<string, string, string>(message, Rjk.Sj(base.u, HeaderLength, this.state.L - HeaderLength), ".", '\u01E2', 468);
-					throw new RjR(iak, message);
+					throw new CodedException(iak, message);
 				}
 			}
 		}
@@ -724,7 +724,7 @@ namespace kwo170n
 				}
 				if (!this.state.u)
 				{
-					throw new RjR(201, "Timeout.");
+					throw new CodedException(201, "Timeout.");
 				}
 			}
 			finally
@@ -758,7 +758,7 @@ namespace kwo170n
 					{
 						this.tP(this.vv);
 					}
-					catch (RjR)
+					catch (CodedException)
 					{
 					}
 				}
@@ -850,7 +850,7 @@ namespace kwo170n
 			// size is kept.
 			if (!(size <= MaxBlockSize && size >= MinBlockSize))
 			{
-				throw new RjR(RiF.B(new object[] { "Block size must be between ", MinBlockSize, " and ", MaxBlockSize, " ." }, '\u00F0', 212));
+				throw new CodedException(RiF.B(new object[] { "Block size must be between ", MinBlockSize, " and ", MaxBlockSize, " ." }, '\u00F0', 212));
 			}
 			this.state.T = size;
 		}
@@ -864,7 +864,7 @@ namespace kwo170n
 			// values.
 			if (number != 0 && number != 1)
 			{
-				throw new RjR("RollOverNumber must be 1 or 0 ");
+				throw new CodedException("RollOverNumber must be 1 or 0 ");
 			}
 			this.vo = number;
 		}

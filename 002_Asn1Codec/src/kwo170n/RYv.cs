@@ -50,9 +50,9 @@ namespace kwo170n
             {
                 this.ParsePfx(storeData);
             }
-            catch (RjR exception)
+            catch (CodedException exception)
             {
-                throw new RjR(exception, "Cannot open certificate store: Invalid format or the specified password is not correct.");
+                throw new CodedException(exception, "Cannot open certificate store: Invalid format or the specified password is not correct.");
             }
         }
 
@@ -89,7 +89,7 @@ namespace kwo170n
 
         public override void hc(string name)
         {
-            throw new RjR(r, "Not implemented.");
+            throw new CodedException(r, "Not implemented.");
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace kwo170n
             RYL yl = this.FindKey(keyName);
             if (yl == null)
             {
-                throw new RjR(0x121, "Unable to parse private key");
+                throw new CodedException(0x121, "Unable to parse private key");
             }
             try
             {
@@ -119,7 +119,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                throw new RjR(0x121, "Unable to parse private key");
+                throw new CodedException(0x121, "Unable to parse private key");
             }
         }
 
@@ -202,7 +202,7 @@ namespace kwo170n
             RYL yl = this.FindKey(keyName);
             if (yl == null)
             {
-                throw new RjR(0x121, "Unable to parse private key");
+                throw new CodedException(0x121, "Unable to parse private key");
             }
             try
             {
@@ -237,7 +237,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                throw new RjR(0x121, "Unable to parse private key");
+                throw new CodedException(0x121, "Unable to parse private key");
             }
         }
 
@@ -310,7 +310,7 @@ namespace kwo170n
             }
             catch (Exception exception)
             {
-                throw new RjR(291, RjR.P(exception));
+                throw new CodedException(291, CodedException.P(exception));
             }
         }
 
@@ -476,7 +476,7 @@ namespace kwo170n
             }
             catch (Exception exception)
             {
-                throw new RjR(exception, 0x10f, "Cannot open certificate store: The specified password is not correct.");
+                throw new CodedException(exception, 0x10f, "Cannot open certificate store: The specified password is not correct.");
             }
             return rgb;
         }

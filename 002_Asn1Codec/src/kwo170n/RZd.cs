@@ -195,7 +195,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new RjR(104, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ȍ', 541));
+					throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȍ', 541));
 				}
 			}
 			finally
@@ -227,7 +227,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			if (this.De == 1)
 			{
@@ -237,7 +237,7 @@ namespace kwo170n
 				}
 				catch (CryptographicException ex)
 				{
-					throw new RjR(ex);
+					throw new CodedException(ex);
 				}
 				this.De = 2;
 			}
@@ -269,7 +269,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(0, RjR.P(ex));
+					throw new CodedException(0, CodedException.P(ex));
 				}
 			}
 			else
@@ -289,7 +289,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(0, RjR.P(ex));
+					throw new CodedException(0, CodedException.P(ex));
 				}
 			}
 			return this.hashValue.w() as byte[];
@@ -373,7 +373,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException)
 			{
-				throw new RjR(101, "Initialization error");
+				throw new CodedException(101, "Initialization error");
 			}
 			this.keyedState.c.D();
 			this.x.X();
@@ -486,12 +486,12 @@ namespace kwo170n
 						break;
 					default:
 						this.De = 0;
-						throw new RjR(101, "Unsupported algorithm");
+						throw new CodedException(101, "Unsupported algorithm");
 				}
 			}
 			catch (CryptographicException)
 			{
-				throw new RjR(101, "Unsupported algorithm");
+				throw new CodedException(101, "Unsupported algorithm");
 			}
 		}
 
@@ -517,7 +517,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ɪ', 634));
+						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɪ', 634));
 					}
 				}
 				else
@@ -559,7 +559,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
-				throw new RjR(304, "Error writing data.");
+				throw new CodedException(304, "Error writing data.");
 			}
 		}
 

@@ -122,7 +122,7 @@ namespace kwo170n
 		{
 			if (this.settings.m < 0)
 			{
-				throw new RjR(105, "RandBytesLength must not be negative.");
+				throw new CodedException(105, "RandBytesLength must not be negative.");
 			}
 			if (this.state == 0)
 			{
@@ -159,7 +159,7 @@ namespace kwo170n
 					this.settings.H.vv(bytes);
 					break;
 				default:
-					throw new RjR(101, "Unsupported algorithm.");
+					throw new CodedException(101, "Unsupported algorithm.");
 			}
 		}
 
@@ -196,7 +196,7 @@ namespace kwo170n
 					this.settings.l = Fnp.u(buffer, 0, buffer.Length);
 					break;
 				default:
-					throw new RjR(101, "Unsupported algorithm.");
+					throw new CodedException(101, "Unsupported algorithm.");
 			}
 			// Raw values outside the range are folded into it, so the result never reaches max.
 			this.settings.l = this.ClampToRange(this.settings.l, this.settings.g, this.settings.U);
@@ -266,7 +266,7 @@ namespace kwo170n
 			// bytes are requested.
 			if (this.settings.g >= this.settings.U)
 			{
-				throw new RjR(105, "Min must be less than max.");
+				throw new CodedException(105, "Min must be less than max.");
 			}
 			this.EnsureSeed();
 			if (this.settings.V == 0)
@@ -306,7 +306,7 @@ namespace kwo170n
 		{
 			if (min >= max)
 			{
-				throw new RjR(105, "Min must be less than max.");
+				throw new CodedException(105, "Min must be less than max.");
 			}
 			int result;
 			if (value < max && value >= min)

@@ -212,7 +212,7 @@ namespace kwo170n
             // is then created.
             if (state.t == null && state.j.O() > 0 && !overwrite && Fnp.E(state.j.i()))
             {
-                throw new RjR(207, "OutputFile already exists and Overwrite is False.");
+                throw new CodedException(207, "OutputFile already exists and Overwrite is False.");
             }
             closeOutput = false;
             closeInput = false;
@@ -227,7 +227,7 @@ namespace kwo170n
                     }
                     catch (System.IO.FileNotFoundException ex)
                     {
-                        throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'έ', 957));
+                        throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'έ', 957));
                     }
                 }
                 else
@@ -264,7 +264,7 @@ namespace kwo170n
                     catch (System.IO.FileNotFoundException ex)
                     {
                         CloseStreams();
-                        throw new RjR(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ƙ', 393));
+                        throw new CodedException(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ƙ', 393));
                     }
                     catch (System.Exception)
                     {
@@ -310,7 +310,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException)
             {
-                throw new RjR(304, "Error writing data.");
+                throw new CodedException(304, "Error writing data.");
             }
         }
 
@@ -386,7 +386,7 @@ namespace kwo170n
             {
                 if (state.C.K() <= 0)
                 {
-                    throw new RjR(203, "Key must be specified.");
+                    throw new CodedException(203, "Key must be specified.");
                 }
                 FpS key = new FpS();
                 Fnp.w(state.C, state.p, key);
@@ -398,7 +398,7 @@ namespace kwo170n
                 RZn certificate = LoadCertificate(state.V, false);
                 if (certificate.u())
                 {
-                    throw new RjR(205, "Certificate must be specified.");
+                    throw new CodedException(205, "Certificate must be specified.");
                 }
                 SignEcdsa(certificate, token);
             }
@@ -406,13 +406,13 @@ namespace kwo170n
             {
                 if (state.V == null || !state.V.Do())
                 {
-                    throw new RjR(205, "Certificate must be specified.");
+                    throw new CodedException(205, "Certificate must be specified.");
                 }
                 SignRsa(state.V, token);
             }
             else if (!token.q.Vq())
             {
-                throw new RjR(206, "Unsupported JWS algorithm.");
+                throw new CodedException(206, "Unsupported JWS algorithm.");
             }
         }
 
@@ -427,13 +427,13 @@ namespace kwo170n
             // one configured is rejected before any key is used.
             if (strictValidation && token.q.Vt() != state.k)
             {
-                throw new RjR(202, "Failed to verify signature: invalid Algorithm.");
+                throw new CodedException(202, "Failed to verify signature: invalid Algorithm.");
             }
             if (token.q.Vp())
             {
                 if (state.C.K() <= 0)
                 {
-                    throw new RjR(203, "Key must be specified.");
+                    throw new CodedException(203, "Key must be specified.");
                 }
                 FpS key = new FpS();
                 Fnp.w(state.C, state.p, key);
@@ -443,7 +443,7 @@ namespace kwo170n
             {
                 if (!HasCertificate())
                 {
-                    throw new RjR(205, "Certificate (or SignerCert) must be specified.");
+                    throw new CodedException(205, "Certificate (or SignerCert) must be specified.");
                 }
                 RZn certificate = LoadCertificate(state.V, true);
                 verified = VerifyEcdsa(certificate, token);
@@ -452,7 +452,7 @@ namespace kwo170n
             {
                 if (!HasCertificate())
                 {
-                    throw new RjR(205, "Certificate (or SignerCert) must be specified.");
+                    throw new CodedException(205, "Certificate (or SignerCert) must be specified.");
                 }
                 verified = VerifyRsa(state.V, token);
             }
@@ -464,11 +464,11 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(206, "Unsupported JWS algorithm.");
+                throw new CodedException(206, "Unsupported JWS algorithm.");
             }
             if (!verified)
             {
-                throw new RjR(202, "Failed to verify signature.");
+                throw new CodedException(202, "Failed to verify signature.");
             }
         }
 
@@ -481,7 +481,7 @@ namespace kwo170n
             Fpd output = new Fpd();
             if (state.D != 0)
             {
-                throw new RjR(206, "JSON Serialization is not supported.");
+                throw new CodedException(206, "JSON Serialization is not supported.");
             }
             token.q.wU(output);
             output.SD('.');
@@ -494,7 +494,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                throw new RjR((System.Exception)ex, 208, "Error writing data.");
+                throw new CodedException((System.Exception)ex, 208, "Error writing data.");
             }
         }
 
@@ -506,7 +506,7 @@ namespace kwo170n
         {
             if (yx(serialized) <= 0)
             {
-                throw new RjR(201, "Invalid serialized JWS value.");
+                throw new CodedException(201, "Invalid serialized JWS value.");
             }
             Fpv segments = new Fpv();
             RZa.a(serialized, segments);
@@ -531,14 +531,14 @@ namespace kwo170n
                 {
                     parser.tQ();
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
-                    throw new RjR(201, "Invalid serialized JWS value.");
+                    throw new CodedException(201, "Invalid serialized JWS value.");
                 }
                 // The method is recorded as JSON before the exception, so the SerializationMethod
                 // option reports what the input was.
                 state.D = 1;
-                throw new RjR(206, "JSON deserialize is not supported.");
+                throw new CodedException(206, "JSON deserialize is not supported.");
             }
         }
 
@@ -585,7 +585,7 @@ namespace kwo170n
                         Fpd message = new Fpd();
                         message.S("Unsupported algorithm ");
                         message.S(value);
-                        throw new RjR(206, message.i());
+                        throw new CodedException(206, message.i());
                     }
                 }
                 else if (name.Sc("cty"))
@@ -651,7 +651,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                throw new RjR((System.Exception)ex, 208, "Error writing data.");
+                throw new CodedException((System.Exception)ex, 208, "Error writing data.");
             }
         }
 
@@ -721,7 +721,7 @@ namespace kwo170n
                 message.S("The Key length must be at least ");
                 message.T(bits);
                 message.S(" bits.");
-                throw new RjR(204, message.i());
+                throw new CodedException(204, message.i());
             }
             token.U.SR(ComputeHmac(token, key));
         }
@@ -776,7 +776,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(206, "Unsupported Algorithm. Should not happen.");
+                throw new CodedException(206, "Unsupported Algorithm. Should not happen.");
             }
         }
 
@@ -819,13 +819,13 @@ namespace kwo170n
             {
                 loaded = RZa.C(certificate);
             }
-            catch (RjR)
+            catch (CodedException)
             {
-                throw new RjR(205, "Missing or invalid certificate.");
+                throw new CodedException(205, "Missing or invalid certificate.");
             }
             if (!forVerification && ((RZn)loaded).u())
             {
-                throw new RjR(205, "Certificate must have private key.");
+                throw new CodedException(205, "Certificate must have private key.");
             }
             return loaded as RZn;
         }
@@ -854,7 +854,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(206, "Unsupported Algorithm. Should not happen.");
+                throw new CodedException(206, "Unsupported Algorithm. Should not happen.");
             }
         }
 

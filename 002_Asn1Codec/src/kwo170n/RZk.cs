@@ -232,7 +232,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 		}
 		public string i(bool includePrivate, bool forKeyAgreement)
@@ -295,7 +295,7 @@ namespace kwo170n
 					}
 					else
 					{
-						throw new RjR(108, "Invalid key Size.");
+						throw new CodedException(108, "Invalid key Size.");
 					}
 				}
 			}
@@ -710,7 +710,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 		}
 		public void Kt()
@@ -745,7 +745,7 @@ namespace kwo170n
 			// key.
 			if (state.r.L())
 			{
-				throw new RjR(102, "No recipientKey specified.");
+				throw new CodedException(102, "No recipientKey specified.");
 			}
 			key.t = state.r.D();
 			key.M = state.r.v();
@@ -771,7 +771,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 			sharedSecret.SR(secret as byte[]);
 		}
@@ -793,7 +793,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(121, "The specified certificate is not suitable for this operation.");
+				throw new CodedException(121, "The specified certificate is not suitable for this operation.");
 			}
 			return key;
 		}
@@ -833,7 +833,7 @@ namespace kwo170n
 			// the key slot is empty.
 			if (!hasCertificate && state.o.u())
 			{
-				throw new RjR(102, "No Key specified.");
+				throw new CodedException(102, "No Key specified.");
 			}
 			EZB key = new EZB();
 			if (hasCertificate && state.o.L())
@@ -853,7 +853,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 			keySize = this.Z();
 		}
@@ -862,11 +862,11 @@ namespace kwo170n
 			bool hasCertificate = signerCertificate != null;
 			if (useRecipient && state.r.L())
 			{
-				throw new RjR(102, "No RecipientKey specified.");
+				throw new CodedException(102, "No RecipientKey specified.");
 			}
 			if (!useRecipient && !hasCertificate && state.W.L())
 			{
-				throw new RjR(102, "No SignerKey specified.");
+				throw new CodedException(102, "No SignerKey specified.");
 			}
 			EZB key = new EZB();
 			if (useRecipient)
@@ -894,7 +894,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 			keySize = this.Z();
 		}
@@ -918,7 +918,7 @@ namespace kwo170n
 			{
 				if (hashValue.O() <= 0)
 				{
-					throw new RjR(113, "Input data or HashValue must be specified.");
+					throw new CodedException(113, "Input data or HashValue must be specified.");
 				}
 			}
 		}
@@ -939,7 +939,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), '\u0099', 137));
+						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u0099', 137));
 					}
 				}
 				else
@@ -983,7 +983,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
-				throw new RjR(304, "Error writing data.");
+				throw new CodedException(304, "Error writing data.");
 			}
 		}
 		private void ComputeHash(Fpd digest)
@@ -1016,11 +1016,11 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new RjR(104, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ü', 204));
+					throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ü', 204));
 				}
 				catch (CryptographicException ex)
 				{
-					throw new RjR(106, RjR.P(ex));
+					throw new CodedException(106, CodedException.P(ex));
 				}
 			}
 			finally
@@ -1061,7 +1061,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 		}
 		private bool VerifyHash()
@@ -1074,7 +1074,7 @@ namespace kwo170n
 			// reported before a missing signature.
 			if (state.h.O() <= 0)
 			{
-				throw new RjR(124, "HashSignature must be specified.");
+				throw new CodedException(124, "HashSignature must be specified.");
 			}
 			if (state.D)
 			{
@@ -1092,7 +1092,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 			return valid;
 		}
@@ -1101,7 +1101,7 @@ namespace kwo170n
 			CheckFips(false);
 			if (state.r.L())
 			{
-				throw new RjR(102, "No recipientKey specified.");
+				throw new CodedException(102, "No recipientKey specified.");
 			}
 			EZB key = new EZB();
 			// Encryption needs only the recipient's public key. The ECIES settings below must be
@@ -1122,7 +1122,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 		}
 		private void DecryptData()
@@ -1145,7 +1145,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR((Exception)ex);
+				throw new CodedException((Exception)ex);
 			}
 		}
 		private string GetHashName(int algorithm)
@@ -1230,7 +1230,7 @@ namespace kwo170n
 						}
 						else
 						{
-							throw new RjR(120, "Invalid curve.");
+							throw new CodedException(120, "Invalid curve.");
 						}
 					}
 				}
@@ -1283,7 +1283,7 @@ namespace kwo170n
 			// verifying are not checked.
 			if (!allowed && Rdd.K)
 			{
-				throw new RjR(101, "This operation is not supported in FIPS compliance mode.");
+				throw new CodedException(101, "This operation is not supported in FIPS compliance mode.");
 			}
 		}
 		private static EZO CreateProvider()

@@ -341,7 +341,7 @@ namespace kwo170n
 			m_inputLength = m_state.c = 0L;
 			if (m_outputStream == null && m_state.h.O() > 0 && !m_state.t && Fnp.E(m_state.h.i()))
 			{
-				throw new RjR(107, "OutputFile already exists and Overwrite is False.");
+				throw new CodedException(107, "OutputFile already exists and Overwrite is False.");
 			}
 
 			m_closeInput = m_closeOutput = false;
@@ -357,7 +357,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ε', 901));
+						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ε', 901));
 					}
 				}
 				else
@@ -391,7 +391,7 @@ namespace kwo170n
 					catch (FileNotFoundException ex)
 					{
 						CloseFiles();
-						throw new RjR(s, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'Ⱥ', 554));
+						throw new CodedException(s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ⱥ', 554));
 					}
 					catch
 					{
@@ -431,7 +431,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
-				throw new RjR(304, "Error writing data.");
+				throw new CodedException(304, "Error writing data.");
 			}
 		}
 
@@ -439,15 +439,15 @@ namespace kwo170n
 		{
 			if ((m_jwe.y.wP() || m_jwe.y.wn()) && !HasCertificate())
 			{
-				throw new RjR(110, "Certificate (or RecipientCert) must be set for the selected algorithm.");
+				throw new CodedException(110, "Certificate (or RecipientCert) must be set for the selected algorithm.");
 			}
 			if ((m_jwe.y.wI() || m_jwe.y.wA() || m_jwe.y.wb()) && m_state.V.K() <= 0)
 			{
-				throw new RjR(109, "Key must be set for the selected algorithm.");
+				throw new CodedException(109, "Key must be set for the selected algorithm.");
 			}
 			if (m_jwe.y.wU() && m_keyPassword.O() <= 0)
 			{
-				throw new RjR(108, "KeyPassword must be set for the selected algorithm.");
+				throw new CodedException(108, "KeyPassword must be set for the selected algorithm.");
 			}
 
 			CheckAndOpenFiles();
@@ -526,7 +526,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(104, "Unsupported EncryptionAlgorithm.");
+				throw new CodedException(104, "Unsupported EncryptionAlgorithm.");
 			}
 		}
 
@@ -538,11 +538,11 @@ namespace kwo170n
 			{
 				if (jwe.y.w() != m_encryptionAlgorithm)
 				{
-					throw new RjR(115, "Error decrypting: Invalid EncryptionAlgorithm.");
+					throw new CodedException(115, "Error decrypting: Invalid EncryptionAlgorithm.");
 				}
 				if (jwe.y.J() != base.S)
 				{
-					throw new RjR(115, "Error decrypting: Invalid ContentEncryptionAlgorithm.");
+					throw new CodedException(115, "Error decrypting: Invalid ContentEncryptionAlgorithm.");
 				}
 			}
 
@@ -573,7 +573,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(104, "Unsupported EncryptionAlgorithm.");
+				throw new CodedException(104, "Unsupported EncryptionAlgorithm.");
 			}
 
 			try
@@ -585,7 +585,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 112, "Error writing data.");
+				throw new CodedException(ex, 112, "Error writing data.");
 			}
 		}
 
@@ -615,7 +615,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(116, "JSON Serialization is not supported.");
+				throw new CodedException(116, "JSON Serialization is not supported.");
 			}
 
 			try
@@ -624,7 +624,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 112, "Error writing data.");
+				throw new CodedException(ex, 112, "Error writing data.");
 			}
 		}
 
@@ -632,7 +632,7 @@ namespace kwo170n
 		{
 			if (yx(token) <= 0)
 			{
-				throw new RjR(116, "No data to parse.");
+				throw new CodedException(116, "No data to parse.");
 			}
 
 			Fpv parts = new Fpv();
@@ -660,18 +660,18 @@ namespace kwo170n
 				{
 					parser.tQ();
 				}
-				catch (RjR)
+				catch (CodedException)
 				{
-					throw new RjR(101, "Invalid JSON serialized JWE value.");
+					throw new CodedException(101, "Invalid JSON serialized JWE value.");
 				}
 
 				m_state.y = 1;
-				throw new RjR(116, "JSON deserialize is not supported.");
+				throw new CodedException(116, "JSON deserialize is not supported.");
 			}
 
 			if (!jwe.y.Bx())
 			{
-				throw new RjR(111, "A header parameter defined as critical is not present.");
+				throw new CodedException(111, "A header parameter defined as critical is not present.");
 			}
 		}
 
@@ -714,7 +714,7 @@ namespace kwo170n
 						Fpd message = new Fpd();
 						message.S("Unsupported JWE key encryption algorithm ");
 						message.S(value);
-						throw new RjR(104, message.i());
+						throw new CodedException(104, message.i());
 					}
 				}
 				else if (name.Sc("enc"))
@@ -725,7 +725,7 @@ namespace kwo170n
 						Fpd message = new Fpd();
 						message.S("Unsupported JWE ContentEncryptionAlgorithm.");
 						message.S(value);
-						throw new RjR(103, message.i());
+						throw new CodedException(103, message.i());
 					}
 				}
 				else if (name.Sc("zip"))
@@ -837,7 +837,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(102, "Unsupported compression algorithm.");
+				throw new CodedException(102, "Unsupported compression algorithm.");
 			}
 		}
 
@@ -855,7 +855,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(102, "Unsupported compression algorithm.");
+				throw new CodedException(102, "Unsupported compression algorithm.");
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(104, "Invalid EncryptionAlgorithm.");
+				throw new CodedException(104, "Invalid EncryptionAlgorithm.");
 			}
 			rsa.O(false);
 		}
@@ -920,7 +920,7 @@ namespace kwo170n
 				rsa.vM();
 				cek.SR(rsa.Q());
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				if (algorithm != 0)
 				{
@@ -1009,14 +1009,14 @@ namespace kwo170n
 			{
 				key = RZa.C(certificate);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
-				throw new RjR(110, "Missing or invalid certificate.");
+				throw new CodedException(110, "Missing or invalid certificate.");
 			}
 
 			if (!allowPublicKey && ((RZn)key).u())
 			{
-				throw new RjR(110, "Certificate must have private key.");
+				throw new CodedException(110, "Certificate must have private key.");
 			}
 
 			return (RZn)key;
@@ -1057,7 +1057,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(ex, 114, "Error encrypting: Failed to wrap AES key");
+					throw new CodedException(ex, 114, "Error encrypting: Failed to wrap AES key");
 				}
 				jwe.Q.SR(wrappedKey);
 			}
@@ -1073,14 +1073,14 @@ namespace kwo170n
 			RZn senderKey = (RZn)jwe.y.r();
 			if (!senderKey.L())
 			{
-				throw new RjR(115, "Error decrypting: The \"epk\" header parameter is not present.");
+				throw new CodedException(115, "Error decrypting: The \"epk\" header parameter is not present.");
 			}
 
 			Fpd sharedKey = new Fpd();
 			RZn recipientKey = GetCertificateKey(certificate, false);
 			if (recipientKey.T() != senderKey.T())
 			{
-				throw new RjR(110, "Invalid certificate.");
+				throw new CodedException(110, "Invalid certificate.");
 			}
 			DeriveEcdhKey(recipientKey, senderKey, jwe, sharedKey);
 
@@ -1098,7 +1098,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(ex, 115, "Error decrypting: Failed to unwrap AES key.");
+					throw new CodedException(ex, 115, "Error decrypting: Failed to unwrap AES key.");
 				}
 			}
 
@@ -1151,7 +1151,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(ex, 114, "Error encrypting: Failed to wrap AES key");
+					throw new CodedException(ex, 114, "Error encrypting: Failed to wrap AES key");
 				}
 			}
 
@@ -1169,12 +1169,12 @@ namespace kwo170n
 				byte[] iv = jwe.y.g() as byte[];
 				if (iv == null || iv.Length <= 0)
 				{
-					throw new RjR(105, "Error decrypting: The IV header is not present.");
+					throw new CodedException(105, "Error decrypting: The IV header is not present.");
 				}
 				byte[] tag = jwe.y.H() as byte[];
 				if (tag == null || tag.Length <= 0)
 				{
-					throw new RjR(105, "Error decrypting: The tag header is not present.");
+					throw new CodedException(105, "Error decrypting: The tag header is not present.");
 				}
 
 				RuB gcm = new RuB(null, new object());
@@ -1190,12 +1190,12 @@ namespace kwo170n
 					gcm.dZ();
 					cek.SR(gcm.pH());
 				}
-				catch (RjR ex)
+				catch (CodedException ex)
 				{
 					Fpd message = new Fpd();
 					message.S("Error decrypting: ");
-					message.S(RjR.P(ex));
-					throw new RjR(115, message.i());
+					message.S(CodedException.P(ex));
+					throw new CodedException(115, message.i());
 				}
 			}
 			else
@@ -1207,7 +1207,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(ex, 115, "Error decrypting: Failed to unwrap AES key.");
+					throw new CodedException(ex, 115, "Error decrypting: Failed to unwrap AES key.");
 				}
 			}
 
@@ -1234,7 +1234,7 @@ namespace kwo170n
 
 			if (key == null || key.Length != keyBits / 8)
 			{
-				throw new RjR(106, "Invalid key size.");
+				throw new CodedException(106, "Invalid key size.");
 			}
 		}
 
@@ -1257,7 +1257,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex, 114, "Error encrypting: Failed to wrap key with AESKeyWrap.");
+				throw new CodedException(ex, 114, "Error encrypting: Failed to wrap key with AESKeyWrap.");
 			}
 
 			RZH cipher = new RZH();
@@ -1269,13 +1269,13 @@ namespace kwo170n
 			int count = jwe.y.X();
 			if (count <= 0)
 			{
-				throw new RjR(105, "Error decrypting: The p2c header is not present.");
+				throw new CodedException(105, "Error decrypting: The p2c header is not present.");
 			}
 
 			object salt = jwe.y.y();
 			if (!(salt is byte[]) || ((byte[])salt).Length <= 0)
 			{
-				throw new RjR(105, "Error decrypting: The p2s header is not present.");
+				throw new CodedException(105, "Error decrypting: The p2s header is not present.");
 			}
 
 			Fpd kek = new Fpd();
@@ -1289,7 +1289,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex, 115, "Error decrypting: Failed to unwrap key with AESKeyWrap");
+				throw new CodedException(ex, 115, "Error decrypting: Failed to unwrap key with AESKeyWrap");
 			}
 
 			RZH cipher = new RZH();
@@ -1331,7 +1331,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(ex, 114, "Error encrypting: Failed to generate password with PBKDF2");
+				throw new CodedException(ex, 114, "Error encrypting: Failed to generate password with PBKDF2");
 			}
 		}
 

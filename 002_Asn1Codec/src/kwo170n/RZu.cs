@@ -406,7 +406,7 @@ namespace kwo170n
 			
 			// With offset 4 and len 10, a buffer shorter than 14 bytes throws error 105.
 			if((offset + len) > buff.Length)
-				throw new RjR(105,"RSA key parameters incorrect.");
+				throw new CodedException(105,"RSA key parameters incorrect.");
 			
 			bu.SR(Rjk.S(buff,offset,len));
 		}
@@ -439,7 +439,7 @@ namespace kwo170n
 		{
 			// Unlike g and ft, this throws error 102 when the key is empty.
 			if(fP())
-				throw new RjR(102,"No Key specified.");
+				throw new CodedException(102,"No Key specified.");
 			
 			RSAParameters rpa = new RSAParameters();
 			
@@ -499,7 +499,7 @@ namespace kwo170n
 			}
 			
 			if(!flag)
-				throw new RjR(122,"The specified key is invalid.");
+				throw new CodedException(122,"The specified key is invalid.");
 		}
 		
 		public static void r(RSAParameters r,Fpd buff)

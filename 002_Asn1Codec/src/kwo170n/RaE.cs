@@ -24,7 +24,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new RjR(exception);
+        throw new CodedException(exception);
       }
       this.L(document, stream, true);
     }
@@ -42,7 +42,7 @@ namespace kwo170n
         }
         catch (Exception exception)
         {
-          throw new RjR(exception);
+          throw new CodedException(exception);
         }
       }
       finally
@@ -71,7 +71,7 @@ namespace kwo170n
       }
       if (!valid)
       {
-        throw new RjR(204, "Invalid signature found in file");
+        throw new CodedException(204, "Invalid signature found in file");
       }
     }
 

@@ -166,7 +166,7 @@ namespace kwo170n
 			{
 				this.CloseOutput();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 			this.buffer.y();
@@ -178,7 +178,7 @@ namespace kwo170n
 
 		public void m()
 		{
-			RjR ex = null;
+			CodedException ex = null;
 			try
 			{
 				while (this.elements.J() > 0)
@@ -186,7 +186,7 @@ namespace kwo170n
 					this.Q();
 				}
 			}
-			catch (RjR caught)
+			catch (CodedException caught)
 			{
 				ex = caught;
 			}
@@ -221,7 +221,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new RjR(ex);
+					throw new CodedException(ex);
 				}
 			}
 		}
@@ -396,7 +396,7 @@ namespace kwo170n
 			bool flag4 = !flag;
 			if (flag4)
 			{
-				throw new RjR(402, RvB.J<string, string, string>("Invalid XML name: \"", name, "\".", 'ȏ', 569));
+				throw new CodedException(402, RvB.J<string, string, string>("Invalid XML name: \"", name, "\".", 'ȏ', 569));
 			}
 		}
 
@@ -487,7 +487,7 @@ namespace kwo170n
 					catch (IOException)
 					{
 						string message = RvB.J<string, string, string>("Cannot open file \"", this.filePath, "\".", '\r', 59);
-						throw new RjR(Rdd.s, message);
+						throw new CodedException(Rdd.s, message);
 					}
 				}
 				else
@@ -521,7 +521,7 @@ namespace kwo170n
 					bool flag5 = this.elements.w();
 					if (flag5)
 					{
-						throw new RjR(401, "No elements are currently open.");
+						throw new CodedException(401, "No elements are currently open.");
 					}
 					bool flag6 = this.state.k == 1 || this.state.k == 3;
 					if (flag6)
@@ -542,7 +542,7 @@ namespace kwo170n
 					bool flag7 = this.state.k != 1 && this.state.k != 3;
 					if (flag7)
 					{
-						throw new RjR(401, "Attributes cannot be written at this time.");
+						throw new CodedException(401, "Attributes cannot be written at this time.");
 					}
 					break;
 				}
@@ -551,7 +551,7 @@ namespace kwo170n
 					bool flag8 = this.elements.w();
 					if (flag8)
 					{
-						throw new RjR(401, "Can't write content text here.");
+						throw new CodedException(401, "Can't write content text here.");
 					}
 					bool flag9 = this.state.k == 1 || this.state.k == 3;
 					if (flag9)
@@ -586,7 +586,7 @@ namespace kwo170n
 					bool flag12 = this.state.k != 0 && this.state.k != 2;
 					if (flag12)
 					{
-						throw new RjR(401, "Cannot write an XML declaration at this time.");
+						throw new CodedException(401, "Cannot write an XML declaration at this time.");
 					}
 					break;
 				}
@@ -648,7 +648,7 @@ namespace kwo170n
 					bool flag3 = i != 0 || lenient;
 					if (!flag3)
 					{
-						throw new RjR(401, EkR.f(new string[]
+						throw new CodedException(401, EkR.f(new string[]
 						{
 							"The prefix \"",
 							prefix,
@@ -727,7 +727,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new RjR(ex);
+					throw new CodedException(ex);
 				}
 			}
 			else

@@ -25,7 +25,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    throw new RjR(ex);
+                    throw new CodedException(ex);
                 }
             }
             finally

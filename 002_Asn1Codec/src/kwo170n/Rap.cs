@@ -280,7 +280,7 @@ namespace kwo170n
                     if (!flag2)
                     {
                         obj = RvB.J<string, string, string>("XML data is invalid: expected \"stream\" open tag but found \"", localName, "\".", 'Ɓ', 439);
-                        dl(new RjR(603, (object)obj as string));
+                        dl(new CodedException(603, (object)obj as string));
                     }
                     handler.CM(TakeText());
                 }
@@ -309,7 +309,7 @@ namespace kwo170n
                     if (!flag2)
                     {
                         obj = RvB.J<string, string, string>("XML data is invalid: expected \"stream\" close tag but found \"", localName, "\".", 'ͺ', 844);
-                        dl(new RjR(603, (string)obj));
+                        dl(new CodedException(603, (string)obj));
                     }
                     handler.Ch(TakeText());
                 }
@@ -462,7 +462,7 @@ namespace kwo170n
                     flag2 = (!overwrite && new RMM(FLZ.B<string, string>(directory, igo, 'ʟ', 655)).i());
                     if (flag2)
                     {
-                        throw new RjR(613, "LocalFile exists and Overwrite is set to False.");
+                        throw new CodedException(613, "LocalFile exists and Overwrite is set to False.");
                     }
                     try
                     {
@@ -471,7 +471,7 @@ namespace kwo170n
                     catch (IOException ex)
                     {
                         obj = ex;
-                        throw new RjR((Exception) obj);
+                        throw new CodedException((Exception) obj);
                     }
                 }
             }
@@ -1120,7 +1120,7 @@ namespace kwo170n
                 catch (IOException ex)
                 {
                     object obj2 = ex;
-                    throw new RjR((Exception) obj2);
+                    throw new CodedException((Exception) obj2);
                 }
             }
             else
@@ -1148,7 +1148,7 @@ namespace kwo170n
             catch (CryptographicException ex)
             {
                 object obj = ex;
-                throw new RjR((Exception) (obj as CryptographicException));
+                throw new CodedException((Exception) (obj as CryptographicException));
             }
         }
 
@@ -1161,7 +1161,7 @@ namespace kwo170n
             catch (CryptographicException ex)
             {
                 SystemException obj = ex;
-                throw new RjR((Exception)(CryptographicException)(object) obj);
+                throw new CodedException((Exception)(CryptographicException)(object) obj);
             }
         }
 
@@ -1174,7 +1174,7 @@ namespace kwo170n
             catch (CryptographicException ex)
             {
                 SystemException obj = ex;
-                throw new RjR((Exception)(CryptographicException)(object) obj);
+                throw new CodedException((Exception)(CryptographicException)(object) obj);
             }
         }
 
@@ -1194,7 +1194,7 @@ namespace kwo170n
             catch (CryptographicException ex)
             {
                 obj = ex;
-                throw new RjR((Exception)(CryptographicException) obj);
+                throw new CodedException((Exception)(CryptographicException) obj);
             }
             return (byte[])result;
         }

@@ -36,7 +36,7 @@ namespace kwo170n
                         break;
                     };
                 default:
-                    throw new RjR(Rc2ParametersElement.L, "Unsupported key size for RC2.");
+                    throw new CodedException(Rc2ParametersElement.L, "Unsupported key size for RC2.");
             }
         }
 
@@ -54,7 +54,7 @@ namespace kwo170n
                 case 58:
                     return 128;
                 default:
-                    throw new RjR(Rc2ParametersElement.L, "Unsupported key size for RC2.");
+                    throw new CodedException(Rc2ParametersElement.L, "Unsupported key size for RC2.");
             }
         }
 

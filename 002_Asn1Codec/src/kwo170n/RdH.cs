@@ -468,9 +468,9 @@ namespace kwo170n
                 }
                 catch(System.IO.IOException ex)
                 {
-                    // Target write failures are rethrown as RjR code 304. Read failures in
+                    // Target write failures are rethrown as CodedException code 304. Read failures in
                     // TransferBlocks use code 305.
-                    throw new RjR(304, EYR.T<System.Exception>(ex, 337, '\u0131'));
+                    throw new CodedException(304, EYR.T<System.Exception>(ex, 337, '\u0131'));
                 }
             }
             else
@@ -624,7 +624,7 @@ namespace kwo170n
                 // stream nor a name returns zero.
                 if(!file.i())
                 {
-                    throw new RjR(Rdd.c, "Specified file does not exist.");
+                    throw new CodedException(Rdd.c, "Specified file does not exist.");
                 }
                 
                 size = file.Y;
@@ -669,7 +669,7 @@ namespace kwo170n
             }
             catch(System.IO.IOException)
             {
-                RjR error = new RjR(304, RvB.J<string, string, string>("Cannot open/write file \"", this.giw, "\".", '\u02D7', 737));
+                CodedException error = new CodedException(304, RvB.J<string, string, string>("Cannot open/write file \"", this.giw, "\".", '\u02D7', 737));
                 // gix selects the reaction to an open failure. Mode 0 throws, mode 1 passes the
                 // error to B, and any other value ignores it, leaving no output open.
                 switch(this.gix)
@@ -688,7 +688,7 @@ namespace kwo170n
         /// </summary>
         /// <param name="data">byte array to write</param>
         /// <param name="delimiter">delimiter written after the data</param>
-        /// <exception cref="RjR">when I/O error occurs</exception>
+        /// <exception cref="CodedException">when I/O error occurs</exception>
         protected internal void u(byte[] data, byte[] delimiter)
         {
             E(data, 0, data.Length, delimiter);
@@ -701,7 +701,7 @@ namespace kwo170n
         /// <param name="offset">start position</param>
         /// <param name="count">number of bytes from start position</param>
         /// <param name="delimiter">delimiter written after the data</param>
-        /// <exception cref="RjR">when I/O error occurs</exception>
+        /// <exception cref="CodedException">when I/O error occurs</exception>
         protected internal void E(byte[] data, int offset, int count, byte[] delimiter)
         {
             if(this.giy != null)
@@ -721,7 +721,7 @@ namespace kwo170n
                     // Local output is closed before the error is thrown, so a failed write never
                     // leaves a half-written handle open.
                     w();
-                    throw new RjR(304, "Cannot write to local stream.");
+                    throw new CodedException(304, "Cannot write to local stream.");
                 }
             }
             else if(outputHolder.T != null)
@@ -738,7 +738,7 @@ namespace kwo170n
                 catch(System.IO.IOException)
                 {
                     w();
-                    throw new RjR(304, RvB.J<string, string, string>("Cannot write file \"", giw, "\".", '\u01FD', 459));
+                    throw new CodedException(304, RvB.J<string, string, string>("Cannot write file \"", giw, "\".", '\u01FD', 459));
                 }
             }
         }
@@ -837,7 +837,7 @@ namespace kwo170n
                 }
                 catch(System.IO.IOException)
                 {
-                    throw new RjR(Rdd.c, RvB.J<string, string, string>("Cannot open file \"", fileName, "\".", '\u01FE', 456));
+                    throw new CodedException(Rdd.c, RvB.J<string, string, string>("Cannot open file \"", fileName, "\".", '\u01FE', 456));
                 }
             }
             finally
@@ -903,7 +903,7 @@ namespace kwo170n
                 }
                 catch(System.IO.IOException ex)
                 {
-                    throw new RjR(305, EYR.T<System.Exception>(ex, 889, '\u0319'));
+                    throw new CodedException(305, EYR.T<System.Exception>(ex, 889, '\u0319'));
                 }
                 
                 // Reading stops only on -1, the end-of-stream marker. A zero-byte read loops
@@ -969,7 +969,7 @@ namespace kwo170n
         /// <summary>
         /// Waits until after the response is available.
         /// </summary>
-        /// <exception cref="RjR">when the connection is closed</exception>
+        /// <exception cref="CodedException">when the connection is closed</exception>
         internal virtual void bj()
         {
             B();
@@ -995,7 +995,7 @@ namespace kwo170n
             {
                 if(!mI())
                 {
-                    throw (gga == null)?new RjR(xK, "Connection closed."):gga;
+                    throw (gga == null)?new CodedException(xK, "Connection closed."):gga;
                 }
                 
                 tK();

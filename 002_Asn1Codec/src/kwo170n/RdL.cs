@@ -1213,7 +1213,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(211, "Action impossible in control's present state.");
+                    throw new CodedException(211, "Action impossible in control's present state.");
                 }
             }
             finally
@@ -1283,7 +1283,7 @@ namespace kwo170n
             {
                 if (qY == 1 || qY == 2)
                 {
-                    throw new RjR(212, "Action impossible while connected.");
+                    throw new CodedException(212, "Action impossible while connected.");
                 }
                 if (ab != state.n)
                 {
@@ -1374,19 +1374,19 @@ namespace kwo170n
             {
                 if (!mI())
                 {
-                    throw new RjR(211, "StartSSL can only be invoked while the control is connected.");
+                    throw new CodedException(211, "StartSSL can only be invoked while the control is connected.");
                 }
                 try
                 {
                     this.NegotiateSsl(ab);
                 }
-                catch (RjR error)
+                catch (CodedException error)
                 {
                     try
                     {
                         v(false, false);
                     }
-                    catch (RjR)
+                    catch (CodedException)
                     {
                     }
                     throw error;
@@ -1419,11 +1419,11 @@ namespace kwo170n
             {
                 if (!ab.Do())
                 {
-                    throw new RjR(223, "SSLCert must have a private key.");
+                    throw new CodedException(223, "SSLCert must have a private key.");
                 }
                 if (Rdd.l && EpY.M(ab.AP(), IntPtr.Zero, 324, 316))
                 {
-                    throw new RjR(281, "SSLCert must have an X509 certificate.");
+                    throw new CodedException(281, "SSLCert must have an X509 certificate.");
                 }
             }
             gil = ab;
@@ -1571,7 +1571,7 @@ namespace kwo170n
             {
                 if (qY != 0)
                 {
-                    throw new RjR(211, "Action impossible in control's present state.");
+                    throw new CodedException(211, "Action impossible in control's present state.");
                 }
                 ghv.jV(ab);
             }
@@ -1602,7 +1602,7 @@ namespace kwo170n
             {
                 if (qY != 2)
                 {
-                    throw new RjR(e, "Action impossible while not connected.");
+                    throw new CodedException(e, "Action impossible while not connected.");
                 }
                 mq();
                 try
@@ -1638,7 +1638,7 @@ namespace kwo170n
         {
             if (qY != 2)
             {
-                throw new RjR(e, "Action impossible while not connected.");
+                throw new CodedException(e, "Action impossible while not connected.");
             }
             state.Z = ab;
             state.p = ac;
@@ -1650,7 +1650,7 @@ namespace kwo170n
             {
                 if (!mI())
                 {
-                    throw gga == null ? new RjR(xK, "Connection closed.") : gga;
+                    throw gga == null ? new CodedException(xK, "Connection closed.") : gga;
                 }
                 tK();
             }
@@ -1701,7 +1701,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(211, "Action impossible in control's present state.");
+                    throw new CodedException(211, "Action impossible in control's present state.");
                 }
             }
             finally
@@ -1735,7 +1735,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(211, "Action impossible in control's present state.");
+                    throw new CodedException(211, "Action impossible in control's present state.");
                 }
             }
             finally
@@ -1762,7 +1762,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(107, "Cannot change the LocalHost at this time. A connection is in progress.");
+                    throw new CodedException(107, "Cannot change the LocalHost at this time. A connection is in progress.");
                 }
             }
             finally
@@ -1799,7 +1799,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(106, "Cannot change the LocalPort at this time. A connection is in progress.");
+                    throw new CodedException(106, "Cannot change the LocalPort at this time. A connection is in progress.");
                 }
             }
             finally
@@ -1836,7 +1836,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
+                    throw new CodedException(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
                 }
             }
             finally
@@ -1877,7 +1877,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(100, "Cannot change the RemotePort at this time. A connection is in progress.");
+                    throw new CodedException(100, "Cannot change the RemotePort at this time. A connection is in progress.");
                 }
             }
             finally
@@ -1909,11 +1909,11 @@ namespace kwo170n
                 {
                     if (qY == 1)
                     {
-                        throw new RjR(1105, "Already connecting. If you want to reconnect, close the current connection first.");
+                        throw new CodedException(1105, "Already connecting. If you want to reconnect, close the current connection first.");
                     }
                     if (qY == 2)
                     {
-                        throw new RjR(104, "Already connected. If you want to reconnect, close the current connection first.");
+                        throw new CodedException(104, "Already connected. If you want to reconnect, close the current connection first.");
                     }
                     if (manageTimeout)
                     {
@@ -2010,7 +2010,7 @@ namespace kwo170n
                 {
                     ghv.Yb(ab, ac);
                 }
-                catch (RjR error)
+                catch (CodedException error)
                 {
                     qY = 0;
                     throw error;
@@ -2023,7 +2023,7 @@ namespace kwo170n
                         {
                             tK();
                         }
-                        catch (RjR error)
+                        catch (CodedException error)
                         {
                             qY = 0;
                             ghv.Yb(false, false);
@@ -2070,7 +2070,7 @@ namespace kwo170n
                 }
                 if (!valid)
                 {
-                    throw new RjR(202, "Invalid TLS12SignatureAlgorithms value '" + algorithms[index] + "'.");
+                    throw new CodedException(202, "Invalid TLS12SignatureAlgorithms value '" + algorithms[index] + "'.");
                 }
             }
             return ab;
@@ -2092,7 +2092,7 @@ namespace kwo170n
             {
                 if (!FRH.f<string, string>("rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512", algorithms[index], 625, 'Ȯ'))
                 {
-                    throw new RjR(202, RvB.J<string, string, string>("Invalid TLS13SignatureAlgorithms value '", algorithms[index], "'.", 'ɍ', 635));
+                    throw new CodedException(202, RvB.J<string, string, string>("Invalid TLS13SignatureAlgorithms value '", algorithms[index], "'.", 'ɍ', 635));
                 }
             }
             return ab;
@@ -2115,7 +2115,7 @@ namespace kwo170n
             {
                 if (!FRH.f<string, string>(allowed, groups[index], 550, 'ɹ'))
                 {
-                    throw new RjR(202, RvB.J<string, string, string>("Invalid TLSSupportedGroups value '", groups[index], "'.", 'ȍ', 571));
+                    throw new CodedException(202, RvB.J<string, string, string>("Invalid TLSSupportedGroups value '", groups[index], "'.", 'ȍ', 571));
                 }
             }
             return ab;
@@ -2280,7 +2280,7 @@ namespace kwo170n
             }
             catch (IOException error)
             {
-                throw new RjR(Rdd.c, FLZ.B<string, string>("Could not open file: ", RjR.P(error), 'ǯ', 511));
+                throw new CodedException(Rdd.c, FLZ.B<string, string>("Could not open file: ", CodedException.P(error), 'ǯ', 511));
             }
         }
 
@@ -2298,7 +2298,7 @@ namespace kwo170n
                 {
                     if (!ghv.Ml() && H() == 0)
                     {
-                        throw new RjR(Rdd.r, "This operation cannot be performed in a non-blocking manner.");
+                        throw new CodedException(Rdd.r, "This operation cannot be performed in a non-blocking manner.");
                     }
                     bool manageTimeout = ggi > 0 && base.j == 0L;
                     if (manageTimeout)
@@ -2341,7 +2341,7 @@ namespace kwo170n
                 }
                 catch (IOException error)
                 {
-                    throw new RjR(305, FLZ.B<string, string>("Cannot read from stream: ", RjR.P(error), '̶', 806));
+                    throw new CodedException(305, FLZ.B<string, string>("Cannot read from stream: ", CodedException.P(error), '̶', 806));
                 }
             }
             finally
@@ -2370,7 +2370,7 @@ namespace kwo170n
             {
                 v(false, false);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -2404,7 +2404,7 @@ namespace kwo170n
             {
                 if (qY != 2)
                 {
-                    throw new RjR(e, "Action impossible while not connected.");
+                    throw new CodedException(e, "Action impossible while not connected.");
                 }
                 bool manageTimeout = ggi > 0 && base.j == 0L;
                 if (manageTimeout)
@@ -2448,7 +2448,7 @@ namespace kwo170n
                 {
                     if (qY != 2)
                     {
-                        throw new RjR(e, "Action impossible while not connected.");
+                        throw new CodedException(e, "Action impossible while not connected.");
                     }
                     int count = ae > ah ? ah : ae;
                     ghv.lp(ab, ac, count, af);
@@ -2824,12 +2824,12 @@ namespace kwo170n
                     }
                     else
                     {
-                        throw new RjR(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ȡ', 535));
+                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ȡ', 535));
                     }
                 }
                 catch (Exception)
                 {
-                    throw new RjR(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ć', 305));
+                    throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ć', 305));
                 }
             }
             if (length == ab.Length)
@@ -2874,7 +2874,7 @@ namespace kwo170n
             }
             catch (Exception error)
             {
-                throw new RjR(0, RjR.P(error));
+                throw new CodedException(0, CodedException.P(error));
             }
         }
 
@@ -2892,7 +2892,7 @@ namespace kwo170n
             }
             catch (Exception error)
             {
-                throw new RjR(0, RjR.P(error));
+                throw new CodedException(0, CodedException.P(error));
             }
         }
 
@@ -2910,7 +2910,7 @@ namespace kwo170n
             }
             catch (Exception error)
             {
-                throw new RjR(0, RjR.P(error));
+                throw new CodedException(0, CodedException.P(error));
             }
         }
 
@@ -2978,7 +2978,7 @@ namespace kwo170n
                 {
                     v(false, false);
                     YI(xx, line);
-                    throw new RjR(xx, RiF.B(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusText }, 'æ', 194));
+                    throw new CodedException(xx, RiF.B(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusText }, 'æ', 194));
                 }
                 state.F.y();
                 if (RBg.m<string>(statusCode, 0, 'c', 'o') == '2')
@@ -3056,7 +3056,7 @@ namespace kwo170n
                 }
                 catch (Exception error)
                 {
-                    throw new RjR(xx, FLZ.B<string, string>("Failed to parse trunked length: ", RjR.P(error), '̫', 827));
+                    throw new CodedException(xx, FLZ.B<string, string>("Failed to parse trunked length: ", CodedException.P(error), '̫', 827));
                 }
             }
             else if (step == 3 || step == 4)
@@ -3107,7 +3107,7 @@ namespace kwo170n
                 {
                     v(false, false);
                     YI(xx, state.d.H());
-                    throw new RjR(xx, "Firewall error after digest authentication. Expected a status code beginning with 2 but got: " + statusCode + " " + statusText);
+                    throw new CodedException(xx, "Firewall error after digest authentication. Expected a status code beginning with 2 but got: " + statusCode + " " + statusText);
                 }
                 state.F.y();
                 qw = 6;
@@ -3138,7 +3138,7 @@ namespace kwo170n
                 {
                     v(false, false);
                     YI(xx, line);
-                    throw new RjR(xx, RiF.B(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusText }, '̂', 806));
+                    throw new CodedException(xx, RiF.B(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusText }, '̂', 806));
                 }
                 state.F.y();
                 qw = RBg.m<string>(statusCode, 0, 'ʇ', 'ʋ') == '2' ? 5 : 2;
@@ -3221,7 +3221,7 @@ namespace kwo170n
                 {
                     v(false, false);
                     YI(xx, state.d.H());
-                    throw new RjR(xx, "Firewall error after NTLM authentication. Expected a status code beginning with 2 but got: " + statusCode + " " + statusText);
+                    throw new CodedException(xx, "Firewall error after NTLM authentication. Expected a status code beginning with 2 but got: " + statusCode + " " + statusText);
                 }
                 state.F.y();
                 qw = 5;
@@ -3249,7 +3249,7 @@ namespace kwo170n
                 }
                 catch (Exception)
                 {
-                    throw new RjR(xx, "Firewall error. Only resolved ip addresses are accepted.");
+                    throw new CodedException(xx, "Firewall error. Only resolved ip addresses are accepted.");
                 }
             }
             byte[] user = Rjk.HP(ghz.C());
@@ -3280,7 +3280,7 @@ namespace kwo170n
             {
                 reason = Ega.K<object, object>(ab[1], ": <not known>", 'º', 'Å');
             }
-            throw new RjR(xx, "Firewall error. " + reason + ".");
+            throw new CodedException(xx, "Firewall error. " + reason + ".");
         }
 
         private void SendSocks4aConnect()
@@ -3289,7 +3289,7 @@ namespace kwo170n
             {
                 SendSocks4Connect();
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 if (error.T() != xx)
                 {
@@ -3434,7 +3434,7 @@ namespace kwo170n
                     remaining = 17;
                     break;
                 default:
-                    throw new RjR(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.HY(tunnelResponse), ".", '͈', 894));
+                    throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.HY(tunnelResponse), ".", '͈', 894));
             }
             if (base.n)
             {
@@ -3480,7 +3480,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                throw new RjR(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.HY(tunnelResponse), ".", 'Ŧ', 336));
+                throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.HY(tunnelResponse), ".", 'Ŧ', 336));
             }
             if (aR.h<string>(W, '\u0091', 'ô') == 0)
             {
@@ -3518,7 +3518,7 @@ namespace kwo170n
                         {
                             qw = 0;
                         }
-                        throw new RjR(xx, "Firewall error. Authentication method not accepted by server.");
+                        throw new CodedException(xx, "Firewall error. Authentication method not accepted by server.");
                     }
                     break;
                 case 2:
@@ -3529,7 +3529,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        throw new RjR(xx, RvB.J<string, string, string>("Firewall error. User ", ghz.C(), " not accepted.", 'Ð', 230));
+                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. User ", ghz.C(), " not accepted.", 'Ð', 230));
                     }
                     break;
                 case 3:
@@ -3548,7 +3548,7 @@ namespace kwo170n
                         {
                             reason = Ega.K<object, object>(ab[1], ": Unassigned", 'ɧ', 'Ș');
                         }
-                        throw new RjR(xx, RvB.J<string, string, string>("Firewall error.", reason, ".", '«', 157));
+                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error.", reason, ".", '«', 157));
                     }
                     break;
                 case 4:
@@ -3564,7 +3564,7 @@ namespace kwo170n
             ghv.bx(state.e);
         }
 
-        internal void jP(RjR ab)
+        internal void jP(CodedException ab)
         {
             if (ab != null)
             {
@@ -3627,7 +3627,7 @@ namespace kwo170n
                     }
                 }
             }
-            catch (RjR error)
+            catch (CodedException error)
             {
                 dl(error);
                 if (connectMode == 1)
@@ -3638,7 +3638,7 @@ namespace kwo170n
                 {
                     ghv.Yb(false, false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -3737,7 +3737,7 @@ namespace kwo170n
                         }
                     }
                 }
-                catch (RjR error)
+                catch (CodedException error)
                 {
                     dl(error);
                     if (connectMode == 1)
@@ -3748,7 +3748,7 @@ namespace kwo170n
                     {
                         ghv.Yb(false, false);
                     }
-                    catch (RjR)
+                    catch (CodedException)
                     {
                     }
                 }
@@ -3759,7 +3759,7 @@ namespace kwo170n
         {
         }
 
-        internal void jt(RjR ab)
+        internal void jt(CodedException ab)
         {
             if (ab != null)
             {
@@ -3769,7 +3769,7 @@ namespace kwo170n
             hn = 0;
             if (qY == 1)
             {
-                jr(gga == null ? new RjR(xK, "Could not establish connection.") : gga);
+                jr(gga == null ? new CodedException(xK, "Could not establish connection.") : gga);
             }
             else if (qY != 0)
             {
@@ -3781,7 +3781,7 @@ namespace kwo170n
             }
         }
 
-        internal void jB(RjR ab)
+        internal void jB(CodedException ab)
         {
             if (qY == 2)
             {
@@ -3882,7 +3882,7 @@ namespace kwo170n
                             {
                                 throw internalSsl.A;
                             }
-                            throw new RjR(xK, "Remote host disconnected during SSL negotiation.");
+                            throw new CodedException(xK, "Remote host disconnected during SSL negotiation.");
                         }
                         if (!useInternal)
                         {
@@ -3927,7 +3927,7 @@ namespace kwo170n
                 }
                 if (!valid)
                 {
-                    throw new RjR(202, RvB.J<string, string, string>("Invalid SSLEnabledCipherSuites Value: ", suites[index], ".", 'ɍ', 635));
+                    throw new CodedException(202, RvB.J<string, string, string>("Invalid SSLEnabledCipherSuites Value: ", suites[index], ".", 'ɍ', 635));
                 }
             }
         }
@@ -3989,7 +3989,7 @@ namespace kwo170n
                 {
                     ghv.Yb(false, false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -4045,7 +4045,7 @@ namespace kwo170n
                 {
                     v(false, false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
                 be();
@@ -4134,7 +4134,7 @@ namespace kwo170n
             }
         }
 
-        internal void jh(RjR ab)
+        internal void jh(CodedException ab)
         {
             if (ggl != null && (object)RjF.H() != (object)ggl)
             {
@@ -4168,7 +4168,7 @@ namespace kwo170n
                 {
                     v(false, false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -4184,7 +4184,7 @@ namespace kwo170n
             hn = 0;
         }
 
-        internal void a(RjR ab, object ac, object ae)
+        internal void a(CodedException ab, object ac, object ae)
         {
             if (ggl != null && (object)RjF.H() != (object)ggl)
             {
@@ -4204,7 +4204,7 @@ namespace kwo170n
             u(ab, ac, ae, false);
         }
 
-        internal void B(RjR ab, object ac, object ae)
+        internal void B(CodedException ab, object ac, object ae)
         {
             if (ab != null)
             {
@@ -4218,7 +4218,7 @@ namespace kwo170n
             u(ab, ac, ae, true);
         }
 
-        internal void u(RjR ab, object ac, object ae, bool af)
+        internal void u(CodedException ab, object ac, object ae, bool af)
         {
             if (gga == null)
             {
@@ -4231,7 +4231,7 @@ namespace kwo170n
                 {
                     v(false, false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -4246,7 +4246,7 @@ namespace kwo170n
                 {
                     v(false, false);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -4263,7 +4263,7 @@ namespace kwo170n
             bd();
         }
 
-        public void WF(string ab, RjR ac)
+        public void WF(string ab, CodedException ac)
         {
             if (state.Y && ggl != null && (object)RjF.H() != (object)ggl)
             {
@@ -4280,7 +4280,7 @@ namespace kwo170n
             }
         }
 
-        public void jr(RjR ab)
+        public void jr(CodedException ab)
         {
             if (ggl != null && (object)RjF.H() != (object)ggl)
             {
@@ -4307,7 +4307,7 @@ namespace kwo170n
             }
         }
 
-        public void jL(RjR ab)
+        public void jL(CodedException ab)
         {
             if (ggl != null && (object)RjF.H() != (object)ggl)
             {

@@ -120,7 +120,7 @@ namespace kwo170n
 				{
 					SetGui(guiFallback);
 				}
-				catch (RjR)
+				catch (CodedException)
 				{
 				}
 			}
@@ -382,7 +382,7 @@ namespace kwo170n
 		{
 			lock (this.objSync)
 			{
-				SetException(new RjR(Timeout, "Interrupted."));
+				SetException(new CodedException(Timeout, "Interrupted."));
 				Monitor.PulseAll(this.objSync);
 			}
 		}
@@ -474,7 +474,7 @@ namespace kwo170n
 			lock (this.objSync)
 			{
 				if (timeout < 0)
-					throw new RjR(InvalidArgument, "Timeout.");
+					throw new CodedException(InvalidArgument, "Timeout.");
 
 				ChkException();
 
@@ -503,7 +503,7 @@ namespace kwo170n
 				}
 				catch (IOException)
 				{
-					throw new RjR(Rdd.FileOpenFailed, "Error opening file to record.");
+					throw new CodedException(Rdd.FileOpenFailed, "Error opening file to record.");
 				}
 			}            
 
@@ -539,7 +539,7 @@ namespace kwo170n
 				}
 				catch (IOException)
 				{
-					throw new RjR(Rdd.FileWriteFailed, "Error writing recorded data to file.");
+					throw new CodedException(Rdd.FileWriteFailed, "Error writing recorded data to file.");
 				}
 			}
 

@@ -56,7 +56,7 @@ namespace kwo170n
 
                 bp();
 
-            } catch (RjR) {
+            } catch (CodedException) {
                 // Can't happen, but we need to catch it.
             } 
 		}
@@ -102,7 +102,7 @@ namespace kwo170n
             if (IsModified()) {
                 try {
 			        RebuildBuffer();
-                } catch (RjR e) {
+                } catch (CodedException e) {
                     // Should not happen, but we need to catch it.
 					state.A = gfz.S(e.B());
                 }
@@ -275,7 +275,7 @@ namespace kwo170n
 					Fwa.K<string, string>(pProp, "/entry/", '˭', 686))) 
 				{
 
-					throw new RjR(e, "Invalid property name");
+					throw new CodedException(e, "Invalid property name");
 				}
 			}
 			
@@ -300,7 +300,7 @@ namespace kwo170n
 				// element from the root
 				gll.XX(pProp);
 			} catch (Exception) {
-					throw new RjR(e, "Invalid property name");
+					throw new CodedException(e, "Invalid property name");
 			}
 
 			Object val = "";
@@ -310,7 +310,7 @@ namespace kwo170n
 				//
 				Rak attr = FindAttribute(gll.ibz, ns);
 				if (attr == null) {
-					throw new RjR(e, "Invalid property name");
+					throw new CodedException(e, "Invalid property name");
 				}
 
 				val = attr.C();
@@ -392,7 +392,7 @@ namespace kwo170n
 				// Content comes from a file
 				//
                 if (! new RMM(fileName).i()) {
-					throw new RjR(Rdd.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'ç', 209));
+					throw new CodedException(Rdd.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'ç', 209));
 				}
 
 				base.L(fileName);
@@ -427,7 +427,7 @@ namespace kwo170n
 				// Content comes from a file
 				//
                 if (! new RMM(fileName).i()) {
-					throw new RjR(Rdd.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'n', 88));
+					throw new CodedException(Rdd.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'n', 88));
 				}
 
 				base.L(fileName);
@@ -459,7 +459,7 @@ namespace kwo170n
 			if (Fwa.K<string, string>(composedPath, "/", 'Ȋ', 585)) 
 			{
 				if (Fwa.K<string, string>(composedPath, "/feed/", 'Č', 335) == false) {
-					throw new RjR(e, "Invalid property name");
+					throw new CodedException(e, "Invalid property name");
 				}
 				composedPath = Rjk.BI(composedPath, aR.h<string>("/feed/", 'Ʋ', 'Ǘ'));
 			} 
@@ -476,7 +476,7 @@ namespace kwo170n
                 os.jY(S());
                 os.bF();
             } catch (IOException) {
-                throw new RjR(304, RvB.J<string, string, string>("Can't write to file \"", s, "\".", 'Ƶ', 387));
+                throw new CodedException(304, RvB.J<string, string, string>("Can't write to file \"", s, "\".", 'Ƶ', 387));
             }
 		}
 
@@ -559,7 +559,7 @@ namespace kwo170n
 				try {
 					gll.XX("/feed");
 				} catch (Exception) {
-					throw new RjR("Invalid feed: feed element not found.");
+					throw new CodedException("Invalid feed: feed element not found.");
 				}
 				state.R.v(gll.ica);
 

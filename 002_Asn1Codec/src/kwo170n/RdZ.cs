@@ -130,7 +130,7 @@ namespace kwo170n
 			{
 				ON();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -356,7 +356,7 @@ namespace kwo170n
 		{
 			if (value < 0 || value >= 4)
 			{
-				throw new RjR(222, "Invalid value for EventType.");
+				throw new CodedException(222, "Invalid value for EventType.");
 			}
 			// Every event-field setter empties savedCalendar, so the next Put or export rebuilds
 			// the text from the fields. Without this, an edit would be lost behind the stale
@@ -701,7 +701,7 @@ namespace kwo170n
 			ResetEvent();
 			if (reportFilter == null || aR.h<string>(reportFilter.i(), 'ˍ', 'ʨ') == 0)
 			{
-				throw new RjR(s, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
+				throw new CodedException(s, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
 			}
 			Q(url, "REPORT", BuildFreeBusyQuery());
 			calendarData = Rjk.Hu(EI());
@@ -761,7 +761,7 @@ namespace kwo170n
 				int num = savedCalendar.IndexOf(begin);
 				if (num == -1)
 				{
-					throw new RjR(s, "Unable to export this calendar. Missing BEGIN:VCALENDAR.");
+					throw new CodedException(s, "Unable to export this calendar. Missing BEGIN:VCALENDAR.");
 				}
 				// Example: "BEGIN:VCALENDAR\r\nVERSION:2.0..." becomes
 				// "BEGIN:VCALENDAR\r\nMETHOD:REQUEST\r\nVERSION:2.0...". The method line goes
@@ -958,7 +958,7 @@ namespace kwo170n
 					// range is expressed inside the calendar-data element.
 					if (!reportFilter.v())
 					{
-						throw new RjR(s, "The ReturnCalendarData field must be true when filtering by Recurrence dates.");
+						throw new CodedException(s, "The ReturnCalendarData field must be true when filtering by Recurrence dates.");
 					}
 					g(fpd, text2, "calendar-data");
 					WriteTimeRange(fpd, text2, state.M ? "expand" : "limit-recurrence-set", recurStart, recurEnd);
@@ -1200,7 +1200,7 @@ namespace kwo170n
 				component = "VTODO";
 				break;
 			case 3:
-				throw new RjR(222, "You cannot Put VFREEBUSY events.");
+				throw new CodedException(222, "You cannot Put VFREEBUSY events.");
 			}
 			O(builder, "BEGIN", component);
 			O(builder, "UID", this.Ou());
@@ -1325,7 +1325,7 @@ namespace kwo170n
 			rYQ.XX("/");
 			if (rYQ.pw().IndexOf("multistatus") == -1)
 			{
-				throw new RjR(Rdd.V, "Unrecognized response.");
+				throw new CodedException(Rdd.V, "Unrecognized response.");
 			}
 			int num = rYQ.pX();
 			for (int i = 0; i < num; i++)

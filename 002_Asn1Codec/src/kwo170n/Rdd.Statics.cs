@@ -101,7 +101,7 @@ namespace kwo170n
             if (enable)
             {
                 if (IsMono() && !Win32())
-                    throw new RjR(Rdd.NotSupported, "The 'UsePlatformSecurityAPI' functionality is unavailable in current platform.");
+                    throw new CodedException(Rdd.NotSupported, "The 'UsePlatformSecurityAPI' functionality is unavailable in current platform.");
             }
 
             useManaged = enable;

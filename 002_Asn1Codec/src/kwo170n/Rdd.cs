@@ -7,8 +7,8 @@ namespace kwo170n
 
 		public bool featureFlag = false;
 		protected internal Rjn charset = new Rjn(false);
-		protected internal RjR syncException  = null;
-        protected internal RjR lastException = null;
+		protected internal CodedException syncException  = null;
+        protected internal CodedException lastException = null;
         protected internal bool disposed = false;
 		protected internal object objSync = null;
         protected internal bool platformApi = false;
@@ -93,7 +93,7 @@ namespace kwo170n
         public void SetSyncObject(object objSync)
         {
             if (objSync == null)
-                throw new RjR(NullReference, "Synchronization object cannot be null.");
+                throw new CodedException(NullReference, "Synchronization object cannot be null.");
 
             this.objSync = objSync;
         }
@@ -140,12 +140,12 @@ namespace kwo170n
 					syncException = null;
 				else if (syncException == null)
 				{
-					syncException = e is RjR ? (RjR)e : new RjR(e);
+					syncException = e is CodedException ? (CodedException)e : new CodedException(e);
 				}
 			}
 		}
 
-		protected internal RjR GetException()
+		protected internal CodedException GetException()
 		{
 			return syncException;
 		}
@@ -180,7 +180,7 @@ namespace kwo170n
 			}
 		}
 
-		public void SetLast(RjR e)
+		public void SetLast(CodedException e)
 		{
 			lastException = e;
 		}
@@ -231,7 +231,7 @@ namespace kwo170n
 
 				SetTransCharset(propertyToken.yx());
 			}
-			else throw new RjR(NullReference, 
+			else throw new CodedException(NullReference, 
                                "Unknown config property name \"" +
                                propertyToken.L() + "\".");
 
@@ -244,7 +244,7 @@ namespace kwo170n
 			return GetProperty(propertyToken);
 		}
 
-		public void RaiseError(RjR e)
+		public void RaiseError(CodedException e)
 		{
 			if (e != null)
 				HandleException(e.T(), e.B());

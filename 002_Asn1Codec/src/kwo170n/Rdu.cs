@@ -38,7 +38,7 @@ namespace kwo170n
             {
                 bp();
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
             UE(0);
@@ -388,7 +388,7 @@ namespace kwo170n
                     result.Fz(" " + ns.ToString());
                 }
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
             return result.B();
@@ -408,7 +408,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= state.U.v())
             {
-                throw new RjR(202, "Invalid DAVPropertyIndex.");
+                throw new CodedException(202, "Invalid DAVPropertyIndex.");
             }
             if (state.U.i(index) == null)
             {
@@ -468,7 +468,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= FC())
             {
-                throw new RjR(202, "Invalid DAVResourceIndex.");
+                throw new CodedException(202, "Invalid DAVResourceIndex.");
             }
             if (resources.i(index) == null)
             {
@@ -607,7 +607,7 @@ namespace kwo170n
                 }
             }
             // Throws 472 when no property with that name was returned.
-            throw new RjR(472, "No such property: " + name + ".");
+            throw new CodedException(472, "No such property: " + name + ".");
         }
 
         public override void bp()
@@ -723,12 +723,12 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new RjR(476, "Server did not return a locktokens value.");
+                    throw new CodedException(476, "Server did not return a locktokens value.");
                 }
             }
             else
             {
-                throw new RjR(t, "Unknown server response: " + Ks() + ".");
+                throw new CodedException(t, "Unknown server response: " + Ks() + ".");
             }
         }
 
@@ -771,7 +771,7 @@ namespace kwo170n
             // error 471 rather than as success. DELETE, COPY and MOVE do the same.
             if (br(Ks()).Equals("207"))
             {
-                throw new RjR(471, "Server error: " + Ks());
+                throw new CodedException(471, "Server error: " + Ks());
             }
         }
 
@@ -851,7 +851,7 @@ namespace kwo170n
             }
             if (br(Ks()).Equals("207"))
             {
-                throw new RjR(471, "Server error: " + Ks());
+                throw new CodedException(471, "Server error: " + Ks());
             }
         }
 
@@ -934,7 +934,7 @@ namespace kwo170n
             }
             if (br(Ks()).Equals("207"))
             {
-                throw new RjR(471, "Server error: " + Ks());
+                throw new CodedException(471, "Server error: " + Ks());
             }
         }
 
@@ -1072,7 +1072,7 @@ namespace kwo170n
             }
             if (!hasOperations)
             {
-                throw new RjR(c, "PatchProperties cannot be performed when no property operations are specified.");
+                throw new CodedException(c, "PatchProperties cannot be performed when no property operations are specified.");
             }
             body.Fz("</" + prefix + "propertyupdate>");
             return body.B();
@@ -1160,13 +1160,13 @@ namespace kwo170n
                         string text = Rjk.Hu(data);
                         state.i.hU(text);
                     }
-                    catch (RjR error)
+                    catch (CodedException error)
                     {
                         B(error);
                     }
                 }
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }

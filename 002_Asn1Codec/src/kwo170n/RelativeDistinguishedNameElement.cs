@@ -24,7 +24,7 @@ namespace kwo170n
             {
                 if (!(K.r(e) is AttributeTypeAndValueElement))
                 {
-                    throw new RjR(222, "Type validation error in RDNSequence.");
+                    throw new CodedException(222, "Type validation error in RDNSequence.");
                 }
                 ((AttributeTypeAndValueElement)K.r(e)).GF(c);
             }

@@ -155,7 +155,7 @@ namespace kwo170n
             {
                 bp();
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -187,7 +187,7 @@ namespace kwo170n
                 {
                     this.generateRSS();
                 }
-                catch (RjR e)
+                catch (CodedException e)
                 {
                     m_state.F = Rjk.HP(e.B());
                 }
@@ -220,7 +220,7 @@ namespace kwo170n
             if (((pVal < 0) 
                         || (pVal > 3)))
             {
-                throw new RjR(230, "Invalid RSS version.");
+                throw new CodedException(230, "Invalid RSS version.");
             }
             m_nRssVersion = pVal;
             m_state.s = true;
@@ -243,7 +243,7 @@ namespace kwo170n
             if (((Index < 0)
                         || (Index >= m_arrNamespaces.v())))
             {
-                throw new RjR(R, "Invalid array index.");
+                throw new CodedException(R, "Invalid array index.");
             }
             if ((m_arrNamespaces.i(Index) == null))
             {
@@ -285,7 +285,7 @@ namespace kwo170n
             if (((Index < 0)
                         || (Index >= m_state.y.v())))
             {
-                throw new RjR(R, "Invalid array index.");
+                throw new CodedException(R, "Invalid array index.");
             }
         }
         
@@ -304,7 +304,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(202, "Invalid value for ValueFormat.");
+                throw new CodedException(202, "Invalid value for ValueFormat.");
             }
         }
         
@@ -418,14 +418,14 @@ namespace kwo170n
             Rwk oNode = m_obj.w(arrNames[1]);
             if ((oNode == null))
             {
-                throw new RjR(233, RvB.J<string, string, string>("Invalid property name (", sAccessPath, ").", '˟', 745));
+                throw new CodedException(233, RvB.J<string, string, string>("Invalid property name (", sAccessPath, ").", '˟', 745));
             }
             if ((aR.h<string>(arrNames[2], '̫', '͎') > 0))
             {
                 string o = oNode.T(arrNames[2]);
                 if ((o == null))
                 {
-                    throw new RjR(233, "Invalid attribute name (" + sAccessPath + ").");
+                    throw new CodedException(233, "Invalid attribute name (" + sAccessPath + ").");
                 }
                 return o;
             }
@@ -447,7 +447,7 @@ namespace kwo170n
             Rwk oNode = trS.w(arrNames[1]);
             if ((oNode == null))
             {
-                throw new RjR(233, RvB.J<string, string, string>("Invalid property name (", sAccessPath, ").", 'Ϳ', 841));
+                throw new CodedException(233, RvB.J<string, string, string>("Invalid property name (", sAccessPath, ").", 'Ϳ', 841));
             }
             if ((aR.h<string>(arrNames[2], '˾', 'ʛ') > 0))
             {
@@ -478,7 +478,7 @@ namespace kwo170n
             this.B(sAtom);
             if ((gli && Rjk.Be(KR(), "application/atom+xml")))
             {
-                throw new RjR(230, "Cannot parse Atom data.");
+                throw new CodedException(230, "Cannot parse Atom data.");
             }
             this.parseRSS();
         }
@@ -499,7 +499,7 @@ namespace kwo170n
                         || ((this.f() > 0) 
                         && (nIndex >= this.f()))))
             {
-                throw new RjR(202, "Index must be between 0 and ItemCount.");
+                throw new CodedException(202, "Index must be between 0 and ItemCount.");
             }
             m_state.y.Yo(new RwE(sTitle, sLink, sDescription), nIndex);
             m_state.s = true;
@@ -600,7 +600,7 @@ namespace kwo170n
             }
             catch (IOException)
             {
-                throw new RjR(305, RvB.J<string, string, string>("Can't read file \"", sFileName, "\".", '͖', 864));
+                throw new CodedException(305, RvB.J<string, string, string>("Can't read file \"", sFileName, "\".", '͖', 864));
             }
             finally
             {
@@ -629,7 +629,7 @@ namespace kwo170n
             }
             catch (IOException)
             {
-                throw new RjR(304, RvB.J<string, string, string>("Can't write to file \"", sFileName, "\".", 'ȁ', 567));
+                throw new CodedException(304, RvB.J<string, string, string>("Can't write to file \"", sFileName, "\".", 'ȁ', 567));
             }
             finally
             {
@@ -654,7 +654,7 @@ namespace kwo170n
             }
             if ((Fwa.K<string, string>(RLO.T<string>(sName, 290, 'ą'), "item", 'ʭ', 750) == false))
             {
-                throw new RjR(233, RvB.J<string, string, string>("Invalid property name (", sName, ").", 'ʲ', 644));
+                throw new CodedException(233, RvB.J<string, string, string>("Invalid property name (", sName, ").", 'ʲ', 644));
             }
             int nIndex;
             nIndex = -1;
@@ -662,7 +662,7 @@ namespace kwo170n
             {
                 if ((RBg.m<string>(sName, 4, 'ǿ', 'ǳ') != '['))
                 {
-                    throw new RjR(233, RvB.J<string, string, string>("Invalid property name (", sName, ").", '*', 28));
+                    throw new CodedException(233, RvB.J<string, string, string>("Invalid property name (", sName, ").", '*', 28));
                 }
                 nIndex = EZn.y<string, string>(sName, "]", 4, 517, 630);
             }
@@ -673,7 +673,7 @@ namespace kwo170n
             }
             else
             {
-                throw new RjR(R, "Invalid array index.");
+                throw new CodedException(R, "Invalid array index.");
             }
             return ((Rwk)(m_state.y.i(nIndex)));
         }

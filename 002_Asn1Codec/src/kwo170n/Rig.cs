@@ -329,7 +329,7 @@ namespace kwo170n
             // Only one trace may run at a time, and a second call throws F.
             if (IsBusy())
             {
-                throw new RjR(F, "Busy performing current action.");
+                throw new CodedException(F, "Busy performing current action.");
             }
 
             base.S();
@@ -386,7 +386,7 @@ namespace kwo170n
                             v(packet, 0, packet.Length);
                             break;
                         }
-                        catch (RjR ex)
+                        catch (CodedException ex)
                         {
                             if (ex.T() != 135 && ex.T() != 201)
                             {

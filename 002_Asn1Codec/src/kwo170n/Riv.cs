@@ -156,7 +156,7 @@ namespace kwo170n
                         m_Credentials.o(m_State.d, m_IsClient, base.X, m_CredentialOption, m_State.O, m_State.m, m_State.f, contextHandle);
                         m_State.c.nU(DescribeEnabledProtocols(m_State.d));
                     } catch (EMp ex) {
-                        throw new RjR(ex, 273, ex.Message);
+                        throw new CodedException(ex, 273, ex.Message);
                     }
                 }
                 if (m_IsClient) {
@@ -166,7 +166,7 @@ namespace kwo170n
                 // Any bytes already buffered count as ready for the caller.
                 m_State.t = m_BytesReceived;
             } catch (Exception ex) {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
 
@@ -305,7 +305,7 @@ namespace kwo170n
                         try {
                             length = EMM.i(m_State.l, m_State.r, m_State.w, chunk, m_State.h);
                         } catch (EMp ex) {
-                            throw new RjR(ex, 283, ex.Message);
+                            throw new CodedException(ex, 283, ex.Message);
                         }
                         m_State.J.lp(m_State.l, 0, length, 1, chunk);
                         if (kind == 2) {
@@ -418,7 +418,7 @@ namespace kwo170n
             if (status < 0) {
                 string message = string.Format("Error during handshake: {0}", EMY.u(status));
                 m_State.b = false;
-                CompleteHandshake(new RjR(276, message));
+                CompleteHandshake(new CodedException(276, message));
                 Abort();
                 return false;
             }
@@ -441,13 +441,13 @@ namespace kwo170n
                         if (result != 0) {
                             string message = "Can't find " + party + " certificate. Error " + result.ToString("X8");
                             m_State.c.nU(message);
-                            ReportError(new RjR(280, message));
+                            ReportError(new CodedException(280, message));
                         } else {
                             result = VerifyCertificate(certContext, isServer ? "" : m_State.i, (uint)(isServer ? 1 : 2), ref statusText, ref subject, ref issuer, ref chainPem);
                             if (result != 0) {
                                 string message = "Error verifying " + party + " certificate: " + result.ToString("X8");
                                 m_State.c.nU(message);
-                                ReportError(new RjR(280, message));
+                                ReportError(new CodedException(280, message));
                             }
                         }
                         // The array lets the listener overturn the verdict. A failed check can be
@@ -535,7 +535,7 @@ namespace kwo170n
                 if (!m_State.g) {
                     Abort();
                 }
-                throw new RjR(284, "Error decrypting data: " + EMY.u(status));
+                throw new CodedException(284, "Error decrypting data: " + EMY.u(status));
             }
             // Moves the decrypted data to the front and advances m_State.t and m_BytesReceived to
             // match.
@@ -559,13 +559,13 @@ namespace kwo170n
                     chainContext = EMO.P(certContext, m_ChainFlags);
                 } catch (EMp ex) {
                     result = 274;
-                    Fail(new RjR(ex));
+                    Fail(new CodedException(ex));
                     return result;
                 }
                 ECg policyStatus = default(ECg);
                 if (!EMM.Q(serverName, chainContext, authType, m_State.n, ref policyStatus)) {
                     result = 275;
-                    Fail(new RjR(275, "Cannot verify certificate chain: " + EMY.B()));
+                    Fail(new CodedException(275, "Cannot verify certificate chain: " + EMY.B()));
                     return result;
                 }
                 result = (int)policyStatus.F;
@@ -674,11 +674,11 @@ namespace kwo170n
         }
 
         private void ReportError(Exception error) {
-            RjR failure;
-            if (error is RjR) {
-                failure = (RjR)error;
+            CodedException failure;
+            if (error is CodedException) {
+                failure = (CodedException)error;
             } else {
-                failure = new RjR(error);
+                failure = new CodedException(error);
             }
             if (m_State.J != null) {
                 m_State.J.jM(failure);
@@ -758,7 +758,7 @@ namespace kwo170n
             EiB outBuffer = default(EiB);
             int status = EMM.T(ref outBuffer, m_Credentials.T(), m_State.h, ContextRequestFlags, !m_IsClient, fatal, (uint)alert);
             if (status < 0) {
-                throw new RjR(string.Format("Error during build alert message: {0}", EMY.u(status)));
+                throw new CodedException(string.Format("Error during build alert message: {0}", EMY.u(status)));
             }
             if (EMM.f(outBuffer) != IntPtr.Zero && outBuffer.e != 0) {
                 try {
@@ -898,12 +898,12 @@ namespace kwo170n
         /// Reports the handshake result to the listener and the stream. A null error means success.
         /// </summary>
         private void CompleteHandshake(Exception error) {
-            RjR failure = null;
+            CodedException failure = null;
             if (error != null) {
-                if (error is RjR) {
-                    failure = (RjR)error;
+                if (error is CodedException) {
+                    failure = (CodedException)error;
                 } else {
-                    failure = new RjR(error);
+                    failure = new CodedException(error);
                 }
                 dl(failure);
             }

@@ -20,7 +20,7 @@ namespace kwo170n
 		private int stringProcessingOptions = 0;
 		/// <summary>
 		/// When the owner is not an RQT, events stays null and every forwarding method below does
-		/// nothing. An RjR thrown by the bp reset is caught, so construction always completes.
+		/// nothing. An CodedException thrown by the bp reset is caught, so construction always completes.
 		/// </summary>
 		public RjB(object owner, object settings): base(owner, settings)
 		{
@@ -38,7 +38,7 @@ namespace kwo170n
 			{
 				this.bp();
 			}
-			catch (RjR exception)
+			catch (CodedException exception)
 			{
 				error = exception;
 			}
@@ -170,7 +170,7 @@ namespace kwo170n
 			this.Fetch(url, 5);
 		}
 		/// <summary>
-		/// An RjR from setting the method is held in pending rather than thrown, so the body that
+		/// An CodedException from setting the method is held in pending rather than thrown, so the body that
 		/// did arrive is still parsed. A parse error is thrown only when nothing is pending.
 		/// Otherwise the earlier pending error is thrown at the end and wins over the parse error.
 		/// </summary>
@@ -183,10 +183,10 @@ namespace kwo170n
 			{
 				this.bq(method);
 			}
-			catch (RjR exception)
+			catch (CodedException exception)
 			{
 				error = exception;
-				pending = error as RjR;
+				pending = error as CodedException;
 			}
 			bool flag;
 			try
@@ -212,7 +212,7 @@ namespace kwo170n
 					}
 				}
 			}
-			catch (RjR exception)
+			catch (CodedException exception)
 			{
 				error = exception;
 				flag = !(pending == null);
@@ -221,10 +221,10 @@ namespace kwo170n
 					throw error;
 				}
 			}
-			flag = pending as RjR == null;
+			flag = pending as CodedException == null;
 			if (!flag)
 			{
-				throw pending as RjR;
+				throw pending as CodedException;
 			}
 		}
 		/// <summary>
@@ -237,7 +237,7 @@ namespace kwo170n
 			this.K.Fx();
 			this.K.O(this.stringProcessingOptions <= 1 ? 0 : 1);
 			this.K.DD(Rjk.Hi(this.EI()));
-			// A non-empty o is applied after parsing. When Xy accepts it, the parse ends with RjR
+			// A non-empty o is applied after parsing. When Xy accepts it, the parse ends with CodedException
 			// code 0 carrying the parser's UE text.
 			bool flag = aR.h<string>(this.o, '̤', '́') <= 0;
 			if (!flag)
@@ -246,7 +246,7 @@ namespace kwo170n
 				if (!flag)
 				{
 					this.K.XX(this.o);
-					throw new RjR(0, this.K.UE());
+					throw new CodedException(0, this.K.UE());
 				}
 			}
 		}
@@ -267,7 +267,7 @@ namespace kwo170n
 				if (!flag)
 				{
 					this.jsonParser.yP(this.o);
-					throw new RjR(0, this.jsonParser.iE());
+					throw new CodedException(0, this.jsonParser.iE());
 				}
 			}
 		}
@@ -314,7 +314,7 @@ namespace kwo170n
 			return result;
 		}
 		/// <summary>
-		/// Accepts 0 to 3 inclusive and rejects anything else with RjR code 202. The stored value
+		/// Accepts 0 to 3 inclusive and rejects anything else with CodedException code 202. The stored value
 		/// takes effect at the next parse, not on data already parsed.
 		/// </summary>
 		public void r(int value)
@@ -322,7 +322,7 @@ namespace kwo170n
 			bool valid = value >= 0 && !(value > 3);
 			if (!valid)
 			{
-				throw new RjR(202, "StringProcessingOptions may be set to 0, 1, 2, or 3.");
+				throw new CodedException(202, "StringProcessingOptions may be set to 0, 1, 2, or 3.");
 			}
 			this.stringProcessingOptions = value;
 		}

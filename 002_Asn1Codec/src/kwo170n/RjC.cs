@@ -27,12 +27,12 @@ internal sealed class RjC : Rjj
 
 	private void Initialize()
 	{
-		// A RjR thrown by FP during setup is ignored, so construction and bp never fail on it.
+		// A CodedException thrown by FP during setup is ignored, so construction and bp never fail on it.
 		try
 		{
 			FP(514);
 		}
-		catch (RjR)
+		catch (CodedException)
 		{
 		}
 	}

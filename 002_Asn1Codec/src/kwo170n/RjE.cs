@@ -7,7 +7,7 @@ namespace kwo170n {
 /// </summary>
 internal sealed class RjE : RdS {
   /// <summary>
-  /// Error codes carried in RjR: 800 for a missing root, 801 for a missing required field.
+  /// Error codes carried in CodedException: 800 for a missing root, 801 for a missing required field.
   /// </summary>
   public const int x = 800;
   public const int y = 801;
@@ -61,7 +61,7 @@ internal sealed class RjE : RdS {
     reader.XX("/");
 
     if (!IsElement("opml")) {
-      throw new RjR(800, "Missing OPML root element.");
+      throw new CodedException(800, "Missing OPML root element.");
     }
 
     if (reader.Xy("head")) {
@@ -157,7 +157,7 @@ internal sealed class RjE : RdS {
     }
 
     if (required) {
-      throw new RjR(y, RvB.J<string, string, string>("Missing required field \"", name, "\".", 'ͤ', 850));
+      throw new CodedException(y, RvB.J<string, string, string>("Missing required field \"", name, "\".", 'ͤ', 850));
     }
 
     return "";

@@ -18,7 +18,7 @@ namespace kwo170n
 				this.events = (RQj) owner;
 			}
 			// The same setup runs on construction and on every bp reset, so a reset restores FP to
-			// 512. An RjR from FP is swallowed in both cases.
+			// 512. An CodedException from FP is swallowed in both cases.
 			this.Initialize();
 		}
 		public override void bp()
@@ -31,7 +31,7 @@ namespace kwo170n
 			{
 				this.FP(RjO.R);
 			}
-			catch (RjR exception)
+			catch (CodedException exception)
 			{
 				object error = exception;
 			}

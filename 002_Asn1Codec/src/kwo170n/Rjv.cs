@@ -120,7 +120,7 @@ public Rjv(object owner, object context)
         // Set default receive port.
         FP(hni);
     }
-    catch (RjR)
+    catch (CodedException)
     {
     }
 
@@ -356,7 +356,7 @@ private void SendCommand(string command)
     // as error t with the server text.
     if (!b.StartsWith("+"))
     {
-        throw new RjR(t, "POP protocol error. " + b + ".");
+        throw new CodedException(t, "POP protocol error. " + b + ".");
     }
 }
 
@@ -488,7 +488,7 @@ private void RunAction(int action)
             // Check if object is busy executing an action.
             if (vQ != B)
             {
-                throw new RjR(U, "Busy performing current action.");
+                throw new CodedException(U, "Busy performing current action.");
             }
 
             O();
@@ -679,7 +679,7 @@ private void RunAction(int action)
                         {
                             this.O(0);
                         }
-                        catch (RjR e)
+                        catch (CodedException e)
                         {
                             dl(e);
                             B(e);
@@ -771,7 +771,7 @@ private void RunAction(int action)
                                 // Disconnect.
                                 v(false, true);
                             }
-                            catch (RjR)
+                            catch (CodedException)
                             {
                             }
                         }
@@ -888,7 +888,7 @@ private string ApopDigest()
     // Check for timestamp.
     if (apopTimestamp == null)
     {
-        throw new RjR(w, "APOP timestamp not found.");
+        throw new CodedException(w, "APOP timestamp not found.");
     }
 
     // Generate response.
@@ -940,7 +940,7 @@ internal void L(int index)
     // never gets null.
     if (index < 0 || index >= state.k.v())
     {
-        throw new RjR(202, "Invalid MessageRecipientIndex.");
+        throw new CodedException(202, "Invalid MessageRecipientIndex.");
     }
 
     // Check if blank.
@@ -1054,7 +1054,7 @@ public string aP()
             }
             catch (Exception e)
             {
-                B(new RjR(e));
+                B(new CodedException(e));
                 return "";
             }
         }
@@ -1082,7 +1082,7 @@ public long am()
     }
     catch (Exception e)
     {
-        B(new RjR(e));
+        B(new CodedException(e));
     }
 
     long result = mailboxSize;
@@ -1137,7 +1137,7 @@ public int aJ()
             }
             catch (Exception er)
             {
-                B(new RjR(er));
+                B(new CodedException(er));
             }
         }
 
@@ -1213,7 +1213,7 @@ public string @as()
             {
                 result = messageText.H();
             }
-            catch (RjR)
+            catch (CodedException)
             {
                 result = messageText.f();
             }
@@ -1321,7 +1321,7 @@ public override void YY(int code, string description)
     }
     else
     {
-        B(new RjR(hng, "Error communicating with server."));
+        B(new CodedException(hng, "Error communicating with server."));
     }
 }
 
@@ -1334,7 +1334,7 @@ public override void YU(int code, string description)
     }
     else
     {
-        B(new RjR(hng, "Error communicating with server."));
+        B(new CodedException(hng, "Error communicating with server."));
     }
 }
 
@@ -1349,7 +1349,7 @@ private void EndHeaders()
             {
                 this.O(0);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 dl(e);
                 B(e);
@@ -1390,7 +1390,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
                 {
                     u(theContent, endOfLine ? Rdd.U : Rdd.gfr);
                 }
-                catch (RjR e)
+                catch (CodedException e)
                 {
                     dl(e);
                     B(e);
@@ -1472,7 +1472,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
                                 RYY.i(state.k, msgElement.v(), 1);
                             }
                         }
-                        catch (RjR e)
+                        catch (CodedException e)
                         {
                             dl(e);
                             B(e);
@@ -1551,7 +1551,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
             {
                 u(theContent, endOfLine ? Rdd.U : Rdd.gfr);
             }
-            catch (RjR e)
+            catch (CodedException e)
             {
                 dl(e);
                 B(e);

@@ -100,7 +100,7 @@ namespace kwo170n
          // Join.
          if (uHlen > (Math.Pow(2, 32) - 1) * outputLen) {
 
-            throw new RjR(200, "derived key too long");
+            throw new CodedException(200, "derived key too long");
          }
 
          // A null secret or salt is treated as empty rather than rejected.

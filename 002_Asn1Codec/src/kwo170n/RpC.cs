@@ -148,7 +148,7 @@ namespace kwo170n
                 // Only one request may run at a time; the busy check and claim happen under the
                 // same lock.
                 if (pendingAction != 0)
-                    throw new RjR(1000, "Control is busy performing current action.");
+                    throw new CodedException(1000, "Control is busy performing current action.");
                 this.L();
                 pendingAction = action;
             }
@@ -242,7 +242,7 @@ namespace kwo170n
         public void v(int protocol)
         {
             if (protocol < 0 || protocol > 1)
-                throw new RjR(202, "Invalid Protocol.");
+                throw new CodedException(202, "Invalid Protocol.");
             hgh = protocol;
             // Switching protocol also resets the port to that protocol's standard one, overriding
             // any custom port.
@@ -269,7 +269,7 @@ namespace kwo170n
             {
                 this.P(false);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
             int secondsOffset;
@@ -312,8 +312,8 @@ namespace kwo170n
             {
                 // A failed clock update is reported as an error, but the times are still stored so
                 // the waiting request completes.
-                string message = "Could not set system time: " + RjR.P(e);
-                dl(new RjR(Rdd.V, message));
+                string message = "Could not set system time: " + CodedException.P(e);
+                dl(new CodedException(Rdd.V, message));
             }
 
             utcTime = utc.ToString("MM/dd/yyyy HH:mm:ss", culture);

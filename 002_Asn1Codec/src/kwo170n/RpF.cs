@@ -31,7 +31,7 @@ internal sealed class RpF : Rdp, RHZ
                             // still be created.
                             bp();
                         }
-                        catch (RjR)
+                        catch (CodedException)
                         {
                         }
 		}
@@ -235,7 +235,7 @@ internal sealed class RpF : Rdp, RHZ
 				}
 				catch (System.IO.IOException)
 				{
-                                    throw new RjR(305, RvB.J<string, string, string>("Can't read file \"", filePath, "\".", 'Ɔ', 432));
+                                    throw new CodedException(305, RvB.J<string, string, string>("Can't read file \"", filePath, "\".", 'Ɔ', 432));
 				}
 			}
 			finally 
@@ -387,7 +387,7 @@ internal sealed class RpF : Rdp, RHZ
                             // it passes if "json" occurs anywhere in the reported content type, so
                             // a type like "application/json; charset=utf-8" is accepted.
                             if (MelmeTro.OdataOps.DeleteTable.t<string, string>(KR(), "json", 433, 507) < 0) {
-                                throw new RjR(10232, RvB.J<string, string, string>("Server returned unexpected content type \"", KR(), "\".", '*', 28) as string);
+                                throw new CodedException(10232, RvB.J<string, string, string>("Server returned unexpected content type \"", KR(), "\".", '*', 28) as string);
                             }
 			}
             Parse(gfz.K(EI()), true);
@@ -415,7 +415,7 @@ internal sealed class RpF : Rdp, RHZ
 			if (aR.h<string>(options.F, 'ȸ', 'ɝ') > 0 && parser.ys(options.F))
 			{
 				parser.yP(options.F);
-                                throw new RjR(0, parser.iE());
+                                throw new CodedException(0, parser.iE());
 			}
         }
 

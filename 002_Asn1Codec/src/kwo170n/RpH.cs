@@ -190,7 +190,7 @@ namespace kwo170n
             {
                 FP(DefaultPort);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
             de(60);
@@ -615,13 +615,13 @@ namespace kwo170n
                 {
                     SendRequest(10);
                 }
-                catch (RjR ex)
+                catch (CodedException ex)
                 {
                     // Error 336 during the StartTLS send is reported with a StartTLS-specific
                     // message; any other error is rethrown unchanged.
                     if (ex.T() == 336)
                     {
-                        throw new RjR(336, "Explicit SSL Failed. Protocol Error.");
+                        throw new CodedException(336, "Explicit SSL Failed. Protocol Error.");
                     }
                     throw;
                 }
@@ -631,7 +631,7 @@ namespace kwo170n
                 {
                     if (!mI())
                     {
-                        throw new RjR(336, "Explicit SSL Failed. Protocol Error.");
+                        throw new CodedException(336, "Explicit SSL Failed. Protocol Error.");
                     }
                     tK();
                 }
@@ -668,7 +668,7 @@ namespace kwo170n
             {
                 if (currentAction != 0)
                 {
-                    throw new RjR(334, "Busy performing current action.");
+                    throw new CodedException(334, "Busy performing current action.");
                 }
                 O();
                 if (((RdS)this).j == 0L)
@@ -784,7 +784,7 @@ namespace kwo170n
                                 {
                                     v(false, true);
                                 }
-                                catch (RjR)
+                                catch (CodedException)
                                 {
                                 }
                             }
@@ -1074,7 +1074,7 @@ namespace kwo170n
                 {
                     if (!mI())
                     {
-                        throw new RjR(336, "Protocol error.");
+                        throw new CodedException(336, "Protocol error.");
                     }
                     tK();
                 }
@@ -1354,7 +1354,7 @@ namespace kwo170n
                 {
                     firstValue = values.u(0);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
                 if (maxAttributes == -1 || ldapState.g.v() < maxAttributes)
@@ -1386,7 +1386,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= ldapState.g.v())
             {
-                throw new RjR(202, "Invalid LDAPAttributeIndex.");
+                throw new CodedException(202, "Invalid LDAPAttributeIndex.");
             }
         }
 
@@ -1421,7 +1421,7 @@ namespace kwo170n
         {
             if (index < 0 || index >= references.v())
             {
-                throw new RjR(202, "Invalid LDAPReferenceIndex.");
+                throw new CodedException(202, "Invalid LDAPReferenceIndex.");
             }
             // Reference slots are created on demand so indexed access never returns null.
             if (references.i(index) == null)
@@ -1783,7 +1783,7 @@ namespace kwo170n
                     {
                         value = (RdF)control.O(position);
                     }
-                    catch (RjR)
+                    catch (CodedException)
                     {
                     }
                     // A leading boolean is the criticality flag; when present, the value is the
@@ -1794,13 +1794,13 @@ namespace kwo170n
                         {
                             value = (RdF)control.O(++position);
                         }
-                        catch (RjR)
+                        catch (CodedException)
                         {
                         }
                     }
                     valueBytes = value != null ? control.u(position) : Rdd.gfr;
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                     return;
                 }
@@ -1821,7 +1821,7 @@ namespace kwo170n
                     responseControlOids.u(oid);
                     responseControlValues.u(valueBytes);
                 }
-                catch (RjR)
+                catch (CodedException)
                 {
                 }
             }
@@ -1848,7 +1848,7 @@ namespace kwo170n
                     }
                 }
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -2044,7 +2044,7 @@ namespace kwo170n
                             {
                                 extendedOid = response.u(3);
                             }
-                            catch (RjR)
+                            catch (CodedException)
                             {
                                 extendedOid = Rdd.gfr;
                             }
@@ -2052,7 +2052,7 @@ namespace kwo170n
                             {
                                 ldapState.w = response.u(4);
                             }
-                            catch (RjR)
+                            catch (CodedException)
                             {
                                 ldapState.w = Rdd.gfr;
                             }
@@ -2062,11 +2062,11 @@ namespace kwo170n
                             {
                                 if (!(extendedOid.Length == 0 || RYa.r(extendedOid, StartTlsOid)))
                                 {
-                                    dl(new RjR(336, "Protocol error."));
+                                    dl(new CodedException(336, "Protocol error."));
                                 }
                                 else if (pv != 0)
                                 {
-                                    dl(new RjR(336, RHa.K<object, object, object>("Cannot establish secure connection. Server error code [", pv, "]", 'Ͳ', 802)));
+                                    dl(new CodedException(336, RHa.K<object, object, object>("Cannot establish secure connection. Server error code [", pv, "]", 'Ͳ', 802)));
                                 }
                                 else
                                 {
@@ -2089,7 +2089,7 @@ namespace kwo170n
                             pv = 336;
                             gjv = RHa.K<object, object, object>("unknown response type: ", response.J(), ".", 'µ', 229);
                             AppendLog(gjv, null, log);
-                            dl(new RjR(336, FLZ.B<string, string>("LDAP protocol error. ", gjv, 'Ǎ', 477)));
+                            dl(new CodedException(336, FLZ.B<string, string>("LDAP protocol error. ", gjv, 'Ǎ', 477)));
                             B(gga);
                             break;
                     }
@@ -2105,7 +2105,7 @@ namespace kwo170n
                             {
                                 Dc((RdF)message.O(2));
                             }
-                            catch (RjR)
+                            catch (CodedException)
                             {
                             }
                             break;
@@ -2117,7 +2117,7 @@ namespace kwo170n
                             {
                                 Dc((RdF)message.O(2));
                             }
-                            catch (RjR)
+                            catch (CodedException)
                             {
                             }
                             if (pageCookie.Length > 0)
@@ -2161,7 +2161,7 @@ namespace kwo170n
                     a(1, log.i(), FormatHexDump(message.o));
                 }
             }
-            catch (RjR ex)
+            catch (CodedException ex)
             {
                 B(ex);
             }

@@ -67,7 +67,7 @@ namespace kwo170n
 			bool invalid = operation < 0 || operation > 2;
 			if (invalid)
 			{
-				throw new RjR(202, "Invalid ModOp value.");
+				throw new CodedException(202, "Invalid ModOp value.");
 			}
 			this.fields.y = operation;
 		}

@@ -243,7 +243,7 @@ namespace kwo170n
 			}
 			catch (IOException e)
 			{
-				throw new RjR((Exception) e);
+				throw new CodedException((Exception) e);
 			}
 			return (System.String) result;
 		}
@@ -263,7 +263,7 @@ namespace kwo170n
 			}
 			catch (IOException e)
 			{
-				throw new RjR((Exception) e);
+				throw new CodedException((Exception) e);
 			}
 			return (System.Byte[]) result;
 		}
@@ -301,7 +301,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
-				throw new RjR(305, "Could not read file.");
+				throw new CodedException(305, "Could not read file.");
 			}
 			bool atBoundary = (count == - 2);
 			return atBoundary;

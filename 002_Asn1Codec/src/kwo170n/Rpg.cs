@@ -289,7 +289,7 @@ namespace kwo170n
             else
                 return root.a();
             // Reached only when a DOM is being built but no node exists yet.
-            throw new RjR(Rpg.x, "Invalid XPath.");
+            throw new CodedException(Rpg.x, "Invalid XPath.");
         }
 
         public Rdj iJ()
@@ -343,7 +343,7 @@ namespace kwo170n
                 return ;
 
             if (!this.L(xpath, attrNodes))
-                throw new RjR(Rpg.x, "Invalid XPath.");
+                throw new CodedException(Rpg.x, "Invalid XPath.");
         }
 
         public bool yn(string xpath)
@@ -366,7 +366,7 @@ namespace kwo170n
                 return false;
 
             if (hdl == null)
-                throw new RjR(Rpg.hcx, "DOM tree unavailable (set BuildDOM to true and reparse).");
+                throw new CodedException(Rpg.hcx, "DOM tree unavailable (set BuildDOM to true and reparse).");
 
             RpR nodeEl = this.E(xpath, withAttributes);
             if (nodeEl != null)
@@ -593,7 +593,7 @@ namespace kwo170n
                                         tQ = StateEnd;
                                     }
                                     else
-                                        throw new RjR(Rpg.M, "Invalid JSON markup.");
+                                        throw new CodedException(Rpg.M, "Invalid JSON markup.");
                                 }
                                 break;
                         }
@@ -627,7 +627,7 @@ namespace kwo170n
                                 break;
 
                             default:
-                                throw new RjR(Rpg.M, "Invalid JSON markup.");
+                                throw new CodedException(Rpg.M, "Invalid JSON markup.");
                         }
 
                         break;
@@ -703,7 +703,7 @@ namespace kwo170n
                             tQ = StateElement;
                         }
                         else
-                            throw new RjR(Rpg.M, "Invalid JSON markup.");
+                            throw new CodedException(Rpg.M, "Invalid JSON markup.");
 
                         break;
                     }
@@ -730,7 +730,7 @@ namespace kwo170n
 
                             case '}':
                                 if (state.m.i() != StateObject)
-                                    throw new RjR(Rpg.M, "Invalid JSON markup.");
+                                    throw new CodedException(Rpg.M, "Invalid JSON markup.");
 
                                 // With a DOM being built, a close right after '{' or ',' leaves an
                                 // empty child node that was opened for a member which never came,
@@ -763,7 +763,7 @@ namespace kwo170n
 
                             case ']':
                                 if (state.m.i() != StateArray)
-                                    throw new RjR(Rpg.M, "Invalid JSON markup.");
+                                    throw new CodedException(Rpg.M, "Invalid JSON markup.");
                                 // A ']' directly after '[' means the array had no elements, so the
                                 // element node opened for it is discarded.
                                 if (lastChar == '[') {
@@ -797,7 +797,7 @@ namespace kwo170n
                                 break;
 
                             default:
-                                throw new RjR(Rpg.M, "Invalid JSON markup.");
+                                throw new CodedException(Rpg.M, "Invalid JSON markup.");
                         }
 
                         break;
@@ -917,7 +917,7 @@ namespace kwo170n
                             --state.W;
                         }
                         else
-                            throw new RjR(Rpg.M, "Invalid JSON markup.");
+                            throw new CodedException(Rpg.M, "Invalid JSON markup.");
                         break;
                     }
 
@@ -931,7 +931,7 @@ namespace kwo170n
                             else if (Rjk.Be(literal, "null"))
                                 valueType = Rpg.V;
                             else
-                                throw new RjR(Rpg.M, "Invalid JSON markup.");
+                                throw new CodedException(Rpg.M, "Invalid JSON markup.");
                             FlushToken(Rpg.tc);
                             if (state.i && !buildDom && Fkj.Q(root.L(), ArrayOpen, 598, 620)) {
                                 if (markDeleted)
@@ -945,7 +945,7 @@ namespace kwo170n
                             state.r = state.W;
                         }
                         else if (state.W - state.r - 1 >= 5)
-                            throw new RjR(Rpg.M, "Invalid JSON markup.");
+                            throw new CodedException(Rpg.M, "Invalid JSON markup.");
                         break;
                     }
 
@@ -954,7 +954,7 @@ namespace kwo170n
                         if (inParenthesis && c == ')')
                             inParenthesis = false;
                         else if (!(lenient || charForMatcher == CharWhitespace))
-                            throw new RjR(Rpg.M, "Invalid JSON markup.");
+                            throw new CodedException(Rpg.M, "Invalid JSON markup.");
                         break;
                     }
             }

@@ -48,13 +48,13 @@ namespace kwo170n
             // The reader must exist before WB runs, because WB resets it through state.F.i().
             this.state.F = new Rpg(this, base.A);
             gfz.P("UTF-8");
-            // An RjR thrown during the initial reset is swallowed so construction always
+            // An CodedException thrown during the initial reset is swallowed so construction always
             // completes.
             try
             {
                 WB();
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -161,7 +161,7 @@ namespace kwo170n
         {
             if (!Rjk.ca(value))
             {
-                throw new RjR(Rdd.r, "Not yet implemented.");
+                throw new CodedException(Rdd.r, "Not yet implemented.");
             }
         }
 
@@ -209,7 +209,7 @@ namespace kwo170n
         {
             if (!Rjk.ca(value))
             {
-                throw new RjR(Rdd.r, "Not yet implemented.");
+                throw new CodedException(Rdd.r, "Not yet implemented.");
             }
         }
 
@@ -300,7 +300,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(305, "Can't read file \"" + this.state.cfw + "\": " + RjR.P(ex));
+                    throw new CodedException(305, "Can't read file \"" + this.state.cfw + "\": " + CodedException.P(ex));
                 }
                 finally
                 {
@@ -321,7 +321,7 @@ namespace kwo170n
                 }
             }
             // When a path is set in E after parsing and the reader finds it, the reader is moved
-            // there and an RjR with code 0 is thrown carrying the reader's result from iE.
+            // there and an CodedException with code 0 is thrown carrying the reader's result from iE.
             if (aR.h<string>(this.E, 'ˎ', 'ʫ') <= 0)
             {
             }
@@ -330,7 +330,7 @@ namespace kwo170n
                 if (this.state.F.ys(this.E))
                 {
                     this.state.F.yP(this.E);
-                    throw new RjR(0, this.state.F.iE());
+                    throw new CodedException(0, this.state.F.iE());
                 }
                 else
                 {
@@ -346,7 +346,7 @@ namespace kwo170n
         {
             if (this.state.K.C() != 4)
             {
-                throw new RjR(10232, "Invalid Action: Flush operation is not permitted in the current state.");
+                throw new CodedException(10232, "Invalid Action: Flush operation is not permitted in the current state.");
             }
             else
             {
@@ -363,14 +363,14 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(304, RjR.P(ex));
+                    throw new CodedException(304, CodedException.P(ex));
                 }
             }
         }
 
         public void ti()
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         /// <summary>
@@ -475,17 +475,17 @@ namespace kwo170n
 
         public void ff(String value)
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         public void ta()
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         public void fw(String value)
         {
-            throw new RjR(Rdd.r, "Not yet implemented.");
+            throw new CodedException(Rdd.r, "Not yet implemented.");
         }
 
         /// <summary>
@@ -899,7 +899,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        throw new RjR(10232, "Bool values must be either \'true\' or \'false\'.");
+                        throw new CodedException(10232, "Bool values must be either \'true\' or \'false\'.");
                     }
                     break;
                 }
@@ -975,7 +975,7 @@ namespace kwo170n
                     {
                         if (tokenType == 1 || tokenType == 3 || tokenType == 4)
                         {
-                            throw new RjR(10232, "Invalid Action: EndObject, EndArray and Property operations are not permitted in the current state.");
+                            throw new CodedException(10232, "Invalid Action: EndObject, EndArray and Property operations are not permitted in the current state.");
                         }
                         break;
                     }
@@ -983,7 +983,7 @@ namespace kwo170n
                     {
                         if (tokenType != 4 && tokenType != 1)
                         {
-                            throw new RjR(10232, "Invalid Action: Only properties may be written in the current state.");
+                            throw new CodedException(10232, "Invalid Action: Only properties may be written in the current state.");
                         }
                         else
                         {
@@ -994,7 +994,7 @@ namespace kwo170n
                     {
                         if (tokenType == 1 || tokenType == 3 || tokenType == 4)
                         {
-                            throw new RjR(10232, "Invalid Action: EndObject, EndArray and Property operations are not allowed in the current state.");
+                            throw new CodedException(10232, "Invalid Action: EndObject, EndArray and Property operations are not allowed in the current state.");
                         }
                         break;
                     }
@@ -1002,13 +1002,13 @@ namespace kwo170n
                     {
                         if (tokenType == 1 || tokenType == 4)
                         {
-                            throw new RjR(10232, "Invalid Action: EndObject and Property operations are not allowed in the current state.");
+                            throw new CodedException(10232, "Invalid Action: EndObject and Property operations are not allowed in the current state.");
                         }
                         break;
                     }
                 case 4:
                     {
-                        throw new RjR(10232, "Invalid Action: Data cannot be written in the current state.");
+                        throw new CodedException(10232, "Invalid Action: Data cannot be written in the current state.");
 
                     }
             }
@@ -1046,7 +1046,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(305, "Cannot write file \"" + this.state.X + "\": " + RjR.P(ex));
+                    throw new CodedException(305, "Cannot write file \"" + this.state.X + "\": " + CodedException.P(ex));
                 }
             }
 
@@ -1070,7 +1070,7 @@ namespace kwo170n
                 }
                 catch (IOException ex)
                 {
-                    throw new RjR(305, "Cannot write file \"" + this.state.X + "\": " + RjR.P(ex));
+                    throw new CodedException(305, "Cannot write file \"" + this.state.X + "\": " + CodedException.P(ex));
                 }
             }
         }

@@ -82,7 +82,7 @@ namespace kwo170n
 				}
 				// Running off the buffer with depth still above zero means the parens never
 				// balanced.
-				throw new RjR(335, "Error in filter.");
+				throw new CodedException(335, "Error in filter.");
 			}
 			return result;
 		}
@@ -215,7 +215,7 @@ namespace kwo170n
 						}
 						// A star after an ordering or approx operator is not allowed.
 						default:
-							throw new RjR(335, "Error in filter.");
+							throw new CodedException(335, "Error in filter.");
 						}
 						buffer = new RiQ();
 					}
@@ -282,8 +282,8 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				string message = FLZ.B<string, string>("Error in filter: ", RjR.P(ex), 'b', 114);
-				throw new RjR(335, message);
+				string message = FLZ.B<string, string>("Error in filter: ", CodedException.P(ex), 'b', 114);
+				throw new CodedException(335, message);
 			}
 		}
 		/// <summary>
@@ -298,7 +298,7 @@ namespace kwo170n
 				if (first != OpenParen)
 				{
 					// A filter must start with '(', with no whitespace before it.
-					throw new RjR(335, "Error in filter.");
+					throw new CodedException(335, "Error in filter.");
 				}
 				this.state.b = new RdF();
 				byte operatorChar = this.state.cpp[this.position];
@@ -333,8 +333,8 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				string message = FLZ.B<string, string>("Error in filter: ", RjR.P(ex), 'ʖ', 646);
-				throw new RjR(335, message);
+				string message = FLZ.B<string, string>("Error in filter: ", CodedException.P(ex), 'ʖ', 646);
+				throw new CodedException(335, message);
 			}
 		}
 		/// <summary>

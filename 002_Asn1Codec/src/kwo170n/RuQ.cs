@@ -260,7 +260,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException)
 			{
-				throw new RjR(108, "Key size is not valid for this algorithm.");
+				throw new CodedException(108, "Key size is not valid for this algorithm.");
 			}
 		}
 
@@ -272,7 +272,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException)
 			{
-				throw new RjR(108, "Key size is not valid for this algorithm.");
+				throw new CodedException(108, "Key size is not valid for this algorithm.");
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(101, EYR.T<Exception>(ex, 586, 'Ȫ'));
+				throw new CodedException(101, EYR.T<Exception>(ex, 586, 'Ȫ'));
 			}
 		}
 
@@ -789,19 +789,19 @@ namespace kwo170n
 					}
 					else
 					{
-						throw new RjR(101, "Unsupported algorithm");
+						throw new CodedException(101, "Unsupported algorithm");
 					}
 					break;
 				case 10:
 					iom = EZd.yU("Rijndael");
 					break;
 				default:
-					throw new RjR(101, "Unsupported algorithm");
+					throw new CodedException(101, "Unsupported algorithm");
 				}
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(101, EYR.T<Exception>(ex, 621, 'ȍ'));
+				throw new CodedException(101, EYR.T<Exception>(ex, 621, 'ȍ'));
 			}
 		}
 
@@ -813,7 +813,7 @@ namespace kwo170n
 				{
 					if (Z() > 2048 && (Q() == 0 || Q() == 3 || Q() == 4))
 					{
-						throw new RjR(119, "Invalid PaddingMode.");
+						throw new CodedException(119, "Invalid PaddingMode.");
 					}
 				}
 				He(base.Hi);
@@ -829,7 +829,7 @@ namespace kwo170n
 			inputLength = bytesProcessed = 0L;
 			if (outputStream == null && settings.Y.O() > 0 && !settings.V && Fnp.E(settings.Y.i()))
 			{
-				throw new RjR(111, "OutputFile already exists and Overwrite is False.");
+				throw new CodedException(111, "OutputFile already exists and Overwrite is False.");
 			}
 			closeOutputStream = false;
 			settings.x = false;
@@ -846,7 +846,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ȏ', 543));
+						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȏ', 543));
 					}
 				}
 				else
@@ -884,7 +884,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new RjR(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), '¯', 191));
+						throw new CodedException(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '¯', 191));
 					}
 				}
 				else
@@ -919,7 +919,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
-				throw new RjR(304, "Error writing data.");
+				throw new CodedException(304, "Error writing data.");
 			}
 		}
 
@@ -1003,11 +1003,11 @@ namespace kwo170n
 				}
 				if (gcm && encrypt && ioo.X(ion.w(), ion.O()) && lastKey.X(settings.K.w(), settings.K.O()))
 				{
-					throw new RjR(129, "Cannot reuse IV for AES GCM encryption.");
+					throw new CodedException(129, "Cannot reuse IV for AES GCM encryption.");
 				}
 				if (settings.K.O() <= 0)
 				{
-					throw new RjR(102, "No Key specified.");
+					throw new CodedException(102, "No Key specified.");
 				}
 				Fkg.l<SymmetricAlgorithm>(iom, settings.K.w(), 'Ë', 229);
 				ioo.SN(ion);
@@ -1017,7 +1017,7 @@ namespace kwo170n
 					{
 						if (!encrypt)
 						{
-							throw new RjR(103, "IV must be specified.");
+							throw new CodedException(103, "IV must be specified.");
 						}
 						Fnp.g(ioo, ivSize);
 					}
@@ -1028,7 +1028,7 @@ namespace kwo170n
 					{
 						if (!((Euj)iom).L(ioo.w()))
 						{
-							throw new RjR(123, "Specified IV is not a valid size for this algorithm.");
+							throw new CodedException(123, "Specified IV is not a valid size for this algorithm.");
 						}
 					}
 					else
@@ -1042,7 +1042,7 @@ namespace kwo170n
 					{
 						if (!Fnp.a(settings.g.i()))
 						{
-							throw new RjR(127, "AdditionalAuthData must be hex encoded.");
+							throw new CodedException(127, "AdditionalAuthData must be hex encoded.");
 						}
 						additionalAuthData.D();
 						Fnp.T(settings.g.i(), additionalAuthData);
@@ -1065,12 +1065,12 @@ namespace kwo170n
 							}
 							catch (CryptographicException ex)
 							{
-								throw new RjR(125, RjR.P(ex));
+								throw new CodedException(125, CodedException.P(ex));
 							}
 						}
 						else if (!includeAuthTag)
 						{
-							throw new RjR(126, "AuthTag must be specified.");
+							throw new CodedException(126, "AuthTag must be specified.");
 						}
 					}
 					if (authTagLength > 0)
@@ -1081,7 +1081,7 @@ namespace kwo170n
 						}
 						catch (CryptographicException ex)
 						{
-							throw new RjR(125, RjR.P(ex));
+							throw new CodedException(125, CodedException.P(ex));
 						}
 					}
 				}
@@ -1123,7 +1123,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 
@@ -1208,7 +1208,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(0, RjR.P(ex));
+					throw new CodedException(0, CodedException.P(ex));
 				}
 				pendingBuffer.nv(processLength);
 			}
@@ -1219,7 +1219,7 @@ namespace kwo170n
 				{
 					if (processLength < tagLength)
 					{
-						throw new RjR(128, "No AuthTag found!");
+						throw new CodedException(128, "No AuthTag found!");
 					}
 					processLength -= tagLength;
 					((EuY)cryptoTransform).Gc(pendingBuffer.vQ(processLength));
@@ -1231,12 +1231,12 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					int code = RjR.u(ex);
+					int code = CodedException.u(ex);
 					if (code == 2001)
 					{
-						throw new RjR(128, "Invalid cipher text.");
+						throw new CodedException(128, "Invalid cipher text.");
 					}
-					throw new RjR(code, RjR.P(ex));
+					throw new CodedException(code, CodedException.P(ex));
 				}
 				ResetState();
 				if (aead && encrypt)
@@ -1293,7 +1293,7 @@ namespace kwo170n
 					while (read > 0);
 					if (read <= 0 && !encrypt && base.Hn != 3 && base.Ha != 6)
 					{
-						throw new RjR(112, "Input cannot be empty.");
+						throw new CodedException(112, "Input cannot be empty.");
 					}
 					byte[] finalBlock = Transform(encrypt, Rdd.gfr, 0, true);
 					if (useHex && encrypt)
@@ -1309,7 +1309,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new RjR(104, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ɇ', 599));
+					throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɇ', 599));
 				}
 			}
 			finally
@@ -1376,7 +1376,7 @@ namespace kwo170n
 			case 6:
 				return;
 			default:
-				throw new RjR(101, "Invalid CipherMode.");
+				throw new CodedException(101, "Invalid CipherMode.");
 			}
 			EZd.a(iom, cipherMode);
 		}
@@ -1389,7 +1389,7 @@ namespace kwo170n
 			bool isHmac = name.So("hmac") == 0 && (name.So("ripemd160") >= 0 || name.So("sha1") >= 0 || name.So("md5") >= 0 || name.So("sha224") >= 0 || name.So("sha256") >= 0 || name.So("sha384") >= 0 || name.So("sha512") >= 0);
 			if (!isHmac && !name.Sc("sha1") && !name.Sc("md5") && !name.Sc("md2"))
 			{
-				throw new RjR(101, "Invalid KeyPasswordAlgorithm.");
+				throw new CodedException(101, "Invalid KeyPasswordAlgorithm.");
 			}
 		}
 
@@ -1447,7 +1447,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException)
 			{
-				throw new RjR(107, "Block size is not valid for this algorithm.");
+				throw new CodedException(107, "Block size is not valid for this algorithm.");
 			}
 			int ivSize = GetIVLength(blockSize);
 			ion.SI(ivSize);

@@ -233,7 +233,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
         public void Wi()
@@ -280,7 +280,7 @@ namespace kwo170n
             bool hasCertificate = certificate != null;
             if (keys.o.a() && !hasCertificate)
             {
-                throw new RjR(102, "No Key specified.");
+                throw new CodedException(102, "No Key specified.");
             }
             System.Security.Cryptography.DSAParameters parameters = default(System.Security.Cryptography.DSAParameters);
             if (hasCertificate && keys.o.a())
@@ -297,7 +297,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             keySize = signer.L();
         }
@@ -306,7 +306,7 @@ namespace kwo170n
             bool hasCertificate = keys.h != null;
             if (keys.W.a() && !hasCertificate)
             {
-                throw new RjR(102, "No SignerKey specified.");
+                throw new CodedException(102, "No SignerKey specified.");
             }
             System.Security.Cryptography.DSAParameters parameters = default(System.Security.Cryptography.DSAParameters);
             if (hasCertificate && keys.W.a())
@@ -323,7 +323,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             keySize = signer.L();
         }
@@ -345,7 +345,7 @@ namespace kwo170n
             }
             else if (hashValue.O() <= 0)
             {
-                throw new RjR(113, "Input data or HashValue must be specified.");
+                throw new CodedException(113, "Input data or HashValue must be specified.");
             }
         }
         /// <summary>
@@ -363,7 +363,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             byte[] subprime = key.X();
             int length = subprime.Length;
@@ -379,7 +379,7 @@ namespace kwo170n
                 message.m("Incorrect hash size for DSA.  Requires a ");
                 message.T(length * 8);
                 message.S(" bit or larger hash.");
-                throw new RjR(106, message.i());
+                throw new CodedException(106, message.i());
             }
             // Truncates hash to its first length bytes so the signer sees a hash of exactly the
             // subprime size.
@@ -402,7 +402,7 @@ namespace kwo170n
             }
             catch (System.Exception)
             {
-                throw new RjR(121, "The specified certificate is not suitable for this operation.");
+                throw new CodedException(121, "The specified certificate is not suitable for this operation.");
             }
         }
         /// <summary>
@@ -425,7 +425,7 @@ namespace kwo170n
                     }
                     catch (System.IO.FileNotFoundException ex)
                     {
-                        throw new RjR(305, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ȏ', 543));
+                        throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȏ', 543));
                     }
                 }
                 else
@@ -462,7 +462,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException)
             {
-                throw new RjR(304, "Error writing data.");
+                throw new CodedException(304, "Error writing data.");
             }
         }
         private void HashInput(Fpd hash)
@@ -494,11 +494,11 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new RjR(104, FLZ.B<string, string>("An I/O exception has occurred: ", RjR.P(ex), 'ɍ', 605));
+                    throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɍ', 605));
                 }
                 catch (System.Security.Cryptography.CryptographicException ex)
                 {
-                    throw new RjR(106, RjR.P(ex));
+                    throw new CodedException(106, CodedException.P(ex));
                 }
             }
             finally
@@ -541,7 +541,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
         }
         private bool Verify()
@@ -555,7 +555,7 @@ namespace kwo170n
             // missing signature.
             if (signature.O() <= 0)
             {
-                throw new RjR(124, "HashSignature must be specified.");
+                throw new CodedException(124, "HashSignature must be specified.");
             }
             if (encoded)
             {
@@ -574,7 +574,7 @@ namespace kwo170n
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(ex);
+                throw new CodedException(ex);
             }
             return valid;
         }

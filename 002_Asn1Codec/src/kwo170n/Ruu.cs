@@ -32,13 +32,13 @@ namespace kwo170n
 			int result;
 			try
 			{
-				// A CryptographicException is rethrown as RjR, so callers see a single exception
+				// A CryptographicException is rethrown as CodedException, so callers see a single exception
 				// type from this wrapper.
 				result = EZd.yx(this.algorithm);
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			return result;
 		}
@@ -56,7 +56,7 @@ namespace kwo170n
 			}
 			catch (CryptographicException ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 

@@ -68,7 +68,7 @@ namespace kwo170n
         /// <summary>
         /// Restores defaults: recursion on, query type 1, answer list selected, UDP mode
         /// (connectionMode 1) and logging off. It builds a fresh TCP connection and handler and
-        /// empties all three record lists. An RjR from K is ignored so that construction always
+        /// empties all three record lists. An CodedException from K is ignored so that construction always
         /// completes.
         /// </summary>
         private void Reset()
@@ -102,7 +102,7 @@ namespace kwo170n
             {
                 this.K(true);
             }
-            catch (RjR)
+            catch (CodedException)
             {
             }
         }
@@ -152,7 +152,7 @@ namespace kwo170n
             Rdj records = this.E();
             if ((index < 0) || (index >= records.v()))
             {
-                throw new RjR(d, "Invalid record index (out of range).");
+                throw new CodedException(d, "Invalid record index (out of range).");
             }
             return (String)Rjk.Hi(((Rvu)records.i(index)).C(field));
         }
@@ -214,7 +214,7 @@ namespace kwo170n
         {
             if ((value < 0) || (value > 3))
             {
-                throw new RjR(gsv, "Invalid record source.");
+                throw new CodedException(gsv, "Invalid record source.");
             }
             base.a = value;
         }
@@ -284,7 +284,7 @@ namespace kwo170n
                 {
                     if (base.g == 100)
                     {
-                        throw new RjR(q, "Invalid QueryType.");
+                        throw new CodedException(q, "Invalid QueryType.");
                     }
                     try
                     {
@@ -317,7 +317,7 @@ namespace kwo170n
                 }
                 if (aR.h<string>(this.B(), 'Ǩ', 'ƍ') == 0)
                 {
-                    throw new RjR(gsw, "Could not determine DNS Server address. Please supply in DNSServer property.");
+                    throw new CodedException(gsw, "Could not determine DNS Server address. Please supply in DNSServer property.");
                 }
                 this.OpenConnection();
                 int questionType = base.g;
@@ -521,7 +521,7 @@ namespace kwo170n
             }
             if (result.Length == 0)
             {
-                throw new RjR(gsx, "Could not parse address <" + address + ">.");
+                throw new CodedException(gsx, "Could not parse address <" + address + ">.");
             }
             return result;
         }
@@ -684,7 +684,7 @@ namespace kwo170n
                     {
                         this.StopConnection();
                     }
-                    catch (RjR)
+                    catch (CodedException)
                     {
                     }
                 }
@@ -698,7 +698,7 @@ namespace kwo170n
                     {
                         this.RunQuery(this.state.r);
                     }
-                    catch (RjR ex)
+                    catch (CodedException ex)
                     {
                         this.dl(ex);
                     }

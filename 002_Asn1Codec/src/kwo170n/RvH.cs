@@ -17,7 +17,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 			this.w = RvL.YG(this.o, key);
 		}

@@ -397,7 +397,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new RjR(Rdd.V, FLZ.B<string, string>("Could not set TimetoLive: ", RjR.P(exception), 'ˮ', 766));
+        throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set TimetoLive: ", CodedException.P(exception), 'ˮ', 766));
       }
     }
 
@@ -429,7 +429,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new RjR(Rdd.V, FLZ.B<string, string>("Could not set QOSFlags: ", RjR.P(exception), 'ɷ', 615));
+        throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set QOSFlags: ", CodedException.P(exception), 'ɷ', 615));
       }
     }
 
@@ -457,7 +457,7 @@ namespace kwo170n
         if (ab)
         {
           if (this.L())
-            throw new RjR(104, "Control is already Active.");
+            throw new CodedException(104, "Control is already Active.");
           this.sn();
         }
         else if (this.L())
@@ -597,7 +597,7 @@ namespace kwo170n
           ++index;
         }
       }
-      throw new RjR(118, "Could not find a valid IPv6 link local address.");
+      throw new CodedException(118, "Could not find a valid IPv6 link local address.");
     }
 
     protected virtual bool v()
@@ -617,9 +617,9 @@ namespace kwo170n
       if (this.gsl != null)
         return;
       if (this.gsk == null)
-        throw new RjR(102, "The RemoteHost address is invalid.");
+        throw new CodedException(102, "The RemoteHost address is invalid.");
       if (base.g == 0)
-        throw new RjR(n, "RemotePort can't be zero. Please specify a valid service port number.");
+        throw new CodedException(n, "RemotePort can't be zero. Please specify a valid service port number.");
       this.gsl = (EndPoint) new IPEndPoint(this.gsk, base.g);
     }
 
@@ -710,7 +710,7 @@ namespace kwo170n
       catch (Exception ex)
       {
         this.so();
-        throw new RjR(ex);
+        throw new CodedException(ex);
       }
     }
 
@@ -744,7 +744,7 @@ namespace kwo170n
       try
       {
         if (this.state.V)
-          throw new RjR(117, "Cannot change the property while control is Active.");
+          throw new CodedException(117, "Cannot change the property while control is Active.");
         this.connectedMode = ab;
       }
       finally
@@ -766,7 +766,7 @@ namespace kwo170n
       try
       {
         if (this.state.V)
-          throw new RjR(112, "Cannot change the MaxPacketSize while control is Active.");
+          throw new CodedException(112, "Cannot change the MaxPacketSize while control is Active.");
         this.state.M = ab;
       }
       finally
@@ -790,9 +790,9 @@ namespace kwo170n
       try
       {
         if (!base.h)
-          throw new RjR(RvO.p, "Operation would block.");
+          throw new CodedException(RvO.p, "Operation would block.");
         if (!this.state.V)
-          throw new RjR(RvO.h, "Control must be Active for this operation.");
+          throw new CodedException(RvO.h, "Control must be Active for this operation.");
         try
         {
           base.h = false;
@@ -803,13 +803,13 @@ namespace kwo170n
         }
         catch (Exception ex)
         {
-          if (ex is SocketException && RjR.u(ex) == 10035)
+          if (ex is SocketException && CodedException.u(ex) == 10035)
           {
             ELg.y<object, WaitCallback>(this.state.j, this.gsh, 863, 842);
-            throw new RjR(RvO.p, "Operation would block.");
+            throw new CodedException(RvO.p, "Operation would block.");
           }
           base.h = true;
-          throw new RjR(ex);
+          throw new CodedException(ex);
         }
       }
       finally
@@ -876,7 +876,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new RjR(Rdd.V, FLZ.B<string, string>("Could not set DontRoute: ", RjR.P(ex), 'ͽ', 877));
+            throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set DontRoute: ", CodedException.P(ex), 'ͽ', 877));
           }
         }
         this.dontRoute = ab;
@@ -930,7 +930,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new RjR(Rdd.V, FLZ.B<string, string>("Could not set InBufferSize: ", RjR.P(ex), 'ə', 585));
+            throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set InBufferSize: ", CodedException.P(ex), 'ə', 585));
           }
         }
         this.inBufferSize = ab;
@@ -962,7 +962,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new RjR(Rdd.V, FLZ.B<string, string>("Could not set OutBufferSize: ", RjR.P(ex), 'ɛ', 587));
+            throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set OutBufferSize: ", CodedException.P(ex), 'ɛ', 587));
           }
         }
         this.ggs = ab;
@@ -986,7 +986,7 @@ namespace kwo170n
       try
       {
         if (this.state.V)
-          throw new RjR(q, "Cannot change the LocalHost while control is Active.");
+          throw new CodedException(q, "Cannot change the LocalHost while control is Active.");
         ++this.resolveId;
         this.gsi = (IPAddress) null;
         this.gsj = (EndPoint) null;
@@ -1000,7 +1000,7 @@ namespace kwo170n
         }
         else
         {
-          this.gga = (RjR) null;
+          this.gga = (CodedException) null;
           this.S();
           EpQ.o<AsyncCallback, string, object>(this.localHost, this.state.f, (object) this.resolveId, 994, 'ϯ');
           while (this.gsi == null && this.gga == null)
@@ -1039,7 +1039,7 @@ namespace kwo170n
         }
         catch (Exception ex)
         {
-          this.gga = new RjR(ex);
+          this.gga = new CodedException(ex);
         }
         RjF.S(this.A);
       }
@@ -1075,7 +1075,7 @@ namespace kwo170n
       try
       {
         if (this.state.V)
-          throw new RjR(106, "Cannot change the LocalPort at this time. A connection is in progress.");
+          throw new CodedException(106, "Cannot change the LocalPort at this time. A connection is in progress.");
         this.gsj = (EndPoint) null;
         this.ggr = ab;
       }
@@ -1111,7 +1111,7 @@ namespace kwo170n
       try
       {
         if (this.state.V && this.connectedMode)
-          throw new RjR(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
+          throw new CodedException(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
         ++this.resolveId;
         this.gsk = (IPAddress) null;
         this.gsl = (EndPoint) null;
@@ -1145,7 +1145,7 @@ namespace kwo170n
         }
         else
         {
-          this.gga = (RjR) null;
+          this.gga = (CodedException) null;
           System.Net.Dns.BeginGetHostEntry(this.remoteHost, this.state.c, (object) this.resolveId);
           while (this.gsk == null && this.gga == null)
             this.dI(100);
@@ -1183,12 +1183,12 @@ namespace kwo170n
               this.gsi = (IPAddress) null;
           }
           if (this.gsk == null)
-            throw new RjR(102, FLZ.B<string, string>(this.gry ? "IPv6 address" : "Address", " not found for specified host.", 'Ƚ', 557));
+            throw new CodedException(102, FLZ.B<string, string>(this.gry ? "IPv6 address" : "Address", " not found for specified host.", 'Ƚ', 557));
           this.remoteHost = this.gsk.ToString();
         }
         catch (Exception ex)
         {
-          this.gga = new RjR(ex);
+          this.gga = new CodedException(ex);
         }
         RjF.S(this.A);
       }
@@ -1217,7 +1217,7 @@ namespace kwo170n
       try
       {
         if (this.state.V && this.connectedMode)
-          throw new RjR(100, "Cannot change the RemotePort at this time. A connection is in progress.");
+          throw new CodedException(100, "Cannot change the RemotePort at this time. A connection is in progress.");
         this.gsl = (EndPoint) null;
         base.g = ab;
       }
@@ -1273,7 +1273,7 @@ namespace kwo170n
         }
         catch (Exception ex)
         {
-          RjR rjr = new RjR(ex);
+          CodedException rjr = new CodedException(ex);
           this.YI(rjr.T(), rjr.B());
         }
       }

@@ -24,7 +24,7 @@ namespace kwo170n
 			catch (Exception)
 			{
 				string message = "Error decoding key: password was incorrect.";
-				throw new RjR(280, message);
+				throw new CodedException(280, message);
 			}
 			e = RSu.g(curveName);
 			try
@@ -34,7 +34,7 @@ namespace kwo170n
 			catch (Exception)
 			{
 				string message2 = "Error decoding key: password was incorrect.";
-				throw new RjR(280, message2);
+				throw new CodedException(280, message2);
 			}
 			this.E(password);
 		}

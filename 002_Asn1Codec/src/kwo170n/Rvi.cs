@@ -94,7 +94,7 @@ namespace kwo170n
 				if(bytesRemaining <= 0) {
 					try {
 						myTransmission.bwp.v(false, false);
-					} catch (RjR) {}
+					} catch (CodedException) {}
 				}
 			}
 		}

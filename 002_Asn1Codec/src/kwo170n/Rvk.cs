@@ -20,7 +20,7 @@ namespace kwo170n
 			catch (Exception)
 			{
 				string message = "Error decoding key: password was incorrect.";
-				throw new RjR(280, message);
+				throw new CodedException(280, message);
 			}
 			byte[] element = reader.WL();
 			if ((reader.i() & 16) == 16)

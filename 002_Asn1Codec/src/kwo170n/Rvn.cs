@@ -17,12 +17,12 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(280, "Error decoding key: password was incorrect.");
+				throw new CodedException(280, "Error decoding key: password was incorrect.");
 			}
 			RdF algorithmReader = reader.WQ();
 			if (!Fkj.Q<string, string>("1.2.840.10045.2.1", algorithmReader.WS(), 13, 55))
 			{
-				throw new RjR(280, "Unknown EC public key format.");
+				throw new CodedException(280, "Unknown EC public key format.");
 			}
 			string curveName = null;
 			if ((algorithmReader.tv() & 16) == 16)

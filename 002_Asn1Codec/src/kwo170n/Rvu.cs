@@ -279,7 +279,7 @@ namespace kwo170n {
 		/// <param name="index">New index.  Must be valid.</param>
 		public void O(int index) {
 			if(index < 0 || index >= D()) {
-				throw new RjR(221, "Field index out of range.");
+				throw new CodedException(221, "Field index out of range.");
 			}
 			if(fieldIndex != index) {
 				fieldIndex = index;
@@ -337,7 +337,7 @@ namespace kwo170n {
 					return B(l);
 				}
 			}
-			throw new RjR(221, "No such field exists for this record type.");
+			throw new CodedException(221, "No such field exists for this record type.");
 		}
 
 		/// <summary>
@@ -624,7 +624,7 @@ namespace kwo170n {
 						ReadName(data, pos + suffixLength, buffer);
 						break;
 					default : 
-						throw new RjR(223, "Unknown record type (can't parse fields).");
+						throw new CodedException(223, "Unknown record type (can't parse fields).");
 				}
 			}
 			return state.k.D();
@@ -647,7 +647,7 @@ namespace kwo170n {
 		/// Throws the error for an invalid field index.
 		/// </summary>
 		private static void ThrowInvalidFieldIndex() {
-			throw new RjR(221, "Invalid field index for record type.");
+			throw new CodedException(221, "Invalid field index for record type.");
 		}
 		
 		/// <summary>

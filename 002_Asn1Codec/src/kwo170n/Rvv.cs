@@ -117,7 +117,7 @@ namespace kwo170n
 		/// </summary>
 		public object Clone()
 		{
-			throw new RjR(Rdd.r, "Clone is not supported by Connection.");
+			throw new CodedException(Rdd.r, "Clone is not supported by Connection.");
 		}
 
 		private RHY owner;

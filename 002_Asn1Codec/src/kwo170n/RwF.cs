@@ -98,7 +98,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new RjR(2801, "Error Encrypting data: " + RjR.P(ex));
+					throw new CodedException(2801, "Error Encrypting data: " + CodedException.P(ex));
 				}
 				position = 0;
 			}

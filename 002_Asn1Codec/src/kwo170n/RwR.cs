@@ -44,7 +44,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(2803, "Could not decode message.");
+				throw new CodedException(2803, "Could not decode message.");
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace kwo170n
 					}
 					catch (Exception ex)
 					{
-						throw new RjR(2801, "Unknown crypto error: " + RjR.P(ex));
+						throw new CodedException(2801, "Unknown crypto error: " + CodedException.P(ex));
 					}
 					System.Array.Copy(decoded, 0, this.state.S, 0, decoded.Length);
 					// The transform may return no output for this chunk, so the method reads again

@@ -72,7 +72,7 @@ namespace kwo170n
 			{
 				this.FP(DefaultPort);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 			this.Reset();
@@ -177,7 +177,7 @@ namespace kwo170n
 				}
 				if (failed)
 				{
-					throw new RjR(321, "SNPP protocol error. " + this.b + ".");
+					throw new CodedException(321, "SNPP protocol error. " + this.b + ".");
 				}
 			    this.bj();
 			}
@@ -187,7 +187,7 @@ namespace kwo170n
 		{
 			if (Operators.CompareString(this.state.f, "", false) == 0)
 			{
-				throw new RjR(B, "Please specify a pagerId.");
+				throw new CodedException(B, "Please specify a pagerId.");
 			}
 			this.v("PAGE " + this.state.f);
 			if (this.singleLine)
@@ -228,13 +228,13 @@ namespace kwo170n
 						this.v("CALL " + this.state.t);
 					}
 				}
-				catch (RjR ex)
+				catch (CodedException ex)
 				{
 					try
 					{
 						this.Disconnect();
 					}
-					catch (RjR)
+					catch (CodedException)
 					{
 					}
 					throw ex;
@@ -287,7 +287,7 @@ namespace kwo170n
 			{
 				if (this.gjw != 0)
 				{
-					throw new RjR(323, "Busy performing current action.");
+					throw new CodedException(323, "Busy performing current action.");
 				}
 				base.u();
 				this.gjw = actionCode;
@@ -337,7 +337,7 @@ namespace kwo170n
 								{
 									this.v(false, false);
 								}
-								catch (RjR)
+								catch (CodedException)
 								{
 								}
 							}
@@ -376,7 +376,7 @@ namespace kwo170n
 			{
 				this.Fk(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw ex;
 			}
@@ -452,7 +452,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((Rdd)this).B(new RjR(322, "Error communicating with server."));
+					((Rdd)this).B(new CodedException(322, "Error communicating with server."));
 				}
 			}
 		}
@@ -467,7 +467,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((Rdd)this).B(new RjR(322, "Error communicating with server."));
+					((Rdd)this).B(new CodedException(322, "Error communicating with server."));
 				}
 			}
 		}

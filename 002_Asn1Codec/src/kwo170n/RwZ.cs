@@ -133,7 +133,7 @@ namespace kwo170n
         private Rdj hzj;
         private Rdj hzk;
         private string hzl;
-        protected internal RjR A;
+        protected internal CodedException A;
         private Ewa G;
         private Fpa.T hzm;
         public bool S()
@@ -393,7 +393,7 @@ namespace kwo170n
             {
                 z = ao;
                 ft((System.Exception)z);
-                throw new RjR((System.Exception)z);
+                throw new CodedException((System.Exception)z);
             }
         }
         public void MV()
@@ -489,12 +489,12 @@ namespace kwo170n
 				if (!al)
 				{
 					ft(ac as System.Exception);
-					al = !((object)(ac as System.Exception) is RjR);
+					al = !((object)(ac as System.Exception) is CodedException);
 					if (!al)
 					{
-						throw (RjR)(object)(ac as System.Exception);
+						throw (CodedException)(object)(ac as System.Exception);
 					}
-					throw new RjR(ac as System.Exception);
+					throw new CodedException(ac as System.Exception);
 				}
 				al = hyw != 20 || hzm.a == null;
 				if (!al)
@@ -533,12 +533,12 @@ namespace kwo170n
 				{
 					ae = ao;
 					ft((System.Exception)(object)ae);
-					ah = !((object)(System.Exception)(object)ae is RjR);
+					ah = !((object)(System.Exception)(object)ae is CodedException);
 					if (!ah)
 					{
 						throw;
 					}
-					throw new RjR((System.Exception)(object)ae);
+					throw new CodedException((System.Exception)(object)ae);
 				}
 			}
 			finally
@@ -576,7 +576,7 @@ namespace kwo170n
 			bool ac = hzm.a == null;
 			if (!ac)
 			{
-				hzm.a.jM(new RjR(q, z));
+				hzm.a.jM(new CodedException(q, z));
 			}
 			ac = G == null;
 			if (!ac)
@@ -592,19 +592,19 @@ namespace kwo170n
 		private void ft(System.Exception q)
 		{
 			object z, ab;
-			bool ac = !((object)q is RjR);
+			bool ac = !((object)q is CodedException);
 			if (!ac)
 			{
-				z = (RjR)(object)q;
+				z = (CodedException)(object)q;
 			}
 			else
 			{
-				z = new RjR(q);
+				z = new CodedException(q);
 			}
 			ac = hzm.a == null;
 			if (!ac)
 			{
-				hzm.a.jM((RjR)z);
+				hzm.a.jM((CodedException)z);
 			}
 			ac = G == null;
 			if (!ac)
@@ -613,13 +613,13 @@ namespace kwo170n
 				ac = ab as Rdd == null;
 				if (!ac)
 				{
-					(ab as Rdd).YI(((RjR)z).T(), EYR.T<System.Exception>(q, 369, 'đ'));
+					(ab as Rdd).YI(((CodedException)z).T(), EYR.T<System.Exception>(q, 369, 'đ'));
 				}
 			}
 			ac = hyw == 10;
 			if (!ac)
 			{
-				fP(z as RjR);
+				fP(z as CodedException);
 			}
 		}
 		private void ff(string q)
@@ -654,7 +654,7 @@ namespace kwo170n
 			}
 			return af;
 		}
-		private void fP(RjR q)
+		private void fP(CodedException q)
 		{
 			RdS z;
 			bool ab = G == null;
@@ -784,7 +784,7 @@ namespace kwo170n
 		private void N(int q, string z)
 		{
 			NI(2, q);
-			throw new RjR(z);
+			throw new CodedException(z);
 		}
 		private void fh(Rvp q)
 		{
@@ -978,7 +978,7 @@ namespace kwo170n
 				af = q.m();
 				break;
 				default:
-				throw new RjR(Ega.K<object, object>("Invalid sizeBytes=", (object)z, '°', 'Ï'));
+				throw new CodedException(Ega.K<object, object>("Invalid sizeBytes=", (object)z, '°', 'Ï'));
 			}
 			goto L1;
 			L0: ;
@@ -1007,7 +1007,7 @@ namespace kwo170n
 				break;
 				default:
 				ae += ab;
-				throw new RjR(Ega.K<object, object>("Invalid intSize=", (object)ab, 'Ɓ', 'Ǿ'));
+				throw new CodedException(Ega.K<object, object>("Invalid intSize=", (object)ab, 'Ɓ', 'Ǿ'));
 			}
 			L1: ;
 			bool ao = ae < af;
@@ -1041,7 +1041,7 @@ namespace kwo170n
 				al = q.m();
 				break;
 				default:
-				throw new RjR(Ega.K<object, object>("Invalid sizeBytes=", (object)z, 'ǳ', 'ƌ'));
+				throw new CodedException(Ega.K<object, object>("Invalid sizeBytes=", (object)z, 'ǳ', 'ƌ'));
 			}
 			ah += z;
 			goto L1;
@@ -1069,7 +1069,7 @@ namespace kwo170n
 				ROQ.R<object, System.Collections.ArrayList>(ae, (object)am, 378, 281);
 				break;
 				default:
-				throw new RjR(Ega.K<object, object>("Invalid typeSize=", (object)ab, 'ϴ', '\u038B'));
+				throw new CodedException(Ega.K<object, object>("Invalid typeSize=", (object)ab, 'ϴ', '\u038B'));
 			}
 			ah += ab;
 			ao = 0;
@@ -1089,7 +1089,7 @@ namespace kwo170n
 				ao = q.m();
 				break;
 				default:
-				throw new RjR(Ega.K<object, object>("Invalid itemLenSize=", (object)ac, 'ʿ', 'ˀ'));
+				throw new CodedException(Ega.K<object, object>("Invalid itemLenSize=", (object)ac, 'ʿ', 'ˀ'));
 			}
 			ah += ac;
 			aq = q.uh(ao);
@@ -1301,7 +1301,7 @@ namespace kwo170n
 					}
 					else
 					{
-						throw new RjR(278, "SSL data packet with unknown Content Type");
+						throw new CodedException(278, "SSL data packet with unknown Content Type");
 					}
 					break;
 				}
@@ -1323,7 +1323,7 @@ namespace kwo170n
 				fc(q);
 				goto L0;
 			}
-			throw new RjR(278, "SSL 2.0 not supported");
+			throw new CodedException(278, "SSL 2.0 not supported");
 			L0: ;
 		}
 		private void w(byte q, Rvp z, int ab, int ac)
@@ -1387,7 +1387,7 @@ namespace kwo170n
 					if (!bi)
 					{
 						NI(2, 50);
-						throw new RjR(286, "AEAD encrypted packet is too short.");
+						throw new CodedException(286, "AEAD encrypted packet is too short.");
 					}
 					ao = hyv.hxp.v();
 					aq = hyv.hxp.m();
@@ -1401,7 +1401,7 @@ namespace kwo170n
 					if (!bi)
 					{
 						NI(2, 50);
-						throw new RjR(286, "AEAD encrypted packet is too short.");
+						throw new CodedException(286, "AEAD encrypted packet is too short.");
 					}
 					aq = hyv.hxp.m();
 					ar = q.uh(8);
@@ -1462,9 +1462,9 @@ namespace kwo170n
 				catch (System.Exception bj)
 				{
 					ba = bj;
-					Pa(RvB.J<string, string, string>("AEAD decrypt failed. (", RjR.P(ba as System.Exception), ")", '͑', 871));
+					Pa(RvB.J<string, string, string>("AEAD decrypt failed. (", CodedException.P(ba as System.Exception), ")", '͑', 871));
 					NI(2, 20);
-					throw new RjR(286, "AEAD decrypt failed.");
+					throw new CodedException(286, "AEAD decrypt failed.");
 				}
 			}
 			else
@@ -1484,7 +1484,7 @@ namespace kwo170n
 					if (!bi)
 					{
 						NI(2, 20);
-						throw new RjR(286, "Invalid padding found in encrypted packet");
+						throw new CodedException(286, "Invalid padding found in encrypted packet");
 					}
 					bi = !hyv.X();
 					if (!bi)
@@ -1509,7 +1509,7 @@ namespace kwo170n
 						if (!bi)
 						{
 							NI(2, 20);
-							throw new RjR(286, "Invalid padding found in encrypted packet");
+							throw new CodedException(286, "Invalid padding found in encrypted packet");
 						}
 						ay--;
 						L4: ;
@@ -1527,7 +1527,7 @@ namespace kwo170n
 				if (!bi)
 				{
 					NI(2, 20);
-					throw new RjR(286, "Invalid MAC found in encrypted packet");
+					throw new CodedException(286, "Invalid MAC found in encrypted packet");
 				}
 				ay++;
 				L6: ;
@@ -1596,7 +1596,7 @@ namespace kwo170n
 					al = !hzm.j;
 					if (!al)
 					{
-						throw new RjR(276, "Unrecognized SSL packet data received.");
+						throw new CodedException(276, "Unrecognized SSL packet data received.");
 					}
 					ae = q.P(0) & 32767;
 					al = ab >= ae + 2;
@@ -1730,7 +1730,7 @@ namespace kwo170n
 					{
 						NI(1, 0);
 					}
-					catch (RjR al)
+					catch (CodedException al)
 					{
 						ae = al;
 					}
@@ -1742,7 +1742,7 @@ namespace kwo170n
 				af = !(z == 2);
 				if (!af)
 				{
-					ft(new RjR(286, FLZ.B<string, string>("Received fatal alert: ", (string)(object)ac, 'Â', 210)));
+					ft(new CodedException(286, FLZ.B<string, string>("Received fatal alert: ", (string)(object)ac, 'Â', 210)));
 				}
 				else
 				{
@@ -2162,7 +2162,7 @@ namespace kwo170n
 				if (!ci)
 				{
 					NI(2, 40);
-					throw new RjR(278, "Could not agree on a compression method");
+					throw new CodedException(278, "Could not agree on a compression method");
 				}
 				aq = new Rdj();
 				ar = new Rdj();
@@ -2414,7 +2414,7 @@ namespace kwo170n
 				if (!ci)
 				{
 					NI(2, 40);
-					throw new RjR(278, "Could not agree on tls version. Only tls 1.3 is accepted.");
+					throw new CodedException(278, "Could not agree on tls version. Only tls 1.3 is accepted.");
 				}
 				ci = !hzi || bb != 0;
 				if (!ci)
@@ -2426,7 +2426,7 @@ namespace kwo170n
 				if (!ci)
 				{
 					NI(2, 40);
-					throw new RjR(278, "Could not agree on a cipher suite");
+					throw new CodedException(278, "Could not agree on a cipher suite");
 				}
 				ff(Pl(ab));
 				ff(Ega.K<object, object>("Selected Cipher Suite: ", by as RwO, 'ɟ', 'Ƞ'));
@@ -2729,7 +2729,7 @@ namespace kwo170n
 			bool ar = z >= n;
 			if (!ar)
 			{
-				throw new RjR(278, "SSL2 not supported");
+				throw new CodedException(278, "SSL2 not supported");
 			}
 			RwZ at = this;
 			object @as = DG();
@@ -2758,7 +2758,7 @@ namespace kwo170n
 			if (!ar)
 			{
 				NI(2, 40);
-				throw new RjR(278, "Could not agree on a cipher suite");
+				throw new CodedException(278, "Could not agree on a cipher suite");
 			}
 			ff(Pl(z));
 			ff(Ega.K<object, object>("Selected Cipher Suite: ", al as RwO, 'g', '\u0018'));
@@ -2768,7 +2768,7 @@ namespace kwo170n
 			ar = ae >= 16;
 			if (!ar)
 			{
-				throw new RjR(278, "SSL2 ClientHello challenge too short");
+				throw new CodedException(278, "SSL2 ClientHello challenge too short");
 			}
 			ar = ae < 16 || !(ae < 32);
 			if (!ar)
@@ -2977,7 +2977,7 @@ namespace kwo170n
 			bo = Ph(ac);
 			if (!bo)
 			{
-				throw new RjR(276, "Error during handshake: The client and server cannot communicate, because they do not possess a common algorithm.");
+				throw new CodedException(276, "Error during handshake: The client and server cannot communicate, because they do not possess a common algorithm.");
 			}
 			z -= 2;
 			hzm.M.F = q.uh(32);
@@ -3488,7 +3488,7 @@ namespace kwo170n
 				ba = hzm.j || !hzm.x;
 				if (!ba)
 				{
-					throw new RjR(276, "Client did not send any certificates and SSLAuthenticateClients is true");
+					throw new CodedException(276, "Client did not send any certificates and SSLAuthenticateClients is true");
 				}
 			}
 			NK(hzm.M.hxm, (Rdj)af);
@@ -3566,7 +3566,7 @@ namespace kwo170n
 			if (!al)
 			{
 				ff("Could not validate client certificate verify message");
-				throw new RjR(276, "Could not verify certificate verify signature");
+				throw new CodedException(276, "Could not verify certificate verify signature");
 			}
 			hyw = 8;
 		}
@@ -3739,7 +3739,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new RjR(Ega.K<object, object>("Unsupported curve type: ", (object)ae, 'ą', 'ź'));
+				throw new CodedException(Ega.K<object, object>("Unsupported curve type: ", (object)ae, 'ą', 'ź'));
 			}
 			am = q.g();
 			ao = am - ac;
@@ -3817,7 +3817,7 @@ namespace kwo170n
 			if (!ao)
 			{
 				NI(2, 47);
-				throw new RjR(286, "Received a weak ephemeral Diffie-Hellman key (less than 1024 bits) in Server Key Exchange handshake message.");
+				throw new CodedException(286, "Received a weak ephemeral Diffie-Hellman key (less than 1024 bits) in Server Key Exchange handshake message.");
 			}
 			ae = q.g();
 			af = ae - ac;
@@ -3950,7 +3950,7 @@ namespace kwo170n
 			if (!af)
 			{
 				NI(2, 40);
-				throw new RjR(286, "Could not verify the Finished message received");
+				throw new CodedException(286, "Could not verify the Finished message received");
 			}
 			ff("Finished message received and verified successfully");
 		}
@@ -4019,9 +4019,9 @@ namespace kwo170n
 				ae = !(hzm.M.hxm == null);
 				if (!ae)
 				{
-					throw new RjR(276, "Client has no certificate and didn't provide DH keys");
+					throw new CodedException(276, "Client has no certificate and didn't provide DH keys");
 				}
-				throw new RjR(278, "Certificates with Fixed Diffie-Hellman keys not supported at this time");
+				throw new CodedException(278, "Certificates with Fixed Diffie-Hellman keys not supported at this time");
 			}
 			ac = hzm.M.j.MG();
 			Pf(RwM.m((byte[])(object)ac));
@@ -4044,9 +4044,9 @@ namespace kwo170n
 				af = !(hzm.M.hxm == null);
 				if (!af)
 				{
-					throw new RjR(276, "Client has no certificate and didn't provide ECDH keys");
+					throw new CodedException(276, "Client has no certificate and didn't provide ECDH keys");
 				}
-				throw new RjR(278, "Certificates with Fixed Elliptic Curve Diffie-Hellman keys not supported at this time");
+				throw new CodedException(278, "Certificates with Fixed Elliptic Curve Diffie-Hellman keys not supported at this time");
 			}
 			af = hzm.M.hxp.i.Q() != 14 && !(hzm.M.hxp.i.Q() == 13);
 			if (!af)
@@ -4106,7 +4106,7 @@ namespace kwo170n
 		{
 			NI(2, 10);
 			ff(RvB.J<string, string, string>("Unexpected ", q, " message received from peer. Aborting.", 'ʸ', 654));
-			throw new RjR(276, q);
+			throw new CodedException(276, q);
 		}
 		private void Sh()
 		{
@@ -4744,7 +4744,7 @@ namespace kwo170n
 				{
 					ab = hyy.B();
 				}
-				catch (RjR ar)
+				catch (CodedException ar)
 				{
 					ac = ar;
 					this.T(279, "Could not get certificate chain for our certificate");
@@ -5525,7 +5525,7 @@ namespace kwo170n
 																			{
 																				ac = RvB.J<string, string, string>("Unrecognized server certificate signature algorithm (", (object)ar as string, ").", '\u007F', 73);
 																				ff((object)ac as string);
-																				throw new RjR(I, (object)ac as string);
+																				throw new CodedException(I, (object)ac as string);
 																			}
 																		}
 																	}
@@ -5546,7 +5546,7 @@ namespace kwo170n
 					{
 						ac = FL.t<string, string, string, string>("Unsupported certificate signature algorithm (", (string)(object)ar, "). Supported signature algorithms: ", hze, 56, 'l');
 						ff((object)ac as string);
-						throw new RjR(I, (string)(object)ac);
+						throw new CodedException(I, (string)(object)ac);
 					}
 				}
 			}
@@ -5571,7 +5571,7 @@ namespace kwo170n
 			{
 				NI(2, 46);
 				ff(((object)at as string) + " certificate validation failed. Aborting connection...");
-				throw new RjR(I, (string)(object)at + " certificate validation failed. Connection aborted.");
+				throw new CodedException(I, (string)(object)at + " certificate validation failed. Connection aborted.");
 			}
 			az = ay;
 			return az;
@@ -5639,7 +5639,7 @@ namespace kwo170n
 			if (!ah)
 			{
 				NI(1, 40);
-				throw new RjR(276, "Failed to verify key exchange signature");
+				throw new CodedException(276, "Failed to verify key exchange signature");
 			}
 		}
 		private byte[] NU(byte[] q, string z)
@@ -5721,7 +5721,7 @@ namespace kwo170n
 						}
 						else
 						{
-							throw new RjR(278, "No supported protocol versions enabled");
+							throw new CodedException(278, "No supported protocol versions enabled");
 						}
 					}
 				}
@@ -5734,7 +5734,7 @@ namespace kwo170n
 			bool ab = q >= n;
 			if (!ab)
 			{
-				throw new RjR(278, "SSL 2.0 not supported");
+				throw new CodedException(278, "SSL 2.0 not supported");
 			}
 			ab = q <= 771;
 			if (!ab)
@@ -5760,7 +5760,7 @@ namespace kwo170n
 			if (!ab)
 			{
 				NI(2, 40);
-				throw new RjR(276, "Client wants SSL3 protocol and it's disabled, or both SSL3 and TLS1 are disabled");
+				throw new CodedException(276, "Client wants SSL3 protocol and it's disabled, or both SSL3 and TLS1 are disabled");
 			}
 			z = q;
 			return z;

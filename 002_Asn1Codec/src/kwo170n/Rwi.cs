@@ -130,7 +130,7 @@ namespace kwo170n
                 case 80: return 65281;
 
                 default:
-                    throw new RjR("Unknown ECC curve id.");
+                    throw new CodedException("Unknown ECC curve id.");
             }
 
         }
@@ -169,7 +169,7 @@ namespace kwo170n
                 case 65282: return 80;
 
                 default:
-                    throw new RjR("Unknown TLS ECC curve id.");
+                    throw new CodedException("Unknown TLS ECC curve id.");
             }
         }
         private EZB localKey = null;

@@ -485,7 +485,7 @@ namespace kwo170n
 		{
 			if (b != c)
 			{
-				throw new RjR(627, "Invalid CIMD message.");
+				throw new CodedException(627, "Invalid CIMD message.");
 			}
 		}
 

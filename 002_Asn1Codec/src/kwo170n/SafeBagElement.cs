@@ -88,7 +88,7 @@ namespace kwo170n
                }
                else
                {
-                  error = new RjR(224, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", Q.R, '\u008a', 154));
+                  error = new CodedException(224, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", Q.R, '\u008a', 154));
                }
             }
 

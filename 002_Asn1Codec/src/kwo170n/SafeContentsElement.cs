@@ -30,7 +30,7 @@ namespace kwo170n
             bool valid = K.r(index) is SafeBagElement;
             if (!valid)
             {
-               throw new RjR(222, "Type validation error in SafeContents.");
+               throw new CodedException(222, "Type validation error in SafeContents.");
             }
 
             (K.r(index) as SafeBagElement).GF(content as RdF);

@@ -236,7 +236,7 @@ namespace kwo170n
 			{
 				if (this.PrfAlgorithm != 0)
 				{
-					throw new RjR(276, "Unsupported TLS version.");
+					throw new CodedException(276, "Unsupported TLS version.");
 				}
 				obj = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.ya("MD5SHA1"), L, 395, 413);
 			}
@@ -427,7 +427,7 @@ namespace kwo170n
 			RSS rSS = this.RemoteCertificate;
 			if (rSS.Dv() != 1)
 			{
-				throw new RjR(278, "Public Key Encryption only supported with RSA certificates");
+				throw new CodedException(278, "Public Key Encryption only supported with RSA certificates");
 			}
 			byte[] encrypted = (byte[])EZd.L(this.GetRsaPublicKey(rSS), X, false);
 			int num = encrypted.Length;
@@ -443,7 +443,7 @@ namespace kwo170n
 			RSS rSS = this.LocalCertificate;
 			if (rSS.Dv() != 1)
 			{
-				throw new RjR(278, "Public Key Encryption only supported with RSA certificates");
+				throw new CodedException(278, "Public Key Encryption only supported with RSA certificates");
 			}
 			System.Security.Cryptography.RSAParameters r = this.RequiresTemporaryRsaKey() ? SecurityParameters.GetTemporaryRsaKey() : this.GetRsaPrivateKey(rSS);
 			return SecurityParameters.TrimLeadingZero(EZd.C(r, X, false));
@@ -542,7 +542,7 @@ namespace kwo170n
 		{
 			if (certificate == null)
 			{
-				throw new RjR(278, "Have no Certificate to get private keys from");
+				throw new CodedException(278, "Have no Certificate to get private keys from");
 			}
 			System.Security.Cryptography.RSAParameters result = default(System.Security.Cryptography.RSAParameters);
 			RFg privateKey = (RFg)certificate.AH();
@@ -565,7 +565,7 @@ namespace kwo170n
 		{
 			if (certificate == null || certificate.Dv() != 1)
 			{
-				throw new RjR(278, "No RSA Public Key Available");
+				throw new CodedException(278, "No RSA Public Key Available");
 			}
 			if (this.remotePublicKeyOverride.x)
 			{
@@ -585,7 +585,7 @@ namespace kwo170n
 		{
 			if (certificate == null)
 			{
-				throw new RjR(278, "Have no Certificate to get private keys from");
+				throw new CodedException(278, "Have no Certificate to get private keys from");
 			}
 			RFj privateKey = (RFj)certificate.AH();
 			System.Security.Cryptography.DSAParameters result = default(System.Security.Cryptography.DSAParameters);
@@ -608,12 +608,12 @@ namespace kwo170n
 		{
 			if (certificate == null || certificate.Dv() != 2)
 			{
-				throw new RjR(278, "No DSA Public Key Available");
+				throw new CodedException(278, "No DSA Public Key Available");
 			}
 			RFw publicKey = (RFw)certificate.AR();
 			if (publicKey == null)
 			{
-				throw new RjR(278, "No DSA Public Key Available");
+				throw new CodedException(278, "No DSA Public Key Available");
 			}
 			System.Security.Cryptography.DSAParameters result = default(System.Security.Cryptography.DSAParameters);
 			object domain = null;

@@ -69,7 +69,7 @@ namespace kwo170n
         }
         catch (IOException ex)
         {
-          throw new RjR(ex);
+          throw new CodedException(ex);
         }
         return buffer.D();
       }
@@ -396,13 +396,13 @@ namespace kwo170n
             failed = !ECk.K(ref verifyParameters, flags, content, ref length, storeHandle);
             if (failed)
             {
-              throw new RjR(EMa.O(), EMa.v());
+              throw new CodedException(EMa.O(), EMa.v());
             }
             byte[] decoded = new byte[length];
             failed = !ECk.w(ref verifyParameters, flags, content, decoded, length, storeHandle);
             if (failed)
             {
-              throw new RjR(EMa.O(), EMa.v());
+              throw new CodedException(EMa.O(), EMa.v());
             }
             content = new byte[length];
             Array.Copy(decoded, 0, content, 0, length);
@@ -419,7 +419,7 @@ namespace kwo170n
             failed = !ECk.F(ref verifyParameters, flags, signature, signedContent, length, storeHandle);
             if (failed)
             {
-              throw new RjR(EMa.O(), EMa.v());
+              throw new CodedException(EMa.O(), EMa.v());
             }
             content = new byte[length];
             Array.Copy(signedContent, 0, content, 0, length);
@@ -486,7 +486,7 @@ namespace kwo170n
             if (failed)
             {
               int error = EMa.O();
-              throw new RjR(10280, " Error " + error.ToString("x") + ".");
+              throw new CodedException(10280, " Error " + error.ToString("x") + ".");
             }
           }
           else
@@ -505,7 +505,7 @@ namespace kwo170n
         bool notOpened = storeHandle == IntPtr.Zero;
         if (notOpened)
         {
-          throw new RjR(271, "Error opening certificate store.");
+          throw new CodedException(271, "Error opening certificate store.");
         }
         try
         {
@@ -580,7 +580,7 @@ namespace kwo170n
         bool missing = this.component.jha.AP() == IntPtr.Zero;
         if (missing)
         {
-          throw new RjR(222, "The digital id could not be found.");
+          throw new CodedException(222, "The digital id could not be found.");
         }
       }
       private void RequireEncryptionCertificate()
@@ -589,7 +589,7 @@ namespace kwo170n
         bool missing = ((RSS)this.component.jgp.i(0)).S() == null;
         if (missing)
         {
-          throw new RjR(199, "The encryption certificate(s) could not be found.");
+          throw new CodedException(199, "The encryption certificate(s) could not be found.");
         }
       }
       private bool HasSignerStore()

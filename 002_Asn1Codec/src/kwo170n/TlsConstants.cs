@@ -648,7 +648,7 @@ namespace kwo170n
                                                     }
                                                     else
                                                     {
-                                                        throw new RjR("Not supported signature scheme:" + name);
+                                                        throw new CodedException("Not supported signature scheme:" + name);
                                                     }
                                                 }
                                             }
@@ -789,7 +789,7 @@ namespace kwo170n
                     hashName = "SHA512";
                     break;
                 default:
-                    throw new RjR("Unknown signature scheme:" + scheme);
+                    throw new CodedException("Unknown signature scheme:" + scheme);
             }
             return hashName;
         }
@@ -867,7 +867,7 @@ namespace kwo170n
                                                 }
                                                 else
                                                 {
-                                                    throw new RjR("Not supported group:" + name);
+                                                    throw new CodedException("Not supported group:" + name);
                                                 }
                                             }
                                         }
@@ -1027,7 +1027,7 @@ namespace kwo170n
                                         }
                                         else
                                         {
-                                            throw new RjR("Not supported gid:" + group);
+                                            throw new CodedException("Not supported gid:" + group);
                                         }
                                     }
                                 }

@@ -488,7 +488,7 @@ namespace kwo170n
 			{
 				if (curve == -1) 
 				{
-					throw new RjR(280, "Error decoding key: unsupported EC curve.");
+					throw new CodedException(280, "Error decoding key: unsupported EC curve.");
 				}
 				keyec.K = curve;
 			}
@@ -659,7 +659,7 @@ namespace kwo170n
 			catch (IOException)
 			{
 				String errorMsg = RvB.J("Could not open file (", filePath, ").", '\u029E', 680);
-				throw new RjR(303, errorMsg);
+				throw new CodedException(303, errorMsg);
 			}
 
 			RMM length = new RMM(filePath);
@@ -677,7 +677,7 @@ namespace kwo170n
 			}
 			catch (IOException)
 			{
-				throw new RjR(305, RvB.J("Could not read file contents (", filePath, ").", '\u02FB', 717));
+				throw new CodedException(305, RvB.J("Could not read file contents (", filePath, ").", '\u02FB', 717));
 			}
 			finally
 			{
@@ -694,7 +694,7 @@ namespace kwo170n
 			{
 				String msgErr = RvB.J("Could not read file contents: reached unexpected EOF (",
 						filePath, ").", '\u0335', 771);
-				throw new RjR(305, msgErr);
+				throw new CodedException(305, msgErr);
 			}
 			return data;
 		}
@@ -774,7 +774,7 @@ namespace kwo170n
 				else 
 				{
 					String errorMsg = RvB.J("Cannot open certificate store: unknown algorithm identifer \"", csCipher, "\".", '\u02CD', 763);
-					throw new RjR(271, errorMsg);
+					throw new CodedException(271, errorMsg);
 				}
 
 				key = new byte[keysize];
@@ -788,7 +788,7 @@ namespace kwo170n
 				}
 				catch (Exception e) 
 				{
-					throw new RjR(271, RjR.P(e));
+					throw new CodedException(271, CodedException.P(e));
 				}
 				EZd.a(algo, FRC.F(csCipher, "CFB", 934, 924) ? CipherMode.CFB : CipherMode.CBC);
 				EZd.L(algo, PaddingMode.None);
@@ -823,8 +823,8 @@ namespace kwo170n
 				catch (Exception e2)
 				{
 					String errorMsg = "Cannot open certificate store: could not decrypt data ("
-						+ RjR.P(e2) + ").";
-					throw new RjR(271, errorMsg);
+						+ CodedException.P(e2) + ").";
+					throw new CodedException(271, errorMsg);
 				}
 			}
 			return data;
@@ -860,7 +860,7 @@ namespace kwo170n
 			else
 			{
 				String errorMsg = RvB.J("Cannot open certificate store: unknown algorithm identifer \"", csCipher, "\".", 'd', 82);
-				throw new RjR(271, errorMsg);
+				throw new CodedException(271, errorMsg);
 			}
 
 			key = new byte[keysize];
@@ -871,7 +871,7 @@ namespace kwo170n
 			}
 			catch (Exception e) 
 			{
-				throw new RjR(271, RjR.P(e));
+				throw new CodedException(271, CodedException.P(e));
 			}
 			EZd.a(algo, FRC.F(csCipher, "CFB", 703, 645) ? CipherMode.CFB : CipherMode.CBC);
 			EZd.L(algo, PaddingMode.PKCS7);
@@ -905,8 +905,8 @@ namespace kwo170n
 			}
 			catch (Exception e)
 			{
-				String errorMsg = "Could not encrypt data (" + RjR.P(e) + ").";
-				throw new RjR(271, errorMsg);
+				String errorMsg = "Could not encrypt data (" + CodedException.P(e) + ").";
+				throw new CodedException(271, errorMsg);
 			}
 			
 			return data;
@@ -936,7 +936,7 @@ namespace kwo170n
 					}
 					catch (Exception e)
 					{
-						throw new RjR(271, RjR.P(e));
+						throw new CodedException(271, CodedException.P(e));
 					}
 					EZd.a(algo, CipherMode.CBC);
 					EZd.L(algo, PaddingMode.None);
@@ -963,14 +963,14 @@ namespace kwo170n
 					catch (Exception e)
 					{
 						String errorMsg = RvB.J("Cannot open certificate store: could not decrypt data (",
-								RjR.P(e), ").", '\u01B1', 391);
-						throw new RjR(271, errorMsg);
+								CodedException.P(e), ").", '\u01B1', 391);
+						throw new CodedException(271, errorMsg);
 					}
 				}
 				else 
 				{
 					String errorMsg = "Cannot open certificate store: unknown algorithm identifer \"" + csCipher + "\".";
-					throw new RjR(271, errorMsg);
+					throw new CodedException(271, errorMsg);
 				}
 			}
 			return data;
@@ -1226,7 +1226,7 @@ namespace kwo170n
 				EZB ecKeyEncodingParameters = (EZB)oKey;
 				if (ecKeyEncodingParameters.t == null || ecKeyEncodingParameters.M == null)
 				{
-					throw new RjR("No EC public key.");
+					throw new CodedException("No EC public key.");
 				}
 
 				byte[] x9encoded = (byte[])RSu.a(ecKeyEncodingParameters.t, ecKeyEncodingParameters.M, ecKeyEncodingParameters.K);
@@ -1290,7 +1290,7 @@ namespace kwo170n
 				}
 				else if (cert.Dv() == 3)
 				{
-					throw new RjR("Issue EC certificate is not supported.");
+					throw new CodedException("Issue EC certificate is not supported.");
 				}
 			}
 			else if (Fkj.Q(keyAlgorithm, "1.2.840.113549.1.1.1", 598, 620))
@@ -1546,7 +1546,7 @@ namespace kwo170n
 				{
 					if (Rdd.K)
 					{
-						throw new RjR(271,
+						throw new CodedException(271,
 								"Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
 					}
 					b = RBg.y(content, key);
@@ -1559,7 +1559,7 @@ namespace kwo170n
 				{
 					if (Rdd.K)
 					{
-						throw new RjR(271,
+						throw new CodedException(271,
 								"Cannot open certificate store: RC2 is not supported in FIPS compliance mode.");
 					}
 					b = RBF.P(content, key, kiv, keysize);
@@ -1571,7 +1571,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(271,
+				throw new CodedException(271,
 						"Cannot open certificate store: The specified password is not correct.");
 			}
 
@@ -1622,7 +1622,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(222, "The specified password is not correct.");
+				throw new CodedException(222, "The specified password is not correct.");
 			}
 			return hash;
 		}
@@ -2517,7 +2517,7 @@ namespace kwo170n
 				int sepIndex = EMd.V(name, ':', '\u011D', 336);
 				if (sepIndex <= 0 || sepIndex >= name.Length)
 				{
-					throw new RjR("Bad format in SubjectAltNames");
+					throw new CodedException("Bad format in SubjectAltNames");
 				}
 
 				String prefix = RLO.T(Rjk.Sk(name, 0, sepIndex), 65, 'f');
@@ -2548,15 +2548,15 @@ namespace kwo170n
 				}
 				else if (Fwa.K(prefix, "dirname", '\u03B8', 1019))
 				{
-					throw new RjR(prefix + " not supported.");
+					throw new CodedException(prefix + " not supported.");
 				}
 				else if (Fwa.K(prefix, "othername", '&', 101))
 				{
-					throw new RjR(prefix + " not supported.");
+					throw new CodedException(prefix + " not supported.");
 				}
 				else
 				{
-					throw new RjR(prefix + " not supported.");
+					throw new CodedException(prefix + " not supported.");
 				}
 
 				((BerElement)entry).T(type | 0x80);
@@ -2609,7 +2609,7 @@ namespace kwo170n
 							sb = sb + "rid:";
 							break;
 						default:
-							throw new RjR("SubjectAltName type is not supported.");
+							throw new CodedException("SubjectAltName type is not supported.");
 					}
 					sb = sb + name.f;
 				}
@@ -2674,7 +2674,7 @@ namespace kwo170n
 				catch (Exception)
 				{
 					String errorMsg = "Could not validate key data.";
-					throw new RjR(280, errorMsg);
+					throw new CodedException(280, errorMsg);
 				}
 			}
 			else if (pubKey is IntegerBytesElement)
@@ -2696,7 +2696,7 @@ namespace kwo170n
 				catch (Exception)
 				{
 					String errorMsg = "Could not validate key data.";
-					throw new RjR(280, errorMsg);
+					throw new CodedException(280, errorMsg);
 				}
 			}
 			else if (pubKey is BitStringElement)
@@ -2714,12 +2714,12 @@ namespace kwo170n
 				catch (Exception)
 				{
 					String errorMsg = "Could not validate key data.";
-					throw new RjR(280, errorMsg);
+					throw new CodedException(280, errorMsg);
 				}
 			}
 			else
 			{
-				throw new RjR(280, "Unrecognized public key format.");
+				throw new CodedException(280, "Unrecognized public key format.");
 			}
 			return (RRZ)(object)pbKey;
 		}
@@ -2819,7 +2819,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(305, RvB.J("Could not read file (", file.r(), ").", '\u02E6', 720));
+				throw new CodedException(305, RvB.J("Could not read file (", file.r(), ").", '\u02E6', 720));
 			}
 			finally
 			{
@@ -2848,8 +2848,8 @@ namespace kwo170n
 				}
 				catch (Exception e)
 				{
-					String err = RvB.J("Failed to open CSR file.(error: ", RjR.P(e), ")", '\u03D2', 996);
-					throw new RjR(303, err);
+					String err = RvB.J("Failed to open CSR file.(error: ", CodedException.P(e), ")", '\u03D2', 996);
+					throw new CodedException(303, err);
 				}
 			}
 
@@ -2865,7 +2865,7 @@ namespace kwo170n
 				int iEnd1 = MelmeTro.OdataOps.DeleteTable.t(csCsrInfo, endCsr, 335, 261);
 				if (iEnd1 < iBegin1)
 				{
-					throw new RjR(0, "Cannot find \"" + endCsr + "\" in the CSR string.");
+					throw new CodedException(0, "Cannot find \"" + endCsr + "\" in the CSR string.");
 				}
 
 				String pile = Rjk.Sk(csCsrInfo, iBegin1, iEnd1);
@@ -2879,7 +2879,7 @@ namespace kwo170n
 				int iEnd1 = MelmeTro.OdataOps.DeleteTable.t(csCsrInfo, endCsr2, 456, 386);
 				if (iEnd1 < iBegin1)
 				{
-					throw new RjR(0, "Cannot find \"" + endCsr2 + "\" in the CSR string.");
+					throw new CodedException(0, "Cannot find \"" + endCsr2 + "\" in the CSR string.");
 				}
 
 				String pile = Rjk.Sk(csCsrInfo, iBegin1, iEnd1);
@@ -2899,7 +2899,7 @@ namespace kwo170n
 			}
 			catch (Exception e)
 			{
-				throw new RjR(0, RvB.J("Failed to parse CSR ASN.1 data.(error: ", RjR.P(e), ")", '\u02C5', 755));
+				throw new CodedException(0, RvB.J("Failed to parse CSR ASN.1 data.(error: ", CodedException.P(e), ")", '\u02C5', 755));
 			}
 			try
 			{
@@ -2917,7 +2917,7 @@ namespace kwo170n
 			}
 			catch (Exception e)
 			{
-				throw new RjR(0, RvB.J("Failed to verify CSR signature.(error: ", RjR.P(e), ")", '\u031E', 808));
+				throw new CodedException(0, RvB.J("Failed to verify CSR signature.(error: ", CodedException.P(e), ")", '\u031E', 808));
 			}
 			RSS subject = new RSS(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convSubjPKInfo(ci.F.E)));
 
@@ -3052,7 +3052,7 @@ namespace kwo170n
 				}
 				catch (Exception)
 				{
-					throw new RjR(0, "Failed to parse RSA public key.");
+					throw new CodedException(0, "Failed to parse RSA public key.");
 				}
 			}
 
@@ -3072,10 +3072,10 @@ namespace kwo170n
 				}
 				catch (Exception)
 				{
-					throw new RjR(0, "Failed to parse DSA public key.");
+					throw new CodedException(0, "Failed to parse DSA public key.");
 				}
 			}
-			throw new RjR(0, "Failed to parse public key.");
+			throw new CodedException(0, "Failed to parse public key.");
 		}
 
 		public static String getSignatureHashAlg(String algOId)
@@ -3107,7 +3107,7 @@ namespace kwo170n
 			}
 			else 
 			{
-				throw new RjR(0, "Unknown signature Hash algorithm: " + algOId + ".");
+				throw new CodedException(0, "Unknown signature Hash algorithm: " + algOId + ".");
 			}
 			return signatureOIDs;
 		}

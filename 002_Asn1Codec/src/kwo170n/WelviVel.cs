@@ -50,7 +50,7 @@ namespace kwo170n {
 				root.v(Lengths, 0);
 				short[] lengthCounts = GetLengthCounts(Lengths);
 				AssignCodes(Lengths, lengthCounts);
-			} catch (RjR exception) {
+			} catch (CodedException exception) {
 				if (exception.T() == 132) {
 					SetSingleCode();
 				} else {
@@ -108,9 +108,9 @@ namespace kwo170n {
 						lengths[heap.v().F] = (byte)length;
 					}
 				}
-			} catch (RjR exception) {
+			} catch (CodedException exception) {
 				if (exception.T() == 132) {
-					throw new RjR(199, "Unexpected trivial heap.");
+					throw new CodedException(199, "Unexpected trivial heap.");
 				}
 				throw;
 			}
@@ -124,7 +124,7 @@ namespace kwo170n {
 			int carry = 0;
 			for (int index = MaxLength + OverflowRange - 1; index >= MaxLength + 1; index--) {
 				if (carry % 2 != 0) {
-					throw new RjR(199, "Uneven overflow.");
+					throw new CodedException(199, "Uneven overflow.");
 				}
 				carry /= 2;
 				total += overflowCounts[index] + carry;
@@ -168,7 +168,7 @@ namespace kwo170n {
 			// The left-aligned code space must be filled exactly. Example: two 1-bit codes add
 			// 32768 each, for 65536 in total.
 			if (code != 65536) {
-				throw new RjR(199, "Codes do not add up");
+				throw new CodedException(199, "Codes do not add up");
 			}
 			for (int index = 0; index < lengths.Length; index++) {
 				if (lengths[index] != 0) {
@@ -480,7 +480,7 @@ namespace kwo170n {
 				int flags = ReadUInt16();
 				bool passwordKey = (flags & 1) == 1;
 				if (!passwordKey) {
-					throw new RjR(702, "Not implemented.");
+					throw new CodedException(702, "Not implemented.");
 				}
 				int encryptedRandomDataSize = ReadUInt16();
 				byte[] encryptedRandomData = new byte[encryptedRandomDataSize];
@@ -511,7 +511,7 @@ namespace kwo170n {
 				// for the stream, so it must run before any read.
 				gmy.TransformBlock(validationData, 0, validationData.Length, validationData, 0);
 			} catch (Exception) {
-				throw new RjR(199, "Error creating keys.");
+				throw new CodedException(199, "Error creating keys.");
 			}
 		}
 		/// <summary>
@@ -542,7 +542,7 @@ namespace kwo170n {
 				byte[] second = ComputeHashProxy.t<HashAlgorithm>(hash, pad, 350, 328) as byte[];
 				RMO.y(second, 0, key, first.Length, second.Length);
 			} catch (Exception) {
-				throw new RjR(199, "Error creating keys.");
+				throw new CodedException(199, "Error creating keys.");
 			}
 			return key;
 		}
@@ -614,7 +614,7 @@ namespace kwo170n {
 				try {
 					state.x = gmy.TransformFinalBlock(data, 0, read);
 				} catch (Exception) {
-					throw new RjR(199, "Error decrypting data.");
+					throw new CodedException(199, "Error decrypting data.");
 				}
 				bufferLength = state.x.Length;
 			} else {
@@ -624,7 +624,7 @@ namespace kwo170n {
 				try {
 					bufferLength = gmy.TransformBlock(data, 0, read, state.x, 0);
 				} catch (Exception) {
-					throw new RjR(199, "Error decrypting data.");
+					throw new CodedException(199, "Error decrypting data.");
 				}
 			}
 			return true;

@@ -286,7 +286,7 @@ internal sealed class RaH:RdH, RLQ
     {
       this.InitializeDefaults();
     }
-    catch (RjR)
+    catch (CodedException)
     {
     }
   }
@@ -393,7 +393,7 @@ internal sealed class RaH:RdH, RLQ
   {
     if (this.mI())
     {
-      throw new RjR(n, "Cannot change User while connected.");
+      throw new CodedException(n, "Cannot change User while connected.");
     }
 
     this.T(val, this.w(), this.r());
@@ -466,7 +466,7 @@ internal sealed class RaH:RdH, RLQ
   {
     if (this.mI())
     {
-      throw new RjR(n, "Cannot change Resource while connected.");
+      throw new CodedException(n, "Cannot change Resource while connected.");
     }
 
     this.T(this.S(), this.v(), val);
@@ -554,7 +554,7 @@ internal sealed class RaH:RdH, RLQ
 
     if (this.state.H.Length == 0)
     {
-      throw new RjR(202, "Invalid argument: authentication method list contained no recognizable methods.");
+      throw new CodedException(202, "Invalid argument: authentication method list contained no recognizable methods.");
     }
   }
 
@@ -785,7 +785,7 @@ internal sealed class RaH:RdH, RLQ
   {
     if (!(buddyIndex >= 0 && buddyIndex < this.buddies.v()))
     {
-      throw new RjR(202, "Invalid XMPPBuddyIndex.");
+      throw new CodedException(202, "Invalid XMPPBuddyIndex.");
     }
 
     if (this.buddies.i(buddyIndex) == null)
@@ -1000,7 +1000,7 @@ internal sealed class RaH:RdH, RLQ
     {
       this.Kb();
     }
-    catch (RjR ex)
+    catch (CodedException ex)
     {
       this.Kr();
 
@@ -1122,7 +1122,7 @@ internal sealed class RaH:RdH, RLQ
             }
             else
             {
-              throw new RjR(606, "User requires SSL, but the server does not support it.");
+              throw new CodedException(606, "User requires SSL, but the server does not support it.");
             }
             break;
         }
@@ -1324,9 +1324,9 @@ internal sealed class RaH:RdH, RLQ
         }
       }
     }
-    catch (RjR ex)
+    catch (CodedException ex)
     {
-      throw new RjR(603, FLZ.B<string, string>("XML data is invalid: ", RjR.P(ex), 'Ϣ', 1010));
+      throw new CodedException(603, FLZ.B<string, string>("XML data is invalid: ", CodedException.P(ex), 'Ϣ', 1010));
     }
   }
 
@@ -1444,17 +1444,17 @@ internal sealed class RaH:RdH, RLQ
     bool foundPassword = this.state.p.Xy("password");
     if (!foundDigest && !foundPassword)
     {
-      throw new RjR(607, "Cannot authenticate using known IQ authentication methods.");
+      throw new CodedException(607, "Cannot authenticate using known IQ authentication methods.");
     }
 
     if (!plaintext && !foundDigest)
     {
-      throw new RjR(607, "Cannot authenticate using digest IQ authentication.");
+      throw new CodedException(607, "Cannot authenticate using digest IQ authentication.");
     }
 
     if (!digest && !foundPassword)
     {
-      throw new RjR(607, "Cannot authenticate using plaintext IQ authentication.");
+      throw new CodedException(607, "Cannot authenticate using plaintext IQ authentication.");
     }
 
     int count = this.state.p.bJ().v();
@@ -1700,7 +1700,7 @@ internal sealed class RaH:RdH, RLQ
 
     if (this.IsElement("failure", SaslNamespace))
     {
-      throw new RjR(607, "SASL authentication failed.");
+      throw new CodedException(607, "SASL authentication failed.");
     }
     else if (this.IsElement("success", SaslNamespace))
     {
@@ -1710,7 +1710,7 @@ internal sealed class RaH:RdH, RLQ
     }
     else
     {
-      throw new RjR(604, "Invalid server response during SASL authentication.");
+      throw new CodedException(604, "Invalid server response during SASL authentication.");
     }
   }
 
@@ -1763,7 +1763,7 @@ internal sealed class RaH:RdH, RLQ
 
     if (!(supportsDigestAuthentication || supportsPlaintextAuthentication))
     {
-      throw new RjR(607, "Cannot authenticate using current AuthMethods.");
+      throw new CodedException(607, "Cannot authenticate using current AuthMethods.");
     }
 
     this.f(supportsDigestAuthentication, 
@@ -2161,7 +2161,7 @@ internal sealed class RaH:RdH, RLQ
 
     if (!hasSource)
     {
-      throw new RjR(610, "LocalFile and SendStream cannot both empty.");
+      throw new CodedException(610, "LocalFile and SendStream cannot both empty.");
     }
 
     string to = RvB.J<string, string, string>(" to='", this.E(buddy).t, "'", 'ʥ', 659);
@@ -2178,7 +2178,7 @@ internal sealed class RaH:RdH, RLQ
     catch (IOException ex)
     {
       sessionData.v(gic);
-      throw new RjR(611, 
+      throw new CodedException(611, 
                     FLZ.B<string, string>("Cannot send file: ", 
                                           EYR.T<Exception>(ex, 879, '̏'), 
                                           '̐', 
@@ -2202,7 +2202,7 @@ internal sealed class RaH:RdH, RLQ
 
       if (!(sessionData.igo != null && aR.h<string>(sessionData.igo, '\u038B', 'Ϯ') > 0))
       {
-        throw new RjR(611, "Cannot send file: filename cannot be empty.");
+        throw new CodedException(611, "Cannot send file: filename cannot be empty.");
       }
     }
     else
@@ -2244,7 +2244,7 @@ internal sealed class RaH:RdH, RLQ
           this.transferSessions.Add(sessionData);
         }
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         this.EndTransfer(sessionData, null, false, false);
         throw ex;
@@ -2390,7 +2390,7 @@ internal sealed class RaH:RdH, RLQ
       }
       else
       {
-        throw new RjR(601, "Server disconnected.");
+        throw new CodedException(601, "Server disconnected.");
       }
     }
 
@@ -2480,7 +2480,7 @@ internal sealed class RaH:RdH, RLQ
       this.state.p.XX("..");
     }
 
-    this.dl(new RjR(errorCode, errorMessage));
+    this.dl(new CodedException(errorCode, errorMessage));
     this.B(gga);
 
     if (closeConnection)
@@ -2499,7 +2499,7 @@ internal sealed class RaH:RdH, RLQ
   private void ProcessStanzaError(bool throwError)
   {
     string errorMessage = "XMPP protocol error";
-    RjR error = null;
+    CodedException error = null;
     try
     {
       this.state.p.XX("error");
@@ -2538,13 +2538,13 @@ internal sealed class RaH:RdH, RLQ
             FLZ.B<string, string>(errorMessage, ".", 'ƫ', 443);
       }
 
-      error = new RjR(R, errorMessage);
+      error = new CodedException(R, errorMessage);
     }
-    catch (RjR ex) 
+    catch (CodedException ex) 
     { 
       errorMessage = 
-          FLZ.B<string, string>("XML data is invalid: ", RjR.P(ex), '̴', 804);
-      error = new RjR(ex, 603, errorMessage);
+          FLZ.B<string, string>("XML data is invalid: ", CodedException.P(ex), '̴', 804);
+      error = new CodedException(ex, 603, errorMessage);
     }
 
     if (throwError)
@@ -2604,12 +2604,12 @@ internal sealed class RaH:RdH, RLQ
           {
             if (!this.bZ())
             {
-              throw new RjR(605, "TLS required but component is operating in plaintext mode.");
+              throw new CodedException(605, "TLS required but component is operating in plaintext mode.");
             }
 
             if (this.br() == 3)
             {
-              throw new RjR(605, "TLS required but SSL has been disabled.");
+              throw new CodedException(605, "TLS required but SSL has been disabled.");
             }
           }
 
@@ -3037,7 +3037,7 @@ internal sealed class RaH:RdH, RLQ
     {
       this.EndTransfer(session, messageID, false, true);
       this.YI(611, 
-              FLZ.B<string, string>("Read file error: ", RjR.P(ex), 'Ɓ', 401));
+              FLZ.B<string, string>("Read file error: ", CodedException.P(ex), 'Ɓ', 401));
     }
   }
 
@@ -3067,7 +3067,7 @@ internal sealed class RaH:RdH, RLQ
                   this.state.pY, 
                   this.overwrite);
       }
-      catch (RjR ex)
+      catch (CodedException ex)
       {
         this.SendIqError(messageID, from, "not-acceptable");
         this.EndTransfer(session, from, false, false);
@@ -3104,7 +3104,7 @@ internal sealed class RaH:RdH, RLQ
         this.SendIqError(messageID, from, "not-acceptable");
         this.EndTransfer(session, from, false, false);
         this.YI(611, 
-                FLZ.B<string, string>("Write file error: ", RjR.P(ex), 'ē', 259));
+                FLZ.B<string, string>("Write file error: ", CodedException.P(ex), 'ē', 259));
         return;
       }
     }
@@ -3158,7 +3158,7 @@ internal sealed class RaH:RdH, RLQ
           }
         }
       }
-      catch (RjR)
+      catch (CodedException)
       {
       }
 
@@ -3173,7 +3173,7 @@ internal sealed class RaH:RdH, RLQ
           result = false;
           if (checkError)
           {
-            throw new RjR(ex);
+            throw new CodedException(ex);
           }
         } // catch
       }
@@ -3280,7 +3280,7 @@ internal sealed class RaH:RdH, RLQ
             this.EndTransfer(session, from, false, false);
             if (!(session.igo != null && aR.h<string>(session.igo, '̵', '͐') > 0))
             {
-              throw new RjR(611, "Cannot send file: filename cannot be empty.");
+              throw new CodedException(611, "Cannot send file: filename cannot be empty.");
             } // if
           } // if
           else
@@ -3453,7 +3453,7 @@ internal sealed class RaH:RdH, RLQ
 
     if (!this.IsElement("item"))
     {
-      throw new RjR(603, 
+      throw new CodedException(603, 
                     RvB.J<string, string, string>("XML data is invalid: expected \"item\" tag but found \"", 
                                                    this.state.p.pw(), 
                                                    "\".", 
@@ -3481,7 +3481,7 @@ internal sealed class RaH:RdH, RLQ
 
       if (!this.IsElement("group"))
       {
-        throw new RjR(603, 
+        throw new CodedException(603, 
                       RvB.J<string, string, string>("XML data is invalid: expected \"group\" tag but found \"", 
                                                      this.state.p.pw(), 
                                                      "\".", 
@@ -3560,7 +3560,7 @@ internal sealed class RaH:RdH, RLQ
 
       this.state.l.hU(gfz.K(data));
     }
-    catch (RjR ex)
+    catch (CodedException ex)
     {
       this.dl(ex);
     } // catch
@@ -3669,14 +3669,14 @@ internal sealed class RaH:RdH, RLQ
       }
       else if (Rjk.Be(parentName, "stream:stream"))
       {
-        this.dl(new RjR(603, 
+        this.dl(new CodedException(603, 
                         RvB.J<string, string, string>("XML data is invalid: encountered unknown root element tag \"", 
                                                        this.state.p.pw(), 
                                                        "\".", 
                                                        'Ƶ', 387)));
       }
     }
-    catch (RjR ex)
+    catch (CodedException ex)
     {
       if (response)
       {

@@ -713,7 +713,7 @@ namespace kwo170n
 			}
 			catch (Exception innerException)
 			{
-				throw new RjR(innerException);
+				throw new CodedException(innerException);
 			}
 			return clone;
 		}

@@ -53,7 +53,7 @@ namespace kwo170n
 				state.x.B("");
 				state.x.f(false);
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -74,7 +74,7 @@ namespace kwo170n
 		}
 		public void y()
 		{
-			// Every setter and action follows the same rule: an RjR thrown by the engine is
+			// Every setter and action follows the same rule: an CodedException thrown by the engine is
 			// rewrapped in FpO, so callers only need to catch FpO. Plain getters are not wrapped
 			// and let engine exceptions through unchanged.
 			try
@@ -83,7 +83,7 @@ namespace kwo170n
 				// a new one.
 				state.x.P(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -94,7 +94,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -105,7 +105,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -116,7 +116,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(encoded));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -127,7 +127,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(encoded, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -141,7 +141,7 @@ namespace kwo170n
 				// cloned.
 				state.x.P(new RSS((encoded != null) ? encoded.Clone() as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -152,7 +152,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS((encoded != null) ? encoded.Clone() as byte[] : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -163,7 +163,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, store, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -174,7 +174,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, store, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -185,7 +185,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, store, password, (subject != null) ? subject.Clone() as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -196,7 +196,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, store, password, (subject != null) ? subject.Clone() as byte[] : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -207,7 +207,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, (store != null) ? store.Clone() as byte[] : null, password, subject));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -218,7 +218,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, (store != null) ? store.Clone() as byte[] : null, password, subject, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -229,7 +229,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, (store != null) ? store.Clone() as byte[] : null, password, (subject != null) ? subject.Clone() as byte[] : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -240,7 +240,7 @@ namespace kwo170n
 			{
 				state.x.P(new RSS(storeType, (store != null) ? store.Clone() as byte[] : null, password, (subject != null) ? subject.Clone() as byte[] : null, flag));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -262,7 +262,7 @@ namespace kwo170n
 			{
 				state.x.tu().a((value != null) ? value.Clone() as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -275,7 +275,7 @@ namespace kwo170n
 				// what happens when the range lies outside the buffer.
 				state.x.tu().a(Rjk.S(buffer, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -286,7 +286,7 @@ namespace kwo170n
 			{
 				state.x.tu().a(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -305,7 +305,7 @@ namespace kwo170n
 			{
 				state.x.tu().r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -344,7 +344,7 @@ namespace kwo170n
 			{
 				state.x.tu().L(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -371,7 +371,7 @@ namespace kwo170n
 			{
 				state.x.tu().O((value != null) ? value.Clone() as byte[] : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -382,7 +382,7 @@ namespace kwo170n
 			{
 				state.x.tu().O(Rjk.S(buffer, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -393,7 +393,7 @@ namespace kwo170n
 			{
 				state.x.tu().O(Rjk.HP(value));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -408,7 +408,7 @@ namespace kwo170n
 			{
 				state.x.tu().g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -465,9 +465,9 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				}
-				throw new RjR("The Enum value '" + value + "' is invalid.");
+				throw new CodedException("The Enum value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -478,14 +478,14 @@ namespace kwo170n
 			{
 				state.x.tu().H(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
 		}
 		/// <summary>
 		/// Accepts only the exact upper-case names from the table; the dictionary lookup is
-		/// case-sensitive. A null or unknown name throws RjR inside the try, so the caller sees it
+		/// case-sensitive. A null or unknown name throws CodedException inside the try, so the caller sees it
 		/// as FpO.
 		/// </summary>
 		public void tP(string value)
@@ -494,7 +494,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = value.ToString();
 				if (text != null)
@@ -665,9 +665,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -682,7 +682,7 @@ namespace kwo170n
 			{
 				state.x.tu().J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -713,7 +713,7 @@ namespace kwo170n
 			{
 				state.x.tu().Z(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -728,7 +728,7 @@ namespace kwo170n
 			{
 				state.x.tu().HK(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -763,9 +763,9 @@ namespace kwo170n
 				case 5:
 					return "A256GCM";
 				}
-				throw new RjR("The Enum value '" + value + "' is invalid.");
+				throw new CodedException("The Enum value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -776,7 +776,7 @@ namespace kwo170n
 			{
 				state.x.C(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -787,7 +787,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = value.ToString();
 				if (text != null)
@@ -859,9 +859,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -912,9 +912,9 @@ namespace kwo170n
 				case 16:
 					return "PBES2_HS512_A256KW";
 				}
-				throw new RjR("The Enum value '" + value + "' is invalid.");
+				throw new CodedException("The Enum value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -925,7 +925,7 @@ namespace kwo170n
 			{
 				state.x.g(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -936,7 +936,7 @@ namespace kwo170n
 			{
 				if (value == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				string text = value.ToString();
 				if (text != null)
@@ -1096,9 +1096,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR("The Enum string value '" + value + "' is invalid.");
+				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1143,7 +1143,7 @@ namespace kwo170n
 			{
 				((RZS)state.x.tP()[index]).f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1158,7 +1158,7 @@ namespace kwo170n
 			{
 				((RZS)state.x.tP()[index]).K(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1173,7 +1173,7 @@ namespace kwo170n
 			{
 				((RZS)state.x.tP()[index]).m(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1188,7 +1188,7 @@ namespace kwo170n
 			{
 				state.x.D(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1203,7 +1203,7 @@ namespace kwo170n
 			{
 				state.x.r(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1214,7 +1214,7 @@ namespace kwo170n
 			{
 				state.x.r(Rjk.S(buffer, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1227,7 +1227,7 @@ namespace kwo170n
 				// bl(), so the same string can give different bytes if that setting changes.
 				state.x.r(Rij.T(value, state.x.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1242,7 +1242,7 @@ namespace kwo170n
 			{
 				state.x.J(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1253,7 +1253,7 @@ namespace kwo170n
 			{
 				state.x.J(Rjk.S(buffer, offset, length));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1264,7 +1264,7 @@ namespace kwo170n
 			{
 				state.x.J(Rij.T(value, state.x.bl()));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1279,7 +1279,7 @@ namespace kwo170n
 			{
 				state.x.y(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1294,7 +1294,7 @@ namespace kwo170n
 			{
 				state.x.S(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1309,7 +1309,7 @@ namespace kwo170n
 			{
 				state.x.B(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1328,7 +1328,7 @@ namespace kwo170n
 			{
 				state.x.f(value);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1339,7 +1339,7 @@ namespace kwo170n
 			{
 				state.x.v(name, value, kind);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1350,7 +1350,7 @@ namespace kwo170n
 			{
 				return state.x.m(name);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1361,7 +1361,7 @@ namespace kwo170n
 			{
 				state.x.tr();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1372,7 +1372,7 @@ namespace kwo170n
 			{
 				state.x.ti();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1383,7 +1383,7 @@ namespace kwo170n
 			{
 				state.x.tQ();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1394,7 +1394,7 @@ namespace kwo170n
 			{
 				state.x.tL();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1404,11 +1404,11 @@ namespace kwo170n
 			try
 			{
 				// The stream is cast straight to RdX. A Stream of any other type throws
-				// InvalidCastException, which is outside the RjR catch, so it reaches the caller
+				// InvalidCastException, which is outside the CodedException catch, so it reaches the caller
 				// unwrapped.
 				state.x.K((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}
@@ -1419,7 +1419,7 @@ namespace kwo170n
 			{
 				state.x.Z((RdX)stream);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpO(ex);
 			}

@@ -215,7 +215,7 @@ namespace kwo170n
 		{
 			if (count < 1 || count > 4)
 			{
-				throw new RjR(105, FgL.pH(105));
+				throw new CodedException(105, FgL.pH(105));
 			}
 			g(count);
 			int result = ((count == 1) ? (body.w()[jaz] & 0xFF) : FgL.B(body.w(), jaz, count));
@@ -227,7 +227,7 @@ namespace kwo170n
 		{
 			if (size < 1 || size > 4)
 			{
-				throw new RjR(106, FgL.pH(106));
+				throw new CodedException(106, FgL.pH(106));
 			}
 			if (size == 1)
 			{
@@ -278,7 +278,7 @@ namespace kwo170n
 		{
 			if (value == null)
 			{
-				throw new RjR(106, FgL.pH(106));
+				throw new CodedException(106, FgL.pH(106));
 			}
 			int bitCount = length * 8;
 			int index = 0;
@@ -302,7 +302,7 @@ namespace kwo170n
 		{
 			if (value == null)
 			{
-				throw new RjR(106, FgL.pH(106));
+				throw new CodedException(106, FgL.pH(106));
 			}
 			int bitCount = length * 8;
 			int index = 0;
@@ -361,7 +361,7 @@ namespace kwo170n
 			// A key ID is exactly 8 bytes; any other length is rejected.
 			if (keyId == null || length != 8)
 			{
-				throw new RjR(106, FgL.pH(106));
+				throw new CodedException(106, FgL.pH(106));
 			}
 			buffer.u(keyId, length);
 		}
@@ -376,7 +376,7 @@ namespace kwo170n
 		{
 			if (value == null)
 			{
-				throw new RjR(106, FgL.pH(106));
+				throw new CodedException(106, FgL.pH(106));
 			}
 			value.y(buffer);
 		}
@@ -385,7 +385,7 @@ namespace kwo170n
 		{
 			if (jaz + count > body.O())
 			{
-				throw new RjR(105, FgL.pH(105));
+				throw new CodedException(105, FgL.pH(105));
 			}
 		}
 
@@ -730,7 +730,7 @@ namespace kwo170n
 			int read = -1;
 			if (jbj == null)
 			{
-				throw new RjR(105, FgL.pH(105));
+				throw new CodedException(105, FgL.pH(105));
 			}
 			// A negative remaining length means unbounded, so the count is not limited.
 			if (T() >= 0)
@@ -820,7 +820,7 @@ namespace kwo170n
 			int value = jbj.VU();
 			if (value < 0)
 			{
-				throw new RjR(105, FgL.pH(105));
+				throw new CodedException(105, FgL.pH(105));
 			}
 			lengthBytes[0] = (byte)value;
 			// First learn how many length bytes follow, then read them and decode the length.
@@ -830,7 +830,7 @@ namespace kwo170n
 				value = jbj.VU();
 				if (value < 0)
 				{
-					throw new RjR(105, FgL.pH(105));
+					throw new CodedException(105, FgL.pH(105));
 				}
 				lengthBytes[index + 1] = (byte)value;
 			}
@@ -957,7 +957,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 132, "Decompress data failed.");
+				throw new CodedException(ex, 132, "Decompress data failed.");
 			}
 		}
 
@@ -1005,7 +1005,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 133, "Decompress data failed.");
+				throw new CodedException(ex, 133, "Decompress data failed.");
 			}
 		}
 
@@ -1032,7 +1032,7 @@ namespace kwo170n
 						A = source;
 						break;
 					default:
-						throw new RjR(132, "Unsupported compression algorithm.");
+						throw new CodedException(132, "Unsupported compression algorithm.");
 					}
 				}
 				// P stays zero when the source is exhausted, which VU and ne treat as end of data.
@@ -1046,7 +1046,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 132, "Decompress data failed.");
+				throw new CodedException(ex, 132, "Decompress data failed.");
 			}
 		}
 
@@ -1075,7 +1075,7 @@ namespace kwo170n
 						b = sink;
 						break;
 					default:
-						throw new RjR(133, "Unsupported compression algorithm.");
+						throw new CodedException(133, "Unsupported compression algorithm.");
 					}
 				}
 				b.ck(L, 0, P);
@@ -1083,7 +1083,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 133, "Decompress data failed.");
+				throw new CodedException(ex, 133, "Decompress data failed.");
 			}
 		}
 
@@ -1095,7 +1095,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new RjR(ex, 133, "Decompress data failed.");
+				throw new CodedException(ex, 133, "Decompress data failed.");
 			}
 		}
 
@@ -1107,7 +1107,7 @@ namespace kwo170n
 				// Without streaming, an empty payload cannot be serialized.
 				if (payload.O() <= 0)
 				{
-					throw new RjR(131, FgL.pH(131));
+					throw new CodedException(131, FgL.pH(131));
 				}
 				buffer.u(payload.w(), payload.O());
 			}
@@ -1227,7 +1227,7 @@ namespace kwo170n
 		{
 			if (target.W == null)
 			{
-				throw new RjR(106, FgL.pH(106));
+				throw new CodedException(106, FgL.pH(106));
 			}
 			target.W.J(x, jbm);
 			jbm = 0;

@@ -435,7 +435,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
         }
 
@@ -478,11 +478,11 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(104, "An I/O exception has occurred: " + RjR.P(ex));
+                throw new CodedException(104, "An I/O exception has occurred: " + CodedException.P(ex));
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
             finally
             {
@@ -520,11 +520,11 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(104, "An I/O exception has occurred: " + RjR.P(ex));
+                throw new CodedException(104, "An I/O exception has occurred: " + CodedException.P(ex));
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
             finally
             {
@@ -582,7 +582,7 @@ namespace kwo170n
             // present. An explicit key takes precedence over the certificate.
             if (key.fP() && !hasCertificate)
             {
-                throw new RjR(102, "No Key specified.");
+                throw new CodedException(102, "No Key specified.");
             }
 
             parameters = new RSAParameters();
@@ -601,7 +601,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
 
             // keySize follows the loaded key, so later key generation uses that size unless
@@ -618,14 +618,14 @@ namespace kwo170n
             // options.t.
             if (recipient && options.i.fP() && !hasRecipientCertificate)
             {
-                throw new RjR(102, "No RecipientKey specified.");
+                throw new CodedException(102, "No RecipientKey specified.");
             }
 
             // Checked only for signer loads: a missing signer key is allowed only with a signer
             // certificate.
             if (!(recipient || !signerKey.fP() || hasSignerCertificate))
             {
-                throw new RjR(102, "No SignerKey specified.");
+                throw new CodedException(102, "No SignerKey specified.");
             }
 
             parameters = new RSAParameters();
@@ -658,7 +658,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
 
             keySize = rsa.K();
@@ -685,7 +685,7 @@ namespace kwo170n
             }
             else if (options.Q.O() <= 0)
             {
-                throw new RjR(113, "Input data or HashValue must be specified.");
+                throw new CodedException(113, "Input data or HashValue must be specified.");
             }
         }
 
@@ -700,7 +700,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                throw new RjR(121, "The specified certificate is not suitable for this operation.");
+                throw new CodedException(121, "The specified certificate is not suitable for this operation.");
             }
         }
 
@@ -712,7 +712,7 @@ namespace kwo170n
             // stream.
             if (options.L == null && outputFile.O() > 0 && !options.N && Fnp.E(outputFile.i()))
             {
-                throw new RjR(111, "OutputFile already exists and Overwrite is False.");
+                throw new CodedException(111, "OutputFile already exists and Overwrite is False.");
             }
 
             // Both close flags are cleared first, so CloseStreams closes only streams opened or
@@ -731,7 +731,7 @@ namespace kwo170n
                     }
                     catch (FileNotFoundException ex)
                     {
-                        throw new RjR(305, "An I/O exception has occurred: " + RjR.P(ex));
+                        throw new CodedException(305, "An I/O exception has occurred: " + CodedException.P(ex));
                     }
                 }
                 else
@@ -769,7 +769,7 @@ namespace kwo170n
                     catch (FileNotFoundException ex)
                     {
                         CloseStreams();
-                        throw new RjR(s, "An I/O exception has occurred: " + RjR.P(ex));
+                        throw new CodedException(s, "An I/O exception has occurred: " + CodedException.P(ex));
                     }
                     catch (Exception)
                     {
@@ -817,7 +817,7 @@ namespace kwo170n
             }
             catch (IOException)
             {
-                throw new RjR(304, "Error writing data.");
+                throw new CodedException(304, "Error writing data.");
             }
         }
 
@@ -853,11 +853,11 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new RjR(104, "An I/O exception has occurred: " + RjR.P(ex));
+                throw new CodedException(104, "An I/O exception has occurred: " + CodedException.P(ex));
             }
             catch (CryptographicException ex)
             {
-                throw new RjR(106, RjR.P(ex));
+                throw new CodedException(106, CodedException.P(ex));
             }
             finally
             {
@@ -891,7 +891,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
         }
 
@@ -905,7 +905,7 @@ namespace kwo170n
             // An empty signature is rejected before any RSA work is done.
             if (options.p.O() <= 0)
             {
-                throw new RjR(124, "HashSignature must be specified.");
+                throw new CodedException(124, "HashSignature must be specified.");
             }
 
             if (useHex)
@@ -926,7 +926,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
 
             return valid;
@@ -1080,7 +1080,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
         }
 
@@ -1093,7 +1093,7 @@ namespace kwo170n
             }
             catch (CryptographicException ex)
             {
-                throw new RjR((Exception)ex);
+                throw new CodedException((Exception)ex);
             }
         }
 
@@ -1183,7 +1183,7 @@ namespace kwo170n
                 // with code 101.
                 if (usePss)
                 {
-                    throw new RjR(101, "Not supported.");
+                    throw new CodedException(101, "Not supported.");
                 }
 
                 result = Fa.K<RSACryptoServiceProvider, string>((RSACryptoServiceProvider)algorithm, hash, hashName, 119, 66);
@@ -1204,7 +1204,7 @@ namespace kwo170n
                 // Same PSS limit as signing.
                 if (usePss)
                 {
-                    throw new RjR(101, "Not supported.");
+                    throw new CodedException(101, "Not supported.");
                 }
 
                 valid = FTi.o<string, RSACryptoServiceProvider>((RSACryptoServiceProvider)algorithm, hash, hashName, signature, ';', 'X');

@@ -156,17 +156,17 @@ namespace kwo170n {
 					}
 				}
 			} catch (IOException ex) {
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 		private void ReadRecipientInfos() {
 			try {
 				ROX envelope = (ROX)context.x.o.b;
 				if (!Fkj.Q<string, string>(((ObjectIdentifierElement)envelope.K.R).R, "1.2.840.113549.1.7.1", 581, 639)) {
-					throw new RjR(193, "Unrecognized encrypted content type.");
+					throw new CodedException(193, "Unrecognized encrypted content type.");
 				}
 				if (envelope.t.f() == 0) {
-					throw new RjR(192, "No RecipientInfos specified!");
+					throw new CodedException(192, "No RecipientInfos specified!");
 				}
 				for (int i = 0; i < envelope.t.f(); i++) {
 					ROa recipient = (ROa)envelope.t.L(i);
@@ -202,9 +202,9 @@ namespace kwo170n {
 					context.K.YR(subject, serial, envelope.K.K.x.R);
 				}
 			} catch (Exception ex) {
-				string message = FLZ.B<string, string>("Unable to decrypt message: get recipient info - ", RjR.P(ex), 'ˀ', 720);
-				if (ex is RjR) {
-					message = string.Concat(new object[] { message, " (Code ", ((RjR)ex).T(), ")" });
+				string message = FLZ.B<string, string>("Unable to decrypt message: get recipient info - ", CodedException.P(ex), 'ˀ', 720);
+				if (ex is CodedException) {
+					message = string.Concat(new object[] { message, " (Code ", ((CodedException)ex).T(), ")" });
 				}
 				throw new Fdw(192, message);
 			}

@@ -61,7 +61,7 @@ namespace kwo170n
 				this.engine.bs("");
 				this.engine.Ym("");
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 			}
 		}
@@ -92,7 +92,7 @@ namespace kwo170n
 			{
 				this.engine.YJ(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -110,7 +110,7 @@ namespace kwo170n
 			{
 				this.engine.Yf(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -152,11 +152,11 @@ namespace kwo170n
 					result = "OAUTH";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ο', 1007));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ο', 1007));
 				}
 				return result as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -168,7 +168,7 @@ namespace kwo170n
 			{
 				this.engine.YX(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -180,7 +180,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				IComparable<string> comparable = EdE.F<string>(c, 987, 'Ϧ');
 				if (comparable is string)
@@ -227,9 +227,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", '͞', 872));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", '͞', 872));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -247,7 +247,7 @@ namespace kwo170n
 			{
 				this.engine.Ft(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -265,7 +265,7 @@ namespace kwo170n
 			{
 				this.engine.bz(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -321,7 +321,7 @@ namespace kwo170n
 			{
 				((RHS)MM.E<ArrayList>(this.engine.El(), c, 563, 573)).H(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -351,7 +351,7 @@ namespace kwo170n
 			{
 				((RHS)MM.E<ArrayList>(this.engine.El(), c, 862, 848)).O(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -381,11 +381,11 @@ namespace kwo170n
 					convertible = "QUERY_STRING";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʳ', 739));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʳ', 739));
 				}
 				return (string)convertible;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -397,7 +397,7 @@ namespace kwo170n
 			{
 				this.engine.i(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -409,7 +409,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				IConvertible convertible = EdE.F<string>(c, 613, 'ɘ');
 				if (convertible is string)
@@ -430,9 +430,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + c + "' is invalid.");
+				throw new CodedException("The Enum string value '" + c + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -444,7 +444,7 @@ namespace kwo170n
 			{
 				this.engine.Fe(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -456,7 +456,7 @@ namespace kwo170n
 			{
 				this.engine.Fe(new RLg());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -474,7 +474,7 @@ namespace kwo170n
 			{
 				this.engine.mN().w(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -507,11 +507,11 @@ namespace kwo170n
 					result = "SOCKS5";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Å', 149));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Å', 149));
 				}
 				return result as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -523,7 +523,7 @@ namespace kwo170n
 			{
 				this.engine.mN().v(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -535,7 +535,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(c, 820, '̉');
 				if (obj != null)
@@ -561,9 +561,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + c + "' is invalid.");
+				throw new CodedException("The Enum string value '" + c + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -581,7 +581,7 @@ namespace kwo170n
 			{
 				this.engine.mN().u(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -599,7 +599,7 @@ namespace kwo170n
 			{
 				this.engine.mN().X(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -617,7 +617,7 @@ namespace kwo170n
 			{
 				this.engine.mN().S(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -635,7 +635,7 @@ namespace kwo170n
 			{
 				this.engine.mN().g(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -665,11 +665,11 @@ namespace kwo170n
 					enumerable = "SAME_SCHEME";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '͚', 778));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '͚', 778));
 				}
 				return (string)enumerable;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -681,7 +681,7 @@ namespace kwo170n
 			{
 				this.engine.pJ(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -693,7 +693,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				IEnumerable enumerable = EdE.F<string>(c, 190, '\u0083');
 				if (enumerable is string)
@@ -714,9 +714,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + c + "' is invalid.");
+				throw new CodedException("The Enum string value '" + c + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -760,7 +760,7 @@ namespace kwo170n
 			{
 				((RLd)MM.E<ArrayList>(this.engine.g(), c, 56, 54)).jU(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -778,7 +778,7 @@ namespace kwo170n
 			{
 				((RLd)MM.E<ArrayList>(this.engine.g(), c, 681, 679)).jW(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -796,7 +796,7 @@ namespace kwo170n
 			{
 				((RLd)MM.E<ArrayList>(this.engine.g(), c, 498, 508)).Q(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -814,7 +814,7 @@ namespace kwo170n
 			{
 				this.engine.pE(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -838,7 +838,7 @@ namespace kwo170n
 			{
 				this.engine.T(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -856,7 +856,7 @@ namespace kwo170n
 			{
 				this.engine.dn(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -874,7 +874,7 @@ namespace kwo170n
 			{
 				this.engine.pm(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -898,7 +898,7 @@ namespace kwo170n
 			{
 				((RLj)MM.E<ArrayList>(this.engine.EE(), c, 609, 623)).T(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -916,7 +916,7 @@ namespace kwo170n
 			{
 				((RLj)MM.E<ArrayList>(this.engine.EE(), c, 742, 744)).f(e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -934,7 +934,7 @@ namespace kwo170n
 			{
 				this.engine.Yi(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -946,7 +946,7 @@ namespace kwo170n
 			{
 				this.engine.bJ(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -958,7 +958,7 @@ namespace kwo170n
 			{
 				this.engine.bJ(new RjL());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -970,7 +970,7 @@ namespace kwo170n
 			{
 				this.engine.bJ(new RjL(c, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -982,7 +982,7 @@ namespace kwo170n
 			{
 				this.engine.bJ(new RjL(c, e, h, n));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1021,11 +1021,11 @@ namespace kwo170n
 					convertible = "NEGOTIATE";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ǿ', 431));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ǿ', 431));
 				}
 				return (string)convertible;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1037,7 +1037,7 @@ namespace kwo170n
 			{
 				this.engine.KK().B(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1049,7 +1049,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				IEnumerable enumerable = EdE.F<string>(c, 289, 'Ĝ');
 				if (enumerable != null)
@@ -1092,9 +1092,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", 'į', 281));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", 'į', 281));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1112,7 +1112,7 @@ namespace kwo170n
 			{
 				this.engine.KK().K(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1130,7 +1130,7 @@ namespace kwo170n
 			{
 				this.engine.KK().u(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1148,7 +1148,7 @@ namespace kwo170n
 			{
 				this.engine.KK().v(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1166,7 +1166,7 @@ namespace kwo170n
 			{
 				this.engine.KK().J(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1199,11 +1199,11 @@ namespace kwo170n
 					enumerable = "TUNNEL";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
 				}
 				return (string)enumerable;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1215,7 +1215,7 @@ namespace kwo170n
 			{
 				this.engine.KK().N(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1227,7 +1227,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				ICloneable cloneable = EdE.F<string>(c, 393, 'ƴ');
 				if (cloneable != null)
@@ -1253,9 +1253,9 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new RjR("The Enum string value '" + c + "' is invalid.");
+				throw new CodedException("The Enum string value '" + c + "' is invalid.");
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1273,7 +1273,7 @@ namespace kwo170n
 			{
 				this.engine.KK().C(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1291,7 +1291,7 @@ namespace kwo170n
 			{
 				this.engine.pr(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1303,7 +1303,7 @@ namespace kwo170n
 			{
 				this.engine.YN(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1315,7 +1315,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1327,7 +1327,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1339,7 +1339,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1351,7 +1351,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1363,7 +1363,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS((c != null) ? ((byte[])ndF.T<Array>(c, 'z', '@')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1375,7 +1375,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS((c != null) ? ((byte[])ndF.T<Array>(c, 'ơ', 'ƛ')) : null, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1387,7 +1387,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, e, h, n));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1399,7 +1399,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, e, h, n, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1411,7 +1411,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, e, h, (n != null) ? ((byte[])ndF.T<Array>(n, '˚', 'ˠ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1423,7 +1423,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, e, h, (n != null) ? ((byte[])ndF.T<Array>(n, 'ö', 'Ì')) : null, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1435,7 +1435,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, '\u008A', '°')) : null, h, n));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1447,7 +1447,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, 'R', 'h')) : null, h, n, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1459,7 +1459,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, '͖', 'ͬ')) : null, h, (n != null) ? ((byte[])ndF.T<Array>(n, 'ô', 'Î')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1471,7 +1471,7 @@ namespace kwo170n
 			{
 				this.engine.YN(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, '3', '\t')) : null, h, (n != null) ? ((byte[])ndF.T<Array>(n, '|', 'F')) : null, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1495,7 +1495,7 @@ namespace kwo170n
 			{
 				this.engine.mT().a((c != null) ? ((byte[])ndF.T<Array>(c, '̀', '̺')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1507,7 +1507,7 @@ namespace kwo170n
 			{
 				this.engine.mT().a(Rjk.S(c, e, h));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1519,7 +1519,7 @@ namespace kwo170n
 			{
 				this.engine.mT().a(Rjk.HP(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1543,7 +1543,7 @@ namespace kwo170n
 			{
 				this.engine.mT().r(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1597,7 +1597,7 @@ namespace kwo170n
 			{
 				this.engine.mT().L(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1633,7 +1633,7 @@ namespace kwo170n
 			{
 				this.engine.mT().O((c != null) ? ((byte[])ndF.T<Array>(c, 'ë', 'Ñ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1645,7 +1645,7 @@ namespace kwo170n
 			{
 				this.engine.mT().O(Rjk.S(c, e, h));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1657,7 +1657,7 @@ namespace kwo170n
 			{
 				this.engine.mT().O(Rjk.HP(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1675,7 +1675,7 @@ namespace kwo170n
 			{
 				this.engine.mT().g(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1750,11 +1750,11 @@ namespace kwo170n
 					enumerable = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '{', 43));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '{', 43));
 				}
 				return (string)enumerable;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1766,7 +1766,7 @@ namespace kwo170n
 			{
 				this.engine.mT().H(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1778,7 +1778,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				IComparable<string> comparable = EdE.F<string>(c, 858, 'ͧ');
 				if (comparable is string)
@@ -1869,9 +1869,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", '̈', 830));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", '̈', 830));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1889,7 +1889,7 @@ namespace kwo170n
 			{
 				this.engine.mT().J(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1931,7 +1931,7 @@ namespace kwo170n
 			{
 				this.engine.mT().Z(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1949,7 +1949,7 @@ namespace kwo170n
 			{
 				this.engine.mT().HK(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1967,7 +1967,7 @@ namespace kwo170n
 			{
 				this.engine.dW(null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1979,7 +1979,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS());
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -1991,7 +1991,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2003,7 +2003,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2015,7 +2015,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2027,7 +2027,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS((c != null) ? ((byte[])ndF.T<Array>(c, 'ȥ', 'ȟ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2039,7 +2039,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS((c != null) ? ((byte[])ndF.T<Array>(c, 'ͦ', '͜')) : null, e));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2051,7 +2051,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, e, h, n));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2063,7 +2063,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, e, h, n, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2075,7 +2075,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, e, h, (n != null) ? ((byte[])ndF.T<Array>(n, 'î', 'Ô')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2087,7 +2087,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, e, h, (n != null) ? ((byte[])ndF.T<Array>(n, '\u0017', '-')) : null, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2099,7 +2099,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, '˩', '˓')) : null, h, n));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2111,7 +2111,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, 'ô', 'Î')) : null, h, n, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2123,7 +2123,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, 'ϵ', 'Ϗ')) : null, h, (n != null) ? ((byte[])ndF.T<Array>(n, 'ƺ', 'ƀ')) : null));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2135,7 +2135,7 @@ namespace kwo170n
 			{
 				this.engine.dW(new RSS(c, (e != null) ? ((byte[])ndF.T<Array>(e, 'ʽ', 'ʇ')) : null, h, (n != null) ? ((byte[])ndF.T<Array>(n, '\u001E', '$')) : null, q));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2159,7 +2159,7 @@ namespace kwo170n
 			{
 				this.engine.bW().a((c != null) ? ((byte[])ndF.T<Array>(c, 'Š', 'Ś')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2171,7 +2171,7 @@ namespace kwo170n
 			{
 				this.engine.bW().a(Rjk.S(c, e, h));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2183,7 +2183,7 @@ namespace kwo170n
 			{
 				this.engine.bW().a(Rjk.HP(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2207,7 +2207,7 @@ namespace kwo170n
 			{
 				this.engine.bW().r(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2261,7 +2261,7 @@ namespace kwo170n
 			{
 				this.engine.bW().L(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2297,7 +2297,7 @@ namespace kwo170n
 			{
 				this.engine.bW().O((c != null) ? ((byte[])ndF.T<Array>(c, '͝', 'ͧ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2309,7 +2309,7 @@ namespace kwo170n
 			{
 				this.engine.bW().O(Rjk.S(c, e, h));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2321,7 +2321,7 @@ namespace kwo170n
 			{
 				this.engine.bW().O(Rjk.HP(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2339,7 +2339,7 @@ namespace kwo170n
 			{
 				this.engine.bW().g(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2414,11 +2414,11 @@ namespace kwo170n
 					enumerable = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϸ', 936));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϸ', 936));
 				}
 				return (string)enumerable;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2430,7 +2430,7 @@ namespace kwo170n
 			{
 				this.engine.bW().H(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2442,7 +2442,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				IEquatable<string> equatable = EdE.F<string>(c, 704, '˽');
 				if (equatable != null)
@@ -2533,9 +2533,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", 'ĺ', 268));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", 'ĺ', 268));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2553,7 +2553,7 @@ namespace kwo170n
 			{
 				this.engine.bW().J(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2595,7 +2595,7 @@ namespace kwo170n
 			{
 				this.engine.bW().Z(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2613,7 +2613,7 @@ namespace kwo170n
 			{
 				this.engine.bW().HK(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2643,7 +2643,7 @@ namespace kwo170n
 			{
 				this.engine.mj().a((c != null) ? ((byte[])ndF.T<Array>(c, 'ĺ', 'Ā')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2655,7 +2655,7 @@ namespace kwo170n
 			{
 				this.engine.mj().a(Rjk.S(c, e, h));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2667,7 +2667,7 @@ namespace kwo170n
 			{
 				this.engine.mj().a(Rjk.HP(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2691,7 +2691,7 @@ namespace kwo170n
 			{
 				this.engine.mj().r(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2745,7 +2745,7 @@ namespace kwo170n
 			{
 				this.engine.mj().L(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2781,7 +2781,7 @@ namespace kwo170n
 			{
 				this.engine.mj().O((c != null) ? ((byte[])ndF.T<Array>(c, 'ƣ', 'ƙ')) : null);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2793,7 +2793,7 @@ namespace kwo170n
 			{
 				this.engine.mj().O(Rjk.S(c, e, h));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2805,7 +2805,7 @@ namespace kwo170n
 			{
 				this.engine.mj().O(Rjk.HP(c));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2823,7 +2823,7 @@ namespace kwo170n
 			{
 				this.engine.mj().g(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2898,11 +2898,11 @@ namespace kwo170n
 					enumerable = "XMLBLOB";
 					break;
 				default:
-					throw new RjR(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'è', 184));
+					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'è', 184));
 				}
 				return (string)enumerable;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2914,7 +2914,7 @@ namespace kwo170n
 			{
 				this.engine.mj().H(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -2926,7 +2926,7 @@ namespace kwo170n
 			{
 				if (c == null)
 				{
-					throw new RjR("The Enum string value can't be null.");
+					throw new CodedException("The Enum string value can't be null.");
 				}
 				object obj = EdE.F<string>(c, 654, 'ʳ');
 				if (obj != null)
@@ -3017,9 +3017,9 @@ namespace kwo170n
 						}
 					}
 				}
-				throw new RjR(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", '\u0381', 951));
+				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", c, "' is invalid.", '\u0381', 951));
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3037,7 +3037,7 @@ namespace kwo170n
 			{
 				this.engine.mj().J(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3079,7 +3079,7 @@ namespace kwo170n
 			{
 				this.engine.mj().Z(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3097,7 +3097,7 @@ namespace kwo170n
 			{
 				this.engine.mj().HK(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3127,7 +3127,7 @@ namespace kwo170n
 			{
 				this.engine.de(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3151,7 +3151,7 @@ namespace kwo170n
 			{
 				this.engine.UE(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3175,7 +3175,7 @@ namespace kwo170n
 			{
 				this.engine.bs(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3193,7 +3193,7 @@ namespace kwo170n
 			{
 				this.engine.Ym(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3205,7 +3205,7 @@ namespace kwo170n
 			{
 				this.engine.v(c, e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3217,7 +3217,7 @@ namespace kwo170n
 			{
 				this.engine.D(c, e);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3230,7 +3230,7 @@ namespace kwo170n
 				IConvertible convertible = ((Rdd)this.engine).m(c);
 				return convertible as string;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3242,7 +3242,7 @@ namespace kwo170n
 			{
 				this.engine.tP();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3254,7 +3254,7 @@ namespace kwo170n
 			{
 				this.engine.K();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3266,7 +3266,7 @@ namespace kwo170n
 			{
 				this.engine.bp();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3278,7 +3278,7 @@ namespace kwo170n
 			{
 				this.engine.u();
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}
@@ -3290,7 +3290,7 @@ namespace kwo170n
 			{
 				this.engine.m(c);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				throw new FpB(ex);
 			}

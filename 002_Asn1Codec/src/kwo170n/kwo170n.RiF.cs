@@ -412,12 +412,12 @@ namespace kwo170n {
 
 		public nint Mz()
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public void ht(nint handle)
 		{
-			throw new RjR(r, "Functionality not available");
+			throw new CodedException(r, "Functionality not available");
 		}
 
 		public int FA()
@@ -652,7 +652,7 @@ namespace kwo170n {
 			uint providerType = Rug.T(ref providerName);
 			CspKeyContainerInfo containerInfo = new CspKeyContainerInfo(new CspParameters((int)providerType, providerName, containerName));
 			if (!Utf8StringElement.T<CspKeyContainerInfo>(containerInfo, '͍', 857)) {
-				throw new RjR(221, "Could not find key: a key with that name does not exist.");
+				throw new CodedException(221, "Could not find key: a key with that name does not exist.");
 			}
 			CspParameters parameters = new CspParameters((int)providerType, providerName, containerName);
 			parameters.KeyNumber = keyNumber;
@@ -663,7 +663,7 @@ namespace kwo170n {
 			// so the certificate is linked to the key without comparison.
 			if (!Rjk.ca(containerName)) {
 				if (!Rjk.Bx(FaO.d<RSACryptoServiceProvider>(aw.R<PublicKey>(ERZ.F<X509Certificate2>(certificate, '̶', 858), 'ə', 'ɚ') as RSACryptoServiceProvider, false, 447, 'ǣ'), FaO.d<RSACryptoServiceProvider>(key as RSACryptoServiceProvider, false, 857, '̅'))) {
-					throw new RjR(282, "The public key doesn't match!");
+					throw new CodedException(282, "The public key doesn't match!");
 				}
 			}
 			// The private key is attached before the certificate is added, so the store holds it

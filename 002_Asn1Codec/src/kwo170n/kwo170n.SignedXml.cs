@@ -26,7 +26,7 @@ namespace kwo170n
             // The constructor does a reset. A failure there is ignored so that construction always
             // completes.
             try { Fx(); }
-            catch(RjR) { }
+            catch(CodedException) { }
             aborted = false;
         }
         public Rdj y()
@@ -292,7 +292,7 @@ namespace kwo170n
             ((Fnd)(object)finder).w(this.Y);
             // Finding no signature at all is an error (606), not an empty result.
             if(this.Y.r() == 0)
-                throw new RjR(606, "Cannot find a valid signature in the XML document.");
+                throw new CodedException(606, "Cannot find a valid signature in the XML document.");
         }
         private void VerifySignature(string signatureXml)
         {
@@ -372,7 +372,7 @@ namespace kwo170n
             else if(FkS.wi(iuy.h.i(), He))
                 algorithm = AlgorithmHmac;
             else
-                throw new RjR(602, wD("Signature algorithm '{0}' is not supported.", iuy.h.i()));
+                throw new CodedException(602, wD("Signature algorithm '{0}' is not supported.", iuy.h.i()));
 
             byte[] signedData = Rjk.HW(((Fpd)canonical).i());
             byte[] signatureValue = Rjk.P(iuy.i.i());
@@ -382,7 +382,7 @@ namespace kwo170n
             if(algorithm == AlgorithmRsa || algorithm == AlgorithmDsa)
             {
                 if(!this.zl(keys.i))
-                    throw new RjR(611, "Failed to parse certificate: KeyInfo does not contain X509Data or KeyValue.");
+                    throw new CodedException(611, "Failed to parse certificate: KeyInfo does not contain X509Data or KeyValue.");
             }
 
             if(algorithm == AlgorithmRsa)
@@ -391,7 +391,7 @@ namespace kwo170n
                 ((RZC)rsa).P(signatureValue);
                 (rsa as RZC).i(signedData);
                 if(!(rsa as RZC).vl())
-                    throw new RjR(604, "Failed to verify signature using SignerCert.");
+                    throw new CodedException(604, "Failed to verify signature using SignerCert.");
             }
             else if(algorithm == AlgorithmDsa)
             {
@@ -399,7 +399,7 @@ namespace kwo170n
                 ((Rui)(object)dsa).u((byte[])signatureValue);
                 ((object)dsa as Rui).i(signedData);
                 if(!((Rui)(object)dsa).WL())
-                    throw new RjR(604, "Failed to verify signature using SignerCert.");
+                    throw new CodedException(604, "Failed to verify signature using SignerCert.");
             }
             else if(algorithm == AlgorithmHmac)
             {
@@ -409,7 +409,7 @@ namespace kwo170n
                 (hmac as RZd).w(signedData);
                 // With a zero-length HMAC key the signature cannot be verified.
                 if(keys.J.K() <= 0)
-                    throw new RjR(604, "Failed to verify signature.");
+                    throw new CodedException(604, "Failed to verify signature.");
                 (hmac as RZd).N(keys.J.u());
                 (hmac as RZd).yx();
                 (computed as Fpd).m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(((RZd)hmac).a(), false)));
@@ -417,7 +417,7 @@ namespace kwo170n
                 // Both RSA and DSA failures and HMAC mismatches raise error 604. HMAC uses a
                 // different message because it does not involve a certificate.
                 if(!(computed as Fpd).Sc(iuy.i.i()))
-                    throw new RjR(604, "Failed to verify signature.");
+                    throw new CodedException(604, "Failed to verify signature.");
             }
 
             VM("Finished verifying signature value.");
@@ -716,7 +716,7 @@ namespace kwo170n
             }
             catch(System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR((System.Exception)ex);
+                throw new CodedException((System.Exception)ex);
             }
         }
 
@@ -900,7 +900,7 @@ namespace kwo170n
             }
             catch(System.Security.Cryptography.CryptographicException ex)
             {
-                throw new RjR(101, EYR.T<System.Exception>(ex, 509, 'Ɲ'));
+                throw new CodedException(101, EYR.T<System.Exception>(ex, 509, 'Ɲ'));
             }
             return (System.Security.Cryptography.AsymmetricAlgorithm)key;
         }
@@ -930,7 +930,7 @@ namespace kwo170n
             {
                 ((object)encoder as Rpi).J();
             }
-            catch(RjR)
+            catch(CodedException)
             {
             }
             output.D(((object)encoder as Rpi).P());
@@ -953,7 +953,7 @@ namespace kwo170n
             {
                 ((Rpi)(object)decoder).g();
             }
-            catch(RjR)
+            catch(CodedException)
             {
             }
             output.D(((object)decoder as Rpi).u());
@@ -993,7 +993,7 @@ namespace kwo170n
                 int flag = GetEncodingFlag(format);
                 if(flag == -1)
                 {
-                    throw new RjR(lE, "Unsupported encoding format.");
+                    throw new CodedException(lE, "Unsupported encoding format.");
                 }
                 object decoder = new Rpi(null, new object());
                 ((Rpi)decoder).D(input.u(), 0, input.K());
@@ -1014,7 +1014,7 @@ namespace kwo170n
                 int flag = GetEncodingFlag(format);
                 if(flag == -1)
                 {
-                    throw new RjR(lE, "Unsupported encoding format.");
+                    throw new CodedException(lE, "Unsupported encoding format.");
                 }
                 RdS encoder = new Rpi(null, new object());
                 ((Rpi)(object)encoder).r(input.u(), 0, input.K());

@@ -37,7 +37,7 @@ namespace kwo170n
 				}
 				return new FLF(lengths);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				if (ex.T() == 101)
 				{
@@ -60,7 +60,7 @@ namespace kwo170n
 				}
 				return new FLF(lengths);
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				if (ex.T() == 101)
 				{
@@ -129,7 +129,7 @@ namespace kwo170n
 			// accepted. Any other total means the lengths do not form a valid code.
 			if (code != 65536 && code != 0 && !(code == 32768 && lengthCounts[1] == 1))
 			{
-				throw new RjR(101, "Code lengths don't add up ");
+				throw new CodedException(101, "Code lengths don't add up ");
 			}
 
 			table.x = new short[tableSize];
@@ -199,7 +199,7 @@ namespace kwo170n
 				if (entry == 0)
 				{
 					// An empty entry is a code that an incomplete code set leaves unused.
-					throw new RjR(101, "Invalid code");
+					throw new CodedException(101, "Invalid code");
 				}
 				if (entry >= 0)
 				{
@@ -243,7 +243,7 @@ namespace kwo170n
 				int entry = table.x[lookahead];
 				if (entry == 0)
 				{
-					throw new RjR(101, "Invalid code");
+					throw new CodedException(101, "Invalid code");
 				}
 				// A negative entry points to a subtable, whose codes are longer than the bits that
 				// remain.
@@ -446,7 +446,7 @@ namespace kwo170n
 			int end = e + j;
 			if (e < 0 || end > c.Length || e > end)
 			{
-				throw new RjR(199, "Argument out of range");
+				throw new CodedException(199, "Argument out of range");
 			}
 
 			// An odd leftover byte goes straight into the bit buffer to keep the window length
@@ -641,7 +641,7 @@ namespace kwo170n
 			state.P -= copied;
 			if (state.P < 0)
 			{
-				throw new RjR(199, "window not filled");
+				throw new CodedException(199, "window not filled");
 			}
 
 			return copied;
@@ -677,7 +677,7 @@ namespace kwo170n
 						int header = base.x.X(F);
 						if (header == -1)
 						{
-							throw new RjR(130, "Out of input.");
+							throw new CodedException(130, "Out of input.");
 						}
 
 						// The 16-bit header gives the order as the low 4 bits plus one and the
@@ -686,18 +686,18 @@ namespace kwo170n
 						int allocation = ((header >> 4) & 255) + 1;
 						if (order < 2 || order > F)
 						{
-							throw new RjR(101, "Bad model order.");
+							throw new CodedException(101, "Bad model order.");
 						}
 
 						if (allocation < 1 || allocation > P)
 						{
-							throw new RjR(101, "Bad allocation size.");
+							throw new CodedException(101, "Bad allocation size.");
 						}
 
 						model = new FLi(order, allocation);
 						if (model.S(memorySize - 2) == false)
 						{
-							throw new RjR(153, "Memory allocation for PPMd failed!");
+							throw new CodedException(153, "Memory allocation for PPMd failed!");
 						}
 
 						base.s = 1;
@@ -717,7 +717,7 @@ namespace kwo170n
 						return false;
 
 					default:
-						throw new RjR(199, "End of case statement!");
+						throw new CodedException(199, "End of case statement!");
 				}
 
 				int result = model.w(base.x, R);
@@ -729,7 +729,7 @@ namespace kwo170n
 
 				return false;
 			}
-			catch (RjR ex)
+			catch (CodedException ex)
 			{
 				// Out of input ends the step without error; the header is read only once it is
 				// complete, so the caller can add input and call again.
@@ -742,7 +742,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new RjR(101, "Error decoding compressed data.");
+				throw new CodedException(101, "Error decoding compressed data.");
 			}
 		}
 
@@ -1231,7 +1231,7 @@ namespace kwo170n
 			// A tree needs at least two symbols with nonzero weight.
 			if (x < 2)
 			{
-				throw new RjR(132, "Trivial heap exception.");
+				throw new CodedException(132, "Trivial heap exception.");
 			}
 
 			// Heapifies from the last parent down to the root.
@@ -1244,7 +1244,7 @@ namespace kwo170n
 		{
 			if (x < 1)
 			{
-				throw new RjR(199, "extract attempted of empty heap");
+				throw new CodedException(199, "extract attempted of empty heap");
 			}
 
 			FLQ top = b[0];
@@ -1257,7 +1257,7 @@ namespace kwo170n
 		{
 			if (x == b.Length)
 			{
-				throw new RjR(199, "heap too large");
+				throw new CodedException(199, "heap too large");
 			}
 
 			x++;

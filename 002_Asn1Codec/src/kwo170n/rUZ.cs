@@ -384,7 +384,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new RjR(105, "DSA key parameters incorrect.");
+					throw new CodedException(105, "DSA key parameters incorrect.");
 				}
 			}
 		}
@@ -416,7 +416,7 @@ namespace kwo170n
 			{
 				// Only this writer throws on an empty key. E() and g() check for that before
 				// calling it.
-				throw new RjR(102, "No Key specified.");
+				throw new CodedException(102, "No Key specified.");
 			}
 			DSAParameters parameters = default(DSAParameters);
 			this.L(ref parameters, includePrivate);
@@ -461,7 +461,7 @@ namespace kwo170n
 			}
 			if (!flag)
 			{
-				throw new RjR(122, "The specified key is invalid.");
+				throw new CodedException(122, "The specified key is invalid.");
 			}
 		}
 

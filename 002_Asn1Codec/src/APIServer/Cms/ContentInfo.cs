@@ -78,7 +78,7 @@ namespace APIServer.Cms
                     }
                     else
                     {
-                        throw new RjR(ContentInfo.ErrorCode, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", contentType.R, 'Ê', 218));
+                        throw new CodedException(ContentInfo.ErrorCode, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", contentType.R, 'Ê', 218));
                     }
                 }
                 if (!content.K() || content.P)

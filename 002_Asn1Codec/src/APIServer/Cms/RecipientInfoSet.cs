@@ -15,7 +15,7 @@ namespace APIServer.Cms
             {
                 if (!(K.r(index) is KeyTransRecipientInfo))
                 {
-                    throw new RjR(222, "Type validation error in RDNSequence.");
+                    throw new CodedException(222, "Type validation error in RDNSequence.");
                 }
                 ((KeyTransRecipientInfo)K.r(index)).GF(encoder as RdF);
             }

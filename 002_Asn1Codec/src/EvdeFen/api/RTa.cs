@@ -223,7 +223,7 @@ namespace evdefen.api{
 		{
 			if(RTL.Do(PName))
 			{
-				throw new RjR(906, "Name cannot be empty.");
+				throw new CodedException(906, "Name cannot be empty.");
 			}
 
 			// A key starting with "/json" has its first five characters removed, so "/json/a/b" is

@@ -234,7 +234,7 @@ namespace WelviVel.Common
 			{
 				d.J();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				return Rdn.gec;
 			}
@@ -266,7 +266,7 @@ namespace WelviVel.Common
 			{
 				d.g();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				return Rdn.gec;
 			}
@@ -331,7 +331,7 @@ namespace WelviVel.Common
 			{
 				e.J();
 			}
-			catch (RjR)
+			catch (CodedException)
 			{
 				return Rdn.gec;
 			}
@@ -393,9 +393,9 @@ namespace WelviVel.Common
 			}
 			catch (Exception ex)
 			{
-				message = "Error parsing positive integer: " + RjR.P(ex);
+				message = "Error parsing positive integer: " + CodedException.P(ex);
 			}
-			throw new RjR(202, message);
+			throw new CodedException(202, message);
 		}
 
 		internal static int getInt(string source)
@@ -406,8 +406,8 @@ namespace WelviVel.Common
 			}
 			catch (Exception ex)
 			{
-				string message = "Error parsing integer: " + RjR.P(ex);
-				throw new RjR(202, message);
+				string message = "Error parsing integer: " + CodedException.P(ex);
+				throw new CodedException(202, message);
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace WelviVel.Common
 			}
 			catch (Exception)
 			{
-				throw new RjR(202, "Invalid argument.");
+				throw new CodedException(202, "Invalid argument.");
 			}
 		}
 
@@ -1073,7 +1073,7 @@ namespace WelviVel.Common
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 
@@ -1129,7 +1129,7 @@ namespace WelviVel.Common
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 
@@ -1194,7 +1194,7 @@ namespace WelviVel.Common
 			}
 			catch (Exception ex)
 			{
-				throw new RjR(ex);
+				throw new CodedException(ex);
 			}
 		}
 

@@ -1,13 +1,13 @@
 using System;
 
 namespace kwo170n {
-internal class RjR : Exception {
+internal class CodedException : Exception {
   public const int x = 699;
 
   public const int hnc = 700;
 
   /// <summary>
-  /// Code 700 is what CodeOf returns for any exception that is neither RjR nor a socket error.
+  /// Code 700 is what CodeOf returns for any exception that is neither CodedException nor a socket error.
   /// </summary>
   public const int hna = -1;
   public const int hnb = 0;
@@ -62,8 +62,8 @@ internal class RjR : Exception {
   }
 
   private static int CodeOf(Exception error) {
-    if (error is RjR) {
-      return ((RjR)error).T();
+    if (error is CodedException) {
+      return ((CodedException)error).T();
     } else if (error is System.Net.Sockets.SocketException) {
       // Socket errors keep their own error code instead of a generic one.
       return ExternalErrorCodeProxy.J<System.Runtime.InteropServices.ExternalException>((System.Net.Sockets.SocketException)error, '´', 232);
@@ -84,14 +84,14 @@ internal class RjR : Exception {
   }
 
   private static string MessageOf(Exception error) {
-    if (error is RjR) {
-      return ((RjR)error).B();
+    if (error is CodedException) {
+      return ((CodedException)error).B();
     }
 
     return FLZ.B<string, string>("System error: ", P(error), '͗', 839);
   }
 
-  public RjR(Exception inner, int errorCode, string message) : base(message, inner) {
+  public CodedException(Exception inner, int errorCode, string message) : base(message, inner) {
     code = new RpE.q();
 
     // The code field always ends as errorCode; 0 is just the initial value.
@@ -99,26 +99,26 @@ internal class RjR : Exception {
     code.A = errorCode;
   }
 
-  public RjR(int errorCode, string message) : this((Exception)null, errorCode, message) {
+  public CodedException(int errorCode, string message) : this((Exception)null, errorCode, message) {
   }
 
   /// <summary>
   /// The message-only form carries code 0.
   /// </summary>
-  public RjR(string message) : this(0, message) {
+  public CodedException(string message) : this(0, message) {
   }
 
   /// <summary>
-  /// The code is taken from inner, so wrapping an RjR keeps its code and a socket error keeps its
+  /// The code is taken from inner, so wrapping an CodedException keeps its code and a socket error keeps its
   /// socket code.
   /// </summary>
-  public RjR(Exception inner, string message) : this(inner, CodeOf(inner), message) {
+  public CodedException(Exception inner, string message) : this(inner, CodeOf(inner), message) {
   }
 
   /// <summary>
-  /// Non-RjR messages are prefixed with "System error: ".
+  /// Non-CodedException messages are prefixed with "System error: ".
   /// </summary>
-  public RjR(Exception inner) : this(inner, MessageOf(inner)) {
+  public CodedException(Exception inner) : this(inner, MessageOf(inner)) {
   }
 }
 }
