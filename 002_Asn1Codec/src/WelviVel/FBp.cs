@@ -418,7 +418,7 @@ namespace WelviVel
         {
             try
             {
-                ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 958, 944)).i(Rjk.S(c, e, l));
+                ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 958, 944)).i(TextByteUtil.S(c, e, l));
             }
             catch (CodedException ex)
             {
@@ -430,7 +430,7 @@ namespace WelviVel
         {
             try
             {
-                ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 647, 649)).i(Rjk.HP(c));
+                ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 647, 649)).i(TextByteUtil.HP(c));
             }
             catch (CodedException ex)
             {
@@ -1510,7 +1510,7 @@ namespace WelviVel
         {
             try
             {
-                component.mT().a(Rjk.S(b, c, e));
+                component.mT().a(TextByteUtil.S(b, c, e));
             }
             catch (CodedException ex)
             {
@@ -1522,7 +1522,7 @@ namespace WelviVel
         {
             try
             {
-                component.mT().a(Rjk.HP(b));
+                component.mT().a(TextByteUtil.HP(b));
             }
             catch (CodedException ex)
             {
@@ -1635,7 +1635,7 @@ namespace WelviVel
         {
             try
             {
-                component.mT().O(Rjk.S(b, c, e));
+                component.mT().O(TextByteUtil.S(b, c, e));
             }
             catch (CodedException ex)
             {
@@ -1647,7 +1647,7 @@ namespace WelviVel
         {
             try
             {
-                component.mT().O(Rjk.HP(b));
+                component.mT().O(TextByteUtil.HP(b));
             }
             catch (CodedException ex)
             {
@@ -2132,7 +2132,7 @@ namespace WelviVel
         {
             try
             {
-                component.bW().a(Rjk.S(b, c, e));
+                component.bW().a(TextByteUtil.S(b, c, e));
             }
             catch (CodedException ex)
             {
@@ -2144,7 +2144,7 @@ namespace WelviVel
         {
             try
             {
-                component.bW().a(Rjk.HP(b));
+                component.bW().a(TextByteUtil.HP(b));
             }
             catch (CodedException ex)
             {
@@ -2257,7 +2257,7 @@ namespace WelviVel
         {
             try
             {
-                component.bW().O(Rjk.S(b, c, e));
+                component.bW().O(TextByteUtil.S(b, c, e));
             }
             catch (CodedException ex)
             {
@@ -2269,7 +2269,7 @@ namespace WelviVel
         {
             try
             {
-                component.bW().O(Rjk.HP(b));
+                component.bW().O(TextByteUtil.HP(b));
             }
             catch (CodedException ex)
             {
@@ -2575,7 +2575,7 @@ namespace WelviVel
         {
             try
             {
-                component.mj().a(Rjk.S(b, c, e));
+                component.mj().a(TextByteUtil.S(b, c, e));
             }
             catch (CodedException ex)
             {
@@ -2587,7 +2587,7 @@ namespace WelviVel
         {
             try
             {
-                component.mj().a(Rjk.HP(b));
+                component.mj().a(TextByteUtil.HP(b));
             }
             catch (CodedException ex)
             {
@@ -2700,7 +2700,7 @@ namespace WelviVel
         {
             try
             {
-                component.mj().O(Rjk.S(b, c, e));
+                component.mj().O(TextByteUtil.S(b, c, e));
             }
             catch (CodedException ex)
             {
@@ -2712,7 +2712,7 @@ namespace WelviVel
         {
             try
             {
-                component.mj().O(Rjk.HP(b));
+                component.mj().O(TextByteUtil.HP(b));
             }
             catch (CodedException ex)
             {

@@ -492,7 +492,7 @@ namespace WelviVel
                 // The progress handler can rename the output by changing state.Y. In that case the
                 // disk file name is built again from the new value.
                 this.v(this.state.E, skip);
-                if (!Rjk.Be(this.state.Y, nameBefore))
+                if (!TextByteUtil.Be(this.state.Y, nameBefore))
                 {
                     diskName = this.BuildDiskFilename();
                 }
@@ -652,7 +652,7 @@ namespace WelviVel
                 // A trailing ".bz2" is removed. For example, "data.bz2" becomes "data".
                 if (FRC.F<string, string>(RLO.T<string>(fileName, 650, '\u02AD'), ".bz2", 701, 647))
                 {
-                    fileName = Rjk.Sk(fileName, 0, aR.h<string>(fileName, '\u0266', '\u0203') - 4);
+                    fileName = TextByteUtil.Sk(fileName, 0, aR.h<string>(fileName, '\u0266', '\u0203') - 4);
                 }
                 // When names are not merged and do not come from the archive name, disks after the
                 // first get an index prefix. For example, disk 2 of "log" becomes "2_log".

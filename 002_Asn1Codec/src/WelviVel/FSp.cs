@@ -97,7 +97,7 @@ namespace WelviVel
                 {
                     // The first input is copied into a growable buffer that the inflater reads.
                     // Later inputs are added to that same buffer.
-                    this.inputBuffer = new FST(Rjk.S(data, offset, count));
+                    this.inputBuffer = new FST(TextByteUtil.S(data, offset, count));
                     this.streams.l = new Fpn(this.inputBuffer);
                     this.streams.l.J(true);
                     this.streams.l.P(true);

@@ -56,7 +56,7 @@ namespace WelviVel
 				if (current == OpenBrace)
 				{
 					int close = this.source.F.IndexOf(CloseBrace, this.position);
-					int count = RHj.Qj(Rjk.Sk(this.source.F, start + 1, close));
+					int count = RHj.Qj(TextByteUtil.Sk(this.source.F, start + 1, close));
 					// A literal block is "{n}" then CRLF then n characters, so the position jumps
 					// past the brace, the CRLF and n characters. For "{3}\r\nabc" that is 2 + 1 +
 					// 2 + 3 = 8.
@@ -66,7 +66,7 @@ namespace WelviVel
 					{
 						this.position++;
 					}
-					return Rjk.Sk(this.source.F, close + 1 + y.Length, end) as string;
+					return TextByteUtil.Sk(this.source.F, close + 1 + y.Length, end) as string;
 				}
 				else if (current == Quote)
 				{
@@ -95,7 +95,7 @@ namespace WelviVel
 								break;
 							case OpenBrace:
 								int close = this.source.F.IndexOf(CloseBrace, this.position);
-								int count = RHj.Qj(Rjk.Sk(this.source.F, this.position, close));
+								int count = RHj.Qj(TextByteUtil.Sk(this.source.F, this.position, close));
 								this.position = close + 1 + y.Length + count;
 								break;
 							case OpenParen:
@@ -115,7 +115,7 @@ namespace WelviVel
 					{
 						this.position++;
 					}
-					return Rjk.Sk(this.source.F, start, end) as string;
+					return TextByteUtil.Sk(this.source.F, start, end) as string;
 				}
 				else
 				{
@@ -126,7 +126,7 @@ namespace WelviVel
 					{
 						this.position = limit + 1;
 					}
-					return Rjk.Sk(this.source.F, start, this.position - 1) as string;
+					return TextByteUtil.Sk(this.source.F, start, this.position - 1) as string;
 				}
 			}
 			catch (Exception)
@@ -151,7 +151,7 @@ namespace WelviVel
 				{
 					openQuote = this.source.F.LastIndexOf(Quote, openQuote - 1);
 				}
-				return Rjk.Sk(this.source.F, openQuote + 1, closeQuote);
+				return TextByteUtil.Sk(this.source.F, openQuote + 1, closeQuote);
 			}
 			catch (Exception)
 			{

@@ -840,7 +840,7 @@ namespace kwo170n
                 }
                 if ((start != end))
                 {
-                    parts[count++] = (int) FFZ.t<string>(Rjk.Sk(text, start, end), 93, W);
+                    parts[count++] = (int) FFZ.t<string>(TextByteUtil.Sk(text, start, end), 93, W);
                 }
             }
             var result = new int[count];
@@ -1431,13 +1431,13 @@ namespace kwo170n
                             {
                                 if ((decoder.tag & 0x20) == 0x20)
                                 {
-                                    contents = Rjk.S(decoder.data, decoder.position, index - decoder.position);
+                                    contents = TextByteUtil.S(decoder.data, decoder.position, index - decoder.position);
                                 }
                                 // The two end-of-contents bytes are skipped, so rest starts after
                                 // the marker. Rest stays null when the marker ends the buffer.
                                 if ((index + 2) < decoder.limit)
                                 {
-                                    rest = Rjk.S(decoder.data, index + 2, decoder.limit - index - 2);
+                                    rest = TextByteUtil.S(decoder.data, index + 2, decoder.limit - index - 2);
                                 }
                                 break;
                             }
@@ -1458,11 +1458,11 @@ namespace kwo170n
                             // contents of primitive elements are not parsed.
                             if ((decoder.tag & 0x20) == 0x20)
                             {
-                                contents = Rjk.S(decoder.data, decoder.position, contentLength);
+                                contents = TextByteUtil.S(decoder.data, decoder.position, contentLength);
                             }
                             if (decoder.position + contentLength < decoder.limit)
                             {
-                                rest = Rjk.S(decoder.data, decoder.position + contentLength, decoder.limit - decoder.position - contentLength);
+                                rest = TextByteUtil.S(decoder.data, decoder.position + contentLength, decoder.limit - decoder.position - contentLength);
                             }
                         }
                         else

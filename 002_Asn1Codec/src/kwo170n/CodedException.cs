@@ -49,7 +49,7 @@ internal class CodedException : Exception {
       if (i > j) {
         e = "";
       } else {
-        e = Rjk.Sk(e, i, j + 1);
+        e = TextByteUtil.Sk(e, i, j + 1);
       }
     }
 

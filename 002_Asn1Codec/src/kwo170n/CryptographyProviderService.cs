@@ -234,13 +234,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Rjk.S picks the offset and len slice before the engine sees it.
+        /// TextByteUtil.S picks the offset and len slice before the engine sees it.
         /// </summary>
         public void SetKeyBinAt(byte[] value, int offset, int len)
         {
             try
             {
-                engine.SetKeyMaterial(Rjk.S(value, offset, len));
+                engine.SetKeyMaterial(TextByteUtil.S(value, offset, len));
             }
             catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
@@ -283,7 +283,7 @@ namespace kwo170n
         {
             try
             {
-                engine.SetResult(Rjk.S(value, offset, len));
+                engine.SetResult(TextByteUtil.S(value, offset, len));
             }
             catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
@@ -323,7 +323,7 @@ namespace kwo170n
         {
             try
             {
-                engine.SetKey(Rjk.S(value, offset, len));
+                engine.SetKey(TextByteUtil.S(value, offset, len));
             }
             catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }

@@ -255,14 +255,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Only the slice of value selected by offset and len, as returned by Rjk.S, reaches the
+        /// Only the slice of value selected by offset and len, as returned by TextByteUtil.S, reaches the
         /// engine.
         /// </summary>
         public void SetKeyBinAt(byte[] value, int offset, int len)
         {
             try
             {   
-                engine.P(Rjk.S(value, offset, len));
+                engine.P(TextByteUtil.S(value, offset, len));
             }
             catch(CodedException e) { throw new FpO(e); }
         }
@@ -307,7 +307,7 @@ namespace kwo170n
             try
             {
                 // Same slicing as SetKeyBinAt, applied to the IV.
-                engine.K(Rjk.S(value, offset, len));
+                engine.K(TextByteUtil.S(value, offset, len));
             }
             catch(CodedException e) { throw new FpO(e); }
         }
@@ -346,7 +346,7 @@ namespace kwo170n
         {
             try
             {
-                engine.H(Rjk.S(value, offset, len));
+                engine.H(TextByteUtil.S(value, offset, len));
             }
             catch(CodedException e) { throw new FpO(e); }
         }

@@ -196,7 +196,7 @@ namespace kwo170n
             // unchanged.
             if (open > -1 && close > open)
             {
-                text = Rjk.Sk(text, 0, open) + Rjk.BI(text, close + 1);
+                text = TextByteUtil.Sk(text, 0, open) + TextByteUtil.BI(text, close + 1);
             }
             DateTime dateTime = Parse(text);
             // Text without an offset parses with Unspecified kind, which ToLocalTime treats as

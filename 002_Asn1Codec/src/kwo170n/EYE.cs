@@ -119,13 +119,13 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// The slice is built by Rjk.S from the given offset and count before it is stored.
+		/// The slice is built by TextByteUtil.S from the given offset and count before it is stored.
 		/// </summary>
 		public void L(byte[] data, int offset, int count)
 		{
 			try
 			{
-				component.FU(Rjk.S(data, offset, count));
+				component.FU(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -167,7 +167,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.Fr(Rjk.S(data, offset, count));
+				component.Fr(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -693,7 +693,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mT().a(Rjk.S(data, offset, count));
+				component.mT().a(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -704,9 +704,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The text is turned into bytes by Rjk.HP before it is stored as the certificate
+				// The text is turned into bytes by TextByteUtil.HP before it is stored as the certificate
 				// data.
-				component.mT().a(Rjk.HP(text));
+				component.mT().a(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -802,7 +802,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mT().O(Rjk.S(data, offset, count));
+				component.mT().O(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -813,7 +813,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mT().O(Rjk.HP(text));
+				component.mT().O(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -1333,7 +1333,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.bW().a(Rjk.S(data, offset, count));
+				component.bW().a(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1344,7 +1344,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.bW().a(Rjk.HP(text));
+				component.bW().a(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -1440,7 +1440,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.bW().O(Rjk.S(data, offset, count));
+				component.bW().O(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1451,7 +1451,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.bW().O(Rjk.HP(text));
+				component.bW().O(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -1809,7 +1809,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mj().a(Rjk.S(data, offset, count));
+				component.mj().a(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1820,7 +1820,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mj().a(Rjk.HP(text));
+				component.mj().a(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -1916,7 +1916,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mj().O(Rjk.S(data, offset, count));
+				component.mj().O(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1927,7 +1927,7 @@ namespace kwo170n
 		{
 			try
 			{
-				component.mj().O(Rjk.HP(text));
+				component.mj().O(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{

@@ -687,14 +687,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Only the count bytes starting at offset are taken, through Rjk.S, before being passed to
+		/// Only the count bytes starting at offset are taken, through TextByteUtil.S, before being passed to
 		/// eH. For example, offset 2 and count 3 take buffer[2..4].
 		/// </summary>
 		public void S(byte[] buffer, int offset, int count)
 		{
 			try
 			{
-				client.eH(Rjk.S(buffer, offset, count));
+				client.eH(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1401,13 +1401,13 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Takes count bytes from offset via Rjk.S, as in the other buffer overloads.
+		/// Takes count bytes from offset via TextByteUtil.S, as in the other buffer overloads.
 		/// </summary>
 		public void D(byte[] buffer, int offset, int count)
 		{
 			try
 			{
-				client.mT().a(Rjk.S(buffer, offset, count));
+				client.mT().a(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1416,13 +1416,13 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The text is converted to bytes with Rjk.HP before it is stored.
+		/// The text is converted to bytes with TextByteUtil.HP before it is stored.
 		/// </summary>
 		public void dP(string value)
 		{
 			try
 			{
-				client.mT().a(Rjk.HP(value));
+				client.mT().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1535,7 +1535,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.mT().O(Rjk.S(buffer, offset, count));
+				client.mT().O(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1547,7 +1547,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.mT().O(Rjk.HP(value));
+				client.mT().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2008,7 +2008,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.bW().a(Rjk.S(buffer, offset, count));
+				client.bW().a(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2020,7 +2020,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.bW().a(Rjk.HP(value));
+				client.bW().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2133,7 +2133,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.bW().O(Rjk.S(buffer, offset, count));
+				client.bW().O(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2145,7 +2145,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.bW().O(Rjk.HP(value));
+				client.bW().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2441,7 +2441,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.mj().a(Rjk.S(buffer, offset, count));
+				client.mj().a(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2453,7 +2453,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.mj().a(Rjk.HP(value));
+				client.mj().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2566,7 +2566,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.mj().O(Rjk.S(buffer, offset, count));
+				client.mj().O(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2578,7 +2578,7 @@ namespace kwo170n
 		{
 			try
 			{
-				client.mj().O(Rjk.HP(value));
+				client.mj().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

@@ -906,13 +906,13 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// Only the given range of the array is passed through Rjk.S, not the whole array.
+		/// Only the given range of the array is passed through TextByteUtil.S, not the whole array.
 		/// </summary>
 		public void v(byte[] data, int offset, int length)
 		{
 			try
 			{
-				this.holder.Q.mT().a(Rjk.S(data, offset, length));
+				this.holder.Q.mT().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -920,14 +920,14 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// The string is converted by Rjk.HP before it is stored in the same slot that yI() writes
+		/// The string is converted by TextByteUtil.HP before it is stored in the same slot that yI() writes
 		/// to.
 		/// </summary>
 		public void yP(string value)
 		{
 			try
 			{
-				this.holder.Q.mT().a(Rjk.HP(value));
+				this.holder.Q.mT().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1023,7 +1023,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.mT().O(Rjk.S(data, offset, length));
+				this.holder.Q.mT().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1034,7 +1034,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.mT().O(Rjk.HP(value));
+				this.holder.Q.mT().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1491,7 +1491,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.bW().a(Rjk.S(data, offset, length));
+				this.holder.Q.bW().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1502,7 +1502,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.bW().a(Rjk.HP(value));
+				this.holder.Q.bW().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1598,7 +1598,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.bW().O(Rjk.S(data, offset, length));
+				this.holder.Q.bW().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1609,7 +1609,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.bW().O(Rjk.HP(value));
+				this.holder.Q.bW().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1911,7 +1911,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.mj().a(Rjk.S(data, offset, length));
+				this.holder.Q.mj().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1922,7 +1922,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.mj().a(Rjk.HP(value));
+				this.holder.Q.mj().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2018,7 +2018,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.mj().O(Rjk.S(data, offset, length));
+				this.holder.Q.mj().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -2029,7 +2029,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.holder.Q.mj().O(Rjk.HP(value));
+				this.holder.Q.mj().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

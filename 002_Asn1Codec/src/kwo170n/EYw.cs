@@ -709,23 +709,23 @@ namespace kwo170n {
             }
         }
         /// <summary>
-        /// Only the given range of data, from offset for count bytes, is taken, through Rjk.S.
+        /// Only the given range of data, from offset for count bytes, is taken, through TextByteUtil.S.
         /// Range checking depends on that helper; any CodedException it raises is wrapped.
         /// </summary>
         public void K(byte[] data, int offset, int count) {
             try {
-                this.state.f.mT().a(Rjk.S(data, offset, count));
+                this.state.f.mT().a(TextByteUtil.S(data, offset, count));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         /// <summary>
-        /// The string form goes through Rjk.HP before it is stored, so this, iW and the range
+        /// The string form goes through TextByteUtil.HP before it is stored, so this, iW and the range
         /// overload all end in the same setter, a.
         /// </summary>
         public void im(string value) {
             try {
-                this.state.f.mT().a(Rjk.HP(value));
+                this.state.f.mT().a(TextByteUtil.HP(value));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -796,14 +796,14 @@ namespace kwo170n {
         /// </summary>
         public void u(byte[] data, int offset, int count) {
             try {
-                this.state.f.mT().O(Rjk.S(data, offset, count));
+                this.state.f.mT().O(TextByteUtil.S(data, offset, count));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PJ(string value) {
             try {
-                this.state.f.mT().O(Rjk.HP(value));
+                this.state.f.mT().O(TextByteUtil.HP(value));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1129,14 +1129,14 @@ namespace kwo170n {
         }
         public void X(byte[] data, int offset, int count) {
             try {
-                this.state.f.bW().a(Rjk.S(data, offset, count));
+                this.state.f.bW().a(TextByteUtil.S(data, offset, count));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PX(string value) {
             try {
-                this.state.f.bW().a(Rjk.HP(value));
+                this.state.f.bW().a(TextByteUtil.HP(value));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1203,14 +1203,14 @@ namespace kwo170n {
         }
         public void S(byte[] data, int offset, int count) {
             try {
-                this.state.f.bW().O(Rjk.S(data, offset, count));
+                this.state.f.bW().O(TextByteUtil.S(data, offset, count));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PR(string value) {
             try {
-                this.state.f.bW().O(Rjk.HP(value));
+                this.state.f.bW().O(TextByteUtil.HP(value));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1430,14 +1430,14 @@ namespace kwo170n {
         }
         public void v(byte[] data, int offset, int count) {
             try {
-                this.state.f.mj().a(Rjk.S(data, offset, count));
+                this.state.f.mj().a(TextByteUtil.S(data, offset, count));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void PS(string value) {
             try {
-                this.state.f.mj().a(Rjk.HP(value));
+                this.state.f.mj().a(TextByteUtil.HP(value));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1504,14 +1504,14 @@ namespace kwo170n {
         }
         public void g(byte[] data, int offset, int count) {
             try {
-                this.state.f.mj().O(Rjk.S(data, offset, count));
+                this.state.f.mj().O(TextByteUtil.S(data, offset, count));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void CP(string value) {
             try {
-                this.state.f.mj().O(Rjk.HP(value));
+                this.state.f.mj().O(TextByteUtil.HP(value));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }

@@ -308,23 +308,23 @@ namespace kwo170n {
         public const int Yp = 8;
         public const int YC = 4;
         private static byte[] emptyBytes = new byte[0];
-        public static EZM x = new EZM (Rjk.v (8, Rjk.HP ("")), Rjk.v (
-                8, Rjk.HP ("")), Rjk.v (8, Rjk.HP ("")),
-            Rjk.v (8, Rjk.HP ("")), Rjk.v (8,
-                Rjk.HP ("")), Rjk.v (8, Rjk.HP ("")), Rjk.v (
-                8, Rjk.HP ("")), "secp256r1");
+        public static EZM x = new EZM (TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (
+                8, TextByteUtil.HP ("")), TextByteUtil.v (8, TextByteUtil.HP ("")),
+            TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (8,
+                TextByteUtil.HP ("")), TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (
+                8, TextByteUtil.HP ("")), "secp256r1");
 
-        public static EZM y = new EZM (Rjk.v (8, Rjk.HP ("")), Rjk.v (
-                8, Rjk.HP ("")), Rjk.v (8, Rjk.HP ("")),
-            Rjk.v (8, Rjk.HP ("")), Rjk.v (8,
-                Rjk.HP ("")), Rjk.v (8, Rjk.HP ("")), Rjk.v (
-                8, Rjk.HP ("")), "secp384r1");
+        public static EZM y = new EZM (TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (
+                8, TextByteUtil.HP ("")), TextByteUtil.v (8, TextByteUtil.HP ("")),
+            TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (8,
+                TextByteUtil.HP ("")), TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (
+                8, TextByteUtil.HP ("")), "secp384r1");
 
-        public static EZM k = new EZM (Rjk.v (8, Rjk.HP ("")), Rjk.v (
-                8, Rjk.HP ("")), Rjk.v (8, Rjk.HP ("")),
-            Rjk.v (8, Rjk.HP ("")), Rjk.v (8,
-                Rjk.HP ("")), Rjk.v (8, Rjk.HP ("")), Rjk.v (
-                8, Rjk.HP ("")), "secp521r1");
+        public static EZM k = new EZM (TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (
+                8, TextByteUtil.HP ("")), TextByteUtil.v (8, TextByteUtil.HP ("")),
+            TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (8,
+                TextByteUtil.HP ("")), TextByteUtil.v (8, TextByteUtil.HP ("")), TextByteUtil.v (
+                8, TextByteUtil.HP ("")), "secp521r1");
 
 
         private static string prime112 = "DB7C2ABF62E35E668076BEAD208B";
@@ -1458,13 +1458,13 @@ namespace kwo170n {
             this.Md = EZM.fwz;
             this.curveInfo.D = EZM.FA;
             this.curveInfo.X = null as byte [];
-            this.fxe = Rjk.J (prime);
-            this.c = Rjk.J (a);
-            this.fxf = Rjk.J (b);
-            this.fxg = Rjk.J (gx);
-            this.fxh = Rjk.J (gy);
-            this.fxi = Rjk.J (order);
-            this.fxj = Rjk.J (seed);
+            this.fxe = TextByteUtil.J (prime);
+            this.c = TextByteUtil.J (a);
+            this.fxf = TextByteUtil.J (b);
+            this.fxg = TextByteUtil.J (gx);
+            this.fxh = TextByteUtil.J (gy);
+            this.fxi = TextByteUtil.J (order);
+            this.fxj = TextByteUtil.J (seed);
             this.fxk = name;
         }
 
@@ -1624,7 +1624,7 @@ namespace kwo170n {
 
         public void u (byte[] prime)
         {
-            this.fxe = Rjk.J (prime);
+            this.fxe = TextByteUtil.J (prime);
             if (this.fxe.Length == 0) {
                 this.fieldBits = this.term1 = this.curveInfo.y = this.term3 = 0;
                 return;
@@ -1695,169 +1695,169 @@ namespace kwo170n {
 
         public static int P (byte[] oid)
         {
-            if (Rjk.Bx (oid, EZM.fzg))
+            if (TextByteUtil.Bx (oid, EZM.fzg))
                 return jh;
-            if (Rjk.Bx (oid, EZM.fzh))
+            if (TextByteUtil.Bx (oid, EZM.fzh))
                 return jv;
-            if (Rjk.Bx (oid, EZM.fzi))
+            if (TextByteUtil.Bx (oid, EZM.fzi))
                 return jl;
-            if (Rjk.Bx (oid, EZM.fzj))
+            if (TextByteUtil.Bx (oid, EZM.fzj))
                 return jt;
-            if (Rjk.Bx (oid, EZM.fzk))
+            if (TextByteUtil.Bx (oid, EZM.fzk))
                 return jg;
-            if (Rjk.Bx (oid, EZM.fzl))
+            if (TextByteUtil.Bx (oid, EZM.fzl))
                 return jA;
-            if (Rjk.Bx (oid, EZM.fzm))
+            if (TextByteUtil.Bx (oid, EZM.fzm))
                 return jn;
-            if (Rjk.Bx (oid, EZM.fzn))
+            if (TextByteUtil.Bx (oid, EZM.fzn))
                 return jw;
-            if (Rjk.Bx (oid, EZM.fzo))
+            if (TextByteUtil.Bx (oid, EZM.fzo))
                 return jQ;
-            if (Rjk.Bx (oid, EZM.q))
+            if (TextByteUtil.Bx (oid, EZM.q))
                 return jb;
-            if (Rjk.Bx (oid, EZM.fzp))
+            if (TextByteUtil.Bx (oid, EZM.fzp))
                 return jr;
-            if (Rjk.Bx (oid, EZM.fzq))
+            if (TextByteUtil.Bx (oid, EZM.fzq))
                 return jI;
-            if (Rjk.Bx (oid, EZM.fzr))
+            if (TextByteUtil.Bx (oid, EZM.fzr))
                 return jp;
-            if (Rjk.Bx (oid, EZM.uN))
+            if (TextByteUtil.Bx (oid, EZM.uN))
                 return jC;
-            if (Rjk.Bx (oid, EZM.fzs))
+            if (TextByteUtil.Bx (oid, EZM.fzs))
                 return jZ;
-            if (Rjk.Bx (oid, EZM.uc))
+            if (TextByteUtil.Bx (oid, EZM.uc))
                 return ue;
-            if (Rjk.Bx (oid, EZM.uk))
+            if (TextByteUtil.Bx (oid, EZM.uk))
                 return uK;
-            if (Rjk.Bx (oid, EZM.fzt))
+            if (TextByteUtil.Bx (oid, EZM.fzt))
                 return uj;
-            if (Rjk.Bx (oid, EZM.uJ))
+            if (TextByteUtil.Bx (oid, EZM.uJ))
                 return uu;
-            if (Rjk.Bx (oid, EZM.uD))
+            if (TextByteUtil.Bx (oid, EZM.uD))
                 return uF;
-            if (Rjk.Bx (oid, EZM.fzu))
+            if (TextByteUtil.Bx (oid, EZM.fzu))
                 return jF;
-            if (Rjk.Bx (oid, EZM.uP))
+            if (TextByteUtil.Bx (oid, EZM.uP))
                 return jd;
-            if (Rjk.Bx (oid, EZM.uO))
+            if (TextByteUtil.Bx (oid, EZM.uO))
                 return jo;
-            if (Rjk.Bx (oid, EZM.ui))
+            if (TextByteUtil.Bx (oid, EZM.ui))
                 return jY;
-            if (Rjk.Bx (oid, EZM.ua))
+            if (TextByteUtil.Bx (oid, EZM.ua))
                 return jM;
-            if (Rjk.Bx (oid, EZM.uf))
+            if (TextByteUtil.Bx (oid, EZM.uf))
                 return jX;
-            if (Rjk.Bx (oid, EZM.fzv))
+            if (TextByteUtil.Bx (oid, EZM.fzv))
                 return jS;
-            if (Rjk.Bx (oid, EZM.fzw))
+            if (TextByteUtil.Bx (oid, EZM.fzw))
                 return Ke;
-            if (Rjk.Bx (oid, EZM.uL))
+            if (TextByteUtil.Bx (oid, EZM.uL))
                 return KK;
-            if (Rjk.Bx (oid, EZM.fzx))
+            if (TextByteUtil.Bx (oid, EZM.fzx))
                 return Kj;
-            if (Rjk.Bx (oid, EZM.uV))
+            if (TextByteUtil.Bx (oid, EZM.uV))
                 return Ku;
-            if (Rjk.Bx (oid, EZM.uT))
+            if (TextByteUtil.Bx (oid, EZM.uT))
                 return KF;
-            if (Rjk.Bx (oid, EZM.uH))
+            if (TextByteUtil.Bx (oid, EZM.uH))
                 return Kd;
-            if (Rjk.Bx (oid, EZM.uy))
+            if (TextByteUtil.Bx (oid, EZM.uy))
                 return Ko;
-            if (Rjk.Bx (oid, EZM.uq))
+            if (TextByteUtil.Bx (oid, EZM.uq))
                 return KM;
-            if (Rjk.Bx (oid, EZM.fzy))
+            if (TextByteUtil.Bx (oid, EZM.fzy))
                 return KY;
-            if (Rjk.Bx (oid, EZM.fzz))
+            if (TextByteUtil.Bx (oid, EZM.fzz))
                 return KX;
-            if (Rjk.Bx (oid, EZM.gaa))
+            if (TextByteUtil.Bx (oid, EZM.gaa))
                 return KS;
-            if (Rjk.Bx (oid, EZM.cN))
+            if (TextByteUtil.Bx (oid, EZM.cN))
                 return p;
-            if (Rjk.Bx (oid, EZM.gab))
+            if (TextByteUtil.Bx (oid, EZM.gab))
                 return Kh;
-            if (Rjk.Bx (oid, EZM.cu))
+            if (TextByteUtil.Bx (oid, EZM.cu))
                 return C;
-            if (Rjk.Bx (oid, EZM.cc))
+            if (TextByteUtil.Bx (oid, EZM.cc))
                 return Z;
-            if (Rjk.Bx (oid, EZM.ck))
+            if (TextByteUtil.Bx (oid, EZM.ck))
                 return Kv;
-            if (Rjk.Bx (oid, EZM.cw))
+            if (TextByteUtil.Bx (oid, EZM.cw))
                 return Kl;
-            if (Rjk.Bx (oid, EZM.cJ))
+            if (TextByteUtil.Bx (oid, EZM.cJ))
                 return Kt;
-            if (Rjk.Bx (oid, EZM.cD))
+            if (TextByteUtil.Bx (oid, EZM.cD))
                 return Kg;
-            if (Rjk.Bx (oid, EZM.cS))
+            if (TextByteUtil.Bx (oid, EZM.cS))
                 return KA;
-            if (Rjk.Bx (oid, EZM.cP))
+            if (TextByteUtil.Bx (oid, EZM.cP))
                 return Kn;
-            if (Rjk.Bx (oid, EZM.cO))
+            if (TextByteUtil.Bx (oid, EZM.cO))
                 return Kw;
-            if (Rjk.Bx (oid, EZM.ci))
+            if (TextByteUtil.Bx (oid, EZM.ci))
                 return KQ;
-            if (Rjk.Bx (oid, EZM.ca))
+            if (TextByteUtil.Bx (oid, EZM.ca))
                 return Kb;
-            if (Rjk.Bx (oid, EZM.cf))
+            if (TextByteUtil.Bx (oid, EZM.cf))
                 return Kr;
-            if (Rjk.Bx (oid, EZM.cr))
+            if (TextByteUtil.Bx (oid, EZM.cr))
                 return KI;
-            if (Rjk.Bx (oid, EZM.cg))
+            if (TextByteUtil.Bx (oid, EZM.cg))
                 return Kp;
-            if (Rjk.Bx (oid, EZM.cL))
+            if (TextByteUtil.Bx (oid, EZM.cL))
                 return KC;
-            if (Rjk.Bx (oid, EZM.cb))
+            if (TextByteUtil.Bx (oid, EZM.cb))
                 return KZ;
-            if (Rjk.Bx (oid, EZM.cV))
+            if (TextByteUtil.Bx (oid, EZM.cV))
                 return je;
-            if (Rjk.Bx (oid, EZM.cT))
+            if (TextByteUtil.Bx (oid, EZM.cT))
                 return jK;
-            if (Rjk.Bx (oid, EZM.cH))
+            if (TextByteUtil.Bx (oid, EZM.cH))
                 return jj;
-            if (Rjk.Bx (oid, EZM.cy))
+            if (TextByteUtil.Bx (oid, EZM.cy))
                 return ju;
-            if (Rjk.Bx (oid, EZM.cM))
+            if (TextByteUtil.Bx (oid, EZM.cM))
                 return ub;
-            if (Rjk.Bx (oid, EZM.cq))
+            if (TextByteUtil.Bx (oid, EZM.cq))
                 return ur;
-            if (Rjk.Bx (oid, EZM.cX))
+            if (TextByteUtil.Bx (oid, EZM.cX))
                 return uI;
-            if (Rjk.Bx (oid, EZM.ce))
+            if (TextByteUtil.Bx (oid, EZM.ce))
                 return up;
-            if (Rjk.Bx (oid, EZM.cZ))
+            if (TextByteUtil.Bx (oid, EZM.cZ))
                 return uC;
-            if (Rjk.Bx (oid, EZM.kN))
+            if (TextByteUtil.Bx (oid, EZM.kN))
                 return uZ;
-            if (Rjk.Bx (oid, EZM.ku))
+            if (TextByteUtil.Bx (oid, EZM.ku))
                 return Fe;
-            if (Rjk.Bx (oid, EZM.kc))
+            if (TextByteUtil.Bx (oid, EZM.kc))
                 return FK;
-            if (Rjk.Bx (oid, EZM.kk))
+            if (TextByteUtil.Bx (oid, EZM.kk))
                 return Fj;
-            if (Rjk.Bx (oid, EZM.kw))
+            if (TextByteUtil.Bx (oid, EZM.kw))
                 return Fu;
-            if (Rjk.Bx (oid, EZM.kJ))
+            if (TextByteUtil.Bx (oid, EZM.kJ))
                 return FF;
-            if (Rjk.Bx (oid, EZM.kD))
+            if (TextByteUtil.Bx (oid, EZM.kD))
                 return Fd;
-            if (Rjk.Bx (oid, EZM.kS))
+            if (TextByteUtil.Bx (oid, EZM.kS))
                 return Fo;
-            if (Rjk.Bx (oid, EZM.kP))
+            if (TextByteUtil.Bx (oid, EZM.kP))
                 return FY;
-            if (Rjk.Bx (oid, EZM.kO))
+            if (TextByteUtil.Bx (oid, EZM.kO))
                 return FM;
-            if (Rjk.Bx (oid, EZM.ki))
+            if (TextByteUtil.Bx (oid, EZM.ki))
                 return FX;
-            if (Rjk.Bx (oid, EZM.ka))
+            if (TextByteUtil.Bx (oid, EZM.ka))
                 return FS;
-            if (Rjk.Bx (oid, EZM.kf))
+            if (TextByteUtil.Bx (oid, EZM.kf))
                 return Fh;
-            if (Rjk.Bx (oid, EZM.kr))
+            if (TextByteUtil.Bx (oid, EZM.kr))
                 return Fv;
-            if (Rjk.Bx (oid, EZM.kg))
+            if (TextByteUtil.Bx (oid, EZM.kg))
                 return Fl;
-            if (Rjk.Bx (oid, EZM.kV))
+            if (TextByteUtil.Bx (oid, EZM.kV))
                 return Ft;
-            if (Rjk.Bx (oid, EZM.kb))
+            if (TextByteUtil.Bx (oid, EZM.kb))
                 return Ft;
             return Fn;
         }
@@ -2858,7 +2858,7 @@ namespace kwo170n {
 
             for (int index2 = 0; index2 < hex.Length; index2 += 2)
                 array [index1++] =
-                    (byte) Rjk.Hs (Rpj.t<string> (hex, index2, 2, 892, 'ͤ'));
+                    (byte) TextByteUtil.Hs (Rpj.t<string> (hex, index2, 2, 892, 'ͤ'));
 
             return array;
         }

@@ -122,20 +122,20 @@ namespace kwo170n
 
 		public static bool IsSupportedCurve(string oid)
 		{
-			return Rjk.Be(oid, fwb) || Rjk.Be(oid, fwc) || Rjk.Be(oid, fwd) || Rjk.Be(oid, fwe) || Rjk.Be(oid, fwf);
+			return TextByteUtil.Be(oid, fwb) || TextByteUtil.Be(oid, fwc) || TextByteUtil.Be(oid, fwd) || TextByteUtil.Be(oid, fwe) || TextByteUtil.Be(oid, fwf);
 		}
 
 		public static int u(string oid)
 		{
-			if (Rjk.Be(oid, fwb))
+			if (TextByteUtil.Be(oid, fwb))
 				return 0;
-			if (Rjk.Be(oid, fwc))
+			if (TextByteUtil.Be(oid, fwc))
 				return 1;
-			if (Rjk.Be(oid, fwd))
+			if (TextByteUtil.Be(oid, fwd))
 				return 2;
-			if (Rjk.Be(oid, fwe))
+			if (TextByteUtil.Be(oid, fwe))
 				return 3;
-			if (Rjk.Be(oid, fwf))
+			if (TextByteUtil.Be(oid, fwf))
 				return 4;
 			return t;
 		}
@@ -924,7 +924,7 @@ namespace kwo170n
 			{
 				throw new CodedException(702, "Not supported curve.");
 			}
-			blob.Fz(Rjk.Br(size, 4));
+			blob.Fz(TextByteUtil.Br(size, 4));
 			blob.Fz(O(pointX, size));
 			blob.Fz(O(pointY, size));
 			if (includePrivate)
@@ -1577,7 +1577,7 @@ namespace kwo170n
 			}
 			for (int counter  =  1; counter <= blocks; counter++)
 			{
-				byte[] counterBytes  =  Rjk.g(counter, 4);
+				byte[] counterBytes  =  TextByteUtil.g(counter, 4);
 				RSn.x<HashAlgorithm>(hash, 372, 256);
 				ETd.W<HashAlgorithm>(hash, counterBytes, 0, counterBytes.Length, counterBytes, 0, 'Χ', 930);
 				ETd.W<HashAlgorithm>(hash, secret, 0, secret.Length, secret, 0, 'ȷ', 562);
@@ -2249,7 +2249,7 @@ namespace kwo170n
 				if (sharedInfo != null)
 				{
 					long bitLength  =  sharedInfo.Length * 8L;
-					lengthBytes  =  Rjk.BF(bitLength, 8);
+					lengthBytes  =  TextByteUtil.BF(bitLength, 8);
 				}
 				else
 				{
@@ -2283,7 +2283,7 @@ namespace kwo170n
 			int offset  =  0;
 			for (; counter <= blocks; counter++)
 			{
-				byte[] counterBytes  =  Rjk.g(counter, 4);
+				byte[] counterBytes  =  TextByteUtil.g(counter, 4);
 				RSn.x<HashAlgorithm>(hash, 98, 22);
 				ETd.W<HashAlgorithm>(hash, secret, 0, secret.Length, secret, 0, 'Ǌ', 463);
 				ETd.W<HashAlgorithm>(hash, counterBytes, 0, counterBytes.Length, counterBytes, 0, 'Ŷ', 371);

@@ -154,10 +154,10 @@ namespace kwo170n
                 // provider. Any name other than the two known provider names is handed to EZH. If
                 // that fails, the error is rethrown wrapped, with the inner message added, and the
                 // current default stays unchanged.
-                if ((name == null) || (aR.h<string>(name, 'e', '\0') == 0) || Rjk.Be(name, DefaultCryptoProvider.ProviderName)) {
+                if ((name == null) || (aR.h<string>(name, 'e', '\0') == 0) || TextByteUtil.Be(name, DefaultCryptoProvider.ProviderName)) {
                     defaultProvider = new DefaultCryptoProvider();
                 }
-                else if (Rjk.Be(name, FipsCryptoProvider.ProviderName)) {
+                else if (TextByteUtil.Be(name, FipsCryptoProvider.ProviderName)) {
                     defaultProvider = new FipsCryptoProvider();
                 }
                 else {

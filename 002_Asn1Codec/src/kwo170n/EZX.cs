@@ -113,7 +113,7 @@ namespace kwo170n
             {
                 throw new System.Security.Cryptography.CryptographicException(Q);
             }
-            // The upper bound of 255 keeps the context length within one byte, which Rjk.HH then
+            // The upper bound of 255 keeps the context length within one byte, which TextByteUtil.HH then
             // prefixes.
             valid = context.Length != 0 && !(context.Length > 255);
             if (!valid)
@@ -140,7 +140,7 @@ namespace kwo170n
             // context bytes in the same order. Signer and verifier must use the identical sequence
             // or verification fails.
             ETd.W<System.Security.Cryptography.HashAlgorithm>((object)hash as System.Security.Cryptography.HashAlgorithm, DomainEd25519Ctx, 0, DomainEd25519Ctx.Length, DomainEd25519Ctx, 0, '\'', 34);
-            System.Array contextLength = Rjk.HH(context.Length);
+            System.Array contextLength = TextByteUtil.HH(context.Length);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((object)hash as System.Security.Cryptography.HashAlgorithm, (byte[])(object)contextLength, 0, ((object)contextLength as byte[]).Length, (object)contextLength as byte[], 0, 'ș', 540);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)(object)hash, context, 0, context.Length, context, 0, 'ƣ', 422);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)(object)hash, (byte[])(object)expanded, 32, 32, (object)expanded as byte[], 32, 'ƺ', 447);
@@ -222,7 +222,7 @@ namespace kwo170n
             // The prehash domain prefix is used here, not the context one. It differs from
             // DomainEd25519Ctx only in its final byte.
             ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, DomainEd25519Ph, 0, DomainEd25519Ph.Length, DomainEd25519Ph, 0, 'ϵ', 1008);
-            object contextLength = Rjk.HH(context.Length);
+            object contextLength = TextByteUtil.HH(context.Length);
             ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as System.Security.Cryptography.HashAlgorithm, contextLength as byte[], 0, (contextLength as byte[]).Length, (byte[])contextLength, 0, 'ή', 939);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, context, 0, context.Length, context, 0, 'Ɔ', 387);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, (object)expanded as byte[], 32, 32, (object)expanded as byte[], 32, 'ń', 321);
@@ -344,7 +344,7 @@ namespace kwo170n
             {
                 System.Array scalar = new byte[R];
                 nFj.x<System.Array, System.Array>(signature, R, (byte[])(object)scalar, 0, R, 405, 453);
-                System.Array contextLength = Rjk.HH(context.Length);
+                System.Array contextLength = TextByteUtil.HH(context.Length);
                 ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, DomainEd25519Ctx, 0, DomainEd25519Ctx.Length, DomainEd25519Ctx, 0, 'ɽ', 632);
                 ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, contextLength as byte[], 0, ((object)contextLength as byte[]).Length, (byte[])(object)contextLength, 0, '¹', 188);
                 ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, context, 0, context.Length, context, 0, '\0', 5);
@@ -430,7 +430,7 @@ namespace kwo170n
                 }
                 System.Array scalar = new byte[R];
                 nFj.x<System.Array, System.Array>(signature, R, (byte[])(object)scalar, 0, R, 231, 183);
-                object contextLength = Rjk.HH(context.Length);
+                object contextLength = TextByteUtil.HH(context.Length);
                 ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as System.Security.Cryptography.HashAlgorithm, DomainEd25519Ph, 0, DomainEd25519Ph.Length, DomainEd25519Ph, 0, 'Í', 200);
                 ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, (byte[])contextLength, 0, (contextLength as byte[]).Length, (byte[])contextLength, 0, 'ȉ', 524);
                 ETd.W<System.Security.Cryptography.HashAlgorithm>((System.Security.Cryptography.HashAlgorithm)hash, context, 0, context.Length, context, 0, 'Ƨ', 418);
@@ -537,7 +537,7 @@ namespace kwo170n
             RSn.x<System.Security.Cryptography.HashAlgorithm>((REi)hash, 453, 433);
             ((REi)hash).J(912);
             ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, DomainEd448, 0, DomainEd448.Length, DomainEd448, 0, 'ő', 340);
-            object contextLength = Rjk.HH(context.Length);
+            object contextLength = TextByteUtil.HH(context.Length);
             ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, (byte[])contextLength, 0, ((byte[])contextLength).Length, (byte[])contextLength, 0, '˼', 761);
             ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, context, 0, context.Length, context, 0, 'ʜ', 665);
             // Expanded bytes 57..113 feed the nonce, mirroring the upper-half use in the 32-byte
@@ -626,7 +626,7 @@ namespace kwo170n
             RSn.x<System.Security.Cryptography.HashAlgorithm>(hash as REi, 619, 543);
             hash.J(912);
             ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, DomainEd448Ph, 0, DomainEd448Ph.Length, DomainEd448Ph, 0, '*', 47);
-            System.Array contextLength = Rjk.HH(context.Length);
+            System.Array contextLength = TextByteUtil.HH(context.Length);
             ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, (object)contextLength as byte[], 0, ((byte[])(object)contextLength).Length, (byte[])(object)contextLength, 0, 'œ', 342);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((REi)hash, context, 0, context.Length, context, 0, 'Ζ', 915);
             ETd.W<System.Security.Cryptography.HashAlgorithm>((REi)hash, (object)expanded as byte[], n, n, (byte[])(object)expanded, n, 'ɽ', 632);
@@ -712,7 +712,7 @@ namespace kwo170n
                     object hash = new REi();
                     (hash as REi).J(912);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, DomainEd448, 0, DomainEd448.Length, DomainEd448, 0, '(', 45);
-                    System.Array contextLength = Rjk.HH(context.Length);
+                    System.Array contextLength = TextByteUtil.HH(context.Length);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, (object)contextLength as byte[], 0, ((object)contextLength as byte[]).Length, (byte[])(object)contextLength, 0, 'Ř', 349);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, context, 0, context.Length, context, 0, 'y', 124);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>((REi)hash, signature, 0, n, signature, 0, 'ǈ', 461);
@@ -811,7 +811,7 @@ namespace kwo170n
                     RSn.x<System.Security.Cryptography.HashAlgorithm>((REi)hash, 516, 624);
                     (hash as REi).J(912);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>(hash as REi, DomainEd448Ph, 0, DomainEd448Ph.Length, DomainEd448Ph, 0, 'F', 67);
-                    object contextLength = Rjk.HH(context.Length);
+                    object contextLength = TextByteUtil.HH(context.Length);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>((REi)hash, contextLength as byte[], 0, (contextLength as byte[]).Length, (byte[])contextLength, 0, 'V', 83);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>((REi)hash, context, 0, context.Length, context, 0, 'ʲ', 695);
                     ETd.W<System.Security.Cryptography.HashAlgorithm>((REi)hash, signature, 0, n, signature, 0, 'Į', 299);
@@ -1113,7 +1113,7 @@ namespace kwo170n
                 {
                     object derived = new byte[R];
                     m(privateKey, (byte[])derived);
-                    valid = Rjk.Bx(publicKey, derived as byte[]);
+                    valid = TextByteUtil.Bx(publicKey, derived as byte[]);
                 }
                 else
                 {
@@ -1122,7 +1122,7 @@ namespace kwo170n
                     {
                         object derived = new byte[n];
                         T(privateKey, derived as byte[]);
-                        valid = Rjk.Bx(publicKey, (byte[])derived);
+                        valid = TextByteUtil.Bx(publicKey, (byte[])derived);
                     }
                     else
                     {

@@ -177,17 +177,17 @@ namespace kwo170n
         // Return hash bit size based on the algorithm name.
         public static int ys(string name)
         {
-            if (Rjk.Be(name, "sha1"))
+            if (TextByteUtil.Be(name, "sha1"))
                 return 160;
-            if (Rjk.Be(name, "sha256"))
+            if (TextByteUtil.Be(name, "sha256"))
                 return 256;
-            if (Rjk.Be(name, "sha224"))
+            if (TextByteUtil.Be(name, "sha224"))
                 return 224;
-            if (Rjk.Be(name, "sha384"))
+            if (TextByteUtil.Be(name, "sha384"))
                 return 384;
-            if (Rjk.Be(name, "sha512"))
+            if (TextByteUtil.Be(name, "sha512"))
                 return 512;
-            if (Rjk.Be(name, "md5"))
+            if (TextByteUtil.Be(name, "md5"))
                 return 128;
             // unknown
             return -1;

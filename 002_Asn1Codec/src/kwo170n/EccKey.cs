@@ -207,7 +207,7 @@ internal sealed class EccKey : RdE {
       if (offset + count > value.Length) {
         throw new CodedException(105, "ECC key parameters incorrect.");
       }
-      buffer.SR(Rjk.S(value, offset, count));
+      buffer.SR(TextByteUtil.S(value, offset, count));
     }
   }
 

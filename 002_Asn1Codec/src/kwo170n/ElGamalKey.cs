@@ -181,7 +181,7 @@ internal sealed class ElGamalKey : RdE {
       if (offset + count > value.Length) {
         throw new CodedException(105, "ElGamal key parameters incorrect.");
       }
-      buffer.SR(Rjk.S(value, offset, count));
+      buffer.SR(TextByteUtil.S(value, offset, count));
     }
   }
 

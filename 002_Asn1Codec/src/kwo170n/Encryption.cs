@@ -84,7 +84,7 @@ namespace kwo170n
 
         public void i(string fileContent)
         {
-            EncryptChunk(Rjk.HP(fileContent), false);
+            EncryptChunk(TextByteUtil.HP(fileContent), false);
         }
 
         public void g(RdX text, RdX encryptedText, bool isFinal)
@@ -373,7 +373,7 @@ namespace kwo170n
         protected internal override void lh(int eventType, string name, string localName, string nameSpaceUri, string prefix)
         {
             // Progress moves forward by the byte length of the element name for every event.
-            this.wM(Rjk.HW(name).Length, 0);
+            this.wM(TextByteUtil.HW(name).Length, 0);
             
             FkE currentElem = (FkE)this.Q();
             int recipientIndex = -1;
@@ -892,7 +892,7 @@ namespace kwo170n
 
         protected internal override void lh(int eventType, string name, string localName, string nameSpaceUri, string prefix)
         {
-            this.wM(Rjk.HW(name).Length, 0);
+            this.wM(TextByteUtil.HW(name).Length, 0);
             base.lh(eventType, name, localName, nameSpaceUri, prefix);
 
             // When the root holds a key, it is written only after the end of the depth-1 (root)

@@ -706,13 +706,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Only the range from offset for count bytes is used, cut out by Rjk.S.
+        /// Only the range from offset for count bytes is used, cut out by TextByteUtil.S.
         /// </summary>
         public void a(int index, byte[] data, int offset, int count)
         {
             try
             {
-                ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 667, 661)).T(Rjk.S(data, offset, count));
+                ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 667, 661)).T(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -721,14 +721,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Text is turned into bytes by Rjk.HP before it is stored, so it lands in the same field
+        /// Text is turned into bytes by TextByteUtil.HP before it is stored, so it lands in the same field
         /// as the byte overloads.
         /// </summary>
         public void w(int index, string value)
         {
             try
             {
-                ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 55, 57)).T(Rjk.HP(value));
+                ((RLa)MM.E<System.Collections.ArrayList>(client.Kj(), index, 55, 57)).T(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {
@@ -1623,7 +1623,7 @@ namespace kwo170n
         {
             try
             {
-                client.mT().a(Rjk.S(data, offset, count));
+                client.mT().a(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -1635,7 +1635,7 @@ namespace kwo170n
         {
             try
             {
-                client.mT().a(Rjk.HP(value));
+                client.mT().a(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {
@@ -1748,7 +1748,7 @@ namespace kwo170n
         {
             try
             {
-                client.mT().O(Rjk.S(data, offset, count));
+                client.mT().O(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -1760,7 +1760,7 @@ namespace kwo170n
         {
             try
             {
-                client.mT().O(Rjk.HP(value));
+                client.mT().O(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {
@@ -2227,7 +2227,7 @@ namespace kwo170n
         {
             try
             {
-                client.bW().a(Rjk.S(data, offset, count));
+                client.bW().a(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -2239,7 +2239,7 @@ namespace kwo170n
         {
             try
             {
-                client.bW().a(Rjk.HP(value));
+                client.bW().a(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {
@@ -2352,7 +2352,7 @@ namespace kwo170n
         {
             try
             {
-                client.bW().O(Rjk.S(data, offset, count));
+                client.bW().O(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -2364,7 +2364,7 @@ namespace kwo170n
         {
             try
             {
-                client.bW().O(Rjk.HP(value));
+                client.bW().O(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {
@@ -2659,7 +2659,7 @@ namespace kwo170n
         {
             try
             {
-                client.mj().a(Rjk.S(data, offset, count));
+                client.mj().a(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -2671,7 +2671,7 @@ namespace kwo170n
         {
             try
             {
-                client.mj().a(Rjk.HP(value));
+                client.mj().a(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {
@@ -2784,7 +2784,7 @@ namespace kwo170n
         {
             try
             {
-                client.mj().O(Rjk.S(data, offset, count));
+                client.mj().O(TextByteUtil.S(data, offset, count));
             }
             catch (CodedException ex)
             {
@@ -2796,7 +2796,7 @@ namespace kwo170n
         {
             try
             {
-                client.mj().O(Rjk.HP(value));
+                client.mj().O(TextByteUtil.HP(value));
             }
             catch (CodedException ex)
             {

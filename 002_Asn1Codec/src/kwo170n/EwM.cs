@@ -760,7 +760,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.bc(Rjk.S(aValue, index, length));
+			m_WrappedObject.bc(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -1288,7 +1288,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mT().a(Rjk.S(aValue, index, length));
+			m_WrappedObject.mT().a(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -1299,7 +1299,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mT().a(Rjk.HP(aValue));
+			m_WrappedObject.mT().a(TextByteUtil.HP(aValue));
 		}
 		catch (CodedException ex)
 		{
@@ -1408,7 +1408,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mT().O(Rjk.S(aValue, index, length));
+			m_WrappedObject.mT().O(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -1419,7 +1419,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mT().O(Rjk.HP(aValue));
+			m_WrappedObject.mT().O(TextByteUtil.HP(aValue));
 		}
 		catch (CodedException ex)
 		{
@@ -1844,7 +1844,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.bW().a(Rjk.S(aValue, index, length));
+			m_WrappedObject.bW().a(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -1855,7 +1855,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.bW().a(Rjk.HP(aValue));
+			m_WrappedObject.bW().a(TextByteUtil.HP(aValue));
 		}
 		catch (CodedException ex)
 		{
@@ -1964,7 +1964,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.bW().O(Rjk.S(aValue, index, length));
+			m_WrappedObject.bW().O(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -1975,7 +1975,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.bW().O(Rjk.HP(aValue));
+			m_WrappedObject.bW().O(TextByteUtil.HP(aValue));
 		}
 		catch (CodedException ex)
 		{
@@ -2235,7 +2235,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mj().a(Rjk.S(aValue, index, length));
+			m_WrappedObject.mj().a(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -2246,7 +2246,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mj().a(Rjk.HP(aValue));
+			m_WrappedObject.mj().a(TextByteUtil.HP(aValue));
 		}
 		catch (CodedException ex)
 		{
@@ -2355,7 +2355,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mj().O(Rjk.S(aValue, index, length));
+			m_WrappedObject.mj().O(TextByteUtil.S(aValue, index, length));
 		}
 		catch (CodedException ex)
 		{
@@ -2366,7 +2366,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.mj().O(Rjk.HP(aValue));
+			m_WrappedObject.mj().O(TextByteUtil.HP(aValue));
 		}
 		catch (CodedException ex)
 		{

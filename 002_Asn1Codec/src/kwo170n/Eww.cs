@@ -32,7 +32,7 @@ namespace kwo170n
 
                 // Defaults are applied right after construction. "MY" is the Windows name of the
                 // personal certificate store.
-                componentHolder.f.K(Rjk.HP("MY"));
+                componentHolder.f.K(TextByteUtil.HP("MY"));
                 componentHolder.f.C(System.String.Empty);
                 // Value 1 is the same store-type code that Fg maps to "MACHINE".
                 componentHolder.f.O(1);
@@ -320,8 +320,8 @@ namespace kwo170n
           
             try
             {
-                // The offset/length overloads slice through Rjk.S. The range is not checked here.
-                componentHolder.f.L().a(Rjk.S(data, offset, length));
+                // The offset/length overloads slice through TextByteUtil.S. The range is not checked here.
+                componentHolder.f.L().a(TextByteUtil.S(data, offset, length));
 
             }
             catch (CodedException ex)
@@ -334,9 +334,9 @@ namespace kwo170n
         {
             try
             {
-                // The string overload converts through Rjk.HP, the same conversion the constructor
+                // The string overload converts through TextByteUtil.HP, the same conversion the constructor
                 // uses for the store name.
-                componentHolder.f.L().a(Rjk.HP(value));
+                componentHolder.f.L().a(TextByteUtil.HP(value));
 
             }
             catch (CodedException ex)
@@ -455,7 +455,7 @@ namespace kwo170n
         {
             try
             {
-                componentHolder.f.L().O(Rjk.S(data, offset, length));
+                componentHolder.f.L().O(TextByteUtil.S(data, offset, length));
 
             }
             catch (CodedException ex)
@@ -468,7 +468,7 @@ namespace kwo170n
         {
             try
             {
-                componentHolder.f.L().O(Rjk.HP(value));
+                componentHolder.f.L().O(TextByteUtil.HP(value));
 
             }
             catch (CodedException ex)
@@ -862,7 +862,7 @@ namespace kwo170n
         {
             try
             {
-                componentHolder.f.K(Rjk.S(data, offset, length));
+                componentHolder.f.K(TextByteUtil.S(data, offset, length));
 
             }
             catch (CodedException ex)

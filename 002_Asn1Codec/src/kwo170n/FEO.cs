@@ -539,10 +539,10 @@ namespace kwo170n
 																	@as = !ac.a();
 																	if (!@as)
 																	{
-																		ar = Rjk.Hi(Rjk.K(8, FgL.N()));
+																		ar = TextByteUtil.Hi(TextByteUtil.K(8, FgL.N()));
 																		return ar as string;
 																	}
-																	am = Rjk.v(8, Rjk.HP(ac.C()));
+																	am = TextByteUtil.v(8, TextByteUtil.HP(ac.C()));
 																	FgL.Q((byte[])((object)am), ((byte[])((object)am)).Length);
 																}
 																else
@@ -553,10 +553,10 @@ namespace kwo170n
 																		@as = !ac.a();
 																		if (!@as)
 																		{
-																			ar = Rjk.Hi(Rjk.K(8, FgL.B()));
+																			ar = TextByteUtil.Hi(TextByteUtil.K(8, FgL.B()));
 																			return ar as string;
 																		}
-																		ao = Rjk.v(8, Rjk.HP(ac.C()));
+																		ao = TextByteUtil.v(8, TextByteUtil.HP(ac.C()));
 																		FgL.J((byte[])ao, ((byte[])ao).Length);
 																	}
 																	else
@@ -567,10 +567,10 @@ namespace kwo170n
 																			@as = !ac.a();
 																			if (!@as)
 																			{
-																				ar = Rjk.Hi(Rjk.K(8, FgL.E()));
+																				ar = TextByteUtil.Hi(TextByteUtil.K(8, FgL.E()));
 																				return ar as string;
 																			}
-																			aq = Rjk.v(8, Rjk.HP(ac.C()));
+																			aq = TextByteUtil.v(8, TextByteUtil.HP(ac.C()));
 																			FgL.i((byte[])aq, ((byte[])aq).Length);
 																		}
 																		else

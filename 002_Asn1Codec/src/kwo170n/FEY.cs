@@ -19,7 +19,7 @@ namespace kwo170n
             lineBuffer = new byte[1572864];
             ResetState();
             string version = FgL.T();
-            if (!Rjk.ca(version))
+            if (!TextByteUtil.ca(version))
             {
                 headerKeys.C("Version");
                 this.context.f.C(version);
@@ -116,7 +116,7 @@ namespace kwo170n
                 // A final line with no newline runs to the end of the input; end++ then steps past
                 // it, which ends the loop.
                 end = (end < 0) ? input.O() : end;
-                line.m(Rjk.Sk(text, start, end));
+                line.m(TextByteUtil.Sk(text, start, end));
                 FgL.pK(line);
                 decoded.D();
                 ParseLine(line, decoded);
@@ -1024,7 +1024,7 @@ namespace kwo170n
                 // The CRC takes in the raw bytes before they are Base64 encoded, matching the
                 // checksum that readers compute after decoding.
                 this.context.e = UpdateChecksum(this.context.V, bufferLength, this.context.e);
-                base.D.D(Rjk.r(this.context.V, 0, bufferLength, false));
+                base.D.D(TextByteUtil.r(this.context.V, 0, bufferLength, false));
                 bufferLength = 0;
                 offset = 0;
                 int remaining = base.D.O();

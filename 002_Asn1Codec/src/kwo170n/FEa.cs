@@ -532,7 +532,7 @@ namespace kwo170n {
 
             this.qZ();
 
-            nk(Rjk.S(keys, offset, length), length);
+            nk(TextByteUtil.S(keys, offset, length), length);
             found = this.JM("*");
 
             bool loaded = !(found == null);

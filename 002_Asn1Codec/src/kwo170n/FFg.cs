@@ -462,7 +462,7 @@ namespace kwo170n
 							}
 							FgL.L((SymmetricAlgorithm)cipher, CipherMode.CFB);
 							FgL.O((SymmetricAlgorithm)cipher, PaddingMode.None);
-							IDisposable transform = ESn.I<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, (key as Fpd).w(), Rjk.S(this.encryptedKeyData.w(), 0, FgL.a((SymmetricAlgorithm)cipher) / 8), 784, 827);
+							IDisposable transform = ESn.I<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, (key as Fpd).w(), TextByteUtil.S(this.encryptedKeyData.w(), 0, FgL.a((SymmetricAlgorithm)cipher) / 8), 784, 827);
 							(data as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock(this.encryptedKeyData.w(), FgL.a((SymmetricAlgorithm)cipher) / 8, this.encryptedKeyData.O() - FgL.a((SymmetricAlgorithm)cipher) / 8));
 							(checksum as Fpd).g((data as Fpd).Sm((data as Fpd).O() - ((this.J() == 254) ? 20 : 2)), (this.J() == 254) ? 20 : 2);
 							(data as Fpd).SI((data as Fpd).O() - (checksum as Fpd).O());

@@ -162,7 +162,7 @@ namespace kwo170n
 					retval |= 8;
 				}
 				// Bit 11: Language encoding flag (EFS)
-				if (!Rjk.ca(H))
+				if (!TextByteUtil.ca(H))
 				{
 					retval |= 1 << 11;
 				}
@@ -511,11 +511,11 @@ namespace kwo170n
 			{
 				if (Fkj.Q<string, string>(H, "", 120, 66))
 				{
-					result = (byte[]) Rjk.HP(value);
+					result = (byte[]) TextByteUtil.HP(value);
 				}
 				else
 				{
-					result = (byte[]) Rjk.BK(value, H);
+					result = (byte[]) TextByteUtil.BK(value, H);
 				}
 			}
 			catch (CodedException)

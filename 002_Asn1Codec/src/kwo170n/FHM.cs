@@ -129,7 +129,7 @@ namespace kwo170n
 					
 					if (blockBytes > 0)
 					{
-						byte[] blocks = (byte[]) Rjk.S(buffer, offset, blockBytes);
+						byte[] blocks = (byte[]) TextByteUtil.S(buffer, offset, blockBytes);
 						jod.T(blocks);
 						ETd.W<System.Security.Cryptography.HashAlgorithm>(joe, blocks, 0, blocks.Length, blocks, 0, 'ʃ', 646);
 						L.YU(blocks, 0, blocks.Length);

@@ -145,7 +145,7 @@ namespace kwo170n
 			byte[] buffer = new byte[length];
 			G.a(buffer, 0, buffer.Length);
 			// An empty encoding name selects the default text decoding.
-			object text = (Fkj.Q<string, string>(jnw, "", 54, 12) ? Rjk.Hi(buffer) : Rjk.BO(buffer, jnw));
+			object text = (Fkj.Q<string, string>(jnw, "", 54, 12) ? TextByteUtil.Hi(buffer) : TextByteUtil.BO(buffer, jnw));
 			return (string)text;
 		}
 		internal void C(long endRecord)
@@ -1159,11 +1159,11 @@ namespace kwo170n
 			{
 				if (Fkj.Q<string, string>(jnw, "", 427, 401))
 				{
-					encoded = Rjk.HP(text);
+					encoded = TextByteUtil.HP(text);
 				}
 				else
 				{
-					encoded = Rjk.BK(text, jnw);
+					encoded = TextByteUtil.BK(text, jnw);
 				}
 			}
 			catch (CodedException)

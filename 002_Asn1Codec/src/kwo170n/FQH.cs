@@ -621,9 +621,9 @@ namespace kwo170n
         {
             try
             {
-                // Rjk.S receives d, i and l, so the stored value is built from that offset and
+                // TextByteUtil.S receives d, i and l, so the stored value is built from that offset and
                 // length rather than from the whole array.
-                _holder.Q.mT().a(Rjk.S(d, i, l)); 
+                _holder.Q.mT().a(TextByteUtil.S(d, i, l)); 
             }
             catch (CodedException e)
             {
@@ -635,9 +635,9 @@ namespace kwo170n
         {
             try
             {
-                // Rjk.HP turns the string into the value given to a, and this has the same target
+                // TextByteUtil.HP turns the string into the value given to a, and this has the same target
                 // as NB and f.
-                _holder.Q.mT().a(Rjk.HP(s)); 
+                _holder.Q.mT().a(TextByteUtil.HP(s)); 
             }
             catch (CodedException e)
             {
@@ -750,7 +750,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.mT().O(Rjk.S(d, s, p)); 
+                _holder.Q.mT().O(TextByteUtil.S(d, s, p)); 
             }
             catch (CodedException e)
             {
@@ -762,7 +762,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.mT().O(Rjk.HP(s)); 
+                _holder.Q.mT().O(TextByteUtil.HP(s)); 
             }
             catch (CodedException e)
             {
@@ -1180,7 +1180,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.bW().a(Rjk.S(d, i, l)); 
+                _holder.Q.bW().a(TextByteUtil.S(d, i, l)); 
             }
             catch (CodedException e)
             {
@@ -1192,7 +1192,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.bW().a(Rjk.HP(s));
+                _holder.Q.bW().a(TextByteUtil.HP(s));
             }
             catch (CodedException e)
             {
@@ -1305,7 +1305,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.bW().O(Rjk.S(d, i, l)); 
+                _holder.Q.bW().O(TextByteUtil.S(d, i, l)); 
             }
             catch (CodedException e)
             {
@@ -1317,7 +1317,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.bW().O(Rjk.HP(s)); 
+                _holder.Q.bW().O(TextByteUtil.HP(s)); 
             }
             catch (CodedException e)
             {
@@ -1563,7 +1563,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.mj().a(Rjk.S(d, i, l)); 
+                _holder.Q.mj().a(TextByteUtil.S(d, i, l)); 
             }
             catch (CodedException e)
             {
@@ -1575,7 +1575,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.mj().a(Rjk.HP(s)); 
+                _holder.Q.mj().a(TextByteUtil.HP(s)); 
             }
             catch (CodedException e)
             {
@@ -1688,7 +1688,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.mj().O(Rjk.S(d, i, l)); 
+                _holder.Q.mj().O(TextByteUtil.S(d, i, l)); 
             }
             catch (CodedException e)
             {
@@ -1700,7 +1700,7 @@ namespace kwo170n
         {
             try
             {
-                _holder.Q.mj().O(Rjk.HP(s)); 
+                _holder.Q.mj().O(TextByteUtil.HP(s)); 
             }
             catch (CodedException e)
             {

@@ -2401,14 +2401,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Rjk.S receives the whole array plus offset and length. For example, offset 4 with length
+        /// TextByteUtil.S receives the whole array plus offset and length. For example, offset 4 with length
         /// 10 selects bytes 4 to 13.
         /// </summary>
         public void L(byte[] bytes, int offset, int length)
         {
             try
             {
-                component.K.mT().a(Rjk.S(bytes, offset, length));
+                component.K.mT().a(TextByteUtil.S(bytes, offset, length));
             }
             catch (CodedException em)
             {
@@ -2418,14 +2418,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The string is converted by Rjk.HP before being stored through the same setter a() that
+        /// The string is converted by TextByteUtil.HP before being stored through the same setter a() that
         /// takes raw bytes.
         /// </summary>
         public void UP(string pubkey)
         {
             try
             {
-                component.K.mT().a(Rjk.HP(pubkey));
+                component.K.mT().a(TextByteUtil.HP(pubkey));
             }
             catch (CodedException em)
             {
@@ -2555,7 +2555,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.mT().O(Rjk.S(bytes, offset, length));
+                component.K.mT().O(TextByteUtil.S(bytes, offset, length));
             }
             catch (CodedException em)
             {
@@ -2568,7 +2568,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.mT().O(Rjk.HP(pubkey));
+                component.K.mT().O(TextByteUtil.HP(pubkey));
             }
             catch (CodedException em)
             {
@@ -3076,7 +3076,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.bW().a(Rjk.S(bytes, offset, length));
+                component.K.bW().a(TextByteUtil.S(bytes, offset, length));
             }
             catch (CodedException em)
             {
@@ -3089,7 +3089,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.bW().a(Rjk.HP(pubkey));
+                component.K.bW().a(TextByteUtil.HP(pubkey));
             }
             catch (CodedException em)
             {
@@ -3219,7 +3219,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.bW().O(Rjk.S(bytes, offset, length));
+                component.K.bW().O(TextByteUtil.S(bytes, offset, length));
             }
             catch (CodedException em)
             {
@@ -3232,7 +3232,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.bW().O(Rjk.HP(pubkey));
+                component.K.bW().O(TextByteUtil.HP(pubkey));
             }
             catch (CodedException em)
             {
@@ -3533,7 +3533,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.mj().a(Rjk.S(bytes, offset, length));
+                component.K.mj().a(TextByteUtil.S(bytes, offset, length));
             }
             catch (CodedException em)
             {
@@ -3546,7 +3546,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.mj().a(Rjk.HP(pubkey));
+                component.K.mj().a(TextByteUtil.HP(pubkey));
             }
             catch (CodedException em)
             {
@@ -3676,7 +3676,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.mj().O(Rjk.S(bytes, offset, length));
+                component.K.mj().O(TextByteUtil.S(bytes, offset, length));
             }
             catch (CodedException em)
             {
@@ -3689,7 +3689,7 @@ namespace kwo170n
         {
             try
             {
-                component.K.mj().O(Rjk.HP(pubkey));
+                component.K.mj().O(TextByteUtil.HP(pubkey));
             }
             catch (CodedException em)
             {

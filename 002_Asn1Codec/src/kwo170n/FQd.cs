@@ -1373,14 +1373,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Rjk.S is given the array, offset and length together. Range checks, if any, happen
+        /// TextByteUtil.S is given the array, offset and length together. Range checks, if any, happen
         /// there, and only an CodedException from them is converted to FpB.
         /// </summary>
         public void T(byte[] arrayInput, int ipOffset, int ipLength)
         {
             try
             {
-                state.t.mT().a(Rjk.S(arrayInput, ipOffset, ipLength));
+                state.t.mT().a(TextByteUtil.S(arrayInput, ipOffset, ipLength));
             }
             catch (CodedException x)
             {
@@ -1389,13 +1389,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Rjk.HP turns the string into the same form the byte[] overloads pass to a.
+        /// TextByteUtil.HP turns the string into the same form the byte[] overloads pass to a.
         /// </summary>
         public void BO(string sInput)
         {
             try
             {
-                state.t.mT().a(Rjk.HP(sInput));
+                state.t.mT().a(TextByteUtil.HP(sInput));
             }
             catch (CodedException x)
             {
@@ -1542,7 +1542,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.mT().O(Rjk.S(arrayInput, ipOffset, ipLength));
+                state.t.mT().O(TextByteUtil.S(arrayInput, ipOffset, ipLength));
             }
             catch (CodedException x)
             {
@@ -1554,7 +1554,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.mT().O(Rjk.HP(sInput));
+                state.t.mT().O(TextByteUtil.HP(sInput));
             }
             catch (CodedException x)
             {
@@ -2152,7 +2152,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.bW().a(Rjk.S(arrayInput, ipOffset, ipLength));
+                state.t.bW().a(TextByteUtil.S(arrayInput, ipOffset, ipLength));
             }
             catch (CodedException x)
             {
@@ -2164,7 +2164,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.bW().a(Rjk.HP(sInput));
+                state.t.bW().a(TextByteUtil.HP(sInput));
             }
             catch (CodedException x)
             {
@@ -2304,7 +2304,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.bW().O(Rjk.S(arrayInput, ipOffset, ipLength));
+                state.t.bW().O(TextByteUtil.S(arrayInput, ipOffset, ipLength));
             }
             catch (CodedException x)
             {
@@ -2316,7 +2316,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.bW().O(Rjk.HP(sInput));
+                state.t.bW().O(TextByteUtil.HP(sInput));
             }
             catch (CodedException x)
             {
@@ -2741,7 +2741,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.mj().a(Rjk.S(arrayInput, ipOffset, ipLength));
+                state.t.mj().a(TextByteUtil.S(arrayInput, ipOffset, ipLength));
             }
             catch (CodedException x)
             {
@@ -2753,7 +2753,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.mj().a(Rjk.HP(sInput));
+                state.t.mj().a(TextByteUtil.HP(sInput));
             }
             catch (CodedException x)
             {
@@ -2893,7 +2893,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.mj().O(Rjk.S(arrayInput, ipOffset, ipLength));
+                state.t.mj().O(TextByteUtil.S(arrayInput, ipOffset, ipLength));
             }
             catch (CodedException x)
             {
@@ -2905,7 +2905,7 @@ namespace kwo170n
         {
             try
             {
-                state.t.mj().O(Rjk.HP(sInput));
+                state.t.mj().O(TextByteUtil.HP(sInput));
             }
             catch (CodedException x)
             {

@@ -925,7 +925,7 @@ namespace kwo170n
             var af = ac == -1;
             if (!af)
             {
-                ab = Rjk.BI(ab, ac + 1);
+                ab = TextByteUtil.BI(ab, ac + 1);
             }
             ae = nLF.n<string>(ab, izw, '/', 'ʄ', '˞');
             return (string)ae;
@@ -938,7 +938,7 @@ namespace kwo170n
             var af = !(ac == 0);
             if (!af)
             {
-                ae = Rjk.Sk(ab, 0, 1);
+                ae = TextByteUtil.Sk(ab, 0, 1);
             }
             else
             {
@@ -955,11 +955,11 @@ namespace kwo170n
                     af = ac <= 1 || !(RBg.m<string>(ab, ac - 1, 'ć', 'ċ') == ':');
                     if (!af)
                     {
-                        ae = Rjk.Sk(ab, 0, ac + 1);
+                        ae = TextByteUtil.Sk(ab, 0, ac + 1);
                     }
                     else
                     {
-                        ae = Rjk.Sk(ab, 0, ac);
+                        ae = TextByteUtil.Sk(ab, 0, ac);
                     }
                 }
             }
@@ -979,7 +979,7 @@ namespace kwo170n
             {
                 // Everything after the last separator is returned. With no separator the whole
                 // string comes back.
-                ae = Rjk.BI(ab, ac + 1);
+                ae = TextByteUtil.BI(ab, ac + 1);
             }
             return ae as string;
         }

@@ -1015,7 +1015,7 @@ namespace kwo170n
 					// pattern "C:\a\" (5 chars) matches "C:\a\b.txt".
 					if (!(aR.h<string>(pattern, 'À', '¥') > aR.h<string>(path, 'ź', 'ğ')))
 					{
-						if (u(Rjk.Sk(path, 0, aR.h<string>(pattern, 'β', 'ϗ')), pattern))
+						if (u(TextByteUtil.Sk(path, 0, aR.h<string>(pattern, 'β', 'ϗ')), pattern))
 						{
 							return true;
 						}

@@ -30,7 +30,7 @@ namespace kwo170n
 
         private byte[] CreateDefaultManifest()
         {
-            return Rjk.HP("Manifest-Version: 1.0\n\n");
+            return TextByteUtil.HP("Manifest-Version: 1.0\n\n");
         }
 
         public string O()

@@ -293,7 +293,7 @@ namespace kwo170n
 		/// </summary>
 		public string yW()
 		{
-			return Rjk.Sc(this.state.O, 4, 3);
+			return TextByteUtil.Sc(this.state.O, 4, 3);
 		}
 
 		public byte[] ya()
@@ -436,7 +436,7 @@ namespace kwo170n
 		/// </summary>
 		public void WC(string permissions)
 		{
-			byte[] digits = Rjk.HP(permissions);
+			byte[] digits = TextByteUtil.HP(permissions);
 			bool invalidLength = digits.Length != 3;
 			if (invalidLength)
 			{
@@ -506,7 +506,7 @@ namespace kwo170n
 			}
 			else
 			{
-				result = Rjk.BI(path, separatorIndex + 1);
+				result = TextByteUtil.BI(path, separatorIndex + 1);
 			}
 			return result;
 		}
@@ -524,7 +524,7 @@ namespace kwo170n
 
 		public string yI()
 		{
-			return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, this.trailerBytes));
+			return Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.K(8, this.trailerBytes));
 		}
 
 		/// <summary>

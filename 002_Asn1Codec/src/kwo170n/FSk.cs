@@ -29,7 +29,7 @@ namespace kwo170n
 				byte[] verifier = keys.Q();
 				// Compares the verifier before any decryption, so a wrong password fails early
 				// with error 105.
-				if (!Rjk.Bx(verifier, this.Q))
+				if (!TextByteUtil.Bx(verifier, this.Q))
 				{
 					throw new CodedException(105, "The password is missing or incorrect.");
 				}

@@ -681,7 +681,7 @@ internal const int l=1;
 						name = (string)(object)this.FX(jab);
 						if (FRC.F<string, string>(name, ".Z", 176, 138))
 						{
-							name = (string)(object)Rjk.Sk(name, 0, Ekp.x<string, string>(name, ".Z", 56, 3));
+							name = (string)(object)TextByteUtil.Sk(name, 0, Ekp.x<string, string>(name, ".Z", 56, 3));
 						}
 						else
 						{
@@ -700,7 +700,7 @@ internal const int l=1;
 					reader.E();
 					details.a = (object)reader.f() as string;
 					headerFileName = reader.r();
-					if (Rjk.ca(headerFileName) && suggestCompressedName)
+					if (TextByteUtil.ca(headerFileName) && suggestCompressedName)
 					{
 						headerFileName = GetDefaultHeaderName();
 					}
@@ -760,7 +760,7 @@ internal const int l=1;
 			string extension = (string)(object)RLO.T<string>(jab, 389, '\u01A2');
 			if (FRC.F<string, string>(extension, ".gz", 398, 436))
 			{
-				name = (string)(object)Rjk.Sk(jab, 0, jab.Length - 3);
+				name = (string)(object)TextByteUtil.Sk(jab, 0, jab.Length - 3);
 			}
 		}
 		return (string)(object)this.FX(name);
@@ -778,7 +778,7 @@ internal const int l=1;
 			string extension = (string)(object)RLO.T<string>(jab, 69, 'b');
 			if (FRC.F<string, string>(extension, ".gz", 244, 206))
 			{
-				name = (string)(object)Rjk.Sk(jab, 0, aR.h<string>(jab, '\u01E9', '\u018C') - 3) + (entryIndex > 0 ? string.Concat((object)".", (object)entryIndex) : "");
+				name = (string)(object)TextByteUtil.Sk(jab, 0, aR.h<string>(jab, '\u01E9', '\u018C') - 3) + (entryIndex > 0 ? string.Concat((object)".", (object)entryIndex) : "");
 			}
 		}
 		return (string)(object)this.FX(name);

@@ -298,7 +298,7 @@ namespace kwo170n
 		{
 			try
 			{
-				Y.P(Rjk.S(b, c, e));
+				Y.P(TextByteUtil.S(b, c, e));
 			}
 			catch (CodedException ex)
 			{
@@ -344,7 +344,7 @@ namespace kwo170n
 		{
 			try
 			{
-				Y.K(Rjk.S(b, c, e));
+				Y.K(TextByteUtil.S(b, c, e));
 			}
 			catch (CodedException ex)
 			{
@@ -390,7 +390,7 @@ namespace kwo170n
 		{
 			try
 			{
-				Y.H(Rjk.S(b, c, e));
+				Y.H(TextByteUtil.S(b, c, e));
 			}
 			catch (CodedException ex)
 			{

@@ -115,7 +115,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.y(Rjk.S(data, offset, length));
+				state.K.y(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -228,7 +228,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().Q(Rjk.S(data, offset, length));
+				state.K.i().Q(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -238,14 +238,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The string goes through Rjk.HP before it is stored. This is the same path used by the
+		/// The string goes through TextByteUtil.HP before it is stored. This is the same path used by the
 		/// other string setters on i() and N().
 		/// </summary>
 		public void O(string value)
 		{
 			try
 			{
-				state.K.i().Q(Rjk.HP(value));
+				state.K.i().Q(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -285,7 +285,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().f(Rjk.S(data, offset, length));
+				state.K.i().f(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -298,7 +298,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().f(Rjk.HP(value));
+				state.K.i().f(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -368,7 +368,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().O(Rjk.S(data, offset, length));
+				state.K.i().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -381,7 +381,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().O(Rjk.HP(value));
+				state.K.i().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -413,7 +413,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().i(Rjk.S(data, offset, length));
+				state.K.i().i(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -426,7 +426,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.i().i(Rjk.HP(value));
+				state.K.i().i(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -565,7 +565,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().Q(Rjk.S(data, offset, length));
+				state.K.N().Q(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -578,7 +578,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().Q(Rjk.HP(value));
+				state.K.N().Q(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -610,7 +610,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().f(Rjk.S(data, offset, length));
+				state.K.N().f(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -623,7 +623,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().f(Rjk.HP(value));
+				state.K.N().f(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -693,7 +693,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().O(Rjk.S(data, offset, length));
+				state.K.N().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -706,7 +706,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().O(Rjk.HP(value));
+				state.K.N().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -738,7 +738,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().i(Rjk.S(data, offset, length));
+				state.K.N().i(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -751,7 +751,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.K.N().i(Rjk.HP(value));
+				state.K.N().i(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

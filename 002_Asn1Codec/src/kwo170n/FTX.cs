@@ -514,7 +514,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.P(Rjk.S(data, offset, length));
+				state.o.P(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -563,7 +563,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.K(Rjk.S(data, offset, length));
+				state.o.K(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -608,7 +608,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.H(Rjk.S(data, offset, length));
+				state.o.H(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{

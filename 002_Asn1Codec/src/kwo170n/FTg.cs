@@ -15,7 +15,7 @@ internal class FTg : Ewj, IDisposable
         try
         {
             this.ApiProxy = new RCL(this, this);
-            this.ApiProxy.K(Rjk.HP("MY"));
+            this.ApiProxy.K(TextByteUtil.HP("MY"));
             this.ApiProxy.C("");
             this.ApiProxy.O(0);
         }
@@ -244,7 +244,7 @@ internal class FTg : Ewj, IDisposable
     {
         try
         {
-            this.ApiProxy.L().a(Rjk.S(value, off, len));
+            this.ApiProxy.L().a(TextByteUtil.S(value, off, len));
         }
         catch (CodedException ex)
         {
@@ -256,7 +256,7 @@ internal class FTg : Ewj, IDisposable
     {
         try
         {
-            this.ApiProxy.L().a(Rjk.HP(value));
+            this.ApiProxy.L().a(TextByteUtil.HP(value));
         }
         catch (CodedException ex)
         {
@@ -369,7 +369,7 @@ internal class FTg : Ewj, IDisposable
     {
         try
         {
-            this.ApiProxy.L().O(Rjk.S(value, off, len));
+            this.ApiProxy.L().O(TextByteUtil.S(value, off, len));
         }
         catch (CodedException ex)
         {
@@ -381,7 +381,7 @@ internal class FTg : Ewj, IDisposable
     {
         try
         {
-            this.ApiProxy.L().O(Rjk.HP(value));
+            this.ApiProxy.L().O(TextByteUtil.HP(value));
         }
         catch (CodedException ex)
         {
@@ -696,7 +696,7 @@ internal class FTg : Ewj, IDisposable
     {
         try
         {
-            this.ApiProxy.K(Rjk.S(value, off, len));
+            this.ApiProxy.K(TextByteUtil.S(value, off, len));
         }
         catch (CodedException ex)
         {

@@ -252,14 +252,14 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// Copies the chosen range with Rjk.S before handing it to the engine, so only count bytes
+    /// Copies the chosen range with TextByteUtil.S before handing it to the engine, so only count bytes
     /// starting at index become the seed.
     /// </summary>
     public void C(byte[] buffer, int index, int count)
     {
       try
       {
-        this.state.t.u(Rjk.S(buffer, index, count));
+        this.state.t.u(TextByteUtil.S(buffer, index, count));
       }
       catch (CodedException ex)
       {

@@ -292,7 +292,7 @@ namespace kwo170n
 		{
 			try
 			{
-				cipher.P(Rjk.S(data, offset, length));
+				cipher.P(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -334,7 +334,7 @@ namespace kwo170n
 		{
 			try
 			{
-				cipher.K(Rjk.S(data, offset, length));
+				cipher.K(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -376,7 +376,7 @@ namespace kwo170n
 		{
 			try
 			{
-				cipher.H(Rjk.S(data, offset, length));
+				cipher.H(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{

@@ -89,14 +89,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Rjk.S extracts the range data[offset..offset+length), and that slice is passed to the
+		/// TextByteUtil.S extracts the range data[offset..offset+length), and that slice is passed to the
 		/// engine.
 		/// </summary>
 		public void y(byte[] data, int offset, int length)
 		{
 			try
 			{
-				state.j.Ht(Rjk.S(data, offset, length));
+				state.j.Ht(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -142,7 +142,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.j.VA(Rjk.S(data, offset, length));
+				state.j.VA(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -202,7 +202,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.j.P(Rjk.S(data, offset, length));
+				state.j.P(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -244,7 +244,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.j.K(Rjk.S(data, offset, length));
+				state.j.K(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -286,7 +286,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.j.H(Rjk.S(data, offset, length));
+				state.j.H(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{

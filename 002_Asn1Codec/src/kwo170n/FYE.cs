@@ -143,9 +143,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// data, start and length reach Rjk.S unchecked. Any bounds or null failure comes
-				// from Rjk.S and is wrapped only if it is an CodedException.
-				this.component.w.w(Rjk.S(data, start, length));
+				// data, start and length reach TextByteUtil.S unchecked. Any bounds or null failure comes
+				// from TextByteUtil.S and is wrapped only if it is an CodedException.
+				this.component.w.w(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -2836,13 +2836,13 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// Unlike vB, there is no null guard here. data, start and length go straight to Rjk.S.
+		/// Unlike vB, there is no null guard here. data, start and length go straight to TextByteUtil.S.
 		/// </summary>
 		public void a(byte[] data, int start, int length)
 		{
 			try
 			{
-				this.component.w.mT().a(Rjk.S(data, start, length));
+				this.component.w.mT().a(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -2853,7 +2853,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mT().a(Rjk.HP(value));
+				this.component.w.mT().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2949,7 +2949,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mT().O(Rjk.S(data, start, length));
+				this.component.w.mT().O(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -2960,7 +2960,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mT().O(Rjk.HP(value));
+				this.component.w.mT().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3500,7 +3500,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.bW().a(Rjk.S(data, start, length));
+				this.component.w.bW().a(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3511,7 +3511,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.bW().a(Rjk.HP(value));
+				this.component.w.bW().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3607,7 +3607,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.bW().O(Rjk.S(data, start, length));
+				this.component.w.bW().O(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3618,7 +3618,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.bW().O(Rjk.HP(value));
+				this.component.w.bW().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3982,7 +3982,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mj().a(Rjk.S(data, start, length));
+				this.component.w.mj().a(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3993,7 +3993,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mj().a(Rjk.HP(value));
+				this.component.w.mj().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -4089,7 +4089,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mj().O(Rjk.S(data, start, length));
+				this.component.w.mj().O(TextByteUtil.S(data, start, length));
 			}
 			catch (CodedException ex)
 			{
@@ -4100,7 +4100,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.mj().O(Rjk.HP(value));
+				this.component.w.mj().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

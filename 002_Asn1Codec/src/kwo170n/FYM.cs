@@ -683,13 +683,13 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// Only the slice of data from offset to offset + count is passed on, after being built by
-		/// Rjk.S. Errors from Rjk.S are wrapped only if they are CodedException.
+		/// TextByteUtil.S. Errors from TextByteUtil.S are wrapped only if they are CodedException.
 		/// </summary>
 		public void K(byte[] data, int offset, int count)
 		{
 			try
 			{
-				inner.j.Nu(Rjk.S(data, offset, count));
+				inner.j.Nu(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -1379,7 +1379,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.mT().a(Rjk.S(data, offset, count));
+				inner.j.mT().a(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -1388,14 +1388,14 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// The string is converted by Rjk.HP before it is stored. gC, gY, gD, Tj and TS do the
+		/// The string is converted by TextByteUtil.HP before it is stored. gC, gY, gD, Tj and TS do the
 		/// same.
 		/// </summary>
 		public void gT(string value)
 		{
 			try
 			{
-				inner.j.mT().a(Rjk.HP(value));
+				inner.j.mT().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException error)
 			{
@@ -1508,7 +1508,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.mT().O(Rjk.S(data, offset, count));
+				inner.j.mT().O(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -1520,7 +1520,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.mT().O(Rjk.HP(value));
+				inner.j.mT().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException error)
 			{
@@ -2044,7 +2044,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.bW().a(Rjk.S(data, offset, count));
+				inner.j.bW().a(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -2056,7 +2056,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.bW().a(Rjk.HP(value));
+				inner.j.bW().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException error)
 			{
@@ -2169,7 +2169,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.bW().O(Rjk.S(data, offset, count));
+				inner.j.bW().O(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -2181,7 +2181,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.j.bW().O(Rjk.HP(value));
+				inner.j.bW().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException error)
 			{
@@ -2535,7 +2535,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RdL)inner.j).mj().a(Rjk.S(data, offset, count));
+				((RdL)inner.j).mj().a(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -2547,7 +2547,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RdL)inner.j).mj().a(Rjk.HP(value));
+				((RdL)inner.j).mj().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException error)
 			{
@@ -2660,7 +2660,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RdL)inner.j).mj().O(Rjk.S(data, offset, count));
+				((RdL)inner.j).mj().O(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException error)
 			{
@@ -2672,7 +2672,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RdL)inner.j).mj().O(Rjk.HP(value));
+				((RdL)inner.j).mj().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException error)
 			{

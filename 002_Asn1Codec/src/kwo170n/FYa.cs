@@ -825,14 +825,14 @@ namespace kwo170n
 			}
 
 		/// <summary>
-		/// Rjk.S receives data, offset and length unchanged. This wrapper does not check the range
+		/// TextByteUtil.S receives data, offset and length unchanged. This wrapper does not check the range
 		/// itself.
 		/// </summary>
 		public void v(byte[] data, int offset, int length)
 			
             {
 				try{
-  this.client.mT().a(Rjk.S(data, offset, length));
+  this.client.mT().a(TextByteUtil.S(data, offset, length));
             
 				}
 				catch ( CodedException ex ){
@@ -841,14 +841,14 @@ namespace kwo170n
 			}
 
 		/// <summary>
-		/// The string is converted by Rjk.HP before it is stored through the same setter that
+		/// The string is converted by TextByteUtil.HP before it is stored through the same setter that
 		/// QQ(byte[]) uses.
 		/// </summary>
 		public void QN(string value)
 			
             {
 				try{
-  this.client.mT().a(Rjk.HP(value));
+  this.client.mT().a(TextByteUtil.HP(value));
             
 				}
 				catch ( CodedException ex ){
@@ -974,7 +974,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.mT().O(Rjk.S(data, offset, length));
+  this.client.mT().O(TextByteUtil.S(data, offset, length));
             
 				}
 				catch ( CodedException ex ){
@@ -986,7 +986,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.mT().O(Rjk.HP(value));
+  this.client.mT().O(TextByteUtil.HP(value));
             
 				}
 				catch ( CodedException ex ){
@@ -1519,7 +1519,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.bW().a(Rjk.S(data, offset, length));
+  this.client.bW().a(TextByteUtil.S(data, offset, length));
             
 				}
 				catch ( CodedException ex ){
@@ -1531,7 +1531,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.bW().a(Rjk.HP(value));
+  this.client.bW().a(TextByteUtil.HP(value));
             
 				}
 				catch ( CodedException ex ){
@@ -1657,7 +1657,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.bW().O(Rjk.S(data, offset, length));
+  this.client.bW().O(TextByteUtil.S(data, offset, length));
             
 				}
 				catch ( CodedException ex ){
@@ -1669,7 +1669,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.bW().O(Rjk.HP(value));
+  this.client.bW().O(TextByteUtil.HP(value));
             
 				}
 				catch ( CodedException ex ){
@@ -2031,7 +2031,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.mj().a(Rjk.S(data, offset, length));
+  this.client.mj().a(TextByteUtil.S(data, offset, length));
             
 				}
 				catch ( CodedException ex ){
@@ -2043,7 +2043,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.mj().a(Rjk.HP(value));
+  this.client.mj().a(TextByteUtil.HP(value));
             
 				}
 				catch ( CodedException ex ){
@@ -2169,7 +2169,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.mj().O(Rjk.S(data, offset, length));
+  this.client.mj().O(TextByteUtil.S(data, offset, length));
             
 				}
 				catch ( CodedException ex ){
@@ -2181,7 +2181,7 @@ namespace kwo170n
 			
             {
 				try{
-  this.client.mj().O(Rjk.HP(value));
+  this.client.mj().O(TextByteUtil.HP(value));
             
 				}
 				catch ( CodedException ex ){

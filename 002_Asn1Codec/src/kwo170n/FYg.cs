@@ -2570,7 +2570,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mT().a(Rjk.S(data, offset, length));
+				this.calDav.mT().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -2582,7 +2582,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mT().a(Rjk.HP(value));
+				this.calDav.mT().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2708,7 +2708,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mT().O(Rjk.S(data, offset, length));
+				this.calDav.mT().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -2720,7 +2720,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mT().O(Rjk.HP(value));
+				this.calDav.mT().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3234,7 +3234,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.bW().a(Rjk.S(data, offset, length));
+				this.calDav.bW().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3246,7 +3246,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.bW().a(Rjk.HP(value));
+				this.calDav.bW().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3372,7 +3372,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.bW().O(Rjk.S(data, offset, length));
+				this.calDav.bW().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3384,7 +3384,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.bW().O(Rjk.HP(value));
+				this.calDav.bW().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3718,7 +3718,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mj().a(Rjk.S(data, offset, length));
+				this.calDav.mj().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3730,7 +3730,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mj().a(Rjk.HP(value));
+				this.calDav.mj().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3856,7 +3856,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mj().O(Rjk.S(data, offset, length));
+				this.calDav.mj().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3868,7 +3868,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.mj().O(Rjk.HP(value));
+				this.calDav.mj().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

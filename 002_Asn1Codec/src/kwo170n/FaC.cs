@@ -3041,14 +3041,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Only the range from startPos for length bytes is taken, through Rjk.S. For example,
+		/// Only the range from startPos for length bytes is taken, through TextByteUtil.S. For example,
 		/// startPos 4 and length 16 use bytes 4 to 19 of the array.
 		/// </summary>
 		public void v(byte[] publicKeyBytes, int startPos, int length)
 		{
 			try
 			{
-				this.component.mT().a(Rjk.S(publicKeyBytes, startPos, length));
+				this.component.mT().a(TextByteUtil.S(publicKeyBytes, startPos, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3057,14 +3057,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The string form is converted with Rjk.HP and then stored through the same a() setter as
+		/// The string form is converted with TextByteUtil.HP and then stored through the same a() setter as
 		/// the byte overloads.
 		/// </summary>
 		public void dL(string publicKeyStr)
 		{
 			try
 			{
-				this.component.mT().a(Rjk.HP(publicKeyStr));
+				this.component.mT().a(TextByteUtil.HP(publicKeyStr));
 			}
 			catch (CodedException ex)
 			{
@@ -3190,7 +3190,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.mT().O(Rjk.S(b, startPos, numBytes));
+				this.component.mT().O(TextByteUtil.S(b, startPos, numBytes));
 			}
 			catch (CodedException ex)
 			{
@@ -3202,7 +3202,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.mT().O(Rjk.HP(b));
+				this.component.mT().O(TextByteUtil.HP(b));
 			}
 			catch (CodedException ex)
 			{
@@ -3707,7 +3707,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.bW().a(Rjk.S(publicKeyBytes, startPos, length));
+				this.component.bW().a(TextByteUtil.S(publicKeyBytes, startPos, length));
 			}
 			catch (CodedException ex)
 			{
@@ -3719,7 +3719,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.bW().a(Rjk.HP(publicKeyStr));
+				this.component.bW().a(TextByteUtil.HP(publicKeyStr));
 			}
 			catch (CodedException ex)
 			{
@@ -3845,7 +3845,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.bW().O(Rjk.S(b, startPos, numBytes));
+				this.component.bW().O(TextByteUtil.S(b, startPos, numBytes));
 			}
 			catch (CodedException ex)
 			{
@@ -3857,7 +3857,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.bW().O(Rjk.HP(b));
+				this.component.bW().O(TextByteUtil.HP(b));
 			}
 			catch (CodedException ex)
 			{
@@ -4169,7 +4169,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.mj().a(Rjk.S(publicKeyBytes, startPos, length));
+				this.component.mj().a(TextByteUtil.S(publicKeyBytes, startPos, length));
 			}
 			catch (CodedException ex)
 			{
@@ -4181,7 +4181,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.mj().a(Rjk.HP(publicKeyStr));
+				this.component.mj().a(TextByteUtil.HP(publicKeyStr));
 			}
 			catch (CodedException ex)
 			{
@@ -4307,7 +4307,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.mj().O(Rjk.S(b, startPos, numBytes));
+				this.component.mj().O(TextByteUtil.S(b, startPos, numBytes));
 			}
 			catch (CodedException ex)
 			{
@@ -4319,7 +4319,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.mj().O(Rjk.HP(b));
+				this.component.mj().O(TextByteUtil.HP(b));
 			}
 			catch (CodedException ex)
 			{

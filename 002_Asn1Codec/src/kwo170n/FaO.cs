@@ -854,14 +854,14 @@ namespace kwo170n {
         }
         public void r (byte[] b, int c, int l) {
             try {
-                component.mT().a(Rjk.S(b, (int)c, (int)l));
+                component.mT().a(TextByteUtil.S(b, (int)c, (int)l));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ej (string b) {
             try {
-                component.mT().a(Rjk.HP(b));
+                component.mT().a(TextByteUtil.HP(b));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -928,14 +928,14 @@ namespace kwo170n {
         }
         public void C (byte[] b, int c, int l) {
             try {
-                component.mT().O(Rjk.S(b, (int)c, (int)l));
+                component.mT().O(TextByteUtil.S(b, (int)c, (int)l));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void EQ (string b) {
             try {
-                component.mT().O(Rjk.HP(b));
+                component.mT().O(TextByteUtil.HP(b));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1302,14 +1302,14 @@ namespace kwo170n {
         }
         public void H (byte[] b, int c, int l) {
             try {
-                component.bW().a(Rjk.S(b, (int)c, (int)l));
+                component.bW().a(TextByteUtil.S(b, (int)c, (int)l));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void RS (string b) {
             try {
-                component.bW().a(Rjk.HP(b));
+                component.bW().a(TextByteUtil.HP(b));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1376,14 +1376,14 @@ namespace kwo170n {
         }
         public void J (byte[] b, int c, int l) {
             try {
-                component.bW().O(Rjk.S(b, (int)c, (int)l));
+                component.bW().O(TextByteUtil.S(b, (int)c, (int)l));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void RT (string b) {
             try {
-                component.bW().O(Rjk.HP(b));
+                component.bW().O(TextByteUtil.HP(b));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1645,14 +1645,14 @@ namespace kwo170n {
         }
         public void f (byte[] b, int c, int l) {
             try {
-                component.mj().a(Rjk.S(b, (int)c, (int)l));
+                component.mj().a(TextByteUtil.S(b, (int)c, (int)l));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Ri (string b) {
             try {
-                component.mj().a(Rjk.HP(b));
+                component.mj().a(TextByteUtil.HP(b));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
@@ -1719,14 +1719,14 @@ namespace kwo170n {
         }
         public void Q (byte[] b, int c, int l) {
             try {
-                component.mj().O(Rjk.S(b, (int)c, (int)l));
+                component.mj().O(TextByteUtil.S(b, (int)c, (int)l));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public void Fg (string b) {
             try {
-                component.mj().O(Rjk.HP(b));
+                component.mj().O(TextByteUtil.HP(b));
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }

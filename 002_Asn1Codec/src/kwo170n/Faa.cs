@@ -1090,7 +1090,7 @@ namespace kwo170n
 
         /// <summary>
         /// The value is cloned for the same reason as above. The offset and length overload and the
-        /// string overload instead convert through Rjk before setting.
+        /// string overload instead convert through TextByteUtil before setting.
         /// </summary>
         public void sL(byte[] value)
         {
@@ -1108,7 +1108,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mT().a(Rjk.S(data, offset, length));
+                this.component.K.mT().a(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException exception)
             {
@@ -1120,7 +1120,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mT().a(Rjk.HP(value));
+                this.component.K.mT().a(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -1235,7 +1235,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mT().O(Rjk.S(data, offset, length));
+                this.component.K.mT().O(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException exception)
             {
@@ -1247,7 +1247,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mT().O(Rjk.HP(value));
+                this.component.K.mT().O(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -1784,7 +1784,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.bW().a(Rjk.S(data, offset, length));
+                this.component.K.bW().a(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException exception)
             {
@@ -1796,7 +1796,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.bW().a(Rjk.HP(value));
+                this.component.K.bW().a(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -1911,7 +1911,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.bW().O(Rjk.S(data, offset, length));
+                this.component.K.bW().O(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException exception)
             {
@@ -1923,7 +1923,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.bW().O(Rjk.HP(value));
+                this.component.K.bW().O(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -2285,7 +2285,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mj().a(Rjk.S(data, offset, length));
+                this.component.K.mj().a(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException exception)
             {
@@ -2297,7 +2297,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mj().a(Rjk.HP(value));
+                this.component.K.mj().a(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -2412,7 +2412,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mj().O(Rjk.S(data, offset, length));
+                this.component.K.mj().O(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException exception)
             {
@@ -2424,7 +2424,7 @@ namespace kwo170n
         {
             try
             {
-                this.component.K.mj().O(Rjk.HP(value));
+                this.component.K.mj().O(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {

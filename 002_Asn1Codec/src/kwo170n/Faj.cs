@@ -98,7 +98,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.encoder.u(Rjk.S(data, offset, count));
+				this.encoder.u(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -158,7 +158,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.encoder.X(Rjk.S(data, offset, count));
+				this.encoder.X(TextByteUtil.S(data, offset, count));
 			}
 			catch (CodedException ex)
 			{

@@ -242,7 +242,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RpT)MM.E(state.o.C(), index, 904, 902)).g(Rjk.S(value, start, endpos));
+				((RpT)MM.E(state.o.C(), index, 904, 902)).g(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -255,7 +255,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RpT)MM.E(state.o.C(), index, 935, 937)).g(Rjk.HP(value));
+				((RpT)MM.E(state.o.C(), index, 935, 937)).g(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1347,7 +1347,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mT().a(Rjk.S(value, start, endpos));
+				state.o.mT().a(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -1360,7 +1360,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mT().a(Rjk.HP(value));
+				state.o.mT().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1490,7 +1490,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mT().O(Rjk.S(value, start, endpos));
+				state.o.mT().O(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -1503,7 +1503,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mT().O(Rjk.HP(value));
+				state.o.mT().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2056,7 +2056,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.bW().a(Rjk.S(value, start, endpos));
+				state.o.bW().a(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -2069,7 +2069,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.bW().a(Rjk.HP(value));
+				state.o.bW().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2199,7 +2199,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.bW().O(Rjk.S(value, start, endpos));
+				state.o.bW().O(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -2212,7 +2212,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.bW().O(Rjk.HP(value));
+				state.o.bW().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2577,7 +2577,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mj().a(Rjk.S(value, start, endpos));
+				state.o.mj().a(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -2590,7 +2590,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mj().a(Rjk.HP(value));
+				state.o.mj().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2720,7 +2720,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mj().O(Rjk.S(value, start, endpos));
+				state.o.mj().O(TextByteUtil.S(value, start, endpos));
 			}
 			catch (CodedException ex)
 			{
@@ -2733,7 +2733,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.mj().O(Rjk.HP(value));
+				state.o.mj().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

@@ -435,8 +435,8 @@ using System.Security.Cryptography.X509Certificates;
         catch (IOException ex1)
         {
             // The IOException is wrapped with its full ToString text or without it, depending on
-            // Rjk.ca over the message.
-            if (Rjk.ca(ex1.Message))
+            // TextByteUtil.ca over the message.
+            if (TextByteUtil.ca(ex1.Message))
             {
                 throw new CodedException(ex1, ex1.ToString());
             }
@@ -605,7 +605,7 @@ using System.Security.Cryptography.X509Certificates;
                 this.UpdateDigest(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(FLZ.B<string, string>(this.headers, "\r\n\r\n", 'ľ', 302)));
                 this.ggt = true;
             }
-            data = Rjk.S(data, idx, length);
+            data = TextByteUtil.S(data, idx, length);
             idx = 0;
             length = data.Length;
             this.UpdateDigest(data, idx, length);
@@ -753,8 +753,8 @@ using System.Security.Cryptography.X509Certificates;
         }
         if (!flag1)
         {
-            string text1 = Rjk.Hu(data);
-            if (Rjk.Bx(data, Rjk.HW(text1)))
+            string text1 = TextByteUtil.Hu(data);
+            if (TextByteUtil.Bx(data, TextByteUtil.HW(text1)))
             {
                 return text1;
             }
@@ -847,7 +847,7 @@ using System.Security.Cryptography.X509Certificates;
             {
                 return false;
             }
-            data = Rjk.S(data, 0, num1);
+            data = TextByteUtil.S(data, 0, num1);
         }
         bool flag1 = true;
         int num2 = 0;
@@ -863,8 +863,8 @@ using System.Security.Cryptography.X509Certificates;
         }
         if (!flag1)
         {
-            string decoded = Rjk.Hu(data);
-            if (Rjk.Bx(data, Rjk.HW(decoded)))
+            string decoded = TextByteUtil.Hu(data);
+            if (TextByteUtil.Bx(data, TextByteUtil.HW(decoded)))
             {
                 text1 = decoded;
             }
@@ -911,7 +911,7 @@ using System.Security.Cryptography.X509Certificates;
         // converted to bytes first.
         if (this.logger != null && this.logger.T())
         {
-            byte[] bytes = Rjk.HP(data);
+            byte[] bytes = TextByteUtil.HP(data);
             this.logger.h(config, bytes, 0, bytes.Length);
         }
     }

@@ -73,29 +73,29 @@ internal sealed class FdS : RaM
 			ParseContentType(headers, micalg, boundaryValue);
 			if (boundaryValue[0] != null && aR.h<string>(boundaryValue[0], '͚', '̿') > 0)
 			{
-				boundary = Rjk.HP(FLZ.B<string, string>("--", boundaryValue[0], 'ȋ', 539));
+				boundary = TextByteUtil.HP(FLZ.B<string, string>("--", boundaryValue[0], 'ȋ', 539));
 			}
-			if (Rjk.Be(micalg[0], "sha1") || Rjk.Be(micalg[0], "sha-1"))
+			if (TextByteUtil.Be(micalg[0], "sha1") || TextByteUtil.Be(micalg[0], "sha-1"))
 			{
 				context.v = EZd.yW("sha1");
 			}
-			else if (Rjk.Be(micalg[0], "md5"))
+			else if (TextByteUtil.Be(micalg[0], "md5"))
 			{
 				context.f = EZd.yW("md5");
 			}
-			else if (Rjk.Be(micalg[0], "sha-256") || Rjk.Be(micalg[0], "sha256"))
+			else if (TextByteUtil.Be(micalg[0], "sha-256") || TextByteUtil.Be(micalg[0], "sha256"))
 			{
 				sha256 = EZd.yW("sha-256");
 			}
-			else if (Rjk.Be(micalg[0], "sha-384") || Rjk.Be(micalg[0], "sha384"))
+			else if (TextByteUtil.Be(micalg[0], "sha-384") || TextByteUtil.Be(micalg[0], "sha384"))
 			{
 				sha384 = EZd.yW("sha-384");
 			}
-			else if (Rjk.Be(micalg[0], "sha-512") || Rjk.Be(micalg[0], "sha512"))
+			else if (TextByteUtil.Be(micalg[0], "sha-512") || TextByteUtil.Be(micalg[0], "sha512"))
 			{
 				sha512 = EZd.yW("sha-512");
 			}
-			else if (Rjk.Be(micalg[0], "sha-224") || Rjk.Be(micalg[0], "sha224"))
+			else if (TextByteUtil.Be(micalg[0], "sha-224") || TextByteUtil.Be(micalg[0], "sha224"))
 			{
 				context.e = EZd.yW("sha-224");
 			}
@@ -447,11 +447,11 @@ internal sealed class FdS : RaM
 					string value;
 					if (rdnAttribute.V.x == 30)
 					{
-						value = Rjk.BO(rdnAttribute.V.t, "UTF-16BE");
+						value = TextByteUtil.BO(rdnAttribute.V.t, "UTF-16BE");
 					}
 					else
 					{
-						value = Rjk.Hi(rdnAttribute.V.t);
+						value = TextByteUtil.Hi(rdnAttribute.V.t);
 					}
 					if (MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ",", 860, 790) >= 0)
 					{
@@ -604,7 +604,7 @@ internal sealed class FdS : RaM
 				result.i = "sha-224";
 				result.jfq = sha224Digest;
 			}
-			byte[] contentDigest = Rjk.J(result.jfq);
+			byte[] contentDigest = TextByteUtil.J(result.jfq);
 			byte[] signedDigest;
 			if (!signerInfo.R.gdy)
 			{
@@ -773,7 +773,7 @@ internal sealed class FdS : RaM
 					int separator = EMd.V<string>(value, ';', 'Ί', 967);
 					if (separator > 0)
 					{
-						Rdj parameters = (Rdj)RLw.E(SE.V<string>(Rjk.BI(value, separator + 1), 533, 549));
+						Rdj parameters = (Rdj)RLw.E(SE.V<string>(TextByteUtil.BI(value, separator + 1), 533, 549));
 						if (aR.h<string>(micalg[0], 'Ü', '¹') <= 0)
 						{
 							micalg[0] = RLw.C(parameters, "micalg");
@@ -844,10 +844,10 @@ internal sealed class FdS : RaM
 		{
 			if ((data[i] < 43 && data[i] != 32 && data[i] != 13 && data[i] != 10 && data[i] != 9) || data[i] > 122)
 			{
-				return Rjk.J(data);
+				return TextByteUtil.J(data);
 			}
 		}
-		return Rjk.u(data);
+		return TextByteUtil.u(data);
 	}
 
 	private void UpdateDigests(byte[] data)

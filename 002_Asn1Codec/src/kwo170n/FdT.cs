@@ -763,7 +763,7 @@ namespace kwo170n
         public void fP(string ab)
         {
             ab = EdE.F<string>(ab, 406, 'ƫ');
-            this.jgs = Rjk.H(ab);
+            this.jgs = TextByteUtil.H(ab);
             bool flag = Fkj.Q<string, string>(this.jgs, "RC2CBC40", 410, 416);
             if (flag)
             {
@@ -840,7 +840,7 @@ namespace kwo170n
 
         public void fD(string ab)
         {
-            this.jgt = Rjk.H(ab);
+            this.jgt = TextByteUtil.H(ab);
         }
 
         public string tf()
@@ -1000,7 +1000,7 @@ namespace kwo170n
         public void fr(string ab)
         {
             ab = EdE.F<string>(ab, 788, '̩');
-            this.F = Fdj.O(Rjk.H(ab));
+            this.F = Fdj.O(TextByteUtil.H(ab));
         }
 
         public string qB()
@@ -1417,7 +1417,7 @@ namespace kwo170n
                     flag = this.e;
                     if (flag)
                     {
-                        this.outputStream.jY(Rjk.HP(((Fdk)streamParameters).Q()));
+                        this.outputStream.jY(TextByteUtil.HP(((Fdk)streamParameters).Q()));
                     }
                     else
                     {
@@ -1496,7 +1496,7 @@ namespace kwo170n
                     flag = this.e;
                     if (flag)
                     {
-                        this.outputStream.jY(Rjk.HP(((Fdk)streamParameters).Q()));
+                        this.outputStream.jY(TextByteUtil.HP(((Fdk)streamParameters).Q()));
                     }
                     else
                     {
@@ -1581,7 +1581,7 @@ namespace kwo170n
                     flag = this.e;
                     if (flag)
                     {
-                        this.outputStream.jY(Rjk.HP(((Fdk)streamParameters).Q()));
+                        this.outputStream.jY(TextByteUtil.HP(((Fdk)streamParameters).Q()));
                     }
                     else
                     {
@@ -1943,7 +1943,7 @@ namespace kwo170n
             bool flag2 = this.inputStream == null;
             if (flag2)
             {
-                flag2 = Rjk.ca(this.settings.k);
+                flag2 = TextByteUtil.ca(this.settings.k);
                 if (flag2)
                 {
                     this.inputStream = new RiB(this.inputData);
@@ -1965,7 +1965,7 @@ namespace kwo170n
             flag2 = this.outputStream == null;
             if (flag2)
             {
-                flag2 = Rjk.ca(this.outputFile);
+                flag2 = TextByteUtil.ca(this.outputFile);
                 if (flag2)
                 {
                     this.outputStream = new RiQ();
@@ -2159,7 +2159,7 @@ namespace kwo170n
                 @fdT.fE(((FdR)streamParameters).r());
                 @fdT.jhb = ((FdR)streamParameters).J();
                 @fdT.p = ((FdR)streamParameters).vt();
-                @fdT.l = Rjk.u(((FdR)streamParameters).P());
+                @fdT.l = TextByteUtil.u(((FdR)streamParameters).P());
             }
             finally
             {
@@ -2204,7 +2204,7 @@ namespace kwo170n
         private Rdj ParseHeaders(string ab)
         {
             Rdj arrayList = new Rdj();
-            string[] array = Rjk.Bv(Rjk.i(ab), "\r\n");
+            string[] array = TextByteUtil.Bv(TextByteUtil.i(ab), "\r\n");
             int num = 0;
             while (true)
             {

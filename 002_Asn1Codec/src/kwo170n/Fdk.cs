@@ -137,7 +137,7 @@ namespace kwo170n
         public string i()
         {
             string algorithm = Fdj.i(settings.k);
-            if (!Rjk.ca(algorithm) && (Rjk.Be(algorithm, "AES") || Rjk.Be(algorithm, "RC2")))
+            if (!TextByteUtil.ca(algorithm) && (TextByteUtil.Be(algorithm, "AES") || TextByteUtil.Be(algorithm, "RC2")))
             {
                 algorithm = RHa.K<object, object, object>(algorithm, "CBC", settings.t, 'Ǻ', 426);
             }
@@ -152,7 +152,7 @@ namespace kwo170n
         public void E(string algorithm)
         {
             algorithm = EdE.F<string>(algorithm, 235, 'Ö');
-            settings.k = Rjk.H(algorithm);
+            settings.k = TextByteUtil.H(algorithm);
             if (Fkj.Q<string, string>(settings.k, "RC2CBC40", 279, 301))
             {
                 settings.t = 40;
@@ -585,7 +585,7 @@ namespace kwo170n
         /// </summary>
         private string CreateBoundary()
         {
-            byte[] seed = Rjk.HH(Fgp.K<object>(this, '̵', 878));
+            byte[] seed = TextByteUtil.HH(Fgp.K<object>(this, '̵', 878));
             Rpi hasher = new Rpi(null, new object());
             hasher.u(seed);
             // CodedException from these calls is swallowed, and the boundary is built from whatever state the

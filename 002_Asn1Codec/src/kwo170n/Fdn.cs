@@ -93,7 +93,7 @@ namespace kwo170n
                 }
             }
 
-            byte[] bytes = (byte[]) Rjk.HP(header);
+            byte[] bytes = (byte[]) TextByteUtil.HP(header);
             trace.h(traceSettings.F, bytes, 0, bytes.Length);
         }
 

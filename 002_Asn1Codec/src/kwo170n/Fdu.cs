@@ -58,7 +58,7 @@ namespace kwo170n
 		{
 			// Skips re-derivation when password, salt and key length all match the last call,
 			// because derivation is deliberately slow.
-			if (Rjk.Bx(password, this.t) && Rjk.Bx(salt, this.u) && this.jhp == strength.i())
+			if (TextByteUtil.Bx(password, this.t) && TextByteUtil.Bx(salt, this.u) && this.jhp == strength.i())
 			{
 				return;
 			}

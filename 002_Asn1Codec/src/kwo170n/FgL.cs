@@ -321,7 +321,7 @@ namespace kwo170n
                 if (parameters.Q.Length < hashLength)
                 {
                     hashLength = parameters.Q.Length;
-                    hash = Rjk.S(hash, 0, hashLength);
+                    hash = TextByteUtil.S(hash, 0, hashLength);
                 }
                 // The joined form built above is discarded, and the signature is rebuilt with zero
                 // bytes in front of each half. Example: Q is 20 bytes and a 32-byte hash is cut to
@@ -367,7 +367,7 @@ namespace kwo170n
                 }
                 if (parameters.Q.Length < hashLength)
                 {
-                    hash = Rjk.S(hash, 0, parameters.Q.Length);
+                    hash = TextByteUtil.S(hash, 0, parameters.Q.Length);
                     hashLength = parameters.Q.Length;
                 }
             }
@@ -893,23 +893,23 @@ namespace kwo170n
         public static void i(Fpd output, long value, int length)
         {
             byte[] bytes = new byte[length];
-            Rjk.J(value, bytes, 0, length);
+            TextByteUtil.J(value, bytes, 0, length);
             output.D(bytes);
         }
 
         public static int B(byte[] W, int H, int D)
         {
-            return Rjk.u(W, H, D);
+            return TextByteUtil.u(W, H, D);
         }
 
         public static void Q(Fpd A, byte[] W, int H, int D)
         {
-            A.S(Rjk.SW(W, H, D));
+            A.S(TextByteUtil.SW(W, H, D));
         }
 
         public static void Wi(Fpd output, string hex)
         {
-            output.D(Rjk.HW(hex));
+            output.D(TextByteUtil.HW(hex));
         }
 
         public static void Wv(string value, Fpd output)
@@ -934,7 +934,7 @@ namespace kwo170n
 
         /// <summary>
         /// Re-encodes A from encoding W to encoding H. Either name, if missing, takes the value
-        /// from Rjk.u(). An empty buffer or matching names leave A untouched.
+        /// from TextByteUtil.u(). An empty buffer or matching names leave A untouched.
         /// </summary>
         public static void H(Fpd A, string W, string H)
         {
@@ -942,20 +942,20 @@ namespace kwo170n
             {
                 return;
             }
-            if (Rjk.ca(W))
+            if (TextByteUtil.ca(W))
             {
-                W = Edj.h<Encoding>(Rjk.u(), 744, 709);
+                W = Edj.h<Encoding>(TextByteUtil.u(), 744, 709);
             }
-            if (Rjk.ca(H))
+            if (TextByteUtil.ca(H))
             {
-                H = Edj.h<Encoding>(Rjk.u(), 646, 683);
+                H = Edj.h<Encoding>(TextByteUtil.u(), 646, 683);
             }
-            if (Rjk.Be(W, H))
+            if (TextByteUtil.Be(W, H))
             {
                 return;
             }
-            object converted = Rjk.BO(A.w(), W);
-            A.SR(Rjk.BK(converted as string, H));
+            object converted = TextByteUtil.BO(A.w(), W);
+            A.SR(TextByteUtil.BK(converted as string, H));
         }
 
         /// <summary>
@@ -1362,12 +1362,12 @@ namespace kwo170n
 
         public static void dd(byte[] A, int W, Fpd H)
         {
-            H.S(Rjk.Hi(Rjk.y(8, A, true)));
+            H.S(TextByteUtil.Hi(TextByteUtil.y(8, A, true)));
         }
 
         public static void WS(string A, Fpd W)
         {
-            W.D(Rjk.v(8, Rjk.HP(A)));
+            W.D(TextByteUtil.v(8, TextByteUtil.HP(A)));
         }
 
         public static string QL(int A)

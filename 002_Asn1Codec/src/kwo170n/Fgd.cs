@@ -94,7 +94,7 @@ namespace kwo170n {
 				}
 				// Re-creates the transform from the header bytes at offset 2. Decryption then
 				// continues from that point, not from the zero IV.
-				this.transform = ESn.I<SymmetricAlgorithm>(algorithm, key, Rjk.S(header, 2, this.cipherSettings.A), 629, 606);
+				this.transform = ESn.I<SymmetricAlgorithm>(algorithm, key, TextByteUtil.S(header, 2, this.cipherSettings.A), 629, 606);
 				this.prefix.g(header, length);
 				// Drops the prefix bytes, leaving the already-read data that follows them.
 				this.prefix.Sz(prefixLength);
@@ -138,7 +138,7 @@ namespace kwo170n {
 				base.r.SR(this.transform.TransformFinalBlock(this.prefix.w(), 0, this.prefix.O()));
 				// Switches to the transform keyed from the encrypted prefix at offset 2, mirroring
 				// the decrypt side.
-				this.transform = EnB.C<SymmetricAlgorithm>(algorithm, key, Rjk.S(base.r.w(), 2, this.cipherSettings.A), 'Þ', 191);
+				this.transform = EnB.C<SymmetricAlgorithm>(algorithm, key, TextByteUtil.S(base.r.w(), 2, this.cipherSettings.A), 'Þ', 191);
 			} catch (Exception ex) {
 				throw new CodedException(ex, 130, FgL.pH(130));
 			}

@@ -436,7 +436,7 @@ namespace kwo170n {
             try {
                 // Only the count bytes starting at offset are used. For example, with offset 2 and
                 // count 4 of a 10-byte array, bytes 2 to 5 become the key.
-                state.h.C(Rjk.S(key, offset, count));
+                state.h.C(TextByteUtil.S(key, offset, count));
             } catch (CodedException ex) {
                 throw new FpO(ex);
             }
@@ -485,7 +485,7 @@ namespace kwo170n {
         /// <param name="count">Array length.</param>
         public void H(Byte[] value, Int32 offset, Int32 count) {
             try {
-                state.h.m(Rjk.S(value, offset, count));
+                state.h.m(TextByteUtil.S(value, offset, count));
             } catch (CodedException ex) {
                 throw new FpO(ex);
             }

@@ -784,9 +784,9 @@ namespace kwo170n
         {
             try
             {
-                // Rjk.S takes the slice given by index and length; the range is checked there, not
+                // TextByteUtil.S takes the slice given by index and length; the range is checked there, not
                 // here.
-                this.state.q.i().a(Rjk.S(value, index, length));
+                this.state.q.i().a(TextByteUtil.S(value, index, length));
             }
             catch (CodedException exception)
             {
@@ -805,7 +805,7 @@ namespace kwo170n
         {
             try
             {
-                this.state.q.i().a(Rjk.HP(value));
+                this.state.q.i().a(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -1019,7 +1019,7 @@ namespace kwo170n
         {
             try
             {
-                this.state.q.i().O(Rjk.S(value, index, length));
+                this.state.q.i().O(TextByteUtil.S(value, index, length));
             }
             catch (CodedException exception)
             {
@@ -1038,7 +1038,7 @@ namespace kwo170n
         {
             try
             {
-                this.state.q.i().O(Rjk.HP(value));
+                this.state.q.i().O(TextByteUtil.HP(value));
             }
             catch (CodedException exception)
             {
@@ -1694,7 +1694,7 @@ namespace kwo170n
         {
             try
             {
-                this.state.q.K(Rjk.S(value, index, length));
+                this.state.q.K(TextByteUtil.S(value, index, length));
             }
             catch (CodedException exception)
             {
@@ -1772,7 +1772,7 @@ namespace kwo170n
         {
             try
             {
-                this.state.q.v(Rjk.S(value, index, length));
+                this.state.q.v(TextByteUtil.S(value, index, length));
             }
             catch (CodedException exception)
             {

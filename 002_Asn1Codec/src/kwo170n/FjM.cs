@@ -145,7 +145,7 @@ namespace kwo170n {
         public void T(Byte[] value, Int32 offset, Int32 count) {
             try {
                 // Only the slice from offset of length count is stored.
-                hash.T(Rjk.S(value, offset, count));
+                hash.T(TextByteUtil.S(value, offset, count));
             } catch (CodedException ex) {
                 throw new FpO(ex);
             }
@@ -196,7 +196,7 @@ namespace kwo170n {
         /// <param name="count">Array length.</param>
         public void B(Byte[] value, Int32 offset, Int32 count) {
             try {
-                hash.L(Rjk.S(value, offset, count));
+                hash.L(TextByteUtil.S(value, offset, count));
             } catch (CodedException ex) {
                 throw new FpO(ex);
             }

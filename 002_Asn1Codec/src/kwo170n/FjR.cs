@@ -247,13 +247,13 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// Copies only the index/count slice through Rjk.S before storing it as the value set by P.
+    /// Copies only the index/count slice through TextByteUtil.S before storing it as the value set by P.
     /// </summary>
     public void T(byte[] buffer, int index, int count)
     {
       try
       {
-        this.state.R.P(Rjk.S(buffer, index, count));
+        this.state.R.P(TextByteUtil.S(buffer, index, count));
       }
       catch (CodedException ex)
       {
@@ -297,7 +297,7 @@ namespace kwo170n
     {
       try
       {
-        this.state.R.K(Rjk.S(buffer, index, count));
+        this.state.R.K(TextByteUtil.S(buffer, index, count));
       }
       catch (CodedException ex)
       {
@@ -338,7 +338,7 @@ namespace kwo170n
     {
       try
       {
-        this.state.R.H(Rjk.S(buffer, index, count));
+        this.state.R.H(TextByteUtil.S(buffer, index, count));
       }
       catch (CodedException ex)
       {

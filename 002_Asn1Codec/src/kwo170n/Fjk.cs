@@ -360,13 +360,13 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// Only buffer[index .. index+count) is copied, through Rjk.S, and given to the engine.
+    /// Only buffer[index .. index+count) is copied, through TextByteUtil.S, and given to the engine.
     /// </summary>
     public void r(byte[] buffer, int index, int count)
     {
       try
       {
-        this.hash.w(Rjk.S(buffer, index, count));
+        this.hash.w(TextByteUtil.S(buffer, index, count));
       }
       catch (CodedException ex)
       {
@@ -410,7 +410,7 @@ namespace kwo170n
     {
       try
       {
-        this.hash.N(Rjk.S(buffer, index, count));
+        this.hash.N(TextByteUtil.S(buffer, index, count));
       }
       catch (CodedException ex)
       {

@@ -44,7 +44,7 @@ namespace kwo170n
 
     protected internal override void lh(int eventType, string entityName, string tagName, string local, string data)
     {
-      this.wM(Rjk.HW(entityName).Length, 0);
+      this.wM(TextByteUtil.HW(entityName).Length, 0);
       if (eventType == 2)
       {
         if (this.O(local, "EncryptedData", "http://www.w3.org/2001/04/xmlenc#"))

@@ -71,7 +71,7 @@ namespace kwo170n
     public void L(string text)
     {
       RdS decoder = (RdS) new Rpi(null, A);
-      ((Rpi) decoder).X(Rjk.HP(text));
+      ((Rpi) decoder).X(TextByteUtil.HP(text));
       ((Rpi) decoder).vp(1);
       ((Rpi) decoder).g();
       this.InputBuffer.O(((Rpi) decoder).u());
@@ -172,16 +172,16 @@ namespace kwo170n
         return;
       this.LogDecrypted((byte[]) result);
       if (this.handler != null)
-        this.handler.pY(0, Rjk.Hi((byte[]) result));
+        this.handler.pY(0, TextByteUtil.Hi((byte[]) result));
       else
-        this.context.gcu.S(Rjk.Hi((byte[]) result));
+        this.context.gcu.S(TextByteUtil.Hi((byte[]) result));
     }
 
     private void LogDecrypted(byte[] data)
     {
       if (this.y() == null || this.y().FM() != 3)
         return;
-      this.DecryptedText.S(Rjk.Hi(data));
+      this.DecryptedText.S(TextByteUtil.Hi(data));
     }
   }
 }

@@ -134,7 +134,7 @@ namespace kwo170n
 				}
 				if (start < length)
 				{
-					text = Rjk.BI(text, start);
+					text = TextByteUtil.BI(text, start);
 				}
 				else
 				{

@@ -298,7 +298,7 @@ namespace kwo170n
 							object value = new RiM((string)obj);
 							this.state.e = (RdX)value;
 						}
-						this.state.e.jY(Rjk.HW(ab));
+						this.state.e.jY(TextByteUtil.HW(ab));
 						this.state.e.bV();
 						if (ac && this.state.e != null)
 						{
@@ -447,7 +447,7 @@ namespace kwo170n
 				{
 					try
 					{
-						this.h.jY(Rjk.HW(ab));
+						this.h.jY(TextByteUtil.HW(ab));
 						this.h.bV();
 					}
 					catch (Exception ex)
@@ -484,7 +484,7 @@ namespace kwo170n
 							object value = new RiM(this.outputFile.i());
 							this.state.D = value as RdX;
 						}
-						this.state.D.jY(Rjk.HW(ab));
+						this.state.D.jY(TextByteUtil.HW(ab));
 						this.state.D.bV();
 					}
 					catch (Exception ex2)

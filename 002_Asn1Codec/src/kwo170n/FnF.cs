@@ -66,7 +66,7 @@ namespace kwo170n
 
 			// The canonical text is converted to bytes once and the same bytes feed whichever
 			// algorithm was chosen.
-			data = Rjk.HW(canonicalText.i());
+			data = TextByteUtil.HW(canonicalText.i());
 
 			// Calculate signature value.
 			if (algorithm == MacAlgorithm)

@@ -39,7 +39,7 @@ namespace kwo170n
 
 		protected internal override void lh(int nXmlEventType, string nodeValue, string nodeName, string nodeUri, string namespacePrefix)
 		{
-			wM(Rjk.HW(nodeValue).Length, 0);
+			wM(TextByteUtil.HW(nodeValue).Length, 0);
 
 			// An end event of a Signature element closes capture and stores the collected text as
 			// one found signature.
@@ -205,7 +205,7 @@ namespace kwo170n
 
 		protected internal override void lh(int nXmlEventType, string nodeValue, string nodeName, string nodeUri, string namespacePrefix)
 		{
-			wM(Rjk.HW(nodeValue).Length, 0);
+			wM(TextByteUtil.HW(nodeValue).Length, 0);
 
 			if (!iun)
 			{
@@ -457,7 +457,7 @@ namespace kwo170n
 		/// </summary>
 		protected internal override void lh(int nXmlEventType, string nodeValue, string nodeName, string nodeUri, string namespacePrefix)
 		{
-			wM(Rjk.HW(nodeValue).Length, 0);
+			wM(TextByteUtil.HW(nodeValue).Length, 0);
 
 			for (int i = 0; i < this.signature.R.v(); i++)
 			{

@@ -223,7 +223,7 @@ namespace kwo170n
         {
             try
             {
-                engine.P(Rjk.S(value, offset, length));
+                engine.P(TextByteUtil.S(value, offset, length));
             }
             catch (CodedException error)
             {
@@ -267,7 +267,7 @@ namespace kwo170n
         {
             try
             {
-                engine.K(Rjk.S(value, offset, length));
+                engine.K(TextByteUtil.S(value, offset, length));
             }
             catch (CodedException error)
             {
@@ -309,7 +309,7 @@ namespace kwo170n
         {
             try
             {
-                engine.H(Rjk.S(value, offset, length));
+                engine.H(TextByteUtil.S(value, offset, length));
             }
             catch (CodedException error)
             {

@@ -198,7 +198,7 @@ namespace kwo170n
         {
             try
             {
-                engine.P(Rjk.S(value, offset, length));
+                engine.P(TextByteUtil.S(value, offset, length));
             }
             catch (CodedException error)
             {
@@ -241,7 +241,7 @@ namespace kwo170n
         {
             try
             {
-                engine.K(Rjk.S(value, offset, length));
+                engine.K(TextByteUtil.S(value, offset, length));
             }
             catch (CodedException error)
             {
@@ -283,7 +283,7 @@ namespace kwo170n
         {
             try
             {
-                engine.H(Rjk.S(value, offset, length));
+                engine.H(TextByteUtil.S(value, offset, length));
             }
             catch (CodedException error)
             {

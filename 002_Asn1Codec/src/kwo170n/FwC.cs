@@ -272,7 +272,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.g().a(Rjk.S(data, offset, length));
+                this.F.n.g().a(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException Ex)
             {
@@ -285,7 +285,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.g().a(Rjk.HP(text));
+                this.F.n.g().a(TextByteUtil.HP(text));
             }
             catch (CodedException Ex)
             {
@@ -415,7 +415,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.g().O(Rjk.S(data, offset, length));
+                this.F.n.g().O(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException Ex)
             {
@@ -428,7 +428,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.g().O(Rjk.HP(text));
+                this.F.n.g().O(TextByteUtil.HP(text));
             }
             catch (CodedException Ex)
             {
@@ -1160,7 +1160,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.m().a(Rjk.S(data, offset, length));
+                this.F.n.m().a(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException Ex)
             {
@@ -1173,7 +1173,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.m().a(Rjk.HP(text));
+                this.F.n.m().a(TextByteUtil.HP(text));
             }
             catch (CodedException Ex)
             {
@@ -1303,7 +1303,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.m().O(Rjk.S(data, offset, length));
+                this.F.n.m().O(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException Ex)
             {
@@ -1316,7 +1316,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.m().O(Rjk.HP(text));
+                this.F.n.m().O(TextByteUtil.HP(text));
             }
             catch (CodedException Ex)
             {
@@ -1631,7 +1631,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.B(Rjk.S(data, offset, length));
+                this.F.n.B(TextByteUtil.S(data, offset, length));
             }
             catch (CodedException Ex)
             {

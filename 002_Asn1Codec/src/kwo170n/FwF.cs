@@ -304,7 +304,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.P(Rjk.S(value, offset, count));
+				this.cipher.P(TextByteUtil.S(value, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -351,7 +351,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.K(Rjk.S(value, offset, count));
+				this.cipher.K(TextByteUtil.S(value, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -396,7 +396,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.H(Rjk.S(value, offset, count));
+				this.cipher.H(TextByteUtil.S(value, offset, count));
 			}
 			catch (CodedException ex)
 			{

@@ -313,14 +313,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Rjk.S gets the buffer, start and count unchanged, so this method does no range checking
-        /// of its own. Any range check happens inside Rjk.S.
+        /// TextByteUtil.S gets the buffer, start and count unchanged, so this method does no range checking
+        /// of its own. Any range check happens inside TextByteUtil.S.
         /// </summary>
         public void S(byte[] b, int c, int e)
         {
             try
             {
-                this.core.x.N().a(Rjk.S(b, c, e));
+                this.core.x.N().a(TextByteUtil.S(b, c, e));
             }
             catch (CodedException exception)
             {
@@ -329,14 +329,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The string is turned into bytes by Rjk.HP before it is stored. The stored value is the
+        /// The string is turned into bytes by TextByteUtil.HP before it is stored. The stored value is the
         /// bytes, not the text.
         /// </summary>
         public void i(string b)
         {
             try
             {
-                this.core.x.N().a(Rjk.HP(b));
+                this.core.x.N().a(TextByteUtil.HP(b));
             }
             catch (CodedException exception)
             {
@@ -449,7 +449,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.N().O(Rjk.S(b, c, e));
+                this.core.x.N().O(TextByteUtil.S(b, c, e));
             }
             catch (CodedException exception)
             {
@@ -461,7 +461,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.N().O(Rjk.HP(b));
+                this.core.x.N().O(TextByteUtil.HP(b));
             }
             catch (CodedException exception)
             {
@@ -903,7 +903,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.PD(Rjk.S(b, c, e));
+                this.core.x.PD(TextByteUtil.S(b, c, e));
             }
             catch (CodedException exception)
             {
@@ -1249,7 +1249,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tS()[b]).a(Rjk.S(c, e, h));
+                ((RSS) this.core.x.tS()[b]).a(TextByteUtil.S(c, e, h));
             }
             catch (CodedException exception)
             {
@@ -1261,7 +1261,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tS()[b]).a(Rjk.HP(c));
+                ((RSS) this.core.x.tS()[b]).a(TextByteUtil.HP(c));
             }
             catch (CodedException exception)
             {
@@ -1386,7 +1386,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tS()[b]).O(Rjk.S(c, e, h));
+                ((RSS) this.core.x.tS()[b]).O(TextByteUtil.S(c, e, h));
             }
             catch (CodedException exception)
             {
@@ -1398,7 +1398,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tS()[b]).O(Rjk.HP(c));
+                ((RSS) this.core.x.tS()[b]).O(TextByteUtil.HP(c));
             }
             catch (CodedException exception)
             {
@@ -1730,7 +1730,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.H().a(Rjk.S(b, c, e));
+                this.core.x.H().a(TextByteUtil.S(b, c, e));
             }
             catch (CodedException exception)
             {
@@ -1742,7 +1742,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.H().a(Rjk.HP(b));
+                this.core.x.H().a(TextByteUtil.HP(b));
             }
             catch (CodedException exception)
             {
@@ -1855,7 +1855,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.H().O(Rjk.S(b, c, e));
+                this.core.x.H().O(TextByteUtil.S(b, c, e));
             }
             catch (CodedException exception)
             {
@@ -1867,7 +1867,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.H().O(Rjk.HP(b));
+                this.core.x.H().O(TextByteUtil.HP(b));
             }
             catch (CodedException exception)
             {
@@ -2238,7 +2238,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tO()[b]).a(Rjk.S(c, e, h));
+                ((RSS) this.core.x.tO()[b]).a(TextByteUtil.S(c, e, h));
             }
             catch (CodedException exception)
             {
@@ -2250,7 +2250,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tO()[b]).a(Rjk.HP(c));
+                ((RSS) this.core.x.tO()[b]).a(TextByteUtil.HP(c));
             }
             catch (CodedException exception)
             {
@@ -2375,7 +2375,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tO()[b]).O(Rjk.S(c, e, h));
+                ((RSS) this.core.x.tO()[b]).O(TextByteUtil.S(c, e, h));
             }
             catch (CodedException exception)
             {
@@ -2387,7 +2387,7 @@ namespace kwo170n
         {
             try
             {
-                ((RSS) this.core.x.tO()[b]).O(Rjk.HP(c));
+                ((RSS) this.core.x.tO()[b]).O(TextByteUtil.HP(c));
             }
             catch (CodedException exception)
             {

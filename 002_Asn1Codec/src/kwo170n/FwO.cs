@@ -251,7 +251,7 @@ namespace kwo170n
 			try
 			{
 				// Only count bytes starting at index are passed on, not the whole buffer.
-				this.state.Q.P(Rjk.S(buffer, index, count));
+				this.state.Q.P(TextByteUtil.S(buffer, index, count));
 			}
 			catch (CodedException ex)
 			{
@@ -297,7 +297,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.Q.K(Rjk.S(buffer, index, count));
+				this.state.Q.K(TextByteUtil.S(buffer, index, count));
 			}
 			catch (CodedException ex)
 			{
@@ -339,7 +339,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.Q.H(Rjk.S(buffer, index, count));
+				this.state.Q.H(TextByteUtil.S(buffer, index, count));
 			}
 			catch (CodedException ex)
 			{

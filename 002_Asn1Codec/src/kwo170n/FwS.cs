@@ -328,8 +328,8 @@ namespace kwo170n
 			try
 			{
 				// The whole-array form r clones its argument. This range form passes the result of
-				// Rjk.S on directly, with no clone here.
-				inner.vd().a(Rjk.S(buffer, offset, count));
+				// TextByteUtil.S on directly, with no clone here.
+				inner.vd().a(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -341,8 +341,8 @@ namespace kwo170n
 		{
 			try
 			{
-				// The text goes through Rjk.HP first and then to the same setter that r and K use.
-				inner.vd().a(Rjk.HP(value));
+				// The text goes through TextByteUtil.HP first and then to the same setter that r and K use.
+				inner.vd().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -461,7 +461,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vd().O(Rjk.S(buffer, offset, count));
+				inner.vd().O(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -473,7 +473,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vd().O(Rjk.HP(value));
+				inner.vd().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -872,7 +872,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.P(Rjk.S(buffer, offset, count));
+				inner.P(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -885,7 +885,7 @@ namespace kwo170n
 			try
 			{
 				// Rij.T takes the string together with inner.bl(), so the value handed on depends
-				// on inner's state at the time of the call. The other string setters use Rjk.HP,
+				// on inner's state at the time of the call. The other string setters use TextByteUtil.HP,
 				// which takes no such second input.
 				inner.P(Rij.T(value, inner.bl()));
 			}
@@ -920,7 +920,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.v(Rjk.S(buffer, offset, count));
+				inner.v(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -984,7 +984,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.i(Rjk.S(buffer, offset, count));
+				inner.i(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1087,7 +1087,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().J(Rjk.S(buffer, offset, count));
+				inner.vt().J(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1099,7 +1099,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().J(Rjk.HP(value));
+				inner.vt().J(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1132,7 +1132,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().y(Rjk.S(buffer, offset, count));
+				inner.vt().y(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1144,7 +1144,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().y(Rjk.HP(value));
+				inner.vt().y(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1174,7 +1174,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().N(Rjk.S(buffer, offset, count));
+				inner.vt().N(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1186,7 +1186,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().N(Rjk.HP(value));
+				inner.vt().N(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1216,7 +1216,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().i(Rjk.S(buffer, offset, count));
+				inner.vt().i(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1228,7 +1228,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().i(Rjk.HP(value));
+				inner.vt().i(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1257,7 +1257,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().B(Rjk.S(buffer, offset, count));
+				inner.vt().B(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1269,7 +1269,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().B(Rjk.HP(value));
+				inner.vt().B(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1299,7 +1299,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().Q(Rjk.S(buffer, offset, count));
+				inner.vt().Q(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1311,7 +1311,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().Q(Rjk.HP(value));
+				inner.vt().Q(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1341,7 +1341,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().L(Rjk.S(buffer, offset, count));
+				inner.vt().L(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1353,7 +1353,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().L(Rjk.HP(value));
+				inner.vt().L(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1419,7 +1419,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().u(Rjk.S(buffer, offset, count));
+				inner.vt().u(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1431,7 +1431,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vt().u(Rjk.HP(value));
+				inner.vt().u(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1698,7 +1698,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vF().a(Rjk.S(buffer, offset, count));
+				inner.vF().a(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1710,7 +1710,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vF().a(Rjk.HP(value));
+				inner.vF().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1832,7 +1832,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vF().O(Rjk.S(buffer, offset, count));
+				inner.vF().O(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -1844,7 +1844,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vF().O(Rjk.HP(value));
+				inner.vF().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2201,7 +2201,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().J(Rjk.S(buffer, offset, count));
+				inner.vA().J(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2213,7 +2213,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().J(Rjk.HP(value));
+				inner.vA().J(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2243,7 +2243,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().y(Rjk.S(buffer, offset, count));
+				inner.vA().y(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2255,7 +2255,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().y(Rjk.HP(value));
+				inner.vA().y(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2285,7 +2285,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().N(Rjk.S(buffer, offset, count));
+				inner.vA().N(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2297,7 +2297,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().N(Rjk.HP(value));
+				inner.vA().N(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2327,7 +2327,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().i(Rjk.S(buffer, offset, count));
+				inner.vA().i(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2339,7 +2339,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().i(Rjk.HP(value));
+				inner.vA().i(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2369,7 +2369,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().B(Rjk.S(buffer, offset, count));
+				inner.vA().B(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2381,7 +2381,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().B(Rjk.HP(value));
+				inner.vA().B(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2411,7 +2411,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().Q(Rjk.S(buffer, offset, count));
+				inner.vA().Q(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2423,7 +2423,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().Q(Rjk.HP(value));
+				inner.vA().Q(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2453,7 +2453,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().L(Rjk.S(buffer, offset, count));
+				inner.vA().L(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2465,7 +2465,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().L(Rjk.HP(value));
+				inner.vA().L(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2530,7 +2530,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().u(Rjk.S(buffer, offset, count));
+				inner.vA().u(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2542,7 +2542,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vA().u(Rjk.HP(value));
+				inner.vA().u(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2761,7 +2761,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vO().a(Rjk.S(buffer, offset, count));
+				inner.vO().a(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2773,7 +2773,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vO().a(Rjk.HP(value));
+				inner.vO().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -2893,7 +2893,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vO().O(Rjk.S(buffer, offset, count));
+				inner.vO().O(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -2905,7 +2905,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vO().O(Rjk.HP(value));
+				inner.vO().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3259,7 +3259,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().J(Rjk.S(buffer, offset, count));
+				inner.vg().J(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3271,7 +3271,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().J(Rjk.HP(value));
+				inner.vg().J(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3301,7 +3301,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().y(Rjk.S(buffer, offset, count));
+				inner.vg().y(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3313,7 +3313,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().y(Rjk.HP(value));
+				inner.vg().y(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3343,7 +3343,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().N(Rjk.S(buffer, offset, count));
+				inner.vg().N(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3355,7 +3355,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().N(Rjk.HP(value));
+				inner.vg().N(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3385,7 +3385,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().i(Rjk.S(buffer, offset, count));
+				inner.vg().i(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3397,7 +3397,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().i(Rjk.HP(value));
+				inner.vg().i(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3427,7 +3427,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().B(Rjk.S(buffer, offset, count));
+				inner.vg().B(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3439,7 +3439,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().B(Rjk.HP(value));
+				inner.vg().B(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3469,7 +3469,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().Q(Rjk.S(buffer, offset, count));
+				inner.vg().Q(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3481,7 +3481,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().Q(Rjk.HP(value));
+				inner.vg().Q(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3511,7 +3511,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().L(Rjk.S(buffer, offset, count));
+				inner.vg().L(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3523,7 +3523,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().L(Rjk.HP(value));
+				inner.vg().L(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -3589,7 +3589,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().u(Rjk.S(buffer, offset, count));
+				inner.vg().u(TextByteUtil.S(buffer, offset, count));
 			}
 			catch (CodedException ex)
 			{
@@ -3601,7 +3601,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vg().u(Rjk.HP(value));
+				inner.vg().u(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{

@@ -400,9 +400,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// Only the range from offset covering length bytes is copied by Rjk.S, so a buffer
+				// Only the range from offset covering length bytes is copied by TextByteUtil.S, so a buffer
 				// holding more data than the key can be passed without slicing.
-				this.state.d.a().a(Rjk.S(data, offset, length));
+				this.state.d.a().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -414,9 +414,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// Text is converted to bytes by Rjk.HP before storing, so this and the byte
+				// Text is converted to bytes by TextByteUtil.HP before storing, so this and the byte
 				// overloads write the same field.
-				this.state.d.a().a(Rjk.HP(text));
+				this.state.d.a().a(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -542,7 +542,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.a().O(Rjk.S(data, offset, length));
+				this.state.d.a().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -554,7 +554,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.a().O(Rjk.HP(text));
+				this.state.d.a().O(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -833,7 +833,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.J(Rjk.S(data, offset, length));
+				this.state.d.J(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1285,7 +1285,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.P().a(Rjk.S(data, offset, length));
+				this.state.d.P().a(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1297,7 +1297,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.P().a(Rjk.HP(text));
+				this.state.d.P().a(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{
@@ -1423,7 +1423,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.P().O(Rjk.S(data, offset, length));
+				this.state.d.P().O(TextByteUtil.S(data, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1435,7 +1435,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.P().O(Rjk.HP(text));
+				this.state.d.P().O(TextByteUtil.HP(text));
 			}
 			catch (CodedException ex)
 			{

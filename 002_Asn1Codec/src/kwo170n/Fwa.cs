@@ -238,14 +238,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Only iLen bytes starting at iOffset are taken; Rjk.S produces the slice that is passed
+		/// Only iLen bytes starting at iOffset are taken; TextByteUtil.S produces the slice that is passed
 		/// on.
 		/// </summary>
 		public void T(byte[] iv, int iOffset, int iLen)
 		{
 			try
 			{
-				this.cipher.P(Rjk.S(iv, iOffset, iLen));
+				this.cipher.P(TextByteUtil.S(iv, iOffset, iLen));
 			}
 			catch (CodedException ex)
 			{
@@ -289,7 +289,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.K(Rjk.S(k, kOffset, kLen));
+				this.cipher.K(TextByteUtil.S(k, kOffset, kLen));
 			}
 			catch (CodedException ex)
 			{
@@ -331,7 +331,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.H(Rjk.S(r, rOffset, rLen));
+				this.cipher.H(TextByteUtil.S(r, rOffset, rLen));
 			}
 			catch (CodedException ex)
 			{

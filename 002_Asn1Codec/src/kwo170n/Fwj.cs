@@ -324,7 +324,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.P(Rjk.S(k, kOffset, kLen));
+				this.cipher.P(TextByteUtil.S(k, kOffset, kLen));
 			}
 			catch (CodedException ex)
 			{
@@ -366,7 +366,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.K(Rjk.S(iv, iOffset, iLen));
+				this.cipher.K(TextByteUtil.S(iv, iOffset, iLen));
 			}
 			catch (CodedException ex)
 			{
@@ -411,7 +411,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.H(Rjk.S(ck, kcOffset, kclen));
+				this.cipher.H(TextByteUtil.S(ck, kcOffset, kclen));
 			}
 			catch (CodedException ex)
 			{

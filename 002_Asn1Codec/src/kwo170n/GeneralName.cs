@@ -22,10 +22,10 @@ namespace kwo170n {
             case 1:
             case 2:
             case 6:
-                content.HO(Rjk.HP(Value));
+                content.HO(TextByteUtil.HP(Value));
                 break;
             case 7:
-                string[] parts = Rjk.Bv(Value, ".") as string[];
+                string[] parts = TextByteUtil.Bv(Value, ".") as string[];
                 if (parts.Length != 4) {
                     throw new CodedException(FLZ.B<string, string>(Value, " not supported", 'ʼ', 684));
                 }
@@ -92,7 +92,7 @@ namespace kwo170n {
                 while (length < raw.Length && raw[length] != 0) {
                     length++;
                 }
-                Value = Rjk.Sc(raw, 0, length);
+                Value = TextByteUtil.Sc(raw, 0, length);
             } else if (nameType == 7) {
                 // Address choice must be exactly four bytes; anything else is a decoding error.
                 if (inner.t.Length != 4) {
@@ -108,7 +108,7 @@ namespace kwo170n {
                 parts[6] = inner.t[3] & 255;
                 this.Value = RiF.B(parts, '[', 127);
             } else {
-                Value = Rjk.Hi(inner.t);
+                Value = TextByteUtil.Hi(inner.t);
             }
             // Copies position details from the inner element so this name reports the span it
             // actually read.

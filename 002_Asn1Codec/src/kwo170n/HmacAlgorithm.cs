@@ -24,19 +24,19 @@ namespace kwo170n {
 		}
 		
 		public static new HashAlgorithm Create(string algName) {
-			if(Rjk.Be(algName, "HMACSHA1"))
+			if(TextByteUtil.Be(algName, "HMACSHA1"))
 				return new HmacSha1();
-			if(Rjk.Be(algName, "HMACMD5"))
+			if(TextByteUtil.Be(algName, "HMACMD5"))
 				return new HmacMd5();
-			if(Rjk.Be(algName, "HMACSHA224"))
+			if(TextByteUtil.Be(algName, "HMACSHA224"))
 				return new HmacSha224();
-			if(Rjk.Be(algName, "HMACSHA256"))
+			if(TextByteUtil.Be(algName, "HMACSHA256"))
 				return new RkZ();
-			if(Rjk.Be(algName, "HMACSHA384"))
+			if(TextByteUtil.Be(algName, "HMACSHA384"))
 				return new Rnk();
-			if(Rjk.Be(algName, "HMACSHA512"))
+			if(TextByteUtil.Be(algName, "HMACSHA512"))
 				return new Rnn();
-			if(Rjk.Be(algName, "HMACRIPEMD160"))
+			if(TextByteUtil.Be(algName, "HMACRIPEMD160"))
 				return new HmacRipemd160();
 			throw new CryptographicException(RvB.J<System.String, System.String, System.String>("Keyed hash algorithm ", algName, " is not supported.", 'Ē', 292));
 		}
@@ -57,19 +57,19 @@ namespace kwo170n {
 		}
 		
 		public void SetBlockSize(string name) {
-			if(Rjk.Be(name, "SHA1"))
+			if(TextByteUtil.Be(name, "SHA1"))
 				blockSize = 64;
-			else if(Rjk.Be(name, "SHA224"))
+			else if(TextByteUtil.Be(name, "SHA224"))
 				blockSize = 64;
-			else if(Rjk.Be(name, "SHA256"))
+			else if(TextByteUtil.Be(name, "SHA256"))
 				blockSize = 64;
-			else if(Rjk.Be(name, "SHA384"))
+			else if(TextByteUtil.Be(name, "SHA384"))
 				blockSize = 128;
-			else if(Rjk.Be(name, "SHA512"))
+			else if(TextByteUtil.Be(name, "SHA512"))
 				blockSize = 128;
-			else if(Rjk.Be(name, "MD5"))
+			else if(TextByteUtil.Be(name, "MD5"))
 				blockSize = 64;
-			else if(Rjk.Be(name, "RIPEMD160"))
+			else if(TextByteUtil.Be(name, "RIPEMD160"))
 				blockSize = 64;
 			else
 				throw new CryptographicException(RvB.J<System.String, System.String, System.String>("Keyed hash algorithm ", name, " is not supported.", '˒', 740));

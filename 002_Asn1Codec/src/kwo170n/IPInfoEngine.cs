@@ -311,12 +311,12 @@ internal sealed class IPInfoEngine : RdS
 		{
 			string address = get_adapterIpAddress();
 			string mask = this.get_adapterSubnetMask();
-			if (Rjk.ca(address) || Rjk.ca(mask))
+			if (TextByteUtil.ca(address) || TextByteUtil.ca(mask))
 			{
 				return "";
 			}
-			string[] addressParts = (string[])Rjk.g(address, ".", true, false);
-			string[] maskParts = (string[])Rjk.g(mask, ".", true, false);
+			string[] addressParts = (string[])TextByteUtil.g(address, ".", true, false);
+			string[] maskParts = (string[])TextByteUtil.g(mask, ".", true, false);
 			// Only a dotted four-part IPv4 address and mask are handled. Any other shape yields ""
 			// rather than an error.
 			if (addressParts.Length != 4 || maskParts.Length != 4)
@@ -621,7 +621,7 @@ internal sealed class IPInfoEngine : RdS
 		{
 			if (pC.r<System.Net.IPAddress>(addList[i], 183, 208) != System.Net.Sockets.AddressFamily.InterNetwork)
 				continue;
-			if (Rjk.ca(firstAddress))
+			if (TextByteUtil.ca(firstAddress))
 			{
 				firstAddress = DropScopeId(addList[i]);
 			}
@@ -640,7 +640,7 @@ internal sealed class IPInfoEngine : RdS
 		{
 			if (pC.r<System.Net.IPAddress>(addList[i], 766, 665) == System.Net.Sockets.AddressFamily.InterNetwork)
 				continue;
-			if (Rjk.ca(firstAddress))
+			if (TextByteUtil.ca(firstAddress))
 			{
 				firstAddress = DropScopeId(addList[i]);
 			}

@@ -18,7 +18,7 @@ namespace kwo170n
         {
             long seed = RMO.v() + source.GetHashCode() + new object().GetHashCode();
             object bytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("" + source.GetHashCode() + seed);
-            object text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, Rjk.K(length, (byte[])bytes)));
+            object text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.K(8, TextByteUtil.K(length, (byte[])bytes)));
             return text as string;
         }
 
@@ -35,11 +35,11 @@ namespace kwo170n
                 int end = reference.IndexOf(">", start);
                 if (end > start)
                 {
-                    reference = Rjk.Sk(reference, start, end);
+                    reference = TextByteUtil.Sk(reference, start, end);
                 }
                 else
                 {
-                    reference = Rjk.BI(reference, start);
+                    reference = TextByteUtil.BI(reference, start);
                 }
             }
             // An address that already holds '@' is returned unchanged. A reference with no '@', or
@@ -50,7 +50,7 @@ namespace kwo170n
                 int at = reference.IndexOf("@");
                 if (at > 0)
                 {
-                    reference = Rjk.BI(reference, at);
+                    reference = TextByteUtil.BI(reference, at);
                 }
                 else
                 {

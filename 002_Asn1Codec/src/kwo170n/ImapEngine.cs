@@ -396,7 +396,7 @@ namespace kwo170n {
                 if (index == -1) return "";
                 index = fb.IndexOf(" ", index + 1);
                 if (index == -1) return "";
-                return Rjk.BI(fb, index + 1);
+                return TextByteUtil.BI(fb, index + 1);
             } finally {
                 settings.q = false;
             }
@@ -590,7 +590,7 @@ namespace kwo170n {
 
         public void SendCustomCommand(string command) {
             settings.A = command != null ? command : "";
-            if (enableIdle && Rjk.Be(command, "IDLE")) {
+            if (enableIdle && TextByteUtil.Be(command, "IDLE")) {
                 DoAction(ActionIdleCommand);
             } else {
                 DoAction(ActionCustom);
@@ -802,13 +802,13 @@ namespace kwo170n {
         public string GetMessageText() {
             try {
                 if (settings.U.Length > 0) {
-                    return Rjk.BO(settings.t.D(), ResolveCharsetAlias(settings.U));
+                    return TextByteUtil.BO(settings.t.D(), ResolveCharsetAlias(settings.U));
                 }
                 return gfz.K(settings.t.D());
             } catch (Exception e) {
                 CodedException error = new CodedException(e);
                 YI(error.T(), error.B());
-                return Rjk.BO(settings.t.D(), null);
+                return TextByteUtil.BO(settings.t.D(), null);
             }
         }
 
@@ -875,7 +875,7 @@ namespace kwo170n {
                 if (value[length - 1] == ')') {
                     length--;
                 }
-                value = Rjk.Sk(value, 1, length);
+                value = TextByteUtil.Sk(value, 1, length);
             }
             sortCriteria = value;
         }
@@ -929,7 +929,7 @@ namespace kwo170n {
                     response.Fz(base.b);
                     if (!base.b.EndsWith("}")) break;
                     int start = base.b.LastIndexOf("{") + 1;
-                    int size = int.Parse(Rjk.Sk(base.b, start, base.b.Length - 1));
+                    int size = int.Parse(TextByteUtil.Sk(base.b, start, base.b.Length - 1));
                     response.Fz("\r\n");
                     gja[1].q = size;
                     if (size > 0) {
@@ -992,7 +992,7 @@ namespace kwo170n {
                 string key = tokenizer.i();
                 if (!tokenizer.D()) return "";
                 string value = tokenizer.i();
-                if (Rjk.Be(key, name)) {
+                if (TextByteUtil.Be(key, name)) {
                     return DecodeHeaderValue(value);
                 }
             }
@@ -1017,19 +1017,19 @@ namespace kwo170n {
             tokenizer.i();
             string first = tokenizer.i();
             string second = tokenizer.i();
-            if (Rjk.Be(first, "FLAGS")) {
+            if (TextByteUtil.Be(first, "FLAGS")) {
                 settings.x = second;
-            } else if (Rjk.Be(second, "EXISTS")) {
+            } else if (TextByteUtil.Be(second, "EXISTS")) {
                 Pa = ParseInt(first);
-            } else if (Rjk.Be(second, "RECENT")) {
+            } else if (TextByteUtil.Be(second, "RECENT")) {
                 PY = ParseInt(first);
-            } else if (Rjk.Be(first, "OK")) {
+            } else if (TextByteUtil.Be(first, "OK")) {
                 int start = base.b.ToLower().IndexOf("uidvalidity");
                 if (start == -1) return;
                 start += "uidvalidity".Length;
                 int end = base.b.IndexOf("]", start);
                 if (end == -1) return;
-                uidValidity = Rjk.Sk(base.b, start, end).Trim();
+                uidValidity = TextByteUtil.Sk(base.b, start, end).Trim();
             }
         }
 
@@ -1045,12 +1045,12 @@ namespace kwo170n {
         }
 
         private void SetCharsetAliases(string value) {
-            if (!Rjk.ca(value) && value.Contains("=")) {
-                string[] pairs = (string[])Rjk.g(value, ",", true, false);
+            if (!TextByteUtil.ca(value) && value.Contains("=")) {
+                string[] pairs = (string[])TextByteUtil.g(value, ",", true, false);
                 charsetAliases = new string[pairs.Length * 2];
                 for (int i = 0; i < pairs.Length; i++) {
-                    string[] pair = (string[])Rjk.g(pairs[i], "=", true, false);
-                    if (pair.Length == 2 || (pair.Length == 1 && !Rjk.ca(pair[0]))) {
+                    string[] pair = (string[])TextByteUtil.g(pairs[i], "=", true, false);
+                    if (pair.Length == 2 || (pair.Length == 1 && !TextByteUtil.ca(pair[0]))) {
                         charsetAliases[i * 2] = pair[0];
                         charsetAliases[i * 2 + 1] = pair.Length == 2 ? pair[1] : "";
                     }
@@ -1067,7 +1067,7 @@ namespace kwo170n {
                 if (result.Length > 0) {
                     result = result + ",";
                 }
-                if (!Rjk.ca(charsetAliases[i])) {
+                if (!TextByteUtil.ca(charsetAliases[i])) {
                     result = result + charsetAliases[i];
                     result = result + "=";
                     result = result + charsetAliases[i + 1];
@@ -1170,18 +1170,18 @@ namespace kwo170n {
             tokenizer.i();
             string value = tokenizer.i();
             string keyword = tokenizer.i();
-            if (Rjk.Be(keyword, "EXISTS")) {
+            if (TextByteUtil.Be(keyword, "EXISTS")) {
                 Pa = ParseInt(value);
                 return true;
             }
-            if (Rjk.Be(keyword, "RECENT")) {
+            if (TextByteUtil.Be(keyword, "RECENT")) {
                 PY = ParseInt(value);
                 return true;
             }
-            if (Rjk.Be(keyword, "EXPUNGE")) {
+            if (TextByteUtil.Be(keyword, "EXPUNGE")) {
                 return true;
             }
-            if (!Rjk.ca(extraKeywords) && extraKeywords.IndexOf(keyword) >= 0) {
+            if (!TextByteUtil.ca(extraKeywords) && extraKeywords.IndexOf(keyword) >= 0) {
                 return true;
             }
             return false;
@@ -1232,7 +1232,7 @@ namespace kwo170n {
             string encoding = tokenizer.i();
             long size = ParseLong(tokenizer.i());
             string disposition = "";
-            if (Rjk.Be(contentType, "message/rfc822")) {
+            if (TextByteUtil.Be(contentType, "message/rfc822")) {
                 tokenizer.i();
                 string nested = tokenizer.P(false);
                 tokenizer.i();
@@ -1249,7 +1249,7 @@ namespace kwo170n {
             } else {
                 string parameterList = "";
                 try {
-                    parameterList = Rjk.Sk(parameters, 1, parameters.Length - 1);
+                    parameterList = TextByteUtil.Sk(parameters, 1, parameters.Length - 1);
                 } catch (Exception) {
                 }
                 if (contentType.StartsWith("text/")) {
@@ -1286,27 +1286,27 @@ namespace kwo170n {
         }
 
         private string DecodeExtendedParameter(string value) {
-            if (Rjk.ca(value)) return value;
+            if (TextByteUtil.ca(value)) return value;
             int first = value.IndexOf("'");
             int last = value.LastIndexOf("'");
             string charset = "";
             if (!(first == last || first == -1 || last == -1)) {
-                charset = Rjk.Sk(value, 0, first);
-                value = Rjk.BI(value, last + 1);
+                charset = TextByteUtil.Sk(value, 0, first);
+                value = TextByteUtil.BI(value, last + 1);
             }
-            if (Rjk.ca(value)) return value;
-            byte[] raw = Rjk.BK(value, gfz.E());
+            if (TextByteUtil.ca(value)) return value;
+            byte[] raw = TextByteUtil.BK(value, gfz.E());
             RYa decoded = new RYa();
             for (int i = 0; i < raw.Length; i++) {
                 byte current = raw[i];
                 if (current == 37 && i + 2 < raw.Length) {
-                    decoded.r((byte)(Rjk.Hs(gfz.B(raw, i + 1, 2)) & 255L));
+                    decoded.r((byte)(TextByteUtil.Hs(gfz.B(raw, i + 1, 2)) & 255L));
                     i += 2;
                 } else {
                     decoded.r(current);
                 }
             }
-            return Rjk.BO(decoded.D(), charset);
+            return TextByteUtil.BO(decoded.D(), charset);
         }
 
         private void ParseFetchResponse() {
@@ -1333,13 +1333,13 @@ namespace kwo170n {
             string item;
             while ((item = items.i()).Length > 0) {
                 string value = items.P(false);
-                if (settings.n && Rjk.Be(item, "BODY[" + partId + ".MIME]")) {
+                if (settings.n && TextByteUtil.Be(item, "BODY[" + partId + ".MIME]")) {
                     RjM headers = new RjM(value);
                     for (int i = 0; i < headers.r(); i++) {
                         string name = headers.X(i);
-                        if (Rjk.Be(name, "Content-Transfer-Encoding")) {
+                        if (TextByteUtil.Be(name, "Content-Transfer-Encoding")) {
                             settings.d = headers.S(i);
-                        } else if (Rjk.Be(name, "Content-Type")) {
+                        } else if (TextByteUtil.Be(name, "Content-Type")) {
                             Rdj parameters = (Rdj)RLw.E(headers.S(i));
                             for (int k = 0; k < parameters.v(); k++) {
                                 RLw parameter = (RLw)parameters.i(k);
@@ -1395,25 +1395,25 @@ namespace kwo170n {
             string item;
             while ((item = items.i()).Length > 0) {
                 string value = items.P(false);
-                if (Rjk.Be(item, "UID")) {
+                if (TextByteUtil.Be(item, "UID")) {
                     messageId = value;
-                } else if (Rjk.Be(item, "FLAGS")) {
+                } else if (TextByteUtil.Be(item, "FLAGS")) {
                     gjs = NilToEmpty(value);
-                } else if (Rjk.Be(item, "INTERNALDATE")) {
+                } else if (TextByteUtil.Be(item, "INTERNALDATE")) {
                     messageInternalDate = NilToEmpty(value);
-                } else if (Rjk.Be(item, "RFC822.SIZE")) {
+                } else if (TextByteUtil.Be(item, "RFC822.SIZE")) {
                     long size;
                     settings.k = size = ParseLong(value);
                     messageSize = size;
-                } else if (Rjk.Be(item, "ENVELOPE")) {
+                } else if (TextByteUtil.Be(item, "ENVELOPE")) {
                     ParseEnvelope(value);
-                } else if (Rjk.Be(item, "BODY") || Rjk.Be(item, "BODYSTRUCTURE")) {
+                } else if (TextByteUtil.Be(item, "BODY") || TextByteUtil.Be(item, "BODYSTRUCTURE")) {
                     ParseBodyStructure(value);
-                } else if (Rjk.Be(item, "X-GM-THRID")) {
+                } else if (TextByteUtil.Be(item, "X-GM-THRID")) {
                     settings.Y = NilToEmpty(value);
-                } else if (Rjk.Be(item, "X-GM-MSGID")) {
+                } else if (TextByteUtil.Be(item, "X-GM-MSGID")) {
                     gmailMessageId = NilToEmpty(value);
-                } else if (Rjk.Be(item, "X-GM-LABELS")) {
+                } else if (TextByteUtil.Be(item, "X-GM-LABELS")) {
                     this.M = DecodeMailboxName(NilToEmpty(value));
                 }
             }
@@ -1445,12 +1445,12 @@ namespace kwo170n {
                 gja[1].q = headers.Length + 4;
                 ds(1);
             }
-            string unfolded = Rjk.i(headers);
-            string[] lines = Rjk.Bv(unfolded, "\r\n");
+            string unfolded = TextByteUtil.i(headers);
+            string[] lines = TextByteUtil.Bv(unfolded, "\r\n");
             for (int i = 0; i < lines.Length; i++) {
                 if (includeHeaders && T()) {
                     try {
-                        u(Rjk.BK(lines[i], gfz.E()), Rdd.U);
+                        u(TextByteUtil.BK(lines[i], gfz.E()), Rdd.U);
                     } catch (CodedException e) {
                         dl(e);
                         B(e);
@@ -1463,10 +1463,10 @@ namespace kwo170n {
                 if (!char.IsWhiteSpace(lines[i][0])) {
                     int colon = lines[i].IndexOf(":");
                     if (colon > 0) {
-                        name = Rjk.Sk(value, 0, colon);
-                        value = Rjk.BI(value, colon + 1);
+                        name = TextByteUtil.Sk(value, 0, colon);
+                        value = TextByteUtil.BI(value, colon + 1);
                     } else if (colon == 0 && ignoreEmptyHeaderFields) {
-                        name = Rjk.BI(value, colon + 1).Trim();
+                        name = TextByteUtil.BI(value, colon + 1).Trim();
                         value = "";
                     }
                 }
@@ -1488,7 +1488,7 @@ namespace kwo170n {
 
         private byte[] DecodeContent(int encoding, string text) {
             if (encoding == 1) {
-                return Rjk.P(text);
+                return TextByteUtil.P(text);
             }
             mailboxNameCodec.O(false);
             mailboxNameCodec.X(gfz.S(text));
@@ -1516,13 +1516,13 @@ namespace kwo170n {
                     }
                 }
                 if (encoding != null && encoding.Length > 0) {
-                    if (Rjk.Be(encoding, "quoted-printable")) {
+                    if (TextByteUtil.Be(encoding, "quoted-printable")) {
                         data = DecodeContent(2, text);
                         appendLineBreak = !text.EndsWith("=");
-                    } else if (Rjk.Be(encoding, "base64")) {
+                    } else if (TextByteUtil.Be(encoding, "base64")) {
                         data = DecodeContent(1, text);
                         appendLineBreak = false;
-                    } else if (!(Rjk.Be(encoding, "7bit") || Rjk.Be(encoding, "8bit") || Rjk.Be(encoding, "binary"))) {
+                    } else if (!(TextByteUtil.Be(encoding, "7bit") || TextByteUtil.Be(encoding, "8bit") || TextByteUtil.Be(encoding, "binary"))) {
                         YI(ErrorUnknownEncoding, "Unknown content encoding \"" + encoding + "\".");
                     }
                 }
@@ -1559,7 +1559,7 @@ namespace kwo170n {
             int size = -1;
             int position = 0;
             if (base.b.EndsWith("}")) {
-                size = int.Parse(Rjk.Sk(base.b, base.b.LastIndexOf("{") + 1, base.b.Length - 1));
+                size = int.Parse(TextByteUtil.Sk(base.b, base.b.LastIndexOf("{") + 1, base.b.Length - 1));
             } else {
                 int depth = 0;
                 bool quoted = false;
@@ -1578,7 +1578,7 @@ namespace kwo170n {
                 RHw tokenizer = new RHw(base.b);
                 string rest = tokenizer.w();
                 if (depth == 0) {
-                    if (Rjk.ca(rest)) return;
+                    if (TextByteUtil.ca(rest)) return;
                     int index = base.b.LastIndexOf(rest);
                     if (index > 0 && base.b[index - 1] == '"') {
                         base.b = rest;
@@ -1606,7 +1606,7 @@ namespace kwo170n {
                 while (position < size) {
                     bj();
                     if (position + base.b.Length > size) {
-                        base.b = Rjk.Sk(base.b, 0, size - position);
+                        base.b = TextByteUtil.Sk(base.b, 0, size - position);
                     }
                     position += base.b.Length + 2;
                     WriteMessageData(base.b, position);
@@ -1647,7 +1647,7 @@ namespace kwo170n {
         private void SendCommand(string command, string argument1, string argument2, string literal, bool waitForResponse) {
             Riw line = new Riw();
             Pu = Pu + 1;
-            string tag = Rjk.HL(Pu);
+            string tag = TextByteUtil.HL(Pu);
             line.Fz(tag).Fz(' ');
             line.Fz(command);
             if (argument1 != null) {
@@ -1679,7 +1679,7 @@ namespace kwo170n {
                         if (Pn == ActionSearch) {
                             fb = base.b;
                         } else {
-                            SetMessageSet(base.b.StartsWith("* SORT ") ? Rjk.BI(base.b, 7).Replace(' ', ',') : "");
+                            SetMessageSet(base.b.StartsWith("* SORT ") ? TextByteUtil.BI(base.b, 7).Replace(' ', ',') : "");
                         }
                     } else {
                         switch (Pn) {
@@ -1771,7 +1771,7 @@ namespace kwo170n {
             if (fY.IndexOf("UID") != -1) return fY;
             string items = fY;
             if (items.EndsWith(")")) {
-                items = Rjk.Sk(items, 0, items.Length - 1);
+                items = TextByteUtil.Sk(items, 0, items.Length - 1);
             }
             return items + " UID)";
         }
@@ -1867,15 +1867,15 @@ namespace kwo170n {
                                 break;
                             case AuthCramMd5: {
                                 SendCommand("AUTHENTICATE CRAM-MD5");
-                                string challenge = Rjk.BI(base.b, base.b.IndexOf(" ") + 1);
-                                string response = Asn1Codec.PemEncodingHelper.DecodeAsciiText(D(Rjk.HP(challenge), fo, password));
+                                string challenge = TextByteUtil.BI(base.b, base.b.IndexOf(" ") + 1);
+                                string response = Asn1Codec.PemEncodingHelper.DecodeAsciiText(D(TextByteUtil.HP(challenge), fo, password));
                                 SendAuthResponse(response, true);
                                 break;
                             }
                             case AuthNtlm:
                                 SendCommand("AUTHENTICATE NTLM");
                                 SendAuthResponse(B("NTLM", fo, password, base.mV(), ""), false);
-                                SendAuthResponse(B("NTLM", fo, password, base.mV(), Rjk.BI(base.b, base.b.IndexOf(" "))), true);
+                                SendAuthResponse(B("NTLM", fo, password, base.mV(), TextByteUtil.BI(base.b, base.b.IndexOf(" "))), true);
                                 break;
                             case AuthPlainCompat:
                             case AuthSaslPlain: {
@@ -1890,9 +1890,9 @@ namespace kwo170n {
                                 oauth.a(1);
                                 SendCommand("AUTHENTICATE XOAUTH2", oauth.cj(fo, password, settings.G));
                                 if (base.b.StartsWith("+ ")) {
-                                    string detail = Rjk.BI(base.b, 2);
+                                    string detail = TextByteUtil.BI(base.b, 2);
                                     detail = detail.Trim();
-                                    detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.P(detail));
+                                    detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.P(detail));
                                     SendAuthResponse("\r\n", false);
                                     throw new CodedException(ErrorProtocol, "IMAP protocol error.  Invalid SASL XOAUTH2 credentials. " + detail + ".");
                                 }
@@ -1903,7 +1903,7 @@ namespace kwo170n {
                                 digest.a(1);
                                 digest.P("imap/" + GetRemoteHost());
                                 SendCommand("AUTHENTICATE DIGEST-MD5");
-                                digest.a(Rjk.BI(base.b, base.b.IndexOf(" ") + 1));
+                                digest.a(TextByteUtil.BI(base.b, base.b.IndexOf(" ") + 1));
                                 string response = digest.cj(fo, password, settings.G);
                                 SendAuthResponse(response.Replace("\r\n", ""), false);
                                 SendAuthResponse("", true);
@@ -1916,7 +1916,7 @@ namespace kwo170n {
                                     servicePrincipal = "IMAP4/" + base.mV();
                                 }
                                 SendAuthResponse(B("Kerberos", fo, password, servicePrincipal, ""), false);
-                                SendAuthResponse(a(Rjk.BI(base.b, base.b.IndexOf(" ") + 1), fo), true);
+                                SendAuthResponse(a(TextByteUtil.BI(base.b, base.b.IndexOf(" ") + 1), fo), true);
                                 break;
                             }
                         }
@@ -2390,7 +2390,7 @@ namespace kwo170n {
         }
 
         private string NilToEmpty(string value) {
-            return value == null || Rjk.Be(value, "NIL") ? "" : value;
+            return value == null || TextByteUtil.Be(value, "NIL") ? "" : value;
         }
     }
 }

@@ -175,7 +175,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.J.S(Rjk.S(b, c, e));
+				this.state.J.S(TextByteUtil.S(b, c, e));
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -493,7 +493,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 570, 564)).ma(Rjk.S(c, e, h));
+				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 570, 564)).ma(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -506,7 +506,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 271, 257)).ma(Rjk.HP(c));
+				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 271, 257)).ma(TextByteUtil.HP(c));
 			}
 			catch (CodedException ExceptionObject)
 			{

@@ -1050,7 +1050,7 @@ namespace kwo170n
 	      {
 		      while ((read = R.jR(buffer)) > 0)
 		      {
-		        this.y(Rjk.S(buffer, 0, read), false);
+		        this.y(TextByteUtil.S(buffer, 0, read), false);
 		        this.J(read);
 		      }
 	      }

@@ -102,7 +102,7 @@ namespace kwo170n
             // auth-int check is kept; if none does, qop stays empty.
             if (aR.h<string>(this.qop, 'ɕ', 'Ȱ') > 0)
             {
-                string[] parts = Rjk.SR(this.qop, ",", true) as string[];
+                string[] parts = TextByteUtil.SR(this.qop, ",", true) as string[];
                 this.qop = "";
                 for (int i = 0; i < parts.Length; i++)
                 {
@@ -142,7 +142,7 @@ namespace kwo170n
             // matching what the header sends.
             if (Fwa.K<string, string>(clientNonce, "*", 'Ȏ', 589))
             {
-                clientNonce = Rjk.BI(clientNonce, 1);
+                clientNonce = TextByteUtil.BI(clientNonce, 1);
             }
             string secret = "";
             if (Fwa.K<string, string>(this.digest.s, "MD5", 'ʈ', 715))
@@ -170,16 +170,16 @@ namespace kwo170n
             string request = RvB.J<string, string, string>(this.digest.c, ":", this.digest.T, 'Y', 111);
             // With auth-int the request part also includes the hash of the body, so the body must
             // be set before this runs.
-            if (Rjk.Be(this.qop, "auth-int"))
+            if (TextByteUtil.Be(this.qop, "auth-int"))
             {
-                request = RvB.J<string, string, string>(request, ":", RHi.Hash(hashKind, Rjk.Hi(this.digest.l)), 'ͷ', 833);
+                request = RvB.J<string, string, string>(request, ":", RHi.Hash(hashKind, TextByteUtil.Hi(this.digest.l)), 'ͷ', 833);
             }
             string response = FLZ.B<string, string>(this.nonce, ":", 'α', 929);
             if (aR.h<string>(this.qop, 'Ǘ', 'Ʋ') > 0)
             {
                 // The counter is rendered as eight hex digits, for example 1 becomes 00000001, and
                 // must equal the nc value in the header.
-                string count = Rjk.Hi(Rjk.K(8, Rjk.g(this.digest.Y, 4)));
+                string count = TextByteUtil.Hi(TextByteUtil.K(8, TextByteUtil.g(this.digest.Y, 4)));
                 string[] parts = new string[7];
                 parts[0] = response;
                 parts[1] = count;
@@ -220,11 +220,11 @@ namespace kwo170n
                 // same nc value written in the header.
                 int count = this.digest.Y + 1;
                 this.digest.Y = count;
-                header.Fz(FLZ.B<string, string>(", nc=", Rjk.Hi(Rjk.K(8, Rjk.g(count, 4))), 'Ǭ', 508));
+                header.Fz(FLZ.B<string, string>(", nc=", TextByteUtil.Hi(TextByteUtil.K(8, TextByteUtil.g(count, 4))), 'Ǭ', 508));
                 string clientNonce = this.digest.U;
                 if (Fwa.K<string, string>(clientNonce, "*", '̘', 859))
                 {
-                    clientNonce = Rjk.BI(clientNonce, 1);
+                    clientNonce = TextByteUtil.BI(clientNonce, 1);
                 }
                 header.Fz(RvB.J<string, string, string>(", cnonce=\"", clientNonce, "\"", 'Ō', 378));
                 header.Fz(", response=\"" + this.L() + "\"");
@@ -286,15 +286,15 @@ namespace kwo170n
                     end--;
                 }
             }
-            return Rjk.Sk(text, start, end);
+            return TextByteUtil.Sk(text, start, end);
         }
 
         private static string Hash(int kind, string text)
         {
-            byte[] data = Rjk.HP(text) as byte[];
-            data = Rjk.K(kind, data) as byte[];
-            data = Rjk.K(8, data) as byte[];
-            return Rjk.Hi(data);
+            byte[] data = TextByteUtil.HP(text) as byte[];
+            data = TextByteUtil.K(kind, data) as byte[];
+            data = TextByteUtil.K(8, data) as byte[];
+            return TextByteUtil.Hi(data);
         }
 
         private static string HashPair(int kind, string first, string second)

@@ -197,8 +197,8 @@ namespace kwo170n
 			{
 				// Splits "attachment; filename=a.txt" at the first semicolon into the disposition
 				// word and its parameter list. An index of 0 is not split.
-				disposition = Rjk.Sk(value, 0, index);
-				SetDispositionParameters(Rjk.BI(value, (index + 1)));
+				disposition = TextByteUtil.Sk(value, 0, index);
+				SetDispositionParameters(TextByteUtil.BI(value, (index + 1)));
 			}
 			else
 			{
@@ -316,8 +316,8 @@ namespace kwo170n
 			
 			if (index > 0)
 			{
-				contentType = Rjk.Sk(value, 0, index);
-				this.SetContentTypeParameters(Rjk.BI(value, (index + 1)));
+				contentType = TextByteUtil.Sk(value, 0, index);
+				this.SetContentTypeParameters(TextByteUtil.BI(value, (index + 1)));
 			}
 			else
 			{
@@ -407,7 +407,7 @@ namespace kwo170n
 			
 			while (i < MimeSource.TransferEncodings.Length)
 			{
-				if (Rjk.Be(MimeSource.TransferEncodings[i], value) == true)
+				if (TextByteUtil.Be(MimeSource.TransferEncodings[i], value) == true)
 				{
 					EncodingIndex = i;
 					break;
@@ -438,7 +438,7 @@ namespace kwo170n
 			{
 				try
 				{
-					IConvertible extension = RLO.T<string>(Rjk.BI(value, (dot + 1)), 482, 'ǅ');
+					IConvertible extension = RLO.T<string>(TextByteUtil.BI(value, (dot + 1)), 482, 'ǅ');
 
 					string[] types = (string[])RjF.i(MimeSource.ExtensionTypes, (extension as string));
 					
@@ -641,7 +641,7 @@ namespace kwo170n
 		
 		public void SetData(byte[] data, int offset, int length)
 		{
-			SetData(Rjk.S(data, offset, length));
+			SetData(TextByteUtil.S(data, offset, length));
 		}
 		
 		public void SetData(byte[] data)
@@ -710,7 +710,7 @@ namespace kwo170n
 				
 				// A charset found in the headers wins; the loader's charset is used only when none
 				// was set.
-				if (Rjk.ca(charset) == true)
+				if (TextByteUtil.ca(charset) == true)
 				{
 					charset = loader.bl();
 				}
@@ -950,13 +950,13 @@ namespace kwo170n
 		{
 			// With no charset set and auto charset on, the charset is derived from the content
 			// bytes; empty content returns the empty charset.
-			if (Rjk.ca(charset) == true && GetAutoCharset() == true)
+			if (TextByteUtil.ca(charset) == true && GetAutoCharset() == true)
 			{
 				byte[] content = GetData();
 
 				if (content != null && content.Length > 0)
 				{
-					return Rjk.K(content);
+					return TextByteUtil.K(content);
 				}
 			}
 			return charset;

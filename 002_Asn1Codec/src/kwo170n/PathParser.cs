@@ -50,7 +50,7 @@ namespace kwo170n
 
     public static bool IsPath(string path)
     {
-      if (Rjk.ca(path))
+      if (TextByteUtil.ca(path))
         return false;
 
       if (RBg.m<string>(path, 0, 'ͭ', '͡') == '$')
@@ -94,14 +94,14 @@ namespace kwo170n
               if (lastChar == '.')
                 ROQ.R<object, ArrayList>(tokens, "..", 91, 56);
               else if (i - lastTokenEnd > 0)
-                ROQ.R<object, ArrayList>(tokens, Rjk.Sk(path, lastTokenEnd, i), 725, 694);
+                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i), 725, 694);
 
               lastTokenEnd = i + 1;
               break;
 
             case '[':
               if (i - lastTokenEnd > 0)
-                ROQ.R<object, ArrayList>(tokens, Rjk.Sk(path, lastTokenEnd, i), 761, 666);
+                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i), 761, 666);
 
               // The token start stays on '[' so the closing case can tell quoted from unquoted
               // brackets.
@@ -112,9 +112,9 @@ namespace kwo170n
               // For ['x'] the quotes and brackets are dropped; for [0] the whole bracket text is
               // kept.
               if (lastChar == '\'')
-                ROQ.R<object, ArrayList>(tokens, Rjk.Sk(path, lastTokenEnd + 2, i - 1), 858, 825);
+                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd + 2, i - 1), 858, 825);
               else
-                ROQ.R<object, ArrayList>(tokens, Rjk.Sk(path, lastTokenEnd, i + 1), 246, 149);
+                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i + 1), 246, 149);
 
               lastTokenEnd = i + 1;
               break;
@@ -125,7 +125,7 @@ namespace kwo170n
         // Adds whatever follows the last separator, e.g. "b" in "a.b".
         if (lastTokenEnd < end)  // flush remaining token
         {
-          tokens.Add((object)Rjk.BI(path, lastTokenEnd));
+          tokens.Add((object)TextByteUtil.BI(path, lastTokenEnd));
         }
       }
 

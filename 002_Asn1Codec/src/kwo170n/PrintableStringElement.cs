@@ -1,7 +1,7 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// Text value with tag 19, written through Rjk.HP and read back with Rjk.Hi.
+	/// Text value with tag 19, written through TextByteUtil.HP and read back with TextByteUtil.Hi.
 	/// </summary>
 	internal sealed class PrintableStringElement : BerElement
 	{
@@ -20,12 +20,12 @@ namespace kwo170n
 
 		public override void GF(RdF _)
 		{
-			_.O(Rjk.HP(o), x);
+			_.O(TextByteUtil.HP(o), x);
 		}
 
 		protected internal override void jM()
 		{
-			o = Rjk.Hi(t);
+			o = TextByteUtil.Hi(t);
 		}
 	}
 }

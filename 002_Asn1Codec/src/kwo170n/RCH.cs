@@ -420,8 +420,8 @@ namespace kwo170n
 					Array.Copy(sockIp, 0, pseudoHeader, 16, sockIp.Length);
 
 
-					Rjk.SG(message.Length, pseudoHeader, 32);				
-					Rjk.SG(58, pseudoHeader, 36);
+					TextByteUtil.SG(message.Length, pseudoHeader, 32);				
+					TextByteUtil.SG(58, pseudoHeader, 36);
 
 				}
 
@@ -454,7 +454,7 @@ namespace kwo170n
 				throw new CodedException(o, "Message can't be longer than MaxMessageSize."); 
 
 			RCp rt = new RCp();
-			rt.e = Rjk.S(buffer, index, size);
+			rt.e = TextByteUtil.S(buffer, index, size);
 
 			rt.f = default(EBS);
 			rt.f.J = (byte)((sR() > 0)? sR() : 255);
@@ -708,8 +708,8 @@ namespace kwo170n
 				Array.Copy(hostIPAddress.GetAddressBytes(), 0, pseudoHeader, 16, hostIPAddress.GetAddressBytes().Length );
 				
 				
-				Rjk.SG(messageBuffer.Length, pseudoHeader, 32);				
-				Rjk.SG(58 , pseudoHeader, 36);				
+				TextByteUtil.SG(messageBuffer.Length, pseudoHeader, 32);				
+				TextByteUtil.SG(58 , pseudoHeader, 36);				
 	
 
 				computedchecksum = ComputeCheckSum(messageBuffer, 0, messageBuffer.Length, pseudoHeader);

@@ -26,7 +26,7 @@ namespace kwo170n {
     private String extraValue = "";
     private String storePassword = "";
     private String spareValue = "";
-    private byte[] storeName = Rjk.HP("MY");
+    private byte[] storeName = TextByteUtil.HP("MY");
     private String[] outputFormats = new String[] { "PEM" };
     private String[] exportFormats = new String[] { "PFX" };
     private String caFilePaths = "/etc/ssl/ca-bundle.pem;/etc/pki/tls/certs/ca-bundle.crt;/etc/ssl/certs/ca-certificates.crt;/etc/pki/tls/cacert.pem";
@@ -69,7 +69,7 @@ namespace kwo170n {
     }
 
     private String ToText(byte[] data) {
-      return Rjk.Hi(Rjk.K(8, data));
+      return TextByteUtil.Hi(TextByteUtil.K(8, data));
     }
 
     internal Rdj a() {
@@ -103,7 +103,7 @@ namespace kwo170n {
         byte[] name,
         int offset,
         int length) {
-      storeName = Rjk.S(name, offset, length);
+      storeName = TextByteUtil.S(name, offset, length);
     }
 
     internal byte[] m() {
@@ -170,7 +170,7 @@ namespace kwo170n {
       if (value == null) {
         value = "";
       }
-      state.F = Rjk.J(8, value) as String;
+      state.F = TextByteUtil.J(8, value) as String;
     }
 
     internal void gq(String algorithm) {
@@ -237,14 +237,14 @@ namespace kwo170n {
         }
       } else if (property.y("CertificateOutputFormat")) {
         if (property.a()) {
-          return Rjk.Bz(outputFormats, "|");
+          return TextByteUtil.Bz(outputFormats, "|");
         }
-        outputFormats = Rjk.SR(property.C(), "|", true);
+        outputFormats = TextByteUtil.SR(property.C(), "|", true);
       } else if (property.y("ExportFormat")) {
         if (property.a()) {
-          return Rjk.Bz(exportFormats, "|");
+          return TextByteUtil.Bz(exportFormats, "|");
         }
-        exportFormats = Rjk.SR(property.C(), "|", true);
+        exportFormats = TextByteUtil.SR(property.C(), "|", true);
       } else if (property.y("CertComment")) {
         if (property.a()) {
           return state.d;
@@ -339,8 +339,8 @@ namespace kwo170n {
       } else if (property.y("ExportedCert")) {
         return
           Asn1Codec.PemEncodingHelper.DecodeAsciiText(
-            Rjk.HV(state.S) ?
-            Rjk.K(8, state.S) :
+            TextByteUtil.HV(state.S) ?
+            TextByteUtil.K(8, state.S) :
             state.S);
       } else if (property.y("CACertFilePaths")) {
         if (property.a()) {
@@ -393,7 +393,7 @@ namespace kwo170n {
             if (outputFormats.Length > 1) {
               lineLength = aR.h<String>(outputFormats[1], '̳', '͕');
             }
-            output = Rjk.C(publicKey.r(), "SSH2 PUBLIC KEY", 4, lineLength, state.d);
+            output = TextByteUtil.C(publicKey.r(), "SSH2 PUBLIC KEY", 4, lineLength, state.d);
           } else {
             String line = "";
             if (certificate.Dv() == 1) {
@@ -402,7 +402,7 @@ namespace kwo170n {
               line = "ssh-dsa ";
             }
             line = FLZ.B<String, String>(line,
-              jO.G<String, String, String>(Rjk.Hi(Rjk.r(publicKey.r())),
+              jO.G<String, String, String>(TextByteUtil.Hi(TextByteUtil.r(publicKey.r())),
               "\r\n",
               "",
               445,
@@ -416,7 +416,7 @@ namespace kwo170n {
                 'Η',
                 929);
             }
-            output = Rjk.HP(line);
+            output = TextByteUtil.HP(line);
           }
           break;
         }
@@ -518,7 +518,7 @@ namespace kwo170n {
         String password) {
       state.S = ExportKey(password);
       try {
-        if (!Rjk.ca(fileName)) {
+        if (!TextByteUtil.ca(fileName)) {
           ES.F<String>(fileName, state.S, 766, 646);
         }
       } catch (Exception ex) {
@@ -655,11 +655,11 @@ namespace kwo170n {
         }
 
         byte[] algorithmId =
-          Rjk.HP(Ega.K<object, object>(RSv.fE(yP()), '\0', 'ʦ', '˙'));
+          TextByteUtil.HP(Ega.K<object, object>(RSv.fE(yP()), '\0', 'ʦ', '˙'));
         int size = 2000;
         byte[] encoded = new byte[size];
         try {
-          if (!Rjk.ca(requestAltNames)) {
+          if (!TextByteUtil.ca(requestAltNames)) {
             SetOfElement altNames = RSv.fn(requestAltNames);
             RdF altNameExtension = new RdF();
             altNameExtension.ta();
@@ -671,7 +671,7 @@ namespace kwo170n {
             extensions.HD(altNameExtension);
 
             byte[] extensionData = extensions.JW();
-            byte[] extensionOid = Rjk.HP("1.2.840.113549.1.9.14");
+            byte[] extensionOid = TextByteUtil.HP("1.2.840.113549.1.9.14");
             EMO.j(context.D(), state.H, algorithmId, requestInfo, encoded, extensionData, extensionOid, ref size);
           } else {
             EMO.u(context.D(), state.H, algorithmId, requestInfo, encoded, ref size);
@@ -683,9 +683,9 @@ namespace kwo170n {
             EYR.T<Exception>(ex, 691, '˓'));
         }
 
-        encoded = Rjk.S(encoded, 0, size);
-        request.m(Rjk.r(encoded, "NEW CERTIFICATE REQUEST"));
-        result = Rjk.Hi(request.D());
+        encoded = TextByteUtil.S(encoded, 0, size);
+        request.m(TextByteUtil.r(encoded, "NEW CERTIFICATE REQUEST"));
+        result = TextByteUtil.Hi(request.D());
       } else {
         String provider = state.O;
         uint providerType = Rug.T(ref provider);
@@ -729,7 +729,7 @@ namespace kwo170n {
           extensions.HD(extension);
         }
 
-        if (!Rjk.ca(requestAltNames)) {
+        if (!TextByteUtil.ca(requestAltNames)) {
           SetOfElement altNames = RSv.fn(requestAltNames);
 
           RdF altNameExtension = new RdF();
@@ -770,7 +770,7 @@ namespace kwo170n {
           signature.Length);
         request.R.t = signatureBits;
         byte[] encoded = request.u();
-        result = Rjk.Hi(Rjk.r(encoded, "NEW CERTIFICATE REQUEST"));
+        result = TextByteUtil.Hi(TextByteUtil.r(encoded, "NEW CERTIFICATE REQUEST"));
       }
 
       return result;
@@ -847,7 +847,7 @@ namespace kwo170n {
 
     private String ReadContainerName(byte[] buffer) {
       int end = RYa.P(buffer, new byte[1]);
-      return Rjk.Sc(buffer, 0, end);
+      return TextByteUtil.Sc(buffer, 0, end);
     }
 
     internal void a(Rug context, int keyType, String containerName) {
@@ -880,7 +880,7 @@ namespace kwo170n {
       state.H = 1;
       this.E(null);
       state.c = 0;
-      storeName = Rjk.HP("MY");
+      storeName = TextByteUtil.HP("MY");
       storePassword = "";
       spareValue = "";
       extraValue = "";
@@ -931,12 +931,12 @@ namespace kwo170n {
       }
       String[] names = Rjg.S<RegistryKey>(storesKey, 'ų', 301) as String[];
       for (int i = 0; i < names.Length; ++i) {
-        gm(Rjk.HJ(names[i]));
+        gm(TextByteUtil.HJ(names[i]));
       }
     }
 
     private String NormalizeList(String list) {
-      return Rjk.Bz(Rjk.g(list, ",", true, false), ",");
+      return TextByteUtil.Bz(TextByteUtil.g(list, ",", true, false), ",");
     }
 
     internal String yo() {
@@ -1052,7 +1052,7 @@ namespace kwo170n {
                   }
                   if (bundle == null) {
                     bundle = new RYg();
-                    bundle.ch(6, Rjk.HW(path), null);
+                    bundle.ch(6, TextByteUtil.HW(path), null);
                     CachedBundle entry = new CachedBundle();
                     entry.Store = bundle;
                     entry.Stamp = bundleFile.N();
@@ -1103,7 +1103,7 @@ namespace kwo170n {
           String[] storeNames = new String[] { "Root", "CA" };
 
           for (int i = 0; i < storeNames.Length; ++i) {
-            store.ch(0, Rjk.HW(storeNames[i]), string.Empty);
+            store.ch(0, TextByteUtil.HW(storeNames[i]), string.Empty);
 
             try {
               Raa match = (Raa)store.kA(last.DG(), Rdd.gfr);

@@ -323,10 +323,10 @@ namespace kwo170n
                     // Empty device info reads as "". Otherwise the stored bytes are converted back
                     // to text.
                     return
-                        state.A == null ? "" : Rjk.Hi(Rjk.K(8, state.A));
+                        state.A == null ? "" : TextByteUtil.Hi(TextByteUtil.K(8, state.A));
                 }
 
-                state.A = Rjk.v(8, Rjk.HP(setting.C()));
+                state.A = TextByteUtil.v(8, TextByteUtil.HP(setting.C()));
             }
             else
             {

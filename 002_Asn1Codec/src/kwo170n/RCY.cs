@@ -307,7 +307,7 @@ namespace kwo170n
 							// A value of 1500 or less is a length field rather than an EtherType.
 							// The next two bytes then tell raw 802.3 (ff ff), SNAP (aa aa) and
 							// plain LLC apart.
-							if (Rjk.Sv(etherType, 0, 2) <= 1500L)
+							if (TextByteUtil.Sv(etherType, 0, 2) <= 1500L)
 							{
 								byte[] llcHeader = buffer.f(offset + 14, offset + 16);
 								if (RYa.r(llcHeader, new byte[]
@@ -726,7 +726,7 @@ namespace kwo170n
 			{
 				throw new CodedException(650, "Can't read packet.");
 			}
-			return new IPAddress(Rjk.S(packetData, position, 4)).ToString();
+			return new IPAddress(TextByteUtil.S(packetData, position, 4)).ToString();
 		}
 
 		/// <summary>

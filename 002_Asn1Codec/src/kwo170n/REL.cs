@@ -324,7 +324,7 @@ namespace kwo170n
 			byte[] encoded = new byte[keyLength];
 			nFj.x<System.Array, System.Array>(decrypted, 0, encoded, keyLength - decrypted.Length, decrypted.Length, 159, 207);
 			RnO mgf = new RnO();
-			if (!Rjk.ca(mgf1HashAlg))
+			if (!TextByteUtil.ca(mgf1HashAlg))
 			{
 				try
 				{
@@ -588,7 +588,7 @@ namespace kwo170n
 			db[position++] = 1;
 			nFj.x<System.Array, System.Array>(rgb, 0, db, position, rgb.Length, 865, 817);
 			RnO mgf = new RnO();
-			if (!Rjk.ca(mgf1HashAlg))
+			if (!TextByteUtil.ca(mgf1HashAlg))
 			{
 				try
 				{

@@ -38,7 +38,7 @@ namespace kwo170n {
                 // A null seed stays null rather than becoming an empty array. Equals and J() both
                 // keep that difference.
                 if (seedBytes!=null) {
-                    seed = Rjk.J(seedBytes);
+                    seed = TextByteUtil.J(seedBytes);
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace kwo170n {
         }
 
         public byte[] J() {
-            return seed == null ? null : Rjk.J(seed);
+            return seed == null ? null : TextByteUtil.J(seed);
         }
 
         public override bool Equals(object obj) {

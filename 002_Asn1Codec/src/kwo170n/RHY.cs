@@ -582,12 +582,12 @@ namespace kwo170n
             {
                 // Culture settings are applied to the pool thread before starting the connection;
                 // an invalid culture name is ignored so the connection still starts.
-                if (!Rjk.ca(this.a()))
+                if (!TextByteUtil.ca(this.a()))
                 {
                     Thread.CurrentThread.CurrentCulture = new CultureInfo(this.a());
                 }
 
-                if (!Rjk.ca(base.y()))
+                if (!TextByteUtil.ca(base.y()))
                 {
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo(base.y());
                 }
@@ -682,7 +682,7 @@ namespace kwo170n
                 return true;
             }
 
-            string[] entries = Rjk.Bv(base.x, ",");
+            string[] entries = TextByteUtil.Bv(base.x, ",");
             
             for (int entryIndex = 0; entryIndex < entries.Length; entryIndex++)
             {

@@ -166,7 +166,7 @@ namespace kwo170n
 
     public void S(string value)
     {
-      m_sTempFilePath = Rjk.H(value);
+      m_sTempFilePath = TextByteUtil.H(value);
     }
 
     /* Content type of the outer MIME part. */
@@ -385,7 +385,7 @@ namespace kwo170n
 
               if (Ekp.x<string, string>((string)fileName, ".", 348, 359) >= 0)
               {
-                extension = Rjk.BI((string)fileName, MelmeTro.OdataOps.DeleteTable.t<string, string>((string)fileName, ".", 956, 1014));
+                extension = TextByteUtil.BI((string)fileName, MelmeTro.OdataOps.DeleteTable.t<string, string>((string)fileName, ".", 956, 1014));
               }
 
               if (Fkj.Q<string, string>(extension, ".css", 521, 563))
@@ -416,7 +416,7 @@ namespace kwo170n
 
         if (!w())
         {
-          eJ(string.Concat(Sm(), Rjk.Hi(((RiQ)oStream).Q())));
+          eJ(string.Concat(Sm(), TextByteUtil.Hi(((RiQ)oStream).Q())));
         }
 
         base.Y = true;
@@ -857,12 +857,12 @@ namespace kwo170n
 
     public void BE(string aStr)
     {
-      this.d = Rjk.H(aStr);
+      this.d = TextByteUtil.H(aStr);
       parseHTMLSource();
 
       if (aR.h<string>(aStr, 'Ϲ', 'Μ') > 0)
       {
-        Bl(Rjk.Sk(aStr, 0, Ekp.x<string, string>(aStr, RMM.G, 51, 8) + 1));
+        Bl(TextByteUtil.Sk(aStr, 0, Ekp.x<string, string>(aStr, RMM.G, 51, 8) + 1));
       }
     }
 
@@ -904,7 +904,7 @@ namespace kwo170n
      */
     private string getContentId(int index, Rdj images, string fileName)
     {
-      fileName = Rjk.L(3, fileName);
+      fileName = TextByteUtil.L(3, fileName);
 
       if (!(index != -1 && index < images.v()))
       {
@@ -913,13 +913,13 @@ namespace kwo170n
 
       if (index == -1)
       {
-        string extension = MelmeTro.OdataOps.DeleteTable.t<string, string>(fileName, ".", 24, 82) >= 0 ? Rjk.BI(fileName, MelmeTro.OdataOps.DeleteTable.t<string, string>(fileName, ".", 19, 89)) : "";
+        string extension = MelmeTro.OdataOps.DeleteTable.t<string, string>(fileName, ".", 24, 82) >= 0 ? TextByteUtil.BI(fileName, MelmeTro.OdataOps.DeleteTable.t<string, string>(fileName, ".", 19, 89)) : "";
 
-        if (Rjk.Be(extension, ".GIF"))
+        if (TextByteUtil.Be(extension, ".GIF"))
         {
           ROQ.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "image/gif"), 387, 480);
         }
-        else if (Rjk.Be(extension, ".JPG") || Rjk.Be(extension, ".JPEG"))
+        else if (TextByteUtil.Be(extension, ".JPG") || TextByteUtil.Be(extension, ".JPEG"))
         {
           ROQ.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "image/jpeg"), 231, 132);
         }
@@ -997,11 +997,11 @@ namespace kwo170n
     {
       string ret;
 
-      if (Rjk.ca(pchFilePath))
+      if (TextByteUtil.ca(pchFilePath))
       {
         ret = pchFileName;
       }
-      else if (Rjk.ca(pchFileName))
+      else if (TextByteUtil.ca(pchFileName))
       {
         ret = pchFilePath;
       }
@@ -1022,10 +1022,10 @@ namespace kwo170n
 
           if (pos >= 0)
           {
-            pchFilePath = Rjk.Sk(pchFilePath, 0, pos + 1);
+            pchFilePath = TextByteUtil.Sk(pchFilePath, 0, pos + 1);
           }
 
-          pchFileName = Rjk.BI(pchFileName, 1);
+          pchFileName = TextByteUtil.BI(pchFileName, 1);
         }
 
         if (!(FRC.F<string, string>(pchFilePath, "/", 504, 450) || pchFilePath.EndsWith("\\")))
@@ -1096,7 +1096,7 @@ namespace kwo170n
 
       if (m_plainText.k_ > 0)
       {
-        char last = Rjk.BN(m_plainText, m_plainText.k_ - 1);
+        char last = TextByteUtil.BN(m_plainText, m_plainText.k_ - 1);
 
         if (last == ' ' || last == '\n')
         {
@@ -1176,7 +1176,7 @@ namespace kwo170n
     {
       if (m_plainText.k_ > 0)
       {
-        char last = Rjk.BN(m_plainText, m_plainText.k_ - 1);
+        char last = TextByteUtil.BN(m_plainText, m_plainText.k_ - 1);
 
         if (last != ' ' && last != '\n')
         {
@@ -1190,23 +1190,23 @@ namespace kwo170n
     /* Resolves the entities that need special handling. */
     public void YG(string sEntity, string[] result)
     {
-      if (Rjk.Be(sEntity, "lt"))
+      if (TextByteUtil.Be(sEntity, "lt"))
       {
         result[0] = Ega.K<object, object>("", (object)LT_CHAR, 'ſ', 'Ā');
       }
-      else if (Rjk.Be(sEntity, "gt"))
+      else if (TextByteUtil.Be(sEntity, "gt"))
       {
         result[0] = Ega.K<object, object>("", (object)GT_CHAR, '\u0002', '}');
       }
-      else if (Rjk.Be(sEntity, "amp"))
+      else if (TextByteUtil.Be(sEntity, "amp"))
       {
         result[0] = Ega.K<object, object>("", (object)AMP_CHAR, '»', 'Ä');
       }
-      else if (Rjk.Be(sEntity, "nbsp"))
+      else if (TextByteUtil.Be(sEntity, "nbsp"))
       {
         result[0] = Ega.K<object, object>("", (object)NBSP_CHAR, 'ʷ', 'ˈ');
       }
-      else if (Rjk.Be(sEntity, "quot"))
+      else if (TextByteUtil.Be(sEntity, "quot"))
       {
         result[0] = string.Concat((object)"", (object)QUOT_CHAR);
       }
@@ -1217,13 +1217,13 @@ namespace kwo170n
     {
       m_data.v.Fz("<").Fz(sName);
 
-      bool isImg = Rjk.Be(sName, "IMG");
-      bool isLink = Rjk.Be(sName, "LINK");
-      bool isBody = Rjk.Be(sName, "BODY");
-      bool isBase = Rjk.Be(sName, "BASE");
+      bool isImg = TextByteUtil.Be(sName, "IMG");
+      bool isLink = TextByteUtil.Be(sName, "LINK");
+      bool isBody = TextByteUtil.Be(sName, "BODY");
+      bool isBase = TextByteUtil.Be(sName, "BASE");
 
       /* Set the flag to keep pre-formated text characters. */
-      if (Rjk.Be(sName, "PRE"))
+      if (TextByteUtil.Be(sName, "PRE"))
       {
         m_bInPre = true;
       }
@@ -1236,7 +1236,7 @@ namespace kwo170n
 
         if (Fwa.K<string, string>(RLO.T<string>(attrValue, 607, 'ɸ'), "file:///", 'ǿ', 444))
         {
-          attrValue = Rjk.BI(attrValue, 8);
+          attrValue = TextByteUtil.BI(attrValue, 8);
         }
 
         m_data.v.Fz(FLZ.B<string, string>(" ", attrName, '-', 61));
@@ -1245,7 +1245,7 @@ namespace kwo170n
         {
           bool isAbsolute = MelmeTro.OdataOps.DeleteTable.t<string, string>(attrValue, "://", 575, 629) >= 0;
 
-          if (!(isAbsolute || Rjk.ca(m_data.f) || Fwa.K<string, string>(attrValue, "data:", 'Ʀ', 485)))
+          if (!(isAbsolute || TextByteUtil.ca(m_data.f) || Fwa.K<string, string>(attrValue, "data:", 'Ʀ', 485)))
           {
             isAbsolute = MelmeTro.OdataOps.DeleteTable.t<string, string>(m_data.f, "://", 161, 235) >= 0;
           }
@@ -1255,7 +1255,7 @@ namespace kwo170n
 
           m_data.v.Fz(Ega.K<object, object>("=", (object)quote, 'Ĭ', 'œ'));
 
-          if (isImg && !isAbsolute && Rjk.Be(attrName, "SRC"))
+          if (isImg && !isAbsolute && TextByteUtil.Be(attrName, "SRC"))
           {
             /* Image source update. */
             if (Fwa.K<string, string>(attrValue, "data:", '͑', 786))
@@ -1267,12 +1267,12 @@ namespace kwo170n
               m_data.v.Fz(FLZ.B<string, string>("cid:", getImageContentId(-1, combinePath(m_data.f, attrValue)), 'ǚ', 458));
             }
           }
-          else if (isLink && !isAbsolute && Rjk.Be(attrName, "HREF") && RBg.m<string>(attrValue, 0, 'ϭ', 'ϡ') != '/')
+          else if (isLink && !isAbsolute && TextByteUtil.Be(attrName, "HREF") && RBg.m<string>(attrValue, 0, 'ϭ', 'ϡ') != '/')
           {
             /* Linked file update. */
             m_data.v.Fz(FLZ.B<string, string>("cid:", getAttachmentContentId(-1, combinePath(m_data.f, attrValue)), 'j', 122));
           }
-          else if (isBody && !isAbsolute && Rjk.Be(attrName, "BACKGROUND"))
+          else if (isBody && !isAbsolute && TextByteUtil.Be(attrName, "BACKGROUND"))
           {
             /* Background image source update. */
             if (this.isImageFile(attrValue))
@@ -1284,7 +1284,7 @@ namespace kwo170n
               m_data.v.Fz(FLZ.B<string, string>("cid:", getAttachmentContentId(-1, combinePath(m_data.f, attrValue)), 'ψ', 984));
             }
           }
-          else if (isBase && Rjk.Be(attrName, "HREF"))
+          else if (isBase && TextByteUtil.Be(attrName, "HREF"))
           {
             /* Base URL update. */
             m_data.f = attrValue;
@@ -1327,17 +1327,17 @@ namespace kwo170n
       m_data.v.Fz(">");
 
       /* Process if we are at paragraph marker. */
-      if (Rjk.Be(sName, "P"))
+      if (TextByteUtil.Be(sName, "P"))
       {
         m_plainText.Fz("\r\n\r\n");
       }
-      else if (Rjk.Be(sName, "BR") || Rjk.Be(sName, "LI") || Rjk.Be(sName, "DT") || Rjk.Be(sName, "DD") || Rjk.Be(sName, "UL") || Rjk.Be(sName, "H1") || Rjk.Be(sName, "H2") || Rjk.Be(sName, "H3") || Rjk.Be(sName, "H4") || Rjk.Be(sName, "H5") || Rjk.Be(sName, "H6") || Rjk.Be(sName, "H7") || Rjk.Be(sName, "H8") || Rjk.Be(sName, "H9") || Rjk.Be(sName, "DIV") || Rjk.Be(sName, "OL") || Rjk.Be(sName, "TR"))
+      else if (TextByteUtil.Be(sName, "BR") || TextByteUtil.Be(sName, "LI") || TextByteUtil.Be(sName, "DT") || TextByteUtil.Be(sName, "DD") || TextByteUtil.Be(sName, "UL") || TextByteUtil.Be(sName, "H1") || TextByteUtil.Be(sName, "H2") || TextByteUtil.Be(sName, "H3") || TextByteUtil.Be(sName, "H4") || TextByteUtil.Be(sName, "H5") || TextByteUtil.Be(sName, "H6") || TextByteUtil.Be(sName, "H7") || TextByteUtil.Be(sName, "H8") || TextByteUtil.Be(sName, "H9") || TextByteUtil.Be(sName, "DIV") || TextByteUtil.Be(sName, "OL") || TextByteUtil.Be(sName, "TR"))
       {
         m_plainText.Fz("\r\n");
       }
 
       /* Indent table cells and list items. */
-      if (Rjk.Be(sName, "TD") || Rjk.Be(sName, "TH") || Rjk.Be(sName, "LI") || Rjk.Be(sName, "DT") || Rjk.Be(sName, "DD"))
+      if (TextByteUtil.Be(sName, "TD") || TextByteUtil.Be(sName, "TH") || TextByteUtil.Be(sName, "LI") || TextByteUtil.Be(sName, "DT") || TextByteUtil.Be(sName, "DD"))
       {
         m_plainText.Fz("  ");
       }
@@ -1347,7 +1347,7 @@ namespace kwo170n
     public void lU(string sNamespace, string sLocalName, string sName, bool isEmptyElement)
     {
       /* Set the flag to no longer keep pre-formated text characters. */
-      if (Rjk.Be(sName, "PRE"))
+      if (TextByteUtil.Be(sName, "PRE"))
       {
         m_bInPre = false;
       }
@@ -1370,7 +1370,7 @@ namespace kwo170n
 
     public void Yd(string tagName, string condition)
     {
-      if (Fwa.K<string, string>(RLO.T<string>(tagName, 308, 'ē'), "if", 'U', 22) || Rjk.Be(tagName, "endif"))
+      if (Fwa.K<string, string>(RLO.T<string>(tagName, 308, 'ē'), "if", 'U', 22) || TextByteUtil.Be(tagName, "endif"))
       {
         m_data.v.Fz(RvB.J<string, string, string>("<![", tagName, "]>", 'ɧ', 593));
       }

@@ -380,7 +380,7 @@ namespace kwo170n
 				directory = FLZ.B<string, string>(directory, RMM.G, 'Đ', 256);
 			}
 			string path = FLZ.B<string, string>(directory, fileName, 'Œ', 322);
-			string baseName = Rjk.Sk(path, 0, Ekp.x<string, string>(path, ".", 55, 12));
+			string baseName = TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 55, 12));
 			bool sent = false;
 			try
 			{
@@ -474,11 +474,11 @@ namespace kwo170n
 			{
 				CloseQueueFile();
 			}
-			string baseName = Rjk.Sk(path, 0, Ekp.x<string, string>(path, ".", 23, 44));
+			string baseName = TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 23, 44));
 			int counter = 0;
 			while (!file.E(new RMM(FLZ.B<string, string>(baseName, ".queued", 'Ư', 447))) && counter < 10000)
 			{
-				baseName = RHa.K<object, object, object>(Rjk.Sk(path, 0, Ekp.x<string, string>(path, ".", 161, 154)), "_", counter++, 'ˠ', 688);
+				baseName = RHa.K<object, object, object>(TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 161, 154)), "_", counter++, 'ˠ', 688);
 			}
 			return file.Z();
 		}
@@ -559,7 +559,7 @@ namespace kwo170n
 			{
 				try
 				{
-					output.jY(Rjk.HP(FLZ.B<string, string>(command, "\r\n", '\u0094', 132)));
+					output.jY(TextByteUtil.HP(FLZ.B<string, string>(command, "\r\n", '\u0094', 132)));
 				}
 				catch (System.IO.IOException ex)
 				{
@@ -590,7 +590,7 @@ namespace kwo170n
 								}
 								if (currentAction == 5)
 								{
-									xH(Rjk.BI(b, 4));
+									xH(TextByteUtil.BI(b, 4));
 								}
 								if (RBg.m<string>(b, 3, 'ǁ', 'Ǎ') != '-')
 								{
@@ -654,7 +654,7 @@ namespace kwo170n
 			{
 				end = start + 256;
 			}
-			return Rjk.Sk(address, start, end);
+			return TextByteUtil.Sk(address, start, end);
 		}
 
 		private Rdj ParseHeaders(string text)
@@ -694,11 +694,11 @@ namespace kwo170n
 		private string CreateMessageId()
 		{
 			int algorithm = 7;
-			if (Rjk.Be("md5", h))
+			if (TextByteUtil.Be("md5", h))
 			{
 				algorithm = 6;
 			}
-			else if (Rjk.Be("sha256", h))
+			else if (TextByteUtil.Be("sha256", h))
 			{
 				algorithm = 15;
 			}
@@ -1048,10 +1048,10 @@ namespace kwo170n
 							if (aR.h<string>(settings.d, 'ŝ', 'ĸ') > 0 && aR.h<string>(settings.u, 'ǃ', 'Ʀ') > 0)
 							{
 								this.Z("AUTH LOGIN");
-								encoder.u(Rjk.HP(settings.d));
+								encoder.u(TextByteUtil.HP(settings.d));
 								encoder.vu(2);
 								this.Z(Asn1Codec.PemEncodingHelper.DecodeAsciiText(encoder.P()));
-								encoder.u(Rjk.HP(settings.u));
+								encoder.u(TextByteUtil.HP(settings.u));
 								encoder.vu(2);
 								SendHiddenCommand(Asn1Codec.PemEncodingHelper.DecodeAsciiText(encoder.P()), "********");
 							}
@@ -1060,14 +1060,14 @@ namespace kwo170n
 						case 1:
 						{
 							this.Z("AUTH CRAM-MD5");
-							string challenge = Rjk.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 746, 672) + 1);
-							this.Z(Asn1Codec.PemEncodingHelper.DecodeAsciiText(D(Rjk.HP(challenge), settings.d, settings.u)));
+							string challenge = TextByteUtil.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 746, 672) + 1);
+							this.Z(Asn1Codec.PemEncodingHelper.DecodeAsciiText(D(TextByteUtil.HP(challenge), settings.d, settings.u)));
 							break;
 						}
 						case 2:
 						{
 							this.Z(FLZ.B<string, string>("AUTH NTLM ", base.B("NTLM", settings.d, settings.u, mV(), ""), '̻', 811));
-							this.Z(base.B("NTLM", settings.d, settings.u, mV(), Rjk.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 59, 113))));
+							this.Z(base.B("NTLM", settings.d, settings.u, mV(), TextByteUtil.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 59, 113))));
 							break;
 						}
 						case 6:
@@ -1078,7 +1078,7 @@ namespace kwo170n
 								servicePrincipal = FLZ.B<string, string>("SMTP/", mV(), ')', 57);
 							}
 							this.Z(FLZ.B<string, string>("AUTH GSSAPI ", base.B("Kerberos", settings.d, settings.u, servicePrincipal, ""), 'ʾ', 686));
-							this.Z(base.a(Rjk.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 9, 67) + 1), settings.d));
+							this.Z(base.a(TextByteUtil.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 9, 67) + 1), settings.d));
 							break;
 						}
 						case 7:
@@ -1088,9 +1088,9 @@ namespace kwo170n
 							SendHiddenCommand(FLZ.B<string, string>("AUTH XOAUTH2 ", oauth.cj(settings.d, settings.u, base.G), 'ϖ', 966), "AUTH XOAUTH2 ********");
 							if (Fwa.K<string, string>(b, "334 ", 'ά', 1007))
 							{
-								string detail = Rjk.BI(b, 4);
+								string detail = TextByteUtil.BI(b, 4);
 								detail = SE.V<string>(detail, 927, 943);
-								detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.P(detail));
+								detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.P(detail));
 								SendRawLine("\r\n");
 								throw new CodedException(161, RvB.J<string, string, string>("SMTP protocol error.  Invalid SASL XOAUTH2 credentials. ", detail, ".", 'ʽ', 651));
 							}
@@ -1380,7 +1380,7 @@ namespace kwo170n
 
 		public void dJ(string value)
 		{
-			settings.v = Rjk.H(value);
+			settings.v = TextByteUtil.H(value);
 		}
 
 		public string SL()
@@ -1470,7 +1470,7 @@ namespace kwo170n
 			{
 				try
 				{
-					text = Rjk.BO(messageBytes, gfz.r());
+					text = TextByteUtil.BO(messageBytes, gfz.r());
 				}
 				catch (CodedException)
 				{
@@ -1615,7 +1615,7 @@ namespace kwo170n
 
 		public void oQ(string value)
 		{
-			returnReceiptTo = Rjk.H(value);
+			returnReceiptTo = TextByteUtil.H(value);
 		}
 
 		public int Dc()
@@ -1656,7 +1656,7 @@ namespace kwo170n
 				{
 					end--;
 				}
-				value = Rjk.Sk(value, start, end);
+				value = TextByteUtil.Sk(value, start, end);
 				value = "<" + RdB.X(value, mailFrom) + ">";
 			}
 			messageIdValue = value;
@@ -1669,7 +1669,7 @@ namespace kwo170n
 
 		public void xC(string value)
 		{
-			dispositionNotificationTo = Rjk.H(value);
+			dispositionNotificationTo = TextByteUtil.H(value);
 		}
 
 		public override void lY(string certificate, int status, string description, string extra)

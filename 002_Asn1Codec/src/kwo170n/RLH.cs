@@ -45,7 +45,7 @@ namespace kwo170n
             }
 
             r(b.X());
-            if (!Rjk.ca(((RdL)b).W))
+            if (!TextByteUtil.ca(((RdL)b).W))
             {
                 this.dn(b.bo());
             }
@@ -190,7 +190,7 @@ namespace kwo170n
             string text = b.gfz.K(data);
             if (m_state.t != null)
             {
-                string[] lines = (string[])Rjk.Bv(text, "\r\n");
+                string[] lines = (string[])TextByteUtil.Bv(text, "\r\n");
                 for (int index = 0; index < lines.Length; index++)
                 {
                     if (index == lines.Length - 1 && !FRC.F<string, string>(text, "\r\n", 612, 606))

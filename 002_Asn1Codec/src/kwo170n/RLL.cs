@@ -133,7 +133,7 @@ namespace kwo170n
                 }
 
                 base.W = value;
-                ghv.bb(Rjk.H(value));
+                ghv.bb(TextByteUtil.H(value));
             }
             finally
             {
@@ -440,7 +440,7 @@ namespace kwo170n
         /// </summary>
         private static int NextPortInRange(string portRange, int lastPort)
         {
-            string[] ranges = (string[])Rjk.SR(portRange, ",", true);
+            string[] ranges = (string[])TextByteUtil.SR(portRange, ",", true);
             for (int index = 0; index < ranges.Length; index++)
             {
                 if (aR.h<string>(ranges[index], 'ͬ', '̉') == 0)
@@ -448,7 +448,7 @@ namespace kwo170n
                     continue;
                 }
 
-                string[] bounds = (string[])Rjk.SR(ranges[index], "-", true);
+                string[] bounds = (string[])TextByteUtil.SR(ranges[index], "-", true);
                 int firstPort = 0;
                 int finalPort = 0;
                 try

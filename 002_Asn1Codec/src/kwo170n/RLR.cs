@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Threading;
 using FHF = MelmeTro.FolderOps.FormatHTML;
-using Rjk = MelmeTro.ReadData.StreamReadHeaders;
+using TextByteUtil = MelmeTro.ReadData.StreamReadHeaders;
 using aR = MelmeTro.AppOps.UpdateDirectory;
 using gfz = MelmeTro.ReadData.ListFrames;
 using MelmeTro;
@@ -268,7 +268,7 @@ namespace kwo170n
 					// The temporary file's path is passed to the base class, so the message body
 					// is read from that file.
 					this.gux = RMM.P("ipw", "tmp");
-					this.message.o.S(Rjk.HP(this.gux.Z()));
+					this.message.o.S(TextByteUtil.HP(this.gux.Z()));
 					this.message.o.QM(3);
 					this.message.W = this.message.o.ua();
 					this.eJ("\r\nThis is a message encoded in MIME format.\r\n\r\n");
@@ -280,7 +280,7 @@ namespace kwo170n
 					this.message.W = this.message.o.ua();
 					// The in-memory body is the MIME preamble followed directly by the encoded
 					// parts.
-					this.eJ(FLZ.B<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", Rjk.BO(this.message.o.ux(), gfz.r()), '\u03C8', 984));
+					this.eJ(FLZ.B<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", TextByteUtil.BO(this.message.o.ux(), gfz.r()), '\u03C8', 984));
 				}
 			}
 			else
@@ -434,7 +434,7 @@ namespace kwo170n
 			string result;
 			try
 			{
-				result = Rjk.BO(this.message.o.pr(0), gfz.r());
+				result = TextByteUtil.BO(this.message.o.pr(0), gfz.r());
 			}
 			catch (CodedException)
 			{
@@ -452,7 +452,7 @@ namespace kwo170n
 			}
 			// For ISO-2022-JP the body part's encoding is forced to 0 and message.D is not used.
 			// For any other non-empty charset, message.D is applied.
-			r = Rjk.Be("ISO-2022-JP", gfz.r());
+			r = TextByteUtil.Be("ISO-2022-JP", gfz.r());
 			if (r)
 			{
 				this.message.o.N(0, 0);

@@ -204,7 +204,7 @@ namespace kwo170n {
             base.GV(disposing);
         }
         private string DecodeUrlPart(string value) {
-            if (Rjk.ca(value)) {
+            if (TextByteUtil.ca(value)) {
                 return "";
             }
             Fpd decoder = new Fpd();
@@ -225,10 +225,10 @@ namespace kwo170n {
             try {
                 url = SE.V<string>(url, 489, 473);
                 if (Fwa.K<string, string>(url, "ftp://", '΅', 966)) {
-                    url = Rjk.BI(url, aR.h<string>("ftp://", 'Ƚ', 'ɘ'));
+                    url = TextByteUtil.BI(url, aR.h<string>("ftp://", 'Ƚ', 'ɘ'));
                     port = ye;
                 } else if (Fwa.K<string, string>(url, "ftps://", 'æ', 165)) {
-                    url = Rjk.BI(url, aR.h<string>("ftps://", 'Ȑ', 'ɵ'));
+                    url = TextByteUtil.BI(url, aR.h<string>("ftps://", 'Ȑ', 'ɵ'));
                     secure = true;
                     port = yV;
                 } else {
@@ -237,9 +237,9 @@ namespace kwo170n {
                 int index;
                 if (FRH.f<string, string>(url, "@", 56, 'g')) {
                     index = MelmeTro.OdataOps.DeleteTable.t<string, string>(url, "@", 615, 557);
-                    string credentials = Rjk.Sk(url, 0, index);
-                    url = SE.V<string>(Rjk.BI(url, index + 1), 806, 790);
-                    string[] credentialParts = Rjk.Bv(credentials, ":");
+                    string credentials = TextByteUtil.Sk(url, 0, index);
+                    url = SE.V<string>(TextByteUtil.BI(url, index + 1), 806, 790);
+                    string[] credentialParts = TextByteUtil.Bv(credentials, ":");
                     if (credentialParts.Length != 2 && credentialParts.Length != 1) {
                         return false;
                     }
@@ -248,18 +248,18 @@ namespace kwo170n {
                 }
                 if (FRH.f<string, string>(url, "/", 160, 'ÿ')) {
                     index = MelmeTro.OdataOps.DeleteTable.t<string, string>(url, "/", 752, 698);
-                    string hostAndPort = Rjk.Sk(url, 0, index);
-                    url = Rjk.BI(url, index);
+                    string hostAndPort = TextByteUtil.Sk(url, 0, index);
+                    url = TextByteUtil.BI(url, index);
                     index = Ekp.x<string, string>(hostAndPort, ":", 937, 914);
                     int bracketIndex = Ekp.x<string, string>(hostAndPort, "]", 636, 583);
                     if (index > 0 && index > bracketIndex) {
-                        string portText = Rjk.BI(hostAndPort, index + 1);
-                        hostAndPort = Rjk.Sk(hostAndPort, 0, index);
+                        string portText = TextByteUtil.BI(hostAndPort, index + 1);
+                        hostAndPort = TextByteUtil.Sk(hostAndPort, 0, index);
                         port = aR.h<string>(portText, 'Ļ', 'ŝ');
                     }
                     hostAndPort = SE.V<string>(hostAndPort, 898, 946);
                     if (Fwa.K<string, string>(hostAndPort, "[", 'ͷ', 820) && FRC.F<string, string>(hostAndPort, "]", 986, 992)) {
-                        hostPart = Rjk.Sk(hostAndPort, 1, aR.h<string>(hostAndPort, 'ę', 'ż') - 1);
+                        hostPart = TextByteUtil.Sk(hostAndPort, 1, aR.h<string>(hostAndPort, 'ę', 'ż') - 1);
                         ipv6 = true;
                     } else {
                         hostPart = hostAndPort;
@@ -267,29 +267,29 @@ namespace kwo170n {
                 }
                 if (FRH.f<string, string>(url, ";", 795, '\u0344')) {
                     index = Ekp.x<string, string>(url, ";", 968, 1011);
-                    typePart = SE.V<string>(Rjk.BI(url, index + 1), 710, 758);
-                    url = SE.V<string>(Rjk.Sk(url, 0, index), 186, 138);
+                    typePart = SE.V<string>(TextByteUtil.BI(url, index + 1), 710, 758);
+                    url = SE.V<string>(TextByteUtil.Sk(url, 0, index), 186, 138);
                     if (!Fwa.K<string, string>(typePart, "type", '\u0095', 214)) {
                         return false;
                     }
-                    typePart = SE.V<string>(Rjk.BI(typePart, 4), 357, 341);
+                    typePart = SE.V<string>(TextByteUtil.BI(typePart, 4), 357, 341);
                     if (!Fwa.K<string, string>(typePart, "=", 'ʢ', 737)) {
                         return false;
                     }
-                    typePart = SE.V<string>(Rjk.BI(typePart, 1), 567, 519);
+                    typePart = SE.V<string>(TextByteUtil.BI(typePart, 1), 567, 519);
                     index = MelmeTro.OdataOps.DeleteTable.t<string, string>(typePart, "+", 1006, 932);
                     if (index >= 0) {
-                        typePart = Rjk.Sk(typePart, 0, index);
+                        typePart = TextByteUtil.Sk(typePart, 0, index);
                     }
                     typePart = RLO.T<string>(typePart, 858, 'ͽ');
                 }
                 index = Ekp.x<string, string>(url, "/", 140, 183);
                 if (index == 0) {
                     pathPart = "/";
-                    filePart = Rjk.BI(url, 1);
+                    filePart = TextByteUtil.BI(url, 1);
                 } else {
-                    pathPart = Rjk.Sk(url, 0, index);
-                    filePart = Rjk.BI(url, index + 1);
+                    pathPart = TextByteUtil.Sk(url, 0, index);
+                    filePart = TextByteUtil.BI(url, index + 1);
                 }
             } catch (System.Exception) {
                 return false;
@@ -472,9 +472,9 @@ namespace kwo170n {
                 this.a(setting.B());
             } else if (setting.y("IgnorableErrors")) {
                 if (setting.a()) {
-                    return Rjk.Bz(ignorableErrors, ",");
+                    return TextByteUtil.Bz(ignorableErrors, ",");
                 }
-                ignorableErrors = Rjk.Bv(setting.C(), ",");
+                ignorableErrors = TextByteUtil.Bv(setting.C(), ",");
             } else if (setting.y("IgnoreDISSLHandshakeErrors")) {
                 if (setting.a()) {
                     return Ega.K<object, object>("", false, '¹', 'Æ');
@@ -536,9 +536,9 @@ namespace kwo170n {
                 this.wa(setting.C());
             } else if (setting.y("IgnoreEntries")) {
                 if (setting.a()) {
-                    return Rjk.Bz(ignoreEntries, ",");
+                    return TextByteUtil.Bz(ignoreEntries, ",");
                 }
-                ignoreEntries = Rjk.g(setting.C(), ",", true, false);
+                ignoreEntries = TextByteUtil.g(setting.C(), ",", true, false);
             } else if (setting.y("CheckTotalEntry")) {
                 if (setting.a()) {
                     return checkTotalEntry ? "True" : "False";
@@ -766,17 +766,17 @@ namespace kwo170n {
                 state.j = null;
             } else {
                 int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(pattern, "|", 971, 897);
-                string[] groups = Rjk.SR(Rjk.Sk(pattern, 0, separator), ",", true);
+                string[] groups = TextByteUtil.SR(TextByteUtil.Sk(pattern, 0, separator), ",", true);
                 kF = aR.h<string>(groups[0], 'ˢ', 'ʄ');
                 ky = aR.h<string>(groups[1], 'ό', 'Ϊ');
                 kk = aR.h<string>(groups[2], 'ǜ', 'ƺ');
-                string[] dirGroup = Rjk.SR(groups[3], "=", true);
+                string[] dirGroup = TextByteUtil.SR(groups[3], "=", true);
                 dirFlagGroup = aR.h<string>(dirGroup[0], '¤', 'Â');
                 base.yt = "";
                 if (dirGroup.Length > 1) {
                     base.yt = dirGroup[1];
                 }
-                state.j = new Rjd(Rjk.BI(pattern, separator + 1), 5);
+                state.j = new Rjd(TextByteUtil.BI(pattern, separator + 1), 5);
             }
             state.K = pattern;
         }
@@ -884,8 +884,8 @@ namespace kwo170n {
                     if (!state.D.mI()) {
                         state.D.B(0);
                     }
-                    string code = Rjk.Sk(base.b, 0, 3);
-                    if (Rjk.BA(ignorableErrors, code)) {
+                    string code = TextByteUtil.Sk(base.b, 0, 3);
+                    if (TextByteUtil.BA(ignorableErrors, code)) {
                         throwOnError = false;
                     }
                     if (throwOnError) {
@@ -953,7 +953,7 @@ namespace kwo170n {
                     }
                     end++;
                 }
-                base.yk = Rjk.Sk(base.b, start, end);
+                base.yk = TextByteUtil.Sk(base.b, start, end);
             }
             return base.yk;
         }
@@ -967,12 +967,12 @@ namespace kwo170n {
             int milliseconds = 0;
             int dot = EMd.V<string>(value, '.', 'd', 41);
             if (dot > 0) {
-                string fraction = Rjk.BI(value, dot + 1);
+                string fraction = TextByteUtil.BI(value, dot + 1);
                 try {
-                    milliseconds = (int)Rjk.Ha(fraction);
+                    milliseconds = (int)TextByteUtil.Ha(fraction);
                 } catch (System.Exception) {
                 }
-                value = Rjk.Sk(value, 0, dot);
+                value = TextByteUtil.Sk(value, 0, dot);
             }
             System.DateTime time = new System.DateTime(aR.h<string>(Rpj.t<string>(value, 0, 4, 413, 'ƅ'), 'ʾ', '˘'), aR.h<string>(Rpj.t<string>(value, 4, 2, 92, 'D'), '͇', '̡'), aR.h<string>(Rpj.t<string>(value, 6, 2, 933, 'ν'), 'ȫ', 'ɍ'), int.Parse(Rpj.t<string>(value, 8, 2, 237, 'õ')), int.Parse(value.Substring(10, 2)), int.Parse(value.Substring(12)), milliseconds);
             return RdQ.r(time.ToLocalTime(), fileTimeFormat);
@@ -986,7 +986,7 @@ namespace kwo170n {
         }
         public string vw() {
             PerformAction(ActionGetTime);
-            string value = Rjk.BI(base.b, 4);
+            string value = TextByteUtil.BI(base.b, 4);
             if (fileTimeFormat != null && aR.h<string>(fileTimeFormat, 'ȕ', 'ɰ') > 0) {
                 return FormatFileTime(value);
             }
@@ -1001,7 +1001,7 @@ namespace kwo170n {
         }
         public long vE() {
             PerformAction(ActionGetSize);
-            return FFZ.t<string>(Rjk.BI(base.b, 4), 43, 96);
+            return FFZ.t<string>(TextByteUtil.BI(base.b, 4), 43, 96);
         }
         public void wY(bool value) {
             state.V = value;
@@ -1050,9 +1050,9 @@ namespace kwo170n {
             if (aR.h<string>(((RdS)this).C(), 'ɩ', 'Ȍ') <= 0) {
                 return;
             }
-            if (!Rjk.ca(address)) {
+            if (!TextByteUtil.ca(address)) {
                 if (extended) {
-                    string[] parts = Rjk.g(address, "|", true, true);
+                    string[] parts = TextByteUtil.g(address, "|", true, true);
                     if (parts.Length < 4) {
                         return;
                     }
@@ -1062,7 +1062,7 @@ namespace kwo170n {
                         return;
                     }
                 } else {
-                    string[] parts = Rjk.SR(address, ",", true);
+                    string[] parts = TextByteUtil.SR(address, ",", true);
                     if (parts.Length < 6) {
                         return;
                     }
@@ -1116,7 +1116,7 @@ namespace kwo170n {
                 extendedPassive = extendedActive = true;
                 state.D.Wr(true);
             }
-            if (!Rjk.ca(((RdL)this).W)) {
+            if (!TextByteUtil.ca(((RdL)this).W)) {
                 state.D.dn(bo());
             }
             state.D.K(useModeZ, kP);
@@ -1153,11 +1153,11 @@ namespace kwo170n {
                                 end--;
                             }
                         }
-                        string reply = Rjk.Sk(base.b, start, end);
+                        string reply = TextByteUtil.Sk(base.b, start, end);
                         int port = 0;
                         string host = "";
                         if (extendedPassive) {
-                            string[] parts = Rjk.g(reply, "|", true, true);
+                            string[] parts = TextByteUtil.g(reply, "|", true, true);
                             if (parts.Length < 4) {
                                 throw new CodedException(141, "FTP protocol error: invalid server response to EPSV command.");
                             }
@@ -1172,7 +1172,7 @@ namespace kwo170n {
                                 throw new CodedException(141, RvB.J<string, string, string>("FTP protocol error: cannot parse port (", CodedException.P(ex), ").", 'ʐ', 678));
                             }
                         } else {
-                            string[] parts = Rjk.SR(reply, ",", true);
+                            string[] parts = TextByteUtil.SR(reply, ",", true);
                             if (parts.Length < 6) {
                                 throw new CodedException(141, "FTP protocol error: invalid server response to PASV command.");
                             }
@@ -1185,11 +1185,11 @@ namespace kwo170n {
                                 throw new CodedException(141, RvB.J<string, string, string>("FTP protocol error: cannot parse port (", CodedException.P(ex), ").", 'ə', 623));
                             }
                             if (autoSelectDataIp) {
-                                host = SelectPassiveHost(mV(), Rjk.C(".", parts, 0, 4));
+                                host = SelectPassiveHost(mV(), TextByteUtil.C(".", parts, 0, 4));
                             } else if (state.I) {
                                 host = mV();
                             } else {
-                                host = Rjk.C(".", parts, 0, 4);
+                                host = TextByteUtil.C(".", parts, 0, 4);
                             }
                         }
                         if (state.D.bZ() && this.Q()) {
@@ -1220,20 +1220,20 @@ namespace kwo170n {
                     string address = base.yP;
                     if (address == null || aR.h<string>(address, 'Ƃ', 'ǧ') == 0) {
                         int port = state.D.bq();
-                        string host = Rjk.ca(activeModeIp) ? state.D.bo() : activeModeIp;
+                        string host = TextByteUtil.ca(activeModeIp) ? state.D.bo() : activeModeIp;
                         if (extendedActive) {
                             int protocol = 1;
                             if (bC()) {
                                 protocol = 2;
                                 int zoneIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(host, "%", 652, 710);
                                 if (zoneIndex > -1) {
-                                    host = Rjk.Sk(host, 0, zoneIndex);
+                                    host = TextByteUtil.Sk(host, 0, zoneIndex);
                                 }
                             }
                             address = RiF.B(new object[] { "|", protocol, "|", host, "|", port, "|" }, '·', 931);
                         } else {
-                            string[] octets = Rjk.SR(host, ".", true);
-                            address = string.Concat(new object[] { Rjk.Bu(",", octets), ",", port / 256, ",", port % 256 });
+                            string[] octets = TextByteUtil.SR(host, ".", true);
+                            address = string.Concat(new object[] { TextByteUtil.Bu(",", octets), ",", port / 256, ",", port % 256 });
                         }
                     }
                     ConfigureDataLog(0, address, extendedActive);
@@ -1274,9 +1274,9 @@ namespace kwo170n {
             if (Fkj.Q<string, string>(controlHost, passiveHost, 24, 34)) {
                 return controlHost;
             }
-            string[] octets = Rjk.SR(passiveHost, ".", true);
-            int first = Rjk.HK(octets[0]);
-            int second = Rjk.HK(octets[1]);
+            string[] octets = TextByteUtil.SR(passiveHost, ".", true);
+            int first = TextByteUtil.HK(octets[0]);
+            int second = TextByteUtil.HK(octets[1]);
             bool isPrivate = first == 10 || (first == 172 && second > 15 && second < 32) || (first == 192 && second == 168);
             return isPrivate ? controlHost : passiveHost;
         }
@@ -1294,7 +1294,7 @@ namespace kwo170n {
                 SendCommand("AUTH", useAuthSsl ? "SSL" : "TLS");
                 mg();
                 if (!useAuthSsl) {
-                    if (!Rjk.ca(base.ya)) {
+                    if (!TextByteUtil.ca(base.ya)) {
                         SendCommand("HOST", base.ya);
                         hostSent = true;
                     }
@@ -1310,7 +1310,7 @@ namespace kwo170n {
             if (!replyRead) {
                 ReadReply(false);
             }
-            if (!hostSent && !Rjk.ca(base.ya)) {
+            if (!hostSent && !TextByteUtil.ca(base.ya)) {
                 SendCommand("HOST", base.ya);
             }
         }
@@ -1327,7 +1327,7 @@ namespace kwo170n {
                     if (aR.h<string>(proxyUser, 'Ϝ', 'ι') == 0) {
                         int atIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(user, "@", 715, 641);
                         if (atIndex > -1) {
-                            proxyUser = Rjk.Sk(user, 0, atIndex);
+                            proxyUser = TextByteUtil.Sk(user, 0, atIndex);
                         } else {
                             proxyUser = user;
                         }
@@ -1546,7 +1546,7 @@ namespace kwo170n {
                         if (state.n) {
                             try {
                                 SendCommand("SIZE", remoteFile);
-                                gja[1].q = FFZ.t<string>(Rjk.BI(base.b, 4), 396, 455);
+                                gja[1].q = FFZ.t<string>(TextByteUtil.BI(base.b, 4), 396, 455);
                             } catch (CodedException) {
                             }
                         }
@@ -1616,7 +1616,7 @@ namespace kwo170n {
                         if (state.M && !useMlsd) {
                             SendCommand("MLST", remoteFile);
                             if (aR.h<string>(base.yW, 'ɼ', 'ș') > 3 && RBg.m<string>(base.yW, 0, '}', 'q') == ' ') {
-                                u(Rjk.Sk(base.yW, 1, aR.h<string>(base.yW, '˵', 'ʐ') - aR.h<string>("\r\n", 'ǽ', 'Ƙ')), 6);
+                                u(TextByteUtil.Sk(base.yW, 1, aR.h<string>(base.yW, '˵', 'ʐ') - aR.h<string>("\r\n", 'ǽ', 'Ƙ')), 6);
                             }
                         } else {
                             state.D.B(useMlsd ? 6 : 4);
@@ -1632,7 +1632,7 @@ namespace kwo170n {
                         if (state.M && !useMlsd) {
                             SendCommand("MLST", remoteFile);
                             if (aR.h<string>(base.yW, 'z', '\u001F') > 3 && RBg.m<string>(base.yW, 0, 'ɯ', 'ɣ') == ' ') {
-                                u(Rjk.Sk(base.yW, 1, aR.h<string>(base.yW, 'ͬ', '̉') - aR.h<string>("\r\n", 'ţ', 'Ć')), 6);
+                                u(TextByteUtil.Sk(base.yW, 1, aR.h<string>(base.yW, 'ͬ', '̉') - aR.h<string>("\r\n", 'ţ', 'Ć')), 6);
                             }
                         } else {
                             state.D.B(useMlsd ? 6 : 5);
@@ -1732,12 +1732,12 @@ namespace kwo170n {
                 try {
                     if (action == ActionDownload && localFile != null && state.s) {
                         SendCommand("MDTM", remoteFile);
-                        string modified = Rjk.BI(base.b, 4);
+                        string modified = TextByteUtil.BI(base.b, 4);
                         int dot = MelmeTro.OdataOps.DeleteTable.t<string, string>(modified, ".", 209, 155);
                         int milliseconds = 0;
                         if (dot > 0) {
-                            milliseconds = aR.h<string>(Rjk.BI(modified, dot + 1), 'Ǵ', 'ƒ');
-                            modified = Rjk.Sk(modified, 0, dot);
+                            milliseconds = aR.h<string>(TextByteUtil.BI(modified, dot + 1), 'Ǵ', 'ƒ');
+                            modified = TextByteUtil.Sk(modified, 0, dot);
                         }
                         if (aR.h<string>(modified, 'ɺ', 'ȟ') == 14) {
                             System.DateTime modifiedTime = nuO.S<string, string, System.IFormatProvider>(modified, "yyyyMMddHHmmss", null, '̬', ';');
@@ -1830,15 +1830,15 @@ namespace kwo170n {
                     do {
                         separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(facts, ";", 646, 716);
                         if (separator < 0 || RBg.m<string>(facts, 0, 'Ȧ', 'Ȫ') == ' ') {
-                            fileName = Rjk.BI(facts, 1);
+                            fileName = TextByteUtil.BI(facts, 1);
                             break;
                         }
-                        string fact = Rjk.Sk(facts, 0, separator);
-                        facts = Rjk.BI(facts, separator + 1);
+                        string fact = TextByteUtil.Sk(facts, 0, separator);
+                        facts = TextByteUtil.BI(facts, separator + 1);
                         int equalsIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(fact, "=", 801, 875);
                         if (equalsIndex > 0) {
-                            string factName = Rjk.Sk(fact, 0, equalsIndex);
-                            string factValue = Rjk.BI(fact, equalsIndex + 1);
+                            string factName = TextByteUtil.Sk(fact, 0, equalsIndex);
+                            string factValue = TextByteUtil.BI(fact, equalsIndex + 1);
                             factName = RLO.T<string>(factName, 161, '\u0086');
                             factValue = RLO.T<string>(factValue, 63, '\u0018');
                             if (Fkj.Q<string, string>(factName, "type", 61, 7)) {
@@ -1883,7 +1883,7 @@ namespace kwo170n {
                     } else {
                         match = state.c.D(line);
                         if (match.i()) {
-                            isDirectory = Rjk.Be(match.r(1), "d");
+                            isDirectory = TextByteUtil.Be(match.r(1), "d");
                             fileSize = FFZ.t<string>(match.r(2), 901, 974);
                             fileTime = match.r(3);
                             fileName = match.r(4);
@@ -1891,7 +1891,7 @@ namespace kwo170n {
                             match = state.u.D(line);
                             if (match.i()) {
                                 fileTime = match.r(1);
-                                isDirectory = Rjk.Be(match.r(2), "<DIR>");
+                                isDirectory = TextByteUtil.Be(match.r(2), "<DIR>");
                                 if (!isDirectory) {
                                     fileSize = FFZ.t<string>(Rjd.K(match.r(2), ",", ""), 180, 255);
                                 }

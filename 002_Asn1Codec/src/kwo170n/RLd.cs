@@ -1,4 +1,4 @@
-using Rjk = MelmeTro.ReadData.StreamReadHeaders;
+using TextByteUtil = MelmeTro.ReadData.StreamReadHeaders;
 using MelmeTro;
 
 namespace kwo170n
@@ -39,11 +39,11 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Unlike T, this setter also records the result of Rjk.ca for H and applies RXH.a to A.
+		/// Unlike T, this setter also records the result of TextByteUtil.ca for H and applies RXH.a to A.
 		/// </summary>
 		public override void jU(string contentType)
 		{
-			this.contentTypeFlag = Rjk.ca(contentType);
+			this.contentTypeFlag = TextByteUtil.ca(contentType);
 			base.jU(contentType);
 			RXH.a<System.Collections.ArrayList>(this.A, 267, 375);
 		}

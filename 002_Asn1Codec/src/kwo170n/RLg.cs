@@ -1,5 +1,5 @@
 using System;
-using Rjk = MelmeTro.ReadData.StreamReadHeaders;
+using TextByteUtil = MelmeTro.ReadData.StreamReadHeaders;
 using aR = MelmeTro.AppOps.UpdateDirectory;
 using MelmeTro;
 
@@ -215,7 +215,7 @@ namespace kwo170n
 				RdS encoder = new Rpi(null, new object());
 				((Rpi)encoder).uA = 1;
 				((Rpi)encoder).vY(65535);
-				((Rpi)encoder).u(Rjk.HP(RvB.J<string, string, string>(base.m, ":", this.password, '\u02A2', 660)));
+				((Rpi)encoder).u(TextByteUtil.HP(RvB.J<string, string, string>(base.m, ":", this.password, '\u02A2', 660)));
 				// An encoder failure is swallowed, and whatever output the encoder produced is
 				// still stored.
 				try

@@ -154,7 +154,7 @@ internal sealed class RLi : RLM
 		bool result;
 		for (int i = 0; i < hopByHopHeaders.Length; i++)
 		{
-			if (Rjk.Be(name, hopByHopHeaders[i]))
+			if (TextByteUtil.Be(name, hopByHopHeaders[i]))
 			{
 				result = true;
 				return result;
@@ -288,7 +288,7 @@ internal sealed class RLi : RLM
 	/// </summary>
 	public static byte[] f(bool huffman, Rdj headerList, RHL table, string neverIndexed)
 	{
-		string[] array = aR.h<string>(neverIndexed, 'ϋ', 'ή') > 0 ? Rjk.SR(neverIndexed, ",", true) as string[] : new string[0];
+		string[] array = aR.h<string>(neverIndexed, 'ϋ', 'ή') > 0 ? TextByteUtil.SR(neverIndexed, ",", true) as string[] : new string[0];
 		object obj = new Rvp();
 		for (int i = 0; i < (int)headerList.v(); i++)
 		{
@@ -297,7 +297,7 @@ internal sealed class RLi : RLM
 			object value = ((RHv)headerList.r(i)).N();
 			for (int i2 = 0; i2 < array.Length; i2++)
 			{
-				if (Rjk.Be(name, array[i2]))
+				if (TextByteUtil.Be(name, array[i2]))
 				{
 					flag = true;
 					break;
@@ -353,7 +353,7 @@ internal sealed class RLi : RLM
 					{
 						object obj3 = RLi.f(aR.h<string>(name, '̕', 'Ͱ'), 7);
 						(obj as Rvp).uu(obj3 as byte[]);
-						(obj as Rvp).uu(Rjk.HW(name));
+						(obj as Rvp).uu(TextByteUtil.HW(name));
 					}
 				}
 				if (huffman)
@@ -369,7 +369,7 @@ internal sealed class RLi : RLM
 				{
 					object obj3 = RLi.f(aR.h<string>(value as string, 'e', '\0'), 7);
 					(obj as Rvp).uu(obj3 as byte[]);
-					(obj as Rvp).uu(Rjk.HW(value as string));
+					(obj as Rvp).uu(TextByteUtil.HW(value as string));
 				}
 				// Names on the list are never added to the dynamic table. Everything else is
 				// inserted at 62, the first dynamic index.
@@ -402,7 +402,7 @@ internal sealed class RLi : RLM
 		}
 		else
 		{
-			result = Rjk.Hu(reader.uh(length));
+			result = TextByteUtil.Hu(reader.uh(length));
 		}
 		return result as string;
 	}

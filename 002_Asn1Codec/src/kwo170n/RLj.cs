@@ -75,7 +75,7 @@ namespace kwo170n
 
 		public bool w(string name)
 		{
-			return Rjk.Be(name, (string)key.F);
+			return TextByteUtil.Be(name, (string)key.F);
 		}
 	}
 }

@@ -83,11 +83,11 @@ namespace kwo170n
             {
                 string value = parser.NextToken() as string;
                 string fieldName = m_fieldNames[index];
-                if (Rjk.Be(fieldName, "filename"))
+                if (TextByteUtil.Be(fieldName, "filename"))
                 {
                     m_values.t = value;
                 }
-                else if (Rjk.Be(fieldName, "filetime"))
+                else if (TextByteUtil.Be(fieldName, "filetime"))
                 {
                     if (aR.h<string>(m_values.j, 'ɐ', 'ȵ') > 0)
                     {
@@ -96,7 +96,7 @@ namespace kwo170n
 
                     m_values.j = FLZ.B<string, string>(m_values.j, value, 'Ø', 200);
                 }
-                else if (Rjk.Be(fieldName, "filesize"))
+                else if (TextByteUtil.Be(fieldName, "filesize"))
                 {
                     m_fileSize = FFZ.t<string>(value, 759, 700);
                 }

@@ -152,9 +152,9 @@ namespace kwo170n
 				int continuation = paramName.IndexOf("*0", StringComparison.Ordinal);
 				if (continuation > 0)
 				{
-					prefix = Rjk.Sk(paramName, 0, continuation + 1);
+					prefix = TextByteUtil.Sk(paramName, 0, continuation + 1);
 					previous = param;
-					param.g(Rjk.Sk(paramName, 0, continuation));
+					param.g(TextByteUtil.Sk(paramName, 0, continuation));
 				}
 				if (paramName.EndsWith("*", StringComparison.Ordinal))
 				{
@@ -162,7 +162,7 @@ namespace kwo170n
 					// "title".
 					if (continuation < 0)
 					{
-						param.g(Rjk.Sk(paramName, 0, paramName.Length - 1));
+						param.g(TextByteUtil.Sk(paramName, 0, paramName.Length - 1));
 					}
 					int first = paramValue.IndexOf('\'', 0);
 					int second = paramValue.IndexOf('\'', first + 1);
@@ -170,9 +170,9 @@ namespace kwo170n
 					// "UTF-8'en'a%20b" gives charset "UTF-8", language "en", value "a%20b".
 					if (first > 0 && second > first)
 					{
-						valueCharset = Rjk.Sk(paramValue, 0, first);
-						valueLanguage = Rjk.Sk(paramValue, first + 1, second);
-						paramValue = Rjk.BI(paramValue, second + 1);
+						valueCharset = TextByteUtil.Sk(paramValue, 0, first);
+						valueLanguage = TextByteUtil.Sk(paramValue, first + 1, second);
+						paramValue = TextByteUtil.BI(paramValue, second + 1);
 						param.charset = valueCharset;
 						param.language = valueLanguage;
 					}
@@ -275,7 +275,7 @@ namespace kwo170n
 
 		public bool r(string paramName)
 		{
-			return Rjk.Be(paramName, name);
+			return TextByteUtil.Be(paramName, name);
 		}
 
 		public override string ToString()

@@ -186,8 +186,8 @@ namespace kwo170n
 				{
 					// Name and value are trimmed separately; for example, " a = 1 " gives name "a"
 					// and value "1".
-					this.T.Add(Rjk.Sk(param, 0, idx).Trim());
-					this.gpr.Add(Rjk.BI(param, idx + 1).Trim());
+					this.T.Add(TextByteUtil.Sk(param, 0, idx).Trim());
+					this.gpr.Add(TextByteUtil.BI(param, idx + 1).Trim());
 				}
 			}
 		}

@@ -82,7 +82,7 @@ namespace kwo170n {
 		}
 
 		public string GetValue(string path) {
-			string[] parts = Rjk.Bv(path, "@") as string[];
+			string[] parts = TextByteUtil.Bv(path, "@") as string[];
 			RssElement element = FindChild(parts[NameIndex]);
 			if(element == null) {
 				return "";
@@ -96,7 +96,7 @@ namespace kwo170n {
 		}
 
 		public void SetValue(string path, string value) {
-			string[] parts = Rjk.Bv(path, "@") as string[];
+			string[] parts = TextByteUtil.Bv(path, "@") as string[];
 
 			RssElement element = FindChild(parts[NameIndex]);
 			if(element == null) {
@@ -168,7 +168,7 @@ namespace kwo170n {
 				// is an offset from that child, so "category[2]" returns the child two places
 				// after the first "category". There is no bounds check on the offset.
 				if(Fwa.K<string, string>(path, child.GetName(), 'û', 184) && FRC.F<string, string>(path, "]", 845, 887)) {
-					return GetChild(n + aR.h<string>(Rjk.Sk(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "[", 330, 256) + 1,
+					return GetChild(n + aR.h<string>(TextByteUtil.Sk(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "[", 330, 256) + 1,
 						aR.h<string>(path, '˳', 'ʖ') - 1), 'ʎ', '˨'));
 				}
 			}

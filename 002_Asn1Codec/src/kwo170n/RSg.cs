@@ -45,7 +45,7 @@ namespace kwo170n
 		/// </summary>
 		public void K(byte[] data)
 		{
-			content = Rjk.J(data);
+			content = TextByteUtil.J(data);
 		}
 
 		public override object Clone()

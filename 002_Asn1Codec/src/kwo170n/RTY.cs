@@ -194,7 +194,7 @@ namespace kwo170n
                         propertyValue = iPObject.D();
                         // Only annotations starting with '@' can carry edit links. Other
                         // properties are passed over.
-                        if (!(Rjk.ca(propertyName) || RBg.m<string>(propertyName, 0, '\u0005', '\t') != '@'))
+                        if (!(TextByteUtil.ca(propertyName) || RBg.m<string>(propertyName, 0, '\u0005', '\t') != '@'))
                         {
                             if (Fkj.Q<string, string>(propertyName, ODataEditLinkAnnotation, 541, 551))
                             {
@@ -264,7 +264,7 @@ namespace kwo170n
             StringBuilder oPSB2;
 
             // An empty or missing context leaves no base to build from, so the address is empty.
-            if (Rjk.ca(state.i))
+            if (TextByteUtil.ca(state.i))
             {
                 return "";
             }
@@ -284,12 +284,12 @@ namespace kwo170n
                 }
 
                 oPSB2 = new StringBuilder();
-                EpY.j<StringBuilder, string>(oPSB2, Rjk.Sk(state.i, 0, iMetadataIndex), 6, '\u0018');
-                EpY.j<StringBuilder, string>(oPSB2, Rjk.Sk(state.i, iMetadataIndex + aR.h<string>(MetadataMarker, 'W', '2'), iForwardSlashIndex), 466, 'ǌ');
+                EpY.j<StringBuilder, string>(oPSB2, TextByteUtil.Sk(state.i, 0, iMetadataIndex), 6, '\u0018');
+                EpY.j<StringBuilder, string>(oPSB2, TextByteUtil.Sk(state.i, iMetadataIndex + aR.h<string>(MetadataMarker, 'W', '2'), iForwardSlashIndex), 466, 'ǌ');
                 Rkp.R<StringBuilder>(oPSB2, '(', 856, 863);
                 pE.A<StringBuilder>(oPSB2, gmn, 368, 367);
                 oPSB2.Append(')');
-                oPSB2.Append(Rjk.BI(state.i, iForwardSlashIndex));
+                oPSB2.Append(TextByteUtil.BI(state.i, iForwardSlashIndex));
                 return oPSB2.ToString();
             }
 
@@ -370,7 +370,7 @@ namespace kwo170n
                     propertyName = child.u();
                     // Names starting with '@' are record-level annotations, not properties, and
                     // are skipped here.
-                    if (!(Rjk.ca(propertyName) || RBg.m<string>(propertyName, 0, 'Ŏ', 'ł') != '@'))
+                    if (!(TextByteUtil.ca(propertyName) || RBg.m<string>(propertyName, 0, 'Ŏ', 'ł') != '@'))
                     {
                         child = child.Q() as RpR;
                         continue;
@@ -379,9 +379,9 @@ namespace kwo170n
                     annotationIndex = EMd.V<string>(propertyName, '@', '͆', 779);
                     if (annotationIndex > 0)
                     {
-                        if (Fkj.Q<string, string>(Rjk.BI(propertyName, annotationIndex), "@odata.type", 945, 907))
+                        if (Fkj.Q<string, string>(TextByteUtil.BI(propertyName, annotationIndex), "@odata.type", 945, 907))
                         {
-                            pendingName = Rjk.Sk(propertyName, 0, annotationIndex);
+                            pendingName = TextByteUtil.Sk(propertyName, 0, annotationIndex);
                             pendingType = child.D();
                         }
 
@@ -396,7 +396,7 @@ namespace kwo170n
                         typeName = pendingType;
                         if (Fwa.K<string, string>(typeName, "#", 'ɳ', 560))
                         {
-                            typeName = Rjk.BI(typeName, 1);
+                            typeName = TextByteUtil.BI(typeName, 1);
                         }
 
                         pendingName = null;
@@ -626,9 +626,9 @@ namespace kwo170n
                     return;
                 }
 
-                this.C(Rjk.Sk(sPComponent, 0, iOpenIndex));
+                this.C(TextByteUtil.Sk(sPComponent, 0, iOpenIndex));
                 // The "+2" skips the " <" so only the text between the brackets becomes the email.
-                m(Rjk.Sk(sPComponent, iOpenIndex + 2, iCloseIndex));
+                m(TextByteUtil.Sk(sPComponent, iOpenIndex + 2, iCloseIndex));
             }
             else if (i == 1)
             {
@@ -845,7 +845,7 @@ namespace kwo170n
             // A leading '#' on the type is dropped so the category term is the plain type name.
             if (!(RTL.Do(strValue) || RBg.m<string>(strValue, 0, 'ϔ', 'Ϙ') != '#'))
             {
-                strValue = Rjk.BI(strValue, 1);
+                strValue = TextByteUtil.BI(strValue, 1);
             }
 
             if (!RTL.Do(strValue))
@@ -916,7 +916,7 @@ namespace kwo170n
                 throw new CodedException(906, "Name cannot be empty.");
             }
 
-            pathComponents = Rjk.Bv(name, "/") as string[];
+            pathComponents = TextByteUtil.Bv(name, "/") as string[];
             // Counts how many leading path parts match the elements already open, so shared
             // parents are reused.
             for (pathCompCount = 0; pathCompCount < openElements.v() && pathCompCount < pathComponents.Length && RTL.y(pathComponents[pathCompCount], (string)openElements.r(pathCompCount)); ++pathCompCount)
@@ -1000,7 +1000,7 @@ namespace kwo170n
             // value. Each part is looked up again after being added.
             if (state.t)
             {
-                astrPathCompSplit = Rjk.Bv(sPPath, "/") as string[];
+                astrPathCompSplit = TextByteUtil.Bv(sPPath, "/") as string[];
                 x_x = state.J;
                 for (i = 0; i < astrPathCompSplit.Length; ++i)
                 {

@@ -31,7 +31,7 @@ namespace kwo170n {
 			u();
 			mq();
 			@do(port);
-			bool flag = Rjk.ca(address);
+			bool flag = TextByteUtil.ca(address);
 			if (!flag)
 				this.dn(address);
 			this.O(true);
@@ -66,12 +66,12 @@ namespace kwo170n {
 			// Requests are dropped while handling is off or when the data block is empty.
 			bool flag = !handleRequests || !(data.Length > 0);
 			if (!flag) {
-				request = Rjk.Hu(data);
+				request = TextByteUtil.Hu(data);
 				flag = !Fwa.K<string, string>((string) request, "GET ", 'Ȧ', 613);
 				if (!flag) {
 					// Keeps the text from index 4, just after "GET ", up to the next space, so
 					// "GET /a HTTP/1.1" passes "/a" to the owner.
-					request = Rjk.Sk((string) request, 4, Ekp.x<string, string>((object) request as string, " ", 114, 73));
+					request = TextByteUtil.Sk((string) request, 4, Ekp.x<string, string>((object) request as string, " ", 114, 73));
 					hak.B(connectionId, (object) request as string);
 				}
 			}

@@ -219,7 +219,7 @@ namespace kwo170n
 						reader = new RiX(file);
 						byte[] array = new byte[reader.bh()];
 						reader.cY(array, 0, array.Length);
-						keyJson = Rjk.Hu(array);
+						keyJson = TextByteUtil.Hu(array);
 					}
 					Rpg json = new Rpg(null, new object());
 					json.y(true);
@@ -545,7 +545,7 @@ namespace kwo170n
 			try
 			{
 				base.g();
-				this.Yf("Bearer " + Rjk.N(3, this.settings.W));
+				this.Yf("Bearer " + TextByteUtil.N(3, this.settings.W));
 				this.bs("https://api.office.com/discovery/v2.0/me/services");
 				this.bq(1);
 			}
@@ -586,7 +586,7 @@ namespace kwo170n
 						this.settings.y.yP(entryPath);
 						string capability = this.GetJsonValue("capability");
 						string apiVersion = this.GetJsonValue("serviceApiVersion");
-						if (Rjk.Be(capability, this.glf) && Rjk.Be(apiVersion, this.settings.Z))
+						if (TextByteUtil.Be(capability, this.glf) && TextByteUtil.Be(apiVersion, this.settings.Z))
 						{
 							this.office365Endpoint = this.GetJsonValue("serviceEndpointUri");
 							resourceId = this.GetJsonValue("serviceResourceId");
@@ -627,7 +627,7 @@ namespace kwo170n
 			CodedException error = null;
 			try
 			{
-				this.bc(Rjk.HW(body));
+				this.bc(TextByteUtil.HW(body));
 				this.bz("application/x-www-form-urlencoded");
 				this.bs(url);
 				this.bq(2);
@@ -806,7 +806,7 @@ namespace kwo170n
 			RTg.AppendJsonField("typ", "JWT", json);
 			RTg.AppendJsonField("alg", this.jwtAlgorithm, json);
 			RTg.EndJson(json);
-			this.jwtAssertion = Rjk.N(14, json.B());
+			this.jwtAssertion = TextByteUtil.N(14, json.B());
 			long now = RdQ.T().P() / 1000L;
 			json = new Riw();
 			RTg.BeginJson(json);
@@ -817,10 +817,10 @@ namespace kwo170n
 			RTg.AppendJsonField("exp", now + this.jwtValidityTime, json);
 			RTg.AppendJsonField("sub", this.settings.P, json);
 			RTg.EndJson(json);
-			this.jwtAssertion = RvB.J(this.jwtAssertion, ".", Rjk.N(14, json.B()), 'Ñ', 231);
-			if (!RTg.IsEmpty(this.jwtAlgorithm) && Rjk.Be(this.jwtAlgorithm, "RS256"))
+			this.jwtAssertion = RvB.J(this.jwtAssertion, ".", TextByteUtil.N(14, json.B()), 'Ñ', 231);
+			if (!RTg.IsEmpty(this.jwtAlgorithm) && TextByteUtil.Be(this.jwtAlgorithm, "RS256"))
 			{
-				this.jwtAssertion = RvB.J(this.jwtAssertion, ".", Rjk.Hu(Rjk.K(14, RTg.SignJwt(this.jwtAssertion, this.settings.f, this.settings.A, this.jwtCertStorePassword, this.settings.Q))), '˧', 721);
+				this.jwtAssertion = RvB.J(this.jwtAssertion, ".", TextByteUtil.Hu(TextByteUtil.K(14, RTg.SignJwt(this.jwtAssertion, this.settings.f, this.settings.A, this.jwtCertStorePassword, this.settings.Q))), '˧', 721);
 				this.RequestToken(false);
 				return;
 			}
@@ -966,7 +966,7 @@ namespace kwo170n
 			object result = null;
 			try
 			{
-				result = EZd.P(RSv.K(new RSS(certStoreType, certStore, certStorePassword, certSubject)), Rjk.HW(data), "sha256");
+				result = EZd.P(RSv.K(new RSS(certStoreType, certStore, certStorePassword, certSubject)), TextByteUtil.HW(data), "sha256");
 			}
 			catch (Exception ex)
 			{
@@ -1210,7 +1210,7 @@ namespace kwo170n
 			{
 				throw new CodedException(806, "Unsupported token type. Only the Bearer token type is allowed.");
 			}
-			return "Bearer " + Rjk.N(3, this.settings.W);
+			return "Bearer " + TextByteUtil.N(3, this.settings.W);
 		}
 		public string xw()
 		{
@@ -1725,12 +1725,12 @@ namespace kwo170n
 			int num = MelmeTro.OdataOps.DeleteTable.t(requestUri, "?", 560, 634);
 			if (num > 0)
 			{
-				path = Rjk.Sk(requestUri, 0, num);
-				query = Rjk.BI(requestUri, num + 1);
+				path = TextByteUtil.Sk(requestUri, 0, num);
+				query = TextByteUtil.BI(requestUri, num + 1);
 			}
 			bool authorized = false;
 			Fpv pairs = new Fpv();
-			this.Split(Rjk.L(3, query), "&", pairs);
+			this.Split(TextByteUtil.L(3, query), "&", pairs);
 			if (this.IsGrantType(1))
 			{
 				Fpv pair = new Fpv();
@@ -1815,7 +1815,7 @@ namespace kwo170n
 				response = string.Concat(parts);
 			}
 			response = response + "\r\n" + body[0];
-			this.webServer.E(connectionId, Rjk.HW(response));
+			this.webServer.E(connectionId, TextByteUtil.HW(response));
 			this.webServer.T(connectionId);
 			if (!notFound)
 			{

@@ -640,7 +640,7 @@ namespace kwo170n
             string name = fields.T();
             string lastText = fields.T();
             string firstText = fields.T();
-            bool postingAllowed = Rjk.Be(fields.T(), "Y");
+            bool postingAllowed = TextByteUtil.Be(fields.T(), "Y");
             long first = 0L;
             long last = 0L;
             try
@@ -905,7 +905,7 @@ namespace kwo170n
 
         public void lK(string value)
         {
-            this.fromAddress = Rjk.H(value);
+            this.fromAddress = TextByteUtil.H(value);
         }
 
         public string Mu()
@@ -925,7 +925,7 @@ namespace kwo170n
 
         public void lw(string value)
         {
-            this.subject = Rjk.H(value);
+            this.subject = TextByteUtil.H(value);
         }
 
         public string Mi()
@@ -945,7 +945,7 @@ namespace kwo170n
 
         public void lu(string value)
         {
-            this.props.c = Rjk.H(value);
+            this.props.c = TextByteUtil.H(value);
         }
 
         public string Mo()
@@ -965,7 +965,7 @@ namespace kwo170n
 
         public void lg(string value)
         {
-            this.otherHeaders = Rjk.i(value);
+            this.otherHeaders = TextByteUtil.i(value);
         }
 
         public string Mr()
@@ -1385,7 +1385,7 @@ namespace kwo170n
                             // stored body text. For this reason it must be handled before Subject
                             // and From are decoded. Subject, From and Reply-To values are decoded
                             // before they are appended.
-                            if (Rjk.Be(this.props.d, "Content-Type"))
+                            if (TextByteUtil.Be(this.props.d, "Content-Type"))
                             {
                                 gfz.O(value);
                                 if (this.messageText != null)
@@ -1393,42 +1393,42 @@ namespace kwo170n
                                     this.messageText.T(gfz.E());
                                 }
                             }
-                            else if (Rjk.Be(this.props.d, "Subject") || Rjk.Be(this.props.d, "From") || Rjk.Be(this.props.d, "Reply-To"))
+                            else if (TextByteUtil.Be(this.props.d, "Subject") || TextByteUtil.Be(this.props.d, "From") || TextByteUtil.Be(this.props.d, "Reply-To"))
                             {
                                 value = gfz.i(value);
                             }
                             // Values are appended rather than assigned, so continuation lines
                             // accumulate into the same field. ClearMessage before each fetch keeps
                             // one article's values from mixing with the next.
-                            if (Rjk.Be(this.props.d, "from"))
+                            if (TextByteUtil.Be(this.props.d, "from"))
                             {
                                 this.fromAddress = FLZ.B<string, string>(this.fromAddress, value, '¹', 169);
                             }
-                            else if (Rjk.Be(this.props.d, "reply-to"))
+                            else if (TextByteUtil.Be(this.props.d, "reply-to"))
                             {
                                 this.props.k = FLZ.B<string, string>(this.props.k, value, 'ɔ', 580);
                             }
-                            else if (Rjk.Be(this.props.d, "newsgroups"))
+                            else if (TextByteUtil.Be(this.props.d, "newsgroups"))
                             {
                                 this.newsgroups = FLZ.B<string, string>(this.newsgroups, value, 'Σ', 947);
                             }
-                            else if (Rjk.Be(this.props.d, "references"))
+                            else if (TextByteUtil.Be(this.props.d, "references"))
                             {
                                 this.props.c = FLZ.B<string, string>(this.props.c, value, 'ħ', 311);
                             }
-                            else if (Rjk.Be(this.props.d, "organization"))
+                            else if (TextByteUtil.Be(this.props.d, "organization"))
                             {
                                 this.props.r = FLZ.B<string, string>(this.props.r, value, '̿', 815);
                             }
-                            else if (Rjk.Be(this.props.d, "subject"))
+                            else if (TextByteUtil.Be(this.props.d, "subject"))
                             {
                                 this.subject = FLZ.B<string, string>(this.subject, value, 'ŋ', 347);
                             }
-                            else if (Rjk.Be(this.props.d, "message-id"))
+                            else if (TextByteUtil.Be(this.props.d, "message-id"))
                             {
                                 this.props.T = FLZ.B<string, string>(this.props.T, value, 'ʴ', 676);
                             }
-                            else if (Rjk.Be(this.props.d, "date"))
+                            else if (TextByteUtil.Be(this.props.d, "date"))
                             {
                                 this.articleDate = FLZ.B<string, string>(this.articleDate, value, 'ˬ', 764);
                             }
@@ -1507,7 +1507,7 @@ namespace kwo170n
                     this.props.Q = ModeNone;
                     return;
                 }
-                line = Rjk.S(line, 1, line.Length - 1);
+                line = TextByteUtil.S(line, 1, line.Length - 1);
             }
             this.lastLineComplete = endOfLine;
             try

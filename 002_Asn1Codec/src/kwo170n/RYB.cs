@@ -48,7 +48,7 @@ internal sealed class RYB :
                this.context.o.Fz(ch);
             if (this.context.b != null)
                this.context.b.a((int)ch);
-            base.hU(Rjk.Sk(text, index, index + 1));
+            base.hU(TextByteUtil.Sk(text, index, index + 1));
           }
     }
 private string BuildAttributes()
@@ -285,7 +285,7 @@ return (string)result;
                   }
                   RXH.a((Rdj)this.context.x, 631, 523);
                   string prefix = MelmeTro.OdataOps.DeleteTable.t(qualifiedName, ":", 437, 511) >= 0 ?
-                      Rjk.Sk(qualifiedName, 0, MelmeTro.OdataOps.DeleteTable.t(qualifiedName, ":", 121, 51)) : "";
+                      TextByteUtil.Sk(qualifiedName, 0, MelmeTro.OdataOps.DeleteTable.t(qualifiedName, ":", 121, 51)) : "";
                   item.P(attributes);
                   item.u(localName);
                   item.L(this.ResolveNamespace(prefix));
@@ -294,7 +294,7 @@ return (string)result;
                   int start = MelmeTro.OdataOps.DeleteTable.t((string)markup, ">", 226, 168) + 1;
                   int end = Ekp.x((string)markup, "<", 456, 499);
                   if (start > 0 && end > start)
-                     item.Q(Rjk.Sk((string)markup, start, end));
+                     item.Q(TextByteUtil.Sk((string)markup, start, end));
 
                   this.context.o = null;
                 }
@@ -336,7 +336,7 @@ return (string)result;
                 {
                     try
                     {
-                      char ch = (char)aR.h(Rjk.BI(entity, 1), 'Ā', 'Ŧ');
+                      char ch = (char)aR.h(TextByteUtil.BI(entity, 1), 'Ā', 'Ŧ');
                       output.Fz(ch);
                     }
                     catch (Exception)
@@ -380,7 +380,7 @@ return (string)result;
           reader.NextToken();
           IEnumerable<char> code = 
                   reader.NextToken();
-          return Rjk.BI(status, MelmeTro.OdataOps.DeleteTable.t(status, 
+          return TextByteUtil.BI(status, MelmeTro.OdataOps.DeleteTable.t(status, 
                   (string)code, 317, 375) + aR.h((string)code, 
                   'ʭ', 'ˈ') + 1);
         }

@@ -75,9 +75,9 @@ internal sealed class RYO :
    for (int index = 0; index < w() ; index ++)
        {
        RLk variable = X(index);
-       builder.Fz(Rjk.N(3, variable.K()));
+       builder.Fz(TextByteUtil.N(3, variable.K()));
        builder.Fz('=');
-       builder.Fz(Rjk.N(3, ((RLd)variable).K()));
+       builder.Fz(TextByteUtil.N(3, ((RLd)variable).K()));
        if (index < w() - 1)
                builder.Fz('&');
        } // end of for
@@ -168,7 +168,7 @@ internal sealed class RYO :
    switch (this.mode)
       {
       case 0:
-                    bc(Rjk.HP(BuildFormData()));
+                    bc(TextByteUtil.HP(BuildFormData()));
          this.bq(2);
        break;
 
@@ -178,7 +178,7 @@ internal sealed class RYO :
                     for (int index = 0; index < w() ; index ++)
                          {
                         RLd variable = X(index);
-                        variable.ma(Rjk.HP(
+                        variable.ma(TextByteUtil.HP(
                             variable.K()));
                 variable.Q(0);
                 variable.O("Content-Disposition: form-data; name=\"" +

@@ -445,8 +445,8 @@ namespace kwo170n
             int colon = MelmeTro.OdataOps.DeleteTable.t<string, string>(declaration, ":", 266, 320);
             if (colon > -1)
             {
-                string prefix = Rjk.Sk(declaration, 0, colon);
-                string uri = Rjk.BI(declaration, colon + 1);
+                string prefix = TextByteUtil.Sk(declaration, 0, colon);
+                string uri = TextByteUtil.BI(declaration, colon + 1);
                 Rag ns = new Rag(uri, prefix);
                 if (this.collectNamespaces)
                 {
@@ -642,7 +642,7 @@ namespace kwo170n
             for (int i = 0; i < this.ibz.v(); i++)
             {
                 Rak attribute = (Rak)this.ibz.i(i);
-                if (Rjk.Be(attribute.y(), name))
+                if (TextByteUtil.Be(attribute.y(), name))
                 {
                     return attribute.C();
                 }
@@ -736,7 +736,7 @@ namespace kwo170n
 
             // UTF-32 marks return here and consume all four bytes. A UTF-16 mark keeps bytes 3 and
             // 4, because they are already the first character.
-            if (!Rjk.ca(this.detectedEncoding))
+            if (!TextByteUtil.ca(this.detectedEncoding))
             {
                 if (!hasTwoByteMark)
                 {
@@ -771,13 +771,13 @@ namespace kwo170n
             }
             while (current != 62 && input.bh() > 0);
 
-            string declaration = Rjk.Bp(buffer.D(), this.detectedEncoding);
+            string declaration = TextByteUtil.Bp(buffer.D(), this.detectedEncoding);
             // A '>' read as a single byte can be part of a wider character in UTF-16. Bytes are
             // therefore added one at a time until the decoded text contains '>' or the input ends.
             while (!FRC.F<string, string>(declaration, ">", 272, 298) && input.bh() > 0)
             {
                 buffer.r((byte)(input.bM() & 255));
-                declaration = Rjk.Bp(buffer.D(), this.detectedEncoding);
+                declaration = TextByteUtil.Bp(buffer.D(), this.detectedEncoding);
             }
 
             this.hU(declaration);
@@ -1412,7 +1412,7 @@ namespace kwo170n
             if (Fwa.K<string, string>(xpath, "/", '̍', 846))
             {
                 absolute = true;
-                xpath = Rjk.BI(xpath, 1);
+                xpath = TextByteUtil.BI(xpath, 1);
             }
 
             RdE node;
@@ -1693,7 +1693,7 @@ namespace kwo170n
                     // swallowed.
                     if (nFQ.T<StringBuilder>(source, start + 1, 731, 655) == 'x')
                     {
-                        output.Fz((char)Rjk.Hs(source.ToString(start + 2, end - (start + 2))));
+                        output.Fz((char)TextByteUtil.Hs(source.ToString(start + 2, end - (start + 2))));
                     }
                     else
                     {
@@ -1775,7 +1775,7 @@ namespace kwo170n
                 int colon = MelmeTro.OdataOps.DeleteTable.t<string, string>(this.state.K, ":", 262, 332);
                 if (colon > 0)
                 {
-                    prefix = Rjk.BI(this.state.K, colon + 1);
+                    prefix = TextByteUtil.BI(this.state.K, colon + 1);
                 }
 
                 string uri = this.bg();
@@ -1840,7 +1840,7 @@ namespace kwo170n
         {
             // The length check before the case-insensitive compare makes script detection cheap
             // for most names.
-            if (aR.h<string>(this.elementName, 'D', '!') == 6 && Rjk.Be(ScriptTag, this.elementName))
+            if (aR.h<string>(this.elementName, 'D', '!') == 6 && TextByteUtil.Be(ScriptTag, this.elementName))
             {
                 this.inScript = true;
             }
@@ -1888,7 +1888,7 @@ namespace kwo170n
         {
             this.FlushText(FlushPlainText);
             string name = isEmpty ? this.elementName : this.nameTable.r(this.t, this.hQ, this.hX);
-            if (this.inScript && Rjk.Be(name, ScriptTag))
+            if (this.inScript && TextByteUtil.Be(name, ScriptTag))
             {
                 this.inScript = false;
             }
@@ -2000,7 +2000,7 @@ namespace kwo170n
             int space = MelmeTro.OdataOps.DeleteTable.t<string, string>(text, " ", 110, 36);
             if (space > -1)
             {
-                string attributes = Rjk.BI(text, space + 1);
+                string attributes = TextByteUtil.BI(text, space + 1);
                 RjS match = (RjS)AttributePattern.D(attributes);
                 if (match.i())
                 {
@@ -2008,7 +2008,7 @@ namespace kwo170n
                     {
                         string name = match.r(1);
                         string value = match.r(3);
-                        if (Rjk.Be(name, "encoding"))
+                        if (TextByteUtil.Be(name, "encoding"))
                         {
                             // The encoding pseudo-attribute of a processing instruction replaces
                             // the detected encoding. File and stream readers apply the detected
@@ -2120,8 +2120,8 @@ namespace kwo170n
             string prefix;
             if (colon > 0)
             {
-                localName = Rjk.BI(qualifiedName, colon + 1);
-                prefix = Rjk.Sk(qualifiedName, 0, colon);
+                localName = TextByteUtil.BI(qualifiedName, colon + 1);
+                prefix = TextByteUtil.Sk(qualifiedName, 0, colon);
             }
             else
             {
@@ -2187,7 +2187,7 @@ namespace kwo170n
             int colon = EMd.V<string>(qualifiedName, ':', '~', 51);
             if (colon > 0)
             {
-                return Rjk.BI(qualifiedName, colon + 1);
+                return TextByteUtil.BI(qualifiedName, colon + 1);
             }
 
             return qualifiedName;
@@ -2239,7 +2239,7 @@ namespace kwo170n
             int colon = EMd.V<string>(qualifiedName, ':', '̱', 892);
             if (colon > 0)
             {
-                prefix = Rjk.Sk(qualifiedName, 0, colon);
+                prefix = TextByteUtil.Sk(qualifiedName, 0, colon);
                 // The "xml" prefix is bound to its fixed namespace without a lookup, so it needs
                 // no declaration.
                 if (Fkj.Q<string, string>(prefix, "xml", 843, 881))
@@ -2247,7 +2247,7 @@ namespace kwo170n
                     uri = "http://www.w3.org/XML/1998/namespace";
                 }
 
-                localName = Rjk.BI(qualifiedName, colon + 1);
+                localName = TextByteUtil.BI(qualifiedName, colon + 1);
             }
 
             if (uri.Length == 0)

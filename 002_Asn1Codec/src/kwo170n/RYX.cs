@@ -316,7 +316,7 @@ namespace kwo170n
 				throw new CodedException(RdL.e, "Action impossible while not connected.");
 			}
 			bytesSent = 0;
-			byte[] data = Rjk.HW(message) as byte[];
+			byte[] data = TextByteUtil.HW(message) as byte[];
 			SendFrame(new RYM(WebSocketVersion, OpcodeText, true, data, 0, data.Length, state.A));
 			bytesSent = data.Length;
 		}
@@ -351,7 +351,7 @@ namespace kwo170n
 			{
 				if (parameter.a())
 				{
-					return Rjk.Hi(EI());
+					return TextByteUtil.Hi(EI());
 				}
 			}
 			else if (parameter.y("MaxFrameSize"))
@@ -415,7 +415,7 @@ namespace kwo170n
 			// A fresh random 16-byte key is made for every handshake and kept in state.v, because
 			// IsHandshakeValid recomputes the expected accept value from it. Reusing or clearing
 			// it before the response is checked makes every handshake fail.
-			state.v = Rjk.L(EZd.yR(16));
+			state.v = TextByteUtil.L(EZd.yR(16));
 			request.Fz(FLZ.B<string, string>("Sec-WebSocket-Key: ", state.v, '»', 171)).Fz("\r\n");
 			request.Fz(Ega.K<object, object>("Sec-WebSocket-Version: ", WebSocketVersion, 'λ', 'τ')).Fz("\r\n");
 			if (!IsNullOrEmpty(subProtocol))
@@ -487,7 +487,7 @@ namespace kwo170n
 											if (closeData != null && closeData.Length > 0)
 											{
 												state.k = (int)RYM.P(closeData, 0, 2);
-												state.c = Rjk.SW(closeData, 2, closeData.Length - 2);
+												state.c = TextByteUtil.SW(closeData, 2, closeData.Length - 2);
 												if (IsNullOrEmpty(state.c))
 												{
 													state.c = RYM.u(state.k);
@@ -714,14 +714,14 @@ namespace kwo170n
 			// from the WebSocket protocol, then Base64-encodes it. The server's
 			// Sec-WebSocket-Accept header must match this value, so state.v must still hold the
 			// key that jl generated for this same handshake.
-			object accept = Rjk.HP(FLZ.B<string, string>(state.v, "258EAFA5-E914-47DA-95CA-C5AB0DC85B11", 'W', 71));
-			accept = Rjk.K(7, accept as byte[]);
+			object accept = TextByteUtil.HP(FLZ.B<string, string>(state.v, "258EAFA5-E914-47DA-95CA-C5AB0DC85B11", 'W', 71));
+			accept = TextByteUtil.K(7, accept as byte[]);
 			header = RjM.C(base.y, "Sec-WebSocket-Accept") as RLj;
 			if (header == null)
 			{
 				return false;
 			}
-			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(header.v(), 161, '\u0086'), RLO.T<string>(Rjk.L((byte[])accept), 296, 'ď'), 985, 915) < 0)
+			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(header.v(), 161, '\u0086'), RLO.T<string>(TextByteUtil.L((byte[])accept), 296, 'ď'), 985, 915) < 0)
 			{
 				return false;
 			}

@@ -84,7 +84,7 @@ namespace kwo170n
 
         public string g()
         {
-            return (string)Rjk.Hu(data.t.y());
+            return (string)TextByteUtil.Hu(data.t.y());
         }
 
         public void r(string value)
@@ -150,7 +150,7 @@ namespace kwo170n
 
         public void y(string value)
         {
-            if (!Rjk.ca(value))
+            if (!TextByteUtil.ca(value))
             {
                 throw new CodedException(Rdd.r, "Not yet implemented.");
             }
@@ -183,7 +183,7 @@ namespace kwo170n
 
         public void T(string value)
         {
-            if (!Rjk.ca(value))
+            if (!TextByteUtil.ca(value))
             {
                 throw new CodedException(Rdd.r, "Not yet implemented.");
             }
@@ -196,7 +196,7 @@ namespace kwo170n
 
         public void w(string value)
         {
-            if (!Rjk.ca(value))
+            if (!TextByteUtil.ca(value))
             {
                 throw new CodedException(Rdd.r, "Not yet implemented.");
             }
@@ -209,7 +209,7 @@ namespace kwo170n
 
         public void v(string value)
         {
-            if (!Rjk.ca(value))
+            if (!TextByteUtil.ca(value))
             {
                 throw new CodedException(Rdd.r, "Not yet implemented.");
             }
@@ -634,7 +634,7 @@ namespace kwo170n
                 data.t.v(closeOutputStream);
                 if (!outputSettings.X())
                 {
-                    data.t.D(outputSettings.D(), !Rjk.ca(outputSettings.v()), outputSettings.T());
+                    data.t.D(outputSettings.D(), !TextByteUtil.ca(outputSettings.v()), outputSettings.T());
                 }
                 writerReady = true;
             }

@@ -10,16 +10,16 @@ namespace kwo170n {
             this.notifyOnGrow = b;
         }
         internal RYa() {
-            this.encoding = Edj.h<System.Text.Encoding>(Rjk.u(), 564, 537);
+            this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 564, 537);
             state.e = new Byte[256];
             this.fixedSize = -1;
         }
-        internal RYa(String text): this(Rjk.HP(text)) {
+        internal RYa(String text): this(TextByteUtil.HP(text)) {
         }
         internal RYa(Byte[] data): this(data, 0, data.Length) {
         }
         internal RYa(Byte[] data, int offset, int count) {
-            this.encoding = Edj.h<System.Text.Encoding>(Rjk.u(), 586, 615);
+            this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 586, 615);
             state.e = new Byte[256];
             this.fixedSize = -1;
             this.a(data, offset, count);
@@ -29,7 +29,7 @@ namespace kwo170n {
         /// array they have.
         /// </summary>
         internal RYa(int size) {
-            this.encoding = Edj.h<System.Text.Encoding>(Rjk.u(), 112, 93);
+            this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 112, 93);
             state.e = new Byte[size];
             this.fixedSize = size;
         }
@@ -48,12 +48,12 @@ namespace kwo170n {
         }
         /// <summary>
         /// Replaces the contents rather than appending. The backing array is reused only when it is
-        /// strictly longer than count. Otherwise it is swapped for the array from Rjk.S.
+        /// strictly longer than count. Otherwise it is swapped for the array from TextByteUtil.S.
         /// </summary>
         internal RYa a(Byte[] data, int offset, int count) {
             if (state.e.Length > count)
                 RMO.y(data, offset, state.e, 0, count);
-            else state.e = Rjk.S(data, offset, count);
+            else state.e = TextByteUtil.S(data, offset, count);
             this.state.K = count;
             return this;
         }
@@ -64,7 +64,7 @@ namespace kwo170n {
             return this.N(data, data.Length);
         }
         internal RYa w(String text) {
-            return this.J(Rjk.BK(text, encoding));
+            return this.J(TextByteUtil.BK(text, encoding));
         }
         /// <summary>
         /// An empty buffer takes the data as its whole content. A non-empty one gets it appended.
@@ -80,7 +80,7 @@ namespace kwo170n {
             return this;
         }
         internal RYa g(String text) {
-            return this.m(Rjk.BK(text, encoding));
+            return this.m(TextByteUtil.BK(text, encoding));
         }
         internal RYa m(Byte[] data) {
             return this.B(data, 0, data.Length);
@@ -99,16 +99,16 @@ namespace kwo170n {
             return this;
         }
         internal RYa a(int value) {
-            return this.m(Rjk.HH(value));
+            return this.m(TextByteUtil.HH(value));
         }
         internal RYa u(int value, int length) {
-            return this.m(Rjk.g(value, length));
+            return this.m(TextByteUtil.g(value, length));
         }
         internal RYa X(long value) {
-            return this.m(Rjk.BF(value, 8));
+            return this.m(TextByteUtil.BF(value, 8));
         }
         RYa AppendUInt32(uint value) {
-            return this.m(Rjk.HH((int)value));
+            return this.m(TextByteUtil.HH((int)value));
         }
         internal RYa r(Byte value) {
             this.EnsureCapacity(1);
@@ -362,13 +362,13 @@ namespace kwo170n {
             return -1;
         }
         public string f() {
-            return Rjk.Sc(state.e, 0, state.K) as string;
+            return TextByteUtil.Sc(state.e, 0, state.K) as string;
         }
         public string L(int b, int c) {
-            return Rjk.S(state.e, b, c-b, encoding) as string;
+            return TextByteUtil.S(state.e, b, c-b, encoding) as string;
         }
         public String H() {
-            return Rjk.S(state.e, 0, state.K, encoding) as System.String;
+            return TextByteUtil.S(state.e, 0, state.K, encoding) as System.String;
         }
     }
 }

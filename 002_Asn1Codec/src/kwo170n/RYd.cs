@@ -21,7 +21,7 @@ namespace kwo170n
             // whole file is read into memory and then parsed like raw data.
             if (storeType == 11)
             {
-                RMM file = new RMM(Rjk.Hu(storeData));
+                RMM file = new RMM(TextByteUtil.Hu(storeData));
                 if (!file.i())
                 {
                     throw new CodedException(c, "Could not open file (" + file.r() + ").");
@@ -73,7 +73,7 @@ namespace kwo170n
                 {
                     num3--;
                 }
-                storeData = Rjk.u(Rjk.S(storeData, num2, (num3 - num2) + 1));
+                storeData = TextByteUtil.u(TextByteUtil.S(storeData, num2, (num3 - num2) + 1));
             }
             this.LoadCertificates(storeData);
         }
@@ -226,7 +226,7 @@ namespace kwo170n
                 {
                     match = entry;
                 }
-                else if (Rjk.Be(left, certificateName) || Rjk.Be(RSv.fl(left), RSv.fl(certificateName)))
+                else if (TextByteUtil.Be(left, certificateName) || TextByteUtil.Be(RSv.fl(left), RSv.fl(certificateName)))
                 {
                     match = entry;
                 }
@@ -234,7 +234,7 @@ namespace kwo170n
                 {
                     match = entry;
                 }
-                if (Rjk.Bx(certificateData, this.hn(entry.w)))
+                if (TextByteUtil.Bx(certificateData, this.hn(entry.w)))
                 {
                     match = entry;
                 }

@@ -28,7 +28,7 @@ namespace kwo170n
 		/// </summary>
 		public void hU(string s)
 		{
-			m_store = Rjk.H(s);
+			m_store = TextByteUtil.H(s);
 			if (Fkj.Q<string, string>(m_store, "*", 736, 730))
 				m_store = "";
 		}
@@ -56,7 +56,7 @@ namespace kwo170n
 		/// </summary>
 		private void LoadStore(int storeType, byte[] key)
 		{
-			object input = Rjk.Hu(key);
+			object input = TextByteUtil.Hu(key);
 			bool keepInput;
 
 			// These types arrive as text. The text is kept in m_storeText and then run through
@@ -79,10 +79,10 @@ namespace kwo170n
 			{
 				m_storeText = (string)input;
 				key = RSv.fD(input as string);
-				input = Rjk.Hi(key);
+				input = TextByteUtil.Hi(key);
 			}
 
-			if(Rjk.ca(input as string))
+			if(TextByteUtil.ca(input as string))
 				return;
 
 			// Compared at the end so that only certificates added by this call decide whether a
@@ -132,10 +132,10 @@ namespace kwo170n
 						}
 					}
 
-					if(type is string && Rjk.Be(type, "CERTIFICATE"))
+					if(type is string && TextByteUtil.Be(type, "CERTIFICATE"))
 					{
 						certStruct = new RYS();
-						certStruct.w = LoadCertificate(RSv.fD(Rjk.HP(data)));
+						certStruct.w = LoadCertificate(RSv.fD(TextByteUtil.HP(data)));
 						certStruct.K = GetSubject(certStruct.w);
 						ROQ.R<object, ArrayList>(m_certificateCache, certStruct, 152, 251);
 					}
@@ -143,9 +143,9 @@ namespace kwo170n
 					{
 						// For public blocks the whole armored block is kept, and FindCertificate
 						// later reports it and fingerprints it.
-						if(Rjk.Be(keyKind, "PUBLIC"))
+						if(TextByteUtil.Be(keyKind, "PUBLIC"))
 						{
-							m_publicKeyBlob = Rjk.HP(block);
+							m_publicKeyBlob = TextByteUtil.HP(block);
 						}
 						m_keyManager = DecodeKey(data, m_password, headers, keyKind, keyType, m_store);
 					}
@@ -177,7 +177,7 @@ namespace kwo170n
 						if (record.i())
 						{
 							input = record.r(6);
-							key = Rjk.HW((string)input);
+							key = TextByteUtil.HW((string)input);
 						}
 						m_publicKeyBlob = key;
 						m_keyManager = DecodeKey(key, "", "", "PUBLIC", "SSH2 PUBLIC", m_store);
@@ -266,7 +266,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Builds a SHA1 self-signed certificate valid for 365 days for the loaded key. The subject
-		/// is "CN=pem_key_" followed by Rjk.L(). Algorithm 2 and 3 take their own branches, and
+		/// is "CN=pem_key_" followed by TextByteUtil.L(). Algorithm 2 and 3 take their own branches, and
 		/// every other algorithm uses the default branch.
 		/// </summary>
 		private static RXL CreateSelfSignedCertificate(RSL key)
@@ -294,7 +294,7 @@ namespace kwo170n
 
 			try
 			{
-				certificate.j = RSv.W(rsaParameters, FLZ.B<string, string>("CN=pem_key_", Rjk.L(), 'ɺ', 618), 1, 0, 365, null, null, "SHA1");
+				certificate.j = RSv.W(rsaParameters, FLZ.B<string, string>("CN=pem_key_", TextByteUtil.L(), 'ɺ', 618), 1, 0, 365, null, null, "SHA1");
 			}
 			catch (CryptographicException ex)
 			{
@@ -332,7 +332,7 @@ namespace kwo170n
 				if (x509Certificate is RaF)
 				{
 					RYS record = new RYS();
-					record.w = LoadCertificate(Rjk.P(((RaF)x509Certificate).FJ()));
+					record.w = LoadCertificate(TextByteUtil.P(((RaF)x509Certificate).FJ()));
 					record.K = GetSubject(record.w);
 					ROQ.R<object, ArrayList>(cache, record, 297, 330);
 				}
@@ -349,37 +349,37 @@ namespace kwo170n
 
 						if (key.m("Modulus"))
 						{
-							rsaParameters.Modulus = Rjk.P(key.FJ());
+							rsaParameters.Modulus = TextByteUtil.P(key.FJ());
 						}
 						else
 						{
 							if( key.m("Exponent"))
 							{
-								rsaParameters.Exponent = Rjk.P(key.FJ());
+								rsaParameters.Exponent = TextByteUtil.P(key.FJ());
 							}
 							else
 							{
 								if( key.m("D"))
 								{
-									rsaParameters.D = Rjk.P(key.FJ());
+									rsaParameters.D = TextByteUtil.P(key.FJ());
 								}
 								else
 								{
 									if( key.m("P"))
 									{
-										rsaParameters.P = Rjk.P(key.FJ());
+										rsaParameters.P = TextByteUtil.P(key.FJ());
 									}
 									else
 									{
 										if( key.m("Q"))
 										{
-											rsaParameters.Q = Rjk.P(key.FJ());
+											rsaParameters.Q = TextByteUtil.P(key.FJ());
 										}
 										else
 										{
 											if( key.m("InverseQ"))
 											{
-												rsaParameters.InverseQ = Rjk.P(key.FJ());
+												rsaParameters.InverseQ = TextByteUtil.P(key.FJ());
 											}
 										}
 									}
@@ -404,31 +404,31 @@ namespace kwo170n
 
 							if( key.m("P"))
 							{
-								dsaParameters.P = Rjk.P(key.FJ());
+								dsaParameters.P = TextByteUtil.P(key.FJ());
 							}
 							else
 							{
 								if( key.m("Q"))
 								{
-									dsaParameters.Q = Rjk.P(key.FJ());
+									dsaParameters.Q = TextByteUtil.P(key.FJ());
 								}
 								else
 								{
 									if( key.m("G"))
 									{
-										dsaParameters.G = Rjk.P(key.FJ());
+										dsaParameters.G = TextByteUtil.P(key.FJ());
 									}
 									else
 									{
 										if( key.m("Y"))
 										{
-											dsaParameters.Y = Rjk.P(key.FJ());
+											dsaParameters.Y = TextByteUtil.P(key.FJ());
 										}
 										else
 										{
 											if( key.m("X"))
 											{
-												dsaParameters.X = Rjk.P(key.FJ());
+												dsaParameters.X = TextByteUtil.P(key.FJ());
 											}
 										}
 									}
@@ -463,8 +463,8 @@ namespace kwo170n
 			string encryption = record.r(3);
 			string publicData = record.r(6);
 			string privateData = record.r(8);
-			Rvp privateReader = new Rvp(RSv.B(RSv.fD(Rjk.HP(privateData)), password, encryption));
-			Rvp encoder = new Rvp(RSv.fD(Rjk.HP(publicData)));
+			Rvp privateReader = new Rvp(RSv.B(RSv.fD(TextByteUtil.HP(privateData)), password, encryption));
+			Rvp encoder = new Rvp(RSv.fD(TextByteUtil.HP(publicData)));
 			string hashAlgorithm = "";
 			RSL result;
 
@@ -477,13 +477,13 @@ namespace kwo170n
 				throw new CodedException(e, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 			}
 
-			if (Rjk.Be(hashAlgorithm, "ssh-rsa"))
+			if (TextByteUtil.Be(hashAlgorithm, "ssh-rsa"))
 			{
 				result = new RSY(encoder, privateReader, store);
 			}
 			else
 			{
-				if (Rjk.Be(hashAlgorithm, "ssh-dss"))
+				if (TextByteUtil.Be(hashAlgorithm, "ssh-dss"))
 				{
 					result = new RSC(encoder, privateReader, store);
 				}
@@ -498,7 +498,7 @@ namespace kwo170n
 
 		private static RSL DecodeKey(string data, string password, string headers, string keyKind, string keyType, string store)
 		{
-			RSL key = DecodeKey(Rjk.HP(data), password, headers, keyKind, keyType, store);
+			RSL key = DecodeKey(TextByteUtil.HP(data), password, headers, keyKind, keyType, store);
 			return key;
 		}
 
@@ -510,11 +510,11 @@ namespace kwo170n
 		{
 			byte[] iv = null;
 			string cipher = null;
-			bool isPrivate = keyKind != null && Rjk.Be(keyKind, "PRIVATE");
+			bool isPrivate = keyKind != null && TextByteUtil.Be(keyKind, "PRIVATE");
 			RSL pkcsKeyStruct = null;
 
 			// Legacy PEM headers are scanned for DEK-Info, whose value has the form
-			// "cipher,hex-iv". The iv bytes pass through Rjk.v with 8 before use.
+			// "cipher,hex-iv". The iv bytes pass through TextByteUtil.v with 8 before use.
 			if (headers != null && aR.h<string>(headers, '̳', '͖') > 0)
 			{
 				RjS header = (RjS)RSv.gqz.D(headers);
@@ -527,11 +527,11 @@ namespace kwo170n
 						if (value is string && aR.h<string>(value as string, '¡', 'Ä') > 0)
 						{
 							value = SE.V<string>((string)value, 220, 236);
-							if (Rjk.Be(name, "DEK-Info"))
+							if (TextByteUtil.Be(name, "DEK-Info"))
 							{
-								string[] parts = (string[])Rjk.SR((string)value, ",", true);
+								string[] parts = (string[])TextByteUtil.SR((string)value, ",", true);
 								cipher = parts[0];
-								iv = Rjk.v(8, Rjk.HP(parts[1]));
+								iv = TextByteUtil.v(8, TextByteUtil.HP(parts[1]));
 							}
 						}
 					} while (header.Q());
@@ -540,7 +540,7 @@ namespace kwo170n
 
 			key = RSv.fD(key);
 
-			if (Rjk.Be(keyType, "SSH2 ENCRYPTED PRIVATE"))
+			if (TextByteUtil.Be(keyType, "SSH2 ENCRYPTED PRIVATE"))
 			{
 				Rvp outerEncoder = new Rvp(key);
 				// The first 32-bit value must equal this fixed header value. The next 32-bit value
@@ -578,7 +578,7 @@ namespace kwo170n
 			}
 			else
 			{
-				if (Rjk.Be(keyType, "SSH2 PUBLIC"))
+				if (TextByteUtil.Be(keyType, "SSH2 PUBLIC"))
 				{
 					Rvp encoder = new Rvp(key);
 					string algorithm = "";
@@ -591,13 +591,13 @@ namespace kwo170n
 						throw new CodedException(e, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 					}
 
-					if (Rjk.Be(algorithm, "ssh-rsa"))
+					if (TextByteUtil.Be(algorithm, "ssh-rsa"))
 					{
 						pkcsKeyStruct = new RSw(encoder, store);
 					}
 					else
 					{
-						if (Rjk.Be(algorithm, "ssh-dss"))
+						if (TextByteUtil.Be(algorithm, "ssh-dss"))
 						{
 							pkcsKeyStruct = new RSM(encoder, store);
 						}
@@ -620,13 +620,13 @@ namespace kwo170n
 					{
 						// PKCS#8 is used only when no DEK-Info header was present. A DEK-Info
 						// header forces the legacy decrypt-then-parse path.
-						if (cipher == null && iv == null && (Rjk.Be(keyType, "ENCRYPTED PRIVATE") || Rjk.Be(keyType, "PRIVATE")))
+						if (cipher == null && iv == null && (TextByteUtil.Be(keyType, "ENCRYPTED PRIVATE") || TextByteUtil.Be(keyType, "PRIVATE")))
 						{
-							pkcsKeyStruct = LoadPkcs8Key(key, false, Rjk.Be(keyType, "ENCRYPTED PRIVATE"), password, store);
+							pkcsKeyStruct = LoadPkcs8Key(key, false, TextByteUtil.Be(keyType, "ENCRYPTED PRIVATE"), password, store);
 						}
 						else
 						{
-							if (Rjk.Be(keyType, "OPENSSH PRIVATE"))
+							if (TextByteUtil.Be(keyType, "OPENSSH PRIVATE"))
 							{
 								pkcsKeyStruct = LoadOpenSshKey(key, password, store);
 							}
@@ -635,19 +635,19 @@ namespace kwo170n
 								// The key is decrypted with the cipher and IV from the DEK-Info
 								// header. Both are null when the header is absent.
 								key = RSv.i(key, password, cipher, iv, false);
-								if (Rjk.Be(keyType, "RSA PRIVATE"))
+								if (TextByteUtil.Be(keyType, "RSA PRIVATE"))
 								{
 									pkcsKeyStruct = new RSp(key, store);
 								}
 								else
 								{
-									if (Rjk.Be(keyType, "DSA PRIVATE"))
+									if (TextByteUtil.Be(keyType, "DSA PRIVATE"))
 									{
 										pkcsKeyStruct = new MIROREL(key, store);
 									}
 									else
 									{
-										if (Rjk.Be(keyType, "EC PRIVATE"))
+										if (TextByteUtil.Be(keyType, "EC PRIVATE"))
 										{
 											pkcsKeyStruct = new RSZ(key, store);
 										}
@@ -658,19 +658,19 @@ namespace kwo170n
 					}
 					else
 					{
-						if (Rjk.Be(keyType, "RSA PUBLIC"))
+						if (TextByteUtil.Be(keyType, "RSA PUBLIC"))
 						{
 							pkcsKeyStruct = new RST(key, store);
 						}
 						else
 						{
-							if (Rjk.Be(keyType, "DSA PUBLIC"))
+							if (TextByteUtil.Be(keyType, "DSA PUBLIC"))
 							{
 								pkcsKeyStruct = new RSO(key, store);
 							}
 							else
 							{
-								if (Rjk.Be(keyType, "EC PUBLIC"))
+								if (TextByteUtil.Be(keyType, "EC PUBLIC"))
 								{
 									pkcsKeyStruct = new Rvn(key, store);
 								}
@@ -678,7 +678,7 @@ namespace kwo170n
 								{
 									// A bare "PUBLIC" label means SubjectPublicKeyInfo. The
 									// algorithm OID inside it decides the key class.
-									if (Rjk.Be(keyType, "PUBLIC"))
+									if (TextByteUtil.Be(keyType, "PUBLIC"))
 									{
 										pkcsKeyStruct = LoadPublicKey(key, store);
 									}
@@ -710,7 +710,7 @@ namespace kwo170n
 				throw new CryptographicException("OpenSSH formatted keys are not supported in FIPS compliance mode.");
 			}
 
-			if (Rjk.Be(kdfName, "bcrypt"))
+			if (TextByteUtil.Be(kdfName, "bcrypt"))
 			{
 				byte[] output = new byte[48];
 				byte[] result = new byte[32];
@@ -724,7 +724,7 @@ namespace kwo170n
 
 				HashAlgorithm sha = (HashAlgorithm)EZd.yW("sha512");
 				RSn.x<HashAlgorithm>(sha, 914, 998);
-				byte[] passwordBytes = Rjk.HP(password);
+				byte[] passwordBytes = TextByteUtil.HP(password);
 				RYO.l<HashAlgorithm>(sha, passwordBytes, 0, passwordBytes.Length, 'V', 80);
 				byte[] passwordHash = (byte[])EZd.yP(sha);
 
@@ -806,7 +806,7 @@ namespace kwo170n
 				// The magic is read with C(), not a(), which is what distinguishes it from the
 				// length-prefixed strings that follow.
 				string magic = encoder.C();
-				if (!Rjk.Be(magic, "openssh-key-v1"))
+				if (!TextByteUtil.Be(magic, "openssh-key-v1"))
 				{
 					throw new CodedException("Error decoding MAGIC.");
 				}
@@ -815,7 +815,7 @@ namespace kwo170n
 				string kdfName = encoder.a();
 				// With kdf "none" there is one more string to skip. Otherwise a length, the salt
 				// and the round count follow.
-				if (Rjk.Be(kdfName, "none"))
+				if (TextByteUtil.Be(kdfName, "none"))
 				{
 					encoder.a();
 				}
@@ -836,14 +836,14 @@ namespace kwo170n
 				// the encoder lands on the private section length. The private section is read on
 				// its own afterwards.
 				string publicKeyType = encoder.a();
-				if (Rjk.Be(publicKeyType, "ssh-rsa"))
+				if (TextByteUtil.Be(publicKeyType, "ssh-rsa"))
 				{
 					encoder.sc();
 					encoder.sc();
 				}
 				else
 				{
-					if (Rjk.Be(publicKeyType, "ssh-dss"))
+					if (TextByteUtil.Be(publicKeyType, "ssh-dss"))
 					{
 						encoder.sc();
 						encoder.sc();
@@ -852,14 +852,14 @@ namespace kwo170n
 					}
 					else
 					{
-						if (Rjk.Be(publicKeyType, "ecdsa-sha2-nistp256"))
+						if (TextByteUtil.Be(publicKeyType, "ecdsa-sha2-nistp256"))
 						{
 							encoder.a();
 							encoder.sc();
 						}
 						else
 						{
-							if (Rjk.Be(publicKeyType, "ssh-ed25519"))
+							if (TextByteUtil.Be(publicKeyType, "ssh-ed25519"))
 							{
 								encoder.sc();
 							}
@@ -872,7 +872,7 @@ namespace kwo170n
 				// Decryption uses AES-CTR for "aes256-ctr" and otherwise AES-CBC with no padding,
 				// so for CBC privateLength must be a multiple of 16. Any other length raises a
 				// CryptographicException, which is reported as a decode failure.
-				if (Rjk.Be(kdfName, "bcrypt"))
+				if (TextByteUtil.Be(kdfName, "bcrypt"))
 				{
 					SymmetricAlgorithm aes = null;
 					try
@@ -884,7 +884,7 @@ namespace kwo170n
 						throw new CodedException(271, CodedException.P(e));
 					}
 					byte[] decrypted;
-					if (Rjk.Be(cipherName, "aes256-ctr"))
+					if (TextByteUtil.Be(cipherName, "aes256-ctr"))
 					{
 						decrypted = DecryptCtr(aes, aesKey, aesIv, encoder.uh(privateLength));
 					}
@@ -906,7 +906,7 @@ namespace kwo170n
 				encoder.m();
 				string keyType = encoder.a();
 
-				if (Rjk.Be(keyType, "ssh-rsa"))
+				if (TextByteUtil.Be(keyType, "ssh-rsa"))
 				{
 					// In OpenSSH order the RSA fields are n, e, d, iqmp, p, q. This sequence of
 					// reads must not be reordered.
@@ -914,13 +914,13 @@ namespace kwo170n
 				}
 				else
 				{
-					if (Rjk.Be(keyType, "ssh-dss"))
+					if (TextByteUtil.Be(keyType, "ssh-dss"))
 					{
 						privateKey = new RSi(new DSAParameters() { P = encoder.sc(), Q = encoder.sc(), G = encoder.sc(), Y = encoder.sc(), X = encoder.sc() }, store);
 					}
 					else
 					{
-						if (Rjk.Be(keyType, "ecdsa-sha2-nistp256"))
+						if (TextByteUtil.Be(keyType, "ecdsa-sha2-nistp256"))
 						{
 							string curve = RSu.O(encoder.a()) as string;
 							object point = RSu.f(encoder.sc(), curve);
@@ -931,7 +931,7 @@ namespace kwo170n
 						{
 							// Ed25519 fields are consumed, but no key object is built. privateKey
 							// stays null, and DecodeKey then reports the format as unknown.
-							if (Rjk.Be(keyType, "ssh-ed25519"))
+							if (TextByteUtil.Be(keyType, "ssh-ed25519"))
 							{
 								encoder.sc();
 								encoder.sc();
@@ -1160,7 +1160,7 @@ namespace kwo170n
 					}
 
 					// An exact subject match, raw or normalised through RSv.fl, stops the search.
-					if (Rjk.Be(subjectName, subject) || Rjk.Be(RSv.fl(subjectName), RSv.fl(subject)))
+					if (TextByteUtil.Be(subjectName, subject) || TextByteUtil.Be(RSv.fl(subjectName), RSv.fl(subject)))
 					{
 						certificateStruct = record;
 						break;
@@ -1175,7 +1175,7 @@ namespace kwo170n
 
 					// A certificate whose encoding equals the supplied blob always replaces an
 					// earlier choice.
-					if (Rjk.Bx(fileSshPublicKeyBlob, GetEncoded(record.w)))
+					if (TextByteUtil.Bx(fileSshPublicKeyBlob, GetEncoded(record.w)))
 					{
 						certificateStruct = record;
 					}
@@ -1276,7 +1276,7 @@ namespace kwo170n
 
 		protected internal byte[] GetEncoded(RXL certificate)
 		{
-			object encoded = Rjk.J(certificate.u());
+			object encoded = TextByteUtil.J(certificate.u());
 			return (byte[])encoded;
 		}
 
@@ -1447,7 +1447,7 @@ namespace kwo170n
 						}
 					}
 
-					if (Rjk.Bx(fileSshPublicKeyBlob, GetEncoded(record.w)))
+					if (TextByteUtil.Bx(fileSshPublicKeyBlob, GetEncoded(record.w)))
 					{
 						certStruct = record;
 					}
@@ -1477,7 +1477,7 @@ namespace kwo170n
 		/// <summary>
 		/// Exports the public key of the matching certificate or of the loaded key as PEM. The
 		/// label comes from the algorithm name. For an unrecognised algorithm the DER bytes are
-		/// passed to Rjk.Hi without a label.
+		/// passed to TextByteUtil.Hi without a label.
 		/// </summary>
 		public virtual string ke(string subject, byte[] fileSshPublicKeyBlob)
 		{
@@ -1505,7 +1505,7 @@ namespace kwo170n
 					}
 				}
 
-				if (Rjk.Bx(fileSshPublicKeyBlob, GetEncoded(record.w)))
+				if (TextByteUtil.Bx(fileSshPublicKeyBlob, GetEncoded(record.w)))
 				{
 					certStruct = record;
 				}
@@ -1555,24 +1555,24 @@ namespace kwo170n
 
 			if (Fkj.Q<string, string>(algorithm2, "RSA_RSA", 603, 609))
 			{
-				data = Rjk.r(data, "RSA PUBLIC KEY");
+				data = TextByteUtil.r(data, "RSA PUBLIC KEY");
 			}
 			else
 			{
 				if (Fkj.Q<string, string>(algorithm2, "X957_DSA", 934, 924))
 				{
-					data = Rjk.r(data, "DSA PUBLIC KEY");
+					data = TextByteUtil.r(data, "DSA PUBLIC KEY");
 				}
 				else
 				{
 					if (Fkj.Q<string, string>(algorithm2, "IdEcPublicKey", 70, 124))
 					{
-						data = Rjk.r(data, "EC PUBLIC KEY");
+						data = TextByteUtil.r(data, "EC PUBLIC KEY");
 					}
 				}
 			}
 
-			string decodedData = Rjk.Hi(data);
+			string decodedData = TextByteUtil.Hi(data);
 
 			return decodedData;
 		}
@@ -1606,17 +1606,17 @@ namespace kwo170n
 				switch (keyType)
 				{
 					case 1:
-						deerData = Rjk.r(deerData, "RSA PRIVATE KEY");
+						deerData = TextByteUtil.r(deerData, "RSA PRIVATE KEY");
 						break;
 					case 2:
-						deerData = Rjk.r(deerData, "DSA PRIVATE KEY");
+						deerData = TextByteUtil.r(deerData, "DSA PRIVATE KEY");
 						break;
 					case 3:
-						deerData = Rjk.r(deerData, "EC PRIVATE KEY");
+						deerData = TextByteUtil.r(deerData, "EC PRIVATE KEY");
 						break;
 				}
 
-				encodedData = Rjk.Hi(deerData);
+				encodedData = TextByteUtil.Hi(deerData);
 			}
 			catch (Exception)
 			{
@@ -1697,7 +1697,7 @@ namespace kwo170n
 
 			if (encodedCert != null)
 			{
-				ROQ.R<object, ArrayList>(caCerts, new RSS(Rjk.r(GetEncoded(encodedCert), "CERTIFICATE")), 275, 368);
+				ROQ.R<object, ArrayList>(caCerts, new RSS(TextByteUtil.r(GetEncoded(encodedCert), "CERTIFICATE")), 275, 368);
 				AddIssuers(encodedCert, caCerts);
 			}
 
@@ -1730,7 +1730,7 @@ namespace kwo170n
 				subject = GetSubject(record.w);
 				if (Fkj.Q<string, string>(certIssuer, subject, 875, 849))
 				{
-					chainedCert = new RSS(Rjk.r(GetEncoded(record.w), "CERTIFICATE"));
+					chainedCert = new RSS(TextByteUtil.r(GetEncoded(record.w), "CERTIFICATE"));
 					try
 					{
 						if (RSv.vp(cert.j, chainedCert))
@@ -1753,7 +1753,7 @@ namespace kwo170n
 			while (ctr < m_certificateCache.v())
 			{
 				RXL certStruct = ((RYS)m_certificateCache.r(ctr)).w;
-				store.P(Rjk.r(GetEncoded(certStruct), "CERTIFICATE"), GetSubject(certStruct), GetIssuer(certStruct), GetSerialNumber(certStruct), false);
+				store.P(TextByteUtil.r(GetEncoded(certStruct), "CERTIFICATE"), GetSubject(certStruct), GetIssuer(certStruct), GetSerialNumber(certStruct), false);
 				ctr++;
 			}
 		}

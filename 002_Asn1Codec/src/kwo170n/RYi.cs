@@ -100,7 +100,7 @@ namespace kwo170n
                     {
                         FYj.e<object>(sync, 718, 'ʺ');
                     }
-                    FU(Rjk.HP(RvB.J<string, string, string>("domain ", domain, "\r\n", 'Η', 929)));
+                    FU(TextByteUtil.HP(RvB.J<string, string, string>("domain ", domain, "\r\n", 'Η', 929)));
                     while (aR.h<string>(server, '̀', 'ͥ') == 0)
                     {
                         bj();
@@ -130,7 +130,7 @@ namespace kwo170n
                             catch (Exception)
                             {
                             }
-                            server = Rjk.Sk(b, start, end);
+                            server = TextByteUtil.Sk(b, start, end);
                         }
                     }
                     Yd.w<object>(sync = ((Rdd)this).A, 720, 743);
@@ -146,7 +146,7 @@ namespace kwo170n
                 reply.T.O(0);
                 Fk(server);
                 v();
-                FU(Rjk.HP(FLZ.B<string, string>(domain, "\r\n", 'ɘ', 584)));
+                FU(TextByteUtil.HP(FLZ.B<string, string>(domain, "\r\n", 'ɘ', 584)));
                 try
                 {
                     while (mI())

@@ -225,7 +225,7 @@ namespace kwo170n
 		}
 		public void L(string fileName)
 		{
-			base.j = Rjk.H(fileName);
+			base.j = TextByteUtil.H(fileName);
 			if (aR.h<string>(base.j, '\u0324', '\u0301') != 0)
 			{
 				base.h = null;
@@ -605,13 +605,13 @@ namespace kwo170n
 		}
 		private void AppendOption(string name, int value)
 		{
-			byte[] bytes = Rjk.HP(name);
+			byte[] bytes = TextByteUtil.HP(name);
 			RMO.y(bytes, 0, this.state.x, this.z, bytes.Length);
 			this.z = this.z + bytes.Length;
 			// Option name and value are each written as a zero-terminated ASCII string, for
 			// example "blksize\0" followed by "1024\0".
 			this.state.x[this.z++] = 0;
-			bytes = Rjk.HP(Ega.K<object, object>((object)value, "", '\u0311', '\u036E'));
+			bytes = TextByteUtil.HP(Ega.K<object, object>((object)value, "", '\u0311', '\u036E'));
 			RMO.y(bytes, 0, this.state.x, this.z, bytes.Length);
 			this.z = this.z + bytes.Length;
 			this.state.x[this.z++] = 0;
@@ -621,12 +621,12 @@ namespace kwo170n
 			this.z = 0;
 			this.state.x[this.z++] = 0;
 			this.state.x[this.z++] = opcode;
-			byte[] bytes = Rjk.HP(base.D);
+			byte[] bytes = TextByteUtil.HP(base.D);
 			RMO.y(bytes, 0, this.state.x, this.z, bytes.Length);
 			this.z = this.z + bytes.Length;
 			this.state.x[this.z++] = 0;
 			string mode = (this.g() == ModeNetAscii) ? "netascii" : "octet";
-			bytes = Rjk.HP(mode);
+			bytes = TextByteUtil.HP(mode);
 			RMO.y(bytes, 0, this.state.x, this.z, bytes.Length);
 			this.z = this.z + bytes.Length;
 			this.state.x[this.z++] = 0;
@@ -643,10 +643,10 @@ namespace kwo170n
 			this.BT(waitForReply);
 			if (this.vs == OpError)
 			{
-				int errorCode = Rjk.N(base.u, 2, 2);
+				int errorCode = TextByteUtil.N(base.u, 2, 2);
 				string message = RHa.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u01D2', 386);
 				// The error text runs from byte 4 and leaves out its terminating zero byte.
-				message = RvB.J<string, string, string>(message, Rjk.Sj(base.u, HeaderLength, this.state.L - HeaderLength - 1), ".", '\u01E9', 479);
+				message = RvB.J<string, string, string>(message, TextByteUtil.Sj(base.u, HeaderLength, this.state.L - HeaderLength - 1), ".", '\u01E9', 479);
 				throw new CodedException(iak, message);
 			}
 		}
@@ -668,9 +668,9 @@ namespace kwo170n
 			{
 				if (this.vs == OpError)
 				{
-					int errorCode = Rjk.N(base.u, 2, 2);
+					int errorCode = TextByteUtil.N(base.u, 2, 2);
 					string message = RHa.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u03ED', 957);
-					message = RvB.J<string, string, string>(message, Rjk.Sj(base.u, HeaderLength, this.state.L - HeaderLength), ".", '\u01E2', 468);
+					message = RvB.J<string, string, string>(message, TextByteUtil.Sj(base.u, HeaderLength, this.state.L - HeaderLength), ".", '\u01E2', 468);
 					throw new CodedException(iak, message);
 				}
 			}
@@ -764,18 +764,18 @@ namespace kwo170n
 				}
 				this.state.L = data.Length;
 				RMO.y(data, 0, base.u, 0, this.state.L);
-				this.vs = Rjk.N(base.u, 0, 2);
+				this.vs = TextByteUtil.N(base.u, 0, 2);
 				// A packet counts as the awaited reply if it is ERROR or OACK, or if its block
 				// number equals the current one.
-				this.state.u = this.vs == OpError || this.state.v == Rjk.N(base.u, 2, 2) || this.vs == OpOptionAck;
+				this.state.u = this.vs == OpError || this.state.v == TextByteUtil.N(base.u, 2, 2) || this.vs == OpOptionAck;
 				if (DefaultBlockSize != this.Fw())
 				{
 					if (this.vs == OpOptionAck)
 					{
 						// The OACK option name is read from the 7 bytes after the opcode, and its
 						// value starts at offset 10, after "blksize\0". At most 5 digits are read.
-						string optionName = Rjk.Sc(base.u, 2, 7);
-						if (!Rjk.Be(optionName, BlockSizeOption))
+						string optionName = TextByteUtil.Sc(base.u, 2, 7);
+						if (!TextByteUtil.Be(optionName, BlockSizeOption))
 						{
 							this.YI(R, "Unknown blocksize ack package.");
 							return;
@@ -793,7 +793,7 @@ namespace kwo170n
 						}
 						try
 						{
-							string text = Rjk.Sc(digits, 0, count);
+							string text = TextByteUtil.Sc(digits, 0, count);
 							int size = aR.h<string>(text, '\u036B', '\u030D');
 							this.BL(size);
 						}

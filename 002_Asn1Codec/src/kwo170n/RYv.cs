@@ -26,11 +26,11 @@ namespace kwo170n
         public override void ch(int storeType, byte[] storeData, string password)
         {
             this.q = password;
-            this.W = Rjk.J(storeData);
+            this.W = TextByteUtil.J(storeData);
             this.hzw = storeType;
             if (storeType == 2)
             {
-                Array a = RSv.PW(Rjk.Hu(storeData));
+                Array a = RSv.PW(TextByteUtil.Hu(storeData));
                 if (!((a is byte[]) && (((byte[]) a).Length != 0)))
                 {
                     return;
@@ -41,10 +41,10 @@ namespace kwo170n
             {
                 return;
             }
-            // Input that fails Rjk.HV is converted with Rjk.v(1, ...) before PFX parsing.
-            if (!Rjk.HV(storeData))
+            // Input that fails TextByteUtil.HV is converted with TextByteUtil.v(1, ...) before PFX parsing.
+            if (!TextByteUtil.HV(storeData))
             {
-                storeData = Rjk.v(1, storeData);
+                storeData = TextByteUtil.v(1, storeData);
             }
             try
             {
@@ -74,7 +74,7 @@ namespace kwo170n
                 {
                     match = entry;
                 }
-                if (Rjk.Bx(certificateData, this.hn(entry.w)))
+                if (TextByteUtil.Bx(certificateData, this.hn(entry.w)))
                 {
                     match = entry;
                 }
@@ -109,11 +109,11 @@ namespace kwo170n
                 byte[] obj2 = this.ExportPrivateKey(yl.b);
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.113549.1.1.1", false) == 0)
                 {
-                    return Rjk.Hi(Rjk.r(obj2, "RSA PRIVATE KEY"));
+                    return TextByteUtil.Hi(TextByteUtil.r(obj2, "RSA PRIVATE KEY"));
                 }
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.10040.4.1", false) == 0)
                 {
-                    return Rjk.Hi(Rjk.r(obj2, "DSA PRIVATE KEY"));
+                    return TextByteUtil.Hi(TextByteUtil.r(obj2, "DSA PRIVATE KEY"));
                 }
                 return "";
             }
@@ -140,16 +140,16 @@ namespace kwo170n
             this.keyAlgorithm = info.M.x.R;
             if (Operators.CompareString(this.keyAlgorithm, "1.2.840.113549.1.1.1", false) == 0)
             {
-                byte[] privateKey = (byte[]) Rjk.J(info.y.t);
+                byte[] privateKey = (byte[]) TextByteUtil.J(info.y.t);
                 info = new PrivateKeyInfoElement();
                 info.igv.H = 0;
                 info.M.x.R = this.keyAlgorithm;
                 info.y.t = privateKey;
-                return (byte[]) Rjk.J(info.u());
+                return (byte[]) TextByteUtil.J(info.u());
             }
             if (Operators.CompareString(this.keyAlgorithm, "1.2.840.10040.4.1", false) == 0)
             {
-                return (byte[]) Rjk.J(decrypted);
+                return (byte[]) TextByteUtil.J(decrypted);
             }
             return null;
         }
@@ -246,7 +246,7 @@ namespace kwo170n
             for (int index = 0; index < this.t.v(); index++)
             {
                 RXL certificate = ((RYS) this.t.r(index)).w;
-                target.P(Rjk.r(this.hn(certificate), "CERTIFICATE"), RYg.hF(certificate), this.hd(certificate), this.hh(certificate), this.hY(((RYS) this.t.r(index)).K));
+                target.P(TextByteUtil.r(this.hn(certificate), "CERTIFICATE"), RYg.hF(certificate), this.hd(certificate), this.hh(certificate), this.hY(((RYS) this.t.r(index)).K));
             }
         }
 
@@ -280,7 +280,7 @@ namespace kwo170n
                 {
                     r = entry;
                 }
-                if (Rjk.Bx(certificateData, this.hn(entry.w)))
+                if (TextByteUtil.Bx(certificateData, this.hn(entry.w)))
                 {
                     r = entry;
                 }
@@ -299,13 +299,13 @@ namespace kwo170n
                 Array created = RSv.c(subject, keySize, this.q, validFrom, validTo, keyOptions, issuer, extensions, serialNumber, signatureAlgorithm);
                 if (this.hzw == 2)
                 {
-                    RiM writer = new RiM(Rjk.Hu(this.W));
+                    RiM writer = new RiM(TextByteUtil.Hu(this.W));
                     writer.jY((byte[]) created);
                     writer.bF();
                 }
                 else
                 {
-                    this.W = Rjk.J(created as byte[]);
+                    this.W = TextByteUtil.J(created as byte[]);
                 }
             }
             catch (Exception exception)
@@ -495,14 +495,14 @@ namespace kwo170n
                     // trailing characters trimmed.
                     if ((Operators.CompareString(oid, "1.2.840.113549.1.9.21", false) == 0) && (value.x == 4))
                     {
-                        return "" + Rjk.N((byte[]) bytes, 0, ((byte[]) bytes).Length);
+                        return "" + TextByteUtil.N((byte[]) bytes, 0, ((byte[]) bytes).Length);
                     }
                     if ((Operators.CompareString(oid, "1.2.840.113549.1.9.20", false) == 0) && (value.x == 30))
                     {
-                        string SkmData = Rjk.BO((byte[]) bytes, "UTF-16BE");
+                        string SkmData = TextByteUtil.BO((byte[]) bytes, "UTF-16BE");
                         while ((aR.h<string>(SkmData, '\u0333', '\u0356') > 0) && (RBg.m<string>(SkmData, aR.h<string>(SkmData, '\u019c', '\u01f9') - 1, '\u0226', '\u022a') == 0))
                         {
-                            SkmData = Rjk.Sk(SkmData, 0, aR.h<string>(SkmData, '\u02ed', '\u0288') - 1);
+                            SkmData = TextByteUtil.Sk(SkmData, 0, aR.h<string>(SkmData, '\u02ed', '\u0288') - 1);
                         }
                         return SkmData;
                     }

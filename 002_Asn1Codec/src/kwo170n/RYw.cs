@@ -28,7 +28,7 @@ namespace kwo170n
 				{
 					this.end = aR.h<string>(this.source.F, '\u02FE', '\u029B');
 				}
-				return Rjk.Sk(this.source.F, this.start, this.end);
+				return TextByteUtil.Sk(this.source.F, this.start, this.end);
 			}
 			// The empty string signals that no tokens remain.
 			return "";
@@ -40,7 +40,7 @@ namespace kwo170n
 		{
 			if (this.end + 1 < aR.h<string>(this.source.F, '\u0178', '\u011D'))
 			{
-				return Rjk.BI(this.source.F, this.end + 1);
+				return TextByteUtil.BI(this.source.F, this.end + 1);
 			}
 			return "";
 		}

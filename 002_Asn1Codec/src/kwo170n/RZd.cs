@@ -184,7 +184,7 @@ namespace kwo170n
 						read = this.iqx.jR(buffer);
 						if (read > 0)
 						{
-							this.r(Rjk.S(buffer, 0, read), false);
+							this.r(TextByteUtil.S(buffer, 0, read), false);
 						}
 						// This is called for a zero-byte read too, but a zero count reports
 						// nothing.

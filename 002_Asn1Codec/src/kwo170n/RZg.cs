@@ -281,7 +281,7 @@ namespace kwo170n
 			{
 				// A nonzero value from the seed holder is used directly; otherwise an int is
 				// derived from the seed bytes.
-				this.iqj = new System.Random(this.settings.T.X() != 0 ? this.settings.T.X() : Rjk.u(this.settings.T.w(), 0, this.settings.T.O()));
+				this.iqj = new System.Random(this.settings.T.X() != 0 ? this.settings.T.X() : TextByteUtil.u(this.settings.T.w(), 0, this.settings.T.O()));
 			}
 			else if (this.settings.V == 3)
 			{

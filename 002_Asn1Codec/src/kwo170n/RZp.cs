@@ -1299,7 +1299,7 @@ namespace kwo170n
 		private static void DerivePbes2Key(string password, byte[] salt, int count, RZL jwe, Fpd result)
 		{
 			Fpd saltInput = new Fpd();
-			saltInput.D(Rjk.HW(jwe.y.P()));
+			saltInput.D(TextByteUtil.HW(jwe.y.P()));
 			saltInput.SA(0);
 			saltInput.u(salt, salt.Length);
 
@@ -1322,7 +1322,7 @@ namespace kwo170n
 				keyBits = 256;
 			}
 
-			object passwordBytes = Rjk.HW(password);
+			object passwordBytes = TextByteUtil.HW(password);
 			try
 			{
 				Rna pbkdf2 = new Rna();

@@ -408,7 +408,7 @@ namespace kwo170n
 			if((offset + len) > buff.Length)
 				throw new CodedException(105,"RSA key parameters incorrect.");
 			
-			bu.SR(Rjk.S(buff,offset,len));
+			bu.SR(TextByteUtil.S(buff,offset,len));
 		}
 		
 		private void WriteXmlKey(bool inc,Fpd buff)

@@ -160,7 +160,7 @@ namespace kwo170n
           remaining -= read;
         }
         byte[] bytes = buffer.ToArray();
-        result = Rjk.Sc(bytes, 0, bytes.Length);
+        result = TextByteUtil.Sc(bytes, 0, bytes.Length);
       }
       return result;
     }
@@ -172,8 +172,8 @@ namespace kwo170n
       string prefix = "";
       if (colon > 0)
       {
-        prefix = Rjk.Sk(name, 0, colon);
-        localName = Rjk.BI(name, colon + 1);
+        prefix = TextByteUtil.Sk(name, 0, colon);
+        localName = TextByteUtil.BI(name, colon + 1);
       }
       this.RegisterNamespace(prefix, namespaceUri);
       return new Rad(prefix, localName, namespaceUri, name);
@@ -204,7 +204,7 @@ namespace kwo170n
         }
         offset += read;
       }
-      int result = Rjk.N(this.lengthBuffer, 0, 4);
+      int result = TextByteUtil.N(this.lengthBuffer, 0, 4);
       return result;
     }
 

@@ -237,12 +237,12 @@ namespace kwo170n
         if ((index = step.IndexOf("[")) > -1)
         {
           end = step.IndexOf("]", index);
-          predicate = Rjk.Sk(step, index + 1, end).Trim();
-          step = Rjk.Sk(step, 0, index).Trim();
+          predicate = TextByteUtil.Sk(step, index + 1, end).Trim();
+          step = TextByteUtil.Sk(step, 0, index).Trim();
         }
         if ((index = step.IndexOf(":")) != -1)
         {
-          string namespaceUri = this.a(Rjk.Sk(step, 0, index).Trim());
+          string namespaceUri = this.a(TextByteUtil.Sk(step, 0, index).Trim());
           if (namespaceUri.Length == 0)
           {
             return null;
@@ -251,7 +251,7 @@ namespace kwo170n
           {
             namespaceUri = namespaceUri + "/";
           }
-          step = namespaceUri + Rjk.BI(step, index + 1).Trim();
+          step = namespaceUri + TextByteUtil.BI(step, index + 1).Trim();
         }
         if (matchSelf && step.Length > 0 && !this.m(step))
         {
@@ -300,7 +300,7 @@ namespace kwo170n
             string attributeValue = "";
             if ((index = predicate.IndexOf("=", 1)) > 1)
             {
-              attributeName = Rjk.Sk(predicate, 1, index).Trim();
+              attributeName = TextByteUtil.Sk(predicate, 1, index).Trim();
               index++;
               end = predicate.Length - 1;
               char quote = predicate[end];
@@ -319,11 +319,11 @@ namespace kwo170n
                   end--;
                 }
               }
-              attributeValue = Rjk.Sk(predicate, index, end + 1).Trim();
+              attributeValue = TextByteUtil.Sk(predicate, index, end + 1).Trim();
             }
             else
             {
-              attributeName = Rjk.BI(predicate, 1).Trim();
+              attributeName = TextByteUtil.BI(predicate, 1).Trim();
             }
             if (!matchSelf)
             {
@@ -347,7 +347,7 @@ namespace kwo170n
             end = 0;
             if ((index = predicate.IndexOf("-")) > -1)
             {
-              string offset = Rjk.BI(predicate, index + 1).Trim();
+              string offset = TextByteUtil.BI(predicate, index + 1).Trim();
               if (IsNumber(offset))
               {
                 end = ParseNumber(offset);
@@ -442,8 +442,8 @@ namespace kwo170n
       int colon = name.IndexOf(":");
       if (colon >= 0)
       {
-        prefix = Rjk.Sk(name, 0, colon);
-        name = Rjk.BI(name, colon + 1);
+        prefix = TextByteUtil.Sk(name, 0, colon);
+        name = TextByteUtil.BI(name, colon + 1);
       }
       for (int index = 0; index < this.p.v(); index++)
       {

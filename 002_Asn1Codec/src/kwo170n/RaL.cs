@@ -381,8 +381,8 @@ namespace kwo170n
 			bool flag2 = num > 0;
 			if (flag2)
 			{
-				prefix[0] = Rjk.Sk(name, 0, num);
-				localName[0] = Rjk.BI(name, num + 1);
+				prefix[0] = TextByteUtil.Sk(name, 0, num);
+				localName[0] = TextByteUtil.BI(name, num + 1);
 				flag = (this.IsValidName(prefix[0]) && this.IsValidName(localName[0]));
 			}
 			else

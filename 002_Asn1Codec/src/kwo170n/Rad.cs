@@ -84,7 +84,7 @@ namespace kwo170n
 
     public bool J(string name)
     {
-      return Rjk.Be(this.X, name) || Rjk.Be(this.f, name) || Rjk.Be(name, this.y());
+      return TextByteUtil.Be(this.X, name) || TextByteUtil.Be(this.f, name) || TextByteUtil.Be(name, this.y());
     }
   }
 }

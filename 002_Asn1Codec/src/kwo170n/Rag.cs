@@ -95,7 +95,7 @@ namespace kwo170n
 
     public bool u(string value)
     {
-      return Rjk.Be(this.data.K, value);
+      return TextByteUtil.Be(this.data.K, value);
     }
   }
 }

@@ -96,14 +96,14 @@ namespace kwo170n
             else
             {
                 WriteInt(stream, aR.h<string>(text, 'Ɯ', 'ǹ'));
-                byte[] bytes = (byte[])Rjk.HP(text);
+                byte[] bytes = (byte[])TextByteUtil.HP(text);
                 stream.ck(bytes, 0, bytes.Length);
             }
         }
 
         private void WriteInt(RdX stream, int value)
         {
-            byte[] bytes = (byte[])Rjk.cg(value);
+            byte[] bytes = (byte[])TextByteUtil.cg(value);
             stream.ck(bytes, 0, bytes.Length);
         }
     }

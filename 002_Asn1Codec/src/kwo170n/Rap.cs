@@ -53,8 +53,8 @@ namespace kwo170n
             bool flag2 = num >= 0;
             if (flag2)
             {
-                P = Rjk.BI(jid, num + 1);
-                M = Rjk.Sk(jid, 0, num);
+                P = TextByteUtil.BI(jid, num + 1);
+                M = TextByteUtil.Sk(jid, 0, num);
             }
             else
             {
@@ -67,8 +67,8 @@ namespace kwo170n
             flag2 = num >= 0;
             if (flag2)
             {
-                x = Rjk.BI(M, num + 1);
-                M = Rjk.Sk(M, 0, num);
+                x = TextByteUtil.BI(M, num + 1);
+                M = TextByteUtil.Sk(M, 0, num);
             }
             else
             {
@@ -156,14 +156,14 @@ namespace kwo170n
             bool flag2 = other is Rap;
             if (flag2)
             {
-                result = Rjk.Be(j, ((Rap)other).j);
+                result = TextByteUtil.Be(j, ((Rap)other).j);
             }
             else
             {
                 flag2 = other is string;
                 if (flag2)
                 {
-                    result = Rjk.Be(j, (string)other);
+                    result = TextByteUtil.Be(j, (string)other);
                 }
                 else
                 {
@@ -233,7 +233,7 @@ namespace kwo170n
                 {
                     textBuffer.Fz(ch);
                 }
-                base.hU(Rjk.Sk(text, i, i + 1));
+                base.hU(TextByteUtil.Sk(text, i, i + 1));
                 B();
             }
         }
@@ -276,7 +276,7 @@ namespace kwo170n
                     // At depth zero, the first open tag must be the stream root in the streams
                     // namespace. Anything else is reported as an error before the buffered header
                     // text is handed over.
-                    flag2 = (Rjk.Be(localName, "stream") && Rjk.Be(namespaceUri, StreamsNamespace));
+                    flag2 = (TextByteUtil.Be(localName, "stream") && TextByteUtil.Be(namespaceUri, StreamsNamespace));
                     if (!flag2)
                     {
                         obj = RvB.J<string, string, string>("XML data is invalid: expected \"stream\" open tag but found \"", localName, "\".", 'Ɓ', 439);
@@ -305,7 +305,7 @@ namespace kwo170n
                 flag2 = (depth.A == 0);
                 if (flag2)
                 {
-                    flag2 = (Rjk.Be(localName, "stream") && Rjk.Be(namespaceUri, StreamsNamespace));
+                    flag2 = (TextByteUtil.Be(localName, "stream") && TextByteUtil.Be(namespaceUri, StreamsNamespace));
                     if (!flag2)
                     {
                         obj = RvB.J<string, string, string>("XML data is invalid: expected \"stream\" close tag but found \"", localName, "\".", 'ͺ', 844);
@@ -858,7 +858,7 @@ namespace kwo170n
         public void a(byte[] value)
         {
             Raa raa = this;
-            object left = Rjk.J(value);
+            object left = TextByteUtil.J(value);
             raa.F.h = (byte[])left;
         }
         

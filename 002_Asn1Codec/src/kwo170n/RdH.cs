@@ -199,7 +199,7 @@ namespace kwo170n
         internal static string C(string text, string encoding)
         {
             IConvertible result;
-            result = Rjk.T(text, encoding);
+            result = TextByteUtil.T(text, encoding);
             return (string) (object) result;
         }
         
@@ -264,7 +264,7 @@ namespace kwo170n
         /// </summary>
         public void T(string fileName)
         {
-            this.giw = Rjk.H(fileName);
+            this.giw = TextByteUtil.H(fileName);
             // A nonempty file name drops any output stream set earlier, so the file and the stream
             // never compete as targets.
             if(aR.h<string>(giw, '\u03AF', '\u03CA') != 0)
@@ -306,7 +306,7 @@ namespace kwo170n
         /// </summary>
         public void L(string fileName)
         {
-            this.giv = Rjk.H(fileName);
+            this.giv = TextByteUtil.H(fileName);
             // A nonempty input file name likewise drops any previously set input stream.
             if(aR.h<string>(giv, '\u008D', '\u00E8') != 0)
             {
@@ -541,7 +541,7 @@ namespace kwo170n
             int end = text.IndexOf("\r\n\r\n");
             // end + 2 keeps the trailing CRLF of the last header line and drops the blank line
             // itself.
-            object firstLine = Rjk.Sk(text, 0, end + 2);
+            object firstLine = TextByteUtil.Sk(text, 0, end + 2);
             return (string) firstLine;
         }
         
@@ -553,7 +553,7 @@ namespace kwo170n
             request.vX(false);
             request.X(data);
             request.g();
-            System.Array hash = new RvH(Rjk.HP(secret)).T(request.u());
+            System.Array hash = new RvH(TextByteUtil.HP(secret)).T(request.u());
             byte[] hashBytes = (byte[]) (object) hash;
             string hex = "";
             for(int index = 0;index < hashBytes.Length;index++)
@@ -561,14 +561,14 @@ namespace kwo170n
                 // Each byte is masked to 0..255 and turned into hex. One-digit results get a
                 // leading zero, so 0x0A becomes "0a" and the hex string is always twice the hash
                 // length.
-                object digits = RLO.T<string>(Rjk.HL(hashBytes[index] & 255), 923, '\u03BC');
+                object digits = RLO.T<string>(TextByteUtil.HL(hashBytes[index] & 255), 923, '\u03BC');
                 string text = (string) digits;
                 hex = FLZ.B<string, string>(hex, aR.h<string>(text, '\u014B', '\u012E') == 1 ? FLZ.B<string, string>("0", text, '\u0170', 352) : text, '\u0307', 791);
             }
             
             // The signed message is the user name, a space, then the hex digest of the prepared
             // request computed with the secret as key.
-            request.u(Rjk.HP(RvB.J<string, string, string>(user, " ", hex, '\u016B', 349)));
+            request.u(TextByteUtil.HP(RvB.J<string, string, string>(user, " ", hex, '\u016B', 349)));
             request.J();
             object result;
             result = request.P();
@@ -1037,7 +1037,7 @@ namespace kwo170n
         protected internal virtual string ce(byte[] data, int offset, int count)
         {
             object text;
-            text = Rjk.Sj(data, offset, count);
+            text = TextByteUtil.Sj(data, offset, count);
             return text as string;
         }
         
@@ -1057,7 +1057,7 @@ namespace kwo170n
                 {
                     // The terminator from mZ is appended to a completed chunk so that S can find
                     // and split the line in the buffer.
-                    j.g(Rjk.Hi(mZ()));
+                    j.g(TextByteUtil.Hi(mZ()));
                 }
                 
                 // Waiting continues until a full line has been taken. Fh(false) is reached only
@@ -1140,7 +1140,7 @@ namespace kwo170n
         /// </param><param name="count">number of bytes in transferred data buffer</param>
         public virtual void C(int code, long total, byte[] data, int offset, int count)
         {
-            cc(code, total, Rjk.S(data, offset, count));
+            cc(code, total, TextByteUtil.S(data, offset, count));
         }
         
         /// <summary>

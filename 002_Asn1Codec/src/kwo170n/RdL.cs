@@ -625,8 +625,8 @@ namespace kwo170n
             }
             else if (ab.y("FirewallData"))
             {
-                if (ab.a()) return Rjk.Hi(mw());
-                this.FM(Rjk.HP(ab.m()));
+                if (ab.a()) return TextByteUtil.Hi(mw());
+                this.FM(TextByteUtil.HP(ab.m()));
             }
             else if (ab.y("FirewallListener"))
             {
@@ -1435,13 +1435,13 @@ namespace kwo170n
             Yd.w<object>(lockObject = base.A, 379, 332);
             try
             {
-                if (Rjk.Be(ab, InternalProvider))
+                if (TextByteUtil.Be(ab, InternalProvider))
                 {
                     Rdd.l = false;
                     return;
                 }
                 Rdd.l = true;
-                gij = Rjk.H(ab);
+                gij = TextByteUtil.H(ab);
             }
             finally
             {
@@ -1758,7 +1758,7 @@ namespace kwo170n
                 if (qY == 0 || qY == 3)
                 {
                     W = ab;
-                    ghv.bb(Rjk.H(ab));
+                    ghv.bb(TextByteUtil.H(ab));
                 }
                 else
                 {
@@ -1832,7 +1832,7 @@ namespace kwo170n
             {
                 if (qY == 0 || qY == 3)
                 {
-                    remoteHost = Rjk.H(ab);
+                    remoteHost = TextByteUtil.H(ab);
                 }
                 else
                 {
@@ -2056,10 +2056,10 @@ namespace kwo170n
             {
                 return "";
             }
-            string[] algorithms = Rjk.g(ab, ",", true, false);
+            string[] algorithms = TextByteUtil.g(ab, ",", true, false);
             for (int index = 0; index < algorithms.Length; index++)
             {
-                string[] parts = Rjk.g(algorithms[index], "-", true, false);
+                string[] parts = TextByteUtil.g(algorithms[index], "-", true, false);
                 bool valid = false;
                 if (parts.Length == 2)
                 {
@@ -2087,7 +2087,7 @@ namespace kwo170n
             {
                 return "";
             }
-            string[] algorithms = Rjk.g(ab, ",", true, false);
+            string[] algorithms = TextByteUtil.g(ab, ",", true, false);
             for (int index = 0; index < algorithms.Length; index++)
             {
                 if (!FRH.f<string, string>("rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512", algorithms[index], 625, 'Ȯ'))
@@ -2109,7 +2109,7 @@ namespace kwo170n
             {
                 return "";
             }
-            string[] groups = Rjk.g(ab, ",", true, false);
+            string[] groups = TextByteUtil.g(ab, ",", true, false);
             string allowed = ac ? "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192" : "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1";
             for (int index = 0; index < groups.Length; index++)
             {
@@ -2158,8 +2158,8 @@ namespace kwo170n
                 int colonIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(entry, ":", 689, 763);
                 if (equalsIndex > -1 && colonIndex > -1 && Fwa.K<string, string>(entry, "socks=", 'Ǟ', 413))
                 {
-                    socksHost = Rjk.Sk(entry, equalsIndex + 1, colonIndex);
-                    socksPort = aR.h<string>(SE.V<string>(Rjk.BI(entry, colonIndex + 1), 670, 686), 'Ρ', 'χ');
+                    socksHost = TextByteUtil.Sk(entry, equalsIndex + 1, colonIndex);
+                    socksPort = aR.h<string>(SE.V<string>(TextByteUtil.BI(entry, colonIndex + 1), 670, 686), 'Ρ', 'χ');
                 }
             }
             if (aR.h<string>(socksHost, '\u007F', '\u001A') > 0 && socksPort > -1)
@@ -2229,7 +2229,7 @@ namespace kwo170n
             Yd.w<object>(lockObject = base.A, Rdd.s, 261);
             try
             {
-                base.e = Rjk.J(ab);
+                base.e = TextByteUtil.J(ab);
                 if (qY == 2)
                 {
                     ghv.be(base.e);
@@ -2262,7 +2262,7 @@ namespace kwo170n
 
         public void v(byte[] ab, int ac, int ae)
         {
-            Fr(Rjk.S(ab, ac, ae));
+            Fr(TextByteUtil.S(ab, ac, ae));
         }
 
         public byte[] mZ()
@@ -2769,7 +2769,7 @@ namespace kwo170n
         private string UserAgentHeader()
         {
             string userAgent = ghz.f();
-            if (!Rjk.ca(userAgent))
+            if (!TextByteUtil.ca(userAgent))
             {
                 return RvB.J<string, string, string>("User-Agent: ", userAgent, "\r\n", 'ž', 328);
             }
@@ -2785,7 +2785,7 @@ namespace kwo170n
                 request = kwo170n.FL.t<string, string, string, string>(request, "Proxy-Authorization: Basic ", authorization, "\r\n", 587, 'ȟ');
             }
             request = FLZ.B<string, string>(request, UserAgentHeader(), 'Ə', 415);
-            this.dd(Rjk.HP(nXk.Y<object>(request, 167, 'ê')));
+            this.dd(TextByteUtil.HP(nXk.Y<object>(request, 167, 'ê')));
             if (state.j.Length > 0)
             {
                 this.dd(state.j);
@@ -2824,12 +2824,12 @@ namespace kwo170n
                     }
                     else
                     {
-                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ȡ', 535));
+                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", TextByteUtil.BO(tunnelResponse, state.Ke), ".", 'ȡ', 535));
                     }
                 }
                 catch (Exception)
                 {
-                    throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.BO(tunnelResponse, state.Ke), ".", 'ć', 305));
+                    throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", TextByteUtil.BO(tunnelResponse, state.Ke), ".", 'ć', 305));
                 }
             }
             if (length == ab.Length)
@@ -2838,7 +2838,7 @@ namespace kwo170n
             }
             else
             {
-                this.dj(Rjk.S(ab, 0, length));
+                this.dj(TextByteUtil.S(ab, 0, length));
             }
         }
 
@@ -2863,13 +2863,13 @@ namespace kwo170n
             try
             {
                 state.K.P(noLmResponse);
-                byte[] challenge = Rjk.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ah));
+                byte[] challenge = TextByteUtil.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ah));
                 byte[] token = state.K.T(ab, ac, ghw, ae, af, challenge, this.ChannelBindingData());
                 if (token == null)
                 {
                     return "";
                 }
-                string encoded = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(token));
+                string encoded = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r(token));
                 return jO.G<string, string, string>(encoded, "\r\n", "", 123, 'd');
             }
             catch (Exception error)
@@ -2886,9 +2886,9 @@ namespace kwo170n
             }
             try
             {
-                byte[] token = Rjk.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ab));
+                byte[] token = TextByteUtil.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ab));
                 byte[] response = state.K.Q(token, ac, ae);
-                return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(response));
+                return Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r(response));
             }
             catch (Exception error)
             {
@@ -2905,7 +2905,7 @@ namespace kwo170n
             try
             {
                 byte[] response = state.K.i(ab, ac, ae);
-                string encoded = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(response));
+                string encoded = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r(response));
                 return jO.G<string, string, string>(encoded, "\r\n", "", 612, 'ɻ');
             }
             catch (Exception error)
@@ -2922,7 +2922,7 @@ namespace kwo170n
             }
             bool[] flags = new bool[1];
             this.O(ab, 0, flags);
-            byte[] data = Rjk.HP(ac);
+            byte[] data = TextByteUtil.HP(ac);
             byte[] message = new byte[4 + data.Length];
             message[0] = 1;
             RMO.y(data, 0, message, 4, data.Length);
@@ -2938,7 +2938,7 @@ namespace kwo170n
         {
             string token = B(this.ProxyAuthScheme(), ghz.C(), ghz.B(), mV(), "");
             string request = RiF.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '}', 89);
-            this.dd(Rjk.HP(nXk.Y<object>(request, 691, '˾')));
+            this.dd(TextByteUtil.HP(nXk.Y<object>(request, 691, '˾')));
             if (state.j.Length > 0)
             {
                 this.dd(state.j);
@@ -2949,7 +2949,7 @@ namespace kwo170n
         private void SendDigestProbe()
         {
             string request = RiF.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nHost: ", remoteHost, ":", hK, "\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\n", UserAgentHeader(), "\r\n" }, 'Ū', 334);
-            this.dd(Rjk.HP(nXk.Y<object>(request, 459, 'Ɔ')));
+            this.dd(TextByteUtil.HP(nXk.Y<object>(request, 459, 'Ɔ')));
             if (state.j.Length > 0)
             {
                 this.dd(state.j);
@@ -2970,8 +2970,8 @@ namespace kwo170n
                 string line = state.F.H();
                 int firstSpace = MelmeTro.OdataOps.DeleteTable.t<string, string>(line, " ", 580, 526);
                 int secondSpace = EZn.y<string, string>(line, " ", firstSpace + 1, 1014, 901);
-                string statusCode = Rjk.Sk(line, firstSpace + 1, secondSpace);
-                string statusText = Rjk.BI(line, secondSpace + 1);
+                string statusCode = TextByteUtil.Sk(line, firstSpace + 1, secondSpace);
+                string statusText = TextByteUtil.BI(line, secondSpace + 1);
                 int status = aR.h<string>(SE.V<string>(statusCode, 437, 389), '§', 'Á');
                 bool expected = status == 401 || status == 407 || RBg.m<string>(statusCode, 0, 'Ƀ', 'ɏ') == '2';
                 if (!expected)
@@ -3015,22 +3015,22 @@ namespace kwo170n
                 {
                     string name = RjM.v(line);
                     string value = RjM.g(line);
-                    if (Rjk.Be(name, "Content-Length"))
+                    if (TextByteUtil.Be(name, "Content-Length"))
                     {
                         hh = aR.h<string>(SE.V<string>(value, 419, 403), 'δ', 'ϒ');
                         hm = 0;
                         base.d = false;
                     }
-                    else if (Rjk.Be(name, "Proxy-Authenticate"))
+                    else if (TextByteUtil.Be(name, "Proxy-Authenticate"))
                     {
                         if (Fwa.K<string, string>(SE.V<string>(RLO.T<string>(value, 254, 'Ù'), 805, 789), "digest", '3', 112))
                         {
                             digestAuth.K(value);
                         }
                     }
-                    else if (Rjk.Be(name, "Transfer-Encoding"))
+                    else if (TextByteUtil.Be(name, "Transfer-Encoding"))
                     {
-                        if (aR.h<string>(value, '˽', 'ʘ') > 0 && Rjk.Be(value, "Chunked"))
+                        if (aR.h<string>(value, '˽', 'ʘ') > 0 && TextByteUtil.Be(value, "Chunked"))
                         {
                             base.d = true;
                         }
@@ -3092,7 +3092,7 @@ namespace kwo170n
                     digestAuth.f("CONNECT", ghz.J(), Rdd.gfr);
                     string authorization = digestAuth.i();
                     string request = RiF.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", UserAgentHeader(), "\r\n" }, 'ʜ', 696);
-                    this.dd(Rjk.HP(request));
+                    this.dd(TextByteUtil.HP(request));
                     qw = 5;
                 }
             }
@@ -3101,8 +3101,8 @@ namespace kwo170n
                 string line = state.F.H();
                 int firstSpace = MelmeTro.OdataOps.DeleteTable.t<string, string>(line, " ", 7, 77);
                 int secondSpace = EZn.y<string, string>(line, " ", firstSpace + 1, 1021, 910);
-                string statusCode = Rjk.Sk(line, firstSpace + 1, secondSpace);
-                string statusText = Rjk.BI(line, secondSpace + 1);
+                string statusCode = TextByteUtil.Sk(line, firstSpace + 1, secondSpace);
+                string statusText = TextByteUtil.BI(line, secondSpace + 1);
                 if (RBg.m<string>(statusCode, 0, '\u0092', '\u009E') != '2')
                 {
                     v(false, false);
@@ -3130,8 +3130,8 @@ namespace kwo170n
                 string line = state.F.H();
                 int firstSpace = MelmeTro.OdataOps.DeleteTable.t<string, string>(line, " ", 354, 296);
                 int secondSpace = EZn.y<string, string>(line, " ", firstSpace + 1, 307, 320);
-                string statusCode = Rjk.Sk(line, firstSpace + 1, secondSpace);
-                string statusText = Rjk.BI(line, secondSpace + 1);
+                string statusCode = TextByteUtil.Sk(line, firstSpace + 1, secondSpace);
+                string statusText = TextByteUtil.BI(line, secondSpace + 1);
                 int status = aR.h<string>(SE.V<string>(statusCode, 813, 797), 'B', '$');
                 bool expected = status == 401 || status == 407 || RBg.m<string>(statusCode, 0, 'Χ', 'Ϋ') == '2';
                 if (!expected)
@@ -3149,22 +3149,22 @@ namespace kwo170n
                 string line = state.F.H();
                 string name = RjM.v(line);
                 string value = RjM.g(line);
-                if (Rjk.Be(name, "Content-Length"))
+                if (TextByteUtil.Be(name, "Content-Length"))
                 {
                     hh = aR.h<string>(SE.V<string>(value, 291, 275), 'ͱ', '̗');
                     hm = 0;
                 }
-                else if (Rjk.Be(name, "Proxy-Authenticate"))
+                else if (TextByteUtil.Be(name, "Proxy-Authenticate"))
                 {
                     string scheme = this.ProxyAuthScheme();
                     if (aR.h<string>(value, 'ɑ', 'ȴ') > aR.h<string>(scheme, 'ȯ', 'Ɋ') + 1)
                     {
-                        state.d.w(Rjk.BI(value, aR.h<string>(scheme, '\u0015', 'p') + 1));
+                        state.d.w(TextByteUtil.BI(value, aR.h<string>(scheme, '\u0015', 'p') + 1));
                     }
                 }
-                else if (Rjk.Be(name, "Transfer-Encoding"))
+                else if (TextByteUtil.Be(name, "Transfer-Encoding"))
                 {
-                    if (aR.h<string>(value, 'α', 'ϔ') > 0 && Rjk.Be(value, "Chunked"))
+                    if (aR.h<string>(value, 'α', 'ϔ') > 0 && TextByteUtil.Be(value, "Chunked"))
                     {
                         base.d = true;
                     }
@@ -3192,7 +3192,7 @@ namespace kwo170n
                     }
                     string token = B(this.ProxyAuthScheme(), ghz.C(), ghz.B(), mV(), state.d.H());
                     string request = RiF.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '®', 138);
-                    this.dd(Rjk.HP(request));
+                    this.dd(TextByteUtil.HP(request));
                     base.d = false;
                     hm = hh = 0;
                     qw = 4;
@@ -3215,8 +3215,8 @@ namespace kwo170n
                 string line = state.F.H();
                 int firstSpace = MelmeTro.OdataOps.DeleteTable.t<string, string>(line, " ", 879, 805);
                 int secondSpace = EZn.y<string, string>(line, " ", firstSpace + 1, 344, 299);
-                string statusCode = Rjk.Sk(line, firstSpace + 1, secondSpace);
-                string statusText = Rjk.BI(line, secondSpace + 1);
+                string statusCode = TextByteUtil.Sk(line, firstSpace + 1, secondSpace);
+                string statusText = TextByteUtil.BI(line, secondSpace + 1);
                 if (RBg.m<string>(statusCode, 0, 'κ', 'ζ') != '2')
                 {
                     v(false, false);
@@ -3252,7 +3252,7 @@ namespace kwo170n
                     throw new CodedException(xx, "Firewall error. Only resolved ip addresses are accepted.");
                 }
             }
-            byte[] user = Rjk.HP(ghz.C());
+            byte[] user = TextByteUtil.HP(ghz.C());
             byte[] request = new byte[user.Length + 9];
             request[0] = 4;
             request[1] = 1;
@@ -3295,7 +3295,7 @@ namespace kwo170n
                 {
                     throw error;
                 }
-                byte[] user = Rjk.HP(ghz.C());
+                byte[] user = TextByteUtil.HP(ghz.C());
                 byte[] address = this.EncodeSocksAddress(remoteHost);
                 int addressLength = address.Length;
                 byte[] request = new byte[8 + user.Length + 1 + (addressLength - 2) + 1];
@@ -3325,8 +3325,8 @@ namespace kwo170n
 
         private void SendSocks5Credentials()
         {
-            byte[] user = Rjk.HP(ghz.C());
-            byte[] password = Rjk.HP(ghz.B());
+            byte[] user = TextByteUtil.HP(ghz.C());
+            byte[] password = TextByteUtil.HP(ghz.B());
             byte[] request = new byte[3 + user.Length + password.Length];
             request[0] = 1;
             request[1] = (byte)user.Length;
@@ -3364,7 +3364,7 @@ namespace kwo170n
                 address = new byte[length + 2];
                 address[0] = 3;
                 address[1] = length;
-                RMO.y(Rjk.HP(ab), 0, address, 2, length);
+                RMO.y(TextByteUtil.HP(ab), 0, address, 2, length);
             }
             return address;
         }
@@ -3430,11 +3430,11 @@ namespace kwo170n
                     remaining = (byte)(ac + 2);
                     break;
                 case 4:
-                    prefix = FLZ.B<string, string>(Rjk.Hc(ac), ":", 'j', 122);
+                    prefix = FLZ.B<string, string>(TextByteUtil.Hc(ac), ":", 'j', 122);
                     remaining = 17;
                     break;
                 default:
-                    throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.HY(tunnelResponse), ".", '͈', 894));
+                    throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", TextByteUtil.HY(tunnelResponse), ".", '͈', 894));
             }
             if (base.n)
             {
@@ -3463,13 +3463,13 @@ namespace kwo170n
                 else if (aR.h<string>(this.k, '͚', '̿') == 0)
                 {
                     index = ab.Length - 2;
-                    this.k = Rjk.Sj(ab, 0, index);
+                    this.k = TextByteUtil.Sj(ab, 0, index);
                 }
                 else
                 {
                     for (index = 0; index < 15; index++)
                     {
-                        this.k = FLZ.B<string, string>(this.k, Rjk.Hc(ab[index]), 'Ʊ', 417);
+                        this.k = FLZ.B<string, string>(this.k, TextByteUtil.Hc(ab[index]), 'Ʊ', 417);
                         if (index < 14)
                         {
                             this.k = FLZ.B<string, string>(this.k, ":", 'ʠ', 688);
@@ -3480,7 +3480,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", Rjk.HY(tunnelResponse), ".", 'Ŧ', 336));
+                throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. ", TextByteUtil.HY(tunnelResponse), ".", 'Ŧ', 336));
             }
             if (aR.h<string>(W, '\u0091', 'ô') == 0)
             {
@@ -3663,7 +3663,7 @@ namespace kwo170n
                         }
                         else
                         {
-                            I = Rjk.BO(state.F.D(), state.p);
+                            I = TextByteUtil.BO(state.F.D(), state.p);
                         }
                         state.F.y();
                         Fh(false);
@@ -3908,11 +3908,11 @@ namespace kwo170n
 
         public void WU(bool ab, string ac)
         {
-            if (Rjk.Be(SE.V<string>(ac, 491, 475), "*"))
+            if (TextByteUtil.Be(SE.V<string>(ac, 491, 475), "*"))
             {
                 return;
             }
-            string[] suites = Rjk.SR(ac, ";", true);
+            string[] suites = TextByteUtil.SR(ac, ";", true);
             for (int index = 0; index < suites.Length; index++)
             {
                 bool valid;
@@ -4102,13 +4102,13 @@ namespace kwo170n
                 byte[] trustedThumbprint = trustedCert.v();
                 if (!ah[0] && trustedThumbprint.Length > 0)
                 {
-                    if (Rjk.Bx(trustedThumbprint, anyThumbprint))
+                    if (TextByteUtil.Bx(trustedThumbprint, anyThumbprint))
                     {
                         ah[0] = true;
                     }
                     else
                     {
-                        ah[0] = Rjk.BB(trustedThumbprint, serverCert.v());
+                        ah[0] = TextByteUtil.BB(trustedThumbprint, serverCert.v());
                     }
                 }
             }
@@ -4117,13 +4117,13 @@ namespace kwo170n
                 byte[] storedThumbprint = gik.v();
                 if (storedThumbprint.Length > 0)
                 {
-                    if (Rjk.Bx(storedThumbprint, anyThumbprint))
+                    if (TextByteUtil.Bx(storedThumbprint, anyThumbprint))
                     {
                         ah[0] = true;
                     }
                     else
                     {
-                        ah[0] = Rjk.BB(storedThumbprint, serverCert.v());
+                        ah[0] = TextByteUtil.BB(storedThumbprint, serverCert.v());
                     }
                 }
             }
@@ -4405,7 +4405,7 @@ namespace kwo170n
                 "Request rejected because SOCKS server cannot connect to identd on the client.",
                 "Request rejected because the client program and identd report different user-ids."
             };
-            anyThumbprint = Rjk.HP("*");
+            anyThumbprint = TextByteUtil.HP("*");
         }
 
     }

@@ -258,9 +258,9 @@ namespace kwo170n
 			{
 				if (propertyToken.a())
 					return (this.recordStream == null) ? "" :
-                        Rjk.Hi(this.recordStream.D());
+                        TextByteUtil.Hi(this.recordStream.D());
 
-                if (Rjk.Be(propertyToken.C(), "on"))
+                if (TextByteUtil.Be(propertyToken.C(), "on"))
                     this.recordStream = new RYa();
                 else
                     this.recordStream = null;
@@ -568,20 +568,20 @@ namespace kwo170n
 			{
 				case 0: /* expect */
 				{
-					Record(Rjk.HP("\r\nexpect -exact \""));
-					RecordEscaped(Rjk.S(data, start, length));
+					Record(TextByteUtil.HP("\r\nexpect -exact \""));
+					RecordEscaped(TextByteUtil.S(data, start, length));
 					RecordEscaped(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(err));
-					Record(Rjk.HP("\"\r\n"));
+					Record(TextByteUtil.HP("\"\r\n"));
 
 					break;
 				}
 
 				case 1: /* send */
 				{
-					Record(Rjk.HP("\r\nsend -nonewline \""));
-					RecordEscaped(Rjk.S(data, start, length));
+					Record(TextByteUtil.HP("\r\nsend -nonewline \""));
+					RecordEscaped(TextByteUtil.S(data, start, length));
 					RecordEscaped(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(err));
-					Record(Rjk.HP("\"\r\n"));
+					Record(TextByteUtil.HP("\"\r\n"));
 					
 					break;
 				}
@@ -601,7 +601,7 @@ namespace kwo170n
 				{
 					int value = data[i];
 
-                    Record(Rjk.HP(string.Concat(new object[]
+                    Record(TextByteUtil.HP(string.Concat(new object[]
 						{ 
 							"\\", 
 							(value >> 6) & 7, 
@@ -618,7 +618,7 @@ namespace kwo170n
 						c == '}' || 
 						c == '[' || 
 						c == ']')
-						Record(Rjk.HP("\\"));
+						Record(TextByteUtil.HP("\\"));
 						
 					oneByte[0] = data[i];
 

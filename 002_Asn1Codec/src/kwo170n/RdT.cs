@@ -95,7 +95,7 @@ namespace kwo170n
 		}
 
 		public void w(byte[] buffer) {
-			wb(Rjk.J(buffer));
+			wb(TextByteUtil.J(buffer));
 		}
 
 		public byte[] S() {
@@ -187,7 +187,7 @@ namespace kwo170n
         }
 
 		public void L(String title) {
-			state.k = Rjk.i(title);
+			state.k = TextByteUtil.i(title);
 		}
 		
 		public String m() {
@@ -282,17 +282,17 @@ namespace kwo170n
 			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(pProp, "@", 556, 614) > 0) 
 			{
 				int nsi = MelmeTro.OdataOps.DeleteTable.t<string, string>(pProp, "@", 819, 889);
-				if (FRC.F<string, string>(Rjk.Sk(pProp, nsi-1, nsi), "[", 463, 502)) {
+				if (FRC.F<string, string>(TextByteUtil.Sk(pProp, nsi-1, nsi), "[", 463, 502)) {
 					if (EZn.y<string, string>(pProp, "@", nsi+1, 264, 379) > nsi) 
 					{	
                         nsi = EZn.y<string, string>(pProp, "@", nsi+1, 974, 957);
 
-						ns = Rjk.BI(pProp, nsi+1);
-						pProp = Rjk.Sk(pProp, 0, nsi);
+						ns = TextByteUtil.BI(pProp, nsi+1);
+						pProp = TextByteUtil.Sk(pProp, 0, nsi);
 					}
 				} else {
-					ns = Rjk.BI(pProp, nsi+1);
-					pProp = Rjk.Sk(pProp, 0, nsi);
+					ns = TextByteUtil.BI(pProp, nsi+1);
+					pProp = TextByteUtil.Sk(pProp, 0, nsi);
 				}
 			} 
 			
@@ -342,8 +342,8 @@ namespace kwo170n
 			//
 			for (int i = 0; i < base.y.v(); i++) {
 				RLj header = (RLj)base.y.r(i);
-				if (header != null && Rjk.Be(header.T(), "content-type")) {
-					if (Rjk.Be(header.v(), "application/atom+xml")) {
+				if (header != null && TextByteUtil.Be(header.T(), "content-type")) {
+					if (TextByteUtil.Be(header.v(), "application/atom+xml")) {
 						wb(EI());
 					}
 				}
@@ -359,7 +359,7 @@ namespace kwo170n
 				{
 		    		// Get filename extension
 		    		//
-		    		String ext = RLO.T<string>(Rjk.BI(fileName, CharIndexOfProxy.o<string>(fileName, '.', 590, 635) + 1), 780, '̫');
+		    		String ext = RLO.T<string>(TextByteUtil.BI(fileName, CharIndexOfProxy.o<string>(fileName, '.', 590, 635) + 1), 780, '̫');
 		    		if (Fkj.Q<string, string>(ext, "htm", 953, 899)) {
 						bz("text/html");
 					} else if (Fkj.Q<string, string>(ext, "txt", 616, 594)) {
@@ -461,7 +461,7 @@ namespace kwo170n
 				if (Fwa.K<string, string>(composedPath, "/feed/", 'Č', 335) == false) {
 					throw new CodedException(e, "Invalid property name");
 				}
-				composedPath = Rjk.BI(composedPath, aR.h<string>("/feed/", 'Ʋ', 'Ǘ'));
+				composedPath = TextByteUtil.BI(composedPath, aR.h<string>("/feed/", 'Ʋ', 'Ǘ'));
 			} 
 			state.R.L(composedPath, value);
         }
@@ -499,7 +499,7 @@ namespace kwo170n
             Object item = gll.ica.m();
             for (int i=0; item != null; i++) {
                 
-                if (Rjk.Be(EntryElement, ((RaF)item).J())) {
+                if (TextByteUtil.Be(EntryElement, ((RaF)item).J())) {
                     // Each entry is saved, to speed up the process.
                     //
                     if (state.j == -1 || state.S.v() < state.j) {
@@ -566,7 +566,7 @@ namespace kwo170n
 				state.S = new Rdw(gll.ica);
 				Object item = gll.ica.m();
 				for (int i=0; item != null; i++) {
-					if (Rjk.Be(EntryElement, ((RaF)item).J())) {
+					if (TextByteUtil.Be(EntryElement, ((RaF)item).J())) {
 						// Each entry is saved, to speed up the process.
 						//
 						if (state.j == -1 || state.S.v() < state.j) {

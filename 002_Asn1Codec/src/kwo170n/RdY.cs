@@ -86,7 +86,7 @@ namespace kwo170n {
 				string text = array[i];
 				int num = MelmeTro.OdataOps.DeleteTable.t<string, string>(text, "@", 295, 365);
 				if (num > 0) {
-					if (Rjk.Sk(text, num - 1, num).Equals("[")) {
+					if (TextByteUtil.Sk(text, num - 1, num).Equals("[")) {
 						if (EZn.y<string, string>(text, "@", num + 1, 488, 411) > num) {
 							num = EZn.y<string, string>(text, "@", num + 1, 28, 111);
 							attribute = text.Substring(num + 1, text.Length - (num + 1));
@@ -415,9 +415,9 @@ namespace kwo170n {
 		}
 		private RaF FindChild(string name, RaF parent) {
 			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(name, "[", 260, 334) > -1) {
-				string text = Rjk.Sk(name, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(name, "[", 868, 814));
+				string text = TextByteUtil.Sk(name, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(name, "[", 868, 814));
 				int i = 1;
-				int position = aR.h<string>(Rjk.Sk(name, MelmeTro.OdataOps.DeleteTable.t<string, string>(name, "[", 583, 525) + 1, name.Length - 1), 'ò', '\u0094');
+				int position = aR.h<string>(TextByteUtil.Sk(name, MelmeTro.OdataOps.DeleteTable.t<string, string>(name, "[", 583, 525) + 1, name.Length - 1), 'ò', '\u0094');
 				bool flag = false;
 				for (int j = 0; j < parent.T(); j++) {
 					RaF child = parent.FG(j) as RaF;
@@ -454,8 +454,8 @@ namespace kwo170n {
 		private void WriteElements(RaF parent, RYa writer, string indent, bool entries) {
 			for (int i = 0; i < parent.T(); i++) {
 				RaF child = parent.FG(i) as RaF;
-				if (parent != this.root || entries || !Rjk.Be(EntryName, child.J())) {
-					if (parent != this.root || !entries || Rjk.Be(EntryName, child.J())) {
+				if (parent != this.root || entries || !TextByteUtil.Be(EntryName, child.J())) {
+					if (parent != this.root || !entries || TextByteUtil.Be(EntryName, child.J())) {
 						writer.g("\r\n" + indent + "<" + child.J());
 						for (int j = 0; j < child.p.v(); j++) {
 							Rak attribute = (Rak)child.p.i(j);
@@ -554,10 +554,10 @@ namespace kwo170n {
 		}
 		private int ParseType(string type) {
 			int result;
-			if (Rjk.Be(type, "")) {
+			if (TextByteUtil.Be(type, "")) {
 				result = 1;
 			}
-			else if (Rjk.Be(type, ""))
+			else if (TextByteUtil.Be(type, ""))
 			{
 				result = 2;
 			}

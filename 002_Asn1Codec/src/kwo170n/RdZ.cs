@@ -638,11 +638,11 @@ namespace kwo170n
 			// is uploaded unchanged. This keeps any content the field model does not carry.
 			if (IsSnapshotValid())
 			{
-				bc(Rjk.HW(savedCalendar));
+				bc(TextByteUtil.HW(savedCalendar));
 			}
 			else
 			{
-				bc(Rjk.HW(BuildCalendar()));
+				bc(TextByteUtil.HW(BuildCalendar()));
 			}
 			bs(url);
 			bq(5);
@@ -656,9 +656,9 @@ namespace kwo170n
 			Th(url);
 			// The setters that ReadEvent calls during parsing empty savedCalendar. The snapshot
 			// must therefore be saved after ParseCalendar, or it would be cleared right away.
-			calendarData = Rjk.Hu(EI());
+			calendarData = TextByteUtil.Hu(EI());
 			ParseCalendar(calendarData, ParseAllComponents);
-			SaveSnapshot(Rjk.Hu(EI()));
+			SaveSnapshot(TextByteUtil.Hu(EI()));
 		}
 
 		/// <summary>
@@ -704,7 +704,7 @@ namespace kwo170n
 				throw new CodedException(s, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
 			}
 			Q(url, "REPORT", BuildFreeBusyQuery());
-			calendarData = Rjk.Hu(EI());
+			calendarData = TextByteUtil.Hu(EI());
 			ParseFirstEvent(calendarData);
 			UpdateETag();
 			this.L(lJ(), Ks(), this.Oj(), calendarData);
@@ -1321,7 +1321,7 @@ namespace kwo170n
 			RYQ rYQ = new RYQ(state.T, new object());
 			rYQ.DK(true);
 			rYQ.Du(true);
-			rYQ.DD(Rjk.Hu(EI()));
+			rYQ.DD(TextByteUtil.Hu(EI()));
 			rYQ.XX("/");
 			if (rYQ.pw().IndexOf("multistatus") == -1)
 			{
@@ -1374,19 +1374,19 @@ namespace kwo170n
 			Q(0);
 			xml.XX(path);
 			string text = xml.pw();
-			if (Rjk.Be(text, "VEVENT"))
+			if (TextByteUtil.Be(text, "VEVENT"))
 			{
 				Q(0);
 			}
-			else if (Rjk.Be(text, "VTODO"))
+			else if (TextByteUtil.Be(text, "VTODO"))
 			{
 				Q(1);
 			}
-			else if (Rjk.Be(text, "VJOURNAL"))
+			else if (TextByteUtil.Be(text, "VJOURNAL"))
 			{
 				Q(2);
 			}
-			else if (Rjk.Be(text, "VFREEBUSY"))
+			else if (TextByteUtil.Be(text, "VFREEBUSY"))
 			{
 				Q(3);
 			}
@@ -1480,7 +1480,7 @@ namespace kwo170n
 			string xmlText = ConvertToXml(text);
 			if (gpg)
 			{
-				cc(0, 0L, Rjk.HW(xmlText));
+				cc(0, 0L, TextByteUtil.HW(xmlText));
 			}
 			RYQ rYQ = new RYQ(state.T, new object());
 			rYQ.Du(true);
@@ -1541,7 +1541,7 @@ namespace kwo170n
 				string componentPath = "/VCALENDAR/[" + i + "]";
 				rYQ.XX(componentPath);
 				string name = rYQ.pw();
-				if (Rjk.Be(name, "VEVENT") || Rjk.Be(name, "VTODO") || Rjk.Be(name, "VJOURNAL") || Rjk.Be(name, "VFREEBUSY"))
+				if (TextByteUtil.Be(name, "VEVENT") || TextByteUtil.Be(name, "VTODO") || TextByteUtil.Be(name, "VJOURNAL") || TextByteUtil.Be(name, "VFREEBUSY"))
 				{
 					// With DebugTrace on, each report carries that component's own XML text
 					// instead of the whole calendar.
@@ -1906,11 +1906,11 @@ namespace kwo170n
 			string result;
 			if (setting.y("FullRequest"))
 			{
-				result = Rjk.Hu(gkw) + Rjk.Hu(gkx.D());
+				result = TextByteUtil.Hu(gkw) + TextByteUtil.Hu(gkx.D());
 			}
 			else if (setting.y("FullResponse"))
 			{
-				result = Ks() + "\r\n" + Eb() + "\r\n" + Rjk.Hu(EI());
+				result = Ks() + "\r\n" + Eb() + "\r\n" + TextByteUtil.Hu(EI());
 			}
 			else if (setting.y("Version"))
 			{

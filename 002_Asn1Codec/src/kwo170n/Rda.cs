@@ -183,8 +183,8 @@ namespace kwo170n
 		public int B(string path)
 		{
 			RaF node = this.gmk;
-			string attribute = Rjk.BI(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 30, 84) + 1);
-			path = Rjk.Sk(path, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 571, 625));
+			string attribute = TextByteUtil.BI(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 30, 84) + 1);
+			path = TextByteUtil.Sk(path, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 571, 625));
 			node = node.FJ(path);
 			if (node == null || this.f(node.p, attribute) == null)
 			{
@@ -195,7 +195,7 @@ namespace kwo170n
 
 		public string y(string path)
 		{
-			string[] parts = (string[])Rjk.Bv(path, "/");
+			string[] parts = (string[])TextByteUtil.Bv(path, "/");
 			RaF node = this.gmk;
 			string attribute = "";
 			int index = 0;
@@ -204,8 +204,8 @@ namespace kwo170n
 				string part = parts[index];
 				if (MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 749, 679) > 0)
 				{
-					attribute = Rjk.BI(part, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 884, 830) + 1);
-					part = Rjk.Sk(part, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 264, 322));
+					attribute = TextByteUtil.BI(part, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 884, 830) + 1);
+					part = TextByteUtil.Sk(part, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 264, 322));
 				}
 				node = node.FJ(part);
 				if (node == null)
@@ -550,8 +550,8 @@ namespace kwo170n
 		private void SetType(string path, int type, bool remove)
 		{
 			RaF node = this.gmk;
-			string attribute = Rjk.BI(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 598, 540) + 1);
-			path = Rjk.Sk(path, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 965, 911));
+			string attribute = TextByteUtil.BI(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 598, 540) + 1);
+			path = TextByteUtil.Sk(path, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 965, 911));
 			if (remove)
 			{
 				this.gmk.FR(path);
@@ -582,7 +582,7 @@ namespace kwo170n
 			}
 			else
 			{
-				string[] parts = (string[])Rjk.Bv(path, "/");
+				string[] parts = (string[])TextByteUtil.Bv(path, "/");
 				RaF node = this.gmk;
 				string attribute = "";
 				int index = 0;
@@ -591,8 +591,8 @@ namespace kwo170n
 					string part = parts[index];
 					if (MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 39, 109) > 0)
 					{
-						attribute = Rjk.BI(part, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 576, 522) + 1);
-						part = Rjk.Sk(part, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 646, 716));
+						attribute = TextByteUtil.BI(part, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 576, 522) + 1);
+						part = TextByteUtil.Sk(part, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 646, 716));
 					}
 					if (node.FJ(part) != null)
 					{
@@ -631,7 +631,7 @@ namespace kwo170n
 		
 		private void RemovePath(string path)
 		{
-			string[] parts = (string[])Rjk.Bv(path, "/");
+			string[] parts = (string[])TextByteUtil.Bv(path, "/");
 			RaF node = this.gmk;
 			string attribute = "";
 			int index = 0;
@@ -640,8 +640,8 @@ namespace kwo170n
 				string part = parts[index];
 				if (MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 822, 892) > 0)
 				{
-					attribute = Rjk.BI(part, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 547, 617) + 1);
-					part = Rjk.Sk(part, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 853, 799));
+					attribute = TextByteUtil.BI(part, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 547, 617) + 1);
+					part = TextByteUtil.Sk(part, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(part, "@", 853, 799));
 				}
 				if (node.FJ(part) == null)
 				{
@@ -887,15 +887,15 @@ namespace kwo170n
 
 		private int TypeFromString(string type)
 		{
-			if (Rjk.Be(type, "html"))
+			if (TextByteUtil.Be(type, "html"))
 			{
 				return 1;
 			}
-			if (Rjk.Be(type, "xhtml"))
+			if (TextByteUtil.Be(type, "xhtml"))
 			{
 				return 2;
 			}
-			if (Rjk.Be(type, "application/xml"))
+			if (TextByteUtil.Be(type, "application/xml"))
 			{
 				return 3;
 			}

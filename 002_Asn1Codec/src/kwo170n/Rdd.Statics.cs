@@ -79,7 +79,7 @@ namespace kwo170n
 		public static bool useFIPS    = false;
 
 		public static string CrLf      = "\r\n";
-		public static byte[] CrLfBytes = Rjk.HP(CrLf);
+		public static byte[] CrLfBytes = TextByteUtil.HP(CrLf);
 
 		public static string Esc      = "\\";
 

@@ -100,7 +100,7 @@ namespace kwo170n
 
 		protected internal virtual int GetDefCharset()
 		{
-			return (Rjk.u().CodePage == 932) ? 1 : 0;
+			return (TextByteUtil.u().CodePage == 932) ? 1 : 0;
 		}
 
         public virtual void SetGui(bool _gui)
@@ -289,8 +289,8 @@ namespace kwo170n
 
 			// compare 'em
 
-			return Compare(Rjk.Sk(param1.ToLower(), 0, len1),
-				Rjk.Sk(param2.ToLower(), 0, len2));
+			return Compare(TextByteUtil.Sk(param1.ToLower(), 0, len1),
+				TextByteUtil.Sk(param2.ToLower(), 0, len2));
 		}
 
 		public virtual int Compare(string a, string b, int n)
@@ -304,7 +304,7 @@ namespace kwo170n
 			if (s2Length > n)
 				s2Length = n;
 
-			return Compare(Rjk.Sk(a, 0, s1Length), Rjk.Sk(b, 0, s2Length));
+			return Compare(TextByteUtil.Sk(a, 0, s1Length), TextByteUtil.Sk(b, 0, s2Length));
 		}
 
         public int PatternToInt(string pattern)
@@ -336,7 +336,7 @@ namespace kwo170n
                     if ('-' == pattern[0])
                         i--;
 
-                    result = Int32.Parse(Rjk.Sk(pattern, i, j));
+                    result = Int32.Parse(TextByteUtil.Sk(pattern, i, j));
                 }
                 catch (Exception)
                 {

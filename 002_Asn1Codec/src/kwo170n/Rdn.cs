@@ -108,7 +108,7 @@ namespace kwo170n
 		{
 			// V must be set before n, because n is the encoded form of V.
 			V = y();
-			n = Rjk.HP(V);
+			n = TextByteUtil.HP(V);
 			geh = P();
 			try
 			{

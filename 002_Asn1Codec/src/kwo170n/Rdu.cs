@@ -164,7 +164,7 @@ namespace kwo170n
 
         public void Q(string value)
         {
-            otherHeaders = Rjk.i(value);
+            otherHeaders = TextByteUtil.i(value);
         }
 
         protected internal void T(string value)
@@ -214,7 +214,7 @@ namespace kwo170n
 
         public void N(string value)
         {
-            state.F = Rjk.H(value);
+            state.F = TextByteUtil.H(value);
         }
 
         public string N()
@@ -224,7 +224,7 @@ namespace kwo170n
 
         public void P(string value)
         {
-            gle = Rjk.H(value);
+            gle = TextByteUtil.H(value);
         }
 
         public string u()
@@ -236,7 +236,7 @@ namespace kwo170n
         {
             lock (((Rdd)this).A)
             {
-                goe = Rjk.H(value);
+                goe = TextByteUtil.H(value);
             }
         }
 
@@ -317,7 +317,7 @@ namespace kwo170n
         {
             if (lockTimeout.ToLower().StartsWith("second-"))
             {
-                return System.Convert.ToInt32(Rjk.BI(lockTimeout, "second-".Length));
+                return System.Convert.ToInt32(TextByteUtil.BI(lockTimeout, "second-".Length));
             }
             if (lockTimeout.ToLower().Equals("infinite"))
             {
@@ -522,7 +522,7 @@ namespace kwo170n
         {
             for (int i = 0; i < state.U.v(); i++)
             {
-                if (Rjk.Be(name, TT(i).w()))
+                if (TextByteUtil.Be(name, TT(i).w()))
                 {
                     return i;
                 }
@@ -534,7 +534,7 @@ namespace kwo170n
         {
             for (int i = start; i < state.U.v(); i++)
             {
-                if (Rjk.Be("", TT(i).w()))
+                if (TextByteUtil.Be("", TT(i).w()))
                 {
                     return i;
                 }
@@ -546,7 +546,7 @@ namespace kwo170n
         {
             for (int i = 0; i < state.U.v(); i++)
             {
-                if (Rjk.Be("", TT(i).w()))
+                if (TextByteUtil.Be("", TT(i).w()))
                 {
                     return i;
                 }
@@ -1157,7 +1157,7 @@ namespace kwo170n
                 {
                     try
                     {
-                        string text = Rjk.Hu(data);
+                        string text = TextByteUtil.Hu(data);
                         state.i.hU(text);
                     }
                     catch (CodedException error)

@@ -524,7 +524,7 @@ namespace kwo170n
                 string[] names = new string[files.Length];
                 for (int i = 0; i < names.Length; i++)
                 {
-                    names[i] = Rjk.H(files[i]);
+                    names[i] = TextByteUtil.H(files[i]);
                     int slash = names[i].LastIndexOf('/');
                     names[i] = names[i].Substring(slash + 1);
                     int backslash = names[i].LastIndexOf('\\');
@@ -569,7 +569,7 @@ namespace kwo170n
                 int index = 0;
                 while (index < files.Length)
                 {
-                    string name = Rjk.H(files[index]);
+                    string name = TextByteUtil.H(files[index]);
                     int slash = name.LastIndexOf('/');
                     name = name.Substring(slash + 1);
                     int backslash = name.LastIndexOf('\\');

@@ -175,7 +175,7 @@ namespace kwo170n
         
         public void f(string pVal)
         {
-            m_state.F = Rjk.HP(pVal);
+            m_state.F = TextByteUtil.HP(pVal);
             this.parseRSS();
         }
         
@@ -189,7 +189,7 @@ namespace kwo170n
                 }
                 catch (CodedException e)
                 {
-                    m_state.F = Rjk.HP(e.B());
+                    m_state.F = TextByteUtil.HP(e.B());
                 }
             }
             string ret = gfz.K(m_state.F);
@@ -389,8 +389,8 @@ namespace kwo170n
             }
             else
             {
-                ret[0] = Rjk.Sk(sPath, 0, nPos);
-                sPath = Rjk.BI(sPath, (nPos + 1));
+                ret[0] = TextByteUtil.Sk(sPath, 0, nPos);
+                sPath = TextByteUtil.BI(sPath, (nPos + 1));
             }
             nPos = DeleteTable.t<string, string>(sPath, "@", 154, 208);
             if ((nPos < 0))
@@ -400,8 +400,8 @@ namespace kwo170n
             }
             else
             {
-                ret[1] = Rjk.Sk(sPath, 0, nPos);
-                ret[2] = Rjk.BI(sPath, (nPos + 1));
+                ret[1] = TextByteUtil.Sk(sPath, 0, nPos);
+                ret[2] = TextByteUtil.BI(sPath, (nPos + 1));
             }
             return ret;
         }
@@ -463,20 +463,20 @@ namespace kwo170n
         public void B(string sRSS)
         {
             this.dF(sRSS);
-            m_state.F = Rjk.J(EI());
+            m_state.F = TextByteUtil.J(EI());
         }
         
         public void H(string sValue)
         {
             bc(gfz.S(v()));
             base.jA(sValue);
-            m_state.F = Rjk.J(EI());
+            m_state.F = TextByteUtil.J(EI());
         }
         
         public void w(string sAtom)
         {
             this.B(sAtom);
-            if ((gli && Rjk.Be(KR(), "application/atom+xml")))
+            if ((gli && TextByteUtil.Be(KR(), "application/atom+xml")))
             {
                 throw new CodedException(230, "Cannot parse Atom data.");
             }
@@ -648,7 +648,7 @@ namespace kwo170n
         
         private Rwk getNode(string sName)
         {
-            if (Rjk.Be(sName, "channel"))
+            if (TextByteUtil.Be(sName, "channel"))
             {
                 return m_state.x;
             }
@@ -668,7 +668,7 @@ namespace kwo170n
             }
             if ((nIndex > -1))
             {
-                nIndex = (aR.h<string>(Rjk.Sk(sName, 5, nIndex), '̀', '̦') 
+                nIndex = (aR.h<string>(TextByteUtil.Sk(sName, 5, nIndex), '̀', '̦') 
                             - 1);
             }
             else
@@ -739,7 +739,7 @@ namespace kwo170n
             }
             m_state.x.P(sb);
             sb.Fz("");
-            m_state.F = Rjk.HP(sb.B());
+            m_state.F = TextByteUtil.HP(sb.B());
             m_state.s = false;
         }
         
@@ -755,11 +755,11 @@ namespace kwo170n
                         && (nEncoding > 0) 
                         && (nEncoding < EZn.y<string, string>(sRSS, ">", nProlog, 596, 551))))
             {
-                string sEncoding = Rjk.Sk(sRSS, nEncoding, EZn.y<string, string>(sRSS, "\"", nEncoding, 201, 186));
+                string sEncoding = TextByteUtil.Sk(sRSS, nEncoding, EZn.y<string, string>(sRSS, "\"", nEncoding, 201, 186));
                 gfz.P(sEncoding);
                 sRSS = gfz.K(m_state.F);
             }
-            byte[] data = Rjk.J(m_state.F);
+            byte[] data = TextByteUtil.J(m_state.F);
             bp();
             m_state.F = data;
             if (((sRSS != null) 
@@ -767,7 +767,7 @@ namespace kwo170n
             {
                 if (Fwa.K<string, string>(sRSS, CRSS_LEADING_MARK, 'ƙ', 474))
                 {
-                    sRSS = Rjk.BI(sRSS, aR.h<string>(CRSS_LEADING_MARK, 'M', '('));
+                    sRSS = TextByteUtil.BI(sRSS, aR.h<string>(CRSS_LEADING_MARK, 'M', '('));
                 }
                 m_xmlRSS.DD(sRSS);
                 m_nRssVersion = 3;
@@ -795,20 +795,20 @@ namespace kwo170n
             while ((oNode != null))
             {
                 string sName = oNode.J() as string;
-                if (Rjk.Be(sName, "channel"))
+                if (TextByteUtil.Be(sName, "channel"))
                 {
                     m_state.x.D(m_xmlRSS, oNode, false);
                     this.parseNode(m_state.x, oNode);
                 }
-                else if (Rjk.Be(sName, "image"))
+                else if (TextByteUtil.Be(sName, "image"))
                 {
                     this.parseNode(m_state.x, oNode);
                 }
-                else if (Rjk.Be(sName, "textInput"))
+                else if (TextByteUtil.Be(sName, "textInput"))
                 {
                     this.parseNode(m_state.x, oNode);
                 }
-                else if (Rjk.Be(sName, "item"))
+                else if (TextByteUtil.Be(sName, "item"))
                 {
                     RwE oItem = new RwE(m_xmlRSS, oNode, false);
                     if (((m_state.k == -1) 

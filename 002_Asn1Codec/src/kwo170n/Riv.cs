@@ -489,7 +489,7 @@ namespace kwo170n
             if (encoded == null || encoded.Length == 0) {
                 throw new Exception();
             }
-            byte[] pem = Rjk.r(Rjk.J(encoded), "CERTIFICATE");
+            byte[] pem = TextByteUtil.r(TextByteUtil.J(encoded), "CERTIFICATE");
             return Asn1Codec.PemEncodingHelper.DecodeAsciiText(pem);
         }
 
@@ -924,11 +924,11 @@ namespace kwo170n
         /// string is empty or yields no entries.
         /// </summary>
         private byte[] BuildAlpnExtension() {
-            if (Rjk.ca(m_State.q)) {
+            if (TextByteUtil.ca(m_State.q)) {
                 return null;
             }
             RvT extension = new RvT();
-            string[] protocols = Rjk.Bv(m_State.q, ",");
+            string[] protocols = TextByteUtil.Bv(m_State.q, ",");
             if (protocols.Length == 0) {
                 return null;
             }

@@ -208,7 +208,7 @@ namespace kwo170n
 					}
 					else
 					{
-						this.jo(Rjk.BO(this.EI(), this.bl()));
+						this.jo(TextByteUtil.BO(this.EI(), this.bl()));
 					}
 				}
 			}
@@ -236,7 +236,7 @@ namespace kwo170n
 			this.hpb = true;
 			this.K.Fx();
 			this.K.O(this.stringProcessingOptions <= 1 ? 0 : 1);
-			this.K.DD(Rjk.Hi(this.EI()));
+			this.K.DD(TextByteUtil.Hi(this.EI()));
 			// A non-empty o is applied after parsing. When Xy accepts it, the parse ends with CodedException
 			// code 0 carrying the parser's UE text.
 			bool flag = aR.h<string>(this.o, '̤', '́') <= 0;
@@ -259,7 +259,7 @@ namespace kwo170n
 			this.hpb = false;
 			this.jsonParser.i();
 			this.jsonParser.L(this.stringProcessingOptions);
-			this.jsonParser.yt(Rjk.Hi(this.EI()));
+			this.jsonParser.yt(TextByteUtil.Hi(this.EI()));
 			bool flag = aR.h<string>(this.o, 'Ɉ', 'ȭ') <= 0;
 			if (!flag)
 			{

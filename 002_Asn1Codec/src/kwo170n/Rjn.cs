@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// Encodes and decodes MIME header text and converts text using the configured charsets.
 /// </summary>
-internal sealed class Rjn : Rjk {
+internal sealed class Rjn : TextByteUtil {
   private static Rdj defaultCharsets;
 
   private int mode;
@@ -29,7 +29,7 @@ internal sealed class Rjn : Rjk {
 
     // Windows code page 932 is Japanese Shift-JIS, so detection turns on the Japanese mode
     // (ISO-2022-JP output) only when the reported encoding uses that code page.
-    if (dbops.OracleDataAccess.R<System.Text.Encoding>(Rjk.u(), 'ό', 921) == 932) {
+    if (dbops.OracleDataAccess.R<System.Text.Encoding>(TextByteUtil.u(), 'ό', 921) == 932) {
       v(1);
     } else {
       v(0);
@@ -103,8 +103,8 @@ internal sealed class Rjn : Rjk {
 
     slash = MelmeTro.OdataOps.DeleteTable.t<string, string>(value, "/", 40, 98);
     // With no slash the same value becomes both the read and the write charset.
-    decodeCharset = (slash == -1) ? value : Rjk.Sk(value, 0, slash);
-    hmw = (slash == -1) ? value : Rjk.BI(value, slash + 1);
+    decodeCharset = (slash == -1) ? value : TextByteUtil.Sk(value, 0, slash);
+    hmw = (slash == -1) ? value : TextByteUtil.BI(value, slash + 1);
   }
 
   internal string E() {
@@ -248,7 +248,7 @@ internal sealed class Rjn : Rjk {
             chunkSize -= 2;
           }
 
-          encoder.u(Rjk.BK(Rjk.Sk(text, start, chunkSize), charset));
+          encoder.u(TextByteUtil.BK(TextByteUtil.Sk(text, start, chunkSize), charset));
 
           encoder.J();
 
@@ -391,7 +391,7 @@ internal sealed class Rjn : Rjk {
         break;
       }
 
-      string plain = Rjk.Sk(c, s, i - 2);
+      string plain = TextByteUtil.Sk(c, s, i - 2);
       // After the first word, the plain text between words is trimmed, so whitespace separating
       // adjacent encoded words is dropped as RFC 2047 requires.
       d = FLZ.B<string, string>(d, aR.h<string>(d, 'ɷ', 'Ȓ') > 0 ? SE.V<string>(plain, 447, 399) : plain, 'm', 125);
@@ -402,7 +402,7 @@ internal sealed class Rjn : Rjk {
         break;
       }
 
-      string charset = Rjk.Sk(c, i, j);
+      string charset = TextByteUtil.Sk(c, i, j);
       j = j + 1;
 
       k = EZn.y<string, string>(c, "?", j, 842, 825);
@@ -411,7 +411,7 @@ internal sealed class Rjn : Rjk {
         break;
       }
 
-      string encoding = Rjk.Sk(c, j, k);
+      string encoding = TextByteUtil.Sk(c, j, k);
       k = k + 1;
 
       s = EZn.y<string, string>(c, "?=", k, 271, 380);
@@ -421,10 +421,10 @@ internal sealed class Rjn : Rjk {
         break;
       }
 
-      string encoded = Rjk.Sk(c, k, s);
+      string encoded = TextByteUtil.Sk(c, k, s);
       try { // to decode the text
         // Are we using base64 or quoted-printable?
-        int d0 = Rjk.Be(encoding, "b") ? 1 : 2;
+        int d0 = TextByteUtil.Be(encoding, "b") ? 1 : 2;
         if (d0 == 2) {
           encoded = nLF.n<string>(encoded, '_', ' ', 'ĝ', 'Ň');
         }
@@ -434,7 +434,7 @@ internal sealed class Rjn : Rjk {
         decoder.vp(d0);
         decoder.vu(1);
 
-        d = FLZ.B<string, string>(d, Rjk.BO(decoder.u(), charset), 'è', 248);
+        d = FLZ.B<string, string>(d, TextByteUtil.BO(decoder.u(), charset), 'è', 248);
       } catch (Exception) {
       }
 
@@ -446,7 +446,7 @@ internal sealed class Rjn : Rjk {
     }
 
     // The remainder is just unencoded text after the last encoded word:
-    d = FLZ.B<string, string>(d, Rjk.BI(c, s), 'Χ', 951);
+    d = FLZ.B<string, string>(d, TextByteUtil.BI(c, s), 'Χ', 951);
     string n = "";
 
     s = 0;
@@ -459,7 +459,7 @@ internal sealed class Rjn : Rjk {
       if (i == -1)
         break;
 
-      n = n + Rjk.Sk(d, s, i);
+      n = n + TextByteUtil.Sk(d, s, i);
       s = EZn.y<string, string>(d, "\u001B(B", i, 398, 509);
       if (s == -1) {
         s = EZn.y<string, string>(d, "\u001B(J", i, 850, 801);
@@ -472,30 +472,30 @@ internal sealed class Rjn : Rjk {
 
       s = s + 3;
       try {
-        n = n + Rjk.BO(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(Rjk.Sk(d, i, s)), "ISO-2022-JP");
+        n = n + TextByteUtil.BO(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(TextByteUtil.Sk(d, i, s)), "ISO-2022-JP");
       } catch (Exception) {
       }
     }
 
     if (s >= 0 && s < d.Length) {
-      n = n + Rjk.BI(d, s);
+      n = n + TextByteUtil.BI(d, s);
     }
 
     return n.Trim();
   }
 
   internal string B(byte[] c, int offset, int count) {
-    IComparable s = ((decodeCharset != null) && aR.h<string>(decodeCharset, 'Ξ', 'ϻ') > 0) ? Rjk.S(c, offset, count, decodeCharset) : Rjk.Sc(c, offset, count);
+    IComparable s = ((decodeCharset != null) && aR.h<string>(decodeCharset, 'Ξ', 'ϻ') > 0) ? TextByteUtil.S(c, offset, count, decodeCharset) : TextByteUtil.Sc(c, offset, count);
     return (string)s;
   }
 
   internal string K(byte[] c) {
-    string b = (decodeCharset != null && aR.h<string>(decodeCharset, '͞', '̻') > 0) ? Rjk.BO(c, decodeCharset) : Rjk.Hi(c);
+    string b = (decodeCharset != null && aR.h<string>(decodeCharset, '͞', '̻') > 0) ? TextByteUtil.BO(c, decodeCharset) : TextByteUtil.Hi(c);
     return b;
   }
 
   internal byte[] S(string c) {
-    return ((hmw != null) && aR.h<string>(hmw, '\0', 'e') > 0) ? Rjk.BK(c, hmw) : Rjk.HP(c);
+    return ((hmw != null) && aR.h<string>(hmw, '\0', 'e') > 0) ? TextByteUtil.BK(c, hmw) : TextByteUtil.HP(c);
   }
 
   internal void O(string c) {
@@ -515,18 +515,18 @@ internal sealed class Rjn : Rjk {
       int j = i + 1;
       i = EZn.y<string, string>(c, ";", j, 673, 722);
 
-      decodeCharset = (i == -1) ? Rjk.BI(c, j) : Rjk.Sk(c, j, i);
+      decodeCharset = (i == -1) ? TextByteUtil.BI(c, j) : TextByteUtil.Sk(c, j, i);
       decodeCharset = SE.V<string>(decodeCharset, 605, 621);
       if (Fwa.K<string, string>(decodeCharset, "\"", '˼', 703) || Fwa.K<string, string>(decodeCharset, "'", 'Ȭ', 623)) {
         // Remove quotes.
-        decodeCharset = Rjk.BI(decodeCharset, 1);
+        decodeCharset = TextByteUtil.BI(decodeCharset, 1);
       }
       if (FRC.F<string, string>(decodeCharset, "\"", 869, 863) || FRC.F<string, string>(decodeCharset, "'", 607, 613)) {
         // Remove quotes.
-        decodeCharset = Rjk.Sk(decodeCharset, 0, decodeCharset.Length - 1);
+        decodeCharset = TextByteUtil.Sk(decodeCharset, 0, decodeCharset.Length - 1);
       }
 
-      decodeCharset = Rjk.Hq(decodeCharset);
+      decodeCharset = TextByteUtil.Hq(decodeCharset);
     }
   }
 

@@ -442,9 +442,9 @@ private void RefreshStatus()
     // the first digit. Example: "+OK 3 4500" gives count 3 and size 4500.
     int separator = b.IndexOf(' ', 5);
 
-    state.u = Convert.ToInt32(Rjk.Sk(b, 4, separator));
+    state.u = Convert.ToInt32(TextByteUtil.Sk(b, 4, separator));
 
-    mailboxSize = long.Parse(Rjk.BI(b, separator + 1));
+    mailboxSize = long.Parse(TextByteUtil.BI(b, separator + 1));
 }
 
 internal void O()
@@ -524,10 +524,10 @@ private void RunAction(int action)
                 {
                     SendCommand("AUTH CRAM-MD5");
                     // The base64 challenge follows the "+ " prefix of the reply.
-                    string challenge = Rjk.BI(b, b.IndexOf(' ') + 1);
+                    string challenge = TextByteUtil.BI(b, b.IndexOf(' ') + 1);
 
-                    object response = D(Rjk.HP(challenge), user, state.t);
-                    SendCommand(Rjk.Hi(response as byte[]));
+                    object response = D(TextByteUtil.HP(challenge), user, state.t);
+                    SendCommand(TextByteUtil.Hi(response as byte[]));
                     break;
                 }
 
@@ -537,7 +537,7 @@ private void RunAction(int action)
                     SendCommand(B("NTLM", user, state.t, mV(), ""));
                     // The second NTLM message answers the server challenge taken from the previous
                     // reply.
-                    SendCommand(B("NTLM", user, state.t, mV(), Rjk.BI(b, b.IndexOf(' ') + 1)));
+                    SendCommand(B("NTLM", user, state.t, mV(), TextByteUtil.BI(b, b.IndexOf(' ') + 1)));
                     break;
                 }
 
@@ -561,7 +561,7 @@ private void RunAction(int action)
                     digestAuthenticator.a(1);
                     digestAuthenticator.P("pop/" + av());
                     SendCommand("AUTH DIGEST-MD5");
-                    digestAuthenticator.a(Rjk.BI(b, b.IndexOf(' ') + 1));
+                    digestAuthenticator.a(TextByteUtil.BI(b, b.IndexOf(' ') + 1));
                     string credentials = digestAuthenticator.cj(user, state.t, authorizationIdentity);
 
                     // Line breaks are removed because the response must go on a single command
@@ -575,14 +575,14 @@ private void RunAction(int action)
                     object serverName = bO();
                     // When no service name is set, the name defaults to "POP3/" followed by the
                     // server name.
-                    if (!(serverName is string) || (Rjk.i((string)serverName) == 0))
+                    if (!(serverName is string) || (TextByteUtil.i((string)serverName) == 0))
                     {
                         serverName = "POP3/" + mV();
                     }
 
                     SendCommand("AUTH GSSAPI");
                     SendCommand(B("Kerberos", user, state.t, (string)serverName, ""));
-                    SendCommand(this.a(Rjk.BI(b, b.IndexOf(' ') + 1), user));
+                    SendCommand(this.a(TextByteUtil.BI(b, b.IndexOf(' ') + 1), user));
                     break;
                 }
                 }
@@ -673,7 +673,7 @@ private void RunAction(int action)
                 // Part 4: If includeheaders are on.
                 if (includeHeaders)
                 {
-                    if (Rjk.i(giw) != 0)
+                    if (TextByteUtil.i(giw) != 0)
                     {
                         try
                         {
@@ -746,7 +746,7 @@ private void RunAction(int action)
             // Custom command.
             case hnp:
             {
-                if (Rjk.i(customCommand) > 0)
+                if (TextByteUtil.i(customCommand) > 0)
                 {
                     SendCommand(customCommand);
                 }
@@ -878,7 +878,7 @@ private void ReadGreeting()
     // Check if strings were found.
     if (start > -1)
     {
-        apopTimestamp = Rjk.BI(b, start);
+        apopTimestamp = TextByteUtil.BI(b, start);
     }
 }
 
@@ -892,7 +892,7 @@ private string ApopDigest()
     }
 
     // Generate response.
-    object response = Rjk.J(8, Rjk.J(6, apopTimestamp + state.t));
+    object response = TextByteUtil.J(8, TextByteUtil.J(6, apopTimestamp + state.t));
 
     return (string)response;
 }
@@ -1050,7 +1050,7 @@ public string aP()
                 RunAction(hns);
                 // Reply "+OK n uid": the uid follows the space after the message number, which is
                 // searched from index 4.
-                state.Y = Rjk.BI(b, b.IndexOf(' ', 4) + 1);
+                state.Y = TextByteUtil.BI(b, b.IndexOf(' ', 4) + 1);
             }
             catch (Exception e)
             {
@@ -1133,7 +1133,7 @@ public int aJ()
                 RunAction(hnr);
                 // Reply "+OK n size": the size follows the second space. A failure is reported,
                 // and vl stays 0 so the next call asks again.
-                vl = Convert.ToInt32(Rjk.BI(b, b.IndexOf(' ', 4) + 1));
+                vl = Convert.ToInt32(TextByteUtil.BI(b, b.IndexOf(' ', 4) + 1));
             }
             catch (Exception er)
             {
@@ -1229,7 +1229,7 @@ public string ad()
     string result = "";
     for (int i = 0; i < state.P.v(); i++)
     {
-        if (Rjk.i(((RLj)state.P.i(i)).T()) > 0)
+        if (TextByteUtil.i(((RLj)state.P.i(i)).T()) > 0)
         {
             result += ((RLj)state.P.i(i)).T() + ":";
         }
@@ -1343,7 +1343,7 @@ private void EndHeaders()
 {
     if (!includeHeaders)
     {
-        if (Rjk.i(giw) != 0)
+        if (TextByteUtil.i(giw) != 0)
         {
             try
             {
@@ -1445,29 +1445,29 @@ public override void Yk(byte[] theContent, bool endOfLine)
                     m(headerName, headerValue, rawValue);
 
                     // Add to recipent's list.
-                    if (Rjk.i(headerName) > 0)
+                    if (TextByteUtil.i(headerName) > 0)
                     {
-                        if (Rjk.Be(headerName, ToHeader))
+                        if (TextByteUtil.Be(headerName, ToHeader))
                         {
                             RYY.i(state.k, headerValue, 0);
                         }
-                        else if (Rjk.Be(headerName, CcHeader))
+                        else if (TextByteUtil.Be(headerName, CcHeader))
                         {
                             RYY.i(state.k, headerValue, 1);
                         }
                     }
-                    else if (Rjk.i(headerValue) > 0 && state.r > -1)
+                    else if (TextByteUtil.i(headerValue) > 0 && state.r > -1)
                     {
                         try
                         {
                             // Continuation of the previous header.
                             RLj msgElement = (RLj)state.P.i(state.r);
 
-                            if (Rjk.Be(ToHeader, msgElement.T()))
+                            if (TextByteUtil.Be(ToHeader, msgElement.T()))
                             {
                                 RYY.i(state.k, msgElement.v(), 0);
                             }
-                            else if (Rjk.Be(CcHeader, msgElement.T()))
+                            else if (TextByteUtil.Be(CcHeader, msgElement.T()))
                             {
                                 RYY.i(state.k, msgElement.v(), 1);
                             }
@@ -1480,13 +1480,13 @@ public override void Yk(byte[] theContent, bool endOfLine)
                     }
 
                     // Set header name
-                    if (Rjk.i(headerName) > 0)
+                    if (TextByteUtil.i(headerName) > 0)
                     {
                         state.E = headerName;
                     }
 
                     // Identify mime headers and parse accordingly.
-                    if (Rjk.Be(state.E, "Content-Type"))
+                    if (TextByteUtil.Be(state.E, "Content-Type"))
                     {
                         // Set mime specs for processing message body.
                         gfz.O(headerValue);
@@ -1563,9 +1563,9 @@ public override void Yk(byte[] theContent, bool endOfLine)
             }
 
             // Decode the content if needed.
-            if (Rjk.i(gfz.E()) > 0)
+            if (TextByteUtil.i(gfz.E()) > 0)
             {
-                theContent = Rjk.HP(gfz.K(theContent));
+                theContent = TextByteUtil.HP(gfz.K(theContent));
             }
 
             J(1, bytesTransferred, theContent, endOfLine);
@@ -1583,8 +1583,8 @@ public override void Yk(byte[] theContent, bool endOfLine)
             // "." line; this returns the state to idle and releases WaitForReceive.
             try
             {
-                int messageId = int.Parse(Rjk.Sk(message, 0, separator));
-                int messageSize = int.Parse(Rjk.BI(message, separator + 1));
+                int messageId = int.Parse(TextByteUtil.Sk(message, 0, separator));
+                int messageSize = int.Parse(TextByteUtil.BI(message, separator + 1));
                 E(messageId, messageSize);
             }
             catch (Exception)
@@ -1606,8 +1606,8 @@ public override void Yk(byte[] theContent, bool endOfLine)
             // ends the UIDL listing.
             try
             {
-                int messageId = int.Parse(Rjk.Sk(message, 0, separator));
-                string uid = Rjk.BI(message, separator + 1);
+                int messageId = int.Parse(TextByteUtil.Sk(message, 0, separator));
+                string uid = TextByteUtil.BI(message, separator + 1);
                 g(messageId, uid);
             }
             catch (Exception)
@@ -1693,7 +1693,7 @@ public void m(string name, string value, string rawValue)
 {
     // An empty name means a continuation line; once a header is dropped because of vf, its
     // continuations are dropped along with it.
-    if (Rjk.i(name) == 0 && !(vf != -1 && state.r == -1)) // continuation of the previous header.
+    if (TextByteUtil.i(name) == 0 && !(vf != -1 && state.r == -1)) // continuation of the previous header.
     {
         RLj msgElement = (RLj)state.P.g();
 

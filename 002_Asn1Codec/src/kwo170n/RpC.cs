@@ -288,11 +288,11 @@ namespace kwo170n
             DateTime utc;
             DateTime local;
             // Masked to treat the 32-bit field as unsigned seconds since 1900-01-01.
-            seconds = Rjk.L(data, secondsOffset, 4) & 4294967295L;
+            seconds = TextByteUtil.L(data, secondsOffset, 4) & 4294967295L;
             fraction = 0L;
             if (fractionOffset > 0 && data.Length >= fractionOffset + 4)
             {
-                fraction = Rjk.L(data, fractionOffset, 4) & 4294967295L;
+                fraction = TextByteUtil.L(data, fractionOffset, 4) & 4294967295L;
                 // The 32-bit fraction is divided by 2^32 for a value in [0,1), then rounded to
                 // four decimal digits, e.g. 0.5 becomes 5000.
                 fractionValue = (double)fraction / 4.294967296E+09;

@@ -257,11 +257,11 @@ internal sealed class RpF : Rdp, RHZ
 			// bytes never reach the parser as text.
 			if (RYa.D(contents, ByteOrderMark))
 			{
-				Parse(Rjk.S(contents, ByteOrderMark.Length, contents.Length - ByteOrderMark.Length, bl()), true);
+				Parse(TextByteUtil.S(contents, ByteOrderMark.Length, contents.Length - ByteOrderMark.Length, bl()), true);
 			}
 			else
 			{
-				Parse(Rjk.BO(contents, bl()), true);
+				Parse(TextByteUtil.BO(contents, bl()), true);
 			}
         }
 

@@ -306,7 +306,7 @@ namespace kwo170n
 
         public void r(string oid, byte[] value)
         {
-            extendedOid = Rjk.a(oid);
+            extendedOid = TextByteUtil.a(oid);
             ldapState.w = value;
             m(10);
         }
@@ -432,7 +432,7 @@ namespace kwo170n
                 // With the old password, the change is a delete of the old value and an add of the
                 // new one. Without it, the new value is written with operation code 2, as in f.
                 // Values are quoted before encoding.
-                if (!Rjk.ca(oldPassword))
+                if (!TextByteUtil.ca(oldPassword))
                 {
                     var oldValue = new RpT("unicodePwd");
                     string quotedOld = RvB.J<string, string, string>("\"", oldPassword, "\"", 'ɗ', 609);
@@ -443,7 +443,7 @@ namespace kwo170n
                 var newValue = new RpT("unicodePwd");
                 string quotedNew = RvB.J<string, string, string>("\"", newPassword, "\"", 'Ζ', 928);
                 newValue.g(EFY.L<System.Text.Encoding, string>(nHC.T(696, 'ʝ'), quotedNew, 987, 953));
-                newValue.K(Rjk.ca(oldPassword) ? 2 : 0);
+                newValue.K(TextByteUtil.ca(oldPassword) ? 2 : 0);
                 ldapState.g.Add(newValue);
                 m(14);
             }
@@ -809,7 +809,7 @@ namespace kwo170n
         {
             // The server's last SASL token, or an empty array on the first round, is passed to the
             // digest or NTLM/Kerberos helpers.
-            object token = Rjk.L(ldapState.V == null ? Rdd.gfr : ldapState.V);
+            object token = TextByteUtil.L(ldapState.V == null ? Rdd.gfr : ldapState.V);
             string realmUser = FLZ.B<string, string>("u:", uu(), 'Ο', 911);
             string response = null;
             switch (base.r())
@@ -846,7 +846,7 @@ namespace kwo170n
             {
                 // A null response means there is no token to send; the bind request then omits the
                 // SASL credentials field.
-                ldapState.V = Rjk.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(response));
+                ldapState.V = TextByteUtil.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(response));
             }
             else
             {
@@ -1095,7 +1095,7 @@ namespace kwo170n
                 {
                     hex.Fz("\r\n");
                 }
-                hex.Fz(Rjk.SD(position, 4, true));
+                hex.Fz(TextByteUtil.SD(position, 4, true));
                 hex.Fz("  ");
                 text.O(0);
                 for (int column = 0; column < 16; column++)
@@ -1103,7 +1103,7 @@ namespace kwo170n
                     char shown;
                     if (position < length)
                     {
-                        hex.Fz(Rjk.SD(data[position], 1, true));
+                        hex.Fz(TextByteUtil.SD(data[position], 1, true));
                         // Only printable ASCII (32 to 126) is shown in the text column; other
                         // bytes appear as '.'.
                         shown = (char)((data[position] >= 32 && data[position] <= 126) ? data[position] : 46);
@@ -1187,15 +1187,15 @@ namespace kwo170n
         {
             // Both parts empty adds nothing. A value alone is quoted, a name alone is bare, and
             // both together give name="value".
-            if (Rjk.ca(name) && Rjk.ca(value))
+            if (TextByteUtil.ca(name) && TextByteUtil.ca(value))
             {
                 return;
             }
-            if (Rjk.ca(name) && !Rjk.ca(value))
+            if (TextByteUtil.ca(name) && !TextByteUtil.ca(value))
             {
                 log.S(RvB.J<string, string, string>(" \"", value, "\"", 'ǭ', 475));
             }
-            else if (!Rjk.ca(name) && Rjk.ca(value))
+            else if (!TextByteUtil.ca(name) && TextByteUtil.ca(value))
             {
                 log.S(FLZ.B<string, string>(" ", name, 'ʚ', 650));
             }
@@ -1656,12 +1656,12 @@ namespace kwo170n
         public void DD(string sortAttributes)
         {
             sortControl = new RdF();
-            ldapState.A = Rjk.H(sortAttributes);
+            ldapState.A = TextByteUtil.H(sortAttributes);
             if (aR.h<string>(ldapState.A, 'ă', 'Ŧ') == 0)
             {
                 return;
             }
-            var tokens = new Asn1Codec.StringTokenizer(Rjk.H(ldapState.A));
+            var tokens = new Asn1Codec.StringTokenizer(TextByteUtil.H(ldapState.A));
             var keys = new RdF();
             while (tokens.HasMoreTokens())
             {
@@ -1670,13 +1670,13 @@ namespace kwo170n
                 bool reverse = Fwa.K<string, string>(name, "-", 'ʜ', 735);
                 if (reverse)
                 {
-                    name = Rjk.BI(name, 1);
+                    name = TextByteUtil.BI(name, 1);
                 }
                 int slash = MelmeTro.OdataOps.DeleteTable.t<string, string>(name, "/", 906, 960);
                 if (slash != -1)
                 {
-                    orderingRule = Rjk.BI(name, slash + 1);
-                    name = Rjk.Sk(name, 0, slash);
+                    orderingRule = TextByteUtil.BI(name, slash + 1);
+                    name = TextByteUtil.Sk(name, 0, slash);
                 }
                 var key = new RdF();
                 key.Hb(gfz.S(name));
@@ -1869,11 +1869,11 @@ namespace kwo170n
         {
             if (ldapState.U >= 3)
             {
-                return Rjk.Hu(data);
+                return TextByteUtil.Hu(data);
             }
             else
             {
-                return Rjk.Hi(data);
+                return TextByteUtil.Hi(data);
             }
         }
 
@@ -1881,9 +1881,9 @@ namespace kwo170n
         {
             if (ldapState.U >= 3)
             {
-                return Rjk.HW(text);
+                return TextByteUtil.HW(text);
             }
-            return Rjk.HP(text);
+            return TextByteUtil.HP(text);
         }
 
         public bool uA()

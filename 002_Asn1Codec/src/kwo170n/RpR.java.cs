@@ -255,8 +255,8 @@ namespace kwo170n
 
                 if ((indexOpen = EMd.V<string>(nextNodeName, '[', 'Ȍ', 577)) > -1) {
                     indexClose = SY.n<string>(nextNodeName, ']', indexOpen, 418, 493);
-                    xpathIdx = SE.V<string>(Rjk.Sk(nextNodeName, indexOpen + 1, indexClose), 770, 818);
-                    nextNodeName = SE.V<string>(Rjk.Sk(nextNodeName, 0, indexOpen), 467, 483);
+                    xpathIdx = SE.V<string>(TextByteUtil.Sk(nextNodeName, indexOpen + 1, indexClose), 770, 818);
+                    nextNodeName = SE.V<string>(TextByteUtil.Sk(nextNodeName, 0, indexOpen), 467, 483);
                 }
 
                 // An index is honoured only when it is non-empty and this node has children;
@@ -302,7 +302,7 @@ namespace kwo170n
                         // last
                         int idxDash = 0;
                         if ((indexOpen = EMd.V<string>(xpathIdx, '-', 'Ȥ', 617)) > -1) {
-                            string offset = SE.V<string>(Rjk.BI(xpathIdx, indexOpen + 1), 499, 451);
+                            string offset = SE.V<string>(TextByteUtil.BI(xpathIdx, indexOpen + 1), 499, 451);
                             if (IsNumber(offset)) {
                                 idxDash = ParseNumber(offset);
                             }
@@ -385,8 +385,8 @@ namespace kwo170n
 
                 if ((indexOpen = MelmeTro.OdataOps.DeleteTable.t<string, string>(nextNodeName, "[", 723, 665)) > -1) {
                     indexClose = EZn.y<string, string>(nextNodeName, "]", indexOpen, 62, 77);
-                    xpathIdx = SE.V<string>(Rjk.Sk(nextNodeName, indexOpen + 1, indexClose), 848, 864);
-                    nextNodeName = SE.V<string>(Rjk.Sk(nextNodeName, 0, indexOpen), 890, 842);
+                    xpathIdx = SE.V<string>(TextByteUtil.Sk(nextNodeName, indexOpen + 1, indexClose), 848, 864);
+                    nextNodeName = SE.V<string>(TextByteUtil.Sk(nextNodeName, 0, indexOpen), 890, 842);
                 }
 
                 bool repeat = aR.h<string>(xpathIdx, 'ä', '\u0081') > 0 && firstChild != null;
@@ -419,7 +419,7 @@ namespace kwo170n
                         // last
                         int idxDash = 0;
                         if ((indexOpen = MelmeTro.OdataOps.DeleteTable.t<string, string>(xpathIdx, "-", 895, 821)) > -1) {
-                            string offset = SE.V<string>(Rjk.BI(xpathIdx, indexOpen + 1), 781, 829);
+                            string offset = SE.V<string>(TextByteUtil.BI(xpathIdx, indexOpen + 1), 781, 829);
                             if (IsNumber(offset)) {
                                 idxDash = ParseNumber(offset);
                             }
@@ -473,7 +473,7 @@ namespace kwo170n
             if (aR.h<string>(lName, 'ͺ', '̟') == 0 || Fkj.Q<string, string>(lName, "*", 104, 82)) {
                 return true;
             }
-            return Rjk.Be(name, lName);
+            return TextByteUtil.Be(name, lName);
         }
 
         private static bool IsNumber(string value)

@@ -25,7 +25,7 @@ namespace kwo170n
 		/// <summary>
 		/// The text value is kept as it was given; setting the bytes later clears it.
 		/// </summary>
-		public RpT(string name, string text, int operation) : this(name, Rjk.HP(text), operation)
+		public RpT(string name, string text, int operation) : this(name, TextByteUtil.HP(text), operation)
 		{
 			this.p = text;
 		}
@@ -86,7 +86,7 @@ namespace kwo170n
 		}
 		public void S(byte[] data, int offset, int length)
 		{
-			this.g(Rjk.S(data, offset, length));
+			this.g(TextByteUtil.S(data, offset, length));
 		}
 		public void J(RpH owner)
 		{
@@ -100,13 +100,13 @@ namespace kwo170n
 			byte[] result = raw;
 			try
 			{
-				bool skip = this.owner == null || Rjk.ca(this.fields.u) || raw == null || raw.Length <= 0;
+				bool skip = this.owner == null || TextByteUtil.ca(this.fields.u) || raw == null || raw.Length <= 0;
 				if (!skip)
 				{
 					skip = !this.owner.uA() || !FRC.F<string, string>(this.fields.u, "GUID", 955, 897);
 					if (!skip)
 					{
-						result = this.owner.DW(Rjk.ci(raw));
+						result = this.owner.DW(TextByteUtil.ci(raw));
 					}
 					else
 					{
@@ -121,15 +121,15 @@ namespace kwo170n
 							sid = RHa.K<object, object, object>(sid as string, "-", raw[index++], 'έ', 1021);
 							sid = RHa.K<object, object, object>(sid as string, "-", raw[index++], 'ȼ', 620);
 							index += 6;
-							sid = RHa.K<object, object, object>(sid as string, "-", Rjk.Sq(raw, index, 4), 'ϛ', 907);
+							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'ϛ', 907);
 							index += 4;
-							sid = RHa.K<object, object, object>(sid as string, "-", Rjk.Sq(raw, index, 4), 'ƻ', 491);
+							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'ƻ', 491);
 							index += 4;
-							sid = RHa.K<object, object, object>(sid as string, "-", Rjk.Sq(raw, index, 4), 'Ý', 141);
+							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'Ý', 141);
 							index += 4;
-							sid = RHa.K<object, object, object>(sid as string, "-", Rjk.Sq(raw, index, 4), '˩', 697);
+							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), '˩', 697);
 							index += 4;
-							sid = string.Concat(sid as string, "-", Rjk.Sq(raw, index, 4));
+							sid = string.Concat(sid as string, "-", TextByteUtil.Sq(raw, index, 4));
 							result = this.owner.DW(sid as string);
 						}
 					}
@@ -149,20 +149,20 @@ namespace kwo170n
 			byte[] result = text;
 			try
 			{
-				bool skip = this.owner == null || Rjk.ca(this.fields.u) || text == null || text.Length <= 0;
+				bool skip = this.owner == null || TextByteUtil.ca(this.fields.u) || text == null || text.Length <= 0;
 				if (!skip)
 				{
 					skip = !this.owner.uA() || !FRC.F<string, string>(this.fields.u, "GUID", 341, 367);
 					if (!skip)
 					{
-						result = Rjk.cD(this.owner.Dj(text));
+						result = TextByteUtil.cD(this.owner.Dj(text));
 					}
 					else
 					{
 						skip = !this.owner.uD() || !FRC.F<string, string>(this.fields.u, "Sid", 162, 152);
 						if (!skip)
 						{
-							object parts = Rjk.g(this.owner.Dj(text), "-", true, true);
+							object parts = TextByteUtil.g(this.owner.Dj(text), "-", true, true);
 							// Needs "S" and at least seven fields after it; the output is always
 							// 28 bytes.
 							skip = !(parts is string[]) || ((string[])parts).Length < 8 || !Fkj.Q<string, string>(((string[])parts)[0], "S", 9, 51);
@@ -187,7 +187,7 @@ namespace kwo170n
 									}
 									else
 									{
-										Rjk.f(FFZ.t<string>(sidParts[part], 413, 470), result, index, 4);
+										TextByteUtil.f(FFZ.t<string>(sidParts[part], 413, 470), result, index, 4);
 										index += 4;
 									}
 								}

@@ -429,7 +429,7 @@ namespace kwo170n
 
         public string O(int start, int end)
         {
-            return (string) Rjk.Sk(buffer, start, end);
+            return (string) TextByteUtil.Sk(buffer, start, end);
         }
 
         public string iE()
@@ -443,7 +443,7 @@ namespace kwo170n
                 if (!rawContent || !cacheContent || hdm.hcs.k_ > 0 || hdm.M <= hdm.j)
                     return hdm.hcs.B();
                 else
-                    return (string) Rjk.Sk(buffer, hdm.M, hdm.t);
+                    return (string) TextByteUtil.Sk(buffer, hdm.M, hdm.t);
             }
         }
 
@@ -470,7 +470,7 @@ namespace kwo170n
 
                     // The tail begins one character before state.r, so a partial token that
                     // straddles two chunks stays whole.
-                    EpY.j(s, Rjk.BI(buffer, state.r - 1), 222, 'À');
+                    EpY.j(s, TextByteUtil.BI(buffer, state.r - 1), 222, 'À');
                     state.r = 1;
                     state.W = Rgj.e(s, 'ϼ', 904);
                     EpY.j(s, v, Rdd.s, 'Ĭ');
@@ -926,9 +926,9 @@ namespace kwo170n
                         if ((charForMatcher & (CharWhitespace | CharDelimiter)) > 0) {
                             string literal = CurrentToken();
                             int valueType;
-                            if (Rjk.Be(literal, "true") || Rjk.Be(literal, "false"))
+                            if (TextByteUtil.Be(literal, "true") || TextByteUtil.Be(literal, "false"))
                                 valueType = Rpg.o;
-                            else if (Rjk.Be(literal, "null"))
+                            else if (TextByteUtil.Be(literal, "null"))
                                 valueType = Rpg.V;
                             else
                                 throw new CodedException(Rpg.M, "Invalid JSON markup.");
@@ -993,13 +993,13 @@ namespace kwo170n
             if (state.o) {
                 int down = FindChar('\\', json, start, endExclusive);
                 if (down < 0)
-                    return (string) Rjk.Sk(json, start, endExclusive);
+                    return (string) TextByteUtil.Sk(json, start, endExclusive);
                 Riw target = new Riw();
                 while (down >= 0)
                 {
                     // Copy everything before the backslash
                     if (start < down)
-                        target.Fz(Rjk.Sk(json, start, down));
+                        target.Fz(TextByteUtil.Sk(json, start, down));
                     // down now points at the escaped character, and copying resumes just after it.
                     ++down;
                     start = down + 1;
@@ -1043,8 +1043,8 @@ namespace kwo170n
                             if (down + 4 < endExclusive)
                             {
                                 byte[] codePoint = new byte[2];
-                                codePoint[0] = (byte)(Hd.K(Rjk.Sk(json, down + 1, down + 3), NumberStyles.HexNumber, 679, 'ʫ') & 255);
-                                codePoint[1] = (byte)(Hd.K(Rjk.Sk(json, down + 3, down + 5), NumberStyles.HexNumber, 669, 'ʑ') & 255);
+                                codePoint[0] = (byte)(Hd.K(TextByteUtil.Sk(json, down + 1, down + 3), NumberStyles.HexNumber, 679, 'ʫ') & 255);
+                                codePoint[1] = (byte)(Hd.K(TextByteUtil.Sk(json, down + 3, down + 5), NumberStyles.HexNumber, 669, 'ʑ') & 255);
                                 target.Fz((char)(((codePoint[0] & 255) << 8) | (codePoint[1] & 255)));
                                 start += 4;
                                 break;
@@ -1062,11 +1062,11 @@ namespace kwo170n
                 }
 
                 if (start < endExclusive)
-                    target.Fz(Rjk.Sk(json, start, endExclusive));
+                    target.Fz(TextByteUtil.Sk(json, start, endExclusive));
                 return (string) target.B();
             }
 
-            return (string) Rjk.Sk(json, start, endExclusive);
+            return (string) TextByteUtil.Sk(json, start, endExclusive);
         }
 
         /// <summary>
@@ -1156,7 +1156,7 @@ namespace kwo170n
         {
             // The token runs from state.r up to, but not including, the character just consumed,
             // because state.W has already been advanced past it.
-            return (string) Rjk.Sk(buffer, state.r, state.W - Rpg.tL);
+            return (string) TextByteUtil.Sk(buffer, state.r, state.W - Rpg.tL);
         }
 
         private void FlushToken(int competeWith)

@@ -159,7 +159,7 @@ namespace kwo170n
         /// </summary>
         public void O(String value)
         {
-            if (!Rjk.ca(value))
+            if (!TextByteUtil.ca(value))
             {
                 throw new CodedException(Rdd.r, "Not yet implemented.");
             }
@@ -207,7 +207,7 @@ namespace kwo170n
 
         public void P(String value)
         {
-            if (!Rjk.ca(value))
+            if (!TextByteUtil.ca(value))
             {
                 throw new CodedException(Rdd.r, "Not yet implemented.");
             }
@@ -1066,7 +1066,7 @@ namespace kwo170n
             {
                 try
                 {
-                    this.outputStream.jY(Rjk.BK(text, gfz.r()));
+                    this.outputStream.jY(TextByteUtil.BK(text, gfz.r()));
                 }
                 catch (IOException ex)
                 {

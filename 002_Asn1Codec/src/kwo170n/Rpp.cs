@@ -98,9 +98,9 @@ namespace kwo170n
 			bool dnAttributes = index >= 0;
 			if (dnAttributes)
 			{
-				type = Rjk.Sk(attribute, 0, index);
+				type = TextByteUtil.Sk(attribute, 0, index);
 				// Skips the four characters of ":dn:" to reach the rule.
-				matchingRule = Rjk.BI(attribute, Math.Min(index + 4, attribute.Length));
+				matchingRule = TextByteUtil.BI(attribute, Math.Min(index + 4, attribute.Length));
 			}
 			else
 			{
@@ -111,8 +111,8 @@ namespace kwo170n
 				}
 				else
 				{
-					type = Rjk.Sk(attribute, 0, index);
-					matchingRule = Rjk.BI(attribute, index + 1);
+					type = TextByteUtil.Sk(attribute, 0, index);
+					matchingRule = TextByteUtil.BI(attribute, index + 1);
 				}
 			}
 			// Matching rule and type are written only when nonempty; the value and the flag are
@@ -160,13 +160,13 @@ namespace kwo170n
 					break;
 				case Colon:
 				{
-					string attribute = Rjk.Sj(this.state.cpp, start, this.position - 1 - start);
+					string attribute = TextByteUtil.Sj(this.state.cpp, start, this.position - 1 - start);
 					// The value runs to the end of the buffer and is then cut at the first ')', so
 					// trailing filter text is dropped.
-					string value = Rjk.Sj(this.state.cpp, this.position + 1, this.state.cpp.Length - (this.position + 1));
+					string value = TextByteUtil.Sj(this.state.cpp, this.position + 1, this.state.cpp.Length - (this.position + 1));
 					if (MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ")", 533, 607) > 0)
 					{
-						value = Rjk.Sk(value, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ")", 8, 66));
+						value = TextByteUtil.Sk(value, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ")", 8, 66));
 					}
 					this.ParseExtensible(item, attribute, value);
 					RdF extensible = new RdF();

@@ -55,7 +55,7 @@ namespace kwo170n
             {
                 return buffer.w.w();
             }
-            return this.pZ() ? Rjk.HP(dr()) : base.Fj();
+            return this.pZ() ? TextByteUtil.HP(dr()) : base.Fj();
         }
         /// <summary>
         /// Returns value with its Kind set to kind when key ^ seed equals 40. Otherwise value is

@@ -988,7 +988,7 @@ namespace kwo170n
 					Fpd salt = new Fpd();
 					if (keyPasswordSalt.O() >= 2 && Fnp.r(keyPasswordSalt.Sp(0)) && Fnp.r(keyPasswordSalt.Sp(1)))
 					{
-						salt.SR(Rjk.v(8, keyPasswordSalt.w()));
+						salt.SR(TextByteUtil.v(8, keyPasswordSalt.w()));
 					}
 					RnX keyDeriver = new RnX();
 					if (salt.O() > 0)

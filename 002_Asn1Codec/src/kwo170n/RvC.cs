@@ -154,7 +154,7 @@ namespace kwo170n
             {
                 throw new CodedException(d, "Invalid record index (out of range).");
             }
-            return (String)Rjk.Hi(((Rvu)records.i(index)).C(field));
+            return (String)TextByteUtil.Hi(((Rvu)records.i(index)).C(field));
         }
 
         public void r(int value)
@@ -277,7 +277,7 @@ namespace kwo170n
                     this.tK();
                 }
                 this.ClearResults();
-                this.state.r = Rjk.H(address);
+                this.state.r = TextByteUtil.H(address);
                 // The system DNS API path fills the lists through the e callback. The status then
                 // depends only on whether any section received a record, not on a server rcode.
                 if (this.useDnsApi)
@@ -351,7 +351,7 @@ namespace kwo170n
                 // example, "a.bc" becomes 1 'a' 2 'b' 'c', then the terminating zero written
                 // below.
                 byte position = 0;
-                byte[] name = (byte[])Rjk.HP(queryName);
+                byte[] name = (byte[])TextByteUtil.HP(queryName);
                 while (position < name.Length)
                 {
                     byte start = position;
@@ -406,15 +406,15 @@ namespace kwo170n
         public void e(String name, int recordType, int ttl, int recordLength, String section, String data, String extra, ArrayList fields)
         {
             int sectionIndex = 2;
-            if (Rjk.Be("additional", section))
+            if (TextByteUtil.Be("additional", section))
             {
                 sectionIndex = 2;
             }
-            else if (Rjk.Be("authority", section))
+            else if (TextByteUtil.Be("authority", section))
             {
                 sectionIndex = 1;
             }
-            else if (Rjk.Be("answer", section))
+            else if (TextByteUtil.Be("answer", section))
             {
                 sectionIndex = 0;
             }
@@ -459,7 +459,7 @@ namespace kwo170n
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    int octet = Rjk.Z(parts.NextToken());
+                    int octet = TextByteUtil.Z(parts.NextToken());
                     result = RHa.K<object, object, object>(octet, ".", result, 'ͥ', 821);
                 }
                 result = FLZ.B<string, string>(result, "in-addr.arpa", 'ϓ', 963);
@@ -470,7 +470,7 @@ namespace kwo170n
             }
             if (aR.h<string>(result, 'ɿ', 'Ț') == 0)
             {
-                String[] groups = (String[])Rjk.g(address, ":", true, true);
+                String[] groups = (String[])TextByteUtil.g(address, ":", true, true);
                 try
                 {
                     int filledGroups = 0;

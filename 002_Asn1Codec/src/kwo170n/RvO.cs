@@ -249,17 +249,17 @@ namespace kwo170n
         }
         else
         {
-          if (Rjk.Be(ab.C(), "BestEffort"))
+          if (TextByteUtil.Be(ab.C(), "BestEffort"))
             this.gsd = (short) 0;
-          else if (Rjk.Be(ab.C(), "Background"))
+          else if (TextByteUtil.Be(ab.C(), "Background"))
             this.gsd = (short) 1;
-          else if (Rjk.Be(ab.C(), "ExcellentEffort"))
+          else if (TextByteUtil.Be(ab.C(), "ExcellentEffort"))
             this.gsd = (short) 2;
-          else if (Rjk.Be(ab.C(), "AudioVideo"))
+          else if (TextByteUtil.Be(ab.C(), "AudioVideo"))
             this.gsd = (short) 3;
-          else if (Rjk.Be(ab.C(), "Voice"))
+          else if (TextByteUtil.Be(ab.C(), "Voice"))
             this.gsd = (short) 4;
-          else if (Rjk.Be(ab.C(), "Control"))
+          else if (TextByteUtil.Be(ab.C(), "Control"))
             this.gsd = (short) 5;
           else
             this.gsd = (short) ab.yx();

@@ -7,12 +7,12 @@ namespace kwo170n
 	{
 		public override void lt(long value, byte[] buffer, int offset, int length)
 		{
-			Rjk.f(value, buffer, offset, length);
+			TextByteUtil.f(value, buffer, offset, length);
 		}
 
 		public override long ct(byte[] buffer, int offset, int length)
 		{
-			long result = Rjk.Sq(buffer, offset, length);
+			long result = TextByteUtil.Sq(buffer, offset, length);
 			return result;
 		}
 	}

@@ -382,10 +382,10 @@ namespace kwo170n {
 				switch(BJ) {
 					case 1: //A
 						//Just return it directly, easy enough.
-						buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-						buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-						buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-						buffer.m(Rjk.HP("" + (data[pos++] & 255)));
+						buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+						buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+						buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+						buffer.m(TextByteUtil.HP("" + (data[pos++] & 255)));
 						break;
 					case 2: //NS
 					case 3: //MD
@@ -401,17 +401,17 @@ namespace kwo170n {
 					    pos = ReadName(data, pos, buffer);
 					    break;
 					case 28: //AAAA
-					    byte[] colon = Rjk.HP(":");
-					    byte[] doubleColon = Rjk.HP("::");
+					    byte[] colon = TextByteUtil.HP(":");
+					    byte[] doubleColon = TextByteUtil.HP("::");
 					    int end = pos + W;
 					    for(; pos < end; pos += 2) {
 					    	if(pos == end - 4 && buffer.X() == 2) {
-								buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-					  			buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-					  			buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-					  			buffer.m(Rjk.HP("" + (data[pos++] & 255)));
+								buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+					  			buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+					  			buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+					  			buffer.m(TextByteUtil.HP("" + (data[pos++] & 255)));
 					    		continue;
-					    	} else if (Rjk.u(data, pos, 2) == 0) {
+					    	} else if (TextByteUtil.u(data, pos, 2) == 0) {
 					    		if(buffer.X() == 0) {
 									buffer.m(doubleColon);
 								} else if (buffer.TQ(doubleColon) == buffer.X() - 2) {
@@ -425,8 +425,8 @@ namespace kwo170n {
 								}
 					    		continue;
 					    	} else {
-					    		int group = Rjk.u(data, pos, 2);
-					    		string hex = Rjk.HL(group);
+					    		int group = TextByteUtil.u(data, pos, 2);
+					    		string hex = TextByteUtil.HL(group);
 					    		buffer.g(hex);
 					    		if(pos < end - 2) {
 					    			buffer.m(colon);
@@ -444,48 +444,48 @@ namespace kwo170n {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 4)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 4)));
 					    pos += 4;
 					    if(index == 2) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 4)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 4)));
 					    pos += 4;
 					    if(index == 3) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 4)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 4)));
 					    pos += 4;
 					    if(index == 4) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 4)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 4)));
 					    pos += 4;
 					    if(index == 5) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 4)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 4)));
 					    pos += 4;
 					    break;
 				    
 				  	case 16: //TXT
 				    	buffer.y();
-					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    buffer.m(TextByteUtil.S(data, pos + 1, data[pos] & 255));
 						pos += data[pos] + 1;
 						break;
 					case 13: //HINFO
 					    buffer.y();
-					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    buffer.m(TextByteUtil.S(data, pos + 1, data[pos] & 255));
 						pos += (data[pos] & 255) + 1;
 						if(index == 0) {
 							break;
 						}
 						buffer.y();
-						buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+						buffer.m(TextByteUtil.S(data, pos + 1, data[pos] & 255));
 						pos += (data[pos] & 255) + 1;
 						break;
 					case 14: //MINFO
@@ -499,7 +499,7 @@ namespace kwo170n {
 					case 15: //MX
 					case 18: //AFSDB
 					case 21: //RT
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 					    pos += 2;
 						if(index == 0) {
 							break;
@@ -507,15 +507,15 @@ namespace kwo170n {
 					    pos = ReadName(data, pos, buffer);
 						break;
 					case 11: //WKS
-					    buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-					    buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-					    buffer.m(Rjk.HP("" + (data[pos++] & 255))).r((byte) '.');
-					    buffer.m(Rjk.HP("" + (data[pos++] & 255)));
+					    buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+					    buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+					    buffer.m(TextByteUtil.HP("" + (data[pos++] & 255))).r((byte) '.');
+					    buffer.m(TextByteUtil.HP("" + (data[pos++] & 255)));
 						if(index == 0) {
 							break;
 						}
 						buffer.y();
-					    buffer.m(Rjk.HP("" + (data[pos++] & 255)));
+					    buffer.m(TextByteUtil.HP("" + (data[pos++] & 255)));
 						if(index == 1) {
 							break;
 						}
@@ -528,25 +528,25 @@ namespace kwo170n {
 									if(buffer.X() > 0) {
 										buffer.r((byte) ' ');
 									}
-									buffer.m(Rjk.HP("" + port));
+									buffer.m(TextByteUtil.HP("" + port));
 								}
 							}
 						}
 					    break;
 					case 33: //SRV
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 					    pos += 2;
 					    if(index == 0) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 					    pos += 2;
 					    if(index == 1) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 					    pos += 2;
 					    if(index == 2) {
 					    	break;
@@ -555,31 +555,31 @@ namespace kwo170n {
 					    break;
 				    
 					case 35: //NAPTR
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 					    pos += 2;
 					    if(index == 0) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+					    buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 					    pos += 2;
 					    if(index == 1) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    buffer.m(TextByteUtil.S(data, pos + 1, data[pos] & 255));
 					    pos += (data[pos] & 255) + 1;
 					    if(index == 2) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    buffer.m(TextByteUtil.S(data, pos + 1, data[pos] & 255));
 					    pos += (data[pos] & 255) + 1;
 					    if(index == 3) {
 					    	break;
 					    }
 					    buffer.y();
-					    buffer.m(Rjk.S(data, pos + 1, data[pos] & 255));
+					    buffer.m(TextByteUtil.S(data, pos + 1, data[pos] & 255));
 					    pos += (data[pos] & 255) + 1;
 					    if(index == 4) {
 					    	break;
@@ -587,19 +587,19 @@ namespace kwo170n {
 					    pos = ReadName(data, pos, buffer);
 					    break;
 					case 37: //CERT
-						buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+						buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 						pos += 2;
 						if(index == 0) {
 							break;
 						}
 						buffer.y();
-						buffer.m(Rjk.HP("" + Rjk.u(data, pos, 2)));
+						buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 2)));
 						pos += 2;
 						if(index == 1) {
 							break;
 						}
 						buffer.y();
-						buffer.m(Rjk.HP("" + Rjk.u(data, pos, 1)));
+						buffer.m(TextByteUtil.HP("" + TextByteUtil.u(data, pos, 1)));
 						pos++;
 						if(index == 2) {
 							break;
@@ -608,16 +608,16 @@ namespace kwo170n {
 						buffer.B(data, pos, pos + BA - 5);
 						break;
 					case 38: //A6
-						int prefixLength = Rjk.u(data, pos, 1);
+						int prefixLength = TextByteUtil.u(data, pos, 1);
 						int suffixLength = (W * 8 - prefixLength + 7) / 8;
 						buffer.y();
-						buffer.m(Rjk.HP("" + prefixLength));
+						buffer.m(TextByteUtil.HP("" + prefixLength));
 						if(index == 0) {
 							break;
 						}
 						pos++;
 						buffer.y();
-						buffer.m(Rjk.HP("" + Rjk.Sj(data, pos, suffixLength)));
+						buffer.m(TextByteUtil.HP("" + TextByteUtil.Sj(data, pos, suffixLength)));
 						if(index == 1) {
 							break;
 						}
@@ -637,9 +637,9 @@ namespace kwo170n {
 		public string u() {
 			byte[] C = B(fieldIndex);
 			if(P() == r && fieldIndex == 3) {
-				return Rjk.Hi(Rjk.K(8, (byte[])C));
+				return TextByteUtil.Hi(TextByteUtil.K(8, (byte[])C));
 			} else {
-				return Rjk.Hi((byte[])C);
+				return TextByteUtil.Hi((byte[])C);
 			}
 		}
 		

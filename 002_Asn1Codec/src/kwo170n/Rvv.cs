@@ -52,7 +52,7 @@ namespace kwo170n
 
 		public void Q(byte[] buffer, int offset, int count)
 		{
-			this.u(Rjk.S(buffer, offset, count));
+			this.u(TextByteUtil.S(buffer, offset, count));
 		}
 
 		public string i()

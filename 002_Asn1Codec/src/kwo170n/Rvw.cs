@@ -8,12 +8,12 @@ namespace kwo170n
 	{
 		public override void lt(long value, byte[] buffer, int offset, int length)
 		{
-			Rjk.J(value, buffer, offset, length);
+			TextByteUtil.J(value, buffer, offset, length);
 		}
 
 		public override long ct(byte[] buffer, int offset, int length)
 		{
-			long result = Rjk.Sv(buffer, offset, length);
+			long result = TextByteUtil.Sv(buffer, offset, length);
 			return result;
 		}
 

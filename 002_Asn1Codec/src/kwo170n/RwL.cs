@@ -673,7 +673,7 @@ namespace kwo170n
 
         public string BN()
         {
-            if (Rjk.Be(state.f, "localhost"))
+            if (TextByteUtil.Be(state.f, "localhost"))
             {
                 return GetLocalHost();
             }
@@ -980,7 +980,7 @@ namespace kwo170n
                 {
                     return "";
                 }
-                return SendText(Rjk.Hi(BufferHelper.DecodeBytes(8, Rjk.HP(setting.K()))), true, true);
+                return SendText(TextByteUtil.Hi(BufferHelper.DecodeBytes(8, TextByteUtil.HP(setting.K()))), true, true);
             }
             if (setting.r("MCReceipt"))
             {
@@ -1147,7 +1147,7 @@ namespace kwo170n
             {
                 if (!setting.i())
                 {
-                    ParseDeliverSm(BufferHelper.DecodeBytes(8, Rjk.HP(setting.K())));
+                    ParseDeliverSm(BufferHelper.DecodeBytes(8, TextByteUtil.HP(setting.K())));
                 }
                 return "";
             }
@@ -1589,7 +1589,7 @@ namespace kwo170n
             {
                 return EncodeCimdText(text, 0, aR.h<string>(text, 'Ǉ', 'Ƣ'));
             }
-            return Rjk.HP(text);
+            return TextByteUtil.HP(text);
         }
 
         private string SplitMessage(string text)
@@ -1630,12 +1630,12 @@ namespace kwo170n
                 header[3] = reference;
                 header[4] = (byte)partCount;
                 header[5] = (byte)(part + 1);
-                result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, header)));
+                result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.K(8, header)));
                 result.S(",");
                 if (state.aa)
                 {
                     byte[] packed = PackSeptets(text, offset, length, fillBits);
-                    result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, packed)));
+                    result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.K(8, packed)));
                 }
                 else
                 {
@@ -1683,15 +1683,15 @@ namespace kwo170n
                 if (!useUdh)
                 {
                     RYa tlvs = new RYa();
-                    tlvs.m(Rjk.g(524, 2));
-                    tlvs.m(Rjk.g(2, 2));
-                    tlvs.m(Rjk.g((int)reference, 2));
-                    tlvs.m(Rjk.g(526, 2));
-                    tlvs.m(Rjk.g(1, 2));
-                    tlvs.m(Rjk.g(partCount, 1));
-                    tlvs.m(Rjk.g(527, 2));
-                    tlvs.m(Rjk.g(1, 2));
-                    tlvs.m(Rjk.g(0, 1));
+                    tlvs.m(TextByteUtil.g(524, 2));
+                    tlvs.m(TextByteUtil.g(2, 2));
+                    tlvs.m(TextByteUtil.g((int)reference, 2));
+                    tlvs.m(TextByteUtil.g(526, 2));
+                    tlvs.m(TextByteUtil.g(1, 2));
+                    tlvs.m(TextByteUtil.g(partCount, 1));
+                    tlvs.m(TextByteUtil.g(527, 2));
+                    tlvs.m(TextByteUtil.g(1, 2));
+                    tlvs.m(TextByteUtil.g(0, 1));
                     state.G = tlvs.D();
                 }
                 int offset = 0;
@@ -1855,7 +1855,7 @@ namespace kwo170n
             }
             if (aR.h<string>(SA, 'Ȱ', 'ɕ') > 0)
             {
-                state.y.WriteBytes(Rjk.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
+                state.y.WriteBytes(TextByteUtil.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
             }
             if (!git)
             {
@@ -1864,7 +1864,7 @@ namespace kwo170n
                 BufferHelper.F((long)command, pdu, 4, 4);
                 int sequence = this.wu++;
                 BufferHelper.F((long)sequence, pdu, 12, 4);
-                return Rjk.Hi(Rjk.K(8, state.y.ToArray()));
+                return TextByteUtil.Hi(TextByteUtil.K(8, state.y.ToArray()));
             }
             if (!state.r)
             {
@@ -1957,7 +1957,7 @@ namespace kwo170n
                 state.y.WriteUByte(2);
                 if (aR.h<string>(SA, 'Ǔ', 'ƶ') > 0)
                 {
-                    state.y.WriteBytes(Rjk.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
+                    state.y.WriteBytes(TextByteUtil.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
                 }
                 state.y.WriteBlock(1060, data);
                 CimdWriter response = u(259, state.y);
@@ -2002,8 +2002,8 @@ namespace kwo170n
                     }
                     CimdMessage request = new CimdMessage(4, NextPacketNumber());
                     int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 574, 628);
-                    request.WriteText(21, Rjk.Sk(messageId, 0, separator));
-                    request.WriteText(60, Rjk.BI(messageId, separator + 1));
+                    request.WriteText(21, TextByteUtil.Sk(messageId, 0, separator));
+                    request.WriteText(60, TextByteUtil.BI(messageId, separator + 1));
                     CimdMessage response = Exchange(request, false);
                     CheckResponse(response, true);
                     while (response.IsTerminated())
@@ -2086,7 +2086,7 @@ namespace kwo170n
                 state.y.WriteCString("");
                 state.y.WriteByte(RegisteredDelivery());
                 state.y.WriteBool(false);
-                state.y.WriteByteArray(Rjk.HP(text));
+                state.y.WriteByteArray(TextByteUtil.HP(text));
                 u(7, state.y);
             }
             finally
@@ -2148,7 +2148,7 @@ namespace kwo170n
                     remaining -= count;
                     if (receiveIndex == state.e.Length)
                     {
-                        int length = Rjk.u(state.e, 0, 4);
+                        int length = TextByteUtil.u(state.e, 0, 4);
                         if (length < state.e.Length)
                         {
                             state.P = 0;
@@ -2175,10 +2175,10 @@ namespace kwo170n
                 }
                 if (state.P == 2)
                 {
-                    int length = Rjk.u(state.v, 0, 4);
-                    state.n = Rjk.u(state.v, 4, 4);
-                    this.wi = Rjk.u(state.v, 8, 4);
-                    int sequence = Rjk.u(state.v, 12, 4);
+                    int length = TextByteUtil.u(state.v, 0, 4);
+                    state.n = TextByteUtil.u(state.v, 4, 4);
+                    this.wi = TextByteUtil.u(state.v, 8, 4);
+                    int sequence = TextByteUtil.u(state.v, 12, 4);
                     b(1, state.v, length, state.n, CommandName(state.n), StatusText(this.wi), sequence);
                     try
                     {
@@ -2189,7 +2189,7 @@ namespace kwo170n
                         else if (waitingForResponse && state.n == this.wj && sequence == this.wu - 1)
                         {
                             this.ww = sequence;
-                            responseBuffer = Rjk.J(state.v);
+                            responseBuffer = TextByteUtil.J(state.v);
                             SocketHelper.J(SyncRoot);
                         }
                         else if (state.n == 5)
@@ -2228,7 +2228,7 @@ namespace kwo170n
                         else
                         {
                             this.ww = sequence;
-                            responseBuffer = Rjk.J(state.v);
+                            responseBuffer = TextByteUtil.J(state.v);
                         }
                     }
                     catch (OpmlException ex)
@@ -2272,7 +2272,7 @@ namespace kwo170n
                     reference = message[3];
                     partCount = message[4];
                     partNumber = message[5];
-                    this.SR = Rjk.Sc(message, 6, message.Length - 6);
+                    this.SR = TextByteUtil.Sc(message, 6, message.Length - 6);
                 }
             }
             else
@@ -2285,11 +2285,11 @@ namespace kwo170n
                 short length = reader.ReadInt16();
                 if (aR.h<string>(this.SR, '˔', 'ʱ') == 0 && tag == 1060)
                 {
-                    this.SR = Rjk.Hi(reader.ReadBytes(length));
+                    this.SR = TextByteUtil.Hi(reader.ReadBytes(length));
                 }
                 else if (tag == 30)
                 {
-                    SD = Rjk.Hi(reader.ReadBytes(length));
+                    SD = TextByteUtil.Hi(reader.ReadBytes(length));
                 }
                 else if (tag == 524)
                 {
@@ -2477,7 +2477,7 @@ namespace kwo170n
                 ArrayCopier2.CopyArray(data, 0, header, 0, header.Length);
                 userData = new byte[data.Length - header.Length];
                 ArrayCopier2.CopyArray(data, header.Length, userData, 0, userData.Length);
-                request.WriteField(32, Rjk.K(8, header));
+                request.WriteField(32, TextByteUtil.K(8, header));
                 int position = 1;
                 while (position < header.Length)
                 {
@@ -2501,7 +2501,7 @@ namespace kwo170n
             }
             if (binary)
             {
-                request.WriteField(34, Rjk.K(8, userData));
+                request.WriteField(34, TextByteUtil.K(8, userData));
             }
             else
             {
@@ -2509,11 +2509,11 @@ namespace kwo170n
             }
             if (aR.h<string>(SA, 'ũ', 'Č') > 0)
             {
-                request.WriteBytes(Rjk.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
+                request.WriteBytes(TextByteUtil.HP(PemEncodingHelper.TransformUtf8ToText(8, SA)));
             }
             if (!git)
             {
-                return Rjk.Hi(Rjk.K(8, ((ByteBuffer)request).ToArray()));
+                return TextByteUtil.Hi(TextByteUtil.K(8, ((ByteBuffer)request).ToArray()));
             }
             if (!state.r)
             {
@@ -2637,8 +2637,8 @@ namespace kwo170n
             {
                 request.WriteIntField(59, 2);
                 int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 450, 392);
-                request.WriteText(21, Rjk.Sk(messageId, 0, separator));
-                request.WriteText(60, Rjk.BI(messageId, separator + 1));
+                request.WriteText(21, TextByteUtil.Sk(messageId, 0, separator));
+                request.WriteText(60, TextByteUtil.BI(messageId, separator + 1));
             }
             else
             {
@@ -2841,7 +2841,7 @@ namespace kwo170n
                             }
                             else
                             {
-                                this.SR = Rjk.Hi(userData);
+                                this.SR = TextByteUtil.Hi(userData);
                             }
                         }
                         int[] result = new int[1];

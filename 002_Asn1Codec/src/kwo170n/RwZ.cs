@@ -434,7 +434,7 @@ namespace kwo170n
 			if (!ae)
 			{
 				RwZ al = this;
-				System.Array af = Rjk.S(hzm.s, ab, hzm.s.Length - ab);
+				System.Array af = TextByteUtil.S(hzm.s, ab, hzm.s.Length - ab);
 				al.hzm.s = (byte[])(object)af;
 			}
 			else
@@ -643,7 +643,7 @@ namespace kwo170n
 				ah = ab == RwX.hwq;
 				if (!ah)
 				{
-					ac = FL.t<string, string, string, string>("[", Rjk.HL((int)ab), "] ", ac, 126, '*');
+					ac = FL.t<string, string, string, string>("[", TextByteUtil.HL((int)ab), "] ", ac, 126, '*');
 				}
 				G.j(q, z.DG(), z.DP(), ac, ae as bool[]);
 				af = (ae as bool[])[0];
@@ -716,7 +716,7 @@ namespace kwo170n
 			al = ac != 2 || hzm.a == null;
 			if (!al)
 			{
-				ah = Rjk.S(q, z, af);
+				ah = TextByteUtil.S(q, z, af);
 				hzm.a.jh((byte[])(object)ah);
 			}
 			else
@@ -1339,7 +1339,7 @@ namespace kwo170n
 		}
 		internal byte[] B(byte[] q, long z)
 		{
-			System.Array ab = Rjk.J(q);
+			System.Array ab = TextByteUtil.J(q);
 			int ac = 0;
 			goto L1;
 			L0: ;
@@ -1447,7 +1447,7 @@ namespace kwo170n
 						L2: ;
 						az = ((byte[])(object)at)[((object)at as byte[]).Length - ax - 1];
 						Pa(Ega.K<object, object>("Data realContentType:", (object)az, 'Ɖ', 'Ƕ'));
-						at = Rjk.S((byte[])(object)at, 0, ((byte[])(object)at).Length - ax - 1);
+						at = TextByteUtil.S((byte[])(object)at, 0, ((byte[])(object)at).Length - ax - 1);
 						((Rvp)z).uP(az);
 					}
 					else
@@ -1669,7 +1669,7 @@ namespace kwo170n
 				if (!ah)
 				{
 					RwZ ar = this;
-					System.Array am = Rjk.S((object)ae as byte[], ac + ab, z - ab);
+					System.Array am = TextByteUtil.S((object)ae as byte[], ac + ab, z - ab);
 					ar.hzm.s = (object)am as byte[];
 				}
 				else
@@ -2022,7 +2022,7 @@ namespace kwo170n
 				N(50, "Cannot find group id in HELLO_RETRY_REQUEST");
 			}
 			aq = false;
-			ar = Rjk.g("ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192", ",", true, false);
+			ar = TextByteUtil.g("ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192", ",", true, false);
 			al = 0;
 			goto L4;
 			L3: ;
@@ -2292,8 +2292,8 @@ namespace kwo170n
 				{
 					N(50, "Invalid EXT_SUPPORTED_GROUPS");
 				}
-				bk = Rjk.g(hzm.f, ",", true, false);
-				bl = Rjk.g(hzm.n, ",", true, false);
+				bk = TextByteUtil.g(hzm.f, ",", true, false);
+				bl = TextByteUtil.g(hzm.n, ",", true, false);
 				bf = 0;
 				goto L20;
 				L13: ;
@@ -2568,7 +2568,7 @@ namespace kwo170n
 		}
 		private static Rdj L(RSS q, string z)
 		{
-			object ab = Rjk.g(z, ",", true, false);
+			object ab = TextByteUtil.g(z, ",", true, false);
 			System.Array ac = new int[(ab as string[]).Length];
 			int ae = 0;
 			goto L1;
@@ -2982,7 +2982,7 @@ namespace kwo170n
 			z -= 2;
 			hzm.M.F = q.uh(32);
 			NW("ServerRandom", hzm.M.F);
-			bo = !Rjk.Bx(hzm.M.F, RwX.pF);
+			bo = !TextByteUtil.Bx(hzm.M.F, RwX.pF);
 			if (!bo)
 			{
 				bo = !hzm.M.hxt;
@@ -3098,7 +3098,7 @@ namespace kwo170n
 						{
 							bb = false;
 							bc = q.L();
-							bd = Rjk.g("ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192", ",", true, false);
+							bd = TextByteUtil.g("ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192", ",", true, false);
 							al = 0;
 							goto L8;
 							L7: ;
@@ -3946,7 +3946,7 @@ namespace kwo170n
 			NW("label", (object)ac as byte[]);
 			ae = N(hyv, (byte[])(object)ac, false);
 			NW("ourVerify", ae as byte[]);
-			af = Rjk.Bx((byte[])ae, (byte[])ab);
+			af = TextByteUtil.Bx((byte[])ae, (byte[])ab);
 			if (!af)
 			{
 				NI(2, 40);
@@ -4092,7 +4092,7 @@ namespace kwo170n
 			if (!af)
 			{
 				q = RvB.J<string, string, string>((string)(object)q, " Hash: ", (z as RwO).fE(), 'Ƒ', 423);
-				q = RvB.J<string, string, string>((object)q as string, " Hash Strength: ", Rjk.Bq(((RwO)z).E(), 4), 'Ǉ', 497);
+				q = RvB.J<string, string, string>((object)q as string, " Hash Strength: ", TextByteUtil.Bq(((RwO)z).E(), 4), 'Ǉ', 497);
 			}
 			q = RvB.J<string, string, string>((object)q as string, " Key exchange: ", (z as RwO).g(), 'Ĵ', 258);
 			q = string.Concat((object)(string)(object)q, (object)" Key exchange strength: ", (object)hyv.Q());
@@ -4329,7 +4329,7 @@ namespace kwo170n
 				v(q as Rvp, 43, ((Rvp)z).r(), 1);
 				ab = new Rvp();
 				ac = new Rvp();
-				ae = Rjk.g(hzm.f, ",", true, false);
+				ae = TextByteUtil.g(hzm.f, ",", true, false);
 				RXH.a<System.Collections.ArrayList>(hzm.b, 1001, 917);
 				RXH.a<System.Collections.ArrayList>(hzm.d, 343, 299);
 				af = 0;
@@ -4404,7 +4404,7 @@ namespace kwo170n
 			bc = !PE(hzc);
 			if (!bc)
 			{
-				@as = Rjk.HW(hzc);
+				@as = TextByteUtil.HW(hzc);
 				(q as Rvp).uY(0);
 				((Rvp)q).uY(((byte[])(object)@as).Length + 1 + 2 + 2);
 				((Rvp)q).uY(((byte[])(object)@as).Length + 1 + 2);
@@ -4416,7 +4416,7 @@ namespace kwo170n
 			if (!bc)
 			{
 				ab = new Rvp();
-				at = Rjk.g(hzm.y, ",", true, false);
+				at = TextByteUtil.g(hzm.y, ",", true, false);
 				af = 0;
 				goto L4;
 				L3: ;
@@ -4437,7 +4437,7 @@ namespace kwo170n
 				if (!bc)
 				{
 					ab = new Rvp();
-					ae = Rjk.g(hzm.n, ",", true, false);
+					ae = TextByteUtil.g(hzm.n, ",", true, false);
 					af = 0;
 					goto L6;
 					L5: ;
@@ -4465,7 +4465,7 @@ namespace kwo170n
 					}
 					v((Rvp)q, 11, (ab as Rvp).r(), 1);
 				}
-				bc = !this.Sk() || Rjk.ca(hze);
+				bc = !this.Sk() || TextByteUtil.ca(hze);
 				if (!bc)
 				{
 					ay = Px(hze);
@@ -4479,10 +4479,10 @@ namespace kwo170n
 					}
 				}
 			}
-			bc = Rjk.ca(hzm.r);
+			bc = TextByteUtil.ca(hzm.r);
 			if (!bc)
 			{
-				az = Rjk.Bv(hzm.r, ",");
+				az = TextByteUtil.Bv(hzm.r, ",");
 				bc = ((string[])(object)az).Length <= 0;
 				if (!bc)
 				{
@@ -5373,7 +5373,7 @@ namespace kwo170n
 			{
 				af = FLZ.B<string, string>((object)af as string, "\r\n", 'ȵ', 549);
 			}
-			af = FLZ.B<string, string>((string)(object)af, Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r((byte[])al, "CERTIFICATE")), 'ò', 226);
+			af = FLZ.B<string, string>((string)(object)af, Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r((byte[])al, "CERTIFICATE")), 'ò', 226);
 			ah++;
 			L1: ;
 			ba = ah < z.v();
@@ -5413,110 +5413,110 @@ namespace kwo170n
 					ab = 275u;
 					ac = "Server name does not match server certificate";
 				}
-				ba = Rjk.ca(hze) || !hzm.M.S() || q == null || q.AA() == null;
+				ba = TextByteUtil.ca(hze) || !hzm.M.S() || q == null || q.AA() == null;
 				if (!ba)
 				{
 					ar = SE.V<string>(q.AA(), 453, 501);
 					@as = true;
-					ba = !Rjk.Be((object)ar as string, "sha1RSA");
+					ba = !TextByteUtil.Be((object)ar as string, "sha1RSA");
 					if (!ba)
 					{
 						@as = D(hze, "sha1", "rsa");
 					}
 					else
 					{
-						ba = !Rjk.Be((string)(object)ar, "DATA_STRUCTURE");
+						ba = !TextByteUtil.Be((string)(object)ar, "DATA_STRUCTURE");
 						if (!ba)
 						{
 							@as = D(hze, "sha1", "dsa");
 						}
 						else
 						{
-							ba = !Rjk.Be((object)ar as string, "dsa-with-sha256");
+							ba = !TextByteUtil.Be((object)ar as string, "dsa-with-sha256");
 							if (!ba)
 							{
 								@as = D(hze, "sha256", "dsa");
 							}
 							else
 							{
-								ba = !Rjk.Be((object)ar as string, "RSA_MD5");
+								ba = !TextByteUtil.Be((object)ar as string, "RSA_MD5");
 								if (!ba)
 								{
 									@as = D(hze, "md5", "rsa");
 								}
 								else
 								{
-									ba = !Rjk.Be((object)ar as string, "RSA_MD5RSA");
+									ba = !TextByteUtil.Be((object)ar as string, "RSA_MD5RSA");
 									if (!ba)
 									{
 										@as = D(hze, "md5", "rsa");
 									}
 									else
 									{
-										ba = !Rjk.Be((object)ar as string, "RSA_SHA1RSA");
+										ba = !TextByteUtil.Be((object)ar as string, "RSA_SHA1RSA");
 										if (!ba)
 										{
 											@as = D(hze, "sha1", "rsa");
 										}
 										else
 										{
-											ba = !Rjk.Be((string)(object)ar, "RSA_SHA256RSA");
+											ba = !TextByteUtil.Be((string)(object)ar, "RSA_SHA256RSA");
 											if (!ba)
 											{
 												@as = D(hze, "sha256", "rsa");
 											}
 											else
 											{
-												ba = !Rjk.Be((string)(object)ar, "RSA_SHA384RSA");
+												ba = !TextByteUtil.Be((string)(object)ar, "RSA_SHA384RSA");
 												if (!ba)
 												{
 													@as = D(hze, "sha384", "rsa");
 												}
 												else
 												{
-													ba = !Rjk.Be((object)ar as string, "RSA_SHA512RSA");
+													ba = !TextByteUtil.Be((object)ar as string, "RSA_SHA512RSA");
 													if (!ba)
 													{
 														@as = D(hze, "sha512", "rsa");
 													}
 													else
 													{
-														ba = !Rjk.Be((object)ar as string, "RSA_SHA224RSA");
+														ba = !TextByteUtil.Be((object)ar as string, "RSA_SHA224RSA");
 														if (!ba)
 														{
 															@as = D(hze, "sha224", "rsa");
 														}
 														else
 														{
-															ba = !Rjk.Be((object)ar as string, "ECDSA_SHA1");
+															ba = !TextByteUtil.Be((object)ar as string, "ECDSA_SHA1");
 															if (!ba)
 															{
 																@as = D(hze, "sha1", "ecdsa");
 															}
 															else
 															{
-																ba = !Rjk.Be((object)ar as string, "ECDSA_SHA224");
+																ba = !TextByteUtil.Be((object)ar as string, "ECDSA_SHA224");
 																if (!ba)
 																{
 																	@as = D(hze, "sha224", "ecdsa");
 																}
 																else
 																{
-																	ba = !Rjk.Be((string)(object)ar, "ECDSA_SHA256");
+																	ba = !TextByteUtil.Be((string)(object)ar, "ECDSA_SHA256");
 																	if (!ba)
 																	{
 																		@as = D(hze, "sha256", "ecdsa");
 																	}
 																	else
 																	{
-																		ba = !Rjk.Be((string)(object)ar, "ECDSA_SHA384");
+																		ba = !TextByteUtil.Be((string)(object)ar, "ECDSA_SHA384");
 																		if (!ba)
 																		{
 																			@as = D(hze, "sha384", "ecdsa");
 																		}
 																		else
 																		{
-																			ba = !Rjk.Be((string)(object)ar, "ECDSA_SHA512");
+																			ba = !TextByteUtil.Be((string)(object)ar, "ECDSA_SHA512");
 																			if (!ba)
 																			{
 																				@as = D(hze, "sha512", "ecdsa");
@@ -5558,7 +5558,7 @@ namespace kwo170n
 				((string[])(object)bb)[0] = "Error verifying ";
 				((object)bb as string[])[1] = (object)at as string;
 				((object)bb as string[])[2] = " certificate: ";
-				((string[])(object)bb)[3] = Rjk.SD(ab, 4, true);
+				((string[])(object)bb)[3] = TextByteUtil.SD(ab, 4, true);
 				((string[])(object)bb)[4] = " ";
 				((string[])(object)bb)[5] = (object)ac as string;
 				ax = EkR.f((string[])(object)bb, 'Ƿ', 465);
@@ -5789,12 +5789,12 @@ namespace kwo170n
 		}
 		internal static byte[] Px(string q)
 		{
-			System.Array z = Rjk.g(q, ",", true, true);
+			System.Array z = TextByteUtil.g(q, ",", true, true);
 			object ab = new RYa();
 			int ac = 0;
 			goto L1;
 			L0: ;
-			object ae = Rjk.g(((string[])(object)z)[ac], "-", true, true);
+			object ae = TextByteUtil.g(((string[])(object)z)[ac], "-", true, true);
 			int af, ah;
 			object al, am, ao;
 			bool aq = !(((string[])ae).Length == 2);
@@ -5924,13 +5924,13 @@ namespace kwo170n
 		}
 		internal static bool D(string q, string z, string ab)
 		{
-			System.Array ac = Rjk.g(q, ",", true, true);
+			System.Array ac = TextByteUtil.g(q, ",", true, true);
 			bool ae = false;
 			bool af = false;
 			int ah = 0;
 			goto L1;
 			L0: ;
-			System.Array al = Rjk.g(((object)ac as string[])[ah], "-", true, true);
+			System.Array al = TextByteUtil.g(((object)ac as string[])[ah], "-", true, true);
 			System.Collections.Generic.IEnumerable<char> am;
 			System.IComparable<string> ao;
 			bool aq;
@@ -6427,7 +6427,7 @@ namespace kwo170n
 				object ab = new RdF();
 				System.Collections.IEnumerable ac = this.i(q);
 				((RdF)ab).i((string)(object)ac, 6);
-				((RdF)ab).O(Rjk.HW(z), r((string)(object)ac));
+				((RdF)ab).O(TextByteUtil.HW(z), r((string)(object)ac));
 				(ab as RdF).ta();
 				object ae = (RdF)ab;
 				return ae as RdF;

@@ -10,7 +10,7 @@ namespace kwo170n
 			object message = authorizationId + '\0' + user + '\0' + password;
 			if (base.T != -1)
 			{
-				message = Rjk.J(base.T, message as string);
+				message = TextByteUtil.J(base.T, message as string);
 			}
 			return message as string;
 		}

@@ -353,7 +353,7 @@ namespace kwo170n
 
 		public byte[] KK()
 		{
-			Array val = Rjk.v(8, this.ReadField());
+			Array val = TextByteUtil.v(8, this.ReadField());
 			return (byte[])((Array)val);
 		}
 
@@ -422,7 +422,7 @@ namespace kwo170n
 				num++;
 			}
 			string val2 = (b < 16) ? "0" : "";
-			val2 = val2 + Rjk.HL(b);
+			val2 = val2 + TextByteUtil.HL(b);
 			this.uu(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(val2));
 			this.uP(3);
 		}
@@ -498,7 +498,7 @@ namespace kwo170n
 			}
 			else
 			{
-				result = Rjk.HK(Asn1Codec.PemEncodingHelper.DecodeAsciiText(b));
+				result = TextByteUtil.HK(Asn1Codec.PemEncodingHelper.DecodeAsciiText(b));
 			}
 			return result;
 		}

@@ -63,7 +63,7 @@ namespace kwo170n
 
 		private static string DecodeText(int mode, string text, string encoding)
 		{
-			object bytes = Rjk.BK(text, encoding);
+			object bytes = TextByteUtil.BK(text, encoding);
 			object result = Rwv.DecodeToText(mode, (byte[])bytes, encoding);
 			return result as string;
 		}
@@ -71,7 +71,7 @@ namespace kwo170n
 		private static string DecodeToText(int mode, byte[] data, string encoding)
 		{
 			data = Rwv.Decode(mode, data);
-			return Rjk.BO(data, encoding) as string;
+			return TextByteUtil.BO(data, encoding) as string;
 		}
 
 		private static byte[] Decode(int mode, byte[] data)
@@ -90,7 +90,7 @@ namespace kwo170n
 
 		private static string EncodeText(int mode, string text, string encoding)
 		{
-			object bytes = Rjk.BK(text, encoding);
+			object bytes = TextByteUtil.BK(text, encoding);
 			object result = Rwv.EncodeToText(mode, (byte[])bytes, encoding);
 			return result as string;
 		}
@@ -98,7 +98,7 @@ namespace kwo170n
 		private static string EncodeToText(int mode, byte[] data, string encoding)
 		{
 			data = Rwv.Encode(mode, data);
-			return Rjk.BO(data, encoding) as string;
+			return TextByteUtil.BO(data, encoding) as string;
 		}
 
 		private static byte[] Encode(int mode, byte[] data)
@@ -229,7 +229,7 @@ namespace kwo170n
 					this.n = RLw.C(parts, "opaque");
 					if (this.qop.Length > 0)
 					{
-						string[] array = Rjk.SR(this.qop, ",", true) as string[];
+						string[] array = TextByteUtil.SR(this.qop, ",", true) as string[];
 						this.qop = "";
 						for (int i = 0; i < array.Length; i++)
 						{
@@ -273,11 +273,11 @@ namespace kwo170n
 			if (clientNonce.StartsWith(Wildcard))
 			{
 				// Removes the "*" marker before the cnonce is used.
-				clientNonce = Rjk.BI(clientNonce, 1);
+				clientNonce = TextByteUtil.BI(clientNonce, 1);
 			}
 			// The nonce count goes into the response as 4 bytes, then 8 hex characters, and is
 			// incremented after each use. For example, the first call sends 00000001.
-			object nc = Rwv.Encode(8, Rjk.BF(this.nonceCount++, 4));
+			object nc = Rwv.Encode(8, TextByteUtil.BF(this.nonceCount++, 4));
 			// hashMode stays -1 unless the algorithm starts with MD5.
 			int hashMode = -1;
 			string algorithm = EdE.F<string>(this.state.E, 518, '\u023B') as string;
@@ -292,7 +292,7 @@ namespace kwo170n
 			builder.g(base.U);
 			builder.m(Rwv.Separator);
 			builder.g(password);
-			if (Rjk.Be(this.state.E, "md5-sess"))
+			if (TextByteUtil.Be(this.state.E, "md5-sess"))
 			{
 				// For md5-sess, A1 becomes hash(user:realm:password):nonce:cnonce, with :authzid
 				// added when it is present.
@@ -312,7 +312,7 @@ namespace kwo170n
 			builder.w(this.state.l);
 			builder.m(Rwv.Separator);
 			builder.g(this.s);
-			if (Rjk.Be(this.qop, "auth-int") || Rjk.Be(this.qop, "auth-conf"))
+			if (TextByteUtil.Be(this.qop, "auth-int") || TextByteUtil.Be(this.qop, "auth-conf"))
 			{
 				builder.m(Rwv.Separator);
 				builder.g(this.entityHash);

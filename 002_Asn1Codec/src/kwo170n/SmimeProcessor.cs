@@ -109,7 +109,7 @@ namespace kwo170n
         bool base64Output = this.component.jgb;
         if (base64Output)
         {
-          output.jY(Rjk.v(encrypted, 0, encrypted.Length));
+          output.jY(TextByteUtil.v(encrypted, 0, encrypted.Length));
         }
         else
         {
@@ -287,7 +287,7 @@ namespace kwo170n
           result.i((message as RpB).ux().Length - (message as RpB).uY().Length - 8);
           // The flag selects raw signature bytes or base64 text, matching the transfer encoding
           // set on the second part.
-          result.m(this.component.jgc ? signature : Rjk.v(signature, 0, signature.Length));
+          result.m(this.component.jgc ? signature : TextByteUtil.v(signature, 0, signature.Length));
           result.m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("\r\n--" + (message as RpB).uY() + "--\r\n"));
           output.jY(result.D());
           this.component.fE((message as RpB).ua());
@@ -306,7 +306,7 @@ namespace kwo170n
           bool base64Output = this.component.jgb;
           if (base64Output)
           {
-            output.jY(Rjk.v(signature, 0, signature.Length));
+            output.jY(TextByteUtil.v(signature, 0, signature.Length));
           }
           else
           {
@@ -632,11 +632,11 @@ namespace kwo170n
           bool isTextByte = (data[i] >= 43 || data[i] == 32 || data[i] == 13 || data[i] == 10 || data[i] == 9) && data[i] <= 122;
           if (!isTextByte)
           {
-            object result = Rjk.J(data);
+            object result = TextByteUtil.J(data);
             return (byte[])result;
           }
         }
-        object decoded = Rjk.u(data);
+        object decoded = TextByteUtil.u(data);
         return (byte[])decoded;
       }
     }

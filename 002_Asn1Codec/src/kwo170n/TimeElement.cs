@@ -50,12 +50,12 @@ namespace kwo170n
 
 		public override void GF(RdF _)
 		{
-			_.O(Rjk.HP(e), x);
+			_.O(TextByteUtil.HP(e), x);
 		}
 
 		protected internal override void jM()
 		{
-			e = Rjk.Hi(t);
+			e = TextByteUtil.Hi(t);
 			// The tag is taken from the decoded header, so both time forms keep their tag on a
 			// round trip.
 			x = h;

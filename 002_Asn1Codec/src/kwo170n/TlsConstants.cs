@@ -535,7 +535,7 @@ namespace kwo170n
                 string text = ((string)list.r(index)).Trim(' ');
                 if (text.StartsWith("cn="))
                 {
-                    return SqlFunctions.WildcardMatcher.Match(host, Rjk.BI(text, 3), true);
+                    return SqlFunctions.WildcardMatcher.Match(host, TextByteUtil.BI(text, 3), true);
                 }
             }
             return false;
@@ -544,7 +544,7 @@ namespace kwo170n
         internal static bool MatchesAlternativeName(string alternativeNames, string host)
         {
             bool result;
-            if (Rjk.ca(alternativeNames) || Rjk.ca(host))
+            if (TextByteUtil.ca(alternativeNames) || TextByteUtil.ca(host))
             {
                 result = false;
                 return result;
@@ -553,12 +553,12 @@ namespace kwo170n
             for (int index = 0; index < list.v(); index++)
             {
                 string text = ((string)list.r(index)).Trim(' ');
-                if (text.IndexOf("dns:") == 0 && SqlFunctions.WildcardMatcher.Match(host, Rjk.BI(text, 4), true))
+                if (text.IndexOf("dns:") == 0 && SqlFunctions.WildcardMatcher.Match(host, TextByteUtil.BI(text, 4), true))
                 {
                     result = true;
                     return result;
                 }
-                if (text.IndexOf("ip:") == 0 && SqlFunctions.WildcardMatcher.Match(host, Rjk.BI(text, 3), true))
+                if (text.IndexOf("ip:") == 0 && SqlFunctions.WildcardMatcher.Match(host, TextByteUtil.BI(text, 3), true))
                 {
                     result = true;
                     return result;
@@ -570,7 +570,7 @@ namespace kwo170n
 
         internal static int GetSignatureSchemeId(string name)
         {
-            bool matched = Rjk.Be(name, "rsa_pkcs1_sha256");
+            bool matched = TextByteUtil.Be(name, "rsa_pkcs1_sha256");
             int result;
             if (matched)
             {
@@ -578,70 +578,70 @@ namespace kwo170n
             }
             else
             {
-                matched = Rjk.Be(name, "rsa_pkcs1_sha384");
+                matched = TextByteUtil.Be(name, "rsa_pkcs1_sha384");
                 if (matched)
                 {
                     result = SchemeRsaPkcs1Sha384;
                 }
                 else
                 {
-                    matched = Rjk.Be(name, "rsa_pkcs1_sha512");
+                    matched = TextByteUtil.Be(name, "rsa_pkcs1_sha512");
                     if (matched)
                     {
                         result = SchemeRsaPkcs1Sha512;
                     }
                     else
                     {
-                        matched = Rjk.Be(name, "ecdsa_secp256r1_sha256");
+                        matched = TextByteUtil.Be(name, "ecdsa_secp256r1_sha256");
                         if (matched)
                         {
                             result = SchemeEcdsaSecp256r1Sha256;
                         }
                         else
                         {
-                            matched = Rjk.Be(name, "ecdsa_secp384r1_sha384");
+                            matched = TextByteUtil.Be(name, "ecdsa_secp384r1_sha384");
                             if (matched)
                             {
                                 result = SchemeEcdsaSecp384r1Sha384;
                             }
                             else
                             {
-                                matched = Rjk.Be(name, "ecdsa_secp521r1_sha512");
+                                matched = TextByteUtil.Be(name, "ecdsa_secp521r1_sha512");
                                 if (matched)
                                 {
                                     result = SchemeEcdsaSecp521r1Sha512;
                                 }
                                 else
                                 {
-                                    matched = Rjk.Be(name, "rsa_pss_sha256");
+                                    matched = TextByteUtil.Be(name, "rsa_pss_sha256");
                                     if (matched)
                                     {
                                         result = SchemeRsaPssSha256;
                                     }
                                     else
                                     {
-                                        matched = Rjk.Be(name, "rsa_pss_sha384");
+                                        matched = TextByteUtil.Be(name, "rsa_pss_sha384");
                                         if (matched)
                                         {
                                             result = SchemeRsaPssSha384;
                                         }
                                         else
                                         {
-                                            matched = Rjk.Be(name, "rsa_pss_sha512");
+                                            matched = TextByteUtil.Be(name, "rsa_pss_sha512");
                                             if (matched)
                                             {
                                                 result = SchemeRsaPssSha512;
                                             }
                                             else
                                             {
-                                                matched = Rjk.Be(name, "ed25519");
+                                                matched = TextByteUtil.Be(name, "ed25519");
                                                 if (matched)
                                                 {
                                                     result = SchemeEd25519;
                                                 }
                                                 else
                                                 {
-                                                    matched = Rjk.Be(name, "ed448");
+                                                    matched = TextByteUtil.Be(name, "ed448");
                                                     if (matched)
                                                     {
                                                         result = SchemeEd448;
@@ -796,7 +796,7 @@ namespace kwo170n
 
         internal static int GetGroupId(string name)
         {
-            bool matched = Rjk.Be(name, "ffdhe_2048");
+            bool matched = TextByteUtil.Be(name, "ffdhe_2048");
             int result;
             if (matched)
             {
@@ -804,63 +804,63 @@ namespace kwo170n
             }
             else
             {
-                matched = Rjk.Be(name, "ffdhe_3072");
+                matched = TextByteUtil.Be(name, "ffdhe_3072");
                 if (matched)
                 {
                     result = GroupFfdhe3072;
                 }
                 else
                 {
-                    matched = Rjk.Be(name, "ffdhe_4096");
+                    matched = TextByteUtil.Be(name, "ffdhe_4096");
                     if (matched)
                     {
                         result = GroupFfdhe4096;
                     }
                     else
                     {
-                        matched = Rjk.Be(name, "ffdhe_6144");
+                        matched = TextByteUtil.Be(name, "ffdhe_6144");
                         if (matched)
                         {
                             result = GroupFfdhe6144;
                         }
                         else
                         {
-                            matched = Rjk.Be(name, "ffdhe_8192");
+                            matched = TextByteUtil.Be(name, "ffdhe_8192");
                             if (matched)
                             {
                                 result = GroupFfdhe8192;
                             }
                             else
                             {
-                                matched = Rjk.Be(name, "ecdhe_secp256r1");
+                                matched = TextByteUtil.Be(name, "ecdhe_secp256r1");
                                 if (matched)
                                 {
                                     result = GroupSecp256r1;
                                 }
                                 else
                                 {
-                                    matched = Rjk.Be(name, "ecdhe_secp384r1");
+                                    matched = TextByteUtil.Be(name, "ecdhe_secp384r1");
                                     if (matched)
                                     {
                                         result = GroupSecp384r1;
                                     }
                                     else
                                     {
-                                        matched = Rjk.Be(name, "ecdhe_secp521r1");
+                                        matched = TextByteUtil.Be(name, "ecdhe_secp521r1");
                                         if (matched)
                                         {
                                             result = GroupSecp521r1;
                                         }
                                         else
                                         {
-                                            matched = Rjk.Be(name, "ecdhe_x25519");
+                                            matched = TextByteUtil.Be(name, "ecdhe_x25519");
                                             if (matched)
                                             {
                                                 result = GroupX25519;
                                             }
                                             else
                                             {
-                                                matched = Rjk.Be(name, "ecdhe_x448");
+                                                matched = TextByteUtil.Be(name, "ecdhe_x448");
                                                 if (matched)
                                                 {
                                                     result = GroupX448;

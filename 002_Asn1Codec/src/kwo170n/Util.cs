@@ -145,7 +145,7 @@ namespace kwo170n
 			}
 			else
 			{
-				int year = Rjk.HK(Rjk.Sk(value, 0, 2));
+				int year = TextByteUtil.HK(TextByteUtil.Sk(value, 0, 2));
 				if (year < 50)
 				{
 					value = "20" + value;
@@ -231,7 +231,7 @@ namespace kwo170n
 						String oid = getDNOid(sbProp.B());
 						prop.q.R = oid;
 						prop.V.x = getValueType(oid);
-						prop.V.t = Rjk.HW(sbValue.B());
+						prop.V.t = TextByteUtil.HW(sbValue.B());
 
 						RelativeDistinguishedNameElement rdn = new RelativeDistinguishedNameElement();
 						rdn.a(prop);
@@ -263,11 +263,11 @@ namespace kwo170n
 
 					if (attrValue.V.x == 30)
 					{
-						name = Rjk.BO(attrValue.V.t, "UTF-16BE");
+						name = TextByteUtil.BO(attrValue.V.t, "UTF-16BE");
 					}
 					else 
 					{
-						name = Rjk.Hi(attrValue.V.t);
+						name = TextByteUtil.Hi(attrValue.V.t);
 					}
 
 					if (!(MelmeTro.OdataOps.DeleteTable.t(name, ",", 577, 523) < 0 || Fwa.K(name, "\"", '\u01AE', 493) || FRC.F(name, "\"", 796, 806)))
@@ -717,7 +717,7 @@ namespace kwo170n
 			{
 			}
 
-			return Rjk.Hi(Rjk.B(8, digest, 0, digest.Length));
+			return TextByteUtil.Hi(TextByteUtil.B(8, digest, 0, digest.Length));
 		}
 
 		// Decodes RE_ENCODED_DATA encoded data to binary ASN.1 .
@@ -735,9 +735,9 @@ namespace kwo170n
 
 		public static byte[] decodeASN1_NoNewLine(byte[] data)
 		{
-			if (!Rjk.HV(data))
+			if (!TextByteUtil.HV(data))
 			{
-				data = Rjk.v(1, data);
+				data = TextByteUtil.v(1, data);
 			}
 
 			return data;
@@ -752,7 +752,7 @@ namespace kwo170n
 		public static byte[] getEncryptedData(byte[] data, String format, String csCipher, byte[] csSalt,
 				bool bIsPrivateStore, String sProp, int iterationCount, byte[] iv)
 		{
-			if (csCipher != null && !Rjk.Be(csCipher, "none")) 
+			if (csCipher != null && !TextByteUtil.Be(csCipher, "none")) 
 			{
 				SymmetricAlgorithm algo = null;
 				byte[] key = null;
@@ -766,7 +766,7 @@ namespace kwo170n
 					algorithm = "3des";
 					keysize = 24;
 				}
-				else if (Rjk.Be(csCipher, "AES-128-CBC"))
+				else if (TextByteUtil.Be(csCipher, "AES-128-CBC"))
 				{
 					algorithm = "aes";
 					keysize = 16;
@@ -803,7 +803,7 @@ namespace kwo170n
 					keygen.C(format);
 					if (csSalt != null && csSalt.Length > 8) 
 					{
-						keygen.a(Rjk.S(csSalt, 0, 8));
+						keygen.a(TextByteUtil.S(csSalt, 0, 8));
 					}
 					else
 					{
@@ -844,7 +844,7 @@ namespace kwo170n
 			String algorithm = "";
 			int keysize = 0;
 
-			if (Rjk.ca(csCipher)
+			if (TextByteUtil.ca(csCipher)
 					|| Fkj.Q(csCipher, "DES-EDE3-CBC", 649, 691)
 					|| Fkj.Q(csCipher, "3des-cbc", 1007, 981)
 					|| Fkj.Q(csCipher, "DES-EDE3-CFB", 1011, 969)) 
@@ -852,7 +852,7 @@ namespace kwo170n
 				algorithm = "3des";
 				keysize = 24;
 			}
-			else if (Rjk.Be(csCipher, "AES-128-CBC")) 
+			else if (TextByteUtil.Be(csCipher, "AES-128-CBC")) 
 			{
 				algorithm = "aes";
 				keysize = 16;
@@ -886,7 +886,7 @@ namespace kwo170n
 				keygen.C(csFormat);
 				if (csSalt != null && csSalt.Length > 8)
 				{
-					keygen.a(Rjk.S(csSalt, 0, 8));
+					keygen.a(TextByteUtil.S(csSalt, 0, 8));
 				}
 				else
 				{
@@ -916,15 +916,15 @@ namespace kwo170n
 		{
 			byte[] salt = (byte[])EZd.yR(8);			
 			byte[] encrypted = writeEncryptedData(data, sPassword, salt);
-			String dekInfo = RvB.J("Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,", Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.y(8, salt, true)), "\r\n\r\n", '\u000B', 61);
-			byte[] encoded = (byte[])Rjk.C(encrypted, pemType, 5, 64, dekInfo);
+			String dekInfo = RvB.J("Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,", Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.y(8, salt, true)), "\r\n\r\n", '\u000B', 61);
+			byte[] encoded = (byte[])TextByteUtil.C(encrypted, pemType, 5, 64, dekInfo);
 
 			return encoded;
 		}
 
 		public static byte[] getDecrypted(byte[] data, String sPassword, String csCipher)
 		{
-			if (csCipher != null && !Rjk.Be(csCipher, "none"))
+			if (csCipher != null && !TextByteUtil.Be(csCipher, "none"))
 			{
 				csCipher = RLO.T(csCipher, 676, '\u0283');
 				SymmetricAlgorithm algo = null;
@@ -942,7 +942,7 @@ namespace kwo170n
 					EZd.L(algo, PaddingMode.None);
 					try
 					{
-						byte[] passBytes = Rjk.HP(sPassword);
+						byte[] passBytes = TextByteUtil.HP(sPassword);
 						byte[] keyiv = new byte[32];
 						HashAlgorithm md = (HashAlgorithm)EZd.yW("SHA1");
 						byte[] counter = new byte[4];
@@ -1062,7 +1062,7 @@ namespace kwo170n
 			Pkcs12AttributeElement localKeyId = new Pkcs12AttributeElement();
 			localKeyId.n.R = "1.2.840.113549.1.9.21";
 			OctetString keyIdValue = new OctetString();
-			keyIdValue.t = Rjk.cg(16777216);
+			keyIdValue.t = TextByteUtil.cg(16777216);
 			localKeyId.i.a(keyIdValue);
 			
 			Pkcs12AttributeElement friendlyName = new Pkcs12AttributeElement();
@@ -1075,7 +1075,7 @@ namespace kwo170n
 			}
 			BerElement nameValue = new BerElement();
 			nameValue.T(30);
-			nameValue.t = Rjk.BK(pw, "UTF-16BE");
+			nameValue.t = TextByteUtil.BK(pw, "UTF-16BE");
 			friendlyName.i.a(nameValue);
 			
 			SafeBagElement bag = new SafeBagElement();
@@ -1168,7 +1168,7 @@ namespace kwo170n
 			version.H = 2;
 			RXR certificate = new RXR();
 			certificate.Q.t.b = version;
-			certificate.Q.T.t = new Asn1Codec.BigNumber(1, Rjk.cg(serialNumber)).ys();
+			certificate.Q.T.t = new Asn1Codec.BigNumber(1, TextByteUtil.cg(serialNumber)).ys();
 
 			if (cert == null)
 			{
@@ -1284,8 +1284,8 @@ namespace kwo170n
 					DSAParameters signKey = (DSAParameters)getKeyDSA(cert);
 					byte[] sigBytes = (byte[])EZd.P(signKey, certificate.Q.u(), "SHA1");
 					RMH sig = new RMH();
-					sig.i.t = Rjk.S(sigBytes, 0, 20);
-					sig.w.t = Rjk.S(sigBytes, 20, 20);
+					sig.i.t = TextByteUtil.S(sigBytes, 0, 20);
+					sig.w.t = TextByteUtil.S(sigBytes, 20, 20);
 					encoded = sig.u();
 				}
 				else if (cert.Dv() == 3)
@@ -1305,8 +1305,8 @@ namespace kwo170n
 				DSAParameters pKey = (DSAParameters)oKey;
 				byte[] sigBytes = (byte[])EZd.P(pKey, certificate.Q.u(), "SHA1");
 				RMH sig = new RMH();
-				sig.i.t = Rjk.S(sigBytes, 0, 20);
-				sig.w.t = Rjk.S(sigBytes, 20, 20);
+				sig.i.t = TextByteUtil.S(sigBytes, 0, 20);
+				sig.w.t = TextByteUtil.S(sigBytes, 20, 20);
 				encoded = sig.u();
 			}
 			else if (Fkj.Q(keyAlgorithm, "1.2.840.10045.2.1", 596, 622))
@@ -1316,8 +1316,8 @@ namespace kwo170n
 				byte[] sigBytes = (byte[])EZd.P(ecPKey, certificate.Q.u(), getECHashAlg(signatureOID));
 
 				RMj sig = new RMj();
-				sig.n.t = Rjk.S(sigBytes, 0, sigBytes.Length / 2);
-				sig.L.t = Rjk.S(sigBytes, sigBytes.Length / 2, sigBytes.Length / 2);
+				sig.n.t = TextByteUtil.S(sigBytes, 0, sigBytes.Length / 2);
+				sig.L.t = TextByteUtil.S(sigBytes, sigBytes.Length / 2, sigBytes.Length / 2);
 				encoded = sig.u();
 			}
 
@@ -1342,7 +1342,7 @@ namespace kwo170n
 			{
 				RSAParameters key = (RSAParameters)getKey(caCert);
 
-				result = EZd.L(key, Rjk.S(req.f.t, 1, req.f.t.Length - 1), req.Q.u(), getHashAlg(req.T.x.R));
+				result = EZd.L(key, TextByteUtil.S(req.f.t, 1, req.f.t.Length - 1), req.Q.u(), getHashAlg(req.T.x.R));
 			}
 			else if (caCert.Dv() == 2)
 			{
@@ -2320,7 +2320,7 @@ namespace kwo170n
 
 		public static String convKeyBlobToPKCS1(RSAParameters k)
 		{
-			return Rjk.Hi(toPEM(k, true));
+			return TextByteUtil.Hi(toPEM(k, true));
 		}
 
 		public static byte[] toPEM(RSAParameters k, bool bPem)
@@ -2375,7 +2375,7 @@ namespace kwo170n
 			byte[] b;
 			if (bPem)
 			{
-				b = Rjk.r(pub.JW(), RvB.J("RSA ", isPrivate ? "PRIVATE" : "PUBLIC", " KEY", '\u037C', 842));
+				b = TextByteUtil.r(pub.JW(), RvB.J("RSA ", isPrivate ? "PRIVATE" : "PUBLIC", " KEY", '\u037C', 842));
 			}
 			else
 			{
@@ -2386,7 +2386,7 @@ namespace kwo170n
 
 		public static String convKeyBlobToPKCS1(DSAParameters k)
 		{
-			return Rjk.Hi(toPEM(k, true));
+			return TextByteUtil.Hi(toPEM(k, true));
 		}
 
 		public static byte[] toPEM(DSAParameters k, bool bPem)
@@ -2428,7 +2428,7 @@ namespace kwo170n
 			byte[] b;
 			if (bPem)
 			{
-				b = Rjk.r(pub.JW(), RvB.J("DSA ", isPrivate ? "PRIVATE" : "PUBLIC", " KEY", '\u0139', 271));
+				b = TextByteUtil.r(pub.JW(), RvB.J("DSA ", isPrivate ? "PRIVATE" : "PUBLIC", " KEY", '\u0139', 271));
 			}
 			else
 			{
@@ -2464,7 +2464,7 @@ namespace kwo170n
 				pub.m(blob, 3);
 			}
 			
-			String rc = Rjk.Hi(Rjk.r(pub.JW(), isPrivate ? "PRIVATE KEY" : "PUBLIC KEY"));
+			String rc = TextByteUtil.Hi(TextByteUtil.r(pub.JW(), isPrivate ? "PRIVATE KEY" : "PUBLIC KEY"));
 			return rc;
 		}
 
@@ -2502,7 +2502,7 @@ namespace kwo170n
 				rawData.Hq(k.Y);
 				pub.m(rawData.JW(), 3);
 			}
-			String Ret = Rjk.Hi(Rjk.r(pub.JW(), isPrivate ? "PRIVATE KEY" : "PUBLIC KEY"));
+			String Ret = TextByteUtil.Hi(TextByteUtil.r(pub.JW(), isPrivate ? "PRIVATE KEY" : "PUBLIC KEY"));
 			return Ret;
 		}
 
@@ -2510,7 +2510,7 @@ namespace kwo170n
 		{
 			RXZ gn = new RXZ();
 			
-			String[] arrNames = (String[])Rjk.Bv(names, ",");
+			String[] arrNames = (String[])TextByteUtil.Bv(names, ",");
 			for (int i = 0; i < arrNames.Length; i++) 
 			{
 				String name = arrNames[i];
@@ -2520,8 +2520,8 @@ namespace kwo170n
 					throw new CodedException("Bad format in SubjectAltNames");
 				}
 
-				String prefix = RLO.T(Rjk.Sk(name, 0, sepIndex), 65, 'f');
-				String val = Rjk.BI(name, sepIndex + 1);
+				String prefix = RLO.T(TextByteUtil.Sk(name, 0, sepIndex), 65, 'f');
+				String val = TextByteUtil.BI(name, sepIndex + 1);
 				int type = 0;
 				RMk entry = new RMk();
 				entry.f = val;
@@ -2730,13 +2730,13 @@ namespace kwo170n
 			String strType = subjectPKInfo.t.x.R;
 			if (Fkj.Q(strType, "1.2.840.113549.1.1.1", 0, 58))
 			{
-				data = Rjk.r(data, "RSA PUBLIC KEY");
+				data = TextByteUtil.r(data, "RSA PUBLIC KEY");
 			}
 			else if (Fkj.Q(strType, "1.2.840.10040.4.1", 305, 267))
 			{
-				data = Rjk.r(data, "DSA PUBLIC KEY");
+				data = TextByteUtil.r(data, "DSA PUBLIC KEY");
 			}
-			String Ret = Rjk.Hi(data);
+			String Ret = TextByteUtil.Hi(data);
 			return Ret;
 		}
 
@@ -2868,10 +2868,10 @@ namespace kwo170n
 					throw new CodedException(0, "Cannot find \"" + endCsr + "\" in the CSR string.");
 				}
 
-				String pile = Rjk.Sk(csCsrInfo, iBegin1, iEnd1);
+				String pile = TextByteUtil.Sk(csCsrInfo, iBegin1, iEnd1);
 				pile = jO.G(jO.G(SE.V(pile, 187, 139), "\r", "", 234, '\u00F5'), "\n", "", 401, '\u018E');
 
-				data1 = (byte[])Rjk.P(pile);
+				data1 = (byte[])TextByteUtil.P(pile);
 			}
 			else if (FRH.f(csCsrInfo, beginCsr2, 783, '\u0350'))
 			{
@@ -2882,10 +2882,10 @@ namespace kwo170n
 					throw new CodedException(0, "Cannot find \"" + endCsr2 + "\" in the CSR string.");
 				}
 
-				String pile = Rjk.Sk(csCsrInfo, iBegin1, iEnd1);
+				String pile = TextByteUtil.Sk(csCsrInfo, iBegin1, iEnd1);
 				pile = jO.G(jO.G(SE.V(pile, 273, 289), "\r", "", 67, '\\'), "\n", "", 643, '\u029C');
 
-				data1 = (byte[])Rjk.P(pile);
+				data1 = (byte[])TextByteUtil.P(pile);
 			}
 			else
 			{
@@ -2907,7 +2907,7 @@ namespace kwo170n
 				byte[] bodyBytes = (byte[])body.u(0);
 				body = new RdF(bodyBytes);
 				body.HK(1);
-				byte[] bodyData = Rjk.S(bodyBytes, 0, body.tL());
+				byte[] bodyData = TextByteUtil.S(bodyBytes, 0, body.tL());
 				bool result = EZd.L(getPublicKeyParams(ci.F.E), EZd.yG(ci.R.t), bodyData,
 						getSignatureHashAlg(ci.n.x.R));
 				if (!result) 
@@ -2946,7 +2946,7 @@ namespace kwo170n
 					toHexString(ci.R.t, "         ", ":", false, 16, "\n");
 				friendlyFields[0] = csrString
 						.Replace("{0}", subject.Ay())
-						.Replace("{1}", Rjk.HL(ci.F.F.H))
+						.Replace("{1}", TextByteUtil.HL(ci.F.F.H))
 						.Replace("{2}", subject.DG())
 						.Replace("{3}", subject.Dz() + " (" + ci.F.E.t.x.R + ")")
 						.Replace("{4}", subject.AF() + "")
@@ -3000,7 +3000,7 @@ namespace kwo170n
 					EpY.j(sb, indent + "Exponent: ", 646, '\u0298');
 					Asn1Codec.BigNumber PublicExponent = new Asn1Codec.BigNumber(1, ((ROu)pubKey).F.t);
 					EpY.j(sb, PublicExponent.yP() + " (0x", 865, '\u037F');
-					EpY.j(sb, Rjk.HL(PublicExponent.yP()), 702, '\u02A0');
+					EpY.j(sb, TextByteUtil.HL(PublicExponent.yP()), 702, '\u02A0');
 					EpY.j(sb, ")\n", 877, '\u0373');
 				}
 				catch (Exception)
@@ -3160,7 +3160,7 @@ namespace kwo170n
 
 			if (FRH.f(key, "RSA", 1023, '\u03A0'))
 			{
-				keyData = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "RSA PRIVATE KEY");
+				keyData = TextByteUtil.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "RSA PRIVATE KEY");
 				RSp privateKeySequence = new RSp(keyData, "");
 				RSAParameters key1 = default(RSAParameters);
 				key1.Exponent = ((RSH)privateKeySequence).t == null ? null : ((RSH)privateKeySequence).t.ys();
@@ -3171,19 +3171,19 @@ namespace kwo170n
 				key1.P = privateKeySequence.x == null ? null : privateKeySequence.x.ys();
 				key1.Q = privateKeySequence.P == null ? null : privateKeySequence.P.ys();
 				key1.InverseQ = privateKeySequence.i == null ? null : privateKeySequence.i.ys();
-				if (Rjk.ca(sPassword))
+				if (TextByteUtil.ca(sPassword))
 				{
 					Ret = convKeyBlobToPKCS1(key1);
 				}
 				else 
 				{
-					byte[] blob = writeEncrypted(Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convKeyBlobToPKCS1(key1)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", sPassword);
+					byte[] blob = writeEncrypted(TextByteUtil.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convKeyBlobToPKCS1(key1)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", sPassword);
 					Ret = Asn1Codec.PemEncodingHelper.DecodeAsciiText(blob);
 				}
 			}
 			else
 			{
-				keyData = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "DSA PRIVATE KEY");
+				keyData = TextByteUtil.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "DSA PRIVATE KEY");
 
 				MIROREL privateKeySequence2 = new MIROREL(keyData, "");
 				DSAParameters key2 = default(DSAParameters);
@@ -3193,13 +3193,13 @@ namespace kwo170n
 				key2.X = privateKeySequence2.R == null ? null : privateKeySequence2.R.ys();
 				key2.Y = privateKeySequence2.k == null ? null : privateKeySequence2.k.ys();
 
-				if (Rjk.ca(sPassword))
+				if (TextByteUtil.ca(sPassword))
 				{
 					Ret = convKeyBlobToPKCS1(key2);
 				}
 				else
 				{
-					byte[] blob = writeEncrypted(Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convKeyBlobToPKCS1(key2)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", sPassword);
+					byte[] blob = writeEncrypted(TextByteUtil.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convKeyBlobToPKCS1(key2)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", sPassword);
 					Ret = Asn1Codec.PemEncodingHelper.DecodeAsciiText(blob);
 				}
 			}
@@ -3211,22 +3211,22 @@ namespace kwo170n
 			byte[] key1 = null;
 			if (FRH.f(key, "RSA", 63, '`'))
 			{
-				key1 = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "RSA PRIVATE KEY");
+				key1 = TextByteUtil.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "RSA PRIVATE KEY");
 			}
 			else
 			{
-				key1 = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "DSA PRIVATE KEY");
+				key1 = TextByteUtil.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "DSA PRIVATE KEY");
 			}
 
 			String blob;
-			if (Rjk.ca(sPassword))
+			if (TextByteUtil.ca(sPassword))
 			{
-				blob = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(key1, "PRIVATE KEY"));
+				blob = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r(key1, "PRIVATE KEY"));
 			}
 			else
 			{
 				byte[] encrypted = encryptPkcs8Key(sPassword, key1);
-				blob = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(encrypted, "ENCRYPTED PRIVATE KEY"));
+				blob = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r(encrypted, "ENCRYPTED PRIVATE KEY"));
 			}
 			return blob;
 		}

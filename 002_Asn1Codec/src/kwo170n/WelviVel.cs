@@ -497,7 +497,7 @@ namespace kwo170n {
 				RYO.l<HashAlgorithm>(hash, password, 0, password.Length, 'ɾ', 632);
 				byte[] digest = Ov.h<HashAlgorithm>(hash, 275, 257) as byte[];
 				// Takes the first bitLength/8 bytes, e.g. 32 bytes for 256 bits.
-				byte[] masterKey = (byte[])Rjk.S(DeriveKey(digest), 0, bitLength >> 3);
+				byte[] masterKey = (byte[])TextByteUtil.S(DeriveKey(digest), 0, bitLength >> 3);
 				gmy = ESn.I<SymmetricAlgorithm>(T, masterKey, iv, 266, 289);
 				byte[] randomData = gmy.TransformFinalBlock(encryptedRandomData, 0, encryptedRandomData.Length);
 				RSn.x<HashAlgorithm>(hash, 633, 525);
@@ -505,7 +505,7 @@ namespace kwo170n {
 				// The last 16 bytes of the decrypted random data are left out of this hash.
 				RYO.l<HashAlgorithm>(hash, randomData, 0, randomData.Length - 16, 'ʀ', 646);
 				digest = Ov.h<HashAlgorithm>(hash, 201, 219) as byte[];
-				byte[] fileKey = (byte[])Rjk.S(DeriveKey(digest), 0, bitLength >> 3);
+				byte[] fileKey = (byte[])TextByteUtil.S(DeriveKey(digest), 0, bitLength >> 3);
 				gmy = T.CreateDecryptor(fileKey, iv);
 				// This decrypts the validation data in place with the same transform later used
 				// for the stream, so it must run before any read.

@@ -87,7 +87,7 @@ internal sealed class RaH:RdH, RLQ
     "</stream:stream>";
 
   private static byte[] StreamCloseBytes = 
-    Rjk.HP(RaH.StreamClose);
+    TextByteUtil.HP(RaH.StreamClose);
 
   private RaT sendValidator = null;
   private static string[] NoResponses = 
@@ -164,14 +164,14 @@ internal sealed class RaH:RdH, RLQ
       return RaH.AllAuthMethods;
     }
 
-    string[] requested = Rjk.SR(methods, ",", true);
+    string[] requested = TextByteUtil.SR(methods, ",", true);
 
     Rdj result = new Rdj();
     for (int requestedIndex = 0; requestedIndex < requested.Length; requestedIndex++)
     {
       for (int knownIndex = 0; knownIndex < RaH.AllAuthMethods.Length; knownIndex++)
       {
-        if (Rjk.Be(requested[requestedIndex], RaH.AllAuthMethods[knownIndex]))
+        if (TextByteUtil.Be(requested[requestedIndex], RaH.AllAuthMethods[knownIndex]))
         {
           ROQ.R<object, ArrayList>(result, RaH.AllAuthMethods[knownIndex], 362, 265);
         }
@@ -371,9 +371,9 @@ internal sealed class RaH:RdH, RLQ
     string domain = "";
     if (aR.h<string>(this.WF, 'ȇ', 'ɢ') > 0)
       domain = this.WF;
-    else if (!Rjk.Be(this.userDomain, this.g()))
+    else if (!TextByteUtil.Be(this.userDomain, this.g()))
       domain = this.userDomain;
-    else if (!Rjk.Be(this.WY, this.KF()))
+    else if (!TextByteUtil.Be(this.WY, this.KF()))
       domain = this.WY;
 
     if (aR.h<string>(domain, 'Y', '<') > 0)
@@ -544,7 +544,7 @@ internal sealed class RaH:RdH, RLQ
     if (this.state.H == RaH.AllAuthMethods)
       return "*";
 
-    return Rjk.Bz(this.state.H, ",");
+    return TextByteUtil.Bz(this.state.H, ",");
   }
 
 
@@ -561,7 +561,7 @@ internal sealed class RaH:RdH, RLQ
 
   public string Ku()
   {
-    return Rjk.Bz(this.state.k, ",");
+    return TextByteUtil.Bz(this.state.k, ",");
   }
 
 
@@ -582,7 +582,7 @@ internal sealed class RaH:RdH, RLQ
     this.Fk(val);
 
     // If the user is using GTalk, set the login domain.
-    if (Rjk.Be(val, "talk.google.com") || Rjk.Be(val, "talkx.l.google.com"))
+    if (TextByteUtil.Be(val, "talk.google.com") || TextByteUtil.Be(val, "talkx.l.google.com"))
     {
       this.B("gmail.com");
       this.domainAutoSet = true;
@@ -896,7 +896,7 @@ internal sealed class RaH:RdH, RLQ
       if (xmlObject.a())
       {
         return aR.h<string>(this.Wr, '\u0003', 'f') > 0 ? 
-                Rjk.Sk(this.Wr, 1, aR.h<string>(this.Wr, 'ϰ', 'Ε') - 1) : 
+                TextByteUtil.Sk(this.Wr, 1, aR.h<string>(this.Wr, 'ϰ', 'Ε') - 1) : 
                 this.Wr;
       }
 
@@ -1318,7 +1318,7 @@ internal sealed class RaH:RdH, RLQ
 
         string name = this.state.p.pw();
 
-        if (!(Rjk.Be(name, "instructions") || this.IsElement("x", DataFormsNamespace)))
+        if (!(TextByteUtil.Be(name, "instructions") || this.IsElement("x", DataFormsNamespace)))
         {
           RjF.w(this.state.J, name, new RaY(name, this.state.p.UE()));
         }
@@ -1519,13 +1519,13 @@ internal sealed class RaH:RdH, RLQ
     this.YW(2, RvB.J<string, string, string>("Authenticating using ", mechanism, ".", 'Ν', 939));
 
     // Check to see which mechanism we are using.
-    if (Rjk.Be(mechanism, SaslPlain))
+    if (TextByteUtil.Be(mechanism, SaslPlain))
     {
       // Authenticate using the PLAIN mechanism.
 
       Rwd plain = new Rwd();
 
-      string plainData = Rjk.J(1, plain.cj(this.X(), this.Q(), this.WS));
+      string plainData = TextByteUtil.J(1, plain.cj(this.X(), this.Q(), this.WS));
       this.SendAndWait(
           RvB.J<string, string, string>("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='PLAIN'>", 
                                          plainData, 
@@ -1536,7 +1536,7 @@ internal sealed class RaH:RdH, RLQ
           RaH.SaslResultNamespaces, 
           false);
     }
-    else if (Rjk.Be(mechanism, SaslDigestMd5))
+    else if (TextByteUtil.Be(mechanism, SaslDigestMd5))
     {
       // Authenticate using the DIGEST-MD5 mechanism.
 
@@ -1573,7 +1573,7 @@ internal sealed class RaH:RdH, RLQ
                          RaH.SaslResults, RaH.SaslResultNamespaces, false);
       }
     }
-    else if (Rjk.Be(mechanism, SaslNtlm))
+    else if (TextByteUtil.Be(mechanism, SaslNtlm))
     {
       // Authenticate using the NTLM mechanism.
 
@@ -1603,7 +1603,7 @@ internal sealed class RaH:RdH, RLQ
                          false);
       }
     }
-    else if (Rjk.Be(mechanism, SaslGssapi))
+    else if (TextByteUtil.Be(mechanism, SaslGssapi))
     {
       // Authenticate using the GSSAPI mechanism.
 
@@ -1648,7 +1648,7 @@ internal sealed class RaH:RdH, RLQ
         }
       } // issued challenge
     }
-    else if (Rjk.Be(mechanism, SaslFacebook))
+    else if (TextByteUtil.Be(mechanism, SaslFacebook))
     {
       // Authenticate using the X-FACEBOOK-PLATFORM mechanism.
 
@@ -1659,17 +1659,17 @@ internal sealed class RaH:RdH, RLQ
           false);
 
       Fpd query = new Fpd();
-      query.m(Rjk.u(1, this.state.p.UE()));
+      query.m(TextByteUtil.u(1, this.state.p.UE()));
       query.Su('&');
       query.SD('&');
       query.S("access_token=");
-      query.S(Rjk.N(3, this.state.Z));
+      query.S(TextByteUtil.N(3, this.state.Z));
       query.SD('&');
       query.S("api_key=");
-      query.S(Rjk.N(3, this.Wo));
+      query.S(TextByteUtil.N(3, this.Wo));
 
       this.SendAndWait(RvB.J<string, string, string>("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>", 
-                                                      Rjk.N(1, query.i()), 
+                                                      TextByteUtil.N(1, query.i()), 
                                                       "</response>", 
                                                       '̰', 
                                                       774), 
@@ -1677,7 +1677,7 @@ internal sealed class RaH:RdH, RLQ
                        RaH.SaslResultNamespaces, 
                        false);
     }
-    else if (Rjk.Be(mechanism, SaslMessengerOAuth2))
+    else if (TextByteUtil.Be(mechanism, SaslMessengerOAuth2))
     {
       this.SendAndWait(RvB.J<string, string, string>("<auth xmlns=\"urn:ietf:params:xml:ns:xmpp-sasl\" mechanism=\"X-MESSENGER-OAUTH2\">", 
                                                       this.state.Z, 
@@ -1687,10 +1687,10 @@ internal sealed class RaH:RdH, RLQ
                        RaH.SaslResults, 
                        RaH.SaslResultNamespaces, false);
     }
-    else if (Rjk.Be(mechanism, SaslExternal))
+    else if (TextByteUtil.Be(mechanism, SaslExternal))
     {
       this.SendAndWait(RvB.J<string, string, string>("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='EXTERNAL'>", 
-                                                      Rjk.J(1, this.X()), 
+                                                      TextByteUtil.J(1, this.X()), 
                                                       "</auth>", 
                                                       'ϊ', 
                                                       1020), 
@@ -1722,23 +1722,23 @@ internal sealed class RaH:RdH, RLQ
     {
       for (int j = 0; j < this.serverAuthMethods.v(); ++j)
       {
-        if (Rjk.Be(this.state.H[i], (string) this.serverAuthMethods.i(j)))
+        if (TextByteUtil.Be(this.state.H[i], (string) this.serverAuthMethods.i(j)))
         {
-          if (Rjk.Be(this.state.H[i], SaslDigestMd5) || 
-              Rjk.Be(this.state.H[i], SaslPlain) || 
-              Rjk.Be(this.state.H[i], SaslNtlm) || 
-              Rjk.Be(this.state.H[i], SaslGssapi) || 
-              Rjk.Be(this.state.H[i], SaslFacebook) || 
-              Rjk.Be(this.state.H[i], SaslMessengerOAuth2) || 
-              Rjk.Be(this.state.H[i], SaslExternal))
+          if (TextByteUtil.Be(this.state.H[i], SaslDigestMd5) || 
+              TextByteUtil.Be(this.state.H[i], SaslPlain) || 
+              TextByteUtil.Be(this.state.H[i], SaslNtlm) || 
+              TextByteUtil.Be(this.state.H[i], SaslGssapi) || 
+              TextByteUtil.Be(this.state.H[i], SaslFacebook) || 
+              TextByteUtil.Be(this.state.H[i], SaslMessengerOAuth2) || 
+              TextByteUtil.Be(this.state.H[i], SaslExternal))
           {
             this.AuthenticateSasl(this.state.H[i]);
           }
-          else if (Rjk.Be(this.state.H[i], AuthIqDigest) || 
-                   Rjk.Be(this.state.H[i], AuthIqPlaintext))
+          else if (TextByteUtil.Be(this.state.H[i], AuthIqDigest) || 
+                   TextByteUtil.Be(this.state.H[i], AuthIqPlaintext))
           {
-            this.f(Rjk.Be(this.state.H[i], AuthIqDigest), 
-                   Rjk.Be(this.state.H[i], AuthIqPlaintext));
+            this.f(TextByteUtil.Be(this.state.H[i], AuthIqDigest), 
+                   TextByteUtil.Be(this.state.H[i], AuthIqPlaintext));
           }
           return;
         }  // if supported mechanism
@@ -1751,11 +1751,11 @@ internal sealed class RaH:RdH, RLQ
 
     for (int a = 0; a < this.state.H.Length; ++a)
     {
-      if (Rjk.Be(this.state.H[a], AuthIqDigest))
+      if (TextByteUtil.Be(this.state.H[a], AuthIqDigest))
       {
         supportsDigestAuthentication = true;
       }
-      else if (Rjk.Be(this.state.H[a], AuthIqPlaintext))
+      else if (TextByteUtil.Be(this.state.H[a], AuthIqPlaintext))
       {
         supportsPlaintextAuthentication = true;
       }
@@ -1775,7 +1775,7 @@ internal sealed class RaH:RdH, RLQ
   {
     for (int i = 0; i < this.state.W.v(); ++i)
     {
-      if (Rjk.Be("zlib", (string) this.state.W.i(i)))
+      if (TextByteUtil.Be("zlib", (string) this.state.W.i(i)))
       {
         this.SendAndWaitResult("<compress xmlns='http://jabber.org/protocol/compress'><method>zlib</method></compress>");
         this.state.n = new FSp();
@@ -2039,8 +2039,8 @@ internal sealed class RaH:RdH, RLQ
       xmppBuddy.A = name;
     }
 
-    string[] groupList = Rjk.Bv(xmppBuddy.N(), ",");
-    string[] newGroupList = Rjk.Bv(groups, ",");
+    string[] groupList = TextByteUtil.Bv(xmppBuddy.N(), ",");
+    string[] newGroupList = TextByteUtil.Bv(groups, ",");
     Rdj mergedGroupList = new Rdj();
 
     for (int i = 0; i < groupList.Length; ++i)
@@ -2060,7 +2060,7 @@ internal sealed class RaH:RdH, RLQ
     } // for
 
     xmppBuddy.x = 
-        Rjk.Bz((string[]) mergedGroupList.ToArray(typeof(string)), ",");
+        TextByteUtil.Bz((string[]) mergedGroupList.ToArray(typeof(string)), ",");
     this.CV(xmppBuddy);
   }
 
@@ -2089,8 +2089,8 @@ internal sealed class RaH:RdH, RLQ
     }
     else
     {
-      string[] groupList = Rjk.Bv(xmppBuddy.N(), ",");
-      string[] removedGroupList = Rjk.Bv(groups, ",");
+      string[] groupList = TextByteUtil.Bv(xmppBuddy.N(), ",");
+      string[] removedGroupList = TextByteUtil.Bv(groups, ",");
       Rdj mergedGroupList = new Rdj();
 
       for (int i = 0; i < groupList.Length; ++i)
@@ -2107,7 +2107,7 @@ internal sealed class RaH:RdH, RLQ
       } // for
 
       xmppBuddy.x = 
-          Rjk.Bz((string[]) mergedGroupList.ToArray(typeof(string)), ",");
+          TextByteUtil.Bz((string[]) mergedGroupList.ToArray(typeof(string)), ",");
       this.CV(xmppBuddy);
     }
   }
@@ -2308,7 +2308,7 @@ internal sealed class RaH:RdH, RLQ
     {
       string type = this.state.p.Dy("type");
 
-      if (!Rjk.Be(type, "result") && Rjk.Be(type, "error"))
+      if (!TextByteUtil.Be(type, "result") && TextByteUtil.Be(type, "error"))
       {
         this.ThrowStanzaError();
       }
@@ -2320,7 +2320,7 @@ internal sealed class RaH:RdH, RLQ
   {
     this.iqIdCounter += 1;
 
-    string id = Rjk.Hi(Rjk.K(8, Rjk.HH(this.iqIdCounter)));
+    string id = TextByteUtil.Hi(TextByteUtil.K(8, TextByteUtil.HH(this.iqIdCounter)));
     this.WL = id;
 
     return id;
@@ -2331,7 +2331,7 @@ internal sealed class RaH:RdH, RLQ
   {
     this.vM += 1;
 
-    string id = Rjk.Hi(Rjk.K(8, Rjk.HH(this.vM)));
+    string id = TextByteUtil.Hi(TextByteUtil.K(8, TextByteUtil.HH(this.vM)));
     this.WL = id;
 
     return id;
@@ -2690,11 +2690,11 @@ internal sealed class RaH:RdH, RLQ
     string from = this.state.p.Dy("from");
     string type = this.state.p.Dy("type");
 
-    if (Rjk.Be(type, "error"))
+    if (TextByteUtil.Be(type, "error"))
     {
       this.ProcessStanzaError(false);
     }
-    else if (Rjk.Be(type, "subscribe") && this.sendSubscriptionResponse)
+    else if (TextByteUtil.Be(type, "subscribe") && this.sendSubscriptionResponse)
     {
       bool[] accept = new bool[1];
 
@@ -2720,12 +2720,12 @@ internal sealed class RaH:RdH, RLQ
         this.state.p.XX(RHa.K<object, object, object>("[", i, "]", 'ǆ', 406));
         string name = this.state.p.pw();
 
-        if (Rjk.Be(name, "show"))
+        if (TextByteUtil.Be(name, "show"))
         {
           string show = this.state.p.UE();
           for (int j = 0; j < RaH.PresenceShowValues.Length; j++)
           {
-            if (Rjk.Be(show, RaH.PresenceShowValues[j]))
+            if (TextByteUtil.Be(show, RaH.PresenceShowValues[j]))
             {
               receivedStatus = j;
 
@@ -2736,7 +2736,7 @@ internal sealed class RaH:RdH, RLQ
             }
           } // for
         }
-        else if (Rjk.Be(name, "status"))
+        else if (TextByteUtil.Be(name, "status"))
         {
           status = this.state.p.UE();
         }
@@ -2764,7 +2764,7 @@ internal sealed class RaH:RdH, RLQ
     int messageTypeIndex = 0;
     for (int i = 0; i < RaH.MessageTypeNames.Length; ++i)
     {
-      if (Rjk.Be(type, RaH.MessageTypeNames[i]))
+      if (TextByteUtil.Be(type, RaH.MessageTypeNames[i]))
       {
         messageTypeIndex = i;
         break;
@@ -2806,19 +2806,19 @@ internal sealed class RaH:RdH, RLQ
         this.state.p.XX(RHa.K<object, object, object>("/message/[", i, "]", 'ʳ', 739));
 
         string name = this.state.p.pw();
-        if (Rjk.Be(name, "body"))
+        if (TextByteUtil.Be(name, "body"))
         {
           body = this.state.p.UE();
         }
-        else if (Rjk.Be(name, "thread"))
+        else if (TextByteUtil.Be(name, "thread"))
         {
           thread = this.state.p.UE();
         }
-        else if (Rjk.Be(name, "html"))
+        else if (TextByteUtil.Be(name, "html"))
         {
           html = this.state.p.pg();
         }
-        else if (Rjk.Be(name, "subject"))
+        else if (TextByteUtil.Be(name, "subject"))
         {
           subject = this.state.p.UE();
         }
@@ -2894,7 +2894,7 @@ internal sealed class RaH:RdH, RLQ
            isSystemMessage);
     if (!isSystemMessage[0])
     {
-      if (Rjk.Be(type, "error"))
+      if (TextByteUtil.Be(type, "error"))
       {
         this.CloseTransfer(this.FindSession(id, false, -1), 
                            from, false, false, false);
@@ -2950,7 +2950,7 @@ internal sealed class RaH:RdH, RLQ
       }
       catch (Exception)
       {
-        if (Rjk.Be(type, "set") && aR.h<string>(id, 'Ŷ', 'ē') > 0)
+        if (TextByteUtil.Be(type, "set") && aR.h<string>(id, 'Ŷ', 'ē') > 0)
         {
           this.SendXml(
               EkR.f(new string[] { "<iq from='", this.C(), 
@@ -2963,7 +2963,7 @@ internal sealed class RaH:RdH, RLQ
         return;
       }
 
-      if (Rjk.Be(type, "result"))
+      if (TextByteUtil.Be(type, "result"))
       {
         if (!handled)
         {
@@ -2974,7 +2974,7 @@ internal sealed class RaH:RdH, RLQ
           }
         }
       }
-      else if (!handled && Rjk.Be(type, "set") && aR.h<string>(id, '®', 'Ë') > 0)
+      else if (!handled && TextByteUtil.Be(type, "set") && aR.h<string>(id, '®', 'Ë') > 0)
       {
         this.SendXml(
             string.Concat(new string[] { "<iq from='", this.C(), 
@@ -3020,7 +3020,7 @@ internal sealed class RaH:RdH, RLQ
                                  "' type='set'><data xmlns='http://jabber.org/protocol/ibb' sid='", session.l, 
                                  "' seq='", session.igp, 
                                  "'>", 
-                                 Rjk.Hi(Rjk.r(buffer, 0, numberOfBytes, false)), 
+                                 TextByteUtil.Hi(TextByteUtil.r(buffer, 0, numberOfBytes, false)), 
                                  "</data></iq>" }, 
                   'Ϸ', 
                   979);
@@ -3077,7 +3077,7 @@ internal sealed class RaH:RdH, RLQ
     }
     else if (this.IsElement("data"))
     {
-      byte[] data = Rjk.P(this.state.p.UE());
+      byte[] data = TextByteUtil.P(this.state.p.UE());
 
       bool[] cancel = new bool[1];
 
@@ -3235,7 +3235,7 @@ internal sealed class RaH:RdH, RLQ
     }
 
     // Offer file transfer.
-    if (Rjk.Be(type, "set"))
+    if (TextByteUtil.Be(type, "set"))
     {
       Raj session = new Raj(1);
       session.l = this.state.p.Dy("id");
@@ -3248,7 +3248,7 @@ internal sealed class RaH:RdH, RLQ
         session.igo = RaH.FileNameOnly(this.state.p.Dy("name"));
         session.E = this.state.p.Dy("date");
         session.f = id;
-        session.q = Rjk.Ha(this.state.p.Dy("size"));
+        session.q = TextByteUtil.Ha(this.state.p.Dy("size"));
         if (!this.state.p.XC("/iq/si/feature/x/field"))
         {
           this.YI(611, "XMPP file transfer protocol error: Miss field element.");
@@ -3314,7 +3314,7 @@ internal sealed class RaH:RdH, RLQ
         } // else
       } // else
     } // if
-    else if (Rjk.Be(type, "result"))
+    else if (TextByteUtil.Be(type, "result"))
     {
       Raj session = this.FindSession(id, false, 0);
       if (session == null)
@@ -3393,7 +3393,7 @@ internal sealed class RaH:RdH, RLQ
 
   private void ProcessDiscoInfo(string id, string type, string to)
   {
-    if (Rjk.Be(type, "get"))
+    if (TextByteUtil.Be(type, "get"))
     {
       string response = 
           EkR.f(new string[] { "<iq type='result' id='", id, 
@@ -3422,7 +3422,7 @@ internal sealed class RaH:RdH, RLQ
   {
     int count = this.state.p.bJ().v();
 
-    if (Rjk.Be(type, "result"))
+    if (TextByteUtil.Be(type, "result"))
     {
       RXH.a<ArrayList>(this.buddies, 732, 672);
     }
@@ -3431,11 +3431,11 @@ internal sealed class RaH:RdH, RLQ
     {
       Raw buddy = this.ParseRosterItem(i);
 
-      if (Rjk.Be(type, "result"))
+      if (TextByteUtil.Be(type, "result"))
       {
         ROQ.R<object, ArrayList>(this.buddies, buddy, 469, 438);
       }
-      else if (Rjk.Be(type, "set"))
+      else if (TextByteUtil.Be(type, "set"))
       {
         this.UpdateBuddy(buddy);
       }
@@ -3468,7 +3468,7 @@ internal sealed class RaH:RdH, RLQ
     string subscription = this.state.p.Dy("subscription");
     for (int i = 0; i < RaH.ify.Length; i++)
     {
-      if (Rjk.Be(subscription, RaH.ify[i]))
+      if (TextByteUtil.Be(subscription, RaH.ify[i]))
       {
         xmppBuddy.f = i;
       }
@@ -3539,13 +3539,13 @@ internal sealed class RaH:RdH, RLQ
 
   private string ComputeDigest()
   {
-    byte[] digest = Rjk.HP(FLZ.B<string, string>(this.state.C, this.state.s, 'ƻ', 427));
+    byte[] digest = TextByteUtil.HP(FLZ.B<string, string>(this.state.C, this.state.s, 'ƻ', 427));
 
-    digest = Rjk.K(7, digest);
+    digest = TextByteUtil.K(7, digest);
 
-    digest = Rjk.K(8, digest);
+    digest = TextByteUtil.K(8, digest);
 
-    return Rjk.Hi(digest);
+    return TextByteUtil.Hi(digest);
   }
 
 
@@ -3622,9 +3622,9 @@ internal sealed class RaH:RdH, RLQ
       {
         for (int i = 0; i < this.expectedNamespaces.Length && !response; i++)
         {
-          if (Rjk.Be(messageNamespace, this.expectedNamespaces[i]))
+          if (TextByteUtil.Be(messageNamespace, this.expectedNamespaces[i]))
           {
-            response = Rjk.Be(messageName, this.expectedTags[i]);
+            response = TextByteUtil.Be(messageName, this.expectedTags[i]);
           }
         }
       }
@@ -3636,7 +3636,7 @@ internal sealed class RaH:RdH, RLQ
           string iqId = this.state.p.Dy("id");
           string iqType = this.state.p.Dy("type");
 
-          response = Rjk.Be(iqId, this.WL) && Rjk.Be(iqType, "result");
+          response = TextByteUtil.Be(iqId, this.WL) && TextByteUtil.Be(iqType, "result");
         }
         else
         {
@@ -3647,27 +3647,27 @@ internal sealed class RaH:RdH, RLQ
 
     try
     {
-      if (Rjk.Be(messageName, "stream:features"))
+      if (TextByteUtil.Be(messageName, "stream:features"))
       {
         this.ProcessStreamFeatures();
       }
-      else if (Rjk.Be(messageName, "presence"))
+      else if (TextByteUtil.Be(messageName, "presence"))
       {
         this.ProcessPresence();
       }
-      else if (Rjk.Be(messageName, "message"))
+      else if (TextByteUtil.Be(messageName, "message"))
       {
         this.ProcessMessage();
       }
-      else if (Rjk.Be(messageName, "iq"))
+      else if (TextByteUtil.Be(messageName, "iq"))
       {
         this.ProcessIq();
       }
-      else if (Rjk.Be(messageName, "stream:error") && !response)
+      else if (TextByteUtil.Be(messageName, "stream:error") && !response)
       {
         this.HandleStreamError(false);
       }
-      else if (Rjk.Be(parentName, "stream:stream"))
+      else if (TextByteUtil.Be(parentName, "stream:stream"))
       {
         this.dl(new CodedException(603, 
                         RvB.J<string, string, string>("XML data is invalid: encountered unknown root element tag \"", 
@@ -4093,23 +4093,23 @@ internal sealed class RaH:RdH, RLQ
 
   public void YG(string entityName, string[] entityValue)
   {
-    if (Rjk.Be(entityName, "lt"))
+    if (TextByteUtil.Be(entityName, "lt"))
     {
       entityValue[0] = Ega.K<object, object>("", '\x0001', 'ɷ', 'Ȉ');
     }
-    else if (Rjk.Be(entityName, "gt"))
+    else if (TextByteUtil.Be(entityName, "gt"))
     {
       entityValue[0] = Ega.K<object, object>("", '\x0002', 'ǿ', 'ƀ');
     }
-    else if (Rjk.Be(entityName, "amp"))
+    else if (TextByteUtil.Be(entityName, "amp"))
     {
       entityValue[0] = Ega.K<object, object>("", '\x0003', '3', 'L');
     }
-    else if (Rjk.Be(entityName, "nbsp"))
+    else if (TextByteUtil.Be(entityName, "nbsp"))
     {
       entityValue[0] = Ega.K<object, object>("", '\x0004', '¨', '×');
     }
-    else if (Rjk.Be(entityName, "quot"))
+    else if (TextByteUtil.Be(entityName, "quot"))
     {
       entityValue[0] = "\x0005";
     }
@@ -4124,7 +4124,7 @@ internal sealed class RaH:RdH, RLQ
     // Open tag.
     RaH.AppendText(this.htmlWriter, FLZ.B<string, string>("<", qName, 'ǣ', 499));
 
-    if (Rjk.Be(qName, "PRE"))
+    if (TextByteUtil.Be(qName, "PRE"))
     {
       this.state.t = true;
     }
@@ -4179,37 +4179,37 @@ internal sealed class RaH:RdH, RLQ
     RaH.AppendText(this.htmlWriter, ">");
 
     // Basic plain text handling.
-    if (Rjk.Be(qName, "P"))
+    if (TextByteUtil.Be(qName, "P"))
     {
       RaH.AppendText(this.textWriter, "\x000d\x000a\x000d\x000a");
     }
-    else if (Rjk.Be(qName, "BR") || 
-             Rjk.Be(qName, "LI") || 
-             Rjk.Be(qName, "DT") || 
-             Rjk.Be(qName, "DD") || 
-             Rjk.Be(qName, "UL") || 
-             Rjk.Be(qName, "H1") || 
-             Rjk.Be(qName, "H2") || 
-             Rjk.Be(qName, "H3") || 
-             Rjk.Be(qName, "H4") || 
-             Rjk.Be(qName, "H5") || 
-             Rjk.Be(qName, "H6") || 
-             Rjk.Be(qName, "H7") || 
-             Rjk.Be(qName, "H8") || 
-             Rjk.Be(qName, "H9") || 
-             Rjk.Be(qName, "DIV") || 
-             Rjk.Be(qName, "OL") || 
-             Rjk.Be(qName, "TR"))
+    else if (TextByteUtil.Be(qName, "BR") || 
+             TextByteUtil.Be(qName, "LI") || 
+             TextByteUtil.Be(qName, "DT") || 
+             TextByteUtil.Be(qName, "DD") || 
+             TextByteUtil.Be(qName, "UL") || 
+             TextByteUtil.Be(qName, "H1") || 
+             TextByteUtil.Be(qName, "H2") || 
+             TextByteUtil.Be(qName, "H3") || 
+             TextByteUtil.Be(qName, "H4") || 
+             TextByteUtil.Be(qName, "H5") || 
+             TextByteUtil.Be(qName, "H6") || 
+             TextByteUtil.Be(qName, "H7") || 
+             TextByteUtil.Be(qName, "H8") || 
+             TextByteUtil.Be(qName, "H9") || 
+             TextByteUtil.Be(qName, "DIV") || 
+             TextByteUtil.Be(qName, "OL") || 
+             TextByteUtil.Be(qName, "TR"))
     {
       RaH.AppendText(this.textWriter, "\x000d\x000a");
     }
 
     // HTML frame-set handling.
-    if (Rjk.Be(qName, "TD") || 
-        Rjk.Be(qName, "TH") || 
-        Rjk.Be(qName, "LI") || 
-        Rjk.Be(qName, "DT") || 
-        Rjk.Be(qName, "DD"))
+    if (TextByteUtil.Be(qName, "TD") || 
+        TextByteUtil.Be(qName, "TH") || 
+        TextByteUtil.Be(qName, "LI") || 
+        TextByteUtil.Be(qName, "DT") || 
+        TextByteUtil.Be(qName, "DD"))
     {
       RaH.AppendText(this.textWriter, "  ");
     }
@@ -4221,7 +4221,7 @@ internal sealed class RaH:RdH, RLQ
                  string qName, 
                  bool emptyElement)
   {
-    if (Rjk.Be(qName, "PRE"))
+    if (TextByteUtil.Be(qName, "PRE"))
     {
       this.state.t = false;
     }

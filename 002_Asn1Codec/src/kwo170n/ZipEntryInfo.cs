@@ -424,9 +424,9 @@ namespace kwo170n
 			}
 			if (Fkj.Q<string, string>(fields.EncodingName, "", 737, 731))
 			{
-				return Rjk.HP(password);
+				return TextByteUtil.HP(password);
 			}
-			return Rjk.BK(password, fields.EncodingName);
+			return TextByteUtil.BK(password, fields.EncodingName);
 		}
 
 		public void SetEntryIndex(int value)

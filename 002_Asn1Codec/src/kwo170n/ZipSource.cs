@@ -48,7 +48,7 @@ namespace kwo170n
 			state.P = default(RdX);
 			state.W = 0L;
 			state.D = -1L;
-			state.t = Rjk.J(data);
+			state.t = TextByteUtil.J(data);
 		}
 
 		public ZipSource(RdX stream)

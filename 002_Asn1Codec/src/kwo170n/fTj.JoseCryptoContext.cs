@@ -271,9 +271,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// Only the slice from offset spanning length bytes is forwarded. Rjk.S decides
+				// Only the slice from offset spanning length bytes is forwarded. TextByteUtil.S decides
 				// what happens when the range lies outside the buffer.
-				state.x.tu().a(Rjk.S(buffer, offset, length));
+				state.x.tu().a(TextByteUtil.S(buffer, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -284,7 +284,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.x.tu().a(Rjk.HP(value));
+				state.x.tu().a(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -380,7 +380,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.x.tu().O(Rjk.S(buffer, offset, length));
+				state.x.tu().O(TextByteUtil.S(buffer, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -391,7 +391,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.x.tu().O(Rjk.HP(value));
+				state.x.tu().O(TextByteUtil.HP(value));
 			}
 			catch (CodedException ex)
 			{
@@ -1212,7 +1212,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.x.r(Rjk.S(buffer, offset, length));
+				state.x.r(TextByteUtil.S(buffer, offset, length));
 			}
 			catch (CodedException ex)
 			{
@@ -1251,7 +1251,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.x.J(Rjk.S(buffer, offset, length));
+				state.x.J(TextByteUtil.S(buffer, offset, length));
 			}
 			catch (CodedException ex)
 			{

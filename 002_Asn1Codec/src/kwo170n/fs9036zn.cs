@@ -321,7 +321,7 @@ namespace kwo170n
 			// Steps back to the first nonzero byte so the leading zero bytes are not written after
 			// the bit count.
 			index--;
-			buffer.D(Rjk.S(value, index, length - index));
+			buffer.D(TextByteUtil.S(value, index, length - index));
 		}
 
 		protected internal void N(Fpd target, int count)
@@ -1200,7 +1200,7 @@ namespace kwo170n
 
 		public override void jY(string text)
 		{
-			jY(Rjk.HP(text));
+			jY(TextByteUtil.HP(text));
 		}
 
 		public override void jY(long value)

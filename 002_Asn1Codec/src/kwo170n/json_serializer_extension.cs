@@ -8,13 +8,13 @@ namespace kwo170n
    
     public static byte[] T(string text, string charset)
     {
-      var bytes = Rjk.BK(text, charset);
+      var bytes = TextByteUtil.BK(text, charset);
       return bytes as byte[];
     }
    
     public static string B(byte[] data, string charset)
     {
-      var text = Rjk.BO(data, charset);
+      var text = TextByteUtil.BO(data, charset);
       return (string) text;
     }
   }
@@ -88,7 +88,7 @@ namespace kwo170n
     }
     public Riw Rh(byte[] data, int offset, int count)
     {
-      FYL.T<StringBuilder>(builder, Rup.v<Encoding>(Rjk.u(), data, offset, count, 368, 294), 994, 915);
+      FYL.T<StringBuilder>(builder, Rup.v<Encoding>(TextByteUtil.u(), data, offset, count, 368, 294), 994, 915);
       var result = this;
       return (Riw) result;
     }
@@ -130,7 +130,7 @@ namespace kwo170n
     }
     public byte[] D()
     {
-      var bytes = Rjk.HP(this.B());
+      var bytes = TextByteUtil.HP(this.B());
       return bytes as byte[];
     }
     public string B()
@@ -282,7 +282,7 @@ namespace kwo170n
     public override string ToString()
     {
       var data = m();
-      var text = FTH.S<Encoding>(Rjk.u(), (byte[]) data, 0, (data as byte[]).Length, 734, 645);
+      var text = FTH.S<Encoding>(TextByteUtil.u(), (byte[]) data, 0, (data as byte[]).Length, 734, 645);
       return (string) text;
     }
   }

@@ -185,9 +185,9 @@ namespace kwo170n {
 							string value;
 							// Tag 30 is a BMPString, which holds UTF-16 big-endian text.
 							if (attribute.V.x == 30) {
-								value = Rjk.BO(attribute.V.t, "UTF-16BE");
+								value = TextByteUtil.BO(attribute.V.t, "UTF-16BE");
 							} else {
-								value = Rjk.Hi(attribute.V.t);
+								value = TextByteUtil.Hi(attribute.V.t);
 							}
 							// Known OIDs are replaced by short names such as CN or O; unknown OIDs
 							// are kept as dotted text.

@@ -1505,7 +1505,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mT().a(Rjk.S(c, e, h));
+				this.engine.mT().a(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ex)
 			{
@@ -1517,7 +1517,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mT().a(Rjk.HP(c));
+				this.engine.mT().a(TextByteUtil.HP(c));
 			}
 			catch (CodedException ex)
 			{
@@ -1643,7 +1643,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mT().O(Rjk.S(c, e, h));
+				this.engine.mT().O(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ex)
 			{
@@ -1655,7 +1655,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mT().O(Rjk.HP(c));
+				this.engine.mT().O(TextByteUtil.HP(c));
 			}
 			catch (CodedException ex)
 			{
@@ -2169,7 +2169,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.bW().a(Rjk.S(c, e, h));
+				this.engine.bW().a(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ex)
 			{
@@ -2181,7 +2181,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.bW().a(Rjk.HP(c));
+				this.engine.bW().a(TextByteUtil.HP(c));
 			}
 			catch (CodedException ex)
 			{
@@ -2307,7 +2307,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.bW().O(Rjk.S(c, e, h));
+				this.engine.bW().O(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ex)
 			{
@@ -2319,7 +2319,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.bW().O(Rjk.HP(c));
+				this.engine.bW().O(TextByteUtil.HP(c));
 			}
 			catch (CodedException ex)
 			{
@@ -2653,7 +2653,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mj().a(Rjk.S(c, e, h));
+				this.engine.mj().a(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ex)
 			{
@@ -2665,7 +2665,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mj().a(Rjk.HP(c));
+				this.engine.mj().a(TextByteUtil.HP(c));
 			}
 			catch (CodedException ex)
 			{
@@ -2791,7 +2791,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mj().O(Rjk.S(c, e, h));
+				this.engine.mj().O(TextByteUtil.S(c, e, h));
 			}
 			catch (CodedException ex)
 			{
@@ -2803,7 +2803,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.engine.mj().O(Rjk.HP(c));
+				this.engine.mj().O(TextByteUtil.HP(c));
 			}
 			catch (CodedException ex)
 			{

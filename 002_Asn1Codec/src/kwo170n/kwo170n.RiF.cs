@@ -18,7 +18,7 @@ namespace kwo170n {
 		public void ch(int location, byte[] storeName, string password)
 		{
 			state.I = password;
-			state.w = new X509Store(Rjk.Hu(storeName), location == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+			state.w = new X509Store(TextByteUtil.Hu(storeName), location == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
 			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, '͑', 776);
 		}
 
@@ -44,7 +44,7 @@ namespace kwo170n {
 		{
 			X509Certificate2 match = null;
 			state.U = subject;
-			state.P = (byte[])Rjk.J(encoded);
+			state.P = (byte[])TextByteUtil.J(encoded);
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 709, '˨'), 873, '̵');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 593, 589)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 836, 827) as X509Certificate2;
@@ -59,7 +59,7 @@ namespace kwo170n {
 					match = certificate;
 				} else if (match == null && aR.h<string>(subject, 'Ȗ', 'ɳ') > 0 && RSv.vY(subject, FQM.R<X509Certificate>(certificate, 522, 524))) {
 					match = certificate;
-				} else if (Rjk.Bx(RSv.fW(encoded), nCp.l<X509Certificate>(certificate, X509ContentType.Cert, 235, 139))) {
+				} else if (TextByteUtil.Bx(RSv.fW(encoded), nCp.l<X509Certificate>(certificate, X509ContentType.Cert, 235, 139))) {
 					match = certificate;
 				}
 			}
@@ -71,7 +71,7 @@ namespace kwo170n {
 			if (match == null) {
 				return info;
 			}
-			info.a(Rjk.J(EQL.n<X509Certificate2>(match, 230, 243)));
+			info.a(TextByteUtil.J(EQL.n<X509Certificate2>(match, 230, 243)));
 			info.B(S(match));
 			info.w(X(match));
 			info.O(m(match));
@@ -192,7 +192,7 @@ namespace kwo170n {
 					keyInfo.M.x.R = "1.2.840.113549.1.1.1";
 					keyInfo.y.t = privateKey.u();
 					keyInfo.N.gdy = false;
-					return Rjk.Hi(Rjk.r(keyInfo.u(), "RSA PRIVATE KEY"));
+					return TextByteUtil.Hi(TextByteUtil.r(keyInfo.u(), "RSA PRIVATE KEY"));
 				}
 				if (RRX.K<X509Certificate2>(match, '̢', 823) is DSA) {
 					DSAParameters parameters = Ekd.t<DSA>((DSA)RRX.K<X509Certificate2>(match, 'ǩ', 508), true, 752, '˕');
@@ -212,7 +212,7 @@ namespace kwo170n {
 					keyInfo.M.iha = domainParameters;
 					keyInfo.y.t = privateValue.u();
 					keyInfo.N.gdy = false;
-					return Rjk.Hi(Rjk.r(keyInfo.u(), "DSA PRIVATE KEY"));
+					return TextByteUtil.Hi(TextByteUtil.r(keyInfo.u(), "DSA PRIVATE KEY"));
 				}
 			}
 			return "";
@@ -264,7 +264,7 @@ namespace kwo170n {
 					match = certificate;
 				} else if (match == null && RSv.vY(subject, FQM.R<X509Certificate>(certificate, 128, 134))) {
 					match = certificate;
-				} else if (Rjk.Bx(encodedKey, MelmeTro.MIRORELTemplate.h<AsnEncodedData>(RSw.O<PublicKey>(ERZ.F<X509Certificate2>(certificate, 'ȉ', 613), 'π', 963), 827, 802))) {
+				} else if (TextByteUtil.Bx(encodedKey, MelmeTro.MIRORELTemplate.h<AsnEncodedData>(RSw.O<PublicKey>(ERZ.F<X509Certificate2>(certificate, 'ȉ', 613), 'π', 963), 827, 802))) {
 					match = certificate;
 				}
 			}
@@ -278,7 +278,7 @@ namespace kwo170n {
 					RXn keyInfo = new RXn();
 					keyInfo.t.x.R = "1.2.840.113549.1.1.1";
 					keyInfo.T.t = bitString;
-					return Rjk.Hi(Rjk.r(keyInfo.u(), "RSA PUBLIC KEY"));
+					return TextByteUtil.Hi(TextByteUtil.r(keyInfo.u(), "RSA PUBLIC KEY"));
 				}
 				if (Fkj.Q<string, string>(Fan.k<Oid>(FEa.t<PublicKey>(ERZ.F<X509Certificate2>(match, 'ʓ', 767), 'Ƭ', 445), 483, 'ǧ'), "1.2.840.10040.4.1", 950, 908)) {
 					BerElement domainParameters = new BerElement();
@@ -294,7 +294,7 @@ namespace kwo170n {
 					keyInfo.t.iha.x = 48;
 					keyInfo.t.iha = domainParameters;
 					keyInfo.T.t = bitString;
-					return Rjk.Hi(Rjk.r(keyInfo.u(), "DSA PUBLIC KEY"));
+					return TextByteUtil.Hi(TextByteUtil.r(keyInfo.u(), "DSA PUBLIC KEY"));
 				}
 			}
 			return "";
@@ -336,7 +336,7 @@ namespace kwo170n {
 			// The count is read from the store's collection on each pass, and each certificate is
 			// fetched again by index, so the store must stay open and unchanged during the loop.
 			for (int i = 0; i < state.w.Certificates.Count; i++) {
-				byte[] pem = (byte[])Rjk.r(EQL.n<X509Certificate2>(RMg.v<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 227, 'Î'), i, 783, '͍'), 619, 638), "CERTIFICATE");
+				byte[] pem = (byte[])TextByteUtil.r(EQL.n<X509Certificate2>(RMg.v<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 227, 'Î'), i, 783, '͍'), 619, 638), "CERTIFICATE");
 				RSS certificate = new RSS(pem);
 				target.P(pem, certificate.DG(), certificate.DP(), certificate.AD(), certificate.Do());
 			}
@@ -381,7 +381,7 @@ namespace kwo170n {
 					match = certificate;
 				} else if (match == null && RSv.vY(subject, FQM.R<X509Certificate>(certificate, 708, 706))) {
 					match = certificate;
-				} else if (Rjk.Bx(encodedKey, MelmeTro.MIRORELTemplate.h<AsnEncodedData>(RSw.O<PublicKey>(ERZ.F<X509Certificate2>(certificate, 'ó', 159), 'Ǭ', 495), 869, 892))) {
+				} else if (TextByteUtil.Bx(encodedKey, MelmeTro.MIRORELTemplate.h<AsnEncodedData>(RSw.O<PublicKey>(ERZ.F<X509Certificate2>(certificate, 'ó', 159), 'Ǭ', 495), 869, 892))) {
 					match = certificate;
 				}
 			}
@@ -441,7 +441,7 @@ namespace kwo170n {
 				}
 			}
 			if (match != null) {
-				byte[] pem = (byte[])Rjk.r(match.RawData, "CERTIFICATE");
+				byte[] pem = (byte[])TextByteUtil.r(match.RawData, "CERTIFICATE");
 				chain.Add(new RSS(pem));
 				AddIssuerChain(match, chain);
 			}
@@ -459,7 +459,7 @@ namespace kwo170n {
 			RCL settings = new RCL((object)null, new object());
 			// Current-user stores are searched before local-machine stores, and the first issuer
 			// whose check passes ends the whole search.
-			string[] userStores = (string[])Rjk.g(settings.ya(), "\r\n", true, false);
+			string[] userStores = (string[])TextByteUtil.g(settings.ya(), "\r\n", true, false);
 			for (int i = 0; i < userStores.Length; i++) {
 				X509Store store = new X509Store(userStores[i], StoreLocation.CurrentUser);
 				ERT.A<X509Store>(store, OpenFlags.ReadOnly, 'Ŀ', 358);
@@ -467,7 +467,7 @@ namespace kwo170n {
 				while (jM.A<X509Certificate2Enumerator>(enumerator, 247, 235)) {
 					X509Certificate2 candidate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 459, 436) as X509Certificate2;
 					if (Fkj.Q<string, string>(issuer, FQM.R<X509Certificate>(candidate, 708, 706), 963, 1017)) {
-						byte[] pem = (byte[])Rjk.r(EQL.n<X509Certificate2>(candidate, 484, 497), "CERTIFICATE");
+						byte[] pem = (byte[])TextByteUtil.r(EQL.n<X509Certificate2>(candidate, 484, 497), "CERTIFICATE");
 						// The store is closed as soon as a subject match is found, before the
 						// check, so it is closed even when the check fails and the loop continues
 						// on the closed store's enumerator.
@@ -484,7 +484,7 @@ namespace kwo170n {
 				}
 				RZu.c<X509Store>(store, 572, 544);
 			}
-			string[] machineStores = (string[])Rjk.g(settings.yj(), "\r\n", true, false);
+			string[] machineStores = (string[])TextByteUtil.g(settings.yj(), "\r\n", true, false);
 			for (int i = 0; i < machineStores.Length; i++) {
 				X509Store store = new X509Store(machineStores[i], StoreLocation.LocalMachine);
 				ERT.A<X509Store>(store, OpenFlags.ReadOnly, 'Ȝ', 581);
@@ -492,7 +492,7 @@ namespace kwo170n {
 				while (enumerator.MoveNext()) {
 					X509Certificate2 candidate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 559, 592) as X509Certificate2;
 					if (Fkj.Q<string, string>(issuer, FQM.R<X509Certificate>(candidate, 639, 633), 263, 317)) {
-						byte[] pem = (byte[])Rjk.r(candidate.RawData, "CERTIFICATE");
+						byte[] pem = (byte[])TextByteUtil.r(candidate.RawData, "CERTIFICATE");
 						store.Close();
 						if (RSv.vn(certificate.RawData, pem)) {
 							chain.Add(new RSS(pem));
@@ -571,7 +571,7 @@ namespace kwo170n {
 		/// </summary>
 		public string lo(byte[] certificateRequest, long serialNumber, int startDays, int validDays, string hashAlgorithm)
 		{
-			byte[] requestData = (byte[])Rjk.BT(certificateRequest, "NEW CERTIFICATE REQUEST");
+			byte[] requestData = (byte[])TextByteUtil.BT(certificateRequest, "NEW CERTIFICATE REQUEST");
 			RMw request = new RMw();
 			request.u(requestData);
 			IntegerElement version = new IntegerElement();
@@ -581,7 +581,7 @@ namespace kwo170n {
 			certificate.Q.t.b = version;
 			// The serial is forced positive by the sign 1 wrapping, so a negative long is not
 			// written as a negative integer.
-			certificate.Q.T.t = new Asn1Codec.BigNumber(1, Rjk.cJ(serialNumber)).ys();
+			certificate.Q.T.t = new Asn1Codec.BigNumber(1, TextByteUtil.cJ(serialNumber)).ys();
 			certificate.Q.j.x.R = RSv.fE(hashAlgorithm);
 			// The issuer name is taken from the certificate info most recently found, so K must be
 			// called before this method.
@@ -644,7 +644,7 @@ namespace kwo170n {
 			} else {
 				certificate.f.t = signature;
 			}
-			return Rjk.Hi(Rjk.r(certificate.u(), "CERTIFICATE"));
+			return TextByteUtil.Hi(TextByteUtil.r(certificate.u(), "CERTIFICATE"));
 		}
 
 		public void lq(byte[] certificateData, string containerName, string providerName, int keyNumber)
@@ -657,12 +657,12 @@ namespace kwo170n {
 			CspParameters parameters = new CspParameters((int)providerType, providerName, containerName);
 			parameters.KeyNumber = keyNumber;
 			RSA key = new RSACryptoServiceProvider(parameters);
-			byte[] der = (byte[])Rjk.BT(certificateData, "CERTIFICATE");
+			byte[] der = (byte[])TextByteUtil.BT(certificateData, "CERTIFICATE");
 			X509Certificate2 certificate = new X509Certificate2(der);
-			// The public key check is skipped when the container name is empty or null by Rjk.ca,
+			// The public key check is skipped when the container name is empty or null by TextByteUtil.ca,
 			// so the certificate is linked to the key without comparison.
-			if (!Rjk.ca(containerName)) {
-				if (!Rjk.Bx(FaO.d<RSACryptoServiceProvider>(aw.R<PublicKey>(ERZ.F<X509Certificate2>(certificate, '̶', 858), 'ə', 'ɚ') as RSACryptoServiceProvider, false, 447, 'ǣ'), FaO.d<RSACryptoServiceProvider>(key as RSACryptoServiceProvider, false, 857, '̅'))) {
+			if (!TextByteUtil.ca(containerName)) {
+				if (!TextByteUtil.Bx(FaO.d<RSACryptoServiceProvider>(aw.R<PublicKey>(ERZ.F<X509Certificate2>(certificate, '̶', 858), 'ə', 'ɚ') as RSACryptoServiceProvider, false, 447, 'ǣ'), FaO.d<RSACryptoServiceProvider>(key as RSACryptoServiceProvider, false, 857, '̅'))) {
 					throw new CodedException(282, "The public key doesn't match!");
 				}
 			}

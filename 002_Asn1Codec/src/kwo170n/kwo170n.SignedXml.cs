@@ -374,8 +374,8 @@ namespace kwo170n
             else
                 throw new CodedException(602, wD("Signature algorithm '{0}' is not supported.", iuy.h.i()));
 
-            byte[] signedData = Rjk.HW(((Fpd)canonical).i());
-            byte[] signatureValue = Rjk.P(iuy.i.i());
+            byte[] signedData = TextByteUtil.HW(((Fpd)canonical).i());
+            byte[] signatureValue = TextByteUtil.P(iuy.i.i());
 
             // RSA and DSA need key material from the signer certificate. HMAC uses only the shared
             // key, so it skips this check.
@@ -674,13 +674,13 @@ namespace kwo170n
         public static void D(Fpd buffer, long value, int size)
         {
             byte[] bytes = new byte[size];
-            Rjk.J(value, bytes, 0, size);
+            TextByteUtil.J(value, bytes, 0, size);
             buffer.D(bytes);
         }
 
         public static int u(byte[] data, int offset, int size)
         {
-            int value = Rjk.u(data, offset, size);
+            int value = TextByteUtil.u(data, offset, size);
             return value;
         }
 
@@ -793,20 +793,20 @@ namespace kwo170n
 
         public static void X(byte[] data, int length, Fpd output)
         {
-            byte[] encoded = Rjk.Q(8, data, 0, length, true);
-            output.S(Rjk.Hi(encoded));
+            byte[] encoded = TextByteUtil.Q(8, data, 0, length, true);
+            output.S(TextByteUtil.Hi(encoded));
         }
 
         public static void f(byte[] data, int length, string charset, Fpd output)
         {
-            byte[] decoded = Rjk.r(data, charset);
+            byte[] decoded = TextByteUtil.r(data, charset);
             output.D(decoded);
         }
 
         public static void K(string text, string charset, Fpd output)
         {
-            byte[] bytes = Rjk.HP(text);
-            byte[] converted = Rjk.BT(bytes, charset);
+            byte[] bytes = TextByteUtil.HP(text);
+            byte[] converted = TextByteUtil.BT(bytes, charset);
             output.D(converted);
         }
 
@@ -849,7 +849,7 @@ namespace kwo170n
             bool evenLength = aR.h<string>(hex, '\u009C', 'ù') % 2 == 0;
             if(evenLength)
             {
-                output.D(Rjk.v(8, Rjk.HP(hex)));
+                output.D(TextByteUtil.v(8, TextByteUtil.HP(hex)));
             }
         }
 
@@ -907,13 +907,13 @@ namespace kwo170n
 
         public static void w(byte[] data, int offset, int length, Fpd output)
         {
-            byte[] encoded = Rjk.D(8, data, offset, length);
+            byte[] encoded = TextByteUtil.D(8, data, offset, length);
             output.D(encoded);
         }
 
         public static void r(string text, Fpd output)
         {
-            byte[] bytes = Rjk.HP(text);
+            byte[] bytes = TextByteUtil.HP(text);
             C(bytes, 0, bytes.Length, output);
         }
 
@@ -938,7 +938,7 @@ namespace kwo170n
 
         public static void J(string text, Fpd output)
         {
-            byte[] bytes = Rjk.HP(text);
+            byte[] bytes = TextByteUtil.HP(text);
             J(bytes, 0, bytes.Length, output);
         }
 

@@ -380,7 +380,7 @@ namespace kwo170n
 				flag = offset + count <= data.Length;
 				if (flag)
 				{
-					buffer.SR(Rjk.S(data, offset, count));
+					buffer.SR(TextByteUtil.S(data, offset, count));
 				}
 				else
 				{

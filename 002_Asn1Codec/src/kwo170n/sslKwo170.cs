@@ -24,8 +24,8 @@ namespace kwo170n
 		{
 			object obj = RTE.S(context);
 			// The user name comes from the security context. The credentials are queried only when
-			// Rjk.ca rejects the context's name.
-			object obj2 = (!Rjk.ca((string)obj)) ? obj : RTE.D(credentials);
+			// TextByteUtil.ca rejects the context's name.
+			object obj2 = (!TextByteUtil.ca((string)obj)) ? obj : RTE.D(credentials);
 			return obj2 as string;
 		}
 
@@ -60,7 +60,7 @@ namespace kwo170n
 					RTn.C(array, log);
 				}
 				object obj = RTE.u(contextHandle, credentialsHandle);
-				if (!Rjk.ca(obj as string))
+				if (!TextByteUtil.ca(obj as string))
 				{
 					log.Fz("\tSystem User: ").Fz(obj as string).Fz("\r\n");
 				}

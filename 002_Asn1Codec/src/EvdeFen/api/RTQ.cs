@@ -50,7 +50,7 @@ namespace evdefen.api{
 		{
 			int rtn, nIdx;
 			
-			if(!Rjk.ca(Name) && RBg.m<string>(Name, 0, '\u0194', '\u0198') == '[')
+			if(!TextByteUtil.ca(Name) && RBg.m<string>(Name, 0, '\u0194', '\u0198') == '[')
 			{
 				nIdx = EMd.V<string>(Name, ']', 'P', 29);
 				

@@ -119,7 +119,7 @@ namespace evdefen.api{
 		{
 			int rtn = 2;
 			
-			if(!Rjk.ca(this.edmType))
+			if(!TextByteUtil.ca(this.edmType))
 			{
 				bool v21 = MelmeTro.OdataOps.DeleteTable.t<string, string>(this.edmType, "Edm.Double", 317, 375) >= 0 || 
 					MelmeTro.OdataOps.DeleteTable.t<string, string>(this.edmType, "Edm.Float", 160, 234) >= 0 || 

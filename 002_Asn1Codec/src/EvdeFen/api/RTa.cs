@@ -34,7 +34,7 @@ namespace evdefen.api{
 
 		public byte[] Close()
 		{
-			Array array = Rjk.HW(this.writer.w.i());
+			Array array = TextByteUtil.HW(this.writer.w.i());
 			return (byte[]) array;
 		}
 
@@ -230,10 +230,10 @@ namespace evdefen.api{
 			// handled like "/a/b".
 			if(Fwa.K<string, string>(RLO.T<string>(PName, 424, '\u018F'), "/json", '\u036D', 814))
 			{
-				PName = Rjk.BI(PName, 5);
+				PName = TextByteUtil.BI(PName, 5);
 			}
 			
-			string[] parts = (string[]) Rjk.Bv(PName, "/");
+			string[] parts = (string[]) TextByteUtil.Bv(PName, "/");
 			
 			int i;
 			

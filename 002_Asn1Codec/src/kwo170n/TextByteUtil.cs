@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Text and byte helpers: slices of strings and arrays, splitting and comparing.
 	/// </summary>
-	internal partial class Rjk
+	internal partial class TextByteUtil
 	{
 		/// <summary>
 		/// end is exclusive, so the length taken is end - start.
