@@ -667,7 +667,7 @@ internal sealed class ColumnMapping
         internal string Text5;
         internal string Text6;
         internal RSS FirstSettings;
-        internal Rdj Details;
+        internal ObjectVector Details;
         internal RSS SecondSettings;
         internal FgZ Format;
         internal Fgu Options;

@@ -1402,12 +1402,12 @@ namespace kwo170n
         /// </summary>
         public static bool HP(byte[] buffer)
         {
-            System.Collections.ArrayList pending = new Rdj();
+            System.Collections.ArrayList pending = new ObjectVector();
             pending.Add(buffer);
-            while ((pending as Rdj).v() > 0)
+            while ((pending as ObjectVector).v() > 0)
             {
-                var message = (byte[]) (pending as Rdj).r(0);
-                (pending as Rdj).je(0);
+                var message = (byte[]) (pending as ObjectVector).r(0);
+                (pending as ObjectVector).je(0);
                 try
                 {
                     var decoder = new RdF(message);

@@ -14,7 +14,7 @@ namespace kwo170n
 			// for null.
 			ArrayList arrayList = RLw.E(header);
 			object result;
-			if (((Rdj)arrayList).v() <= 0)
+			if (((ObjectVector)arrayList).v() <= 0)
 			{
 				result = null;
 			}
@@ -22,13 +22,13 @@ namespace kwo170n
 			{
 				// The first parsed element holds the cookie's own name and value. The expires,
 				// domain, path and secure attributes are looked up by name in the same list.
-				RLw rLw = (RLw)((Rdj)arrayList).i(0);
+				RLw rLw = (RLw)((ObjectVector)arrayList).i(0);
 				IComparable comparable = rLw.m();
 				IComparable comparable2 = rLw.N();
-				IEquatable<string> expires = RLw.C((Rdj)arrayList, "expires");
-				IComparable domain = RLw.C((Rdj)arrayList, "domain");
-				IComparable<string> path = RLw.C((Rdj)arrayList, "path");
-				bool secure = RLw.w((Rdj)arrayList, "secure");
+				IEquatable<string> expires = RLw.C((ObjectVector)arrayList, "expires");
+				IComparable domain = RLw.C((ObjectVector)arrayList, "domain");
+				IComparable<string> path = RLw.C((ObjectVector)arrayList, "path");
+				bool secure = RLw.w((ObjectVector)arrayList, "secure");
 				// Parsed cookies pass false for createdLocally. This is how IsCreatedLocally tells
 				// them apart from cookies built through the public constructors, which pass true.
 				result = new Cookie((string)comparable, comparable2 as string, expires as string, (string)domain, path as string, secure, false);

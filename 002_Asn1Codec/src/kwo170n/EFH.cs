@@ -68,7 +68,7 @@ namespace kwo170n
             internal byte[] L;
             internal byte[] h;
             internal RSS i;
-            internal Rdj W;
+            internal ObjectVector W;
             internal System.Security.Cryptography.HashAlgorithm f;
             internal System.Security.Cryptography.HashAlgorithm v;
             internal System.Security.Cryptography.HashAlgorithm e;

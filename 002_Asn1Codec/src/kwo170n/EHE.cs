@@ -47,7 +47,7 @@ namespace kwo170n
 
 			internal bool m;
 
-			internal Rdj N;
+			internal ObjectVector N;
 		}
 	}
 }

@@ -9,9 +9,9 @@ namespace kwo170n
 		{
 			internal object f;
 
-			internal Rdj l;
+			internal ObjectVector l;
 
-			internal Rdj K;
+			internal ObjectVector K;
 		}
 
 		private int op;

@@ -28,7 +28,7 @@ namespace kwo170n
 
 			internal Rpg x;
 
-			internal Rdj r;
+			internal ObjectVector r;
 
 			internal int l;
 

@@ -274,7 +274,7 @@ namespace kwo170n
         private Fpd oaepParams;
         private FYE.d state;
 
-        public void P(FkX callback, Rdj recipients, FpS symmetricKey, RSS recipientCert, Fpv keys, Fpv keyXPaths)
+        public void P(FkX callback, ObjectVector recipients, FpS symmetricKey, RSS recipientCert, Fpv keys, Fpv keyXPaths)
         {
             VF("Starting to generate EncryptedData content.");
             VF(wD("Output file path: {0}.", base.f()));
@@ -951,7 +951,7 @@ namespace kwo170n
         private Fpv keys;
         private Fpd algorithm;
         private RSS keyCert;
-        private Rdj encryptedDataInfos;
+        private ObjectVector encryptedDataInfos;
         private EHE.ads options;
 
         public FnE(object listener, object owner) : base(listener, owner)
@@ -968,10 +968,10 @@ namespace kwo170n
             this.Y = new Fpd();
             this.d = new Fpd();
             base.O = new Fpd();
-            this.options.N = new Rdj();
-            this.ivb = new Rdj();
-            this.encryptedDataInfos = new Rdj();
-            this.ivc = new Rdj();
+            this.options.N = new ObjectVector();
+            this.ivb = new ObjectVector();
+            this.encryptedDataInfos = new ObjectVector();
+            this.ivc = new ObjectVector();
 
             this.i = null;
             if (listener is Fnn)
@@ -1043,7 +1043,7 @@ namespace kwo170n
             this.keyCert = keyCert;
         }
 
-        public Rdj T()
+        public ObjectVector T()
         {
             return this.options.N;
         }
@@ -1053,7 +1053,7 @@ namespace kwo170n
             return f.u();
         }
 
-        public Rdj S()
+        public ObjectVector S()
         {
             return this.ivb;
         }
@@ -1208,22 +1208,22 @@ namespace kwo170n
 
             if (this.options.N == null)
             {
-                this.options.N = new Rdj();
+                this.options.N = new ObjectVector();
             }
 
             if (this.ivb == null)
             {
-                this.ivb = new Rdj();
+                this.ivb = new ObjectVector();
             }
 
             if (this.encryptedDataInfos == null)
             {
-                this.encryptedDataInfos = new Rdj();
+                this.encryptedDataInfos = new ObjectVector();
             }
 
             if (this.ivc == null)
             {
-                this.ivc = new Rdj();
+                this.ivc = new ObjectVector();
             }
 
             if (f == null)

@@ -863,9 +863,9 @@ namespace kwo170n
 			object am = new Fpd();
 			System.Collections.ArrayList ao = base.f.w();
 			int aq = 0;
-			while (aq < ((Rdj)((object)ao)).v())
+			while (aq < ((ObjectVector)((object)ao)).v())
 			{
-				object ar = (FEa)((Rdj)((object)ao)).r(aq);
+				object ar = (FEa)((ObjectVector)((object)ao)).r(aq);
 				(ac as Fpd).D();
 				((Fpd)al).D();
 				((Fpd)am).D();
@@ -1620,7 +1620,7 @@ namespace kwo170n
 			}
 		}
 
-		public override void VV(Rdj ac)
+		public override void VV(ObjectVector ac)
 		{
 			object al;
 			bool am = this.d < 2;

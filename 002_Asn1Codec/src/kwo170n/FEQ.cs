@@ -18,7 +18,7 @@ namespace kwo170n
 			internal execmodel.IDataAccessExt DataAccess;
 			internal bool Enabled;
 		}
-		internal Rdj RootNode;
+		internal ObjectVector RootNode;
 		internal bool IsOpen;
 		internal Fpd FirstPart;
 		internal Fpd SecondPart;
@@ -79,7 +79,7 @@ namespace kwo170n
 		/// Which Visit overload runs is picked from the argument's compile-time type, not its
 		/// runtime type.
 		/// </summary>
-		public abstract void Visit(Rdj node);
+		public abstract void Visit(ObjectVector node);
 		public abstract void Visit(FRS node);
 		public abstract void WriteElement(FEa element,bool p1,bool p2);
 		public QueryClauseBase(object source) : base(source)

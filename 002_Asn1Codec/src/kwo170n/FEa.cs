@@ -488,7 +488,7 @@ namespace kwo170n {
 
         /// <summary>Gets All expiration times as a lump binary data.</summary>
         public void Wi(Fpd output) {
-            Rdj times = new Rdj();
+            ObjectVector times = new ObjectVector();
 
             bool skip = !this.w();
 
@@ -823,7 +823,7 @@ namespace kwo170n {
             Fpd expirationText = new Fpd();
             Fpd countText = new Fpd();
 
-            Rdj userIds = (Rdj)(object)Jv(true).w();
+            ObjectVector userIds = (ObjectVector)(object)Jv(true).w();
 
             for (int index = 0; index < userIds.v(); index++) {
                 FRw userId = (FRw)userIds.r(index);
@@ -856,7 +856,7 @@ namespace kwo170n {
             Fpd keyIdText = new Fpd();
             FRQ key = Jv(false);
 
-            Rdj attributes = (Rdj)(object)key.Ln();
+            ObjectVector attributes = (ObjectVector)(object)key.Ln();
 
             for (int index = 0; index < attributes.v(); index++) {
                 flagsText.D();
@@ -903,7 +903,7 @@ namespace kwo170n {
                 monitor.l(flagsText.i(), keyIdText.i(), flagsText.i(), FgL.QN(attribute.r()), FgL.QW(attribute.J()), timeText.i(), attribute.w(), attribute.N());
             }
 
-            Rdj userIds = (Rdj)(object)key.g();
+            ObjectVector userIds = (ObjectVector)(object)key.g();
 
             for (int index = 0; index < userIds.v(); index++) {
                 FRj userId = (FRj)userIds.r(index);
@@ -1375,7 +1375,7 @@ namespace kwo170n {
             }
         }
 
-        private void Je(Rdj items) {
+        private void Je(ObjectVector items) {
             bool noMonitor = monitor == null;
 
             if (!noMonitor) {
@@ -1438,7 +1438,7 @@ namespace kwo170n {
             this.v(this.state.t);
             this.state.t.S("]\r\n");
 
-            Rdj packets;
+            ObjectVector packets;
             string text;
 
             bool skip = !includeSecret;
@@ -1446,7 +1446,7 @@ namespace kwo170n {
                 skip = this.secretKey == null;
                 if (!skip) {
                     this.state.t.S(">Secret Key:\r\n");
-                    packets = new Rdj();
+                    packets = new ObjectVector();
                     FRQ.r(secretKey, false, packets);
                     FRS.X(this.state.t, packets, includeSignatures);
 
@@ -1462,7 +1462,7 @@ namespace kwo170n {
 
                 if (!skip) {
                     this.state.t.S(">Public Key:\r\n");
-                    packets = new Rdj();
+                    packets = new ObjectVector();
 
                     FRQ.r(publicKey, false, packets);
                     FRS.X(this.state.t, packets, includeSignatures);

@@ -57,10 +57,10 @@ namespace kwo170n
 		public FEi(object listener, object owner) : base(owner)
 		{
 			settings = new naa.R();
-			settings.Q = new Rdj();
-			settings.W = new Rdj();
-			settings.t = new Rdj();
-			base.M = new Rdj();
+			settings.Q = new ObjectVector();
+			settings.W = new ObjectVector();
+			settings.t = new ObjectVector();
+			base.M = new ObjectVector();
 			settings.J = new Fpd();
 			F = new Fpd();
 			settings.i = new Fpd();
@@ -180,19 +180,19 @@ namespace kwo170n
 			allowOldPacketType = value;
 		}
 
-		public Rdj ys() {
+		public ObjectVector ys() {
 			return settings.Q;
 		}
 
-		public Rdj yP() {
+		public ObjectVector yP() {
 			return base.M;
 		}
 
-		public Rdj yn() {
+		public ObjectVector yn() {
 			return settings.W;
 		}
 
-		public Rdj yU() {
+		public ObjectVector yU() {
 			return settings.t;
 		}
 
@@ -650,7 +650,7 @@ namespace kwo170n
 			}
 			if (sign && (autoSelectSignatureHash || ixy || base.S)) {
 				byte hash = 0;
-				Rdj signers = settings.Q;
+				ObjectVector signers = settings.Q;
 				for (int i = 0; i < signers.v(); i++) {
 					FEa key = (FEa)signers.r(i);
 					if (!key.f()) {
@@ -683,7 +683,7 @@ namespace kwo170n
 			}
 			if (encrypt) {
 				byte symmetric = 0;
-				Rdj recipients = settings.W;
+				ObjectVector recipients = settings.W;
 				for (int i = 0; i < recipients.v(); i++) {
 					FEa key = (FEa)recipients.r(i);
 					if (!key.w() && !key.f()) {
@@ -799,8 +799,8 @@ namespace kwo170n
 
 		private void ReadPackets(FEj source, bool recipientInfoOnly, bool decrypt, bool verify, FEX context) {
 			int state = PacketStateNone;
-			Rdj packets = new Rdj();
-			Rdj pendingSignatures = new Rdj();
+			ObjectVector packets = new ObjectVector();
+			ObjectVector pendingSignatures = new ObjectVector();
 			byte[] buffer = new byte[131072];
 			while (true) {
 				int index = packets.v();
@@ -947,7 +947,7 @@ namespace kwo170n
 			}
 		}
 
-		private void DecryptPackets(FRS encrypted, Rdj packets, bool recipientInfoOnly, bool decrypt, bool verify, FEX context) {
+		private void DecryptPackets(FRS encrypted, ObjectVector packets, bool recipientInfoOnly, bool decrypt, bool verify, FEX context) {
 			Fpd sessionKey = new Fpd();
 			byte algorithm = RecoverSessionKey(packets, 0, packets.v(), sessionKey);
 			LogVerbose("Decrypted packets:");
@@ -963,7 +963,7 @@ namespace kwo170n
 			}
 		}
 
-		private byte RecoverSessionKey(Rdj packets, int start, int end, Fpd sessionKey) {
+		private byte RecoverSessionKey(ObjectVector packets, int start, int end, Fpd sessionKey) {
 			Fpd keyId = new Fpd();
 			byte algorithm = 0;
 			for (int i = start; sessionKey.O() <= 0 && i < end; i++) {
@@ -1022,7 +1022,7 @@ namespace kwo170n
 			Fpd text = new Fpd();
 			Fpd hashNames = new Fpd();
 			hashNames.m(armor.w());
-			Rdj hashes = new Rdj();
+			ObjectVector hashes = new ObjectVector();
 			Fpd hashIds = new Fpd();
 			if (hashNames.O() > 0) {
 				int end = 0;
@@ -1084,7 +1084,7 @@ namespace kwo170n
 					signatureData.u(buffer, read);
 				}
 			} while (read >= 0);
-			Rdj packets = new Rdj();
+			ObjectVector packets = new ObjectVector();
 			FFn.v(packets, signatureData.w(), signatureData.O());
 			text.m("Packets in clear signature: count = ");
 			text.T(packets.v());
@@ -1120,14 +1120,14 @@ namespace kwo170n
 		}
 
 		private void VerifyDetached(byte[] data, int length) {
-			Rdj packets = new Rdj();
+			ObjectVector packets = new ObjectVector();
 			Fpd text = new Fpd();
 			FFn.v(packets, data, length);
 			text.m("Packets in detached signature: count = ");
 			text.T(packets.v());
 			LogVerbose(text.i());
 			LogPackets(packets);
-			Rdj hashes = new Rdj();
+			ObjectVector hashes = new ObjectVector();
 			for (int i = 0; i < packets.v(); i++) {
 				FRS packet = (FRS)packets.r(i);
 				if (packet.u() == 2) {
@@ -1223,7 +1223,7 @@ namespace kwo170n
 			} else if (detached) {
 				VerifyDetached(data.w(), data.O());
 			}
-			Rdj packets = new Rdj();
+			ObjectVector packets = new ObjectVector();
 			FFn.v(packets, data.w(), data.O());
 			LogInfo("Starting to decode packets");
 			LogPackets(packets);
@@ -1231,7 +1231,7 @@ namespace kwo170n
 			LogInfo("Finished decoding packets");
 		}
 
-		private void DecodePacketList(Rdj packets, bool recipientInfoOnly, bool decrypt, bool verify) {
+		private void DecodePacketList(ObjectVector packets, bool recipientInfoOnly, bool decrypt, bool verify) {
 			if (packets == null || packets.v() <= 0) {
 				return;
 			}
@@ -1271,7 +1271,7 @@ namespace kwo170n
 				case PacketStateEncrypted:
 					if (!(packet != null && (packet.u() == 1 || packet.u() == 3 || packet.u() == 9 || packet.u() == 18))) {
 						if (recipientInfoOnly || decrypt) {
-							Rdj decrypted = new Rdj();
+							ObjectVector decrypted = new ObjectVector();
 							LogInfo("Starting to decrypt message");
 							DecryptPacketRange(packets, start, index, recipientInfoOnly, decrypted);
 							while (index > start) {
@@ -1337,7 +1337,7 @@ namespace kwo170n
 					break;
 				case PacketStateCompressed:
 					if (packet != null && packet.u() == 8) {
-						Rdj inner = new Rdj();
+						ObjectVector inner = new ObjectVector();
 						Fpd decompressed = new Fpd();
 						LogInfo("Starting to decompress message");
 						((FRL)packet).f(decompressed);
@@ -1363,7 +1363,7 @@ namespace kwo170n
 						if (iya) {
 							try {
 								LogInfo("trying to recursive decode.");
-								Rdj nested = new Rdj();
+								ObjectVector nested = new ObjectVector();
 								FFn.v(nested, literal.Q(), literal.N());
 								LogInfo("Starting to decode packets");
 								LogPackets(packets);
@@ -1388,7 +1388,7 @@ namespace kwo170n
 			}
 		}
 
-		private void VerifyWithHashes(FFS signature, Fpd hashIds, Rdj hashes) {
+		private void VerifyWithHashes(FFS signature, Fpd hashIds, ObjectVector hashes) {
 			for (int i = 0; i < hashIds.O(); i++) {
 				if (signature.f() == (hashIds.Sp(i) & 255)) {
 					HashAlgorithm hash = FgL.J((HashAlgorithm)hashes.r(i));
@@ -1418,7 +1418,7 @@ namespace kwo170n
 			} catch (IOException ex) {
 				throw new CodedException(ex, 116, "Error writing data.");
 			}
-			Rdj packets = new Rdj();
+			ObjectVector packets = new ObjectVector();
 			FFn.v(packets, data, length);
 			message.m("Packets in clear signature: count = ");
 			message.T(packets.v());
@@ -1437,7 +1437,7 @@ namespace kwo170n
 			}
 		}
 
-		private void DecryptPacketRange(Rdj packets, int start, int end, bool recipientInfoOnly, Rdj output) {
+		private void DecryptPacketRange(ObjectVector packets, int start, int end, bool recipientInfoOnly, ObjectVector output) {
 			Fpd keyId = new Fpd();
 			for (int i = start; i < end; i++) {
 				FRS packet = (FRS)packets.r(i);
@@ -1522,7 +1522,7 @@ namespace kwo170n
 				LogPacket(compressor);
 				output = compressor;
 			}
-			Rdj signers = settings.Q;
+			ObjectVector signers = settings.Q;
 			HashAlgorithm hash = null;
 			if (sign) {
 				text.m("Starting one pass signature, signing algorithm is ");
@@ -1537,7 +1537,7 @@ namespace kwo170n
 					throw new CodedException(126, message.i());
 				}
 				Fpd packetData = new Fpd();
-				Rdj signaturePackets = new Rdj();
+				ObjectVector signaturePackets = new ObjectVector();
 				hash = FgL.B((int)hashId);
 				CreateSignatures(hash, signers, signaturePackets, true, false);
 				LogPackets(signaturePackets);
@@ -1586,7 +1586,7 @@ namespace kwo170n
 				text.S(yo());
 				LogInfo(text.i());
 				Fpd packetData = new Fpd();
-				Rdj signaturePackets = new Rdj();
+				ObjectVector signaturePackets = new ObjectVector();
 				CreateSignatures(hash, signers, signaturePackets, false, true);
 				LogPackets(signaturePackets);
 				FFn.r(signaturePackets, packetData);
@@ -1615,7 +1615,7 @@ namespace kwo170n
 				throw new CodedException(125, message.i());
 			}
 			Fpd sessionKey = new Fpd();
-			Rdj keyPackets = new Rdj();
+			ObjectVector keyPackets = new ObjectVector();
 			CreateSessionKeyPackets(keyPackets, sessionKey);
 			LogPackets(keyPackets);
 			Fpd packetData = new Fpd();
@@ -1691,8 +1691,8 @@ namespace kwo170n
 			text.m("Starting signing, signing algorithm is ");
 			text.S(yo());
 			LogInfo(text.i());
-			Rdj signers = settings.Q;
-			Rdj signaturePackets = new Rdj();
+			ObjectVector signers = settings.Q;
+			ObjectVector signaturePackets = new ObjectVector();
 			CreateSignatures(hash, signers, signaturePackets, false, true);
 			LogInfo("Finished signing");
 			Fpd packetData = new Fpd();
@@ -1701,7 +1701,7 @@ namespace kwo170n
 			armor.Vd(true);
 		}
 
-		private void CreateSignatures(HashAlgorithm hash, Rdj signers, Rdj packets, bool onePass, bool finish) {
+		private void CreateSignatures(HashAlgorithm hash, ObjectVector signers, ObjectVector packets, bool onePass, bool finish) {
 			if (!onePass && !finish) {
 				return;
 			}
@@ -1747,7 +1747,7 @@ namespace kwo170n
 				ClearSignInMemory();
 				return;
 			}
-			Rdj packets = new Rdj();
+			ObjectVector packets = new ObjectVector();
 			if (detachedSignature) {
 				LogInfo("Detached signature selected, encryption and compression will be ignored");
 				SignDetached(packets);
@@ -1848,7 +1848,7 @@ namespace kwo170n
 			}
 		}
 
-		private void SignDetached(Rdj packets) {
+		private void SignDetached(ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
 			if (!FgL.w(FRT.jcj, 7, hashId)) {
 				Fpd message = new Fpd();
@@ -1857,9 +1857,9 @@ namespace kwo170n
 				message.S(".");
 				throw new CodedException(126, message.i());
 			}
-			Rdj signers = settings.Q;
+			ObjectVector signers = settings.Q;
 			int count = 0;
-			Rdj hashes = new Rdj();
+			ObjectVector hashes = new ObjectVector();
 			Fpd activeSigners = new Fpd();
 			for (int i = 0; i < signers.v(); i++) {
 				FEa key = (FEa)signers.r(i);
@@ -1922,8 +1922,8 @@ namespace kwo170n
 			}
 			literal.C(canonical.w(), canonical.O());
 			literal.S(116);
-			Rdj signatures = new Rdj();
-			Rdj signedPackets = new Rdj();
+			ObjectVector signatures = new ObjectVector();
+			ObjectVector signedPackets = new ObjectVector();
 			SignLiteral(literal, signedPackets);
 			for (int i = 0; i < signedPackets.v(); i++) {
 				FRS packet = (FRS)signedPackets.r(i);
@@ -1953,7 +1953,7 @@ namespace kwo170n
 			}
 		}
 
-		private void SignLiteral(FRO literal, Rdj packets) {
+		private void SignLiteral(FRO literal, ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
 			if (!FgL.w(FRT.jcj, 7, hashId)) {
 				Fpd message = new Fpd();
@@ -1962,7 +1962,7 @@ namespace kwo170n
 				message.S(".");
 				throw new CodedException(126, message.i());
 			}
-			Rdj signers = settings.Q;
+			ObjectVector signers = settings.Q;
 			int count = 0;
 			ROQ.R<object, ArrayList>(packets, literal, 966, 933);
 			for (int i = 0; i < signers.v(); i++) {
@@ -1998,7 +1998,7 @@ namespace kwo170n
 			}
 		}
 
-		private void EncryptPackets(Rdj packets) {
+		private void EncryptPackets(ObjectVector packets) {
 			byte algorithm = FgL.QF(B());
 			if (algorithm == 0) {
 				return;
@@ -2026,7 +2026,7 @@ namespace kwo170n
 			}
 		}
 
-		private void CreateSessionKeyPackets(Rdj packets, Fpd sessionKey) {
+		private void CreateSessionKeyPackets(ObjectVector packets, Fpd sessionKey) {
 			byte algorithm = FgL.QF(B());
 			if (!FgL.pa(m())) {
 				Fgv passphrasePacket = new Fgv();
@@ -2037,7 +2037,7 @@ namespace kwo170n
 				int length = FgL.pS(algorithm) / 8;
 				sessionKey.D();
 				FgL.a(sessionKey, length);
-				Rdj recipients = settings.W;
+				ObjectVector recipients = settings.W;
 				int count = 0;
 				for (int i = 0; i < recipients.v(); i++) {
 					FEa key = (FEa)recipients.r(i);
@@ -2057,7 +2057,7 @@ namespace kwo170n
 		}
 
 		private FEa FindPublicKey(string keyId) {
-			Rdj keys = settings.t;
+			ObjectVector keys = settings.t;
 			for (int i = 0; i < keys.v(); i++) {
 				FEa key = (FEa)keys.r(i);
 				if (key.Ji(keyId) && key.qO() != null) {
@@ -2079,7 +2079,7 @@ namespace kwo170n
 		}
 
 		private FEa FindSecretKey(string keyId, bool allowPatterns) {
-			Rdj keys = settings.Q;
+			ObjectVector keys = settings.Q;
 			for (int i = 0; i < keys.v(); i++) {
 				FEa key = (FEa)keys.r(i);
 				if (key.Ji(keyId) && key.f()) {
@@ -2121,7 +2121,7 @@ namespace kwo170n
 			}
 		}
 
-		private void LogPackets(Rdj packets) {
+		private void LogPackets(ObjectVector packets) {
 			if (logLevel >= 2) {
 				Fpd text = new Fpd();
 				FRS.X(text, packets, logLevel >= 3);

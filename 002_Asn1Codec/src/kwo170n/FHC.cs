@@ -97,7 +97,7 @@ namespace kwo170n
 			state.w = "";
 			jky = null;
 			state.F = null;
-			state.R = new Rdj();
+			state.R = new ObjectVector();
 			base.t = new RjT();
 			joi = 0L;
 			t = 0L;
@@ -111,7 +111,7 @@ namespace kwo170n
 			state.w = "";
 			jky = null;
 			state.F = null;
-			state.R = new Rdj();
+			state.R = new ObjectVector();
 			base.t = new RjT();
 			joi = 0L;
 			t = 0L;

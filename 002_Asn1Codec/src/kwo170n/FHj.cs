@@ -848,7 +848,7 @@ namespace kwo170n
 		/// compressed data is copied as it is when the name is unchanged, or the item is compressed
 		/// again. The central directory is then built from the entries instead of being copied.
 		/// </summary>
-		public void S(bool[] replaced, Rdj items, FSO context)
+		public void S(bool[] replaced, ObjectVector items, FSO context)
 		{
 			if (!G.f())
 			{

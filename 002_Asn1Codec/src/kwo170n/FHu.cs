@@ -18,9 +18,9 @@ namespace kwo170n
 		
 		internal long o;
 		
-		internal Rdj Q;
+		internal ObjectVector Q;
 		
-		internal Rdj W;
+		internal ObjectVector W;
 		
 		private nkS.abw target;
 		public void zj(bool value)
@@ -32,8 +32,8 @@ namespace kwo170n
 			target = new nkS.abw();
 			closeFile = false;
 			o = 0L;
-			Q = new Rdj();
-			W = new Rdj();
+			Q = new ObjectVector();
+			W = new ObjectVector();
 			target.T = (Rja) file;
 		}
 		public void YU(byte[] buffer, int offset, int count)

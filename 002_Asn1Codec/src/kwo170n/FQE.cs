@@ -18,7 +18,7 @@ namespace kwo170n
         internal struct t
         {
             internal int Q;
-            internal Rdj W;
+            internal ObjectVector W;
             internal RpB jvu;
         }
 

@@ -18,17 +18,17 @@ namespace kwo170n
         private const int StateUserAttribute = 4;
         private const int StateSubkey = 5;
         private const int StateRevocationCertificate = 6;
-        private Rdj revocations;
-        private Rdj userAttributes;
+        private ObjectVector revocations;
+        private ObjectVector userAttributes;
         private Fpd otherUserIds;
         private a.q keyParts;
 
         public FRQ()
         {
-            keyParts.amt = new Rdj();
-            W = new Rdj();
-            revocations = new Rdj();
-            userAttributes = new Rdj();
+            keyParts.amt = new ObjectVector();
+            W = new ObjectVector();
+            revocations = new ObjectVector();
+            userAttributes = new ObjectVector();
             keyParts.x = new Fpd();
             otherUserIds = new Fpd();
             keyParts.T = null;
@@ -243,17 +243,17 @@ namespace kwo170n
             }
         }
 
-        public Rdj w()
+        public ObjectVector w()
         {
-            return (Rdj)keyParts.amt;
+            return (ObjectVector)keyParts.amt;
         }
 
-        public Rdj g()
+        public ObjectVector g()
         {
             return W;
         }
 
-        public Rdj Ln()
+        public ObjectVector Ln()
         {
             return revocations;
         }
@@ -691,7 +691,7 @@ namespace kwo170n
             else
             {
                 var revocation = (FRa)revocations.r(revocations.v() - 1);
-                var packets = new Rdj();
+                var packets = new ObjectVector();
                 ROQ.R<object, ArrayList>(packets, revocation.H(), 423, 452);
                 FFn.r(packets, output);
             }
@@ -790,13 +790,13 @@ namespace kwo170n
         /// </summary>
         public void Ot(FRQ target)
         {
-            Rdj targetRevocations = target.Ln();
+            ObjectVector targetRevocations = target.Ln();
             RXH.a<ArrayList>(targetRevocations, 446, 450);
             for (int i = 0; i < revocations.v(); i++)
             {
                 ROQ.R<object, ArrayList>(targetRevocations, (FRa)revocations.r(i), 281, 378);
             }
-            Rdj targetSubkeys = target.w();
+            ObjectVector targetSubkeys = target.w();
             for (int i = 0; i < keyParts.amt.v(); i++)
             {
                 var subkey = (FRw)keyParts.amt.r(i);
@@ -1150,13 +1150,13 @@ namespace kwo170n
         /// starts at the next primary key packet. Null data, a non-positive length or no packets
         /// leaves keys unchanged.
         /// </summary>
-        public static void f(byte[] data, int length, Rdj keys, bool continueOnError, Fpv log)
+        public static void f(byte[] data, int length, ObjectVector keys, bool continueOnError, Fpv log)
         {
             if (data == null || length <= 0)
             {
                 return;
             }
-            var packets = new Rdj();
+            var packets = new ObjectVector();
             FFn.v(packets, data, length);
             if (packets.v() <= 0)
             {
@@ -1367,18 +1367,18 @@ namespace kwo170n
 
         public static void v(FRQ key, Fpd output)
         {
-            var packets = new Rdj();
+            var packets = new ObjectVector();
             r(key, true, packets);
             FFn.r(packets, output);
         }
 
-        public static void O(Rdj keys, Fpd output)
+        public static void O(ObjectVector keys, Fpd output)
         {
             if (keys == null || keys.v() <= 0)
             {
                 return;
             }
-            var packets = new Rdj();
+            var packets = new ObjectVector();
             for (int i = 0; i < keys.v(); i++)
             {
                 r((FRQ)keys.r(i), true, packets);
@@ -1391,7 +1391,7 @@ namespace kwo170n
         /// user attributes, subkeys. This matches the order the parser in f expects. With validate
         /// false, a null primary key or no user ids is written as is.
         /// </summary>
-        public static void r(FRQ key, bool validate, Rdj packets)
+        public static void r(FRQ key, bool validate, ObjectVector packets)
         {
             if (validate && key.keyParts.T == null)
             {

@@ -26,7 +26,7 @@ namespace kwo170n
             this.m_info = new RLO.k();
             this.m_key = new FRZ();
             {
-                this.m_info.e = new Rdj();
+                this.m_info.e = new ObjectVector();
             }
             this.m_key.Q();
         }
@@ -51,7 +51,7 @@ namespace kwo170n
         }
 
 
-        public void u(Rdj list)
+        public void u(ObjectVector list)
         {
             for (int index = 0; index < this.m_info.e.v(); index++)
             {

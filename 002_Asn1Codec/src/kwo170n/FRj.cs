@@ -20,7 +20,7 @@ namespace kwo170n
     {
         private int m_status;
         private FFS m_signature;
-        private Rdj m_signatures;
+        private ObjectVector m_signatures;
         private RLa.aif m_info;
 
         public FRj()
@@ -29,7 +29,7 @@ namespace kwo170n
             m_info.y = new FRC();
 
             m_signature = new FFS();
-            m_signatures = new Rdj();
+            m_signatures = new ObjectVector();
             m_info.D = new Fpd();
             m_info.X = new Fpv();
             m_info.C = new Fpd();
@@ -182,7 +182,7 @@ namespace kwo170n
         }
 
 
-        public void y(Rdj list)
+        public void y(ObjectVector list)
         {
 
             // The main signature, if present, is added first, then the extra signatures in order.

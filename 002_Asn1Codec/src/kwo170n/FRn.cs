@@ -11,7 +11,7 @@ namespace kwo170n
 
 
 		protected internal string jaf = "";
-		protected internal Rdj i = new Rdj();
+		protected internal ObjectVector i = new ObjectVector();
 		protected internal bool jag;
 		internal string jah;
 
@@ -682,7 +682,7 @@ namespace kwo170n
 		/// file itself and any full path already in addedPaths are skipped. A directory with an
 		/// empty name gets no entry of its own, yet its children are still walked.
 		/// </summary>
-		protected internal void K(string path, string name, Rdj addedPaths, RMM info, bool isDirectory, bool recurse)
+		protected internal void K(string path, string name, ObjectVector addedPaths, RMM info, bool isDirectory, bool recurse)
 		{
 			string fullPath;
 			string archivePath;
@@ -785,7 +785,7 @@ namespace kwo170n
 		/// into only when directory information is recorded (jag); otherwise files in subfolders
 		/// are never collected.
 		/// </summary>
-		protected internal void T(string pattern, string directory, string relativeDirectory, Rdj addedPaths)
+		protected internal void T(string pattern, string directory, string relativeDirectory, ObjectVector addedPaths)
 		{
 			RMM directoryInfo;
 			string[] names;
@@ -850,7 +850,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal void N(string fileSpec, Rdj addedPaths)
+		protected internal void N(string fileSpec, ObjectVector addedPaths)
 		{
 			if (!yy(fileSpec))
 			{
@@ -862,9 +862,9 @@ namespace kwo170n
 			}
 		}
 
-		private Rdj CollectEntryPaths()
+		private ObjectVector CollectEntryPaths()
 		{
-			Rdj result = new Rdj();
+			ObjectVector result = new ObjectVector();
 			int index = 0;
 
 			while (index < i.v())
@@ -884,7 +884,7 @@ namespace kwo170n
 		/// </summary>
 		public void E(string fileSpecs)
 		{
-			Rdj addedPaths;
+			ObjectVector addedPaths;
 			Asn1Codec.StringTokenizer tokens;
 
 			if (base.T())

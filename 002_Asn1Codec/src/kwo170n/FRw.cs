@@ -19,7 +19,7 @@ namespace kwo170n
     internal sealed class FRw : RdE, ICloneable
     {
         private FFR m_key;
-        private Rdj m_signatures;
+        private ObjectVector m_signatures;
         private Fpd m_keyIdText;
         private nF.u m_info;
 
@@ -27,7 +27,7 @@ namespace kwo170n
         {
             {
                 this.m_info.y = new FFS();
-                this.m_signatures = new Rdj();
+                this.m_signatures = new ObjectVector();
                 this.m_keyIdText = new Fpd();
                 this.m_info.h = new Fpd();
                 this.m_info.N = 1;
@@ -84,7 +84,7 @@ namespace kwo170n
         }
 
 
-        public void T(Rdj list)
+        public void T(ObjectVector list)
         {
             if (!FFn.Q(this.m_info.y))
             {
@@ -209,8 +209,8 @@ namespace kwo170n
         public void y(FRw target)
         {
             {
-                Rdj targetSignatures = target.m_signatures;
-                Rdj sourceSignatures = this.m_signatures;
+                ObjectVector targetSignatures = target.m_signatures;
+                ObjectVector sourceSignatures = this.m_signatures;
 
                 // Target signatures are cleared first, so after this call the target holds
                 // references to this record's signatures, not copies.

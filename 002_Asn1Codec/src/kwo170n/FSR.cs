@@ -106,7 +106,7 @@ namespace kwo170n
 
 			internal string N;
 
-			internal Rdj C;
+			internal ObjectVector C;
 
 			internal bool I;
 		}

@@ -5660,7 +5660,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class d
 		{
-			internal Rdj j;
+			internal ObjectVector j;
 			internal FpS t;
 			internal Fpv M;
 			internal Fku x;

@@ -230,7 +230,7 @@ using System.Security.Cryptography.X509Certificates;
     /// <summary>
     /// Also passed to a verifier that already exists, so it applies mid-stream.
     /// </summary>
-    public void fP(Rdj val)
+    public void fP(ObjectVector val)
     {
         this.verificationCertificates = val;
         if (this.verifier != null)
@@ -249,7 +249,7 @@ using System.Security.Cryptography.X509Certificates;
         return this.verifierDetail;
     }
 
-    public Rdj vt()
+    public ObjectVector vt()
     {
         return this.signerCertificates;
     }
@@ -877,7 +877,7 @@ using System.Security.Cryptography.X509Certificates;
         {
             text1 = Asn1Codec.PemEncodingHelper.DecodeAsciiText(data);
         }
-        Rdj list1 = new Rdj();
+        ObjectVector list1 = new ObjectVector();
         string[] text2 = new string[1];
         RjM.f(list1, text1, text2);
         // A parse error written into text2, or an empty header list, means the data is not a
@@ -965,7 +965,7 @@ using System.Security.Cryptography.X509Certificates;
     private string verifierDetail = "";
     private string verifierResult = "";
     private RdX output = null;
-    private Rdj signerCertificates = null;
+    private ObjectVector signerCertificates = null;
     private RaQ digest = null;
     private FdS verifier = null;
     private FdF decoder = null;
@@ -989,7 +989,7 @@ using System.Security.Cryptography.X509Certificates;
     private string verifierInfo = "";
     private string signedHeaders = "";
     private RSS certificate = null;
-    private Rdj verificationCertificates = null;
+    private ObjectVector verificationCertificates = null;
     private RSS rolloverCertificate = null;
     private FgZ decryptor = null;
     private Fgu decompressor = null;

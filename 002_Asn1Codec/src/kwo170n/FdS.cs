@@ -32,7 +32,7 @@ internal sealed class FdS : RaM
 
 	private int state = StatePreamble;
 
-	private Rdj certificates = new Rdj();
+	private ObjectVector certificates = new ObjectVector();
 
 	private bool checkFirstChunk = true;
 
@@ -52,7 +52,7 @@ internal sealed class FdS : RaM
 
 	private EFH.o context = default(EFH.o);
 
-	internal FdS(Fdp listener, FdE output, Rdj stores, string headers, bool compareRaw, bool strict)
+	internal FdS(Fdp listener, FdE output, ObjectVector stores, string headers, bool compareRaw, bool strict)
 	{
 		context.L = new byte[0];
 		context.h = new byte[0];
@@ -125,12 +125,12 @@ internal sealed class FdS : RaM
 		return context.i;
 	}
 
-	public void r(Rdj stores)
+	public void r(ObjectVector stores)
 	{
 		context.W = stores;
 	}
 
-	public Rdj C()
+	public ObjectVector C()
 	{
 		return certificates;
 	}
@@ -336,7 +336,7 @@ internal sealed class FdS : RaM
 		}
 	}
 
-	public static Fdv Q(byte[] content, byte[] signature, Rdj stores, Rdj certificates, bool compareRaw, bool strict, bool pssRequired)
+	public static Fdv Q(byte[] content, byte[] signature, ObjectVector stores, ObjectVector certificates, bool compareRaw, bool strict, bool pssRequired)
 	{
 		Fdv result;
 		try
@@ -357,7 +357,7 @@ internal sealed class FdS : RaM
 		return result;
 	}
 
-	private static Fdv VerifySignedData(ROi reader, Fdp listener, Rdj stores, Rdj certificates, bool compareRaw, bool strict, bool pssRequired, byte[] md5, byte[] sha1, byte[] sha256Digest, byte[] sha384Digest, byte[] sha512Digest, byte[] sha224Digest)
+	private static Fdv VerifySignedData(ROi reader, Fdp listener, ObjectVector stores, ObjectVector certificates, bool compareRaw, bool strict, bool pssRequired, byte[] md5, byte[] sha1, byte[] sha256Digest, byte[] sha384Digest, byte[] sha512Digest, byte[] sha224Digest)
 	{
 		if (!reader.P)
 		{
@@ -398,7 +398,7 @@ internal sealed class FdS : RaM
 		throw firstError;
 	}
 
-	private static Fdv VerifySigner(ROi reader, int signerIndex, Fdp listener, Rdj stores, Rdj certificates, bool compareRaw, bool strict, bool pssRequired, byte[] md5, byte[] sha1, byte[] sha256Digest, byte[] sha384Digest, byte[] sha512Digest, byte[] sha224Digest)
+	private static Fdv VerifySigner(ROi reader, int signerIndex, Fdp listener, ObjectVector stores, ObjectVector certificates, bool compareRaw, bool strict, bool pssRequired, byte[] md5, byte[] sha1, byte[] sha256Digest, byte[] sha384Digest, byte[] sha512Digest, byte[] sha224Digest)
 	{
 		Fdv result;
 		try
@@ -434,12 +434,12 @@ internal sealed class FdS : RaM
 				serialHex = FLZ.B<string, string>("0", serialHex, 'Ƚ', 557);
 			}
 			byte[] encryptedDigest = signerInfo.ihh.t;
-			Rdj rdns = (Rdj)signerInfo.t.h.v.K;
+			ObjectVector rdns = (ObjectVector)signerInfo.t.h.v.K;
 			string issuer = "";
 			for (int i = 0; i < rdns.v(); i++)
 			{
 				RelativeDistinguishedNameElement rdn = (RelativeDistinguishedNameElement)rdns.r(i);
-				Rdj rdnAttributes = (Rdj)rdn.K;
+				ObjectVector rdnAttributes = (ObjectVector)rdn.K;
 				for (int k = 0; k < rdnAttributes.v(); k++)
 				{
 					AttributeTypeAndValueElement rdnAttribute = (AttributeTypeAndValueElement)rdnAttributes.r(k);
@@ -688,7 +688,7 @@ internal sealed class FdS : RaM
 
 	private static string ParseCapabilities(byte[] data)
 	{
-		Rdj names = new Rdj();
+		ObjectVector names = new ObjectVector();
 		while (data.Length > 0)
 		{
 			RdF element = new RdF(data);
@@ -760,7 +760,7 @@ internal sealed class FdS : RaM
 	{
 		boundaryValue[0] = "";
 		micalg[0] = "";
-		Rdj headerList = new Rdj();
+		ObjectVector headerList = new ObjectVector();
 		RjM.w(headerList, headers);
 		for (int i = 0; i < headerList.v(); i++)
 		{
@@ -773,7 +773,7 @@ internal sealed class FdS : RaM
 					int separator = EMd.V<string>(value, ';', 'Ί', 967);
 					if (separator > 0)
 					{
-						Rdj parameters = (Rdj)RLw.E(SE.V<string>(TextByteUtil.BI(value, separator + 1), 533, 549));
+						ObjectVector parameters = (ObjectVector)RLw.E(SE.V<string>(TextByteUtil.BI(value, separator + 1), 533, 549));
 						if (aR.h<string>(micalg[0], 'Ü', '¹') <= 0)
 						{
 							micalg[0] = RLw.C(parameters, "micalg");

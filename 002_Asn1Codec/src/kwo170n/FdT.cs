@@ -83,13 +83,13 @@ namespace kwo170n
 
         protected internal bool jgn;
 
-        protected internal Rdj T;
+        protected internal ObjectVector T;
 
-        protected internal Rdj jgo;
+        protected internal ObjectVector jgo;
 
-        protected internal Rdj jgp;
+        protected internal ObjectVector jgp;
 
-        protected internal Rdj p;
+        protected internal ObjectVector p;
 
         protected internal string jgq;
 
@@ -131,7 +131,7 @@ namespace kwo170n
 
         protected internal RSS k;
 
-        protected internal Rdj jhd;
+        protected internal ObjectVector jhd;
 
         protected internal Hashtable q;
 
@@ -176,10 +176,10 @@ namespace kwo170n
             this.settings.R = "sha256";
             this.settings.S = "";
             this.settings.D = "";
-            this.T = new Rdj();
-            this.jgo = new Rdj();
-            this.jgp = new Rdj();
-            this.p = new Rdj();
+            this.T = new ObjectVector();
+            this.jgo = new ObjectVector();
+            this.jgp = new ObjectVector();
+            this.p = new ObjectVector();
             this.jgq = "";
             this.Y = "";
             this.jgr = "";
@@ -199,7 +199,7 @@ namespace kwo170n
             this.jhb = null;
             this.jhc = null;
             this.k = null;
-            this.jhd = new Rdj();
+            this.jhd = new ObjectVector();
             this.q = new Hashtable();
             this.settings.A = null;
             this.eventSink = null;
@@ -721,7 +721,7 @@ namespace kwo170n
             return this.jhb;
         }
 
-        public Rdj w()
+        public ObjectVector w()
         {
             return this.jhd;
         }
@@ -858,7 +858,7 @@ namespace kwo170n
             return this.v;
         }
 
-        public Rdj tK()
+        public ObjectVector tK()
         {
             return this.T;
         }
@@ -868,7 +868,7 @@ namespace kwo170n
             return this.fo(this.T);
         }
 
-        public void fV(Rdj ab)
+        public void fV(ObjectVector ab)
         {
             this.T = ab;
         }
@@ -878,7 +878,7 @@ namespace kwo170n
             RjM.w(this.T, ab);
         }
 
-        public Rdj ta()
+        public ObjectVector ta()
         {
             return this.jgo;
         }
@@ -888,7 +888,7 @@ namespace kwo170n
         /// Entries with an empty name put out only the space and the value, for folded continuation
         /// lines.
         /// </summary>
-        public string fo(Rdj ab)
+        public string fo(ObjectVector ab)
         {
             object obj = "";
             int num = 0;
@@ -910,7 +910,7 @@ namespace kwo170n
             return (string)obj;
         }
 
-        public void fb(Rdj ab)
+        public void fb(ObjectVector ab)
         {
             this.jgo = ab;
         }
@@ -977,17 +977,17 @@ namespace kwo170n
             return result;
         }
 
-        public void fx(Rdj ab)
+        public void fx(ObjectVector ab)
         {
             this.jgp = ab;
         }
 
-        public Rdj tS()
+        public ObjectVector tS()
         {
             return this.jgp;
         }
 
-        public Rdj tO()
+        public ObjectVector tO()
         {
             return this.p;
         }
@@ -1080,7 +1080,7 @@ namespace kwo170n
         /// Same as fo but with ": " between name and value, the usual header form. For example
         /// ("To","x") gives "To: x\r\n".
         /// </summary>
-        public string fu(Rdj ab)
+        public string fu(ObjectVector ab)
         {
             object obj = "";
             int num = 0;
@@ -1391,7 +1391,7 @@ namespace kwo170n
             else
             {
                 this.Bl();
-                Rdj lstHeaders = (Rdj)gM.u<ArrayList>(this.T, 188, 143);
+                ObjectVector lstHeaders = (ObjectVector)gM.u<ArrayList>(this.T, 188, 143);
                 flag = lstHeaders.v() == 0;
                 if (flag)
                 {
@@ -1461,7 +1461,7 @@ namespace kwo170n
                 this.jgz.K("");
                 ROQ.R<object, ArrayList>(this.jgz.uQ(), new RLk(), 400, 499);
                 ROQ.R<object, ArrayList>(this.jgz.uQ(), new RLk(), 759, 660);
-                Rdj lstHeaders = (Rdj)gM.u<ArrayList>(this.T, 506, 457);
+                ObjectVector lstHeaders = (ObjectVector)gM.u<ArrayList>(this.T, 506, 457);
                 flag = lstHeaders.v() == 0;
                 if (flag)
                 {
@@ -1535,7 +1535,7 @@ namespace kwo170n
             }
             else
             {
-                Rdj lstHeaders = (Rdj)gM.u<ArrayList>(this.T, 675, 656);
+                ObjectVector lstHeaders = (ObjectVector)gM.u<ArrayList>(this.T, 675, 656);
                 flag = lstHeaders.v() == 0;
                 if (flag)
                 {
@@ -1748,9 +1748,9 @@ namespace kwo170n
         /// certificate jhb from an earlier run if there is one, so the fields themselves are never
         /// changed here.
         /// </summary>
-        private Rdj GetSignerCertificates()
+        private ObjectVector GetSignerCertificates()
         {
-            Rdj arrayList = new Rdj();
+            ObjectVector arrayList = new ObjectVector();
             bool flag = this.jhd != null && this.jhd.v() > 0;
             if (flag)
             {
@@ -2201,9 +2201,9 @@ namespace kwo170n
         /// tab, is added to the previous header's value; such a line before any header fails
         /// because there is no previous entry.
         /// </summary>
-        private Rdj ParseHeaders(string ab)
+        private ObjectVector ParseHeaders(string ab)
         {
-            Rdj arrayList = new Rdj();
+            ObjectVector arrayList = new ObjectVector();
             string[] array = TextByteUtil.Bv(TextByteUtil.i(ab), "\r\n");
             int num = 0;
             while (true)
@@ -2284,7 +2284,7 @@ namespace kwo170n
             return FdT.f(ab, ac, 2147483647);
         }
 
-        public static string D(Rdj ab, string ac)
+        public static string D(ObjectVector ab, string ac)
         {
             return Rjn.f(RjM.Q(RjM.N(ab, ac)));
         }

@@ -16,7 +16,7 @@ namespace kwo170n
         private bool signRequested;
         private bool signDefaultFlag;
         private string envelopeOption;
-        private Rdj recipientCertificates;
+        private ObjectVector recipientCertificates;
         private RSS signerCertificate;
         private FgC contentReader;
         private EMT.A settings;
@@ -47,7 +47,7 @@ namespace kwo170n
             settings.k = "";
             settings.t = 0;
             settings.U = "";
-            recipientCertificates = new Rdj();
+            recipientCertificates = new ObjectVector();
             signerCertificate = null;
             ggy = null;
             contentReader = null;
@@ -80,7 +80,7 @@ namespace kwo170n
             settings.k = "";
             settings.t = 0;
             settings.U = "";
-            recipientCertificates = new Rdj();
+            recipientCertificates = new ObjectVector();
             signerCertificate = null;
             ggy = null;
             contentReader = null;
@@ -100,12 +100,12 @@ namespace kwo170n
             return contentReader.N();
         }
 
-        public Rdj H()
+        public ObjectVector H()
         {
             return recipientCertificates;
         }
 
-        public void v(Rdj certificates)
+        public void v(ObjectVector certificates)
         {
             recipientCertificates = certificates;
         }

@@ -25,6 +25,6 @@ namespace kwo170n
 
 		void u();
 
-		Rdj w();
+		ObjectVector w();
 	}
 }

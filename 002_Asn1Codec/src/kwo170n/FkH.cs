@@ -18,8 +18,8 @@ namespace kwo170n
 		{
 			state = new dbops.EVDEFENDriverDataAccess.adt();
 			inclusivePrefixes = new Fpv();
-			Object scopeStack = new Rdj();
-			state.d = scopeStack as Rdj;
+			Object scopeStack = new ObjectVector();
+			state.d = scopeStack as ObjectVector;
 			Reset();
 		}
 

@@ -51,8 +51,8 @@ namespace kwo170n
 		internal int depth;
 		internal bool started;
 		internal FkX reader;
-		internal Rdj items;
-		internal Rdj attributes;
+		internal ObjectVector items;
+		internal ObjectVector attributes;
 		internal FpS names;
 		internal RSS lastItem;
 		internal int count;
@@ -61,8 +61,8 @@ namespace kwo170n
 		internal int position;
 		public FkL(object ab, object ac) : base(ab, ac)
 		{
-			this.elements = new Rdj();
-			this.filters = new Rdj();
+			this.elements = new ObjectVector();
+			this.filters = new ObjectVector();
 			this.matchedFilter = new Fpd();
 			try
 			{

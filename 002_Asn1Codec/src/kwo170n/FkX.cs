@@ -12,8 +12,8 @@ namespace kwo170n
     internal Fpd svalue;
     internal bool Flag;
     internal RSS bCertStore_rss;
-    internal Rdj EncryptedDataList;
-    internal Rdj EncryptedKeyList;
+    internal ObjectVector EncryptedDataList;
+    internal ObjectVector EncryptedKeyList;
     internal Fnn pk;
     internal FkX SEL;
     internal Fpd EncryptionMethod;

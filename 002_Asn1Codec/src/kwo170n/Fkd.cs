@@ -12,7 +12,7 @@ namespace kwo170n
         private const int IndexNext = 1;
         private int mode;
         private FkF singleStep;
-        private Rdj openStates;
+        private ObjectVector openStates;
         private dbops.GenericDataAccess.L pathData;
         public Fkd()
         {
@@ -20,9 +20,9 @@ namespace kwo170n
             Fpd text = new Fpd();
             pathData.f = text;
             singleStep = new FkF();
-            Rdj steps = new Rdj();
+            ObjectVector steps = new ObjectVector();
             pathData.l = steps;
-            openStates = new Rdj();
+            openStates = new ObjectVector();
             this.L();
         }
         public void L()

@@ -13,7 +13,7 @@ namespace kwo170n
     private FkC decryptor;
     private MelmeTro.OdataOps.RateLimiterException.o state;
 
-    public void Q(FkX handler, Rdj encryptedData, Rdj encryptedKeys, FpS key, RSS certStore_rss)
+    public void Q(FkX handler, ObjectVector encryptedData, ObjectVector encryptedKeys, FpS key, RSS certStore_rss)
     {
       this.a = handler;
       this.S = encryptedData;

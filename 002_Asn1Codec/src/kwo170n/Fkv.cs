@@ -14,8 +14,8 @@ namespace kwo170n
 		private long charCount;
 		protected internal RdX G;
 		protected internal RdX h;
-		internal Rdj elements;
-		internal Rdj filters;
+		internal ObjectVector elements;
+		internal ObjectVector filters;
 		internal Fpd matchedFilter;
 		private Rvw.d state;
 		public Fkv(object ab, object ac) : base(ab, ac)

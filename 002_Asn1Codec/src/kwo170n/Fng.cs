@@ -41,7 +41,7 @@ namespace kwo170n
 		/// <summary>
 		/// A list of detailed information for each reference element in the signature element.
 		/// </summary>
-		public Rdj R = new Rdj();
+		public ObjectVector R = new ObjectVector();
 		/// <summary>
 		/// Cert
 		/// </summary>

@@ -584,7 +584,7 @@ namespace kwo170n
         internal sealed class Entry
         {
             internal byte[] Data;
-            internal Rdj Item;
+            internal ObjectVector Item;
 
             internal Entry()
             {

@@ -5,8 +5,8 @@ namespace kwo170n
 {
 	internal sealed class Fpk : FHX
 	{
-		internal Rdj f;
-		internal Rdj l;
+		internal ObjectVector f;
+		internal ObjectVector l;
 		internal long t;
 		private FRE mirror;
 		internal byte[] i;
@@ -21,8 +21,8 @@ namespace kwo170n
 		public Fpk(RdX target, FRE copy) : base()
 		{
 			output = new Eu.e();
-			f = new Rdj();
-			l = new Rdj();
+			f = new ObjectVector();
+			l = new ObjectVector();
 			t = 0;
 			this.output.l = false;
 			this.output.f = target;

@@ -43,7 +43,7 @@ internal sealed class IPInfoEngine : RdS
 
 	private AdapterInfo currentAdapter	   = null;
 
-	private Rdj adapterList		   = new Rdj();
+	private ObjectVector adapterList		   = new ObjectVector();
 
 	private System.Threading.WaitCallback waitCB = null;
 
@@ -296,7 +296,7 @@ internal sealed class IPInfoEngine : RdS
 		return GetAdapterObject().ipv6Addresses;
 	}
 
-	internal Rdj GetAdapterList()
+	internal ObjectVector GetAdapterList()
 	{
 		return adapterList;
 	}

@@ -97,7 +97,7 @@ namespace kwo170n {
         private bool autoDecodeHeaders;
         private string uidValidity;
         private int messageInfoLimit;
-        private Rdj messageInfoList;
+        private ObjectVector messageInfoList;
         private bool utf7MailboxNames;
         private Rpi mailboxNameCodec;
         protected internal string storeDataItem;
@@ -136,7 +136,7 @@ namespace kwo170n {
             gjs = "";
             settings.jec = "";
             PR = -1;
-            settings.I = new Rdj();
+            settings.I = new ObjectVector();
             messageId = "";
             settings.R = "";
             envelopeMessageId = "";
@@ -185,10 +185,10 @@ namespace kwo170n {
             settings.s = -1;
             messageInfoLimit = -1;
             settings.h = -1;
-            settings.M = new Rdj();
-            settings.F = new Rdj();
-            messageInfoList = new Rdj();
-            settings.V = new Rdj();
+            settings.M = new ObjectVector();
+            settings.F = new ObjectVector();
+            messageInfoList = new ObjectVector();
+            settings.V = new ObjectVector();
             utf7MailboxNames = true;
             mailboxNameCodec = new Rpi(null, new object());
             settings.z = "";
@@ -623,7 +623,7 @@ namespace kwo170n {
             }
         }
 
-        public Rdj GetRecipients() {
+        public ObjectVector GetRecipients() {
             return settings.M;
         }
 
@@ -650,7 +650,7 @@ namespace kwo170n {
             }
         }
 
-        public Rdj GetMessageInfoList() {
+        public ObjectVector GetMessageInfoList() {
             return messageInfoList;
         }
 
@@ -658,7 +658,7 @@ namespace kwo170n {
             return messageInfoList.v();
         }
 
-        public Rdj GetMessageParts() {
+        public ObjectVector GetMessageParts() {
             return settings.F;
         }
 
@@ -680,7 +680,7 @@ namespace kwo170n {
             }
         }
 
-        public Rdj GetMailboxList() {
+        public ObjectVector GetMailboxList() {
             return settings.V;
         }
 
@@ -747,7 +747,7 @@ namespace kwo170n {
             return settings.jec;
         }
 
-        public Rdj GetMessageHeaders() {
+        public ObjectVector GetMessageHeaders() {
             return settings.I;
         }
 
@@ -1119,8 +1119,8 @@ namespace kwo170n {
             return result.B();
         }
 
-        private Rdj ParseAddressList(string list) {
-            Rdj result = new Rdj();
+        private ObjectVector ParseAddressList(string list) {
+            ObjectVector result = new ObjectVector();
             list = NilToEmpty(list);
             if (!(list.Length > 0 && list != "()")) return result;
             RHw tokenizer = new RHw(list, true);
@@ -1139,19 +1139,19 @@ namespace kwo170n {
             settings.jec = ParseAddressListString(tokenizer.P(false));
             c = ParseAddressListString(tokenizer.P(false));
             messageReplyTo = ParseAddressListString(tokenizer.P(false));
-            Rdj to = ParseAddressList(tokenizer.P(false));
+            ObjectVector to = ParseAddressList(tokenizer.P(false));
             for (int i = 0; i < to.v(); i++) {
                 RpQ recipient = (RpQ)to.i(i);
                 recipient.N(0);
                 settings.M.Add(recipient);
             }
-            Rdj cc = ParseAddressList(tokenizer.P(false));
+            ObjectVector cc = ParseAddressList(tokenizer.P(false));
             for (int i = 0; i < cc.v(); i++) {
                 RpQ recipient = (RpQ)cc.i(i);
                 recipient.N(1);
                 settings.M.Add(recipient);
             }
-            Rdj bcc = ParseAddressList(tokenizer.P(false));
+            ObjectVector bcc = ParseAddressList(tokenizer.P(false));
             for (int i = 0; i < bcc.v(); i++) {
                 RpQ recipient = (RpQ)bcc.i(i);
                 recipient.N(2);
@@ -1340,7 +1340,7 @@ namespace kwo170n {
                         if (TextByteUtil.Be(name, "Content-Transfer-Encoding")) {
                             settings.d = headers.S(i);
                         } else if (TextByteUtil.Be(name, "Content-Type")) {
-                            Rdj parameters = (Rdj)RLw.E(headers.S(i));
+                            ObjectVector parameters = (ObjectVector)RLw.E(headers.S(i));
                             for (int k = 0; k < parameters.v(); k++) {
                                 RLw parameter = (RLw)parameters.i(k);
                                 if (parameter.r("charset")) {
@@ -1391,7 +1391,7 @@ namespace kwo170n {
             this.M = "";
             settings.I.Clear();
             messageSize = 0L;
-            settings.M = new Rdj();
+            settings.M = new ObjectVector();
             string item;
             while ((item = items.i()).Length > 0) {
                 string value = items.P(false);

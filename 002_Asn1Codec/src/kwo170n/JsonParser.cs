@@ -33,7 +33,7 @@ namespace kwo170n
     
     private EdZ.F headerParts;
     
-    protected internal abstract void Vx(Rdj headers);
+    protected internal abstract void Vx(ObjectVector headers);
     
     public RZw()
     {
@@ -57,7 +57,7 @@ namespace kwo170n
 	    Fpd local4 = new Fpd();
 	    this.headerParts.G = local4;
 	    this.encodedHeader = new Fpd();
-	    Rdj local5 = new Rdj();
+	    ObjectVector local5 = new ObjectVector();
 	    this.headerParts.I = local5;
 	    Fpv local6 = new Fpv();
 	    this.headerParts.v = local6;
@@ -205,12 +205,12 @@ namespace kwo170n
 	    RZw.O(this.headerParts.I, attr, val, kind);
     }
     
-    public Rdj BB()
+    public ObjectVector BB()
 	{
 		return this.headerParts.I;
 	}
     
-    public void ww(Rdj hdr)
+    public void ww(ObjectVector hdr)
     {
 	    // The list is cleared first, so this replaces the custom parameters instead of appending
 	    // to them.
@@ -251,7 +251,7 @@ namespace kwo170n
 	    // Parameters are written in the order added: the subclass's own entries from Vx first,
 	    // then typ, cty, crit, kid, jku, jwk, x5u, x5t, x5t#S256, x5c, iv, tag, and last the
 	    // custom parameters. Moving a block changes the serialized text.
-	    Rdj m2 = new Rdj();
+	    ObjectVector m2 = new ObjectVector();
 	    this.Vx(m2);
 	    // Empty fields are skipped, so an unset header name never appears in the output.
 	    if ((this.headerParts.drh.O() > 0))
@@ -346,7 +346,7 @@ namespace kwo170n
     /// Builds one name, value and kind entry and appends it. Duplicate names are not checked, so
     /// adding the same name twice emits it twice.
     /// </summary>
-    public static void O(Rdj list, string name, string value, int kind)
+    public static void O(ObjectVector list, string name, string value, int kind)
     {
 	    RZS param = new RZS();
 	    param.K(name);

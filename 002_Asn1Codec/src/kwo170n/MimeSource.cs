@@ -27,8 +27,8 @@ namespace kwo170n
 		/// </summary>
 		private static Hashtable ExtensionTypes = new Hashtable();
 		
-		protected internal Rdj headers = new Rdj();
-		protected internal Rdj extraHeaders = new Rdj();
+		protected internal ObjectVector headers = new ObjectVector();
+		protected internal ObjectVector extraHeaders = new ObjectVector();
 		protected internal string contentType = "";
 		protected internal string contentTypeParams = "";
 		protected internal string contentId = "";
@@ -222,9 +222,9 @@ namespace kwo170n
 			object parameters = RLw.E(value);
 			int i = 0;
 			
-			while (i < ((Rdj)parameters).v())
+			while (i < ((ObjectVector)parameters).v())
 			{
-				object parameter = (RLw) ((Rdj)parameters).i(i);
+				object parameter = (RLw) ((ObjectVector)parameters).i(i);
 				
 				if ((parameter as RLw).r("filename") == true)
 				{
@@ -346,9 +346,9 @@ namespace kwo170n
 			System.Collections.ArrayList parameters = RLw.E(value);
 			int i = 0;
 			
-			while (i < ((Rdj)((object)parameters)).v())
+			while (i < ((ObjectVector)((object)parameters)).v())
 			{
-				object parameter = (RLw) ((Rdj)((object)parameters)).i(i);
+				object parameter = (RLw) ((ObjectVector)((object)parameters)).i(i);
 				
 				if ((parameter as RLw).r("name") == true)
 				{
@@ -479,17 +479,17 @@ namespace kwo170n
 			return value;
 		}
 		
-		public void SetHeaders(Rdj list)
+		public void SetHeaders(ObjectVector list)
 		{
 			this.SetHeaders(list, true);
 		}
 		
-		public void SetHeaders(Rdj list, bool parse)
+		public void SetHeaders(ObjectVector list, bool parse)
 		{
 			SetHeaders(list, parse, false);
 		}
 		
-		public void SetHeaders(Rdj list, bool parse, bool keepMimeVersion)
+		public void SetHeaders(ObjectVector list, bool parse, bool keepMimeVersion)
 		{
 			// Both lists are emptied first, so each call replaces the headers rather than adding
 			// to them.
@@ -562,7 +562,7 @@ namespace kwo170n
 			}
 		}
 		
-		public Rdj GetHeaders()
+		public ObjectVector GetHeaders()
 		{
 			System.Collections.ArrayList list;
 
@@ -574,14 +574,14 @@ namespace kwo170n
 				BuildHeaders();
 			}
 			list = headers;
-			return (Rdj)((object)list);
+			return (ObjectVector)((object)list);
 		}
 		
 		public void SetHeaderText(string text)
 		{
-			object list = new Rdj();
-			RjM.w((Rdj)list, text);
-			SetHeaders((Rdj)list);
+			object list = new ObjectVector();
+			RjM.w((ObjectVector)list, text);
+			SetHeaders((ObjectVector)list);
 		}
 		
 		public string GetHeaderText()

@@ -20,7 +20,7 @@ namespace kwo170n
     {
       PathParser parser = this;
       ArrayList c = Split(path);
-      parser.state.e = c as Rdj;
+      parser.state.e = c as ObjectVector;
       position = 0;
     }
 
@@ -75,9 +75,9 @@ namespace kwo170n
     /// This method splits the path at dots and keeps bracketed segments as single tokens.
     /// </summary>
     /// <param name="path">Path to be split.</param>
-    static Rdj Split(string path)
+    static ObjectVector Split(string path)
     {
-      Rdj tokens = new Rdj();
+      ObjectVector tokens = new ObjectVector();
       int lastTokenEnd = 0;
       int end = aR.h<string>(path, '!', 'D');
       char lastChar = '0';

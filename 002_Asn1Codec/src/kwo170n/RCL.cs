@@ -37,7 +37,7 @@ namespace kwo170n {
     }
 
     internal RCL(object listener, object owner, bool managedOnly) : base(owner) {
-      state.T = new Rdj();
+      state.T = new ObjectVector();
       state.N = j;
       state.H = 0;
       state.p = 0;
@@ -72,8 +72,8 @@ namespace kwo170n {
       return TextByteUtil.Hi(TextByteUtil.K(8, data));
     }
 
-    internal Rdj a() {
-      return state.T as Rdj;
+    internal ObjectVector a() {
+      return state.T as ObjectVector;
     }
 
     internal RSS L() {
@@ -83,7 +83,7 @@ namespace kwo170n {
     internal void E(RSS cert) {
       certificate = cert;
       if (cert != null) {
-        state.T = (Rdj)cert.DK();
+        state.T = (ObjectVector)cert.DK();
       }
     }
 

@@ -76,7 +76,7 @@ namespace kwo170n
 
 			internal bool B;
 
-			internal Rdj P;
+			internal ObjectVector P;
 
 		}
 

@@ -17,7 +17,7 @@ namespace kwo170n
         protected internal Ewi hag;
         protected internal RYE hah;
         public Hashtable A;
-        public Rdj hai;
+        public ObjectVector hai;
         private int timeout;
         private int defaultConnectionTimeout;
         private QF.abg settings;
@@ -70,7 +70,7 @@ namespace kwo170n
             hah = new RYE();
             settings.Y = 1024;
             A = new Hashtable();
-            hai = new Rdj();
+            hai = new ObjectVector();
             settings.v = Rdd.gfr;
             settings.X = false;
             timeout = 0;

@@ -8,7 +8,7 @@ namespace kwo170n
 	internal sealed class RHg : RLM
 	{
 		public const int d = 4;
-		private Rdj entries;
+		private ObjectVector entries;
 		private RHd owner;
 		private RkB.t data;
 		public void L(byte[] value)
@@ -22,10 +22,10 @@ namespace kwo170n
 			System.Array array = data.gaw;
 			return (object)array as byte[];
 		}
-		public Rdj N()
+		public ObjectVector N()
 		{
 			System.Collections.ArrayList list = entries;
-			return (Rdj)(object)list;
+			return (ObjectVector)(object)list;
 		}
 		public bool H()
 		{
@@ -41,7 +41,7 @@ namespace kwo170n
 			data = new RkB.t();
 			object empty = null;
 			data.gaw = (byte[])empty;
-			entries = new Rdj();
+			entries = new ObjectVector();
 			this.owner = null;
 			this.owner = parent;
 		}

@@ -28,10 +28,10 @@ namespace kwo170n
 			object boxed = value;
 			self.payload.f = (byte[])boxed;
 		}
-		public Rdj Q()
+		public ObjectVector Q()
 		{
 			object entries = payload.l;
-			return (Rdj)entries;
+			return (ObjectVector)entries;
 		}
 		public bool J()
 		{
@@ -45,8 +45,8 @@ namespace kwo170n
 			number = 0;
 			object empty = null;
 			payload.f = (byte[])empty;
-			object entries = new Rdj();
-			payload.l = (Rdj)entries;
+			object entries = new ObjectVector();
+			payload.l = (ObjectVector)entries;
 			f = null;
 			f = owner;
 		}
@@ -111,7 +111,7 @@ namespace kwo170n
 			// Trailing padding is kept out of decoding, so a 12-byte payload with padding 3
 			// decodes only its first 9 bytes.
 			System.Collections.ArrayList list = RLi.r(payload.f, 0, payload.f.Length - padding, f.L().E());
-			target.payload.l = (object)list as Rdj;
+			target.payload.l = (object)list as ObjectVector;
 		}
 		internal sealed class aig
 		{

@@ -25,7 +25,7 @@ namespace kwo170n
     private bool m_bOverrideFilename;
     private bool m_bParseHTML;
     private bool m_bInPre;
-    private Rdj m_oAttachments;
+    private ObjectVector m_oAttachments;
     protected internal RMM h;
 
     private Riw m_plainText;
@@ -50,9 +50,9 @@ namespace kwo170n
       m_bInPre = false;
       base.Y = false;
       m_data.f = "";
-      guy = new Rdj();
-      m_data.Q = new Rdj();
-      m_oAttachments = new Rdj();
+      guy = new ObjectVector();
+      m_data.Q = new ObjectVector();
+      m_oAttachments = new ObjectVector();
       h = null;
       m_plainText = null;
       m_data.v = null;
@@ -86,9 +86,9 @@ namespace kwo170n
       m_bInPre = false;
       base.Y = false;
       m_data.f = "";
-      guy = new Rdj();
-      m_data.Q = new Rdj();
-      m_oAttachments = new Rdj();
+      guy = new ObjectVector();
+      m_data.Q = new ObjectVector();
+      m_oAttachments = new ObjectVector();
       h = null;
       m_plainText = null;
       m_data.v = null;
@@ -365,7 +365,7 @@ namespace kwo170n
                 attachment.L(attachment.K());
               }
 
-              ((Rdj)parts).f(attachment, part);
+              ((ObjectVector)parts).f(attachment, part);
               part++;
             }
 
@@ -627,7 +627,7 @@ namespace kwo170n
     }
 
     /* Returns a handle to the "Attachments" array. */
-    public Rdj r()
+    public ObjectVector r()
     {
       return m_oAttachments;
     }
@@ -804,7 +804,7 @@ namespace kwo170n
       }
     }
 
-    public Rdj Kj()
+    public ObjectVector Kj()
     {
       return guy;
     }
@@ -887,7 +887,7 @@ namespace kwo170n
       return ret.B();
     }
 
-    private int findImageIndex(string fileName, Rdj images)
+    private int findImageIndex(string fileName, ObjectVector images)
     {
       for (int i = 0; i < images.v(); i++)
       {
@@ -902,7 +902,7 @@ namespace kwo170n
     /**
      * Adds the file to the given list when it is not there yet, and returns its content id.
      */
-    private string getContentId(int index, Rdj images, string fileName)
+    private string getContentId(int index, ObjectVector images, string fileName)
     {
       fileName = TextByteUtil.L(3, fileName);
 

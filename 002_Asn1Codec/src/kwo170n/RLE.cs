@@ -98,7 +98,7 @@ namespace kwo170n
 
 		internal bool Y;
 
-		internal Rdj guy;
+		internal ObjectVector guy;
 
 		internal string d;
 
@@ -134,8 +134,8 @@ namespace kwo170n
 			messageIdValue = "*";
 			generatedMessageId = "";
 			allowEmptyTo = false;
-			gjr = new Rdj();
-			settings.C = new Rdj();
+			gjr = new ObjectVector();
+			settings.C = new ObjectVector();
 			messageHeaders = "";
 			foldHeaders = true;
 			settings.I = true;
@@ -184,8 +184,8 @@ namespace kwo170n
 			messageIdValue = "*";
 			generatedMessageId = "";
 			allowEmptyTo = false;
-			gjr = new Rdj();
-			settings.C = new Rdj();
+			gjr = new ObjectVector();
+			settings.C = new ObjectVector();
 			messageHeaders = "";
 			foldHeaders = true;
 			settings.I = true;
@@ -657,17 +657,17 @@ namespace kwo170n
 			return TextByteUtil.Sk(address, start, end);
 		}
 
-		private Rdj ParseHeaders(string text)
+		private ObjectVector ParseHeaders(string text)
 		{
-			Rdj headers = new Rdj();
+			ObjectVector headers = new ObjectVector();
 			RjM.w(headers, text);
 			return headers;
 		}
 
-		public Rdj L()
+		public ObjectVector L()
 		{
 			pJ(false);
-			return settings.C as Rdj;
+			return settings.C as ObjectVector;
 		}
 
 		public string u()
@@ -1281,7 +1281,7 @@ namespace kwo170n
 			}
 		}
 
-		public Rdj SW()
+		public ObjectVector SW()
 		{
 			return gjr;
 		}

@@ -16,7 +16,7 @@ internal sealed partial class RLO
 
 	internal sealed class k
 	{
-		internal Rdj e;
+		internal ObjectVector e;
 
 		internal k()
 		{

@@ -224,7 +224,7 @@ internal sealed partial class RLO
 	/// <summary>
 	/// Opens a new stream for these headers. Ids step by 2 so they stay odd: 1, 3, 5, and so on.
 	/// </summary>
-	public void K(Rdj headers, bool endStream)
+	public void K(ObjectVector headers, bool endStream)
 	{
 		session.L = new RHd(this);
 		session.L.v(session.S);

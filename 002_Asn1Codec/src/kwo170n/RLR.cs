@@ -36,7 +36,7 @@ namespace kwo170n
 			this.message.W = "";
 			this.message.r = false;
 			this.gux = null;
-			this.message.h = new Rdj();
+			this.message.h = new ObjectVector();
 			this.message.D = 1;
 			this.overrideFilename = false;
 			bool flag = events is Rai;
@@ -55,7 +55,7 @@ namespace kwo170n
 			this.message.W = "";
 			this.message.r = false;
 			this.gux = null;
-			this.message.h = new Rdj();
+			this.message.h = new ObjectVector();
 			this.message.D = 1;
 			this.overrideFilename = false;
 			// Any previous part builder is replaced here without being disposed; only GV disposes
@@ -397,9 +397,9 @@ namespace kwo170n
 			}
 		}
 
-		public Rdj g()
+		public ObjectVector g()
 		{
-			return (Rdj)this.message.h;
+			return (ObjectVector)this.message.h;
 		}
 
 		public int S()

@@ -94,7 +94,7 @@ namespace kwo170n {
         private Rau listener;
         private RLv eventQueue;
         private bool synchronizeDataEvents;
-        private Rdj dirEntries;
+        private ObjectVector dirEntries;
         private bool useModeZ;
         private bool useMlsd;
         private bool checkTotalEntry;
@@ -155,7 +155,7 @@ namespace kwo170n {
             listener = null;
             eventQueue = null;
             synchronizeDataEvents = true;
-            dirEntries = new Rdj();
+            dirEntries = new ObjectVector();
             state.n = true;
             state.s = false;
             useModeZ = false;
@@ -742,7 +742,7 @@ namespace kwo170n {
             state.u = new Rjd(DosListPattern, 5);
             altListRegex = new Rjd(AltListPattern, 5);
             synchronizeDataEvents = true;
-            dirEntries = new Rdj();
+            dirEntries = new ObjectVector();
             useModeZ = false;
             kP = 7;
             useMlsd = false;
@@ -1789,7 +1789,7 @@ namespace kwo170n {
             dl(error);
             ((Rdd)this).B();
         }
-        public Rdj pO() {
+        public ObjectVector pO() {
             return dirEntries;
         }
         public int pg() {

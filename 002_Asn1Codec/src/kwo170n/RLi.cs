@@ -56,7 +56,7 @@ internal sealed class RLi : RLM
 
 	private int streamDependency;
 
-	private Rdj headers;
+	private ObjectVector headers;
 
 	private RHd stream;
 
@@ -102,9 +102,9 @@ internal sealed class RLi : RLM
 		return streamDependency;
 	}
 
-	public Rdj r()
+	public ObjectVector r()
 	{
-					return headers as Rdj;
+					return headers as ObjectVector;
 	}
 
 	public bool Q()
@@ -144,7 +144,7 @@ internal sealed class RLi : RLM
 		padLength = 0;
 		options.y = 0;
 		streamDependency = 0;
-		headers = new Rdj();
+		headers = new ObjectVector();
 		stream = null as RHd;
 		stream = owner;
 	}
@@ -286,7 +286,7 @@ internal sealed class RLi : RLM
 	/// for listed names with the high nibble cleared (4-bit prefix). Unknown names are sent as
 	/// literals.
 	/// </summary>
-	public static byte[] f(bool huffman, Rdj headerList, RHL table, string neverIndexed)
+	public static byte[] f(bool huffman, ObjectVector headerList, RHL table, string neverIndexed)
 	{
 		string[] array = aR.h<string>(neverIndexed, 'ϋ', 'ή') > 0 ? TextByteUtil.SR(neverIndexed, ",", true) as string[] : new string[0];
 		object obj = new Rvp();
@@ -412,9 +412,9 @@ internal sealed class RLi : RLM
 	/// table. A prefix byte equal to the bare flag means the name follows as a literal, so that
 	/// byte is skipped.
 	/// </summary>
-	public static Rdj r(byte[] data, int offset, int length, RHL table)
+	public static ObjectVector r(byte[] data, int offset, int length, RHL table)
 	{
-		Rdj headerList = new Rdj();
+		ObjectVector headerList = new ObjectVector();
 		object obj = new Rvp(data);
 		while ((obj as Rvp).g() + offset < length)
 		{
@@ -476,8 +476,8 @@ internal sealed class RLi : RLM
 				}
 				value = RLi.K(obj as Rvp);
 			}
-			ROQ.R<object, System.Collections.ArrayList>(headerList as Rdj, new RHv(name, value), 987, 952);
+			ROQ.R<object, System.Collections.ArrayList>(headerList as ObjectVector, new RHv(name, value), 987, 952);
 		}
-		return headerList as Rdj;
+		return headerList as ObjectVector;
 	}
 }}

@@ -38,7 +38,7 @@ namespace kwo170n
 
         public void v(string fileAttr)
         {
-            Rdj fieldNames = new Rdj();
+            ObjectVector fieldNames = new ObjectVector();
             Asn1Codec.StringTokenizer parser = new Asn1Codec.StringTokenizer(fileAttr, " ;");
             while (parser.HasMoreTokens())
             {

@@ -47,7 +47,7 @@ namespace kwo170n
 			return new string(chars, start, end - start);
 		}
 
-		public static Rdj E(string text)
+		public static ObjectVector E(string text)
 		{
 			return f(text, ';');
 		}
@@ -78,9 +78,9 @@ namespace kwo170n
 		/// Two passes: split into name/value pairs, then merge numbered continuations and decode
 		/// starred values. Null or empty text gives an empty list.
 		/// </summary>
-		public static Rdj f(string text, char separator)
+		public static ObjectVector f(string text, char separator)
 		{
-			Rdj list = new Rdj();
+			ObjectVector list = new ObjectVector();
 			int state = StateName;
 			int tokenStart = 0;
 			int position = 0;
@@ -212,7 +212,7 @@ namespace kwo170n
 			return list;
 		}
 
-		public static bool w(Rdj list, string paramName)
+		public static bool w(ObjectVector list, string paramName)
 		{
 			int index = 0;
 			while (index < list.v())
@@ -227,7 +227,7 @@ namespace kwo170n
 			return false;
 		}
 
-		public static string C(Rdj list, string paramName)
+		public static string C(ObjectVector list, string paramName)
 		{
 			int index = 0;
 			while (index < list.v())

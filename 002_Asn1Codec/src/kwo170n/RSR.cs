@@ -19,8 +19,8 @@ namespace kwo170n
 		private string fifth;
 		private string sixth;
 		private int eventType;
-		public Rdj T;
-		public Rdj gpr;
+		public ObjectVector T;
+		public ObjectVector gpr;
 		private EHZ.L extra;
 
 		public RSR()
@@ -164,8 +164,8 @@ namespace kwo170n
 		/// </summary>
 		public void m()
 		{
-			this.T = new Rdj();
-			gpr = new Rdj();
+			this.T = new ObjectVector();
+			gpr = new ObjectVector();
 
 			// Splits the header string on commas; each part is read as name=value, with the
 			// position of the first '=' deciding the split.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 
 namespace kwo170n {
-	internal class RssElement : Rdj {
+	internal class RssElement : ObjectVector {
 		#region Constants and Types
 
 		public const int NameIndex = 0;
@@ -13,9 +13,9 @@ namespace kwo170n {
 
 		internal bool dirty;
 
-		internal Rdj attributes = new Rdj();
+		internal ObjectVector attributes = new ObjectVector();
 
-		internal Rdj extraNodes = new Rdj();
+		internal ObjectVector extraNodes = new ObjectVector();
 
 		public int indent;
 
@@ -699,7 +699,7 @@ namespace kwo170n {
 			// source's inner markup placed inside unchanged. GetXml returns this string until the
 			// item becomes dirty.
 			Riw inner = new Riw("<item");
-			Rdj itemAttributes = reader.i as Rdj;
+			ObjectVector itemAttributes = reader.i as ObjectVector;
 			for(int n = 0; n < itemAttributes.v(); n++) {
 				Rag att = (Rag)itemAttributes.i(n);
 				// A non-empty prefix gives "xmlns:prefix", and an empty one gives the default

@@ -13,10 +13,10 @@ namespace kwo170n {
 			object initialRoot = null;
 			queue.f = initialRoot;
 			state = 0;
-			ArrayList connections = new Rdj();
-			queue.l = (Rdj) connections;
-			ArrayList responses = new Rdj();
-			queue.K = (object) responses as Rdj;
+			ArrayList connections = new ObjectVector();
+			queue.l = (ObjectVector) connections;
+			ArrayList responses = new ObjectVector();
+			queue.K = (object) responses as ObjectVector;
 			owner = target;
 			object root = syncRoot;
 			queue.f = root;

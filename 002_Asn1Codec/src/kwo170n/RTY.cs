@@ -30,7 +30,7 @@ namespace kwo170n
 
         {
             state = new Sd.aab();
-            Rdj oPresultModel = null;
+            ObjectVector oPresultModel = null;
             state.Q = oPresultModel;
             gmm = null;
             string oPresultODataId = null;
@@ -134,7 +134,7 @@ namespace kwo170n
 
 
 
-        public Rdj O()
+        public ObjectVector O()
 
 
         {
@@ -144,7 +144,7 @@ namespace kwo170n
 
 
 
-        public Rdj S()
+        public ObjectVector S()
 
 
         {
@@ -154,13 +154,13 @@ namespace kwo170n
 
 
 
-        public Rdj a()
+        public ObjectVector a()
 
 
         {
             if (state.Q == null && state.J != null)
             {
-                state.Q = new Rdj();
+                state.Q = new ObjectVector();
                 if (state.J != null)
                 {
                     LoadJsonProperties(state.J, "");
@@ -173,7 +173,7 @@ namespace kwo170n
 
 
 
-        public Rdj B()
+        public ObjectVector B()
 
 
         {
@@ -184,7 +184,7 @@ namespace kwo170n
 
             if (gmm == null)
             {
-                gmm = new Rdj();
+                gmm = new ObjectVector();
                 if (state.J != null)
                 {
                     iPObject = state.J.m() as RpR;
@@ -456,7 +456,7 @@ namespace kwo170n
 
         {
             state = new Sd.aab();
-            Rdj oPresultModel = null;
+            ObjectVector oPresultModel = null;
             state.Q = oPresultModel;
             gmm = null;
             string oPresultODataId = null;
@@ -481,7 +481,7 @@ namespace kwo170n
 
         {
             state = new Sd.aab();
-            Rdj oPresultModel1 = null;
+            ObjectVector oPresultModel1 = null;
             state.Q = oPresultModel1;
             gmm = null;
             string oPresultODataId = null;
@@ -642,7 +642,7 @@ namespace kwo170n
 
 
 
-        public Rdj Wv()
+        public ObjectVector Wv()
 
 
         {
@@ -652,7 +652,7 @@ namespace kwo170n
 
             if (gmm == null)
             {
-                gmm = new Rdj();
+                gmm = new ObjectVector();
                 if (gmk != null)
                 {
                     rP = gmk.m() as RaF;
@@ -703,7 +703,7 @@ namespace kwo170n
         {
             RTa oWriter = new RTa();
             this.S();
-            Rdj xOResultDataList = new Rdj();
+            ObjectVector xOResultDataList = new ObjectVector();
             // Only name, value and type of each property go into the binary form. Null flags and
             // attributes are left out.
             for (int index = 0; index < state.Q.v(); ++index)
@@ -719,7 +719,7 @@ namespace kwo170n
 
 
 
-        public byte[] T(Rdj namespaces, bool includeLinks, int version)
+        public byte[] T(ObjectVector namespaces, bool includeLinks, int version)
 
 
         {
@@ -739,7 +739,7 @@ namespace kwo170n
             {
                 if (namespaces == null)
                 {
-                    namespaces = new Rdj();
+                    namespaces = new ObjectVector();
                 }
 
                 ROQ.R<object, ArrayList>(namespaces, new Rag("http://www.w3.org/2005/Atom", ""), 279, 372);
@@ -865,7 +865,7 @@ namespace kwo170n
                 // Sorting by path puts properties that share a parent next to each other, so each
                 // nested element is opened only once.
                 SortProperties(state.Q);
-                var oPResObj = new Rdj();
+                var oPResObj = new ObjectVector();
                 for (int index = 0; index < state.Q.v(); ++index)
                 {
                     RTX x_x = (RTX)state.Q.r(index);
@@ -904,7 +904,7 @@ namespace kwo170n
 
 
 
-        private void WritePropertyPath(RaL x, string prefix, string name, Rdj openElements, int version)
+        private void WritePropertyPath(RaL x, string prefix, string name, ObjectVector openElements, int version)
 
 
         {
@@ -942,7 +942,7 @@ namespace kwo170n
 
 
 
-        private void SortProperties(Rdj list)
+        private void SortProperties(ObjectVector list)
 
 
         {
@@ -1032,7 +1032,7 @@ namespace kwo170n
 
 
 
-        public Rdj WO()
+        public ObjectVector WO()
 
 
         {
@@ -1040,7 +1040,7 @@ namespace kwo170n
 
             if (state.Q == null && gmk != null)
             {
-                state.Q = new Rdj();
+                state.Q = new ObjectVector();
                 if (gmk != null)
                 {
                     rp = gmk.m() as RaF;

@@ -17,7 +17,7 @@ namespace kwo170n
 			this.settings.o = null;
 			this.autoAuthorizationUrl = true;
 			base.tt = 0;
-			this.settings.e = new Rdj();
+			this.settings.e = new ObjectVector();
 			this.webServer = null;
 			this.dispatcher = null;
 			this.reuseWebServer = true;
@@ -31,8 +31,8 @@ namespace kwo170n
 			this.interrupted = false;
 			this.settings.x = 0;
 			this.tokenInfoUrl = "";
-			this.settings.C = new Rdj();
-			this.settings.g = new Rdj();
+			this.settings.C = new ObjectVector();
+			this.settings.g = new ObjectVector();
 			this.webServerUseSsl = false;
 			this.webServerCertStoreType = 0;
 			this.webServerCertStore = "";
@@ -121,7 +121,7 @@ namespace kwo170n
 		{
 			this.clientSecret = secret;
 		}
-		public Rdj O()
+		public ObjectVector O()
 		{
 			return this.settings.e;
 		}

@@ -53,9 +53,9 @@ namespace kwo170n
         private bool lastLineComplete;
         private string articleDate;
         private RQv listener;
-        private Rdj headers;
-        private Rdj articles;
-        private Rdj groups;
+        private ObjectVector headers;
+        private ObjectVector articles;
+        private ObjectVector groups;
 
         private int headerLimit;
         private int articleInfoLimit;
@@ -105,9 +105,9 @@ namespace kwo170n
             this.articleDate = "";
             this.props.T = "";
             this.listener = null;
-            this.headers = new Rdj();
-            this.articles = new Rdj();
-            this.groups = new Rdj();
+            this.headers = new ObjectVector();
+            this.articles = new ObjectVector();
+            this.groups = new ObjectVector();
             this.headerLimit = -1;
             this.articleInfoLimit = -1;
             this.groupInfoLimit = -1;
@@ -170,9 +170,9 @@ namespace kwo170n
             this.lastLineComplete = false;
             this.articleDate = "";
             this.props.T = "";
-            this.headers = new Rdj();
-            this.articles = new Rdj();
-            this.groups = new Rdj();
+            this.headers = new ObjectVector();
+            this.articles = new ObjectVector();
+            this.groups = new ObjectVector();
             this.headerLimit = -1;
             this.articleInfoLimit = -1;
             this.groupInfoLimit = -1;
@@ -1192,7 +1192,7 @@ namespace kwo170n
             return this.props.T;
         }
 
-        public Rdj xQ()
+        public ObjectVector xQ()
         {
             return this.headers;
         }
@@ -1220,7 +1220,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj xf()
+        public ObjectVector xf()
         {
             return this.articles;
         }
@@ -1252,7 +1252,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj xE()
+        public ObjectVector xE()
         {
             return this.groups;
         }

@@ -7,9 +7,9 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class ain
 		{
-			internal Rdj Y;
+			internal ObjectVector Y;
 
-			internal Rdj v;
+			internal ObjectVector v;
 		}
 	}
 }

@@ -13,7 +13,7 @@ internal sealed class RYB :
      private const int StateProp = 4;
      private Riw statusText, contentLanguage, contentType;
      private int state, depth;
-     private Rdj attributeValues;
+     private ObjectVector attributeValues;
      private RjH.R context;
 
   internal RYB(Rdu owner, object config) : 
@@ -31,9 +31,9 @@ internal sealed class RYB :
      this.context.h = false;
      this.state = 0;
      this.ici = -1;
-     this.context.E = new Rdj();
-     this.attributeValues = new Rdj();
-     this.context.x = new Rdj();
+     this.context.E = new ObjectVector();
+     this.attributeValues = new ObjectVector();
+     this.context.x = new ObjectVector();
      this.context.V = owner;
      DK(false);
      Dv(true);
@@ -80,7 +80,7 @@ for (int index = 0; index < this.ibz.v(); index++)
         B(ex);
       }
    }
-this.context.x = (Rdj)gM.u(this.ibz, 775, 820);
+this.context.x = (ObjectVector)gM.u(this.ibz, 775, 820);
 object result = builder.B();
 return (string)result;
 } // end of kwo170n_RYB.BuildAttributes()
@@ -283,7 +283,7 @@ return (string)result;
                                  attribute.y() + "=\"" +
                                  attribute.C() + "\"";
                   }
-                  RXH.a((Rdj)this.context.x, 631, 523);
+                  RXH.a((ObjectVector)this.context.x, 631, 523);
                   string prefix = MelmeTro.OdataOps.DeleteTable.t(qualifiedName, ":", 437, 511) >= 0 ?
                       TextByteUtil.Sk(qualifiedName, 0, MelmeTro.OdataOps.DeleteTable.t(qualifiedName, ":", 121, 51)) : "";
                   item.P(attributes);
@@ -393,13 +393,13 @@ return (string)result;
 
     public override void kI(string name, string value)
     {
-      Rdj namespaces = (Rdj)this.context.V.T();
+      ObjectVector namespaces = (ObjectVector)this.context.V.T();
       bool known = false;
       for (int index = 0; index < namespaces.v(); index++)
       if (Fkj.Q(((Rag)namespaces.r(index)).f(), value, 805, 799))
                 known = true;
       if (!known) 
-           ROQ.R((Rdj)this.context.V.T(),
+           ROQ.R((ObjectVector)this.context.V.T(),
        new Rag(value, name), 553, 586);
       int position = EuL.w(this.context.E, name, 963, '\x38d');
       if (position < 0)

@@ -82,7 +82,7 @@ internal sealed class RYE
     {
         RYn oldest = null;
         IEnumerator keys = (IEnumerator)RjF.y(cache.v);
-        Rdj expired = new Rdj();
+        ObjectVector expired = new ObjectVector();
         while (keys.MoveNext())
         {
             string text = (string)keys.Current;

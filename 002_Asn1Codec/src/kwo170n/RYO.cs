@@ -20,7 +20,7 @@ internal sealed class RYO :
  {
    formState.Q = 0;
    mode = 0;
-   formState.W = new Rdj();
+   formState.W = new ObjectVector();
    formState.jvu = null;
    this.listener = null;
    if (owner is RQZ)
@@ -158,7 +158,7 @@ internal sealed class RYO :
      {
         if (action == 2)
            {
-         RXH.a((Rdj)
+         RXH.a((ObjectVector)
                     formState.W, 380, 256);
          formState.jvu.QM(5);
          bq(4);
@@ -184,7 +184,7 @@ internal sealed class RYO :
                 variable.O("Content-Disposition: form-data; name=\"" +
                 ((RLk)variable).K() +
                     "\"\r\n");
-                ROQ.R((Rdj)parts, variable, 251, 152);
+                ROQ.R((ObjectVector)parts, variable, 251, 152);
                     } // end of for
                     formState.jvu.QM(4);
 
@@ -257,11 +257,11 @@ public void i(int newMode)
         formState.W.f(new RLd(), index);
   } // end of kwo170n_RYO.y()
 
-  public Rdj g()
+  public ObjectVector g()
     {
     object variables = formState.W;
     return variables as
-           Rdj;
+           ObjectVector;
     }
 
     public int w()

@@ -76,12 +76,12 @@ namespace kwo170n
         private string elementName;
         protected internal StringBuilder t;
         private bool validate;
-        protected internal Rdj ibu;
+        protected internal ObjectVector ibu;
         private RaS namespaceScopes;
-        protected internal Rdj ibw;
+        protected internal ObjectVector ibw;
         private bool collectNamespaces;
         private bool resolveXPathOnSet;
-        protected internal Rdj ibz;
+        protected internal ObjectVector ibz;
         protected internal RaF ica;
         protected internal RaF icb;
         private RaF lastXPathResult;
@@ -555,10 +555,10 @@ namespace kwo170n
 
         private void Initialize()
         {
-            this.ibu = new Rdj();
+            this.ibu = new ObjectVector();
             this.namespaceScopes = new RaS();
-            this.ibz = new Rdj();
-            this.ibw = new Rdj();
+            this.ibz = new ObjectVector();
+            this.ibw = new ObjectVector();
             this.Reset();
         }
 
@@ -931,7 +931,7 @@ namespace kwo170n
         /// Returns the attributes of the selected node when one is selected. Otherwise it returns
         /// the attributes collected during parsing.
         /// </summary>
-        public Rdj bX()
+        public ObjectVector bX()
         {
             return this.icb != null ? this.icb.p : this.ibz;
         }
@@ -958,14 +958,14 @@ namespace kwo170n
             }
         }
 
-        public Rdj bJ()
+        public ObjectVector bJ()
         {
             if (this.icb == null)
             {
-                return new Rdj();
+                return new ObjectVector();
             }
 
-            return (Rdj)this.icb.Fh();
+            return (ObjectVector)this.icb.Fh();
         }
 
         public int YE()
@@ -992,7 +992,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj Yg()
+        public ObjectVector Yg()
         {
             return this.ibw;
         }
@@ -1873,7 +1873,7 @@ namespace kwo170n
             base.hG = this.tokenEnd;
             if (!this.streamAttributes)
             {
-                this.ibz = new Rdj();
+                this.ibz = new ObjectVector();
             }
         }
 

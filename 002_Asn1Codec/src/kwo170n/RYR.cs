@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace kwo170n
 {
 /// <summary>
-/// Last-in, first-out stack over an Rdj list; the top is the last index.
+/// Last-in, first-out stack over an ObjectVector list; the top is the last index.
 /// </summary>
 internal sealed class RYR
 {
@@ -59,7 +59,7 @@ internal sealed class RYR
         int index = J() - depth - 1;
         return items.r(index);
     }
-    private Rdj items = new Rdj();
+    private ObjectVector items = new ObjectVector();
     public const int e = 3501;
     internal sealed class j
     {

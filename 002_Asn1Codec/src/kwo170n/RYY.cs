@@ -21,7 +21,7 @@ namespace kwo170n
 		/// All entries of the given kind are replaced with the ones parsed from text. Entries of
 		/// other kinds are kept.
 		/// </summary>
-		public static void i(Rdj list, string text, int kind)
+		public static void i(ObjectVector list, string text, int kind)
 		{
 			// The loop walks backward so that removing an item does not shift the indices still to
 			// be checked.
@@ -38,7 +38,7 @@ namespace kwo170n
 				ROQ.R<object, System.Collections.ArrayList>(list, new RpQ(parser.O(), parser.g(), "", kind), 732, 703);
 			}
 		}
-		public static string f(Rdj list, int kind)
+		public static string f(ObjectVector list, int kind)
 		{
 			Riw builder = new Riw();
 			for (int index = 0; index < list.v(); index++)

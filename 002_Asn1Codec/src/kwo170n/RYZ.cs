@@ -133,14 +133,14 @@ namespace kwo170n
             parser.Dv(value);
         }
 
-        public Rdj E()
+        public ObjectVector E()
         {
-            return (Rdj)parser.bJ();
+            return (ObjectVector)parser.bJ();
         }
 
-        public Rdj vR()
+        public ObjectVector vR()
         {
-            return new Rdj();
+            return new ObjectVector();
         }
 
         public string vv()
@@ -215,14 +215,14 @@ namespace kwo170n
             }
         }
 
-        public Rdj vt()
+        public ObjectVector vt()
         {
-            return parser.Yg() as Rdj;
+            return parser.Yg() as ObjectVector;
         }
 
-        public Rdj vg()
+        public ObjectVector vg()
         {
-            return (Rdj)parser.bX();
+            return (ObjectVector)parser.bX();
         }
 
         public RaR vA()

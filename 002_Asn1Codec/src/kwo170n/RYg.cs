@@ -11,7 +11,7 @@ namespace kwo170n
 		protected internal RSL m_keyManager = null;
 		protected internal string m_store = "";
 		protected internal string m_password = "";
-		protected internal Rdj m_certificateCache = new Rdj();
+		protected internal ObjectVector m_certificateCache = new ObjectVector();
 		protected internal string m_subject = "";
 		protected internal int m_storeTypeCached = 0;
 		protected internal byte[] m_certificateBlob = Rdd.gfr;
@@ -208,7 +208,7 @@ namespace kwo170n
 									RYQ xc = new RYQ(null, new object());
 									xc.DK(true);
 									xc.DD(input as string);
-									Rdj xp = new Rdj();
+									ObjectVector xp = new ObjectVector();
 									ParseXmlKey(xc.ica, m_store, m_certificateCache, xp);
 									if(!(m_certificateCache.v() > 0 || xp.v() > 0))
 									{
@@ -316,7 +316,7 @@ namespace kwo170n
 		/// element. Child elements with other names are ignored, and parameters that are absent
 		/// stay null.
 		/// </summary>
-		private static void ParseXmlKey(RaF certificateData, string store, Rdj cache, Rdj privateKeys)
+		private static void ParseXmlKey(RaF certificateData, string store, ObjectVector cache, ObjectVector privateKeys)
 		{
 			RaF key;
 			int num;
@@ -1294,7 +1294,7 @@ namespace kwo170n
 			return formattedDate as string;
 		}
 
-		protected internal Rdj GetKeyUsages(RXL certificate)
+		protected internal ObjectVector GetKeyUsages(RXL certificate)
 		{
 			RXu extArrayStruct;
 			ArrayList chainExtensions;
@@ -1307,9 +1307,9 @@ namespace kwo170n
 			}
 			else
 			{
-				chainExtensions = new Rdj();
+				chainExtensions = new ObjectVector();
 			}
-			return chainExtensions as Rdj;
+			return chainExtensions as ObjectVector;
 		}
 
 		protected internal string GetIssuer(RXL certificate)
@@ -1677,7 +1677,7 @@ namespace kwo170n
 		/// </summary>
 		public virtual RSS[] hR(string subject)
 		{
-			Rdj caCerts = new Rdj();
+			ObjectVector caCerts = new ObjectVector();
 			RXL encodedCert = null;
 			int ctr = 0;
 			while (ctr < m_certificateCache.v())
@@ -1710,7 +1710,7 @@ namespace kwo170n
 		/// added only if RSv.vp accepts it against cert.j. A CryptographicException just moves on
 		/// to the next candidate, and the first issuer accepted ends the search at this level.
 		/// </summary>
-		private void AddIssuers(RXL cert, Rdj cache)
+		private void AddIssuers(RXL cert, ObjectVector cache)
 		{
 			string certSubject = GetSubject(cert);
 			string certIssuer = GetIssuer(cert);
@@ -1758,7 +1758,7 @@ namespace kwo170n
 			}
 		}
 
-		public virtual void I(string Algorithm, int PathLenConstraint, int KeySize, int validityInDays, RSS certificate, Raa certExtensions, Rdj chainCertificates, string signatureAlgorithm, int privateKeyFormat, string password)
+		public virtual void I(string Algorithm, int PathLenConstraint, int KeySize, int validityInDays, RSS certificate, Raa certExtensions, ObjectVector chainCertificates, string signatureAlgorithm, int privateKeyFormat, string password)
 		{
 			throw new CodedException(r, "Functionality not available");
 		}
@@ -1778,7 +1778,7 @@ namespace kwo170n
 			throw new CodedException(r, "Functionality not available");
 		}
 
-		public virtual void R(string Algorithm, int PathLenConstraint, int KeySize, int validityInDays, RSS certificate, Raa certExtensions, Rdj chainCertificates, string signatureAlgorithm, int privateKeyFormat, string password)
+		public virtual void R(string Algorithm, int PathLenConstraint, int KeySize, int validityInDays, RSS certificate, Raa certExtensions, ObjectVector chainCertificates, string signatureAlgorithm, int privateKeyFormat, string password)
 		{
 			throw new CodedException(r, "Functionality not available");
 		}

@@ -15,7 +15,7 @@ namespace kwo170n
         {
             this.keyContainer = new RLO.k();
             this.keyAlgorithm = "";
-            Rdj j = new Rdj();
+            ObjectVector j = new ObjectVector();
             this.keyContainer.e = j;
         }
 
@@ -292,7 +292,7 @@ namespace kwo170n
         /// The generated store is written back to the path when the store was opened from a file
         /// (type 2). Otherwise it replaces the in-memory data in W.
         /// </summary>
-        public override void I(string subject, int keySize, int validFrom, int validTo, RSS keyOptions, Raa issuer, Rdj extensions, string friendlyName, int serialNumber, string signatureAlgorithm)
+        public override void I(string subject, int keySize, int validFrom, int validTo, RSS keyOptions, Raa issuer, ObjectVector extensions, string friendlyName, int serialNumber, string signatureAlgorithm)
         {
             try
             {
@@ -481,7 +481,7 @@ namespace kwo170n
             return rgb;
         }
 
-        private string GetAttributeValue(Rdj attributes, string oid)
+        private string GetAttributeValue(ObjectVector attributes, string oid)
         {
             for (int num = 0; num < attributes.v(); num++)
             {

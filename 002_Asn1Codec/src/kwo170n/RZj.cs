@@ -43,7 +43,7 @@ namespace kwo170n
             state.j = new Fpd();
             state.C = new FpS();
             state.V = null;
-            state.N = new Rdj();
+            state.N = new ObjectVector();
             closeInput = false;
             closeOutput = false;
             inputStream = null;
@@ -105,7 +105,7 @@ namespace kwo170n
 
         public void L(int encoding) { state.p = encoding; }
 
-        public Rdj a() { return state.N as Rdj; }
+        public ObjectVector a() { return state.N as ObjectVector; }
 
         public void i(RSS certificate) { state.V = certificate; }
 

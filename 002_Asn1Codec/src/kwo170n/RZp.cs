@@ -9,7 +9,7 @@ namespace kwo170n
 		private RZL m_jwe;
 		private Fpd m_outputData;
 		private Fpd m_keyPassword;
-		private Rdj m_header;
+		private ObjectVector m_header;
 		private long m_inputLength;
 		private int m_encryptionAlgorithm;
 		private bool m_closeInput;
@@ -33,7 +33,7 @@ namespace kwo170n
 			m_state.V = new FpS();
 			m_keyPassword = new Fpd();
 			m_state.f = null;
-			m_header = new Rdj();
+			m_header = new ObjectVector();
 			m_closeInput = false;
 			m_closeOutput = false;
 			m_state.g = null;
@@ -173,7 +173,7 @@ namespace kwo170n
 			base.D = value;
 		}
 
-		public Rdj tP()
+		public ObjectVector tP()
 		{
 			return m_header;
 		}

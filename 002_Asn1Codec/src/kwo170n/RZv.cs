@@ -13,7 +13,7 @@ namespace kwo170n
 		{
 			internal string x;
 
-			internal Rdj y;
+			internal ObjectVector y;
 
 			internal ajw()
 			{

@@ -106,16 +106,16 @@ namespace kwo170n
       string namespaceUri = this.ReadString(stream);
       Rad qualifiedName = this.ResolveName(document, name, namespaceUri);
       string text = this.ReadString(stream);
-      Rdj attributes = this.ReadAttributes(stream, document);
+      ObjectVector attributes = this.ReadAttributes(stream, document);
       RaF node = new RaF(parent, qualifiedName, attributes, this.context.e, 0, 0);
       node.j = node.j + text;
       return node;
     }
 
-    private Rdj ReadAttributes(RdX stream, RYQ document)
+    private ObjectVector ReadAttributes(RdX stream, RYQ document)
     {
       int count = this.ReadInt32(stream);
-      Rdj attributes = new Rdj();
+      ObjectVector attributes = new ObjectVector();
       for (int index = 0; index < count; index++)
       {
         attributes.Add(this.ReadAttribute(stream, document));
@@ -212,7 +212,7 @@ namespace kwo170n
     {
       this.context = new RLO.k();
       this.lengthBuffer = new byte[4];
-      this.context.e = new Rdj();
+      this.context.e = new ObjectVector();
     }
   }
 }

@@ -13,11 +13,11 @@ namespace kwo170n
 
     private RaF lastChild;
 
-    internal Rdj i;
+    internal ObjectVector i;
 
-    internal Rdj p;
+    internal ObjectVector p;
 
-    internal Rdj idg;
+    internal ObjectVector idg;
 
     internal string j;
 
@@ -35,14 +35,14 @@ namespace kwo170n
 
     public RaF()
     {
-      this.i = new Rdj();
-      this.p = new Rdj();
+      this.i = new ObjectVector();
+      this.p = new ObjectVector();
       this.state.X = new Rad();
       this.ownsName = true;
       this.j = "";
     }
 
-    public RaF(RaF parent, string namespaceUri, string qualifiedName, string prefix, string localName, Rdj attributes, Rdj namespaces, int startPosition, int endPosition)
+    public RaF(RaF parent, string namespaceUri, string qualifiedName, string prefix, string localName, ObjectVector attributes, ObjectVector namespaces, int startPosition, int endPosition)
     {
       this.state.f = parent;
       this.state.X = new Rad(prefix, localName, namespaceUri, qualifiedName);
@@ -54,7 +54,7 @@ namespace kwo170n
       this.j = "";
     }
 
-    internal RaF(RaF parent, Rad name, Rdj attributes, Rdj namespaces, int startPosition, int endPosition)
+    internal RaF(RaF parent, Rad name, ObjectVector attributes, ObjectVector namespaces, int startPosition, int endPosition)
     {
       this.state.f = parent;
       this.state.X = name;
@@ -167,11 +167,11 @@ namespace kwo170n
       return this.state.r;
     }
 
-    public Rdj Fh()
+    public ObjectVector Fh()
     {
       if (this.idg == null)
       {
-        this.idg = new Rdj(this.state.r);
+        this.idg = new ObjectVector(this.state.r);
         for (RaF child = this.state.d; child != null; child = child.nextSibling)
         {
           this.idg.Add(child);

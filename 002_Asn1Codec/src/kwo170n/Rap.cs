@@ -371,7 +371,7 @@ namespace kwo170n
 
             internal string[] k;
 
-            internal Rdj W;
+            internal ObjectVector W;
 
             internal System.Collections.Hashtable J;
 
@@ -607,7 +607,7 @@ namespace kwo170n
 
             internal bool g;
 
-            internal Rdj J;
+            internal ObjectVector J;
 
             internal RQF a;
 
@@ -845,8 +845,8 @@ namespace kwo170n
             h = "";
             bool value = false;
             F.B = value;
-            object value2 = new Rdj();
-            F.P = (Rdj)value2;
+            object value2 = new ObjectVector();
+            F.P = (ObjectVector)value2;
         }
         
         public byte[] y()
@@ -888,17 +888,17 @@ namespace kwo170n
             raa.F.U = (string)left;
         }
 
-        public Rdj N()
+        public ObjectVector N()
         {
             object left = F.P;
-            return (Rdj)left;
+            return (ObjectVector)left;
         }
 
-        public void O(Rdj value)
+        public void O(ObjectVector value)
         {
             Raa raa = this;
             object left = value;
-            raa.F.P = left as Rdj;
+            raa.F.P = left as ObjectVector;
         }
         
         public string S()

@@ -23,7 +23,7 @@ namespace kwo170n
 
 		internal RaF O;
 
-		internal Rdj i;
+		internal ObjectVector i;
 
 		internal string T;
 
@@ -39,7 +39,7 @@ namespace kwo170n
 
 		internal Raa A;
 
-		internal Rdj Y;
+		internal ObjectVector Y;
 
 		internal bool c;
 
@@ -87,9 +87,9 @@ namespace kwo170n
 
 		internal int a;
 
-		internal Rdj o;
+		internal ObjectVector o;
 
-		internal Rdj W;
+		internal ObjectVector W;
 
 		internal bool j;
 

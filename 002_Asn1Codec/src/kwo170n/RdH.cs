@@ -106,7 +106,7 @@ namespace kwo170n
         internal string gjp;
         internal RdX gjq;
         internal int WW;
-        internal Rdj gjr;
+        internal ObjectVector gjr;
         internal string G;
         internal string h;
         internal string e;

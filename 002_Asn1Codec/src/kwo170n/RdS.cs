@@ -92,7 +92,7 @@ namespace kwo170n
 			timeoutExpected = 0;
 			timeoutExpectedBetween= 0;
 			thread          = null;
-			state.o = new Rdj();
+			state.o = new ObjectVector();
 			syncEvents      = false;
 			state.W = true;
 			state.r = false;

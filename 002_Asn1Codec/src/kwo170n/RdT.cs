@@ -16,7 +16,7 @@ namespace kwo170n
         private static byte[] Utf8Bom = new byte[] { 239, 187, 191 };
         private static String XmlnsPrefix = "xmlns";
 
-        private Rdj namespaces;
+        private ObjectVector namespaces;
         
 		protected internal RYQ gll;
         protected internal RYQ glm;
@@ -26,7 +26,7 @@ namespace kwo170n
         private RpY.aik state;
 
 		public RdT(object pparent, object pcbOfSource) : base(pparent, pcbOfSource) {
-			namespaces = new Rdj();
+			namespaces = new ObjectVector();
 			state.R = new RdY();
 			state.S = null;
 			state.D = new Rda();
@@ -142,7 +142,7 @@ namespace kwo170n
         // Public methods.
         //
 
-        public Rdj v() 
+        public ObjectVector v() 
         {
             return namespaces;
         }
@@ -178,7 +178,7 @@ namespace kwo170n
 			return Kt();
 		}
 
-        public Rdj L() {
+        public ObjectVector L() {
             return state.S;
         }
 
@@ -322,7 +322,7 @@ namespace kwo170n
 			return (val as String);
 		}
 
-		private Rak FindAttribute(Rdj a, String path) {
+		private Rak FindAttribute(ObjectVector a, String path) {
 			for (int i = 0; i < a.v(); i++) {
 				if (Fkj.Q<string, string>(((Rak)a.r(i)).y(), path, 941, 919)) {
 					return (Rak)a.r(i);
@@ -401,7 +401,7 @@ namespace kwo170n
 				base.L("");
 			} else {
                 EnsureAtomNamespace();
-				state.D.D((Rdj)namespaces.Clone());
+				state.D.D((ObjectVector)namespaces.Clone());
 			
 				RYa qx = new RYa();
 				state.D.rV(qx);
@@ -436,7 +436,7 @@ namespace kwo170n
 				base.L("");
 			} else {
 				EnsureAtomNamespace();
-				state.D.D((Rdj)namespaces.Clone());
+				state.D.D((ObjectVector)namespaces.Clone());
 			
 				RYa qx = new RYa();
 				state.D.rV(qx);

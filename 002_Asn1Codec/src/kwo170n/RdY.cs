@@ -56,7 +56,7 @@ namespace kwo170n {
 		public RaF P() {
 			return this.root as RaF;
 		}
-		protected internal Rak a(Rdj attributes, string name) {
+		protected internal Rak a(ObjectVector attributes, string name) {
 			for (int i = 0; i < attributes.v(); i++) {
 				if (Fkj.Q<string, string>(((Rak)attributes.i(i)).y(), name, 846, 884)) {
 					return (Rak)attributes.i(i);

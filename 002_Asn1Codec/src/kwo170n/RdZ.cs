@@ -49,11 +49,11 @@ namespace kwo170n
 
 		private RSR reportFilter;
 
-		private Rdj customProperties;
+		private ObjectVector customProperties;
 
-		private Rdj savedAlarms;
+		private ObjectVector savedAlarms;
 
-		private Rdj savedFreeBusy;
+		private ObjectVector savedFreeBusy;
 
 		private string serverProductId;
 
@@ -104,12 +104,12 @@ namespace kwo170n
 			reportFilter = new RSR();
 			state.H = new RSF();
 			state.p = new RSF();
-			state.c = new Rdj();
-			state.d = new Rdj();
-			customProperties = new Rdj();
-			savedAlarms = new Rdj();
-			savedFreeBusy = new Rdj();
-			state.F = new Rdj();
+			state.c = new ObjectVector();
+			state.d = new ObjectVector();
+			customProperties = new ObjectVector();
+			savedAlarms = new ObjectVector();
+			savedFreeBusy = new ObjectVector();
+			state.F = new ObjectVector();
 			state.crz = 0;
 			state.j = 0;
 			state.q = 0;
@@ -283,17 +283,17 @@ namespace kwo170n
 			return state.H;
 		}
 
-		public Rdj g()
+		public ObjectVector g()
 		{
 			return state.c;
 		}
 
-		public Rdj K()
+		public ObjectVector K()
 		{
 			return customProperties;
 		}
 
-		public Rdj P()
+		public ObjectVector P()
 		{
 			return state.d;
 		}
@@ -318,12 +318,12 @@ namespace kwo170n
 			state.H = value;
 		}
 
-		public void r(Rdj value)
+		public void r(ObjectVector value)
 		{
 			state.c = value;
 		}
 
-		public void a(Rdj value)
+		public void a(ObjectVector value)
 		{
 			customProperties = value;
 		}
@@ -784,7 +784,7 @@ namespace kwo170n
 			savedCalendar = "";
 			if (customProperties == null)
 			{
-				customProperties = new Rdj();
+				customProperties = new ObjectVector();
 			}
 			ROQ.R<object, System.Collections.ArrayList>(customProperties, new Rdi(name, value), 522, 617);
 		}
@@ -823,7 +823,7 @@ namespace kwo170n
 			ma = "";
 			calendarData = "";
 			mm = "";
-			state.d = new Rdj();
+			state.d = new ObjectVector();
 			serverProductId = "";
 			state.B = "";
 		}
@@ -837,8 +837,8 @@ namespace kwo170n
 			serverProductId = "";
 			state.B = "";
 			savedCalendar = "";
-			state.d = new Rdj();
-			state.c = new Rdj();
+			state.d = new ObjectVector();
+			state.c = new ObjectVector();
 			state.H = new RSF();
 			version = "2.0";
 			serverProductId = "";
@@ -1231,11 +1231,11 @@ namespace kwo170n
 			O(builder, "URL", ma);
 			if (state.c == null)
 			{
-				state.c = new Rdj();
+				state.c = new ObjectVector();
 			}
 			if (customProperties == null)
 			{
-				customProperties = new Rdj();
+				customProperties = new ObjectVector();
 			}
 			for (int i = 0; i < state.c.v(); i++)
 			{
@@ -1365,11 +1365,11 @@ namespace kwo170n
 		{
 			FpL fpL = new FpL();
 			recurrence = new RSE();
-			state.c = new Rdj();
+			state.c = new ObjectVector();
 			ff("");
 			if (state.d == null)
 			{
-				state.d = new Rdj();
+				state.d = new ObjectVector();
 			}
 			Q(0);
 			xml.XX(path);
@@ -1564,7 +1564,7 @@ namespace kwo170n
 		private string ConvertToXml(string text)
 		{
 			Fpd output = new Fpd();
-			Rdj lines = new Rdj();
+			ObjectVector lines = new ObjectVector();
 			Riw normalized = new Riw();
 			for (int i = 0; i < aR.h<string>(text, '̶', '͓'); i++)
 			{
@@ -1639,9 +1639,9 @@ namespace kwo170n
 				return;
 			}
 			savedCalendar = calendar;
-			savedAlarms = new Rdj();
-			savedFreeBusy = new Rdj();
-			state.F = new Rdj();
+			savedAlarms = new ObjectVector();
+			savedFreeBusy = new ObjectVector();
+			state.F = new ObjectVector();
 			for (int i = 0; state.c != null && i < state.c.v(); i++)
 			{
 				savedAlarms.u(RdC.m(state.c.r(i)));
@@ -1681,15 +1681,15 @@ namespace kwo170n
 				ClearSnapshot();
 				return false;
 			}
-			Rdj current = state.c;
-			Rdj saved = savedAlarms;
+			ObjectVector current = state.c;
+			ObjectVector saved = savedAlarms;
 			if (current == null)
 			{
-				current = new Rdj();
+				current = new ObjectVector();
 			}
 			if (saved == null)
 			{
-				saved = new Rdj();
+				saved = new ObjectVector();
 			}
 			// A count mismatch means items were added or removed since the snapshot. Items are
 			// then compared in order, so reordering also makes the snapshot invalid.
@@ -1710,11 +1710,11 @@ namespace kwo170n
 			saved = savedFreeBusy;
 			if (current == null)
 			{
-				current = new Rdj();
+				current = new ObjectVector();
 			}
 			if (saved == null)
 			{
-				saved = new Rdj();
+				saved = new ObjectVector();
 			}
 			if (current.v() != saved.v())
 			{
@@ -1733,11 +1733,11 @@ namespace kwo170n
 			saved = state.F;
 			if (current == null)
 			{
-				current = new Rdj();
+				current = new ObjectVector();
 			}
 			if (saved == null)
 			{
-				saved = new Rdj();
+				saved = new ObjectVector();
 			}
 			if (current.v() != saved.v())
 			{

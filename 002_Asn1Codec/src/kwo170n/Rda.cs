@@ -92,7 +92,7 @@ namespace kwo170n
 
 		private EdY.SharedText cache;
 
-		internal Rdj gmm;
+		internal ObjectVector gmm;
 
 		internal string F;
 		
@@ -131,10 +131,10 @@ namespace kwo170n
 			base.O = null;
 			this.gml = true;
 			this.cache.F = "";
-			this.i = new Rdj();
+			this.i = new ObjectVector();
 			if (root == null)
 			{
-				root = new RaF(parent, "", "entry", "", "entry", new Rdj(), new Rdj(), -1, -1);
+				root = new RaF(parent, "", "entry", "", "entry", new ObjectVector(), new ObjectVector(), -1, -1);
 			}
 			this.gmk = root;
 			base.O = parent;
@@ -161,12 +161,12 @@ namespace kwo170n
 			base.O = parent;
 		}
 
-		public void D(Rdj namespaces)
+		public void D(ObjectVector namespaces)
 		{
 			this.i = namespaces;
 		}
 		
-		protected internal Rak f(Rdj attributes, string name)
+		protected internal Rak f(ObjectVector attributes, string name)
 		{
 			int index = 0;
 			while (index < attributes.v())
@@ -674,7 +674,7 @@ namespace kwo170n
 			this.gml = true;
 		}
 		
-		private bool HasOnlyTypeAttributes(Rdj attributes)
+		private bool HasOnlyTypeAttributes(ObjectVector attributes)
 		{
 			bool result = true;
 			int index = 0;

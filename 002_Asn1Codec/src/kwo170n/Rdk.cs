@@ -8,9 +8,9 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class Rdk
 	{
-		private Rdj a;
+		private ObjectVector a;
 
-		private Rdj h;
+		private ObjectVector h;
 
 		private RTp.ain G;
 
@@ -18,7 +18,7 @@ namespace kwo170n
 		/// Linear search returning the value at the first matching key, or null when nothing
 		/// matches. A repeated key never replaces the earlier one.
 		/// </summary>
-		private static byte[] f(byte[] _, Rdj _0, Rdj _1)
+		private static byte[] f(byte[] _, ObjectVector _0, ObjectVector _1)
 		{
 			for (int i = 0; i < _0.v(); i++)
 			{
@@ -56,10 +56,10 @@ namespace kwo170n
 		public Rdk()
 		{
 			G = new RTp.ain();
-			G.Y = new Rdj();
-			a = new Rdj();
-			G.v = new Rdj();
-			h = new Rdj();
+			G.Y = new ObjectVector();
+			a = new ObjectVector();
+			G.v = new ObjectVector();
+			h = new ObjectVector();
 		}
 	}
 }

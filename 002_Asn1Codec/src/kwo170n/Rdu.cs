@@ -18,9 +18,9 @@ namespace kwo170n
             depth = 0;
             parseState = 0;
             state.i = null;
-            A = new Rdj();
-            state.U = new Rdj();
-            resources = new Rdj();
+            A = new ObjectVector();
+            state.U = new ObjectVector();
+            resources = new ObjectVector();
             state.v = -1;
             base.P = false;
             goe = "";
@@ -130,9 +130,9 @@ namespace kwo170n
 
         private int parseState;
 
-        protected internal Rdj A;
+        protected internal ObjectVector A;
 
-        private Rdj resources;
+        private ObjectVector resources;
 
         protected internal string goe;
 
@@ -326,7 +326,7 @@ namespace kwo170n
             return 0;
         }
 
-        public Rdj T()
+        public ObjectVector T()
         {
             return A;
         }
@@ -421,7 +421,7 @@ namespace kwo170n
             state.U.Clear();
         }
 
-        public Rdj FF()
+        public ObjectVector FF()
         {
             return state.U;
         }
@@ -476,7 +476,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj FQ()
+        public ObjectVector FQ()
         {
             return resources;
         }

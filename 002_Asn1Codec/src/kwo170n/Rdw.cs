@@ -2,7 +2,7 @@ namespace kwo170n
 {
     // The collection is always in sync with the Atom.
     //
-    internal sealed class Rdw : Rdj, System.ICloneable 
+    internal sealed class Rdw : ObjectVector, System.ICloneable 
     {
         internal RaF i;
 

@@ -57,7 +57,7 @@ namespace kwo170n
         
         private static Hashtable m_htItemProps;
         
-        private Rdj m_arrNamespaces;
+        private ObjectVector m_arrNamespaces;
         
         private int m_nRssVersion;
         
@@ -131,8 +131,8 @@ namespace kwo170n
         {
             m_state = new Yw.t();
             m_state.x = new Rwn();
-            m_arrNamespaces = new Rdj();
-            m_state.y = new Rdj();
+            m_arrNamespaces = new ObjectVector();
+            m_state.y = new ObjectVector();
             m_state.k = -1;
             m_nRssVersion = 0;
             m_sXMLProlog = "";
@@ -251,9 +251,9 @@ namespace kwo170n
             }
         }
         
-        public Rdj Q()
+        public ObjectVector Q()
         {
-            Rdj ret = m_arrNamespaces;
+            ObjectVector ret = m_arrNamespaces;
             return ret;
         }
         
@@ -268,9 +268,9 @@ namespace kwo170n
             m_state.x = pVal;
         }
         
-        public Rdj i()
+        public ObjectVector i()
         {
-            Rdj ret = m_state.y;
+            ObjectVector ret = m_state.y;
             return ret;
         }
         

@@ -134,7 +134,7 @@ namespace kwo170n
 
         private AsyncCallback resolveCallback;
 
-        private Rdj hops;
+        private ObjectVector hops;
 
         private bool busy;
 
@@ -154,7 +154,7 @@ namespace kwo170n
             resolveNames = false;
             state.s = new IAsyncResult[MaxHopSlots];
             l = 0;
-            hops = new Rdj();
+            hops = new ObjectVector();
             busy = false;
             ticksPerMillisecond = 0L;
             j = null;
@@ -178,7 +178,7 @@ namespace kwo170n
             state.e = new int[MaxHopSlots];
             resolveNames = false;
             l = 0;
-            hops = new Rdj();
+            hops = new ObjectVector();
             busy = false;
             ticksPerMillisecond = 0L;
             de(60);
@@ -245,7 +245,7 @@ namespace kwo170n
             RXH.a<ArrayList>(hops, 524, 624);
         }
 
-        public Rdj B()
+        public ObjectVector B()
         {
             return hops;
         }
@@ -688,11 +688,11 @@ namespace kwo170n
 
         private string keyText;
 
-        private Rdj.h settings;
+        private ObjectVector.h settings;
 
         public RiS(Eii connection)
         {
-            settings = new Rdj.h();
+            settings = new ObjectVector.h();
             disposed = false;
             settings.F = connection;
         }

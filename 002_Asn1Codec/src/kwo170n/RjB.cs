@@ -273,7 +273,7 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// This is one of several accessors (T, O, B, Wi, WO) that have no JSON counterpart. In
-		/// JSON mode they return "" or an empty Rdj instead of throwing.
+		/// JSON mode they return "" or an empty ObjectVector instead of throwing.
 		/// </summary>
 		public string T(string path)
 		{
@@ -326,17 +326,17 @@ namespace kwo170n
 			}
 			this.stringProcessingOptions = value;
 		}
-		public Rdj O()
+		public ObjectVector O()
 		{
-			object result = this.hpb ? this.K.Yg() : new Rdj();
-			return (Rdj) result;
+			object result = this.hpb ? this.K.Yg() : new ObjectVector();
+			return (ObjectVector) result;
 		}
 		/// <summary>
 		/// In JSON mode each parser item is wrapped in a new parentless RaF that has empty lists
 		/// and zero counters. Callers therefore get the same element type whichever format was
 		/// fetched. Item order is kept.
 		/// </summary>
-		public Rdj S()
+		public ObjectVector S()
 		{
 			object result;
 			bool flag = !this.hpb;
@@ -347,17 +347,17 @@ namespace kwo170n
 			else
 			{
 				object items = this.jsonParser.iJ();
-				object list = new Rdj();
-				for (int index = 0; index < ((Rdj) items).v(); index++)
+				object list = new ObjectVector();
+				for (int index = 0; index < ((ObjectVector) items).v(); index++)
 				{
-					object item = (RpR) ((Rdj) items).r(index);
-					object element = new RaF((RaF) null, "", ((RpR) item).u(), "", "", new Rdj(), new Rdj(), 0, 0);
+					object item = (RpR) ((ObjectVector) items).r(index);
+					object element = new RaF((RaF) null, "", ((RpR) item).u(), "", "", new ObjectVector(), new ObjectVector(), 0, 0);
 					((RaF) element).FI(((RpR) item).D());
-					ROQ.R<object, ArrayList>((Rdj) list, (RaF) element, 376, 283);
+					ROQ.R<object, ArrayList>((ObjectVector) list, (RaF) element, 376, 283);
 				}
-				result = (Rdj) list;
+				result = (ObjectVector) list;
 			}
-			return (Rdj) result;
+			return (ObjectVector) result;
 		}
 		public string a()
 		{
@@ -409,10 +409,10 @@ namespace kwo170n
 			object result = this.hpb ? this.K.UE() : this.jsonParser.iE();
 			return (string) result;
 		}
-		public Rdj WO()
+		public ObjectVector WO()
 		{
-			object result = this.hpb ? this.K.bX() : new Rdj();
-			return result as Rdj;
+			object result = this.hpb ? this.K.bX() : new ObjectVector();
+			return result as ObjectVector;
 		}
 		public string WS()
 		{

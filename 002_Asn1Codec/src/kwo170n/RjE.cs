@@ -67,7 +67,7 @@ internal sealed class RjE : RdS {
     if (reader.Xy("head")) {
       reader.XX("head");
 
-      Rdj a = reader.bJ();
+      ObjectVector a = reader.bJ();
       for (int i = 0; i < a.v(); i++) {
         RaF b = (RaF)a.r(i);
         L(b.J(), b.FJ());

@@ -17,7 +17,7 @@ internal sealed class RjM
 	{
 		data = new ajw();
 		data.x = string.Empty;
-		data.y = new Rdj();
+		data.y = new ObjectVector();
 	}
 
 	/// <summary>
@@ -27,7 +27,7 @@ internal sealed class RjM
 	{
 		data = new ajw();
 		data.x = string.Empty;
-		data.y = new Rdj();
+		data.y = new ObjectVector();
 		u(text);
 		D();
 	}
@@ -119,12 +119,12 @@ internal sealed class RjM
 		return value;
 	}
 
-	public static void w(Rdj headers, string text)
+	public static void w(ObjectVector headers, string text)
 	{
 		f(headers, text, null);
 	}
 
-	public static void f(Rdj headers, string text, string[] errors)
+	public static void f(ObjectVector headers, string text, string[] errors)
 	{
 		// The list is cleared first, so a null text leaves it empty.
 		headers.Clear();
@@ -227,7 +227,7 @@ internal sealed class RjM
 		}
 	}
 
-	public static string w(Rdj headers)
+	public static string w(ObjectVector headers)
 	{
 		string result = string.Empty;
 		for (int index = 0; index < headers.v(); index++)
@@ -245,7 +245,7 @@ internal sealed class RjM
 		return result;
 	}
 
-	public static bool Q(Rdj headers, string name)
+	public static bool Q(ObjectVector headers, string name)
 	{
 		for (int index = 0; index < headers.v(); index++)
 		{
@@ -259,7 +259,7 @@ internal sealed class RjM
 		return false;
 	}
 
-	public static RLj C(Rdj headers, string name)
+	public static RLj C(ObjectVector headers, string name)
 	{
 		if (headers != null)
 		{
@@ -276,7 +276,7 @@ internal sealed class RjM
 		return null;
 	}
 
-	public static string N(Rdj headers, string name)
+	public static string N(ObjectVector headers, string name)
 	{
 		object header = C(headers, name);
 		object value;

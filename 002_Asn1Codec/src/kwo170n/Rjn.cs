@@ -5,7 +5,7 @@ namespace kwo170n {
 /// Encodes and decodes MIME header text and converts text using the configured charsets.
 /// </summary>
 internal sealed class Rjn : TextByteUtil {
-  private static Rdj defaultCharsets;
+  private static ObjectVector defaultCharsets;
 
   private int mode;
   private string decodeCharset;
@@ -13,7 +13,7 @@ internal sealed class Rjn : TextByteUtil {
   private RLO.k charsets;
 
   static Rjn() {
-    defaultCharsets = new Rdj();
+    defaultCharsets = new ObjectVector();
     defaultCharsets.u("");
     defaultCharsets.u(l);
   }
@@ -21,7 +21,7 @@ internal sealed class Rjn : TextByteUtil {
   public Rjn(bool detect) {
     charsets = new RLO.k();
 
-    charsets.e = new Rdj();
+    charsets.e = new ObjectVector();
 
     if (!detect) {
       return;
@@ -49,7 +49,7 @@ internal sealed class Rjn : TextByteUtil {
     // Any mode outside 0..1 falls back to 0, and the charset list is rebuilt from scratch each
     // time, so calling this again never adds duplicates.
     mode = value < 0 || value >= 2 ? 0 : value;
-    charsets.e = new Rdj();
+    charsets.e = new ObjectVector();
     switch (mode) {
     case 0:
       // Mode 0 clears both charsets, so S and K fall back to the default conversions and T emits

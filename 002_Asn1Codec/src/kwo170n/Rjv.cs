@@ -85,14 +85,14 @@ public Rjv(object owner, object context)
     authorizationIdentity = "";
     state.d = true;
     state.E = "";
-    state.P = new Rdj();
+    state.P = new ObjectVector();
     messageText = null;
     vl = 0;
     state.Y = null;
     atLineStart = false;
     getMessageSize = false;
     vf = -1;
-    state.k = new Rdj();
+    state.k = new ObjectVector();
     state.r = -1;
     lastRawValue = "";
     state.x = "";
@@ -951,11 +951,11 @@ internal void L(int index)
 }
 
 // Retrieve collection of recipents.
-public Rdj aW()
+public ObjectVector aW()
 {
     object result = state.k;
 
-    return (Rdj)result;
+    return (ObjectVector)result;
 }
 
 // Query - Count of recipients
@@ -1186,13 +1186,13 @@ public void Sj(string value)
 }
 
 // MessageHeaders - Read (GET)
-public Rdj aQ()
+public ObjectVector aQ()
 {
     lock (((Rdd)this).A)
     {
         object result = state.P;
 
-        return (Rdj)result;
+        return (ObjectVector)result;
     }
 }
 

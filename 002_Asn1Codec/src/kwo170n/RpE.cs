@@ -14,7 +14,7 @@ namespace kwo170n
         public RpE()
         {
             this.data = new ESn.h();
-            this.data.G = new Rdj();
+            this.data.G = new ObjectVector();
             this.data.f = new StringBuilder();
             this.current = null;
             this.rootState = 0;

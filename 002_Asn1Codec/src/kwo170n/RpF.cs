@@ -315,10 +315,10 @@ internal sealed class RpF : Rdp, RHZ
             parser.y(enable);
         }
 
-        public Rdj E()
+        public ObjectVector E()
         {
             object tempCast = this.parser.iJ();
-            return (Rdj) tempCast;
+            return (ObjectVector) tempCast;
         }
 
         public string r()

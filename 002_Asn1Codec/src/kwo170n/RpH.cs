@@ -58,7 +58,7 @@ namespace kwo170n
         private int currentAction;
         private int abandonMessageId;
         private int maxAttributes;
-        private Rdj references;
+        private ObjectVector references;
         private string newRdn;
         private string password;
         private string matchedDn;
@@ -69,9 +69,9 @@ namespace kwo170n
         private byte[] pageCookie;
         private byte[] extendedOid;
         private bool ignoreUnidentifiedPackets;
-        private Rdj responseControlOids;
-        private Rdj responseControlValues;
-        private Rdj requestControlValues;
+        private ObjectVector responseControlOids;
+        private ObjectVector responseControlValues;
+        private ObjectVector requestControlValues;
         private bool friendlyGuid;
         private bool friendlySid;
         private string groupMembersFilter;
@@ -89,9 +89,9 @@ namespace kwo170n
             abandonMessageId = 0;
             nz = 1;
             maxAttributes = -1;
-            ldapState.g = new Rdj();
-            ldapState.m = new Rdj();
-            references = new Rdj();
+            ldapState.g = new ObjectVector();
+            ldapState.m = new ObjectVector();
+            references = new ObjectVector();
             ldapState.T = false;
             ldapState.H = false;
             ldapState.P = "";
@@ -117,10 +117,10 @@ namespace kwo170n
             extendedOid = Rdd.gfr;
             ldapState.w = Rdd.gfr;
             ignoreUnidentifiedPackets = false;
-            responseControlOids = new Rdj();
-            responseControlValues = new Rdj();
-            ldapState.B = new Rdj();
-            requestControlValues = new Rdj();
+            responseControlOids = new ObjectVector();
+            responseControlValues = new ObjectVector();
+            ldapState.B = new ObjectVector();
+            requestControlValues = new ObjectVector();
             friendlyGuid = false;
             friendlySid = false;
             ldapState.E = false;
@@ -151,9 +151,9 @@ namespace kwo170n
             abandonMessageId = 0;
             nz = 1;
             maxAttributes = -1;
-            ldapState.g = new Rdj();
-            ldapState.m = new Rdj();
-            references = new Rdj();
+            ldapState.g = new ObjectVector();
+            ldapState.m = new ObjectVector();
+            references = new ObjectVector();
             ldapState.T = false;
             ldapState.H = false;
             ldapState.P = "";
@@ -179,10 +179,10 @@ namespace kwo170n
             extendedOid = Rdd.gfr;
             ldapState.w = Rdd.gfr;
             ignoreUnidentifiedPackets = false;
-            responseControlOids = new Rdj();
-            responseControlValues = new Rdj();
-            ldapState.B = new Rdj();
-            requestControlValues = new Rdj();
+            responseControlOids = new ObjectVector();
+            responseControlValues = new ObjectVector();
+            ldapState.B = new ObjectVector();
+            requestControlValues = new ObjectVector();
             friendlyGuid = false;
             friendlySid = false;
             ldapState.r = false;
@@ -363,7 +363,7 @@ namespace kwo170n
             {
                 X(EkR.f(new string[] { "(&(objectClass=user)(distinguishedName=CN=", EscapeFilterValue(user), ",", EscapeFilterValue(ldapState.P), "))" }, 'Ɩ', 432));
                 m(3);
-                var groups = new Rdj();
+                var groups = new ObjectVector();
                 string primaryGroup = S("primaryGroupID");
                 for (int index = 0; index < ldapState.g.v(); index++)
                 {
@@ -1340,7 +1340,7 @@ namespace kwo170n
             // Each entry replaces the attribute list. Extra values of a multi-valued attribute
             // follow as entries with empty names, and when maxAttributes is not -1 it limits the
             // total count of entries kept.
-            ldapState.g = new Rdj();
+            ldapState.g = new ObjectVector();
             for (int index = 0; ; index++)
             {
                 RdF attribute = (RdF)attributes.v(index, 447);
@@ -1390,7 +1390,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj C()
+        public ObjectVector C()
         {
             return ldapState.g;
         }
@@ -1430,7 +1430,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj K()
+        public ObjectVector K()
         {
             return references;
         }
@@ -1604,7 +1604,7 @@ namespace kwo170n
         /// BER-dump form. Each value is decoded with vu(1), and a missing value becomes an empty
         /// array. Both lists are cleared first, and their indexes stay paired.
         /// </summary>
-        public void E(string text, Rdj oids, Rdj values)
+        public void E(string text, ObjectVector oids, ObjectVector values)
         {
             var tokens = new Asn1Codec.StringTokenizer(text);
             var decoder = new Rpi(null, ((Rdd)this).A);
@@ -1626,7 +1626,7 @@ namespace kwo170n
             }
         }
 
-        public string a(Rdj oids, Rdj values)
+        public string a(ObjectVector oids, ObjectVector values)
         {
             var text = new Riw();
             var encoder = new Rpi(null, ((Rdd)this).A);
@@ -1991,7 +1991,7 @@ namespace kwo170n
                                 if (tag != SearchResultDoneTag)
                                 {
                                     ln(messageId, matchedDn, pv, gjv);
-                                    references = new Rdj();
+                                    references = new ObjectVector();
                                     if (((RdS)this).G != null)
                                     {
                                         ((RdS)this).G.n = true;
@@ -2150,7 +2150,7 @@ namespace kwo170n
                             {
                                 lo(messageId, matchedDn, pv, gjv);
                                 uO();
-                                references = new Rdj();
+                                references = new ObjectVector();
                                 if (((RdS)this).G != null)
                                 {
                                     ((RdS)this).G.n = true;

@@ -187,9 +187,9 @@ namespace kwo170n
         /// <summary>
         /// Returns copies of the child nodes with their names and contents.
         /// </summary>
-        public Rdj r()
+        public ObjectVector r()
         {
-            Rdj results = new Rdj(childCount);
+            ObjectVector results = new ObjectVector(childCount);
             RdE n = firstChild;
 
             while (n != null)

@@ -292,10 +292,10 @@ namespace kwo170n
             throw new CodedException(Rpg.x, "Invalid XPath.");
         }
 
-        public Rdj iJ()
+        public ObjectVector iJ()
         {
             if (hdm == null)
-                return new Rdj();
+                return new ObjectVector();
             else
                 return hdm.r();
         }

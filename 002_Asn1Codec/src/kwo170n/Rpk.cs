@@ -139,14 +139,14 @@ namespace kwo170n
             this.validate = value;
         }
 
-        public Rdj a()
+        public ObjectVector a()
         {
-            return (Rdj)this.state.F.iJ();
+            return (ObjectVector)this.state.F.iJ();
         }
 
-        public Rdj B()
+        public ObjectVector B()
         {
-            return new Rdj();
+            return new ObjectVector();
         }
 
         public String WQ()

@@ -26,7 +26,7 @@ namespace kwo170n
         private bool recursionDesired;
         private int statusCode;
         private RYa responseBuffer;
-        private Rdj[] recordLists;
+        private ObjectVector[] recordLists;
         private RaC owner;
         private RdL tcpConnection;
         private int connectionMode;
@@ -43,7 +43,7 @@ namespace kwo170n
             this.statusCode = 0;
             this.gss = "";
             this.responseBuffer = new RYa();
-            this.recordLists = new Rdj[3];
+            this.recordLists = new ObjectVector[3];
             this.l = false;
             this.state.I = false;
             this.state.n = new Riw();
@@ -81,7 +81,7 @@ namespace kwo170n
             this.statusCode = 0;
             this.gss = "";
             this.responseBuffer = new RYa();
-            this.recordLists = new Rdj[3];
+            this.recordLists = new ObjectVector[3];
             this.l = false;
             this.state.I = false;
             this.state.n = new Riw();
@@ -94,7 +94,7 @@ namespace kwo170n
             this.tcpConnection.dp(this.G);
             for (int i = 0; i < this.recordLists.Length; i++)
             {
-                this.recordLists[i] = new Rdj();
+                this.recordLists[i] = new ObjectVector();
             }
             this.X(true);
             this.ClearResults();
@@ -138,7 +138,7 @@ namespace kwo170n
             this.N(address);
         }
 
-        public Rdj E()
+        public ObjectVector E()
         {
             return this.recordLists[base.a];
         }
@@ -149,7 +149,7 @@ namespace kwo170n
         /// </summary>
         public String T(int index, String field)
         {
-            Rdj records = this.E();
+            ObjectVector records = this.E();
             if ((index < 0) || (index >= records.v()))
             {
                 throw new CodedException(d, "Invalid record index (out of range).");

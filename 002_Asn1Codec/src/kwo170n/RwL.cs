@@ -160,7 +160,7 @@ namespace kwo170n
             internal string f, J, m, Q, W, z;
             internal byte c, s, t, U;
             internal byte[] e, G, v;
-            internal Rdj L, X;
+            internal ObjectVector L, X;
             internal RYa O;
             internal CimdWriter y;
             internal IQuerySink aL;
@@ -215,7 +215,7 @@ namespace kwo170n
             iD = 0;
             iv = 1;
             destinationNpi = 1;
-            state.L = new Rdj();
+            state.L = new ObjectVector();
             messageMode = 0;
             state.h = 0;
             ansiFeatures = 0;
@@ -273,7 +273,7 @@ namespace kwo170n
             state.G = Rdd.gfr;
             wh = 0;
             state.O = new RYa();
-            state.X = new Rdj();
+            state.X = new ObjectVector();
             state.z = "";
             wT = 0;
             wa = 140;
@@ -589,7 +589,7 @@ namespace kwo170n
             }
         }
 
-        public Rdj Bu()
+        public ObjectVector Bu()
         {
             return state.L;
         }

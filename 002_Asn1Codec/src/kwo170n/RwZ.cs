@@ -58,17 +58,17 @@ namespace kwo170n
             bool az = false;
             hzm.Q = az;
             hzi = false;
-            hzj = new Rdj();
-            hzk = new Rdj();
+            hzj = new ObjectVector();
+            hzk = new ObjectVector();
             System.Collections.IEnumerable ba = "rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512";
             hzm.y = (string)(object)ba;
             System.IComparable<string> bb = "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192";
             hzm.f = (object)bb as string;
             hzl = F;
-            object bc = new Rdj();
-            hzm.b = (Rdj)bc;
-            System.Collections.ArrayList bd = new Rdj();
-            hzm.d = (object)bd as Rdj;
+            object bc = new ObjectVector();
+            hzm.b = (ObjectVector)bc;
+            System.Collections.ArrayList bd = new ObjectVector();
+            hzm.d = (object)bd as ObjectVector;
             long be = 0L;
             hzm.H = be;
             long bf = hys;
@@ -130,8 +130,8 @@ namespace kwo170n
         private bool hzg;
         private int hzh;
         private bool hzi;
-        private Rdj hzj;
-        private Rdj hzk;
+        private ObjectVector hzj;
+        private ObjectVector hzk;
         private string hzl;
         protected internal CodedException A;
         private Ewa G;
@@ -957,7 +957,7 @@ namespace kwo170n
 			object ab = z as Rvp;
 			return (Rvp)ab;
 		}
-		private static int E(Rvp q, int z, int ab, Rdj ac)
+		private static int E(Rvp q, int z, int ab, ObjectVector ac)
 		{
 			int ae = 0;
 			int af = 0;
@@ -1018,7 +1018,7 @@ namespace kwo170n
 			al = ae + z;
 			return al;
 		}
-		private static int f(Rvp q, int z, int ab, int ac, Rdj ae, Rdj af)
+		private static int f(Rvp q, int z, int ab, int ac, ObjectVector ae, ObjectVector af)
 		{
 			int ah = 0;
 			int al = 0;
@@ -1106,13 +1106,13 @@ namespace kwo170n
 		}
 		private int fo(Rvp q)
 		{
-			object z = new Rdj();
-			System.Collections.ArrayList ab = new Rdj();
-			int ac = f(q, 2, 2, 2, (Rdj)z, (object)ab as Rdj);
+			object z = new ObjectVector();
+			System.Collections.ArrayList ab = new ObjectVector();
+			int ac = f(q, 2, 2, 2, (ObjectVector)z, (object)ab as ObjectVector);
 			int ae = 0;
 			goto L9;
 			L0: ;
-			int af = (int)(z as Rdj).r(ae);
+			int af = (int)(z as ObjectVector).r(ae);
 			object ah, al;
 			int am, ao, aq;
 			System.Array ar;
@@ -1157,7 +1157,7 @@ namespace kwo170n
 				goto L7;
 			}
 			L1: ;
-			ah = (byte[])((object)ab as Rdj).r(ae);
+			ah = (byte[])((object)ab as ObjectVector).r(ae);
 			bool ba = ((byte[])ah).Length <= 0;
 			if (!ba)
 			{
@@ -1172,10 +1172,10 @@ namespace kwo170n
 			N(47, "Unsupported extension: EXT_MAX_FRAGMENT_LENGTH");
 			goto L8;
 			L3: ;
-			ah = (byte[])((Rdj)(object)ab).r(ae);
+			ah = (byte[])((ObjectVector)(object)ab).r(ae);
 			@as = new Rvp((byte[])ah);
-			at = new Rdj();
-			ax = E((Rvp)@as, 2, 2, (object)at as Rdj);
+			at = new ObjectVector();
+			ax = E((Rvp)@as, 2, 2, (object)at as ObjectVector);
 			ba = ax == ((byte[])ah).Length;
 			if (!ba)
 			{
@@ -1189,7 +1189,7 @@ namespace kwo170n
 			N(47, "Unsupported extension: EXT_HEARTBEAT");
 			goto L8;
 			L6: ;
-			@as = new Rvp((byte[])((Rdj)(object)ab).r(ae));
+			@as = new Rvp((byte[])((ObjectVector)(object)ab).r(ae));
 			((Rvp)@as).L();
 			hzf = Asn1Codec.PemEncodingHelper.DecodeAsciiText(((Rvp)@as).uh(((Rvp)@as).P()));
 			goto L8;
@@ -1198,7 +1198,7 @@ namespace kwo170n
 			L8: ;
 			ae++;
 			L9: ;
-			ba = ae < (z as Rdj).v();
+			ba = ae < (z as ObjectVector).v();
 			if (ba)
 			{
 				goto L0;
@@ -1232,9 +1232,9 @@ namespace kwo170n
 			z += 2;
 			al = q.uh(ah);
 			z += (al as byte[]).Length;
-			am = new Rdj();
-			ao = new Rdj();
-			z += f(q, 2, 2, 2, am as Rdj, (object)ao as Rdj);
+			am = new ObjectVector();
+			ao = new ObjectVector();
+			z += f(q, 2, 2, 2, am as ObjectVector, (object)ao as ObjectVector);
 			aq = z;
 			return aq;
 		}
@@ -1986,9 +1986,9 @@ namespace kwo170n
 			hzm.M.hxt = true;
 			ab = q.L();
 			ac = 2;
-			ae = new Rdj();
-			af = new Rdj();
-			ac += f(q, 2, 2, 2, (Rdj)ae, af as Rdj);
+			ae = new ObjectVector();
+			af = new ObjectVector();
+			ac += f(q, 2, 2, 2, (ObjectVector)ae, af as ObjectVector);
 			ax = ac == z;
 			if (!ax)
 			{
@@ -1998,11 +1998,11 @@ namespace kwo170n
 			al = 0;
 			goto L1;
 			L0: ;
-			am = (int)(ae as Rdj).r(al);
+			am = (int)(ae as ObjectVector).r(al);
 			ax = am != 51 && !(am == 40);
 			if (!ax)
 			{
-				ao = (byte[])(af as Rdj).r(al);
+				ao = (byte[])(af as ObjectVector).r(al);
 				ah = ((byte[])(object)ao)[0] & 255;
 				ah <<= 8;
 				ah |= ((object)ao as byte[])[1] & 255;
@@ -2010,7 +2010,7 @@ namespace kwo170n
 			}
 			al++;
 			L1: ;
-			ax = al < ((Rdj)ae).v();
+			ax = al < ((ObjectVector)ae).v();
 			if (ax)
 			{
 				goto L0;
@@ -2164,29 +2164,29 @@ namespace kwo170n
 					NI(2, 40);
 					throw new CodedException(278, "Could not agree on a compression method");
 				}
-				aq = new Rdj();
-				ar = new Rdj();
+				aq = new ObjectVector();
+				ar = new ObjectVector();
 				@as = q.T();
 				ci = @as <= 0;
 				if (!ci)
 				{
-					at = f(q, 2, 2, 2, (object)aq as Rdj, (Rdj)ar);
+					at = f(q, 2, 2, 2, (object)aq as ObjectVector, (ObjectVector)ar);
 					ci = at == @as;
 					if (!ci)
 					{
 						N(50, "Invalid Extensions.");
 					}
 				}
-				ax = new Rdj();
-				ay = new Rdj();
-				az = new Rdj();
-				ba = new Rdj();
+				ax = new ObjectVector();
+				ay = new ObjectVector();
+				az = new ObjectVector();
+				ba = new ObjectVector();
 				bb = 0;
 				al = 0;
 				goto L32;
 				L5: ;
-				bc = (int)((Rdj)(object)aq).r(al);
-				bd = (byte[])((Rdj)ar).r(al);
+				bc = (int)((ObjectVector)(object)aq).r(al);
+				bd = (byte[])((ObjectVector)ar).r(al);
 				cj = bc;
 				if (cj <= 13)
 				{
@@ -2215,12 +2215,12 @@ namespace kwo170n
 				switch (cj)
 				{
 					case 43:
-					be = new Rdj();
-					E(new Rvp((byte[])(object)bd), 1, 2, (Rdj)be);
+					be = new ObjectVector();
+					E(new Rvp((byte[])(object)bd), 1, 2, (ObjectVector)be);
 					bf = 0;
 					goto L8;
 					L6: ;
-					bg = (int)((Rdj)be).r(bf);
+					bg = (int)((ObjectVector)be).r(bf);
 					ab = (short)(bg & 65535);
 					ci = !(ab == 772);
 					if (!ci)
@@ -2251,7 +2251,7 @@ namespace kwo170n
 					L7: ;
 					bf++;
 					L8: ;
-					ci = bf < ((Rdj)be).v();
+					ci = bf < ((ObjectVector)be).v();
 					if (ci)
 					{
 						goto L6;
@@ -2285,8 +2285,8 @@ namespace kwo170n
 					goto L31;
 				}
 				L12: ;
-				bi = new Rdj();
-				bj = E(new Rvp((object)bd as byte[]), 2, 2, (Rdj)bi);
+				bi = new ObjectVector();
+				bj = E(new Rvp((object)bd as byte[]), 2, 2, (ObjectVector)bi);
 				ci = bj == ((object)bd as byte[]).Length;
 				if (!ci)
 				{
@@ -2297,7 +2297,7 @@ namespace kwo170n
 				bf = 0;
 				goto L20;
 				L13: ;
-				bm = (int)((Rdj)bi).r(bf);
+				bm = (int)((ObjectVector)bi).r(bf);
 				bn = 0;
 				goto L15;
 				L14: ;
@@ -2305,7 +2305,7 @@ namespace kwo170n
 				ci = !(bo == bm);
 				if (!ci)
 				{
-					ROQ.R<object, System.Collections.ArrayList>((Rdj)az, (object)bm, 751, 652);
+					ROQ.R<object, System.Collections.ArrayList>((ObjectVector)az, (object)bm, 751, 652);
 					goto L16;
 				}
 				bn++;
@@ -2323,7 +2323,7 @@ namespace kwo170n
 				ci = !(bo == bm);
 				if (!ci)
 				{
-					ROQ.R<object, System.Collections.ArrayList>((Rdj)ba, (object)bm, 577, 546);
+					ROQ.R<object, System.Collections.ArrayList>((ObjectVector)ba, (object)bm, 577, 546);
 					goto L19;
 				}
 				bn++;
@@ -2336,7 +2336,7 @@ namespace kwo170n
 				L19: ;
 				bf++;
 				L20: ;
-				ci = bf < ((Rdj)bi).v();
+				ci = bf < ((ObjectVector)bi).v();
 				if (ci)
 				{
 					goto L13;
@@ -2344,7 +2344,7 @@ namespace kwo170n
 				goto L31;
 				L21: ;
 				bp = new Rvp((object)bd as byte[]);
-				bq = f(bp as Rvp, 2, 2, 2, (Rdj)ax, (Rdj)ay);
+				bq = f(bp as Rvp, 2, 2, 2, (ObjectVector)ax, (ObjectVector)ay);
 				ci = bq == ((object)bd as byte[]).Length;
 				if (!ci)
 				{
@@ -2356,8 +2356,8 @@ namespace kwo170n
 				L23: ;
 				goto L31;
 				L24: ;
-				bu = new Rdj();
-				bv = E(new Rvp((object)bd as byte[]), 2, 2, bu as Rdj);
+				bu = new ObjectVector();
+				bv = E(new Rvp((object)bd as byte[]), 2, 2, bu as ObjectVector);
 				ci = bv == ((byte[])(object)bd).Length;
 				if (!ci)
 				{
@@ -2367,11 +2367,11 @@ namespace kwo170n
 				bf = 0;
 				goto L29;
 				L25: ;
-				bx = (int)((Rdj)bu).r(bf);
+				bx = (int)((ObjectVector)bu).r(bf);
 				bn = 0;
 				goto L27;
 				L26: ;
-				ci = !(bx == (int)((Rdj)(object)bw).r(bn));
+				ci = !(bx == (int)((ObjectVector)(object)bw).r(bn));
 				if (!ci)
 				{
 					hzm.M.hxr = bx;
@@ -2380,7 +2380,7 @@ namespace kwo170n
 				}
 				bn++;
 				L27: ;
-				ci = bn < ((Rdj)(object)bw).v();
+				ci = bn < ((ObjectVector)(object)bw).v();
 				if (ci)
 				{
 					goto L26;
@@ -2394,7 +2394,7 @@ namespace kwo170n
 				}
 				bf++;
 				L29: ;
-				ci = bf < ((Rdj)bu).v();
+				ci = bf < ((ObjectVector)bu).v();
 				if (ci)
 				{
 					goto L25;
@@ -2405,7 +2405,7 @@ namespace kwo170n
 				L31: ;
 				al++;
 				L32: ;
-				ci = al < ((Rdj)(object)aq).v();
+				ci = al < ((ObjectVector)(object)aq).v();
 				if (ci)
 				{
 					goto L5;
@@ -2421,7 +2421,7 @@ namespace kwo170n
 				{
 					N(40, "Cannot find a matching signature scheme.");
 				}
-				by = RwO.x((int[])(object)ah, hyy, hzi ? az as Rdj : ba as Rdj, hzm.i, hzm.x, hzg, hzi);
+				by = RwO.x((int[])(object)ah, hyy, hzi ? az as ObjectVector : ba as ObjectVector, hzm.i, hzm.x, hzg, hzi);
 				ci = !((RwO)by == null);
 				if (!ci)
 				{
@@ -2461,20 +2461,20 @@ namespace kwo170n
 					al = 0;
 					goto L37;
 					L33: ;
-					cd = (int)((Rdj)ax).r(al);
+					cd = (int)((ObjectVector)ax).r(al);
 					bf = 0;
 					goto L35;
 					L34: ;
-					ci = !((int)((Rdj)az).r(bf) == cd);
+					ci = !((int)((ObjectVector)az).r(bf) == cd);
 					if (!ci)
 					{
-						ca = (byte[])((Rdj)ay).r(al);
+						ca = (byte[])((ObjectVector)ay).r(al);
 						cc = cd;
 						goto L36;
 					}
 					bf++;
 					L35: ;
-					ci = bf < (az as Rdj).v();
+					ci = bf < (az as ObjectVector).v();
 					if (ci)
 					{
 						goto L34;
@@ -2487,7 +2487,7 @@ namespace kwo170n
 					}
 					al++;
 					L37: ;
-					ci = al < (ay as Rdj).v();
+					ci = al < (ay as ObjectVector).v();
 					if (ci)
 					{
 						goto L33;
@@ -2497,7 +2497,7 @@ namespace kwo170n
 					ci = !(ca as byte[] == null);
 					if (!ci)
 					{
-						ci = (az as Rdj).v() <= 0 || hzm.M.hxt;
+						ci = (az as ObjectVector).v() <= 0 || hzm.M.hxt;
 						if (!ci)
 						{
 							ci = !RwM.C((int)hzm.M.x, 32533);
@@ -2514,7 +2514,7 @@ namespace kwo170n
 								hyx.uE((ce as byte[]).Length);
 								hyx.uu((byte[])ce);
 							}
-							this.C(hzm.M, ((RwO)by).fr(), (int)(az as Rdj).r(0));
+							this.C(hzm.M, ((RwO)by).fr(), (int)(az as ObjectVector).r(0));
 							goto L39;
 						}
 						N(50, "Invalid key share for DHE group.");
@@ -2548,7 +2548,7 @@ namespace kwo170n
 						}
 						else
 						{
-							ch = (int)((Rdj)ba).r(0);
+							ch = (int)((ObjectVector)ba).r(0);
 						}
 						ff(FLZ.B<string, string>("Selected Group: ", RwX.yy(ch), 'ϧ', 1015));
 						cf = RwC.D();
@@ -2566,7 +2566,7 @@ namespace kwo170n
 			}
 			L39: ;
 		}
-		private static Rdj L(RSS q, string z)
+		private static ObjectVector L(RSS q, string z)
 		{
 			object ab = TextByteUtil.g(z, ",", true, false);
 			System.Array ac = new int[(ab as string[]).Length];
@@ -2584,7 +2584,7 @@ namespace kwo170n
 			{
 				goto L0;
 			}
-			af = new Rdj();
+			af = new ObjectVector();
 			ah = 0;
 			ar = q == null;
 			if (!ar)
@@ -2622,7 +2622,7 @@ namespace kwo170n
 				ar = @as;
 				if (!ar)
 				{
-					ROQ.R<object, System.Collections.ArrayList>((Rdj)af, (object)am, 895, 796);
+					ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 895, 796);
 				}
 				al++;
 				L4: ;
@@ -2645,28 +2645,28 @@ namespace kwo170n
 					ar = ao != 0 || !(am == 1027);
 					if (!ar)
 					{
-						ROQ.R<object, System.Collections.ArrayList>(af as Rdj, (object)am, 529, 626);
+						ROQ.R<object, System.Collections.ArrayList>(af as ObjectVector, (object)am, 529, 626);
 					}
 					else
 					{
 						ar = ao != 1 || !(am == 1283);
 						if (!ar)
 						{
-							ROQ.R<object, System.Collections.ArrayList>(af as Rdj, (object)am, 479, 444);
+							ROQ.R<object, System.Collections.ArrayList>(af as ObjectVector, (object)am, 479, 444);
 						}
 						else
 						{
 							ar = ao != 2 || !(am == 1539);
 							if (!ar)
 							{
-								ROQ.R<object, System.Collections.ArrayList>((Rdj)af, (object)am, 763, 664);
+								ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 763, 664);
 							}
 						}
 					}
 					ar = am != 2055 && !(am == 2056);
 					if (!ar)
 					{
-						ROQ.R<object, System.Collections.ArrayList>((Rdj)af, (object)am, 517, 614);
+						ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 517, 614);
 					}
 					al++;
 					L6: ;
@@ -2677,8 +2677,8 @@ namespace kwo170n
 					}
 				}
 			}
-			aq = af as Rdj;
-			return (object)aq as Rdj;
+			aq = af as ObjectVector;
+			return (object)aq as ObjectVector;
 		}
 		private void C(RwM q, int z, int ab)
 		{
@@ -3431,7 +3431,7 @@ namespace kwo170n
 				ae = q.uh(ac);
 				ab += ac;
 			}
-			af = new Rdj();
+			af = new ObjectVector();
 			ah = q.K();
 			ab += 3;
 			al = 0;
@@ -3443,7 +3443,7 @@ namespace kwo170n
 			if (!ba)
 			{
 				ao = q.uh(am);
-				ROQ.R<object, System.Collections.ArrayList>((Rdj)af, (byte[])ao, 796, 895);
+				ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (byte[])ao, 796, 895);
 				al += am;
 				ba = !hzi;
 				if (!ba)
@@ -3453,9 +3453,9 @@ namespace kwo170n
 					ba = aq <= 0;
 					if (!ba)
 					{
-						ar = new Rdj();
-						@as = new Rdj();
-						at = f(q, 2, 2, 2, (Rdj)(object)ar, @as as Rdj);
+						ar = new ObjectVector();
+						@as = new ObjectVector();
+						at = f(q, 2, 2, 2, (ObjectVector)(object)ar, @as as ObjectVector);
 						al += at;
 						ba = aq == at;
 						if (!ba)
@@ -3477,10 +3477,10 @@ namespace kwo170n
 				goto L0;
 			}
 			L2: ;
-			ba = (af as Rdj).v() <= 0;
+			ba = (af as ObjectVector).v() <= 0;
 			if (!ba)
 			{
-				hzm.M.hxm = new RSS((byte[])(af as Rdj).r(0));
+				hzm.M.hxm = new RSS((byte[])(af as ObjectVector).r(0));
 			}
 			ba = !(hzm.M.hxm == null);
 			if (!ba)
@@ -3491,7 +3491,7 @@ namespace kwo170n
 					throw new CodedException(276, "Client did not send any certificates and SSLAuthenticateClients is true");
 				}
 			}
-			NK(hzm.M.hxm, (Rdj)af);
+			NK(hzm.M.hxm, (ObjectVector)af);
 			ba = hzm.M.hxp.i.Q() != 13 && !(hzm.M.hxp.i.Q() == 14);
 			if (!ba)
 			{
@@ -3618,12 +3618,12 @@ namespace kwo170n
 			z--;
 			hzm.M.W = q.uh(ab);
 			z -= ab;
-			ac = new Rdj();
-			ae = E(q, 2, 2, ac as Rdj);
+			ac = new ObjectVector();
+			ae = E(q, 2, 2, ac as ObjectVector);
 			z -= ae;
 			af = 0;
 			ah = L(hyy, hzm.y);
-			ax = !(((object)ah as Rdj).v() == 0);
+			ax = !(((object)ah as ObjectVector).v() == 0);
 			if (!ax)
 			{
 				N(40, FLZ.B<string, string>("Invalid signature schemes: ", hzm.y, 'Ͼ', 1006));
@@ -3631,11 +3631,11 @@ namespace kwo170n
 			al = 0;
 			goto L4;
 			L0: ;
-			am = (int)(ac as Rdj).r(al);
+			am = (int)(ac as ObjectVector).r(al);
 			ao = 0;
 			goto L2;
 			L1: ;
-			ax = !(am == (int)((Rdj)(object)ah).r(ao));
+			ax = !(am == (int)((ObjectVector)(object)ah).r(ao));
 			if (!ax)
 			{
 				af = am;
@@ -3643,7 +3643,7 @@ namespace kwo170n
 			}
 			ao++;
 			L2: ;
-			ax = ao < ((object)ah as Rdj).v();
+			ax = ao < ((object)ah as ObjectVector).v();
 			if (ax)
 			{
 				goto L1;
@@ -3651,7 +3651,7 @@ namespace kwo170n
 			L3: ;
 			al++;
 			L4: ;
-			ax = al < ((Rdj)ac).v();
+			ax = al < ((ObjectVector)ac).v();
 			if (ax)
 			{
 				goto L0;
@@ -3666,17 +3666,17 @@ namespace kwo170n
 			ax = z <= 0;
 			if (!ax)
 			{
-				aq = new Rdj();
-				ar = new Rdj();
-				ae = f(q, 2, 0, 2, (object)aq as Rdj, ar as Rdj);
+				aq = new ObjectVector();
+				ar = new ObjectVector();
+				ae = f(q, 2, 0, 2, (object)aq as ObjectVector, ar as ObjectVector);
 				z -= ae;
 			}
 			ax = z <= 0;
 			if (!ax)
 			{
-				@as = new Rdj();
-				at = new Rdj();
-				ae = f(q, 2, 2, 2, @as as Rdj, (object)at as Rdj);
+				@as = new ObjectVector();
+				at = new ObjectVector();
+				ae = f(q, 2, 2, 2, @as as ObjectVector, (object)at as ObjectVector);
 				z -= ae;
 			}
 			ax = z <= 0;
@@ -4632,7 +4632,7 @@ namespace kwo170n
 			ah = 0;
 			goto L1;
 			L0: ;
-			al = (byte[])((Rdj)(object)ac).r(ah);
+			al = (byte[])((ObjectVector)(object)ac).r(ah);
 			am = ((Rvp)q).g() + (al as byte[]).Length + 2 <= 16384;
 			if (!am)
 			{
@@ -4644,7 +4644,7 @@ namespace kwo170n
 			af += ((byte[])al).Length + 2;
 			ah++;
 			L1: ;
-			am = ah < ((object)ac as Rdj).v();
+			am = ah < ((object)ac as ObjectVector).v();
 			if (am)
 			{
 				goto L0;
@@ -5342,7 +5342,7 @@ namespace kwo170n
 			}
 			return z;
 		}
-		private bool NK(RSS q, Rdj z)
+		private bool NK(RSS q, ObjectVector z)
 		{
 			uint ab = RwX.hwq;
 			System.Collections.Generic.IEnumerable<char> ac = "OK";
@@ -6263,7 +6263,7 @@ namespace kwo170n
                 int ac = f.R;
                 return ac;
             }
-            public Rdj T()
+            public ObjectVector T()
 			{
 				Rdd q;
 				object z, ab, ac;
@@ -6283,19 +6283,19 @@ namespace kwo170n
 					((RCL)(object)q).K(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("Root"));
 					((object)q as RCL).O(0);
 				}
-				z = new Rdj();
+				z = new ObjectVector();
 				ab = RjF.y((System.Collections.IDictionary)f.v);
 				goto L1;
 				L0: ;
-				ROQ.R<object, System.Collections.ArrayList>((Rdj)z, RjF.i(f.v, ((System.Collections.IEnumerator)ab).Current), 13, 110);
+				ROQ.R<object, System.Collections.ArrayList>((ObjectVector)z, RjF.i(f.v, ((System.Collections.IEnumerator)ab).Current), 13, 110);
 				L1: ;
 				ae = ((System.Collections.IEnumerator)ab).MoveNext();
 				if (ae)
 				{
 					goto L0;
 				}
-				ac = (Rdj)z;
-				return (Rdj)ac;
+				ac = (ObjectVector)z;
+				return (ObjectVector)ac;
 			}
 			public void x(byte[] q, string z, string ab, string ac, int ae, int af)
 			{

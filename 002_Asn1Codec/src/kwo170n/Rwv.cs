@@ -210,7 +210,7 @@ namespace kwo170n
 				{
 					challenge = Rwv.DecodeText(base.T, challenge, this.charset);
 				}
-				Rdj parts = (Rdj)(object)RLw.f(challenge, ',');
+				ObjectVector parts = (ObjectVector)(object)RLw.f(challenge, ',');
 				if (this.state.f == 1)
 				{
 					string serverCharset = RLw.C(parts, "charset");

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// </summary>
 	internal abstract class SetOfElement : BerElement
 	{
-		internal Rdj K;
+		internal ObjectVector K;
 
 		private RpE.q i;
 
@@ -21,7 +21,7 @@ namespace kwo170n
 			i = new RpE.q();
 			int num = 0;
 			i.A = num;
-			K = new Rdj();
+			K = new ObjectVector();
 			x = 49;
 		}
 

@@ -80,10 +80,10 @@ namespace kwo170n
       /// Encrypts headers plus body as one MIME entity; with no headers given, a plain-text
       /// ISO-8859-1, 8bit header pair is supplied so the decrypted result is still valid MIME.
       /// </summary>
-      public void Encrypt(RdX input, RdX output, Rdj headers, Rdj outputHeaders)
+      public void Encrypt(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
       {
         this.RequireEncryptionCertificate();
-        Rdj contentHeaders = headers.Clone() as Rdj;
+        ObjectVector contentHeaders = headers.Clone() as ObjectVector;
         bool noHeaders = contentHeaders.v() == 0;
         if (noHeaders)
         {
@@ -120,7 +120,7 @@ namespace kwo170n
       /// Produces either a multipart/signed message with a detached signature part, or opaque
       /// signed-data, depending on the detached flag.
       /// </summary>
-      public void Sign(RdX input, RdX output, Rdj headers, Rdj outputHeaders)
+      public void Sign(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
       {
         this.RequireSigningCertificate();
         RdS message = this.component.jgz;
@@ -129,7 +129,7 @@ namespace kwo170n
         (message as RpB).uQ().Clear();
         ((message as RpB).uQ() as IList).Add(new RLk());
         ((message as RpB).uQ() as IList).Add(new RLk());
-        Rdj contentHeaders = headers.Clone() as Rdj;
+        ObjectVector contentHeaders = headers.Clone() as ObjectVector;
         bool noHeaders = contentHeaders.v() == 0;
         if (noHeaders)
         {
@@ -318,12 +318,12 @@ namespace kwo170n
       /// Signs opaquely first, because a detached multipart cannot be enveloped as one blob, then
       /// restores the caller's detached setting before encrypting.
       /// </summary>
-      public void SignAndEncrypt(RdX input, RdX output, Rdj headers, Rdj outputHeaders)
+      public void SignAndEncrypt(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
       {
         bool detached = this.component.jge;
         this.component.jge = false;
         MemoryStream memoryStream = new MemoryStream();
-        Rdj signedHeaders = new Rdj();
+        ObjectVector signedHeaders = new ObjectVector();
         this.Sign(input, (RdX)(Stream)memoryStream, headers, signedHeaders);
         this.component.jge = detached;
         // Header text is set by hand to describe the signed-data blob that becomes the encrypted
@@ -341,7 +341,7 @@ namespace kwo170n
       /// <summary>
       /// Requires the signing identity because its store supplies the private key for decryption.
       /// </summary>
-      public void Decrypt(RdX input, RdX output, Rdj headers, Rdj outputHeaders)
+      public void Decrypt(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
       {
         this.RequireSigningCertificate();
         byte[] content = SmimeProcessor.ReadAll(input);
@@ -350,7 +350,7 @@ namespace kwo170n
         this.component.fz(content);
         this.WriteContent(memoryStream.ToArray(), (Stream)output);
       }
-      public void Verify(RdX input, RdX output, Rdj headers, Rdj outputHeaders)
+      public void Verify(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
       {
         int length = 0;
         uint flags = 0u;
@@ -438,10 +438,10 @@ namespace kwo170n
           }
         }
       }
-      public void DecryptAndVerify(RdX input, RdX output, Rdj headers, Rdj outputHeaders)
+      public void DecryptAndVerify(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
       {
         RdX decrypted = new RiQ();
-        Rdj decryptedHeaders = new Rdj();
+        ObjectVector decryptedHeaders = new ObjectVector();
         this.Decrypt(input, decrypted, headers, decryptedHeaders);
         RdX signedInput = new RiB((decrypted as RiQ).Q());
         this.Verify(signedInput, output, decryptedHeaders, outputHeaders);

@@ -13,7 +13,7 @@ namespace kwo170n
 		{
 			this.table = new RLO.k();
 			// Entries are appended in order by Initialize. Nothing else fills the table.
-			this.table.e = new Rdj();
+			this.table.e = new ObjectVector();
 			this.Initialize();
 		}
 

@@ -451,10 +451,10 @@ namespace kwo170n
             }
         }
 
-        internal static Rdj SplitDistinguishedName(string name)
+        internal static ObjectVector SplitDistinguishedName(string name)
         {
             string text = "";
-            Rdj list = new Rdj();
+            ObjectVector list = new ObjectVector();
             bool escaped = false;
             bool quoted = false;
             string hex = "";
@@ -529,7 +529,7 @@ namespace kwo170n
 
         internal static bool MatchesCommonName(string subject, string host)
         {
-            Rdj list = SplitDistinguishedName(subject);
+            ObjectVector list = SplitDistinguishedName(subject);
             for (int index = 0; index < list.v(); index++)
             {
                 string text = ((string)list.r(index)).Trim(' ');
@@ -549,7 +549,7 @@ namespace kwo170n
                 result = false;
                 return result;
             }
-            Rdj list = SplitDistinguishedName(alternativeNames);
+            ObjectVector list = SplitDistinguishedName(alternativeNames);
             for (int index = 0; index < list.v(); index++)
             {
                 string text = ((string)list.r(index)).Trim(' ');

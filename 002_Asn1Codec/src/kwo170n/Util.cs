@@ -1016,7 +1016,7 @@ namespace kwo170n
 			return keyInfo;
 		}
 
-		public static byte[] getEncPrivateKey(String subject, int serialNumber, String sPassword, int startOffset, int validity, RSS cert, Raa certInfo, Rdj extensions, int keySize, String signerAlgorithm)
+		public static byte[] getEncPrivateKey(String subject, int serialNumber, String sPassword, int startOffset, int validity, RSS cert, Raa certInfo, ObjectVector extensions, int keySize, String signerAlgorithm)
 		{
 			String publicKeyEncryptionOID = "1.2.840.113549.1.1.1";
 			if (cert != null && Fkj.Q(cert.Dz(), "X957_DSA", 564, 526))
@@ -1149,7 +1149,7 @@ namespace kwo170n
 			return ret;
 		}
 
-		public static RXR createCertificate(object oKey, String subject, int serialNumber, int startOffset, int validity, RSS cert, Rdj extensions, String signerAlgorithm)
+		public static RXR createCertificate(object oKey, String subject, int serialNumber, int startOffset, int validity, RSS cert, ObjectVector extensions, String signerAlgorithm)
 		{
 			String keyAlgorithm = "1.2.840.113549.1.1.1";
 			String signatureOID = GetSignatureOID(signerAlgorithm);
@@ -1688,8 +1688,8 @@ namespace kwo170n
 			String Ret = "";
 			try 
 			{
-				Rdj sbNames = new Rdj();
-				Rdj vValues = new Rdj();
+				ObjectVector sbNames = new ObjectVector();
+				ObjectVector vValues = new ObjectVector();
 				Fpd st = new Fpd();
 				st.m(DN);
 				while (st.O() > 0)
@@ -2785,9 +2785,9 @@ namespace kwo170n
 			return seq;
 		}
 
-		public static Rdj getAttributeList(RXu attrList)
+		public static ObjectVector getAttributeList(RXu attrList)
 		{
-			Rdj attrs = new Rdj();
+			ObjectVector attrs = new ObjectVector();
 			for (int i = 0; i < attrList.f(); ++i)
 			{
 				RXi attribute = (RXi)attrList.L(i);

@@ -132,8 +132,8 @@ internal sealed class RaH:RdH, RLQ
       SaslFacebook, 
       SaslMessengerOAuth2, 
       SaslExternal};
-  private Rdj serverAuthMethods;
-  private Rdj buddies;
+  private ObjectVector serverAuthMethods;
+  private ObjectVector buddies;
   internal static string[] ify = 
       new string[5] {"none", "to", "from", "both", "remove"};
   private Riw messageOtherData;
@@ -151,7 +151,7 @@ internal sealed class RaH:RdH, RLQ
   private EYj eventSink;
   private RdX sendStream;
   private bool overwrite;
-  private Rdj transferSessions;
+  private ObjectVector transferSessions;
   private Raj.S state = new Raj.S();
 
 
@@ -166,7 +166,7 @@ internal sealed class RaH:RdH, RLQ
 
     string[] requested = TextByteUtil.SR(methods, ",", true);
 
-    Rdj result = new Rdj();
+    ObjectVector result = new ObjectVector();
     for (int requestedIndex = 0; requestedIndex < requested.Length; requestedIndex++)
     {
       for (int knownIndex = 0; knownIndex < RaH.AllAuthMethods.Length; knownIndex++)
@@ -219,10 +219,10 @@ internal sealed class RaH:RdH, RLQ
     this.presenceAvailable = false;
     this.state.H = RaH.AllAuthMethods;
     this.state.k = new string[2] {AuthIqDigest, AuthIqPlaintext};
-    this.serverAuthMethods = new Rdj();
-    this.state.W = new Rdj();
+    this.serverAuthMethods = new ObjectVector();
+    this.state.W = new ObjectVector();
     this.state.J = new Hashtable();
-    this.buddies = new Rdj();
+    this.buddies = new ObjectVector();
     this.messageOtherData = new Riw();
     this.messageThread = "";
     this.state.G = "";
@@ -256,7 +256,7 @@ internal sealed class RaH:RdH, RLQ
     this.WG = "";
     this.state.pY = null;
     this.overwrite = false;
-    this.transferSessions = new Rdj();
+    this.transferSessions = new ObjectVector();
     this.vb = 4096;
     this.state.pd = false;
     this.WN = "";
@@ -795,7 +795,7 @@ internal sealed class RaH:RdH, RLQ
   }
 
 
-  public Rdj KA()
+  public ObjectVector KA()
   {
     return this.buddies;
   }
@@ -2041,7 +2041,7 @@ internal sealed class RaH:RdH, RLQ
 
     string[] groupList = TextByteUtil.Bv(xmppBuddy.N(), ",");
     string[] newGroupList = TextByteUtil.Bv(groups, ",");
-    Rdj mergedGroupList = new Rdj();
+    ObjectVector mergedGroupList = new ObjectVector();
 
     for (int i = 0; i < groupList.Length; ++i)
     {
@@ -2091,7 +2091,7 @@ internal sealed class RaH:RdH, RLQ
     {
       string[] groupList = TextByteUtil.Bv(xmppBuddy.N(), ",");
       string[] removedGroupList = TextByteUtil.Bv(groups, ",");
-      Rdj mergedGroupList = new Rdj();
+      ObjectVector mergedGroupList = new ObjectVector();
 
       for (int i = 0; i < groupList.Length; ++i)
       {

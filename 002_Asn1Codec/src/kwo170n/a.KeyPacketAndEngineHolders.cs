@@ -9,7 +9,7 @@ namespace kwo170n
 		{
 			internal Asn1Codec.PublicKeyPacket T;
 
-			internal Rdj amt;
+			internal ObjectVector amt;
 
 			internal Fpd x;
 		}

@@ -41,7 +41,7 @@ namespace kwo170n
 
 		internal int jbf;
 
-		internal Rdj x;
+		internal ObjectVector x;
 
 		internal long jbg;
 
@@ -389,7 +389,7 @@ namespace kwo170n
 			}
 		}
 
-		public static void X(Fpd buffer, Rdj packets, bool detailed)
+		public static void X(Fpd buffer, ObjectVector packets, bool detailed)
 		{
 			for (int index = 0; packets != null && index < packets.v(); index++)
 			{
@@ -466,7 +466,7 @@ namespace kwo170n
 			buffer.SA((byte)(length & 0xFF));
 		}
 
-		protected internal static void P(string title, Rdj packets, Fpd buffer)
+		protected internal static void P(string title, ObjectVector packets, Fpd buffer)
 		{
 			if (packets != null && packets.v() > 0)
 			{

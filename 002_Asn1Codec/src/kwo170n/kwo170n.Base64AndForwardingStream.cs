@@ -175,10 +175,10 @@ namespace kwo170n {
 					// A leading "0" is added when the length check gives an odd result, so the hex
 					// serial has an even digit count.
 					serial = aR.h<string>(serial, '\u0381', 'Ϥ') % 2 == 1 ? FLZ.B<string, string>("0", serial, 'ē', 259) : serial;
-					Rdj issuer = recipient.j.h.v.K as Rdj;
+					ObjectVector issuer = recipient.j.h.v.K as ObjectVector;
 					string subject = "";
 					for (int n = 0; n < issuer.v(); n++) {
-						Rdj attributes = ((RelativeDistinguishedNameElement)issuer.r(n)).K as Rdj;
+						ObjectVector attributes = ((RelativeDistinguishedNameElement)issuer.r(n)).K as ObjectVector;
 						for (int s = 0; s < attributes.v(); s++) {
 							AttributeTypeAndValueElement attribute = (AttributeTypeAndValueElement)attributes.r(s);
 							string oid = attribute.q.R;

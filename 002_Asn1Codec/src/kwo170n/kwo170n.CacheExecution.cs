@@ -884,7 +884,7 @@ namespace kwo170n
 
 			internal int L;
 
-			internal Rdj d;
+			internal ObjectVector d;
 
 			internal string u;
 

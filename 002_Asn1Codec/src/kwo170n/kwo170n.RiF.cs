@@ -139,9 +139,9 @@ namespace kwo170n {
 			return RdQ.r(FgT.M<X509Certificate2>(certificate, 'ƕ', 'Ǌ'), "dd-MMM-yyyy HH:mm:ss") as string;
 		}
 
-		protected internal Rdj m(X509Certificate2 certificate)
+		protected internal ObjectVector m(X509Certificate2 certificate)
 		{
-			Rdj extensions = new Rdj();
+			ObjectVector extensions = new ObjectVector();
 			X509ExtensionEnumerator enumerator = (X509ExtensionEnumerator)Eka.J<X509ExtensionCollection>(MelmeTro.BeldeVio.ListFeeds.u<X509Certificate2>(certificate, 917, 954), 216, 158);
 			while (enumerator.MoveNext()) {
 				X509Extension extension = (X509Extension)nBv.N<X509ExtensionEnumerator>(enumerator, 'ς', 'ϗ');
@@ -431,7 +431,7 @@ namespace kwo170n {
 		/// </summary>
 		public RSS[] hR(string name)
 		{
-			Rdj chain = new Rdj();
+			ObjectVector chain = new ObjectVector();
 			X509Certificate2 match = null;
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 718, 'ˣ'), 294, 'ź');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 60, 32)) {
@@ -448,7 +448,7 @@ namespace kwo170n {
 			return (RSS[])chain.ToArray(typeof(RSS));
 		}
 
-		private void AddIssuerChain(X509Certificate2 certificate, Rdj chain)
+		private void AddIssuerChain(X509Certificate2 certificate, ObjectVector chain)
 		{
 			string subject = FQM.R<X509Certificate>(certificate, 827, 829);
 			string issuer = DigestInfoElement.G<X509Certificate>(certificate, 871, '͋');
@@ -509,7 +509,7 @@ namespace kwo170n {
 		/// Creates a certificate from the given values and installs it in the open store; key
 		/// storage flags put the key in the machine set, keep it and allow export.
 		/// </summary>
-		public void I(string subject, int serialNumber, int validFrom, int validDays, RSS issuer, Raa info, Rdj extensions, string keyContainer, int keyLength, string hashAlgorithm)
+		public void I(string subject, int serialNumber, int validFrom, int validDays, RSS issuer, Raa info, ObjectVector extensions, string keyContainer, int keyLength, string hashAlgorithm)
 		{
 			byte[] data = (byte[])RSv.c(subject, serialNumber, state.I, validFrom, validDays, issuer, info, extensions, keyLength, hashAlgorithm);
 			X509Certificate2 certificate;
@@ -551,7 +551,7 @@ namespace kwo170n {
 			state.w.Close();
 		}
 
-		public void R(string subject, int serialNumber, int validFrom, int validDays, RSS issuer, Raa info, Rdj extensions, string keyContainer, int keyLength, string hashAlgorithm)
+		public void R(string subject, int serialNumber, int validFrom, int validDays, RSS issuer, Raa info, ObjectVector extensions, string keyContainer, int keyLength, string hashAlgorithm)
 		{
 			byte[] data = (byte[])RSv.c(subject, serialNumber, state.I, validFrom, validDays, issuer, info, extensions, keyLength, hashAlgorithm);
 			X509Certificate2 certificate;

@@ -8,7 +8,7 @@ namespace kwo170n
         private const int ModeIdle = 0, ModeVerify = 1, ModeSign = 2;
         private const int AlgorithmNone = -1, AlgorithmRsa = 0, AlgorithmDsa = 1, AlgorithmHmac = 2;
         private int mode;
-        private Rdj results;
+        private ObjectVector results;
         private bool aborted;
         private EZn.X keys;
         public FnL(object owner, object context) : base(owner, context)
@@ -18,7 +18,7 @@ namespace kwo170n
             this.Y = new Fpv();
             G = new Fpd();
             keys.J = new FpS();
-            results = new Rdj();
+            results = new ObjectVector();
             j = null;
             if(owner is FEH)
                 j = (FEH)owner;
@@ -29,9 +29,9 @@ namespace kwo170n
             catch(CodedException) { }
             aborted = false;
         }
-        public Rdj y()
+        public ObjectVector y()
         {
-            return (object)iuy.R as Rdj;
+            return (object)iuy.R as ObjectVector;
         }
         public RSS P()
         {
@@ -49,7 +49,7 @@ namespace kwo170n
         {
             keys.P = (RSS)certificate;
         }
-		public Rdj L()
+		public ObjectVector L()
 		{
 			return results;
 		}

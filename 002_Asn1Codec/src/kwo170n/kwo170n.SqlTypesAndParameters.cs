@@ -443,7 +443,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class h
 		{
-			internal Rdj G;
+			internal ObjectVector G;
 
 			internal System.Text.StringBuilder f;
 		}

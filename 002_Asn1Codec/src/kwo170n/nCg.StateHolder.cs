@@ -6,7 +6,7 @@ namespace kwo170n
 		{
 			internal string f;
 
-			internal Rdj Q;
+			internal ObjectVector Q;
 
 			internal Riw v;
 

@@ -21,7 +21,7 @@ namespace APIServer.Cms
 
             internal IntPtr Handle;
 
-            internal Rdj Value;
+            internal ObjectVector Value;
 
             internal Asn1Codec.CertificateHolder Source;
         }

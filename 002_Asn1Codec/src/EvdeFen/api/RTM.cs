@@ -9,7 +9,7 @@ namespace evdefen.api{
 		private string toRole;
 		private string container;
 		private string partner;
-		private Rdj constraints;
+		private ObjectVector constraints;
 		private RXH.ajl values;
 		
 		/// <summary>
@@ -33,7 +33,7 @@ namespace evdefen.api{
 			this.container = "";
 			this.values.p = "";
 			this.partner = "";
-			this.constraints = new Rdj();
+			this.constraints = new ObjectVector();
 			this.hlw = 0;
 			base.x = true;
 			this.hlx = false;
@@ -256,7 +256,7 @@ namespace evdefen.api{
 			this.container = "";
 			this.values.p = "";
 			this.partner = "";
-			this.constraints = new Rdj();
+			this.constraints = new ObjectVector();
 			this.hlw = 0;
 			base.x = true;
 			this.hlx = false;

@@ -113,7 +113,7 @@ namespace evdefen.api{
 		/// Sorts Nodes in place, then emits one object whose nesting follows the "/"-separated
 		/// keys. An empty list yields "{}".
 		/// </summary>
-		public byte[] Serialize(Rdj Nodes)
+		public byte[] Serialize(ObjectVector Nodes)
 		{
 			this.Open();
 			
@@ -124,7 +124,7 @@ namespace evdefen.api{
 				// close and reopen containers where paths diverge.
 				this.SortNodes(Nodes);
 				
-				Rdj stack = new Rdj();
+				ObjectVector stack = new ObjectVector();
 				
 				for(int i = 0; i < Nodes.v(); ++i)
 				{
@@ -179,7 +179,7 @@ namespace evdefen.api{
 		/// Bubble sort on Key: each pass moves the smallest remaining key down to position i, and
 		/// it stops early once a pass makes no swap.
 		/// </summary>
-		private void SortNodes(Rdj Nodes)
+		private void SortNodes(ObjectVector Nodes)
 		{
 			if(Nodes == null || Nodes.v() <= 1)
 			{
@@ -219,7 +219,7 @@ namespace evdefen.api{
 		/// Closes the containers not shared with the previous key and opens the ones for the
 		/// remaining path segments. Throws when the name is empty.
 		/// </summary>
-		private void Set(string PName, Rdj Stack)
+		private void Set(string PName, ObjectVector Stack)
 		{
 			if(RTL.Do(PName))
 			{

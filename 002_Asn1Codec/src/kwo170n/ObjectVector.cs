@@ -8,11 +8,11 @@ namespace kwo170n
     /// <summary>
     /// An ArrayList with some additional methods.
     /// </summary>
-    internal class Rdj : ArrayList 
+    internal class ObjectVector : ArrayList 
     {
-        public Rdj() : base() {}
-        public Rdj(ICollection content) : base(content) {}
-        public Rdj(int initialCapacity) : base(initialCapacity) {}
+        public ObjectVector() : base() {}
+        public ObjectVector(ICollection content) : base(content) {}
+        public ObjectVector(int initialCapacity) : base(initialCapacity) {}
 
         internal int v() {
             return Count;
@@ -106,10 +106,10 @@ namespace kwo170n
 			return os.ToString();
 		}
 
-        // Overridden to return an Rdj instead of an ArrayList.
+        // Overridden to return an ObjectVector instead of an ArrayList.
         //
         public override object Clone() {
-            return new Rdj(this);
+            return new ObjectVector(this);
         }
 
         internal sealed class h {
