@@ -3115,7 +3115,7 @@ namespace WelviVel
         {
             try
             {
-                return (string)((Rdd)component).m(b);
+                return (string)((ComponentCore)component).m(b);
             }
             catch (CodedException ex)
             {

@@ -29,7 +29,7 @@ namespace WelviVel
             this.state.p = "";
             this.state.U = null;
             this.state.g = null;
-            this.jae = Rdd.gfr;
+            this.jae = ComponentCore.gfr;
             if (EventParameter is Fvg)
             {
                 this.izv = ((Fvg) EventParameter);
@@ -131,8 +131,8 @@ namespace WelviVel
 
         public byte[] X()
         {
-            // X() never returns null and falls back to Rdd.gfr when jae is null.
-            return ((this.jae == null) ? (Rdd.gfr) : (this.jae));
+            // X() never returns null and falls back to ComponentCore.gfr when jae is null.
+            return ((this.jae == null) ? (ComponentCore.gfr) : (this.jae));
         }
 
         public void C(RdX stream)
@@ -253,7 +253,7 @@ namespace WelviVel
             this.state.U = null;
             this.state.Y = "";
             this.state.b = 9;
-            this.jae = Rdd.gfr;
+            this.jae = ComponentCore.gfr;
         }
 
         protected internal override void Vp()

@@ -68,7 +68,7 @@ namespace kwo170n
             outerTag = new RpE.q();
 
 
-            data = Rdd.gfr; // Data buffer.
+            data = ComponentCore.gfr; // Data buffer.
             position = 0;
             segmentStart = 0;
             this.segmentIndex = 0;
@@ -95,7 +95,7 @@ namespace kwo170n
             outerTag = new RpE.q();
 
 
-            data = Rdd.gfr; // Data buffer.
+            data = ComponentCore.gfr; // Data buffer.
             position = 0;
             segmentStart = 0;
             this.segmentIndex = 0;
@@ -120,7 +120,7 @@ namespace kwo170n
             outerTag = new RpE.q();
 
 
-            data = Rdd.gfr; // Data buffer.
+            data = ComponentCore.gfr; // Data buffer.
             position = 0;
             segmentStart = 0;
             this.segmentIndex = 0;
@@ -142,7 +142,7 @@ namespace kwo170n
         internal void Reset()
         {
             output = new RiQ();
-            data = Rdd.gfr; // Data buffer.
+            data = ComponentCore.gfr; // Data buffer.
             outerTag.A = 0;
             parent = null;
             position = 0;
@@ -805,7 +805,7 @@ namespace kwo170n
             outerTag = new RpE.q();
 
 
-            data = Rdd.gfr; // Data buffer.
+            data = ComponentCore.gfr; // Data buffer.
             position = 0;
             segmentStart = 0;
             this.segmentIndex = 0;

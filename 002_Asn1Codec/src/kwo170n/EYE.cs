@@ -2355,10 +2355,10 @@ namespace kwo170n
 		{
 			try
 			{
-				// The component is read through its Rdd view for this lookup. The result is cast
+				// The component is read through its ComponentCore view for this lookup. The result is cast
 				// directly to string, so a non-string value throws InvalidCastException instead of
 				// coming back null.
-				return (string)((Rdd)component).m(name);
+				return (string)((ComponentCore)component).m(name);
 			}
 			catch (CodedException ex)
 			{

@@ -274,7 +274,7 @@ namespace kwo170n
     {
       try
       {
-        return (string) ((Rdd) this.inner).m(b);
+        return (string) ((ComponentCore) this.inner).m(b);
       }
       catch (CodedException ex)
       {

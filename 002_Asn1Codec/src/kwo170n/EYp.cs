@@ -2961,13 +2961,13 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Called through the Rdd view of the client, and returns that call's result.
+		/// Called through the ComponentCore view of the client, and returns that call's result.
 		/// </summary>
 		public string Ec(string value)
 		{
 			try
 			{
-				return ((Rdd)client).m(value);
+				return ((ComponentCore)client).m(value);
 			}
 			catch (CodedException ex)
 			{

@@ -2422,7 +2422,7 @@ namespace kwo170n
 			string result;
 			try
 			{
-				result = ((Rdd)this.holder.Q).m(value);
+				result = ((ComponentCore)this.holder.Q).m(value);
 			}
 			catch (CodedException ex)
 			{

@@ -1895,12 +1895,12 @@ namespace kwo170n {
             }
         }
         /// <summary>
-        /// This call goes through a cast of the component to Rdd. A failed cast is not an CodedException, so
+        /// This call goes through a cast of the component to ComponentCore. A failed cast is not an CodedException, so
         /// it escapes unwrapped.
         /// </summary>
         public string CW(string value) {
             try {
-                return ((Rdd)this.state.f).m(value);
+                return ((ComponentCore)this.state.f).m(value);
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 /// <summary>
 /// Encrypts and decrypts data, files or streams with the ElGamal algorithm.
 /// </summary>
-internal sealed class ElGamalCrypt : Rdd {
+internal sealed class ElGamalCrypt : ComponentCore {
   private ElGamalKey key;
   private ElGamalKey recipientKey;
   private RdX inputStream;
@@ -141,7 +141,7 @@ internal sealed class ElGamalCrypt : Rdd {
         return base.dx(property);
       }
       // The algorithm is created again only when the FIPS setting actually changes.
-      if (Rdd.K != property.B()) {
+      if (ComponentCore.K != property.B()) {
         base.dx(property);
         algorithm = (RkQ)Fnp.m("elgamal");
       }

@@ -132,7 +132,7 @@ namespace kwo170n
         {
             // The final call passes an empty input so the cipher pads and flushes its last block,
             // and every pending byte is written out.
-            EncryptChunk(Rdd.gfr, true);
+            EncryptChunk(ComponentCore.gfr, true);
             VF("Encrypting finished.");
             VV(wD("Encrypt result: {0}", traceContent.i()));
             // The trace text is cleared after logging, so the next run's trace starts empty.
@@ -1288,7 +1288,7 @@ namespace kwo170n
             this.d.m("SHA1");
             base.O.D();
 
-            RXH.a<System.Collections.ArrayList>(this.options.N, 0x153, Rdd.c);
+            RXH.a<System.Collections.ArrayList>(this.options.N, 0x153, ComponentCore.c);
             RXH.a<System.Collections.ArrayList>(this.ivb, 0x3b9, 0x3c5);
             RXH.a<System.Collections.ArrayList>(this.encryptedDataInfos, 0x1f5, 0x189);
             RXH.a<System.Collections.ArrayList>(this.ivc, 0x49, 0x35);

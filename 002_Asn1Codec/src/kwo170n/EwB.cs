@@ -3206,7 +3206,7 @@ namespace kwo170n
         {
             try
             {
-                return ((Rdd)client).m(value) as string;
+                return ((ComponentCore)client).m(value) as string;
             }
             catch (CodedException ex)
             {

@@ -2760,7 +2760,7 @@ namespace kwo170n
 		object result6;
 		try
 		{
-			result6 = ((Rdd)m_WrappedObject).m(value);
+			result6 = ((ComponentCore)m_WrappedObject).m(value);
 		}
 		catch (CodedException ex)
 		{

@@ -121,7 +121,7 @@ namespace kwo170n
         {
             try
             {
-                return ((Rdd)this.holder.a).m(b) as string;
+                return ((ComponentCore)this.holder.a).m(b) as string;
             }
             catch (CodedException ex)
             {

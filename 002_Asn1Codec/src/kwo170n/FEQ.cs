@@ -6,7 +6,7 @@ namespace kwo170n
 	/// Holds the state shared by every query part; a concrete generator must supply Apply before it
 	/// can be created.
 	/// </summary>
-	internal abstract class QueryNodeBase : Rdd
+	internal abstract class QueryNodeBase : ComponentCore
 	{
 		/// <summary>
 		/// Auto layout lets the runtime reorder these fields, so this struct cannot be passed to
@@ -48,7 +48,7 @@ namespace kwo170n
 		internal Fpd DefaultPart;
 		public abstract void Apply(string name,string value,string[] arguments);
 		/// <summary>
-		/// The source goes unchanged to the Rdd base constructor; this type adds no setup of its
+		/// The source goes unchanged to the ComponentCore base constructor; this type adds no setup of its
 		/// own.
 		/// </summary>
 		public QueryNodeBase(object source) : base(source)

@@ -175,7 +175,7 @@ namespace kwo170n
 					ETd.W<System.Security.Cryptography.HashAlgorithm>(joe, s, 0, jog, s, 0, 'ą', 256);
 					L.YU(s, 0, jog);
 				}
-				RYO.l<System.Security.Cryptography.HashAlgorithm>(joe, Rdd.gfr, 0, 0, 'ł', 324);
+				RYO.l<System.Security.Cryptography.HashAlgorithm>(joe, ComponentCore.gfr, 0, 0, 'ł', 324);
 				byte[] mac = (byte[]) EZd.yP((System.Security.Cryptography.HashAlgorithm) joe);
 				// Only the first 10 bytes of the MAC are stored.
 				L.YU(mac, 0, 10);

@@ -1998,14 +1998,14 @@ namespace kwo170n
         } 
 
         /// <summary>
-        /// This casts to Rdd, and only the CodedException raised by m is turned into FpB. A failed cast is not
+        /// This casts to ComponentCore, and only the CodedException raised by m is turned into FpB. A failed cast is not
         /// caught here.
         /// </summary>
         public string HL(string p)
         {
             try
             {
-                return ((Rdd)_holder.Q).m(p);
+                return ((ComponentCore)_holder.Q).m(p);
             }
             catch (CodedException e)
             {

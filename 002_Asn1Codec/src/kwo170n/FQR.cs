@@ -4075,7 +4075,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The call goes through a cast to Rdd. A failed cast throws InvalidCastException outside
+        /// The call goes through a cast to ComponentCore. A failed cast throws InvalidCastException outside
         /// the catch, which only handles CodedException.
         /// </summary>
         public string aR(string filename)
@@ -4083,7 +4083,7 @@ namespace kwo170n
             string result;
             try
             {
-                result = (string) ((Rdd)component.K).m(filename);
+                result = (string) ((ComponentCore)component.K).m(filename);
             }
             catch (CodedException em)
             {

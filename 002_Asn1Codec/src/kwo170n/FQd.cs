@@ -3505,7 +3505,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Calls m through the Rdd view of the client. A failed cast throws InvalidCastException,
+        /// Calls m through the ComponentCore view of the client. A failed cast throws InvalidCastException,
         /// not FpB. The result stays null only when m itself returns null.
         /// </summary>
         public string Lz(string s)
@@ -3514,7 +3514,7 @@ namespace kwo170n
 
             try
             {
-                ret_val = ((Rdd)state.t).m(s);
+                ret_val = ((ComponentCore)state.t).m(s);
             }
             catch (CodedException x)
             {

@@ -579,7 +579,7 @@ namespace kwo170n
                 bh = !(x == 0);
                 if (!bh)
                 {
-                    xs(Rdd.gfr, ac, 0, 100);
+                    xs(ComponentCore.gfr, ac, 0, 100);
                 }
                 // When b is set, the bytes copied must match the count taken from ae.bh() before
                 // reading. A short read is error 156 unless the operation was aborted or the

@@ -135,7 +135,7 @@ namespace kwo170n
 				{
 					// Finishes the hash on the last block and compares the first 10 bytes with the
 					// footer; any difference throws.
-					RYO.l<HashAlgorithm>(this.n, Rdd.gfr, 0, 0, '\u0299', 671);
+					RYO.l<HashAlgorithm>(this.n, ComponentCore.gfr, 0, 0, '\u0299', 671);
 					object computed = EZd.yP((HashAlgorithm)this.n);
 					for (int index = 0; index < this.N.Length; index++)
 					{

@@ -33,7 +33,7 @@ internal const int l=1;
 		compressionMethod = jjn;
 		inputStream = null;
 		jac = null;
-		details.h = Rdd.gfr;
+		details.h = ComponentCore.gfr;
 		suggestCompressedName = false;
 		details.a = "";
 		headerFileName = "";
@@ -124,7 +124,7 @@ internal const int l=1;
 	{
 		if (details.h == null)
 		{
-			return Rdd.gfr;
+			return ComponentCore.gfr;
 		}
 		return details.h;
 	}
@@ -526,14 +526,14 @@ internal const int l=1;
 	*/
 	public void B()
 	{
-		((Rdd)this).B();
+		((ComponentCore)this).B();
 		if (compressionMethod == 1)
 		{
 			DecompressUnix();
 			return;
 		}
 		OpenReader();
-		((Rdd)this).B();
+		((ComponentCore)this).B();
 		try
 		{
 			while (this.E())
@@ -738,7 +738,7 @@ internal const int l=1;
 		compressionMethod = jjn;
 		inputStream = null;
 		jac = null;
-		details.h = Rdd.gfr;
+		details.h = ComponentCore.gfr;
 		details.a = "";
 		outputFileName = "";
 		headerFileName = "";
@@ -864,7 +864,7 @@ internal const int l=1;
 	{
 		if (compressionMethod == 1)
 		{
-			throw new CodedException(Rdd.r, "Append is not supported by the UnixCompress compression method.");
+			throw new CodedException(ComponentCore.r, "Append is not supported by the UnixCompress compression method.");
 		}
 		if (!(jac == null || jac.Length == 0))
 		{

@@ -5351,7 +5351,7 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This reads through an Rdd cast inside the try. An CodedException is wrapped in FpB, but an
+		/// This reads through an ComponentCore cast inside the try. An CodedException is wrapped in FpB, but an
 		/// InvalidCastException from the cast is not.
 		/// </summary>
 		public string Ma(string value)
@@ -5359,7 +5359,7 @@ namespace kwo170n
 			string result;
 			try
 			{
-				result = (string)((Rdd)this.component.w).m(value);
+				result = (string)((ComponentCore)this.component.w).m(value);
 			}
 			catch (CodedException ex)
 			{

@@ -698,7 +698,7 @@ namespace kwo170n
             string value;
             try
             {
-                value = ((Rdd)this.state.G).m(lcid);
+                value = ((ComponentCore)this.state.G).m(lcid);
             }
             catch (CodedException ex)
             {

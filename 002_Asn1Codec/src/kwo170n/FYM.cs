@@ -3225,7 +3225,7 @@ namespace kwo170n
 			System.Collections.Generic.IEnumerable<char> result;
 			try
 			{
-				result = ((Rdd)inner.j).m(value);
+				result = ((ComponentCore)inner.j).m(value);
 			}
 			catch (CodedException error)
 			{

@@ -2764,7 +2764,7 @@ namespace kwo170n
 			}
 
 		/// <summary>
-		/// Goes through the Rdd view of the client. If client is not an Rdd, the
+		/// Goes through the ComponentCore view of the client. If client is not an ComponentCore, the
 		/// InvalidCastException is thrown inside the try block but is not an CodedException, so it is not
 		/// wrapped.
 		/// </summary>
@@ -2772,7 +2772,7 @@ namespace kwo170n
 			
             {
 				try{
-  return (string)((Rdd)this.client).m(value);
+  return (string)((ComponentCore)this.client).m(value);
             
 				}
 				catch ( CodedException ex ){

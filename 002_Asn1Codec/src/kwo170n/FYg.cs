@@ -4617,7 +4617,7 @@ namespace kwo170n
 			string result;
 			try
 			{
-				result = ((Rdd)this.calDav).m(value) as string;
+				result = ((ComponentCore)this.calDav).m(value) as string;
 			}
 			catch (CodedException ex)
 			{

@@ -4647,7 +4647,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// This calls through the Rdd view of the component. Any CodedException becomes FpB, and no result is
+		/// This calls through the ComponentCore view of the component. Any CodedException becomes FpB, and no result is
 		/// returned in that case.
 		/// </summary>
 		public string GN(string v)
@@ -4655,7 +4655,7 @@ namespace kwo170n
 			string result;
 			try
 			{
-				result = ((Rdd) this.component).m(v);
+				result = ((ComponentCore) this.component).m(v);
 			}
 			catch (CodedException ex)
 			{

@@ -2005,7 +2005,7 @@ namespace kwo170n {
         }
         public string FQ (string b) {
             try {
-                return (string)((Rdd)component).m(b);
+                return (string)((ComponentCore)component).m(b);
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }

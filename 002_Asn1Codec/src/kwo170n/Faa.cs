@@ -2870,14 +2870,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Passes a text request to the client through its Rdd view and returns the client's string
+        /// Passes a text request to the client through its ComponentCore view and returns the client's string
         /// reply. Errors are wrapped as FpB.
         /// </summary>
         public string qy(string value)
         {
             try
             {
-                return (string)((Rdd)this.component.K).m(value);
+                return (string)((ComponentCore)this.component.K).m(value);
             }
             catch (CodedException exception)
             {

@@ -507,9 +507,9 @@ namespace kwo170n
 			object result;
 			try
 			{
-				// The lookup goes through the Rdd view of the encoder, and the result is returned
+				// The lookup goes through the ComponentCore view of the encoder, and the result is returned
 				// as a string.
-				result = ((Rdd) this.encoder).m(name);
+				result = ((ComponentCore) this.encoder).m(name);
 			}
 			catch (CodedException ex)
 			{

@@ -3249,8 +3249,8 @@ namespace kwo170n
 			object result;
 			try
 			{
-				// Called through the Rdd view of state.o.
-				result = ((Rdd)state.o).m(dn);
+				// Called through the ComponentCore view of state.o.
+				result = ((ComponentCore)state.o).m(dn);
 			}
 			catch (CodedException ex)
 			{

@@ -670,10 +670,10 @@ using System.Security.Cryptography.X509Certificates;
     {
         try
         {
-            // Values map to md5 (2, skipped when Rdd.K is set), sha1 (1), sha-224 (3), sha-256
+            // Values map to md5 (2, skipped when ComponentCore.K is set), sha1 (1), sha-224 (3), sha-256
             // (4), sha-384 (5) and sha-512 (6); other values leave digest unset, so updates and
             // FinishDigest do nothing.
-            if (this.digestAlgorithm == 2 && !Rdd.K)
+            if (this.digestAlgorithm == 2 && !ComponentCore.K)
             {
                 this.digest = new RaQ("md5");
             }
@@ -776,7 +776,7 @@ using System.Security.Cryptography.X509Certificates;
             base.R = new RYa();
         }
         base.R.B(buf, offset, length);
-        num1 = base.R.Z(Rdd.gfu);
+        num1 = base.R.Z(ComponentCore.gfu);
         byte[] buffer1 = new byte[0];
         if (num1 > 0)
         {
@@ -836,13 +836,13 @@ using System.Security.Cryptography.X509Certificates;
     /// <summary>
     /// Checks whether data parses as a header block whose header texts hold only printable
     /// characters, tab, CR, LF or characters above 255. With fromHeader false, only the bytes
-    /// before the first match of Rdd.U are checked, and false is returned when there is none.
+    /// before the first match of ComponentCore.U are checked, and false is returned when there is none.
     /// </summary>
     public static bool u(byte[] data, bool fromHeader)
     {
         if (!fromHeader)
         {
-            int num1 = RYa.i(data, Rdd.U);
+            int num1 = RYa.i(data, ComponentCore.U);
             if (num1 < 0)
             {
                 return false;

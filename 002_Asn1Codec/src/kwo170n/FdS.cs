@@ -190,13 +190,13 @@ internal sealed class FdS : RaM
 				{
 					buffer.B(data, offset, end);
 					offset = end;
-					index = buffer.Z(Rdd.gfu);
+					index = buffer.Z(ComponentCore.gfu);
 					if (index < 0)
 					{
 						return 0;
 					}
-					part = buffer.f(0, index + Rdd.gfu.Length);
-					buffer.w(0, index + Rdd.gfu.Length);
+					part = buffer.f(0, index + ComponentCore.gfu.Length);
+					buffer.w(0, index + ComponentCore.gfu.Length);
 					UpdateDigests(part);
 					context.b.xF(part, 0, part.Length, false);
 					state = StateContent;
@@ -238,7 +238,7 @@ internal sealed class FdS : RaM
 				{
 					buffer.B(data, offset, end);
 					offset = end;
-					index = buffer.Z(Rdd.gfu);
+					index = buffer.Z(ComponentCore.gfu);
 					if (index < 0)
 					{
 						return 0;
@@ -518,7 +518,7 @@ internal sealed class FdS : RaM
 				}
 			}
 			RXR signerCertificate = null;
-			byte[] certificateBytes = certificate != null ? certificate.DA() : Rdd.gfr;
+			byte[] certificateBytes = certificate != null ? certificate.DA() : ComponentCore.gfr;
 			if (certificateBytes != null && certificateBytes.Length != 0)
 			{
 				signerCertificate = new RXR();
@@ -915,12 +915,12 @@ internal sealed class FdS : RaM
 		}
 		RYa converter = new RYa();
 		converter.J(data);
-		converter.J(Rdd.gft, Rdd.U);
+		converter.J(ComponentCore.gft, ComponentCore.U);
 		byte[] doubled = new byte[3];
 		doubled[0] = 13;
 		doubled[1] = 13;
 		doubled[2] = 10;
-		converter.J(doubled, Rdd.U);
+		converter.J(doubled, ComponentCore.U);
 		return converter.D();
 	}
 }

@@ -5,7 +5,7 @@ using MelmeTro;
 
 namespace kwo170n
 {
-    internal sealed class FdT : Rdd, Fdp
+    internal sealed class FdT : ComponentCore, Fdp
     {
         public const int j = 0;
 
@@ -192,7 +192,7 @@ namespace kwo170n
             this.I = "";
             this.jgw = "";
             this.jgx = "";
-            this.l = Rdd.gfr;
+            this.l = ComponentCore.gfr;
             this.R = null;
             this.jgy = null;
             this.jha = null;
@@ -222,7 +222,7 @@ namespace kwo170n
             RjF.w(this.q, "2.5.4.12", "T");
             RjF.w(this.q, "2.5.4.17", "PostalCode");
             // In FIPS mode the internal API is turned off and the old RSA path is disabled.
-            flag = !Rdd.K;
+            flag = !ComponentCore.K;
             if (!flag)
             {
                 this.P(false);
@@ -603,7 +603,7 @@ namespace kwo170n
                                                                         flag = !ab.a();
                                                                         if (!flag)
                                                                         {
-                                                                            return string.Concat((object)"", (object)Rdd.K);
+                                                                            return string.Concat((object)"", (object)ComponentCore.K);
                                                                         }
                                                                         // Enabling FIPS also turns off the internal API and
                                                                         // the old RSA path, then the base class stores the
@@ -1242,7 +1242,7 @@ namespace kwo170n
 
         internal void Bu()
         {
-            this.l = Rdd.gfr;
+            this.l = ComponentCore.gfr;
         }
 
         /// <summary>
@@ -1254,8 +1254,8 @@ namespace kwo170n
             this.jga = 0;
             this.jgf = true;
             this.jge = true;
-            this.inputData = Rdd.gfr;
-            base.Y = Rdd.gfr;
+            this.inputData = ComponentCore.gfr;
+            base.Y = ComponentCore.gfr;
             RXH.a<ArrayList>(this.T, 284, 352);
             RXH.a<ArrayList>(this.jgo, 298, 342);
             RXH.a<ArrayList>(this.jgp, 409, 485);
@@ -1424,8 +1424,8 @@ namespace kwo170n
                         this.fE(((Fdk)streamParameters).Q());
                     }
                     int num = 0;
-                    // Copies the result in chunks of Rdd.b bytes until jR returns 0 or less.
-                    byte[] buffer = new byte[Rdd.b];
+                    // Copies the result in chunks of ComponentCore.b bytes until jR returns 0 or less.
+                    byte[] buffer = new byte[ComponentCore.b];
                     while (true)
                     {
                         flag = (num = stream.jR(buffer)) <= 0;
@@ -1503,7 +1503,7 @@ namespace kwo170n
                         this.fE(((Fdk)streamParameters).Q());
                     }
                     int num = 0;
-                    byte[] buffer = new byte[Rdd.b];
+                    byte[] buffer = new byte[ComponentCore.b];
                     while (true)
                     {
                         flag = (num = stream.jR(buffer)) <= 0;
@@ -1588,7 +1588,7 @@ namespace kwo170n
                         this.fE(((Fdk)streamParameters).Q());
                     }
                     int num = 0;
-                    byte[] buffer = new byte[Rdd.b];
+                    byte[] buffer = new byte[ComponentCore.b];
                     while (true)
                     {
                         flag = (num = stream.jR(buffer)) <= 0;
@@ -1825,9 +1825,9 @@ namespace kwo170n
                 if (flag2)
                 {
                     RYa rYa = new RYa(byteCopyFrom, 0, num);
-                    // A header block counts only if the Rdd.gfu separator occurs inside the first
+                    // A header block counts only if the ComponentCore.gfu separator occurs inside the first
                     // 4096 bytes; a longer header block is reported as false.
-                    int encodingHeaderLimit = rYa.Z(Rdd.gfu);
+                    int encodingHeaderLimit = rYa.Z(ComponentCore.gfu);
                     flag2 = encodingHeaderLimit >= 0 && FdR.u(rYa.f(0, encodingHeaderLimit), true);
                     if (flag2)
                     {
@@ -2085,7 +2085,7 @@ namespace kwo170n
                 try
                 {
                     int num = 0;
-                    byte[] buffer = new byte[Rdd.b];
+                    byte[] buffer = new byte[ComponentCore.b];
                     while (true)
                     {
                         bool flag = (num = stream.jR(buffer)) <= 0;

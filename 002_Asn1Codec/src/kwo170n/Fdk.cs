@@ -516,7 +516,7 @@ namespace kwo170n
                 return 1;
             }
 
-            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 629, 'ɒ'), "md5", 644, Rdd.r) || Fkj.Q<string, string>(algorithm, "1.2.840.113549.2.5", 668, 678))
+            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 629, 'ɒ'), "md5", 644, ComponentCore.r) || Fkj.Q<string, string>(algorithm, "1.2.840.113549.2.5", 668, 678))
             {
                 return 2;
             }

@@ -206,7 +206,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Null data is replaced by Rdd.gfr with length 0, so the call to the hash still happens.
+        /// Null data is replaced by ComponentCore.gfr with length 0, so the call to the hash still happens.
         /// </summary>
         public static void r(HashAlgorithm hash, byte[] data, int length)
         {
@@ -214,7 +214,7 @@ namespace kwo170n
             {
                 if (data == null)
                 {
-                    data = Rdd.gfr;
+                    data = ComponentCore.gfr;
                     length = 0;
                 }
                 RYO.l<HashAlgorithm>(hash, data, 0, length, '\u0275', 627);

@@ -603,9 +603,9 @@ namespace kwo170n {
         public String w(String value) {
             System.String returnValue;
             try {
-                // Assumes the worker is also an Rdd. If it is not, the cast throws
+                // Assumes the worker is also an ComponentCore. If it is not, the cast throws
                 // InvalidCastException, which the catch does not translate.
-                returnValue = (System.String)((Rdd)state.h).m(value);
+                returnValue = (System.String)((ComponentCore)state.h).m(value);
             } catch (CodedException ex) {
                 throw new FpO(ex);
             }

@@ -1937,9 +1937,9 @@ namespace kwo170n
 
             try
             {
-                // The holder must also be an Rdd; if it is not, the cast throws
+                // The holder must also be an ComponentCore; if it is not, the cast throws
                 // InvalidCastException, which is not wrapped in FpO.
-                result = ((Rdd)this.state.q).m(value);
+                result = ((ComponentCore)this.state.q).m(value);
             }
             catch (CodedException exception)
             {

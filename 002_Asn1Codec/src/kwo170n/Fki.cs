@@ -123,7 +123,7 @@ namespace kwo170n
           this.VF("Using OAEP.");
           useOaep = true;
         }
-        Rdd rsa = new RZC(null, new object());
+        ComponentCore rsa = new RZC(null, new object());
         this.VF("Starting to decrypt SymmetricKey using input Cert. Algorithm: RSA.");
         (rsa as RZC).Q(useOaep);
         if (useOaep)

@@ -246,7 +246,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new CodedException(ex, Rdd.c, "Could not parse XML file: " + CodedException.P(ex));
+					throw new CodedException(ex, ComponentCore.c, "Could not parse XML file: " + CodedException.P(ex));
 				}
 			}
 			finally

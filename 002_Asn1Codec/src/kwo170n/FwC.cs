@@ -1657,7 +1657,7 @@ namespace kwo170n
         {
             try
             {
-                IEquatable<string> equatable = ((Rdd) this.F.n).m(text);
+                IEquatable<string> equatable = ((ComponentCore) this.F.n).m(text);
                 return equatable as string;
             }
             catch (CodedException Ex)

@@ -3630,14 +3630,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The cast of inner to Rdd throws InvalidCastException, which the CodedException handler does not
+		/// The cast of inner to ComponentCore throws InvalidCastException, which the CodedException handler does not
 		/// catch, so that failure is not turned into FpO.
 		/// </summary>
 		public string Lj(string value)
 		{
 			try
 			{
-				return (string)((Rdd)inner).m(value);
+				return (string)((ComponentCore)inner).m(value);
 			}
 			catch (CodedException ex)
 			{

@@ -857,7 +857,7 @@ namespace kwo170n
 
 		public string yB()
 		{
-			// Some settings live on the engine's base types, so the engine is cast to Fkv, Rdd or
+			// Some settings live on the engine's base types, so the engine is cast to Fkv, ComponentCore or
 			// FkY for them; those casts throw InvalidCastException, which is not wrapped in FpO.
 			string result = ((Fkv)this.state.d).L();
 			return result;
@@ -1711,7 +1711,7 @@ namespace kwo170n
 			string result;
 			try
 			{
-				result = ((Rdd)this.state.d).m(name);
+				result = ((ComponentCore)this.state.d).m(name);
 			}
 			catch (CodedException ex)
 			{

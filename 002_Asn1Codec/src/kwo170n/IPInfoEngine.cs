@@ -72,10 +72,10 @@ internal sealed class IPInfoEngine : RdS
 
 		try
 		{
-			// Defaults, including the adapter list, are loaded only when Rdd.i() is false. The
+			// Defaults, including the adapter list, are loaded only when ComponentCore.i() is false. The
 			// other calls here throw CodedException when it is true, and any CodedException thrown by SetDefaults is
 			// ignored.
-			if (!Rdd.i())
+			if (!ComponentCore.i())
 			{
 				SetDefaults();
 			}
@@ -357,9 +357,9 @@ internal sealed class IPInfoEngine : RdS
 
 	private ECu GetNetworkParams()
 	{
-		if (Rdd.i())
+		if (ComponentCore.i())
 		{
-			throw new CodedException(Rdd.r, "This functionality is not available on Mono.");
+			throw new CodedException(ComponentCore.r, "This functionality is not available on Mono.");
 		}
 		if (netParams == null)
 		{
@@ -373,9 +373,9 @@ internal sealed class IPInfoEngine : RdS
 	/// </summary>
 	internal void ReReadAdapters()
 	{
-		if (Rdd.i())
+		if (ComponentCore.i())
 		{
-			throw new CodedException(Rdd.r, "This functionality is not available on Mono.");
+			throw new CodedException(ComponentCore.r, "This functionality is not available on Mono.");
 		}
 		RXH.a<System.Collections.ArrayList>(adapterList, 525, 625);
 		System.Collections.ArrayList entries = new System.Collections.ArrayList();
@@ -498,16 +498,16 @@ internal sealed class IPInfoEngine : RdS
 	{
 		try
 		{
-			if (Rdd.i())
+			if (ComponentCore.i())
 			{
-				throw new CodedException(Rdd.r, "This functionality is not available on Mono.");
+				throw new CodedException(ComponentCore.r, "This functionality is not available on Mono.");
 			}
 
 			return EMi.D(ipAddr, arpAddress);
 		}
 		catch (EMB e)
 		{
-			throw new CodedException(Rdd.V, EYR.T<System.Exception>(e, 444, 'ǜ'));
+			throw new CodedException(ComponentCore.V, EYR.T<System.Exception>(e, 444, 'ǜ'));
 		}
 	}
 

@@ -4,7 +4,7 @@ namespace kwo170n
 {
     internal sealed class IdentifierUtil
     {
-        public static string NewId(Rdd source)
+        public static string NewId(ComponentCore source)
         {
             IComparable<string> comparable = NewId(source, 6);
             return comparable as string;
@@ -14,7 +14,7 @@ namespace kwo170n
         /// The seed adds a fresh object's hash, so repeated calls for the same source usually feed
         /// different input.
         /// </summary>
-        public static string NewId(Rdd source, int length)
+        public static string NewId(ComponentCore source, int length)
         {
             long seed = RMO.v() + source.GetHashCode() + new object().GetHashCode();
             object bytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("" + source.GetHashCode() + seed);

@@ -196,7 +196,7 @@ namespace kwo170n {
             storeDataItem = "";
             storeDataValue = "";
             includeHeaders = false;
-            Fr(Rdd.U);
+            Fr(ComponentCore.U);
             mailboxNameCodec.vI(true);
             try {
                 FP(DefaultPort);
@@ -936,8 +936,8 @@ namespace kwo170n {
                         if (Pn != ActionFetchInfo) {
                             ds(1);
                         }
-                        Fr(Rdd.gfr);
-                        lock (((Rdd)this).A) {
+                        Fr(ComponentCore.gfr);
+                        lock (((ComponentCore)this).A) {
                             int read = 0;
                             while (read < size) {
                                 int remaining = size - read;
@@ -961,7 +961,7 @@ namespace kwo170n {
                             dh(1);
                         }
                         ghv.bI(0);
-                        Fr(Rdd.U);
+                        Fr(ComponentCore.U);
                     }
                 }
                 base.b = response.B();
@@ -1450,7 +1450,7 @@ namespace kwo170n {
             for (int i = 0; i < lines.Length; i++) {
                 if (includeHeaders && T()) {
                     try {
-                        u(TextByteUtil.BK(lines[i], gfz.E()), Rdd.U);
+                        u(TextByteUtil.BK(lines[i], gfz.E()), ComponentCore.U);
                     } catch (CodedException e) {
                         dl(e);
                         B(e);
@@ -1475,7 +1475,7 @@ namespace kwo170n {
             }
             if (includeHeaders && T()) {
                 try {
-                    u(Rdd.gfr, Rdd.U);
+                    u(ComponentCore.gfr, ComponentCore.U);
                 } catch (CodedException e) {
                     dl(e);
                     B(e);
@@ -1496,7 +1496,7 @@ namespace kwo170n {
             try {
                 mailboxNameCodec.g();
             } catch (CodedException) {
-                return Rdd.gfr;
+                return ComponentCore.gfr;
             }
             return mailboxNameCodec.u();
         }
@@ -1537,13 +1537,13 @@ namespace kwo170n {
             if (appendLineBreak) {
                 byte[] withLineBreak = new byte[data.Length + 2];
                 Array.Copy(data, 0, withLineBreak, 0, data.Length);
-                Array.Copy(Rdd.U, 0, withLineBreak, data.Length, 2);
+                Array.Copy(ComponentCore.U, 0, withLineBreak, data.Length, 2);
                 data = withLineBreak;
                 text = text + "\r\n";
             }
             if (T()) {
                 try {
-                    u(data, Rdd.gfr);
+                    u(data, ComponentCore.gfr);
                 } catch (CodedException e) {
                     dl(e);
                     B(e);
@@ -1670,7 +1670,7 @@ namespace kwo170n {
                 YW(1, base.b);
                 YW(0, literal);
                 J(literal);
-                v(Rdd.U);
+                v(ComponentCore.U);
             }
             while (waitForResponse) {
                 YW(1, base.b);
@@ -1797,7 +1797,7 @@ namespace kwo170n {
                 be();
                 return;
             }
-            lock (((Rdd)this).A) {
+            lock (((ComponentCore)this).A) {
                 if (!(Pn == 0 || action == ActionNone || Pn == ActionIdleCommand)) {
                     throw new CodedException(ErrorBusy, "Busy performing current action.");
                 }
@@ -2179,7 +2179,7 @@ namespace kwo170n {
                         break;
                 }
             } finally {
-                lock (((Rdd)this).A) {
+                lock (((ComponentCore)this).A) {
                     Pn = 0;
                     bN();
                     responseContext = 0;
@@ -2190,7 +2190,7 @@ namespace kwo170n {
                             } catch (CodedException) {
                             }
                         }
-                        ((Rdd)this).B();
+                        ((ComponentCore)this).B();
                     }
                     if (action == ActionFetchText || action == ActionFetchPart) {
                         base.w();

@@ -636,7 +636,7 @@ namespace kwo170n
 		}
 		
 		/// <summary>
-		/// Goes through the Rdd view of the component; a library error becomes FpB.
+		/// Goes through the ComponentCore view of the component; a library error becomes FpB.
 		/// </summary>
 		public string vY(string b)
 		{
@@ -644,7 +644,7 @@ namespace kwo170n
 			System.ICloneable e;
 			try
 			{
-				e = ((Rdd) this.state.J).m(b);
+				e = ((ComponentCore) this.state.J).m(b);
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -979,7 +979,7 @@ namespace kwo170n
 			System.ICloneable e;
 			try
 			{
-				e = ((Rdd) this.component).m(b);
+				e = ((ComponentCore) this.component).m(b);
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -1329,7 +1329,7 @@ namespace kwo170n
 			System.ICloneable e;
 			try
 			{
-				e = ((Rdd) this.state.i).m(b);
+				e = ((ComponentCore) this.state.i).m(b);
 			}
 			catch (CodedException ExceptionObject)
 			{

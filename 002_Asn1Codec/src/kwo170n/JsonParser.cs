@@ -542,7 +542,7 @@ namespace kwo170n
     }
   }
   
-  internal sealed partial class RZQ : Rdd
+  internal sealed partial class RZQ : ComponentCore
   {
     
     public const int j = 0;
@@ -894,7 +894,7 @@ namespace kwo170n
     }
   }
   
-  internal sealed class RZB : Rdd
+  internal sealed class RZB : ComponentCore
   {
     
     private const int MacSizeBits = 128;
@@ -1056,7 +1056,7 @@ namespace kwo170n
 	      }
 	      // The final call closes the MAC. The finally block closes the input only when
 	      // OpenInputStream marked it for closing.
-	      this.y(Rdd.gfr, true);
+	      this.y(ComponentCore.gfr, true);
 	    }
 	    catch (System.IO.IOException ioEx)
 	    {

@@ -43,7 +43,7 @@ namespace kwo170n
 		internal RHu(RdL connection)
 		{
 			this.owner = connection;
-			this.syncRoot = ((Rdd)connection).A;
+			this.syncRoot = ((ComponentCore)connection).A;
 		}
 
 		internal void S(CodedException packet)

@@ -65,7 +65,7 @@ namespace kwo170n
                     }
                     catch (Exception ex)
                     {
-                        throw new CodedException(Rdd.V, "Could not set Loopback: " + CodedException.P(ex));
+                        throw new CodedException(ComponentCore.V, "Could not set Loopback: " + CodedException.P(ex));
                     }
                 }
             }
@@ -127,7 +127,7 @@ namespace kwo170n
                     }
                     catch (Exception ex)
                     {
-                        throw new CodedException(Rdd.V, "Could not set SendInterface: " + CodedException.P(ex));
+                        throw new CodedException(ComponentCore.V, "Could not set SendInterface: " + CodedException.P(ex));
                     }
                 }
             }
@@ -258,7 +258,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    throw new CodedException(Rdd.V, "Could not not modify Membership socket option: " + CodedException.P(ex));
+                    throw new CodedException(ComponentCore.V, "Could not not modify Membership socket option: " + CodedException.P(ex));
                 }
                 // The group is stored without its leading '+' or '-', and only after the option
                 // was set, so a failed join or leave keeps the previous value.
@@ -302,7 +302,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    throw new CodedException(Rdd.V, "Could not set TimeToLive: " + CodedException.P(ex));
+                    throw new CodedException(ComponentCore.V, "Could not set TimeToLive: " + CodedException.P(ex));
                 }
             }
         }

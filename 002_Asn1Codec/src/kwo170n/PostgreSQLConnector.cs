@@ -420,9 +420,9 @@ namespace kwo170n
 			object result;
 			try
 			{
-				// Sends a raw command through the component's Rdd view and returns its reply as a
+				// Sends a raw command through the component's ComponentCore view and returns its reply as a
 				// string; an invalid cast on a non-string reply is not wrapped.
-				result = ((Rdd)this.state.K).m(command);
+				result = ((ComponentCore)this.state.K).m(command);
 			}
 			catch (CodedException ex)
 			{

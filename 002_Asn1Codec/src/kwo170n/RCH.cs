@@ -117,7 +117,7 @@ namespace kwo170n
 
 					dwBufferIn[0] = (byte)value;
 
-					gsh.IOControl(IOControlCode.ReceiveAll, dwBufferIn, Rdd.gfr);
+					gsh.IOControl(IOControlCode.ReceiveAll, dwBufferIn, ComponentCore.gfr);
 				}
 				mObj.X = value;
 			}
@@ -380,7 +380,7 @@ namespace kwo170n
 				{
 					if(true == gry)
 					{
-						throw new CodedException(Rdd.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
+						throw new CodedException(ComponentCore.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
 					}
 					SendICMPDLLMsg(buffer, index, size);
 					return;
@@ -482,7 +482,7 @@ namespace kwo170n
 						tK();
 					}
 
-					((Rdd)this).B();
+					((ComponentCore)this).B();
 				}
 			}
 			else
@@ -572,7 +572,7 @@ namespace kwo170n
 					}
 					else
 					{
-						rt.t = new CodedException(Rdd.V, EMY.B());
+						rt.t = new CodedException(ComponentCore.V, EMY.B());
 					}
 				}
 			}
@@ -620,7 +620,7 @@ namespace kwo170n
 				}
 				catch(Exception excep)
 				{
-					throw new CodedException(Rdd.V, "Could not set TimeToLive [" + excep.Message + "].");
+					throw new CodedException(ComponentCore.V, "Could not set TimeToLive [" + excep.Message + "].");
 				}
 			}
 		}
@@ -652,7 +652,7 @@ namespace kwo170n
 				}
 				catch(Exception excep)
 				{
-					throw new CodedException(Rdd.V, "Could not set Multicast TimeToLive [" + excep.Message + "].");
+					throw new CodedException(ComponentCore.V, "Could not set Multicast TimeToLive [" + excep.Message + "].");
 				}
 			}
 		}

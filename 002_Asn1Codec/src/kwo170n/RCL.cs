@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 using Microsoft.Win32;
 
 namespace kwo170n {
-  internal sealed class RCL : Rdd {
+  internal sealed class RCL : ComponentCore {
     private const String SystemCertificatesKey = "Software\\Microsoft\\SystemCertificates";
     private static Hashtable bundleCache = new Hashtable();
 
@@ -48,7 +48,7 @@ namespace kwo170n {
       state.G = "";
       state.O = "Microsoft Base Cryptographic Provider v1.0";
       state.E = false;
-      state.S = Rdd.gfr;
+      state.S = ComponentCore.gfr;
       state.j = null;
       if (listener is Ewj) {
         state.j = (Ewj)listener;
@@ -61,7 +61,7 @@ namespace kwo170n {
     }
 
     internal bool y() {
-      return Rdd.l && !ihw;
+      return ComponentCore.l && !ihw;
     }
 
     private void InitStoreCallback() {
@@ -369,7 +369,7 @@ namespace kwo170n {
         format = EdE.F<String>(outputFormats[0], 598, 'ɫ');
       }
 
-      byte[] output = Rdd.gfr;
+      byte[] output = ComponentCore.gfr;
       switch (format) {
         case "OPENSSHPUBLICKEY":
         case "SSH2PUBLICKEY": {
@@ -441,7 +441,7 @@ namespace kwo170n {
         file.jY(output);
       } catch (CodedException) {
         if (file == null) {
-          throw new CodedException(Rdd.c, "Can't open certificate file.");
+          throw new CodedException(ComponentCore.c, "Can't open certificate file.");
         }
         throw new CodedException(305, "Can't read from certificate file.");
       } finally {
@@ -1021,7 +1021,7 @@ namespace kwo170n {
         // 0x020 - RootSupported
         errorStatus = 32;
 
-        if (Rdd.gfq && (yL() ||
+        if (ComponentCore.gfq && (yL() ||
             RMp.R<OperatingSystem>(REB.T(1023, 'π'), 216, 244) == PlatformID.Unix)) {
           if (yL()) {
             byte[][] encodedChain = new byte[chain.Length][];
@@ -1070,7 +1070,7 @@ namespace kwo170n {
                   RSS cert = chain[n];
                   object match = null;
                   try {
-                    match = bundle.kA(cert.DG(), Rdd.gfr);
+                    match = bundle.kA(cert.DG(), ComponentCore.gfr);
                   } catch {
                   }
                   if (match is Raa &&
@@ -1081,7 +1081,7 @@ namespace kwo170n {
                   }
                   object issuer = null;
                   try {
-                    issuer = bundle.kA(cert.DP(), Rdd.gfr);
+                    issuer = bundle.kA(cert.DP(), ComponentCore.gfr);
                   } catch {
                   }
                   if (!((Raa)issuer == null ||
@@ -1106,7 +1106,7 @@ namespace kwo170n {
             store.ch(0, TextByteUtil.HW(storeNames[i]), string.Empty);
 
             try {
-              Raa match = (Raa)store.kA(last.DG(), Rdd.gfr);
+              Raa match = (Raa)store.kA(last.DG(), ComponentCore.gfr);
               if (match != null &&
                   !RiQ.R<String>(match.r(), 140, 208) &&
                   RYa.r(last.DA(), match.y())) {
@@ -1114,7 +1114,7 @@ namespace kwo170n {
                 break;
               }
 
-              object issuer = store.kA(last.DP(), Rdd.gfr);
+              object issuer = store.kA(last.DP(), ComponentCore.gfr);
               if (issuer is Raa &&
                   !RiQ.R<String>(((Raa)issuer).r(), 927, 963) &&
                   RSv.vn(last.DA(), ((Raa)issuer).y())) {

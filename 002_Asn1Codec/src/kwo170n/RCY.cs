@@ -64,7 +64,7 @@ namespace kwo170n
 			: base(owner)
 		{
 			pcapHeader = new Fdv.t();
-			packetData = Rdd.gfr;
+			packetData = ComponentCore.gfr;
 			receiveAllMode = 1;
 			base.j = null;
 			if (listener is RiH)
@@ -80,7 +80,7 @@ namespace kwo170n
 		/// </summary>
 		private void Reset()
 		{
-			packetData = Rdd.gfr;
+			packetData = ComponentCore.gfr;
 			receiveAllMode = 1;
 			de(1000);
 			pcapHeader.Y = 0;
@@ -190,7 +190,7 @@ namespace kwo170n
 			}
 			catch (IOException ex)
 			{
-				throw new CodedException(ex, Rdd.c, string.Concat(new string[]
+				throw new CodedException(ex, ComponentCore.c, string.Concat(new string[]
 				{
 					"Failed to read pcap file \"",
 					path,
@@ -347,7 +347,7 @@ namespace kwo170n
 							ProcessPacket();
 							// packetData is cleared after every packet so D() never exposes a
 							// previous packet's bytes.
-							packetData = Rdd.gfr;
+							packetData = ComponentCore.gfr;
 						}
 						// Both paths advance past the whole record and go back to reading the next
 						// record header.
@@ -704,7 +704,7 @@ namespace kwo170n
 		{
 			packetData = data;
 			ProcessPacket();
-			packetData = Rdd.gfr;
+			packetData = ComponentCore.gfr;
 		}
 
 		private int ReadUInt16(int position)

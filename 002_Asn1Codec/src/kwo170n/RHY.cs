@@ -71,7 +71,7 @@ namespace kwo170n
             settings.Y = 1024;
             A = new Hashtable();
             hai = new ObjectVector();
-            settings.v = Rdd.gfr;
+            settings.v = ComponentCore.gfr;
             settings.X = false;
             timeout = 0;
             defaultConnectionTimeout = 0;
@@ -81,7 +81,7 @@ namespace kwo170n
             // The extra settings are applied only when Rdn.L() reports at least 6.
             if (Rdn.L() >= 6)
             {
-                dq(Rdd.b);
+                dq(ComponentCore.b);
                 dG(16384);
             }
 
@@ -147,7 +147,7 @@ namespace kwo170n
         {
             // The check and set of W happen under the lock so two concurrent calls cannot both
             // start a shutdown; the second returns at once.
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 if (W)
                 {
@@ -531,12 +531,12 @@ namespace kwo170n
                 connection.dq(gw());
                 connection.WQ(bw());
                 connection.je(gh());
-                connection.dA(((Rdd)this).y());
+                connection.dA(((ComponentCore)this).y());
                 connection.L(bl());
                 connection.J(base.y());
                 connection.u(a());
                 connection.D(((RdL)this).X());
-                ((Rdd) connection).P(ggd);
+                ((ComponentCore) connection).P(ggd);
                 connection.dR(bc());
                 connection.dY(bI());
                 connection.YC(mU());
@@ -564,7 +564,7 @@ namespace kwo170n
                 connection.O(u());
                 // The connection is registered before its work item is queued, so events raised
                 // from the worker thread always find it in A.
-                lock (((Rdd)this).A)
+                lock (((ComponentCore)this).A)
                 {
                     A[connectionId] = connection;
                 }
@@ -609,14 +609,14 @@ namespace kwo170n
 
         protected internal virtual RdL u(Socket socket, string connectionId)
         {
-            Rvv connection = new Rvv(this, socket, ((Rdd)this).A, connectionId);
+            Rvv connection = new Rvv(this, socket, ((ComponentCore)this).A, connectionId);
             connection.FS(hah);
             return connection;
         }
 
         public void ef(int value)
         {
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 N = value;
             }
@@ -624,7 +624,7 @@ namespace kwo170n
 
         public int Z()
         {
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 return N;
             }
@@ -642,7 +642,7 @@ namespace kwo170n
         protected internal RdL eQ(object connectionId)
         {
             object value = null;
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 value = A[connectionId];
             }
@@ -736,7 +736,7 @@ namespace kwo170n
                 this.f((string) connectionId, statusCode, description);
 
                 // The handler may already have removed the entry, hence the second check.
-                lock (((Rdd)this).A)
+                lock (((ComponentCore)this).A)
                 {
                     if (statusCode != 0 && this.A.ContainsKey(connectionId))
                     {
@@ -775,7 +775,7 @@ namespace kwo170n
 
                 // Removal from hai and A happens together under the lock so the shutdown loops
                 // never see one updated without the other.
-                lock (((Rdd)this).A)
+                lock (((ComponentCore)this).A)
                 {
                     if (this.hai.Contains(connectionId))
                     {

@@ -62,7 +62,7 @@ namespace kwo170n
       m_sHTMLText = "";
       m_sTempFilePath = "";
       m_iMessageTextEncoding = 1;
-      m_data.N = Rdd.gfr;
+      m_data.N = ComponentCore.gfr;
       m_data.m = "";
       m_data.k = null;
       m_data.c = null;
@@ -98,7 +98,7 @@ namespace kwo170n
       m_sHTMLText = "";
       m_sTempFilePath = "";
       m_iMessageTextEncoding = 1;
-      m_data.N = Rdd.gfr;
+      m_data.N = ComponentCore.gfr;
       m_data.m = "";
       m_data.k = null;
       m_data.c = null;
@@ -110,7 +110,7 @@ namespace kwo170n
       m_data.v = new Riw();
 
       // Get a fresh new HTML parser.
-      m_data.c = new RYQ(this, ((Rdd)this).A);
+      m_data.c = new RYQ(this, ((ComponentCore)this).A);
       m_data.c.m("HTMLComments=true");
     }
 
@@ -214,7 +214,7 @@ namespace kwo170n
           }
           catch (System.IO.IOException)
           {
-            throw new CodedException(Rdd.s, "Error creating temporary file.");
+            throw new CodedException(ComponentCore.s, "Error creating temporary file.");
           }
         }
         else
@@ -223,7 +223,7 @@ namespace kwo170n
         }
 
         RpB altPart = null;
-        RpB mainPart = new RpB(null, ((Rdd)this).A);
+        RpB mainPart = new RpB(null, ((ComponentCore)this).A);
 
         int count = 1 +                 // The text-version body
           guy.v() +                     // Each image
@@ -238,7 +238,7 @@ namespace kwo170n
         }
         else
         {
-          ((Rdd)mainPart).m(RHa.K<object, object, object>("MaxParts=", (object)count, (object)3, '̀', 848));
+          ((ComponentCore)mainPart).m(RHa.K<object, object, object>("MaxParts=", (object)count, (object)3, '̀', 848));
 
           RXH.a<System.Collections.ArrayList>(mainPart.uQ(), 596, 552);
 
@@ -249,11 +249,11 @@ namespace kwo170n
 
           if (m_data.v.k_ > 0)
           {
-            altPart = new RpB(null, ((Rdd)this).A);
+            altPart = new RpB(null, ((ComponentCore)this).A);
             ROQ.R<object, System.Collections.ArrayList>(altPart.uQ(), new RLk(), 727, 692);
             ROQ.R<object, System.Collections.ArrayList>(altPart.uQ(), new RLk(), 789, 886);
 
-            altPart.dA(((Rdd)this).y());
+            altPart.dA(((ComponentCore)this).y());
             altPart.a("multipart/alternative");
             altPart.u(0, gfz.S(m_plainText.B()));
             altPart.v(0, "text/plain");
@@ -304,7 +304,7 @@ namespace kwo170n
                 mainPart.N(0, 1);
               }
               mainPart.v(0, "text/plain");
-              mainPart.u(0, m_plainText == null ? Rdd.gfr : gfz.S(m_plainText.B()));
+              mainPart.u(0, m_plainText == null ? ComponentCore.gfr : gfz.S(m_plainText.B()));
             }
             else
             {
@@ -450,7 +450,7 @@ namespace kwo170n
       }
       else if (nPrepareState == STATE_BUSY)
       {
-        object syncRoot = ((Rdd)this).A;
+        object syncRoot = ((ComponentCore)this).A;
         kwo170n.Yd.w<object>(syncRoot, 846, 889);
         try
         {
@@ -493,7 +493,7 @@ namespace kwo170n
           }
 
           // Mark all of this regardless of OK/ERR issues -- since we are FINISHED.
-          syncRoot = ((Rdd)this).A;
+          syncRoot = ((ComponentCore)this).A;
           kwo170n.Yd.w<object>(syncRoot, 183, 128);
           try
           {
@@ -501,7 +501,7 @@ namespace kwo170n
 
             bN();
 
-            ((Rdd)this).B();
+            ((ComponentCore)this).B();
           }
           finally
           {
@@ -622,7 +622,7 @@ namespace kwo170n
     {
       if (!new RMM(filename).i())
       {
-        throw new CodedException(Rdd.c, RvB.J<string, string, string>("File '", filename, "' does not exist.", 'Ə', 441));
+        throw new CodedException(ComponentCore.c, RvB.J<string, string, string>("File '", filename, "' does not exist.", 'Ə', 441));
       }
     }
 

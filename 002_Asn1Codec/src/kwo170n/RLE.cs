@@ -122,7 +122,7 @@ namespace kwo170n
 			settings.v = "";
 			gjq = null;
 			settings.J = false;
-			messageBytes = Rdd.gfr;
+			messageBytes = ComponentCore.gfr;
 			returnReceiptTo = "";
 			dispositionNotificationTo = "";
 			WW = 0;
@@ -173,7 +173,7 @@ namespace kwo170n
 			settings.v = "";
 			gjq = null;
 			settings.J = false;
-			messageBytes = Rdd.gfr;
+			messageBytes = ComponentCore.gfr;
 			returnReceiptTo = "";
 			dispositionNotificationTo = "";
 			WW = 0;
@@ -191,7 +191,7 @@ namespace kwo170n
 			settings.I = true;
 			base.G = "";
 			h = "SHA1";
-			Fr(Rdd.U);
+			Fr(ComponentCore.U);
 			try
 			{
 				dq(4096);
@@ -365,7 +365,7 @@ namespace kwo170n
 				finally
 				{
 					Disconnect();
-					((Rdd)this).B();
+					((ComponentCore)this).B();
 				}
 			}
 		}
@@ -375,7 +375,7 @@ namespace kwo170n
 			this.Sk();
 			RMM file = null;
 			Rja reader = null;
-			if (!FRC.F<string, string>(directory, RMM.G, Rdd.V, 646))
+			if (!FRC.F<string, string>(directory, RMM.G, ComponentCore.V, 646))
 			{
 				directory = FLZ.B<string, string>(directory, RMM.G, 'Đ', 256);
 			}
@@ -389,7 +389,7 @@ namespace kwo170n
 					file = new RMM(path);
 					if (!file.E(new RMM(FLZ.B<string, string>(baseName, ".sending", 'þ', 238))))
 					{
-						throw new CodedException(Rdd.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sending\".", 'ͮ', 856));
+						throw new CodedException(ComponentCore.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sending\".", 'ͮ', 856));
 					}
 					file = new RMM(FLZ.B<string, string>(baseName, ".sending", 'ν', 941));
 					reader = new Rja(file.Z(), "r");
@@ -406,7 +406,7 @@ namespace kwo170n
 							break;
 						}
 					}
-					byte[] buffer = new byte[gV() == 0 ? Rdd.b : gV()];
+					byte[] buffer = new byte[gV() == 0 ? ComponentCore.b : gV()];
 					int count;
 					ds(0);
 					while ((count = reader.cd(buffer, 0, buffer.Length)) > 0)
@@ -440,7 +440,7 @@ namespace kwo170n
 					{
 						if (!file.E(new RMM(FLZ.B<string, string>(baseName, ".sent", '͜', 844))))
 						{
-							throw new CodedException(Rdd.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sent\".", '\0', 54));
+							throw new CodedException(ComponentCore.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sent\".", '\0', 54));
 						}
 					}
 					else
@@ -455,7 +455,7 @@ namespace kwo170n
 				{
 					if (!file.E(new RMM(baseName + ".failed")))
 					{
-						throw new CodedException(Rdd.s, "Could not create file \"" + baseName + ".failed\".");
+						throw new CodedException(ComponentCore.s, "Could not create file \"" + baseName + ".failed\".");
 					}
 				}
 			}
@@ -1038,7 +1038,7 @@ namespace kwo170n
 						this.Z(null);
 					}
 					SendHello(hostName);
-					Rpi encoder = new Rpi(null, ((Rdd)this).A);
+					Rpi encoder = new Rpi(null, ((ComponentCore)this).A);
 					encoder.uA = 1;
 					encoder.vX(false);
 					switch (A)
@@ -1154,7 +1154,7 @@ namespace kwo170n
 			else
 			{
 				object syncRoot;
-				Yd.w<object>(syncRoot = ((Rdd)this).A, 352, 343);
+				Yd.w<object>(syncRoot = ((ComponentCore)this).A, 352, 343);
 				try
 				{
 					if (currentAction != 0)
@@ -1230,7 +1230,7 @@ namespace kwo170n
 					{
 						Disconnect();
 					}
-					Yd.w<object>(syncRoot = ((Rdd)this).A, 110, 89);
+					Yd.w<object>(syncRoot = ((ComponentCore)this).A, 110, 89);
 					try
 					{
 						try
@@ -1253,7 +1253,7 @@ namespace kwo170n
 					{
 						System.Threading.Monitor.Exit(syncRoot);
 					}
-					((Rdd)this).B();
+					((ComponentCore)this).B();
 				}
 			}
 		}
@@ -1452,7 +1452,7 @@ namespace kwo170n
 				}
 				catch (CodedException)
 				{
-					messageBytes = Rdd.gfr;
+					messageBytes = ComponentCore.gfr;
 				}
 			}
 			return messageBytes;
@@ -1539,7 +1539,7 @@ namespace kwo170n
 		private void OpenQueueFile(string path)
 		{
 			object syncRoot;
-			Yd.w<object>(syncRoot = ((Rdd)this).A, 923, 940);
+			Yd.w<object>(syncRoot = ((ComponentCore)this).A, 923, 940);
 			try
 			{
 				try
@@ -1549,7 +1549,7 @@ namespace kwo170n
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new CodedException(Rdd.c, EYR.T<System.Exception>(ex, 924, 'ϼ'));
+					throw new CodedException(ComponentCore.c, EYR.T<System.Exception>(ex, 924, 'ϼ'));
 				}
 			}
 			finally
@@ -1561,7 +1561,7 @@ namespace kwo170n
 		private void CloseQueueFile()
 		{
 			object syncRoot;
-			Yd.w<object>(syncRoot = ((Rdd)this).A, 578, 629);
+			Yd.w<object>(syncRoot = ((ComponentCore)this).A, 578, 629);
 			try
 			{
 				if (gjq != null)

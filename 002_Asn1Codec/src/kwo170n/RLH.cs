@@ -29,7 +29,7 @@ namespace kwo170n
             base.N = 1;
             b = owner;
             WN(true);
-            FG(Rdd.b);
+            FG(ComponentCore.b);
         }
 
         /// <summary>
@@ -124,12 +124,12 @@ namespace kwo170n
                 case 2:
                 case 3:
                     WN(false);
-                    Fr(Rdd.gfr);
+                    Fr(ComponentCore.gfr);
                     break;
                 case 4:
                 case 5:
                 case 6:
-                    Fr(Rdd.U);
+                    Fr(ComponentCore.U);
                     WN(true);
                     break;
             }
@@ -147,7 +147,7 @@ namespace kwo170n
                 // gives 600.
                 m_state.t.i((int)(lineLength / 9d * 6d));
                 WN(false);
-                Fr(Rdd.gfr);
+                Fr(ComponentCore.gfr);
                 m_state.J = null;
             }
             else
@@ -284,7 +284,7 @@ namespace kwo170n
                         try
                         {
                             b.ds(0);
-                            byte[] buffer = new byte[gV() == 0 ? Rdd.b : gV()];
+                            byte[] buffer = new byte[gV() == 0 ? ComponentCore.b : gV()];
                             int bytesRead = 0;
                             RdQ timer = new RdQ().B(base.N);
                             bool keepWaiting = false;
@@ -312,7 +312,7 @@ namespace kwo170n
                                     m_bytesTransferred += bytesRead;
                                     // In follow mode the count is reported as -1, because the
                                     // final size is unknown.
-                                    b.cc(0, m_state.i ? -1L : m_bytesTransferred, Rdd.gfr);
+                                    b.cc(0, m_state.i ? -1L : m_bytesTransferred, ComponentCore.gfr);
                                     timer = new RdQ().B(base.N);
                                 }
 
@@ -327,7 +327,7 @@ namespace kwo170n
                         catch (IOException ex)
                         {
                             string message = FLZ.B<string, string>("Could not read LocalFile: ", CodedException.P(ex), 'ņ', 342);
-                            b.dl(new CodedException(Rdd.c, message));
+                            b.dl(new CodedException(ComponentCore.c, message));
                         }
                         catch (Exception ex)
                         {
@@ -385,7 +385,7 @@ namespace kwo170n
                     try
                     {
                         m_state.W.ck(data, 0, data.Length);
-                        b.cc(1, m_bytesTransferred, Rdd.gfr);
+                        b.cc(1, m_bytesTransferred, ComponentCore.gfr);
                     }
                     catch (IOException ex)
                     {

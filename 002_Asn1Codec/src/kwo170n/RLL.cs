@@ -104,7 +104,7 @@ namespace kwo170n
         /// </summary>
         public override void @do(int value)
         {
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = ((ComponentCore)this).A;
             Yd.w<object>(syncRoot, 994, 981);
             try
             {
@@ -123,7 +123,7 @@ namespace kwo170n
 
         public override void dn(string value)
         {
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = ((ComponentCore)this).A;
             Yd.w<object>(syncRoot, 498, 453);
             try
             {
@@ -147,7 +147,7 @@ namespace kwo170n
         /// </summary>
         public override int bq()
         {
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = ((ComponentCore)this).A;
             Yd.w<object>(syncRoot, 148, 163);
             try
             {
@@ -165,7 +165,7 @@ namespace kwo170n
         /// </summary>
         public override string bo()
         {
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = ((ComponentCore)this).A;
             Yd.w<object>(syncRoot, 756, 707);
             try
             {
@@ -261,7 +261,7 @@ namespace kwo170n
                         throw new CodedException(282, "A valid certificate is required before the server can be activated.");
                     }
 
-                    WU(((Rdd)this).u(), mU());
+                    WU(((ComponentCore)this).u(), mU());
                 }
 
                 // When no local host is given, the socket binds to the wildcard address of the
@@ -498,7 +498,7 @@ namespace kwo170n
         /// </summary>
         protected internal virtual void L(bool wait)
         {
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = ((ComponentCore)this).A;
             Yd.w<object>(syncRoot, 163, 148);
             try
             {
@@ -528,7 +528,7 @@ namespace kwo170n
                 }
 
                 // Wakes any waiters on the lock object, so tK loops see the state change.
-                RjF.S(((Rdd)this).A);
+                RjF.S(((ComponentCore)this).A);
                 if (wait)
                 {
                     while (R != null)
@@ -554,7 +554,7 @@ namespace kwo170n
             while (K)
             {
                 bool listening;
-                syncRoot = ((Rdd)this).A;
+                syncRoot = ((ComponentCore)this).A;
                 Yd.w<object>(syncRoot, 482, 469);
                 try
                 {
@@ -573,7 +573,7 @@ namespace kwo170n
                 try
                 {
                     Socket client = FYM.e<Socket>(m_socket, 'Ĵ', 336) as Socket;
-                    syncRoot = ((Rdd)this).A;
+                    syncRoot = ((ComponentCore)this).A;
                     Yd.w<object>(syncRoot, 128, 183);
                     try
                     {
@@ -660,12 +660,12 @@ namespace kwo170n
                 }
             }
 
-            syncRoot = ((Rdd)this).A;
+            syncRoot = ((ComponentCore)this).A;
             Monitor.Enter(syncRoot);
             try
             {
                 m_socket = null;
-                RjF.S(((Rdd)this).A);
+                RjF.S(((ComponentCore)this).A);
             }
             finally
             {

@@ -60,7 +60,7 @@ namespace kwo170n
 			this.overrideFilename = false;
 			// Any previous part builder is replaced here without being disposed; only GV disposes
 			// the current one.
-			this.message.o = new RpB(null, ((Rdd)this).A);
+			this.message.o = new RpB(null, ((ComponentCore)this).A);
 			this.message.o.y(1000);
 			try
 			{
@@ -311,7 +311,7 @@ namespace kwo170n
 					object lockObject;
 					// The busy check and the claim of currentAction are made under the same lock,
 					// so two callers cannot both start a send.
-					Yd.w<object>(lockObject = ((Rdd)this).A, 165, 146);
+					Yd.w<object>(lockObject = ((ComponentCore)this).A, 165, 146);
 					try
 					{
 						flag = this.currentAction != 0;
@@ -353,7 +353,7 @@ namespace kwo170n
 							}
 							this.gux = null;
 						}
-						Yd.w<object>(lockObject = ((Rdd)this).A, 727, 736);
+						Yd.w<object>(lockObject = ((ComponentCore)this).A, 727, 736);
 						try
 						{
 							this.currentAction = 0;
@@ -463,13 +463,13 @@ namespace kwo170n
 				r = aR.h<string>(gfz.r(), '\u02ED', '\u0288') > 0;
 				if (r)
 				{
-					this.message.o.Q(0, RvB.J<string, string, string>("charset=\"", gfz.r(), "\"", '\u028A', Rdd.V));
+					this.message.o.Q(0, RvB.J<string, string, string>("charset=\"", gfz.r(), "\"", '\u028A', ComponentCore.V));
 				}
 				this.message.o.N(0, this.message.D);
 			}
 			this.message.o.v(0, "text/plain");
-			// A null text becomes Rdd.gfr instead of being encoded.
-			this.message.o.u(0, (text != null) ? gfz.S(text) : Rdd.gfr);
+			// A null text becomes ComponentCore.gfr instead of being encoded.
+			this.message.o.u(0, (text != null) ? gfz.S(text) : ComponentCore.gfr);
 		}
 
 		public override void lY(string name, int code, string text, string extra)

@@ -176,10 +176,10 @@ namespace kwo170n {
             base.dp(owner);
         }
         private void Initialize() {
-            eventQueue = new RLv(this, ((Rdd)this).A);
-            state.D = new RLH(this, ((Rdd)this).A);
+            eventQueue = new RLv(this, ((ComponentCore)this).A);
+            state.D = new RLH(this, ((ComponentCore)this).A);
             FP(ye);
-            Fr(Rdd.U);
+            Fr(ComponentCore.U);
             WN(true);
             ym = 0;
             yB = 0;
@@ -314,7 +314,7 @@ namespace kwo170n {
         public void O(bool value) {
             state.t = value;
             if (value) {
-                ((Rdd)this).m("GracefullyShutDownSSL=true");
+                ((ComponentCore)this).m("GracefullyShutDownSSL=true");
             }
         }
         public bool O() {
@@ -670,7 +670,7 @@ namespace kwo170n {
         }
         public override void de(int value) {
             object syncRoot;
-            Yd.w<object>(syncRoot = ((Rdd)this).A, 140, 187);
+            Yd.w<object>(syncRoot = ((ComponentCore)this).A, 140, 187);
             try {
                 if (state.D != null) {
                     state.D.de(value);
@@ -682,7 +682,7 @@ namespace kwo170n {
         }
         public override void dq(int value) {
             object syncRoot;
-            Yd.w<object>(syncRoot = ((Rdd)this).A, 373, 322);
+            Yd.w<object>(syncRoot = ((ComponentCore)this).A, 373, 322);
             try {
                 base.dq(value);
                 state.D.dq(value);
@@ -692,7 +692,7 @@ namespace kwo170n {
         }
         public override void dG(int value) {
             object syncRoot;
-            Yd.w<object>(syncRoot = ((Rdd)this).A, 122, 77);
+            Yd.w<object>(syncRoot = ((ComponentCore)this).A, 122, 77);
             try {
                 base.dG(value);
                 state.D.dG(value);
@@ -1100,8 +1100,8 @@ namespace kwo170n {
                 state.D.YN(mj());
                 state.D.dW(bW());
                 state.D.YP(this);
-                ((Rdd)state.D).m(FLZ.B<string, string>("SSLSecurityFlags=", ((Rdd)this).m("SSLSecurityFlags"), '\u0006', 22));
-                ((Rdd)state.D).m(FLZ.B<string, string>("SSLAlgorithmList=", ((Rdd)this).m("SSLAlgorithmList"), 'Đ', 256));
+                ((ComponentCore)state.D).m(FLZ.B<string, string>("SSLSecurityFlags=", ((ComponentCore)this).m("SSLSecurityFlags"), '\u0006', 22));
+                ((ComponentCore)state.D).m(FLZ.B<string, string>("SSLAlgorithmList=", ((ComponentCore)this).m("SSLAlgorithmList"), 'Đ', 256));
                 state.D.Q(((RdL)this).O());
                 state.D.N(P());
                 state.D.WP(bm());
@@ -1259,13 +1259,13 @@ namespace kwo170n {
         }
         private void WaitForQueuedEvents() {
             object syncRoot;
-            Yd.w<object>(syncRoot = ((Rdd)this).A, 871, 848);
+            Yd.w<object>(syncRoot = ((ComponentCore)this).A, 871, 848);
             try {
-                RjF.S(((Rdd)this).A);
+                RjF.S(((ComponentCore)this).A);
                 while (!eventQueue.D()) {
-                    RjF.P(((Rdd)this).A, 20);
+                    RjF.P(((ComponentCore)this).A, 20);
                 }
-                RjF.S(((Rdd)this).A);
+                RjF.S(((ComponentCore)this).A);
             } finally {
                 FYj.e<object>(syncRoot, 588, 'ȸ');
             }
@@ -1383,7 +1383,7 @@ namespace kwo170n {
         }
         private void PerformAction(int action) {
             object syncRoot;
-            Yd.w<object>(syncRoot = ((Rdd)this).A, 140, 187);
+            Yd.w<object>(syncRoot = ((ComponentCore)this).A, 140, 187);
             try {
                 if (ym != 0) {
                     if (action != ActionAbort && action != ActionIdle) {
@@ -1408,13 +1408,13 @@ namespace kwo170n {
                         state.D.v(false, false);
                     }
                     if (waitForIdle) {
-                        RjF.S(((Rdd)this).A);
+                        RjF.S(((ComponentCore)this).A);
                         RdQ deadline = new RdQ().m(ggi > 0 ? ggi * ggj : 10000);
                         while (ym != 0) {
                             if (deadline.vt(RdQ.T()) < 0) {
                                 throw new CodedException(201, "Timeout.");
                             }
-                            RjF.P(((Rdd)this).A, 20);
+                            RjF.P(((ComponentCore)this).A, 20);
                         }
                     }
                     if (abortSent) {
@@ -1458,7 +1458,7 @@ namespace kwo170n {
             state.D.K(startByte);
             CodedException error = null;
             try {
-                Yd.w<object>(syncRoot = ((Rdd)this).A, 33, 22);
+                Yd.w<object>(syncRoot = ((ComponentCore)this).A, 33, 22);
                 try {
                     switch (action) {
                     case ActionLogon:
@@ -1684,19 +1684,19 @@ namespace kwo170n {
                     FYj.e<object>(syncRoot, 510, 'Ɗ');
                 }
             } catch (System.IO.IOException ex) {
-                error = new CodedException(Rdd.c, FLZ.B<string, string>("Could not open LocalFile: ", CodedException.P(ex), '̢', 818));
+                error = new CodedException(ComponentCore.c, FLZ.B<string, string>("Could not open LocalFile: ", CodedException.P(ex), '̢', 818));
             } catch (CodedException ex) {
                 error = new CodedException((System.Exception)ex);
             } catch (System.Exception ex) {
                 error = new CodedException(ex, 0, FLZ.B<string, string>("Unknown error: ", CodedException.P(ex), ',', 60));
             }
             if (error == null) {
-                error = ((Rdd)this).N() as CodedException;
+                error = ((ComponentCore)this).N() as CodedException;
             }
             dl(null);
             try {
                 try {
-                    Yd.w<object>(syncRoot = ((Rdd)this).A, 399, 440);
+                    Yd.w<object>(syncRoot = ((ComponentCore)this).A, 399, 440);
                     try {
                         while (state.D.mP()) {
                             tK();
@@ -1764,7 +1764,7 @@ namespace kwo170n {
                 }
             }
             if (error == null) {
-                error = ((Rdd)this).N() as CodedException;
+                error = ((ComponentCore)this).N() as CodedException;
             }
             dl(null);
             try {
@@ -1787,7 +1787,7 @@ namespace kwo170n {
                 this.wg(false);
             }
             dl(error);
-            ((Rdd)this).B();
+            ((ComponentCore)this).B();
         }
         public ObjectVector pO() {
             return dirEntries;
@@ -1846,7 +1846,7 @@ namespace kwo170n {
                             } else if (Fkj.Q<string, string>(factName, "modify", 948, 910)) {
                                 fileTime = factValue;
                             } else if (Fkj.Q<string, string>(factName, "size", 79, 117)) {
-                                fileSize = FFZ.t<string>(factValue, Rdd.c, 356);
+                                fileSize = FFZ.t<string>(factValue, ComponentCore.c, 356);
                             }
                         }
                     } while (separator >= 0);

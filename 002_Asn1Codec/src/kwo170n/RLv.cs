@@ -35,7 +35,7 @@ namespace kwo170n
             m_entryIsDir = false;
             m_entrySize = 0;
             m_bytesTransferred = 0;
-            m_values.t = Rdd.gfr;
+            m_values.t = ComponentCore.gfr;
             m_entryLine = "";
             m_owner = owner;
             m_cookie = cookie;

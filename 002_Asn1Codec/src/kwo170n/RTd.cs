@@ -11,7 +11,7 @@ namespace kwo170n {
 			handleRequests = false;
 			hak = owner;
 			WN(true);
-			FG(Rdd.b);
+			FG(ComponentCore.b);
 		}
 
 		public void f(bool enabled) {

@@ -1273,7 +1273,7 @@ namespace kwo170n
 		public override void bp()
 		{
 			this.Reset();
-			this.bc(Rdd.gfr);
+			this.bc(ComponentCore.gfr);
 			this.bq(4);
 		}
 		public override void bx()
@@ -1288,7 +1288,7 @@ namespace kwo170n
 			CodedException error = null;
 			try
 			{
-				this.bc(Rdd.gfr);
+				this.bc(ComponentCore.gfr);
 				this.bs(this.tokenInfoUrl + "?access_token=" + this.K());
 				this.bq(1);
 			}
@@ -1665,7 +1665,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Rdd.ys(this.settings.x);
+					return ComponentCore.ys(this.settings.x);
 				}
 				this.settings.x = property.yx();
 				if (this.settings.x < 0 || this.settings.x > 3)
@@ -1696,16 +1696,16 @@ namespace kwo170n
 		}
 		private void WaitForDispatch()
 		{
-			object syncRoot = ((Rdd) this).A;
+			object syncRoot = ((ComponentCore) this).A;
 			Yd.w<object>(syncRoot, 897, 950);
 			try
 			{
-				RjF.S(((Rdd) this).A);
+				RjF.S(((ComponentCore) this).A);
 				while (!this.dispatcher.w())
 				{
-					RjF.P(((Rdd) this).A, 20);
+					RjF.P(((ComponentCore) this).A, 20);
 				}
-				RjF.S(((Rdd) this).A);
+				RjF.S(((ComponentCore) this).A);
 			}
 			finally
 			{

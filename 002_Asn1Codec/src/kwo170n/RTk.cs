@@ -177,7 +177,7 @@ namespace kwo170n
             this.articleInfoLimit = -1;
             this.groupInfoLimit = -1;
             this.k = NntpPort;
-            Fr(Rdd.U);
+            Fr(ComponentCore.U);
             ClearMessage();
         }
 
@@ -571,7 +571,7 @@ namespace kwo170n
                 dh(0);
             }
             // Ends the data with a CRLF so that the "." terminator always starts on a fresh line.
-            N(Rdd.U);
+            N(ComponentCore.U);
             SendCommand(".");
         }
 
@@ -829,7 +829,7 @@ namespace kwo170n
                         {
                             Ft(false);
                         }
-                        ((Rdd)this).B();
+                        ((ComponentCore)this).B();
                     }
                 }
                 finally
@@ -995,7 +995,7 @@ namespace kwo170n
 
         internal byte[] My()
         {
-            return this.messageText == null ? Rdd.gfr : this.messageText.D();
+            return this.messageText == null ? ComponentCore.gfr : this.messageText.D();
         }
 
         /// <summary>
@@ -1512,7 +1512,7 @@ namespace kwo170n
             this.lastLineComplete = endOfLine;
             try
             {
-                u(line, endOfLine ? Rdd.U : Rdd.gfr);
+                u(line, endOfLine ? ComponentCore.U : ComponentCore.gfr);
             }
             catch (CodedException ex)
             {
@@ -1531,7 +1531,7 @@ namespace kwo170n
                 this.messageText.N(line);
                 if (endOfLine)
                 {
-                    this.messageText.m(Rdd.U);
+                    this.messageText.m(ComponentCore.U);
                 }
             }
             // The progress count includes the CRLF that the line reader removed. A 10-byte

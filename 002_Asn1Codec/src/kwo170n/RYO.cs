@@ -145,7 +145,7 @@ internal sealed class RYO :
                 be();
                 return;
             }
-      lock (((Rdd)this).A)
+      lock (((ComponentCore)this).A)
        {
        if (formState.Q != 0)
           throw
@@ -201,7 +201,7 @@ internal sealed class RYO :
     }
     finally
       {
-      lock (((Rdd)this).A)
+      lock (((ComponentCore)this).A)
        {
        formState.Q = 0;
        }

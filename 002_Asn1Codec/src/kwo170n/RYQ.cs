@@ -6,7 +6,7 @@ namespace kwo170n
     using System.IO;
     using System.Text;
 
-    internal class RYQ : Rdd
+    internal class RYQ : ComponentCore
     {
         public const int R = 10000;
         public const int F = 201;
@@ -108,7 +108,7 @@ namespace kwo170n
         {
             int i;
             AttributePattern = new Rjd("(\\w*)=(\"|')?((?:(?<=')[^']*)|(?:(?<=\")[^\"]*)|[\\w]*)\\2?");
-            x = new byte[Rdd.b];
+            x = new byte[ComponentCore.b];
             x[32] |= WhitespaceFlag;
             x[9] |= WhitespaceFlag;
             x[10] |= WhitespaceFlag;
@@ -852,7 +852,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new CodedException(ex, Rdd.c, FLZ.B<string, string>("Could not parse XML file: ", CodedException.P(ex), 'ǣ', 499));
+                throw new CodedException(ex, ComponentCore.c, FLZ.B<string, string>("Could not parse XML file: ", CodedException.P(ex), 'ǣ', 499));
             }
             finally
             {
@@ -1380,7 +1380,7 @@ namespace kwo170n
 
         public bool Xy(string xpath)
         {
-            if (xpath == null || Fkj.Q<string, string>(xpath, "", 203, 241) || Fkj.Q<string, string>(xpath, ".", Rdd.r, 644))
+            if (xpath == null || Fkj.Q<string, string>(xpath, "", 203, 241) || Fkj.Q<string, string>(xpath, ".", ComponentCore.r, 644))
             {
                 return false;
             }

@@ -150,7 +150,7 @@ namespace kwo170n
 						lY("Websocket connection complete.", 0, "OK", "");
 						m(0, "OK");
 						state.S = StateOpen;
-						this.Yk(Rdd.gfr, false);
+						this.Yk(ComponentCore.gfr, false);
 						Fh(true);
 						bd();
 					}
@@ -190,7 +190,7 @@ namespace kwo170n
 					while (mI() && state.S == StateClosing)
 					{
 						tK();
-						((Rdd)this).B();
+						((ComponentCore)this).B();
 					}
 				}
 				finally
@@ -569,7 +569,7 @@ namespace kwo170n
 							receiveBuffer.m(data);
 							if (broken)
 							{
-								receiveBuffer.m(Rdd.U);
+								receiveBuffer.m(ComponentCore.U);
 							}
 						}
 						else
@@ -605,7 +605,7 @@ namespace kwo170n
 				{
 					if (!(ghv.Ml() || ((RdS)this).H() != 0))
 					{
-						throw new CodedException(Rdd.r, "This operation cannot be performed in a non-blocking manner.");
+						throw new CodedException(ComponentCore.r, "This operation cannot be performed in a non-blocking manner.");
 					}
 
 					// Each frame carries at most MaxFrameSize bytes. That size defaults to 131072.
@@ -635,7 +635,7 @@ namespace kwo170n
 					while ((read = source.cY(buffer, 0, buffer.Length)) > 0)
 					{
 						object syncRoot;
-						Yd.w<object>(syncRoot = ((Rdd)this).A, 608, 599);
+						Yd.w<object>(syncRoot = ((ComponentCore)this).A, 608, 599);
 						try
 						{
 							if (pending != null)
@@ -762,7 +762,7 @@ namespace kwo170n
 			}
 
 			object syncRoot;
-			Yd.w<object>(syncRoot = ((Rdd)this).A, 786, 805);
+			Yd.w<object>(syncRoot = ((ComponentCore)this).A, 786, 805);
 			try
 			{
 				sending = true;
@@ -774,7 +774,7 @@ namespace kwo170n
 
 			try
 			{
-				Yd.w<object>(syncRoot = ((Rdd)this).A, 754, 709);
+				Yd.w<object>(syncRoot = ((ComponentCore)this).A, 754, 709);
 				try
 				{
 					try
@@ -796,7 +796,7 @@ namespace kwo170n
 
 				for (int index = 0; index < packet.N(); index++)
 				{
-					Yd.w<object>(syncRoot = ((Rdd)this).A, 341, 354);
+					Yd.w<object>(syncRoot = ((ComponentCore)this).A, 341, 354);
 					try
 					{
 						try

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace kwo170n
 {
-    internal sealed class RYZ : Rdd, RLQ, RYu
+    internal sealed class RYZ : ComponentCore, RLQ, RYu
     {
         private RYQ parser;
 
@@ -152,7 +152,7 @@ namespace kwo170n
         {
             if (!TextByteUtil.ca(value))
             {
-                throw new CodedException(Rdd.r, "Not yet implemented.");
+                throw new CodedException(ComponentCore.r, "Not yet implemented.");
             }
         }
 
@@ -185,7 +185,7 @@ namespace kwo170n
         {
             if (!TextByteUtil.ca(value))
             {
-                throw new CodedException(Rdd.r, "Not yet implemented.");
+                throw new CodedException(ComponentCore.r, "Not yet implemented.");
             }
         }
 
@@ -198,7 +198,7 @@ namespace kwo170n
         {
             if (!TextByteUtil.ca(value))
             {
-                throw new CodedException(Rdd.r, "Not yet implemented.");
+                throw new CodedException(ComponentCore.r, "Not yet implemented.");
             }
         }
 
@@ -211,7 +211,7 @@ namespace kwo170n
         {
             if (!TextByteUtil.ca(value))
             {
-                throw new CodedException(Rdd.r, "Not yet implemented.");
+                throw new CodedException(ComponentCore.r, "Not yet implemented.");
             }
         }
 
@@ -356,17 +356,17 @@ namespace kwo170n
 
         public void dO(string text)
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         public void vc()
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         public void di(string text)
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         public void dJ(string text)

@@ -27,7 +27,7 @@ namespace kwo170n
                     throw new CodedException(c, "Could not open file (" + file.r() + ").");
                 }
                 RYa contents = new RYa();
-                byte[] chunk = new byte[Rdd.b];
+                byte[] chunk = new byte[ComponentCore.b];
                 int num = 0;
                 try
                 {

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace kwo170n
 {
-	internal class RYg : Rdd, RYF
+	internal class RYg : ComponentCore, RYF
 	{
 		public const string hzv = "openssh-key-v1";
 
@@ -14,9 +14,9 @@ namespace kwo170n
 		protected internal ObjectVector m_certificateCache = new ObjectVector();
 		protected internal string m_subject = "";
 		protected internal int m_storeTypeCached = 0;
-		protected internal byte[] m_certificateBlob = Rdd.gfr;
-		protected internal byte[] m_privateKeyBlob = Rdd.gfr;
-		protected internal byte[] m_publicKeyBlob = Rdd.gfr;
+		protected internal byte[] m_certificateBlob = ComponentCore.gfr;
+		protected internal byte[] m_privateKeyBlob = ComponentCore.gfr;
+		protected internal byte[] m_publicKeyBlob = ComponentCore.gfr;
 		protected internal string m_storeText = null;
 
 		protected internal RYg() : base(new object())
@@ -700,12 +700,12 @@ namespace kwo170n
 		/// <summary>
 		/// Fills key and iv from a 48-byte bcrypt-derived buffer. Bytes 0..31 feed key and bytes
 		/// 32..47 feed iv, so key may be at most 32 bytes and iv at most 16. Only "bcrypt" derives
-		/// anything; any other kdfName leaves key and iv untouched. The Rdd.K check runs before
+		/// anything; any other kdfName leaves key and iv untouched. The ComponentCore.K check runs before
 		/// kdfName is looked at, so every OpenSSH key is refused while it is set, encrypted or not.
 		/// </summary>
 		internal static void DeriveOpenSshKey(string password, string kdfName, byte[] salt, int rounds, byte[] key, byte[] iv)
 		{
-			if (Rdd.K)
+			if (ComponentCore.K)
 			{
 				throw new CryptographicException("OpenSSH formatted keys are not supported in FIPS compliance mode.");
 			}
@@ -829,7 +829,7 @@ namespace kwo170n
 				encoder.m();
 				encoder.m();
 
-				// Called even for kdf "none"; in that case it only performs the Rdd.K check.
+				// Called even for kdf "none"; in that case it only performs the ComponentCore.K check.
 				DeriveOpenSshKey(password, kdfName, salt, rounds, aesKey, aesIv);
 
 				// The public copy of the key is skipped field by field according to its type, so
@@ -1208,7 +1208,7 @@ namespace kwo170n
 					}
 				}
 
-				byte[] decodeData = Rdd.gfr;
+				byte[] decodeData = ComponentCore.gfr;
 				// The fingerprints are taken over the decoded key, using RSv.fD for plain data and
 				// RSv.fW when an armored block is found.
 				RjS sshHeader = (RjS)RSv.gqy.D(Asn1Codec.PemEncodingHelper.DecodeAsciiText(m_publicKeyBlob));
@@ -1513,7 +1513,7 @@ namespace kwo170n
 				ctr++;
 			}
 
-			byte[] data = Rdd.gfr;
+			byte[] data = ComponentCore.gfr;
 			object algoStruct = null;
 			string algorithm2 = "";
 
@@ -1595,7 +1595,7 @@ namespace kwo170n
 					return null;
 				}
 				algoStruct = m_keyManager.f();
-				deerData = Rdd.gfr;
+				deerData = ComponentCore.gfr;
 				if (algoStruct as RFk != null)
 				{
 					deerData = ((RFk)algoStruct).jx();

@@ -71,7 +71,7 @@ namespace kwo170n
                 return;
             }
             object sync;
-            Yd.w<object>(sync = ((Rdd)this).A, 616, 607);
+            Yd.w<object>(sync = ((ComponentCore)this).A, 616, 607);
             try
             {
                 if (state != StateIdle)
@@ -91,7 +91,7 @@ namespace kwo170n
                 if (aR.h<string>(server, 'Ŷ', 'ē') == 0)
                 {
                     Fk(rootServer);
-                    Yd.w<object>(sync = ((Rdd)this).A, 441, 398);
+                    Yd.w<object>(sync = ((ComponentCore)this).A, 441, 398);
                     try
                     {
                         v(true, true);
@@ -133,7 +133,7 @@ namespace kwo170n
                             server = TextByteUtil.Sk(b, start, end);
                         }
                     }
-                    Yd.w<object>(sync = ((Rdd)this).A, 720, 743);
+                    Yd.w<object>(sync = ((ComponentCore)this).A, 720, 743);
                     try
                     {
                         v(false, true);
@@ -165,7 +165,7 @@ namespace kwo170n
             }
             finally
             {
-                System.Threading.Monitor.Enter(sync = ((Rdd)this).A);
+                System.Threading.Monitor.Enter(sync = ((ComponentCore)this).A);
                 try
                 {
                     try
@@ -202,7 +202,7 @@ namespace kwo170n
         public void Q(string value)
         {
             object sync;
-            Yd.w<object>(sync = ((Rdd)this).A, 557, 538);
+            Yd.w<object>(sync = ((ComponentCore)this).A, 557, 538);
             try
             {
                 if (state != StateIdle)
@@ -225,7 +225,7 @@ namespace kwo170n
         public void C(string value)
         {
             object sync;
-            Yd.w<object>(sync = ((Rdd)this).A, 364, 347);
+            Yd.w<object>(sync = ((ComponentCore)this).A, 364, 347);
             try
             {
                 if (state != StateIdle)

@@ -307,7 +307,7 @@ namespace kwo170n
 			}
 			// The busy check and the claim of currentAction happen under the same lock, so two
 			// callers cannot both start a transfer.
-			System.Threading.Monitor.Enter((this as Rdd).A);
+			System.Threading.Monitor.Enter((this as ComponentCore).A);
 			try
 			{
 				if (this.currentAction != ActionIdle)
@@ -324,7 +324,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit((this as Rdd).A);
+				System.Threading.Monitor.Exit((this as ComponentCore).A);
 			}
 			this.tu(0);
 			this.tP(this.vT);
@@ -371,15 +371,15 @@ namespace kwo170n
 						{
 							throw new CodedException(X, "Wrong response from server.");
 						}
-						System.Threading.Monitor.Enter((this as Rdd).A);
+						System.Threading.Monitor.Enter((this as ComponentCore).A);
 						try
 						{
 							this.BB(1);
-							this.a(1, 0, 0, Rdd.gfr);
+							this.a(1, 0, 0, ComponentCore.gfr);
 						}
 						finally
 						{
-							System.Threading.Monitor.Exit((this as Rdd).A);
+							System.Threading.Monitor.Exit((this as ComponentCore).A);
 						}
 						while (true)
 						{
@@ -392,7 +392,7 @@ namespace kwo170n
 								try
 								{
 									downloadStream.ck(base.u, HeaderLength, length);
-									block = Rdd.gfr;
+									block = ComponentCore.gfr;
 								}
 								catch (System.IO.IOException ex)
 								{
@@ -405,7 +405,7 @@ namespace kwo170n
 								block = new byte[length];
 								RMO.y(base.u, HeaderLength, block, 0, block.Length);
 							}
-							System.Threading.Monitor.Enter((this as Rdd).A);
+							System.Threading.Monitor.Enter((this as ComponentCore).A);
 							try
 							{
 								// Bytes so far are estimated as (block - 1) * blockSize + length.
@@ -415,7 +415,7 @@ namespace kwo170n
 							}
 							finally
 							{
-								System.Threading.Monitor.Exit((this as Rdd).A);
+								System.Threading.Monitor.Exit((this as ComponentCore).A);
 							}
 							// A block shorter than the block size ends the transfer. The final ACK
 							// is sent without waiting for a reply.
@@ -430,14 +430,14 @@ namespace kwo170n
 								throw new CodedException(X, "Wrong response from server.");
 							}
 						}
-						System.Threading.Monitor.Enter((this as Rdd).A);
+						System.Threading.Monitor.Enter((this as ComponentCore).A);
 						try
 						{
 							this.Bx(1);
 						}
 						finally
 						{
-							System.Threading.Monitor.Exit((this as Rdd).A);
+							System.Threading.Monitor.Exit((this as ComponentCore).A);
 						}
 						break;
 					}
@@ -481,15 +481,15 @@ namespace kwo170n
 						{
 							throw new CodedException(b, "Invalid server response.");
 						}
-						System.Threading.Monitor.Enter((this as Rdd).A);
+						System.Threading.Monitor.Enter((this as ComponentCore).A);
 						try
 						{
 							this.BB(0);
-							this.a(0, 0, 0, Rdd.gfr);
+							this.a(0, 0, 0, ComponentCore.gfr);
 						}
 						finally
 						{
-							System.Threading.Monitor.Exit((this as Rdd).A);
+							System.Threading.Monitor.Exit((this as ComponentCore).A);
 						}
 						this.state.x[0] = 0;
 						this.state.x[1] = OpData;
@@ -529,7 +529,7 @@ namespace kwo170n
 							}
 							byte[] block = new byte[length];
 							RMO.y(this.state.x, HeaderLength, block, 0, block.Length);
-							System.Threading.Monitor.Enter((this as Rdd).A);
+							System.Threading.Monitor.Enter((this as ComponentCore).A);
 							try
 							{
 								long sent = (this.state.v - 1) * this.Fw() + length;
@@ -540,18 +540,18 @@ namespace kwo170n
 							}
 							finally
 							{
-								System.Threading.Monitor.Exit((this as Rdd).A);
+								System.Threading.Monitor.Exit((this as ComponentCore).A);
 							}
 							this.NextBlockNumber();
 						}
-						System.Threading.Monitor.Enter((this as Rdd).A);
+						System.Threading.Monitor.Enter((this as ComponentCore).A);
 						try
 						{
 							this.Bx(0);
 						}
 						finally
 						{
-							System.Threading.Monitor.Exit((this as Rdd).A);
+							System.Threading.Monitor.Exit((this as ComponentCore).A);
 						}
 						break;
 					}
@@ -587,15 +587,15 @@ namespace kwo170n
 				// This finally block returns the client to idle even when the transfer throws, so
 				// a later action is not rejected as busy.
 				this.P(false);
-				System.Threading.Monitor.Enter((this as Rdd).A);
+				System.Threading.Monitor.Enter((this as ComponentCore).A);
 				try
 				{
 					this.currentAction = ActionIdle;
-					(this as Rdd).B();
+					(this as ComponentCore).B();
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit((this as Rdd).A);
+					System.Threading.Monitor.Exit((this as ComponentCore).A);
 				}
 			}
 		}
@@ -699,8 +699,8 @@ namespace kwo170n
 				// Timeout error.
 				while (!this.state.u)
 				{
-					(this as Rdd).B();
-					System.Threading.Monitor.Enter((this as Rdd).A);
+					(this as ComponentCore).B();
+					System.Threading.Monitor.Enter((this as ComponentCore).A);
 					try
 					{
 						// The wait is slightly longer than the timeout so the deadline check that
@@ -709,7 +709,7 @@ namespace kwo170n
 					}
 					finally
 					{
-						System.Threading.Monitor.Exit((this as Rdd).A);
+						System.Threading.Monitor.Exit((this as ComponentCore).A);
 					}
 					if (RMO.v() >= deadline)
 					{
@@ -808,7 +808,7 @@ namespace kwo170n
 				if (this.state.u)
 				{
 					this.tK(false);
-					RjF.S((this as Rdd).A);
+					RjF.S((this as ComponentCore).A);
 				}
 			}
 		}

@@ -462,12 +462,12 @@ namespace kwo170n
                         obj3 = keyAlgorithm.CreateDecryptor(rgbKey, rgbIV);
                         return obj3.TransformFinalBlock(data, 0, data.Length);
                     }
-                    rgb = Rdd.gfr as byte[];
+                    rgb = ComponentCore.gfr as byte[];
                 }
                 else
                 {
                     // RC4 is refused when the FIPS flag is set.
-                    if (Rdd.K)
+                    if (ComponentCore.K)
                     {
                         throw new CryptographicException("Error decrypting. RC4 is not supported in FIPS compliance mode.");
                     }

@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Digest component: constants 0–9 and 17–22 select plain hashes and 10–16 select HMACs. De
 	/// follows ready, keyed, finished; states 3 and 4 mean finished and are reset before reuse.
 	/// </summary>
-	internal sealed class RZd : Rdd
+	internal sealed class RZd : ComponentCore
 	{
 		public const int F = 0;
 		public const int D = 1;
@@ -191,7 +191,7 @@ namespace kwo170n
 						this.a((long)read);
 					}
 					while (read > 0);
-					this.r(Rdd.gfr, true);
+					this.r(ComponentCore.gfr, true);
 				}
 				catch (IOException ex)
 				{
@@ -338,7 +338,7 @@ namespace kwo170n
 					}
 					// The hash object is rebuilt only if the flag actually changes, so the new API
 					// choice takes effect.
-					if (Rdd.K != request.B())
+					if (ComponentCore.K != request.B())
 					{
 						base.dx(request);
 						this.yF();

@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Random generator component: settings.V selects the source, settings.m is the byte length,
 	/// and settings.g and settings.U bound the integers.
 	/// </summary>
-	internal sealed class RZg : Rdd
+	internal sealed class RZg : ComponentCore
 	{
 		public const int d = 0;
 		public const int iqh = 1;

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 
 namespace kwo170n
 {
-    internal sealed partial class RZj : Rdd
+    internal sealed partial class RZj : ComponentCore
     {
         /// <summary>
         /// Reused across calls; Reset clears it, and parsing and signing overwrite its parts in
@@ -264,7 +264,7 @@ namespace kwo170n
                     catch (System.IO.FileNotFoundException ex)
                     {
                         CloseStreams();
-                        throw new CodedException(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ƙ', 393));
+                        throw new CodedException(ComponentCore.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ƙ', 393));
                     }
                     catch (System.Exception)
                     {

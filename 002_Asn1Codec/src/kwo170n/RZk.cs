@@ -4,7 +4,7 @@ namespace kwo170n
 	using System.IO;
 	using System.Security.Cryptography;
 
-	internal sealed class RZk : Rdd
+	internal sealed class RZk : ComponentCore
 	{
 		public const int ipn = 0;
 		public const int H = 1;
@@ -569,7 +569,7 @@ namespace kwo170n
 				{
 					result = base.dx(setting);
 				}
-				else if (Rdd.K != setting.B())
+				else if (ComponentCore.K != setting.B())
 				{
 					base.dx(setting);
 					provider = CreateProvider();
@@ -1012,7 +1012,7 @@ namespace kwo170n
 					} while (count > 0);
 					// After the last read, a zero-length final block completes the digest, so
 					// empty input still yields the hash of no data.
-					Fnp.J(hash, Rdd.gfr, 0, true, digest);
+					Fnp.J(hash, ComponentCore.gfr, 0, true, digest);
 				}
 				catch (IOException ex)
 				{
@@ -1281,7 +1281,7 @@ namespace kwo170n
 		{
 			// In FIPS mode, key agreement, encryption and decryption are refused here; signing and
 			// verifying are not checked.
-			if (!allowed && Rdd.K)
+			if (!allowed && ComponentCore.K)
 			{
 				throw new CodedException(101, "This operation is not supported in FIPS compliance mode.");
 			}

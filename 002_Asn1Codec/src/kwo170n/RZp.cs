@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace kwo170n
 {
-	internal sealed class RZp : Rdd
+	internal sealed class RZp : ComponentCore
 	{
 		private RZL m_jwe;
 		private Fpd m_outputData;

@@ -487,7 +487,7 @@ namespace kwo170n
 					catch (IOException)
 					{
 						string message = RvB.J<string, string, string>("Cannot open file \"", this.filePath, "\".", '\r', 59);
-						throw new CodedException(Rdd.s, message);
+						throw new CodedException(ComponentCore.s, message);
 					}
 				}
 				else

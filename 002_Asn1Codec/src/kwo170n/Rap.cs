@@ -819,7 +819,7 @@ namespace kwo170n
         private RFY.n F;
         internal Raa()
         {
-            object left = Rdd.gfr;
+            object left = ComponentCore.gfr;
             F.h = (byte[])left;
             int num = 0;
             F.O = num;
@@ -1086,7 +1086,7 @@ namespace kwo170n
                 algorithm = EdE.F<string>(algorithm, 892, '́');
                 // In compliance mode, any algorithm name that matches "MD" is refused before
                 // hashing.
-                flag2 = (Rdd.K && Fwa.K<string, string>(algorithm, "MD", '0', 115));
+                flag2 = (ComponentCore.K && Fwa.K<string, string>(algorithm, "MD", '0', 115));
                 if (flag2)
                 {
                     throw new CryptographicException(RvB.J<string, string, string>("Hash algorithm \"", algorithm, "\" is not supported in FIPS compliance mode.", 'ƅ', 435));
@@ -1108,7 +1108,7 @@ namespace kwo170n
             if (flag2)
             {
                 algorithm = EdE.F<string>(algorithm, 842, 'ͷ');
-                flag2 = (Rdd.K && Fwa.K<string, string>(algorithm, "MD", 'M', 14));
+                flag2 = (ComponentCore.K && Fwa.K<string, string>(algorithm, "MD", 'M', 14));
                 if (flag2)
                 {
                     throw new CryptographicException(RvB.J<string, string, string>("Hash algorithm \"", algorithm, "\" is not supported in FIPS compliance mode.", 'ɔ', 610));
@@ -1206,7 +1206,7 @@ namespace kwo170n
         {
             // Every RC2 entry point checks the compliance flag first and refuses the cipher before
             // any key material is used.
-            if (Rdd.K)
+            if (ComponentCore.K)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -1223,7 +1223,7 @@ namespace kwo170n
 
         public static byte[] y(byte[] data, byte[] key, byte[] iv, int keySize)
         {
-            if (Rdd.K)
+            if (ComponentCore.K)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -1239,7 +1239,7 @@ namespace kwo170n
         public static void h(byte[] prefix, RdX input, RdX output, byte[] key, byte[] iv, int keySize, HashAlgorithm[] hashes)
         {
             bool flag = false;
-            if (Rdd.K)
+            if (ComponentCore.K)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -1316,7 +1316,7 @@ namespace kwo170n
         public static void y(RdX input, RdX output, byte[] key, byte[] iv, int keySize)
         {
             bool flag = false;
-            if (Rdd.K)
+            if (ComponentCore.K)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -1345,7 +1345,7 @@ namespace kwo170n
 
         public static int C(byte[] key, byte[] iv, int keySize)
         {
-            if (Rdd.K)
+            if (ComponentCore.K)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }

@@ -482,7 +482,7 @@ namespace kwo170n
         internal void v()
         {
             // The shared lock object A guards buffer and state changes against concurrent reads.
-            object syncRoot = ((Rdd) this).A;
+            object syncRoot = ((ComponentCore) this).A;
             Yd.w<object>(syncRoot, 436, 387);
             try
             {
@@ -505,7 +505,7 @@ namespace kwo170n
         
         internal void O()
         {
-            object syncRoot = ((Rdd) this).A;
+            object syncRoot = ((ComponentCore) this).A;
             Yd.w<object>(syncRoot, 110, 89);
             try
             {
@@ -547,7 +547,7 @@ namespace kwo170n
         
         internal byte[] D(byte[] data, string user, string secret)
         {
-            Rpi request = new Rpi(null, ((Rdd) this).A);
+            Rpi request = new Rpi(null, ((ComponentCore) this).A);
             
             request.uA = 1;
             request.vX(false);
@@ -624,7 +624,7 @@ namespace kwo170n
                 // stream nor a name returns zero.
                 if(!file.i())
                 {
-                    throw new CodedException(Rdd.c, "Specified file does not exist.");
+                    throw new CodedException(ComponentCore.c, "Specified file does not exist.");
                 }
                 
                 size = file.Y;
@@ -837,7 +837,7 @@ namespace kwo170n
                 }
                 catch(System.IO.IOException)
                 {
-                    throw new CodedException(Rdd.c, RvB.J<string, string, string>("Cannot open file \"", fileName, "\".", '\u01FE', 456));
+                    throw new CodedException(ComponentCore.c, RvB.J<string, string, string>("Cannot open file \"", fileName, "\".", '\u01FE', 456));
                 }
             }
             finally
@@ -892,8 +892,8 @@ namespace kwo170n
         
         private void TransferBlocks(RdX source, int mode, RdX target)
         {
-            // A zero value from gV() falls back to the default block size Rdd.b.
-            byte[] buffer = new byte[(gV() == 0)?Rdd.b:gV()];
+            // A zero value from gV() falls back to the default block size ComponentCore.b.
+            byte[] buffer = new byte[(gV() == 0)?ComponentCore.b:gV()];
             while(true)
             {
                 int read;
@@ -1004,7 +1004,7 @@ namespace kwo170n
         
         internal virtual void Cr()
         {
-            object syncRoot = ((Rdd) this).A;
+            object syncRoot = ((ComponentCore) this).A;
             Yd.w<object>(syncRoot, 3, 52);
             try
             {

@@ -323,7 +323,7 @@ namespace kwo170n
             qw = 0;
             connectMode = 0;
             acceptData = true;
-            base.e = Rdd.gfr;
+            base.e = ComponentCore.gfr;
             maxLineLength = 2048;
             hK = 0;
             remoteHost = "";
@@ -340,9 +340,9 @@ namespace kwo170n
             hq = 0;
             kerberosSpn = "";
             ghz = new RLg();
-            state.j = Rdd.gfr;
+            state.j = ComponentCore.gfr;
             ggo = false;
-            base.U = Rdd.gfr;
+            base.U = ComponentCore.gfr;
             digestAuth = new RHi();
             state.u = "";
             state.F = new RYa();
@@ -350,7 +350,7 @@ namespace kwo170n
             hh = 0;
             hm = 0;
             base.d = false;
-            tunnelResponse = Rdd.gfr;
+            tunnelResponse = ComponentCore.gfr;
             base.n = false;
             state.o = null;
             state.Y = false;
@@ -429,7 +429,7 @@ namespace kwo170n
             qw = 0;
             connectMode = 0;
             acceptData = true;
-            base.e = Rdd.gfr;
+            base.e = ComponentCore.gfr;
             maxLineLength = 2048;
             state.e = false;
             hK = 0;
@@ -446,9 +446,9 @@ namespace kwo170n
             hq = 0;
             kerberosSpn = "";
             ghz = new RLg();
-            state.j = Rdd.gfr;
+            state.j = ComponentCore.gfr;
             ggo = false;
-            base.U = Rdd.gfr;
+            base.U = ComponentCore.gfr;
             digestAuth = new RHi();
             state.u = "";
             state.F = new RYa();
@@ -456,7 +456,7 @@ namespace kwo170n
             hh = 0;
             hm = 0;
             base.d = false;
-            tunnelResponse = Rdd.gfr;
+            tunnelResponse = ComponentCore.gfr;
             base.n = false;
             state.Y = false;
             state.M = null;
@@ -516,7 +516,7 @@ namespace kwo170n
         public void S(object ab)
         {
             this.a(ab);
-            Rdd channel = (object)ghv as Rdd;
+            ComponentCore channel = (object)ghv as ComponentCore;
             if (channel != null)
             {
                 channel.a(ab);
@@ -1159,7 +1159,7 @@ namespace kwo170n
                         FYj.e<object>(lockObject, 337, 'ĥ');
                     }
                     state.o.K();
-                    ((Rdd)this).B();
+                    ((ComponentCore)this).B();
                 }
             }
         }
@@ -1244,12 +1244,12 @@ namespace kwo170n
 
         public bool bP()
         {
-            return ((Rdd)this).u() ? state.r : state.b;
+            return ((ComponentCore)this).u() ? state.r : state.b;
         }
 
         public void YS(bool ab)
         {
-            if (((Rdd)this).u())
+            if (((ComponentCore)this).u())
             {
                 state.r = ab;
             }
@@ -1421,7 +1421,7 @@ namespace kwo170n
                 {
                     throw new CodedException(223, "SSLCert must have a private key.");
                 }
-                if (Rdd.l && EpY.M(ab.AP(), IntPtr.Zero, 324, 316))
+                if (ComponentCore.l && EpY.M(ab.AP(), IntPtr.Zero, 324, 316))
                 {
                     throw new CodedException(281, "SSLCert must have an X509 certificate.");
                 }
@@ -1437,10 +1437,10 @@ namespace kwo170n
             {
                 if (TextByteUtil.Be(ab, InternalProvider))
                 {
-                    Rdd.l = false;
+                    ComponentCore.l = false;
                     return;
                 }
-                Rdd.l = true;
+                ComponentCore.l = true;
                 gij = TextByteUtil.H(ab);
             }
             finally
@@ -1451,7 +1451,7 @@ namespace kwo170n
 
         public string bc()
         {
-            if (((Rdd)this).u())
+            if (((ComponentCore)this).u())
             {
                 return InternalProvider;
             }
@@ -1510,7 +1510,7 @@ namespace kwo170n
         {
             if ((ab & xB) == xB)
             {
-                ((Rdd)this).P(true);
+                ((ComponentCore)this).P(true);
             }
             hO = ab;
         }
@@ -1725,7 +1725,7 @@ namespace kwo170n
                 {
                     if (ab == null)
                     {
-                        state.j = Rdd.gfr;
+                        state.j = ComponentCore.gfr;
                     }
                     else
                     {
@@ -2123,7 +2123,7 @@ namespace kwo170n
 
         private void DetectSystemProxy()
         {
-            if (Rdd.i() && mC())
+            if (ComponentCore.i() && mC())
             {
                 string proxyHost = "";
                 int proxyPort = -1;
@@ -2226,7 +2226,7 @@ namespace kwo170n
         public void Fr(byte[] ab)
         {
             object lockObject;
-            Yd.w<object>(lockObject = base.A, Rdd.s, 261);
+            Yd.w<object>(lockObject = base.A, ComponentCore.s, 261);
             try
             {
                 base.e = TextByteUtil.J(ab);
@@ -2280,7 +2280,7 @@ namespace kwo170n
             }
             catch (IOException error)
             {
-                throw new CodedException(Rdd.c, FLZ.B<string, string>("Could not open file: ", CodedException.P(error), 'ǯ', 511));
+                throw new CodedException(ComponentCore.c, FLZ.B<string, string>("Could not open file: ", CodedException.P(error), 'ǯ', 511));
             }
         }
 
@@ -2298,7 +2298,7 @@ namespace kwo170n
                 {
                     if (!ghv.Ml() && H() == 0)
                     {
-                        throw new CodedException(Rdd.r, "This operation cannot be performed in a non-blocking manner.");
+                        throw new CodedException(ComponentCore.r, "This operation cannot be performed in a non-blocking manner.");
                     }
                     bool manageTimeout = ggi > 0 && base.j == 0L;
                     if (manageTimeout)
@@ -2307,7 +2307,7 @@ namespace kwo170n
                     }
                     try
                     {
-                        byte[] buffer = new byte[gV() == 0 ? Rdd.b : gV()];
+                        byte[] buffer = new byte[gV() == 0 ? ComponentCore.b : gV()];
                         int read;
                         while ((read = ab.cY(buffer, 0, buffer.Length)) > 0)
                         {
@@ -2464,19 +2464,19 @@ namespace kwo170n
 
         internal void O(byte[] ab, int ac)
         {
-            this.T(ab, 0, ab.Length, ac, Rdd.b);
+            this.T(ab, 0, ab.Length, ac, ComponentCore.b);
         }
 
         internal void D(byte[] ab, int ac, int ae, int af)
         {
-            this.T(ab, ac, ae, af, Rdd.b);
+            this.T(ab, ac, ae, af, ComponentCore.b);
         }
 
         public int gb()
         {
             int count;
             object lockObject;
-            Yd.w<object>(lockObject = base.A, 261, Rdd.s);
+            Yd.w<object>(lockObject = base.A, 261, ComponentCore.s);
             try
             {
                 if (qY != 2)
@@ -2537,7 +2537,7 @@ namespace kwo170n
                 chunkSize = ab;
                 if (!chunking)
                 {
-                    DeliverInChunks(Rdd.gfr, false);
+                    DeliverInChunks(ComponentCore.gfr, false);
                 }
             }
             finally
@@ -2790,7 +2790,7 @@ namespace kwo170n
             {
                 this.dd(state.j);
             }
-            this.dd(Rdd.U);
+            this.dd(ComponentCore.U);
         }
 
         private void ProcessTunnelResponse(byte[] ab, bool ac)
@@ -3008,7 +3008,7 @@ namespace kwo170n
                     {
                         qw = 3;
                         ghv.bx(false);
-                        ghv.be(Rdd.gfr);
+                        ghv.be(ComponentCore.gfr);
                     }
                 }
                 if (parseHeader)
@@ -3046,7 +3046,7 @@ namespace kwo170n
                     if (hh == 0)
                     {
                         ghv.bx(false);
-                        ghv.be(Rdd.gfr);
+                        ghv.be(ComponentCore.gfr);
                         qw = 4;
                     }
                     else
@@ -3089,7 +3089,7 @@ namespace kwo170n
                 if (sendCredentials)
                 {
                     digestAuth.r(ghz.C(), ghz.B());
-                    digestAuth.f("CONNECT", ghz.J(), Rdd.gfr);
+                    digestAuth.f("CONNECT", ghz.J(), ComponentCore.gfr);
                     string authorization = digestAuth.i();
                     string request = RiF.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", UserAgentHeader(), "\r\n" }, 'ʜ', 696);
                     this.dd(TextByteUtil.HP(request));
@@ -3589,7 +3589,7 @@ namespace kwo170n
                     switch (ghz.m())
                     {
                         case 1:
-                            ghv.be(Rdd.gft);
+                            ghv.be(ComponentCore.gft);
                             state.d.y();
                             tunnelResponse = null;
                             SendTunnelConnect();
@@ -3609,18 +3609,18 @@ namespace kwo170n
                             SendNtlmConnect();
                             break;
                         case 2:
-                            ghv.be(Rdd.gfr);
+                            ghv.be(ComponentCore.gfr);
                             ghv.bc(8);
                             SendSocks4Connect();
                             break;
                         case 6:
-                            ghv.be(Rdd.gfr);
+                            ghv.be(ComponentCore.gfr);
                             ghv.bc(8);
                             SendSocks4aConnect();
                             break;
                         case 3:
                             qw = 1;
-                            ghv.be(Rdd.gfr);
+                            ghv.be(ComponentCore.gfr);
                             ghv.bc(2);
                             SendSocks5Greeting();
                             break;
@@ -3813,7 +3813,7 @@ namespace kwo170n
             Yd.w<object>(lockObject = base.A, 683, 668);
             try
             {
-                bool useInternal = ((Rdd)this).u();
+                bool useInternal = ((ComponentCore)this).u();
                 try
                 {
                     state.S = true;
@@ -3873,9 +3873,9 @@ namespace kwo170n
                         {
                             if (!useInternal)
                             {
-                                if (((Rdd)platformSsl).N() != null)
+                                if (((ComponentCore)platformSsl).N() != null)
                                 {
-                                    throw ((Rdd)platformSsl).N();
+                                    throw ((ComponentCore)platformSsl).N();
                                 }
                             }
                             else if (internalSsl.A != null)
@@ -3963,7 +3963,7 @@ namespace kwo170n
                         if (hn == 1)
                         {
                             hn = 2;
-                            ghv.be(Rdd.U);
+                            ghv.be(ComponentCore.U);
                             ghv.jz(true);
                             return;
                         }
@@ -3984,7 +3984,7 @@ namespace kwo170n
             catch (Exception error)
             {
                 dl(error);
-                jr(((Rdd)this).N());
+                jr(((ComponentCore)this).N());
                 try
                 {
                     ghv.Yb(false, false);

@@ -5,7 +5,7 @@ using System.Threading;
 						
 namespace kwo170n
 {
-	internal class RdS: Rdd
+	internal class RdS: ComponentCore
 	{
 		internal const int ABSOLUTE   = 0;
 		internal const int PROGRESSIVE = 1;
@@ -503,7 +503,7 @@ namespace kwo170n
 				}
 				catch (IOException)
 				{
-					throw new CodedException(Rdd.FileOpenFailed, "Error opening file to record.");
+					throw new CodedException(ComponentCore.FileOpenFailed, "Error opening file to record.");
 				}
 			}            
 
@@ -539,7 +539,7 @@ namespace kwo170n
 				}
 				catch (IOException)
 				{
-					throw new CodedException(Rdd.FileWriteFailed, "Error writing recorded data to file.");
+					throw new CodedException(ComponentCore.FileWriteFailed, "Error writing recorded data to file.");
 				}
 			}
 

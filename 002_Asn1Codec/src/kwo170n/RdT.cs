@@ -30,7 +30,7 @@ namespace kwo170n
 			state.R = new RdY();
 			state.S = null;
 			state.D = new Rda();
-			state.A = Rdd.gfr;
+			state.A = ComponentCore.gfr;
 			gll = null;
 			glm = null;
 			fileName = "";
@@ -82,7 +82,7 @@ namespace kwo170n
             state.R = new RdY();
             state.S = new Rdw(state.R.P());
             state.D = new Rda();
-            state.A = Rdd.gfr;
+            state.A = ComponentCore.gfr;
             namespaces.Clear();
 			gll.Fx();
 			gll.DK(true);
@@ -250,7 +250,7 @@ namespace kwo170n
 		public void J(String title) {
 			SetName();
 			bz(state.c);
-			bc(Rdd.gfr);
+			bc(ComponentCore.gfr);
 			dM(title);
 		}
 
@@ -364,7 +364,7 @@ namespace kwo170n
 						bz("text/html");
 					} else if (Fkj.Q<string, string>(ext, "txt", 616, 594)) {
 						bz("text/plain");
-					} else if (Fkj.Q<string, string>(ext, "jpg", Rdd.o, 641)) {
+					} else if (Fkj.Q<string, string>(ext, "jpg", ComponentCore.o, 641)) {
 						bz("image/jpg");
 					} else if (Fkj.Q<string, string>(ext, "gif", 463, e)) {
 						bz("image/gif");
@@ -392,11 +392,11 @@ namespace kwo170n
 				// Content comes from a file
 				//
                 if (! new RMM(fileName).i()) {
-					throw new CodedException(Rdd.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'ç', 209));
+					throw new CodedException(ComponentCore.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'ç', 209));
 				}
 
 				base.L(fileName);
-				bc(Rdd.gfr);
+				bc(ComponentCore.gfr);
 				dz(buffer);
 				base.L("");
 			} else {
@@ -427,11 +427,11 @@ namespace kwo170n
 				// Content comes from a file
 				//
                 if (! new RMM(fileName).i()) {
-					throw new CodedException(Rdd.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'n', 88));
+					throw new CodedException(ComponentCore.c, RvB.J<string, string, string>("Cannot find file \"", fileName, "\".", 'n', 88));
 				}
 
 				base.L(fileName);
-				bc(Rdd.gfr);
+				bc(ComponentCore.gfr);
 				jA(buffer);
 				base.L("");
 			} else {

@@ -1325,7 +1325,7 @@ namespace kwo170n
 			rYQ.XX("/");
 			if (rYQ.pw().IndexOf("multistatus") == -1)
 			{
-				throw new CodedException(Rdd.V, "Unrecognized response.");
+				throw new CodedException(ComponentCore.V, "Unrecognized response.");
 			}
 			int num = rYQ.pX();
 			for (int i = 0; i < num; i++)

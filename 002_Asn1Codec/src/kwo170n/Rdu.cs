@@ -234,7 +234,7 @@ namespace kwo170n
 
         public void g(string value)
         {
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 goe = TextByteUtil.H(value);
             }
@@ -671,14 +671,14 @@ namespace kwo170n
                 // The method and body are reset even when the send throws, so the next request
                 // does not reuse them.
                 Um("");
-                bc(Rdd.gfr);
+                bc(ComponentCore.gfr);
             }
             // Only a 200 status counts as a successful lock. Any other status throws error 9999. A
             // 200 response that lacks a lock token throws 476, although the type, scope, owner and
             // timeout are still read first.
             if (br(Ks()).Equals("200"))
             {
-                RYQ response = new RYQ(null, ((Rdd)this).A);
+                RYQ response = new RYQ(null, ((ComponentCore)this).A);
                 response.J(gfz.K(EI()), true);
                 if (response.Xy("/prop/lockdiscovery/activelock/locktype/[1]"))
                 {
@@ -806,7 +806,7 @@ namespace kwo170n
             {
                 // The request body is reset afterwards so the uploaded bytes are not resent by a
                 // later request.
-                bc(Rdd.gfr);
+                bc(ComponentCore.gfr);
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace kwo170n
             }
             finally
             {
-                bc(Rdd.gfr);
+                bc(ComponentCore.gfr);
                 Um("");
                 parseState = 0;
             }

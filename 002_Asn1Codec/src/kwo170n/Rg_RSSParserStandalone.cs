@@ -136,7 +136,7 @@ namespace kwo170n
             m_state.k = -1;
             m_nRssVersion = 0;
             m_sXMLProlog = "";
-            m_state.F = Rdd.gfr;
+            m_state.F = ComponentCore.gfr;
             m_state.s = false;
             m_xmlRSS = null;
             m_state.P = null;
@@ -558,7 +558,7 @@ namespace kwo170n
         {
             m_state.x.Mq();
             RXH.a<ArrayList>(m_state.y, 967, 955);
-            m_state.F = Rdd.gfr;
+            m_state.F = ComponentCore.gfr;
             m_nRssVersion = 3;
             RXH.a<ArrayList>(m_arrNamespaces, 26, 102);
             m_xmlRSS.Fx();
@@ -702,7 +702,7 @@ namespace kwo170n
             {
                 sb.Fz("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
             }
-            sb.Fz(FLZ.B<string, string>("<rss ", sVersion, 'Ģ', Rdd.s));
+            sb.Fz(FLZ.B<string, string>("<rss ", sVersion, 'Ģ', ComponentCore.s));
             i = 0;
             while ((i < m_arrNamespaces.v()))
             {

@@ -129,7 +129,7 @@ namespace kwo170n
         /// </summary>
         public void sd(RHB stream) {
             m_State.J = stream;
-            m_State.s = new byte[Rdd.b];
+            m_State.s = new byte[ComponentCore.b];
             m_BytesReceived = 0;
             m_State.t = 0;
             base.r = false;
@@ -291,7 +291,7 @@ namespace kwo170n
         /// </summary>
         public void ln(byte[] data, int offset, int count, int kind) {
             lock (m_State.V) {
-                ((Rdd)this).B();
+                ((ComponentCore)this).B();
                 if (m_State.b) {
                     throw new SocketException(10035);
                 }
@@ -684,7 +684,7 @@ namespace kwo170n
                 m_State.J.jM(failure);
             }
             if (m_State.c != null) {
-                Rdd listener = m_State.c as Rdd;
+                ComponentCore listener = m_State.c as ComponentCore;
                 if (listener != null) {
                     listener.YI(failure.T(), error.Message);
                 }

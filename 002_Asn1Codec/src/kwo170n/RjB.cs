@@ -32,8 +32,8 @@ namespace kwo170n
 			}
 			// Both parsers are created up front and live for the whole object, so a fetch can
 			// switch format without allocating. GV disposes both.
-			this.K = new RYQ(this, ((Rdd) this).A);
-			this.jsonParser = new Rpg(this, ((Rdd) this).A);
+			this.K = new RYQ(this, ((ComponentCore) this).A);
+			this.jsonParser = new Rpg(this, ((ComponentCore) this).A);
 			try
 			{
 				this.bp();
@@ -148,7 +148,7 @@ namespace kwo170n
 			this.UE(-1L);
 			this.o = "";
 			this.stringProcessingOptions = 0;
-			this.bc(Rdd.gfr);
+			this.bc(ComponentCore.gfr);
 			this.bq(4);
 			this.bz("text/xml");
 			this.K.Fx();

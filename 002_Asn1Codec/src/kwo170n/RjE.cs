@@ -109,7 +109,7 @@ internal sealed class RjE : RdS {
 
     for (int i = 0; i < reader.ibz.v(); i++) {
       Rak at = (Rak)reader.ibz.i(i);
-      if (Fkj.Q<string, string>(at.y(), "text", 264, Rdd.s)) {
+      if (Fkj.Q<string, string>(at.y(), "text", 264, ComponentCore.s)) {
         text = at.C();
       } else if (Fkj.Q<string, string>(at.y(), "type", 166, 156)) {
         type = at.C();

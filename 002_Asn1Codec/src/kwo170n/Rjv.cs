@@ -112,7 +112,7 @@ public Rjv(object owner, object context)
     }
 
     // Set parent operation.
-    Fr(Rdd.U);
+    Fr(ComponentCore.U);
 
     // The port setter can throw; a failure here is ignored and the default is set below.
     try
@@ -266,7 +266,7 @@ public override void bp()
 
 public override void bx()
 {
-    lock (((Rdd)this).A)
+    lock (((ComponentCore)this).A)
     {
         base.bx();
         state.n = ReceiveNone;
@@ -340,14 +340,14 @@ private void SendCommand(string command)
     // server greeting.
     if (command != null)
     {
-        lock (((Rdd)this).A)
+        lock (((ComponentCore)this).A)
         {
             YW(0, command);
         }
     }
 
     Q(command, "\r\n");
-    lock (((Rdd)this).A)
+    lock (((ComponentCore)this).A)
     {
         YW(1, b);
     }
@@ -417,7 +417,7 @@ private void ResetMessage()
 
 private void WaitForReceive()
 {
-    lock (((Rdd)this).A)
+    lock (((ComponentCore)this).A)
     {
         // Freeze this variable so that the task manager does not move to next task.
         Fh(true);
@@ -483,7 +483,7 @@ private void RunAction(int action)
     }
     else
     {
-        lock (((Rdd)this).A)
+        lock (((ComponentCore)this).A)
         {
             // Check if object is busy executing an action.
             if (vQ != B)
@@ -597,7 +597,7 @@ private void RunAction(int action)
                 {
                     try
                     {
-                        lock (((Rdd)this).A)
+                        lock (((ComponentCore)this).A)
                         {
                             YW(2, "Forcing disconnection from POP server.");
                         }
@@ -635,7 +635,7 @@ private void RunAction(int action)
                 string command;
 
                 // Part 2: Build command.
-                lock (((Rdd)this).A)
+                lock (((ComponentCore)this).A)
                 {
                     ResetMessage();
 
@@ -757,7 +757,7 @@ private void RunAction(int action)
         }
         finally
         {
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 try
                 {
@@ -776,7 +776,7 @@ private void RunAction(int action)
                             }
                         }
 
-                        ((Rdd)this).B();
+                        ((ComponentCore)this).B();
                     }
                 }
                 finally
@@ -1099,7 +1099,7 @@ public int aU()
 // MessageIndex - Property - Write (SET)
 public void SA(int nValue)
 {
-    lock (((Rdd)this).A)
+    lock (((ComponentCore)this).A)
     {
         // Message numbers start at 1; smaller values are stored as 1, and all cached data for the
         // message is cleared.
@@ -1188,7 +1188,7 @@ public void Sj(string value)
 // MessageHeaders - Read (GET)
 public ObjectVector aQ()
 {
-    lock (((Rdd)this).A)
+    lock (((ComponentCore)this).A)
     {
         object result = state.P;
 
@@ -1199,7 +1199,7 @@ public ObjectVector aQ()
 // MessageText - Read (GET)
 public string @as()
 {
-    lock (((Rdd)this).A)
+    lock (((ComponentCore)this).A)
     {
         string result;
 
@@ -1258,7 +1258,7 @@ internal void Sv(byte[] data)
 // Retrieve message text.
 public byte[] ak()
 {
-    object result = messageText == null ? Rdd.gfr : messageText.D();
+    object result = messageText == null ? ComponentCore.gfr : messageText.D();
     return (byte[])result;
 }
 
@@ -1388,7 +1388,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
             {
                 try
                 {
-                    u(theContent, endOfLine ? Rdd.U : Rdd.gfr);
+                    u(theContent, endOfLine ? ComponentCore.U : ComponentCore.gfr);
                 }
                 catch (CodedException e)
                 {
@@ -1398,7 +1398,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
 
                 if (messageText != null && populateMessageText)
                 {
-                    messageText.N(theContent).m(endOfLine ? Rdd.U : Rdd.gfr);
+                    messageText.N(theContent).m(endOfLine ? ComponentCore.U : ComponentCore.gfr);
                 }
             }
 
@@ -1521,7 +1521,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
                     w();
                     dh(1);
                     state.n = ReceiveNone;
-                    RjF.S(((Rdd)this).A);
+                    RjF.S(((ComponentCore)this).A);
                     break;
                 }
 
@@ -1549,7 +1549,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
 
             try
             {
-                u(theContent, endOfLine ? Rdd.U : Rdd.gfr);
+                u(theContent, endOfLine ? ComponentCore.U : ComponentCore.gfr);
             }
             catch (CodedException e)
             {
@@ -1559,7 +1559,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
 
             if (messageText != null && populateMessageText)
             {
-                messageText.N(theContent).m(endOfLine ? Rdd.U : Rdd.gfr);
+                messageText.N(theContent).m(endOfLine ? ComponentCore.U : ComponentCore.gfr);
             }
 
             // Decode the content if needed.

@@ -105,12 +105,12 @@ namespace kwo170n
         internal override void be()
         {
             object sync;
-            Monitor.Enter(sync = ((Rdd)this).A);
+            Monitor.Enter(sync = ((ComponentCore)this).A);
             try
             {
                 base.be();
                 utcTime = (state.jkh = "");
-                RjF.S(((Rdd)this).A);
+                RjF.S(((ComponentCore)this).A);
             }
             finally
             {
@@ -142,7 +142,7 @@ namespace kwo170n
                 return;
             }
             object sync;
-            Monitor.Enter(sync = ((Rdd)this).A);
+            Monitor.Enter(sync = ((ComponentCore)this).A);
             try
             {
                 // Only one request may run at a time; the busy check and claim happen under the
@@ -177,7 +177,7 @@ namespace kwo170n
                     request.m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("time?"));
                 this.P(true);
                 this.N(request.D());
-                Monitor.Enter(sync = ((Rdd)this).A);
+                Monitor.Enter(sync = ((ComponentCore)this).A);
                 try
                 {
                     // Blocks until the receive handler fills in the UTC string, which L cleared at
@@ -313,7 +313,7 @@ namespace kwo170n
                 // A failed clock update is reported as an error, but the times are still stored so
                 // the waiting request completes.
                 string message = "Could not set system time: " + CodedException.P(e);
-                dl(new CodedException(Rdd.V, message));
+                dl(new CodedException(ComponentCore.V, message));
             }
 
             utcTime = utc.ToString("MM/dd/yyyy HH:mm:ss", culture);

@@ -24,7 +24,7 @@ internal sealed class RpF : Rdp, RHZ
 			}
 
 			// this reader
-			parser = new Rpg(this, ((Rdd) this).A);
+			parser = new Rpg(this, ((ComponentCore) this).A);
 			try
 			{
                             // A reset failure while constructing is swallowed so the reader can
@@ -194,7 +194,7 @@ internal sealed class RpF : Rdp, RHZ
 		{
 			base.UE(-1L);
                         this.options.F = "";
-			bc(Rdd.gfr);
+			bc(ComponentCore.gfr);
 			bq(4);
 			bz("text/xml");
 			parser.i();

@@ -108,14 +108,14 @@ namespace kwo170n
             pp = 2;
             sizeLimit = 0;
             ldapState.i = 0;
-            ldapState.x = new RdF(Rdd.gfr);
+            ldapState.x = new RdF(ComponentCore.gfr);
             ldapState.A = "";
             sortControl = new RdF();
             pO = 0;
-            pageCookie = Rdd.gfr;
+            pageCookie = ComponentCore.gfr;
             ldapState.C = new RdF();
-            extendedOid = Rdd.gfr;
-            ldapState.w = Rdd.gfr;
+            extendedOid = ComponentCore.gfr;
+            ldapState.w = ComponentCore.gfr;
             ignoreUnidentifiedPackets = false;
             responseControlOids = new ObjectVector();
             responseControlValues = new ObjectVector();
@@ -170,14 +170,14 @@ namespace kwo170n
             pp = 2;
             sizeLimit = 0;
             ldapState.i = 0;
-            ldapState.x = new RdF(Rdd.gfr);
+            ldapState.x = new RdF(ComponentCore.gfr);
             ldapState.A = "";
             sortControl = new RdF();
             pO = 0;
-            pageCookie = Rdd.gfr;
+            pageCookie = ComponentCore.gfr;
             ldapState.C = new RdF();
-            extendedOid = Rdd.gfr;
-            ldapState.w = Rdd.gfr;
+            extendedOid = ComponentCore.gfr;
+            ldapState.w = ComponentCore.gfr;
             ignoreUnidentifiedPackets = false;
             responseControlOids = new ObjectVector();
             responseControlValues = new ObjectVector();
@@ -369,10 +369,10 @@ namespace kwo170n
                 {
                     if (Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "memberOf", 911, 949))
                     {
-                        ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), Rdd.s, 337);
+                        ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), ComponentCore.s, 337);
                         // memberOf values after the first come as entries with empty names, and
                         // the loop collects them until the next named attribute.
-                        for (index++; index < ldapState.g.v() && Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, Rdd.s); index++)
+                        for (index++; index < ldapState.g.v() && Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, ComponentCore.s); index++)
                         {
                             ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), 59, 88);
                         }
@@ -584,7 +584,7 @@ namespace kwo170n
             Fh(value);
             if (mr())
             {
-                Yk(Rdd.gfr, false);
+                Yk(ComponentCore.gfr, false);
             }
         }
 
@@ -608,7 +608,7 @@ namespace kwo170n
             if (hi == 2)
             {
                 extendedOid = StartTlsOid;
-                ldapState.w = Rdd.gfr;
+                ldapState.w = ComponentCore.gfr;
                 nw = 1;
                 u(true);
                 try
@@ -664,7 +664,7 @@ namespace kwo170n
             // The busy check and the claim on currentAction share one lock, so a second caller
             // throws "Busy performing current action." instead of interleaving requests on the
             // same connection.
-            lock (((Rdd)this).A)
+            lock (((ComponentCore)this).A)
             {
                 if (currentAction != 0)
                 {
@@ -691,7 +691,7 @@ namespace kwo170n
             pv = 0;
             // A fresh action starts without a paging cookie; only a searchResDone that carries one
             // keeps a paged search going.
-            pageCookie = Rdd.gfr;
+            pageCookie = ComponentCore.gfr;
             uO();
             try
             {
@@ -769,7 +769,7 @@ namespace kwo170n
             {
                 // The cleanup takes the same lock as the start, so currentAction drops back to 0
                 // only after any pending error has been handled.
-                lock (((Rdd)this).A)
+                lock (((ComponentCore)this).A)
                 {
                     try
                     {
@@ -788,7 +788,7 @@ namespace kwo170n
                                 {
                                 }
                             }
-                            ((Rdd)this).B();
+                            ((ComponentCore)this).B();
                         }
                     }
                     finally
@@ -809,7 +809,7 @@ namespace kwo170n
         {
             // The server's last SASL token, or an empty array on the first round, is passed to the
             // digest or NTLM/Kerberos helpers.
-            object token = TextByteUtil.L(ldapState.V == null ? Rdd.gfr : ldapState.V);
+            object token = TextByteUtil.L(ldapState.V == null ? ComponentCore.gfr : ldapState.V);
             string realmUser = FLZ.B<string, string>("u:", uu(), 'Ο', 911);
             string response = null;
             switch (base.r())
@@ -1349,7 +1349,7 @@ namespace kwo170n
                     break;
                 }
                 RdF values = (RdF)attribute.O(1);
-                byte[] firstValue = Rdd.gfr;
+                byte[] firstValue = ComponentCore.gfr;
                 try
                 {
                     firstValue = values.u(0);
@@ -1607,14 +1607,14 @@ namespace kwo170n
         public void E(string text, ObjectVector oids, ObjectVector values)
         {
             var tokens = new Asn1Codec.StringTokenizer(text);
-            var decoder = new Rpi(null, ((Rdd)this).A);
+            var decoder = new Rpi(null, ((ComponentCore)this).A);
             decoder.vp(8);
             oids.P(0);
             values.P(0);
             while (tokens.HasMoreTokens())
             {
                 string oid = tokens.NextToken();
-                byte[] value = Rdd.gfr;
+                byte[] value = ComponentCore.gfr;
                 if (tokens.HasMoreTokens())
                 {
                     decoder.X(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(tokens.NextToken()));
@@ -1629,7 +1629,7 @@ namespace kwo170n
         public string a(ObjectVector oids, ObjectVector values)
         {
             var text = new Riw();
-            var encoder = new Rpi(null, ((Rdd)this).A);
+            var encoder = new Rpi(null, ((ComponentCore)this).A);
             encoder.vp(8);
             // Each pair is written as the OID, then its dump, or "-" when the value is empty.
             for (int index = 0; index < oids.v(); index++)
@@ -1721,7 +1721,7 @@ namespace kwo170n
         public void DA(int pageSize)
         {
             pO = pageSize;
-            pageCookie = Rdd.gfr;
+            pageCookie = ComponentCore.gfr;
             uO();
         }
 
@@ -1798,7 +1798,7 @@ namespace kwo170n
                         {
                         }
                     }
-                    valueBytes = value != null ? control.u(position) : Rdd.gfr;
+                    valueBytes = value != null ? control.u(position) : ComponentCore.gfr;
                 }
                 catch (CodedException)
                 {
@@ -2046,7 +2046,7 @@ namespace kwo170n
                             }
                             catch (CodedException)
                             {
-                                extendedOid = Rdd.gfr;
+                                extendedOid = ComponentCore.gfr;
                             }
                             try
                             {
@@ -2054,7 +2054,7 @@ namespace kwo170n
                             }
                             catch (CodedException)
                             {
-                                ldapState.w = Rdd.gfr;
+                                ldapState.w = ComponentCore.gfr;
                             }
                             // While StartTLS is pending, the reply must carry no OID or the
                             // StartTLS OID and result 0. Only then is TLS started and nw set to 2.
@@ -2073,8 +2073,8 @@ namespace kwo170n
                                     mg();
                                     nw = 2;
                                 }
-                                ldapState.w = Rdd.gfr;
-                                extendedOid = Rdd.gfr;
+                                ldapState.w = ComponentCore.gfr;
+                                extendedOid = ComponentCore.gfr;
                             }
                             else
                             {
@@ -2112,7 +2112,7 @@ namespace kwo170n
                         case SearchResultDoneTag:
                             // The cookie is reset before controls are parsed, so a reply with no
                             // paging control ends paging.
-                            pageCookie = Rdd.gfr;
+                            pageCookie = ComponentCore.gfr;
                             try
                             {
                                 Dc((RdF)message.O(2));

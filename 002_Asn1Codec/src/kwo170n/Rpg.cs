@@ -362,7 +362,7 @@ namespace kwo170n
         public bool L(string xpath, bool withAttributes)
         {
             // Null, empty, or bare "@"/"." paths are rejected without moving the current node.
-            if (xpath == null || Fkj.Q(xpath, (""), 644, Rdd.r) || Fkj.Q(xpath, (withAttributes ? "@" : "."), 899, 953))
+            if (xpath == null || Fkj.Q(xpath, (""), 644, ComponentCore.r) || Fkj.Q(xpath, (withAttributes ? "@" : "."), 899, 953))
                 return false;
 
             if (hdl == null)
@@ -473,7 +473,7 @@ namespace kwo170n
                     EpY.j(s, TextByteUtil.BI(buffer, state.r - 1), 222, 'À');
                     state.r = 1;
                     state.W = Rgj.e(s, 'ϼ', 904);
-                    EpY.j(s, v, Rdd.s, 'Ĭ');
+                    EpY.j(s, v, ComponentCore.s, 'Ĭ');
                     buffer = nXk.Y<object>(s, 407, 'ǚ');
                 }
             }

@@ -161,7 +161,7 @@ namespace kwo170n
         {
             if (!TextByteUtil.ca(value))
             {
-                throw new CodedException(Rdd.r, "Not yet implemented.");
+                throw new CodedException(ComponentCore.r, "Not yet implemented.");
             }
         }
 
@@ -209,7 +209,7 @@ namespace kwo170n
         {
             if (!TextByteUtil.ca(value))
             {
-                throw new CodedException(Rdd.r, "Not yet implemented.");
+                throw new CodedException(ComponentCore.r, "Not yet implemented.");
             }
         }
 
@@ -370,7 +370,7 @@ namespace kwo170n
 
         public void ti()
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         /// <summary>
@@ -475,17 +475,17 @@ namespace kwo170n
 
         public void ff(String value)
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         public void ta()
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         public void fw(String value)
         {
-            throw new CodedException(Rdd.r, "Not yet implemented.");
+            throw new CodedException(ComponentCore.r, "Not yet implemented.");
         }
 
         /// <summary>

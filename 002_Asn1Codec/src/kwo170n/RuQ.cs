@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace kwo170n
 {
-	internal class RuQ : Rdd
+	internal class RuQ : ComponentCore
 	{
 		public const int ino = 0;
 
@@ -627,7 +627,7 @@ namespace kwo170n
 				{
 					return base.dx(setting);
 				}
-				if (Rdd.K != setting.B())
+				if (ComponentCore.K != setting.B())
 				{
 					base.dx(setting);
 					eC();
@@ -884,7 +884,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new CodedException(Rdd.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '¯', 191));
+						throw new CodedException(ComponentCore.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '¯', 191));
 					}
 				}
 				else
@@ -1166,7 +1166,7 @@ namespace kwo170n
 					}
 					if (ion.O() < ivSize)
 					{
-						return Rdd.gfr;
+						return ComponentCore.gfr;
 					}
 					length -= consumed;
 					byte[] remaining = new byte[length];
@@ -1295,7 +1295,7 @@ namespace kwo170n
 					{
 						throw new CodedException(112, "Input cannot be empty.");
 					}
-					byte[] finalBlock = Transform(encrypt, Rdd.gfr, 0, true);
+					byte[] finalBlock = Transform(encrypt, ComponentCore.gfr, 0, true);
 					if (useHex && encrypt)
 					{
 						hexBuffer.D();

@@ -4,7 +4,7 @@ namespace kwo170n
     /// DSA signer and verifier. The hash comes either from input data (a file path, a byte array or
     /// a stream) or from a preset hash value. Progress and errors are reported to listener.
     /// </summary>
-    internal sealed class Rui : Rdd
+    internal sealed class Rui : ComponentCore
     {
         private Ruu signer;
         private Fpd signature;
@@ -198,7 +198,7 @@ namespace kwo170n
                 }
                 // The signer is rebuilt only when the FIPS flag actually changes, so that the new
                 // mode takes effect for the next operation.
-                if (Rdd.K != setting.B())
+                if (ComponentCore.K != setting.B())
                 {
                     base.dx(setting);
                     signer = new Ruu(Fnp.m("dsa"), keySize);
@@ -490,7 +490,7 @@ namespace kwo170n
                         tL(read);
                     }
                     while (read > 0);
-                    Fnp.J(hasher, Rdd.gfr, 0, true, hash);
+                    Fnp.J(hasher, ComponentCore.gfr, 0, true, hash);
                 }
                 catch (System.IO.IOException ex)
                 {

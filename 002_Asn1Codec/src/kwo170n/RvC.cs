@@ -89,7 +89,7 @@ namespace kwo170n
             this.G = null;
             base.e = false;
             this.connectionMode = 1;
-            this.tcpConnection = new RdL(null, ((Rdd)this).A);
+            this.tcpConnection = new RdL(null, ((ComponentCore)this).A);
             this.G = new Rvi(this, this.tcpConnection);
             this.tcpConnection.dp(this.G);
             for (int i = 0; i < this.recordLists.Length; i++)
@@ -266,7 +266,7 @@ namespace kwo170n
 
         private void RunQuery(String address)
         {
-            object syncRoot = ((Rdd)this).A;
+            object syncRoot = ((ComponentCore)this).A;
             Yd.w<object>(syncRoot, 36, 19);
             try
             {
@@ -704,7 +704,7 @@ namespace kwo170n
                     }
                 }
                 // Wakes a RunQuery that is blocked waiting on A for the status text.
-                RjF.S(((Rdd)this).A);
+                RjF.S(((ComponentCore)this).A);
             }
         }
 

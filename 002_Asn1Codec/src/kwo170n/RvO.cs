@@ -61,8 +61,8 @@ namespace kwo170n
       this.localHost = "";
       this.ggr = 0;
       this.state.V = false;
-      this.inBufferSize = Rdn.L() < 6 ? Rdd.b : 0;
-      this.ggs = Rdn.L() < 6 ? Rdd.b : 0;
+      this.inBufferSize = Rdn.L() < 6 ? ComponentCore.b : 0;
+      this.ggs = Rdn.L() < 6 ? ComponentCore.b : 0;
       this.acceptData = true;
       this.connectedMode = false;
       this.dontRoute = false;
@@ -104,8 +104,8 @@ namespace kwo170n
       this.localHost = "";
       this.ggr = 0;
       this.state.V = false;
-      this.inBufferSize = Rdn.L() < 6 ? Rdd.b : 0;
-      this.ggs = Rdn.L() < 6 ? Rdd.b : 0;
+      this.inBufferSize = Rdn.L() < 6 ? ComponentCore.b : 0;
+      this.ggs = Rdn.L() < 6 ? ComponentCore.b : 0;
       this.acceptData = true;
       this.connectedMode = false;
       this.dontRoute = false;
@@ -397,7 +397,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set TimetoLive: ", CodedException.P(exception), 'ˮ', 766));
+        throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set TimetoLive: ", CodedException.P(exception), 'ˮ', 766));
       }
     }
 
@@ -429,7 +429,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set QOSFlags: ", CodedException.P(exception), 'ɷ', 615));
+        throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set QOSFlags: ", CodedException.P(exception), 'ɷ', 615));
       }
     }
 
@@ -876,7 +876,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set DontRoute: ", CodedException.P(ex), 'ͽ', 877));
+            throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set DontRoute: ", CodedException.P(ex), 'ͽ', 877));
           }
         }
         this.dontRoute = ab;
@@ -930,7 +930,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set InBufferSize: ", CodedException.P(ex), 'ə', 585));
+            throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set InBufferSize: ", CodedException.P(ex), 'ə', 585));
           }
         }
         this.inBufferSize = ab;
@@ -962,7 +962,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new CodedException(Rdd.V, FLZ.B<string, string>("Could not set OutBufferSize: ", CodedException.P(ex), 'ɛ', 587));
+            throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set OutBufferSize: ", CodedException.P(ex), 'ɛ', 587));
           }
         }
         this.ggs = ab;
@@ -1053,7 +1053,7 @@ namespace kwo170n
     {
       string str;
       object A;
-      Yd.w<object>(A = this.A, Rdd.o, 652);
+      Yd.w<object>(A = this.A, ComponentCore.o, 652);
       try
       {
         if (this.state.V && this.gsh != null)

@@ -15,7 +15,7 @@ namespace kwo170n
 			this.skipState = 0;
 			this.gre = false;
 			this.f = null;
-			this.R.F = Rdd.gfr;
+			this.R.F = ComponentCore.gfr;
 			this.owner = owner;
 			this.f = connectionId;
 		}
@@ -117,7 +117,7 @@ namespace kwo170n
 		/// </summary>
 		public object Clone()
 		{
-			throw new CodedException(Rdd.r, "Clone is not supported by Connection.");
+			throw new CodedException(ComponentCore.r, "Clone is not supported by Connection.");
 		}
 
 		private RHY owner;

@@ -231,8 +231,8 @@ namespace kwo170n
             wM = 0;
             binaryDataCoding = true;
             lastMessageId = "";
-            state.v = Rdd.gfr;
-            responseBuffer = Rdd.gfr;
+            state.v = ComponentCore.gfr;
+            responseBuffer = ComponentCore.gfr;
             state.e = new byte[16];
             receiveIndex = 0;
             state.n = 0;
@@ -270,7 +270,7 @@ namespace kwo170n
             splitMessageMethod = 0;
             we = 0;
             git = true;
-            state.G = Rdd.gfr;
+            state.G = ComponentCore.gfr;
             wh = 0;
             state.O = new RYa();
             state.X = new ObjectVector();
@@ -328,7 +328,7 @@ namespace kwo170n
                     return new byte[] { 27, (byte)(index & 255) };
                 }
             }
-            return Rdd.gfr;
+            return ComponentCore.gfr;
         }
 
         #endregion
@@ -1394,7 +1394,7 @@ namespace kwo170n
             {
                 return SendCimdCommand(command, body);
             }
-            return Rdd.gfr;
+            return ComponentCore.gfr;
         }
 
         protected internal CimdWriter u(int command, CimdWriter body)
@@ -1655,7 +1655,7 @@ namespace kwo170n
             CheckProtocol(-1);
             byte[] data = EncodeText(binary, text);
             string messageIds = "";
-            state.G = Rdd.gfr;
+            state.G = ComponentCore.gfr;
             int maxLength = ie == 1 ? (binary ? cimdMaxLength / 2 : cimdMaxLength) : this.wa;
             if (state.k && git && data.Length > maxLength)
             {
@@ -2097,7 +2097,7 @@ namespace kwo170n
 
         private void ResetDefaults()
         {
-            SetSendPayload(Rdd.gfr);
+            SetSendPayload(ComponentCore.gfr);
             SetTimeoutValue(10);
             J("");
             this.a(2775);
@@ -2667,7 +2667,7 @@ namespace kwo170n
             {
                 SendPacket(request);
             }
-            return Rdd.gfr;
+            return ComponentCore.gfr;
         }
 
         private CimdMessage SendCimdRequest(int command, bool allowDisconnect)

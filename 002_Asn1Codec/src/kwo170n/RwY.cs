@@ -66,7 +66,7 @@ namespace kwo170n
 			{
                 this.state.P = (RQQ)threadOwner;
 			}
-			this.Fr(Rdd.U);
+			this.Fr(ComponentCore.U);
 			this.WN(true);
 			try
 			{
@@ -281,7 +281,7 @@ namespace kwo170n
 				this.be();
 				return;
 			}
-			object syncRoot = ((Rdd)this).A;
+			object syncRoot = ((ComponentCore)this).A;
 			System.Threading.Monitor.Enter(syncRoot);
 			try
 			{
@@ -323,7 +323,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				syncRoot = ((Rdd)this).A;
+				syncRoot = ((ComponentCore)this).A;
 				System.Threading.Monitor.Enter(syncRoot);
 				try
 				{
@@ -341,7 +341,7 @@ namespace kwo170n
 								{
 								}
 							}
-							((Rdd)this).B();
+							((ComponentCore)this).B();
 						}
 					}
 					finally
@@ -452,7 +452,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((Rdd)this).B(new CodedException(322, "Error communicating with server."));
+					((ComponentCore)this).B(new CodedException(322, "Error communicating with server."));
 				}
 			}
 		}
@@ -467,7 +467,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((Rdd)this).B(new CodedException(322, "Error communicating with server."));
+					((ComponentCore)this).B(new CodedException(322, "Error communicating with server."));
 				}
 			}
 		}

@@ -581,11 +581,11 @@ namespace kwo170n
 			ac = G == null;
 			if (!ac)
 			{
-				ab = (object)G as Rdd;
-				ac = ab as Rdd == null;
+				ab = (object)G as ComponentCore;
+				ac = ab as ComponentCore == null;
 				if (!ac)
 				{
-					((Rdd)ab).YI(q, z);
+					((ComponentCore)ab).YI(q, z);
 				}
 			}
 		}
@@ -609,11 +609,11 @@ namespace kwo170n
 			ac = G == null;
 			if (!ac)
 			{
-				ab = (object)G as Rdd;
-				ac = ab as Rdd == null;
+				ab = (object)G as ComponentCore;
+				ac = ab as ComponentCore == null;
 				if (!ac)
 				{
-					(ab as Rdd).YI(((CodedException)z).T(), EYR.T<System.Exception>(q, 369, 'đ'));
+					(ab as ComponentCore).YI(((CodedException)z).T(), EYR.T<System.Exception>(q, 369, 'đ'));
 				}
 			}
 			ac = hyw == 10;
@@ -1378,8 +1378,8 @@ namespace kwo170n
 			{
 				af = new Rvp();
 				ah = new Rvp();
-				al = Rdd.gfr;
-				am = Rdd.gfr;
+				al = ComponentCore.gfr;
+				am = ComponentCore.gfr;
 				bi = !hzi;
 				if (!bi)
 				{
@@ -1938,13 +1938,13 @@ namespace kwo170n
 			NW("context.Tls13_ServerTrafficSecret", (byte[])(object)ah);
 			hyv.P = RwO.L(((RwO)ae).fx(), hyv.hxl, RwX.hxb, (object)ab as byte[], ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ExportSecret", hyv.P);
-			hyv.n = RwO.y((ae as RwO).fx(), (byte[])(object)af, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
+			hyv.n = RwO.y((ae as RwO).fx(), (byte[])(object)af, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), ComponentCore.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ClientTrafficKey", hyv.n);
-			hyv.U = RwO.y((ae as RwO).fx(), (byte[])(object)af, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
+			hyv.U = RwO.y((ae as RwO).fx(), (byte[])(object)af, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), ComponentCore.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ClientTrafficIV", hyv.U);
-			hyv.q = RwO.y((ae as RwO).fx(), (object)ah as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
+			hyv.q = RwO.y((ae as RwO).fx(), (object)ah as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), ComponentCore.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ServerTrafficKey", hyv.q);
-			hyv.t = RwO.y(((RwO)ae).fx(), (object)ah as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
+			hyv.t = RwO.y(((RwO)ae).fx(), (object)ah as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), ComponentCore.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ServerTrafficIV", hyv.t);
 		}
 		private void r(Rvp q, int z)
@@ -2892,7 +2892,7 @@ namespace kwo170n
 			NW("PSK", hzm.M.s);
 			ac = RwO.N(((RwO)z).fx(), hzm.M.s, (byte[])(object)ab);
 			NW("Tls13_EarlySecret", (byte[])ac);
-			ae = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW(((RwO)z).fE()), Rdd.gfr, 312, 302);
+			ae = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(EZd.yW(((RwO)z).fE()), ComponentCore.gfr, 312, 302);
 			NW("h0", (object)ae as byte[]);
 			af = ac as byte[];
 			ah = hzm.M.x == 32530;
@@ -2911,22 +2911,22 @@ namespace kwo170n
 			NW("Tls13_ClientHandshakeTrafficSecret", ao as byte[]);
 			aq = RwO.L((z as RwO).fx(), (byte[])(object)al, ah ? RwX.hwy : RwX.hxg, am as byte[], ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ServerHandshakeTrafficSecret", (byte[])aq);
-			ar = RwO.y(((RwO)z).fx(), (byte[])ao, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
+			ar = RwO.y(((RwO)z).fx(), (byte[])ao, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), ComponentCore.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ClientHandshakeKey", (object)ar as byte[]);
-			@as = RwO.y(((RwO)z).fx(), (byte[])ao, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, (z as RwO).u(), ah ? RwX.pQ : RwX.pp);
+			@as = RwO.y(((RwO)z).fx(), (byte[])ao, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), ComponentCore.gfr, (z as RwO).u(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ClientHandshakeIV", (object)@as as byte[]);
-			at = RwO.y(((RwO)z).fx(), aq as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
+			at = RwO.y(((RwO)z).fx(), aq as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), ComponentCore.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ServerHandshakeKey", (byte[])at);
-			ax = RwO.y((z as RwO).fx(), aq as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, ((RwO)z).u(), ah ? RwX.pQ : RwX.pp);
+			ax = RwO.y((z as RwO).fx(), aq as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), ComponentCore.gfr, ((RwO)z).u(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ServerHandshakeIV", (byte[])ax);
 			ay = RwO.L(((RwO)z).fx(), (byte[])(object)al, RwX.pi, (byte[])(object)ae, ah ? RwX.pQ : RwX.pp);
 			hzm.M.hxl = RwO.N((z as RwO).fx(), ah ? (object)al as byte[] : (object)ay as byte[], (byte[])(object)ab);
 			NW("MasterSecret", hzm.M.hxl);
 			hzm.M.r((byte[])(object)ar, (byte[])(object)@as);
 			hzm.M.D((byte[])at, (byte[])ax);
-			az = RwO.y((z as RwO).fx(), (byte[])ao, RwX.hxd, Rdd.gfr, (z as RwO).E(), ah ? RwX.pQ : RwX.pp);
+			az = RwO.y((z as RwO).fx(), (byte[])ao, RwX.hxd, ComponentCore.gfr, (z as RwO).E(), ah ? RwX.pQ : RwX.pp);
 			NW("client_finished_key", (byte[])(object)az);
-			ba = RwO.y(((RwO)z).fx(), (byte[])aq, RwX.hxd, Rdd.gfr, (z as RwO).E(), ah ? RwX.pQ : RwX.pp);
+			ba = RwO.y(((RwO)z).fx(), (byte[])aq, RwX.hxd, ComponentCore.gfr, (z as RwO).E(), ah ? RwX.pQ : RwX.pp);
 			NW("server_finished_key", (byte[])(object)ba);
 			hzm.M.B((object)az as byte[], (object)ba as byte[]);
 			hzm.M.y((object)@as as byte[], ax as byte[]);
@@ -4142,7 +4142,7 @@ namespace kwo170n
 			af = !((byte[])ab == null);
 			if (!af)
 			{
-				ab = Rdd.gfr;
+				ab = ComponentCore.gfr;
 			}
 			((Rvp)q).uY((z as int[]).Length * 3);
 			(q as Rvp).uY((ab as byte[]).Length);
@@ -5246,7 +5246,7 @@ namespace kwo170n
 		{
 			System.Array z = q.hxl;
 			object ab = q.hxp.i;
-			object ac = q.K() ? Rdd.gfr : RwX.hwk;
+			object ac = q.K() ? ComponentCore.gfr : RwX.hwk;
 			System.Array ae = RwX.y(q.F, q.k);
 			System.Array af;
 			object ah, al, am, ao, aq;
@@ -5262,8 +5262,8 @@ namespace kwo170n
 				am = (ah as Rvp).uh(((RwO)ab).a());
 				ao = (ah as Rvp).uh(4);
 				aq = ((Rvp)ah).uh(4);
-				q.r(al as byte[], Rdd.gfr);
-				q.D((byte[])am, Rdd.gfr);
+				q.r(al as byte[], ComponentCore.gfr);
+				q.D((byte[])am, ComponentCore.gfr);
 				q.y((byte[])ao, aq as byte[]);
 			}
 			else
@@ -5283,7 +5283,7 @@ namespace kwo170n
 					ae = RwX.y(q.k, q.F);
 					al = q.v((byte[])al, RwX.hwl, (object)ae as byte[], (ab as RwO).K());
 					am = q.v(am as byte[], RwX.hwm, (object)ae as byte[], ((RwO)ab).K());
-					ah = new Rvp(q.v(Rdd.gfr, RwX.hwn, (object)ae as byte[], 2 * (ab as RwO).u()));
+					ah = new Rvp(q.v(ComponentCore.gfr, RwX.hwn, (object)ae as byte[], 2 * (ab as RwO).u()));
 				}
 				at = ((Rvp)ah).uh(((RwO)ab).u());
 				ax = (ah as Rvp).uh((ab as RwO).u());
@@ -6265,7 +6265,7 @@ namespace kwo170n
             }
             public ObjectVector T()
 			{
-				Rdd q;
+				ComponentCore q;
 				object z, ab, ac;
 				bool ae = !(f.v == null);
 				if (!ae)

@@ -90,7 +90,7 @@ namespace kwo170n
           contentHeaders.Add(new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""));
           contentHeaders.Add(new RLj("Content-Transfer-Encoding", "8bit"));
         }
-        byte[] content = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.fu(contentHeaders))).m(Rdd.U).m(SmimeProcessor.ReadAll(input)).D();
+        byte[] content = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.fu(contentHeaders))).m(ComponentCore.U).m(SmimeProcessor.ReadAll(input)).D();
         byte[] encrypted = this.EncryptContent(content);
         // Runs after encryption but is given the plaintext entity, not the ciphertext.
         this.component.fz(content);
@@ -199,7 +199,7 @@ namespace kwo170n
           }
           (message as RpB).a("multipart/signed; protocol=\"application/pkcs7-signature\"" + micalg);
           (message as RpB).pL(0).ma(SmimeProcessor.ReadAll(input));
-          (message as RpB).pL(1).ma(Rdd.gfr);
+          (message as RpB).pL(1).ma(ComponentCore.gfr);
           bool binarySignature = this.component.jgc;
           if (binarySignature)
           {
@@ -225,7 +225,7 @@ namespace kwo170n
         }
         else
         {
-          signedContent = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(Rdd.U).m(SmimeProcessor.ReadAll(input)).D();
+          signedContent = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(ComponentCore.U).m(SmimeProcessor.ReadAll(input)).D();
         }
         this.component.fz(signedContent);
         byte[] digest = null;
@@ -413,7 +413,7 @@ namespace kwo170n
           {
             // Rebuilds the exact signed bytes: part 0 headers, separator, then body, as they were
             // hashed at signing time.
-            byte[] signedContent = new RYa().J(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(Rdd.U).m((message as RpB).pS(0)).D();
+            byte[] signedContent = new RYa().J(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(ComponentCore.U).m((message as RpB).pS(0)).D();
             length = signedContent.Length;
             byte[] signature = (message as RpB).pL(1).Z() as byte[];
             failed = !ECk.F(ref verifyParameters, flags, signature, signedContent, length, storeHandle);
@@ -605,7 +605,7 @@ namespace kwo170n
       {
         RYa buffer = new RYa();
         buffer.J(data);
-        int bodyStart = buffer.Z(Rdd.gfu);
+        int bodyStart = buffer.Z(ComponentCore.gfu);
         // Skips the four separator bytes; headers are taken without their final CRLF.
         bodyStart = ((bodyStart == -1) ? 0 : (bodyStart + 4));
         bool hasHeaders = bodyStart >= 2;

@@ -707,7 +707,7 @@ namespace kwo170n
 				return "";
 			}
 
-			digest = (byte[])Rdd.gfr;
+			digest = (byte[])ComponentCore.gfr;
 			try
 			{
 				HashAlgorithm md = (HashAlgorithm)EnR.Q(hashAlg, 386, 445);
@@ -1544,7 +1544,7 @@ namespace kwo170n
 				byte[] kiv = (byte[])gen.E(iterationCount, 8);
 				if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.1", 245, 207) || Fkj.Q(algorithm, "1.2.840.113549.1.12.1.2", 425, 403))
 				{
-					if (Rdd.K)
+					if (ComponentCore.K)
 					{
 						throw new CodedException(271,
 								"Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
@@ -1557,7 +1557,7 @@ namespace kwo170n
 				}
 				else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.5", 386, 440) || Fkj.Q(algorithm, "1.2.840.113549.1.12.1.6", 24, 34))
 				{
-					if (Rdd.K)
+					if (ComponentCore.K)
 					{
 						throw new CodedException(271,
 								"Cannot open certificate store: RC2 is not supported in FIPS compliance mode.");
@@ -1566,7 +1566,7 @@ namespace kwo170n
 				}
 				else 
 				{
-					b = (byte[])Rdd.gfr;
+					b = (byte[])ComponentCore.gfr;
 				}
 			}
 			catch (Exception)
@@ -2801,7 +2801,7 @@ namespace kwo170n
 			RMM file = new RMM(filename);
 			if (!file.i())
 			{
-				return (byte[])Rdd.gfr;
+				return (byte[])ComponentCore.gfr;
 			}
 
 			RiX fis = null;

@@ -2776,7 +2776,7 @@ internal sealed class RaH:RdH, RLQ
     {
       this.state.p.XX("error");
 
-      int code = Rdd.V;
+      int code = ComponentCore.V;
       try
       {
         code = aR.h<string>(this.state.p.Dy("code"), '\u0379', '̟');
@@ -3003,7 +3003,7 @@ internal sealed class RaH:RdH, RLQ
                session.igo, 
                session.t,
                session.v(), 
-               Rdd.gfr, 
+               ComponentCore.gfr, 
                cancel);
 
         if (cancel[0])
@@ -3086,7 +3086,7 @@ internal sealed class RaH:RdH, RLQ
              session.igo, 
              session.t + data.Length,
              session.u(session.t + data.Length), 
-             session.ign == null ? data : Rdd.gfr, 
+             session.ign == null ? data : ComponentCore.gfr, 
              cancel);
       if (cancel[0])
       {

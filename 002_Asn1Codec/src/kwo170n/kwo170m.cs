@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace kwo170n
 {
-    internal sealed class RZC : Rdd
+    internal sealed class RZC : ComponentCore
     {
         private RZi rsa;
         private RZu key;
@@ -377,7 +377,7 @@ namespace kwo170n
 
                 // The provider is rebuilt only when the value actually changes. The base applies
                 // the setting first, so the new RZi is created under it.
-                if (!Rdd.K == setting.B())
+                if (!ComponentCore.K == setting.B())
                 {
                     base.dx(setting); rsa = new RZi(Fnp.m("rsa"), keySize);
                 }

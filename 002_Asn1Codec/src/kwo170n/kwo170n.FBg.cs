@@ -3227,7 +3227,7 @@ namespace kwo170n
 		{
 			try
 			{
-				IConvertible convertible = ((Rdd)this.engine).m(c);
+				IConvertible convertible = ((ComponentCore)this.engine).m(c);
 				return convertible as string;
 			}
 			catch (CodedException ex)

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace kwo170n {
-	internal sealed partial class RiF : Rdd, RYF {
+	internal sealed partial class RiF : ComponentCore, RYF {
 		private HZ.aan state;
 
 		public override void GV(bool disposing)
@@ -527,7 +527,7 @@ namespace kwo170n {
 
 		public byte[] hI(string password)
 		{
-			byte[] result = (byte[])Rdd.gfr;
+			byte[] result = (byte[])ComponentCore.gfr;
 			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, '¯', 246);
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 427, 'Ɔ'), 922, 'φ');
 			while (enumerator.MoveNext()) {

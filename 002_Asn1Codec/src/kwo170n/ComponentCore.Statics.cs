@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-	internal partial class Rdd
+	internal partial class ComponentCore
 	{
 		//
 		// ERROR CONSTANTS
@@ -101,14 +101,14 @@ namespace kwo170n
             if (enable)
             {
                 if (IsMono() && !Win32())
-                    throw new CodedException(Rdd.NotSupported, "The 'UsePlatformSecurityAPI' functionality is unavailable in current platform.");
+                    throw new CodedException(ComponentCore.NotSupported, "The 'UsePlatformSecurityAPI' functionality is unavailable in current platform.");
             }
 
             useManaged = enable;
 
         }
 
-		static Rdd()
+		static ComponentCore()
 		{
             // Initialize statics
 

@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-	internal partial class Rdd: IDisposable
+	internal partial class ComponentCore: IDisposable
 	{
 
 		public bool featureFlag = false;
@@ -48,16 +48,16 @@ namespace kwo170n
 
 		public bool UsesPlatformApi()	
 		{
-			return platformApi || !Rdd.useManaged;
+			return platformApi || !ComponentCore.useManaged;
 		}
 
-        protected internal Rdd(object objSync)
+        protected internal ComponentCore(object objSync)
 		{
 			SetSyncObject(objSync);
             SetTransCharset(GetDefCharset());
 		}
 
-        ~Rdd()
+        ~ComponentCore()
         {
             try
             {
