@@ -355,7 +355,7 @@ namespace WelviVel
 
         public void v(string b, System.IO.Stream c)
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(b, (RdX)c), 614, 517);
+            ROQ.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(b, (StreamWrapperBase)c), 614, 517);
         }
 
         public void O(string b, byte[] c)
@@ -447,7 +447,7 @@ namespace WelviVel
         {
             try
             {
-                ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 105, 103)).L((RdX)c);
+                ((RLF)MM.E<System.Collections.ArrayList>(component.S(), b, 105, 103)).L((StreamWrapperBase)c);
             }
             catch (CodedException ex)
             {

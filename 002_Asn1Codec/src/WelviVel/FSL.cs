@@ -89,7 +89,7 @@ namespace WelviVel
             this.state.Y = this.FJ(fileName);
         }
 
-        public void P(RdX archiveStream)
+        public void P(StreamWrapperBase archiveStream)
         {
             this.state.U = archiveStream;
         }
@@ -135,13 +135,13 @@ namespace WelviVel
             return ((this.jae == null) ? (ComponentCore.gfr) : (this.jae));
         }
 
-        public void C(RdX stream)
+        public void C(StreamWrapperBase stream)
         {
             this.e = stream;
             this.Vp();
         }
 
-        public void m(RdX stream)
+        public void m(StreamWrapperBase stream)
         {
             this.izt = stream;
         }
@@ -347,8 +347,8 @@ namespace WelviVel
         private void DoExtract(bool extractAll)
         {
             this.l = 0L;
-            RdX source = this.state.U;
-            RdX output = this.izt;
+            StreamWrapperBase source = this.state.U;
+            StreamWrapperBase output = this.izt;
             FSd decompressor = null;
             try
             {

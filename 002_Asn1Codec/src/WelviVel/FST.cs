@@ -4,7 +4,7 @@ namespace WelviVel
     /// <summary>
     /// Byte buffer used as a stream. A is the read position, and writes are appended at the end.
     /// </summary>
-    internal sealed class FST : RdX
+    internal sealed class FST : StreamWrapperBase
     {
         // Instance fields
         internal int A = 0;

@@ -39,7 +39,7 @@ namespace WelviVel
                 if (this.streams.S == null)
                 {
                     this.streams.S = new MemoryStream();
-                    this.streams.B = new FpR((RdX) this.streams.S);
+                    this.streams.B = new FpR((StreamWrapperBase) this.streams.S);
                     // The argument true passed to w() is needed before any data is written.
                     this.streams.B.w(true);
                     this.streams.B.Q(this.level);

@@ -8,7 +8,7 @@ namespace kwo170n
 		{
 			internal int Index;
 
-			internal RdX Row;
+			internal StreamWrapperBase Row;
 
 			internal FSp Source;
 

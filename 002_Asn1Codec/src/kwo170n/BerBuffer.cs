@@ -909,7 +909,7 @@ namespace kwo170n
         {
             try
             {
-                WriteHeader((RdX) output, tagValue, 1);
+                WriteHeader((StreamWrapperBase) output, tagValue, 1);
                 output.jY(value == true ? 0xFF : 0);
             }
             catch (System.IO.IOException error)
@@ -998,7 +998,7 @@ namespace kwo170n
 
             try
             {
-                WriteHeader((RdX) output, tagValue, size);
+                WriteHeader((StreamWrapperBase) output, tagValue, size);
             }
             catch (System.IO.IOException error)
             {
@@ -1041,7 +1041,7 @@ namespace kwo170n
 
             try
             {
-                WriteHeader((RdX) output, tagValue, size);
+                WriteHeader((StreamWrapperBase) output, tagValue, size);
             }
             catch (System.IO.IOException error)
             {
@@ -1083,7 +1083,7 @@ namespace kwo170n
 
             try
             {
-                WriteHeader((RdX) output, tagValue, size);
+                WriteHeader((StreamWrapperBase) output, tagValue, size);
             }
             catch (System.IO.IOException error)
             {
@@ -1112,7 +1112,7 @@ namespace kwo170n
             }
             try
             {
-                WriteHeader((RdX) output, tagValue, bytes.Length);
+                WriteHeader((StreamWrapperBase) output, tagValue, bytes.Length);
                 output.jY(bytes);
             }
             catch (System.IO.IOException error)
@@ -1137,7 +1137,7 @@ namespace kwo170n
             var padded = bytes.Length > 1 && bytes[0] >= 0x80;
             try
             {
-                WriteHeader((RdX) output, tagValue, bytes.Length + ((padded == true) ? 1 : 0));
+                WriteHeader((StreamWrapperBase) output, tagValue, bytes.Length + ((padded == true) ? 1 : 0));
                 if (padded)
                 {
                     output.jY(0);
@@ -1191,7 +1191,7 @@ namespace kwo170n
         {
             try
             {
-                WriteHeader((RdX) output, tagValue, 0);
+                WriteHeader((StreamWrapperBase) output, tagValue, 0);
             }
             catch (System.IO.IOException error)
             {
@@ -1208,7 +1208,7 @@ namespace kwo170n
         {
             int count = oid.Length;
             int index = 0;
-            RdX buffer = new RiQ();
+            StreamWrapperBase buffer = new RiQ();
             if (count < 2)
             {
                 ((RiQ) buffer).jY(0);
@@ -1266,7 +1266,7 @@ namespace kwo170n
             var encoded = ((RiQ) buffer).Q();
             try
             {
-                WriteHeader((RdX) output, tagValue, encoded.Length);
+                WriteHeader((StreamWrapperBase) output, tagValue, encoded.Length);
                 output.jY(encoded);
             }
             catch (System.IO.IOException error)
@@ -1284,7 +1284,7 @@ namespace kwo170n
             {
                 if (nested.outerTag.A != 0)
                 {
-                    WriteHeader((RdX) output, nested.outerTag.A, (int) nested.output.f());
+                    WriteHeader((StreamWrapperBase) output, nested.outerTag.A, (int) nested.output.f());
                 }
                 output.jY(nested.output.Q());
             }
@@ -1294,13 +1294,13 @@ namespace kwo170n
             }
         }
 
-        private static void WriteHeader(RdX target, int tagValue, int contentLength)
+        private static void WriteHeader(StreamWrapperBase target, int tagValue, int contentLength)
         {
             target.jY(tagValue);
             WriteLength(target, contentLength);
         }
 
-        private static void WriteIndefiniteHeader(RdX target, int tagValue)
+        private static void WriteIndefiniteHeader(StreamWrapperBase target, int tagValue)
         {
             target.jY(tagValue);
             target.jY(0x80);
@@ -1310,7 +1310,7 @@ namespace kwo170n
         /// Short form for lengths below 0x80. Otherwise 0x80 plus a count of 1 to 4 length bytes,
         /// then the length high byte first. For example, 300 becomes 82 01 2C.
         /// </summary>
-        private static void WriteLength(RdX target, int contentLength)
+        private static void WriteLength(StreamWrapperBase target, int contentLength)
         {
             if (contentLength < 0x80)
             {
@@ -1365,12 +1365,12 @@ namespace kwo170n
                 {
                     if (indefiniteOffset > 0 || !derEncoding)
                     {
-                        WriteIndefiniteHeader((RdX) buffer, outerTag.A);
+                        WriteIndefiniteHeader((StreamWrapperBase) buffer, outerTag.A);
                         encoded.gfd = (indefiniteOffset + 2);
                     }
                     else
                     {
-                        WriteHeader((RdX) buffer, outerTag.A, (int) output.f());
+                        WriteHeader((StreamWrapperBase) buffer, outerTag.A, (int) output.f());
                     }
                     buffer.jY(output.Q());
                     if (encoded.gfd != 0)

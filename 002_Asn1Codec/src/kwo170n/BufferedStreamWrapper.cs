@@ -7,11 +7,11 @@ namespace kwo170n
     /// Reads Inner through a 64 KiB buffer. The F stream set by the base constructor is a
     /// separate, empty MemoryStream.
     /// </summary>
-    internal sealed class BufferedStreamWrapper : RdX
+    internal sealed class BufferedStreamWrapper : StreamWrapperBase
     {
         private byte[] buffer;
 
-        public BufferedStreamWrapper(RdX inner)
+        public BufferedStreamWrapper(StreamWrapperBase inner)
         {
             Inner = null;
             buffer = new byte[65536];

@@ -607,26 +607,26 @@ namespace kwo170n
         #region Data Transfer / Streaming
 
         /// <summary>
-        /// The stream must actually be an RdX. Any other Stream throws InvalidCastException before
+        /// The stream must actually be an StreamWrapperBase. Any other Stream throws InvalidCastException before
         /// the engine is reached, and that exception is not wrapped.
         /// </summary>
         public void TransferTo(Stream stream)
         {
             try
             {
-                engine.Hi((RdX)stream);
+                engine.Hi((StreamWrapperBase)stream);
             }
             catch(CodedException e) { throw new FpO(e); }
         }
 
         /// <summary>
-        /// Same RdX requirement as TransferTo.
+        /// Same StreamWrapperBase requirement as TransferTo.
         /// </summary>
         public void TransferFrom(Stream stream)
         {
             try
             {
-                engine.HD((RdX)stream);
+                engine.HD((StreamWrapperBase)stream);
             }
             catch(CodedException e) { throw new FpO(e); }
         }

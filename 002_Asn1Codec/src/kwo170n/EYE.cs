@@ -2475,9 +2475,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// A Stream that is not an RdX fails this cast with InvalidCastException. Only CodedException
+				// A Stream that is not an StreamWrapperBase fails this cast with InvalidCastException. Only CodedException
 				// is caught here, so that error reaches the caller as it is, not as FpB.
-				component.Fo((RdX)stream);
+				component.Fo((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -2488,9 +2488,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The same rule applies as in GU: the Stream must be an RdX, or the cast throws
+				// The same rule applies as in GU: the Stream must be an StreamWrapperBase, or the cast throws
 				// outside the CodedException catch.
-				component.Fi((RdX)stream);
+				component.Fi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -490,7 +490,7 @@ namespace kwo170n
     {
       try
       {
-        this.inner.fI((RdX) b);
+        this.inner.fI((StreamWrapperBase) b);
       }
       catch (CodedException ex)
       {
@@ -502,7 +502,7 @@ namespace kwo170n
     {
       try
       {
-        this.inner.fC((RdX) b);
+        this.inner.fC((StreamWrapperBase) b);
       }
       catch (CodedException ex)
       {

@@ -3132,14 +3132,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The stream is cast to RdX. A stream of another type fails with InvalidCastException,
+		/// The stream is cast to StreamWrapperBase. A stream of another type fails with InvalidCastException,
 		/// which is not converted to FpB.
 		/// </summary>
 		public void Pu(System.IO.Stream stream)
 		{
 			try
 			{
-				client.f((RdX)stream);
+				client.f((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -2558,14 +2558,14 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// The stream is cast to RdX. Any other Stream throws InvalidCastException, which is not
+		/// The stream is cast to StreamWrapperBase. Any other Stream throws InvalidCastException, which is not
 		/// wrapped as FpB.
 		/// </summary>
 		public void WE(Stream stream)
 		{
 			try
 			{
-				this.holder.Q.D((RdX)stream);
+				this.holder.Q.D((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -1997,22 +1997,22 @@ namespace kwo170n {
             }
         }
         /// <summary>
-        /// The stream must really be an RdX. Any other Stream fails the cast with
+        /// The stream must really be an StreamWrapperBase. Any other Stream fails the cast with
         /// InvalidCastException, which the CodedException catch does not intercept.
         /// </summary>
         public void HP(System.IO.Stream stream) {
             try {
-                this.state.f.Cp((RdX)stream);
+                this.state.f.Cp((StreamWrapperBase)stream);
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         /// <summary>
-        /// The same cast rule as HP applies: only an RdX stream is accepted.
+        /// The same cast rule as HP applies: only an StreamWrapperBase stream is accepted.
         /// </summary>
         public void B(System.IO.Stream stream, string value) {
             try {
-                this.state.f.i((RdX)stream, value);
+                this.state.f.i((StreamWrapperBase)stream, value);
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }

@@ -8,8 +8,8 @@ using System.Security.Cryptography;
 internal sealed class ElGamalCrypt : ComponentCore {
   private ElGamalKey key;
   private ElGamalKey recipientKey;
-  private RdX inputStream;
-  private RdX outputStream;
+  private StreamWrapperBase inputStream;
+  private StreamWrapperBase outputStream;
   private FnX events;
   private bool closeOutputStream;
   private bool closeInputStreamAfterProcessing;
@@ -256,11 +256,11 @@ internal sealed class ElGamalCrypt : ComponentCore {
     ResetState();
   }
 
-  public void SetInputStream(RdX stream) {
+  public void SetInputStream(StreamWrapperBase stream) {
     inputStream = stream;
   }
 
-  public void SetOutputStream(RdX stream) {
+  public void SetOutputStream(StreamWrapperBase stream) {
     outputStream = stream;
   }
 

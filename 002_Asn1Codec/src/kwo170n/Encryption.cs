@@ -87,7 +87,7 @@ namespace kwo170n
             EncryptChunk(TextByteUtil.HP(fileContent), false);
         }
 
-        public void g(RdX text, RdX encryptedText, bool isFinal)
+        public void g(StreamWrapperBase text, StreamWrapperBase encryptedText, bool isFinal)
         {
             if (f())
             {

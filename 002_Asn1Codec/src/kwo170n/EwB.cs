@@ -144,17 +144,17 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The stream must be an RdX. Any other Stream fails the cast with InvalidCastException
+        /// The stream must be an StreamWrapperBase. Any other Stream fails the cast with InvalidCastException
         /// before the client is reached, and that exception is not turned into FpB.
         /// </summary>
         public void u(string value, System.IO.Stream stream)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (RdX)stream), 83, 48);
+            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (StreamWrapperBase)stream), 83, 48);
         }
 
         public void S(string value, System.IO.Stream stream, string name)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (RdX)stream, name), 51, 80);
+            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (StreamWrapperBase)stream, name), 51, 80);
         }
 
         public int L()
@@ -192,7 +192,7 @@ namespace kwo170n
         {
             try
             {
-                ((RLn)MM.E<System.Collections.ArrayList>(client.r(), index, 699, 693)).C((RdX)stream);
+                ((RLn)MM.E<System.Collections.ArrayList>(client.r(), index, 699, 693)).C((StreamWrapperBase)stream);
             }
             catch (CodedException ex)
             {
@@ -3323,14 +3323,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The stream must be an RdX. Any other Stream fails the cast before the call, and the
+        /// The stream must be an StreamWrapperBase. Any other Stream fails the cast before the call, and the
         /// InvalidCastException is not wrapped into FpB.
         /// </summary>
         public void Vh(System.IO.Stream stream)
         {
             try
             {
-                client.a((RdX)stream);
+                client.a((StreamWrapperBase)stream);
             }
             catch (CodedException ex)
             {

@@ -2871,7 +2871,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.X((RdX) sinkStream);
+			m_WrappedObject.X((StreamWrapperBase) sinkStream);
 		}
 		catch (CodedException ex)
 		{
@@ -2882,7 +2882,7 @@ namespace kwo170n
 		{
 		try
 		{
-			m_WrappedObject.f((RdX) sinkStream);
+			m_WrappedObject.f((StreamWrapperBase) sinkStream);
 		}
 		catch (CodedException ex)
 		{

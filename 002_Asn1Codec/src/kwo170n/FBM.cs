@@ -157,7 +157,7 @@ namespace kwo170n
         {
             try
             {
-                this.holder.a.w((RdX)b);
+                this.holder.a.w((StreamWrapperBase)b);
             }
             catch (CodedException ex)
             {

@@ -24,7 +24,7 @@ namespace kwo170n
 		internal Fpd SecondPart;
 		internal Fpd ThirdPart;
 		internal bool IsClosed;
-		internal RdX Options;
+		internal StreamWrapperBase Options;
 		internal bool IsTrimmed;
 		internal int Depth;
 		internal bool IsBuilt;

@@ -226,7 +226,7 @@ namespace kwo170n
             this.context.u = listener;
         }
 
-        public void r(RdX input, bool allowEmpty)
+        public void r(StreamWrapperBase input, bool allowEmpty)
         {
             ResetState();
             this.context.J = input;
@@ -340,7 +340,7 @@ namespace kwo170n
             return value;
         }
 
-        public void SD(RdX output)
+        public void SD(StreamWrapperBase output)
         {
             outputStream = output;
             base.D.D();
@@ -1178,7 +1178,7 @@ namespace kwo170n
         private int bufferLength;
         private byte[] lineBuffer;
         private int linePosition;
-        private RdX outputStream;
+        private StreamWrapperBase outputStream;
         private Edu.R context;
     }
 }

@@ -40,7 +40,7 @@ namespace kwo170n
 		private Fpd inputFile;
 		private bool overwrite;
 		private bool closeOutputStream;
-		private RdX inputStream;
+		private StreamWrapperBase inputStream;
 		private int logLevel;
 		private int currentOperation;
 		private Fpd secretKeyringFile;
@@ -256,11 +256,11 @@ namespace kwo170n
 			logLevel = value;
 		}
 
-		public void Kd(RdX stream) {
+		public void Kd(StreamWrapperBase stream) {
 			inputStream = stream;
 		}
 
-		public void Ko(RdX stream) {
+		public void Ko(StreamWrapperBase stream) {
 			base.T = stream;
 		}
 		
@@ -2153,7 +2153,7 @@ namespace kwo170n
 			ixy = (flags & AutoSelectHash) == AutoSelectHash;
 		}
 
-		private static void ReadAll(RdX stream, Fpd output) {
+		private static void ReadAll(StreamWrapperBase stream, Fpd output) {
 			byte[] buffer = new byte[131072];
 			int read;
 			try {

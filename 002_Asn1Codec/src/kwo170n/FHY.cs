@@ -4,16 +4,16 @@ namespace kwo170n
 	/// Input stream that computes a CRC of all bytes read and checks it
 	/// against the expected value when closed.
 	/// </summary>
-	internal sealed class FHY : RdX
+	internal sealed class FHY : StreamWrapperBase
 	{
 		
-		internal RdX a;
+		internal StreamWrapperBase a;
 		
 		internal RjT r;
 		
 		internal int C;
 		
-		public FHY(RdX source, int expectedCrc, bool checkCrc)
+		public FHY(StreamWrapperBase source, int expectedCrc, bool checkCrc)
 		{
 			this.a = source;
 			

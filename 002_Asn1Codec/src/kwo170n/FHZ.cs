@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Public-facing zip output stream; every call is passed on to the FHC it creates.
 	/// </summary>
-	internal sealed class FHZ : RdX, FHQ
+	internal sealed class FHZ : StreamWrapperBase, FHQ
 	{
 		internal sealed class o
 		{
@@ -35,7 +35,7 @@ namespace kwo170n
 		/// <param name="handler">
 		/// The handler passed on to the underlying stream.
 		/// </param>
-		public FHZ(RdX output, Fva settings, string encoding, FRE handler)
+		public FHZ(StreamWrapperBase output, Fva settings, string encoding, FRE handler)
 		{
 			e = new FHC(new Fpk(output, handler), settings, encoding);
 		}
@@ -51,7 +51,7 @@ namespace kwo170n
 		/// <param name="handler">
 		/// The handler passed on to the underlying stream.
 		/// </param>
-		public FHZ(RdX output, string encoding, FRE handler)
+		public FHZ(StreamWrapperBase output, string encoding, FRE handler)
 		{
 			e = new FHC(new Fpk(output, handler), encoding);
 		}

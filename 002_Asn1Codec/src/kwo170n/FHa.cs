@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Reads a window [start, start + length) of a file, seeking before every read so several
 	/// windows can share one file.
 	/// </summary>
-	internal sealed class FHa : RdX
+	internal sealed class FHa : StreamWrapperBase
 	{
 		internal sealed class alm
 		{

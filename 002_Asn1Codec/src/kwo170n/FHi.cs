@@ -29,7 +29,7 @@ namespace kwo170n
 			// File-backed output allows seeking, so local headers can be patched in place.
 			K = new FHC(new FHu(file), settings, encoding);
 		}
-		public FHi(RdX output, Fva settings, string encoding)
+		public FHi(StreamWrapperBase output, Fva settings, string encoding)
 		{
 			// Plain stream output; whether headers can be patched depends on Fpk.
 			K = new FHC(new Fpk(output, null), settings, encoding);

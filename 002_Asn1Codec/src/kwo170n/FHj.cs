@@ -77,7 +77,7 @@ namespace kwo170n
 			G = new FHv(data);
 			zs();
 		}
-		public FHj(RdX stream, string encoding, FSC owner, bool lenient) : this(owner)
+		public FHj(StreamWrapperBase stream, string encoding, FSC owner, bool lenient) : this(owner)
 		{
 			FHj archive = this;
 			archive.settings.o = lenient;
@@ -896,7 +896,7 @@ namespace kwo170n
 						remaining -= chunk;
 					}
 					G.m((int)remaining);
-					FHQ entryWriter = new FHi((RdX)output, context.Bd(), jnw);
+					FHQ entryWriter = new FHi((StreamWrapperBase)output, context.Bd(), jnw);
 					((object)entryWriter as FHi).zq(false);
 					if (((FRk)context).x > FHO.joc)
 					{
@@ -1177,7 +1177,7 @@ namespace kwo170n
 		/// strong encryption, or the traditional cipher keyed on CRC and time), then decompression
 		/// by method 0 stored, 8 deflate, 9 deflate64, 98 PPMd or 12 bzip2.
 		/// </summary>
-		public RdX u(int index)
+		public StreamWrapperBase u(int index)
 		{
 			if (E == null)
 			{
@@ -1195,15 +1195,15 @@ namespace kwo170n
 				}
 				if (entry.P())
 				{
-					stream = new FSk((RdX)stream, jny, entry.WB(), entry.f(), jnu);
+					stream = new FSk((StreamWrapperBase)stream, jny, entry.WB(), entry.f(), jnu);
 				}
 				else if (entry.WD())
 				{
-					stream = new FLC((RdX)stream, jny, entry.f());
+					stream = new FLC((StreamWrapperBase)stream, jny, entry.f());
 				}
 				else
 				{
-					stream = new FHw((RdX)stream, jny, entry.g(), entry.rr());
+					stream = new FHw((StreamWrapperBase)stream, jny, entry.g(), entry.rr());
 				}
 			}
 			// The CRC is not checked when K() is set.
@@ -1212,24 +1212,24 @@ namespace kwo170n
 			switch (method)
 			{
 			case 0:
-				result = new FHY(stream as RdX, (int)(entry.g() & 4294967295L), checkCrc);
+				result = new FHY(stream as StreamWrapperBase, (int)(entry.g() & 4294967295L), checkCrc);
 				break;
 			case 8:
-				result = new FvC((RdX)stream, new FLk(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
+				result = new FvC((StreamWrapperBase)stream, new FLk(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
 				break;
 			case 9:
-				result = new FvC((RdX)stream, (FLk)new FLn(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
+				result = new FvC((StreamWrapperBase)stream, (FLk)new FLn(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
 				break;
 			case 98:
-				result = new FvC((RdX)stream, (FLk)new FLv(entry.f()), 4096, (int)(entry.g() & 4294967295L), checkCrc);
+				result = new FvC((StreamWrapperBase)stream, (FLk)new FLv(entry.f()), 4096, (int)(entry.g() & 4294967295L), checkCrc);
 				break;
 			case 12:
-				result = new FLd((RdX)stream, new FLE(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
+				result = new FLd((StreamWrapperBase)stream, new FLE(), 4096, (int)(entry.g() & 4294967295L), checkCrc);
 				break;
 			default:
 				throw new CodedException(199, "Unsupported compression method");
 			}
-			return (RdX)result;
+			return (StreamWrapperBase)result;
 		}
 		public virtual void bF()
 		{

@@ -1,10 +1,10 @@
 namespace kwo170n
 {
 	// Input stream that decrypts entries protected with traditional PKZIP encryption.
-	internal sealed class FHw : RdX
+	internal sealed class FHw : StreamWrapperBase
 	{
 		
-		internal RdX y;
+		internal StreamWrapperBase y;
 		
 		internal FHH J;
 		
@@ -12,7 +12,7 @@ namespace kwo170n
 		
 		internal long D;
 		
-		public FHw(RdX source, byte[] key, long crc, long time)
+		public FHw(StreamWrapperBase source, byte[] key, long crc, long time)
 		{
 			y = source;
 			J = new FHH(key);

@@ -39,8 +39,8 @@ namespace kwo170n
        protected internal bool I = true;
        protected internal bool izs = true;
        protected internal bool n = true;
-       protected internal RdX izt = null;
-       protected internal RdX e = null;
+       protected internal StreamWrapperBase izt = null;
+       protected internal StreamWrapperBase e = null;
        protected internal bool b = false;
        protected internal string y = "";
        internal FSC izv = null;
@@ -482,9 +482,9 @@ namespace kwo170n
             return true;
         }
         // Common DeCompression for the Write() and Extract() methods
-        internal bool K(string ab, string ac, RdX ae, long af, int ah, bool al)
+        internal bool K(string ab, string ac, StreamWrapperBase ae, long af, int ah, bool al)
         {
-            RdX am;
+            StreamWrapperBase am;
             string[] ao;
             byte[] aq;
             int ar;
@@ -522,7 +522,7 @@ namespace kwo170n
                 ab = ao[0];
                 // If K returned false the file is skipped, so no stream is opened and nothing is
                 // written.
-                am = ((RdX)new RCd(new RiM(ab, al)));
+                am = ((StreamWrapperBase)new RCd(new RiM(ab, al)));
             }
             try
             {

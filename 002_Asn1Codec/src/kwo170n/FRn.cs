@@ -345,7 +345,7 @@ namespace kwo170n
 		/// a directory, a directory entry (name ending in '/') only has its timestamp set, if
 		/// base.n is set, while a file entry raises error 112.
 		/// </summary>
-		protected internal bool S(string path, string name, RdX stream, long size, int attributes)
+		protected internal bool S(string path, string name, StreamWrapperBase stream, long size, int attributes)
 		{
 			bool result;
 			if (!(Fkj.Q<string, string>(path, "", 333, 375) || !izs))

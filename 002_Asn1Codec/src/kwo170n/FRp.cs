@@ -16,7 +16,7 @@ namespace kwo170n
     /// <summary>
     /// Buffered byte reader over an FRL source, refilled in chunks of up to 131072 bytes.
     /// </summary>
-    internal sealed class FRp : RdX
+    internal sealed class FRp : StreamWrapperBase
     {
         public override int bM()
         {

@@ -6,7 +6,7 @@ namespace kwo170n
 	using System.IO;
 
     /// <summary>Provides a stream that applies transformations to data.</summary>
-    internal class FSE : RdX
+    internal class FSE : StreamWrapperBase
 	{
 		internal FdC jht;
 
@@ -33,7 +33,7 @@ namespace kwo170n
 			this.B = false;
 		}
 
-		public FSE(RdX output)
+		public FSE(StreamWrapperBase output)
 		{
 			this.d = new Fpk(output, null);
 			this.G = new FvX(this.d);

@@ -32,7 +32,7 @@ namespace kwo170n
 		/// Output wrapper backed by an FvB compressor at the given level; T is set here so ze never
 		/// runs.
 		/// </summary>
-		public FSR(RdX output, int level, FRE listener)
+		public FSR(StreamWrapperBase output, int level, FRE listener)
 		{
 			this.d = new Fpk(output, listener);
 			FvQ compressor = new FvB(level);

@@ -21,8 +21,8 @@ internal sealed class FSY
   private const int MaxBits = 16;
 
   public static void T(
-    RdX input,
-    RdX output,
+    StreamWrapperBase input,
+    StreamWrapperBase output,
     FSC progress,
     long totalLength )
   {
@@ -249,8 +249,8 @@ internal sealed class FSY
   }
 
   public static void B(
-    RdX input,
-    RdX output,
+    StreamWrapperBase input,
+    StreamWrapperBase output,
     FSC progress,
     long totalLength )
   {

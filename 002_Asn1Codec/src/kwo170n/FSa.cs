@@ -31,7 +31,7 @@ internal sealed class FSa
     return needsInput;
   }
 
-  public int B( RdX input )
+  public int B( StreamWrapperBase input )
   {
     this.L();
     // One byte is left free so that reading three bytes at index + 2 stays inside the buffer.

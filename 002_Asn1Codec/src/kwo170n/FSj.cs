@@ -93,7 +93,7 @@ namespace kwo170n
 			this.WC("644");
 		}
 
-		public FSj(string entryName, RdX stream)
+		public FSj(string entryName, StreamWrapperBase stream)
 		{
 			this.state = new EwE.y();
 			this.isDirectory = false;
@@ -272,7 +272,7 @@ namespace kwo170n
 			return this.ownerName;
 		}
 
-		public RdX yU()
+		public StreamWrapperBase yU()
 		{
 			return base.w;
 		}
@@ -407,7 +407,7 @@ namespace kwo170n
 			this.ownerName = value;
 		}
 
-		public void WD(RdX value)
+		public void WD(StreamWrapperBase value)
 		{
 			base.w = value;
 		}
@@ -541,10 +541,10 @@ namespace kwo170n
 		/// and cached, so later calls return the same object. If the data is null or empty, the
 		/// stream set through WD or a constructor is returned instead.
 		/// </summary>
-		internal RdX yG()
+		internal StreamWrapperBase yG()
 		{
 			bool hasData = this.state.a != null && this.state.a.Length != 0;
-			RdX result;
+			StreamWrapperBase result;
 			if (hasData)
 			{
 				bool noStream = this.state.C == null;

@@ -7,13 +7,13 @@ namespace kwo170n
 	using System.Security.Cryptography;
 
 	/// <summary>Provides an InputStream which can decrypt encrypted file data through AES.</summary>
-	internal sealed class FSk : RdX
+	internal sealed class FSk : StreamWrapperBase
 	{
 		/// <summary>
 		/// Stream layout is salt, then a 2-byte password verifier, then ciphertext, then a 10-byte
 		/// authentication code.
 		/// </summary>
-		public FSk(RdX source, byte[] password, int strength, long length, Fdu keys)
+		public FSk(StreamWrapperBase source, byte[] password, int strength, long length, Fdu keys)
 		{
 			try
 			{
@@ -209,7 +209,7 @@ namespace kwo170n
 
 		internal const int f = 10;
 
-		internal RdX k;
+		internal StreamWrapperBase k;
 
 		internal byte[] jhs = null;
 

@@ -11,7 +11,7 @@ namespace kwo170n
 	/// <summary>
 	/// Single-byte source backed by a bit reader: each byte is the next 8 bits.
 	/// </summary>
-	internal sealed class FSn : RdX
+	internal sealed class FSn : StreamWrapperBase
 	{
 		public FSn(FLg reader, FLd callback)
 		{

@@ -15,7 +15,7 @@ internal const int l=1;
 
 	protected internal string jjo;
 	private int compressionMethod;
-	private RdX inputStream;
+	private StreamWrapperBase inputStream;
 
 	private bool suggestCompressedName;
 	private string headerFileName;
@@ -296,17 +296,17 @@ internal const int l=1;
 		return RMX.C(details.B);
 	}
 
-	public void f(RdX stream)
+	public void f(StreamWrapperBase stream)
 	{
 		inputStream = stream;
 	}
 
-	public void H(RdX stream)
+	public void H(StreamWrapperBase stream)
 	{
 		e = stream;
 	}
 
-	public void E(RdX stream)
+	public void E(StreamWrapperBase stream)
 	{
 		izt = stream;
 	}
@@ -325,9 +325,9 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		RdX archive = izt;
+		StreamWrapperBase archive = izt;
 		Fvu writer = null;
-		RdX source = inputStream;
+		StreamWrapperBase source = inputStream;
 		try
 		{
 			try
@@ -449,7 +449,7 @@ internal const int l=1;
 
 	private void CompressUnix()
 	{
-		RdX archive = izt;
+		StreamWrapperBase archive = izt;
 		if (archive == null)
 		{
 			try
@@ -461,7 +461,7 @@ internal const int l=1;
 				throw new CodedException(112, "Unable to write to specified archive file.");
 			}
 		}
-		RdX source = inputStream;
+		StreamWrapperBase source = inputStream;
 		if (source == null)
 		{
 			try
@@ -594,7 +594,7 @@ internal const int l=1;
 				v(entryIndex, skip);
 				if (skip[0])
 				{
-					SkipEntry((RdX)reader, 0);
+					SkipEntry((StreamWrapperBase)reader, 0);
 				}
 				else
 				{
@@ -605,9 +605,9 @@ internal const int l=1;
 					string target = aR.h<string>(jjo, '\u008f', '\u00ea') > 0
 						? (string)(object)FLZ.B<string, string>(jjo, outputFileName, '\u01D9', 457)
 						: outputFileName;
-					if (!K(target, headerFileName, (RdX)reader, reader.X(), 0, false))
+					if (!K(target, headerFileName, (StreamWrapperBase)reader, reader.X(), 0, false))
 					{
-						SkipEntry((RdX)reader, 0);
+						SkipEntry((StreamWrapperBase)reader, 0);
 					}
 				}
 				if (!F)
@@ -641,7 +641,7 @@ internal const int l=1;
 		}
 	}
 
-	private void SkipEntry(RdX stream, int unused)
+	private void SkipEntry(StreamWrapperBase stream, int unused)
 	{
 		byte[] buffer = new byte[FRk.izu];
 		while (stream.cY(buffer, 0, buffer.Length) > 0 && !F)
@@ -798,8 +798,8 @@ internal const int l=1;
 		{
 			w();
 		}
-		RdX source = null;
-		RdX target = null;
+		StreamWrapperBase source = null;
+		StreamWrapperBase target = null;
 		bool closeSource = true;
 		try
 		{
@@ -884,9 +884,9 @@ internal const int l=1;
 		{
 			return;
 		}
-		RdX archive = null;
+		StreamWrapperBase archive = null;
 		Fvu writer = null;
-		RdX source = inputStream;
+		StreamWrapperBase source = inputStream;
 		try
 		{
 			try

@@ -659,14 +659,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The stream must actually be an RdX. Any other Stream fails the cast with
+		/// The stream must actually be an StreamWrapperBase. Any other Stream fails the cast with
 		/// InvalidCastException, which is not turned into FpO.
 		/// </summary>
 		public void vT(Stream b)
 		{
 			try
 			{
-				Y.Hi((RdX)b);
+				Y.Hi((StreamWrapperBase)b);
 			}
 			catch (CodedException ex)
 			{
@@ -678,7 +678,7 @@ namespace kwo170n
 		{
 			try
 			{
-				Y.HD((RdX)b);
+				Y.HD((StreamWrapperBase)b);
 			}
 			catch (CodedException ex)
 			{

@@ -850,14 +850,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The stream is cast to RdX, so any other Stream type throws InvalidCastException before
+		/// The stream is cast to StreamWrapperBase, so any other Stream type throws InvalidCastException before
 		/// the component sees it. That exception is not wrapped in FpO.
 		/// </summary>
 		public void JW(System.IO.Stream stream)
 		{
 			try
 			{
-				state.K.yx((RdX)stream);
+				state.K.yx((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -935,14 +935,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Both stream methods cast to RdX, so any other Stream type throws InvalidCastException,
+		/// Both stream methods cast to StreamWrapperBase, so any other Stream type throws InvalidCastException,
 		/// which is not wrapped in FpO.
 		/// </summary>
 		public void qP(System.IO.Stream stream)
 		{
 			try
 			{
-				state.o.Hi((RdX)stream);
+				state.o.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -955,7 +955,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.o.HD((RdX)stream);
+				state.o.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

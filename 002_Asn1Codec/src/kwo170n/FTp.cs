@@ -666,14 +666,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The stream must be an RdX. Any other Stream throws InvalidCastException, which is not
+		/// The stream must be an StreamWrapperBase. Any other Stream throws InvalidCastException, which is not
 		/// wrapped as FpO.
 		/// </summary>
 		public void Fu(Stream stream)
 		{
 			try
 			{
-				cipher.Hi((RdX)stream);
+				cipher.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -685,7 +685,7 @@ namespace kwo170n
 		{
 			try
 			{
-				cipher.HD((RdX)stream);
+				cipher.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

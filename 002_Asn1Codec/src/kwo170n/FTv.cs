@@ -484,14 +484,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The stream must actually be an RdX. Any other Stream throws InvalidCastException, which
+		/// The stream must actually be an StreamWrapperBase. Any other Stream throws InvalidCastException, which
 		/// is outside the CodedException catch and so is not wrapped as FpO.
 		/// </summary>
 		public void ya(Stream stream)
 		{
 			try
 			{
-				state.j.Hi((RdX)stream);
+				state.j.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -503,7 +503,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.j.HD((RdX)stream);
+				state.j.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -3577,14 +3577,14 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// The stream must actually be an RdX. Any other Stream throws InvalidCastException, which
+		/// The stream must actually be an StreamWrapperBase. Any other Stream throws InvalidCastException, which
 		/// the CodedException catch does not convert.
 		/// </summary>
 		public void FX(System.IO.Stream stream)
 		{
 			try
 			{
-				inner.j.O((RdX)stream);
+				inner.j.O((StreamWrapperBase)stream);
 			}
 			catch (CodedException error)
 			{

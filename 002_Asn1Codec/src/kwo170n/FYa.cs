@@ -2925,14 +2925,14 @@ namespace kwo170n
 			}
 
 		/// <summary>
-		/// The stream must actually be an RdX. Any other Stream throws InvalidCastException, which
+		/// The stream must actually be an StreamWrapperBase. Any other Stream throws InvalidCastException, which
 		/// this method does not convert to FpB.
 		/// </summary>
 		public void RN(Stream stream)
 			
             {
 				try{
-  this.client.ww((RdX)stream);
+  this.client.ww((StreamWrapperBase)stream);
             
 				}
 				catch ( CodedException ex ){
@@ -2941,13 +2941,13 @@ namespace kwo170n
 			}
 
 		/// <summary>
-		/// This has the same RdX requirement as RN.
+		/// This has the same StreamWrapperBase requirement as RN.
 		/// </summary>
 		public void Ri(Stream stream)
 			
             {
 				try{
-  this.client.K((RdX)stream);
+  this.client.K((StreamWrapperBase)stream);
             
 				}
 				catch ( CodedException ex ){

@@ -11,7 +11,7 @@ namespace kwo170n
 
 			internal int h;
 
-			internal RdX jtv;
+			internal StreamWrapperBase jtv;
 
 			internal int r;
 		}

@@ -3066,14 +3066,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The stream must actually be an RdX. Any other Stream fails the cast with an
+        /// The stream must actually be an StreamWrapperBase. Any other Stream fails the cast with an
         /// InvalidCastException, which the CodedException catch does not wrap.
         /// </summary>
         public void qa(System.IO.Stream stream)
         {
             try
             {
-                this.component.K.K((RdX)stream);
+                this.component.K.K((StreamWrapperBase)stream);
             }
             catch (CodedException exception)
             {

@@ -570,9 +570,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream must also be an RdX, or this cast throws InvalidCastException, which
+				// The stream must also be an StreamWrapperBase, or this cast throws InvalidCastException, which
 				// is not wrapped as FpB.
-				this.encoder.E((RdX) stream);
+				this.encoder.E((StreamWrapperBase) stream);
 			}
 			catch (CodedException ex)
 			{
@@ -584,7 +584,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.encoder.vR((RdX) stream);
+				this.encoder.vR((StreamWrapperBase) stream);
 			}
 			catch (CodedException ex)
 			{

@@ -17,15 +17,15 @@ using System.Security.Cryptography.X509Certificates;
         internal sealed class FdR: RdS, FdE
     {
     // Methods
-    internal FdR(Fdp Data, object stm, RdX si) : this(Data, stm, si, false, false, false)
+    internal FdR(Fdp Data, object stm, StreamWrapperBase si) : this(Data, stm, si, false, false, false)
     {
     }
     
-    internal FdR(Fdp Data, object stm, RdX si, bool detectContentType) : this(Data, stm, si, detectContentType, false, false)
+    internal FdR(Fdp Data, object stm, StreamWrapperBase si, bool detectContentType) : this(Data, stm, si, detectContentType, false, false)
     {
     }
     
-    internal FdR(Fdp Data, object stm, RdX si, bool detectContentType, bool requireEncryption, bool requireSignature) : base(stm)
+    internal FdR(Fdp Data, object stm, StreamWrapperBase si, bool detectContentType, bool requireEncryption, bool requireSignature) : base(stm)
     {
         this.ggt = false;
         this.ggu = false;
@@ -304,7 +304,7 @@ using System.Security.Cryptography.X509Certificates;
         return this.decryptorState;
     }
 
-    public void P(string val, RdX input)
+    public void P(string val, StreamWrapperBase input)
     {
         this.originalHeaders = val;
         this.headers = val;
@@ -631,7 +631,7 @@ using System.Security.Cryptography.X509Certificates;
         if (this.createOutput)
         {
             this.createOutput = false;
-            RdX logStream = this.logger != null ? new Fdg(null, this.logger, ".dat") : null;
+            StreamWrapperBase logStream = this.logger != null ? new Fdg(null, this.logger, ".dat") : null;
             this.output = new FgB(this.outputName, this.headers, this.outputFlag, logStream, this.output, this.owner, this.originalHeaders, this.outputMode);
         }
         try
@@ -964,7 +964,7 @@ using System.Security.Cryptography.X509Certificates;
     private string recipientCertificateFile = "";
     private string verifierDetail = "";
     private string verifierResult = "";
-    private RdX output = null;
+    private StreamWrapperBase output = null;
     private ObjectVector signerCertificates = null;
     private RaQ digest = null;
     private FdS verifier = null;

@@ -117,9 +117,9 @@ namespace kwo170n
 
         protected internal byte[] l;
 
-        protected internal RdX R;
+        protected internal StreamWrapperBase R;
 
-        protected internal RdX jgy;
+        protected internal StreamWrapperBase jgy;
 
         protected internal RpB jgz;
 
@@ -141,9 +141,9 @@ namespace kwo170n
 
         private string outputFile;
 
-        private RdX inputStream;
+        private StreamWrapperBase inputStream;
 
-        private RdX outputStream;
+        private StreamWrapperBase outputStream;
 
         private bool closeOutputStream;
 
@@ -630,12 +630,12 @@ namespace kwo170n
             return (string)obj;
         }
 
-        public void P(RdX ab)
+        public void P(StreamWrapperBase ab)
         {
             this.R = ab;
         }
 
-        public void D(RdX ab)
+        public void D(StreamWrapperBase ab)
         {
             this.jgy = ab;
         }
@@ -1409,7 +1409,7 @@ namespace kwo170n
                 ((Fdk)streamParameters).gj(this.jgj);
                 // The inner headers are passed to the encoder only when IncludeInternalHeaders
                 // (jgg) is on; otherwise an empty header string goes in.
-                RdX stream = (RdX)((Fdk)streamParameters).y(this.inputStream, true, false, false, this.jgg ? this.jgt : "", this.jgb, 0);
+                StreamWrapperBase stream = (StreamWrapperBase)((Fdk)streamParameters).y(this.inputStream, true, false, false, this.jgg ? this.jgt : "", this.jgb, 0);
                 try
                 {
                     // With IncludeHeaders (e) the outer headers go into the output stream ahead of
@@ -1490,7 +1490,7 @@ namespace kwo170n
                 ((Fdk)streamParameters).gh(this.jgn);
                 ((Fdk)streamParameters).gj(this.jgj);
                 ((Fdk)streamParameters).gA(this.m);
-                RdX stream = (RdX)((Fdk)streamParameters).y(this.inputStream, false, false, true, this.jgg ? this.jgt : "", this.jgb, 0);
+                StreamWrapperBase stream = (StreamWrapperBase)((Fdk)streamParameters).y(this.inputStream, false, false, true, this.jgg ? this.jgt : "", this.jgb, 0);
                 try
                 {
                     flag = this.e;
@@ -1575,7 +1575,7 @@ namespace kwo170n
                 ((Fdk)streamParameters).gh(this.jgn);
                 ((Fdk)streamParameters).gj(this.jgj);
                 ((Fdk)streamParameters).gA(this.m);
-                RdX stream = (RdX)((Fdk)streamParameters).y(this.inputStream, true, false, true, this.jgt, this.jgb, 0);
+                StreamWrapperBase stream = (StreamWrapperBase)((Fdk)streamParameters).y(this.inputStream, true, false, true, this.jgt, this.jgb, 0);
                 try
                 {
                     flag = this.e;
@@ -1923,8 +1923,8 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Chooses the input and output streams for one run. A caller stream set through P(RdX) or
-        /// D(RdX) wins; otherwise input comes from the input file if one is set, else from
+        /// Chooses the input and output streams for one run. A caller stream set through P(StreamWrapperBase) or
+        /// D(StreamWrapperBase) wins; otherwise input comes from the input file if one is set, else from
         /// inputData, and output goes to the output file if one is set, else to an in-memory RiQ.
         /// </summary>
         protected internal void BN()
@@ -2081,7 +2081,7 @@ namespace kwo170n
                 ((Fdk)streamParameters).gh(this.jgn);
                 ((Fdk)streamParameters).gj(this.jgj);
                 ((Fdk)streamParameters).gA(this.m);
-                RdX stream = (RdX)((Fdk)streamParameters).y(this.inputStream, ae, ab, ac, this.jgt, this.jgb, af);
+                StreamWrapperBase stream = (StreamWrapperBase)((Fdk)streamParameters).y(this.inputStream, ae, ab, ac, this.jgt, this.jgb, af);
                 try
                 {
                     int num = 0;

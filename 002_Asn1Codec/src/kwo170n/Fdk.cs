@@ -336,10 +336,10 @@ namespace kwo170n
         /// then compression if settings.e is clear, then encryption. Each stage wraps the stream
         /// before it, and settings.Y always holds the header of the outermost stage.
         /// </summary>
-        public RdX y(RdX source, bool encrypt, bool compress, bool sign, string header, bool encode, int hashAlgorithm)
+        public StreamWrapperBase y(StreamWrapperBase source, bool encrypt, bool compress, bool sign, string header, bool encode, int hashAlgorithm)
         {
             bool useBase64 = encode;
-            RdX stream;
+            StreamWrapperBase stream;
             settings.fqs = encrypt;
             base.v = compress;
             signRequested = sign;

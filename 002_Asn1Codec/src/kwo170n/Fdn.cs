@@ -5,11 +5,11 @@ namespace kwo170n
     /// A pass-through stream that copies every byte read to the trace target under the stage name,
     /// after first writing that stage's MIME header.
     /// </summary>
-    internal sealed class Fdn : RdX
+    internal sealed class Fdn : StreamWrapperBase
     {
         private FdB trace;
         private EdY.SharedText traceSettings;
-        public Fdn(RdX inner, FdB traceTarget, string stageName, string header)
+        public Fdn(StreamWrapperBase inner, FdB traceTarget, string stageName, string header)
         {
             traceSettings = new EdY.SharedText();
             traceSettings.F = "";

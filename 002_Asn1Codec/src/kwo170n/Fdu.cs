@@ -111,7 +111,7 @@ namespace kwo170n
 
 			internal int x;
 
-			internal RdX Q;
+			internal StreamWrapperBase Q;
 
 			internal F()
 			{

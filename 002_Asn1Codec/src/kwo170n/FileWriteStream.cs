@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal sealed class FileWriteStream : RdX
+    internal sealed class FileWriteStream : StreamWrapperBase
     {
         internal FileWriteStream(RMM file)
             : this(file.H(), false)

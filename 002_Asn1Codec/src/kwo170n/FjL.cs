@@ -1990,9 +1990,9 @@ namespace kwo170n
         {
             try
             {
-                // The stream must be an RdX; any other Stream makes the cast throw
+                // The stream must be an StreamWrapperBase; any other Stream makes the cast throw
                 // InvalidCastException, which is not wrapped in FpO.
-                this.state.q.g((RdX)value);
+                this.state.q.g((StreamWrapperBase)value);
             }
             catch (CodedException exception)
             {
@@ -2011,8 +2011,8 @@ namespace kwo170n
         {
             try
             {
-                // Same rule as llx: only an RdX stream is accepted.
-                this.state.q.B((RdX)value);
+                // Same rule as llx: only an StreamWrapperBase stream is accepted.
+                this.state.q.B((StreamWrapperBase)value);
             }
             catch (CodedException exception)
             {

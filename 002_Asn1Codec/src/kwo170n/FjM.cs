@@ -295,9 +295,9 @@ namespace kwo170n {
         /// <param name="value">Stream value.</param>
         public void u(System.IO.Stream value) {
             try {
-                // The stream must actually be an RdX; any other Stream throws
+                // The stream must actually be an StreamWrapperBase; any other Stream throws
                 // InvalidCastException, which is not translated to FpO.
-                hash.v((RdX)value);
+                hash.v((StreamWrapperBase)value);
             } catch (CodedException ex) {
                 throw new FpO(ex);
             }

@@ -618,14 +618,14 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// The stream must be an RdX. Otherwise the cast throws InvalidCastException, which is not
+    /// The stream must be an StreamWrapperBase. Otherwise the cast throws InvalidCastException, which is not
     /// wrapped in FpO.
     /// </summary>
     public void Nd(Stream stream)
     {
       try
       {
-        this.state.R.Hi((RdX) stream);
+        this.state.R.Hi((StreamWrapperBase) stream);
       }
       catch (CodedException ex)
       {
@@ -638,7 +638,7 @@ namespace kwo170n
     {
       try
       {
-        this.state.R.HD((RdX) stream);
+        this.state.R.HD((StreamWrapperBase) stream);
       }
       catch (CodedException ex)
       {

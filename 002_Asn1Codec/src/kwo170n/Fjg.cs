@@ -24,7 +24,7 @@ namespace kwo170n
     /// </summary>
     internal sealed class w
     {
-      internal RdX o = (RdX) null;
+      internal StreamWrapperBase o = (StreamWrapperBase) null;
       internal long W = 0;
       internal int r = 0;
       internal long h = 0;

@@ -493,14 +493,14 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// The cast to RdX throws InvalidCastException for any stream that is not an RdX. That
+    /// The cast to StreamWrapperBase throws InvalidCastException for any stream that is not an StreamWrapperBase. That
     /// exception is not turned into FpO.
     /// </summary>
     public void T(System.IO.Stream stream)
     {
       try
       {
-        this.hash.K((RdX) stream);
+        this.hash.K((StreamWrapperBase) stream);
       }
       catch (CodedException ex)
       {

@@ -78,7 +78,7 @@ namespace kwo170n
       this.Process(false);
     }
 
-    public void E(RdX input, RdX output)
+    public void E(StreamWrapperBase input, StreamWrapperBase output)
     {
       object iv = (object) new byte[this.IvLength];
       if (input.jR((byte[]) iv) != ((byte[]) iv).Length)

@@ -16,7 +16,7 @@ namespace kwo170n
 			internal RYa Target;
 			internal RHu Handler;
 			internal bool IsOpen;
-			internal RdX Stream;
+			internal StreamWrapperBase Stream;
 			internal bool IsXml;
 			internal bool IsStarted;
 			internal RSS Settings;

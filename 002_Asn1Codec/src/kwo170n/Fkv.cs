@@ -12,8 +12,8 @@ namespace kwo170n
 		private bool keepOutputText;
 		private bool overwrite;
 		private long charCount;
-		protected internal RdX G;
-		protected internal RdX h;
+		protected internal StreamWrapperBase G;
+		protected internal StreamWrapperBase h;
 		internal ObjectVector elements;
 		internal ObjectVector filters;
 		internal Fpd matchedFilter;
@@ -38,15 +38,15 @@ namespace kwo170n
 			{
 			}
 		}
-		public void P(RdX ab)
+		public void P(StreamWrapperBase ab)
 		{
 			this.G = ab;
 		}
-		public void u(RdX ab)
+		public void u(StreamWrapperBase ab)
 		{
 			this.h = ab;
 		}
-		private void ReadStream(RdX ab)
+		private void ReadStream(StreamWrapperBase ab)
 		{
 			int num = 0;
 			try
@@ -296,7 +296,7 @@ namespace kwo170n
 						if (this.state.e == null)
 						{
 							object value = new RiM((string)obj);
-							this.state.e = (RdX)value;
+							this.state.e = (StreamWrapperBase)value;
 						}
 						this.state.e.jY(TextByteUtil.HW(ab));
 						this.state.e.bV();
@@ -482,7 +482,7 @@ namespace kwo170n
 						if (this.state.D == null)
 						{
 							object value = new RiM(this.outputFile.i());
-							this.state.D = value as RdX;
+							this.state.D = value as StreamWrapperBase;
 						}
 						this.state.D.jY(TextByteUtil.HW(ab));
 						this.state.D.bV();

@@ -570,9 +570,9 @@ namespace kwo170n
         {
             try
             {
-                // The cast to RdX throws InvalidCastException for any Stream that is not an RdX,
+                // The cast to StreamWrapperBase throws InvalidCastException for any Stream that is not an StreamWrapperBase,
                 // and that exception is not wrapped in FpO.
-                engine.Hi((RdX) stream);
+                engine.Hi((StreamWrapperBase) stream);
             }
             catch (CodedException error)
             {
@@ -584,7 +584,7 @@ namespace kwo170n
         {
             try
             {
-                engine.HD((RdX) stream);
+                engine.HD((StreamWrapperBase) stream);
             }
             catch (CodedException error)
             {

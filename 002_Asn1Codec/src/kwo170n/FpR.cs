@@ -7,12 +7,12 @@ namespace kwo170n
 	{
 		private static byte[] zlibHeader;
 
-		public FpR(RdX target): base(target)
+		public FpR(StreamWrapperBase target): base(target)
 		{
 			jht = new FdC();
 		}
 
-		public FpR(RdX target, bool flag) : base(target)
+		public FpR(StreamWrapperBase target, bool flag) : base(target)
 		{
 			jht = new FdC();
 			w(flag);

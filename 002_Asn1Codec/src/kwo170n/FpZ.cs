@@ -538,8 +538,8 @@ namespace kwo170n
         {
             try
             {
-                // Streams that are not RdX throw InvalidCastException outside the FpO wrapping.
-                engine.Hi((RdX) stream);
+                // Streams that are not StreamWrapperBase throw InvalidCastException outside the FpO wrapping.
+                engine.Hi((StreamWrapperBase) stream);
             }
             catch (CodedException error)
             {
@@ -551,7 +551,7 @@ namespace kwo170n
         {
             try
             {
-                engine.HD((RdX) stream);
+                engine.HD((StreamWrapperBase) stream);
             }
             catch (CodedException error)
             {

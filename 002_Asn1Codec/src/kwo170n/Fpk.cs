@@ -18,7 +18,7 @@ namespace kwo170n
 			this.output.l = value;
 		}
 
-		public Fpk(RdX target, FRE copy) : base()
+		public Fpk(StreamWrapperBase target, FRE copy) : base()
 		{
 			output = new Eu.e();
 			f = new ObjectVector();

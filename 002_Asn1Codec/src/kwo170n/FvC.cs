@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-    internal class FvC : RdX, FSS
+    internal class FvC : StreamWrapperBase, FSS
     {
         protected internal bool T;
         protected internal FLk h;
@@ -13,7 +13,7 @@ namespace kwo170n
         protected internal Rjp M;
         internal int b;
         protected internal bool q;
-        protected internal RdX jkz;
+        protected internal StreamWrapperBase jkz;
         internal bool jla;
         internal string F;
 
@@ -21,7 +21,7 @@ namespace kwo170n
         {
             q = value;
         }
-        public FvC(RdX input)
+        public FvC(StreamWrapperBase input)
         {
             this.S = 0;
             this.M = null;
@@ -37,7 +37,7 @@ namespace kwo170n
             this.T = false;
         }
 
-        public FvC(RdX input, FLk decoder, int bufferSize)
+        public FvC(StreamWrapperBase input, FLk decoder, int bufferSize)
         {
             this.S = 0;
             this.M = null;
@@ -54,7 +54,7 @@ namespace kwo170n
             this.T = false;
         }
 
-        public FvC(RdX input, FLk decoder, int bufferSize, int expectedCrc, bool checkCrc)
+        public FvC(StreamWrapperBase input, FLk decoder, int bufferSize, int expectedCrc, bool checkCrc)
         {
             this.S = 0;
             this.M = null;

@@ -1723,7 +1723,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.P((RdX) stream);
+                this.F.n.P((StreamWrapperBase) stream);
             }
             catch (CodedException Ex)
             {
@@ -1736,7 +1736,7 @@ namespace kwo170n
         {
             try
             {
-                this.F.n.u((RdX) stream);
+                this.F.n.u((StreamWrapperBase) stream);
             }
             catch (CodedException Ex)
             {

@@ -692,9 +692,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream must really be an RdX; any other Stream fails the cast with
+				// The stream must really be an StreamWrapperBase; any other Stream fails the cast with
 				// InvalidCastException, which is not wrapped.
-				this.cipher.Hi((RdX)stream);
+				this.cipher.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -707,7 +707,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.HD((RdX)stream);
+				this.cipher.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

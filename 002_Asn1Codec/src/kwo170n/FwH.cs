@@ -2610,14 +2610,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The Stream is cast to RdX. Any other Stream type throws InvalidCastException, and that
+        /// The Stream is cast to StreamWrapperBase. Any other Stream type throws InvalidCastException, and that
         /// is not caught or wrapped in FpO.
         /// </summary>
         public void wJ(Stream b)
         {
             try
             {
-                this.core.x.P((RdX) b);
+                this.core.x.P((StreamWrapperBase) b);
             }
             catch (CodedException exception)
             {
@@ -2632,7 +2632,7 @@ namespace kwo170n
         {
             try
             {
-                this.core.x.D((RdX) b);
+                this.core.x.D((StreamWrapperBase) b);
             }
             catch (CodedException exception)
             {

@@ -28,7 +28,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class l
 		{
-			internal RdX T;
+			internal StreamWrapperBase T;
 			internal long q;
 			internal byte[] x;
 

@@ -620,9 +620,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream is cast to RdX before the call; a cast failure is not an CodedException, so it
+				// The stream is cast to StreamWrapperBase before the call; a cast failure is not an CodedException, so it
 				// is not wrapped in FpO.
-				this.state.Q.Hi((RdX)stream);
+				this.state.Q.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -634,7 +634,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.Q.HD((RdX)stream);
+				this.state.Q.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -3698,7 +3698,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The Stream is cast to RdX before the call. Any other Stream type throws
+		/// The Stream is cast to StreamWrapperBase before the call. Any other Stream type throws
 		/// InvalidCastException, which is not an CodedException, so it reaches the caller unwrapped. A null
 		/// Stream casts to null and is passed on.
 		/// </summary>
@@ -3706,7 +3706,7 @@ namespace kwo170n
 		{
 			try
 			{
-				inner.vP((RdX)stream);
+				inner.vP((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -3715,14 +3715,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Follows the same cast rule as Lt: only an RdX gets through, and a failed cast escapes as
+		/// Follows the same cast rule as Lt: only an StreamWrapperBase gets through, and a failed cast escapes as
 		/// InvalidCastException rather than FpO.
 		/// </summary>
 		public void LM(Stream stream)
 		{
 			try
 			{
-				inner.vU((RdX)stream);
+				inner.vU((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

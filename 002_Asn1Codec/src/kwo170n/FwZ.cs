@@ -1748,9 +1748,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream is cast straight to RdX, so a plain Stream that is not an RdX fails
+				// The stream is cast straight to StreamWrapperBase, so a plain Stream that is not an StreamWrapperBase fails
 				// with InvalidCastException before the engine is reached.
-				this.state.d.P((RdX)stream);
+				this.state.d.P((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -1762,7 +1762,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.d.u((RdX)stream);
+				this.state.d.u((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -608,9 +608,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream must actually be an RdX; any other Stream throws
+				// The stream must actually be an StreamWrapperBase; any other Stream throws
 				// InvalidCastException, which is outside the CodedException catch and so is not wrapped.
-				this.cipher.Hi((RdX)stream);
+				this.cipher.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -622,7 +622,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.HD((RdX)stream);
+				this.cipher.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

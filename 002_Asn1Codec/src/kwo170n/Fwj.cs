@@ -680,9 +680,9 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream must be an RdX; other Stream types fail with InvalidCastException,
+				// The stream must be an StreamWrapperBase; other Stream types fail with InvalidCastException,
 				// which is not wrapped.
-				this.cipher.Hi((RdX)stream);
+				this.cipher.Hi((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -694,7 +694,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.cipher.HD((RdX)stream);
+				this.cipher.HD((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -20,7 +20,7 @@ namespace kwo170n {
 			return result;
 		}
 		internal sealed class State {
-			internal RdX Hash;
+			internal StreamWrapperBase Hash;
 			internal byte[] Buffer;
 			internal int Offset;
 			internal int Count;

@@ -41,7 +41,7 @@ namespace kwo170n
             internal int Number1;
             internal int Number2;
             internal string Text;
-            internal RdX Item;
+            internal StreamWrapperBase Item;
 
             internal EntryInfo()
             {

@@ -533,7 +533,7 @@ namespace kwo170n {
             DoAction(ActionUnsubscribe);
         }
 
-        public void HandleError(RdX error) {
+        public void HandleError(StreamWrapperBase error) {
             B(error);
             if (giy != null) {
                 giw = "";

@@ -320,12 +320,12 @@ namespace kwo170n
 		
 		public void J(Stream b)
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((RdX) b)), 1, 98);
+			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((StreamWrapperBase) b)), 1, 98);
 		}
 		
 		public void g(Stream b, string c)
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((RdX) b), c), 26, 121);
+			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((StreamWrapperBase) b), c), 26, 121);
 		}
 		
 		public int ft()
@@ -601,7 +601,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 151, 153)).mB(unchecked((RdX) c));
+				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 151, 153)).mB(unchecked((StreamWrapperBase) c));
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -620,7 +620,7 @@ namespace kwo170n
 		{
 			try
 			{
-				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 654, 640)).mX(unchecked((RdX) c));
+				((RLk) MM.E<ArrayList>(this.state.J.uQ(), b, 654, 640)).mX(unchecked((StreamWrapperBase) c));
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -671,7 +671,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.J.N((RdX) b);
+				this.state.J.N((StreamWrapperBase) b);
 			}
 			catch (CodedException ExceptionObject)
 			{
@@ -710,7 +710,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.J.B((RdX) b);
+				this.state.J.B((StreamWrapperBase) b);
 			}
 			catch (CodedException ExceptionObject)
 			{

@@ -515,7 +515,7 @@ namespace kwo170n
     /// Copies the input in 128 KiB chunks until the read returns zero or less. An IOException is
     /// rethrown as CodedException code 113.
     /// </summary>
-    public static void m(RdX input, Fpd output)
+    public static void m(StreamWrapperBase input, Fpd output)
     {
 	    var read = 0;
 	    byte[] buffer = new byte[131072];
@@ -909,7 +909,7 @@ namespace kwo170n
     
     protected internal FEE b;
     
-    protected internal RdX R;
+    protected internal StreamWrapperBase R;
     
     protected internal Fpd t;
     
@@ -1133,14 +1133,14 @@ namespace kwo170n
 	    u();
     }
     
-    public void v(RdX stream)
+    public void v(StreamWrapperBase stream)
     {
 	    R = stream;
     }
     
     /// <summary>
     /// MacSize can only be read. CloseInputStreamAfterProcessing decides whether a stream supplied
-    /// through v(RdX) is closed after N.
+    /// through v(StreamWrapperBase) is closed after N.
     /// </summary>
     protected internal override string dx(RTZ has)
     {
@@ -1183,7 +1183,7 @@ namespace kwo170n
     
     private void OpenInputStream()
     {
-	    // The input source is chosen in this order: a stream set through v(RdX), then the file
+	    // The input source is chosen in this order: a stream set through v(StreamWrapperBase), then the file
 	    // path in t, then the bytes in isi. Streams opened here are always closed afterwards. A
 	    // supplied stream is closed only if macState.t is set.
 	    totalSize = bytesProcessed = 0;

@@ -40,8 +40,8 @@ namespace kwo170n
 		protected internal string filePath = "";
 		protected internal string boundary = "";
 		protected internal string charset = "";
-		protected internal RdX inputStream = null;
-		protected internal RdX outputStream = null;
+		protected internal StreamWrapperBase inputStream = null;
+		protected internal StreamWrapperBase outputStream = null;
 		public byte[] Data = Rdn.gec;
 		public int EncodingIndex = -1;
 		protected internal bool loaded = true;
@@ -104,13 +104,13 @@ namespace kwo170n
 			this.SetFile(path);
 		}
 		
-		public MimeSource(RdX stream)
+		public MimeSource(StreamWrapperBase stream)
 		{
 			settings.o = false;
 			SetInputStream(stream);
 		}
 		
-		public MimeSource(RdX stream, string encoding)
+		public MimeSource(StreamWrapperBase stream, string encoding)
 		{
 			settings.o = false;
 			// An empty encoding leaves the transfer encoding unset, so SetInputStream below falls
@@ -774,7 +774,7 @@ namespace kwo170n
 			return size;
 		}
 		
-		public void SetInputStream(RdX stream)
+		public void SetInputStream(StreamWrapperBase stream)
 		{
 			this.inputStream = stream;
 			
@@ -784,7 +784,7 @@ namespace kwo170n
 			}
 		}
 		
-		public void WriteTo(RdX stream)
+		public void WriteTo(StreamWrapperBase stream)
 		{
 			outputStream = stream;
 			
@@ -925,16 +925,16 @@ namespace kwo170n
 			}
 		}
 		
-		public RdX GetInputStream()
+		public StreamWrapperBase GetInputStream()
 		{
 			object value = inputStream;
-			return value as RdX;
+			return value as StreamWrapperBase;
 		}
 		
-		public RdX GetOutputStream()
+		public StreamWrapperBase GetOutputStream()
 		{
 			object value = outputStream;
-			return value as RdX;
+			return value as StreamWrapperBase;
 		}
 		
 		/// <summary>

@@ -19,15 +19,15 @@ namespace kwo170n
 		{
 		}
 		
-		public MimeSourceAttachment(string attachmentName, RdX stream) : this("", attachmentName, stream, "")
+		public MimeSourceAttachment(string attachmentName, StreamWrapperBase stream) : this("", attachmentName, stream, "")
 		{
 		}
 		
-		public MimeSourceAttachment(string attachmentName, RdX stream, string encoding) : this("", attachmentName, stream, encoding)
+		public MimeSourceAttachment(string attachmentName, StreamWrapperBase stream, string encoding) : this("", attachmentName, stream, encoding)
 		{
 		}
 		
-		public MimeSourceAttachment(string path, string attachmentName, RdX stream, string encoding)
+		public MimeSourceAttachment(string path, string attachmentName, StreamWrapperBase stream, string encoding)
 		{
 			// Encoding is set first so that SetStream keeps it instead of falling back to base64.
 			if (aR.h<string>(encoding, '϶', 'Γ') > 0)
@@ -59,9 +59,9 @@ namespace kwo170n
 			return value;
 		}
 		
-		public RdX GetStream()
+		public StreamWrapperBase GetStream()
 		{
-			RdX value = this.GetInputStream();
+			StreamWrapperBase value = this.GetInputStream();
 			return value;
 		}
 		
@@ -82,7 +82,7 @@ namespace kwo170n
 			SetFile(path);
 		}
 		
-		public void SetStream(RdX stream)
+		public void SetStream(StreamWrapperBase stream)
 		{
 			if (stream != null)
 			{

@@ -1418,14 +1418,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The stream is cast directly to RdX, so a plain Stream that is not an RdX raises
+		/// The stream is cast directly to StreamWrapperBase, so a plain Stream that is not an StreamWrapperBase raises
 		/// InvalidCastException before the component is reached, and that exception is not wrapped.
 		/// </summary>
 		public void ta(System.IO.Stream stream)
 		{
 			try
 			{
-				this.state.A.dS((RdX)stream);
+				this.state.A.dS((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -1437,7 +1437,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.state.A.dT((RdX)stream);
+				this.state.A.dT((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

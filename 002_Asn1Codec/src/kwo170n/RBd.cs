@@ -49,7 +49,7 @@ namespace kwo170n
       /// The prefix is placed ahead of the stream input and goes through both the cipher and the
       /// hashes.
       /// </summary>
-      public static void a(byte[] prefix, RdX input, RdX output, byte[] key, byte[] iv, HashAlgorithm[] hashes)
+      public static void a(byte[] prefix, StreamWrapperBase input, StreamWrapperBase output, byte[] key, byte[] iv, HashAlgorithm[] hashes)
       {
          IDisposable transform = null;
          object algorithm = EZd.yU("3des");
@@ -125,7 +125,7 @@ namespace kwo170n
       /// The stream variant without a prefix or hashes. Only full buffers go through
       /// TransformBlock; the short tail goes to TransformFinalBlock.
       /// </summary>
-      public static void K(RdX input, RdX output, byte[] key, byte[] iv)
+      public static void K(StreamWrapperBase input, StreamWrapperBase output, byte[] key, byte[] iv)
       {
          object transform = null;
          object algorithm = EZd.yU("3des");

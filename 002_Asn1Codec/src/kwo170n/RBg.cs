@@ -32,12 +32,12 @@ namespace kwo170n
       /// The stream overload fails the same way before reading input, writing output or touching
       /// any hash.
       /// </summary>
-      public static void y(byte[] prefix, RdX input, RdX output, byte[] key, HashAlgorithm[] hashes)
+      public static void y(byte[] prefix, StreamWrapperBase input, StreamWrapperBase output, byte[] key, HashAlgorithm[] hashes)
       {
          throw new Exception("RC4 is not supported unless UseCryptoAPI is true.");
       }
 
-      public static void y(RdX input, RdX output, byte[] key)
+      public static void y(StreamWrapperBase input, StreamWrapperBase output, byte[] key)
       {
          throw new Exception("RC4 is not supported unless UseCryptoAPI is true.");
       }

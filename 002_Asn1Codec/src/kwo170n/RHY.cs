@@ -104,7 +104,7 @@ namespace kwo170n
             eQ(connectionId).FL(text);
         }
 
-        public void K(object connectionId, RdX value)
+        public void K(object connectionId, StreamWrapperBase value)
         {
             eQ(connectionId).Fo(value);
         }
@@ -114,7 +114,7 @@ namespace kwo170n
             eQ(connectionId).FU(data);
         }
 
-        public void w(object connectionId, RdX value)
+        public void w(object connectionId, StreamWrapperBase value)
         {
             eQ(connectionId).Fi(value);
         }

@@ -210,7 +210,7 @@ namespace kwo170n
 
           try
           {
-            oStream = (RdX)(System.IO.Stream)new RCd((System.IO.Stream)(RdX)new RiM(h));
+            oStream = (StreamWrapperBase)(System.IO.Stream)new RCd((System.IO.Stream)(StreamWrapperBase)new RiM(h));
           }
           catch (System.IO.IOException)
           {
@@ -280,7 +280,7 @@ namespace kwo170n
             }
             else
             {
-              altPart.B((RdX)oStream);
+              altPart.B((StreamWrapperBase)oStream);
               m_data.p = altPart.ua() as string;
               eJ("\r\nThis is a message encoded in MIME format.\r\n\r\n");
 
@@ -402,7 +402,7 @@ namespace kwo170n
               part++;
             }
 
-            mainPart.B((RdX)oStream);
+            mainPart.B((StreamWrapperBase)oStream);
             m_data.p = (string)mainPart.ua();
 
             HWdComment();
@@ -424,11 +424,11 @@ namespace kwo170n
       finally
       {
         /* Insure that the stream is closed. */
-        if ((RdX)oStream != null)
+        if ((StreamWrapperBase)oStream != null)
         {
           try
           {
-            ((RdX)oStream).bF();
+            ((StreamWrapperBase)oStream).bF();
           }
           catch (System.IO.IOException)
           {
@@ -612,7 +612,7 @@ namespace kwo170n
     }
 
     /* Sets the HTML source stream. */
-    public void a(RdX fileStream)
+    public void a(StreamWrapperBase fileStream)
     {
       m_data.k = fileStream;
       parseHTMLSource();
@@ -744,8 +744,8 @@ namespace kwo170n
           object fileStream = null;
           try
           {
-            fileStream = (RdX)(System.IO.Stream)new RCg((System.IO.Stream)(RdX)new RiX(this.d));
-            reader = RjF.y((RdX)fileStream, gfz.r());
+            fileStream = (StreamWrapperBase)(System.IO.Stream)new RCg((System.IO.Stream)(StreamWrapperBase)new RiX(this.d));
+            reader = RjF.y((StreamWrapperBase)fileStream, gfz.r());
 
             while ((count = FQa.e<System.IO.TextReader>((System.IO.TextReader)reader, buffer, 0, buffer.Length, 'ð', 146)) > 0)
             {
@@ -763,9 +763,9 @@ namespace kwo170n
           {
             try
             {
-              if (fileStream as RdX != null)
+              if (fileStream as StreamWrapperBase != null)
               {
-                (fileStream as RdX).bF();
+                (fileStream as StreamWrapperBase).bF();
               }
             }
             catch (System.Exception)

@@ -515,7 +515,7 @@ namespace kwo170n
 			this.pZ(6);
 		}
 
-		public void f(RdX stream)
+		public void f(StreamWrapperBase stream)
 		{
 			u(stream);
 			if (base.t != null)
@@ -549,7 +549,7 @@ namespace kwo170n
 			P(command, null);
 		}
 
-		internal void P(string command, RdX output)
+		internal void P(string command, StreamWrapperBase output)
 		{
 			if (command != null)
 			{
@@ -1545,7 +1545,7 @@ namespace kwo170n
 				try
 				{
 					CloseQueueFile();
-					gjq = (RdX)(System.IO.Stream)new RCd((System.IO.Stream)(RdX)new RiM(path));
+					gjq = (StreamWrapperBase)(System.IO.Stream)new RCd((System.IO.Stream)(StreamWrapperBase)new RiM(path));
 				}
 				catch (System.IO.IOException ex)
 				{

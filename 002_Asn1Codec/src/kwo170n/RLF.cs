@@ -13,23 +13,23 @@ namespace kwo170n
         private EdY.SharedText contentInfo;
 		private RiB dataStream;
 
-		public RLF() : this("", "", (RdX)null, (byte[])null)
+		public RLF() : this("", "", (StreamWrapperBase)null, (byte[])null)
 		{
 		}
 
-		public RLF(string name, string fileName) : this(name, fileName, (RdX)null, (byte[])null)
+		public RLF(string name, string fileName) : this(name, fileName, (StreamWrapperBase)null, (byte[])null)
 		{
 		}
 
-		public RLF(string name, RdX stream) : this(name, "", stream, (byte[])null)
+		public RLF(string name, StreamWrapperBase stream) : this(name, "", stream, (byte[])null)
 		{
 		}
 
-		public RLF(string name, byte[] data) : this(name, "", (RdX)null, data)
+		public RLF(string name, byte[] data) : this(name, "", (StreamWrapperBase)null, data)
 		{
 		}
 
-		public RLF(string name, string fileName, RdX stream, byte[] data) : base()
+		public RLF(string name, string fileName, StreamWrapperBase stream, byte[] data) : base()
 		{
             this.contentInfo = new EdY.SharedText();
 			this.dataStream = null;
@@ -74,7 +74,7 @@ namespace kwo170n
 		/// Returns null while the content comes from a byte buffer; only stream- or file-backed
 		/// content is returned.
 		/// </summary>
-		public RdX B()
+		public StreamWrapperBase B()
 		{
 			object result;
 			if (this.dataStream != null)
@@ -85,7 +85,7 @@ namespace kwo170n
 			{
 				result = this.TV();
 			}
-			return (RdX)result;
+			return (StreamWrapperBase)result;
 		}
 
 		public void a(string fileName)
@@ -96,7 +96,7 @@ namespace kwo170n
 			this.B("form-data");
 		}
 
-		public void L(RdX stream)
+		public void L(StreamWrapperBase stream)
 		{
 			this.mB(stream);
 		}

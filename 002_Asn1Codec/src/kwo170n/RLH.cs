@@ -84,12 +84,12 @@ namespace kwo170n
             base.de(value);
         }
 
-        public void L(RdX file)
+        public void L(StreamWrapperBase file)
         {
             gwz = file;
         }
 
-        public void f(RdX file)
+        public void f(StreamWrapperBase file)
         {
             m_state.W = file;
         }

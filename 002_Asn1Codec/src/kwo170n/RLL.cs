@@ -22,7 +22,7 @@ namespace kwo170n
         private int m_lastPort;
         private EdY.SharedText m_portRange;
         internal RLS b;
-        internal RdX gwz;
+        internal StreamWrapperBase gwz;
         internal bool gxa;
         internal int N;
         internal bool W;

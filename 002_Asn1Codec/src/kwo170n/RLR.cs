@@ -173,7 +173,7 @@ namespace kwo170n
 			{
 				throw new CodedException(166, "Busy performing current action.");
 			}
-			this.T(new RLn(fileName, "", (RdX)null, ""));
+			this.T(new RLn(fileName, "", (StreamWrapperBase)null, ""));
 		}
 
 		public override void sd()

@@ -399,7 +399,7 @@ namespace kwo170n {
         public void vF() {
             PerformAction(ActionUpload);
         }
-        public void K(RdX stream) {
+        public void K(StreamWrapperBase stream) {
             u(stream);
             if (stream != null) {
                 giw = "";
@@ -408,7 +408,7 @@ namespace kwo170n {
         public void wi(byte[] data) {
             K(new RiB(data));
         }
-        public void ww(RdX stream) {
+        public void ww(StreamWrapperBase stream) {
             B(stream);
             if (stream != null) {
                 giw = "";
@@ -1440,8 +1440,8 @@ namespace kwo170n {
                 PerformAction(ActionLogon);
             }
             ym = action;
-            RdX uploadStream = null;
-            RdX downloadStream = null;
+            StreamWrapperBase uploadStream = null;
+            StreamWrapperBase downloadStream = null;
             RMM localFile = null;
             if (aR.h<string>(giw, 'Ŗ', 'ĳ') > 0) {
                 localFile = new RMM(giw);
@@ -1537,7 +1537,7 @@ namespace kwo170n {
                             if (state.a && !localFile.i()) {
                                 throw new CodedException(145, "Local file does not exist and AppendToLocalFile=True");
                             }
-                            downloadStream = (RdX)(System.IO.Stream)new RCd((System.IO.Stream)(RdX)new RiM(localFile, startByte > 0L || state.a));
+                            downloadStream = (StreamWrapperBase)(System.IO.Stream)new RCd((System.IO.Stream)(StreamWrapperBase)new RiM(localFile, startByte > 0L || state.a));
                             closeStreams = true;
                         } else {
                             downloadStream = giy;
@@ -1573,7 +1573,7 @@ namespace kwo170n {
                         uploadStream = base.t;
                         gja[1].q = 0L;
                         if (uploadStream == null) {
-                            uploadStream = (RdX)(System.IO.Stream)new RCg((System.IO.Stream)(RdX)new RiX(localFile));
+                            uploadStream = (StreamWrapperBase)(System.IO.Stream)new RCg((System.IO.Stream)(StreamWrapperBase)new RiX(localFile));
                             closeStreams = true;
                             if (state.n) {
                                 gja[0].q = localFile.Y;

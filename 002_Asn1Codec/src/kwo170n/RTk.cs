@@ -305,7 +305,7 @@ namespace kwo170n
         /// After the error is reported, giw is cleared so that a failed fetch does not keep writing
         /// to the same header target.
         /// </summary>
-        public void K(RdX error)
+        public void K(StreamWrapperBase error)
         {
             B(error);
             if (this.giy != null)

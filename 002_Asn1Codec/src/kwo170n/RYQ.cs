@@ -698,7 +698,7 @@ namespace kwo170n
         /// encoding and fed to the parser, so the declaration is parsed before the remaining
         /// stream.
         /// </summary>
-        private void DetectEncoding(RdX input)
+        private void DetectEncoding(StreamWrapperBase input)
         {
             this.detectedEncoding = "";
             bool hasTwoByteMark = false;
@@ -787,7 +787,7 @@ namespace kwo170n
         /// Parses a stream after encoding detection, in chunks of 4096 characters. Any input/output
         /// error is rethrown as the parser's own error.
         /// </summary>
-        public void Df(RdX input)
+        public void Df(StreamWrapperBase input)
         {
             try
             {
@@ -818,10 +818,10 @@ namespace kwo170n
             this.lastXPath = "";
             try
             {
-                RdX file = new RiX(path);
+                StreamWrapperBase file = new RiX(path);
                 this.DetectEncoding(file);
                 this.L(this.detectedEncoding);
-                reader = RjF.y((RdX)(Stream)new RCg((Stream)file), this.bl());
+                reader = RjF.y((StreamWrapperBase)(Stream)new RCg((Stream)file), this.bl());
                 char[] buffer = new char[10000];
                 int count;
                 while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, 'ͯ', 781)) > 0)
@@ -880,7 +880,7 @@ namespace kwo170n
             writer.kk(this, text);
         }
 
-        public void Dl(RdX output)
+        public void Dl(StreamWrapperBase output)
         {
             RaE writer = new RaE();
             writer.L(this, output, false);

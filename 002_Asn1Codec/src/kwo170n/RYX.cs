@@ -35,7 +35,7 @@ namespace kwo170n
 		private bool sending;
 
 		/// <summary>Binary messages handler.</summary>
-		private RdX binaryHandler;
+		private StreamWrapperBase binaryHandler;
 
 		/// <summary>Number of bytes of the last message actually sent.</summary>
 		private int bytesSent;
@@ -323,7 +323,7 @@ namespace kwo170n
 
 		/// <summary>Sets the object implementing IQueueHandler interface for binary message handling.</summary>
 		/// <param name="handler">Binary messages handler.</param>
-		public void w(RdX handler)
+		public void w(StreamWrapperBase handler)
 		{
 			binaryHandler = handler;
 		}
@@ -592,7 +592,7 @@ namespace kwo170n
 		/// <summary>Writes from source stream into socket.</summary>
 		/// <param name="source">Source stream.</param>
 		/// <param name="closeSource">Is asynchronous write.</param>
-		public override void YR(RdX source, bool closeSource)
+		public override void YR(StreamWrapperBase source, bool closeSource)
 		{
 			if (state.S != StateOpen)
 			{

@@ -14,7 +14,7 @@ namespace kwo170n
 
         private bool overwrite;
 
-        private RdX outputStream;
+        private StreamWrapperBase outputStream;
 
         private bool closeOutputStream;
 
@@ -379,12 +379,12 @@ namespace kwo170n
             parser.DR(text);
         }
 
-        public void dS(RdX stream)
+        public void dS(StreamWrapperBase stream)
         {
             data.d = stream;
         }
 
-        public void dT(RdX stream)
+        public void dT(StreamWrapperBase stream)
         {
             outputStream = stream;
         }

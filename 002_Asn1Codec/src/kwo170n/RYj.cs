@@ -130,7 +130,7 @@ namespace kwo170n
 		{
 			this.K(ActionPut);
 		}
-		public void T(RdX stream)
+		public void T(StreamWrapperBase stream)
 		{
 			base.h = stream;
 			if (stream != null)
@@ -138,7 +138,7 @@ namespace kwo170n
 				base.j = "";
 			}
 		}
-		public void B(RdX stream)
+		public void B(StreamWrapperBase stream)
 		{
 			this.state.B = stream;
 			if (stream != null)
@@ -329,8 +329,8 @@ namespace kwo170n
 			this.tu(0);
 			this.tP(this.vT);
 			this.P(true);
-			RdX downloadStream = null;
-			RdX uploadStream = null;
+			StreamWrapperBase downloadStream = null;
+			StreamWrapperBase uploadStream = null;
 			try
 			{
 				switch (action)
@@ -345,7 +345,7 @@ namespace kwo170n
 							}
 							try
 							{
-								downloadStream = (RdX)(System.IO.Stream)new RCd(new RiM(base.j));
+								downloadStream = (StreamWrapperBase)(System.IO.Stream)new RCd(new RiM(base.j));
 							}
 							catch (System.IO.IOException ex)
 							{
@@ -453,7 +453,7 @@ namespace kwo170n
 							}
 							try
 							{
-								uploadStream = (RdX)(System.IO.Stream)new RCg(new RiX(base.j));
+								uploadStream = (StreamWrapperBase)(System.IO.Stream)new RCg(new RiX(base.j));
 							}
 							catch (System.IO.IOException ex)
 							{

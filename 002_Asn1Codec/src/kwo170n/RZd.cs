@@ -42,7 +42,7 @@ namespace kwo170n
 		private const int Sha3VersionTwo = 2;
 		protected internal HashAlgorithm iqv;
 		protected internal Fni iqw;
-		protected internal RdX iqx;
+		protected internal StreamWrapperBase iqx;
 		protected internal Fpd iqy;
 		protected internal FpS x;
 		private Fpd hashValue;
@@ -300,7 +300,7 @@ namespace kwo170n
 			this.yk();
 		}
 
-		public void K(RdX input)
+		public void K(StreamWrapperBase input)
 		{
 			this.iqx = input;
 		}

@@ -22,7 +22,7 @@ namespace kwo170n
         private long inputLength;
         private bool closeInput;
         private bool closeOutput;
-        private RdX inputStream;
+        private StreamWrapperBase inputStream;
         private bool closeOutputAfterProcess;
         protected internal FEk R;
         private bool strictValidation;
@@ -121,9 +121,9 @@ namespace kwo170n
 
         public void Z() { DoParse(); }
 
-        public void g(RdX input) { inputStream = input; }
+        public void g(StreamWrapperBase input) { inputStream = input; }
 
-        public void B(RdX output) { state.t = output; }
+        public void B(StreamWrapperBase output) { state.t = output; }
 
         /// <summary>
         /// A getter returns the current value as text; a setter stores the option's value. Unknown

@@ -23,7 +23,7 @@ namespace kwo170n
 		private int hashAlgorithm;
 		private int kdfAlgorithm;
 		private FnO eventSink;
-		protected internal RdX h;
+		protected internal StreamWrapperBase h;
 		private Fpd outputData;
 		private long totalBytes;
 		private long processedBytes;
@@ -775,7 +775,7 @@ namespace kwo170n
 			}
 			sharedSecret.SR(secret as byte[]);
 		}
-		public void kC(RdX value)
+		public void kC(StreamWrapperBase value)
 		{
 			hashValue.D();
 			h = value;

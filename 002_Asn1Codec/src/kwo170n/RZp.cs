@@ -14,7 +14,7 @@ namespace kwo170n
 		private int m_encryptionAlgorithm;
 		private bool m_closeInput;
 		private bool m_closeOutput;
-		private RdX m_outputStream;
+		private StreamWrapperBase m_outputStream;
 		protected internal FnZ b;
 		private int m_saltLength;
 		private int m_pbes2Count;
@@ -213,12 +213,12 @@ namespace kwo170n
 			RZw.O(m_header, section, key, value);
 		}
 
-		public void K(RdX value)
+		public void K(StreamWrapperBase value)
 		{
 			m_state.g = value;
 		}
 
-		public void Z(RdX value)
+		public void Z(StreamWrapperBase value)
 		{
 			m_outputStream = value;
 		}

@@ -17,10 +17,10 @@ namespace kwo170n
 
     public void kk(RYQ document, string path)
     {
-      RdX stream = null;
+      StreamWrapperBase stream = null;
       try
       {
-        stream = (RdX)RMM.J(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+        stream = (StreamWrapperBase)RMM.J(path, FileMode.Open, FileAccess.Read, FileShare.Read);
       }
       catch (Exception exception)
       {
@@ -29,7 +29,7 @@ namespace kwo170n
       this.L(document, stream, true);
     }
 
-    public void L(RYQ document, RdX stream, bool closeStream)
+    public void L(RYQ document, StreamWrapperBase stream, bool closeStream)
     {
       try
       {
@@ -60,7 +60,7 @@ namespace kwo170n
       }
     }
 
-    private void ReadSignature(RdX stream)
+    private void ReadSignature(StreamWrapperBase stream)
     {
       byte[] signature = new byte[2];
       int read = stream.cY(signature, 0, signature.Length);
@@ -75,7 +75,7 @@ namespace kwo170n
       }
     }
 
-    private RaF ReadNode(RdX stream, RYQ document, RaF parent)
+    private RaF ReadNode(StreamWrapperBase stream, RYQ document, RaF parent)
     {
       RaF root = this.ReadElement(stream, document, parent);
       Stack<RaF> nodes = new Stack<RaF>();
@@ -100,7 +100,7 @@ namespace kwo170n
       return root;
     }
 
-    private RaF ReadElement(RdX stream, RYQ document, RaF parent)
+    private RaF ReadElement(StreamWrapperBase stream, RYQ document, RaF parent)
     {
       string name = this.ReadString(stream);
       string namespaceUri = this.ReadString(stream);
@@ -112,7 +112,7 @@ namespace kwo170n
       return node;
     }
 
-    private ObjectVector ReadAttributes(RdX stream, RYQ document)
+    private ObjectVector ReadAttributes(StreamWrapperBase stream, RYQ document)
     {
       int count = this.ReadInt32(stream);
       ObjectVector attributes = new ObjectVector();
@@ -123,7 +123,7 @@ namespace kwo170n
       return attributes;
     }
 
-    private Rak ReadAttribute(RdX stream, RYQ document)
+    private Rak ReadAttribute(StreamWrapperBase stream, RYQ document)
     {
       string name = this.ReadString(stream);
       string namespaceUri = this.ReadString(stream);
@@ -132,7 +132,7 @@ namespace kwo170n
       return new Rak(qualifiedName.f, qualifiedName.r, qualifiedName.d, value);
     }
 
-    private string ReadString(RdX stream)
+    private string ReadString(StreamWrapperBase stream)
     {
       int length = this.ReadInt32(stream);
       string result;
@@ -192,7 +192,7 @@ namespace kwo170n
       this.context.e.Add(new Rag(namespaceUri, prefix));
     }
 
-    private int ReadInt32(RdX stream)
+    private int ReadInt32(StreamWrapperBase stream)
     {
       int offset = 0;
       while (offset < 4)

@@ -18,7 +18,7 @@ namespace kwo170n
 		private const int StateRaw = 8;
 		private string filePath;
 		private string newLine;
-		private RdX output;
+		private StreamWrapperBase output;
 		private bool closeStream;
 		private RYa buffer;
 		private RYR elements;
@@ -200,7 +200,7 @@ namespace kwo170n
 			}
 		}
 
-		public void w(RdX ab)
+		public void w(StreamWrapperBase ab)
 		{
 			this.state.A = ab;
 			bool flag = this.state.A != null;

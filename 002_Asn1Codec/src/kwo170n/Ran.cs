@@ -14,12 +14,12 @@ namespace kwo170n
 
         public void f(RYQ parser, string path)
         {
-            RdX stream = null;
+            StreamWrapperBase stream = null;
             try
             {
                 try
                 {
-                    stream = (RdX)RMM.J(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+                    stream = (StreamWrapperBase)RMM.J(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
                     WriteHeader(stream);
                     WriteElement(stream, (RaF)(object)parser.ica);
                 }
@@ -43,17 +43,17 @@ namespace kwo170n
             }
         }
 
-        public void P(RYQ parser, RdX stream)
+        public void P(RYQ parser, StreamWrapperBase stream)
         {
         }
 
-        private void WriteHeader(RdX stream)
+        private void WriteHeader(StreamWrapperBase stream)
         {
             byte[] header = new byte[] { w, F };
             stream.ck(header, 0, header.Length);
         }
 
-        private void WriteElement(RdX stream, RaF element)
+        private void WriteElement(StreamWrapperBase stream, RaF element)
         {
             WriteString(stream, element.J());
             WriteString(stream, element.v());
@@ -72,7 +72,7 @@ namespace kwo170n
             }
         }
 
-        private void WriteAttribute(RdX stream, Rak attribute)
+        private void WriteAttribute(StreamWrapperBase stream, Rak attribute)
         {
             string prefix = attribute.X();
             if (prefix != null && aR.h<string>(prefix, 'Ϥ', '\u0381') > 0)
@@ -87,7 +87,7 @@ namespace kwo170n
             WriteString(stream, attribute.C());
         }
 
-        private void WriteString(RdX stream, string text)
+        private void WriteString(StreamWrapperBase stream, string text)
         {
             if (text == null || aR.h<string>(text, 'ϭ', 'Έ') == 0)
             {
@@ -101,7 +101,7 @@ namespace kwo170n
             }
         }
 
-        private void WriteInt(RdX stream, int value)
+        private void WriteInt(StreamWrapperBase stream, int value)
         {
             byte[] bytes = (byte[])TextByteUtil.cg(value);
             stream.ck(bytes, 0, bytes.Length);

@@ -393,7 +393,7 @@ namespace kwo170n
 
             internal string pp;
 
-            internal RdX pY;
+            internal StreamWrapperBase pY;
 
             internal bool pd;
 
@@ -408,11 +408,11 @@ namespace kwo170n
 
         internal string l = "";
 
-        internal RdX ign = null;
+        internal StreamWrapperBase ign = null;
 
         internal bool T = false;
 
-        internal RdX W = null;
+        internal StreamWrapperBase W = null;
 
         internal bool N = false;
 
@@ -433,7 +433,7 @@ namespace kwo170n
             igq = value;
         }
         
-        public void K(string directory, RdX stream, bool overwrite)
+        public void K(string directory, StreamWrapperBase stream, bool overwrite)
         {
             object obj;
             bool flag2;
@@ -477,7 +477,7 @@ namespace kwo170n
             }
         }
         
-        public void H(string path, RdX stream, string fileName)
+        public void H(string path, StreamWrapperBase stream, string fileName)
         {
             bool flag2 = stream != null;
             if (flag2)
@@ -1101,7 +1101,7 @@ namespace kwo170n
             return array as byte[];
         }
 
-        public static byte[] E(string algorithm, RdX stream)
+        public static byte[] E(string algorithm, StreamWrapperBase stream)
         {
             object obj;
             bool flag2 = algorithm != null && aR.h<string>(algorithm, 'ʃ', '˦') > 0;
@@ -1236,7 +1236,7 @@ namespace kwo170n
             return result as byte[];
         }
 
-        public static void h(byte[] prefix, RdX input, RdX output, byte[] key, byte[] iv, int keySize, HashAlgorithm[] hashes)
+        public static void h(byte[] prefix, StreamWrapperBase input, StreamWrapperBase output, byte[] key, byte[] iv, int keySize, HashAlgorithm[] hashes)
         {
             bool flag = false;
             if (ComponentCore.K)
@@ -1313,7 +1313,7 @@ namespace kwo170n
             }
         }
 
-        public static void y(RdX input, RdX output, byte[] key, byte[] iv, int keySize)
+        public static void y(StreamWrapperBase input, StreamWrapperBase output, byte[] key, byte[] iv, int keySize)
         {
             bool flag = false;
             if (ComponentCore.K)

@@ -49,7 +49,7 @@ namespace kwo170n
 
 		internal string u;
 
-		internal RdX w;
+		internal StreamWrapperBase w;
 
 		internal bool k;
 

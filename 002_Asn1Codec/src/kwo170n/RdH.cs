@@ -28,7 +28,7 @@ namespace kwo170n
         /// <summary>
         /// Local input file stream.
         /// </summary>
-        protected internal RdX t;
+        protected internal StreamWrapperBase t;
         
         /// <summary>
         /// Name of the local file to read from.
@@ -48,7 +48,7 @@ namespace kwo170n
         /// <summary>
         /// Local output stream.
         /// </summary>
-        protected internal RdX giy;
+        protected internal StreamWrapperBase giy;
         
         protected internal int A;
         
@@ -104,7 +104,7 @@ namespace kwo170n
         internal bool x;
         internal bool F;
         internal string gjp;
-        internal RdX gjq;
+        internal StreamWrapperBase gjq;
         internal int WW;
         internal ObjectVector gjr;
         internal string G;
@@ -276,17 +276,17 @@ namespace kwo170n
         /// <summary>
         /// Returns the local stream receiving data.
         /// </summary>
-        public RdX L()
+        public StreamWrapperBase L()
         {
             object stream;
             stream = giy;
-            return (RdX) stream;
+            return (StreamWrapperBase) stream;
         }
         
         /// <summary>
         /// Sets the local stream receiving data.
         /// </summary>
-        public void B(RdX stream)
+        public void B(StreamWrapperBase stream)
         {
             this.giy = stream;
         }
@@ -317,17 +317,17 @@ namespace kwo170n
         /// <summary>
         /// Returns the local stream data is read from.
         /// </summary>
-        public RdX H()
+        public StreamWrapperBase H()
         {
             object stream;
             stream = t;
-            return (RdX) stream;
+            return (StreamWrapperBase) stream;
         }
         
         /// <summary>
         /// Sets the local stream data is read from.
         /// </summary>
-        public void u(RdX stream)
+        public void u(StreamWrapperBase stream)
         {
             t = stream;
         }
@@ -408,7 +408,7 @@ namespace kwo170n
         /// </summary>
         /// <param name="command">data transfer command</param>
         /// <param name="target">target stream or null</param>
-        internal void i(string command, RdX target)
+        internal void i(string command, StreamWrapperBase target)
         {
             P(gfz.S(command), 1, target);
         }
@@ -438,7 +438,7 @@ namespace kwo170n
         /// <param name="data">data portion of transferred bytes</param>
         /// <param name="mode">transfer mode (ASCII or binary)</param>
         /// <param name="target">target stream or null</param>
-        internal void P(byte[] data, int mode, RdX target)
+        internal void P(byte[] data, int mode, StreamWrapperBase target)
         {
             y(data, 0, data.Length, mode, target);
         }
@@ -451,7 +451,7 @@ namespace kwo170n
         /// <param name="count">number of bytes</param>
         /// <param name="mode">transfer mode (ASCII or binary)</param>
         /// <param name="target">target stream or null</param>
-        internal void y(byte[] data, int offset, int count, int mode, RdX target)
+        internal void y(byte[] data, int offset, int count, int mode, StreamWrapperBase target)
         {
             if(target != null)
             {
@@ -798,10 +798,10 @@ namespace kwo170n
         /// <param name="flag">transfer flag</param>
         protected internal void g(string fileName, int mode, int conversion, bool flag)
         {
-            P(fileName, mode, conversion, flag, (RdX) null);
+            P(fileName, mode, conversion, flag, (StreamWrapperBase) null);
         }
         
-        protected internal void P(string fileName, int mode, int conversion, bool flag, RdX target)
+        protected internal void P(string fileName, int mode, int conversion, bool flag, StreamWrapperBase target)
         {
             // A caller-set input stream takes precedence over the file name.
             if(this.t == null)
@@ -816,24 +816,24 @@ namespace kwo170n
         
         protected internal void O(string fileName, int mode, int conversion, bool flag)
         {
-            a(fileName, mode, conversion, flag, (RdX) null);
+            a(fileName, mode, conversion, flag, (StreamWrapperBase) null);
         }
         
-        protected internal void a(string fileName, int mode, int conversion, bool flag, RdX target)
+        protected internal void a(string fileName, int mode, int conversion, bool flag, StreamWrapperBase target)
         {
             object source = null;
             try
             {
                 try
                 {
-                    source = (RdX) (System.IO.Stream) new RCg(new RiX(fileName));
+                    source = (StreamWrapperBase) (System.IO.Stream) new RCg(new RiX(fileName));
                     // Conversion mode 1 wraps the file in RjY before transfer.
                     if(conversion == 1)
                     {
-                        source = new RjY((RdX) source);
+                        source = new RjY((StreamWrapperBase) source);
                     }
                     
-                    L((RdX) source, mode, conversion, flag, target);
+                    L((StreamWrapperBase) source, mode, conversion, flag, target);
                 }
                 catch(System.IO.IOException)
                 {
@@ -846,7 +846,7 @@ namespace kwo170n
                 // ignored.
                 try
                 {
-                    ((RdX) source).bF();
+                    ((StreamWrapperBase) source).bF();
                 }
                 catch(System.Exception)
                 {
@@ -861,12 +861,12 @@ namespace kwo170n
         /// <param name="mode">transfer mode</param>
         /// <param name="conversion">conversion mode</param>
         /// <param name="flag">transfer flag</param>
-        protected internal void r(RdX source, int mode, int conversion, bool flag)
+        protected internal void r(StreamWrapperBase source, int mode, int conversion, bool flag)
         {
-            L(source, mode, conversion, flag, (RdX) null);
+            L(source, mode, conversion, flag, (StreamWrapperBase) null);
         }
         
-        protected internal void L(RdX source, int mode, int conversion, bool flag, RdX target)
+        protected internal void L(StreamWrapperBase source, int mode, int conversion, bool flag, StreamWrapperBase target)
         {
             try
             {
@@ -890,7 +890,7 @@ namespace kwo170n
             }
         }
         
-        private void TransferBlocks(RdX source, int mode, RdX target)
+        private void TransferBlocks(StreamWrapperBase source, int mode, StreamWrapperBase target)
         {
             // A zero value from gV() falls back to the default block size ComponentCore.b.
             byte[] buffer = new byte[(gV() == 0)?ComponentCore.b:gV()];

@@ -2276,7 +2276,7 @@ namespace kwo170n
             {
                 sendingFile = true;
                 hf = 0;
-                this.YR((RdX)(Stream)new RCg((Stream)(RdX)new RiX(ab)), true);
+                this.YR((StreamWrapperBase)(Stream)new RCg((Stream)(StreamWrapperBase)new RiX(ab)), true);
             }
             catch (IOException error)
             {
@@ -2284,13 +2284,13 @@ namespace kwo170n
             }
         }
 
-        public void Fi(RdX ab)
+        public void Fi(StreamWrapperBase ab)
         {
             sendingFile = false;
             this.YR(ab, gic);
         }
 
-        public virtual void YR(RdX ab, bool ac)
+        public virtual void YR(StreamWrapperBase ab, bool ac)
         {
             try
             {
@@ -2359,7 +2359,7 @@ namespace kwo170n
             }
         }
 
-        public void Fo(RdX ab)
+        public void Fo(StreamWrapperBase ab)
         {
             state.M = ab;
         }

@@ -243,7 +243,7 @@ namespace kwo170n
         /// <summary>
         /// Setting a non-null value clears the string set through g.
         /// </summary>
-        public void m(RdX value)
+        public void m(StreamWrapperBase value)
         {
             X(value);
             if (value != null)
@@ -252,7 +252,7 @@ namespace kwo170n
             }
         }
 
-        public void a(RdX value)
+        public void a(StreamWrapperBase value)
         {
             f(value);
             if (giy != null)

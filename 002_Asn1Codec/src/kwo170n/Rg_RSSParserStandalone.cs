@@ -582,7 +582,7 @@ namespace kwo170n
         
         public void dm(string sFileName)
         {
-            RdX fs = null;
+            StreamWrapperBase fs = null;
             RYa m_oMemStream;
             m_oMemStream = new RYa();
             try 
@@ -621,7 +621,7 @@ namespace kwo170n
         
         public void dS(string sFileName)
         {
-            RdX m_fsStream = null;
+            StreamWrapperBase m_fsStream = null;
             try 
             {
                 m_fsStream = new RCd(new RiM(sFileName));

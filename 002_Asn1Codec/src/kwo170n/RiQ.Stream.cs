@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  internal sealed partial class RiQ : RdX
+  internal sealed partial class RiQ : StreamWrapperBase
   {
     public long f()
     {

@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-  internal sealed class RiX : RdX
+  internal sealed class RiX : StreamWrapperBase
   {
     internal RiX(RMM file) : this(file.Z())
     {

@@ -320,7 +320,7 @@ public string S(string value)
     return RdQ.N(value);
 }
 
-public void D(RdX error)
+public void D(StreamWrapperBase error)
 {
     B(error);
     if (giy != null)

@@ -6,19 +6,19 @@ namespace kwo170n
     /// Exposes a window of another stream: optionally skips a prefix, then yields at most a fixed
     /// number of bytes.
     /// </summary>
-    internal sealed class RpM : RdX
+    internal sealed class RpM : StreamWrapperBase
     {
-        internal RpM(RdX inner, long skip, long length)
+        internal RpM(StreamWrapperBase inner, long skip, long length)
             : this(inner, skip, length, true)
         {
         }
 
-        internal RpM(RdX inner, long skip, long length, bool closeInnerStream)
+        internal RpM(StreamWrapperBase inner, long skip, long length, bool closeInnerStream)
         {
             state = new Enw.b();
             state.v = (IOException)null;
             closeInner = true;
-            state.R = (RdX)inner;
+            state.R = (StreamWrapperBase)inner;
             try
             {
                 // A short skip is remembered as an error and thrown on the first read, not from
@@ -36,12 +36,12 @@ namespace kwo170n
             closeInner = closeInnerStream;
         }
 
-        internal RpM(RdX inner, long length)
+        internal RpM(StreamWrapperBase inner, long length)
         {
             state = new Enw.b();
             state.v = (IOException)null;
             closeInner = true;
-            state.R = (RdX)inner;
+            state.R = (StreamWrapperBase)inner;
             remaining = length;
         }
 

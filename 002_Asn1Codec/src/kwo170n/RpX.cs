@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Reads the source only up to the next occurrence of a boundary marker, then signals -2 and
 	/// continues past it; -1 means the source is exhausted.
 	/// </summary>
-	internal sealed class RpX : RdX
+	internal sealed class RpX : StreamWrapperBase
 	{
 			private int totalRead;
 		
@@ -24,7 +24,7 @@ namespace kwo170n
 
 			private RkM.v state;
 		
-			internal RpX(RdX source, byte[] boundary)
+			internal RpX(StreamWrapperBase source, byte[] boundary)
 		{
 				state = new RkM.v();
 				S = true;
@@ -40,7 +40,7 @@ namespace kwo170n
 				Q = null;
 				state.R = false;
 				strictBoundary = false;
-				state.f = source as RdX;
+				state.f = source as StreamWrapperBase;
 				state.l = boundary as byte[];
 		}
 		

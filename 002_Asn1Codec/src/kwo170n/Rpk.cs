@@ -491,7 +491,7 @@ namespace kwo170n
         /// <summary>
         /// The stream is not owned here; whether it is closed after reading follows ggz.
         /// </summary>
-        public void fI(RdX stream)
+        public void fI(StreamWrapperBase stream)
         {
             this.inputStream = stream;
         }
@@ -499,7 +499,7 @@ namespace kwo170n
         /// <summary>
         /// When a file path in X is also set, OpenOutput replaces this stream with a file stream.
         /// </summary>
-        public void fC(RdX stream)
+        public void fC(StreamWrapperBase stream)
         {
             this.outputStream = stream;
         }
@@ -1120,8 +1120,8 @@ namespace kwo170n
         private bool overwrite;
         private bool ownsInputStream;
         private bool ownsOutputStream;
-        private RdX inputStream;
-        private RdX outputStream;
+        private StreamWrapperBase inputStream;
+        private StreamWrapperBase outputStream;
         private bool validate;
         private EYF eventSink;
         private aa.u state;

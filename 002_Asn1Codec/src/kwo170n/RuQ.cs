@@ -88,7 +88,7 @@ namespace kwo170n
 
 		private int paddingMode;
 
-		private RdX outputStream;
+		private StreamWrapperBase outputStream;
 
 		private ICryptoTransform cryptoTransform;
 
@@ -537,12 +537,12 @@ namespace kwo170n
 			er();
 		}
 
-		public void Hi(RdX stream)
+		public void Hi(StreamWrapperBase stream)
 		{
 			settings.b = stream;
 		}
 
-		public void HD(RdX stream)
+		public void HD(StreamWrapperBase stream)
 		{
 			outputStream = stream;
 		}

@@ -12,7 +12,7 @@ namespace kwo170n
         private bool encoded;
         private RSS certificate;
         private FnB listener;
-        protected internal RdX R;
+        protected internal StreamWrapperBase R;
         protected internal Fpd j;
         protected internal FpS ipg;
         private long totalBytes;
@@ -250,7 +250,7 @@ namespace kwo170n
             PrepareHash();
             return Verify();
         }
-        public void a(RdX input)
+        public void a(StreamWrapperBase input)
         {
             hashValue.D();
             R = input;

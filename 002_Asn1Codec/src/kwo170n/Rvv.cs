@@ -30,7 +30,7 @@ namespace kwo170n
 			return this.gre;
 		}
 
-		public void y(RdX item)
+		public void y(StreamWrapperBase item)
 		{
 			this.Fi(item);
 		}

@@ -31,9 +31,9 @@ namespace kwo170n
 
 			internal bool h;
 
-			internal RdX D;
+			internal StreamWrapperBase D;
 
-			internal RdX e;
+			internal StreamWrapperBase e;
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// <summary>
 	/// Write-side wrapper that collects plaintext and encrypts it in buffer-sized batches.
 	/// </summary>
-	internal sealed class RwF : RdX
+	internal sealed class RwF : StreamWrapperBase
 	{
 		private byte[] buffer;
 
@@ -18,7 +18,7 @@ namespace kwo170n
 
 		private FYj.o state;
 
-		public RwF(RdX output, ICryptoTransform transform)
+		public RwF(StreamWrapperBase output, ICryptoTransform transform)
 		{
 			state = new FYj.o();
 			state.jtv = null;
@@ -29,7 +29,7 @@ namespace kwo170n
 			state.r = 0;
 			state.h = -1;
 			flushed = false;
-			state.jtv = (output as RdX);
+			state.jtv = (output as StreamWrapperBase);
 			state.W = (ICryptoTransform)transform;
 			// The buffer is a whole multiple of the input block size, so a full buffer can go
 			// through TransformBlock with no remainder.

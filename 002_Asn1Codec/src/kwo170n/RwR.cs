@@ -7,13 +7,13 @@ namespace kwo170n
 	/// Read-side wrapper that decrypts the source in whole blocks, always holding back one trailing
 	/// block so it can go through TransformFinalBlock at end of data.
 	/// </summary>
-	internal sealed class RwR : RdX
+	internal sealed class RwR : StreamWrapperBase
 	{
-		private RdX source;
+		private StreamWrapperBase source;
 		private int blockSize;
 		private nFg.K state;
 
-		public RwR(RdX input, ICryptoTransform transform)
+		public RwR(StreamWrapperBase input, ICryptoTransform transform)
 		{
 			this.source = null;
 			state.R = null as ICryptoTransform;

@@ -55,7 +55,7 @@ namespace kwo170n
       /// Drains the stream in 64 KB chunks until a read returns zero; IOException is rethrown
       /// wrapped in the component's own exception type.
       /// </summary>
-      public static byte[] ReadAll(RdX input)
+      public static byte[] ReadAll(StreamWrapperBase input)
       {
         RYa buffer = new RYa();
         int count;
@@ -80,7 +80,7 @@ namespace kwo170n
       /// Encrypts headers plus body as one MIME entity; with no headers given, a plain-text
       /// ISO-8859-1, 8bit header pair is supplied so the decrypted result is still valid MIME.
       /// </summary>
-      public void Encrypt(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
+      public void Encrypt(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
         this.RequireEncryptionCertificate();
         ObjectVector contentHeaders = headers.Clone() as ObjectVector;
@@ -120,7 +120,7 @@ namespace kwo170n
       /// Produces either a multipart/signed message with a detached signature part, or opaque
       /// signed-data, depending on the detached flag.
       /// </summary>
-      public void Sign(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
+      public void Sign(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
         this.RequireSigningCertificate();
         RdS message = this.component.jgz;
@@ -318,13 +318,13 @@ namespace kwo170n
       /// Signs opaquely first, because a detached multipart cannot be enveloped as one blob, then
       /// restores the caller's detached setting before encrypting.
       /// </summary>
-      public void SignAndEncrypt(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
+      public void SignAndEncrypt(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
         bool detached = this.component.jge;
         this.component.jge = false;
         MemoryStream memoryStream = new MemoryStream();
         ObjectVector signedHeaders = new ObjectVector();
-        this.Sign(input, (RdX)(Stream)memoryStream, headers, signedHeaders);
+        this.Sign(input, (StreamWrapperBase)(Stream)memoryStream, headers, signedHeaders);
         this.component.jge = detached;
         // Header text is set by hand to describe the signed-data blob that becomes the encrypted
         // content.
@@ -336,12 +336,12 @@ namespace kwo170n
         }
         this.component.jgt += "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n";
         memoryStream.Position = 0L;
-        this.Encrypt((RdX)(Stream)memoryStream, output, signedHeaders, outputHeaders);
+        this.Encrypt((StreamWrapperBase)(Stream)memoryStream, output, signedHeaders, outputHeaders);
       }
       /// <summary>
       /// Requires the signing identity because its store supplies the private key for decryption.
       /// </summary>
-      public void Decrypt(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
+      public void Decrypt(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
         this.RequireSigningCertificate();
         byte[] content = SmimeProcessor.ReadAll(input);
@@ -350,7 +350,7 @@ namespace kwo170n
         this.component.fz(content);
         this.WriteContent(memoryStream.ToArray(), (Stream)output);
       }
-      public void Verify(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
+      public void Verify(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
         int length = 0;
         uint flags = 0u;
@@ -438,12 +438,12 @@ namespace kwo170n
           }
         }
       }
-      public void DecryptAndVerify(RdX input, RdX output, ObjectVector headers, ObjectVector outputHeaders)
+      public void DecryptAndVerify(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
-        RdX decrypted = new RiQ();
+        StreamWrapperBase decrypted = new RiQ();
         ObjectVector decryptedHeaders = new ObjectVector();
         this.Decrypt(input, decrypted, headers, decryptedHeaders);
-        RdX signedInput = new RiB((decrypted as RiQ).Q());
+        StreamWrapperBase signedInput = new RiB((decrypted as RiQ).Q());
         this.Verify(signedInput, output, decryptedHeaders, outputHeaders);
       }
       /// <summary>

@@ -10,7 +10,7 @@ namespace kwo170n {
 			internal RSS Source;
 			internal RSS Target;
 			internal FEd Frame;
-			internal RdX Record;
+			internal StreamWrapperBase Record;
 			internal long Offset;
 			internal long Length;
 			internal bool IsOpen;

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal partial class RdX
+    internal partial class StreamWrapperBase
     {
         internal sealed class Entry
         {

@@ -9,7 +9,7 @@ namespace kwo170n
     /// Wraps a Stream. The parameterless, string and byte-array constructors start from an empty
     /// MemoryStream.
     /// </summary>
-    internal partial class RdX
+    internal partial class StreamWrapperBase
     {
         protected internal Stream F;
 
@@ -25,7 +25,7 @@ namespace kwo170n
 
         internal bool Encrypting;
 
-        internal RdX Inner;
+        internal StreamWrapperBase Inner;
 
         internal int BufferLength;
 
@@ -67,7 +67,7 @@ namespace kwo170n
 
         internal byte[] Salt;
 
-        internal RdX Source;
+        internal StreamWrapperBase Source;
 
         internal byte[] Iv;
 
@@ -87,27 +87,27 @@ namespace kwo170n
 
         internal byte[] Data;
 
-        internal RdX Target;
+        internal StreamWrapperBase Target;
 
         internal bool Initialized;
 
         internal int Remaining;
 
-        internal RdX(Stream stream)
+        internal StreamWrapperBase(Stream stream)
         {
             F = stream;
         }
 
-        internal RdX() : this(new MemoryStream())
+        internal StreamWrapperBase() : this(new MemoryStream())
         {
         }
 
-        internal RdX(string text) : this(new MemoryStream())
+        internal StreamWrapperBase(string text) : this(new MemoryStream())
         {
             this.jY(text);
         }
 
-        internal RdX(byte[] bytes) : this(new MemoryStream())
+        internal StreamWrapperBase(byte[] bytes) : this(new MemoryStream())
         {
             this.jY(bytes);
         }
@@ -116,16 +116,16 @@ namespace kwo170n
         /// Both conversions map null to null. A Stream converts to a new wrapper each time and
         /// converts back to the same underlying stream.
         /// </summary>
-        public static implicit operator Stream(RdX wrapper)
+        public static implicit operator Stream(StreamWrapperBase wrapper)
         {
             IDisposable result = ((wrapper != null) ? ((IDisposable)wrapper.F) : null);
             return (Stream)result;
         }
 
-        public static implicit operator RdX(Stream stream)
+        public static implicit operator StreamWrapperBase(Stream stream)
         {
-            object result = ((stream == null) ? null : new RdX(stream));
-            return (RdX)result;
+            object result = ((stream == null) ? null : new StreamWrapperBase(stream));
+            return (StreamWrapperBase)result;
         }
 
         public virtual bool AtEnd()

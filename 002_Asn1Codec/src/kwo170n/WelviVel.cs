@@ -445,7 +445,7 @@ namespace kwo170n {
 	}
 }
 namespace kwo170n {
-	internal sealed class EncryptedInputStream : RdX {
+	internal sealed class EncryptedInputStream : StreamWrapperBase {
 		[StructLayout(LayoutKind.Auto)]
 		internal struct Entry {
 			internal char Character;
@@ -454,7 +454,7 @@ namespace kwo170n {
 		private int bufferLength = 0;
 		private int bytesRead = 0;
 		private FwM.l state;
-		public EncryptedInputStream(RdX input, byte[] password, long length) {
+		public EncryptedInputStream(StreamWrapperBase input, byte[] password, long length) {
 			state = new FwM.l();
 			T = null;
 			gmy = null;

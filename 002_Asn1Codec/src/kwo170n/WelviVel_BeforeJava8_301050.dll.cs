@@ -9,7 +9,7 @@ namespace kwo170n {
 		public ApiException(string message, string detail) : base(message, detail) {
 		}
 
-		public ApiException(string message, RdX cause) : base(message, cause) {
+		public ApiException(string message, StreamWrapperBase cause) : base(message, cause) {
 		}
 
 		/// <summary>

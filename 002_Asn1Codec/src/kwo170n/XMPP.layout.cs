@@ -149,7 +149,7 @@ internal sealed class RaH:RdH, RLQ
   private string[] expectedNamespaces;
   private bool sendSubscriptionResponse;
   private EYj eventSink;
-  private RdX sendStream;
+  private StreamWrapperBase sendStream;
   private bool overwrite;
   private ObjectVector transferSessions;
   private Raj.S state = new Raj.S();
@@ -2253,7 +2253,7 @@ internal sealed class RaH:RdH, RLQ
   }
 
 
-  public void i(RdX stream, string tag)
+  public void i(StreamWrapperBase stream, string tag)
   {
     this.sendStream = stream;
     this.WG = tag;
@@ -2265,7 +2265,7 @@ internal sealed class RaH:RdH, RLQ
   }
 
 
-  public void Cp(RdX stream)
+  public void Cp(StreamWrapperBase stream)
   {
     this.state.pY = stream;
   }

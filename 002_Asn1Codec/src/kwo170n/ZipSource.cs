@@ -20,7 +20,7 @@ namespace kwo170n
 			file = null;
 			state.t = null;
 			state.f = 0;
-			state.P = default(RdX);
+			state.P = default(StreamWrapperBase);
 			state.W = 0L;
 			// This starts at -1 and no member shown here reads or changes it.
 			state.D = -1L;
@@ -33,7 +33,7 @@ namespace kwo170n
 			file = null;
 			state.t = null;
 			state.f = 0;
-			state.P = default(RdX);
+			state.P = default(StreamWrapperBase);
 			state.W = 0L;
 			state.D = -1L;
 			file = new Rja(source, mode);
@@ -45,19 +45,19 @@ namespace kwo170n
 			file = null;
 			state.t = null;
 			state.f = 0;
-			state.P = default(RdX);
+			state.P = default(StreamWrapperBase);
 			state.W = 0L;
 			state.D = -1L;
 			state.t = TextByteUtil.J(data);
 		}
 
-		public ZipSource(RdX stream)
+		public ZipSource(StreamWrapperBase stream)
 		{
 			state = new npw.p();
 			file = null;
 			state.t = null;
 			state.f = 0;
-			state.P = default(RdX);
+			state.P = default(StreamWrapperBase);
 			state.W = 0L;
 			state.D = -1L;
 			state.P = stream;
@@ -69,7 +69,7 @@ namespace kwo170n
 			file = null;
 			state.t = null;
 			state.f = 0;
-			state.P = default(RdX);
+			state.P = default(StreamWrapperBase);
 			state.W = 0L;
 			state.D = -1L;
 			file = randomAccessFile;

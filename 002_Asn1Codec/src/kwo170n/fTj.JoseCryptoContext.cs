@@ -1403,10 +1403,10 @@ namespace kwo170n
 		{
 			try
 			{
-				// The stream is cast straight to RdX. A Stream of any other type throws
+				// The stream is cast straight to StreamWrapperBase. A Stream of any other type throws
 				// InvalidCastException, which is outside the CodedException catch, so it reaches the caller
 				// unwrapped.
-				state.x.K((RdX)stream);
+				state.x.K((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{
@@ -1417,7 +1417,7 @@ namespace kwo170n
 		{
 			try
 			{
-				state.x.Z((RdX)stream);
+				state.x.Z((StreamWrapperBase)stream);
 			}
 			catch (CodedException ex)
 			{

@@ -864,9 +864,9 @@ namespace kwo170n
 
 	internal sealed class FRL : FRv
 	{
-		internal RdX A;
+		internal StreamWrapperBase A;
 
-		internal RdX b;
+		internal StreamWrapperBase b;
 
 		private Fpd payload = new Fpd();
 
@@ -933,7 +933,7 @@ namespace kwo170n
 
 		public void f(Fpd target)
 		{
-			RdX input = new RiB(K());
+			StreamWrapperBase input = new RiB(K());
 			try
 			{
 				switch (f())
@@ -969,7 +969,7 @@ namespace kwo170n
 				return;
 			}
 			RiQ buffer = new RiQ();
-			RdX compressor = null;
+			StreamWrapperBase compressor = null;
 			try
 			{
 				switch (f())
@@ -1147,7 +1147,7 @@ namespace kwo170n
 	/// <summary>
 	/// Collects compressor output in 131072-byte blocks and hands each block to the packet's J.
 	/// </summary>
-	internal sealed class FRH : RdX
+	internal sealed class FRH : StreamWrapperBase
 	{
 		protected internal byte[] x;
 

@@ -273,7 +273,7 @@ namespace kwo170n
     }
   }
   
-  internal sealed class Ria : RdX
+  internal sealed class Ria : StreamWrapperBase
   {
     internal Ria() : base()
     {
@@ -286,7 +286,7 @@ namespace kwo170n
       return (string) text;
     }
   }
-  internal sealed class RiB : RdX
+  internal sealed class RiB : StreamWrapperBase
   {
     internal RiB(byte[] data) : base((System.IO.Stream) new System.IO.MemoryStream(data))
     {
@@ -299,15 +299,15 @@ namespace kwo170n
   /// <summary>
   /// A stream wrapper that lets bytes already read be pushed back and read again in the same order.
   /// </summary>
-  internal sealed class RiO : RdX
+  internal sealed class RiO : StreamWrapperBase
   {
     private byte[] buffer;
     private int offset;
-    internal RiO(RdX inner) : this(inner, 1024)
+    internal RiO(StreamWrapperBase inner) : this(inner, 1024)
     {
     }
     private RpE.q pending = new RpE.q();
-    internal RiO(RdX inner, int size) : base((System.IO.Stream) inner)
+    internal RiO(StreamWrapperBase inner, int size) : base((System.IO.Stream) inner)
     {
       buffer = new byte[size];
       this.offset = 0;

@@ -13,7 +13,7 @@ namespace kwo170n
         protected internal FpS iso;
         private int hashAlgorithm;
         private RSS certificate;
-        protected internal RdX isp;
+        protected internal StreamWrapperBase isp;
         private Fpd inputFile, outputFile, outputMessage;
         private bool useHex;
         private int keySize;
@@ -544,16 +544,16 @@ namespace kwo170n
             return valid;
         }
 
-        public void vP(RdX stream)
+        public void vP(StreamWrapperBase stream)
         {
             // Assigning an input stream likewise drops the supplied hash value.
             options.Q.D();
             isp = stream;
         }
 
-        public void vU(RdX stream)
+        public void vU(StreamWrapperBase stream)
         {
-            options.L = (RdX)stream;
+            options.L = (StreamWrapperBase)stream;
         }
 
         /// <summary>
@@ -764,7 +764,7 @@ namespace kwo170n
                 {
                     try
                     {
-                        options.L = (RdX)(object)(new RiM(outputFile.i()));
+                        options.L = (StreamWrapperBase)(object)(new RiM(outputFile.i()));
                     }
                     catch (FileNotFoundException ex)
                     {
@@ -779,7 +779,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    options.L = (RdX)(object)(new RiQ());
+                    options.L = (StreamWrapperBase)(object)(new RiQ());
                 }
             }
             else

@@ -64,10 +64,10 @@ namespace kwo170n {
 			return output.D();
 		}
 	}
-	internal sealed class Fdg : RdX {
-		private RdX inner;
+	internal sealed class Fdg : StreamWrapperBase {
+		private StreamWrapperBase inner;
 		private Hw.aai target;
-		public Fdg(RdX inner, FdB listener, string name) {
+		public Fdg(StreamWrapperBase inner, FdB listener, string name) {
 			target = new Hw.aai();
 			e = new byte[1];
 			target.Q = listener;
@@ -127,7 +127,7 @@ namespace kwo170n {
 			RjF.w(t, "2.5.4.12", "T");
 			RjF.w(t, "2.5.4.17", "PostalCode");
 		}
-		public void r(string name, RdX input) {
+		public void r(string name, StreamWrapperBase input) {
 			FdF decoder = null;
 			bool firstBlock = true;
 			int count;

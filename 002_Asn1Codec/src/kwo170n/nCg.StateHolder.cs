@@ -18,7 +18,7 @@ namespace kwo170n
 
 			internal string m;
 
-			internal RdX k;
+			internal StreamWrapperBase k;
 
 			internal RYQ c;
 		}

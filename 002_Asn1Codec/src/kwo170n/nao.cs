@@ -41,7 +41,7 @@ namespace kwo170n
 			internal int b;
 			internal string Y;
 			internal string p;
-			internal RdX U;
+			internal StreamWrapperBase U;
 			internal FSv g;
 
 			internal G()

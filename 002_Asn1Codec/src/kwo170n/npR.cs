@@ -70,7 +70,7 @@ namespace kwo170n {
     {
       internal RYu d;
       internal string y;
-      internal RdX A;
+      internal StreamWrapperBase A;
       internal bool der;
       internal int k;
       internal char t;

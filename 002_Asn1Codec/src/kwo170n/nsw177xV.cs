@@ -466,7 +466,7 @@ namespace kwo170n
 	/// <summary>Decompressing stream bound to its decoder.</summary>
 	internal sealed class FLd : FvC
 	{
-		public FLd(RdX o, FLE s, int z, int ab, bool ac)
+		public FLd(StreamWrapperBase o, FLE s, int z, int ab, bool ac)
 			: base(o, (FLk) s, z, ab, ac)
 		{
 			s.L(this);

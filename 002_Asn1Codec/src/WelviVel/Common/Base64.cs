@@ -630,7 +630,7 @@ namespace WelviVel.Common
 				RMM input = new RMM(GetString(data));
 				if (input.i())
 				{
-					RdX stream = null;
+					StreamWrapperBase stream = null;
 					try
 					{
 						stream = new RCg(new RiX(input));
