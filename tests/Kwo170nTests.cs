@@ -154,7 +154,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void ObjectIdentifierElementReadsBackTheOidItsWriterWrote()
     {
-      var writer = new kwo170n.RdF();
+      var writer = new kwo170n.BerEncodingBuffer();
       writer.WriteOid("1.2.840.113549.1.1.1", 6);
       var element = new kwo170n.ObjectIdentifierElement();
       element.Ye(writer.ToArray(), 0);

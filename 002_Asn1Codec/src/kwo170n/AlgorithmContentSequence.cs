@@ -20,8 +20,8 @@ namespace kwo170n {
             x = 48;
             this.Data = new APIServer.Cms.ContentInfo(source);
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             Algorithm.GF(content);
             Content.GF(content);
             this.Data.GF(content);

@@ -22,9 +22,9 @@ namespace kwo170n
             iha.L(true);
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             x.GF(c);
             //
             if (iha.K())

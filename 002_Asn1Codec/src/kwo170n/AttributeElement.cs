@@ -25,13 +25,13 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         n.GF(content as RdF);
-         i.GF(content as RdF);
-         (content as RdF).ta();
-         output.HY((content as RdF).Jt());
+         object content = new BerEncodingBuffer();
+         n.GF(content as BerEncodingBuffer);
+         i.GF(content as BerEncodingBuffer);
+         (content as BerEncodingBuffer).ta();
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

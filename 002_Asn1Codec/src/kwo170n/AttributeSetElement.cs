@@ -13,9 +13,9 @@ namespace kwo170n
 			x = 49;
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             for (int e = 0; e < K.v(); e++)
             {
                 if (!(K.r(e) is AttributeElement))

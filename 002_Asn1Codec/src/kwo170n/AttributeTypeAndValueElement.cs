@@ -14,9 +14,9 @@ namespace kwo170n
             V.B(false);
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             q.GF(c);
             V.GF(c);
             // ta appears to close this pair as a SEQUENCE, unlike the Hc(x) calls used by sibling

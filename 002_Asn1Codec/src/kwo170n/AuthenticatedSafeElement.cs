@@ -24,9 +24,9 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
+         object content = new BerEncodingBuffer();
          for (int index = 0; index < K.v(); index++)
          {
             // Writing checks every element's type and throws error 222 on the first one that does
@@ -37,11 +37,11 @@ namespace kwo170n
                throw new CodedException(222, "Type validation error in ContentInfos.");
             }
 
-            (K.r(index) as ContentInfo).GF(content as RdF);
+            (K.r(index) as ContentInfo).GF(content as BerEncodingBuffer);
          }
 
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override BerElement jF()

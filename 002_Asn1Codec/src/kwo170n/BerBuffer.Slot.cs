@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace kwo170n
 {
-    sealed partial class RdF
+    sealed partial class BerEncodingBuffer
     {
         [StructLayout(LayoutKind.Auto)]
         internal struct Slot

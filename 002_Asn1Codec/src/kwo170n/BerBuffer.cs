@@ -5,7 +5,7 @@ using System.Text;
 
 namespace kwo170n
 {
-    sealed partial class RdF
+    sealed partial class BerEncodingBuffer
     {
         public const int T = 445; // Error Encoding
         public const int gem = 446; // Error Decoding
@@ -53,7 +53,7 @@ namespace kwo170n
         protected internal bool insideIndefinite; // True if parsing indefinite length encoding.
         protected internal bool endOfContents; // True if parsing end of IndefiniteLength encoding.
         private RiQ output;
-        protected internal RdF parent;
+        protected internal BerEncodingBuffer parent;
         internal bool derEncoding;
         internal int indefiniteOffset;
 
@@ -63,7 +63,7 @@ namespace kwo170n
         /// Child decoder over a shared buffer. It inherits whether the owner is inside an
         /// indefinite length element, and it reports its final position back through parent.
         /// </summary>
-        internal RdF(byte[] buffer, int wrapTag, RdF owner)
+        internal BerEncodingBuffer(byte[] buffer, int wrapTag, BerEncodingBuffer owner)
         {
             outerTag = new RpE.q();
 
@@ -90,7 +90,7 @@ namespace kwo170n
             parent = owner;
         }
 
-        internal RdF(byte[] buffer, int wrapTag)
+        internal BerEncodingBuffer(byte[] buffer, int wrapTag)
         {
             outerTag = new RpE.q();
 
@@ -115,7 +115,7 @@ namespace kwo170n
             limit = buffer.Length;
         }
 
-        internal RdF(byte[] buffer)
+        internal BerEncodingBuffer(byte[] buffer)
         {
             outerTag = new RpE.q();
 
@@ -313,22 +313,22 @@ namespace kwo170n
             }
         }
 
-        internal RdF NextDecoder()
+        internal BerEncodingBuffer NextDecoder()
         {
-            return (this.HasMoreData() ? new RdF(ReadOctetString(), tag) : null);
+            return (this.HasMoreData() ? new BerEncodingBuffer(ReadOctetString(), tag) : null);
         }
 
-        internal RdF ReadNested()
+        internal BerEncodingBuffer ReadNested()
         {
-            return (new RdF(ReadOctetString(), tag));
+            return (new BerEncodingBuffer(ReadOctetString(), tag));
         }
 
-        internal RdF NestedAt(int index)
+        internal BerEncodingBuffer NestedAt(int index)
         {
-            return (new RdF(GetBytesAt(index), tag));
+            return (new BerEncodingBuffer(GetBytesAt(index), tag));
         }
 
-        internal RdF NestedAtOrNull(int index, int errorCode)
+        internal BerEncodingBuffer NestedAtOrNull(int index, int errorCode)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace kwo170n
                 {
                     return null;
                 }
-                return (new RdF(bytes, tag));
+                return (new BerEncodingBuffer(bytes, tag));
             }
             catch (CodedException error)
             {
@@ -349,10 +349,10 @@ namespace kwo170n
             return null;
         }
 
-        internal RdF NestedAtIfAvailable(int index)
+        internal BerEncodingBuffer NestedAtIfAvailable(int index)
         {
             SeekSegment(index);
-            return ((position < data.Length) ? new RdF(ReadOctetString(), tag) : null);
+            return ((position < data.Length) ? new BerEncodingBuffer(ReadOctetString(), tag) : null);
         }
 
         internal int GetIntegerAt(int index)
@@ -480,13 +480,13 @@ namespace kwo170n
         /// content end. For an indefinite length it keeps the whole buffer and stops at the
         /// end-of-contents marker instead.
         /// </summary>
-        protected internal RdF CreateChildDecoder()
+        protected internal BerEncodingBuffer CreateChildDecoder()
         {
             ReadHeader();
 
 
-            RdF child = null;
-            child = new RdF(data, tag, this);
+            BerEncodingBuffer child = null;
+            child = new BerEncodingBuffer(data, tag, this);
             child.position = position;
             if (!indefiniteLength)
             {
@@ -800,7 +800,7 @@ namespace kwo170n
             segmentStart = position;
         }
 
-        internal RdF()
+        internal BerEncodingBuffer()
         {
             outerTag = new RpE.q();
 
@@ -857,7 +857,7 @@ namespace kwo170n
         /// Records where the appended data's end-of-contents handling starts, as an offset from the
         /// start of this output: the appended offset plus the bytes already written.
         /// </summary>
-        internal void HY(Rdg encoded)
+        internal void HY(BerEncodedData encoded)
         {
             if (encoded.gfd > 0)
             {
@@ -1278,7 +1278,7 @@ namespace kwo170n
         /// <summary>
         /// A nested encoder with wrap tag 0 is appended bare, without a header of its own.
         /// </summary>
-        internal void WriteNested(RdF nested)
+        internal void WriteNested(BerEncodingBuffer nested)
         {
             try
             {
@@ -1355,9 +1355,9 @@ namespace kwo170n
         /// marker. gfd counts the 2 header bytes plus the inner offset. Without a wrap tag the raw
         /// output and offset are passed up.
         /// </summary>
-        internal Rdg Jt()
+        internal BerEncodedData Jt()
         {
-            Rdg encoded = new Rdg();
+            BerEncodedData encoded = new BerEncodedData();
             if (outerTag.A != 0)
             {
                 RiQ buffer = new RiQ();
@@ -1410,7 +1410,7 @@ namespace kwo170n
                 (pending as ObjectVector).je(0);
                 try
                 {
-                    var decoder = new RdF(message);
+                    var decoder = new BerEncodingBuffer(message);
                     decoder.ReadHeader();
                     int contentLength = decoder.length;
                     Array contents = null;

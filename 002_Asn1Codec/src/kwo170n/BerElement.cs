@@ -53,7 +53,7 @@ namespace kwo170n
             return present;
         }
 
-        public virtual void GF(RdF output)
+        public virtual void GF(BerEncodingBuffer output)
         {
             output.O(t, x);
         }
@@ -199,9 +199,9 @@ namespace kwo170n
             return Serialize().T;
         }
 
-        public Rdg Serialize()
+        public BerEncodedData Serialize()
         {
-            RdF output = new RdF();
+            BerEncodingBuffer output = new BerEncodingBuffer();
             GF(output);
             return output.Jt();
         }

@@ -19,11 +19,11 @@ namespace kwo170n
             x = 48;
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
             // Encodes the type identifier, then the content, into a scratch buffer so the outer
             // tag and length can wrap the finished bytes.
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             y.GF(c);
             W.GF(c);
             c.Hc(x);

@@ -19,8 +19,8 @@ namespace kwo170n {
             // Tag 1 is the DER BOOLEAN used for the critical flag.
             this.Critical.T(1);
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             ExtensionId.GF(content);
             // The flag is written only when K() reports it set, so the default is left out of the
             // encoding.

@@ -18,9 +18,9 @@ namespace kwo170n
             x = 48;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            RdF content = new RdF();
+            BerEncodingBuffer content = new BerEncodingBuffer();
             version.GF(content);
             encryptedContentInfo.GF(content);
             content.Hc(x);

@@ -39,9 +39,9 @@ namespace kwo170n
             encapContentInfo = new ContentInfo(stream);
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            RdF content = new RdF();
+            BerEncodingBuffer content = new BerEncodingBuffer();
             version.H = 1;
             version.GF(content);
             digestAlgorithms.GF(content);

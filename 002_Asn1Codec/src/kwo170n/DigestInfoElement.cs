@@ -16,9 +16,9 @@ namespace kwo170n
 			x = 48;
 		}
 
-		public override void GF(RdF output)
+		public override void GF(BerEncodingBuffer output)
 		{
-			RdF content = new RdF();
+			BerEncodingBuffer content = new BerEncodingBuffer();
 			t.GF(content);
 			w.GF(content);
 			content.Hc(x);

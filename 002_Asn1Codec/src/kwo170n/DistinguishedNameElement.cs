@@ -7,7 +7,7 @@ namespace kwo170n
     /// </summary>
     internal sealed class DistinguishedNameElement : BerElement
     {
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
             v.GF(b);
         }

@@ -217,10 +217,10 @@ internal sealed class EccKey : RdE {
   /// </summary>
   private void WritePem(bool isPrivate, Fpd output) {
     Fpd point = new Fpd();
-    RdF node = new RdF();
-    RdF coefficients = new RdF();
-    RdF domain = new RdF();
-    RdF keySequence = new RdF();
+    BerEncodingBuffer node = new BerEncodingBuffer();
+    BerEncodingBuffer coefficients = new BerEncodingBuffer();
+    BerEncodingBuffer domain = new BerEncodingBuffer();
+    BerEncodingBuffer keySequence = new BerEncodingBuffer();
     EZM curveParameters = (EZM)EZO.Q(curve);
 
     // Field description: field-type OID followed by the prime as an integer.
@@ -294,9 +294,9 @@ internal sealed class EccKey : RdE {
     Fpd basePoint = new Fpd();
     Fpd privateValue = new Fpd();
     Fpd algorithmOid = new Fpd();
-    RdF reader = new RdF(der.w());
-    RdF parameters;
-    RdF item;
+    BerEncodingBuffer reader = new BerEncodingBuffer(der.w());
+    BerEncodingBuffer parameters;
+    BerEncodingBuffer item;
     EZM curveParameters;
 
     try {

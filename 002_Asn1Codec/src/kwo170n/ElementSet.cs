@@ -15,9 +15,9 @@ namespace kwo170n
 			x = 49;
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             for (int e = 0; e < K.v(); e++)
             {
                 // Checks every entry before writing so a wrong type stops encoding with error 222.

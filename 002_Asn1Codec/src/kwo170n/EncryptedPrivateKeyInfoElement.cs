@@ -25,13 +25,13 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         u.GF(content as RdF);
-         J.GF(content as RdF);
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         object content = new BerEncodingBuffer();
+         u.GF(content as BerEncodingBuffer);
+         J.GF(content as BerEncodingBuffer);
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

@@ -15,8 +15,8 @@ namespace kwo170n {
         /// Members are encoded into a scratch buffer first so the tag can be applied to the
         /// finished content before it is copied to the output.
         /// </summary>
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             Entries.GF(content);
             Value.GF(content);
             content.Hc(x);

@@ -15,8 +15,8 @@ namespace kwo170n {
             x = tag;
         }
 
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             b.GF(content);
             content.Hc(x);
             output.HY(content.Jt());

@@ -8,8 +8,8 @@ namespace kwo170n {
         public ExtendedKeyUsage() {
             x = 48;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             for (int index = 0; index < K.v(); index++) {
                 // Every item must be an identifier (ObjectIdentifierElement); any other type throws code 222.
                 if (!(K.r(index) is ObjectIdentifierElement)) {

@@ -8,8 +8,8 @@ namespace kwo170n {
         public ExtensionList() {
             base.x = 48;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             for (int index = 0; index < base.K.v(); index++) {
                 // Every item must be a CertificateExtension; anything else throws with code 222
                 // and nothing is written.

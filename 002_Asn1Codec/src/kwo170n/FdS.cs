@@ -691,7 +691,7 @@ internal sealed class FdS : RaM
 		ObjectVector names = new ObjectVector();
 		while (data.Length > 0)
 		{
-			RdF element = new RdF(data);
+			BerEncodingBuffer element = new BerEncodingBuffer(data);
 			element.tJ();
 			if ((element.i() & 16) != 16)
 			{
@@ -706,7 +706,7 @@ internal sealed class FdS : RaM
 			RMO.y(data, 0, current, 0, current.Length);
 			RMO.y(data, current.Length, rest, 0, rest.Length);
 			data = rest;
-			element = new RdF(current);
+			element = new BerEncodingBuffer(current);
 			element.S();
 			string name = RSv.fI(element.WS());
 			bool exists = false;

@@ -11,8 +11,8 @@ namespace kwo170n {
         public GeneralName() {
             x = 160;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             content.Hc(x);
             // Only the low nibble picks the form: 0xA7 & 15 gives 7.
             this.NameType = x & 15;

@@ -8,8 +8,8 @@ namespace kwo170n {
         public GeneralNameList() {
             x = 48;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             for (int index = 0; index < K.v(); index++) {
                 if (!(K.r(index) is GeneralName)) {
                     throw new CodedException(222, "Type validation error in Extensions.");

@@ -14,7 +14,7 @@ namespace kwo170n
 			x = 2;
 		}
 
-		public override void GF(RdF output)
+		public override void GF(BerEncodingBuffer output)
 		{
 			output.WriteUnsignedValue(H, x);
 		}

@@ -16,9 +16,9 @@ namespace kwo170n
 			x = 48;
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             h.GF(c);
             A.GF(c);
             c.Hc(x);

@@ -10,8 +10,8 @@ namespace kwo170n {
         public KeyInfoSequence() {
             x = 48;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             Algorithm.GF(content);
             KeyData.GF(content);
             content.Hc(x);

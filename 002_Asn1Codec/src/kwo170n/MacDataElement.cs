@@ -35,20 +35,20 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         F.GF(content as RdF);
-         l.GF(content as RdF);
+         object content = new BerEncodingBuffer();
+         F.GF(content as BerEncodingBuffer);
+         l.GF(content as BerEncodingBuffer);
          // A is written only when it was marked present.
          bool absent = !A.K();
          if (!absent)
          {
-            A.GF(content as RdF);
+            A.GF(content as BerEncodingBuffer);
          }
 
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

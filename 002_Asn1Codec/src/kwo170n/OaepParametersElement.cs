@@ -56,14 +56,14 @@ namespace kwo170n
             return c;
         }
         //
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
-            RdF d;
+            BerEncodingBuffer c = new BerEncodingBuffer();
+            BerEncodingBuffer d;
             //
             if (x.x.R != "1.3.14.3.2.26")
             {
-                d = new RdF();
+                d = new BerEncodingBuffer();
                 x.GF(d);
                 d.Hc(160);
                 c.HY(d.Jt());
@@ -71,7 +71,7 @@ namespace kwo170n
             //
             if (igz.i.x.R != "1.3.14.3.2.26")
             {
-                d = new RdF();
+                d = new BerEncodingBuffer();
                 igz.GF(d);
                 d.Hc(161);
                 c.HY(d.Jt());
@@ -79,7 +79,7 @@ namespace kwo170n
             //
             if (!string.IsNullOrEmpty(y.x.R))
             {
-                d = new RdF();
+                d = new BerEncodingBuffer();
                 y.GF(d);
                 d.Hc(162);
                 c.HY(d.Jt());

@@ -14,7 +14,7 @@ namespace kwo170n
 			base.x = 6;
 		}
 
-		public override void GF(RdF _)
+		public override void GF(BerEncodingBuffer _)
 		{
 			_.WriteOid(R, base.x);
 		}

@@ -10,8 +10,8 @@ namespace kwo170n {
         public OtherName() {
             x = 48;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             this.TypeId.GF(content);
             Value.GF(content);
             content.Hc(x);

@@ -25,13 +25,13 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         Q.GF(content as RdF);
-         r.GF(content as RdF);
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         object content = new BerEncodingBuffer();
+         Q.GF(content as BerEncodingBuffer);
+         r.GF(content as BerEncodingBuffer);
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

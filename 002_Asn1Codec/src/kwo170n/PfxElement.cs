@@ -36,21 +36,21 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         i.GF(content as RdF);
-         S.GF(content as RdF);
+         object content = new BerEncodingBuffer();
+         i.GF(content as BerEncodingBuffer);
+         S.GF(content as BerEncodingBuffer);
          // The optional field is written only when it is marked present, so an absent field adds
          // no bytes.
          bool absent = !n.K();
          if (!absent)
          {
-            n.GF(content as RdF);
+            n.GF(content as BerEncodingBuffer);
          }
 
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

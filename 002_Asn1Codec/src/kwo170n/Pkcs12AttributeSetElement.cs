@@ -22,9 +22,9 @@ namespace kwo170n
          x = 49;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
+         object content = new BerEncodingBuffer();
          for (int index = 0; index < K.v(); index++)
          {
             bool valid = K.r(index) is Pkcs12AttributeElement;
@@ -34,11 +34,11 @@ namespace kwo170n
                throw new CodedException(222, "Type validation error in PKCS12AttrSet.");
             }
 
-            (K.r(index) as Pkcs12AttributeElement).GF(content as RdF);
+            (K.r(index) as Pkcs12AttributeElement).GF(content as BerEncodingBuffer);
          }
 
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       /// <summary>

@@ -18,7 +18,7 @@ namespace kwo170n
 			o = n;
 		}
 
-		public override void GF(RdF _)
+		public override void GF(BerEncodingBuffer _)
 		{
 			_.O(TextByteUtil.HP(o), x);
 		}

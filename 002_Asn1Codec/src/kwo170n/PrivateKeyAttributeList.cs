@@ -8,8 +8,8 @@ namespace kwo170n {
         public PrivateKeyAttributeList() {
             x = 48;
         }
-        public override void GF(RdF output) {
-            RdF content = new RdF();
+        public override void GF(BerEncodingBuffer output) {
+            BerEncodingBuffer content = new BerEncodingBuffer();
             for (int index = 0; index < K.v(); index++) {
                 // Any item that is not an AttributeElement throws code 222 before it is written.
                 if (!(K.r(index) is AttributeElement)) {

@@ -40,21 +40,21 @@ namespace kwo170n
          N.x = 160;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         igv.GF(content as RdF);
-         M.GF(content as RdF);
-         y.GF(content as RdF);
+         object content = new BerEncodingBuffer();
+         igv.GF(content as BerEncodingBuffer);
+         M.GF(content as BerEncodingBuffer);
+         y.GF(content as BerEncodingBuffer);
          bool absent = !N.K();
          if (!absent)
          {
             N.T(160);
-            N.GF(content as RdF);
+            N.GF(content as BerEncodingBuffer);
          }
 
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

@@ -60,22 +60,22 @@ namespace kwo170n
 			return offset;
 		}
 
-		public override void GF(RdF output)
+		public override void GF(BerEncodingBuffer output)
 		{
-			RdF content = new RdF();
-			RdF field = new RdF();
+			BerEncodingBuffer content = new BerEncodingBuffer();
+			BerEncodingBuffer field = new BerEncodingBuffer();
 			Hash.GF(field);
 			field.Hc(160);
 			content.HY(field.Jt());
-			field = new RdF();
+			field = new BerEncodingBuffer();
 			MaskGeneration.GF(field);
 			field.Hc(161);
 			content.HY(field.Jt());
-			field = new RdF();
+			field = new BerEncodingBuffer();
 			G.GF(field);
 			field.Hc(162);
 			content.HY(field.Jt());
-			field = new RdF();
+			field = new BerEncodingBuffer();
 			TrailerField.GF(field);
 			field.Hc(163);
 			content.HY(field.Jt());

@@ -661,12 +661,12 @@ namespace kwo170n {
         try {
           if (!TextByteUtil.ca(requestAltNames)) {
             SetOfElement altNames = RSv.fn(requestAltNames);
-            RdF altNameExtension = new RdF();
+            BerEncodingBuffer altNameExtension = new BerEncodingBuffer();
             altNameExtension.ta();
             altNameExtension.Hn("2.5.29.17");
             altNameExtension.Hb(((RXZ)altNames).u());
 
-            RdF extensions = new RdF();
+            BerEncodingBuffer extensions = new BerEncodingBuffer();
             extensions.ta();
             extensions.HD(altNameExtension);
 
@@ -714,16 +714,16 @@ namespace kwo170n {
         request.F.E.t.x.R = "1.2.840.113549.1.1.1";
         request.F.E.T.t = keyBits;
 
-        RdF extensions = null;
+        BerEncodingBuffer extensions = null;
         for (int i = 0; i < state.T.v(); ++i) {
           RSg attribute = (RSg)MM.E<ArrayList>(state.T, i, 551, 553);
 
-          RdF extension = new RdF();
+          BerEncodingBuffer extension = new BerEncodingBuffer();
           extension.ta();
           extension.Hn(attribute.i());
           extension.Hb(attribute.C());
           if (extensions == null) {
-            extensions = new RdF();
+            extensions = new BerEncodingBuffer();
             extensions.ta();
           }
           extensions.HD(extension);
@@ -732,13 +732,13 @@ namespace kwo170n {
         if (!TextByteUtil.ca(requestAltNames)) {
           SetOfElement altNames = RSv.fn(requestAltNames);
 
-          RdF altNameExtension = new RdF();
+          BerEncodingBuffer altNameExtension = new BerEncodingBuffer();
           altNameExtension.ta();
           altNameExtension.Hn("2.5.29.17");
           altNameExtension.Hb(((RXZ)altNames).u());
 
           if (extensions == null) {
-            extensions = new RdF();
+            extensions = new BerEncodingBuffer();
             extensions.ta();
           }
 

@@ -80,12 +80,12 @@ namespace kwo170n
 			/// </summary>
 			public byte[] jx()
 			{
-				RdF writer = new RdF();
+				BerEncodingBuffer writer = new BerEncodingBuffer();
 				writer.Hn("1.2.840.113549.1.1.1");
 				// Appends the null algorithm parameters after the RSA identifier.
 				writer.tS();
 				byte[] algorithmId = writer.JW() as byte[];
-				writer = new RdF();
+				writer = new BerEncodingBuffer();
 				writer.O(this.values.i.ys(), 2);
 				writer.O(this.values.w.ys(), 2);
 				writer.ta();
@@ -95,7 +95,7 @@ namespace kwo170n
 				byte[] bitString = new byte[keyBytes.Length + 1];
 				nFj.x<System.Array, System.Array>(keyBytes, 0, bitString, 1, keyBytes.Length, 244, 164);
 				bitString[0] = 0;
-				writer = new RdF();
+				writer = new BerEncodingBuffer();
 				// Tag 48 (0x30) writes the algorithm identifier as a SEQUENCE and tag 3 the key as
 				// a BIT STRING.
 				writer.O(algorithmId, 48);
@@ -273,11 +273,11 @@ namespace kwo170n
 			/// </summary>
 			public byte[] jx()
 			{
-				RdF f = new RdF();
+				BerEncodingBuffer f = new BerEncodingBuffer();
 				f.Hn("1.2.840.113549.1.1.1");
 				f.tS();
 				byte[] je = f.JW() as byte[];
-				f = new RdF();
+				f = new BerEncodingBuffer();
 				// The inner RSAPrivateKey starts with version 0 and lists its eight integers in
 				// PKCS#1 order.
 				f.HV(0);
@@ -291,7 +291,7 @@ namespace kwo170n
 				f.O(this.values.l.ys(), 2);
 				f.ta();
 				byte[] m = f.JW() as byte[];
-				f = new RdF();
+				f = new BerEncodingBuffer();
 				f.HV(0);
 				f.O(je, 0x30);
 				// Tag 4 wraps the encoded RSAPrivateKey in an OCTET STRING.

@@ -114,23 +114,23 @@ namespace kwo170n
 			/// </summary>
 			public byte[] jx()
 			{
-				RdF x = new RdF();
+				BerEncodingBuffer x = new BerEncodingBuffer();
 				x.O(this.parameters.n.jp().ys(), 2);
 				x.O(this.parameters.n.jn().ys(), 2);
 				x.O(this.parameters.n.jo().ys(), 2);
 				byte[] m = x.JW() as byte[];
-				x = new RdF();
+				x = new BerEncodingBuffer();
 				x.Hn("1.2.840.10040.4.1");
 				x.O(m, 48);
 				byte[] n = x.JW() as byte[];
-				x = new RdF();
+				x = new BerEncodingBuffer();
 				x.O(this.publicValue.ys(), 2);
 				byte[] h = x.JW() as byte[];
 				byte[] j = new byte[h.Length + 1];
 				nFj.x<System.Array, System.Array>(h, 0, j, 1, h.Length, 956, 1004);
 				h[0] = 0;
 				// The outer SEQUENCE is closed by ta(), which the inner writers do not call.
-				x = new RdF();
+				x = new BerEncodingBuffer();
 				x.O(n, 48);
 				x.O(j, 3);
 				x.ta();
@@ -195,19 +195,19 @@ namespace kwo170n
 			/// </summary>
 			public byte[] jx()
 			{
-				RdF s = new RdF();
+				BerEncodingBuffer s = new BerEncodingBuffer();
 				s.O(this.parameters.n.jp().ys(), 2);
 				s.O(this.parameters.n.jn().ys(), 2);
 				s.O(this.parameters.n.jo().ys(), 2);
 				byte[] a = s.JW() as byte[];
-				s = new RdF();
+				s = new BerEncodingBuffer();
 				s.Hn("1.2.840.10040.4.1");
 				s.O(a, 48);
 				byte[] j = s.JW() as byte[];
-				s = new RdF();
+				s = new BerEncodingBuffer();
 				s.O(this.privateValue.ys(), 2);
 				byte[] l = s.JW() as byte[];
-				s = new RdF();
+				s = new BerEncodingBuffer();
 				s.HV(0);
 				s.O(j, 48);
 				s.O(l, 4);

@@ -22,13 +22,13 @@ namespace kwo170n
 		protected internal static RFC y(byte[] data)
 		{
 			RFC result = null;
-			RdF reader = new RdF(data);
+			BerEncodingBuffer reader = new BerEncodingBuffer(data);
 			reader.WJ();
-			RdF fieldReader = new RdF(reader.WL());
+			BerEncodingBuffer fieldReader = new BerEncodingBuffer(reader.WL());
 			fieldReader.Wa();
 			Asn1Codec.BigNumber prime = new Asn1Codec.BigNumber(1, fieldReader.WL());
 			Rgn field = new Rgn(prime);
-			RdF curveReader = new RdF(reader.WL());
+			BerEncodingBuffer curveReader = new BerEncodingBuffer(reader.WL());
 			Asn1Codec.BigNumber coefficientA = new Asn1Codec.BigNumber(1, curveReader.WL());
 			Asn1Codec.BigNumber coefficientB = new Asn1Codec.BigNumber(1, curveReader.WL());
 			byte[] seed = null;
@@ -62,7 +62,7 @@ namespace kwo170n
 		/// </summary>
 		protected internal void Q(byte[] data, string password, string curveName)
 		{
-			RdF reader = new RdF(data);
+			BerEncodingBuffer reader = new BerEncodingBuffer(data);
 			try
 			{
 				reader.S();
@@ -91,7 +91,7 @@ namespace kwo170n
 			// a named curve.
 			if (element is byte[] && (reader.i() & 32) == 32 && (reader.i() & 15) == 0)
 			{
-				RdF parameterReader = new RdF((byte[])element);
+				BerEncodingBuffer parameterReader = new BerEncodingBuffer((byte[])element);
 				if ((parameterReader.tv() & 16) == 16)
 				{
 					e = RSZ.y(parameterReader.WL());
@@ -111,7 +111,7 @@ namespace kwo170n
 			// Context tag 1 carries the public point, decoded with the curve name found above.
 			if ((byte[])element != null && (reader.i() & 32) == 32 && (reader.i() & 15) == 1)
 			{
-				RdF publicKeyReader = new RdF(element as byte[]);
+				BerEncodingBuffer publicKeyReader = new BerEncodingBuffer(element as byte[]);
 				F = RSu.f(publicKeyReader.WO(), curveName);
 			}
 			// Runs last so the curve, private value and point are all set before it.

@@ -989,7 +989,7 @@ namespace kwo170n
 		private static RSL LoadPkcs8Key(byte[] key, bool isDer, bool isEncrypted, string nameOrPassword, string store)
 		{
 			RSL pkcsKeyStruct = null;
-			RdF encoder;
+			BerEncodingBuffer encoder;
 
 			try
 			{
@@ -1000,14 +1000,14 @@ namespace kwo170n
 
 				if (isEncrypted)
 				{
-					encoder = new RdF(key);
+					encoder = new BerEncodingBuffer(key);
 					key = encoder.O(0).u(1);
 					string type = encoder.O(0).O(0).WS();
 					string type2 = encoder.O(0).O(0).O(1).O(0).WS();
-					RdF parameters = encoder.O(0).O(0).O(1).O(0).O(1);
+					BerEncodingBuffer parameters = encoder.O(0).O(0).O(1).O(0).O(1);
 					byte[] salt = parameters.WL() as byte[];
 					int iterCount = parameters.WJ();
-					RdF encScheme = encoder.O(0).O(0).O(1).O(1);
+					BerEncodingBuffer encScheme = encoder.O(0).O(0).O(1).O(1);
 					string enAlgOID = encScheme.WS();
 					byte[] iv = encScheme.WL() as byte[];
 
@@ -1026,7 +1026,7 @@ namespace kwo170n
 					key = RSv.o(key, nameOrPassword, enAlgOID, salt, false, "hmacsha1", iterCount, iv);
 				}
 
-				encoder = new RdF(key);
+				encoder = new BerEncodingBuffer(key);
 				encoder.S();
 				// The OIDs are those for rsaEncryption, id-dsa and id-ecPublicKey.
 				string algOID = encoder.O(1).WS();
@@ -1069,10 +1069,10 @@ namespace kwo170n
 		private static RSL LoadPublicKey(byte[] key, string store)
 		{
 			RSL pkcsKeyStruct = null;
-			RdF encoder;
+			BerEncodingBuffer encoder;
 			try
 			{
-				encoder = new RdF(key);
+				encoder = new BerEncodingBuffer(key);
 				encoder.S();
 				string outerSequence = encoder.O(0).WS();
 

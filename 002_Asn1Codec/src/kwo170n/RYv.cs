@@ -355,7 +355,7 @@ namespace kwo170n
         /// <summary>
         /// An empty password and a single NUL password are both tried. PKCS#12 tools disagree on
         /// how an empty password is encoded, so if the first try throws or its result fails the
-        /// RdF.HP check, the other form is tried. q is always restored.
+        /// BerEncodingBuffer.HP check, the other form is tried. q is always restored.
         /// </summary>
         private byte[] DecryptWithPasswordFallback(byte[] data, string algorithm, BerElement parameters)
         {
@@ -369,14 +369,14 @@ namespace kwo170n
             {
                 firstError = ex;
             }
-            if (((Operators.CompareString(this.q, "", false) == 0) || (Operators.CompareString(this.q, "\0", false) == 0)) && (obj2 == null || !RdF.HP(obj2)))
+            if (((Operators.CompareString(this.q, "", false) == 0) || (Operators.CompareString(this.q, "\0", false) == 0)) && (obj2 == null || !BerEncodingBuffer.HP(obj2)))
             {
                 string q = this.q;
                 try
                 {
                     this.q = (Operators.CompareString(this.q, "", false) == 0) ? "\0" : "";
                     byte[] obj3 = this.DecryptPbe(data, algorithm, parameters);
-                    if (RdF.HP(obj3))
+                    if (BerEncodingBuffer.HP(obj3))
                     {
                         obj2 = obj3;
                     }

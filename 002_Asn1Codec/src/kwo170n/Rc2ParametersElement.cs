@@ -58,9 +58,9 @@ namespace kwo170n
             }
         }
 
-        public override void GF(RdF b)
+        public override void GF(BerEncodingBuffer b)
         {
-            RdF c = new RdF();
+            BerEncodingBuffer c = new BerEncodingBuffer();
             x.GF(c);
             igy.GF(c);
             //

@@ -39,12 +39,12 @@ namespace kwo170n {
             /// followed by a bit string (tag 3) holding the encoded x and y coordinates.
             /// </summary>
             public byte[] jx() {
-                RdF encoder = new RdF();
+                BerEncodingBuffer encoder = new BerEncodingBuffer();
                 encoder.Hn("1.2.840.10045.2.1");
                 int size = RSu.w(this.parameters);
                 encoder.Hn(EZO.K(size));
                 byte[] algorithm = encoder.JW();
-                encoder = new RdF();
+                encoder = new BerEncodingBuffer();
                 encoder.O(algorithm, 48);
                 encoder.O(RSu.a(this.holder.C.y().ys(), this.holder.C.P().ys(), size), 3);
                 encoder.ta();

@@ -65,7 +65,7 @@ namespace kwo170n
         private string searchFilter;
         private bool includeValues;
         private int sizeLimit;
-        private RdF sortControl;
+        private BerEncodingBuffer sortControl;
         private byte[] pageCookie;
         private byte[] extendedOid;
         private bool ignoreUnidentifiedPackets;
@@ -108,12 +108,12 @@ namespace kwo170n
             pp = 2;
             sizeLimit = 0;
             ldapState.i = 0;
-            ldapState.x = new RdF(ComponentCore.gfr);
+            ldapState.x = new BerEncodingBuffer(ComponentCore.gfr);
             ldapState.A = "";
-            sortControl = new RdF();
+            sortControl = new BerEncodingBuffer();
             pO = 0;
             pageCookie = ComponentCore.gfr;
-            ldapState.C = new RdF();
+            ldapState.C = new BerEncodingBuffer();
             extendedOid = ComponentCore.gfr;
             ldapState.w = ComponentCore.gfr;
             ignoreUnidentifiedPackets = false;
@@ -170,12 +170,12 @@ namespace kwo170n
             pp = 2;
             sizeLimit = 0;
             ldapState.i = 0;
-            ldapState.x = new RdF(ComponentCore.gfr);
+            ldapState.x = new BerEncodingBuffer(ComponentCore.gfr);
             ldapState.A = "";
-            sortControl = new RdF();
+            sortControl = new BerEncodingBuffer();
             pO = 0;
             pageCookie = ComponentCore.gfr;
-            ldapState.C = new RdF();
+            ldapState.C = new BerEncodingBuffer();
             extendedOid = ComponentCore.gfr;
             ldapState.w = ComponentCore.gfr;
             ignoreUnidentifiedPackets = false;
@@ -866,9 +866,9 @@ namespace kwo170n
             // Response controls are cleared per request so they describe only this exchange.
             responseControlOids.P(0);
             responseControlValues.P(0);
-            var message = new RdF();
-            var operation = new RdF();
-            var list = new RdF();
+            var message = new BerEncodingBuffer();
+            var operation = new BerEncodingBuffer();
+            var list = new BerEncodingBuffer();
             // Every request takes the current message id and advances nz; the log lines use nz - 1
             // to show the id just sent.
             message.HV(nz++);
@@ -888,7 +888,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        var credentials = new RdF();
+                        var credentials = new BerEncodingBuffer();
                         string mechanism = null;
                         switch (base.r())
                         {
@@ -1026,12 +1026,12 @@ namespace kwo170n
                     break;
             }
             message.HD(operation);
-            RdF controls = null;
+            BerEncodingBuffer controls = null;
             // Paging and sort controls are attached only to searches, and only when at least one
             // of them was built.
             if (action == 3 && (ldapState.C.J() != 0 || sortControl.J() != 0))
             {
-                controls = new RdF();
+                controls = new BerEncodingBuffer();
                 controls.HD(ldapState.C);
                 controls.HD(sortControl);
             }
@@ -1039,11 +1039,11 @@ namespace kwo170n
             {
                 if (controls == null)
                 {
-                    controls = new RdF();
+                    controls = new BerEncodingBuffer();
                 }
                 for (int index = 0; index < ldapState.B.v(); index++)
                 {
-                    RdF control = new RdF();
+                    BerEncodingBuffer control = new BerEncodingBuffer();
                     control.Hb((byte[])ldapState.B.i(index));
                     control.HJ(false);
                     // requestControlValues runs in step with the OID list by index; an empty value
@@ -1205,11 +1205,11 @@ namespace kwo170n
             }
         }
 
-        private RdF BuildModifications(bool forModify)
+        private BerEncodingBuffer BuildModifications(bool forModify)
         {
-            var result = new RdF();
-            RdF entry = null;
-            RdF values = null;
+            var result = new BerEncodingBuffer();
+            BerEncodingBuffer entry = null;
+            BerEncodingBuffer values = null;
             int modification = -1;
             // The loop runs one past the last attribute so the final group is flushed. An
             // attribute with a nonempty name starts a new group, and following entries with empty
@@ -1225,7 +1225,7 @@ namespace kwo170n
                         entry.ta();
                         if (modification != -1)
                         {
-                            RdF change = new RdF();
+                            BerEncodingBuffer change = new BerEncodingBuffer();
                             change.f(modification, 10);
                             change.HD(entry);
                             change.ta();
@@ -1236,8 +1236,8 @@ namespace kwo170n
                             result.HD(entry);
                         }
                     }
-                    entry = new RdF();
-                    values = new RdF();
+                    entry = new BerEncodingBuffer();
+                    values = new BerEncodingBuffer();
                     if (index < w())
                     {
                         entry.Hb(DW(Sq(index).J()));
@@ -1335,7 +1335,7 @@ namespace kwo170n
             return result;
         }
 
-        private void ParseAttributes(RdF attributes)
+        private void ParseAttributes(BerEncodingBuffer attributes)
         {
             // Each entry replaces the attribute list. Extra values of a multi-valued attribute
             // follow as entries with empty names, and when maxAttributes is not -1 it limits the
@@ -1343,12 +1343,12 @@ namespace kwo170n
             ldapState.g = new ObjectVector();
             for (int index = 0; ; index++)
             {
-                RdF attribute = (RdF)attributes.v(index, 447);
+                BerEncodingBuffer attribute = (BerEncodingBuffer)attributes.v(index, 447);
                 if (attribute == null)
                 {
                     break;
                 }
-                RdF values = (RdF)attribute.O(1);
+                BerEncodingBuffer values = (BerEncodingBuffer)attribute.O(1);
                 byte[] firstValue = ComponentCore.gfr;
                 try
                 {
@@ -1655,14 +1655,14 @@ namespace kwo170n
 
         public void DD(string sortAttributes)
         {
-            sortControl = new RdF();
+            sortControl = new BerEncodingBuffer();
             ldapState.A = TextByteUtil.H(sortAttributes);
             if (aR.h<string>(ldapState.A, 'ă', 'Ŧ') == 0)
             {
                 return;
             }
             var tokens = new Asn1Codec.StringTokenizer(TextByteUtil.H(ldapState.A));
-            var keys = new RdF();
+            var keys = new BerEncodingBuffer();
             while (tokens.HasMoreTokens())
             {
                 string orderingRule = null;
@@ -1678,7 +1678,7 @@ namespace kwo170n
                     orderingRule = TextByteUtil.BI(name, slash + 1);
                     name = TextByteUtil.Sk(name, 0, slash);
                 }
-                var key = new RdF();
+                var key = new BerEncodingBuffer();
                 key.Hb(gfz.S(name));
                 if (orderingRule != null)
                 {
@@ -1697,13 +1697,13 @@ namespace kwo170n
 
         internal void uO()
         {
-            ldapState.C = new RdF();
+            ldapState.C = new BerEncodingBuffer();
             // A page size of 0 turns paging off by leaving the control empty.
             if (pO == 0)
             {
                 return;
             }
-            var value = new RdF();
+            var value = new BerEncodingBuffer();
             value.HV(pO);
             value.Hb(pageCookie);
             value.ta();
@@ -1767,21 +1767,21 @@ namespace kwo170n
             }
         }
 
-        internal void Dc(RdF controls)
+        internal void Dc(BerEncodingBuffer controls)
         {
-            RdF value = null;
+            BerEncodingBuffer value = null;
             for (int index = 0; ; index++)
             {
                 byte[] oid;
                 byte[] valueBytes;
                 try
                 {
-                    RdF control = (RdF)controls.O(index);
+                    BerEncodingBuffer control = (BerEncodingBuffer)controls.O(index);
                     oid = control.u(0);
                     int position = 1;
                     try
                     {
-                        value = (RdF)control.O(position);
+                        value = (BerEncodingBuffer)control.O(position);
                     }
                     catch (CodedException)
                     {
@@ -1792,7 +1792,7 @@ namespace kwo170n
                     {
                         try
                         {
-                            value = (RdF)control.O(++position);
+                            value = (BerEncodingBuffer)control.O(++position);
                         }
                         catch (CodedException)
                         {
@@ -1827,7 +1827,7 @@ namespace kwo170n
             }
         }
 
-        private void ParseReferences(int tag, RdF urls, int messageId)
+        private void ParseReferences(int tag, BerEncodingBuffer urls, int messageId)
         {
             try
             {
@@ -1917,7 +1917,7 @@ namespace kwo170n
                     {
                         return;
                     }
-                    RdF message = (RdF)ldapState.x.B();
+                    BerEncodingBuffer message = (BerEncodingBuffer)ldapState.x.B();
                     int messageId = message.J(0);
                     // With IgnoreUnidentifiedPackets on, a packet that does not belong to the
                     // outstanding request, or that arrives after that request is finished, stops
@@ -1926,7 +1926,7 @@ namespace kwo170n
                     {
                         return;
                     }
-                    RdF response = (RdF)message.O(1);
+                    BerEncodingBuffer response = (BerEncodingBuffer)message.O(1);
                     int tag = response.J();
                     Fpd log = new Fpd();
                     switch (tag)
@@ -1981,7 +1981,7 @@ namespace kwo170n
                             {
                                 try
                                 {
-                                    ParseReferences(SearchResultDoneTag, (RdF)response.O(3), messageId);
+                                    ParseReferences(SearchResultDoneTag, (BerEncodingBuffer)response.O(3), messageId);
                                 }
                                 catch (Exception)
                                 {
@@ -2005,7 +2005,7 @@ namespace kwo170n
                         case SearchResultEntryTag:
                             matchedDn = Dj(response.u(0));
                             AppendLog(null, matchedDn, log);
-                            ParseAttributes((RdF)response.O(1));
+                            ParseAttributes((BerEncodingBuffer)response.O(1));
                             // For the list actions each entry raises the list event instead of the
                             // generic entry event. Lookups inside N set E to suppress the generic
                             // event.
@@ -2103,7 +2103,7 @@ namespace kwo170n
                         case CompareResponseTag:
                             try
                             {
-                                Dc((RdF)message.O(2));
+                                Dc((BerEncodingBuffer)message.O(2));
                             }
                             catch (CodedException)
                             {
@@ -2115,7 +2115,7 @@ namespace kwo170n
                             pageCookie = ComponentCore.gfr;
                             try
                             {
-                                Dc((RdF)message.O(2));
+                                Dc((BerEncodingBuffer)message.O(2));
                             }
                             catch (CodedException)
                             {

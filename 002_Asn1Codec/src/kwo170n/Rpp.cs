@@ -90,7 +90,7 @@ namespace kwo170n
 		/// Splits "type:dn:rule" or "type:rule" into its parts; ":dn" is tried first so that it
 		/// sets the dn-attributes flag instead of being read as a rule name.
 		/// </summary>
-		private void ParseExtensible(RdF filter, string attribute, string value)
+		private void ParseExtensible(BerEncodingBuffer filter, string attribute, string value)
 		{
 			int index = MelmeTro.OdataOps.DeleteTable.t<string, string>(attribute, ":dn", 884, 830);
 			string matchingRule = "";
@@ -134,12 +134,12 @@ namespace kwo170n
 		/// '&lt;' give approx, greater-or-equal or less-or-equal, ':' gives extensible match, and
 		/// anything else leaves the type open until the value is read.
 		/// </summary>
-		private RdF ParseItem()
+		private BerEncodingBuffer ParseItem()
 		{
 			int start = this.position;
 			int filterType = 0;
-			RdF item = new RdF();
-			RdF substrings = null;
+			BerEncodingBuffer item = new BerEncodingBuffer();
+			BerEncodingBuffer substrings = null;
 			try
 			{
 				while (this.state.cpp[this.position] != EqualsChar)
@@ -169,7 +169,7 @@ namespace kwo170n
 						value = TextByteUtil.Sk(value, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ")", 8, 66));
 					}
 					this.ParseExtensible(item, attribute, value);
-					RdF extensible = new RdF();
+					BerEncodingBuffer extensible = new BerEncodingBuffer();
 					extensible.HD(item);
 					return extensible;
 				}
@@ -201,7 +201,7 @@ namespace kwo170n
 							break;
 						case FilterEqualityMatch:
 							filterType = FilterSubstrings;
-							substrings = new RdF();
+							substrings = new BerEncodingBuffer();
 							substrings.O(buffer.Q(), ContextTag0);
 							break;
 						case FilterSubstrings:
@@ -225,7 +225,7 @@ namespace kwo170n
 						{
 						// "(attr=*)" ends up as a present filter holding only the attribute name.
 						case FilterPresent:
-							item = new RdF();
+							item = new BerEncodingBuffer();
 							item.O(attributeName, filterType);
 							return item;
 						case FilterSubstrings:
@@ -259,7 +259,7 @@ namespace kwo170n
 							break;
 						case FilterPresent:
 							filterType = FilterSubstrings;
-							substrings = new RdF();
+							substrings = new BerEncodingBuffer();
 							break;
 						}
 						if (current == Backslash)
@@ -300,7 +300,7 @@ namespace kwo170n
 					// A filter must start with '(', with no whitespace before it.
 					throw new CodedException(335, "Error in filter.");
 				}
-				this.state.b = new RdF();
+				this.state.b = new BerEncodingBuffer();
 				byte operatorChar = this.state.cpp[this.position];
 				int filterType;
 				if (operatorChar != AndChar)
@@ -340,7 +340,7 @@ namespace kwo170n
 		/// <summary>
 		/// Parses once; later calls return the cached tree.
 		/// </summary>
-		internal RdF u()
+		internal BerEncodingBuffer u()
 		{
 			if (this.state.b == null)
 			{

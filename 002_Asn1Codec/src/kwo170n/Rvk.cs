@@ -11,7 +11,7 @@ namespace kwo170n
 		/// </summary>
 		public Rvk(byte[] data, string password)
 		{
-			RdF reader = new RdF(data);
+			BerEncodingBuffer reader = new BerEncodingBuffer(data);
 			try
 			{
 				reader.S();
@@ -25,7 +25,7 @@ namespace kwo170n
 			byte[] element = reader.WL();
 			if ((reader.i() & 16) == 16)
 			{
-				RdF algorithmReader = new RdF(element);
+				BerEncodingBuffer algorithmReader = new BerEncodingBuffer(element);
 				algorithmReader.WS();
 				string curveName = null;
 				if ((algorithmReader.tv() & 16) == 16)

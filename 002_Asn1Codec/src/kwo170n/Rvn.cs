@@ -10,7 +10,7 @@ namespace kwo170n
 		/// </summary>
 		public Rvn(byte[] data, string password)
 		{
-			RdF reader = new RdF(data);
+			BerEncodingBuffer reader = new BerEncodingBuffer(data);
 			try
 			{
 				reader.S();
@@ -19,7 +19,7 @@ namespace kwo170n
 			{
 				throw new CodedException(280, "Error decoding key: password was incorrect.");
 			}
-			RdF algorithmReader = reader.WQ();
+			BerEncodingBuffer algorithmReader = reader.WQ();
 			if (!Fkj.Q<string, string>("1.2.840.10045.2.1", algorithmReader.WS(), 13, 55))
 			{
 				throw new CodedException(280, "Unknown EC public key format.");

@@ -6323,7 +6323,7 @@ namespace kwo170n
 			}
 			private byte[] u(string q)
 			{
-				object z = new RdF();
+				object z = new BerEncodingBuffer();
 				object ab = new Riw();
 				object ac = new Riw();
 				bool ae = true;
@@ -6396,8 +6396,8 @@ namespace kwo170n
 					if (!@as)
 					{
 						ao = m(((Riw)ab).B(), ((Riw)ac).B());
-						aq = this.L(ao as RdF);
-						(z as RdF).HD((RdF)aq);
+						aq = this.L(ao as BerEncodingBuffer);
+						(z as BerEncodingBuffer).HD((BerEncodingBuffer)aq);
 						(ac as Riw).O(0);
 						(ab as Riw).O(0);
 						ah = false;
@@ -6410,27 +6410,27 @@ namespace kwo170n
 				{
 					goto L0;
 				}
-				(z as RdF).Hc(RwZ.c);
-				ar = ((RdF)z).JW();
+				(z as BerEncodingBuffer).Hc(RwZ.c);
+				ar = ((BerEncodingBuffer)z).JW();
 				return (byte[])ar;
 			}
-			private RdF L(RdF q)
+			private BerEncodingBuffer L(BerEncodingBuffer q)
 			{
-				object z = new RdF();
-				(z as RdF).Hc(49);
-				(z as RdF).HD(q);
-				object ab = z as RdF;
-				return (RdF)ab;
+				object z = new BerEncodingBuffer();
+				(z as BerEncodingBuffer).Hc(49);
+				(z as BerEncodingBuffer).HD(q);
+				object ab = z as BerEncodingBuffer;
+				return (BerEncodingBuffer)ab;
 			}
-			private RdF m(string q, string z)
+			private BerEncodingBuffer m(string q, string z)
 			{
-				object ab = new RdF();
+				object ab = new BerEncodingBuffer();
 				System.Collections.IEnumerable ac = this.i(q);
-				((RdF)ab).i((string)(object)ac, 6);
-				((RdF)ab).O(TextByteUtil.HW(z), r((string)(object)ac));
-				(ab as RdF).ta();
-				object ae = (RdF)ab;
-				return ae as RdF;
+				((BerEncodingBuffer)ab).i((string)(object)ac, 6);
+				((BerEncodingBuffer)ab).O(TextByteUtil.HW(z), r((string)(object)ac));
+				(ab as BerEncodingBuffer).ta();
+				object ae = (BerEncodingBuffer)ab;
+				return ae as BerEncodingBuffer;
 			}
 			private string i(string q)
 			{

@@ -31,21 +31,21 @@ namespace kwo170n
          x = 48;
       }
 
-      public override void GF(RdF output)
+      public override void GF(BerEncodingBuffer output)
       {
-         object content = new RdF();
-         Q.GF(content as RdF);
-         R.GF(content as RdF);
+         object content = new BerEncodingBuffer();
+         Q.GF(content as BerEncodingBuffer);
+         R.GF(content as BerEncodingBuffer);
          bool absent = !G.K();
          if (!absent)
          {
             // The tag is set to 49 before writing so the attributes always go out as a SET.
             G.T(49);
-            G.GF(content as RdF);
+            G.GF(content as BerEncodingBuffer);
          }
 
-         (content as RdF).Hc(x);
-         output.HY((content as RdF).Jt());
+         (content as BerEncodingBuffer).Hc(x);
+         output.HY((content as BerEncodingBuffer).Jt());
       }
 
       protected internal override int Yc(byte[] data, int offset)

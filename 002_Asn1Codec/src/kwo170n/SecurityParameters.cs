@@ -513,7 +513,7 @@ namespace kwo170n
 				byte[] array2 = new byte[signature.Length - array.Length];
 				RMO.y(signature, 0, array, 0, array.Length);
 				RMO.y(signature, array.Length, array2, 0, array2.Length);
-				RdF rdF = new RdF();
+				BerEncodingBuffer rdF = new BerEncodingBuffer();
 				rdF.ta();
 				rdF.O(array, 2);
 				rdF.O(array2, 2);

@@ -10,7 +10,7 @@ namespace kwo170n
 
 		private RpE.q i;
 
-		public abstract override void GF(RdF _);
+		public abstract override void GF(BerEncodingBuffer _);
 
 		protected internal abstract BerElement jF();
 

@@ -48,7 +48,7 @@ namespace kwo170n
 			return MelmeTro.AppOps.UpdateUser.W(630, 633).ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
 		}
 
-		public override void GF(RdF _)
+		public override void GF(BerEncodingBuffer _)
 		{
 			_.O(TextByteUtil.HP(e), x);
 		}

@@ -16,7 +16,7 @@ namespace kwo170n
 			t = _;
 		}
 
-		public override void GF(RdF _)
+		public override void GF(BerEncodingBuffer _)
 		{
 			_.O(t, x);
 		}

@@ -2325,7 +2325,7 @@ namespace kwo170n
 
 		public static byte[] toPEM(RSAParameters k, bool bPem)
 		{
-			RdF pub = new RdF();
+			BerEncodingBuffer pub = new BerEncodingBuffer();
 			pub.ta();
 
 			bool isPrivate = (k.D != null && k.D.Length > 0) || (k.P != null && k.P.Length > 0 && k.Q != null && k.Q.Length > 0);
@@ -2391,7 +2391,7 @@ namespace kwo170n
 
 		public static byte[] toPEM(DSAParameters k, bool bPem)
 		{
-			RdF pub = new RdF();
+			BerEncodingBuffer pub = new BerEncodingBuffer();
 			pub.ta();
 
 			bool isPrivate = k.X != null && k.X.Length > 0;
@@ -2439,7 +2439,7 @@ namespace kwo170n
 
 		public static String convKeyBlobToPem(RSAParameters k)
 		{
-			RdF pub = new RdF();
+			BerEncodingBuffer pub = new BerEncodingBuffer();
 			pub.ta();
 
 			bool isPrivate = (k.D != null && k.D.Length > 0) || (k.P != null && k.P.Length > 0 && k.Q != null && k.Q.Length > 0);
@@ -2449,7 +2449,7 @@ namespace kwo170n
 				pub.HV(0);
 			}
 			
-			RdF algId = new RdF();
+			BerEncodingBuffer algId = new BerEncodingBuffer();
 			algId.ta();
 			algId.Hn("1.2.840.113549.1.1.1");
 			algId.tS();
@@ -2470,7 +2470,7 @@ namespace kwo170n
 
 		public static String convKeyBlobToJavaKey(DSAParameters k)
 		{
-			RdF pub = new RdF();
+			BerEncodingBuffer pub = new BerEncodingBuffer();
 			pub.ta();
 
 			bool isPrivate = k.X != null && k.X.Length > 0;
@@ -2479,10 +2479,10 @@ namespace kwo170n
 				pub.HV(0);
 			}
 			
-			RdF algId = new RdF();
+			BerEncodingBuffer algId = new BerEncodingBuffer();
 			algId.ta();
 			algId.Hn("1.2.840.10040.4.1");
-			RdF parameters = new RdF();
+			BerEncodingBuffer parameters = new BerEncodingBuffer();
 			parameters.ta();
 			parameters.Hq(k.P);
 			parameters.Hq(k.Q);
@@ -2492,13 +2492,13 @@ namespace kwo170n
 			
 			if (isPrivate)
 			{
-				RdF rawData = new RdF();
+				BerEncodingBuffer rawData = new BerEncodingBuffer();
 				rawData.Hq(k.X);
 				pub.N(rawData.JW(), 4);
 			}
 			else
 			{
-				RdF rawData = new RdF();
+				BerEncodingBuffer rawData = new BerEncodingBuffer();
 				rawData.Hq(k.Y);
 				pub.m(rawData.JW(), 3);
 			}
@@ -2755,15 +2755,15 @@ namespace kwo170n
 				}
 
 				BerElement set = (BerElement)attribute.i.L(0);
-				RdF s = new RdF(set.t);
+				BerEncodingBuffer s = new BerEncodingBuffer(set.t);
 				int idx = 0;
 
 				while (true)
 				{
-					RdF value;
+					BerEncodingBuffer value;
 					try 
 					{
-						value = (RdF)s.O(idx);
+						value = (BerEncodingBuffer)s.O(idx);
 					}
 					catch (Exception)
 					{
@@ -2771,7 +2771,7 @@ namespace kwo170n
 					}
 
 					String oidId = value.L(0);
-					RdF valueItem = (RdF)value.O(1);
+					BerEncodingBuffer valueItem = (BerEncodingBuffer)value.O(1);
 
 					RXi attrItem = new RXi();
 					attrItem.Q.R = oidId;
@@ -2903,9 +2903,9 @@ namespace kwo170n
 			}
 			try
 			{
-				RdF body = new RdF(data1);
+				BerEncodingBuffer body = new BerEncodingBuffer(data1);
 				byte[] bodyBytes = (byte[])body.u(0);
-				body = new RdF(bodyBytes);
+				body = new BerEncodingBuffer(bodyBytes);
 				body.HK(1);
 				byte[] bodyData = TextByteUtil.S(bodyBytes, 0, body.tL());
 				bool result = EZd.L(getPublicKeyParams(ci.F.E), EZd.yG(ci.R.t), bodyData,
@@ -3121,31 +3121,31 @@ namespace kwo170n
 			byte[] salt = (byte[])EZd.yR(8);
 			byte[] iv = (byte[])EZd.yR(8);
 
-			RdF kdfParams = new RdF();
+			BerEncodingBuffer kdfParams = new BerEncodingBuffer();
 			kdfParams.Hb(salt);
 			kdfParams.HV(iterationCount);
 			kdfParams.ta();
-			RdF kdfAlgId = new RdF();
+			BerEncodingBuffer kdfAlgId = new BerEncodingBuffer();
 			kdfAlgId.Hn(PKCS_5_PBKDF2);
 			kdfAlgId.HD(kdfParams);
 			kdfAlgId.ta();
 
-			RdF pbes2Params = new RdF();
+			BerEncodingBuffer pbes2Params = new BerEncodingBuffer();
 			pbes2Params.HD(kdfAlgId);
 			// 3des
-			RdF encScheme = new RdF();
+			BerEncodingBuffer encScheme = new BerEncodingBuffer();
 			encScheme.Hn(DES_EDE3_CBC);
 			encScheme.Hb(iv);
 			encScheme.ta();
 			pbes2Params.HD(encScheme);
 			pbes2Params.ta();
 
-			RdF encAlgId = new RdF();
+			BerEncodingBuffer encAlgId = new BerEncodingBuffer();
 			encAlgId.Hn(PKCS_5_PBES2);
 			encAlgId.HD(pbes2Params);
 			encAlgId.ta();
 
-			RdF encInfo = new RdF();
+			BerEncodingBuffer encInfo = new BerEncodingBuffer();
 			encInfo.HD(encAlgId);
 			byte[] encryptedKey = writeEncryptedData(key, sPassword, "DES-EDE3-CBC", salt, "hmacsha1", iterationCount, iv);
 			encInfo.Hb(encryptedKey);

@@ -7,7 +7,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class A
 		{
-			internal RdF b;
+			internal BerEncodingBuffer b;
 
 			internal byte[] cpp;
 		}

@@ -15,16 +15,16 @@ namespace APIServer.Cms
             x = 48;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
-            contentType.GF(encoder as RdF);
+            object encoder = new BerEncodingBuffer();
+            contentType.GF(encoder as BerEncodingBuffer);
             if (content.K())
             {
-                content.GF(encoder as RdF);
+                content.GF(encoder as BerEncodingBuffer);
             }
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         protected internal override int Yc(byte[] data, int offset)

@@ -12,13 +12,13 @@ namespace APIServer.Cms
             x = 48;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
-            first.GF(encoder as RdF);
-            second.GF(encoder as RdF);
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            object encoder = new BerEncodingBuffer();
+            first.GF(encoder as BerEncodingBuffer);
+            second.GF(encoder as BerEncodingBuffer);
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         protected internal override int Yc(byte[] data, int offset)

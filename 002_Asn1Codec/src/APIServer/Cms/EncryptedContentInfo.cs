@@ -23,14 +23,14 @@ namespace APIServer.Cms
             encryptedContent.T(160);
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
-            contentType.GF(encoder as RdF);
-            contentEncryptionAlgorithm.GF(encoder as RdF);
-            encryptedContent.GF(encoder as RdF);
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            object encoder = new BerEncodingBuffer();
+            contentType.GF(encoder as BerEncodingBuffer);
+            contentEncryptionAlgorithm.GF(encoder as BerEncodingBuffer);
+            encryptedContent.GF(encoder as BerEncodingBuffer);
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         protected internal override int Yc(byte[] data, int offset)

@@ -23,14 +23,14 @@ namespace APIServer.Cms
             encryptedContentInfo = new EncryptedContentInfo(stream);
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
-            version.GF(encoder as RdF);
-            recipientInfos.GF(encoder as RdF);
-            encryptedContentInfo.GF(encoder as RdF);
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            object encoder = new BerEncodingBuffer();
+            version.GF(encoder as BerEncodingBuffer);
+            recipientInfos.GF(encoder as BerEncodingBuffer);
+            encryptedContentInfo.GF(encoder as BerEncodingBuffer);
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         protected internal override int Yc(byte[] data, int offset)

@@ -15,12 +15,12 @@ namespace APIServer.Cms
             x = tag;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
-            inner.GF(encoder as RdF);
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            object encoder = new BerEncodingBuffer();
+            inner.GF(encoder as BerEncodingBuffer);
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         public override int Ye(byte[] data, int offset)

@@ -25,15 +25,15 @@ namespace APIServer.Cms
             encryptedKey = new EncryptedKeyElement();
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
-            version.GF(encoder as RdF);
-            issuerAndSerialNumber.GF(encoder as RdF);
-            keyEncryptionAlgorithm.GF(encoder as RdF);
-            encryptedKey.GF(encoder as RdF);
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            object encoder = new BerEncodingBuffer();
+            version.GF(encoder as BerEncodingBuffer);
+            issuerAndSerialNumber.GF(encoder as BerEncodingBuffer);
+            keyEncryptionAlgorithm.GF(encoder as BerEncodingBuffer);
+            encryptedKey.GF(encoder as BerEncodingBuffer);
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         protected internal override int Yc(byte[] data, int offset)

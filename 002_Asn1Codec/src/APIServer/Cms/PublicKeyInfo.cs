@@ -14,17 +14,17 @@ namespace APIServer.Cms
             x = 48;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object algorithm = new RdF();
-            (algorithm as RdF).ta();
-            (algorithm as RdF).Hn(Asn1Codec.CryptoEngine.EcPublicKeyOid);
-            (algorithm as RdF).Hn(parametersOid);
-            object encoder = new RdF();
-            (encoder as RdF).ta();
-            (encoder as RdF).HY((algorithm as RdF).Jt());
-            (encoder as RdF).E(publicKey, 3);
-            output.HY((encoder as RdF).Jt());
+            object algorithm = new BerEncodingBuffer();
+            (algorithm as BerEncodingBuffer).ta();
+            (algorithm as BerEncodingBuffer).Hn(Asn1Codec.CryptoEngine.EcPublicKeyOid);
+            (algorithm as BerEncodingBuffer).Hn(parametersOid);
+            object encoder = new BerEncodingBuffer();
+            (encoder as BerEncodingBuffer).ta();
+            (encoder as BerEncodingBuffer).HY((algorithm as BerEncodingBuffer).Jt());
+            (encoder as BerEncodingBuffer).E(publicKey, 3);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         internal static bool IsInGlobalAssemblyCache<TAssembly>(TAssembly assembly, char checkA, short checkB) where TAssembly : Assembly

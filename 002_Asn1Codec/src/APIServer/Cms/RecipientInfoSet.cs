@@ -8,19 +8,19 @@ namespace APIServer.Cms
             x = 49;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
-            object encoder = new RdF();
+            object encoder = new BerEncodingBuffer();
             for (int index = 0; index < K.v(); index++)
             {
                 if (!(K.r(index) is KeyTransRecipientInfo))
                 {
                     throw new CodedException(222, "Type validation error in RDNSequence.");
                 }
-                ((KeyTransRecipientInfo)K.r(index)).GF(encoder as RdF);
+                ((KeyTransRecipientInfo)K.r(index)).GF(encoder as BerEncodingBuffer);
             }
-            (encoder as RdF).Hc(x);
-            output.HY((encoder as RdF).Jt());
+            (encoder as BerEncodingBuffer).Hc(x);
+            output.HY((encoder as BerEncodingBuffer).Jt());
         }
 
         protected internal override BerElement jF()

@@ -19,14 +19,14 @@ namespace APIServer.Cms
             bytesWritten = 0;
         }
 
-        public override void GF(RdF output)
+        public override void GF(BerEncodingBuffer output)
         {
             if (base.t.Length == 0)
             {
-                object encoder = new RdF();
-                (encoder as RdF).Hu(false);
-                (encoder as RdF).Hc(x | 32);
-                output.HY((encoder as RdF).Jt());
+                object encoder = new BerEncodingBuffer();
+                (encoder as BerEncodingBuffer).Hu(false);
+                (encoder as BerEncodingBuffer).Hc(x | 32);
+                output.HY((encoder as BerEncodingBuffer).Jt());
             }
             else
             {

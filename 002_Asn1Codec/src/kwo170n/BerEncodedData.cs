@@ -1,11 +1,11 @@
 namespace kwo170n
 {
-    internal sealed class Rdg
+    internal sealed class BerEncodedData
     {
         internal byte[] data;
         internal int count = 0;
 
-        // RdF (BerBuffer.cs) reads and sets the bytes as T and the count as gfd.
+        // BerEncodingBuffer (BerBuffer.cs) reads and sets the bytes as T and the count as gfd.
         internal byte[] T
         {
             get { return data; }
