@@ -70,7 +70,7 @@ namespace EvdeFen {
 			if (this.IsCatalogName()) {
 				value = EdE.F<string>(SE.V<string>(value, 629, 581), 569, '\u0204');
 			} else if (this.IsUseOwner()) {
-				value = RLO.T<string>(SE.V<string>(value, 750, 734), 801, '\u0306');
+				value = Http2ConnectionState.T<string>(SE.V<string>(value, 750, 734), 801, '\u0306');
 			}
 			
 			EF result = new EF();
@@ -104,7 +104,7 @@ namespace EvdeFen {
 			if (this.IsCatalogName()) {
 				value = EdE.F<string>(SE.V<string>(value, 96, 80), 40, '\u0015');
 			} else if (this.IsUseOwner()) {
-				value = RLO.T<string>(SE.V<string>(value, 925, 941), 914, '\u03B5');
+				value = Http2ConnectionState.T<string>(SE.V<string>(value, 925, 941), 914, '\u03B5');
 			}
 			EF result = new EF();
 			result.l(string.Format(tableEscape, value));

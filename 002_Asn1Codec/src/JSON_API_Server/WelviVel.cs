@@ -320,11 +320,11 @@ namespace JSON_API_Server {
                 if (!succeeded) {
                     throw new EMp("CFStringGetCString failed.");
                 }
-                string proxyType = RLO.T<string>(RRS.k(typeBuffer, 729, 766), 158, '¹');
+                string proxyType = Http2ConnectionState.T<string>(RRS.k(typeBuffer, 729, 766), 158, '¹');
                 // The proxy type is matched against the URL scheme. Here a SOCKS proxy applies
                 // only to a URL that passes the "socks" check.
                 if (FRC.F<string, string>(proxyType, "socks", 846, 884) 
-                            && !Fwa.K<string, string>(RLO.T<string>(url, 219, 'ü'), "socks", '̪', 873)) {
+                            && !Fwa.K<string, string>(Http2ConnectionState.T<string>(url, 219, 'ü'), "socks", '̪', 873)) {
                     return;
                 }
                 // The https check must come before the http one, because a type ending in "https"

@@ -365,7 +365,7 @@ namespace RSSPlugInJson
             {
                 try
                 {
-                    index = SE.V<string>(RLO.T<string>(Ek.M(name, EMd.V<string>(name, '[', 'ƍ', 448) + 1, EMd.V<string>(name, ']', 'ƍ', 448)), 443, 'Ɯ'), 46, 30);
+                    index = SE.V<string>(Http2ConnectionState.T<string>(Ek.M(name, EMd.V<string>(name, '[', 'ƍ', 448) + 1, EMd.V<string>(name, ']', 'ƍ', 448)), 443, 'Ɯ'), 46, 30);
                     // Spaces are stripped from "last()" forms, and only "last()" followed by a
                     // minus sign is accepted, as in "last()-1".
                     if (Fwa.K<string, string>(index, "last()", 'ƍ', 462))
@@ -664,7 +664,7 @@ namespace RSSPlugInJson
                 }
                 else
                 {
-                    EaO inode = new EaO(EaQ<EaO>.A, RLO.T<string>(text, 294, 'ā'));
+                    EaO inode = new EaO(EaQ<EaO>.A, Http2ConnectionState.T<string>(text, 294, 'ā'));
                     inode.L(W);
                     W.r(inode);
                     W = inode;

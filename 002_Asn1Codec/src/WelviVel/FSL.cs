@@ -650,7 +650,7 @@ namespace WelviVel
                 bool useArchiveName = (aR.h<string>(folder, '\u03F9', '\u039C') == 0) && (aR.h<string>(this.state.Y, '\u0354', '\u0331') > 0);
                 string fileName = this.FX(useArchiveName ? this.state.Y : this.jab);
                 // A trailing ".bz2" is removed. For example, "data.bz2" becomes "data".
-                if (FRC.F<string, string>(RLO.T<string>(fileName, 650, '\u02AD'), ".bz2", 701, 647))
+                if (FRC.F<string, string>(Http2ConnectionState.T<string>(fileName, 650, '\u02AD'), ".bz2", 701, 647))
                 {
                     fileName = TextByteUtil.Sk(fileName, 0, aR.h<string>(fileName, '\u0266', '\u0203') - 4);
                 }

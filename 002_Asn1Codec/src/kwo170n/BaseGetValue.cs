@@ -619,7 +619,7 @@ namespace kwo170n
 
 		public static bool r(string pTsql)
 		{
-			object ftsql = RLO.T<string>(SE.V<string>(pTsql, 747, 731), 845, '\u036A');
+			object ftsql = Http2ConnectionState.T<string>(SE.V<string>(pTsql, 747, 731), 845, '\u036A');
 
 			// The match is case-sensitive and has no trimming of its own, so it relies on the
 			// transformed text being normalised already.

@@ -11,7 +11,7 @@ namespace kwo170n
 		/// </summary>
 		public int GetReplicateIntervalMinutes()
 		{
-			object obj = RLO.T<string>(this.ReplicateIntervalUnit, 941, 'Ί');
+			object obj = Http2ConnectionState.T<string>(this.ReplicateIntervalUnit, 941, 'Ί');
 			int num = 0;
 			// The checks run in sequence and each match overwrites num, so when more than one test
 			// passes, the last one wins. Do not reorder them without checking which units overlap.
@@ -440,7 +440,7 @@ namespace kwo170n
 		/// </summary>
 		private static string GetString(nn<string, string> values, string name, string defaultValue)
 		{
-			string key = RLO.T<string>(name, 577, 'ɦ');
+			string key = Http2ConnectionState.T<string>(name, 577, 'ɦ');
 			string result = null;
 			bool flag = OrdinalKeyList.b<object, Hashtable>(values, key, 591, 'ɋ');
 			if (flag)

@@ -254,7 +254,7 @@ namespace kwo170n {
 
         public int GetColumnIndex(string name) {
             if (name != null) {
-                name = RLO.T<string>(name, 731, '˼');
+                name = Http2ConnectionState.T<string>(name, 731, '˼');
             }
 
             // Throws if the name is not a known column, so the index lookup that follows only runs
@@ -284,7 +284,7 @@ namespace kwo170n {
                         // An empty header cell falls back to a generic name based on the 1-based
                         // position, for example "c3" for the third column.
                         name = CsvUtil.IsEmpty(header) ? Ega.K<object, object>("c", (object)(column + 1), 'ʨ', '˗') : header;
-                        name = RLO.T<string>((string)name, 516, 'ȣ');
+                        name = Http2ConnectionState.T<string>((string)name, 516, 'ȣ');
                     } else {
                         name = Ega.K<object, object>("c", (object)(column + 1), 'φ', 'ι');
                     }

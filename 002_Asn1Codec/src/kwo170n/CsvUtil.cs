@@ -197,7 +197,7 @@ namespace kwo170n {
 
         public static void CheckColumn(string name, p columns, string detail) {
             if (name != null) {
-                name = RLO.T<string>(name, 561, 'Ȗ');
+                name = Http2ConnectionState.T<string>(name, 561, 'Ȗ');
             }
 
             if (!RXu.K<ArrayList, object>(columns, name, '2', 4)) {
@@ -207,7 +207,7 @@ namespace kwo170n {
 
         public static int GetGenericColumnIndex(string name) {
             if (!IsEmpty(name)) {
-                name = RLO.T<string>(name, 789, '̲');
+                name = Http2ConnectionState.T<string>(name, 789, '̲');
                 // Accepts only generic names that start with "c" and returns the number after it.
                 // For example, "c3" returns 3; anything that cannot be parsed ends in the throw
                 // below.

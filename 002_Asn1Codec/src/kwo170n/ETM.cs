@@ -93,7 +93,7 @@ namespace kwo170n
 			int result = 0;
 			if(name!=null)
 			{
-				name=RLO.T<string>(name, 152, '¿');
+				name=Http2ConnectionState.T<string>(name, 152, '¿');
 			}
 			int columnIndex = EuL.w<object,System.Collections.ArrayList>(this.state.x, name, 927, 'ϑ');
 			if(columnIndex!=-1)

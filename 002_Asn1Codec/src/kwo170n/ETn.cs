@@ -42,11 +42,11 @@ namespace kwo170n
         public String B()
         {
             var connectionString = os();
-            if (Fkj.Q<String, String>(RLO.T<string>(ob(), 285, 'ĺ'), "system.data.sqlite", 52, 14)
+            if (Fkj.Q<String, String>(Http2ConnectionState.T<string>(ob(), 285, 'ĺ'), "system.data.sqlite", 52, 14)
                     && T == 1)
             {
                 var key = "data source=";
-                var start = MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(connectionString as string, 106, 'M'), key as string, 534, 604);
+                var start = MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(connectionString as string, 106, 'M'), key as string, 534, 604);
                 if (start >= 0)
                 {
                     var end = EZn.y<string, string>(connectionString as string, ";", start, 28, 111);

@@ -448,9 +448,9 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricAlgorithm(string algorithm)
         {
-            // Every factory first normalizes the name through RLO.T and compares the result. The
+            // Every factory first normalizes the name through Http2ConnectionState.T and compares the result. The
             // error message, though, quotes the caller's original string.
-            string name = RLO.T<string>(algorithm, 758, '\u02D1');
+            string name = Http2ConnectionState.T<string>(algorithm, 758, '\u02D1');
             EZQ ecc;
             object result;
 
@@ -478,7 +478,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm(String algorithm)
         {
-            string name = RLO.T<string>(algorithm, 485, '\u01C2');
+            string name = Http2ConnectionState.T<string>(algorithm, 485, '\u01C2');
             object result;
 
             if (Fkj.Q<string, string>(name, "sha1", 209, 235) || Fkj.Q<string, string>(name, "sha-1", 374, 332)) {
@@ -557,7 +557,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.KeyedHashAlgorithm CreateKeyedHashAlgorithm(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 46, '\t');
+            string name = Http2ConnectionState.T<string>(algorithm, 46, '\t');
             // Typed as HashAlgorithm and narrowed at the return with "as". If a branch created
             // something that is not keyed, the caller gets null.
             System.Security.Cryptography.HashAlgorithm result;
@@ -593,7 +593,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.RandomNumberGenerator CreateRandomNumberGenerator(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 457, '\u01EE');
+            string name = Http2ConnectionState.T<string>(algorithm, 457, '\u01EE');
             object result;
 
             if (Fkj.Q<string, string>(name, "rng", 1021, 967)) {
@@ -614,7 +614,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.SymmetricAlgorithm CreateSymmetricAlgorithm(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 564, '\u0213');
+            string name = Http2ConnectionState.T<string>(algorithm, 564, '\u0213');
             // Typed as IDisposable and narrowed with "as" at the end. A created object that is not
             // a SymmetricAlgorithm comes back as null.
             System.IDisposable result;
@@ -796,7 +796,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricAlgorithm(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 989, '\u03FA');
+            string name = Http2ConnectionState.T<string>(algorithm, 989, '\u03FA');
             EZQ ecc;
             object result;
 
@@ -821,7 +821,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm(String algorithm)
         {
-            string name = RLO.T<string>(algorithm, 746, '\u02CD');
+            string name = Http2ConnectionState.T<string>(algorithm, 746, '\u02CD');
             object result;
 
             // Only "sha1" is accepted here, not "sha-1". SHA-256, SHA-384 and SHA-512 each accept
@@ -851,7 +851,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.HashAlgorithm CreateAuthenticationHashAlgorithm(String algorithm)
         {
-            string name = RLO.T<string>(algorithm, 193, '\u00E6');
+            string name = Http2ConnectionState.T<string>(algorithm, 193, '\u00E6');
             object result;
 
             // MD5 and MD5-SHA1 are created here even in FIPS mode, but only through this
@@ -873,7 +873,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.KeyedHashAlgorithm CreateKeyedHashAlgorithm(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 953, '\u039E');
+            string name = Http2ConnectionState.T<string>(algorithm, 953, '\u039E');
             object result;
 
             if (Fkj.Q<string, string>(name, "hmacsha1", 637, 583)) {
@@ -892,7 +892,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.RandomNumberGenerator CreateRandomNumberGenerator(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 592, '\u0277');
+            string name = Http2ConnectionState.T<string>(algorithm, 592, '\u0277');
             object result;
 
             if (Fkj.Q<string, string>(name, "rng", 193, 251)) {
@@ -908,7 +908,7 @@ namespace kwo170n
         /// </summary>
         public override System.Security.Cryptography.SymmetricAlgorithm CreateSymmetricAlgorithm(string algorithm)
         {
-            string name = RLO.T<string>(algorithm, 737, '\u02C6');
+            string name = Http2ConnectionState.T<string>(algorithm, 737, '\u02C6');
             System.IDisposable result;
 
             // When AesProviderType is null, "aes" skips this branch and the final else throws "not

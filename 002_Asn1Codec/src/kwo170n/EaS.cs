@@ -513,7 +513,7 @@ namespace kwo170n {
 				string[] parts = (string[]) Ek.C(obj, ";");
 				for (int i = 0; i < parts.Length; i++) {
 					string currentPart = SE.V<string>(parts[i], 174, 158);
-					if (Fwa.K<string, string>(RLO.T<string>(currentPart, 505, 'Ǟ'), "charset", 'Ē', 337)) {
+					if (Fwa.K<string, string>(Http2ConnectionState.T<string>(currentPart, 505, 'Ǟ'), "charset", 'Ē', 337)) {
 						string[] kvPair = (string[]) Ek.C(currentPart, "=");
 						if (kvPair.Length == 2) {
 							returnValue = SE.V<string>(kvPair[1], 885, 837);
@@ -564,7 +564,7 @@ namespace kwo170n {
 		// Connection Methods
 		private void ReadUrl(IScriptItem config) {
 			url = config.YY("url");
-			if (url != null && !Fwa.K<string, string>(RLO.T<string>(url, 51, '\u0014'), "http://", 'ʟ', 732) && !Fwa.K<string, string>(RLO.T<string>(url, 712, '˯'), "https://", 'S', 16))
+			if (url != null && !Fwa.K<string, string>(Http2ConnectionState.T<string>(url, 51, '\u0014'), "http://", 'ʟ', 732) && !Fwa.K<string, string>(Http2ConnectionState.T<string>(url, 712, '˯'), "https://", 'S', 16))
 				throw Eav.y("HttpException", "The url must begin with http:// or https://", new object[0]);
 		}
 		private void ReadAuthentication(IScriptItem config) {
@@ -697,7 +697,7 @@ namespace kwo170n {
 			if (Epn.jd(proxyAuto))
 				proxyAuto = "false";
 			else
-    			proxyAuto = RLO.T<string>(proxyAuto, 842, 'ͭ');
+    			proxyAuto = Http2ConnectionState.T<string>(proxyAuto, 842, 'ͭ');
 
 			if (!Epn.jd(proxyServer) && !Fkj.Q<string, string>(proxyAuto, "true", 1015, 973)) {
 				proxyPort = Epn.FK(config.YY("proxy_port"),0);
@@ -1176,7 +1176,7 @@ namespace kwo170n {
 						string tempHeaderValue = Ek.n(tempHeader, MelmeTro.OdataOps.DeleteTable.t<string, string>(tempHeader, ": ", 519, 589) + 2);
 						tempHeader = Ek.M(tempHeader, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(tempHeader, ": ", 992, 938));
 						if (!Ek.p(tempHeader,"Set-Cookie")) {
-							responseHeaders.R(RLO.T<string>(tempHeader, 942, 'Ή'), tempHeaderValue);
+							responseHeaders.R(Http2ConnectionState.T<string>(tempHeader, 942, 'Ή'), tempHeaderValue);
 						}
 					}
 				}
@@ -1218,7 +1218,7 @@ namespace kwo170n {
 				if (lineIndex == nextDataLine) {
 					string[] entries = (string[]) Epn.RY(line,"|");
 					foreach (string entry in entries) {
-						if (Fwa.K<string, string>(RLO.T<string>(entry, 327, 'Š'), "nextdata=", '͛', 792)) {
+						if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entry, 327, 'Š'), "nextdata=", '͛', 792)) {
 							nextDataLine = Epn.Kn(Ek.n(entry,9));
 						}
 					}
@@ -1243,7 +1243,7 @@ namespace kwo170n {
 
 			string[] testParams = new string[0];
 			if (!Epn.jd(state.V))
-				testParams = (string[]) Epn.RY(RLO.T<string>(state.V, 517, 'Ȣ'), ",");
+				testParams = (string[]) Epn.RY(Http2ConnectionState.T<string>(state.V, 517, 'Ȣ'), ",");
 
 			if (testParams.Length == 0) {
 				requestLinesParam = true;
@@ -1435,16 +1435,16 @@ namespace kwo170n {
 						for (int j = 0; j < entries.Length; j++) {
 							entries[j] = Epn.Kx(entries[j],"%7C","|");
 						}
-						if (testEntryIndex > 0 && pairedEntries != testEntryIndex && FRH.f<string, string>(RLO.T<string>(testLines[lineNo], 306, 'ĕ'), "nextdata=", 805, 'ͺ')) {
+						if (testEntryIndex > 0 && pairedEntries != testEntryIndex && FRH.f<string, string>(Http2ConnectionState.T<string>(testLines[lineNo], 306, 'ĕ'), "nextdata=", 805, 'ͺ')) {
 							foreach (string entry in entries) {
-								if (Fwa.K<string, string>(RLO.T<string>(entry, 27, '<'), "nextdata=", 'ɢ', 545)) {
+								if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entry, 27, '<'), "nextdata=", 'ɢ', 545)) {
 									lineNo = Epn.Kn(Ek.n(entry,9)) - 1;
 									pairedEntries++;
 									break;
 								}
 							}
 						} else {
-							if (pairedEntries == testEntryIndex && FRH.f<string, string>(RLO.T<string>(testLines[lineNo], 230, 'Á'), "nextdata=", 284, 'Ń')) {
+							if (pairedEntries == testEntryIndex && FRH.f<string, string>(Http2ConnectionState.T<string>(testLines[lineNo], 230, 'Á'), "nextdata=", 284, 'Ń')) {
 								testEntryIndex++;
 								break;
 							}
@@ -1454,49 +1454,49 @@ namespace kwo170n {
 					}
 					for (int j = 0; j < entries.Length; j++) {
 						entries[j] = SE.V<string>(entries[j],125,77);
-						if (Fwa.K<string, string>(RLO.T<string>(entries[j], 619, 'Ɍ'), "requestlines=", '\u008A', 201)) {
+						if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 619, 'Ɍ'), "requestlines=", '\u008A', 201)) {
 							entries[j] = RjB.m<string>(entries[j], 13, 892, 847);
 							if (MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",522,576) > 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",886,828) < aR.h<string>(entries[j], 'Ƀ', 'Ȧ')) {
 								requestStart = Epn.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",16,90), 681, 'ʱ'));
 								requestEnd = Epn.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",360,290) + 1, 374, 325));
 							}
 						}
-						else if (Fwa.K<string, string>(RLO.T<string>(entries[j], 618, 'ɍ'), "responselines=", 'Ö', 149)) {
+						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 618, 'ɍ'), "responselines=", 'Ö', 149)) {
 							entries[j] = RjB.m<string>(entries[j], 14, 291, 272);
 							if (MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",498,440) > 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",740,686) < aR.h<string>(entries[j], 'Ŷ', 'ē')) {
 								responseStart = Epn.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",745,675), 510, 'Ǧ'));
 								responseEnd = Epn.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",764,694) + 1, 659, 672));
 							}
 						}
-						else if (Fwa.K<string, string>(RLO.T<string>(entries[j], 245, 'Ò'), "responseheaders=", '̓', 768)) {
+						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 245, 'Ò'), "responseheaders=", '̓', 768)) {
 							entries[j] = RjB.m<string>(entries[j], 16, 74, 121);
 							if (MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",967,909) > 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",602,528) < aR.h<string>(entries[j], 'Ǹ', 'Ɲ')) {
 								headersStart = Epn.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",159,213), 171, '³'));
 								headersEnd = Epn.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",9,67) + 1, 811, 792));
 							}
 						}
-						else if (Fwa.K<string, string>(RLO.T<string>(entries[j], 872, '\u034F'), "validaterequest=", 'ͽ', 830)) {
+						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 872, '\u034F'), "validaterequest=", 'ͽ', 830)) {
 							validateType = RjB.m<string>(entries[j], 16, 504, 459);
 						}
-						else if (Fkj.Q<string, string>(RLO.T<string>(entries[j], 575, 'Ș'), "caseinsensitive", 740, 734)) {
+						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 575, 'Ș'), "caseinsensitive", 740, 734)) {
 							caseSensitive = false;
 						}
-						else if (Fkj.Q<string, string>(RLO.T<string>(entries[j], 414, 'ƹ'), "ignoreorder", 343, 365)) {
+						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 414, 'ƹ'), "ignoreorder", 343, 365)) {
 							ignoreOrder = true;
 						}
-						else if (Fkj.Q<string, string>(RLO.T<string>(entries[j], 112, 'W'), "encoderequest", 409, 419)) {
+						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 112, 'W'), "encoderequest", 409, 419)) {
 							encodeRequest = true;
 						}
-						else if (Fkj.Q<string, string>(RLO.T<string>(entries[j], 48, '\u0017'), "encoderesponse", 625, 587)) {
+						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 48, '\u0017'), "encoderesponse", 625, 587)) {
 							encodeResponse = true;
 						}
-						else if (Fwa.K<string, string>(RLO.T<string>(entries[j], 946, 'Ε'), "statuscode=", 'ƽ', 510)) {
+						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 946, 'Ε'), "statuscode=", 'ƽ', 510)) {
 							expectedStatus = RjB.m<string>(entries[j], 11, 608, 595);
 						}
-						else if (Fwa.K<string, string>(RLO.T<string>(entries[j], 490, 'Ǎ'), "validateurl=", 'Ô', 151)) {
+						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 490, 'Ǎ'), "validateurl=", 'Ô', 151)) {
 							expectedUrl = RjB.m<string>(entries[j], 12, 439, 388);
 						}
-						else if (Fwa.K<string, string>(RLO.T<string>(entries[j], 1016, 'ϟ'), "validatehttpmethod=", 'Ȥ', 615)) {
+						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 1016, 'ϟ'), "validatehttpmethod=", 'Ȥ', 615)) {
 							expectedMethod = RjB.m<string>(entries[j], 19, 529, 546);
 						}
 					}
@@ -1563,8 +1563,8 @@ namespace kwo170n {
 							try {
 								string headName = Ek.M(resHead, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(resHead, ": ", 513, 587));
 								string headValue = Ek.n(resHead, MelmeTro.OdataOps.DeleteTable.t<string, string>(resHead, ": ", 7, 77) + 2);
-								responseHeaders.R(RLO.T<string>(headName, 697, 'ʞ'), headValue);
-								state.G.IW(RLO.T<string>(headName, 5, '"'), headValue);
+								responseHeaders.R(Http2ConnectionState.T<string>(headName, 697, 'ʞ'), headValue);
+								state.G.IW(Http2ConnectionState.T<string>(headName, 5, '"'), headValue);
 							} catch (System.Exception) {
 								throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseHeaders are specified properly.");
 							}
@@ -1587,12 +1587,12 @@ namespace kwo170n {
 					if (Epn.jd(postData) && state.w == null) {
 						throw new Asn1Codec.LocalizedException("Component failed to submit postdata when postdata was expected.");
 					}
-					if (Fkj.Q<string, string>(RLO.T<string>(validateType, 462, 'ǩ'), "url", 447, 389)) {
+					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 462, 'ǩ'), "url", 447, 389)) {
 						expectedRequest = Epn.jY(SE.V<string>(expectedRequest, 328, 376));
 						postData = Epn.jY(SE.V<string>(postData, 982, 998));
 						validateType = "text";
 					}
-					if (Fkj.Q<string, string>(RLO.T<string>(validateType, 210, 'õ'), "xml", 587, 625)) {
+					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 210, 'õ'), "xml", 587, 625)) {
 						FBB submittedXml = new FBB();
 						FBB expectedXml = new FBB();
 						submittedXml.ya("ResolveXPathOnSet=false");
@@ -1602,7 +1602,7 @@ namespace kwo170n {
 						submittedXml.yt("/[1]");
 						expectedXml.yt("/[1]");
 						CompareXml(submittedXml, expectedXml, caseSensitive, ignoreOrder);
-					} else if (Fkj.Q<string, string>(RLO.T<string>(validateType, 533, 'Ȳ'), "json", 402, 424)) {
+					} else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 533, 'Ȳ'), "json", 402, 424)) {
 						EYd submittedJson = new EYd();
 						EYd expectedJson = new EYd();
 						submittedJson.w(postData);
@@ -1610,7 +1610,7 @@ namespace kwo170n {
 						submittedJson.xK("/");
 						expectedJson.xK("/");
 						CompareJson(submittedJson, expectedJson, caseSensitive, ignoreOrder);
-					} else if (Fkj.Q<string, string>(RLO.T<string>(validateType, 819, '̔'), "ndjson", 307, 265)) {
+					} else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 819, '̔'), "ndjson", 307, 265)) {
 						string[] submittedLines = (string[]) Epn.lZ(postData, true, "\n");
 						string[] expectedLines = (string[]) Epn.lZ(expectedRequest, true, "\n");
 						if (submittedLines.Length != expectedLines.Length) {
@@ -1678,11 +1678,11 @@ namespace kwo170n {
 		}
 
 		private void CompareXml(FBB actual, FBB expected, bool caseSensitive, bool ignoreOrder) {
-			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAR(), actual.lAR(), 315, 257) : Fkj.Q<string, string>(RLO.T<string>(expected.lAR(), 840, 'ͯ'), RLO.T<string>(actual.lAR(), 699, 'ʜ'), 920, 930);
+			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAR(), actual.lAR(), 315, 257) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.lAR(), 840, 'ͯ'), Http2ConnectionState.T<string>(actual.lAR(), 699, 'ʜ'), 920, 930);
 			if (!namesMatch) {
 				throw new Asn1Codec.LocalizedException("Element names do not match. Expected "+expected.lAR()+" but found "+actual.lAR()+".");
 			}
-			bool prefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAU(), actual.lAU(), 714, 752) : Fkj.Q<string, string>(RLO.T<string>(expected.lAU(), 0, '\''), RLO.T<string>(actual.lAU(), 989, 'Ϻ'), 710, 764);
+			bool prefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAU(), actual.lAU(), 714, 752) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.lAU(), 0, '\''), Http2ConnectionState.T<string>(actual.lAU(), 989, 'Ϻ'), 710, 764);
 			if (!prefixesMatch) {
 				throw new Asn1Codec.LocalizedException("Prefixes do not match. For element "+expected.lAR()+" expected prefix "+expected.lAU()+" but found "+actual.lAU());
 			} else if (expected.lAI() != actual.lAI()) {
@@ -1691,8 +1691,8 @@ namespace kwo170n {
 				throw new Asn1Codec.LocalizedException("Attribute count does not match for element "+expected.lAR()+".");
 			}
 			for (int i = 0; i < expected.lAc(); i++) {
-				bool attrNamesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yy(i), actual.yy(i), 702, 644) : Fkj.Q<string, string>(RLO.T<string>(expected.yy(i), 476, 'ǻ'), RLO.T<string>(actual.yy(i), 652, 'ʫ'), 266, 304);
-				bool attrPrefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yF(i), actual.yF(i), 596, 622) : Fkj.Q<string, string>(RLO.T<string>(expected.yF(i), 875, '͌'), RLO.T<string>(actual.yF(i), 969, 'Ϯ'), 877, 855);
+				bool attrNamesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yy(i), actual.yy(i), 702, 644) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.yy(i), 476, 'ǻ'), Http2ConnectionState.T<string>(actual.yy(i), 652, 'ʫ'), 266, 304);
+				bool attrPrefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yF(i), actual.yF(i), 596, 622) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.yF(i), 875, '͌'), Http2ConnectionState.T<string>(actual.yF(i), 969, 'Ϯ'), 877, 855);
 				if (!attrNamesMatch) {
 					throw new Asn1Codec.LocalizedException("Attributes do not match for element "+expected.lAR()+". Expected attribute named "+expected.yy(i)+" but instead found "+actual.yy(i)+".");
 				} else if (!attrPrefixesMatch) {
@@ -1729,7 +1729,7 @@ namespace kwo170n {
 			}
 		}
 		private void CompareJson(EYd actual, EYd expected, bool caseSensitive, bool ignoreOrder) {
-			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.J(), actual.J(), 786, 808) : Fkj.Q<string, string>(RLO.T<string>(expected.J(), 380, 'ś'), RLO.T<string>(actual.J(), 29, ':'), 100, 94);
+			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.J(), actual.J(), 786, 808) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.J(), 380, 'ś'), Http2ConnectionState.T<string>(actual.J(), 29, ':'), 100, 94);
 			if (!namesMatch) {
 				throw new Asn1Codec.LocalizedException("Element names do not match. Expected "+expected.J()+" but found "+actual.J()+".");
 			} else if (expected.g() != actual.g()) {

@@ -65,7 +65,7 @@ namespace kwo170n
 					{
 						result.l(nXk.Y<object>(bracket, 753, '\u02BC'));
 					}
-					else if (Epn.Kg(nXk.Y<object>(bracket, 683, '\u02E6')) || Fkj.Q<string, string>(RLO.T<string>(nXk.Y<object>(bracket, 585, '\u0204'), 612, '\u0243'), "i", 371, 329))
+					else if (Epn.Kg(nXk.Y<object>(bracket, 683, '\u02E6')) || Fkj.Q<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(bracket, 585, '\u0204'), 612, '\u0243'), "i", 371, 329))
 					{
 						result.l("[").l(nXk.Y<object>(bracket, 732, '\u0291')).l("]");
 					}
@@ -118,7 +118,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Builds a map keyed by normalized path; with convert set, each value is transformed by
-		/// RLO.T.
+		/// Http2ConnectionState.T.
 		/// </summary>
 		public nk L(nk map, bool convert)
 		{
@@ -144,7 +144,7 @@ namespace kwo170n
 				string key = (string)(enumerator as a).A();
 				string item = (string)map.K(key);
 				string path = EaX.Q(key);
-				result.R(path, convert ? RLO.T<string>(item, 1020, '\u03DB') : item);
+				result.R(path, convert ? Http2ConnectionState.T<string>(item, 1020, '\u03DB') : item);
 			}
 			return result;
 		}

@@ -76,7 +76,7 @@ namespace kwo170n {
                 return;
             }
             try {
-                if (FRH.f<string, string>(RLO.T<string>(nXk.Y<object>(this.faz, 654, '˃'), 55, '\u0010'), "/soap:fault/", 831, '͠')) {
+                if (FRH.f<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(this.faz, 654, '˃'), 55, '\u0010'), "/soap:fault/", 831, '͠')) {
                     this.fbr = new Asn1Codec.LocalizedException ("SOAP Fault: " + FaultActor);
                 }
             }

@@ -192,7 +192,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 	{
 		if (target != null)
 		{
-			string normalized = RLO.T<string>(target, 135, '\u00A0') as string;
+			string normalized = Http2ConnectionState.T<string>(target, 135, '\u00A0') as string;
 			int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(normalized, "://", 437, 511);
 			if (separator > -1)
 			{

@@ -11,7 +11,7 @@ public static bool v = true;
 private static string[] tableNames;
 private static Dictionary<string, bool> supportedFeatures;
 /// <summary>
-/// Returns whether the key, after passing through RLO.T, names a supported feature; the value
+/// Returns whether the key, after passing through Http2ConnectionState.T, names a supported feature; the value
 /// stored with it is never read, so only membership counts.
 /// </summary>
 public static bool r(string key) {
@@ -22,9 +22,9 @@ supportedFeatures = new Dictionary<string, bool>();
 supportedFeatures.Add("transactions", true);
 supportedFeatures.Add("assignedid", true);
 }
-// The key is passed through RLO.T before lookup, so the raw argument is not what gets matched
+// The key is passed through Http2ConnectionState.T before lookup, so the raw argument is not what gets matched
 // against "transactions" or "assignedid".
-bool lic = supportedFeatures.ContainsKey(RLO.T<string>(key, 646, '\u02A1'));
+bool lic = supportedFeatures.ContainsKey(Http2ConnectionState.T<string>(key, 646, '\u02A1'));
 return lic;
 }
 /// <summary>

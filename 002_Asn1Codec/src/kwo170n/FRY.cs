@@ -19,11 +19,11 @@ namespace kwo170n
     internal sealed class FRY : Asn1Codec.KeyBase, ICloneable
     {
         private FRZ m_key;
-        private RLO.k m_info;
+        private Http2ConnectionState.k m_info;
 
         public FRY()
         {
-            this.m_info = new RLO.k();
+            this.m_info = new Http2ConnectionState.k();
             this.m_key = new FRZ();
             {
                 this.m_info.e = new ObjectVector();

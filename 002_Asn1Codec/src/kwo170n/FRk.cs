@@ -471,7 +471,7 @@ namespace kwo170n
             try
             {
                 ac = new RMM(ab).H();
-                Fdg.L<string>(RLO.T<string>(ac, 144, '¹'), 'ɡ', 'ɋ');
+                Fdg.L<string>(Http2ConnectionState.T<string>(ac, 144, '¹'), 'ɡ', 'ɋ');
             }
             catch (Exception)
             {

@@ -757,7 +757,7 @@ internal const int l=1;
 		}
 		else if (aR.h<string>(jab, '\u00e1', '\u0084') > 4)
 		{
-			string extension = (string)(object)RLO.T<string>(jab, 389, '\u01A2');
+			string extension = (string)(object)Http2ConnectionState.T<string>(jab, 389, '\u01A2');
 			if (FRC.F<string, string>(extension, ".gz", 398, 436))
 			{
 				name = (string)(object)TextByteUtil.Sk(jab, 0, jab.Length - 3);
@@ -775,7 +775,7 @@ internal const int l=1;
 		}
 		else if (aR.h<string>(jab, '\u032D', '\u0348') > 4)
 		{
-			string extension = (string)(object)RLO.T<string>(jab, 69, 'b');
+			string extension = (string)(object)Http2ConnectionState.T<string>(jab, 69, 'b');
 			if (FRC.F<string, string>(extension, ".gz", 244, 206))
 			{
 				name = (string)(object)TextByteUtil.Sk(jab, 0, aR.h<string>(jab, '\u01E9', '\u018C') - 3) + (entryIndex > 0 ? string.Concat((object)".", (object)entryIndex) : "");

@@ -311,7 +311,7 @@ using System.Security.Cryptography.X509Certificates;
         this.Log(t, FLZ.B<string, string>("==Headers==\r\n", val, 'ɤ', 628));
         // Decryption is used when it was forced, or when content-type detection is on and the
         // headers name both pkcs7-mime and enveloped-data.
-        if (this.decrypting || (this.checkContentType && MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 432, 'Ɨ'), "application/pkcs7-mime", 429, 487) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 737, 'ˆ'), "enveloped-data", 1001, 931) != -1))
+        if (this.decrypting || (this.checkContentType && MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 432, 'Ɨ'), "application/pkcs7-mime", 429, 487) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 737, 'ˆ'), "enveloped-data", 1001, 931) != -1))
         {
             this.encryptedHeaders = this.headers;
             this.decrypting = true;
@@ -465,7 +465,7 @@ using System.Security.Cryptography.X509Certificates;
         // exists.
         if (this.decompressor == null && this.verifier == null)
         {
-            if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 327, 'Š'), "application/pkcs7-mime", 323, 265) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 574, 'ș'), "compressed-data", 1011, 953) != -1)
+            if (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 327, 'Š'), "application/pkcs7-mime", 323, 265) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 574, 'ș'), "compressed-data", 1011, 953) != -1)
             {
                 this.compressedHeaders = this.headers;
                 this.compressed = true;
@@ -508,7 +508,7 @@ using System.Security.Cryptography.X509Certificates;
             // A signature layer is entered when signing was forced or detected as multipart/signed
             // or signed-data; once entered, signed stays true and the digest is left to the
             // verifier.
-            if (this.signed || (this.checkContentType && (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 678, 'ʁ'), "multipart/signed", 281, 339) != -1 || MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 168, '\u008F'), "signed-data", 722, 664) != -1)))
+            if (this.signed || (this.checkContentType && (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 678, 'ʁ'), "multipart/signed", 281, 339) != -1 || MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 168, '\u008F'), "signed-data", 722, 664) != -1)))
             {
                 this.signedHeaders = this.headers;
                 this.signed = true;
@@ -558,7 +558,7 @@ using System.Security.Cryptography.X509Certificates;
         // decompressor was created earlier.
         if (this.decompressor == null && this.verifier != null)
         {
-            if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 315, 'Ĝ'), "application/pkcs7-mime", 443, 497) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.headers, 533, 'Ȳ'), "compressed-data", 241, 187) != -1)
+            if (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 315, 'Ĝ'), "application/pkcs7-mime", 443, 497) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 533, 'Ȳ'), "compressed-data", 241, 187) != -1)
             {
                 this.compressedHeaders = this.headers;
                 this.compressed = true;

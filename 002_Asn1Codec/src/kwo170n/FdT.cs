@@ -928,13 +928,13 @@ namespace kwo170n
 
         public bool tC()
         {
-            object obj = RLO.T<string>(this.fo(this.jgo), 899, 'Τ');
+            object obj = Http2ConnectionState.T<string>(this.fo(this.jgo), 899, 'Τ');
             return MelmeTro.OdataOps.DeleteTable.t<string, string>((string)obj, "application/pkcs7-signature", 245, 191) != -1 || MelmeTro.OdataOps.DeleteTable.t<string, string>((string)obj, "application/x-pkcs7-signature", 400, 474) != -1 || MelmeTro.OdataOps.DeleteTable.t<string, string>((string)obj, "signed-data", 706, 648) != -1;
         }
 
         public bool tH()
         {
-            return MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>((string)RLO.T<string>(this.fo(this.jgo), 667, 'ʼ'), 569, 'Ȟ'), "enveloped-data", 197, 143) != -1;
+            return MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>((string)Http2ConnectionState.T<string>(this.fo(this.jgo), 667, 'ʼ'), 569, 'Ȟ'), "enveloped-data", 197, 143) != -1;
         }
 
         /// <summary>
@@ -943,7 +943,7 @@ namespace kwo170n
         /// </summary>
         public bool tw()
         {
-            string text = RLO.T<string>(this.fo(this.T), 359, 'ŀ');
+            string text = Http2ConnectionState.T<string>(this.fo(this.T), 359, 'ŀ');
             bool result;
             if (MelmeTro.OdataOps.DeleteTable.t<string, string>(text, "application/pkcs7-signature", 698, 752) == -1)
             {
@@ -963,13 +963,13 @@ namespace kwo170n
         /// </summary>
         public bool tJ()
         {
-            string text = RLO.T<string>(this.fo(this.T), 963, 'Ϥ');
+            string text = Http2ConnectionState.T<string>(this.fo(this.T), 963, 'Ϥ');
             bool result;
             if (MelmeTro.OdataOps.DeleteTable.t<string, string>(text, "application/pkcs7-mime", 916, 990) == -1)
             {
                 if (MelmeTro.OdataOps.DeleteTable.t<string, string>(text, "application/x-pkcs7-mime", 314, 368) == -1)
                 {
-                    result = (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(text, 243, 'Ô'), "enveloped-data", 847, 773) != -1);
+                    result = (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(text, 243, 'Ô'), "enveloped-data", 847, 773) != -1);
                     return result;
                 }
             }

@@ -511,27 +511,27 @@ namespace kwo170n
         /// </summary>
         private static int GetHashAlgorithmId(string algorithm)
         {
-            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 338, 'ŵ'), "sha1", 84, 110) || Fkj.Q<string, string>(algorithm, "1.3.14.3.2.26", 49, 11))
+            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 338, 'ŵ'), "sha1", 84, 110) || Fkj.Q<string, string>(algorithm, "1.3.14.3.2.26", 49, 11))
             {
                 return 1;
             }
 
-            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 629, 'ɒ'), "md5", 644, ComponentCore.r) || Fkj.Q<string, string>(algorithm, "1.2.840.113549.2.5", 668, 678))
+            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 629, 'ɒ'), "md5", 644, ComponentCore.r) || Fkj.Q<string, string>(algorithm, "1.2.840.113549.2.5", 668, 678))
             {
                 return 2;
             }
 
-            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 560, 'ȗ'), "sha-256", 513, 571) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.1", 234, 208))
+            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 560, 'ȗ'), "sha-256", 513, 571) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.1", 234, 208))
             {
                 return 4;
             }
 
-            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 954, 'Ν'), "sha-384", 13, 55) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.2", 776, 818))
+            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 954, 'Ν'), "sha-384", 13, 55) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.2", 776, 818))
             {
                 return 5;
             }
 
-            if (Fkj.Q<string, string>(RLO.T<string>(algorithm, 89, '~'), "sha-512", 614, 604) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.3", 163, 153))
+            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 89, '~'), "sha-512", 614, 604) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.3", 163, 153))
             {
                 return 6;
             }

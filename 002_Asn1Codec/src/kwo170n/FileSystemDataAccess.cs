@@ -256,7 +256,7 @@ namespace kwo170n
       Yd.w<object>(o, 552, 543);
       try
       {
-        String key = (String)RLO.T<string>(metadata.J(), 286, 'Ĺ');
+        String key = (String)Http2ConnectionState.T<string>(metadata.J(), 286, 'Ĺ');
 
         this.m_MetadataCache.t(key, metadata);
       }
@@ -269,7 +269,7 @@ namespace kwo170n
     private void CreateTable(ERu createTable)
     {
       EgF selectableTable = (EgF)createTable.nk();
-      String cacheKey = (String)RLO.T<string>(selectableTable.f(), 110, 'I');
+      String cacheKey = (String)Http2ConnectionState.T<string>(selectableTable.f(), 110, 'I');
       // An existing table is an error unless the statement allows it, in which case the table is
       // kept with its stored rows.
       if (OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 37, '!'))
@@ -317,7 +317,7 @@ namespace kwo170n
       Yd.w<object>(gaurd, 236, 219);
       try
       {
-        String cacheKey = (String)RLO.T<string>(selectableTable.f(), 123, '\\');
+        String cacheKey = (String)Http2ConnectionState.T<string>(selectableTable.f(), 123, '\\');
         if (OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, cacheKey, 593, 'ɕ'))
         {
           this.m_MetadataCache.K(cacheKey);
@@ -356,7 +356,7 @@ namespace kwo170n
       MergedRows = this.FilterRows(MergedRows, ResultSet.nU());
 
       nn<string, npw> tables = new nn<string, npw>();
-      tables.t((String)RLO.T<string>((String)tableName, 146, 'µ'), new npw(columns));
+      tables.t((String)Http2ConnectionState.T<string>((String)tableName, 146, 'µ'), new npw(columns));
 
       njE executor = new njE(this._connection.H);
       executor.v(theQuery, tables);
@@ -387,8 +387,8 @@ namespace kwo170n
         // The cached column metadata is used only when the caller passes USE_CACHED_METADATA and
         // the table is already in memory; otherwise metadata is fetched through the connection
         // using the table name without its statement suffix.
-        if (MaxRows == USE_CACHED_METADATA && OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, (String)RLO.T<string>(unquotedTable, 167, '\u0080'), 656, 'ʔ'))
-          metadata = new npw(this.m_MetadataCache.e((String)RLO.T<string>(unquotedTable, 93, 'z')).i());
+        if (MaxRows == USE_CACHED_METADATA && OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, (String)Http2ConnectionState.T<string>(unquotedTable, 167, '\u0080'), 656, 'ʔ'))
+          metadata = new npw(this.m_MetadataCache.e((String)Http2ConnectionState.T<string>(unquotedTable, 93, 'z')).i());
         else
           metadata = nLj.L((IConnectionInfo)this._connection.H, insertTable.nk().y(), insertTable.nk().v(), baseTable);
       }
@@ -484,7 +484,7 @@ namespace kwo170n
 
     private nwg GetMemoryTable(String c, bool e)
     {
-      String obj = (String)RLO.T<string>(c, 925, 'κ');
+      String obj = (String)Http2ConnectionState.T<string>(c, 925, 'κ');
       if (OrdinalKeyList.b<object, Hashtable>(this.m_MetadataCache, obj, 384, 'Ƅ'))
       {
         return (nwg)this.m_MetadataCache.e(obj);

@@ -364,7 +364,7 @@ namespace kwo170n
 
 			//Determine the target url
 			url = _activeParams.Rx("url"); 
-			bool skip = url == null || Fwa.K<string, string>(RLO.T<string>(url, 166, '\u0081'), "http://", '\u0002', 65) || Fwa.K<string, string>(RLO.T<string>(url, 490, 'Ǎ'), "https://", '\u001B', 88);
+			bool skip = url == null || Fwa.K<string, string>(Http2ConnectionState.T<string>(url, 166, '\u0081'), "http://", '\u0002', 65) || Fwa.K<string, string>(Http2ConnectionState.T<string>(url, 490, 'Ǎ'), "https://", '\u001B', 88);
 			if (!skip)
 			{
 				throw Eav.y( "HttpException" , 
@@ -476,7 +476,7 @@ namespace kwo170n
 			}
 			else 
 			{
-				proxyAuto = RLO.T<string>(proxyAuto, 720, '˷');
+				proxyAuto = Http2ConnectionState.T<string>(proxyAuto, 720, '˷');
 			}
 
 			skip = Epn.jd( proxyServer ) ||

@@ -452,7 +452,7 @@ namespace kwo170n {
 			try
 			{
 				expected = sslCert;
-				bool flag = expected != null && aR.h <string>(expected, '¬', 'É') > 0 && !Fkj.Q <string, string>(RLO.T <string>(expected, 870, '\u0301'), "trusted", 246, 204);
+				bool flag = expected != null && aR.h <string>(expected, '¬', 'É') > 0 && !Fkj.Q <string, string>(Http2ConnectionState.T <string>(expected, 870, '\u0301'), "trusted", 246, 204);
 				if (!flag)
 				{
 					EaH.H(logfile, expected, serverCert, accepted);

@@ -333,7 +333,7 @@ namespace kwo170n
 				// An "xs:" or "System." prefix is stripped first, so "System.Int32" and "xs:int"
 				// both reach the int check.
 				if (Fwa.K<string, string>(typeName, "xs:", 'ʆ', 709)) typeName = Ek.n(typeName, 3);
-				else if (Fwa.K<string, string>(typeName, "System.", 'ȡ', 610)) typeName = RLO.T<string>(Ek.n(typeName, 7), 114, 'U');
+				else if (Fwa.K<string, string>(typeName, "System.", 'ȡ', 610)) typeName = Http2ConnectionState.T<string>(Ek.n(typeName, 7), 114, 'U');
 
 				if (Ek.p(typeName, "string")) return 16;
 				else if (Ek.p(typeName, "int") || Ek.p(typeName, "integer") || Ek.p(typeName, "int32")) return 11;
@@ -816,8 +816,8 @@ namespace kwo170n
 				// A pattern ending in "*" accepts any column starting with the text before it.
 				if (FRC.F<string, string>(name, "*", 281, 291))
 				{
-					string prefix = Rpj.t<string>(RLO.T<string>(name, 649, 'ʮ'), 0, aR.h<string>(name, 'ɽ', 'Ș') - 1, 230, 'þ');
-					if (Fwa.K<string, string>(RLO.T<string>(columnName, 53, '\u0012'), prefix, 'ǅ', 390))
+					string prefix = Rpj.t<string>(Http2ConnectionState.T<string>(name, 649, 'ʮ'), 0, aR.h<string>(name, 'ɽ', 'Ș') - 1, 230, 'þ');
+					if (Fwa.K<string, string>(Http2ConnectionState.T<string>(columnName, 53, '\u0012'), prefix, 'ǅ', 390))
 					{
 						return;
 					}

@@ -438,7 +438,7 @@ namespace kwo170n
 			{
 				try
 				{
-					IConvertible extension = RLO.T<string>(TextByteUtil.BI(value, (dot + 1)), 482, 'ǅ');
+					IConvertible extension = Http2ConnectionState.T<string>(TextByteUtil.BI(value, (dot + 1)), 482, 'ǅ');
 
 					string[] types = (string[])RjF.i(MimeSource.ExtensionTypes, (extension as string));
 					

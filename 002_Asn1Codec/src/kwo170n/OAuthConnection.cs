@@ -358,7 +358,7 @@ namespace kwo170n
             {
                 // Values that match no grant type leave the current grant unchanged. A null value
                 // is passed on to the normalising call without a check.
-                value = RLO.T<string>(value, 398, 'Ʃ');
+                value = Http2ConnectionState.T<string>(value, 398, 'Ʃ');
                 if (Fkj.Q<string, string>(value, "code", 150, 172))
                 {
                     _grantType = OAUTH_GRANT_TYPE_AUTHORIZATION_CODE;
@@ -399,7 +399,7 @@ namespace kwo170n
             }
             set
             {
-                value = RLO.T<string>(value, 24, '?');
+                value = Http2ConnectionState.T<string>(value, 24, '?');
                 if (Fkj.Q<string, string>(value, "bearer", 810, 784))
                 {
                     _tokenType = OAUTH_TOKENTYPE_BEARER;
@@ -423,7 +423,7 @@ namespace kwo170n
                 // Anything other than "url" selects header placement. A null value leaves the
                 // placement unchanged.
                 int iOAuthTokenPlacementValue =
-                  Fkj.Q<string, string>(RLO.T<string>(argTokenPlacement, 987, 'ϼ'), "url", 229, 223) ? OAUTH_TOKENPLACEMENT_URL : OAUTH_TOKENPLACEMENT_HEADER;
+                  Fkj.Q<string, string>(Http2ConnectionState.T<string>(argTokenPlacement, 987, 'ϼ'), "url", 229, 223) ? OAUTH_TOKENPLACEMENT_URL : OAUTH_TOKENPLACEMENT_HEADER;
                 ad_o.g = iOAuthTokenPlacementValue;
             }
         }
@@ -561,7 +561,7 @@ namespace kwo170n
         // Finds the index of a query string style name/value pair in the list of parameters.
         private int FindParameter(string argParameterName, bool argURLEncoded)
         {
-            argParameterName = RLO.T<string>(argParameterName, 177, '\u0096');
+            argParameterName = Http2ConnectionState.T<string>(argParameterName, 177, '\u0096');
             for (int i = 0; i < ad_o.Y.R(); i++)
             {
                 EQu p = (EQu)ad_o.Y.c(i);
@@ -671,7 +671,7 @@ namespace kwo170n
             }
             pos += 3;
 
-            string scheme = RLO.T<string>(Ek.M(url, 0, pos), 4, '#');
+            string scheme = Http2ConnectionState.T<string>(Ek.M(url, 0, pos), 4, '#');
             if (!(Fkj.Q<string, string>(scheme, "http://", 452, 510) || Fkj.Q<string, string>(scheme, "https://", 319, 261)))
             {
                 throw EQC.g("OAuthException", "Invalid URL.", new object[0]);
@@ -689,7 +689,7 @@ namespace kwo170n
                 pos = aR.h<string>(url, 'Y', '<');
             }
 
-            string host = RLO.T<string>(Ek.M(url, 0, pos), 297, 'Ď');
+            string host = Http2ConnectionState.T<string>(Ek.M(url, 0, pos), 297, 'Ď');
             if (aR.h<string>(host, 'ǀ', 'ƥ') <= 0)
             {
                 throw EQC.g("OAuthException", "Invalid URL.", new object[0]);
@@ -744,7 +744,7 @@ namespace kwo170n
             // A form encoded body takes part in the signature
             if (!Epn.jd(_reqbody) && !Epn.jd(_contentType))
             {
-                if (Fkj.Q<string, string>(RLO.T<string>(_contentType, 117, 'R'), "application/x-www-form-urlencoded", 15, 53))
+                if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(_contentType, 117, 'R'), "application/x-www-form-urlencoded", 15, 53))
                 {
                     if (aR.h<string>(query, '̥', '̀') > 0)
                     {
@@ -1034,7 +1034,7 @@ namespace kwo170n
                 // same name never overwrites Token or TokenSecret.
                 if (!param.B())
                 {
-                    string name = RLO.T<string>(param.a(), 443, 'Ɯ');
+                    string name = Http2ConnectionState.T<string>(param.a(), 443, 'Ɯ');
 
                     // OAuth 1 servers return oauth_token and OAuth 2 servers return access_token,
                     // and both land in Token. When both appear, the later one wins.

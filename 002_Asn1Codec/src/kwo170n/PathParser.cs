@@ -5,7 +5,7 @@ namespace kwo170n
   sealed class PathParser
   {
     int position;
-    RLO.k state;
+    Http2ConnectionState.k state;
 
     public void Reset()
     {
@@ -134,7 +134,7 @@ namespace kwo170n
 
     public PathParser()
     {
-      state = new RLO.k();
+      state = new Http2ConnectionState.k();
       state.e = null;
       position = 0;
     }

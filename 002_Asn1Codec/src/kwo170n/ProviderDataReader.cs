@@ -187,7 +187,7 @@ namespace kwo170n
 		/// </summary>
 		public override int GetOrdinal(string name)
 		{
-			System.IEquatable<string> key=kwo170n.RLO.T<string>(name, 576, '\u0267');
+			System.IEquatable<string> key=kwo170n.Http2ConnectionState.T<string>(name, 576, '\u0267');
 			if(null==state.Ordinals)
 			{
 				return-1;
@@ -638,7 +638,7 @@ namespace kwo170n
 				for(int i=0; i<((ESn[])metadata).Length; i++)
 				{
 					state.ColumnTypes[i]=((ESn[])metadata)[i].m();
-					object key=kwo170n.RLO.T<string>(((ESn[])metadata)[i].r(),
+					object key=kwo170n.Http2ConnectionState.T<string>(((ESn[])metadata)[i].r(),
 					                                501, '\u01d2');
 					if(!kwo170n.OrdinalKeyList.b<object,System.Collections.Hashtable>(state.Ordinals, key as string,
 					                                                       314,

@@ -1234,7 +1234,7 @@ namespace kwo170n
         string attrName = attribute.y() as string;
         string attrValue = attribute.C() as string;
 
-        if (Fwa.K<string, string>(RLO.T<string>(attrValue, 607, 'ɸ'), "file:///", 'ǿ', 444))
+        if (Fwa.K<string, string>(Http2ConnectionState.T<string>(attrValue, 607, 'ɸ'), "file:///", 'ǿ', 444))
         {
           attrValue = TextByteUtil.BI(attrValue, 8);
         }
@@ -1370,7 +1370,7 @@ namespace kwo170n
 
     public void Yd(string tagName, string condition)
     {
-      if (Fwa.K<string, string>(RLO.T<string>(tagName, 308, 'ē'), "if", 'U', 22) || TextByteUtil.Be(tagName, "endif"))
+      if (Fwa.K<string, string>(Http2ConnectionState.T<string>(tagName, 308, 'ē'), "if", 'U', 22) || TextByteUtil.Be(tagName, "endif"))
       {
         m_data.v.Fz(RvB.J<string, string, string>("<![", tagName, "]>", 'ɧ', 593));
       }
@@ -1387,7 +1387,7 @@ namespace kwo170n
 
     private bool isImageFile(string file)
     {
-      file = SE.V<string>(RLO.T<string>(file, 296, 'ď'), 54, 6);
+      file = SE.V<string>(Http2ConnectionState.T<string>(file, 296, 'ď'), 54, 6);
 
       bool ret;
       bool notImage = !FRC.F<string, string>(file, ".jpg", 827, 769) && !FRC.F<string, string>(file, ".bmp", 127, 69) && !FRC.F<string, string>(file, ".png", 261, 319) && !FRC.F<string, string>(file, ".gif", 263, 317) && !file.EndsWith(".jpeg");

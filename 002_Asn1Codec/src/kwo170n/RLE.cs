@@ -726,7 +726,7 @@ namespace kwo170n
 				}
 				if (aR.h<string>(gfz.r(), 'ɖ', 'ȳ') > 0)
 				{
-					int index = MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(sb(), 275, 'Ĵ'), "content-type:", 23, 93);
+					int index = MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(sb(), 275, 'Ĵ'), "content-type:", 23, 93);
 					bool hasContentType = index != -1 && (index <= 0 || nRn.h<string, string>(sb(), "\r\n", index, '˞', '˸') + 2 == index);
 					if (!hasContentType)
 					{

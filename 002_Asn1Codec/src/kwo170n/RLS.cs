@@ -281,7 +281,7 @@ namespace kwo170n {
                     if (index >= 0) {
                         typePart = TextByteUtil.Sk(typePart, 0, index);
                     }
-                    typePart = RLO.T<string>(typePart, 858, 'ͽ');
+                    typePart = Http2ConnectionState.T<string>(typePart, 858, 'ͽ');
                 }
                 index = Ekp.x<string, string>(url, "/", 140, 183);
                 if (index == 0) {
@@ -1809,12 +1809,12 @@ namespace kwo170n {
         }
         public void u(string line, int dataType) {
             for (int i = 0; i < ignoreEntries.Length; i++) {
-                if (Fwa.K<string, string>(RLO.T<string>(line, 241, 'Ö'), RLO.T<string>(ignoreEntries[i], 304, 'ė'), 'Ʋ', 497)) {
+                if (Fwa.K<string, string>(Http2ConnectionState.T<string>(line, 241, 'Ö'), Http2ConnectionState.T<string>(ignoreEntries[i], 304, 'ė'), 'Ʋ', 497)) {
                     return;
                 }
             }
             try {
-                if (Fwa.K<string, string>(RLO.T<string>(line, 133, '¢'), "total", ' ', 99) && checkTotalEntry) {
+                if (Fwa.K<string, string>(Http2ConnectionState.T<string>(line, 133, '¢'), "total", ' ', 99) && checkTotalEntry) {
                     return;
                 }
                 string fileName = "";
@@ -1839,8 +1839,8 @@ namespace kwo170n {
                         if (equalsIndex > 0) {
                             string factName = TextByteUtil.Sk(fact, 0, equalsIndex);
                             string factValue = TextByteUtil.BI(fact, equalsIndex + 1);
-                            factName = RLO.T<string>(factName, 161, '\u0086');
-                            factValue = RLO.T<string>(factValue, 63, '\u0018');
+                            factName = Http2ConnectionState.T<string>(factName, 161, '\u0086');
+                            factValue = Http2ConnectionState.T<string>(factValue, 63, '\u0018');
                             if (Fkj.Q<string, string>(factName, "type", 61, 7)) {
                                 isDirectory = Fkj.Q<string, string>(factValue, "dir", 670, 676);
                             } else if (Fkj.Q<string, string>(factName, "modify", 948, 910)) {

@@ -293,7 +293,7 @@ internal sealed class RLi : RLM
 		for (int i = 0; i < (int)headerList.v(); i++)
 		{
 			bool flag = false;
-			string name = RLO.T<string>(((RHv)headerList.r(i)).T(), 400, 'Ʒ');
+			string name = Http2ConnectionState.T<string>(((RHv)headerList.r(i)).T(), 400, 'Ʒ');
 			object value = ((RHv)headerList.r(i)).N();
 			for (int i2 = 0; i2 < array.Length; i2++)
 			{

@@ -33,9 +33,9 @@ namespace kwo170n {
 			// Children of an image or textinput block get a prefixed name such as "image/url".
 			// This lets the flat channel paths reach them, and it makes the write methods skip
 			// them so the block can be written separately.
-			if(parent != null && Fkj.Q<string, string>(RLO.T<string>(parent.J(), 503, 'ǐ'), "image", 603, 609)) {
+			if(parent != null && Fkj.Q<string, string>(Http2ConnectionState.T<string>(parent.J(), 503, 'ǐ'), "image", 603, 609)) {
 				nameHolder.F = FLZ.B<string, string>("image/", nameHolder.F, 'Ǹ', 488) as string;
-			} else if(parent != null && Fkj.Q<string, string>(RLO.T<string>(parent.J(), 503, 'ǐ'), "textinput", 282, 288)) {
+			} else if(parent != null && Fkj.Q<string, string>(Http2ConnectionState.T<string>(parent.J(), 503, 'ǐ'), "textinput", 282, 288)) {
 				nameHolder.F = FLZ.B<string, string>("textInput/", nameHolder.F, '͍', 861) as string;
 			}
 			attributes = reader.p;
@@ -179,7 +179,7 @@ namespace kwo170n {
 			// Elements under image/ or textInput/ write no tags of their own.
 			// RssChannel.WriteImage and WriteTextInput write these blocks instead, so without this
 			// check they would appear twice.
-			if(Fwa.K<string, string>(nameHolder.F, "image/", 'Ɠ', 464) || Fwa.K<string, string>(RLO.T<string>(nameHolder.F, 495, 'ǈ'), "textinput/", '˞', 669)) {
+			if(Fwa.K<string, string>(nameHolder.F, "image/", 'Ɠ', 464) || Fwa.K<string, string>(Http2ConnectionState.T<string>(nameHolder.F, 495, 'ǈ'), "textinput/", '˞', 669)) {
 				return;
 			}
 
@@ -212,7 +212,7 @@ namespace kwo170n {
 		}
 
 		public void WriteEndTag(Riw builder) {
-			if(Fwa.K<string, string>(nameHolder.F, "image/", '\u0001', 66) || Fwa.K<string, string>(RLO.T<string>(nameHolder.F, 834, 'ͥ'), "textinput/", 'Ϋ', 1000)) {
+			if(Fwa.K<string, string>(nameHolder.F, "image/", '\u0001', 66) || Fwa.K<string, string>(Http2ConnectionState.T<string>(nameHolder.F, 834, 'ͥ'), "textinput/", 'Ϋ', 1000)) {
 				return;
 			}
 			if(HasContent()) builder.Fz("</" + nameHolder.F + ">\r\n");
@@ -225,7 +225,7 @@ namespace kwo170n {
 		}
 
 		public virtual void WriteContent(Riw builder) {
-			if(Fwa.K<string, string>(nameHolder.F, "image/", '\u0383', 960) || Fwa.K<string, string>(RLO.T<string>(nameHolder.F, 1018, 'ϝ'), "textinput/", '?', 124)) {
+			if(Fwa.K<string, string>(nameHolder.F, "image/", '\u0383', 960) || Fwa.K<string, string>(Http2ConnectionState.T<string>(nameHolder.F, 1018, 'ϝ'), "textinput/", '?', 124)) {
 				return;
 			}
 			if(HasContent()) {

@@ -162,7 +162,7 @@ namespace kwo170n
 		}
 		public void g(string tokenType)
 		{
-			tokenType = RLO.T(tokenType, 617, 'Ɏ');
+			tokenType = Http2ConnectionState.T(tokenType, 617, 'Ɏ');
 			if (Fkj.Q(tokenType, "bearer", 650, 688))
 			{
 				this.tx = 0;
@@ -323,7 +323,7 @@ namespace kwo170n
 		}
 		private int FindParam(string name, bool request)
 		{
-			name = RLO.T(name, 233, 'Î');
+			name = Http2ConnectionState.T(name, 233, 'Î');
 			for (int index = 0; index < this.settings.e.v(); index++)
 			{
 				RTv param = (RTv) this.settings.e.r(index);
@@ -666,7 +666,7 @@ namespace kwo170n
 				RTv param = (RTv) this.settings.e.r(index);
 				if (!param.L())
 				{
-					string name = RLO.T(param.T(), 948, 'Γ');
+					string name = Http2ConnectionState.T(param.T(), 948, 'Γ');
 					if (Fkj.Q(name, "access_token", 1014, 972))
 					{
 						this.T(param.B());
@@ -1147,14 +1147,14 @@ namespace kwo170n
 		}
 		public void N(string name, string value)
 		{
-			name = RLO.T(name, 353, 'ņ');
+			name = Http2ConnectionState.T(name, 353, 'ņ');
 			int num = this.FindParam(name, true);
 			if (num >= 0)
 			{
 				((RTv) this.settings.e.r(num)).E(value);
 				return;
 			}
-			this.settings.e.Add(new RTv(RLO.T(name, 376, 'ş'), value));
+			this.settings.e.Add(new RTv(Http2ConnectionState.T(name, 376, 'ş'), value));
 		}
 		public string xJ()
 		{
@@ -1313,7 +1313,7 @@ namespace kwo170n
 				RpR node = this.settings.y.hdl.m() as RpR;
 				while (node != null)
 				{
-					string name = RLO.T(node.u(), 621, 'Ɋ');
+					string name = Http2ConnectionState.T(node.u(), 621, 'Ɋ');
 					string value = node.D() as string;
 					if (Fkj.Q(name, "error", 143, 181))
 					{
@@ -1741,7 +1741,7 @@ namespace kwo170n
 					if (pair.r() == 2)
 					{
 						ROQ.R<object, ArrayList>(this.settings.e, new RTv(pair.w(0), pair.w(1), false), 619, 520);
-						string name = RLO.T(pair.w(0), 518, 'ȡ');
+						string name = Http2ConnectionState.T(pair.w(0), 518, 'ȡ');
 						if (Fkj.Q(name, "access_token", 511, 453))
 						{
 							this.T(pair.w(1));

@@ -521,7 +521,7 @@ namespace kwo170n
             // "X-Content-Type:" from counting as a match.
             if (aR.h<string>(gfz.r(), '\u009D', 'ø') > 0)
             {
-                int contentTypeIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(this.otherHeaders, 691, 'ʔ'), "content-type:", 300, 358);
+                int contentTypeIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.otherHeaders, 691, 'ʔ'), "content-type:", 300, 358);
                 bool hasContentType = contentTypeIndex != -1 && (contentTypeIndex <= 0 || nRn.h<string, string>(this.otherHeaders, "\r\n", contentTypeIndex, '͎', 'ͨ') + 2 == contentTypeIndex);
                 if (!hasContentType)
                 {

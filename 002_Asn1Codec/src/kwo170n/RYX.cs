@@ -695,7 +695,7 @@ namespace kwo170n
 			{
 				return false;
 			}
-			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(header.v(), 115, 'T'), "websocket", 200, 130) < 0)
+			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(header.v(), 115, 'T'), "websocket", 200, 130) < 0)
 			{
 				return false;
 			}
@@ -705,7 +705,7 @@ namespace kwo170n
 			{
 				return false;
 			}
-			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(header.v(), 698, 'ʝ'), "upgrade", 184, 242) < 0)
+			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(header.v(), 698, 'ʝ'), "upgrade", 184, 242) < 0)
 			{
 				return false;
 			}
@@ -721,7 +721,7 @@ namespace kwo170n
 			{
 				return false;
 			}
-			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(header.v(), 161, '\u0086'), RLO.T<string>(TextByteUtil.L((byte[])accept), 296, 'ď'), 985, 915) < 0)
+			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(header.v(), 161, '\u0086'), Http2ConnectionState.T<string>(TextByteUtil.L((byte[])accept), 296, 'ď'), 985, 915) < 0)
 			{
 				return false;
 			}
@@ -733,7 +733,7 @@ namespace kwo170n
 			header = RjM.C(base.y, "Sec-WebSocket-Protocol") as RLj;
 			if (header != null)
 			{
-				string protocol = RLO.T<string>(header.v(), 691, 'ʔ');
+				string protocol = Http2ConnectionState.T<string>(header.v(), 691, 'ʔ');
 				if (IsNullOrEmpty(subProtocol) || subProtocol.ToLower().IndexOf(protocol) < 0)
 				{
 					return false;

@@ -230,7 +230,7 @@ namespace kwo170n
                 {
                     match = entry;
                 }
-                else if ((match == null) && ((MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(left, 223, '\u00f8'), RLO.T<string>(certificateName, 412, '\u01bb'), 188, 246) > -1) || (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(RSv.fl(left), 931, '\u0384'), RSv.fl(RLO.T<string>(certificateName, 456, '\u01ef')), 401, 475) > -1)))
+                else if ((match == null) && ((MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(left, 223, '\u00f8'), Http2ConnectionState.T<string>(certificateName, 412, '\u01bb'), 188, 246) > -1) || (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(RSv.fl(left), 931, '\u0384'), RSv.fl(Http2ConnectionState.T<string>(certificateName, 456, '\u01ef')), 401, 475) > -1)))
                 {
                     match = entry;
                 }

@@ -555,7 +555,7 @@ namespace kwo170n
 				key = outerEncoder.sc();
 				// This decryption is given no IV, unlike the legacy PEM path below.
 				key = RSv.i(key, password, cipher, null, true);
-				algorithm = RLO.T<string>(algorithm, 928, '·');
+				algorithm = Http2ConnectionState.T<string>(algorithm, 928, '·');
 
 				if (Fwa.K<string, string>(algorithm, "if-modn{sign{rsa", 'ǲ', 433))
 				{
@@ -1168,7 +1168,7 @@ namespace kwo170n
 
 					// A case-transformed substring match is accepted only when nothing has matched
 					// yet, so later exact or blob matches can replace it.
-					if (!(certificateStruct is RYS) && (MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(subjectName, 870, '́'), RLO.T<string>(subject, 1019, 'Ϝ'), 987, 913) > -1 || MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(RSv.fl(subjectName), 351, 'Ÿ'), RSv.fl(RLO.T<string>(subject, 88, '\u007F')), 882, 824) > -1))
+					if (!(certificateStruct is RYS) && (MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(subjectName, 870, '́'), Http2ConnectionState.T<string>(subject, 1019, 'Ϝ'), 987, 913) > -1 || MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(RSv.fl(subjectName), 351, 'Ÿ'), RSv.fl(Http2ConnectionState.T<string>(subject, 88, '\u007F')), 882, 824) > -1))
 					{
 						certificateStruct = record;
 					}

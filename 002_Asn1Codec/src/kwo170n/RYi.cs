@@ -104,7 +104,7 @@ namespace kwo170n
                     while (aR.h<string>(server, '̀', 'ͥ') == 0)
                     {
                         bj();
-                        int start = MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(b, 539, 'ȼ'), "whois server:", 171, 225);
+                        int start = MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(b, 539, 'ȼ'), "whois server:", 171, 225);
                         int end = 0;
                         if (start != -1)
                         {

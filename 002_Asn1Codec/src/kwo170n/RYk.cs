@@ -99,7 +99,7 @@ internal sealed class RYk
         internal string l;
         internal string f;
         internal bool K;
-        internal RLO Y;
+        internal Http2ConnectionState Y;
         internal byte[] S;
         internal string G;
         internal string O;

@@ -9,11 +9,11 @@ namespace kwo170n
     internal sealed class RYv : RYg
     {
         private string keyAlgorithm;
-        private RLO.k keyContainer;
+        private Http2ConnectionState.k keyContainer;
 
         protected internal RYv()
         {
-            this.keyContainer = new RLO.k();
+            this.keyContainer = new Http2ConnectionState.k();
             this.keyAlgorithm = "";
             ObjectVector j = new ObjectVector();
             this.keyContainer.e = j;

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  using RLO;
+  using Http2ConnectionState;
   using MelmeTro;
   using MelmeTro.OdataOps;
   using System;
@@ -13,7 +13,7 @@ namespace kwo170n
 
     private byte[] lengthBuffer;
 
-    private RLO.k context;
+    private Http2ConnectionState.k context;
 
     public void kk(RYQ document, string path)
     {
@@ -210,7 +210,7 @@ namespace kwo170n
 
     public RaE()
     {
-      this.context = new RLO.k();
+      this.context = new Http2ConnectionState.k();
       this.lengthBuffer = new byte[4];
       this.context.e = new ObjectVector();
     }

@@ -561,7 +561,7 @@ namespace kwo170n
                 // Each byte is masked to 0..255 and turned into hex. One-digit results get a
                 // leading zero, so 0x0A becomes "0a" and the hex string is always twice the hash
                 // length.
-                object digits = RLO.T<string>(TextByteUtil.HL(hashBytes[index] & 255), 923, '\u03BC');
+                object digits = Http2ConnectionState.T<string>(TextByteUtil.HL(hashBytes[index] & 255), 923, '\u03BC');
                 string text = (string) digits;
                 hex = FLZ.B<string, string>(hex, aR.h<string>(text, '\u014B', '\u012E') == 1 ? FLZ.B<string, string>("0", text, '\u0170', 352) : text, '\u0307', 791);
             }

@@ -2063,8 +2063,8 @@ namespace kwo170n
                 bool valid = false;
                 if (parts.Length == 2)
                 {
-                    string hash = RLO.T<string>(SE.V<string>(parts[0], 280, 296), 617, 'Ɏ');
-                    string signature = RLO.T<string>(SE.V<string>(parts[1], 890, 842), 497, 'ǖ');
+                    string hash = Http2ConnectionState.T<string>(SE.V<string>(parts[0], 280, 296), 617, 'Ɏ');
+                    string signature = Http2ConnectionState.T<string>(SE.V<string>(parts[1], 890, 842), 497, 'ǖ');
                     valid = (Fkj.Q<string, string>(hash, "none", 54, xL) || Fkj.Q<string, string>(hash, "md5", 839, 893) || Fkj.Q<string, string>(hash, "sha1", 134, 188) || Fkj.Q<string, string>(hash, "sha224", 596, 622) || Fkj.Q<string, string>(hash, "sha256", 115, 73) || Fkj.Q<string, string>(hash, "sha384", 816, 778) || Fkj.Q<string, string>(hash, "sha512", 316, 262) || Fkj.Q<string, string>(hash, "all", 272, 298))
                         && (Fkj.Q<string, string>(signature, "anonymous", 473, 483) || Fkj.Q<string, string>(signature, "rsa", 187, 129) || Fkj.Q<string, string>(signature, "dsa", 208, 234) || Fkj.Q<string, string>(signature, "ecdsa", 127, 69) || signature.Equals("all"));
                 }
@@ -3023,7 +3023,7 @@ namespace kwo170n
                     }
                     else if (TextByteUtil.Be(name, "Proxy-Authenticate"))
                     {
-                        if (Fwa.K<string, string>(SE.V<string>(RLO.T<string>(value, 254, 'Ù'), 805, 789), "digest", '3', 112))
+                        if (Fwa.K<string, string>(SE.V<string>(Http2ConnectionState.T<string>(value, 254, 'Ù'), 805, 789), "digest", '3', 112))
                         {
                             digestAuth.K(value);
                         }

@@ -359,7 +359,7 @@ namespace kwo170n
 				{
 		    		// Get filename extension
 		    		//
-		    		String ext = RLO.T<string>(TextByteUtil.BI(fileName, CharIndexOfProxy.o<string>(fileName, '.', 590, 635) + 1), 780, '̫');
+		    		String ext = Http2ConnectionState.T<string>(TextByteUtil.BI(fileName, CharIndexOfProxy.o<string>(fileName, '.', 590, 635) + 1), 780, '̫');
 		    		if (Fkj.Q<string, string>(ext, "htm", 953, 899)) {
 						bz("text/html");
 					} else if (Fkj.Q<string, string>(ext, "txt", 616, 594)) {

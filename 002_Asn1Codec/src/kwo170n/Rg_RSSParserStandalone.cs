@@ -408,8 +408,8 @@ namespace kwo170n
         
         public string i(string sAccessPath)
         {
-            if (Fwa.K<string, string>(RLO.T<string>(sAccessPath, 88, '\u007F'), "image", 'ö', 181)
-                        || Fwa.K<string, string>(RLO.T<string>(sAccessPath, 589, 'ɪ'), "textinput", 'Ȳ', 625))
+            if (Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 88, '\u007F'), "image", 'ö', 181)
+                        || Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 589, 'ɪ'), "textinput", 'Ȳ', 625))
             {
                 sAccessPath = FLZ.B<string, string>("channel/", sAccessPath, 'ɫ', 635);
             }
@@ -437,8 +437,8 @@ namespace kwo170n
         
         public void y(string sAccessPath, string sValue)
         {
-            if (Fwa.K<string, string>(RLO.T<string>(sAccessPath, 513, 'Ȧ'), "image", 'ɸ', 571)
-                        || Fwa.K<string, string>(RLO.T<string>(sAccessPath, 75, 'l'), "textinput", 'Ȱ', 627))
+            if (Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 513, 'Ȧ'), "image", 'ɸ', 571)
+                        || Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 75, 'l'), "textinput", 'Ȱ', 627))
             {
                 sAccessPath = FLZ.B<string, string>("channel/", sAccessPath, 'ʥ', 693);
             }
@@ -652,7 +652,7 @@ namespace kwo170n
             {
                 return m_state.x;
             }
-            if ((Fwa.K<string, string>(RLO.T<string>(sName, 290, 'ą'), "item", 'ʭ', 750) == false))
+            if ((Fwa.K<string, string>(Http2ConnectionState.T<string>(sName, 290, 'ą'), "item", 'ʭ', 750) == false))
             {
                 throw new CodedException(233, RvB.J<string, string, string>("Invalid property name (", sName, ").", 'ʲ', 644));
             }

@@ -10,7 +10,7 @@ internal sealed class Rjn : TextByteUtil {
   private int mode;
   private string decodeCharset;
 
-  private RLO.k charsets;
+  private Http2ConnectionState.k charsets;
 
   static Rjn() {
     defaultCharsets = new ObjectVector();
@@ -19,7 +19,7 @@ internal sealed class Rjn : TextByteUtil {
   }
 
   public Rjn(bool detect) {
-    charsets = new RLO.k();
+    charsets = new Http2ConnectionState.k();
 
     charsets.e = new ObjectVector();
 
@@ -503,7 +503,7 @@ internal sealed class Rjn : TextByteUtil {
 
       // Finds "charset" case-insensitively in a header value such as a Content-Type, then takes up
       // to the next ";" as the read charset; it does nothing unless a read charset is already set.
-      int i = MelmeTro.OdataOps.DeleteTable.t<string, string>(RLO.T<string>(c, 256, 'ħ'), "charset", 1000, 930);
+      int i = MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(c, 256, 'ħ'), "charset", 1000, 930);
       if (i == -1) {
         return;
       }

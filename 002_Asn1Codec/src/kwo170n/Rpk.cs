@@ -438,7 +438,7 @@ namespace kwo170n
                     tokenType = 7;
                     // The bool text is passed through these calls before validation, so the check
                     // below sees the adjusted value rather than the caller's original text.
-                    value = SE.V<string>(RLO.T<string>(value, 4, '#'), 330, 378);
+                    value = SE.V<string>(Http2ConnectionState.T<string>(value, 4, '#'), 330, 378);
                     break;
                 }
                 case 5:

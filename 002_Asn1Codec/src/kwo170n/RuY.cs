@@ -296,13 +296,13 @@ if (!expectedBlankLineSeen)     {
 expectedBlankLineSeen = this.IsBlankLine(expected);
 }
 // On a mismatch of two complete lines, the pair is ignored when both start with the same listed
-// prefix after RLO.T; otherwise strict mode throws with both texts.
+// prefix after Http2ConnectionState.T; otherwise strict mode throws with both texts.
 if (!AreEqual(received, expected))     {
 if (received[received.Length - 1] == 10 && expected[expected.Length - 1] == 10)         {
 string receivedText = Decode(received);
 string expectedText = Decode(expected);
-receivedText = RLO.T(receivedText, 474, 'ǽ');
-expectedText = RLO.T(expectedText, 214, 'ñ');
+receivedText = Http2ConnectionState.T(receivedText, 474, 'ǽ');
+expectedText = Http2ConnectionState.T(expectedText, 214, 'ñ');
 foreach (string prefix in ijz) {
 if (Fwa.K(receivedText, prefix, 'Τ', 999) && Fwa.K(expectedText, prefix, 'Ĳ', 369))                 {
 receivedText = null;

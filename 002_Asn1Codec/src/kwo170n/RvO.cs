@@ -376,7 +376,7 @@ namespace kwo170n
       {
         try
         {
-          this.gsa = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (RLO.s<Socket>(this.gsh, '÷', 161) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, '˨', 'ʟ');
+          this.gsa = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, '÷', 161) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, '˨', 'ʟ');
         }
         catch
         {
@@ -393,7 +393,7 @@ namespace kwo170n
         return;
       try
       {
-        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (RLO.s<Socket>(this.gsh, 'ȯ', 633) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, ab, 925, 983);
+        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, 'ȯ', 633) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, ab, 925, 983);
       }
       catch (Exception exception)
       {
@@ -408,7 +408,7 @@ namespace kwo170n
       {
         try
         {
-          this.gsc = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (RLO.s<Socket>(this.gsh, '`', 54) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, 'Ƣ', 'Ǖ');
+          this.gsc = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, '`', 54) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, 'Ƣ', 'Ǖ');
         }
         catch
         {
@@ -425,7 +425,7 @@ namespace kwo170n
         return;
       try
       {
-        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (RLO.s<Socket>(this.gsh, 'Χ', 1009) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, ab, 354, 296);
+        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, 'Χ', 1009) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, ab, 354, 296);
       }
       catch (Exception exception)
       {
@@ -535,7 +535,7 @@ namespace kwo170n
       }
       try
       {
-        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (RLO.s<Socket>(this.gsh, '̷', 865) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, this.gsc, 348, 278);
+        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, '̷', 865) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, this.gsc, 348, 278);
       }
       catch
       {

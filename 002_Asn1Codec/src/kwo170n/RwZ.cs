@@ -5802,8 +5802,8 @@ namespace kwo170n
 			{
 				af = -1;
 				ah = -1;
-				al = RLO.T<string>(SE.V<string>((ae as string[])[0], 668, 684), 736, 'ˇ');
-				am = RLO.T<string>(SE.V<string>(((string[])ae)[1], 977, 993), 378, 'ŝ');
+				al = Http2ConnectionState.T<string>(SE.V<string>((ae as string[])[0], 668, 684), 736, 'ˇ');
+				am = Http2ConnectionState.T<string>(SE.V<string>(((string[])ae)[1], 977, 993), 378, 'ŝ');
 				aq = !Fkj.Q<string, string>(al as string, "none", 644, 702);
 				if (!aq)
 				{
@@ -5937,8 +5937,8 @@ namespace kwo170n
 			bool ar = !(((string[])(object)al).Length == 2);
 			if (!ar)
 			{
-				am = RLO.T<string>(SE.V<string>(((string[])(object)al)[0], 294, 278), 375, 'Ő');
-				ao = RLO.T<string>(SE.V<string>(((object)al as string[])[1], 263, 311), 756, '˓');
+				am = Http2ConnectionState.T<string>(SE.V<string>(((string[])(object)al)[0], 294, 278), 375, 'Ő');
+				ao = Http2ConnectionState.T<string>(SE.V<string>(((object)al as string[])[1], 263, 311), 756, '˓');
 				ar = ae;
 				if (!ar)
 				{

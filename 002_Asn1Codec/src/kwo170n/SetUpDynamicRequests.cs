@@ -336,8 +336,8 @@ namespace kwo170n {
                     if (FRC.F<string, string>(elementName, "#", 828, 774)) {
                         elementName = Ek.M(elementName, 0, aR.h<string>(elementName, 'ϖ', 'γ') - 1);
                     }
-                    for (int v = 1; v <= item.O(RLO.T<string>(elementName, 490, 'Ǎ')); v++) {
-                        string value = CO.X(item.L(RLO.T<string>(elementName, 1003, 'ό'), v));
+                    for (int v = 1; v <= item.O(Http2ConnectionState.T<string>(elementName, 490, 'Ǎ')); v++) {
+                        string value = CO.X(item.L(Http2ConnectionState.T<string>(elementName, 1003, 'ό'), v));
                         this.state.q.l("<").l(elementName).l(">").l(value).l("</").l(elementName).l(">");
                     }
                 }

@@ -312,7 +312,7 @@ namespace kwo170n
                 return call;
             }
 
-            object partValue = RLO.T<string>(nXk.Y<object>(call.K().u(0), 351, '\u0112'), 685, '\u028A');
+            object partValue = Http2ConnectionState.T<string>(nXk.Y<object>(call.K().u(0), 351, '\u0112'), 685, '\u028A');
             string partType = partValue as string;
             EEa argument = call.K().u(1);
             string format = "";

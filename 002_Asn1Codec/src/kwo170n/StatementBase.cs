@@ -322,7 +322,7 @@ namespace kwo170n
 				{
 					properties.e = new nn<string, object>();
 				}
-				string key = RLO.T<string>(name, 225, 'Æ');
+				string key = Http2ConnectionState.T<string>(name, 225, 'Æ');
 				// For a key that already exists, a null value removes it; for a new key, null is
 				// stored as is.
 				if (OrdinalKeyList.b<object, Hashtable>(properties.e, key, 397, 'Ɖ'))
@@ -349,7 +349,7 @@ namespace kwo170n
 			{
 				return null;
 			}
-			string key = RLO.T<string>(name, 191, '\u0098');
+			string key = Http2ConnectionState.T<string>(name, 191, '\u0098');
 			return properties.e.e(key);
 		}
 

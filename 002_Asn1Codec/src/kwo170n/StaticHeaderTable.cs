@@ -7,11 +7,11 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class StaticHeaderTable
 	{
-		private RLO.k table;
+		private Http2ConnectionState.k table;
 
 		internal StaticHeaderTable()
 		{
-			this.table = new RLO.k();
+			this.table = new Http2ConnectionState.k();
 			// Entries are appended in order by Initialize. Nothing else fills the table.
 			this.table.e = new ObjectVector();
 			this.Initialize();

@@ -926,7 +926,7 @@ namespace kwo170n
 		{
 			if (csCipher != null && !TextByteUtil.Be(csCipher, "none"))
 			{
-				csCipher = RLO.T(csCipher, 676, '\u0283');
+				csCipher = Http2ConnectionState.T(csCipher, 676, '\u0283');
 				SymmetricAlgorithm algo = null;
 				if (Fkj.Q(csCipher, "aes256-cbc", 718, 756))
 				{
@@ -2520,7 +2520,7 @@ namespace kwo170n
 					throw new CodedException("Bad format in SubjectAltNames");
 				}
 
-				String prefix = RLO.T(TextByteUtil.Sk(name, 0, sepIndex), 65, 'f');
+				String prefix = Http2ConnectionState.T(TextByteUtil.Sk(name, 0, sepIndex), 65, 'f');
 				String val = TextByteUtil.BI(name, sepIndex + 1);
 				int type = 0;
 				RMk entry = new RMk();

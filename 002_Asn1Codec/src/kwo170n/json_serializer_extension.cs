@@ -480,7 +480,7 @@ namespace kwo170n
     internal static RiZ O(string scheme)
     {
       var servers = GetProxyServers();
-      scheme = RLO.T<string>(scheme, 666, 'ʽ');
+      scheme = Http2ConnectionState.T<string>(scheme, 666, 'ʽ');
       object found = null;
       string[] list = servers as string[];
       int index = 0;
@@ -523,7 +523,7 @@ namespace kwo170n
     internal RiZ(string entry)
     {
       var equalsIndex = EMd.V<string>(entry, '=', 'ϡ', 940);
-      W = equalsIndex == -1 ? "http" : RLO.T<string>(Rpj.t<string>(entry, 0, equalsIndex, 665, 'ʁ'), 593, 'ɶ');
+      W = equalsIndex == -1 ? "http" : Http2ConnectionState.T<string>(Rpj.t<string>(entry, 0, equalsIndex, 665, 'ʁ'), 593, 'ɶ');
       // With no '=', equalsIndex goes from -1 to 0, so the host and port are read from the start
       // of the entry.
       var colonIndex = SY.n<string>(entry, ':', ++equalsIndex, 8, 71);

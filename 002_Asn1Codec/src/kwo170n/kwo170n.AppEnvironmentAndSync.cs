@@ -543,7 +543,7 @@ namespace kwo170n
             // Transactions only run on System.Data.SQLite, and only when its assembly can be
             // loaded. Otherwise this returns null, not an empty array, so callers must check for
             // null.
-            if (provider == null || !Fkj.Q<string, string>(RLO.T<string>(provider, 840, 'ͯ'), RLO.T<string>("System.Data.SQLite", 311, 'Đ'), 535, 557) || !getSQLiteJournalAndNoSyncEnabled())
+            if (provider == null || !Fkj.Q<string, string>(Http2ConnectionState.T<string>(provider, 840, 'ͯ'), Http2ConnectionState.T<string>("System.Data.SQLite", 311, 'Đ'), 535, 557) || !getSQLiteJournalAndNoSyncEnabled())
             {
                 return null;
             }
@@ -557,7 +557,7 @@ namespace kwo170n
 
         public static IScriptItem[] EndTransaction(IOperationContext request, string provider, string connection, string transactionId, bool commit)
         {
-            if (provider == null || !Fkj.Q<string, string>(RLO.T<string>(provider, 179, '\u0094'), RLO.T<string>("System.Data.SQLite", 834, 'ͥ'), 720, 746) || !getSQLiteJournalAndNoSyncEnabled())
+            if (provider == null || !Fkj.Q<string, string>(Http2ConnectionState.T<string>(provider, 179, '\u0094'), Http2ConnectionState.T<string>("System.Data.SQLite", 834, 'ͥ'), 720, 746) || !getSQLiteJournalAndNoSyncEnabled())
             {
                 return null;
             }
@@ -640,7 +640,7 @@ namespace kwo170n
         {
             if (FYF.d<string, string>("System.Data.SQLite", provider, StringComparison.CurrentCultureIgnoreCase, 232, 223) && conn != null)
             {
-                conn = RLO.T<string>(conn, 633, 'ɞ');
+                conn = Http2ConnectionState.T<string>(conn, 633, 'ɞ');
                 if (getSQLiteJournalAndNoSyncEnabled())
                 {
                     // Only options the caller left out are added; an explicit synchronous= or

@@ -42,7 +42,7 @@ namespace kwo170n {
 
                 string sName = attribute.K() as string;
                 string sValue = attribute.C() as string;
-                if (Fwa.K<string, string>(RLO.T<string>(sName, 326, 'š'), "user", 'į', 364)) {
+                if (Fwa.K<string, string>(Http2ConnectionState.T<string>(sName, 326, 'š'), "user", 'į', 364)) {
                     state.h = new nkH(sValue, state.M);
                 } else if (Ek.p(sName, "role")) {
                     roles = new nkH(sValue, state.M);
@@ -234,7 +234,7 @@ namespace kwo170n {
                             if (asParts.Length > 1) {
                                 sScheme = asParts[0];
                                 string sCredentials = asParts[1];
-                                if (Fkj.Q<string, string>(RLO.T<string>(sScheme, 870, '́'), "basic", 543, 549)) {
+                                if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(sScheme, 870, '́'), "basic", 543, 549)) {
                                     sLoginUser = CO.bQ(sCredentials);
                                     int colon = EMd.V<string>(sLoginUser, ':', 'ω', 900);
                                     if (colon >= 0) {

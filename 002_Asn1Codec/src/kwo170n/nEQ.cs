@@ -65,13 +65,13 @@ namespace kwo170n
                 {
                     // Any value other than "true" or "1" turns local running off, so the working
                     // directory then comes from the template path.
-                    this.runLocal = Fkj.Q<string, string>(RLO.T<string>(value as string, 262, 'ġ'), "true", 592, 618) || Fkj.Q<string, string>(RLO.T<string>(value as string, 188, '\u009B'), "1", 610, 600);
+                    this.runLocal = Fkj.Q<string, string>(Http2ConnectionState.T<string>(value as string, 262, 'ġ'), "true", 592, 618) || Fkj.Q<string, string>(Http2ConnectionState.T<string>(value as string, 188, '\u009B'), "1", 610, 600);
                 }
                 else if (Ek.p(name, "onerror"))
                 {
                     this.options.b = (string)value;
                 }
-                else if (Fwa.K<string, string>(RLO.T<string>(name, 440, 'Ɵ'), "template", '\u0083', 192))
+                else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(name, 440, 'Ɵ'), "template", '\u0083', 192))
                 {
                     this.template = new nkH(value as string, this.tag);
                 }

@@ -63,19 +63,19 @@ namespace kwo170n
                 {
                     // The auth scheme may be given as a name or as its number; basic maps to 0,
                     // digest to 1 and ntlm to 4, and anything else leaves it unset.
-                    if (Fkj.Q<string, string>(RLO.T<string>(settings.c, 1007, 'ψ'), "basic", 705, 763) || Fkj.Q<string, string>(settings.c, "0", 762, 704))
+                    if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 1007, 'ψ'), "basic", 705, 763) || Fkj.Q<string, string>(settings.c, "0", 762, 704))
                     {
                         proxy.g(0);
                     }
                     else
                     {
-                        if (Fkj.Q<string, string>(RLO.T<string>(settings.c, 770, '̥'), "digest", 507, 449) || Fkj.Q<string, string>(settings.c, "1", 286, 292))
+                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 770, '̥'), "digest", 507, 449) || Fkj.Q<string, string>(settings.c, "1", 286, 292))
                         {
                             proxy.g(1);
                         }
                         else
                         {
-                            if (Fkj.Q<string, string>(RLO.T<string>(settings.c, 360, 'ŏ'), "ntlm", 330, 368) || Fkj.Q<string, string>(settings.c, "4", 687, 661))
+                            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 360, 'ŏ'), "ntlm", 330, 368) || Fkj.Q<string, string>(settings.c, "4", 687, 661))
                             {
                                 proxy.g(4);
                             }
@@ -86,13 +86,13 @@ namespace kwo170n
                 {
                     // The proxy mode may also be given as a name or a number; values that are not
                     // recognized leave the mode unset.
-                    if (Fwa.K<string, string>(RLO.T<string>(settings.d, 611, 'Ʉ'), "auto", 'Ő', 275) || Fkj.Q<string, string>(settings.d, "0", 481, 475))
+                    if (Fwa.K<string, string>(Http2ConnectionState.T<string>(settings.d, 611, 'Ʉ'), "auto", 'Ő', 275) || Fkj.Q<string, string>(settings.d, "0", 481, 475))
                     {
                         proxy.i(0);
                     }
                     else
                     {
-                        if (Fkj.Q<string, string>(RLO.T<string>(settings.d, 46, '\t'), "always", 628, 590) || Fkj.Q<string, string>(settings.d, "1", 757, 719))
+                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.d, 46, '\t'), "always", 628, 590) || Fkj.Q<string, string>(settings.d, "1", 757, 719))
                         {
                             proxy.i(1);
                         }
@@ -151,19 +151,19 @@ namespace kwo170n
                 }
                 if (settings.x != null)
                 {
-                    if (Fkj.Q<string, string>(RLO.T<string>(settings.x, 328, 'ů'), "tunnel", 720, 746) || Fkj.Q<string, string>(settings.x, "1", 685, 663))
+                    if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.x, 328, 'ů'), "tunnel", 720, 746) || Fkj.Q<string, string>(settings.x, "1", 685, 663))
                     {
                         firewall.r(1);
                     }
                     else
                     {
-                        if (Fkj.Q<string, string>(RLO.T<string>(settings.x, 188, '\u009B'), "socks4", 72, 114) || Fkj.Q<string, string>(settings.x, "2", 64, 122))
+                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.x, 188, '\u009B'), "socks4", 72, 114) || Fkj.Q<string, string>(settings.x, "2", 64, 122))
                         {
                             firewall.r(2);
                         }
                         else
                         {
-                            if (RLO.T<string>(settings.x, 278, 'ı').Equals("socks5") || settings.x.Equals("3"))
+                            if (Http2ConnectionState.T<string>(settings.x, 278, 'ı').Equals("socks5") || settings.x.Equals("3"))
                             {
                                 firewall.r(3);
                             }
@@ -288,7 +288,7 @@ namespace kwo170n
                 object input = context.bA();
                 // Any method other than "get" sends the context input as a url-encoded form body;
                 // with no host entry or no method the request is a plain fetch.
-                if (host != null && host.M != null && !Fkj.Q<string, string>("get", RLO.T<string>(host.M, 303, 'Ĉ'), 974, 1012))
+                if (host != null && host.M != null && !Fkj.Q<string, string>("get", Http2ConnectionState.T<string>(host.M, 303, 'Ĉ'), 974, 1012))
                 {
                     this.SetPostData((IFeedElement)input);
                     this.httpClient.uQ(host.M);

@@ -81,7 +81,7 @@ namespace kwo170n
 			{
 				// The map is empty when there is no table name, so callers must handle a missing
 				// entry.
-				nn.t(RLO.T<string>(this.metadata.a, 290, 'ą'), this.J());
+				nn.t(Http2ConnectionState.T<string>(this.metadata.a, 290, 'ą'), this.J());
 			}
 			return nn;
 		}

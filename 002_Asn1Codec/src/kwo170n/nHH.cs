@@ -171,7 +171,7 @@ namespace kwo170n
 						object result = this.GetConnection().GetColumns(catalog, schema, name);
 						if (result is ESn[] && ((ESn[])result).Length > 0)
 						{
-							columns.t(RLO.T<string>(table.f(), 400, '\u01B7'), new npw(result as ESn[]));
+							columns.t(Http2ConnectionState.T<string>(table.f(), 400, '\u01B7'), new npw(result as ESn[]));
 						}
 					}
 				}

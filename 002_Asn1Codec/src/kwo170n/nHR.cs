@@ -79,7 +79,7 @@ namespace kwo170n {
 		}
 
 		public nHg D(string table) {
-			return this.state.W.e(RLO.T<string>(table, 972, '\u03EB')) as nHg;
+			return this.state.W.e(Http2ConnectionState.T<string>(table, 972, '\u03EB')) as nHg;
 		}
 
 		public IResultCursor C(nLX query) {
@@ -122,7 +122,7 @@ namespace kwo170n {
 		}
 
 		public bool E(string table) {
-			return this.state.W.ContainsKey(RLO.T<string>(table, 870, '\u0301'));
+			return this.state.W.ContainsKey(Http2ConnectionState.T<string>(table, 870, '\u0301'));
 		}
 
 		/// <summary>
@@ -199,7 +199,7 @@ namespace kwo170n {
 
 		private void AddEntry(string table, int timeoutSeconds) {
 			// Starting the timer is idempotent, so it runs once at least one table is tracked.
-			this.state.W.t(RLO.T<string>(table, 572, '\u021B'), new nHg(timeoutSeconds));
+			this.state.W.t(Http2ConnectionState.T<string>(table, 572, '\u021B'), new nHg(timeoutSeconds));
 			this.state.crq.v();
 		}
 
@@ -259,7 +259,7 @@ namespace kwo170n {
 			}
 			// Only tracked tables are dropped; quotes are doubled so a name containing " stays one
 			// identifier.
-			if (this.state.W.ContainsKey(RLO.T<string>(table, 540, '\u023B'))) {
+			if (this.state.W.ContainsKey(Http2ConnectionState.T<string>(table, 540, '\u023B'))) {
 				try {
 					object sql = "DROP TABLE \"" + table.Replace("\"", "\"\"") + "\"";
 					this.state.J.K(sql as string, (ESp)null);
@@ -268,7 +268,7 @@ namespace kwo170n {
 					// A failed drop resets the whole cache, as the database state is then unknown.
 					this.Reset();
 				}
-				this.state.W.K(RLO.T<string>(table, 844, '\u036B'));
+				this.state.W.K(Http2ConnectionState.T<string>(table, 844, '\u036B'));
 			}
 			// The last table gone closes the connection and stops the timer.
 			if (this.state.W.K() <= 0) {

@@ -66,7 +66,7 @@ namespace kwo170n
                 realTableName = modifyTableName(node.f());
                 if (!Epn.Fb(realTableName, node.f()))
                 {
-                    value = RLO.T<string>(node.f(), 886, '͑');
+                    value = Http2ConnectionState.T<string>(node.f(), 886, '͑');
                     if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(qualifier.t, value, 1011, '϶'))
                     {
                         qualifier.t.t(value, new EgF(null, n, realTableName,
@@ -141,7 +141,7 @@ namespace kwo170n
                 {
                     // A column without a table qualifier resolves against the command's default
                     // table, matching how buildCachedSchema stores such columns.
-                    tname = RLO.T<string>(dbg.E(), 379, 'Ŝ');
+                    tname = Http2ConnectionState.T<string>(dbg.E(), 379, 'Ŝ');
                 }
                 if (OrdinalKeyList.b<object, System.Collections.Hashtable>(G, tname, 715, 'ˏ'))
                 {
@@ -246,11 +246,11 @@ namespace kwo170n
                     string tName;
                     if (Epn.jd(tNameValue))
                     {
-                        tName = RLO.T<string>(c.E(), 332, 'ū');
+                        tName = Http2ConnectionState.T<string>(c.E(), 332, 'ū');
                     }
                     else
                     {
-                        tName = RLO.T<string>(tNameValue, 468, 'ǳ');
+                        tName = Http2ConnectionState.T<string>(tNameValue, 468, 'ǳ');
                     }
 
                     ng<string> tSet;

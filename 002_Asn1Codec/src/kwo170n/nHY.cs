@@ -393,7 +393,7 @@ namespace kwo170n
                         int kf = 0;
                         foreach (ESn db in (ESn[]) metaData)
                         {
-                            string name = RLO.T<string>(db.r(), 742, 'ˁ');
+                            string name = Http2ConnectionState.T<string>(db.r(), 742, 'ˁ');
                             // When qualify is set, keys carry a table path, so the lookups below
                             // must build the same qualified form or they find nothing.
                             if (qualify)
@@ -423,7 +423,7 @@ namespace kwo170n
                                 }
                                 else
                                 {
-                                    metaColumnMap = RvB.J<string, string, string>(RLO.T<string>(tablePath, 542, 'ȹ'), ".", name, '\u0323', 789);
+                                    metaColumnMap = RvB.J<string, string, string>(Http2ConnectionState.T<string>(tablePath, 542, 'ȹ'), ".", name, '\u0323', 789);
                                 }
                                 if (!OrdinalKeyList.b<object, Hashtable>(map, metaColumnMap, 364, 'Ũ'))
                                 {
@@ -493,24 +493,24 @@ namespace kwo170n
                                         var schemaName = ((EgF) efc).N() as string;
                                         if (!Epn.jd(schemaName))
                                         {
-                                            columnName = RvB.J<string, string, string>(RLO.T<string>(schemaName, 24, '?'), ".", columnName, 'Ƥ', 402);
+                                            columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(schemaName, 24, '?'), ".", columnName, 'Ƥ', 402);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    columnName = RvB.J<string, string, string>(RLO.T<string>(tableName, 741, '˂'), ".", columnName, 'ȳ', 517);
+                                    columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(tableName, 741, '˂'), ".", columnName, 'ȳ', 517);
                                 }
                             }
                             if (columnName != null)
-                                found = map.K(RLO.T<string>(columnName, 546, 'ȅ'));
+                                found = map.K(Http2ConnectionState.T<string>(columnName, 546, 'ȅ'));
                         }
                     }
                     else if (pj is ERi)
                     {
                         columnName = ((ERj) pj).P();
                         if (columnName != null)
-                            found = map.K(RLO.T<string>(columnName, 360, 'ŏ'));
+                            found = map.K(Http2ConnectionState.T<string>(columnName, 360, 'ŏ'));
                     }
                     else if (pj is EFR)
                     {
@@ -532,16 +532,16 @@ namespace kwo170n
                                         var schemaName = ((EgF) stringT).N() as string;
                                         if (!Epn.jd(schemaName))
                                         {
-                                            columnName = RvB.J<string, string, string>(RLO.T<string>(schemaName, 635, 'ɜ'), ".", columnName, 'ʤ', 658);
+                                            columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(schemaName, 635, 'ɜ'), ".", columnName, 'ʤ', 658);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    columnName = RvB.J<string, string, string>(RLO.T<string>(tableName, 786, '\u0335'), ".", columnName, '\u0338', 782);
+                                    columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(tableName, 786, '\u0335'), ".", columnName, '\u0338', 782);
                                 }
                             }
-                            found = map.K(RLO.T<string>(columnName, 296, 'ď'));
+                            found = map.K(Http2ConnectionState.T<string>(columnName, 296, 'ď'));
                         }
                     }
                     else if (pj is EgE)

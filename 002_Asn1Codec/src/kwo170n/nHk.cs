@@ -134,7 +134,7 @@ namespace kwo170n
 	                    if (Epn.jd(tableName) == false &&
 	                        Epn.jd(columnNames[index]) == false)
 	                    {
-	                        tableName = RLO.T<string>(tableName, 810, '̍');
+	                        tableName = Http2ConnectionState.T<string>(tableName, 810, '̍');
 	                        if (OrdinalKeyList.b<object, Hashtable>(tableColumns, tableName, 531, 'ȗ') == false)
 	                        {
 	                            npw metadata = (npw) connection.m((string) null, (string) null, tableName);
@@ -637,7 +637,7 @@ namespace kwo170n
 
                 if (wI().dml)
                 {
-                    tableFilter = RLO.T<string>(tableFilter, 28, ';');
+                    tableFilter = Http2ConnectionState.T<string>(tableFilter, 28, ';');
                 }
 
                 try
@@ -862,8 +862,8 @@ namespace kwo170n
                 }
                 else if (wI().dml)
                 {
-                    tableName = RLO.T<string>(tableName, 685, 'ʊ');
-                    tableFilter = RLO.T<string>(tableFilter, 23, '0');
+                    tableName = Http2ConnectionState.T<string>(tableName, 685, 'ʊ');
+                    tableFilter = Http2ConnectionState.T<string>(tableFilter, 23, '0');
                 }
 
                 table = new EgF(table.y(), table.v(), tableName, tableName);
@@ -936,7 +936,7 @@ namespace kwo170n
             }
             else if (wI().dml)
             {
-                tableName = RLO.T<string>(tableName, 297, 'Ď');
+                tableName = Http2ConnectionState.T<string>(tableName, 297, 'Ď');
             }
 
             table = new EgF(table.y(), table.v(), tableName, tableName);
@@ -1161,8 +1161,8 @@ namespace kwo170n
 	        string provider = wF();
 	        object realConnection = connection.GetConnectionProperty("cacheconnection");
 	        if (Epn.jd(realConnection as string) &&
-	            Fkj.Q<string, string>(RLO.T<string>(provider, 360, 'ŏ'),
-	                RLO.T<string>(DefaultCacheProvider, 495, 'ǈ'), 45, 23))
+	            Fkj.Q<string, string>(Http2ConnectionState.T<string>(provider, 360, 'ŏ'),
+	                Http2ConnectionState.T<string>(DefaultCacheProvider, 495, 'ǈ'), 45, 23))
 	        {
 	            realConnection = wU();
 	            if (Epn.jd(realConnection as string))
@@ -2081,7 +2081,7 @@ namespace kwo170n
         /// </summary>
         private static nHE GetSchemaCache(string cacheKey, IConnectionInfo owner)
         {
-            string key = RLO.T<string>(cacheKey, 878, '͉');
+            string key = Http2ConnectionState.T<string>(cacheKey, 878, '͉');
             nHE instance;
 
             lock (syncRoot)
@@ -2132,7 +2132,7 @@ namespace kwo170n
                 {
                     foreach (string name in names)
                     {
-                        if (Fkj.Q<string, string>(RLO.T<string>(name, 372, 'œ'), RLO.T<string>(tableName, 519, 'Ƞ'), 458, 496))
+                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(name, 372, 'œ'), Http2ConnectionState.T<string>(tableName, 519, 'Ƞ'), 458, 496))
                         {
                             result = true;
                         }

@@ -497,7 +497,7 @@ namespace kwo170n {
 						var type = EgC.k;
 						var mappedColumnTypeName = "string";
 						if (pInfo.v(name))
-							mappedColumnTypeName = RLO.T<string>(pInfo.eq(name, "SystemDataType"), 530, 'ȵ');
+							mappedColumnTypeName = Http2ConnectionState.T<string>(pInfo.eq(name, "SystemDataType"), 530, 'ȵ');
 						if (!Fkj.Q<string, string>(mappedColumnTypeName, "string", 401, 427))
 							type = EgC.s;
 						comparisonValue = new EgM(type, object2.N());

@@ -59,7 +59,7 @@ namespace kwo170n
                                                 // The map lookup must use the same key form that u
                                                 // used when it stored the entry, otherwise the
                                                 // owner's columns are not found.
-                                                string ownerName = RLO.T<string>(outColumn.no().P(), 949, 'Β');
+                                                string ownerName = Http2ConnectionState.T<string>(outColumn.no().P(), 949, 'Β');
                                                 npw columns = pseudoColumns.e(ownerName);
                                                 if (columns == null) continue;
                                                 // The owning table is rebuilt from the first
@@ -571,7 +571,7 @@ namespace kwo170n
 
                             if (Epn.jd(tableName) == false)
                             {
-                                string key = RLO.T<string>(tableName, 758, 'ˑ');
+                                string key = Http2ConnectionState.T<string>(tableName, 758, 'ˑ');
                                 // The first run stored under a key wins. A second wildcard on the
                                 // same table does not overwrite it, although j still moves past
                                 // its rows.

@@ -171,7 +171,7 @@ internal class nQR : nQE
 		{
 			return null;
 		}
-		npw keyColumns = ddb.e(RLO.T<string>(tableName, 817, '̖'));
+		npw keyColumns = ddb.e(Http2ConnectionState.T<string>(tableName, 817, '̖'));
 		ERv<ERj> columns = new ERv<ERj>();
 		for (int i = 0; i < keyColumns.y(); i++)
 		{
@@ -221,7 +221,7 @@ internal class nQR : nQE
 		}
 		if (statement is EgL || statement is ERZ)
 		{
-			npw columns = keys.e(RLO.T<string>(statement.E(), 486, 'ǁ'));
+			npw columns = keys.e(Http2ConnectionState.T<string>(statement.E(), 486, 'ǁ'));
 			if (statement.nU() == null)
 			{
 				throw nvB.w(405);
@@ -255,7 +255,7 @@ internal class nQR : nQE
 		{
 			return;
 		}
-		npw columns = keys.e(RLO.T<string>(statement.E(), 681, 'ʎ'));
+		npw columns = keys.e(Http2ConnectionState.T<string>(statement.E(), 681, 'ʎ'));
 		if (columns != null)
 		{
 			ERH<ERj> enumerator = statement.nt().g();
@@ -289,7 +289,7 @@ internal class nQR : nQE
 			while (enumerator.MoveNext())
 			{
 				ERj column = enumerator.i;
-				filterColumns.t(RLO.T<string>(column.f() as string, 462, 'ǩ'), column);
+				filterColumns.t(Http2ConnectionState.T<string>(column.f() as string, 462, 'ǩ'), column);
 			}
 		}
 		finally
@@ -305,7 +305,7 @@ internal class nQR : nQE
 			while (keys.MoveNext())
 			{
 				ERj column = keys.i;
-				if (!OrdinalKeyList.b<object, Hashtable>(filterColumns, RLO.T<string>(column.f(), 753, '˖'), 627, 'ɷ'))
+				if (!OrdinalKeyList.b<object, Hashtable>(filterColumns, Http2ConnectionState.T<string>(column.f(), 753, '˖'), 627, 'ɷ'))
 				{
 					return false;
 				}

@@ -627,7 +627,7 @@ nk deletedUnsupported=new nk();
 // true.
 string[] names=EuR.A.J(ESS.RR) as string[];
 for(int index=0;index<names.Length;index++){
-deletedUnsupported.R(RLO.T<string>(names[index],220,'û'),(object)true);
+deletedUnsupported.R(Http2ConnectionState.T<string>(names[index],220,'û'),(object)true);
 }
 nS<IScriptItem> enumerator=rows.x();
 try{
@@ -648,7 +648,7 @@ if(supportGetDeleted){
 string key=Epn.Kb(tableName);
 if(OrdinalKeyList.b<object,Hashtable>(deletedUnsupported,key,457,'Ǎ')){supportGetDeleted=false;}
 }
-specificValues.R(RLO.T<string>("SupportGetDeleted",506,'ǝ'),supportGetDeleted?"true":"false");
+specificValues.R(Http2ConnectionState.T<string>("SupportGetDeleted",506,'ǝ'),supportGetDeleted?"true":"false");
 tables.Add(new ESQ(base.f(catalogName),this.v(schemaName),tableName,tableType,null,description,isHidden,specificValues));
 }
 }
@@ -687,7 +687,7 @@ if(Epn.Fb("CREATE",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
 if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
-if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,948,'Γ'),"post",994,'ν'))){
+if(!(methods!=null&&FRH.f<string,string>(Http2ConnectionState.T<string>(methods,948,'Γ'),"post",994,'ν'))){
 throw ProviderMessages.T("ExecuteException","The query cannot be executed: [CREATE TABLE] is not supported.",new object[0]);
 }
 object existing=j.P((string)null,(string)null,createTable.E());
@@ -730,7 +730,7 @@ if(Epn.Fb("DROP",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
 if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
-if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,650,'ʭ'),"delete",591,'Ȑ'))){
+if(!(methods!=null&&FRH.f<string,string>(Http2ConnectionState.T<string>(methods,650,'ʭ'),"delete",591,'Ȑ'))){
 throw ProviderMessages.T("ExecuteException","The query cannot be executed: [DROP TABLE] is not supported.",new object[0]);
 }
 object tableName=dropTable.nk();
@@ -783,7 +783,7 @@ if(Epn.Fb("ALTER",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
 if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
 string methods=info.YY("info:methods");
-if(!(methods!=null&&FRH.f<string,string>(RLO.T<string>(methods,689,'ʖ'),"merge",200,'\u0097'))){
+if(!(methods!=null&&FRH.f<string,string>(Http2ConnectionState.T<string>(methods,689,'ʖ'),"merge",200,'\u0097'))){
 throw ProviderMessages.T("ExecuteException","The query cannot be executed: [ALTER TABLE] is not supported.",new object[0]);
 }
 object tableName=alterTable.nk();
@@ -907,7 +907,7 @@ return tableName;
 
 private static string ToTableCase(string fieldName){
 string tableName=GetTableNameByFieldName(fieldName);
-return tableName!=null?RLO.T<string>(tableName,351,'Ÿ'):tableName;
+return tableName!=null?Http2ConnectionState.T<string>(tableName,351,'Ÿ'):tableName;
 }// ToTableCase
 
 /// <summary>Create the table schema file for a table by running the CreateSchema script.</summary>

@@ -13,7 +13,7 @@ namespace kwo170n
         // empty.
         nvp table = this.A.mE().y();
         object local = this.x.f();
-        noLockHashtable.t(RLO.T<string>(local as string, 437, 'ƒ'), new npw(((object)table as nwF).GetColumns((string)null, (string)null, this.x.f())));
+        noLockHashtable.t(Http2ConnectionState.T<string>(local as string, 437, 'ƒ'), new npw(((object)table as nwF).GetColumns((string)null, (string)null, this.x.f())));
       }
       return noLockHashtable;
     }

@@ -403,7 +403,7 @@ catch (Exception) {
 }
 // The update is rejected only when the script lists methods and "get" is the whole list; a lookup
 // failure leaves the methods empty and the update allowed.
-if (methods != null && aR.h<string>(methods, '˚', 'ʿ') > 0 && Fkj.Q<string, string>("get", RLO.T<string>(methods, 740, '˃'), 1017, 963)) {
+if (methods != null && aR.h<string>(methods, '˚', 'ʿ') > 0 && Fkj.Q<string, string>("get", Http2ConnectionState.T<string>(methods, 740, '˃'), 1017, 963)) {
 throw ProviderMessages.T("ExecutionException", "Views cannot be updated.", new object[0]);
 }
 }
@@ -607,7 +607,7 @@ if (currentPath is string && !Fkj.Q<string, string>((string) currentPath, "", 42
 DirectoryInfo dirinfo = new DirectoryInfo((string)currentPath);
 FileInfo[] fileList = Edd.G<DirectoryInfo, string>(dirinfo, "*.*", 225, 240);
 foreach (FileInfo file in fileList) {
-string filename = RLO.T<string>(FgO.x<FileSystemInfo>(file, 508, 'Ƕ'), 402, 'Ƶ');
+string filename = Http2ConnectionState.T<string>(FgO.x<FileSystemInfo>(file, 508, 'Ƕ'), 402, 'Ƶ');
 // Only .mirorel and .rsd files are listed, and names beginning with sys_ are left out.
 if ((FRC.F<string, string>(filename, ".mirorel", 791, 813) || FRC.F<string, string>(filename, ".rsd", 802, 792)) && !Fwa.K<string, string>(filename, "sys_", 'ǘ', 411)) {
 IScriptItem csn = nBk.y();
@@ -640,7 +640,7 @@ item.xz(FLZ.B<string, string>("other:", key, 'Ȧ', 566), (string) ((nnS) rsbhead
  return csns;
 }
 private string NormalizeName(string s) {
-return RLO.T<string>(s, 529, 'Ⱥ');
+return Http2ConnectionState.T<string>(s, 529, 'Ⱥ');
 }
 
 private ESQ[] GetTablesOrViews(string catalog,string schema,string tablename,nYR methodtype) {
@@ -763,7 +763,7 @@ return Ek.M(fullname, idx, aR.h<string>(fullname, 'ϼ', 'Ι'));
 private static string GetNormalizedExtension(string mpath) {
 string schemaname = null;
 schemaname = nQu.GetExtension(mpath);
-string tablename = (schemaname is string) ? RLO.T<string>(schemaname, 304, 'ė') : schemaname;
+string tablename = (schemaname is string) ? Http2ConnectionState.T<string>(schemaname, 304, 'ė') : schemaname;
 return tablename;
 }
 private static bool IsRsdFile(string mpath) {
@@ -865,7 +865,7 @@ headers.R("@info","1");
 bool hasFilter = !Epn.jd(fname);
 foreach (string tcatalog in allcataloglist) {
 string tschmcatalog = this.NormalizeName(tcatalog);
-if (hasFilter && !Fkj.Q<string, string>(RLO.T<string>(tschmcatalog, 613, 'ɂ'), RLO.T<string>(fname, 735, '˸'), 341, 367)) {
+if (hasFilter && !Fkj.Q<string, string>(Http2ConnectionState.T<string>(tschmcatalog, 613, 'ɂ'), Http2ConnectionState.T<string>(fname, 735, '˸'), 341, 367)) {
 continue;
 }
 
@@ -911,7 +911,7 @@ bool hasName = !Epn.jd(name);
 for (int i=0;i<csns.h();i++) {
 IScriptItem csn = csns.Get(i);
 string tablename = this.NormalizeName(csn.YY("mirorel:filename"));
-if (hasName && !Fkj.Q<string, string>(RLO.T<string>(tablename, 831, '̘'), RLO.T<string>(name, 1015, 'ϐ'), 1008, 970)) {
+if (hasName && !Fkj.Q<string, string>(Http2ConnectionState.T<string>(tablename, 831, '̘'), Http2ConnectionState.T<string>(name, 1015, 'ϐ'), 1008, 970)) {
 continue;
 }
 if (tablename != null && j.mH()) {

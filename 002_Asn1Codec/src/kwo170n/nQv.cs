@@ -41,7 +41,7 @@ internal sealed class nQv : nQk
 		string tableName = (x == null) ? null : x.f();
 		if (ddb != null && tableName != null)
 		{
-			string key = RLO.T<string>(tableName, 191, '\u0098');
+			string key = Http2ConnectionState.T<string>(tableName, 191, '\u0098');
 			if (OrdinalKeyList.b<object, Hashtable>(ddb, key, 495, 'ǫ'))
 			{
 				keyColumns = ddb.e(key);

@@ -250,9 +250,9 @@ internal sealed class nFn {
     // Registration is claimed under the lock before any types are scanned, so a second call for
     // the same assembly gets the existing entry (possibly still being filled) and the scan runs
     // once per assembly.
-    lock (syncRoot) { connector = (nFk) connectors[RLO.T<string>(assembly.FullName, 1022, 'ϙ')];
+    lock (syncRoot) { connector = (nFk) connectors[Http2ConnectionState.T<string>(assembly.FullName, 1022, 'ϙ')];
     if (connector != null) { return connector; }
-    connector = new nFk(assembly); connectors[RLO.T<string>(assembly.FullName, 609, 'Ɇ')] = connector;
+    connector = new nFk(assembly); connectors[Http2ConnectionState.T<string>(assembly.FullName, 609, 'Ɇ')] = connector;
     }
     Type first = typeof(nRM); Type second = typeof(iw);
     Type third = typeof(ia); Type fourth = typeof(iT);
@@ -284,7 +284,7 @@ internal sealed class nFn {
     AssemblyName name = new AssemblyName(assemblyName);
 
     nFk connector;
-    lock (syncRoot) { connector = (nFk) connectors[RLO.T<string>(name.FullName, 300, 'ċ')];
+    lock (syncRoot) { connector = (nFk) connectors[Http2ConnectionState.T<string>(name.FullName, 300, 'ċ')];
     }
     return connector;
   }

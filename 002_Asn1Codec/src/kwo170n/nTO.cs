@@ -47,7 +47,7 @@ namespace kwo170n
 			// Only a table named DUAL gets columns; any other name yields an empty map.
 			if (Ek.p(table, "DUAL"))
 			{
-				(tables as nn<string, npw>).t(RLO.T<string>(table, 913, 'ζ'), this.CreateDualColumns(catalog, schema, RLO.T<string>(table, 753, '˖')));
+				(tables as nn<string, npw>).t(Http2ConnectionState.T<string>(table, 913, 'ζ'), this.CreateDualColumns(catalog, schema, Http2ConnectionState.T<string>(table, 753, '˖')));
 			}
 			return (nn<string, npw>)tables;
 		}

@@ -241,7 +241,7 @@ namespace kwo170n
 			// was found above.
 			if (maxPrecision > 0)
 			{
-				m = RLO.T(m, 136, '¯');
+				m = Http2ConnectionState.T(m, 136, '¯');
 
 				if (Fkj.Q(m, "decimal", 299, 273) || Fkj.Q(m, "double", 815, 789) || m.Equals("float"))
 				{
@@ -264,7 +264,7 @@ namespace kwo170n
 
 				if (ignoreTypes != null && !Fkj.Q(ignoreTypes, (System.String)System.String.Empty, 477, 487))
 				{
-					ignoreTypes =  RLO.T(ignoreTypes, 50, '\u0015');
+					ignoreTypes =  Http2ConnectionState.T(ignoreTypes, 50, '\u0015');
 					try
 					{
 						System.Array parts = Epn.RN(ignoreTypes, ',');
@@ -282,7 +282,7 @@ namespace kwo170n
 			}
 			// A "*" entry turns every type into string. Otherwise only a type named in the list is
 			// turned into string.
-			if (T.h() > 0 && (T.Contains("*") || T.Contains(RLO.T(h, 450, 'ǥ'))))
+			if (T.h() > 0 && (T.Contains("*") || T.Contains(Http2ConnectionState.T(h, 450, 'ǥ'))))
 			{
 				type = "string";
 			}
@@ -479,7 +479,7 @@ namespace kwo170n
 							return empty as nHj;
 						}
 						columns = new nn<string, npw>();
-						((nn<string, npw>)columns).t(RLO.T<string>(((EgF)table).f(), 270, 'ĩ'), (npw)rowColumns);
+						((nn<string, npw>)columns).t(Http2ConnectionState.T<string>(((EgF)table).f(), 270, 'ĩ'), (npw)rowColumns);
 						statement = nwu.y((npw)rowColumns, ((EgF)table).f(), false);
 					}
 					else
@@ -523,7 +523,7 @@ namespace kwo170n
 							}
 							else
 							{
-								statement = nwu.O(((nn<string, npw>)columns).e(RLO.T<string>(tableName, 304, 'ė')), tableName, true, m.Q());
+								statement = nwu.O(((nn<string, npw>)columns).e(Http2ConnectionState.T<string>(tableName, 304, 'ė')), tableName, true, m.Q());
 							}
 						}
 						else
@@ -667,7 +667,7 @@ namespace kwo170n
 			}
 			else
 			{
-				q = RLO.T(q, 954, 'Ν');
+				q = Http2ConnectionState.T(q, 954, 'Ν');
 				if (Fkj.Q(q, "decimal", 688, 650) || Fkj.Q(q, "double", 490, 464) || Fkj.Q(q, "float", 216, 226))
 				{
 					try

@@ -302,7 +302,7 @@ namespace kwo170n
 			this.j = new EF();
 			try
 			{
-				if (Fkj.Q<string, string>(RLO.T<string>(c, 214, 'ñ'), "StartTag", 982, 1004))
+				if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(c, 214, 'ñ'), "StartTag", 982, 1004))
 				{
 					context.Is().YU("*");
 				}

@@ -18,15 +18,15 @@ namespace kwo170n
 					((iL)cred).P = username;
 					((iL)cred).t = (string)password;
 					((iL)cred).x = this.cyf;
-					if (Fkj.Q<string, string>(RLO.T<string>((string)auth, 985, 'Ͼ'), "basic", 716, 758))
+					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 985, 'Ͼ'), "basic", 716, 758))
 					{
 						((iL)cred).Y = 0;
 					}
-					else if (Fkj.Q<string, string>(RLO.T<string>((string)auth, 53, '\u0012'), "digest", 997, 991))
+					else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 53, '\u0012'), "digest", 997, 991))
 					{
 						((iL)cred).Y = 1;
 					}
-					else if (Fkj.Q<string, string>(RLO.T<string>((string)auth, 249, 'Þ'), "ntlm", 395, 433))
+					else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 249, 'Þ'), "ntlm", 395, 433))
 					{
 						((iL)cred).Y = 4;
 					}

@@ -64,7 +64,7 @@ namespace kwo170n
 							result = HY.f<string, string>((string)left, (string)right, 176, '\u008A');
 							break;
 						case 3:
-							result = HY.f<string, string>(RLO.T<string>((string)left, 794, '̽'), RLO.T<string>((string)right, 329, 'Ů'), 788, '̮');
+							result = HY.f<string, string>(Http2ConnectionState.T<string>((string)left, 794, '̽'), Http2ConnectionState.T<string>((string)right, 329, 'Ů'), 788, '̮');
 							break;
 						case 4:
 						{

@@ -125,7 +125,7 @@ namespace kwo170n
 							// Fetched column lists are cached in the caller's table map under a
 							// normalized key. Each table is then queried from the connection once
 							// per resolution, even across recursive calls.
-							object tableKey = RLO.T<string>((string)tableName, 625, 'ɖ');
+							object tableKey = Http2ConnectionState.T<string>((string)tableName, 625, 'ɖ');
 							if (OrdinalKeyList.b<object, Hashtable>(tables, tableKey as string, 382, 'ź'))
 							{
 								tableColumns = tables.e(tableKey as string);

@@ -291,7 +291,7 @@ namespace kwo170n
 								tableName = (source as EgF).P();
 							}
 						}
-						object key = RLO.T<string>(tableName as string, 685, 'ʊ');
+						object key = Http2ConnectionState.T<string>(tableName as string, 685, 'ʊ');
 						npw columns;
 						if (OrdinalKeyList.b<object, Hashtable>(tables, key as string, 591, 'ɋ'))
 						{
@@ -306,7 +306,7 @@ namespace kwo170n
 							object internalTableName = column.v("InternalTableName");
 							if (!Epn.jd(internalTableName as string))
 							{
-								object internalKey = RLO.T<string>((string)internalTableName, 72, 'o');
+								object internalKey = Http2ConnectionState.T<string>((string)internalTableName, 72, 'o');
 								tables.t(internalKey as string, columns);
 							}
 						}

@@ -224,7 +224,7 @@ namespace kwo170n
 		/// <param name="val">the value to add</param>
 		private void AddParameter(nk pms, EFg col,  ERT val, ESp icurData, bool append)
 		{
-			string paramName = RLO.T<string>(this.cmd.Q().E(), 975, 'Ϩ') as string;
+			string paramName = Http2ConnectionState.T<string>(this.cmd.Q().E(), 975, 'Ϩ') as string;
 			string columnName = ((ERj)col).f() as string;
 			string paramCheck;
 

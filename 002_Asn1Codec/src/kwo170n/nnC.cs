@@ -85,7 +85,7 @@ namespace kwo170n {
                     while ((items as a).l()) {
                         vH attr = (vH) (items as a).A();
                         object attrName = attr.K();
-                        if (Fwa.K<string, string>(RLO.T<string>(attrName as string, 655, 'ʨ'), "op", 'Â', 129)) {
+                        if (Fwa.K<string, string>(Http2ConnectionState.T<string>(attrName as string, 655, 'ʨ'), "op", 'Â', 129)) {
                             hasOp = true;
                             break;
                         }

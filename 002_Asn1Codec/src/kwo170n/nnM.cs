@@ -121,7 +121,7 @@ internal sealed class nnM : nnX, iZ, iu
     for (int index = 0; index < ((p) columns).R(); ++index)
     {
       CL column = (CL) ((p) columns).c(index);
-      string name = (string) RLO.T<string>(column.H, 8, '/');
+      string name = (string) Http2ConnectionState.T<string>(column.H, 8, '/');
       if (name == "*")
       {
         this.includeAllColumns = true;

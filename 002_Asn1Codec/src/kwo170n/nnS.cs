@@ -145,7 +145,7 @@ namespace kwo170n {
           item.X = (string)aliases.e(index);
         }
         if (required != null && required.R() > index) {
-          item.y = Fkj.Q<string,string> (RLO.T<string> ((string)required.e(index), 96, 'G'), "true", 732, 742);
+          item.y = Fkj.Q<string,string> (Http2ConnectionState.T<string> ((string)required.e(index), 96, 'G'), "true", 732, 742);
         }
         if (valueLists != null && valueLists.R() > index) {
           string valueList = (string)valueLists.e(index);
@@ -781,7 +781,7 @@ namespace kwo170n {
       if (Fkj.Q<string,string> (j, "info", 370, 328)) {
         for (int s = 0; s < list.B.R(); s++) {
           vH entry = (vH) list.B.e(s);
-          string name = RLO.T<string> (entry.K(), 853, 'Ͳ');
+          string name = Http2ConnectionState.T<string> (entry.K(), 853, 'Ͳ');
           string value = entry.C() as string;
 
           if (Fwa.K<string,string> (name, "desc", 'o', 44))
@@ -795,7 +795,7 @@ namespace kwo170n {
           else if (Fkj.Q<string,string> (name, "link", 995, 985))
             csz = value;
           else if (Ek.p (name, "strict"))
-            A = Fkj.Q<string,string> (RLO.T<string> (value, 927, 'θ'), "true", 914, 936);
+            A = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 927, 'θ'), "true", 914, 936);
           else if (Ek.p (name, "treatas"))
             cte = value;
           else if (Ek.p (name, "keywords"))
@@ -803,7 +803,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "prop", 'ƾ', 509))
             ctg = value;
           else if (Ek.p (name, "validate"))
-            cth = Fkj.Q<string,string> (RLO.T<string> (value, 19, '4'), "true", 313, 259) ? 1 : 0;
+            cth = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 19, '4'), "true", 313, 259) ? 1 : 0;
           else if (Ek.p (name, "compileoptions"))
             compileOptions = ParseCompileOptions (value);
           else if (Ek.p (name, "connection"))
@@ -821,9 +821,9 @@ namespace kwo170n {
 
         for (int s = 0; s < list.B.R(); s++) {
           vH entry = (vH) list.B.e(s);
-          string name = RLO.T<string> (entry.K(), 914, 'ε');
+          string name = Http2ConnectionState.T<string> (entry.K(), 914, 'ε');
           string value = entry.C() as string;
-          string kind = RLO.T<string> (entry.f(), 780, '̫');
+          string kind = Http2ConnectionState.T<string> (entry.f(), 780, '̫');
 
           if (Fkj.Q<string,string> (kind, "other", 904, 946))
             item.A.R (name, value);
@@ -832,7 +832,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "nam", 'ϥ', 934))
             item.H = value;
           else if (Fwa.K<string,string> (name, "req", 'ȍ', 590))
-            item.y = Fkj.Q<string,string> (RLO.T<string> (value, 835, 'ͤ'), "true", 935, 925);
+            item.y = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 835, 'ͤ'), "true", 935, 925);
           else if (Fwa.K<string,string> (name, "def", '¤', 231))
             item.J = value;
           else if (Fwa.K<string,string> (name, "type", '\u0011', 82))
@@ -859,7 +859,7 @@ namespace kwo170n {
           } else if (Fkj.Q<string,string> (name, "group", 709, 767))
             item.P = value;
           else if (Fwa.K<string,string> (name, "key", 'č', 334))
-            item.cmz = Fkj.Q<string,string> (RLO.T<string> (value, 616, 'ɏ'), "true", 758, 716);
+            item.cmz = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 616, 'ɏ'), "true", 758, 716);
           else if (Fwa.K<string,string> (name, "prop", 'ϓ', 912))
             item.l = value;
           else if (Fwa.K<string,string> (name, "other", 'π', 899))
@@ -867,7 +867,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "alias", 'Ρ', 994))
             item.X = value;
           else if (Fwa.K<string,string> (name, "validate", 'ʉ', 714))
-            item.v = Fkj.Q<string,string> (RLO.T<string> (value, 152, '¿'), "true", 355, 345) ? 1 : 0;
+            item.v = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 152, '¿'), "true", 355, 345) ? 1 : 0;
         }
 
         b.l (item);
@@ -877,8 +877,8 @@ namespace kwo170n {
 
         for (int s = 0; s < list.B.R(); s++) {
           vH entry = (vH) list.B.e(s);
-          string name = RLO.T<string> (entry.K(), 474, 'ǽ');
-          string kind = RLO.T<string> (entry.f(), 7, ' ');
+          string name = Http2ConnectionState.T<string> (entry.K(), 474, 'ǽ');
+          string kind = Http2ConnectionState.T<string> (entry.f(), 7, ' ');
           string value = entry.C() as string;
 
           if (Fkj.Q<string,string> (kind, "other", 548, 542))
@@ -890,7 +890,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "style", 'ϡ', 930))
             item.g = value;
           else if (Fwa.K<string,string> (name, "req", 'ƶ', 501))
-            item.y = Fkj.Q<string,string> (RLO.T<string> (value, 838, '͡'), "true", 958, 900);
+            item.y = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 838, '͡'), "true", 958, 900);
           else if (Fwa.K<string,string> (name, "def", '˲', 689))
             item.J = value;
           else if (Fwa.K<string,string> (name, "type", '϶', 949))
@@ -904,13 +904,13 @@ namespace kwo170n {
               item.cmy.E (SE.V<string> (allowed, 705, 753), v);
             }
           } else if (Fwa.K<string,string> (name, "key", '̮', 877))
-            item.cmz = Fkj.Q<string,string> (RLO.T<string> (value, 880, '͗'), "true", 458, 496);
+            item.cmz = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 880, '͗'), "true", 458, 496);
           else if (Fwa.K<string,string> (name, "readonly", 'ˈ', 651))
-            item.cna = Fkj.Q<string,string> (RLO.T<string> (value, 1022, 'ϙ'), "true", 659, 681);
+            item.cna = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 1022, 'ϙ'), "true", 659, 681);
           else if (Fwa.K<string,string> (name, "normalized", 'Ū', 297))
-            item.cnb = Fkj.Q<string,string> (RLO.T<string> (value, 518, 'ȡ'), "true", 637, 583);
+            item.cnb = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 518, 'ȡ'), "true", 637, 583);
           else if (Fwa.K<string,string> (name, "isnullable", '̎', 845))
-            item.f = Fkj.Q<string,string> (RLO.T<string> (value, 235, 'Ì'), "true", 174, 148);
+            item.f = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 235, 'Ì'), "true", 174, 148);
           else if (Fwa.K<string,string> (name, "prop", 'Ʀ', 485))
             item.l = value;
           else if (Ek.p (name, "columnsize"))
@@ -924,7 +924,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "reference", 'ˡ', 674))
             item.D = value;
           else if (Fwa.K<string,string> (name, "validate", 'Α', 978))
-            item.v = Fkj.Q<string,string> (RLO.T<string> (value, 70, 'a'), "true", 713, 755) ? 1 : 0;
+            item.v = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 70, 'a'), "true", 713, 755) ? 1 : 0;
         }
 
         csu.l (item);
@@ -934,7 +934,7 @@ namespace kwo170n {
 
         for (int s = 0; s < list.B.R(); s++) {
           vH entry = (vH) list.B.e(s);
-          string name = RLO.T<string> (entry.K(), 868, '̓');
+          string name = Http2ConnectionState.T<string> (entry.K(), 868, '̓');
           string value = entry.C() as string;
 
           if (Fwa.K<string,string> (name, "pref", '\u0012', 81))
@@ -2046,7 +2046,7 @@ namespace kwo170n {
               if (equals + 1 < part.Length)
                 value = SE.V<string> (Ek.n (part, equals + 1), 29, 45);
 
-              options.t (RLO.T<string> (key, 81, 'v'), value);
+              options.t (Http2ConnectionState.T<string> (key, 81, 'v'), value);
             }
           }
         }
@@ -2058,8 +2058,8 @@ namespace kwo170n {
       string value = null;
 
       if (compileOptions != null && CO.m(c) == false &&
-          OrdinalKeyList.b<object, System.Collections.Hashtable> (compileOptions, RLO.T<string> (c, 541, 'Ⱥ'), 237, 'é') == true) {
-        value = compileOptions.e (RLO.T<string> (c, 1008, 'ϗ'));
+          OrdinalKeyList.b<object, System.Collections.Hashtable> (compileOptions, Http2ConnectionState.T<string> (c, 541, 'Ⱥ'), 237, 'é') == true) {
+        value = compileOptions.e (Http2ConnectionState.T<string> (c, 1008, 'ϗ'));
       }
 
       return value;

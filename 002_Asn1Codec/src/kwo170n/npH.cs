@@ -34,7 +34,7 @@ namespace kwo170n {
       string str2 = FL.t<string, string, string, string>((string)(object)str1, "[", ((nju)g).O(), "]", 484, 'ư');
       if (!Epn.jd(((nju)g).O())) {
         EEa selectAll = EFX.m("SELECT * FROM " + (string)(object)str2);
-        npw i = (this.A.C(((EFX)(object)selectAll).Q()) as nn<string, npw>).e(RLO.T<string>(((nju)g).O(), 892, '͛'));
+        npw i = (this.A.C(((EFX)(object)selectAll).Q()) as nn<string, npw>).e(Http2ConnectionState.T<string>(((nju)g).O(), 892, '͛'));
         object obj = (object)new EF();
         for (int index = 0; index < i.y(); ++index) {
           if (i.IL(index)) {
@@ -45,7 +45,7 @@ namespace kwo170n {
         }
         this.X(EFX.m("SELECT " + nXk.Y<object>(obj as EF, 219, '\u0096') + " FROM " + (string)(object)str2 + " "));
         nn<string, npw> tables = new nn<string, npw>();
-        tables.t(RLO.T<string>(((nju)g).O(), 713, 'ˮ'), i);
+        tables.t(Http2ConnectionState.T<string>(((nju)g).O(), 713, 'ˮ'), i);
         nwu nwu = new nwu(this.A, (nHT)null, (string)null, (string)null, ((nju)g).O(), tables);
         this.R.a().WG(nwu);
         ng<IScriptItem> rows = ((nju)g).J();

@@ -49,7 +49,7 @@ namespace kwo170n {
     public void T(int b, string c, string e) {
       if (c == null)
         c = "";
-      string str1 = RLO.T<string>(c, 93, 'z');
+      string str1 = Http2ConnectionState.T<string>(c, 93, 'z');
       object f = (object)new ng<npj>();
       object q = (object)this.dex.x();
       try {
@@ -233,7 +233,7 @@ namespace kwo170n {
         return c == null ? 0 : -1;
       if (c == null)
         return 1;
-      return HY.f<string, string>(RLO.T<string>(b, 214, 'ñ'), RLO.T<string>(c, 303, 'Ĉ'), 589, 'ɷ');
+      return HY.f<string, string>(Http2ConnectionState.T<string>(b, 214, 'ñ'), Http2ConnectionState.T<string>(c, 303, 'Ĉ'), 589, 'ɷ');
     }
 
     protected internal virtual bool o(npj b, int c, string e, string f) {

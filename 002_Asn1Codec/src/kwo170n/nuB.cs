@@ -280,7 +280,7 @@ namespace kwo170n
 			int keyCount = 0;
 			nn<string, npw> tableColumns = new nn<string, npw>();
 			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
-			tableColumns.t(RLO.T<string>(sourceTable.f(), 824, '̟'), (npw)(object)columns);
+			tableColumns.t(Http2ConnectionState.T<string>(sourceTable.f(), 824, '̟'), (npw)(object)columns);
 			ERv<ERj> keyColumns = new ERv<ERj>();
 			ERv<ERj> otherColumns = new ERv<ERj>();
 			for (int index = 0; index < ((npw)(object)columns).y(); index++)
@@ -288,7 +288,7 @@ namespace kwo170n
 				ESn column = (ESn)((npw)(object)columns).L(index);
 				// Pseudo-columns (ISPSEUDOCOLUMN set and not "true") are left out, but only when
 				// they are not key columns.
-				bool skipColumn = !Epn.jd(column.v("ISPSEUDOCOLUMN")) && !Fkj.Q<string, string>(RLO.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
+				bool skipColumn = !Epn.jd(column.v("ISPSEUDOCOLUMN")) && !Fkj.Q<string, string>(Http2ConnectionState.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
 				if (column.af())
 				{
 					keyColumns.Add(new EFg(column.P()));
@@ -474,7 +474,7 @@ namespace kwo170n
 			object selectedColumns = source.r();
 			nn<string, npw> tableColumns = new nn<string, npw>();
 			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
-			tableColumns.t(RLO.T<string>(sourceTable.f(), 953, 'Ξ'), (npw)(object)columns);
+			tableColumns.t(Http2ConnectionState.T<string>(sourceTable.f(), 953, 'Ξ'), (npw)(object)columns);
 			ERv<ERj> replicateColumns = GetReplicateColumns((npw)(object)columns, source.nV(), selectedColumns as ERv<ERj>);
 			bool providerFlag = o.S().uQ();
 			EFC selectQuery = BuildSelect(tableColumns, sourceTable, replicateColumns, o.S().uw(), o.N(), providerFlag);
@@ -720,7 +720,7 @@ namespace kwo170n
 				// throws.
 				string key = Ek.C(entry, "=")[0];
 				string value = Ek.C(entry, "=")[1];
-				if (Fkj.Q<string, string>(RLO.T<string>(key, 353, 'ņ'), RLO.T<string>(table, 786, '̵'), 496, 458))
+				if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(key, 353, 'ņ'), Http2ConnectionState.T<string>(table, 786, '̵'), 496, 458))
 				{
 					return Ek.C(value, ",");
 				}
@@ -807,14 +807,14 @@ namespace kwo170n
 			{
 				return false;
 			}
-			string tableName = RLO.T<string>(table.f(), 274, 'ĵ');
+			string tableName = Http2ConnectionState.T<string>(table.f(), 274, 'ĵ');
 			bool result = false;
 			string[] array = EuR.A.J(ESS.Rj);
 			if (array != null)
 			{
 				for (int index = 0; index < array.Length; index++)
 				{
-					if (Fkj.Q<string, string>(RLO.T<string>(array[index], 536, 'ȿ'), tableName, 881, 843))
+					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(array[index], 536, 'ȿ'), tableName, 881, 843))
 					{
 						result = true;
 					}

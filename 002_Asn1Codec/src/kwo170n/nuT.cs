@@ -859,7 +859,7 @@ namespace kwo170n
                             // so the pair is treated as the same column replaced. Both drop and
                             // add support must be enabled, and at most one removed column is
                             // dropped for each added column.
-                            if (dropColumns && addColumns && Fkj.Q<string, string>(RLO.T<string>(sourceName, 631, 'ɐ'), RLO.T<string>(name, 329, 'Ů'), 3, 57) && !column.a().y().af())
+                            if (dropColumns && addColumns && Fkj.Q<string, string>(Http2ConnectionState.T<string>(sourceName, 631, 'ɐ'), Http2ConnectionState.T<string>(name, 329, 'Ů'), 3, 57) && !column.a().y().af())
                             {
                                 this.DropColumn(table, name);
                                 break;
@@ -983,7 +983,7 @@ namespace kwo170n
                                 // if either the mapped database type name or the source type name
                                 // matches the cached type name, so dialect aliases are not
                                 // reported as mismatches.
-                                bool matches = dataType == cachedColumn.g() || (Fwa.K<string, string>(RLO.T<string>(dbType, 603, 'ɼ'), RLO.T<string>(cachedColumn.K(), 126, 'Y'), 'ƈ', 459) || Fwa.K<string, string>(RLO.T<string>(typeName, 590, 'ɩ'), RLO.T<string>(cachedColumn.K(), 453, 'Ǣ'), '\u0383', 960));
+                                bool matches = dataType == cachedColumn.g() || (Fwa.K<string, string>(Http2ConnectionState.T<string>(dbType, 603, 'ɼ'), Http2ConnectionState.T<string>(cachedColumn.K(), 126, 'Y'), 'ƈ', 459) || Fwa.K<string, string>(Http2ConnectionState.T<string>(typeName, 590, 'ɩ'), Http2ConnectionState.T<string>(cachedColumn.K(), 453, 'Ǣ'), '\u0383', 960));
                                 if (!matches)
                                 {
                                     this.i(ProviderLogMessages.E("Column {0} datatype '{1}' does not match the datatype found in the cache.", new object[]

@@ -61,40 +61,40 @@ namespace kwo170n {
                 return this.GetSchemaColumns(catalog).S();
             }
             else if ("sys_tables".Equals(container)) {
-                return this.GetTablesColumns(catalog, schema, RLO.T<string>(container, 966, 'ϡ')).S();
+                return this.GetTablesColumns(catalog, schema, Http2ConnectionState.T<string>(container, 966, 'ϡ')).S();
             }
             else if ("sys_views".Equals(container)) {
-                return this.GetViewsColumns(catalog, schema, RLO.T<string>(container, 951, 'ΐ')).S();
+                return this.GetViewsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 951, 'ΐ')).S();
             }
             else if ("sys_tablesviews".Equals(container)) {
-                return this.GetTablesViewsColumns(catalog, schema, RLO.T<string>(container, 976, 'Ϸ')).S();
+                return this.GetTablesViewsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 976, 'Ϸ')).S();
             }
             else if ("sys_tablecolumns".Equals(container)) {
-                return this.GetTableColumnsColumns(catalog, schema, RLO.T<string>(container, 850, '͵')).S();
+                return this.GetTableColumnsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 850, '͵')).S();
             }
             else if ("sys_viewcolumns".Equals(container)) {
-                return this.GetViewColumnsColumns(catalog, schema, RLO.T<string>(container, 31, '8')).S();
+                return this.GetViewColumnsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 31, '8')).S();
             }
             else if ("sys_procedures".Equals(container)) {
-                return this.GetProceduresColumns(catalog, schema, RLO.T<string>(container, 930, '΅')).S();
+                return this.GetProceduresColumns(catalog, schema, Http2ConnectionState.T<string>(container, 930, '΅')).S();
             }
             else if ("sys_procedureparameters".Equals(container)) {
-                return this.GetProcedureParametersColumns(catalog, schema, RLO.T<string>(container, 654, 'ʩ')).S();
+                return this.GetProcedureParametersColumns(catalog, schema, Http2ConnectionState.T<string>(container, 654, 'ʩ')).S();
             }
             else if ("sys_keycolumns".Equals(container)) {
-                return this.GetKeyColumnsColumns(catalog, schema, RLO.T<string>(container, 711, 'ˠ')).S();
+                return this.GetKeyColumnsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 711, 'ˠ')).S();
             }
             else if ("sys_connection_props".Equals(container) || "sys_connection_properties".Equals(container)) {
-                return this.GetConnectionPropsColumns(catalog, schema, RLO.T<string>(container, 469, 'ǲ')).S();
+                return this.GetConnectionPropsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 469, 'ǲ')).S();
             }
             else if ("sys_sqlinfo".Equals(container)) {
-                return this.GetSqlInfoColumns(catalog, schema, RLO.T<string>(container, 540, 'Ȼ')).S();
+                return this.GetSqlInfoColumns(catalog, schema, Http2ConnectionState.T<string>(container, 540, 'Ȼ')).S();
             }
             else if ("sys_querystats".Equals(container)) {
-                return this.GetQueryStatsColumns(catalog, schema, RLO.T<string>(container, 895, '\u0358')).S();
+                return this.GetQueryStatsColumns(catalog, schema, Http2ConnectionState.T<string>(container, 895, '\u0358')).S();
             }
             else if ("sys_identity".Equals(container)) {
-                return this.GetIdentityColumns(catalog, schema, RLO.T<string>(container, 582, 'ɡ')).S();
+                return this.GetIdentityColumns(catalog, schema, Http2ConnectionState.T<string>(container, 582, 'ɡ')).S();
             }
             else if ("sys_indexes".Equals((string)container)) {
                 return this.GetIndexesColumns(catalog, schema, ((string)container).ToLower()).S();
@@ -228,7 +228,7 @@ namespace kwo170n {
                         }
                     }
                     for (int i = 0; i < propertyNames.h(); ++i) {
-                        string name = RLO.T<string>(propertyNames.Get(i), 403, 'ƴ');
+                        string name = Http2ConnectionState.T<string>(propertyNames.Get(i), 403, 'ƴ');
                         // Only "_persist_" session properties get a row of their own, and the same
                         // three names are skipped again. The values are added in the order of the
                         // sys_connection_props columns.
@@ -275,7 +275,7 @@ namespace kwo170n {
             if (reference != null && !Epn.jd(reference.f())) {
                 ESn[] columns = GetColumns(reference.y(), reference.v(), reference.f());
                 if (!Epn.jd(select.E())) {
-                    tableColumns.t(RLO.T<string>(select.E(), 103, '@'), new npw(columns));
+                    tableColumns.t(Http2ConnectionState.T<string>(select.E(), 103, '@'), new npw(columns));
                 }
                 njE aggregate = new njE(this.connection);
                 aggregate.v((EFX)statement, tableColumns);

@@ -228,7 +228,7 @@ namespace evdefen.api{
 
 			// A key starting with "/json" has its first five characters removed, so "/json/a/b" is
 			// handled like "/a/b".
-			if(Fwa.K<string, string>(RLO.T<string>(PName, 424, '\u018F'), "/json", '\u036D', 814))
+			if(Fwa.K<string, string>(Http2ConnectionState.T<string>(PName, 424, '\u018F'), "/json", '\u036D', 814))
 			{
 				PName = TextByteUtil.BI(PName, 5);
 			}

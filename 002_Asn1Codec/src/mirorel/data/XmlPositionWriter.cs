@@ -197,7 +197,7 @@ namespace mirorel.data
 					name = FLZ.B<string, string>(prefix, name, '\r', 29);
 
 				if (state.b)
-					name = RLO.T<string>(name, 639, 'ɘ');
+					name = Http2ConnectionState.T<string>(name, 639, 'ɘ');
 
 				//make the key unique by prefixing it with the current element
 				if (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.m, name, 446, 'ƺ'))
@@ -207,7 +207,7 @@ namespace mirorel.data
 					name = RHa.K<object, object, object>(ToKey(RjB.m<string>(GetCurrentName(), CharIndexOfProxy.o<string>(GetCurrentName(), '/', 274, 295) + 1, 831, 780), separator), separator, name, 'ρ', 913);
 
 					if (state.b)
-						name = RLO.T<string>(name, 579, 'ɤ');
+						name = Http2ConnectionState.T<string>(name, 579, 'ɤ');
 
 					while (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.m, name, 820, '̰'))
 						name = Ega.K<object, object>(name, separator, 'Ǽ', 'ƃ');
@@ -216,7 +216,7 @@ namespace mirorel.data
 				//register the namespace with its index
 				key = state.m.x();
 				xpathKeys.t(xpath, key);
-				state.m.R(state.b ? RLO.T<string>(name, 62, '\u0019') : name, key);
+				state.m.R(state.b ? Http2ConnectionState.T<string>(name, 62, '\u0019') : name, key);
 
 				// The new key is recorded as repeated for the current element so EndElement clears
 				// it and MergePositions copies it.

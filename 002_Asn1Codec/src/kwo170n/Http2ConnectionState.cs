@@ -15,7 +15,7 @@ namespace kwo170n{
 /// Holds HTTP/2 connection state: settings, the HPACK encoder and decoder tables, flow-control
 /// windows and the stream currently in use.
 /// </summary>
-internal sealed partial class RLO
+internal sealed partial class Http2ConnectionState
 {
 		public const int b = -1;
 
@@ -147,7 +147,7 @@ internal sealed partial class RLO
 	/// Every field gets a placeholder first, then lK() writes the real defaults. lK() is the one
 	/// place that sets them, so a reconnect through lv() ends up in the same state.
 	/// </summary>
-	internal RLO(Rdp transport)
+	internal Http2ConnectionState(Rdp transport)
 	{
 		session = new FdC.d();
 

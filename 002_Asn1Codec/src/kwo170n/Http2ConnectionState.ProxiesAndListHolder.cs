@@ -2,7 +2,7 @@ using System.Net.Sockets;
 
 namespace kwo170n
 {
-internal sealed partial class RLO
+internal sealed partial class Http2ConnectionState
 {
 	internal static string T<T0>(T0 value, int key, int check)
 	{
