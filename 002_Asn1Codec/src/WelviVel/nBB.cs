@@ -9,7 +9,7 @@ namespace WelviVel
 	internal class nBB : nHj
     {
 
-        private RpE.q rowsAffected;
+        private JsonWriterState.q rowsAffected;
 
         public nBB(int recordsAffected)
             : this((ng<IScriptItem>)null, recordsAffected)
@@ -19,7 +19,7 @@ namespace WelviVel
         
         public nBB(ng<IScriptItem> cols, int recordsAffected)
         {
-            rowsAffected = new RpE.q();
+            rowsAffected = new JsonWriterState.q();
             G = cols;
             int h = recordsAffected;
             rowsAffected.A = h;

@@ -11,7 +11,7 @@ namespace WelviVel
         /// Operation code A is 0 until the first change is appended, after which it is one of the
         /// constants below.
         /// </summary>
-        private RpE.q operation = new RpE.q();
+        private JsonWriterState.q operation = new JsonWriterState.q();
         public string i()
         {
             EF sql = new EF();

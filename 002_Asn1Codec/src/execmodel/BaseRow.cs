@@ -6,14 +6,14 @@ namespace execmodel {
     /// number taken from a static counter.
     /// </summary>
     public partial class BaseRow : kwo170n.ng<IValue>, IRow {
-        private kwo170n.RpE.q versionHolder;
+        private kwo170n.JsonWriterState.q versionHolder;
         private int id;
         private int instanceId;
 
         #region Constructors
 
         private BaseRow(int id, int version) {
-            versionHolder = new kwo170n.RpE.q();
+            versionHolder = new kwo170n.JsonWriterState.q();
 
             // The version is held at 1 while values are appended and is set to the requested
             // version only once the row is complete.
@@ -29,7 +29,7 @@ namespace execmodel {
         public BaseRow(int id) : this(id, 1) { }
 
         protected BaseRow(IRow row, int version) {
-            versionHolder = new kwo170n.RpE.q();
+            versionHolder = new kwo170n.JsonWriterState.q();
 
             versionHolder.A = 1;
             instanceId = instanceCounter++;

@@ -192,7 +192,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 	{
 		public AverageAccumulator(ESn metaData) : base(metaData)
 		{
-			this.resultType = new RpE.q();
+			this.resultType = new JsonWriterState.q();
 			int unknown = -99;
 			this.resultType.A = unknown;
 		}
@@ -249,7 +249,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 			return type;
 		}
 
-		private RpE.q resultType;
+		private JsonWriterState.q resultType;
 	}
 
 	/// <summary>

@@ -57,7 +57,7 @@ namespace kwo170n
         internal bool derEncoding;
         internal int indefiniteOffset;
 
-        private RpE.q outerTag;
+        private JsonWriterState.q outerTag;
 
         /// <summary>
         /// Child decoder over a shared buffer. It inherits whether the owner is inside an
@@ -65,7 +65,7 @@ namespace kwo170n
         /// </summary>
         internal BerEncodingBuffer(byte[] buffer, int wrapTag, BerEncodingBuffer owner)
         {
-            outerTag = new RpE.q();
+            outerTag = new JsonWriterState.q();
 
 
             data = ComponentCore.gfr; // Data buffer.
@@ -92,7 +92,7 @@ namespace kwo170n
 
         internal BerEncodingBuffer(byte[] buffer, int wrapTag)
         {
-            outerTag = new RpE.q();
+            outerTag = new JsonWriterState.q();
 
 
             data = ComponentCore.gfr; // Data buffer.
@@ -117,7 +117,7 @@ namespace kwo170n
 
         internal BerEncodingBuffer(byte[] buffer)
         {
-            outerTag = new RpE.q();
+            outerTag = new JsonWriterState.q();
 
 
             data = ComponentCore.gfr; // Data buffer.
@@ -802,7 +802,7 @@ namespace kwo170n
 
         internal BerEncodingBuffer()
         {
-            outerTag = new RpE.q();
+            outerTag = new JsonWriterState.q();
 
 
             data = ComponentCore.gfr; // Data buffer.

@@ -2,10 +2,10 @@ using System.Security.Cryptography;
 namespace kwo170n {
 	internal sealed class BlockCipherEncryptor : Euv {
 		private int blockSize;
-		private RpE.q schedule;
+		private JsonWriterState.q schedule;
 		internal BlockCipherEncryptor(byte[] c, byte[] e, CipherMode f, PaddingMode h, int j)
 			: base(e, j, j, f, h) {
-			schedule = new RpE.q();
+			schedule = new JsonWriterState.q();
 			K = new uint[120];
 			blockSize = RES.K;
 			schedule.A = 10;

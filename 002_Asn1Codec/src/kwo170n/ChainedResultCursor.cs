@@ -16,7 +16,7 @@ namespace kwo170n
 		/// </summary>
 		private int rowIndex;
 
-		private RpE.q cursor;
+		private JsonWriterState.q cursor;
 
 		public void S(IResultCursor result)
 		{
@@ -221,7 +221,7 @@ namespace kwo170n
 		/// </summary>
 		public ChainedResultCursor()
 		{
-			this.cursor = new RpE.q();
+			this.cursor = new JsonWriterState.q();
 			this.results = new T<IResultCursor>();
 			rowIndex = -1;
 			this.cursor.A = 0;

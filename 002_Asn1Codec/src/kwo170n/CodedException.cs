@@ -12,7 +12,7 @@ internal class CodedException : Exception {
   public const int hna = -1;
   public const int hnb = 0;
 
-  private RpE.q code;
+  private JsonWriterState.q code;
 
 
   /// <summary>
@@ -92,7 +92,7 @@ internal class CodedException : Exception {
   }
 
   public CodedException(Exception inner, int errorCode, string message) : base(message, inner) {
-    code = new RpE.q();
+    code = new JsonWriterState.q();
 
     // The code field always ends as errorCode; 0 is just the initial value.
     code.A = 0;

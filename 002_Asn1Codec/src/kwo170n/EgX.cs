@@ -68,7 +68,7 @@ namespace kwo170n
         /// <summary>
         /// Represents an syntactic type of expression.
         /// </summary>
-        private RpE.q _syntacticType = new RpE.q();
+        private JsonWriterState.q _syntacticType = new JsonWriterState.q();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="EgX"/> class.

@@ -15,7 +15,7 @@ namespace kwo170n
 		/// </summary>
 		public Fdi(int strength)
 		{
-			this.keyInfo = new RpE.q();
+			this.keyInfo = new JsonWriterState.q();
 			this.keyInfo.A = 0;
 			this.saltLength = 0;
 			if (strength == 3)
@@ -63,6 +63,6 @@ namespace kwo170n
 
 		private int saltLength;
 
-		private RpE.q keyInfo;
+		private JsonWriterState.q keyInfo;
 	}
 }

@@ -9,14 +9,14 @@ namespace kwo170n {
 	/// </summary>
 	internal sealed class Fgd : FRv {
 		#region Fields
-		private RpE.q cipherSettings;
+		private JsonWriterState.q cipherSettings;
 		private System.Security.Cryptography.ICryptoTransform transform;
 		private Fpd pendingData;
 		private Fpd prefix;
 		#endregion
 		#region Constructors and Destructors
 		public Fgd() {
-			this.cipherSettings = new RpE.q();
+			this.cipherSettings = new JsonWriterState.q();
 			this.prefix = new Fpd();
 			this.pendingData = new Fpd();
 			base.r = new Fpd();

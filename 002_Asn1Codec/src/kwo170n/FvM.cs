@@ -6,7 +6,7 @@ namespace kwo170n
 	{
 		private FLi model;
 		private int order;
-		private RpE.q parameters;
+		private JsonWriterState.q parameters;
 		/// <summary> Constructor.</summary>
 		/// <param name="modelOrder">the PPMd order.
 		/// </param>
@@ -14,7 +14,7 @@ namespace kwo170n
 		/// </param>
 		public FvM(int modelOrder, int memorySize):base()
 		{
-            parameters = new RpE.q();
+            parameters = new JsonWriterState.q();
             this.h = false;
             this.order = 16;
 			parameters.A=64;

@@ -12,7 +12,7 @@ namespace kwo170n
         /// accumulator.A carries the running mixing value from word to word and from batch to
         /// batch.
         /// </summary>
-        private RpE.q accumulator = new RpE.q();
+        private JsonWriterState.q accumulator = new JsonWriterState.q();
         protected const int SizeLog = 8;
         protected const int Size = 0x100;
         private int remaining;

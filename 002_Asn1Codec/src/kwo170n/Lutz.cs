@@ -161,7 +161,7 @@ namespace kwo170n {
 		private EaO node;
 		private bool closed;
 		private bool indent;
-		private RpE.q state;
+		private JsonWriterState.q state;
 
 		public static int f = 0;
 		public static int l = 1;
@@ -169,7 +169,7 @@ namespace kwo170n {
 
 		public Eaj(string itemName, bool indentOutput)
 		{
-			state = new RpE.q();
+			state = new JsonWriterState.q();
 			name = "";
 			state.A = l;
 			node = null;

@@ -14,7 +14,7 @@ namespace kwo170n
         private int option;
         private string text;
         private nk properties;
-        private RpE.q position = new RpE.q();
+        private JsonWriterState.q position = new JsonWriterState.q();
 
         public MultiStatementRowReader(nTv provider, ESa[] statements, ESp context, int mode, int option, string text, nk properties)
         {

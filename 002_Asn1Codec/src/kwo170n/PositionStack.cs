@@ -7,7 +7,7 @@ namespace kwo170n
   {
     int[] positions;
     int capacity;
-    RpE.q data;
+    JsonWriterState.q data;
 
     public void Clear()
     {
@@ -60,7 +60,7 @@ namespace kwo170n
 
     public PositionStack()
     {
-      this.data = new RpE.q();
+      this.data = new JsonWriterState.q();
       positions = new int[16];
       capacity = 16;
       data.A = 0;

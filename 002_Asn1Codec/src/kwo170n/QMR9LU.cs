@@ -67,7 +67,7 @@ namespace kwo170n {
         private const int LockTimeout = 60000;
         private EHO lockHandle;
         private nBR storage;
-        private RpE.q state = new RpE.q();
+        private JsonWriterState.q state = new JsonWriterState.q();
 
         private nBE()
         {

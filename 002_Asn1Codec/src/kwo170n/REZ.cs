@@ -3,7 +3,7 @@ namespace kwo170n;
 
 internal class REZ : Eug
 	{
-		private RpE.q settings;
+		private JsonWriterState.q settings;
 
 /// <summary>
 /// 64-bit blocks with a 128-bit key, CBC and no padding by default; the round count defaults to 64
@@ -11,7 +11,7 @@ internal class REZ : Eug
 /// </summary>
 public REZ()
 		{
-			settings = new RpE.q();
+			settings = new JsonWriterState.q();
 			settings.A = 0;
 			LegalKeySizesValue = new KeySizes[1]
 			{

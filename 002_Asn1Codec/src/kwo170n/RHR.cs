@@ -11,7 +11,7 @@ namespace kwo170n
 	{
 		private int code;
 		private byte[] content;
-		private RpE.q state;
+		private JsonWriterState.q state;
 		public void K(int value)
 		{
 			code = value;
@@ -78,7 +78,7 @@ namespace kwo170n
 		}
 		public RHR()
 		{
-			state = new RpE.q();
+			state = new JsonWriterState.q();
 			code = 0;
 			int zero = 0;
 			state.A = zero;

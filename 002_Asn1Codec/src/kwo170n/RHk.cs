@@ -36,7 +36,7 @@ internal sealed class RHk : RLM
 
 	private int enablePush;
 
-	private RpE.q initialWindowSize;
+	private JsonWriterState.q initialWindowSize;
 
 	public int v()
 	{
@@ -190,7 +190,7 @@ internal sealed class RHk : RLM
 
 	public RHk()
 	{
-		initialWindowSize = new RpE.q();
+		initialWindowSize = new JsonWriterState.q();
 		this.headerTableSize = -1;
 		enablePush = -1;
 		this.E = -1;

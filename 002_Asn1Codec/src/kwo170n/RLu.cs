@@ -18,7 +18,7 @@ internal sealed class RLu : RLM
 {
 	private int streamDependency;
 
-	private RpE.q weight;
+	private JsonWriterState.q weight;
 
 	public void r(int value)
 	{
@@ -62,7 +62,7 @@ internal sealed class RLu : RLM
 
 	public RLu()
 	{
-		weight = new RpE.q();
+		weight = new JsonWriterState.q();
 		streamDependency = 0;
 		weight.A = 0;
 	}}

@@ -192,12 +192,12 @@ namespace kwo170n
 
         private Riw textBuffer;
 
-        private RpE.q depth;
+        private JsonWriterState.q depth;
 
         public RaT(RaH streamHandler, object context) : base(null, context)
         {
             bool flag;
-            depth = new RpE.q();
+            depth = new JsonWriterState.q();
             handler = null;
             int num = 0;
             depth.A = num;

@@ -37,9 +37,9 @@ namespace kwo170n {
 		private int subtitleType;
 		private RaF root;
 		public bool glv;
-		private RpE.q titleState;
+		private JsonWriterState.q titleState;
 		public RdY() {
-			this.titleState = new RpE.q();
+			this.titleState = new JsonWriterState.q();
 			this.contentType = 0;
 			base.b = 0;
 			this.subtitleType = 0;

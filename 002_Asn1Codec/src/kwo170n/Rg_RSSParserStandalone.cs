@@ -992,11 +992,11 @@ namespace kwo170n
     {
         private int m_nRequired;
         
-        private RpE.q m_capability;
+        private JsonWriterState.q m_capability;
         
         internal RjZ(int nRequired, int nCapability)
         {
-            this.m_capability = new RpE.q();
+            this.m_capability = new JsonWriterState.q();
             m_nRequired = 0;
             this.m_capability.A = 0;
             m_nRequired = nRequired;

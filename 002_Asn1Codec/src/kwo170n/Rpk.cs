@@ -7,7 +7,7 @@ using System.Text;
 namespace kwo170n
 {
     /// <summary>
-    /// Writes JSON token by token through a small state machine held in RpE, and reads JSON input
+    /// Writes JSON token by token through a small state machine held in JsonWriterState, and reads JSON input
     /// through Rpg. States: 0 = nothing written yet, 1 = inside an object expecting a property
     /// name, 2 = after a property name expecting its value, 3 = inside an array, 4 = document
     /// complete.
@@ -33,7 +33,7 @@ namespace kwo170n
             this.state.e = closeOutput;
             this.E = "";
             this.validate = true;
-            this.state.K = new RpE();
+            this.state.K = new JsonWriterState();
 
             // The sink is optional; when it is not an EYF it stays null and every event raiser
             // below becomes a no-op.

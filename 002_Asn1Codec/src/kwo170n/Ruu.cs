@@ -11,7 +11,7 @@ namespace kwo170n
 	{
 		private AsymmetricAlgorithm algorithm = null;
 
-		private RpE.q keySettings = new RpE.q();
+		private JsonWriterState.q keySettings = new JsonWriterState.q();
 
 		internal Ruu(AsymmetricAlgorithm algorithm)
 		{

@@ -8,7 +8,7 @@ namespace kwo170n
 	{
 		internal ObjectVector K;
 
-		private RpE.q i;
+		private JsonWriterState.q i;
 
 		public abstract override void GF(BerEncodingBuffer _);
 
@@ -18,7 +18,7 @@ namespace kwo170n
 		{
 			// i.A counts the bytes that child elements have used so far, compared against m to
 			// detect the end.
-			i = new RpE.q();
+			i = new JsonWriterState.q();
 			int num = 0;
 			i.A = num;
 			K = new ObjectVector();

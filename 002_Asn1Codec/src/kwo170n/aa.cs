@@ -20,7 +20,7 @@ namespace kwo170n
 
 			internal bool e;
 
-			internal RpE K;
+			internal JsonWriterState K;
 
 			internal Asn1Codec.JsonTreeReader F;
 		}

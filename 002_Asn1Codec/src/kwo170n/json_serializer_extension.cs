@@ -306,7 +306,7 @@ namespace kwo170n
     internal RiO(StreamWrapperBase inner) : this(inner, 1024)
     {
     }
-    private RpE.q pending = new RpE.q();
+    private JsonWriterState.q pending = new JsonWriterState.q();
     internal RiO(StreamWrapperBase inner, int size) : base((System.IO.Stream) inner)
     {
       buffer = new byte[size];

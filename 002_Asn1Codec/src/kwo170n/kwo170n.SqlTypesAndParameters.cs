@@ -439,7 +439,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The writer state of RpE: its stack of open containers and the text written so far.
+		/// The writer state of JsonWriterState: its stack of open containers and the text written so far.
 		/// </summary>
 		internal sealed class h
 		{

@@ -191,6 +191,6 @@ namespace kwo170n
 		// Normalized column names, keyed by the table-qualified column name.
 		private nn<string, string> columnNameCache;
 
-		private RpE.q options = new RpE.q();
+		private JsonWriterState.q options = new JsonWriterState.q();
 	}
 }

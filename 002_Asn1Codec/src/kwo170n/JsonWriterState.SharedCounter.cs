@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal sealed partial class RpE
+    internal sealed partial class JsonWriterState
     {
         /// <summary>
         /// A mutable integer that its holders share and update in place.

@@ -8,10 +8,10 @@ namespace kwo170n
     /// The stack of open containers, plus the writer state used when the stack is empty. It also
     /// holds the text helpers for numbers and escaping.
     /// </summary>
-    internal sealed partial class RpE
+    internal sealed partial class JsonWriterState
     {
         // Constructor
-        public RpE()
+        public JsonWriterState()
         {
             this.data = new ESn.h();
             this.data.G = new ObjectVector();
