@@ -61,7 +61,7 @@ namespace kwo170n
         /// </summary>
         internal static byte[] j(ushort value, char check, short seed)
         {
-            int[] fallbackTable = Rwd.S;
+            int[] fallbackTable = SaslPlainMechanism.S;
             char[] missTable = nXQ.DK;
             char[] hitTable = nnu.DF;
             byte[] stepTable = nYd.t;

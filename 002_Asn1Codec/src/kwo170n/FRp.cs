@@ -132,7 +132,7 @@ namespace kwo170n
                 result = String.Format((string)(object)format, (object)argument);
             }
 
-            Rwd.S[124] = (Rwd.S[124] | Rwd.S[31]) & 211;
+            SaslPlainMechanism.S[124] = (SaslPlainMechanism.S[124] | SaslPlainMechanism.S[31]) & 211;
             return result;
         }
     }

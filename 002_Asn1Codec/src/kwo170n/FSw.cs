@@ -1015,7 +1015,7 @@ internal const int l=1;
 		int counter = 0;
 		char[] startTable = FYH.A;
 		char[] fallbackTable = nnu.DF;
-		int[] branchTable = Rwd.S;
+		int[] branchTable = SaslPlainMechanism.S;
 		char[] stepTable = Rgd.DG;
 		int state = 10;
 		while (true)

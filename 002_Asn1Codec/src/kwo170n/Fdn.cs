@@ -112,7 +112,7 @@ namespace kwo170n
             int limit, step;
             byte[] keyTable = wF.y;
             char[] charTable = nXQ.DK;
-            int[] intTable = Rwd.S;
+            int[] intTable = SaslPlainMechanism.S;
             int state = 9;
             while (true)
             {

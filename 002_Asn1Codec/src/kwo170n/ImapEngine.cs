@@ -1880,13 +1880,13 @@ namespace kwo170n {
                             case AuthPlainCompat:
                             case AuthSaslPlain: {
                                 SendCommand("AUTHENTICATE PLAIN");
-                                Rwd plain = new Rwd();
+                                SaslPlainMechanism plain = new SaslPlainMechanism();
                                 plain.a(1);
                                 SendAuthResponse(plain.cj(fo, password, settings.G), true);
                                 break;
                             }
                             case AuthXOAuth2: {
-                                RwS oauth = new RwS();
+                                SaslXOAuth2Mechanism oauth = new SaslXOAuth2Mechanism();
                                 oauth.a(1);
                                 SendCommand("AUTHENTICATE XOAUTH2", oauth.cj(fo, password, settings.G));
                                 if (base.b.StartsWith("+ ")) {

@@ -48,13 +48,13 @@ namespace kwo170n {
 					break;
 				case 1:
 					result = uri.IsFile;
-					state = Rwd.S[49] - 43108;
+					state = SaslPlainMechanism.S[49] - 43108;
 					break;
 				case 2:
 					state = nYd.t[97] - 206;
 					break;
 				case 3:
-					state = ((second ^ first) - 98 ^ attempts) == 0 ? Rwd.S[156] - 40858 : 9;
+					state = ((second ^ first) - 98 ^ attempts) == 0 ? SaslPlainMechanism.S[156] - 40858 : 9;
 					break;
 				case 4:
 					return result;

@@ -635,7 +635,7 @@ namespace kwo170n
                     string name = (string)argParameterList.c(j - 1);
                     string value = (string)argParameterList.c(j);
 
-                    if (RwS.x<string, string>(name, value, 861, '̊') > 0)
+                    if (SaslXOAuth2Mechanism.x<string, string>(name, value, 861, '̊') > 0)
                     {
                         argParameterList.E(value, j - 1);
                         argParameterList.E(name, j);

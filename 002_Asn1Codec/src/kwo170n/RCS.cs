@@ -37,7 +37,7 @@ namespace kwo170n {
             int state = 0;
             char[] first = Rgd.DG;
             byte[] second = execmodel.SourcePath.Q;
-            int[] third = Rwd.S;
+            int[] third = SaslPlainMechanism.S;
             char[] fourth = nBY.o;
             char[] fifth = nnu.DF;
             char[] sixth = npL.P;

@@ -1083,7 +1083,7 @@ namespace kwo170n
 						}
 						case 7:
 						{
-							RwS oauth = new RwS();
+							SaslXOAuth2Mechanism oauth = new SaslXOAuth2Mechanism();
 							oauth.a(1);
 							SendHiddenCommand(FLZ.B<string, string>("AUTH XOAUTH2 ", oauth.cj(settings.d, settings.u, base.G), 'ϖ', 966), "AUTH XOAUTH2 ********");
 							if (Fwa.K<string, string>(b, "334 ", 'ά', 1007))
@@ -1098,7 +1098,7 @@ namespace kwo170n
 						}
 						case 4:
 						{
-							Rwd plain = new Rwd();
+							SaslPlainMechanism plain = new SaslPlainMechanism();
 							plain.a(1);
 							SendHiddenCommand("AUTH PLAIN " + plain.cj(settings.d, settings.u, base.G), "AUTH PLAIN ********");
 							break;

@@ -402,7 +402,7 @@ public override void YY(
       {
       int limit = 509;
       int bound = total / 4 - divisor;
-      Rwd.S[126] = Rwd.S[126] * count & 217;
+      SaslPlainMechanism.S[126] = SaslPlainMechanism.S[126] * count & 217;
       step = limit < bound ? 5 : 2;
       }
      continue;

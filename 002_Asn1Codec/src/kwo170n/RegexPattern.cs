@@ -126,7 +126,7 @@ namespace kwo170n
       Int32 result = 0, sum = 0;
       Int32 counter;
       Int32 state;
-      int[] stateTable = Rwd.S;
+      int[] stateTable = SaslPlainMechanism.S;
       char[] charTable = npL.P;
       byte[] byteTable = nYd.t;
       counter = 0;

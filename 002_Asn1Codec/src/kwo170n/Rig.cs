@@ -799,7 +799,7 @@ namespace kwo170n
         internal static PropertyInfo D<T0, T1>(T0 type, T1 name, int key, short seed) where T0 : Type where T1 : class
         {
             PropertyInfo property = null;
-            int[] table = Rwd.S;
+            int[] table = SaslPlainMechanism.S;
             char[] chars = nXQ.DK;
             byte[] bytes = ETd.gW.DI;
             int pass = 0;

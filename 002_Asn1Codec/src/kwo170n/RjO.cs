@@ -163,7 +163,7 @@ namespace kwo170n
 			int counter = 0;
 			int state = 4;
 			byte[] table1 = execmodel.SourcePath.Q;
-			int[] table2 = Rwd.S;
+			int[] table2 = SaslPlainMechanism.S;
 			char[] table3 = nnu.DF;
 			byte[] table4 = FvF.e;
 			byte[] table5 = MelmeTro.AppOps.GetUsers.DH;
@@ -228,7 +228,7 @@ namespace kwo170n
 			int counter = 0;
 			int state = 4;
 			char[] table1 = nnu.DF;
-			int[] table2 = Rwd.S;
+			int[] table2 = SaslPlainMechanism.S;
 			byte[] table3 = Mj.Du;
 			byte[] table4 = wF.y;
 			char[] table5 = Rgd.DG;

@@ -549,7 +549,7 @@ private void RunAction(int action)
 
                 case 4:
                 {
-                    Rwd plainAuthenticator = new Rwd();
+                    SaslPlainMechanism plainAuthenticator = new SaslPlainMechanism();
                     plainAuthenticator.a(1);
                     SendCommand("AUTH PLAIN " + plainAuthenticator.cj(user, state.t, authorizationIdentity));
                     break;

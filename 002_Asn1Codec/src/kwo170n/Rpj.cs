@@ -37,7 +37,7 @@ namespace kwo170n
 			string result = null;
 			int counter = 0;
 			char[] table1 = nBY.o;
-			int[] table2 = Rwd.S;
+			int[] table2 = SaslPlainMechanism.S;
 			byte[] table3 = execmodel.SourcePath.Q;
 			char[] table4 = nnu.DF;
 			byte[] table5 = MelmeTro.AppOps.GetUsers.DH;

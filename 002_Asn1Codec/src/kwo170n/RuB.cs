@@ -64,7 +64,7 @@ namespace kwo170n
         {
             int result = 0;
             char[] tableA = nXQ.DK;
-            int[] tableB = Rwd.S;
+            int[] tableB = SaslPlainMechanism.S;
             byte[] tableC = ETd.gW.DI;
             int round = 0;
             int state = 7;

@@ -122,7 +122,7 @@ namespace kwo170n
         {
             System.Data.StatementType result = default;
             int number = 0, parity = 0;
-            int[] tableA = Rwd.S;
+            int[] tableA = SaslPlainMechanism.S;
             byte[] tableB = nYd.t;
             byte[] tableC = ETd.gW.DI;
             byte[] tableD = FvF.e;

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// Challenge-response digest mechanism. f counts the stages: at 1 it parses the server
 	/// challenge and at 2 it reads rspauth.
 	/// </summary>
-	internal sealed class Rwv : Rwg
+	internal sealed class Rwv : SaslMechanism
 	{
 		private EgM.k state;
 

@@ -1523,7 +1523,7 @@ internal sealed class RaH:RdH, RLQ
     {
       // Authenticate using the PLAIN mechanism.
 
-      Rwd plain = new Rwd();
+      SaslPlainMechanism plain = new SaslPlainMechanism();
 
       string plainData = TextByteUtil.J(1, plain.cj(this.X(), this.Q(), this.WS));
       this.SendAndWait(

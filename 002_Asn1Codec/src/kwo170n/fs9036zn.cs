@@ -1241,7 +1241,7 @@ namespace kwo170n
 			int state = 2;
 			char[] firstTable = FYH.A;
 			byte[] secondTable = wF.y;
-			int[] thirdTable = Rwd.S;
+			int[] thirdTable = SaslPlainMechanism.S;
 			char[] fourthTable = nXQ.DK;
 			while (true)
 			{

@@ -378,7 +378,7 @@ namespace kwo170n
             int count = 0;
             int step = 0;
             byte[] bytes = Mj.Du;
-            int[] ints = Rwd.S;
+            int[] ints = SaslPlainMechanism.S;
             char[] chars = FYH.A;
             char[] keys = nBY.o;
             int state = 2;

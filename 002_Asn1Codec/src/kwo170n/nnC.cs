@@ -135,7 +135,7 @@ namespace kwo170n {
 
         internal static byte[] G<T0>(T0 b, short c, char e) where T0 : System.Security.Cryptography.KeyedHashAlgorithm {
             byte[] l = MelmeTro.AppOps.GetUsers.DH;
-            var m = Rwd.S;
+            var m = SaslPlainMechanism.S;
 
             {
                 var j = 6;

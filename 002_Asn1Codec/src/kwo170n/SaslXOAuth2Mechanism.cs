@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-	internal sealed class RwS : Rwg
+	internal sealed class SaslXOAuth2Mechanism : SaslMechanism
 	{
 		public override string cj(string user, string password, string token)
 		{

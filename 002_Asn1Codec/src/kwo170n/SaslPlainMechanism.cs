@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal sealed class Rwd : Rwg
+	internal sealed class SaslPlainMechanism : SaslMechanism
 	{
 		internal static int[] S;
 

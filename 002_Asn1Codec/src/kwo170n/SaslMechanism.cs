@@ -6,7 +6,7 @@ namespace kwo170n
 	/// Base for the mechanisms that build a client response; T is the encoding mode and -1 means
 	/// the response is returned unencoded.
 	/// </summary>
-	internal abstract class Rwg
+	internal abstract class SaslMechanism
 	{
 		internal string s;
 
