@@ -52,7 +52,7 @@ namespace Asn1Codec
 
 		public const int PriorityUrgent = 3;
 
-		private kwo170n.RwL client;
+		private kwo170n.SmppClient client;
 		private MaskGenAlgorithm2.Parameters sinkHolder;
 
 		public SmsGateway() : this(null)
@@ -69,7 +69,7 @@ namespace Asn1Codec
 
 			try
 			{
-				client = new kwo170n.RwL(this, this);
+				client = new kwo170n.SmppClient(this, this);
 				client.HK("");
 				client.Hc(1);
 				client.g("");

@@ -14,7 +14,7 @@ using System.Web.UI.HtmlControls;
 namespace kwo170n
 {
     /// <summary>
-    /// Wraps one RwL instance held in state.t and passes it this object twice, so calls made back
+    /// Wraps one SmppClient instance held in state.t and passes it this object twice, so calls made back
     /// through RQa and Ewa land in the virtual methods at the end of this class. Setters translate
     /// CodedException into FpB. Plain getters do not, so an CodedException thrown inside one reaches the caller
     /// unchanged.
@@ -70,7 +70,7 @@ namespace kwo170n
         public FQd(FQF oEvents)
         {
             state = new nnO.v();
-            // Set to null first so that Dispose sees null, not a half-built client, if the RwL
+            // Set to null first so that Dispose sees null, not a half-built client, if the SmppClient
             // constructor throws.
             state.t = null;
 
@@ -83,7 +83,7 @@ namespace kwo170n
                     // Passing this for both arguments means the client reports back into this
                     // wrapper. The events field is assigned just above, so callbacks raised during
                     // setup can already reach the sink.
-                    state.t = new RwL(this, this);
+                    state.t = new SmppClient(this, this);
 
                     // HK is also the setter behind K, so the first value starts out as an empty
                     // string.
@@ -3408,7 +3408,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Reads through the RdS view of the client, not a member of RwL. If state.t is not an RdS,
+        /// Reads through the RdS view of the client, not a member of SmppClient. If state.t is not an RdS,
         /// this throws InvalidCastException. The value read is the one Ls writes.
         /// </summary>
         public int CK()

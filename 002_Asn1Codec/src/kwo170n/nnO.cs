@@ -173,7 +173,7 @@ internal sealed partial class nnO : nnB, IEnumerable<IScriptItem>, IEnumerable
 
   internal sealed class v
   {
-    internal RwL t;
+    internal SmppClient t;
 
     internal v()
     {

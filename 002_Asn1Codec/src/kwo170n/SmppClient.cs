@@ -4,7 +4,7 @@ using Asn1Codec;
 
 namespace kwo170n
 {
-    internal sealed class RwL : ProxySocket
+    internal sealed class SmppClient : ProxySocket
     {
         #region Constants
 
@@ -170,7 +170,7 @@ namespace kwo170n
 
         #region Constructors
 
-        static RwL()
+        static SmppClient()
         {
             hrs = new int[]
             {
@@ -202,7 +202,7 @@ namespace kwo170n
             hrt[101] = 8364;
         }
 
-        public RwL(object owner, object context) : base(owner, context)
+        public SmppClient(object owner, object context) : base(owner, context)
         {
             gir = "";
             password = "";
