@@ -455,19 +455,19 @@ namespace MelmeTro {
                 // Array elements are addressed as "node.[n]" in the parsed object and as "path[n]"
                 // in the tree, which sends them down the index branch of Assign.
                 if (javaScriptObject.w() == JsonArrayType) {
-                    node = RiF.B(new object[] {node, ".[", n, "]"}, 'h', 76);
+                    node = SystemCertificateStore.B(new object[] {node, ".[", n, "]"}, 'h', 76);
                     javaScriptObject.xK(node);
                     if (javaScriptObject.w() == JsonArrayType || javaScriptObject.w() == JsonObjectType) {
-                        WalkObject(javaScriptObject, node, RiF.B(new object[] {currPath, "[", n, "]"}, 'ȩ', 525));
+                        WalkObject(javaScriptObject, node, SystemCertificateStore.B(new object[] {currPath, "[", n, "]"}, 'ȩ', 525));
                     }
                     else {
-                        Assign(RiF.B(new object[] {currPath, "[", n, "]"}, '-', 9), javaScriptObject.xS(), GetNodeType(javaScriptObject.w()));
+                        Assign(SystemCertificateStore.B(new object[] {currPath, "[", n, "]"}, '-', 9), javaScriptObject.xS(), GetNodeType(javaScriptObject.w()));
                     }
                 }
                 else if (javaScriptObject.w() == JsonObjectType) {
                     // For an object, the n-th member is selected by position first. Its name, read
                     // with J(), then builds both the object path and the tree path.
-                    javaScriptObject.xK(RiF.B(new object[] {node, ".[", n, "]"}, 'Ơ', 388));
+                    javaScriptObject.xK(SystemCertificateStore.B(new object[] {node, ".[", n, "]"}, 'Ơ', 388));
                     node = RvB.J<string, string, string>(node, ".", javaScriptObject.J(), 'ː', 742);
                     if (javaScriptObject.w() == JsonArrayType || javaScriptObject.w() == JsonObjectType) {
                         WalkObject(javaScriptObject, node, RvB.J<string, string, string>(currPath, "/", javaScriptObject.J(), 'ɥ', 595));

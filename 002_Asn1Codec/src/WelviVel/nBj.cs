@@ -193,7 +193,7 @@ namespace WelviVel
                 // sync block.
                 if (state.h.h == null)
                 {
-                    state.f = new System.Exception(RiF.B(new object[] { "The <before> and <after> blocks must be contained in <sync> blocks. More than one set of " +
+                    state.f = new System.Exception(SystemCertificateStore.B(new object[] { "The <before> and <after> blocks must be contained in <sync> blocks. More than one set of " +
                         "<before> and <after> blocks must appear in pairs. Error Position: (", parser.Hp, ",", parser.fl(), ")." }, 'ƶ', 402));
                     return;
                 }
@@ -206,7 +206,7 @@ namespace WelviVel
                 }
                 else if (!Ek.p(oldName, nameOnly))
                 {
-                    state.f = new System.Exception(RiF.B(new object[] { "The table name does not match. Expected: [", oldName, "]. Error Position: (", parser.Hp, ",", parser.fl(), ")." }, 'ř', 381));
+                    state.f = new System.Exception(SystemCertificateStore.B(new object[] { "The table name does not match. Expected: [", oldName, "]. Error Position: (", parser.Hp, ",", parser.fl(), ")." }, 'ř', 381));
                 }
                 // Attributes on the table element are taken as column values directly, in addition
                 // to child columns.

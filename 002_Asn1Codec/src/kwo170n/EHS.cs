@@ -212,7 +212,7 @@ namespace kwo170n
 		{
 			// Joins seven pieces into one namespace fragment; version is formatted into the 'v'
 			// segment.
-			return (object)RiF.B(new object[7] { "<ns prefix='", prefix, "' name='http://www.melmetro.com/ns?", name, "Ops/v", version, "/' />" }, '4', 16) as string;
+			return (object)SystemCertificateStore.B(new object[7] { "<ns prefix='", prefix, "' name='http://www.melmetro.com/ns?", name, "Ops/v", version, "/' />" }, '4', 16) as string;
 		}
 	}
 }

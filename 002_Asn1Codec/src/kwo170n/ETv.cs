@@ -195,7 +195,7 @@ namespace kwo170n
 											// Warnings use verbosity level 3; truncation only
 											// happens when option 2 is set, and otherwise the
 											// message says the value "may be" truncated.
-											this.ear.xx(3, "", RiF.B(parts, '϶', 978));
+											this.ear.xx(3, "", SystemCertificateStore.B(parts, '϶', 978));
 										}
 									}
 								}

@@ -1708,9 +1708,9 @@ namespace kwo170n {
 			for (int ii = 0; ii < expected.lAI(); ii++) {
 				string expectedPath = expected.lAt();
 				string actualPath = actual.lAt();
-				expected.yt(RiF.B(new object[] { expectedPath, "/[", ii+1, "]" }, 'Ɠ', 439));
+				expected.yt(SystemCertificateStore.B(new object[] { expectedPath, "/[", ii+1, "]" }, 'Ɠ', 439));
 				int innerRepeat = actual.lAI();
-				actual.yt(RiF.B(new object[] { actualPath, "/[", ii+1, "]" }, '\u007F', 91));
+				actual.yt(SystemCertificateStore.B(new object[] { actualPath, "/[", ii+1, "]" }, '\u007F', 91));
 				if (ignoreOrder && !Epn.Fb(actual.lAR(),expected.lAR())) {
 					bool found = false;
 					for (int i = 0; i < innerRepeat; i++) {
@@ -1739,12 +1739,12 @@ namespace kwo170n {
 			}
 			for (int ii = 0; ii < expected.g(); ii++) {
 				string path = (string) expected.xf();
-				expected.xK(RiF.B(new object[] { path, "/[", ii+1, "]" }, 'Ν', 953));
-				actual.xK(RiF.B(new object[] { path, "/[", ii+1, "]" }, 'ɰ', 596));
+				expected.xK(SystemCertificateStore.B(new object[] { path, "/[", ii+1, "]" }, 'Ν', 953));
+				actual.xK(SystemCertificateStore.B(new object[] { path, "/[", ii+1, "]" }, 'ɰ', 596));
 				if (ignoreOrder && !(Su.vX(actual.J(),expected.J()) && (!Fkj.Q<string, string>(actual.J(), "", 548, 542) || !Fkj.Q<string, string>(expected.J(), "", 82, 104) || Epn.Fb(actual.xS(),expected.xS())))) {
 					actual.xK(path);
 					for (int i = 0; i < actual.g(); i++) {
-						actual.xK(RiF.B(new object[] { path, "/[", i+1, "]" }, 'ϳ', 983));
+						actual.xK(SystemCertificateStore.B(new object[] { path, "/[", i+1, "]" }, 'ϳ', 983));
 						if (Su.vX(actual.J(),expected.J()) && Epn.Fb(actual.xS(),expected.xS())) {
 							break;
 						} else {

@@ -225,7 +225,7 @@ namespace kwo170n
                         ((object[])newpath)[1] = "[";
                         ((object[])newpath)[2] = j2;
                         ((object[])newpath)[3] = "]";
-                        var currentNode = RiF.B((object[])newpath, 'À', 228);
+                        var currentNode = SystemCertificateStore.B((object[])newpath, 'À', 228);
                         if (!handler.v(
                             FLZ.B<string, string>(
                                 newPath, (string)currentNode, 'ˋ', 731)))

@@ -768,7 +768,7 @@ internal const int l=1;
 
 	private string GetDefaultOutputName()
 	{
-		string name = (string)(object)RiF.B(new object[] { jab, ".", entryIndex, ".unzipped" }, '\u01C8', 492);
+		string name = (string)(object)SystemCertificateStore.B(new object[] { jab, ".", entryIndex, ".unzipped" }, '\u01C8', 492);
 		if (!Fkj.Q<string, string>(headerFileName, "", 1020, 966))
 		{
 			name = headerFileName;

@@ -106,7 +106,7 @@ namespace kwo170n {
                 parts[4] = inner.t[2] & 255;
                 parts[5] = ".";
                 parts[6] = inner.t[3] & 255;
-                this.Value = RiF.B(parts, '[', 127);
+                this.Value = SystemCertificateStore.B(parts, '[', 127);
             } else {
                 Value = TextByteUtil.Hi(inner.t);
             }

@@ -124,7 +124,7 @@ namespace kwo170n
                 seedParts[3] = this.nonce;
                 seedParts[4] = this.digest.e;
                 seedParts[5] = RMO.v();
-                this.digest.U = RiF.B(seedParts, '˟', 763) as string;
+                this.digest.U = SystemCertificateStore.B(seedParts, '˟', 763) as string;
                 this.digest.U = RHi.Hash(6, this.digest.U);
                 this.digest.Y = 0;
             }

@@ -217,7 +217,7 @@ namespace kwo170n
                     range[1] = limit.w();
                     range[2] = " and row_number <= ";
                     range[3] = limit.v() + limit.w();
-                    object condition = RiF.B(range, '\u0314', 816);
+                    object condition = SystemCertificateStore.B(range, '\u0314', 816);
                     template = Epn.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
                     return (string)template;
                 }

@@ -957,7 +957,7 @@ namespace kwo170n {
       } else if (y()) {
         store = new RiR();
       } else if (state.c == 0 || state.c == 1) {
-        store = new RiF();
+        store = new SystemCertificateStore();
       } else if (state.c >= 6) {
         store = new RYg();
       } else if (state.c == 3 || state.c == 2) {
@@ -1099,7 +1099,7 @@ namespace kwo170n {
           }
         } else {
           RSS last = chain[chain.Length - 1];
-          RiF store = new RiF();
+          SystemCertificateStore store = new SystemCertificateStore();
           String[] storeNames = new String[] { "Root", "CA" };
 
           for (int i = 0; i < storeNames.Length; ++i) {

@@ -102,7 +102,7 @@ internal sealed class RLC : RLM
 			// error.
 			if (f() >= T())
 			{
-				throw new CodedException(1, RiF.B(new object[]
+				throw new CodedException(1, SystemCertificateStore.B(new object[]
 				{
 					"PROTOCOL_ERROR: Receive Data Frame with PadLength ",
 					f(),

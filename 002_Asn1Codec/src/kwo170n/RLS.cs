@@ -1078,7 +1078,7 @@ namespace kwo170n {
             }
             int dot = Ekp.x<string, string>(((RdS)this).C(), ".", 0, 59);
             if (dot > 0) {
-                state.D.D(RiF.B(new object[] { Rpj.t<string>(((RdS)this).C(), 0, dot, 877, '͵'), "_", port, "_", RMO.v(), RjB.m<string>(((RdS)this).C(), dot, 727, 740) }, '\u00AD', 137));
+                state.D.D(SystemCertificateStore.B(new object[] { Rpj.t<string>(((RdS)this).C(), 0, dot, 877, '͵'), "_", port, "_", RMO.v(), RjB.m<string>(((RdS)this).C(), dot, 727, 740) }, '\u00AD', 137));
             } else {
                 state.D.D(string.Concat(new object[] { ((RdS)this).C(), "_", port, "_", RMO.v() }));
             }
@@ -1230,7 +1230,7 @@ namespace kwo170n {
                                     host = TextByteUtil.Sk(host, 0, zoneIndex);
                                 }
                             }
-                            address = RiF.B(new object[] { "|", protocol, "|", host, "|", port, "|" }, '·', 931);
+                            address = SystemCertificateStore.B(new object[] { "|", protocol, "|", host, "|", port, "|" }, '·', 931);
                         } else {
                             string[] octets = TextByteUtil.SR(host, ".", true);
                             address = string.Concat(new object[] { TextByteUtil.Bu(",", octets), ",", port / 256, ",", port % 256 });
@@ -1356,7 +1356,7 @@ namespace kwo170n {
         public void wg(bool connect) {
             if (connect) {
                 if (!mI()) {
-                    YW(2, RiF.B(new object[] { "Connecting to FTP server at ", mV(), ":", mK(), "." }, 'Ȗ', 562));
+                    YW(2, SystemCertificateStore.B(new object[] { "Connecting to FTP server at ", mV(), ":", mK(), "." }, 'Ȗ', 562));
                     jW(true);
                     StartSession();
                 }

@@ -339,7 +339,7 @@ namespace kwo170n
             {
                 if (node.y() == 1)
                 {
-                    path = RiF.B(new object[]
+                    path = SystemCertificateStore.B(new object[]
                     {
                         path,
                         "/[",

@@ -576,7 +576,7 @@ namespace kwo170n
 					int count = this.settings.y.iC();
 					for (int index = 1; index <= count; index++)
 					{
-						string entryPath = RiF.B(new object[]
+						string entryPath = SystemCertificateStore.B(new object[]
 						{
 							valuePath,
 							"/[",
@@ -718,7 +718,7 @@ namespace kwo170n
 					parts[2] = this.settings.V;
 					parts[3] = ":";
 					parts[4] = this.webServer.bq();
-					this.settings.U = RiF.B(parts, 'ű', 341) as string;
+					this.settings.U = SystemCertificateStore.B(parts, 'ű', 341) as string;
 				}
 				if (this.autoAuthorizationUrl)
 				{
@@ -844,7 +844,7 @@ namespace kwo170n
 				parts[2] = this.settings.V;
 				parts[3] = ":";
 				parts[4] = this.webServer.bq();
-				this.settings.U = (RiF.B(parts, '˩', 717) as string);
+				this.settings.U = (SystemCertificateStore.B(parts, '˩', 717) as string);
 			}
 			if (this.autoAuthorizationUrl)
 			{

@@ -850,7 +850,7 @@ namespace kwo170n
 			// size is kept.
 			if (!(size <= MaxBlockSize && size >= MinBlockSize))
 			{
-				throw new CodedException(RiF.B(new object[] { "Block size must be between ", MinBlockSize, " and ", MaxBlockSize, " ." }, '\u00F0', 212));
+				throw new CodedException(SystemCertificateStore.B(new object[] { "Block size must be between ", MinBlockSize, " and ", MaxBlockSize, " ." }, '\u00F0', 212));
 			}
 			this.state.T = size;
 		}

@@ -2135,7 +2135,7 @@ namespace kwo170n
                     ghz.v(1);
                     return;
                 }
-                Q(RiF.B(new object[] { "socks://", remoteHost, ":", hK }, 'ʑ', 693), ref proxyHost, ref proxyPort);
+                Q(SystemCertificateStore.B(new object[] { "socks://", remoteHost, ":", hK }, 'ʑ', 693), ref proxyHost, ref proxyPort);
                 if (aR.h<string>(proxyHost, '̬', '͉') > 0 && proxyPort > -1)
                 {
                     ghz.u(proxyHost);
@@ -2778,7 +2778,7 @@ namespace kwo170n
 
         private void SendTunnelConnect()
         {
-            string request = RiF.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\n" }, '˛', 767);
+            string request = SystemCertificateStore.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\n" }, '˛', 767);
             string authorization = ghz.r();
             if (aR.h<string>(authorization, 'ξ', 'ϛ') > 0)
             {
@@ -2937,7 +2937,7 @@ namespace kwo170n
         private void SendNtlmConnect()
         {
             string token = B(this.ProxyAuthScheme(), ghz.C(), ghz.B(), mV(), "");
-            string request = RiF.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '}', 89);
+            string request = SystemCertificateStore.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '}', 89);
             this.dd(TextByteUtil.HP(nXk.Y<object>(request, 691, '˾')));
             if (state.j.Length > 0)
             {
@@ -2948,7 +2948,7 @@ namespace kwo170n
 
         private void SendDigestProbe()
         {
-            string request = RiF.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nHost: ", remoteHost, ":", hK, "\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\n", UserAgentHeader(), "\r\n" }, 'Ū', 334);
+            string request = SystemCertificateStore.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nHost: ", remoteHost, ":", hK, "\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\n", UserAgentHeader(), "\r\n" }, 'Ū', 334);
             this.dd(TextByteUtil.HP(nXk.Y<object>(request, 459, 'Ɔ')));
             if (state.j.Length > 0)
             {
@@ -2978,7 +2978,7 @@ namespace kwo170n
                 {
                     v(false, false);
                     YI(xx, line);
-                    throw new CodedException(xx, RiF.B(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusText }, 'æ', 194));
+                    throw new CodedException(xx, SystemCertificateStore.B(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusText }, 'æ', 194));
                 }
                 state.F.y();
                 if (RBg.m<string>(statusCode, 0, 'c', 'o') == '2')
@@ -3091,7 +3091,7 @@ namespace kwo170n
                     digestAuth.r(ghz.C(), ghz.B());
                     digestAuth.f("CONNECT", ghz.J(), ComponentCore.gfr);
                     string authorization = digestAuth.i();
-                    string request = RiF.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", UserAgentHeader(), "\r\n" }, 'ʜ', 696);
+                    string request = SystemCertificateStore.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", UserAgentHeader(), "\r\n" }, 'ʜ', 696);
                     this.dd(TextByteUtil.HP(request));
                     qw = 5;
                 }
@@ -3138,7 +3138,7 @@ namespace kwo170n
                 {
                     v(false, false);
                     YI(xx, line);
-                    throw new CodedException(xx, RiF.B(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusText }, '̂', 806));
+                    throw new CodedException(xx, SystemCertificateStore.B(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusText }, '̂', 806));
                 }
                 state.F.y();
                 qw = RBg.m<string>(statusCode, 0, 'ʇ', 'ʋ') == '2' ? 5 : 2;
@@ -3191,7 +3191,7 @@ namespace kwo170n
                         return;
                     }
                     string token = B(this.ProxyAuthScheme(), ghz.C(), ghz.B(), mV(), state.d.H());
-                    string request = RiF.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '®', 138);
+                    string request = SystemCertificateStore.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '®', 138);
                     this.dd(TextByteUtil.HP(request));
                     base.d = false;
                     hm = hh = 0;
@@ -3458,7 +3458,7 @@ namespace kwo170n
                 if (FRC.F<string, string>(this.k, ".", 891, 833))
                 {
                     index = 3;
-                    this.k = RiF.B(new object[] { this.k, ab[0] & 255, ".", ab[1] & 255, ".", ab[2] & 255 }, 'η', 915);
+                    this.k = SystemCertificateStore.B(new object[] { this.k, ab[0] & 255, ".", ab[1] & 255, ".", ab[2] & 255 }, 'η', 915);
                 }
                 else if (aR.h<string>(this.k, '͚', '̿') == 0)
                 {

@@ -1180,7 +1180,7 @@ namespace kwo170n
 
         private void LogOperation(string name, int messageId, Fpd log)
         {
-            log.S(RiF.B(new object[] { name, "(", messageId, ")" }, '˶', 722));
+            log.S(SystemCertificateStore.B(new object[] { name, "(", messageId, ")" }, '˶', 722));
         }
 
         private void AppendLog(string name, string value, Fpd log)

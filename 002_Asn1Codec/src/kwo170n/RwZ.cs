@@ -4087,7 +4087,7 @@ namespace kwo170n
 			(ae as object[])[2] = ((RwO)z).D();
 			((object[])ae)[3] = " Cipher strength: ";
 			((object[])ae)[4] = ((RwO)z).a() * 8;
-			q = RiF.B(ae as object[], 'Ω', 909);
+			q = SystemCertificateStore.B(ae as object[], 'Ω', 909);
 			bool af = (z as RwO).fh();
 			if (!af)
 			{
@@ -6183,7 +6183,7 @@ namespace kwo170n
 				(al as object[])[2] = "==(";
 				((object[])al)[3] = z.Length;
 				(al as object[])[4] = " bytes)\r\n";
-				ab = RiF.B(al as object[], 'Ϯ', 970);
+				ab = SystemCertificateStore.B(al as object[], 'Ϯ', 970);
 				ac = "0123456789ABCDEF";
 				ae = "";
 				af = 0;
@@ -6194,7 +6194,7 @@ namespace kwo170n
 				(al as object[])[1] = RBg.m<string>((string)ac, (z[af] & 255) >> 4, 'Ϋ', 'Χ');
 				((object[])al)[2] = RBg.m<string>((string)ac, z[af] & 15, 'Ą', 'Ĉ');
 				(al as object[])[3] = " ";
-				ab = RiF.B((object[])al, 'ǋ', 495);
+				ab = SystemCertificateStore.B((object[])al, 'ǋ', 495);
 				ah = z[af] >= 32 && !(z[af] > 126);
 				if (!ah)
 				{

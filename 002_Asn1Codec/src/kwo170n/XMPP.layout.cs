@@ -2215,7 +2215,7 @@ internal sealed class RaH:RdH, RLQ
         file = kwo170n.FL.t<string, string, string, string>(file, " date='", sessionData.E, "'", 111, ';');
       }
 
-      file = RiF.B(new object[] { file, " size='", sessionData.q, "'/>" }, 'Ώ', 939);
+      file = SystemCertificateStore.B(new object[] { file, " size='", sessionData.q, "'/>" }, 'Ώ', 939);
       string request = 
           EkR.f(new string[] { "<iq type='set' id='", sessionData.f, "'", 
                                to, 
@@ -3014,7 +3014,7 @@ internal sealed class RaH:RdH, RLQ
 
         session.f = this.NextIqId();
         string data = 
-            RiF.B(new object[] { "<iq from='", this.C(), 
+            SystemCertificateStore.B(new object[] { "<iq from='", this.C(), 
                                  "' to='", aR.h<string>(messageID, '\u0012', 'w') > 0 ? messageID : this.g(), 
                                  "' id='", session.f, 
                                  "' type='set'><data xmlns='http://jabber.org/protocol/ibb' sid='", session.l, 

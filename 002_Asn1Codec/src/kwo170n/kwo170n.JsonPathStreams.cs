@@ -125,7 +125,7 @@ namespace kwo170n
             if (this.keysEndWithBracket)
             {
                 int index = W.xi() - 1;
-                string key = RiF.B(new object[] { nXk.Y<object>(path, 197, '\u0088'), "[", W.xC(index), "]" }, 'ɐ', 628);
+                string key = SystemCertificateStore.B(new object[] { nXk.Y<object>(path, 197, '\u0088'), "[", W.xC(index), "]" }, 'ɐ', 628);
                 if (OrdinalKeyList.b<object, Hashtable>(fip, key, 539, 'ȟ'))
                 {
                     fir.v(key, (string)fip.K(key), this.g ? null : nXk.Y<object>(base.M, 741, 'ʨ'));
@@ -361,7 +361,7 @@ namespace kwo170n
                 if (this.keysEndWithBracket)
                 {
                     int index = W.xi() - 1;
-                    string key = RiF.B(new object[] { nXk.Y<object>(path, 911, 'ς'), "[", W.xC(index), "]" }, 'Ĩ', 268);
+                    string key = SystemCertificateStore.B(new object[] { nXk.Y<object>(path, 911, 'ς'), "[", W.xC(index), "]" }, 'Ĩ', 268);
                     if (OrdinalKeyList.b<object, Hashtable>(fip, key, 557, 'ȩ'))
                     {
                         fir.v(key, (string)fip.K(key), this.g ? null : nXk.Y<object>(this.M, 744, 'ʥ'));
@@ -599,7 +599,7 @@ namespace kwo170n
                                 int index = W.xC(W.xi() - 1);
                                 if (IsWithinArrayLimit(index))
                                 {
-                                    WriteValue(RiF.B(new object[] { nXk.Y<object>(this.flattenPath, 474, 'Ɨ'), "[", index, "]" }, 'D', 96), base.g ? null : nXk.Y<object>(this.M, 502, 'ƻ'));
+                                    WriteValue(SystemCertificateStore.B(new object[] { nXk.Y<object>(this.flattenPath, 474, 'Ɨ'), "[", index, "]" }, 'D', 96), base.g ? null : nXk.Y<object>(this.M, 502, 'ƻ'));
                                 }
                             }
                             else

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace kwo170n {
-	internal sealed partial class RiF : ComponentCore, RYF {
+	internal sealed partial class SystemCertificateStore : ComponentCore, RYF {
 		private HZ.aan state;
 
 		public override void GV(bool disposing)

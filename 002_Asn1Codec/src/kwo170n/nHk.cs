@@ -980,7 +980,7 @@ namespace kwo170n
                     columnList = FLZ.B<string, string>(columnList, database.DF(name), 'ŉ', 345) as string;
                     // Parameters are numbered from 1 in column order; three columns give p1, p2,
                     // p3 after the prefix.
-                    parameterList = RiF.B(new object[] { parameterList, parameterPrefix, "p", parameterIndex++ }, 'ϥ', 961) as string;
+                    parameterList = SystemCertificateStore.B(new object[] { parameterList, parameterPrefix, "p", parameterIndex++ }, 'ϥ', 961) as string;
                 }
 
                 string insertSql = EkR.f(new string[] { "INSERT INTO ", database.Du(table), " (", columnList, ") VALUES (", parameterList, ")" }, 'S', 117) as string;
@@ -1331,7 +1331,7 @@ namespace kwo170n
                 dds.E(catalog, schemas);
             }
 
-            connection.et(RiF.B(new object[] { "Caching ", schemas.Length, " schemas of the catalog ", CatalogLabel(catalog), "." }, '\u008A', 174), 2);
+            connection.et(SystemCertificateStore.B(new object[] { "Caching ", schemas.Length, " schemas of the catalog ", CatalogLabel(catalog), "." }, '\u008A', 174), 2);
         }
 
         private ESj[] LoadSchemas(string key, string catalog, int duration)
@@ -1351,7 +1351,7 @@ namespace kwo170n
             if (items as ESj[] != null)
             {
                 items = nwZ.bA((ESj[]) items);
-                connection.et(RiF.B(new object[] { "Retrieved ", ((ESj[]) items).Length, " cached schema of the catalog ", CatalogLabel(catalog), "." }, '\u000B', 47), 2);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESj[]) items).Length, " cached schema of the catalog ", CatalogLabel(catalog), "." }, '\u000B', 47), 2);
             }
 
             return items as ESj[];
@@ -1524,7 +1524,7 @@ namespace kwo170n
 
             if (items as ESQ[] != null)
             {
-                connection.et(RiF.B(new object[] { "Retrieved ", ((ESQ[]) items).Length, " cached table of ",
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESQ[]) items).Length, " cached table of ",
                     schema.m() == null ? "NULL" : schema.m(), ".",
                     schema.r() == null ? "NULL" : schema.r() }, 'ľ', 282), 2);
             }
@@ -1555,7 +1555,7 @@ namespace kwo170n
 
             if (items as ESw[] != null)
             {
-                connection.et(RiF.B(new object[] { "Retrieved ", ((ESw[]) items).Length, " cached procedure of ",
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESw[]) items).Length, " cached procedure of ",
                     schema.m() == null ? "NULL" : schema.m(), ".",
                     schema.r() == null ? "NULL" : schema.r() }, 'Ś', 382), 2);
             }
@@ -1582,7 +1582,7 @@ namespace kwo170n
             if (columns as ESn[] != null)
             {
                 columns = nwZ.r((ESn[]) columns);
-                connection.et(RiF.B(new object[] { "Retrieved ", ((ESn[]) columns).Length, " cached columns of the table ", table.f(), "." }, '̅', 801), 5);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESn[]) columns).Length, " cached columns of the table ", table.f(), "." }, '̅', 801), 5);
             }
 
             return columns as ESn[];
@@ -1606,7 +1606,7 @@ namespace kwo170n
             if (indexes as ESv[] != null)
             {                
                 indexes = nwZ.Z(indexes as ESv[]);
-                connection.et(RiF.B(new object[] { "Retrieved ", ((ESv[]) indexes).Length, " cached indexes of the table ", table.f(), "." }, '{', 95), 5);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESv[]) indexes).Length, " cached indexes of the table ", table.f(), "." }, '{', 95), 5);
             }
 
             return indexes as ESv[];
@@ -1633,7 +1633,7 @@ namespace kwo170n
             if (items as ESY[] != null)
             {
                 items = nwZ.D((ESY[]) items);
-                connection.et(RiF.B(new object[] { "Retrieved ", ((ESY[]) items).Length, " cached parameters of the procedure ", procedureName, "." }, 'đ', 309), 5);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESY[]) items).Length, " cached parameters of the procedure ", procedureName, "." }, 'đ', 309), 5);
             }
 
             return items as ESY[];
@@ -1929,7 +1929,7 @@ namespace kwo170n
                     // row was read.
                     if (rowCount > 0 && criteria.nd())
                     {
-                        failure = new Exception(RiF.B(new object[] { Epn.FK(exception), " Cache update affected: ", rowCount, "." }, '`', 68));
+                        failure = new Exception(SystemCertificateStore.B(new object[] { Epn.FK(exception), " Cache update affected: ", rowCount, "." }, '`', 68));
                     }
 
                     connection.et(FLZ.B<string, string>("Cache failed: ", Epn.FK(failure), 'ǉ', 473) as string, 0);

@@ -325,7 +325,7 @@ namespace kwo170n
 						for (int index = 0; index < ((p)(object)attributes).R(); index++)
 						{
 							vH attribute = (vH)((p)(object)attributes).c(index);
-							string name = RiF.B(new object[] { c, "_", attribute.K(), "#", num }, '̮', 778);
+							string name = SystemCertificateStore.B(new object[] { c, "_", attribute.K(), "#", num }, '̮', 778);
 							context.lV(name, attribute.C());
 						}
 					}

@@ -358,7 +358,7 @@ namespace kwo170n
 						// headers.
 						if (Epn.jd(code) == false)
 						{
-							response = RiF.B(new object[] { response, "Content-Length: ", aR.h<string>(successPage, '\u009D', 'ø'), "\r\n\r\n" }, 'ʰ', 660) as string;
+							response = SystemCertificateStore.B(new object[] { response, "Content-Length: ", aR.h<string>(successPage, '\u009D', 'ø'), "\r\n\r\n" }, 'ʰ', 660) as string;
 							response = FLZ.B<string, string>(response, successPage, 'Ŷ', 358) as string;
 							// Setting this blocks any later GET on this listener from overwriting
 							// the result.
@@ -366,7 +366,7 @@ namespace kwo170n
 						}
 						else
 						{
-							response = RiF.B(new object[] { response, "Content-Length: ", aR.h<string>(failurePage, '̫', '͎'), "\r\n\r\n" }, '\u0098', 188) as string;
+							response = SystemCertificateStore.B(new object[] { response, "Content-Length: ", aR.h<string>(failurePage, '̫', '͎'), "\r\n\r\n" }, '\u0098', 188) as string;
 							response = FLZ.B<string, string>(response, failurePage, 'ʋ', 667) as string;
 							authorized[0] = false;
 						}
