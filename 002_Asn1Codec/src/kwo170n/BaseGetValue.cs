@@ -750,7 +750,7 @@ namespace kwo170n
 		internal sealed class x
 		{
 			internal string f;
-			internal RiQ l;
+			internal MemoryStreamWrapper l;
 			internal bool E;
 			internal Fvp t;
 		}

@@ -52,7 +52,7 @@ namespace kwo170n
         protected internal bool indefiniteLength;
         protected internal bool insideIndefinite; // True if parsing indefinite length encoding.
         protected internal bool endOfContents; // True if parsing end of IndefiniteLength encoding.
-        private RiQ output;
+        private MemoryStreamWrapper output;
         protected internal BerEncodingBuffer parent;
         internal bool derEncoding;
         internal int indefiniteOffset;
@@ -141,7 +141,7 @@ namespace kwo170n
 
         internal void Reset()
         {
-            output = new RiQ();
+            output = new MemoryStreamWrapper();
             data = ComponentCore.gfr; // Data buffer.
             outerTag.A = 0;
             parent = null;
@@ -820,7 +820,7 @@ namespace kwo170n
             parent = null;
             derEncoding = true;
             indefiniteOffset = 0;
-            output = new RiQ();
+            output = new MemoryStreamWrapper();
         }
 
         internal static int[] ParseOid(string text)
@@ -1208,15 +1208,15 @@ namespace kwo170n
         {
             int count = oid.Length;
             int index = 0;
-            StreamWrapperBase buffer = new RiQ();
+            StreamWrapperBase buffer = new MemoryStreamWrapper();
             if (count < 2)
             {
-                ((RiQ) buffer).jY(0);
+                ((MemoryStreamWrapper) buffer).jY(0);
                 index++;
             }
             else
             {
-                ((RiQ) buffer).jY(40 * oid[0] + oid[1]);
+                ((MemoryStreamWrapper) buffer).jY(40 * oid[0] + oid[1]);
                 index += 2;
             }
             for (; index < count; index++)
@@ -1224,7 +1224,7 @@ namespace kwo170n
                 var value = (uint) oid[index];
                 if (value < 127)
                 {
-                    ((RiQ) buffer).jY((long) value);
+                    ((MemoryStreamWrapper) buffer).jY((long) value);
                 }
                 else
                 {
@@ -1255,15 +1255,15 @@ namespace kwo170n
                         {
                             topMask = 266338304u;
                         }
-                        ((RiQ) buffer).jY((long) (((value & topMask) >> topShift) | 128));
+                        ((MemoryStreamWrapper) buffer).jY((long) (((value & topMask) >> topShift) | 128));
                         topMask >>= 7;
                     }
-                    ((RiQ) buffer).jY((long) (value & topMask));
+                    ((MemoryStreamWrapper) buffer).jY((long) (value & topMask));
                 }
             }
 
 
-            var encoded = ((RiQ) buffer).Q();
+            var encoded = ((MemoryStreamWrapper) buffer).Q();
             try
             {
                 WriteHeader((StreamWrapperBase) output, tagValue, encoded.Length);
@@ -1360,7 +1360,7 @@ namespace kwo170n
             BerEncodedData encoded = new BerEncodedData();
             if (outerTag.A != 0)
             {
-                RiQ buffer = new RiQ();
+                MemoryStreamWrapper buffer = new MemoryStreamWrapper();
                 try
                 {
                     if (indefiniteOffset > 0 || !derEncoding)

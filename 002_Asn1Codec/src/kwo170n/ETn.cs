@@ -16,7 +16,7 @@ namespace kwo170n
             var user = oh();
             var password = oM();
             String connectionString;
-            if (!RiQ.R<string>(user as string, 843, 791))
+            if (!MemoryStreamWrapper.R<string>(user as string, 843, 791))
             {
                 connectionString = MelmeTro.FeedOps.Diff.cc.c<object, string, object, object>("{0};User ID={1};Password={2};", (object)dataSource as string, user as string, (object)password as string, 408, 466);
             }

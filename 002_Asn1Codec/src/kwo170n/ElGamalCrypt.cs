@@ -342,7 +342,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
       } else {
         // With no stream and no output file, output goes to memory and is copied to outputData
         // when the stream is closed.
-        outputStream = new RiQ();
+        outputStream = new MemoryStreamWrapper();
       }
     } else {
       closeOutputStream = closeOutputStreamAfterProcessing;
@@ -357,9 +357,9 @@ internal sealed class ElGamalCrypt : ComponentCore {
         inputStream = null;
       }
       if (closeOutputStream && outputStream != null) {
-        if ((object)outputStream is RiQ) {
+        if ((object)outputStream is MemoryStreamWrapper) {
           // The memory contents must be copied before the stream is closed.
-          outputData.SR(((RiQ)(object)outputStream).Q());
+          outputData.SR(((MemoryStreamWrapper)(object)outputStream).Q());
         }
         outputStream.bF();
         outputStream = null;

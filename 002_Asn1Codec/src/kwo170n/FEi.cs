@@ -562,7 +562,7 @@ namespace kwo170n
 					}
 				} else {
 					LogVerbose("Starting to write data to OutputMessage property");
-					base.T = new RiQ();
+					base.T = new MemoryStreamWrapper();
 				}
 				closeOutputStream = true;
 			} else {
@@ -597,8 +597,8 @@ namespace kwo170n
 				}
 				if (closeOutputStream && base.T != null) {
 					LogDebug("Closing output stream");
-					if ((object)base.T is RiQ) {
-						settings.U.SR(((RiQ)(object)base.T).Q());
+					if ((object)base.T is MemoryStreamWrapper) {
+						settings.U.SR(((MemoryStreamWrapper)(object)base.T).Q());
 					}
 					base.T.bF();
 					base.T = null;

@@ -1925,7 +1925,7 @@ namespace kwo170n
         /// <summary>
         /// Chooses the input and output streams for one run. A caller stream set through P(StreamWrapperBase) or
         /// D(StreamWrapperBase) wins; otherwise input comes from the input file if one is set, else from
-        /// inputData, and output goes to the output file if one is set, else to an in-memory RiQ.
+        /// inputData, and output goes to the output file if one is set, else to an in-memory MemoryStreamWrapper.
         /// </summary>
         protected internal void BN()
         {
@@ -1968,7 +1968,7 @@ namespace kwo170n
                 flag2 = TextByteUtil.ca(this.outputFile);
                 if (flag2)
                 {
-                    this.outputStream = new RiQ();
+                    this.outputStream = new MemoryStreamWrapper();
                 }
                 else
                 {
@@ -2023,12 +2023,12 @@ namespace kwo170n
                                 base.Y = nap.A<MemoryStream>(innerStream as MemoryStream, 729, 'ʾ');
                             }
                         }
-                        // Checked after the MemoryStream case, so for an RiQ output its own buffer
+                        // Checked after the MemoryStream case, so for an MemoryStreamWrapper output its own buffer
                         // is what ends up in base.Y.
-                        flag = this.outputStream is RiQ;
+                        flag = this.outputStream is MemoryStreamWrapper;
                         if (flag)
                         {
-                            base.Y = (this.outputStream as RiQ).Q();
+                            base.Y = (this.outputStream as MemoryStreamWrapper).Q();
                         }
                     }
                 }

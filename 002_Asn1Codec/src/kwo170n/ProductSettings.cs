@@ -29,7 +29,7 @@ namespace kwo170n
     public string GetValue(string name)
     {
       // A name that fails this check returns null before any lookup is made.
-      if (RiQ.R<string>(name, 737, 701))
+      if (MemoryStreamWrapper.R<string>(name, 737, 701))
         return null;
       string key = EdE.F<string>(name, 766, '˃');
       // A missing key also returns null, so callers cannot tell an absent setting from a rejected

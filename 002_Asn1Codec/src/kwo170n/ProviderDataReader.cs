@@ -494,7 +494,7 @@ namespace kwo170n
 					"DataReader buffer is null.", new object[0]));
 			}
 			object text=kwo170n.RZj.Y<System.Data.Common.DbDataReader>(this, ordinal, 81, 78);
-			if(kwo170n.RiQ.R<string>(text as string, 191,
+			if(kwo170n.MemoryStreamWrapper.R<string>(text as string, 191,
 			                         227))
 			{
 				return 0L;

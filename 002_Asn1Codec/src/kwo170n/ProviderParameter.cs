@@ -131,7 +131,7 @@ namespace kwo170n
 		/// </summary>
 		internal static bool IsPrefixed(string name)
 		{
-			if(kwo170n.RiQ.R<string>(name, 335, 275))
+			if(kwo170n.MemoryStreamWrapper.R<string>(name, 335, 275))
 			{
 				throw new System.ArgumentNullException("name");
 			}
@@ -141,7 +141,7 @@ namespace kwo170n
 		internal string GetNameWithoutPrefix()
 		{
 			System.IEquatable<string> name;
-			if(kwo170n.RiQ.R<string>(kwo170n.nMn.J<System.Data.Common.DbParameter>(this, 306, 298), 817, 877))
+			if(kwo170n.MemoryStreamWrapper.R<string>(kwo170n.nMn.J<System.Data.Common.DbParameter>(this, 306, 298), 817, 877))
 			{
 				name=kwo170n.nMn.J<System.Data.Common.DbParameter>(this, 103, 127);
 			}

@@ -1074,7 +1074,7 @@ namespace kwo170n {
                   } catch {
                   }
                   if (match is Raa &&
-                      !RiQ.R<String>(((Raa)match).r(), 420, 504) &&
+                      !MemoryStreamWrapper.R<String>(((Raa)match).r(), 420, 504) &&
                       RYa.r(cert.DA(), ((Raa)match).y())) {
                     errorStatus = 0;
                     break;
@@ -1085,7 +1085,7 @@ namespace kwo170n {
                   } catch {
                   }
                   if (!((Raa)issuer == null ||
-                      RiQ.R<String>(((Raa)issuer).r(), 65, 29) ||
+                      MemoryStreamWrapper.R<String>(((Raa)issuer).r(), 65, 29) ||
                       !RSv.vn(cert.DA(), ((Raa)issuer).y()))) {
                     errorStatus = 0;
                     break;
@@ -1108,7 +1108,7 @@ namespace kwo170n {
             try {
               Raa match = (Raa)store.kA(last.DG(), ComponentCore.gfr);
               if (match != null &&
-                  !RiQ.R<String>(match.r(), 140, 208) &&
+                  !MemoryStreamWrapper.R<String>(match.r(), 140, 208) &&
                   RYa.r(last.DA(), match.y())) {
                 errorStatus = 0;
                 break;
@@ -1116,7 +1116,7 @@ namespace kwo170n {
 
               object issuer = store.kA(last.DP(), ComponentCore.gfr);
               if (issuer is Raa &&
-                  !RiQ.R<String>(((Raa)issuer).r(), 927, 963) &&
+                  !MemoryStreamWrapper.R<String>(((Raa)issuer).r(), 927, 963) &&
                   RSv.vn(last.DA(), ((Raa)issuer).y())) {
                 errorStatus = 0;
                 break;

@@ -219,7 +219,7 @@ namespace kwo170n
         }
         else
         {
-          oStream = new RiQ();
+          oStream = new MemoryStreamWrapper();
         }
 
         RpB altPart = null;
@@ -416,7 +416,7 @@ namespace kwo170n
 
         if (!w())
         {
-          eJ(string.Concat(Sm(), TextByteUtil.Hi(((RiQ)oStream).Q())));
+          eJ(string.Concat(Sm(), TextByteUtil.Hi(((MemoryStreamWrapper)oStream).Q())));
         }
 
         base.Y = true;

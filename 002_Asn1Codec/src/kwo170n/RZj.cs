@@ -276,7 +276,7 @@ namespace kwo170n
                 {
                     // With no output file, output goes to a memory stream whose bytes CloseStreams
                     // copies into state.l.
-                    state.t = new RiQ();
+                    state.t = new MemoryStreamWrapper();
                 }
             }
             else
@@ -300,9 +300,9 @@ namespace kwo170n
                 }
                 if (closeOutput && state.t != null)
                 {
-                    if ((object)state.t is RiQ)
+                    if ((object)state.t is MemoryStreamWrapper)
                     {
-                        state.l.SR(((RiQ)(object)state.t).Q());
+                        state.l.SR(((MemoryStreamWrapper)(object)state.t).Q());
                     }
                     state.t.bF();
                     state.t = null;

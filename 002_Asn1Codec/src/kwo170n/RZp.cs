@@ -401,7 +401,7 @@ namespace kwo170n
 				}
 				else
 				{
-					m_outputStream = new RiQ();
+					m_outputStream = new MemoryStreamWrapper();
 				}
 			}
 			else
@@ -421,9 +421,9 @@ namespace kwo170n
 				}
 				if (m_closeOutput && m_outputStream != null)
 				{
-					if (m_outputStream is RiQ)
+					if (m_outputStream is MemoryStreamWrapper)
 					{
-						m_outputData.SR(((RiQ)m_outputStream).Q());
+						m_outputData.SR(((MemoryStreamWrapper)m_outputStream).Q());
 					}
 					m_outputStream.bF();
 					m_outputStream = null;

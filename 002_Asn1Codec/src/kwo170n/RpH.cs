@@ -597,7 +597,7 @@ namespace kwo170n
         {
             // When no server is set and UseDefaultDC is on, the server name comes from EMH.w
             // before connecting.
-            if (RiQ.R<string>(uH(), 570, 614) && ldapState.r)
+            if (MemoryStreamWrapper.R<string>(uH(), 570, 614) && ldapState.r)
             {
                 DR(EMH.w(null));
             }

@@ -181,7 +181,7 @@ namespace kwo170n
 				RMO.y(this.state.cpp, start, attributeName, 0, end - start);
 				item.Hb(attributeName);
 				this.position++;
-				RiQ buffer = new RiQ();
+				MemoryStreamWrapper buffer = new MemoryStreamWrapper();
 				while (true)
 				{
 					byte current = this.state.cpp[this.position++];
@@ -217,7 +217,7 @@ namespace kwo170n
 						default:
 							throw new CodedException(335, "Error in filter.");
 						}
-						buffer = new RiQ();
+						buffer = new MemoryStreamWrapper();
 					}
 					else if (current == CloseParen)
 					{

@@ -889,7 +889,7 @@ namespace kwo170n
 				}
 				else
 				{
-					outputStream = new RiQ();
+					outputStream = new MemoryStreamWrapper();
 				}
 			}
 			else
@@ -909,9 +909,9 @@ namespace kwo170n
 				}
 				if (closeOutputStream && outputStream != null)
 				{
-					if (outputStream is RiQ)
+					if (outputStream is MemoryStreamWrapper)
 					{
-						outputMessage.SR(((RiQ)outputStream).Q());
+						outputMessage.SR(((MemoryStreamWrapper)outputStream).Q());
 					}
 					outputStream.bF();
 					outputStream = null;

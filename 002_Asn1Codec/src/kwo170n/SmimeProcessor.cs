@@ -440,10 +440,10 @@ namespace kwo170n
       }
       public void DecryptAndVerify(StreamWrapperBase input, StreamWrapperBase output, ObjectVector headers, ObjectVector outputHeaders)
       {
-        StreamWrapperBase decrypted = new RiQ();
+        StreamWrapperBase decrypted = new MemoryStreamWrapper();
         ObjectVector decryptedHeaders = new ObjectVector();
         this.Decrypt(input, decrypted, headers, decryptedHeaders);
-        StreamWrapperBase signedInput = new RiB((decrypted as RiQ).Q());
+        StreamWrapperBase signedInput = new RiB((decrypted as MemoryStreamWrapper).Q());
         this.Verify(signedInput, output, decryptedHeaders, outputHeaders);
       }
       /// <summary>

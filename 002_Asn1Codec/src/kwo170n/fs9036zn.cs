@@ -968,7 +968,7 @@ namespace kwo170n
 			{
 				return;
 			}
-			RiQ buffer = new RiQ();
+			MemoryStreamWrapper buffer = new MemoryStreamWrapper();
 			StreamWrapperBase compressor = null;
 			try
 			{

@@ -779,7 +779,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    options.L = (StreamWrapperBase)(object)(new RiQ());
+                    options.L = (StreamWrapperBase)(object)(new MemoryStreamWrapper());
                 }
             }
             else
@@ -806,9 +806,9 @@ namespace kwo170n
                 {
                     // In-memory output is copied into outputMessage before the stream is closed.
                     // This copy is what Q() returns.
-                    if ((object)options.L is RiQ)
+                    if ((object)options.L is MemoryStreamWrapper)
                     {
-                        outputMessage.SR(((RiQ)(object)options.L).Q());
+                        outputMessage.SR(((MemoryStreamWrapper)(object)options.L).Q());
                     }
 
                     options.L.bF();

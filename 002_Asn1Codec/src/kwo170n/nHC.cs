@@ -240,7 +240,7 @@ namespace kwo170n
         {
             internal FSO K;
             internal string x;
-            internal RiQ q;
+            internal MemoryStreamWrapper q;
             internal string h;
         }
     } // nHC

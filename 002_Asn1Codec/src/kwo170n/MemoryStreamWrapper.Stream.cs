@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  internal sealed partial class RiQ : StreamWrapperBase
+  internal sealed partial class MemoryStreamWrapper : StreamWrapperBase
   {
     public long f()
     {

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal sealed partial class RiQ
+	internal sealed partial class MemoryStreamWrapper
 	{
 		internal static bool R<T0>(T0 text, int key, int check)
 		{
