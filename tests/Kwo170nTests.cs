@@ -284,7 +284,7 @@ namespace MelmeTro.Tests
       Assert.Equal(new byte[] { 8, 8 }, ((APIServer.Cms.KeyTransRecipientInfo)read.L(1)).encryptedKey.t);
     }
 
-    private sealed class ContentSink : kwo170n.RaM
+    private sealed class ContentSink : kwo170n.IContentSink
     {
       public readonly System.IO.MemoryStream Bytes = new System.IO.MemoryStream();
 

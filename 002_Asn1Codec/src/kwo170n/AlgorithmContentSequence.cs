@@ -16,7 +16,7 @@ namespace kwo170n {
         /// <summary>
         /// Same as the default constructor but the data member is built from the given source.
         /// </summary>
-        public AlgorithmContentSequence(RaM source) {
+        public AlgorithmContentSequence(IContentSink source) {
             x = 48;
             this.Data = new APIServer.Cms.ContentInfo(source);
         }

@@ -34,7 +34,7 @@ namespace kwo170n
             crls.L(false);
         }
 
-        public CmsSignedDataElement(RaM stream) : this()
+        public CmsSignedDataElement(IContentSink stream) : this()
         {
             encapContentInfo = new ContentInfo(stream);
         }

@@ -5,7 +5,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal class FBB : RLQ, IDisposable
+    internal class FBB : ITransferListener, IDisposable
     {
         private RYQ inner = null;
 

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace kwo170n
 {
-internal sealed class FdS : RaM
+internal sealed class FdS : IContentSink
 {
 	private const int StatePreamble = 0;
 
@@ -341,7 +341,7 @@ internal sealed class FdS : RaM
 		Fdv result;
 		try
 		{
-			ROi reader = new ROi((RaM)null);
+			ROi reader = new ROi((IContentSink)null);
 			reader.u(signature);
 			result = VerifySignedData(reader, null, stores, certificates, compareRaw, strict, pssRequired, RaQ.L("md5", content), RaQ.L("sha1", content), RaQ.L("sha-256", content), RaQ.L("sha-384", content), RaQ.L("sha-512", content), RaQ.L("sha-224", content));
 		}

@@ -37,7 +37,7 @@ namespace kwo170n
             
             internal System.Boolean n;
             
-            internal RLQ p;
+            internal ITransferListener p;
             
             internal System.Boolean i;
             

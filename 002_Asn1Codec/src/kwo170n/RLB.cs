@@ -7,7 +7,7 @@ namespace kwo170n
    * Builds outgoing MIME email messages from HTML content, with a plain text alternative, inline images and
    * attachments.
    */
-  internal sealed class RLB : RLE, RLQ
+  internal sealed class RLB : RLE, ITransferListener
   {
     //Parsing Constants
     private const char LT_CHAR = '\u0001';

@@ -228,9 +228,9 @@ namespace kwo170n
             this.entityMode = 0;
             this.detectedEncoding = "";
             this.state.u = new Stack<Rad>();
-            if (listener is RLQ)
+            if (listener is ITransferListener)
             {
-                this.state.p = (RLQ)listener;
+                this.state.p = (ITransferListener)listener;
             }
 
             this.Initialize();
@@ -251,9 +251,9 @@ namespace kwo170n
 
         public void y(object listener)
         {
-            if (listener is RLQ)
+            if (listener is ITransferListener)
             {
-                this.state.p = (RLQ)listener;
+                this.state.p = (ITransferListener)listener;
             }
         }
 

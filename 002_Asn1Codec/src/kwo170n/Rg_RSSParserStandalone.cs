@@ -5,7 +5,7 @@ namespace kwo170n
     using System.Collections;
     using System.IO;
     
-    internal sealed class Rju : Rdp, Rji, RLQ
+    internal sealed class Rju : Rdp, Rji, ITransferListener
     {
         public const int hpf = 230;
         

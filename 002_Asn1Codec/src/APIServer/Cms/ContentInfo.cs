@@ -9,7 +9,7 @@ namespace APIServer.Cms
             x = 48;
         }
 
-        public ContentInfo(RaM stream)
+        public ContentInfo(IContentSink stream)
         {
             contentStream = stream;
             x = 48;
@@ -96,7 +96,7 @@ namespace APIServer.Cms
 
         public const int ErrorCode = 224;
 
-        private RaM contentStream;
+        private IContentSink contentStream;
 
         internal ContentType contentType = new ContentType();
 

@@ -16,7 +16,7 @@ namespace APIServer.Cms
             encryptedContent.T(128);
         }
 
-        public EncryptedContentInfo(RaM stream)
+        public EncryptedContentInfo(IContentSink stream)
         {
             x = 48;
             encryptedContent = new StreamedOctetString(stream);

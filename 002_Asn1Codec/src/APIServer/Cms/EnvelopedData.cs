@@ -17,7 +17,7 @@ namespace APIServer.Cms
             encryptedContentInfo = new EncryptedContentInfo();
         }
 
-        public EnvelopedData(RaM stream)
+        public EnvelopedData(IContentSink stream)
         {
             x = 48;
             encryptedContentInfo = new EncryptedContentInfo(stream);

@@ -3,7 +3,7 @@ namespace APIServer.Cms
 {
     internal sealed class StreamedOctetString : OctetString
     {
-        internal RaM outputStream = null;
+        internal IContentSink outputStream = null;
 
         internal int bytesWritten = 0;
 
@@ -12,7 +12,7 @@ namespace APIServer.Cms
             x = 4;
         }
 
-        public StreamedOctetString(RaM stream)
+        public StreamedOctetString(IContentSink stream)
         {
             x = 4;
             outputStream = stream;

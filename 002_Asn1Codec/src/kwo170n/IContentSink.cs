@@ -5,7 +5,7 @@ namespace kwo170n
 	/// writes each chunk of its content to it instead of keeping it. Written from its callers
 	/// (APIServer.Cms); Asn1Codec.IRawSink plays the same part (WriteRawBytes).
 	/// </summary>
-	internal interface RaM
+	internal interface IContentSink
 	{
 		void Ix(byte[] data, int offset, int count);
 	}
