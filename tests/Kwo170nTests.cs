@@ -202,13 +202,13 @@ namespace MelmeTro.Tests
     [Fact]
     public void SessionCacheEvictsTheOldestPastItsLimit()
     {
-      var cache = new kwo170n.RYE();
+      var cache = new kwo170n.TlsSessionCache();
       cache.i(1);
-      var first = new kwo170n.RYn(new byte[] { 1, 2, 3 }, new byte[] { 9 });
+      var first = new kwo170n.TlsSessionEntry(new byte[] { 1, 2, 3 }, new byte[] { 9 });
       System.Threading.Thread.Sleep(30);
-      var second = new kwo170n.RYn(new byte[] { 4, 5, 6 }, new byte[] { 9 });
+      var second = new kwo170n.TlsSessionEntry(new byte[] { 4, 5, 6 }, new byte[] { 9 });
       System.Threading.Thread.Sleep(30);
-      var third = new kwo170n.RYn(new byte[] { 7, 8, 9 }, new byte[] { 9 });
+      var third = new kwo170n.TlsSessionEntry(new byte[] { 7, 8, 9 }, new byte[] { 9 });
       cache.C(first);
       cache.C(second);
       cache.C(third);

@@ -20,7 +20,7 @@ namespace kwo170n
 			internal bool IsXml;
 			internal bool IsStarted;
 			internal RSS Settings;
-			internal RYE Encoder;
+			internal TlsSessionCache Encoder;
 			internal string Location;
 			internal bool IsTemporary;
 			internal string Format;

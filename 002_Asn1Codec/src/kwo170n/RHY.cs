@@ -15,7 +15,7 @@ namespace kwo170n
         protected internal int N;
         protected internal bool haf;
         protected internal Ewi hag;
-        protected internal RYE hah;
+        protected internal TlsSessionCache hah;
         public Hashtable A;
         public ObjectVector hai;
         private int timeout;
@@ -30,7 +30,7 @@ namespace kwo170n
             W = false;
             haf = false;
             hag = null;
-            hah = new RYE();
+            hah = new TlsSessionCache();
             settings.T = 0;
             base.x = "*";
             ResetState();
@@ -67,7 +67,7 @@ namespace kwo170n
             N = 100000;
             W = false;
             haf = false;
-            hah = new RYE();
+            hah = new TlsSessionCache();
             settings.Y = 1024;
             A = new Hashtable();
             hai = new ObjectVector();

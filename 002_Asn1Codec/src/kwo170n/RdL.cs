@@ -1558,7 +1558,7 @@ namespace kwo170n
             return EMw.g(ab, ref ac);
         }
 
-        public void FS(RYE ab)
+        public void FS(TlsSessionCache ab)
         {
             state.v = ab;
         }
@@ -3842,7 +3842,7 @@ namespace kwo170n
                         internalSsl.K(state.t);
                         internalSsl.u(hL);
                         internalSsl.Q(state.KK);
-                        if (sslSession != null && !(sslSession is RYn))
+                        if (sslSession != null && !(sslSession is TlsSessionEntry))
                         {
                             sslSession = null;
                         }

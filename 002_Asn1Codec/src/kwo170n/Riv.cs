@@ -91,7 +91,7 @@ namespace kwo170n
         /// <summary>
         /// The value is ignored.
         /// </summary>
-        public void sV(RYE value) {
+        public void sV(TlsSessionCache value) {
         }
 
         public void hl(Ewa listener) {

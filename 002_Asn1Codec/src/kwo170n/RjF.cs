@@ -4,7 +4,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Call proxies over a Hashtable, each the one library call its callers show (the session
-	/// cache RYE, the name tables of FdT, MimeSource and the RSS parser).
+	/// cache TlsSessionCache, the name tables of FdT, MimeSource and the RSS parser).
 	/// </summary>
 	internal static partial class RjF
 	{

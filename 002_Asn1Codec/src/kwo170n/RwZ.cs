@@ -27,7 +27,7 @@ namespace kwo170n
             hzm.x = af;
             hyy = null;
             object ah = null;
-            hzm.P = (RYn)ah;
+            hzm.P = (TlsSessionEntry)ah;
             bool al = true;
             hzm.u = al;
             bool am = false;
@@ -121,7 +121,7 @@ namespace kwo170n
         private Rvp hyx;
 		private RSS hyy;
         private bool hyz;
-        private RYE hza;
+        private TlsSessionCache hza;
         private int hzb;
         private string hzc;
         private byte[] hzd;
@@ -158,15 +158,15 @@ namespace kwo170n
         }
         public void sM(object q)
         {
-            bool z = !(q is RYn);
+            bool z = !(q is TlsSessionEntry);
             if (!z)
             {
                 RwZ ac = this;
-                object ab = (RYn)q;
-                ac.hzm.P = ab as RYn;
+                object ab = (TlsSessionEntry)q;
+                ac.hzm.P = ab as TlsSessionEntry;
             }
         }
-        public void sV(RYE q)
+        public void sV(TlsSessionCache q)
         {
             hza = q;
         }
@@ -2120,7 +2120,7 @@ namespace kwo170n
 				hzm.M.k = q.uh(32);
 				ac = q.uh(q.P());
 				ae = Po(ac as byte[]);
-				ci = !(ae as RYn == null);
+				ci = !(ae as TlsSessionEntry == null);
 				if (!ci)
 				{
 					ac = De();
@@ -2562,7 +2562,7 @@ namespace kwo170n
 				hzm.M.hxq.g(((RwO)by).fs());
 				hzm.M.hxq.S(ao);
 				hzm.M.r();
-				fn((RYn)ae);
+				fn((TlsSessionEntry)ae);
 			}
 			L39: ;
 		}
@@ -2805,7 +2805,7 @@ namespace kwo170n
 			fW(z as Rvp);
 			ff("Encrypted Extensions message sent");
 		}
-		private void fn(RYn q)
+		private void fn(TlsSessionEntry q)
 		{
 			fg(hzm.M);
 			bool z = !hzi;
@@ -4665,7 +4665,7 @@ namespace kwo170n
 			{
 				RwZ ac = this;
 				object ab = hzm.M.C();
-				ac.hzm.P = ab as RYn;
+				ac.hzm.P = ab as TlsSessionEntry;
 				hzm.P.L(hzc);
 			}
 			else
@@ -5668,7 +5668,7 @@ namespace kwo170n
 				goto L0;
 			}
 		}
-		private void PY(RYn q)
+		private void PY(TlsSessionEntry q)
 		{
 			bool z = hza == null;
 			if (!z)
@@ -5676,7 +5676,7 @@ namespace kwo170n
 				hza.C(q);
 			}
 		}
-		private RYn Po(byte[] q)
+		private TlsSessionEntry Po(byte[] q)
 		{
 			object z;
 			bool ab = hza == null;
@@ -5688,7 +5688,7 @@ namespace kwo170n
 			{
 				z = null;
 			}
-			return z as RYn;
+			return z as TlsSessionEntry;
 		}
 		private short DT()
 		{

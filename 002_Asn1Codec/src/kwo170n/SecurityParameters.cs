@@ -318,9 +318,9 @@ namespace kwo170n
 			}
 		}
 
-		public RYn CreateSessionEntry()
+		public TlsSessionEntry CreateSessionEntry()
 		{
-			return new RYn(this.SessionId, this.MasterSecret);
+			return new TlsSessionEntry(this.SessionId, this.MasterSecret);
 		}
 
 		public void CopySessionFrom(SecurityParameters source)

@@ -19,7 +19,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// A public value, a symmetric key and a time, held by RYn (a struct: RYn never creates it).
+        /// A public value, a symmetric key and a time, held by TlsSessionEntry (a struct: TlsSessionEntry never creates it).
         /// </summary>
         internal struct Q
         {

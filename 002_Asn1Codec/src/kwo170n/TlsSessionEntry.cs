@@ -4,9 +4,9 @@ namespace kwo170n
 /// Session entry holding the public key, the symmetric key and the creation time taken from RMO.v()
 /// at construction.
 /// </summary>
-internal sealed class RYn
+internal sealed class TlsSessionEntry
 {
-    public RYn(byte[] sPub, byte[] symKey)
+    public TlsSessionEntry(byte[] sPub, byte[] symKey)
     {
         state.T = (sPub as byte[]);
         state.N = symKey;
@@ -67,7 +67,7 @@ internal sealed class RYn
     /// A null comparand counts as newer, so the first entry seen during a scan always wins;
     /// otherwise true when this entry was created earlier.
     /// </summary>
-    public bool O(RYn other)
+    public bool O(TlsSessionEntry other)
     {
         bool result;
         if (other == null)

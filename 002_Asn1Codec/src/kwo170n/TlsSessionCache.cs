@@ -6,10 +6,10 @@ namespace kwo170n
 /// Session cache keyed by the string form of the public key, capped at R (200) entries unless
 /// changed by i().
 /// </summary>
-internal sealed class RYE
+internal sealed class TlsSessionCache
 {
     public const int R = 200;
-    public RYE()
+    public TlsSessionCache()
     {
         cache = new FBv.d();
         cache.v = new Hashtable();
@@ -29,7 +29,7 @@ internal sealed class RYE
     /// Adding under an existing key replaces that entry; only growth past the cap triggers
     /// eviction.
     /// </summary>
-    public void C(RYn entry)
+    public void C(TlsSessionEntry entry)
     {
         object obj;
         Yd.w<object>(obj = syncRoot, 430, 409);
@@ -51,15 +51,15 @@ internal sealed class RYE
     /// Expired entries found on lookup are removed and reported as null, so callers never get a
     /// stale session.
     /// </summary>
-    public RYn N(byte[] key)
+    public TlsSessionEntry N(byte[] key)
     {
         object obj2;
         Yd.w<object>(obj2 = syncRoot, 447, 392);
-        RYn result;
+        TlsSessionEntry result;
         try
         {
-            string str = RYn.v(key);
-            RYn entry = (RYn)RjF.i(cache.v, str);
+            string str = TlsSessionEntry.v(key);
+            TlsSessionEntry entry = (TlsSessionEntry)RjF.i(cache.v, str);
             if (entry != null && !entry.w())
             {
                 cache.v.Remove(str);
@@ -80,13 +80,13 @@ internal sealed class RYE
     /// </summary>
     private void C()
     {
-        RYn oldest = null;
+        TlsSessionEntry oldest = null;
         IEnumerator keys = (IEnumerator)RjF.y(cache.v);
         ObjectVector expired = new ObjectVector();
         while (keys.MoveNext())
         {
             string text = (string)keys.Current;
-            RYn entry = (RYn)RjF.i(cache.v, text);
+            TlsSessionEntry entry = (TlsSessionEntry)RjF.i(cache.v, text);
             if (!entry.w())
             {
                 ROQ.R<object, ArrayList>(expired, text, 403, 496);
