@@ -15,27 +15,27 @@ namespace kwo170n
 
 		public override RRZ Gh(Asn1Codec.IKeySpec algorithm)
 		{
-			// Only an RFS spec is accepted; any other spec type throws.
-			bool n = !(algorithm is RFS);
+			// Only an RsaPublicKeyValues spec is accepted; any other spec type throws.
+			bool n = !(algorithm is RsaPublicKeyValues);
 			if (n)
 			{
 				throw new System.Exception("KeySpec must be an RSA public key spec.");
 			}
-			return new RFH.RsaPublicKey((RFS)algorithm);
+			return new RFH.RsaPublicKey((RsaPublicKeyValues)algorithm);
 		}
 
 		/// <summary>
-		/// Every RFv spec is accepted; an RFL spec yields the CRT key, other RFv specs the plain
+		/// Every RsaPrivateKeyValues spec is accepted; an RFL spec yields the CRT key, other RsaPrivateKeyValues specs the plain
 		/// private key.
 		/// </summary>
 		public override RFk GM(Asn1Codec.IKeySpec keySpec)
 		{
-			bool n = keySpec is RFv;
+			bool n = keySpec is RsaPrivateKeyValues;
 			if (!n)
 			{
 				throw new System.Exception("KeySpec must be an RSA public key spec.");
 			}
-			// RFL derives from RFv, so this test must come after the RFv check and before the
+			// RFL derives from RsaPrivateKeyValues, so this test must come after the RsaPrivateKeyValues check and before the
 			// fallback.
 			n = keySpec is RFL;
 			if (n)
@@ -43,14 +43,14 @@ namespace kwo170n
 				return new RFH.RsaPrivateCrtKey((RFL)keySpec);
 			}
 
-			return new RFH.RsaPrivateKey((RFv)keySpec);
+			return new RFH.RsaPrivateKey((RsaPrivateKeyValues)keySpec);
 		}
 
 		private sealed class RsaPublicKey : RFF, RRZ, RRu, RFR
 		{
 			private RiR.BigNumberPair values;
 
-			internal RsaPublicKey(RFS key)
+			internal RsaPublicKey(RsaPublicKeyValues key)
 			{
 				this.values = new RiR.BigNumberPair();
 				object n = null;
@@ -133,7 +133,7 @@ namespace kwo170n
 
 			private nCu.acx values;
 
-			internal RsaPrivateKey(RFv key)
+			internal RsaPrivateKey(RsaPrivateKeyValues key)
 			{
 				this.values = new nCu.acx();
 				object n = null;

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal sealed class RFL : RFv
+	internal sealed class RFL : RsaPrivateKeyValues
 	{
 
 		private Asn1Codec.BigNumber primeQ;

@@ -14,29 +14,29 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Only an RFY spec is accepted; any other spec type throws.
+		/// Only an DsaPublicKeyValues spec is accepted; any other spec type throws.
 		/// </summary>
 		public override RRZ Gh(Asn1Codec.IKeySpec algorithm)
 		{
-			bool n = !(algorithm is RFY);
+			bool n = !(algorithm is DsaPublicKeyValues);
 			if (n)
 			{
 				throw new System.Exception("KeySpec must be a DSA public key spec.");
 			}
-			return new RFQ.DsaPublicKey((RFY)algorithm);
+			return new RFQ.DsaPublicKey((DsaPublicKeyValues)algorithm);
 		}
 
 		/// <summary>
-		/// Only an RFa spec is accepted; any other spec type throws.
+		/// Only an DsaPrivateKeyValues spec is accepted; any other spec type throws.
 		/// </summary>
 		public override RFk GM(Asn1Codec.IKeySpec keySpec)
 		{
-			bool n = !(keySpec is RFa);
+			bool n = !(keySpec is DsaPrivateKeyValues);
 			if (n)
 			{
 				throw new System.Exception("KeySpec must be a DSA public key spec.");
 			}
-			return new RFQ.DsaPrivateKey((RFa)keySpec);
+			return new RFQ.DsaPrivateKey((DsaPrivateKeyValues)keySpec);
 		}
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace kwo170n
 
 			private RXn.ajj parameters;
 
-			internal DsaPublicKey(RFY key)
+			internal DsaPublicKey(DsaPublicKeyValues key)
 			{
 				this.publicValue = null;
 				object n = null;
@@ -170,7 +170,7 @@ namespace kwo170n
 
 			private RXn.ajj parameters;
 
-			internal DsaPrivateKey(RFa key)
+			internal DsaPrivateKey(DsaPrivateKeyValues key)
 			{
 				this.privateValue = null;
 				this.parameters.n = null;

@@ -227,7 +227,7 @@ namespace kwo170n
                     p.u(a.M.iha.u());
                     RML rml = new RML();
                     rml.u(a.y.t);
-                    return RFE.y("DSA").GM(new RFa(new Asn1Codec.BigNumber(1, rml.t), new Asn1Codec.BigNumber(1, p.F.t), new Asn1Codec.BigNumber(1, p.w.t), new Asn1Codec.BigNumber(1, p.U.t))) as RFk;
+                    return RFE.y("DSA").GM(new DsaPrivateKeyValues(new Asn1Codec.BigNumber(1, rml.t), new Asn1Codec.BigNumber(1, p.F.t), new Asn1Codec.BigNumber(1, p.w.t), new Asn1Codec.BigNumber(1, p.U.t))) as RFk;
                 }
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.10045.2.1", false) == 0)
                 {

@@ -816,7 +816,7 @@ namespace kwo170n
 
         private string h;
 
-        private RFY.n F;
+        private DsaPublicKeyValues.n F;
         internal Raa()
         {
             object left = ComponentCore.gfr;

@@ -2669,7 +2669,7 @@ namespace kwo170n
 					RFE kf = (RFE)RFE.y("RSA");
 					Asn1Codec.BigNumber modulus = new Asn1Codec.BigNumber(1, ((ROu)pubKey).w.t);
 					Asn1Codec.BigNumber publicExponent = new Asn1Codec.BigNumber(1, ((ROu)pubKey).F.t);
-					pbKey = kf.Gh(new RFS(modulus, publicExponent));
+					pbKey = kf.Gh(new RsaPublicKeyValues(modulus, publicExponent));
 				}
 				catch (Exception)
 				{
@@ -2688,7 +2688,7 @@ namespace kwo170n
 					Asn1Codec.BigNumber p = new Asn1Codec.BigNumber(1, parameters.F.t);
 					Asn1Codec.BigNumber q = new Asn1Codec.BigNumber(1, parameters.w.t);
 					Asn1Codec.BigNumber g = new Asn1Codec.BigNumber(1, parameters.U.t);
-					object keySpec = new RFY(y, p, q, g);
+					object keySpec = new DsaPublicKeyValues(y, p, q, g);
 
 					RFE kf = (RFE)RFE.y("DSA");
 					pbKey = kf.Gh((Asn1Codec.IKeySpec)keySpec);

@@ -362,7 +362,7 @@ namespace kwo170n {
 				}
 				if (RRX.K<X509Certificate2>(match, '̨', 829) is DSA) {
 					DSAParameters parameters = ((DSA)RRX.K<X509Certificate2>(match, 'Ĵ', 289)).ExportParameters(true);
-					Asn1Codec.IKeySpec keyParameters = new RFa(new Asn1Codec.BigNumber(1, parameters.X), new Asn1Codec.BigNumber(1, parameters.P), new Asn1Codec.BigNumber(1, parameters.Q), new Asn1Codec.BigNumber(1, parameters.G));
+					Asn1Codec.IKeySpec keyParameters = new DsaPrivateKeyValues(new Asn1Codec.BigNumber(1, parameters.X), new Asn1Codec.BigNumber(1, parameters.P), new Asn1Codec.BigNumber(1, parameters.Q), new Asn1Codec.BigNumber(1, parameters.G));
 					RFE factory = RFE.y("DSA") as RFE;
 					RRu privateKey = factory.GM(keyParameters);
 					return (RFk)(object)privateKey;
@@ -390,7 +390,7 @@ namespace kwo170n {
 					RSAParameters parameters = Rnj.e<RSA>((RSACryptoServiceProvider)aw.R<PublicKey>(ERZ.F<X509Certificate2>(match, '˝', 689), 'ƙ', 'ƚ'), false, 418, 'Ɛ');
 					Asn1Codec.BigNumber modulus = new Asn1Codec.BigNumber(1, parameters.Modulus);
 					Asn1Codec.BigNumber exponent = new Asn1Codec.BigNumber(1, parameters.Exponent);
-					Asn1Codec.IKeySpec keyParameters = new RFS(modulus, exponent);
+					Asn1Codec.IKeySpec keyParameters = new RsaPublicKeyValues(modulus, exponent);
 					RFE factory = RFE.y("RSA") as RFE;
 					object publicKey = factory.Gh(keyParameters);
 					return (RRZ)publicKey;
@@ -401,7 +401,7 @@ namespace kwo170n {
 					Asn1Codec.BigNumber p = new Asn1Codec.BigNumber(1, parameters.P);
 					Asn1Codec.BigNumber q = new Asn1Codec.BigNumber(1, parameters.Q);
 					Asn1Codec.BigNumber g = new Asn1Codec.BigNumber(1, parameters.G);
-					Asn1Codec.IKeySpec keyParameters = new RFY(y, p, q, g);
+					Asn1Codec.IKeySpec keyParameters = new DsaPublicKeyValues(y, p, q, g);
 					RFE factory = RFE.y("DSA") as RFE;
 					object publicKey = factory.Gh(keyParameters);
 					return (RRZ)publicKey;

@@ -5,14 +5,14 @@ namespace kwo170n
 	/// <summary>
 	/// RSA public key spec holding the modulus and public exponent.
 	/// </summary>
-	internal sealed class RFS : Asn1Codec.IKeySpec
+	internal sealed class RsaPublicKeyValues : Asn1Codec.IKeySpec
 	{
 
 		private Asn1Codec.BigNumber modulus = null;
 
 		private Asn1Codec.BigNumber publicExponent = null;
 
-		public RFS(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
+		public RsaPublicKeyValues(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
 		{
 			this.modulus = modulus;
 			this.publicExponent = publicExponent;

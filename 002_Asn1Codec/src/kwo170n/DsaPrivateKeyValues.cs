@@ -4,7 +4,7 @@ namespace kwo170n
 	/// DSA private key spec: private value x, with prime p and base g kept in values.i and
 	/// values.w.
 	/// </summary>
-	internal sealed class RFa : Asn1Codec.IKeySpec
+	internal sealed class DsaPrivateKeyValues : Asn1Codec.IKeySpec
 	{
 
 		private Asn1Codec.BigNumber privateValue;
@@ -13,7 +13,7 @@ namespace kwo170n
 
 		private RiR.BigNumberPair values;
 
-		public RFa(Asn1Codec.BigNumber privateValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
+		public DsaPrivateKeyValues(Asn1Codec.BigNumber privateValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
 		{
 			this.values = new RiR.BigNumberPair();
 			this.privateValue = null;

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// DSA public key spec: public value y, prime p (held in values.n), subprime q and base g.
 	/// </summary>
-	internal sealed class RFY : Asn1Codec.IKeySpec
+	internal sealed class DsaPublicKeyValues : Asn1Codec.IKeySpec
 	{
 
 		private Asn1Codec.BigNumber publicValue;
@@ -14,7 +14,7 @@ namespace kwo170n
 
 		private nCu.acx values;
 
-		public RFY(Asn1Codec.BigNumber publicValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
+		public DsaPublicKeyValues(Asn1Codec.BigNumber publicValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
 		{
 			this.values = new nCu.acx();
 			this.publicValue = null;

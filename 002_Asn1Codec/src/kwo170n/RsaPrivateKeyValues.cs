@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// RSA private key spec: T returns the modulus and B the second constructor argument.
 	/// </summary>
-	internal class RFv : Asn1Codec.IKeySpec
+	internal class RsaPrivateKeyValues : Asn1Codec.IKeySpec
 	{
 		private RiR.BigNumberPair values;
 		internal Asn1Codec.BigNumber A;
@@ -11,7 +11,7 @@ namespace kwo170n
 		internal Asn1Codec.BigNumber U;
 		internal Asn1Codec.BigNumber Y;
 
-		public RFv(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
+		public RsaPrivateKeyValues(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
 		{
 			this.values = new RiR.BigNumberPair();
 			object a = null;
