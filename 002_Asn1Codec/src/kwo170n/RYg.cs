@@ -284,7 +284,7 @@ namespace kwo170n
 			{
 				if (key.X() == 3)
 				{
-					rsaParameters = RSv.X((RFX)privateKey, (RFO)publicKey);
+					rsaParameters = RSv.X((RFX)privateKey, (IEcPublicKey)publicKey);
 				}
 				else
 				{

@@ -12,7 +12,7 @@ namespace kwo170n {
         internal RgE(string name): base(name) {
         }
 
-        private sealed class FD: RFO, RRZ, RRu, RFB {
+        private sealed class FD: IEcPublicKey, RRZ, RRu, RFB {
 
             private RFC parameters;
             private pH.aap holder;
@@ -71,11 +71,11 @@ namespace kwo170n {
                                     result=true;
                                 }
                                 else {
-                                    // Exact type match is required before the cast to RFO, so the
+                                    // Exact type match is required before the cast to IEcPublicKey, so the
                                     // cast cannot fail.
                                     check=obj.GetType() == this.GetType();
                                     if (check) {
-                                        RFO other=(RFO)obj;
+                                        IEcPublicKey other=(IEcPublicKey)obj;
                                         check = (other.jj().Equals(this.parameters)) && (other.jb().Equals(this.holder.C));
                                         result = check;
                                     }

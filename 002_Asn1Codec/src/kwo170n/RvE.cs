@@ -38,7 +38,7 @@ namespace kwo170n
 		/// Writes an SSH EC public key as the type name with the curve name appended, the curve
 		/// name, then the encoded point; a null key or writer writes nothing.
 		/// </summary>
-		public static void f(RFO publicKey, Rvp writer)
+		public static void f(IEcPublicKey publicKey, Rvp writer)
 		{
 			if (publicKey == null)
 			{

@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 
 namespace kwo170n
 {
-	internal sealed class Rvg : RFO, RRZ, RRu, RFB
+	internal sealed class Rvg : IEcPublicKey, RRZ, RRu, RFB
 	{
 		public Rvg(RFM point, RFC parameters, string curveName)
 		{

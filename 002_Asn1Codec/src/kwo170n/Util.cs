@@ -437,7 +437,7 @@ namespace kwo170n
 		public static Object getKeyEC(RSS cert)
 		{
 			RFX privateKey = (RFX)cert.AH();
-			RFO publicKey = (RFO)cert.AR();
+			IEcPublicKey publicKey = (IEcPublicKey)cert.AR();
 
 			if (cert.DB().Length <= 0)
 			{
@@ -453,7 +453,7 @@ namespace kwo170n
 			return key;
 		}
 
-		public static Object getKeyEC(RFX privateKey, RFO publicKey)
+		public static Object getKeyEC(RFX privateKey, IEcPublicKey publicKey)
 		{
 			if (privateKey == null && publicKey == null)
 			{

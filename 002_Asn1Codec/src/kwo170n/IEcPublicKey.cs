@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// A key of the kind FD and Rvg are: its two parts and its encoded bytes.
 	/// </summary>
-	internal interface RFO
+	internal interface IEcPublicKey
 	{
 		Asn1Codec.EcPoint jb();
 
