@@ -11,11 +11,11 @@ namespace kwo170n
 		
 		private Fpd				m_clmsg;
 		
-		private RYR.j privFld;
+		private VectorStack.j privFld;
 		
 		public Fkg()
 		{
-	       privFld   = new RYR.j();
+	       privFld   = new VectorStack.j();
 	       m_clmsg   = new Fpd();
 	       v();
 		}

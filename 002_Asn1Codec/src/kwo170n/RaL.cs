@@ -21,7 +21,7 @@ namespace kwo170n
 		private StreamWrapperBase output;
 		private bool closeStream;
 		private RYa buffer;
-		private RYR elements;
+		private VectorStack elements;
 		private int depth;
 		private bool hasOutput;
 		private W state;
@@ -36,7 +36,7 @@ namespace kwo170n
 			this.closeStream = true;
 			this.state.der = true;
 			this.buffer = new RYa();
-			this.elements = new RYR();
+			this.elements = new VectorStack();
 			this.state.k = 0;
 			this.depth = 0;
 			this.state.t = '"';

@@ -16,7 +16,7 @@ namespace kwo170n
 			}
 		}
 		private FF[] buckets;
-		private RYR.j counters = new RYR.j();
+		private VectorStack.j counters = new VectorStack.j();
 		public Rav()
 		{
 			this.counters.v = 31;

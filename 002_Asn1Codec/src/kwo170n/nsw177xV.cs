@@ -489,12 +489,12 @@ namespace kwo170n
 	{
 		private byte[] window;
 		private int windowEnd;
-		private RYR.j state;
+		private VectorStack.j state;
 
 		/// <summary>Allocates a new output window of given size.</summary>
 		public FLS(int b)
 		{
-			state = new RYR.j();
+			state = new VectorStack.j();
 			state.t = 0;
 			state.v = 0;
 			window = null;

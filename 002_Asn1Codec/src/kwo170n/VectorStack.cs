@@ -5,9 +5,9 @@ namespace kwo170n
 /// <summary>
 /// Last-in, first-out stack over an ObjectVector list; the top is the last index.
 /// </summary>
-internal sealed class RYR
+internal sealed class VectorStack
 {
-    public RYR()
+    public VectorStack()
     {
     }
     public void a(object item)
