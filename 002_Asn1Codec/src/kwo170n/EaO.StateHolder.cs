@@ -24,7 +24,7 @@ namespace kwo170n
 
 			internal int b;
 
-			internal RdY E;
+			internal AtomDocument E;
 
 			internal Rpg x;
 

@@ -498,7 +498,7 @@ namespace kwo170n
 					if (((FSj)i.i(index)).yG() != null)
 					{
 						// Stream entries count the stream's length in place of a file size.
-						base.x += RdY.r<System.IO.Stream>(((FSj)i.i(index)).yG().F, 'γ', 915);
+						base.x += AtomDocument.r<System.IO.Stream>(((FSj)i.i(index)).yG().F, 'γ', 915);
 					}
 					else
 					{

@@ -348,14 +348,14 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This passes null to T, whereas B passes a fresh RdY. The two are distinct calls and
+		/// This passes null to T, whereas B passes a fresh AtomDocument. The two are distinct calls and
 		/// should not be treated as the same.
 		/// </summary>
 		public void m()
 		{
 			try
 			{
-				this.component.w.T((RdY)null);
+				this.component.w.T((AtomDocument)null);
 			}
 			catch (CodedException ex)
 			{
@@ -363,14 +363,14 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This installs a newly built RdY on every call, so nothing from an earlier RdY is carried
+		/// This installs a newly built AtomDocument on every call, so nothing from an earlier AtomDocument is carried
 		/// over by this class.
 		/// </summary>
 		public void B()
 		{
 			try
 			{
-				this.component.w.T(new RdY());
+				this.component.w.T(new AtomDocument());
 			}
 			catch (CodedException ex)
 			{

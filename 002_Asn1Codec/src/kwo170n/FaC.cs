@@ -235,13 +235,13 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Passing null clears the RdY setting. m() installs a fresh default RdY instead.
+		/// Passing null clears the AtomDocument setting. m() installs a fresh default AtomDocument instead.
 		/// </summary>
 		public void y()
 		{
 			try
 			{
-				this.component.K((RdY) null);
+				this.component.K((AtomDocument) null);
 			}
 			catch (CodedException ex)
 			{
@@ -253,7 +253,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.K(new RdY());
+				this.component.K(new AtomDocument());
 			}
 			catch (CodedException ex)
 			{

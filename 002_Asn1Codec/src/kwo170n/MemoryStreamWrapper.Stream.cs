@@ -4,7 +4,7 @@ namespace kwo170n
   {
     public long f()
     {
-      var length = RdY.r<System.IO.Stream>(F, 'Ϡ', 960);
+      var length = AtomDocument.r<System.IO.Stream>(F, 'Ϡ', 960);
       return length;
     }
     public byte[] Q()

@@ -27,7 +27,7 @@ namespace kwo170n
 
 		public RdT(object pparent, object pcbOfSource) : base(pparent, pcbOfSource) {
 			namespaces = new ObjectVector();
-			state.R = new RdY();
+			state.R = new AtomDocument();
 			state.S = null;
 			state.D = new Rda();
 			state.A = ComponentCore.gfr;
@@ -79,7 +79,7 @@ namespace kwo170n
         //
 
         public override void bp() {
-            state.R = new RdY();
+            state.R = new AtomDocument();
             state.S = new Rdw(state.R.P());
             state.D = new Rda();
             state.A = ComponentCore.gfr;
@@ -152,12 +152,12 @@ namespace kwo170n
             return namespaces.v();
         }
 
-        public RdY X() 
+        public AtomDocument X() 
         {
             return state.R;
         }
 
-        public void T(RdY feed) {
+        public void T(AtomDocument feed) {
             state.R = feed;
             state.R.glv = true;
         }

@@ -83,7 +83,7 @@ namespace kwo170n
 		[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto)]
 		internal struct aik
 		{
-			internal RdY R;
+			internal AtomDocument R;
 			internal Rdw S;
 			internal Rda D;
 			internal byte[] A;

@@ -699,7 +699,7 @@ namespace kwo170n
         else
         {
           this.gsj = MelmeTro.BeldeVio.DataServices.e<Socket>(this.gsh, 270, 'ĉ');
-          this.gsl = RdY.m<Socket>(this.gsh, 287, 362);
+          this.gsl = AtomDocument.m<Socket>(this.gsh, 287, 362);
         }
         pH.x<Socket>(this.gsh, false, 664, 759);
         this.gsm = (EndPoint) null;

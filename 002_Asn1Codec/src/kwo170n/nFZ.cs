@@ -108,7 +108,7 @@ namespace kwo170n {
 
             public override long Length {
                 get {
-                    long length = RdY.r<Stream>(this.inner, 'È', 232);
+                    long length = AtomDocument.r<Stream>(this.inner, 'È', 232);
 
                     return length;
                 }

@@ -169,7 +169,7 @@ namespace kwo170n
 		{
 			// Bytes remaining, the stream length minus the tracked position, for example 100 minus
 			// 40 gives 60.
-			long retVal = RdY.r<System.IO.Stream>(oStream, 'ß', 255) - position;
+			long retVal = AtomDocument.r<System.IO.Stream>(oStream, 'ß', 255) - position;
 
 			return retVal;
 		}

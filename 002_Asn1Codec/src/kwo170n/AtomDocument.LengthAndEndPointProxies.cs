@@ -1,5 +1,5 @@
 namespace kwo170n {
-	internal sealed partial class RdY {
+	internal sealed partial class AtomDocument {
 		internal static long r<T0>(T0 stream, int key, int check) where T0 : System.IO.Stream {
 			return stream.Length;
 		}

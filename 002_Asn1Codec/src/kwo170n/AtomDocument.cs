@@ -1,7 +1,7 @@
 using System;
 
 namespace kwo170n {
-	internal sealed partial class RdY : RdE {
+	internal sealed partial class AtomDocument : RdE {
 		private const string EntryName = "entry";
 		private const int TextType = 0;
 		private const int HtmlType = 1;
@@ -38,7 +38,7 @@ namespace kwo170n {
 		private RaF root;
 		public bool glv;
 		private JsonWriterState.q titleState;
-		public RdY() {
+		public AtomDocument() {
 			this.titleState = new JsonWriterState.q();
 			this.contentType = 0;
 			base.b = 0;
