@@ -482,8 +482,8 @@ internal sealed class ParameterNumericScaleConverter : IComputedColumn
     internal sealed class ReadState
     {
         internal byte[] Buffer;
-        internal RYa First;
-        internal RYa Second;
+        internal ByteArrayBuilder First;
+        internal ByteArrayBuilder Second;
         internal object Tag;
         internal bool Done;
         internal int Index;

@@ -79,7 +79,7 @@ namespace WelviVel
             this.T(data, offset, count);
             // Decompressed data is collected in 2000-byte pieces until nothing more can be read.
             byte[] buffer = new byte[2000];
-            RYa collected = new RYa();
+            ByteArrayBuilder collected = new ByteArrayBuilder();
             int read;
             while ((read = this.H(buffer, 0, buffer.Length)) > 0)
             {

@@ -447,11 +447,11 @@ namespace kwo170n {
 			}
 			return parent;
 		}
-		public void vE(RYa writer) {
+		public void vE(ByteArrayBuilder writer) {
 			this.WriteElements(this.root, writer, "\t", false);
 			this.WriteElements(this.root, writer, "\t", true);
 		}
-		private void WriteElements(RaF parent, RYa writer, string indent, bool entries) {
+		private void WriteElements(RaF parent, ByteArrayBuilder writer, string indent, bool entries) {
 			for (int i = 0; i < parent.T(); i++) {
 				RaF child = parent.FG(i) as RaF;
 				if (parent != this.root || entries || !TextByteUtil.Be(EntryName, child.J())) {
@@ -482,7 +482,7 @@ namespace kwo170n {
 				}
 			}
 		}
-		private void WriteContent(RaF element, RYa writer) {
+		private void WriteContent(RaF element, ByteArrayBuilder writer) {
 			if (this.a(element.p, "type") == null) {
 				writer.g(element.FJ());
 				return;

@@ -542,7 +542,7 @@ namespace kwo170n
             // only single-byte tags are accepted.
             position -= 2;
             var child = CreateChildDecoder();
-            var collector = new RYa();
+            var collector = new ByteArrayBuilder();
             while (child.HasMoreData())
             {
                 collector.m(child.ReadOctetString());

@@ -117,7 +117,7 @@ namespace kwo170n
 				return true;
 			if (left == null || right == null)
 				return false;
-			return RYa.r(EZd.yG(left), EZd.yG(right));
+			return ByteArrayBuilder.r(EZd.yG(left), EZd.yG(right));
 		}
 
 		public static bool IsSupportedCurve(string oid)
@@ -942,7 +942,7 @@ namespace kwo170n
 			}
 			if (value.Length < size)
 			{
-				RYa padded  =  new RYa();
+				ByteArrayBuilder padded  =  new ByteArrayBuilder();
 				while (padded.X() + value.Length < size)
 				{
 					padded.r((byte)0);

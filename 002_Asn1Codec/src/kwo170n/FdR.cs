@@ -773,7 +773,7 @@ using System.Security.Cryptography.X509Certificates;
 
         if (base.R == null)
         {
-            base.R = new RYa();
+            base.R = new ByteArrayBuilder();
         }
         base.R.B(buf, offset, length);
         num1 = base.R.Z(ComponentCore.gfu);
@@ -842,7 +842,7 @@ using System.Security.Cryptography.X509Certificates;
     {
         if (!fromHeader)
         {
-            int num1 = RYa.i(data, ComponentCore.U);
+            int num1 = ByteArrayBuilder.i(data, ComponentCore.U);
             if (num1 < 0)
             {
                 return false;

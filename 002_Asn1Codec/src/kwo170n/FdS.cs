@@ -28,7 +28,7 @@ internal sealed class FdS : IContentSink
 
 	private System.Security.Cryptography.HashAlgorithm sha512;
 
-	private RYa buffer = new RYa();
+	private ByteArrayBuilder buffer = new ByteArrayBuilder();
 
 	private int state = StatePreamble;
 
@@ -913,7 +913,7 @@ internal sealed class FdS : IContentSink
 		{
 			return data;
 		}
-		RYa converter = new RYa();
+		ByteArrayBuilder converter = new ByteArrayBuilder();
 		converter.J(data);
 		converter.J(ComponentCore.gft, ComponentCore.U);
 		byte[] doubled = new byte[3];

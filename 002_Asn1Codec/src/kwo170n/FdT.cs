@@ -1824,7 +1824,7 @@ namespace kwo170n
                 bool flag2 = num > 0;
                 if (flag2)
                 {
-                    RYa rYa = new RYa(byteCopyFrom, 0, num);
+                    ByteArrayBuilder rYa = new ByteArrayBuilder(byteCopyFrom, 0, num);
                     // A header block counts only if the ComponentCore.gfu separator occurs inside the first
                     // 4096 bytes; a longer header block is reported as false.
                     int encodingHeaderLimit = rYa.Z(ComponentCore.gfu);
@@ -1854,7 +1854,7 @@ namespace kwo170n
         {
             try
             {
-                RYa rYa = new RYa();
+                ByteArrayBuilder rYa = new ByteArrayBuilder();
                 int num = 0;
                 while (true)
                 {

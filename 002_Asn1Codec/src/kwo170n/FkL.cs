@@ -12,8 +12,8 @@ namespace kwo170n
 			internal RTn Connection;
 			internal byte[] Buffer;
 			internal string Name;
-			internal RYa Source;
-			internal RYa Target;
+			internal ByteArrayBuilder Source;
+			internal ByteArrayBuilder Target;
 			internal RHu Handler;
 			internal bool IsOpen;
 			internal StreamWrapperBase Stream;

@@ -27,7 +27,7 @@ namespace kwo170n
 			}
 		}
 
-		private int drainOutput(RYa target) {
+		private int drainOutput(ByteArrayBuilder target) {
 			int produced = deflater.Yk(buffer.T, 0, buffer.T.Length);
 			if (produced > 0) {
 				target.B(buffer.T, 0, produced);
@@ -40,7 +40,7 @@ namespace kwo170n
 		}
 
 		public byte[] v(byte[] data, int offset, int count) {
-			RYa result = new RYa();
+			ByteArrayBuilder result = new ByteArrayBuilder();
 			int chunk;
 			if (!headerWritten) {
 				writeHeader(result);
@@ -63,7 +63,7 @@ namespace kwo170n
 			return result.D() as byte[];
 		}
 		public byte[] zb() {
-			RYa result = new RYa();
+			ByteArrayBuilder result = new ByteArrayBuilder();
 
 			if (!headerWritten) {
 				writeHeader(result);
@@ -78,7 +78,7 @@ namespace kwo170n
 		}
 
 		public byte[] zs() {
-			RYa result = new RYa();
+			ByteArrayBuilder result = new ByteArrayBuilder();
 			int produced;
 			deflater.C();
 			while (!deflater.y()) {
@@ -94,11 +94,11 @@ namespace kwo170n
 			return result.D() as byte[];
 		}
 
-		private void writeHeader(RYa target) {
+		private void writeHeader(ByteArrayBuilder target) {
 			target.B(zlibHeader, 0, 2);
 		}
 
-		private void writeChecksum(RYa target) {
+		private void writeChecksum(ByteArrayBuilder target) {
 			byte[] value = checksum.Mn() as byte[];
 			target.B(value, 0, value.Length);
 		}

@@ -149,7 +149,7 @@ namespace kwo170n {
             messageSize = 0L;
             settings.k = 0L;
             gjt = "";
-            settings.t = new RYa();
+            settings.t = new ByteArrayBuilder();
             settings.U = "";
             newMailboxName = "";
             partId = "";
@@ -1296,7 +1296,7 @@ namespace kwo170n {
             }
             if (TextByteUtil.ca(value)) return value;
             byte[] raw = TextByteUtil.BK(value, gfz.E());
-            RYa decoded = new RYa();
+            ByteArrayBuilder decoded = new ByteArrayBuilder();
             for (int i = 0; i < raw.Length; i++) {
                 byte current = raw[i];
                 if (current == 37 && i + 2 < raw.Length) {
@@ -1384,7 +1384,7 @@ namespace kwo170n {
             messageReplyTo = "";
             messageDate = "";
             messageInternalDate = "";
-            settings.t = new RYa();
+            settings.t = new ByteArrayBuilder();
             settings.U = "";
             gmailMessageId = "";
             settings.Y = "";
@@ -1587,7 +1587,7 @@ namespace kwo170n {
                     }
                 }
             }
-            settings.t = new RYa();
+            settings.t = new ByteArrayBuilder();
             if (T() && !includeHeaders) {
                 try {
                     if (giw.Length != 0) {

@@ -619,7 +619,7 @@ namespace kwo170n {
     internal String X(String subject, String containerName) {
       String result;
       if (y()) {
-        RYa request = new RYa();
+        ByteArrayBuilder request = new ByteArrayBuilder();
         EMQ subjectName = new EMQ();
         Rug context = new Rug();
         try {
@@ -791,7 +791,7 @@ namespace kwo170n {
         byte[] data,
         String password) {
       RYF store = CreateStore();
-      if (RYa.D(data, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----"))) {
+      if (ByteArrayBuilder.D(data, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----"))) {
         RYd pkcs7 = new RYd();
         pkcs7.ch(12, data, "");
         data = pkcs7.P();
@@ -846,7 +846,7 @@ namespace kwo170n {
     }
 
     private String ReadContainerName(byte[] buffer) {
-      int end = RYa.P(buffer, new byte[1]);
+      int end = ByteArrayBuilder.P(buffer, new byte[1]);
       return TextByteUtil.Sc(buffer, 0, end);
     }
 
@@ -1075,7 +1075,7 @@ namespace kwo170n {
                   }
                   if (match is Raa &&
                       !MemoryStreamWrapper.R<String>(((Raa)match).r(), 420, 504) &&
-                      RYa.r(cert.DA(), ((Raa)match).y())) {
+                      ByteArrayBuilder.r(cert.DA(), ((Raa)match).y())) {
                     errorStatus = 0;
                     break;
                   }
@@ -1109,7 +1109,7 @@ namespace kwo170n {
               Raa match = (Raa)store.kA(last.DG(), ComponentCore.gfr);
               if (match != null &&
                   !MemoryStreamWrapper.R<String>(match.r(), 140, 208) &&
-                  RYa.r(last.DA(), match.y())) {
+                  ByteArrayBuilder.r(last.DA(), match.y())) {
                 errorStatus = 0;
                 break;
               }

@@ -52,7 +52,7 @@ namespace kwo170n
 
 		private int pcapState;
 
-		private RYa pcapBuffer;
+		private ByteArrayBuilder pcapBuffer;
 
 		private Fdv.t pcapHeader;
 
@@ -179,7 +179,7 @@ namespace kwo170n
 			try
 			{
 				fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-				pcapBuffer = new RYa();
+				pcapBuffer = new ByteArrayBuilder();
 				byte[] array = new byte[10000];
 				int count;
 				while ((count = fileStream.Read(array, 0, array.Length)) > 0)
@@ -215,7 +215,7 @@ namespace kwo170n
 			}
 		}
 
-		private void ParsePcapData(RYa buffer)
+		private void ParsePcapData(ByteArrayBuilder buffer)
 		{
 			int offset = 0;
 			int remaining = buffer.X();
@@ -235,7 +235,7 @@ namespace kwo170n
 						// Pcap magic number as it appears in the file's byte order: d4 c3 b2 a1
 						// here, a1 b2 c3 d4 in the other branch. Any other value ends parsing with
 						// error 651.
-						if (RYa.r(magic, new byte[]
+						if (ByteArrayBuilder.r(magic, new byte[]
 						{
 							212,
 							195,
@@ -247,7 +247,7 @@ namespace kwo170n
 						}
 						else
 						{
-							if (!RYa.r(magic, new byte[]
+							if (!ByteArrayBuilder.r(magic, new byte[]
 							{
 								161,
 								178,
@@ -310,7 +310,7 @@ namespace kwo170n
 							if (TextByteUtil.Sv(etherType, 0, 2) <= 1500L)
 							{
 								byte[] llcHeader = buffer.f(offset + 14, offset + 16);
-								if (RYa.r(llcHeader, new byte[]
+								if (ByteArrayBuilder.r(llcHeader, new byte[]
 								{
 									255,
 									255
@@ -320,7 +320,7 @@ namespace kwo170n
 								}
 								else
 								{
-									if (RYa.r(llcHeader, new byte[]
+									if (ByteArrayBuilder.r(llcHeader, new byte[]
 									{
 										170,
 										170

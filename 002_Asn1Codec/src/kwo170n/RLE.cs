@@ -917,7 +917,7 @@ namespace kwo170n
 				gja[0].q = total;
 				giz = 0L;
 				ds(0);
-				RYa data = (RYa)new RYa().J(body);
+				ByteArrayBuilder data = (ByteArrayBuilder)new ByteArrayBuilder().J(body);
 				P(Rjn.r(data).D(), 2, gjq);
 				if (streamLength != 0L)
 				{

@@ -55,7 +55,7 @@ namespace kwo170n
 		private static string DecodeValue(string text, string encoding, string lang)
 		{
 			byte[] bytes = (byte[])Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(text);
-			RYa buffer = new RYa();
+			ByteArrayBuilder buffer = new ByteArrayBuilder();
 			buffer.T(encoding);
 			int position = 0;
 			while (position < bytes.Length)

@@ -44,12 +44,12 @@ namespace kwo170n
         private string subject;
         private string newsgroups;
         private string otherHeaders;
-        private RYa messageText;
+        private ByteArrayBuilder messageText;
         private string articleId;
         private string checkDate;
         private string searchHeader;
         private string searchPattern;
-        private RYa lineBuffer;
+        private ByteArrayBuilder lineBuffer;
         private bool lastLineComplete;
         private string articleDate;
         private RQv listener;
@@ -100,7 +100,7 @@ namespace kwo170n
             this.searchHeader = "";
             this.searchPattern = "";
             this.props.U = "";
-            this.lineBuffer = new RYa();
+            this.lineBuffer = new ByteArrayBuilder();
             this.lastLineComplete = false;
             this.articleDate = "";
             this.props.T = "";
@@ -166,7 +166,7 @@ namespace kwo170n
             this.searchHeader = "";
             this.searchPattern = "";
             this.props.U = "";
-            this.lineBuffer = new RYa();
+            this.lineBuffer = new ByteArrayBuilder();
             this.lastLineComplete = false;
             this.articleDate = "";
             this.props.T = "";
@@ -625,7 +625,7 @@ namespace kwo170n
             if (((RdS)this).j != 0L)
             {
                 this.props.j = new Riw();
-                this.messageText = new RYa();
+                this.messageText = new ByteArrayBuilder();
             }
         }
 
@@ -990,7 +990,7 @@ namespace kwo170n
 
         internal void lJ(byte[] value)
         {
-            this.messageText = new RYa().J(value);
+            this.messageText = new ByteArrayBuilder().J(value);
         }
 
         internal byte[] My()
@@ -1010,7 +1010,7 @@ namespace kwo170n
             }
             else
             {
-                this.messageText = new RYa().m(gfz.S(value));
+                this.messageText = new ByteArrayBuilder().m(gfz.S(value));
                 this.messageText.T(gfz.r());
             }
         }

@@ -112,7 +112,7 @@ return (string)result;
                  this.state = StateResponse;
                  this.context.V.Fw();
                  this.context.b =
-    new RYa();
+    new ByteArrayBuilder();
                  this.context.t = new Riw();
                  this.context.b.g("<").g(qualifiedName).g(this.BuildAttributes()).g(">");
                  return;

@@ -702,7 +702,7 @@ namespace kwo170n
         {
             this.detectedEncoding = "";
             bool hasTwoByteMark = false;
-            RYa buffer = new RYa();
+            ByteArrayBuilder buffer = new ByteArrayBuilder();
             int first = input.bM() & 255;
             int second = input.bM() & 255;
             int third = input.bM() & 255;

@@ -29,7 +29,7 @@ namespace kwo170n
 		private RYM frame;
 
 		/// <summary>Cache for not decoded received package.</summary>
-		private RYa receiveBuffer;
+		private ByteArrayBuilder receiveBuffer;
 
 		/// <summary>True while a package is being sent.</summary>
 		private bool sending;
@@ -54,7 +54,7 @@ namespace kwo170n
 			subProtocol = "";
 			state.A = 131072;
 			frame = new RYM();
-			receiveBuffer = new RYa();
+			receiveBuffer = new ByteArrayBuilder();
 			sending = false;
 			state.k = 1000;
 			state.c = RYM.u(1000);

@@ -26,7 +26,7 @@ namespace kwo170n
                 {
                     throw new CodedException(c, "Could not open file (" + file.r() + ").");
                 }
-                RYa contents = new RYa();
+                ByteArrayBuilder contents = new ByteArrayBuilder();
                 byte[] chunk = new byte[ComponentCore.b];
                 int num = 0;
                 try
@@ -50,7 +50,7 @@ namespace kwo170n
             // Leading whitespace or a BOM makes the data fall through to DER parsing.
             array = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----");
             array2 = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----END PKCS7-----");
-            if (RYa.r((byte[]) array, 0, storeData, 0, ((byte[]) array).Length))
+            if (ByteArrayBuilder.r((byte[]) array, 0, storeData, 0, ((byte[]) array).Length))
             {
                 num2 = ((byte[]) array).Length;
                 // This skips CR and LF after the BEGIN marker, so the base64 body starts at its
@@ -60,7 +60,7 @@ namespace kwo170n
                 {
                     num2++;
                 }
-                num3 = RYa.i(storeData, (byte[]) array2);
+                num3 = ByteArrayBuilder.i(storeData, (byte[]) array2);
                 if (num3 < 0)
                 {
                     throw new CodedException(0, "Cannot find '-----END PKCS7-----' in the P7B file.");

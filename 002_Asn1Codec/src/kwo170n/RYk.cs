@@ -103,12 +103,12 @@ internal sealed class RYk
         internal byte[] S;
         internal string G;
         internal string O;
-        internal RYa A;
+        internal ByteArrayBuilder A;
         internal EwX r;
         internal int x;
         internal FLk m;
         internal int c;
-        internal RYa E;
+        internal ByteArrayBuilder E;
         internal bool J;
         internal bool B;
         internal PropertyInfo Z;

@@ -20,7 +20,7 @@ namespace kwo170n
 		private string newLine;
 		private StreamWrapperBase output;
 		private bool closeStream;
-		private RYa buffer;
+		private ByteArrayBuilder buffer;
 		private VectorStack elements;
 		private int depth;
 		private bool hasOutput;
@@ -35,7 +35,7 @@ namespace kwo170n
 			this.output = null;
 			this.closeStream = true;
 			this.state.der = true;
-			this.buffer = new RYa();
+			this.buffer = new ByteArrayBuilder();
 			this.elements = new VectorStack();
 			this.state.k = 0;
 			this.depth = 0;

@@ -17,7 +17,7 @@ namespace kwo170n
         /// <summary>
         /// Local response buffer.
         /// </summary>
-        protected internal RYa j;
+        protected internal ByteArrayBuilder j;
         
         /// <summary>
         /// Single line read from stream.
@@ -89,7 +89,7 @@ namespace kwo170n
         internal string lu;
         internal string lQ;
         internal string lg;
-        internal RYa gji;
+        internal ByteArrayBuilder gji;
         internal int HW;
         internal byte[] gjj;
         internal bool gjk;
@@ -180,7 +180,7 @@ namespace kwo170n
         {
             // Starts with an empty response buffer, no pending line, no local files and two RHQ
             // slots.
-            j = new RYa();
+            j = new ByteArrayBuilder();
             b = null;
             t = null;
             giv = "";

@@ -345,8 +345,8 @@ namespace kwo170n
             base.U = ComponentCore.gfr;
             digestAuth = new RHi();
             state.u = "";
-            state.F = new RYa();
-            state.d = new RYa();
+            state.F = new ByteArrayBuilder();
+            state.d = new ByteArrayBuilder();
             hh = 0;
             hm = 0;
             base.d = false;
@@ -402,7 +402,7 @@ namespace kwo170n
             c = false;
             state.Z = 0;
             chunkSize = 0;
-            base.q = new RYa();
+            base.q = new ByteArrayBuilder();
             chunking = false;
             state.Ke = "UTF-8";
             state.KK = "/etc/ssl/ca-bundle.pem;/etc/pki/tls/certs/ca-bundle.crt;/etc/ssl/certs/ca-certificates.crt;/etc/pki/tls/cacert.pem";
@@ -451,8 +451,8 @@ namespace kwo170n
             base.U = ComponentCore.gfr;
             digestAuth = new RHi();
             state.u = "";
-            state.F = new RYa();
-            state.d = new RYa();
+            state.F = new ByteArrayBuilder();
+            state.d = new ByteArrayBuilder();
             hh = 0;
             hm = 0;
             base.d = false;
@@ -507,7 +507,7 @@ namespace kwo170n
             c = false;
             state.Z = 0;
             chunkSize = 0;
-            base.q = new RYa();
+            base.q = new ByteArrayBuilder();
             state.Ke = "UTF-8";
             state.KK = "/etc/ssl/ca-bundle.pem;/etc/pki/tls/certs/ca-bundle.crt;/etc/ssl/certs/ca-certificates.crt;/etc/pki/tls/cacert.pem";
             state.Kj = false;

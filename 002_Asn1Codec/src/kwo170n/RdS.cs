@@ -27,7 +27,7 @@ namespace kwo170n
 		protected internal long timeoutExpectedBetween   = 0;
 		protected internal Thread thread			= null;
 		protected internal bool syncEvents			= false;
-		protected internal RYa recordStream		= null;
+		protected internal ByteArrayBuilder recordStream		= null;
 
 		internal FvC feedInfo;
 		internal int number1;
@@ -47,7 +47,7 @@ namespace kwo170n
 		internal int number7;
 		internal string text2;
 		internal bool option5;
-		internal RYa stream1;
+		internal ByteArrayBuilder stream1;
 		internal FLL logInfo;
 		internal int number8;
 		internal int number9;
@@ -57,7 +57,7 @@ namespace kwo170n
 		internal int number11;
 		internal bool option8;
 		internal bool option9;
-		internal RYa stream2;
+		internal ByteArrayBuilder stream2;
 		internal bool option10;
 		internal bool option11;
 		internal bool option12;
@@ -261,7 +261,7 @@ namespace kwo170n
                         TextByteUtil.Hi(this.recordStream.D());
 
                 if (TextByteUtil.Be(propertyToken.C(), "on"))
-                    this.recordStream = new RYa();
+                    this.recordStream = new ByteArrayBuilder();
                 else
                     this.recordStream = null;
 			}

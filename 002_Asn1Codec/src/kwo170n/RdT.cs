@@ -403,7 +403,7 @@ namespace kwo170n
                 EnsureAtomNamespace();
 				state.D.D((ObjectVector)namespaces.Clone());
 			
-				RYa qx = new RYa();
+				ByteArrayBuilder qx = new ByteArrayBuilder();
 				state.D.rV(qx);
 				bc(qx.D());
 				dz(buffer);
@@ -438,7 +438,7 @@ namespace kwo170n
 				EnsureAtomNamespace();
 				state.D.D((ObjectVector)namespaces.Clone());
 			
-				RYa qx = new RYa();
+				ByteArrayBuilder qx = new ByteArrayBuilder();
 				state.D.rV(qx);
 				bc(qx.D());
 
@@ -532,7 +532,7 @@ namespace kwo170n
             state.A = buffer;
             // Maybe the sender forgot to take the Document Signature out.
 			//
-			if (RYa.D(buffer, Utf8Bom)) {
+			if (ByteArrayBuilder.D(buffer, Utf8Bom)) {
 				ParseXml(gfz.B(buffer, Utf8Bom.Length, buffer.Length - Utf8Bom.Length));
 			} else {
 				ParseXml(gfz.K(buffer));
@@ -602,7 +602,7 @@ namespace kwo170n
 		//
         private void RebuildBuffer() 
         {
-			RYa os1 = new RYa();
+			ByteArrayBuilder os1 = new ByteArrayBuilder();
 			os1.w("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<feed");
 			
 			EnsureAtomNamespace(); // Atom is the default.

@@ -697,7 +697,7 @@ namespace kwo170n
 			}
 			if (this.gml || this.cache.F == null || aR.h<string>(this.cache.F, '+', 'N') <= 0)
 			{
-				RYa writer = new RYa();
+				ByteArrayBuilder writer = new ByteArrayBuilder();
 				this.rV(writer);
 				this.cache.F = writer.H();
 			}
@@ -719,7 +719,7 @@ namespace kwo170n
 			this.gml = false;
 		}
 		
-		public void rV(RYa writer)
+		public void rV(ByteArrayBuilder writer)
 		{
 			string indent = "";
 			if (base.O == null)
@@ -751,7 +751,7 @@ namespace kwo170n
 			writer.g("\r\n" + indent + "</entry>");
 		}
 
-		private void WriteElements(RaF parent, RYa writer, string indent)
+		private void WriteElements(RaF parent, ByteArrayBuilder writer, string indent)
 		{
 			int index = 0;
 			while (index < parent.T())
@@ -800,7 +800,7 @@ namespace kwo170n
 			}
 		}
 		
-		private void WriteContent(RaF element, RYa writer)
+		private void WriteContent(RaF element, ByteArrayBuilder writer)
 		{
 			if (this.f(element.p, "type") == null)
 			{

@@ -22,7 +22,7 @@ namespace kwo170n
 		{
 			for (int i = 0; i < _0.v(); i++)
 			{
-				if (RYa.r(_, (byte[])_0.i(i)))
+				if (ByteArrayBuilder.r(_, (byte[])_0.i(i)))
 				{
 					return (byte[])_1.i(i);
 				}

@@ -583,8 +583,8 @@ namespace kwo170n
         public void dm(string sFileName)
         {
             StreamWrapperBase fs = null;
-            RYa m_oMemStream;
-            m_oMemStream = new RYa();
+            ByteArrayBuilder m_oMemStream;
+            m_oMemStream = new ByteArrayBuilder();
             try 
             {
                 fs = new RCg(new RiX(sFileName));

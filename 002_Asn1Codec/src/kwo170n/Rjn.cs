@@ -141,7 +141,7 @@ internal sealed class Rjn : TextByteUtil {
   /// Appends data, then if the current line exceeds maxLength, moves the last word onto a new
   /// folded line and returns the resulting column.
   /// </summary>
-  private static int Fold(RYa output, byte[] data, int column, int maxLength) {
+  private static int Fold(ByteArrayBuilder output, byte[] data, int column, int maxLength) {
     output.m(data);
     column += data.Length;
 
@@ -169,7 +169,7 @@ internal sealed class Rjn : TextByteUtil {
     return column;
   }
 
-  private static void WriteWord(RYa output, string text, string charset, string previous, int maxLength) {
+  private static void WriteWord(ByteArrayBuilder output, string text, string charset, string previous, int maxLength) {
     // Column counts from just past the last fold sequence (two bytes); when none exists TQ gives
     // -1, so the +2 yields 1, which is reset to 0 to mean the buffer start.
     int lineStart = output.TQ(Rdn.geg) + 2;
@@ -198,7 +198,7 @@ internal sealed class Rjn : TextByteUtil {
       Fold(output, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(b.B()), column, maxLength);
 
     } else {
-      RYa d = new RYa();
+      ByteArrayBuilder d = new ByteArrayBuilder();
       Rpi encoder = new Rpi(null, new object());
 
       encoder.vp(1);
@@ -281,7 +281,7 @@ internal sealed class Rjn : TextByteUtil {
   /// words; charset "" disables encoding.
   /// </summary>
   public static string H(string prefix, string text, int lineLength, string charset) {
-    RYa d = new RYa();
+    ByteArrayBuilder d = new ByteArrayBuilder();
     d.g(prefix);
 
     string buf = "";
@@ -534,13 +534,13 @@ internal sealed class Rjn : TextByteUtil {
   /// Dot-stuffs a body: a dot at the very start and each dot after "\n" is doubled, so a line
   /// holding only "." cannot end the message early.
   /// </summary>
-  internal static RYa r(RYa c) {
+  internal static ByteArrayBuilder r(ByteArrayBuilder c) {
 
     int s = 0;
     int o;
     byte[] dot = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(".");
     byte[] newlineDot = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("\n.");
-    RYa l = new RYa();
+    ByteArrayBuilder l = new ByteArrayBuilder();
 
     if (c.Z(dot) == 0) {
       l.m(dot).m(dot);
@@ -553,7 +553,7 @@ internal sealed class Rjn : TextByteUtil {
       s = o + 2;
     }
 
-    RYa exp = l.m(c.f(s, c.X()));
+    ByteArrayBuilder exp = l.m(c.f(s, c.X()));
 
     return exp;
   }

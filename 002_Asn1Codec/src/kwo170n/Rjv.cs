@@ -56,7 +56,7 @@ private long bytesTransferred;
 private string customCommand;
 private string user;
 private string authorizationIdentity;
-private RYa messageText;
+private ByteArrayBuilder messageText;
 private bool atLineStart;
 private bool getMessageSize;
 private string lastRawValue;
@@ -412,7 +412,7 @@ private void ResetMessage()
 
     // Clear headers.
     state.P.Clear();
-    messageText = new RYa();
+    messageText = new ByteArrayBuilder();
 }
 
 private void WaitForReceive()
@@ -1250,7 +1250,7 @@ internal void Sv(byte[] data)
 {
     if (messageText == null)
     {
-        messageText = new RYa();
+        messageText = new ByteArrayBuilder();
     }
     messageText.J(data);
 }

@@ -134,7 +134,7 @@ namespace kwo170n
         /// </summary>
         private void Execute(int action)
         {
-            RYa request;
+            ByteArrayBuilder request;
             int index;
             if (action == 0)
             {
@@ -158,7 +158,7 @@ namespace kwo170n
             }
             tP(w);
             tB(timeServer);
-            request = new RYa();
+            request = new ByteArrayBuilder();
             try
             {
                 if (hgh == 1)

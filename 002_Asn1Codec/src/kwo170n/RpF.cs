@@ -217,7 +217,7 @@ internal sealed class RpF : Rdp, RHZ
 		/// <param name="filePath">Input JSON file</param>
 		public void S(string filePath)
 		{
-			RYa ms = new RYa();
+			ByteArrayBuilder ms = new ByteArrayBuilder();
 			RiX reader = null;
 			try
 			{
@@ -255,7 +255,7 @@ internal sealed class RpF : Rdp, RHZ
 			byte[] contents = ms.D();
 			// A leading UTF-8 byte order mark is skipped before decoding, so the three marker
 			// bytes never reach the parser as text.
-			if (RYa.D(contents, ByteOrderMark))
+			if (ByteArrayBuilder.D(contents, ByteOrderMark))
 			{
 				Parse(TextByteUtil.S(contents, ByteOrderMark.Length, contents.Length - ByteOrderMark.Length, bl()), true);
 			}

@@ -1806,7 +1806,7 @@ namespace kwo170n
                 }
                 try
                 {
-                    if (RYa.r(oid, PagedResultsOid))
+                    if (ByteArrayBuilder.r(oid, PagedResultsOid))
                     {
                         // The paging cookie is taken from the server's paged-results control.
                         // While this client is paging, that control is not reported as a response
@@ -2060,7 +2060,7 @@ namespace kwo170n
                             // StartTLS OID and result 0. Only then is TLS started and nw set to 2.
                             if (nw == 1)
                             {
-                                if (!(extendedOid.Length == 0 || RYa.r(extendedOid, StartTlsOid)))
+                                if (!(extendedOid.Length == 0 || ByteArrayBuilder.r(extendedOid, StartTlsOid)))
                                 {
                                     dl(new CodedException(336, "Protocol error."));
                                 }

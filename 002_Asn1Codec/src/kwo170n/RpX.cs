@@ -55,7 +55,7 @@ namespace kwo170n
 			position = state.E;
 			while (true)
 			{
-				position = RYa.C(buffer, state.l, position, dataEnd);
+				position = ByteArrayBuilder.C(buffer, state.l, position, dataEnd);
 				// In strict mode a match only counts when the byte after it is '-', CR, LF, space
 				// or tab; otherwise searching resumes past the false match.
 				if (!strictBoundary || position == - 1 || !(dataEnd > position + state.l.Length))
@@ -231,7 +231,7 @@ namespace kwo170n
 		internal System.String X(Rjn decoder)
 		{
 			byte[] chunk = new byte[20000];
-			RYa collected = new RYa();
+			ByteArrayBuilder collected = new ByteArrayBuilder();
 			int count;
 			object result;
 			
@@ -251,7 +251,7 @@ namespace kwo170n
 		internal byte[] L()
 		{
 			byte[] chunk = new byte[20000];
-			RYa collected = new RYa();
+			ByteArrayBuilder collected = new ByteArrayBuilder();
 			int count;
 			object result;
 			

@@ -25,7 +25,7 @@ namespace kwo170n
         private const int AdditionalSection = 2;
         private bool recursionDesired;
         private int statusCode;
-        private RYa responseBuffer;
+        private ByteArrayBuilder responseBuffer;
         private ObjectVector[] recordLists;
         private RaC owner;
         private RdL tcpConnection;
@@ -42,7 +42,7 @@ namespace kwo170n
             base.a = 0;
             this.statusCode = 0;
             this.gss = "";
-            this.responseBuffer = new RYa();
+            this.responseBuffer = new ByteArrayBuilder();
             this.recordLists = new ObjectVector[3];
             this.l = false;
             this.state.I = false;
@@ -80,7 +80,7 @@ namespace kwo170n
             base.a = 0;
             this.statusCode = 0;
             this.gss = "";
-            this.responseBuffer = new RYa();
+            this.responseBuffer = new ByteArrayBuilder();
             this.recordLists = new ObjectVector[3];
             this.l = false;
             this.state.I = false;
@@ -329,7 +329,7 @@ namespace kwo170n
                     queryName = this.ReverseAddress(this.state.r);
                     questionType = 12;
                 }
-                RYa packet = new RYa();
+                ByteArrayBuilder packet = new ByteArrayBuilder();
                 // Header ID in network byte order: the high byte first, then the low byte. For
                 // example, P = 0x1234 writes 0x12 then 0x34.
                 packet.r((byte)((this.P & 65280) >> 8));
@@ -537,7 +537,7 @@ namespace kwo170n
             try
             {
                 this.gss = "OK";
-                RYa questionName = new RYa();
+                ByteArrayBuilder questionName = new ByteArrayBuilder();
                 int offset = 0;
                 if (response.Length < 12)
                 {
@@ -614,7 +614,7 @@ namespace kwo170n
                     {
                         break;
                     }
-                    RYa recordName = new RYa();
+                    ByteArrayBuilder recordName = new ByteArrayBuilder();
                     offset = this.ReadName(this.responseBuffer, offset, recordName);
                     // Needs 10 fixed bytes: type, class, TTL and RDLENGTH. A short record ends
                     // parsing instead of reading past the array.
@@ -708,7 +708,7 @@ namespace kwo170n
             }
         }
 
-        private int ReadName(RYa buffer, int offset, RYa name)
+        private int ReadName(ByteArrayBuilder buffer, int offset, ByteArrayBuilder name)
         {
             name.y();
             int next = this.ReadLabels(buffer, offset, name);
@@ -721,7 +721,7 @@ namespace kwo170n
         /// position. After a compression pointer, that is the two bytes following the first
         /// pointer, not the end of the target labels.
         /// </summary>
-        private int ReadLabels(RYa buffer, int offset, RYa name)
+        private int ReadLabels(ByteArrayBuilder buffer, int offset, ByteArrayBuilder name)
         {
             byte[] data = buffer.D();
             int end = Math.Min(buffer.X(), data.Length);

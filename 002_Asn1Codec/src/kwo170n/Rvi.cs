@@ -31,7 +31,7 @@ namespace kwo170n
 			bytesRemaining = 0;
 			myTransmission.k = 0;
 			
-			RYa o = new RYa();
+			ByteArrayBuilder o = new ByteArrayBuilder();
 			o.r((byte)(data.Length >> 8 & 255));
 			o.r((byte)(data.Length & 255));
 			o.m(data);

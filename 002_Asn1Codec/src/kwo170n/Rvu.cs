@@ -195,7 +195,7 @@ namespace kwo170n {
 			
 			BA = 0;
 			fields = new ArrayList();
-			state.k = new RYa();
+			state.k = new ByteArrayBuilder();
 		}
 		
 		/// <summary>
@@ -346,7 +346,7 @@ namespace kwo170n {
 		/// <param name="index">Index of field to lookup.</param>
 		public byte[] L(int index) {
 			if(state.k.X() == 0) {
-				RYa a = new RYa();
+				ByteArrayBuilder a = new ByteArrayBuilder();
 				switch(BJ) {
 					case 11 : //WKS
 					    if(index == 0) {
@@ -376,7 +376,7 @@ namespace kwo170n {
 			if(fields.Count > 0) {
 				return L(index);
 			} else if (state.k.X() == 0) {
-				RYa buffer = state.k;
+				ByteArrayBuilder buffer = state.k;
 				byte[] data = state.x;
 				int pos = offset;
 				switch(BJ) {
@@ -656,7 +656,7 @@ namespace kwo170n {
 		/// <param name="data">The byte array of the packet we're parsing from.</param>
 		/// <param name="index">The index to start parsing at.</param>
 		/// <param name="buffer">A buffer to write to; it is cleared first.</param>
-		private static int ReadName(byte[] data, int index, RYa buffer) {
+		private static int ReadName(byte[] data, int index, ByteArrayBuilder buffer) {
 			buffer.y();
 			return ResolveName(data, index, buffer, true);
 		}
@@ -669,7 +669,7 @@ namespace kwo170n {
 		/// <param name="index">The index to start parsing at.</param>
 		/// <param name="buffer">A buffer to write to; it is cleared first.</param>
 		/// <param name="count">Whether to follow the following labels as well.</param>
-		private static int ReadName(byte[] data, int index, RYa buffer, bool count) {
+		private static int ReadName(byte[] data, int index, ByteArrayBuilder buffer, bool count) {
 			buffer.y();
 			return ResolveName(data, index, buffer, count);
 		}
@@ -681,7 +681,7 @@ namespace kwo170n {
 		/// <param name="data">The byte array of the packet we're parsing from.</param>
 		/// <param name="index">The index to start parsing at.</param>
 		/// <param name="buffer">A buffer to add to.</param>
-		private static int AppendName(byte[] data, int index, RYa buffer) {
+		private static int AppendName(byte[] data, int index, ByteArrayBuilder buffer) {
 			return ResolveName(data, index, buffer, true);
 		}
 		
@@ -692,7 +692,7 @@ namespace kwo170n {
 		/// <param name="index">The index to start parsing at.</param>
 		/// <param name="temp">A buffer to add to.</param>
 		/// <param name="count">Whether to follow the following labels as well.</param>
-		private static int ResolveName(byte[] data, int index, RYa temp, bool count) {
+		private static int ResolveName(byte[] data, int index, ByteArrayBuilder temp, bool count) {
 			//Position just after the first pointer, once one has been followed.
 			int end = -1;
 			//Each pointer must lead further back than the one before it.

@@ -5790,7 +5790,7 @@ namespace kwo170n
 		internal static byte[] Px(string q)
 		{
 			System.Array z = TextByteUtil.g(q, ",", true, true);
-			object ab = new RYa();
+			object ab = new ByteArrayBuilder();
 			int ac = 0;
 			goto L1;
 			L0: ;
@@ -5905,7 +5905,7 @@ namespace kwo170n
 				aq = af < 0 || ah < 0;
 				if (!aq)
 				{
-					RYa at = (RYa)ab;
+					ByteArrayBuilder at = (ByteArrayBuilder)ab;
 					object ar = new byte[2];
 					(ar as byte[])[0] = (byte)af;
 					(ar as byte[])[1] = (byte)ah;
@@ -5919,7 +5919,7 @@ namespace kwo170n
 			{
 				goto L0;
 			}
-			ao = (ab as RYa).D();
+			ao = (ab as ByteArrayBuilder).D();
 			return ao as byte[];
 		}
 		internal static bool D(string q, string z, string ab)

@@ -323,7 +323,7 @@ namespace kwo170n
 
 		private byte[] ReadField()
 		{
-			RYa val = new RYa();
+			ByteArrayBuilder val = new ByteArrayBuilder();
 			byte b = this.P();
 			if (b != 58 && b != 9)
 			{

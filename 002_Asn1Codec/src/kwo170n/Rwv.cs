@@ -129,7 +129,7 @@ namespace kwo170n
 
 		private static byte[] ApplyJoined(int mode, byte[] prefix, byte[] data)
 		{
-			RYa builder = new RYa(prefix);
+			ByteArrayBuilder builder = new ByteArrayBuilder(prefix);
 			builder.m(Rwv.Separator);
 			builder.m(data);
 			object result = Rwv.Apply(mode, builder.D());
@@ -246,7 +246,7 @@ namespace kwo170n
 					// generated one.
 					if (this.qop.Length > 0 && !this.cnonce.StartsWith(Wildcard))
 					{
-						RYa builder = new RYa();
+						ByteArrayBuilder builder = new ByteArrayBuilder();
 						builder.T(this.charset);
 						builder.g(this.qop);
 						builder.g(this.state.E);
@@ -285,7 +285,7 @@ namespace kwo170n
 			{
 				hashMode = 6;
 			}
-			RYa builder = new RYa();
+			ByteArrayBuilder builder = new ByteArrayBuilder();
 			builder.T(this.charset);
 			builder.g(user);
 			builder.m(Rwv.Separator);

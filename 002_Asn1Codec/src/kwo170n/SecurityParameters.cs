@@ -246,7 +246,7 @@ namespace kwo170n
 		public byte[] CreateCertificateVerifyData(byte[] L, bool K)
 		{
 			byte[] handshakeHash = this.ComputeHandshakeHash(L);
-			RYa rYa = new RYa();
+			ByteArrayBuilder rYa = new ByteArrayBuilder();
 			for (int i = 0; i < 64; i++)
 			{
 				rYa.r((byte)32);

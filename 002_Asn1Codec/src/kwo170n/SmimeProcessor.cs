@@ -57,7 +57,7 @@ namespace kwo170n
       /// </summary>
       public static byte[] ReadAll(StreamWrapperBase input)
       {
-        RYa buffer = new RYa();
+        ByteArrayBuilder buffer = new ByteArrayBuilder();
         int count;
         byte[] chunk = new byte[65536];
         try
@@ -90,7 +90,7 @@ namespace kwo170n
           contentHeaders.Add(new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""));
           contentHeaders.Add(new RLj("Content-Transfer-Encoding", "8bit"));
         }
-        byte[] content = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.fu(contentHeaders))).m(ComponentCore.U).m(SmimeProcessor.ReadAll(input)).D();
+        byte[] content = new ByteArrayBuilder().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.fu(contentHeaders))).m(ComponentCore.U).m(SmimeProcessor.ReadAll(input)).D();
         byte[] encrypted = this.EncryptContent(content);
         // Runs after encryption but is given the plaintext entity, not the ciphertext.
         this.component.fz(content);
@@ -213,7 +213,7 @@ namespace kwo170n
           (message as RpB).pL(1).E("name=\"smime.p7s\"");
           (message as RpB).pL(1).B("attachment; filename=\"smime.p7s\"");
           (message as RpB).QM(4);
-          RYa buffer = new RYa();
+          ByteArrayBuilder buffer = new ByteArrayBuilder();
           buffer.J((message as RpB).ux());
           byte[] boundary = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).uY());
           // The signed region starts just past the first boundary marker and its trailing CRLF,
@@ -225,7 +225,7 @@ namespace kwo170n
         }
         else
         {
-          signedContent = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(ComponentCore.U).m(SmimeProcessor.ReadAll(input)).D();
+          signedContent = new ByteArrayBuilder().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(ComponentCore.U).m(SmimeProcessor.ReadAll(input)).D();
         }
         this.component.fz(signedContent);
         byte[] digest = null;
@@ -280,7 +280,7 @@ namespace kwo170n
         bool writeDetached = this.component.jge;
         if (writeDetached)
         {
-          RYa result = new RYa();
+          ByteArrayBuilder result = new ByteArrayBuilder();
           result.J((message as RpB).ux());
           // Drops the trailing placeholder signature body and closing boundary so the real
           // signature can be appended, then the closing delimiter is rewritten.
@@ -413,7 +413,7 @@ namespace kwo170n
           {
             // Rebuilds the exact signed bytes: part 0 headers, separator, then body, as they were
             // hashed at signing time.
-            byte[] signedContent = new RYa().J(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(ComponentCore.U).m((message as RpB).pS(0)).D();
+            byte[] signedContent = new ByteArrayBuilder().J(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(ComponentCore.U).m((message as RpB).pS(0)).D();
             length = signedContent.Length;
             byte[] signature = (message as RpB).pL(1).Z() as byte[];
             failed = !ECk.F(ref verifyParameters, flags, signature, signedContent, length, storeHandle);
@@ -460,7 +460,7 @@ namespace kwo170n
           if (hasCertificate)
           {
             byte[] certificate = ((RSS)this.component.jgp.i(i)).S();
-            RYa buffer = new RYa().J(certificate);
+            ByteArrayBuilder buffer = new ByteArrayBuilder().J(certificate);
             byte[] beginMarker = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN CERTIFICATE-----");
             int beginIndex = buffer.Z(beginMarker);
             bool hasBegin = beginIndex != -1;
@@ -603,7 +603,7 @@ namespace kwo170n
       /// </summary>
       private void WriteContent(byte[] data, Stream output)
       {
-        RYa buffer = new RYa();
+        ByteArrayBuilder buffer = new ByteArrayBuilder();
         buffer.J(data);
         int bodyStart = buffer.Z(ComponentCore.gfu);
         // Skips the four separator bytes; headers are taken without their final CRLF.

@@ -161,7 +161,7 @@ namespace kwo170n
             internal byte c, s, t, U;
             internal byte[] e, G, v;
             internal ObjectVector L, X;
-            internal RYa O;
+            internal ByteArrayBuilder O;
             internal CimdWriter y;
             internal IQuerySink aL;
         }
@@ -272,7 +272,7 @@ namespace kwo170n
             git = true;
             state.G = ComponentCore.gfr;
             wh = 0;
-            state.O = new RYa();
+            state.O = new ByteArrayBuilder();
             state.X = new ObjectVector();
             state.z = "";
             wT = 0;
@@ -1682,7 +1682,7 @@ namespace kwo170n
                 }
                 if (!useUdh)
                 {
-                    RYa tlvs = new RYa();
+                    ByteArrayBuilder tlvs = new ByteArrayBuilder();
                     tlvs.m(TextByteUtil.g(524, 2));
                     tlvs.m(TextByteUtil.g(2, 2));
                     tlvs.m(TextByteUtil.g((int)reference, 2));

@@ -1358,7 +1358,7 @@ namespace kwo170n
 			else if (caCert.Dv() == 3)
 			{
 				EZB ecKey = (EZB)getKeyEC(caCert);
-				RYa s = new RYa(req.f.t, 1, req.f.t.Length - 1);
+				ByteArrayBuilder s = new ByteArrayBuilder(req.f.t, 1, req.f.t.Length - 1);
 
 				result = EZd.L(ecKey, s.D(), req.Q.u(), getECHashAlg(req.T.x.R));
 			}
@@ -2805,7 +2805,7 @@ namespace kwo170n
 			}
 
 			RiX fis = null;
-			RYa baos = new RYa();
+			ByteArrayBuilder baos = new ByteArrayBuilder();
 			byte[] buffer = new byte[65536];
 			int numRead = 0;
 			try

@@ -24,7 +24,7 @@ namespace kwo170n {
 		public FdF() {
 		}
 		public byte[] v(byte[] data, int offset, int end) {
-			RYa output = new RYa();
+			ByteArrayBuilder output = new ByteArrayBuilder();
 			int index = offset;
 			while (index < end) {
 				while (quadCount < 4) {

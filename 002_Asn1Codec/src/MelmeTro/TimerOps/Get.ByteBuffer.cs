@@ -3,7 +3,7 @@ namespace MelmeTro.TimerOps
 	public partial class Get
 	{
 		/// <summary>
-		/// The bytes and their count, held by kwo170n's byte builder RYa.
+		/// The bytes and their count, held by kwo170n's byte builder ByteArrayBuilder.
 		/// </summary>
 		public sealed class j
 		{

@@ -576,8 +576,8 @@ namespace WelviVel.Common
 			}
 			// Appends the shared line ending only when the body does not already end with it, so
 			// the footer always starts a new line.
-			byte[] appended = RYa.S(theBytes, Rdn.geg) ? Rdn.gec : Rdn.geg;
-			return new RYa().m(header).g(theCrLf).m(theBytes).m(appended).m(footer).D();
+			byte[] appended = ByteArrayBuilder.S(theBytes, Rdn.geg) ? Rdn.gec : Rdn.geg;
+			return new ByteArrayBuilder().m(header).g(theCrLf).m(theBytes).m(appended).m(footer).D();
 		}
 
 		/// <summary>
@@ -620,7 +620,7 @@ namespace WelviVel.Common
 			}
 			byte[] header = GetLatin1Bytes("-----BEGIN " + theType.ToUpper() + "-----");
 			byte[] footer = GetLatin1Bytes("-----END " + theType.ToUpper() + "-----");
-			RYa buffer = new RYa();
+			ByteArrayBuilder buffer = new ByteArrayBuilder();
 			buffer.J(data);
 			int begin = buffer.Z(header);
 			// With no header in the raw bytes, the data is read through a decoding stream and
@@ -682,7 +682,7 @@ namespace WelviVel.Common
 		/// </summary>
 		internal static bool equals(byte[] array1, byte[] array2)
 		{
-			return RYa.r(DecodeCertificate(array1), DecodeCertificate(array2));
+			return ByteArrayBuilder.r(DecodeCertificate(array1), DecodeCertificate(array2));
 		}
 
 		internal static bool Equals(byte[] array1, byte[] array2)

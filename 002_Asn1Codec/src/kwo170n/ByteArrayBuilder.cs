@@ -1,7 +1,7 @@
 namespace kwo170n {
     using System;
     using System.Security;
-    sealed class RYa {
+    sealed class ByteArrayBuilder {
         private string encoding;
         int fixedSize;
         bool notifyOnGrow = false;
@@ -9,16 +9,16 @@ namespace kwo170n {
         public void Q(bool b) {
             this.notifyOnGrow = b;
         }
-        internal RYa() {
+        internal ByteArrayBuilder() {
             this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 564, 537);
             state.e = new Byte[256];
             this.fixedSize = -1;
         }
-        internal RYa(String text): this(TextByteUtil.HP(text)) {
+        internal ByteArrayBuilder(String text): this(TextByteUtil.HP(text)) {
         }
-        internal RYa(Byte[] data): this(data, 0, data.Length) {
+        internal ByteArrayBuilder(Byte[] data): this(data, 0, data.Length) {
         }
-        internal RYa(Byte[] data, int offset, int count) {
+        internal ByteArrayBuilder(Byte[] data, int offset, int count) {
             this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 586, 615);
             state.e = new Byte[256];
             this.fixedSize = -1;
@@ -28,12 +28,12 @@ namespace kwo170n {
         /// The only constructor that records a fixed size. The others use -1, so y() keeps whatever
         /// array they have.
         /// </summary>
-        internal RYa(int size) {
+        internal ByteArrayBuilder(int size) {
             this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 112, 93);
             state.e = new Byte[size];
             this.fixedSize = size;
         }
-        internal RYa T(String encodingName) {
+        internal ByteArrayBuilder T(String encodingName) {
             this.encoding = encodingName;
             return this;
         }
@@ -50,46 +50,46 @@ namespace kwo170n {
         /// Replaces the contents rather than appending. The backing array is reused only when it is
         /// strictly longer than count. Otherwise it is swapped for the array from TextByteUtil.S.
         /// </summary>
-        internal RYa a(Byte[] data, int offset, int count) {
+        internal ByteArrayBuilder a(Byte[] data, int offset, int count) {
             if (state.e.Length > count)
                 RMO.y(data, offset, state.e, 0, count);
             else state.e = TextByteUtil.S(data, offset, count);
             this.state.K = count;
             return this;
         }
-        internal RYa N(Byte[] data, int count) {
+        internal ByteArrayBuilder N(Byte[] data, int count) {
             return this.a(data, 0, count);
         }
-        internal RYa J(Byte[] data) {
+        internal ByteArrayBuilder J(Byte[] data) {
             return this.N(data, data.Length);
         }
-        internal RYa w(String text) {
+        internal ByteArrayBuilder w(String text) {
             return this.J(TextByteUtil.BK(text, encoding));
         }
         /// <summary>
         /// An empty buffer takes the data as its whole content. A non-empty one gets it appended.
         /// </summary>
-        internal RYa N(Byte[] data) {
+        internal ByteArrayBuilder N(Byte[] data) {
             return state.K==0?this.J(data):this.m(data);
         }
-        internal RYa m(Byte[] data, int offset, int count) {
+        internal ByteArrayBuilder m(Byte[] data, int offset, int count) {
             return state.K==0?this.a(data, offset, count):this.B(data, offset, offset + count);
         }
-        internal RYa P(RYa other) {
+        internal ByteArrayBuilder P(ByteArrayBuilder other) {
             this.m(other.D());
             return this;
         }
-        internal RYa g(String text) {
+        internal ByteArrayBuilder g(String text) {
             return this.m(TextByteUtil.BK(text, encoding));
         }
-        internal RYa m(Byte[] data) {
+        internal ByteArrayBuilder m(Byte[] data) {
             return this.B(data, 0, data.Length);
         }
         /// <summary>
         /// The third argument is an end index, not a count, so the number of bytes taken is
         /// end-start. Null data leaves the buffer unchanged.
         /// </summary>
-        internal RYa B(Byte[] data, int start, int end) {
+        internal ByteArrayBuilder B(Byte[] data, int start, int end) {
             if (data != null) {
                 int length = end - start;
                 this.EnsureCapacity(length);
@@ -98,19 +98,19 @@ namespace kwo170n {
             }
             return this;
         }
-        internal RYa a(int value) {
+        internal ByteArrayBuilder a(int value) {
             return this.m(TextByteUtil.HH(value));
         }
-        internal RYa u(int value, int length) {
+        internal ByteArrayBuilder u(int value, int length) {
             return this.m(TextByteUtil.g(value, length));
         }
-        internal RYa X(long value) {
+        internal ByteArrayBuilder X(long value) {
             return this.m(TextByteUtil.BF(value, 8));
         }
-        RYa AppendUInt32(uint value) {
+        ByteArrayBuilder AppendUInt32(uint value) {
             return this.m(TextByteUtil.HH((int)value));
         }
-        internal RYa r(Byte value) {
+        internal ByteArrayBuilder r(Byte value) {
             this.EnsureCapacity(1);
             state.e[this.state.K++] = value;
             return this;
@@ -119,14 +119,14 @@ namespace kwo170n {
         /// Removes the range from start inclusive to end exclusive by shifting later bytes left. An
         /// empty, reversed or out-of-range span is ignored.
         /// </summary>
-        internal RYa w(int start, int end) {
+        internal ByteArrayBuilder w(int start, int end) {
             if (0 <= start && start < end && end <= state.K) {
                 RMO.y(state.e, end, state.e, start, state.K - end);
                 this.state.K = this.state.K - (end - start);
             }
             return this;
         }
-        internal RYa i(int start) {
+        internal ByteArrayBuilder i(int start) {
             return this.w(start, state.K);
         }
         /// <summary>
@@ -134,7 +134,7 @@ namespace kwo170n {
         /// replacement, so a replacement that contains the pattern is not matched again. A start
         /// outside 0..K-1 leaves the buffer unchanged.
         /// </summary>
-        internal RYa X(Byte[] pattern, Byte[] replacement, int start) {
+        internal ByteArrayBuilder X(Byte[] pattern, Byte[] replacement, int start) {
             if (0 <= start && start < state.K) {
                 for (;;) {
                     int found = this.O(pattern, start);
@@ -157,7 +157,7 @@ namespace kwo170n {
             }
             return this;
         }
-        internal RYa J(Byte[] pattern, Byte[] replacement) {
+        internal ByteArrayBuilder J(Byte[] pattern, Byte[] replacement) {
             return this.X(pattern, replacement, 0);
         }
         /// <summary>
@@ -203,7 +203,7 @@ namespace kwo170n {
             return true;
         }
         internal static int D(Byte[] data, Byte[] pattern, int start) {
-            return RYa.C(data, pattern, start, data.Length);
+            return ByteArrayBuilder.C(data, pattern, start, data.Length);
         }
         /// <summary>
         /// The end index is exclusive. Limit is one past the last position where a whole match
@@ -235,16 +235,16 @@ namespace kwo170n {
             return -1;
         }
         internal static int P(Byte[] data, Byte[] pattern) {
-            return RYa.C(data, pattern, 0, data.Length);
+            return ByteArrayBuilder.C(data, pattern, 0, data.Length);
         }
         internal int O(Byte[] pattern, int start) {
-            return RYa.C(state.e, pattern, start, state.K);
+            return ByteArrayBuilder.C(state.e, pattern, start, state.K);
         }
         internal int C(Byte[] pattern, int start, int end) {
-            return RYa.C(state.e, pattern, start, end);
+            return ByteArrayBuilder.C(state.e, pattern, start, end);
         }
         internal int Z(Byte[] pattern) {
-            return RYa.C(state.e, pattern, 0, state.K);
+            return ByteArrayBuilder.C(state.e, pattern, 0, state.K);
         }
         /// <summary>
         /// Start is the last index a match may end on. It is moved back to where such a match would
@@ -276,13 +276,13 @@ namespace kwo170n {
             return -1;
         }
         internal static int i(Byte[] data, Byte[] pattern) {
-            return RYa.Q(data, pattern, data.Length - 1, -1);
+            return ByteArrayBuilder.Q(data, pattern, data.Length - 1, -1);
         }
         internal int a(Byte[] pattern, int start) {
-            return RYa.Q(state.e, pattern, start, -1);
+            return ByteArrayBuilder.Q(state.e, pattern, start, -1);
         }
         internal int TQ(Byte[] pattern) {
-            return RYa.Q(state.e, pattern, state.K - 1, -1);
+            return ByteArrayBuilder.Q(state.e, pattern, state.K - 1, -1);
         }
         internal Byte TT(int index) {
             return state.e[index];
