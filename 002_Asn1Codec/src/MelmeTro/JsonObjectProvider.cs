@@ -235,7 +235,7 @@ namespace MelmeTro {
                         // are therefore never duplicated.
                         if (this.state.T == null) {
                             this.state.T = new EaO(nodeType, nodeName, "");
-                            ROQ.R<object, ArrayList>(this.state.Q, this.state.T, 277, 374);
+                            ListAddProxy.R<object, ArrayList>(this.state.Q, this.state.T, 277, 374);
                         }
 
                         if (indexes[0] >= 0) {

@@ -266,12 +266,12 @@ namespace WelviVel
 
         public void L()
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.El(), (RHS)new RHS(), 703, 732);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.El(), (RHS)new RHS(), 703, 732);
         }
 
         public void T(string b, string c)
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.El(), (RHS)new RHS(b, c), 890, 793);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.El(), (RHS)new RHS(b, c), 890, 793);
         }
 
         public int i()
@@ -345,17 +345,17 @@ namespace WelviVel
 
         public void B()
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(), 673, 706);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(), 673, 706);
         }
 
         public void w(string b, string c)
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(b, c), 614, 517);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(b, c), 614, 517);
         }
 
         public void v(string b, System.IO.Stream c)
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(b, (StreamWrapperBase)c), 614, 517);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.S(), (RLF)new RLF(b, (StreamWrapperBase)c), 614, 517);
         }
 
         public void O(string b, byte[] c)
@@ -764,12 +764,12 @@ namespace WelviVel
 
         public void xi()
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.f(), (RLd)new RLd(), 868, 775);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.f(), (RLd)new RLd(), 868, 775);
         }
 
         public void ef(string b, string c)
         {
-            ROQ.R<object, System.Collections.ArrayList>(component.f(), (RLd)new RLd(b, c), 641, 738);
+            ListAddProxy.R<object, System.Collections.ArrayList>(component.f(), (RLd)new RLd(b, c), 641, 738);
         }
 
         public int xg()

@@ -24,7 +24,7 @@ namespace kwo170n
 			{
 				throw new ua("MultipleResultSet", "The result set can be null");
 			}
-			ROQ.R<object, ArrayList>(this.results, result, 484, 391);
+			ListAddProxy.R<object, ArrayList>(this.results, result, 484, 391);
 		}
 
 		private IResultCursor MoveToNextResult()

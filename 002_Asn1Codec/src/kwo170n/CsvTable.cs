@@ -112,7 +112,7 @@ namespace kwo170n {
 
             if (selectedColumns.R() > 0) {
                 for (index = 0; index < selectedColumns.R(); index++) {
-                    ROQ.R<object, ArrayList>(names, columnNames.c(CsvUtil.ToInt(selectedColumns.c(index))), 275, 368);
+                    ListAddProxy.R<object, ArrayList>(names, columnNames.c(CsvUtil.ToInt(selectedColumns.c(index))), 275, 368);
                 }
             } else {
                 return columnNames;
@@ -142,7 +142,7 @@ namespace kwo170n {
 
                     if (HasHeader()) {
                         for (int rowIndex = 0; rowIndex < HeaderRowCount(); rowIndex++) {
-                            ROQ.R<object, ArrayList>(result, rows.c(rowIndex), 790, 885);
+                            ListAddProxy.R<object, ArrayList>(result, rows.c(rowIndex), 790, 885);
                         }
                     }
 
@@ -163,7 +163,7 @@ namespace kwo170n {
                         }
 
                         if (matches) {
-                            ROQ.R<object, ArrayList>(result, row, 318, 349);
+                            ListAddProxy.R<object, ArrayList>(result, row, 318, 349);
                         }
                     }
                 } else {
@@ -214,7 +214,7 @@ namespace kwo170n {
                         var projected = new p();
 
                         for (int columnIndex = 0; columnIndex < selectedColumns.R(); columnIndex++) {
-                            ROQ.R<object, ArrayList>(projected, ((p)result.c(rowIndex)).c(CsvUtil.ToInt(selectedColumns.c(columnIndex))), 663, 756);
+                            ListAddProxy.R<object, ArrayList>(projected, ((p)result.c(rowIndex)).c(CsvUtil.ToInt(selectedColumns.c(columnIndex))), 663, 756);
                         }
 
                         result.E(projected, rowIndex);
@@ -293,10 +293,10 @@ namespace kwo170n {
                     // When a name repeats, the running count is appended to make it unique. For
                     // example, headers a, a, a become a, a1, a2.
                     if (OrdinalKeyList.b<object, Hashtable>(counts, (string)name, 598, 'ɒ')) {
-                        ROQ.R<object, ArrayList>(names, Ega.K<object, object>((string)name, counts.K((string)name), 'Ć', 'Ź'), 224, 131);
+                        ListAddProxy.R<object, ArrayList>(names, Ega.K<object, object>((string)name, counts.K((string)name), 'Ć', 'Ź'), 224, 131);
                         counts.R((string)name, CsvUtil.ToInt(counts.K((string)name)) + 1);
                     } else {
-                        ROQ.R<object, ArrayList>(names, (string)name, 190, 221);
+                        ListAddProxy.R<object, ArrayList>(names, (string)name, 190, 221);
                         counts.R((string)name, 1);
                     }
                 }
@@ -343,12 +343,12 @@ namespace kwo170n {
                     }
                 } else if (!quoted && field.x >= separatorLength && Fkj.Q<string, string>(separator, Ek.Y(field, field.x - separatorLength, field.x), 337, 363)) {
                     field.B(field.x - separatorLength, field.x);
-                    ROQ.R<object, ArrayList>(row, nXk.Y<object>(field, 296, 'ť'), 912, 1011);
+                    ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 296, 'ť'), 912, 1011);
                     field.j(0);
                 } else if (!quoted && field.x >= lineLength && Fkj.Q<string, string>(lineSeparator, Ek.Y(field, field.x - lineLength, field.x), 173, 151)) {
                     field.B(field.x - lineLength, field.x);
-                    ROQ.R<object, ArrayList>(row, nXk.Y<object>(field, 72, '\u0005'), 815, 844);
-                    ROQ.R<object, ArrayList>(table, row, 406, 501);
+                    ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 72, '\u0005'), 815, 844);
+                    ListAddProxy.R<object, ArrayList>(table, row, 406, 501);
                     width = FFC.j(width, row.R(), 462, 445);
                     row = new p(width);
                     field.j(0);
@@ -399,11 +399,11 @@ namespace kwo170n {
                         quoted = !quoted;
                     }
                 } else if (!quoted && current == separator) {
-                    ROQ.R<object, ArrayList>(row, nXk.Y<object>(field, 950, 'ϻ'), 99, 0);
+                    ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 950, 'ϻ'), 99, 0);
                     field.j(0);
                 } else if (!quoted && current == lineSeparator) {
-                    ROQ.R<object, ArrayList>(row, nXk.Y<object>(field, 644, 'ˉ'), 608, 515);
-                    ROQ.R<object, ArrayList>(table, row, 899, 992);
+                    ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 644, 'ˉ'), 608, 515);
+                    ListAddProxy.R<object, ArrayList>(table, row, 899, 992);
                     width = FFC.j(width, row.R(), 419, 464);
                     row = new p(width);
                     field.j(0);

@@ -164,14 +164,14 @@ namespace kwo170n
 
     public void i(int b) => RHn.j<ArrayList>(this.inner.a(), b, 248, 'ñ');
     public void L() => RXH.a<ArrayList>(this.inner.a(), 264, 372);
-    public void i() => ROQ.R<object, ArrayList>(this.inner.a(), new RpR(), 532, 631);
+    public void i() => ListAddProxy.R<object, ArrayList>(this.inner.a(), new RpR(), 532, 631);
     public int g() => aR.O<ArrayList>(this.inner.a(), 'ʙ', '˼');
     public string g(int b) => (string) ((RpR) MM.E<ArrayList>(this.inner.a(), b, 43, 37)).u();
     public string B(int b) => (string) ((RpR) MM.E<ArrayList>(this.inner.a(), b, 1, 15)).D();
     public void u(int b) => RHn.j<ArrayList>(this.inner.B(), b, 86, '_');
     public void B() => RXH.a<ArrayList>(this.inner.B(), 821, 841);
-    public void u() => ROQ.R<object, ArrayList>(this.inner.B(), new RvS(), 387, 480);
-    public void D(string b) => ROQ.R<object, ArrayList>(this.inner.B(), new RvS(b), 532, 631);
+    public void u() => ListAddProxy.R<object, ArrayList>(this.inner.B(), new RvS(), 387, 480);
+    public void D(string b) => ListAddProxy.R<object, ArrayList>(this.inner.B(), new RvS(b), 532, 631);
     public int D() => aR.O<ArrayList>(this.inner.B(), 'ϫ', 'Ύ');
     public string J(int b) => ((RvS) MM.E<ArrayList>(this.inner.B(), b, 961, 975)).r() as string;
     public void K(int b, string c)

@@ -820,17 +820,17 @@ namespace kwo170n
 
 		public void hT()
 		{
-			ROQ.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(), 942, 973);
+			ListAddProxy.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(), 942, 973);
 		}
 
 		public void uS(string name)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(name), 470, 437);
+			ListAddProxy.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(name), 470, 437);
 		}
 
 		public void B(string name, int number)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(name, number), 940, 975);
+			ListAddProxy.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(name, number), 940, 975);
 		}
 
 		public int hu()

@@ -703,22 +703,22 @@ namespace kwo170n
             algorithmLists.f = new System.Collections.ArrayList();
             SymmetricAlgorithmList = new System.Collections.ArrayList();
 
-            ROQ.R<object, ArrayList>(AsymmetricAlgorithmList, "rsa", 778, 873);
-            ROQ.R<object, ArrayList>(AsymmetricAlgorithmList, "dsa", 469, 438);
-            ROQ.R<object, ArrayList>(AsymmetricAlgorithmList, "ecdsa", 164, 199);
+            ListAddProxy.R<object, ArrayList>(AsymmetricAlgorithmList, "rsa", 778, 873);
+            ListAddProxy.R<object, ArrayList>(AsymmetricAlgorithmList, "dsa", 469, 438);
+            ListAddProxy.R<object, ArrayList>(AsymmetricAlgorithmList, "ecdsa", 164, 199);
 
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha1", 759, 660);
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha256", 662, 757);
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha-256", 948, 983);
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha384", 969, 938);
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha-384", 644, 743);
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha512", 148, 247);
-            ROQ.R<object, ArrayList>(hashAlgorithms, "sha-512", 993, 898);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha1", 759, 660);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha256", 662, 757);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha-256", 948, 983);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha384", 969, 938);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha-384", 644, 743);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha512", 148, 247);
+            ListAddProxy.R<object, ArrayList>(hashAlgorithms, "sha-512", 993, 898);
 
-            ROQ.R<object, ArrayList>(KeyedHashAlgorithmList, "hmacsha1", 497, 402);
-            ROQ.R<object, ArrayList>(KeyedHashAlgorithmList, "hmacsha256", 526, 621);
+            ListAddProxy.R<object, ArrayList>(KeyedHashAlgorithmList, "hmacsha1", 497, 402);
+            ListAddProxy.R<object, ArrayList>(KeyedHashAlgorithmList, "hmacsha256", 526, 621);
 
-            ROQ.R<object, ArrayList>(algorithmLists.f, "rng", 939, 968);
+            ListAddProxy.R<object, ArrayList>(algorithmLists.f, "rng", 939, 968);
             // The list is built from the same AesProviderType check that CreateSymmetricAlgorithm
             // applies. This keeps IsSymmetricAlgorithmSupported("aes") from reporting true on a
             // system where creation would throw.

@@ -108,7 +108,7 @@ namespace kwo170n
 			this.W.xf(FLZ.B<string, string>("Charset=", this.fin, '\u035A', 842));
 			if (paths.h() == 0)
 			{
-				ROQ.R<object, System.Collections.ArrayList>(this.R, "/json", 226, 129);
+				ListAddProxy.R<object, System.Collections.ArrayList>(this.R, "/json", 226, 129);
 			}
 			else
 			{
@@ -120,11 +120,11 @@ namespace kwo170n
 						string path = EaX.Q((enumerator as nS<string>).i);
 						if (FRC.F<string, string>(path, "/*", 254, 196))
 						{
-							ROQ.R<object, System.Collections.ArrayList>(this.fiq, Ek.M(path, 0, aR.h<string>(path, '\u0350', '\u0335') - 2), 862, 829);
+							ListAddProxy.R<object, System.Collections.ArrayList>(this.fiq, Ek.M(path, 0, aR.h<string>(path, '\u0350', '\u0335') - 2), 862, 829);
 						}
 						else
 						{
-							ROQ.R<object, System.Collections.ArrayList>(this.R, path, 892, 799);
+							ListAddProxy.R<object, System.Collections.ArrayList>(this.R, path, 892, 799);
 						}
 					}
 				}

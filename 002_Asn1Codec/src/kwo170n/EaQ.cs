@@ -56,7 +56,7 @@ namespace kwo170n
 				for (int i = 0; i < source.x(); i++)
 				{
 					EaB copy = this.qV(source.x(i));
-					ROQ.R<object, System.Collections.ArrayList>(this.children, copy, 290, 321);
+					ListAddProxy.R<object, System.Collections.ArrayList>(this.children, copy, 290, 321);
 				}
 			}
 		}
@@ -74,7 +74,7 @@ namespace kwo170n
 
 		public void r(EaB child)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(this.Q(), child, 832, 803);
+			ListAddProxy.R<object, System.Collections.ArrayList>(this.Q(), child, 832, 803);
 		}
 
 		public void X(int index)

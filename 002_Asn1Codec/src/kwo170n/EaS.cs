@@ -535,7 +535,7 @@ namespace kwo170n {
 					EaS.Wq wq = pooledConnections.e(connId) as EaS.Wq;
 					if (Fwa.K<string, string>(connId, keyPrefix, '̹', 890) || wq.C()) {
 						// These are connections to be cleaned up below
-						ROQ.R<object, System.Collections.ArrayList>(conns, connId, 429, 462);
+						ListAddProxy.R<object, System.Collections.ArrayList>(conns, connId, 429, 462);
 					}
 				}
 			}
@@ -632,13 +632,13 @@ namespace kwo170n {
 				if (config.Yk("errormessagepath") > 0) {
 					errorMessagePaths = new T<string>();
 					for (int i = 0; i < config.Yk("errormessagepath"); i++)
-						ROQ.R<object, System.Collections.ArrayList>(errorMessagePaths, config.xV("errormessagepath",i), 497, 402);
+						ListAddProxy.R<object, System.Collections.ArrayList>(errorMessagePaths, config.xV("errormessagepath",i), 497, 402);
 				}
 
 				if (config.Yk("errorcodepath") > 0) {
 					errorCodePaths = new T<string>();
 					for (int i = 0; i < config.Yk("errorcodepath"); i++)
-						ROQ.R<object, System.Collections.ArrayList>(errorCodePaths, config.xV("errorcodepath",i), 424, 459);
+						ListAddProxy.R<object, System.Collections.ArrayList>(errorCodePaths, config.xV("errorcodepath",i), 424, 459);
 				}
 
 				// Validate the error retries
@@ -656,7 +656,7 @@ namespace kwo170n {
 						if (config.Yk("errorretrywaittime") > i)
 							retryMatch.C(Epn.FK(config.YY("errorretrywaittime"),-1));
 						retryMatch.f(errorMatch);
-						ROQ.R<object, System.Collections.ArrayList>(state.u, retryMatch, 509, 414);
+						ListAddProxy.R<object, System.Collections.ArrayList>(state.u, retryMatch, 509, 414);
 					}
 				}
 
@@ -1926,11 +1926,11 @@ namespace kwo170n {
 					_entry = _entry + "; secure";
         if (OrdinalKeyList.b<object, System.Collections.Hashtable>(owner.T.responseCookies, name, 452, 'ǀ')) {
           if (owner.T.responseCookies.K(name) is p) {
-            ROQ.R<object, System.Collections.ArrayList>((p) owner.T.responseCookies.K(name), _entry, 742, 645);
+            ListAddProxy.R<object, System.Collections.ArrayList>((p) owner.T.responseCookies.K(name), _entry, 742, 645);
           } else {
               p tempArrList = new p();
-              ROQ.R<object, System.Collections.ArrayList>(tempArrList, (string) owner.T.responseCookies.K(name), 1021, 926);
-              ROQ.R<object, System.Collections.ArrayList>(tempArrList, _entry, 544, 579);
+              ListAddProxy.R<object, System.Collections.ArrayList>(tempArrList, (string) owner.T.responseCookies.K(name), 1021, 926);
+              ListAddProxy.R<object, System.Collections.ArrayList>(tempArrList, _entry, 544, 579);
               owner.T.responseCookies.H(name);
               owner.T.responseCookies.R(name, tempArrList);
           }

@@ -159,7 +159,7 @@ namespace kwo170n
 			{
 				throw new ua("JsonElement Error", "You must specify an element name when adding children.");
 			}
-			ROQ.R<object, System.Collections.ArrayList>(this.v(), child, 792, 891);
+			ListAddProxy.R<object, System.Collections.ArrayList>(this.v(), child, 792, 891);
 		}
 
 		public void u(int index)

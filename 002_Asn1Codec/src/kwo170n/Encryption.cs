@@ -1327,7 +1327,7 @@ namespace kwo170n
             for (int i = 0; i < this.options.h.r(); i++)
             {
                 FkQ keyInfo = new FkQ();
-                ROQ.R<object, System.Collections.ArrayList>(this.encryptedDataInfos, keyInfo, 0x1d0, 0x1b3);
+                ListAddProxy.R<object, System.Collections.ArrayList>(this.encryptedDataInfos, keyInfo, 0x1d0, 0x1b3);
 
                 FkQ lastKeyInfo = (FkQ)this.encryptedDataInfos.r(this.encryptedDataInfos.v() - 1);
 
@@ -1346,7 +1346,7 @@ namespace kwo170n
             for (int i = 0; i < t.r(); i++)
             {
                 FkQ keyInfo = new FkQ();
-                ROQ.R<object, System.Collections.ArrayList>(this.ivc, keyInfo, 0x238, 0x25b);
+                ListAddProxy.R<object, System.Collections.ArrayList>(this.ivc, keyInfo, 0x238, 0x25b);
 
                 FkQ lastKeyInfo = (FkQ)this.ivc.r(this.ivc.v() - 1);
 

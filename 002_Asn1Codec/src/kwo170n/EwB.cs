@@ -130,17 +130,17 @@ namespace kwo170n
         /// </summary>
         public void B()
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(), 74, 41);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.r(), new RLn(), 74, 41);
         }
 
         public void N(string value)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value), 324, 295);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.r(), new RLn(value), 324, 295);
         }
 
         public void K(string value, string name)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, name), 112, 19);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, name), 112, 19);
         }
 
         /// <summary>
@@ -149,12 +149,12 @@ namespace kwo170n
         /// </summary>
         public void u(string value, System.IO.Stream stream)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (StreamWrapperBase)stream), 83, 48);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (StreamWrapperBase)stream), 83, 48);
         }
 
         public void S(string value, System.IO.Stream stream, string name)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (StreamWrapperBase)stream, name), 51, 80);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.r(), new RLn(value, (StreamWrapperBase)stream, name), 51, 80);
         }
 
         public int L()
@@ -656,12 +656,12 @@ namespace kwo170n
 
         public void BY()
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.Kj(), new RLa(), 541, 638);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.Kj(), new RLa(), 541, 638);
         }
 
         public void jl(string value)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.Kj(), new RLa(value), 623, 524);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.Kj(), new RLa(value), 623, 524);
         }
 
         public int Bq()
@@ -1005,12 +1005,12 @@ namespace kwo170n
 
         public void Bs()
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(), 531, 624);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(), 531, 624);
         }
 
         public void jf(string value)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(value), 656, 755);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(value), 656, 755);
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace kwo170n
         /// </summary>
         public void Z(string value, int number)
         {
-            ROQ.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(value, number), 536, 635);
+            ListAddProxy.R<object, System.Collections.ArrayList>(client.SW(), new RpQ(value, number), 536, 635);
         }
 
         public int BH()

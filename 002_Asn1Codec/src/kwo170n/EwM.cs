@@ -272,11 +272,11 @@ namespace kwo170n
 		}
 		public void S()
 		{
-		ROQ.R<object, ArrayList>(m_WrappedObject.El(), new RHS(), 535, 628);
+		ListAddProxy.R<object, ArrayList>(m_WrappedObject.El(), new RHS(), 535, 628);
 		}
 		public void f(string aName, string aValue)
 		{
-		ROQ.R<object, ArrayList>(m_WrappedObject.El(), new RHS(aName, aValue), 660, 759);
+		ListAddProxy.R<object, ArrayList>(m_WrappedObject.El(), new RHS(aName, aValue), 660, 759);
 		}
 		public int f()
 		{

@@ -57,11 +57,11 @@ namespace kwo170n {
         }
    
         public void B(string name, string value) {
-            ROQ.R<object, ArrayList>(this.fbw, name, 956, 991);
+            ListAddProxy.R<object, ArrayList>(this.fbw, name, 956, 991);
             this.headerValues.Add(value);
         }
         public void L(string name, string value) {
-            ROQ.R<object, ArrayList>(this.bodyNames, name, 637, 542);
+            ListAddProxy.R<object, ArrayList>(this.bodyNames, name, 637, 542);
             this.envelope.K.Add(value);
         }
         public void T(string methodName, nk headers, string soapEnvelope, bool inputMessage) {

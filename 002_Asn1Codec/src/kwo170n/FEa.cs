@@ -493,12 +493,12 @@ namespace kwo170n {
             bool skip = !this.w();
 
             if (!skip) {
-                ROQ.R<object, System.Collections.ArrayList>(times, qO(), 420, 455);
+                ListAddProxy.R<object, System.Collections.ArrayList>(times, qO(), 420, 455);
             }
             skip = !this.f();
 
             if (!skip) {
-                ROQ.R<object, System.Collections.ArrayList>(times, qH(), 45, 78);
+                ListAddProxy.R<object, System.Collections.ArrayList>(times, qH(), 45, 78);
             }
             bool found = times.v() > 0;
 

@@ -752,7 +752,7 @@ namespace kwo170n
 			if (armor.O() != 99) {
 				LogVerbose("Starting to read message headers");
 				for (int i = 0; i < armor.v(); i++) {
-					ROQ.R<object, ArrayList>(base.M, new RLj(armor.D(i), armor.v(i)), 998, 901);
+					ListAddProxy.R<object, ArrayList>(base.M, new RLj(armor.D(i), armor.v(i)), 998, 901);
 				}
 				LogVerbose("Finished reading message headers");
 			}
@@ -875,7 +875,7 @@ namespace kwo170n
 											for (int h = 0; h < 7; h++) {
 												context.i.SA(FRT.jcj[h]);
 												HashAlgorithm hash = FgL.B((int)FRT.jcj[h]);
-												ROQ.R<object, ArrayList>(context.T, hash, 627, 528);
+												ListAddProxy.R<object, ArrayList>(context.T, hash, 627, 528);
 											}
 										}
 										try {
@@ -907,10 +907,10 @@ namespace kwo170n
 							if (context.t <= 0) {
 								FFS signature = (FFS)packet;
 								int hashId = signature.f();
-								ROQ.R<object, ArrayList>(pendingSignatures, packet, 467, 432);
+								ListAddProxy.R<object, ArrayList>(pendingSignatures, packet, 467, 432);
 								context.i.SA((byte)(hashId & 255));
 								HashAlgorithm hash = FgL.B(hashId);
-								ROQ.R<object, ArrayList>(context.T, hash, 224, 131);
+								ListAddProxy.R<object, ArrayList>(context.T, hash, 224, 131);
 							} else {
 								LogInfo("Starting to verify message");
 								context.t--;
@@ -936,7 +936,7 @@ namespace kwo170n
 						FRX onePass = (FRX)packet;
 						context.i.SA((byte)(onePass.u() & 255));
 						HashAlgorithm hash = FgL.B(onePass.u());
-						ROQ.R<object, ArrayList>(context.T, hash, 157, 254);
+						ListAddProxy.R<object, ArrayList>(context.T, hash, 157, 254);
 					}
 					state = PacketStateNone;
 					break;
@@ -1036,14 +1036,14 @@ namespace kwo170n
 					name.a();
 					hashIds.SA(FgL.Qu(name.i()));
 					HashAlgorithm hash = FgL.B((int)FgL.Qu(name.i()));
-					ROQ.R<object, ArrayList>(hashes, hash, 227, 128);
+					ListAddProxy.R<object, ArrayList>(hashes, hash, 227, 128);
 					end++;
 				} while (end <= hashNames.O());
 			} else {
 				for (int i = 0; i < 7; i++) {
 					hashIds.SA(FRT.jcj[i]);
 					HashAlgorithm hash = FgL.B((int)FRT.jcj[i]);
-					ROQ.R<object, ArrayList>(hashes, hash, 186, 217);
+					ListAddProxy.R<object, ArrayList>(hashes, hash, 186, 217);
 				}
 			}
 			byte[] buffer = new byte[131072];
@@ -1132,7 +1132,7 @@ namespace kwo170n
 				FRS packet = (FRS)packets.r(i);
 				if (packet.u() == 2) {
 					HashAlgorithm hash = FgL.B(((FFS)packet).f());
-					ROQ.R<object, ArrayList>(hashes, hash, 480, 387);
+					ListAddProxy.R<object, ArrayList>(hashes, hash, 480, 387);
 				}
 			}
 			try {
@@ -1193,7 +1193,7 @@ namespace kwo170n
 				armor.E(data, false);
 				data.g(armor.Q(), armor.E());
 				for (int i = 0; i < armor.v(); i++) {
-					ROQ.R<object, ArrayList>(base.M, new RLj(armor.D(i), armor.v(i)), 128, 227);
+					ListAddProxy.R<object, ArrayList>(base.M, new RLj(armor.D(i), armor.v(i)), 128, 227);
 				}
 				if (armor.O() == 6) {
 					VerifyClearSigned(armor.X(), armor.Q(), armor.E());
@@ -1725,14 +1725,14 @@ namespace kwo170n
 					}
 					FRX onePassPacket = new FRX();
 					key.nI(hashId, onePassPacket);
-					ROQ.R<object, ArrayList>(packets, onePassPacket, 125, 30);
+					ListAddProxy.R<object, ArrayList>(packets, onePassPacket, 125, 30);
 				}
 				if (finish) {
 					FFS signature = new FFS();
 					HashAlgorithm hashCopy = FgL.J(hash);
 					key.Jt(this);
 					key.H(hashCopy, hashId, signature);
-					ROQ.R<object, ArrayList>(packets, signature, 752, 659);
+					ListAddProxy.R<object, ArrayList>(packets, signature, 752, 659);
 				}
 			}
 			if (count == 0) {
@@ -1783,7 +1783,7 @@ namespace kwo170n
 					LogPackets(packets);
 					LogInfo("Finished signing");
 				} else {
-					ROQ.R<object, ArrayList>(packets, literal, 286, 381);
+					ListAddProxy.R<object, ArrayList>(packets, literal, 286, 381);
 				}
 				if (compress) {
 					text.m("Starting to compress, compression algorithm is ");
@@ -1796,7 +1796,7 @@ namespace kwo170n
 					FFn.r(packets, packetData);
 					compressed.D(packetData.w(), packetData.O());
 					RXH.a<ArrayList>(packets, 424, 468);
-					ROQ.R<object, ArrayList>(packets, compressed, 99, 0);
+					ListAddProxy.R<object, ArrayList>(packets, compressed, 99, 0);
 					LogPackets(packets);
 					LogInfo("Finished compressing data");
 				}
@@ -1866,10 +1866,10 @@ namespace kwo170n
 				if (key.f()) {
 					HashAlgorithm hash = FgL.B((int)hashId);
 					activeSigners.SA(1);
-					ROQ.R<object, ArrayList>(hashes, hash, 795, 888);
+					ListAddProxy.R<object, ArrayList>(hashes, hash, 795, 888);
 					count++;
 				} else {
-					ROQ.R<object, ArrayList>(hashes, null, 515, 608);
+					ListAddProxy.R<object, ArrayList>(hashes, null, 515, 608);
 					activeSigners.SA(0);
 				}
 			}
@@ -1904,7 +1904,7 @@ namespace kwo170n
 					FFS signature = new FFS();
 					key.Jt(this);
 					key.H((HashAlgorithm)hashes.r(i), hashId, signature);
-					ROQ.R<object, ArrayList>(packets, signature, 151, 244);
+					ListAddProxy.R<object, ArrayList>(packets, signature, 151, 244);
 				}
 			}
 		}
@@ -1928,7 +1928,7 @@ namespace kwo170n
 			for (int i = 0; i < signedPackets.v(); i++) {
 				FRS packet = (FRS)signedPackets.r(i);
 				if (packet.u() == 2) {
-					ROQ.R<object, ArrayList>(signatures, packet, 577, 546);
+					ListAddProxy.R<object, ArrayList>(signatures, packet, 577, 546);
 				}
 			}
 			FEY armor = new FEY();
@@ -1964,7 +1964,7 @@ namespace kwo170n
 			}
 			ObjectVector signers = settings.Q;
 			int count = 0;
-			ROQ.R<object, ArrayList>(packets, literal, 966, 933);
+			ListAddProxy.R<object, ArrayList>(packets, literal, 966, 933);
 			for (int i = 0; i < signers.v(); i++) {
 				FEa key = (FEa)signers.r(i);
 				if (!key.f()) {
@@ -2018,7 +2018,7 @@ namespace kwo170n
 			if (base.n) {
 				FgS protectedData = new FgS();
 				protectedData.v(sessionKey.w(), sessionKey.O(), algorithm, data.w(), data.O());
-				ROQ.R<object, ArrayList>(packets, protectedData, 769, 866);
+				ListAddProxy.R<object, ArrayList>(packets, protectedData, 769, 866);
 			} else {
 				Fgd encryptedData = new Fgd();
 				encryptedData.w(sessionKey.w(), sessionKey.O(), algorithm, data.w(), data.O());
@@ -2032,7 +2032,7 @@ namespace kwo170n
 				Fgv passphrasePacket = new Fgv();
 				passphrasePacket.a(algorithm);
 				passphrasePacket.K(m(), sessionKey);
-				ROQ.R<object, ArrayList>(packets, passphrasePacket, 297, 330);
+				ListAddProxy.R<object, ArrayList>(packets, passphrasePacket, 297, 330);
 			} else {
 				int length = FgL.pS(algorithm) / 8;
 				sessionKey.D();
@@ -2047,7 +2047,7 @@ namespace kwo170n
 						keyPacket.u(algorithm);
 						keyPacket.J(sessionKey.w(), sessionKey.O());
 						key.ti(keyPacket);
-						ROQ.R<object, ArrayList>(packets, keyPacket, 96, 3);
+						ListAddProxy.R<object, ArrayList>(packets, keyPacket, 96, 3);
 					}
 				}
 				if (count == 0) {

@@ -293,7 +293,7 @@ namespace kwo170n
 				while (rsa.Modulus[0] == 0)
 				{
 					byte[] trimmed = new byte[rsa.Modulus.Length - 1];
-					RjF.r(rsa.Modulus, 1, trimmed, 0, trimmed.Length);
+					HashtableProxy.r(rsa.Modulus, 1, trimmed, 0, trimmed.Length);
 					rsa.Modulus = trimmed;
 				}
 				

@@ -129,7 +129,7 @@ namespace kwo170n
 			int i = 0;
 			while (i < entries.Length)
 			{
-				ROQ.R<object, System.Collections.ArrayList>(state.R, entries[i], 521, 618);
+				ListAddProxy.R<object, System.Collections.ArrayList>(state.R, entries[i], 521, 618);
 				i++;
 			}
 		}
@@ -387,7 +387,7 @@ namespace kwo170n
 
 			this.N();
 			
-			ROQ.R<object, System.Collections.ArrayList>(state.R, state.F, 989, 958);
+			ListAddProxy.R<object, System.Collections.ArrayList>(state.R, state.F, 989, 958);
 			state.F = null;
 		}
 		

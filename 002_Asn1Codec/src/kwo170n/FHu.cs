@@ -66,7 +66,7 @@ namespace kwo170n
 		}
 		public void zs(string name)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(Q, name, 162, 193);
+			ListAddProxy.R<object, System.Collections.ArrayList>(Q, name, 162, 193);
 			W.Add((object) target.T.D());
 		}
 		public bool zh(string name)

@@ -274,19 +274,19 @@ namespace kwo170n
                     var source = (FRw)keyParts.amt.r(i);
                     var copy = new FRw();
                     source.K(copy, true);
-                    ROQ.R<object, ArrayList>(target.keyParts.amt, copy, 173, 206);
+                    ListAddProxy.R<object, ArrayList>(target.keyParts.amt, copy, 173, 206);
                 }
                 for (int i = 0; i < W.v(); i++)
                 {
-                    ROQ.R<object, ArrayList>(target.W, ((FRj)W.r(i)).Clone(), 23, 116);
+                    ListAddProxy.R<object, ArrayList>(target.W, ((FRj)W.r(i)).Clone(), 23, 116);
                 }
                 for (int i = 0; i < revocations.v(); i++)
                 {
-                    ROQ.R<object, ArrayList>(target.revocations, ((FRa)revocations.r(i)).Clone(), 866, 769);
+                    ListAddProxy.R<object, ArrayList>(target.revocations, ((FRa)revocations.r(i)).Clone(), 866, 769);
                 }
                 for (int i = 0; i < userAttributes.v(); i++)
                 {
-                    ROQ.R<object, ArrayList>(target.userAttributes, ((FRY)userAttributes.r(i)).Clone(), 43, 72);
+                    ListAddProxy.R<object, ArrayList>(target.userAttributes, ((FRY)userAttributes.r(i)).Clone(), 43, 72);
                 }
             }
             catch (Exception ex)
@@ -655,7 +655,7 @@ namespace kwo170n
                 var revocation = new FRa();
                 revocation.v(revoker.keyParts.T, signature);
                 revocation.L(2);
-                ROQ.R<object, ArrayList>(revocations, revocation, 516, 615);
+                ListAddProxy.R<object, ArrayList>(revocations, revocation, 516, 615);
             }
         }
 
@@ -692,7 +692,7 @@ namespace kwo170n
             {
                 var revocation = (FRa)revocations.r(revocations.v() - 1);
                 var packets = new ObjectVector();
-                ROQ.R<object, ArrayList>(packets, revocation.H(), 423, 452);
+                ListAddProxy.R<object, ArrayList>(packets, revocation.H(), 423, 452);
                 FFn.r(packets, output);
             }
         }
@@ -735,7 +735,7 @@ namespace kwo170n
             var revoker = new FRa();
             revoker.v(keyParts.T, signature);
             revoker.L(2);
-            ROQ.R<object, ArrayList>(revocations, revoker, 733, 702);
+            ListAddProxy.R<object, ArrayList>(revocations, revoker, 733, 702);
         }
 
         public bool OC(string fingerprint)
@@ -770,7 +770,7 @@ namespace kwo170n
             }
             var source = (FRa)revocationCertificate.revocations.r(index);
             var revocation = new FRa();
-            ROQ.R<object, ArrayList>(revocations, revocation, 846, 813);
+            ListAddProxy.R<object, ArrayList>(revocations, revocation, 846, 813);
             if (L())
             {
                 var publicKey = new FFR();
@@ -794,7 +794,7 @@ namespace kwo170n
             RXH.a<ArrayList>(targetRevocations, 446, 450);
             for (int i = 0; i < revocations.v(); i++)
             {
-                ROQ.R<object, ArrayList>(targetRevocations, (FRa)revocations.r(i), 281, 378);
+                ListAddProxy.R<object, ArrayList>(targetRevocations, (FRa)revocations.r(i), 281, 378);
             }
             ObjectVector targetSubkeys = target.w();
             for (int i = 0; i < keyParts.amt.v(); i++)
@@ -841,7 +841,7 @@ namespace kwo170n
             signature.y((int)signingKey.u());
             signature.w(signingKey, password, userIdPacket);
             entry.r(signature, 2);
-            ROQ.R<object, ArrayList>(W, entry, 382, 285);
+            ListAddProxy.R<object, ArrayList>(W, entry, 382, 285);
         }
 
         /// <summary>
@@ -966,7 +966,7 @@ namespace kwo170n
             signature.y((int)signingKey.u());
             signature.w(signingKey, password, subkey.w());
             subkey.D(signature);
-            ROQ.R<object, ArrayList>(keyParts.amt, subkey, 924, 1023);
+            ListAddProxy.R<object, ArrayList>(keyParts.amt, subkey, 924, 1023);
         }
 
         /// <summary>
@@ -1181,7 +1181,7 @@ namespace kwo170n
                         case StateKey:
                             if (key != null)
                             {
-                                ROQ.R<object, ArrayList>(keys, key, 667, 760);
+                                ListAddProxy.R<object, ArrayList>(keys, key, 667, 760);
                             }
                             // A fresh key is created on each pass through StateKey, so a packet
                             // that fails here still replaces the previous key, which was added to
@@ -1219,7 +1219,7 @@ namespace kwo170n
                             {
                                 var revocation = new FRa();
                                 revocation.v(key.keyParts.T, (FFS)packet);
-                                ROQ.R<object, ArrayList>(key.revocations, revocation, 495, 396);
+                                ListAddProxy.R<object, ArrayList>(key.revocations, revocation, 495, 396);
                                 // In a revocation certificate the signatures go straight to
                                 // subkeys, so no user id is required. A normal key goes on to user
                                 // ids after its direct signatures.
@@ -1242,7 +1242,7 @@ namespace kwo170n
                             {
                                 var userId = new FRj();
                                 userId.P((FRC)packet);
-                                ROQ.R<object, ArrayList>(key.W, userId, 861, 830);
+                                ListAddProxy.R<object, ArrayList>(key.W, userId, 861, 830);
                                 state = StateUserIdSignature;
                             }
                             else if (state != StateUserId && packet.u() == 2)
@@ -1268,7 +1268,7 @@ namespace kwo170n
                             {
                                 var attribute = new FRY();
                                 attribute.i((FRZ)packet);
-                                ROQ.R<object, ArrayList>(key.userAttributes, attribute, 981, 950);
+                                ListAddProxy.R<object, ArrayList>(key.userAttributes, attribute, 981, 950);
                             }
                             else if (packet.u() == 2)
                             {
@@ -1296,7 +1296,7 @@ namespace kwo170n
                             {
                                 var subkey = new FRw();
                                 subkey.S((FFR)packet);
-                                ROQ.R<object, ArrayList>(key.keyParts.amt, subkey, 836, 807);
+                                ListAddProxy.R<object, ArrayList>(key.keyParts.amt, subkey, 836, 807);
                             }
                             else if (packet.u() == 2)
                             {
@@ -1351,7 +1351,7 @@ namespace kwo170n
             // rejected.
             if (key != null && state >= StateUserId)
             {
-                // Only this last key is added with keys.Add. Earlier keys go through ROQ.R when
+                // Only this last key is added with keys.Add. Earlier keys go through ListAddProxy.R when
                 // the next key starts.
                 keys.Add(key);
             }
@@ -1397,11 +1397,11 @@ namespace kwo170n
             {
                 throw new CodedException(118, "Invalid key structure. Key must has primary key packet.");
             }
-            ROQ.R<object, ArrayList>(packets, key.keyParts.T, 875, 776);
+            ListAddProxy.R<object, ArrayList>(packets, key.keyParts.T, 875, 776);
             for (int i = 0; i < key.revocations.v(); i++)
             {
                 var revocation = (FRa)key.revocations.r(i);
-                ROQ.R<object, ArrayList>(packets, revocation.H(), 445, 478);
+                ListAddProxy.R<object, ArrayList>(packets, revocation.H(), 445, 478);
             }
             if (validate && key.W.v() <= 0)
             {
@@ -1410,19 +1410,19 @@ namespace kwo170n
             for (int i = 0; i < key.W.v(); i++)
             {
                 var userId = (FRj)key.W.r(i);
-                ROQ.R<object, ArrayList>(packets, userId.N(), 636, 543);
+                ListAddProxy.R<object, ArrayList>(packets, userId.N(), 636, 543);
                 userId.y(packets);
             }
             for (int i = 0; i < key.userAttributes.v(); i++)
             {
                 var attribute = (FRY)key.userAttributes.r(i);
-                ROQ.R<object, ArrayList>(packets, attribute.P(), 681, 714);
+                ListAddProxy.R<object, ArrayList>(packets, attribute.P(), 681, 714);
                 attribute.u(packets);
             }
             for (int i = 0; i < key.keyParts.amt.v(); i++)
             {
                 var subkey = (FRw)key.keyParts.amt.r(i);
-                ROQ.R<object, ArrayList>(packets, subkey.w(), 393, 490);
+                ListAddProxy.R<object, ArrayList>(packets, subkey.w(), 393, 490);
                 subkey.T(packets);
             }
         }

@@ -47,7 +47,7 @@ namespace kwo170n
 
         public void Q(FFS signature)
         {
-            ROQ.R<object, ArrayList>(this.m_info.e, signature, 2, 97);
+            ListAddProxy.R<object, ArrayList>(this.m_info.e, signature, 2, 97);
         }
 
 
@@ -55,7 +55,7 @@ namespace kwo170n
         {
             for (int index = 0; index < this.m_info.e.v(); index++)
             {
-                ROQ.R<object, ArrayList>(list, (FRS)this.m_info.e.r(index), 124, 31);
+                ListAddProxy.R<object, ArrayList>(list, (FRS)this.m_info.e.r(index), 124, 31);
             }
         }
 
@@ -70,7 +70,7 @@ namespace kwo170n
                 FFS signature = new FFS();
                 // Each signature is copied so the clone and the source share no signature objects.
                 signature.P(((FRS)source).v(), ((FRS)source).O());
-                ROQ.R<object, ArrayList>(copy.m_info.e, signature, 747, 648);
+                ListAddProxy.R<object, ArrayList>(copy.m_info.e, signature, 747, 648);
             }
 
             return copy;

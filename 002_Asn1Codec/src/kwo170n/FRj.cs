@@ -151,7 +151,7 @@ namespace kwo170n
             FFS copy = new FFS();
             copy.P(((FRS)signature).v(), ((FRS)signature).O());
             // The signature is copied so later changes by the caller do not reach this list.
-            ROQ.R<object, ArrayList>(m_signatures, copy, 1003, 904);
+            ListAddProxy.R<object, ArrayList>(m_signatures, copy, 1003, 904);
 
             // Each extra signature gets one trust byte (low 8 bits) and an empty text entry,
             // keeping those lists in step by index.
@@ -188,12 +188,12 @@ namespace kwo170n
             // The main signature, if present, is added first, then the extra signatures in order.
             if (FFn.Q(m_signature) == false)
             {
-                ROQ.R<object, ArrayList>(list, m_signature, 191, 220);
+                ListAddProxy.R<object, ArrayList>(list, m_signature, 191, 220);
             }
 
             for (int index = 0; index < m_signatures.v(); index++)
             {
-                ROQ.R<object, ArrayList>(list, (FRS)m_signatures.r(index), 422, 453);
+                ListAddProxy.R<object, ArrayList>(list, (FRS)m_signatures.r(index), 422, 453);
             }
         }
 
@@ -400,7 +400,7 @@ namespace kwo170n
                 FFS signature = new FFS();
                 FFS source = (FFS)m_signatures.r(index);
                 signature.P(((FRS)source).v(), ((FRS)source).O());
-                ROQ.R<object, ArrayList>(copy.m_signatures, signature, 35, 64);
+                ListAddProxy.R<object, ArrayList>(copy.m_signatures, signature, 35, 64);
             }
 
             // Trust bytes and texts are copied in the same order, so indexes still line up with

@@ -748,7 +748,7 @@ namespace kwo170n
 
 		protected internal virtual void Vs()
 		{
-			ROQ.R<object, System.Collections.ArrayList>(i, new FSj(), 927, 1020);
+			ListAddProxy.R<object, System.Collections.ArrayList>(i, new FSj(), 927, 1020);
 		}
 
 
@@ -869,7 +869,7 @@ namespace kwo170n
 
 			while (index < i.v())
 			{
-				ROQ.R<object, System.Collections.ArrayList>(result, new RMM(((FSj)i.i(index)).yF()).H(), 149, 246);
+				ListAddProxy.R<object, System.Collections.ArrayList>(result, new RMM(((FSj)i.i(index)).yF()).H(), 149, 246);
 				index++;
 			}
 

@@ -80,7 +80,7 @@ namespace kwo170n
 
         public void v(FFS signature)
         {
-            ROQ.R<object, ArrayList>(this.m_signatures, signature, 909, 1006);
+            ListAddProxy.R<object, ArrayList>(this.m_signatures, signature, 909, 1006);
         }
 
 
@@ -88,12 +88,12 @@ namespace kwo170n
         {
             if (!FFn.Q(this.m_info.y))
             {
-                ROQ.R<object, ArrayList>(list, this.m_info.y, 1005, 910);
+                ListAddProxy.R<object, ArrayList>(list, this.m_info.y, 1005, 910);
             }
 
             for (int index = 0; index < this.m_signatures.v(); index++)
             {
-                ROQ.R<object, ArrayList>(list, (FRS)this.m_signatures.r(index), 175, 204);
+                ListAddProxy.R<object, ArrayList>(list, (FRS)this.m_signatures.r(index), 175, 204);
             }
         }
 
@@ -217,7 +217,7 @@ namespace kwo170n
                 RXH.a<ArrayList>(targetSignatures, 722, 686);
                 for (int index = 0; index < sourceSignatures.v(); index++)
                 {
-                    ROQ.R<object, ArrayList>(targetSignatures, (FRS)sourceSignatures.r(index), 513, 610);
+                    ListAddProxy.R<object, ArrayList>(targetSignatures, (FRS)sourceSignatures.r(index), 513, 610);
                 }
             }
         }
@@ -261,7 +261,7 @@ namespace kwo170n
                     FFS source = (FFS)this.m_signatures.r(index);
                     FFS signature = new FFS();
                     signature.P(((FRS)source).v(), ((FRS)source).O());
-                    ROQ.R<object, ArrayList>(target.m_signatures, signature, 744, 651);
+                    ListAddProxy.R<object, ArrayList>(target.m_signatures, signature, 744, 651);
                 }
             }
         }

@@ -50,7 +50,7 @@ namespace kwo170n
 
         protected internal override void Vs()
         {
-            ROQ.R<object, ArrayList>(this.i, new FSM(), 505, 410);
+            ListAddProxy.R<object, ArrayList>(this.i, new FSM(), 505, 410);
         }
 
         public override void VG()

@@ -1036,12 +1036,12 @@ namespace kwo170n
 		public void kB()
 		{
 			ArrayList arrayList = this.component.w.El();
-			ROQ.R<object, ArrayList>(arrayList, new RHS(), 1006, 909);
+			ListAddProxy.R<object, ArrayList>(arrayList, new RHS(), 1006, 909);
 		}
 		public void i(string name, string value)
 		{
 			ArrayList arrayList = this.component.w.El();
-			ROQ.R<object, ArrayList>(arrayList, new RHS(name, value), 468, 439);
+			ListAddProxy.R<object, ArrayList>(arrayList, new RHS(name, value), 468, 439);
 		}
 		public int Fy()
 		{
@@ -1138,22 +1138,22 @@ namespace kwo170n
 		public void Fa()
 		{
 			ArrayList arrayList = this.component.w.L();
-			ROQ.R<object, ArrayList>(arrayList, new Rda(), 16, 115);
+			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(), 16, 115);
 		}
 		public void JY(string first)
 		{
 			ArrayList arrayList = this.component.w.L();
-			ROQ.R<object, ArrayList>(arrayList, new Rda(first), 225, 130);
+			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(first), 225, 130);
 		}
 		public void D(string first, string second)
 		{
 			ArrayList arrayList = this.component.w.L();
-			ROQ.R<object, ArrayList>(arrayList, new Rda(first, second), 844, 815);
+			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(first, second), 844, 815);
 		}
 		public void r(string first, string second, string third)
 		{
 			ArrayList arrayList = this.component.w.L();
-			ROQ.R<object, ArrayList>(arrayList, new Rda(first, second, third), 47, 76);
+			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(first, second, third), 47, 76);
 		}
 		public int FL()
 		{
@@ -2124,12 +2124,12 @@ namespace kwo170n
 		public void Pn()
 		{
 			ArrayList arrayList = this.component.w.v();
-			ROQ.R<object, ArrayList>(arrayList, new Rag(), 70, 37);
+			ListAddProxy.R<object, ArrayList>(arrayList, new Rag(), 70, 37);
 		}
 		public void jG(string name, string value)
 		{
 			ArrayList arrayList = this.component.w.v();
-			ROQ.R<object, ArrayList>(arrayList, new Rag(name, value), 514, 609);
+			ListAddProxy.R<object, ArrayList>(arrayList, new Rag(name, value), 514, 609);
 		}
 		public int PU()
 		{

@@ -778,11 +778,11 @@ namespace kwo170n
 		/// </summary>
 		public void vs()
 		{
-			ROQ.R<object, System.Collections.ArrayList>(inner.j.BF(), new RLj(), 554, 585);
+			ListAddProxy.R<object, System.Collections.ArrayList>(inner.j.BF(), new RLj(), 554, 585);
 		}
 		public void K(string field, string value)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(inner.j.BF(), new RLj(field, value), 967, 932);
+			ListAddProxy.R<object, System.Collections.ArrayList>(inner.j.BF(), new RLj(field, value), 967, 932);
 		}
 		/// <summary>
 		/// Number of entries in BF's list, which is the valid range for the index in br, m, bZ and

@@ -122,12 +122,12 @@ namespace kwo170n
 
 		public void P()
 		{
-			ROQ.R<object, ArrayList>(this.calDav.g(), new RdC(), 1004, 911);
+			ListAddProxy.R<object, ArrayList>(this.calDav.g(), new RdC(), 1004, 911);
 		}
 
 		public void P(string value, int number)
 		{
-			ROQ.R<object, ArrayList>(this.calDav.g(), new RdC(value, number), 289, 322);
+			ListAddProxy.R<object, ArrayList>(this.calDav.g(), new RdC(value, number), 289, 322);
 		}
 
 		public int a()
@@ -537,12 +537,12 @@ namespace kwo170n
 
 		public void yP()
 		{
-			ROQ.R<object, ArrayList>(this.calDav.El(), new RHS(), 417, 450);
+			ListAddProxy.R<object, ArrayList>(this.calDav.El(), new RHS(), 417, 450);
 		}
 
 		public void PW(string name, string value)
 		{
-			ROQ.R<object, ArrayList>(this.calDav.El(), new RHS(name, value), 417, 450);
+			ListAddProxy.R<object, ArrayList>(this.calDav.El(), new RHS(name, value), 417, 450);
 		}
 
 		public int yn()
@@ -641,17 +641,17 @@ namespace kwo170n
 
 		public void yt()
 		{
-			ROQ.R<object, ArrayList>(this.calDav.K(), new Rdi(), 647, 740);
+			ListAddProxy.R<object, ArrayList>(this.calDav.K(), new Rdi(), 647, 740);
 		}
 
 		public void Py(string name, string value)
 		{
-			ROQ.R<object, ArrayList>(this.calDav.K(), new Rdi(name, value), 320, 291);
+			ListAddProxy.R<object, ArrayList>(this.calDav.K(), new Rdi(name, value), 320, 291);
 		}
 
 		public void g(string name, string value, string nameSpace)
 		{
-			ROQ.R<object, ArrayList>(this.calDav.K(), new Rdi(name, value, nameSpace), 953, 986);
+			ListAddProxy.R<object, ArrayList>(this.calDav.K(), new Rdi(name, value, nameSpace), 953, 986);
 		}
 
 		public int yW()

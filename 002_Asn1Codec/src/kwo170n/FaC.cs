@@ -1001,12 +1001,12 @@ namespace kwo170n
 		/// </summary>
 		public void rU()
 		{
-			ROQ.R<object, System.Collections.ArrayList>(((Rdp) this.component).El(), new RHS(), 895, 796);
+			ListAddProxy.R<object, System.Collections.ArrayList>(((Rdp) this.component).El(), new RHS(), 895, 796);
 		}
 
 		public void E(string xqueryId, string xqueryExpr)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(((Rdp) this.component).El(), new RHS(xqueryId, xqueryExpr), 265, 362);
+			ListAddProxy.R<object, System.Collections.ArrayList>(((Rdp) this.component).El(), new RHS(xqueryId, xqueryExpr), 265, 362);
 		}
 
 		public int rB()
@@ -1173,7 +1173,7 @@ namespace kwo170n
 
 		public void rC()
 		{
-			ROQ.R<object, System.Collections.ArrayList>(this.component.Z(), new RTO(), 589, 558);
+			ListAddProxy.R<object, System.Collections.ArrayList>(this.component.Z(), new RTO(), 589, 558);
 		}
 
 		public int rg()
@@ -1210,17 +1210,17 @@ namespace kwo170n
 
 		public void rJ()
 		{
-			ROQ.R<object, System.Collections.ArrayList>(this.component.lf(), new RTX(), 20, 119);
+			ListAddProxy.R<object, System.Collections.ArrayList>(this.component.lf(), new RTX(), 20, 119);
 		}
 
 		public void r(string xpathId, string xml)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(this.component.lf(), new RTX(xpathId, xml), 853, 822);
+			ListAddProxy.R<object, System.Collections.ArrayList>(this.component.lf(), new RTX(xpathId, xml), 853, 822);
 		}
 
 		public void J(string xpathId, string xml, string docPath)
 		{
-			ROQ.R<object, System.Collections.ArrayList>(this.component.lf(), new RTX(xpathId, xml, docPath), 414, 509);
+			ListAddProxy.R<object, System.Collections.ArrayList>(this.component.lf(), new RTX(xpathId, xml, docPath), 414, 509);
 		}
 
 		public int rf()

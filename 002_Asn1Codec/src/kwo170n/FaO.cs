@@ -198,10 +198,10 @@ namespace kwo170n {
             RXH.a(component.El(), (int)61, (int)65);
         }
         public void D () {
-            ROQ.R(component.El(), new RHS(), (int)899, (int)992);
+            ListAddProxy.R(component.El(), new RHS(), (int)899, (int)992);
         }
         public void w (string b, string c) {
-            ROQ.R(component.El(), new RHS(b, c), (int)217, (int)186);
+            ListAddProxy.R(component.El(), new RHS(b, c), (int)217, (int)186);
         }
         public int w () {
             return aR.O(component.El(), '\u033A', '\u035F');
@@ -440,10 +440,10 @@ namespace kwo170n {
             RXH.a(component.O(), (int)813, (int)849);
         }
         public void IK () {
-            ROQ.R(component.O(), new RTv(), (int)415, (int)508);
+            ListAddProxy.R(component.O(), new RTv(), (int)415, (int)508);
         }
         public void C (string b, string c) {
-            ROQ.R(component.O(), new RTv(b, c), (int)104, (int)11);
+            ListAddProxy.R(component.O(), new RTv(b, c), (int)104, (int)11);
         }
         public int IB () {
             return aR.O(component.O(), '\u0226', '\u0243');

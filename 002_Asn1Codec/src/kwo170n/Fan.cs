@@ -140,22 +140,22 @@ namespace kwo170n
 
 		public void C()
 		{
-			ROQ.R(state.o.C(), new RpT(), 176, 211);
+			ListAddProxy.R(state.o.C(), new RpT(), 176, 211);
 		}
 
 		public void L(string attribute)
 		{
-			ROQ.R(state.o.C(), new RpT(attribute), 985, 954);
+			ListAddProxy.R(state.o.C(), new RpT(attribute), 985, 954);
 		}
 
 		public void w(string attribute, string value)
 		{
-			ROQ.R(state.o.C(), new RpT(attribute, value), 896, 995);
+			ListAddProxy.R(state.o.C(), new RpT(attribute, value), 896, 995);
 		}
 
 		public void P(string attribute, string value, int op)
 		{
-			ROQ.R(state.o.C(), new RpT(attribute, value, op), 531, 624);
+			ListAddProxy.R(state.o.C(), new RpT(attribute, value, op), 531, 624);
 		}
 
 		public int N()

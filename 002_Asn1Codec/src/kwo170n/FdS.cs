@@ -560,7 +560,7 @@ internal sealed class FdS : IContentSink
 					}
 					else
 					{
-						ROQ.R<object, ArrayList>(certificates, new RSS(candidate.u()), 661, 758);
+						ListAddProxy.R<object, ArrayList>(certificates, new RSS(candidate.u()), 661, 758);
 					}
 				}
 				if (signerCertificate == null)
@@ -720,7 +720,7 @@ internal sealed class FdS : IContentSink
 			}
 			if (!exists)
 			{
-				ROQ.R<object, ArrayList>(names, name, 526, 621);
+				ListAddProxy.R<object, ArrayList>(names, name, 526, 621);
 			}
 		}
 		string list = "";

@@ -211,16 +211,16 @@ namespace kwo170n
             this.jgz = new RpB(null, ac);
             this.Bt();
             // Maps distinguished-name attribute OIDs to their short labels (E, CN, C and so on).
-            RjF.w(this.q, "1.2.840.113549.1.9.1", "E");
-            RjF.w(this.q, "2.5.4.3", "CN");
-            RjF.w(this.q, "2.5.4.6", "C");
-            RjF.w(this.q, "2.5.4.7", "L");
-            RjF.w(this.q, "2.5.4.8", "S");
-            RjF.w(this.q, "2.5.4.9", "STREET");
-            RjF.w(this.q, "2.5.4.10", "O");
-            RjF.w(this.q, "2.5.4.11", "OU");
-            RjF.w(this.q, "2.5.4.12", "T");
-            RjF.w(this.q, "2.5.4.17", "PostalCode");
+            HashtableProxy.w(this.q, "1.2.840.113549.1.9.1", "E");
+            HashtableProxy.w(this.q, "2.5.4.3", "CN");
+            HashtableProxy.w(this.q, "2.5.4.6", "C");
+            HashtableProxy.w(this.q, "2.5.4.7", "L");
+            HashtableProxy.w(this.q, "2.5.4.8", "S");
+            HashtableProxy.w(this.q, "2.5.4.9", "STREET");
+            HashtableProxy.w(this.q, "2.5.4.10", "O");
+            HashtableProxy.w(this.q, "2.5.4.11", "OU");
+            HashtableProxy.w(this.q, "2.5.4.12", "T");
+            HashtableProxy.w(this.q, "2.5.4.17", "PostalCode");
             // In FIPS mode the internal API is turned off and the old RSA path is disabled.
             flag = !ComponentCore.K;
             if (!flag)
@@ -643,7 +643,7 @@ namespace kwo170n
         public void E(byte[] ab)
         {
             RSS ab2 = new RSS(ab);
-            ROQ.R<object, ArrayList>(this.jgp, ab2, 330, 297);
+            ListAddProxy.R<object, ArrayList>(this.jgp, ab2, 330, 297);
         }
 
         public void u()
@@ -1395,8 +1395,8 @@ namespace kwo170n
                 flag = lstHeaders.v() == 0;
                 if (flag)
                 {
-                    ROQ.R<object, ArrayList>(lstHeaders, new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""), 865, 770);
-                    ROQ.R<object, ArrayList>(lstHeaders, new RLj("Content-Transfer-Encoding", "8bit"), 780, 879);
+                    ListAddProxy.R<object, ArrayList>(lstHeaders, new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""), 865, 770);
+                    ListAddProxy.R<object, ArrayList>(lstHeaders, new RLj("Content-Transfer-Encoding", "8bit"), 780, 879);
                 }
                 this.jgt = this.fu(lstHeaders);
                 Fdk streamParameters = new Fdk(base.A);
@@ -1459,8 +1459,8 @@ namespace kwo170n
                 this.BI();
                 this.jgz.QM(5);
                 this.jgz.K("");
-                ROQ.R<object, ArrayList>(this.jgz.uQ(), new RLk(), 400, 499);
-                ROQ.R<object, ArrayList>(this.jgz.uQ(), new RLk(), 759, 660);
+                ListAddProxy.R<object, ArrayList>(this.jgz.uQ(), new RLk(), 400, 499);
+                ListAddProxy.R<object, ArrayList>(this.jgz.uQ(), new RLk(), 759, 660);
                 ObjectVector lstHeaders = (ObjectVector)gM.u<ArrayList>(this.T, 506, 457);
                 flag = lstHeaders.v() == 0;
                 if (flag)
@@ -1539,8 +1539,8 @@ namespace kwo170n
                 flag = lstHeaders.v() == 0;
                 if (flag)
                 {
-                    ROQ.R<object, ArrayList>(lstHeaders, new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""), 360, 267);
-                    ROQ.R<object, ArrayList>(lstHeaders, new RLj("Content-Transfer-Encoding", "7bit"), 662, 757);
+                    ListAddProxy.R<object, ArrayList>(lstHeaders, new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""), 360, 267);
+                    ListAddProxy.R<object, ArrayList>(lstHeaders, new RLj("Content-Transfer-Encoding", "7bit"), 662, 757);
                 }
                 else
                 {
@@ -1549,7 +1549,7 @@ namespace kwo170n
                     flag = MelmeTro.OdataOps.DeleteTable.t<string, string>(this.fo(lstHeaders), "Content-Transfer-Encoding", 972, 902) < 0;
                     if (flag)
                     {
-                        ROQ.R<object, ArrayList>(lstHeaders, new RLj("Content-Transfer-Encoding", "8bit"), 473, 442);
+                        ListAddProxy.R<object, ArrayList>(lstHeaders, new RLj("Content-Transfer-Encoding", "8bit"), 473, 442);
                     }
                 }
                 this.jgt = this.fu(lstHeaders);
@@ -1759,7 +1759,7 @@ namespace kwo170n
             flag = this.jhb != null;
             if (flag)
             {
-                ROQ.R<object, ArrayList>(arrayList, this.jhb, 704, 675);
+                ListAddProxy.R<object, ArrayList>(arrayList, this.jhb, 704, 675);
             }
             return arrayList;
         }

@@ -924,7 +924,7 @@ namespace kwo170n
 
         public static void lV(byte[] source, int sourceOffset, byte[] destination, int destinationOffset, int length)
         {
-            RjF.r(source, sourceOffset, destination, destinationOffset, length);
+            HashtableProxy.r(source, sourceOffset, destination, destinationOffset, length);
         }
 
         public static int WO(int W, int H)

@@ -1453,7 +1453,7 @@ namespace kwo170n
         /// </summary>
         public void va()
         {
-            ROQ.R<object, ArrayList>(this.state.q.a(), new RZS(), 196, 167);
+            ListAddProxy.R<object, ArrayList>(this.state.q.a(), new RZS(), 196, 167);
         }
 
         /// <summary>
@@ -1469,7 +1469,7 @@ namespace kwo170n
         /// </param>
         public void L(string storeSubject, string storePassword)
         {
-            ROQ.R<object, ArrayList>(this.state.q.a(), new RZS(storeSubject, storePassword), 890, 793);
+            ListAddProxy.R<object, ArrayList>(this.state.q.a(), new RZS(storeSubject, storePassword), 890, 793);
         }
 
         /// <summary>
@@ -1489,7 +1489,7 @@ namespace kwo170n
         /// </param>
         public void O(string storeSubject, string storePassword, int storeVersion)
         {
-            ROQ.R<object, ArrayList>(this.state.q.a(), new RZS(storeSubject, storePassword, storeVersion), 957, 990);
+            ListAddProxy.R<object, ArrayList>(this.state.q.a(), new RZS(storeSubject, storePassword, storeVersion), 957, 990);
         }
 
         /// <summary>

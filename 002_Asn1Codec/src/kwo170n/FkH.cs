@@ -833,7 +833,7 @@ namespace kwo170n
 			{
 				Fpv prefixes = new Fpv();
 				FkR scope = new FkR();
-				ROQ.R<Object, ArrayList>(state.d, scope, 777, 874);
+				ListAddProxy.R<Object, ArrayList>(state.d, scope, 777, 874);
 				FkR current = (FkR) state.d.g();
 				FkE element = (FkE) this.Q();
 				element.a(state.L);

@@ -106,7 +106,7 @@ namespace kwo170n
 			{
 				Fkd fkd = new Fkd();
 				fkd.T(((Fpv)obj).w(num));
-				ROQ.R<Fkd, ArrayList>(this.filters, fkd, 173, 206);
+				ListAddProxy.R<Fkd, ArrayList>(this.filters, fkd, 173, 206);
 				num++;
 			}
 		}
@@ -342,7 +342,7 @@ namespace kwo170n
 			if (ab == 1)
 			{
 				object obj = new FkE();
-				ROQ.R<FkE, ArrayList>(this.elements, (FkE)obj, 785, 882);
+				ListAddProxy.R<FkE, ArrayList>(this.elements, (FkE)obj, 785, 882);
 				object current = this.Q();
 				this.ApplyAttributes((FkE)current, af);
 				if (this.MatchFilters((FkE)current))

@@ -235,7 +235,7 @@ namespace kwo170n
 			{
 				try
 				{
-					obj = RjF.y(new RCg(new RiX(ab)), this.bl());
+					obj = HashtableProxy.y(new RCg(new RiX(ab)), this.bl());
 					char[] array = new char[10000];
 					while ((num = ((TextReader)obj).ReadBlock(array, 0, array.Length)) > 0)
 					{
@@ -255,7 +255,7 @@ namespace kwo170n
 				{
 					try
 					{
-						RjF.jA((TextReader)obj);
+						HashtableProxy.jA((TextReader)obj);
 					}
 					catch (IOException)
 					{

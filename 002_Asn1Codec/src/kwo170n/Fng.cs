@@ -357,7 +357,7 @@ namespace kwo170n
 
 					results.S(CanNamespaces.i());
 
-					ROQ.R<object, System.Collections.ArrayList>(R, results, 1006, 909);
+					ListAddProxy.R<object, System.Collections.ArrayList>(R, results, 1006, 909);
 				}
 			}
 		}

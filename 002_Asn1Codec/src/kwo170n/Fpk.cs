@@ -96,7 +96,7 @@ namespace kwo170n
 				return;
 			}
 			this.YU(null, 0, 0);
-			ROQ.R<object, ArrayList>(this.f, label, 898, 993);
+			ListAddProxy.R<object, ArrayList>(this.f, label, 898, 993);
 			this.l.Add(EnZ.A<Stream>(this.output.f.F, 697, 720));
 		}
 

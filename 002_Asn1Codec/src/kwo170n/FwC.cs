@@ -732,12 +732,12 @@ namespace kwo170n
         
         public void PI()
         {
-            ROQ.R<object, System.Collections.ArrayList>(this.F.n.S(), (object) new FnR(), 494, 397);
+            ListAddProxy.R<object, System.Collections.ArrayList>(this.F.n.S(), (object) new FnR(), 494, 397);
         }
         
         public void v(string first, string second, int number, string third)
         {
-            ROQ.R<object, System.Collections.ArrayList>(this.F.n.S(), (object) new FnR(first, second, number, third), 984, 955);
+            ListAddProxy.R<object, System.Collections.ArrayList>(this.F.n.S(), (object) new FnR(first, second, number, third), 984, 955);
         }
         
         public int Pq()

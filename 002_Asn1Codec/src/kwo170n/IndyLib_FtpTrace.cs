@@ -214,12 +214,12 @@ namespace kwo170n
 		
 		public void a()
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uI(), (object) new RLj(), 127, 28);
+			ListAddProxy.R<object, ArrayList>(this.state.J.uI(), (object) new RLj(), 127, 28);
 		}
 		
 		public void K(string b, string c)
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uI(), (object) new RLj(b, c), 456, 427);
+			ListAddProxy.R<object, ArrayList>(this.state.J.uI(), (object) new RLj(b, c), 456, 427);
 		}
 		
 		public int K()
@@ -301,12 +301,12 @@ namespace kwo170n
 		
 		public void g()
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(), 572, 607);
+			ListAddProxy.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(), 572, 607);
 		}
 		
 		public void m(string b)
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(b), 417, 450);
+			ListAddProxy.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(b), 417, 450);
 		}
 		
 		public void E(byte[] b)
@@ -320,12 +320,12 @@ namespace kwo170n
 		
 		public void J(Stream b)
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((StreamWrapperBase) b)), 1, 98);
+			ListAddProxy.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((StreamWrapperBase) b)), 1, 98);
 		}
 		
 		public void g(Stream b, string c)
 		{
-			ROQ.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((StreamWrapperBase) b), c), 26, 121);
+			ListAddProxy.R<object, ArrayList>(this.state.J.uQ(), (object) new RLk(unchecked((StreamWrapperBase) b), c), 26, 121);
 		}
 		
 		public int ft()

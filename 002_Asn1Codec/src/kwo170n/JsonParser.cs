@@ -217,7 +217,7 @@ namespace kwo170n
 	    RXH.a<System.Collections.ArrayList>(this.headerParts.I, 800, 860);
 	    for (int i = 0; (i < hdr.v()); i++)
 	    {
-		    ROQ.R<object, System.Collections.ArrayList>(this.headerParts.I, hdr.r(i), 212, 183);
+		    ListAddProxy.R<object, System.Collections.ArrayList>(this.headerParts.I, hdr.r(i), 212, 183);
 	    }
     }
     
@@ -352,7 +352,7 @@ namespace kwo170n
 	    param.K(name);
 	    param.m(value);
 	    param.f(kind);
-	    ROQ.R<object, System.Collections.ArrayList>(list, param, 696, 731);
+	    ListAddProxy.R<object, System.Collections.ArrayList>(list, param, 696, 731);
     }
     
     private void ResetFields()

@@ -26,7 +26,7 @@ namespace kwo170n
         {
             if (kind == 0 || kind == 1)
             {
-                ROQ.R<object, ArrayList>(this.data.G, new Rpn(kind), 152, 251);
+                ListAddProxy.R<object, ArrayList>(this.data.G, new Rpn(kind), 152, 251);
                 this.current = (Rpn)this.data.G.r(this.data.G.v() - 1);
             } 
             else

@@ -228,10 +228,10 @@ namespace kwo170n {
                     // The first recorded entry is always the caller's data. Every later entry is
                     // one result, so N results produce N+1 entries.
                     if ((S.R()) == 0) {
-                        ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(this.d, false), 388, 487);
+                        ListAddProxy.R<object, System.Collections.ArrayList>(S, IFeedElement.f(this.d, false), 388, 487);
                     }
 
-                    ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(c, false), 9, 106);
+                    ListAddProxy.R<object, System.Collections.ArrayList>(S, IFeedElement.f(c, false), 9, 106);
                 }
             }
         }
@@ -373,10 +373,10 @@ namespace kwo170n {
 
                 if (!((uu) wI).K() && ((uu) wI).x) {
                     if ((S.R()) == 0) {
-                        ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(b.bb(), false), 823, 852);
+                        ListAddProxy.R<object, System.Collections.ArrayList>(S, IFeedElement.f(b.bb(), false), 823, 852);
                     }
 
-                    ROQ.R<object, System.Collections.ArrayList>(S, IFeedElement.f(c, false), 121, 26);
+                    ListAddProxy.R<object, System.Collections.ArrayList>(S, IFeedElement.f(c, false), 121, 26);
                 }
             }
         }

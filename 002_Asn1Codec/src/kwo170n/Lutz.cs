@@ -41,7 +41,7 @@ namespace kwo170n {
 
 		public void L(string name)
 		{
-			ROQ.R <object, System.Collections.ArrayList>(items, new Eaj(name, indent), 180, 215);
+			ListAddProxy.R <object, System.Collections.ArrayList>(items, new Eaj(name, indent), 180, 215);
 			top++;
 		}
 
@@ -613,7 +613,7 @@ namespace kwo170n {
 
 		public void u(int code, string message)
 		{
-			ROQ.R <object, System.Collections.ArrayList>(fgg, message, 754, 657);
+			ListAddProxy.R <object, System.Collections.ArrayList>(fgg, message, 754, 657);
 		}
 
 		public void Q(string text)
@@ -634,7 +634,7 @@ namespace kwo170n {
 
 		public void N(string status)
 		{
-			ROQ.R <object, System.Collections.ArrayList>(fge, status, 261, 358);
+			ListAddProxy.R <object, System.Collections.ArrayList>(fge, status, 261, 358);
 			try
 			{
 				object logFile = fgf.Rx("logfile");

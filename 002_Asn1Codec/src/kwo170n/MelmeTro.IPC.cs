@@ -134,7 +134,7 @@ namespace kwo170n
 						break;
 				}
 				// Runs while the lock is still held, after the notification has been dispatched.
-				RjF.S(this.syncRoot);
+				HashtableProxy.S(this.syncRoot);
 			}
 			finally
 			{

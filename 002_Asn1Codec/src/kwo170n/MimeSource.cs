@@ -94,7 +94,7 @@ namespace kwo170n
 			// value.
 			foreach (string[] row in types)
 			{
-				RjF.w(ExtensionTypes, row[0], new string[] {row[1], row[2]});
+				HashtableProxy.w(ExtensionTypes, row[0], new string[] {row[1], row[2]});
 			}
 		}
 		
@@ -440,7 +440,7 @@ namespace kwo170n
 				{
 					IConvertible extension = Http2ConnectionState.T<string>(TextByteUtil.BI(value, (dot + 1)), 482, 'ǅ');
 
-					string[] types = (string[])RjF.i(MimeSource.ExtensionTypes, (extension as string));
+					string[] types = (string[])HashtableProxy.i(MimeSource.ExtensionTypes, (extension as string));
 					
 					if (types != null)
 					{
@@ -552,7 +552,7 @@ namespace kwo170n
 				
 				if (addToHeaders == true)
 				{
-					ROQ.R<object, System.Collections.ArrayList>(headers, ((RLj) header), 175, 204);
+					ListAddProxy.R<object, System.Collections.ArrayList>(headers, ((RLj) header), 175, 204);
 				}
 				else
 				{

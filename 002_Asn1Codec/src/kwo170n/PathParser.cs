@@ -92,16 +92,16 @@ namespace kwo170n
             // Two dots in a row add a ".." token instead of an empty segment.
             case '.':
               if (lastChar == '.')
-                ROQ.R<object, ArrayList>(tokens, "..", 91, 56);
+                ListAddProxy.R<object, ArrayList>(tokens, "..", 91, 56);
               else if (i - lastTokenEnd > 0)
-                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i), 725, 694);
+                ListAddProxy.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i), 725, 694);
 
               lastTokenEnd = i + 1;
               break;
 
             case '[':
               if (i - lastTokenEnd > 0)
-                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i), 761, 666);
+                ListAddProxy.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i), 761, 666);
 
               // The token start stays on '[' so the closing case can tell quoted from unquoted
               // brackets.
@@ -112,9 +112,9 @@ namespace kwo170n
               // For ['x'] the quotes and brackets are dropped; for [0] the whole bracket text is
               // kept.
               if (lastChar == '\'')
-                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd + 2, i - 1), 858, 825);
+                ListAddProxy.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd + 2, i - 1), 858, 825);
               else
-                ROQ.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i + 1), 246, 149);
+                ListAddProxy.R<object, ArrayList>(tokens, TextByteUtil.Sk(path, lastTokenEnd, i + 1), 246, 149);
 
               lastTokenEnd = i + 1;
               break;

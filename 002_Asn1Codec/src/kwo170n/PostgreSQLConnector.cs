@@ -715,7 +715,7 @@ namespace kwo170n
 
 		public void v()
 		{
-			ROQ.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vt(), new Rag(), 822, 853);
+			ListAddProxy.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vt(), new Rag(), 822, 853);
 		}
 
 		/// <summary>
@@ -723,7 +723,7 @@ namespace kwo170n
 		/// </summary>
 		public void N(string name, string value)
 		{
-			ROQ.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vt(), new Rag(name, value), 84, 55);
+			ListAddProxy.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vt(), new Rag(name, value), 84, 55);
 		}
 
 		public int g()
@@ -860,7 +860,7 @@ namespace kwo170n
 
 		public void Ke()
 		{
-			ROQ.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vg(), new Rak(), 842, 809);
+			ListAddProxy.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vg(), new Rak(), 842, 809);
 		}
 
 		public int KK()
@@ -905,7 +905,7 @@ namespace kwo170n
 
 		public void Ku()
 		{
-			ROQ.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.E(), new RaF(), 225, 130);
+			ListAddProxy.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.E(), new RaF(), 225, 130);
 		}
 
 		public int KF()
@@ -950,7 +950,7 @@ namespace kwo170n
 
 		public void Ko()
 		{
-			ROQ.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vR(), new RvS(), 200, 171);
+			ListAddProxy.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vR(), new RvS(), 200, 171);
 		}
 
 		/// <summary>
@@ -958,7 +958,7 @@ namespace kwo170n
 		/// </summary>
 		public void hD(string value)
 		{
-			ROQ.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vR(), new RvS(value), 445, 478);
+			ListAddProxy.R<object, System.Collections.ArrayList>((System.Collections.ArrayList)this.state.A.vR(), new RvS(value), 445, 478);
 		}
 
 		public int KY()

@@ -243,7 +243,7 @@ namespace kwo170n
 			if (result.Length < KeySizeValue / 8)
 			{
 				byte[] padded = new byte[KeySizeValue / 8];
-				RjF.r(result, 0, padded, padded.Length - result.Length, result.Length);
+				HashtableProxy.r(result, 0, padded, padded.Length - result.Length, result.Length);
 				result = padded;
 			}
 			return result;

@@ -504,11 +504,11 @@ namespace kwo170n
             // it, so only the address list and the event handler decide acceptance here; capacity
             // is checked separately through ss.
             bool[] accept = {A.Count < N};
-            accept[0] = ev(RjF.SR(socket));
+            accept[0] = ev(HashtableProxy.SR(socket));
 
             // The handler receives the same one-element array and may flip the decision; the value
             // read back afterwards is the final answer.
-            cp(RjF.SR(socket), RjF.SS(socket), accept);
+            cp(HashtableProxy.SR(socket), HashtableProxy.SS(socket), accept);
 
             if (accept[0])
             {
@@ -697,7 +697,7 @@ namespace kwo170n
 
                 if (ew(entry))
                 {
-                    string[] addresses = RjF.T(entry);
+                    string[] addresses = HashtableProxy.T(entry);
 
                     for (int addressIndex = 0; addressIndex < addresses.Length; addressIndex++)
                     {

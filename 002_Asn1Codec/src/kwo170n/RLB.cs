@@ -244,14 +244,14 @@ namespace kwo170n
 
           for (int n = 0; n < count; n++)
           {
-            ROQ.R<object, System.Collections.ArrayList>(mainPart.uQ(), new RLk(), 591, 556);
+            ListAddProxy.R<object, System.Collections.ArrayList>(mainPart.uQ(), new RLk(), 591, 556);
           }
 
           if (m_data.v.k_ > 0)
           {
             altPart = new RpB(null, ((ComponentCore)this).A);
-            ROQ.R<object, System.Collections.ArrayList>(altPart.uQ(), new RLk(), 727, 692);
-            ROQ.R<object, System.Collections.ArrayList>(altPart.uQ(), new RLk(), 789, 886);
+            ListAddProxy.R<object, System.Collections.ArrayList>(altPart.uQ(), new RLk(), 727, 692);
+            ListAddProxy.R<object, System.Collections.ArrayList>(altPart.uQ(), new RLk(), 789, 886);
 
             altPart.dA(((ComponentCore)this).y());
             altPart.a("multipart/alternative");
@@ -721,7 +721,7 @@ namespace kwo170n
           }
           else
           {
-            reader = RjF.y(m_data.k, gfz.r());
+            reader = HashtableProxy.y(m_data.k, gfz.r());
           }
 
           /* Read and process the HTML. */
@@ -745,7 +745,7 @@ namespace kwo170n
           try
           {
             fileStream = (StreamWrapperBase)(System.IO.Stream)new RCg((System.IO.Stream)(StreamWrapperBase)new RiX(this.d));
-            reader = RjF.y((StreamWrapperBase)fileStream, gfz.r());
+            reader = HashtableProxy.y((StreamWrapperBase)fileStream, gfz.r());
 
             while ((count = FQa.e<System.IO.TextReader>((System.IO.TextReader)reader, buffer, 0, buffer.Length, 'ð', 146)) > 0)
             {
@@ -917,15 +917,15 @@ namespace kwo170n
 
         if (TextByteUtil.Be(extension, ".GIF"))
         {
-          ROQ.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "image/gif"), 387, 480);
+          ListAddProxy.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "image/gif"), 387, 480);
         }
         else if (TextByteUtil.Be(extension, ".JPG") || TextByteUtil.Be(extension, ".JPEG"))
         {
-          ROQ.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "image/jpeg"), 231, 132);
+          ListAddProxy.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "image/jpeg"), 231, 132);
         }
         else
         {
-          ROQ.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "application/binary"), 829, 862);
+          ListAddProxy.R<object, System.Collections.ArrayList>(images, new RLa(fileName, makeContentId(fileName), "application/binary"), 829, 862);
         }
         index = images.v() - 1;
       }

@@ -339,7 +339,7 @@ namespace kwo170n
 		public void r(string address)
 		{
 			RXH.a<System.Collections.ArrayList>(gjr, 412, 480);
-			ROQ.R<object, System.Collections.ArrayList>(gjr, new RpQ("", address, "", 0), 128, 227);
+			ListAddProxy.R<object, System.Collections.ArrayList>(gjr, new RpQ("", address, "", 0), 128, 227);
 			this.pZ(5);
 		}
 
@@ -511,7 +511,7 @@ namespace kwo170n
 		public void J(string address)
 		{
 			RXH.a<System.Collections.ArrayList>(gjr, 751, 659);
-			ROQ.R<object, System.Collections.ArrayList>(gjr, new RpQ("", address, "", 0), 501, 406);
+			ListAddProxy.R<object, System.Collections.ArrayList>(gjr, new RpQ("", address, "", 0), 501, 406);
 			this.pZ(6);
 		}
 
@@ -1012,7 +1012,7 @@ namespace kwo170n
 				string hostName = heloName;
 				if (aR.h<string>(heloName, 'ǟ', 'ƺ') == 0)
 				{
-					hostName = RjF.O();
+					hostName = HashtableProxy.O();
 				}
 				YW(2, "Connecting to mail server.");
 				base.v();

@@ -234,7 +234,7 @@ namespace kwo170n
         /// </summary>
         protected internal override bool jn(Socket socket)
         {
-            string remoteHost = RjF.SR(socket) as string;
+            string remoteHost = HashtableProxy.SR(socket) as string;
             if (Fkj.Q<string, string>(remoteHost, b.mh(), 524, 566) && !Fkj.Q<string, string>(remoteHost, b.mV(), 405, 431) && b.Q())
             {
                 this.Fk(b.mV());
@@ -244,7 +244,7 @@ namespace kwo170n
                 this.Fk(remoteHost);
             }
 
-            FP(RjF.SS(socket));
+            FP(HashtableProxy.SS(socket));
             this.L(false);
             FW(socket);
             v(true, false);

@@ -151,7 +151,7 @@ namespace kwo170n
             Yd.w<object>(syncRoot, 148, 163);
             try
             {
-                return K ? RjF.u(m_socket) : base.bq();
+                return K ? HashtableProxy.u(m_socket) : base.bq();
             }
             finally
             {
@@ -171,7 +171,7 @@ namespace kwo170n
             {
                 if (K)
                 {
-                    return RjF.m(m_socket);
+                    return HashtableProxy.m(m_socket);
                 }
 
                 if (base.W != null && aR.h<string>(base.W, 'ǚ', 'ƿ') > 0)
@@ -194,7 +194,7 @@ namespace kwo170n
 
         protected internal virtual string v()
         {
-            return RjF.O();
+            return HashtableProxy.O();
         }
 
         /// <summary>
@@ -528,7 +528,7 @@ namespace kwo170n
                 }
 
                 // Wakes any waiters on the lock object, so tK loops see the state change.
-                RjF.S(((ComponentCore)this).A);
+                HashtableProxy.S(((ComponentCore)this).A);
                 if (wait)
                 {
                     while (R != null)
@@ -665,7 +665,7 @@ namespace kwo170n
             try
             {
                 m_socket = null;
-                RjF.S(((ComponentCore)this).A);
+                HashtableProxy.S(((ComponentCore)this).A);
             }
             finally
             {

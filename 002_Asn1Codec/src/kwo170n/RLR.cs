@@ -66,7 +66,7 @@ namespace kwo170n
 			{
 				// A failure while adding this initial part is swallowed, so Reset never throws for
 				// that step.
-				ROQ.R<object, ArrayList>(this.message.o.uQ(), new RLk(), 456, 427);
+				ListAddProxy.R<object, ArrayList>(this.message.o.uQ(), new RLk(), 456, 427);
 			}
 			catch (CodedException)
 			{
@@ -254,7 +254,7 @@ namespace kwo170n
 					// from K() before it is added.
 					attachment.L(attachment.K());
 				}
-				ROQ.R<object, ArrayList>(parts, attachment, 284, 383);
+				ListAddProxy.R<object, ArrayList>(parts, attachment, 284, 383);
 				i++;
 			}
 			// With no attachments the message is sent as a plain body and W, the extra header
@@ -421,7 +421,7 @@ namespace kwo170n
 
 		public void T(RLn attachment)
 		{
-			ROQ.R<object, ArrayList>(this.message.h, attachment, 220, 191);
+			ListAddProxy.R<object, ArrayList>(this.message.h, attachment, 220, 191);
 		}
 
 		public void S(int index)

@@ -1252,7 +1252,7 @@ namespace kwo170n {
             try {
                 base.dI(timeout);
             } finally {
-                if ((object)RjF.H() == (object)ggl && !eventQueue.D()) {
+                if ((object)HashtableProxy.H() == (object)ggl && !eventQueue.D()) {
                     eventQueue.S();
                 }
             }
@@ -1261,11 +1261,11 @@ namespace kwo170n {
             object syncRoot;
             Yd.w<object>(syncRoot = ((ComponentCore)this).A, 871, 848);
             try {
-                RjF.S(((ComponentCore)this).A);
+                HashtableProxy.S(((ComponentCore)this).A);
                 while (!eventQueue.D()) {
-                    RjF.P(((ComponentCore)this).A, 20);
+                    HashtableProxy.P(((ComponentCore)this).A, 20);
                 }
-                RjF.S(((ComponentCore)this).A);
+                HashtableProxy.S(((ComponentCore)this).A);
             } finally {
                 FYj.e<object>(syncRoot, 588, 'ȸ');
             }
@@ -1408,13 +1408,13 @@ namespace kwo170n {
                         state.D.v(false, false);
                     }
                     if (waitForIdle) {
-                        RjF.S(((ComponentCore)this).A);
+                        HashtableProxy.S(((ComponentCore)this).A);
                         RdQ deadline = new RdQ().m(ggi > 0 ? ggi * ggj : 10000);
                         while (ym != 0) {
                             if (deadline.vt(RdQ.T()) < 0) {
                                 throw new CodedException(201, "Timeout.");
                             }
-                            RjF.P(((ComponentCore)this).A, 20);
+                            HashtableProxy.P(((ComponentCore)this).A, 20);
                         }
                     }
                     if (abortSent) {
@@ -1922,7 +1922,7 @@ namespace kwo170n {
             }
         }
         public override void ds(int connectionType) {
-            if (synchronizeDataEvents && ggl != null && (object)RjF.H() != (object)ggl) {
+            if (synchronizeDataEvents && ggl != null && (object)HashtableProxy.H() != (object)ggl) {
                 eventQueue.w(connectionType);
                 WaitForQueuedEvents();
             } else if (listener != null) {
@@ -1930,7 +1930,7 @@ namespace kwo170n {
             }
         }
         public override void cc(int direction, long bytesTransferred, byte[] data) {
-            if (synchronizeDataEvents && ggl != null && (object)RjF.H() != (object)ggl) {
+            if (synchronizeDataEvents && ggl != null && (object)HashtableProxy.H() != (object)ggl) {
                 eventQueue.r(direction, bytesTransferred, data);
                 WaitForQueuedEvents();
             } else if (listener != null) {
@@ -1938,7 +1938,7 @@ namespace kwo170n {
             }
         }
         public override void dh(int direction) {
-            if (synchronizeDataEvents && ggl != null && (object)RjF.H() != (object)ggl) {
+            if (synchronizeDataEvents && ggl != null && (object)HashtableProxy.H() != (object)ggl) {
                 eventQueue.Q(direction);
                 WaitForQueuedEvents();
             } else if (listener != null) {
@@ -1956,7 +1956,7 @@ namespace kwo170n {
             }
         }
         public void f(string line, string fileName, bool isDirectory, long fileSize, string fileTime) {
-            if (synchronizeDataEvents && ggl != null && (object)RjF.H() != (object)ggl) {
+            if (synchronizeDataEvents && ggl != null && (object)HashtableProxy.H() != (object)ggl) {
                 eventQueue.P(line, fileName, isDirectory, fileSize, fileTime);
                 WaitForQueuedEvents();
             } else {

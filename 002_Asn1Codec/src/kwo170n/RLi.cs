@@ -476,7 +476,7 @@ internal sealed class RLi : RLM
 				}
 				value = RLi.K(obj as Rvp);
 			}
-			ROQ.R<object, System.Collections.ArrayList>(headerList as ObjectVector, new RHv(name, value), 987, 952);
+			ListAddProxy.R<object, System.Collections.ArrayList>(headerList as ObjectVector, new RHv(name, value), 987, 952);
 		}
 		return headerList as ObjectVector;
 	}

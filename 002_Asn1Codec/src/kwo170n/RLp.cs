@@ -44,7 +44,7 @@ namespace kwo170n
             {
                 string field = parser.NextToken() as string;
                 field = SE.V<string>(field, 129, 177) as string;
-                ROQ.R<object, ArrayList>(fieldNames, field, 999, 900);
+                ListAddProxy.R<object, ArrayList>(fieldNames, field, 999, 900);
             }
 
             m_fieldNames = (string[])RiM.R<ArrayList, Type>(fieldNames, typeof(string), 'Ŵ', 364);

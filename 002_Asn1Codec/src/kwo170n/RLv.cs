@@ -76,7 +76,7 @@ namespace kwo170n
                     }
             }
 
-            RjF.S(m_cookie);
+            HashtableProxy.S(m_cookie);
         }
 
         /// <summary>

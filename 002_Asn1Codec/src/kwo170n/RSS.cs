@@ -104,7 +104,7 @@ namespace kwo170n {
 				// attribute therefore creates an empty element to carry it.
 				element = new RssElement(parts[NameIndex], "");
 
-				ROQ.R<object, ArrayList>(this, element, 121, 26);
+				ListAddProxy.R<object, ArrayList>(this, element, 121, 26);
 			}
 			
 			// add attribute
@@ -146,7 +146,7 @@ namespace kwo170n {
 			Rak attr = FindAttribute(name);
 			if(attr == null) {
 				attr = new Rak();
-				ROQ.R<object, ArrayList>(attributes, attr, 23, 116);
+				ListAddProxy.R<object, ArrayList>(attributes, attr, 23, 116);
 				
 				attr.R = name;
 			}
@@ -625,9 +625,9 @@ namespace kwo170n {
 			RXH.a<ArrayList>(copy, 650, 758);
 			for(int n = 0; n < v(); n++) {
 				if(this.i(n) is ICloneable) {
-					ROQ.R<object, ArrayList>((RssChannel)copy, gM.u<ArrayList>((RssElement)this.i(n), 227, 208), 806, 837);
+					ListAddProxy.R<object, ArrayList>((RssChannel)copy, gM.u<ArrayList>((RssElement)this.i(n), 227, 208), 806, 837);
 				} else {
-					ROQ.R<object, ArrayList>((RssChannel)copy, this.i(n), 369, 274);
+					ListAddProxy.R<object, ArrayList>((RssChannel)copy, this.i(n), 369, 274);
 				}
 			}
 			return copy;
@@ -738,7 +738,7 @@ namespace kwo170n {
 			RdE reader = ((RaF)root).m();
 			while(reader as RaF != null) {
 				RssElement newEl = new RssElement(rssIn, (RaF)reader, true);
-				ROQ.R<object, ArrayList>(this, newEl, 795, 888);
+				ListAddProxy.R<object, ArrayList>(this, newEl, 795, 888);
 				reader = ((RaF)reader).S();
 			}
 			// The input string is kept verbatim, so GetXml returns exactly this text until an edit
@@ -893,9 +893,9 @@ namespace kwo170n {
 			RXH.a<ArrayList>(copy, 650, 758);
 			for(int n = 0; n < v(); n++) {
 				if(this.i(n) is ICloneable) {
-					ROQ.R<object, ArrayList>(copy, gM.u<ArrayList>((RssElement)this.i(n), 933, 918), 452, 423);
+					ListAddProxy.R<object, ArrayList>(copy, gM.u<ArrayList>((RssElement)this.i(n), 933, 918), 452, 423);
 				} else {
-					ROQ.R<object, ArrayList>(copy, this.i(n), 769, 866);
+					ListAddProxy.R<object, ArrayList>(copy, this.i(n), 769, 866);
 				}
 			}
 			// SetTail leaves the copy marked dirty, so its XML is rebuilt and does not reuse this

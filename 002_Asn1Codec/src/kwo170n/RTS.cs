@@ -46,7 +46,7 @@ namespace kwo170n {
 					RXH.a(queue.K, 187, 199);
 					RXH.a(queue.l, 350, 290);
 				}
-				RjF.S(queue.f);
+				HashtableProxy.S(queue.f);
 			}
 			finally {
 				System.Threading.Monitor.Exit(lockObject);
@@ -61,7 +61,7 @@ namespace kwo170n {
 		internal void T(string connectionId, string response) {
 			// Marks pending before adding, so the next call to i flushes this reply.
 			state = 1;
-			ROQ.R<object, ArrayList>(queue.l, connectionId, 81, 50);
+			ListAddProxy.R<object, ArrayList>(queue.l, connectionId, 81, 50);
 			queue.K.Add((object) response);
 		}
 	}

@@ -429,7 +429,7 @@ namespace kwo170n
                     item.sd(typeName);
                     item.sq(RvB.J<string, string, string>(basePath, path, propertyName, 'ƻ', 397));
                     item.sp(null);
-                    ROQ.R<object, ArrayList>(state.Q, item, 410, 505);
+                    ListAddProxy.R<object, ArrayList>(state.Q, item, 410, 505);
                 }
 
                 // After each array item the path is rebuilt from the parent path with the next
@@ -669,7 +669,7 @@ namespace kwo170n
                                 // only fill the edit link and etag.
                                 if (Fwa.K<string, string>(relAttr, "http://schemas.microsoft.com", 'ǹ', 442))
                                 {
-                                    ROQ.R<object, ArrayList>(gmm, new RTO(GetAttribute(rP, Rda.Qp), hrefAttr, relAttr), 116, 23);
+                                    ListAddProxy.R<object, ArrayList>(gmm, new RTO(GetAttribute(rP, Rda.Qp), hrefAttr, relAttr), 116, 23);
                                 }
                                 else if (Fkj.Q<string, string>(relAttr, "edit", 697, 643))
                                 {
@@ -710,7 +710,7 @@ namespace kwo170n
             {
                 RTX row = (RTX)state.Q.r(index);
                 RTB binding = new RTB(row.D(), row.X(), row.O());
-                ROQ.R<object, ArrayList>(xOResultDataList, binding, 346, 313);
+                ListAddProxy.R<object, ArrayList>(xOResultDataList, binding, 346, 313);
             }
 
             return (byte[])oWriter.T(xOResultDataList);
@@ -742,9 +742,9 @@ namespace kwo170n
                     namespaces = new ObjectVector();
                 }
 
-                ROQ.R<object, ArrayList>(namespaces, new Rag("http://www.w3.org/2005/Atom", ""), 279, 372);
-                ROQ.R<object, ArrayList>(namespaces, new Rag(strFedataNs, "d"), 567, 596);
-                ROQ.R<object, ArrayList>(namespaces, new Rag(strFedataVer, "m"), 616, 523);
+                ListAddProxy.R<object, ArrayList>(namespaces, new Rag("http://www.w3.org/2005/Atom", ""), 279, 372);
+                ListAddProxy.R<object, ArrayList>(namespaces, new Rag(strFedataNs, "d"), 567, 596);
+                ListAddProxy.R<object, ArrayList>(namespaces, new Rag(strFedataVer, "m"), 616, 523);
             }
 
             strAtomNs = "";
@@ -935,7 +935,7 @@ namespace kwo170n
             while (pathCompCount < pathComponents.Length)
             {
                 x.f(FLZ.B<string, string>(prefix, pathComponents[pathCompCount], '͕', 837), GetDataNamespace(version));
-                ROQ.R<object, ArrayList>(openElements, pathComponents[pathCompCount], 38, 69);
+                ListAddProxy.R<object, ArrayList>(openElements, pathComponents[pathCompCount], 38, 69);
                 ++pathCompCount;
             }
         }
@@ -1105,7 +1105,7 @@ namespace kwo170n
                     ODataItem6.so(rP.FJ());
                     ODataItem6.sp(GetAttributesText(rP));
                     ODataItem6.sq(FL.t<string, string, string, string>(basePath, xmlPath, prefix, rP.a(), 641, '˕'));
-                    ROQ.R<object, ArrayList>(state.Q, ODataItem6, 1021, 926);
+                    ListAddProxy.R<object, ArrayList>(state.Q, ODataItem6, 1021, 926);
                 }
 
                 rP = rP.S() as RaF;

@@ -338,7 +338,7 @@ namespace kwo170n
 		{
 			if (this.FindParam(name, true) < 0 && !RTg.IsEmpty(value))
 			{
-				ROQ.R<object, ArrayList>(this.settings.e, new RTv(name, value), 600, 571);
+				ListAddProxy.R<object, ArrayList>(this.settings.e, new RTv(name, value), 600, 571);
 			}
 		}
 		private static string GetBrowserLauncher()
@@ -653,7 +653,7 @@ namespace kwo170n
 				RpR node = this.settings.y.hdl.m() as RpR;
 				while (node != null)
 				{
-					ROQ.R<object, ArrayList>(this.settings.e, new RTv(node.u(), node.D(), false), 743, 644);
+					ListAddProxy.R<object, ArrayList>(this.settings.e, new RTv(node.u(), node.D(), false), 743, 644);
 					node = node.Q() as RpR;
 				}
 			}
@@ -1319,8 +1319,8 @@ namespace kwo170n
 					{
 						message = value;
 					}
-					ROQ.R<object, ArrayList>(this.settings.C, name, 708, 679);
-					ROQ.R<object, ArrayList>(this.settings.g, value, 380, 287);
+					ListAddProxy.R<object, ArrayList>(this.settings.C, name, 708, 679);
+					ListAddProxy.R<object, ArrayList>(this.settings.g, value, 380, 287);
 					node = node.Q() as RpR;
 				}
 			}
@@ -1688,7 +1688,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				if ((object) RjF.H() == (object) ggl && !this.dispatcher.w())
+				if ((object) HashtableProxy.H() == (object) ggl && !this.dispatcher.w())
 				{
 					this.dispatcher.i();
 				}
@@ -1700,12 +1700,12 @@ namespace kwo170n
 			Yd.w<object>(syncRoot, 897, 950);
 			try
 			{
-				RjF.S(((ComponentCore) this).A);
+				HashtableProxy.S(((ComponentCore) this).A);
 				while (!this.dispatcher.w())
 				{
-					RjF.P(((ComponentCore) this).A, 20);
+					HashtableProxy.P(((ComponentCore) this).A, 20);
 				}
-				RjF.S(((ComponentCore) this).A);
+				HashtableProxy.S(((ComponentCore) this).A);
 			}
 			finally
 			{
@@ -1714,7 +1714,7 @@ namespace kwo170n
 		}
 		internal void B(string connectionId, string requestUri)
 		{
-			if (ggl != null && (object) RjF.H() != (object) ggl)
+			if (ggl != null && (object) HashtableProxy.H() != (object) ggl)
 			{
 				this.dispatcher.T(connectionId, requestUri);
 				this.WaitForDispatch();
@@ -1740,7 +1740,7 @@ namespace kwo170n
 					this.Split(pairs.w(index), "=", pair);
 					if (pair.r() == 2)
 					{
-						ROQ.R<object, ArrayList>(this.settings.e, new RTv(pair.w(0), pair.w(1), false), 619, 520);
+						ListAddProxy.R<object, ArrayList>(this.settings.e, new RTv(pair.w(0), pair.w(1), false), 619, 520);
 						string name = Http2ConnectionState.T(pair.w(0), 518, 'ȡ');
 						if (Fkj.Q(name, "access_token", 511, 453))
 						{

@@ -399,7 +399,7 @@ return (string)result;
       if (Fkj.Q(((Rag)namespaces.r(index)).f(), value, 805, 799))
                 known = true;
       if (!known) 
-           ROQ.R((ObjectVector)this.context.V.T(),
+           ListAddProxy.R((ObjectVector)this.context.V.T(),
        new Rag(value, name), 553, 586);
       int position = EuL.w(this.context.E, name, 963, '\x38d');
       if (position < 0)

@@ -41,7 +41,7 @@ internal sealed class RYO :
 
  public void D(string name, string value)
   {
-    ROQ.R(formState.W, new 
+    ListAddProxy.R(formState.W, new 
        RLd(name, value), 633, 538);
   } // end of kwo170n_RYO.D()
 
@@ -184,7 +184,7 @@ internal sealed class RYO :
                 variable.O("Content-Disposition: form-data; name=\"" +
                 ((RLk)variable).K() +
                     "\"\r\n");
-                ROQ.R((ObjectVector)parts, variable, 251, 152);
+                ListAddProxy.R((ObjectVector)parts, variable, 251, 152);
                     } // end of for
                     formState.jvu.QM(4);
 

@@ -450,7 +450,7 @@ namespace kwo170n
                 Rag ns = new Rag(uri, prefix);
                 if (this.collectNamespaces)
                 {
-                    ROQ.R<object, ArrayList>(this.ibw, ns, 659, 752);
+                    ListAddProxy.R<object, ArrayList>(this.ibw, ns, 659, 752);
                 }
 
                 if (this.state.u.Count > 0)
@@ -821,7 +821,7 @@ namespace kwo170n
                 StreamWrapperBase file = new RiX(path);
                 this.DetectEncoding(file);
                 this.L(this.detectedEncoding);
-                reader = RjF.y((StreamWrapperBase)(Stream)new RCg((Stream)file), this.bl());
+                reader = HashtableProxy.y((StreamWrapperBase)(Stream)new RCg((Stream)file), this.bl());
                 char[] buffer = new char[10000];
                 int count;
                 while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, 'ͯ', 781)) > 0)
@@ -938,7 +938,7 @@ namespace kwo170n
 
         internal void K(string prefix, string name, string uri, string value)
         {
-            ROQ.R<object, ArrayList>(this.ibz, new Rak(prefix, name, uri, value), 360, 267);
+            ListAddProxy.R<object, ArrayList>(this.ibz, new Rak(prefix, name, uri, value), 360, 267);
         }
 
         public RaF Dw(int index)
@@ -1782,7 +1782,7 @@ namespace kwo170n
                 Rag ns = new Rag(uri, prefix);
                 if (this.collectNamespaces)
                 {
-                    ROQ.R<object, ArrayList>(this.ibw, ns, 67, 32);
+                    ListAddProxy.R<object, ArrayList>(this.ibw, ns, 67, 32);
                 }
 
                 this.namespaceScopes.y(ns);
@@ -2022,7 +2022,7 @@ namespace kwo170n
                         }
                         else
                         {
-                            ROQ.R<object, ArrayList>(this.ibz, new Rak(name, "", "", value), 917, 1014);
+                            ListAddProxy.R<object, ArrayList>(this.ibz, new Rak(name, "", "", value), 917, 1014);
                         }
                     }
                     while (match.Q());

@@ -35,7 +35,7 @@ namespace kwo170n
 			RYY parser = new RYY(text);
 			while (parser.E())
 			{
-				ROQ.R<object, System.Collections.ArrayList>(list, new RpQ(parser.O(), parser.g(), "", kind), 732, 703);
+				ListAddProxy.R<object, System.Collections.ArrayList>(list, new RpQ(parser.O(), parser.g(), "", kind), 732, 703);
 			}
 		}
 		public static string f(ObjectVector list, int kind)

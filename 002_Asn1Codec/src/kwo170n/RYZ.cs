@@ -271,7 +271,7 @@ namespace kwo170n
                     {
                         data.w = data.h;
                     }
-                    TextReader reader = (TextReader)RjF.y(data.d, gfz.E());
+                    TextReader reader = (TextReader)HashtableProxy.y(data.d, gfz.E());
                     char[] buffer = new char[131072];
                     int count;
                     while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, 'ϼ', 926)) > 0)

@@ -207,7 +207,7 @@ namespace kwo170n
                 RYS rys = new RYS();
                 rys.w = (RXL) b.t.L(i);
                 rys.K = hF(rys.w);
-                ROQ.R<object, ArrayList>(t, rys, 908, 1007);
+                ListAddProxy.R<object, ArrayList>(t, rys, 908, 1007);
             }
         }
 

@@ -137,7 +137,7 @@ namespace kwo170n
 						certStruct = new RYS();
 						certStruct.w = LoadCertificate(RSv.fD(TextByteUtil.HP(data)));
 						certStruct.K = GetSubject(certStruct.w);
-						ROQ.R<object, ArrayList>(m_certificateCache, certStruct, 152, 251);
+						ListAddProxy.R<object, ArrayList>(m_certificateCache, certStruct, 152, 251);
 					}
 					else
 					{
@@ -160,7 +160,7 @@ namespace kwo170n
 						certStruct = new RYS();
 						certStruct.w = LoadCertificate(RSv.fD(key));
 						certStruct.K = GetSubject(certStruct.w);
-						ROQ.R<object, ArrayList>(m_certificateCache, certStruct, 736, 643);
+						ListAddProxy.R<object, ArrayList>(m_certificateCache, certStruct, 736, 643);
 					}
 					catch(CodedException ex)
 					{
@@ -235,7 +235,7 @@ namespace kwo170n
 										certStruct = new RYS();
 										certStruct.w = LoadCertificate(RSv.fD(key));
 										certStruct.K = GetSubject(certStruct.w);
-										ROQ.R<object, ArrayList>(m_certificateCache, certStruct, 900, 999);
+										ListAddProxy.R<object, ArrayList>(m_certificateCache, certStruct, 900, 999);
 									}
 									catch(CodedException)
 									{
@@ -334,7 +334,7 @@ namespace kwo170n
 					RYS record = new RYS();
 					record.w = LoadCertificate(TextByteUtil.P(((RaF)x509Certificate).FJ()));
 					record.K = GetSubject(record.w);
-					ROQ.R<object, ArrayList>(cache, record, 297, 330);
+					ListAddProxy.R<object, ArrayList>(cache, record, 297, 330);
 				}
 			}
 			else
@@ -390,7 +390,7 @@ namespace kwo170n
 						num++;
 					}
 
-					ROQ.R<object, ArrayList>(privateKeys, new RSa(rsaParameters, store), 407, 500);
+					ListAddProxy.R<object, ArrayList>(privateKeys, new RSa(rsaParameters, store), 407, 500);
 				}
 				else
 				{
@@ -438,7 +438,7 @@ namespace kwo170n
 							num++;
 						}
 
-						ROQ.R<object, ArrayList>(privateKeys, new RSi(dsaParameters, store), 804, 839);
+						ListAddProxy.R<object, ArrayList>(privateKeys, new RSi(dsaParameters, store), 804, 839);
 					}
 					else
 					{
@@ -731,7 +731,7 @@ namespace kwo170n
 				// The salt gets a 4-byte big-endian block counter appended. Block 1 ends in 00 00
 				// 00 01, block 2 in 00 00 00 02.
 				byte[] countSalt = new byte[salt.Length + 4];
-				RjF.r(salt, 0, countSalt, 0, salt.Length);
+				HashtableProxy.r(salt, 0, countSalt, 0, salt.Length);
 
 				int count = 1;
 				while (remaining > 0)
@@ -1697,7 +1697,7 @@ namespace kwo170n
 
 			if (encodedCert != null)
 			{
-				ROQ.R<object, ArrayList>(caCerts, new RSS(TextByteUtil.r(GetEncoded(encodedCert), "CERTIFICATE")), 275, 368);
+				ListAddProxy.R<object, ArrayList>(caCerts, new RSS(TextByteUtil.r(GetEncoded(encodedCert), "CERTIFICATE")), 275, 368);
 				AddIssuers(encodedCert, caCerts);
 			}
 
@@ -1735,7 +1735,7 @@ namespace kwo170n
 					{
 						if (RSv.vp(cert.j, chainedCert))
 						{
-							ROQ.R<object, ArrayList>(cache, chainedCert, 749, 654);
+							ListAddProxy.R<object, ArrayList>(cache, chainedCert, 749, 654);
 							AddIssuers(record.w, cache);
 							return;
 						}

@@ -808,7 +808,7 @@ namespace kwo170n
 				if (this.state.u)
 				{
 					this.tK(false);
-					RjF.S((this as ComponentCore).A);
+					HashtableProxy.S((this as ComponentCore).A);
 				}
 			}
 		}

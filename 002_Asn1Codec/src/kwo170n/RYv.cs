@@ -337,7 +337,7 @@ namespace kwo170n
                             H = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.20"),
                             w = iha
                         };
-                        ROQ.R<object, ArrayList>(this.t, rys2, 697, 730);
+                        ListAddProxy.R<object, ArrayList>(this.t, rys2, 697, 730);
                     }
                 }
                 else if (rU.R.b is ShroudedKeyBagElement)
@@ -347,7 +347,7 @@ namespace kwo170n
                         x = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.20"),
                         b = (ShroudedKeyBagElement) rU.R.b
                     };
-                    ROQ.R<object, ArrayList>(this.keyContainer.e, yl, 281, 378);
+                    ListAddProxy.R<object, ArrayList>(this.keyContainer.e, yl, 281, 378);
                 }
             }
         }

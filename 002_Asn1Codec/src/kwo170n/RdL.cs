@@ -413,8 +413,8 @@ namespace kwo170n
             ghv = new RHC(this, ac, ae);
             if (ac != null)
             {
-                remoteHost = RjF.SR(ac);
-                hK = RjF.SS(ac);
+                remoteHost = HashtableProxy.SR(ac);
+                hK = HashtableProxy.SS(ac);
             }
             bool extendedProtectionUnsupported = RMp.R<System.OperatingSystem>(REB.T(129, '¾'), 169, 133) != System.PlatformID.Win32NT || uS.x<System.Version>(nBd.G<System.OperatingSystem>(REB.T(635, 'Ʉ'), 947, 'Ϧ'), 'ĝ', 'ķ') <= 6 && (uS.x<System.Version>(nBd.G<System.OperatingSystem>(REB.T(784, '̯'), 347, 'Ď'), 'ʎ', 'ʤ') != 6 || !(System.Environment.OSVersion.Version.Minor > 0));
             if (!extendedProtectionUnsupported)
@@ -1146,7 +1146,7 @@ namespace kwo170n
             }
             finally
             {
-                if ((object)RjF.H() == (object)ggl)
+                if ((object)HashtableProxy.H() == (object)ggl)
                 {
                     object lockObject;
                     Yd.w<object>(lockObject = base.A, 333, 378);
@@ -3244,7 +3244,7 @@ namespace kwo170n
             {
                 try
                 {
-                    remoteHost = RjF.L(remoteHost, bC());
+                    remoteHost = HashtableProxy.L(remoteHost, bC());
                     address = this.EncodeSocksAddress(remoteHost);
                 }
                 catch (Exception)
@@ -3701,7 +3701,7 @@ namespace kwo170n
                         object marker = ghv.sV();
                         while (marker == ghv.sV() && qY != 3)
                         {
-                            RjF.P(base.A, 100);
+                            HashtableProxy.P(base.A, 100);
                             if (qY == 2)
                             {
                                 Wi(ab, ac);
@@ -3978,7 +3978,7 @@ namespace kwo170n
                     this.RestoreTransferSettings();
                     jr(null);
                     ghv.jz(acceptData);
-                    RjF.S(base.A);
+                    HashtableProxy.S(base.A);
                 }
             }
             catch (Exception error)
@@ -3997,10 +3997,10 @@ namespace kwo170n
 
         internal void TC()
         {
-            RjF.S(base.A);
+            HashtableProxy.S(base.A);
             while (gga == null && !state.o.H())
             {
-                RjF.P(base.A, 20);
+                HashtableProxy.P(base.A, 20);
             }
         }
 
@@ -4067,7 +4067,7 @@ namespace kwo170n
 
         public virtual void nU(string ab)
         {
-            if (ggl != null && (object)RjF.H() != (object)ggl)
+            if (ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.v(ab);
                 this.TC();
@@ -4085,7 +4085,7 @@ namespace kwo170n
 
         public virtual void j(byte[] ab, string ac, string ae, string af, bool[] ah)
         {
-            if (ggl != null && (object)RjF.H() != (object)ggl)
+            if (ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.r(ab, ac, ae, af, ah);
                 this.TC();
@@ -4136,7 +4136,7 @@ namespace kwo170n
 
         internal void jh(CodedException ab)
         {
-            if (ggl != null && (object)RjF.H() != (object)ggl)
+            if (ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.T(ab);
                 this.TC();
@@ -4186,7 +4186,7 @@ namespace kwo170n
 
         internal void a(CodedException ab, object ac, object ae)
         {
-            if (ggl != null && (object)RjF.H() != (object)ggl)
+            if (ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.w(ab, ac, ae);
                 this.TC();
@@ -4265,7 +4265,7 @@ namespace kwo170n
 
         public void WF(string ab, CodedException ac)
         {
-            if (state.Y && ggl != null && (object)RjF.H() != (object)ggl)
+            if (state.Y && ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.Q(ab, ac);
                 this.TC();
@@ -4282,7 +4282,7 @@ namespace kwo170n
 
         public void jr(CodedException ab)
         {
-            if (ggl != null && (object)RjF.H() != (object)ggl)
+            if (ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.S(ab);
                 this.TC();
@@ -4309,7 +4309,7 @@ namespace kwo170n
 
         public void jL(CodedException ab)
         {
-            if (ggl != null && (object)RjF.H() != (object)ggl)
+            if (ggl != null && (object)HashtableProxy.H() != (object)ggl)
             {
                 state.o.D(ab);
                 this.TC();

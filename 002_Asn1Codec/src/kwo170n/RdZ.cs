@@ -786,7 +786,7 @@ namespace kwo170n
 			{
 				customProperties = new ObjectVector();
 			}
-			ROQ.R<object, System.Collections.ArrayList>(customProperties, new Rdi(name, value), 522, 617);
+			ListAddProxy.R<object, System.Collections.ArrayList>(customProperties, new Rdi(name, value), 522, 617);
 		}
 
 		public void ON()
@@ -1139,7 +1139,7 @@ namespace kwo170n
 			}
 			if (!hasDav)
 			{
-				ROQ.R<object, System.Collections.ArrayList>(A, new Rag("DAV:", DavPrefix), 955, 984);
+				ListAddProxy.R<object, System.Collections.ArrayList>(A, new Rag("DAV:", DavPrefix), 955, 984);
 			}
 			if (!hasCalDav)
 			{

@@ -565,7 +565,7 @@ namespace kwo170n
 			if (typeAttribute == null)
 			{
 				typeAttribute = new Rak(attribute, "", "", this.TypeToString(type));
-				ROQ.R<object, ArrayList>(node.p, typeAttribute, 903, 996);
+				ListAddProxy.R<object, ArrayList>(node.p, typeAttribute, 903, 996);
 			}
 			else
 			{
@@ -613,7 +613,7 @@ namespace kwo170n
 					if (found == null)
 					{
 						found = new Rak(attribute, "", "", value);
-						ROQ.R<object, ArrayList>(node.p, found, 976, 947);
+						ListAddProxy.R<object, ArrayList>(node.p, found, 976, 947);
 					}
 					else
 					{

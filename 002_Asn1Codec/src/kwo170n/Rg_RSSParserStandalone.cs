@@ -87,43 +87,43 @@ namespace kwo170n
             m_htCategoryProps = new Hashtable();
             m_htEnclosureProps = new Hashtable();
             m_htItemProps = new Hashtable();
-            RjF.w(m_htChannelProps, "title", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "link", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "description", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "language", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "copyright", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "managingEditor", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "webMaster", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "pubDate", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "lastBuildDate", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "docs", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "ttl", new RjZ(4, 0));
-            RjF.w(m_htChannelProps, "generator", new RjZ(4, 0));
-            RjF.w(m_htChannelProps, "rating", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "skipHours", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "skipDays", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "category", new RjZ(4, 0));
-            RjF.w(m_htChannelProps, "cloud", new RjZ(2, 0));
-            RjF.w(m_htChannelProps, "image/description", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "image/url", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "image/title", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "image/link", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "image/width", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "image/height", new RjZ(1, 0));
-            RjF.w(m_htChannelProps, "textInput/title", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "textInput/description", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "textInput/name", new RjZ(1, 1));
-            RjF.w(m_htChannelProps, "textInput/link", new RjZ(1, 1));
-            RjF.w(m_htItemProps, "title", new RjZ(1, 1));
-            RjF.w(m_htItemProps, "description", new RjZ(1, 1));
-            RjF.w(m_htItemProps, "link", new RjZ(1, 0));
-            RjF.w(m_htItemProps, "author", new RjZ(4, 0));
-            RjF.w(m_htItemProps, "comments", new RjZ(4, 0));
-            RjF.w(m_htItemProps, "pubDate", new RjZ(4, 0));
-            RjF.w(m_htItemProps, "source", new RjZ(2, 0));
-            RjF.w(m_htItemProps, "category", new RjZ(2, 0));
-            RjF.w(m_htItemProps, "guid", new RjZ(4, 0));
-            RjF.w(m_htItemProps, "enclosure", new RjZ(2, 0));
+            HashtableProxy.w(m_htChannelProps, "title", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "link", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "description", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "language", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "copyright", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "managingEditor", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "webMaster", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "pubDate", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "lastBuildDate", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "docs", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "ttl", new RjZ(4, 0));
+            HashtableProxy.w(m_htChannelProps, "generator", new RjZ(4, 0));
+            HashtableProxy.w(m_htChannelProps, "rating", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "skipHours", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "skipDays", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "category", new RjZ(4, 0));
+            HashtableProxy.w(m_htChannelProps, "cloud", new RjZ(2, 0));
+            HashtableProxy.w(m_htChannelProps, "image/description", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "image/url", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "image/title", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "image/link", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "image/width", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "image/height", new RjZ(1, 0));
+            HashtableProxy.w(m_htChannelProps, "textInput/title", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "textInput/description", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "textInput/name", new RjZ(1, 1));
+            HashtableProxy.w(m_htChannelProps, "textInput/link", new RjZ(1, 1));
+            HashtableProxy.w(m_htItemProps, "title", new RjZ(1, 1));
+            HashtableProxy.w(m_htItemProps, "description", new RjZ(1, 1));
+            HashtableProxy.w(m_htItemProps, "link", new RjZ(1, 0));
+            HashtableProxy.w(m_htItemProps, "author", new RjZ(4, 0));
+            HashtableProxy.w(m_htItemProps, "comments", new RjZ(4, 0));
+            HashtableProxy.w(m_htItemProps, "pubDate", new RjZ(4, 0));
+            HashtableProxy.w(m_htItemProps, "source", new RjZ(2, 0));
+            HashtableProxy.w(m_htItemProps, "category", new RjZ(2, 0));
+            HashtableProxy.w(m_htItemProps, "guid", new RjZ(4, 0));
+            HashtableProxy.w(m_htItemProps, "enclosure", new RjZ(2, 0));
         }
         
         public Rju(object pOr, object pOt) : 
@@ -513,7 +513,7 @@ namespace kwo170n
         
         public void N(string Name, string URL)
         {
-            ROQ.R<object, ArrayList>(m_arrNamespaces, new Rag(URL, Name), 664, 763);
+            ListAddProxy.R<object, ArrayList>(m_arrNamespaces, new Rag(URL, Name), 664, 763);
             m_state.s = true;
         }
         
@@ -814,7 +814,7 @@ namespace kwo170n
                     if (((m_state.k == -1) 
                                 || (m_state.y.v() < m_state.k)))
                     {
-                        ROQ.R<object, ArrayList>(m_state.y, oItem, 266, 361);
+                        ListAddProxy.R<object, ArrayList>(m_state.y, oItem, 266, 361);
                     }
                     this.parseNode(oItem, oNode);
                 }
@@ -823,7 +823,7 @@ namespace kwo170n
                     Rwk oChild = new Rwk(m_xmlRSS, oNode, true);
                     if ((oOwner != null))
                     {
-                        ROQ.R<object, ArrayList>(oOwner, oChild, 416, 451);
+                        ListAddProxy.R<object, ArrayList>(oOwner, oChild, 416, 451);
                     }
                 }
                 oNode = oNode.S() as RaF;

@@ -646,7 +646,7 @@ namespace kwo170n
             }
 
             // Wakes the send loop, which waits on A for state.e[currentHop] to leave 0.
-            RjF.S(A);
+            HashtableProxy.S(A);
         }
 
         public override void YI(int code, string description)

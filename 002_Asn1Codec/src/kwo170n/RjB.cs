@@ -353,7 +353,7 @@ namespace kwo170n
 					object item = (RpR) ((ObjectVector) items).r(index);
 					object element = new RaF((RaF) null, "", ((RpR) item).u(), "", "", new ObjectVector(), new ObjectVector(), 0, 0);
 					((RaF) element).FI(((RpR) item).D());
-					ROQ.R<object, ArrayList>((ObjectVector) list, (RaF) element, 376, 283);
+					ListAddProxy.R<object, ArrayList>((ObjectVector) list, (RaF) element, 376, 283);
 				}
 				result = (ObjectVector) list;
 			}

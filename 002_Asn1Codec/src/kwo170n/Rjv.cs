@@ -1521,7 +1521,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
                     w();
                     dh(1);
                     state.n = ReceiveNone;
-                    RjF.S(((ComponentCore)this).A);
+                    HashtableProxy.S(((ComponentCore)this).A);
                     break;
                 }
 

@@ -110,7 +110,7 @@ namespace kwo170n
             {
                 base.be();
                 utcTime = (state.jkh = "");
-                RjF.S(((ComponentCore)this).A);
+                HashtableProxy.S(((ComponentCore)this).A);
             }
             finally
             {

@@ -369,12 +369,12 @@ namespace kwo170n
                 {
                     if (Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "memberOf", 911, 949))
                     {
-                        ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), ComponentCore.s, 337);
+                        ListAddProxy.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), ComponentCore.s, 337);
                         // memberOf values after the first come as entries with empty names, and
                         // the loop collects them until the next named attribute.
                         for (index++; index < ldapState.g.v() && Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, ComponentCore.s); index++)
                         {
-                            ROQ.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), 59, 88);
+                            ListAddProxy.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), 59, 88);
                         }
                         break;
                     }
@@ -438,7 +438,7 @@ namespace kwo170n
                     string quotedOld = RvB.J<string, string, string>("\"", oldPassword, "\"", 'ɗ', 609);
                     oldValue.g(EFY.L<System.Text.Encoding, string>(nHC.T(210, '÷'), quotedOld, 43, 73));
                     oldValue.K(1);
-                    ROQ.R<object, ArrayList>(ldapState.g, oldValue, 297, 330);
+                    ListAddProxy.R<object, ArrayList>(ldapState.g, oldValue, 297, 330);
                 }
                 var newValue = new RpT("unicodePwd");
                 string quotedNew = RvB.J<string, string, string>("\"", newPassword, "\"", 'Ζ', 928);
@@ -957,7 +957,7 @@ namespace kwo170n
                             RXH.a<ArrayList>(ldapState.m, 584, 564);
                             for (int index = 0; index < w(); index++)
                             {
-                                ROQ.R<object, ArrayList>(ldapState.m, Sq(index).J(), 759, 660);
+                                ListAddProxy.R<object, ArrayList>(ldapState.m, Sq(index).J(), 759, 660);
                             }
                         }
                     }
@@ -1359,7 +1359,7 @@ namespace kwo170n
                 }
                 if (maxAttributes == -1 || ldapState.g.v() < maxAttributes)
                 {
-                    ROQ.R<object, ArrayList>(ldapState.g, new RpT(this, Dj(attribute.u(0)), firstValue, 0), 46, 77);
+                    ListAddProxy.R<object, ArrayList>(ldapState.g, new RpT(this, Dj(attribute.u(0)), firstValue, 0), 46, 77);
                 }
                 for (int valueIndex = 1; ;)
                 {
@@ -1370,7 +1370,7 @@ namespace kwo170n
                     }
                     if (maxAttributes == -1 || ldapState.g.v() < maxAttributes)
                     {
-                        ROQ.R<object, ArrayList>(ldapState.g, new RpT(this, "", value, 0), 828, 863);
+                        ListAddProxy.R<object, ArrayList>(ldapState.g, new RpT(this, "", value, 0), 828, 863);
                     }
                 }
             }
@@ -1403,7 +1403,7 @@ namespace kwo170n
         public void Se(RpT attribute)
         {
             attribute.J(this);
-            ROQ.R<object, ArrayList>(ldapState.g, attribute, 159, 252);
+            ListAddProxy.R<object, ArrayList>(ldapState.g, attribute, 159, 252);
         }
 
         public void ST(int index)
@@ -1837,7 +1837,7 @@ namespace kwo170n
                 for (int index = 0; ; index++)
                 {
                     string url = Dj(urls.u(index));
-                    ROQ.R<object, ArrayList>(references, new Rpj(url), 199, 164);
+                    ListAddProxy.R<object, ArrayList>(references, new Rpj(url), 199, 164);
                     if (tag == SearchResultReferenceTag)
                     {
                         H(messageId, url);

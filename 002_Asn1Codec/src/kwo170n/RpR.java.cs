@@ -198,7 +198,7 @@ namespace kwo170n
                 // content are carried over.
                 RdE copy = new RpR((RpR) null, ((RpR) n).name, ((RpR) n).j);
                 ((RpR) copy).ur(((RpR) n).D());
-                ROQ.R<object, System.Collections.ArrayList>(results, (RpR) copy, 533, 630);
+                ListAddProxy.R<object, System.Collections.ArrayList>(results, (RpR) copy, 533, 630);
                 n = n.X;
             }
 

@@ -288,7 +288,7 @@ namespace kwo170n
                         // CloseInputStreamAfterProcess is set (ggz, default true).
                         this.ownsInputStream = this.ggz;
                     }
-                    TextReader reader = RjF.y(this.inputStream, gfz.E());
+                    TextReader reader = HashtableProxy.y(this.inputStream, gfz.E());
                     // Input is fed to the reader in chunks of at most 131072 chars, so a large
                     // file never has to fit in one string.
                     char[] buffer = new char[131072];

@@ -1170,7 +1170,7 @@ namespace kwo170n
 					}
 					length -= consumed;
 					byte[] remaining = new byte[length];
-					RjF.r(data, consumed, remaining, 0, length);
+					HashtableProxy.r(data, consumed, remaining, 0, length);
 					data = remaining;
 				}
 				InitializeCipher(encrypt);

@@ -74,7 +74,7 @@ if (data[index] == 10 || index + 1 == end)         {
 byte[] line = new byte[index + 1 - start];
 nFj.x(data, start, line, 0, line.Length, 154, 202);
 start = index + 1;
-ROQ.R(lines, line, 962, 929);
+ListAddProxy.R(lines, line, 962, 929);
 }
 }
 return lines;

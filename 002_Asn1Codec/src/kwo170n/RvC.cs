@@ -418,7 +418,7 @@ namespace kwo170n
             {
                 sectionIndex = 0;
             }
-            ROQ.R<object, ArrayList>(this.recordLists[sectionIndex], new Rvu(fields, recordLength, name, ttl, recordType), 126, 29);
+            ListAddProxy.R<object, ArrayList>(this.recordLists[sectionIndex], new Rvu(fields, recordLength, name, ttl, recordType), 126, 29);
         }
 
         private void SendPacket(byte[] packet)
@@ -644,7 +644,7 @@ namespace kwo170n
                     {
                         section = 2;
                     }
-                    ROQ.R<object, ArrayList>(this.recordLists[section], new Rvu(response, offset, length, recordName.f(), ttl, recordType), 590, 557);
+                    ListAddProxy.R<object, ArrayList>(this.recordLists[section], new Rvu(response, offset, length, recordName.f(), ttl, recordType), 590, 557);
                     offset += length;
                 }
                 for (int i = 0; (i < 3) && this.state.I; i++)
@@ -704,7 +704,7 @@ namespace kwo170n
                     }
                 }
                 // Wakes a RunQuery that is blocked waiting on A for the status text.
-                RjF.S(((ComponentCore)this).A);
+                HashtableProxy.S(((ComponentCore)this).A);
             }
         }
 

@@ -847,7 +847,7 @@ namespace kwo170n
         catch
         {
         }
-        RjF.S(this.A);
+        HashtableProxy.S(this.A);
       }
       finally
       {
@@ -1041,7 +1041,7 @@ namespace kwo170n
         {
           this.gga = new CodedException(ex);
         }
-        RjF.S(this.A);
+        HashtableProxy.S(this.A);
       }
       finally
       {
@@ -1190,7 +1190,7 @@ namespace kwo170n
         {
           this.gga = new CodedException(ex);
         }
-        RjF.S(this.A);
+        HashtableProxy.S(this.A);
       }
       finally
       {
@@ -1240,7 +1240,7 @@ namespace kwo170n
       try
       {
         this.acceptData = ab;
-        RjF.S(this.A);
+        HashtableProxy.S(this.A);
       }
       finally
       {
@@ -1301,7 +1301,7 @@ namespace kwo170n
             num = TH.x<Socket, IAsyncResult>(this.gsh, ab, ref this.gsm, 246, 227);
           while (!this.acceptData)
           {
-            RjF.P(this.A, 100);
+            HashtableProxy.P(this.A, 100);
             if (ab.AsyncState != this.gsh)
               return;
           }

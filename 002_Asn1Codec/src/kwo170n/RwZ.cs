@@ -987,22 +987,22 @@ namespace kwo170n
 			{
 				case 1:
 				ah = q.P();
-				ROQ.R<object, System.Collections.ArrayList>(ac, (object)ah, 145, 242);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ac, (object)ah, 145, 242);
 				ae += ab;
 				break;
 				case 2:
 				ah = q.L();
-				ROQ.R<object, System.Collections.ArrayList>(ac, (object)ah, 368, 275);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ac, (object)ah, 368, 275);
 				ae += ab;
 				break;
 				case 3:
 				ah = q.K();
-				ROQ.R<object, System.Collections.ArrayList>(ac, (object)ah, 228, 135);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ac, (object)ah, 228, 135);
 				ae += ab;
 				break;
 				case 4:
 				ah = q.m();
-				ROQ.R<object, System.Collections.ArrayList>(ac, (object)ah, 829, 862);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ac, (object)ah, 829, 862);
 				ae += ab;
 				break;
 				default:
@@ -1054,19 +1054,19 @@ namespace kwo170n
 				break;
 				case 1:
 				am = q.P();
-				ROQ.R<object, System.Collections.ArrayList>(ae, (object)am, 245, 150);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ae, (object)am, 245, 150);
 				break;
 				case 2:
 				am = q.L();
-				ROQ.R<object, System.Collections.ArrayList>(ae, (object)am, 954, 985);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ae, (object)am, 954, 985);
 				break;
 				case 3:
 				am = q.K();
-				ROQ.R<object, System.Collections.ArrayList>(ae, (object)am, 549, 582);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ae, (object)am, 549, 582);
 				break;
 				case 4:
 				am = q.m();
-				ROQ.R<object, System.Collections.ArrayList>(ae, (object)am, 378, 281);
+				ListAddProxy.R<object, System.Collections.ArrayList>(ae, (object)am, 378, 281);
 				break;
 				default:
 				throw new CodedException(Ega.K<object, object>("Invalid typeSize=", (object)ab, 'ϴ', '\u038B'));
@@ -2305,7 +2305,7 @@ namespace kwo170n
 				ci = !(bo == bm);
 				if (!ci)
 				{
-					ROQ.R<object, System.Collections.ArrayList>((ObjectVector)az, (object)bm, 751, 652);
+					ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)az, (object)bm, 751, 652);
 					goto L16;
 				}
 				bn++;
@@ -2323,7 +2323,7 @@ namespace kwo170n
 				ci = !(bo == bm);
 				if (!ci)
 				{
-					ROQ.R<object, System.Collections.ArrayList>((ObjectVector)ba, (object)bm, 577, 546);
+					ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)ba, (object)bm, 577, 546);
 					goto L19;
 				}
 				bn++;
@@ -2622,7 +2622,7 @@ namespace kwo170n
 				ar = @as;
 				if (!ar)
 				{
-					ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 895, 796);
+					ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 895, 796);
 				}
 				al++;
 				L4: ;
@@ -2645,28 +2645,28 @@ namespace kwo170n
 					ar = ao != 0 || !(am == 1027);
 					if (!ar)
 					{
-						ROQ.R<object, System.Collections.ArrayList>(af as ObjectVector, (object)am, 529, 626);
+						ListAddProxy.R<object, System.Collections.ArrayList>(af as ObjectVector, (object)am, 529, 626);
 					}
 					else
 					{
 						ar = ao != 1 || !(am == 1283);
 						if (!ar)
 						{
-							ROQ.R<object, System.Collections.ArrayList>(af as ObjectVector, (object)am, 479, 444);
+							ListAddProxy.R<object, System.Collections.ArrayList>(af as ObjectVector, (object)am, 479, 444);
 						}
 						else
 						{
 							ar = ao != 2 || !(am == 1539);
 							if (!ar)
 							{
-								ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 763, 664);
+								ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 763, 664);
 							}
 						}
 					}
 					ar = am != 2055 && !(am == 2056);
 					if (!ar)
 					{
-						ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 517, 614);
+						ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)af, (object)am, 517, 614);
 					}
 					al++;
 					L6: ;
@@ -3443,7 +3443,7 @@ namespace kwo170n
 			if (!ba)
 			{
 				ao = q.uh(am);
-				ROQ.R<object, System.Collections.ArrayList>((ObjectVector)af, (byte[])ao, 796, 895);
+				ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)af, (byte[])ao, 796, 895);
 				al += am;
 				ba = !hzi;
 				if (!ba)
@@ -4231,7 +4231,7 @@ namespace kwo170n
 			goto L1;
 			L0: ;
 			(q as Rvp).uY(((int[])z)[ab]);
-			ROQ.R<object, System.Collections.ArrayList>(hzk, (object)((int[])z)[ab], 761, 666);
+			ListAddProxy.R<object, System.Collections.ArrayList>(hzk, (object)((int[])z)[ab], 761, 666);
 			ab++;
 			L1: ;
 			ae = ab < ((int[])z).Length;
@@ -4289,42 +4289,42 @@ namespace kwo170n
 				z = new Rvp();
 				RXH.a<System.Collections.ArrayList>(hzj, 552, 596);
 				((Rvp)z).uY(772);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)772, 151, 244);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)772, 151, 244);
 				(z as Rvp).uY(32535);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)32535, 489, 394);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)32535, 489, 394);
 				(z as Rvp).uY(32534);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)32534, 692, 727);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)32534, 692, 727);
 				(z as Rvp).uY(32533);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)32533, 583, 548);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)32533, 583, 548);
 				((Rvp)z).uY(32532);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)32532, 638, 541);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)32532, 638, 541);
 				((Rvp)z).uY(32531);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)32531, 974, 941);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)32531, 974, 941);
 				(z as Rvp).uY(32530);
-				ROQ.R<object, System.Collections.ArrayList>(hzj, (object)32530, 721, 690);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)32530, 721, 690);
 				bc = !this.Sk();
 				if (!bc)
 				{
 					(z as Rvp).uY(771);
-					ROQ.R<object, System.Collections.ArrayList>(hzj, (object)771, 1007, 908);
+					ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)771, 1007, 908);
 				}
 				bc = !SA();
 				if (!bc)
 				{
 					((Rvp)z).uY(770);
-					ROQ.R<object, System.Collections.ArrayList>(hzj, (object)770, 485, 390);
+					ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)770, 485, 390);
 				}
 				bc = !SD();
 				if (!bc)
 				{
 					((Rvp)z).uY(769);
-					ROQ.R<object, System.Collections.ArrayList>(hzj, (object)769, 96, 3);
+					ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)769, 96, 3);
 				}
 				bc = !this.SS();
 				if (!bc)
 				{
 					((Rvp)z).uY(n);
-					ROQ.R<object, System.Collections.ArrayList>(hzj, (object)n, 155, 248);
+					ListAddProxy.R<object, System.Collections.ArrayList>(hzj, (object)n, 155, 248);
 				}
 				v(q as Rvp, 43, ((Rvp)z).r(), 1);
 				ab = new Rvp();
@@ -4337,7 +4337,7 @@ namespace kwo170n
 				L0: ;
 				ah = ((string[])(object)ae)[af];
 				al = RwX.yx((string)ah);
-				ROQ.R<object, System.Collections.ArrayList>(hzm.d, (object)al, 968, 939);
+				ListAddProxy.R<object, System.Collections.ArrayList>(hzm.d, (object)al, 968, 939);
 				(ab as Rvp).uY(al);
 				am = FRH.f<string, string>(hzl, (string)ah, 73, '\u0016');
 				bc = !hzm.M.hxt;
@@ -4361,7 +4361,7 @@ namespace kwo170n
 						ao = RwC.K();
 						(ao as RwC).f(false, al, true);
 					}
-					ROQ.R<object, System.Collections.ArrayList>(hzm.b, (RwC)ao, 782, 877);
+					ListAddProxy.R<object, System.Collections.ArrayList>(hzm.b, (RwC)ao, 782, 877);
 					(ac as Rvp).uY(al);
 					ar = ((RwC)ao).Mb();
 					((Rvp)ac).uY(((object)ar as byte[]).Length);
@@ -6284,10 +6284,10 @@ namespace kwo170n
 					((object)q as RCL).O(0);
 				}
 				z = new ObjectVector();
-				ab = RjF.y((System.Collections.IDictionary)f.v);
+				ab = HashtableProxy.y((System.Collections.IDictionary)f.v);
 				goto L1;
 				L0: ;
-				ROQ.R<object, System.Collections.ArrayList>((ObjectVector)z, RjF.i(f.v, ((System.Collections.IEnumerator)ab).Current), 13, 110);
+				ListAddProxy.R<object, System.Collections.ArrayList>((ObjectVector)z, HashtableProxy.i(f.v, ((System.Collections.IEnumerator)ab).Current), 13, 110);
 				L1: ;
 				ae = ((System.Collections.IEnumerator)ab).MoveNext();
 				if (ae)
@@ -6308,7 +6308,7 @@ namespace kwo170n
 				bool af = OrdinalKeyList.b<object, System.Collections.Hashtable>(f.v, z, 792, '̜');
 				if (!af)
 				{
-					RjF.w(f.v, z, u(z));
+					HashtableProxy.w(f.v, z, u(z));
 				}
 			}
 			public void II(int q, string z)
@@ -6434,7 +6434,7 @@ namespace kwo170n
 			}
 			private string i(string q)
 			{
-				object z = (string)RjF.i(B, q);
+				object z = (string)HashtableProxy.i(B, q);
 				object ab;
 				bool ac = !((string)z == null);
 				if (!ac)
@@ -6469,20 +6469,20 @@ namespace kwo170n
 			private void N()
 			{
 				B = new System.Collections.Hashtable();
-				RjF.w(B, "E", "1.2.840.113549.1.9.1");
-				RjF.w(B, "DC", n);
-				RjF.w(B, "CN", j);
-				RjF.w(B, "C", RwZ.Fs.M);
-				RjF.w(B, "L", "2.5.4.7");
-				RjF.w(B, "S", "2.5.4.8");
-				RjF.w(B, "STREET", "2.5.4.9");
-				RjF.w(B, "O", c);
-				RjF.w(B, "OU", "2.5.4.11");
-				RjF.w(B, "T", "2.5.4.12");
-				RjF.w(B, "PostalCode", s);
-				RjF.w(B, "SERIALNUMBER", t);
-				RjF.w(B, "UNSTRUCTUREDNAME", "1.2.840.113549.1.9.2");
-				RjF.w(B, "UNSTRUCTUREDADDRESS", "1.2.840.113549.1.9.2");
+				HashtableProxy.w(B, "E", "1.2.840.113549.1.9.1");
+				HashtableProxy.w(B, "DC", n);
+				HashtableProxy.w(B, "CN", j);
+				HashtableProxy.w(B, "C", RwZ.Fs.M);
+				HashtableProxy.w(B, "L", "2.5.4.7");
+				HashtableProxy.w(B, "S", "2.5.4.8");
+				HashtableProxy.w(B, "STREET", "2.5.4.9");
+				HashtableProxy.w(B, "O", c);
+				HashtableProxy.w(B, "OU", "2.5.4.11");
+				HashtableProxy.w(B, "T", "2.5.4.12");
+				HashtableProxy.w(B, "PostalCode", s);
+				HashtableProxy.w(B, "SERIALNUMBER", t);
+				HashtableProxy.w(B, "UNSTRUCTUREDNAME", "1.2.840.113549.1.9.2");
+				HashtableProxy.w(B, "UNSTRUCTUREDADDRESS", "1.2.840.113549.1.9.2");
 			}
 			public Fs()
 			{

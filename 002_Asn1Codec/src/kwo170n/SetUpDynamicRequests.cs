@@ -63,7 +63,7 @@ namespace kwo170n {
                 try {
                     while (((IEnumerator)enumerator).MoveNext()) {
                         object current = ((IEnumerator)enumerator).Current;
-                        ROQ.R<object, ArrayList>(result, RjB.m<string>((string)current, aR.h<string>(SettingsName, 'Ʉ', 'ȡ') + 1, 935, 916), 23, 116);
+                        ListAddProxy.R<object, ArrayList>(result, RjB.m<string>((string)current, aR.h<string>(SettingsName, 'Ʉ', 'ȡ') + 1, 935, 916), 23, 116);
                     }
                 } finally {
                     IDisposable disposable = enumerator as IDisposable;
@@ -267,7 +267,7 @@ namespace kwo170n {
         }
         public void lq(nnH context, IFeedElement result) {
             object copy = IFeedElement.f(result, false);
-            ROQ.R<object, ArrayList>(this.state.x, (IFeedElement)copy, 306, 337);
+            ListAddProxy.R<object, ArrayList>(this.state.x, (IFeedElement)copy, 306, 337);
         }
         public void Io(nnH context) {
             this.WriteEnvelopeStart(context);

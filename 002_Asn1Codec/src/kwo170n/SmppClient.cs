@@ -596,7 +596,7 @@ namespace kwo170n
 
         public void He(SmsRecipient recipient)
         {
-            ROQ.R<object, ArrayList>(state.L, recipient, 985, 954);
+            ListAddProxy.R<object, ArrayList>(state.L, recipient, 985, 954);
         }
 
         public void Hg(int index)
@@ -1245,7 +1245,7 @@ namespace kwo170n
             {
                 throw new OpmlException(623, "Cannot add recipient: already reached max recipient count.");
             }
-            ROQ.R<object, ArrayList>(state.L, new SmsRecipient(address, recipientType), 714, 681);
+            ListAddProxy.R<object, ArrayList>(state.L, new SmsRecipient(address, recipientType), 714, 681);
         }
 
         #endregion

@@ -36,8 +36,8 @@ internal sealed class TlsSessionCache
         try
         {
             string str = entry.Q();
-            RjF.w(cache.v, str, entry);
-            if (RjF.L(cache.v) > cache.R)
+            HashtableProxy.w(cache.v, str, entry);
+            if (HashtableProxy.L(cache.v) > cache.R)
             {
                 C();
             }
@@ -59,7 +59,7 @@ internal sealed class TlsSessionCache
         try
         {
             string str = TlsSessionEntry.v(key);
-            TlsSessionEntry entry = (TlsSessionEntry)RjF.i(cache.v, str);
+            TlsSessionEntry entry = (TlsSessionEntry)HashtableProxy.i(cache.v, str);
             if (entry != null && !entry.w())
             {
                 cache.v.Remove(str);
@@ -81,15 +81,15 @@ internal sealed class TlsSessionCache
     private void C()
     {
         TlsSessionEntry oldest = null;
-        IEnumerator keys = (IEnumerator)RjF.y(cache.v);
+        IEnumerator keys = (IEnumerator)HashtableProxy.y(cache.v);
         ObjectVector expired = new ObjectVector();
         while (keys.MoveNext())
         {
             string text = (string)keys.Current;
-            TlsSessionEntry entry = (TlsSessionEntry)RjF.i(cache.v, text);
+            TlsSessionEntry entry = (TlsSessionEntry)HashtableProxy.i(cache.v, text);
             if (!entry.w())
             {
-                ROQ.R<object, ArrayList>(expired, text, 403, 496);
+                ListAddProxy.R<object, ArrayList>(expired, text, 403, 496);
             }
             if (entry.O(oldest))
             {

@@ -389,7 +389,7 @@ namespace kwo170n
               user.m_isGroup = Epn.FK(nXk.Y<object>(cursor.pF(6), 745, 'ʤ'), 0) > 0;
             } // End of if
             // add to collection
-            ROQ.R<object, ArrayList>(collection, user, 672, 707);
+            ListAddProxy.R<object, ArrayList>(collection, user, 672, 707);
           } // End of while
         } // End of try
         catch (Exception ex)
@@ -497,7 +497,7 @@ namespace kwo170n
             } // End of If
 
             // add to list
-            ROQ.R<object, ArrayList>(collection, user, 855, 820);
+            ListAddProxy.R<object, ArrayList>(collection, user, 855, 820);
           } // End of while
         } // End of try
         catch (Exception ex)
@@ -548,7 +548,7 @@ namespace kwo170n
             User user = (User)users.x(i);
             if (user.GetIsGroup())
             {
-              ROQ.R<object, ArrayList>(collection, user, 692, 727);
+              ListAddProxy.R<object, ArrayList>(collection, user, 692, 727);
             } // End of If
           } // End of for
         } // End of If

@@ -948,13 +948,13 @@ namespace kwo170n
 						byte[] counter = new byte[4];
 						ETd.W(md, counter, 0, 4, keyiv, 0, '\u03FA', 1023);
 						RYO.l(md, passBytes, 0, passBytes.Length, '\u033B', 829);
-						RjF.r(EZd.yP(md), 0, keyiv, 0, 20);
+						HashtableProxy.r(EZd.yP(md), 0, keyiv, 0, 20);
 						RSn.x(md, 900, 1008);
 						counter = new byte[4];
 						counter[3] = 1;
 						ETd.W(md, counter, 0, 4, keyiv, 20, '\u03E0', 997);
 						RYO.l(md, passBytes, 0, passBytes.Length, '\u02C6', 704);
-						RjF.r(EZd.yP(md), 0, keyiv, 20, 12);
+						HashtableProxy.r(EZd.yP(md), 0, keyiv, 20, 12);
 					
 						ICryptoTransform decryptor = (ICryptoTransform)ESn.I(algo, keyiv, new byte[16], 713, 738);
 						
@@ -1700,8 +1700,8 @@ namespace kwo170n
 						return DN;
 					}
 					String value = nextToken(st);
-					ROQ.R<Object, ArrayList>(sbNames, oid, 994, 897);
-					ROQ.R<Object, ArrayList>(vValues, value, 86, 53);
+					ListAddProxy.R<Object, ArrayList>(sbNames, oid, 994, 897);
+					ListAddProxy.R<Object, ArrayList>(vValues, value, 86, 53);
 					String o = nextToken(st);
 					if (!(o is String || st.O() != 0))
 					{
@@ -2791,7 +2791,7 @@ namespace kwo170n
 			for (int i = 0; i < attrList.f(); ++i)
 			{
 				RXi attribute = (RXi)attrList.L(i);
-				ROQ.R<Object, ArrayList>(attrs, new RSg(attribute.Q.R, attribute.f.t, attribute.i.K() && attribute.i.t[0] != 0), 779, 872);
+				ListAddProxy.R<Object, ArrayList>(attrs, new RSg(attribute.Q.R, attribute.f.t, attribute.i.K() && attribute.i.t[0] != 0), 779, 872);
 			}
 			return attrs;
 		}

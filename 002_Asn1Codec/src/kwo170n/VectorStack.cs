@@ -12,7 +12,7 @@ internal sealed class VectorStack
     }
     public void a(object item)
     {
-        ROQ.R<object, ArrayList>(items, item, 289, 322);
+        ListAddProxy.R<object, ArrayList>(items, item, 289, 322);
     }
     /// <summary>
     /// Pops the top item; throws CodedException with code e when empty.

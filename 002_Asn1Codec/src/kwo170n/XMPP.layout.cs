@@ -173,7 +173,7 @@ internal sealed class RaH:RdH, ITransferListener
       {
         if (TextByteUtil.Be(requested[requestedIndex], RaH.AllAuthMethods[knownIndex]))
         {
-          ROQ.R<object, ArrayList>(result, RaH.AllAuthMethods[knownIndex], 362, 265);
+          ListAddProxy.R<object, ArrayList>(result, RaH.AllAuthMethods[knownIndex], 362, 265);
         }
       }
     }
@@ -337,11 +337,11 @@ internal sealed class RaH:RdH, ITransferListener
 
   public RaY a(string name, bool create)
   {
-    RaY field = (RaY) RjF.i(this.state.J, name);
+    RaY field = (RaY) HashtableProxy.i(this.state.J, name);
     if (field == null && create)
     {
       field = new RaY(name, "");
-      RjF.w(this.state.J, name, field);
+      HashtableProxy.w(this.state.J, name, field);
     }
     return field;
   }
@@ -1320,7 +1320,7 @@ internal sealed class RaH:RdH, ITransferListener
 
         if (!(TextByteUtil.Be(name, "instructions") || this.IsElement("x", DataFormsNamespace)))
         {
-          RjF.w(this.state.J, name, new RaY(name, this.state.p.UE()));
+          HashtableProxy.w(this.state.J, name, new RaY(name, this.state.p.UE()));
         }
       }
     }
@@ -1333,7 +1333,7 @@ internal sealed class RaH:RdH, ITransferListener
 
   public void O(string key, string value)
   {
-    RjF.w(this.state.J, key, new RaY(key, value));
+    HashtableProxy.w(this.state.J, key, new RaY(key, value));
   }
 
 
@@ -1367,11 +1367,11 @@ internal sealed class RaH:RdH, ITransferListener
       }
 
       Riw registrationVarValues = new Riw();
-      IEnumerator enumKeys = RjF.y(this.state.J);
+      IEnumerator enumKeys = HashtableProxy.y(this.state.J);
 
       while (enumKeys.MoveNext())
       {
-        RaY registrationVar = (RaY) RjF.i(this.state.J, enumKeys.Current);
+        RaY registrationVar = (RaY) HashtableProxy.i(this.state.J, enumKeys.Current);
         if (aR.h<string>(registrationVar.d, '̳', '͖') > 0)
         {
           registrationVarValues.Fz(
@@ -2047,7 +2047,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (EuL.w<object, ArrayList>(mergedGroupList, groupList[i], 645, 'ˋ') < 0)
       {
-        ROQ.R<object, ArrayList>(mergedGroupList, groupList[i], 922, 1017);
+        ListAddProxy.R<object, ArrayList>(mergedGroupList, groupList[i], 922, 1017);
       }
     } // for
 
@@ -2055,7 +2055,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (EuL.w<object, ArrayList>(mergedGroupList, newGroupList[i], 480, 'Ʈ') < 0)
       {
-        ROQ.R<object, ArrayList>(mergedGroupList, newGroupList[i], 86, 53);
+        ListAddProxy.R<object, ArrayList>(mergedGroupList, newGroupList[i], 86, 53);
       }
     } // for
 
@@ -2097,7 +2097,7 @@ internal sealed class RaH:RdH, ITransferListener
       {
         if (EuL.w<object, ArrayList>(mergedGroupList, groupList[i], 35, 'm') < 0)
         {
-          ROQ.R<object, ArrayList>(mergedGroupList, groupList[i], 22, 117);
+          ListAddProxy.R<object, ArrayList>(mergedGroupList, groupList[i], 22, 117);
         }
       } // for
 
@@ -2571,7 +2571,7 @@ internal sealed class RaH:RdH, ITransferListener
           {
             this.state.p.XX(RHa.K<object, object, object>("mechanism[", j, "]", 'Ƙ', 456));
 
-            ROQ.R<object, ArrayList>(
+            ListAddProxy.R<object, ArrayList>(
                 this.serverAuthMethods, 
                 FLZ.B<string, string>("SASL/", this.state.p.UE(), 'ǁ', 465), 
                 323, 
@@ -2583,9 +2583,9 @@ internal sealed class RaH:RdH, ITransferListener
         // IQ authentication
         else if (this.IsElement("auth", AuthNamespace))
         {
-          ROQ.R<object, ArrayList>(this.serverAuthMethods, AuthIqPlaintext, 171, 200);
+          ListAddProxy.R<object, ArrayList>(this.serverAuthMethods, AuthIqPlaintext, 171, 200);
 
-          ROQ.R<object, ArrayList>(this.serverAuthMethods, AuthIqDigest, 560, 595);
+          ListAddProxy.R<object, ArrayList>(this.serverAuthMethods, AuthIqDigest, 560, 595);
         }
         // Bind
         else if (this.IsElement("bind", BindNamespace))
@@ -2625,7 +2625,7 @@ internal sealed class RaH:RdH, ITransferListener
           {
             this.state.p.XX(RHa.K<object, object, object>("method[", j, "]", '́', 785));
 
-            ROQ.R<object, ArrayList>(this.state.W, this.state.p.UE(), 97, 2);
+            ListAddProxy.R<object, ArrayList>(this.state.W, this.state.p.UE(), 97, 2);
 
             this.state.p.XX("..");
           }
@@ -3304,7 +3304,7 @@ internal sealed class RaH:RdH, ITransferListener
             kwo170n.Yd.w<object>(sync, 501, 450);
             try
             {
-              ROQ.R<object, ArrayList>(this.transferSessions, session, 163, 192);
+              ListAddProxy.R<object, ArrayList>(this.transferSessions, session, 163, 192);
             }
             finally
             {
@@ -3433,7 +3433,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       if (TextByteUtil.Be(type, "result"))
       {
-        ROQ.R<object, ArrayList>(this.buddies, buddy, 469, 438);
+        ListAddProxy.R<object, ArrayList>(this.buddies, buddy, 469, 438);
       }
       else if (TextByteUtil.Be(type, "set"))
       {
@@ -3519,7 +3519,7 @@ internal sealed class RaH:RdH, ITransferListener
       // Add the buddy if it is not in the list yet, then update it.
       if (i == this.Kn())
       {
-        ROQ.R<object, ArrayList>(this.buddies, new Raw(this), 77, 46);
+        ListAddProxy.R<object, ArrayList>(this.buddies, new Raw(this), 77, 46);
       }
       this.SetBuddy(i, buddy);
       this.CU(i);
@@ -3585,9 +3585,9 @@ internal sealed class RaH:RdH, ITransferListener
     {
       // Forces JabberServer to use non-SASL authentication.
       // Add authentication methods.
-      ROQ.R<object, ArrayList>(this.serverAuthMethods, AuthIqPlaintext, 307, 336);
+      ListAddProxy.R<object, ArrayList>(this.serverAuthMethods, AuthIqPlaintext, 307, 336);
 
-      ROQ.R<object, ArrayList>(this.serverAuthMethods, AuthIqDigest, 265, 362);
+      ListAddProxy.R<object, ArrayList>(this.serverAuthMethods, AuthIqDigest, 265, 362);
       this.featuresReceived = true;
     }
 
@@ -3695,7 +3695,7 @@ internal sealed class RaH:RdH, ITransferListener
       this.awaitingResponse = false;
     }
 
-    RjF.S(base.A);
+    HashtableProxy.S(base.A);
   }
 
 

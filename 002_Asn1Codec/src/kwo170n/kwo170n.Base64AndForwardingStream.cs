@@ -116,16 +116,16 @@ namespace kwo170n {
 			t = new Hashtable();
 			context.K = handler;
 			context.x = new ROi();
-			RjF.w(t, "1.2.840.113549.1.9.1", "E");
-			RjF.w(t, "2.5.4.3", "CN");
-			RjF.w(t, "2.5.4.6", "C");
-			RjF.w(t, "2.5.4.7", "L");
-			RjF.w(t, "2.5.4.8", "S");
-			RjF.w(t, "2.5.4.9", "STREET");
-			RjF.w(t, "2.5.4.10", "O");
-			RjF.w(t, "2.5.4.11", "OU");
-			RjF.w(t, "2.5.4.12", "T");
-			RjF.w(t, "2.5.4.17", "PostalCode");
+			HashtableProxy.w(t, "1.2.840.113549.1.9.1", "E");
+			HashtableProxy.w(t, "2.5.4.3", "CN");
+			HashtableProxy.w(t, "2.5.4.6", "C");
+			HashtableProxy.w(t, "2.5.4.7", "L");
+			HashtableProxy.w(t, "2.5.4.8", "S");
+			HashtableProxy.w(t, "2.5.4.9", "STREET");
+			HashtableProxy.w(t, "2.5.4.10", "O");
+			HashtableProxy.w(t, "2.5.4.11", "OU");
+			HashtableProxy.w(t, "2.5.4.12", "T");
+			HashtableProxy.w(t, "2.5.4.17", "PostalCode");
 		}
 		public void r(string name, StreamWrapperBase input) {
 			FdF decoder = null;
@@ -191,8 +191,8 @@ namespace kwo170n {
 							}
 							// Known OIDs are replaced by short names such as CN or O; unknown OIDs
 							// are kept as dotted text.
-							if (RjF.i(t, oid) != null) {
-								oid = (string)RjF.i(t, oid);
+							if (HashtableProxy.i(t, oid) != null) {
+								oid = (string)HashtableProxy.i(t, oid);
 							}
 							// Each attribute is placed in front of the ones before it, separated
 							// by CRLF, so the subject lists attributes in reverse order.

@@ -83,8 +83,8 @@ namespace kwo170n
 
 		public void T(string sName, object value)
 		{
-			ROQ.R<object, ArrayList>(this.t, sName, 163, 192);
-			ROQ.R<object, ArrayList>(this.v, value, 577, 546);
+			ListAddProxy.R<object, ArrayList>(this.t, sName, 163, 192);
+			ListAddProxy.R<object, ArrayList>(this.v, value, 577, 546);
 			this.j = true;
 		}
 
@@ -119,7 +119,7 @@ namespace kwo170n
 			}
 			if (item != null)
 			{
-				ROQ.R<object, ArrayList>(this.recordsets, item, 247, 148);
+				ListAddProxy.R<object, ArrayList>(this.recordsets, item, 247, 148);
 			}
 		}
 
@@ -826,7 +826,7 @@ namespace kwo170n
 			{
 				this.parameters = new p();
 			}
-			ROQ.R<object, ArrayList>(this.parameters, value, 169, 202);
+			ListAddProxy.R<object, ArrayList>(this.parameters, value, 169, 202);
 		}
 
 		protected internal virtual string u()

@@ -283,12 +283,12 @@ namespace kwo170n
 
 		public void S()
 		{
-			ROQ.R<object, ArrayList>(this.engine.El(), new RHS(), 948, 983);
+			ListAddProxy.R<object, ArrayList>(this.engine.El(), new RHS(), 948, 983);
 		}
 
 		public void i(string c, string e)
 		{
-			ROQ.R<object, ArrayList>(this.engine.El(), new RHS(c, e), 105, 10);
+			ListAddProxy.R<object, ArrayList>(this.engine.El(), new RHS(c, e), 105, 10);
 		}
 
 		public int X()
@@ -734,12 +734,12 @@ namespace kwo170n
 
 		public void wM()
 		{
-			ROQ.R<object, ArrayList>(this.engine.g(), new RLd(), 898, 993);
+			ListAddProxy.R<object, ArrayList>(this.engine.g(), new RLd(), 898, 993);
 		}
 
 		public void L(string c, string e)
 		{
-			ROQ.R<object, ArrayList>(this.engine.g(), new RLd(c, e), 1011, 912);
+			ListAddProxy.R<object, ArrayList>(this.engine.g(), new RLd(c, e), 1011, 912);
 		}
 
 		public int wR()

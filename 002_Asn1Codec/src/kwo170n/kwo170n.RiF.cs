@@ -473,7 +473,7 @@ namespace kwo170n {
 						// on the closed store's enumerator.
 						RZu.c<X509Store>(store, 596, 584);
 						if (RSv.vn(EQL.n<X509Certificate2>(certificate, 376, 365), pem)) {
-							ROQ.R<object, ArrayList>(chain, new RSS(pem), 385, 482);
+							ListAddProxy.R<object, ArrayList>(chain, new RSS(pem), 385, 482);
 							// Recursion ends only at a self-signed certificate or when no issuer
 							// is found; a loop of issuers that never reaches a self-signed one
 							// would not end.

@@ -217,7 +217,7 @@ namespace kwo170n
                 // The added reference comes from the FnH() constructor, so it has URI "/", SHA1
                 // and the C14N transform.
                 if(addedDefault)
-                    ROQ.R<object, ArrayList>(iuy.R, new FnH(), 572, 607);
+                    ListAddProxy.R<object, ArrayList>(iuy.R, new FnH(), 572, 607);
                 if(((Fkv)this).G != null || A)
                 {
                     Fpd input = new Fpd();

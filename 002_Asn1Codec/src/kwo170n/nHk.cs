@@ -974,7 +974,7 @@ namespace kwo170n
                         parameterList = FLZ.B<string, string>(parameterList, ",", 'ɰ', 608) as string;
                     }
 
-                    ROQ.R<object, ArrayList>(columns, name, 894, 797);
+                    ListAddProxy.R<object, ArrayList>(columns, name, 894, 797);
                     columnDefinitions = FL.t<string, string, string, string>(columnDefinitions, database.DF(name), " ",
                         database.g("string", 2000), 450, 'Ɩ') as string;
                     columnList = FLZ.B<string, string>(columnList, database.DF(name), 'ŉ', 345) as string;
@@ -1005,7 +1005,7 @@ namespace kwo170n
                             // only appear in later rows are not stored.
                             object value = row.YY(columnName);
 
-                            ROQ.R<object, ArrayList>(values, (string) value, 97, 2);
+                            ListAddProxy.R<object, ArrayList>(values, (string) value, 97, 2);
                         }
 
                         nuS.i(database, insertSql, values);

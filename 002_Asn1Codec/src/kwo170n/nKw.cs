@@ -107,7 +107,7 @@ namespace kwo170n {
 							if (RXu.K<ArrayList, object>(parserNameTrackerCollection, InputObj.f(), 'ϱ', 967))
 								continue;
 
-							ROQ.R<object, ArrayList>(parserNameTrackerCollection, InputObj.f(), 417, 450);
+							ListAddProxy.R<object, ArrayList>(parserNameTrackerCollection, InputObj.f(), 417, 450);
 							if (listToTranverse.x > 0)
 								listToTranverse.l(",");
 							listToTranverse.l(InputObj.f());
@@ -400,7 +400,7 @@ namespace kwo170n {
 							AppendArrayColumns((EFR)originalColumn, consolidatedColumns, arrayElementsTracker);
 						}
 						else if (!RXu.K<ArrayList, object>(arrayElementsTracker, originalColumn.f(), '˯', 729)) {
-							ROQ.R<object, ArrayList>(arrayElementsTracker, originalColumn.f(), 666, 761);
+							ListAddProxy.R<object, ArrayList>(arrayElementsTracker, originalColumn.f(), 666, 761);
 							if (consolidatedColumns.x > 0)
 								consolidatedColumns.l(",");
 							consolidatedColumns.l(originalColumn.f());

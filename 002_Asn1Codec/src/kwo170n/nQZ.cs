@@ -880,7 +880,7 @@ else{throw ProviderMessages.T("ConnectionException","Invalid method {0} found in
 }else{
 string[] parts=Epn.lZ(methods,true,", ") as string[];
 for(int index=0;index<parts.Length;index++){
-ROQ.R<object,ArrayList>(methodList,EdE.F<string>(parts[index],94,'c'),872,779);
+ListAddProxy.R<object,ArrayList>(methodList,EdE.F<string>(parts[index],94,'c'),872,779);
 }
 if(RXu.K<ArrayList,object>(methodList,"GET",'\'',17)){
 if(methodList.R()<=1){schemaType=nYR.K;}

@@ -786,7 +786,7 @@ throw ProviderMessages.T("ConnectionException", "Invalid method {0} found in the
 }
 
 foreach (string meth in Epn.lZ(method,true,", ")) {
-ROQ.R<object, ArrayList>(comb, EdE.F<string>(meth, 805, '̘'), 630, 533);
+ListAddProxy.R<object, ArrayList>(comb, EdE.F<string>(meth, 805, '̘'), 630, 533);
 }
 if (RXu.K<ArrayList, object>(comb, "GET", 'Ǧ', 464)) {
 if (comb.R() > 1) {

@@ -323,8 +323,8 @@ namespace kwo170n
 
                 if (isKey)
                 {
-                    ROQ.R<object, ArrayList>(keyNames, name, 572, 607);
-                    ROQ.R<object, ArrayList>(keyTypes, dataType, 100, 7);
+                    ListAddProxy.R<object, ArrayList>(keyNames, name, 572, 607);
+                    ListAddProxy.R<object, ArrayList>(keyTypes, dataType, 100, 7);
                 }
             }
 

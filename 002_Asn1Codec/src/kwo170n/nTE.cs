@@ -434,12 +434,12 @@ namespace kwo170n
 			while (index < (values as ERv<ERw>).v())
 			{
 				object value = (values as ERv<ERw>).u(index);
-				ROQ.R<object, System.Collections.ArrayList>((p)items, (value as ERw).R, 500, 407);
+				ListAddProxy.R<object, System.Collections.ArrayList>((p)items, (value as ERw).R, 500, 407);
 				index++;
 			}
 
 			object line = new p();
-			ROQ.R<object, System.Collections.ArrayList>(line as p, (p)items, 618, 521);
+			ListAddProxy.R<object, System.Collections.ArrayList>(line as p, (p)items, 618, 521);
 			System.IConvertible text = Epn.Km(line as p, this.separator, false);
 			// No flush, so text stays buffered until the writer is closed.
 			this.WriteToLog((string)(object)text, false);
@@ -454,11 +454,11 @@ namespace kwo170n
 
 			for (var i = 0; i < tab.v(); i++)
 			{
-				ROQ.R<object, System.Collections.ArrayList>((p)(object)alString, tab.u(i).N(), 297, 330);
+				ListAddProxy.R<object, System.Collections.ArrayList>((p)(object)alString, tab.u(i).N(), 297, 330);
 			}
 
 			object line = new p();
-			ROQ.R<object, System.Collections.ArrayList>(line as p, (object)alString as p, 532, 631);
+			ListAddProxy.R<object, System.Collections.ArrayList>(line as p, (object)alString as p, 532, 631);
 			object strClm = Epn.Km((p)line, this.separator, false);
 
 			this.WriteToLog((string)strClm, false);

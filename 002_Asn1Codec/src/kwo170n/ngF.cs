@@ -41,7 +41,7 @@ namespace kwo170n
 		{
 			object obj = this.L.IM();
 			((IScriptItem)obj).YW(b);
-			ROQ.R<object, ArrayList>(this.r, (IScriptItem)obj, 264, 363);
+			ListAddProxy.R<object, ArrayList>(this.r, (IScriptItem)obj, 264, 363);
 		}
 
 		public string C;

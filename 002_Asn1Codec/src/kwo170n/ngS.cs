@@ -21,7 +21,7 @@ namespace kwo170n
 			catch (ua)
 			{
 			}
-			ROQ.R<object, ArrayList>(this.x, (IScriptItem)obj, 460, 431);
+			ListAddProxy.R<object, ArrayList>(this.x, (IScriptItem)obj, 460, 431);
 		}
 
 		public override void Yz()

@@ -63,7 +63,7 @@ namespace kwo170n
 					{
 						((ngw)obj).a = "";
 					}
-					ROQ.R<object, ArrayList>(this.T, (ngw)obj, 104, 11);
+					ListAddProxy.R<object, ArrayList>(this.T, (ngw)obj, 104, 11);
 				}
 			}
 		}

@@ -34,7 +34,7 @@ namespace kwo170n
 						|| !Fkj.Q<string, string>(((CM)column).h, "rss", 376, 322)
 						|| !this.rowState.N))
 					{
-						ROQ.R<object, ArrayList>(this.columns, name, 703, 732);
+						ListAddProxy.R<object, ArrayList>(this.columns, name, 703, 732);
 						if (!this.J)
 						{
 							name = S(((CM)column).L);

@@ -777,7 +777,7 @@ namespace kwo170n
 				{
 					// An item with no table part applies to every table. An item with a table part
 					// applies only when its name matches and may hold a comma-separated list.
-					ROQ.R<object, ArrayList>(result, item.n, 630, 533);
+					ListAddProxy.R<object, ArrayList>(result, item.n, 630, 533);
 				}
 				else if (Epn.Fb(table, item.n))
 				{
@@ -788,13 +788,13 @@ namespace kwo170n
 						{
 							for (int index = 0; index < parts.Length; index++)
 							{
-								ROQ.R<object, ArrayList>(result, parts[index], 211, 176);
+								ListAddProxy.R<object, ArrayList>(result, parts[index], 211, 176);
 							}
 						}
 					}
 					else
 					{
-						ROQ.R<object, ArrayList>(result, item.t, 46, 77);
+						ListAddProxy.R<object, ArrayList>(result, item.t, 46, 77);
 					}
 				}
 				item = parser.Q() as KeyValueToken;

@@ -9,7 +9,7 @@ internal class nwX: nwO
 {
 	public void f(string R)
 	{
-		ROQ.R(data.R,R,2,97);
+		ListAddProxy.R(data.R,R,2,97);
 	}
 	public bool r(string x)
 	{
@@ -117,12 +117,12 @@ internal class nwX: nwO
   			string s = (string)(nXk.Y(w,804,'ͩ'));
   			if(OrdinalKeyList.b(data.v,s,528,'Ȕ'))
   			{
-  				ROQ.R(data.v.e(s),nXk.Y(F,228,'©'),886,789);
+  				ListAddProxy.R(data.v.e(s),nXk.Y(F,228,'©'),886,789);
   			}
   			else
   			{
   				T<string> newV = new T<string>();
-  				ROQ.R(newV,nXk.Y(F,415,'ǒ'),257,354);
+  				ListAddProxy.R(newV,nXk.Y(F,415,'ǒ'),257,354);
   				data.v.t(s,newV);
   			}
   		}

@@ -602,7 +602,7 @@ namespace APIServer.Scheduling {
 			p result=new p();
 			while(keys.l()) {
 				string key=(string)keys.A();
-				ROQ.R<object,System.Collections.ArrayList>(result,schedules.K(key),318,349);
+				ListAddProxy.R<object,System.Collections.ArrayList>(result,schedules.K(key),318,349);
 			}
 			return result;
 		}

@@ -306,7 +306,7 @@ namespace evdefen.api{
 				while(rdr.DI(RHa.K<object, object, object>("ReferentialConstraint[", (object)v3++, "]", '\u0275', 549)))
 				{
 					RTC v4 = new RTC(rdr.Z("Property"), rdr.Z("ReferencedProperty"));
-					ROQ.R<object, ArrayList>(this.constraints, v4, 610, 513);
+					ListAddProxy.R<object, ArrayList>(this.constraints, v4, 610, 513);
 					
 					rdr.XX("..");
 				}

@@ -287,7 +287,7 @@ namespace evdefen.api{
 				
 				++j;
 				
-				ROQ.R<object, ArrayList>(Stack, rtq1, 97, 2);
+				ListAddProxy.R<object, ArrayList>(Stack, rtq1, 97, 2);
 			}
 		}
 	}

@@ -110,7 +110,7 @@ namespace WelviVel.Common
 		private static byte[] CopyRange(byte[] data, int offset, int length)
 		{
 			byte[] result = new byte[length];
-			RjF.r(data, offset, result, 0, length);
+			HashtableProxy.r(data, offset, result, 0, length);
 			return result;
 		}
 
@@ -1408,8 +1408,8 @@ namespace WelviVel.Common
 		public static byte[] Concat(byte[] firstArray, byte[] secondArray)
 		{
 			byte[] concatedArray = new byte[firstArray.Length + secondArray.Length];
-			RjF.r(firstArray, 0, concatedArray, 0, firstArray.Length);
-			RjF.r(secondArray, 0, concatedArray, firstArray.Length, secondArray.Length);
+			HashtableProxy.r(firstArray, 0, concatedArray, 0, firstArray.Length);
+			HashtableProxy.r(secondArray, 0, concatedArray, firstArray.Length, secondArray.Length);
 			return concatedArray;
 		}
 

@@ -220,7 +220,7 @@ namespace mirorel.data
 
 				// The new key is recorded as repeated for the current element so EndElement clears
 				// it and MergePositions copies it.
-				ROQ.R<object, System.Collections.ArrayList>(repeatIndices, key, 911, 1004);
+				ListAddProxy.R<object, System.Collections.ArrayList>(repeatIndices, key, 911, 1004);
 
 				//remember the xpath a key was added with
 				if (state.F)
@@ -287,8 +287,8 @@ namespace mirorel.data
 					else
 					{
 						p values = new p();
-						ROQ.R<object, System.Collections.ArrayList>(values, null, 443, 472);
-						ROQ.R<object, System.Collections.ArrayList>(values, value, 1009, 914);
+						ListAddProxy.R<object, System.Collections.ArrayList>(values, null, 443, 472);
+						ListAddProxy.R<object, System.Collections.ArrayList>(values, value, 1009, 914);
 						positions.E(values, key);
 					}
 
@@ -305,13 +305,13 @@ namespace mirorel.data
 					// null before it.
 					if (value == null)
 					{
-						ROQ.R<object, System.Collections.ArrayList>(pendingPositions, key, 225, 130);
+						ListAddProxy.R<object, System.Collections.ArrayList>(pendingPositions, key, 225, 130);
 						hasPendingPositions = true;
 					}
 				}
 			}
 			else if (existing is p)
-				ROQ.R<object, System.Collections.ArrayList>((p)existing, value, 973, 942);
+				ListAddProxy.R<object, System.Collections.ArrayList>((p)existing, value, 973, 942);
 			else
 			{
 				//a second value turns the position into a multi value
@@ -371,7 +371,7 @@ namespace mirorel.data
 					int groupCount = group.x();
 
 					for (int index = 0; index < groupCount; index++)
-						ROQ.R<object, System.Collections.ArrayList>(results, group.x(index), 719, 684);
+						ListAddProxy.R<object, System.Collections.ArrayList>(results, group.x(index), 719, 684);
 
 					// Only the last group is copied to the results, because each earlier group has
 					// already been merged into the one after it.
@@ -391,7 +391,7 @@ namespace mirorel.data
 					int previousCount = previous.x();
 
 					for (int index = 0; index < previousCount; index++)
-						ROQ.R<object, System.Collections.ArrayList>(results, MergePositions(previous.x(index), node.GetPositions(), node.GetName()), 53, 86);
+						ListAddProxy.R<object, System.Collections.ArrayList>(results, MergePositions(previous.x(index), node.GetPositions(), node.GetName()), 53, 86);
 				}
 				else
 					results.Add(node.GetPositions());

@@ -131,12 +131,12 @@ namespace mirorel.data
 						// Placeholder roots are added so the indexed root ends up at its requested
 						// position.
 						while (!insertion.csq && nodes.R() < index)
-							ROQ.R<object, System.Collections.ArrayList>(nodes, new XmlWriterNode(name, "", "", null, escape), 161, 194);
+							ListAddProxy.R<object, System.Collections.ArrayList>(nodes, new XmlWriterNode(name, "", "", null, escape), 161, 194);
 
 						if (insertion.x == null)
 						{
 							insertion.x = new XmlWriterNode(name, value, attribute, null, escape);
-							ROQ.R<object, System.Collections.ArrayList>(nodes, insertion.x, 981, 950);
+							ListAddProxy.R<object, System.Collections.ArrayList>(nodes, insertion.x, 981, 950);
 						}
 						else if (!Epn.jd(attribute))
 						{

@@ -43,8 +43,8 @@ namespace mirorel.data
 
 			if (!Epn.jd(attribute))
 			{
-				ROQ.R<object, System.Collections.ArrayList>(data.x, attribute, 112, 19);
-				ROQ.R<object, System.Collections.ArrayList>(data.y, value, 899, 992);	// set the value of the attribute
+				ListAddProxy.R<object, System.Collections.ArrayList>(data.x, attribute, 112, 19);
+				ListAddProxy.R<object, System.Collections.ArrayList>(data.y, value, 899, 992);	// set the value of the attribute
 				SetValue("");
 			}
 			else
@@ -102,7 +102,7 @@ namespace mirorel.data
 
 		public XmlWriterNode GetChild(int index) { return (XmlWriterNode)data.k.c(index); }
 
-		public void AddChild(XmlWriterNode node) { ROQ.R<object, System.Collections.ArrayList>(GetChildren(), node, 14, 109); }
+		public void AddChild(XmlWriterNode node) { ListAddProxy.R<object, System.Collections.ArrayList>(GetChildren(), node, 14, 109); }
 
 		public void ClearChildren() { RXH.a<System.Collections.ArrayList>(GetChildren(), 373, 265); }
 
@@ -110,8 +110,8 @@ namespace mirorel.data
 		{
 			if (!Epn.jd(attribute))
 			{
-				ROQ.R<object, System.Collections.ArrayList>(data.x, attribute, 553, 586);
-				ROQ.R<object, System.Collections.ArrayList>(data.y, text, 236, 143);
+				ListAddProxy.R<object, System.Collections.ArrayList>(data.x, attribute, 553, 586);
+				ListAddProxy.R<object, System.Collections.ArrayList>(data.y, text, 236, 143);
 			}
 		}
 

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// Call proxies over a Hashtable, each the one library call its callers show (the session
 	/// cache TlsSessionCache, the name tables of FdT, MimeSource and the RSS parser).
 	/// </summary>
-	internal static partial class RjF
+	internal static partial class HashtableProxy
 	{
 		/// <summary>Stores value under key, replacing what the key held.</summary>
 		internal static void w(Hashtable table, object key, object value)
