@@ -553,7 +553,7 @@ namespace kwo170n
             request.vX(false);
             request.X(data);
             request.g();
-            System.Array hash = new RvH(TextByteUtil.HP(secret)).T(request.u());
+            System.Array hash = new HmacMd5Function(TextByteUtil.HP(secret)).T(request.u());
             byte[] hashBytes = (byte[]) (object) hash;
             string hex = "";
             for(int index = 0;index < hashBytes.Length;index++)

@@ -3,9 +3,9 @@ using System.Security.Cryptography;
 
 namespace kwo170n
 {
-	internal class RvL
+	internal class HmacFunction
 	{
-		public RvL()
+		public HmacFunction()
 		{
 		}
 

@@ -4,12 +4,12 @@ using System.Security.Cryptography;
 
 namespace kwo170n
 {
-	internal sealed class RvH : RvL
+	internal sealed class HmacMd5Function : HmacFunction
 	{
 		/// <summary>
 		/// Prepares the padded key once so each call to T reuses it.
 		/// </summary>
-		internal RvH(byte[] key)
+		internal HmacMd5Function(byte[] key)
 		{
 			try
 			{
@@ -19,12 +19,12 @@ namespace kwo170n
 			{
 				throw new CodedException(ex);
 			}
-			this.w = RvL.YG(this.o, key);
+			this.w = HmacFunction.YG(this.o, key);
 		}
 
 		public byte[] T(byte[] message)
 		{
-			byte[] result = RvL.i(this.o, this.w, message);
+			byte[] result = HmacFunction.i(this.o, this.w, message);
 			return result;
 		}
 
