@@ -3,7 +3,7 @@ namespace kwo170n
 	internal static class Lv
 	{
 		/// <summary>
-		/// A pair of texts: a name and its alias (or value), as ERj, EdL, RLp, RSk, Rpa and the
+		/// A pair of texts: a name and its alias (or value), as ERj, EdL, DirectoryListingParser, RSk, Rpa and the
 		/// multicast socket keep them.
 		/// </summary>
 		internal sealed class TextPair

@@ -88,7 +88,7 @@ namespace kwo170n {
         private int maxDirEntries;
         private string fileTimeFormat;
         private string activeModeIp;
-        private RLp dirEntryFormat;
+        private DirectoryListingParser dirEntryFormat;
         private int dirFlagGroup;
         private Rjd altListRegex;
         private Rau listener;
@@ -528,7 +528,7 @@ namespace kwo170n {
                 if (setting.a()) {
                     return dirEntryFormat != null ? dirEntryFormat.f() : "";
                 }
-                dirEntryFormat = new RLp(setting.C());
+                dirEntryFormat = new DirectoryListingParser(setting.C());
             } else if (setting.y("DirEntryPattern")) {
                 if (setting.a()) {
                     return this.vM();

@@ -7,7 +7,7 @@ namespace kwo170n
     /// Parses directory-listing lines whose field order comes from fileAttr, a list of names
     /// separated by spaces or semicolons.
     /// </summary>
-    internal sealed class RLp
+    internal sealed class DirectoryListingParser
     {
         private string[] m_fieldNames;
 
@@ -19,7 +19,7 @@ namespace kwo170n
 
         private Lv.TextPair m_values;
 
-        internal RLp(string fileAttr)
+        internal DirectoryListingParser(string fileAttr)
         {
             m_values = new Lv.TextPair();
             m_fieldNames = null;
