@@ -49,10 +49,10 @@ public override void Fs(EndPoint endPoint) {
 public override void Fb(EndPoint endPoint) {
 }
 public override System.IAsyncResult Rb(EndPoint endPoint, System.AsyncCallback callback, object asyncState) {
-Rua result = new Rua(asyncState);
+AsyncReadResult result = new AsyncReadResult(asyncState);
 result.ihr = result.y = true;
 X = true;
-ZY.J(callback, result as Rua, 'f', 120);
+ZY.J(callback, result as AsyncReadResult, 'f', 120);
 return result as System.IAsyncResult;
 }
 public override void FM(System.IAsyncResult asyncResult) {
@@ -174,7 +174,7 @@ f++;
 }
 return true;
 }
-private bool FillRead(Rua read) {
+private bool FillRead(AsyncReadResult read) {
 if (read.Position != read.End)     {
 bool available = currentRecord != null && Q != currentRecord.t.Length;
 if (!available && LoadNextRecords())         {
@@ -193,21 +193,21 @@ bool done = flushTimer == null && aR.O(h, 'ν', 'Ϙ') == 0 || read.Position != r
 return done;
 }
 public override System.IAsyncResult M(byte[] buffer, int offset, int size, SocketFlags flags, System.AsyncCallback callback, object asyncState) {
-Rua read = new Rua(callback, asyncState, buffer, offset, size);
+AsyncReadResult read = new AsyncReadResult(callback, asyncState, buffer, offset, size);
 lock (sync) {
 if (this.FillRead(read))     {
 this.CompletePendingReads();
 read.ihr = read.y = true;
-ZY.J(callback, read as Rua, 'æ', 248);
+ZY.J(callback, read as AsyncReadResult, 'æ', 248);
 }
 else     {
-nvT.f(o, read as Rua, 199, '¤');
+nvT.f(o, read as AsyncReadResult, 199, '¤');
 }
 }
 return read as System.IAsyncResult;
 }
 public override int FF(System.IAsyncResult asyncResult) {
-Rua read = (Rua)asyncResult;
+AsyncReadResult read = (AsyncReadResult)asyncResult;
 return read.Position - read.Offset;
 }
 private void OnFlushTimer(object timerState) {
@@ -236,7 +236,7 @@ while (count > 0) {
 if (nvd.t(o, 144, 168) == 0)     {
 break;
 }
-Rua pending = (Rua)FwB.y(o, 3, 'X');
+AsyncReadResult pending = (AsyncReadResult)FwB.y(o, 3, 'X');
 // A zero-size read completes at once instead of being requeued.
 if (pending.End != pending.Offset && !this.FillRead(pending))     {
 nvT.f(o, pending, 257, 'Ţ');

@@ -4,15 +4,15 @@ namespace kwo170n {
 /// <summary>
 /// Async state for one read; Position runs from Offset up to End as bytes are copied in.
 /// </summary>
-internal sealed class Rua : RCv  {
+internal sealed class AsyncReadResult : RCv  {
 internal System.AsyncCallback Callback;
 internal byte[] Buffer;
 internal int Offset;
 internal int Position;
 internal int End;
-internal Rua(object asyncState) : base(asyncState) {
+internal AsyncReadResult(object asyncState) : base(asyncState) {
 }
-internal Rua(System.AsyncCallback callback, object asyncState, byte[] buffer, int offset, int size) : base(asyncState) {
+internal AsyncReadResult(System.AsyncCallback callback, object asyncState, byte[] buffer, int offset, int size) : base(asyncState) {
 this.Callback = callback;
 Buffer = buffer;
 // Position starts at Offset so the bytes read equal Position minus Offset.
