@@ -597,7 +597,7 @@ namespace kwo170n
             try
             {
                 SendCommand(FLZ.B<string, string>("GROUP ", this.props.o, '\u0013', 3));
-                RYw reply = new RYw(b, " ");
+                DelimiterTokenizer reply = new DelimiterTokenizer(b, " ");
                 reply.T();
                 this.props.m = FFZ.t<string>(reply.T(), 180, 255);
                 this.props.x = FFZ.t<string>(reply.T(), 49, 122);
@@ -636,7 +636,7 @@ namespace kwo170n
         /// </summary>
         private void ParseGroupLine(string line)
         {
-            RYw fields = new RYw(line, " ");
+            DelimiterTokenizer fields = new DelimiterTokenizer(line, " ");
             string name = fields.T();
             string lastText = fields.T();
             string firstText = fields.T();
@@ -661,7 +661,7 @@ namespace kwo170n
         /// </summary>
         private void ParseOverviewLine(string line)
         {
-            RYw fields = new RYw(line, "\t");
+            DelimiterTokenizer fields = new DelimiterTokenizer(line, "\t");
             long number = 0L;
             long byteCount = 0L;
             long lines = 0L;

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Splits a string on a delimiter one token at a time. Each call continues just after the
 	/// previous delimiter.
 	/// </summary>
-	internal sealed class RYw
+	internal sealed class DelimiterTokenizer
 	{
 		/// <summary>Token indicating end of string.</summary>
 		public const string h = "";
@@ -12,7 +12,7 @@ namespace kwo170n
 		private int start;
 		private int end = -1;
 		private EdY.SharedText source = new EdY.SharedText();
-		internal RYw(string text, string delimiter)
+		internal DelimiterTokenizer(string text, string delimiter)
 		{
 			this.source.F = (text != null) ? text : "";
 			this.separator = (delimiter != null) ? delimiter : "";
