@@ -99,7 +99,7 @@ namespace kwo170n
         /// </summary>
         public override string kl(string keyName, string password)
         {
-            RYL yl = this.FindKey(keyName);
+            PrivateKeyBagEntry yl = this.FindKey(keyName);
             if (yl == null)
             {
                 throw new CodedException(0x121, "Unable to parse private key");
@@ -161,7 +161,7 @@ namespace kwo170n
 
         public override string hk(string keyName)
         {
-            RYL yl = this.FindKey(keyName);
+            PrivateKeyBagEntry yl = this.FindKey(keyName);
             return (yl != null) ? yl.x : "";
         }
 
@@ -173,7 +173,7 @@ namespace kwo170n
         {
             if (this.keyContainer.e.v() > 0)
             {
-                ShroudedKeyBagElement y = ((RYL) this.keyContainer.e.r(0)).b;
+                ShroudedKeyBagElement y = ((PrivateKeyBagEntry) this.keyContainer.e.r(0)).b;
                 string str = y.u.x.R;
                 byte[] obj3 = this.DecryptWithPasswordFallback(y.J.t, str, (BerElement) y.u.iha);
                 PrivateKeyInfoElement r = new PrivateKeyInfoElement();
@@ -199,7 +199,7 @@ namespace kwo170n
         {
             byte[] y;
             string str;
-            RYL yl = this.FindKey(keyName);
+            PrivateKeyBagEntry yl = this.FindKey(keyName);
             if (yl == null)
             {
                 throw new CodedException(0x121, "Unable to parse private key");
@@ -253,11 +253,11 @@ namespace kwo170n
         /// <summary>
         /// Keys are matched by exact, case-sensitive local key ID, and the first match wins.
         /// </summary>
-        private RYL FindKey(string keyName)
+        private PrivateKeyBagEntry FindKey(string keyName)
         {
             for (int index = 0; index < this.keyContainer.e.v(); index++)
             {
-                RYL yl = (RYL) this.keyContainer.e.r(index);
+                PrivateKeyBagEntry yl = (PrivateKeyBagEntry) this.keyContainer.e.r(index);
                 if (Operators.CompareString(yl.K, keyName, false) == 0)
                 {
                     return yl;
@@ -316,7 +316,7 @@ namespace kwo170n
 
         /// <summary>
         /// Certificate bags of type x509Certificate (…9.22.1) become RYS entries, and shrouded key
-        /// bags become RYL entries. Both carry localKeyId (…9.21) and friendlyName (…9.20).
+        /// bags become PrivateKeyBagEntry entries. Both carry localKeyId (…9.21) and friendlyName (…9.20).
         /// </summary>
         private void ParseSafeContents(byte[] contents)
         {
@@ -342,7 +342,7 @@ namespace kwo170n
                 }
                 else if (rU.R.b is ShroudedKeyBagElement)
                 {
-                    RYL yl = new RYL {
+                    PrivateKeyBagEntry yl = new PrivateKeyBagEntry {
                         K = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.21"),
                         x = this.GetAttributeValue(rU.G.K, "1.2.840.113549.1.9.20"),
                         b = (ShroudedKeyBagElement) rU.R.b
