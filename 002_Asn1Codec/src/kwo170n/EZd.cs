@@ -803,7 +803,7 @@ namespace kwo170n
         /// <summary>
         /// Returns a value in [lower, upper] built from baseValue and exponent, or null. When the
         /// direct result of g is not gdi it is range-checked and returned as is. Otherwise the
-        /// method steps through candidates from REu and returns the first one that passes vP(20).
+        /// method steps through candidates from PrimeCandidateSieve and returns the first one that passes vP(20).
         /// </summary>
         private static Asn1Codec.BigNumber SearchCandidate(Asn1Codec.BigNumber lower, Asn1Codec.BigNumber upper, Asn1Codec.BigNumber baseValue, Asn1Codec.BigNumber exponent)
         {
@@ -829,7 +829,7 @@ namespace kwo170n
             if (lower.vh(upper) == 1)
                 return null;
 
-            var ju = new REu(lower, upper, exponent);
+            var ju = new PrimeCandidateSieve(lower, upper, exponent);
             lower = ju.P();
 
             while (lower != null)

@@ -4,7 +4,7 @@ namespace kwo170n;
 /// Yields the values start + k*step that are not divisible by any small prime in the table, one
 /// window at a time, until limit is passed.
 /// </summary>
-internal sealed class REu
+internal sealed class PrimeCandidateSieve
 	{
 		private const int PrimeCount = 3511;
 
@@ -16,7 +16,7 @@ internal sealed class REu
 
 		private MelmeTro.BeldeVio.ListFeeds.t state;
 
-public REu(Asn1Codec.BigNumber start, Asn1Codec.BigNumber limit, Asn1Codec.BigNumber step)
+public PrimeCandidateSieve(Asn1Codec.BigNumber start, Asn1Codec.BigNumber limit, Asn1Codec.BigNumber step)
 		{
 			state.Q = new int[PrimeCount];
 			state.w = start;
