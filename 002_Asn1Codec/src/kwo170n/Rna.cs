@@ -71,11 +71,11 @@ namespace kwo170n
 
       private Int32 iterations;
 
-      private RCF.b parent;
+      private DatePatternFormat.b parent;
 
       public Rna() {
          
-         this.parent = new RCF.b();
+         this.parent = new DatePatternFormat.b();
 
          this.algorithm = "HMACSHA1";
          this.parent.R  = (Byte[])new Byte[0];

@@ -3,7 +3,7 @@ namespace kwo170n {
     /// Parses and writes dates against one stored pattern, where each pattern letter claims the
     /// character at the same index of the input.
     /// </summary>
-    internal sealed class RCF {
+    internal sealed class DatePatternFormat {
         internal sealed class b {
             internal byte[] R;
             internal byte[] v;
@@ -13,16 +13,16 @@ namespace kwo170n {
             }
         }
         private EdY.SharedText formatHolder;
-        internal RCF() : this("") {
-        } // RCF
+        internal DatePatternFormat() : this("") {
+        } // DatePatternFormat
         /// <summary>
         /// The pattern is kept exactly as given; an empty pattern only matches empty input.
         /// </summary>
-        internal RCF(string c) {
+        internal DatePatternFormat(string c) {
             formatHolder = new EdY.SharedText();
             formatHolder.F = "";
             formatHolder.F = c;
-        } // RCF
+        } // DatePatternFormat
 
         /// <summary>
         /// Digits accumulate per letter, so "yyyy" over "2024" builds 2*1000+0*100+2*10+4 = 2024.
@@ -80,7 +80,7 @@ namespace kwo170n {
         } // Date
 
         public void J(string c) {
-            RCF f = this;
+            DatePatternFormat f = this;
             f.formatHolder.F = c;
         } // SetFormat
 
@@ -90,5 +90,5 @@ namespace kwo170n {
             string formatted = string.Format(RvB.J<string, string, string>("{0:", nLF.n<string>(formatHolder.F, 'S', 'f', 'ϓ', 'Ή'), "}", 'Ͷ', 832), c);
             return formatted;
         } // Format
-    } // RCF
+    } // DatePatternFormat
 } // kwo170n
