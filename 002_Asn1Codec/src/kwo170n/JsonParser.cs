@@ -726,9 +726,9 @@ namespace kwo170n
 	    {
 	      if ((kdfType == 1))
 	      {
-	        // On this path the key length goes to Rna.i unchanged and the password is passed as
+	        // On this path the key length goes to Pbkdf2Generator.i unchanged and the password is passed as
 	        // bytes.
-	        keyState.H.SR(new Rna().i(EZd.yj(HashAlgorithmName(hashAlg)), password.w(), F.w(), this.iterationCount, this.keyState.K));
+	        keyState.H.SR(new Pbkdf2Generator().i(EZd.yj(HashAlgorithmName(hashAlg)), password.w(), F.w(), this.iterationCount, this.keyState.K));
 	      }
 	      else
 	      {

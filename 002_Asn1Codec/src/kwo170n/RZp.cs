@@ -1325,7 +1325,7 @@ namespace kwo170n
 			object passwordBytes = TextByteUtil.HW(password);
 			try
 			{
-				Rna pbkdf2 = new Rna();
+				Pbkdf2Generator pbkdf2 = new Pbkdf2Generator();
 				object hmac = EZd.yj(hmacName);
 				result.SR(pbkdf2.i(hmac as KeyedHashAlgorithm, passwordBytes as byte[], saltInput.w(), count, keyBits));
 			}

@@ -3,7 +3,7 @@ namespace kwo170n
    using System;
    using System.Security.Cryptography;
 
-   internal sealed class Rna {
+   internal sealed class Pbkdf2Generator {
 
       public const Int32 ErrorKeyTooLong = 200;
 
@@ -73,7 +73,7 @@ namespace kwo170n
 
       private DatePatternFormat.b parent;
 
-      public Rna() {
+      public Pbkdf2Generator() {
          
          this.parent = new DatePatternFormat.b();
 
@@ -122,7 +122,7 @@ namespace kwo170n
 
          for (Int32 k = 0; k < l; k++) {
 
-            Rna.Join(keyedHashAlg, str, strSid, iDerivedKeyLength, k, array, index);
+            Pbkdf2Generator.Join(keyedHashAlg, str, strSid, iDerivedKeyLength, k, array, index);
             index += outputLen;
          }
 
@@ -161,7 +161,7 @@ namespace kwo170n
             keyedHashAlg.Key = secret;
             keyedHashAlg.ComputeHash(block, 0, block.Length);
             block = keyedHashAlg.Hash;
-            Rna.Xor(array2, block);
+            Pbkdf2Generator.Xor(array2, block);
          }
 
          Buffer.BlockCopy(array2, 0, array, index, array2.Length);
