@@ -411,7 +411,7 @@ internal sealed class FdS : IContentSink
 			{
 				throw new Fda(220, "Mismatch in message digest algorithm information.");
 			}
-			result.Q = RBu.B(signerInfo.i.x.R);
+			result.Q = AlgorithmOidTable.B(signerInfo.i.x.R);
 			bool isPss = Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.10", 808, 786);
 			int saltLength = -1;
 			if (isPss)
@@ -666,7 +666,7 @@ internal sealed class FdS : IContentSink
 				RSAParameters parameters = default(RSAParameters);
 				parameters.Exponent = publicKey.F.t;
 				parameters.Modulus = publicKey.w.t;
-				string hashName = RBu.T(digestAlgorithmId.x.R);
+				string hashName = AlgorithmOidTable.T(digestAlgorithmId.x.R);
 				if (!EZd.v(parameters, encryptedDigest, signedDigest, hashName, isPss, hashName, saltLength, strict))
 				{
 					throw new Fda(196, "Signature is not valid!");
@@ -825,7 +825,7 @@ internal sealed class FdS : IContentSink
 	{
 		try
 		{
-			return RaQ.L(RBu.T(algorithmOid), data);
+			return RaQ.L(AlgorithmOidTable.T(algorithmOid), data);
 		}
 		catch (System.Security.Cryptography.CryptographicException ex)
 		{

@@ -6,7 +6,7 @@ namespace kwo170n
     /// Dotted object identifier strings compared by exact text match, plus RSA scheme names
     /// returned by H and B.
     /// </summary>
-    internal sealed class RBu
+    internal sealed class AlgorithmOidTable
     {
         public const string x = "1.2.840.10040.4.1";
 
