@@ -109,7 +109,7 @@ namespace kwo170n
 			case 4:
 				return Ega.K<object, object>("", (object)((EHa)obj).yn(), 'Ϡ', 'Ο');
 			case 5:
-				return Ega.K<object, object>("", (object)Rvi.Q<Calendar>(new GregorianCalendar(), ((EHa)obj).yI(), CalendarWeekRule.FirstDay, DayOfWeek.Sunday, '\0', 57), '˙', 'ʦ');
+				return Ega.K<object, object>("", (object)LengthPrefixedChannel.Q<Calendar>(new GregorianCalendar(), ((EHa)obj).yI(), CalendarWeekRule.FirstDay, DayOfWeek.Sunday, '\0', 57), '˙', 'ʦ');
 			case 6:
 				return ((EHa)obj).lv("dddd");
 			case 7:

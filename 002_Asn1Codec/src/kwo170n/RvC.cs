@@ -90,7 +90,7 @@ namespace kwo170n
             base.e = false;
             this.connectionMode = 1;
             this.tcpConnection = new RdL(null, ((ComponentCore)this).A);
-            this.G = new Rvi(this, this.tcpConnection);
+            this.G = new LengthPrefixedChannel(this, this.tcpConnection);
             this.tcpConnection.dp(this.G);
             for (int i = 0; i < this.recordLists.Length; i++)
             {

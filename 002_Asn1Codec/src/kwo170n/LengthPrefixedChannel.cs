@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Frames outgoing data with a two-byte length prefix and reassembles incoming
 	/// length-prefixed data, handing each received chunk to the owning connection.
 	/// </summary>
-	internal sealed partial class Rvi : EYn, Ewa {
+	internal sealed partial class LengthPrefixedChannel : EYn, Ewa {
 
 		private int bytesRemaining;
 		private jR.y myTransmission = new jR.y();
@@ -16,7 +16,7 @@ namespace kwo170n
 		/// <summary>
 		/// Binds the channel to its connection and query.
 		/// </summary>
-		public Rvi(RvC c, RdL l) {
+		public LengthPrefixedChannel(RvC c, RdL l) {
 			myTransmission.x = (c as RvC);
 			myTransmission.bwp = (RdL)l;
 			bytesRemaining = 0;
