@@ -832,10 +832,10 @@ namespace kwo170n
             int textLength = aR.h<string>(text, 'Ø', '½');
             while (end < textLength)
             {
-                for (start = end; start < textLength && !RZQ.d(RBg.m<string>(text, start, 'ͷ', 'ͻ'), 482, 431); start++)
+                for (start = end; start < textLength && !KeyDerivationComponent.d(RBg.m<string>(text, start, 'ͷ', 'ͻ'), 482, 431); start++)
                 {
                 }
-                for (end = start; end < textLength && RZQ.d(RBg.m<string>(text, end, 'ě', 'ė'), 189, 240); end++)
+                for (end = start; end < textLength && KeyDerivationComponent.d(RBg.m<string>(text, end, 'ě', 'ė'), 189, 240); end++)
                 {
                 }
                 if ((start != end))

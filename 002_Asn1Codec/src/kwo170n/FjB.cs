@@ -3,7 +3,7 @@ using System;
 namespace kwo170n {
     
     /// <summary>
-    /// Wraps an RZQ worker and exposes its algorithm, key, salt and length settings. Worker
+    /// Wraps an KeyDerivationComponent worker and exposes its algorithm, key, salt and length settings. Worker
     /// failures of type CodedException are rethrown as FpO, so callers only ever see FpO from the setters.
     /// </summary>
     internal class FjB : FEn, IDisposable {
@@ -81,7 +81,7 @@ namespace kwo170n {
         public const Int32 s = 1;
         
         /// <summary>
-        /// Holds the RZQ worker in h and the optional listener in a. h is null after Dispose or if
+        /// Holds the KeyDerivationComponent worker in h and the optional listener in a. h is null after Dispose or if
         /// construction failed, and any later call then throws a NullReferenceException rather than
         /// FpO.
         /// </summary>
@@ -109,7 +109,7 @@ namespace kwo170n {
             // (PBKDF2). If any setter throws CodedException, the rest are skipped silently, leaving a partly
             // configured worker.
             try {
-                state.h = new RZQ(this, this);
+                state.h = new KeyDerivationComponent(this, this);
                 state.h.y(FjB.jqs);
                 state.h.a(10000);
                 state.h.L(1024);

@@ -542,7 +542,7 @@ namespace kwo170n
     }
   }
   
-  internal sealed partial class RZQ : ComponentCore
+  internal sealed partial class KeyDerivationComponent : ComponentCore
   {
     
     public const int j = 0;
@@ -585,7 +585,7 @@ namespace kwo170n
     
     private Fdv.W keyState;
     
-    public RZQ(object controls, object context) : 
+    public KeyDerivationComponent(object controls, object context) : 
       base(context)
     {
 	    this.keyState = new Fdv.W();

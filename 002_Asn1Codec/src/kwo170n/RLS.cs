@@ -1146,10 +1146,10 @@ namespace kwo170n {
                             if (end == -1) {
                                 end = aR.h<string>(base.b, 'ʝ', '˸');
                             }
-                            while (start < aR.h<string>(base.b, 'ƈ', 'ǭ') && !RZQ.d(RBg.m<string>(base.b, start, 'ȹ', 'ȵ'), 553, 612)) {
+                            while (start < aR.h<string>(base.b, 'ƈ', 'ǭ') && !KeyDerivationComponent.d(RBg.m<string>(base.b, start, 'ȹ', 'ȵ'), 553, 612)) {
                                 start++;
                             }
-                            while (end > start && !RZQ.d(RBg.m<string>(base.b, end - 1, 'Ɗ', 'Ɔ'), 602, 535)) {
+                            while (end > start && !KeyDerivationComponent.d(RBg.m<string>(base.b, end - 1, 'Ɗ', 'Ɔ'), 602, 535)) {
                                 end--;
                             }
                         }
@@ -1321,7 +1321,7 @@ namespace kwo170n {
                     bj();
                     Fh(false);
                     YW(1, base.b);
-                } while (aR.h<string>(base.b, 'ͼ', '̙') == 0 || multilineBanner && !RZQ.d(RBg.m<string>(base.b, 0, 'Š', 'Ŭ'), 265, 324));
+                } while (aR.h<string>(base.b, 'ͼ', '̙') == 0 || multilineBanner && !KeyDerivationComponent.d(RBg.m<string>(base.b, 0, 'Š', 'Ŭ'), 265, 324));
                 if (Fwa.K<string, string>(base.b, "220-", 'ɚ', 537)) {
                     string proxyUser = state.Y;
                     if (aR.h<string>(proxyUser, 'Ϝ', 'ι') == 0) {

@@ -481,7 +481,7 @@ namespace kwo170n
             // An empty string counts as a number and then parses to 0.
             for (int i = 0; i < aR.h<string>(value, '̺', '͟'); i++)
             {
-                if (!RZQ.d(RBg.m<string>(value, i, 'Q', ']'), 453, 392))
+                if (!KeyDerivationComponent.d(RBg.m<string>(value, i, 'Q', ']'), 453, 392))
                 {
                     return false;
                 }

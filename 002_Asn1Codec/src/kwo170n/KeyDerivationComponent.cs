@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  internal sealed partial class RZQ
+  internal sealed partial class KeyDerivationComponent
   {
     internal static bool d(char c, int key, int check)
     {
