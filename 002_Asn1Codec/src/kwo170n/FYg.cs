@@ -2047,7 +2047,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.P((RSR)null);
+				this.calDav.P((CalendarReportFilter)null);
 			}
 			catch (CodedException ex)
 			{
@@ -2059,7 +2059,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.calDav.P(new RSR());
+				this.calDav.P(new CalendarReportFilter());
 			}
 			catch (CodedException ex)
 			{

@@ -47,7 +47,7 @@ namespace kwo170n
 
 		private const string CalDavNamespace = "urn:ietf:params:xml:ns:caldav";
 
-		private RSR reportFilter;
+		private CalendarReportFilter reportFilter;
 
 		private ObjectVector customProperties;
 
@@ -101,7 +101,7 @@ namespace kwo170n
 		{
 			state = new nkp.S();
 			state.N = new RSn();
-			reportFilter = new RSR();
+			reportFilter = new CalendarReportFilter();
 			state.H = new RSF();
 			state.p = new RSF();
 			state.c = new ObjectVector();
@@ -268,7 +268,7 @@ namespace kwo170n
 			return state.N;
 		}
 
-		public RSR L()
+		public CalendarReportFilter L()
 		{
 			return reportFilter;
 		}
@@ -303,7 +303,7 @@ namespace kwo170n
 			state.N = value;
 		}
 
-		public void P(RSR value)
+		public void P(CalendarReportFilter value)
 		{
 			reportFilter = value;
 		}
@@ -795,7 +795,7 @@ namespace kwo170n
 			this.YE(true);
 			ResetResponse();
 			ResetEvent();
-			reportFilter = new RSR();
+			reportFilter = new CalendarReportFilter();
 			P(DavPrefix, "DAV:");
 			P(CalDavPrefix, CalDavNamespace);
 			state.crz = 0;
@@ -942,7 +942,7 @@ namespace kwo170n
 			g(fpd, text, "prop");
 			if (reportFilter == null)
 			{
-				reportFilter = new RSR();
+				reportFilter = new CalendarReportFilter();
 			}
 			string startDate = reportFilter.i();
 			string endDate = reportFilter.f();

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Event data with string values, a flag that starts as true, an event type that starts at 0,
 	/// and two parallel lists filled by parsing a header string.
 	/// </summary>
-	internal sealed class RSR
+	internal sealed class CalendarReportFilter
 	{
 		private const int EventType0 = 0;
 		private const int EventType1 = 1;
@@ -23,7 +23,7 @@ namespace kwo170n
 		public ObjectVector gpr;
 		private EHZ.L extra;
 
-		public RSR()
+		public CalendarReportFilter()
 		{
 			first = "";
 			extra.i = "";
