@@ -25,8 +25,8 @@ namespace kwo170n
         public Rui(object owner, object config) : base(config)
         {
             keys = new nQg.acg();
-            keys.o = new RuZ();
-            keys.W = new RuZ();
+            keys.o = new DsaKeyComponents();
+            keys.W = new DsaKeyComponents();
             signature = new Fpd();
             hashValue = new Fpd();
             certificate = null;
@@ -111,19 +111,19 @@ namespace kwo170n
         {
             encoded = value;
         }
-        public RuZ S()
+        public DsaKeyComponents S()
         {
             return keys.o;
         }
-        public void y(RuZ value)
+        public void y(DsaKeyComponents value)
         {
             keys.o = value;
         }
-        public RuZ a()
+        public DsaKeyComponents a()
         {
             return keys.W;
         }
-        public void f(RuZ value)
+        public void f(DsaKeyComponents value)
         {
             keys.W = value;
         }
@@ -355,7 +355,7 @@ namespace kwo170n
         /// </summary>
         private void CheckHashSize(Fpd hash, int size)
         {
-            RuZ key = new RuZ();
+            DsaKeyComponents key = new DsaKeyComponents();
             try
             {
                 System.Security.Cryptography.DSAParameters parameters = signer.L(false);

@@ -543,7 +543,7 @@ namespace kwo170n
   internal sealed class Ruk
   {
     private int timeout;
-    private RuZ.ListenerSocketHolder listener;
+    private DsaKeyComponents.ListenerSocketHolder listener;
     /// <summary>
     /// Binds and starts listening at once; the parameterless constructor leaves both to S and
     /// L(int).

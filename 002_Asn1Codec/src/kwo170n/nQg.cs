@@ -10,9 +10,9 @@ internal sealed class nQg : nQR
 {
 	internal sealed class acg
 	{
-		internal RuZ o;
+		internal DsaKeyComponents o;
 
-		internal RuZ W;
+		internal DsaKeyComponents W;
 
 		internal int r;
 

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal sealed partial class RuZ
+	internal sealed partial class DsaKeyComponents
 	{
 		/// <summary>
 		/// The listening socket of the server Ruk.

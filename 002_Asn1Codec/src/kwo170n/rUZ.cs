@@ -8,7 +8,7 @@ namespace kwo170n
 	/// text. The output format is chosen by state.q: 0 is the default writer, 2 is P(), and any
 	/// other value is v().
 	/// </summary>
-	internal sealed partial class RuZ : RdE
+	internal sealed partial class DsaKeyComponents : RdE
 	{
 		private Fpd pValue;
 
@@ -22,7 +22,7 @@ namespace kwo170n
 
 		private Fpd privateKeyText;
 
-		public RuZ()
+		public DsaKeyComponents()
 		{
 			this.state = new EQE.W();
 			this.pValue = new Fpd();
@@ -38,7 +38,7 @@ namespace kwo170n
 			this.state.q = 0;
 		}
 
-		public RuZ(byte[] p, byte[] q, byte[] g, byte[] y) : this()
+		public DsaKeyComponents(byte[] p, byte[] q, byte[] g, byte[] y) : this()
 		{
 			this.pValue.SR(p);
 			this.state.O.SR(q);
@@ -46,7 +46,7 @@ namespace kwo170n
 			this.state.V.SR(y);
 		}
 
-		public RuZ(byte[] p, byte[] q, byte[] g, byte[] y, byte[] x) : this()
+		public DsaKeyComponents(byte[] p, byte[] q, byte[] g, byte[] y, byte[] x) : this()
 		{
 			this.pValue.SR(p);
 			this.state.O.SR(q);
@@ -138,7 +138,7 @@ namespace kwo170n
 
 		public void w(int format)
 		{
-			RuZ self = this;
+			DsaKeyComponents self = this;
 			int value = format;
 			self.state.q = value;
 		}
@@ -344,7 +344,7 @@ namespace kwo170n
 			return result;
 		}
 
-		public void vn(RuZ other)
+		public void vn(DsaKeyComponents other)
 		{
 			// Copies P, G, Q and Y only. X and the format are left unchanged.
 			this.pValue.g(other.pValue.w(), other.pValue.O());
@@ -393,7 +393,7 @@ namespace kwo170n
 		{
 			DSAParameters parameters = default(DSAParameters);
 			this.L(ref parameters, includePrivate);
-			RuZ.m(parameters, output);
+			DsaKeyComponents.m(parameters, output);
 		}
 
 		private void ImportText(string keyText, bool includePrivate)
@@ -404,7 +404,7 @@ namespace kwo170n
 			bool flag = buffer.O() <= 0;
 			if (!flag)
 			{
-				DSAParameters parameters = RuZ.vY(keyText);
+				DSAParameters parameters = DsaKeyComponents.vY(keyText);
 				this.a(parameters, includePrivate);
 			}
 		}
