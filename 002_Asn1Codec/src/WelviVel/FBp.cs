@@ -136,7 +136,7 @@ namespace WelviVel
                     case 6:
                         return "OAUTH";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'Ȅ', 596));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'Ȅ', 596));
                 }
             }
             catch (CodedException ex)
@@ -536,7 +536,7 @@ namespace WelviVel
                     case 3:
                         return "SOCKS5";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ʀ', 720));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ʀ', 720));
                 }
             }
             catch (CodedException ex)
@@ -692,7 +692,7 @@ namespace WelviVel
                     case 2:
                         return "SAME_SCHEME";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ͦ', 822));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ͦ', 822));
                 }
             }
             catch (CodedException ex)
@@ -1032,7 +1032,7 @@ namespace WelviVel
                     case 5:
                         return "NEGOTIATE";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ǧ', 439));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ǧ', 439));
                 }
             }
             catch (CodedException ex)
@@ -1204,7 +1204,7 @@ namespace WelviVel
                     case 3:
                         return "TUNNEL";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'X', 8));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'X', 8));
                 }
             }
             catch (CodedException ex)
@@ -1722,7 +1722,7 @@ namespace WelviVel
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ó', 163));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ó', 163));
                 }
             }
             catch (CodedException ex)
@@ -2345,7 +2345,7 @@ namespace WelviVel
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ˬ', 700));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", 'ˬ', 700));
                 }
             }
             catch (CodedException ex)
@@ -2788,7 +2788,7 @@ namespace WelviVel
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", '\u001B', 75));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)num, "' is invalid.", '\u001B', 75));
                 }
             }
             catch (CodedException ex)

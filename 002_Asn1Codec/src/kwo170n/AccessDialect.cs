@@ -75,7 +75,7 @@ namespace kwo170n
             }
             else
             {
-                c = RHa.K<object,object,object>("VARCHAR(", (object)b, ")", '\u0360', 816);
+                c = StringConcatProxy.K<object,object,object>("VARCHAR(", (object)b, ")", '\u0360', 816);
             }
             return (string)c;
         }

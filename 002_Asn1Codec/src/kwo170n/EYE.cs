@@ -248,7 +248,7 @@ namespace kwo170n
 				case 3:
 					return "SOCKS5";
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", proxyType, "' is invalid.", '\n', 90));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", proxyType, "' is invalid.", '\n', 90));
 				}
 			}
 			catch (CodedException ex)
@@ -887,7 +887,7 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ͻ', 941));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ͻ', 941));
 				}
 			}
 			catch (CodedException ex)
@@ -1525,7 +1525,7 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'ϳ', 931));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'ϳ', 931));
 				}
 			}
 			catch (CodedException ex)
@@ -2001,7 +2001,7 @@ namespace kwo170n
 				case 17:
 					return "XMLBLOB";
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ǜ', 395));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", storeType, "' is invalid.", 'Ǜ', 395));
 				}
 			}
 			catch (CodedException ex)
@@ -2270,7 +2270,7 @@ namespace kwo170n
 				case 3:
 					return "NONE";
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", startMode, "' is invalid.", 'ȧ', 631));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", startMode, "' is invalid.", 'ȧ', 631));
 				}
 			}
 			catch (CodedException ex)

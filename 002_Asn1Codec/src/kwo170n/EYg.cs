@@ -220,7 +220,7 @@ namespace kwo170n
           case 5:
             return "NULL";
           default:
-            throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '¹', 233));
+            throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", '¹', 233));
         }
       }
       catch (CodedException ex)

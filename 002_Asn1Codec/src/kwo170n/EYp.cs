@@ -175,7 +175,7 @@ namespace kwo170n
 					case 7:
 						return "XOAUTH2";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '¤', 244));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '¤', 244));
 				}
 			}
 			catch (CodedException ex)
@@ -389,7 +389,7 @@ namespace kwo170n
 					case 3:
 						return "SOCKS5";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'U', 5));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'U', 5));
 				}
 			}
 			catch (CodedException ex)
@@ -558,7 +558,7 @@ namespace kwo170n
 					case 3:
 						return "LOW";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ŗ', 263));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ŗ', 263));
 				}
 			}
 			catch (CodedException ex)
@@ -986,7 +986,7 @@ namespace kwo170n
 					case 3:
 						return "NON_URGENT";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˿', 687));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '˿', 687));
 				}
 			}
 			catch (CodedException ex)
@@ -1130,7 +1130,7 @@ namespace kwo170n
 					case 3:
 						return "COMPANY_CONFIDENTIAL";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϊ', 922));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϊ', 922));
 				}
 			}
 			catch (CodedException ex)
@@ -1625,7 +1625,7 @@ namespace kwo170n
 					case 17:
 						return "XMLBLOB";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0085', 213));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0085', 213));
 				}
 			}
 			catch (CodedException ex)
@@ -2222,7 +2222,7 @@ namespace kwo170n
 					case 17:
 						return "XMLBLOB";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ù', 169));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ù', 169));
 				}
 			}
 			catch (CodedException ex)
@@ -2652,7 +2652,7 @@ namespace kwo170n
 					case 17:
 						return "XMLBLOB";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0094', 196));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0094', 196));
 				}
 			}
 			catch (CodedException ex)
@@ -2850,7 +2850,7 @@ namespace kwo170n
 					case 3:
 						return "NONE";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '5', 101));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '5', 101));
 				}
 			}
 			catch (CodedException ex)

@@ -220,7 +220,7 @@ namespace kwo170n {
                 // An unknown code is raised as CodedException inside the try, so the caller sees it wrapped
                 // in FpB like any other component error.
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);
@@ -425,7 +425,7 @@ namespace kwo170n {
                 case 4:
                     return "ERROR";
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʔ', 708));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʔ', 708));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);
@@ -498,7 +498,7 @@ namespace kwo170n {
                 case 4:
                     return "DND";
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ƒ', 450));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ƒ', 450));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);
@@ -867,7 +867,7 @@ namespace kwo170n {
                 case 17:
                     return "XMLBLOB";
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0012', 66));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0012', 66));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);
@@ -1273,7 +1273,7 @@ namespace kwo170n {
                 case 17:
                     return "XMLBLOB";
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Υ', 1013));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Υ', 1013));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);
@@ -1573,7 +1573,7 @@ namespace kwo170n {
                 case 17:
                     return "XMLBLOB";
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̕', 837));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '̕', 837));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);
@@ -1721,7 +1721,7 @@ namespace kwo170n {
                 case 3:
                     return "NONE";
                 default:
-                    throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '"', 114));
+                    throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '"', 114));
                 }
             } catch (CodedException ex) {
                 throw new FpB(ex);

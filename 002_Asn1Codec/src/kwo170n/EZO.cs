@@ -644,7 +644,7 @@ namespace kwo170n
 					buffers  =  new ParameterBuffer[2];
 				}
 				int index  =  0;
-				if (RMS.N<string, string>(kdfName, R, 1010, 963))
+				if (StringEqualityProxy.N<string, string>(kdfName, R, 1010, 963))
 				{
 					buffers[index].Type  =  fl;
 					buffers[index].Size  =  (aR.h<string>(hashName, 'ɸ', 'ȝ') + 1) * 2;

@@ -509,7 +509,7 @@ namespace kwo170n {
 		}
 		public static string dG(string obj) {
 			string returnValue = "";
-			if (obj != null && RMS.N<string, string>(obj, "", 182, 135)) {
+			if (obj != null && StringEqualityProxy.N<string, string>(obj, "", 182, 135)) {
 				string[] parts = (string[]) Ek.C(obj, ";");
 				for (int i = 0; i < parts.Length; i++) {
 					string currentPart = SE.V<string>(parts[i], 174, 158);

@@ -249,7 +249,7 @@ namespace kwo170n
                     case 7:
                         return "XOAUTH2";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ǳ', 417));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ǳ', 417));
                 }
             }
             catch (CodedException ex)
@@ -463,7 +463,7 @@ namespace kwo170n
                     case 3:
                         return "SOCKS5";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̿', 879));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '̿', 879));
                 }
             }
             catch (CodedException ex)
@@ -812,7 +812,7 @@ namespace kwo170n
                     case 3:
                         return "LOW";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ő', 256));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ő', 256));
                 }
             }
             catch (CodedException ex)
@@ -1187,7 +1187,7 @@ namespace kwo170n
                     case 3:
                         return "NON_URGENT";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ȣ', 627));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ȣ', 627));
                 }
             }
             catch (CodedException ex)
@@ -1331,7 +1331,7 @@ namespace kwo170n
                     case 3:
                         return "COMPANY_CONFIDENTIAL";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", ' ', 112));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", ' ', 112));
                 }
             }
             catch (CodedException ex)
@@ -1838,7 +1838,7 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˵', 677));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '˵', 677));
                 }
             }
             catch (CodedException ex)
@@ -2438,7 +2438,7 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ƒ', 449));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ƒ', 449));
                 }
             }
             catch (CodedException ex)
@@ -2870,7 +2870,7 @@ namespace kwo170n
                     case 17:
                         return "XMLBLOB";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '̫', 891));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '̫', 891));
                 }
             }
             catch (CodedException ex)
@@ -3070,7 +3070,7 @@ namespace kwo170n
                     case 3:
                         return "NONE";
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʻ', 747));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʻ', 747));
                 }
             }
             catch (CodedException ex)

@@ -835,10 +835,10 @@ namespace kwo170n
 					{
 						if (this.a(names[index], pattern))
 						{
-							K(fullName, RHa.K<object, object, object>(relativeDirectory, names[index], '/', 'τ', 916), addedPaths, info, isDirectory, false);
+							K(fullName, StringConcatProxy.K<object, object, object>(relativeDirectory, names[index], '/', 'τ', 916), addedPaths, info, isDirectory, false);
 						}
 
-						this.T(pattern, fullName, RHa.K<object, object, object>(relativeDirectory, names[index], '/', 'É', 153), addedPaths);
+						this.T(pattern, fullName, StringConcatProxy.K<object, object, object>(relativeDirectory, names[index], '/', 'É', 153), addedPaths);
 					}
 				}
 				else if (this.a(names[index], pattern))

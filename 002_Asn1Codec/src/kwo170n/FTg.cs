@@ -456,7 +456,7 @@ internal class FTg : Ewj, IDisposable
             case 17:
                 return "XMLBLOB";
             default:
-                throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0131', 353));
+                throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u0131', 353));
             }
         }
         catch (CodedException ex)
@@ -783,7 +783,7 @@ internal class FTg : Ewj, IDisposable
             case 17:
                 return "XMLBLOB";
             default:
-                throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u024E', 542));
+                throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u024E', 542));
             }
         }
         catch (CodedException ex)

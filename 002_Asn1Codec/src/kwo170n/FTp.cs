@@ -134,7 +134,7 @@ namespace kwo170n
 					result = "8CFB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", mode, "' is invalid.", '\u0310', 832));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", mode, "' is invalid.", '\u0310', 832));
 				}
 			}
 			catch (CodedException ex)
@@ -490,7 +490,7 @@ namespace kwo170n
 					result = "ISO10126";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", padding, "' is invalid.", '\u0085', 213));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", padding, "' is invalid.", '\u0085', 213));
 				}
 			}
 			catch (CodedException ex)

@@ -278,7 +278,7 @@ namespace kwo170n
                         break;
                     default:
                         // Thrown inside the try so that it is wrapped as FpB like engine errors.
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", eNUM, "' is invalid.", 'Ϣ', 946));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", eNUM, "' is invalid.", 'Ϣ', 946));
                 }
             }
             catch (CodedException ex)
@@ -552,7 +552,7 @@ namespace kwo170n
                         type = "ADDITIONAL_RECORDS_SECTION";
                         break;
                     default:
-                        throw new CodedException(RHa.K<object, object, object>("The Enum value '", recordTypeNUM, "' is invalid.", 'ͫ', 827));
+                        throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", recordTypeNUM, "' is invalid.", 'ͫ', 827));
                 }
             }
             catch (CodedException ex)

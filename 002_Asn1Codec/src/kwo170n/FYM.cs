@@ -140,7 +140,7 @@ namespace kwo170n
 					break;
 				default:
 					// This CodedException is caught by the handler just below and surfaces as FpB.
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ǧ', 439));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ǧ', 439));
 				}
 				outcome = name;
 			}
@@ -379,7 +379,7 @@ namespace kwo170n
 					name = "SOCKS5";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '̑', 833));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '̑', 833));
 				}
 				outcome = (object)name;
 			}
@@ -1620,7 +1620,7 @@ namespace kwo170n
 					name = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '\u0383', 979));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", '\u0383', 979));
 				}
 				outcome = (object)name;
 			}
@@ -2281,7 +2281,7 @@ namespace kwo170n
 					outcome = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ʵ', 741));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'ʵ', 741));
 				}
 			}
 			catch (CodedException error)
@@ -2771,7 +2771,7 @@ namespace kwo170n
 					name = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Χ', 1015));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Χ', 1015));
 				}
 				outcome = name;
 			}
@@ -3012,7 +3012,7 @@ namespace kwo170n
 					name = "NONE";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Ĭ', 380));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", (object)code, "' is invalid.", 'Ĭ', 380));
 				}
 				outcome = (object)name;
 			}

@@ -370,7 +370,7 @@ namespace kwo170n
 					result = "OAUTH";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u008F', 223));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u008F', 223));
 				}
 			}
 			catch (CodedException ex)
@@ -741,7 +741,7 @@ namespace kwo170n
 					result = "INFINITY";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ʀ', 502));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ʀ', 502));
 				}
 			}
 			catch (CodedException ex)
@@ -938,7 +938,7 @@ namespace kwo170n
 					result = "FREE_BUSY";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '̀', 848));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", '̀', 848));
 				}
 			}
 			catch (CodedException ex)
@@ -1069,7 +1069,7 @@ namespace kwo170n
 					result = "SOCKS5";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '%', 117));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", '%', 117));
 				}
 			}
 			catch (CodedException ex)
@@ -1227,7 +1227,7 @@ namespace kwo170n
 					result = "SAME_SCHEME";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ŵ', 293));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ŵ', 293));
 				}
 			}
 			catch (CodedException ex)
@@ -1671,7 +1671,7 @@ namespace kwo170n
 					result = "NEGOTIATE";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ɉ', 537));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ɉ', 537));
 				}
 			}
 			catch (CodedException ex)
@@ -1849,7 +1849,7 @@ namespace kwo170n
 					result = "TUNNEL";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ô', 164));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ô', 164));
 				}
 			}
 			catch (CodedException ex)
@@ -2169,7 +2169,7 @@ namespace kwo170n
 					result = "ALL";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ğ', 334));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ğ', 334));
 				}
 			}
 			catch (CodedException ex)
@@ -2815,7 +2815,7 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'u', 37));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'u', 37));
 				}
 			}
 			catch (CodedException ex)
@@ -3479,7 +3479,7 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Đ', 320));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Đ', 320));
 				}
 			}
 			catch (CodedException ex)
@@ -3963,7 +3963,7 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ϭ', 957));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ϭ', 957));
 				}
 			}
 			catch (CodedException ex)

@@ -144,7 +144,7 @@ namespace kwo170n
 					result = "OAUTH";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʊ', 323));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʊ', 323));
 				}
 			}
 			catch (CodedException ex)
@@ -650,7 +650,7 @@ namespace kwo170n
 					result = "XHTML";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŋ', 282));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŋ', 282));
 				}
 			}
 			catch (CodedException ex)
@@ -773,7 +773,7 @@ namespace kwo170n
 					result = "XHTML";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ū', 314));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ū', 314));
 				}
 			}
 			catch (CodedException ex)
@@ -891,7 +891,7 @@ namespace kwo170n
 					result = "XHTML";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ō', 284));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ō', 284));
 				}
 			}
 			catch (CodedException ex)
@@ -1481,7 +1481,7 @@ namespace kwo170n
 					result = "SOCKS5";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u009E', 206));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", '\u009E', 206));
 				}
 			}
 			catch (CodedException ex)
@@ -1688,7 +1688,7 @@ namespace kwo170n
 					result = "AUTO";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ȗ', 583));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ȗ', 583));
 				}
 			}
 			catch (CodedException ex)
@@ -1954,7 +1954,7 @@ namespace kwo170n
 					result = "NEGOTIATE";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǿ', 431));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǿ', 431));
 				}
 			}
 			catch (CodedException ex)
@@ -1977,7 +1977,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Uses the same conversion arguments as B(string), but the final error is built with RHa.Q
+		/// Uses the same conversion arguments as B(string), but the final error is built with StringConcatProxy.Q
 		/// instead of RvB.J.
 		/// </summary>
 		public void pv(string n)
@@ -2015,7 +2015,7 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", 'ǯ', 477));
+				throw new CodedException(StringConcatProxy.Q<string>("The Enum string value '", n, "' is invalid.", 'ǯ', 477));
 			}
 			catch (CodedException ex)
 			{
@@ -2127,7 +2127,7 @@ namespace kwo170n
 					result = "TUNNEL";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", ',', 124));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", ',', 124));
 				}
 			}
 			catch (CodedException ex)
@@ -2413,7 +2413,7 @@ namespace kwo170n
 					result = "MANY";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ȅ', 596));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ȅ', 596));
 				}
 			}
 			catch (CodedException ex)
@@ -2473,7 +2473,7 @@ namespace kwo170n
 					result = "SET_DEFAULT";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƴ', 484));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƴ', 484));
 				}
 			}
 			catch (CodedException ex)
@@ -2580,7 +2580,7 @@ namespace kwo170n
 					result = "MANY";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǽ', 429));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ǽ', 429));
 				}
 			}
 			catch (CodedException ex)
@@ -3302,7 +3302,7 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʢ', 754));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ʢ', 754));
 				}
 			}
 			catch (CodedException ex)
@@ -3326,7 +3326,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Null is rejected first. Any converted value that is not one of the 18 names falls
-		/// through to the RHa.Q error after the switch.
+		/// through to the StringConcatProxy.Q error after the switch.
 		/// </summary>
 		public void FS(string n)
 		{
@@ -3399,7 +3399,7 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '̉', 821));
+				throw new CodedException(StringConcatProxy.Q<string>("The Enum string value '", n, "' is invalid.", '̉', 821));
 			}
 			catch (CodedException ex)
 			{
@@ -3953,7 +3953,7 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƾ', 494));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'ƾ', 494));
 				}
 			}
 			catch (CodedException ex)
@@ -4046,7 +4046,7 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '˚', 765));
+				throw new CodedException(StringConcatProxy.Q<string>("The Enum string value '", n, "' is invalid.", '˚', 765));
 			}
 			catch (CodedException ex)
 			{
@@ -4415,7 +4415,7 @@ namespace kwo170n
 					result = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'c', 51));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'c', 51));
 				}
 			}
 			catch (CodedException ex)
@@ -4508,7 +4508,7 @@ namespace kwo170n
 						return;
 					}
 				}
-				throw new CodedException(RHa.Q<string>("The Enum string value '", n, "' is invalid.", '˘', 870));
+				throw new CodedException(StringConcatProxy.Q<string>("The Enum string value '", n, "' is invalid.", '˘', 870));
 			}
 			catch (CodedException ex)
 			{

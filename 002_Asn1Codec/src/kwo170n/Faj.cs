@@ -318,7 +318,7 @@ namespace kwo170n
 				default:
 					// Any format outside 0 to 15 is reported as an invalid enum value, wrapped
 					// like every other encoder error.
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", format, "' is invalid.", 'Ç', 151));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", format, "' is invalid.", 'Ç', 151));
 				}
 			}
 			catch (CodedException ex)

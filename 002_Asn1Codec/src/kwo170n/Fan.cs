@@ -298,7 +298,7 @@ namespace kwo170n
 				{
 					if (num != 6)
 					{
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ͥ', 821));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ͥ', 821));
 					}
 					result = "KERBEROS";
 				}
@@ -512,7 +512,7 @@ namespace kwo170n
 				{
 					if (num != 3)
 					{
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '*', 122));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '*', 122));
 					}
 					result = "SOCKS5";
 				}
@@ -826,7 +826,7 @@ namespace kwo170n
 				{
 					if (num != 3)
 					{
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ˢ', 690));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ˢ', 690));
 					}
 					result = "ALWAYS";
 				}
@@ -948,7 +948,7 @@ namespace kwo170n
 				{
 					if (num != 2)
 					{
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŕ', 260));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŕ', 260));
 					}
 					result = "WHOLE_SUBTREE";
 				}
@@ -1606,7 +1606,7 @@ namespace kwo170n
 						result = "XMLBLOB";
 						break;
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '˲', 674));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '˲', 674));
 				}
 				result2 = result;
 			}
@@ -2311,7 +2311,7 @@ namespace kwo170n
 						result = "XMLBLOB";
 						break;
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ɖ', 518));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ɖ', 518));
 				}
 				result2 = result;
 			}
@@ -2832,7 +2832,7 @@ namespace kwo170n
 						result = "XMLBLOB";
 						break;
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŝ', 268));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Ŝ', 268));
 				}
 				result2 = result;
 			}
@@ -3082,7 +3082,7 @@ namespace kwo170n
 				{
 					if (num != 3)
 					{
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u009d', 205));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '\u009d', 205));
 					}
 					result = "NONE";
 				}

@@ -369,7 +369,7 @@ using System.Security.Cryptography.X509Certificates;
             while ((count = input.jR(buffer1)) > 0)
             {
                 this.Log(t, buffer1, 0, count);
-                this.Log(".debug", RHa.K<object, object, object>("\r\n===Read ", count, " bytes===\r\n", 'L', 28));
+                this.Log(".debug", StringConcatProxy.K<object, object, object>("\r\n===Read ", count, " bytes===\r\n", 'L', 28));
                 this.Log(".debug", buffer1, 0, count);
                 if (this.decryptor != null)
                 {

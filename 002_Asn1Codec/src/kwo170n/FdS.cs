@@ -732,7 +732,7 @@ internal sealed class FdS : IContentSink
 			}
 			else
 			{
-				list = RHa.K<object, object, object>(list, ",", names.r(i), '*', 122);
+				list = StringConcatProxy.K<object, object, object>(list, ",", names.r(i), '*', 122);
 			}
 		}
 		return list;

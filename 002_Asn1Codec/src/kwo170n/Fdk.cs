@@ -139,7 +139,7 @@ namespace kwo170n
             string algorithm = Fdj.i(settings.k);
             if (!TextByteUtil.ca(algorithm) && (TextByteUtil.Be(algorithm, "AES") || TextByteUtil.Be(algorithm, "RC2")))
             {
-                algorithm = RHa.K<object, object, object>(algorithm, "CBC", settings.t, 'Ǻ', 426);
+                algorithm = StringConcatProxy.K<object, object, object>(algorithm, "CBC", settings.t, 'Ǻ', 426);
             }
 
             return algorithm;

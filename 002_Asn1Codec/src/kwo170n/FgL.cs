@@ -316,7 +316,7 @@ namespace kwo170n
                 DSAParameters parameters = (DSAParameters)A;
                 if (parameters.Q.Length > hashLength)
                 {
-                    throw new CodedException(120, RHa.K<object, object, object>("Incorrect hash size for DSA.  Requires a ", parameters.Q.Length * 8, " bit or larger hash.", '\u03F5', 933));
+                    throw new CodedException(120, StringConcatProxy.K<object, object, object>("Incorrect hash size for DSA.  Requires a ", parameters.Q.Length * 8, " bit or larger hash.", '\u03F5', 933));
                 }
                 if (parameters.Q.Length < hashLength)
                 {

@@ -145,7 +145,7 @@ namespace kwo170n
 					default:
 						// A number that the component returns without a name here, including 6, is
 						// reported as invalid.
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŗ', 262));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ŗ', 262));
 				}
 			}
 			catch (CodedException ex)
@@ -505,7 +505,7 @@ namespace kwo170n
 					case 4:
 						return "ISO10126";
 					default:
-						throw new CodedException(RHa.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ɣ', 452));
+						throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", num, "' is invalid.", 'Ɣ', 452));
 				}
 			}
 			catch (CodedException ex)

@@ -1202,7 +1202,7 @@ namespace kwo170n
 				case 1:
 					return "SNTP";
 				}
-				throw new CodedException(RHa.K<object, object, object>("The Enum value '", b, "' is invalid.", '\u02fb', 683));
+				throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", b, "' is invalid.", '\u02fb', 683));
 			}
 			catch (CodedException ExceptionObject)
 			{

@@ -90,7 +90,7 @@ namespace kwo170n
             }
             else
             {
-                c = RHa.K<object,object,object>("varchar(", (object)b, ")", '\u03AE', 1022);
+                c = StringConcatProxy.K<object,object,object>("varchar(", (object)b, ")", '\u03AE', 1022);
             }
             return (string)c;
         }

@@ -101,7 +101,7 @@ namespace kwo170n
             }
             else
             {
-                c = RHa.K<object,object,object>("VARCHAR2(", (object)b, " CHAR)", '\u01F4', 420);
+                c = StringConcatProxy.K<object,object,object>("VARCHAR2(", (object)b, " CHAR)", '\u01F4', 420);
             }
             return (string)c;
 		}

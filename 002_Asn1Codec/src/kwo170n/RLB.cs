@@ -238,7 +238,7 @@ namespace kwo170n
         }
         else
         {
-          ((ComponentCore)mainPart).m(RHa.K<object, object, object>("MaxParts=", (object)count, (object)3, '̀', 848));
+          ((ComponentCore)mainPart).m(StringConcatProxy.K<object, object, object>("MaxParts=", (object)count, (object)3, '̀', 848));
 
           RXH.a<System.Collections.ArrayList>(mainPart.uQ(), 596, 552);
 

@@ -478,7 +478,7 @@ namespace kwo170n
 			int counter = 0;
 			while (!file.E(new RMM(FLZ.B<string, string>(baseName, ".queued", 'Ư', 447))) && counter < 10000)
 			{
-				baseName = RHa.K<object, object, object>(TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 161, 154)), "_", counter++, 'ˠ', 688);
+				baseName = StringConcatProxy.K<object, object, object>(TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 161, 154)), "_", counter++, 'ˠ', 688);
 			}
 			return file.Z();
 		}

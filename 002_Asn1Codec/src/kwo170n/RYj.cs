@@ -644,7 +644,7 @@ namespace kwo170n
 			if (this.vs == OpError)
 			{
 				int errorCode = TextByteUtil.N(base.u, 2, 2);
-				string message = RHa.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u01D2', 386);
+				string message = StringConcatProxy.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u01D2', 386);
 				// The error text runs from byte 4 and leaves out its terminating zero byte.
 				message = RvB.J<string, string, string>(message, TextByteUtil.Sj(base.u, HeaderLength, this.state.L - HeaderLength - 1), ".", '\u01E9', 479);
 				throw new CodedException(iak, message);
@@ -669,7 +669,7 @@ namespace kwo170n
 				if (this.vs == OpError)
 				{
 					int errorCode = TextByteUtil.N(base.u, 2, 2);
-					string message = RHa.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u03ED', 957);
+					string message = StringConcatProxy.K<object, object, object>("Server error. [", (object)errorCode, "] ", '\u03ED', 957);
 					message = RvB.J<string, string, string>(message, TextByteUtil.Sj(base.u, HeaderLength, this.state.L - HeaderLength), ".", '\u01E2', 468);
 					throw new CodedException(iak, message);
 				}

@@ -697,7 +697,7 @@ namespace kwo170n
 
 		private void WriteQuoted(string value)
 		{
-			this.WriteRaw(RHa.K<object, object, object>(this.state.t, this.Escape(value), this.state.t, '\u035D', 781));
+			this.WriteRaw(StringConcatProxy.K<object, object, object>(this.state.t, this.Escape(value), this.state.t, '\u035D', 781));
 		}
 
 		private void WriteRaw(string text)

@@ -77,7 +77,7 @@ namespace kwo170n
             string prefix = attribute.X();
             if (prefix != null && aR.h<string>(prefix, 'Ϥ', '\u0381') > 0)
             {
-                WriteString(stream, RHa.K<object, object, object>(prefix, ':', attribute.y(), 'ʛ', 715));
+                WriteString(stream, StringConcatProxy.K<object, object, object>(prefix, ':', attribute.y(), 'ʛ', 715));
             }
             else
             {

@@ -3274,7 +3274,7 @@ namespace kwo170n
             string reason;
             try
             {
-                reason = RHa.K<object, object, object>(ab[1], ": ", socks4Errors[ab[1] - Socks4RequestGranted], 'ɪ', 570);
+                reason = StringConcatProxy.K<object, object, object>(ab[1], ": ", socks4Errors[ab[1] - Socks4RequestGranted], 'ɪ', 570);
             }
             catch (Exception)
             {
@@ -3542,7 +3542,7 @@ namespace kwo170n
                         string reason;
                         try
                         {
-                            reason = RHa.K<object, object, object>(ab[1], ": ", socks5Errors[(int)ab[1]], '˃', 659);
+                            reason = StringConcatProxy.K<object, object, object>(ab[1], ": ", socks5Errors[(int)ab[1]], '˃', 659);
                         }
                         catch (Exception)
                         {

@@ -82,7 +82,7 @@ internal sealed class RjE : RdS {
       // Children are addressed with one-based "[i]" indices, so the loop runs from 1 through the
       // count.
       for (int i = 1; i <= reader.bJ().v(); i++) {
-        reader.XX(RHa.K<object, object, object>("[", (object)i, "]", 'ͷ', 807));
+        reader.XX(StringConcatProxy.K<object, object, object>("[", (object)i, "]", 'ͷ', 807));
         if (IsElement("outline")) {
           // Top-level outlines are reported at level 0; nesting adds 1 per depth.
           ParseOutline(0);
@@ -139,7 +139,7 @@ internal sealed class RjE : RdS {
     Q(level, text, type, title, url, xmlUrl, htmlUrl, created, description, a.B());
 
     for (int i = 1; i <= reader.bJ().v(); i++) {
-      reader.XX(RHa.K<object, object, object>("[", (object)i, "]", '\u0379', 809));
+      reader.XX(StringConcatProxy.K<object, object, object>("[", (object)i, "]", '\u0379', 809));
       if (IsElement("outline")) {
         ParseOutline(level + 1);
       }

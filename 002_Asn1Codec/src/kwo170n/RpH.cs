@@ -385,7 +385,7 @@ namespace kwo170n
                     // Each group lookup uses the text after the group DN's first comma as the
                     // search base.
                     ldapState.P = RjB.m<string>((string)groups.r(index), MelmeTro.OdataOps.DeleteTable.t<string, string>((string)groups.r(index), ",", 167, 237) + 1, 638, 589);
-                    searchFilter = RHa.K<object, object, object>("(&(objectclass=group)(distinguishedName=", EscapeFilterValue((string)groups.r(index)), "))", 'Ώ', 991);
+                    searchFilter = StringConcatProxy.K<object, object, object>("(&(objectclass=group)(distinguishedName=", EscapeFilterValue((string)groups.r(index)), "))", 'Ώ', 991);
                     m(3);
                     K(S("name"), S("description"), S("distinguishedName"));
                 }
@@ -1126,34 +1126,34 @@ namespace kwo170n
         {
             switch (code)
             {
-                case 0: return RHa.K<object, object, object>("success(", code, ")", 'û', 171);
-                case 1: return RHa.K<object, object, object>("operationsError(", code, ")", 'Ê', 154);
-                case 2: return RHa.K<object, object, object>("protocolError(", code, ")", 'ʙ', 713);
-                case 3: return RHa.K<object, object, object>("timeLimitExceeded(", code, ")", 'ȅ', 597);
-                case 4: return RHa.K<object, object, object>("sizeLimitExceeded(", code, ")", 'š', 305);
-                case 5: return RHa.K<object, object, object>("compareFalse(", code, ")", 'ŝ', 269);
-                case 6: return RHa.K<object, object, object>("compareTrue(", code, ")", 'ϡ', 945);
-                case 7: return RHa.K<object, object, object>("authMethodNotSupported(", code, ")", '˿', 687);
-                case 8: return RHa.K<object, object, object>("strongerAuthRequired(", code, ")", 'ɹ', 553);
-                case 10: return RHa.K<object, object, object>("referral(", code, ")", 'ï', 191);
-                case 11: return RHa.K<object, object, object>("adminLimitExceeded(", code, ")", 'ɸ', 552);
-                case 12: return RHa.K<object, object, object>("unavailableCriticalExtension(", code, ")", 'e', 53);
-                case 13: return RHa.K<object, object, object>("confidentialityRequired(", code, ")", 'Ϯ', 958);
-                case 14: return RHa.K<object, object, object>("saslBindInProgress(", code, ")", 'ʙ', 713);
-                case 16: return RHa.K<object, object, object>("noSuchAttribute(", code, ")", '}', 45);
-                case 17: return RHa.K<object, object, object>("undefinedAttributeType(", code, ")", '˚', 650);
-                case 18: return RHa.K<object, object, object>("inappropriateMatching(", code, ")", 'ȁ', 593);
-                case 19: return RHa.K<object, object, object>("constraintViolation(", code, ")", ',', 124);
-                case 20: return RHa.K<object, object, object>("attributeOrValueExists(", code, ")", '%', 117);
-                case 21: return RHa.K<object, object, object>("invalidAttributeSyntax(", code, ")", 'ɇ', 535);
-                case 32: return RHa.K<object, object, object>("noSuchObject(", code, ")", 'Ξ', 974);
-                case 33: return RHa.K<object, object, object>("aliasProblem(", code, ")", '\u0345', 789);
-                case 34: return RHa.K<object, object, object>("invalidDNSyntax(", code, ")", 'ǫ', 443);
-                case 36: return RHa.K<object, object, object>("aliasDereferencingProblem(", code, ")", 'Ø', 136);
-                case 48: return RHa.K<object, object, object>("inappropriateAuthentication(", code, ")", 'ė', 327);
-                case 49: return RHa.K<object, object, object>("invalidCredentials(", code, ")", 'Ä', 148);
-                case 50: return RHa.K<object, object, object>("insufficientAccessRights(", code, ")", '´', 228);
-                case 51: return RHa.K<object, object, object>("busy(", code, ")", 'ͷ', 807);
+                case 0: return StringConcatProxy.K<object, object, object>("success(", code, ")", 'û', 171);
+                case 1: return StringConcatProxy.K<object, object, object>("operationsError(", code, ")", 'Ê', 154);
+                case 2: return StringConcatProxy.K<object, object, object>("protocolError(", code, ")", 'ʙ', 713);
+                case 3: return StringConcatProxy.K<object, object, object>("timeLimitExceeded(", code, ")", 'ȅ', 597);
+                case 4: return StringConcatProxy.K<object, object, object>("sizeLimitExceeded(", code, ")", 'š', 305);
+                case 5: return StringConcatProxy.K<object, object, object>("compareFalse(", code, ")", 'ŝ', 269);
+                case 6: return StringConcatProxy.K<object, object, object>("compareTrue(", code, ")", 'ϡ', 945);
+                case 7: return StringConcatProxy.K<object, object, object>("authMethodNotSupported(", code, ")", '˿', 687);
+                case 8: return StringConcatProxy.K<object, object, object>("strongerAuthRequired(", code, ")", 'ɹ', 553);
+                case 10: return StringConcatProxy.K<object, object, object>("referral(", code, ")", 'ï', 191);
+                case 11: return StringConcatProxy.K<object, object, object>("adminLimitExceeded(", code, ")", 'ɸ', 552);
+                case 12: return StringConcatProxy.K<object, object, object>("unavailableCriticalExtension(", code, ")", 'e', 53);
+                case 13: return StringConcatProxy.K<object, object, object>("confidentialityRequired(", code, ")", 'Ϯ', 958);
+                case 14: return StringConcatProxy.K<object, object, object>("saslBindInProgress(", code, ")", 'ʙ', 713);
+                case 16: return StringConcatProxy.K<object, object, object>("noSuchAttribute(", code, ")", '}', 45);
+                case 17: return StringConcatProxy.K<object, object, object>("undefinedAttributeType(", code, ")", '˚', 650);
+                case 18: return StringConcatProxy.K<object, object, object>("inappropriateMatching(", code, ")", 'ȁ', 593);
+                case 19: return StringConcatProxy.K<object, object, object>("constraintViolation(", code, ")", ',', 124);
+                case 20: return StringConcatProxy.K<object, object, object>("attributeOrValueExists(", code, ")", '%', 117);
+                case 21: return StringConcatProxy.K<object, object, object>("invalidAttributeSyntax(", code, ")", 'ɇ', 535);
+                case 32: return StringConcatProxy.K<object, object, object>("noSuchObject(", code, ")", 'Ξ', 974);
+                case 33: return StringConcatProxy.K<object, object, object>("aliasProblem(", code, ")", '\u0345', 789);
+                case 34: return StringConcatProxy.K<object, object, object>("invalidDNSyntax(", code, ")", 'ǫ', 443);
+                case 36: return StringConcatProxy.K<object, object, object>("aliasDereferencingProblem(", code, ")", 'Ø', 136);
+                case 48: return StringConcatProxy.K<object, object, object>("inappropriateAuthentication(", code, ")", 'ė', 327);
+                case 49: return StringConcatProxy.K<object, object, object>("invalidCredentials(", code, ")", 'Ä', 148);
+                case 50: return StringConcatProxy.K<object, object, object>("insufficientAccessRights(", code, ")", '´', 228);
+                case 51: return StringConcatProxy.K<object, object, object>("busy(", code, ")", 'ͷ', 807);
                 case 52: return "unavailable(" + code + ")";
                 case 53: return "unwillingToPerform(" + code + ")";
                 case 54: return "loopDetect(" + code + ")";
@@ -2066,7 +2066,7 @@ namespace kwo170n
                                 }
                                 else if (pv != 0)
                                 {
-                                    dl(new CodedException(336, RHa.K<object, object, object>("Cannot establish secure connection. Server error code [", pv, "]", 'Ͳ', 802)));
+                                    dl(new CodedException(336, StringConcatProxy.K<object, object, object>("Cannot establish secure connection. Server error code [", pv, "]", 'Ͳ', 802)));
                                 }
                                 else
                                 {
@@ -2087,7 +2087,7 @@ namespace kwo170n
                             break;
                         default:
                             pv = 336;
-                            gjv = RHa.K<object, object, object>("unknown response type: ", response.J(), ".", 'µ', 229);
+                            gjv = StringConcatProxy.K<object, object, object>("unknown response type: ", response.J(), ".", 'µ', 229);
                             AppendLog(gjv, null, log);
                             dl(new CodedException(336, FLZ.B<string, string>("LDAP protocol error. ", gjv, 'Ǎ', 477)));
                             B(gga);

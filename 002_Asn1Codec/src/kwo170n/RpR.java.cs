@@ -88,7 +88,7 @@ namespace kwo170n
             }
 
             // A node without a name is shown by its position, for example "[3]".
-            return (object) RHa.K<object, object, object>("[", (object) position, "]", '\u0005', 85) as string;
+            return (object) StringConcatProxy.K<object, object, object>("[", (object) position, "]", '\u0005', 85) as string;
         }
 
         public string P(bool skipFirst)

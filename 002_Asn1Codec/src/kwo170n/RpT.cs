@@ -118,16 +118,16 @@ namespace kwo170n
 						{
 							int index = 0;
 							object sid = "S";
-							sid = RHa.K<object, object, object>(sid as string, "-", raw[index++], 'έ', 1021);
-							sid = RHa.K<object, object, object>(sid as string, "-", raw[index++], 'ȼ', 620);
+							sid = StringConcatProxy.K<object, object, object>(sid as string, "-", raw[index++], 'έ', 1021);
+							sid = StringConcatProxy.K<object, object, object>(sid as string, "-", raw[index++], 'ȼ', 620);
 							index += 6;
-							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'ϛ', 907);
+							sid = StringConcatProxy.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'ϛ', 907);
 							index += 4;
-							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'ƻ', 491);
+							sid = StringConcatProxy.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'ƻ', 491);
 							index += 4;
-							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'Ý', 141);
+							sid = StringConcatProxy.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), 'Ý', 141);
 							index += 4;
-							sid = RHa.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), '˩', 697);
+							sid = StringConcatProxy.K<object, object, object>(sid as string, "-", TextByteUtil.Sq(raw, index, 4), '˩', 697);
 							index += 4;
 							sid = string.Concat(sid as string, "-", TextByteUtil.Sq(raw, index, 4));
 							result = this.owner.DW(sid as string);

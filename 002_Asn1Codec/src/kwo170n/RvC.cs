@@ -460,7 +460,7 @@ namespace kwo170n
                 for (int i = 0; i < 4; i++)
                 {
                     int octet = TextByteUtil.Z(parts.NextToken());
-                    result = RHa.K<object, object, object>(octet, ".", result, 'ͥ', 821);
+                    result = StringConcatProxy.K<object, object, object>(octet, ".", result, 'ͥ', 821);
                 }
                 result = FLZ.B<string, string>(result, "in-addr.arpa", 'ϓ', 963);
             }
@@ -508,7 +508,7 @@ namespace kwo170n
                             }
                             for (int j = 0; j < aR.h<string>(group, '÷', '\u0092'); j++)
                             {
-                                result = RHa.K<object, object, object>(RBg.m<string>(group, j, 'Ƶ', 'ƹ'), ".", result, 'ɩ', 569);
+                                result = StringConcatProxy.K<object, object, object>(RBg.m<string>(group, j, 'Ƶ', 'ƹ'), ".", result, 'ɩ', 569);
                             }
                         }
                     }

@@ -3274,7 +3274,7 @@ namespace kwo170n
 					NN(q, @as);
 				}
 				ff(Pl(hzm.M.x));
-				ff(RHa.K<object, object, object>("Selected ", hzm.M.hxp.i, " cipher suite", 'ͽ', 813));
+				ff(StringConcatProxy.K<object, object, object>("Selected ", hzm.M.hxp.i, " cipher suite", 'ͽ', 813));
 				hyw = 1;
 				hyz = false;
 				bo = hzm.P == null || !(((byte[])(object)ae).Length > 0);
@@ -6114,7 +6114,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((Riw)z).Fz(RHa.K<object, object, object>("Unknown (", (object)q, ")", 'β', 994));
+					((Riw)z).Fz(StringConcatProxy.K<object, object, object>("Unknown (", (object)q, ")", 'β', 994));
 				}
 				break;
 			}

@@ -214,13 +214,13 @@ namespace kwo170n {
                 }
                 try {
                     int count = this.target.O(name);
-                    object key = RHa.K<object, object, object>(name, '#', count + 1, 'ʽ', 749);
+                    object key = StringConcatProxy.K<object, object, object>(name, '#', count + 1, 'ʽ', 749);
                     this.target.xo(key as string, nXk.Y<object>(state.y, 792, '͕'));
                     int colon = MelmeTro.OdataOps.DeleteTable.t<string, string>(name, ":", 518, 588);
                     if (colon != -1) {
                         name = Ek.n(name, colon + 1);
                         count = this.target.O(name);
-                        key = RHa.K<object, object, object>(name, '#', count + 1, 'ʓ', 707);
+                        key = StringConcatProxy.K<object, object, object>(name, '#', count + 1, 'ʓ', 707);
                         this.target.xo(key as string, nXk.Y<object>(state.y, 951, 'Ϻ'));
                     }
                     state.y.j(0);

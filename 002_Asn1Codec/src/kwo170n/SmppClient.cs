@@ -470,7 +470,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("MC receipt must be between 0 and ", 3, ".", 'ɷ', 551));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("MC receipt must be between 0 and ", 3, ".", 'ɷ', 551));
             }
             wx = value;
         }
@@ -484,7 +484,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("SME acknowledgement receipt must be between 0 and ", 3, ".", '˵', 677));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("SME acknowledgement receipt must be between 0 and ", 3, ".", '˵', 677));
             }
             this.wQ = value;
         }
@@ -528,7 +528,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("Message Priority must be between 0 and ", 3, ".", '\u0007', 87));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("Message Priority must be between 0 and ", 3, ".", '\u0007', 87));
             }
             wN = value;
         }
@@ -547,7 +547,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value < hrv.Length))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("Service type must be between 0 and ", hrv.Length - 1, ".", 'ɦ', 566));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("Service type must be between 0 and ", hrv.Length - 1, ".", 'ɦ', 566));
             }
             this.iT = value;
         }
@@ -619,7 +619,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("MessageMode must be between 0 and ", 3, ".", 'ʮ', 766));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("MessageMode must be between 0 and ", 3, ".", 'ʮ', 766));
             }
             messageMode = value;
         }
@@ -633,7 +633,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 2))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("MessageType must be between 0 and ", 2, ".", 'Ϟ', 910));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("MessageType must be between 0 and ", 2, ".", 'Ϟ', 910));
             }
             state.h = value;
         }
@@ -652,7 +652,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("GSMSpecificFeatures must be between 0 and ", 3, ".", 'ʙ', 713));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("GSMSpecificFeatures must be between 0 and ", 3, ".", 'ʙ', 713));
             }
             this.wC = value;
         }
@@ -666,7 +666,7 @@ namespace kwo170n
         {
             if (!(value >= 0 && value <= 3))
             {
-                throw new OpmlException(623, RHa.K<object, object, object>("ANSISpecificFeatures must be between 0 and ", 3, ".", 'ɕ', 517));
+                throw new OpmlException(623, StringConcatProxy.K<object, object, object>("ANSISpecificFeatures must be between 0 and ", 3, ".", 'ɕ', 517));
             }
             ansiFeatures = value;
         }
@@ -1804,7 +1804,7 @@ namespace kwo170n
             CheckProtocol(0);
             if (data.Length > 254)
             {
-                throw new OpmlException(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 254, ".", '\u0083', 211));
+                throw new OpmlException(625, StringConcatProxy.K<object, object, object>("Message body too long: cannot be longer than ", 254, ".", '\u0083', 211));
             }
             int command;
             state.y = new CimdWriter();
@@ -1937,7 +1937,7 @@ namespace kwo170n
         {
             if (data.Length > 65535)
             {
-                throw new OpmlException(625, RHa.K<object, object, object>("Data body too long: cannot be longer than ", 65535, ".", 'ʚ', 714));
+                throw new OpmlException(625, StringConcatProxy.K<object, object, object>("Data body too long: cannot be longer than ", 65535, ".", 'ʚ', 714));
             }
             string result;
             object syncRoot = SyncRoot;
@@ -2071,7 +2071,7 @@ namespace kwo170n
             CheckProtocol(0);
             if (aR.h<string>(text, 'ί', 'ϊ') > 255)
             {
-                throw new OpmlException(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 255, ".", '͡', 817));
+                throw new OpmlException(625, StringConcatProxy.K<object, object, object>("Message body too long: cannot be longer than ", 255, ".", '͡', 817));
             }
             object syncRoot = SyncRoot;
             Yd.w<object>(syncRoot, 925, 938);
@@ -2418,7 +2418,7 @@ namespace kwo170n
             }
             if (checkError && response.HasError())
             {
-                throw new OpmlException(620, RHa.K<object, object, object>(response.GetErrorCode(), ": ", response.Rewind(), 'ǌ', 412));
+                throw new OpmlException(620, StringConcatProxy.K<object, object, object>(response.GetErrorCode(), ": ", response.Rewind(), 'ǌ', 412));
             }
         }
 
@@ -2549,7 +2549,7 @@ namespace kwo170n
                 {
                     if (parameter == 900)
                     {
-                        throw new OpmlException(620, RHa.K<object, object, object>(response.GetErrorCode(), ": ", response.Rewind(), 'C', 19));
+                        throw new OpmlException(620, StringConcatProxy.K<object, object, object>(response.GetErrorCode(), ": ", response.Rewind(), 'C', 19));
                     }
                     response.SkipField();
                 }
@@ -2906,7 +2906,7 @@ namespace kwo170n
                     }
                 case 98:
                     waitingForResponse = false;
-                    SetError(new OpmlException(620, RHa.K<object, object, object>(packet.GetErrorCode(), ": ", packet.Rewind(), '}', 45)));
+                    SetError(new OpmlException(620, StringConcatProxy.K<object, object, object>(packet.GetErrorCode(), ": ", packet.Rewind(), '}', 45)));
                     return true;
                 case 99:
                     waitingForResponse = false;

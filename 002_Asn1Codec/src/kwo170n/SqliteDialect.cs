@@ -155,7 +155,7 @@ namespace kwo170n
         /// </summary>
         public override string ce(bool a, int b)
         {
-            object c = RHa.K<object,object,object>("nvarchar(", (object)b, ")", '\u0176', 294);
+            object c = StringConcatProxy.K<object,object,object>("nvarchar(", (object)b, ")", '\u0176', 294);
             return c as string;
         }
 

@@ -1695,7 +1695,7 @@ namespace kwo170n
 				while (st.O() > 0)
 				{
 					String oid = nextToken(st);
-					if (RMS.N(nextToken(st), "=", 66, 115))
+					if (StringEqualityProxy.N(nextToken(st), "=", 66, 115))
 					{
 						return DN;
 					}
@@ -1707,7 +1707,7 @@ namespace kwo170n
 					{
 						break;
 					}
-					if (RMS.N(o, ",", 89, 104))
+					if (StringEqualityProxy.N(o, ",", 89, 104))
 					{
 						return DN;
 					}

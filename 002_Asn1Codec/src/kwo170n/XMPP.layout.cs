@@ -1314,7 +1314,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       for (int i = 1; i <= count; i++)
       {
-        this.state.p.XX(RHa.K<object, object, object>("/iq/query/[", i, "]", 'ä', 180));
+        this.state.p.XX(StringConcatProxy.K<object, object, object>("/iq/query/[", i, "]", 'ä', 180));
 
         string name = this.state.p.pw();
 
@@ -1466,7 +1466,7 @@ internal sealed class RaH:RdH, ITransferListener
 
     for (int i = 1; i <= count; i++)
     {
-      this.state.p.XX(RHa.K<object, object, object>("[", i, "]", '1', 97));
+      this.state.p.XX(StringConcatProxy.K<object, object, object>("[", i, "]", '1', 97));
       if (this.IsElement("resource"))
       {
         if (aR.h<string>(this.r(), 'Ɇ', 'ȣ') > 0)
@@ -2562,14 +2562,14 @@ internal sealed class RaH:RdH, ITransferListener
     {
       for (int i = 1; i <= this.state.p.bJ().v(); ++i)
       {
-        this.state.p.XX(RHa.K<object, object, object>("[", i, "]", '[', 11));
+        this.state.p.XX(StringConcatProxy.K<object, object, object>("[", i, "]", '[', 11));
 
         // SASL authentication
         if (this.IsElement("mechanisms", SaslNamespace))
         {
           for (int j = 1; j <= this.state.p.bJ().v() && !this.state.b; ++j)
           {
-            this.state.p.XX(RHa.K<object, object, object>("mechanism[", j, "]", 'Ƙ', 456));
+            this.state.p.XX(StringConcatProxy.K<object, object, object>("mechanism[", j, "]", 'Ƙ', 456));
 
             ListAddProxy.R<object, ArrayList>(
                 this.serverAuthMethods, 
@@ -2623,7 +2623,7 @@ internal sealed class RaH:RdH, ITransferListener
         {
           for (int j = 1; j <= this.state.p.bJ().v(); ++j)
           {
-            this.state.p.XX(RHa.K<object, object, object>("method[", j, "]", '́', 785));
+            this.state.p.XX(StringConcatProxy.K<object, object, object>("method[", j, "]", '́', 785));
 
             ListAddProxy.R<object, ArrayList>(this.state.W, this.state.p.UE(), 97, 2);
 
@@ -2717,7 +2717,7 @@ internal sealed class RaH:RdH, ITransferListener
       int count = this.state.p.bJ().v();
       for (int i = 1; i <= count; i++)
       {
-        this.state.p.XX(RHa.K<object, object, object>("[", i, "]", 'ǆ', 406));
+        this.state.p.XX(StringConcatProxy.K<object, object, object>("[", i, "]", 'ǆ', 406));
         string name = this.state.p.pw();
 
         if (TextByteUtil.Be(name, "show"))
@@ -2787,7 +2787,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       this.YI(code, this.state.p.pO());
 
-      errorCodes = RHa.K<object, object, object>(",", code, ",", 'Φ', 1014);
+      errorCodes = StringConcatProxy.K<object, object, object>(",", code, ",", 'Φ', 1014);
     }
 
     if (!(messageTypeIndex == vt && 
@@ -2803,7 +2803,7 @@ internal sealed class RaH:RdH, ITransferListener
       int count = this.state.p.bJ().v();
       for (int i = 1; i <= count; i++)
       {
-        this.state.p.XX(RHa.K<object, object, object>("/message/[", i, "]", 'ʳ', 739));
+        this.state.p.XX(StringConcatProxy.K<object, object, object>("/message/[", i, "]", 'ʳ', 739));
 
         string name = this.state.p.pw();
         if (TextByteUtil.Be(name, "body"))
@@ -3449,7 +3449,7 @@ internal sealed class RaH:RdH, ITransferListener
   {
     Raw xmppBuddy = new Raw(this);
 
-    this.state.p.XX(RHa.K<object, object, object>("[", n + 1, "]", 'ş', 271));
+    this.state.p.XX(StringConcatProxy.K<object, object, object>("[", n + 1, "]", 'ş', 271));
 
     if (!this.IsElement("item"))
     {
@@ -3477,7 +3477,7 @@ internal sealed class RaH:RdH, ITransferListener
     int number_of_groups = this.state.p.bJ().v();
     for (int i = 1; i <= number_of_groups; i++)
     {
-      this.state.p.XX(RHa.K<object, object, object>("[", i, "]", '\u000C', 92));
+      this.state.p.XX(StringConcatProxy.K<object, object, object>("[", i, "]", '\u000C', 92));
 
       if (!this.IsElement("group"))
       {

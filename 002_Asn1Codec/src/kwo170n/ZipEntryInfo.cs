@@ -545,7 +545,7 @@ namespace kwo170n
 			fields.AesVersion = FHj.i(data, 0);
 			if (fields.AesVersion != 1 && fields.AesVersion != 2)
 			{
-				throw new IOException(RHa.K<object, object, object>("AES: Unknown specification. [", fields.AesVersion, "]", 'ʼ', 748));
+				throw new IOException(StringConcatProxy.K<object, object, object>("AES: Unknown specification. [", fields.AesVersion, "]", 'ʼ', 748));
 			}
 			int vendor = FHj.i(data, 2);
 			keyStrength = data[4];

@@ -1125,7 +1125,7 @@ namespace kwo170n
 		{
 			if (this.a(sText))
 			{
-				sText = RHa.K<object, object, object>(this.i[0], sText, this.i[1], 'α', 993) as string;
+				sText = StringConcatProxy.K<object, object, object>(this.i[0], sText, this.i[1], 'α', 993) as string;
 			}
 			return sText;
 		}
@@ -1159,7 +1159,7 @@ namespace kwo170n
 
 		protected virtual string K(string sText, char[] arrEncapsulators)
 		{
-			return RHa.K<object, object, object>(arrEncapsulators[0], sText, arrEncapsulators[1], 'έ', 1021) as string;
+			return StringConcatProxy.K<object, object, object>(arrEncapsulators[0], sText, arrEncapsulators[1], 'έ', 1021) as string;
 		}
 
 		public virtual string D(string objName)

@@ -152,7 +152,7 @@ namespace kwo170n
 					result = "OAUTH";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ο', 1007));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ο', 1007));
 				}
 				return result as string;
 			}
@@ -381,7 +381,7 @@ namespace kwo170n
 					convertible = "QUERY_STRING";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʳ', 739));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ʳ', 739));
 				}
 				return (string)convertible;
 			}
@@ -507,7 +507,7 @@ namespace kwo170n
 					result = "SOCKS5";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Å', 149));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'Å', 149));
 				}
 				return result as string;
 			}
@@ -665,7 +665,7 @@ namespace kwo170n
 					enumerable = "SAME_SCHEME";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '͚', 778));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '͚', 778));
 				}
 				return (string)enumerable;
 			}
@@ -1021,7 +1021,7 @@ namespace kwo170n
 					convertible = "NEGOTIATE";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ǿ', 431));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ǿ', 431));
 				}
 				return (string)convertible;
 			}
@@ -1199,7 +1199,7 @@ namespace kwo170n
 					enumerable = "TUNNEL";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'c', 51));
 				}
 				return (string)enumerable;
 			}
@@ -1750,7 +1750,7 @@ namespace kwo170n
 					enumerable = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", '{', 43));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", '{', 43));
 				}
 				return (string)enumerable;
 			}
@@ -2414,7 +2414,7 @@ namespace kwo170n
 					enumerable = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϸ', 936));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'ϸ', 936));
 				}
 				return (string)enumerable;
 			}
@@ -2898,7 +2898,7 @@ namespace kwo170n
 					enumerable = "XMLBLOB";
 					break;
 				default:
-					throw new CodedException(RHa.K<object, object, object>("The Enum value '", value, "' is invalid.", 'è', 184));
+					throw new CodedException(StringConcatProxy.K<object, object, object>("The Enum value '", value, "' is invalid.", 'è', 184));
 				}
 				return (string)enumerable;
 			}

@@ -71,7 +71,7 @@ namespace kwo170n
                         int index = W.xi() - 2;
                         if (Fkj.Q<string, string>(W.xS(index), "[", 344, 354))
                         {
-                            PushPath(RHa.K<object, object, object>("[", W.xC(index), "]", '|', 44));
+                            PushPath(StringConcatProxy.K<object, object, object>("[", W.xC(index), "]", '|', 44));
                         }
                         else
                         {
@@ -509,7 +509,7 @@ namespace kwo170n
                         {
                             if (Fkj.Q<string, string>(W.xS(index), "[", 966, 1020))
                             {
-                                PushPath(RHa.K<object, object, object>("[", W.xC(index), "]", 'ɰ', 544));
+                                PushPath(StringConcatProxy.K<object, object, object>("[", W.xC(index), "]", 'ɰ', 544));
                             }
                             else
                             {

@@ -64,7 +64,7 @@ namespace kwo170n
 				array[0] = "0";
 				array[1] = Ega.K<object, object>("", decimals, '\u036B', '\u0314');
 				object zeros = replicate.kF(array);
-				format = RHa.K<object, object, object>(format, ".", zeros, '_', 15);
+				format = StringConcatProxy.K<object, object, object>(format, ".", zeros, '_', 15);
 			}
 			return rounded.ToString(format as string);
 		}

@@ -1241,7 +1241,7 @@ namespace kwo170n
                 dds.m(catalogs);
             }
 
-            connection.et(RHa.K<object, object, object>("Caching ", catalogs.Length, " catalogs.", 'ì', 188), 2);
+            connection.et(StringConcatProxy.K<object, object, object>("Caching ", catalogs.Length, " catalogs.", 'ì', 188), 2);
         }
 
 
@@ -1267,7 +1267,7 @@ namespace kwo170n
 
             if (catalogs as String[] != null)
             {
-                connection.et(RHa.K<object, object, object>("Retrieved ", (catalogs as string[]).Length, " cached catalog.", '͗', 775), 2);
+                connection.et(StringConcatProxy.K<object, object, object>("Retrieved ", (catalogs as string[]).Length, " cached catalog.", '͗', 775), 2);
             }
 
             return (catalogs as string[]);

@@ -76,7 +76,7 @@ namespace kwo170n
 					{
 						for (int j = 0; j < block; j++)
 						{
-							string cname = (string)RHa.K<object, object, object>(text, "#", j + 1, 'Ű', 288);
+							string cname = (string)StringConcatProxy.K<object, object, object>(text, "#", j + 1, 'Ű', 288);
 							value = (string)result.YY(cname);
 							this.i(sb, cname, value);
 						}
@@ -258,7 +258,7 @@ namespace kwo170n
 				int num = (int)this.G.K(c);
 				if (this.j != null)
 				{
-					context.lV((string)RHa.K<object, object, object>(c, "#", num, 'Ŀ', 367), ngB.kk(nXk.Y<object>(this.j, 142, 'Ã')));
+					context.lV((string)StringConcatProxy.K<object, object, object>(c, "#", num, 'Ŀ', 367), ngB.kk(nXk.Y<object>(this.j, 142, 'Ã')));
 				}
 				this.j = null;
 			}

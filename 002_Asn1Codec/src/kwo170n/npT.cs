@@ -203,7 +203,7 @@ namespace kwo170n {
     }
 
     protected internal virtual void tG(int b) {
-      throw new ua("Collection", RHa.K<object, object, object>("The index '", (object)b, "' is out of range.", 'ͫ', 827));
+      throw new ua("Collection", StringConcatProxy.K<object, object, object>("The index '", (object)b, "' is out of range.", 'ͫ', 827));
     }
 
     protected internal virtual void td(string b) {

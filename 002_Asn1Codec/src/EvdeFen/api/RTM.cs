@@ -303,7 +303,7 @@ namespace evdefen.api{
 				
 				// Reads ReferentialConstraint[1], [2] and so on until one is missing, stepping
 				// back to the parent after each.
-				while(rdr.DI(RHa.K<object, object, object>("ReferentialConstraint[", (object)v3++, "]", '\u0275', 549)))
+				while(rdr.DI(StringConcatProxy.K<object, object, object>("ReferentialConstraint[", (object)v3++, "]", '\u0275', 549)))
 				{
 					RTC v4 = new RTC(rdr.Z("Property"), rdr.Z("ReferencedProperty"));
 					ListAddProxy.R<object, ArrayList>(this.constraints, v4, 610, 513);

@@ -204,7 +204,7 @@ namespace mirorel.data
 				{
 					// On a name clash the key is prefixed with the last step of the current
 					// element name, then the separator is appended until the key is unused.
-					name = RHa.K<object, object, object>(ToKey(RjB.m<string>(GetCurrentName(), CharIndexOfProxy.o<string>(GetCurrentName(), '/', 274, 295) + 1, 831, 780), separator), separator, name, 'ρ', 913);
+					name = StringConcatProxy.K<object, object, object>(ToKey(RjB.m<string>(GetCurrentName(), CharIndexOfProxy.o<string>(GetCurrentName(), '/', 274, 295) + 1, 831, 780), separator), separator, name, 'ρ', 913);
 
 					if (state.b)
 						name = Http2ConnectionState.T<string>(name, 579, 'ɤ');

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class RHa
+	internal static class StringConcatProxy
 	{
 		internal static string K<T0, T1, T2>(T0 first, T1 second, T2 third, int key, int check)
 		{

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class RMS
+	internal static class StringEqualityProxy
 	{
 		internal static bool N<T0, T1>(T0 left, T1 right, int key, int check)
 		{
