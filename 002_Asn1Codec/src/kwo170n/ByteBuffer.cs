@@ -586,7 +586,7 @@ namespace kwo170n {
             int num2 = 0;
             while (num2 < 8)
             {
-                Rda.H<string>(((value & mask) == 0) ? "0" : "1", 222, 154);
+                AtomFeedEntry.H<string>(((value & mask) == 0) ? "0" : "1", 222, 154);
                 mask >>= 1;
                 num2++;
             }
@@ -604,7 +604,7 @@ namespace kwo170n {
                     QM.R<TextWriter>(RwE.l(830, 826), 448, 434);
                 }
                 PrintBits(value);
-                Rda.H<string>(" ", 428, 488);
+                AtomFeedEntry.H<string>(" ", 428, 488);
             }
         }
 

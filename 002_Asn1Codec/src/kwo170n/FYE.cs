@@ -1118,7 +1118,7 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// This is the same pattern as the El() group, over the L() list, whose items are cast to
-		/// Rda.
+		/// AtomFeedEntry.
 		/// </summary>
 		public void JS(int index)
 		{
@@ -1131,29 +1131,29 @@ namespace kwo170n
 			RXH.a<ArrayList>(arrayList, 699, 711);
 		}
 		/// <summary>
-		/// Fa, JY, D and r each add a new Rda built from none, one, two or three strings. LF, La,
-		/// jx and J(string, string, string) use the same constructors but hand a single Rda to y
+		/// Fa, JY, D and r each add a new AtomFeedEntry built from none, one, two or three strings. LF, La,
+		/// jx and J(string, string, string) use the same constructors but hand a single AtomFeedEntry to y
 		/// instead.
 		/// </summary>
 		public void Fa()
 		{
 			ArrayList arrayList = this.component.w.L();
-			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(), 16, 115);
+			ListAddProxy.R<object, ArrayList>(arrayList, new AtomFeedEntry(), 16, 115);
 		}
 		public void JY(string first)
 		{
 			ArrayList arrayList = this.component.w.L();
-			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(first), 225, 130);
+			ListAddProxy.R<object, ArrayList>(arrayList, new AtomFeedEntry(first), 225, 130);
 		}
 		public void D(string first, string second)
 		{
 			ArrayList arrayList = this.component.w.L();
-			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(first, second), 844, 815);
+			ListAddProxy.R<object, ArrayList>(arrayList, new AtomFeedEntry(first, second), 844, 815);
 		}
 		public void r(string first, string second, string third)
 		{
 			ArrayList arrayList = this.component.w.L();
-			ListAddProxy.R<object, ArrayList>(arrayList, new Rda(first, second, third), 47, 76);
+			ListAddProxy.R<object, ArrayList>(arrayList, new AtomFeedEntry(first, second, third), 47, 76);
 		}
 		public int FL()
 		{
@@ -1163,7 +1163,7 @@ namespace kwo170n
 		public string Jh(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 793, 791);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 793, 791);
 			return item.C();
 		}
 		public void B(int index, string value)
@@ -1171,7 +1171,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 186, 180);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 186, 180);
 				item.m(value);
 			}
 			catch (CodedException ex)
@@ -1182,7 +1182,7 @@ namespace kwo170n
 		public string Ja(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 370, 380);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 370, 380);
 			return item.J();
 		}
 		public void w(int index, string value)
@@ -1190,7 +1190,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 1007, 993);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 1007, 993);
 				item.C(value);
 			}
 			catch (CodedException ex)
@@ -1201,7 +1201,7 @@ namespace kwo170n
 		public string JG(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 417, 431);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 417, 431);
 			return (string)item.u();
 		}
 		public void f(int index, string value)
@@ -1209,7 +1209,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 182, 184);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 182, 184);
 				item.g(value);
 			}
 			catch (CodedException ex)
@@ -1220,7 +1220,7 @@ namespace kwo170n
 		public string Jd(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 499, 509);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 499, 509);
 			return (string)item.S();
 		}
 		public void y(int index, string value)
@@ -1228,7 +1228,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 722, 732);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 722, 732);
 				item.S(value);
 			}
 			catch (CodedException ex)
@@ -1239,7 +1239,7 @@ namespace kwo170n
 		public string JB(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 212, 218);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 212, 218);
 			return item.D();
 		}
 		public void E(int index, string value)
@@ -1247,7 +1247,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 132, 138);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 132, 138);
 				item.J(value);
 			}
 			catch (CodedException ex)
@@ -1258,7 +1258,7 @@ namespace kwo170n
 		public string Jz(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 119, 121);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 119, 121);
 			return item.O();
 		}
 		public void a(int index, string value)
@@ -1266,7 +1266,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 182, 184);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 182, 184);
 				item.f(value);
 			}
 			catch (CodedException ex)
@@ -1277,7 +1277,7 @@ namespace kwo170n
 		public string iQ(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 730, 724);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 730, 724);
 			return item.L();
 		}
 		public void Q(int index, string value)
@@ -1285,7 +1285,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 631, 633);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 631, 633);
 				item.Q(value);
 			}
 			catch (CodedException ex)
@@ -1300,7 +1300,7 @@ namespace kwo170n
 		public int iW(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 925, 915);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 925, 915);
 			return item.m();
 		}
 		public void li(int index, int value)
@@ -1308,7 +1308,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 734, 720);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 734, 720);
 				item.P(value);
 			}
 			catch (CodedException ex)
@@ -1319,7 +1319,7 @@ namespace kwo170n
 		public string it(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 215, 217);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 215, 217);
 			return item.P();
 		}
 		public void lC(int index, string value)
@@ -1327,7 +1327,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 704, 718);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 704, 718);
 				item.K(value);
 			}
 			catch (CodedException ex)
@@ -1338,7 +1338,7 @@ namespace kwo170n
 		public string iJ(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 523, 517);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 523, 517);
 			return (string)item.K();
 		}
 		public void lN(int index, string value)
@@ -1346,7 +1346,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 118, 120);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 118, 120);
 				item.Z(value);
 			}
 			catch (CodedException ex)
@@ -1357,7 +1357,7 @@ namespace kwo170n
 		public string ii(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 670, 656);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 670, 656);
 			return item.Q();
 		}
 		public void lD(int index, string value)
@@ -1365,7 +1365,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 714, 708);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 714, 708);
 				item.Wr(value);
 			}
 			catch (CodedException ex)
@@ -1376,7 +1376,7 @@ namespace kwo170n
 		public string iU(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 811, 805);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 811, 805);
 			return item.Z();
 		}
 		public void lB(int index, string value)
@@ -1384,7 +1384,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 234, 228);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 234, 228);
 				item.WD(value);
 			}
 			catch (CodedException ex)
@@ -1395,7 +1395,7 @@ namespace kwo170n
 		public string iv(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 844, 834);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 844, 834);
 			return (string)item.fG();
 		}
 		public void lw(int index, string value)
@@ -1403,7 +1403,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 992, 1006);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 992, 1006);
 				item.WB(value);
 			}
 			catch (CodedException ex)
@@ -1414,7 +1414,7 @@ namespace kwo170n
 		public string iF(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 949, 955);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 949, 955);
 			return (string)item.fP();
 		}
 		public void lf(int index, string value)
@@ -1422,7 +1422,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 384, 398);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 384, 398);
 				item.jc(value);
 			}
 			catch (CodedException ex)
@@ -1433,7 +1433,7 @@ namespace kwo170n
 		public string iR(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 717, 707);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 717, 707);
 			return item.ff();
 		}
 		public void ly(int index, string value)
@@ -1441,7 +1441,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 663, 665);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 663, 665);
 				item.Wy(value);
 			}
 			catch (CodedException ex)
@@ -1452,7 +1452,7 @@ namespace kwo170n
 		public string iL(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 696, 694);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 696, 694);
 			return (string)item.fw();
 		}
 		public void lE(int index, string value)
@@ -1460,7 +1460,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 69, 75);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 69, 75);
 				item.Wm(value);
 			}
 			catch (CodedException ex)
@@ -1471,7 +1471,7 @@ namespace kwo170n
 		public string @in(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 946, 956);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 946, 956);
 			return item.fI();
 		}
 		public void la(int index, string value)
@@ -1479,7 +1479,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 589, 579);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 589, 579);
 				item.WC(value);
 			}
 			catch (CodedException ex)
@@ -1490,7 +1490,7 @@ namespace kwo170n
 		public string ie(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 655, 641);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 655, 641);
 			return (string)item.fC();
 		}
 		public void lQ(int index, string value)
@@ -1498,7 +1498,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 662, 664);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 662, 664);
 				item.Wg(value);
 			}
 			catch (CodedException ex)
@@ -1509,7 +1509,7 @@ namespace kwo170n
 		public string ic(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 350, 336);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 350, 336);
 			return (string)item.fV();
 		}
 		public void ji(int index, string value)
@@ -1517,7 +1517,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 926, 912);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 926, 912);
 				item.WS(value);
 			}
 			catch (CodedException ex)
@@ -1528,7 +1528,7 @@ namespace kwo170n
 		public string iM(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 22, 24);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 22, 24);
 			return item.fb();
 		}
 		public void jl(int index, string value)
@@ -1536,7 +1536,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 448, 462);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 448, 462);
 				item.WJ(value);
 			}
 			catch (CodedException ex)
@@ -1547,7 +1547,7 @@ namespace kwo170n
 		public string ix(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 584, 582);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 584, 582);
 			return item.fe();
 		}
 		public void jj(int index, string value)
@@ -1555,7 +1555,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 43, 37);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 43, 37);
 				item.Wf(value);
 			}
 			catch (CodedException ex)
@@ -1566,7 +1566,7 @@ namespace kwo170n
 		public string ik(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 441, 439);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 441, 439);
 			return item.fJ();
 		}
 		public void jC(int index, string value)
@@ -1574,7 +1574,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 774, 776);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 774, 776);
 				item.WQ(value);
 			}
 			catch (CodedException ex)
@@ -1585,7 +1585,7 @@ namespace kwo170n
 		public string iO(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 649, 647);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 649, 647);
 			return item.fu();
 		}
 		public void jk(int index, string value)
@@ -1593,7 +1593,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 777, 775);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 777, 775);
 				item.WP(value);
 			}
 			catch (CodedException ex)
@@ -1604,7 +1604,7 @@ namespace kwo170n
 		public string ip(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 958, 944);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 958, 944);
 			return (string)item.fh();
 		}
 		public void jV(int index, string value)
@@ -1612,7 +1612,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 557, 547);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 557, 547);
 				item.WK(value);
 			}
 			catch (CodedException ex)
@@ -1623,7 +1623,7 @@ namespace kwo170n
 		public string iS(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 804, 810);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 804, 810);
 			return item.fn();
 		}
 		public void jN(int index, string value)
@@ -1631,7 +1631,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 988, 978);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 988, 978);
 				item.WZ(value);
 			}
 			catch (CodedException ex)
@@ -1642,7 +1642,7 @@ namespace kwo170n
 		public int iY(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 923, 917);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 923, 917);
 			return item.fA();
 		}
 		public void jo(int index, int value)
@@ -1650,7 +1650,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 450, 460);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 450, 460);
 				item.ro(value);
 			}
 			catch (CodedException ex)
@@ -1661,7 +1661,7 @@ namespace kwo170n
 		public string ih(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 291, 301);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 291, 301);
 			return (string)item.fS();
 		}
 		public void jt(int index, string value)
@@ -1669,7 +1669,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 981, 987);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 981, 987);
 				item.rW(value);
 			}
 			catch (CodedException ex)
@@ -1680,7 +1680,7 @@ namespace kwo170n
 		public string ia(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 129, 143);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 129, 143);
 			return (string)item.fD();
 		}
 		public void jR(int index, string value)
@@ -1688,7 +1688,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 78, 64);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 78, 64);
 				item.rr(value);
 			}
 			catch (CodedException ex)
@@ -1699,7 +1699,7 @@ namespace kwo170n
 		public int iG(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 398, 384);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 398, 384);
 			return item.fx();
 		}
 		public void jp(int index, int value)
@@ -1707,7 +1707,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 136, 134);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 136, 134);
 				item.rh(value);
 			}
 			catch (CodedException ex)
@@ -1718,7 +1718,7 @@ namespace kwo170n
 		public string id(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 162, 172);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 162, 172);
 			return (string)item.fO();
 		}
 		public void jD(int index, string value)
@@ -1726,7 +1726,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 448, 462);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 448, 462);
 				item.rD(value);
 			}
 			catch (CodedException ex)
@@ -1737,7 +1737,7 @@ namespace kwo170n
 		public int iB(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 256, 270);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 256, 270);
 			return item.fL();
 		}
 		public void js(int index, int value)
@@ -1745,7 +1745,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 115, 125);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 115, 125);
 				item.re(value);
 			}
 			catch (CodedException ex)
@@ -1756,7 +1756,7 @@ namespace kwo170n
 		public string iz(int index)
 		{
 			ArrayList arrayList = this.component.w.L();
-			Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 4, 10);
+			AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 4, 10);
 			return (string)item.fm();
 		}
 		public void jB(int index, string value)
@@ -1764,7 +1764,7 @@ namespace kwo170n
 			try
 			{
 				ArrayList arrayList = this.component.w.L();
-				Rda item = (Rda)MM.E<ArrayList>(arrayList, index, 572, 562);
+				AtomFeedEntry item = (AtomFeedEntry)MM.E<ArrayList>(arrayList, index, 572, 562);
 				item.rI(value);
 			}
 			catch (CodedException ex)
@@ -4481,13 +4481,13 @@ namespace kwo170n
 			return (string)this.component.w.Eb();
 		}
 		/// <summary>
-		/// y(null) and LF's y(new Rda()) are distinct calls.
+		/// y(null) and LF's y(new AtomFeedEntry()) are distinct calls.
 		/// </summary>
 		public void Lk()
 		{
 			try
 			{
-				this.component.w.y((Rda)null);
+				this.component.w.y((AtomFeedEntry)null);
 			}
 			catch (CodedException ex)
 			{
@@ -4498,7 +4498,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.y(new Rda());
+				this.component.w.y(new AtomFeedEntry());
 			}
 			catch (CodedException ex)
 			{
@@ -4509,7 +4509,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.y(new Rda(first));
+				this.component.w.y(new AtomFeedEntry(first));
 			}
 			catch (CodedException ex)
 			{
@@ -4520,7 +4520,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.y(new Rda(first, second));
+				this.component.w.y(new AtomFeedEntry(first, second));
 			}
 			catch (CodedException ex)
 			{
@@ -4531,7 +4531,7 @@ namespace kwo170n
 		{
 			try
 			{
-				this.component.w.y(new Rda(first, second, third));
+				this.component.w.y(new AtomFeedEntry(first, second, third));
 			}
 			catch (CodedException ex)
 			{
@@ -4539,7 +4539,7 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// The SD() setters call the same member names that the Rda item setters on the L() list
+		/// The SD() setters call the same member names that the AtomFeedEntry item setters on the L() list
 		/// call. For example, LG calls m as B(int, string) does, and nv calls P as li does.
 		/// </summary>
 		public string Ls()

@@ -5,7 +5,7 @@ using System.Text;
 namespace kwo170n
 
 {
-    internal sealed class RTY : Rda
+    internal sealed class RTY : AtomFeedEntry
 
     {
         //fields
@@ -669,7 +669,7 @@ namespace kwo170n
                                 // only fill the edit link and etag.
                                 if (Fwa.K<string, string>(relAttr, "http://schemas.microsoft.com", 'ǹ', 442))
                                 {
-                                    ListAddProxy.R<object, ArrayList>(gmm, new RTO(GetAttribute(rP, Rda.Qp), hrefAttr, relAttr), 116, 23);
+                                    ListAddProxy.R<object, ArrayList>(gmm, new RTO(GetAttribute(rP, AtomFeedEntry.Qp), hrefAttr, relAttr), 116, 23);
                                 }
                                 else if (Fkj.Q<string, string>(relAttr, "edit", 697, 643))
                                 {
@@ -804,14 +804,14 @@ namespace kwo170n
                 oRaLme.f(FLZ.B<string, string>(strAtomNs, o, 'L', 92), "http://www.w3.org/2005/Atom", strValue);
             }
 
-            oRaLme.f(FLZ.B<string, string>(strAtomNs, Rda.Qp, 'a', 113), "http://www.w3.org/2005/Atom");
+            oRaLme.f(FLZ.B<string, string>(strAtomNs, AtomFeedEntry.Qp, 'a', 113), "http://www.w3.org/2005/Atom");
             oRaLme.P("type", "http://www.w3.org/2005/Atom", "text");
             oRaLme.Q(this.i());
             oRaLme.Q();
             strValue = fD();
             if (!RTL.Do(strValue))
             {
-                oRaLme.f(FLZ.B<string, string>(strAtomNs, Rda.QQ, '˕', 709), "http://www.w3.org/2005/Atom");
+                oRaLme.f(FLZ.B<string, string>(strAtomNs, AtomFeedEntry.QQ, '˕', 709), "http://www.w3.org/2005/Atom");
                 oRaLme.P("type", "http://www.w3.org/2005/Atom", "text");
                 oRaLme.Q(strValue);
                 oRaLme.Q();
@@ -834,7 +834,7 @@ namespace kwo170n
                     var oPTO_cur = (RTO)gmm.r(index);
                     oRaLme.f(FLZ.B<string, string>(strAtomNs, "link", '¾', 174), "http://www.w3.org/2005/Atom");
                     oRaLme.P("rel", "http://www.w3.org/2005/Atom", oPTO_cur.a());
-                    oRaLme.P(Rda.Qp, "http://www.w3.org/2005/Atom", oPTO_cur.P());
+                    oRaLme.P(AtomFeedEntry.Qp, "http://www.w3.org/2005/Atom", oPTO_cur.P());
                     oRaLme.P("href", "http://www.w3.org/2005/Atom", oPTO_cur.y());
                     oRaLme.P("type", "http://www.w3.org/2005/Atom", "application/atom+xml;type=entry");
                     oRaLme.Q();
@@ -856,7 +856,7 @@ namespace kwo170n
                 oRaLme.Q();
             }
 
-            oRaLme.f(FLZ.B<string, string>(strAtomNs, Rda.k, 'ϱ', 993), "http://www.w3.org/2005/Atom");
+            oRaLme.f(FLZ.B<string, string>(strAtomNs, AtomFeedEntry.k, 'ϱ', 993), "http://www.w3.org/2005/Atom");
             oRaLme.P("type", "http://www.w3.org/2005/Atom", "application/xml");
             oRaLme.f(FLZ.B<string, string>(strEdmNs, "properties", 'Ȼ', 555), strFedataVer);
             this.S();
@@ -1048,7 +1048,7 @@ namespace kwo170n
                     {
                         // For format 3 the properties are inside the content element, otherwise
                         // they sit directly under the entry. Only the first match is read.
-                        if (RTL.y(Rda.k, rp.a()) && m() == 3)
+                        if (RTL.y(AtomFeedEntry.k, rp.a()) && m() == 3)
                         {
                             LoadXmlProperties(rp.FJ("properties"), "", "/content/properties/");
                             break;

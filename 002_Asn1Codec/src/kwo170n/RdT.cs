@@ -29,7 +29,7 @@ namespace kwo170n
 			namespaces = new ObjectVector();
 			state.R = new AtomDocument();
 			state.S = null;
-			state.D = new Rda();
+			state.D = new AtomFeedEntry();
 			state.A = ComponentCore.gfr;
 			gll = null;
 			glm = null;
@@ -81,7 +81,7 @@ namespace kwo170n
         public override void bp() {
             state.R = new AtomDocument();
             state.S = new Rdw(state.R.P());
-            state.D = new Rda();
+            state.D = new AtomFeedEntry();
             state.A = ComponentCore.gfr;
             namespaces.Clear();
 			gll.Fx();
@@ -122,7 +122,7 @@ namespace kwo170n
             }
             int i=0;
             for (; i<state.S.v(); i++) {
-                if (((Rda)state.S.r(i)).gml) {
+                if (((AtomFeedEntry)state.S.r(i)).gml) {
                     return true;
                 }
             }
@@ -134,7 +134,7 @@ namespace kwo170n
         {
             state.R.glv = b;
             for (int i=0; i< state.S.v(); i++) {
-                ((Rda)state.S.r(i)).gml = b;
+                ((AtomFeedEntry)state.S.r(i)).gml = b;
             }
         }
 
@@ -210,11 +210,11 @@ namespace kwo170n
             slug = pSlug;
         }
         
-        public Rda SD() {
+        public AtomFeedEntry SD() {
             return state.D;
         }
         
-        public void y(Rda pSelected) {
+        public void y(AtomFeedEntry pSelected) {
             state.D = pSelected;
         }
         
@@ -409,10 +409,10 @@ namespace kwo170n
 				dz(buffer);
 				
 				glm.DD(gfz.K(EI()));
-				state.D = new Rda(glm.ica, glm.ica.Z(), -1, glm.pO());
+				state.D = new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO());
 				
 				state.S.Clear();
-				state.S.Add(new Rda(glm.ica, glm.ica.Z(), -1, glm.pO()));
+				state.S.Add(new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO()));
 			}
 			
 			state.A = EI();
@@ -445,10 +445,10 @@ namespace kwo170n
 				jA(buffer);
 
                 glm.DD(gfz.K(EI()));
-				state.D = new Rda(glm.ica, glm.ica.Z(), -1, glm.pO());
+				state.D = new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO());
 				
 				state.S.Clear();
-				state.S.Add(new Rda(glm.ica, glm.ica.Z(), -1, glm.pO()));
+				state.S.Add(new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO()));
             }
 			
 			state.A = EI();
@@ -503,7 +503,7 @@ namespace kwo170n
                     // Each entry is saved, to speed up the process.
                     //
                     if (state.j == -1 || state.S.v() < state.j) {
-                        state.S.X(new Rda((RaF)item, gll.ica, i, ""));
+                        state.S.X(new AtomFeedEntry((RaF)item, gll.ica, i, ""));
                     }
                 }
                 item = ((RaF)item).S();
@@ -554,7 +554,7 @@ namespace kwo170n
 				//
 				gll.XX("/entry");
 				state.S = new Rdw(gll.ica);
-				state.S.X(new Rda(gll.ica, gll.ica, 0, ""));
+				state.S.X(new AtomFeedEntry(gll.ica, gll.ica, 0, ""));
 			} else {
 				try {
 					gll.XX("/feed");
@@ -570,7 +570,7 @@ namespace kwo170n
 						// Each entry is saved, to speed up the process.
 						//
 						if (state.j == -1 || state.S.v() < state.j) {
-							state.S.X(new Rda((RaF)item, gll.ica, i, ""));
+							state.S.X(new AtomFeedEntry((RaF)item, gll.ica, i, ""));
 						}
 					}
 					item = ((RaF)item).S();

@@ -33,12 +33,12 @@ namespace kwo170n
 
         internal override void Yq(int pos, object val) {
 			int num = FirstEntryIndex();
-            this.i.w(((Rda)val).f(), num+pos);
+            this.i.w(((AtomFeedEntry)val).f(), num+pos);
             base.Yq(pos, val);
         }
         
         public override int Add(object obj) {
-            this.i.E(((Rda)obj).f());
+            this.i.E(((AtomFeedEntry)obj).f());
             return base.Add(obj);
         }
 
@@ -54,7 +54,7 @@ namespace kwo170n
         }
 
         internal override bool jx(object a) {
-            this.i.FF(((Rda)a).f());
+            this.i.FF(((AtomFeedEntry)a).f());
             return base.jx(a);
         }
 
@@ -66,7 +66,7 @@ namespace kwo170n
 
         internal override void Yo(object obj, int index) {
             int num = FirstEntryIndex();
-            this.i.w(((Rda)obj).f(), num+index);
+            this.i.w(((AtomFeedEntry)obj).f(), num+index);
             base.Yo(obj, index);
         }
     }

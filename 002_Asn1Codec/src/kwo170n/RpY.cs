@@ -85,7 +85,7 @@ namespace kwo170n
 		{
 			internal AtomDocument R;
 			internal Rdw S;
-			internal Rda D;
+			internal AtomFeedEntry D;
 			internal byte[] A;
 			internal string k;
 			internal string c;

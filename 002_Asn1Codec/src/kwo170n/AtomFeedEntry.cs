@@ -4,7 +4,7 @@ using System.Collections;
 namespace kwo170n
 {
 
-	internal partial class Rda : RdE
+	internal partial class AtomFeedEntry : RdE
 	{
 		public const string glw = "http://www.w3.org/2005/Atom/";
 		
@@ -100,26 +100,26 @@ namespace kwo170n
 
 		internal string gmo;
 		
-		public Rda(string title) : this(title, "", "")
+		public AtomFeedEntry(string title) : this(title, "", "")
 		{
 		}
 		
-		public Rda(string title, string content) : this(title, content, "")
+		public AtomFeedEntry(string title, string content) : this(title, content, "")
 		{
 		}
 		
-		public Rda(string title, string content, string link) : this((RaF)null, (RaF)null, -1, "")
+		public AtomFeedEntry(string title, string content, string link) : this((RaF)null, (RaF)null, -1, "")
 		{
 			this.rD(title);
 			this.Q(content);
 			this.WC(link);
 		}
 
-		public Rda() : this((RaF)null, (RaF)null, -1, "")
+		public AtomFeedEntry() : this((RaF)null, (RaF)null, -1, "")
 		{
 		}
 		
-		public Rda(RaF root, RaF parent, int index, string xml)
+		public AtomFeedEntry(RaF root, RaF parent, int index, string xml)
 		{
 			this.cache = new EdY.SharedText();
 			this.contentType = 0;
@@ -237,32 +237,32 @@ namespace kwo170n
 		
 		public string u()
 		{
-			return this.y(Rda.p);
+			return this.y(AtomFeedEntry.p);
 		}
 
 		public string S()
 		{
-			return this.y(Rda.x);
+			return this.y(AtomFeedEntry.x);
 		}
 		
 		public string D()
 		{
-			return this.y(Rda.N);
+			return this.y(AtomFeedEntry.N);
 		}
 
 		public string O()
 		{
-			return this.y(Rda.glz);
+			return this.y(AtomFeedEntry.glz);
 		}
 
 		public string L()
 		{
-			return this.y(Rda.k);
+			return this.y(AtomFeedEntry.k);
 		}
 
 		public int m()
 		{
-			int type = this.B(Rda.c);
+			int type = this.B(AtomFeedEntry.c);
 			return type == -1 ? this.contentType : type;
 		}
 		
@@ -283,105 +283,105 @@ namespace kwo170n
 
 		public string Z()
 		{
-			return this.y(Rda.b);
+			return this.y(AtomFeedEntry.b);
 		}
 
 		public string fG()
 		{
-			return this.y(Rda.Y);
+			return this.y(AtomFeedEntry.Y);
 		}
 
 		public string ff()
 		{
-			return this.y(Rda.o);
+			return this.y(AtomFeedEntry.o);
 		}
 		
 		public string fw()
 		{
-			return this.y(Rda.d);
+			return this.y(AtomFeedEntry.d);
 		}
 		
 		public string fI()
 		{
-			return this.y(Rda.A);
+			return this.y(AtomFeedEntry.A);
 		}
 		
 		public string fC()
 		{
-			return this.y(Rda.U);
+			return this.y(AtomFeedEntry.U);
 		}
 		
 		public string fV()
 		{
-			return this.y(Rda.T);
+			return this.y(AtomFeedEntry.T);
 		}
 		
 		public string fb()
 		{
-			return this.y(Rda.gmc);
+			return this.y(AtomFeedEntry.gmc);
 		}
 
 		public string fe()
 		{
-			return this.y(Rda.gmd);
+			return this.y(AtomFeedEntry.gmd);
 		}
 
 		public string fJ()
 		{
-			return this.y(Rda.gme);
+			return this.y(AtomFeedEntry.gme);
 		}
 
 		public string fu()
 		{
-			return this.y(Rda.gmf);
+			return this.y(AtomFeedEntry.gmf);
 		}
 
 		public string fh()
 		{
-			return this.y(Rda.I);
+			return this.y(AtomFeedEntry.I);
 		}
 
 		public string fn()
 		{
-			return this.y(Rda.gmg);
+			return this.y(AtomFeedEntry.gmg);
 		}
 		
 		public int fA()
 		{
-			int type = this.B(Rda.z);
+			int type = this.B(AtomFeedEntry.z);
 			return type == -1 ? this.rightsType : type;
 		}
 		
 		public string fS()
 		{
-			return this.y(Rda.Qf);
+			return this.y(AtomFeedEntry.Qf);
 		}
 
 		public string fD()
 		{
-			return this.y(Rda.QQ);
+			return this.y(AtomFeedEntry.QQ);
 		}
 
 		public int fx()
 		{
-			int type = this.B(Rda.Qv);
+			int type = this.B(AtomFeedEntry.Qv);
 			return type == -1 ? this.summaryType : type;
 		}
 
 		public string fO()
 		{
-			return this.y(Rda.Qp);
+			return this.y(AtomFeedEntry.Qp);
 		}
 
 		public int fL()
 		{
-			int type = this.B(Rda.Qx);
+			int type = this.B(AtomFeedEntry.Qx);
 			return type == -1 ? this.titleType : type;
 		}
 
 		public string fm()
 		{
-			return this.y(Rda.QN);
+			return this.y(AtomFeedEntry.QN);
 		}
 		
 		public void m(string value)
@@ -411,19 +411,19 @@ namespace kwo170n
 
 		public void f(string value)
 		{
-			this.K(Rda.glz, value);
+			this.K(AtomFeedEntry.glz, value);
 		}
 		
 		public void Q(string value)
 		{
-			this.K(Rda.k, value);
-			this.SetType(Rda.c, this.m(), aR.h<string>(value, 'ŏ', 'Ī') == 0);
+			this.K(AtomFeedEntry.k, value);
+			this.SetType(AtomFeedEntry.c, this.m(), aR.h<string>(value, 'ŏ', 'Ī') == 0);
 		}
 
 		public void P(int type)
 		{
 			this.contentType = type;
-			this.SetType(Rda.c, type, false);
+			this.SetType(AtomFeedEntry.c, type, false);
 		}
 
 		public void K(string value)
@@ -443,108 +443,108 @@ namespace kwo170n
 
 		public void WD(string value)
 		{
-			this.K(Rda.b, value);
+			this.K(AtomFeedEntry.b, value);
 		}
 
 		public void WB(string value)
 		{
-			this.K(Rda.Y, value);
+			this.K(AtomFeedEntry.Y, value);
 		}
 
 		public void Wy(string value)
 		{
-			this.K(Rda.o, value);
+			this.K(AtomFeedEntry.o, value);
 		}
 
 		public void Wm(string value)
 		{
-			this.K(Rda.d, value);
+			this.K(AtomFeedEntry.d, value);
 		}
 
 		public void WC(string value)
 		{
-			this.K(Rda.A, value);
+			this.K(AtomFeedEntry.A, value);
 		}
 
 		public void Wg(string value)
 		{
-			this.K(Rda.U, value);
+			this.K(AtomFeedEntry.U, value);
 		}
 
 		public void WS(string value)
 		{
-			this.K(Rda.T, value);
+			this.K(AtomFeedEntry.T, value);
 		}
 
 		public void WJ(string value)
 		{
-			this.K(Rda.gmc, value);
+			this.K(AtomFeedEntry.gmc, value);
 		}
 
 		public void Wf(string value)
 		{
-			this.K(Rda.gmd, value);
+			this.K(AtomFeedEntry.gmd, value);
 		}
 
 		public void WQ(string value)
 		{
-			this.K(Rda.gme, value);
+			this.K(AtomFeedEntry.gme, value);
 		}
 
 		public void WP(string value)
 		{
-			this.K(Rda.gmf, value);
+			this.K(AtomFeedEntry.gmf, value);
 		}
 
 		public void WK(string value)
 		{
-			this.K(Rda.I, value);
+			this.K(AtomFeedEntry.I, value);
 		}
 
 		public void WZ(string value)
 		{
-			this.K(Rda.gmg, value);
-			this.SetType(Rda.z, this.fA(), aR.h<string>(value, 'ʖ', '˳') == 0);
+			this.K(AtomFeedEntry.gmg, value);
+			this.SetType(AtomFeedEntry.z, this.fA(), aR.h<string>(value, 'ʖ', '˳') == 0);
 		}
 
 		public void ro(int type)
 		{
 			this.rightsType = type;
-			this.SetType(Rda.z, type, false);
+			this.SetType(AtomFeedEntry.z, type, false);
 		}
 
 		public void rW(string value)
 		{
-			this.K(Rda.Qf, value);
+			this.K(AtomFeedEntry.Qf, value);
 		}
 
 		public void rr(string value)
 		{
-			this.K(Rda.QQ, value);
-			this.SetType(Rda.Qv, this.fx(), aR.h<string>(value, 'ɤ', 'ȁ') == 0);
+			this.K(AtomFeedEntry.QQ, value);
+			this.SetType(AtomFeedEntry.Qv, this.fx(), aR.h<string>(value, 'ɤ', 'ȁ') == 0);
 		}
 
 		public void rh(int type)
 		{
 			this.summaryType = type;
-			this.SetType(Rda.Qv, type, false);
+			this.SetType(AtomFeedEntry.Qv, type, false);
 		}
 
 		public void rD(string value)
 		{
-			this.K(Rda.Qp, value);
-			this.SetType(Rda.Qx, this.fL(), aR.h<string>(value, 'Á', '¤') == 0);
+			this.K(AtomFeedEntry.Qp, value);
+			this.SetType(AtomFeedEntry.Qx, this.fL(), aR.h<string>(value, 'Á', '¤') == 0);
 		}
 
 		public void re(int type)
 		{
 			this.titleType = type;
-			this.SetType(Rda.Qx, type, false);
+			this.SetType(AtomFeedEntry.Qx, type, false);
 		}
 
 		public void rI(string value)
 		{
-			this.K(Rda.QN, value);
+			this.K(AtomFeedEntry.QN, value);
 		}
 		
 		private void SetType(string path, int type, bool remove)

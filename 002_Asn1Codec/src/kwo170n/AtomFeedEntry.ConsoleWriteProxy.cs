@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal partial class Rda
+	internal partial class AtomFeedEntry
 	{
 		internal static void H<T0>(T0 text, int key, int check)
 		{
