@@ -163,7 +163,7 @@ namespace kwo170n
         public virtual int cY(byte[] buffer, int offset, int count)
         {
             int num = F.Read(buffer, offset, count);
-            // End of stream is reported as -1, not 0; BufferedRdX relies on this.
+            // End of stream is reported as -1, not 0; BufferedStreamWrapper relies on this.
             int result = ((num == 0) ? -1 : num);
             return result;
         }
