@@ -63,7 +63,7 @@ namespace EvdeFen {
 			if (value == null || value.Length == 0) {
 				return value;
 			}
-			if (Fkj.Q<string, string>("*", value, 63, 5)) {
+			if (StringEqualsProxy.Q<string, string>("*", value, 63, 5)) {
 				return value;
 			}
 			// Only one rewrite applies, and the catalog setting wins over the owner setting.
@@ -98,7 +98,7 @@ namespace EvdeFen {
 			if (value == null || value.Length == 0) {
 				return value;
 			}
-			if (Fkj.Q<string, string>("*", value, 544, 538)) {
+			if (StringEqualsProxy.Q<string, string>("*", value, 544, 538)) {
 				return value;
 			}
 			if (this.IsCatalogName()) {

@@ -171,7 +171,7 @@ namespace MelmeTro {
                     string segment = xPaths[pathIndex];
                     // Empty segments, such as the one a leading or doubled '/' produces, are
                     // skipped.
-                    if (Fkj.Q<string, string>(segment, "", 230, 220)) {
+                    if (StringEqualsProxy.Q<string, string>(segment, "", 230, 220)) {
                         continue;
                     }
 
@@ -219,7 +219,7 @@ namespace MelmeTro {
                         try {
                             while (rootNodes.MoveNext()) {
                                 EaO rootNode = (EaO)rootNodes.Current;
-                                if (Fkj.Q<string, string>(rootNode.L(), nodeName, 672, 666)) {
+                                if (StringEqualsProxy.Q<string, string>(rootNode.L(), nodeName, 672, 666)) {
                                     this.state.T = rootNode;
                                     break;
                                 }
@@ -265,7 +265,7 @@ namespace MelmeTro {
                         // exactly as they appear in the segment, with the predicate already
                         // removed.
                         for (int childIndex = 0; !bFound && childIndex < this.state.T.Q().x(); childIndex++) {
-                            if (Fkj.Q<string, string>(this.state.T.f(childIndex).L(), nodeName, 471, 493)) {
+                            if (StringEqualsProxy.Q<string, string>(this.state.T.f(childIndex).L(), nodeName, 471, 493)) {
                                 bFound = true;
                                 matchingNodeIndex = childIndex;
                             }
@@ -359,7 +359,7 @@ namespace MelmeTro {
             EaO node = null;
             for (int pathIndex = 0; pathIndex < xPaths.Length; pathIndex++) {
                 string segment = xPaths[pathIndex];
-                if (Fkj.Q<string, string>(segment, "", 741, 735)) {
+                if (StringEqualsProxy.Q<string, string>(segment, "", 741, 735)) {
                     continue;
                 }
 
@@ -379,7 +379,7 @@ namespace MelmeTro {
                     try {
                         while (rootNodes.MoveNext()) {
                             EaO rootNode = (EaO)rootNodes.Current;
-                            if (Fkj.Q<string, string>(rootNode.L(), nodeName, 345, 355)) {
+                            if (StringEqualsProxy.Q<string, string>(rootNode.L(), nodeName, 345, 355)) {
                                 node = rootNode;
                                 break;
                             }
@@ -409,7 +409,7 @@ namespace MelmeTro {
                     bool bFound = false;
                     int matchingNodeIndex = -1;
                     for (int childIndex = 0; !bFound && childIndex < node.Q().x(); childIndex++) {
-                        if (Fkj.Q<string, string>(node.f(childIndex).L(), nodeName, 491, 465)) {
+                        if (StringEqualsProxy.Q<string, string>(node.f(childIndex).L(), nodeName, 491, 465)) {
                             bFound = true;
                             matchingNodeIndex = childIndex;
                         }
@@ -628,7 +628,7 @@ namespace MelmeTro {
                         int bracketIndex = EMd.V<string>(xPathIndexes[i], '[', 'Q', 28);
                         indexes[i] = Epn.Kn(RjB.m<string>(xPathIndexes[i], bracketIndex + 1, 12, 63));
                     } catch (Exception) {
-                        throw new ua("JsonWriter Error", FLZ.B<string, string>("Illegal XPath, predicate only supports indicies. XPath=", xPath, 'z', 106));
+                        throw new ua("JsonWriter Error", TwoPartConcatProxy.B<string, string>("Illegal XPath, predicate only supports indicies. XPath=", xPath, 'z', 106));
                     }
                 }
             }
@@ -660,7 +660,7 @@ namespace MelmeTro {
             }
 
             string result;
-            if (Fkj.Q<string, string>(nXk.Y<object>(this.state.c, 86, '\u001B'), "[]", 781, 823) || Fkj.Q<string, string>(nXk.Y<object>(this.state.c, 478, 'Ɠ'), "{}", 389, 447)) {
+            if (StringEqualsProxy.Q<string, string>(nXk.Y<object>(this.state.c, 86, '\u001B'), "[]", 781, 823) || StringEqualsProxy.Q<string, string>(nXk.Y<object>(this.state.c, 478, 'Ɠ'), "{}", 389, 447)) {
                 result = "";
             }
             else {

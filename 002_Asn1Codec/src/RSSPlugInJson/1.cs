@@ -281,7 +281,7 @@ namespace RSSPlugInJson
                                     }
                                     builder.l(content);
                                 }
-                                else if (Epn.FY(content) || Fwa.K<string, string>(content, "last()", '¢', 225) || Fwa.K<string, string>(content, "@", 'ε', 1014) || Fkj.Q<string, string>(content, "*", 398, 436))
+                                else if (Epn.FY(content) || Fwa.K<string, string>(content, "last()", '¢', 225) || Fwa.K<string, string>(content, "@", 'ε', 1014) || StringEqualsProxy.Q<string, string>(content, "*", 398, 436))
                                 {
                                     builder.l("[").l(new EF(content)).l("]");
                                 }
@@ -305,7 +305,7 @@ namespace RSSPlugInJson
                             previous = RBg.m<string>(path, i, '\u0010', '\u001C');
                         }
 
-                        if (Fkj.Q<string, string>(nXk.Y<object>(builder, 772, '͉'), "/", 267, 305))
+                        if (StringEqualsProxy.Q<string, string>(nXk.Y<object>(builder, 772, '͉'), "/", 267, 305))
                         {
                             builder.j(0);
                             builder.l("/*");
@@ -315,7 +315,7 @@ namespace RSSPlugInJson
                 }
                 finally
                 {
-                    FYj.e<object>(syncRoot, 608, 'Ȕ');
+                    MonitorExitProxy.e<object>(syncRoot, 608, 'Ȕ');
                 }
             }
 
@@ -386,7 +386,7 @@ namespace RSSPlugInJson
 
             // At the top level an array matched by "*", or a segment holding only an index such as
             // "[0]", selects directly from the current node instead of searching its children.
-            if (level == 0 && ((Fkj.Q<string, string>(name, "*", 986, 992) && node.v() == EaQ<EaO>.x) || (aR.h<string>(name, '̣', '͆') == 0 && aR.h<string>(index, 'ˡ', 'ʄ') > 0)))
+            if (level == 0 && ((StringEqualsProxy.Q<string, string>(name, "*", 986, 992) && node.v() == EaQ<EaO>.x) || (aR.h<string>(name, '̣', '͆') == 0 && aR.h<string>(index, 'ˡ', 'ʄ') > 0)))
             {
                 node = SelectIndex(node, index);
                 if (parts.Length == 1)
@@ -398,7 +398,7 @@ namespace RSSPlugInJson
                 {
                     if (result != null)
                     {
-                        result = FLZ.B<string, string>(result, child, '8', 40);
+                        result = TwoPartConcatProxy.B<string, string>(result, child, '8', 40);
                     }
                     else
                     {
@@ -417,14 +417,14 @@ namespace RSSPlugInJson
                     {
                         if (result != null && aR.h<string>(result, 'k', '\u000E') > 0)
                         {
-                            result = FLZ.B<string, string>(result, ",", 'ˈ', 728);
+                            result = TwoPartConcatProxy.B<string, string>(result, ",", 'ˈ', 728);
                         }
                         string child = ExtractPath(node.Q().x(i), parts, level);
                         if (child != null)
                         {
                             if (result != null)
                             {
-                                result = FLZ.B<string, string>(result, child, '̴', 804);
+                                result = TwoPartConcatProxy.B<string, string>(result, child, '̴', 804);
                             }
                             else
                             {
@@ -432,7 +432,7 @@ namespace RSSPlugInJson
                             }
                         }
                     }
-                    else if (Fkj.Q<string, string>(name, node.Q().x(i).L(), 822, 780) || Fkj.Q<string, string>(name, "*", 321, 379))
+                    else if (StringEqualsProxy.Q<string, string>(name, node.Q().x(i).L(), 822, 780) || StringEqualsProxy.Q<string, string>(name, "*", 321, 379))
                     {
                         found = true;
                         node = node.Q().x(i);
@@ -466,7 +466,7 @@ namespace RSSPlugInJson
         /// </summary>
         private EaO SelectIndex(EaO node, string index)
         {
-            if (Epn.jd(index) || Fkj.Q<string, string>(index, "*", 656, 682))
+            if (Epn.jd(index) || StringEqualsProxy.Q<string, string>(index, "*", 656, 682))
                 return node;
 
             int position = -1;
@@ -522,7 +522,7 @@ namespace RSSPlugInJson
                 {
                     result = "";
                 }
-                result = FLZ.B<string, string>(result, node.O(), 'ʎ', 670);
+                result = TwoPartConcatProxy.B<string, string>(result, node.O(), 'ʎ', 670);
                 return result;
             }
 
@@ -534,7 +534,7 @@ namespace RSSPlugInJson
                 }
                 EF page = new EF();
                 node.a("", page, false);
-                result = FLZ.B<string, string>(result, nXk.Y<object>(page, 631, 'Ⱥ'), 'ś', 331);
+                result = TwoPartConcatProxy.B<string, string>(result, nXk.Y<object>(page, 631, 'Ⱥ'), 'ś', 331);
                 return result;
             }
 
@@ -553,9 +553,9 @@ namespace RSSPlugInJson
                         {
                             if (aR.h<string>(result, 'é', '\u008C') > 0)
                             {
-                                result = FLZ.B<string, string>(result, ",", '$', 52);
+                                result = TwoPartConcatProxy.B<string, string>(result, ",", '$', 52);
                             }
-                            result = FLZ.B<string, string>(result, single.O(), 'ˈ', 728);
+                            result = TwoPartConcatProxy.B<string, string>(result, single.O(), 'ˈ', 728);
                         }
                     }
                     else
@@ -608,14 +608,14 @@ namespace RSSPlugInJson
                 {
                     W.r(new EaO(EaQ<EaO>.A, "", base.x, valueType));
                 }
-                else if (Fkj.Q<string, string>(text, "}", 36, 30))
+                else if (StringEqualsProxy.Q<string, string>(text, "}", 36, 30))
                 {
                     if (W.i() != null && W.i().v() == EaQ<EaO>.x)
                     {
                         W = W.i();
                     }
                 }
-                else if (!Fkj.Q<string, string>(text, "}", 943, 917) && !Fkj.Q<string, string>(text, "]", 963, 1017))
+                else if (!StringEqualsProxy.Q<string, string>(text, "}", 943, 917) && !StringEqualsProxy.Q<string, string>(text, "]", 963, 1017))
                 {
                     W.g(valueType);
                     W.E(base.x);
@@ -642,11 +642,11 @@ namespace RSSPlugInJson
                     return;
                 }
 
-                if (Fkj.Q<string, string>(text, "[", 983, 1005))
+                if (StringEqualsProxy.Q<string, string>(text, "[", 983, 1005))
                 {
                     W.m(EaQ<EaO>.x);
                 }
-                else if (Fkj.Q<string, string>(text, "{", 902, 956))
+                else if (StringEqualsProxy.Q<string, string>(text, "{", 902, 956))
                 {
                     // An object opened inside an array gets its own unnamed child node; elsewhere
                     // the current named node simply becomes an object.

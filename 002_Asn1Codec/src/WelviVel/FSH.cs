@@ -18,7 +18,7 @@ namespace WelviVel
 
         public FSH(RaF Table)
         {
-            if (Fkj.Q<string, string>(Table.a(), "Override", 131, 185))
+            if (StringEqualsProxy.Q<string, string>(Table.a(), "Override", 131, 185))
             {
                 this.jjg = true;
             }
@@ -27,11 +27,11 @@ namespace WelviVel
             {
                 Rak attribute = (Rak) Table.p.r(index);
                 // "Extension" and "PartName" both fill C. If both appear, the later one wins.
-                if (Fkj.Q<string, string>(attribute.R, "Extension", 467, 489) || Fkj.Q<string, string>(attribute.R, "PartName", 729, 739))
+                if (StringEqualsProxy.Q<string, string>(attribute.R, "Extension", 467, 489) || StringEqualsProxy.Q<string, string>(attribute.R, "PartName", 729, 739))
                 {
                     this.C = attribute.C();
                 }
-                else if (Fkj.Q<string, string>(attribute.R, "ContentType", 700, 646))
+                else if (StringEqualsProxy.Q<string, string>(attribute.R, "ContentType", 700, 646))
                 {
                     this.x = attribute.C();
                 }

@@ -157,7 +157,7 @@ namespace WelviVel
             // A separator is appended only when the directory is not empty and does not already
             // end in '/' or '\\'. For example, "out" becomes "out" followed by FRk.izw, while
             // "out/" stays as it is.
-            if (!(Fkj.Q<string, string>(directory, "", 288, 282) || FSL.EndsWithSeparator(directory)))
+            if (!(StringEqualsProxy.Q<string, string>(directory, "", 288, 282) || FSL.EndsWithSeparator(directory)))
             {
                 this.state.p = Ega.K<object, object>(this.state.p, FRk.izw, '\u013C', '\u0143');
             }
@@ -299,7 +299,7 @@ namespace WelviVel
                 this.X(125, "Component is busy.");
             }
             // Fails only when there is no archive stream and the archive file name is empty.
-            if (!(this.e != null || !Fkj.Q<string, string>(this.jab, "", 332, 374)))
+            if (!(this.e != null || !StringEqualsProxy.Q<string, string>(this.jab, "", 332, 374)))
             {
                 this.X(119, "A valid archive filename must be specified.");
             }
@@ -373,7 +373,7 @@ namespace WelviVel
                     {
                         // With no output stream and an empty target name, FSd receives a null
                         // output.
-                        if (!Fkj.Q<string, string>(this.jab, "", 133, 191))
+                        if (!StringEqualsProxy.Q<string, string>(this.jab, "", 133, 191))
                         {
                             output = new RiM(this.jab, extractAll);
                         }
@@ -468,7 +468,7 @@ namespace WelviVel
 
         private void DoNextMultiDiskCore()
         {
-            if (!(this.e != null || !Fkj.Q<string, string>(this.jab, "", 584, 626)))
+            if (!(this.e != null || !StringEqualsProxy.Q<string, string>(this.jab, "", 584, 626)))
             {
                 this.X(119, "A valid archive stream or filename must be specified.");
             }
@@ -559,7 +559,7 @@ namespace WelviVel
 
         private void CheckTarget(bool extractAll)
         {
-            if (!Fkj.Q<string, string>(this.jab, "", 134, 188))
+            if (!StringEqualsProxy.Q<string, string>(this.jab, "", 134, 188))
             {
                 if (!extractAll)
                 {
@@ -572,7 +572,7 @@ namespace WelviVel
                 // An archive given as a stream has no path, so its name is an empty string in this
                 // comparison.
                 string archive = (this.state.U == null) ? new RMM(this.state.Y).H() : "";
-                if (Fkj.Q<string, string>(target, archive, 80, 106))
+                if (StringEqualsProxy.Q<string, string>(target, archive, 80, 106))
                 {
                     // Extraction stops when the target path is the same as the archive's path.
                     this.X(112, "File cannot be compressed to itself.");
@@ -643,7 +643,7 @@ namespace WelviVel
             string folder = this.FQ(this.state.Y);
             if (aR.h<string>(this.state.p, '\u0215', '\u0270') == 0 && aR.h<string>(this.state.Y, '\u021C', '\u0279') > 0)
             {
-                name = FLZ.B<string, string>(name, this.state.Y, '\u0247', 599);
+                name = TwoPartConcatProxy.B<string, string>(name, this.state.Y, '\u0247', 599);
             }
             else
             {

@@ -49,12 +49,12 @@ namespace WelviVel
                         while (beforeItems.MoveNext())
                         {
                             nBY before = beforeItems.i;
-                            if (Fkj.Q<string, string>(before.A, after.A, 760, 706))
+                            if (StringEqualsProxy.Q<string, string>(before.A, after.A, 760, 706))
                             {
                                 // A column whose after value equals its before value is left out
                                 // of SET. If every column is unchanged, the first after column is
                                 // set to its own value below.
-                                if (Fkj.Q<string, string>(before.e, after.e, 529, 555))
+                                if (StringEqualsProxy.Q<string, string>(before.e, after.e, 529, 555))
                                 {
                                     unchanged = true;
                                 }

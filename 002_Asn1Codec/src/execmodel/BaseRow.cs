@@ -93,7 +93,7 @@ namespace execmodel {
                     IValue value = values.i;
                     // The hash covers the values only, in order, with null counted as 0, so rows
                     // with equal values hash alike whatever their ids.
-                    hash = 31 * hash + (value == null ? 0 : kwo170n.Fgp.K<object>(value, 'ʋ', 720));
+                    hash = 31 * hash + (value == null ? 0 : kwo170n.HashCodeProxy.K<object>(value, 'ʋ', 720));
                 }
             }
             finally {
@@ -128,7 +128,7 @@ namespace execmodel {
             try {
                 while (values.MoveNext()) {
                     IValue value = values.i;
-                    hash = 31 * hash + (value == null ? 0 : kwo170n.Fgp.K<object>(value, '_', 4));
+                    hash = 31 * hash + (value == null ? 0 : kwo170n.HashCodeProxy.K<object>(value, '_', 4));
                 }
             }
             finally {
@@ -152,7 +152,7 @@ namespace execmodel {
         #endregion
 
         public object GetValue() {
-            return kwo170n.Fgp.K<object>(this, 'ˢ', 697);
+            return kwo170n.HashCodeProxy.K<object>(this, 'ˢ', 697);
         }
 
         public int InstanceId() {

@@ -275,7 +275,7 @@ namespace execmodel {
         public int CompareTo(IValue value) {
             // A null argument sorts this list last. Another column list is compared by its values;
             // any other value is ordered by its hash value.
-            int result = value == null ? int.MaxValue : value is ColumnList ? CompareToList((ColumnList)value) : kwo170n.Fgp.K<object>(this, 'ͪ', 817).CompareTo(kwo170n.Fgp.K<object>(value, 'Ǹ', 419));
+            int result = value == null ? int.MaxValue : value is ColumnList ? CompareToList((ColumnList)value) : kwo170n.HashCodeProxy.K<object>(this, 'ͪ', 817).CompareTo(kwo170n.HashCodeProxy.K<object>(value, 'Ǹ', 419));
 
             return result;
         }

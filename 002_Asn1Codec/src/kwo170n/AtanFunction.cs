@@ -15,7 +15,7 @@ namespace kwo170n
 				throw nXj.f("Function", nXj.S("The parameter is not a valid value."));
 			}
 			double num = nvi.b.g(c[0], 0.0);
-			object result = FQu.T(num, 31, 45);
+			object result = MathAtanProxy.T(num, 31, 45);
 			return result;
 		}
 	}

@@ -58,7 +58,7 @@ namespace kwo170n {
 		}
 		protected internal Rak a(ObjectVector attributes, string name) {
 			for (int i = 0; i < attributes.v(); i++) {
-				if (Fkj.Q<string, string>(((Rak)attributes.i(i)).y(), name, 846, 884)) {
+				if (StringEqualsProxy.Q<string, string>(((Rak)attributes.i(i)).y(), name, 846, 884)) {
 					return (Rak)attributes.i(i);
 				}
 			}

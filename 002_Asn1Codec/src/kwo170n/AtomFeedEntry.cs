@@ -171,7 +171,7 @@ namespace kwo170n
 			int index = 0;
 			while (index < attributes.v())
 			{
-				if (Fkj.Q<string, string>(((Rak)attributes.i(index)).y(), name, 548, 542))
+				if (StringEqualsProxy.Q<string, string>(((Rak)attributes.i(index)).y(), name, 548, 542))
 				{
 					return (Rak)attributes.i(index);
 				}
@@ -680,7 +680,7 @@ namespace kwo170n
 			int index = 0;
 			while (index < attributes.v())
 			{
-				if (!Fkj.Q<string, string>(((Rak)attributes.r(index)).y(), "type", 684, 662))
+				if (!StringEqualsProxy.Q<string, string>(((Rak)attributes.r(index)).y(), "type", 684, 662))
 				{
 					result = false;
 				}
@@ -736,7 +736,7 @@ namespace kwo170n
 			{
 				Rag ns = (Rag)this.i.r(index);
 				writer.g("");
-				if (!Fkj.Q<string, string>(ns.K(), "xmlns", 105, 83))
+				if (!StringEqualsProxy.Q<string, string>(ns.K(), "xmlns", 105, 83))
 				{
 					writer.g(":");
 					writer.g(ns.K());
@@ -747,7 +747,7 @@ namespace kwo170n
 				index++;
 			}
 			writer.g(">");
-			this.WriteElements(this.gmk, writer, FLZ.B<string, string>(indent, "\t", 'Ɩ', 390));
+			this.WriteElements(this.gmk, writer, TwoPartConcatProxy.B<string, string>(indent, "\t", 'Ɩ', 390));
 			writer.g("\r\n" + indent + "</entry>");
 		}
 
@@ -781,7 +781,7 @@ namespace kwo170n
 					writer.g(">");
 					if (element.T() > 0)
 					{
-						this.WriteElements(element, writer, FLZ.B<string, string>(indent, "\t", '\u0010', 0));
+						this.WriteElements(element, writer, TwoPartConcatProxy.B<string, string>(indent, "\t", '\u0010', 0));
 						string[] pieces = new string[5];
 						pieces[0] = "\r\n";
 						pieces[1] = indent;

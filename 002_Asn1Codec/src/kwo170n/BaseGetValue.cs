@@ -163,7 +163,7 @@ namespace kwo170n
 					// For the "||" operator both operands are joined as text and no numeric
 					// parsing is attempted.
 					if (EFQ.o == mOperator)
-						tTemp = new EgX(EgC.k, FLZ.B<string, string>(tOperandA, tOperandB, 'ƛ', 395));
+						tTemp = new EgX(EgC.k, TwoPartConcatProxy.B<string, string>(tOperandA, tOperandB, 'ƛ', 395));
 					else
 					{
 						double tNumA, tNumB, tResult;

@@ -42,7 +42,7 @@ namespace kwo170n
 		public IScriptItem[] Query(string objectName)
 		{
 			// Every public operation logs its table name at level 3 before resolving the entry.
-			context.H.et(FLZ.B("Query data from BulkRows table:", objectName, '̨', 824), 3);
+			context.H.et(TwoPartConcatProxy.B("Query data from BulkRows table:", objectName, '̨', 824), 3);
 			var entry = GetInfo(objectName);
 			var sql = new EF();
 			// The table name goes through QuoteName so names with spaces or reserved words still
@@ -69,7 +69,7 @@ namespace kwo170n
 							{
 								// A null value is recorded under a "null:"-prefixed key with an
 								// empty value, so it stays distinct from an empty string.
-								row.eA(FLZ.B("null:", columnName, '͢', 882), "");
+								row.eA(TwoPartConcatProxy.B("null:", columnName, '͢', 882), "");
 							}
 							else
 							{
@@ -101,7 +101,7 @@ namespace kwo170n
 		/// </summary>
 		public void Insert(string objectName, IScriptItem values)
 		{
-			context.H.et(FLZ.B("Insert data to BulkRows table:", objectName, '\r', 29), 3);
+			context.H.et(TwoPartConcatProxy.B("Insert data to BulkRows table:", objectName, '\r', 29), 3);
 			var entry = GetInfo(objectName);
 			ESn[] columns;
 			try
@@ -131,7 +131,7 @@ namespace kwo170n
 					// Parameter names come from the current parameter count, so the first column
 					// gets 0, the second 1, and so on; the count must be read before Add.
 					string parameterName = Ega.K<object, object>(parameters.v(), "", '͆', '̹');
-					valueList.l(FLZ.B("@", parameterName, '̹', 809));
+					valueList.l(TwoPartConcatProxy.B("@", parameterName, '̹', 809));
 					int type = column.m();
 					// Columns whose type name matches "null" are converted as text (type 16), but
 					// the parameter keeps the column's declared type.
@@ -171,7 +171,7 @@ namespace kwo170n
 		/// </summary>
 		public void Update(string objectName, IScriptItem values, string keyName, string keyValue)
 		{
-			context.H.et(FLZ.B("Update data to BulkRows table:", objectName, 'ϱ', 993), 3);
+			context.H.et(TwoPartConcatProxy.B("Update data to BulkRows table:", objectName, 'ϱ', 993), 3);
 			var entry = GetInfo(objectName);
 			ESn[] columns;
 			try
@@ -199,7 +199,7 @@ namespace kwo170n
 							}
 							setList.l(QuoteName(entry, key));
 							string parameterName = Ega.K<object, object>(parameters.v(), "", 'ű', 'Ď');
-							setList.l(FLZ.B("= @", parameterName, 'Ǝ', 414));
+							setList.l(TwoPartConcatProxy.B("= @", parameterName, 'Ǝ', 414));
 							var value = ConvertValue(values.YY(key), column.m(), 0);
 							parameters.Add(new ESH(parameterName, column.m(), value));
 						}
@@ -233,9 +233,9 @@ namespace kwo170n
 		/// </summary>
 		public void Clear(string objectName)
 		{
-			context.H.et(FLZ.B("Clear data from BulkRows table:", objectName, '͞', 846), 3);
+			context.H.et(TwoPartConcatProxy.B("Clear data from BulkRows table:", objectName, '͞', 846), 3);
 			var entry = GetInfo(objectName);
-			string sql = FLZ.B("DELETE FROM ", QuoteName(entry, entry.Name), 'Ǥ', 500);
+			string sql = TwoPartConcatProxy.B("DELETE FROM ", QuoteName(entry, entry.Name), 'Ǥ', 500);
 			try
 			{
 				entry.TableConnection.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0).Close();
@@ -248,7 +248,7 @@ namespace kwo170n
 
 		public void CreateObject(string objectName, ESn[] columns)
 		{
-			context.H.et(FLZ.B("Create BulkRows table:", objectName, 'Ɨ', 391), 3);
+			context.H.et(TwoPartConcatProxy.B("Create BulkRows table:", objectName, 'Ɨ', 391), 3);
 			var entry = GetInfo(objectName);
 			var sql = new EF();
 			// IF NOT EXISTS makes repeated creation a no-op rather than an error.
@@ -328,9 +328,9 @@ namespace kwo170n
 
 		public void DropObject(string objectName)
 		{
-			context.H.et(FLZ.B("Drop BulkRows table:", objectName, 'Ϛ', 970), 3);
+			context.H.et(TwoPartConcatProxy.B("Drop BulkRows table:", objectName, 'Ϛ', 970), 3);
 			var entry = GetInfo(objectName);
-			string sql = FLZ.B("DROP TABLE ", QuoteName(entry, entry.Name), 'Ν', 909);
+			string sql = TwoPartConcatProxy.B("DROP TABLE ", QuoteName(entry, entry.Name), 'Ν', 909);
 			try
 			{
 				entry.TableConnection.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0).Close();
@@ -402,7 +402,7 @@ namespace kwo170n
 			// value; every other type passes through as a string.
 			if (columnType == 3)
 			{
-				return Fkj.Q(value, "1", 934, 924) || Ek.p(value, "y") || Ek.p(value, "yes") || Ek.p(value, "true") || Ek.p(value, "T");
+				return StringEqualsProxy.Q(value, "1", 934, 924) || Ek.p(value, "y") || Ek.p(value, "yes") || Ek.p(value, "true") || Ek.p(value, "T");
 			}
 			return value;
 		}

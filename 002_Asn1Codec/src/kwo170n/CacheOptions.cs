@@ -314,7 +314,7 @@ namespace kwo170n
 				bool flag = key != null;
 				if (flag)
 				{
-					flag = Fkj.Q<string, string>(key, "other", 287, 293);
+					flag = StringEqualsProxy.Q<string, string>(key, "other", 287, 293);
 					if (flag)
 					{
 						CacheOptions.ParseOptions(token.t, values);

@@ -36,7 +36,7 @@ namespace kwo170n {
 			name = EdE.F<string>(name, 969, '\u03F4');
 			int result;
 			for (int i = 0; i < this.G.h(); i++) {
-				if (Fkj.Q<string, string>(EdE.F<string>(name, 297, '\u0114'), ((MetadataCacheNode)this.G.Get(i)).T, 447, 389)) {
+				if (StringEqualsProxy.Q<string, string>(EdE.F<string>(name, 297, '\u0114'), ((MetadataCacheNode)this.G.Get(i)).T, 447, 389)) {
 					result = i;
 					return result;
 				}
@@ -102,7 +102,7 @@ namespace kwo170n {
 			}
 			name = EdE.F<string>(name, 994, '\u03DF');
 			for (int i = 0; i < this.G.h(); i++) {
-				if (Fkj.Q<string, string>(name, ((MetadataCacheNode)this.G.Get(i)).T, 542, 548)) {
+				if (StringEqualsProxy.Q<string, string>(name, ((MetadataCacheNode)this.G.Get(i)).T, 542, 548)) {
 					num = i;
 					break;
 				}

@@ -88,7 +88,7 @@ internal class CodedException : Exception {
       return ((CodedException)error).B();
     }
 
-    return FLZ.B<string, string>("System error: ", P(error), '͗', 839);
+    return TwoPartConcatProxy.B<string, string>("System error: ", P(error), '͗', 839);
   }
 
   public CodedException(Exception inner, int errorCode, string message) : base(message, inner) {

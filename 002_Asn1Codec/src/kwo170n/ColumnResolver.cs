@@ -123,7 +123,7 @@ namespace kwo170n
                             object alias = c.f();
                             // The alias is dropped when it is the same as the column name, so a
                             // column is not aliased to itself.
-                            if (Fkj.Q<string, string>(name as string, (string) alias, 738, 728))
+                            if (StringEqualsProxy.Q<string, string>(name as string, (string) alias, 738, 728))
                             {
                                 useAlias = false;
                             }

@@ -122,7 +122,7 @@ namespace kwo170n
 			else if (obj is Cookie)
 			{
 				Cookie other = (Cookie)obj;
-				result = (Fkj.Q<string, string>(l, other.l, 394, 432) && Fkj.Q<string, string>(this.attributes.j, other.attributes.j, 694, 652) && Fkj.Q<string, string>(this.cookiePath, other.cookiePath, 413, 423));
+				result = (StringEqualsProxy.Q<string, string>(l, other.l, 394, 432) && StringEqualsProxy.Q<string, string>(this.attributes.j, other.attributes.j, 694, 652) && StringEqualsProxy.Q<string, string>(this.cookiePath, other.cookiePath, 413, 423));
 			}
 			else
 			{

@@ -324,7 +324,7 @@ namespace kwo170n {
             // A line separator is appended when the data lacks one, so the last line is emitted
             // like every other line.
             if (!data.EndsWith(lineSeparator)) {
-                data = FLZ.B<string, string>(data, lineSeparator, 'Ƀ', 595);
+                data = TwoPartConcatProxy.B<string, string>(data, lineSeparator, 'Ƀ', 595);
             }
 
             for (int position = 0; position < data.Length; position++) {
@@ -332,24 +332,24 @@ namespace kwo170n {
 
                 // Characters are appended first and then matched against the end of the field
                 // buffer, which is how multi-character separators are detected.
-                if (field.x >= quoteLength && Fkj.Q<string, string>("\"", Ek.Y(field, field.x - quoteLength, field.x), 303, 277)) {
+                if (field.x >= quoteLength && StringEqualsProxy.Q<string, string>("\"", Ek.Y(field, field.x - quoteLength, field.x), 303, 277)) {
                     // Inside quotes, a doubled quote keeps one quote character as data and skips
                     // the second one.
-                    if (quoted && aR.h<string>(data, 'ʬ', 'ˉ') >= position + 1 + quoteLength && Fkj.Q<string, string>("\"", Ek.M(data, position + 1, position + 1 + quoteLength), 595, 617)) {
+                    if (quoted && aR.h<string>(data, 'ʬ', 'ˉ') >= position + 1 + quoteLength && StringEqualsProxy.Q<string, string>("\"", Ek.M(data, position + 1, position + 1 + quoteLength), 595, 617)) {
                         position += quoteLength;
                     } else {
                         field.B(field.x - quoteLength, field.x);
                         quoted = !quoted;
                     }
-                } else if (!quoted && field.x >= separatorLength && Fkj.Q<string, string>(separator, Ek.Y(field, field.x - separatorLength, field.x), 337, 363)) {
+                } else if (!quoted && field.x >= separatorLength && StringEqualsProxy.Q<string, string>(separator, Ek.Y(field, field.x - separatorLength, field.x), 337, 363)) {
                     field.B(field.x - separatorLength, field.x);
                     ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 296, 'ť'), 912, 1011);
                     field.j(0);
-                } else if (!quoted && field.x >= lineLength && Fkj.Q<string, string>(lineSeparator, Ek.Y(field, field.x - lineLength, field.x), 173, 151)) {
+                } else if (!quoted && field.x >= lineLength && StringEqualsProxy.Q<string, string>(lineSeparator, Ek.Y(field, field.x - lineLength, field.x), 173, 151)) {
                     field.B(field.x - lineLength, field.x);
                     ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 72, '\u0005'), 815, 844);
                     ListAddProxy.R<object, ArrayList>(table, row, 406, 501);
-                    width = FFC.j(width, row.R(), 462, 445);
+                    width = MathMinProxy.j(width, row.R(), 462, 445);
                     row = new p(width);
                     field.j(0);
                 }
@@ -404,7 +404,7 @@ namespace kwo170n {
                 } else if (!quoted && current == lineSeparator) {
                     ListAddProxy.R<object, ArrayList>(row, nXk.Y<object>(field, 644, 'ˉ'), 608, 515);
                     ListAddProxy.R<object, ArrayList>(table, row, 899, 992);
-                    width = FFC.j(width, row.R(), 419, 464);
+                    width = MathMinProxy.j(width, row.R(), 419, 464);
                     row = new p(width);
                     field.j(0);
                 } else {

@@ -279,9 +279,9 @@ namespace kwo170n {
 
             // Only "comma" and "tab" are accepted; any other value throws, and an empty value
             // defaults to comma.
-            if (Fkj.Q<string, string>("comma", separator, 831, 773)) {
+            if (StringEqualsProxy.Q<string, string>("comma", separator, 831, 773)) {
                 return ",";
-            } else if (Fkj.Q<string, string>("tab", separator, 499, 457)) {
+            } else if (StringEqualsProxy.Q<string, string>("tab", separator, 499, 457)) {
                 return "\t";
             }
 
@@ -290,7 +290,7 @@ namespace kwo170n {
 
         public static bool IsTrue(IOperationContext context, string name) {
             string value = GetInput(context, name);
-            return Fkj.Q<string, string>("TRUE", value, 877, 855);
+            return StringEqualsProxy.Q<string, string>("TRUE", value, 877, 855);
         }
 
         public static bool RequiresHeader(IOperationContext context) {
@@ -391,7 +391,7 @@ namespace kwo170n {
                     if (quoted) {
                         break;
                     }
-                } else if (Fkj.Q<string, string>("", result, 131, 185)) {
+                } else if (StringEqualsProxy.Q<string, string>("", result, 131, 185)) {
                     result = "\"\"";
                 }
             }

@@ -227,7 +227,7 @@ namespace kwo170n
 					bool flag5 = array.Length == 1;
 					if (!flag5)
 					{
-						throw new ua("DB2Dialect", FLZ.B<string, string>("Invalid column name : ", Epn.RK(",", array), '\u0347', 855));
+						throw new ua("DB2Dialect", TwoPartConcatProxy.B<string, string>("Invalid column name : ", Epn.RK(",", array), '\u0347', 855));
 					}
 					column = array[0];
 				}

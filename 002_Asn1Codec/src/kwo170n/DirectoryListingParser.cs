@@ -91,10 +91,10 @@ namespace kwo170n
                 {
                     if (aR.h<string>(m_values.j, 'ɐ', 'ȵ') > 0)
                     {
-                        m_values.j = FLZ.B<string, string>(m_values.j, " ", 'Ǉ', 471);
+                        m_values.j = TwoPartConcatProxy.B<string, string>(m_values.j, " ", 'Ǉ', 471);
                     }
 
-                    m_values.j = FLZ.B<string, string>(m_values.j, value, 'Ø', 200);
+                    m_values.j = TwoPartConcatProxy.B<string, string>(m_values.j, value, 'Ø', 200);
                 }
                 else if (TextByteUtil.Be(fieldName, "filesize"))
                 {

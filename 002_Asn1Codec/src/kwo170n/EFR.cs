@@ -216,7 +216,7 @@ namespace kwo170n
                 bool keepCharacter = Epn.KA(RBg.m<string>(name, index, 'ʹ', '\u0378')) || Epn.FY((string)result);
                 if (!keepCharacter)
                 {
-                    result = FLZ.B<string, string>(result as string, Epn.KZ(RBg.m<string>(name, index, 'Ƣ', 'Ʈ')), 'Ș', 520);
+                    result = TwoPartConcatProxy.B<string, string>(result as string, Epn.KZ(RBg.m<string>(name, index, 'Ƣ', 'Ʈ')), 'Ș', 520);
                 }
                 else
                 {

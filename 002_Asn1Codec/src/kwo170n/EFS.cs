@@ -106,7 +106,7 @@ namespace kwo170n
                 for (int index = 0; index < dpg.v(); index++)
                 {
                     // "*" is rejected on either side because columns are matched by position.
-                    if (Fkj.Q<string, string>(dpg.u(index).f(), "*", 160, 154) || Fkj.Q<string, string>(state.Q.nt().u(index).f(), "*", 12, 54))
+                    if (StringEqualsProxy.Q<string, string>(dpg.u(index).f(), "*", 160, 154) || StringEqualsProxy.Q<string, string>(state.Q.nt().u(index).f(), "*", 12, 54))
                     {
                         throw Asn1Codec.ErrorFactory2.Y("QueryException", "Column name '*' cannot be used for INSERT-SELECT query.", new object[0]);
                     }

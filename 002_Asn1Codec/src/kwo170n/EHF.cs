@@ -55,7 +55,7 @@ namespace kwo170n
 			switch (op)
 			{
 			case 41:
-				return FLZ.B<string, string>(second, first, '\u0384', 916);
+				return TwoPartConcatProxy.B<string, string>(second, first, '\u0384', 916);
 			case 51:
 				return (HY.f<string, string>(second, first, 282, '\u0120') < 0) ? 1 : 0;
 			case 52:
@@ -65,9 +65,9 @@ namespace kwo170n
 			case 54:
 				return (HY.f<string, string>(second, first, 806, '\u031C') > 0) ? 1 : 0;
 			case 61:
-				return (Fkj.Q<string, string>(second, first, 548, 542) ? 1 : 0);
+				return (StringEqualsProxy.Q<string, string>(second, first, 548, 542) ? 1 : 0);
 			case 62:
-				return (Fkj.Q<string, string>(second, first, 159, 165) ? 0 : 1);
+				return (StringEqualsProxy.Q<string, string>(second, first, 159, 165) ? 0 : 1);
 			case 63:
 				return (EHu.m(second, first) ? 1 : 0);
 			case 64:

@@ -54,7 +54,7 @@ namespace kwo170n
 				}
 				finally
 				{
-					FYj.e<object>(monitor, 1011, '\u00B7');
+					MonitorExitProxy.e<object>(monitor, 1011, '\u00B7');
 				}
 			}
 		}

@@ -61,7 +61,7 @@ namespace kwo170n
             // The bytes after the copied key stay zero, which pads a short key out to a full
             // block.
             object padded = new byte[BlockSize];
-            E.T(key, 0, padded as byte[], 0, FFC.j(BlockSize, key.Length, 854, 804));
+            E.T(key, 0, padded as byte[], 0, MathMinProxy.j(BlockSize, key.Length, 854, 804));
             Array result = (byte[])padded;
             return (byte[])result;
         }

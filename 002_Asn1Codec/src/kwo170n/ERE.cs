@@ -120,11 +120,11 @@ public abstract class ERE : EEQ, EEa {
                 string schemaName = tableMatchingQualifier.N();
                 if (table == null) {
                     columnIsCandidate = true;
-                } else if (Fkj.Q<string, string>(columnName, table.f(), 485, 479) || Fkj.Q<string, string>(columnName, table.N(), 680, 658)) {
+                } else if (StringEqualsProxy.Q<string, string>(columnName, table.f(), 485, 479) || StringEqualsProxy.Q<string, string>(columnName, table.N(), 680, 658)) {
                     columnIsCandidate = true;
-                } else if (Fkj.Q<string, string>(tableName, table.f(), 129, 187) || Fkj.Q<string, string>(tableName, table.N(), 971, 1009)) {
+                } else if (StringEqualsProxy.Q<string, string>(tableName, table.f(), 129, 187) || StringEqualsProxy.Q<string, string>(tableName, table.N(), 971, 1009)) {
                     columnIsCandidate = true;
-                } else if (Fkj.Q<string, string>(schemaName, table.f(), 698, 640) || Fkj.Q<string, string>(schemaName, table.N(), 302, 276)) {
+                } else if (StringEqualsProxy.Q<string, string>(schemaName, table.f(), 698, 640) || StringEqualsProxy.Q<string, string>(schemaName, table.N(), 302, 276)) {
                     columnIsCandidate = true;
                 } else {
                     columnIsCandidate = false;

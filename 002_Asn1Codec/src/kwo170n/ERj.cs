@@ -97,7 +97,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// False whenever the name or the alias is null; otherwise true only when the Fkj.Q check
+        /// False whenever the name or the alias is null; otherwise true only when the StringEqualsProxy.Q check
         /// fails.
         /// </summary>
         public virtual bool nb()
@@ -105,7 +105,7 @@ namespace kwo170n
             bool result = false;
             if (f() != null && P() != null)
             {
-                if ( Fkj.Q<string, string>(f(), P(), 864, 858) )
+                if ( StringEqualsProxy.Q<string, string>(f(), P(), 864, 858) )
                 {
                     result = false;
                 }

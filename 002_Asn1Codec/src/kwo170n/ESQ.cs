@@ -86,7 +86,7 @@ namespace kwo170n {
                 // retried once with the prefix added; the prefixed key fails this test, so
                 // recursion stops after one step.
                 if (!Fwa.K<string, string>(key, this.d, '\u000E', 77)) {
-                    return w(FLZ.B<string, string>(this.d, lookupKey, 'ϭ', 1021));
+                    return w(TwoPartConcatProxy.B<string, string>(this.d, lookupKey, 'ϭ', 1021));
                 }
             }
             return null;

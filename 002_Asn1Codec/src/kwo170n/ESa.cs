@@ -69,7 +69,7 @@ namespace kwo170n {
         }
 
         public string B() {
-            return FLZ.B<string, string>(this.runnerId, "", '˽', 749);
+            return TwoPartConcatProxy.B<string, string>(this.runnerId, "", '˽', 749);
         }
 
         private string NextRunnerId() {

@@ -34,7 +34,7 @@ namespace kwo170n {
 					}
 					result=y(command, schema, reader, columns, settings);
 				} finally {
-					FYj.e<object>(connection, 622, 'Ț');
+					MonitorExitProxy.e<object>(connection, 622, 'Ț');
 				}
 			} finally {
 				if(command != null)

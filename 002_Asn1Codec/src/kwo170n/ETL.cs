@@ -65,7 +65,7 @@ namespace kwo170n {
 					}
 				} finally {
 					// This is in a finally so it follows the Yd.w call on every path.
-					FYj.e<object>(connection, 774, 'Ͳ');
+					MonitorExitProxy.e<object>(connection, 774, 'Ͳ');
 				}
 				if(ear != null) {
 					ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "{0} row(s) is inserted/updated into the table {1}.", 

@@ -16,7 +16,7 @@ namespace kwo170n
 		/// <summary>
 		/// The column names, header flag and current row index.
 		/// </summary>
-		private FQa.K state;
+		private TextReaderReadProxy.K state;
 		
 		/// <summary>
 	    /// Creates a new instance of this object.
@@ -27,7 +27,7 @@ namespace kwo170n
 		public ETM(T<T<string>> input_a, T<string> input_b, bool turn_all_setting_on) 
 		{
 			// The header flag and row index are set here and set again below from the arguments.
-			this.state = new FQa.K();
+			this.state = new TextReaderReadProxy.K();
 			this.state.y = true;
 			this.state.k = 0;
 			this.rows = input_a;

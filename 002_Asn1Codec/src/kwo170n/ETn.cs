@@ -42,7 +42,7 @@ namespace kwo170n
         public String B()
         {
             var connectionString = os();
-            if (Fkj.Q<String, String>(Http2ConnectionState.T<string>(ob(), 285, 'ĺ'), "system.data.sqlite", 52, 14)
+            if (StringEqualsProxy.Q<String, String>(Http2ConnectionState.T<string>(ob(), 285, 'ĺ'), "system.data.sqlite", 52, 14)
                     && T == 1)
             {
                 var key = "data source=";

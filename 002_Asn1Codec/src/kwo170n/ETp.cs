@@ -34,7 +34,7 @@ namespace kwo170n {
 					// the outer finally.
 					result=y(command, schema, reader, columns, settings);
 				} finally {
-					FYj.e<object>(connection, 749, 'ʙ');
+					MonitorExitProxy.e<object>(connection, 749, 'ʙ');
 				}
 			} finally {
 				if(command != null)

@@ -998,7 +998,7 @@ namespace kwo170n
 			{
 				throw new CodedException("Inner Error: The parameter is incorrect.");
 			}
-			throw new CodedException(FLZ.B<string, string>("Inner Error: 0x", En.h(status, 16, 701, '˘'), 'T', 68));
+			throw new CodedException(TwoPartConcatProxy.B<string, string>("Inner Error: 0x", En.h(status, 16, 701, '˘'), 'T', 68));
 		}
 
 		private byte[] SignHashCng(byte[] hash)
@@ -1731,7 +1731,7 @@ namespace kwo170n
 			byte[] output  =  new byte[size];
 			while (remaining > 0)
 			{
-				int count  =  FFC.j(65536, remaining, 603, 553);
+				int count  =  MathMinProxy.j(65536, remaining, 603, 553);
 				byte[] chunk  =  this.g(data, inputOffset, count);
 				nFj.x<Array, Array>(chunk, 0, output, outputOffset, chunk.Length, 474, 394);
 				outputOffset += chunk.Length;
@@ -1895,7 +1895,7 @@ namespace kwo170n
 			if (base.r == null || base.r.Length < ephemeralKeyLength)
 			{
 				int keyBytes  =  base.r == null ? 0 : base.r.Length;
-				int take  =  FFC.j(count, ephemeralKeyLength - keyBytes, 586, 568);
+				int take  =  MathMinProxy.j(count, ephemeralKeyLength - keyBytes, 586, 568);
 				byte[] key  =  new byte[take + keyBytes];
 				if (keyBytes > 0)
 				{

@@ -165,7 +165,7 @@ namespace kwo170n
                         defaultProvider = new EZH(name);
                     }
                     catch (Exception e) {
-                        throw new CodedException(e, 202, FLZ.B<string, string>("Could not set default crypto provider: ", CodedException.P(e), '\u01BE', 430));
+                        throw new CodedException(e, 202, TwoPartConcatProxy.B<string, string>("Could not set default crypto provider: ", CodedException.P(e), '\u01BE', 430));
                     }
                 }
             }
@@ -454,16 +454,16 @@ namespace kwo170n
             EZQ ecc;
             object result;
 
-            if (Fkj.Q<string, string>(name, "rsa", 551, 541)) {
+            if (StringEqualsProxy.Q<string, string>(name, "rsa", 551, 541)) {
                 result = new REL();
             }
-            else if (Fkj.Q<string, string>(name, "dsa", 637, 583)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "dsa", 637, 583)) {
                 result = new EZa();
             }
-            else if (Fkj.Q<string, string>(name, "elgamal", 195, 249)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "elgamal", 195, 249)) {
                 result = new RkQ();
             }
-            else if (Fkj.Q<string, string>(name, "ecc", 130, 184) || Fkj.Q<string, string>(name, "ecdsa", 125, 71) || Fkj.Q<string, string>(name, "ecdh", 418, 408) || Fkj.Q<string, string>(name, "ecies", 564, 526)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "ecc", 130, 184) || StringEqualsProxy.Q<string, string>(name, "ecdsa", 125, 71) || StringEqualsProxy.Q<string, string>(name, "ecdh", 418, 408) || StringEqualsProxy.Q<string, string>(name, "ecies", 564, 526)) {
                 ecc = new EZO();
                 ((EZO) ecc).D(false); //FIPS compliance disabled.
                 result = (EZO) ecc;
@@ -481,46 +481,46 @@ namespace kwo170n
             string name = Http2ConnectionState.T<string>(algorithm, 485, '\u01C2');
             object result;
 
-            if (Fkj.Q<string, string>(name, "sha1", 209, 235) || Fkj.Q<string, string>(name, "sha-1", 374, 332)) {
+            if (StringEqualsProxy.Q<string, string>(name, "sha1", 209, 235) || StringEqualsProxy.Q<string, string>(name, "sha-1", 374, 332)) {
                 result = new REH();
             }
-            else if (Fkj.Q<string, string>(name, "md2", 231, 221)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "md2", 231, 221)) {
                 result = new RnH();
             }
-            else if (Fkj.Q<string, string>(name, "md4", 686, 660)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "md4", 686, 660)) {
                 result = new Rnp();
             }
-            else if (Fkj.Q<string, string>(name, "md5", 986, 992)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "md5", 986, 992)) {
                 result = new RnT();
             }
-            else if (Fkj.Q<string, string>(name, "md5sha1", 492, 470)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "md5sha1", 492, 470)) {
                 result = new Rnj();
             }
-            else if (Fkj.Q<string, string>(name, "sha224", 408, 418) || Fkj.Q<string, string>(name, "sha-224", 665, 675)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha224", 408, 418) || StringEqualsProxy.Q<string, string>(name, "sha-224", 665, 675)) {
                 result = new RET();
             }
-            else if (Fkj.Q<string, string>(name, "sha256", 19, 41) || Fkj.Q<string, string>(name, "sha-256", 688, 650)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha256", 19, 41) || StringEqualsProxy.Q<string, string>(name, "sha-256", 688, 650)) {
                 result = new REp();
             }
-            else if (Fkj.Q<string, string>(name, "sha384", 301, 279) || Fkj.Q<string, string>(name, "sha-384", 951, 909)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha384", 301, 279) || StringEqualsProxy.Q<string, string>(name, "sha-384", 951, 909)) {
                 result = new REw();
             }
-            else if (Fkj.Q<string, string>(name, "sha512", 9, 51) || Fkj.Q<string, string>(name, "sha-512", 241, 203)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha512", 9, 51) || StringEqualsProxy.Q<string, string>(name, "sha-512", 241, 203)) {
                 result = new REj();
             }
-            else if (Fkj.Q<string, string>(name, "sha512/224", 543, 549) || Fkj.Q<string, string>(name, "sha-512/224", 569, 515)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha512/224", 543, 549) || StringEqualsProxy.Q<string, string>(name, "sha-512/224", 569, 515)) {
                 result = new REO();
             }
-            else if (Fkj.Q<string, string>(name, "sha512/256", 556, 534) || Fkj.Q<string, string>(name, "sha-512/256", 185, 131)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha512/256", 556, 534) || StringEqualsProxy.Q<string, string>(name, "sha-512/256", 185, 131)) {
                 result = new REX();
             }
-            else if (Fkj.Q<string, string>(name, "ripemd160", 802, 792) || Fkj.Q<string, string>(name, "ripemd-160", 702, 644) || Fkj.Q<string, string>(name, "md160", 1006, 980)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "ripemd160", 802, 792) || StringEqualsProxy.Q<string, string>(name, "ripemd-160", 702, 644) || StringEqualsProxy.Q<string, string>(name, "md160", 1006, 980)) {
                 result = new REv();
             }
-            else if (Fkj.Q<string, string>(name, "sha3_224", 791, 813) || Fkj.Q<string, string>(name, "sha3-224", 403, 425)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha3_224", 791, 813) || StringEqualsProxy.Q<string, string>(name, "sha3-224", 403, 425)) {
                 result = new REa();
             }
-            else if (Fkj.Q<string, string>(name, "sha3_256", 217, 227) || Fkj.Q<string, string>(name, "sha3-256", 141, 183)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha3_256", 217, 227) || StringEqualsProxy.Q<string, string>(name, "sha3-256", 141, 183)) {
                 result = new REQ();
             }
             else if (name.Equals("sha3_384") || name.Equals("sha3-384")) {
@@ -562,22 +562,22 @@ namespace kwo170n
             // something that is not keyed, the caller gets null.
             System.Security.Cryptography.HashAlgorithm result;
 
-            if (Fkj.Q<string, string>(name, "hmacsha1", 469, 495)) {
+            if (StringEqualsProxy.Q<string, string>(name, "hmacsha1", 469, 495)) {
                 result = new Rki();
             }
-            else if (Fkj.Q<string, string>(name, "hmacmd5", 177, 139)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "hmacmd5", 177, 139)) {
                 result = new RkM();
             }
-            else if (Fkj.Q<string, string>(name, "hmacsha256", 832, 890)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "hmacsha256", 832, 890)) {
                 result = new RkZ();
             }
-            else if (Fkj.Q<string, string>(name, "hmacsha224", 206, 244)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "hmacsha224", 206, 244)) {
                 result = new Rku();
             }
-            else if (Fkj.Q<string, string>(name, "hmacsha384", 472, 482)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "hmacsha384", 472, 482)) {
                 result = new Rnk();
             }
-            else if (Fkj.Q<string, string>(name, "hmacsha512", 334, 372)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "hmacsha512", 334, 372)) {
                 result = new Rnn();
             }
             else if (name.Equals("hmacripemd160")) {
@@ -596,12 +596,12 @@ namespace kwo170n
             string name = Http2ConnectionState.T<string>(algorithm, 457, '\u01EE');
             object result;
 
-            if (Fkj.Q<string, string>(name, "rng", 1021, 967)) {
+            if (StringEqualsProxy.Q<string, string>(name, "rng", 1021, 967)) {
                 // The platform's cryptographic generator. "rc4" below returns a different,
                 // keystream-based generator under the same base type.
                 result = new RNGCryptoServiceProvider();
             }
-            else if (Fkj.Q<string, string>(name, "rc4", 669, 679)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "rc4", 669, 679)) {
                 result = new RER();
             }
             else
@@ -619,40 +619,40 @@ namespace kwo170n
             // a SymmetricAlgorithm comes back as null.
             System.IDisposable result;
 
-            if (Fkj.Q<string, string>(name, "aes", 653, 695)) {
+            if (StringEqualsProxy.Q<string, string>(name, "aes", 653, 695)) {
                 result = new EuT();
             }
-            else if (Fkj.Q<string, string>(name, "3des", 946, 904) || (Fkj.Q<string, string>(name, "tripledes", 538, 544))) {
+            else if (StringEqualsProxy.Q<string, string>(name, "3des", 946, 904) || (StringEqualsProxy.Q<string, string>(name, "tripledes", 538, 544))) {
                 result = new RRv();
             }
-            else if (Fkj.Q<string, string>(name, "des", 742, 732)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "des", 742, 732)) {
                 result = new EZw();
             }
-            else if (Fkj.Q<string, string>(name, "rc2", 402, 424)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "rc2", 402, 424)) {
                 result = new Rnu();
             }
-            else if (Fkj.Q<string, string>(name, "cast5", 793, 803) || (Fkj.Q<string, string>(name, "cast128", 444, 390))) {
+            else if (StringEqualsProxy.Q<string, string>(name, "cast5", 793, 803) || (StringEqualsProxy.Q<string, string>(name, "cast128", 444, 390))) {
                 result = new EZk();
             }
-            else if (Fkj.Q<string, string>(name, "blowfish", 363, 337)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "blowfish", 363, 337)) {
                 result = new EuC();
             }
-            else if (Fkj.Q<string, string>(name, "twofish", 598, 620)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "twofish", 598, 620)) {
                 result = new RRT();
             }
-            else if (Fkj.Q<string, string>(name, "idea", 1018, 960)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "idea", 1018, 960)) {
                 result = new Rng();
             }
-            else if (Fkj.Q<string, string>(name, "rc4", 711, 765) || (Fkj.Q<string, string>(name, "arcfour", 310, 268))) {
+            else if (StringEqualsProxy.Q<string, string>(name, "rc4", 711, 765) || (StringEqualsProxy.Q<string, string>(name, "arcfour", 310, 268))) {
                 result = new REE();
             }
-            else if (Fkj.Q<string, string>(name, "tea", 94, 100)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "tea", 94, 100)) {
                 result = new RRE();
             }
-            else if (Fkj.Q<string, string>(name, "xtea", 649, 691) || (Fkj.Q<string, string>(name, "blocktea", 598, 620))) {
+            else if (StringEqualsProxy.Q<string, string>(name, "xtea", 649, 691) || (StringEqualsProxy.Q<string, string>(name, "blocktea", 598, 620))) {
                 result = new RRa();
             }
-            else if (Fkj.Q<string, string>(name, "xxtea", 964, 1022) || (Fkj.Q<string, string>(name, "correctedblocktea", 639, 581))) {
+            else if (StringEqualsProxy.Q<string, string>(name, "xxtea", 964, 1022) || (StringEqualsProxy.Q<string, string>(name, "correctedblocktea", 639, 581))) {
                 result = new RRX();
             }
             else if (name.Equals("rijndael")) {
@@ -800,10 +800,10 @@ namespace kwo170n
             EZQ ecc;
             object result;
 
-            if (Fkj.Q<string, string>(name, "rsa", 515, 569)) {
+            if (StringEqualsProxy.Q<string, string>(name, "rsa", 515, 569)) {
                 result = new System.Security.Cryptography.RSACryptoServiceProvider();
             }
-            else if (Fkj.Q<string, string>(name, "dsa", 635, 577)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "dsa", 635, 577)) {
                 result = new System.Security.Cryptography.DSACryptoServiceProvider();
             }
             else if (FRC.F<string, string>(name, "ecdsa", 607, 613)) {
@@ -826,16 +826,16 @@ namespace kwo170n
 
             // Only "sha1" is accepted here, not "sha-1". SHA-256, SHA-384 and SHA-512 each accept
             // both spellings.
-            if (Fkj.Q<string, string>(name, "sha1", 64, 122)) {
+            if (StringEqualsProxy.Q<string, string>(name, "sha1", 64, 122)) {
                 result = new System.Security.Cryptography.SHA1CryptoServiceProvider();
             }
-            else if (Fkj.Q<string, string>(name, "sha256", 966, 1020) || Fkj.Q<string, string>(name, "sha-256", 371, 329)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha256", 966, 1020) || StringEqualsProxy.Q<string, string>(name, "sha-256", 371, 329)) {
                 result = (System.Security.Cryptography.HashAlgorithm) Hj.S<Type>(Sha256ProviderType, 481, 425);
             }
-            else if (Fkj.Q<string, string>(name, "sha384", 445, 391) || Fkj.Q<string, string>(name, "sha-384", 14, 52)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha384", 445, 391) || StringEqualsProxy.Q<string, string>(name, "sha-384", 14, 52)) {
                 result = (System.Security.Cryptography.HashAlgorithm) Hj.S<Type>(Sha384ProviderType, 834, 778);
             }
-            else if (Fkj.Q<string, string>(name, "sha512", 285, 295) || Fkj.Q<string, string>(name, "sha-512", 217, 227)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "sha512", 285, 295) || StringEqualsProxy.Q<string, string>(name, "sha-512", 217, 227)) {
                 result = (System.Security.Cryptography.HashAlgorithm) Hj.S<Type>(Sha512ProviderType, 461, 389);
             }
             else if (name.Equals("md5") || name.Equals("md24")) {
@@ -857,10 +857,10 @@ namespace kwo170n
             // MD5 and MD5-SHA1 are created here even in FIPS mode, but only through this
             // authentication path. The plain CreateHashAlgorithm throws for "md5". Any other name
             // falls through to CreateHashAlgorithm and gets the same FIPS filtering.
-            if (Fkj.Q<string, string>(name, "md5", 18, 40)) {
+            if (StringEqualsProxy.Q<string, string>(name, "md5", 18, 40)) {
                 result = new RnT();
             }
-            else if (Fkj.Q<string, string>(name, "md5sha1", 793, 803)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "md5sha1", 793, 803)) {
                 result = new Rnj();
             }
             else
@@ -876,10 +876,10 @@ namespace kwo170n
             string name = Http2ConnectionState.T<string>(algorithm, 953, '\u039E');
             object result;
 
-            if (Fkj.Q<string, string>(name, "hmacsha1", 637, 583)) {
+            if (StringEqualsProxy.Q<string, string>(name, "hmacsha1", 637, 583)) {
                 result = new System.Security.Cryptography.HMACSHA1();
             }
-            else if (Fkj.Q<string, string>(name, "hmacsha256", 28, 38)) {
+            else if (StringEqualsProxy.Q<string, string>(name, "hmacsha256", 28, 38)) {
                 result = new System.Security.Cryptography.HMACSHA256();
             }
             else 
@@ -895,7 +895,7 @@ namespace kwo170n
             string name = Http2ConnectionState.T<string>(algorithm, 592, '\u0277');
             object result;
 
-            if (Fkj.Q<string, string>(name, "rng", 193, 251)) {
+            if (StringEqualsProxy.Q<string, string>(name, "rng", 193, 251)) {
                 result = new System.Security.Cryptography.RNGCryptoServiceProvider();
             }
             else 
@@ -913,10 +913,10 @@ namespace kwo170n
 
             // When AesProviderType is null, "aes" skips this branch and the final else throws "not
             // supported". It does not throw a null-type error.
-            if (Fkj.Q<string, string>(name, "aes", 300, 278) && !(AesProviderType == null)) {
+            if (StringEqualsProxy.Q<string, string>(name, "aes", 300, 278) && !(AesProviderType == null)) {
                 result = (System.Security.Cryptography.SymmetricAlgorithm) Hj.S<Type>(AesProviderType, 322, 266);
             }
-            else if (Fkj.Q<string, string>(name, "3des", 225, 219) || (Fkj.Q<string, string>(name, "tripledes", 222, 228))) {
+            else if (StringEqualsProxy.Q<string, string>(name, "3des", 225, 219) || (StringEqualsProxy.Q<string, string>(name, "tripledes", 222, 228))) {
                 result = new System.Security.Cryptography.TripleDESCryptoServiceProvider();
             }
             else

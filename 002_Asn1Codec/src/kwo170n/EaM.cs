@@ -105,7 +105,7 @@ namespace kwo170n
 			this.W.xf("CacheContent=False");
 			this.W.xf("TrackNameStackIndexes=True");
 			this.W.xf("FireEndElementBeforeStackUpdate=True");
-			this.W.xf(FLZ.B<string, string>("Charset=", this.fin, '\u035A', 842));
+			this.W.xf(TwoPartConcatProxy.B<string, string>("Charset=", this.fin, '\u035A', 842));
 			if (paths.h() == 0)
 			{
 				ListAddProxy.R<object, System.Collections.ArrayList>(this.R, "/json", 226, 129);
@@ -204,7 +204,7 @@ namespace kwo170n
 			}
 			try
 			{
-				if (!Fkj.Q<string, string>(value, "null", 104, 82))
+				if (!StringEqualsProxy.Q<string, string>(value, "null", 104, 82))
 				{
 					this.M.l(EaX.w(Epn.jw(value)));
 					this.g = false;
@@ -240,11 +240,11 @@ namespace kwo170n
 				}
 				this.fiu = false;
 				this.fiv = false;
-				if (Fkj.Q<string, string>(name, "{", 81, 107))
+				if (StringEqualsProxy.Q<string, string>(name, "{", 81, 107))
 				{
 					this.fiu = true;
 				}
-				else if (Fkj.Q<string, string>(name, "[", 453, 511))
+				else if (StringEqualsProxy.Q<string, string>(name, "[", 453, 511))
 				{
 					this.fiv = true;
 				}
@@ -253,10 +253,10 @@ namespace kwo170n
 					// Under a wildcard path every key is recorded as "*".
 					if (this.fit && RXu.K<System.Collections.ArrayList, object>(this.fiq, nXk.Y<object>(this.h, 786, '\u035F'), '\u0241', 631))
 					{
-						this.fir.P(FLZ.B<string, string>(nXk.Y<object>(this.h, 594, '\u021F'), "/*", '?', 47));
+						this.fir.P(TwoPartConcatProxy.B<string, string>(nXk.Y<object>(this.h, 594, '\u021F'), "/*", '?', 47));
 						name = "*";
 					}
-					this.Q(FLZ.B<string, string>("/", name, '\u0146', 342));
+					this.Q(TwoPartConcatProxy.B<string, string>("/", name, '\u0146', 342));
 				}
 				if (this.fiu || this.fiv)
 				{
@@ -290,9 +290,9 @@ namespace kwo170n
 			}
 			bool isEmpty = false;
 			int depth = this.W.xi() - 1;
-			if (Fkj.Q<string, string>(token, "}", 912, 938) || Fkj.Q<string, string>(token, "]", 309, 271) || depth == 0)
+			if (StringEqualsProxy.Q<string, string>(token, "}", 912, 938) || StringEqualsProxy.Q<string, string>(token, "]", 309, 271) || depth == 0)
 			{
-				if (this.fir.O() && Fkj.Q<string, string>(nXk.Y<object>(this.h, 129, '\u00CC'), this.fir.m(), 121, 67))
+				if (this.fir.O() && StringEqualsProxy.Q<string, string>(nXk.Y<object>(this.h, 129, '\u00CC'), this.fir.m(), 121, 67))
 				{
 					try
 					{

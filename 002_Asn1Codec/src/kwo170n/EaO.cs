@@ -69,7 +69,7 @@ namespace kwo170n
 					else
 					{
 						output.l(indent).l("\"");
-						if (!Fkj.Q<string, string>(this.L(), "~empty~", 88, 98))
+						if (!StringEqualsProxy.Q<string, string>(this.L(), "~empty~", 88, 98))
 						{
 							output.l(this.L());
 						}
@@ -118,7 +118,7 @@ namespace kwo170n
 						}
 						else
 						{
-							this.f(i).a(FLZ.B<string, string>(indent, "  ", '\u0120', 304), output, pretty);
+							this.f(i).a(TwoPartConcatProxy.B<string, string>(indent, "  ", '\u0120', 304), output, pretty);
 						}
 					}
 					if (this.v() == EaQ<EaO>.x)

@@ -145,7 +145,7 @@ namespace kwo170n
 			{
 				result = Epn.jn(this.nodeText);
 			}
-			else if ((this.textKind == EaQ<EaB>.I || this.nodeKind == EaQ<EaB>.A) && Fkj.Q<string, string>("", this.nodeText, 541, 551))
+			else if ((this.textKind == EaQ<EaB>.I || this.nodeKind == EaQ<EaB>.A) && StringEqualsProxy.Q<string, string>("", this.nodeText, 541, 551))
 			{
 				result = "\"\"";
 			}

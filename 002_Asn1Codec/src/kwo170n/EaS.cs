@@ -529,7 +529,7 @@ namespace kwo170n {
 
 			lock (pooledConnections) {
 				a connKeys = (a) pooledConnections.c();
-				string keyPrefix = FLZ.B<string, string>(future, ":", 'ɀ', 592);
+				string keyPrefix = TwoPartConcatProxy.B<string, string>(future, ":", 'ɀ', 592);
 				while (connKeys.l()) {
 					string connId = (string)connKeys.A();
 					EaS.Wq wq = pooledConnections.e(connId) as EaS.Wq;
@@ -699,7 +699,7 @@ namespace kwo170n {
 			else
     			proxyAuto = Http2ConnectionState.T<string>(proxyAuto, 842, 'ͭ');
 
-			if (!Epn.jd(proxyServer) && !Fkj.Q<string, string>(proxyAuto, "true", 1015, 973)) {
+			if (!Epn.jd(proxyServer) && !StringEqualsProxy.Q<string, string>(proxyAuto, "true", 1015, 973)) {
 				proxyPort = Epn.FK(config.YY("proxy_port"),0);
 				proxyUser = config.YY("proxy_user");
 				proxyPass = config.YY("proxy_password");
@@ -710,7 +710,7 @@ namespace kwo170n {
 				if (tempSSLType != null)
 					proxySSLType = tempSSLType;
 			}
-			if (!Epn.jd(proxyServer) && !Fkj.Q<string, string>(proxyAuto, "true", 21, 47)) {
+			if (!Epn.jd(proxyServer) && !StringEqualsProxy.Q<string, string>(proxyAuto, "true", 21, 47)) {
 				state.G.S(proxyServer, proxyPort);
 				if (!Epn.jd(proxyAuth)) {
 					if (Ek.p(proxyAuth, "basic"))
@@ -746,7 +746,7 @@ namespace kwo170n {
 				if (!Epn.jd(proxyExceptions))
 					state.G.Jl("ProxyExceptionsList=" + proxyExceptions);
 			}
-			if (Fkj.Q<string, string>(proxyAuto, "true", 240, 202)) {
+			if (StringEqualsProxy.Q<string, string>(proxyAuto, "true", 240, 202)) {
 				state.G.Jl("RaiseProxyReadErrors=false");
 				state.G.TZ(true);
 			}
@@ -810,7 +810,7 @@ namespace kwo170n {
 			// Communication settings
 			testFile = config.YY("") as string;
 			if (!Epn.jd(testFile)) {
-				if (!Fkj.Q<string, string>(testFile, lastTestFile, 940, 918)) {
+				if (!StringEqualsProxy.Q<string, string>(testFile, lastTestFile, 940, 918)) {
 					bV();
 				}
 				lastTestFile = testFile;
@@ -1151,7 +1151,7 @@ namespace kwo170n {
 			  	throw new EHM("502","Bad Gateway");
 				if (statusCode == 429)
 					throw new EHM("429",resultCode);
-				if (Fkj.Q<string, string>(resultCode, "Action impossible while not connected.", 804, 798) && Fkj.Q<string, string>(state.e, "Could not establish connection.", 381, 327) && statusCode == 32000)
+				if (StringEqualsProxy.Q<string, string>(resultCode, "Action impossible while not connected.", 804, 798) && StringEqualsProxy.Q<string, string>(state.e, "Could not establish connection.", 381, 327) && statusCode == 32000)
 				  throw new EHM(System.Convert.ToString(statusCode),state.e);
 				foreach (string csp in alwaysThrowErrors) {
 					if (FRH.f<string, string>(resultCode, csp, 148, 'Ë'))
@@ -1251,25 +1251,25 @@ namespace kwo170n {
 			}
 
 			foreach (string ts in testParams) {
-				if (Fkj.Q<string, string>(ts,"statuscode",33,27)) {
+				if (StringEqualsProxy.Q<string, string>(ts,"statuscode",33,27)) {
 					statusCodeParam = true;
-				}	else if (Fkj.Q<string, string>(ts,"responseheaders",935,925)) {
+				}	else if (StringEqualsProxy.Q<string, string>(ts,"responseheaders",935,925)) {
 					responseHeadersParam = true;
-				} else if (Fkj.Q<string, string>(ts,"responselines",829,775)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"responselines",829,775)) {
 					responseLinesParam = true;
-				} else if (Fkj.Q<string, string>(ts,"requestlines",120,66)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"requestlines",120,66)) {
 					requestLinesParam = true;
-				} else if (Fkj.Q<string, string>(ts,"validateurl",622,596)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"validateurl",622,596)) {
 					validateUrlParam = true;
-				} else if (Fkj.Q<string, string>(ts,"validatehttpmethod",457,499)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"validatehttpmethod",457,499)) {
 					validateMethodParam = true;
-				} else if (Fkj.Q<string, string>(ts,"ignoreorder",873,851)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"ignoreorder",873,851)) {
 					ignoreOrderParam = true;
-				} else if (Fkj.Q<string, string>(ts,"caseinsensitive",871,861)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"caseinsensitive",871,861)) {
 					caseInsensitiveParam = true;
-				} else if (Fkj.Q<string, string>(ts,"encoderequest",369,331)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"encoderequest",369,331)) {
 					encodeRequestParam = true;
-				} else if (Fkj.Q<string, string>(ts,"encoderesponse",0,58)) {
+				} else if (StringEqualsProxy.Q<string, string>(ts,"encoderesponse",0,58)) {
 					encodeResponseParam = true;
 				} else if (!Epn.jd(ts)) {
 					throw new Asn1Codec.LocalizedException("Unknown GenerateHTTPTestFileParam: " + ts);
@@ -1478,16 +1478,16 @@ namespace kwo170n {
 						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 872, '\u034F'), "validaterequest=", 'ͽ', 830)) {
 							validateType = RjB.m<string>(entries[j], 16, 504, 459);
 						}
-						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 575, 'Ș'), "caseinsensitive", 740, 734)) {
+						else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 575, 'Ș'), "caseinsensitive", 740, 734)) {
 							caseSensitive = false;
 						}
-						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 414, 'ƹ'), "ignoreorder", 343, 365)) {
+						else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 414, 'ƹ'), "ignoreorder", 343, 365)) {
 							ignoreOrder = true;
 						}
-						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 112, 'W'), "encoderequest", 409, 419)) {
+						else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 112, 'W'), "encoderequest", 409, 419)) {
 							encodeRequest = true;
 						}
-						else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 48, '\u0017'), "encoderesponse", 625, 587)) {
+						else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(entries[j], 48, '\u0017'), "encoderesponse", 625, 587)) {
 							encodeResponse = true;
 						}
 						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 946, 'Ε'), "statuscode=", 'ƽ', 510)) {
@@ -1526,7 +1526,7 @@ namespace kwo170n {
 						}
 						submittedBase = Ek.M(submittedBase, 0, EMd.V<string>(submittedBase, '?', 'Χ', 1002));
 					}
-					if (!Fkj.Q<string, string>(Epn.jY(submittedBase), Epn.jY(expectedBase), 621, 599)) {
+					if (!StringEqualsProxy.Q<string, string>(Epn.jY(submittedBase), Epn.jY(expectedBase), 621, 599)) {
 						throw new Asn1Codec.LocalizedException("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
 					} else if (submittedParams.x() != expectedParams.x()) {
 						throw new Asn1Codec.LocalizedException("The number of submitted parameters does not match the expected parameters.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
@@ -1587,12 +1587,12 @@ namespace kwo170n {
 					if (Epn.jd(postData) && state.w == null) {
 						throw new Asn1Codec.LocalizedException("Component failed to submit postdata when postdata was expected.");
 					}
-					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 462, 'ǩ'), "url", 447, 389)) {
+					if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 462, 'ǩ'), "url", 447, 389)) {
 						expectedRequest = Epn.jY(SE.V<string>(expectedRequest, 328, 376));
 						postData = Epn.jY(SE.V<string>(postData, 982, 998));
 						validateType = "text";
 					}
-					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 210, 'õ'), "xml", 587, 625)) {
+					if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 210, 'õ'), "xml", 587, 625)) {
 						FBB submittedXml = new FBB();
 						FBB expectedXml = new FBB();
 						submittedXml.ya("ResolveXPathOnSet=false");
@@ -1602,7 +1602,7 @@ namespace kwo170n {
 						submittedXml.yt("/[1]");
 						expectedXml.yt("/[1]");
 						CompareXml(submittedXml, expectedXml, caseSensitive, ignoreOrder);
-					} else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 533, 'Ȳ'), "json", 402, 424)) {
+					} else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 533, 'Ȳ'), "json", 402, 424)) {
 						EYd submittedJson = new EYd();
 						EYd expectedJson = new EYd();
 						submittedJson.w(postData);
@@ -1610,7 +1610,7 @@ namespace kwo170n {
 						submittedJson.xK("/");
 						expectedJson.xK("/");
 						CompareJson(submittedJson, expectedJson, caseSensitive, ignoreOrder);
-					} else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(validateType, 819, '̔'), "ndjson", 307, 265)) {
+					} else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 819, '̔'), "ndjson", 307, 265)) {
 						string[] submittedLines = (string[]) Epn.lZ(postData, true, "\n");
 						string[] expectedLines = (string[]) Epn.lZ(expectedRequest, true, "\n");
 						if (submittedLines.Length != expectedLines.Length) {
@@ -1678,11 +1678,11 @@ namespace kwo170n {
 		}
 
 		private void CompareXml(FBB actual, FBB expected, bool caseSensitive, bool ignoreOrder) {
-			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAR(), actual.lAR(), 315, 257) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.lAR(), 840, 'ͯ'), Http2ConnectionState.T<string>(actual.lAR(), 699, 'ʜ'), 920, 930);
+			bool namesMatch = caseSensitive ? StringEqualsProxy.Q<string, string>(expected.lAR(), actual.lAR(), 315, 257) : StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(expected.lAR(), 840, 'ͯ'), Http2ConnectionState.T<string>(actual.lAR(), 699, 'ʜ'), 920, 930);
 			if (!namesMatch) {
 				throw new Asn1Codec.LocalizedException("Element names do not match. Expected "+expected.lAR()+" but found "+actual.lAR()+".");
 			}
-			bool prefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAU(), actual.lAU(), 714, 752) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.lAU(), 0, '\''), Http2ConnectionState.T<string>(actual.lAU(), 989, 'Ϻ'), 710, 764);
+			bool prefixesMatch = caseSensitive ? StringEqualsProxy.Q<string, string>(expected.lAU(), actual.lAU(), 714, 752) : StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(expected.lAU(), 0, '\''), Http2ConnectionState.T<string>(actual.lAU(), 989, 'Ϻ'), 710, 764);
 			if (!prefixesMatch) {
 				throw new Asn1Codec.LocalizedException("Prefixes do not match. For element "+expected.lAR()+" expected prefix "+expected.lAU()+" but found "+actual.lAU());
 			} else if (expected.lAI() != actual.lAI()) {
@@ -1691,18 +1691,18 @@ namespace kwo170n {
 				throw new Asn1Codec.LocalizedException("Attribute count does not match for element "+expected.lAR()+".");
 			}
 			for (int i = 0; i < expected.lAc(); i++) {
-				bool attrNamesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yy(i), actual.yy(i), 702, 644) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.yy(i), 476, 'ǻ'), Http2ConnectionState.T<string>(actual.yy(i), 652, 'ʫ'), 266, 304);
-				bool attrPrefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yF(i), actual.yF(i), 596, 622) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.yF(i), 875, '͌'), Http2ConnectionState.T<string>(actual.yF(i), 969, 'Ϯ'), 877, 855);
+				bool attrNamesMatch = caseSensitive ? StringEqualsProxy.Q<string, string>(expected.yy(i), actual.yy(i), 702, 644) : StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(expected.yy(i), 476, 'ǻ'), Http2ConnectionState.T<string>(actual.yy(i), 652, 'ʫ'), 266, 304);
+				bool attrPrefixesMatch = caseSensitive ? StringEqualsProxy.Q<string, string>(expected.yF(i), actual.yF(i), 596, 622) : StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(expected.yF(i), 875, '͌'), Http2ConnectionState.T<string>(actual.yF(i), 969, 'Ϯ'), 877, 855);
 				if (!attrNamesMatch) {
 					throw new Asn1Codec.LocalizedException("Attributes do not match for element "+expected.lAR()+". Expected attribute named "+expected.yy(i)+" but instead found "+actual.yy(i)+".");
 				} else if (!attrPrefixesMatch) {
 					throw new Asn1Codec.LocalizedException("Attribute prefixes do not match for element "+expected.lAR()+" attribute "+expected.yy(i)+". Expected prefix "+expected.yF(i)+" but instead found "+actual.yF(i)+".");
-				} else if (!Fkj.Q<string, string>(expected.ys(i), actual.ys(i), 575, 517)) {
+				} else if (!StringEqualsProxy.Q<string, string>(expected.ys(i), actual.ys(i), 575, 517)) {
 					throw new Asn1Codec.LocalizedException("Attribute values do not match for element "+expected.lAR()+" attribute "+expected.yy(i)+". Expected value "+expected.ys(i)+" but instead found "+actual.ys(i)+".");
 				}
 			}
 
-			if (!Fkj.Q<string, string>(expected.lAp(), "*", 661, 687) && !Fkj.Q<string, string>(expected.lAp(), actual.lAp(), 559, 533)) {
+			if (!StringEqualsProxy.Q<string, string>(expected.lAp(), "*", 661, 687) && !StringEqualsProxy.Q<string, string>(expected.lAp(), actual.lAp(), 559, 533)) {
 				throw new Asn1Codec.LocalizedException("Element values do not match. Expected element "+expected.lAR()+" to have value "+expected.lAp()+", but instead found "+actual.lAp()+".");
 			}
 			for (int ii = 0; ii < expected.lAI(); ii++) {
@@ -1729,19 +1729,19 @@ namespace kwo170n {
 			}
 		}
 		private void CompareJson(EYd actual, EYd expected, bool caseSensitive, bool ignoreOrder) {
-			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.J(), actual.J(), 786, 808) : Fkj.Q<string, string>(Http2ConnectionState.T<string>(expected.J(), 380, 'ś'), Http2ConnectionState.T<string>(actual.J(), 29, ':'), 100, 94);
+			bool namesMatch = caseSensitive ? StringEqualsProxy.Q<string, string>(expected.J(), actual.J(), 786, 808) : StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(expected.J(), 380, 'ś'), Http2ConnectionState.T<string>(actual.J(), 29, ':'), 100, 94);
 			if (!namesMatch) {
 				throw new Asn1Codec.LocalizedException("Element names do not match. Expected "+expected.J()+" but found "+actual.J()+".");
 			} else if (expected.g() != actual.g()) {
 				throw new Asn1Codec.LocalizedException("Children count does not match for element "+expected.J()+".");
-			} else if (!Fkj.Q<string, string>(expected.xS(), actual.xS(), 111, 85)) {
+			} else if (!StringEqualsProxy.Q<string, string>(expected.xS(), actual.xS(), 111, 85)) {
 				throw new Asn1Codec.LocalizedException("Element values do not match. Expected element "+expected.J()+" to have value "+expected.xS()+", but instead found "+actual.xS()+".");
 			}
 			for (int ii = 0; ii < expected.g(); ii++) {
 				string path = (string) expected.xf();
 				expected.xK(SystemCertificateStore.B(new object[] { path, "/[", ii+1, "]" }, 'Ν', 953));
 				actual.xK(SystemCertificateStore.B(new object[] { path, "/[", ii+1, "]" }, 'ɰ', 596));
-				if (ignoreOrder && !(Su.vX(actual.J(),expected.J()) && (!Fkj.Q<string, string>(actual.J(), "", 548, 542) || !Fkj.Q<string, string>(expected.J(), "", 82, 104) || Epn.Fb(actual.xS(),expected.xS())))) {
+				if (ignoreOrder && !(Su.vX(actual.J(),expected.J()) && (!StringEqualsProxy.Q<string, string>(actual.J(), "", 548, 542) || !StringEqualsProxy.Q<string, string>(expected.J(), "", 82, 104) || Epn.Fb(actual.xS(),expected.xS())))) {
 					actual.xK(path);
 					for (int i = 0; i < actual.g(); i++) {
 						actual.xK(SystemCertificateStore.B(new object[] { path, "/[", i+1, "]" }, 'ϳ', 983));

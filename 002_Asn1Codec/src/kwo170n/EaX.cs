@@ -65,7 +65,7 @@ namespace kwo170n
 					{
 						result.l(nXk.Y<object>(bracket, 753, '\u02BC'));
 					}
-					else if (Epn.Kg(nXk.Y<object>(bracket, 683, '\u02E6')) || Fkj.Q<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(bracket, 585, '\u0204'), 612, '\u0243'), "i", 371, 329))
+					else if (Epn.Kg(nXk.Y<object>(bracket, 683, '\u02E6')) || StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(bracket, 585, '\u0204'), 612, '\u0243'), "i", 371, 329))
 					{
 						result.l("[").l(nXk.Y<object>(bracket, 732, '\u0291')).l("]");
 					}

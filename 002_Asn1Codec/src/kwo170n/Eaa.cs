@@ -104,7 +104,7 @@ namespace kwo170n
 			{
 				result = Epn.jn(this.content);
 			}
-			else if ((this.state.l == Eaa.t || this.state.l == Eaa.W) && Fkj.Q<string, string>("", this.content, 213, 239))
+			else if ((this.state.l == Eaa.t || this.state.l == Eaa.W) && StringEqualsProxy.Q<string, string>("", this.content, 213, 239))
 			{
 				result = "\"\"";
 			}
@@ -205,9 +205,9 @@ namespace kwo170n
 				// also a Row, an object when its type is D, and otherwise, when pretty, shortens
 				// the indent and removes the two characters just written so its children sit at
 				// the parent's level.
-				if (Fkj.Q<string, string>(this.K(), "Row", 183, 141))
+				if (StringEqualsProxy.Q<string, string>(this.K(), "Row", 183, 141))
 				{
-					if (hasChildren && Fkj.Q<string, string>(this.w(0).K(), "Row", 200, 242))
+					if (hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 200, 242))
 					{
 						output.l(indent).l("[");
 					}
@@ -227,7 +227,7 @@ namespace kwo170n
 					{
 						output.l(indent).l("\"");
 						// The name "~empty~" writes an empty key.
-						if (!Fkj.Q<string, string>(this.K(), "~empty~", 524, 566))
+						if (!StringEqualsProxy.Q<string, string>(this.K(), "~empty~", 524, 566))
 						{
 							output.l(this.K());
 						}
@@ -240,7 +240,7 @@ namespace kwo170n
 					// An empty h element, or a non-D element whose first child is a Row, becomes
 					// an array; a D element whose text is empty or does not start with a brace
 					// gets one written here.
-					if ((this.S() == Eaa.h && Epn.jd(this.content)) || (this.S() != Eaa.D && hasChildren && Fkj.Q<string, string>(this.w(0).K(), "Row", 418, 408)))
+					if ((this.S() == Eaa.h && Epn.jd(this.content)) || (this.S() != Eaa.D && hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 418, 408)))
 					{
 						output.l("[");
 					}
@@ -279,14 +279,14 @@ namespace kwo170n
 						else
 						{
 							// Each nesting level adds two spaces of indent in pretty mode.
-							this.w(i).K(FLZ.B<string, string>(indent, "  ", '\u011A', 266), output, pretty);
+							this.w(i).K(TwoPartConcatProxy.B<string, string>(indent, "  ", '\u011A', 266), output, pretty);
 						}
 					}
 					// The closing bracket mirrors the choice made when opening, so both branches
 					// must change together.
-					if (Fkj.Q<string, string>(this.K(), "Row", 548, 542))
+					if (StringEqualsProxy.Q<string, string>(this.K(), "Row", 548, 542))
 					{
-						if (hasChildren && Fkj.Q<string, string>(this.w(0).K(), "Row", 451, 505))
+						if (hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 451, 505))
 						{
 							output.l(newLine).l(indent).l("]");
 						}
@@ -297,7 +297,7 @@ namespace kwo170n
 					}
 					else
 					{
-						if ((this.S() == Eaa.h && Epn.jd(this.content)) || (this.S() != Eaa.D && hasChildren && Fkj.Q<string, string>(this.w(0).K(), "Row", 433, 395)))
+						if ((this.S() == Eaa.h && Epn.jd(this.content)) || (this.S() != Eaa.D && hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 433, 395)))
 						{
 							output.l(newLine).l(indent).l("]");
 						}

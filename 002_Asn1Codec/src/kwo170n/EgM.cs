@@ -46,7 +46,7 @@ namespace kwo170n
 
 		public bool f()
 		{
-			var _ = name != null && !Fkj.Q<string, string>(name, "", 729, 739);
+			var _ = name != null && !StringEqualsProxy.Q<string, string>(name, "", 729, 739);
 			return _;
 		}
 

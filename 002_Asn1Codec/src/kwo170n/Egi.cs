@@ -39,7 +39,7 @@ namespace kwo170n
                 return false;
             }
 
-            return Fkj.Q<string, string>(name, "*", 160, 154);
+            return StringEqualsProxy.Q<string, string>(name, "*", 160, 154);
         }
 
         public override bool np()

@@ -137,7 +137,7 @@ namespace kwo170n
 			object value_1 = def;
                         object local;
                         System.IConvertible cast;
-                        bool cgr = !Fkj.Q<string, string>(key, EHQ.y, 784, 810);
+                        bool cgr = !StringEqualsProxy.Q<string, string>(key, EHQ.y, 784, 810);
                         
                         if (!cgr)
                         {

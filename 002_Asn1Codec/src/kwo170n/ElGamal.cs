@@ -23,7 +23,7 @@ namespace kwo170n {
 		/// Create() passes "ElGamal". Any name the check rejects throws CryptographicException.
 		/// </summary>
 		public static new System.Security.Cryptography.AsymmetricAlgorithm Create(string algName) {
-			if(Fkj.Q<System.String, System.String>(algName, "ElGamal", 185, 131))
+			if(StringEqualsProxy.Q<System.String, System.String>(algName, "ElGamal", 185, 131))
 				return new ElGamalManaged();
 			throw new CryptographicException(RvB.J<System.String, System.String, System.String>("ElGamal implementation ", algName, " is not supported.", 'Ʉ', 626));
 		}

@@ -193,7 +193,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
         output.D(algorithm.GG(parts));
         outputStream.jY(output.w());
       } catch (IOException e) {
-        throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'ȥ', 565));
+        throw new CodedException(104, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'ȥ', 565));
       } catch (CryptographicException e) {
         throw new CodedException(e);
       }
@@ -243,7 +243,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
           outputStream.jY(buffer.w());
         }
       } catch (IOException e) {
-        throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'Ƙ', 392));
+        throw new CodedException(104, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'Ƙ', 392));
       } catch (CryptographicException e) {
         throw new CodedException(e);
       }
@@ -322,7 +322,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
         try {
           inputStream = new RiX(inputFile.i());
         } catch (FileNotFoundException e) {
-          throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'O', 95));
+          throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'O', 95));
         }
       } else {
         // With no stream and no input file, the input comes from the in-memory data.
@@ -337,7 +337,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
         try {
           outputStream = new RiM(outputFile.i());
         } catch (FileNotFoundException e) {
-          throw new CodedException(s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'ˆ', 726));
+          throw new CodedException(s, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(e), 'ˆ', 726));
         }
       } else {
         // With no stream and no output file, output goes to memory and is copied to outputData

@@ -1446,7 +1446,7 @@ namespace kwo170n
             {
                 if (pvp.a())
                 {
-                    pVal = FLZ.B<string, string>("", X(), '\u03CE', 990);
+                    pVal = TwoPartConcatProxy.B<string, string>("", X(), '\u03CE', 990);
                 }
                 else
                 {
@@ -1458,7 +1458,7 @@ namespace kwo170n
             {
                 if (pvp.a())
                 {
-                    pVal = FLZ.B<string, string>("", N(), '\u00A4', 180);
+                    pVal = TwoPartConcatProxy.B<string, string>("", N(), '\u00A4', 180);
                 }
                 else
                 {
@@ -1470,7 +1470,7 @@ namespace kwo170n
             {
                 if (pvp.a())
                 {
-                    pVal = FLZ.B<string, string>("", w(), '\u0280', 656);
+                    pVal = TwoPartConcatProxy.B<string, string>("", w(), '\u0280', 656);
                 }
                 else
                 {

@@ -169,7 +169,7 @@ namespace kwo170n
             }
 
             if (!handler.v(
-                FLZ.B<string, string>(
+                TwoPartConcatProxy.B<string, string>(
                     newPath,
                     (p as Epi).dzx, 'ª', 186)))
             {
@@ -210,7 +210,7 @@ namespace kwo170n
                     second = Ek.n(
                         (string)probe, j + 1);
                 }
-                if (Fkj.Q<string, string>(
+                if (StringEqualsProxy.Q<string, string>(
                     (string)first, (string)second, 98, 88))
                 {
                     return (p as Epi).dzx;
@@ -227,13 +227,13 @@ namespace kwo170n
                         ((object[])newpath)[3] = "]";
                         var currentNode = SystemCertificateStore.B((object[])newpath, 'À', 228);
                         if (!handler.v(
-                            FLZ.B<string, string>(
+                            TwoPartConcatProxy.B<string, string>(
                                 newPath, (string)currentNode, 'ˋ', 731)))
                         {
                             break;
                         }
                         handler.R(
-                            FLZ.B<string, string>(
+                            TwoPartConcatProxy.B<string, string>(
                                 newPath, (string)currentNode, 'ė', 263));
 
                         string first2 = null;
@@ -250,7 +250,7 @@ namespace kwo170n
                                 Ek.n(
                                     (string)first, 1));
                         }
-                        else if (Fkj.Q<string, string>(
+                        else if (StringEqualsProxy.Q<string, string>(
                             (string)first, ".", 793, 803))
                         {
                             first2 = handler.a();
@@ -271,7 +271,7 @@ namespace kwo170n
                         }
 
                         handler.R(
-                            FLZ.B<string, string>(newPath, (string)currentNode, 'ʹ', 681));
+                            TwoPartConcatProxy.B<string, string>(newPath, (string)currentNode, 'ʹ', 681));
 
                         string second2 = null;
                         if (Fwa.K<string, string>((string)second, "'", 'Ș', 603)
@@ -286,7 +286,7 @@ namespace kwo170n
                             second2 = handler.n(
                                 Ek.n((string)second, 1));
                         }
-                        else if (Fkj.Q<string, string>((string)second, ".", 488, 466))
+                        else if (StringEqualsProxy.Q<string, string>((string)second, ".", 488, 466))
                         {
                             second2 = handler.a();
                         }

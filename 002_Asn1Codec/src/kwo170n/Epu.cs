@@ -363,7 +363,7 @@ namespace kwo170n
             }
 
             var returnValue = new byte[64];
-            E.T((Array)key, 0, (Array)returnValue, 0, FFC.j(64, key.Length, 387, 497));
+            E.T((Array)key, 0, (Array)returnValue, 0, MathMinProxy.j(64, key.Length, 387, 497));
 
             return returnValue;
         }

@@ -62,20 +62,20 @@ namespace kwo170n
         }
         protected internal int f(string l)
         {
-            if (Fkj.Q<string, string>(l, "System.Data.CData.MySQL", 522, 560))
+            if (StringEqualsProxy.Q<string, string>(l, "System.Data.CData.MySQL", 522, 560))
             {
                 return 1;
             }
-            else if (Fkj.Q<string, string>(l, "System.Data.SqlClient", 483, 473))
+            else if (StringEqualsProxy.Q<string, string>(l, "System.Data.SqlClient", 483, 473))
             {
                 return 0;
             }
-            else if (Fkj.Q<string, string>(l, "Oracle.DataAccess.Client", 18, 40)
-                || Fkj.Q<string, string>(l, "System.Data.OracleClient", 880, 842))
+            else if (StringEqualsProxy.Q<string, string>(l, "Oracle.DataAccess.Client", 18, 40)
+                || StringEqualsProxy.Q<string, string>(l, "System.Data.OracleClient", 880, 842))
             {
                 return 3;
             }
-            else if (Fkj.Q<string, string>(l, "Npgsql", 376, 322))
+            else if (StringEqualsProxy.Q<string, string>(l, "Npgsql", 376, 322))
             {
                 return 5;
             }

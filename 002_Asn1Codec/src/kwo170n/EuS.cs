@@ -380,7 +380,7 @@ namespace kwo170n
                 {
                     this.EncryptBlock();
                 }
-                int num = FFC.j(inputCount, inputBlockSize - streamPosition, 607, 557);
+                int num = MathMinProxy.j(inputCount, inputBlockSize - streamPosition, 607, 557);
                 for (int i = streamPosition; i < streamPosition + num; i++)
                 {
                     outputBuffer[outputOffset++] = (byte)(block[i] ^ inputBuffer[inputOffset++]);
@@ -449,7 +449,7 @@ namespace kwo170n
                 {
                     this.EncryptBlock();
                 }
-                int num = FFC.j(inputCount, inputBlockSize - streamPosition, 872, 794);
+                int num = MathMinProxy.j(inputCount, inputBlockSize - streamPosition, 872, 794);
                 for (int i = streamPosition; i < streamPosition + num; i++)
                 {
                     byte b = (byte)(block[i] ^ inputBuffer[inputOffset++]);

@@ -106,7 +106,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 			definition.R = column.r();
 			definition.v = Ega.K<object, object>("", column.Q(), 'ɗ', 'Ȩ');
 			definition.n = Ega.K<object, object>("", column.X(), '˥', 'ʚ');
-			definition.p = FLZ.B<string, string>("", column.ab(), 'ȅ', 533);
+			definition.p = TwoPartConcatProxy.B<string, string>("", column.ab(), 'ȅ', 533);
 			definition.H = column.af();
 
 			definitions.Add(definition);

@@ -121,7 +121,7 @@ namespace kwo170n
         public string GetLocalizedString(string b, string e)
         {
             object result = e;
-            bool flag = Fkj.Q<string, string>(b, EHQ.y, 631, 589);
+            bool flag = StringEqualsProxy.Q<string, string>(b, EHQ.y, 631, 589);
             if (flag)
             {
                 object obj = this.translations.e(e);

@@ -212,7 +212,7 @@ namespace kwo170n
 
             for (var index = 0; index < this.v(); ++index)
             {
-                if (Fkj.Q<string, string>(key, this.D(index), 857, 867))
+                if (StringEqualsProxy.Q<string, string>(key, this.D(index), 857, 867))
                 {
                     return index;
                 }
@@ -259,7 +259,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u029E', 654));
+                throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u029E', 654));
             }
             // push the byte already read back in front of the header line
             var line = new Fpd();
@@ -523,7 +523,7 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u021C', 524));
+                    throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u021C', 524));
                 }
             }
             else
@@ -665,7 +665,7 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '>', 46));
+                    throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '>', 46));
                 }
 
                 // At end of input, a pending partial line is returned as a line; -1 means there

@@ -532,7 +532,7 @@ namespace kwo170n
 						LogInfo(RvB.J<string, string, string>("Starting to read data from \"", inputFile.i(), "\"", 'ǂ', 500));
 						inputStream = new RiX(inputFile.i());
 					} catch (FileNotFoundException ex) {
-						throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ă', 274));
+						throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ă', 274));
 					}
 				} else {
 					LogVerbose("Starting to read data from InputMessage property");
@@ -558,7 +558,7 @@ namespace kwo170n
 						LogInfo(RvB.J<string, string, string>("Starting to write data to \"", b.i(), "\"", '\u009B', 173));
 						base.T = new RiM(b.i());
 					} catch (FileNotFoundException ex) {
-						throw new CodedException(116, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ǳ', 481));
+						throw new CodedException(116, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ǳ', 481));
 					}
 				} else {
 					LogVerbose("Starting to write data to OutputMessage property");
@@ -1152,7 +1152,7 @@ namespace kwo170n
 					throw new CodedException(141, FgL.pH(141));
 				}
 			} catch (IOException ex) {
-				throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ʰ', 672));
+				throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ʰ', 672));
 			} catch (CryptographicException ex) {
 				throw new CodedException(ex);
 			}
@@ -1561,7 +1561,7 @@ namespace kwo170n
 				try {
 					read = inputStream.cY(buffer, 0, 131072);
 				} catch (IOException ex) {
-					throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '͕', 837));
+					throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '͕', 837));
 				}
 				if (read > 0) {
 					hasInput = true;
@@ -1654,7 +1654,7 @@ namespace kwo170n
 				try {
 					read = inputStream.cY(buffer, 0, 131072);
 				} catch (IOException ex) {
-					throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ă', 274));
+					throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ă', 274));
 				}
 				if (read > 0) {
 					hasInput = true;
@@ -1894,7 +1894,7 @@ namespace kwo170n
 					throw new CodedException(141, FgL.pH(141));
 				}
 			} catch (IOException ex) {
-				throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'μ', 940));
+				throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'μ', 940));
 			} catch (CryptographicException ex) {
 				throw new CodedException(ex);
 			}
@@ -2161,7 +2161,7 @@ namespace kwo170n
 					output.u(buffer, read);
 				}
 			} catch (IOException ex) {
-				throw new CodedException(115, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Υ', 949));
+				throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Υ', 949));
 			}
 		}
 

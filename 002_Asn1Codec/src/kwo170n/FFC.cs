@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class FFC
+	internal static class MathMinProxy
 	{
 		internal static int j(int left, int right, int key, int check)
 		{

@@ -509,7 +509,7 @@ namespace kwo170n
 			byte[] result;
 			try
 			{
-				if (Fkj.Q<string, string>(H, "", 120, 66))
+				if (StringEqualsProxy.Q<string, string>(H, "", 120, 66))
 				{
 					result = (byte[]) TextByteUtil.HP(value);
 				}

@@ -145,7 +145,7 @@ namespace kwo170n
 			byte[] buffer = new byte[length];
 			G.a(buffer, 0, buffer.Length);
 			// An empty encoding name selects the default text decoding.
-			object text = (Fkj.Q<string, string>(jnw, "", 54, 12) ? TextByteUtil.Hi(buffer) : TextByteUtil.BO(buffer, jnw));
+			object text = (StringEqualsProxy.Q<string, string>(jnw, "", 54, 12) ? TextByteUtil.Hi(buffer) : TextByteUtil.BO(buffer, jnw));
 			return (string)text;
 		}
 		internal void C(long endRecord)
@@ -907,7 +907,7 @@ namespace kwo170n
 						((object)entryWriter as FHi).zn(true);
 					}
 					bool rewrite = false;
-					if (!Fkj.Q<string, string>(((FSj)items.r(index)).yF(), this.E[index].D(), 736, 730))
+					if (!StringEqualsProxy.Q<string, string>(((FSj)items.r(index)).yF(), this.E[index].D(), 736, 730))
 					{
 						rewrite = true;
 					}
@@ -1157,7 +1157,7 @@ namespace kwo170n
 			object encoded;
 			try
 			{
-				if (Fkj.Q<string, string>(jnw, "", 427, 401))
+				if (StringEqualsProxy.Q<string, string>(jnw, "", 427, 401))
 				{
 					encoded = TextByteUtil.HP(text);
 				}

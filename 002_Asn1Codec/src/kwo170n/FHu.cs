@@ -76,7 +76,7 @@ namespace kwo170n
 			// find offset for entry
 			for (int i = Q.v() - 1; i >= 0; i--)
 			{
-				if (Fkj.Q<string, string>((string) Q.r(i), name, 122, 64))
+				if (StringEqualsProxy.Q<string, string>((string) Q.r(i), name, 122, 64))
 				{
 					target.T.u((long) W.r(i));
 					return true;

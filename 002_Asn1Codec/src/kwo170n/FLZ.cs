@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class FLZ
+	internal static class TwoPartConcatProxy
 	{
 		internal static string B<T0, T1>(T0 first, T1 second, int key, int check)
 		{

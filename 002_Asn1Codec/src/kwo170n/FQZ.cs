@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class FQZ
+	internal static class FileExistsProxy
 	{
 		internal static bool x<T0>(T0 path, int key, int check)
 		{

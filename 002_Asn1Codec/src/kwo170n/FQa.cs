@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class FQa
+	internal static class TextReaderReadProxy
 	{
 		internal static int e<T0>(T0 reader, char[] buffer, int offset, int count, int key, int check) where T0 : System.IO.TextReader
 		{

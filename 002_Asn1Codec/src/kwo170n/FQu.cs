@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class FQu
+	internal static class MathAtanProxy
 	{
 		internal static double T(double value, int key, int check)
 		{

@@ -335,7 +335,7 @@ namespace kwo170n
                 S(ab, am);
                 // The confirm-overwrite handler can replace the name in ab[0]. The original name
                 // is kept in ah so the result can be compared after the event.
-                af = !Fkj.Q<string, string>(ah, ab[0], 371, 329) || am[0];
+                af = !StringEqualsProxy.Q<string, string>(ah, ab[0], 371, 329) || am[0];
             }
             // This is rebuilt from ab[0] because the handler may have switched to a different
             // target file.
@@ -377,7 +377,7 @@ namespace kwo170n
                 }
                 catch (IOException ar)
                 {
-                    K(FLZ.B<string, string>("Unable to write file: ", CodedException.P(ar), '\u008E', 158), 112, ac, ab[0]);
+                    K(TwoPartConcatProxy.B<string, string>("Unable to write file: ", CodedException.P(ar), '\u008E', 158), 112, ac, ab[0]);
                     // After a failed test open the file is skipped, even when the error handler
                     // lets processing continue.
                     return false;
@@ -401,7 +401,7 @@ namespace kwo170n
             F = false;
             // With no archive name, output has to go to the izt stream or to streaming (G).
             // Otherwise nothing would be produced, and error 119 is raised.
-            ah = !Fkj.Q<string, string>(jab, "", 590, 628);
+            ah = !StringEqualsProxy.Q<string, string>(jab, "", 590, 628);
             if (!ah)
             {
                 ah = !(izt == null);
@@ -492,7 +492,7 @@ namespace kwo170n
             int at;
             bool bd;
             // There is nothing to do when there is no target name and streaming is off.
-            var bh = !Fkj.Q<string, string>(ab, "", 67, 121) || G;
+            var bh = !StringEqualsProxy.Q<string, string>(ab, "", 67, 121) || G;
             if (!bh)
             {
                 return false;
@@ -500,14 +500,14 @@ namespace kwo170n
             am = null;
             // An output stream is opened only for a non-empty name with WriteToFile (izs) on. The
             // later close of am relies on this same condition.
-            bh = Fkj.Q<string, string>(ab, "", 431, 405) || !izs;
+            bh = StringEqualsProxy.Q<string, string>(ab, "", 431, 405) || !izs;
             if (!bh)
             {
-                bh = Fkj.Q<string, string>(jab, "", 987, 993);
+                bh = StringEqualsProxy.Q<string, string>(jab, "", 987, 993);
                 if (!bh)
                 {
                     // This stops the entry being written over the archive file that is being read.
-                    bh = !Fkj.Q<string, string>(new RMM(ab).H(), new RMM(jab).H(), 569, 515);
+                    bh = !StringEqualsProxy.Q<string, string>(new RMM(ab).H(), new RMM(jab).H(), 569, 515);
                     if (!bh)
                     {
                         throw new IOException("Archive may not be overwritten when decompressing.");
@@ -652,7 +652,7 @@ namespace kwo170n
                     throw;
                 }
             }
-            bh = Fkj.Q<string, string>(ab, "", 675, 665) || !izs;
+            bh = StringEqualsProxy.Q<string, string>(ab, "", 675, 665) || !izs;
             if (!bh)
             {
                 am.bF();

@@ -197,17 +197,17 @@ namespace kwo170n
 
 			if ((k & 0x2) == 0x2)
 			{
-				result = FLZ.B<string, string>(result, "H", 'ǝ', 461);
+				result = TwoPartConcatProxy.B<string, string>(result, "H", 'ǝ', 461);
 			}
 
 			if ((k & 0x4) == 0x4)
 			{
-				result = FLZ.B<string, string>(result, "S", 'ϔ', 964);
+				result = TwoPartConcatProxy.B<string, string>(result, "S", 'ϔ', 964);
 			}
 
 			if ((k & 0x20) == 0x20)
 			{
-				result = FLZ.B<string, string>(result, "A", 'Ġ', 304);
+				result = TwoPartConcatProxy.B<string, string>(result, "A", 'Ġ', 304);
 			}
 
 			if ((k & 0x1) == 0x1)
@@ -278,7 +278,7 @@ namespace kwo170n
 		{
 			jaf = FJ(value);
 
-			if (!(Fkj.Q<string, string>(value, "", 961, 1019) || yW(value)))
+			if (!(StringEqualsProxy.Q<string, string>(value, "", 961, 1019) || yW(value)))
 			{
 				jaf = jaf + FRk.izw;
 			}
@@ -299,7 +299,7 @@ namespace kwo170n
 			{
 				if (property.a())
 				{
-					result = FLZ.B<string, string>("", H(), '.', 62);
+					result = TwoPartConcatProxy.B<string, string>("", H(), '.', 62);
 				}
 				else
 				{
@@ -348,9 +348,9 @@ namespace kwo170n
 		protected internal bool S(string path, string name, StreamWrapperBase stream, long size, int attributes)
 		{
 			bool result;
-			if (!(Fkj.Q<string, string>(path, "", 333, 375) || !izs))
+			if (!(StringEqualsProxy.Q<string, string>(path, "", 333, 375) || !izs))
 			{
-				path = FLZ.B<string, string>(jaf, path, 'ʘ', 648);
+				path = TwoPartConcatProxy.B<string, string>(jaf, path, 'ʘ', 648);
 				S(path);
 
 				if (yA(path))
@@ -393,7 +393,7 @@ namespace kwo170n
 			string entryPath;
 			string archivePath;
 			bool result;
-			if (Fkj.Q<string, string>(((FSj)i.i(index)).yF(), "", 651, 689))
+			if (StringEqualsProxy.Q<string, string>(((FSj)i.i(index)).yF(), "", 651, 689))
 			{
 				result = false;
 			}
@@ -403,11 +403,11 @@ namespace kwo170n
 			}
 			else
 			{
-				if (!Fkj.Q<string, string>(jab, "", 401, 427))
+				if (!StringEqualsProxy.Q<string, string>(jab, "", 401, 427))
 				{
 					entryPath = new RMM(((FSj)i.i(index)).yF()).H();
 					archivePath = new RMM(jab).H();
-					if (Fkj.Q<string, string>(entryPath, archivePath, 1008, 970))
+					if (StringEqualsProxy.Q<string, string>(entryPath, archivePath, 1008, 970))
 					{
 						return true;
 					}
@@ -436,7 +436,7 @@ namespace kwo170n
 
 				result = false;
 			}
-			else if (Fkj.Q<string, string>(path, "", 462, 500))
+			else if (StringEqualsProxy.Q<string, string>(path, "", 462, 500))
 			{
 				result = true;
 			}
@@ -486,7 +486,7 @@ namespace kwo170n
 			while (index < i.v())
 			{
 				// An entry with no compressed name takes the file-name part of its path.
-				if (Fkj.Q<string, string>(((FSj)i.i(index)).B(), "", 114, 72))
+				if (StringEqualsProxy.Q<string, string>(((FSj)i.i(index)).B(), "", 114, 72))
 				{
 					((FSj)i.i(index)).S(FX(((FSj)i.i(index)).yF()));
 				}
@@ -695,10 +695,10 @@ namespace kwo170n
 			}
 
 			fullPath = info.H();
-			if (!Fkj.Q<string, string>(jab, "", 575, 517))
+			if (!StringEqualsProxy.Q<string, string>(jab, "", 575, 517))
 			{
 				archivePath = new RMM(jab).H();
-				if (Fkj.Q<string, string>(fullPath, archivePath, 668, 678))
+				if (StringEqualsProxy.Q<string, string>(fullPath, archivePath, 668, 678))
 				{
 					return;
 				}
@@ -738,8 +738,8 @@ namespace kwo170n
 				int index = 0;
 				while (index < children.Length)
 				{
-					string childPath = FLZ.B<string, string>(EnsureTrailingSeparator(path), children[index], 'ɋ', 603);
-					string childName = FLZ.B<string, string>(EnsureTrailingSeparator(name), children[index], 'ˬ', 764);
+					string childPath = TwoPartConcatProxy.B<string, string>(EnsureTrailingSeparator(path), children[index], 'ɋ', 603);
+					string childName = TwoPartConcatProxy.B<string, string>(EnsureTrailingSeparator(name), children[index], 'ˬ', 764);
 					K(childPath, childName, addedPaths, (RMM) null, false, recurse);
 					index++;
 				}
@@ -795,7 +795,7 @@ namespace kwo170n
 			RMM info;
 			bool isDirectory;
 			// An empty directory means the current one.
-			if (Fkj.Q<string, string>(directory, "", 569, 515))
+			if (StringEqualsProxy.Q<string, string>(directory, "", 569, 515))
 			{
 				directory = ".";
 			}
@@ -826,7 +826,7 @@ namespace kwo170n
 					fullName = Ega.K<object, object>(fullName, FRk.izw, '`', '\u001F');
 				}
 
-				fullName = FLZ.B<string, string>(fullName, names[index], 'Þ', 206);
+				fullName = TwoPartConcatProxy.B<string, string>(fullName, names[index], 'Þ', 206);
 				info = new RMM(fullName);
 				isDirectory = info.Wm();
 				if (isDirectory)
@@ -843,7 +843,7 @@ namespace kwo170n
 				}
 				else if (this.a(names[index], pattern))
 				{
-					K(fullName, FLZ.B<string, string>(relativeDirectory, names[index], '͑', 833), addedPaths, info, isDirectory, false);
+					K(fullName, TwoPartConcatProxy.B<string, string>(relativeDirectory, names[index], '͑', 833), addedPaths, info, isDirectory, false);
 				}
 
 				index++;
@@ -967,7 +967,7 @@ namespace kwo170n
 				// exclusion such as "sub\*.tmp" matches an entry stored with a full path.
 				if (resolvePaths)
 				{
-					if (!Fkj.Q<string, string>(FQ(pattern), "", 17, 43))
+					if (!StringEqualsProxy.Q<string, string>(FQ(pattern), "", 17, 43))
 					{
 						try
 						{
@@ -976,7 +976,7 @@ namespace kwo170n
 							{
 								directory = Ega.K<object, object>(directory, FRk.izw, 'ɣ', 'Ȝ');
 							}
-							pattern = FLZ.B<string, string>(directory, FX(pattern), 'ɱ', 609);
+							pattern = TwoPartConcatProxy.B<string, string>(directory, FX(pattern), 'ɱ', 609);
 						}
 						catch (IOException)
 						{
@@ -984,7 +984,7 @@ namespace kwo170n
 						}
 					}
 
-					if (!Fkj.Q<string, string>(FQ(path), "", 1018, 960))
+					if (!StringEqualsProxy.Q<string, string>(FQ(path), "", 1018, 960))
 					{
 						try
 						{
@@ -993,7 +993,7 @@ namespace kwo170n
 							{
 								directory = Ega.K<object, object>(directory, FRk.izw, '͝', '̢');
 							}
-							path = FLZ.B<string, string>(directory, FX(path), 'Ą', 276);
+							path = TwoPartConcatProxy.B<string, string>(directory, FX(path), 'Ą', 276);
 						}
 						catch (IOException)
 						{
@@ -1022,7 +1022,7 @@ namespace kwo170n
 					}
 					else if (!yW(path))
 					{
-						if (u(FLZ.B<string, string>(path, "\\", 'Ǜ', 459), pattern) || u(FLZ.B<string, string>(path, "/", 'Α', 897), pattern))
+						if (u(TwoPartConcatProxy.B<string, string>(path, "\\", 'Ǜ', 459), pattern) || u(TwoPartConcatProxy.B<string, string>(path, "/", 'Α', 897), pattern))
 						{
 							return true;
 						}
@@ -1034,7 +1034,7 @@ namespace kwo170n
 				// The pattern has a directory part, so the directories must match, or, with
 				// directory recording on and a wildcard pattern, the path's directory must lie
 				// under the pattern's; the file name is then matched against the pattern's name.
-				if (!Fkj.Q<string, string>(patternName, pattern, 132, 190))
+				if (!StringEqualsProxy.Q<string, string>(patternName, pattern, 132, 190))
 				{
 					if (u(FQ(pattern), FQ(path)) || (jag && K(FQ(path), FQ(pattern)) && yy(pattern)))
 					{

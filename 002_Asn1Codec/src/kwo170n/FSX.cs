@@ -65,21 +65,21 @@ namespace kwo170n
             for (int i = 0; i < this.i.v() && (num == -1 || num2 == -1); i++)
             {
                 string entryName = ((FSM)this.i.i(i)).B();
-                bool flag2 = Fkj.Q<string, string>(EdE.F<string>(entryName, 361, '\u0154'), "META-INF/", 991, 997);
+                bool flag2 = StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 361, '\u0154'), "META-INF/", 991, 997);
                 if (flag2)
                 {
                     num = i;
                 }
                 else
                 {
-                    flag2 = Fkj.Q<string, string>(EdE.F<string>(entryName, 32, '\u001D'), "/META-INF/", 600, 610);
+                    flag2 = StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 32, '\u001D'), "/META-INF/", 600, 610);
                     if (flag2)
                     {
                         num = i;
                     }
                     else
                     {
-                        flag2 = (Fkj.Q<string, string>(EdE.F<string>(entryName, 387, '\u01BE'), "META-INF/MANIFEST.MF", 274, 296) || Fkj.Q<string, string>(EdE.F<string>(entryName, 770, '\u033F'), "/META-INF/MANIFEST.MF", 961, 1019));
+                        flag2 = (StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 387, '\u01BE'), "META-INF/MANIFEST.MF", 274, 296) || StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 770, '\u033F'), "/META-INF/MANIFEST.MF", 961, 1019));
                         if (flag2)
                         {
                             num2 = i;
@@ -107,7 +107,7 @@ namespace kwo170n
                 ((FSM)this.i.i(0)).C("");
                 num2++;
             }
-            bool flag5 = !Fkj.Q<string, string>(this.manifest, "", 612, 606);
+            bool flag5 = !StringEqualsProxy.Q<string, string>(this.manifest, "", 612, 606);
             if (flag5)
             {
                 ((FSM)this.i.i(num2)).P(this.manifest);
@@ -126,7 +126,7 @@ namespace kwo170n
             for (int i = 0; i < this.i.v(); i++)
             {
                 IComparable comparable = EdE.F<string>(((FSM)this.i.i(i)).B(), 449, '\u01FC');
-                bool flag = Fkj.Q<string, string>((string)comparable, "META-INF/MANIFEST.MF", 820, 782) || Fkj.Q<string, string>((string)comparable, "/META-INF/MANIFEST.MF", 25, 35);
+                bool flag = StringEqualsProxy.Q<string, string>((string)comparable, "META-INF/MANIFEST.MF", 820, 782) || StringEqualsProxy.Q<string, string>((string)comparable, "/META-INF/MANIFEST.MF", 25, 35);
                 if (flag)
                 {
                     this.manifest = ((FSM)this.i.i(i)).yF();
@@ -141,7 +141,7 @@ namespace kwo170n
             bool flag = this.metaInfPending;
             if (flag)
             {
-                flag = Fkj.Q<string, string>((string)comparable, "META-INF/", 953, 899);
+                flag = StringEqualsProxy.Q<string, string>((string)comparable, "META-INF/", 953, 899);
                 if (flag)
                 {
                     this.metaInfPending = false;
@@ -160,7 +160,7 @@ namespace kwo170n
             flag = this.archiveOptions.K;
             if (flag)
             {
-                flag = Fkj.Q<string, string>((string)comparable, "META-INF/MANIFEST.MF", 701, 647);
+                flag = StringEqualsProxy.Q<string, string>((string)comparable, "META-INF/MANIFEST.MF", 701, 647);
                 if (flag)
                 {
                     v(index, new bool[1]);
@@ -182,7 +182,7 @@ namespace kwo170n
         protected internal override void zI(int index)
         {
             IEquatable<string> equatable = EdE.F<string>(((FSM)this.i.i(index)).B(), 485, '\u01D8');
-            bool flag = (Fkj.Q<string, string>((string)equatable, "META-INF/MANIFEST.MF", 914, 936) || Fkj.Q<string, string>((string)equatable, "/META-INF/MANIFEST.MF", 130, 184)) && !Fkj.Q<string, string>(this.manifest, "", 942, 916) && !base.F;
+            bool flag = (StringEqualsProxy.Q<string, string>((string)equatable, "META-INF/MANIFEST.MF", 914, 936) || StringEqualsProxy.Q<string, string>((string)equatable, "/META-INF/MANIFEST.MF", 130, 184)) && !StringEqualsProxy.Q<string, string>(this.manifest, "", 942, 916) && !base.F;
             if (flag)
             {
                 try

@@ -267,7 +267,7 @@ internal const int l=1;
 	public void Q(string path)
 	{
 		jjo = FJ(path);
-		if (!(Fkj.Q<string, string>(path, "", 335, 373) || y(path)))
+		if (!(StringEqualsProxy.Q<string, string>(path, "", 335, 373) || y(path)))
 		{
 			jjo = jjo + FRk.izw;
 		}
@@ -336,11 +336,11 @@ internal const int l=1;
 				{
 					return;
 				}
-				if (!Fkj.Q<string, string>(jab, "", 846, 884))
+				if (!StringEqualsProxy.Q<string, string>(jab, "", 846, 884))
 				{
 					string archivePath = new RMM(jab).H();
 					string sourcePath = source != null ? "" : new RMM(outputFileName).H();
-					if (Fkj.Q<string, string>(archivePath, sourcePath, 188, 134))
+					if (StringEqualsProxy.Q<string, string>(archivePath, sourcePath, 188, 134))
 					{
 						X(112, "File cannot be compressed to itself.");
 					}
@@ -369,14 +369,14 @@ internal const int l=1;
 				base.w = 2;
 				if (archive == null)
 				{
-					archive = !Fkj.Q<string, string>(jab, "", 667, 673) ? new RiM(jab) : null;
+					archive = !StringEqualsProxy.Q<string, string>(jab, "", 667, 673) ? new RiM(jab) : null;
 				}
 				writer = new Fvu(archive, this.d, G ? (FRE)this : null);
 				if (source == null)
 				{
 					source = new RiX(outputFileName);
 				}
-				if (Fkj.Q<string, string>(headerFileName, "", 224, 218))
+				if (StringEqualsProxy.Q<string, string>(headerFileName, "", 224, 218))
 				{
 					headerFileName = GetDefaultHeaderName();
 				}
@@ -572,7 +572,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		if (!(e != null || !Fkj.Q<string, string>(jab, "", 868, 862) || jac != null && jac.Length > 0))
+		if (!(e != null || !StringEqualsProxy.Q<string, string>(jab, "", 868, 862) || jac != null && jac.Length > 0))
 		{
 			X(119, "A valid archive stream or filename must be specified.");
 		}
@@ -598,12 +598,12 @@ internal const int l=1;
 				}
 				else
 				{
-					if (!Fkj.Q<string, string>(jjo, "", 769, 827))
+					if (!StringEqualsProxy.Q<string, string>(jjo, "", 769, 827))
 					{
 						new RMM(jjo).Wi();
 					}
 					string target = aR.h<string>(jjo, '\u008f', '\u00ea') > 0
-						? (string)(object)FLZ.B<string, string>(jjo, outputFileName, '\u01D9', 457)
+						? (string)(object)TwoPartConcatProxy.B<string, string>(jjo, outputFileName, '\u01D9', 457)
 						: outputFileName;
 					if (!K(target, headerFileName, (StreamWrapperBase)reader, reader.X(), 0, false))
 					{
@@ -657,7 +657,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		if (!(e != null || !Fkj.Q<string, string>(jab, "", 706, 760) || jac != null && jac.Length > 0))
+		if (!(e != null || !StringEqualsProxy.Q<string, string>(jab, "", 706, 760) || jac != null && jac.Length > 0))
 		{
 			X(119, "A valid archive filename must be specified.");
 		}
@@ -668,7 +668,7 @@ internal const int l=1;
 				if (compressionMethod == 1)
 				{
 					string name;
-					if (Fkj.Q<string, string>(jab, "", 735, 741))
+					if (StringEqualsProxy.Q<string, string>(jab, "", 735, 741))
 					{
 						if (!(jac != null && jac.Length > 0))
 						{
@@ -685,7 +685,7 @@ internal const int l=1;
 						}
 						else
 						{
-							name = (string)(object)FLZ.B<string, string>(name, ".uncompressed", '\u00ef', 255);
+							name = (string)(object)TwoPartConcatProxy.B<string, string>(name, ".uncompressed", '\u00ef', 255);
 						}
 					}
 					headerFileName = name;
@@ -750,8 +750,8 @@ internal const int l=1;
 	*/
 	private string GetDefaultHeaderName()
 	{
-		string name = (string)(object)FLZ.B<string, string>(jab, ".zipped", 'j', 122);
-		if (!Fkj.Q<string, string>(outputFileName, "", 1002, 976))
+		string name = (string)(object)TwoPartConcatProxy.B<string, string>(jab, ".zipped", 'j', 122);
+		if (!StringEqualsProxy.Q<string, string>(outputFileName, "", 1002, 976))
 		{
 			name = outputFileName;
 		}
@@ -769,7 +769,7 @@ internal const int l=1;
 	private string GetDefaultOutputName()
 	{
 		string name = (string)(object)SystemCertificateStore.B(new object[] { jab, ".", entryIndex, ".unzipped" }, '\u01C8', 492);
-		if (!Fkj.Q<string, string>(headerFileName, "", 1020, 966))
+		if (!StringEqualsProxy.Q<string, string>(headerFileName, "", 1020, 966))
 		{
 			name = headerFileName;
 		}
@@ -790,7 +790,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		if (!(!Fkj.Q<string, string>(jab, "", 633, 579) || jac != null && jac.Length > 0))
+		if (!(!StringEqualsProxy.Q<string, string>(jab, "", 633, 579) || jac != null && jac.Length > 0))
 		{
 			X(119, "A valid archive filename must be specified.");
 		}
@@ -808,7 +808,7 @@ internal const int l=1;
 				source = e;
 				closeSource = I;
 			}
-			else if (!Fkj.Q<string, string>(jab, "", 537, 547))
+			else if (!StringEqualsProxy.Q<string, string>(jab, "", 537, 547))
 			{
 				source = new RiX(jab);
 			}
@@ -816,7 +816,7 @@ internal const int l=1;
 			{
 				source = new RiB(jac);
 			}
-			target = new RiM((string)(object)FLZ.B<string, string>(jjo, outputFileName, '\u01DC', 460));
+			target = new RiM((string)(object)TwoPartConcatProxy.B<string, string>(jjo, outputFileName, '\u01DC', 460));
 		}
 		catch (IOException)
 		{
@@ -892,11 +892,11 @@ internal const int l=1;
 			try
 			{
 				base.l = 0L;
-				if (!Fkj.Q<string, string>(jab, "", 883, 841))
+				if (!StringEqualsProxy.Q<string, string>(jab, "", 883, 841))
 				{
 					string archivePath = new RMM(jab).H();
 					string sourcePath = source != null ? "" : new RMM(outputFileName).H();
-					if (Fkj.Q<string, string>(archivePath, sourcePath, 136, 178))
+					if (StringEqualsProxy.Q<string, string>(archivePath, sourcePath, 136, 178))
 					{
 						X(112, "File cannot be compressed to itself.");
 					}
@@ -917,13 +917,13 @@ internal const int l=1;
 					}
 				}
 				base.w = 2;
-				archive = !Fkj.Q<string, string>(jab, "", 190, 132) ? new RiM(jab, true) : null;
+				archive = !StringEqualsProxy.Q<string, string>(jab, "", 190, 132) ? new RiM(jab, true) : null;
 				writer = new Fvu(archive, this.d, G ? (FRE)this : null);
 				if (source == null)
 				{
 					source = new RiX(outputFileName);
 				}
-				if (Fkj.Q<string, string>(headerFileName, "", 169, 147))
+				if (StringEqualsProxy.Q<string, string>(headerFileName, "", 169, 147))
 				{
 					headerFileName = GetDefaultHeaderName();
 				}

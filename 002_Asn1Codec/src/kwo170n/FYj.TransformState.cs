@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static partial class FYj
+	internal static partial class MonitorExitProxy
 	{
 		/// <summary>
 		/// The transform, the output stream and two counters, held by RwF.

@@ -308,7 +308,7 @@ using System.Security.Cryptography.X509Certificates;
     {
         this.originalHeaders = val;
         this.headers = val;
-        this.Log(t, FLZ.B<string, string>("==Headers==\r\n", val, 'ɤ', 628));
+        this.Log(t, TwoPartConcatProxy.B<string, string>("==Headers==\r\n", val, 'ɤ', 628));
         // Decryption is used when it was forced, or when content-type detection is on and the
         // headers name both pkcs7-mime and enveloped-data.
         if (this.decrypting || (this.checkContentType && MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 432, 'Ɨ'), "application/pkcs7-mime", 429, 487) != -1 && MelmeTro.OdataOps.DeleteTable.t<string, string>(Http2ConnectionState.T<string>(this.headers, 737, 'ˆ'), "enveloped-data", 1001, 931) != -1))
@@ -602,7 +602,7 @@ using System.Security.Cryptography.X509Certificates;
             {
                 // ggt guards this so the header block is hashed only once, even though xV runs
                 // once per chunk.
-                this.UpdateDigest(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(FLZ.B<string, string>(this.headers, "\r\n\r\n", 'ľ', 302)));
+                this.UpdateDigest(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(TwoPartConcatProxy.B<string, string>(this.headers, "\r\n\r\n", 'ľ', 302)));
                 this.ggt = true;
             }
             data = TextByteUtil.S(data, idx, length);
@@ -706,7 +706,7 @@ using System.Security.Cryptography.X509Certificates;
         }
         catch (Exception ex1)
         {
-            throw new CodedException(220, FLZ.B<string, string>("Unknown crypto error: ", CodedException.P(ex1), '3', 35));
+            throw new CodedException(220, TwoPartConcatProxy.B<string, string>("Unknown crypto error: ", CodedException.P(ex1), '3', 35));
         }
     }
     

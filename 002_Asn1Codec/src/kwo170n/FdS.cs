@@ -73,7 +73,7 @@ internal sealed class FdS : IContentSink
 			ParseContentType(headers, micalg, boundaryValue);
 			if (boundaryValue[0] != null && aR.h<string>(boundaryValue[0], '͚', '̿') > 0)
 			{
-				boundary = TextByteUtil.HP(FLZ.B<string, string>("--", boundaryValue[0], 'ȋ', 539));
+				boundary = TextByteUtil.HP(TwoPartConcatProxy.B<string, string>("--", boundaryValue[0], 'ȋ', 539));
 			}
 			if (TextByteUtil.Be(micalg[0], "sha1") || TextByteUtil.Be(micalg[0], "sha-1"))
 			{
@@ -407,12 +407,12 @@ internal sealed class FdS : IContentSink
 			CmsSignedDataElement signedData = (CmsSignedDataElement)reader.o.b;
 			RXp digestAlgorithmId = (RXp)signedData.o.L(0);
 			RXw signerInfo = (RXw)signedData.T.L(signerIndex);
-			if (!Fkj.Q<string, string>(signerInfo.Q.x.R, digestAlgorithmId.x.R, 75, 113))
+			if (!StringEqualsProxy.Q<string, string>(signerInfo.Q.x.R, digestAlgorithmId.x.R, 75, 113))
 			{
 				throw new Fda(220, "Mismatch in message digest algorithm information.");
 			}
 			result.Q = AlgorithmOidTable.B(signerInfo.i.x.R);
-			bool isPss = Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.10", 808, 786);
+			bool isPss = StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.10", 808, 786);
 			int saltLength = -1;
 			if (isPss)
 			{
@@ -423,7 +423,7 @@ internal sealed class FdS : IContentSink
 			{
 				throw new CodedException(192, "S/MIME message was not signed with RSASSA-PSS.");
 			}
-			if (!(Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.1", 569, 515) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.4", 812, 790) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.5", 110, 84) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.11", 473, 483) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.12", 966, 1020) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.13", 600, 610) || Fkj.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.14", 165, 159) || isPss))
+			if (!(StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.1", 569, 515) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.4", 812, 790) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.5", 110, 84) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.11", 473, 483) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.12", 966, 1020) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.13", 600, 610) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.14", 165, 159) || isPss))
 			{
 				throw new Fda(220, "Message digest was encrypted with unknown algorithm.");
 			}
@@ -431,7 +431,7 @@ internal sealed class FdS : IContentSink
 			string serialHex = EdE.F<string>(new Asn1Codec.BigNumber(1, serial).vi(16), 584, 'ɵ');
 			for (int i = aR.h<string>(serialHex, ']', '8'); i < serial.Length * 2; i++)
 			{
-				serialHex = FLZ.B<string, string>("0", serialHex, 'Ƚ', 557);
+				serialHex = TwoPartConcatProxy.B<string, string>("0", serialHex, 'Ƚ', 557);
 			}
 			byte[] encryptedDigest = signerInfo.ihh.t;
 			ObjectVector rdns = (ObjectVector)signerInfo.t.h.v.K;
@@ -483,7 +483,7 @@ internal sealed class FdS : IContentSink
 				for (int i = 0; i < stores.v(); i++)
 				{
 					certificate = (RSS)stores.r(i);
-					if (certificate != null && Fkj.Q<string, string>(certificate.DP(), issuer, 583, 637) && Fkj.Q<string, string>(EdE.F<string>(certificate.AD(), 352, 'ŝ'), EdE.F<string>(serialHex, 911, 'β'), 820, 782))
+					if (certificate != null && StringEqualsProxy.Q<string, string>(certificate.DP(), issuer, 583, 637) && StringEqualsProxy.Q<string, string>(EdE.F<string>(certificate.AD(), 352, 'ŝ'), EdE.F<string>(serialHex, 911, 'β'), 820, 782))
 					{
 						break;
 					}
@@ -494,7 +494,7 @@ internal sealed class FdS : IContentSink
 					for (int i = 0; i < stores.v(); i++)
 					{
 						certificate = (RSS)stores.r(i);
-						if (certificate != null && Fkj.Q<string, string>(certificate.DJ(), "*", 992, 986))
+						if (certificate != null && StringEqualsProxy.Q<string, string>(certificate.DJ(), "*", 992, 986))
 						{
 							try
 							{
@@ -574,32 +574,32 @@ internal sealed class FdS : IContentSink
 			{
 				decryptedDigest = FdL.T(encryptedDigest, publicKey.w.t, publicKey.F.t);
 			}
-			if (Fkj.Q<string, string>(digestAlgorithmId.x.R, "1.2.840.113549.2.5", 214, 236))
+			if (StringEqualsProxy.Q<string, string>(digestAlgorithmId.x.R, "1.2.840.113549.2.5", 214, 236))
 			{
 				result.i = "md5";
 				result.jfq = md5;
 			}
-			else if (Fkj.Q<string, string>(digestAlgorithmId.x.R, "1.3.14.3.2.26", 341, 367))
+			else if (StringEqualsProxy.Q<string, string>(digestAlgorithmId.x.R, "1.3.14.3.2.26", 341, 367))
 			{
 				result.i = "sha1";
 				result.jfq = sha1;
 			}
-			else if (Fkj.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.1", 737, 731))
+			else if (StringEqualsProxy.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.1", 737, 731))
 			{
 				result.i = "sha-256";
 				result.jfq = sha256Digest;
 			}
-			else if (Fkj.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.2", 519, 573))
+			else if (StringEqualsProxy.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.2", 519, 573))
 			{
 				result.i = "sha-384";
 				result.jfq = sha384Digest;
 			}
-			else if (Fkj.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.3", 932, 926))
+			else if (StringEqualsProxy.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.3", 932, 926))
 			{
 				result.i = "sha-512";
 				result.jfq = sha512Digest;
 			}
-			else if (Fkj.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.4", 893, 839))
+			else if (StringEqualsProxy.Q<string, string>(digestAlgorithmId.x.R, "2.16.840.1.101.3.4.2.4", 893, 839))
 			{
 				result.i = "sha-224";
 				result.jfq = sha224Digest;
@@ -619,7 +619,7 @@ internal sealed class FdS : IContentSink
 				for (int i = 0; i < signerInfo.R.f(); i++)
 				{
 					AttributeElement attribute = (AttributeElement)signerInfo.R.L(i);
-					if (Fkj.Q<string, string>(attribute.n.R, "1.2.840.113549.1.9.4", 183, 141))
+					if (StringEqualsProxy.Q<string, string>(attribute.n.R, "1.2.840.113549.1.9.4", 183, 141))
 					{
 						ElementSet digestValues = (ElementSet)attribute.i;
 						if (digestValues.f() != 1)
@@ -634,7 +634,7 @@ internal sealed class FdS : IContentSink
 						}
 						digestFound = true;
 					}
-					else if (Fkj.Q<string, string>(attribute.n.R, "1.2.840.113549.1.9.15", 468, 494))
+					else if (StringEqualsProxy.Q<string, string>(attribute.n.R, "1.2.840.113549.1.9.15", 468, 494))
 					{
 						ElementSet capabilityValues = (ElementSet)attribute.i;
 						if (capabilityValues.f() >= 1)

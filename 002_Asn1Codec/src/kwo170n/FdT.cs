@@ -420,7 +420,7 @@ namespace kwo170n
                                                             flag = !ab.a();
                                                             if (!flag)
                                                             {
-                                                                return FLZ.B<string, string>("", this.qw(), 'Ǝ', 414);
+                                                                return TwoPartConcatProxy.B<string, string>("", this.qw(), 'Ǝ', 414);
                                                             }
                                                             this.fM(ab.m());
                                                         }
@@ -432,7 +432,7 @@ namespace kwo170n
                                                                 flag = !ab.a();
                                                                 if (!flag)
                                                                 {
-                                                                    return FLZ.B<string, string>("", this.qJ(), 'ʞ', 654);
+                                                                    return TwoPartConcatProxy.B<string, string>("", this.qJ(), 'ʞ', 654);
                                                                 }
                                                                 this.fQ(ab.m());
                                                             }
@@ -444,7 +444,7 @@ namespace kwo170n
                                                                     flag = !ab.a();
                                                                     if (!flag)
                                                                     {
-                                                                        return FLZ.B<string, string>("", this.qS(), 'ʵ', 677);
+                                                                        return TwoPartConcatProxy.B<string, string>("", this.qS(), 'ʵ', 677);
                                                                     }
                                                                     this.fg(ab.m());
                                                                 }
@@ -764,42 +764,42 @@ namespace kwo170n
         {
             ab = EdE.F<string>(ab, 406, 'ƫ');
             this.jgs = TextByteUtil.H(ab);
-            bool flag = Fkj.Q<string, string>(this.jgs, "RC2CBC40", 410, 416);
+            bool flag = StringEqualsProxy.Q<string, string>(this.jgs, "RC2CBC40", 410, 416);
             if (flag)
             {
                 this.b = 40;
             }
             else
             {
-                flag = Fkj.Q<string, string>(this.jgs, "RC2CBC64", 813, 791);
+                flag = StringEqualsProxy.Q<string, string>(this.jgs, "RC2CBC64", 813, 791);
                 if (flag)
                 {
                     this.b = 64;
                 }
                 else
                 {
-                    flag = Fkj.Q<string, string>(this.jgs, "RC2CBC128", 936, 914);
+                    flag = StringEqualsProxy.Q<string, string>(this.jgs, "RC2CBC128", 936, 914);
                     if (flag)
                     {
                         this.b = 128;
                     }
                     else
                     {
-                        flag = Fkj.Q<string, string>(this.jgs, "AESCBC128", 838, 892);
+                        flag = StringEqualsProxy.Q<string, string>(this.jgs, "AESCBC128", 838, 892);
                         if (flag)
                         {
                             this.b = 128;
                         }
                         else
                         {
-                            flag = Fkj.Q<string, string>(this.jgs, "AESCBC192", 383, 325);
+                            flag = StringEqualsProxy.Q<string, string>(this.jgs, "AESCBC192", 383, 325);
                             if (flag)
                             {
                                 this.b = 192;
                             }
                             else
                             {
-                                flag = Fkj.Q<string, string>(this.jgs, "AESCBC256", 984, 994);
+                                flag = StringEqualsProxy.Q<string, string>(this.jgs, "AESCBC256", 984, 994);
                                 if (flag)
                                 {
                                     this.b = 256;
@@ -816,7 +816,7 @@ namespace kwo170n
             this.jgs = Fdj.O(this.jgs);
             // When the name resolves to the RC2 or AES-128 identifier and no length was set above,
             // 128 bits is used.
-            flag = (Fkj.Q<string, string>(this.jgs, "1.2.840.113549.3.2", 146, 168) || this.jgs.Equals("2.16.840.1.101.3.4.1.2")) && this.b == 0;
+            flag = (StringEqualsProxy.Q<string, string>(this.jgs, "1.2.840.113549.3.2", 146, 168) || this.jgs.Equals("2.16.840.1.101.3.4.1.2")) && this.b == 0;
             if (flag)
             {
                 this.b = 128;
@@ -2265,7 +2265,7 @@ namespace kwo170n
         /// </summary>
         public static string f(string ab, string ac, int ae)
         {
-            bool flag = Fkj.Q<string, string>(ac, "", 865, 859) || Fkj.Q<string, string>(ab, "", 452, 510);
+            bool flag = StringEqualsProxy.Q<string, string>(ac, "", 865, 859) || StringEqualsProxy.Q<string, string>(ab, "", 452, 510);
             string result;
             if (flag)
             {

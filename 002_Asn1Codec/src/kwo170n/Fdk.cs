@@ -153,27 +153,27 @@ namespace kwo170n
         {
             algorithm = EdE.F<string>(algorithm, 235, 'Ö');
             settings.k = TextByteUtil.H(algorithm);
-            if (Fkj.Q<string, string>(settings.k, "RC2CBC40", 279, 301))
+            if (StringEqualsProxy.Q<string, string>(settings.k, "RC2CBC40", 279, 301))
             {
                 settings.t = 40;
             }
-            else if (Fkj.Q<string, string>(settings.k, "RC2CBC64", 162, 152))
+            else if (StringEqualsProxy.Q<string, string>(settings.k, "RC2CBC64", 162, 152))
             {
                 settings.t = 64;
             }
-            else if (Fkj.Q<string, string>(settings.k, "RC2CBC128", 716, 758) || Fkj.Q<string, string>(settings.k, "1.2.840.113549.3.2", 550, 540))
+            else if (StringEqualsProxy.Q<string, string>(settings.k, "RC2CBC128", 716, 758) || StringEqualsProxy.Q<string, string>(settings.k, "1.2.840.113549.3.2", 550, 540))
             {
                 settings.t = 128;
             }
-            else if (Fkj.Q<string, string>(settings.k, "AESCBC128", 875, 849) || Fkj.Q<string, string>(settings.k, "2.16.840.1.101.3.4.1.2", 134, 188))
+            else if (StringEqualsProxy.Q<string, string>(settings.k, "AESCBC128", 875, 849) || StringEqualsProxy.Q<string, string>(settings.k, "2.16.840.1.101.3.4.1.2", 134, 188))
             {
                 settings.t = 128;
             }
-            else if (Fkj.Q<string, string>(settings.k, "AESCBC192", 24, 34) || Fkj.Q<string, string>(settings.k, "2.16.840.1.101.3.4.1.22", 61, 7))
+            else if (StringEqualsProxy.Q<string, string>(settings.k, "AESCBC192", 24, 34) || StringEqualsProxy.Q<string, string>(settings.k, "2.16.840.1.101.3.4.1.22", 61, 7))
             {
                 settings.t = 192;
             }
-            else if (Fkj.Q<string, string>(settings.k, "AESCBC256", 670, 676) || Fkj.Q<string, string>(settings.k, "2.16.840.1.101.3.4.1.42", 948, 910))
+            else if (StringEqualsProxy.Q<string, string>(settings.k, "AESCBC256", 670, 676) || StringEqualsProxy.Q<string, string>(settings.k, "2.16.840.1.101.3.4.1.42", 948, 910))
             {
                 settings.t = 256;
             }
@@ -368,7 +368,7 @@ namespace kwo170n
                 stream = new Fga(stream, header);
                 useBase64 = encode && !sign && !encrypt;
                 settings.Y = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
-                settings.Y = FLZ.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=smime.p7z\r\n", '_', 79);
+                settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=smime.p7z\r\n", '_', 79);
                 settings.Y = FL.t<string, string, string, string>(settings.Y, "Content-Transfer-Encoding: ", useBase64 ? "base64" : "binary", "\r\n\r\n", 356, 'İ');
                 if (useBase64)
                 {
@@ -413,13 +413,13 @@ namespace kwo170n
                 {
                     stream = new FdH(contentReader, settings.l, settings.x, signFlag, hashAlgorithm, signerCertificate, ggy, signDefaultFlag, settings.c, settings.R);
                     settings.Y = "Mime-Version: 1.0\r\n";
-                    settings.Y = FLZ.B<string, string>(settings.Y, "Content-Type: application/pkcs7-mime; smime-type=signed-data; name=\"smime.p7m\"\r\n", 'q', 97);
+                    settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Type: application/pkcs7-mime; smime-type=signed-data; name=\"smime.p7m\"\r\n", 'q', 97);
                     if (useBase64)
                     {
-                        settings.Y = FLZ.B<string, string>(settings.Y, "Content-Transfer-Encoding: base64\r\n", '̟', 783);
+                        settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Transfer-Encoding: base64\r\n", '̟', 783);
                     }
 
-                    settings.Y = FLZ.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n", 'Ϟ', 974);
+                    settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n", 'Ϟ', 974);
                     if (useBase64)
                     {
                         stream = new FgY(stream);
@@ -439,7 +439,7 @@ namespace kwo170n
                 stream = new Fga(stream, settings.Y);
                 useBase64 = encode && !encrypt;
                 settings.Y = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
-                settings.Y = FLZ.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=smime.p7z\r\n", 'ï', 255);
+                settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=smime.p7z\r\n", 'ï', 255);
                 settings.Y = FL.t<string, string, string, string>(settings.Y, "Content-Transfer-Encoding: ", useBase64 ? "base64" : "binary", "\r\n\r\n", 475, 'Ə');
                 if (useBase64)
                 {
@@ -464,13 +464,13 @@ namespace kwo170n
 
                 stream = new FgM(stream, settings.Y, recipients, recipientCertificates.v(), settings.k, settings.t, ggw, settings.c, settings.I, envelopeOption, ggx);
                 settings.Y = "Mime-Version: 1.0\r\n";
-                settings.Y = FLZ.B<string, string>(settings.Y, "Content-Type: application/pkcs7-mime; smime-type=enveloped-data; name=\"smime.p7m\"\r\n", 'Đ', 256);
+                settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Type: application/pkcs7-mime; smime-type=enveloped-data; name=\"smime.p7m\"\r\n", 'Đ', 256);
                 if (encode)
                 {
-                    settings.Y = FLZ.B<string, string>(settings.Y, "Content-Transfer-Encoding: base64\r\n", 'Ô', 196);
+                    settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Transfer-Encoding: base64\r\n", 'Ô', 196);
                 }
 
-                settings.Y = FLZ.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n", '\u001E', 14);
+                settings.Y = TwoPartConcatProxy.B<string, string>(settings.Y, "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n", '\u001E', 14);
                 // Encrypted output is base64-encoded only when encode is set, whatever the earlier
                 // stages chose.
                 if (encode)
@@ -511,27 +511,27 @@ namespace kwo170n
         /// </summary>
         private static int GetHashAlgorithmId(string algorithm)
         {
-            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 338, 'ŵ'), "sha1", 84, 110) || Fkj.Q<string, string>(algorithm, "1.3.14.3.2.26", 49, 11))
+            if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 338, 'ŵ'), "sha1", 84, 110) || StringEqualsProxy.Q<string, string>(algorithm, "1.3.14.3.2.26", 49, 11))
             {
                 return 1;
             }
 
-            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 629, 'ɒ'), "md5", 644, ComponentCore.r) || Fkj.Q<string, string>(algorithm, "1.2.840.113549.2.5", 668, 678))
+            if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 629, 'ɒ'), "md5", 644, ComponentCore.r) || StringEqualsProxy.Q<string, string>(algorithm, "1.2.840.113549.2.5", 668, 678))
             {
                 return 2;
             }
 
-            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 560, 'ȗ'), "sha-256", 513, 571) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.1", 234, 208))
+            if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 560, 'ȗ'), "sha-256", 513, 571) || StringEqualsProxy.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.1", 234, 208))
             {
                 return 4;
             }
 
-            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 954, 'Ν'), "sha-384", 13, 55) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.2", 776, 818))
+            if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 954, 'Ν'), "sha-384", 13, 55) || StringEqualsProxy.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.2", 776, 818))
             {
                 return 5;
             }
 
-            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 89, '~'), "sha-512", 614, 604) || Fkj.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.3", 163, 153))
+            if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(algorithm, 89, '~'), "sha-512", 614, 604) || StringEqualsProxy.Q<string, string>(algorithm, "2.16.840.1.101.3.4.2.3", 163, 153))
             {
                 return 6;
             }
@@ -585,7 +585,7 @@ namespace kwo170n
         /// </summary>
         private string CreateBoundary()
         {
-            byte[] seed = TextByteUtil.HH(Fgp.K<object>(this, '̵', 878));
+            byte[] seed = TextByteUtil.HH(HashCodeProxy.K<object>(this, '̵', 878));
             Rpi hasher = new Rpi(null, new object());
             hasher.u(seed);
             // CodedException from these calls is swallowed, and the boundary is built from whatever state the
@@ -599,7 +599,7 @@ namespace kwo170n
             {
             }
 
-            return FLZ.B<string, string>("boundary", Asn1Codec.PemEncodingHelper.DecodeAsciiText(hasher.P()), 'ɝ', 589);
+            return TwoPartConcatProxy.B<string, string>("boundary", Asn1Codec.PemEncodingHelper.DecodeAsciiText(hasher.P()), 'ɝ', 589);
         }
     }
 }

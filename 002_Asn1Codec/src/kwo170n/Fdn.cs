@@ -85,11 +85,11 @@ namespace kwo170n
             {
                 if (FRC.F<string, string>(header, "\r\n", 509, 455))
                 {
-                    header = FLZ.B<string, string>(header, "\r\n", 'ǎ', 478);
+                    header = TwoPartConcatProxy.B<string, string>(header, "\r\n", 'ǎ', 478);
                 }
                 else
                 {
-                    header = FLZ.B<string, string>(header, "\r\n\r\n", 'ÿ', 239);
+                    header = TwoPartConcatProxy.B<string, string>(header, "\r\n\r\n", 'ÿ', 239);
                 }
             }
 

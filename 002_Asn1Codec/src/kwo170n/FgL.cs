@@ -700,7 +700,7 @@ namespace kwo170n
                 }
                 catch (IOException exception)
                 {
-                    throw new CodedException(115, FLZ.B<string, string>("Read key file error: ", CodedException.P(exception), '\u0004', 20));
+                    throw new CodedException(115, TwoPartConcatProxy.B<string, string>("Read key file error: ", CodedException.P(exception), '\u0004', 20));
                 }
             }
             finally

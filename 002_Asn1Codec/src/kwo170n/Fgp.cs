@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class Fgp
+	internal static class HashCodeProxy
 	{
 		internal static int K<T0>(T0 value, int key, int check)
 		{

@@ -347,7 +347,7 @@ namespace kwo170n
           columns = cachedTable.i() as ESn[];
         }
       }
-      finally { FYj.e<object>(gaurd, 515, 'ɷ'); }
+      finally { MonitorExitProxy.e<object>(gaurd, 515, 'ɷ'); }
 
       if (null == columns)
         columns = new ESn[0];
@@ -422,7 +422,7 @@ namespace kwo170n
           {
             // A NULL literal is stored as a "null:"-prefixed marker key set to "true" rather than
             // as a value, so the column name is still added to the row's column list.
-            FinalRecord.xz(FLZ.B<string, string>("null:", columnName, '\u0019', 9), "true");
+            FinalRecord.xz(TwoPartConcatProxy.B<string, string>("null:", columnName, '\u0019', 9), "true");
             resultList.Add(columnName);
           }
           else
@@ -702,7 +702,7 @@ namespace kwo170n
       IScriptItem k = (IScriptItem)m_Cursor.j.w();
       ESn[] n = m_Cursor.j.GetMetadata() as ESn[];
       String a = (String)n[column].P();
-      if (k.YY(FLZ.B<string, string>("null:", a, 'Ǖ', 453)) == null)
+      if (k.YY(TwoPartConcatProxy.B<string, string>("null:", a, 'Ǖ', 453)) == null)
       {
         throw new nwd(a);
       }

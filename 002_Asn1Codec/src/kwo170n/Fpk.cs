@@ -109,7 +109,7 @@ namespace kwo170n
 				this.t = EnZ.A<Stream>(this.output.f.F, 221, 180);
 				for (int index = this.f.v() - 1; index >= 0; index--)
 				{
-					if (Fkj.Q<string, string>((string)this.f.r(index), label, 48, 10))
+					if (StringEqualsProxy.Q<string, string>((string)this.f.r(index), label, 48, 10))
 					{
 						Oa.C<Stream>(this.output.f.F, (long)this.l.r(index), SeekOrigin.Begin, 32, 31);
 						found = true;

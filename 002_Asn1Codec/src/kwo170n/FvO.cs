@@ -134,7 +134,7 @@ namespace kwo170n
 				u >>= 8;
 				t -= 8;
 			}
-			length = FFC.j(length, Q - this.p, 179, 193);
+			length = MathMinProxy.j(length, Q - this.p, 179, 193);
 			RMO.y(this.Y, this.p, destination, offset, length);
 			this.p += length;
 			// When the reader catches up with the writer, both indices reset to 0, so the buffer

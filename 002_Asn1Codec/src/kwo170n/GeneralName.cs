@@ -27,7 +27,7 @@ namespace kwo170n {
             case 7:
                 string[] parts = TextByteUtil.Bv(Value, ".") as string[];
                 if (parts.Length != 4) {
-                    throw new CodedException(FLZ.B<string, string>(Value, " not supported", 'ʼ', 684));
+                    throw new CodedException(TwoPartConcatProxy.B<string, string>(Value, " not supported", 'ʼ', 684));
                 }
                 byte[] address = new byte[4];
                 // Each part is masked to its low byte, so a value of 256 is written as 0.
@@ -86,7 +86,7 @@ namespace kwo170n {
             }
             // For an other-name with this identifier the value is read as raw bytes, cut at the
             // first zero byte.
-            if (nameType == 0 && Fkj.Q<string, string>(((OtherName)inner).TypeId.R, "1.3.6.1.4.1.311.20.2.3", 12, 54)) {
+            if (nameType == 0 && StringEqualsProxy.Q<string, string>(((OtherName)inner).TypeId.R, "1.3.6.1.4.1.311.20.2.3", 12, 54)) {
                 byte[] raw = ((OtherName)inner).Value.b.t as byte[];
                 int length = 0;
                 while (length < raw.Length && raw[length] != 0) {

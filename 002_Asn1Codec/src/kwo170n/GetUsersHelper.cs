@@ -380,7 +380,7 @@ internal sealed class BasePointTables {
 					basePointInitialized = true;
 				}
 			} finally {
-				FYj.e<object>(syncRoot, 204, '¸');
+				MonitorExitProxy.e<object>(syncRoot, 204, '¸');
 			}
 		}
 	}
@@ -398,7 +398,7 @@ internal sealed class BasePointTables {
 					CombTable = ComputeCombTable(CombBlocks, CombTeeth, CombSpacing);
 				}
 			} finally {
-				FYj.e<object>(syncRoot, 58, 'N');
+				MonitorExitProxy.e<object>(syncRoot, 58, 'N');
 			}
 		}
 	}
@@ -411,7 +411,7 @@ internal sealed class BasePointTables {
 					BaseMultiples = ComputeBaseMultiples();
 				}
 			} finally {
-				FYj.e<object>(syncRoot, 929, 'ϕ');
+				MonitorExitProxy.e<object>(syncRoot, 929, 'ϕ');
 			}
 		}
 	}

@@ -168,7 +168,7 @@ namespace kwo170n {
 			// Data is collected into whole blocks before reaching innerHash. With a 64-byte block,
 			// 100 bytes send one block and keep 36.
 			for(j = 0; j < cbSize; j += m) {
-				m = FFC.j(buffer.Length - bufferCount, cbSize - j, 421, 471);
+				m = MathMinProxy.j(buffer.Length - bufferCount, cbSize - j, 421, 471);
 				nFj.x<System.Array, System.Array>(array, ibStart + j, buffer, bufferCount, m, 403, 451);
 				bufferCount += m;
 				if(bufferCount == buffer.Length) {

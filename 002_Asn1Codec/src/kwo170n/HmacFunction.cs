@@ -50,7 +50,7 @@ namespace kwo170n
 				key = ComputeHashProxy.t<HashAlgorithm>(algorithm, key, 625, 615);
 			}
 			byte[] padded = new byte[BlockSize];
-			RMO.y(key, 0, padded, 0, FFC.j(BlockSize, key.Length, 520, 634));
+			RMO.y(key, 0, padded, 0, MathMinProxy.j(BlockSize, key.Length, 520, 634));
 			return padded;
 		}
 

@@ -480,7 +480,7 @@ namespace kwo170n
 			}
 
 			skip = Epn.jd( proxyServer ) ||
-					Fkj.Q<string , string >( proxyAuto , "true" , 780, 822);
+					StringEqualsProxy.Q<string , string >( proxyAuto , "true" , 780, 822);
 			
 			if (!skip)
 			{			
@@ -936,13 +936,13 @@ namespace kwo170n
 					return;
 				}
 				
-				if ( Fkj.Q<string, string>( value, "1.0",  585, 627 ) || Fkj.Q<string, string>( value , "1", 335, 373 ) )
+				if ( StringEqualsProxy.Q<string, string>( value, "1.0",  585, 627 ) || StringEqualsProxy.Q<string, string>( value , "1", 335, 373 ) )
 				{
 					httpVersion = "1.0";
 					return;
 				}
 
-				if ( Fkj.Q<string, string>( value , "1.1", 471, 493) )
+				if ( StringEqualsProxy.Q<string, string>( value , "1.1", 471, 493) )
 				{
 					httpVersion = "1.1";
 					return;

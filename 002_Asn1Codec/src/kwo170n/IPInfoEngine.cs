@@ -407,7 +407,7 @@ internal sealed class IPInfoEngine : RdS
 		ReReadAdapters();
 		for (int i = 0; i < adapterList.Count; i++)
 		{
-			if (Fkj.Q<string, string>(((AdapterInfo)MM.E<System.Collections.ArrayList>(adapterList, i, 668, 658)).friendlyName, name, 991, 997))
+			if (StringEqualsProxy.Q<string, string>(((AdapterInfo)MM.E<System.Collections.ArrayList>(adapterList, i, 668, 658)).friendlyName, name, 991, 997))
 			{
 				this.setCurrentAdapter(i);
 				break;

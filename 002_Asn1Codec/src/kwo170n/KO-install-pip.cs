@@ -112,7 +112,7 @@ namespace kwo170n {
 
         public void IM(string b) {
             X = new IFeedElement();
-            CO.V(FLZ.B<string, string>(this.k, b, 'δ', 932), X, (string[]) null);
+            CO.V(TwoPartConcatProxy.B<string, string>(this.k, b, 'δ', 932), X, (string[]) null);
         }
 
         /// <summary>
@@ -545,7 +545,7 @@ namespace kwo170n {
 
                 h = FL.t<string, string, string, string>((string) h, (l as ua).O(), ": ", (l as ua).K(), 351, 'ċ');
             } else {
-                h = FLZ.B<string, string>((string) h, vk.L(e), 'Ȕ', 516);
+                h = TwoPartConcatProxy.B<string, string>((string) h, vk.L(e), 'Ȕ', 516);
             }
 
             f(b, "error", (string) h);
@@ -566,11 +566,11 @@ namespace kwo170n {
                 b = jO.G<string, string, string>(b, "\\", "/", 267, 'Ĕ');
 
                 if (Fwa.K<string, string>(b, "/", 'g', 36)) {
-                    b = FLZ.B<string, string>("~", b, 'ŉ', 345);
+                    b = TwoPartConcatProxy.B<string, string>("~", b, 'ŉ', 345);
                 }
 
                 if (!Fwa.K<string, string>(b, "~", 'ȗ', 596)) {
-                    b = FLZ.B<string, string>("~/", b, 'Ϲ', 1001);
+                    b = TwoPartConcatProxy.B<string, string>("~/", b, 'Ϲ', 1001);
                 }
 
                 object h;

@@ -201,8 +201,8 @@ namespace kwo170n {
 			EF writer = new EF();
 			node.a("", writer, indent);
 			string result;
-			bool flag = !Fkj.Q <string, string>(nXk.Y <object>(writer, 167, 'ê'), "[]", 844, 886) &&
-			            !Fkj.Q <string, string>(nXk.Y <object>(writer, 941, 'Ϡ'), "{}", 949, 911);
+			bool flag = !StringEqualsProxy.Q <string, string>(nXk.Y <object>(writer, 167, 'ê'), "[]", 844, 886) &&
+			            !StringEqualsProxy.Q <string, string>(nXk.Y <object>(writer, 941, 'Ϡ'), "{}", 949, 911);
 			if (!flag)
 			{
 				result = "";
@@ -452,13 +452,13 @@ namespace kwo170n {
 			try
 			{
 				expected = sslCert;
-				bool flag = expected != null && aR.h <string>(expected, '¬', 'É') > 0 && !Fkj.Q <string, string>(Http2ConnectionState.T <string>(expected, 870, '\u0301'), "trusted", 246, 204);
+				bool flag = expected != null && aR.h <string>(expected, '¬', 'É') > 0 && !StringEqualsProxy.Q <string, string>(Http2ConnectionState.T <string>(expected, 870, '\u0301'), "trusted", 246, 204);
 				if (!flag)
 				{
 					EaH.H(logfile, expected, serverCert, accepted);
 					return accepted;
 				}
-				flag = Fkj.Q <string, string>(expected, "*", 1010, 968);
+				flag = StringEqualsProxy.Q <string, string>(expected, "*", 1010, 968);
 				if (flag)
 				{
 					EaH.H(logfile, expected, serverCert, true);
@@ -499,9 +499,9 @@ namespace kwo170n {
 							flag = FRC.F <string, string>(fo, "\r\n", 871, 861);
 							if (!flag)
 							{
-								fo = FLZ.B <string, string>(fo, "\r\n", 'Ą', 276);
+								fo = TwoPartConcatProxy.B <string, string>(fo, "\r\n", 'Ą', 276);
 							}
-							flag = Fkj.Q <string, string>(cert.O(), fo, 165, 159);
+							flag = StringEqualsProxy.Q <string, string>(cert.O(), fo, 165, 159);
 							if (flag)
 							{
 								accepted = true;
@@ -724,7 +724,7 @@ namespace kwo170n {
 		public string GetLocalizedString(string language, string text)
 		{
 			string result = text;
-			bool flag = Fkj.Q <string, string>(language, EHQ.y, 472, 482);
+			bool flag = StringEqualsProxy.Q <string, string>(language, EHQ.y, 472, 482);
 			if (flag)
 			{
 				string translated = localized.e(text) as string;

@@ -138,7 +138,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				FYj.e<object>(lockObject, 765, 'ʉ');
+				MonitorExitProxy.e<object>(lockObject, 765, 'ʉ');
 			}
 		}
 

@@ -38,7 +38,7 @@ namespace kwo170n
 			int startIndex = parameters.Length > 1 ? Epn.FK(parameters[1], 0) : 0;
 			// The start index is clamped between 0 and the value length minus one, so for "abc" a
 			// start of 9 becomes 2.
-			startIndex = FFC.j(startIndex, aR.h<string>(value, '\u0358', '\u033D') - 1, 418, 464);
+			startIndex = MathMinProxy.j(startIndex, aR.h<string>(value, '\u0358', '\u033D') - 1, 418, 464);
 			startIndex = System.Math.Max(startIndex, 0);
 
 			// Not finding the substring gives "-1".

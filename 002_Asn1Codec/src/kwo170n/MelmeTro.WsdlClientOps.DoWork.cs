@@ -106,7 +106,7 @@ namespace kwo170n
                 this.qop = "";
                 for (int i = 0; i < parts.Length; i++)
                 {
-                    if (Fkj.Q<string, string>(parts[i], "auth", 119, 77) || Fkj.Q<string, string>(parts[i], "auth-int", 746, 720))
+                    if (StringEqualsProxy.Q<string, string>(parts[i], "auth", 119, 77) || StringEqualsProxy.Q<string, string>(parts[i], "auth-int", 746, 720))
                     {
                         this.qop = parts[i];
                         break;
@@ -156,7 +156,7 @@ namespace kwo170n
                 parts[4] = this.password;
                 secret = EkR.f(parts, 'ˣ', 709) as string;
                 // For MD5-sess the secret becomes hash(user:realm:password):nonce:cnonce.
-                if (Fkj.Q<string, string>(this.digest.s, "MD5-sess", 433, 395))
+                if (StringEqualsProxy.Q<string, string>(this.digest.s, "MD5-sess", 433, 395))
                 {
                     string[] sessionParts = new string[5];
                     sessionParts[0] = RHi.Hash(hashKind, secret);
@@ -174,7 +174,7 @@ namespace kwo170n
             {
                 request = RvB.J<string, string, string>(request, ":", RHi.Hash(hashKind, TextByteUtil.Hi(this.digest.l)), 'ͷ', 833);
             }
-            string response = FLZ.B<string, string>(this.nonce, ":", 'α', 929);
+            string response = TwoPartConcatProxy.B<string, string>(this.nonce, ":", 'α', 929);
             if (aR.h<string>(this.qop, 'Ǘ', 'Ʋ') > 0)
             {
                 // The counter is rendered as eight hex digits, for example 1 becomes 00000001, and
@@ -220,7 +220,7 @@ namespace kwo170n
                 // same nc value written in the header.
                 int count = this.digest.Y + 1;
                 this.digest.Y = count;
-                header.Fz(FLZ.B<string, string>(", nc=", TextByteUtil.Hi(TextByteUtil.K(8, TextByteUtil.g(count, 4))), 'Ǭ', 508));
+                header.Fz(TwoPartConcatProxy.B<string, string>(", nc=", TextByteUtil.Hi(TextByteUtil.K(8, TextByteUtil.g(count, 4))), 'Ǭ', 508));
                 string clientNonce = this.digest.U;
                 if (Fwa.K<string, string>(clientNonce, "*", '̘', 859))
                 {
@@ -247,7 +247,7 @@ namespace kwo170n
             int start = 0;
             int end = -1;
             int quotes = 0;
-            start = MelmeTro.OdataOps.DeleteTable.t<string, string>(text, FLZ.B<string, string>(name, "=", 'Ĵ', 292), 2, 72);
+            start = MelmeTro.OdataOps.DeleteTable.t<string, string>(text, TwoPartConcatProxy.B<string, string>(name, "=", 'Ĵ', 292), 2, 72);
             if (start == -1)
             {
                 return "";

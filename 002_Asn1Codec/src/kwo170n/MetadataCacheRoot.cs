@@ -83,7 +83,7 @@ namespace kwo170n {
 			} else {
 				for (int i = 0; i < this.t.h(); i++) {
 					// Schemas match by their derived key T, not by the raw name.
-					if (Fkj.Q<string, string>(schema.T, this.t.Get(i).T, 955, 897)) {
+					if (StringEqualsProxy.Q<string, string>(schema.T, this.t.Get(i).T, 955, 897)) {
 						result = i;
 						return result;
 					}

@@ -211,11 +211,11 @@ namespace kwo170n
 				int maxLength = EuR.A.v(ESS.Fs);
 				if (maxLength > 0)
 				{
-					columnSize = FFC.j(maxLength, columnSize, 977, 931);
+					columnSize = MathMinProxy.j(maxLength, columnSize, 977, 931);
 				}
 				else
 				{
-					columnSize = FFC.j(255, columnSize, 889, 779);
+					columnSize = MathMinProxy.j(255, columnSize, 889, 779);
 					if (numericPrecision > columnSize) numericPrecision = columnSize;
 				}
 			}
@@ -313,9 +313,9 @@ namespace kwo170n
 			if (length > 7)
 			{
 				string encoding = EdE.F<string>(Ek.n(typeName, 7), 711, '˺');
-				if (Fkj.Q<string, string>(encoding, "RAW", 335, 373)) return 2;
-				if (Fkj.Q<string, string>(encoding, "STREAM", 97, 91)) return 3;
-				if (Fkj.Q<string, string>(encoding, "BASE64", 288, 282)) return 1;
+				if (StringEqualsProxy.Q<string, string>(encoding, "RAW", 335, 373)) return 2;
+				if (StringEqualsProxy.Q<string, string>(encoding, "STREAM", 97, 91)) return 3;
+				if (StringEqualsProxy.Q<string, string>(encoding, "BASE64", 288, 282)) return 1;
 			}
 			return 1;
 		}
@@ -423,13 +423,13 @@ namespace kwo170n
 			// Names already carrying the suffix are returned as they are, so the suffix is never
 			// doubled.
 			if (Egp.D(tableName)) return tableName;
-			return FLZ.B<string, string>(tableName, CacheTableSuffix, 'ů', 383);
+			return TwoPartConcatProxy.B<string, string>(tableName, CacheTableSuffix, 'ů', 383);
 		}
 
 		public static string FixDeletedTableName(string tableName)
 		{
 			if (Egp.y(tableName)) return tableName;
-			return FLZ.B<string, string>(tableName, DeletedTableSuffix, 'ư', 416);
+			return TwoPartConcatProxy.B<string, string>(tableName, DeletedTableSuffix, 'ư', 416);
 		}
 
 		public static string CreateTableName(string tableName)
@@ -452,7 +452,7 @@ namespace kwo170n
 			// Without a suffix, a configured delimiter cuts the name at its first occurrence; an
 			// empty setting leaves the name unchanged.
 			string delimiter = EuR.A.L(ESS.QC, "");
-			if (!Fkj.Q<string, string>(delimiter, "", 430, 404))
+			if (!StringEqualsProxy.Q<string, string>(delimiter, "", 430, 404))
 			{
 				var index = MelmeTro.OdataOps.DeleteTable.t<string, string>(tableName, delimiter, 327, 269);
 				if (index > -1)
@@ -478,7 +478,7 @@ namespace kwo170n
 					PseudoColumn column = enumerator.i;
 					// Entries keyed "*" apply to every table as well as those keyed by this
 					// table's name.
-					if (Epn.Fb(tableName, column.Value) || Fkj.Q<string, string>(column.Value, "*", 774, 828))
+					if (Epn.Fb(tableName, column.Value) || StringEqualsProxy.Q<string, string>(column.Value, "*", 774, 828))
 					{
 						result.Add(column);
 					}
@@ -513,7 +513,7 @@ namespace kwo170n
 
 				// A "*" key stops parsing at once and returns only the catch-all entry, so any
 				// pairs after it are dropped, and any before it are kept.
-				if (Fkj.Q<string, string>(pair[0], "*", 573, 519))
+				if (StringEqualsProxy.Q<string, string>(pair[0], "*", 573, 519))
 				{
 					var allColumns = new PseudoColumn();
 					allColumns.ColumnName = "*";
@@ -528,7 +528,7 @@ namespace kwo170n
 				foreach (var col in columnNames)
 				{
 					PseudoColumnType columnType;
-					if (Fkj.Q<string, string>(col, "*", 326, 380))
+					if (StringEqualsProxy.Q<string, string>(col, "*", 326, 380))
 					{
 						columnType = PseudoColumnType.tableAndValue;
 					}
@@ -653,7 +653,7 @@ namespace kwo170n
 				// A per-table script beside the script location, or an embedded resource of that
 				// name, wins over the shared column script; a failure building the path is ignored
 				// so the resource check still runs.
-				string tableScript = FLZ.B<string, string>(tableName, ".rsd", 'ϳ', 995);
+				string tableScript = TwoPartConcatProxy.B<string, string>(tableName, ".rsd", 'ϳ', 995);
 				string tableScriptPath = "";
 				try
 				{
@@ -811,7 +811,7 @@ namespace kwo170n
 				var name = row.jL(i) as string;
 				if (name == null) continue;
 				// A bare "*" in the row accepts any column.
-				if (Fkj.Q<string, string>("*", name, 861, 871)) return;
+				if (StringEqualsProxy.Q<string, string>("*", name, 861, 871)) return;
 
 				// A pattern ending in "*" accepts any column starting with the text before it.
 				if (FRC.F<string, string>(name, "*", 281, 291))

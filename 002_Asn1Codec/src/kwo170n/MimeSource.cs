@@ -243,9 +243,9 @@ namespace kwo170n
 					{
 						if (aR.h<string>(this.dispositionParams, 'ż', 'ę') > 0)
 						{
-							dispositionParams = FLZ.B<string, string>(this.dispositionParams, "; ", 'Ǔ', 451);
+							dispositionParams = TwoPartConcatProxy.B<string, string>(this.dispositionParams, "; ", 'Ǔ', 451);
 						}
-						dispositionParams = FLZ.B<string, string>(this.dispositionParams, nXk.Y<object>(parameter as RLw, 459, 'Ɔ'), 'ώ', 990);
+						dispositionParams = TwoPartConcatProxy.B<string, string>(this.dispositionParams, nXk.Y<object>(parameter as RLw, 459, 'Ɔ'), 'ώ', 990);
 					}
 				}
 				i++;
@@ -366,9 +366,9 @@ namespace kwo170n
 					{
 						if (aR.h<string>(this.contentTypeParams, 'Ɓ', 'Ǥ') > 0)
 						{
-							contentTypeParams = FLZ.B<string, string>(this.contentTypeParams, "; ", '\u001C', 12);
+							contentTypeParams = TwoPartConcatProxy.B<string, string>(this.contentTypeParams, "; ", '\u001C', 12);
 						}
-						contentTypeParams = FLZ.B<string, string>(this.contentTypeParams, nXk.Y<object>(parameter as RLw, 876, '̡'), 'ʆ', 662);
+						contentTypeParams = TwoPartConcatProxy.B<string, string>(this.contentTypeParams, nXk.Y<object>(parameter as RLw, 876, '̡'), 'ʆ', 662);
 						
 						// charset is both kept in contentTypeParams for output and copied into its
 						// own field.
@@ -795,7 +795,7 @@ namespace kwo170n
 			catch (System.IO.IOException ex)
 			{
 				// Only IO errors are wrapped; other exceptions pass through unchanged.
-				throw new CodedException(304, FLZ.B<string, string>("Cannot write to file: ", CodedException.P(ex), 'ċ', 283));
+				throw new CodedException(304, TwoPartConcatProxy.B<string, string>("Cannot write to file: ", CodedException.P(ex), 'ċ', 283));
 			}
 		}
 		
@@ -808,7 +808,7 @@ namespace kwo170n
 				// The loader can ask for the boundary without quotes; by default it is quoted.
 				if (this.loader != null && this.loader.uF() == true)
 				{
-					text.Fz(FLZ.B<string, string>("boundary=", boundary, '̱', 801));
+					text.Fz(TwoPartConcatProxy.B<string, string>("boundary=", boundary, '̱', 801));
 				}
 				else
 				{

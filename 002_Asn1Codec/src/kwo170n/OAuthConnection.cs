@@ -209,17 +209,17 @@ namespace kwo170n
                 if (value != null)
                 {
                     value = EdE.F<string>(value, 272, 'ĭ');
-                    if (Fkj.Q<string, string>(value, "HMAC-SHA1", 26, 32))
+                    if (StringEqualsProxy.Q<string, string>(value, "HMAC-SHA1", 26, 32))
                     {
                         _signaturemethod = SIGNATURE_METHOD_HMAC_SHA1;
                         return;
                     }
-                    if (Fkj.Q<string, string>(value, "RSA-SHA1", 915, 937))
+                    if (StringEqualsProxy.Q<string, string>(value, "RSA-SHA1", 915, 937))
                     {
                         _signaturemethod = SIGNATURE_METHOD_RSA_SHA1;
                         return;
                     }
-                    if (Fkj.Q<string, string>(value, "PLAINTEXT", 641, 699))
+                    if (StringEqualsProxy.Q<string, string>(value, "PLAINTEXT", 641, 699))
                     {
                         _signaturemethod = SIGNATURE_METHOD_PLAINTEXT;
                         return;
@@ -359,23 +359,23 @@ namespace kwo170n
                 // Values that match no grant type leave the current grant unchanged. A null value
                 // is passed on to the normalising call without a check.
                 value = Http2ConnectionState.T<string>(value, 398, 'Ʃ');
-                if (Fkj.Q<string, string>(value, "code", 150, 172))
+                if (StringEqualsProxy.Q<string, string>(value, "code", 150, 172))
                 {
                     _grantType = OAUTH_GRANT_TYPE_AUTHORIZATION_CODE;
                 }
-                else if (Fkj.Q<string, string>(value, "implicit", 811, 785))
+                else if (StringEqualsProxy.Q<string, string>(value, "implicit", 811, 785))
                 {
                     _grantType = OAUTH_GRANT_TYPE_IMPLICIT;
                 }
-                else if (Fkj.Q<string, string>(value, "password", 429, 407))
+                else if (StringEqualsProxy.Q<string, string>(value, "password", 429, 407))
                 {
                     _grantType = OAUTH_GRANT_TYPE_PASSWORD;
                 }
-                else if (Fkj.Q<string, string>(value, "client", 838, 892))
+                else if (StringEqualsProxy.Q<string, string>(value, "client", 838, 892))
                 {
                     _grantType = OAUTH_GRANT_TYPE_CLIENT;
                 }
-                else if (Fkj.Q<string, string>(value, "refresh", 545, 539))
+                else if (StringEqualsProxy.Q<string, string>(value, "refresh", 545, 539))
                 {
                     _grantType = OAUTH_GRANT_TYPE_REFRESH;
                 }
@@ -400,11 +400,11 @@ namespace kwo170n
             set
             {
                 value = Http2ConnectionState.T<string>(value, 24, '?');
-                if (Fkj.Q<string, string>(value, "bearer", 810, 784))
+                if (StringEqualsProxy.Q<string, string>(value, "bearer", 810, 784))
                 {
                     _tokenType = OAUTH_TOKENTYPE_BEARER;
                 }
-                else if (Fkj.Q<string, string>(value, "mac", 96, 90))
+                else if (StringEqualsProxy.Q<string, string>(value, "mac", 96, 90))
                 {
                     _tokenType = OAUTH_TOKENTYPE_MAC;
                 }
@@ -423,7 +423,7 @@ namespace kwo170n
                 // Anything other than "url" selects header placement. A null value leaves the
                 // placement unchanged.
                 int iOAuthTokenPlacementValue =
-                  Fkj.Q<string, string>(Http2ConnectionState.T<string>(argTokenPlacement, 987, 'ϼ'), "url", 229, 223) ? OAUTH_TOKENPLACEMENT_URL : OAUTH_TOKENPLACEMENT_HEADER;
+                  StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(argTokenPlacement, 987, 'ϼ'), "url", 229, 223) ? OAUTH_TOKENPLACEMENT_URL : OAUTH_TOKENPLACEMENT_HEADER;
                 ad_o.g = iOAuthTokenPlacementValue;
             }
         }
@@ -567,7 +567,7 @@ namespace kwo170n
                 EQu p = (EQu)ad_o.Y.c(i);
                 if (p.B() == argURLEncoded)
                 {
-                    if (Fkj.Q<string, string>(p.a(), argParameterName, 166, 156))
+                    if (StringEqualsProxy.Q<string, string>(p.a(), argParameterName, 166, 156))
                     {
                         return i;
                     }
@@ -666,13 +666,13 @@ namespace kwo170n
             int pos = DeleteTable.t<string, string>(url, "://", 985, 915);
             if (pos < 0)
             {
-                url = FLZ.B<string, string>("http://", url, 'Ƽ', 428);
+                url = TwoPartConcatProxy.B<string, string>("http://", url, 'Ƽ', 428);
                 pos = 4;
             }
             pos += 3;
 
             string scheme = Http2ConnectionState.T<string>(Ek.M(url, 0, pos), 4, '#');
-            if (!(Fkj.Q<string, string>(scheme, "http://", 452, 510) || Fkj.Q<string, string>(scheme, "https://", 319, 261)))
+            if (!(StringEqualsProxy.Q<string, string>(scheme, "http://", 452, 510) || StringEqualsProxy.Q<string, string>(scheme, "https://", 319, 261)))
             {
                 throw EQC.g("OAuthException", "Invalid URL.", new object[0]);
             }
@@ -704,8 +704,8 @@ namespace kwo170n
             // example "example.com:80" over http becomes "example.com", while ":8080" is kept.
             if (pos > 0)
             {
-                if ((Fkj.Q<string, string>(scheme, "http://", 882, 840) && Fkj.Q<string, string>(Ek.n(host, pos + 1), "80", 25, 35)) ||
-                    (Fkj.Q<string, string>(scheme, "https://", 646, 700) && Fkj.Q<string, string>(Ek.n(host, pos + 1), "443", 238, 212)))
+                if ((StringEqualsProxy.Q<string, string>(scheme, "http://", 882, 840) && StringEqualsProxy.Q<string, string>(Ek.n(host, pos + 1), "80", 25, 35)) ||
+                    (StringEqualsProxy.Q<string, string>(scheme, "https://", 646, 700) && StringEqualsProxy.Q<string, string>(Ek.n(host, pos + 1), "443", 238, 212)))
                 {
                     host = Ek.M(host, 0, pos);
                 }
@@ -735,7 +735,7 @@ namespace kwo170n
 
                 // The realm parameter is left out of the signature base string, and parsed
                 // response fields are never signed.
-                if (param.B() && !Fkj.Q<string, string>(param.a(), "realm", 243, 201))
+                if (param.B() && !StringEqualsProxy.Q<string, string>(param.a(), "realm", 243, 201))
                 {
                     pairs.Add(RvB.J<string, string, string>(EQB.K(param.a()), "=", EQB.K(param.m()), 'Ő', 358));
                 }
@@ -744,13 +744,13 @@ namespace kwo170n
             // A form encoded body takes part in the signature
             if (!Epn.jd(_reqbody) && !Epn.jd(_contentType))
             {
-                if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(_contentType, 117, 'R'), "application/x-www-form-urlencoded", 15, 53))
+                if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(_contentType, 117, 'R'), "application/x-www-form-urlencoded", 15, 53))
                 {
                     if (aR.h<string>(query, '̥', '̀') > 0)
                     {
-                        query = FLZ.B<string, string>(query, "&", 'ϱ', 993);
+                        query = TwoPartConcatProxy.B<string, string>(query, "&", 'ϱ', 993);
                     }
-                    query = FLZ.B<string, string>(query, _reqbody, 'ʩ', 697);
+                    query = TwoPartConcatProxy.B<string, string>(query, _reqbody, 'ʩ', 697);
                 }
             }
 
@@ -1133,7 +1133,7 @@ namespace kwo170n
 
             if (useClientCredentials)
             {
-                string basicAuth = FLZ.B<string, string>("Basic ", Epn.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'Ơ', 406)), '\u0094', 132);
+                string basicAuth = TwoPartConcatProxy.B<string, string>("Basic ", Epn.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'Ơ', 406)), '\u0094', 132);
                 http.dl(basicAuth);
 
                 // Choosing client credentials overrides any grant type set earlier, on this
@@ -1472,7 +1472,7 @@ namespace kwo170n
                     string value = (string)additionalHTTPheaders.K(name);
                     // A token pair whose value is "fromresponse" is filled in from Token, which
                     // holds the value read from the last response.
-                    if (EwT.t<object, object>(name, "token", 858, 871) && Fkj.Q<string, string>(value, "fromresponse", 56, 2))
+                    if (EwT.t<object, object>(name, "token", 858, 871) && StringEqualsProxy.Q<string, string>(value, "fromresponse", 56, 2))
                     {
                         value = ad_o.O;
                     }
@@ -1571,7 +1571,7 @@ namespace kwo170n
             // Username, password and scope are encoded here, but the parameter list is never used
             // in this body.
             string credentials = "grant_type=password&username=" +
-                Epn.jo(username) + "&password=" + Epn.jo(password) + (Epn.jd(scope) ? "" : FLZ.B<string, string>("&scope=", Epn.jo(scope), 'ʆ', 662));
+                Epn.jo(username) + "&password=" + Epn.jo(password) + (Epn.jd(scope) ? "" : TwoPartConcatProxy.B<string, string>("&scope=", Epn.jo(scope), 'ʆ', 662));
 
             EF credentialstr = new EF();
             credentialstr.l(credentials);
@@ -1579,7 +1579,7 @@ namespace kwo170n
             // Uses client_id and client_secret provide as part of the request header
             if (useClientCredentials)
             {
-                http.dl(FLZ.B<string, string>("Basic ", Epn.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'ȅ', 563)), 'Ĥ', 308));
+                http.dl(TwoPartConcatProxy.B<string, string>("Basic ", Epn.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'ȅ', 563)), 'Ĥ', 308));
             }
 
             // additionalHTTPheaders must not be null. Each pair is appended with "&" and its value

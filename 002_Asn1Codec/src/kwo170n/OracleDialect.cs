@@ -308,7 +308,7 @@ namespace kwo170n
             arg238[6] = ")";
             // When every column is a key there is nothing to update, so the WHEN MATCHED clause is
             // left out entirely.
-            arg238[7] = (((u as EF).x > 0) ? FLZ.B<string,string>(" WHEN MATCHED THEN UPDATE SET ", nXk.Y<object>(u as EF, 709, '\u0288'), '\u0353', 835) : "");
+            arg238[7] = (((u as EF).x > 0) ? TwoPartConcatProxy.B<string,string>(" WHEN MATCHED THEN UPDATE SET ", nXk.Y<object>(u as EF, 709, '\u0288'), '\u0353', 835) : "");
             arg238[8] = " WHEN NOT MATCHED THEN INSERT (";
             arg238[9] = nXk.Y<object>(a as EF, 802, '\u036F');
             arg238[10] = ") VALUES (";

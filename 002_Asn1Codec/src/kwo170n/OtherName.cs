@@ -23,12 +23,12 @@ namespace kwo170n {
                 return offset;
             }
             // The identifier decides which element type the wrapped value is read into.
-            if (Fkj.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.20.2.3", 1016, 962)) {
+            if (StringEqualsProxy.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.20.2.3", 1016, 962)) {
                 offset = Value.a(data, offset, new Utf8StringElement());
                 if (!Value.P) {
                     return offset;
                 }
-            } else if (Fkj.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.25.1", 470, 492)) {
+            } else if (StringEqualsProxy.Q<string, string>(this.TypeId.R, "1.3.6.1.4.1.311.25.1", 470, 492)) {
                 offset = Value.a(data, offset, new OctetString());
                 if (!Value.P) {
                     return offset;

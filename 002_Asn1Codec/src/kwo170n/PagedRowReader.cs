@@ -353,7 +353,7 @@ namespace kwo170n
                             // counting from 1.
                             if (count > 1)
                             {
-                                string arrayName = FLZ.B<string, string>(name, "#", '\u0086', 150);
+                                string arrayName = TwoPartConcatProxy.B<string, string>(name, "#", '\u0086', 150);
                                 if (!this.ContainsName(names, arrayName))
                                 {
                                     columns.Add(nwZ.A(catalog, schema, table, arrayName, "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));

@@ -97,7 +97,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(worker, 436, '\u01C0');
+                MonitorExitProxy.e<object>(worker, 436, '\u01C0');
             }
             return rows;
         }
@@ -122,7 +122,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(sync, 25, 'm');
+                MonitorExitProxy.e<object>(sync, 25, 'm');
             }
         }
 
@@ -156,7 +156,7 @@ namespace kwo170n
             {
                 return;
             }
-            if (worker.NextPage != null && Fkj.Q<string, string>(worker.NextPage, nextPage, 241, 203))
+            if (worker.NextPage != null && StringEqualsProxy.Q<string, string>(worker.NextPage, nextPage, 241, 203))
             {
                 return;
             }
@@ -205,12 +205,12 @@ namespace kwo170n
                     }
                     finally
                     {
-                        FYj.e<object>(next, 353, '\u0115');
+                        MonitorExitProxy.e<object>(next, 353, '\u0115');
                     }
                 }
                 finally
                 {
-                    FYj.e<object>(workers, 595, '\u0227');
+                    MonitorExitProxy.e<object>(workers, 595, '\u0227');
                 }
             }
             catch (Exception ex)
@@ -223,7 +223,7 @@ namespace kwo170n
 
         private void LogError(Exception ex)
         {
-            this.Connection.et(FLZ.B<string, string>("Error: ", Epn.FK(ex), '\u0264', 628), 0);
+            this.Connection.et(TwoPartConcatProxy.B<string, string>("Error: ", Epn.FK(ex), '\u0264', 628), 0);
         }
 
         private void LogPage(PageWorker worker)

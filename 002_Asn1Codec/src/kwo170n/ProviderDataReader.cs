@@ -275,7 +275,7 @@ namespace kwo170n
 					"DataReader values are null.", new object[0]));
 			}
 			this.EnsureReadable();
-			int count=kwo170n.FFC.j(values.Length, kwo170n.Cj.m<System.Data.Common.DbDataReader>(this, '\u0164', 317), 480,
+			int count=kwo170n.MathMinProxy.j(values.Length, kwo170n.Cj.m<System.Data.Common.DbDataReader>(this, '\u0164', 317), 480,
 			                  402);
 			for(int i=0; i<count; i++)
 			{
@@ -503,9 +503,9 @@ namespace kwo170n
 			// and length. For text of 10 characters, dataOffset 4, 3 buffer slots and length 5,
 			// the count is 3.
 			int textLength=kwo170n.aR.h<string>(text as string, '\u0091', '\u00f4'),
-				count=kwo170n.FFC.j(textLength-(int)dataOffset, buffer.Length-bufferOffset,
+				count=kwo170n.MathMinProxy.j(textLength-(int)dataOffset, buffer.Length-bufferOffset,
 				                534, 612);
-			count=kwo170n.FFC.j(count, length, 769, 883);
+			count=kwo170n.MathMinProxy.j(count, length, 769, 883);
 			for(int i=0; i<count; i++)
 			{
 				buffer[i+bufferOffset]=kwo170n.RBg.m<string>(text as string, i+(int)dataOffset, '\u013d',

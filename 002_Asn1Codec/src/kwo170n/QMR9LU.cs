@@ -149,7 +149,7 @@ namespace kwo170n {
             // An empty or null directory falls back to the default directory.
             directory = (Epn.jd(directory) ? GetDefaultDirectory() : directory);
             // When the name has no dot, ".lock" is appended; a name with a dot is used as given.
-            string path = (string)FLZ.B<string, string>(name, FRH.f<string, string>(name, ".", 373, 'Ī') ? "" : ".lock", 'α', 929);
+            string path = (string)TwoPartConcatProxy.B<string, string>(name, FRH.f<string, string>(name, ".", 373, 'Ī') ? "" : ".lock", 'α', 929);
             // If the default directory is also empty, the file path stays relative to the current
             // directory.
             if (!Epn.jd(directory))
@@ -208,7 +208,7 @@ namespace kwo170n {
             }
             finally
             {
-                FYj.e<object>(lockObject, 307, 'Ň');
+                MonitorExitProxy.e<object>(lockObject, 307, 'Ň');
             }
             return result;
         }
@@ -294,7 +294,7 @@ namespace kwo170n {
             }
             finally
             {
-                FYj.e<object>(lockObject, 677, 'ˑ');
+                MonitorExitProxy.e<object>(lockObject, 677, 'ˑ');
             }
             return result;
         }
@@ -328,7 +328,7 @@ namespace kwo170n {
             }
             finally
             {
-                FYj.e<object>(lockObject, 678, '˒');
+                MonitorExitProxy.e<object>(lockObject, 678, '˒');
             }
         }
 

@@ -401,7 +401,7 @@ namespace kwo170n {
             } else if (certificate.Dv() == 2) {
               line = "ssh-dsa ";
             }
-            line = FLZ.B<String, String>(line,
+            line = TwoPartConcatProxy.B<String, String>(line,
               jO.G<String, String, String>(TextByteUtil.Hi(TextByteUtil.r(publicKey.r())),
               "\r\n",
               "",
@@ -523,7 +523,7 @@ namespace kwo170n {
         }
       } catch (Exception ex) {
         throw new CodedException(288,
-          FLZ.B<String, String>("Cannot export certificate: ", CodedException.P(ex), 'ȴ', 548));
+          TwoPartConcatProxy.B<String, String>("Cannot export certificate: ", CodedException.P(ex), 'ȴ', 548));
       }
     }
 
@@ -555,7 +555,7 @@ namespace kwo170n {
           // Generate key
           if (!EMj.frg.Invoke(context, state.H, (uint)(state.N << 16 | 1), ref key)) {
             throw new CodedException(222,
-              FLZ.B<String, String>(
+              TwoPartConcatProxy.B<String, String>(
                   "Could not generate key: ",
                   EMY.B(),
                   'ʉ',
@@ -1063,7 +1063,7 @@ namespace kwo170n {
                     }
                   }
                 } finally {
-                  FYj.e<object>(cache, 13, 'y');
+                  MonitorExitProxy.e<object>(cache, 13, 'y');
                 }
 
                 for (int n = chain.Length - 1; n >= 0; --n) {
@@ -1146,17 +1146,17 @@ namespace kwo170n {
         String format = exportFormats.Length > 0 ?
           EdE.F<String>(exportFormats[0], 839, 'ͺ') :
           "";
-        if (Fkj.Q<String, string>(format, "PKCS1", 881, 843) ||
-            Fkj.Q<String, string>(format, "PEM", 203, 241)) {
+        if (StringEqualsProxy.Q<String, string>(format, "PKCS1", 881, 843) ||
+            StringEqualsProxy.Q<String, string>(format, "PEM", 203, 241)) {
           return Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(RSv.vg(certificate.DQ(), password));
         }
-        if (Fkj.Q<String, string>(format, "PKCS8", 362, 336)) {
+        if (StringEqualsProxy.Q<String, string>(format, "PKCS8", 362, 336)) {
           return Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(RSv.vA(certificate.DQ(), password));
         }
 
         if (aR.h<String>(format, '̶', '͓') > 0 &&
-            !Fkj.Q<String, string>(format, "PFX", 786, 808) &&
-            !Fkj.Q<String, string>(format, "PKCS12", 508, 454)) {
+            !StringEqualsProxy.Q<String, string>(format, "PFX", 786, 808) &&
+            !StringEqualsProxy.Q<String, string>(format, "PKCS12", 508, 454)) {
           throw new Exception(
             RvB.J<String, string, string>(
                 "ExportFormat \"",

@@ -120,7 +120,7 @@ namespace kwo170n
 			while (length > 0) {
 				// Takes as many bytes as fit in the free space of the buffer; with _count at 60
 				// and 10 bytes pending, at most 4 are copied.
-				int num = FFC.j(length, 64 - _count, 85, 39);
+				int num = MathMinProxy.j(length, 64 - _count, 85, 39);
 				HashtableProxy.r(data, start, _buffer, _count, num);
 				start += num;
 				length -= num;

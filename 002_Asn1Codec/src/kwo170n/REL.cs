@@ -123,49 +123,49 @@ namespace kwo170n
 			{
 				hashName = EdE.F<string>(hashName, 627, (char) 590);
 			}
-			if (hashName == null || Fkj.Q<string, string>(hashName, "SHA1", 373, 335))
+			if (hashName == null || StringEqualsProxy.Q<string, string>(hashName, "SHA1", 373, 335))
 			{
 				digestInfo = sha1DigestInfo;
 			}
 			else
 			{
-				if (Fkj.Q<string, string>(hashName, "MD5", 79, 117))
+				if (StringEqualsProxy.Q<string, string>(hashName, "MD5", 79, 117))
 				{
 					digestInfo = md5DigestInfo;
 				}
 				else
 				{
-					if (Fkj.Q<string, string>(hashName, "MD2", 315, 257))
+					if (StringEqualsProxy.Q<string, string>(hashName, "MD2", 315, 257))
 					{
 						digestInfo = md2DigestInfo;
 					}
 					else
 					{
-						if (Fkj.Q<string, string>(hashName, "SHA256", 549, 543))
+						if (StringEqualsProxy.Q<string, string>(hashName, "SHA256", 549, 543))
 						{
 							digestInfo = sha256DigestInfo;
 						}
 						else
 						{
-							if (Fkj.Q<string, string>(hashName, "SHA384", 527, 565))
+							if (StringEqualsProxy.Q<string, string>(hashName, "SHA384", 527, 565))
 							{
 								digestInfo = sha384DigestInfo;
 							}
 							else
 							{
-								if (Fkj.Q<string, string>(hashName, "SHA512", 951, 909))
+								if (StringEqualsProxy.Q<string, string>(hashName, "SHA512", 951, 909))
 								{
 									digestInfo = sha512DigestInfo;
 								}
 								else
 								{
-									if (Fkj.Q<string, string>(hashName, "SHA224", 579, 633))
+									if (StringEqualsProxy.Q<string, string>(hashName, "SHA224", 579, 633))
 									{
 										digestInfo = sha224DigestInfo;
 									}
 									else
 									{
-										if (Fkj.Q<string, string>(hashName, "RIPEMD160", 27, 33) || Fkj.Q<string, string>(hashName, "RIPEMD-160", 726, 748))
+										if (StringEqualsProxy.Q<string, string>(hashName, "RIPEMD160", 27, 33) || StringEqualsProxy.Q<string, string>(hashName, "RIPEMD-160", 726, 748))
 										{
 											digestInfo = ripemd160DigestInfo;
 										}

@@ -29,19 +29,19 @@ namespace kwo170n
 		/// </summary>
 		public static RFE Q(string algorithm, string name)
 		{
-			bool n = Fkj.Q<string, string>(algorithm, "RSA", 812, 790);
+			bool n = StringEqualsProxy.Q<string, string>(algorithm, "RSA", 812, 790);
 			if (n)
 			{
 				return new RFH(name);
 			}
 
-			n = Fkj.Q<string, string>(algorithm, "DSA", 200, 242);
+			n = StringEqualsProxy.Q<string, string>(algorithm, "DSA", 200, 242);
 			if (n)
 			{
 				return new RFQ(name);
 			}
 
-			n = Fkj.Q<string, string>(algorithm, "EC", 0x250, 618);
+			n = StringEqualsProxy.Q<string, string>(algorithm, "EC", 0x250, 618);
 			if (n)
 			{
 				return new RgE(name);

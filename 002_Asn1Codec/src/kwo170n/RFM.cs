@@ -91,7 +91,7 @@ namespace kwo170n
 			}
 			// Shift binds looser than addition, so this computes hash(x) << (5 + hash(y)), and C#
 			// keeps only the low five bits of that count.
-			return Fgp.K<object>(this.coordinates.i, '\u026F', 564) << 5 + Fgp.K<object>(this.coordinates.w, '\u0309', 850);
+			return HashCodeProxy.K<object>(this.coordinates.i, '\u026F', 564) << 5 + HashCodeProxy.K<object>(this.coordinates.w, '\u0309', 850);
 		}
 
 	}

@@ -155,7 +155,7 @@ namespace kwo170n
 
     public override string sb()
     {
-      return FLZ.B<string, string>(base.sb(), m_data.p, '͕', 837);
+      return TwoPartConcatProxy.B<string, string>(base.sb(), m_data.p, '͕', 837);
     }
 
     /* Path of the temporary file. */
@@ -388,7 +388,7 @@ namespace kwo170n
                 extension = TextByteUtil.BI((string)fileName, MelmeTro.OdataOps.DeleteTable.t<string, string>((string)fileName, ".", 956, 1014));
               }
 
-              if (Fkj.Q<string, string>(extension, ".css", 521, 563))
+              if (StringEqualsProxy.Q<string, string>(extension, ".css", 521, 563))
               {
                 // Likely a cascading style sheet.
                 mainPart.N(part, 1);
@@ -463,7 +463,7 @@ namespace kwo170n
         }
         finally
         {
-          FYj.e<object>(syncRoot, 455, 'Ƴ');
+          MonitorExitProxy.e<object>(syncRoot, 455, 'Ƴ');
         }
 
         try
@@ -725,7 +725,7 @@ namespace kwo170n
           }
 
           /* Read and process the HTML. */
-          while ((count = FQa.e<System.IO.TextReader>((System.IO.TextReader)reader, buffer, 0, buffer.Length, 'ą', 359)) > 0)
+          while ((count = TextReaderReadProxy.e<System.IO.TextReader>((System.IO.TextReader)reader, buffer, 0, buffer.Length, 'ą', 359)) > 0)
           {
             if (m_bParseHTML)
             {
@@ -747,7 +747,7 @@ namespace kwo170n
             fileStream = (StreamWrapperBase)(System.IO.Stream)new RCg((System.IO.Stream)(StreamWrapperBase)new RiX(this.d));
             reader = HashtableProxy.y((StreamWrapperBase)fileStream, gfz.r());
 
-            while ((count = FQa.e<System.IO.TextReader>((System.IO.TextReader)reader, buffer, 0, buffer.Length, 'ð', 146)) > 0)
+            while ((count = TextReaderReadProxy.e<System.IO.TextReader>((System.IO.TextReader)reader, buffer, 0, buffer.Length, 'ð', 146)) > 0)
             {
               if (m_bParseHTML)
               {
@@ -827,7 +827,7 @@ namespace kwo170n
 
     public void Bl(string aStr)
     {
-      if (Fkj.Q<string, string>(aStr, "", 1004, 982))
+      if (StringEqualsProxy.Q<string, string>(aStr, "", 1004, 982))
       {
         aStr = ".";
       }
@@ -891,7 +891,7 @@ namespace kwo170n
     {
       for (int i = 0; i < images.v(); i++)
       {
-        if (Fkj.Q<string, string>(((RLY)images.i(i)).S(), fileName, 270, 308))
+        if (StringEqualsProxy.Q<string, string>(((RLY)images.i(i)).S(), fileName, 270, 308))
         {
           return i;
         }
@@ -1239,7 +1239,7 @@ namespace kwo170n
           attrValue = TextByteUtil.BI(attrValue, 8);
         }
 
-        m_data.v.Fz(FLZ.B<string, string>(" ", attrName, '-', 61));
+        m_data.v.Fz(TwoPartConcatProxy.B<string, string>(" ", attrName, '-', 61));
 
         if (aR.h<string>(attrValue, 'ʢ', 'ˇ') > 0)
         {
@@ -1264,24 +1264,24 @@ namespace kwo170n
             }
             else
             {
-              m_data.v.Fz(FLZ.B<string, string>("cid:", getImageContentId(-1, combinePath(m_data.f, attrValue)), 'ǚ', 458));
+              m_data.v.Fz(TwoPartConcatProxy.B<string, string>("cid:", getImageContentId(-1, combinePath(m_data.f, attrValue)), 'ǚ', 458));
             }
           }
           else if (isLink && !isAbsolute && TextByteUtil.Be(attrName, "HREF") && RBg.m<string>(attrValue, 0, 'ϭ', 'ϡ') != '/')
           {
             /* Linked file update. */
-            m_data.v.Fz(FLZ.B<string, string>("cid:", getAttachmentContentId(-1, combinePath(m_data.f, attrValue)), 'j', 122));
+            m_data.v.Fz(TwoPartConcatProxy.B<string, string>("cid:", getAttachmentContentId(-1, combinePath(m_data.f, attrValue)), 'j', 122));
           }
           else if (isBody && !isAbsolute && TextByteUtil.Be(attrName, "BACKGROUND"))
           {
             /* Background image source update. */
             if (this.isImageFile(attrValue))
             {
-              m_data.v.Fz(FLZ.B<string, string>("cid:", getImageContentId(-1, combinePath(m_data.f, attrValue)), '½', 173));
+              m_data.v.Fz(TwoPartConcatProxy.B<string, string>("cid:", getImageContentId(-1, combinePath(m_data.f, attrValue)), '½', 173));
             }
             else
             {
-              m_data.v.Fz(FLZ.B<string, string>("cid:", getAttachmentContentId(-1, combinePath(m_data.f, attrValue)), 'ψ', 984));
+              m_data.v.Fz(TwoPartConcatProxy.B<string, string>("cid:", getAttachmentContentId(-1, combinePath(m_data.f, attrValue)), 'ψ', 984));
             }
           }
           else if (isBase && TextByteUtil.Be(attrName, "HREF"))

@@ -243,7 +243,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return FLZ.B<string, string>("", this.Sp(), 'i', 121);
+					return TwoPartConcatProxy.B<string, string>("", this.Sp(), 'i', 121);
 				}
 				ef(config.C());
 			}
@@ -299,7 +299,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return FLZ.B<string, string>("", base.G, '͑', 833);
+					return TwoPartConcatProxy.B<string, string>("", base.G, '͑', 833);
 				}
 				base.G = config.C();
 			}
@@ -377,9 +377,9 @@ namespace kwo170n
 			Rja reader = null;
 			if (!FRC.F<string, string>(directory, RMM.G, ComponentCore.V, 646))
 			{
-				directory = FLZ.B<string, string>(directory, RMM.G, 'Đ', 256);
+				directory = TwoPartConcatProxy.B<string, string>(directory, RMM.G, 'Đ', 256);
 			}
-			string path = FLZ.B<string, string>(directory, fileName, 'Œ', 322);
+			string path = TwoPartConcatProxy.B<string, string>(directory, fileName, 'Œ', 322);
 			string baseName = TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 55, 12));
 			bool sent = false;
 			try
@@ -387,11 +387,11 @@ namespace kwo170n
 				try
 				{
 					file = new RMM(path);
-					if (!file.E(new RMM(FLZ.B<string, string>(baseName, ".sending", 'þ', 238))))
+					if (!file.E(new RMM(TwoPartConcatProxy.B<string, string>(baseName, ".sending", 'þ', 238))))
 					{
 						throw new CodedException(ComponentCore.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sending\".", 'ͮ', 856));
 					}
-					file = new RMM(FLZ.B<string, string>(baseName, ".sending", 'ν', 941));
+					file = new RMM(TwoPartConcatProxy.B<string, string>(baseName, ".sending", 'ν', 941));
 					reader = new Rja(file.Z(), "r");
 					if (settings.I)
 					{
@@ -401,7 +401,7 @@ namespace kwo170n
 					while (aR.h<string>(line = reader.m(), 'ʤ', 'ˁ') > 0)
 					{
 						this.Z(line);
-						if (Fkj.Q<string, string>(line, "DATA", 990, 996))
+						if (StringEqualsProxy.Q<string, string>(line, "DATA", 990, 996))
 						{
 							break;
 						}
@@ -438,7 +438,7 @@ namespace kwo170n
 				{
 					if (settings.J)
 					{
-						if (!file.E(new RMM(FLZ.B<string, string>(baseName, ".sent", '͜', 844))))
+						if (!file.E(new RMM(TwoPartConcatProxy.B<string, string>(baseName, ".sent", '͜', 844))))
 						{
 							throw new CodedException(ComponentCore.s, RvB.J<string, string, string>("Could not create file \"", baseName, ".sent\".", '\0', 54));
 						}
@@ -476,7 +476,7 @@ namespace kwo170n
 			}
 			string baseName = TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 23, 44));
 			int counter = 0;
-			while (!file.E(new RMM(FLZ.B<string, string>(baseName, ".queued", 'Ư', 447))) && counter < 10000)
+			while (!file.E(new RMM(TwoPartConcatProxy.B<string, string>(baseName, ".queued", 'Ư', 447))) && counter < 10000)
 			{
 				baseName = StringConcatProxy.K<object, object, object>(TextByteUtil.Sk(path, 0, Ekp.x<string, string>(path, ".", 161, 154)), "_", counter++, 'ˠ', 688);
 			}
@@ -559,7 +559,7 @@ namespace kwo170n
 			{
 				try
 				{
-					output.jY(TextByteUtil.HP(FLZ.B<string, string>(command, "\r\n", '\u0094', 132)));
+					output.jY(TextByteUtil.HP(TwoPartConcatProxy.B<string, string>(command, "\r\n", '\u0094', 132)));
 				}
 				catch (System.IO.IOException ex)
 				{
@@ -629,11 +629,11 @@ namespace kwo170n
 			{
 				try
 				{
-					this.Z(FLZ.B<string, string>("EHLO ", hostName, 'ɨ', 632));
+					this.Z(TwoPartConcatProxy.B<string, string>("EHLO ", hostName, 'ɨ', 632));
 				}
 				catch (System.Exception)
 				{
-					this.Z(FLZ.B<string, string>("HELO ", hostName, 'κ', 938));
+					this.Z(TwoPartConcatProxy.B<string, string>("HELO ", hostName, 'κ', 938));
 				}
 			}
 			else
@@ -686,7 +686,7 @@ namespace kwo170n
 			}
 			else
 			{
-				header = gfz.v(FLZ.B<string, string>(name, value, 'I', 89), maxLength);
+				header = gfz.v(TwoPartConcatProxy.B<string, string>(name, value, 'I', 89), maxLength);
 			}
 			return header;
 		}
@@ -718,11 +718,11 @@ namespace kwo170n
 				string to = this.ST();
 				if (aR.h<string>(to, '×', '²') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("To: ", to, true), "\r\n", 'ώ', 990));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("To: ", to, true), "\r\n", 'ώ', 990));
 				}
 				if (aR.h<string>(mailFrom, '˳', 'ʖ') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("From: ", mailFrom, true), "\r\n", 'ã', 243));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("From: ", mailFrom, true), "\r\n", 'ã', 243));
 				}
 				if (aR.h<string>(gfz.r(), 'ɖ', 'ȳ') > 0)
 				{
@@ -730,19 +730,19 @@ namespace kwo170n
 					bool hasContentType = index != -1 && (index <= 0 || nRn.h<string, string>(sb(), "\r\n", index, '˞', '˸') + 2 == index);
 					if (!hasContentType)
 					{
-						builder.Fz(FLZ.B<string, string>(FormatHeader("Content-Type: ", FLZ.B<string, string>("text/plain; charset=", gfz.r(), '̛', 779), false), "\r\n", 'ȣ', 563));
+						builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("Content-Type: ", TwoPartConcatProxy.B<string, string>("text/plain; charset=", gfz.r(), '̛', 779), false), "\r\n", 'ȣ', 563));
 					}
 				}
 				if (aR.h<string>(settings.L, 'έ', 'ψ') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("Subject: ", settings.L, true), "\r\n", 'ȧ', 567));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("Subject: ", settings.L, true), "\r\n", 'ȧ', 567));
 				}
 				if (aR.h<string>(settings.x, 'ɚ', 'ȿ') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("Reply-To: ", settings.x, true), "\r\n", 'ì', 252));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("Reply-To: ", settings.x, true), "\r\n", 'ì', 252));
 				}
 				string date = "";
-				if (Fkj.Q<string, string>(settings.q, "*", 480, 474))
+				if (StringEqualsProxy.Q<string, string>(settings.q, "*", 480, 474))
 				{
 					if (generate)
 					{
@@ -759,10 +759,10 @@ namespace kwo170n
 				}
 				if (aR.h<string>(date, 'ϛ', 'ξ') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("Date: ", date, false), "\r\n", 'º', 170));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("Date: ", date, false), "\r\n", 'º', 170));
 				}
 				string messageId = "";
-				if (Fkj.Q<string, string>(messageIdValue, "*", 207, 245))
+				if (StringEqualsProxy.Q<string, string>(messageIdValue, "*", 207, 245))
 				{
 					if (generate)
 					{
@@ -779,12 +779,12 @@ namespace kwo170n
 				}
 				if (aR.h<string>(messageId, '˙', 'ʼ') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("Message-Id: ", messageId, false), "\r\n", 'ϡ', 1009));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("Message-Id: ", messageId, false), "\r\n", 'ϡ', 1009));
 				}
 				string cc = this.SX();
 				if (aR.h<string>(cc, 'ϡ', '΄') > 0)
 				{
-					builder.Fz(FLZ.B<string, string>(FormatHeader("Cc: ", cc, true), "\r\n", 'Ƹ', 424));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(FormatHeader("Cc: ", cc, true), "\r\n", 'Ƹ', 424));
 				}
 				if (aR.h<string>(returnReceiptTo, '¡', 'Ä') > 0)
 				{
@@ -890,7 +890,7 @@ namespace kwo170n
 				}
 				try
 				{
-					string options = aR.h<string>(recipient.u(), '˭', 'ʈ') > 0 ? FLZ.B<string, string>(" ", recipient.u(), 'Ǒ', 449) : "";
+					string options = aR.h<string>(recipient.u(), '˭', 'ʈ') > 0 ? TwoPartConcatProxy.B<string, string>(" ", recipient.u(), 'Ǒ', 449) : "";
 					P(kwo170n.FL.t<string, string, string, string>("RCPT TO: <", recipient.Q(), ">", options, 899, 'ϗ'), gjq);
 				}
 				catch (CodedException ex)
@@ -907,7 +907,7 @@ namespace kwo170n
 				}
 			}
 			P("DATA", gjq);
-			base.i(FLZ.B<string, string>(u(), "\r\n", '^', 78), gjq);
+			base.i(TwoPartConcatProxy.B<string, string>(u(), "\r\n", '^', 78), gjq);
 			byte[] body = Sb();
 			long streamLength = this.Q();
 			long total = streamLength + body.Length;
@@ -1066,7 +1066,7 @@ namespace kwo170n
 						}
 						case 2:
 						{
-							this.Z(FLZ.B<string, string>("AUTH NTLM ", base.B("NTLM", settings.d, settings.u, mV(), ""), '̻', 811));
+							this.Z(TwoPartConcatProxy.B<string, string>("AUTH NTLM ", base.B("NTLM", settings.d, settings.u, mV(), ""), '̻', 811));
 							this.Z(base.B("NTLM", settings.d, settings.u, mV(), TextByteUtil.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 59, 113))));
 							break;
 						}
@@ -1075,9 +1075,9 @@ namespace kwo170n
 							string servicePrincipal = bO();
 							if (servicePrincipal == null || aR.h<string>(servicePrincipal, 'Ϭ', 'Ή') == 0)
 							{
-								servicePrincipal = FLZ.B<string, string>("SMTP/", mV(), ')', 57);
+								servicePrincipal = TwoPartConcatProxy.B<string, string>("SMTP/", mV(), ')', 57);
 							}
-							this.Z(FLZ.B<string, string>("AUTH GSSAPI ", base.B("Kerberos", settings.d, settings.u, servicePrincipal, ""), 'ʾ', 686));
+							this.Z(TwoPartConcatProxy.B<string, string>("AUTH GSSAPI ", base.B("Kerberos", settings.d, settings.u, servicePrincipal, ""), 'ʾ', 686));
 							this.Z(base.a(TextByteUtil.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 9, 67) + 1), settings.d));
 							break;
 						}
@@ -1085,7 +1085,7 @@ namespace kwo170n
 						{
 							SaslXOAuth2Mechanism oauth = new SaslXOAuth2Mechanism();
 							oauth.a(1);
-							SendHiddenCommand(FLZ.B<string, string>("AUTH XOAUTH2 ", oauth.cj(settings.d, settings.u, base.G), 'ϖ', 966), "AUTH XOAUTH2 ********");
+							SendHiddenCommand(TwoPartConcatProxy.B<string, string>("AUTH XOAUTH2 ", oauth.cj(settings.d, settings.u, base.G), 'ϖ', 966), "AUTH XOAUTH2 ********");
 							if (Fwa.K<string, string>(b, "334 ", 'ά', 1007))
 							{
 								string detail = TextByteUtil.BI(b, 4);
@@ -1166,7 +1166,7 @@ namespace kwo170n
 				}
 				finally
 				{
-					FYj.e<object>(syncRoot, 698, 'ˎ');
+					MonitorExitProxy.e<object>(syncRoot, 698, 'ˎ');
 				}
 				bool stayConnected = mI() || action == 1;
 				try
@@ -1396,7 +1396,7 @@ namespace kwo170n
 		public string Su()
 		{
 			string date;
-			if (Fkj.Q<string, string>(settings.q, "*", 238, 212) && aR.h<string>(settings.N, 'K', '.') > 0)
+			if (StringEqualsProxy.Q<string, string>(settings.q, "*", 238, 212) && aR.h<string>(settings.N, 'K', '.') > 0)
 			{
 				date = settings.N;
 			}
@@ -1584,7 +1584,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				FYj.e<object>(syncRoot, 481, 'ƕ');
+				MonitorExitProxy.e<object>(syncRoot, 481, 'ƕ');
 			}
 		}
 
@@ -1631,7 +1631,7 @@ namespace kwo170n
 		public string Dj()
 		{
 			string messageId;
-			if (Fkj.Q<string, string>(messageIdValue, "*", 864, 858) && aR.h<string>(generatedMessageId, 'ʺ', '˟') > 0)
+			if (StringEqualsProxy.Q<string, string>(messageIdValue, "*", 864, 858) && aR.h<string>(generatedMessageId, 'ʺ', '˟') > 0)
 			{
 				messageId = generatedMessageId;
 			}
@@ -1644,7 +1644,7 @@ namespace kwo170n
 
 		public void xr(string value)
 		{
-			if (!(value == null || aR.h<string>(value, '̠', 'ͅ') <= 0 || Fkj.Q<string, string>(value, "*", 942, 916)))
+			if (!(value == null || aR.h<string>(value, '̠', 'ͅ') <= 0 || StringEqualsProxy.Q<string, string>(value, "*", 942, 916)))
 			{
 				int start = 0;
 				int end = aR.h<string>(value, '\u0018', '}');

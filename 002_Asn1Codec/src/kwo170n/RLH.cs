@@ -208,7 +208,7 @@ namespace kwo170n
                     {
                         if (index == 0 && m_state.J != null)
                         {
-                            lines[index] = FLZ.B<string, string>(m_state.J, lines[index], 'è', 248);
+                            lines[index] = TwoPartConcatProxy.B<string, string>(m_state.J, lines[index], 'è', 248);
                             m_state.J = null;
                         }
 
@@ -235,7 +235,7 @@ namespace kwo170n
         protected internal override bool jn(Socket socket)
         {
             string remoteHost = HashtableProxy.SR(socket) as string;
-            if (Fkj.Q<string, string>(remoteHost, b.mh(), 524, 566) && !Fkj.Q<string, string>(remoteHost, b.mV(), 405, 431) && b.Q())
+            if (StringEqualsProxy.Q<string, string>(remoteHost, b.mh(), 524, 566) && !StringEqualsProxy.Q<string, string>(remoteHost, b.mV(), 405, 431) && b.Q())
             {
                 this.Fk(b.mV());
             }
@@ -326,7 +326,7 @@ namespace kwo170n
                         }
                         catch (IOException ex)
                         {
-                            string message = FLZ.B<string, string>("Could not read LocalFile: ", CodedException.P(ex), 'ņ', 342);
+                            string message = TwoPartConcatProxy.B<string, string>("Could not read LocalFile: ", CodedException.P(ex), 'ņ', 342);
                             b.dl(new CodedException(ComponentCore.c, message));
                         }
                         catch (Exception ex)
@@ -389,7 +389,7 @@ namespace kwo170n
                     }
                     catch (IOException ex)
                     {
-                        string message = FLZ.B<string, string>("Can't write to LocalFile: ", CodedException.P(ex), 'ˋ', 731);
+                        string message = TwoPartConcatProxy.B<string, string>("Can't write to LocalFile: ", CodedException.P(ex), 'ˋ', 731);
                         throw new CodedException(304, message);
                     }
 
@@ -407,7 +407,7 @@ namespace kwo170n
 
         public override void YI(int errorCode, string description)
         {
-            b.YI(errorCode, FLZ.B<string, string>("[DI] ", description, 'ɣ', 627));
+            b.YI(errorCode, TwoPartConcatProxy.B<string, string>("[DI] ", description, 'ɣ', 627));
         }
 
         public override void dc(int value)
@@ -418,7 +418,7 @@ namespace kwo170n
 
         public override void nU(string message)
         {
-            b.nU(FLZ.B<string, string>("[DI] ", message, 'ͯ', 895));
+            b.nU(TwoPartConcatProxy.B<string, string>("[DI] ", message, 'ͯ', 895));
         }
     }
 }

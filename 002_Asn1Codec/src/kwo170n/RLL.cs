@@ -117,7 +117,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 44, 'X');
+                MonitorExitProxy.e<object>(syncRoot, 44, 'X');
             }
         }
 
@@ -137,7 +137,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 703, 'ˋ');
+                MonitorExitProxy.e<object>(syncRoot, 703, 'ˋ');
             }
         }
 
@@ -155,7 +155,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 108, '\u0018');
+                MonitorExitProxy.e<object>(syncRoot, 108, '\u0018');
             }
         }
 
@@ -327,7 +327,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        message = FLZ.B<string, string>(message, ".", 'Ͷ', 870);
+                        message = TwoPartConcatProxy.B<string, string>(message, ".", 'Ͷ', 870);
                     }
 
                     throw new CodedException(createError is SocketException ? CodedException.u(createError) : 0, message);
@@ -365,7 +365,7 @@ namespace kwo170n
                 catch (Exception ex)
                 {
                     m_socket = null;
-                    string message = FLZ.B<string, string>("Could not configure server socket: ", CodedException.P(ex), '\t', 25);
+                    string message = TwoPartConcatProxy.B<string, string>("Could not configure server socket: ", CodedException.P(ex), '\t', 25);
                     throw new CodedException(ex is SocketException ? CodedException.u(ex) : 0, message);
                 }
 
@@ -395,7 +395,7 @@ namespace kwo170n
                     catch (Exception ex)
                     {
                         int errorCode = CodedException.u(ex);
-                        string message = FLZ.B<string, string>("Could not bind server socket: ", CodedException.P(ex), 'Μ', 908);
+                        string message = TwoPartConcatProxy.B<string, string>("Could not bind server socket: ", CodedException.P(ex), 'Μ', 908);
                         if (m_portRange.F == null || aR.h<string>(m_portRange.F, 'ȡ', 'Ʉ') == 0 || (m_lastPort = NextPortInRange(m_portRange.F, m_lastPort)) == -1)
                         {
                             m_socket = null;
@@ -562,7 +562,7 @@ namespace kwo170n
                 }
                 finally
                 {
-                    FYj.e<object>(syncRoot, 538, 'ɮ');
+                    MonitorExitProxy.e<object>(syncRoot, 538, 'ɮ');
                 }
 
                 if (!listening)
@@ -637,7 +637,7 @@ namespace kwo170n
                                 {
                                 }
 
-                                string message = FLZ.B<string, string>("Listening error: ", CodedException.P(ex), 'Α', 897);
+                                string message = TwoPartConcatProxy.B<string, string>("Listening error: ", CodedException.P(ex), 'Α', 897);
                                 YI(0, message);
                                 dl(ex);
                             }
@@ -645,7 +645,7 @@ namespace kwo170n
                     }
                     finally
                     {
-                        FYj.e<object>(syncRoot, 28, 'h');
+                        MonitorExitProxy.e<object>(syncRoot, 28, 'h');
                     }
                 }
                 catch (SocketException)

@@ -280,7 +280,7 @@ namespace kwo170n
 					this.message.W = this.message.o.ua();
 					// The in-memory body is the MIME preamble followed directly by the encoded
 					// parts.
-					this.eJ(FLZ.B<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", TextByteUtil.BO(this.message.o.ux(), gfz.r()), '\u03C8', 984));
+					this.eJ(TwoPartConcatProxy.B<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", TextByteUtil.BO(this.message.o.ux(), gfz.r()), '\u03C8', 984));
 				}
 			}
 			else
@@ -324,7 +324,7 @@ namespace kwo170n
 					}
 					finally
 					{
-						FYj.e<object>(lockObject, 1005, '\u0399');
+						MonitorExitProxy.e<object>(lockObject, 1005, '\u0399');
 					}
 					try
 					{
@@ -369,7 +369,7 @@ namespace kwo170n
 
 		public override string sb()
 		{
-			return FLZ.B<string, string>(base.sb(), this.message.W, '\u03B4', 932);
+			return TwoPartConcatProxy.B<string, string>(base.sb(), this.message.W, '\u03B4', 932);
 		}
 
 		/// <summary>

@@ -442,7 +442,7 @@ namespace kwo170n {
                 state.o = setting.m();
             } else if (setting.y("PortRange")) {
                 if (setting.a()) {
-                    return FLZ.B<string, string>("", state.D.L(), 'ϟ', 975);
+                    return TwoPartConcatProxy.B<string, string>("", state.D.L(), 'ϟ', 975);
                 }
                 state.D.u(setting.m());
             } else if (setting.y("UseRemoteHostAddressForPassive")) {
@@ -452,7 +452,7 @@ namespace kwo170n {
                 state.I = setting.B();
             } else if (setting.y("ActiveModePORTAddress")) {
                 if (setting.a()) {
-                    return FLZ.B<string, string>("", base.yP, 'ǋ', 475);
+                    return TwoPartConcatProxy.B<string, string>("", base.yP, 'ǋ', 475);
                 }
                 base.yP = setting.C();
             } else if (setting.y("MaxDirEntries")) {
@@ -621,7 +621,7 @@ namespace kwo170n {
                 state.M = setting.B();
             } else if (setting.y("ActiveModeIP")) {
                 if (setting.a()) {
-                    return FLZ.B<string, string>("", activeModeIp, 'ʍ', 669);
+                    return TwoPartConcatProxy.B<string, string>("", activeModeIp, 'ʍ', 669);
                 }
                 activeModeIp = setting.C();
             } else if (setting.y("DILocalPort")) {
@@ -677,7 +677,7 @@ namespace kwo170n {
                 }
                 base.de(value);
             } finally {
-                FYj.e<object>(syncRoot, 258, 'Ŷ');
+                MonitorExitProxy.e<object>(syncRoot, 258, 'Ŷ');
             }
         }
         public override void dq(int value) {
@@ -687,7 +687,7 @@ namespace kwo170n {
                 base.dq(value);
                 state.D.dq(value);
             } finally {
-                FYj.e<object>(syncRoot, 529, 'ɥ');
+                MonitorExitProxy.e<object>(syncRoot, 529, 'ɥ');
             }
         }
         public override void dG(int value) {
@@ -697,7 +697,7 @@ namespace kwo170n {
                 base.dG(value);
                 state.D.dG(value);
             } finally {
-                FYj.e<object>(syncRoot, 951, 'σ');
+                MonitorExitProxy.e<object>(syncRoot, 951, 'σ');
             }
         }
         private void ResetSettings() {
@@ -826,7 +826,7 @@ namespace kwo170n {
             }
             YW(0, command == "PASS" && line != command ? "PASS ********" : line);
             state.r = false;
-            J(FLZ.B<string, string>(line, "\r\n", '\u007F', 111));
+            J(TwoPartConcatProxy.B<string, string>(line, "\r\n", '\u007F', 111));
             if (readReply) {
                 ReadReply(acceptPreliminary);
             }
@@ -889,7 +889,7 @@ namespace kwo170n {
                         throwOnError = false;
                     }
                     if (throwOnError) {
-                        error = new CodedException(141, FLZ.B<string, string>("FTP protocol error: ", base.b, ':', 42));
+                        error = new CodedException(141, TwoPartConcatProxy.B<string, string>("FTP protocol error: ", base.b, ':', 42));
                     }
                     done = true;
                     break;
@@ -1100,8 +1100,8 @@ namespace kwo170n {
                 state.D.YN(mj());
                 state.D.dW(bW());
                 state.D.YP(this);
-                ((ComponentCore)state.D).m(FLZ.B<string, string>("SSLSecurityFlags=", ((ComponentCore)this).m("SSLSecurityFlags"), '\u0006', 22));
-                ((ComponentCore)state.D).m(FLZ.B<string, string>("SSLAlgorithmList=", ((ComponentCore)this).m("SSLAlgorithmList"), 'Đ', 256));
+                ((ComponentCore)state.D).m(TwoPartConcatProxy.B<string, string>("SSLSecurityFlags=", ((ComponentCore)this).m("SSLSecurityFlags"), '\u0006', 22));
+                ((ComponentCore)state.D).m(TwoPartConcatProxy.B<string, string>("SSLAlgorithmList=", ((ComponentCore)this).m("SSLAlgorithmList"), 'Đ', 256));
                 state.D.Q(((RdL)this).O());
                 state.D.N(P());
                 state.D.WP(bm());
@@ -1193,7 +1193,7 @@ namespace kwo170n {
                             }
                         }
                         if (state.D.bZ() && this.Q()) {
-                            if (Fkj.Q<string, string>(host, mh(), 628, 590) && !Fkj.Q<string, string>(mV(), mh(), 407, 429)) {
+                            if (StringEqualsProxy.Q<string, string>(host, mh(), 628, 590) && !StringEqualsProxy.Q<string, string>(mV(), mh(), 407, 429)) {
                                 host = mV();
                             }
                         }
@@ -1267,11 +1267,11 @@ namespace kwo170n {
                 }
                 HashtableProxy.S(((ComponentCore)this).A);
             } finally {
-                FYj.e<object>(syncRoot, 588, 'ȸ');
+                MonitorExitProxy.e<object>(syncRoot, 588, 'ȸ');
             }
         }
         private string SelectPassiveHost(string controlHost, string passiveHost) {
-            if (Fkj.Q<string, string>(controlHost, passiveHost, 24, 34)) {
+            if (StringEqualsProxy.Q<string, string>(controlHost, passiveHost, 24, 34)) {
                 return controlHost;
             }
             string[] octets = TextByteUtil.SR(passiveHost, ".", true);
@@ -1399,7 +1399,7 @@ namespace kwo170n {
                             SendCommand("ABOR", null, false, false);
                             abortSent = true;
                         } catch (CodedException ex) {
-                            YI(141, FLZ.B<string, string>("Failed to send ABOR command: ", CodedException.P(ex), 'ľ', 302));
+                            YI(141, TwoPartConcatProxy.B<string, string>("Failed to send ABOR command: ", CodedException.P(ex), 'ľ', 302));
                             action = ActionIdle;
                         }
                     }
@@ -1434,7 +1434,7 @@ namespace kwo170n {
                 }
                 base.u();
             } finally {
-                FYj.e<object>(syncRoot, 312, 'Ō');
+                MonitorExitProxy.e<object>(syncRoot, 312, 'Ō');
             }
             if (!mI() && action != ActionLogon && action != ActionLogoff) {
                 PerformAction(ActionLogon);
@@ -1453,7 +1453,7 @@ namespace kwo170n {
                     startByte = FFZ.t<string>(state.h, 104, 35);
                 }
             } catch (System.FormatException ex) {
-                throw new CodedException(202, FLZ.B<string, string>("Invalid StartByte: ", CodedException.P(ex), 'ͺ', 874));
+                throw new CodedException(202, TwoPartConcatProxy.B<string, string>("Invalid StartByte: ", CodedException.P(ex), 'ͺ', 874));
             }
             state.D.K(startByte);
             CodedException error = null;
@@ -1488,7 +1488,7 @@ namespace kwo170n {
                             SendCommand("OPTS MODE Z LEVEL", Ega.K<object, object>("", kP, 'Ǐ', 'ư'));
                         }
                         if (aR.h<string>(base.yk, 'Ė', 'ų') != 0) {
-                            if (Fkj.Q<string, string>(base.yk, "..", 869, 863)) {
+                            if (StringEqualsProxy.Q<string, string>(base.yk, "..", 869, 863)) {
                                 SendCommand("CDUP");
                             } else {
                                 SendCommand("CWD", base.yk);
@@ -1497,7 +1497,7 @@ namespace kwo170n {
                         }
                         break;
                     case ActionChangeDirectory:
-                        if (Fkj.Q<string, string>(base.yk, "..", 869, 863)) {
+                        if (StringEqualsProxy.Q<string, string>(base.yk, "..", 869, 863)) {
                             SendCommand("CDUP");
                         } else {
                             SendCommand("CWD", base.yk);
@@ -1553,7 +1553,7 @@ namespace kwo170n {
                         state.D.B(downloadStream != null ? 3 : 1);
                         OpenDataConnection();
                         state.D.f(downloadStream);
-                        if (aR.h<string>(state.h, 'ƻ', 'Ǟ') > 0 && !Fkj.Q<string, string>(state.h, "0", 239, 213)) {
+                        if (aR.h<string>(state.h, 'ƻ', 'Ǟ') > 0 && !StringEqualsProxy.Q<string, string>(state.h, "0", 239, 213)) {
                             SendCommand("REST", state.h);
                         }
                         SendCommand("RETR", remoteFile);
@@ -1590,7 +1590,7 @@ namespace kwo170n {
                         state.D.B(2);
                         OpenDataConnection();
                         state.D.L(uploadStream);
-                        if (aR.h<string>(state.h, '\u0017', 'r') > 0 && !Fkj.Q<string, string>(state.h, "0", 432, 394)) {
+                        if (aR.h<string>(state.h, '\u0017', 'r') > 0 && !StringEqualsProxy.Q<string, string>(state.h, "0", 432, 394)) {
                             SendCommand("REST", state.h);
                         }
                         if (action == ActionUpload) {
@@ -1681,14 +1681,14 @@ namespace kwo170n {
                         break;
                     }
                 } finally {
-                    FYj.e<object>(syncRoot, 510, 'Ɗ');
+                    MonitorExitProxy.e<object>(syncRoot, 510, 'Ɗ');
                 }
             } catch (System.IO.IOException ex) {
-                error = new CodedException(ComponentCore.c, FLZ.B<string, string>("Could not open LocalFile: ", CodedException.P(ex), '̢', 818));
+                error = new CodedException(ComponentCore.c, TwoPartConcatProxy.B<string, string>("Could not open LocalFile: ", CodedException.P(ex), '̢', 818));
             } catch (CodedException ex) {
                 error = new CodedException((System.Exception)ex);
             } catch (System.Exception ex) {
-                error = new CodedException(ex, 0, FLZ.B<string, string>("Unknown error: ", CodedException.P(ex), ',', 60));
+                error = new CodedException(ex, 0, TwoPartConcatProxy.B<string, string>("Unknown error: ", CodedException.P(ex), ',', 60));
             }
             if (error == null) {
                 error = ((ComponentCore)this).N() as CodedException;
@@ -1707,7 +1707,7 @@ namespace kwo170n {
                             tK();
                         }
                     } finally {
-                        FYj.e<object>(syncRoot, 28, 'h');
+                        MonitorExitProxy.e<object>(syncRoot, 28, 'h');
                     }
                 } catch (System.Exception ex) {
                     if (error == null) {
@@ -1752,7 +1752,7 @@ namespace kwo170n {
                         SendCommand("MFMT", RvB.J<string, string, string>(formattedTime, " ", remoteFile, 'Ɠ', 421), true, true);
                     }
                 } catch (System.Exception ex) {
-                    YI(142, FLZ.B<string, string>("Failed to preserve file time. Error: ", CodedException.P(ex), 'Ǫ', 506));
+                    YI(142, TwoPartConcatProxy.B<string, string>("Failed to preserve file time. Error: ", CodedException.P(ex), 'Ǫ', 506));
                 }
             }
             if (error != null) {
@@ -1841,11 +1841,11 @@ namespace kwo170n {
                             string factValue = TextByteUtil.BI(fact, equalsIndex + 1);
                             factName = Http2ConnectionState.T<string>(factName, 161, '\u0086');
                             factValue = Http2ConnectionState.T<string>(factValue, 63, '\u0018');
-                            if (Fkj.Q<string, string>(factName, "type", 61, 7)) {
-                                isDirectory = Fkj.Q<string, string>(factValue, "dir", 670, 676);
-                            } else if (Fkj.Q<string, string>(factName, "modify", 948, 910)) {
+                            if (StringEqualsProxy.Q<string, string>(factName, "type", 61, 7)) {
+                                isDirectory = StringEqualsProxy.Q<string, string>(factValue, "dir", 670, 676);
+                            } else if (StringEqualsProxy.Q<string, string>(factName, "modify", 948, 910)) {
                                 fileTime = factValue;
-                            } else if (Fkj.Q<string, string>(factName, "size", 79, 117)) {
+                            } else if (StringEqualsProxy.Q<string, string>(factName, "size", 79, 117)) {
                                 fileSize = FFZ.t<string>(factValue, ComponentCore.c, 356);
                             }
                         }
@@ -1860,7 +1860,7 @@ namespace kwo170n {
                     }
                     if (!noPatternMatch) {
                         if (dirFlagGroup != -1) {
-                            isDirectory = Fkj.Q<string, string>(match.r(dirFlagGroup), base.yt, 435, 393);
+                            isDirectory = StringEqualsProxy.Q<string, string>(match.r(dirFlagGroup), base.yt, 435, 393);
                         }
                         if (ky != -1) {
                             string sizeText = match.r(ky);

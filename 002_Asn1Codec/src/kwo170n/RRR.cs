@@ -115,7 +115,7 @@ namespace kwo170n
 				nFj.x<System.Array, System.Array>(next, 0, buffer, 0, next.Length, 81, 1);
 				byte[] block = (byte[])ndF.T<System.Array>(ComputeHashProxy.t<HashAlgorithm>(hash, buffer, 581, 595), '˹', '˃');
 				// The last block is cut to the bytes still needed.
-				int count = FFC.j(block.Length, remaining, 349, 303);
+				int count = MathMinProxy.j(block.Length, remaining, 349, 303);
 				System.Array.Copy(block, 0, result, offset, count);
 				offset += count;
 				remaining -= count;

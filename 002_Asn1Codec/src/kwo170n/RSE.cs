@@ -140,11 +140,11 @@ namespace kwo170n
 			var left = first == null ? new RSE() : (RSE)first;
 			var right = second == null ? new RSE() : (RSE)second;
 			return
-				Fkj.Q((string)left.first, right.first, 493, 471) &&
-				Fkj.Q((string)left.extra.F, right.extra.F, 823, 781) &&
-				Fkj.Q((string)left.second, right.second, 201, 243) &&
-				Fkj.Q((string)left.third, right.third, 956, 902) &&
-				Fkj.Q((string)left.fourth, right.fourth, 669, 679) &&
+				StringEqualsProxy.Q((string)left.first, right.first, 493, 471) &&
+				StringEqualsProxy.Q((string)left.extra.F, right.extra.F, 823, 781) &&
+				StringEqualsProxy.Q((string)left.second, right.second, 201, 243) &&
+				StringEqualsProxy.Q((string)left.third, right.third, 956, 902) &&
+				StringEqualsProxy.Q((string)left.fourth, right.fourth, 669, 679) &&
 				left.fifth.Equals(right.fifth);
 		}
 	}

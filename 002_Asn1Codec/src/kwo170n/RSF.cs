@@ -369,17 +369,17 @@ namespace kwo170n
 			var left = first == null ? new RSF() : (RSF)first;
 			var right = second == null ? new RSF() : (RSF)second;
 			return
-				Fkj.Q((string)left.zone.f, right.zone.f, 336, 362) &&
-				Fkj.Q((string)left.version, right.version, 160, 154) &&
-				Fkj.Q((string)left.lastModified, right.lastModified, 848, 874) &&
-				Fkj.Q((string)left.url, right.url, 776, 818) &&
-				Fkj.Q((string)left.standardStart, right.standardStart, 482, 472) &&
-				Fkj.Q((string)left.standardRule, right.standardRule, 786, 808) &&
-				Fkj.Q((string)left.standardOffsetFrom, right.standardOffsetFrom, 1020, 966) &&
-				Fkj.Q((string)left.standardOffsetTo, right.standardOffsetTo, 299, 273) &&
-				Fkj.Q((string)left.zone.Q, right.zone.Q, 654, 692) &&
-				Fkj.Q((string)left.zone.v, right.zone.v, 313, 259) &&
-				Fkj.Q((string)left.zone.p, right.zone.p, 768, 826) &&
+				StringEqualsProxy.Q((string)left.zone.f, right.zone.f, 336, 362) &&
+				StringEqualsProxy.Q((string)left.version, right.version, 160, 154) &&
+				StringEqualsProxy.Q((string)left.lastModified, right.lastModified, 848, 874) &&
+				StringEqualsProxy.Q((string)left.url, right.url, 776, 818) &&
+				StringEqualsProxy.Q((string)left.standardStart, right.standardStart, 482, 472) &&
+				StringEqualsProxy.Q((string)left.standardRule, right.standardRule, 786, 808) &&
+				StringEqualsProxy.Q((string)left.standardOffsetFrom, right.standardOffsetFrom, 1020, 966) &&
+				StringEqualsProxy.Q((string)left.standardOffsetTo, right.standardOffsetTo, 299, 273) &&
+				StringEqualsProxy.Q((string)left.zone.Q, right.zone.Q, 654, 692) &&
+				StringEqualsProxy.Q((string)left.zone.v, right.zone.v, 313, 259) &&
+				StringEqualsProxy.Q((string)left.zone.p, right.zone.p, 768, 826) &&
 				left.daylightOffsetFrom.Equals(right.daylightOffsetFrom) &&
 				left.zone.x.Equals(right.zone.x) &&
 				left.zone.N.Equals(right.zone.N) &&

@@ -33,10 +33,10 @@ namespace kwo170n {
 			// Children of an image or textinput block get a prefixed name such as "image/url".
 			// This lets the flat channel paths reach them, and it makes the write methods skip
 			// them so the block can be written separately.
-			if(parent != null && Fkj.Q<string, string>(Http2ConnectionState.T<string>(parent.J(), 503, 'ǐ'), "image", 603, 609)) {
-				nameHolder.F = FLZ.B<string, string>("image/", nameHolder.F, 'Ǹ', 488) as string;
-			} else if(parent != null && Fkj.Q<string, string>(Http2ConnectionState.T<string>(parent.J(), 503, 'ǐ'), "textinput", 282, 288)) {
-				nameHolder.F = FLZ.B<string, string>("textInput/", nameHolder.F, '͍', 861) as string;
+			if(parent != null && StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(parent.J(), 503, 'ǐ'), "image", 603, 609)) {
+				nameHolder.F = TwoPartConcatProxy.B<string, string>("image/", nameHolder.F, 'Ǹ', 488) as string;
+			} else if(parent != null && StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(parent.J(), 503, 'ǐ'), "textinput", 282, 288)) {
+				nameHolder.F = TwoPartConcatProxy.B<string, string>("textInput/", nameHolder.F, '͍', 861) as string;
 			}
 			attributes = reader.p;
 
@@ -76,7 +76,7 @@ namespace kwo170n {
 			int count = 0;
 			for(int n = 0; n < v(); n++) {
 				RssElement child = GetChild(n);
-				if(Fkj.Q<string, string>(child.GetName(), path, 477, 487)) count++;
+				if(StringEqualsProxy.Q<string, string>(child.GetName(), path, 477, 487)) count++;
 			}
 			return (string)(object)Ega.K<object, object>("", count, 'h', '\u0017');
 		}
@@ -135,7 +135,7 @@ namespace kwo170n {
 
 		private Rak FindAttribute(string name) {
 			for(int n = 0; n < attributes.v(); n++) {
-				if(Fkj.Q<string, string>(((Rak)attributes.i(n)).y(), name, 739, 729)) {
+				if(StringEqualsProxy.Q<string, string>(((Rak)attributes.i(n)).y(), name, 739, 729)) {
 					return (Rak)attributes.i(n);
 				}
 			}
@@ -161,7 +161,7 @@ namespace kwo170n {
 		public RssElement FindChild(string path) {
 			for(int n = 0; n < v(); n++) {
 				RssElement child = GetChild(n);
-				if(Fkj.Q<string, string>(child.GetName(), path, 427, 401)) {
+				if(StringEqualsProxy.Q<string, string>(child.GetName(), path, 427, 401)) {
 					return child;
 				}
 				// When the path starts with the child's name and ends in "]", the bracketed number
@@ -183,7 +183,7 @@ namespace kwo170n {
 				return;
 			}
 
-			builder.Fz(FLZ.B<string, string>("<", nameHolder.F, '\u038D', 925));
+			builder.Fz(TwoPartConcatProxy.B<string, string>("<", nameHolder.F, '\u038D', 925));
 			WriteAttributes(builder);
 			if(HasContent()) {
 				// With text present the content follows on the same line. A parent that has only
@@ -205,7 +205,7 @@ namespace kwo170n {
 				Rak attr = (Rak)attributes.i(n);
 				builder.Fz(" ");
 				if(aR.h<string>(attr.idf, '\u00A0', 'Å') > 0) {
-					builder.Fz(FLZ.B<string, string>(attr.idf, ":", 'ȸ', 552));
+					builder.Fz(TwoPartConcatProxy.B<string, string>(attr.idf, ":", 'ȸ', 552));
 				}
 				builder.Fz(FL.t<string, string, string, string>(attr.R, "=\"", Escape(attr.A, true), "\"", 319, 'ū'));
 			}
@@ -305,7 +305,7 @@ namespace kwo170n {
 			RXH.a<ArrayList>(extraNodes, 707, 703);
 			// Only an element named "item" loses its name, so a channel keeps "channel" through a
 			// reset.
-			if(Fkj.Q<string, string>(nameHolder.F, "item", 434, 392)) {
+			if(StringEqualsProxy.Q<string, string>(nameHolder.F, "item", 434, 392)) {
 				nameHolder.F = "";
 			}
 			text = "";
@@ -784,10 +784,10 @@ namespace kwo170n {
 		}
 
 		public bool GetGuidIsPermaLink() {
-			// When the attribute is present, any value other than "true" (as compared by Fkj.Q)
+			// When the attribute is present, any value other than "true" (as compared by StringEqualsProxy.Q)
 			// reads as false. When it is absent or empty, the last flag value is returned.
 			if(GetValue(GuidIsPermaLink) != null && aR.h<string>(GetValue(GuidIsPermaLink), 'ȅ', 'ɠ') > 0) {
-				permaLinkFlag.o = Fkj.Q<string, string>(GetValue(GuidIsPermaLink), "true", 940, 918);
+				permaLinkFlag.o = StringEqualsProxy.Q<string, string>(GetValue(GuidIsPermaLink), "true", 940, 918);
 			}
 
 			return permaLinkFlag.o;
@@ -910,7 +910,7 @@ namespace kwo170n {
 			// The tail is written after all the children, inside the item's end tag, and without
 			// escaping.
 			if(aR.h<string>(tail, 'į', 'Ŋ') > 0) {
-				builder.Fz(FLZ.B<string, string>(tail, "\r\n", '\u0013', 3));
+				builder.Fz(TwoPartConcatProxy.B<string, string>(tail, "\r\n", '\u0013', 3));
 			}
 		}
 

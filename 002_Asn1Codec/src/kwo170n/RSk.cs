@@ -61,8 +61,8 @@ namespace kwo170n
 			var left = first == null ? new RSk() : (RSk)first;
 			var right = second == null ? new RSk() : (RSk)second;
 			return
-				Fkj.Q((String)left.values.j, right.values.j, 552, 530) &&
-				Fkj.Q((String)left.values.t, right.values.t, 739, 729);
+				StringEqualsProxy.Q((String)left.values.j, right.values.j, 552, 530) &&
+				StringEqualsProxy.Q((String)left.values.t, right.values.t, 739, 729);
 		}
 
 		internal sealed class D

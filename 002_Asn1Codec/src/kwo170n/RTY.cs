@@ -196,7 +196,7 @@ namespace kwo170n
                         // properties are passed over.
                         if (!(TextByteUtil.ca(propertyName) || RBg.m<string>(propertyName, 0, '\u0005', '\t') != '@'))
                         {
-                            if (Fkj.Q<string, string>(propertyName, ODataEditLinkAnnotation, 541, 551))
+                            if (StringEqualsProxy.Q<string, string>(propertyName, ODataEditLinkAnnotation, 541, 551))
                             {
                                 state.W = propertyValue;
                                 // The etag is searched from the edit-link annotation onward; one
@@ -209,7 +209,7 @@ namespace kwo170n
                                     F = sPValue;
                                 }
                             }
-                            else if (Fkj.Q<string, string>(propertyName, ODataMediaEditLinkAnnotation, 1021, 967))
+                            else if (StringEqualsProxy.Q<string, string>(propertyName, ODataMediaEditLinkAnnotation, 1021, 967))
                             {
                                 sPValue = FindAnnotationValue(iPObject, ODataMediaEtagAnnotation);
                                 if (!(RTL.Do(sPValue) || !RTL.Do(F)))
@@ -217,7 +217,7 @@ namespace kwo170n
                                     F = sPValue;
                                 }
                             }
-                            else if (Fkj.Q<string, string>(propertyName, ODataEtagAnnotation, 541, 551))
+                            else if (StringEqualsProxy.Q<string, string>(propertyName, ODataEtagAnnotation, 541, 551))
                             {
                                 if (!(RTL.Do(propertyValue) || !RTL.Do(F)))
                                 {
@@ -243,7 +243,7 @@ namespace kwo170n
         {
             for (RpR current = node; current != null; current = current.Q() as RpR)
             {
-                if (Fkj.Q<string, string>(current.u(), name, 110, 84))
+                if (StringEqualsProxy.Q<string, string>(current.u(), name, 110, 84))
                 {
                     return current.D();
                 }
@@ -349,7 +349,7 @@ namespace kwo170n
                 }
                 else if (!FRC.F<string, string>(parentPath, "/", 575, 517))
                 {
-                    path = FLZ.B<string, string>(path, "/", 'ž', 366);
+                    path = TwoPartConcatProxy.B<string, string>(path, "/", 'ž', 366);
                 }
             }
 
@@ -363,7 +363,7 @@ namespace kwo170n
                 // appended to the path, so leaf paths read like "Address/City".
                 if (child.O() > 0)
                 {
-                    LoadJsonProperties(child, FLZ.B<string, string>(path, child.u(), '9', 41));
+                    LoadJsonProperties(child, TwoPartConcatProxy.B<string, string>(path, child.u(), '9', 41));
                 }
                 else
                 {
@@ -379,7 +379,7 @@ namespace kwo170n
                     annotationIndex = EMd.V<string>(propertyName, '@', '͆', 779);
                     if (annotationIndex > 0)
                     {
-                        if (Fkj.Q<string, string>(TextByteUtil.BI(propertyName, annotationIndex), "@odata.type", 945, 907))
+                        if (StringEqualsProxy.Q<string, string>(TextByteUtil.BI(propertyName, annotationIndex), "@odata.type", 945, 907))
                         {
                             pendingName = TextByteUtil.Sk(propertyName, 0, annotationIndex);
                             pendingType = child.D();
@@ -391,7 +391,7 @@ namespace kwo170n
 
                     // A pending type only applies to the property it names. The leading '#' is
                     // dropped, so "#Edm.Int64" becomes "Edm.Int64".
-                    if (!(pendingName == null || !Fkj.Q<string, string>(propertyName, pendingName, 390, 444)))
+                    if (!(pendingName == null || !StringEqualsProxy.Q<string, string>(propertyName, pendingName, 390, 444)))
                     {
                         typeName = pendingType;
                         if (Fwa.K<string, string>(typeName, "#", 'ɳ', 560))
@@ -422,7 +422,7 @@ namespace kwo170n
 
                     propertyValue = child.D();
                     item = new RTX();
-                    item.sn(FLZ.B<string, string>(path, propertyName, 'ü', 236));
+                    item.sn(TwoPartConcatProxy.B<string, string>(path, propertyName, 'ü', 236));
                     item.so(propertyValue);
                     // A value of the literal text "null" is flagged as a null property.
                     item.sG(RTL.y(propertyValue, "null"));
@@ -584,13 +584,13 @@ namespace kwo170n
                 oCompUserEmail = this.C();
                 if (!RTL.Do(d))
                 {
-                    result = FLZ.B<string, string>(result, d, 'ͩ', 889);
+                    result = TwoPartConcatProxy.B<string, string>(result, d, 'ͩ', 889);
                 }
 
                 if (!RTL.Do(oCompUserEmail as string))
                 {
-                    result = FLZ.B<string, string>(FLZ.B<string, string>(result, " <", 'ͮ', 894), oCompUserEmail as string, 't', 100);
-                    result = FLZ.B<string, string>(result, ">", 'ȟ', 527);
+                    result = TwoPartConcatProxy.B<string, string>(TwoPartConcatProxy.B<string, string>(result, " <", 'ͮ', 894), oCompUserEmail as string, 't', 100);
+                    result = TwoPartConcatProxy.B<string, string>(result, ">", 'ȟ', 527);
                 }
 
                 return result;
@@ -671,7 +671,7 @@ namespace kwo170n
                                 {
                                     ListAddProxy.R<object, ArrayList>(gmm, new RTO(GetAttribute(rP, AtomFeedEntry.Qp), hrefAttr, relAttr), 116, 23);
                                 }
-                                else if (Fkj.Q<string, string>(relAttr, "edit", 697, 643))
+                                else if (StringEqualsProxy.Q<string, string>(relAttr, "edit", 697, 643))
                                 {
                                     state.W = hrefAttr;
                                     if (!(RTL.Do(GetAttribute(rP, "etag")) || !RTL.Do(F)))
@@ -679,7 +679,7 @@ namespace kwo170n
                                         F = GetAttribute(rP, "etag");
                                     }
                                 }
-                                else if (Fkj.Q<string, string>(relAttr, "edit-media", 214, 236) && !(RTL.Do(GetAttribute(rP, "etag")) || !RTL.Do(F)))
+                                else if (StringEqualsProxy.Q<string, string>(relAttr, "edit-media", 214, 236) && !(RTL.Do(GetAttribute(rP, "etag")) || !RTL.Do(F)))
                                 {
                                     F = GetAttribute(rP, "etag");
                                 }
@@ -785,44 +785,44 @@ namespace kwo170n
             // while the default namespace keeps bare names.
             if (!RTL.Do(strAtomNs))
             {
-                strAtomNs = FLZ.B<string, string>(strAtomNs, ":", 'ϴ', 996);
+                strAtomNs = TwoPartConcatProxy.B<string, string>(strAtomNs, ":", 'ϴ', 996);
             }
 
             if (!RTL.Do(strComposedNs))
             {
-                strComposedNs = FLZ.B<string, string>(strComposedNs, ":", 'Ȝ', 524);
+                strComposedNs = TwoPartConcatProxy.B<string, string>(strComposedNs, ":", 'Ȝ', 524);
             }
 
             if (!RTL.Do(strEdmNs))
             {
-                strEdmNs = FLZ.B<string, string>(strEdmNs, ":", 'r', 98);
+                strEdmNs = TwoPartConcatProxy.B<string, string>(strEdmNs, ":", 'r', 98);
             }
 
             strValue = J();
             if (!RTL.Do(strValue))
             {
-                oRaLme.f(FLZ.B<string, string>(strAtomNs, o, 'L', 92), "http://www.w3.org/2005/Atom", strValue);
+                oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, o, 'L', 92), "http://www.w3.org/2005/Atom", strValue);
             }
 
-            oRaLme.f(FLZ.B<string, string>(strAtomNs, AtomFeedEntry.Qp, 'a', 113), "http://www.w3.org/2005/Atom");
+            oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, AtomFeedEntry.Qp, 'a', 113), "http://www.w3.org/2005/Atom");
             oRaLme.P("type", "http://www.w3.org/2005/Atom", "text");
             oRaLme.Q(this.i());
             oRaLme.Q();
             strValue = fD();
             if (!RTL.Do(strValue))
             {
-                oRaLme.f(FLZ.B<string, string>(strAtomNs, AtomFeedEntry.QQ, '˕', 709), "http://www.w3.org/2005/Atom");
+                oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, AtomFeedEntry.QQ, '˕', 709), "http://www.w3.org/2005/Atom");
                 oRaLme.P("type", "http://www.w3.org/2005/Atom", "text");
                 oRaLme.Q(strValue);
                 oRaLme.Q();
             }
 
             strValue = this.C();
-            oRaLme.f(FLZ.B<string, string>(strAtomNs, "author", 'Σ', 947), "http://www.w3.org/2005/Atom");
-            oRaLme.f(FLZ.B<string, string>(strAtomNs, "name", 'ɭ', 637), "http://www.w3.org/2005/Atom", base.J());
+            oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, "author", 'Σ', 947), "http://www.w3.org/2005/Atom");
+            oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, "name", 'ɭ', 637), "http://www.w3.org/2005/Atom", base.J());
             if (!RTL.Do(strValue))
             {
-                oRaLme.f(FLZ.B<string, string>(strAtomNs, "email", 'ǯ', 511), "http://www.w3.org/2005/Atom", strValue);
+                oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, "email", 'ǯ', 511), "http://www.w3.org/2005/Atom", strValue);
             }
 
             oRaLme.Q();
@@ -832,7 +832,7 @@ namespace kwo170n
                 for (int index = 0; index < gmm.v(); ++index)
                 {
                     var oPTO_cur = (RTO)gmm.r(index);
-                    oRaLme.f(FLZ.B<string, string>(strAtomNs, "link", '¾', 174), "http://www.w3.org/2005/Atom");
+                    oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, "link", '¾', 174), "http://www.w3.org/2005/Atom");
                     oRaLme.P("rel", "http://www.w3.org/2005/Atom", oPTO_cur.a());
                     oRaLme.P(AtomFeedEntry.Qp, "http://www.w3.org/2005/Atom", oPTO_cur.P());
                     oRaLme.P("href", "http://www.w3.org/2005/Atom", oPTO_cur.y());
@@ -850,15 +850,15 @@ namespace kwo170n
 
             if (!RTL.Do(strValue))
             {
-                oRaLme.f(FLZ.B<string, string>(strAtomNs, "category", '̰', 800), "http://www.w3.org/2005/Atom");
+                oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, "category", '̰', 800), "http://www.w3.org/2005/Atom");
                 oRaLme.P("term", "http://www.w3.org/2005/Atom", strValue);
                 oRaLme.P("scheme", "http://www.w3.org/2005/Atom", GetSchemeNamespace(version));
                 oRaLme.Q();
             }
 
-            oRaLme.f(FLZ.B<string, string>(strAtomNs, AtomFeedEntry.k, 'ϱ', 993), "http://www.w3.org/2005/Atom");
+            oRaLme.f(TwoPartConcatProxy.B<string, string>(strAtomNs, AtomFeedEntry.k, 'ϱ', 993), "http://www.w3.org/2005/Atom");
             oRaLme.P("type", "http://www.w3.org/2005/Atom", "application/xml");
-            oRaLme.f(FLZ.B<string, string>(strEdmNs, "properties", 'Ȼ', 555), strFedataVer);
+            oRaLme.f(TwoPartConcatProxy.B<string, string>(strEdmNs, "properties", 'Ȼ', 555), strFedataVer);
             this.S();
             if (state.Q.v() > 0)
             {
@@ -872,12 +872,12 @@ namespace kwo170n
                     WritePropertyPath(oRaLme, strComposedNs, x_x.D(), oPResObj, version);
                     if (!RTL.Do(x_x.H()))
                     {
-                        oRaLme.P(FLZ.B<string, string>(strEdmNs, "type", 'ǡ', 497), strFedataVer, x_x.H());
+                        oRaLme.P(TwoPartConcatProxy.B<string, string>(strEdmNs, "type", 'ǡ', 497), strFedataVer, x_x.H());
                     }
 
                     if (x_x.f())
                     {
-                        oRaLme.P(FLZ.B<string, string>(strEdmNs, "null", 'ǅ', 469), strFedataVer, "true");
+                        oRaLme.P(TwoPartConcatProxy.B<string, string>(strEdmNs, "null", 'ǅ', 469), strFedataVer, "true");
                     }
                     else
                     {
@@ -934,7 +934,7 @@ namespace kwo170n
             // last one is the leaf that gets the value.
             while (pathCompCount < pathComponents.Length)
             {
-                x.f(FLZ.B<string, string>(prefix, pathComponents[pathCompCount], '͕', 837), GetDataNamespace(version));
+                x.f(TwoPartConcatProxy.B<string, string>(prefix, pathComponents[pathCompCount], '͕', 837), GetDataNamespace(version));
                 ListAddProxy.R<object, ArrayList>(openElements, pathComponents[pathCompCount], 38, 69);
                 ++pathCompCount;
             }
@@ -1084,7 +1084,7 @@ namespace kwo170n
 
             if (!RTL.Do(prefix) && !FRC.F<string, string>(prefix, "/", 882, 840))
             {
-                prefix = FLZ.B<string, string>(prefix, "/", 'Ä', 212);
+                prefix = TwoPartConcatProxy.B<string, string>(prefix, "/", 'Ä', 212);
             }
 
             rP = p.m() as RaF;
@@ -1094,12 +1094,12 @@ namespace kwo170n
                 // the prefix.
                 if (rP.FF() > 0)
                 {
-                    LoadXmlProperties(rP, FLZ.B<string, string>(prefix, rP.a(), '\u0087', 151), xmlPath);
+                    LoadXmlProperties(rP, TwoPartConcatProxy.B<string, string>(prefix, rP.a(), '\u0087', 151), xmlPath);
                 }
                 else
                 {
                     var ODataItem6 = new RTX();
-                    ODataItem6.sn(FLZ.B<string, string>(prefix, rP.a(), '³', 163));
+                    ODataItem6.sn(TwoPartConcatProxy.B<string, string>(prefix, rP.a(), '³', 163));
                     ODataItem6.sd(GetAttribute(rP, "type"));
                     ODataItem6.sG(RTL.y(GetAttribute(rP, "null"), "true"));
                     ODataItem6.so(rP.FJ());

@@ -163,12 +163,12 @@ namespace kwo170n
 		public void g(string tokenType)
 		{
 			tokenType = Http2ConnectionState.T(tokenType, 617, 'Ɏ');
-			if (Fkj.Q(tokenType, "bearer", 650, 688))
+			if (StringEqualsProxy.Q(tokenType, "bearer", 650, 688))
 			{
 				this.tx = 0;
 				return;
 			}
-			if (Fkj.Q(tokenType, "mac", 185, 131))
+			if (StringEqualsProxy.Q(tokenType, "mac", 185, 131))
 			{
 				this.tx = 1;
 			}
@@ -327,7 +327,7 @@ namespace kwo170n
 			for (int index = 0; index < this.settings.e.v(); index++)
 			{
 				RTv param = (RTv) this.settings.e.r(index);
-				if (param.L() == request && Fkj.Q(param.T(), name, 317, 263))
+				if (param.L() == request && StringEqualsProxy.Q(param.T(), name, 317, 263))
 				{
 					return index;
 				}
@@ -597,7 +597,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new CodedException(o, FLZ.B("Unexpected response: ", response, 'ʟ', 655));
+				throw new CodedException(o, TwoPartConcatProxy.B("Unexpected response: ", response, 'ʟ', 655));
 			}
 			if (error != null)
 			{
@@ -659,7 +659,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new CodedException(o, FLZ.B("Unexpected response: ", response, '¾', 174));
+				throw new CodedException(o, TwoPartConcatProxy.B("Unexpected response: ", response, '¾', 174));
 			}
 			for (int index = 0; index < this.settings.e.v(); index++)
 			{
@@ -667,19 +667,19 @@ namespace kwo170n
 				if (!param.L())
 				{
 					string name = Http2ConnectionState.T(param.T(), 948, 'Γ');
-					if (Fkj.Q(name, "access_token", 1014, 972))
+					if (StringEqualsProxy.Q(name, "access_token", 1014, 972))
 					{
 						this.T(param.B());
 					}
-					else if (Fkj.Q(name, "refresh_token", 502, 460))
+					else if (StringEqualsProxy.Q(name, "refresh_token", 502, 460))
 					{
 						this.N(param.B());
 					}
-					else if (Fkj.Q(name, "token_type", 923, 929))
+					else if (StringEqualsProxy.Q(name, "token_type", 923, 929))
 					{
 						this.g(param.B());
 					}
-					else if (Fkj.Q(name, "expires_in", 939, 913))
+					else if (StringEqualsProxy.Q(name, "expires_in", 939, 913))
 					{
 						this.SetExpiresIn(param.B());
 					}
@@ -1011,35 +1011,35 @@ namespace kwo170n
 				char ch = RBg.m(text, index, '^', 'R');
 				if (ch == '"')
 				{
-					result = FLZ.B((string) result, "\\\"", 'ˈ', 728);
+					result = TwoPartConcatProxy.B((string) result, "\\\"", 'ˈ', 728);
 				}
 				else if (ch == '\n')
 				{
-					result = FLZ.B((string) result, "\\n", 'ƥ', 437);
+					result = TwoPartConcatProxy.B((string) result, "\\n", 'ƥ', 437);
 				}
 				else if (ch == '\r')
 				{
-					result = FLZ.B((string) result, "\\r", 'ˢ', 754);
+					result = TwoPartConcatProxy.B((string) result, "\\r", 'ˢ', 754);
 				}
 				else if (ch == '\t')
 				{
-					result = FLZ.B((string) result, "\\t", '\'', 55);
+					result = TwoPartConcatProxy.B((string) result, "\\t", '\'', 55);
 				}
 				else if (ch == '\b')
 				{
-					result = FLZ.B((string) result, "\\b", 's', 99);
+					result = TwoPartConcatProxy.B((string) result, "\\b", 's', 99);
 				}
 				else if (ch == '\f')
 				{
-					result = FLZ.B((string) result, "\\f", 'ʿ', 687);
+					result = TwoPartConcatProxy.B((string) result, "\\f", 'ʿ', 687);
 				}
 				else if (ch == '/')
 				{
-					result = FLZ.B((string) result, "\\/", '˹', 745);
+					result = TwoPartConcatProxy.B((string) result, "\\/", '˹', 745);
 				}
 				else if (ch == '\\')
 				{
-					result = FLZ.B((string) result, "\\\\", 'Û', 203);
+					result = TwoPartConcatProxy.B((string) result, "\\\\", 'Û', 203);
 				}
 				else
 				{
@@ -1315,7 +1315,7 @@ namespace kwo170n
 				{
 					string name = Http2ConnectionState.T(node.u(), 621, 'Ɋ');
 					string value = node.D() as string;
-					if (Fkj.Q(name, "error", 143, 181))
+					if (StringEqualsProxy.Q(name, "error", 143, 181))
 					{
 						message = value;
 					}
@@ -1709,7 +1709,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				FYj.e<object>(syncRoot, 213, '¡');
+				MonitorExitProxy.e<object>(syncRoot, 213, '¡');
 			}
 		}
 		internal void B(string connectionId, string requestUri)
@@ -1742,20 +1742,20 @@ namespace kwo170n
 					{
 						ListAddProxy.R<object, ArrayList>(this.settings.e, new RTv(pair.w(0), pair.w(1), false), 619, 520);
 						string name = Http2ConnectionState.T(pair.w(0), 518, 'ȡ');
-						if (Fkj.Q(name, "access_token", 511, 453))
+						if (StringEqualsProxy.Q(name, "access_token", 511, 453))
 						{
 							this.T(pair.w(1));
 							authorized = true;
 						}
-						else if (Fkj.Q(name, "refresh_token", 170, 144))
+						else if (StringEqualsProxy.Q(name, "refresh_token", 170, 144))
 						{
 							this.N(pair.w(1));
 						}
-						else if (Fkj.Q(name, "token_type", s, 784))
+						else if (StringEqualsProxy.Q(name, "token_type", s, 784))
 						{
 							this.g(pair.w(1));
 						}
-						else if (Fkj.Q(name, "expires_in", 175, 149))
+						else if (StringEqualsProxy.Q(name, "expires_in", 175, 149))
 						{
 							this.SetExpiresIn(pair.w(1));
 						}
@@ -1778,7 +1778,7 @@ namespace kwo170n
 				}
 			}
 			bool notFound = false;
-			if (path != null && !Fkj.Q(path, "/", 571, 513))
+			if (path != null && !StringEqualsProxy.Q(path, "/", 571, 513))
 			{
 				notFound = true;
 			}
@@ -1799,11 +1799,11 @@ namespace kwo170n
 			string response = headers[0];
 			if (!Fwa.K(response, "HTTP/", '̹', 890))
 			{
-				response = FLZ.B("HTTP/1.1 200 OK\r\n", response, 'Ϋ', 955);
+				response = TwoPartConcatProxy.B("HTTP/1.1 200 OK\r\n", response, 'Ϋ', 955);
 			}
 			if (!FRC.F(response, "\r\n", 1012, 974))
 			{
-				response = FLZ.B(response, "\r\n", 'ʭ', 701);
+				response = TwoPartConcatProxy.B(response, "\r\n", 'ʭ', 701);
 			}
 			if (MelmeTro.OdataOps.DeleteTable.t(response, "Content-Length", 678, 748) < 0)
 			{

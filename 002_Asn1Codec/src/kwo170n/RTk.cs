@@ -449,11 +449,11 @@ namespace kwo170n
                     SendCommand(null);
                     if (aR.h<string>(this.props.b, 'H', '-') > 0)
                     {
-                        SendCommand(FLZ.B<string, string>("AUTHINFO USER ", this.props.b, 'ș', 521));
+                        SendCommand(TwoPartConcatProxy.B<string, string>("AUTHINFO USER ", this.props.b, 'ș', 521));
                     }
                     if (aR.h<string>(this.props.Y, 'ƛ', 'Ǿ') > 0)
                     {
-                        SendCommand(FLZ.B<string, string>("AUTHINFO PASS ", this.props.Y, 'Ȋ', 538));
+                        SendCommand(TwoPartConcatProxy.B<string, string>("AUTHINFO PASS ", this.props.Y, 'Ȋ', 538));
                     }
                 }
                 catch (CodedException ex)
@@ -512,9 +512,9 @@ namespace kwo170n
             string destination = aR.h<string>(this.newsgroups, 'Ì', '©') > 0 ? this.newsgroups : this.props.o;
             SendCommand("POST");
             Riw message = new Riw();
-            message.Fz(FLZ.B<string, string>(gfz.T("From: ", this.fromAddress, this.props.p), "\r\n", '/', 63));
-            message.Fz(FLZ.B<string, string>(gfz.T("Subject: ", this.subject, this.props.p), "\r\n", 'Κ', 906));
-            message.Fz(FLZ.B<string, string>(gfz.v(FLZ.B<string, string>("Newsgroups: ", destination, 'ǘ', 456), this.props.p), "\r\n", 'ş', 335));
+            message.Fz(TwoPartConcatProxy.B<string, string>(gfz.T("From: ", this.fromAddress, this.props.p), "\r\n", '/', 63));
+            message.Fz(TwoPartConcatProxy.B<string, string>(gfz.T("Subject: ", this.subject, this.props.p), "\r\n", 'Κ', 906));
+            message.Fz(TwoPartConcatProxy.B<string, string>(gfz.v(TwoPartConcatProxy.B<string, string>("Newsgroups: ", destination, 'ǘ', 456), this.props.p), "\r\n", 'ş', 335));
             // A Content-Type header with the charset is added only when a charset is set and the
             // extra headers do not already hold one. A match counts only at the very start of
             // otherHeaders or directly after a CRLF. This keeps a header name like
@@ -525,20 +525,20 @@ namespace kwo170n
                 bool hasContentType = contentTypeIndex != -1 && (contentTypeIndex <= 0 || nRn.h<string, string>(this.otherHeaders, "\r\n", contentTypeIndex, '͎', 'ͨ') + 2 == contentTypeIndex);
                 if (!hasContentType)
                 {
-                    message.Fz(FLZ.B<string, string>(gfz.v(FLZ.B<string, string>("Content-Type: text/plain; charset=", gfz.r(), '¬', 188), this.props.p), "\r\n", 'ʋ', 667));
+                    message.Fz(TwoPartConcatProxy.B<string, string>(gfz.v(TwoPartConcatProxy.B<string, string>("Content-Type: text/plain; charset=", gfz.r(), '¬', 188), this.props.p), "\r\n", 'ʋ', 667));
                 }
             }
             if (aR.h<string>(this.props.k, '\u0085', 'à') > 0)
             {
-                message.Fz(FLZ.B<string, string>(gfz.T("Reply-To: ", this.props.k, this.props.p), "\r\n", '<', 44));
+                message.Fz(TwoPartConcatProxy.B<string, string>(gfz.T("Reply-To: ", this.props.k, this.props.p), "\r\n", '<', 44));
             }
             if (aR.h<string>(this.props.c, 'ʷ', '˒') > 0)
             {
-                message.Fz(FLZ.B<string, string>(gfz.v(FLZ.B<string, string>("References: ", this.props.c, 'ʹ', 868), this.props.p), "\r\n", '̑', 769));
+                message.Fz(TwoPartConcatProxy.B<string, string>(gfz.v(TwoPartConcatProxy.B<string, string>("References: ", this.props.c, 'ʹ', 868), this.props.p), "\r\n", '̑', 769));
             }
             if (aR.h<string>(this.props.r, '\u008F', 'ê') > 0)
             {
-                message.Fz(FLZ.B<string, string>(gfz.T("Organization: ", this.props.r, this.props.p), "\r\n", 'Ǚ', 457));
+                message.Fz(TwoPartConcatProxy.B<string, string>(gfz.T("Organization: ", this.props.r, this.props.p), "\r\n", 'Ǚ', 457));
             }
             if (aR.h<string>(this.otherHeaders, 'ʧ', '˂') > 0)
             {
@@ -584,7 +584,7 @@ namespace kwo170n
             parts[3] = " ";
             parts[4] = this.searchPattern;
             string query = (string)EkR.f(parts, '˹', 735);
-            SendCommand(FLZ.B<string, string>("XPAT ", query, '\u009A', 138));
+            SendCommand(TwoPartConcatProxy.B<string, string>("XPAT ", query, '\u009A', 138));
         }
 
         /// <summary>
@@ -596,7 +596,7 @@ namespace kwo170n
         {
             try
             {
-                SendCommand(FLZ.B<string, string>("GROUP ", this.props.o, '\u0013', 3));
+                SendCommand(TwoPartConcatProxy.B<string, string>("GROUP ", this.props.o, '\u0013', 3));
                 DelimiterTokenizer reply = new DelimiterTokenizer(b, " ");
                 reply.T();
                 this.props.m = FFZ.t<string>(reply.T(), 180, 255);
@@ -759,7 +759,7 @@ namespace kwo170n
                             ReceiveData(ModeGroupList);
                             break;
                         case ActionNewGroups:
-                            SendCommand(FLZ.B<string, string>("NEWGROUPS ", this.checkDate, 'r', 98));
+                            SendCommand(TwoPartConcatProxy.B<string, string>("NEWGROUPS ", this.checkDate, 'r', 98));
                             ReceiveData(ModeGroupList);
                             break;
                         case ActionOverview:
@@ -769,17 +769,17 @@ namespace kwo170n
                             {
                                 gfz.w("ISO-2022-JP");
                             }
-                            SendCommand(FLZ.B<string, string>("XOVER ", this.props.A, 'Þ', 206));
+                            SendCommand(TwoPartConcatProxy.B<string, string>("XOVER ", this.props.A, 'Þ', 206));
                             ReceiveData(ModeOverview);
                             break;
                         case ActionArticle:
                             PrepareArticle();
-                            SendCommand(FLZ.B<string, string>("ARTICLE ", this.articleId, 'Ɯ', 396));
+                            SendCommand(TwoPartConcatProxy.B<string, string>("ARTICLE ", this.articleId, 'Ɯ', 396));
                             ReceiveData(ModeHeaders);
                             break;
                         case ActionHead:
                             PrepareArticle();
-                            SendCommand(FLZ.B<string, string>("HEAD ", this.articleId, 'ɩ', 633));
+                            SendCommand(TwoPartConcatProxy.B<string, string>("HEAD ", this.articleId, 'ɩ', 633));
                             ReceiveData(ModeHeaders);
                             break;
                         case ActionBody:
@@ -788,7 +788,7 @@ namespace kwo170n
                             {
                                 gfz.w("ISO-2022-JP");
                             }
-                            SendCommand(FLZ.B<string, string>("BODY ", this.articleId, 'ȉ', 537));
+                            SendCommand(TwoPartConcatProxy.B<string, string>("BODY ", this.articleId, 'ȉ', 537));
                             ReceiveData(ModeBodyStart);
                             break;
                         case ActionClear:
@@ -1103,7 +1103,7 @@ namespace kwo170n
             {
                 value = "";
             }
-            if (Fkj.Q<string, string>(value, this.articleId, 379, 321))
+            if (StringEqualsProxy.Q<string, string>(value, this.articleId, 379, 321))
             {
                 return;
             }
@@ -1402,35 +1402,35 @@ namespace kwo170n
                             // one article's values from mixing with the next.
                             if (TextByteUtil.Be(this.props.d, "from"))
                             {
-                                this.fromAddress = FLZ.B<string, string>(this.fromAddress, value, '¹', 169);
+                                this.fromAddress = TwoPartConcatProxy.B<string, string>(this.fromAddress, value, '¹', 169);
                             }
                             else if (TextByteUtil.Be(this.props.d, "reply-to"))
                             {
-                                this.props.k = FLZ.B<string, string>(this.props.k, value, 'ɔ', 580);
+                                this.props.k = TwoPartConcatProxy.B<string, string>(this.props.k, value, 'ɔ', 580);
                             }
                             else if (TextByteUtil.Be(this.props.d, "newsgroups"))
                             {
-                                this.newsgroups = FLZ.B<string, string>(this.newsgroups, value, 'Σ', 947);
+                                this.newsgroups = TwoPartConcatProxy.B<string, string>(this.newsgroups, value, 'Σ', 947);
                             }
                             else if (TextByteUtil.Be(this.props.d, "references"))
                             {
-                                this.props.c = FLZ.B<string, string>(this.props.c, value, 'ħ', 311);
+                                this.props.c = TwoPartConcatProxy.B<string, string>(this.props.c, value, 'ħ', 311);
                             }
                             else if (TextByteUtil.Be(this.props.d, "organization"))
                             {
-                                this.props.r = FLZ.B<string, string>(this.props.r, value, '̿', 815);
+                                this.props.r = TwoPartConcatProxy.B<string, string>(this.props.r, value, '̿', 815);
                             }
                             else if (TextByteUtil.Be(this.props.d, "subject"))
                             {
-                                this.subject = FLZ.B<string, string>(this.subject, value, 'ŋ', 347);
+                                this.subject = TwoPartConcatProxy.B<string, string>(this.subject, value, 'ŋ', 347);
                             }
                             else if (TextByteUtil.Be(this.props.d, "message-id"))
                             {
-                                this.props.T = FLZ.B<string, string>(this.props.T, value, 'ʴ', 676);
+                                this.props.T = TwoPartConcatProxy.B<string, string>(this.props.T, value, 'ʴ', 676);
                             }
                             else if (TextByteUtil.Be(this.props.d, "date"))
                             {
-                                this.articleDate = FLZ.B<string, string>(this.articleDate, value, 'ˬ', 764);
+                                this.articleDate = TwoPartConcatProxy.B<string, string>(this.articleDate, value, 'ˬ', 764);
                             }
                         }
                     }

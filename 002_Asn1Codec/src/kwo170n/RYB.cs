@@ -95,11 +95,11 @@ return (string)result;
         return;
       }
     System.IEquatable<string> name = (System.IEquatable<string>)
-   FLZ.B(namespaceUri, localName, 'ˌ', 732);
+   TwoPartConcatProxy.B(namespaceUri, localName, 'ˌ', 732);
     switch (this.state)
   {
     case StateNone:
-      if (Fkj.Q((string)(object)name, "DAV:multistatus", 438, 396))
+      if (StringEqualsProxy.Q((string)(object)name, "DAV:multistatus", 438, 396))
         {
           this.state = StateMultiStatus;
           return;
@@ -107,7 +107,7 @@ return (string)result;
       this.depth++;
       return;
     case StateMultiStatus:
-      if (Fkj.Q((string)(object)name, "DAV:response", 351, 357))
+      if (StringEqualsProxy.Q((string)(object)name, "DAV:response", 351, 357))
                {
                  this.state = StateResponse;
                  this.context.V.Fw();
@@ -120,12 +120,12 @@ return (string)result;
       this.depth++;
       return;
     case StateResponse:
-      if (Fkj.Q((string)(object)name, "DAV:href", 785, 811))
+      if (StringEqualsProxy.Q((string)(object)name, "DAV:href", 785, 811))
          { this.context.Y =
     this.context.t;
          }
       else
-      if (Fkj.Q((string)(object)name, "DAV:propstat", 12, 54))
+      if (StringEqualsProxy.Q((string)(object)name, "DAV:propstat", 12, 54))
                {
                  this.state = StatePropStat;
                  this.ici = this.context.V.FR();
@@ -135,18 +135,18 @@ return (string)result;
       this.depth++;
       return;
     case StatePropStat:
-      if (Fkj.Q((string)(object)name, "DAV:status", 764, 710))
+      if (StringEqualsProxy.Q((string)(object)name, "DAV:status", 764, 710))
          { this.context.Y =
     this.statusText;
          }
          else
-            if (Fkj.Q((string)(object)name, "DAV:prop", 392, 434))
+            if (StringEqualsProxy.Q((string)(object)name, "DAV:prop", 392, 434))
              {
                this.state = StateProp;
                return;
              }
             else
-             if (Fkj.Q((string)(object)name, "DAV:responsedescription", 714, 752))
+             if (StringEqualsProxy.Q((string)(object)name, "DAV:responsedescription", 714, 752))
          { this.context.Y =
     this.context.f;
          }
@@ -163,19 +163,19 @@ return (string)result;
       {
          if (this.context.V.W)
          {
-            if (Fkj.Q((string)(object)name, "DAV:displayname", 46, 20))
+            if (StringEqualsProxy.Q((string)(object)name, "DAV:displayname", 46, 20))
                this.context.Y = new Riw();
             else
-               if (Fkj.Q((string)(object)name, "DAV:getcontentlanguage", 427, 401))
+               if (StringEqualsProxy.Q((string)(object)name, "DAV:getcontentlanguage", 427, 401))
                   this.context.Y = new Riw();
                else
-                  if (Fkj.Q((string)(object)name, "DAV:getcontentlength", 815, 789))
+                  if (StringEqualsProxy.Q((string)(object)name, "DAV:getcontentlength", 815, 789))
                      this.context.Y = new Riw();
                   else
-                     if (Fkj.Q((string)(object)name, "DAV:getcontenttype", 336, 362))
+                     if (StringEqualsProxy.Q((string)(object)name, "DAV:getcontenttype", 336, 362))
                         this.context.Y = new Riw();
                      else
-                        if (Fkj.Q((string)(object)name, "DAV:getlastmodified", 362, 336))
+                        if (StringEqualsProxy.Q((string)(object)name, "DAV:getlastmodified", 362, 336))
                            this.context.Y = new Riw();
          }
          else
@@ -218,7 +218,7 @@ return (string)result;
             try
             { string code = P(this.statusText.B());
               string message = a(this.statusText.B());
-              if (!Fkj.Q(code, "200", 387, 441) && this.context.f.k_ > 0)
+              if (!StringEqualsProxy.Q(code, "200", 387, 441) && this.context.f.k_ > 0)
                 { message = RvB.J(message, ": ", this.context.f.B(), '\u01AE', 408);
                 }
 
@@ -248,24 +248,24 @@ return (string)result;
             if (this.depth == 0)
             {
               IEquatable<string> name = 
-               (IEquatable<string>)FLZ.B(namespaceUri, localName, 'ɖ', 582);
+               (IEquatable<string>)TwoPartConcatProxy.B(namespaceUri, localName, 'ɖ', 582);
               try
               {
                 if (this.context.V.W)
                 {
-                  if (Fkj.Q((string)(object)name, "DAV:displayname", 326, 380))
+                  if (StringEqualsProxy.Q((string)(object)name, "DAV:displayname", 326, 380))
                     this.context.P = this.context.Y;
                   else
-                  if (Fkj.Q((string)(object)name, "DAV:getcontentlanguage", 116, 78))
+                  if (StringEqualsProxy.Q((string)(object)name, "DAV:getcontentlanguage", 116, 78))
                     this.contentLanguage = this.context.Y;
                   else
-                  if (Fkj.Q((string)(object)name, "DAV:getcontentlength", 599, 621))
+                  if (StringEqualsProxy.Q((string)(object)name, "DAV:getcontentlength", 599, 621))
                     this.context.W = this.context.Y;
                   else
-                  if (Fkj.Q((string)(object)name, "DAV:getcontenttype", 949, 911))
+                  if (StringEqualsProxy.Q((string)(object)name, "DAV:getcontenttype", 949, 911))
                     this.contentType = this.context.Y;
                   else
-                  if (Fkj.Q((string)(object)name, "DAV:getlastmodified", 296, 274))
+                  if (StringEqualsProxy.Q((string)(object)name, "DAV:getlastmodified", 296, 274))
                     this.context.D = this.context.Y;
                 }
                 else
@@ -317,19 +317,19 @@ return (string)result;
  public override void kR(string entity, Riw output)
     {
       output.O(0);
-      if (Fkj.Q(entity, "lt", 888, 834))
+      if (StringEqualsProxy.Q(entity, "lt", 888, 834))
         output.Fz("<");
               else
-                if (Fkj.Q(entity, "gt", 206, 244))
+                if (StringEqualsProxy.Q(entity, "gt", 206, 244))
                 output.Fz(">");
               else
-                if (Fkj.Q(entity, "amp", 858, 864))
+                if (StringEqualsProxy.Q(entity, "amp", 858, 864))
                 output.Fz("&");
               else
-                if (Fkj.Q(entity, "apos", 818, 776))
+                if (StringEqualsProxy.Q(entity, "apos", 818, 776))
                 output.Fz("'");
               else
-                if (Fkj.Q(entity, "quot", 576, 634))
+                if (StringEqualsProxy.Q(entity, "quot", 576, 634))
                 output.Fz("\"");
               else
                 if (Fwa.K(entity, "#", '\u036F', 812))
@@ -351,7 +351,7 @@ return (string)result;
       for (int index = 0; index < this.context.V.T().v(); index++)
      {
        Rag entry = (Rag)this.context.V.T().r(index);
-       if (Fkj.Q(entry.K(), prefix, 844, 886))
+       if (StringEqualsProxy.Q(entry.K(), prefix, 844, 886))
               return (string)entry.f();
      }
       return "";
@@ -396,7 +396,7 @@ return (string)result;
       ObjectVector namespaces = (ObjectVector)this.context.V.T();
       bool known = false;
       for (int index = 0; index < namespaces.v(); index++)
-      if (Fkj.Q(((Rag)namespaces.r(index)).f(), value, 805, 799))
+      if (StringEqualsProxy.Q(((Rag)namespaces.r(index)).f(), value, 805, 799))
                 known = true;
       if (!known) 
            ListAddProxy.R((ObjectVector)this.context.V.T(),
@@ -430,7 +430,7 @@ return (string)result;
  public override void kY(string kind, string data)
         {
       if (this.context.Y != null)
-         if (Fkj.Q(kind, "EVDEFEN", 802, 792))
+         if (StringEqualsProxy.Q(kind, "EVDEFEN", 802, 792))
              this.context.Y.Fz(data);
         }
    }}

@@ -457,7 +457,7 @@ namespace kwo170n
                 {
                     foreach (Rad element in this.state.u)
                     {
-                        if (Fkj.Q<string, string>(element.d, prefix, 619, 593) && Fkj.Q<string, string>(element.r, "", 739, 729))
+                        if (StringEqualsProxy.Q<string, string>(element.d, prefix, 619, 593) && StringEqualsProxy.Q<string, string>(element.r, "", 739, 729))
                         {
                             element.r = uri;
                         }
@@ -618,7 +618,7 @@ namespace kwo170n
             for (int i = 0; i < this.ibz.v(); i++)
             {
                 Rak attribute = (Rak)this.ibz.i(i);
-                if (Fkj.Q<string, string>(attribute.y(), name, 284, 294))
+                if (StringEqualsProxy.Q<string, string>(attribute.y(), name, 284, 294))
                 {
                     return attribute.C();
                 }
@@ -796,7 +796,7 @@ namespace kwo170n
                 StreamReader reader = new StreamReader((Stream)input, FSn.t<string>(this.bl(), 391, 409));
                 char[] buffer = new char[4096];
                 int count;
-                while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, '¼', 222)) > 0)
+                while ((count = TextReaderReadProxy.e<TextReader>(reader, buffer, 0, buffer.Length, '¼', 222)) > 0)
                 {
                     this.K(buffer, 0, count);
                 }
@@ -824,7 +824,7 @@ namespace kwo170n
                 reader = HashtableProxy.y((StreamWrapperBase)(Stream)new RCg((Stream)file), this.bl());
                 char[] buffer = new char[10000];
                 int count;
-                while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, 'ͯ', 781)) > 0)
+                while ((count = TextReaderReadProxy.e<TextReader>(reader, buffer, 0, buffer.Length, 'ͯ', 781)) > 0)
                 {
                     // When content is cached, input is appended without compaction, so offsets
                     // stay absolute and content can be sliced later. Without caching, the buffer
@@ -852,7 +852,7 @@ namespace kwo170n
             }
             catch (IOException ex)
             {
-                throw new CodedException(ex, ComponentCore.c, FLZ.B<string, string>("Could not parse XML file: ", CodedException.P(ex), 'ǣ', 499));
+                throw new CodedException(ex, ComponentCore.c, TwoPartConcatProxy.B<string, string>("Could not parse XML file: ", CodedException.P(ex), 'ǣ', 499));
             }
             finally
             {
@@ -893,7 +893,7 @@ namespace kwo170n
 
         public bool DI(string xpath)
         {
-            if (xpath == null || Fkj.Q<string, string>(xpath, "", 506, 448) || Fkj.Q<string, string>(xpath, ".", 675, 665))
+            if (xpath == null || StringEqualsProxy.Q<string, string>(xpath, "", 506, 448) || StringEqualsProxy.Q<string, string>(xpath, ".", 675, 665))
             {
                 return false;
             }
@@ -1380,7 +1380,7 @@ namespace kwo170n
 
         public bool Xy(string xpath)
         {
-            if (xpath == null || Fkj.Q<string, string>(xpath, "", 203, 241) || Fkj.Q<string, string>(xpath, ".", ComponentCore.r, 644))
+            if (xpath == null || StringEqualsProxy.Q<string, string>(xpath, "", 203, 241) || StringEqualsProxy.Q<string, string>(xpath, ".", ComponentCore.r, 644))
             {
                 return false;
             }
@@ -1402,7 +1402,7 @@ namespace kwo170n
         {
             // The cache applies only to paths that do not start with '/'. Absolute paths are
             // resolved again on every call.
-            if (Fkj.Q<string, string>(xpath, this.lastXPath, 711, 765) && Fwa.K<string, string>(this.lastXPath, "/", 'ǵ', 438))
+            if (StringEqualsProxy.Q<string, string>(xpath, this.lastXPath, 711, 765) && Fwa.K<string, string>(this.lastXPath, "/", 'ǵ', 438))
             {
                 return this.lastXPathResult;
             }
@@ -1441,7 +1441,7 @@ namespace kwo170n
         /// </summary>
         public void XX(string xpath)
         {
-            if (xpath != null && !Fkj.Q<string, string>(xpath, "", 568, 514) && !Fkj.Q<string, string>(xpath, ".", 626, 584))
+            if (xpath != null && !StringEqualsProxy.Q<string, string>(xpath, "", 568, 514) && !StringEqualsProxy.Q<string, string>(xpath, ".", 626, 584))
             {
                 if (!this.XC(xpath))
                 {
@@ -1458,7 +1458,7 @@ namespace kwo170n
         /// </summary>
         public bool XC(string xpath)
         {
-            if (xpath == null || Fkj.Q<string, string>(xpath, "", 634, 576) || Fkj.Q<string, string>(xpath, ".", 174, 148))
+            if (xpath == null || StringEqualsProxy.Q<string, string>(xpath, "", 634, 576) || StringEqualsProxy.Q<string, string>(xpath, ".", 174, 148))
             {
                 return false;
             }
@@ -1548,7 +1548,7 @@ namespace kwo170n
                 if (this.state.x && this.ica != null)
                 {
                     RaF node = this.ica;
-                    node.j = FLZ.B<string, string>(node.j, text, 'Ŭ', 380);
+                    node.j = TwoPartConcatProxy.B<string, string>(node.j, text, 'Ŭ', 380);
                 }
 
                 base.hG = this.tokenEnd;
@@ -1589,7 +1589,7 @@ namespace kwo170n
                     if (this.state.x && this.ica != null)
                     {
                         RaF node = this.ica;
-                        node.j = FLZ.B<string, string>(node.j, text, 'ͱ', 865);
+                        node.j = TwoPartConcatProxy.B<string, string>(node.j, text, 'ͱ', 865);
                     }
 
                     break;
@@ -1616,7 +1616,7 @@ namespace kwo170n
                         if (this.state.x && this.ica != null)
                         {
                             RaF node = this.ica;
-                            node.j = FLZ.B<string, string>(node.j, text, '̶', 806);
+                            node.j = TwoPartConcatProxy.B<string, string>(node.j, text, '̶', 806);
                         }
                     }
 
@@ -1641,7 +1641,7 @@ namespace kwo170n
                         if (this.state.x && this.ica != null)
                         {
                             RaF node = this.ica;
-                            node.j = FLZ.B<string, string>(node.j, text, ':', 42);
+                            node.j = TwoPartConcatProxy.B<string, string>(node.j, text, ':', 42);
                         }
                     }
 
@@ -1789,7 +1789,7 @@ namespace kwo170n
                 for (int i = 0; i < this.ibz.v(); i++)
                 {
                     Rak attribute = (Rak)this.ibz.r(i);
-                    if (attribute != null && Fkj.Q<string, string>(prefix, attribute.X(), 955, 897))
+                    if (attribute != null && StringEqualsProxy.Q<string, string>(prefix, attribute.X(), 955, 897))
                     {
                         attribute.T(uri);
                     }
@@ -1959,7 +1959,7 @@ namespace kwo170n
                     // closing name. For example, "<a><b></a>" fails here.
                     if (this.ibu.S() || !EwT.t<object, object>(name, this.ibu.g(), 186, 135))
                     {
-                        throw new CodedException(201, FLZ.B<string, string>(UnbalancedTagMessage, name, 'ũ', 377));
+                        throw new CodedException(201, TwoPartConcatProxy.B<string, string>(UnbalancedTagMessage, name, 'ũ', 377));
                     }
 
                     this.ibu.je(this.ibu.v() - 1);
@@ -2064,10 +2064,10 @@ namespace kwo170n
             // The keyword is passed through the helper before it reaches the listener. The
             // comparison with the character-data keyword uses the raw keyword.
             this.kY(SE.V<string>(keyword, 694, 646), content);
-            if (this.state.x && Fkj.Q<string, string>(keyword, CharacterDataKeyword, 406, 428) && this.ica != null)
+            if (this.state.x && StringEqualsProxy.Q<string, string>(keyword, CharacterDataKeyword, 406, 428) && this.ica != null)
             {
                 RaF node = this.ica;
-                node.j = FLZ.B<string, string>(node.j, content, 'Ș', 520);
+                node.j = TwoPartConcatProxy.B<string, string>(node.j, content, 'Ș', 520);
             }
 
             base.hG = this.tokenEnd;
@@ -2097,10 +2097,10 @@ namespace kwo170n
                 }
                 catch (Exception)
                 {
-                    throw new CodedException(201, FLZ.B<string, string>(UnbalancedTagMessage, name, '͆', 854));
+                    throw new CodedException(201, TwoPartConcatProxy.B<string, string>(UnbalancedTagMessage, name, '͆', 854));
                 }
 
-                if (Fkj.Q<string, string>(element.X, name, 586, 624))
+                if (StringEqualsProxy.Q<string, string>(element.X, name, 586, 624))
                 {
                     this.state.u.Pop();
                 }
@@ -2242,7 +2242,7 @@ namespace kwo170n
                 prefix = TextByteUtil.Sk(qualifiedName, 0, colon);
                 // The "xml" prefix is bound to its fixed namespace without a lookup, so it needs
                 // no declaration.
-                if (Fkj.Q<string, string>(prefix, "xml", 843, 881))
+                if (StringEqualsProxy.Q<string, string>(prefix, "xml", 843, 881))
                 {
                     uri = "http://www.w3.org/XML/1998/namespace";
                 }

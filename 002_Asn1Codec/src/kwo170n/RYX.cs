@@ -390,7 +390,7 @@ namespace kwo170n
 			{
 				if (parameter.a())
 				{
-					return FLZ.B<string, string>("", lJ(), 'Ɋ', 602);
+					return TwoPartConcatProxy.B<string, string>("", lJ(), 'Ɋ', 602);
 				}
 			}
 			else
@@ -416,11 +416,11 @@ namespace kwo170n
 			// IsHandshakeValid recomputes the expected accept value from it. Reusing or clearing
 			// it before the response is checked makes every handshake fail.
 			state.v = TextByteUtil.L(EZd.yR(16));
-			request.Fz(FLZ.B<string, string>("Sec-WebSocket-Key: ", state.v, '»', 171)).Fz("\r\n");
+			request.Fz(TwoPartConcatProxy.B<string, string>("Sec-WebSocket-Key: ", state.v, '»', 171)).Fz("\r\n");
 			request.Fz(Ega.K<object, object>("Sec-WebSocket-Version: ", WebSocketVersion, 'λ', 'τ')).Fz("\r\n");
 			if (!IsNullOrEmpty(subProtocol))
 			{
-				request.Fz(FLZ.B<string, string>("Sec-WebSocket-Protocol: ", subProtocol, 'w', 103)).Fz("\r\n");
+				request.Fz(TwoPartConcatProxy.B<string, string>("Sec-WebSocket-Protocol: ", subProtocol, 'w', 103)).Fz("\r\n");
 			}
 
 			// With no origin set, the literal value "null" is sent.
@@ -653,7 +653,7 @@ namespace kwo170n
 						}
 						finally
 						{
-							FYj.e<object>(syncRoot, 429, 'Ǚ');
+							MonitorExitProxy.e<object>(syncRoot, 429, 'Ǚ');
 						}
 					}
 
@@ -668,7 +668,7 @@ namespace kwo170n
 				}
 				catch (IOException error)
 				{
-					throw new CodedException(305, FLZ.B<string, string>("Cannot read from stream: ", CodedException.P(error), 'ĳ', 291));
+					throw new CodedException(305, TwoPartConcatProxy.B<string, string>("Cannot read from stream: ", CodedException.P(error), 'ĳ', 291));
 				}
 			}
 			finally
@@ -714,7 +714,7 @@ namespace kwo170n
 			// from the WebSocket protocol, then Base64-encodes it. The server's
 			// Sec-WebSocket-Accept header must match this value, so state.v must still hold the
 			// key that jl generated for this same handshake.
-			object accept = TextByteUtil.HP(FLZ.B<string, string>(state.v, "258EAFA5-E914-47DA-95CA-C5AB0DC85B11", 'W', 71));
+			object accept = TextByteUtil.HP(TwoPartConcatProxy.B<string, string>(state.v, "258EAFA5-E914-47DA-95CA-C5AB0DC85B11", 'W', 71));
 			accept = TextByteUtil.K(7, accept as byte[]);
 			header = RjM.C(base.y, "Sec-WebSocket-Accept") as RLj;
 			if (header == null)
@@ -769,7 +769,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				FYj.e<object>(syncRoot, 162, 'Ö');
+				MonitorExitProxy.e<object>(syncRoot, 162, 'Ö');
 			}
 
 			try
@@ -786,12 +786,12 @@ namespace kwo170n
 						// A failed write drops the connection before the error is raised, because
 						// a partly written frame leaves the stream unusable.
 						v(false, false);
-						throw new CodedException(error, 4001, FLZ.B<string, string>("Error sending packet: ", CodedException.P(error), '.', 62));
+						throw new CodedException(error, 4001, TwoPartConcatProxy.B<string, string>("Error sending packet: ", CodedException.P(error), '.', 62));
 					}
 				}
 				finally
 				{
-					FYj.e<object>(syncRoot, 783, 'ͻ');
+					MonitorExitProxy.e<object>(syncRoot, 783, 'ͻ');
 				}
 
 				for (int index = 0; index < packet.N(); index++)
@@ -806,12 +806,12 @@ namespace kwo170n
 						catch (Exception error)
 						{
 							v(false, false);
-							throw new CodedException(error, 4001, FLZ.B<string, string>("Error sending packet: ", CodedException.P(error), '\u008E', 158));
+							throw new CodedException(error, 4001, TwoPartConcatProxy.B<string, string>("Error sending packet: ", CodedException.P(error), '\u008E', 158));
 						}
 					}
 					finally
 					{
-						FYj.e<object>(syncRoot, 302, 'Ś');
+						MonitorExitProxy.e<object>(syncRoot, 302, 'Ś');
 					}
 				}
 			}

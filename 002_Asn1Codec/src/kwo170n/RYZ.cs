@@ -274,7 +274,7 @@ namespace kwo170n
                     TextReader reader = (TextReader)HashtableProxy.y(data.d, gfz.E());
                     char[] buffer = new char[131072];
                     int count;
-                    while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, 'ϼ', 926)) > 0)
+                    while ((count = TextReaderReadProxy.e<TextReader>(reader, buffer, 0, buffer.Length, 'ϼ', 926)) > 0)
                     {
                         parser.DD(new string(buffer, 0, count));
                     }
@@ -534,7 +534,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)FLZ.B<string, string>("", data.t.i(), 'ʀ', 656);
+                    return (string)TwoPartConcatProxy.B<string, string>("", data.t.i(), 'ʀ', 656);
                 }
                 data.t.S(setting.C());
                 return "";
@@ -543,7 +543,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)FLZ.B<string, string>("", data.t.L(), '®', 190);
+                    return (string)TwoPartConcatProxy.B<string, string>("", data.t.L(), '®', 190);
                 }
                 data.t.X(setting.C());
                 return "";
@@ -552,7 +552,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)FLZ.B<string, string>("", parser.Yw(), 'ę', 265);
+                    return (string)TwoPartConcatProxy.B<string, string>("", parser.Yw(), 'ę', 265);
                 }
                 parser.Dm(setting.C());
                 return "";
@@ -561,7 +561,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)FLZ.B<string, string>("", parser.Yr(), '¤', 180);
+                    return (string)TwoPartConcatProxy.B<string, string>("", parser.Yr(), '¤', 180);
                 }
                 parser.Dn(setting.C());
                 return "";

@@ -29,7 +29,7 @@ namespace kwo170n
 		public void hU(string s)
 		{
 			m_store = TextByteUtil.H(s);
-			if (Fkj.Q<string, string>(m_store, "*", 736, 730))
+			if (StringEqualsProxy.Q<string, string>(m_store, "*", 736, 730))
 				m_store = "";
 		}
 
@@ -118,7 +118,7 @@ namespace kwo170n
 							throw new CodedException(271, "Cannot open certificate store: public key encoding method is unknown.");
 						case 10: // PppPrivateKey
 						case 13: // PppPublicKeyOnly
-							keyType = FLZ.B<string, string>("SSH2 ", keyKind, '?', 47);
+							keyType = TwoPartConcatProxy.B<string, string>("SSH2 ", keyKind, '?', 47);
 							break;
 						}
 
@@ -294,7 +294,7 @@ namespace kwo170n
 
 			try
 			{
-				certificate.j = RSv.W(rsaParameters, FLZ.B<string, string>("CN=pem_key_", TextByteUtil.L(), 'ɺ', 618), 1, 0, 365, null, null, "SHA1");
+				certificate.j = RSv.W(rsaParameters, TwoPartConcatProxy.B<string, string>("CN=pem_key_", TextByteUtil.L(), 'ɺ', 618), 1, 0, 365, null, null, "SHA1");
 			}
 			catch (CryptographicException ex)
 			{
@@ -947,11 +947,11 @@ namespace kwo170n
 			}
 			catch (CryptographicException cryptoExc)
 			{
-				throw new CodedException(271, FLZ.B<string, string>("Failed to decode OpenSSH private key: ", CodedException.P(cryptoExc), 'Ċ', 282));
+				throw new CodedException(271, TwoPartConcatProxy.B<string, string>("Failed to decode OpenSSH private key: ", CodedException.P(cryptoExc), 'Ċ', 282));
 			}
 			catch (Exception e)
 			{
-				throw new CodedException(271, FLZ.B<string, string>("Failed to decode OpenSSH private key: ", CodedException.P(e), '˾', 750));
+				throw new CodedException(271, TwoPartConcatProxy.B<string, string>("Failed to decode OpenSSH private key: ", CodedException.P(e), '˾', 750));
 			}
 
 			return privateKey;
@@ -1012,12 +1012,12 @@ namespace kwo170n
 					byte[] iv = encScheme.WL() as byte[];
 
 					// The OIDs are those of PKCS#5 PBKDF2 and PBES2.
-					if (!(Fkj.Q<string, string>(type2, "1.2.840.113549.1.5.12", 589, 631) && Fkj.Q<string, string>(type, "1.2.840.113549.1.5.13", 769, 827)))
+					if (!(StringEqualsProxy.Q<string, string>(type2, "1.2.840.113549.1.5.12", 589, 631) && StringEqualsProxy.Q<string, string>(type, "1.2.840.113549.1.5.13", 769, 827)))
 					{
 						throw new CodedException(271, "Failed to decode PKCS8 private key: we only support pkcs5PBKDF2 & pkcs5PBES2.");
 					}
 
-					if (!Fkj.Q<string, string>(enAlgOID, "1.2.840.113549.3.7", 938, 912))
+					if (!StringEqualsProxy.Q<string, string>(enAlgOID, "1.2.840.113549.3.7", 938, 912))
 					{
 						throw new CodedException(271, "Failed to decode PKCS8 private key: we only support DES-EDE3-CBC encryption schema.");
 					}
@@ -1031,25 +1031,25 @@ namespace kwo170n
 				// The OIDs are those for rsaEncryption, id-dsa and id-ecPublicKey.
 				string algOID = encoder.O(1).WS();
 
-				if (Fkj.Q<string, string>(algOID, "1.2.840.113549.1.1.1", 852, 878))
+				if (StringEqualsProxy.Q<string, string>(algOID, "1.2.840.113549.1.1.1", 852, 878))
 				{
 					pkcsKeyStruct = new RSp(key, store);
 				}
 				else
 				{
-					if (Fkj.Q<string, string>(algOID, "1.2.840.10040.4.1", 835, 889))
+					if (StringEqualsProxy.Q<string, string>(algOID, "1.2.840.10040.4.1", 835, 889))
 					{
 						pkcsKeyStruct = new MIROREL(key, store);
 					}
 					else
 					{
-						if (Fkj.Q<string, string>(algOID, "1.2.840.10045.2.1", 670, 676))
+						if (StringEqualsProxy.Q<string, string>(algOID, "1.2.840.10045.2.1", 670, 676))
 						{
 							pkcsKeyStruct = new Rvk(key, store);
 						}
 						else
 						{
-							throw new CodedException(271, FLZ.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", algOID, 'é', 249));
+							throw new CodedException(271, TwoPartConcatProxy.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", algOID, 'é', 249));
 						}
 					}
 				}
@@ -1076,25 +1076,25 @@ namespace kwo170n
 				encoder.S();
 				string outerSequence = encoder.O(0).WS();
 
-				if (Fkj.Q<string, string>(outerSequence, "1.2.840.113549.1.1.1", 624, 586))
+				if (StringEqualsProxy.Q<string, string>(outerSequence, "1.2.840.113549.1.1.1", 624, 586))
 				{
 					pkcsKeyStruct = new RST(key, store);
 				}
 				else
 				{
-					if (Fkj.Q<string, string>(outerSequence, "1.2.840.10040.4.1", 68, 126))
+					if (StringEqualsProxy.Q<string, string>(outerSequence, "1.2.840.10040.4.1", 68, 126))
 					{
 						pkcsKeyStruct = new RSO(key, store);
 					}
 					else
 					{
-						if (Fkj.Q<string, string>(outerSequence, "1.2.840.10045.2.1", 894, 836))
+						if (StringEqualsProxy.Q<string, string>(outerSequence, "1.2.840.10045.2.1", 894, 836))
 						{
 							pkcsKeyStruct = new Rvn(key, store);
 						}
 						else
 						{
-							throw new CodedException(271, FLZ.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", outerSequence, 'ƣ', 435));
+							throw new CodedException(271, TwoPartConcatProxy.B<string, string>("Cannot open certificate store: unknown algorithm OID: ", outerSequence, 'ƣ', 435));
 						}
 					}
 				}
@@ -1144,7 +1144,7 @@ namespace kwo170n
 
 					// This loop has no break, so when several certificates match, the last one
 					// wins. Both serials pass through EdE.F before the comparison.
-					if (Fkj.Q<string, string>(issuerName, issuer, 273, 299) && Fkj.Q<string, string>(EdE.F<string>(certSerial, 1, '<'), EdE.F<string>(serialNumber, 504, 'ǅ'), 795, 801))
+					if (StringEqualsProxy.Q<string, string>(issuerName, issuer, 273, 299) && StringEqualsProxy.Q<string, string>(EdE.F<string>(certSerial, 1, '<'), EdE.F<string>(serialNumber, 504, 'ǅ'), 795, 801))
 					{
 						certificateStruct = record;
 					}
@@ -1153,7 +1153,7 @@ namespace kwo170n
 				{
 					string subjectName = GetSubject(record.w);
 					// Subject "*" takes the first certificate.
-					if (Fkj.Q<string, string>(subject, "*", 663, 685))
+					if (StringEqualsProxy.Q<string, string>(subject, "*", 663, 685))
 					{
 						certificateStruct = record;
 						break;
@@ -1347,7 +1347,7 @@ namespace kwo170n
 			int ctr = aR.h<string>(hex, 'ź', 'ğ');
 			while (ctr < sn.Length * 2)
 			{
-				hex = FLZ.B<string, string>("0", hex, '̓', 851);
+				hex = TwoPartConcatProxy.B<string, string>("0", hex, '̓', 851);
 				ctr++;
 			}
 
@@ -1428,13 +1428,13 @@ namespace kwo170n
 				while (ctr < m_certificateCache.v())
 				{
 					RYS record = (RYS)m_certificateCache.r(ctr);
-					if (Fkj.Q<string, string>(subject, "*", 533, 559))
+					if (StringEqualsProxy.Q<string, string>(subject, "*", 533, 559))
 					{
 						certStruct = record;
 					}
 					else
 					{
-						if (Fkj.Q<string, string>(GetSubject(record.w), subject, 117, 79))
+						if (StringEqualsProxy.Q<string, string>(GetSubject(record.w), subject, 117, 79))
 						{
 							certStruct = record;
 						}
@@ -1486,13 +1486,13 @@ namespace kwo170n
 			while (ctr < m_certificateCache.v())
 			{
 				RYS record = (RYS)m_certificateCache.r(ctr);
-				if (Fkj.Q<string, string>(subject, "*", 364, 342))
+				if (StringEqualsProxy.Q<string, string>(subject, "*", 364, 342))
 				{
 					certStruct = record;
 				}
 				else
 				{
-					if (Fkj.Q<string, string>(GetSubject(record.w), subject, 311, 269))
+					if (StringEqualsProxy.Q<string, string>(GetSubject(record.w), subject, 311, 269))
 					{
 						certStruct = record;
 					}
@@ -1553,19 +1553,19 @@ namespace kwo170n
 				data = ((RRZ)algoStruct).jx();
 			}
 
-			if (Fkj.Q<string, string>(algorithm2, "RSA_RSA", 603, 609))
+			if (StringEqualsProxy.Q<string, string>(algorithm2, "RSA_RSA", 603, 609))
 			{
 				data = TextByteUtil.r(data, "RSA PUBLIC KEY");
 			}
 			else
 			{
-				if (Fkj.Q<string, string>(algorithm2, "X957_DSA", 934, 924))
+				if (StringEqualsProxy.Q<string, string>(algorithm2, "X957_DSA", 934, 924))
 				{
 					data = TextByteUtil.r(data, "DSA PUBLIC KEY");
 				}
 				else
 				{
-					if (Fkj.Q<string, string>(algorithm2, "IdEcPublicKey", 70, 124))
+					if (StringEqualsProxy.Q<string, string>(algorithm2, "IdEcPublicKey", 70, 124))
 					{
 						data = TextByteUtil.r(data, "EC PUBLIC KEY");
 					}
@@ -1683,7 +1683,7 @@ namespace kwo170n
 			while (ctr < m_certificateCache.v())
 			{
 				RYS record = (RYS)m_certificateCache.r(ctr);
-				if (Fkj.Q<string, string>(record.K, subject, 939, 913))
+				if (StringEqualsProxy.Q<string, string>(record.K, subject, 939, 913))
 				{
 					encodedCert = record.w;
 				}
@@ -1719,7 +1719,7 @@ namespace kwo170n
 			string subject;
 			RSS chainedCert;
 
-			if (Fkj.Q<string, string>(certSubject, certIssuer, 424, 402))
+			if (StringEqualsProxy.Q<string, string>(certSubject, certIssuer, 424, 402))
 			{
 				return;
 			}
@@ -1728,7 +1728,7 @@ namespace kwo170n
 			{
 				record = (RYS)m_certificateCache.r(ctr);
 				subject = GetSubject(record.w);
-				if (Fkj.Q<string, string>(certIssuer, subject, 875, 849))
+				if (StringEqualsProxy.Q<string, string>(certIssuer, subject, 875, 849))
 				{
 					chainedCert = new RSS(TextByteUtil.r(GetEncoded(record.w), "CERTIFICATE"));
 					try

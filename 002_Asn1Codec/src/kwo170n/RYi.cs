@@ -84,7 +84,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(sync, 944, 'τ');
+                MonitorExitProxy.e<object>(sync, 944, 'τ');
             }
             try
             {
@@ -98,7 +98,7 @@ namespace kwo170n
                     }
                     finally
                     {
-                        FYj.e<object>(sync, 718, 'ʺ');
+                        MonitorExitProxy.e<object>(sync, 718, 'ʺ');
                     }
                     FU(TextByteUtil.HP(RvB.J<string, string, string>("domain ", domain, "\r\n", 'Η', 929)));
                     while (aR.h<string>(server, '̀', 'ͥ') == 0)
@@ -140,13 +140,13 @@ namespace kwo170n
                     }
                     finally
                     {
-                        FYj.e<object>(sync, 166, 'Ò');
+                        MonitorExitProxy.e<object>(sync, 166, 'Ò');
                     }
                 }
                 reply.T.O(0);
                 Fk(server);
                 v();
-                FU(TextByteUtil.HP(FLZ.B<string, string>(domain, "\r\n", 'ɘ', 584)));
+                FU(TextByteUtil.HP(TwoPartConcatProxy.B<string, string>(domain, "\r\n", 'ɘ', 584)));
                 try
                 {
                     while (mI())
@@ -213,7 +213,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(sync, 82, '&');
+                MonitorExitProxy.e<object>(sync, 82, '&');
             }
         }
 
@@ -236,7 +236,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(sync, 831, '͋');
+                MonitorExitProxy.e<object>(sync, 831, '͋');
             }
         }
 

@@ -349,7 +349,7 @@ namespace kwo170n
 							}
 							catch (System.IO.IOException ex)
 							{
-								string message = FLZ.B<string, string>("Cannot open local file: ", CodedException.P(ex), 'E', 85);
+								string message = TwoPartConcatProxy.B<string, string>("Cannot open local file: ", CodedException.P(ex), 'E', 85);
 								throw new CodedException(n, message);
 							}
 						}
@@ -396,7 +396,7 @@ namespace kwo170n
 								}
 								catch (System.IO.IOException ex)
 								{
-									string message = FLZ.B<string, string>("Cannot write to local file: ", CodedException.P(ex), '\u0361', 881);
+									string message = TwoPartConcatProxy.B<string, string>("Cannot write to local file: ", CodedException.P(ex), '\u0361', 881);
 									throw new CodedException(o, message);
 								}
 							}
@@ -457,7 +457,7 @@ namespace kwo170n
 							}
 							catch (System.IO.IOException ex)
 							{
-								string message = FLZ.B<string, string>("Cannot open local file: ", CodedException.P(ex), '\u0279', 617);
+								string message = TwoPartConcatProxy.B<string, string>("Cannot open local file: ", CodedException.P(ex), '\u0279', 617);
 								throw new CodedException(n, message);
 							}
 						}
@@ -518,7 +518,7 @@ namespace kwo170n
 							}
 							catch (System.IO.IOException ex)
 							{
-								string message = FLZ.B<string, string>("Cannot read from local file: ", CodedException.P(ex), '\u0198', 392);
+								string message = TwoPartConcatProxy.B<string, string>("Cannot read from local file: ", CodedException.P(ex), '\u0198', 392);
 								throw new CodedException(j, message);
 							}
 							this.z = HeaderLength + length;
@@ -570,7 +570,7 @@ namespace kwo170n
 					}
 					catch (System.IO.IOException ex)
 					{
-						string message = FLZ.B<string, string>("Cannot write to local file: ", CodedException.P(ex), '\u01BE', 430);
+						string message = TwoPartConcatProxy.B<string, string>("Cannot write to local file: ", CodedException.P(ex), '\u01BE', 430);
 						throw new CodedException(o, message);
 					}
 				}
@@ -735,7 +735,7 @@ namespace kwo170n
 		public override void cW(byte[] data, string host, int port)
 		{
 			// Packets from any host other than the configured server are ignored.
-			if (!Fkj.Q<string, string>(host, base.Bx(), 384, 442))
+			if (!StringEqualsProxy.Q<string, string>(host, base.Bx(), 384, 442))
 			{
 				return;
 			}

@@ -195,7 +195,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȍ', 541));
+					throw new CodedException(104, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȍ', 541));
 				}
 			}
 			finally
@@ -517,7 +517,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɪ', 634));
+						throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɪ', 634));
 					}
 				}
 				else

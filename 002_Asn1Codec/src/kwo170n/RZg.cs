@@ -215,7 +215,7 @@ namespace kwo170n
 				{
 					Fpd sArray = new Fpd();
 					this.GetRC4SArray(sArray);
-					return FLZ.B<string, string>("", sArray.i(), 'έ', 957);
+					return TwoPartConcatProxy.B<string, string>("", sArray.i(), 'έ', 957);
 				}
 			}
 			else if (request.y("OutputEncoding"))

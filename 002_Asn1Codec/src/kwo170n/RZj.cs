@@ -148,7 +148,7 @@ namespace kwo170n
             }
             else if (option.y("RawHeader") && option.a())
             {
-                result = FLZ.B<string, string>("", nXk.Y<object>(parts.q, 335, 'Ă'), 'x', 104);
+                result = TwoPartConcatProxy.B<string, string>("", nXk.Y<object>(parts.q, 335, 'Ă'), 'x', 104);
             }
             else if (option.y("CloseInputStreamAfterProcess"))
             {
@@ -227,7 +227,7 @@ namespace kwo170n
                     }
                     catch (System.IO.FileNotFoundException ex)
                     {
-                        throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'έ', 957));
+                        throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'έ', 957));
                     }
                 }
                 else
@@ -264,7 +264,7 @@ namespace kwo170n
                     catch (System.IO.FileNotFoundException ex)
                     {
                         CloseStreams();
-                        throw new CodedException(ComponentCore.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ƙ', 393));
+                        throw new CodedException(ComponentCore.s, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ƙ', 393));
                     }
                     catch (System.Exception)
                     {

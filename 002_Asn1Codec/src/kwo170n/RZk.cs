@@ -473,7 +473,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", GetCurve(), 'ĉ', 281);
+					result = TwoPartConcatProxy.B<string, string>("", GetCurve(), 'ĉ', 281);
 				}
 				else
 				{
@@ -497,7 +497,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", state.B.i(), 'Ɩ', 390);
+					result = TwoPartConcatProxy.B<string, string>("", state.B.i(), 'Ɩ', 390);
 				}
 				else
 				{
@@ -508,7 +508,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", state.V.i(), 'ώ', 990);
+					result = TwoPartConcatProxy.B<string, string>("", state.V.i(), 'ώ', 990);
 				}
 				else
 				{
@@ -519,7 +519,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", state.y.i(), 'ʿ', 687);
+					result = TwoPartConcatProxy.B<string, string>("", state.y.i(), 'ʿ', 687);
 				}
 				else
 				{
@@ -530,7 +530,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", this.a(), 'Ǵ', 484);
+					result = TwoPartConcatProxy.B<string, string>("", this.a(), 'Ǵ', 484);
 				}
 				else
 				{
@@ -545,7 +545,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", this.i(false, false), '\u001C', 12);
+					result = TwoPartConcatProxy.B<string, string>("", this.i(false, false), '\u001C', 12);
 				}
 				else
 				{
@@ -556,7 +556,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = FLZ.B<string, string>("", this.i(false, true), '̱', 801);
+					result = TwoPartConcatProxy.B<string, string>("", this.i(false, true), '̱', 801);
 				}
 				else
 				{
@@ -939,7 +939,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u0099', 137));
+						throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u0099', 137));
 					}
 				}
 				else
@@ -1016,7 +1016,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ü', 204));
+					throw new CodedException(104, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ü', 204));
 				}
 				catch (CryptographicException ex)
 				{

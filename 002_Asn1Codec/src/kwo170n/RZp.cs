@@ -357,7 +357,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ε', 901));
+						throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ε', 901));
 					}
 				}
 				else
@@ -391,7 +391,7 @@ namespace kwo170n
 					catch (FileNotFoundException ex)
 					{
 						CloseFiles();
-						throw new CodedException(s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ⱥ', 554));
+						throw new CodedException(s, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'Ⱥ', 554));
 					}
 					catch
 					{

@@ -244,7 +244,7 @@ namespace kwo170n
 			{
 				element.v(array2[0], ac);
 			}
-			this.WriteRaw(FLZ.B<string, string>("<", ab, 'ʌ', 668));
+			this.WriteRaw(TwoPartConcatProxy.B<string, string>("<", ab, 'ʌ', 668));
 		}
 
 		public void Q()
@@ -453,11 +453,11 @@ namespace kwo170n
 
 		private bool IsNamespaceDeclaration(string[] prefix, string[] localName)
 		{
-			if (Fkj.Q<string, string>(prefix[0], "xmlns", 964, 1022))
+			if (StringEqualsProxy.Q<string, string>(prefix[0], "xmlns", 964, 1022))
 			{
 				return true;
 			}
-			if (aR.h<string>(prefix[0], '¬', 'É') == 0 && Fkj.Q<string, string>(localName[0], "xmlns", 833, 891))
+			if (aR.h<string>(prefix[0], '¬', 'É') == 0 && StringEqualsProxy.Q<string, string>(localName[0], "xmlns", 833, 891))
 			{
 				localName[0] = "";
 				return true;
@@ -467,7 +467,7 @@ namespace kwo170n
 
 		private bool IsXmlPrefix(string prefix, string localName)
 		{
-			return Fkj.Q<string, string>(prefix, "xml", 246, 204);
+			return StringEqualsProxy.Q<string, string>(prefix, "xml", 246, 204);
 		}
 
 		private void BeginNode(int node)
@@ -622,7 +622,7 @@ namespace kwo170n
 					bool flag2 = aR.h<string>(mapping.K(), 'ơ', 'Ǆ') > 0;
 					if (flag2)
 					{
-						this.WriteRaw(FLZ.B<string, string>(":", mapping.K(), '\u0001', 17));
+						this.WriteRaw(TwoPartConcatProxy.B<string, string>(":", mapping.K(), '\u0001', 17));
 					}
 					this.WriteRaw("=");
 					this.WriteQuoted(mapping.f());

@@ -105,7 +105,7 @@ namespace kwo170n
 					while (i < (obj as List<Rag>).Count)
 					{
 						RdE rdE = (obj as List<Rag>)[i];
-						bool flag3 = Fkj.Q<string, string>(b, (rdE as Rag).K(), 801, 795);
+						bool flag3 = StringEqualsProxy.Q<string, string>(b, (rdE as Rag).K(), 801, 795);
 						if (flag3)
 						{
 							return (Rag)rdE;

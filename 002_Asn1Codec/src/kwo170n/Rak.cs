@@ -60,7 +60,7 @@ namespace kwo170n
         {
             if (MelmeTro.OdataOps.DeleteTable.t<string, string>(name, ":", 778, 832) > 0)
             {
-                return Fkj.Q<string, string>(name, RvB.J<string, string, string>(idf, ":", R, 'ͼ', 842), 739, 729);
+                return StringEqualsProxy.Q<string, string>(name, RvB.J<string, string, string>(idf, ":", R, 'ͼ', 842), 739, 729);
             }
             return name.Equals(R);
         }
@@ -74,7 +74,7 @@ namespace kwo170n
             if (obj is Rak)
             {
                 Rak other = (Rak)obj;
-                return Fkj.Q<string, string>(S, other.S, 854, 876) && Fkj.Q<string, string>(R, other.R, 378, 320);
+                return StringEqualsProxy.Q<string, string>(S, other.S, 854, 876) && StringEqualsProxy.Q<string, string>(R, other.R, 378, 320);
             }
             return base.Equals(obj);
         }
@@ -89,7 +89,7 @@ namespace kwo170n
             Riw builder = new Riw();
             if (aR.h<string>(idf, 'τ', 'Ρ') > 0)
             {
-                builder.Fz(FLZ.B<string, string>(idf, ":", '\u0087', 151));
+                builder.Fz(TwoPartConcatProxy.B<string, string>(idf, ":", '\u0087', 151));
             }
             char quote = MelmeTro.OdataOps.DeleteTable.t<string, string>(A, "\"", 123, 49) >= 0 ? '\'' : '"';
             builder.Fz(string.Concat(new object[] { R, "=", quote, A, quote }));

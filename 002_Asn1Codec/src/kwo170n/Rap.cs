@@ -456,17 +456,17 @@ namespace kwo170n
                     flag2 = FRC.F<string, string>(directory, "/", 852, 878);
                     if (!flag2)
                     {
-                        directory = FLZ.B<string, string>(directory, "/", 'ϒ', 962);
+                        directory = TwoPartConcatProxy.B<string, string>(directory, "/", 'ϒ', 962);
                     }
                     // This refuses to replace an existing file unless overwrite is allowed.
-                    flag2 = (!overwrite && new RMM(FLZ.B<string, string>(directory, igo, 'ʟ', 655)).i());
+                    flag2 = (!overwrite && new RMM(TwoPartConcatProxy.B<string, string>(directory, igo, 'ʟ', 655)).i());
                     if (flag2)
                     {
                         throw new CodedException(613, "LocalFile exists and Overwrite is set to False.");
                     }
                     try
                     {
-                        ign = new RCd(new RiM(FLZ.B<string, string>(directory, igo, 'ʅ', 661)));
+                        ign = new RCd(new RiM(TwoPartConcatProxy.B<string, string>(directory, igo, 'ʅ', 661)));
                     }
                     catch (IOException ex)
                     {

@@ -379,7 +379,7 @@ namespace kwo170n
                 }
                 // A null command sends nothing but still waits for a response, which reads a reply
                 // the server sends on its own.
-                J(FLZ.B<string, string>(command, suffix, '\u0129', 313));
+                J(TwoPartConcatProxy.B<string, string>(command, suffix, '\u0129', 313));
             }
             bj();
         }
@@ -499,7 +499,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 34, 'V');
+                MonitorExitProxy.e<object>(syncRoot, 34, 'V');
             }
         }
         
@@ -520,7 +520,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 751, '\u029B');
+                MonitorExitProxy.e<object>(syncRoot, 751, '\u029B');
             }
         }
         
@@ -537,7 +537,7 @@ namespace kwo170n
             // Input containing a carriage return gets "\n\r\n" appended, otherwise "\r\n\r\n".
             // This makes sure the blank-line marker searched for below is present. The result
             // keeps everything up to and including the CRLF before the first blank line.
-            string text = FRC.F<string, string>(response, "\r", 312, 258) ? FLZ.B<string, string>(response, "\n\r\n", '\u023B', 555) : FLZ.B<string, string>(response, "\r\n\r\n", '\u01E1', 497);
+            string text = FRC.F<string, string>(response, "\r", 312, 258) ? TwoPartConcatProxy.B<string, string>(response, "\n\r\n", '\u023B', 555) : TwoPartConcatProxy.B<string, string>(response, "\r\n\r\n", '\u01E1', 497);
             int end = text.IndexOf("\r\n\r\n");
             // end + 2 keeps the trailing CRLF of the last header line and drops the blank line
             // itself.
@@ -563,7 +563,7 @@ namespace kwo170n
                 // length.
                 object digits = Http2ConnectionState.T<string>(TextByteUtil.HL(hashBytes[index] & 255), 923, '\u03BC');
                 string text = (string) digits;
-                hex = FLZ.B<string, string>(hex, aR.h<string>(text, '\u014B', '\u012E') == 1 ? FLZ.B<string, string>("0", text, '\u0170', 352) : text, '\u0307', 791);
+                hex = TwoPartConcatProxy.B<string, string>(hex, aR.h<string>(text, '\u014B', '\u012E') == 1 ? TwoPartConcatProxy.B<string, string>("0", text, '\u0170', 352) : text, '\u0307', 791);
             }
             
             // The signed message is the user name, a space, then the hex digest of the prepared
@@ -1026,7 +1026,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 348, '\u0128');
+                MonitorExitProxy.e<object>(syncRoot, 348, '\u0128');
             }
         }
         

@@ -676,7 +676,7 @@ namespace kwo170n
             else if (ab.y("UseIPv6"))
             {
                 if (ab.a()) return Ega.K<object, object>("", bC(), '͕', '̪');
-                if (Fkj.Q<string, string>(SE.V<string>(ab.C(), 239, 223), Ega.K<object, object>(2, "", '\u0379', '̆'), 850, 872))
+                if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 239, 223), Ega.K<object, object>(2, "", '\u0379', '̆'), 850, 872))
                 {
                     WL(ab.yx());
                 }
@@ -780,7 +780,7 @@ namespace kwo170n
             }
             else if (ab.y("SSLProvider"))
             {
-                if (ab.a()) return FLZ.B<string, string>("", bc(), 'ʪ', 698);
+                if (ab.a()) return TwoPartConcatProxy.B<string, string>("", bc(), 'ʪ', 698);
                 this.dR(ab.C());
             }
             else if (ab.y("SSLCipherStrength"))
@@ -926,7 +926,7 @@ namespace kwo170n
             }
             else if (ab.y("CACertFilePaths"))
             {
-                if (ab.a()) return FLZ.B<string, string>("", state.KK, 'À', 208);
+                if (ab.a()) return TwoPartConcatProxy.B<string, string>("", state.KK, 'À', 208);
                 state.KK = ab.m();
             }
             else if (ab.y("TLS13SignatureAlgorithms"))
@@ -1156,7 +1156,7 @@ namespace kwo170n
                     }
                     finally
                     {
-                        FYj.e<object>(lockObject, 337, 'ĥ');
+                        MonitorExitProxy.e<object>(lockObject, 337, 'ĥ');
                     }
                     state.o.K();
                     ((ComponentCore)this).B();
@@ -1197,7 +1197,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 373, 'ā');
+                MonitorExitProxy.e<object>(lockObject, 373, 'ā');
             }
         }
 
@@ -1218,7 +1218,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 435, 'Ǉ');
+                MonitorExitProxy.e<object>(lockObject, 435, 'Ǉ');
             }
         }
 
@@ -1293,7 +1293,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 428, 'ǘ');
+                MonitorExitProxy.e<object>(lockObject, 428, 'ǘ');
             }
         }
 
@@ -1394,7 +1394,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 340, 'Ġ');
+                MonitorExitProxy.e<object>(lockObject, 340, 'Ġ');
             }
         }
 
@@ -1445,7 +1445,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 241, '\u0085');
+                MonitorExitProxy.e<object>(lockObject, 241, '\u0085');
             }
         }
 
@@ -1455,7 +1455,7 @@ namespace kwo170n
             {
                 return InternalProvider;
             }
-            if (Fkj.Q<string, string>(gij, "*", 584, 626))
+            if (StringEqualsProxy.Q<string, string>(gij, "*", 584, 626))
             {
                 return "Microsoft Unified Security Protocol Provider";
             }
@@ -1577,7 +1577,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 769, '͵');
+                MonitorExitProxy.e<object>(lockObject, 769, '͵');
             }
         }
 
@@ -1619,7 +1619,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 443, 'Ǐ');
+                MonitorExitProxy.e<object>(lockObject, 443, 'Ǐ');
             }
             return line;
         }
@@ -1666,7 +1666,7 @@ namespace kwo170n
 
         public void Fj(string ab)
         {
-            FU(gfz.S(FLZ.B<string, string>(ab, "\r\n", '\u0099', 137)));
+            FU(gfz.S(TwoPartConcatProxy.B<string, string>(ab, "\r\n", '\u0099', 137)));
         }
 
         public virtual RLg mN()
@@ -1706,7 +1706,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 36, 'P');
+                MonitorExitProxy.e<object>(lockObject, 36, 'P');
             }
         }
 
@@ -1740,7 +1740,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 718, 'ʺ');
+                MonitorExitProxy.e<object>(lockObject, 718, 'ʺ');
             }
         }
 
@@ -1767,7 +1767,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 754, 'ʆ');
+                MonitorExitProxy.e<object>(lockObject, 754, 'ʆ');
             }
         }
 
@@ -1804,7 +1804,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 1000, 'Μ');
+                MonitorExitProxy.e<object>(lockObject, 1000, 'Μ');
             }
         }
 
@@ -1819,7 +1819,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 729, 'ʭ');
+                MonitorExitProxy.e<object>(lockObject, 729, 'ʭ');
             }
             return port;
         }
@@ -1841,7 +1841,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 631, 'ȃ');
+                MonitorExitProxy.e<object>(lockObject, 631, 'ȃ');
             }
         }
 
@@ -1882,7 +1882,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 825, '͍');
+                MonitorExitProxy.e<object>(lockObject, 825, '͍');
             }
         }
 
@@ -1942,7 +1942,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 178, 'Æ');
+                MonitorExitProxy.e<object>(lockObject, 178, 'Æ');
             }
         }
 
@@ -2065,8 +2065,8 @@ namespace kwo170n
                 {
                     string hash = Http2ConnectionState.T<string>(SE.V<string>(parts[0], 280, 296), 617, 'Ɏ');
                     string signature = Http2ConnectionState.T<string>(SE.V<string>(parts[1], 890, 842), 497, 'ǖ');
-                    valid = (Fkj.Q<string, string>(hash, "none", 54, xL) || Fkj.Q<string, string>(hash, "md5", 839, 893) || Fkj.Q<string, string>(hash, "sha1", 134, 188) || Fkj.Q<string, string>(hash, "sha224", 596, 622) || Fkj.Q<string, string>(hash, "sha256", 115, 73) || Fkj.Q<string, string>(hash, "sha384", 816, 778) || Fkj.Q<string, string>(hash, "sha512", 316, 262) || Fkj.Q<string, string>(hash, "all", 272, 298))
-                        && (Fkj.Q<string, string>(signature, "anonymous", 473, 483) || Fkj.Q<string, string>(signature, "rsa", 187, 129) || Fkj.Q<string, string>(signature, "dsa", 208, 234) || Fkj.Q<string, string>(signature, "ecdsa", 127, 69) || signature.Equals("all"));
+                    valid = (StringEqualsProxy.Q<string, string>(hash, "none", 54, xL) || StringEqualsProxy.Q<string, string>(hash, "md5", 839, 893) || StringEqualsProxy.Q<string, string>(hash, "sha1", 134, 188) || StringEqualsProxy.Q<string, string>(hash, "sha224", 596, 622) || StringEqualsProxy.Q<string, string>(hash, "sha256", 115, 73) || StringEqualsProxy.Q<string, string>(hash, "sha384", 816, 778) || StringEqualsProxy.Q<string, string>(hash, "sha512", 316, 262) || StringEqualsProxy.Q<string, string>(hash, "all", 272, 298))
+                        && (StringEqualsProxy.Q<string, string>(signature, "anonymous", 473, 483) || StringEqualsProxy.Q<string, string>(signature, "rsa", 187, 129) || StringEqualsProxy.Q<string, string>(signature, "dsa", 208, 234) || StringEqualsProxy.Q<string, string>(signature, "ecdsa", 127, 69) || signature.Equals("all"));
                 }
                 if (!valid)
                 {
@@ -2127,7 +2127,7 @@ namespace kwo170n
             {
                 string proxyHost = "";
                 int proxyPort = -1;
-                Q(FLZ.B<string, string>("https://", remoteHost, '|', 108), ref proxyHost, ref proxyPort);
+                Q(TwoPartConcatProxy.B<string, string>("https://", remoteHost, '|', 108), ref proxyHost, ref proxyPort);
                 if (aR.h<string>(proxyHost, 'Ȗ', 'ɳ') > 0 && proxyPort > -1)
                 {
                     ghz.u(proxyHost);
@@ -2214,7 +2214,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 579, 'ȷ');
+                MonitorExitProxy.e<object>(lockObject, 579, 'ȷ');
             }
         }
 
@@ -2237,7 +2237,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 666, 'ˮ');
+                MonitorExitProxy.e<object>(lockObject, 666, 'ˮ');
             }
         }
 
@@ -2256,7 +2256,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 673, '˕');
+                MonitorExitProxy.e<object>(lockObject, 673, '˕');
             }
         }
 
@@ -2280,7 +2280,7 @@ namespace kwo170n
             }
             catch (IOException error)
             {
-                throw new CodedException(ComponentCore.c, FLZ.B<string, string>("Could not open file: ", CodedException.P(error), 'ǯ', 511));
+                throw new CodedException(ComponentCore.c, TwoPartConcatProxy.B<string, string>("Could not open file: ", CodedException.P(error), 'ǯ', 511));
             }
         }
 
@@ -2323,7 +2323,7 @@ namespace kwo170n
                             }
                             finally
                             {
-                                FYj.e<object>(lockObject, 625, 'ȅ');
+                                MonitorExitProxy.e<object>(lockObject, 625, 'ȅ');
                             }
                         }
                     }
@@ -2341,7 +2341,7 @@ namespace kwo170n
                 }
                 catch (IOException error)
                 {
-                    throw new CodedException(305, FLZ.B<string, string>("Cannot read from stream: ", CodedException.P(error), '̶', 806));
+                    throw new CodedException(305, TwoPartConcatProxy.B<string, string>("Cannot read from stream: ", CodedException.P(error), '̶', 806));
                 }
             }
             finally
@@ -2429,7 +2429,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 597, 'ȡ');
+                MonitorExitProxy.e<object>(lockObject, 597, 'ȡ');
             }
         }
 
@@ -2458,7 +2458,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 447, 'ǋ');
+                MonitorExitProxy.e<object>(lockObject, 447, 'ǋ');
             }
         }
 
@@ -2498,7 +2498,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 286, 'Ū');
+                MonitorExitProxy.e<object>(lockObject, 286, 'Ū');
             }
             return count;
         }
@@ -2519,7 +2519,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 854, '̢');
+                MonitorExitProxy.e<object>(lockObject, 854, '̢');
             }
         }
 
@@ -2542,7 +2542,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 189, 'É');
+                MonitorExitProxy.e<object>(lockObject, 189, 'É');
             }
         }
 
@@ -2566,7 +2566,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 430, 'ǚ');
+                MonitorExitProxy.e<object>(lockObject, 430, 'ǚ');
             }
         }
 
@@ -2580,7 +2580,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 379, 'ď');
+                MonitorExitProxy.e<object>(lockObject, 379, 'ď');
             }
         }
 
@@ -2599,7 +2599,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 439, 'ǃ');
+                MonitorExitProxy.e<object>(lockObject, 439, 'ǃ');
             }
         }
 
@@ -2618,7 +2618,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 329, 'Ľ');
+                MonitorExitProxy.e<object>(lockObject, 329, 'Ľ');
             }
         }
 
@@ -2637,7 +2637,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 259, 'ŷ');
+                MonitorExitProxy.e<object>(lockObject, 259, 'ŷ');
             }
         }
 
@@ -2656,7 +2656,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 761, 'ʍ');
+                MonitorExitProxy.e<object>(lockObject, 761, 'ʍ');
             }
         }
 
@@ -2675,7 +2675,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 458, 'ƾ');
+                MonitorExitProxy.e<object>(lockObject, 458, 'ƾ');
             }
         }
 
@@ -2694,7 +2694,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 749, 'ʙ');
+                MonitorExitProxy.e<object>(lockObject, 749, 'ʙ');
             }
         }
 
@@ -2713,7 +2713,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 435, 'Ǉ');
+                MonitorExitProxy.e<object>(lockObject, 435, 'Ǉ');
             }
         }
 
@@ -2732,7 +2732,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 1000, 'Μ');
+                MonitorExitProxy.e<object>(lockObject, 1000, 'Μ');
             }
         }
 
@@ -2751,7 +2751,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 697, 'ˍ');
+                MonitorExitProxy.e<object>(lockObject, 697, 'ˍ');
             }
         }
 
@@ -2784,7 +2784,7 @@ namespace kwo170n
             {
                 request = kwo170n.FL.t<string, string, string, string>(request, "Proxy-Authorization: Basic ", authorization, "\r\n", 587, 'ȟ');
             }
-            request = FLZ.B<string, string>(request, UserAgentHeader(), 'Ə', 415);
+            request = TwoPartConcatProxy.B<string, string>(request, UserAgentHeader(), 'Ə', 415);
             this.dd(TextByteUtil.HP(nXk.Y<object>(request, 167, 'ê')));
             if (state.j.Length > 0)
             {
@@ -3056,7 +3056,7 @@ namespace kwo170n
                 }
                 catch (Exception error)
                 {
-                    throw new CodedException(xx, FLZ.B<string, string>("Failed to parse trunked length: ", CodedException.P(error), '̫', 827));
+                    throw new CodedException(xx, TwoPartConcatProxy.B<string, string>("Failed to parse trunked length: ", CodedException.P(error), '̫', 827));
                 }
             }
             else if (step == 3 || step == 4)
@@ -3430,7 +3430,7 @@ namespace kwo170n
                     remaining = (byte)(ac + 2);
                     break;
                 case 4:
-                    prefix = FLZ.B<string, string>(TextByteUtil.Hc(ac), ":", 'j', 122);
+                    prefix = TwoPartConcatProxy.B<string, string>(TextByteUtil.Hc(ac), ":", 'j', 122);
                     remaining = 17;
                     break;
                 default:
@@ -3469,10 +3469,10 @@ namespace kwo170n
                 {
                     for (index = 0; index < 15; index++)
                     {
-                        this.k = FLZ.B<string, string>(this.k, TextByteUtil.Hc(ab[index]), 'Ʊ', 417);
+                        this.k = TwoPartConcatProxy.B<string, string>(this.k, TextByteUtil.Hc(ab[index]), 'Ʊ', 417);
                         if (index < 14)
                         {
-                            this.k = FLZ.B<string, string>(this.k, ":", 'ʠ', 688);
+                            this.k = TwoPartConcatProxy.B<string, string>(this.k, ":", 'ʠ', 688);
                         }
                     }
                 }
@@ -3902,7 +3902,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 495, 'ƛ');
+                MonitorExitProxy.e<object>(lockObject, 495, 'ƛ');
             }
         }
 
@@ -4052,7 +4052,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 762, 'ʎ');
+                MonitorExitProxy.e<object>(lockObject, 762, 'ʎ');
             }
         }
 

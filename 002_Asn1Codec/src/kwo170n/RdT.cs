@@ -324,7 +324,7 @@ namespace kwo170n
 
 		private Rak FindAttribute(ObjectVector a, String path) {
 			for (int i = 0; i < a.v(); i++) {
-				if (Fkj.Q<string, string>(((Rak)a.r(i)).y(), path, 941, 919)) {
+				if (StringEqualsProxy.Q<string, string>(((Rak)a.r(i)).y(), path, 941, 919)) {
 					return (Rak)a.r(i);
 				}
 			}
@@ -360,19 +360,19 @@ namespace kwo170n
 		    		// Get filename extension
 		    		//
 		    		String ext = Http2ConnectionState.T<string>(TextByteUtil.BI(fileName, CharIndexOfProxy.o<string>(fileName, '.', 590, 635) + 1), 780, '̫');
-		    		if (Fkj.Q<string, string>(ext, "htm", 953, 899)) {
+		    		if (StringEqualsProxy.Q<string, string>(ext, "htm", 953, 899)) {
 						bz("text/html");
-					} else if (Fkj.Q<string, string>(ext, "txt", 616, 594)) {
+					} else if (StringEqualsProxy.Q<string, string>(ext, "txt", 616, 594)) {
 						bz("text/plain");
-					} else if (Fkj.Q<string, string>(ext, "jpg", ComponentCore.o, 641)) {
+					} else if (StringEqualsProxy.Q<string, string>(ext, "jpg", ComponentCore.o, 641)) {
 						bz("image/jpg");
-					} else if (Fkj.Q<string, string>(ext, "gif", 463, e)) {
+					} else if (StringEqualsProxy.Q<string, string>(ext, "gif", 463, e)) {
 						bz("image/gif");
-					} else if (Fkj.Q<string, string>(ext, "bmp", 106, 80)) {
+					} else if (StringEqualsProxy.Q<string, string>(ext, "bmp", 106, 80)) {
 						bz("image/bmp");
-					} else if (Fkj.Q<string, string>(ext, "png", 665, 675)) {
+					} else if (StringEqualsProxy.Q<string, string>(ext, "png", 665, 675)) {
 						bz("image/png");
-					} else if (Fkj.Q<string, string>(ext, "exe", 60, 6)) {
+					} else if (StringEqualsProxy.Q<string, string>(ext, "exe", 60, 6)) {
 						bz("application/stream");
 					}
 				} else if (fileName.Length > 0) {
@@ -549,7 +549,7 @@ namespace kwo170n
 			
             // Determine if input contains entry or feed element.
             //
-            if (Fkj.Q<string, string>(gll.pw(), EntryElement, 985, 995)) {
+            if (StringEqualsProxy.Q<string, string>(gll.pw(), EntryElement, 985, 995)) {
 				// Get the entry element.
 				//
 				gll.XX("/entry");
@@ -588,8 +588,8 @@ namespace kwo170n
 			int i=0;
 			for (; i<namespaces.v(); i++) {
 				Rag a = (Rag)namespaces.r(i);
-				if (Fkj.Q<string, string>(AtomNamespace, a.f(), 903, 957) ||
-						Fkj.Q<string, string>(XmlnsPrefix, a.K(), 400, 426)) {
+				if (StringEqualsProxy.Q<string, string>(AtomNamespace, a.f(), 903, 957) ||
+						StringEqualsProxy.Q<string, string>(XmlnsPrefix, a.K(), 400, 426)) {
 					break;
 				}
 			}
@@ -610,7 +610,7 @@ namespace kwo170n
             {
                 Rag item = (Rag)namespaces.r(i);
 				os1.g(" ");
-                if (Fkj.Q<string, string>(item.K(), XmlnsPrefix, 76, 118) == false) {
+                if (StringEqualsProxy.Q<string, string>(item.K(), XmlnsPrefix, 76, 118) == false) {
 					os1.g(":");
 					os1.g(item.K());
                 }

@@ -16,7 +16,7 @@ namespace kwo170n
 			int i=0;
 			int xn = this.i.T();
 			for (; i<xn; i++) {
-				if (Fkj.Q<string, string>(this.i.FG(i).J(), "entry", 980, 1006)) {
+				if (StringEqualsProxy.Q<string, string>(this.i.FG(i).J(), "entry", 980, 1006)) {
 					break;
 				}
 			}

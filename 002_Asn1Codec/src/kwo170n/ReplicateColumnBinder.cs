@@ -118,7 +118,7 @@ namespace kwo170n
 					while (i.MoveNext())
 					{
 						column = i.i;
-						if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(name, 824, '̟'), Http2ConnectionState.T<string>(column.GetName(), 1, '&'), 796, 806))
+						if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(name, 824, '̟'), Http2ConnectionState.T<string>(column.GetName(), 1, '&'), 796, 806))
 						{
 							o = column;
 							break;
@@ -176,7 +176,7 @@ namespace kwo170n
 								// Reader field helpers take 1-based indexes, while record metadata
 								// is 0-based.
 								string columnName = (record == null) ? GetFieldName(reader, k + 1) : (string)record.GetMetadata()[k].r();
-								if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(column.GetName(), 345, 'ž'), Http2ConnectionState.T<string>(columnName, 274, 'ĵ'), 85, 111))
+								if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(column.GetName(), 345, 'ž'), Http2ConnectionState.T<string>(columnName, 274, 'ĵ'), 85, 111))
 								{
 									context.x[k] = p;
 									break;

@@ -411,7 +411,7 @@ namespace kwo170n
             if (Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 88, '\u007F'), "image", 'ö', 181)
                         || Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 589, 'ɪ'), "textinput", 'Ȳ', 625))
             {
-                sAccessPath = FLZ.B<string, string>("channel/", sAccessPath, 'ɫ', 635);
+                sAccessPath = TwoPartConcatProxy.B<string, string>("channel/", sAccessPath, 'ɫ', 635);
             }
             string[] arrNames = this.splitPath(sAccessPath);
             Rwk m_obj = this.getNode(arrNames[0]);
@@ -440,7 +440,7 @@ namespace kwo170n
             if (Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 513, 'Ȧ'), "image", 'ɸ', 571)
                         || Fwa.K<string, string>(Http2ConnectionState.T<string>(sAccessPath, 75, 'l'), "textinput", 'Ȱ', 627))
             {
-                sAccessPath = FLZ.B<string, string>("channel/", sAccessPath, 'ʥ', 693);
+                sAccessPath = TwoPartConcatProxy.B<string, string>("channel/", sAccessPath, 'ʥ', 693);
             }
             string[] arrNames = this.splitPath(sAccessPath);
             Rwk trS = this.getNode(arrNames[0]);
@@ -523,7 +523,7 @@ namespace kwo170n
             i = 0;
             while ((i < m_arrNamespaces.v()))
             {
-                if (Fkj.Q<string, string>(this.X(i).K(), sName, 413, 423))
+                if (StringEqualsProxy.Q<string, string>(this.X(i).K(), sName, 413, 423))
                 {
                     return i;
                 }
@@ -684,7 +684,7 @@ namespace kwo170n
                         ? RvB.J<string, string, string>("version=\"", m_arrRSSVersions[m_nRssVersion], "\"", 'ɖ', 608) 
                         : "");
             int i;
-            if (Fkj.Q<string, string>(m_state.x.S(), "", 545, 539))
+            if (StringEqualsProxy.Q<string, string>(m_state.x.S(), "", 545, 539))
             {
                 m_state.x.y("IP*Works! Version 7.0 RSS Component");
             }
@@ -702,7 +702,7 @@ namespace kwo170n
             {
                 sb.Fz("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
             }
-            sb.Fz(FLZ.B<string, string>("<rss ", sVersion, 'Ģ', ComponentCore.s));
+            sb.Fz(TwoPartConcatProxy.B<string, string>("<rss ", sVersion, 'Ģ', ComponentCore.s));
             i = 0;
             while ((i < m_arrNamespaces.v()))
             {
@@ -778,7 +778,7 @@ namespace kwo170n
                 i = 0;
                 while ((i < m_arrRSSVersions.Length))
                 {
-                    if (Fkj.Q<string, string>(m_arrRSSVersions[i], sVersion, 271, 309))
+                    if (StringEqualsProxy.Q<string, string>(m_arrRSSVersions[i], sVersion, 271, 309))
                     {
                         m_nRssVersion = i;
                     }

@@ -303,7 +303,7 @@ namespace kwo170n
             int remaining = (int)(((RdS)this).j + ((RdS)this).H() * ggj - RMO.v());
             // The wait is bounded by the hop timeout in milliseconds. A non-positive result defers
             // to the base value.
-            remaining = FFC.j(remaining, C() * timeoutUnit, 499, 385);
+            remaining = MathMinProxy.j(remaining, C() * timeoutUnit, 499, 385);
             if (remaining > 0)
             {
                 return remaining;
@@ -400,7 +400,7 @@ namespace kwo170n
                             }
                             finally
                             {
-                                FYj.e<object>(syncRoot, 748, 'ʘ');
+                                MonitorExitProxy.e<object>(syncRoot, 748, 'ʘ');
                             }
 
                             if (ex.T() == 201)
@@ -433,7 +433,7 @@ namespace kwo170n
                         if (state.e[currentHop] == 4)
                         {
                             hop.a(-1);
-                            message = FLZ.B<string, string>(message, " timed out.", '°', 160);
+                            message = TwoPartConcatProxy.B<string, string>(message, " timed out.", '°', 160);
                             hop.L(h);
                             hop.C(message);
                             YI(h, message);
@@ -444,7 +444,7 @@ namespace kwo170n
                         }
                         else if (state.e[currentHop] == 2)
                         {
-                            message = FLZ.B<string, string>(message, " destination unreachable.", '\u0091', 129);
+                            message = TwoPartConcatProxy.B<string, string>(message, " destination unreachable.", '\u0091', 129);
                             hop.L(ikd);
                             hop.C(message);
                             YI(ikd, message);
@@ -454,7 +454,7 @@ namespace kwo170n
                     }
                     finally
                     {
-                        FYj.e<object>(syncRoot, 32, 'T');
+                        MonitorExitProxy.e<object>(syncRoot, 32, 'T');
                     }
 
                     currentHop++;
@@ -531,7 +531,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    entry.P(FLZ.B<string, string>("Address could not be resolved. ", EYR.T<Exception>(ex, 165, 'Å'), '\u000F', 31));
+                    entry.P(TwoPartConcatProxy.B<string, string>("Address could not be resolved. ", EYR.T<Exception>(ex, 165, 'Å'), '\u000F', 31));
                 }
 
                 O(hop + 1, 0, entry.K());
@@ -782,7 +782,7 @@ namespace kwo170n
 
         /// <summary>
         /// Returns true only if all key values match. Strings count as equal when both are null or
-        /// when Fkj.Q accepts them.
+        /// when StringEqualsProxy.Q accepts them.
         /// </summary>
         public bool W(int number, bool flag1, bool flag2, bool flag3, int count, string text, string name, IntPtr handle)
         {
@@ -791,8 +791,8 @@ namespace kwo170n
                 && keyFlag2 == flag2
                 && settings.g == flag3
                 && keyCount == count
-                && ((keyText == null && text == null) || (keyText != null && Fkj.Q<string, string>(keyText, text, 568, 514)))
-                && ((settings.H == null && name == null) || (settings.H != null && Fkj.Q<string, string>(settings.H, name, 24, 34)))
+                && ((keyText == null && text == null) || (keyText != null && StringEqualsProxy.Q<string, string>(keyText, text, 568, 514)))
+                && ((settings.H == null && name == null) || (settings.H != null && StringEqualsProxy.Q<string, string>(settings.H, name, 24, 34)))
                 && EpY.M(settings.u, handle, 52, 76);
         }
 

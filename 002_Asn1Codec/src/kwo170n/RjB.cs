@@ -71,7 +71,7 @@ namespace kwo170n
 				flag = !setting.a();
 				if (!flag)
 				{
-					result = FLZ.B<string, string>("", this.Kc(), 'ɀ', 592);
+					result = TwoPartConcatProxy.B<string, string>("", this.Kc(), 'ɀ', 592);
 					return (string) result;
 				}
 				this.pE(setting.m());

@@ -109,21 +109,21 @@ internal sealed class RjE : RdS {
 
     for (int i = 0; i < reader.ibz.v(); i++) {
       Rak at = (Rak)reader.ibz.i(i);
-      if (Fkj.Q<string, string>(at.y(), "text", 264, ComponentCore.s)) {
+      if (StringEqualsProxy.Q<string, string>(at.y(), "text", 264, ComponentCore.s)) {
         text = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "type", 166, 156)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "type", 166, 156)) {
         type = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "title", 832, 890)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "title", 832, 890)) {
         title = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "url", 783, 821)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "url", 783, 821)) {
         url = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "xmlUrl", 477, 487)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "xmlUrl", 477, 487)) {
         xmlUrl = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "htmlUrl", 202, 240)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "htmlUrl", 202, 240)) {
         htmlUrl = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "created", 853, 879)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "created", 853, 879)) {
         created = at.C();
-      } else if (Fkj.Q<string, string>(at.y(), "description", 223, 229)) {
+      } else if (StringEqualsProxy.Q<string, string>(at.y(), "description", 223, 229)) {
         description = at.C();
       } else {
         // Unrecognised attribute names are collected as a comma-separated list and passed as
@@ -164,7 +164,7 @@ internal sealed class RjE : RdS {
   }
 
   private bool IsElement(string name) {
-    return Fkj.Q<string, string>(reader.pw(), name, 371, 329);
+    return StringEqualsProxy.Q<string, string>(reader.pw(), name, 371, 329);
   }
 
   protected internal void L(string name, string value) {

@@ -85,9 +85,9 @@ internal sealed class Rjn : TextByteUtil {
     string name = (decodeCharset == null) ? "" : decodeCharset;
     // Yields "decode/encode" when the write charset is set and differs from the read charset, e.g.
     // "" and "ISO-2022-JP" give "/ISO-2022-JP"; P(string) splits this form back apart.
-    if (hmw != null && aR.h<string>(hmw, 'Ē', 'ŷ') > 0 && !Fkj.Q<string, string>(name, hmw, 648, 690)) {
+    if (hmw != null && aR.h<string>(hmw, 'Ē', 'ŷ') > 0 && !StringEqualsProxy.Q<string, string>(name, hmw, 648, 690)) {
       if (aR.h<string>(name, '\u0382', 'ϧ') > 0) {
-        name = FLZ.B<string, string>(name, "/", '\u009F', 143);
+        name = TwoPartConcatProxy.B<string, string>(name, "/", '\u009F', 143);
       }
       name = name + hmw;
     }
@@ -146,7 +146,7 @@ internal sealed class Rjn : TextByteUtil {
     column += data.Length;
 
     if (column > maxLength) {
-      int lineStart = FFC.j(output.TQ(Rdn.X), output.TQ(Rdn.q), 501, 390);
+      int lineStart = MathMinProxy.j(output.TQ(Rdn.X), output.TQ(Rdn.q), 501, 390);
       // Stops without folding when the word follows only whitespace back to a line break, since
       // folding there would leave a blank continuation line.
       for (int y = lineStart - 1; y > 0; y--) {
@@ -180,7 +180,7 @@ internal sealed class Rjn : TextByteUtil {
     int column = output.X() - lineStart;
     // Unencoded text is written word by word, breaking at whitespace so each word can be folded
     // separately.
-    if (Fkj.Q<string, string>(charset, "", 481, 475) || Fkj.Q<string, string>(charset, l, 154, 160)) {
+    if (StringEqualsProxy.Q<string, string>(charset, "", 481, 475) || StringEqualsProxy.Q<string, string>(charset, l, 154, 160)) {
       Riw b = new Riw();
 
       for (int k = 0; k < aR.h<string>(text, 'Ʊ', 'ǔ'); k++) {
@@ -208,7 +208,7 @@ internal sealed class Rjn : TextByteUtil {
 
       // When nothing encoded preceded, a leading space or tab is written raw so it is not
       // swallowed into the encoded word.
-      if (Fkj.Q<string, string>(previous, "", 520, 562)) {
+      if (StringEqualsProxy.Q<string, string>(previous, "", 520, 562)) {
         char first = RBg.m<string>(text, start, '́', '̍');
         if (first == ' ' || first == '\t') {
           start++;
@@ -232,7 +232,7 @@ internal sealed class Rjn : TextByteUtil {
           // Under 16 bytes left is too little for a useful chunk, so the room is measured on the
           // current line instead, then a whole line is assumed.
           if (chunkRound < 16) {
-            int columnPos = FFC.j(output.TQ(Rdn.X), output.TQ(Rdn.q), 898, 1009);
+            int columnPos = MathMinProxy.j(output.TQ(Rdn.X), output.TQ(Rdn.q), 898, 1009);
             chunkRound = maxLength - (output.X() - columnPos);
           }
           if (chunkRound < 16) {
@@ -298,14 +298,14 @@ internal sealed class Rjn : TextByteUtil {
 
       if (v == ' ' || v == '\t') {
         // Whitespace (do RFC2047 fold for long lines)
-        buf = FLZ.B<string, string>(buf, next, 't', 100);
+        buf = TwoPartConcatProxy.B<string, string>(buf, next, 't', 100);
         next = Ega.K<object, object>((object)v, "", '̳', '͌');
         prev = "";
       } else if (v == '"') {
         // Looks at the last character of next to tell whether this quote is escaped.
         if (!FRC.F<string, string>(nXk.Y<object>(next, 2, 'O'), "\\", 735, 741)) {
           // Unescaped quote: flush and write it unencoded.
-          buf = FLZ.B<string, string>(buf, next, 'ƹ', 425);
+          buf = TwoPartConcatProxy.B<string, string>(buf, next, 'ƹ', 425);
           if (aR.h<string>(buf, 'Ƌ', 'Ǯ') > 0) {
             WriteWord(d, nXk.Y<object>(buf, 440, 'ǵ'), prevPrev, state, lineLength);
           }
@@ -326,10 +326,10 @@ internal sealed class Rjn : TextByteUtil {
         }
       } else {
         string c2 = CharsetOf(v);
-        if (!Fkj.Q<string, string>(c2, prev, 881, 843)) {
-          if (Fkj.Q<string, string>(c2, prevPrev, 315, 257)) {
+        if (!StringEqualsProxy.Q<string, string>(c2, prev, 881, 843)) {
+          if (StringEqualsProxy.Q<string, string>(c2, prevPrev, 315, 257)) {
             prev = c2;
-          } else if (!Fkj.Q<string, string>(prevPrev, charset, 784, 810) && aR.h<string>(charset, 'ˎ', 'ʫ') > 0) {
+          } else if (!StringEqualsProxy.Q<string, string>(prevPrev, charset, 784, 810) && aR.h<string>(charset, 'ˎ', 'ʫ') > 0) {
             if (aR.h<string>(buf, 'Ź', 'Ĝ') > 0) {
               // Flush unencoded buffer
               WriteWord(d, nXk.Y<object>(buf, 981, 'Θ'), prevPrev, state, lineLength);
@@ -339,7 +339,7 @@ internal sealed class Rjn : TextByteUtil {
             state = prevPrev;
             prevPrev = charset;
             prev = charset;
-          } else if (!Fkj.Q<string, string>(c2, "", 769, 827) && aR.h<string>(charset, '\u007F', '\u001A') == 0) {
+          } else if (!StringEqualsProxy.Q<string, string>(c2, "", 769, 827) && aR.h<string>(charset, '\u007F', '\u001A') == 0) {
             if (aR.h<string>(buf, 'ʮ', 'ˋ') > 0) { // Flush unencoded buffer
               WriteWord(d, buf.ToString(), prevPrev, state, lineLength);
             }
@@ -394,7 +394,7 @@ internal sealed class Rjn : TextByteUtil {
       string plain = TextByteUtil.Sk(c, s, i - 2);
       // After the first word, the plain text between words is trimmed, so whitespace separating
       // adjacent encoded words is dropped as RFC 2047 requires.
-      d = FLZ.B<string, string>(d, aR.h<string>(d, 'ɷ', 'Ȓ') > 0 ? SE.V<string>(plain, 447, 399) : plain, 'm', 125);
+      d = TwoPartConcatProxy.B<string, string>(d, aR.h<string>(d, 'ɷ', 'Ȓ') > 0 ? SE.V<string>(plain, 447, 399) : plain, 'm', 125);
 
       j = EZn.y<string, string>(c, "?", i, 896, 1011);
       if (j == -1) {
@@ -434,7 +434,7 @@ internal sealed class Rjn : TextByteUtil {
         decoder.vp(d0);
         decoder.vu(1);
 
-        d = FLZ.B<string, string>(d, TextByteUtil.BO(decoder.u(), charset), 'è', 248);
+        d = TwoPartConcatProxy.B<string, string>(d, TextByteUtil.BO(decoder.u(), charset), 'è', 248);
       } catch (Exception) {
       }
 
@@ -446,7 +446,7 @@ internal sealed class Rjn : TextByteUtil {
     }
 
     // The remainder is just unencoded text after the last encoded word:
-    d = FLZ.B<string, string>(d, TextByteUtil.BI(c, s), 'Χ', 951);
+    d = TwoPartConcatProxy.B<string, string>(d, TextByteUtil.BI(c, s), 'Χ', 951);
     string n = "";
 
     s = 0;

@@ -55,7 +55,7 @@ namespace kwo170n
             {
                 // Takes as many bytes as will fit into the rest of the 64-byte block. For example,
                 // with 60 bytes buffered, at most 4 are taken.
-                int length = FFC.j(o, 64 - _partHashLen, 149, 231);
+                int length = MathMinProxy.j(o, 64 - _partHashLen, 149, 231);
 
                 nFj.x<Array, Array>(b, n, _partial.x, _partHashLen, length, 776, 856);
 

@@ -210,7 +210,7 @@ namespace kwo170n
         {
             for (int index = 0; index < ldapState.g.v(); index++)
             {
-                if (Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), name, 275, 297))
+                if (StringEqualsProxy.Q<string, string>(((RpT)ldapState.g.i(index)).J(), name, 275, 297))
                 {
                     return Dj(L((RpT)ldapState.g.i(index), false));
                 }
@@ -330,7 +330,7 @@ namespace kwo170n
             {
                 // The Domain Users membership is matched through primaryGroupID 513 rather than
                 // memberOf.
-                if (Fkj.Q<string, string>(group, "Domain Users", 840, 882))
+                if (StringEqualsProxy.Q<string, string>(group, "Domain Users", 840, 882))
                 {
                     searchFilter = RvB.J<string, string, string>("(&(", groupMembersFilter, ")(primaryGroupID=513))", 'ŗ', 353);
                 }
@@ -341,7 +341,7 @@ namespace kwo170n
             }
             else
             {
-                if (Fkj.Q<string, string>(group, "Domain Users", 450, 504))
+                if (StringEqualsProxy.Q<string, string>(group, "Domain Users", 450, 504))
                 {
                     searchFilter = RvB.J<string, string, string>("(&", groupMembersFilter, "(primaryGroupID=513))", 'ʕ', 675);
                 }
@@ -367,12 +367,12 @@ namespace kwo170n
                 string primaryGroup = S("primaryGroupID");
                 for (int index = 0; index < ldapState.g.v(); index++)
                 {
-                    if (Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "memberOf", 911, 949))
+                    if (StringEqualsProxy.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "memberOf", 911, 949))
                     {
                         ListAddProxy.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), ComponentCore.s, 337);
                         // memberOf values after the first come as entries with empty names, and
                         // the loop collects them until the next named attribute.
-                        for (index++; index < ldapState.g.v() && Fkj.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, ComponentCore.s); index++)
+                        for (index++; index < ldapState.g.v() && StringEqualsProxy.Q<string, string>(((RpT)ldapState.g.i(index)).J(), "", 264, ComponentCore.s); index++)
                         {
                             ListAddProxy.R<object, ArrayList>(groups, Dj(L((RpT)ldapState.g.i(index), false)), 59, 88);
                         }
@@ -391,7 +391,7 @@ namespace kwo170n
                 }
                 // Primary group 513 is not listed in memberOf, so Domain Users is looked up
                 // separately under the saved base DN.
-                if (Fkj.Q<string, string>(primaryGroup, "513", 381, 327))
+                if (StringEqualsProxy.Q<string, string>(primaryGroup, "513", 381, 327))
                 {
                     RXH.a<ArrayList>(ldapState.g, 384, 508);
                     ldapState.P = savedDn;
@@ -810,7 +810,7 @@ namespace kwo170n
             // The server's last SASL token, or an empty array on the first round, is passed to the
             // digest or NTLM/Kerberos helpers.
             object token = TextByteUtil.L(ldapState.V == null ? ComponentCore.gfr : ldapState.V);
-            string realmUser = FLZ.B<string, string>("u:", uu(), 'Ο', 911);
+            string realmUser = TwoPartConcatProxy.B<string, string>("u:", uu(), 'Ο', 911);
             string response = null;
             switch (base.r())
             {
@@ -837,7 +837,7 @@ namespace kwo170n
                     // An empty or non-string service principal falls back to "LDAP/<server>".
                     if (!(servicePrincipal is string && aR.h<string>((string)servicePrincipal, 'Ɇ', 'ȣ') != 0))
                     {
-                        servicePrincipal = FLZ.B<string, string>("LDAP/", mV(), 'Ͽ', 1007);
+                        servicePrincipal = TwoPartConcatProxy.B<string, string>("LDAP/", mV(), 'Ͽ', 1007);
                     }
                     response = B(base.r() == 2 ? "NTLM" : "Kerberos", uu(), uP(), (string)servicePrincipal, token as string);
                     break;
@@ -1197,7 +1197,7 @@ namespace kwo170n
             }
             else if (!TextByteUtil.ca(name) && TextByteUtil.ca(value))
             {
-                log.S(FLZ.B<string, string>(" ", name, 'ʚ', 650));
+                log.S(TwoPartConcatProxy.B<string, string>(" ", name, 'ʚ', 650));
             }
             else
             {
@@ -2089,7 +2089,7 @@ namespace kwo170n
                             pv = 336;
                             gjv = StringConcatProxy.K<object, object, object>("unknown response type: ", response.J(), ".", 'µ', 229);
                             AppendLog(gjv, null, log);
-                            dl(new CodedException(336, FLZ.B<string, string>("LDAP protocol error. ", gjv, 'Ǎ', 477)));
+                            dl(new CodedException(336, TwoPartConcatProxy.B<string, string>("LDAP protocol error. ", gjv, 'Ǎ', 477)));
                             B(gga);
                             break;
                     }

@@ -103,7 +103,7 @@ namespace kwo170n
 			if (z is RpQ)
 			{
 				RpQ other = (RpQ)z;
-				result = Fkj.Q<string, string>(this.fields.w, other.Q(), 547, 537) && this.kind == other.L();
+				result = StringEqualsProxy.Q<string, string>(this.fields.w, other.Q(), 547, 537) && this.kind == other.L();
 			}
 			else
 			{

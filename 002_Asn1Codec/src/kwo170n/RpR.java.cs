@@ -116,7 +116,7 @@ namespace kwo170n
             {
                 // A node named "json" becomes the root "$" of the JSON path, and other names are
                 // quoted as "['name']".
-                if (Fkj.Q<string, string>(name, "json", 213, 239)) {
+                if (StringEqualsProxy.Q<string, string>(name, "json", 213, 239)) {
                     return "$";
                 }
 
@@ -134,7 +134,7 @@ namespace kwo170n
                 parentPath = links.a.g();
             }
 
-            return (string) (object) FLZ.B<string, string>((string) parentPath, this.JsonPathSegment(), 'p', 96);
+            return (string) (object) TwoPartConcatProxy.B<string, string>((string) parentPath, this.JsonPathSegment(), 'p', 96);
         }
 
         /// <summary>
@@ -244,9 +244,9 @@ namespace kwo170n
 
             // "." keeps this node and ".." moves to the parent; any other step is a name with an
             // optional bracketed index.
-            if (Fkj.Q<string, string>(nextNodeName, ".", 183, 141)) {
+            if (StringEqualsProxy.Q<string, string>(nextNodeName, ".", 183, 141)) {
                 target = this;
-            } else if (Fkj.Q<string, string>(nextNodeName, "..", 200, 242)) {
+            } else if (StringEqualsProxy.Q<string, string>(nextNodeName, "..", 200, 242)) {
                 target = links.a;
             } else {
                 int indexOpen = 0;
@@ -369,11 +369,11 @@ namespace kwo170n
             string nextNodeName = (object) p.u() as string;
 
             // "@" and "$" both mean the current node; ".." is not supported and returns null.
-            if (Fkj.Q<string, string>(nextNodeName, "@", 433, 395) || Fkj.Q<string, string>(nextNodeName, "$", 340, 366))
+            if (StringEqualsProxy.Q<string, string>(nextNodeName, "@", 433, 395) || StringEqualsProxy.Q<string, string>(nextNodeName, "$", 340, 366))
             {
                 node = this;
             }
-            else if (Fkj.Q<string, string>(nextNodeName, "..", 761, 707))
+            else if (StringEqualsProxy.Q<string, string>(nextNodeName, "..", 761, 707))
             {
                 return null;
             }
@@ -470,7 +470,7 @@ namespace kwo170n
         public bool w(string lName)
         {
             // An empty name or "*" matches every node.
-            if (aR.h<string>(lName, 'ͺ', '̟') == 0 || Fkj.Q<string, string>(lName, "*", 104, 82)) {
+            if (aR.h<string>(lName, 'ͺ', '̟') == 0 || StringEqualsProxy.Q<string, string>(lName, "*", 104, 82)) {
                 return true;
             }
             return TextByteUtil.Be(name, lName);

@@ -165,7 +165,7 @@ namespace kwo170n
 							object parts = TextByteUtil.g(this.owner.Dj(text), "-", true, true);
 							// Needs "S" and at least seven fields after it; the output is always
 							// 28 bytes.
-							skip = !(parts is string[]) || ((string[])parts).Length < 8 || !Fkj.Q<string, string>(((string[])parts)[0], "S", 9, 51);
+							skip = !(parts is string[]) || ((string[])parts).Length < 8 || !StringEqualsProxy.Q<string, string>(((string[])parts)[0], "S", 9, 51);
 							if (!skip)
 							{
 								string[] sidParts = (string[])parts;

@@ -327,7 +327,7 @@ namespace kwo170n
         public bool ys(string xpath)
         {
             bool attrNode = IsAttributePath(xpath);
-            return (xpath != null && !Fkj.Q(xpath, (""), 531, 553) && !Fkj.Q(xpath, (attrNode ? "@" : "."), 243, 201) && hdl != null &&
+            return (xpath != null && !StringEqualsProxy.Q(xpath, (""), 531, 553) && !StringEqualsProxy.Q(xpath, (attrNode ? "@" : "."), 243, 201) && hdl != null &&
                 this.E(xpath, attrNode) != null);
         }
 
@@ -339,7 +339,7 @@ namespace kwo170n
         public void yP(string xpath)
         {
             bool attrNodes = IsAttributePath(xpath);
-            if (xpath == null || Fkj.Q(xpath, (""), 819, 777) || Fkj.Q(xpath, (attrNodes ? "@" : "."), 938, 912))
+            if (xpath == null || StringEqualsProxy.Q(xpath, (""), 819, 777) || StringEqualsProxy.Q(xpath, (attrNodes ? "@" : "."), 938, 912))
                 return ;
 
             if (!this.L(xpath, attrNodes))
@@ -349,7 +349,7 @@ namespace kwo170n
         public bool yn(string xpath)
         {
             bool attrNode = IsAttributePath(xpath);
-            return (xpath != null && !Fkj.Q(xpath, (""), 740, 734) && !Fkj.Q(xpath, (attrNode ? "@" : "."), 1000, 978) && hdl != null &&
+            return (xpath != null && !StringEqualsProxy.Q(xpath, (""), 740, 734) && !StringEqualsProxy.Q(xpath, (attrNode ? "@" : "."), 1000, 978) && hdl != null &&
                 this.L(xpath, attrNode));
         }
 
@@ -362,7 +362,7 @@ namespace kwo170n
         public bool L(string xpath, bool withAttributes)
         {
             // Null, empty, or bare "@"/"." paths are rejected without moving the current node.
-            if (xpath == null || Fkj.Q(xpath, (""), 644, ComponentCore.r) || Fkj.Q(xpath, (withAttributes ? "@" : "."), 899, 953))
+            if (xpath == null || StringEqualsProxy.Q(xpath, (""), 644, ComponentCore.r) || StringEqualsProxy.Q(xpath, (withAttributes ? "@" : "."), 899, 953))
                 return false;
 
             if (hdl == null)
@@ -460,7 +460,7 @@ namespace kwo170n
             else
             {
                 if (cacheContent)
-                    buffer = FLZ.B(buffer, v, '·', 167);
+                    buffer = TwoPartConcatProxy.B(buffer, v, '·', 167);
                 else
                 {
                     // When content is not cached, only the tail from the current token start
@@ -585,7 +585,7 @@ namespace kwo170n
                                         charForMatcher = (c < 128) ? CharClasses[c] : CharOther;
                                     }
                                     string literal = CurrentToken();
-                                    if (Fkj.Q(literal, "true", 550, 540) || Fkj.Q(literal, "false", 752, 714) || Fkj.Q(literal, "null", 978, 1000)) {
+                                    if (StringEqualsProxy.Q(literal, "true", 550, 540) || StringEqualsProxy.Q(literal, "false", 752, 714) || StringEqualsProxy.Q(literal, "null", 978, 1000)) {
                                         FlushToken(Rpg.tc);
                                         if (state.W > buffer.Length) {
                                             state.W = buffer.Length;
@@ -748,7 +748,7 @@ namespace kwo170n
                                         // against the opener recorded in root, except when that
                                         // opener is an array marker.
                                         string opener = root.L();
-                                        if (!Fkj.Q(opener, ArrayOpen, 467, 489)) {
+                                        if (!StringEqualsProxy.Q(opener, ArrayOpen, 467, 489)) {
                                             root.P(Rpg.c);
                                             CloseContainer(opener);
                                         }
@@ -781,7 +781,7 @@ namespace kwo170n
                                     else
                                     {
                                         string opener = root.L();
-                                        if (!Fkj.Q(opener, ArrayOpen, 1018, 960)) {
+                                        if (!StringEqualsProxy.Q(opener, ArrayOpen, 1018, 960)) {
                                             if (markDeleted && lastChar == '"')
                                                 root.m();
                                             root.P(Rpg.hcz);
@@ -859,7 +859,7 @@ namespace kwo170n
                                         tQ = StateEnd;
                                         return;
                                     }
-                                    if (state.i && !buildDom && Fkj.Q(root.L(), ArrayOpen, 429, 407)) {
+                                    if (state.i && !buildDom && StringEqualsProxy.Q(root.L(), ArrayOpen, 429, 407)) {
                                         if (markDeleted)
                                             root.m();
                                         CloseContainer("");
@@ -893,7 +893,7 @@ namespace kwo170n
                         // an error.
                         if ((charForMatcher & (CharWhitespace | CharDelimiter)) > 0) {
                             FlushToken(Rpg.tc);
-                            if (state.i && !buildDom && Fkj.Q(root.L(), ArrayOpen, 782, 820)) {
+                            if (state.i && !buildDom && StringEqualsProxy.Q(root.L(), ArrayOpen, 782, 820)) {
                                 if (markDeleted)
                                     root.m();
                                 CloseContainer("");
@@ -933,7 +933,7 @@ namespace kwo170n
                             else
                                 throw new CodedException(Rpg.M, "Invalid JSON markup.");
                             FlushToken(Rpg.tc);
-                            if (state.i && !buildDom && Fkj.Q(root.L(), ArrayOpen, 598, 620)) {
+                            if (state.i && !buildDom && StringEqualsProxy.Q(root.L(), ArrayOpen, 598, 620)) {
                                 if (markDeleted)
                                     root.m();
                                 CloseContainer("");
@@ -1101,7 +1101,7 @@ namespace kwo170n
                 if (buildDom)
                     hdl = new RpR(hdl, state.W);
                 if (state.i && saveThisHandler) {
-                    if (!buildDom && markDeleted && Fkj.Q(root.L(), ArrayOpen, 25, 35))
+                    if (!buildDom && markDeleted && StringEqualsProxy.Q(root.L(), ArrayOpen, 25, 35))
                         root.m();
                     EmitToken(ObjectOpen);
                 }
@@ -1114,7 +1114,7 @@ namespace kwo170n
                 if (state.i)
                 {
                     if (saveThisHandler) {
-                        if (!buildDom && markDeleted && Fkj.Q(root.L(), ArrayOpen, 251, 193))
+                        if (!buildDom && markDeleted && StringEqualsProxy.Q(root.L(), ArrayOpen, 251, 193))
                             root.m();
                         EmitToken(ArrayOpen);
                     }
@@ -1203,7 +1203,7 @@ namespace kwo170n
             {
                 root.y(s);
                 if (markDeleted)
-                    root.L(Fkj.Q(s, ArrayOpen, 28, 38) ? -1 : 0);
+                    root.L(StringEqualsProxy.Q(s, ArrayOpen, 28, 38) ? -1 : 0);
             }
 
             yh(s);
@@ -1223,9 +1223,9 @@ namespace kwo170n
                     }
 
                     string keeper = root.L();
-                    bool unmatched = !Fkj.Q(keeper, closer, 231, 221)
-                        && (!Fkj.Q(closer, ArrayClose, 163, 153) || !Fkj.Q(keeper, ArrayOpen, 3, 57))
-                        && (!Fkj.Q(closer, ObjectClose, 268, 310) || !Fkj.Q(keeper, ObjectOpen, 186, 128) && Fkj.Q(keeper, ArrayOpen, 785, 811));
+                    bool unmatched = !StringEqualsProxy.Q(keeper, closer, 231, 221)
+                        && (!StringEqualsProxy.Q(closer, ArrayClose, 163, 153) || !StringEqualsProxy.Q(keeper, ArrayOpen, 3, 57))
+                        && (!StringEqualsProxy.Q(closer, ObjectClose, 268, 310) || !StringEqualsProxy.Q(keeper, ObjectOpen, 186, 128) && StringEqualsProxy.Q(keeper, ArrayOpen, 785, 811));
                     if (!unmatched)
                     {
                         root.P();

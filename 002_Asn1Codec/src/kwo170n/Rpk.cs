@@ -293,7 +293,7 @@ namespace kwo170n
                     // file never has to fit in one string.
                     char[] buffer = new char[131072];
                     int count = 0;
-                    while ((count = FQa.e<TextReader>(reader, buffer, 0, buffer.Length, 'ɍ', 559)) > 0)
+                    while ((count = TextReaderReadProxy.e<TextReader>(reader, buffer, 0, buffer.Length, 'ɍ', 559)) > 0)
                     {
                         this.state.F.yt(new string(buffer, 0, count));
                     }
@@ -894,7 +894,7 @@ namespace kwo170n
                 {
                     // Only the exact lowercase texts true and false are accepted; anything else
                     // throws 10232.
-                    if (Fkj.Q<string, string>(text, "true", 812, 790) || Fkj.Q<string, string>(text, "false", 14, 52))
+                    if (StringEqualsProxy.Q<string, string>(text, "true", 812, 790) || StringEqualsProxy.Q<string, string>(text, "false", 14, 52))
                     {
                     }
                     else

@@ -282,7 +282,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				string message = FLZ.B<string, string>("Error in filter: ", CodedException.P(ex), 'b', 114);
+				string message = TwoPartConcatProxy.B<string, string>("Error in filter: ", CodedException.P(ex), 'b', 114);
 				throw new CodedException(335, message);
 			}
 		}
@@ -333,7 +333,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				string message = FLZ.B<string, string>("Error in filter: ", CodedException.P(ex), 'ʖ', 646);
+				string message = TwoPartConcatProxy.B<string, string>("Error in filter: ", CodedException.P(ex), 'ʖ', 646);
 				throw new CodedException(335, message);
 			}
 		}

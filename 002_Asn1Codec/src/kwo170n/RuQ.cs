@@ -617,7 +617,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return FLZ.B<string, string>("", settings.i.i(), 'j', 122);
+					return TwoPartConcatProxy.B<string, string>("", settings.i.i(), 'j', 122);
 				}
 				HJ(setting.C());
 			}
@@ -645,7 +645,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return FLZ.B<string, string>("", keyPasswordSalt.i(), 'ň', 344);
+					return TwoPartConcatProxy.B<string, string>("", keyPasswordSalt.i(), 'ň', 344);
 				}
 				keyPasswordSalt.m(setting.C());
 			}
@@ -846,7 +846,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȏ', 543));
+						throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȏ', 543));
 					}
 				}
 				else
@@ -884,7 +884,7 @@ namespace kwo170n
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new CodedException(ComponentCore.s, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '¯', 191));
+						throw new CodedException(ComponentCore.s, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '¯', 191));
 					}
 				}
 				else
@@ -1309,7 +1309,7 @@ namespace kwo170n
 				}
 				catch (IOException ex)
 				{
-					throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɇ', 599));
+					throw new CodedException(104, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɇ', 599));
 				}
 			}
 			finally

@@ -181,7 +181,7 @@ if (!available && LoadNextRecords())         {
 available = currentRecord != null && Q != currentRecord.t.Length;
 }
 if (available)         {
-int count = FFC.j(read.End - read.Position, currentRecord.t.Length - Q, 735, 685);
+int count = MathMinProxy.j(read.End - read.Position, currentRecord.t.Length - Q, 735, 685);
 nFj.x(currentRecord.t, Q, read.Buffer, read.Position, count, 720, 640);
 Q += count;
 read.Position += count;

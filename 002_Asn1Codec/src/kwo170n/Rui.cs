@@ -425,7 +425,7 @@ namespace kwo170n
                     }
                     catch (System.IO.FileNotFoundException ex)
                     {
-                        throw new CodedException(305, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȏ', 543));
+                        throw new CodedException(305, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ȏ', 543));
                     }
                 }
                 else
@@ -494,7 +494,7 @@ namespace kwo170n
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new CodedException(104, FLZ.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɍ', 605));
+                    throw new CodedException(104, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), 'ɍ', 605));
                 }
                 catch (System.Security.Cryptography.CryptographicException ex)
                 {

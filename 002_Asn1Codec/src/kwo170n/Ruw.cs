@@ -29,7 +29,7 @@ namespace kwo170n
 				}
 				string[] fields = (string[])StringSplitProxy.g<string>(line, this.splitSettings.f, 262, 'ũ');
 				string method = Ruj.w("Method", fields);
-				bool isFailedConnect = (Fkj.Q<string, string>(method, "Connect", 469, 495) || Fkj.Q<string, string>(method, "BeginConnect", 165, 159)) && Ruj.w("Exception", fields) != null;
+				bool isFailedConnect = (StringEqualsProxy.Q<string, string>(method, "Connect", 469, 495) || StringEqualsProxy.Q<string, string>(method, "BeginConnect", 165, 159)) && Ruj.w("Exception", fields) != null;
 				if (isFailedConnect)
 				{
 					// A failed connect is accepted only as the first entry; one later in the trace
@@ -56,7 +56,7 @@ namespace kwo170n
 					Oa.C<Stream>(this.R, 2L, SeekOrigin.Current, 986, 997);
 					// Chunks from EndReceive are marked 1 (received); every other method is marked
 					// 2 (sent).
-					chunks.Add(new Rup(Fkj.Q<string, string>("EndReceive", method, 506, 448) ? 1 : 2, buffer));
+					chunks.Add(new Rup(StringEqualsProxy.Q<string, string>("EndReceive", method, 506, 448) ? 1 : 2, buffer));
 				}
 			}
 			return chunks;

@@ -295,7 +295,7 @@ namespace kwo170n
                         // 100 is this component's own status for local failures and empty results.
                         // It lies outside the 4-bit DNS rcode range 0..15.
                         this.statusCode = 100;
-                        this.gss = FLZ.B<string, string>("Internal error: ", EYR.T<Exception>(ex, 615, 'ȇ'), 'ɻ', 619);
+                        this.gss = TwoPartConcatProxy.B<string, string>("Internal error: ", EYR.T<Exception>(ex, 615, 'ȇ'), 'ɻ', 619);
                     }
                     if ((aR.O<ArrayList>(this.recordLists[0], '͇', '̢') > 0) || (aR.O<ArrayList>(this.recordLists[1], 'ɣ', 'Ȇ') > 0) || (aR.O<ArrayList>(this.recordLists[2], 'ū', 'Ď') > 0))
                     {
@@ -462,7 +462,7 @@ namespace kwo170n
                     int octet = TextByteUtil.Z(parts.NextToken());
                     result = StringConcatProxy.K<object, object, object>(octet, ".", result, 'ͥ', 821);
                 }
-                result = FLZ.B<string, string>(result, "in-addr.arpa", 'ϓ', 963);
+                result = TwoPartConcatProxy.B<string, string>(result, "in-addr.arpa", 'ϓ', 963);
             }
             catch (Exception)
             {
@@ -493,7 +493,7 @@ namespace kwo170n
                             {
                                 for (int j = 0; j < 8 - filledGroups; j++)
                                 {
-                                    result = FLZ.B<string, string>("0.0.0.0.", result, 'Ο', 911);
+                                    result = TwoPartConcatProxy.B<string, string>("0.0.0.0.", result, 'Ο', 911);
                                 }
                             }
                         }
@@ -504,7 +504,7 @@ namespace kwo170n
                             // example, "db8" adds "8.b.d.0." in front of the result so far.
                             for (int j = 4 - aR.h<string>(group, 'ɱ', 'Ȕ'); j > 0; j--)
                             {
-                                result = FLZ.B<string, string>("0.", result, '\u0083', 147);
+                                result = TwoPartConcatProxy.B<string, string>("0.", result, '\u0083', 147);
                             }
                             for (int j = 0; j < aR.h<string>(group, '÷', '\u0092'); j++)
                             {
@@ -512,7 +512,7 @@ namespace kwo170n
                             }
                         }
                     }
-                    result = FLZ.B<string, string>(result, "ip6.arpa", 'ϟ', 975);
+                    result = TwoPartConcatProxy.B<string, string>(result, "ip6.arpa", 'ϟ', 975);
                 }
                 catch (Exception)
                 {
@@ -847,7 +847,7 @@ namespace kwo170n
         private RvC LogRecord(Rvu record)
         {
             this.Log("\t->\t").Log(record.i()).Log("\r\n");
-            this.Log("\t\ttype\t= ").Log(FLZ.B<string, string>("", record.B(), 'S', 67)).Log("\r\n");
+            this.Log("\t\ttype\t= ").Log(TwoPartConcatProxy.B<string, string>("", record.B(), 'S', 67)).Log("\r\n");
             this.Log("\t\tttl\t= ").Log(Ega.K<object, object>("", record.K(), '¿', 'À')).Log("\r\n");
             for (int i = 0; i < record.D(); i++)
             {
@@ -906,19 +906,19 @@ namespace kwo170n
             String text = (flags & 32768) != 0 ? "query" : "response";
             if ((flags & 1024) != 0)
             {
-                text = FLZ.B<string, string>(text, ", authoritative answer", 'Ǡ', 496);
+                text = TwoPartConcatProxy.B<string, string>(text, ", authoritative answer", 'Ǡ', 496);
             }
             if ((flags & 512) != 0)
             {
-                text = FLZ.B<string, string>(text, ", truncated cation", ' ', 48);
+                text = TwoPartConcatProxy.B<string, string>(text, ", truncated cation", ' ', 48);
             }
             if ((flags & ByteBase) != 0)
             {
-                text = FLZ.B<string, string>(text, ", recursion desired", 'ȶ', 550);
+                text = TwoPartConcatProxy.B<string, string>(text, ", recursion desired", 'ȶ', 550);
             }
             if ((flags & 128) != 0)
             {
-                text = FLZ.B<string, string>(text, ", recursion available", 'Ϟ', 974);
+                text = TwoPartConcatProxy.B<string, string>(text, ", recursion available", 'Ϟ', 974);
             }
             return text + ".";
         }

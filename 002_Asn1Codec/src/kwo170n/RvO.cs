@@ -228,7 +228,7 @@ namespace kwo170n
         }
         else
         {
-          if (Fkj.Q<string, string>(SE.V<string>(ab.C(), 759, 711), Ega.K<object, object>((object) 2, "", 'E', ':'), 311, 269))
+          if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 759, 711), Ega.K<object, object>((object) 2, "", 'E', ':'), 311, 269))
           {
             this.gry = true;
             this.grz = 2;
@@ -354,7 +354,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 605, 'ȩ');
+        MonitorExitProxy.e<object>(A, 605, 'ȩ');
       }
     }
 
@@ -397,7 +397,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set TimetoLive: ", CodedException.P(exception), 'ˮ', 766));
+        throw new CodedException(ComponentCore.V, TwoPartConcatProxy.B<string, string>("Could not set TimetoLive: ", CodedException.P(exception), 'ˮ', 766));
       }
     }
 
@@ -429,7 +429,7 @@ namespace kwo170n
       }
       catch (Exception exception)
       {
-        throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set QOSFlags: ", CodedException.P(exception), 'ɷ', 615));
+        throw new CodedException(ComponentCore.V, TwoPartConcatProxy.B<string, string>("Could not set QOSFlags: ", CodedException.P(exception), 'ɷ', 615));
       }
     }
 
@@ -444,7 +444,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 523, 'ɿ');
+        MonitorExitProxy.e<object>(A, 523, 'ɿ');
       }
     }
 
@@ -466,7 +466,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 547, 'ɗ');
+        MonitorExitProxy.e<object>(A, 547, 'ɗ');
       }
     }
 
@@ -481,7 +481,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 25, 'm');
+        MonitorExitProxy.e<object>(A, 25, 'm');
       }
       return flag;
     }
@@ -670,7 +670,7 @@ namespace kwo170n
             MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.IP, SocketOptionName.DontFragment, 1, 686, 740);
           if (this.gsi == null && aR.h<string>(this.localHost, 'Ɠ', 'Ƕ') == 0)
           {
-            if (Fkj.Q<string, string>(this.remoteHost, "127.0.0.1", 913, 939) || Fkj.Q<string, string>(this.remoteHost, "localhost", 583, 637))
+            if (StringEqualsProxy.Q<string, string>(this.remoteHost, "127.0.0.1", 913, 939) || StringEqualsProxy.Q<string, string>(this.remoteHost, "localhost", 583, 637))
               this.S("127.0.0.1");
             else
               this.S(this.sU());
@@ -749,7 +749,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 799, 'ͫ');
+        MonitorExitProxy.e<object>(A, 799, 'ͫ');
       }
     }
 
@@ -771,7 +771,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 677, 'ˑ');
+        MonitorExitProxy.e<object>(A, 677, 'ˑ');
       }
     }
 
@@ -876,7 +876,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set DontRoute: ", CodedException.P(ex), 'ͽ', 877));
+            throw new CodedException(ComponentCore.V, TwoPartConcatProxy.B<string, string>("Could not set DontRoute: ", CodedException.P(ex), 'ͽ', 877));
           }
         }
         this.dontRoute = ab;
@@ -930,7 +930,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set InBufferSize: ", CodedException.P(ex), 'ə', 585));
+            throw new CodedException(ComponentCore.V, TwoPartConcatProxy.B<string, string>("Could not set InBufferSize: ", CodedException.P(ex), 'ə', 585));
           }
         }
         this.inBufferSize = ab;
@@ -962,7 +962,7 @@ namespace kwo170n
           }
           catch (Exception ex)
           {
-            throw new CodedException(ComponentCore.V, FLZ.B<string, string>("Could not set OutBufferSize: ", CodedException.P(ex), 'ɛ', 587));
+            throw new CodedException(ComponentCore.V, TwoPartConcatProxy.B<string, string>("Could not set OutBufferSize: ", CodedException.P(ex), 'ɛ', 587));
           }
         }
         this.ggs = ab;
@@ -1081,7 +1081,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 949, 'ρ');
+        MonitorExitProxy.e<object>(A, 949, 'ρ');
       }
     }
 
@@ -1124,7 +1124,7 @@ namespace kwo170n
           if (num != 0)
             MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 0, 235, 161);
         }
-        if (Fkj.Q<string, string>(ab, "255.255.255.255", 789, 815))
+        if (StringEqualsProxy.Q<string, string>(ab, "255.255.255.255", 789, 815))
         {
           this.gsk = IPAddress.Broadcast;
           if (this.gsh != null)
@@ -1183,7 +1183,7 @@ namespace kwo170n
               this.gsi = (IPAddress) null;
           }
           if (this.gsk == null)
-            throw new CodedException(102, FLZ.B<string, string>(this.gry ? "IPv6 address" : "Address", " not found for specified host.", 'Ƚ', 557));
+            throw new CodedException(102, TwoPartConcatProxy.B<string, string>(this.gry ? "IPv6 address" : "Address", " not found for specified host.", 'Ƚ', 557));
           this.remoteHost = this.gsk.ToString();
         }
         catch (Exception ex)
@@ -1223,7 +1223,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 345, 'ĭ');
+        MonitorExitProxy.e<object>(A, 345, 'ĭ');
       }
     }
 
@@ -1244,7 +1244,7 @@ namespace kwo170n
       }
       finally
       {
-        FYj.e<object>(A, 765, 'ʉ');
+        MonitorExitProxy.e<object>(A, 765, 'ʉ');
       }
     }
 

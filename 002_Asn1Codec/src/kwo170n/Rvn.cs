@@ -20,7 +20,7 @@ namespace kwo170n
 				throw new CodedException(280, "Error decoding key: password was incorrect.");
 			}
 			BerEncodingBuffer algorithmReader = reader.WQ();
-			if (!Fkj.Q<string, string>("1.2.840.10045.2.1", algorithmReader.WS(), 13, 55))
+			if (!StringEqualsProxy.Q<string, string>("1.2.840.10045.2.1", algorithmReader.WS(), 13, 55))
 			{
 				throw new CodedException(280, "Unknown EC public key format.");
 			}

@@ -16,11 +16,11 @@ namespace kwo170n
 
 		private bool flushed;
 
-		private FYj.o state;
+		private MonitorExitProxy.o state;
 
 		public RwF(StreamWrapperBase output, ICryptoTransform transform)
 		{
-			state = new FYj.o();
+			state = new MonitorExitProxy.o();
 			state.jtv = null;
 			state.W = null as ICryptoTransform;
 			buffer = null;
@@ -65,7 +65,7 @@ namespace kwo170n
 				{
 					S(false);
 				}
-				int chunk = FFC.j(length - total, buffer.Length - position, 449, 435);
+				int chunk = MathMinProxy.j(length - total, buffer.Length - position, 449, 435);
 				System.Array.Copy(data, offset + total, buffer, position, chunk);
 				total += chunk;
 				position += chunk;

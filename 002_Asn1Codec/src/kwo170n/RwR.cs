@@ -147,7 +147,7 @@ namespace kwo170n
 				{
 					break;
 				}
-				int chunk = FFC.j(count - total, this.state.A - this.state.D, 996, 918);
+				int chunk = MathMinProxy.j(count - total, this.state.A - this.state.D, 996, 918);
 				System.Array.Copy(this.state.S, this.state.D, buffer, offset + total, chunk);
 				total += chunk;
 				this.state.D += chunk;

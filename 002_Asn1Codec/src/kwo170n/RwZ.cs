@@ -426,8 +426,8 @@ namespace kwo170n
         }
         public int cb(byte[] q, int z, int ab)
 		{
-			ab = FFC.j(q.Length - z, ab, 86, 36);
-			ab = FFC.j(hzm.s.Length, ab, 614, 532);
+			ab = MathMinProxy.j(q.Length - z, ab, 86, 36);
+			ab = MathMinProxy.j(hzm.s.Length, ab, 614, 532);
 			RMO.y(hzm.s, 0, q, z, ab);
 			int ac;
 			bool ae = ab >= hzm.s.Length;
@@ -474,7 +474,7 @@ namespace kwo170n
 				}
 				finally
 				{
-					FYj.e<object>(am, 393, 'ǽ');
+					MonitorExitProxy.e<object>(am, 393, 'ǽ');
 				}
 				try
 				{
@@ -543,7 +543,7 @@ namespace kwo170n
 			}
 			finally
 			{
-				FYj.e<object>(af, 915, 'ϧ');
+				MonitorExitProxy.e<object>(af, 915, 'ϧ');
 			}
 		}
 		public void hl(Ewa q)
@@ -701,7 +701,7 @@ namespace kwo170n
 			int ae = ab;
 			goto L3;
 			L0: ;
-			int af = FFC.j(16384, ae, 1021, 911);
+			int af = MathMinProxy.j(16384, ae, 1021, 911);
 			goto L2;
 			L1: ;
 			Se();
@@ -1742,11 +1742,11 @@ namespace kwo170n
 				af = !(z == 2);
 				if (!af)
 				{
-					ft(new CodedException(286, FLZ.B<string, string>("Received fatal alert: ", (string)(object)ac, 'Â', 210)));
+					ft(new CodedException(286, TwoPartConcatProxy.B<string, string>("Received fatal alert: ", (string)(object)ac, 'Â', 210)));
 				}
 				else
 				{
-					ff(FLZ.B<string, string>("Warning Alert: ", (string)(object)ac, 'J', 90));
+					ff(TwoPartConcatProxy.B<string, string>("Warning Alert: ", (string)(object)ac, 'J', 90));
 				}
 			}
 		}
@@ -2400,8 +2400,8 @@ namespace kwo170n
 					goto L25;
 				}
 				L30: ;
-				Pa(FLZ.B<string, string>("Selected Tls13_PeerSignatureScheme:", RwX.m(hzm.M.hxr), 'ʕ', 645));
-				Pa(FLZ.B<string, string>("Selected Tls13_OurSignatureScheme:", RwX.m(hzm.M.hxs), 'ɨ', 632));
+				Pa(TwoPartConcatProxy.B<string, string>("Selected Tls13_PeerSignatureScheme:", RwX.m(hzm.M.hxr), 'ʕ', 645));
+				Pa(TwoPartConcatProxy.B<string, string>("Selected Tls13_OurSignatureScheme:", RwX.m(hzm.M.hxs), 'ɨ', 632));
 				L31: ;
 				al++;
 				L32: ;
@@ -2493,7 +2493,7 @@ namespace kwo170n
 						goto L33;
 					}
 					L38: ;
-					ff(FLZ.B<string, string>("Selected Group: ", RwX.yy(cc), 'ɺ', 618));
+					ff(TwoPartConcatProxy.B<string, string>("Selected Group: ", RwX.yy(cc), 'ɺ', 618));
 					ci = !(ca as byte[] == null);
 					if (!ci)
 					{
@@ -2550,7 +2550,7 @@ namespace kwo170n
 						{
 							ch = (int)((ObjectVector)ba).r(0);
 						}
-						ff(FLZ.B<string, string>("Selected Group: ", RwX.yy(ch), 'ϧ', 1015));
+						ff(TwoPartConcatProxy.B<string, string>("Selected Group: ", RwX.yy(ch), 'ϧ', 1015));
 						cf = RwC.D();
 						((Rwi)(object)(cf as RwC)).m(ch, false);
 						hzm.M.j = (RwC)cf;
@@ -3131,7 +3131,7 @@ namespace kwo170n
 								N(47, "The server sent more than one server_share entry.");
 							}
 							at = q.L();
-							ff(FLZ.B<string, string>("Selected Group: ", RwX.yy(at), '\u0081', 145));
+							ff(TwoPartConcatProxy.B<string, string>("Selected Group: ", RwX.yy(at), '\u0081', 145));
 							ax = q.L();
 							ay = q.uh(ax);
 							NW("group_key", (object)ay as byte[]);
@@ -3321,7 +3321,7 @@ namespace kwo170n
 				al = aR.h<string>(hzf, '̞', 'ͻ') <= 0;
 				if (!al)
 				{
-					hzf = FLZ.B<string, string>(hzf, ",", '¾', 174);
+					hzf = TwoPartConcatProxy.B<string, string>(hzf, ",", '¾', 174);
 				}
 				hzf = Asn1Codec.PemEncodingHelper.DecodeAsciiText(q.uh(af));
 				ae -= af + 1;
@@ -3524,7 +3524,7 @@ namespace kwo170n
 			if (!al)
 			{
 				hzm.M.hxr = q.L();
-				Pa(FLZ.B<string, string>("Selected Tls13_PeerSignatureScheme:", RwX.m(hzm.M.hxr), '̰', 800));
+				Pa(TwoPartConcatProxy.B<string, string>("Selected Tls13_PeerSignatureScheme:", RwX.m(hzm.M.hxr), '̰', 800));
 			}
 			ab = q.uh(q.L());
 			NW("signature", (byte[])(object)ab);
@@ -3626,7 +3626,7 @@ namespace kwo170n
 			ax = !(((object)ah as ObjectVector).v() == 0);
 			if (!ax)
 			{
-				N(40, FLZ.B<string, string>("Invalid signature schemes: ", hzm.y, 'Ͼ', 1006));
+				N(40, TwoPartConcatProxy.B<string, string>("Invalid signature schemes: ", hzm.y, 'Ͼ', 1006));
 			}
 			al = 0;
 			goto L4;
@@ -3661,7 +3661,7 @@ namespace kwo170n
 			{
 				N(109, "No matching signature scheme.");
 			}
-			Pa(FLZ.B<string, string>("Selected Tls13_OurSignatureScheme:", RwX.m(af), 'ű', 353));
+			Pa(TwoPartConcatProxy.B<string, string>("Selected Tls13_OurSignatureScheme:", RwX.m(af), 'ű', 353));
 			hzm.M.hxs = af;
 			ax = z <= 0;
 			if (!ax)
@@ -3731,7 +3731,7 @@ namespace kwo170n
 			if (!at)
 			{
 				af = q.L() & 65535;
-				ff(FLZ.B<string, string>("Selected Group: ", RwX.yy(af), 'ĝ', 269));
+				ff(TwoPartConcatProxy.B<string, string>("Selected Group: ", RwX.yy(af), 'ĝ', 269));
 				ah = q.uh(q.P() & 255);
 				al = (Rwi)(object)(RwC)ab;
 				((object)al as Rwi).m(af, false);
@@ -4061,22 +4061,22 @@ namespace kwo170n
 		private void Su()
 		{
 			System.Collections.IEnumerable q = "Negotiated SSL parameters:";
-			q = FLZ.B<string, string>((string)(object)q, " Protocol: ", 'ŵ', 357);
+			q = TwoPartConcatProxy.B<string, string>((string)(object)q, " Protocol: ", 'ŵ', 357);
 			object z;
 			short ab = hyv.x;
 			switch (ab)
 			{
 				case 768:
-				q = FLZ.B<string, string>((string)(object)q, "SSL3", '§', 183);
+				q = TwoPartConcatProxy.B<string, string>((string)(object)q, "SSL3", '§', 183);
 				break;
 				case 769:
-				q = FLZ.B<string, string>((object)q as string, "TLS1", 'Θ', 904);
+				q = TwoPartConcatProxy.B<string, string>((object)q as string, "TLS1", 'Θ', 904);
 				break;
 				case 770:
-				q = FLZ.B<string, string>((string)(object)q, "TLS1.1", 'ʆ', 662);
+				q = TwoPartConcatProxy.B<string, string>((string)(object)q, "TLS1.1", 'ʆ', 662);
 				break;
 				case 771:
-				q = FLZ.B<string, string>((string)(object)q, "TLS1.2", '\u000E', 30);
+				q = TwoPartConcatProxy.B<string, string>((string)(object)q, "TLS1.2", '\u000E', 30);
 				break;
 			}
 			z = hyv.hxp.i;
@@ -4848,7 +4848,7 @@ namespace kwo170n
 					am = "sha384";
 					al = "SHA384";
 				}
-				((Rvp)af).uu(Px(FLZ.B<string, string>((string)(object)am, ah ? "-rsa" : "-dsa", 'Ĵ', 292)));
+				((Rvp)af).uu(Px(TwoPartConcatProxy.B<string, string>((string)(object)am, ah ? "-rsa" : "-dsa", 'Ĵ', 292)));
 			}
 			ao = NU((byte[])(object)ae, (object)al as string);
 			(af as Rvp).uY(((byte[])(object)ao).Length);
@@ -4898,7 +4898,7 @@ namespace kwo170n
 						ao = "sha384";
 						am = "SHA384";
 					}
-					((Rvp)ah).uu(Px(FLZ.B<string, string>(ao as string, al ? "-rsa" : "-dsa", 'ź', 362)));
+					((Rvp)ah).uu(Px(TwoPartConcatProxy.B<string, string>(ao as string, al ? "-rsa" : "-dsa", 'ź', 362)));
 				}
 				aq = NU((byte[])af, (object)am as string);
 				(ah as Rvp).uY(((byte[])(object)aq).Length);
@@ -5090,7 +5090,7 @@ namespace kwo170n
 				{
 					af = "sha384";
 				}
-				(q as Rvp).uu(Px(FLZ.B<string, string>((string)(object)af, ae ? "-rsa" : "-dsa", 'Ĕ', 260)));
+				(q as Rvp).uu(Px(TwoPartConcatProxy.B<string, string>((string)(object)af, ae ? "-rsa" : "-dsa", 'Ĕ', 260)));
 			}
 			else
 			{
@@ -5371,9 +5371,9 @@ namespace kwo170n
 			ba = aR.h<string>((object)af as string, 'ʮ', 'ˋ') <= 0;
 			if (!ba)
 			{
-				af = FLZ.B<string, string>((object)af as string, "\r\n", 'ȵ', 549);
+				af = TwoPartConcatProxy.B<string, string>((object)af as string, "\r\n", 'ȵ', 549);
 			}
-			af = FLZ.B<string, string>((string)(object)af, Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r((byte[])al, "CERTIFICATE")), 'ò', 226);
+			af = TwoPartConcatProxy.B<string, string>((string)(object)af, Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.r((byte[])al, "CERTIFICATE")), 'ò', 226);
 			ah++;
 			L1: ;
 			ba = ah < z.v();
@@ -5804,56 +5804,56 @@ namespace kwo170n
 				ah = -1;
 				al = Http2ConnectionState.T<string>(SE.V<string>((ae as string[])[0], 668, 684), 736, 'ˇ');
 				am = Http2ConnectionState.T<string>(SE.V<string>(((string[])ae)[1], 977, 993), 378, 'ŝ');
-				aq = !Fkj.Q<string, string>(al as string, "none", 644, 702);
+				aq = !StringEqualsProxy.Q<string, string>(al as string, "none", 644, 702);
 				if (!aq)
 				{
 					af = 0;
 				}
 				else
 				{
-					aq = !Fkj.Q<string, string>(al as string, "md5", 210, 232);
+					aq = !StringEqualsProxy.Q<string, string>(al as string, "md5", 210, 232);
 					if (!aq)
 					{
 						af = 1;
 					}
 					else
 					{
-						aq = !Fkj.Q<string, string>((string)al, "sha1", 90, 96);
+						aq = !StringEqualsProxy.Q<string, string>((string)al, "sha1", 90, 96);
 						if (!aq)
 						{
 							af = 2;
 						}
 						else
 						{
-							aq = !Fkj.Q<string, string>(al as string, "sha224", 327, 381);
+							aq = !StringEqualsProxy.Q<string, string>(al as string, "sha224", 327, 381);
 							if (!aq)
 							{
 								af = 3;
 							}
 							else
 							{
-								aq = !Fkj.Q<string, string>((string)al, "sha256", 304, 266);
+								aq = !StringEqualsProxy.Q<string, string>((string)al, "sha256", 304, 266);
 								if (!aq)
 								{
 									af = 4;
 								}
 								else
 								{
-									aq = !Fkj.Q<string, string>(al as string, "sha384", 206, 244);
+									aq = !StringEqualsProxy.Q<string, string>(al as string, "sha384", 206, 244);
 									if (!aq)
 									{
 										af = 5;
 									}
 									else
 									{
-										aq = !Fkj.Q<string, string>((string)al, "sha512", 1007, 981);
+										aq = !StringEqualsProxy.Q<string, string>((string)al, "sha512", 1007, 981);
 										if (!aq)
 										{
 											af = 6;
 										}
 										else
 										{
-											aq = !Fkj.Q<string, string>((string)al, "all", 586, 624);
+											aq = !StringEqualsProxy.Q<string, string>((string)al, "all", 586, 624);
 											if (!aq)
 											{
 												af = 255;
@@ -5865,35 +5865,35 @@ namespace kwo170n
 						}
 					}
 				}
-				aq = !Fkj.Q<string, string>((string)am, "anonymous", 836, 894);
+				aq = !StringEqualsProxy.Q<string, string>((string)am, "anonymous", 836, 894);
 				if (!aq)
 				{
 					ah = 0;
 				}
 				else
 				{
-					aq = !Fkj.Q<string, string>((string)am, "rsa", 584, 626);
+					aq = !StringEqualsProxy.Q<string, string>((string)am, "rsa", 584, 626);
 					if (!aq)
 					{
 						ah = 1;
 					}
 					else
 					{
-						aq = !Fkj.Q<string, string>((string)am, "dsa", 127, 69);
+						aq = !StringEqualsProxy.Q<string, string>((string)am, "dsa", 127, 69);
 						if (!aq)
 						{
 							ah = 2;
 						}
 						else
 						{
-							aq = !Fkj.Q<string, string>(am as string, "ecdsa", 162, 152);
+							aq = !StringEqualsProxy.Q<string, string>(am as string, "ecdsa", 162, 152);
 							if (!aq)
 							{
 								ah = 3;
 							}
 							else
 							{
-								aq = !Fkj.Q<string, string>(am as string, "all", 499, 457);
+								aq = !StringEqualsProxy.Q<string, string>(am as string, "all", 499, 457);
 								if (!aq)
 								{
 									ah = 255;
@@ -5942,56 +5942,56 @@ namespace kwo170n
 				ar = ae;
 				if (!ar)
 				{
-					ar = !Fkj.Q<string, string>((object)am as string, "none", 775, 829) || !Fkj.Q<string, string>((object)am as string, z, 4, 62);
+					ar = !StringEqualsProxy.Q<string, string>((object)am as string, "none", 775, 829) || !StringEqualsProxy.Q<string, string>((object)am as string, z, 4, 62);
 					if (!ar)
 					{
 						ae = true;
 					}
 					else
 					{
-						ar = !Fkj.Q<string, string>((string)(object)am, "md5", 1010, 968) || !Fkj.Q<string, string>((string)(object)am, z, 596, 622);
+						ar = !StringEqualsProxy.Q<string, string>((string)(object)am, "md5", 1010, 968) || !StringEqualsProxy.Q<string, string>((string)(object)am, z, 596, 622);
 						if (!ar)
 						{
 							ae = true;
 						}
 						else
 						{
-							ar = !Fkj.Q<string, string>((object)am as string, "sha1", 804, 798) || !Fkj.Q<string, string>((object)am as string, z, 1015, 973);
+							ar = !StringEqualsProxy.Q<string, string>((object)am as string, "sha1", 804, 798) || !StringEqualsProxy.Q<string, string>((object)am as string, z, 1015, 973);
 							if (!ar)
 							{
 								ae = true;
 							}
 							else
 							{
-								ar = !Fkj.Q<string, string>((string)(object)am, "sha224", 98, 88) || !Fkj.Q<string, string>((string)(object)am, z, 881, 843);
+								ar = !StringEqualsProxy.Q<string, string>((string)(object)am, "sha224", 98, 88) || !StringEqualsProxy.Q<string, string>((string)(object)am, z, 881, 843);
 								if (!ar)
 								{
 									ae = true;
 								}
 								else
 								{
-									ar = !Fkj.Q<string, string>((string)(object)am, "sha256", 783, 821) || !Fkj.Q<string, string>((string)(object)am, z, 992, 986);
+									ar = !StringEqualsProxy.Q<string, string>((string)(object)am, "sha256", 783, 821) || !StringEqualsProxy.Q<string, string>((string)(object)am, z, 992, 986);
 									if (!ar)
 									{
 										ae = true;
 									}
 									else
 									{
-										ar = !Fkj.Q<string, string>((string)(object)am, "sha384", 294, 284) || !Fkj.Q<string, string>((string)(object)am, z, 651, 689);
+										ar = !StringEqualsProxy.Q<string, string>((string)(object)am, "sha384", 294, 284) || !StringEqualsProxy.Q<string, string>((string)(object)am, z, 651, 689);
 										if (!ar)
 										{
 											ae = true;
 										}
 										else
 										{
-											ar = !Fkj.Q<string, string>((object)am as string, "sha512", 258, 312) || !Fkj.Q<string, string>((string)(object)am, z, 303, 277);
+											ar = !StringEqualsProxy.Q<string, string>((object)am as string, "sha512", 258, 312) || !StringEqualsProxy.Q<string, string>((string)(object)am, z, 303, 277);
 											if (!ar)
 											{
 												ae = true;
 											}
 											else
 											{
-												ar = !Fkj.Q<string, string>((string)(object)am, "all", 725, 751);
+												ar = !StringEqualsProxy.Q<string, string>((string)(object)am, "all", 725, 751);
 												if (!ar)
 												{
 													ae = true;
@@ -6007,21 +6007,21 @@ namespace kwo170n
 				ar = af;
 				if (!ar)
 				{
-					ar = !Fkj.Q<string, string>((object)ao as string, "anonymous", 809, 787) || !Fkj.Q<string, string>((string)(object)ao, ab, 865, 859);
+					ar = !StringEqualsProxy.Q<string, string>((object)ao as string, "anonymous", 809, 787) || !StringEqualsProxy.Q<string, string>((string)(object)ao, ab, 865, 859);
 					if (!ar)
 					{
 						af = true;
 					}
 					else
 					{
-						ar = !Fkj.Q<string, string>((string)(object)ao, "rsa", 1009, 971) || !Fkj.Q<string, string>((string)(object)ao, ab, 867, 857);
+						ar = !StringEqualsProxy.Q<string, string>((string)(object)ao, "rsa", 1009, 971) || !StringEqualsProxy.Q<string, string>((string)(object)ao, ab, 867, 857);
 						if (!ar)
 						{
 							af = true;
 						}
 						else
 						{
-							ar = !Fkj.Q<string, string>((string)(object)ao, "dsa", 624, 586) || !Fkj.Q<string, string>((string)(object)ao, ab, 221, 231);
+							ar = !StringEqualsProxy.Q<string, string>((string)(object)ao, "dsa", 624, 586) || !StringEqualsProxy.Q<string, string>((string)(object)ao, ab, 221, 231);
 							if (!ar)
 							{
 								af = true;
@@ -6162,7 +6162,7 @@ namespace kwo170n
 			}
 			else
 			{
-				ff(FLZ.B<string, string>("==", q, '\u0095', 133));
+				ff(TwoPartConcatProxy.B<string, string>("==", q, '\u0095', 133));
 			}
 		}
 		internal void NW(string q, byte[] z)
@@ -6223,7 +6223,7 @@ namespace kwo170n
 					af = 0;
 					goto L3;
 					L2: ;
-					ab = FLZ.B<string, string>((object)ab as string, "   ", 'ʝ', 653);
+					ab = TwoPartConcatProxy.B<string, string>((object)ab as string, "   ", 'ʝ', 653);
 					af++;
 					L3: ;
 					ah = af < 16 - ((string)(object)ae).Length;
@@ -6447,14 +6447,14 @@ namespace kwo170n
 			private int r(string q)
 			{
 				int z;
-				bool ab = !Fkj.Q<string, string>(q, RwZ.Fs.M, 31, 37) && !Fkj.Q<string, string>(q, t, 500, 462) && !Fkj.Q<string, string>(q, y, 455, 509);
+				bool ab = !StringEqualsProxy.Q<string, string>(q, RwZ.Fs.M, 31, 37) && !StringEqualsProxy.Q<string, string>(q, t, 500, 462) && !StringEqualsProxy.Q<string, string>(q, y, 455, 509);
 				if (!ab)
 				{
 					z = 19;
 				}
 				else
 				{
-					ab = !Fkj.Q<string, string>(q, "1.2.840.113549.1.9.1", 78, 116) && !Fkj.Q<string, string>(q, n, 571, 513) && !Fkj.Q<string, string>(q, V, 32, 26) && !q.Equals(Q);
+					ab = !StringEqualsProxy.Q<string, string>(q, "1.2.840.113549.1.9.1", 78, 116) && !StringEqualsProxy.Q<string, string>(q, n, 571, 513) && !StringEqualsProxy.Q<string, string>(q, V, 32, 26) && !q.Equals(Q);
 					if (!ab)
 					{
 						z = 22;

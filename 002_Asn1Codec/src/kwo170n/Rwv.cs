@@ -235,7 +235,7 @@ namespace kwo170n
 						{
 							// Takes the first offered qop that is auth or auth-int; if none
 							// matches, qop stays empty.
-							if (Fkj.Q<string, string>(array[i], "auth", 375, 333) || Fkj.Q<string, string>(array[i], "auth-int", 56, 2))
+							if (StringEqualsProxy.Q<string, string>(array[i], "auth", 375, 333) || StringEqualsProxy.Q<string, string>(array[i], "auth-int", 56, 2))
 							{
 								this.qop = array[i];
 								break;

@@ -63,7 +63,7 @@ namespace kwo170n
             error = null;
             // Only these two OIDs choose a value parser. Any other OID creates error 224, but the
             // value is not parsed and the error is not thrown here.
-            flag = !Fkj.Q<string, string>(Q.R, "1.2.840.113549.1.12.10.1.2", 240, 202);
+            flag = !StringEqualsProxy.Q<string, string>(Q.R, "1.2.840.113549.1.12.10.1.2", 240, 202);
             if (!flag)
             {
                offset = R.a(data, offset, new ShroudedKeyBagElement());
@@ -76,7 +76,7 @@ namespace kwo170n
             }
             else
             {
-               flag = !Fkj.Q<string, string>(Q.R, "1.2.840.113549.1.12.10.1.3", 154, 160);
+               flag = !StringEqualsProxy.Q<string, string>(Q.R, "1.2.840.113549.1.12.10.1.3", 154, 160);
                if (!flag)
                {
                   offset = R.a(data, offset, new CertBagElement());
@@ -88,7 +88,7 @@ namespace kwo170n
                }
                else
                {
-                  error = new CodedException(224, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", Q.R, '\u008a', 154));
+                  error = new CodedException(224, TwoPartConcatProxy.B<string, string>("Unrecognized Content-Type object identifier ", Q.R, '\u008a', 154));
                }
             }
 

@@ -384,7 +384,7 @@ namespace kwo170n
 				}
 				finally
 				{
-					FYj.e<object>(keyLock, 460, '\u01B8');
+					MonitorExitProxy.e<object>(keyLock, 460, '\u01B8');
 				}
 			}
 			return SecurityParameters.temporaryRsaKey;

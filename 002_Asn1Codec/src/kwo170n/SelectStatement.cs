@@ -104,7 +104,7 @@ protected internal override IResultCursor td()
 	}
 	// This path returns a single placeholder row ("X") wrapped around a query built with mode
 	// "Disable", not rows from the provider.
-	if (!EuR.A.f(ESS.RZ, false) && R.a() != null && Fkj.Q<string, string>(((ERE)R.a()).E(), "", 579, 633))
+	if (!EuR.A.f(ESS.RZ, false) && R.a() != null && StringEqualsProxy.Q<string, string>(((ERE)R.a()).E(), "", 579, 633))
 	{
 		ng<IScriptItem> rows = new ng<IScriptItem>();
 		IScriptItem row = (IScriptItem)nBk.y();

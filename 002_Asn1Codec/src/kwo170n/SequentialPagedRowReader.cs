@@ -74,7 +74,7 @@ namespace kwo170n
         {
             string value = row.YY(NextPageKey) as string;
             // A value matching the current continuation is treated as no next page.
-            if (Epn.jd(value) || (this.paging.F != null && Fkj.Q<string, string>(value, this.paging.F, 453, 511)))
+            if (Epn.jd(value) || (this.paging.F != null && StringEqualsProxy.Q<string, string>(value, this.paging.F, 453, 511)))
             {
                 return null;
             }

@@ -29,12 +29,12 @@ namespace kwo170n {
             return this.lY(name, flag, index);
         }
         public override string lY(string name, bool flag, int index) {
-            object value = LoadSettings(this.h, this).L(FLZ.B<string, string>("settings:", name, '˚', 714), index);
+            object value = LoadSettings(this.h, this).L(TwoPartConcatProxy.B<string, string>("settings:", name, '˚', 714), index);
             return value as string;
         }
         public override p xU(string name, bool flag) {
             try {
-                return LoadSettings(this.h, this).xU(FLZ.B<string, string>("settings:", name, '¾', 174), flag);
+                return LoadSettings(this.h, this).xU(TwoPartConcatProxy.B<string, string>("settings:", name, '¾', 174), flag);
             } catch (ua) {
                 return null;
             }
@@ -42,7 +42,7 @@ namespace kwo170n {
         public override void xo(string name, string value) {
             IFeedElement request = this.h.m();
             request.xo("action", "SET");
-            request.xo(FLZ.B<string, string>("settings:", name, 'Ř', 328), value);
+            request.xo(TwoPartConcatProxy.B<string, string>("settings:", name, 'Ř', 328), value);
             object syncRoot;
             Yd.w<object>(syncRoot = SyncRoot, 371, 324);
             try {
@@ -58,7 +58,7 @@ namespace kwo170n {
                 name = "*";
             }
             try {
-                p names = LoadSettings(this.h, this).m(FLZ.B<string, string>("settings:", name, 'ȡ', 561));
+                p names = LoadSettings(this.h, this).m(TwoPartConcatProxy.B<string, string>("settings:", name, 'ȡ', 561));
                 object enumerator = FgQ.R<ArrayList>(names, 'u', 72);
                 try {
                     while (((IEnumerator)enumerator).MoveNext()) {
@@ -83,7 +83,7 @@ namespace kwo170n {
             }
             IFeedElement request = this.h.m();
             request.xo("action", "DELETE");
-            request.xo(FLZ.B<string, string>("settings:", name, '̪', 826), "");
+            request.xo(TwoPartConcatProxy.B<string, string>("settings:", name, '̪', 826), "");
             object syncRoot;
             Yd.w<object>(syncRoot = SyncRoot, 706, 757);
             try {
@@ -122,7 +122,7 @@ namespace kwo170n {
             }
         }
         public override int xt(string name, bool flag) {
-            int count = LoadSettings(this.h, this).O(FLZ.B<string, string>("settings:", name, 'Ƹ', 424));
+            int count = LoadSettings(this.h, this).O(TwoPartConcatProxy.B<string, string>("settings:", name, 'Ƹ', 424));
             return count;
         }
         public void lq(nnH context, IFeedElement result) {
@@ -132,7 +132,7 @@ namespace kwo170n {
                 cachedSettings = this.h.m();
                 cachedSettings.xY(result, false);
             } finally {
-                FYj.e<object>(syncRoot, 619, 'ȟ');
+                MonitorExitProxy.e<object>(syncRoot, 619, 'ȟ');
             }
         }
         private static void ClearCache() {
@@ -141,7 +141,7 @@ namespace kwo170n {
             try {
                 cachedSettings = null;
             } finally {
-                FYj.e<object>(syncRoot, 714, 'ʾ');
+                MonitorExitProxy.e<object>(syncRoot, 714, 'ʾ');
             }
         }
         private static IFeedElement LoadSettings(nnH context, iu owner) {
@@ -152,7 +152,7 @@ namespace kwo170n {
                 request.xo("action", (cachedSettings == null ? "GET" : "GETIFNEW"));
                 Dispatch(context, SettingsSection, request, owner);
             } finally {
-                FYj.e<object>(syncRoot, 334, 'ĺ');
+                MonitorExitProxy.e<object>(syncRoot, 334, 'ĺ');
             }
             return cachedSettings;
         }
@@ -169,7 +169,7 @@ namespace kwo170n {
     internal sealed class nRj : uj {
         private string FormatParseError(Exception error) {
             object message = nXk.Y<object>(error, 244, '¹');
-            return FLZ.B<string, string>("Failure parsing SOAP: ", message as string, 'ʺ', 682);
+            return TwoPartConcatProxy.B<string, string>("Failure parsing SOAP: ", message as string, 'ʺ', 682);
         }
         private void ParsePacket(string packet, IFeedElement target) {
             try {
@@ -272,7 +272,7 @@ namespace kwo170n {
         public void Io(nnH context) {
             this.WriteEnvelopeStart(context);
             if (this.state.K == null) {
-                string responseName = FLZ.B<string, string>(nRY.w(), "Response", 'ʃ', 659);
+                string responseName = TwoPartConcatProxy.B<string, string>(nRY.w(), "Response", 'ʃ', 659);
                 this.WriteResponseStart(responseName);
                 for (int i = 0; i < this.state.x.R(); i++) {
                     this.WriteItem((IFeedElement)this.state.x.c(i));
@@ -293,7 +293,7 @@ namespace kwo170n {
                     output.R();
                 }
             } catch (Exception ex) {
-                throw new ua("mirorel:soap_repsonse", FLZ.B<string, string>("Unable to write SOAP to the response.The write failed because of the following error.", vk.L(ex), 'Ĭ', 316));
+                throw new ua("mirorel:soap_repsonse", TwoPartConcatProxy.B<string, string>("Unable to write SOAP to the response.The write failed because of the following error.", vk.L(ex), 'Ĭ', 316));
             }
         }
         public void lG(nnH context, ua error) {
@@ -305,7 +305,7 @@ namespace kwo170n {
             if (names.R() > 0) {
                 RaF.I<ArrayList>(names, 609, 515);
             }
-            bool allAttributes = this.state.f.a == null || this.state.f.a.R() == 1 && Fkj.Q<string, string>(((CL)this.state.f.a.c(0)).H, "*", 182, 140);
+            bool allAttributes = this.state.f.a == null || this.state.f.a.R() == 1 && StringEqualsProxy.Q<string, string>(((CL)this.state.f.a.c(0)).H, "*", 182, 140);
             if (allAttributes) {
                 for (int i = 0; i < names.R(); i++) {
                     this.state.q.l("<Attr>").l("<Name");
@@ -406,17 +406,17 @@ namespace kwo170n {
             string serviceUrl = this.GetServiceUrl();
             string targetNamespace = nRY.k;
             string operationName = nRY.w();
-            string responseName = FLZ.B<string, string>(operationName, "Response", 'Ν', 909);
+            string responseName = TwoPartConcatProxy.B<string, string>(operationName, "Response", 'Ν', 909);
             EF builder = new EF();
             builder.l("<definitions name='MelmeTro' ").l("targetNamespace='").l(targetNamespace).l("' ").l("").l(targetNamespace).l("' ").l("").l(nRY.d).l("' ").l("").l(nRY.P).l("'>\r\n");
             builder.l("<types>\r\n");
             this.WriteSchema(builder, operationName, responseName, operation.b, operation.a, input);
             builder.l("</types>\r\n");
-            this.WriteMessage(builder, nRY.n, FLZ.B<string, string>("tns:", operationName, 'ˤ', 756));
-            this.WriteMessage(builder, nRY.u, FLZ.B<string, string>("tns:", responseName, 'Ǽ', 492));
+            this.WriteMessage(builder, nRY.n, TwoPartConcatProxy.B<string, string>("tns:", operationName, 'ˤ', 756));
+            this.WriteMessage(builder, nRY.u, TwoPartConcatProxy.B<string, string>("tns:", responseName, 'Ǽ', 492));
             this.WritePortType(builder, operationName, nRY.n, nRY.u);
             this.WriteBinding(builder, operationName);
-            this.WriteService(builder, operationName, operation.csy, FLZ.B<string, string>(serviceUrl, "?@soap=", 'Ƈ', 407));
+            this.WriteService(builder, operationName, operation.csy, TwoPartConcatProxy.B<string, string>(serviceUrl, "?@soap=", 'Ƈ', 407));
             builder.l("</definitions>");
             return builder.ToString();
         }
@@ -441,7 +441,7 @@ namespace kwo170n {
             builder.l("<schema targetNamespace='").l(nRY.k).l("' ").l("").l(nRY.Y).l("' ").l("elementFormDefault='qualified'>\r\n");
             bool wildcard = false;
             for (int i = 0; i < outputs.R(); i++) {
-                if (Fkj.Q<string, string>(((CL)outputs.c(i)).H, "*", 424, 402)) {
+                if (StringEqualsProxy.Q<string, string>(((CL)outputs.c(i)).H, "*", 424, 402)) {
                     wildcard = true;
                 }
             }
@@ -548,7 +548,7 @@ namespace kwo170n {
     internal sealed class nRO {
         internal static void i(string path) {
             try {
-                if (!FQZ.x<string>(path, 'Ē', 264)) {
+                if (!FileExistsProxy.x<string>(path, 'Ē', 264)) {
                     Fdg.L<string>(path, '!', '\u000B');
                 }
             } catch (Exception ex) {
@@ -557,11 +557,11 @@ namespace kwo170n {
         }
         internal static bool f(string infoDirectory, string binaryDirectory, string name) {
             try {
-                DateTime infoTime = ESR.u<string>(nYQ.W<string, string>(infoDirectory, FLZ.B<string, string>(name, ".info", 'Ŝ', 332), 770, 873), 'ʸ', 758);
+                DateTime infoTime = ESR.u<string>(nYQ.W<string, string>(infoDirectory, TwoPartConcatProxy.B<string, string>(name, ".info", 'Ŝ', 332), 770, 873), 'ʸ', 758);
                 DateTime binaryTime = default(DateTime);
-                if (FQZ.x<string>(nYQ.W<string, string>(binaryDirectory, FLZ.B<string, string>(name, ".dll", '\u0354', 852), 571, 592), 'ʹ', 674)) {
-                    binaryTime = ESR.u<string>(nYQ.W<string, string>(binaryDirectory, FLZ.B<string, string>(name, ".dll", 'ƍ', 413), 101, 14), '~', 48);
-                } else if (FQZ.x<string>(nYQ.W<string, string>(binaryDirectory, FLZ.B<string, string>(name, ".exe", '\u0095', 133), 339, 312), 'ʘ', 643)) {
+                if (FileExistsProxy.x<string>(nYQ.W<string, string>(binaryDirectory, TwoPartConcatProxy.B<string, string>(name, ".dll", '\u0354', 852), 571, 592), 'ʹ', 674)) {
+                    binaryTime = ESR.u<string>(nYQ.W<string, string>(binaryDirectory, TwoPartConcatProxy.B<string, string>(name, ".dll", 'ƍ', 413), 101, 14), '~', 48);
+                } else if (FileExistsProxy.x<string>(nYQ.W<string, string>(binaryDirectory, TwoPartConcatProxy.B<string, string>(name, ".exe", '\u0095', 133), 339, 312), 'ʘ', 643)) {
                     binaryTime = System.IO.File.GetLastWriteTime(System.IO.Path.Combine(binaryDirectory, (name + ".exe")));
                 } else {
                     return false;

@@ -1282,7 +1282,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 934, 'ϒ');
+                MonitorExitProxy.e<object>(syncRoot, 934, 'ϒ');
             }
         }
 
@@ -1349,7 +1349,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 355, 'ė');
+                MonitorExitProxy.e<object>(syncRoot, 355, 'ė');
             }
         }
 
@@ -1371,7 +1371,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 169, 'Ý');
+                MonitorExitProxy.e<object>(syncRoot, 169, 'Ý');
             }
         }
 
@@ -1428,7 +1428,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 151, 'ã');
+                MonitorExitProxy.e<object>(syncRoot, 151, 'ã');
             }
             return new CimdWriter(responseBuffer);
         }
@@ -1619,10 +1619,10 @@ namespace kwo170n
             int offset = 0;
             for (int part = 0; part < partCount; part++)
             {
-                int length = FFC.j(data.Length - offset, maxLength - header.Length, 342, 292);
+                int length = MathMinProxy.j(data.Length - offset, maxLength - header.Length, 342, 292);
                 if (state.aa)
                 {
-                    length = FFC.j(aR.h<string>(text, '˷', 'ʒ') - offset, septetsPerPart, 400, 482);
+                    length = MathMinProxy.j(aR.h<string>(text, '˷', 'ʒ') - offset, septetsPerPart, 400, 482);
                 }
                 header[0] = 5;
                 header[1] = 0;
@@ -1697,10 +1697,10 @@ namespace kwo170n
                 int offset = 0;
                 for (int part = 0; part < partCount; part++)
                 {
-                    int length = FFC.j(data.Length - offset, maxLength - headerLength, 495, 413);
+                    int length = MathMinProxy.j(data.Length - offset, maxLength - headerLength, 495, 413);
                     if (state.aa)
                     {
-                        length = FFC.j(aR.h<string>(text, 'ĝ', 'Ÿ') - offset, septetsPerPart, 463, 445);
+                        length = MathMinProxy.j(aR.h<string>(text, 'ĝ', 'Ÿ') - offset, septetsPerPart, 463, 445);
                     }
                     byte[] segment = new byte[length + headerLength];
                     if (useUdh)
@@ -1728,10 +1728,10 @@ namespace kwo170n
                     {
                         ArrayCopier2.CopyArray(data, part * (maxLength - headerLength), segment, headerLength, segment.Length - headerLength);
                     }
-                    messageIds = FLZ.B<string, string>(messageIds, SendSegment(segment, binary, true, gsmFeatures), '͑', 833);
+                    messageIds = TwoPartConcatProxy.B<string, string>(messageIds, SendSegment(segment, binary, true, gsmFeatures), '͑', 833);
                     if (part != partCount - 1)
                     {
-                        messageIds = FLZ.B<string, string>(messageIds, " ", 'Ã', 211);
+                        messageIds = TwoPartConcatProxy.B<string, string>(messageIds, " ", 'Ã', 211);
                     }
                     offset += length;
                 }
@@ -1760,7 +1760,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 400, 'Ǥ');
+                MonitorExitProxy.e<object>(syncRoot, 400, 'Ǥ');
             }
             return reference;
         }
@@ -1928,7 +1928,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 112, '\u0004');
+                MonitorExitProxy.e<object>(syncRoot, 112, '\u0004');
             }
             return "";
         }
@@ -2062,7 +2062,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 248, '\u008C');
+                MonitorExitProxy.e<object>(syncRoot, 248, '\u008C');
             }
         }
 
@@ -2141,7 +2141,7 @@ namespace kwo170n
                 int count;
                 if (state.P == 0 && remaining > 0)
                 {
-                    count = FFC.j(state.e.Length - receiveIndex, remaining, 641, 755);
+                    count = MathMinProxy.j(state.e.Length - receiveIndex, remaining, 641, 755);
                     RMO.y(data, offset, state.e, receiveIndex, count);
                     receiveIndex += count;
                     offset += count;
@@ -2163,7 +2163,7 @@ namespace kwo170n
                 }
                 if (state.P == 1 && remaining > 0)
                 {
-                    count = FFC.j(state.v.Length - receiveIndex, remaining, 701, 719);
+                    count = MathMinProxy.j(state.v.Length - receiveIndex, remaining, 701, 719);
                     RMO.y(data, offset, state.v, receiveIndex, count);
                     receiveIndex += count;
                     offset += count;
@@ -2708,7 +2708,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 193, 'µ');
+                MonitorExitProxy.e<object>(syncRoot, 193, 'µ');
             }
             return response;
         }
@@ -2771,7 +2771,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(syncRoot, 289, 'ŕ');
+                MonitorExitProxy.e<object>(syncRoot, 289, 'ŕ');
             }
             return packet;
         }
@@ -2910,7 +2910,7 @@ namespace kwo170n
                     return true;
                 case 99:
                     waitingForResponse = false;
-                    SetError(new OpmlException(620, FLZ.B<string, string>("Nack error: ", packet.ReadString2(), 'ʠ', 688)));
+                    SetError(new OpmlException(620, TwoPartConcatProxy.B<string, string>("Nack error: ", packet.ReadString2(), 'ʠ', 688)));
                     return true;
                 case 40:
                     SendPacket(packet.ToArray() as CimdMessage);
@@ -3108,7 +3108,7 @@ namespace kwo170n
             }
             if (isResponse)
             {
-                name = FLZ.B<string, string>(name, " Response", 'ȇ', 535);
+                name = TwoPartConcatProxy.B<string, string>(name, " Response", 'ȇ', 535);
             }
             return name;
         }

@@ -288,7 +288,7 @@ namespace kwo170n
         private EFR ConvertFunction(EFR call)
         {
             object d;
-            bool v16 = Fkj.Q<string,string>(EdE.F<string>(call.f(), 364, '\u0151'), "DATEPART", 227, 217);
+            bool v16 = StringEqualsProxy.Q<string,string>(EdE.F<string>(call.f(), 364, '\u0151'), "DATEPART", 227, 217);
             if (v16)
             {
                 d = ToStrftime(call);
@@ -316,31 +316,31 @@ namespace kwo170n
             string partType = partValue as string;
             EEa argument = call.K().u(1);
             string format = "";
-            if (Fkj.Q<string,string>(partType, "year", 48, 10) || Fkj.Q<string,string>(partType, "yy", 903, 957) || Fkj.Q<string,string>(partType, "yyyy", 588, 630))
+            if (StringEqualsProxy.Q<string,string>(partType, "year", 48, 10) || StringEqualsProxy.Q<string,string>(partType, "yy", 903, 957) || StringEqualsProxy.Q<string,string>(partType, "yyyy", 588, 630))
             {
                 format = "%Y";
             }
-            else if (Fkj.Q<string,string>(partType, "month", 240, 202) || Fkj.Q<string,string>(partType, "mm", 778, 816) || Fkj.Q<string,string>(partType, "m", 270, 308))
+            else if (StringEqualsProxy.Q<string,string>(partType, "month", 240, 202) || StringEqualsProxy.Q<string,string>(partType, "mm", 778, 816) || StringEqualsProxy.Q<string,string>(partType, "m", 270, 308))
             {
                 format = "%m";
             }
-            else if (Fkj.Q<string,string>(partType, "day", 181, 143) || Fkj.Q<string,string>(partType, "dd", 487, 477) || Fkj.Q<string,string>(partType, "d", 576, 634))
+            else if (StringEqualsProxy.Q<string,string>(partType, "day", 181, 143) || StringEqualsProxy.Q<string,string>(partType, "dd", 487, 477) || StringEqualsProxy.Q<string,string>(partType, "d", 576, 634))
             {
                 format = "%d";
             }
-            else if (Fkj.Q<string,string>(partType, "hour", 1014, 972) || Fkj.Q<string,string>(partType, "hh", 608, 602))
+            else if (StringEqualsProxy.Q<string,string>(partType, "hour", 1014, 972) || StringEqualsProxy.Q<string,string>(partType, "hh", 608, 602))
             {
                 format = "%H";
             }
-            else if (Fkj.Q<string,string>(partType, "minute", 797, 807) || Fkj.Q<string,string>(partType, "mi", 450, 504) || Fkj.Q<string,string>(partType, "n", 345, 355))
+            else if (StringEqualsProxy.Q<string,string>(partType, "minute", 797, 807) || StringEqualsProxy.Q<string,string>(partType, "mi", 450, 504) || StringEqualsProxy.Q<string,string>(partType, "n", 345, 355))
             {
                 format = "%M";
             }
-            else if (Fkj.Q<string,string>(partType, "second", 961, 1019) || Fkj.Q<string,string>(partType, "ss", 117, 79) || Fkj.Q<string,string>(partType, "s", 286, 292))
+            else if (StringEqualsProxy.Q<string,string>(partType, "second", 961, 1019) || StringEqualsProxy.Q<string,string>(partType, "ss", 117, 79) || StringEqualsProxy.Q<string,string>(partType, "s", 286, 292))
             {
                 format = "%S";
             }
-            else if (Fkj.Q<string,string>(partType, "week", 2, 56) || Fkj.Q<string,string>(partType, "wk", 794, 800) || Fkj.Q<string,string>(partType, "ww", 229, 223))
+            else if (StringEqualsProxy.Q<string,string>(partType, "week", 2, 56) || StringEqualsProxy.Q<string,string>(partType, "wk", 794, 800) || StringEqualsProxy.Q<string,string>(partType, "ww", 229, 223))
             {
                 format = "%W";
             }

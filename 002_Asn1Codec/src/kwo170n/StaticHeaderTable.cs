@@ -120,7 +120,7 @@ namespace kwo170n
 					result2 = -1;
 					break;
 				}
-				if (Fkj.Q<string, string>(((HeaderField)this.table.e.r(result)).GetName(), field.GetName(), 869, 863) && Fkj.Q<string, string>(((HeaderField)this.table.e.r(result)).GetValue(), field.GetValue(), 425, 403))
+				if (StringEqualsProxy.Q<string, string>(((HeaderField)this.table.e.r(result)).GetName(), field.GetName(), 869, 863) && StringEqualsProxy.Q<string, string>(((HeaderField)this.table.e.r(result)).GetValue(), field.GetValue(), 425, 403))
 				{
 					result2 = result;
 					break;
@@ -146,7 +146,7 @@ namespace kwo170n
 					result = num;
 					break;
 				}
-				if (Fkj.Q<string, string>(((HeaderField)this.table.e.r(num2)).GetName(), name, 875, 849))
+				if (StringEqualsProxy.Q<string, string>(((HeaderField)this.table.e.r(num2)).GetName(), name, 875, 849))
 				{
 					num = num2;
 					result = num;

@@ -100,7 +100,7 @@ namespace kwo170n
             {
                 obj2 = new StringTriple();
             }
-            return (Fkj.Q<string, string>(((StringTriple)obj).first, ((StringTriple)obj2).first, 605, 615) && Fkj.Q<string, string>(((StringTriple)obj).secondHolder.F, ((StringTriple)obj2).secondHolder.F, 781, 823) && Fkj.Q<string, string>((obj as StringTriple).third, ((StringTriple)obj2).third, 136, 178));
+            return (StringEqualsProxy.Q<string, string>(((StringTriple)obj).first, ((StringTriple)obj2).first, 605, 615) && StringEqualsProxy.Q<string, string>(((StringTriple)obj).secondHolder.F, ((StringTriple)obj2).secondHolder.F, 781, 823) && StringEqualsProxy.Q<string, string>((obj as StringTriple).third, ((StringTriple)obj2).third, 136, 178));
         }
     }
 }

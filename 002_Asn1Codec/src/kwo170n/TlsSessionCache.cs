@@ -44,7 +44,7 @@ internal sealed class TlsSessionCache
         }
         finally
         {
-            FYj.e<object>(obj, 787, 'ͧ');
+            MonitorExitProxy.e<object>(obj, 787, 'ͧ');
         }
     }
     /// <summary>
@@ -69,7 +69,7 @@ internal sealed class TlsSessionCache
         }
         finally
         {
-            FYj.e<object>(obj2, 445, 'ǉ');
+            MonitorExitProxy.e<object>(obj2, 445, 'ǉ');
         }
         return result;
     }

@@ -32,7 +32,7 @@ internal sealed class TlsSessionEntry
         bool result;
         if (str != null)
         {
-            result = Fkj.Q<string, string>(str, tag, 822, 780);
+            result = StringEqualsProxy.Q<string, string>(str, tag, 822, 780);
         }
         else
         {

@@ -263,18 +263,18 @@ namespace kwo170n
           // update the user
           ELL dbase = (ELL)storage;
           // The statement is built from fixed fragments, and only values go through parameters.
-          String sql = FLZ.B<string, string>("UPDATE [app_users] SET", m_space, 'ʹ', 868);
+          String sql = TwoPartConcatProxy.B<string, string>("UPDATE [app_users] SET", m_space, 'ʹ', 868);
           // update the auth method, credentials, active state, quota properties and isgroup property
-          sql = FLZ.B<string, string>(sql, "[method]=@method,[authtoken]=@authtoken,[active]=@active,[maxrequest]=@maxrequest,[maxconcurrent]=@maxconcurrent,[isgroup]=@isgroup ", 'ʶ', 678);
+          sql = TwoPartConcatProxy.B<string, string>(sql, "[method]=@method,[authtoken]=@authtoken,[active]=@active,[maxrequest]=@maxrequest,[maxconcurrent]=@maxconcurrent,[isgroup]=@isgroup ", 'ʶ', 678);
           // The rename clause starts with a comma because it follows the fixed SET list. The
           // statement only stays valid while that list is always emitted first.
           if (bname)
           {
             // update the name
-            sql = FLZ.B<string, string>(sql, ",[username]=@newusername ", 'ã', 243);
+            sql = TwoPartConcatProxy.B<string, string>(sql, ",[username]=@newusername ", 'ã', 243);
           }
           // A space ends each SET fragment so that the WHERE text joins correctly.
-          sql = FLZ.B<string, string>(sql, "WHERE [username]=@username", 'Ş', 334);
+          sql = TwoPartConcatProxy.B<string, string>(sql, "WHERE [username]=@username", 'Ş', 334);
           // add the arguments
           ESp args = new ESp();
           args.Add(new ESH("method", user.GetMethod()));

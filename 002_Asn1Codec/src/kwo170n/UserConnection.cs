@@ -238,22 +238,22 @@ namespace kwo170n
         ELL dbase = (ELL)storage;
         // The SET list always starts with connectionstring, so the optional clauses below can each
         // begin with a comma.
-        String query = FLZ.B<string, string>("UPDATE [app_user_connections] SET", m_space, 'ŷ', 359);
+        String query = TwoPartConcatProxy.B<string, string>("UPDATE [app_user_connections] SET", m_space, 'ŷ', 359);
         // update the connection string
-        query = FLZ.B<string, string>(query, "[connectionstring]=@connectionstring ", 'Ș', 520);
+        query = TwoPartConcatProxy.B<string, string>(query, "[connectionstring]=@connectionstring ", 'Ș', 520);
         if (bname)
         {
           // update the name
-          query = FLZ.B<string, string>(query, ",[username]=@newusername ", 'Ǔ', 451);
+          query = TwoPartConcatProxy.B<string, string>(query, ",[username]=@newusername ", 'Ǔ', 451);
         } // End of If
         if (bconn)
         {
           // update the connection name
-          query = FLZ.B<string, string>(query, ",[connectionname]=@newconnectionname ", '~', 110);
+          query = TwoPartConcatProxy.B<string, string>(query, ",[connectionname]=@newconnectionname ", '~', 110);
         } // End of If
         // Both the old user name and the old connection name identify the row, so the current
         // values must be set even when new ones are given.
-        query = FLZ.B<string, string>(query, "WHERE [username]=@username AND [connectionname]=@connectionname", 'ʉ', 665);
+        query = TwoPartConcatProxy.B<string, string>(query, "WHERE [username]=@username AND [connectionname]=@connectionname", 'ʉ', 665);
         ESp args = new ESp();
         args.Add(new ESH("connectionstring", connection.GetConnectionString()));
         // Each parameter is added only under the same flag as its clause above, and the two must

@@ -295,7 +295,7 @@ namespace kwo170n
 			{
 				String key = (String)oid.Current;
 				String value = (String)MAP_OID_DN[key];
-				if (Fkj.Q(id, value, 466, 488))
+				if (StringEqualsProxy.Q(id, value, 466, 488))
 				{
 					return key;
 				}
@@ -306,10 +306,10 @@ namespace kwo170n
 		private static int getValueType(String id)
 		{
 			int tag;
-			if (Fkj.Q(id, "1.2.840.113549.1.9.1", 848, 874)
-					|| Fkj.Q(id, "0.9.2342.19200300.100.1.25", 972, 1014)
-					|| Fkj.Q(id, "0.9.2342.19200300.100.1.3", 497, 459)
-					|| Fkj.Q(id, "1.2.840.113549.1.9.2", 813, 791)) 
+			if (StringEqualsProxy.Q(id, "1.2.840.113549.1.9.1", 848, 874)
+					|| StringEqualsProxy.Q(id, "0.9.2342.19200300.100.1.25", 972, 1014)
+					|| StringEqualsProxy.Q(id, "0.9.2342.19200300.100.1.3", 497, 459)
+					|| StringEqualsProxy.Q(id, "1.2.840.113549.1.9.2", 813, 791)) 
 			{
 				tag = 22;
 			}
@@ -759,9 +759,9 @@ namespace kwo170n
 				byte[] hmacKey = null;
 				String algorithm = "";
 				int keysize = 0;
-				if (Fkj.Q(csCipher, "DES-EDE3-CBC", 348, 358)
-						|| Fkj.Q(csCipher, "3des-cbc", 1017, 963)
-						|| Fkj.Q(csCipher, "DES-EDE3-CFB", 249, 195))
+				if (StringEqualsProxy.Q(csCipher, "DES-EDE3-CBC", 348, 358)
+						|| StringEqualsProxy.Q(csCipher, "3des-cbc", 1017, 963)
+						|| StringEqualsProxy.Q(csCipher, "DES-EDE3-CFB", 249, 195))
 				{
 					algorithm = "3des";
 					keysize = 24;
@@ -845,9 +845,9 @@ namespace kwo170n
 			int keysize = 0;
 
 			if (TextByteUtil.ca(csCipher)
-					|| Fkj.Q(csCipher, "DES-EDE3-CBC", 649, 691)
-					|| Fkj.Q(csCipher, "3des-cbc", 1007, 981)
-					|| Fkj.Q(csCipher, "DES-EDE3-CFB", 1011, 969)) 
+					|| StringEqualsProxy.Q(csCipher, "DES-EDE3-CBC", 649, 691)
+					|| StringEqualsProxy.Q(csCipher, "3des-cbc", 1007, 981)
+					|| StringEqualsProxy.Q(csCipher, "DES-EDE3-CFB", 1011, 969)) 
 			{
 				algorithm = "3des";
 				keysize = 24;
@@ -928,7 +928,7 @@ namespace kwo170n
 			{
 				csCipher = Http2ConnectionState.T(csCipher, 676, '\u0283');
 				SymmetricAlgorithm algo = null;
-				if (Fkj.Q(csCipher, "aes256-cbc", 718, 756))
+				if (StringEqualsProxy.Q(csCipher, "aes256-cbc", 718, 756))
 				{
 					try 
 					{
@@ -1019,11 +1019,11 @@ namespace kwo170n
 		public static byte[] getEncPrivateKey(String subject, int serialNumber, String sPassword, int startOffset, int validity, RSS cert, Raa certInfo, ObjectVector extensions, int keySize, String signerAlgorithm)
 		{
 			String publicKeyEncryptionOID = "1.2.840.113549.1.1.1";
-			if (cert != null && Fkj.Q(cert.Dz(), "X957_DSA", 564, 526))
+			if (cert != null && StringEqualsProxy.Q(cert.Dz(), "X957_DSA", 564, 526))
 			{
 				publicKeyEncryptionOID = "1.2.840.10040.4.1";
 			}
-			else if (certInfo != null && Fkj.Q(certInfo.u(), "X957_DSA", 88, 98))
+			else if (certInfo != null && StringEqualsProxy.Q(certInfo.u(), "X957_DSA", 88, 98))
 			{
 				publicKeyEncryptionOID = "1.2.840.10040.4.1";
 			}
@@ -1031,7 +1031,7 @@ namespace kwo170n
 			AsymmetricAlgorithm generator = null;
 			Object key = null;
 			PrivateKeyInfoElement privateKeyInfo = null;
-			if (Fkj.Q(publicKeyEncryptionOID, "1.2.840.113549.1.1.1", 359, 349))
+			if (StringEqualsProxy.Q(publicKeyEncryptionOID, "1.2.840.113549.1.1.1", 359, 349))
 			{
 				generator = (AsymmetricAlgorithm)EZd.yo("RSA");
 				EZd.yx(generator, keySize);
@@ -1039,7 +1039,7 @@ namespace kwo170n
 				privateKeyInfo = getPrivateKeyInfo(rsaSpec);
 				key = rsaSpec;
 			}
-			else if (Fkj.Q(publicKeyEncryptionOID, "1.2.840.10040.4.1", 939, 913))
+			else if (StringEqualsProxy.Q(publicKeyEncryptionOID, "1.2.840.10040.4.1", 939, 913))
 			{
 				generator = (AsymmetricAlgorithm)EZd.yo("DSA");
 				EZd.yx(generator, keySize);
@@ -1189,7 +1189,7 @@ namespace kwo170n
 			certificate.Q.v.v = getParsedDN(subject);
 			byte[] encoded = null;
 
-			if (Fkj.Q(keyAlgorithm, "1.2.840.113549.1.1.1", 142, 180))
+			if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.113549.1.1.1", 142, 180))
 			{
 				RSAParameters rsaKey = (RSAParameters)oKey;
 				ROu publicKey = new ROu();
@@ -1203,7 +1203,7 @@ namespace kwo170n
 				certificate.Q.ihe.ihc = publicKey;
 				certificate.Q.j.x.R = signatureOID;
 			}
-			else if (Fkj.Q(keyAlgorithm, "1.2.840.10040.4.1", 369, 331))
+			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.10040.4.1", 369, 331))
 			{
 				DSAParameters dsaKey = (DSAParameters)oKey;
 				RMp parameters = new RMp();
@@ -1221,7 +1221,7 @@ namespace kwo170n
 				certificate.Q.ihe.t.iha = parameters;
 				certificate.Q.j.x.R = signatureOID;
 			}
-			else if (Fkj.Q(keyAlgorithm, "1.2.840.10045.2.1", 473, 483))
+			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.10045.2.1", 473, 483))
 			{
 				EZB ecKeyEncodingParameters = (EZB)oKey;
 				if (ecKeyEncodingParameters.t == null || ecKeyEncodingParameters.M == null)
@@ -1293,13 +1293,13 @@ namespace kwo170n
 					throw new CodedException("Issue EC certificate is not supported.");
 				}
 			}
-			else if (Fkj.Q(keyAlgorithm, "1.2.840.113549.1.1.1", 598, 620))
+			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.113549.1.1.1", 598, 620))
 			{
 				certificate.T.x.R = signatureOID;
 				RSAParameters pKey = (RSAParameters)oKey;
 				encoded = (byte[])EZd.P(pKey, certificate.Q.u(), getHashAlg(signatureOID));
 			}
-			else if (Fkj.Q(keyAlgorithm, "1.2.840.10040.4.1", 209, 235))
+			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.10040.4.1", 209, 235))
 			{
 				certificate.T.x.R = signatureOID;
 				DSAParameters pKey = (DSAParameters)oKey;
@@ -1309,7 +1309,7 @@ namespace kwo170n
 				sig.w.t = TextByteUtil.S(sigBytes, 20, 20);
 				encoded = sig.u();
 			}
-			else if (Fkj.Q(keyAlgorithm, "1.2.840.10045.2.1", 596, 622))
+			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.10045.2.1", 596, 622))
 			{
 				certificate.T.x.R = signatureOID;
 				EZB ecPKey = (EZB)oKey;
@@ -1368,27 +1368,27 @@ namespace kwo170n
 		private static String getHashAlg(String OID)
 		{
 			String alg;
-			if (Fkj.Q(OID, "1.2.840.113549.1.1.2", 610, 600))
+			if (StringEqualsProxy.Q(OID, "1.2.840.113549.1.1.2", 610, 600))
 			{
 				alg = "MD2";
 			}
-			else if (Fkj.Q(OID, "1.2.840.113549.1.1.4", 685, 663))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.113549.1.1.4", 685, 663))
 			{
 				alg = "MD5";
 			}
-			else if (Fkj.Q(OID, "1.2.840.113549.1.1.5", 601, 611) || Fkj.Q(OID, "1.3.14.3.2.29", 276, 302))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.113549.1.1.5", 601, 611) || StringEqualsProxy.Q(OID, "1.3.14.3.2.29", 276, 302))
 			{
 				alg = "SHA1";
 			}
-			else if (Fkj.Q(OID, "1.2.840.113549.1.1.11", 690, 648))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.113549.1.1.11", 690, 648))
 			{
 				alg = "SHA256";
 			}
-			else if (Fkj.Q(OID, "1.2.840.113549.1.1.12", 34, 24))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.113549.1.1.12", 34, 24))
 			{
 				alg = "SHA384";
 			}
-			else if (Fkj.Q(OID, "1.2.840.113549.1.1.13", 255, 197))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.113549.1.1.13", 255, 197))
 			{
 				alg = "SHA512";
 			}
@@ -1406,23 +1406,23 @@ namespace kwo170n
 		private static String getECHashAlg(String OID)
 		{
 			String alg;
-			if (Fkj.Q(OID, "1.2.840.10045.4.1", 637, 583))
+			if (StringEqualsProxy.Q(OID, "1.2.840.10045.4.1", 637, 583))
 			{
 				alg = "SHA1";
 			}
-			else if (Fkj.Q(OID, "1.2.840.10045.4.3.2", 291, 281))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.10045.4.3.2", 291, 281))
 			{
 				alg = "SHA256";
 			}
-			else if (Fkj.Q(OID, "1.2.840.10045.4.3.3", 843, 881))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.10045.4.3.3", 843, 881))
 			{
 				alg = "SHA384";
 			}
-			else if (Fkj.Q(OID, "1.2.840.10045.4.3.4", 598, 620))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.10045.4.3.4", 598, 620))
 			{
 				alg = "SHA512";
 			}
-			else if (Fkj.Q(OID, "1.2.840.10045.4.3.1", 877, 855))
+			else if (StringEqualsProxy.Q(OID, "1.2.840.10045.4.3.1", 877, 855))
 			{
 				alg = "SHA224";
 			}
@@ -1509,27 +1509,27 @@ namespace kwo170n
 		private static byte[] pbeEncrypt(byte[] content, String algorithm, byte[] salt, int iterationCount, String password)
 		{
 			int keysize = 40;
-			if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.1", 144, 170))
+			if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.1", 144, 170))
 			{
 				keysize = 128;
 			}
-			else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.2", 306, 264))
+			else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.2", 306, 264))
 			{
 				keysize = 40;
 			}
-			else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.3", 610, 600))
+			else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.3", 610, 600))
 			{
 				keysize = 192;
 			}
-			else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.4", 941, 919))
+			else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.4", 941, 919))
 			{
 				keysize = 128;
 			}
-			else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.5", 942, 916))
+			else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.5", 942, 916))
 			{
 				keysize = 128;
 			}
-			else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.6", 274, 296))
+			else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.6", 274, 296))
 			{
 				keysize = 40;
 			}
@@ -1542,7 +1542,7 @@ namespace kwo170n
 			{
 				byte[] key = (byte[])gen.L(iterationCount, keysize / 8);
 				byte[] kiv = (byte[])gen.E(iterationCount, 8);
-				if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.1", 245, 207) || Fkj.Q(algorithm, "1.2.840.113549.1.12.1.2", 425, 403))
+				if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.1", 245, 207) || StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.2", 425, 403))
 				{
 					if (ComponentCore.K)
 					{
@@ -1551,11 +1551,11 @@ namespace kwo170n
 					}
 					b = RBg.y(content, key);
 				}
-				else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.3", 618, 592) || Fkj.Q(algorithm, "1.2.840.113549.1.12.1.4", 411, 417))
+				else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.3", 618, 592) || StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.4", 411, 417))
 				{
 					b = RBd.K(content, key, kiv);
 				}
-				else if (Fkj.Q(algorithm, "1.2.840.113549.1.12.1.5", 386, 440) || Fkj.Q(algorithm, "1.2.840.113549.1.12.1.6", 24, 34))
+				else if (StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.5", 386, 440) || StringEqualsProxy.Q(algorithm, "1.2.840.113549.1.12.1.6", 24, 34))
 				{
 					if (ComponentCore.K)
 					{
@@ -1795,35 +1795,35 @@ namespace kwo170n
 
 		public static String getAlgorithmName(String msg)
 		{
-			if (Fkj.Q(msg, "1.3.14.3.2.29", 412, 422))
+			if (StringEqualsProxy.Q(msg, "1.3.14.3.2.29", 412, 422))
 			{
 				return "sha1RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.5", 20, 46))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.5", 20, 46))
 			{
 				return "RSA_SHA1RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10040.4.3", 437, 399))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10040.4.3", 437, 399))
 			{
 				return "DATA_STRUCTURE";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.4", 829, 775))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.4", 829, 775))
 			{
 				return "RSA_MD5";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10045.4.1", 611, 601))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10045.4.1", 611, 601))
 			{
 				return "ECDSA_SHA1";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10045.4.3.1", 744, 722))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10045.4.3.1", 744, 722))
 			{
 				return "ECDSA_SHA224";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10045.4.3.2", 646, 700))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10045.4.3.2", 646, 700))
 			{
 				return "ECDSA_SHA256";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10045.4.3.3", 821, 783))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10045.4.3.3", 821, 783))
 			{
 				return "ECDSA_SHA384";
 			}
@@ -1836,379 +1836,379 @@ namespace kwo170n
 
 		public static String getOIDName(String msg)
 		{
-			if (Fkj.Q(msg, "1.2.840.113549", 131, 185))
+			if (StringEqualsProxy.Q(msg, "1.2.840.113549", 131, 185))
 			{
 				return "RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1", 383, 325))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1", 383, 325))
 			{
 				return "PKCS";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.2", 448, 506))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.2", 448, 506))
 			{
 				return "RSA_HASH";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.3", 337, 363))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.3", 337, 363))
 			{
 				return "RSA_ENCRYPT";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1", 719, 757))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1", 719, 757))
 			{
 				return "PKCS_1";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.2", 16, 42))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.2", 16, 42))
 			{
 				return "PKCS_2";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.3", 598, 620))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.3", 598, 620))
 			{
 				return "PKCS_3";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.4", 173, 151))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.4", 173, 151))
 			{
 				return "PKCS_4";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.5", 258, 312))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.5", 258, 312))
 			{
 				return "PKCS_5";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.6", 321, 379))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.6", 321, 379))
 			{
 				return "PKCS_6";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7", 412, 422))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7", 412, 422))
 			{
 				return "PKCS_7";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.8", 734, 740))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.8", 734, 740))
 			{
 				return "PKCS_8";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9", 324, 382))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9", 324, 382))
 			{
 				return "PKCS_9";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.10", 865, 859))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.10", 865, 859))
 			{
 				return "PKCS_10";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.12", 579, 633))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.12", 579, 633))
 			{
 				return "PKCS_12";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.2", 107, 81))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.2", 107, 81))
 			{
 				return "RSA_MD2";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.3", 299, 273))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.3", 299, 273))
 			{
 				return "RSA_MD4";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.4", 707, 761))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.4", 707, 761))
 			{
 				return "RSA_MD5";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.1", 846, 884))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.1", 846, 884))
 			{
 				return "RSA_RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.2", 271, 309))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.2", 271, 309))
 			{
 				return "RSA_MD2RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.3", 173, 151))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.3", 173, 151))
 			{
 				return "RSA_MD4RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.4", 155, 161))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.4", 155, 161))
 			{
 				return "RSA_MD5RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.5", 240, 202))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.5", 240, 202))
 			{
 				return "RSA_SHA1RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.6", 349, 359))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.6", 349, 359))
 			{
 				return "RSA_SETOAEP_RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.11", 971, 1009))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.11", 971, 1009))
 			{
 				return "RSA_SHA256RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.12", 237, 215))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.12", 237, 215))
 			{
 				return "RSA_SHA384RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.13", 886, 844))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.13", 886, 844))
 			{
 				return "RSA_SHA512RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.1.14", 225, 219))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.1.14", 225, 219))
 			{
 				return "RSA_SHA224RSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.3.1", 1012, 974))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.3.1", 1012, 974))
 			{
 				return "RSA_DH";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.1", 813, 791))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.1", 813, 791))
 			{
 				return "RSA_data";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.2", 824, 770))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.2", 824, 770))
 			{
 				return "RSA_signedData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.3", 666, 672))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.3", 666, 672))
 			{
 				return "RSA_envelopedData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.4", 401, 427))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.4", 401, 427))
 			{
 				return "RSA_signEnvData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.5", 339, 361))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.5", 339, 361))
 			{
 				return "RSA_digestedData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.5", 1008, 970))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.5", 1008, 970))
 			{
 				return "RSA_hashedData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.7.6", 513, 571))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.7.6", 513, 571))
 			{
 				return "RSA_encryptedData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.1", 629, 591))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.1", 629, 591))
 			{
 				return "RSA_emailAddr";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.2", 790, 812))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.2", 790, 812))
 			{
 				return "RSA_unstructName";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.3", 606, 612))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.3", 606, 612))
 			{
 				return "RSA_contentType";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.4", 27, 33))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.4", 27, 33))
 			{
 				return "RSA_messageDigest";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.5", 191, 133))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.5", 191, 133))
 			{
 				return "RSA_signingTime";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.6", 456, 498))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.6", 456, 498))
 			{
 				return "RSA_counterSign";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.7", 754, 712))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.7", 754, 712))
 			{
 				return "RSA_challengePwd";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.8", 769, 827)) {
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.8", 769, 827)) {
 				return "RSA_unstructAddr";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.9", 872, 850)) {
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.9", 872, 850)) {
 				return "RSA_extCertAttrs";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.15", 260, 318)) {
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.15", 260, 318)) {
 				return "RSA_SMIMECapabilities";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.1.9.15.1", 380, 326)) {
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.1.9.15.1", 380, 326)) {
 				return "RSA_preferSignedData";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.3.2", 570, 512))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.3.2", 570, 512))
 			{
 				return "RSA_RC2CBC";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.3.4", 464, 490))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.3.4", 464, 490))
 			{
 				return "RSA_RC4";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.3.7", 329, 371))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.3.7", 329, 371))
 			{
 				return "RSA_DES_EDE3_CBC";
 			}
-			else if (Fkj.Q(msg, "1.2.840.113549.3.9", 529, 555))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.113549.3.9", 529, 555))
 			{
 				return "RSA_RC5_CBCPad";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10046", 928, 922))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10046", 928, 922))
 			{
 				return "ANSI_x942";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10046.2.1", 921, 931))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10046.2.1", 921, 931))
 			{
 				return "ANSI_x942_DH";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10040", 375, 333))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10040", 375, 333))
 			{
 				return "X957";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10040.4.1", 648, 690))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10040.4.1", 648, 690))
 			{
 				return "X957_DSA";
 			}
-			else if (Fkj.Q(msg, "1.2.840.10040.4.3", 999, 989))
+			else if (StringEqualsProxy.Q(msg, "1.2.840.10040.4.3", 999, 989))
 			{
 				return "DATA_STRUCTURE";
 			}
-			else if (Fkj.Q(msg, "2.16.840.1.101.3.4.3.2", 143, 181))
+			else if (StringEqualsProxy.Q(msg, "2.16.840.1.101.3.4.3.2", 143, 181))
 			{
 				return "dsa-with-sha256";
 			}
-			else if (Fkj.Q(msg, "2.5", 98, 88))
+			else if (StringEqualsProxy.Q(msg, "2.5", 98, 88))
 			{
 				return "DS";
 			}
-			else if (Fkj.Q(msg, "2.5.8", 390, 444))
+			else if (StringEqualsProxy.Q(msg, "2.5.8", 390, 444))
 			{
 				return "DSALG";
 			}
-			else if (Fkj.Q(msg, "2.5.8.1", 481, 475))
+			else if (StringEqualsProxy.Q(msg, "2.5.8.1", 481, 475))
 			{
 				return "DSALG_CRPT";
 			}
-			else if (Fkj.Q(msg, "2.5.8.2", 154, 160))
+			else if (StringEqualsProxy.Q(msg, "2.5.8.2", 154, 160))
 			{
 				return "DSALG_HASH";
 			}
-			else if (Fkj.Q(msg, "2.5.8.3", 373, 335))
+			else if (StringEqualsProxy.Q(msg, "2.5.8.3", 373, 335))
 			{
 				return "DSALG_SIGN";
 			}
-			else if (Fkj.Q(msg, "2.5.8.1.1", 184, 130))
+			else if (StringEqualsProxy.Q(msg, "2.5.8.1.1", 184, 130))
 			{
 				return "DSALG_RSA";
 			}
-			else if (Fkj.Q(msg, "1.3.14", 468, 494))
+			else if (StringEqualsProxy.Q(msg, "1.3.14", 468, 494))
 			{
 				return "OIW";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2", 520, 562))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2", 520, 562))
 			{
 				return "OIWSEC";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.2", 769, 827))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.2", 769, 827))
 			{
 				return "OIWSEC_md4RSA";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.3", 332, 374))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.3", 332, 374))
 			{
 				return "OIWSEC_md5RSA";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.4", 1009, 971))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.4", 1009, 971))
 			{
 				return "OIWSEC_md4RSA2";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.6", 881, 843))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.6", 881, 843))
 			{
 				return "OIWSEC_desECB";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.7", 65, 123))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.7", 65, 123))
 			{
 				return "OIWSEC_desCBC";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.8", 502, 460))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.8", 502, 460))
 			{
 				return "OIWSEC_desOFB";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.9", 533, 559))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.9", 533, 559))
 			{
 				return "OIWSEC_desCFB";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.10", 100, 94))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.10", 100, 94))
 			{
 				return "OIWSEC_desMAC";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.11", 819, 777))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.11", 819, 777))
 			{
 				return "OIWSEC_rsaSign";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.12", 79, 117))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.12", 79, 117))
 			{
 				return "OIWSEC_dsa";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.13", 741, 735))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.13", 741, 735))
 			{
 				return "OIWSEC_shaDSA";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.14", 425, 403))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.14", 425, 403))
 			{
 				return "OIWSEC_mdc2RSA";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.15", 494, 468))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.15", 494, 468))
 			{
 				return "OIWSEC_shaRSA";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.16", 501, 463))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.16", 501, 463))
 			{
 				return "OIWSEC_dhCommMod";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.17", 711, 765))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.17", 711, 765))
 			{
 				return "OIWSEC_desEDE";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.18", 881, 843))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.18", 881, 843))
 			{
 				return "OIWSEC_sha";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.19", 315, 257))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.19", 315, 257))
 			{
 				return "OIWSEC_mdc2";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.20", 784, 810))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.20", 784, 810))
 			{
 				return "OIWSEC_dsaComm";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.21", 683, 657))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.21", 683, 657))
 			{
 				return "OIWSEC_dsaCommSHA";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.22", 284, 294))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.22", 284, 294))
 			{
 				return "OIWSEC_rsaXchg";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.23", 920, 930))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.23", 920, 930))
 			{
 				return "OIWSEC_keyHashSeal";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.24", 769, 827))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.24", 769, 827))
 			{
 				return "OIWSEC_md2RSASign";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.25", 26, 32))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.25", 26, 32))
 			{
 				return "OIWSEC_md5RSASign";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.26", 715, 753))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.26", 715, 753))
 			{
 				return "OIWSEC_sha1";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.27", 9, 51))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.27", 9, 51))
 			{
 				return "OIWSEC_dsaSHA1";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.28", 369, 331))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.28", 369, 331))
 			{
 				return "OIWSEC_dsaCommSHA1";
 			}
-			else if (Fkj.Q(msg, "1.3.14.3.2.29", 530, 552))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.3.2.29", 530, 552))
 			{
 				return "OIWSEC_sha1RSASign";
 			}
-			else if (Fkj.Q(msg, "1.3.14.7.2", 399, 437))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.7.2", 399, 437))
 			{
 				return "OIWDIR";
 			}
-			else if (Fkj.Q(msg, "1.3.14.7.2.1", 125, 71))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.7.2.1", 125, 71))
 			{
 				return "OIWDIR_CRPT";
 			}
-			else if (Fkj.Q(msg, "1.3.14.7.2.2", 896, 954))
+			else if (StringEqualsProxy.Q(msg, "1.3.14.7.2.2", 896, 954))
 			{
 				return "OIWDIR_HASH";
 			}
@@ -2642,15 +2642,15 @@ namespace kwo170n
 		public static String getSubjectKeyType(RXn subjectPKInfo)
 		{
 			String TypeName = subjectPKInfo.t.x.R;
-			if (Fkj.Q(TypeName, "1.2.840.113549.1.1.1", 525, 567))
+			if (StringEqualsProxy.Q(TypeName, "1.2.840.113549.1.1.1", 525, 567))
 			{
 				return "RSA_RSA";
 			}
-			else if (Fkj.Q(TypeName, "1.2.840.10040.4.1", 184, 130))
+			else if (StringEqualsProxy.Q(TypeName, "1.2.840.10040.4.1", 184, 130))
 			{
 				return "X957_DSA";
 			}
-			else if (Fkj.Q(TypeName, "1.2.840.10045.2.1", 624, 586))
+			else if (StringEqualsProxy.Q(TypeName, "1.2.840.10045.2.1", 624, 586))
 			{
 				return "IdEcPublicKey";
 			}
@@ -2728,11 +2728,11 @@ namespace kwo170n
 		{
 			byte[] data = subjectPKInfo.u();
 			String strType = subjectPKInfo.t.x.R;
-			if (Fkj.Q(strType, "1.2.840.113549.1.1.1", 0, 58))
+			if (StringEqualsProxy.Q(strType, "1.2.840.113549.1.1.1", 0, 58))
 			{
 				data = TextByteUtil.r(data, "RSA PUBLIC KEY");
 			}
-			else if (Fkj.Q(strType, "1.2.840.10040.4.1", 305, 267))
+			else if (StringEqualsProxy.Q(strType, "1.2.840.10040.4.1", 305, 267))
 			{
 				data = TextByteUtil.r(data, "DSA PUBLIC KEY");
 			}
@@ -2749,7 +2749,7 @@ namespace kwo170n
 				AttributeElement attribute = (AttributeElement)attrSet.L(i);
 
 				String oid = attribute.n.R;
-				if (!Fkj.Q(oid, "1.2.840.113549.1.9.14", 293, 287))
+				if (!StringEqualsProxy.Q(oid, "1.2.840.113549.1.9.14", 293, 287))
 				{
 					continue;
 				}
@@ -3081,27 +3081,27 @@ namespace kwo170n
 		public static String getSignatureHashAlg(String algOId)
 		{
 			String signatureOIDs;
-			if (Fkj.Q(algOId, "1.2.840.10040.4.3", 918, 940))
+			if (StringEqualsProxy.Q(algOId, "1.2.840.10040.4.3", 918, 940))
 			{
 				signatureOIDs = "SHA1";			// dsa-sha-1
 			}
-			else if (Fkj.Q(algOId, "2.16.840.1.101.3.4.3.2", 532, 558))
+			else if (StringEqualsProxy.Q(algOId, "2.16.840.1.101.3.4.3.2", 532, 558))
 			{
 				signatureOIDs = "SHA256";		// dsa-sha-256
 			}
-			else if (Fkj.Q(algOId, "1.2.840.113549.1.1.5", 356, 350))
+			else if (StringEqualsProxy.Q(algOId, "1.2.840.113549.1.1.5", 356, 350))
 			{
 				signatureOIDs = "SHA1";			// rsa-sha-1
 			}
-			else if (Fkj.Q(algOId, "1.2.840.113549.1.1.11", 574, 516))
+			else if (StringEqualsProxy.Q(algOId, "1.2.840.113549.1.1.11", 574, 516))
 			{
 				signatureOIDs = "SHA256";		// rsa-sha-256
 			}
-			else if (Fkj.Q(algOId, "1.2.840.113549.1.1.12", 509, 455))
+			else if (StringEqualsProxy.Q(algOId, "1.2.840.113549.1.1.12", 509, 455))
 			{
 				signatureOIDs = "SHA384";		// rsa-sha-384
 			}
-			else if (Fkj.Q(algOId, "1.2.840.113549.1.1.13", 412, 422))
+			else if (StringEqualsProxy.Q(algOId, "1.2.840.113549.1.1.13", 412, 422))
 			{
 				signatureOIDs = "SHA512";		// rsa-sha-512
 			}

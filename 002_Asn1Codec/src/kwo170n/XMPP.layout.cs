@@ -159,7 +159,7 @@ internal sealed class RaH:RdH, ITransferListener
 
   public static string[] i(string methods)
   {
-    if (Fkj.Q<string, string>(methods, "*", 448, 506))
+    if (StringEqualsProxy.Q<string, string>(methods, "*", 448, 506))
     {
       return RaH.AllAuthMethods;
     }
@@ -624,7 +624,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 881, '̅');
+      MonitorExitProxy.e<object>(sync, 881, '̅');
     }
   }
 
@@ -645,7 +645,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 254, '\u008A');
+      MonitorExitProxy.e<object>(sync, 254, '\u008A');
     }
   }
 
@@ -666,7 +666,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 933, 'ϑ');
+      MonitorExitProxy.e<object>(sync, 933, 'ϑ');
     }
   }
 
@@ -687,7 +687,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 691, 'ˇ');
+      MonitorExitProxy.e<object>(sync, 691, 'ˇ');
     }
   }
 
@@ -1167,7 +1167,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 724, 'ʠ');
+      MonitorExitProxy.e<object>(sync, 724, 'ʠ');
     }
   }
 
@@ -1205,7 +1205,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 811, '͟');
+      MonitorExitProxy.e<object>(sync, 811, '͟');
     }
   }
 
@@ -1274,14 +1274,14 @@ internal sealed class RaH:RdH, ITransferListener
       }
 
       string request = 
-          FLZ.B<string, string>("<iq type='get' id='", this.NextIqId(), 'ͦ', 886);
+          TwoPartConcatProxy.B<string, string>("<iq type='get' id='", this.NextIqId(), 'ͦ', 886);
       if (this.WY != null && aR.h<string>(this.WY, '7', 'R') > 0)
       {
         request = 
             RvB.J<string, string, string>(request, "' to='", this.g(), 'ɼ', 586);
       }
 
-      request = FLZ.B<string, string>(request, "'><query xmlns='jabber:iq:register'/></iq>", '.', 62);
+      request = TwoPartConcatProxy.B<string, string>(request, "'><query xmlns='jabber:iq:register'/></iq>", '.', 62);
 
       try
       {
@@ -1326,7 +1326,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     catch (CodedException ex)
     {
-      throw new CodedException(603, FLZ.B<string, string>("XML data is invalid: ", CodedException.P(ex), 'Ϣ', 1010));
+      throw new CodedException(603, TwoPartConcatProxy.B<string, string>("XML data is invalid: ", CodedException.P(ex), 'Ϣ', 1010));
     }
   }
 
@@ -1548,7 +1548,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       Rwv digest = new Rwv();
       digest.a(1);
-      digest.P(FLZ.B<string, string>("xmpp/", this.g(), '˹', 745));
+      digest.P(TwoPartConcatProxy.B<string, string>("xmpp/", this.g(), '˹', 745));
       digest.a(this.state.p.UE());
 
       string response = digest.cj(this.S(), this.Q(), this.WS);
@@ -1586,7 +1586,7 @@ internal sealed class RaH:RdH, ITransferListener
       while (this.IsElement("challenge", SaslNamespace))
       {
         string challenge = this.state.p.UE();
-        if (Fkj.Q<string, string>(challenge, "=", 86, 108))
+        if (StringEqualsProxy.Q<string, string>(challenge, "=", 86, 108))
         {
           challenge = "";
         }
@@ -1610,7 +1610,7 @@ internal sealed class RaH:RdH, ITransferListener
       string servicePrincipal = this.bO() as string;
       if (!(servicePrincipal != null && aR.h<string>(servicePrincipal, 'ɍ', 'Ȩ') != 0))
       {
-        servicePrincipal = FLZ.B<string, string>("XMPP/", this.mV(), 'ȷ', 551);
+        servicePrincipal = TwoPartConcatProxy.B<string, string>("XMPP/", this.mV(), 'ȷ', 551);
       }
 
       string token = B("Kerberos", this.S(), this.Q(), servicePrincipal, "");
@@ -1846,7 +1846,7 @@ internal sealed class RaH:RdH, ITransferListener
       string to = RvB.J<string, string, string>(" to='", this.E(user).t, "'", '.', 24);
       string from = RvB.J<string, string, string>(" from='", this.C(), "'", 'Ś', 364);
       string type = RvB.J<string, string, string>(" type='", RaH.MessageTypeNames[this.vj], "'", 'Ο', 937);
-      messageId = FLZ.B<string, string>("XMPPMessage", this.NextMessageId(), 'à', 240);
+      messageId = TwoPartConcatProxy.B<string, string>("XMPPMessage", this.NextMessageId(), 'à', 240);
 
       string thread = "";
       string subject = "";
@@ -2179,7 +2179,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       sessionData.v(gic);
       throw new CodedException(611, 
-                    FLZ.B<string, string>("Cannot send file: ", 
+                    TwoPartConcatProxy.B<string, string>("Cannot send file: ", 
                                           EYR.T<Exception>(ex, 879, '̏'), 
                                           '̐', 
                                           xi));
@@ -2367,7 +2367,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 185, 'Í');
+      MonitorExitProxy.e<object>(sync, 185, 'Í');
     }
 
     if (!(this.mI() || 
@@ -2438,7 +2438,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     finally
     {
-      FYj.e<object>(sync, 444, 'ǈ');
+      MonitorExitProxy.e<object>(sync, 444, 'ǈ');
     }
   }
 
@@ -2472,8 +2472,8 @@ internal sealed class RaH:RdH, ITransferListener
     {
       this.state.p.XX("str:text");
       errorMessage = 
-          FLZ.B<string, string>(aR.h<string>(errorMessage, 'ͱ', '̔') > 0 ? 
-                                  FLZ.B<string, string>(errorMessage, ": ", 'n', 126) : "", 
+          TwoPartConcatProxy.B<string, string>(aR.h<string>(errorMessage, 'ͱ', '̔') > 0 ? 
+                                  TwoPartConcatProxy.B<string, string>(errorMessage, ": ", 'n', 126) : "", 
                                 this.state.p.UE(), 
                                 '˹', 
                                 745);
@@ -2511,7 +2511,7 @@ internal sealed class RaH:RdH, ITransferListener
         errorMessage = 
             kwo170n.FL.t<string, string, string, string>(errorMessage, " (", code, ")", 540, 'Ɉ');
       }
-      else if (Fkj.Q<string, string>(type, "cancel", 549, 543) && this.state.p.pX() == 1)
+      else if (StringEqualsProxy.Q<string, string>(type, "cancel", 549, 543) && this.state.p.pX() == 1)
       {
         RaF condition = (RaF) this.state.p.bJ().r(0);
 
@@ -2535,7 +2535,7 @@ internal sealed class RaH:RdH, ITransferListener
       else
       {
         errorMessage = 
-            FLZ.B<string, string>(errorMessage, ".", 'ƫ', 443);
+            TwoPartConcatProxy.B<string, string>(errorMessage, ".", 'ƫ', 443);
       }
 
       error = new CodedException(R, errorMessage);
@@ -2543,7 +2543,7 @@ internal sealed class RaH:RdH, ITransferListener
     catch (CodedException ex) 
     { 
       errorMessage = 
-          FLZ.B<string, string>("XML data is invalid: ", CodedException.P(ex), '̴', 804);
+          TwoPartConcatProxy.B<string, string>("XML data is invalid: ", CodedException.P(ex), '̴', 804);
       error = new CodedException(ex, 603, errorMessage);
     }
 
@@ -2573,7 +2573,7 @@ internal sealed class RaH:RdH, ITransferListener
 
             ListAddProxy.R<object, ArrayList>(
                 this.serverAuthMethods, 
-                FLZ.B<string, string>("SASL/", this.state.p.UE(), 'ǁ', 465), 
+                TwoPartConcatProxy.B<string, string>("SASL/", this.state.p.UE(), 'ǁ', 465), 
                 323, 
                 288);
 
@@ -2648,7 +2648,7 @@ internal sealed class RaH:RdH, ITransferListener
   private bool IsElement(string xmlTag, string xmlNamespace)
   {
     if (aR.h<string>(xmlNamespace, '͙', '̼') <= 0 || 
-        Fkj.Q<string, string>(this.state.p.pi(), xmlNamespace, 633, 579))
+        StringEqualsProxy.Q<string, string>(this.state.p.pi(), xmlNamespace, 633, 579))
     {
       return this.state.p.pw().Equals(xmlTag);
     }
@@ -2659,7 +2659,7 @@ internal sealed class RaH:RdH, ITransferListener
 
   private bool IsNamespace(string xmlNamespace)
   {
-    return Fkj.Q<string, string>(this.state.p.pi(), xmlNamespace, 596, 622);
+    return StringEqualsProxy.Q<string, string>(this.state.p.pi(), xmlNamespace, 596, 622);
   }
 
 
@@ -3037,7 +3037,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       this.EndTransfer(session, messageID, false, true);
       this.YI(611, 
-              FLZ.B<string, string>("Read file error: ", CodedException.P(ex), 'Ɓ', 401));
+              TwoPartConcatProxy.B<string, string>("Read file error: ", CodedException.P(ex), 'Ɓ', 401));
     }
   }
 
@@ -3104,7 +3104,7 @@ internal sealed class RaH:RdH, ITransferListener
         this.SendIqError(messageID, from, "not-acceptable");
         this.EndTransfer(session, from, false, false);
         this.YI(611, 
-                FLZ.B<string, string>("Write file error: ", CodedException.P(ex), 'ē', 259));
+                TwoPartConcatProxy.B<string, string>("Write file error: ", CodedException.P(ex), 'ē', 259));
         return;
       }
     }
@@ -3209,14 +3209,14 @@ internal sealed class RaH:RdH, ITransferListener
       Raj session = (Raj) this.transferSessions.r(i);
 
       if (!bySessionId && 
-          Fkj.Q<string, string>(session.f, id, 473, 483) && 
+          StringEqualsProxy.Q<string, string>(session.f, id, 473, 483) && 
           (direction == -1 || session.igq == direction))
       {
         return session;
       }
 
       if (bySessionId && 
-          Fkj.Q<string, string>(session.l, id, 818, 776) && 
+          StringEqualsProxy.Q<string, string>(session.l, id, 818, 776) && 
           (direction == -1 || session.igq == direction))
       {
         return session;
@@ -3308,7 +3308,7 @@ internal sealed class RaH:RdH, ITransferListener
             }
             finally
             {
-              FYj.e<object>(sync, 148, 'à');
+              MonitorExitProxy.e<object>(sync, 148, 'à');
             }
           } // else
         } // else
@@ -3381,8 +3381,8 @@ internal sealed class RaH:RdH, ITransferListener
 
     if (!(result == null || aR.h<string>(result, '\u009B', 'þ') <= 0))
     {
-      response = FLZ.B<string, string>(response, "<error type='cancel'><", '̕', 773);
-      response = FLZ.B<string, string>(response, result, 'ȧ', 567);
+      response = TwoPartConcatProxy.B<string, string>(response, "<error type='cancel'><", '̕', 773);
+      response = TwoPartConcatProxy.B<string, string>(response, result, 'ȧ', 567);
       response = response + " xmlns='urn:ietf:params:xml:ns:xmpp-stanzas'/></error>";
     }
 
@@ -3409,7 +3409,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       if (this.state.pd)
       {
-        response = FLZ.B<string, string>(response, "<feature var='urn:xmpp:receipts'/>", '̗', 775);
+        response = TwoPartConcatProxy.B<string, string>(response, "<feature var='urn:xmpp:receipts'/>", '̗', 775);
       }
 
       response = response + "</query></iq>";
@@ -3539,7 +3539,7 @@ internal sealed class RaH:RdH, ITransferListener
 
   private string ComputeDigest()
   {
-    byte[] digest = TextByteUtil.HP(FLZ.B<string, string>(this.state.C, this.state.s, 'ƻ', 427));
+    byte[] digest = TextByteUtil.HP(TwoPartConcatProxy.B<string, string>(this.state.C, this.state.s, 'ƻ', 427));
 
     digest = TextByteUtil.K(7, digest);
 
@@ -3577,7 +3577,7 @@ internal sealed class RaH:RdH, ITransferListener
     // determine XML version
     string version = this.state.l.Dy("version");
 
-    if (Fkj.Q<string, string>(version, "1.0", 815, 789))
+    if (StringEqualsProxy.Q<string, string>(version, "1.0", 815, 789))
     {
       this.vg = 1;
     }
@@ -4122,7 +4122,7 @@ internal sealed class RaH:RdH, ITransferListener
                  bool emptyElement)
   {
     // Open tag.
-    RaH.AppendText(this.htmlWriter, FLZ.B<string, string>("<", qName, 'ǣ', 499));
+    RaH.AppendText(this.htmlWriter, TwoPartConcatProxy.B<string, string>("<", qName, 'ǣ', 499));
 
     if (TextByteUtil.Be(qName, "PRE"))
     {
@@ -4136,7 +4136,7 @@ internal sealed class RaH:RdH, ITransferListener
       string attributeName = attribute.y();
       string attributeValue = attribute.C();
 
-      RaH.AppendText(this.htmlWriter, FLZ.B<string, string>(" ", attributeName, 'ͨ', 888));
+      RaH.AppendText(this.htmlWriter, TwoPartConcatProxy.B<string, string>(" ", attributeName, 'ͨ', 888));
 
       if (aR.h<string>(attributeValue, '«', 'Î') > 0)
       {

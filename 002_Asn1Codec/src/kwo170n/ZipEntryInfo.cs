@@ -418,11 +418,11 @@ namespace kwo170n
 		{
 			// An empty password gives an empty key. With no encoding name set, the default
 			// conversion is used.
-			if (Fkj.Q<string, string>(password, "", 207, 245))
+			if (StringEqualsProxy.Q<string, string>(password, "", 207, 245))
 			{
 				return new byte[0];
 			}
-			if (Fkj.Q<string, string>(fields.EncodingName, "", 737, 731))
+			if (StringEqualsProxy.Q<string, string>(fields.EncodingName, "", 737, 731))
 			{
 				return TextByteUtil.HP(password);
 			}

@@ -366,7 +366,7 @@ namespace kwo170n
     /// </summary>
     private int ReadPending(byte[] target, int targetOffset, int count)
     {
-      count = FFC.j(pending.A, count, 269, 383);
+      count = MathMinProxy.j(pending.A, count, 269, 383);
       nFj.x<Array, Array>(buffer, this.offset, target, targetOffset, count, 682, 762);
       this.offset += count;
       var self = this;
@@ -461,7 +461,7 @@ namespace kwo170n
     private static string[] GetProxyServers()
     {
       object servers;
-      var enabled = !Fkj.Q<string, string>(ReadValue(Microsoft.Win32.Registry.CurrentUser, InternetSettingsKey, "ProxyEnable"), "0", 470, 492);
+      var enabled = !StringEqualsProxy.Q<string, string>(ReadValue(Microsoft.Win32.Registry.CurrentUser, InternetSettingsKey, "ProxyEnable"), "0", 470, 492);
       if(!enabled)
       {
         servers = new string[0];
@@ -487,7 +487,7 @@ namespace kwo170n
       while(!(index >= list.Length))
       {
         var proxy = new RiZ(list[index]);
-        bool differs = !Fkj.Q<string, string>(scheme, proxy.W, 318, 260);
+        bool differs = !StringEqualsProxy.Q<string, string>(scheme, proxy.W, 318, 260);
         if(!differs)
         {
           found = proxy;

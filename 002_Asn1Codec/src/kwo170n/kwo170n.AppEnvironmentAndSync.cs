@@ -543,7 +543,7 @@ namespace kwo170n
             // Transactions only run on System.Data.SQLite, and only when its assembly can be
             // loaded. Otherwise this returns null, not an empty array, so callers must check for
             // null.
-            if (provider == null || !Fkj.Q<string, string>(Http2ConnectionState.T<string>(provider, 840, 'ͯ'), Http2ConnectionState.T<string>("System.Data.SQLite", 311, 'Đ'), 535, 557) || !getSQLiteJournalAndNoSyncEnabled())
+            if (provider == null || !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(provider, 840, 'ͯ'), Http2ConnectionState.T<string>("System.Data.SQLite", 311, 'Đ'), 535, 557) || !getSQLiteJournalAndNoSyncEnabled())
             {
                 return null;
             }
@@ -557,7 +557,7 @@ namespace kwo170n
 
         public static IScriptItem[] EndTransaction(IOperationContext request, string provider, string connection, string transactionId, bool commit)
         {
-            if (provider == null || !Fkj.Q<string, string>(Http2ConnectionState.T<string>(provider, 179, '\u0094'), Http2ConnectionState.T<string>("System.Data.SQLite", 834, 'ͥ'), 720, 746) || !getSQLiteJournalAndNoSyncEnabled())
+            if (provider == null || !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(provider, 179, '\u0094'), Http2ConnectionState.T<string>("System.Data.SQLite", 834, 'ͥ'), 720, 746) || !getSQLiteJournalAndNoSyncEnabled())
             {
                 return null;
             }
@@ -632,7 +632,7 @@ namespace kwo170n
             // same SQLite options.
             ndocParams.xz(database_connstr_attrib_name, syncConvertConnString(ndocParams.YY("provider"), ndocParams.YY(database_connstr_attrib_name)));
             SyncResultCollector collector = new SyncResultCollector(request, execMode);
-            request.p(FLZ.B<string, string>(execMode, command, '̂', 786), ndocParams, collector, nResult, nSpecifcParams);
+            request.p(TwoPartConcatProxy.B<string, string>(execMode, command, '̂', 786), ndocParams, collector, nResult, nSpecifcParams);
             return collector.f();
         }
 
@@ -648,7 +648,7 @@ namespace kwo170n
                     // ";synchronous=normal;" and then ";journal mode=WAL;" added to it.
                     if (!FRH.f<string, string>(conn, "synchronous=", 903, 'Ϙ'))
                     {
-                        conn = FLZ.B<string, string>(conn, ";synchronous=normal;", 'ǹ', 489);
+                        conn = TwoPartConcatProxy.B<string, string>(conn, ";synchronous=normal;", 'ǹ', 489);
                     }
                     if (!FRH.f<string, string>(conn, "journal mode=", 280, 'Ň'))
                     {
@@ -707,7 +707,7 @@ namespace kwo170n
             var values = request.IM();
             // Only outputs prefixed with the mode (for example "db:") are kept, and the prefix is
             // stripped, so "db:id" is stored as "id".
-            var keys = param.Yt(FLZ.B<string, string>(execMode, ":*", '\b', 24));
+            var keys = param.Yt(TwoPartConcatProxy.B<string, string>(execMode, ":*", '\b', 24));
             for (var i = 0; i < keys.Length; i++)
             {
                 var key = keys[i];
@@ -738,7 +738,7 @@ namespace kwo170n
     {
         public static string LockWrite(IOperationContext request, string directory, string filename)
         {
-            string lockPath = Epn.T(directory, FLZ.B<string, string>(Epn.C(request, filename), ".lock", 'Ű', 352));
+            string lockPath = Epn.T(directory, TwoPartConcatProxy.B<string, string>(Epn.C(request, filename), ".lock", 'Ű', 352));
             // An existing lock file means someone else holds the lock. The empty string means the
             // lock was not taken, the same as on failure.
             if (Epn.Kj(lockPath))

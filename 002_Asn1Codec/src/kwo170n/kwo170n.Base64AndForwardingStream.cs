@@ -162,7 +162,7 @@ namespace kwo170n {
 		private void ReadRecipientInfos() {
 			try {
 				ROX envelope = (ROX)context.x.o.b;
-				if (!Fkj.Q<string, string>(((ObjectIdentifierElement)envelope.K.R).R, "1.2.840.113549.1.7.1", 581, 639)) {
+				if (!StringEqualsProxy.Q<string, string>(((ObjectIdentifierElement)envelope.K.R).R, "1.2.840.113549.1.7.1", 581, 639)) {
 					throw new CodedException(193, "Unrecognized encrypted content type.");
 				}
 				if (envelope.t.f() == 0) {
@@ -174,7 +174,7 @@ namespace kwo170n {
 					string serial = EdE.F<string>(new Asn1Codec.BigNumber(1, serialBytes).vi(16), 8, '5');
 					// A leading "0" is added when the length check gives an odd result, so the hex
 					// serial has an even digit count.
-					serial = aR.h<string>(serial, '\u0381', 'Ϥ') % 2 == 1 ? FLZ.B<string, string>("0", serial, 'ē', 259) : serial;
+					serial = aR.h<string>(serial, '\u0381', 'Ϥ') % 2 == 1 ? TwoPartConcatProxy.B<string, string>("0", serial, 'ē', 259) : serial;
 					ObjectVector issuer = recipient.j.h.v.K as ObjectVector;
 					string subject = "";
 					for (int n = 0; n < issuer.v(); n++) {
@@ -196,13 +196,13 @@ namespace kwo170n {
 							}
 							// Each attribute is placed in front of the ones before it, separated
 							// by CRLF, so the subject lists attributes in reverse order.
-							subject = FL.t<string, string, string, string>(oid, "=", value, aR.h<string>(subject, 'ȕ', 'ɰ') > 0 ? FLZ.B<string, string>("\r\n", subject, 'ͧ', 887) : subject, 669, 'ˉ');
+							subject = FL.t<string, string, string, string>(oid, "=", value, aR.h<string>(subject, 'ȕ', 'ɰ') > 0 ? TwoPartConcatProxy.B<string, string>("\r\n", subject, 'ͧ', 887) : subject, 669, 'ˉ');
 						}
 					}
 					context.K.YR(subject, serial, envelope.K.K.x.R);
 				}
 			} catch (Exception ex) {
-				string message = FLZ.B<string, string>("Unable to decrypt message: get recipient info - ", CodedException.P(ex), 'ˀ', 720);
+				string message = TwoPartConcatProxy.B<string, string>("Unable to decrypt message: get recipient info - ", CodedException.P(ex), 'ˀ', 720);
 				if (ex is CodedException) {
 					message = string.Concat(new object[] { message, " (Code ", ((CodedException)ex).T(), ")" });
 				}

@@ -442,7 +442,7 @@ namespace kwo170n
 			{
 				if (h != null)
 				{
-					h.xx(0, "", FLZ.B<string, string>("Cache failed: ", Epn.FK(ex), '\u0092', 130));
+					h.xx(0, "", TwoPartConcatProxy.B<string, string>("Cache failed: ", Epn.FK(ex), '\u0092', 130));
 				}
 				throw;
 			}
@@ -497,7 +497,7 @@ namespace kwo170n
 			{
 				if (h != null)
 				{
-					h.xx(0, "", FLZ.B<string, string>("Delete from Cache failed: ", Epn.FK(ex), 'y', 105));
+					h.xx(0, "", TwoPartConcatProxy.B<string, string>("Delete from Cache failed: ", Epn.FK(ex), 'y', 105));
 				}
 				throw;
 			}

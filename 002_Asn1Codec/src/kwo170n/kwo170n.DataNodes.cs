@@ -293,7 +293,7 @@ namespace kwo170n
 				return null;
 			}
 			string dataTypeName = this.readerHolder.f.GetDataTypeName(index);
-			if (Fkj.Q<string, string>(dataTypeName, "CLOB", 607, 613))
+			if (StringEqualsProxy.Q<string, string>(dataTypeName, "CLOB", 607, 613))
 			{
 				string text = this.readerHolder.f.GetValue(index) as string;
 				if (text != null)

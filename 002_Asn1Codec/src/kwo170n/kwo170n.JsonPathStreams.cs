@@ -69,7 +69,7 @@ namespace kwo170n
                         // decides whether the child is named by an array index or left as an empty
                         // segment.
                         int index = W.xi() - 2;
-                        if (Fkj.Q<string, string>(W.xS(index), "[", 344, 354))
+                        if (StringEqualsProxy.Q<string, string>(W.xS(index), "[", 344, 354))
                         {
                             PushPath(StringConcatProxy.K<object, object, object>("[", W.xC(index), "]", '|', 44));
                         }
@@ -80,7 +80,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        PushPath(FLZ.B<string, string>("/", name, 'ˈ', 728));
+                        PushPath(TwoPartConcatProxy.B<string, string>("/", name, 'ˈ', 728));
                     }
                 }
                 else
@@ -258,7 +258,7 @@ namespace kwo170n
                             // A capture starts only when none is running or the key differs from
                             // the one in progress. This prevents the same subtree from starting
                             // twice.
-                            if (this.pathTracker.K() || !Fkj.Q<string, string>(this.pathTracker.v(), key, 960, 1018))
+                            if (this.pathTracker.K() || !StringEqualsProxy.Q<string, string>(this.pathTracker.v(), key, 960, 1018))
                             {
                                 this.pathTracker.L(key);
                                 // Dropping the pending set once a capture starts turns off the
@@ -271,7 +271,7 @@ namespace kwo170n
                             string indexedKey = nXk.Y<object>(path, 59, 'v');
                             if (OrdinalKeyList.b<object, Hashtable>(fip, indexedKey, 98, 'f'))
                             {
-                                if (this.pathTracker.K() || !Fkj.Q<string, string>(this.pathTracker.v(), indexedKey, 44, 22))
+                                if (this.pathTracker.K() || !StringEqualsProxy.Q<string, string>(this.pathTracker.v(), indexedKey, 44, 22))
                                 {
                                     this.pathTracker.L(indexedKey);
                                     this.pendingKeys = null;
@@ -308,7 +308,7 @@ namespace kwo170n
             {
                 if (!this.pathTracker.K())
                 {
-                    if (Fkj.Q<string, string>(token, "]", 786, 808))
+                    if (StringEqualsProxy.Q<string, string>(token, "]", 786, 808))
                     {
                         this.pathTracker.L();
                         if (this.pathTracker.C())
@@ -320,7 +320,7 @@ namespace kwo170n
                             this.pathTracker.f();
                         }
                     }
-                    else if (Fkj.Q<string, string>(token, "}", 157, 167))
+                    else if (StringEqualsProxy.Q<string, string>(token, "}", 157, 167))
                     {
                         this.pathTracker.i();
                         if (this.pathTracker.C())
@@ -507,7 +507,7 @@ namespace kwo170n
                         int index = W.xi() - 2;
                         if (IsWithinArrayLimit(W.xC(index)))
                         {
-                            if (Fkj.Q<string, string>(W.xS(index), "[", 966, 1020))
+                            if (StringEqualsProxy.Q<string, string>(W.xS(index), "[", 966, 1020))
                             {
                                 PushPath(StringConcatProxy.K<object, object, object>("[", W.xC(index), "]", 'ɰ', 544));
                             }
@@ -539,7 +539,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        PushPath(FLZ.B<string, string>("/", name, 'ʧ', 695));
+                        PushPath(TwoPartConcatProxy.B<string, string>("/", name, 'ʧ', 695));
                     }
                 }
                 if (!valueCapture.K())
@@ -567,7 +567,7 @@ namespace kwo170n
                 if (!valueCapture.K())
                 {
                     bool isValue = Epn.jd(token);
-                    if (Fkj.Q<string, string>(token, "]", 299, 273))
+                    if (StringEqualsProxy.Q<string, string>(token, "]", 299, 273))
                     {
                         valueCapture.L();
                         if (valueCapture.C())
@@ -576,7 +576,7 @@ namespace kwo170n
                             valueCapture.f();
                         }
                     }
-                    else if (Fkj.Q<string, string>(token, "}", 824, 770))
+                    else if (StringEqualsProxy.Q<string, string>(token, "}", 824, 770))
                     {
                         valueCapture.i();
                         if (valueCapture.C())

@@ -52,12 +52,12 @@ namespace kwo170n {
 				// through to the subject and encoding tests instead of matching on one field
 				// alone.
 				if (aR.h<string>(issuer, 'ʠ', '˅') > 0 && aR.h<string>(serialNumber, 'Ţ', 'ć') > 0) {
-					if (Fkj.Q<string, string>(issuer, DigestInfoElement.G<X509Certificate>(certificate, 49, '\u001D'), 727, 749) && Fkj.Q<string, string>(serialNumber, ROa.i<X509Certificate2>(certificate, 'Ȓ', 616), 611, 601)) {
+					if (StringEqualsProxy.Q<string, string>(issuer, DigestInfoElement.G<X509Certificate>(certificate, 49, '\u001D'), 727, 749) && StringEqualsProxy.Q<string, string>(serialNumber, ROa.i<X509Certificate2>(certificate, 'Ȓ', 616), 611, 601)) {
 						match = certificate;
 					}
-				} else if (aR.h<string>(subject, 'ư', 'Ǖ') > 0 && Fkj.Q<string, string>(subject, FQM.R<X509Certificate>(certificate, 156, 154), 599, 621)) {
+				} else if (aR.h<string>(subject, 'ư', 'Ǖ') > 0 && StringEqualsProxy.Q<string, string>(subject, CertificateSubjectProxy.R<X509Certificate>(certificate, 156, 154), 599, 621)) {
 					match = certificate;
-				} else if (match == null && aR.h<string>(subject, 'Ȗ', 'ɳ') > 0 && RSv.vY(subject, FQM.R<X509Certificate>(certificate, 522, 524))) {
+				} else if (match == null && aR.h<string>(subject, 'Ȗ', 'ɳ') > 0 && RSv.vY(subject, CertificateSubjectProxy.R<X509Certificate>(certificate, 522, 524))) {
 					match = certificate;
 				} else if (TextByteUtil.Bx(RSv.fW(encoded), nCp.l<X509Certificate>(certificate, X509ContentType.Cert, 235, 139))) {
 					match = certificate;
@@ -107,9 +107,9 @@ namespace kwo170n {
 				if (aR.h<string>(result, 'f', '\u0003') <= 0) {
 					part = EnR.W<string>(parts[i], new char[] { ',' }, 166, 'È');
 				} else {
-					part = FLZ.B<string, string>(EnR.W<string>(parts[i], new char[] { ',' }, 632, 'Ȗ'), ", ", '5', 37);
+					part = TwoPartConcatProxy.B<string, string>(EnR.W<string>(parts[i], new char[] { ',' }, 632, 'Ȗ'), ", ", '5', 37);
 				}
-				result = FLZ.B<string, string>(part, result, 'φ', 982);
+				result = TwoPartConcatProxy.B<string, string>(part, result, 'φ', 982);
 			}
 			return result;
 		}
@@ -123,7 +123,7 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 548, 'ȉ'), 776, '͔');
 			while (enumerator.MoveNext()) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 571, 580) as X509Certificate2;
-				if (Fkj.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 969, 953), 376, 322) || Fkj.Q<string, string>(name, FQM.R<X509Certificate>(certificate, 669, 667), 212, 238)) {
+				if (StringEqualsProxy.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 969, 953), 376, 322) || StringEqualsProxy.Q<string, string>(name, CertificateSubjectProxy.R<X509Certificate>(certificate, 669, 667), 212, 238)) {
 					state.w.Remove(certificate);
 				}
 			}
@@ -152,7 +152,7 @@ namespace kwo170n {
 
 		protected internal string P(X509Certificate2 certificate)
 		{
-			return aR.h<string>(execmodel.RowCache.i<X509Certificate2>(certificate, 640, 752), 'Ʌ', 'Ƞ') > 0 ? certificate.FriendlyName : FQM.R<X509Certificate>(certificate, 178, 180);
+			return aR.h<string>(execmodel.RowCache.i<X509Certificate2>(certificate, 640, 752), 'Ʌ', 'Ƞ') > 0 ? certificate.FriendlyName : CertificateSubjectProxy.R<X509Certificate>(certificate, 178, 180);
 		}
 
 		/// <summary>
@@ -166,7 +166,7 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 399, 'Ƣ'), 539, 'ɇ');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 657, 653)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 108, 19) as X509Certificate2;
-				if (Fkj.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 881, 769), 882, 840) || Fkj.Q<string, string>(name, FQM.R<X509Certificate>(certificate, 975, 969), 681, 659)) {
+				if (StringEqualsProxy.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 881, 769), 882, 840) || StringEqualsProxy.Q<string, string>(name, CertificateSubjectProxy.R<X509Certificate>(certificate, 975, 969), 681, 659)) {
 					match = certificate;
 				}
 			}
@@ -224,7 +224,7 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 12, '!'), 769, '͝');
 			while (enumerator.MoveNext()) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 60, 67) as X509Certificate2;
-				if (Fkj.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 811, 859), 913, 939) || Fkj.Q<string, string>(name, FQM.R<X509Certificate>(certificate, 230, 224), 222, 228)) {
+				if (StringEqualsProxy.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 811, 859), 913, 939) || StringEqualsProxy.Q<string, string>(name, CertificateSubjectProxy.R<X509Certificate>(certificate, 230, 224), 222, 228)) {
 					match = certificate;
 				}
 			}
@@ -241,7 +241,7 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 983, 'Ϻ'), 312, 'Ť');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 990, 962)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 380, 259) as X509Certificate2;
-				if (Fkj.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 242, 130), 313, 259) || Fkj.Q<string, string>(name, FQM.R<X509Certificate>(certificate, 950, 944), 499, 457)) {
+				if (StringEqualsProxy.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 242, 130), 313, 259) || StringEqualsProxy.Q<string, string>(name, CertificateSubjectProxy.R<X509Certificate>(certificate, 950, 944), 499, 457)) {
 					match = certificate;
 				}
 			}
@@ -260,16 +260,16 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 962, 'ϯ'), 850, '̎');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 905, 917)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 382, 257) as X509Certificate2;
-				if (Fkj.Q<string, string>(subject, FQM.R<X509Certificate>(certificate, 485, 483), 19, 41)) {
+				if (StringEqualsProxy.Q<string, string>(subject, CertificateSubjectProxy.R<X509Certificate>(certificate, 485, 483), 19, 41)) {
 					match = certificate;
-				} else if (match == null && RSv.vY(subject, FQM.R<X509Certificate>(certificate, 128, 134))) {
+				} else if (match == null && RSv.vY(subject, CertificateSubjectProxy.R<X509Certificate>(certificate, 128, 134))) {
 					match = certificate;
 				} else if (TextByteUtil.Bx(encodedKey, MelmeTro.MIRORELTemplate.h<AsnEncodedData>(RSw.O<PublicKey>(ERZ.F<X509Certificate2>(certificate, 'ȉ', 613), 'π', 963), 827, 802))) {
 					match = certificate;
 				}
 			}
 			if (match != null) {
-				if (Fkj.Q<string, string>(Fan.k<Oid>(FEa.t<PublicKey>(ERZ.F<X509Certificate2>(match, 'ɺ', 534), 'Ğ', 271), 750, '˪'), "1.2.840.113549.1.1.1", 779, 817)) {
+				if (StringEqualsProxy.Q<string, string>(Fan.k<Oid>(FEa.t<PublicKey>(ERZ.F<X509Certificate2>(match, 'ɺ', 534), 'Ğ', 271), 750, '˪'), "1.2.840.113549.1.1.1", 779, 817)) {
 					byte[] publicKey = (byte[])RkT.F<X509Certificate>(match, 629, 'ȸ');
 					// A BIT STRING needs a leading count of unused bits; the extra first byte
 					// stays 0, so a 270-byte key becomes 271 bytes.
@@ -280,7 +280,7 @@ namespace kwo170n {
 					keyInfo.T.t = bitString;
 					return TextByteUtil.Hi(TextByteUtil.r(keyInfo.u(), "RSA PUBLIC KEY"));
 				}
-				if (Fkj.Q<string, string>(Fan.k<Oid>(FEa.t<PublicKey>(ERZ.F<X509Certificate2>(match, 'ʓ', 767), 'Ƭ', 445), 483, 'ǧ'), "1.2.840.10040.4.1", 950, 908)) {
+				if (StringEqualsProxy.Q<string, string>(Fan.k<Oid>(FEa.t<PublicKey>(ERZ.F<X509Certificate2>(match, 'ʓ', 767), 'Ƭ', 445), 483, 'ǧ'), "1.2.840.10040.4.1", 950, 908)) {
 					BerElement domainParameters = new BerElement();
 					// 48 is the tag for a DER SEQUENCE, the form the DSA domain parameters take.
 					domainParameters.T(48);
@@ -303,10 +303,10 @@ namespace kwo170n {
 		protected internal string v(X509Certificate2 certificate)
 		{
 			string algorithm = kwo170n.Hi.l<X509Certificate>(certificate, '\u0097', 'ä') as string;
-			if (Fkj.Q<string, string>(algorithm, "1.2.840.113549.1.1.1", 439, 397)) {
+			if (StringEqualsProxy.Q<string, string>(algorithm, "1.2.840.113549.1.1.1", 439, 397)) {
 				return "RSA_RSA";
 			}
-			if (Fkj.Q<string, string>(algorithm, "1.2.840.10040.4.1", 863, 869)) {
+			if (StringEqualsProxy.Q<string, string>(algorithm, "1.2.840.10040.4.1", 863, 869)) {
 				return "X957_DSA";
 			}
 			return "";
@@ -348,7 +348,7 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 568, 'ȕ'), 25, 'E');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 335, 339)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 201, 182) as X509Certificate2;
-				if (Fkj.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 698, 714), 974, 1012) || Fkj.Q<string, string>(name, FQM.R<X509Certificate>(certificate, 779, 781), 631, 589)) {
+				if (StringEqualsProxy.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 698, 714), 974, 1012) || StringEqualsProxy.Q<string, string>(name, CertificateSubjectProxy.R<X509Certificate>(certificate, 779, 781), 631, 589)) {
 					match = certificate;
 				}
 			}
@@ -377,9 +377,9 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 965, 'Ϩ'), 278, 'Ŋ');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 468, 456)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 942, 977) as X509Certificate2;
-				if (Fkj.Q<string, string>(subject, FQM.R<X509Certificate>(certificate, 501, 499), 204, 246)) {
+				if (StringEqualsProxy.Q<string, string>(subject, CertificateSubjectProxy.R<X509Certificate>(certificate, 501, 499), 204, 246)) {
 					match = certificate;
-				} else if (match == null && RSv.vY(subject, FQM.R<X509Certificate>(certificate, 708, 706))) {
+				} else if (match == null && RSv.vY(subject, CertificateSubjectProxy.R<X509Certificate>(certificate, 708, 706))) {
 					match = certificate;
 				} else if (TextByteUtil.Bx(encodedKey, MelmeTro.MIRORELTemplate.h<AsnEncodedData>(RSw.O<PublicKey>(ERZ.F<X509Certificate2>(certificate, 'ó', 159), 'Ǭ', 495), 869, 892))) {
 					match = certificate;
@@ -436,7 +436,7 @@ namespace kwo170n {
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 718, 'ˣ'), 294, 'ź');
 			while (jM.A<X509Certificate2Enumerator>(enumerator, 60, 32)) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 204, 179) as X509Certificate2;
-				if (Fkj.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 211, 163), 349, 359) || Fkj.Q<string, string>(name, FQM.R<X509Certificate>(certificate, 615, 609), 89, 99)) {
+				if (StringEqualsProxy.Q<string, string>(name, execmodel.RowCache.i<X509Certificate2>(certificate, 211, 163), 349, 359) || StringEqualsProxy.Q<string, string>(name, CertificateSubjectProxy.R<X509Certificate>(certificate, 615, 609), 89, 99)) {
 					match = certificate;
 				}
 			}
@@ -450,10 +450,10 @@ namespace kwo170n {
 
 		private void AddIssuerChain(X509Certificate2 certificate, ObjectVector chain)
 		{
-			string subject = FQM.R<X509Certificate>(certificate, 827, 829);
+			string subject = CertificateSubjectProxy.R<X509Certificate>(certificate, 827, 829);
 			string issuer = DigestInfoElement.G<X509Certificate>(certificate, 871, '͋');
 			// A self-signed certificate ends the chain, which also ends the recursion.
-			if (Fkj.Q<string, string>(subject, issuer, 409, 419)) {
+			if (StringEqualsProxy.Q<string, string>(subject, issuer, 409, 419)) {
 				return;
 			}
 			RCL settings = new RCL((object)null, new object());
@@ -466,7 +466,7 @@ namespace kwo170n {
 				X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(store, 980, 'Ϲ'), 893, '̡');
 				while (jM.A<X509Certificate2Enumerator>(enumerator, 247, 235)) {
 					X509Certificate2 candidate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 459, 436) as X509Certificate2;
-					if (Fkj.Q<string, string>(issuer, FQM.R<X509Certificate>(candidate, 708, 706), 963, 1017)) {
+					if (StringEqualsProxy.Q<string, string>(issuer, CertificateSubjectProxy.R<X509Certificate>(candidate, 708, 706), 963, 1017)) {
 						byte[] pem = (byte[])TextByteUtil.r(EQL.n<X509Certificate2>(candidate, 484, 497), "CERTIFICATE");
 						// The store is closed as soon as a subject match is found, before the
 						// check, so it is closed even when the check fails and the loop continues
@@ -491,7 +491,7 @@ namespace kwo170n {
 				X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(store, 143, '¢'), V, 'ˠ');
 				while (enumerator.MoveNext()) {
 					X509Certificate2 candidate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 559, 592) as X509Certificate2;
-					if (Fkj.Q<string, string>(issuer, FQM.R<X509Certificate>(candidate, 639, 633), 263, 317)) {
+					if (StringEqualsProxy.Q<string, string>(issuer, CertificateSubjectProxy.R<X509Certificate>(candidate, 639, 633), 263, 317)) {
 						byte[] pem = (byte[])TextByteUtil.r(candidate.RawData, "CERTIFICATE");
 						store.Close();
 						if (RSv.vn(certificate.RawData, pem)) {
@@ -535,7 +535,7 @@ namespace kwo170n {
 				// A subject of "*" exports any certificate; otherwise a partial subject match is
 				// used. Only the last matching certificate is returned, and the default result is
 				// kept when none matches.
-				if (Fkj.Q<string, string>(state.U, "*", 649, 691) || RSv.vY(state.U, FQM.R<X509Certificate>(certificate, 123, 125))) {
+				if (StringEqualsProxy.Q<string, string>(state.U, "*", 649, 691) || RSv.vY(state.U, CertificateSubjectProxy.R<X509Certificate>(certificate, 123, 125))) {
 					result = certificate.Export(X509ContentType.Pfx, aR.h<string>(password, 'ȍ', 'ɨ') == 0 ? null : password);
 				}
 			}

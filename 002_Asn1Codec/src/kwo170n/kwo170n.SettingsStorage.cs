@@ -103,7 +103,7 @@ namespace kwo170n
                 this.SaveStorage(storage);
                 return;
             }
-            throw new ua("Add", FLZ.B<string, string>(name, " already exists", 'Ȫ', 570));
+            throw new ua("Add", TwoPartConcatProxy.B<string, string>(name, " already exists", 'Ȫ', 570));
         }
         public void ch(string section, string name)
         {
@@ -333,7 +333,7 @@ namespace kwo170n
             }
             ETg connection = this.J();
             connection.lZ();
-            string sql = FLZ.B<string, string>("DELETE FROM [app_settings] WHERE [name] = ", ELL.ParameterName("name"), 'ʭ', 701);
+            string sql = TwoPartConcatProxy.B<string, string>("DELETE FROM [app_settings] WHERE [name] = ", ELL.ParameterName("name"), 'ʭ', 701);
             connection.J("name", name, 1);
             if (section != null)
             {
@@ -422,7 +422,7 @@ namespace kwo170n
         }
         private static string ParameterName(string name)
         {
-            return FLZ.B<string, string>("@", name, '̃', 787);
+            return TwoPartConcatProxy.B<string, string>("@", name, '̃', 787);
         }
     }
     internal sealed class ELH : ELS
@@ -538,7 +538,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 975, 'λ');
+                MonitorExitProxy.e<object>(lockObject, 975, 'λ');
             }
         }
         public static bool f()
@@ -643,7 +643,7 @@ namespace kwo170n
                 }
                 finally
                 {
-                    FYj.e<object>(lockObject, 637, 'ȉ');
+                    MonitorExitProxy.e<object>(lockObject, 637, 'ȉ');
                 }
             }
             return result;
@@ -677,7 +677,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 515, 'ɷ');
+                MonitorExitProxy.e<object>(lockObject, 515, 'ɷ');
             }
         }
         public static void Q(string edition)
@@ -727,7 +727,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 547, 'ɗ');
+                MonitorExitProxy.e<object>(lockObject, 547, 'ɗ');
             }
         }
         public static void i(bool value)
@@ -740,7 +740,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 286, 'Ū');
+                MonitorExitProxy.e<object>(lockObject, 286, 'Ū');
             }
         }
         public static void f(bool value)
@@ -753,7 +753,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 92, '(');
+                MonitorExitProxy.e<object>(lockObject, 92, '(');
             }
         }
         public static void K(int value)
@@ -766,7 +766,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 450, 'ƶ');
+                MonitorExitProxy.e<object>(lockObject, 450, 'ƶ');
             }
         }
         public static void S(string value)
@@ -779,7 +779,7 @@ namespace kwo170n
             }
             finally
             {
-                FYj.e<object>(lockObject, 125, '\t');
+                MonitorExitProxy.e<object>(lockObject, 125, '\t');
             }
         }
         public static void g(string name, string value)
@@ -842,7 +842,7 @@ namespace kwo170n
         public override string s(nn<string, string> e, string q, int r, string z)
         {
             EF ef = new EF();
-            ef.l("Dsn=").l(this.i.e).l(";Driver={").l(this.i.K).l("};Uid=").l(Epn.FI(e.e(FLZ.B<string, string>(q, Epn.KI("User"), 'ɵ', 613)), "")).l("").l(this.v("Pwd", Epn.FI(e.e(FLZ.B<string, string>(q, Epn.KI("Password"), ']', 77)), ""), r)).l(";").l(Epn.FI(e.e(FLZ.B<string, string>(q, Epn.KI("Other"), 'ϓ', 963)), ""));
+            ef.l("Dsn=").l(this.i.e).l(";Driver={").l(this.i.K).l("};Uid=").l(Epn.FI(e.e(TwoPartConcatProxy.B<string, string>(q, Epn.KI("User"), 'ɵ', 613)), "")).l("").l(this.v("Pwd", Epn.FI(e.e(TwoPartConcatProxy.B<string, string>(q, Epn.KI("Password"), ']', 77)), ""), r)).l(";").l(Epn.FI(e.e(TwoPartConcatProxy.B<string, string>(q, Epn.KI("Other"), 'ϓ', 963)), ""));
             return ef.ToString();
         }
         protected override void ok()

@@ -516,7 +516,7 @@ namespace kwo170n
             state.q = new Fpd();
             transforms = new Fpd();
             state.B = new Fpd();
-            state.e = new Fkj();
+            state.e = new StringEqualsProxy();
             a();
             state.u.m(uri);
             id.m(referenceId);
@@ -533,7 +533,7 @@ namespace kwo170n
             state.q = new Fpd();
             transforms = new Fpd();
             state.B = new Fpd();
-            state.e = new Fkj();
+            state.e = new StringEqualsProxy();
             a();
         }
         /// <summary>

@@ -32,7 +32,7 @@ namespace kwo170n
                             {
                                 // Repeated values are kept under "name#" after the first one is
                                 // stored under the plain name.
-                                input.xn(FLZ.B<string, string>(name, "#", 'Σ', 947), values[valueIndex]);
+                                input.xn(TwoPartConcatProxy.B<string, string>(name, "#", 'Σ', 947), values[valueIndex]);
                             }
                         }
                     }

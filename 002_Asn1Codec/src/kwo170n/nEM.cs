@@ -152,8 +152,8 @@ namespace kwo170n {
                 if (sAuthToken == null)
                     sAuthToken = connection.Re().Rb(CQ.n);
                 if (sAuthToken == null) {
-                    sAuthToken = connection.Re().Rh(FLZ.B<string, string>("@", CQ.s, 'ʇ', 663));
-                    tokenInUrl = MelmeTro.OdataOps.DeleteTable.t<string, string>(connection.Re().Rj(), FLZ.B<string, string>("@", CQ.s, '\u0010', 0), 439, 509) > 0;
+                    sAuthToken = connection.Re().Rh(TwoPartConcatProxy.B<string, string>("@", CQ.s, 'ʇ', 663));
+                    tokenInUrl = MelmeTro.OdataOps.DeleteTable.t<string, string>(connection.Re().Rj(), TwoPartConcatProxy.B<string, string>("@", CQ.s, '\u0010', 0), 439, 509) > 0;
                 }
                 if (sAuthToken == null) {
                     sAuthToken = g(connection);
@@ -179,7 +179,7 @@ namespace kwo170n {
 
             if (asAuthTokens != null && !bool0 && !CO.m(sAuthToken)) {
                 for (int i = 0; i < asAuthTokens.Length; i++) {
-                    if (Fkj.Q<string, string>(sAuthToken, asAuthTokens[i], 912, 938)) {
+                    if (StringEqualsProxy.Q<string, string>(sAuthToken, asAuthTokens[i], 912, 938)) {
                         bool0 = true;
                         break;
                     }
@@ -234,7 +234,7 @@ namespace kwo170n {
                             if (asParts.Length > 1) {
                                 sScheme = asParts[0];
                                 string sCredentials = asParts[1];
-                                if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(sScheme, 870, '́'), "basic", 543, 549)) {
+                                if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(sScheme, 870, '́'), "basic", 543, 549)) {
                                     sLoginUser = CO.bQ(sCredentials);
                                     int colon = EMd.V<string>(sLoginUser, ':', 'ω', 900);
                                     if (colon >= 0) {

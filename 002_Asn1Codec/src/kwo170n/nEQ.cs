@@ -65,7 +65,7 @@ namespace kwo170n
                 {
                     // Any value other than "true" or "1" turns local running off, so the working
                     // directory then comes from the template path.
-                    this.runLocal = Fkj.Q<string, string>(Http2ConnectionState.T<string>(value as string, 262, 'ġ'), "true", 592, 618) || Fkj.Q<string, string>(Http2ConnectionState.T<string>(value as string, 188, '\u009B'), "1", 610, 600);
+                    this.runLocal = StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(value as string, 262, 'ġ'), "true", 592, 618) || StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(value as string, 188, '\u009B'), "1", 610, 600);
                 }
                 else if (Ek.p(name, "onerror"))
                 {

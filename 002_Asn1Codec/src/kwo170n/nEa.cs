@@ -31,7 +31,7 @@ namespace kwo170n
         private void ApplyProxySettings(ik settings, TS client)
         {
             jg proxy = new jg();
-            if (!(settings.g == null || Fkj.Q<string, string>(settings.g, "false", 33, 27)))
+            if (!(settings.g == null || StringEqualsProxy.Q<string, string>(settings.g, "false", 33, 27)))
             {
                 proxy.K(true);
             }
@@ -63,19 +63,19 @@ namespace kwo170n
                 {
                     // The auth scheme may be given as a name or as its number; basic maps to 0,
                     // digest to 1 and ntlm to 4, and anything else leaves it unset.
-                    if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 1007, 'ψ'), "basic", 705, 763) || Fkj.Q<string, string>(settings.c, "0", 762, 704))
+                    if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 1007, 'ψ'), "basic", 705, 763) || StringEqualsProxy.Q<string, string>(settings.c, "0", 762, 704))
                     {
                         proxy.g(0);
                     }
                     else
                     {
-                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 770, '̥'), "digest", 507, 449) || Fkj.Q<string, string>(settings.c, "1", 286, 292))
+                        if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 770, '̥'), "digest", 507, 449) || StringEqualsProxy.Q<string, string>(settings.c, "1", 286, 292))
                         {
                             proxy.g(1);
                         }
                         else
                         {
-                            if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 360, 'ŏ'), "ntlm", 330, 368) || Fkj.Q<string, string>(settings.c, "4", 687, 661))
+                            if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(settings.c, 360, 'ŏ'), "ntlm", 330, 368) || StringEqualsProxy.Q<string, string>(settings.c, "4", 687, 661))
                             {
                                 proxy.g(4);
                             }
@@ -86,13 +86,13 @@ namespace kwo170n
                 {
                     // The proxy mode may also be given as a name or a number; values that are not
                     // recognized leave the mode unset.
-                    if (Fwa.K<string, string>(Http2ConnectionState.T<string>(settings.d, 611, 'Ʉ'), "auto", 'Ő', 275) || Fkj.Q<string, string>(settings.d, "0", 481, 475))
+                    if (Fwa.K<string, string>(Http2ConnectionState.T<string>(settings.d, 611, 'Ʉ'), "auto", 'Ő', 275) || StringEqualsProxy.Q<string, string>(settings.d, "0", 481, 475))
                     {
                         proxy.i(0);
                     }
                     else
                     {
-                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.d, 46, '\t'), "always", 628, 590) || Fkj.Q<string, string>(settings.d, "1", 757, 719))
+                        if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(settings.d, 46, '\t'), "always", 628, 590) || StringEqualsProxy.Q<string, string>(settings.d, "1", 757, 719))
                         {
                             proxy.i(1);
                         }
@@ -123,7 +123,7 @@ namespace kwo170n
         private void ApplyFirewallSettings(ik settings, TS client)
         {
             pH firewall = new pH();
-            if (!(settings.g == null || Fkj.Q<string, string>(settings.g, "false", 3, 57)))
+            if (!(settings.g == null || StringEqualsProxy.Q<string, string>(settings.g, "false", 3, 57)))
             {
                 firewall.w(true);
             }
@@ -151,13 +151,13 @@ namespace kwo170n
                 }
                 if (settings.x != null)
                 {
-                    if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.x, 328, 'ů'), "tunnel", 720, 746) || Fkj.Q<string, string>(settings.x, "1", 685, 663))
+                    if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(settings.x, 328, 'ů'), "tunnel", 720, 746) || StringEqualsProxy.Q<string, string>(settings.x, "1", 685, 663))
                     {
                         firewall.r(1);
                     }
                     else
                     {
-                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(settings.x, 188, '\u009B'), "socks4", 72, 114) || Fkj.Q<string, string>(settings.x, "2", 64, 122))
+                        if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(settings.x, 188, '\u009B'), "socks4", 72, 114) || StringEqualsProxy.Q<string, string>(settings.x, "2", 64, 122))
                         {
                             firewall.r(2);
                         }
@@ -186,7 +186,7 @@ namespace kwo170n
         {
             // The request URL is the connection name with the include query appended; an empty
             // query leaves the bare connection name.
-            string url = FLZ.B<string, string>(this.connectionName, this.includeState.j, 'ʾ', 686);
+            string url = TwoPartConcatProxy.B<string, string>(this.connectionName, this.includeState.j, 'ʾ', 686);
             iL host = null;
             try
             {
@@ -236,7 +236,7 @@ namespace kwo170n
                     {
                         // Extra header text from the host entry is appended after the built
                         // header, never in place of it.
-                        header = FLZ.B<string, string>(header, host.coi, 'Ǧ', 502);
+                        header = TwoPartConcatProxy.B<string, string>(header, host.coi, 'Ǧ', 502);
                     }
                     this.httpClient.Qo(header);
                     // Only values of zero or more are applied; -1 leaves the client setting
@@ -288,7 +288,7 @@ namespace kwo170n
                 object input = context.bA();
                 // Any method other than "get" sends the context input as a url-encoded form body;
                 // with no host entry or no method the request is a plain fetch.
-                if (host != null && host.M != null && !Fkj.Q<string, string>("get", Http2ConnectionState.T<string>(host.M, 303, 'Ĉ'), 974, 1012))
+                if (host != null && host.M != null && !StringEqualsProxy.Q<string, string>("get", Http2ConnectionState.T<string>(host.M, 303, 'Ĉ'), 974, 1012))
                 {
                     this.SetPostData((IFeedElement)input);
                     this.httpClient.uQ(host.M);
@@ -303,7 +303,7 @@ namespace kwo170n
                 this.httpClient.ayz.T("UTF-8");
                 // A non-empty value from L routes the body through r before Q; otherwise the raw
                 // body goes to f.
-                if (!Fkj.Q<string, string>(this.httpClient.ayz.L(), "", 401, 427))
+                if (!StringEqualsProxy.Q<string, string>(this.httpClient.ayz.L(), "", 401, 427))
                 {
                     this.includeState.t.Q(this.httpClient.ayz.r(this.httpClient.Vb()));
                 }

@@ -119,7 +119,7 @@ namespace kwo170n
 			{
 				// A cache key counts as the same table only when it is longer than this "table["
 				// prefix and starts with it.
-				string prefix = Epn.Kb(FLZ.B<string, string>(gf.L(), "[", '\u0003', 19));
+				string prefix = Epn.Kb(TwoPartConcatProxy.B<string, string>(gf.L(), "[", '\u0003', 19));
 				a keys = (a)normalizedNames.c();
 				while (keys.l())
 				{

@@ -310,7 +310,7 @@ namespace kwo170n
                         {
                             string firstPart = Ek.M(name, 0, CharIndexOfProxy.o<string>(name, '_', 349, 360));
                             string lastPart = Ek.n(name, CharIndexOfProxy.o<string>(name, '_', 561, 516));
-                            tableName = FLZ.B<string, string>(Ek.M(firstPart, 0, System.Math.Max(0, qualifier.j - aR.h<string>(lastPart, 'ț', 'ɾ'))), lastPart, 'ă', 275);
+                            tableName = TwoPartConcatProxy.B<string, string>(Ek.M(firstPart, 0, System.Math.Max(0, qualifier.j - aR.h<string>(lastPart, 'ț', 'ɾ'))), lastPart, 'ă', 275);
                             if (tableName.Length > qualifier.j)
                                 tableName = Ek.M(tableName, 0, qualifier.j);
                         }

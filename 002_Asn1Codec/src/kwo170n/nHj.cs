@@ -73,7 +73,7 @@ namespace kwo170n
 					for (int index = 0; index < parts.Length; index++)
 					{
 						string part = parts[index];
-						if (Fkj.Q<string, string>(part, "*", 793, 803))
+						if (StringEqualsProxy.Q<string, string>(part, "*", 793, 803))
 						{
 							this.i = new int[0];
 							break;

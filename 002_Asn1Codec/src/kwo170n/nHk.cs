@@ -267,7 +267,7 @@ namespace kwo170n
                 catch (Exception exception)
                 {
                     string message =
-                        FLZ.B<string, string>("Temp database failed to close. Error: ", Epn.FK(exception), 'Ɓ', 401) as string;
+                        TwoPartConcatProxy.B<string, string>("Temp database failed to close. Error: ", Epn.FK(exception), 'Ɓ', 401) as string;
                     connection.et(message, 3);
                     throw new Exception(ProviderMessages.f("Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) }));
                 }
@@ -358,7 +358,7 @@ namespace kwo170n
                         if (!(value is String))
                         {
                             key = (string) key + ";" + name + "=" +
-                                  Fgp.K<object>(value, '˿', 676);
+                                  HashCodeProxy.K<object>(value, '˿', 676);
                         }
                     }
                 }
@@ -782,7 +782,7 @@ namespace kwo170n
                 }
 
 
-                ddu = new nuT(DefaultCacheProvider, FLZ.B<string, string>("data source=file:", location as string, 'Ŧ', 374) as string);
+                ddu = new nuT(DefaultCacheProvider, TwoPartConcatProxy.B<string, string>("data source=file:", location as string, 'Ŧ', 374) as string);
                 ddu.SetConnection(connection);
 
                 niL properties = new niL();
@@ -794,7 +794,7 @@ namespace kwo170n
             catch (Exception exception)
             {
                 string message =
-                    FLZ.B<string, string>("Temp database creation failed. Error: ", Epn.FK(exception), 'ψ', 984) as string;
+                    TwoPartConcatProxy.B<string, string>("Temp database creation failed. Error: ", Epn.FK(exception), 'ψ', 984) as string;
                 connection.et(message, 3);
                 throw ProviderMessages.T("ConnectionException",
                     "Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) });
@@ -966,18 +966,18 @@ namespace kwo170n
                 {
                     string name = names[index];
 
-                    if (Fkj.Q<string, string>(columnList, "", 487, 477) == false)
+                    if (StringEqualsProxy.Q<string, string>(columnList, "", 487, 477) == false)
                     {
                         // add comma
-                        columnDefinitions = FLZ.B<string, string>(columnDefinitions, ",", 'ɐ', 576) as string;
-                        columnList = FLZ.B<string, string>(columnList, ",", 'Ϧ', 1014) as string;
-                        parameterList = FLZ.B<string, string>(parameterList, ",", 'ɰ', 608) as string;
+                        columnDefinitions = TwoPartConcatProxy.B<string, string>(columnDefinitions, ",", 'ɐ', 576) as string;
+                        columnList = TwoPartConcatProxy.B<string, string>(columnList, ",", 'Ϧ', 1014) as string;
+                        parameterList = TwoPartConcatProxy.B<string, string>(parameterList, ",", 'ɰ', 608) as string;
                     }
 
                     ListAddProxy.R<object, ArrayList>(columns, name, 894, 797);
                     columnDefinitions = FL.t<string, string, string, string>(columnDefinitions, database.DF(name), " ",
                         database.g("string", 2000), 450, 'Ɩ') as string;
-                    columnList = FLZ.B<string, string>(columnList, database.DF(name), 'ŉ', 345) as string;
+                    columnList = TwoPartConcatProxy.B<string, string>(columnList, database.DF(name), 'ŉ', 345) as string;
                     // Parameters are numbered from 1 in column order; three columns give p1, p2,
                     // p3 after the prefix.
                     parameterList = SystemCertificateStore.B(new object[] { parameterList, parameterPrefix, "p", parameterIndex++ }, 'ϥ', 961) as string;
@@ -1079,7 +1079,7 @@ namespace kwo170n
 	                // See if there is an assembly name qualifier for the file system to save off.
 	                object assembly = ETE.f('Æ', 229);
 
-	                filename = FLZ.B<string, string>(nQv.f<System.Reflection.AssemblyName>(nnT.b<System.Reflection.Assembly>(assembly as System.Reflection.Assembly, 'ʌ', 748), 'ƀ', 393), ".db", 'ʊ', 666) as string;
+	                filename = TwoPartConcatProxy.B<string, string>(nQv.f<System.Reflection.AssemblyName>(nnT.b<System.Reflection.Assembly>(assembly as System.Reflection.Assembly, 'ʌ', 748), 'ƀ', 393), ".db", 'ʊ', 666) as string;
 	                if (ROZ.b<System.Reflection.Assembly>((System.Reflection.Assembly) assembly, 'Ȁ', 587) == false)
 	                {
 	                    path = connection.u(filename, true) as string;
@@ -1161,7 +1161,7 @@ namespace kwo170n
 	        string provider = wF();
 	        object realConnection = connection.GetConnectionProperty("cacheconnection");
 	        if (Epn.jd(realConnection as string) &&
-	            Fkj.Q<string, string>(Http2ConnectionState.T<string>(provider, 360, 'ŏ'),
+	            StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(provider, 360, 'ŏ'),
 	                Http2ConnectionState.T<string>(DefaultCacheProvider, 495, 'ǈ'), 45, 23))
 	        {
 	            realConnection = wU();
@@ -1172,7 +1172,7 @@ namespace kwo170n
 	            }
 
 
-	            if (FQZ.x<string>((realConnection as string), 'Ξ', 900))
+	            if (FileExistsProxy.x<string>((realConnection as string), 'Ξ', 900))
 	            {
 	                // When this check holds, the default file name is added after the path
 	                // separator from kwo170n.L.T, which makes a directory into a file path.
@@ -1932,7 +1932,7 @@ namespace kwo170n
                         failure = new Exception(SystemCertificateStore.B(new object[] { Epn.FK(exception), " Cache update affected: ", rowCount, "." }, '`', 68));
                     }
 
-                    connection.et(FLZ.B<string, string>("Cache failed: ", Epn.FK(failure), 'ǉ', 473) as string, 0);
+                    connection.et(TwoPartConcatProxy.B<string, string>("Cache failed: ", Epn.FK(failure), 'ǉ', 473) as string, 0);
                     // This flag drives the finally block: true rolls back and disposes the log
                     // writer, false finishes it with u(false).
                     rolledBack = true;
@@ -2110,19 +2110,19 @@ namespace kwo170n
             object list =
                 EuR.A.Q(ESS.FZ);
 
-            if (extraList != null && Fkj.Q<string, string>(extraList, "", 53, 15) == false)
+            if (extraList != null && StringEqualsProxy.Q<string, string>(extraList, "", 53, 15) == false)
             {
                 if (FRC.F<string, string>((list as string), ",", 993, 987) == false)
                 {
-                    list = FLZ.B<string, string>((list as string), ",", 'ʷ', 679);
+                    list = TwoPartConcatProxy.B<string, string>((list as string), ",", 'ʷ', 679);
                 }
 
-                list = FLZ.B<string, string>((list as string), extraList, '¾', 174);
+                list = TwoPartConcatProxy.B<string, string>((list as string), extraList, '¾', 174);
             }
 
             bool result = false;
 
-            if (list as string != null && Fkj.Q<string, string>(list as string, "", 686, 660) == false)
+            if (list as string != null && StringEqualsProxy.Q<string, string>(list as string, "", 686, 660) == false)
             {
                 string[] names =
                     Epn.lZ((list as string), true, ",") as string[];
@@ -2132,7 +2132,7 @@ namespace kwo170n
                 {
                     foreach (string name in names)
                     {
-                        if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(name, 372, 'œ'), Http2ConnectionState.T<string>(tableName, 519, 'Ƞ'), 458, 496))
+                        if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(name, 372, 'œ'), Http2ConnectionState.T<string>(tableName, 519, 'Ƞ'), 458, 496))
                         {
                             result = true;
                         }

@@ -160,7 +160,7 @@ namespace kwo170n {
 								sql.l(RvB.J<string, string, string>("[", column.S(), "]", 'ã', 213));
 							else
 								sql.l(column.S());
-							sql.l(FLZ.B<string, string>(" ", (int)column.D() == 0 ? "ASC" : "DESC", 'Ȼ', 555));
+							sql.l(TwoPartConcatProxy.B<string, string>(" ", (int)column.D() == 0 ? "ASC" : "DESC", 'Ȼ', 555));
 						}
 					}
 					finally {
@@ -232,9 +232,9 @@ namespace kwo170n {
 				return names;
 			for (var index = 0; index < parameters.v(); index++) {
 				if (index > 0)
-					names = FLZ.B<string, string>(names, ",", '#', 51);
+					names = TwoPartConcatProxy.B<string, string>(names, ",", '#', 51);
 				var parameter = parameters.u(index);
-				names = FLZ.B<string, string>(names, ((ESH)parameter).S(), 'ǀ', 464);
+				names = TwoPartConcatProxy.B<string, string>(names, ((ESH)parameter).S(), 'ǀ', 464);
 			}
 			return names;
 		}
@@ -257,9 +257,9 @@ namespace kwo170n {
 				return types;
 			for (var index = 0; index < parameters.v(); index++) {
 				if (index > 0)
-					types = FLZ.B<string, string>(types, ",", '\u001D', 13);
+					types = TwoPartConcatProxy.B<string, string>(types, ",", '\u001D', 13);
 				var parameter = parameters.u(index);
-				types = FLZ.B<string, string>(types, nwZ.T(((ESH)parameter).B()), '̘', 776);
+				types = TwoPartConcatProxy.B<string, string>(types, nwZ.T(((ESH)parameter).B()), '̘', 776);
 			}
 			return types;
 		}
@@ -285,7 +285,7 @@ namespace kwo170n {
 					while (enumerator.MoveNext()) {
 						EFL item = enumerator.i;
 						if (aR.h<string>(result, 'ɸ', 'ȝ') > 0)
-							result = FLZ.B<string, string>(result, ",", '̎', 798);
+							result = TwoPartConcatProxy.B<string, string>(result, ",", '̎', 798);
 						result = item.v();
 					}
 				}
@@ -418,7 +418,7 @@ namespace kwo170n {
 			if (selectCondition.x > 0)
 				selectCondition.l(",");
 			var flag = true;
-			selectCondition.l(FLZ.B<string, string>(inputCollection.f(), "(", 'ȣ', 563));
+			selectCondition.l(TwoPartConcatProxy.B<string, string>(inputCollection.f(), "(", 'ȣ', 563));
 			var enumerator = inputCollection.K().g();
 			try {
 				while (enumerator.MoveNext()) {
@@ -426,7 +426,7 @@ namespace kwo170n {
 					if (current is ERj) {
 						var column = (ERj)current;
 						if (column is EFR) {
-							selectCondition.l(FLZ.B<string, string>(((EFR)column).f(), "(", 'ɒ', 578));
+							selectCondition.l(TwoPartConcatProxy.B<string, string>(((EFR)column).f(), "(", 'ɒ', 578));
 							AppendArrayFunction((EFR)column, selectCondition);
 							selectCondition.l(")");
 						}
@@ -475,7 +475,7 @@ namespace kwo170n {
 					while (enumerator.MoveNext()) {
 						ERj object0 = enumerator.i;
 						if (!(object0 is EFR))
-							if (Fkj.Q<string, string>(object0.P(), name, 67, 121))
+							if (StringEqualsProxy.Q<string, string>(object0.P(), name, 67, 121))
 								name = object0.f();
 					}
 				}
@@ -498,7 +498,7 @@ namespace kwo170n {
 						var mappedColumnTypeName = "string";
 						if (pInfo.v(name))
 							mappedColumnTypeName = Http2ConnectionState.T<string>(pInfo.eq(name, "SystemDataType"), 530, 'ȵ');
-						if (!Fkj.Q<string, string>(mappedColumnTypeName, "string", 401, 427))
+						if (!StringEqualsProxy.Q<string, string>(mappedColumnTypeName, "string", 401, 427))
 							type = EgC.s;
 						comparisonValue = new EgM(type, object2.N());
 					}
@@ -546,7 +546,7 @@ namespace kwo170n {
 					while (enumerator.MoveNext()) {
 						ERj object0 = enumerator.i;
 						if (!(object0 is EFR) && infoWithMetaData != null &&
-						    Fkj.Q<string, string>(infoWithMetaData, object0.P(), 170, 144))
+						    StringEqualsProxy.Q<string, string>(infoWithMetaData, object0.P(), 170, 144))
 							infoWithMetaData = object0.f();
 					}
 				}

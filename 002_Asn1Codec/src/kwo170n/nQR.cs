@@ -82,7 +82,7 @@ internal class nQR : nQE
 			.l(text)
 			.l(" FROM ")
 			.l("[")
-			.l(FLZ.B(x.f(), "#TEMP", '͘', 840))
+			.l(TwoPartConcatProxy.B(x.f(), "#TEMP", '͘', 840))
 			.l("]")
 			.l(")");
 		return eF.ToString();
@@ -466,7 +466,7 @@ internal class nQR : nQE
 			ESn[] metadata = keys.GetMetadata();
 			ERv<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
 			ESn[] columns = SelectTempColumns(setColumns, A.GetColumns(x.y(), x.v(), x.f()));
-			string tempTable = FLZ.B(x.f(), "#TEMP", 'Ǭ', 508) as string;
+			string tempTable = TwoPartConcatProxy.B(x.f(), "#TEMP", 'Ǭ', 508) as string;
 			tempStore.H(tempTable, columns);
 			npZ formatter = A.mD() as npZ;
 			IScriptItem template = AppendValues(setColumns, nBk.y());
@@ -571,7 +571,7 @@ internal class nQR : nQE
 				string text = num3.ToString();
 				ESH item = new ESH(text, metadata[i].m(), value);
 				rowParameters.Add(item);
-				eF.l("=").l(FLZ.B("@", text, '\u0004', 20));
+				eF.l("=").l(TwoPartConcatProxy.B("@", text, '\u0004', 20));
 			}
 			IResultCursor result = RunQuery(EFX.m(nXk.Y<object>(eF, 796, '͑') as string), rowParameters);
 			num += result.GetRowsAffected();

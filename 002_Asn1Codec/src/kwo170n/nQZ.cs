@@ -292,7 +292,7 @@ bool isKey=Epn.FV(row.YY("IsKey"),false);
 bool isUnique=Epn.FV(row.YY("IsUnique"),false);
 // An unnamed index gets a name derived from its column name, so every unnamed column counts as its
 // own index.
-if(Epn.jd(indexName)){indexName=FLZ.B<string,string>(columnName,"_Index",'ā',273);}
+if(Epn.jd(indexName)){indexName=TwoPartConcatProxy.B<string,string>(columnName,"_Index",'ā',273);}
 if(OrdinalKeyList.b<object,Hashtable>(indexCounts,indexName,189,'¸')){ordinal=indexCounts.e(indexName)+1;}
 else{ordinal=1;}
 indexCounts.t(indexName,ordinal);
@@ -914,7 +914,7 @@ return tableName!=null?Http2ConnectionState.T<string>(tableName,351,'Ÿ'):tableN
 /// <param name="table">TableName </param>
 private void GetSchemaFile(string catalog,string schema,string table){
 string scriptName="CreateSchema";
-string fileName=FLZ.B<string,string>(table,".rsd",'Ġ',304);
+string fileName=TwoPartConcatProxy.B<string,string>(table,".rsd",'Ġ',304);
 try{
 nYE state=nwZ.P(j.mR(),this.a(),table);
 if(state==nYE.j){return;}
@@ -939,7 +939,7 @@ try{
 // oj() is paired with ob() in finally so the release happens even when the script fails; script
 // failures are logged, not thrown.
 nTv.dfp.oj();
-this.C(null,null,0,FLZ.B<string,string>(scriptName,".mirorel",'ͻ',875),parameters,1,nTF.c);
+this.C(null,null,0,TwoPartConcatProxy.B<string,string>(scriptName,".mirorel",'ͻ',875),parameters,1,nTF.c);
 }catch(Exception ex){
 j.et(Epn.FK(ex),0);
 }

@@ -238,7 +238,7 @@ string dtype = item2.YY("info:datatype");
 string desc = item2.YY("info:description");
 // An item named "*" is skipped. A trailing "#" marks a list, and it is cut off, so "ids#" becomes
 // "ids".
-if (Fkj.Q<string, string>(name, "*", 0, 58)) {
+if (StringEqualsProxy.Q<string, string>(name, "*", 0, 58)) {
 continue;
 }
 else if (FRC.F<string, string>(name, "#", 730, 736)) {
@@ -392,7 +392,7 @@ if (part.Z() != null || part.Fw() != null || part.FF() != null || part.O() != nu
 string methods = "";
 try {
 string tableName = part.Q().E();
-string schemaFile = FLZ.B<string, string>(tableName, ".rsd", 'o', 127);
+string schemaFile = TwoPartConcatProxy.B<string, string>(tableName, ".rsd", 'o', 127);
 string schemaPath = Epn.T(j.mR(), schemaFile);
 if (Epn.Kj(schemaPath) || this.a().B(schemaFile)) {
 IScriptItem info = this.f(schemaFile, true).Get(0);
@@ -403,7 +403,7 @@ catch (Exception) {
 }
 // The update is rejected only when the script lists methods and "get" is the whole list; a lookup
 // failure leaves the methods empty and the update allowed.
-if (methods != null && aR.h<string>(methods, '˚', 'ʿ') > 0 && Fkj.Q<string, string>("get", Http2ConnectionState.T<string>(methods, 740, '˃'), 1017, 963)) {
+if (methods != null && aR.h<string>(methods, '˚', 'ʿ') > 0 && StringEqualsProxy.Q<string, string>("get", Http2ConnectionState.T<string>(methods, 740, '˃'), 1017, 963)) {
 throw ProviderMessages.T("ExecutionException", "Views cannot be updated.", new object[0]);
 }
 }
@@ -420,11 +420,11 @@ bool col_isPsuedo = false;
 string infotype = EdE.F<string>(itemheaders.YY("info:type"), 774, '̻');
 // Summary rows are skipped. OUTPUT and DATA rows become columns, INPUT rows become pseudo columns,
 // and rows of any other type are dropped.
-if (Fkj.Q<string, string>(infotype, "SUMMARY", 351, 357)) {
+if (StringEqualsProxy.Q<string, string>(infotype, "SUMMARY", 351, 357)) {
 continue;
 }
-if (!(Fkj.Q<string, string>(infotype, "OUTPUT", 410, 416) || Fkj.Q<string, string>(infotype, "DATA", 411, 417))) {
-if (!Fkj.Q<string, string>(infotype, "INPUT", 372, 334)) {
+if (!(StringEqualsProxy.Q<string, string>(infotype, "OUTPUT", 410, 416) || StringEqualsProxy.Q<string, string>(infotype, "DATA", 411, 417))) {
+if (!StringEqualsProxy.Q<string, string>(infotype, "INPUT", 372, 334)) {
 continue;
 }
 col_isPsuedo = true;
@@ -440,7 +440,7 @@ islist = "true";
 }
 string datatype = itemheaders.YY("info:datatype");
 // A missing or empty datatype is taken as "string" before it is mapped.
-if (datatype == null || Fkj.Q<string, string>(datatype, "", 539, 545)) {
+if (datatype == null || StringEqualsProxy.Q<string, string>(datatype, "", 539, 545)) {
 datatype = "string";
 }
 datatype = this.L(datatype);
@@ -520,7 +520,7 @@ return (ESn[]) returnCols.p(typeof(ESn));
 }
 
 private string ResolveSchemaPath(string tableName,bool matcheffective,bool[] usesyscached) {
-string schemaFullpath = FLZ.B<string, string>(tableName, ".rsd", '\u0379', 873);
+string schemaFullpath = TwoPartConcatProxy.B<string, string>(tableName, ".rsd", '\u0379', 873);
 string fullpath = Epn.T(j.mR(), schemaFullpath);
 bool useCachedSchema = Epn.Kj(fullpath) || this.a().B(schemaFullpath);
 string schemafullpath;
@@ -557,7 +557,7 @@ if (((nnS) rsbheaders).ctn != null && ((nnS) rsbheaders).ctn.x() > 0) {
 a othr = (a) ((nnS) rsbheaders).ctn.k();
 while (othr.l()) {
 string key = (string) othr.A();
-result.xz(FLZ.B<string, string>("other:", key, 'ɛ', 587), (string) ((nnS) rsbheaders).ctn.K(key));
+result.xz(TwoPartConcatProxy.B<string, string>("other:", key, 'ɛ', 587), (string) ((nnS) rsbheaders).ctn.K(key));
 }
 }
 }
@@ -583,7 +583,7 @@ attr_value = attribute.C();
 }
 }
 if (!Epn.jd(attr_key) && attr_value != null) {
-result.xz(FLZ.B<string, string>("set:", attr_key, 'ğ', 271), attr_value);
+result.xz(TwoPartConcatProxy.B<string, string>("set:", attr_key, 'ğ', 271), attr_value);
 }
 }
 }
@@ -603,7 +603,7 @@ currentPath = Epn.Kv(j.mV());
 }
 ng<IScriptItem> csns = new ng<IScriptItem>();
 // An empty directory path skips the scan and returns an empty list.
-if (currentPath is string && !Fkj.Q<string, string>((string) currentPath, "", 420, 414)) {
+if (currentPath is string && !StringEqualsProxy.Q<string, string>((string) currentPath, "", 420, 414)) {
 DirectoryInfo dirinfo = new DirectoryInfo((string)currentPath);
 FileInfo[] fileList = Edd.G<DirectoryInfo, string>(dirinfo, "*.*", 225, 240);
 foreach (FileInfo file in fileList) {
@@ -630,7 +630,7 @@ if (((nnS) rsbheaders).ctn != null && ((nnS) rsbheaders).ctn.x() > 0) {
 a othr = (a) ((nnS) rsbheaders).ctn.k();
 while (othr.l()) {
 string key = (string) othr.A();
-item.xz(FLZ.B<string, string>("other:", key, 'Ȧ', 566), (string) ((nnS) rsbheaders).ctn.K(key));
+item.xz(TwoPartConcatProxy.B<string, string>("other:", key, 'Ȧ', 566), (string) ((nnS) rsbheaders).ctn.K(key));
 }
 }
 }
@@ -736,10 +736,10 @@ return (ESQ[]) tables.p(typeof(ESQ));
 private static string GetTableKey(ESQ tab) {
 EF tablerepr = new EF();
 if (!Epn.jd(tab.w())) {
-tablerepr.l(FLZ.B<string, string>(tab.w(), ".", 'ɝ', 589));
+tablerepr.l(TwoPartConcatProxy.B<string, string>(tab.w(), ".", 'ɝ', 589));
 }
 if (!Epn.jd(tab.Q())) {
-tablerepr.l(FLZ.B<string, string>(tab.Q(), ".", 'Ͷ', 870));
+tablerepr.l(TwoPartConcatProxy.B<string, string>(tab.Q(), ".", 'Ͷ', 870));
 }
 string tabName = tab.w("InternalTableName");
 if (tabName == null) {
@@ -767,7 +767,7 @@ string tablename = (schemaname is string) ? Http2ConnectionState.T<string>(schem
 return tablename;
 }
 private static bool IsRsdFile(string mpath) {
-bool endswith = Fkj.Q<string, string>(nQu.GetNormalizedExtension(mpath), ".rsd", 542, 548);
+bool endswith = StringEqualsProxy.Q<string, string>(nQu.GetNormalizedExtension(mpath), ".rsd", 542, 548);
 return endswith;
 }
 private static nYR ParseMethodType(string method) {
@@ -865,7 +865,7 @@ headers.R("@info","1");
 bool hasFilter = !Epn.jd(fname);
 foreach (string tcatalog in allcataloglist) {
 string tschmcatalog = this.NormalizeName(tcatalog);
-if (hasFilter && !Fkj.Q<string, string>(Http2ConnectionState.T<string>(tschmcatalog, 613, 'ɂ'), Http2ConnectionState.T<string>(fname, 735, '˸'), 341, 367)) {
+if (hasFilter && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(tschmcatalog, 613, 'ɂ'), Http2ConnectionState.T<string>(fname, 735, '˸'), 341, 367)) {
 continue;
 }
 
@@ -882,10 +882,10 @@ throw ProviderMessages.T("ConnectionException", "Unable to get the info item.", 
 string embeddedname = info.YY("info:name");
 embeddedname = jO.G<string, string, string>(embeddedname, " ", "", 727, 'ˈ');
 if (FRC.F<string, string>(tcatalog, ".RSD", 774, 828)) {
-embeddedname = FLZ.B<string, string>(embeddedname, ".RSD", '«', 187);
+embeddedname = TwoPartConcatProxy.B<string, string>(embeddedname, ".RSD", '«', 187);
 }
 else {
-embeddedname = FLZ.B<string, string>(embeddedname, ".MIROREL", 'ͧ', 887);
+embeddedname = TwoPartConcatProxy.B<string, string>(embeddedname, ".MIROREL", 'ͧ', 887);
 }
 info.xz("embeddedname", embeddedname);
 connschemas.Add(info);
@@ -911,7 +911,7 @@ bool hasName = !Epn.jd(name);
 for (int i=0;i<csns.h();i++) {
 IScriptItem csn = csns.Get(i);
 string tablename = this.NormalizeName(csn.YY("mirorel:filename"));
-if (hasName && !Fkj.Q<string, string>(Http2ConnectionState.T<string>(tablename, 831, '̘'), Http2ConnectionState.T<string>(name, 1015, 'ϐ'), 1008, 970)) {
+if (hasName && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(tablename, 831, '̘'), Http2ConnectionState.T<string>(name, 1015, 'ϐ'), 1008, 970)) {
 continue;
 }
 if (tablename != null && j.mH()) {

@@ -131,7 +131,7 @@ namespace kwo170n
 
             document.V.Q("authtoken_header").a().D("type", "apiKey").D("in", "header").D("name", CQ.P).C();
 
-            document.V.Q("authtoken_query").a().D("type", "apiKey").D("in", "query").D("name", FLZ.B<string, string>("@", CQ.s, '\u001A', 10)).C();
+            document.V.Q("authtoken_query").a().D("type", "apiKey").D("in", "query").D("name", TwoPartConcatProxy.B<string, string>("@", CQ.s, '\u001A', 10)).C();
 
             document.V.C().C();
             WriteResponse(context, Su.hT(nXk.Y<object>(document.V, 974, '\u0383')));
@@ -346,12 +346,12 @@ namespace kwo170n
                 if (Epn.Fg(methods[i], "get"))
                 {
                     path.Q("get").a();
-                    path.D("summary", FLZ.B<string, string>("Return ", table, 'ˍ', 733));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Return ", table, 'ˍ', 733));
                     path.D("description", RvB.J<string, string, string>("Returns records from the ", table, " entity that match the specified query parameters.  All records will be returned when no parameters are specified.", 'ơ', 407));
 
                     path.Q("tags").r().w(table).H();
 
-                    path.D("operationId", FLZ.B<string, string>("getAll", table, 'ʪ', 698));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("getAll", table, 'ʪ', 698));
 
                     path.Q("parameters").r();
                     path.a().D("name", "$select").D("in", "query").D("type", "string").D("description", "A comma-separated list of properties to include in the results. When this field is left empty, all properties will be returned.").C();
@@ -366,7 +366,7 @@ namespace kwo170n
 
                     path.Q("responses").a();
                     path.Q("200").a();
-                    path.D("description", FLZ.B<string, string>(table, " response", 'Ǽ', 492));
+                    path.D("description", TwoPartConcatProxy.B<string, string>(table, " response", 'Ǽ', 492));
 
                     path.Q("schema").a();
                     path.D("type", "object").Q("properties").a();
@@ -379,7 +379,7 @@ namespace kwo170n
                         path.Q("value");
                     }
 
-                    path.a().D("type", "array").Q("items").a().D("$ref", FLZ.B<string, string>("#/definitions/", table, 'φ', 982)).C().C();
+                    path.a().D("type", "array").Q("items").a().D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'φ', 982)).C().C();
 
                     if (t <= uk.cou)
                     {
@@ -396,19 +396,19 @@ namespace kwo170n
                 else if (Epn.Fg(methods[i], "post"))
                 {
                     path.Q("post").a();
-                    path.D("summary", FLZ.B<string, string>("Create ", table, '͗', 839));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Create ", table, '͗', 839));
                     path.D("description", RvB.J<string, string, string>("Creates a new ", table, " object with the specified parameters.", '!', 23));
                     path.Q("tags").r().w(table).H();
-                    path.D("operationId", FLZ.B<string, string>("create", table, 'ɍ', 605));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("create", table, 'ɍ', 605));
                     path.Q("parameters").r().a();
                     path.D("name", table).D("in", "body").r("required", "true", false).D("description", RvB.J<string, string, string>("The ", table, " entity to post", 'ǫ', 477));
 
-                    path.Q("schema").a().D("$ref", FLZ.B<string, string>("#/definitions/", table, 'º', 170)).C();
+                    path.Q("schema").a().D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'º', 170)).C();
                     path.C().H();
 
                     path.Q("responses").a();
                     path.Q("201").a();
-                    path.D("description", FLZ.B<string, string>(table, " created", 'ϡ', 1009));
+                    path.D("description", TwoPartConcatProxy.B<string, string>(table, " created", 'ϡ', 1009));
 
                     path.Q("schema").a();
                     if (t <= uk.cou)
@@ -416,7 +416,7 @@ namespace kwo170n
                         path.D("type", "object").Q("properties").a().Q("d").a();
                     }
 
-                    path.D("$ref", FLZ.B<string, string>("#/definitions/", table, 'ˆ', 726));
+                    path.D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'ˆ', 726));
 
                     if (t <= uk.cou)
                     {
@@ -433,13 +433,13 @@ namespace kwo170n
                 else if (isSingleton && Epn.Fg(methods[i], "delete"))
                 {
                     path.Q("delete").a();
-                    path.D("summary", FLZ.B<string, string>("Delete ", table, 'ɀ', 592));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Delete ", table, 'ɀ', 592));
                     path.D("description", RvB.J<string, string, string>("Deletes the specified ", table, " object.", 'Q', 103));
                     path.Q("tags").r().w(table).H();
-                    path.D("operationId", FLZ.B<string, string>("delete", table, '̃', 787));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("delete", table, '̃', 787));
                     path.Q("parameters").r().H();
                     path.Q("responses").a();
-                    path.Q("204").a().D("description", FLZ.B<string, string>(table, " deleted", 'Ǡ', 496)).C();
+                    path.Q("204").a().D("description", TwoPartConcatProxy.B<string, string>(table, " deleted", 'Ǡ', 496)).C();
                     path.r("default", DefaultResponse, false);
                     path.C();
 
@@ -449,19 +449,19 @@ namespace kwo170n
                 else if (isSingleton && Epn.Fg(methods[i], "put"))
                 {
                     path.Q("put").a();
-                    path.D("summary", FLZ.B<string, string>("Update ", table, 'ƙ', 393));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Update ", table, 'ƙ', 393));
                     path.D("description", RvB.J<string, string, string>("Updates the specified ", table, " object.", 'Ʋ', 388));
                     path.Q("tags").r().w(table).H();
-                    path.D("operationId", FLZ.B<string, string>("update", table, 'á', 241));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("update", table, 'á', 241));
                     path.Q("parameters").r();
                     path.a().D("name", table).D("in", "body").r("required", "true", false).D("description", RvB.J<string, string, string>("The ", table, " entity to update.", 'ə', 623));
 
-                    path.Q("schema").a().D("$ref", FLZ.B<string, string>("#/definitions/", table, 'Þ', 206)).C().C();
+                    path.Q("schema").a().D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'Þ', 206)).C().C();
 
                     path.H();
 
                     path.Q("responses").a();
-                    path.Q("204").a().D("description", FLZ.B<string, string>(table, " updated", 'ƕ', 389)).C();
+                    path.Q("204").a().D("description", TwoPartConcatProxy.B<string, string>(table, " updated", 'ƕ', 389)).C();
                     path.r("default", DefaultResponse, false);
                     path.C();
 
@@ -472,7 +472,7 @@ namespace kwo170n
 
             path.C();
 
-            paths.r(FLZ.B<string, string>("/", table, 'ϫ', 1019), nXk.Y<object>(path, 61, 'p'), false);
+            paths.r(TwoPartConcatProxy.B<string, string>("/", table, 'ϫ', 1019), nXk.Y<object>(path, 61, 'p'), false);
 
             for (int i = 0; i < methods.Length; i++)
             {
@@ -482,7 +482,7 @@ namespace kwo170n
                 }
 
                 path.O().a().Q("get").a();
-                path.D("summary", FLZ.B<string, string>("Return count of ", table, 'ɕ', 581));
+                path.D("summary", TwoPartConcatProxy.B<string, string>("Return count of ", table, 'ɕ', 581));
                 path.D("description", RvB.J<string, string, string>("Returns count of records from the ", table, " entity that match the specified query parameters.  All count will be returned when no parameters are specified.", 'Ɉ', 638));
                 path.Q("tags").r().w(table).H();
                 path.D("operationId", RvB.J<string, string, string>("get", table, "Count", 'ʦ', 656));
@@ -521,7 +521,7 @@ namespace kwo170n
                 string keyName = keyNames.x(i);
 
                 keyParameters.a();
-                keyParameters.D("name", keyName).D("in", "path").D("description", FLZ.B<string, string>("The key ", keyName, 'ɲ', 610)).r("required", "true", false);
+                keyParameters.D("name", keyName).D("in", "path").D("description", TwoPartConcatProxy.B<string, string>("The key ", keyName, 'ɲ', 610)).r("required", "true", false);
 
                 MapDataType(keyTypes.x(i), typeInfo);
 
@@ -540,7 +540,7 @@ namespace kwo170n
                 keyPath = FL.t<string, string, string, string>(keyPath, "'{", keyName, "}',", 639, 'ȫ');
             }
 
-            keyPath = FLZ.B<string, string>(Ek.M(keyPath, 0, aR.h<string>(keyPath, 'ʶ', '˓') - 1), ")", '˼', 748);
+            keyPath = TwoPartConcatProxy.B<string, string>(Ek.M(keyPath, 0, aR.h<string>(keyPath, 'ʶ', '˓') - 1), ")", '˼', 748);
 
             path.O().a();
 
@@ -549,10 +549,10 @@ namespace kwo170n
                 if (Epn.Fg(methods[i], "get"))
                 {
                     path.Q("get").a();
-                    path.D("summary", FLZ.B<string, string>("Return a single ", table, 'ā', 273));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Return a single ", table, 'ā', 273));
                     path.D("description", RvB.J<string, string, string>("Returns a single ", table, " object using the specified key.", '\u0094', 162));
                     path.Q("tags").r().w(table).H();
-                    path.D("operationId", FLZ.B<string, string>("get", table, '«', 187));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("get", table, '«', 187));
                     path.Q("parameters").r();
                     path.C(nXk.Y<object>(keyParameters, 490, 'Ƨ'));
 
@@ -561,14 +561,14 @@ namespace kwo170n
                     path.H();
                     path.Q("responses").a();
                     path.Q("200").a();
-                    path.D("description", FLZ.B<string, string>(table, " response", 'Ȭ', 572));
+                    path.D("description", TwoPartConcatProxy.B<string, string>(table, " response", 'Ȭ', 572));
                     path.Q("schema").a();
                     if (t <= uk.cou)
                     {
                         path.D("type", "object").Q("properties").a().Q("d").a();
                     }
 
-                    path.D("$ref", FLZ.B<string, string>("#/definitions/", table, 'ƃ', 403));
+                    path.D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'ƃ', 403));
 
                     if (t <= uk.cou)
                     {
@@ -585,17 +585,17 @@ namespace kwo170n
                 else if (Epn.Fg(methods[i], "delete"))
                 {
                     path.Q("delete").a();
-                    path.D("summary", FLZ.B<string, string>("Delete ", table, 'ɕ', 581));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Delete ", table, 'ɕ', 581));
                     path.D("description", RvB.J<string, string, string>("Deletes the specified ", table, " object.", 'ë', 221));
                     path.Q("tags").r().w(table).H();
-                    path.D("operationId", FLZ.B<string, string>("delete", table, 'ͯ', 895));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("delete", table, 'ͯ', 895));
                     path.Q("parameters").r();
                     path.C(nXk.Y<object>(keyParameters, 487, 'ƪ'));
 
                     path.H();
 
                     path.Q("responses").a();
-                    path.Q("204").a().D("description", FLZ.B<string, string>(table, " deleted", 'ʉ', 665)).C();
+                    path.Q("204").a().D("description", TwoPartConcatProxy.B<string, string>(table, " deleted", 'ʉ', 665)).C();
                     path.r("default", DefaultResponse, false);
                     path.C();
 
@@ -605,29 +605,29 @@ namespace kwo170n
                 else if (Epn.Fg(methods[i], "put"))
                 {
                     path.Q("put").a();
-                    path.D("summary", FLZ.B<string, string>("Update ", table, 'ƪ', 442));
+                    path.D("summary", TwoPartConcatProxy.B<string, string>("Update ", table, 'ƪ', 442));
                     path.D("description", RvB.J<string, string, string>("Updates the specified ", table, " object.", '̪', 796));
                     path.Q("tags").r().w(table).H();
-                    path.D("operationId", FLZ.B<string, string>("update", table, '̯', 831));
+                    path.D("operationId", TwoPartConcatProxy.B<string, string>("update", table, '̯', 831));
                     path.Q("parameters").r();
                     path.C(nXk.Y<object>(keyParameters, 85, '\u0018'));
 
                     path.a().D("name", table).D("in", "body").r("required", "true", false).D("description", RvB.J<string, string, string>("The ", table, " entity to update.", 'ϲ', 964));
 
-                    path.Q("schema").a().D("$ref", FLZ.B<string, string>("#/definitions/", table, 'Ê', 218)).C().C();
+                    path.Q("schema").a().D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'Ê', 218)).C().C();
 
                     path.H();
 
                     path.Q("responses").a();
                     path.Q("200").a();
-                    path.D("description", FLZ.B<string, string>("EntitySet ", table, '̅', 789));
+                    path.D("description", TwoPartConcatProxy.B<string, string>("EntitySet ", table, '̅', 789));
                     path.Q("schema").a();
                     if (t <= uk.cou)
                     {
                         path.D("type", "object").Q("properties").a().Q("d").a();
                     }
 
-                    path.D("$ref", FLZ.B<string, string>("#/definitions/", table, 'ə', 585));
+                    path.D("$ref", TwoPartConcatProxy.B<string, string>("#/definitions/", table, 'ə', 585));
 
                     if (t <= uk.cou)
                     {
@@ -636,7 +636,7 @@ namespace kwo170n
 
                     path.C().C();
 
-                    path.Q("204").a().D("description", FLZ.B<string, string>(table, " updated", '˴', 740)).C();
+                    path.Q("204").a().D("description", TwoPartConcatProxy.B<string, string>(table, " updated", '˴', 740)).C();
 
                     path.r("default", DefaultResponse, false);
                     path.C();
@@ -701,7 +701,7 @@ namespace kwo170n
             }
             catch (Exception ex)
             {
-                throw new ua("mirorel:swagger_definition", FLZ.B<string, string>("Unable to write an Swagger definition to the response stream. The write failed because of the following error. ", vk.L(ex), 'ň', 344));
+                throw new ua("mirorel:swagger_definition", TwoPartConcatProxy.B<string, string>("Unable to write an Swagger definition to the response stream. The write failed because of the following error. ", vk.L(ex), 'ň', 344));
             }
         }
 

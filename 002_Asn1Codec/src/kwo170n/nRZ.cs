@@ -25,7 +25,7 @@ internal sealed class nRZ : nEd {
       try {
         return LoadConnectorAssembly(dbops.RedShiftDataAccess.i<string>(name, 76, 101) as Assembly);
       } catch (Exception) {
-        if (FQZ.x<string>(name, '¾', 165)) {
+        if (FileExistsProxy.x<string>(name, '¾', 165)) {
           try {
             return LoadConnectorAssembly(AttributeTypeIdentifier.w<string>(name, 827, '̳') as Assembly);
           } catch {

@@ -16,12 +16,12 @@ internal sealed class nRn : uH {
       string name = (string)attribute.K();
       string value = (string)attribute.C();
 
-      if (Fkj.Q<string, string>(name, "item", 846, 884)) {
+      if (StringEqualsProxy.Q<string, string>(name, "item", 846, 884)) {
         item = value;
         continue;
       }
 
-      if (Fkj.Q<string, string>(name, "ns", 50, 8)) {
+      if (StringEqualsProxy.Q<string, string>(name, "ns", 50, 8)) {
         ns = value;
         continue;
       }

@@ -900,7 +900,7 @@ namespace kwo170n
         /// <summary>
         /// Returns column size, precision and scale, in that order. A missing or non-positive size
         /// or scale falls back to the type defaults. Precision follows from the size chosen, and
-        /// the scale is then adjusted against precision by FFC.j.
+        /// the scale is then adjusted against precision by MathMinProxy.j.
         /// </summary>
         public static int[] Q(int dataType, string size, string scale)
         {
@@ -928,7 +928,7 @@ namespace kwo170n
             {
                 numericScale = nLj.vF(scale);
             }
-            numericScale = FFC.j(precision, numericScale, 808, 858);
+            numericScale = MathMinProxy.j(precision, numericScale, 808, 858);
             return new int[3]
             {
                 columnSize,

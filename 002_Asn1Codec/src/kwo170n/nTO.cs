@@ -71,7 +71,7 @@ namespace kwo170n
 			finally
 			{
 				// Releases the lock in finally so a failure while building does not leave it held.
-				FYj.e<object>(syncRoot, 692, 'ˀ');
+				MonitorExitProxy.e<object>(syncRoot, 692, 'ˀ');
 			}
 			return new npw(o.p(typeof(ESn)));
 		}

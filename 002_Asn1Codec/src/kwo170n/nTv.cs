@@ -142,7 +142,7 @@ namespace kwo170n
 			// otherwise. Names with a dot are used as given.
 			if (EMd.V<string>(h, '.', 'ʓ', 734) < 0)
 			{
-				path = FLZ.B<string, string>(v(j.mR(), h), m ? ".rsd" : ".mirorel", 'Ƭ', 444);
+				path = TwoPartConcatProxy.B<string, string>(v(j.mR(), h), m ? ".rsd" : ".mirorel", 'Ƭ', 444);
 			}
 			else
 			{
@@ -224,7 +224,7 @@ namespace kwo170n
 				object setting = j.GetConnectionProperty("maxprecision");
 				maxPrecision = 0;
 
-				if (setting is string && !Fkj.Q((string)setting, (System.String)System.String.Empty, 678, 668))
+				if (setting is string && !StringEqualsProxy.Q((string)setting, (System.String)System.String.Empty, 678, 668))
 				{
 					try
 					{
@@ -243,7 +243,7 @@ namespace kwo170n
 			{
 				m = Http2ConnectionState.T(m, 136, '¯');
 
-				if (Fkj.Q(m, "decimal", 299, 273) || Fkj.Q(m, "double", 815, 789) || m.Equals("float"))
+				if (StringEqualsProxy.Q(m, "decimal", 299, 273) || StringEqualsProxy.Q(m, "double", 815, 789) || m.Equals("float"))
 				{
 					result = (System.String)System.String.Empty + maxPrecision;
 				}
@@ -262,7 +262,7 @@ namespace kwo170n
 				T = new ng<System.String>();
 				string ignoreTypes = j.GetConnectionProperty("ignoretypes");
 
-				if (ignoreTypes != null && !Fkj.Q(ignoreTypes, (System.String)System.String.Empty, 477, 487))
+				if (ignoreTypes != null && !StringEqualsProxy.Q(ignoreTypes, (System.String)System.String.Empty, 477, 487))
 				{
 					ignoreTypes =  Http2ConnectionState.T(ignoreTypes, 50, '\u0015');
 					try
@@ -642,7 +642,7 @@ namespace kwo170n
 
 			if (Fwa.K<string, string>(m, "/", 'Π', 995))
 			{
-				path = (System.String)FLZ.B<string, string>(h, m, '̍', 797);
+				path = (System.String)TwoPartConcatProxy.B<string, string>(h, m, '̍', 797);
 			}
 			else if (!Epn.jd(h))
 			{
@@ -661,14 +661,14 @@ namespace kwo170n
 		/// </summary>
 		protected internal static string f(string h, string m, string q)
 		{
-			if (m == null || Fkj.Q(m, (System.String)System.String.Empty, 436, 398) || h == null || Fkj.Q(h, (System.String)System.String.Empty, 863, 869))
+			if (m == null || StringEqualsProxy.Q(m, (System.String)System.String.Empty, 436, 398) || h == null || StringEqualsProxy.Q(h, (System.String)System.String.Empty, 863, 869))
 			{
 				return (System.String)null;
 			}
 			else
 			{
 				q = Http2ConnectionState.T(q, 954, 'Ν');
-				if (Fkj.Q(q, "decimal", 688, 650) || Fkj.Q(q, "double", 490, 464) || Fkj.Q(q, "float", 216, 226))
+				if (StringEqualsProxy.Q(q, "decimal", 688, 650) || StringEqualsProxy.Q(q, "double", 490, 464) || StringEqualsProxy.Q(q, "float", 216, 226))
 				{
 					try
 					{
@@ -859,7 +859,7 @@ namespace kwo170n
 							// index.
 							if (count > 1)
 							{
-								object parent = FLZ.B<string, string>((string)field, "#", '͕', 837);
+								object parent = TwoPartConcatProxy.B<string, string>((string)field, "#", '͕', 837);
 
 								if (!ContainsName(names as ng<string>, parent as string))
 								{

@@ -23,27 +23,27 @@ internal class nEZ : uH {
       string name = (string)attribute.K();
       string text = (string)attribute.C();
 
-      if (Fkj.Q<string, string>(name, "item", 773, 831)) {
+      if (StringEqualsProxy.Q<string, string>(name, "item", 773, 831)) {
         item = text;
         continue;
       }
 
-      if (Fkj.Q<string, string>(name, "attr", 693, 655)) {
+      if (StringEqualsProxy.Q<string, string>(name, "attr", 693, 655)) {
         attr = text;
         continue;
       }
 
-      if (Fkj.Q<string, string>(name, "value", 865, 859)) {
+      if (StringEqualsProxy.Q<string, string>(name, "value", 865, 859)) {
         value = text;
         continue;
       }
 
-      if (Fkj.Q<string, string>(name, "ns", 928, 922)) {
+      if (StringEqualsProxy.Q<string, string>(name, "ns", 928, 922)) {
         ns = text;
         continue;
       }
 
-      if (Fkj.Q<string, string>(name, "copyfrom", 945, 907)) {
+      if (StringEqualsProxy.Q<string, string>(name, "copyfrom", 945, 907)) {
         copyFrom = text;
         continue;
       }
@@ -207,7 +207,7 @@ internal class nEZ : uH {
 
       writer.S("ByteArrayOutputStream memStream = new ByteArrayOutputStream()").O();
 
-      writer.S(FLZ.B<string, string>(streamVar, " = ", 'ă', 275));
+      writer.S(TwoPartConcatProxy.B<string, string>(streamVar, " = ", 'ă', 275));
 
       writer.N().S(".getTemplateStream()").O();
       writer.N().S(".setTemplateStream(memStream)").O();

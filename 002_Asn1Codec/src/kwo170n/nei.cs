@@ -76,7 +76,7 @@ internal sealed class nEi : iZ, iu {
 
         if (namespaces.K(prefix) == null) {
           namespaces.R(prefix, namespaceInfo.K);
-          state.y.l(FLZ.B<string, string>(" ", namespaceInfo.K, 'ʽ', 685));
+          state.y.l(TwoPartConcatProxy.B<string, string>(" ", namespaceInfo.K, 'ʽ', 685));
         }
       }
 
@@ -91,7 +91,7 @@ internal sealed class nEi : iZ, iu {
     state.y.l("<channel>\n");
 
     if (t != null && t.xU("rss:treatas", false) != null) {
-      if (Fkj.Q<string, string>(t.xW("rss:treatas", false), "list", 1022, 964)) {
+      if (StringEqualsProxy.Q<string, string>(t.xW("rss:treatas", false), "list", 1022, 964)) {
         WriteListInfo(item);
       }
 
@@ -158,17 +158,17 @@ internal sealed class nEi : iZ, iu {
       state.y = new EF();
     } catch (Exception ex) {
       throw new ua("mirorel:rss_repsonse",
-        FLZ.B<string, string>("Unable to write RSS to the response.The write failed because of the following error.", vk.L(ex), '\u0002', 18));
+        TwoPartConcatProxy.B<string, string>("Unable to write RSS to the response.The write failed because of the following error.", vk.L(ex), '\u0002', 18));
     }
   }
 
   public void lG(nnH context, ua error) {
-    string message = FLZ.B<string, string>("", error.K(), 'ϵ', 997);
+    string message = TwoPartConcatProxy.B<string, string>("", error.K(), 'ϵ', 997);
 
     if (!headerWritten) {
       if (context != null && t == null) { t = context.X(); }
 
-      t.xo("rss:title", FLZ.B<string, string>("Error: ", message, 'Î', 222));
+      t.xo("rss:title", TwoPartConcatProxy.B<string, string>("Error: ", message, 'Î', 222));
       t.xo("rss:description", FL.t<string, string, string, string>("Error Code: ", error.O(), " -- Error Description: ", message, 395, 'ǟ'));
 
       WriteHeader(context, null);

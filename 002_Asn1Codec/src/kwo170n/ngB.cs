@@ -51,11 +51,11 @@ namespace kwo170n
 			{
 				string prefix = (string)result.YY("prefix");
 				object columns = new string[0];
-				if (prefix != null && !Fkj.Q<string, string>(prefix, "", 649, 691))
+				if (prefix != null && !StringEqualsProxy.Q<string, string>(prefix, "", 649, 691))
 				{
 					if (EMd.V<string>(prefix, ':', 'Ʃ', 484) == -1)
 					{
-						prefix = FLZ.B<string, string>(prefix, ":*", '̞', 782);
+						prefix = TwoPartConcatProxy.B<string, string>(prefix, ":*", '̞', 782);
 					}
 					columns = result.Yt(prefix);
 				}
@@ -129,7 +129,7 @@ namespace kwo170n
 				{
 					c = Ek.M(c, 0, index);
 				}
-				if (Fwa.K<string, string>(c, FLZ.B<string, string>(this.kl(), ":", '̩', 825), 'ϯ', 940))
+				if (Fwa.K<string, string>(c, TwoPartConcatProxy.B<string, string>(this.kl(), ":", '̩', 825), 'ϯ', 940))
 				{
 					c = Ek.n(c, aR.h<string>(this.kl(), '͞', '̻') + 1);
 				}
@@ -302,7 +302,7 @@ namespace kwo170n
 			this.j = new EF();
 			try
 			{
-				if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(c, 214, 'ñ'), "StartTag", 982, 1004))
+				if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(c, 214, 'ñ'), "StartTag", 982, 1004))
 				{
 					context.Is().YU("*");
 				}

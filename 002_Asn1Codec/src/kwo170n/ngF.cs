@@ -9,24 +9,24 @@ namespace kwo170n
 			object obj = this.n;
 			lock (obj)
 			{
-				string username = (string)this.n.Rx(FLZ.B<string, string>(this.C, "user", '\u008F', 159));
-				object password = this.n.Rx(FLZ.B<string, string>(this.C, "password", '˼', 748));
-				object auth = this.n.Rx(FLZ.B<string, string>(this.C, "auth", 'ʽ', 685));
+				string username = (string)this.n.Rx(TwoPartConcatProxy.B<string, string>(this.C, "user", '\u008F', 159));
+				object password = this.n.Rx(TwoPartConcatProxy.B<string, string>(this.C, "password", '˼', 748));
+				object auth = this.n.Rx(TwoPartConcatProxy.B<string, string>(this.C, "auth", 'ʽ', 685));
 				if (username != null && password != null && auth is string)
 				{
 					object cred = new iL();
 					((iL)cred).P = username;
 					((iL)cred).t = (string)password;
 					((iL)cred).x = this.cyf;
-					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 985, 'Ͼ'), "basic", 716, 758))
+					if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 985, 'Ͼ'), "basic", 716, 758))
 					{
 						((iL)cred).Y = 0;
 					}
-					else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 53, '\u0012'), "digest", 997, 991))
+					else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 53, '\u0012'), "digest", 997, 991))
 					{
 						((iL)cred).Y = 1;
 					}
-					else if (Fkj.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 249, 'Þ'), "ntlm", 395, 433))
+					else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>((string)auth, 249, 'Þ'), "ntlm", 395, 433))
 					{
 						((iL)cred).Y = 4;
 					}

@@ -19,23 +19,23 @@ namespace kwo170n
 			object format = b.Rx("format");
 			object result = null;
 			format = EdE.F<string>(format as string, 404, 'Ʃ');
-			if (Fkj.Q<string, string>((string)format, "XML", 208, 234))
+			if (StringEqualsProxy.Q<string, string>((string)format, "XML", 208, 234))
 			{
 				result = ngQ.j;
 			}
-			else if (Fkj.Q<string, string>((string)format, "JSON", 317, 263))
+			else if (StringEqualsProxy.Q<string, string>((string)format, "JSON", 317, 263))
 			{
 				result = ngQ.t;
 			}
-			else if (Fkj.Q<string, string>((string)format, "RSS", 35, 25))
+			else if (StringEqualsProxy.Q<string, string>((string)format, "RSS", 35, 25))
 			{
 				result = ngQ.x;
 			}
-			else if (Fkj.Q<string, string>((string)format, "ATOM", 976, 1002))
+			else if (StringEqualsProxy.Q<string, string>((string)format, "ATOM", 976, 1002))
 			{
 				result = ngQ.M;
 			}
-			else if (Fkj.Q<string, string>((string)format, "VCARD", 63, 5))
+			else if (StringEqualsProxy.Q<string, string>((string)format, "VCARD", 63, 5))
 			{
 				result = ngQ.cyq;
 			}

@@ -29,20 +29,20 @@ namespace kwo170n
 			object obj = this.n;
 			lock (obj)
 			{
-				string username = (string)this.n.Rx(FLZ.B<string, string>(this.cym, "user", '̺', 810));
-				string password = (string)this.n.Rx(FLZ.B<string, string>(this.cym, "password", 'ɶ', 614));
-				object auth = this.n.Rx(FLZ.B<string, string>(this.cym, "auth", '\u0380', 912));
+				string username = (string)this.n.Rx(TwoPartConcatProxy.B<string, string>(this.cym, "user", '̺', 810));
+				string password = (string)this.n.Rx(TwoPartConcatProxy.B<string, string>(this.cym, "password", 'ɶ', 614));
+				object auth = this.n.Rx(TwoPartConcatProxy.B<string, string>(this.cym, "auth", '\u0380', 912));
 				if (username != null && password != null && auth is string)
 				{
 					object cred = new iL();
 					((iL)cred).P = username;
 					((iL)cred).t = password;
 					((iL)cred).x = this.cyf;
-					if (Fkj.Q<string, string>((string)auth, "basic", 900, 958))
+					if (StringEqualsProxy.Q<string, string>((string)auth, "basic", 900, 958))
 					{
 						((iL)cred).Y = 0;
 					}
-					else if (Fkj.Q<string, string>((string)auth, "digest", 504, 450))
+					else if (StringEqualsProxy.Q<string, string>((string)auth, "digest", 504, 450))
 					{
 						((iL)cred).Y = 1;
 					}

@@ -23,7 +23,7 @@ namespace kwo170n
 				this.L = zc.xW("info:properties", false);
 				this.d = zc.xW("info:methods", false);
 			}
-			else if (Fkj.Q<string, string>(zc.xW("info:type", false), "data", 469, 495))
+			else if (StringEqualsProxy.Q<string, string>(zc.xW("info:type", false), "data", 469, 495))
 			{
 				object obj = new ngj();
 				((ngj)obj).f = CO.Fu(zc.xW("info:name", false));

@@ -586,12 +586,12 @@ namespace kwo170n
 		{
 			this.element.A = node;
 			nnC.v(this.element.A.O());
-			bool allowed = Fkj.Q<string, string>(this.element.A.O().v(),
+			bool allowed = StringEqualsProxy.Q<string, string>(this.element.A.O().v(),
 				"call", 628, 590)
-				|| Fkj.Q<string, string>(this.element.A.O().v(), "try", 837, 895)
-				|| Fkj.Q<string, string>(this.element.A.O().v(),
+				|| StringEqualsProxy.Q<string, string>(this.element.A.O().v(), "try", 837, 895)
+				|| StringEqualsProxy.Q<string, string>(this.element.A.O().v(),
 				"render", 1015, 973)
-				|| Fkj.Q<string, string>(this.element.A.O().v(), "script", 156, 166);
+				|| StringEqualsProxy.Q<string, string>(this.element.A.O().v(), "script", 156, 166);
 			if (!allowed)
 			{
 				throw new uQ("mirorel:finally", "mirorel:finally is not allowed as a "

@@ -116,7 +116,7 @@ namespace kwo170n {
         public void f(System.String originator)
         {
             // The raw input is kept so that error messages can quote what was being evaluated.
-            data.e = Rnj.FLZ.B<System.String, System.String>(data.e, originator, 'û', 235);
+            data.e = Rnj.TwoPartConcatProxy.B<System.String, System.String>(data.e, originator, 'û', 235);
             // Empty input leaves the parser in literal-text state with nothing buffered, so the
             // final compile step still succeeds and yields an empty static string.
             if (Rnj.aR.h<System.String>(originator, 'Σ', 'φ') == 0)
@@ -245,7 +245,7 @@ namespace kwo170n {
                         }
                         else if (state == nkH.StateFormatters)
                         {
-                            throw new uQ("mirorel:format", Rnj.FLZ.B<System.String, System.String>("Malformed formatter, formatter name must be specified. Evaluating ", data.e, 'ķ', 295), this.host);
+                            throw new uQ("mirorel:format", Rnj.TwoPartConcatProxy.B<System.String, System.String>("Malformed formatter, formatter name must be specified. Evaluating ", data.e, 'ķ', 295), this.host);
                         }
                         else
                         {
@@ -413,7 +413,7 @@ namespace kwo170n {
                             System.Object trailing = Rnj.SE.V<System.String>(Rnj.nXk.Y<System.Object>(data.u, 828, 'ͱ'), 867, 851);
                             if (Rnj.aR.h<System.String>((System.String) trailing, '̈', 'ͭ') > 0)
                             {
-                                throw new uQ("mirorel:format", Rnj.FLZ.B<System.String, System.String>("Parameter to an evaluator if quoted, should not have any other characters following it. Evaluating ", data.e, 'Ċ', 282), this.host);
+                                throw new uQ("mirorel:format", Rnj.TwoPartConcatProxy.B<System.String, System.String>("Parameter to an evaluator if quoted, should not have any other characters following it. Evaluating ", data.e, 'Ċ', 282), this.host);
                             }
                             
                             data.u.j(0);
@@ -450,7 +450,7 @@ namespace kwo170n {
                             System.Object trailing = Rnj.SE.V<System.String>(Rnj.nXk.Y<System.Object>(data.u, 902, 'ϋ'), 626, 578);
                             if (Rnj.aR.h<System.String>((System.String) trailing, 'Ġ', 'Ņ') > 0)
                             {
-                                throw new uQ("mirorel:format", Rnj.FLZ.B<System.String, System.String>("Parameter to an evaluator if quoted, should not have any other characters following it. Evaluating ", data.e, 'ş', 335), this.host);
+                                throw new uQ("mirorel:format", Rnj.TwoPartConcatProxy.B<System.String, System.String>("Parameter to an evaluator if quoted, should not have any other characters following it. Evaluating ", data.e, 'ş', 335), this.host);
                             }
                             
                             data.u.j(0);
@@ -561,7 +561,7 @@ namespace kwo170n {
                 }
                 else
                 {
-                    result = Rnj.FLZ.B<System.String, System.String>(result, ((nkp) token).T(context, host), 'Ǧ', 502);
+                    result = Rnj.TwoPartConcatProxy.B<System.String, System.String>(result, ((nkp) token).T(context, host), 'Ǧ', 502);
                     evaluated = true;
                 }
             }
@@ -628,7 +628,7 @@ namespace kwo170n {
                     }
                     else if (value != null)
                     {
-                        result = Rnj.FLZ.B<System.String, System.String>(result, value, 'ƚ', 394);
+                        result = Rnj.TwoPartConcatProxy.B<System.String, System.String>(result, value, 'ƚ', 394);
                     }
                 }
                 i = i + 1;
@@ -644,7 +644,7 @@ namespace kwo170n {
             // trailing lone backslash also counts as malformed.
             if (state != nkH.StateText)
             {
-                throw new uQ("mirorel:format", Rnj.FLZ.B<System.String, System.String>("Malformed formatter. Evaluating ", data.e, '˿', 751), this.host);
+                throw new uQ("mirorel:format", Rnj.TwoPartConcatProxy.B<System.String, System.String>("Malformed formatter. Evaluating ", data.e, '˿', 751), this.host);
             }
             
             // For static input, the buffer holds the whole text. It is saved here before the

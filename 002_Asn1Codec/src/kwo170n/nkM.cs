@@ -31,7 +31,7 @@ namespace kwo170n
 					string name = (string)names.e(i);
 					object column = CO.bR(name);
 					if (column is CM && (((CM)column).h == null
-						|| !Fkj.Q<string, string>(((CM)column).h, "rss", 376, 322)
+						|| !StringEqualsProxy.Q<string, string>(((CM)column).h, "rss", 376, 322)
 						|| !this.rowState.N))
 					{
 						ListAddProxy.R<object, ArrayList>(this.columns, name, 703, 732);

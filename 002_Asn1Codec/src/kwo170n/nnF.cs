@@ -76,9 +76,9 @@ namespace kwo170n
 				{
 					s = text;
 				}
-				else if (Epn.Kj(FLZ.B<string, string>(text, ".dll", 'ĉ', 281)))
+				else if (Epn.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", 'ĉ', 281)))
 				{
-					s = FLZ.B<string, string>(text, ".dll", 'ͮ', 894);
+					s = TwoPartConcatProxy.B<string, string>(text, ".dll", 'ͮ', 894);
 				}
 				else
 				{
@@ -91,9 +91,9 @@ namespace kwo170n
 							s = text;
 							resolved = true;
 						}
-						else if (Epn.Kj(FLZ.B<string, string>(text, ".dll", 'ƥ', 437)))
+						else if (Epn.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", 'ƥ', 437)))
 						{
-							s = FLZ.B<string, string>(text, ".dll", '\u001f', 15);
+							s = TwoPartConcatProxy.B<string, string>(text, ".dll", '\u001f', 15);
 							resolved = true;
 						}
 					}
@@ -105,9 +105,9 @@ namespace kwo170n
 						{
 							s = text;
 						}
-						else if (Epn.Kj(FLZ.B<string, string>(text, ".dll", '͇', 855)))
+						else if (Epn.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", '͇', 855)))
 						{
-							s = FLZ.B<string, string>(text, ".dll", 'ů', 383);
+							s = TwoPartConcatProxy.B<string, string>(text, ".dll", 'ů', 383);
 						}
 						else
 						{
@@ -118,7 +118,7 @@ namespace kwo170n
 							}
 							else
 							{
-								text = CO.w(c, FLZ.B<string, string>(s, ".dll", 'Ų', 354)).f;
+								text = CO.w(c, TwoPartConcatProxy.B<string, string>(s, ".dll", 'Ų', 354)).f;
 								if (Epn.Kj(text))
 								{
 									s = text;

@@ -35,24 +35,24 @@ namespace kwo170n {
           title = value;
         } else if (Fwa.K(name, "url", '*', 105)) {
           url = value;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 898, 'Υ'), "treatas", 968, 1010)) {
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 898, 'Υ'), "treatas", 968, 1010)) {
           treatAs = value;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 695, 'ʐ'), "keywords", 56, 2)) {
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 695, 'ʐ'), "keywords", 56, 2)) {
           keywords = value;
         } else if (Fwa.K(Http2ConnectionState.T(name, 24, '?'), "prop", 'Ž', 318)) {
           properties = value;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 993, 'φ'), "validate", 46, 20)) {
-          validate = Fkj.Q(Http2ConnectionState.T(value, 168, '\u008F'), "true", 149, 175) ? 1 : 0;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 965, 'Ϣ'), "compileoptions", 28, 38)) {
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 993, 'φ'), "validate", 46, 20)) {
+          validate = StringEqualsProxy.Q(Http2ConnectionState.T(value, 168, '\u008F'), "true", 149, 175) ? 1 : 0;
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 965, 'Ϣ'), "compileoptions", 28, 38)) {
           compileOptions = value;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 905, 'ή'), "connection", 421, 415)) {
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 905, 'ή'), "connection", 421, 415)) {
           connection = value;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 794, '̽'), "restrictuser", 256, 314)) {
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 794, '̽'), "restrictuser", 256, 314)) {
           restrictUser = value;
-        } else if (Fkj.Q(Http2ConnectionState.T(name, 909, 'Ϊ'), "restrictrole", 508, 454)) {
+        } else if (StringEqualsProxy.Q(Http2ConnectionState.T(name, 909, 'Ϊ'), "restrictrole", 508, 454)) {
           restrictRole = value;
-        } else if (Fkj.Q(attribute.f(), "other", 235, 209)) {
-          others.t(FLZ.B("other:", name, 'ǧ', 503), value);
+        } else if (StringEqualsProxy.Q(attribute.f(), "other", 235, 209)) {
+          others.t(TwoPartConcatProxy.B("other:", name, 'ǧ', 503), value);
         } else {
           // Any attribute not matched above stops construction, so an unknown name fails the whole
           // keyword instead of being dropped.

@@ -88,13 +88,13 @@ namespace kwo170n {
       p target = null;
       string prefix = "info:input";
 
-      if (Fkj.Q<string,string> (kind, "input", 74, 112)) {
+      if (StringEqualsProxy.Q<string,string> (kind, "input", 74, 112)) {
         prefix = "info:input";
         target = b;
-      } else if (Fkj.Q<string,string> (kind, "output", 1005, 983)) {
+      } else if (StringEqualsProxy.Q<string,string> (kind, "output", 1005, 983)) {
         prefix = "info:output";
         target = a;
-      } else if (Fkj.Q<string,string> (kind, "attr", 571, 513)) {
+      } else if (StringEqualsProxy.Q<string,string> (kind, "attr", 571, 513)) {
         prefix = "info:attr";
         target = csu;
       } else
@@ -124,7 +124,7 @@ namespace kwo170n {
           item.J = (string)defaults.e(index);
         }
         if (nullDefaults != null && nullDefaults.R() > index) {
-          item.J = Fkj.Q<string,string> ((string)nullDefaults.e(index), "true", 171, 145) ? null : item.J;
+          item.J = StringEqualsProxy.Q<string,string> ((string)nullDefaults.e(index), "true", 171, 145) ? null : item.J;
         }
         if (sources != null && sources.R() > index) {
           item.E = (string)sources.e(index);
@@ -145,7 +145,7 @@ namespace kwo170n {
           item.X = (string)aliases.e(index);
         }
         if (required != null && required.R() > index) {
-          item.y = Fkj.Q<string,string> (Http2ConnectionState.T<string> ((string)required.e(index), 96, 'G'), "true", 732, 742);
+          item.y = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> ((string)required.e(index), 96, 'G'), "true", 732, 742);
         }
         if (valueLists != null && valueLists.R() > index) {
           string valueList = (string)valueLists.e(index);
@@ -469,22 +469,22 @@ namespace kwo170n {
     }
 
     public void O (nnH c) {
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "infocon", 189, 135)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "infocon", 189, 135)) {
         string usage = BuildUsageText();
         c.cty.o = Su.hd (usage);
       } else
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "wsdl", 513, 571)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "wsdl", 513, 571)) {
         string wsdl = new nRY().S(this, c.bA());
         c.cty.o = Su.hd (wsdl);
       } else
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "googlegadgetinfo", 406, 428)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "googlegadgetinfo", 406, 428)) {
         string gadget = BuildGadgetXml();
 
         if (c.yx("") != null)
           c.yx("").xo ("Content-Type", "application/xml");
         c.cty.o = Su.hd (gadget);
       } else
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "iqy", 309, 271)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "iqy", 309, 271)) {
         string target = "@html";
         if (CO.K("ex_non_rss", c.cty)) {
           target = "@html-x";
@@ -497,26 +497,26 @@ namespace kwo170n {
         }
         c.cty.o = Su.hd (workbook);
       } else
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "infoxml", 493, 471)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "infoxml", 493, 471)) {
         c.cty.o = Su.hd (WS());
       } else
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "info-j", 792, 802)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "info-j", 792, 802)) {
         c.yx("").xo ("Content-Type", "application/json;charset=utf-8");
         c.cty.o = Su.hd (WW());
       } else
-      if (c.cty.cns != null && Fkj.Q<string,string> (c.cty.cns, "phoneinfo", 794, 800)) {
+      if (c.cty.cns != null && StringEqualsProxy.Q<string,string> (c.cty.cns, "phoneinfo", 794, 800)) {
         c.cty.o = Su.hd (BuildPhonePage());
       } else {
         string title = "";
         string description = "";
 
-        if (csy == null || Fkj.Q<string,string> (csy, "", 778, 816)) {
+        if (csy == null || StringEqualsProxy.Q<string,string> (csy, "", 778, 816)) {
           title = DisplayName();
         } else {
           title = csy;
         }
 
-        if (I == null || Fkj.Q<string,string> (I, "", 546, 536)) {
+        if (I == null || StringEqualsProxy.Q<string,string> (I, "", 546, 536)) {
           description = "Usage information for the operation " + DisplayName() + ".";
         } else {
           description = I;
@@ -688,7 +688,7 @@ namespace kwo170n {
                 if (CO.m (prefix) == false) {
                   int n;
                   for (n = 0; n < csw.R(); n ++) {
-                    if (Fkj.Q<string,string> (prefix, (string) csw.e(n), 245, 207)) {
+                    if (StringEqualsProxy.Q<string,string> (prefix, (string) csw.e(n), 245, 207)) {
                       item.xo ("info:ns", (string) csx.e(n));
                       break;
                     }
@@ -778,7 +778,7 @@ namespace kwo170n {
     public void l (string c, string j, string m, bool n) {
       vj list = (vj) parser.bfy;
 
-      if (Fkj.Q<string,string> (j, "info", 370, 328)) {
+      if (StringEqualsProxy.Q<string,string> (j, "info", 370, 328)) {
         for (int s = 0; s < list.B.R(); s++) {
           vH entry = (vH) list.B.e(s);
           string name = Http2ConnectionState.T<string> (entry.K(), 853, 'Ͳ');
@@ -792,10 +792,10 @@ namespace kwo170n {
             csy = value;
           else if (Fwa.K<string,string> (name, "style", 'ϥ', 934))
             ctd = value;
-          else if (Fkj.Q<string,string> (name, "link", 995, 985))
+          else if (StringEqualsProxy.Q<string,string> (name, "link", 995, 985))
             csz = value;
           else if (Ek.p (name, "strict"))
-            A = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 927, 'θ'), "true", 914, 936);
+            A = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 927, 'θ'), "true", 914, 936);
           else if (Ek.p (name, "treatas"))
             cte = value;
           else if (Ek.p (name, "keywords"))
@@ -803,7 +803,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "prop", 'ƾ', 509))
             ctg = value;
           else if (Ek.p (name, "validate"))
-            cth = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 19, '4'), "true", 313, 259) ? 1 : 0;
+            cth = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 19, '4'), "true", 313, 259) ? 1 : 0;
           else if (Ek.p (name, "compileoptions"))
             compileOptions = ParseCompileOptions (value);
           else if (Ek.p (name, "connection"))
@@ -812,11 +812,11 @@ namespace kwo170n {
             ctl = value;
           else if (Ek.p (name, "restrictrole"))
             ctm = value;
-          else if (Fkj.Q<string,string> (entry.f (), "other", 204, 246))
+          else if (StringEqualsProxy.Q<string,string> (entry.f (), "other", 204, 246))
             ctn.R (name, value);
         }
       } else
-      if (Fkj.Q<string,string> (j, "input", 549, 543)) {
+      if (StringEqualsProxy.Q<string,string> (j, "input", 549, 543)) {
         CL item = new CL();
 
         for (int s = 0; s < list.B.R(); s++) {
@@ -825,14 +825,14 @@ namespace kwo170n {
           string value = entry.C() as string;
           string kind = Http2ConnectionState.T<string> (entry.f(), 780, '̫');
 
-          if (Fkj.Q<string,string> (kind, "other", 904, 946))
+          if (StringEqualsProxy.Q<string,string> (kind, "other", 904, 946))
             item.A.R (name, value);
           else if (Fwa.K<string,string> (name, "desc", 'ʾ', 765))
             item.i = value;
           else if (Fwa.K<string,string> (name, "nam", 'ϥ', 934))
             item.H = value;
           else if (Fwa.K<string,string> (name, "req", 'ȍ', 590))
-            item.y = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 835, 'ͤ'), "true", 935, 925);
+            item.y = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 835, 'ͤ'), "true", 935, 925);
           else if (Fwa.K<string,string> (name, "def", '¤', 231))
             item.J = value;
           else if (Fwa.K<string,string> (name, "type", '\u0011', 82))
@@ -847,8 +847,8 @@ namespace kwo170n {
             }
           } else if (Fwa.K<string,string> (name, "style", 'Ǉ', 388))
             item.g = value;
-          else if (Fkj.Q<string,string> (name, "source", 357, 351) ||
-              Fkj.Q<string,string> (name, "src", 107, 81))
+          else if (StringEqualsProxy.Q<string,string> (name, "source", 357, 351) ||
+              StringEqualsProxy.Q<string,string> (name, "src", 107, 81))
           {
             item.E = value;
             CM field = (CM) CO.bR (item.E);
@@ -856,10 +856,10 @@ namespace kwo170n {
             if (field != null && field.f != true && field.P != true)
               item.E = field.L;
             else item.E = null;
-          } else if (Fkj.Q<string,string> (name, "group", 709, 767))
+          } else if (StringEqualsProxy.Q<string,string> (name, "group", 709, 767))
             item.P = value;
           else if (Fwa.K<string,string> (name, "key", 'č', 334))
-            item.cmz = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 616, 'ɏ'), "true", 758, 716);
+            item.cmz = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 616, 'ɏ'), "true", 758, 716);
           else if (Fwa.K<string,string> (name, "prop", 'ϓ', 912))
             item.l = value;
           else if (Fwa.K<string,string> (name, "other", 'π', 899))
@@ -867,12 +867,12 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "alias", 'Ρ', 994))
             item.X = value;
           else if (Fwa.K<string,string> (name, "validate", 'ʉ', 714))
-            item.v = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 152, '¿'), "true", 355, 345) ? 1 : 0;
+            item.v = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 152, '¿'), "true", 355, 345) ? 1 : 0;
         }
 
         b.l (item);
       } else
-      if (Fkj.Q<string,string> (j, "attr", 99, 89)) {
+      if (StringEqualsProxy.Q<string,string> (j, "attr", 99, 89)) {
         CL item = new CL();
 
         for (int s = 0; s < list.B.R(); s++) {
@@ -881,7 +881,7 @@ namespace kwo170n {
           string kind = Http2ConnectionState.T<string> (entry.f(), 7, ' ');
           string value = entry.C() as string;
 
-          if (Fkj.Q<string,string> (kind, "other", 548, 542))
+          if (StringEqualsProxy.Q<string,string> (kind, "other", 548, 542))
             item.A.R (name, value);
           else if (Fwa.K<string,string> (name, "desc", '͛', 792))
             item.i = value;
@@ -890,7 +890,7 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "style", 'ϡ', 930))
             item.g = value;
           else if (Fwa.K<string,string> (name, "req", 'ƶ', 501))
-            item.y = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 838, '͡'), "true", 958, 900);
+            item.y = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 838, '͡'), "true", 958, 900);
           else if (Fwa.K<string,string> (name, "def", '˲', 689))
             item.J = value;
           else if (Fwa.K<string,string> (name, "type", '϶', 949))
@@ -904,13 +904,13 @@ namespace kwo170n {
               item.cmy.E (SE.V<string> (allowed, 705, 753), v);
             }
           } else if (Fwa.K<string,string> (name, "key", '̮', 877))
-            item.cmz = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 880, '͗'), "true", 458, 496);
+            item.cmz = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 880, '͗'), "true", 458, 496);
           else if (Fwa.K<string,string> (name, "readonly", 'ˈ', 651))
-            item.cna = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 1022, 'ϙ'), "true", 659, 681);
+            item.cna = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 1022, 'ϙ'), "true", 659, 681);
           else if (Fwa.K<string,string> (name, "normalized", 'Ū', 297))
-            item.cnb = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 518, 'ȡ'), "true", 637, 583);
+            item.cnb = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 518, 'ȡ'), "true", 637, 583);
           else if (Fwa.K<string,string> (name, "isnullable", '̎', 845))
-            item.f = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 235, 'Ì'), "true", 174, 148);
+            item.f = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 235, 'Ì'), "true", 174, 148);
           else if (Fwa.K<string,string> (name, "prop", 'Ʀ', 485))
             item.l = value;
           else if (Ek.p (name, "columnsize"))
@@ -924,12 +924,12 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "reference", 'ˡ', 674))
             item.D = value;
           else if (Fwa.K<string,string> (name, "validate", 'Α', 978))
-            item.v = Fkj.Q<string,string> (Http2ConnectionState.T<string> (value, 70, 'a'), "true", 713, 755) ? 1 : 0;
+            item.v = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 70, 'a'), "true", 713, 755) ? 1 : 0;
         }
 
         csu.l (item);
       } else
-      if (Fkj.Q<string,string> (j, "ns", 410, 416)) {
+      if (StringEqualsProxy.Q<string,string> (j, "ns", 410, 416)) {
         CX ns = new CX();
 
         for (int s = 0; s < list.B.R(); s++) {
@@ -1069,7 +1069,7 @@ namespace kwo170n {
       for (int j = 0; j < b.R(); j ++) {
         string source = ((CL)i().c(j)).E;
 
-        if (Fkj.Q<string,string> (source, "", 422, 412) == false) {
+        if (StringEqualsProxy.Q<string,string> (source, "", 422, 412) == false) {
           text = text + " " + source;
         }
       }
@@ -1145,7 +1145,7 @@ namespace kwo170n {
                 if (v != 0) allowed = allowed + ", ";
                 allowed = allowed + (string) attr.cmy.e(v);
 
-                if (Fkj.Q<string,string> (value, (string) attr.cmy.e(v), 752, 714))
+                if (StringEqualsProxy.Q<string,string> (value, (string) attr.cmy.e(v), 752, 714))
                   break;
               }
 
@@ -1179,7 +1179,7 @@ namespace kwo170n {
                   if (v != 0) allowed = allowed + ", ";
                   allowed = allowed + (string) attr.cmy.e(v);
 
-                  if (Fkj.Q<string,string> (value, (string) attr.cmy.e(v), 895, 837))
+                  if (StringEqualsProxy.Q<string,string> (value, (string) attr.cmy.e(v), 895, 837))
                     break;
                 }
 
@@ -1262,7 +1262,7 @@ namespace kwo170n {
                 if (v != 0) allowed = allowed + ", ";
                 allowed = allowed + (string) input.cmy.e(v);
 
-                if (Fkj.Q<string,string> (value, (string) input.cmy.e(v), 1003, 977))
+                if (StringEqualsProxy.Q<string,string> (value, (string) input.cmy.e(v), 1003, 977))
                   break;
               }
 
@@ -1320,7 +1320,7 @@ namespace kwo170n {
                     if (v != 0) allowed = allowed + ", ";
                     allowed = allowed + (string) input.cmy.e(v);
 
-                    if (Fkj.Q<string,string> (value, (string) input.cmy.e(v), 337, 363))
+                    if (StringEqualsProxy.Q<string,string> (value, (string) input.cmy.e(v), 337, 363))
                       break;
                   }
 
@@ -1359,7 +1359,7 @@ namespace kwo170n {
                     for (v = 0; v < input.cmy.R(); v ++) {
                       allowed = allowed + (string) input.cmy.e(v) + "\n";
 
-                      if (Fkj.Q<string,string> (value, (string) input.cmy.e(v), 796, 806))
+                      if (StringEqualsProxy.Q<string,string> (value, (string) input.cmy.e(v), 796, 806))
                         break;
                     }
 

@@ -145,7 +145,7 @@ namespace kwo170n
                         objectManager = ELu.O(mgr.v);
 
                     // With a null message, only the details are logged.
-                    object eventDetails = message == null ? details : FLZ.B<string, string>((string)message, (string)details, 'ͦ', 886);
+                    object eventDetails = message == null ? details : TwoPartConcatProxy.B<string, string>((string)message, (string)details, 'ͦ', 886);
                     (objectManager as ELu).P(verbosity, (string)eventDetails, keywords);
                 }
             }

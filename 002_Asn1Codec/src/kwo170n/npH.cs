@@ -26,7 +26,7 @@ namespace kwo170n {
         str1 = "[" + ((nju)g).g().y() + "]";
       if (EuR.A.f(ESS.QR, false) && !Epn.jd(((nju)g).g().v())) {
         if (aR.h<string>((object)str1 as string, ',', 'I') > 0)
-          str1 = FLZ.B<string, string>((object)str1 as string, ".", 'ľ', 302);
+          str1 = TwoPartConcatProxy.B<string, string>((object)str1 as string, ".", 'ľ', 302);
         str1 = FL.t<string, string, string, string>((object)str1 as string, "[", ((nju)g).g().v(), "].", 378, 'Į');
       }
       if (str1.Length > 0 && !str1.EndsWith("."))

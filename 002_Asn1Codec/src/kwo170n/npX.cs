@@ -210,7 +210,7 @@ namespace kwo170n
         private void GenerateSchemaFile(string catalog, string schema, string table)
         {
             string schemaName = "CreateSchema";
-            string fileName = FLZ.B<string, string>(table, ".rsd", '\u0012', 2);
+            string fileName = TwoPartConcatProxy.B<string, string>(table, ".rsd", '\u0012', 2);
 
             try
             {
@@ -246,7 +246,7 @@ namespace kwo170n
                     // oj and ob are paired: ob runs in the outer finally, so it runs even when the
                     // script throws.
                     nTv.dfp.oj();
-                    ExecuteXFunctionRequest(FLZ.B<string, string>(schemaName, ".mirorel", 'ɛ', 587), context);
+                    ExecuteXFunctionRequest(TwoPartConcatProxy.B<string, string>(schemaName, ".mirorel", 'ɛ', 587), context);
                 }
                 catch (Exception ex)
                 {

@@ -1077,7 +1077,7 @@ namespace kwo170n
 				R -= offset;
 			}
 
-			int count = FFC.j(Fva.i - R, n - this.L, 425, 475);
+			int count = MathMinProxy.j(Fva.i - R, n - this.L, 425, 475);
 			RMO.y(this.d, this.L, jku, R, count);
 			R += count;
 			this.L += count;

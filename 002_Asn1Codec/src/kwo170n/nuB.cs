@@ -62,7 +62,7 @@ namespace kwo170n
 				{
 					o.B();
 					string sql = BuildCountQuery(table, column);
-					log.l(FLZ.B<string, string>("Executed cache query: ", sql, 'Ē', 258));
+					log.l(TwoPartConcatProxy.B<string, string>("Executed cache query: ", sql, 'Ē', 258));
 					reader = o.ExecuteQuery(new ESa(EFX.m(sql), 1), null, 0) as IResultCursor;
 					while (reader.Next())
 					{
@@ -71,7 +71,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					log.l(FLZ.B<string, string>("Error: ", Epn.FK(ex), 'ͩ', 889));
+					log.l(TwoPartConcatProxy.B<string, string>("Error: ", Epn.FK(ex), 'ͩ', 889));
 					j.et(nXk.Y<object>(log, 900, 'ω'), 0);
 				}
 			}
@@ -288,7 +288,7 @@ namespace kwo170n
 				ESn column = (ESn)((npw)(object)columns).L(index);
 				// Pseudo-columns (ISPSEUDOCOLUMN set and not "true") are left out, but only when
 				// they are not key columns.
-				bool skipColumn = !Epn.jd(column.v("ISPSEUDOCOLUMN")) && !Fkj.Q<string, string>(Http2ConnectionState.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
+				bool skipColumn = !Epn.jd(column.v("ISPSEUDOCOLUMN")) && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
 				if (column.af())
 				{
 					keyColumns.Add(new EFg(column.P()));
@@ -434,7 +434,7 @@ namespace kwo170n
 				statement.T(true);
 			}
 			// Q is set when there is no usable time column, or when dmo is on.
-			if (o.N().dmo || checkColumn == null || Fkj.Q<string, string>(checkColumn, "*", 335, 373))
+			if (o.N().dmo || checkColumn == null || StringEqualsProxy.Q<string, string>(checkColumn, "*", 335, 373))
 			{
 				statement.Q(true);
 			}
@@ -459,7 +459,7 @@ namespace kwo170n
 			string cacheLocation = j.GetConnectionProperty("cachelocation") as string;
 			// The run throws unless options.o is set, a non-empty cacheprovider is given, or
 			// cachelocation is null or empty.
-			if (!(options.o || cacheProvider != null && !Fkj.Q<string, string>(cacheProvider, "", 456, 498) || cacheLocation == null || Fkj.Q<string, string>(cacheLocation, "", 45, 23)))
+			if (!(options.o || cacheProvider != null && !StringEqualsProxy.Q<string, string>(cacheProvider, "", 456, 498) || cacheLocation == null || StringEqualsProxy.Q<string, string>(cacheLocation, "", 45, 23)))
 			{
 				throw ProviderMessages.T("Replicate", "The CacheProvider property is required for REPLICATE commands.", new object[0]);
 			}
@@ -682,12 +682,12 @@ namespace kwo170n
 		}
 		public static string i(nug provider, int maxLength, string name, string suffix)
 		{
-			string result = FLZ.B<string, string>(name, suffix, '¾', 174) as string;
+			string result = TwoPartConcatProxy.B<string, string>(name, suffix, '¾', 174) as string;
 			// The name is cut to fit maxLength while keeping the suffix intact, and only when the
 			// provider's uQ() is true.
 			if (provider.uQ() && maxLength > 0 && aR.h<string>(result, 'J', '/') > maxLength)
 			{
-				result = FLZ.B<string, string>(Ek.M(name, 0, maxLength - aR.h<string>(suffix, 'Ģ', 'Ň')), suffix, 'ο', 943) as string;
+				result = TwoPartConcatProxy.B<string, string>(Ek.M(name, 0, maxLength - aR.h<string>(suffix, 'Ģ', 'Ň')), suffix, 'ο', 943) as string;
 			}
 			return result;
 		}
@@ -720,7 +720,7 @@ namespace kwo170n
 				// throws.
 				string key = Ek.C(entry, "=")[0];
 				string value = Ek.C(entry, "=")[1];
-				if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(key, 353, 'ņ'), Http2ConnectionState.T<string>(table, 786, '̵'), 496, 458))
+				if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(key, 353, 'ņ'), Http2ConnectionState.T<string>(table, 786, '̵'), 496, 458))
 				{
 					return Ek.C(value, ",");
 				}
@@ -742,7 +742,7 @@ namespace kwo170n
 					{
 						result = candidate;
 					}
-					if (!Fkj.Q<string, string>(result, "*", 305, 267))
+					if (!StringEqualsProxy.Q<string, string>(result, "*", 305, 267))
 					{
 						break;
 					}
@@ -814,7 +814,7 @@ namespace kwo170n
 			{
 				for (int index = 0; index < array.Length; index++)
 				{
-					if (Fkj.Q<string, string>(Http2ConnectionState.T<string>(array[index], 536, 'ȿ'), tableName, 881, 843))
+					if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(array[index], 536, 'ȿ'), tableName, 881, 843))
 					{
 						result = true;
 					}

@@ -859,7 +859,7 @@ namespace kwo170n
                             // so the pair is treated as the same column replaced. Both drop and
                             // add support must be enabled, and at most one removed column is
                             // dropped for each added column.
-                            if (dropColumns && addColumns && Fkj.Q<string, string>(Http2ConnectionState.T<string>(sourceName, 631, 'ɐ'), Http2ConnectionState.T<string>(name, 329, 'Ů'), 3, 57) && !column.a().y().af())
+                            if (dropColumns && addColumns && StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(sourceName, 631, 'ɐ'), Http2ConnectionState.T<string>(name, 329, 'Ů'), 3, 57) && !column.a().y().af())
                             {
                                 this.DropColumn(table, name);
                                 break;
@@ -1215,7 +1215,7 @@ namespace kwo170n
                 {
                     if (this.N(table))
                     {
-                        this.ExecuteNonQuery(FLZ.B<string, string>("DROP TABLE ", this.database.Du(table), 'Ƽ', 428), null);
+                        this.ExecuteNonQuery(TwoPartConcatProxy.B<string, string>("DROP TABLE ", this.database.Du(table), 'Ƽ', 428), null);
                     }
                 }
                 finally

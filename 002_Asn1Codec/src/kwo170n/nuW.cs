@@ -263,7 +263,7 @@ namespace kwo170n
                             // The key string is all key values joined in column order, so cache
                             // and source rows match only when every key part is equal and in the
                             // same order.
-                            key = FLZ.B<string, string>(key, record.K[columnIndex], 'ˏ', 735);
+                            key = TwoPartConcatProxy.B<string, string>(key, record.K[columnIndex], 'ˏ', 735);
                         }
                     }
                     // Rows that produce the same joined key go to one entry under that key.
@@ -363,7 +363,7 @@ namespace kwo170n
                 string candidate = candidates[candidateIndex];
                 for (int columnIndex = 0; columnIndex < columns.Length; columnIndex++)
                 {
-                    if (Fkj.Q<string, string>(candidate, columns[columnIndex].P(), 504, 450))
+                    if (StringEqualsProxy.Q<string, string>(candidate, columns[columnIndex].P(), 504, 450))
                     {
                         modifiedColumn = candidate;
                         break;
@@ -566,11 +566,11 @@ namespace kwo170n
                     // paired in matching order.
                     if (aR.h<string>(names, 'Ă', 'ŧ') > 0)
                     {
-                        names = FLZ.B<string, string>(names, ",", ']', 77);
-                        values = FLZ.B<string, string>(values, ",", '\u0010', 0);
+                        names = TwoPartConcatProxy.B<string, string>(names, ",", ']', 77);
+                        values = TwoPartConcatProxy.B<string, string>(values, ",", '\u0010', 0);
                     }
-                    names = FLZ.B<string, string>(names, keys.u(index).f(), 'Ȏ', 542);
-                    values = FLZ.B<string, string>(values, record.K[index], '\u0007', 23);
+                    names = TwoPartConcatProxy.B<string, string>(names, keys.u(index).f(), 'Ȏ', 542);
+                    values = TwoPartConcatProxy.B<string, string>(values, record.K[index], '\u0007', 23);
                 }
                 string[] arguments = new string[2];
                 arguments[0] = names;

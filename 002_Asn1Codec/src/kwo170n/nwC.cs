@@ -1238,7 +1238,7 @@ namespace kwo170n {
                         if (Ek.p(op, "LIKE")) {
                             matches = EHu.a(text, Epn.KQ(value));
                         }
-                        else if (Fkj.Q<string, string>(op, "=", 89, 99)) {
+                        else if (StringEqualsProxy.Q<string, string>(op, "=", 89, 99)) {
                             matches = Ek.p(text, value);
                         }
 
@@ -1366,7 +1366,7 @@ namespace kwo170n {
                             groupBy = "EQUALS_SELECT";
                         }
                         if (IsSupported("groupbycollate")) {
-                            groupBy = FLZ.B<string, string>(groupBy, ", SQL_GB_COLLATE", '\u0364', 884);
+                            groupBy = TwoPartConcatProxy.B<string, string>(groupBy, ", SQL_GB_COLLATE", '\u0364', 884);
                         }
                     }
 

@@ -211,7 +211,7 @@ namespace kwo170n
 					string[] pair = Epn.RN(pairs[index], '=') as string[];
 					// "1.0" is passed as the fallback when the version setting gives nothing.
 					string version = Epn.FI(oauth.J(), "1.0") as string;
-					if (Fkj.Q<string, string>(version, "1.0", 768, 826) == true && Fkj.Q<string, string>(pair[0], "oauth_verifier", 590, 628) == true || Fkj.Q<string, string>(version, "2.0", 536, 546) == true && Fkj.Q<string, string>(pair[0], "code", 860, 870) == true)
+					if (StringEqualsProxy.Q<string, string>(version, "1.0", 768, 826) == true && StringEqualsProxy.Q<string, string>(pair[0], "oauth_verifier", 590, 628) == true || StringEqualsProxy.Q<string, string>(version, "2.0", 536, 546) == true && StringEqualsProxy.Q<string, string>(pair[0], "code", 860, 870) == true)
 					{
 						try
 						{
@@ -263,7 +263,7 @@ namespace kwo170n
 		{
 			int queryStart = EMd.V<string>(request, '?', 'Ț', 599);
 			string accessToken = "";
-			if (Fkj.Q<string, string>(Epn.FI(oauth.J(), "1.0") as string, "2.0", 1006, 980) == true)
+			if (StringEqualsProxy.Q<string, string>(Epn.FI(oauth.J(), "1.0") as string, "2.0", 1006, 980) == true)
 			{
 				if (queryStart > 0)
 				{
@@ -272,7 +272,7 @@ namespace kwo170n
 					for (int index = 0; index < pairs.Length; index++)
 					{
 						string[] pair = Epn.RN(pairs[index], '=') as string[];
-						if (Fkj.Q<string, string>(pair[0], "access_token", 402, 424) == true)
+						if (StringEqualsProxy.Q<string, string>(pair[0], "access_token", 402, 424) == true)
 						{
 							try
 							{
@@ -283,7 +283,7 @@ namespace kwo170n
 							}
 							accessToken = pair[1];
 						}
-						if (Fkj.Q<string, string>(pair[0], "refresh_token", 169, 147) == true)
+						if (StringEqualsProxy.Q<string, string>(pair[0], "refresh_token", 169, 147) == true)
 						{
 							try
 							{
@@ -293,7 +293,7 @@ namespace kwo170n
 							{
 							}
 						}
-						if (Fkj.Q<string, string>(pair[0], "expires_in", 63, 5) == true)
+						if (StringEqualsProxy.Q<string, string>(pair[0], "expires_in", 63, 5) == true)
 						{
 							try
 							{
@@ -347,7 +347,7 @@ namespace kwo170n
 						StoreQueryParameters(request);
 						// The implicit grant brings the token straight in the redirect, so it
 						// replaces the code/verifier lookup.
-						if (Fkj.Q<string, string>(v().J(), "2.0", 456, 498) == true && Fkj.Q<string, string>(v().yk(), "implicit", 335, 373) == true)
+						if (StringEqualsProxy.Q<string, string>(v().J(), "2.0", 456, 498) == true && StringEqualsProxy.Q<string, string>(v().yk(), "implicit", 335, 373) == true)
 						{
 							code = ExtractImplicitToken(request);
 						}
@@ -359,7 +359,7 @@ namespace kwo170n
 						if (Epn.jd(code) == false)
 						{
 							response = SystemCertificateStore.B(new object[] { response, "Content-Length: ", aR.h<string>(successPage, '\u009D', 'ø'), "\r\n\r\n" }, 'ʰ', 660) as string;
-							response = FLZ.B<string, string>(response, successPage, 'Ŷ', 358) as string;
+							response = TwoPartConcatProxy.B<string, string>(response, successPage, 'Ŷ', 358) as string;
 							// Setting this blocks any later GET on this listener from overwriting
 							// the result.
 							authorized[0] = true;
@@ -367,7 +367,7 @@ namespace kwo170n
 						else
 						{
 							response = SystemCertificateStore.B(new object[] { response, "Content-Length: ", aR.h<string>(failurePage, '̫', '͎'), "\r\n\r\n" }, '\u0098', 188) as string;
-							response = FLZ.B<string, string>(response, failurePage, 'ʋ', 667) as string;
+							response = TwoPartConcatProxy.B<string, string>(response, failurePage, 'ʋ', 667) as string;
 							authorized[0] = false;
 						}
 						server.fC(connectionId, response);

@@ -95,7 +95,7 @@ namespace kwo170n
         /// <returns></returns>
         protected internal static EgF w(EgF schema_input)
         {
-            EEa result=new EgF(schema_input.y(),schema_input.v(),FLZ.B<string, string>(schema_input.f(),"(evdefen_backup_table)",'Ƭ',444));
+            EEa result=new EgF(schema_input.y(),schema_input.v(),TwoPartConcatProxy.B<string, string>(schema_input.f(),"(evdefen_backup_table)",'Ƭ',444));
             return result as EgF;
         }
         /// <summary>
@@ -129,7 +129,7 @@ namespace kwo170n
             {
                 // In the case-sensitive path a null first string matches only a null second
                 // string.
-                result=(input_firstitem==null?input_seconditem==null:Fkj.Q<string, string>(input_firstitem,input_seconditem,853,879));
+                result=(input_firstitem==null?input_seconditem==null:StringEqualsProxy.Q<string, string>(input_firstitem,input_seconditem,853,879));
             }
             else
             {

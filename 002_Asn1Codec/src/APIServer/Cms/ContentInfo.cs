@@ -56,29 +56,29 @@ namespace APIServer.Cms
                 }
                 if (content.K())
                 {
-                    if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.3", 932, 926))
+                    if (StringEqualsProxy.Q<string, string>(contentType.R, "1.2.840.113549.1.7.3", 932, 926))
                     {
                         offset = content.ReadInner(data, offset, new EnvelopedData(contentStream));
                     }
-                    else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.2", 707, 761))
+                    else if (StringEqualsProxy.Q<string, string>(contentType.R, "1.2.840.113549.1.7.2", 707, 761))
                     {
                         offset = content.ReadInner(data, offset, new CmsSignedDataElement(contentStream));
                     }
-                    else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.1", 1007, 981))
+                    else if (StringEqualsProxy.Q<string, string>(contentType.R, "1.2.840.113549.1.7.1", 1007, 981))
                     {
                         offset = content.ReadInner(data, offset, new StreamedOctetString(contentStream));
                     }
-                    else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.9.16.1.9", 777, 819))
+                    else if (StringEqualsProxy.Q<string, string>(contentType.R, "1.2.840.113549.1.9.16.1.9", 777, 819))
                     {
                         offset = content.ReadInner(data, offset, new AlgorithmContentSequence(contentStream));
                     }
-                    else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.6", 864, 858))
+                    else if (StringEqualsProxy.Q<string, string>(contentType.R, "1.2.840.113549.1.7.6", 864, 858))
                     {
                         offset = content.ReadInner(data, offset, new CmsEncryptedDataElement());
                     }
                     else
                     {
-                        throw new CodedException(ContentInfo.ErrorCode, FLZ.B<string, string>("Unrecognized Content-Type object identifier ", contentType.R, 'Ê', 218));
+                        throw new CodedException(ContentInfo.ErrorCode, TwoPartConcatProxy.B<string, string>("Unrecognized Content-Type object identifier ", contentType.R, 'Ê', 218));
                     }
                 }
                 if (!content.K() || content.P)

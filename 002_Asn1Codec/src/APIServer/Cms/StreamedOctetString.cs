@@ -134,7 +134,7 @@ namespace APIServer.Cms
                 {
                     return offset;
                 }
-                int count = FFC.j(m - bytesWritten, data.Length - offset, 782, 892);
+                int count = MathMinProxy.j(m - bytesWritten, data.Length - offset, 782, 892);
                 outputStream.Ix(data, offset, count);
                 offset += count;
                 bytesWritten += count;

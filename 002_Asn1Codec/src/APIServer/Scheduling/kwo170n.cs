@@ -567,9 +567,9 @@ namespace APIServer.Scheduling {
 			try {
 				schedules.R(schedule.v(),schedule);
 			}finally {
-				// This runs in finally, so FYj.e runs even if storing throws. schedule.K() runs
+				// This runs in finally, so MonitorExitProxy.e runs even if storing throws. schedule.K() runs
 				// only after the store succeeds.
-				FYj.e<object>(schedules,851,'\u0327');
+				MonitorExitProxy.e<object>(schedules,851,'\u0327');
 			}
 			schedule.K();
 		}
@@ -582,7 +582,7 @@ namespace APIServer.Scheduling {
 				try {
 					schedules.H(name);
 				}finally {
-					FYj.e<object>(schedules,770,'Ͷ');
+					MonitorExitProxy.e<object>(schedules,770,'Ͷ');
 				}
 				// schedule.f() runs after the entry is removed. An unknown name does nothing.
 				schedule.f();

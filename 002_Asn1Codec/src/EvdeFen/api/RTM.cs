@@ -267,8 +267,8 @@ namespace evdefen.api{
 				this.partner = rdr.Z("Partner");
 				// Nullable stays true unless the attribute is "false". ContainsTarget is true only
 				// when it is "true".
-				base.x = !Fkj.Q<string, string>(rdr.Z("Nullable"), "false", 401, 427);
-				this.hlx = Fkj.Q<string, string>(rdr.Z("ContainsTarget"), "true", 339, 361);
+				base.x = !StringEqualsProxy.Q<string, string>(rdr.Z("Nullable"), "false", 401, 427);
+				this.hlx = StringEqualsProxy.Q<string, string>(rdr.Z("ContainsTarget"), "true", 339, 361);
 				
 				// OnDelete maps to 1 for Cascade, 2 for SetNull and 3 for SetDefault. Any other
 				// action, or no OnDelete element, gives 0.

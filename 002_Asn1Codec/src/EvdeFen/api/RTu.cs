@@ -79,7 +79,7 @@ namespace evdefen.api{
 				// A space goes only between attributes, never after the last one.
 				if(v2)
 				{
-					this.attributes = FLZ.B<string, string>(this.attributes, " ", '\u016C', 380);
+					this.attributes = TwoPartConcatProxy.B<string, string>(this.attributes, " ", '\u016C', 380);
 				}
 				
 				v2 = RTL.y(v3 as string, "Type");

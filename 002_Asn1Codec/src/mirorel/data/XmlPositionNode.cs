@@ -73,7 +73,7 @@ namespace mirorel.data
 			{
 				int count = GetChildren().x();
 
-				if (count > 0 && !Fkj.Q<string, string>(GetChildren().x(count - 1).GetName(), node.GetName(), 55, 13))
+				if (count > 0 && !StringEqualsProxy.Q<string, string>(GetChildren().x(count - 1).GetName(), node.GetName(), 55, 13))
 					SetGrouped(true);
 			}
 

@@ -106,7 +106,7 @@ namespace mirorel.data
 			if (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.u, name, 666, 'ʞ'))
 			{
 				repeatIndices = state.u.e(name);
-				if (Fkj.Q<string, string>(current.GetName(), name, 410, 416))
+				if (StringEqualsProxy.Q<string, string>(current.GetName(), name, 410, 416))
 					return;
 			}
 			else
@@ -194,7 +194,7 @@ namespace mirorel.data
 					name = GetKeyName(xpath);
 
 				if (!Epn.jd(prefix))
-					name = FLZ.B<string, string>(prefix, name, '\r', 29);
+					name = TwoPartConcatProxy.B<string, string>(prefix, name, '\r', 29);
 
 				if (state.b)
 					name = Http2ConnectionState.T<string>(name, 639, 'ɘ');
@@ -358,7 +358,7 @@ namespace mirorel.data
 
 						// A change of child name starts a new group, and the group just finished
 						// becomes the base that the new group's leaves are merged with.
-						if (!Fkj.Q<string, string>(name, child.GetName(), 893, 839))
+						if (!StringEqualsProxy.Q<string, string>(name, child.GetName(), 893, 839))
 						{
 							previous = group;
 							group = new T<p>();

@@ -100,7 +100,7 @@ namespace mirorel.data
 				{
 					part = parts[step];
 
-					if (Fkj.Q<string, string>(part, "", 532, 558))
+					if (StringEqualsProxy.Q<string, string>(part, "", 532, 558))
 						continue;
 
 					name = GetElementName(part);
@@ -121,7 +121,7 @@ namespace mirorel.data
 						{
 							node = (XmlWriterNode)nodes.c(position);
 
-							if ((Fkj.Q<string, string>(node.GetName(), name, 183, 141) && index == position) || (insertion.csq && node.GetChildren().R() > 0 && Fkj.Q<string, string>(node.GetChild(0).GetName(), "Row", 570, 512)))
+							if ((StringEqualsProxy.Q<string, string>(node.GetName(), name, 183, 141) && index == position) || (insertion.csq && node.GetChildren().R() > 0 && StringEqualsProxy.Q<string, string>(node.GetChild(0).GetName(), "Row", 570, 512)))
 							{
 								insertion.x = node;
 								break;
@@ -142,7 +142,7 @@ namespace mirorel.data
 						{
 							insertion.x.AddAttribute(attribute, value);
 						}
-						else if (insertion.csq && index > 0 && Fkj.Q<string, string>(insertion.x.GetChild(0).GetName(), "Row", 161, 155))
+						else if (insertion.csq && index > 0 && StringEqualsProxy.Q<string, string>(insertion.x.GetChild(0).GetName(), "Row", 161, 155))
 						{
 							row = new XmlWriterNode("Row", value, attribute, null, escape);
 							insertion.x.AddChild(row);
@@ -159,7 +159,7 @@ namespace mirorel.data
 						// is the index-th child with this name, counting from zero.
 						for (int position = 0; matches < index && position < insertion.x.GetChildren().R(); position++)
 						{
-							if (Fkj.Q<string, string>(insertion.x.GetChild(position).GetName(), name, 634, 576))
+							if (StringEqualsProxy.Q<string, string>(insertion.x.GetChild(position).GetName(), name, 634, 576))
 							{
 								found = true;
 								matches++;
@@ -171,13 +171,13 @@ namespace mirorel.data
 						{
 							// In row mode a new "Row" creates rows on the first root from the
 							// values of same-named roots, then adds one root entry.
-							if (insertion.csq && nodes.R() == index && Fkj.Q<string, string>(name, "Row", 520, 562))
+							if (insertion.csq && nodes.R() == index && StringEqualsProxy.Q<string, string>(name, "Row", 520, 562))
 							{
 								for (int position = 0; position < nodes.R(); position++)
 								{
 									node = (XmlWriterNode)nodes.c(position);
 
-									if (Fkj.Q<string, string>(node.GetName(), insertion.x.GetName(), 545, 539))
+									if (StringEqualsProxy.Q<string, string>(node.GetName(), insertion.x.GetName(), 545, 539))
 									{
 										((XmlWriterNode)nodes.c(0)).AddChild(new XmlWriterNode("Row", node.GetValue()));
 										matches++;
@@ -222,7 +222,7 @@ namespace mirorel.data
 						}
 						else if (matches < index)
 						{
-							if (insertion.csq && Fkj.Q<string, string>(name, "Row", 511, 453))
+							if (insertion.csq && StringEqualsProxy.Q<string, string>(name, "Row", 511, 453))
 							{
 								// add row at end
 								node = new XmlWriterNode(name, value, attribute, null, escape);
@@ -232,7 +232,7 @@ namespace mirorel.data
 								if (step != parts.Length - 1)
 									insertion.x = node;
 							}
-							else if (insertion.csq && index > 0 && insertion.x.GetChild(0).GetChildren().R() > 0 && Fkj.Q<string, string>(insertion.x.GetChild(0).GetChild(0).GetName(), "Row", 170, 144))
+							else if (insertion.csq && index > 0 && insertion.x.GetChild(0).GetChildren().R() > 0 && StringEqualsProxy.Q<string, string>(insertion.x.GetChild(0).GetChild(0).GetName(), "Row", 170, 144))
 							{
 								insertion.x = insertion.x.GetChild(matchIndex);
 

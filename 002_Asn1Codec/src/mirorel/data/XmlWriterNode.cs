@@ -129,7 +129,7 @@ namespace mirorel.data
 			output.l(indent).l("<");
 
 			// The name "~empty~" writes tags without a name.
-			if (!Fkj.Q<string, string>(GetName(), "~empty~", 679, 669))
+			if (!StringEqualsProxy.Q<string, string>(GetName(), "~empty~", 679, 669))
 				output.l(GetName());
 
 			for (int index = 0; index < GetAttributeNames().R(); index++)
@@ -153,11 +153,11 @@ namespace mirorel.data
 			if (GetChildren().R() > 0)
 			{
 				for (int index = 0; index < GetChildren().R(); index++)
-					GetChild(index).Write(FLZ.B<string, string>(indent, "  ", 'ď', 287), output);
+					GetChild(index).Write(TwoPartConcatProxy.B<string, string>(indent, "  ", 'ď', 287), output);
 
 				output.l("\r\n").l(indent).l("</");
 
-				if (!Fkj.Q<string, string>(GetName(), "~empty~", 450, 504))
+				if (!StringEqualsProxy.Q<string, string>(GetName(), "~empty~", 450, 504))
 					output.l(GetName());
 
 				output.l(">");
@@ -171,7 +171,7 @@ namespace mirorel.data
 
 				output.l("</");
 
-				if (!Fkj.Q<string, string>(GetName(), "~empty~", 745, 723))
+				if (!StringEqualsProxy.Q<string, string>(GetName(), "~empty~", 745, 723))
 					output.l(GetName());
 
 				output.l(">");
