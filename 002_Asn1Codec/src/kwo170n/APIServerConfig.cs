@@ -31,8 +31,8 @@ namespace kwo170n
 
     internal sealed class Pair
     {
-      internal Fpd First;
-      internal Fpd Second;
+      internal GrowableByteBuffer First;
+      internal GrowableByteBuffer Second;
 
       internal Pair()
       {

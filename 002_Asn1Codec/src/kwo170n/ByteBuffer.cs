@@ -8,7 +8,7 @@ namespace kwo170n {
     /// room. state.l is the capacity Clear shrinks back to, or -1 to keep whatever array is
     /// current.
     /// </summary>
-    internal class Fpd
+    internal class GrowableByteBuffer
     {
         // Fields
         public static byte[] Empty = new byte[0];
@@ -20,29 +20,29 @@ namespace kwo170n {
         private bool trace;
 
         // Methods
-        public Fpd()
+        public GrowableByteBuffer()
         {
             this.buffer = new byte[0x100];
             this.state.l = -1;
             this.encoding = "utf-8";
         }
 
-        public Fpd(int capacity)
+        public GrowableByteBuffer(int capacity)
         {
             this.buffer = new byte[capacity];
             this.state.l = capacity;
             this.encoding = "utf-8";
         }
 
-        public Fpd(string s) : this(Epn.ur(s))
+        public GrowableByteBuffer(string s) : this(Epn.ur(s))
         {
         }
 
-        public Fpd(byte[] buf) : this(buf, 0, buf.Length)
+        public GrowableByteBuffer(byte[] buf) : this(buf, 0, buf.Length)
         {
         }
 
-        public Fpd(byte[] buf, int index, int length)
+        public GrowableByteBuffer(byte[] buf, int index, int length)
         {
             this.buffer = new byte[0x100];
             this.state.l = -1;
@@ -55,7 +55,7 @@ namespace kwo170n {
             this.trace = enabled;
         }
 
-        public Fpd SetEncoding(string name)
+        public GrowableByteBuffer SetEncoding(string name)
         {
             this.encoding = name;
             return this;
@@ -72,7 +72,7 @@ namespace kwo170n {
             }
         }
 
-        public Fpd Set(byte[] data, int offset, int length)
+        public GrowableByteBuffer Set(byte[] data, int offset, int length)
         {
             // The data fits only if strictly shorter than the array. Otherwise a fresh array of
             // exactly length bytes replaces it, which leaves no spare room.
@@ -82,54 +82,54 @@ namespace kwo170n {
             }
             else
             {
-                this.buffer = Fpd.Slice(data, offset, length);
+                this.buffer = GrowableByteBuffer.Slice(data, offset, length);
             }
             this.state.A = length;
             return this;
         }
 
-        public Fpd Set(byte[] data, int length)
+        public GrowableByteBuffer Set(byte[] data, int length)
         {
             return this.Set(data, 0, length);
         }
 
-        public Fpd Set(byte[] data)
+        public GrowableByteBuffer Set(byte[] data)
         {
             return this.Set(data, data.Length);
         }
 
-        public Fpd Set(string text)
+        public GrowableByteBuffer Set(string text)
         {
             return this.Set(Epn.RZ(text, this.encoding));
         }
 
-        public Fpd SetOrAppend(byte[] data)
+        public GrowableByteBuffer SetOrAppend(byte[] data)
         {
             return (this.state.A == 0) ? this.Set(data) : this.Append(data);
         }
 
-        public Fpd SetOrAppend(byte[] data, int start, int end)
+        public GrowableByteBuffer SetOrAppend(byte[] data, int start, int end)
         {
             return (this.state.A == 0) ? this.Set(data, start, end - start) : this.Append(data, start, end);
         }
 
-        public Fpd Append(Fpd other)
+        public GrowableByteBuffer Append(GrowableByteBuffer other)
         {
             this.Append(other.ToArray());
             return this;
         }
 
-        public Fpd Append(string text)
+        public GrowableByteBuffer Append(string text)
         {
             return this.Append(Epn.RZ(text, this.encoding));
         }
 
-        public Fpd Append(byte[] data)
+        public GrowableByteBuffer Append(byte[] data)
         {
             return this.Append(data, 0, data.Length);
         }
 
-        public Fpd Append(byte[] data, int start, int end)
+        public GrowableByteBuffer Append(byte[] data, int start, int end)
         {
             int length;
             // A null array is ignored and the buffer is left unchanged. end is an exclusive index,
@@ -144,14 +144,14 @@ namespace kwo170n {
             return this;
         }
 
-        public Fpd Append(byte nextByte)
+        public GrowableByteBuffer Append(byte nextByte)
         {
             this.EnsureCapacity(1);
             this.buffer[this.state.A++] = nextByte;
             return this;
         }
 
-        public Fpd Remove(int start, int end)
+        public GrowableByteBuffer Remove(int start, int end)
         {
             // An invalid or empty range is ignored with no exception thrown. end is exclusive, and
             // the bytes after end shift left.
@@ -163,12 +163,12 @@ namespace kwo170n {
             return this;
         }
 
-        public Fpd RemoveFrom(int start)
+        public GrowableByteBuffer RemoveFrom(int start)
         {
             return this.Remove(start, this.state.A);
         }
 
-        public Fpd ReplaceAll(byte[] oldBytes, byte[] newBytes, int start)
+        public GrowableByteBuffer ReplaceAll(byte[] oldBytes, byte[] newBytes, int start)
         {
             // A start outside [0, Length) leaves the buffer unchanged. An empty oldBytes makes
             // IndexOf return -1, so the loop never starts.
@@ -201,7 +201,7 @@ namespace kwo170n {
             return this;
         }
 
-        public Fpd ReplaceAll(byte[] oldBytes, byte[] newBytes)
+        public GrowableByteBuffer ReplaceAll(byte[] oldBytes, byte[] newBytes)
         {
             return this.ReplaceAll(oldBytes, newBytes, 0);
         }
@@ -262,7 +262,7 @@ namespace kwo170n {
 
         public static int IndexOf(byte[] data, byte[] pattern, int start)
         {
-            return Fpd.IndexOf(data, pattern, start, data.Length);
+            return GrowableByteBuffer.IndexOf(data, pattern, start, data.Length);
         }
 
         public static int IndexOf(byte[] data, byte[] pattern, int start, int end)
@@ -301,22 +301,22 @@ namespace kwo170n {
 
         public static int IndexOf(byte[] data, byte[] pattern)
         {
-            return Fpd.IndexOf(data, pattern, 0, data.Length);
+            return GrowableByteBuffer.IndexOf(data, pattern, 0, data.Length);
         }
 
         public int IndexOf(byte[] pattern, int start)
         {
-            return Fpd.IndexOf(this.buffer, pattern, start, this.state.A);
+            return GrowableByteBuffer.IndexOf(this.buffer, pattern, start, this.state.A);
         }
 
         public int IndexOf(byte[] pattern, int start, int end)
         {
-            return Fpd.IndexOf(this.buffer, pattern, start, end);
+            return GrowableByteBuffer.IndexOf(this.buffer, pattern, start, end);
         }
 
         public int IndexOf(byte[] pattern)
         {
-            return Fpd.IndexOf(this.buffer, pattern, 0, this.state.A);
+            return GrowableByteBuffer.IndexOf(this.buffer, pattern, 0, this.state.A);
         }
 
         public static int LastIndexOf(byte[] data, byte[] pattern, int start, int stop)
@@ -355,19 +355,19 @@ namespace kwo170n {
 
         public static int LastIndexOf(byte[] data, byte[] pattern)
         {
-            return Fpd.LastIndexOf(data, pattern, data.Length - 1, -1);
+            return GrowableByteBuffer.LastIndexOf(data, pattern, data.Length - 1, -1);
         }
 
         public int LastIndexOf(byte[] pattern, int start)
         {
             // Searches the whole array from start, not just the used length, so stale bytes past
             // Length() can match.
-            return Fpd.LastIndexOf(this.buffer, pattern, start, -1);
+            return GrowableByteBuffer.LastIndexOf(this.buffer, pattern, start, -1);
         }
 
         public int LastIndexOf(byte[] pattern)
         {
-            return Fpd.LastIndexOf(this.buffer, pattern, this.state.A - 1, -1);
+            return GrowableByteBuffer.LastIndexOf(this.buffer, pattern, this.state.A - 1, -1);
         }
 
         /// <summary>
@@ -608,57 +608,57 @@ namespace kwo170n {
             }
         }
 
-        public Fpd m(string text)
+        public GrowableByteBuffer m(string text)
         {
             return this.Set(text);
         }
 
-        public Fpd m(byte[] data)
+        public GrowableByteBuffer m(byte[] data)
         {
             return this.Set(data);
         }
 
-        public Fpd SR(byte[] data)
+        public GrowableByteBuffer SR(byte[] data)
         {
             return this.Set(data);
         }
 
-        public Fpd g(byte[] data, int length)
+        public GrowableByteBuffer g(byte[] data, int length)
         {
             return this.Set(data, length);
         }
 
-        public Fpd SN(Fpd other)
+        public GrowableByteBuffer SN(GrowableByteBuffer other)
         {
             return this.Set(other.ToArray());
         }
 
-        public Fpd S(string text)
+        public GrowableByteBuffer S(string text)
         {
             return this.Append(text);
         }
 
-        public Fpd S(byte[] data)
+        public GrowableByteBuffer S(byte[] data)
         {
             return this.Append(data);
         }
 
-        public Fpd u(byte[] data, int length)
+        public GrowableByteBuffer u(byte[] data, int length)
         {
             return this.Append(data, 0, length);
         }
 
-        public Fpd SA(byte value)
+        public GrowableByteBuffer SA(byte value)
         {
             return this.Append(value);
         }
 
-        public Fpd SD(char value)
+        public GrowableByteBuffer SD(char value)
         {
             return this.Append(value.ToString());
         }
 
-        public Fpd T(long value)
+        public GrowableByteBuffer T(long value)
         {
             return this.Append(value.ToString());
         }
@@ -666,22 +666,22 @@ namespace kwo170n {
         /// <summary>
         /// Appends the text URL-escaped, as form values are written.
         /// </summary>
-        public Fpd Dc(string text)
+        public GrowableByteBuffer Dc(string text)
         {
             return this.Append(Uri.EscapeDataString(text ?? ""));
         }
 
-        public Fpd uu(int count, char value)
+        public GrowableByteBuffer uu(int count, char value)
         {
             return this.Append(new string(value, Math.Max(count, 0)));
         }
 
-        public Fpd ul(byte[] data, int length)
+        public GrowableByteBuffer ul(byte[] data, int length)
         {
             return this.Append(Convert.ToBase64String(data, 0, length));
         }
 
-        public Fpd D()
+        public GrowableByteBuffer D()
         {
             this.Clear();
             return this;
@@ -715,7 +715,7 @@ namespace kwo170n {
         /// <summary>
         /// Keeps the bytes from start up to, not including, end.
         /// </summary>
-        public Fpd H(int start, int end)
+        public GrowableByteBuffer H(int start, int end)
         {
             return this.Set(this.GetRange(start, end));
         }
@@ -723,12 +723,12 @@ namespace kwo170n {
         /// <summary>
         /// Drops the first count bytes.
         /// </summary>
-        public Fpd Sk(int count)
+        public GrowableByteBuffer Sk(int count)
         {
             return this.Remove(0, count);
         }
 
-        public Fpd Sz(int count)
+        public GrowableByteBuffer Sz(int count)
         {
             return this.Remove(0, count);
         }
@@ -736,17 +736,17 @@ namespace kwo170n {
         /// <summary>
         /// Cuts the content to its first length bytes.
         /// </summary>
-        public Fpd SI(int length)
+        public GrowableByteBuffer SI(int length)
         {
             return this.RemoveFrom(length);
         }
 
-        public Fpd C()
+        public GrowableByteBuffer C()
         {
             return this.Set(this.GetString().Trim());
         }
 
-        public Fpd uy(string search, string replacement)
+        public GrowableByteBuffer uy(string search, string replacement)
         {
             return this.Set(this.GetString().Replace(search, replacement));
         }

@@ -190,7 +190,7 @@ namespace kwo170n
 
         public string Build()
         {
-            object writer = new Fpd();
+            object writer = new GrowableByteBuffer();
             IEquatable<string> typeParameter;
             object result;
             // Action 0 yields an empty string with no validation.
@@ -222,34 +222,34 @@ namespace kwo170n
                 }
                 // Output order is BEGIN, TRIGGER, DURATION, REPEAT, ACTION, then the action's own
                 // lines, then END.
-                RdZ.O((Fpd)writer, "BEGIN", "VALARM");
-                RdZ.O((Fpd)writer, "TRIGGER", GetTrigger());
-                RdZ.O((Fpd)writer, "DURATION", GetDuration());
-                RdZ.E((Fpd)writer, "REPEAT", GetRepeat());
+                RdZ.O((GrowableByteBuffer)writer, "BEGIN", "VALARM");
+                RdZ.O((GrowableByteBuffer)writer, "TRIGGER", GetTrigger());
+                RdZ.O((GrowableByteBuffer)writer, "DURATION", GetDuration());
+                RdZ.E((GrowableByteBuffer)writer, "REPEAT", GetRepeat());
                 switch (GetAction())
                 {
                     case 1:
-                        RdZ.O((Fpd)writer, "ACTION", "AUDIO");
-                        RdZ.r((Fpd)writer, "ATTACH", GetAttachment(), (string)typeParameter);
+                        RdZ.O((GrowableByteBuffer)writer, "ACTION", "AUDIO");
+                        RdZ.r((GrowableByteBuffer)writer, "ATTACH", GetAttachment(), (string)typeParameter);
                         break;
                     case 2:
-                        RdZ.O((Fpd)writer, "ACTION", "DISPLAY");
-                        RdZ.O((Fpd)writer, "DESCRIPTION", GetDescription());
+                        RdZ.O((GrowableByteBuffer)writer, "ACTION", "DISPLAY");
+                        RdZ.O((GrowableByteBuffer)writer, "DESCRIPTION", GetDescription());
                         break;
                     case 3:
-                        RdZ.O((Fpd)writer, "ACTION", "EMAIL");
-                        RdZ.O((Fpd)writer, "SUMMARY", GetSummary());
-                        RdZ.O((Fpd)writer, "DESCRIPTION", GetDescription());
-                        RdZ.O((Fpd)writer, "ATTENDEE", GetAttendee());
-                        RdZ.r((Fpd)writer, "ATTACH", GetAttachment(), (string)typeParameter);
+                        RdZ.O((GrowableByteBuffer)writer, "ACTION", "EMAIL");
+                        RdZ.O((GrowableByteBuffer)writer, "SUMMARY", GetSummary());
+                        RdZ.O((GrowableByteBuffer)writer, "DESCRIPTION", GetDescription());
+                        RdZ.O((GrowableByteBuffer)writer, "ATTENDEE", GetAttendee());
+                        RdZ.r((GrowableByteBuffer)writer, "ATTACH", GetAttachment(), (string)typeParameter);
                         break;
                     // SetAction keeps action within 0 to 3, so this case is reached only if that
                     // range changes.
                     default:
                         throw new CodedException(222, "Invalid action encountered when building an alarm.");
                 }
-                RdZ.O((Fpd)writer, "END", "VALARM");
-                result = ((Fpd)writer).i();
+                RdZ.O((GrowableByteBuffer)writer, "END", "VALARM");
+                result = ((GrowableByteBuffer)writer).i();
             }
             return (string)result;
         }

@@ -26,10 +26,10 @@ namespace kwo170n
 		internal string text;
 		internal FpS stateInfo;
 		internal bool flag1;
-		internal Fpd handler1;
+		internal GrowableByteBuffer handler1;
 		internal bool flag2;
-		internal Fpd handler2;
-		internal Fpd handler3;
+		internal GrowableByteBuffer handler2;
+		internal GrowableByteBuffer handler3;
 		internal int value9;
 		internal int value10;
 		internal int value11;

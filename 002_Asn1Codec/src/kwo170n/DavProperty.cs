@@ -151,8 +151,8 @@ namespace kwo170n
         internal sealed class LinkState
         {
             internal FFR Owner;
-            internal Fpd Source;
-            internal Fpd Target;
+            internal GrowableByteBuffer Source;
+            internal GrowableByteBuffer Target;
 
             internal LinkState()
             {

@@ -41,9 +41,9 @@ namespace kwo170n
 		{
 			internal Fpv h;
 
-			internal Fpd b;
+			internal GrowableByteBuffer b;
 
-			internal Fpd F;
+			internal GrowableByteBuffer F;
 
 			internal bool m;
 

@@ -7,9 +7,9 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class W
 		{
-			internal Fpd O;
+			internal GrowableByteBuffer O;
 
-			internal Fpd V;
+			internal GrowableByteBuffer V;
 
 			internal int q;
 		}

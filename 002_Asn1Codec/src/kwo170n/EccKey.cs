@@ -7,14 +7,14 @@ internal sealed class EccKey : RdE {
   /// <summary>
   /// Holds the private scalar; empty when the key is public only, which HasNoPrivateKey reports.
   /// </summary>
-  private Fpd privateKey = new Fpd();
-  private Fpd publicX = new Fpd();
-  private Fpd publicY = new Fpd();
+  private GrowableByteBuffer privateKey = new GrowableByteBuffer();
+  private GrowableByteBuffer publicX = new GrowableByteBuffer();
+  private GrowableByteBuffer publicY = new GrowableByteBuffer();
   /// <summary>
   /// Cache for the last exported public PEM, rebuilt on every GetPublicKeyPem call.
   /// </summary>
-  private Fpd publicKeyPem = new Fpd();
-  private Fpd privateKeyPem = new Fpd();
+  private GrowableByteBuffer publicKeyPem = new GrowableByteBuffer();
+  private GrowableByteBuffer privateKeyPem = new GrowableByteBuffer();
   /// <summary>
   /// Index of a supported curve; SetCurve accepts only 0 to 2, and Clear resets it to 0.
   /// </summary>
@@ -194,11 +194,11 @@ internal sealed class EccKey : RdE {
     privateKey.SN(source.privateKey);
   }
 
-  private byte[] GetBytes(Fpd buffer) {
+  private byte[] GetBytes(GrowableByteBuffer buffer) {
     return buffer.w();
   }
 
-  private void SetBytes(Fpd buffer, byte[] value, int offset, int count) {
+  private void SetBytes(GrowableByteBuffer buffer, byte[] value, int offset, int count) {
     // A null array or a non-positive count clears the field, which is how callers remove a value.
     if (value == null || count <= 0) {
       buffer.D();
@@ -215,8 +215,8 @@ internal sealed class EccKey : RdE {
   /// Builds the explicit curve parameters and then wraps them with the public point (and the
   /// private value when exporting a private key).
   /// </summary>
-  private void WritePem(bool isPrivate, Fpd output) {
-    Fpd point = new Fpd();
+  private void WritePem(bool isPrivate, GrowableByteBuffer output) {
+    GrowableByteBuffer point = new GrowableByteBuffer();
     BerEncodingBuffer node = new BerEncodingBuffer();
     BerEncodingBuffer coefficients = new BerEncodingBuffer();
     BerEncodingBuffer domain = new BerEncodingBuffer();
@@ -283,17 +283,17 @@ internal sealed class EccKey : RdE {
   }
 
   private void ReadPem(string pem, bool isPrivate) {
-    Fpd der = new Fpd();
+    GrowableByteBuffer der = new GrowableByteBuffer();
     Fnp.K(pem, isPrivate ? "EC PRIVATE KEY" : "PUBLIC KEY", der);
     // A PEM with no block under the expected label leaves the key unchanged.
     if (der.O() <= 0) {
       return;
     }
 
-    Fpd publicPoint = new Fpd();
-    Fpd basePoint = new Fpd();
-    Fpd privateValue = new Fpd();
-    Fpd algorithmOid = new Fpd();
+    GrowableByteBuffer publicPoint = new GrowableByteBuffer();
+    GrowableByteBuffer basePoint = new GrowableByteBuffer();
+    GrowableByteBuffer privateValue = new GrowableByteBuffer();
+    GrowableByteBuffer algorithmOid = new GrowableByteBuffer();
     BerEncodingBuffer reader = new BerEncodingBuffer(der.w());
     BerEncodingBuffer parameters;
     BerEncodingBuffer item;
@@ -318,7 +318,7 @@ internal sealed class EccKey : RdE {
 
       item = parameters.WQ();
       item.WS();
-      Fpd prime = new Fpd();
+      GrowableByteBuffer prime = new GrowableByteBuffer();
       prime.SR(item.WL());
       // Strips the leading zero byte that keeps a DER integer positive, so the prime has its bare
       // length.
@@ -338,7 +338,7 @@ internal sealed class EccKey : RdE {
       curveParameters.fxh = new byte[(basePoint.O() - 1) / 2];
       EZO.B(basePoint.w(), ref curveParameters.fxg, ref curveParameters.fxh);
 
-      Fpd order = new Fpd();
+      GrowableByteBuffer order = new GrowableByteBuffer();
       order.SR(parameters.WL());
       if (order.Sp(0) == '\0') {
         order.Sz(1);
@@ -379,7 +379,7 @@ internal sealed class EccKey : RdE {
   }
 
   private void ValidatePem(string pem, bool isPrivate) {
-    Fpd buffer = new Fpd();
+    GrowableByteBuffer buffer = new GrowableByteBuffer();
     buffer.m(pem);
     buffer.C();
     // Private keys must start with an EC header; public keys may also use the generic PUBLIC KEY

@@ -15,10 +15,10 @@ internal sealed class ElGamalCrypt : ComponentCore {
   private bool closeInputStreamAfterProcessing;
   private bool closeInputStream;
   private bool closeOutputStreamAfterProcessing;
-  private Fpd inputData;
-  private Fpd outputData;
-  private Fpd inputFile;
-  private Fpd outputFile;
+  private GrowableByteBuffer inputData;
+  private GrowableByteBuffer outputData;
+  private GrowableByteBuffer inputFile;
+  private GrowableByteBuffer outputFile;
   private RkQ algorithm;
   private int keySize;
   private bool overwrite;
@@ -27,10 +27,10 @@ internal sealed class ElGamalCrypt : ComponentCore {
   public ElGamalCrypt(object eventSink, object config) : base(config) {
     key = new ElGamalKey();
     recipientKey = new ElGamalKey();
-    inputData = new Fpd();
-    outputData = new Fpd();
-    inputFile = new Fpd();
-    outputFile = new Fpd();
+    inputData = new GrowableByteBuffer();
+    outputData = new GrowableByteBuffer();
+    inputFile = new GrowableByteBuffer();
+    outputFile = new GrowableByteBuffer();
     inputStream = null;
     outputStream = null;
     events = null;
@@ -165,8 +165,8 @@ internal sealed class ElGamalCrypt : ComponentCore {
   }
 
   public void Decrypt() {
-    Fpd input = new Fpd();
-    Fpd output = new Fpd();
+    GrowableByteBuffer input = new GrowableByteBuffer();
+    GrowableByteBuffer output = new GrowableByteBuffer();
     int half = 0;
     OpenStreams();
     try {
@@ -206,7 +206,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
 
   public void Encrypt() {
     byte[][] encrypted;
-    Fpd buffer = new Fpd();
+    GrowableByteBuffer buffer = new GrowableByteBuffer();
     int blockSize = 0;
     int padding = 0;
     OpenStreams();
@@ -235,7 +235,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
           }
           // With encoding on, each part is encoded on its own and written on its own.
           if (useEncoding) {
-            Fpd raw = new Fpd();
+            GrowableByteBuffer raw = new GrowableByteBuffer();
             raw.g(buffer.w(), buffer.O());
             buffer.D();
             Fnp.X(raw.w(), raw.O(), buffer);
@@ -369,7 +369,7 @@ internal sealed class ElGamalCrypt : ComponentCore {
     }
   }
 
-  private void ReadAll(Fpd target) {
+  private void ReadAll(GrowableByteBuffer target) {
     // Reads in 256 KiB chunks until the stream returns 0, collecting the whole input in memory.
     byte[] buffer = new byte[262144];
     int read = 0;

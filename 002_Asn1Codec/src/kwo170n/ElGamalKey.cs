@@ -4,18 +4,18 @@ namespace kwo170n {
 /// with import and export as PEM text.
 /// </summary>
 internal sealed class ElGamalKey : RdE {
-  private Fpd prime = new Fpd();
-  private Fpd generator = new Fpd();
+  private GrowableByteBuffer prime = new GrowableByteBuffer();
+  private GrowableByteBuffer generator = new GrowableByteBuffer();
   /// <summary>
   /// Public value y; together with prime and generator it forms the public key.
   /// </summary>
-  private Fpd publicValue = new Fpd();
+  private GrowableByteBuffer publicValue = new GrowableByteBuffer();
   /// <summary>
   /// Private exponent x; empty when only the public key is held.
   /// </summary>
-  private Fpd privateValue = new Fpd();
-  private Fpd publicKeyPem = new Fpd();
-  private Fpd privateKeyPem = new Fpd();
+  private GrowableByteBuffer privateValue = new GrowableByteBuffer();
+  private GrowableByteBuffer publicKeyPem = new GrowableByteBuffer();
+  private GrowableByteBuffer privateKeyPem = new GrowableByteBuffer();
 
   public ElGamalKey() {
   }
@@ -168,11 +168,11 @@ internal sealed class ElGamalKey : RdE {
     return MemberwiseClone();
   }
 
-  private byte[] GetBytes(Fpd buffer) {
+  private byte[] GetBytes(GrowableByteBuffer buffer) {
     return buffer.w();
   }
 
-  private void SetBytes(Fpd buffer, byte[] value, int offset, int count) {
+  private void SetBytes(GrowableByteBuffer buffer, byte[] value, int offset, int count) {
     // A null array or a non-positive count clears the field.
     if (value == null || count <= 0) {
       buffer.D();
@@ -185,8 +185,8 @@ internal sealed class ElGamalKey : RdE {
     }
   }
 
-  private void WritePem(bool isPrivate, Fpd output) {
-    Fpd data = new Fpd();
+  private void WritePem(bool isPrivate, GrowableByteBuffer output) {
+    GrowableByteBuffer data = new GrowableByteBuffer();
     // Values are written in the order p, g, y, x; ReadPem must read them in the same order.
     Fnp.H(data, prime);
     Fnp.H(data, generator);
@@ -199,7 +199,7 @@ internal sealed class ElGamalKey : RdE {
   }
 
   private void ReadPem(string pem, bool isPrivate) {
-    Fpd data = new Fpd();
+    GrowableByteBuffer data = new GrowableByteBuffer();
     Fnp.K(pem, isPrivate ? "ELGAMAL PRIVATE KEY" : "ELGAMAL PUBLIC KEY", data);
     // A PEM with no block under the expected label leaves the key unchanged.
     if (data.O() > 0) {
@@ -214,7 +214,7 @@ internal sealed class ElGamalKey : RdE {
 
   private void ValidatePem(string pem, bool isPrivate) {
     string header;
-    Fpd buffer = new Fpd();
+    GrowableByteBuffer buffer = new GrowableByteBuffer();
     buffer.m(pem);
     buffer.C();
     if (isPrivate) {

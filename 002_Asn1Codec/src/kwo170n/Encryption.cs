@@ -7,12 +7,12 @@ namespace kwo170n
     {
         private FkL parser;
         private Fkk blockCipher;
-        private Fpd traceContent;
+        private GrowableByteBuffer traceContent;
         private Fpu.f data;
 
         public void f(FkL xmlParser, FpS symmetricKey, string algorithm)
         {
-            Fpd oEMEIVContent = new Fpd();
+            GrowableByteBuffer oEMEIVContent = new GrowableByteBuffer();
             int keySize;
 
             parser = xmlParser;
@@ -160,7 +160,7 @@ namespace kwo170n
         {
             byte[] encryptedBytes = null;
             int outputDataLength;
-            Fpd cipherValueB64Content;
+            GrowableByteBuffer cipherValueB64Content;
             FpS cipherValue;
             
             if (f())
@@ -191,7 +191,7 @@ namespace kwo170n
                 // 10 bytes pending, 10 / 3 * 3 = 9 bytes are encoded now and 1 byte waits for the
                 // next chunk.
                 outputDataLength = data.R.K() / 3 * 3;
-                cipherValueB64Content = new Fpd();
+                cipherValueB64Content = new GrowableByteBuffer();
                 cipherValue = new FpS();
     
                 if (isFinal)
@@ -230,7 +230,7 @@ namespace kwo170n
             }
         }
 
-        private void GenerateIv(string algorithm, Fpd emeivContent)
+        private void GenerateIv(string algorithm, GrowableByteBuffer emeivContent)
         {
             // The IV length is worked out in bits, and later checks override earlier ones. The
             // 128-bit default gives way to 64 bits for the two 64-bit block algorithms, and to 96
@@ -270,8 +270,8 @@ namespace kwo170n
         private int activeRecipientIndex;
         private bool isEncrypting;
         private int activeEncryptMethod;
-        private Fpd mgfAlgorithm;
-        private Fpd oaepParams;
+        private GrowableByteBuffer mgfAlgorithm;
+        private GrowableByteBuffer oaepParams;
         private FYE.d state;
 
         public void P(FkX callback, ObjectVector recipients, FpS symmetricKey, RSS recipientCert, Fpv keys, Fpv keyXPaths)
@@ -308,7 +308,7 @@ namespace kwo170n
                 this.recipientStates.T(i, 0);
             }
 
-            Fpd generatedXPathsContent = new Fpd();
+            GrowableByteBuffer generatedXPathsContent = new GrowableByteBuffer();
 
             for (int i = 0; i < this.state.j.v(); i++)
             {
@@ -515,7 +515,7 @@ namespace kwo170n
 
             oEMEIVLength = oEMEIVLength / 8;
 
-            Fpd randomContent = new Fpd();
+            GrowableByteBuffer randomContent = new GrowableByteBuffer();
             emeivContent.X();
             Fnp.g(randomContent, oEMEIVLength);
             emeivContent.L(randomContent.w(), randomContent.O());
@@ -538,7 +538,7 @@ namespace kwo170n
             // Get cipher algorithm.
             string algorithm = V.VI();
 
-            Fpd encryptedKeyElement = new Fpd();
+            GrowableByteBuffer encryptedKeyElement = new GrowableByteBuffer();
 
             R.Fe();
 
@@ -576,7 +576,7 @@ namespace kwo170n
                 VF("Starting to encrypt SymmetricKey using RecipientCert.");
                 VF(wD("Algorithm: RSA. Using OAEP: {0}", (V.VR() ? "True" : "False")));
                 
-                Fpd cipherValueB64Content = new Fpd();
+                GrowableByteBuffer cipherValueB64Content = new GrowableByteBuffer();
                 // Encrypt the secret key with the public key
                 RZC rsaEncryption = new RZC(null, new object());
                 rsaEncryption.B(this.recipientCert);
@@ -634,21 +634,21 @@ namespace kwo170n
 
                 if (c.O() > 0)
                 {
-                    Fpd tmpContent = new Fpd();
+                    GrowableByteBuffer tmpContent = new GrowableByteBuffer();
                     this.T(c.i(), tmpContent);
                     encryptedKeyInfoElem.p.m(tmpContent.i());
                 }
 
                 if (this.mgfAlgorithm.O() > 0)
                 {
-                    Fpd tmpContent = new Fpd();
+                    GrowableByteBuffer tmpContent = new GrowableByteBuffer();
                     FkS.v(this.mgfAlgorithm.i(), tmpContent);
                     encryptedKeyInfoElem.x.m(tmpContent.i());
                 }
 
                 if (this.oaepParams.O() > 0)
                 {
-                    Fpd oaepParamsContent = new Fpd();
+                    GrowableByteBuffer oaepParamsContent = new GrowableByteBuffer();
                     Fnp.T(this.oaepParams.i(), oaepParamsContent);
                     encryptedKeyInfoElem.b.D();
                     encryptedKeyInfoElem.b.ul(oaepParamsContent.w(), oaepParamsContent.O());
@@ -698,7 +698,7 @@ namespace kwo170n
             // by WriteEncryptedData, so the cipher value can stream in between.
             R.G = false;
 
-            Fpd encryptedDataStart = new Fpd();
+            GrowableByteBuffer encryptedDataStart = new GrowableByteBuffer();
             R.P(encryptedDataStart);
             this.pY(0, encryptedDataStart.i());
 
@@ -714,7 +714,7 @@ namespace kwo170n
 
         private void WriteEncryptedData()
         {
-            Fpd tmpContent = new Fpd();
+            GrowableByteBuffer tmpContent = new GrowableByteBuffer();
 
             // The cipher is flushed before the closing part of the EncryptedData is written, so
             // the final cipher value comes before that closing part.
@@ -853,7 +853,7 @@ namespace kwo170n
             encryptedKeys = keys;
             this.state.v = keysOriginalXPaths;
 
-            Fpd xpathList = new Fpd();
+            GrowableByteBuffer xpathList = new GrowableByteBuffer();
 
             for (int i = 0; i < this.state.v.r(); i++)
             {
@@ -946,10 +946,10 @@ namespace kwo170n
     /// </summary>
     internal sealed class FnE : FkX, Fnn, FkO
     {
-        private Fpd encryptedKeyXPath;
+        private GrowableByteBuffer encryptedKeyXPath;
         private Fpv keyXPaths;
         private Fpv keys;
-        private Fpd algorithm;
+        private GrowableByteBuffer algorithm;
         private RSS keyCert;
         private ObjectVector encryptedDataInfos;
         private EHE.ads options;
@@ -959,15 +959,15 @@ namespace kwo170n
             this.options.h = new Fpv();
             t = new Fpv();
             f = new FpS();
-            this.options.b = new Fpd();
-            encryptedKeyXPath = new Fpd();
+            this.options.b = new GrowableByteBuffer();
+            encryptedKeyXPath = new GrowableByteBuffer();
             this.keyXPaths = new Fpv();
             keys = new Fpv();
-            this.options.F = new Fpd();
-            this.algorithm = new Fpd();
-            this.Y = new Fpd();
-            this.d = new Fpd();
-            base.O = new Fpd();
+            this.options.F = new GrowableByteBuffer();
+            this.algorithm = new GrowableByteBuffer();
+            this.Y = new GrowableByteBuffer();
+            this.d = new GrowableByteBuffer();
+            base.O = new GrowableByteBuffer();
             this.options.N = new ObjectVector();
             this.ivb = new ObjectVector();
             this.encryptedDataInfos = new ObjectVector();
@@ -1170,7 +1170,7 @@ namespace kwo170n
                 // the data more than once.
                 if ((((Fkv)this).G != null) || this.A)
                 {
-                    Fpd xmlData = new Fpd();
+                    GrowableByteBuffer xmlData = new GrowableByteBuffer();
                     zx(xmlData);
                     f(xmlData.i());
                 }
@@ -1233,7 +1233,7 @@ namespace kwo170n
 
             if (this.options.b == null)
             {
-                this.options.b = new Fpd();
+                this.options.b = new GrowableByteBuffer();
             }
 
             if (this.keyXPaths == null)
@@ -1248,32 +1248,32 @@ namespace kwo170n
 
             if (this.encryptedKeyXPath == null)
             {
-                this.encryptedKeyXPath = new Fpd();
+                this.encryptedKeyXPath = new GrowableByteBuffer();
             }
 
             if (this.options.F == null)
             {
-                this.options.F = new Fpd();
+                this.options.F = new GrowableByteBuffer();
             }
 
             if (this.algorithm == null)
             {
-                this.algorithm = new Fpd();
+                this.algorithm = new GrowableByteBuffer();
             }
 
             if (this.Y == null)
             {
-                this.Y = new Fpd();
+                this.Y = new GrowableByteBuffer();
             }
 
             if (this.d == null)
             {
-                this.d = new Fpd();
+                this.d = new GrowableByteBuffer();
             }
 
             if (base.O == null)
             {
-                base.O = new Fpd();
+                base.O = new GrowableByteBuffer();
             }
 
             this.keyCert = null;

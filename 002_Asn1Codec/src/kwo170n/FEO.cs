@@ -48,11 +48,11 @@ namespace kwo170n
 
 		private int keyUsage;
 
-		private Fpd keyEncryptionAlgorithm;
+		private GrowableByteBuffer keyEncryptionAlgorithm;
 
-		private Fpd secretKeyringFile;
+		private GrowableByteBuffer secretKeyringFile;
 
-		private Fpd revocationReason;
+		private GrowableByteBuffer revocationReason;
 
 		private FEu eventSink;
 
@@ -61,23 +61,23 @@ namespace kwo170n
 		public FEO(object ac, object al)
 			: base(al)
 		{
-			// The settings object and every Fpd field must exist before InitDefaults writes into
+			// The settings object and every GrowableByteBuffer field must exist before InitDefaults writes into
 			// them.
 			settings = new nLi.M();
-			A = new Fpd();
+			A = new GrowableByteBuffer();
 			base.f = new FRB();
-			iyb = new Fpd();
+			iyb = new GrowableByteBuffer();
 			bool am;
-			object ao = new Fpd();
-			settings.w = (ao as Fpd);
-			object aq = new Fpd();
-			settings.D = (aq as Fpd);
-			keyEncryptionAlgorithm = new Fpd();
-			iyc = new Fpd();
-			object ar = new Fpd();
-			settings.U = (ar as Fpd);
-			secretKeyringFile = new Fpd();
-			revocationReason = new Fpd();
+			object ao = new GrowableByteBuffer();
+			settings.w = (ao as GrowableByteBuffer);
+			object aq = new GrowableByteBuffer();
+			settings.D = (aq as GrowableByteBuffer);
+			keyEncryptionAlgorithm = new GrowableByteBuffer();
+			iyc = new GrowableByteBuffer();
+			object ar = new GrowableByteBuffer();
+			settings.U = (ar as GrowableByteBuffer);
+			secretKeyringFile = new GrowableByteBuffer();
+			revocationReason = new GrowableByteBuffer();
 			eventSink = null;
 			// The listener is only kept when the first argument is an FEu. Otherwise every event
 			// and log line is dropped.
@@ -421,9 +421,9 @@ namespace kwo170n
 										@as = !ac.y("RawKeyData") || !ac.a();
 										if (!@as)
 										{
-											al = new Fpd();
-											DumpRawKeyData((Fpd)al);
-											ar = ((Fpd)al).i();
+											al = new GrowableByteBuffer();
+											DumpRawKeyData((GrowableByteBuffer)al);
+											ar = ((GrowableByteBuffer)al).i();
 											return ar as string;
 										}
 										@as = !ac.y("ImportAllKeys");
@@ -499,25 +499,25 @@ namespace kwo170n
 															@as = !ac.y("KeyPreferredSymmetricAlgorithms") || !ac.a();
 															if (!@as)
 															{
-																al = new Fpd();
-																this.Q().WL((Fpd)al);
-																ar = FgL.WB(11, ((Fpd)al).w());
+																al = new GrowableByteBuffer();
+																this.Q().WL((GrowableByteBuffer)al);
+																ar = FgL.WB(11, ((GrowableByteBuffer)al).w());
 																return ar as string;
 															}
 															@as = !ac.y("KeyPreferredHashAlgorithms") || !ac.a();
 															if (!@as)
 															{
-																al = new Fpd();
-																this.Q().WO((Fpd)al);
-																ar = FgL.WB(21, ((Fpd)al).w());
+																al = new GrowableByteBuffer();
+																this.Q().WO((GrowableByteBuffer)al);
+																ar = FgL.WB(21, ((GrowableByteBuffer)al).w());
 																return ar as string;
 															}
 															@as = !ac.y("KeyPreferredCompressionAlgorithms") || !ac.a();
 															if (!@as)
 															{
-																al = new Fpd();
-																this.Q().WS((Fpd)al);
-																ar = FgL.WB(22, ((Fpd)al).w());
+																al = new GrowableByteBuffer();
+																this.Q().WS((GrowableByteBuffer)al);
+																ar = FgL.WB(22, ((GrowableByteBuffer)al).w());
 																return ar as string;
 															}
 															@as = !ac.y("LogLevel");
@@ -858,21 +858,21 @@ namespace kwo170n
 			// adds one tab-separated row through C.
 			iyb.D();
 			Vh("Listing keys from current keyring");
-			object ac = new Fpd();
-			object al = new Fpd();
-			object am = new Fpd();
+			object ac = new GrowableByteBuffer();
+			object al = new GrowableByteBuffer();
+			object am = new GrowableByteBuffer();
 			System.Collections.ArrayList ao = base.f.w();
 			int aq = 0;
 			while (aq < ((ObjectVector)((object)ao)).v())
 			{
 				object ar = (FEa)((ObjectVector)((object)ao)).r(aq);
-				(ac as Fpd).D();
-				((Fpd)al).D();
-				((Fpd)am).D();
-				((FEa)ar).a((Fpd)ac);
-				((FEa)ar).v((Fpd)al);
-				(ar as FEa).i((Fpd)am);
-				this.C((ac as Fpd).i(), ((Fpd)al).i(), ((Fpd)am).i(), (ar as FEa).f(), (ar as FEa).y(), (ar as FEa).a());
+				(ac as GrowableByteBuffer).D();
+				((GrowableByteBuffer)al).D();
+				((GrowableByteBuffer)am).D();
+				((FEa)ar).a((GrowableByteBuffer)ac);
+				((FEa)ar).v((GrowableByteBuffer)al);
+				(ar as FEa).i((GrowableByteBuffer)am);
+				this.C((ac as GrowableByteBuffer).i(), ((GrowableByteBuffer)al).i(), ((GrowableByteBuffer)am).i(), (ar as FEa).f(), (ar as FEa).y(), (ar as FEa).a());
 				Yl((FEa)ar, true, true);
 				aq++;
 			}
@@ -889,12 +889,12 @@ namespace kwo170n
 
 		private void ImportKeyFile(string ac, string al)
 		{
-			object am = new Fpd();
-			((Fpd)am).m(al);
+			object am = new GrowableByteBuffer();
+			((GrowableByteBuffer)am).m(al);
 			// ImportAllKeys decides whether all keys or only matching ones are imported. The
 			// second argument selects which key becomes current afterwards.
-			base.f.u(ac, settings.U.i(), secretKeyringFile.i(), (Fpd)am, base.n);
-			this.a(base.f.J(((Fpd)am).i()));
+			base.f.u(ac, settings.U.i(), secretKeyringFile.i(), (GrowableByteBuffer)am, base.n);
+			this.a(base.f.J(((GrowableByteBuffer)am).i()));
 			bool ao = settings.i == null;
 			if (!ao)
 			{
@@ -905,11 +905,11 @@ namespace kwo170n
 
 		private void ImportKeyData(byte[] ac, int al, string am)
 		{
-			object ao = new Fpd();
-			((Fpd)ao).m(am);
-			base.f.y(ac, al, (Fpd)ao, base.n);
+			object ao = new GrowableByteBuffer();
+			((GrowableByteBuffer)ao).m(am);
+			base.f.y(ac, al, (GrowableByteBuffer)ao, base.n);
 			// The key selected by the id becomes current, so importing replaces the current key.
-			this.a(base.f.J(((Fpd)ao).i()));
+			this.a(base.f.J(((GrowableByteBuffer)ao).i()));
 			bool aq = settings.i == null;
 			if (!aq)
 			{
@@ -940,9 +940,9 @@ namespace kwo170n
 
 		private void CreateKey(string ac, string al)
 		{
-			object am = new Fpd();
+			object am = new GrowableByteBuffer();
 			Vh("Starting to create key");
-			((Fpd)am).SN(settings.D);
+			((GrowableByteBuffer)am).SN(settings.D);
 			int ao;
 			object aq;
 			object ar;
@@ -966,31 +966,31 @@ namespace kwo170n
 						ao = 224;
 					}
 				}
-				((Fpd)am).m(FgL.QW(FgL.X(iyc.i(), ao, FgL.Qu((am as Fpd).i()))));
+				((GrowableByteBuffer)am).m(FgL.QW(FgL.X(iyc.i(), ao, FgL.Qu((am as GrowableByteBuffer).i()))));
 				// The message is logged only when the chosen hash differs from the configured
 				// PublicKeySignatureHashAlgorithm.
-				@as = (am as Fpd).Sj(settings.D.i());
+				@as = (am as GrowableByteBuffer).Sj(settings.D.i());
 				if (!@as)
 				{
-					aq = new Fpd();
-					((Fpd)aq).m("Auto change signature hash algorithm to \"");
-					((Fpd)aq).S((am as Fpd).i());
-					(aq as Fpd).S("\"");
-					Vh((aq as Fpd).i());
+					aq = new GrowableByteBuffer();
+					((GrowableByteBuffer)aq).m("Auto change signature hash algorithm to \"");
+					((GrowableByteBuffer)aq).S((am as GrowableByteBuffer).i());
+					(aq as GrowableByteBuffer).S("\"");
+					Vh((aq as GrowableByteBuffer).i());
 				}
 			}
 			// A DSA subkey length of 0 or less means the subkey takes the primary key length.
-			ar = base.f.y(ac, al, settings.j, dsaSubKeyLength > 0 ? dsaSubKeyLength : settings.j, keyUsage, ((Fpd)am).i(), keyEncryptionAlgorithm.i(), iyc.i(), FgL.y(G));
+			ar = base.f.y(ac, al, settings.j, dsaSubKeyLength > 0 ? dsaSubKeyLength : settings.j, keyUsage, ((GrowableByteBuffer)am).i(), keyEncryptionAlgorithm.i(), iyc.i(), FgL.y(G));
 			this.a(ar as FEa);
 		}
 
 		private void AddUserId(string ac)
 		{
-			object al = new Fpd();
-			((Fpd)al).m("Adding user id \"");
-			((Fpd)al).S(ac);
-			((Fpd)al).S("\" to current key");
-			Vh(((Fpd)al).i());
+			object al = new GrowableByteBuffer();
+			((GrowableByteBuffer)al).m("Adding user id \"");
+			((GrowableByteBuffer)al).S(ac);
+			((GrowableByteBuffer)al).S("\" to current key");
+			Vh(((GrowableByteBuffer)al).i());
 			byte am;
 			byte ao;
 			bool aq = !(settings.i == null);
@@ -1014,10 +1014,10 @@ namespace kwo170n
 				if (!aq)
 				{
 					am = ao;
-					(al as Fpd).m("Auto change signature hash algorithm to \"");
-					((Fpd)al).S(FgL.QW(am));
-					(al as Fpd).S("\"");
-					Vh((al as Fpd).i());
+					(al as GrowableByteBuffer).m("Auto change signature hash algorithm to \"");
+					((GrowableByteBuffer)al).S(FgL.QW(am));
+					(al as GrowableByteBuffer).S("\"");
+					Vh((al as GrowableByteBuffer).i());
 				}
 			}
 			aq = FgL.S(ac);
@@ -1030,10 +1030,10 @@ namespace kwo170n
 			aq = FgL.w(FRT.jcj, 7, am);
 			if (!aq)
 			{
-				((Fpd)al).m("Unsupported hash: ");
-				(al as Fpd).S(FgL.QW(am));
-				((Fpd)al).S(".");
-				throw new CodedException(126, ((Fpd)al).i());
+				((GrowableByteBuffer)al).m("Unsupported hash: ");
+				(al as GrowableByteBuffer).S(FgL.QW(am));
+				((GrowableByteBuffer)al).S(".");
+				throw new CodedException(126, ((GrowableByteBuffer)al).i());
 			}
 			settings.i.nR(ac, am);
 			VM("Current key:");
@@ -1043,13 +1043,13 @@ namespace kwo170n
 
 		private void ExportSecretKey(string ac, bool al)
 		{
-			object am = new Fpd();
-			((Fpd)am).m("Exporting current secret key to \"");
-			((Fpd)am).S(ac);
-			(am as Fpd).S("\" ");
-			((Fpd)am).S(al ? "with" : "without");
-			((Fpd)am).S(" ASCII armor");
-			Vh((am as Fpd).i());
+			object am = new GrowableByteBuffer();
+			((GrowableByteBuffer)am).m("Exporting current secret key to \"");
+			((GrowableByteBuffer)am).S(ac);
+			(am as GrowableByteBuffer).S("\" ");
+			((GrowableByteBuffer)am).S(al ? "with" : "without");
+			((GrowableByteBuffer)am).S(" ASCII armor");
+			Vh((am as GrowableByteBuffer).i());
 			object ao;
 			object aq;
 			bool ar = !(settings.i == null);
@@ -1062,36 +1062,36 @@ namespace kwo170n
 			{
 				throw new CodedException(114, "The secret key is not available in the current key.");
 			}
-			ao = new Fpd();
+			ao = new GrowableByteBuffer();
 			VM("Exporting current key");
-			FRQ.v(settings.i.qH(), (Fpd)ao);
+			FRQ.v(settings.i.qH(), (GrowableByteBuffer)ao);
 			Yl(settings.i, true, true);
 			ar = !al;
 			if (!ar)
 			{
-				aq = new Fpd();
+				aq = new GrowableByteBuffer();
 				VM("Starting ASCII armor encoding");
 				// Secret key exports pass 2 to FEY.v, while public key and revocation exports pass
 				// 1.
-				FEY.v((Fpd)aq, ((Fpd)ao).w(), ((Fpd)ao).O(), 2);
-				(ao as Fpd).SN((Fpd)aq);
+				FEY.v((GrowableByteBuffer)aq, ((GrowableByteBuffer)ao).w(), ((GrowableByteBuffer)ao).O(), 2);
+				(ao as GrowableByteBuffer).SN((GrowableByteBuffer)aq);
 				VM("Finished ASCII armor encoding");
 			}
 			// The file is written only after any armoring, so the file holds exactly the bytes in
 			// the buffer.
-			this.WriteToFile(ac, (Fpd)ao);
+			this.WriteToFile(ac, (GrowableByteBuffer)ao);
 			Vh("Finished exporting secret key");
 		}
 
 		private void SignUserId(string ac, string al)
 		{
-			object am = new Fpd();
-			(am as Fpd).m("Signing user id \"");
-			(am as Fpd).S(ac);
-			(am as Fpd).S("\" of current key by key \"");
-			((Fpd)am).S(al);
-			(am as Fpd).S("\"");
-			Vh((am as Fpd).i());
+			object am = new GrowableByteBuffer();
+			(am as GrowableByteBuffer).m("Signing user id \"");
+			(am as GrowableByteBuffer).S(ac);
+			(am as GrowableByteBuffer).S("\" of current key by key \"");
+			((GrowableByteBuffer)am).S(al);
+			(am as GrowableByteBuffer).S("\"");
+			Vh((am as GrowableByteBuffer).i());
 			byte ao;
 			byte aq;
 			object ar;
@@ -1110,24 +1110,24 @@ namespace kwo170n
 				if (!at)
 				{
 					ao = aq;
-					(am as Fpd).m("Auto change signature hash algorithm to \"");
-					(am as Fpd).S(FgL.QW(ao));
-					((Fpd)am).S("\"");
-					Vh(((Fpd)am).i());
+					(am as GrowableByteBuffer).m("Auto change signature hash algorithm to \"");
+					(am as GrowableByteBuffer).S(FgL.QW(ao));
+					((GrowableByteBuffer)am).S("\"");
+					Vh(((GrowableByteBuffer)am).i());
 				}
 			}
 			at = FgL.w(FRT.jcj, 7, ao);
 			if (!at)
 			{
-				(am as Fpd).m("Unsupported hash: ");
-				(am as Fpd).S(FgL.QW(ao));
-				(am as Fpd).S(".");
-				throw new CodedException(126, (am as Fpd).i());
+				(am as GrowableByteBuffer).m("Unsupported hash: ");
+				(am as GrowableByteBuffer).S(FgL.QW(ao));
+				(am as GrowableByteBuffer).S(".");
+				throw new CodedException(126, (am as GrowableByteBuffer).i());
 			}
-			ar = new Fpd();
-			((Fpd)ar).m(ac);
+			ar = new GrowableByteBuffer();
+			((GrowableByteBuffer)ar).m(ac);
 			// A user id of "*" skips the existence check on the current key.
-			at = ((Fpd)ar).Sc("*") || settings.i.JJ(ac);
+			at = ((GrowableByteBuffer)ar).Sc("*") || settings.i.JJ(ac);
 			if (!at)
 			{
 				throw new CodedException(114, "The UserId does not exist in the current key.");
@@ -1190,13 +1190,13 @@ namespace kwo170n
 
 		private void ExportPublicKey(string ac, bool al)
 		{
-			object am = new Fpd();
-			(am as Fpd).m("Exporting current public key to \"");
-			((Fpd)am).S(ac);
-			((Fpd)am).S("\" ");
-			(am as Fpd).S(al ? "with" : "without");
-			(am as Fpd).S(" ASCII armor");
-			Vh((am as Fpd).i());
+			object am = new GrowableByteBuffer();
+			(am as GrowableByteBuffer).m("Exporting current public key to \"");
+			((GrowableByteBuffer)am).S(ac);
+			((GrowableByteBuffer)am).S("\" ");
+			(am as GrowableByteBuffer).S(al ? "with" : "without");
+			(am as GrowableByteBuffer).S(" ASCII armor");
+			Vh((am as GrowableByteBuffer).i());
 			object ao;
 			object aq;
 			// Public export and the listings accept a key when either the w() or the f() check
@@ -1206,20 +1206,20 @@ namespace kwo170n
 			{
 				throw new CodedException(114, "The key is empty.");
 			}
-			ao = new Fpd();
+			ao = new GrowableByteBuffer();
 			VM("Exporting current key");
-			FRQ.v(settings.i.qO(), (Fpd)ao);
+			FRQ.v(settings.i.qO(), (GrowableByteBuffer)ao);
 			Yl(settings.i, true, true);
 			ar = !al;
 			if (!ar)
 			{
-				aq = new Fpd();
+				aq = new GrowableByteBuffer();
 				VM("Starting ASCII armor encoding");
-				FEY.v((Fpd)aq, ((Fpd)ao).w(), ((Fpd)ao).O(), 1);
-				(ao as Fpd).SN((Fpd)aq);
+				FEY.v((GrowableByteBuffer)aq, ((GrowableByteBuffer)ao).w(), ((GrowableByteBuffer)ao).O(), 1);
+				(ao as GrowableByteBuffer).SN((GrowableByteBuffer)aq);
 				VM("Finished ASCII armor encoding");
 			}
-			this.WriteToFile(ac, (Fpd)ao);
+			this.WriteToFile(ac, (GrowableByteBuffer)ao);
 			Vh("Finished exporting public key");
 		}
 
@@ -1280,11 +1280,11 @@ namespace kwo170n
 
 		private string RevokeKey(string ac)
 		{
-			object al = new Fpd();
-			((Fpd)al).m("Revoking key \"");
-			((Fpd)al).S(ac);
-			(al as Fpd).S("\" by current key");
-			Vh((al as Fpd).i());
+			object al = new GrowableByteBuffer();
+			((GrowableByteBuffer)al).m("Revoking key \"");
+			((GrowableByteBuffer)al).S(ac);
+			(al as GrowableByteBuffer).S("\" by current key");
+			Vh((al as GrowableByteBuffer).i());
 			// The revocation output is cleared first, so a failed revoke leaves it empty.
 			settings.w.D();
 			byte am;
@@ -1312,43 +1312,43 @@ namespace kwo170n
 				if (!ax)
 				{
 					am = ao;
-					((Fpd)al).m("Auto change signature hash algorithm to \"");
-					((Fpd)al).S(FgL.QW(am));
-					((Fpd)al).S("\"");
-					Vh(((Fpd)al).i());
+					((GrowableByteBuffer)al).m("Auto change signature hash algorithm to \"");
+					((GrowableByteBuffer)al).S(FgL.QW(am));
+					((GrowableByteBuffer)al).S("\"");
+					Vh(((GrowableByteBuffer)al).i());
 				}
 			}
 			ax = FgL.w(FRT.jcj, 7, am);
 			if (!ax)
 			{
-				(al as Fpd).m("Unsupported hash: ");
-				(al as Fpd).S(FgL.QW(am));
-				((Fpd)al).S(".");
-				throw new CodedException(126, (al as Fpd).i());
+				(al as GrowableByteBuffer).m("Unsupported hash: ");
+				(al as GrowableByteBuffer).S(FgL.QW(am));
+				((GrowableByteBuffer)al).S(".");
+				throw new CodedException(126, (al as GrowableByteBuffer).i());
 			}
-			aq = new Fpd();
-			(aq as Fpd).m(ac);
+			aq = new GrowableByteBuffer();
+			(aq as GrowableByteBuffer).m(ac);
 			// An empty target or "*" means the current key's own id, which is filled in by v.
-			ax = (aq as Fpd).O() > 0 && !(aq as Fpd).Sc("*");
+			ax = (aq as GrowableByteBuffer).O() > 0 && !(aq as GrowableByteBuffer).Sc("*");
 			if (!ax)
 			{
-				settings.i.v((Fpd)aq);
-				(al as Fpd).m("Use key id \"");
-				(al as Fpd).S(((Fpd)aq).i());
-				((Fpd)al).S("\"");
-				VM(((Fpd)al).i());
+				settings.i.v((GrowableByteBuffer)aq);
+				(al as GrowableByteBuffer).m("Use key id \"");
+				(al as GrowableByteBuffer).S(((GrowableByteBuffer)aq).i());
+				((GrowableByteBuffer)al).S("\"");
+				VM(((GrowableByteBuffer)al).i());
 			}
 			ar = null;
 			// The target is the current key when the id matches it. Otherwise the target is looked
 			// up in the keyring.
-			ax = !settings.i.Ji((aq as Fpd).i());
+			ax = !settings.i.Ji((aq as GrowableByteBuffer).i());
 			if (!ax)
 			{
 				ar = settings.i;
 			}
 			else
 			{
-				ar = Vs((aq as Fpd).i());
+				ar = Vs((aq as GrowableByteBuffer).i());
 			}
 			ax = !((object)ar as FEa == null);
 			if (!ax)
@@ -1357,25 +1357,25 @@ namespace kwo170n
 			}
 			VM("Current key:");
 			Yl(settings.i, true, true);
-			((object)ar as FEa).i(settings.i, (aq as Fpd).i(), am, settings.b, revocationReason.i());
+			((object)ar as FEa).i(settings.i, (aq as GrowableByteBuffer).i(), am, settings.b, revocationReason.i());
 			VM("Revoked key:");
 			Yl((object)ar as FEa, true, true);
 			Vh("The key is revoked");
-			@as = new Fpd();
-			((FEa)((object)ar)).nY((aq as Fpd).i(), (Fpd)@as);
+			@as = new GrowableByteBuffer();
+			((FEa)((object)ar)).nY((aq as GrowableByteBuffer).i(), (GrowableByteBuffer)@as);
 			// The returned text is the armored revocation data taken from the target key.
-			FEY.v(settings.w, (@as as Fpd).w(), (@as as Fpd).O(), 1);
+			FEY.v(settings.w, (@as as GrowableByteBuffer).w(), (@as as GrowableByteBuffer).O(), 1);
 			at = (System.IEquatable<string>)settings.w.i();
 			return (string)((object)at);
 		}
 
 		private void AddRevoker(string ac)
 		{
-			object al = new Fpd();
-			(al as Fpd).m("Adding revoker \"");
-			((Fpd)al).S(ac);
-			((Fpd)al).S("\" to current key");
-			Vh((al as Fpd).i());
+			object al = new GrowableByteBuffer();
+			(al as GrowableByteBuffer).m("Adding revoker \"");
+			((GrowableByteBuffer)al).S(ac);
+			((GrowableByteBuffer)al).S("\" to current key");
+			Vh((al as GrowableByteBuffer).i());
 			byte am;
 			byte ao;
 			object aq;
@@ -1405,19 +1405,19 @@ namespace kwo170n
 				if (!ar)
 				{
 					am = ao;
-					(al as Fpd).m("Auto change signature hash algorithm to \"");
-					((Fpd)al).S(FgL.QW(am));
-					(al as Fpd).S("\"");
-					Vh((al as Fpd).i());
+					(al as GrowableByteBuffer).m("Auto change signature hash algorithm to \"");
+					((GrowableByteBuffer)al).S(FgL.QW(am));
+					(al as GrowableByteBuffer).S("\"");
+					Vh((al as GrowableByteBuffer).i());
 				}
 			}
 			ar = FgL.w(FRT.jcj, 7, am);
 			if (!ar)
 			{
-				(al as Fpd).m("Unsupported hash: ");
-				((Fpd)al).S(FgL.QW(am));
-				((Fpd)al).S(".");
-				throw new CodedException(126, ((Fpd)al).i());
+				(al as GrowableByteBuffer).m("Unsupported hash: ");
+				((GrowableByteBuffer)al).S(FgL.QW(am));
+				((GrowableByteBuffer)al).S(".");
+				throw new CodedException(126, ((GrowableByteBuffer)al).i());
 			}
 			// The revoker must be in the loaded keyring. Its public key alone is enough.
 			aq = Vs(ac);
@@ -1476,7 +1476,7 @@ namespace kwo170n
 			revocationReason.D();
 		}
 
-		private void DumpRawKeyData(Fpd ac)
+		private void DumpRawKeyData(GrowableByteBuffer ac)
 		{
 			ac.S("=Keyring====================\r\n");
 			// Logs at level 1 and above. Level 0 stays silent because this check fails.
@@ -1515,7 +1515,7 @@ namespace kwo170n
 		/// <summary>
 		/// An IOException on open or write is wrapped in CodedException so Execute reports it.
 		/// </summary>
-		private void WriteToFile(string ac, Fpd al)
+		private void WriteToFile(string ac, GrowableByteBuffer al)
 		{
 			object am = null;
 			try
@@ -1557,11 +1557,11 @@ namespace kwo170n
 
 		public override void Vb(string ac)
 		{
-			object al = new Fpd();
-			((Fpd)al).m("Changing current key to \"");
-			(al as Fpd).S(ac);
-			((Fpd)al).S("\"");
-			Vh((al as Fpd).i());
+			object al = new GrowableByteBuffer();
+			((GrowableByteBuffer)al).m("Changing current key to \"");
+			(al as GrowableByteBuffer).S(ac);
+			((GrowableByteBuffer)al).S("\"");
+			Vh((al as GrowableByteBuffer).i());
 			object am = base.f.J(ac);
 			bool ao = !(am as FEa == null);
 			if (!ao)
@@ -1626,9 +1626,9 @@ namespace kwo170n
 			bool am = this.d < 2;
 			if (!am)
 			{
-				al = new Fpd();
-				FRS.X((Fpd)al, ac, (this.d >= 3));
-				ae((al as Fpd).i());
+				al = new GrowableByteBuffer();
+				FRS.X((GrowableByteBuffer)al, ac, (this.d >= 3));
+				ae((al as GrowableByteBuffer).i());
 			}
 		}
 
@@ -1656,22 +1656,22 @@ namespace kwo170n
 		/// </summary>
 		protected internal void S(string ac, string al, string am, string ao, string aq, string ar, int @as, int at)
 		{
-			object ax = new Fpd();
+			object ax = new GrowableByteBuffer();
 			object ay = new Fpv();
-			object az = new Fpd();
-			((Fpd)az).m("Found signature info. User id is \"");
-			((Fpd)az).S(ac);
-			(az as Fpd).S("\", issuer key id is \"");
-			(az as Fpd).S(al);
-			(az as Fpd).S("\", issuer user id is \"");
-			(az as Fpd).S(am);
-			((Fpd)az).S("\", public key algorithm is \"");
-			((Fpd)az).S(ao);
-			(az as Fpd).S("\", hash algorithm is \"");
-			(az as Fpd).S(aq);
-			((Fpd)az).S("\", creation time is \"");
-			((Fpd)az).S(ar);
-			(az as Fpd).S("\", signature class is \"");
+			object az = new GrowableByteBuffer();
+			((GrowableByteBuffer)az).m("Found signature info. User id is \"");
+			((GrowableByteBuffer)az).S(ac);
+			(az as GrowableByteBuffer).S("\", issuer key id is \"");
+			(az as GrowableByteBuffer).S(al);
+			(az as GrowableByteBuffer).S("\", issuer user id is \"");
+			(az as GrowableByteBuffer).S(am);
+			((GrowableByteBuffer)az).S("\", public key algorithm is \"");
+			((GrowableByteBuffer)az).S(ao);
+			(az as GrowableByteBuffer).S("\", hash algorithm is \"");
+			(az as GrowableByteBuffer).S(aq);
+			((GrowableByteBuffer)az).S("\", creation time is \"");
+			((GrowableByteBuffer)az).S(ar);
+			(az as GrowableByteBuffer).S("\", signature class is \"");
 			// Signature classes 16 to 19 get a name. Any other value leaves the class text empty
 			// in the log line.
 			int ba = @as;
@@ -1679,58 +1679,58 @@ namespace kwo170n
 			{
 				case 16:
 				{
-					((Fpd)az).S("Generic Signature");
+					((GrowableByteBuffer)az).S("Generic Signature");
 					break;
 				}
 
 				case 17:
 				{
-					((Fpd)az).S("Personal Signature");
+					((GrowableByteBuffer)az).S("Personal Signature");
 					break;
 				}
 
 				case 18:
 				{
-					(az as Fpd).S("Casual Signature");
+					(az as GrowableByteBuffer).S("Casual Signature");
 					break;
 				}
 
 				case 19:
 				{
-					(az as Fpd).S("Positive Signature (self-signed)");
+					(az as GrowableByteBuffer).S("Positive Signature (self-signed)");
 					break;
 				}
 			}
-			((Fpd)az).S("\", validity status is \"");
+			((GrowableByteBuffer)az).S("\", validity status is \"");
 			ba = at;
 			// Validity values 1 to 3 get a name. Other values leave that text empty.
 			switch (ba)
 			{
 				case 1:
 				{
-					(az as Fpd).S("Invalid");
+					(az as GrowableByteBuffer).S("Invalid");
 					break;
 				}
 
 				case 2:
 				{
-					((Fpd)az).S("Valid");
+					((GrowableByteBuffer)az).S("Valid");
 					break;
 				}
 
 				case 3:
 				{
-					(az as Fpd).S("Unknown (the issuer's public key could not be found)");
+					(az as GrowableByteBuffer).S("Unknown (the issuer's public key could not be found)");
 					break;
 				}
 			}
-			((Fpd)az).S("\"");
-			VM((az as Fpd).i());
-			(ax as Fpd).m(al);
-			FgL.L(ax as Fpd);
-			W(ac, (ax as Fpd).i(), am, ao, aq, ar, @as, at);
+			((GrowableByteBuffer)az).S("\"");
+			VM((az as GrowableByteBuffer).i());
+			(ax as GrowableByteBuffer).m(al);
+			FgL.L(ax as GrowableByteBuffer);
+			W(ac, (ax as GrowableByteBuffer).i(), am, ao, aq, ar, @as, at);
 			((Fpv)ay).C(ac);
-			(ay as Fpv).C(((Fpd)ax).i());
+			(ay as Fpv).C(((GrowableByteBuffer)ax).i());
 			(ay as Fpv).C(am);
 			((Fpv)ay).C(ao);
 			((Fpv)ay).C(aq);
@@ -1746,28 +1746,28 @@ namespace kwo170n
 		/// </summary>
 		public void C(string ac, string al, string am, bool ao, string aq, int ar)
 		{
-			object @as = new Fpd();
+			object @as = new GrowableByteBuffer();
 			object at = new Fpv();
-			object ax = new Fpd();
-			((Fpd)ax).m("Found a key.  User id is \"");
-			((Fpd)ax).S(ac);
-			((Fpd)ax).S("\", key id is \"");
-			(ax as Fpd).S(al);
-			((Fpd)ax).S("\", fingerprint is \"");
-			((Fpd)ax).S(am);
-			((Fpd)ax).S("\", ");
-			((Fpd)ax).S(ao ? "has" : "no");
-			((Fpd)ax).S(" secret key, public key algorithm is \"");
-			((Fpd)ax).S(aq);
-			((Fpd)ax).S("\", key length is \"");
-			((Fpd)ax).T(ar);
-			(ax as Fpd).S("\"");
-			VM(((Fpd)ax).i());
-			(@as as Fpd).m(al);
-			FgL.L((Fpd)@as);
-			Q(ac, ((Fpd)@as).i(), am, ao, aq, ar);
+			object ax = new GrowableByteBuffer();
+			((GrowableByteBuffer)ax).m("Found a key.  User id is \"");
+			((GrowableByteBuffer)ax).S(ac);
+			((GrowableByteBuffer)ax).S("\", key id is \"");
+			(ax as GrowableByteBuffer).S(al);
+			((GrowableByteBuffer)ax).S("\", fingerprint is \"");
+			((GrowableByteBuffer)ax).S(am);
+			((GrowableByteBuffer)ax).S("\", ");
+			((GrowableByteBuffer)ax).S(ao ? "has" : "no");
+			((GrowableByteBuffer)ax).S(" secret key, public key algorithm is \"");
+			((GrowableByteBuffer)ax).S(aq);
+			((GrowableByteBuffer)ax).S("\", key length is \"");
+			((GrowableByteBuffer)ax).T(ar);
+			(ax as GrowableByteBuffer).S("\"");
+			VM(((GrowableByteBuffer)ax).i());
+			(@as as GrowableByteBuffer).m(al);
+			FgL.L((GrowableByteBuffer)@as);
+			Q(ac, ((GrowableByteBuffer)@as).i(), am, ao, aq, ar);
 			((Fpv)at).C(ac);
-			(at as Fpv).C(((Fpd)@as).i());
+			(at as Fpv).C(((GrowableByteBuffer)@as).i());
 			(at as Fpv).C(am);
 			((Fpv)at).C(ao ? "True" : "False");
 			(at as Fpv).C(aq);
@@ -1777,17 +1777,17 @@ namespace kwo170n
 
 		public void C(string ac, string al, string[] am)
 		{
-			object ao = new Fpd();
-			object aq = new Fpd();
-			((Fpd)aq).m("Trying passphrase for key(");
-			(aq as Fpd).S(ac);
-			((Fpd)aq).S(", id=");
-			((Fpd)aq).S(al);
-			(aq as Fpd).S(")");
-			VM(((Fpd)aq).i());
-			(ao as Fpd).m(al);
-			FgL.L(ao as Fpd);
-			H(ac, (ao as Fpd).i(), am);
+			object ao = new GrowableByteBuffer();
+			object aq = new GrowableByteBuffer();
+			((GrowableByteBuffer)aq).m("Trying passphrase for key(");
+			(aq as GrowableByteBuffer).S(ac);
+			((GrowableByteBuffer)aq).S(", id=");
+			((GrowableByteBuffer)aq).S(al);
+			(aq as GrowableByteBuffer).S(")");
+			VM(((GrowableByteBuffer)aq).i());
+			(ao as GrowableByteBuffer).m(al);
+			FgL.L(ao as GrowableByteBuffer);
+			H(ac, (ao as GrowableByteBuffer).i(), am);
 		}
 
 		/// <summary>
@@ -1796,33 +1796,33 @@ namespace kwo170n
 		/// </summary>
 		public void E(string ac, string al, string am, int ao, int aq, string ar, string @as, string at, bool ax)
 		{
-			object ay = new Fpd();
+			object ay = new GrowableByteBuffer();
 			object az = new Fpv();
-			object ba = new Fpd();
-			(ba as Fpd).m("Found a subkey. Key id is \"");
-			(ba as Fpd).S(ac);
-			(ba as Fpd).S("\", fingerprint is \"");
-			(ba as Fpd).S(al);
-			(ba as Fpd).S("\", public key algorithm is \"");
-			((Fpd)ba).S(am);
-			((Fpd)ba).S("\", key length is \"");
-			((Fpd)ba).T(ao);
-			((Fpd)ba).S("\", key flags is \"");
-			((Fpd)ba).T(aq);
-			((Fpd)ba).S("\", key usage is \"");
-			(ba as Fpd).S(ar);
-			(ba as Fpd).S("\", creation time is \"");
-			(ba as Fpd).S(@as);
-			(ba as Fpd).S("\", expiration time is \"");
-			((Fpd)ba).S(at);
-			(ba as Fpd).S("\", revoked is \"");
-			(ba as Fpd).S(ax ? "True" : "False");
-			((Fpd)ba).S("\"");
-			VM(((Fpd)ba).i());
-			(ay as Fpd).m(ac);
-			FgL.L(ay as Fpd);
-			b(((Fpd)ay).i(), al, am, ao, aq, ar, @as, at, ax);
-			(az as Fpv).C((ay as Fpd).i());
+			object ba = new GrowableByteBuffer();
+			(ba as GrowableByteBuffer).m("Found a subkey. Key id is \"");
+			(ba as GrowableByteBuffer).S(ac);
+			(ba as GrowableByteBuffer).S("\", fingerprint is \"");
+			(ba as GrowableByteBuffer).S(al);
+			(ba as GrowableByteBuffer).S("\", public key algorithm is \"");
+			((GrowableByteBuffer)ba).S(am);
+			((GrowableByteBuffer)ba).S("\", key length is \"");
+			((GrowableByteBuffer)ba).T(ao);
+			((GrowableByteBuffer)ba).S("\", key flags is \"");
+			((GrowableByteBuffer)ba).T(aq);
+			((GrowableByteBuffer)ba).S("\", key usage is \"");
+			(ba as GrowableByteBuffer).S(ar);
+			(ba as GrowableByteBuffer).S("\", creation time is \"");
+			(ba as GrowableByteBuffer).S(@as);
+			(ba as GrowableByteBuffer).S("\", expiration time is \"");
+			((GrowableByteBuffer)ba).S(at);
+			(ba as GrowableByteBuffer).S("\", revoked is \"");
+			(ba as GrowableByteBuffer).S(ax ? "True" : "False");
+			((GrowableByteBuffer)ba).S("\"");
+			VM(((GrowableByteBuffer)ba).i());
+			(ay as GrowableByteBuffer).m(ac);
+			FgL.L(ay as GrowableByteBuffer);
+			b(((GrowableByteBuffer)ay).i(), al, am, ao, aq, ar, @as, at, ax);
+			(az as Fpv).C((ay as GrowableByteBuffer).i());
 			((Fpv)az).C(al);
 			((Fpv)az).C(am);
 			(az as Fpv).Q(ao);
@@ -1839,12 +1839,12 @@ namespace kwo170n
 		/// </summary>
 		public void FF(int ac, string al)
 		{
-			object am = new Fpd();
-			((Fpd)am).m("Error[");
-			((Fpd)am).T(ac);
-			((Fpd)am).S("]: ");
-			(am as Fpd).S(al);
-			Vh((am as Fpd).i());
+			object am = new GrowableByteBuffer();
+			((GrowableByteBuffer)am).m("Error[");
+			((GrowableByteBuffer)am).T(ac);
+			((GrowableByteBuffer)am).S("]: ");
+			(am as GrowableByteBuffer).S(al);
+			Vh((am as GrowableByteBuffer).i());
 			YI(ac, al);
 		}
 

@@ -20,32 +20,32 @@ namespace kwo170n
 		}
 		internal ObjectVector RootNode;
 		internal bool IsOpen;
-		internal Fpd FirstPart;
-		internal Fpd SecondPart;
-		internal Fpd ThirdPart;
+		internal GrowableByteBuffer FirstPart;
+		internal GrowableByteBuffer SecondPart;
+		internal GrowableByteBuffer ThirdPart;
 		internal bool IsClosed;
 		internal StreamWrapperBase Options;
 		internal bool IsTrimmed;
 		internal int Depth;
 		internal bool IsBuilt;
-		internal Fpd ExtraPart;
+		internal GrowableByteBuffer ExtraPart;
 		internal long StartPosition;
 		internal int Index;
 		internal long EndPosition;
 		internal bool IsStarted;
 		internal bool IsIgnored;
 		internal bool IsNested;
-		internal Fpd NamePart;
-		internal Fpd PrefixPart;
-		internal Fpd KeyPart;
-		internal Fpd MiddlePart;
+		internal GrowableByteBuffer NamePart;
+		internal GrowableByteBuffer PrefixPart;
+		internal GrowableByteBuffer KeyPart;
+		internal GrowableByteBuffer MiddlePart;
 		internal bool IsVisible;
 		internal bool IsQuoted;
 		internal bool IsActive;
 		internal bool IsAliased;
 		internal int Count;
 		internal bool IsNegated;
-		internal Fpd DefaultPart;
+		internal GrowableByteBuffer DefaultPart;
 		public abstract void Apply(string name,string value,string[] arguments);
 		/// <summary>
 		/// The source goes unchanged to the ComponentCore base constructor; this type adds no setup of its
@@ -61,10 +61,10 @@ namespace kwo170n
 	/// </summary>
 	internal abstract class QueryClauseBase : QueryNodeBase
 	{
-		internal Fpd LeadingPart;
+		internal GrowableByteBuffer LeadingPart;
 		internal FRB IdentifierLeft;
-		internal Fpd KeywordLeft;
-		internal Fpd KeywordRight;
+		internal GrowableByteBuffer KeywordLeft;
+		internal GrowableByteBuffer KeywordRight;
 		internal int Position;
 		internal int Offset;
 		internal bool RestrictOuter;
@@ -94,7 +94,7 @@ namespace kwo170n
 			internal int Counter;
 			internal int Offset;
 			internal int Limit;
-			internal Fpd WhereClause;
+			internal GrowableByteBuffer WhereClause;
 			internal FpS Columns;
 			internal FpS CurrentTable;
 			internal int Level;

@@ -9,13 +9,13 @@ namespace kwo170n
             this.context = new Edu.R();
             headerKeys = new Fpv();
             this.context.f = new Fpv();
-            armorData = new Fpd();
-            hashValues = new Fpd();
-            this.context.w = new Fpd();
+            armorData = new GrowableByteBuffer();
+            hashValues = new GrowableByteBuffer();
+            this.context.w = new GrowableByteBuffer();
             // The staging buffers hold 1572864 bytes, and the read and write paths flush or split
             // at exactly that size.
             this.context.V = new byte[1572864];
-            base.D = new Fpd();
+            base.D = new GrowableByteBuffer();
             lineBuffer = new byte[1572864];
             ResetState();
             string version = FgL.T();
@@ -97,7 +97,7 @@ namespace kwo170n
             return 0;
         }
 
-        public void E(Fpd input, bool partial)
+        public void E(GrowableByteBuffer input, bool partial)
         {
             if (input.O() <= 0)
             {
@@ -105,8 +105,8 @@ namespace kwo170n
             }
 
             ResetState();
-            var line = new Fpd();
-            var decoded = new Fpd();
+            var line = new GrowableByteBuffer();
+            var decoded = new GrowableByteBuffer();
             int end = 0, start = 0;
             var text = input.i();
             do
@@ -129,7 +129,7 @@ namespace kwo170n
                         armorData.u(decoded.w(), decoded.O());
                         break;
                     case StateChecksum:
-                        var checksum = new Fpd();
+                        var checksum = new GrowableByteBuffer();
                         // armorData holds the raw encoded text until the checksum line arrives; it
                         // is decoded here and the CRC is taken over the decoded bytes.
                         armorData.f();
@@ -160,9 +160,9 @@ namespace kwo170n
             }
         }
 
-        public void u(Fpd output)
+        public void u(GrowableByteBuffer output)
         {
-            var checksum = new Fpd();
+            var checksum = new GrowableByteBuffer();
             int type = this.context.G;
             // Clear-signed output writes the dash-escaped text under a SIGNED MESSAGE header
             // first, then switches to the SIGNATURE type for the armored part that follows.
@@ -175,7 +175,7 @@ namespace kwo170n
                     start = end;
                     end = this.context.w.O("\n", start);
                     end = (end < 0) ? this.context.w.O() : end;
-                    var line = new Fpd();
+                    var line = new GrowableByteBuffer();
                     line.P(this.context.w.Sb(start), end - start);
                     EscapeLine(line);
                     output.S(line.i());
@@ -262,10 +262,10 @@ namespace kwo170n
                 throw new CodedException(115, TwoPartConcatProxy.B<string, string>("An I/O exception has occurred: ", CodedException.P(ex), '\u029E', 654));
             }
             // push the byte already read back in front of the header line
-            var line = new Fpd();
+            var line = new GrowableByteBuffer();
             line.g(first, 1);
 
-            Fpd decoded = new Fpd();
+            GrowableByteBuffer decoded = new GrowableByteBuffer();
             do
             {
                 int result = 0;
@@ -357,7 +357,7 @@ namespace kwo170n
             // Starting the write in StateSignedText lets FlushBuffers detect the first non-signed
             // flush and insert the SIGNATURE header at that point.
             parseState = (this.context.G == FEY.V) ? StateSignedText : StateData;
-            var header = new Fpd();
+            var header = new GrowableByteBuffer();
             WriteHeader(this.context.G, header, this.context.G == FEY.V);
             Write(header.w(), 0, header.O());
         }
@@ -379,8 +379,8 @@ namespace kwo170n
                 base.D.D();
             }
 
-            var footer = new Fpd();
-            var checksum = new Fpd();
+            var footer = new GrowableByteBuffer();
+            var checksum = new GrowableByteBuffer();
             footer.S(ChecksumPrefix);
             EncodeChecksum(this.context.e, checksum);
             footer.S(checksum.i());
@@ -476,7 +476,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                var message = new Fpd();
+                var message = new GrowableByteBuffer();
                 message.m("An I/O exception has occurred: ");
                 message.S(CodedException.P(ex));
                 throw new CodedException(ex, 116, message.i());
@@ -546,9 +546,9 @@ namespace kwo170n
                     base.D.D();
                 }
 
-                var line = new Fpd();
-                var decoded = new Fpd();
-                var checksumText = new Fpd();
+                var line = new GrowableByteBuffer();
+                var decoded = new GrowableByteBuffer();
+                var checksumText = new GrowableByteBuffer();
 
                 // read in all lines
                 while (parseState != StateDone && bufferLength < 1572864)
@@ -609,7 +609,7 @@ namespace kwo170n
                 // and is not checksummed.
                 if (!signedText && bufferLength > 0)
                 {
-                    var data = new Fpd();
+                    var data = new GrowableByteBuffer();
                     data.g(this.context.V, bufferLength);
                     data.f();
                     this.context.e = UpdateChecksum(data, this.context.e);
@@ -620,7 +620,7 @@ namespace kwo170n
                 // data block has been added into context.e.
                 if (checksumText.O() > 0)
                 {
-                    var expected = new Fpd();
+                    var expected = new GrowableByteBuffer();
                     EncodeChecksum(this.context.e, expected);
                     if (!checksumText.Sc(expected.i()))
                     {
@@ -630,7 +630,7 @@ namespace kwo170n
             }
         }
 
-        private int ReadLine(Fpd line)
+        private int ReadLine(GrowableByteBuffer line)
         {
             int result = -1;
             while (true)
@@ -684,7 +684,7 @@ namespace kwo170n
             }
         }
 
-        private void ParseLine(Fpd line, Fpd decoded)
+        private void ParseLine(GrowableByteBuffer line, GrowableByteBuffer decoded)
         {
             if (parseState != StateSignedText)
             {
@@ -745,8 +745,8 @@ namespace kwo170n
                             throw new CodedException(101, FgL.pH(101));
                         }
 
-                        var key = new Fpd();
-                        var value = new Fpd();
+                        var key = new GrowableByteBuffer();
+                        var value = new GrowableByteBuffer();
                         key.P(line.i(), separator);
                         // separator + 2 skips the ": " separator, so the value begins at the first
                         // character after it.
@@ -774,7 +774,7 @@ namespace kwo170n
                             if (index >= 0)
                             {
                                 // handle duplicate Header Key values
-                                var combined = new Fpd();
+                                var combined = new GrowableByteBuffer();
                                 combined.m(this.v(index));
                                 combined.S(value.i());
                                 value.m(combined.i());
@@ -874,7 +874,7 @@ namespace kwo170n
             }
         }
 
-        private void WriteHeader(int type, Fpd output, bool signed)
+        private void WriteHeader(int type, GrowableByteBuffer output, bool signed)
         {
             output.S(BeginPrefix);
             output.S(ArmorName(type));
@@ -900,8 +900,8 @@ namespace kwo170n
                 // write headers
                 while (index < this.v())
                 {
-                    var key = new Fpd();
-                    var value = new Fpd();
+                    var key = new GrowableByteBuffer();
+                    var value = new GrowableByteBuffer();
                     key.m(D(index));
                     value.m(this.v(index));
                     while (base.q && value.O() + key.O() + FgL.pJ(HeaderSeparator) > this.context.I)
@@ -941,7 +941,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                var message = new Fpd();
+                var message = new GrowableByteBuffer();
                 message.m("An I/O exception has occurred: ");
                 message.S(CodedException.P(ex));
                 throw new CodedException(ex, 116, message.i());
@@ -956,7 +956,7 @@ namespace kwo170n
             }
             catch (System.IO.IOException ex)
             {
-                var message = new Fpd();
+                var message = new GrowableByteBuffer();
                 message.m("An I/O exception has occurred: ");
                 message.S(CodedException.P(ex));
                 throw new CodedException(ex, 116, message.i());
@@ -968,7 +968,7 @@ namespace kwo170n
             int offset = 0;
             if (this.context.b > 0)
             {
-                var line = new Fpd();
+                var line = new GrowableByteBuffer();
                 line.SN(base.D);
                 base.D.D();
                 // Each complete line of signed text is dash-escaped and written. The trailing
@@ -1012,7 +1012,7 @@ namespace kwo170n
 
             if (!signedText && parseState == StateSignedText)
             {
-                var header = new Fpd();
+                var header = new GrowableByteBuffer();
                 WriteHeader(FEY.b, header, false);
                 Write(header.w(), 0, header.O());
                 parseState = StateData;
@@ -1042,14 +1042,14 @@ namespace kwo170n
             }
         }
 
-        private void EscapeLine(Fpd line)
+        private void EscapeLine(GrowableByteBuffer line)
         {
             FgL.pK(line);
             // A line that starts with "-" is prefixed with "- ", so it cannot be read as an armor
             // boundary line.
             if (line.Sv(Dash))
             {
-                var escaped = new Fpd();
+                var escaped = new GrowableByteBuffer();
                 escaped.m(DashEscape);
                 escaped.S(line.i());
                 line.m(escaped.i());
@@ -1089,7 +1089,7 @@ namespace kwo170n
             }
         }
 
-        private static int UpdateChecksum(Fpd data, int crc)
+        private static int UpdateChecksum(GrowableByteBuffer data, int crc)
         {
             var result = UpdateChecksum(data.w(), data.O(), crc);
             return result;
@@ -1113,18 +1113,18 @@ namespace kwo170n
             return result;
         }
 
-        private static void EncodeChecksum(int crc, Fpd output)
+        private static void EncodeChecksum(int crc, GrowableByteBuffer output)
         {
             // Only the low 24 bits are the checksum; the higher bits left over from
             // UpdateChecksum's unmasked shifts are dropped here.
             crc &= 0xffffff;
-            var encoded = new Fpd();
+            var encoded = new GrowableByteBuffer();
             FgL.i(encoded, crc, 3);
             output.D();
             output.ul(encoded.w(), 3);
         }
 
-        private static void ComputeChecksum(Fpd data, Fpd output)
+        private static void ComputeChecksum(GrowableByteBuffer data, GrowableByteBuffer output)
         {
             // 11994318 is the CRC-24 start value; every fresh checksum, whether computed in one
             // pass here or accumulated in context.e while streaming, must begin from it so both
@@ -1132,7 +1132,7 @@ namespace kwo170n
             EncodeChecksum(UpdateChecksum(data, 11994318), output);
         }
 
-        public static void v(Fpd output, byte[] data, int length, int type)
+        public static void v(GrowableByteBuffer output, byte[] data, int length, int type)
         {
             var armor = new FEY();
             armor.D(data, length);
@@ -1171,8 +1171,8 @@ namespace kwo170n
         private const int StateDone = 5;
 
         private Fpv headerKeys;
-        private Fpd armorData;
-        private Fpd hashValues;
+        private GrowableByteBuffer armorData;
+        private GrowableByteBuffer hashValues;
         private int parseState;
         private int readPosition;
         private int bufferLength;

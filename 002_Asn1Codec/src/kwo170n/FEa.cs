@@ -13,15 +13,15 @@ namespace kwo170n {
         /// <summary>Monitor verifying the user IDs (maybe null).</summary>
         private FEB monitor;
         /// <summary>Pattern the key was loaded with.</summary>
-        private Fpd pattern;
+        private GrowableByteBuffer pattern;
 
 
         /// <summary>Constructs a new, empty key.</summary>
         public FEa() {
             state = new Fi.zr();
-            state.n = new Fpd();
-            pattern = new Fpd();
-            state.t = new Fpd();
+            state.n = new GrowableByteBuffer();
+            pattern = new GrowableByteBuffer();
+            state.t = new GrowableByteBuffer();
             publicKey = null;
             secretKey = null;
             keyring = null;
@@ -44,9 +44,9 @@ namespace kwo170n {
         /// <param name="searchPattern">Pattern string: a key id, a user ID, an e-mail address or a user name.</param>
         public FEa(string directory, string searchPattern) {
             state = new Fi.zr();
-            state.n = new Fpd();
-            pattern = new Fpd();
-            state.t = new Fpd();
+            state.n = new GrowableByteBuffer();
+            pattern = new GrowableByteBuffer();
+            state.t = new GrowableByteBuffer();
             this.f(directory, "pubring.gpg", "secring.gpg", searchPattern);
         }
 
@@ -57,9 +57,9 @@ namespace kwo170n {
         /// <param name="searchPattern">Pattern string.</param>
         public FEa(string directory, string publicFileName, string secretFileName, string searchPattern) {
             state = new Fi.zr();
-            state.n = new Fpd();
-            pattern = new Fpd();
-            state.t = new Fpd();
+            state.n = new GrowableByteBuffer();
+            pattern = new GrowableByteBuffer();
+            state.t = new GrowableByteBuffer();
             this.f(directory, publicFileName, secretFileName, searchPattern);
         }
 
@@ -68,9 +68,9 @@ namespace kwo170n {
         /// <param name="searchPattern">Pattern string.</param>
         public FEa(byte[] keyringBuffer, string searchPattern) {
             state = new Fi.zr();
-            state.n = new Fpd();
-            pattern = new Fpd();
-            state.t = new Fpd();
+            state.n = new GrowableByteBuffer();
+            pattern = new GrowableByteBuffer();
+            state.t = new GrowableByteBuffer();
             this.T(keyringBuffer, keyringBuffer.Length, searchPattern);
         }
 
@@ -128,7 +128,7 @@ namespace kwo170n {
         /// <summary>Gets the key id.</summary>
         /// <returns>If failed, null.</returns>
         public string v() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.Q(buffer);
             string keyId = buffer.i();
             return keyId;
@@ -136,7 +136,7 @@ namespace kwo170n {
 
 
         /// <summary>Puts the key id.</summary>
-        public void Q(Fpd output) {
+        public void Q(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !this.qa();
 
@@ -151,7 +151,7 @@ namespace kwo170n {
         /// <summary>Gets the key id in hexadecimals.</summary>
         /// <returns>If failed, null.</returns>
         public string L() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.J(buffer);
             string keyId = buffer.i();
             return keyId;
@@ -159,7 +159,7 @@ namespace kwo170n {
 
 
         /// <summary>Gets the key id in hexadecimals.</summary>
-        public void J(Fpd output) {
+        public void J(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !qa();
 
@@ -174,7 +174,7 @@ namespace kwo170n {
         /// <summary>Gets the key fingerprint.</summary>
         /// <returns>If failed, null.</returns>
         public string P() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.i(buffer);
             string fingerprint = buffer.i();
             return fingerprint;
@@ -182,7 +182,7 @@ namespace kwo170n {
 
 
         /// <summary>Gets the key fingerprint.</summary>
-        public void i(Fpd output) {
+        public void i(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !this.qa();
 
@@ -197,22 +197,22 @@ namespace kwo170n {
         /// <summary>Gets the public key Base64 encoded representation of the key. It is the body part of an <c>.asc</c> file.</summary>
         /// <returns>If failed, null.</returns>
         public string r() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.v(buffer);
             string encoded = buffer.i();
             return encoded;
         }
 
         /// <summary>Gets the public key Base64 encoded representation of the key.</summary>
-        public void v(Fpd output) {
-            Fpd encoded;
+        public void v(GrowableByteBuffer output) {
+            GrowableByteBuffer encoded;
             FRQ key;
             bool hasKey = !qa();
             if (!hasKey) {
                 return;
             }
 
-            encoded = new Fpd();
+            encoded = new GrowableByteBuffer();
             key = Jv(true);
 
             key.B(encoded);
@@ -236,7 +236,7 @@ namespace kwo170n {
         /// <summary>Gets the creation time.</summary>
         /// <returns>Creation time string.</returns>
         public string u() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.O(buffer);
             string created = buffer.i();
             return created;
@@ -244,7 +244,7 @@ namespace kwo170n {
 
 
         /// <summary>Gets the creation time.</summary>
-        public void O(Fpd output) {
+        public void O(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !qa();
 
@@ -329,13 +329,13 @@ namespace kwo170n {
         }
 
         public string H() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.S(buffer);
             string text = buffer.i();
             return text;
         }
 
-        public void S(Fpd output) {
+        public void S(GrowableByteBuffer output) {
             bool hasKey = !this.qa();
 
             if (!hasKey) {
@@ -384,14 +384,14 @@ namespace kwo170n {
         /// <summary>Gets the key flags.</summary>
         /// <returns>Key flags string.</returns>
         public string qT() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.a(buffer);
             string flags = buffer.i();
             return flags;
         }
 
         /// <summary>Gets the key flags.</summary>
-        public void a(Fpd output) {
+        public void a(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !qa();
 
@@ -434,22 +434,22 @@ namespace kwo170n {
         /// <summary>Gets the latest self signature time of an user ID.</summary>
         /// <returns>Self signature time string if self signature found, <c>""(empty string)</c> otherwise.</returns>
         public string qv() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.WQ(buffer);
             string time = buffer.i();
             return time;
         }
 
         /// <summary>Gets the latest self signature time of an user ID.</summary>
-        public void WQ(Fpd output) {
-            Fpd times;
+        public void WQ(GrowableByteBuffer output) {
+            GrowableByteBuffer times;
             bool hasKey = w() || this.f();
 
             if (!hasKey) {
                 return;
             }
 
-            times = new Fpd();
+            times = new GrowableByteBuffer();
             FRQ.v(qO(), times);
             FEY.v(output, times.w(), times.O(), 1);
         }
@@ -457,22 +457,22 @@ namespace kwo170n {
         /// <summary>Gets the latest trust signature time of an user ID.</summary>
         /// <returns>Trust signature time string if trust signature found, <c>""(empty string)</c> otherwise.</returns>
         public string qL() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.WJ(buffer);
             string time = buffer.i();
             return time;
         }
 
         /// <summary>Gets the latest trust signature time of an user ID.</summary>
-        public void WJ(Fpd output) {
-            Fpd times;
+        public void WJ(GrowableByteBuffer output) {
+            GrowableByteBuffer times;
             bool hasSecret = this.f();
 
             if (!hasSecret) {
                 return;
             }
 
-            times = new Fpd();
+            times = new GrowableByteBuffer();
             FRQ.v(qH(), times);
             FEY.v(output, times.w(), times.O(), 2);
         }
@@ -480,14 +480,14 @@ namespace kwo170n {
         /// <summary>Gets All expiration times as a lump binary data.</summary>
         /// <returns>If no expiration times found, null.</returns>
         public byte[] qP() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.Wi(buffer);
             object data = buffer.w();
             return data as byte[];
         }
 
         /// <summary>Gets All expiration times as a lump binary data.</summary>
-        public void Wi(Fpd output) {
+        public void Wi(GrowableByteBuffer output) {
             ObjectVector times = new ObjectVector();
 
             bool skip = !this.w();
@@ -547,7 +547,7 @@ namespace kwo170n {
 
         /// <summary>Sets the primary user ID of the key.</summary>
         /// <param name="subpacket">Primary user ID subpacket.</param>
-        public void WL(Fpd subpacket) {
+        public void WL(GrowableByteBuffer subpacket) {
             FRQ key = Jv(true);
 
             key.Q(subpacket);
@@ -555,7 +555,7 @@ namespace kwo170n {
 
         /// <summary>Sets the expiration time of the key.</summary>
         /// <param name="subpacket">Key expiration time subpacket.</param>
-        public void WO(Fpd subpacket) {
+        public void WO(GrowableByteBuffer subpacket) {
             FRQ key = Jv(true);
 
             key.a(subpacket);
@@ -563,7 +563,7 @@ namespace kwo170n {
 
         /// <summary>Sets the key flag of the key.</summary>
         /// <param name="subpacket">Key flags subpacket.</param>
-        public void WS(Fpd subpacket) {
+        public void WS(GrowableByteBuffer subpacket) {
             FRQ key = this.Jv(true);
 
             key.K(subpacket);
@@ -580,14 +580,14 @@ namespace kwo170n {
         /// <summary>Gets the primary user ID status.</summary>
         /// <returns>One of the primary user ID status strings.</returns>
         public string qE() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             Wa(buffer);
             string status = buffer.i();
             return status;
         }
 
         /// <summary>Gets the primary user ID status.</summary>
-        public void Wa(Fpd output) {
+        public void Wa(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !this.qa();
 
@@ -620,14 +620,14 @@ namespace kwo170n {
         /// <summary>Gets the revocation reason.</summary>
         /// <returns>Revocation reason string.</returns>
         public string qy() {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.WB(buffer);
             string reason = buffer.i();
             return reason;
         }
 
         /// <summary>Gets the revocation reason.</summary>
-        public void WB(Fpd output) {
+        public void WB(GrowableByteBuffer output) {
             FRQ key;
             bool hasKey = !qa();
 
@@ -675,7 +675,7 @@ namespace kwo170n {
         /// <param name="s2k">An S2K.</param>
         public void H(System.Security.Cryptography.HashAlgorithm sha1, byte signatureClass, FFS s2k) {
             this.qN();
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool hasHash = !(sha1 == null);
 
@@ -690,7 +690,7 @@ namespace kwo170n {
 
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             this.tS(passphrase);
 
             qH().E(sha1, signatureClass, passphrase.i(), s2k);
@@ -741,7 +741,7 @@ namespace kwo170n {
 
         internal void tJ(FFE signature) {
             this.qN();
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool hasSignature = !(signature == null);
 
@@ -755,7 +755,7 @@ namespace kwo170n {
                 throw new CodedException(114, "The secret key is not available in the current key.");
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             this.tS(passphrase);
             qH().Q(signature, passphrase.i());
         }
@@ -781,7 +781,7 @@ namespace kwo170n {
 
         internal void O(string userId, FEa issuer, byte signatureClass) {
             this.qN();
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool issuerHasSecret = issuer.f();
 
@@ -789,7 +789,7 @@ namespace kwo170n {
                 throw new CodedException(114, "The secret key is not available in the issuer key.");
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             issuer.tS(passphrase);
             bool skip = !w();
 
@@ -819,9 +819,9 @@ namespace kwo170n {
                 throw new CodedException(508, "No UserIdSetMonitor, should not happen!");
             }
 
-            Fpd timeText = new Fpd();
-            Fpd expirationText = new Fpd();
-            Fpd countText = new Fpd();
+            GrowableByteBuffer timeText = new GrowableByteBuffer();
+            GrowableByteBuffer expirationText = new GrowableByteBuffer();
+            GrowableByteBuffer countText = new GrowableByteBuffer();
 
             ObjectVector userIds = (ObjectVector)(object)Jv(true).w();
 
@@ -851,9 +851,9 @@ namespace kwo170n {
                 throw new CodedException(508, "No UserIdSetMonitor, should not happen!");
             }
 
-            Fpd timeText = new Fpd();
-            Fpd flagsText = new Fpd();
-            Fpd keyIdText = new Fpd();
+            GrowableByteBuffer timeText = new GrowableByteBuffer();
+            GrowableByteBuffer flagsText = new GrowableByteBuffer();
+            GrowableByteBuffer keyIdText = new GrowableByteBuffer();
             FRQ key = Jv(false);
 
             ObjectVector attributes = (ObjectVector)(object)key.Ln();
@@ -961,7 +961,7 @@ namespace kwo170n {
         /// <summary>Changes the expiration time of the key.</summary>
         /// <param name="expirationRelativeTime">Relative expiration time in seconds.</param>
         internal void tv(int expirationRelativeTime) {
-            Fpd message = new Fpd();
+            GrowableByteBuffer message = new GrowableByteBuffer();
             this.qN();
 
             message.m("Changing expiration time to \"");
@@ -969,7 +969,7 @@ namespace kwo170n {
             message.S(" sec\"");
             JR(message.i());
 
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
             bool hasSecret = this.f();
 
             if (!hasSecret) {
@@ -977,7 +977,7 @@ namespace kwo170n {
 
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             this.tS(passphrase);
             this.qH().g(qH(), passphrase.i(), expirationRelativeTime);
 
@@ -997,7 +997,7 @@ namespace kwo170n {
         internal void nR(string userId, byte signatureClass) {
             this.qN();
 
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool valid = this.f();
 
@@ -1012,7 +1012,7 @@ namespace kwo170n {
 
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             this.tS(passphrase);
             qH().u(qH(), passphrase.i(), signatureClass, userId);
             bool skip = !w();
@@ -1031,12 +1031,12 @@ namespace kwo170n {
         /// <param name="sensitive">Sensitive or non-sensitive designation.</param>
         /// <param name="signatureClass">Signature class value.</param>
         internal void E(FEa revoker, bool sensitive, byte signatureClass) {
-            Fpd fingerprint = new Fpd();
+            GrowableByteBuffer fingerprint = new GrowableByteBuffer();
             this.qN();
             revoker.qN();
             revoker.i(fingerprint);
 
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool valid = this.f();
 
@@ -1051,7 +1051,7 @@ namespace kwo170n {
 
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             this.tS(passphrase);
             qH().Q(qH(), passphrase.i(), signatureClass, fingerprint.i(), sensitive);
             bool skip = !w();
@@ -1090,7 +1090,7 @@ namespace kwo170n {
             this.qN();
             issuer.qN();
 
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool issuerHasSecret = issuer.f();
 
@@ -1099,7 +1099,7 @@ namespace kwo170n {
 
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             issuer.tS(passphrase);
 
             bool skip = !w();
@@ -1122,7 +1122,7 @@ namespace kwo170n {
             }
         }
 
-        internal void nY(string keyId, Fpd output) {
+        internal void nY(string keyId, GrowableByteBuffer output) {
             bool found = this.Ji(keyId);
 
             if (!found) {
@@ -1138,7 +1138,7 @@ namespace kwo170n {
             qN();
             JR("");
 
-            Fpd passphrase;
+            GrowableByteBuffer passphrase;
 
             bool hasSecret = this.f();
 
@@ -1147,16 +1147,16 @@ namespace kwo170n {
 
             }
 
-            passphrase = new Fpd();
+            passphrase = new GrowableByteBuffer();
             tS(passphrase);
             qH().T(passphrase.i(), newPassphrase);
             JR("The passphrase is changed");
         }
 
-        internal void tS(Fpd output) {
+        internal void tS(GrowableByteBuffer output) {
             qN();
             string[] passphrase;
-            Fpd flags, armored;
+            GrowableByteBuffer flags, armored;
 
             bool noProvider = state.u == null;
             if (!noProvider) {
@@ -1164,8 +1164,8 @@ namespace kwo170n {
                 passphrase = new string[1];
                 passphrase[0] = output.i();
 
-                flags = new Fpd();
-                armored = new Fpd();
+                flags = new GrowableByteBuffer();
+                armored = new GrowableByteBuffer();
                 this.a(flags);
                 this.v(armored);
                 state.u.YA(flags.i(), armored.i(), passphrase);

@@ -36,14 +36,14 @@ namespace kwo170n
 		private const int AutoSelectHash = 4;
 
 		private bool detachedSignature;
-		private Fpd compressionMethod;
-		private Fpd inputFile;
+		private GrowableByteBuffer compressionMethod;
+		private GrowableByteBuffer inputFile;
 		private bool overwrite;
 		private bool closeOutputStream;
 		private StreamWrapperBase inputStream;
 		private int logLevel;
 		private int currentOperation;
-		private Fpd secretKeyringFile;
+		private GrowableByteBuffer secretKeyringFile;
 		private long bytesProcessed;
 		private bool autoSelectSignatureHash;
 		private int autoSelectFlags;
@@ -61,28 +61,28 @@ namespace kwo170n
 			settings.W = new ObjectVector();
 			settings.t = new ObjectVector();
 			base.M = new ObjectVector();
-			settings.J = new Fpd();
-			F = new Fpd();
-			settings.i = new Fpd();
-			compressionMethod = new Fpd();
-			G = new Fpd();
-			settings.U = new Fpd();
-			inputFile = new Fpd();
-			b = new Fpd();
+			settings.J = new GrowableByteBuffer();
+			F = new GrowableByteBuffer();
+			settings.i = new GrowableByteBuffer();
+			compressionMethod = new GrowableByteBuffer();
+			G = new GrowableByteBuffer();
+			settings.U = new GrowableByteBuffer();
+			inputFile = new GrowableByteBuffer();
+			b = new GrowableByteBuffer();
 			base.C = false;
 			closeOutputStream = false;
 			inputStream = null;
 			base.T = null;
 			base.t = true;
 			settings.F = true;
-			settings.djr = new Fpd();
-			base.X = new Fpd();
-			secretKeyringFile = new Fpd();
-			base.N = new Fpd();
-			ixz = new Fpd();
-			base.k = new Fpd();
-			base.m = new Fpd();
-			base.d = new Fpd();
+			settings.djr = new GrowableByteBuffer();
+			base.X = new GrowableByteBuffer();
+			secretKeyringFile = new GrowableByteBuffer();
+			base.N = new GrowableByteBuffer();
+			ixz = new GrowableByteBuffer();
+			base.k = new GrowableByteBuffer();
+			base.m = new GrowableByteBuffer();
+			base.d = new GrowableByteBuffer();
 			settings.e = null;
 			if (listener is FEZ) settings.e = (FEZ)listener;
 			pgpZip = new FRd(listener, owner);
@@ -490,7 +490,7 @@ namespace kwo170n
 		}
 
 		private void OpenStreams() {
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			ixx = bytesProcessed = 0L;
 			x = 0L;
 			readCancelled = false;
@@ -572,7 +572,7 @@ namespace kwo170n
 		}
 
 		private void CloseStreams() {
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			if (inputFile.O() > 0) {
 				text.m("Finished reading data from file \"");
 				text.S(inputFile.i());
@@ -641,7 +641,7 @@ namespace kwo170n
 			base.N.SN(settings.J);
 			base.k.SN(compressionMethod);
 			ixz.SN(settings.i);
-			Fpd buffer = new Fpd();
+			GrowableByteBuffer buffer = new GrowableByteBuffer();
 			byte compression = FgL.QM(L());
 			bool sign = currentOperation == OperationSign || currentOperation == OperationSignAndEncrypt;
 			bool encrypt = currentOperation == OperationEncrypt || currentOperation == OperationSignAndEncrypt;
@@ -760,7 +760,7 @@ namespace kwo170n
 				iya = false;
 				int count = armor.v();
 				for (int i = 0; i < count; i++) {
-					Fpd header = new Fpd();
+					GrowableByteBuffer header = new GrowableByteBuffer();
 					header.m(armor.v(i));
 					if (header.So("PGP Command Line") >= 0) {
 						iya = true;
@@ -787,7 +787,7 @@ namespace kwo170n
 		}
 
 		private void LoadDetachedSignatureFile() {
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Read deatched signature data from: \"");
 			text.y(settings.djr.i(), settings.djr.O());
 			text.S("\"");
@@ -837,7 +837,7 @@ namespace kwo170n
 				}
 				switch (state) {
 				case PacketStateEncrypted:
-					Fpd keyId = new Fpd();
+					GrowableByteBuffer keyId = new GrowableByteBuffer();
 					if (packet.u() == 1) {
 						FFE keyPacket = (FFE)packet;
 						keyId.D();
@@ -948,7 +948,7 @@ namespace kwo170n
 		}
 
 		private void DecryptPackets(FRS encrypted, ObjectVector packets, bool recipientInfoOnly, bool decrypt, bool verify, FEX context) {
-			Fpd sessionKey = new Fpd();
+			GrowableByteBuffer sessionKey = new GrowableByteBuffer();
 			byte algorithm = RecoverSessionKey(packets, 0, packets.v(), sessionKey);
 			LogVerbose("Decrypted packets:");
 			if (encrypted.u() == 9) {
@@ -963,8 +963,8 @@ namespace kwo170n
 			}
 		}
 
-		private byte RecoverSessionKey(ObjectVector packets, int start, int end, Fpd sessionKey) {
-			Fpd keyId = new Fpd();
+		private byte RecoverSessionKey(ObjectVector packets, int start, int end, GrowableByteBuffer sessionKey) {
+			GrowableByteBuffer keyId = new GrowableByteBuffer();
 			byte algorithm = 0;
 			for (int i = start; sessionKey.O() <= 0 && i < end; i++) {
 				FRS packet = (FRS)packets.r(i);
@@ -987,7 +987,7 @@ namespace kwo170n
 					}
 				}
 			}
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Symmetric algorithm is: ");
 			text.S(FgL.Qx(algorithm));
 			LogInfo(text.i());
@@ -1009,7 +1009,7 @@ namespace kwo170n
 				throw new CodedException(130, "The required decryption key was not specified.");
 			}
 			if (!FgL.w(FRT.k, 8, algorithm)) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(FgL.Qx(algorithm));
 				message.S(".");
@@ -1019,15 +1019,15 @@ namespace kwo170n
 		}
 
 		private void VerifyClearSignedStream(FEY armor) {
-			Fpd text = new Fpd();
-			Fpd hashNames = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
+			GrowableByteBuffer hashNames = new GrowableByteBuffer();
 			hashNames.m(armor.w());
 			ObjectVector hashes = new ObjectVector();
-			Fpd hashIds = new Fpd();
+			GrowableByteBuffer hashIds = new GrowableByteBuffer();
 			if (hashNames.O() > 0) {
 				int end = 0;
 				int start = 0;
-				Fpd name = new Fpd();
+				GrowableByteBuffer name = new GrowableByteBuffer();
 				do {
 					start = end;
 					end = hashNames.O(",", start);
@@ -1047,8 +1047,8 @@ namespace kwo170n
 				}
 			}
 			byte[] buffer = new byte[131072];
-			Fpd canonical = new Fpd();
-			Fpd pending = new Fpd();
+			GrowableByteBuffer canonical = new GrowableByteBuffer();
+			GrowableByteBuffer pending = new GrowableByteBuffer();
 			int read = 0;
 			do {
 				try {
@@ -1062,7 +1062,7 @@ namespace kwo170n
 						}
 						base.T.ck(buffer, 0, read);
 					} else {
-						Fpd rest = new Fpd();
+						GrowableByteBuffer rest = new GrowableByteBuffer();
 						FgL.WJ(pending, rest);
 						if (rest.O() > 0) {
 							for (int i = 0; i < hashes.v(); i++) {
@@ -1077,7 +1077,7 @@ namespace kwo170n
 					throw new CodedException(ex);
 				}
 			} while (read >= 0);
-			Fpd signatureData = new Fpd();
+			GrowableByteBuffer signatureData = new GrowableByteBuffer();
 			do {
 				read = armor.K(buffer, 131072, false);
 				if (read > 0) {
@@ -1099,7 +1099,7 @@ namespace kwo170n
 		}
 
 		private void VerifySignature(FFS signature, HashAlgorithm hash) {
-			Fpd keyId = new Fpd();
+			GrowableByteBuffer keyId = new GrowableByteBuffer();
 			FgL.dd(signature.ab(), 8, keyId);
 			this.O(keyId.i(), FgL.QW(signature.f()), FgL.QN(signature.i()));
 			int status = SignatureKeyNotFound;
@@ -1121,7 +1121,7 @@ namespace kwo170n
 
 		private void VerifyDetached(byte[] data, int length) {
 			ObjectVector packets = new ObjectVector();
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			FFn.v(packets, data, length);
 			text.m("Packets in detached signature: count = ");
 			text.T(packets.v());
@@ -1167,7 +1167,7 @@ namespace kwo170n
 		}
 
 		private void DecodeInMemory() {
-			Fpd data = new Fpd();
+			GrowableByteBuffer data = new GrowableByteBuffer();
 			bool detached = false;
 			if (settings.djr != null && settings.djr.O() > 0 && (currentOperation == OperationVerify || currentOperation == OperationDecryptAndVerify)) {
 				detached = true;
@@ -1211,7 +1211,7 @@ namespace kwo170n
 					iya = false;
 					int count = armor.v();
 					for (int i = 0; i < count; i++) {
-						Fpd header = new Fpd();
+						GrowableByteBuffer header = new GrowableByteBuffer();
 						header.m(armor.v(i));
 						if (header.So("PGP Command Line") >= 0) {
 							iya = true;
@@ -1237,7 +1237,7 @@ namespace kwo170n
 			}
 			int state = PacketStateNone;
 			int start = 0;
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			for (int index = 0; index <= packets.v(); index++) {
 				FRS packet = index < packets.v() ? (FRS)packets.r(index) : null;
 				switch (state) {
@@ -1338,7 +1338,7 @@ namespace kwo170n
 				case PacketStateCompressed:
 					if (packet != null && packet.u() == 8) {
 						ObjectVector inner = new ObjectVector();
-						Fpd decompressed = new Fpd();
+						GrowableByteBuffer decompressed = new GrowableByteBuffer();
 						LogInfo("Starting to decompress message");
 						((FRL)packet).f(decompressed);
 						FFn.v(inner, decompressed.w(), decompressed.O());
@@ -1388,7 +1388,7 @@ namespace kwo170n
 			}
 		}
 
-		private void VerifyWithHashes(FFS signature, Fpd hashIds, ObjectVector hashes) {
+		private void VerifyWithHashes(FFS signature, GrowableByteBuffer hashIds, ObjectVector hashes) {
 			for (int i = 0; i < hashIds.O(); i++) {
 				if (signature.f() == (hashIds.Sp(i) & 255)) {
 					HashAlgorithm hash = FgL.J((HashAlgorithm)hashes.r(i));
@@ -1410,8 +1410,8 @@ namespace kwo170n
 		}
 
 		private void VerifyClearSigned(string clearText, byte[] data, int length) {
-			Fpd text = new Fpd();
-			Fpd message = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
+			GrowableByteBuffer message = new GrowableByteBuffer();
 			FgL.Wi(text, clearText);
 			try {
 				base.T.ck(text.w(), 0, text.O());
@@ -1424,7 +1424,7 @@ namespace kwo170n
 			message.T(packets.v());
 			LogVerbose(message.i());
 			LogPackets(packets);
-			Fpd canonical = new Fpd();
+			GrowableByteBuffer canonical = new GrowableByteBuffer();
 			FRO literal = new FRO();
 			FgL.WJ(text, canonical);
 			literal.C(canonical.w(), canonical.O());
@@ -1438,7 +1438,7 @@ namespace kwo170n
 		}
 
 		private void DecryptPacketRange(ObjectVector packets, int start, int end, bool recipientInfoOnly, ObjectVector output) {
-			Fpd keyId = new Fpd();
+			GrowableByteBuffer keyId = new GrowableByteBuffer();
 			for (int i = start; i < end; i++) {
 				FRS packet = (FRS)packets.r(i);
 				if (packet.u() == 1) {
@@ -1451,10 +1451,10 @@ namespace kwo170n
 			if (recipientInfoOnly) {
 				return;
 			}
-			Fpd sessionKey = new Fpd();
+			GrowableByteBuffer sessionKey = new GrowableByteBuffer();
 			byte algorithm = RecoverSessionKey(packets, start, end, sessionKey);
 			LogVerbose("Decrypted packets:");
-			Fpd plain = new Fpd();
+			GrowableByteBuffer plain = new GrowableByteBuffer();
 			for (int i = start; i < end; i++) {
 				FRS packet = (FRS)packets.r(i);
 				plain.D();
@@ -1494,7 +1494,7 @@ namespace kwo170n
 				encrypt = false;
 			}
 			FEw output = armor;
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			Fgd encryptedData = new Fgd();
 			FgS protectedData = new FgS();
 			FRL compressor = new FRL();
@@ -1530,13 +1530,13 @@ namespace kwo170n
 				LogInfo(text.i());
 				byte hashId = FgL.Qu(yo());
 				if (!FgL.w(FRT.jcj, 7, hashId)) {
-					Fpd message = new Fpd();
+					GrowableByteBuffer message = new GrowableByteBuffer();
 					message.m("Unsupported signing algorithm: ");
 					message.S(yo());
 					message.S(".");
 					throw new CodedException(126, message.i());
 				}
-				Fpd packetData = new Fpd();
+				GrowableByteBuffer packetData = new GrowableByteBuffer();
 				ObjectVector signaturePackets = new ObjectVector();
 				hash = FgL.B((int)hashId);
 				CreateSignatures(hash, signers, signaturePackets, true, false);
@@ -1585,7 +1585,7 @@ namespace kwo170n
 				text.m("Starting signing, signing algorithm is ");
 				text.S(yo());
 				LogInfo(text.i());
-				Fpd packetData = new Fpd();
+				GrowableByteBuffer packetData = new GrowableByteBuffer();
 				ObjectVector signaturePackets = new ObjectVector();
 				CreateSignatures(hash, signers, signaturePackets, false, true);
 				LogPackets(signaturePackets);
@@ -1608,17 +1608,17 @@ namespace kwo170n
 				return;
 			}
 			if (!FgL.w(FRT.k, 8, algorithm)) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(B());
 				message.S(".");
 				throw new CodedException(125, message.i());
 			}
-			Fpd sessionKey = new Fpd();
+			GrowableByteBuffer sessionKey = new GrowableByteBuffer();
 			ObjectVector keyPackets = new ObjectVector();
 			CreateSessionKeyPackets(keyPackets, sessionKey);
 			LogPackets(keyPackets);
-			Fpd packetData = new Fpd();
+			GrowableByteBuffer packetData = new GrowableByteBuffer();
 			FFn.r(keyPackets, packetData);
 			output.nc(packetData.w(), packetData.O());
 			if (base.n) {
@@ -1631,7 +1631,7 @@ namespace kwo170n
 		private void ClearSignStreaming() {
 			byte hashId = FgL.Qu(yo());
 			if (!FgL.w(FRT.jcj, 7, hashId)) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
 				message.S(".");
@@ -1647,9 +1647,9 @@ namespace kwo170n
 			int read = 0;
 			byte[] buffer = new byte[131072];
 			bool hasInput = false;
-			Fpd canonical = new Fpd();
-			Fpd converted = new Fpd();
-			Fpd pending = new Fpd();
+			GrowableByteBuffer canonical = new GrowableByteBuffer();
+			GrowableByteBuffer converted = new GrowableByteBuffer();
+			GrowableByteBuffer pending = new GrowableByteBuffer();
 			do {
 				try {
 					read = inputStream.cY(buffer, 0, 131072);
@@ -1669,7 +1669,7 @@ namespace kwo170n
 						throw new CodedException(ex);
 					}
 				} else {
-					Fpd rest = new Fpd();
+					GrowableByteBuffer rest = new GrowableByteBuffer();
 					converted.D();
 					FgL.a(pending.w(), pending.O(), converted);
 					FgL.WJ(converted, rest);
@@ -1687,7 +1687,7 @@ namespace kwo170n
 				throw new CodedException(141, FgL.pH(141));
 			}
 			LogInfo("Finished writing message");
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Starting signing, signing algorithm is ");
 			text.S(yo());
 			LogInfo(text.i());
@@ -1695,7 +1695,7 @@ namespace kwo170n
 			ObjectVector signaturePackets = new ObjectVector();
 			CreateSignatures(hash, signers, signaturePackets, false, true);
 			LogInfo("Finished signing");
-			Fpd packetData = new Fpd();
+			GrowableByteBuffer packetData = new GrowableByteBuffer();
 			FFn.r(signaturePackets, packetData);
 			armor.nc(packetData.w(), packetData.O());
 			armor.Vd(true);
@@ -1758,7 +1758,7 @@ namespace kwo170n
 					encrypt = false;
 				}
 				FRO literal = new FRO();
-				Fpd data = new Fpd();
+				GrowableByteBuffer data = new GrowableByteBuffer();
 				LogInfo("Starting to build PGPLiteralDataPacket");
 				ReadAll(inputStream, data);
 				if (!base.a && data.O() <= 0) {
@@ -1773,7 +1773,7 @@ namespace kwo170n
 				literal.C(data.w(), data.O());
 				LogPacket(literal);
 				LogInfo("Finished building PGPLiteralDataPacket");
-				Fpd text = new Fpd();
+				GrowableByteBuffer text = new GrowableByteBuffer();
 				if (sign) {
 					text.m("Starting signing, signing algorithm is ");
 					text.S(yo());
@@ -1790,7 +1790,7 @@ namespace kwo170n
 					text.S(a());
 					LogInfo(text.i());
 					FRL compressed = new FRL();
-					Fpd packetData = new Fpd();
+					GrowableByteBuffer packetData = new GrowableByteBuffer();
 					compressed.B(df);
 					compressed.u(FgL.QM(a()));
 					FFn.r(packets, packetData);
@@ -1811,7 +1811,7 @@ namespace kwo170n
 			}
 			LogInfo("Starting to write output");
 			LogPackets(packets);
-			Fpd output = new Fpd();
+			GrowableByteBuffer output = new GrowableByteBuffer();
 			FFn.r(packets, output);
 			RXH.a<ArrayList>(packets, 91, 39);
 			if (y()) {
@@ -1826,7 +1826,7 @@ namespace kwo170n
 			try {
 				base.T.ck(output.w(), 0, output.O());
 			} catch (IOException ex) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("An I/O exception has occurred: ");
 				message.S(CodedException.P(ex));
 				throw new CodedException(116, message.i());
@@ -1851,7 +1851,7 @@ namespace kwo170n
 		private void SignDetached(ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
 			if (!FgL.w(FRT.jcj, 7, hashId)) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
 				message.S(".");
@@ -1860,7 +1860,7 @@ namespace kwo170n
 			ObjectVector signers = settings.Q;
 			int count = 0;
 			ObjectVector hashes = new ObjectVector();
-			Fpd activeSigners = new Fpd();
+			GrowableByteBuffer activeSigners = new GrowableByteBuffer();
 			for (int i = 0; i < signers.v(); i++) {
 				FEa key = (FEa)signers.r(i);
 				if (key.f()) {
@@ -1910,9 +1910,9 @@ namespace kwo170n
 		}
 
 		private void ClearSignInMemory() {
-			Fpd data = new Fpd();
-			Fpd canonical = new Fpd();
-			Fpd converted = new Fpd();
+			GrowableByteBuffer data = new GrowableByteBuffer();
+			GrowableByteBuffer canonical = new GrowableByteBuffer();
+			GrowableByteBuffer converted = new GrowableByteBuffer();
 			FRO literal = new FRO();
 			ReadAll(inputStream, data);
 			FgL.a(data.w(), data.O(), converted);
@@ -1932,8 +1932,8 @@ namespace kwo170n
 				}
 			}
 			FEY armor = new FEY();
-			Fpd text = new Fpd();
-			Fpd output = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
+			GrowableByteBuffer output = new GrowableByteBuffer();
 			AddHeaders(armor);
 			armor.T(6);
 			FgL.Q(text, data.w(), 0, data.O());
@@ -1946,7 +1946,7 @@ namespace kwo170n
 			try {
 				base.T.ck(output.w(), 0, output.O());
 			} catch (IOException ex) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("An I/O exception has occurred: ");
 				message.S(CodedException.P(ex));
 				throw new CodedException(ex, 116, message.i());
@@ -1956,7 +1956,7 @@ namespace kwo170n
 		private void SignLiteral(FRO literal, ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
 			if (!FgL.w(FRT.jcj, 7, hashId)) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
 				message.S(".");
@@ -2004,16 +2004,16 @@ namespace kwo170n
 				return;
 			}
 			if (!FgL.w(FRT.k, 8, algorithm)) {
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(B());
 				message.S(".");
 				throw new CodedException(125, message.i());
 			}
-			Fpd data = new Fpd();
+			GrowableByteBuffer data = new GrowableByteBuffer();
 			FFn.r(packets, data);
 			RXH.a<ArrayList>(packets, 423, 475);
-			Fpd sessionKey = new Fpd();
+			GrowableByteBuffer sessionKey = new GrowableByteBuffer();
 			CreateSessionKeyPackets(packets, sessionKey);
 			if (base.n) {
 				FgS protectedData = new FgS();
@@ -2026,7 +2026,7 @@ namespace kwo170n
 			}
 		}
 
-		private void CreateSessionKeyPackets(ObjectVector packets, Fpd sessionKey) {
+		private void CreateSessionKeyPackets(ObjectVector packets, GrowableByteBuffer sessionKey) {
 			byte algorithm = FgL.QF(B());
 			if (!FgL.pa(m())) {
 				Fgv passphrasePacket = new Fgv();
@@ -2064,7 +2064,7 @@ namespace kwo170n
 					return key;
 				}
 			}
-			Fpd pattern = new Fpd();
+			GrowableByteBuffer pattern = new GrowableByteBuffer();
 			for (int i = 0; i < keys.v(); i++) {
 				FEa key = (FEa)keys.r(i);
 				pattern.m(key.T());
@@ -2089,7 +2089,7 @@ namespace kwo170n
 			if (!allowPatterns) {
 				return null;
 			}
-			Fpd pattern = new Fpd();
+			GrowableByteBuffer pattern = new GrowableByteBuffer();
 			for (int i = 0; i < keys.v(); i++) {
 				FEa key = (FEa)keys.r(i);
 				pattern.m(key.T());
@@ -2123,7 +2123,7 @@ namespace kwo170n
 
 		private void LogPackets(ObjectVector packets) {
 			if (logLevel >= 2) {
-				Fpd text = new Fpd();
+				GrowableByteBuffer text = new GrowableByteBuffer();
 				FRS.X(text, packets, logLevel >= 3);
 				Kr(text.i());
 			}
@@ -2153,7 +2153,7 @@ namespace kwo170n
 			ixy = (flags & AutoSelectHash) == AutoSelectHash;
 		}
 
-		private static void ReadAll(StreamWrapperBase stream, Fpd output) {
+		private static void ReadAll(StreamWrapperBase stream, GrowableByteBuffer output) {
 			byte[] buffer = new byte[131072];
 			int read;
 			try {
@@ -2173,7 +2173,7 @@ namespace kwo170n
 			D(userId, keyId, values);
 		}
 
-		public void zA(Fpd data) {
+		public void zA(GrowableByteBuffer data) {
 			if (readCancelled) {
 				return;
 			}
@@ -2188,7 +2188,7 @@ namespace kwo170n
 			G.D();
 		}
 
-		public void zl(Fpd data) {
+		public void zl(GrowableByteBuffer data) {
 			if (!base.Q) {
 				throw new CodedException(508, "WriteToProgressEvent is false, should not happen");
 			}
@@ -2202,8 +2202,8 @@ namespace kwo170n
 		}
 
 		public void D(string userId, string keyId, string[] values) {
-			Fpd id = new Fpd();
-			Fpd text = new Fpd();
+			GrowableByteBuffer id = new GrowableByteBuffer();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Trying passphrase for key(");
 			text.S(userId);
 			text.S(", id=");
@@ -2216,8 +2216,8 @@ namespace kwo170n
 		}
 
 		public void r(string keyId, string publicKeyAlgorithm) {
-			Fpd id = new Fpd();
-			Fpd text = new Fpd();
+			GrowableByteBuffer id = new GrowableByteBuffer();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Found recipient info. Key id is \"");
 			text.S(keyId);
 			text.S("\", public key algorithm is \"");
@@ -2230,8 +2230,8 @@ namespace kwo170n
 		}
 
 		public void O(string keyId, string hashAlgorithm, string publicKeyAlgorithm) {
-			Fpd id = new Fpd();
-			Fpd text = new Fpd();
+			GrowableByteBuffer id = new GrowableByteBuffer();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Found signature info. Key id is \"");
 			text.S(keyId);
 			text.S("\", signing algorithm is \"");
@@ -2246,8 +2246,8 @@ namespace kwo170n
 		}
 
 		public void y(string keyId, int status) {
-			Fpd id = new Fpd();
-			Fpd text = new Fpd();
+			GrowableByteBuffer id = new GrowableByteBuffer();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("The signature of key(id=");
 			text.S(keyId);
 			text.S(") ");
@@ -2269,7 +2269,7 @@ namespace kwo170n
 		}
 
 		public void S(int code, string description) {
-			Fpd text = new Fpd();
+			GrowableByteBuffer text = new GrowableByteBuffer();
 			text.m("Error[");
 			text.T(code);
 			text.S("]: ");

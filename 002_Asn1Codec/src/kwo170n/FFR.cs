@@ -9,22 +9,22 @@ namespace kwo170n
 		private long creationTime;
 
 		protected internal byte jdg;
-		private Fpd fingerprint = new Fpd();
-		protected internal Fpd t = new Fpd();
-		protected internal Fpd M = new Fpd();
-		protected internal Fpd x = new Fpd();
-		protected internal Fpd P = new Fpd();
+		private GrowableByteBuffer fingerprint = new GrowableByteBuffer();
+		protected internal GrowableByteBuffer t = new GrowableByteBuffer();
+		protected internal GrowableByteBuffer M = new GrowableByteBuffer();
+		protected internal GrowableByteBuffer x = new GrowableByteBuffer();
+		protected internal GrowableByteBuffer P = new GrowableByteBuffer();
 
 		internal int R;
-		protected internal Fpd jdh = new Fpd();
-		protected internal Fpd c = new Fpd();
+		protected internal GrowableByteBuffer jdh = new GrowableByteBuffer();
+		protected internal GrowableByteBuffer c = new GrowableByteBuffer();
 		
 		internal int v4Field;
-		internal Fpd l;
+		internal GrowableByteBuffer l;
 
-		internal Fpd jdi;
+		internal GrowableByteBuffer jdi;
 
-		internal Fpd fingerprintData;
+		internal GrowableByteBuffer fingerprintData;
 
 
 		public FFR()
@@ -107,7 +107,7 @@ namespace kwo170n
 		{
 			E();
 
-			Fpd data;
+			GrowableByteBuffer data;
 			
 			if (t.O() > 0 || x.O() > 0)
 			{
@@ -273,7 +273,7 @@ namespace kwo170n
 
 				default: 
 				{
-					Fpd message = new Fpd();
+					GrowableByteBuffer message = new GrowableByteBuffer();
 					message.m("Unsupport public-key algorithms: ");
 					message.S(FgL.QN((int) u()));
 					throw new CodedException(109, message.i());
@@ -320,7 +320,7 @@ namespace kwo170n
 			}
 			else
 			{
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupport public-key algorithms: ");
 				// This message reports the stored algorithm ID, not the type of the object that
 				// was passed in.
@@ -329,13 +329,13 @@ namespace kwo170n
 			}
 		}
 		
-		public void X(Fpd keyId)
+		public void X(GrowableByteBuffer keyId)
 		{
 			CheckVersion(T());
 			
 			if (T() == 4)
 			{
-                Fpd digest = new Fpd();
+                GrowableByteBuffer digest = new GrowableByteBuffer();
                 y(digest);
 				// A version 4 key ID is the last 8 bytes of the fingerprint digest.
 				digest.Sz(digest.O() - 8);
@@ -350,7 +350,7 @@ namespace kwo170n
 			}
 		}
 		
-		public void y(Fpd result)
+		public void y(GrowableByteBuffer result)
 		{
 			CheckVersion(T());
 			
@@ -358,7 +358,7 @@ namespace kwo170n
 			// change. Every setter calls vR(), which is what makes this cache trustworthy.
 			if (fingerprint.O() == 0 || vp())
 			{
-				Fpd packet = new Fpd();
+				GrowableByteBuffer packet = new GrowableByteBuffer();
 				if (T() == 4)
 				{
 					// Version 4 hashes a prefix byte 153 (0x99) and a 2-byte body length ahead of
@@ -398,7 +398,7 @@ namespace kwo170n
 		{
 			if (packetVersion != 2 && packetVersion != 3 && packetVersion != 4)
 			{
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Do not support version ");
 				message.T(packetVersion);
 				message.S(" public key or public-subkey packet");
@@ -406,7 +406,7 @@ namespace kwo170n
 			}
 		}
 		
-		protected internal override void zY(Fpd output)
+		protected internal override void zY(GrowableByteBuffer output)
 		{
 			CheckVersion(version);
 			
@@ -448,7 +448,7 @@ namespace kwo170n
 					break;
 				
 				default: 
-					Fpd message = new Fpd();
+					GrowableByteBuffer message = new GrowableByteBuffer();
 					message.S("Unsupport public-key algorithms: ");
 					message.S(FgL.QN(jdg));
 					throw new CodedException(109, message.i());
@@ -508,7 +508,7 @@ namespace kwo170n
 			// returned instead.
 			base.ToString();
 			base.a.S("\r\n\tKeyId: ");
-			Fpd buffer = new Fpd();
+			GrowableByteBuffer buffer = new GrowableByteBuffer();
 			X(buffer);
 			FgL.dd(buffer.w(), buffer.O(), base.a);
 			

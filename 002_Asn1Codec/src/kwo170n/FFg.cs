@@ -12,7 +12,7 @@ namespace kwo170n
 	{
 		private int symmetricAlgorithm;
 
-		private Fpd encryptedKeyData;
+		private GrowableByteBuffer encryptedKeyData;
 
 		private nMX.acr s2kSpecifier;
 
@@ -25,10 +25,10 @@ namespace kwo170n
 			this.s2kSpecifier = new nMX.acr();
 			Fgw value = new Fgw();
 			this.s2kSpecifier.A = value;
-			this.encryptedKeyData = new Fpd();
-			this.l = new Fpd();
-			this.jdi = new Fpd();
-			base.E = new Fpd();
+			this.encryptedKeyData = new GrowableByteBuffer();
+			this.l = new GrowableByteBuffer();
+			this.jdi = new GrowableByteBuffer();
+			base.E = new GrowableByteBuffer();
 			((FRS)this).r(5);
 			this.R = 254;
 			this.symmetricAlgorithm = 3;
@@ -227,10 +227,10 @@ namespace kwo170n
 				}
 				default:
 				{
-					object message = new Fpd();
-					((Fpd)message).m("Unsupport public-key algorithms: ");
-					((Fpd)message).S(FgL.QN(this.u()));
-					throw new CodedException(109, ((Fpd)message).i());
+					object message = new GrowableByteBuffer();
+					((GrowableByteBuffer)message).m("Unsupport public-key algorithms: ");
+					((GrowableByteBuffer)message).S(FgL.QN(this.u()));
+					throw new CodedException(109, ((GrowableByteBuffer)message).i());
 				}
 				}
 				return result;
@@ -256,9 +256,9 @@ namespace kwo170n
 					// The stored coefficient is computed here from P and Q, not taken from the
 					// RSAParameters, so the packet keeps its own value regardless of the caller's
 					// InverseQ.
-					object coefficient = new Fpd();
-					((Fpd)coefficient).SR(FgL.H(new Asn1Codec.BigNumber(1, this.K()).Q(new Asn1Codec.BigNumber(1, base.H()))));
-					this.f(((Fpd)coefficient).w(), ((Fpd)coefficient).O());
+					object coefficient = new GrowableByteBuffer();
+					((GrowableByteBuffer)coefficient).SR(FgL.H(new Asn1Codec.BigNumber(1, this.K()).Q(new Asn1Codec.BigNumber(1, base.H()))));
+					this.f(((GrowableByteBuffer)coefficient).w(), ((GrowableByteBuffer)coefficient).O());
 					this.i(1);
 				}
 				else
@@ -281,10 +281,10 @@ namespace kwo170n
 						}
 						else
 						{
-							object message = new Fpd();
-							((Fpd)message).m("Unsupport public-key algorithms: ");
-							((Fpd)message).S(FgL.QN(this.u()));
-							throw new CodedException(109, ((Fpd)message).i());
+							object message = new GrowableByteBuffer();
+							((GrowableByteBuffer)message).m("Unsupport public-key algorithms: ");
+							((GrowableByteBuffer)message).S(FgL.QN(this.u()));
+							throw new CodedException(109, ((GrowableByteBuffer)message).i());
 						}
 					}
 				}
@@ -321,7 +321,7 @@ namespace kwo170n
 				}
 				else
 				{
-					object data = new Fpd();
+					object data = new GrowableByteBuffer();
 					try
 					{
 						int algorithm = this.u();
@@ -330,21 +330,21 @@ namespace kwo170n
 						case 1:
 						case 2:
 						case 3:
-							FRS.L((Fpd)data, this.C(), this.H());
-							FRS.L((Fpd)data, this.K(), base.g());
-							FRS.L((Fpd)data, base.H(), this.r());
-							FRS.L((Fpd)data, this.E(), this.g());
+							FRS.L((GrowableByteBuffer)data, this.C(), this.H());
+							FRS.L((GrowableByteBuffer)data, this.K(), base.g());
+							FRS.L((GrowableByteBuffer)data, base.H(), this.r());
+							FRS.L((GrowableByteBuffer)data, this.E(), this.g());
 							break;
 						case 16:
 						case 17:
-							FRS.L(data as Fpd, this.X(), this.D());
+							FRS.L(data as GrowableByteBuffer, this.X(), this.D());
 							break;
 						default:
 						{
-							object message = new Fpd();
-							((Fpd)message).m("Unsupport public-key algorithms: ");
-							((Fpd)message).S(FgL.QN(this.u()));
-							throw new CodedException(109, ((Fpd)message).i());
+							object message = new GrowableByteBuffer();
+							((GrowableByteBuffer)message).m("Unsupport public-key algorithms: ");
+							((GrowableByteBuffer)message).S(FgL.QN(this.u()));
+							throw new CodedException(109, ((GrowableByteBuffer)message).i());
 						}
 						}
 						// Usage 254 appends a 20-byte hash of the plain numbers; any other usage
@@ -353,48 +353,48 @@ namespace kwo170n
 						if (flag)
 						{
 							IDisposable hash = FgL.B(2);
-							FgL.r((HashAlgorithm)hash, (data as Fpd).w(), ((Fpd)data).O());
-							FgL.v((HashAlgorithm)hash, (Fpd)data);
+							FgL.r((HashAlgorithm)hash, (data as GrowableByteBuffer).w(), ((GrowableByteBuffer)data).O());
+							FgL.v((HashAlgorithm)hash, (GrowableByteBuffer)data);
 						}
 						else
 						{
-							FgL.S((data as Fpd).w(), ((Fpd)data).O(), (Fpd)data);
+							FgL.S((data as GrowableByteBuffer).w(), ((GrowableByteBuffer)data).O(), (GrowableByteBuffer)data);
 						}
 						flag = (this.J() != 0);
 						if (flag)
 						{
 							IDisposable cipher = FgL.K(this.i());
-							object key = new Fpd();
+							object key = new GrowableByteBuffer();
 							// Usages 254 and 255 derive the cipher key through the string-to-key
 							// specifier; other non-zero usages use a plain hash of the passphrase.
 							flag = (this.J() == 254 || this.J() == 255);
 							if (flag)
 							{
-								this.P().y((Fpd)key, passphrase, FgL.pS(this.i()));
+								this.P().y((GrowableByteBuffer)key, passphrase, FgL.pS(this.i()));
 							}
 							else
 							{
-								object passphraseBytes = new Fpd();
-								FgL.Wi(passphraseBytes as Fpd, passphrase);
+								object passphraseBytes = new GrowableByteBuffer();
+								FgL.Wi(passphraseBytes as GrowableByteBuffer, passphrase);
 								IDisposable hash = FgL.B(1);
-								FgL.r(hash as HashAlgorithm, (passphraseBytes as Fpd).w(), (passphraseBytes as Fpd).O());
-								FgL.v(hash as HashAlgorithm, key as Fpd);
+								FgL.r(hash as HashAlgorithm, (passphraseBytes as GrowableByteBuffer).w(), (passphraseBytes as GrowableByteBuffer).O());
+								FgL.v(hash as HashAlgorithm, key as GrowableByteBuffer);
 							}
 							FgL.L((SymmetricAlgorithm)cipher, CipherMode.CFB);
 							FgL.O((SymmetricAlgorithm)cipher, PaddingMode.None);
-							object iv = new Fpd();
+							object iv = new GrowableByteBuffer();
 							// A random IV of one cipher block is produced, e.g. 8 bytes for a
 							// 64-bit block, and is written in front of the ciphertext so unlocking
 							// can read it back.
-							FgL.a((Fpd)iv, FgL.a(cipher as SymmetricAlgorithm) / 8);
-							object transform = EnB.C<SymmetricAlgorithm>(cipher as SymmetricAlgorithm, (key as Fpd).w(), (iv as Fpd).w(), 'Κ', 1019);
-							object encrypted = new Fpd();
-							(encrypted as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock((data as Fpd).w(), 0, ((Fpd)data).O()));
-							(data as Fpd).D();
-							(data as Fpd).u((iv as Fpd).w(), (iv as Fpd).O());
-							(data as Fpd).u((encrypted as Fpd).w(), (encrypted as Fpd).O());
+							FgL.a((GrowableByteBuffer)iv, FgL.a(cipher as SymmetricAlgorithm) / 8);
+							object transform = EnB.C<SymmetricAlgorithm>(cipher as SymmetricAlgorithm, (key as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).w(), 'Κ', 1019);
+							object encrypted = new GrowableByteBuffer();
+							(encrypted as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock((data as GrowableByteBuffer).w(), 0, ((GrowableByteBuffer)data).O()));
+							(data as GrowableByteBuffer).D();
+							(data as GrowableByteBuffer).u((iv as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).O());
+							(data as GrowableByteBuffer).u((encrypted as GrowableByteBuffer).w(), (encrypted as GrowableByteBuffer).O());
 						}
-						this.encryptedKeyData.g((data as Fpd).w(), (data as Fpd).O());
+						this.encryptedKeyData.g((data as GrowableByteBuffer).w(), (data as GrowableByteBuffer).O());
 						this.vR();
 					}
 					catch (Exception ex)
@@ -431,8 +431,8 @@ namespace kwo170n
 				}
 				else
 				{
-					object checksum = new Fpd();
-					object data = new Fpd();
+					object checksum = new GrowableByteBuffer();
+					object data = new GrowableByteBuffer();
 					try
 					{
 						// Without protection the body is the plain numbers followed by a two-byte
@@ -440,41 +440,41 @@ namespace kwo170n
 						flag = (this.J() == 0);
 						if (flag)
 						{
-							((Fpd)data).g(this.encryptedKeyData.w(), this.encryptedKeyData.O() - 2);
-							((Fpd)checksum).g(this.encryptedKeyData.Sm(this.encryptedKeyData.O() - 2), 2);
+							((GrowableByteBuffer)data).g(this.encryptedKeyData.w(), this.encryptedKeyData.O() - 2);
+							((GrowableByteBuffer)checksum).g(this.encryptedKeyData.Sm(this.encryptedKeyData.O() - 2), 2);
 						}
 						else
 						{
 							IDisposable cipher = FgL.K(this.i());
-							object key = new Fpd();
+							object key = new GrowableByteBuffer();
 							flag = (this.J() == 254 || this.J() == 255);
 							if (flag)
 							{
-								this.P().y((Fpd)key, passphrase, FgL.pS(this.i()));
+								this.P().y((GrowableByteBuffer)key, passphrase, FgL.pS(this.i()));
 							}
 							else
 							{
-								object passphraseBytes = new Fpd();
-								FgL.Wi(passphraseBytes as Fpd, passphrase);
+								object passphraseBytes = new GrowableByteBuffer();
+								FgL.Wi(passphraseBytes as GrowableByteBuffer, passphrase);
 								IDisposable hash = FgL.B(1);
-								FgL.r(hash as HashAlgorithm, (passphraseBytes as Fpd).w(), (passphraseBytes as Fpd).O());
-								FgL.v(hash as HashAlgorithm, key as Fpd);
+								FgL.r(hash as HashAlgorithm, (passphraseBytes as GrowableByteBuffer).w(), (passphraseBytes as GrowableByteBuffer).O());
+								FgL.v(hash as HashAlgorithm, key as GrowableByteBuffer);
 							}
 							FgL.L((SymmetricAlgorithm)cipher, CipherMode.CFB);
 							FgL.O((SymmetricAlgorithm)cipher, PaddingMode.None);
-							IDisposable transform = ESn.I<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, (key as Fpd).w(), TextByteUtil.S(this.encryptedKeyData.w(), 0, FgL.a((SymmetricAlgorithm)cipher) / 8), 784, 827);
-							(data as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock(this.encryptedKeyData.w(), FgL.a((SymmetricAlgorithm)cipher) / 8, this.encryptedKeyData.O() - FgL.a((SymmetricAlgorithm)cipher) / 8));
-							(checksum as Fpd).g((data as Fpd).Sm((data as Fpd).O() - ((this.J() == 254) ? 20 : 2)), (this.J() == 254) ? 20 : 2);
-							(data as Fpd).SI((data as Fpd).O() - (checksum as Fpd).O());
+							IDisposable transform = ESn.I<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, (key as GrowableByteBuffer).w(), TextByteUtil.S(this.encryptedKeyData.w(), 0, FgL.a((SymmetricAlgorithm)cipher) / 8), 784, 827);
+							(data as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock(this.encryptedKeyData.w(), FgL.a((SymmetricAlgorithm)cipher) / 8, this.encryptedKeyData.O() - FgL.a((SymmetricAlgorithm)cipher) / 8));
+							(checksum as GrowableByteBuffer).g((data as GrowableByteBuffer).Sm((data as GrowableByteBuffer).O() - ((this.J() == 254) ? 20 : 2)), (this.J() == 254) ? 20 : 2);
+							(data as GrowableByteBuffer).SI((data as GrowableByteBuffer).O() - (checksum as GrowableByteBuffer).O());
 						}
 						// The checksum length tells the two checks apart: 2 bytes is a summed
 						// checksum, anything else is the 20-byte hash.
-						flag = ((checksum as Fpd).O() == 2);
+						flag = ((checksum as GrowableByteBuffer).O() == 2);
 						if (flag)
 						{
-							object computed = new Fpd();
-							FgL.S((data as Fpd).w(), (data as Fpd).O(), (Fpd)computed);
-							flag = !(checksum as Fpd).X((computed as Fpd).w(), (computed as Fpd).O());
+							object computed = new GrowableByteBuffer();
+							FgL.S((data as GrowableByteBuffer).w(), (data as GrowableByteBuffer).O(), (GrowableByteBuffer)computed);
+							flag = !(checksum as GrowableByteBuffer).X((computed as GrowableByteBuffer).w(), (computed as GrowableByteBuffer).O());
 							if (flag)
 							{
 								throw new CodedException(122, FgL.pH(122));
@@ -483,17 +483,17 @@ namespace kwo170n
 						else
 						{
 							IDisposable hash = FgL.B(2);
-							FgL.r(hash as HashAlgorithm, (data as Fpd).w(), (data as Fpd).O());
-							object computed = new Fpd();
-							FgL.v(hash as HashAlgorithm, (Fpd)computed);
-							flag = !(computed as Fpd).X((checksum as Fpd).w(), (checksum as Fpd).O());
+							FgL.r(hash as HashAlgorithm, (data as GrowableByteBuffer).w(), (data as GrowableByteBuffer).O());
+							object computed = new GrowableByteBuffer();
+							FgL.v(hash as HashAlgorithm, (GrowableByteBuffer)computed);
+							flag = !(computed as GrowableByteBuffer).X((checksum as GrowableByteBuffer).w(), (checksum as GrowableByteBuffer).O());
 							if (flag)
 							{
 								throw new CodedException(122, FgL.pH(122));
 							}
 						}
 						object reader = new FRS();
-						((FRS)reader).P((data as Fpd).w(), (data as Fpd).O());
+						((FRS)reader).P((data as GrowableByteBuffer).w(), (data as GrowableByteBuffer).O());
 						int algorithm = this.u();
 						switch (algorithm)
 						{
@@ -518,10 +518,10 @@ namespace kwo170n
 							break;
 						default:
 						{
-							object message = new Fpd();
-							(message as Fpd).m("Unsupport public-key algorithms: ");
-							((Fpd)message).S(FgL.QN(this.u()));
-							throw new CodedException(109, ((Fpd)message).i());
+							object message = new GrowableByteBuffer();
+							(message as GrowableByteBuffer).m("Unsupport public-key algorithms: ");
+							((GrowableByteBuffer)message).S(FgL.QN(this.u()));
+							throw new CodedException(109, ((GrowableByteBuffer)message).i());
 						}
 						}
 					}
@@ -551,81 +551,81 @@ namespace kwo170n
 				try
 				{
 					IDisposable cipher = FgL.K(this.i());
-					object iv = new Fpd();
-					object data = new Fpd();
-					object checksum = new Fpd();
-					((Fpd)iv).g(this.encryptedKeyData.w(), FgL.a((SymmetricAlgorithm)cipher) / 8);
-					((Fpd)data).g(this.encryptedKeyData.Sm(((Fpd)iv).O()), this.encryptedKeyData.O() - (iv as Fpd).O() - 2);
-					((Fpd)checksum).g(this.encryptedKeyData.Sm((iv as Fpd).O() + (data as Fpd).O()), 2);
+					object iv = new GrowableByteBuffer();
+					object data = new GrowableByteBuffer();
+					object checksum = new GrowableByteBuffer();
+					((GrowableByteBuffer)iv).g(this.encryptedKeyData.w(), FgL.a((SymmetricAlgorithm)cipher) / 8);
+					((GrowableByteBuffer)data).g(this.encryptedKeyData.Sm(((GrowableByteBuffer)iv).O()), this.encryptedKeyData.O() - (iv as GrowableByteBuffer).O() - 2);
+					((GrowableByteBuffer)checksum).g(this.encryptedKeyData.Sm((iv as GrowableByteBuffer).O() + (data as GrowableByteBuffer).O()), 2);
 					object reader = new FRS();
-					(reader as FRS).P((data as Fpd).w(), (data as Fpd).O());
-					object privateExponent = new Fpd();
-					object primeP = new Fpd();
-					object primeQ = new Fpd();
-					object coefficient = new Fpd();
-					object decrypted = new Fpd();
-					(reader as FRS).Q((Fpd)privateExponent, false);
-					(reader as FRS).Q(primeP as Fpd, false);
-					(reader as FRS).Q((Fpd)primeQ, false);
-					(reader as FRS).Q(coefficient as Fpd, false);
-					object key = new Fpd();
-					object passphraseBytes = new Fpd();
-					FgL.Wi(passphraseBytes as Fpd, passphrase);
+					(reader as FRS).P((data as GrowableByteBuffer).w(), (data as GrowableByteBuffer).O());
+					object privateExponent = new GrowableByteBuffer();
+					object primeP = new GrowableByteBuffer();
+					object primeQ = new GrowableByteBuffer();
+					object coefficient = new GrowableByteBuffer();
+					object decrypted = new GrowableByteBuffer();
+					(reader as FRS).Q((GrowableByteBuffer)privateExponent, false);
+					(reader as FRS).Q(primeP as GrowableByteBuffer, false);
+					(reader as FRS).Q((GrowableByteBuffer)primeQ, false);
+					(reader as FRS).Q(coefficient as GrowableByteBuffer, false);
+					object key = new GrowableByteBuffer();
+					object passphraseBytes = new GrowableByteBuffer();
+					FgL.Wi(passphraseBytes as GrowableByteBuffer, passphrase);
 					IDisposable hash = FgL.B(1);
-					FgL.r(hash as HashAlgorithm, (passphraseBytes as Fpd).w(), (passphraseBytes as Fpd).O());
-					FgL.v(hash as HashAlgorithm, key as Fpd);
+					FgL.r(hash as HashAlgorithm, (passphraseBytes as GrowableByteBuffer).w(), (passphraseBytes as GrowableByteBuffer).O());
+					FgL.v(hash as HashAlgorithm, key as GrowableByteBuffer);
 					FgL.L(cipher as SymmetricAlgorithm, CipherMode.CFB);
 					FgL.O((SymmetricAlgorithm)cipher, PaddingMode.None);
-					FgL.L((SymmetricAlgorithm)cipher, (key as Fpd).w(), (key as Fpd).O());
-					FgL.m(cipher as SymmetricAlgorithm, (iv as Fpd).w(), (iv as Fpd).O());
+					FgL.L((SymmetricAlgorithm)cipher, (key as GrowableByteBuffer).w(), (key as GrowableByteBuffer).O());
+					FgL.m(cipher as SymmetricAlgorithm, (iv as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).O());
 					object transform = null;
 					transform = RvR.m<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, '>', 'e');
-					(decrypted as Fpd).D();
-					(decrypted as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock((privateExponent as Fpd).w(), 0, (privateExponent as Fpd).O()));
+					(decrypted as GrowableByteBuffer).D();
+					(decrypted as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock((privateExponent as GrowableByteBuffer).w(), 0, (privateExponent as GrowableByteBuffer).O()));
 					// The IV for the next number is the final block-size bytes of this number's
 					// ciphertext, so the four numbers must be decrypted in this exact order.
-					FgL.m((SymmetricAlgorithm)cipher, (privateExponent as Fpd).Sm((privateExponent as Fpd).O() - (iv as Fpd).O()), (iv as Fpd).O());
-					(privateExponent as Fpd).SN(decrypted as Fpd);
+					FgL.m((SymmetricAlgorithm)cipher, (privateExponent as GrowableByteBuffer).Sm((privateExponent as GrowableByteBuffer).O() - (iv as GrowableByteBuffer).O()), (iv as GrowableByteBuffer).O());
+					(privateExponent as GrowableByteBuffer).SN(decrypted as GrowableByteBuffer);
 					transform = RvR.m<SymmetricAlgorithm>(cipher as SymmetricAlgorithm, 'ż', 'ħ');
-					(decrypted as Fpd).D();
-					(decrypted as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock((primeP as Fpd).w(), 0, (primeP as Fpd).O()));
-					FgL.m(cipher as SymmetricAlgorithm, (primeP as Fpd).Sm((primeP as Fpd).O() - (iv as Fpd).O()), (iv as Fpd).O());
-					(primeP as Fpd).SN(decrypted as Fpd);
+					(decrypted as GrowableByteBuffer).D();
+					(decrypted as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock((primeP as GrowableByteBuffer).w(), 0, (primeP as GrowableByteBuffer).O()));
+					FgL.m(cipher as SymmetricAlgorithm, (primeP as GrowableByteBuffer).Sm((primeP as GrowableByteBuffer).O() - (iv as GrowableByteBuffer).O()), (iv as GrowableByteBuffer).O());
+					(primeP as GrowableByteBuffer).SN(decrypted as GrowableByteBuffer);
 					transform = RvR.m<SymmetricAlgorithm>(cipher as SymmetricAlgorithm, 'Ϲ', '\u03A2');
-					(decrypted as Fpd).D();
-					(decrypted as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock((primeQ as Fpd).w(), 0, (primeQ as Fpd).O()));
-					FgL.m((SymmetricAlgorithm)cipher, (primeQ as Fpd).Sm((primeQ as Fpd).O() - (iv as Fpd).O()), (iv as Fpd).O());
-					(primeQ as Fpd).SN(decrypted as Fpd);
+					(decrypted as GrowableByteBuffer).D();
+					(decrypted as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock((primeQ as GrowableByteBuffer).w(), 0, (primeQ as GrowableByteBuffer).O()));
+					FgL.m((SymmetricAlgorithm)cipher, (primeQ as GrowableByteBuffer).Sm((primeQ as GrowableByteBuffer).O() - (iv as GrowableByteBuffer).O()), (iv as GrowableByteBuffer).O());
+					(primeQ as GrowableByteBuffer).SN(decrypted as GrowableByteBuffer);
 					transform = RvR.m<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, 'ɦ', 'Ƚ');
-					(decrypted as Fpd).D();
-					(decrypted as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock((coefficient as Fpd).w(), 0, (coefficient as Fpd).O()));
-					(coefficient as Fpd).SN(decrypted as Fpd);
-					(data as Fpd).D();
-					FRS.L(data as Fpd, (privateExponent as Fpd).w(), (privateExponent as Fpd).O());
-					FRS.L(data as Fpd, (primeP as Fpd).w(), (primeP as Fpd).O());
-					FRS.L((Fpd)data, (primeQ as Fpd).w(), (primeQ as Fpd).O());
-					FRS.L((Fpd)data, (coefficient as Fpd).w(), (coefficient as Fpd).O());
-					object computed = new Fpd();
-					FgL.S((data as Fpd).w(), (data as Fpd).O(), computed as Fpd);
-					flag = !(checksum as Fpd).X((computed as Fpd).w(), (computed as Fpd).O());
+					(decrypted as GrowableByteBuffer).D();
+					(decrypted as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock((coefficient as GrowableByteBuffer).w(), 0, (coefficient as GrowableByteBuffer).O()));
+					(coefficient as GrowableByteBuffer).SN(decrypted as GrowableByteBuffer);
+					(data as GrowableByteBuffer).D();
+					FRS.L(data as GrowableByteBuffer, (privateExponent as GrowableByteBuffer).w(), (privateExponent as GrowableByteBuffer).O());
+					FRS.L(data as GrowableByteBuffer, (primeP as GrowableByteBuffer).w(), (primeP as GrowableByteBuffer).O());
+					FRS.L((GrowableByteBuffer)data, (primeQ as GrowableByteBuffer).w(), (primeQ as GrowableByteBuffer).O());
+					FRS.L((GrowableByteBuffer)data, (coefficient as GrowableByteBuffer).w(), (coefficient as GrowableByteBuffer).O());
+					object computed = new GrowableByteBuffer();
+					FgL.S((data as GrowableByteBuffer).w(), (data as GrowableByteBuffer).O(), computed as GrowableByteBuffer);
+					flag = !(checksum as GrowableByteBuffer).X((computed as GrowableByteBuffer).w(), (computed as GrowableByteBuffer).O());
 					if (flag)
 					{
 						// On checksum mismatch the key is still accepted when D has a length not
 						// divisible by 8 and a test encrypt/decrypt with D succeeds; in that case
 						// P, Q and the coefficient are dropped.
-						flag = (!((privateExponent as Fpd).O() % 8 != 0) || !this.IsPrivateExponentValid((privateExponent as Fpd).w()));
+						flag = (!((privateExponent as GrowableByteBuffer).O() % 8 != 0) || !this.IsPrivateExponentValid((privateExponent as GrowableByteBuffer).w()));
 						if (flag)
 						{
 							throw new CodedException(122, FgL.pH(122));
 						}
-						(primeP as Fpd).D();
-						(primeQ as Fpd).D();
-						(coefficient as Fpd).D();
+						(primeP as GrowableByteBuffer).D();
+						(primeQ as GrowableByteBuffer).D();
+						(coefficient as GrowableByteBuffer).D();
 					}
-					this.x.SN(primeP as Fpd);
-					base.P.SN(primeQ as Fpd);
-					this.jdi.SN(coefficient as Fpd);
-					this.l.SN(privateExponent as Fpd);
+					this.x.SN(primeP as GrowableByteBuffer);
+					base.P.SN(primeQ as GrowableByteBuffer);
+					this.jdi.SN(coefficient as GrowableByteBuffer);
+					this.l.SN(privateExponent as GrowableByteBuffer);
 				}
 				catch (Exception ex)
 				{
@@ -649,22 +649,22 @@ namespace kwo170n
 				parameters.Exponent = base.C();
 				parameters.Modulus = base.J();
 				Hi.B<RSA>((RSA)rsa, parameters, 'ʡ', 694);
-				object message = new Fpd();
-				(message as Fpd).m("Hello Kitty");
+				object message = new GrowableByteBuffer();
+				(message as GrowableByteBuffer).m("Hello Kitty");
 				object encrypted;
 				object decrypted;
 				bool flag;
 				if (!((RSA)rsa is RSACryptoServiceProvider))
 				{
-					encrypted = Ruw.G<RSA>((RSA)rsa, (message as Fpd).w(), 996, 'Ψ');
+					encrypted = Ruw.G<RSA>((RSA)rsa, (message as GrowableByteBuffer).w(), 996, 'Ψ');
 					decrypted = Fak.k<RSA>((RSA)rsa, (byte[])encrypted, 'Ǵ', 386);
 				}
 				else
 				{
-					encrypted = nak.t<RSACryptoServiceProvider>((RSACryptoServiceProvider)(RSA)rsa, (message as Fpd).w(), false, 621, 'Ȃ');
+					encrypted = nak.t<RSACryptoServiceProvider>((RSACryptoServiceProvider)(RSA)rsa, (message as GrowableByteBuffer).w(), false, 621, 'Ȃ');
 					decrypted = nak.t<RSACryptoServiceProvider>((RSACryptoServiceProvider)rsa, (byte[])encrypted, false, 703, 'ˏ');
 				}
-				flag = (message as Fpd).Sq((byte[])decrypted);
+				flag = (message as GrowableByteBuffer).Sq((byte[])decrypted);
 				result = flag;
 			}
 			catch (CryptographicException)
@@ -692,53 +692,53 @@ namespace kwo170n
 				this.Q(this.i());
 				try
 				{
-					object key = new Fpd();
-					object passphraseBytes = new Fpd();
-					FgL.Wi(passphraseBytes as Fpd, passphrase);
+					object key = new GrowableByteBuffer();
+					object passphraseBytes = new GrowableByteBuffer();
+					FgL.Wi(passphraseBytes as GrowableByteBuffer, passphrase);
 					IDisposable hash = FgL.B(1);
-					FgL.r(hash as HashAlgorithm, (passphraseBytes as Fpd).w(), (passphraseBytes as Fpd).O());
-					FgL.v(hash as HashAlgorithm, key as Fpd);
-					object iv = new Fpd();
+					FgL.r(hash as HashAlgorithm, (passphraseBytes as GrowableByteBuffer).w(), (passphraseBytes as GrowableByteBuffer).O());
+					FgL.v(hash as HashAlgorithm, key as GrowableByteBuffer);
+					object iv = new GrowableByteBuffer();
 					IDisposable cipher = FgL.K(this.i());
-					FgL.a(iv as Fpd, FgL.a((SymmetricAlgorithm)cipher) / 8);
+					FgL.a(iv as GrowableByteBuffer, FgL.a((SymmetricAlgorithm)cipher) / 8);
 					FgL.L((SymmetricAlgorithm)cipher, CipherMode.CFB);
 					FgL.O((SymmetricAlgorithm)cipher, PaddingMode.None);
-					FgL.L((SymmetricAlgorithm)cipher, (key as Fpd).w(), (key as Fpd).O());
-					FgL.m((SymmetricAlgorithm)cipher, (iv as Fpd).w(), (iv as Fpd).O());
+					FgL.L((SymmetricAlgorithm)cipher, (key as GrowableByteBuffer).w(), (key as GrowableByteBuffer).O());
+					FgL.m((SymmetricAlgorithm)cipher, (iv as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).O());
 					object transform = null;
-					object encryptedExponent = new Fpd();
+					object encryptedExponent = new GrowableByteBuffer();
 					transform = QY.Q<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, 856, 777);
-					(encryptedExponent as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock(this.C(), 0, this.H()));
-					FgL.m((SymmetricAlgorithm)cipher, (encryptedExponent as Fpd).Sm((encryptedExponent as Fpd).O() - (iv as Fpd).O()), (iv as Fpd).O());
-					object encryptedP = new Fpd();
+					(encryptedExponent as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock(this.C(), 0, this.H()));
+					FgL.m((SymmetricAlgorithm)cipher, (encryptedExponent as GrowableByteBuffer).Sm((encryptedExponent as GrowableByteBuffer).O() - (iv as GrowableByteBuffer).O()), (iv as GrowableByteBuffer).O());
+					object encryptedP = new GrowableByteBuffer();
 					transform = QY.Q<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, 289, 368);
-					(encryptedP as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock(this.K(), 0, base.g()));
-					FgL.m((SymmetricAlgorithm)cipher, (encryptedP as Fpd).Sm((encryptedP as Fpd).O() - (iv as Fpd).O()), (iv as Fpd).O());
-					object encryptedQ = new Fpd();
+					(encryptedP as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock(this.K(), 0, base.g()));
+					FgL.m((SymmetricAlgorithm)cipher, (encryptedP as GrowableByteBuffer).Sm((encryptedP as GrowableByteBuffer).O() - (iv as GrowableByteBuffer).O()), (iv as GrowableByteBuffer).O());
+					object encryptedQ = new GrowableByteBuffer();
 					transform = QY.Q<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, 92, 13);
-					(encryptedQ as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock(base.H(), 0, this.r()));
-					FgL.m((SymmetricAlgorithm)cipher, (encryptedQ as Fpd).Sm((encryptedQ as Fpd).O() - (iv as Fpd).O()), (iv as Fpd).O());
-					object encryptedCoefficient = new Fpd();
+					(encryptedQ as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock(base.H(), 0, this.r()));
+					FgL.m((SymmetricAlgorithm)cipher, (encryptedQ as GrowableByteBuffer).Sm((encryptedQ as GrowableByteBuffer).O() - (iv as GrowableByteBuffer).O()), (iv as GrowableByteBuffer).O());
+					object encryptedCoefficient = new GrowableByteBuffer();
 					transform = QY.Q<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, 668, 717);
-					(encryptedCoefficient as Fpd).SR(((ICryptoTransform)transform).TransformFinalBlock(this.E(), 0, this.g()));
+					(encryptedCoefficient as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock(this.E(), 0, this.g()));
 					// Body layout: IV, then for each number its clear length prefix followed by
 					// its ciphertext, and last a two-byte checksum over the plain numbers.
 					this.encryptedKeyData.D();
-					this.encryptedKeyData.u((iv as Fpd).w(), (iv as Fpd).O());
+					this.encryptedKeyData.u((iv as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).O());
 					FRS.i(this.encryptedKeyData, this.C(), this.H());
-					this.encryptedKeyData.u((encryptedExponent as Fpd).w(), (encryptedExponent as Fpd).O());
+					this.encryptedKeyData.u((encryptedExponent as GrowableByteBuffer).w(), (encryptedExponent as GrowableByteBuffer).O());
 					FRS.i(this.encryptedKeyData, this.K(), base.g());
-					this.encryptedKeyData.u((encryptedP as Fpd).w(), (encryptedP as Fpd).O());
+					this.encryptedKeyData.u((encryptedP as GrowableByteBuffer).w(), (encryptedP as GrowableByteBuffer).O());
 					FRS.i(this.encryptedKeyData, base.H(), this.r());
-					this.encryptedKeyData.u((encryptedQ as Fpd).w(), (encryptedQ as Fpd).O());
+					this.encryptedKeyData.u((encryptedQ as GrowableByteBuffer).w(), (encryptedQ as GrowableByteBuffer).O());
 					FRS.i(this.encryptedKeyData, this.E(), this.g());
-					this.encryptedKeyData.u((encryptedCoefficient as Fpd).w(), (encryptedCoefficient as Fpd).O());
-					object plain = new Fpd();
-					FRS.L(plain as Fpd, this.C(), this.H());
-					FRS.L(plain as Fpd, this.K(), base.g());
-					FRS.L(plain as Fpd, base.H(), this.r());
-					FRS.L(plain as Fpd, this.E(), this.g());
-					FgL.S((plain as Fpd).w(), (plain as Fpd).O(), this.encryptedKeyData);
+					this.encryptedKeyData.u((encryptedCoefficient as GrowableByteBuffer).w(), (encryptedCoefficient as GrowableByteBuffer).O());
+					object plain = new GrowableByteBuffer();
+					FRS.L(plain as GrowableByteBuffer, this.C(), this.H());
+					FRS.L(plain as GrowableByteBuffer, this.K(), base.g());
+					FRS.L(plain as GrowableByteBuffer, base.H(), this.r());
+					FRS.L(plain as GrowableByteBuffer, this.E(), this.g());
+					FgL.S((plain as GrowableByteBuffer).w(), (plain as GrowableByteBuffer).O(), this.encryptedKeyData);
 					this.vR();
 				}
 				catch (Exception ex)
@@ -758,11 +758,11 @@ namespace kwo170n
 				bool flag = version != 3 && version != 4;
 				if (flag)
 				{
-					object message = new Fpd();
-					((Fpd)message).m("Do not support version ");
-					((Fpd)message).T(version);
-					((Fpd)message).S(" secret key or secret-subkey packet");
-					throw new CodedException(108, ((Fpd)message).i());
+					object message = new GrowableByteBuffer();
+					((GrowableByteBuffer)message).m("Do not support version ");
+					((GrowableByteBuffer)message).T(version);
+					((GrowableByteBuffer)message).S(" secret key or secret-subkey packet");
+					throw new CodedException(108, ((GrowableByteBuffer)message).i());
 				}
 			}
 		}
@@ -771,7 +771,7 @@ namespace kwo170n
 		/// Writes the usage byte, then the algorithm and specifier when the usage needs them, then
 		/// the protected body, which must not be empty.
 		/// </summary>
-		protected internal override void zY(Fpd buffer)
+		protected internal override void zY(GrowableByteBuffer buffer)
 		{
 			base.zY(buffer);
 			checked

@@ -20,7 +20,7 @@ namespace kwo170n
         private const int StateRevocationCertificate = 6;
         private ObjectVector revocations;
         private ObjectVector userAttributes;
-        private Fpd otherUserIds;
+        private GrowableByteBuffer otherUserIds;
         private a.q keyParts;
 
         public FRQ()
@@ -29,8 +29,8 @@ namespace kwo170n
             W = new ObjectVector();
             revocations = new ObjectVector();
             userAttributes = new ObjectVector();
-            keyParts.x = new Fpd();
-            otherUserIds = new Fpd();
+            keyParts.x = new GrowableByteBuffer();
+            otherUserIds = new GrowableByteBuffer();
             keyParts.T = null;
             base.j = false;
         }
@@ -57,7 +57,7 @@ namespace kwo170n
             return keyParts.T == null && IndexOfRevocation() >= 0;
         }
 
-        public void O(Fpd result)
+        public void O(GrowableByteBuffer result)
         {
             FgL.df(keyParts.T.B(), "dd-MMM-yyyy HH:mm:ss", result);
         }
@@ -66,7 +66,7 @@ namespace kwo170n
         /// Version 4 keys take their text from the primary user id. This needs at least one user
         /// id. Version 3 keys use the L() value of the key packet.
         /// </summary>
-        public void C(Fpd result)
+        public void C(GrowableByteBuffer result)
         {
             if (keyParts.T.T() == 4)
             {
@@ -83,9 +83,9 @@ namespace kwo170n
             }
         }
 
-        public void L(Fpd result)
+        public void L(GrowableByteBuffer result)
         {
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             if (O())
             {
                 B(result);
@@ -97,9 +97,9 @@ namespace kwo170n
             }
         }
 
-        public void B(Fpd result)
+        public void B(GrowableByteBuffer result)
         {
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             if (O())
             {
                 var revocation = (FRa)revocations.r(IndexOfRevocation());
@@ -112,7 +112,7 @@ namespace kwo170n
             }
         }
 
-        public void P(Fpd result)
+        public void P(GrowableByteBuffer result)
         {
             BuildUserIdText(false);
             result.y(otherUserIds.i(), otherUserIds.O());
@@ -170,25 +170,25 @@ namespace kwo170n
             return primaryUserId.D();
         }
 
-        public void S(Fpd result)
+        public void S(GrowableByteBuffer result)
         {
             BuildUserIdText(false);
             result.y(keyParts.x.i(), keyParts.x.O());
         }
 
-        public void Q(Fpd result)
+        public void Q(GrowableByteBuffer result)
         {
             var primaryUserId = (FRj)W.r(0);
             primaryUserId.u(result);
         }
 
-        public void a(Fpd result)
+        public void a(GrowableByteBuffer result)
         {
             var primaryUserId = (FRj)W.r(0);
             primaryUserId.L(result);
         }
 
-        public void K(Fpd result)
+        public void K(GrowableByteBuffer result)
         {
             var primaryUserId = (FRj)W.r(0);
             primaryUserId.i(result);
@@ -198,9 +198,9 @@ namespace kwo170n
         /// Lists every designated revoker, separated by ", ". Entries where g() is true, which are
         /// actual revocations, are skipped.
         /// </summary>
-        public void E(Fpd result)
+        public void E(GrowableByteBuffer result)
         {
-            var revoker = new Fpd();
+            var revoker = new GrowableByteBuffer();
             for (int i = 0; i < revocations.v(); i++)
             {
                 var revocation = (FRa)revocations.r(i);
@@ -233,7 +233,7 @@ namespace kwo170n
             return revocation.L();
         }
 
-        public void y(Fpd result)
+        public void y(GrowableByteBuffer result)
         {
             result.D();
             if (J())
@@ -387,7 +387,7 @@ namespace kwo170n
             {
                 throw new CodedException(128, FgL.pH(128));
             }
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             onePassSignature.N(hashAlgorithm);
             onePassSignature.Q(signingKey.u());
             // Per OpenPGP, signature type 0 is a signature over binary data.
@@ -442,7 +442,7 @@ namespace kwo170n
             {
                 throw new CodedException(128, FgL.pH(128));
             }
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             key.X(keyId);
             sessionKeyPacket.r(keyId.w(), keyId.O());
             sessionKeyPacket.N(key.u());
@@ -463,7 +463,7 @@ namespace kwo170n
             {
                 throw new CodedException(508, "No secret key, should not happen!");
             }
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             // The session key packet carries an 8-byte key id, formatted here to look up the
             // matching secret key or subkey.
             FgL.dd(sessionKeyPacket.u(), 8, keyId);
@@ -497,7 +497,7 @@ namespace kwo170n
             signer.EnsureNotRevoked(0L);
             int first;
             int end;
-            var target = new Fpd();
+            var target = new GrowableByteBuffer();
             target.m(userId);
             if (target.Sc("*"))
             {
@@ -550,7 +550,7 @@ namespace kwo170n
             {
                 return false;
             }
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             signer.keyParts.T.X(keyId);
             if (!keyId.X(signature.ab(), keyId.O()))
             {
@@ -608,7 +608,7 @@ namespace kwo170n
             }
             if (!revoker.OO(keyId))
             {
-                var revokerKeyId = new Fpd();
+                var revokerKeyId = new GrowableByteBuffer();
                 revoker.L(revokerKeyId);
                 if (!OC(revokerKeyId.i()))
                 {
@@ -664,7 +664,7 @@ namespace kwo170n
         /// written. If it is another key, only that revocation signature is written. A subkey
         /// always exports the whole key.
         /// </summary>
-        public void w(string keyId, Fpd output)
+        public void w(string keyId, GrowableByteBuffer output)
         {
             int index = IndexOfKeyId(keyId);
             bool isSubkey = index >= 1;
@@ -722,7 +722,7 @@ namespace kwo170n
                 throw new CodedException(128, FgL.pH(128));
             }
             var signature = new FFS();
-            var fingerprint = new Fpd();
+            var fingerprint = new GrowableByteBuffer();
             FgL.WS(revokerFingerprint, fingerprint);
             signature.g(31);
             signature.E(31);
@@ -744,7 +744,7 @@ namespace kwo170n
             {
                 return false;
             }
-            var revoker = new Fpd();
+            var revoker = new GrowableByteBuffer();
             for (int i = 0; i < revocations.v(); i++)
             {
                 var revocation = (FRa)revocations.r(i);
@@ -883,7 +883,7 @@ namespace kwo170n
         /// </summary>
         private FFR FindKey(string keyId, bool forEncryption, bool forSigning)
         {
-            var id = new Fpd();
+            var id = new GrowableByteBuffer();
             id.m(keyId);
             if (!(id.O() > 0 && !id.Sc("*")))
             {
@@ -1031,11 +1031,11 @@ namespace kwo170n
             {
                 return -1;
             }
-            var bracketed = new Fpd();
+            var bracketed = new GrowableByteBuffer();
             bracketed.SD('<');
             bracketed.S(userId);
             bracketed.SD('>');
-            var text = new Fpd();
+            var text = new GrowableByteBuffer();
             text.m(userId);
             bool isEmail = text.So("@") > 0;
             for (int i = 0; i < W.v(); i++)
@@ -1064,9 +1064,9 @@ namespace kwo170n
             {
                 return -1;
             }
-            var shortId = new Fpd();
+            var shortId = new GrowableByteBuffer();
             L(shortId);
-            var longId = new Fpd();
+            var longId = new GrowableByteBuffer();
             B(longId);
             if (shortId.SW(keyId) || longId.SW(keyId))
             {
@@ -1130,7 +1130,7 @@ namespace kwo170n
                 throw new CodedException(119, "Missing User Id packet.");
             }
             var userId = (FRj)W.r(W.v() - 1);
-            var keyId = new Fpd();
+            var keyId = new GrowableByteBuffer();
             keyParts.T.X(keyId);
             // A signature issued by this key's own id goes through r. Signatures from other keys
             // go through D.
@@ -1164,7 +1164,7 @@ namespace kwo170n
             }
             int state = StateKey;
             FRQ key = null;
-            var error = new Fpd();
+            var error = new GrowableByteBuffer();
             for (int i = 0; i < packets.v(); i++)
             {
                 var packet = (FRS)packets.r(i);
@@ -1365,14 +1365,14 @@ namespace kwo170n
             }
         }
 
-        public static void v(FRQ key, Fpd output)
+        public static void v(FRQ key, GrowableByteBuffer output)
         {
             var packets = new ObjectVector();
             r(key, true, packets);
             FFn.r(packets, output);
         }
 
-        public static void O(ObjectVector keys, Fpd output)
+        public static void O(ObjectVector keys, GrowableByteBuffer output)
         {
             if (keys == null || keys.v() <= 0)
             {
@@ -1476,8 +1476,8 @@ namespace kwo170n
         /// </summary>
         private static void ReportLoadError(FRQ key, string reason, Fpv log)
         {
-            var keyId = new Fpd();
-            var message = new Fpd();
+            var keyId = new GrowableByteBuffer();
+            var message = new GrowableByteBuffer();
             if (key != null && !key.E())
             {
                 try

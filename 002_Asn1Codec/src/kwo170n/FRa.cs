@@ -25,8 +25,8 @@ namespace kwo170n
             this.m_info = new Rva.aid();
             this.m_info.G = new FFR();
             this.m_signature = new FFS();
-            this.m_info.f = new Fpd();
-            this.m_info.w = new Fpd();
+            this.m_info.f = new GrowableByteBuffer();
+            this.m_info.w = new GrowableByteBuffer();
             this.m_status = 1;
             ((FRS)this.m_signature).Q();
             this.m_info.G.Q();
@@ -91,7 +91,7 @@ namespace kwo170n
         public string C()
         {
             this.m_info.f.D();
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             buffer.SR(this.m_signature.af());
             FgL.dd(buffer.w(), buffer.O(), this.m_info.f);
             return this.m_info.f.i() as string;
@@ -124,7 +124,7 @@ namespace kwo170n
         }
 
 
-        public void S(Fpd buffer)
+        public void S(GrowableByteBuffer buffer)
         {
             buffer.S(this.m_signature.an());
         }
@@ -149,7 +149,7 @@ namespace kwo170n
                 this.m_status = 4;
                 return;
             }
-            Fpd keyId = new Fpd();
+            GrowableByteBuffer keyId = new GrowableByteBuffer();
             key.X(keyId);
             // A matching key ID gives valid (2) or throws; any other issuer sets status 0, so a
             // later call can still check it.

@@ -30,9 +30,9 @@ namespace kwo170n
 
             m_signature = new FFS();
             m_signatures = new ObjectVector();
-            m_info.D = new Fpd();
+            m_info.D = new GrowableByteBuffer();
             m_info.X = new Fpv();
-            m_info.C = new Fpd();
+            m_info.C = new GrowableByteBuffer();
             // Status 1 means not yet checked; ti sets 2 after a valid check and 4 when there is no
             // signature.
             m_status = 1;
@@ -66,7 +66,7 @@ namespace kwo170n
         }
 
 
-        public void u(Fpd buffer)
+        public void u(GrowableByteBuffer buffer)
         {
 
             if (FFn.Q(m_signature) == false)
@@ -80,7 +80,7 @@ namespace kwo170n
         }
 
 
-        public void L(Fpd buffer)
+        public void L(GrowableByteBuffer buffer)
         {
 
             if (FFn.Q(m_signature) == false)
@@ -94,7 +94,7 @@ namespace kwo170n
         }
 
 
-        public void i(Fpd buffer)
+        public void i(GrowableByteBuffer buffer)
         {
 
             if (FFn.Q(m_signature) == false)

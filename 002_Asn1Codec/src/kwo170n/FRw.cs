@@ -20,7 +20,7 @@ namespace kwo170n
     {
         private FFR m_key;
         private ObjectVector m_signatures;
-        private Fpd m_keyIdText;
+        private GrowableByteBuffer m_keyIdText;
         private nF.u m_info;
 
         public FRw()
@@ -28,8 +28,8 @@ namespace kwo170n
             {
                 this.m_info.y = new FFS();
                 this.m_signatures = new ObjectVector();
-                this.m_keyIdText = new Fpd();
-                this.m_info.h = new Fpd();
+                this.m_keyIdText = new GrowableByteBuffer();
+                this.m_info.h = new GrowableByteBuffer();
                 this.m_info.N = 1;
                 ((FRS)this.m_info.y).Q();
             }
@@ -109,7 +109,7 @@ namespace kwo170n
         public string N()
         {
             this.m_keyIdText.D();
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.m_key.X(buffer);
             FgL.dd(buffer.w(), buffer.O(), m_keyIdText);
             return this.m_keyIdText.i() as string;
@@ -119,7 +119,7 @@ namespace kwo170n
         public string u()
         {
             this.m_info.h.D();
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             this.m_key.y(buffer);
 
 
@@ -165,7 +165,7 @@ namespace kwo170n
                 this.m_info.N = 4;
                 return;
             }
-            Fpd keyId = new Fpd();
+            GrowableByteBuffer keyId = new GrowableByteBuffer();
             key.X(keyId);
             // The binding signature must verify with the given key. Of the others, only
             // signatures whose 8-byte value matches the given key's ID are checked; all others

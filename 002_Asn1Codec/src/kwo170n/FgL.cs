@@ -10,10 +10,10 @@ namespace kwo170n
     {
         private static char pathSeparator;
         private static Rjd userIdPattern;
-        private static Fpd productName;
-        private static Fpd symmetricPreferences;
-        private static Fpd hashPreferences;
-        private static Fpd compressionPreferences;
+        private static GrowableByteBuffer productName;
+        private static GrowableByteBuffer symmetricPreferences;
+        private static GrowableByteBuffer hashPreferences;
+        private static GrowableByteBuffer compressionPreferences;
         private static bool fipsMode;
         public static int jds;
         public static int[] n;
@@ -25,10 +25,10 @@ namespace kwo170n
             // after whitespace, by a parenthesised comment, and then by an angle-bracketed part
             // with exactly one @.
             userIdPattern = new Rjd("^([^\\(\\)<>]{1,})(\\s+\\([^\\(\\)]+\\))?(\\s+<[^<>@]+@[^<>@]+>)?$");
-            productName = new Fpd();
-            symmetricPreferences = new Fpd();
-            hashPreferences = new Fpd();
-            compressionPreferences = new Fpd();
+            productName = new GrowableByteBuffer();
+            symmetricPreferences = new GrowableByteBuffer();
+            hashPreferences = new GrowableByteBuffer();
+            compressionPreferences = new GrowableByteBuffer();
             fipsMode = false;
             jds = 4;
             n = new int[]
@@ -148,7 +148,7 @@ namespace kwo170n
 
         public static string u(string keyId)
         {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             buffer.m(keyId);
             L(buffer);
             return buffer.i();
@@ -159,7 +159,7 @@ namespace kwo170n
         /// this keeps 8. Example: "0123456789ABCDEF" becomes "89ABCDEF". Values at or under the
         /// limit are untouched.
         /// </summary>
-        public static void L(Fpd keyId)
+        public static void L(GrowableByteBuffer keyId)
         {
             int length = jds * 2;
             if (keyId.O() > length)
@@ -221,7 +221,7 @@ namespace kwo170n
             }
         }
 
-        public static void v(HashAlgorithm hash, Fpd output)
+        public static void v(HashAlgorithm hash, GrowableByteBuffer output)
         {
             output.D(EZd.yP(hash));
         }
@@ -232,7 +232,7 @@ namespace kwo170n
             // allowed. Any other code fails with 126 before anything is created.
             if (fipsMode && A != 2 && A != 8 && A != 9 && A != 10 && A != 11)
             {
-                Fpd message = new Fpd();
+                GrowableByteBuffer message = new GrowableByteBuffer();
                 message.m(QW(A));
                 message.S(" is not a FIPS compliant algorithm.");
                 throw new CodedException(126, message.i());
@@ -301,7 +301,7 @@ namespace kwo170n
         /// </summary>
         public static bool h(object A, byte[] W, int H, byte[] D, int d, byte[] hash, int hashLength, string hashName)
         {
-            Fpd signature = new Fpd();
+            GrowableByteBuffer signature = new GrowableByteBuffer();
             signature.u(W, H);
             signature.u(D, d);
             if (A is RkB)
@@ -348,7 +348,7 @@ namespace kwo170n
         /// Signs the hash with the given key. DSA keys get the same Q-length check and hash
         /// truncation that verification uses, so both sides work on the same bytes.
         /// </summary>
-        public static void lM(object key, byte[] hash, int hashLength, string hashName, Fpd output)
+        public static void lM(object key, byte[] hash, int hashLength, string hashName, GrowableByteBuffer output)
         {
             if (key is RkB)
             {
@@ -359,7 +359,7 @@ namespace kwo170n
                 DSAParameters parameters = (DSAParameters)key;
                 if (parameters.Q.Length > hashLength)
                 {
-                    Fpd message = new Fpd();
+                    GrowableByteBuffer message = new GrowableByteBuffer();
                     message.m("Incorrect hash size for DSA.  Requires a ");
                     message.T(parameters.Q.Length * 8);
                     message.S(" bit or larger hash.");
@@ -437,7 +437,7 @@ namespace kwo170n
             // fail with 125.
             if (fipsMode && algorithm != 7 && algorithm != 8 && algorithm != 9 && algorithm != 2)
             {
-                Fpd message = new Fpd();
+                GrowableByteBuffer message = new GrowableByteBuffer();
                 message.m(Qx(algorithm));
                 message.S(" is not a FIPS compliant algorithm.");
                 throw new CodedException(125, message.i());
@@ -515,7 +515,7 @@ namespace kwo170n
             }
             else
             {
-                Fpd message = new Fpd();
+                GrowableByteBuffer message = new GrowableByteBuffer();
                 message.m("Unsupported public key algorithm: ");
                 message.T(A);
                 message.S(".");
@@ -529,7 +529,7 @@ namespace kwo170n
             return EZd.yI(key) as byte[];
         }
 
-        public static void a(Fpd A, int W)
+        public static void a(GrowableByteBuffer A, int W)
         {
             A.D(EZd.yR(W));
         }
@@ -543,7 +543,7 @@ namespace kwo170n
         /// Sums all bytes modulo 65536 and appends the sum high byte first. Example: FF 02 sums to
         /// 0x0101, giving 01 01. Null data or a zero length gives 00 00.
         /// </summary>
-        public static void S(byte[] data, int length, Fpd output)
+        public static void S(byte[] data, int length, GrowableByteBuffer output)
         {
             int sum = 0;
             for (int i = 0; data != null && i < length; i++)
@@ -603,7 +603,7 @@ namespace kwo170n
         /// fileName unless fileName is rooted. In every other case the directory string itself is
         /// returned.
         /// </summary>
-        public static void g(string directory, string fileName, Fpd output)
+        public static void g(string directory, string fileName, GrowableByteBuffer output)
         {
             if (pa(directory))
             {
@@ -632,7 +632,7 @@ namespace kwo170n
         /// </summary>
         public static bool py(string path)
         {
-            Fpd buffer = new Fpd();
+            GrowableByteBuffer buffer = new GrowableByteBuffer();
             buffer.m(path);
             if (buffer.O() == 0)
             {
@@ -659,7 +659,7 @@ namespace kwo170n
         /// Adds the platform separator unless the text is empty or already ends in \ or /. Because
         /// empty stays empty, C yields the bare file name.
         /// </summary>
-        public static void B(string A, Fpd W)
+        public static void B(string A, GrowableByteBuffer W)
         {
             W.m(A);
             if (W.O() == 0)
@@ -673,7 +673,7 @@ namespace kwo170n
             W.SD(pathSeparator);
         }
 
-        public static void C(string directory, string fileName, Fpd output)
+        public static void C(string directory, string fileName, GrowableByteBuffer output)
         {
             output.D();
             B(directory, output);
@@ -683,7 +683,7 @@ namespace kwo170n
         /// <summary>
         /// Appends the whole file to W in 4096-byte reads. Read failures become error 115.
         /// </summary>
-        public static void WQ(string A, Fpd W)
+        public static void WQ(string A, GrowableByteBuffer W)
         {
             int count = 0;
             byte[] buffer = new byte[4096];
@@ -728,7 +728,7 @@ namespace kwo170n
         /// <summary>
         /// Removes only leading and trailing CR and LF. Spaces are kept.
         /// </summary>
-        public static void pK(Fpd text)
+        public static void pK(GrowableByteBuffer text)
         {
             while (text.Sv("\r") || text.Sv("\n"))
             {
@@ -744,7 +744,7 @@ namespace kwo170n
         /// Turns each bare LF into CR LF. An existing CR LF and a lone CR are left alone. Every
         /// byte is widened to one char. Example: "a\nb\r\n" becomes "a\r\nb\r\n".
         /// </summary>
-        public static void a(byte[] A, int W, Fpd H)
+        public static void a(byte[] A, int W, GrowableByteBuffer H)
         {
             for (int i = 0; i < W; i++)
             {
@@ -759,7 +759,7 @@ namespace kwo170n
             }
         }
 
-        public static void WJ(Fpd A, Fpd W)
+        public static void WJ(GrowableByteBuffer A, GrowableByteBuffer W)
         {
             lF(A.w(), A.O(), true, W, null);
         }
@@ -770,7 +770,7 @@ namespace kwo170n
         /// holding only blanks is written as just its break, because contentEnd never passes
         /// lineStart on that line.
         /// </summary>
-        public static void lF(byte[] data, int length, bool final, Fpd output, Fpd pending)
+        public static void lF(byte[] data, int length, bool final, GrowableByteBuffer output, GrowableByteBuffer pending)
         {
             int lineStart = 0;
             int contentEnd = 0;
@@ -890,7 +890,7 @@ namespace kwo170n
             return "";
         }
 
-        public static void i(Fpd output, long value, int length)
+        public static void i(GrowableByteBuffer output, long value, int length)
         {
             byte[] bytes = new byte[length];
             TextByteUtil.J(value, bytes, 0, length);
@@ -902,17 +902,17 @@ namespace kwo170n
             return TextByteUtil.u(W, H, D);
         }
 
-        public static void Q(Fpd A, byte[] W, int H, int D)
+        public static void Q(GrowableByteBuffer A, byte[] W, int H, int D)
         {
             A.S(TextByteUtil.SW(W, H, D));
         }
 
-        public static void Wi(Fpd output, string hex)
+        public static void Wi(GrowableByteBuffer output, string hex)
         {
             output.D(TextByteUtil.HW(hex));
         }
 
-        public static void Wv(string value, Fpd output)
+        public static void Wv(string value, GrowableByteBuffer output)
         {
             output.m(Xv.t<string>(value, 558, '\u0263'));
         }
@@ -936,7 +936,7 @@ namespace kwo170n
         /// Re-encodes A from encoding W to encoding H. Either name, if missing, takes the value
         /// from TextByteUtil.u(). An empty buffer or matching names leave A untouched.
         /// </summary>
-        public static void H(Fpd A, string W, string H)
+        public static void H(GrowableByteBuffer A, string W, string H)
         {
             if (A.O() <= 0)
             {
@@ -1222,7 +1222,7 @@ namespace kwo170n
             {
                 return FRT.jcj[0];
             }
-            Fpd name = new Fpd();
+            GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
             name.T();
             if (name.Sc("MD5"))
@@ -1265,7 +1265,7 @@ namespace kwo170n
             {
                 return 1;
             }
-            Fpd name = new Fpd();
+            GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
             name.T();
             if (name.Sc("RSA"))
@@ -1301,7 +1301,7 @@ namespace kwo170n
             {
                 return FRT.k[0];
             }
-            Fpd name = new Fpd();
+            GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
             name.T();
             if (name.Sc("PLAINTEXT"))
@@ -1347,7 +1347,7 @@ namespace kwo170n
         /// A is a period in seconds added to W, which is in milliseconds. Example: A of 86400 with
         /// W of 0 gives 86,400,000. Zero or negative A writes nothing.
         /// </summary>
-        public static void Z(int A, long W, Fpd H)
+        public static void Z(int A, long W, GrowableByteBuffer H)
         {
             if (A > 0)
             {
@@ -1355,17 +1355,17 @@ namespace kwo170n
             }
         }
 
-        public static void df(long A, string W, Fpd H)
+        public static void df(long A, string W, GrowableByteBuffer H)
         {
             H.S(RdQ.r(r(A).L(), W));
         }
 
-        public static void dd(byte[] A, int W, Fpd H)
+        public static void dd(byte[] A, int W, GrowableByteBuffer H)
         {
             H.S(TextByteUtil.Hi(TextByteUtil.y(8, A, true)));
         }
 
-        public static void WS(string A, Fpd W)
+        public static void WS(string A, GrowableByteBuffer W)
         {
             W.D(TextByteUtil.v(8, TextByteUtil.HP(A)));
         }
@@ -1393,7 +1393,7 @@ namespace kwo170n
         /// Lists key flag bits as text. Bits 4 and 8 share one phrase, so it appears at most once.
         /// Bits not tested here add nothing.
         /// </summary>
-        public static void Wa(int flags, Fpd output)
+        public static void Wa(int flags, GrowableByteBuffer output)
         {
             int startLength = output.O();
             if ((flags & 1) != 0)
@@ -1522,7 +1522,7 @@ namespace kwo170n
             {
                 return FRT.jcl[0];
             }
-            Fpd name = new Fpd();
+            GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
             name.T();
             if (name.Sc("NONE") || name.Sc("UNCOMPRESSED"))
@@ -1603,7 +1603,7 @@ namespace kwo170n
         /// </summary>
         public static string WB(int A, byte[] W)
         {
-            Fpd list = new Fpd();
+            GrowableByteBuffer list = new GrowableByteBuffer();
             int len = W.Length;
             switch (A)
             {

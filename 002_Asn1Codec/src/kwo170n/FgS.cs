@@ -16,14 +16,14 @@ namespace kwo170n {
 		#region Constructors and Destructors
 		public FgS() {
 			this.state = new nFn.D();
-			this.t = new Fpd();
+			this.t = new GrowableByteBuffer();
 			
-			Fpd prefixData;
-			prefixData = new Fpd();
+			GrowableByteBuffer prefixData;
+			prefixData = new GrowableByteBuffer();
 			this.state.L = prefixData;
 			
-			Fpd decryptedData;
-			decryptedData = new Fpd();
+			GrowableByteBuffer decryptedData;
+			decryptedData = new GrowableByteBuffer();
 			this.state.e = decryptedData;
 			// Twice the 131072-byte read chunk, so a leftover partial block plus a full new chunk
 			// always fit.
@@ -74,8 +74,8 @@ namespace kwo170n {
 				base.a = FgL.a(algorithm) / 8;
 				this.state.h = ESn.I<SymmetricAlgorithm>(algorithm, key, new byte[base.a], 202, 225);
 				
-				Fpd decryptedHeader;
-				decryptedHeader = new Fpd();
+				GrowableByteBuffer decryptedHeader;
+				decryptedHeader = new GrowableByteBuffer();
 				
 				int prefixLength;
 				prefixLength = base.a + 2;
@@ -119,7 +119,7 @@ namespace kwo170n {
 				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
-		public   void Q(byte[] key, int reserved, int algorithmId, Fpd output) {
+		public   void Q(byte[] key, int reserved, int algorithmId, GrowableByteBuffer output) {
 			try {
 				this.P(key, reserved, algorithmId);
 				int offset;
@@ -144,8 +144,8 @@ namespace kwo170n {
 				FgL.O(algorithm, PaddingMode.None);
 				base.a = FgL.a(algorithm) / 8;
 				
-				Fpd randomPrefix;
-				randomPrefix = new Fpd();
+				GrowableByteBuffer randomPrefix;
+				randomPrefix = new GrowableByteBuffer();
 				FgL.a(randomPrefix, base.a + 2);
 				randomPrefix.T(randomPrefix.O() - 1, randomPrefix.Sp(randomPrefix.O() - 3));
 				randomPrefix.T(randomPrefix.O() - 2, randomPrefix.Sp(randomPrefix.O() - 4));
@@ -171,8 +171,8 @@ namespace kwo170n {
 				// covers them too.
 				FgL.r(this.A, trailer, 2);
 				
-				Fpd plain;
-				plain = new Fpd();
+				GrowableByteBuffer plain;
+				plain = new GrowableByteBuffer();
 				plain.u(this.state.L.w(), this.state.L.O());
 				plain.u(data, length);
 				plain.u(trailer, 2);
@@ -200,8 +200,8 @@ namespace kwo170n {
 					// Drops the 2 header bytes, leaving the 20-byte digest to compare.
 					this.state.e.Sz(2);
 					
-					Fpd hash;
-					hash = new Fpd();
+					GrowableByteBuffer hash;
+					hash = new GrowableByteBuffer();
 					FgL.v(this.A, hash);
 					
 					modified = !hash.X(this.state.e.w(), this.state.e.O());
@@ -212,7 +212,7 @@ namespace kwo170n {
 			}
 			this.state.e.D();
 		}
-		protected internal override   void zY(Fpd output) {
+		protected internal override   void zY(GrowableByteBuffer output) {
 			FRS.O(output, this.state.G, 1);
 			if (!base.B() && (this.t.O() <= 0)) {
 				throw new CodedException(113, FgL.pH(113));
@@ -223,8 +223,8 @@ namespace kwo170n {
 			// Only version 1 is accepted.
 			this.state.G = this.B(1);
 			if ((this.state.G != 1)) {
-				Fpd message;
-				message = new Fpd();
+				GrowableByteBuffer message;
+				message = new GrowableByteBuffer();
 				message.m("Do not support version ");
 				message.T(this.state.G);
 				message.S(" symmetrically encrypted integrity protected data packet.");
@@ -292,8 +292,8 @@ namespace kwo170n {
 		}
 		protected internal override   void zA() {
 			
-			Fpd joined;
-			joined = new Fpd();
+			GrowableByteBuffer joined;
+			joined = new GrowableByteBuffer();
 			byte[] data;
 			data = base.L;
 			int count;
@@ -329,12 +329,12 @@ namespace kwo170n {
 		}
 		protected internal override   void zl() {
 			
-			Fpd result;
-			result = new Fpd();
+			GrowableByteBuffer result;
+			result = new GrowableByteBuffer();
 			try {
 				
-				Fpd remaining;
-				remaining = new Fpd();
+				GrowableByteBuffer remaining;
+				remaining = new GrowableByteBuffer();
 				if (base.P > 0) {
 					remaining.u(base.L, base.P);
 					// Hashes the remaining data before the trailer, keeping the hash order as

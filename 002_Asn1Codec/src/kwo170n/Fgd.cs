@@ -11,15 +11,15 @@ namespace kwo170n {
 		#region Fields
 		private JsonWriterState.q cipherSettings;
 		private System.Security.Cryptography.ICryptoTransform transform;
-		private Fpd pendingData;
-		private Fpd prefix;
+		private GrowableByteBuffer pendingData;
+		private GrowableByteBuffer prefix;
 		#endregion
 		#region Constructors and Destructors
 		public Fgd() {
 			this.cipherSettings = new JsonWriterState.q();
-			this.prefix = new Fpd();
-			this.pendingData = new Fpd();
-			base.r = new Fpd();
+			this.prefix = new GrowableByteBuffer();
+			this.pendingData = new GrowableByteBuffer();
+			base.r = new GrowableByteBuffer();
 			r(9);
 		}
 		#endregion
@@ -80,8 +80,8 @@ namespace kwo170n {
 					throw new CodedException(130, "No enought data.");
 				}
 				
-				Fpd decryptedHeader;
-				decryptedHeader = new Fpd();
+				GrowableByteBuffer decryptedHeader;
+				decryptedHeader = new GrowableByteBuffer();
 				
 				byte[] output;
 				output = new byte[length];
@@ -109,7 +109,7 @@ namespace kwo170n {
 				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
-		public   void r(byte[] key, int reserved, int algorithmId, Fpd output) {
+		public   void r(byte[] key, int reserved, int algorithmId, GrowableByteBuffer output) {
 			try {
 				this.S(key, reserved, algorithmId);
 				// Skips the block+2 prefix in the stored ciphertext before decrypting the rest.
@@ -126,8 +126,8 @@ namespace kwo170n {
 				FgL.O(algorithm, PaddingMode.None);
 				this.cipherSettings.A = FgL.a(algorithm) / 8;
 				
-				Fpd randomPrefix;
-				randomPrefix = new Fpd();
+				GrowableByteBuffer randomPrefix;
+				randomPrefix = new GrowableByteBuffer();
 				// Fills block+2 random bytes, then copies the two bytes before the end onto the
 				// last two, matching the check in S.
 				FgL.a(randomPrefix, this.cipherSettings.A + 2);
@@ -180,8 +180,8 @@ namespace kwo170n {
 					// 32.
 					blockBytes = this.pendingData.O() / this.cipherSettings.A * this.cipherSettings.A;
 					
-					Fpd decrypted;
-					decrypted = new Fpd();
+					GrowableByteBuffer decrypted;
+					decrypted = new GrowableByteBuffer();
 					if (finished && ((blockBytes + this.P) < 131072)) {
 						decrypted.SR(this.transform.TransformFinalBlock(this.pendingData.w(), 0, this.pendingData.O()));
 						this.pendingData.D();
@@ -228,12 +228,12 @@ namespace kwo170n {
 		/// </summary>
 		protected internal override   void zl() {
 			
-			Fpd result;
-			result = new Fpd();
+			GrowableByteBuffer result;
+			result = new GrowableByteBuffer();
 			try {
 				
-				Fpd remaining;
-				remaining = new Fpd();
+				GrowableByteBuffer remaining;
+				remaining = new GrowableByteBuffer();
 				if (this.P > 0) {
 					remaining.u(this.L, this.P);
 				}
@@ -243,7 +243,7 @@ namespace kwo170n {
 			}
 			this.J(result.w(), result.O());
 		}
-		protected internal override   void zY(Fpd output) {
+		protected internal override   void zY(GrowableByteBuffer output) {
 			// Without a stream source, an empty body cannot be written.
 			if (!this.B() && (base.r.O() <= 0)) {
 				throw new CodedException(113, FgL.pH(113));

@@ -18,7 +18,7 @@ namespace kwo170n {
 			Fgw stringToKey;
 			stringToKey = new Fgw();
 			this.keyInfo.t = stringToKey;
-			this.A = new Fpd();
+			this.A = new GrowableByteBuffer();
 			r(3);
 			
 			int version;
@@ -74,7 +74,7 @@ namespace kwo170n {
 		/// Derives the key from the passphrase. When no encrypted key bytes follow, that derived
 		/// key is itself the session key.
 		/// </summary>
-		public   void K(string passphrase, Fpd sessionKey) {
+		public   void K(string passphrase, GrowableByteBuffer sessionKey) {
 			try {
 				this.L().y(sessionKey, passphrase, FgL.pS(this.T));
 				if (((this.i() != null) && (this.r() > 0))) {
@@ -93,7 +93,7 @@ namespace kwo170n {
 				throw new CodedException(ex, 130, FgL.pH(130));
 			}
 		}
-		protected internal override   void zY(Fpd output) {
+		protected internal override   void zY(GrowableByteBuffer output) {
 			FRS.O(output, this.keyInfo.j, 1);
 			FRS.O(output, this.T & 255, 1);
 			FRS.K(output, this.keyInfo.t);
@@ -109,8 +109,8 @@ namespace kwo170n {
 			this.N(this.A, -1);
 			// The rest of the packet is read before the version is rejected.
 			if ((this.keyInfo.j != 4)) {
-				Fpd message;
-				message = new Fpd();
+				GrowableByteBuffer message;
+				message = new GrowableByteBuffer();
 				message.m("Do not support version ");
 				message.T(this.keyInfo.j);
 				message.S(" symmetric key encrypted session key packet.");

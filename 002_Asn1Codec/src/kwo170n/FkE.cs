@@ -23,7 +23,7 @@ namespace kwo170n
 		   privFld.f = new Fpv();
 		   m_bOut = new Fpv();
 		   privFld.l = new Fpv();
-		   privFld.K = new Fpd();
+		   privFld.K = new GrowableByteBuffer();
 		   y();
 		}
 		
@@ -74,14 +74,14 @@ namespace kwo170n
 			privFld.l.C(ns2);
 		}
 		
-		public bool T(string ns,Fpd pos)
+		public bool T(string ns,GrowableByteBuffer pos)
 		{
 			return(y(m_bIn,privFld.f,ns,pos));
 		}
 		
-		public static bool y(Fpv aglIn,Fpv aglOut,string es,Fpd sP)
+		public static bool y(Fpv aglIn,Fpv aglOut,string es,GrowableByteBuffer sP)
 		{
-			Fpd buff = new Fpd();
+			GrowableByteBuffer buff = new GrowableByteBuffer();
 			buff.m(es);
 			
 			// The first match wins, so an earlier pair takes precedence over a later one.
@@ -97,9 +97,9 @@ namespace kwo170n
 			return(false);
 		}
 		
-		public bool C(string ns,Fpd pos)
+		public bool C(string ns,GrowableByteBuffer pos)
 		{
-			Fpd buff = new Fpd();
+			GrowableByteBuffer buff = new GrowableByteBuffer();
 			buff.m(ns);
 			
 			for(int i=0;i<m_bOut.r();i++)
@@ -114,10 +114,10 @@ namespace kwo170n
 			return(false);
 		}
 		
-		public bool S(string usedNS,Fpd pos)
+		public bool S(string usedNS,GrowableByteBuffer pos)
 		{
-			Fpd swork = new Fpd();
-			Fpd dwork = new Fpd();
+			GrowableByteBuffer swork = new GrowableByteBuffer();
+			GrowableByteBuffer dwork = new GrowableByteBuffer();
 			
 			swork.m(usedNS);
 			
@@ -195,15 +195,15 @@ namespace kwo170n
 
         public override string ToString()
         {
-            Object buf = new Fpd();
+            Object buf = new GrowableByteBuffer();
             
             
-            ((Fpd)buf).m(nXk.Y<object>(privFld.K,297,'Ť'));
+            ((GrowableByteBuffer)buf).m(nXk.Y<object>(privFld.K,297,'Ť'));
             
-            ((Fpd)buf).S(": ");
-            ((Fpd)buf).S(nXk.Y<object>(m_bIn,449,'ƌ'));
+            ((GrowableByteBuffer)buf).S(": ");
+            ((GrowableByteBuffer)buf).S(nXk.Y<object>(m_bIn,449,'ƌ'));
             
-            Object str = ((Fpd)buf).ToString();
+            Object str = ((GrowableByteBuffer)buf).ToString();
             
             return((string)str);
         }

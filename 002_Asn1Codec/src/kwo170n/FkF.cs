@@ -9,9 +9,9 @@ namespace kwo170n
 		public FkF()
 		{
 			privFld = new HX.aak();
-			privFld.K = new Fpd();
-			privFld.j = new Fpd();
-			privFld.u = new Fpd();
+			privFld.K = new GrowableByteBuffer();
+			privFld.j = new GrowableByteBuffer();
+			privFld.u = new GrowableByteBuffer();
 			T();
 		}
 		
@@ -23,12 +23,12 @@ namespace kwo170n
 			privFld.u.D();
 		}
 		
-		private void sbs(Fpd str,int p1,int p2)
+		private void sbs(GrowableByteBuffer str,int p1,int p2)
 		{
 			str.H(p1,p2);
 		}
 
-		private void sbs(Fpd str,int p1)
+		private void sbs(GrowableByteBuffer str,int p1)
 		{
 			str.Sk(p1);
 		}
@@ -37,7 +37,7 @@ namespace kwo170n
 		{
 			this.T();
 			
-			Fpd mse = new Fpd();
+			GrowableByteBuffer mse = new GrowableByteBuffer();
 			
 			mse.m(mse1);
 			
@@ -54,7 +54,7 @@ namespace kwo170n
 
 				if(leftPos >= 0 && rightPos > leftPos)
 				{
-					Fpd str = new Fpd();
+					GrowableByteBuffer str = new GrowableByteBuffer();
 					
 					privFld.u.m(mse1);
 					
@@ -128,7 +128,7 @@ namespace kwo170n
 		
 		public bool u(FkE fk)
 		{
-			Fpd ns = new Fpd();
+			GrowableByteBuffer ns = new GrowableByteBuffer();
 			return(fk.S(privFld.K.i(),ns) && ns.Sc(privFld.j.i()));
 		}
 		
@@ -139,9 +139,9 @@ namespace kwo170n
 				return (true);
 			}
 
-			Fpd work1 = new Fpd();
+			GrowableByteBuffer work1 = new GrowableByteBuffer();
 			work1.S(fk.P());
-			Fpd work2 = new Fpd();
+			GrowableByteBuffer work2 = new GrowableByteBuffer();
 			work2.S(":");
 			work2.S(privFld.u.i());
 
@@ -157,20 +157,20 @@ namespace kwo170n
 		
 		private int ExpsNS(string ns)
 		{
-			Object tmp = new Fpd();
+			Object tmp = new GrowableByteBuffer();
 			
-			((Fpd)tmp).m(ns);
+			((GrowableByteBuffer)tmp).m(ns);
 			
-			if(((Fpd)tmp).Sv("@"))
+			if(((GrowableByteBuffer)tmp).Sv("@"))
 			{
 				// "@=v" is rejected because the key needs at least one character before the equals
 				// sign.
-				int eqPos = ((Fpd)tmp).SG('=');
+				int eqPos = ((GrowableByteBuffer)tmp).SG('=');
 
 				if(eqPos > 0)
 				{
-					privFld.K.m(((Fpd)tmp).i());
-					privFld.j.m(((Fpd)tmp).i());
+					privFld.K.m(((GrowableByteBuffer)tmp).i());
+					privFld.j.m(((GrowableByteBuffer)tmp).i());
 					
 					this.sbs(privFld.K,1,eqPos);
 					this.sbs(privFld.j,eqPos+1);
@@ -190,11 +190,11 @@ namespace kwo170n
 		
 		private int ParseXPath(string xpath)
 		{
-			Fpd arg = new Fpd();
+			GrowableByteBuffer arg = new GrowableByteBuffer();
 			
 			arg.m(xpath);
 			// A number of zero or below is rejected and the position reset to -1.
-			privFld.e = ((Fpd)arg).X();
+			privFld.e = ((GrowableByteBuffer)arg).X();
 
 			if(privFld.e > 0)
 				return 0;

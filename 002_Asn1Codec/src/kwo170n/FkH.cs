@@ -100,7 +100,7 @@ namespace kwo170n
 
 		private string CanonicalizeText(string text)
 		{
-			Fpd normalized = new Fpd();
+			GrowableByteBuffer normalized = new GrowableByteBuffer();
 			if (state.x)
 			{
 				int length = yx(text);
@@ -122,7 +122,7 @@ namespace kwo170n
 				}
 				text = normalized.i();
 			}
-			Fpd decoded = new Fpd();
+			GrowableByteBuffer decoded = new GrowableByteBuffer();
 			this.DecodeEntities(text, decoded);
 			text = decoded.i();
 			if (base.v() == 0)
@@ -141,7 +141,7 @@ namespace kwo170n
 					return "";
 				}
 			}
-			Fpd result = new Fpd();
+			GrowableByteBuffer result = new GrowableByteBuffer();
 			{
 				int length = yx(text);
 				for (int index = 0;index < length;++index)
@@ -164,7 +164,7 @@ namespace kwo170n
 
 		private string CanonicalizeProcessingInstruction(string instruction)
 		{
-			Fpd result = new Fpd();
+			GrowableByteBuffer result = new GrowableByteBuffer();
 			int phase = 0;
 			int length = yx(instruction);
 			for (int index = 0;index < length;++index)
@@ -292,7 +292,7 @@ namespace kwo170n
 
 		private string FormatSection(string sectionName, string content, string fallback)
 		{
-			Fpd result = new Fpd();
+			GrowableByteBuffer result = new GrowableByteBuffer();
 			result.m(content);
 			if (this.ww(sectionName, "EVDEFEN"))
 			{
@@ -311,7 +311,7 @@ namespace kwo170n
 
 		private void CollectAttributes(Fpv namespaceNames, Fpv attributeNames, Fpv namespaceValues, Fpv attributeValues)
 		{
-			Fpd escaped = new Fpd();
+			GrowableByteBuffer escaped = new GrowableByteBuffer();
 			FkE element = (FkE) this.Q();
 			element.L(namespaceNames);
 			element.m(attributeNames);
@@ -337,7 +337,7 @@ namespace kwo170n
 			}
 		}
 
-		private void WriteEndTag(string name, Fpd output)
+		private void WriteEndTag(string name, GrowableByteBuffer output)
 		{
 			output.S("</");
 			output.S(name);
@@ -346,15 +346,15 @@ namespace kwo170n
 
 		private void SortNamespaces(Fpv names)
 		{
-			Fpd left = new Fpd();
-			Fpd right = new Fpd();
+			GrowableByteBuffer left = new GrowableByteBuffer();
+			GrowableByteBuffer right = new GrowableByteBuffer();
 			for (int pass = 0;pass < names.r() - 1;++pass)
 			{
 				for (int index = 0;index < names.r() - pass - 1;++index)
 				{
 					left.m(names.w(index));
 					right.m(names.w(index + 1));
-					if (Fpd.ug(left.i(), right.i()) <= 0)
+					if (GrowableByteBuffer.ug(left.i(), right.i()) <= 0)
 					{
 						continue;
 					}
@@ -366,12 +366,12 @@ namespace kwo170n
 
 		private void SortAttributes(Fpv names)
 		{
-			Fpd firstPrefix = new Fpd();
-			Fpd firstLocal = new Fpd();
-			Fpd secondPrefix = new Fpd();
-			Fpd secondLocal = new Fpd();
-			Fpd first = new Fpd();
-			Fpd second = new Fpd();
+			GrowableByteBuffer firstPrefix = new GrowableByteBuffer();
+			GrowableByteBuffer firstLocal = new GrowableByteBuffer();
+			GrowableByteBuffer secondPrefix = new GrowableByteBuffer();
+			GrowableByteBuffer secondLocal = new GrowableByteBuffer();
+			GrowableByteBuffer first = new GrowableByteBuffer();
+			GrowableByteBuffer second = new GrowableByteBuffer();
 			for (int pass = 0;pass < names.r() - 1;++pass)
 			{
 				for (int index = 0;index < names.r() - pass - 1;++index)
@@ -380,7 +380,7 @@ namespace kwo170n
 					second.m(names.w(index + 1));
 					this.a(first.i(), firstPrefix, firstLocal);
 					this.a(second.i(), secondPrefix, secondLocal);
-					if (!firstPrefix.Sc("") && secondPrefix.Sc("") || firstPrefix.Sc("") && secondPrefix.Sc("") && Fpd.ug(firstLocal.i(), secondLocal.i()) > 0)
+					if (!firstPrefix.Sc("") && secondPrefix.Sc("") || firstPrefix.Sc("") && secondPrefix.Sc("") && GrowableByteBuffer.ug(firstLocal.i(), secondLocal.i()) > 0)
 					{
 						names.D(index, second.i());
 						names.D(index + 1, first.i());
@@ -391,7 +391,7 @@ namespace kwo170n
 					}
 					firstPrefix.m(y(wU("xmlns:", firstPrefix.i()), true));
 					secondPrefix.m(y(wU("xmlns:", secondPrefix.i()), true));
-					if (Fpd.ug(firstPrefix.i(), secondPrefix.i()) <= 0 && (Fpd.ug(firstPrefix.i(), secondPrefix.i()) != 0 || Fpd.ug(firstLocal.i(), secondLocal.i()) <= 0))
+					if (GrowableByteBuffer.ug(firstPrefix.i(), secondPrefix.i()) <= 0 && (GrowableByteBuffer.ug(firstPrefix.i(), secondPrefix.i()) != 0 || GrowableByteBuffer.ug(firstLocal.i(), secondLocal.i()) <= 0))
 					{
 						continue;
 					}
@@ -401,10 +401,10 @@ namespace kwo170n
 			}
 		}
 
-		private void EscapeAttributeValue(string value, Fpd output)
+		private void EscapeAttributeValue(string value, GrowableByteBuffer output)
 		{
-			Fpd source = new Fpd();
-			Fpd decoded = new Fpd();
+			GrowableByteBuffer source = new GrowableByteBuffer();
+			GrowableByteBuffer decoded = new GrowableByteBuffer();
 			output.D();
 			source.m(value);
 			DecodeEntities(source.i(), decoded);
@@ -444,8 +444,8 @@ namespace kwo170n
 				}
 				if (inclusivePrefixes.r() > 0)
 				{
-					Fpd value = new Fpd();
-					Fpd prefix = new Fpd();
+					GrowableByteBuffer value = new GrowableByteBuffer();
+					GrowableByteBuffer prefix = new GrowableByteBuffer();
 					Fpv inScope = new Fpv();
 					B(inScope);
 					Fpv matched = new Fpv();
@@ -516,7 +516,7 @@ namespace kwo170n
 					for (int index = 0;index < prefixes.r();++index)
 					{
 						string prefix = prefixes.w(index);
-						Fpd declared = new Fpd();
+						GrowableByteBuffer declared = new GrowableByteBuffer();
 						if (!element.T(prefix, declared))
 						{
 							element.m(prefix, y(prefix, false));
@@ -524,7 +524,7 @@ namespace kwo170n
 						}
 					}
 				}
-				Fpd declaredValue = new Fpd();
+				GrowableByteBuffer declaredValue = new GrowableByteBuffer();
 				for (int index = 0;index < names.r();++index)
 				{
 					string name = names.w(index);
@@ -537,7 +537,7 @@ namespace kwo170n
 			}
 		}
 
-		private int DecodeEntity(string text, int position, Fpd result)
+		private int DecodeEntity(string text, int position, GrowableByteBuffer result)
 		{
 			if (position + 5 < yx(text) && FkS.wi(y(text, position, position + 6), "&apos;"))
 			{
@@ -620,9 +620,9 @@ namespace kwo170n
 			return -1;
 		}
 
-		private void DecodeEntities(string text, Fpd output)
+		private void DecodeEntities(string text, GrowableByteBuffer output)
 		{
-			Fpd entity = new Fpd();
+			GrowableByteBuffer entity = new GrowableByteBuffer();
 			while (true)
 			{
 				int ampersand = P(text, "&", 0);
@@ -646,7 +646,7 @@ namespace kwo170n
 			}
 		}
 
-		private void AppendHexReference(Fpd output, char value)
+		private void AppendHexReference(GrowableByteBuffer output, char value)
 		{
 			output.S("&#x");
 			Fpv digits = new Fpv();
@@ -681,7 +681,7 @@ namespace kwo170n
 			output.S(";");
 		}
 
-		private void WriteStartTag(string name, Fpv namespaceNames, Fpv attributeNames, Fpv namespaceValues, Fpv attributeValues, Fpd output)
+		private void WriteStartTag(string name, Fpv namespaceNames, Fpv attributeNames, Fpv namespaceValues, Fpv attributeValues, GrowableByteBuffer output)
 		{
 			output.S("<");
 			output.S(name);
@@ -724,7 +724,7 @@ namespace kwo170n
 			{
 				return false;
 			}
-			Fpd declared = new Fpd();
+			GrowableByteBuffer declared = new GrowableByteBuffer();
 			int start = base.v() - 2;
 			bool lastLevel = false;
 
@@ -792,7 +792,7 @@ namespace kwo170n
 				}
 				else
 				{
-					Fpd current = new Fpd();
+					GrowableByteBuffer current = new GrowableByteBuffer();
 					scope.P(prefix, current);
 					if (current.O() <= 0 || current.Sc(value))
 					{
@@ -856,7 +856,7 @@ namespace kwo170n
 					element.L(attributes);
 					for (int index = 0;index < attributes.r();++index)
 					{
-						Fpd name = new Fpd();
+						GrowableByteBuffer name = new GrowableByteBuffer();
 						name.m(attributes.w(index));
 						if (name.Sv(""))
 						{
@@ -890,8 +890,8 @@ namespace kwo170n
 
 		private void CollectUsedPrefixes(FkE element, Fpv prefixes)
 		{
-			Fpd name = new Fpd();
-			Fpd prefix = new Fpd();
+			GrowableByteBuffer name = new GrowableByteBuffer();
+			GrowableByteBuffer prefix = new GrowableByteBuffer();
 			Fpv attributes = new Fpv();
 			prefixes.C();
 			int colon = -1;
@@ -937,7 +937,7 @@ namespace kwo170n
 				{
 					if (scope.O(prefix))
 					{
-						Fpd rendered = new Fpd();
+						GrowableByteBuffer rendered = new GrowableByteBuffer();
 						rendered.m(D(prefix, level));
 						return rendered.Sc(y(prefix, true));
 					}
@@ -968,7 +968,7 @@ namespace kwo170n
 					Fpv attributeNames = new Fpv();
 					Fpv namespaceValues = new Fpv();
 					Fpv attributeValues = new Fpv();
-					Fpd tag = new Fpd();
+					GrowableByteBuffer tag = new GrowableByteBuffer();
 					this.CollectAttributes(namespaceNames, attributeNames, namespaceValues, attributeValues);
 					WriteStartTag(name, namespaceNames, attributeNames, namespaceValues, attributeValues, tag);
 					pY(nodeType, tag.i());
@@ -977,7 +977,7 @@ namespace kwo170n
 				{
 					if (nodeType == 2)
 					{
-						Fpd tag = new Fpd();
+						GrowableByteBuffer tag = new GrowableByteBuffer();
 						WriteEndTag(endName, tag);
 						pY(nodeType, tag.i());
 					}
@@ -985,7 +985,7 @@ namespace kwo170n
 					{
 						if (nodeType == 5)
 						{
-							Fpd instruction = new Fpd();
+							GrowableByteBuffer instruction = new GrowableByteBuffer();
 							instruction.m(CanonicalizeProcessingInstruction(text));
 							if (instruction.SL("xml version"))
 							{

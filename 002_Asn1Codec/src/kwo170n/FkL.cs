@@ -63,7 +63,7 @@ namespace kwo170n
 		{
 			this.elements = new ObjectVector();
 			this.filters = new ObjectVector();
-			this.matchedFilter = new Fpd();
+			this.matchedFilter = new GrowableByteBuffer();
 			try
 			{
 				this.Fx();
@@ -196,21 +196,21 @@ namespace kwo170n
 		}
 		public bool O(string ab, string ac, string ae)
 		{
-			object obj = new Fpd();
-			object obj2 = new Fpd();
-			object obj3 = new Fpd();
-			this.a(ab, (Fpd)obj3, (Fpd)obj2);
+			object obj = new GrowableByteBuffer();
+			object obj2 = new GrowableByteBuffer();
+			object obj3 = new GrowableByteBuffer();
+			this.a(ab, (GrowableByteBuffer)obj3, (GrowableByteBuffer)obj2);
 			bool result;
-			if (((Fpd)obj3).O() > 0)
+			if (((GrowableByteBuffer)obj3).O() > 0)
 			{
-				((Fpd)obj).m(":");
-				((Fpd)obj).S((string)(obj3 as Fpd).i());
+				((GrowableByteBuffer)obj).m(":");
+				((GrowableByteBuffer)obj).S((string)(obj3 as GrowableByteBuffer).i());
 			}
 			else
 			{
-				((Fpd)obj).m(":");
+				((GrowableByteBuffer)obj).m(":");
 			}
-			if ((obj2 as Fpd).Sc(ac) && this.ww(this.y((string)(obj as Fpd).i(), true), ae))
+			if ((obj2 as GrowableByteBuffer).Sc(ac) && this.ww(this.y((string)(obj as GrowableByteBuffer).i(), true), ae))
 			{
 				result = true;
 			}
@@ -231,7 +231,7 @@ namespace kwo170n
 			int num2 = 0;
 			while (num2 < num)
 			{
-				Fpd fpd = new Fpd();
+				GrowableByteBuffer fpd = new GrowableByteBuffer();
 				Rak rak = (Rak)this.ibz.r(num2);
 				string prefix = rak.X() as string;
 				string text = (string)rak.y();

@@ -7,14 +7,14 @@ namespace kwo170n
   /// </summary>
   internal class FkM : FkS
   {
-    protected internal Fpd Algorithm = new Fpd();
+    protected internal GrowableByteBuffer Algorithm = new GrowableByteBuffer();
     internal RuC KeyWrapCipher;
     internal RuB AesCipher;
     internal Fkk Cipher;
     internal int IvLength;
     internal FpS InputBuffer;
     internal int State;
-    internal Fpd DecryptedText;
+    internal GrowableByteBuffer DecryptedText;
 
     public FkM(object owner, object context)
       : base(owner, context)

@@ -8,31 +8,31 @@ namespace kwo170n
   internal sealed class FkQ : FkS, ICloneable
   {
     public bool G;
-    public Fpd l;
-    public Fpd p;
-    public Fpd Y;
-    public Fpd d;
+    public GrowableByteBuffer l;
+    public GrowableByteBuffer p;
+    public GrowableByteBuffer Y;
+    public GrowableByteBuffer d;
     public Fka n;
-    public Fpd e;
-    public Fpd o;
-    public Fpd x;
-    public Fpd b;
+    public GrowableByteBuffer e;
+    public GrowableByteBuffer o;
+    public GrowableByteBuffer x;
+    public GrowableByteBuffer b;
     public Fpv R;
-    public Fpd V;
+    public GrowableByteBuffer V;
 
     public FkQ()
     {
-      l = new Fpd();
-      this.p = new Fpd();
-      this.Y = new Fpd();
-      this.d = new Fpd();
+      l = new GrowableByteBuffer();
+      this.p = new GrowableByteBuffer();
+      this.Y = new GrowableByteBuffer();
+      this.d = new GrowableByteBuffer();
       this.n = new Fka();
-      this.e = new Fpd();
-      this.o = new Fpd();
-      this.x = new Fpd();
-      this.b = new Fpd();
+      this.e = new GrowableByteBuffer();
+      this.o = new GrowableByteBuffer();
+      this.x = new GrowableByteBuffer();
+      this.b = new GrowableByteBuffer();
       this.R = new Fpv();
-      this.V = new Fpd();
+      this.V = new GrowableByteBuffer();
       this.Fe();
     }
 
@@ -60,27 +60,27 @@ namespace kwo170n
     public void i(string xml, bool isKey)
     {
       this.G = isKey;
-      object prefix = new Fpd();
+      object prefix = new GrowableByteBuffer();
       if (isKey)
-        (prefix as Fpd).m("/EncryptedKey{0}");
+        (prefix as GrowableByteBuffer).m("/EncryptedKey{0}");
       else
-        (prefix as Fpd).m("/EncryptedData{0}");
+        (prefix as GrowableByteBuffer).m("/EncryptedData{0}");
       object reader = new RYQ(null, new object());
       (reader as RYQ).DK(true);
       ((RYQ) reader).DD(xml);
-      N(reader as RYQ, wD((prefix as Fpd).i(), ""), "Id", this.l);
-      N(reader as RYQ, wD((prefix as Fpd).i(), ""), "Type", this.d);
+      N(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), ""), "Id", this.l);
+      N(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), ""), "Type", this.d);
       if (!isKey)
-        N(reader as RYQ, wD((prefix as Fpd).i(), ""), "MimeType", this.o);
-      N(reader as RYQ, wD((prefix as Fpd).i(), "/EncryptionMethod"), "Algorithm", this.Y);
+        N(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), ""), "MimeType", this.o);
+      N(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), "/EncryptionMethod"), "Algorithm", this.Y);
       if (isKey)
       {
-        N(reader as RYQ, wD((prefix as Fpd).i(), "/EncryptionMethod/DigestMethod"), "Algorithm", this.p);
-        N(reader as RYQ, wD((prefix as Fpd).i(), "/EncryptionMethod/MGF"), "Algorithm", this.x);
-        m(reader as RYQ, wD((prefix as Fpd).i(), "/EncryptionMethod/OAEPparams"), this.b);
+        N(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), "/EncryptionMethod/DigestMethod"), "Algorithm", this.p);
+        N(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), "/EncryptionMethod/MGF"), "Algorithm", this.x);
+        m(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), "/EncryptionMethod/OAEPparams"), this.b);
       }
-      this.n.v(null, (RYQ) reader, xml, wD((prefix as Fpd).i(), ""), null, false);
-      m(reader as RYQ, wD((prefix as Fpd).i(), "/CipherData/CipherValue"), this.e);
+      this.n.v(null, (RYQ) reader, xml, wD((prefix as GrowableByteBuffer).i(), ""), null, false);
+      m(reader as RYQ, wD((prefix as GrowableByteBuffer).i(), "/CipherData/CipherValue"), this.e);
       if (isKey && ((RYQ) reader).Xy("/EncryptedKey/ReferenceList/DataReference"))
       {
         (reader as RYQ).XX("/EncryptedKey/ReferenceList");
@@ -88,13 +88,13 @@ namespace kwo170n
         int index = 0;
         while (index < count)
         {
-          object uri = new Fpd();
-          N((reader as RYQ), wb("/EncryptedKey/ReferenceList/[{0}]", index + 1), "URI", (uri as Fpd));
-          if ((uri as Fpd).O() > 0)
+          object uri = new GrowableByteBuffer();
+          N((reader as RYQ), wb("/EncryptedKey/ReferenceList/[{0}]", index + 1), "URI", (uri as GrowableByteBuffer));
+          if ((uri as GrowableByteBuffer).O() > 0)
           {
-            if ((uri as Fpd).Sp(0) == '#')
-              (uri as Fpd).Sk(1);
-            this.R.C((uri as Fpd).i());
+            if ((uri as GrowableByteBuffer).Sp(0) == '#')
+              (uri as GrowableByteBuffer).Sk(1);
+            this.R.C((uri as GrowableByteBuffer).i());
           }
           ++index;
         }
@@ -104,24 +104,24 @@ namespace kwo170n
     /// <summary>
     /// Writes the start of the element, up to the cipher value.
     /// </summary>
-    public void P(Fpd s)
+    public void P(GrowableByteBuffer s)
     {
-      object tag = new Fpd();
+      object tag = new GrowableByteBuffer();
       if (this.G)
-        (tag as Fpd).m("EncryptedKey");
+        (tag as GrowableByteBuffer).m("EncryptedKey");
       else
-        (tag as Fpd).m("EncryptedData");
-      object id = (object) new Fpd();
+        (tag as GrowableByteBuffer).m("EncryptedData");
+      object id = (object) new GrowableByteBuffer();
       if (this.l.O() > 0)
-        (id as Fpd).m(wD("Id=\"{0}\" ", this.l.i()));
-      object type = (object) new Fpd();
+        (id as GrowableByteBuffer).m(wD("Id=\"{0}\" ", this.l.i()));
+      object type = (object) new GrowableByteBuffer();
       if (this.d.O() > 0)
-        (type as Fpd).m(wD("Type=\"{0}\"", this.d.i()));
-      s.S(this.v("<{0} {1}", (tag as Fpd).i(), (id as Fpd).i()));
-      if ((type as Fpd).O() == 0)
+        (type as GrowableByteBuffer).m(wD("Type=\"{0}\"", this.d.i()));
+      s.S(this.v("<{0} {1}", (tag as GrowableByteBuffer).i(), (id as GrowableByteBuffer).i()));
+      if ((type as GrowableByteBuffer).O() == 0)
         s.S(wD("xmlns='{0}'", "http://www.w3.org/2001/04/xmlenc#"));
       else
-        s.S(this.v("xmlns='{0}' {1}", "http://www.w3.org/2001/04/xmlenc#", (type as Fpd).i()));
+        s.S(this.v("xmlns='{0}' {1}", "http://www.w3.org/2001/04/xmlenc#", (type as GrowableByteBuffer).i()));
       if (!this.G && this.o.O() > 0)
         s.S(wD(" MimeType=\"{0}\"", this.o.i()));
       s.S(" >");
@@ -129,23 +129,23 @@ namespace kwo170n
       {
         if (this.G)
         {
-          object algorithm = (object) new Fpd();
-          (algorithm as Fpd).m(this.Y.i());
-          if (FkS.wi(((Fpd) algorithm).i(), cb))
+          object algorithm = (object) new GrowableByteBuffer();
+          (algorithm as GrowableByteBuffer).m(this.Y.i());
+          if (FkS.wi(((GrowableByteBuffer) algorithm).i(), cb))
           {
             if (FkS.wi(this.p.i(), FkS.Z) || FkS.wi(this.p.i(), ""))
-              ((Fpd) algorithm).m(cV);
+              ((GrowableByteBuffer) algorithm).m(cV);
             if (this.x.O() > 0 && !FkS.wi(this.x.i(), ""))
-              (algorithm as Fpd).m(cV);
+              (algorithm as GrowableByteBuffer).m(cV);
           }
-          s.S(wD("<EncryptionMethod Algorithm=\"{0}\">", (algorithm as Fpd).i()));
+          s.S(wD("<EncryptionMethod Algorithm=\"{0}\">", (algorithm as GrowableByteBuffer).i()));
           if (this.p.O() > 0 && !FkS.wi(this.p.i(), Hc))
             s.S(this.v("<ds:DigestMethod xmlns:ds=\"{0}\" Algorithm=\"{1}\"/>", "http://www.w3.org/2000/09/xmldsig#", this.p.i()));
           if (this.x.O() > 0 && !FkS.wi(this.x.i(), ""))
           {
-            object mgf = (object) new Fpd();
-            (mgf as Fpd).m(this.v("<xenc11:MGF xmlns:xenc11=\"{0}\" Algorithm=\"{1}\"/>", "http://www.w3.org/2009/xmlenc11#", this.x.i()));
-            s.S((mgf as Fpd).i());
+            object mgf = (object) new GrowableByteBuffer();
+            (mgf as GrowableByteBuffer).m(this.v("<xenc11:MGF xmlns:xenc11=\"{0}\" Algorithm=\"{1}\"/>", "http://www.w3.org/2009/xmlenc11#", this.x.i()));
+            s.S((mgf as GrowableByteBuffer).i());
           }
           if (this.b.O() > 0)
             s.S(wD("<OAEPparams>{0}</OAEPparams>", this.b.i()));
@@ -154,22 +154,22 @@ namespace kwo170n
         else
           s.S(wD("<EncryptionMethod Algorithm='{0}'/>", this.Y.i()));
       }
-      object keyInfo = (object) new Fpd();
-      this.n.K(keyInfo as Fpd, true);
-      s.S(((Fpd) keyInfo).i());
+      object keyInfo = (object) new GrowableByteBuffer();
+      this.n.K(keyInfo as GrowableByteBuffer, true);
+      s.S(((GrowableByteBuffer) keyInfo).i());
       s.S("<CipherData><CipherValue>");
     }
 
     /// <summary>
     /// Write footer tag after performing encryption.
     /// </summary>
-    public void u(Fpd s)
+    public void u(GrowableByteBuffer s)
     {
-      object tag = (object) new Fpd();
+      object tag = (object) new GrowableByteBuffer();
       if (this.G)
-        (tag as Fpd).m("EncryptedKey");
+        (tag as GrowableByteBuffer).m("EncryptedKey");
       else
-        (tag as Fpd).m("EncryptedData");
+        (tag as GrowableByteBuffer).m("EncryptedData");
       s.S("</CipherValue></CipherData>");
       if (this.G && this.R.r() > 0)
       {
@@ -182,13 +182,13 @@ namespace kwo170n
         }
         s.S("</ReferenceList>");
       }
-      s.S(wD("</{0}>", (tag as Fpd).i()));
+      s.S(wD("</{0}>", (tag as GrowableByteBuffer).i()));
     }
 
     /// <summary>
     /// Writes the whole element, including the cipher value, into the given buffer.
     /// </summary>
-    public void L(Fpd s)
+    public void L(GrowableByteBuffer s)
     {
       this.P(s);
       s.S(this.e.i());

@@ -51,14 +51,14 @@ namespace kwo170n
 			fke.C(privFld.S);
 		}
 		
-		public bool P(string ns,Fpd pos)
+		public bool P(string ns,GrowableByteBuffer pos)
 		{
 			return FkE.y(m_eleNS,privFld.S,ns,pos);
 		}
 		
 		public bool O(string ns)
 		{
-			Fpd work = new Fpd();
+			GrowableByteBuffer work = new GrowableByteBuffer();
 			work.m(ns);
 			
 			int i;
@@ -85,7 +85,7 @@ namespace kwo170n
 		
 		public void J(string ns)
 		{
-			Fpd work = new Fpd();
+			GrowableByteBuffer work = new GrowableByteBuffer();
 			
 			work.m(ns);
 			// Searches from the end and removes only the last matching entry.
@@ -111,19 +111,19 @@ namespace kwo170n
 
         public override string ToString()
         {
-            Object buf = new Fpd();
+            Object buf = new GrowableByteBuffer();
             
             
-            ((Fpd)buf).m("XmlElementId:");
-            ((Fpd)buf).S(Ega.K<object,object>((object)privFld.R,"",'ȓ','ɬ'));
+            ((GrowableByteBuffer)buf).m("XmlElementId:");
+            ((GrowableByteBuffer)buf).S(Ega.K<object,object>((object)privFld.R,"",'ȓ','ɬ'));
             
-            ((Fpd)buf).S(" UsedNS:");
-            ((Fpd)buf).S(nXk.Y<object>(m_aul,88,'\u0015'));
+            ((GrowableByteBuffer)buf).S(" UsedNS:");
+            ((GrowableByteBuffer)buf).S(nXk.Y<object>(m_aul,88,'\u0015'));
             
-            ((Fpd)buf).S(" EleNS:");
-            ((Fpd)buf).S(nXk.Y<object>(m_eleNS,681,'ˤ'));
+            ((GrowableByteBuffer)buf).S(" EleNS:");
+            ((GrowableByteBuffer)buf).S(nXk.Y<object>(m_eleNS,681,'ˤ'));
             
-            Object str = ((Fpd)buf).ToString();
+            Object str = ((GrowableByteBuffer)buf).ToString();
             
             return (string)str;
         }

@@ -7,19 +7,19 @@ namespace kwo170n
   {
     internal Fpv name;
     internal FpS Symm;
-    internal Fpd svector;
-    internal Fpd sname;
-    internal Fpd svalue;
+    internal GrowableByteBuffer svector;
+    internal GrowableByteBuffer sname;
+    internal GrowableByteBuffer svalue;
     internal bool Flag;
     internal RSS bCertStore_rss;
     internal ObjectVector EncryptedDataList;
     internal ObjectVector EncryptedKeyList;
     internal Fnn pk;
     internal FkX SEL;
-    internal Fpd EncryptionMethod;
+    internal GrowableByteBuffer EncryptionMethod;
     internal FkQ KeyInfo;
-    internal Fpd sCertName;
-    internal Fpd sCertSubjectStr;
+    internal GrowableByteBuffer sCertName;
+    internal GrowableByteBuffer sCertSubjectStr;
 
     public FkX(object owner, object context)
       : base(owner, context)

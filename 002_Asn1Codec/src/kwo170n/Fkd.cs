@@ -17,7 +17,7 @@ namespace kwo170n
         public Fkd()
         {
             pathData = new dbops.GenericDataAccess.L();
-            Fpd text = new Fpd();
+            GrowableByteBuffer text = new GrowableByteBuffer();
             pathData.f = text;
             singleStep = new FkF();
             ObjectVector steps = new ObjectVector();
@@ -41,7 +41,7 @@ namespace kwo170n
         public int T(string b)
         {
             this.L();
-            Fpd text = new Fpd();
+            GrowableByteBuffer text = new GrowableByteBuffer();
             text.m(b);
             text.C();
             pathData.f.m(b);
@@ -62,7 +62,7 @@ namespace kwo170n
             }
             else if (text.Sv("/"))
             {
-                Fpd segment = new Fpd();
+                GrowableByteBuffer segment = new GrowableByteBuffer();
                 Fpp parts = new Fpp();
                 // Empty segments are skipped, so "a//b" gives the same steps as "a/b". Parsing
                 // stops at the first segment that fails, and that failure code is returned.

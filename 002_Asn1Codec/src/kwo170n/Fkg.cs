@@ -9,14 +9,14 @@ namespace kwo170n
 		
 		private FkE				m_et = null;
 		
-		private Fpd				m_clmsg;
+		private GrowableByteBuffer				m_clmsg;
 		
 		private VectorStack.j privFld;
 		
 		public Fkg()
 		{
 	       privFld   = new VectorStack.j();
-	       m_clmsg   = new Fpd();
+	       m_clmsg   = new GrowableByteBuffer();
 	       v();
 		}
 		
@@ -117,10 +117,10 @@ namespace kwo170n
 		
 		private bool FindName(FkE mo, string name)
 		{
-			Fpd swork;
-			Fpd pwork;
-			Fpd dwork;
-			swork = new Fpd();
+			GrowableByteBuffer swork;
+			GrowableByteBuffer pwork;
+			GrowableByteBuffer dwork;
+			swork = new GrowableByteBuffer();
 			swork.m(name);
 
 			if(swork.Sc(mo.P()))
@@ -128,10 +128,10 @@ namespace kwo170n
 				return (true);
 			}
 
-			pwork = new Fpd();
+			pwork = new GrowableByteBuffer();
 			pwork.S(mo.P());
 			
-			dwork = new Fpd();
+			dwork = new GrowableByteBuffer();
 			dwork.S(":");
 			dwork.S(swork.i());
 

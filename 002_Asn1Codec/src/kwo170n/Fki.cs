@@ -91,16 +91,16 @@ namespace kwo170n
     /// </summary>
     private void StartDecryption()
     {
-      object id = (object) new Fpd();
-      (id as Fpd).m(this.Z("Id"));
-      System.ICloneable dataInfo = (ICloneable) this.FindEncryptedData((id as Fpd).i());
+      object id = (object) new GrowableByteBuffer();
+      (id as GrowableByteBuffer).m(this.Z("Id"));
+      System.ICloneable dataInfo = (ICloneable) this.FindEncryptedData((id as GrowableByteBuffer).i());
       System.ICloneable keyInfo = (ICloneable) this.FindEncryptedKey(((FkQ) dataInfo).l.i());
       System.ICloneable algorithm = (ICloneable) this.Vd(((FkQ) dataInfo).Y.i());
-      object digestMethod = (object) new Fpd();
+      object digestMethod = (object) new GrowableByteBuffer();
       if (keyInfo as FkQ != null)
-        this.w(((FkQ) keyInfo).p.i(), digestMethod as Fpd);
+        this.w(((FkQ) keyInfo).p.i(), digestMethod as GrowableByteBuffer);
       this.VF("Algorithm: " + (string) (algorithm as string));
-      this.VF("DigestMethod Algorithm: " + ((Fpd) digestMethod).i());
+      this.VF("DigestMethod Algorithm: " + ((GrowableByteBuffer) digestMethod).i());
       this.a.Vp((string) (algorithm as string));
       if (keyInfo != null)
         this.a.Vo(((FkQ) keyInfo).n.B.i());
@@ -128,24 +128,24 @@ namespace kwo170n
         (rsa as RZC).Q(useOaep);
         if (useOaep)
         {
-          object mgf = (object) new Fpd();
-          this.D(((FkQ) keyInfo).x.i(), (Fpd) mgf);
-          if ((mgf as Fpd).O() == 0)
-            this.D("http://www.w3.org/2009/xmlenc11#mgf1sha1", mgf as Fpd);
-          (rsa as RZC).r((mgf as Fpd).i());
+          object mgf = (object) new GrowableByteBuffer();
+          this.D(((FkQ) keyInfo).x.i(), (GrowableByteBuffer) mgf);
+          if ((mgf as GrowableByteBuffer).O() == 0)
+            this.D("http://www.w3.org/2009/xmlenc11#mgf1sha1", mgf as GrowableByteBuffer);
+          (rsa as RZC).r((mgf as GrowableByteBuffer).i());
           if (((FkQ) keyInfo).b.O() > 0)
           {
-            object encodedParams = (object) new Fpd();
-            object decodedParams = (object) new Fpd();
-            (encodedParams as Fpd).S(((FkQ) keyInfo).b.i());
-            (encodedParams as Fpd).f();
-            Fnp.X(((Fpd) encodedParams).w(), ((Fpd) encodedParams).O(), (Fpd) decodedParams);
-            (rsa as RZC).m((decodedParams as Fpd).i());
+            object encodedParams = (object) new GrowableByteBuffer();
+            object decodedParams = (object) new GrowableByteBuffer();
+            (encodedParams as GrowableByteBuffer).S(((FkQ) keyInfo).b.i());
+            (encodedParams as GrowableByteBuffer).f();
+            Fnp.X(((GrowableByteBuffer) encodedParams).w(), ((GrowableByteBuffer) encodedParams).O(), (GrowableByteBuffer) decodedParams);
+            (rsa as RZC).m((decodedParams as GrowableByteBuffer).i());
           }
         }
         (rsa as RZC).i((cipherValue as FpS).u());
-        if (((Fpd) digestMethod).O() > 0)
-          (rsa as RZC).w(this.Vb((digestMethod as Fpd).i()));
+        if (((GrowableByteBuffer) digestMethod).O() > 0)
+          (rsa as RZC).w(this.Vb((digestMethod as GrowableByteBuffer).i()));
         else
           (rsa as RZC).w(this.Vb("SHA1"));
         (rsa as RZC).E(this.iuq);

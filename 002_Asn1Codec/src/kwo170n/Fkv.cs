@@ -5,10 +5,10 @@ namespace kwo170n
 {
 	internal class Fkv : FkS
 	{
-		private Fpd inputFile;
-		private Fpd inputUri;
-		private Fpd outputFile;
-		private Fpd outputText;
+		private GrowableByteBuffer inputFile;
+		private GrowableByteBuffer inputUri;
+		private GrowableByteBuffer outputFile;
+		private GrowableByteBuffer outputText;
 		private bool keepOutputText;
 		private bool overwrite;
 		private long charCount;
@@ -16,16 +16,16 @@ namespace kwo170n
 		protected internal StreamWrapperBase h;
 		internal ObjectVector elements;
 		internal ObjectVector filters;
-		internal Fpd matchedFilter;
+		internal GrowableByteBuffer matchedFilter;
 		private Rvw.d state;
 		public Fkv(object ab, object ac) : base(ab, ac)
 		{
 			this.state = new Rvw.d();
-			this.inputFile = new Fpd();
-			this.inputUri = new Fpd();
-			this.outputFile = new Fpd();
-			this.state.o = new Fpd();
-			this.outputText = new Fpd();
+			this.inputFile = new GrowableByteBuffer();
+			this.inputUri = new GrowableByteBuffer();
+			this.outputFile = new GrowableByteBuffer();
+			this.state.o = new GrowableByteBuffer();
+			this.outputText = new GrowableByteBuffer();
 			this.G = null;
 			this.h = null;
 			this.state.D = null;

@@ -19,9 +19,9 @@ namespace kwo170n
 		/// named by signatureMethod and writes the encoded signature value into result. Throws
 		/// error 602 for an unrecognised method, after canonicalization has already run.
 		/// </summary>
-		public void T(string xml, string canonicalizationMethod, bool iRefSkippedAction, bool iSelfClosingBracket, string signatureMethod, RSS key, FpS policy, Fpd result)
+		public void T(string xml, string canonicalizationMethod, bool iRefSkippedAction, bool iSelfClosingBracket, string signatureMethod, RSS key, FpS policy, GrowableByteBuffer result)
 		{
-			Fpd canonicalText = new Fpd();
+			GrowableByteBuffer canonicalText = new GrowableByteBuffer();
 			RZC mac = new RZC(null, new object());
 			Rui dsa = new Rui(null, new object());
 			RZd rsa = new RZd(null, new object());

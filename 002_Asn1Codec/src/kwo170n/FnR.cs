@@ -4,7 +4,7 @@ namespace kwo170n
 {
 	internal sealed class FnR : ICloneable
 	{
-		private Fpd fragment;
+		private GrowableByteBuffer fragment;
 
 		private EQE.W location;
 
@@ -19,9 +19,9 @@ namespace kwo170n
 			// Every constructor allocates the location and its two parts before any setter runs,
 			// so the accessors below never find them unset.
 			location = new EQE.W();
-            location.O = new Fpd();
-            location.V = new Fpd();
-			fragment = new Fpd();
+            location.O = new GrowableByteBuffer();
+            location.V = new GrowableByteBuffer();
+			fragment = new GrowableByteBuffer();
 			int test = port;
 			location.q = test;
 			location.O.m(path);
@@ -38,9 +38,9 @@ namespace kwo170n
 		public FnR(string domain, string path, int port, string fragmentText)
 		{
 			location = new EQE.W();
-            location.O = new Fpd();
-            location.V = new Fpd();
-			fragment = new Fpd();
+            location.O = new GrowableByteBuffer();
+            location.V = new GrowableByteBuffer();
+			fragment = new GrowableByteBuffer();
 			int test = port;
 			location.q = test;
             location.O.m(path);
@@ -54,9 +54,9 @@ namespace kwo170n
 		public FnR()
 		{
 			location = new EQE.W();
-            location.O = new Fpd();
-            location.V = new Fpd();
-			fragment = new Fpd();
+            location.O = new GrowableByteBuffer();
+            location.V = new GrowableByteBuffer();
+			fragment = new GrowableByteBuffer();
 			// Resets to the cleared state: port 0, path "/", empty domain and fragment.
 			K();
 		}

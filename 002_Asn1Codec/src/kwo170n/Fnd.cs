@@ -64,7 +64,7 @@ namespace kwo170n
 					{
 						j = true;
 
-						Fpd ancestorSignature = new Fpd();
+						GrowableByteBuffer ancestorSignature = new GrowableByteBuffer();
 
 						VF("Found Signature element, starting to normalize");
 
@@ -83,7 +83,7 @@ namespace kwo170n
 		/// attributes, then its own namespace declarations. Prefixes with no resolved URI get an
 		/// empty value.
 		/// </summary>
-		private void GetAncestorSignatureValue(string signatureUri, Fpd normalized)
+		private void GetAncestorSignatureValue(string signatureUri, GrowableByteBuffer normalized)
 		{
 			Fpv nameSpaceNames = new Fpv();
 			Fpv nameSpaceUris = new Fpv();
@@ -103,7 +103,7 @@ namespace kwo170n
 				attrValues.C(y(attrNames.w(i), false));
 			}
 
-			Fpd nameSpaceUri = new Fpd();
+			GrowableByteBuffer nameSpaceUri = new GrowableByteBuffer();
 			for (int i = 0; i < nameSpaceNames.r(); i++)
 			{
 				nameSpaceUri.D();
@@ -140,7 +140,7 @@ namespace kwo170n
 			normalized.S(">");
 		}
 
-		private void AppendAttrs(Fpv attrNames, Fpv attrValues, Fpd normalized)
+		private void AppendAttrs(Fpv attrNames, Fpv attrValues, GrowableByteBuffer normalized)
 		{
 			for (int i = 0; i < attrNames.r(); i++)
 			{
@@ -162,7 +162,7 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class FnS : FkL
 	{
-		private Fpd targetPath;
+		private GrowableByteBuffer targetPath;
 		private bool refSkippedAction;
 		private bool selfClosingBracket;
 		private FaZ.y holder;
@@ -267,7 +267,7 @@ namespace kwo170n
 		private void AppendNode()
 		{
 			Fpv attrNames = new Fpv();
-			Fpd sNode = new Fpd();
+			GrowableByteBuffer sNode = new GrowableByteBuffer();
 
 			FkE parser = Q();
 			wC(40, 0);
@@ -293,7 +293,7 @@ namespace kwo170n
 				sNode.S(holder.Q.W.i());
 			}
 
-			Fpd signature = new Fpd();
+			GrowableByteBuffer signature = new GrowableByteBuffer();
             FnF calculator = new FnF();
 
             Fkw rpi = y();
@@ -370,7 +370,7 @@ namespace kwo170n
 			Z();
 			wC(100, 0);
 
-			Fpd newDigestValue = new Fpd();
+			GrowableByteBuffer newDigestValue = new GrowableByteBuffer();
 
 			for (int i = 0; i < this.signature.R.v(); i++)
 			{
@@ -384,7 +384,7 @@ namespace kwo170n
 				newDigestValue.m(calculatedDigestValues.w(i));
 				if (!newDigestValue.Sc(info.f()))
 				{
-					Fpd msg = new Fpd();
+					GrowableByteBuffer msg = new GrowableByteBuffer();
                     if (yx(info.f()) == 0)
 					{
 						msg.m("Cannot find XMLElement \"{1}\" with URI \"{0}\".");
@@ -427,11 +427,11 @@ namespace kwo170n
 			Z();
 			wC(100, 0);
 
-			Fpd newDigestValue = new Fpd();
+			GrowableByteBuffer newDigestValue = new GrowableByteBuffer();
 
 			for (int i = 0; i < this.signature.R.v(); i++)
 			{
-				Fpd msg;
+				GrowableByteBuffer msg;
                 FnH info = (FnH)this.signature.R.r(i);
 
 				if (info.N())
@@ -441,7 +441,7 @@ namespace kwo170n
 
 				if (newDigestValue.Sc(info.f()))
 				{
-					msg = new Fpd();
+					msg = new GrowableByteBuffer();
 					msg.m("Failed to calculate digest value: Cannot find XMLElement \"{1}\" with URI \"{0}\".");
 					msg.uy("{0}", info.w());
                     msg.uy("{1}", info.B());

@@ -11,32 +11,32 @@ namespace kwo170n
 		/// <summary>
 		/// Scratch buffer used when building query paths and element names
 		/// </summary>
-		private Fpd buffer = new Fpd();
+		private GrowableByteBuffer buffer = new GrowableByteBuffer();
 		/// <summary>
 		/// Internal result holder for "Id" attribute of &lt;Signature&gt; element
 		/// </summary>
-		public Fpd a = new Fpd();
+		public GrowableByteBuffer a = new GrowableByteBuffer();
 		/// <summary>
 		/// Internal result holder for "Algorithm" attribute of &lt;CanonicalizationMethod&gt; element
 		/// </summary>
-		public Fpd L = new Fpd();
+		public GrowableByteBuffer L = new GrowableByteBuffer();
 		/// <summary>
 		/// Internal result holder for "Algorithm" attribute of &lt;SignatureMethod&gt; element
 		/// </summary>
-		public Fpd h = new Fpd();
+		public GrowableByteBuffer h = new GrowableByteBuffer();
 		/// <summary>
 		/// Internal result holder for text value of &lt;SignatureValue&gt; element
 		/// </summary>
-		public Fpd i = new Fpd();
+		public GrowableByteBuffer i = new GrowableByteBuffer();
 		/// <summary>
 		/// Signature Xml String
 		/// </summary>
-		public Fpd W = new Fpd();
+		public GrowableByteBuffer W = new GrowableByteBuffer();
 		/// <summary>
 		/// Prefix list of the inclusive namespaces of the canonicalization method. See
 		/// Exclusive XML Canonicalization.(http://www.w3.org/TR/xml-exc-c14n/) 
 		/// </summary>
-		public Fpd ivn = new Fpd();
+		public GrowableByteBuffer ivn = new GrowableByteBuffer();
 
 		/// <summary>
 		/// A list of detailed information for each reference element in the signature element.
@@ -136,11 +136,11 @@ namespace kwo170n
 		/// </summary>
 		public void T()
 		{
-			Fpd buf = new Fpd();
-			Fpd idStr = new Fpd();
-			Fpd outType = new Fpd();
-			Fpd outMask = new Fpd();
-			Fpd certNode = new Fpd();
+			GrowableByteBuffer buf = new GrowableByteBuffer();
+			GrowableByteBuffer idStr = new GrowableByteBuffer();
+			GrowableByteBuffer outType = new GrowableByteBuffer();
+			GrowableByteBuffer outMask = new GrowableByteBuffer();
+			GrowableByteBuffer certNode = new GrowableByteBuffer();
 
             if (a.O() > 0)
 			{
@@ -164,13 +164,13 @@ namespace kwo170n
 				FnH reference = (FnH)R.r(Index);
 				Fpv transforms = new Fpv();
                 Fpv prefixLists = new Fpv();
-				Fpd digestMethod = new Fpd();
+				GrowableByteBuffer digestMethod = new GrowableByteBuffer();
 
 				base.L(reference.S(), ",", transforms);
 				base.i(reference.i(), ",", prefixLists);
 				for (int LinkNameIndex = 0; LinkNameIndex < transforms.r(); LinkNameIndex++)
 				{
-					Fpd Collect = new Fpd();
+					GrowableByteBuffer Collect = new GrowableByteBuffer();
 
 					C(transforms.w(LinkNameIndex), Collect);
 					transforms.D(LinkNameIndex, Collect.i());
@@ -214,7 +214,7 @@ namespace kwo170n
 					// pair a list with the wrong transform.
 					if (transforms.r() == prefixLists.r())
 					{
-						Fpd prefixList = new Fpd();
+						GrowableByteBuffer prefixList = new GrowableByteBuffer();
 						prefixList.m(prefixLists.w(n));
 						prefixList.C();
 						// An InclusiveNamespaces element is written only for a non-empty trimmed
@@ -288,17 +288,17 @@ namespace kwo170n
 					}
 					FnH results = new FnH();
 
-					Fpd baseElement = new Fpd();
-					Fpd uri = new Fpd();
+					GrowableByteBuffer baseElement = new GrowableByteBuffer();
+					GrowableByteBuffer uri = new GrowableByteBuffer();
 
-					Fpd digestAlgorithm = new Fpd();
-					Fpd digestValue = new Fpd();
+					GrowableByteBuffer digestAlgorithm = new GrowableByteBuffer();
+					GrowableByteBuffer digestValue = new GrowableByteBuffer();
 
-					Fpd queryTrans = new Fpd();
-					Fpd CanNamespaces = new Fpd();
+					GrowableByteBuffer queryTrans = new GrowableByteBuffer();
+					GrowableByteBuffer CanNamespaces = new GrowableByteBuffer();
 
-					Fpd transId = new Fpd();
-					Fpd OneCanNamespace = new Fpd();
+					GrowableByteBuffer transId = new GrowableByteBuffer();
+					GrowableByteBuffer OneCanNamespace = new GrowableByteBuffer();
 
 					baseElement.m(GetIndexedPath(nodePath, "/", index));
 
@@ -324,7 +324,7 @@ namespace kwo170n
 							{
 								continue;
 							}
-							Fpd queryTransformNode = new Fpd();
+							GrowableByteBuffer queryTransformNode = new GrowableByteBuffer();
 
 							queryTransformNode.m(GetIndexedPath(baseElement.i(), "/Transforms/", j));
 							reader.XX(queryTransformNode.i());

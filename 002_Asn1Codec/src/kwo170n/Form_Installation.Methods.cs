@@ -159,8 +159,8 @@ namespace kwo170n
         public const int JJ = 60;
         public const int Ji = 95;
 
-        protected internal Fpd iuf;
-        protected internal Fpd iug;
+        protected internal GrowableByteBuffer iuf;
+        protected internal GrowableByteBuffer iug;
 
         protected internal Fkw iuh;
         internal Fkp iui;
@@ -171,15 +171,15 @@ namespace kwo170n
         {
             formatBuffer = new Tu.aau();
 
-            this.formatBuffer.w = new Fpd();
+            this.formatBuffer.w = new GrowableByteBuffer();
 
-            this.iuf = new Fpd();
-            this.iug = new Fpd();
+            this.iuf = new GrowableByteBuffer();
+            this.iug = new GrowableByteBuffer();
 
             iuh = null;
         }
 
-        public void i(string value, Fpd result)
+        public void i(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.itl))
             {
@@ -219,7 +219,7 @@ namespace kwo170n
             }
         }
 
-        public void w(string value, Fpd result)
+        public void w(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.Hc))
                 result.m("");
@@ -233,7 +233,7 @@ namespace kwo170n
                 result.m(FkS.HW);
         }
 
-        public void D(string value, Fpd result)
+        public void D(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.itp))
                 result.m("");
@@ -247,7 +247,7 @@ namespace kwo170n
                 result.m(FkS.HW);
         }
 
-        public void O(string value, Fpd result)
+        public void O(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.itx))
                 result.m(FkS.Hg);
@@ -263,7 +263,7 @@ namespace kwo170n
                 result.m(FkS.Hn);
         }
 
-        public void a(string value, Fpd result)
+        public void a(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.itr))
                 result.m(FkS.HO);
@@ -275,7 +275,7 @@ namespace kwo170n
                 result.m(FkS.He);
         }
 
-        public void C(string value, Fpd result)
+        public void C(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.Hq))
                 result.m(FkS.itu);
@@ -297,7 +297,7 @@ namespace kwo170n
                 result.m(value);
         }
 
-        public void T(string value, Fpd result)
+        public void T(string value, GrowableByteBuffer result)
         {
             if (wi(value, Hc))
                 result.m(FkS.Hc);
@@ -313,7 +313,7 @@ namespace kwo170n
                 result.m(FkS.HY);
         }
 
-        public void S(string value, Fpd result)
+        public void S(string value, GrowableByteBuffer result)
         {
             if (wi(value, Hc))
                 result.m("");
@@ -329,7 +329,7 @@ namespace kwo170n
                 result.m("");
         }
 
-        public void X(string value, Fpd result)
+        public void X(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.Hg))
                 result.m(FkS.itx);
@@ -345,7 +345,7 @@ namespace kwo170n
                 result.m(FkS.q);
         }
 
-        public void H(string value, Fpd result)
+        public void H(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.HO))
                 result.m(FkS.itr);
@@ -374,7 +374,7 @@ namespace kwo170n
             return 0;
         }
 
-        public void f(int index, Fpd result)
+        public void f(int index, GrowableByteBuffer result)
         {
             if (index == 0)
                 result.m(FkS.Hg);
@@ -392,7 +392,7 @@ namespace kwo170n
                 result.m(FkS.Hg);
         }
 
-        public static void v(string value, Fpd result)
+        public static void v(string value, GrowableByteBuffer result)
         {
             if (wi(value, FkS.Hu))
                 result.m(FkS.itp);
@@ -432,7 +432,7 @@ namespace kwo170n
             return name;
         }
 
-        public void g(string value, Fpd result)
+        public void g(string value, GrowableByteBuffer result)
         {
             if (wi(value, cg))
                 result.m(cY);
@@ -462,7 +462,7 @@ namespace kwo170n
                 return 0;
         }
 
-        public void K(int index, Fpd result)
+        public void K(int index, GrowableByteBuffer result)
         {
             if (index == 0)
                 result.m(FkS.cD);
@@ -487,7 +487,7 @@ namespace kwo170n
             return 0;
         }
 
-        public void a(string qualifiedName, Fpd prefix, Fpd localName)
+        public void a(string qualifiedName, GrowableByteBuffer prefix, GrowableByteBuffer localName)
         {
             int separatorIndex;
 
@@ -514,7 +514,7 @@ namespace kwo170n
 
         public void L(string text, string delimiters, Fpv items)
         {
-            Fpd token = new Fpd();
+            GrowableByteBuffer token = new GrowableByteBuffer();
             Fpp tokenizer = new Fpp();
 
             items.C();
@@ -532,7 +532,7 @@ namespace kwo170n
 
         public void i(string text, string delimiters, Fpv items)
         {
-            Fpd token = new Fpd();
+            GrowableByteBuffer token = new GrowableByteBuffer();
             Fpp tokenizer = new Fpp();
 
             items.C();
@@ -549,7 +549,7 @@ namespace kwo170n
             }
         }
 
-        public void f(Fpv items, string separator, Fpd result)
+        public void f(Fpv items, string separator, GrowableByteBuffer result)
         {
             result.D();
 
@@ -564,7 +564,7 @@ namespace kwo170n
 
         public static bool wi(string left, string right)
         {
-            Fpd text = new Fpd();
+            GrowableByteBuffer text = new GrowableByteBuffer();
 
             text.m(left);
 
@@ -573,7 +573,7 @@ namespace kwo170n
 
         public bool ww(string left, string right)
         {
-            Fpd text = new Fpd();
+            GrowableByteBuffer text = new GrowableByteBuffer();
 
             text.m(left);
 
@@ -606,7 +606,7 @@ namespace kwo170n
 
         public string w(string format, string arg0, string arg1, int arg2)
         {
-            Fpd number = new Fpd();
+            GrowableByteBuffer number = new GrowableByteBuffer();
 
             number.T(arg2);
             formatBuffer.w.m(format);
@@ -661,7 +661,7 @@ namespace kwo170n
 
         public string wb(string format, int value)
         {
-            Fpd number = new Fpd();
+            GrowableByteBuffer number = new GrowableByteBuffer();
 
             number.T(value);
 
@@ -791,7 +791,7 @@ namespace kwo170n
             }
         }
 
-        public void N(RYQ reader, string name, string attribute, Fpd result)
+        public void N(RYQ reader, string name, string attribute, GrowableByteBuffer result)
         {
             if (reader.Xy(name))
             {
@@ -800,7 +800,7 @@ namespace kwo170n
             }
         }
 
-        public void m(RYQ reader, string name, Fpd result)
+        public void m(RYQ reader, string name, GrowableByteBuffer result)
         {
             if (reader.Xy(name))
             {
@@ -809,7 +809,7 @@ namespace kwo170n
             }
         }
 
-        public void J(RYQ reader, string name, Fpd result)
+        public void J(RYQ reader, string name, GrowableByteBuffer result)
         {
             if (reader.Xy(name))
             {
@@ -835,7 +835,7 @@ namespace kwo170n
             return aR.h<string>(settings.DG(), '˂', 'ʧ') > 0 || settings.S().Length > 0 || aR.h<string>(settings.DS(), 'ŉ', 'Ĭ') > 0;
         }
 
-        public void zx(Fpd result)
+        public void zx(GrowableByteBuffer result)
         {
             RMM tempFile = RMM.P("ipw", "tmp");
 

@@ -643,7 +643,7 @@ namespace kwo170n
         internal sealed class Pair
         {
             internal FpS First;
-            internal Fpd Second;
+            internal GrowableByteBuffer Second;
 
             internal Pair()
             {

@@ -1,9 +1,9 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// A byte buffer (its callers hand it on where an Fpd is taken).
+	/// A byte buffer (its callers hand it on where an GrowableByteBuffer is taken).
 	/// </summary>
-	internal class FpS : Fpd
+	internal class FpS : GrowableByteBuffer
 	{
 		/// <summary>
 		/// The native handle EMT keeps.

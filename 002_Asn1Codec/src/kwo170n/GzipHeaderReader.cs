@@ -12,7 +12,7 @@ namespace kwo170n
         internal const int StateHeaderCrc = 160;
         internal int flags = 0;
         internal int state = 100;
-        internal kwo170n.Fpd checksum = new kwo170n.Fpd();
+        internal kwo170n.GrowableByteBuffer checksum = new kwo170n.GrowableByteBuffer();
 
         public GzipHeaderReader()
         {

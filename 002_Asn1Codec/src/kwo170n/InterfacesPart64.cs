@@ -14,9 +14,9 @@ namespace kwo170n
 {
 internal interface FEC
 {
-	void zA(Fpd fpd);
+	void zA(GrowableByteBuffer fpd);
 
-	void zl(Fpd fpd);
+	void zl(GrowableByteBuffer fpd);
 }
 
 internal interface FEE

@@ -7,21 +7,21 @@ namespace kwo170n
   internal abstract class RZw : Asn1Codec.KeyBase
   {
     
-    private Fpd critical;
+    private GrowableByteBuffer critical;
     
-    private Fpd jsonWebKey;
+    private GrowableByteBuffer jsonWebKey;
     
-    private Fpd jwkSetUrl;
+    private GrowableByteBuffer jwkSetUrl;
     
-    private Fpd keyId;
+    private GrowableByteBuffer keyId;
     
-    private Fpd certChain;
+    private GrowableByteBuffer certChain;
     
-    private Fpd certThumbprint;
+    private GrowableByteBuffer certThumbprint;
     
-    private Fpd certUrl;
+    private GrowableByteBuffer certUrl;
     
-    private Fpd encodedHeader;
+    private GrowableByteBuffer encodedHeader;
     
     private Fpv understoodParams;
     
@@ -39,24 +39,24 @@ namespace kwo170n
     {
 	    // Every holder must exist before ResetFields runs, because it calls D() on each of them
 	    // and a missing one would throw NullReferenceException.
-	    Fpd local0 = new Fpd();
+	    GrowableByteBuffer local0 = new GrowableByteBuffer();
 	    this.headerParts.R = local0;
-	    this.critical = new Fpd();
-	    this.jsonWebKey = new Fpd();
-	    this.jwkSetUrl = new Fpd();
-	    this.keyId = new Fpd();
-	    Fpd local1 = new Fpd();
+	    this.critical = new GrowableByteBuffer();
+	    this.jsonWebKey = new GrowableByteBuffer();
+	    this.jwkSetUrl = new GrowableByteBuffer();
+	    this.keyId = new GrowableByteBuffer();
+	    GrowableByteBuffer local1 = new GrowableByteBuffer();
 	    this.headerParts.drh = local1;
-	    this.certChain = new Fpd();
-	    this.certThumbprint = new Fpd();
-	    Fpd local2 = new Fpd();
+	    this.certChain = new GrowableByteBuffer();
+	    this.certThumbprint = new GrowableByteBuffer();
+	    GrowableByteBuffer local2 = new GrowableByteBuffer();
 	    this.headerParts.h = local2;
-	    this.certUrl = new Fpd();
-	    Fpd local3 = new Fpd();
+	    this.certUrl = new GrowableByteBuffer();
+	    GrowableByteBuffer local3 = new GrowableByteBuffer();
 	    this.headerParts.J = local3;
-	    Fpd local4 = new Fpd();
+	    GrowableByteBuffer local4 = new GrowableByteBuffer();
 	    this.headerParts.G = local4;
-	    this.encodedHeader = new Fpd();
+	    this.encodedHeader = new GrowableByteBuffer();
 	    ObjectVector local5 = new ObjectVector();
 	    this.headerParts.I = local5;
 	    Fpv local6 = new Fpv();
@@ -244,7 +244,7 @@ namespace kwo170n
 		// makes the other setters have no effect on the output until BT clears it.
 		if ((this.encodedHeader.O() > 0))
 	    {
-		    Fpd m1 = new Fpd();
+		    GrowableByteBuffer m1 = new GrowableByteBuffer();
 		    Fnp.J(this.encodedHeader.i(), m1);
 		    return m1.i();
 	    }
@@ -299,13 +299,13 @@ namespace kwo170n
 	    // values.
 	    if ((this.headerParts.J.O() > 0))
 	    {
-		    Fpd m3 = new Fpd();
+		    GrowableByteBuffer m3 = new GrowableByteBuffer();
 		    Fnp.C(this.headerParts.J.w(), 0, this.headerParts.J.O(), m3);
 		    RZw.O(m2, "iv", m3.i(), 2);
 	    }
 	    if ((this.headerParts.G.O() > 0))
 	    {
-		    Fpd m4 = new Fpd();
+		    GrowableByteBuffer m4 = new GrowableByteBuffer();
 		    Fnp.C(this.headerParts.G.w(), 0, this.headerParts.G.O(), m4);
 		    RZw.O(m2, "tag", m4.i(), 2);
 	    }
@@ -322,12 +322,12 @@ namespace kwo170n
 		    m6.T(m7.S(), m7.P(), m7.B());
 	    }
 	    m6.tL();
-	    Fpd m8 = new Fpd();
+	    GrowableByteBuffer m8 = new GrowableByteBuffer();
 	    m8.m(m6.i());
 	    return m8.i();
     }
     
-    public void wU(Fpd outStream)
+    public void wU(GrowableByteBuffer outStream)
     {
 	    // The same precedence as ToString: stored encoded text is written as it is, otherwise the
 	    // header is built.
@@ -515,7 +515,7 @@ namespace kwo170n
     /// Copies the input in 128 KiB chunks until the read returns zero or less. An IOException is
     /// rethrown as CodedException code 113.
     /// </summary>
-    public static void m(StreamWrapperBase input, Fpd output)
+    public static void m(StreamWrapperBase input, GrowableByteBuffer output)
     {
 	    var read = 0;
 	    byte[] buffer = new byte[131072];
@@ -569,7 +569,7 @@ namespace kwo170n
     
     public const int V = 9;
     
-    private Fpd password;
+    private GrowableByteBuffer password;
     
     private int hashAlg;
     
@@ -589,9 +589,9 @@ namespace kwo170n
       base(context)
     {
 	    this.keyState = new Fdv.W();
-	    this.password = new Fpd();
-	    this.F = new Fpd();
-	    Fpd local0 = new Fpd();
+	    this.password = new GrowableByteBuffer();
+	    this.F = new GrowableByteBuffer();
+	    GrowableByteBuffer local0 = new GrowableByteBuffer();
 	    this.keyState.H = local0;
 	    this.e = null;
 	    if ((controls is FEn))
@@ -681,9 +681,9 @@ namespace kwo170n
 		{
 			if (encodeKey)
 		    {
-			    Fpd decodedKey = new Fpd();
+			    GrowableByteBuffer decodedKey = new GrowableByteBuffer();
 			    decodedKey.u(keyState.H.w(), keyState.H.O());
-			    Fpd encodedKey = new Fpd();
+			    GrowableByteBuffer encodedKey = new GrowableByteBuffer();
 			    Fnp.X(decodedKey.w(), decodedKey.O(), encodedKey);
 			    return ((byte[]) encodedKey.w());
 		    }
@@ -911,7 +911,7 @@ namespace kwo170n
     
     protected internal StreamWrapperBase R;
     
-    protected internal Fpd t;
+    protected internal GrowableByteBuffer t;
     
     protected internal FpS isi;
     
@@ -946,9 +946,9 @@ namespace kwo170n
 	    this.poly1305 = new RnQ();
 	    this.b = null;
 	    this.R = null;
-	    this.t = new Fpd();
+	    this.t = new GrowableByteBuffer();
 	    this.isi = new FpS();
-	    Fpd local0 = new Fpd();
+	    GrowableByteBuffer local0 = new GrowableByteBuffer();
 	    this.macState.Q = local0;
 	    this.polyKey = new FpS();
 	    this.closeInput = false;
@@ -991,7 +991,7 @@ namespace kwo170n
 	    if ((encodeMac || encoded))
 	    {
 	      {
-		      Fpd cachedBytes = new Fpd();
+		      GrowableByteBuffer cachedBytes = new GrowableByteBuffer();
 		      cachedBytes.y(macState.Q.i(), macState.Q.O());
 		      if ((encodeMac && !encoded))
 		      {

@@ -117,7 +117,7 @@ namespace kwo170n
         public String T(String str)
         {
             MelmeTro.FeedOps.Join.t<StringBuilder>(this.data.f, 0, 46, 53);
-            Fpd number = new Fpd();
+            GrowableByteBuffer number = new GrowableByteBuffer();
             number.m(str);
             number.a();
             object result;

@@ -23,7 +23,7 @@ namespace kwo170n
         }
         internal sealed class DriverEntry
         {
-            internal Fpd Driver;
+            internal GrowableByteBuffer Driver;
             internal int Index;
             internal bool Enabled;
             internal DriverEntry() { }

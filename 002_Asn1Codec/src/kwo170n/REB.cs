@@ -13,7 +13,7 @@ internal sealed class REB : REY
 		{
 			internal RuC K;
 
-			internal Fpd gcu;
+			internal GrowableByteBuffer gcu;
 		}
 
 public REB()

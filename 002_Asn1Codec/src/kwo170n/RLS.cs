@@ -207,7 +207,7 @@ namespace kwo170n {
             if (TextByteUtil.ca(value)) {
                 return "";
             }
-            Fpd decoder = new Fpd();
+            GrowableByteBuffer decoder = new GrowableByteBuffer();
             decoder.m(value);
             decoder.v();
             return decoder.i();

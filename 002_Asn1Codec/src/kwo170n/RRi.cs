@@ -50,7 +50,7 @@ namespace kwo170n
 
 			internal int a;
 
-			internal Fpd B;
+			internal GrowableByteBuffer B;
 
 			internal bool j;
 

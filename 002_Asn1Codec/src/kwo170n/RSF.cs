@@ -84,7 +84,7 @@ namespace kwo170n
 			if (!Q())
 				return "";
 
-			var writer = new Fpd();
+			var writer = new GrowableByteBuffer();
 
 			RdZ.O(writer, "BEGIN", "VTIMEZONE");
 			RdZ.O(writer, "TZID", zone.f);

@@ -409,7 +409,7 @@ namespace kwo170n
 			{
 				throw new CodedException(t, "The ServerAuthURL property must be set before calling this method.");
 			}
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			fpd.S("client_id=");
 			fpd.Dc(this.settings.D);
 			if (!RTg.IsEmpty(this.scope))
@@ -444,7 +444,7 @@ namespace kwo170n
 			{
 				throw new CodedException(809, "No AuthorizationCode specified. Call GetAuthorizationURL first to populate AuthorizationCode automatically.");
 			}
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			fpd.S("code=");
 			fpd.Dc(this.settings.r);
 			fpd.S("&client_id=");
@@ -490,7 +490,7 @@ namespace kwo170n
 			{
 				throw new CodedException(s, "The ServerTokenURL property must be set before calling this method.");
 			}
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			if (base.tt == 5)
 			{
 				fpd.S("grant_type=");
@@ -899,7 +899,7 @@ namespace kwo170n
 		}
 		private void AuthorizePassword()
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			fpd.S("grant_type=password");
 			fpd.S("&username=");
 			fpd.Dc(this.settings.D);
@@ -933,7 +933,7 @@ namespace kwo170n
 		}
 		private void AuthorizeClientCredentials()
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			fpd.S("grant_type=client_credentials");
 			if (aR.h(this.scope, 'ͣ', '̆') > 0)
 			{
@@ -1227,7 +1227,7 @@ namespace kwo170n
 				this.RequestDeviceCode();
 				return this.GetResponseParam("verification_url");
 			}
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			fpd.m(this.settings.B);
 			if (MelmeTro.OdataOps.DeleteTable.t(this.settings.B, "?", 467, 409) >= 0)
 			{

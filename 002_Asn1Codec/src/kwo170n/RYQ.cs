@@ -1489,7 +1489,7 @@ namespace kwo170n
         /// Reads an attribute at a path into the result. The result is cleared first and stays
         /// empty on a missing path or any error, because every exception is swallowed.
         /// </summary>
-        public void E(string xpath, string attribute, Fpd result)
+        public void E(string xpath, string attribute, GrowableByteBuffer result)
         {
             try
             {
@@ -1505,7 +1505,7 @@ namespace kwo170n
             }
         }
 
-        public void N(string xpath, Fpd result)
+        public void N(string xpath, GrowableByteBuffer result)
         {
             try
             {

@@ -3,10 +3,10 @@ namespace kwo170n
 	internal sealed class RZL
 	{
 		public FEp y = new FEp();
-		public Fpd Q = new Fpd();
-		public Fpd irf = new Fpd();
-		public Fpd c = new Fpd();
-		public Fpd V = new Fpd();
+		public GrowableByteBuffer Q = new GrowableByteBuffer();
+		public GrowableByteBuffer irf = new GrowableByteBuffer();
+		public GrowableByteBuffer c = new GrowableByteBuffer();
+		public GrowableByteBuffer V = new GrowableByteBuffer();
 
 		/// <summary>
 		/// Clears every field in place; the holder objects themselves are kept.

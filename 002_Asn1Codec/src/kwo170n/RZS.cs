@@ -6,8 +6,8 @@ namespace kwo170n
 	internal sealed class RZS : Asn1Codec.KeyBase
 	{
 		private int kind;
-		private Fpd name = new Fpd();
-		private Fpd value = new Fpd();
+		private GrowableByteBuffer name = new GrowableByteBuffer();
+		private GrowableByteBuffer value = new GrowableByteBuffer();
 
 		public RZS()
 		{
@@ -73,8 +73,8 @@ namespace kwo170n
 		public override object Clone()
 		{
 			RZS copy = (RZS)this.MemberwiseClone();
-			copy.name = new Fpd();
-			copy.value = new Fpd();
+			copy.name = new GrowableByteBuffer();
+			copy.value = new GrowableByteBuffer();
 			if (this.S() != null)
 			{
 				copy.name.m(this.S());

@@ -21,8 +21,8 @@ namespace kwo170n
         }
 
         public FET q = new FET();
-        public Fpd V = new Fpd();
-        public Fpd U = new Fpd();
+        public GrowableByteBuffer V = new GrowableByteBuffer();
+        public GrowableByteBuffer U = new GrowableByteBuffer();
 
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct m

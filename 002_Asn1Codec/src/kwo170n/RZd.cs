@@ -43,9 +43,9 @@ namespace kwo170n
 		protected internal HashAlgorithm iqv;
 		protected internal Fni iqw;
 		protected internal StreamWrapperBase iqx;
-		protected internal Fpd iqy;
+		protected internal GrowableByteBuffer iqy;
 		protected internal FpS x;
-		private Fpd hashValue;
+		private GrowableByteBuffer hashValue;
 		private long totalBytes;
 		private long processedBytes;
 		private bool encodeOutput;
@@ -59,10 +59,10 @@ namespace kwo170n
 			this.keyedState = new Mw.J();
 			this.iqw = null;
 			this.iqx = null;
-			this.iqy = new Fpd();
+			this.iqy = new GrowableByteBuffer();
 			this.x = new FpS();
-			this.hashValue = new Fpd();
-			this.keyedState.c = new Fpd();
+			this.hashValue = new GrowableByteBuffer();
+			this.keyedState.c = new GrowableByteBuffer();
 			this.closeInput = false;
 			this.closeInputAfterProcessing = true;
 			if (listener is Fni)
@@ -102,7 +102,7 @@ namespace kwo170n
 			bool notRawLength = this.hashValue.O() != this.B() / 8;
 			if (this.encodeOutput || notRawLength)
 			{
-				Fpd copy = new Fpd();
+				GrowableByteBuffer copy = new GrowableByteBuffer();
 				copy.u(this.hashValue.w(), this.hashValue.O());
 				if (this.encodeOutput && !notRawLength)
 				{

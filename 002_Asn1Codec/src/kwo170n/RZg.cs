@@ -27,7 +27,7 @@ namespace kwo170n
 		public RZg(object listener, object owner) : base(owner)
 		{
 			this.settings = new FEB.akm();
-			this.settings.T = new Fpd();
+			this.settings.T = new GrowableByteBuffer();
 			this.settings.H = new FpS();
 			this.settings.P = new FpS();
 			this.listener = null;
@@ -213,7 +213,7 @@ namespace kwo170n
 			{
 				if (request.a())
 				{
-					Fpd sArray = new Fpd();
+					GrowableByteBuffer sArray = new GrowableByteBuffer();
 					this.GetRC4SArray(sArray);
 					return TwoPartConcatProxy.B<string, string>("", sArray.i(), 'έ', 957);
 				}
@@ -331,7 +331,7 @@ namespace kwo170n
 		/// Only source 4 has an S-array. Before initialisation it is computed from a fresh
 		/// generator seeded like the real one, so the live generator is left untouched.
 		/// </summary>
-		private void GetRC4SArray(Fpd target)
+		private void GetRC4SArray(GrowableByteBuffer target)
 		{
 			if (this.settings.V == 4)
 			{

@@ -17,7 +17,7 @@ namespace kwo170n
         /// place.
         /// </summary>
         private RZT parts;
-        private Fpd inputFile;
+        private GrowableByteBuffer inputFile;
         private bool overwrite;
         private long inputLength;
         private bool closeInput;
@@ -37,10 +37,10 @@ namespace kwo170n
         {
             state = new uC.abu();
             parts = new RZT();
-            state.i = new Fpd();
-            state.l = new Fpd();
-            inputFile = new Fpd();
-            state.j = new Fpd();
+            state.i = new GrowableByteBuffer();
+            state.l = new GrowableByteBuffer();
+            inputFile = new GrowableByteBuffer();
+            state.j = new GrowableByteBuffer();
             state.C = new FpS();
             state.V = null;
             state.N = new ObjectVector();
@@ -343,7 +343,7 @@ namespace kwo170n
             OpenStreams();
             try
             {
-                Fpd serialized = new Fpd();
+                GrowableByteBuffer serialized = new GrowableByteBuffer();
                 RZa.m(inputStream, serialized);
                 ParseSerialized(serialized.i(), parts);
                 VerifySignature(parts);
@@ -364,7 +364,7 @@ namespace kwo170n
             OpenStreams();
             try
             {
-                Fpd serialized = new Fpd();
+                GrowableByteBuffer serialized = new GrowableByteBuffer();
                 RZa.m(inputStream, serialized);
                 ParseSerialized(serialized.i(), parts);
                 WritePayload();
@@ -478,7 +478,7 @@ namespace kwo170n
         /// </summary>
         private void WriteCompact(RZT token)
         {
-            Fpd output = new Fpd();
+            GrowableByteBuffer output = new GrowableByteBuffer();
             if (state.D != 0)
             {
                 throw new CodedException(206, "JSON Serialization is not supported.");
@@ -548,7 +548,7 @@ namespace kwo170n
         /// </summary>
         private void ParseHeader(string encodedHeader, FET header)
         {
-            Fpd json = new Fpd();
+            GrowableByteBuffer json = new GrowableByteBuffer();
             RXH.a<System.Collections.ArrayList>(state.N, 542, 610);
             header.VW();
             header.wF(encodedHeader);
@@ -556,7 +556,7 @@ namespace kwo170n
             // JSON paths here are 1-based; the loop walks the top-level members /json/[1], [2], …
             // until a lookup fails.
             int index = 1;
-            Fpd path = new Fpd();
+            GrowableByteBuffer path = new GrowableByteBuffer();
             Rpk parser = new Rpk(null, new object());
             parser.w(json.i());
             parser.f(true);
@@ -567,7 +567,7 @@ namespace kwo170n
             bool found = parser.fb(path.i());
             while (found)
             {
-                Fpd name = new Fpd();
+                GrowableByteBuffer name = new GrowableByteBuffer();
                 name.m(parser.WQ());
                 string value = (string)(object)parser.WS();
                 int type = parser.WJ();
@@ -582,7 +582,7 @@ namespace kwo170n
                     // certificate is used.
                     if (header.VG())
                     {
-                        Fpd message = new Fpd();
+                        GrowableByteBuffer message = new GrowableByteBuffer();
                         message.S("Unsupported algorithm ");
                         message.S(value);
                         throw new CodedException(206, message.i());
@@ -664,7 +664,7 @@ namespace kwo170n
         /// Signing input is the encoded header, '.', then the base64url payload. Sign and verify
         /// must build it the same way or signatures won't match.
         /// </summary>
-        private static void AppendSigningInput(RZT token, Fpd output)
+        private static void AppendSigningInput(RZT token, GrowableByteBuffer output)
         {
             token.q.wU(output);
             output.SD('.');
@@ -673,7 +673,7 @@ namespace kwo170n
 
         private static byte[] ComputeHmac(RZT token, byte[] key)
         {
-            Fpd signingInput = new Fpd();
+            GrowableByteBuffer signingInput = new GrowableByteBuffer();
             AppendSigningInput(token, signingInput);
             int algorithm = token.q.Vt();
             RZd mac = new RZd(null, new object());
@@ -717,7 +717,7 @@ namespace kwo170n
             // bits) needs at least 48 bytes, so a 32-byte key is rejected.
             if (key.Length < bits / 8)
             {
-                Fpd message = new Fpd();
+                GrowableByteBuffer message = new GrowableByteBuffer();
                 message.S("The Key length must be at least ");
                 message.T(bits);
                 message.S(" bits.");
@@ -782,7 +782,7 @@ namespace kwo170n
 
         private static void SignRsa(RSS certificate, RZT token)
         {
-            Fpd signingInput = new Fpd();
+            GrowableByteBuffer signingInput = new GrowableByteBuffer();
             AppendSigningInput(token, signingInput);
             RZC signer = new RZC(null, new object());
             signer.E(certificate);
@@ -798,7 +798,7 @@ namespace kwo170n
             {
                 return false;
             }
-            Fpd signingInput = new Fpd();
+            GrowableByteBuffer signingInput = new GrowableByteBuffer();
             AppendSigningInput(token, signingInput);
             RZC verifier = new RZC(null, new object());
             verifier.J(certificate);
@@ -860,7 +860,7 @@ namespace kwo170n
 
         private static void SignEcdsa(RZn key, RZT token)
         {
-            Fpd signingInput = new Fpd();
+            GrowableByteBuffer signingInput = new GrowableByteBuffer();
             AppendSigningInput(token, signingInput);
             RZk signer = new RZk(null, new object());
             ConfigureEcdsa(signer, token.q.Vt());
@@ -876,7 +876,7 @@ namespace kwo170n
             {
                 return false;
             }
-            Fpd signingInput = new Fpd();
+            GrowableByteBuffer signingInput = new GrowableByteBuffer();
             AppendSigningInput(token, signingInput);
             RZk verifier = new RZk(null, new object());
             ConfigureEcdsa(verifier, token.q.Vt());

@@ -18,26 +18,26 @@ namespace kwo170n
 		public const int ipp = 9;
 
 		private EZO provider;
-		private Fpd hashValue;
-		private Fpd sharedSecret;
+		private GrowableByteBuffer hashValue;
+		private GrowableByteBuffer sharedSecret;
 		private int hashAlgorithm;
 		private int kdfAlgorithm;
 		private FnO eventSink;
 		protected internal StreamWrapperBase h;
-		private Fpd outputData;
+		private GrowableByteBuffer outputData;
 		private long totalBytes;
 		private long processedBytes;
 		private RSS signerCertificate;
 		private bool closeInput;
 		private bool closeInputAfterProcessing;
-		private Fpd hmacKey;
-		private Fpd tlsSeed;
+		private GrowableByteBuffer hmacKey;
+		private GrowableByteBuffer tlsSeed;
 		private int keySize;
-		private Fpd keyBlob;
-		private Fpd algorithmId;
-		private Fpd partyUInfo;
-		private Fpd partyVInfo;
-		private Fpd kdfOptionalInfo;
+		private GrowableByteBuffer keyBlob;
+		private GrowableByteBuffer algorithmId;
+		private GrowableByteBuffer partyUInfo;
+		private GrowableByteBuffer partyVInfo;
+		private GrowableByteBuffer kdfOptionalInfo;
 		private int eciesSymAlg;
 		private int eciesKdfType;
 		private bool usePlainSignature;
@@ -52,33 +52,33 @@ namespace kwo170n
 			state.o = new RZn();
 			state.W = new RZn();
 			state.r = new RZn();
-			state.h = new Fpd();
-			hashValue = new Fpd();
-			sharedSecret = new Fpd();
+			state.h = new GrowableByteBuffer();
+			hashValue = new GrowableByteBuffer();
+			sharedSecret = new GrowableByteBuffer();
 			eventSink = null;
 			h = null;
-			state.e = new Fpd();
-			state.I = new Fpd();
-			outputData = new Fpd();
+			state.e = new GrowableByteBuffer();
+			state.I = new GrowableByteBuffer();
+			outputData = new GrowableByteBuffer();
 			state.U = null;
 			signerCertificate = null;
 			closeInput = false;
 			closeInputAfterProcessing = true;
-			state.B = new Fpd();
-			state.V = new Fpd();
-			hmacKey = new Fpd();
-			state.y = new Fpd();
-			tlsSeed = new Fpd();
-			state.t = new Fpd();
-			keyBlob = new Fpd();
-			algorithmId = new Fpd();
-			partyUInfo = new Fpd();
-			partyVInfo = new Fpd();
-			state.n = new Fpd();
-			state.m = new Fpd();
-			kdfOptionalInfo = new Fpd();
-			state.x = new Fpd();
-			state.C = new Fpd();
+			state.B = new GrowableByteBuffer();
+			state.V = new GrowableByteBuffer();
+			hmacKey = new GrowableByteBuffer();
+			state.y = new GrowableByteBuffer();
+			tlsSeed = new GrowableByteBuffer();
+			state.t = new GrowableByteBuffer();
+			keyBlob = new GrowableByteBuffer();
+			algorithmId = new GrowableByteBuffer();
+			partyUInfo = new GrowableByteBuffer();
+			partyVInfo = new GrowableByteBuffer();
+			state.n = new GrowableByteBuffer();
+			state.m = new GrowableByteBuffer();
+			kdfOptionalInfo = new GrowableByteBuffer();
+			state.x = new GrowableByteBuffer();
+			state.C = new GrowableByteBuffer();
 			if (events is FnO)
 			{
 				eventSink = (FnO)events;
@@ -155,7 +155,7 @@ namespace kwo170n
 		{
 			return outputData.w() as byte[];
 		}
-		public void m(Fpd value)
+		public void m(GrowableByteBuffer value)
 		{
 			value.D();
 			Fnp.X(outputData.w(), outputData.O(), value);
@@ -199,13 +199,13 @@ namespace kwo170n
 		}
 		public string a()
 		{
-			Fpd encoded = new Fpd();
+			GrowableByteBuffer encoded = new GrowableByteBuffer();
 			Fnp.X(hmacKey.w(), hmacKey.O(), encoded);
 			return encoded.i();
 		}
 		public void ys(string value)
 		{
-			Fpd blob = new Fpd();
+			GrowableByteBuffer blob = new GrowableByteBuffer();
 			blob.m(value);
 			// A value whose first two characters pass Fnp.r is decoded as hex and loaded into a
 			// fresh provider with the configured curve. Otherwise the provider's current key is
@@ -237,7 +237,7 @@ namespace kwo170n
 		}
 		public string i(bool includePrivate, bool forKeyAgreement)
 		{
-			Fpd blob = new Fpd();
+			GrowableByteBuffer blob = new GrowableByteBuffer();
 			keyBlob.D();
 			blob.SR(provider.u(includePrivate, forKeyAgreement));
 			Fnp.X(blob.w(), blob.O(), keyBlob);
@@ -629,7 +629,7 @@ namespace kwo170n
 			}
 			else if (setting.a() && setting.y("getHexOutputMessage"))
 			{
-				Fpd message = new Fpd();
+				GrowableByteBuffer message = new GrowableByteBuffer();
 				m(message);
 				result = message.i();
 			}
@@ -909,7 +909,7 @@ namespace kwo170n
 				// VerifyHash decode it again before use.
 				if (state.D)
 				{
-					Fpd encoded = new Fpd();
+					GrowableByteBuffer encoded = new GrowableByteBuffer();
 					Fnp.X(hashValue.w(), hashValue.O(), encoded);
 					hashValue.g(encoded.w(), encoded.O());
 				}
@@ -986,7 +986,7 @@ namespace kwo170n
 				throw new CodedException(304, "Error writing data.");
 			}
 		}
-		private void ComputeHash(Fpd digest)
+		private void ComputeHash(GrowableByteBuffer digest)
 		{
 			string hashName = this.GetHashName(hashAlgorithm);
 			// Input is hashed in 256 KiB blocks (262144 bytes), with a progress callback after
@@ -1032,7 +1032,7 @@ namespace kwo170n
 		}
 		private void SignHash()
 		{
-			Fpd hash = new Fpd();
+			GrowableByteBuffer hash = new GrowableByteBuffer();
 			state.h.D();
 			LoadKey();
 			provider.E(usePlainSignature);
@@ -1050,7 +1050,7 @@ namespace kwo170n
 			{
 				if (state.D)
 				{
-					Fpd signature = new Fpd();
+					GrowableByteBuffer signature = new GrowableByteBuffer();
 					signature.SR(provider.Fa(hash.w()));
 					Fnp.X(signature.w(), signature.O(), state.h);
 				}
@@ -1066,8 +1066,8 @@ namespace kwo170n
 		}
 		private bool VerifyHash()
 		{
-			Fpd hash = new Fpd();
-			Fpd signature = new Fpd();
+			GrowableByteBuffer hash = new GrowableByteBuffer();
+			GrowableByteBuffer signature = new GrowableByteBuffer();
 			LoadPublicKey(false);
 			bool valid;
 			// The signature check runs after the public key is loaded, so a missing key is
@@ -1207,7 +1207,7 @@ namespace kwo170n
 		{
 			if (curve != null && curve.Length > 0)
 			{
-				Fpd name = new Fpd();
+				GrowableByteBuffer name = new GrowableByteBuffer();
 				name.m(curve);
 				if (name.Sj("secp256r1"))
 				{
@@ -1264,7 +1264,7 @@ namespace kwo170n
 			}
 			return name;
 		}
-		private void SetEncodedValue(string value, Fpd target)
+		private void SetEncodedValue(string value, GrowableByteBuffer target)
 		{
 			target.m(value);
 			// A value is treated as hex only if its first two characters pass Fnp.r. Anything else

@@ -7,8 +7,8 @@ namespace kwo170n
 	internal sealed class RZp : ComponentCore
 	{
 		private RZL m_jwe;
-		private Fpd m_outputData;
-		private Fpd m_keyPassword;
+		private GrowableByteBuffer m_outputData;
+		private GrowableByteBuffer m_keyPassword;
 		private ObjectVector m_header;
 		private long m_inputLength;
 		private int m_encryptionAlgorithm;
@@ -26,12 +26,12 @@ namespace kwo170n
 		{
 			m_state = new FgM.alf();
 			m_jwe = new RZL();
-			W = new Fpd();
-			m_outputData = new Fpd();
-			m_state.M = new Fpd();
-			m_state.h = new Fpd();
+			W = new GrowableByteBuffer();
+			m_outputData = new GrowableByteBuffer();
+			m_state.M = new GrowableByteBuffer();
+			m_state.h = new GrowableByteBuffer();
 			m_state.V = new FpS();
-			m_keyPassword = new Fpd();
+			m_keyPassword = new GrowableByteBuffer();
 			m_state.f = null;
 			m_header = new ObjectVector();
 			m_closeInput = false;
@@ -467,7 +467,7 @@ namespace kwo170n
 			CheckAndOpenFiles();
 			try
 			{
-				Fpd token = new Fpd();
+				GrowableByteBuffer token = new GrowableByteBuffer();
 				RZa.m(m_state.g, token);
 				ParseToken(token.i(), m_jwe);
 				DecryptContent(m_jwe);
@@ -483,7 +483,7 @@ namespace kwo170n
 			CheckAndOpenFiles();
 			try
 			{
-				Fpd token = new Fpd();
+				GrowableByteBuffer token = new GrowableByteBuffer();
 				RZa.m(m_state.g, token);
 				ParseToken(token.i(), m_jwe);
 			}
@@ -495,7 +495,7 @@ namespace kwo170n
 
 		private void EncryptContent(RZL jwe)
 		{
-			Fpd data = new Fpd();
+			GrowableByteBuffer data = new GrowableByteBuffer();
 			RZa.m(m_state.g, data);
 			m_jwe.y.ww(m_header);
 
@@ -591,7 +591,7 @@ namespace kwo170n
 
 		private void WriteCompact(RZL jwe)
 		{
-			Fpd token = new Fpd();
+			GrowableByteBuffer token = new GrowableByteBuffer();
 			if (m_state.y == 0)
 			{
 				jwe.y.wU(token);
@@ -677,15 +677,15 @@ namespace kwo170n
 
 		private void ParseHeader(string headerPart, FEp header)
 		{
-			Fpd buffer = new Fpd();
+			GrowableByteBuffer buffer = new GrowableByteBuffer();
 			RXH.a<System.Collections.ArrayList>(m_header, 421, 473);
 			header.wF();
 			header.wF(headerPart);
 			Fnp.J(headerPart, buffer);
 
 			int index = 1;
-			Fpd path = new Fpd();
-			Fpd decoded = new Fpd();
+			GrowableByteBuffer path = new GrowableByteBuffer();
+			GrowableByteBuffer decoded = new GrowableByteBuffer();
 
 			Rpk parser = new Rpk(null, new object());
 			parser.w(buffer.i());
@@ -699,7 +699,7 @@ namespace kwo170n
 
 			while (found)
 			{
-				Fpd name = new Fpd();
+				GrowableByteBuffer name = new GrowableByteBuffer();
 				name.m(parser.WQ());
 				string value = (string)parser.WS();
 				int type = parser.WJ();
@@ -711,7 +711,7 @@ namespace kwo170n
 					header.C(value);
 					if (header.we())
 					{
-						Fpd message = new Fpd();
+						GrowableByteBuffer message = new GrowableByteBuffer();
 						message.S("Unsupported JWE key encryption algorithm ");
 						message.S(value);
 						throw new CodedException(104, message.i());
@@ -722,7 +722,7 @@ namespace kwo170n
 					header.pQ(value);
 					if (header.wG())
 					{
-						Fpd message = new Fpd();
+						GrowableByteBuffer message = new GrowableByteBuffer();
 						message.S("Unsupported JWE ContentEncryptionAlgorithm.");
 						message.S(value);
 						throw new CodedException(103, message.i());
@@ -843,7 +843,7 @@ namespace kwo170n
 
 		private int GetCompression(string compression)
 		{
-			Fpd value = new Fpd();
+			GrowableByteBuffer value = new GrowableByteBuffer();
 			value.m(compression);
 			if (value.O() <= 0)
 			{
@@ -891,7 +891,7 @@ namespace kwo170n
 
 		private static void EncryptRsa(RSS certificate, byte[] data, RZL jwe)
 		{
-			Fpd cek = new Fpd();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 			Fnp.g(cek, jwe.y.ww());
 
 			RZC rsa = new RZC(null, new object());
@@ -907,7 +907,7 @@ namespace kwo170n
 
 		private static byte[] DecryptRsa(RSS certificate, RZL jwe)
 		{
-			Fpd cek = new Fpd();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 			int algorithm = jwe.y.w();
 
 			RZC rsa = new RZC(null, new object());
@@ -937,10 +937,10 @@ namespace kwo170n
 			return cipher.P(cek.w(), jwe) as byte[];
 		}
 
-		private static void DeriveEcdhKey(RZn privateKey, RZn publicKey, RZL jwe, Fpd result)
+		private static void DeriveEcdhKey(RZn privateKey, RZn publicKey, RZL jwe, GrowableByteBuffer result)
 		{
 			int keySize = 0;
-			Fpd algorithmId = new Fpd();
+			GrowableByteBuffer algorithmId = new GrowableByteBuffer();
 			int algorithm = jwe.y.w();
 
 			if (algorithm == 7)
@@ -1034,10 +1034,10 @@ namespace kwo170n
 			RZn ephemeralPublicKey = new RZn();
 			ephemeralPublicKey.B(ephemeralKey);
 
-			Fpd sharedKey = new Fpd();
+			GrowableByteBuffer sharedKey = new GrowableByteBuffer();
 			DeriveEcdhKey(ephemeralKey, recipientKey, jwe, sharedKey);
 
-			Fpd cek = new Fpd();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 			if (jwe.y.w() == 7)
 			{
 				cek.SN(sharedKey);
@@ -1045,7 +1045,7 @@ namespace kwo170n
 			}
 			else
 			{
-				Fpd kek = new Fpd();
+				GrowableByteBuffer kek = new GrowableByteBuffer();
 				Fnp.g(cek, jwe.y.ww());
 				kek.SN(sharedKey);
 
@@ -1076,7 +1076,7 @@ namespace kwo170n
 				throw new CodedException(115, "Error decrypting: The \"epk\" header parameter is not present.");
 			}
 
-			Fpd sharedKey = new Fpd();
+			GrowableByteBuffer sharedKey = new GrowableByteBuffer();
 			RZn recipientKey = GetCertificateKey(certificate, false);
 			if (recipientKey.T() != senderKey.T())
 			{
@@ -1084,7 +1084,7 @@ namespace kwo170n
 			}
 			DeriveEcdhKey(recipientKey, senderKey, jwe, sharedKey);
 
-			Fpd cek = new Fpd();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 			if (jwe.y.w() == 7)
 			{
 				cek.SN(sharedKey);
@@ -1120,13 +1120,13 @@ namespace kwo170n
 
 		private static void EncryptAesKeyWrap(byte[] key, byte[] data, RZL jwe)
 		{
-			Fpd cek = new Fpd();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 			CheckKeySize(key, jwe);
 			Fnp.g(cek, jwe.y.ww());
 
 			if (jwe.y.wA())
 			{
-				Fpd iv = new Fpd();
+				GrowableByteBuffer iv = new GrowableByteBuffer();
 				Fnp.g(iv, 12);
 
 				RuB gcm = new RuB(null, new object());
@@ -1162,7 +1162,7 @@ namespace kwo170n
 		private static byte[] DecryptAesKeyWrap(byte[] key, RZL jwe)
 		{
 			CheckKeySize(key, jwe);
-			Fpd cek = new Fpd();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 
 			if (jwe.y.wA())
 			{
@@ -1192,7 +1192,7 @@ namespace kwo170n
 				}
 				catch (CodedException ex)
 				{
-					Fpd message = new Fpd();
+					GrowableByteBuffer message = new GrowableByteBuffer();
 					message.S("Error decrypting: ");
 					message.S(CodedException.P(ex));
 					throw new CodedException(115, message.i());
@@ -1240,9 +1240,9 @@ namespace kwo170n
 
 		private static void EncryptPbes2(string password, int saltLength, byte[] data, RZL jwe)
 		{
-			Fpd salt = new Fpd();
-			Fpd kek = new Fpd();
-			Fpd cek = new Fpd();
+			GrowableByteBuffer salt = new GrowableByteBuffer();
+			GrowableByteBuffer kek = new GrowableByteBuffer();
+			GrowableByteBuffer cek = new GrowableByteBuffer();
 			Fnp.g(salt, saltLength);
 
 			DerivePbes2Key(password, salt.w(), jwe.y.X(), jwe, kek);
@@ -1278,7 +1278,7 @@ namespace kwo170n
 				throw new CodedException(105, "Error decrypting: The p2s header is not present.");
 			}
 
-			Fpd kek = new Fpd();
+			GrowableByteBuffer kek = new GrowableByteBuffer();
 			DerivePbes2Key(password, (byte[])salt, count, jwe, kek);
 
 			EuQ keyWrap = new EuQ();
@@ -1296,9 +1296,9 @@ namespace kwo170n
 			return (byte[])cipher.P(cek, jwe);
 		}
 
-		private static void DerivePbes2Key(string password, byte[] salt, int count, RZL jwe, Fpd result)
+		private static void DerivePbes2Key(string password, byte[] salt, int count, RZL jwe, GrowableByteBuffer result)
 		{
-			Fpd saltInput = new Fpd();
+			GrowableByteBuffer saltInput = new GrowableByteBuffer();
 			saltInput.D(TextByteUtil.HW(jwe.y.P()));
 			saltInput.SA(0);
 			saltInput.u(salt, salt.Length);

@@ -9,13 +9,13 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class RZu: RdE
 	{
-		private Fpd						m_aglE;
+		private GrowableByteBuffer						m_aglE;
 		
-		private Fpd						m_aglP;
+		private GrowableByteBuffer						m_aglP;
 		
-		private Fpd						m_aglDP;
+		private GrowableByteBuffer						m_aglDP;
 		
-		private Fpd						m_aglR;
+		private GrowableByteBuffer						m_aglR;
 		
 		private int						m_keyFormat;
 	
@@ -23,17 +23,17 @@ namespace kwo170n
 		
 		public RZu():base()
 		{
-			m_aglE= new Fpd();
-			privFld.b = new Fpd();
+			m_aglE= new GrowableByteBuffer();
+			privFld.b = new GrowableByteBuffer();
 
-			m_aglP= new Fpd();
-			base.L = new Fpd();
-			m_aglDP= new Fpd();
-			privFld.a = new Fpd();
-			privFld.L = new Fpd();
-			privFld.h = new Fpd();
-			m_aglR= new Fpd();
-			privFld.i = new Fpd();
+			m_aglP= new GrowableByteBuffer();
+			base.L = new GrowableByteBuffer();
+			m_aglDP= new GrowableByteBuffer();
+			privFld.a = new GrowableByteBuffer();
+			privFld.L = new GrowableByteBuffer();
+			privFld.h = new GrowableByteBuffer();
+			m_aglR= new GrowableByteBuffer();
+			privFld.i = new GrowableByteBuffer();
 
 			// Clears every part, including the two output buffers, so a new instance starts with
 			// no key and fP reports empty.
@@ -389,13 +389,13 @@ namespace kwo170n
 			pi(agl);
 		}
 		
-		private byte[] ReadBytes(Fpd ofc)
+		private byte[] ReadBytes(GrowableByteBuffer ofc)
 		{
 			return ofc.w() as byte[];
 		}
 		
 		
-		private void WriteBytes(Fpd bu,byte[] buff,int offset,int len)
+		private void WriteBytes(GrowableByteBuffer bu,byte[] buff,int offset,int len)
 		{
 			// Null input or a length of zero or below clears the part instead of throwing.
 			if(buff == null || len <= 0)
@@ -411,7 +411,7 @@ namespace kwo170n
 			bu.SR(TextByteUtil.S(buff,offset,len));
 		}
 		
-		private void WriteXmlKey(bool inc,Fpd buff)
+		private void WriteXmlKey(bool inc,GrowableByteBuffer buff)
 		{
 			RSAParameters rsap = new RSAParameters();
 			
@@ -421,7 +421,7 @@ namespace kwo170n
 		
 		private void ReadXmlKey(string str,bool inc)
 		{
-			Fpd buff = new Fpd();
+			GrowableByteBuffer buff = new GrowableByteBuffer();
 			
 			buff.m(str);
 			
@@ -435,7 +435,7 @@ namespace kwo170n
 			T(rpa,inc);
 		}
 		
-		public void O(bool blslash,Fpd str)
+		public void O(bool blslash,GrowableByteBuffer str)
 		{
 			// Unlike g and ft, this throws error 102 when the key is empty.
 			if(fP())
@@ -455,7 +455,7 @@ namespace kwo170n
 			T(pr,inc);
 		}
 		
-		private void WriteEncodedKey(bool blslash,Fpd str)
+		private void WriteEncodedKey(bool blslash,GrowableByteBuffer str)
 		{
 			RSAParameters rpa = new RSAParameters();
 			
@@ -467,7 +467,7 @@ namespace kwo170n
 		{
 			bool flag = false;
 			
-			Fpd buff = new Fpd();
+			GrowableByteBuffer buff = new GrowableByteBuffer();
 			
 			Object tmp;
 			buff.m(str);
@@ -502,7 +502,7 @@ namespace kwo170n
 				throw new CodedException(122,"The specified key is invalid.");
 		}
 		
-		public static void r(RSAParameters r,Fpd buff)
+		public static void r(RSAParameters r,GrowableByteBuffer buff)
 		{
 			buff.S(RSv.fj(r));
 		}
@@ -517,7 +517,7 @@ namespace kwo170n
 
         public override object Clone()
         {
-            // The copy is shallow, so both objects share the same Fpd part holders.
+            // The copy is shallow, so both objects share the same GrowableByteBuffer part holders.
             object retValue = (object)this.MemberwiseClone();
             return retValue;
         }

@@ -103,9 +103,9 @@ namespace kwo170n
 
 		internal bool q;
 
-		internal Fpd D;
+		internal GrowableByteBuffer D;
 
-		internal Fpd L;
+		internal GrowableByteBuffer L;
 
 		public virtual object Clone()
 		{

@@ -89,7 +89,7 @@ namespace kwo170n
 
 		private string savedCalendar;
 
-		private Fpd calendarBuilder;
+		private GrowableByteBuffer calendarBuilder;
 
 		private RSE recurrence;
 
@@ -117,7 +117,7 @@ namespace kwo170n
 			goi = 0;
 			priority = 0;
 			savedCalendar = "";
-			calendarBuilder = new Fpd();
+			calendarBuilder = new GrowableByteBuffer();
 			recurrence = new RSE();
 			state.U = new RSE();
 			gpg = false;
@@ -811,7 +811,7 @@ namespace kwo170n
 			state.M = false;
 			if (calendarBuilder == null)
 			{
-				calendarBuilder = new Fpd();
+				calendarBuilder = new GrowableByteBuffer();
 			}
 			calendarBuilder.D();
 			UE(0L);
@@ -869,7 +869,7 @@ namespace kwo170n
 
 		private string BuildMkCalendarRequest()
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			string text = sA();
 			string text2 = GetCalDavPrefix();
 			fpd.S("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
@@ -935,7 +935,7 @@ namespace kwo170n
 		/// </summary>
 		private string BuildCalendarQuery()
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			string text = sA();
 			string text2 = GetCalDavPrefix();
 			fpd.S("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<" + text2 + "calendar-query" + base.Z() + ">\r\n");
@@ -1087,7 +1087,7 @@ namespace kwo170n
 		/// Writes nothing when both bounds are empty. Otherwise it writes only the bounds that are
 		/// present, so an open-ended range such as start="..." alone is allowed.
 		/// </summary>
-		private void WriteTimeRange(Fpd builder, string prefix, string name, string start, string end)
+		private void WriteTimeRange(GrowableByteBuffer builder, string prefix, string name, string start, string end)
 		{
 			if (aR.h<string>(start, 'Ƌ', 'Ǯ') == 0 && aR.h<string>(end, 'Ϝ', 'ι') == 0)
 			{
@@ -1107,7 +1107,7 @@ namespace kwo170n
 
 		private string BuildFreeBusyQuery()
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			string prefix = GetCalDavPrefix();
 			fpd.S("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
 			fpd.S("\r\n<" + prefix + "free-busy-query" + base.Z() + ">\r\n");
@@ -1154,14 +1154,14 @@ namespace kwo170n
 
 		private string BuildCalendar(bool withMethod)
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			WriteCalendarStart(fpd, withMethod);
 			WriteEvent(fpd);
 			WriteCalendarEnd(fpd);
 			return fpd.i();
 		}
 
-		private void WriteCalendarStart(Fpd builder, bool withMethod)
+		private void WriteCalendarStart(GrowableByteBuffer builder, bool withMethod)
 		{
 			if (recurrence == null)
 			{
@@ -1185,7 +1185,7 @@ namespace kwo170n
 		/// Type 3 (VFREEBUSY) is refused, so free/busy data can be read but never uploaded. Empty
 		/// fields are left out, because the property writer skips them.
 		/// </summary>
-		private void WriteEvent(Fpd builder)
+		private void WriteEvent(GrowableByteBuffer builder)
 		{
 			string component = "VEVENT";
 			switch (u())
@@ -1250,12 +1250,12 @@ namespace kwo170n
 			O(builder, "END", component);
 		}
 
-		private void WriteCalendarEnd(Fpd builder)
+		private void WriteCalendarEnd(GrowableByteBuffer builder)
 		{
 			O(builder, "END", "VCALENDAR");
 		}
 
-		private void WriteValueList(Fpd builder, string name, string values)
+		private void WriteValueList(GrowableByteBuffer builder, string name, string values)
 		{
 			WriteValueList(builder, name, values, "");
 		}
@@ -1265,7 +1265,7 @@ namespace kwo170n
 		/// same way and paired by position. Example: values "A,B,C" with attributes "p,q" produce
 		/// NAME;p:A, NAME;q:B and NAME:C, since the attributes run out for the last value.
 		/// </summary>
-		private void WriteValueList(Fpd builder, string name, string values, string attributes)
+		private void WriteValueList(GrowableByteBuffer builder, string name, string values, string attributes)
 		{
 			if (values == null || aR.h<string>(values, 'Ǣ', 'Ƈ') <= 0)
 			{
@@ -1563,7 +1563,7 @@ namespace kwo170n
 		/// </summary>
 		private string ConvertToXml(string text)
 		{
-			Fpd output = new Fpd();
+			GrowableByteBuffer output = new GrowableByteBuffer();
 			ObjectVector lines = new ObjectVector();
 			Riw normalized = new Riw();
 			for (int i = 0; i < aR.h<string>(text, '̶', '͓'); i++)
@@ -1800,7 +1800,7 @@ namespace kwo170n
 			return escaped.B();
 		}
 
-		internal static void g(Fpd builder, string prefix, string name)
+		internal static void g(GrowableByteBuffer builder, string prefix, string name)
 		{
 			O(builder, prefix, name, "");
 		}
@@ -1809,7 +1809,7 @@ namespace kwo170n
 		/// A space is added before the attributes unless they already start with one. This lets
 		/// callers pass attributes either with or without the leading space.
 		/// </summary>
-		internal static void O(Fpd builder, string prefix, string name, string attributes)
+		internal static void O(GrowableByteBuffer builder, string prefix, string name, string attributes)
 		{
 			builder.S("<" + prefix + name);
 			if (aR.h<string>(attributes, '̨', '͍') > 0)
@@ -1823,22 +1823,22 @@ namespace kwo170n
 			builder.S(">\r\n");
 		}
 
-		internal static void S(Fpd builder, string prefix, string name)
+		internal static void S(GrowableByteBuffer builder, string prefix, string name)
 		{
 			builder.S("</" + prefix + name + ">\r\n");
 		}
 
-		internal static void v(Fpd builder, string prefix, string name, int value)
+		internal static void v(GrowableByteBuffer builder, string prefix, string name, int value)
 		{
 			g(builder, prefix, name, value, "");
 		}
 
-		internal static void g(Fpd builder, string prefix, string name, int value, string attributes)
+		internal static void g(GrowableByteBuffer builder, string prefix, string name, int value, string attributes)
 		{
 			T(builder, prefix, name, Ega.K<object, object>("", value, 'ö', '\u0089'), attributes);
 		}
 
-		internal static void T(Fpd builder, string prefix, string name, string value)
+		internal static void T(GrowableByteBuffer builder, string prefix, string name, string value)
 		{
 			T(builder, prefix, name, value, "");
 		}
@@ -1847,7 +1847,7 @@ namespace kwo170n
 		/// An empty value produces a self-closing element, such as &lt;D:getetag/&gt;, which is how
 		/// properties are requested without a value.
 		/// </summary>
-		internal static void T(Fpd builder, string prefix, string name, string value, string attributes)
+		internal static void T(GrowableByteBuffer builder, string prefix, string name, string value, string attributes)
 		{
 			builder.S("<" + prefix + name);
 			if (aR.h<string>(attributes, 'Ʋ', 'Ǘ') > 0)
@@ -1868,17 +1868,17 @@ namespace kwo170n
 			}
 		}
 
-		internal static void E(Fpd builder, string name, int value)
+		internal static void E(GrowableByteBuffer builder, string name, int value)
 		{
 			X(builder, name, value, "");
 		}
 
-		internal static void O(Fpd builder, string name, string value)
+		internal static void O(GrowableByteBuffer builder, string name, string value)
 		{
 			r(builder, name, value, "");
 		}
 
-		internal static void X(Fpd builder, string name, int value, string attributes)
+		internal static void X(GrowableByteBuffer builder, string name, int value, string attributes)
 		{
 			r(builder, name, Ega.K<object, object>("", value, 'Ȼ', 'Ʉ'), attributes);
 		}
@@ -1887,7 +1887,7 @@ namespace kwo170n
 		/// A property with an empty value is not written at all. This is what makes every optional
 		/// event field optional in the output.
 		/// </summary>
-		internal static void r(Fpd builder, string name, string value, string attributes)
+		internal static void r(GrowableByteBuffer builder, string name, string value, string attributes)
 		{
 			if (value == null || aR.h<string>(value, '«', 'Î') <= 0)
 			{

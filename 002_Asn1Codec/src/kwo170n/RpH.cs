@@ -862,7 +862,7 @@ namespace kwo170n
 
         private void BuildAndSend(int action, RdO pending)
         {
-            var log = new Fpd();
+            var log = new GrowableByteBuffer();
             // Response controls are cleared per request so they describe only this exchange.
             responseControlOids.P(0);
             responseControlValues.P(0);
@@ -1178,12 +1178,12 @@ namespace kwo170n
             return Asn1Codec.PemEncodingHelper.DecodeAsciiText(dumper.P());
         }
 
-        private void LogOperation(string name, int messageId, Fpd log)
+        private void LogOperation(string name, int messageId, GrowableByteBuffer log)
         {
             log.S(SystemCertificateStore.B(new object[] { name, "(", messageId, ")" }, '˶', 722));
         }
 
-        private void AppendLog(string name, string value, Fpd log)
+        private void AppendLog(string name, string value, GrowableByteBuffer log)
         {
             // Both parts empty adds nothing. A value alone is quoted, a name alone is bare, and
             // both together give name="value".
@@ -1928,7 +1928,7 @@ namespace kwo170n
                     }
                     BerEncodingBuffer response = (BerEncodingBuffer)message.O(1);
                     int tag = response.J();
-                    Fpd log = new Fpd();
+                    GrowableByteBuffer log = new GrowableByteBuffer();
                     switch (tag)
                     {
                         case BindResponseTag: LogOperation("bindResponse", messageId, log); break;

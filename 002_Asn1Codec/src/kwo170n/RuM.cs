@@ -1,7 +1,7 @@
 namespace kwo170n
 {
     /// <summary>
-    /// Variant of RuQ built with mode 11 that collects written data in its own Fpd buffer instead
+    /// Variant of RuQ built with mode 11 that collects written data in its own GrowableByteBuffer buffer instead
     /// of passing it to the base class.
     /// </summary>
     internal sealed class RuM : RuQ
@@ -10,7 +10,7 @@ namespace kwo170n
         public RuM(object ab, object ac) : base(ab, ac, 11)
         {
             buffer = new Tu.aau();
-            buffer.w = new Fpd();
+            buffer.w = new GrowableByteBuffer();
         }
         /// <summary>
         /// When reset is true the buffer is only cleared. Otherwise the collected bytes go either

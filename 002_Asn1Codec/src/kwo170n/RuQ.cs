@@ -80,11 +80,11 @@ namespace kwo170n
 
 		protected internal SymmetricAlgorithm iom;
 
-		protected internal Fpd ion;
+		protected internal GrowableByteBuffer ion;
 
-		protected internal Fpd ioo;
+		protected internal GrowableByteBuffer ioo;
 
-		private Fpd outputMessage;
+		private GrowableByteBuffer outputMessage;
 
 		private int paddingMode;
 
@@ -104,19 +104,19 @@ namespace kwo170n
 
 		private long initialCounter;
 
-		private Fpd additionalAuthData;
+		private GrowableByteBuffer additionalAuthData;
 
-		private Fpd authTag;
+		private GrowableByteBuffer authTag;
 
 		private int authTagLength;
 
-		private Fpd lastKey;
+		private GrowableByteBuffer lastKey;
 
 		private FnT listener;
 
 		private bool closeOutputStream;
 
-		private Fpd keyPasswordSalt;
+		private GrowableByteBuffer keyPasswordSalt;
 
 		private bool includeIV;
 
@@ -129,31 +129,31 @@ namespace kwo170n
 		public RuQ(object owner, object context, int algorithm) : base(context)
 		{
 			settings = new FFX.alb();
-			ion = new Fpd();
-			ioo = new Fpd();
-			settings.K = new Fpd();
-			settings.H = new Fpd();
-			outputMessage = new Fpd();
-			settings.c = new Fpd();
-			settings.Y = new Fpd();
-			settings.O = new Fpd();
+			ion = new GrowableByteBuffer();
+			ioo = new GrowableByteBuffer();
+			settings.K = new GrowableByteBuffer();
+			settings.H = new GrowableByteBuffer();
+			outputMessage = new GrowableByteBuffer();
+			settings.c = new GrowableByteBuffer();
+			settings.Y = new GrowableByteBuffer();
+			settings.O = new GrowableByteBuffer();
 			settings.b = null;
 			outputStream = null;
 			resultBuffer = new FpS();
 			pendingBuffer = new FpS();
 			base.Hq = 0;
-			additionalAuthData = new Fpd();
-			authTag = new Fpd();
-			settings.g = new Fpd();
-			settings.J = new Fpd();
-			lastKey = new Fpd();
+			additionalAuthData = new GrowableByteBuffer();
+			authTag = new GrowableByteBuffer();
+			settings.g = new GrowableByteBuffer();
+			settings.J = new GrowableByteBuffer();
+			lastKey = new GrowableByteBuffer();
 			listener = null;
 			settings.x = false;
 			closeOutputStream = false;
 			settings.t = true;
 			settings.n = true;
-			settings.i = new Fpd();
-			keyPasswordSalt = new Fpd();
+			settings.i = new GrowableByteBuffer();
+			keyPasswordSalt = new GrowableByteBuffer();
 			if (owner is FnT)
 			{
 				listener = (FnT)owner;
@@ -967,7 +967,7 @@ namespace kwo170n
 					byte[] derivedKey = new byte[keyLength];
 					byte[] derivedIV = new byte[ivSize];
 					ValidateKeyPasswordAlgorithm();
-					Fpd algorithmName = new Fpd();
+					GrowableByteBuffer algorithmName = new GrowableByteBuffer();
 					algorithmName.m(settings.i.i());
 					algorithmName.uy("-", "");
 					algorithmName.uy("_", "");
@@ -985,7 +985,7 @@ namespace kwo170n
 					{
 						iterations = base.Hr;
 					}
-					Fpd salt = new Fpd();
+					GrowableByteBuffer salt = new GrowableByteBuffer();
 					if (keyPasswordSalt.O() >= 2 && Fnp.r(keyPasswordSalt.Sp(0)) && Fnp.r(keyPasswordSalt.Sp(1)))
 					{
 						salt.SR(TextByteUtil.v(8, keyPasswordSalt.w()));
@@ -1257,7 +1257,7 @@ namespace kwo170n
 		{
 			byte[] buffer = new byte[262144];
 			int read = 0;
-			Fpd hexBuffer = new Fpd();
+			GrowableByteBuffer hexBuffer = new GrowableByteBuffer();
 			OpenStreams();
 			try
 			{
@@ -1383,7 +1383,7 @@ namespace kwo170n
 
 		private void ValidateKeyPasswordAlgorithm()
 		{
-			Fpd name = new Fpd();
+			GrowableByteBuffer name = new GrowableByteBuffer();
 			name.m(settings.i.i());
 			name.S();
 			bool isHmac = name.So("hmac") == 0 && (name.So("ripemd160") >= 0 || name.So("sha1") >= 0 || name.So("md5") >= 0 || name.So("sha224") >= 0 || name.So("sha256") >= 0 || name.So("sha384") >= 0 || name.So("sha512") >= 0);

@@ -7,13 +7,13 @@ namespace kwo170n
     internal sealed class Rui : ComponentCore
     {
         private Ruu signer;
-        private Fpd signature;
-        private Fpd hashValue;
+        private GrowableByteBuffer signature;
+        private GrowableByteBuffer hashValue;
         private bool encoded;
         private RSS certificate;
         private FnB listener;
         protected internal StreamWrapperBase R;
-        protected internal Fpd j;
+        protected internal GrowableByteBuffer j;
         protected internal FpS ipg;
         private long totalBytes;
         private long processedBytes;
@@ -27,13 +27,13 @@ namespace kwo170n
             keys = new nQg.acg();
             keys.o = new DsaKeyComponents();
             keys.W = new DsaKeyComponents();
-            signature = new Fpd();
-            hashValue = new Fpd();
+            signature = new GrowableByteBuffer();
+            hashValue = new GrowableByteBuffer();
             certificate = null;
             keys.h = null;
             listener = null;
             R = null;
-            j = new Fpd();
+            j = new GrowableByteBuffer();
             ipg = new FpS();
             closeInput = false;
             closeInputStreamAfterProcessing = true;
@@ -338,7 +338,7 @@ namespace kwo170n
                 HashInput(hashValue);
                 if (encoded)
                 {
-                    Fpd converted = new Fpd();
+                    GrowableByteBuffer converted = new GrowableByteBuffer();
                     Fnp.X(hashValue.w(), hashValue.O(), converted);
                     hashValue.g(converted.w(), converted.O());
                 }
@@ -353,7 +353,7 @@ namespace kwo170n
         /// zero bytes. Example: a 20-byte Q with a 32-byte hash keeps only the first 20 bytes,
         /// while a 16-byte hash raises error 106 asking for 160 bits.
         /// </summary>
-        private void CheckHashSize(Fpd hash, int size)
+        private void CheckHashSize(GrowableByteBuffer hash, int size)
         {
             DsaKeyComponents key = new DsaKeyComponents();
             try
@@ -375,7 +375,7 @@ namespace kwo170n
             }
             if (length > size)
             {
-                Fpd message = new Fpd();
+                GrowableByteBuffer message = new GrowableByteBuffer();
                 message.m("Incorrect hash size for DSA.  Requires a ");
                 message.T(length * 8);
                 message.S(" bit or larger hash.");
@@ -465,7 +465,7 @@ namespace kwo170n
                 throw new CodedException(304, "Error writing data.");
             }
         }
-        private void HashInput(Fpd hash)
+        private void HashInput(GrowableByteBuffer hash)
         {
             string algorithm = Fnp.P(keys.r);
             // Reads the input in 256 KiB chunks. The final call with true finalizes the hash after
@@ -510,7 +510,7 @@ namespace kwo170n
         private void Sign()
         {
             string algorithm = Fnp.P(keys.r);
-            Fpd hash = new Fpd();
+            GrowableByteBuffer hash = new GrowableByteBuffer();
             LoadKey();
             // When encoded is set, the stored hash is decoded before signing and the produced
             // signature is encoded before it is stored.
@@ -530,7 +530,7 @@ namespace kwo170n
             {
                 if (encoded)
                 {
-                    Fpd raw = new Fpd();
+                    GrowableByteBuffer raw = new GrowableByteBuffer();
                     raw.SR(signer.P(hash.w(), algorithm, hashSignatureFormat));
                     Fnp.X(raw.w(), raw.O(), signature);
                 }
@@ -547,8 +547,8 @@ namespace kwo170n
         private bool Verify()
         {
             string algorithm = Fnp.P(keys.r);
-            Fpd hash = new Fpd();
-            Fpd signatureBytes = new Fpd();
+            GrowableByteBuffer hash = new GrowableByteBuffer();
+            GrowableByteBuffer signatureBytes = new GrowableByteBuffer();
             LoadSignerKey();
             bool valid;
             // Checked after the signer key is loaded, so a missing key is reported before a

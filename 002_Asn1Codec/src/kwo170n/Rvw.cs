@@ -23,7 +23,7 @@ namespace kwo170n
 			{
 			}
 
-			internal Fpd o;
+			internal GrowableByteBuffer o;
 
 			internal int W;
 

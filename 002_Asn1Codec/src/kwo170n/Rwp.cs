@@ -364,7 +364,7 @@ namespace kwo170n
 
 		private void WriteNumber(int i, int j)
 		{
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			fpd.T(i);
 			int num = checked(j - fpd.O());
 			if (num > 0)

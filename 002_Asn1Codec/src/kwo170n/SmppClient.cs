@@ -1465,7 +1465,7 @@ namespace kwo170n
 
         private byte[] PackSeptets(string text, int start, int count, int fillBits)
         {
-            Fpd septets = new Fpd();
+            GrowableByteBuffer septets = new GrowableByteBuffer();
             for (int position = start; position < aR.h<string>(text, 'Ǩ', 'ƍ') && position < start + count; position++)
             {
                 byte[] code = K(RBg.m<string>(text, position, 'ͷ', 'ͻ'));
@@ -1475,7 +1475,7 @@ namespace kwo170n
                 }
                 septets.Append(code);
             }
-            Fpd packed = new Fpd();
+            GrowableByteBuffer packed = new GrowableByteBuffer();
             int index = 0;
             if (fillBits > 0)
             {
@@ -1515,7 +1515,7 @@ namespace kwo170n
 
         private byte[] EncodeCimdText(string text, int start, int end)
         {
-            Fpd encoded = new Fpd();
+            GrowableByteBuffer encoded = new GrowableByteBuffer();
             for (int position = start; position < end; position++)
             {
                 char character = RBg.m<string>(text, position, 'Ș', 'Ȕ');
@@ -1615,7 +1615,7 @@ namespace kwo170n
             {
                 throw new OpmlException(625, "Message part count cannot be longer than 0x0FF.");
             }
-            Fpd result = new Fpd();
+            GrowableByteBuffer result = new GrowableByteBuffer();
             int offset = 0;
             for (int part = 0; part < partCount; part++)
             {

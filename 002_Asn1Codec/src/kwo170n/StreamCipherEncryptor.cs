@@ -5,8 +5,8 @@ namespace kwo170n {
 		[StructLayout(LayoutKind.Auto)]
 		internal struct State {
 			internal RZu Header;
-			internal Fpd First;
-			internal Fpd Second;
+			internal GrowableByteBuffer First;
+			internal GrowableByteBuffer Second;
 			internal RSS Source;
 			internal RSS Target;
 			internal FEd Frame;
@@ -16,7 +16,7 @@ namespace kwo170n {
 			internal bool IsOpen;
 			internal bool IsMoved;
 			internal bool IsBusy;
-			internal Fpd Last;
+			internal GrowableByteBuffer Last;
 		}
 		private KeystreamGenerator generator = new KeystreamGenerator();
 		internal StreamCipherEncryptor(byte[] c, byte[] e, CipherMode f, PaddingMode h)

@@ -7,7 +7,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class aau
 		{
-			internal Fpd w;
+			internal GrowableByteBuffer w;
 		}
 	}
 }

@@ -1627,9 +1627,9 @@ namespace kwo170n
 			return hash;
 		}
 
-		private static String nextToken(Fpd st)
+		private static String nextToken(GrowableByteBuffer st)
 		{
-			Fpd sb = new Fpd();
+			GrowableByteBuffer sb = new GrowableByteBuffer();
 			st.C();
 			if (st.O() == 0)
 			{
@@ -1690,7 +1690,7 @@ namespace kwo170n
 			{
 				ObjectVector sbNames = new ObjectVector();
 				ObjectVector vValues = new ObjectVector();
-				Fpd st = new Fpd();
+				GrowableByteBuffer st = new GrowableByteBuffer();
 				st.m(DN);
 				while (st.O() > 0)
 				{

@@ -1658,7 +1658,7 @@ internal sealed class RaH:RdH, ITransferListener
           SaslNamespace, 
           false);
 
-      Fpd query = new Fpd();
+      GrowableByteBuffer query = new GrowableByteBuffer();
       query.m(TextByteUtil.u(1, this.state.p.UE()));
       query.Su('&');
       query.SD('&');

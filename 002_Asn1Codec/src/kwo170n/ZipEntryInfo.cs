@@ -34,13 +34,13 @@ namespace kwo170n
 
 			internal RZR Output;
 
-			internal Fpd Value1;
+			internal GrowableByteBuffer Value1;
 
-			internal Fpd Value2;
+			internal GrowableByteBuffer Value2;
 
-			internal Fpd Value3;
+			internal GrowableByteBuffer Value3;
 
-			internal Fpd Value4;
+			internal GrowableByteBuffer Value4;
 
 			internal bool Flag1;
 

@@ -11,7 +11,7 @@ namespace kwo170n
 
 			internal ObjectVector amt;
 
-			internal Fpd x;
+			internal GrowableByteBuffer x;
 		}
 
 		/// <summary>

@@ -27,11 +27,11 @@ namespace kwo170n
 
 		internal byte T;
 
-		internal Fpd A;
+		internal GrowableByteBuffer A;
 
 		internal int o;
 
-		internal Fpd jbc;
+		internal GrowableByteBuffer jbc;
 
 		internal int jbd;
 
@@ -47,11 +47,11 @@ namespace kwo170n
 
 		internal int jbh;
 
-		internal Fpd p;
+		internal GrowableByteBuffer p;
 
 		internal int J;
 
-		internal Fpd G;
+		internal GrowableByteBuffer G;
 
 		internal int U;
 
@@ -61,9 +61,9 @@ namespace kwo170n
 
 		private Qw.abh packetState;
 
-		protected internal Fpd a = new Fpd();
+		protected internal GrowableByteBuffer a = new GrowableByteBuffer();
 
-		private Fpd body = new Fpd();
+		private GrowableByteBuffer body = new GrowableByteBuffer();
 
 		public FRS()
 		{
@@ -153,7 +153,7 @@ namespace kwo170n
 		{
 		}
 
-		protected internal virtual void zY(Fpd buffer)
+		protected internal virtual void zY(GrowableByteBuffer buffer)
 		{
 		}
 
@@ -223,7 +223,7 @@ namespace kwo170n
 			return result;
 		}
 
-		protected internal static void O(Fpd buffer, int value, int size)
+		protected internal static void O(GrowableByteBuffer buffer, int value, int size)
 		{
 			if (size < 1 || size > 4)
 			{
@@ -247,22 +247,22 @@ namespace kwo170n
 			return seconds * 1000;
 		}
 
-		protected internal static void w(Fpd buffer, long time)
+		protected internal static void w(GrowableByteBuffer buffer, long time)
 		{
 			FRS.O(buffer, (int)(time / 1000), 4);
 		}
 
-		protected internal void y(Fpd target)
+		protected internal void y(GrowableByteBuffer target)
 		{
 			Q(target, true);
 		}
 
-		protected internal void Q(Fpd target, bool trimLeadingZeros)
+		protected internal void Q(GrowableByteBuffer target, bool trimLeadingZeros)
 		{
 			g(2);
 			int length = (B(2) + 7) / 8;
 			g(length);
-			Fpd value = new Fpd();
+			GrowableByteBuffer value = new GrowableByteBuffer();
 			value.g(body.Sm(jaz), length);
 			// The trim runs only when asked, and stops at an empty value so an all-zero number
 			// yields zero bytes.
@@ -274,7 +274,7 @@ namespace kwo170n
 			jaz += length;
 		}
 
-		protected internal static void i(Fpd buffer, byte[] value, int length)
+		protected internal static void i(GrowableByteBuffer buffer, byte[] value, int length)
 		{
 			if (value == null)
 			{
@@ -298,7 +298,7 @@ namespace kwo170n
 			O(buffer, bitCount, 2);
 		}
 
-		protected internal static void L(Fpd buffer, byte[] value, int length)
+		protected internal static void L(GrowableByteBuffer buffer, byte[] value, int length)
 		{
 			if (value == null)
 			{
@@ -324,7 +324,7 @@ namespace kwo170n
 			buffer.D(TextByteUtil.S(value, index, length - index));
 		}
 
-		protected internal void N(Fpd target, int count)
+		protected internal void N(GrowableByteBuffer target, int count)
 		{
 			if (count < 0)
 			{
@@ -335,7 +335,7 @@ namespace kwo170n
 			jaz += count;
 		}
 
-		protected internal void i(Fpd target, int count)
+		protected internal void i(GrowableByteBuffer target, int count)
 		{
 			if (count < 0)
 			{
@@ -346,17 +346,17 @@ namespace kwo170n
 			jaz += count;
 		}
 
-		protected internal static void f(Fpd buffer, string text)
+		protected internal static void f(GrowableByteBuffer buffer, string text)
 		{
 			FgL.Wi(buffer, text);
 		}
 
-		protected internal void m(Fpd target)
+		protected internal void m(GrowableByteBuffer target)
 		{
 			N(target, 8);
 		}
 
-		protected internal static void D(Fpd buffer, byte[] keyId, int length)
+		protected internal static void D(GrowableByteBuffer buffer, byte[] keyId, int length)
 		{
 			// A key ID is exactly 8 bytes; any other length is rejected.
 			if (keyId == null || length != 8)
@@ -372,7 +372,7 @@ namespace kwo170n
 			jaz += value.y(body.w(), jaz);
 		}
 
-		protected internal static void K(Fpd buffer, Fgw value)
+		protected internal static void K(GrowableByteBuffer buffer, Fgw value)
 		{
 			if (value == null)
 			{
@@ -389,7 +389,7 @@ namespace kwo170n
 			}
 		}
 
-		public static void X(Fpd buffer, ObjectVector packets, bool detailed)
+		public static void X(GrowableByteBuffer buffer, ObjectVector packets, bool detailed)
 		{
 			for (int index = 0; packets != null && index < packets.v(); index++)
 			{
@@ -439,7 +439,7 @@ namespace kwo170n
 			return -1;
 		}
 
-		public static void K(Fpd buffer, int length, bool partial)
+		public static void K(GrowableByteBuffer buffer, int length, bool partial)
 		{
 			// 241 is the partial marker for exactly 1 << 17 bytes, so the caller must send
 			// 131072-byte chunks when partial is set.
@@ -466,7 +466,7 @@ namespace kwo170n
 			buffer.SA((byte)(length & 0xFF));
 		}
 
-		protected internal static void P(string title, ObjectVector packets, Fpd buffer)
+		protected internal static void P(string title, ObjectVector packets, GrowableByteBuffer buffer)
 		{
 			if (packets != null && packets.v() > 0)
 			{
@@ -484,7 +484,7 @@ namespace kwo170n
 
 		public string vg()
 		{
-			Fpd data = new Fpd();
+			GrowableByteBuffer data = new GrowableByteBuffer();
 			data.g(v(), O());
 			a.D();
 			a.m(isSubpacket ? "subpacket type:\t" : "packet tag:\t");
@@ -520,19 +520,19 @@ namespace kwo170n
 
 		protected internal int P;
 
-		private Fpd partialBuffer;
+		private GrowableByteBuffer partialBuffer;
 
-		internal Fpd t;
+		internal GrowableByteBuffer t;
 
 		internal int a;
 
 		internal byte[] jbl;
 
-		internal Fpd r;
+		internal GrowableByteBuffer r;
 
-		internal Fpd f;
+		internal GrowableByteBuffer f;
 
-		internal Fpd l;
+		internal GrowableByteBuffer l;
 
 		internal byte C;
 
@@ -550,7 +550,7 @@ namespace kwo170n
 		{
 			headerState = new CH.w();
 			L = new byte[131072];
-			partialBuffer = new Fpd();
+			partialBuffer = new GrowableByteBuffer();
 			remainingLength = 0;
 			jbi = false;
 			jbj = null;
@@ -713,7 +713,7 @@ namespace kwo170n
 			zl();
 			if (partialBuffer.O() > 0)
 			{
-				Fpd lengthBytes = new Fpd();
+				GrowableByteBuffer lengthBytes = new GrowableByteBuffer();
 				FRS.K(lengthBytes, partialBuffer.O(), false);
 				output.nc(lengthBytes.w(), lengthBytes.O());
 				output.nc(partialBuffer.w(), partialBuffer.O());
@@ -768,7 +768,7 @@ namespace kwo170n
 			// The header and packet fields go out only on the first write.
 			if (headerState.o)
 			{
-				Fpd headerBytes = new Fpd();
+				GrowableByteBuffer headerBytes = new GrowableByteBuffer();
 				WriteHeader(headerBytes);
 				output.nc(headerBytes.w(), headerBytes.O());
 				partialBuffer.D();
@@ -789,7 +789,7 @@ namespace kwo170n
 				// body with a non-partial length.
 				while (partialBuffer.O() > 131072)
 				{
-					Fpd lengthBytes = new Fpd();
+					GrowableByteBuffer lengthBytes = new GrowableByteBuffer();
 					FRS.K(lengthBytes, 131072, true);
 					output.nc(lengthBytes.w(), lengthBytes.O());
 					output.nc(partialBuffer.w(), 131072);
@@ -840,7 +840,7 @@ namespace kwo170n
 			u(FRS.S(lengthBytes[0]));
 		}
 
-		private void WriteHeader(Fpd buffer)
+		private void WriteHeader(GrowableByteBuffer buffer)
 		{
 			// Bit 7 is always set in a tag byte.
 			int tag = 128;
@@ -868,7 +868,7 @@ namespace kwo170n
 
 		internal StreamWrapperBase b;
 
-		private Fpd payload = new Fpd();
+		private GrowableByteBuffer payload = new GrowableByteBuffer();
 
 		/// <summary>
 		/// Tag 8 with algorithm 1 at level 4 by default.
@@ -931,7 +931,7 @@ namespace kwo170n
 			return 1;
 		}
 
-		public void f(Fpd target)
+		public void f(GrowableByteBuffer target)
 		{
 			StreamWrapperBase input = new RiB(K());
 			try
@@ -1099,7 +1099,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal override void zY(Fpd buffer)
+		protected internal override void zY(GrowableByteBuffer buffer)
 		{
 			FRS.O(buffer, (int)C, 1);
 			if (!B())

@@ -14,7 +14,7 @@ namespace kwo170n
         private int hashAlgorithm;
         private RSS certificate;
         protected internal StreamWrapperBase isp;
-        private Fpd inputFile, outputFile, outputMessage;
+        private GrowableByteBuffer inputFile, outputFile, outputMessage;
         private bool useHex;
         private int keySize;
         private int saltLength;
@@ -29,21 +29,21 @@ namespace kwo170n
             options.i = new RZu();
             signerKey = new RZu();
             iso = new FpS();
-            options.p = new Fpd();
-            options.Q = new Fpd();
+            options.p = new GrowableByteBuffer();
+            options.Q = new GrowableByteBuffer();
             certificate = null;
             options.u = null;
             options.t = null;
             options.F = null;
             isp = null;
             options.L = null;
-            inputFile = new Fpd();
-            outputFile = new Fpd();
+            inputFile = new GrowableByteBuffer();
+            outputFile = new GrowableByteBuffer();
             p = new FpS();
-            outputMessage = new Fpd();
+            outputMessage = new GrowableByteBuffer();
             options.M = false;
-            I = new Fpd();
-            options.x = new Fpd();
+            I = new GrowableByteBuffer();
+            options.x = new GrowableByteBuffer();
             closeInput = false;
             h = false;
             closeInputAfterProcessing = true;
@@ -446,9 +446,9 @@ namespace kwo170n
 
         public void vM()
         {
-            Fpd input = new Fpd(), output = new Fpd();
+            GrowableByteBuffer input = new GrowableByteBuffer(), output = new GrowableByteBuffer();
             string hashName = Fnp.P(hashAlgorithm);
-            Fpd oaepParams = new Fpd();
+            GrowableByteBuffer oaepParams = new GrowableByteBuffer();
             // OAEP parameters are used only with OAEP on and a non-empty value, and are
             // hex-decoded first.
             if (options.M && I.O() > 0)
@@ -492,9 +492,9 @@ namespace kwo170n
 
         public void vb()
         {
-            Fpd input = new Fpd(), output = new Fpd();
+            GrowableByteBuffer input = new GrowableByteBuffer(), output = new GrowableByteBuffer();
             string hashName = Fnp.P(hashAlgorithm);
-            Fpd oaepParams = new Fpd();
+            GrowableByteBuffer oaepParams = new GrowableByteBuffer();
             if (options.M && I.O() > 0)
             {
                 Fnp.T(I.i(), oaepParams);
@@ -666,7 +666,7 @@ namespace kwo170n
 
         private void PrepareHash()
         {
-            Fpd encoded;
+            GrowableByteBuffer encoded;
             if (inputFile.O() > 0 || p.K() > 0 || isp != null)
             {
                 // When any input source is set, the digest computed from it overwrites any
@@ -674,7 +674,7 @@ namespace kwo170n
                 ComputeHash(options.Q);
                 if (useHex)
                 {
-                    encoded = new Fpd();
+                    encoded = new GrowableByteBuffer();
                     Fnp.X(
                     (byte[])options.Q.w(), options.Q.O(), encoded);
                     // The raw digest is replaced in place by its hex text. SignHash and VerifyHash
@@ -821,7 +821,7 @@ namespace kwo170n
             }
         }
 
-        private void ComputeHash(Fpd target)
+        private void ComputeHash(GrowableByteBuffer target)
         {
             string hashName = Fnp.P(hashAlgorithm);
             byte[] buffer = new byte[262144];
@@ -871,13 +871,13 @@ namespace kwo170n
             // Signing loads the private key and clears any earlier signature first.
             LoadPrivateKey();
             options.p.D();
-            Fpd signature, hashValue;
+            GrowableByteBuffer signature, hashValue;
             try
             {
                 if (useHex)
                 {
-                    signature = new Fpd();
-                    hashValue = new Fpd();
+                    signature = new GrowableByteBuffer();
+                    hashValue = new GrowableByteBuffer();
                     Fnp.T(options.Q.i(), hashValue);
                     // The hex HashValue is decoded before signing, and the signature is stored
                     // hex-encoded.
@@ -898,7 +898,7 @@ namespace kwo170n
         private bool VerifyHash()
         {
             string hashName = Fnp.P(hashAlgorithm);
-            Fpd hashValue = new Fpd(), signature = new Fpd();
+            GrowableByteBuffer hashValue = new GrowableByteBuffer(), signature = new GrowableByteBuffer();
             bool valid;
             // Verification loads the signer's public key, not the recipient's.
             LoadPublicKey(false);
@@ -935,7 +935,7 @@ namespace kwo170n
         /// <summary>
         /// The whole input is buffered in memory in 256 KiB reads until a non-positive read.
         /// </summary>
-        private void ReadInput(Fpd target)
+        private void ReadInput(GrowableByteBuffer target)
         {
             byte[] buffer = new byte[262144];
             int read = 0;

@@ -765,13 +765,13 @@ namespace kwo170n
 		{
 			internal FEa i;
 
-			internal Fpd w;
+			internal GrowableByteBuffer w;
 
 			internal int j;
 
-			internal Fpd D;
+			internal GrowableByteBuffer D;
 
-			internal Fpd U;
+			internal GrowableByteBuffer U;
 
 			internal bool O;
 
@@ -785,7 +785,7 @@ namespace kwo170n
 		[StructLayout(LayoutKind.Auto)]
 		internal struct t
 		{
-			internal Fpd K;
+			internal GrowableByteBuffer K;
 
 			internal byte[] H;
 

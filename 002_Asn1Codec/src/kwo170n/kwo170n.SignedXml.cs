@@ -16,7 +16,7 @@ namespace kwo170n
             keys = new EZn.X();
             iuy = new Fng();
             this.Y = new Fpv();
-            G = new Fpd();
+            G = new GrowableByteBuffer();
             keys.J = new FpS();
             results = new ObjectVector();
             j = null;
@@ -194,7 +194,7 @@ namespace kwo170n
             if(keys.J == null)
                 keys.J = new FpS();
             if(G == null)
-                G = new Fpd();
+                G = new GrowableByteBuffer();
             this.Y.C();
             keys.J.X();
             y(2);
@@ -220,7 +220,7 @@ namespace kwo170n
                     ListAddProxy.R<object, ArrayList>(iuy.R, new FnH(), 572, 607);
                 if(((Fkv)this).G != null || A)
                 {
-                    Fpd input = new Fpd();
+                    GrowableByteBuffer input = new GrowableByteBuffer();
                     zx(input);
                     base.f(input.i());
                 }
@@ -251,7 +251,7 @@ namespace kwo170n
             {
                 if(((Fkv)this).G != null || A)
                 {
-                    Fpd input = new Fpd();
+                    GrowableByteBuffer input = new GrowableByteBuffer();
                     zx(input);
                     base.f(input.i());
                 }
@@ -342,14 +342,14 @@ namespace kwo170n
         {
             VM("Starting to verify signature value.");
             object rsa = new RZC(null, new object()), dsa = new Rui(null, new object()), hmac = new RZd(null, new object());
-            object canonical = new Fpd();
+            object canonical = new GrowableByteBuffer();
             FkS canonicalizer = new FkT();
             int algorithm = AlgorithmNone;
             this.wC(70, 0);
             ((FkT)(object)canonicalizer).Vh(((FkS)this).y());
             ((object)canonicalizer as FkT).g(iuy.L.i(), "SignedInfo", base.y(), base.P(), iuy.ivn.i());
             ((FkT)(object)canonicalizer).T(iuy.W.i(), true);
-            ((Fpd)canonical).m(((object)canonicalizer as FkT).B());
+            ((GrowableByteBuffer)canonical).m(((object)canonicalizer as FkT).B());
 
             // The SignatureMethod is matched against the known algorithm identifiers in this
             // order. Anything unrecognised fails with 602 before any key or signature bytes are
@@ -374,7 +374,7 @@ namespace kwo170n
             else
                 throw new CodedException(602, wD("Signature algorithm '{0}' is not supported.", iuy.h.i()));
 
-            byte[] signedData = TextByteUtil.HW(((Fpd)canonical).i());
+            byte[] signedData = TextByteUtil.HW(((GrowableByteBuffer)canonical).i());
             byte[] signatureValue = TextByteUtil.P(iuy.i.i());
 
             // RSA and DSA need key material from the signer certificate. HMAC uses only the shared
@@ -403,7 +403,7 @@ namespace kwo170n
             }
             else if(algorithm == AlgorithmHmac)
             {
-                object computed = new Fpd();
+                object computed = new GrowableByteBuffer();
                 (hmac as RZd).u(false);
                 ((RZd)hmac).C(11);
                 (hmac as RZd).w(signedData);
@@ -412,11 +412,11 @@ namespace kwo170n
                     throw new CodedException(604, "Failed to verify signature.");
                 (hmac as RZd).N(keys.J.u());
                 (hmac as RZd).yx();
-                (computed as Fpd).m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(((RZd)hmac).a(), false)));
+                (computed as GrowableByteBuffer).m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(((RZd)hmac).a(), false)));
 
                 // Both RSA and DSA failures and HMAC mismatches raise error 604. HMAC uses a
                 // different message because it does not involve a certificate.
-                if(!(computed as Fpd).Sc(iuy.i.i()))
+                if(!(computed as GrowableByteBuffer).Sc(iuy.i.i()))
                     throw new CodedException(604, "Failed to verify signature.");
             }
 
@@ -445,16 +445,16 @@ namespace kwo170n
         {
             if(keys.P != null)
             {
-                object keyInfo = new Fpd();
-                (keyInfo as Fpd).SR(keys.P.D(false));
-                (keyInfo as Fpd).uy("\r\n", "");
+                object keyInfo = new GrowableByteBuffer();
+                (keyInfo as GrowableByteBuffer).SR(keys.P.D(false));
+                (keyInfo as GrowableByteBuffer).uy("\r\n", "");
                 // Key info that contains X509Data goes to the certificate slot, and anything else
                 // goes to the key-value slot. Line breaks are removed first so the XML matches on
                 // one line.
-                if((keyInfo as Fpd).SL("<X509Data>"))
-                    iuy.e.L.m(((Fpd)keyInfo).i());
+                if((keyInfo as GrowableByteBuffer).SL("<X509Data>"))
+                    iuy.e.L.m(((GrowableByteBuffer)keyInfo).i());
                 else
-                    iuy.e.x.m(((Fpd)keyInfo).i());
+                    iuy.e.x.m(((GrowableByteBuffer)keyInfo).i());
             }
         }
         private void WriteSignature()
@@ -475,7 +475,7 @@ namespace kwo170n
             internal RpH o;
             internal FYZ W;
         }
-        private Fpd id, transforms;
+        private GrowableByteBuffer id, transforms;
         private Qw.S state;
         public void w(Fkw context, bool removeSignature, bool firstFlag, bool secondFlag)
         {
@@ -510,12 +510,12 @@ namespace kwo170n
         public FnH(string uri, string referenceId, string hashAlgorithm, string digestValue, string transformNames)
         {
             state = new Qw.S();
-            state.u = new Fpd();
-            id = new Fpd();
-            state.t = new Fpd();
-            state.q = new Fpd();
-            transforms = new Fpd();
-            state.B = new Fpd();
+            state.u = new GrowableByteBuffer();
+            id = new GrowableByteBuffer();
+            state.t = new GrowableByteBuffer();
+            state.q = new GrowableByteBuffer();
+            transforms = new GrowableByteBuffer();
+            state.B = new GrowableByteBuffer();
             state.e = new StringEqualsProxy();
             a();
             state.u.m(uri);
@@ -527,12 +527,12 @@ namespace kwo170n
         public FnH()
         {
             state = new Qw.S();
-            state.u = new Fpd();
-            id = new Fpd();
-            state.t = new Fpd();
-            state.q = new Fpd();
-            transforms = new Fpd();
-            state.B = new Fpd();
+            state.u = new GrowableByteBuffer();
+            id = new GrowableByteBuffer();
+            state.t = new GrowableByteBuffer();
+            state.q = new GrowableByteBuffer();
+            transforms = new GrowableByteBuffer();
+            state.B = new GrowableByteBuffer();
             state.e = new StringEqualsProxy();
             a();
         }
@@ -671,7 +671,7 @@ namespace kwo170n
             return value;
         }
 
-        public static void D(Fpd buffer, long value, int size)
+        public static void D(GrowableByteBuffer buffer, long value, int size)
         {
             byte[] bytes = new byte[size];
             TextByteUtil.J(value, bytes, 0, size);
@@ -684,12 +684,12 @@ namespace kwo170n
             return value;
         }
 
-        public static void g(Fpd buffer, int value)
+        public static void g(GrowableByteBuffer buffer, int value)
         {
             buffer.D(EZd.yR(value));
         }
 
-        public static void u(Fpd buffer)
+        public static void u(GrowableByteBuffer buffer)
         {
             // This strips leading zero bytes. An all-zero buffer ends up empty.
             while(buffer.O() > 0 && buffer.Sp(0) == 0)
@@ -700,7 +700,7 @@ namespace kwo170n
         /// Only the final block writes the hash result into output. Earlier blocks just feed the
         /// data in.
         /// </summary>
-        public static void J(System.Security.Cryptography.HashAlgorithm algorithm, byte[] data, int length, bool isFinal, Fpd output)
+        public static void J(System.Security.Cryptography.HashAlgorithm algorithm, byte[] data, int length, bool isFinal, GrowableByteBuffer output)
         {
             try
             {
@@ -772,11 +772,11 @@ namespace kwo170n
         /// The data is written with a 2-byte length prefix. For example, 300 bytes gives a prefix
         /// holding 300 and then the 300 bytes, so lengths above 65535 do not fit.
         /// </summary>
-        public static void H(Fpd output, Fpd data)
+        public static void H(GrowableByteBuffer output, GrowableByteBuffer data)
         {
-            object lengthPrefix = new Fpd();
-            D((Fpd)lengthPrefix, data.O(), 2);
-            output.u(((Fpd)lengthPrefix).w(), ((Fpd)lengthPrefix).O());
+            object lengthPrefix = new GrowableByteBuffer();
+            D((GrowableByteBuffer)lengthPrefix, data.O(), 2);
+            output.u(((GrowableByteBuffer)lengthPrefix).w(), ((GrowableByteBuffer)lengthPrefix).O());
             output.u(data.w(), data.O());
         }
 
@@ -784,26 +784,26 @@ namespace kwo170n
         /// This reads one length-prefixed block written by H and removes those length + 2 bytes
         /// from the front of input.
         /// </summary>
-        public static void u(Fpd input, Fpd output)
+        public static void u(GrowableByteBuffer input, GrowableByteBuffer output)
         {
             int length = u(input.w(), 0, 2);
             output.g(input.Sm(2), length);
             input.Sz(length + 2);
         }
 
-        public static void X(byte[] data, int length, Fpd output)
+        public static void X(byte[] data, int length, GrowableByteBuffer output)
         {
             byte[] encoded = TextByteUtil.Q(8, data, 0, length, true);
             output.S(TextByteUtil.Hi(encoded));
         }
 
-        public static void f(byte[] data, int length, string charset, Fpd output)
+        public static void f(byte[] data, int length, string charset, GrowableByteBuffer output)
         {
             byte[] decoded = TextByteUtil.r(data, charset);
             output.D(decoded);
         }
 
-        public static void K(string text, string charset, Fpd output)
+        public static void K(string text, string charset, GrowableByteBuffer output)
         {
             byte[] bytes = TextByteUtil.HP(text);
             byte[] converted = TextByteUtil.BT(bytes, charset);
@@ -844,7 +844,7 @@ namespace kwo170n
         /// <summary>
         /// Odd-length hex text is ignored and nothing is written.
         /// </summary>
-        public static void T(string hex, Fpd output)
+        public static void T(string hex, GrowableByteBuffer output)
         {
             bool evenLength = aR.h<string>(hex, '\u009C', 'ù') % 2 == 0;
             if(evenLength)
@@ -873,13 +873,13 @@ namespace kwo170n
 
         public static bool Q(string text)
         {
-            object buffer = new Fpd();
-            (buffer as Fpd).m(text);
-            (buffer as Fpd).C();
-            ((Fpd)buffer).T();
+            object buffer = new GrowableByteBuffer();
+            (buffer as GrowableByteBuffer).m(text);
+            (buffer as GrowableByteBuffer).C();
+            ((GrowableByteBuffer)buffer).T();
             bool result;
             // Text that starts with "-----BEGIN" after trimming counts as PEM and gives false.
-            bool isPem = (buffer as Fpd).Sv("-----BEGIN");
+            bool isPem = (buffer as GrowableByteBuffer).Sv("-----BEGIN");
             if(isPem)
             {
                 result = false;
@@ -905,19 +905,19 @@ namespace kwo170n
             return (System.Security.Cryptography.AsymmetricAlgorithm)key;
         }
 
-        public static void w(byte[] data, int offset, int length, Fpd output)
+        public static void w(byte[] data, int offset, int length, GrowableByteBuffer output)
         {
             byte[] encoded = TextByteUtil.D(8, data, offset, length);
             output.D(encoded);
         }
 
-        public static void r(string text, Fpd output)
+        public static void r(string text, GrowableByteBuffer output)
         {
             byte[] bytes = TextByteUtil.HP(text);
             C(bytes, 0, bytes.Length, output);
         }
 
-        public static void C(byte[] data, int offset, int length, Fpd output)
+        public static void C(byte[] data, int offset, int length, GrowableByteBuffer output)
         {
             RdS encoder = new Rpi(null, new object());
             ((Rpi)(object)encoder).vX(false);
@@ -936,13 +936,13 @@ namespace kwo170n
             output.D(((object)encoder as Rpi).P());
         }
 
-        public static void J(string text, Fpd output)
+        public static void J(string text, GrowableByteBuffer output)
         {
             byte[] bytes = TextByteUtil.HP(text);
             J(bytes, 0, bytes.Length, output);
         }
 
-        public static void J(byte[] data, int offset, int length, Fpd output)
+        public static void J(byte[] data, int offset, int length, GrowableByteBuffer output)
         {
             RdS decoder = new Rpi(null, new object());
             ((Rpi)(object)decoder).D(data, offset, length);

@@ -7,15 +7,15 @@ namespace kwo170n
         /// </summary>
         internal sealed class acm
         {
-            internal Fpd L;
+            internal GrowableByteBuffer L;
 
-            internal Fpd a;
+            internal GrowableByteBuffer a;
 
-            internal Fpd b;
+            internal GrowableByteBuffer b;
 
-            internal Fpd h;
+            internal GrowableByteBuffer h;
 
-            internal Fpd i;
+            internal GrowableByteBuffer i;
         }
 
         /// <summary>

@@ -25,11 +25,11 @@ namespace kwo170n
         [StructLayout(LayoutKind.Auto)]
         internal struct Quintet
         {
-            internal Fpd First;
-            internal Fpd Second;
-            internal Fpd Third;
-            internal Fpd Fourth;
-            internal Fpd Fifth;
+            internal GrowableByteBuffer First;
+            internal GrowableByteBuffer Second;
+            internal GrowableByteBuffer Third;
+            internal GrowableByteBuffer Fourth;
+            internal GrowableByteBuffer Fifth;
         }
     }
 }

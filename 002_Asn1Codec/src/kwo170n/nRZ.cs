@@ -329,8 +329,8 @@ internal sealed class nFn {
   internal sealed class D {
   internal int G;
   internal ICryptoTransform h;
-  internal Fpd L;
-  internal Fpd e;
+  internal GrowableByteBuffer L;
+  internal GrowableByteBuffer e;
   internal D() {}
   }
   sealed class HandleRegistry {

@@ -10,28 +10,28 @@ namespace kwo170n
 	/// </summary>
 	internal sealed partial class DsaKeyComponents : RdE
 	{
-		private Fpd pValue;
+		private GrowableByteBuffer pValue;
 
-		private Fpd gValue;
+		private GrowableByteBuffer gValue;
 
-		private Fpd xValue;
+		private GrowableByteBuffer xValue;
 
 		private EQE.W state;
 
-		private Fpd publicKeyText;
+		private GrowableByteBuffer publicKeyText;
 
-		private Fpd privateKeyText;
+		private GrowableByteBuffer privateKeyText;
 
 		public DsaKeyComponents()
 		{
 			this.state = new EQE.W();
-			this.pValue = new Fpd();
-			this.state.O = new Fpd();
-			this.gValue = new Fpd();
-			this.state.V = new Fpd();
-			this.xValue = new Fpd();
-			this.publicKeyText = new Fpd();
-			this.privateKeyText = new Fpd();
+			this.pValue = new GrowableByteBuffer();
+			this.state.O = new GrowableByteBuffer();
+			this.gValue = new GrowableByteBuffer();
+			this.state.V = new GrowableByteBuffer();
+			this.xValue = new GrowableByteBuffer();
+			this.publicKeyText = new GrowableByteBuffer();
+			this.privateKeyText = new GrowableByteBuffer();
 			// C() clears every buffer, and the format is set to 0 afterwards, so a new instance is
 			// empty and uses the default format.
 			this.C();
@@ -359,12 +359,12 @@ namespace kwo170n
 			return this.MemberwiseClone();
 		}
 
-		private byte[] GetBytes(Fpd buffer)
+		private byte[] GetBytes(GrowableByteBuffer buffer)
 		{
 			return (byte[])buffer.w();
 		}
 
-		private void SetBytes(Fpd buffer, byte[] data, int offset, int count)
+		private void SetBytes(GrowableByteBuffer buffer, byte[] data, int offset, int count)
 		{
 			// Null data or a count of zero or less clears the buffer. A negative offset is not
 			// checked here.
@@ -389,7 +389,7 @@ namespace kwo170n
 			}
 		}
 
-		private void WriteDefaultFormat(bool includePrivate, Fpd output)
+		private void WriteDefaultFormat(bool includePrivate, GrowableByteBuffer output)
 		{
 			DSAParameters parameters = default(DSAParameters);
 			this.L(ref parameters, includePrivate);
@@ -398,7 +398,7 @@ namespace kwo170n
 
 		private void ImportText(string keyText, bool includePrivate)
 		{
-			Fpd buffer = new Fpd();
+			GrowableByteBuffer buffer = new GrowableByteBuffer();
 			buffer.m(keyText);
 			// Text with no content after loading leaves the key unchanged.
 			bool flag = buffer.O() <= 0;
@@ -409,7 +409,7 @@ namespace kwo170n
 			}
 		}
 
-		public void v(bool includePrivate, Fpd output)
+		public void v(bool includePrivate, GrowableByteBuffer output)
 		{
 			bool flag = this.a();
 			if (flag)
@@ -430,7 +430,7 @@ namespace kwo170n
 			this.a(parameters, includePrivate);
 		}
 
-		public void P(bool includePrivate, Fpd output)
+		public void P(bool includePrivate, GrowableByteBuffer output)
 		{
 			DSAParameters parameters = default(DSAParameters);
 			this.L(ref parameters, includePrivate);
@@ -440,7 +440,7 @@ namespace kwo170n
 		private void ValidateKeyText(string keyText, bool isPrivate)
 		{
 			bool flag = false;
-			Fpd buffer = new Fpd();
+			GrowableByteBuffer buffer = new GrowableByteBuffer();
 			buffer.m(keyText);
 			buffer.C();
 			if (isPrivate)
@@ -465,7 +465,7 @@ namespace kwo170n
 			}
 		}
 
-		public static void m(DSAParameters parameters, Fpd output)
+		public static void m(DSAParameters parameters, GrowableByteBuffer output)
 		{
 			output.S(RSv.fK(parameters));
 		}

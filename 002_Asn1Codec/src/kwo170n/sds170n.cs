@@ -57,7 +57,7 @@ namespace kwo170n
         {
             internal Fpv f;
             internal Fpv l;
-            internal Fpd K;
+            internal GrowableByteBuffer K;
             internal int E;
         }
     }

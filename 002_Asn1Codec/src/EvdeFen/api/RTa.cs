@@ -22,7 +22,7 @@ namespace evdefen.api{
 		{
 			this.writer = new Tu.aau();
 			this.needsSeparator = false;
-			Fpd fpd = new Fpd();
+			GrowableByteBuffer fpd = new GrowableByteBuffer();
 			this.writer.w = fpd;
 		}
 

@@ -106,8 +106,8 @@ namespace mirorel.data
 		internal sealed class Entry
 		{
 			internal int index;
-			internal Fpd first;
-			internal Fpd second;
+			internal GrowableByteBuffer first;
+			internal GrowableByteBuffer second;
 
 			internal Entry()
 			{
