@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// All handlers are empty, so a subclass overrides only the events it needs.
     /// </summary>
-    internal abstract class CommEventHandler : FYw
+    internal abstract class CommEventHandler : ICommEventHandler
     {
         public virtual void OnLog(string message, int logLevel, string logType) { }
         public virtual void OnDirectoryEntry(string entry, string fileName, bool isDirectory, long fileSize, string fileTime) { }

@@ -12,7 +12,7 @@ namespace kwo170n
     /// Same wrapper as CryptographyProvider, built on CipherBlock2048 (RC4). The listener is held in a plain field,
     /// and there are no block transform methods.
     /// </summary>
-    internal class CryptographyProviderService : FEF, IBlockCipher2, IDisposable
+    internal class CryptographyProviderService : ICryptographyProviderService, IBlockCipher2, IDisposable
     {
         #region Fields & Properties
 
@@ -34,7 +34,7 @@ namespace kwo170n
         /// <summary>
         /// Null means progress callbacks are silently dropped.
         /// </summary>
-        private FjZ events=null;
+        private ICryptographyEvents events=null;
 
         #endregion
 
@@ -48,7 +48,7 @@ namespace kwo170n
         /// already reach the listener. A failure in construction is swallowed, the same as in the
         /// stub.
         /// </summary>
-        public CryptographyProviderService(FjZ crypt)
+        public CryptographyProviderService(ICryptographyEvents crypt)
         {
             events=crypt;
 
@@ -92,7 +92,7 @@ namespace kwo170n
         /// <summary>
         /// Null detaches the listener.
         /// </summary>
-        public void SetEvents(FjZ crypt)
+        public void SetEvents(ICryptographyEvents crypt)
         {
             events=crypt;
         }
@@ -600,7 +600,7 @@ namespace kwo170n
 	/// <summary>
 	/// Listener base class with empty default handlers.
 	/// </summary>
-	internal abstract class CryptographyServiceEvents : FwE
+	internal abstract class CryptographyServiceEvents : ICryptographyServiceEvents
 	{
         #region Implementations
 

@@ -7,7 +7,7 @@ namespace kwo170n
 {
     #region CLASS - CryptographyProvider
 
-    internal partial class CryptographyProvider : FER, FnT, IDisposable
+    internal partial class CryptographyProvider : ICryptographyProvider, FnT, IDisposable
     {
         #region Fields & Properties
 
@@ -661,7 +661,7 @@ namespace kwo170n
 	/// Listener base class with empty default handlers, so a subclass overrides only the callbacks
 	/// it needs.
 	/// </summary>
-	internal abstract class CryptographyEvents : FjZ
+	internal abstract class CryptographyEvents : ICryptographyEvents
 	{
         #region Events
 

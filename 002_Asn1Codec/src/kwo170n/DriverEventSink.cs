@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Every callback is an empty virtual, so a subclass overrides only the events it needs and all
 	/// others are silently ignored. No base call is required when overriding.
 	/// </summary>
-	internal abstract class DriverEventSink : kwo170n.FYk
+	internal abstract class DriverEventSink : kwo170n.IDriverEventSink
 	{
 		public virtual void OnError(int code, string description)
 		{

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The component type CryptographyProviderService stands under; no caller reaches the component through it, so it names no members.
 	/// </summary>
-	internal interface FEF
+	internal interface ICryptographyProviderService
 	{
 	}
 }

@@ -10,7 +10,7 @@ namespace kwo170n
 	/// <summary>
 	/// Wrapper over the instance held in component.w. Setters and actions turn CodedException into FpB,
 	/// numeric option codes are converted to and from names, and the virtual event methods pass
-	/// events on to an optional FYk listener.
+	/// events on to an optional IDriverEventSink listener.
 	/// </summary>
 	internal class FYE : RaB, Ewa, IDisposable
 	{
@@ -30,12 +30,12 @@ namespace kwo170n
 		public const int jsn = 0;
 		public const int jso = 1;
 		public const int s = 2;
-		private FYk listener;
+		private IDriverEventSink listener;
 		private nZa.U component;
-		public FYE() : this((FYk)null)
+		public FYE() : this((IDriverEventSink)null)
 		{
 		}
-		public FYE(FYk listener)
+		public FYE(IDriverEventSink listener)
 		{
 			// component.w starts out null. If the RdT constructor below throws, it stays null, and
 			// every member of this class that dereferences it without a check then throws
@@ -93,7 +93,7 @@ namespace kwo170n
 		/// the field when the event is raised. A new listener therefore takes effect from the next
 		/// event, and null makes the event methods do nothing.
 		/// </summary>
-		public void Q(FYk listener)
+		public void Q(IDriverEventSink listener)
 		{
 			this.listener = listener;
 		}

@@ -28,7 +28,7 @@ namespace kwo170n
 		/// callback below checks for a null listener.
 		/// </summary>
 		public FYa()
-        : this((FYw)null)
+        : this((ICommEventHandler)null)
   
         {
             
@@ -36,13 +36,13 @@ namespace kwo170n
 		
 		private RLS client = null;
 		
-		private FYw listener = null;
+		private ICommEventHandler listener = null;
 		
 		/// <summary>
 		/// Creates the client and passes this object to it twice, once for each interface role it
 		/// fills. It then sets the defaults. Later setters only override these values.
 		/// </summary>
-		public FYa(FYw listener)
+		public FYa(ICommEventHandler listener)
 			
             {
 				this.listener = listener;
@@ -90,7 +90,7 @@ namespace kwo170n
 		/// <summary>
 		/// Replaces the event target at any time. Passing null silences all forwarded events.
 		/// </summary>
-		public void C(FYw value)
+		public void C(ICommEventHandler value)
 			
             {
 				listener = value;

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The events a component raises to its listener; DriverEventSink is the adapter with empty bodies.
 	/// </summary>
-	internal interface FYk
+	internal interface IDriverEventSink
 	{
 		void OnError(int code, string description);
 		void OnLog(string message, int level, string source);

@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// The events a component raises to its listener; CommEventHandler is the adapter with empty bodies.
     /// </summary>
-    internal interface FYw
+    internal interface ICommEventHandler
     {
         void OnLog(string message, int logLevel, string logType);
         void OnDirectoryEntry(string entry, string fileName, bool isDirectory, long fileSize, string fileTime);

@@ -612,7 +612,7 @@ namespace kwo170n
     /// <summary>
     /// No-op listener base, so subclasses override only the callbacks they need.
     /// </summary>
-    internal abstract class BasicSymmetricCipherListener : Fpi
+    internal abstract class BasicSymmetricCipherListener : IBasicSymmetricCipherListener
     {
         public virtual void nj(int code, string description)
         {

@@ -33,13 +33,13 @@ namespace kwo170n
         /// <summary>
         /// The listener is stored directly, with no holder object in between.
         /// </summary>
-        private Fpi listener = null;
+        private IBasicSymmetricCipherListener listener = null;
 
-        public BasicSymmetricCipher() : this((Fpi) null)
+        public BasicSymmetricCipher() : this((IBasicSymmetricCipherListener) null)
         {
         }
 
-        public BasicSymmetricCipher(Fpi listener)
+        public BasicSymmetricCipher(IBasicSymmetricCipherListener listener)
         {
             // The listener is assigned before the engine is built, so callbacks raised during
             // construction can reach it.
@@ -78,7 +78,7 @@ namespace kwo170n
 
         /*** Methods ***/
 
-        public void SetListener(Fpi listener)
+        public void SetListener(IBasicSymmetricCipherListener listener)
         {
             this.listener = listener;
         }

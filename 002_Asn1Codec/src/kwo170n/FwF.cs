@@ -57,14 +57,14 @@ namespace kwo170n
 		{
 		}
 
-		public FwF(FwE listener)
+		public FwF(ICryptographyServiceEvents listener)
 		{
 			this.events = new aca();
 			this.cipher = null;
 			object obj = null;
-			this.events.t = (obj as FwE);
+			this.events.t = (obj as ICryptographyServiceEvents);
 			object obj2 = listener;
-			this.events.t = (FwE)obj2;
+			this.events.t = (ICryptographyServiceEvents)obj2;
 			try
 			{
 				// The component receives this object twice, so its callbacks come back to pU and
@@ -105,11 +105,11 @@ namespace kwo170n
 		/// <summary>
 		/// Replaces the listener; passing null stops all forwarding.
 		/// </summary>
-		public void y(FwE listener)
+		public void y(ICryptographyServiceEvents listener)
 		{
 			FwF fwF = this;
 			object obj = listener;
-			fwF.events.t = (FwE)obj;
+			fwF.events.t = (ICryptographyServiceEvents)obj;
 		}
 
 		/// <summary>
