@@ -7,7 +7,7 @@ namespace kwo170n
 {
     #region CLASS - CryptographyProvider
 
-    internal partial class CryptographyProvider : ICryptographyProvider, FnT, IDisposable
+    internal partial class CryptographyProvider : ICryptographyProvider, IEngineListener, IDisposable
     {
         #region Fields & Properties
 

@@ -6,7 +6,7 @@ namespace kwo170n
 	// 
 	//  * The encryption/decryption tool.
 	//  * 
-	internal class FTE : FnY, FnT, IDisposable
+	internal class FTE : FnY, IEngineListener, IDisposable
 	{
 		// 
 		//  * The CBC mode

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Wraps an RZF component. The constants below are the integer codes accepted by the cipher,
 	/// mode and padding setters, and an CodedException from the component is rethrown as FpO.
 	/// </summary>
-	internal class FTX : FnM, FnT, System.IDisposable
+	internal class FTX : FnM, IEngineListener, System.IDisposable
 	{
 		public const int n = 0;
 		public const int jpi = 1;

@@ -9,7 +9,7 @@ namespace kwo170n
 	/// by name.
 	/// </summary>
 	[ComVisible(false)]
-	internal class FTp : FnQ, FnT, IDisposable
+	internal class FTp : FnQ, IEngineListener, IDisposable
 	{
 		/// <summary>
 		/// Mode codes used by K, m and Q. There is no code 6: 8CFB is 7.

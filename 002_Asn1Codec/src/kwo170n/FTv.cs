@@ -8,7 +8,7 @@ namespace kwo170n
 	/// callbacks are forwarded to an optional FTd listener.
 	/// </summary>
 	[ComVisible(false)]
-	internal class FTv : Fna, FnT, IDisposable
+	internal class FTv : Fna, IEngineListener, IDisposable
 	{
 		private nwX.T state = new nwX.T();
 

@@ -8,7 +8,7 @@ namespace kwo170n
   /// Wraps an RZv symmetric cipher engine: mode codes (jpy to jqa), padding codes (d to k), key, IV
   /// and other material, block and stream operations, and event forwarding to an Fjn listener.
   /// </summary>
-  internal class FjR : Fnu, FnT, IDisposable
+  internal class FjR : Fnu, IEngineListener, IDisposable
   {
     public const int jpy = 0;
     public const int b = 1;

@@ -9,7 +9,7 @@ namespace kwo170n
     /// Counterpart of SymmetricCipher over the RuO engine. It has no GCM constant, so code 6 is
     /// neither named nor accepted by name here.
     /// </summary>
-    internal class BasicSymmetricCipher : Fnw, FnT, IDisposable
+    internal class BasicSymmetricCipher : Fnw, IEngineListener, IDisposable
     {
         public const int CBC   = 0x00;
         public const int ECB   = 0x01;

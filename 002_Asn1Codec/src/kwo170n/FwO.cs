@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace kwo170n
 {
-	internal class FwO : FEL, FnT, IDisposable
+	internal class FwO : FEL, IEngineListener, IDisposable
     {
 		/// <summary>
 		/// Mode values read by g and set by u; m and X convert them to and from names.

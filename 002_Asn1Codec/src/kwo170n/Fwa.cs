@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Wraps an Fkk block cipher behind string and integer setters; every CodedException raised by Fkk is
 	/// rethrown as FpO so callers see one exception type.
 	/// </summary>
-	internal partial class Fwa : FEv, FnT, IDisposable
+	internal partial class Fwa : FEv, IEngineListener, IDisposable
 	{
 		/// <summary>
 		/// Cipher mode codes, matching the names returned by P and accepted by i; 6 is never used,

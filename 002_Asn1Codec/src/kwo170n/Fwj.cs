@@ -8,7 +8,7 @@ namespace kwo170n
 	/// The same wrapper shape as Fwa, over an RZZ cipher with an added algorithm choice; its
 	/// listener is kept in the events struct.
 	/// </summary>
-	internal class Fwj : FES, FnT, IDisposable
+	internal class Fwj : FES, IEngineListener, IDisposable
 	{
 		/// <summary>
 		/// Algorithm codes: 0 XXTEA, 1 XTEA, 2 TEA.

@@ -112,7 +112,7 @@ namespace kwo170n
 
 		private GrowableByteBuffer lastKey;
 
-		private FnT listener;
+		private IEngineListener listener;
 
 		private bool closeOutputStream;
 
@@ -154,9 +154,9 @@ namespace kwo170n
 			settings.n = true;
 			settings.i = new GrowableByteBuffer();
 			keyPasswordSalt = new GrowableByteBuffer();
-			if (owner is FnT)
+			if (owner is IEngineListener)
 			{
-				listener = (FnT)owner;
+				listener = (IEngineListener)owner;
 			}
 			base.Ha = algorithm;
 			includeIV = false;
