@@ -590,7 +590,7 @@ internal sealed class SchemaTableDefinition
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
     internal struct ValueState
     {
-        internal Fwp Value;
+        internal ITeaEvents Value;
     }
 }
 

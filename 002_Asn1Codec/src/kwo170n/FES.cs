@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The component type Fwj stands under; no caller reaches the component through it, so it names no members.
 	/// </summary>
-	internal interface FES
+	internal interface ITeaComponent
 	{
 	}
 }

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The component type FwF stands under; no caller reaches the component through it, so it names no members.
 	/// </summary>
-	internal interface FEg
+	internal interface IRijndaelComponent
 	{
 	}
 }

@@ -6,7 +6,7 @@ namespace kwo170n
 	// 
 	//  * The encryption/decryption tool.
 	//  * 
-	internal class FTE : FnY, IEngineListener, IDisposable
+	internal class FTE : ICast5Component, IEngineListener, IDisposable
 	{
 		// 
 		//  * The CBC mode
@@ -72,20 +72,20 @@ namespace kwo170n
 		/// Chains to the listener constructor with no listener, so progress and error notices are
 		/// dropped until v is called.
 		/// </summary>
-		public FTE() : this((FTk)null)
+		public FTE() : this((ICast5Events)null)
 		{
 		}
 
 		private RuX Y = null;
 
-		private FTk d = null;
+		private ICast5Events d = null;
 
 		/// <summary>
 		/// Builds the engine with this object as both callbacks, then sets mode 0 (CBC), padding 0
 		/// (PKCS7), empty key material, empty strings and both flags false. An CodedException thrown during
 		/// this setup is swallowed, so construction never fails on it.
 		/// </summary>
-		public FTE(FTk b)
+		public FTE(ICast5Events b)
 		{
 			d = b;
 			try
@@ -123,7 +123,7 @@ namespace kwo170n
 		/// <summary>
 		/// Replaces the listener. Passing null silences pU and pW.
 		/// </summary>
-		public void v(FTk b)
+		public void v(ICast5Events b)
 		{
 			d = b;
 		}

@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Listener base with empty default handlers, so subclasses override only the events they need.
 	/// </summary>
 	[ComVisible(false)]
-	internal abstract partial class FTH : FTL
+	internal abstract partial class DesEvents : IDesEvents
 	{
 		public virtual void nz(int b, string c)
 		{
@@ -17,7 +17,7 @@ namespace kwo170n
 		{
 		}
 
-		protected FTH()
+		protected DesEvents()
 		{
 		}
 

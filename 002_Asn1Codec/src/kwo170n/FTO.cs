@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal abstract class FTO : FTB
+	internal abstract class MultiCipherEvents : IMultiCipherEvents
 	{
 		/// <summary>
 		/// Default ignores the notification, so subclasses override only what they use.

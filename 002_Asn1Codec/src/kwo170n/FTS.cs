@@ -3,7 +3,7 @@ using System;
 namespace kwo170n
 {
 
-internal abstract class FTS : FTd
+internal abstract class FTS : IChaCha20Events
 {
     public virtual void OnBytesPutInBuffer(int amount, string content)
     {

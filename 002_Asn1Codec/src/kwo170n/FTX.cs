@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Wraps an RZF component. The constants below are the integer codes accepted by the cipher,
 	/// mode and padding setters, and an CodedException from the component is rethrown as FpO.
 	/// </summary>
-	internal class FTX : FnM, IEngineListener, System.IDisposable
+	internal class FTX : IMultiCipherComponent, IEngineListener, System.IDisposable
 	{
 		public const int n = 0;
 		public const int jpi = 1;
@@ -37,7 +37,7 @@ namespace kwo170n
 		public const int jpo = 2;
 		public const int h = 3;
 		public const int Y = 4;
-		private FTB listener;
+		private IMultiCipherEvents listener;
 		private EMu.w state;
 
 		public FTX() : this(null)
@@ -48,7 +48,7 @@ namespace kwo170n
 		/// <summary>
 		/// The listener may be null, in which case pU and pW report nothing.
 		/// </summary>
-		public FTX(FTB eventListener)
+		public FTX(IMultiCipherEvents eventListener)
 		{
 			state = new EMu.w();
 			state.o = null as RZF;
@@ -89,7 +89,7 @@ namespace kwo170n
 			}
 		}
 
-		public void T(FTB eventListener)
+		public void T(IMultiCipherEvents eventListener)
 		{
 			listener = eventListener;
 		}

@@ -9,7 +9,7 @@ namespace kwo170n
 	/// by name.
 	/// </summary>
 	[ComVisible(false)]
-	internal class FTp : FnQ, IEngineListener, IDisposable
+	internal class FTp : IDesComponent, IEngineListener, IDisposable
 	{
 		/// <summary>
 		/// Mode codes used by K, m and Q. There is no code 6: 8CFB is 7.
@@ -46,11 +46,11 @@ namespace kwo170n
 		private RSL.Q events = new RSL.Q();
 
 		public FTp()
-			: this((FTL)null)
+			: this((IDesEvents)null)
 		{
 		}
 
-		public FTp(FTL listener)
+		public FTp(IDesEvents listener)
 		{
 			cipher = null;
 			events.Y = null;
@@ -88,7 +88,7 @@ namespace kwo170n
 			}
 		}
 
-		public void w(FTL listener)
+		public void w(IDesEvents listener)
 		{
 			events.Y = listener;
 		}
@@ -694,7 +694,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Engine error callback. It goes to FTL.nz only when a listener is set.
+		/// Engine error callback. It goes to IDesEvents.nz only when a listener is set.
 		/// </summary>
 		public virtual void pU(int code, string text)
 		{
@@ -705,7 +705,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Engine progress callback. It goes to FTL.oA only when a listener is set.
+		/// Engine progress callback. It goes to IDesEvents.oA only when a listener is set.
 		/// </summary>
 		public virtual void pW(long amount, int progress)
 		{

@@ -5,10 +5,10 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Wraps an RuM engine. Engine CodedException errors are rethrown as FpO, and engine error and progress
-	/// callbacks are forwarded to an optional FTd listener.
+	/// callbacks are forwarded to an optional IChaCha20Events listener.
 	/// </summary>
 	[ComVisible(false)]
-	internal class FTv : Fna, IEngineListener, IDisposable
+	internal class FTv : IChaCha20Component, IEngineListener, IDisposable
 	{
 		private nwX.T state = new nwX.T();
 
@@ -17,7 +17,7 @@ namespace kwo170n
 		{
 		}
 
-		public FTv(FTd listener)
+		public FTv(IChaCha20Events listener)
 		{
 			state.j = null;
 			state.t = null;
@@ -61,7 +61,7 @@ namespace kwo170n
 		/// <summary>
 		/// Passing null stops forwarding, since pU and pW check for a null listener.
 		/// </summary>
-		public void y(FTd listener)
+		public void y(IChaCha20Events listener)
 		{
 			state.t = listener;
 		}

@@ -5,7 +5,7 @@ namespace kwo170n
   /// <summary>
   /// Listener base for FjR events, with empty error and progress handlers.
   /// </summary>
-  internal abstract class FjE : Fjn
+  internal abstract class IdeaEvents : IIdeaEvents
   {
     public virtual void ot(int code, string message)
     {

@@ -6,9 +6,9 @@ namespace kwo170n
 
   /// <summary>
   /// Wraps an RZv symmetric cipher engine: mode codes (jpy to jqa), padding codes (d to k), key, IV
-  /// and other material, block and stream operations, and event forwarding to an Fjn listener.
+  /// and other material, block and stream operations, and event forwarding to an IIdeaEvents listener.
   /// </summary>
-  internal class FjR : Fnu, IEngineListener, IDisposable
+  internal class FjR : IIdeaComponent, IEngineListener, IDisposable
   {
     public const int jpy = 0;
     public const int b = 1;
@@ -28,7 +28,7 @@ namespace kwo170n
     private FkT.ake state;
 
     public FjR()
-      : this((Fjn) null)
+      : this((IIdeaEvents) null)
     {
     }
 
@@ -36,12 +36,12 @@ namespace kwo170n
     /// Defaults: mode 0 (CBC), empty strings and byte arrays, false flags and padding 0 (PKCS7). An
     /// CodedException thrown during setup is swallowed.
     /// </summary>
-    public FjR(Fjn listener)
+    public FjR(IIdeaEvents listener)
     {
       this.state.R = (RZv) null;
-      this.state.S = (Fjn) null;
+      this.state.S = (IIdeaEvents) null;
       object obj = listener;
-      this.state.S = obj as Fjn;
+      this.state.S = obj as IIdeaEvents;
       try
       {
         FjR self = this;
@@ -76,11 +76,11 @@ namespace kwo170n
       }
     }
 
-    public void T(Fjn listener)
+    public void T(IIdeaEvents listener)
     {
       FjR self = this;
       object obj = (object) listener;
-      self.state.S = obj as Fjn;
+      self.state.S = obj as IIdeaEvents;
     }
 
     public int K() => this.state.R.f();

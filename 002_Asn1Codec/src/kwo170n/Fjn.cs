@@ -1,9 +1,9 @@
 namespace kwo170n
 {
     /// <summary>
-    /// The events a component raises to its listener; FjE is the adapter with empty bodies.
+    /// The events a component raises to its listener; IdeaEvents is the adapter with empty bodies.
     /// </summary>
-    internal interface Fjn
+    internal interface IIdeaEvents
     {
         void ot(int code, string message);
         void oU(long count, int percent);

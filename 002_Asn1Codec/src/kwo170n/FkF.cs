@@ -206,7 +206,7 @@ namespace kwo170n
 		sealed internal class y
 		{
 			internal Fkn Q;
-			internal FwQ T;
+			internal ITwofishEvents T;
 		}
 	}
 }

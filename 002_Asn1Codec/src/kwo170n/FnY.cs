@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The component type FTE stands under; no caller reaches the component through it, so it names no members.
 	/// </summary>
-	internal interface FnY
+	internal interface ICast5Component
 	{
 	}
 }

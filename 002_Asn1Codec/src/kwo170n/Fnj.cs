@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The component type FpC stands under; no caller reaches the component through it, so it names no members.
 	/// </summary>
-	internal interface Fnj
+	internal interface ISymmetricCipher
 	{
 	}
 }

@@ -9,7 +9,7 @@ namespace kwo170n
     /// IV, data, files and streams to the engine, and rethrows engine CodedException errors as FpO. It passes
     /// itself to the engine twice, so engine callbacks arrive in pU and pW.
     /// </summary>
-    internal class SymmetricCipher : Fnj, IEngineListener, IDisposable
+    internal class SymmetricCipher : ISymmetricCipher, IEngineListener, IDisposable
     {
         /// <summary>
         /// Cipher mode codes run from 0 to 7 and must match the numbers the engine takes in J; the

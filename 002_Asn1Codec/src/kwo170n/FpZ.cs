@@ -9,7 +9,7 @@ namespace kwo170n
     /// Counterpart of SymmetricCipher over the RuO engine. It has no GCM constant, so code 6 is
     /// neither named nor accepted by name here.
     /// </summary>
-    internal class BasicSymmetricCipher : Fnw, IEngineListener, IDisposable
+    internal class BasicSymmetricCipher : IBasicSymmetricCipher, IEngineListener, IDisposable
     {
         public const int CBC   = 0x00;
         public const int ECB   = 0x01;
@@ -593,9 +593,9 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// No-op base for the FTk callbacks.
+    /// No-op base for the ICast5Events callbacks.
     /// </summary>
-    internal abstract class ListenerAdapter : FTk
+    internal abstract class ListenerAdapter : ICast5Events
     {
         public virtual void ns(int code, string message)
         {

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal abstract partial class FwB
+	internal abstract partial class TwofishEvents
 	{
 		internal sealed class x
 		{

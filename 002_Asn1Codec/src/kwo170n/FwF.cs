@@ -9,7 +9,7 @@ namespace kwo170n
 	/// Wraps the cipher component and reports its error and progress callbacks to one optional
 	/// listener; component errors of type CodedException leave every wrapped call as FpO.
 	/// </summary>
-	internal class FwF : FEg, IEngineListener, IDisposable
+	internal class FwF : IRijndaelComponent, IEngineListener, IDisposable
 	{
 		internal sealed class p
 		{

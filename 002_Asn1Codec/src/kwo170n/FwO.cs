@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace kwo170n
 {
-	internal class FwO : FEL, IEngineListener, IDisposable
+	internal class FwO : ITwofishComponent, IEngineListener, IDisposable
     {
 		/// <summary>
 		/// Mode values read by g and set by u; m and X convert them to and from names.
@@ -31,11 +31,11 @@ namespace kwo170n
 
 		private FkF.y state;
 
-		public FwO() : this((FwQ)null)
+		public FwO() : this((ITwofishEvents)null)
 		{
 		}
 
-		public FwO(FwQ listener)
+		public FwO(ITwofishEvents listener)
 		{
 			this.state = new FkF.y();
 			this.state.Q = null;
@@ -77,7 +77,7 @@ namespace kwo170n
 		/// The listener can be replaced or cleared with null at any time; later notifications go to
 		/// the current value.
 		/// </summary>
-		public void D(FwQ listener)
+		public void D(ITwofishEvents listener)
 		{
 			this.state.T = listener;
 		}

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Empty base for listeners handed to Fwj; subclasses override only the notices they need, and
 	/// both default to doing nothing.
 	/// </summary>
-	internal abstract class FwT : Fwp
+	internal abstract class TeaEvents : ITeaEvents
 	{
 		public virtual void qR(int status, string e)
 		{

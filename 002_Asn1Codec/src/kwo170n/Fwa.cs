@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Wraps an Fkk block cipher behind string and integer setters; every CodedException raised by Fkk is
 	/// rethrown as FpO so callers see one exception type.
 	/// </summary>
-	internal partial class Fwa : FEv, IEngineListener, IDisposable
+	internal partial class Fwa : ITripleDesComponent, IEngineListener, IDisposable
 	{
 		/// <summary>
 		/// Cipher mode codes, matching the names returned by P and accepted by i; 6 is never used,
@@ -42,7 +42,7 @@ namespace kwo170n
 
 		private Fkk cipher = null;
 
-		private Fww listener = null;
+		private ITripleDesEvents listener = null;
 
 		public Fwa() : this(null)
 		{
@@ -51,7 +51,7 @@ namespace kwo170n
 		/// <summary>
 		/// The listener may be null; pU and pW then drop every notice.
 		/// </summary>
-		public Fwa(Fww Listener)
+		public Fwa(ITripleDesEvents Listener)
 		{
 			this.listener = Listener;
 			// Puts the cipher into a known default state: mode 0 (CBC), padding 0 (PKCS7), empty
@@ -90,7 +90,7 @@ namespace kwo170n
 			}
 		}
 
-		public void Q(Fww Listener)
+		public void Q(ITripleDesEvents Listener)
 		{
 			this.listener = Listener;
 		}

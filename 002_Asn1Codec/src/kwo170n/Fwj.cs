@@ -8,7 +8,7 @@ namespace kwo170n
 	/// The same wrapper shape as Fwa, over an RZZ cipher with an added algorithm choice; its
 	/// listener is kept in the events struct.
 	/// </summary>
-	internal class Fwj : FES, IEngineListener, IDisposable
+	internal class Fwj : ITeaComponent, IEngineListener, IDisposable
 	{
 		/// <summary>
 		/// Algorithm codes: 0 XXTEA, 1 XTEA, 2 TEA.
@@ -57,12 +57,12 @@ namespace kwo170n
 		{
 		}
 
-		public Fwj(Fwp Listener)
+		public Fwj(ITeaEvents Listener)
 		{
 			this.cipher = null;
 			// events is a struct field, so its member can be assigned with no allocation; a null
 			// Listener simply leaves the notices unsent.
-			this.events.x = (Listener as Fwp);
+			this.events.x = (Listener as ITeaEvents);
 			try
 			{
 				this.cipher = new RZZ(this, this);
@@ -94,9 +94,9 @@ namespace kwo170n
 			}
 		}
 
-		public void K(Fwp Listener)
+		public void K(ITeaEvents Listener)
 		{
-			this.events.x = (Listener as Fwp);
+			this.events.x = (Listener as ITeaEvents);
 		}
 
 		public int f()
@@ -703,7 +703,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Forwards cipher status to qR on the Fwp listener, when one is set.
+		/// Forwards cipher status to qR on the ITeaEvents listener, when one is set.
 		/// </summary>
 		public virtual void pU(int status, string message)
 		{
@@ -714,7 +714,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Forwards progress to qY on the Fwp listener, when one is set.
+		/// Forwards progress to qY on the ITeaEvents listener, when one is set.
 		/// </summary>
 		public virtual void pW(long position, int totalbyteToSend)
 		{

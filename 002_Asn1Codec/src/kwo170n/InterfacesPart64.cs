@@ -726,14 +726,14 @@ internal interface FSi : FSC
 	void nq(int first, string[] second);
 }
 
-internal interface FTB
+internal interface IMultiCipherEvents
 {
 	void oc(int first, string second);
 
 	void oI(long first, int second);
 }
 
-internal interface FTL
+internal interface IDesEvents
 {
 	void nz(int first, string second);
 
@@ -770,7 +770,7 @@ internal interface FTY
 	void oe(int first, string second);
 }
 
-internal interface FTd
+internal interface IChaCha20Events
 {
 	void nF(int first, string second);
 

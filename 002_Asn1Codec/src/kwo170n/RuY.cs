@@ -139,7 +139,7 @@ return false;
 }
 }
 private string Decode(byte[] data) {
-System.IComparable<string> text = FTH.S(RiZ.y(557, 'ɼ'), data, 0, data.Length, 196, 159);
+System.IComparable<string> text = DesEvents.S(RiZ.y(557, 'ɼ'), data, 0, data.Length, 196, 159);
 return (string)text;
 }
 private bool LoadNextRecords() {
@@ -236,7 +236,7 @@ while (count > 0) {
 if (nvd.t(o, 144, 168) == 0)     {
 break;
 }
-AsyncReadResult pending = (AsyncReadResult)FwB.y(o, 3, 'X');
+AsyncReadResult pending = (AsyncReadResult)TwofishEvents.y(o, 3, 'X');
 // A zero-size read completes at once instead of being requeued.
 if (pending.End != pending.Offset && !this.FillRead(pending))     {
 nvT.f(o, pending, 257, 'Ţ');

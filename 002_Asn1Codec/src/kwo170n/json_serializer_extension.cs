@@ -282,7 +282,7 @@ namespace kwo170n
     public override string ToString()
     {
       var data = m();
-      var text = FTH.S<Encoding>(TextByteUtil.u(), (byte[]) data, 0, (data as byte[]).Length, 734, 645);
+      var text = DesEvents.S<Encoding>(TextByteUtil.u(), (byte[]) data, 0, (data as byte[]).Length, 734, 645);
       return (string) text;
     }
   }

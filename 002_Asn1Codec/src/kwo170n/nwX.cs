@@ -73,7 +73,7 @@ internal class nwX: nwO
   }
 		internal sealed class T {
 			internal RuM j;
-			internal FTd t;
+			internal IChaCha20Events t;
 			internal T()
 			{
 			}
