@@ -53,7 +53,7 @@ namespace kwo170n
         /// Builds the engine and sets every property to a known default: CBC, PKCS7, empty key, IV
         /// and text, not committed, and no zeroize on dispose.
         /// </summary>
-        public CryptographyProvider(FjC crypt) : base()
+        public CryptographyProvider(ICryptographyProviderEvents crypt) : base()
         {
             // d must exist before the engine is built, because the engine gets this object as its
             // callback target. Creating d later could leave a callback with nothing to read.
@@ -101,7 +101,7 @@ namespace kwo170n
         /// <summary>
         /// Replaces the listener. Passing null stops progress callbacks without any error.
         /// </summary>
-        public void SetEvents(FjC crypt)
+        public void SetEvents(ICryptographyProviderEvents crypt)
         {
             d.k=crypt;
         }

@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Base for event sinks: every callback is an empty virtual, so a subclass overrides only the
 	/// events it handles and the rest are ignored.
 	/// </summary>
-	internal abstract class EventSinkBase : FaQ
+	internal abstract class EventSinkBase : IOAuthEvents
 	{
 		public virtual void OnError(int code, string description)
 		{

@@ -8,7 +8,7 @@ namespace kwo170n
     /// Abstract base whose callbacks all do nothing by default, so a derived handler overrides only
     /// the notifications it needs and inherits silent no-ops for the rest.
     /// </summary>
-    abstract class FQE : FQn
+    abstract class FQE : IRssEvents
     {
         /// <summary>
         /// LayoutKind.Auto lets the runtime reorder these fields, so this struct must never be

@@ -10,11 +10,11 @@ namespace kwo170n
         public const int t = 2;
         public const int J = 3;
 
-        private FQv _listener;
+        private IServerEventHandler _listener;
         private Rkn.P _holder;
 
         public FQH() : this(null) {}
-        public FQH(FQv m)
+        public FQH(IServerEventHandler m)
         {
             // Q is set to null before the try block, so if the RwY constructor throws CodedException, Q stays
             // null and Dispose does nothing.
@@ -61,7 +61,7 @@ namespace kwo170n
         /// <summary>
         /// This replaces the listener; passing null turns all event forwarding below into no-ops.
         /// </summary>
-        public void T(FQv m)
+        public void T(IServerEventHandler m)
         {
             _listener = m;
         }

@@ -40,7 +40,7 @@ namespace kwo170n
         /// May be null. Every event forwarder checks for null and drops the event when no listener
         /// is attached.
         /// </summary>
-        private FQn listener = null;
+        private IRssEvents listener = null;
         private nLH.j component;
 
         public FQR()
@@ -51,7 +51,7 @@ namespace kwo170n
         /// <summary>
         /// acct becomes the listener and may be null. It can be replaced later through y.
         /// </summary>
-        public FQR(FQn acct)
+        public FQR(IRssEvents acct)
         {
             // K is cleared first so that, if building Rju throws CodedException, K is left null and Dispose
             // skips it instead of touching a half-made component.
@@ -107,7 +107,7 @@ namespace kwo170n
         /// Replaces the listener at any time. Passing null detaches it, after which events are
         /// silently dropped.
         /// </summary>
-        public void y(FQn c)
+        public void y(IRssEvents c)
         {
             this.listener = c;
         }

@@ -51,7 +51,7 @@ namespace kwo170n
         /// This may be null. Every event method checks it first and silently drops the event when
         /// it is null.
         /// </summary>
-        private FQF events;
+        private ISmsEvents events;
         private nnO.v state;
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace kwo170n
         /// so an CodedException from any setter stops the remaining ones and is swallowed. The object is still
         /// built, with state.t possibly only partly configured.
         /// </summary>
-        public FQd(FQF oEvents)
+        public FQd(ISmsEvents oEvents)
         {
             state = new nnO.v();
             // Set to null first so that Dispose sees null, not a half-built client, if the SmppClient
@@ -141,7 +141,7 @@ namespace kwo170n
         /// <summary>
         /// Replaces the event sink. Passing null turns off forwarding without touching the client.
         /// </summary>
-        public void T(FQF oEvents)
+        public void T(ISmsEvents oEvents)
         {
             events = oEvents;
         }
@@ -3653,7 +3653,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// From here on, the client calls these methods back. Each one forwards to the matching FQF
+        /// From here on, the client calls these methods back. Each one forwards to the matching ISmsEvents
         /// method only when a sink is set, and returns quietly otherwise. They are virtual so that
         /// a subclass can intercept an event before it is forwarded.
         /// </summary>

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Every callback here has an empty body, so a subclass overrides only the notifications it
 	/// handles; any it skips are silently ignored.
 	/// </summary>
-	abstract class FQg : FQF
+	abstract class FQg : ISmsEvents
 	{
 		public virtual void dh(int code, string text)
 		{

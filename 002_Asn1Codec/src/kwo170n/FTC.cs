@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal abstract class FTC : FTM
+	internal abstract class RandomGeneratorEvents : IRandomGeneratorEvents
 	{
 		/// <summary>
 		/// Default does nothing, so overriding this notification is optional.

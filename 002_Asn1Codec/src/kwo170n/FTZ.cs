@@ -5,7 +5,7 @@ namespace kwo170n
   /// Listener base with empty default handlers for error (oY) and progress (ok) events; subclasses
   /// override only what they need.
   /// </summary>
-  internal abstract class FTZ : FTu
+  internal abstract class HashEvents : IHashEvents
   {
     public virtual void oY(int code, string message)
     {

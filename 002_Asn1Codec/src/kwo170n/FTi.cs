@@ -5,7 +5,7 @@ namespace kwo170n
 
   /// <summary>
   /// Wraps an RZg random-number engine: it sets the engine up, maps generator codes to names and
-  /// back, rethrows engine errors as FpO, and forwards error events to an FTM listener.
+  /// back, rethrows engine errors as FpO, and forwards error events to an IRandomGeneratorEvents listener.
   /// </summary>
   internal class FTi : FnC, IDisposable
   {
@@ -21,19 +21,19 @@ namespace kwo170n
     private a.W state = new a.W();
 
     public FTi()
-      : this((FTM) null)
+      : this((IRandomGeneratorEvents) null)
     {
     }
 
     /// <summary>
     /// A null listener is allowed; pq then drops events instead of forwarding them.
     /// </summary>
-    public FTi(FTM listener)
+    public FTi(IRandomGeneratorEvents listener)
     {
       this.state.t = (RZg) null;
-      this.state.v = (FTM) null;
+      this.state.v = (IRandomGeneratorEvents) null;
       object obj = listener;
-      this.state.v = obj as FTM;
+      this.state.v = obj as IRandomGeneratorEvents;
       try
       {
         FTi self = this;
@@ -72,11 +72,11 @@ namespace kwo170n
     /// <summary>
     /// Replaces the listener; passing null stops event forwarding.
     /// </summary>
-    public void r(FTM listener)
+    public void r(IRandomGeneratorEvents listener)
     {
       FTi self = this;
       object obj = (object) listener;
-      self.state.v = obj as FTM;
+      self.state.v = obj as IRandomGeneratorEvents;
     }
 
     public int P() => this.state.t.O();

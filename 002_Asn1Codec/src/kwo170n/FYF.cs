@@ -2,7 +2,7 @@ namespace kwo170n
 {
 	using System;
 
-	internal abstract class FYF : FYR
+	internal abstract class FYF : ICalDavEvents
 	{
 		internal sealed class y
 		{

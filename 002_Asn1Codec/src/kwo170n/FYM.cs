@@ -27,16 +27,16 @@ namespace kwo170n
 		public const int A = 1;
 		public const int Y = 2;
 		public const int q = 3;
-		private FYO events;
+		private IImapEvents events;
 		private RSH.ahy inner;
 		public FYM()
-			: this((FYO)null)
+			: this((IImapEvents)null)
 		{
 		}
 		/// <summary>
 		/// The handler may be null, and m can set or replace it later.
 		/// </summary>
-		public FYM(FYO handler)
+		public FYM(IImapEvents handler)
 		{
 			inner = new RSH.ahy();
 			object empty = null;
@@ -93,7 +93,7 @@ namespace kwo170n
 		/// <summary>
 		/// Replaces the listener. Passing null turns all event callbacks into no-ops.
 		/// </summary>
-		public void m(FYO handler)
+		public void m(IImapEvents handler)
 		{
 			events = handler;
 		}

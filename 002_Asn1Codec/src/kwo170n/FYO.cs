@@ -1,9 +1,9 @@
 namespace kwo170n
 {
     /// <summary>
-    /// The events a component raises to its listener; FYX is the adapter with empty bodies.
+    /// The events a component raises to its listener; ImapEvents is the adapter with empty bodies.
     /// </summary>
-    internal interface FYO
+    internal interface IImapEvents
     {
         void kl(string name, int index, string value);
         void lAo(int index);

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The events a component raises to its listener; FYF is the adapter with empty bodies.
 	/// </summary>
-	internal interface FYR
+	internal interface ICalDavEvents
 	{
 		void qs(int b, string c);
 		void Yh(string b, int c, string e);

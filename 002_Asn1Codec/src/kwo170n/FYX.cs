@@ -6,7 +6,7 @@ namespace kwo170n
     /// Every hook is an empty virtual, so a subclass overrides only what it handles and the rest do
     /// nothing.
     /// </summary>
-    abstract class FYX : FYO
+    abstract class ImapEvents : IImapEvents
     {
         public virtual void kl(string name, int index, string value)
         {
@@ -61,7 +61,7 @@ namespace kwo170n
         /// <summary>
         /// Protected so only subclasses can construct it.
         /// </summary>
-        protected FYX()
+        protected ImapEvents()
         {
         }
 

@@ -46,13 +46,13 @@ namespace kwo170n
 
 		private RdZ calDav;
 
-		private FYR eventSink;
+		private ICalDavEvents eventSink;
 
 		public FYg() : this(null)
 		{
 		}
 
-		public FYg(FYR listener)
+		public FYg(ICalDavEvents listener)
 		{
 			this.calDav = null;
 			this.eventSink = null;
@@ -105,7 +105,7 @@ namespace kwo170n
 			}
 		}
 
-		public void a(FYR listener)
+		public void a(ICalDavEvents listener)
 		{
 			this.eventSink = listener;
 		}

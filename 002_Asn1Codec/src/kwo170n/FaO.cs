@@ -10,8 +10,8 @@ namespace kwo170n {
         public const int h = 5;
 
         private RTg component = null;
-        private FaQ listener = null;
-        public FaO (FaQ b) {
+        private IOAuthEvents listener = null;
+        public FaO (IOAuthEvents b) {
             listener = b;
             try {
                 component = new RTg(this, this);
@@ -29,7 +29,7 @@ namespace kwo170n {
             } catch (CodedException) {
             }
         }
-        public FaO() : this((FaQ)null) {
+        public FaO() : this((IOAuthEvents)null) {
         }
         public void Dispose () {
             if (component != null) {
@@ -37,7 +37,7 @@ namespace kwo170n {
                 component = null;
             }
         }
-        public void E (FaQ b) {
+        public void E (IOAuthEvents b) {
             listener = b;
         }
         public string L () {

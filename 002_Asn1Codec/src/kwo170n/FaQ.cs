@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The events a component raises to its listener; EventSinkBase is the adapter with empty bodies.
 	/// </summary>
-	internal interface FaQ
+	internal interface IOAuthEvents
 	{
 		void OnError(int code, string description);
 		void OnMessage(string source, int code, string text);

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// The base listener does nothing in every handler, so a subclass overrides only the events it
 	/// needs.
 	/// </summary>
-	internal abstract class FaY : Faw
+	internal abstract class FaY : INntpEvents
 	{
 		public virtual void kY(string b, int c, string e)
 		{

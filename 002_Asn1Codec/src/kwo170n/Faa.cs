@@ -15,7 +15,7 @@ namespace kwo170n
         public const int h = 3;
         public const int jvc = 1;
         public const int jvd = 2;
-        private Faw listener;
+        private INntpEvents listener;
         private Rku.v component;
 
         public Faa() : this(null)
@@ -26,7 +26,7 @@ namespace kwo170n
         /// Creates the client holder and registers this object as the client's event sink. Client
         /// callbacks then reach the methods below and are passed on to the owner.
         /// </summary>
-        public Faa(Faw owner)
+        public Faa(INntpEvents owner)
         {
             this.component = new Rku.v();
             // The client slot starts null, so a failure in the constructor leaves a null client
@@ -73,7 +73,7 @@ namespace kwo170n
         /// Replaces the event receiver. Passing null stops all forwarding, because every event
         /// method checks for a listener first.
         /// </summary>
-        public void y(Faw owner)
+        public void y(INntpEvents owner)
         {
             this.listener = owner;
         }

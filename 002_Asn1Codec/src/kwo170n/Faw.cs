@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// The events a component raises to its listener; FaY is the adapter with empty bodies.
 	/// </summary>
-	internal interface Faw
+	internal interface INntpEvents
 	{
 		void kY(string b, int c, string e);
 		void lAs(int b);

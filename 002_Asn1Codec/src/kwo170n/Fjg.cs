@@ -4,7 +4,7 @@ namespace kwo170n
   /// <summary>
   /// Listener base with empty handlers for an error event and two name/value events.
   /// </summary>
-  internal abstract class Fjg : FjF
+  internal abstract class JweEvents : IJweEvents
   {
     public virtual void oW(int code, string message)
     {

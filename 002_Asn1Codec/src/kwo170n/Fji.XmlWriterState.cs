@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-    internal abstract partial class Fji
+    internal abstract partial class CryptographyProviderEvents
     {
         /// <summary>
         /// With auto layout the runtime may reorder the fields, so this struct must not be passed

@@ -5,7 +5,7 @@ namespace kwo170n {
     /// <summary>
     /// A base listener whose receive methods do nothing, for subclasses to override.
     /// </summary>
-    internal abstract partial class Fji : FjC {
+    internal abstract partial class CryptographyProviderEvents : ICryptographyProviderEvents {
         
         /// <summary>
         /// Receives a message.

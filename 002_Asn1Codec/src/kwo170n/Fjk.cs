@@ -34,18 +34,18 @@ namespace kwo170n
     public const int jpv = 22;
 
     public Fjk()
-      : this((FTu) null)
+      : this((IHashEvents) null)
     {
     }
 
     private RZd hash = (RZd) null;
-    private FTu listener = (FTu) null;
+    private IHashEvents listener = (IHashEvents) null;
 
     /// <summary>
     /// Defaults: algorithm code 2, flag u set to true, an empty string, and two empty byte arrays.
     /// An CodedException thrown while setting them is swallowed.
     /// </summary>
-    public Fjk(FTu listener)
+    public Fjk(IHashEvents listener)
     {
       this.listener = listener;
       try
@@ -73,7 +73,7 @@ namespace kwo170n
       this.hash = (RZd) null;
     }
 
-    public void w(FTu listener) => this.listener = listener;
+    public void w(IHashEvents listener) => this.listener = listener;
 
     public int f() => this.hash.L();
 

@@ -331,7 +331,7 @@ internal interface FBR
 	void eV(int first, long second, int third, byte[] fourth);
 }
 
-internal interface FBT
+internal interface IWhoisListener
 {
 	void bR(int first, string second);
 

@@ -516,7 +516,7 @@ internal sealed class FOS
 	internal static Dictionary<string, int> el;
 }
 
-internal interface FQF
+internal interface ISmsEvents
 {
 	void dh(int first, string second);
 
@@ -595,7 +595,7 @@ internal interface FQi
 	void zh();
 }
 
-internal interface FQn
+internal interface IRssEvents
 {
 	void dq(int first, string second);
 
@@ -661,7 +661,7 @@ internal interface FQp
 	void kz(int first, long second, int third);
 }
 
-internal interface FQv
+internal interface IServerEventHandler
 {
 	void kh(string first, int second, string third);
 
@@ -740,7 +740,7 @@ internal interface IDesEvents
 	void oA(long first, int second);
 }
 
-internal interface FTM
+internal interface IRandomGeneratorEvents
 {
 	void oR(int first, string second);
 }

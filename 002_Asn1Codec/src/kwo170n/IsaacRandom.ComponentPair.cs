@@ -8,7 +8,7 @@ namespace kwo170n
         internal sealed class ComponentPair
         {
             internal Asn1Codec.WhoisQuery First;
-            internal FBT Second;
+            internal IWhoisListener Second;
 
             internal ComponentPair()
             {

@@ -11,7 +11,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 namespace kwo170n
 {
-	internal abstract class WhoisListenerBase : FBT
+	internal abstract class WhoisListenerBase : IWhoisListener
 	{
 		public virtual void bR(int statusCode, string description)
 		{
@@ -46,11 +46,11 @@ namespace kwo170n
 		/// </summary>
 		private Rnd.j state;
 
-		public WhoisClient() : this((FBT)null)
+		public WhoisClient() : this((IWhoisListener)null)
 		{
 		}
 
-		public WhoisClient(FBT listener)
+		public WhoisClient(IWhoisListener listener)
 		{
 			this.state = new Rnd.j();
 			this.state.K = null;
@@ -93,9 +93,9 @@ namespace kwo170n
 		/// Replaces the listener at any time; passing null stops event forwarding without affecting
 		/// the component.
 		/// </summary>
-		public void u(FBT listener)
+		public void u(IWhoisListener listener)
 		{
-			this.state.H = (FBT)listener;
+			this.state.H = (IWhoisListener)listener;
 		}
 
 		/// <summary>
@@ -397,7 +397,7 @@ namespace kwo170n
 
 		public int OU()
 		{
-			// The component is cast to RdS to reach H, distinct from the FBT listener field also
+			// The component is cast to RdS to reach H, distinct from the IWhoisListener listener field also
 			// named H.
 			int result = ((RdS)this.state.K).H();
 			return result;
@@ -486,7 +486,7 @@ namespace kwo170n
 		/// </summary>
 		public virtual void WV(int statusCode, string description)
 		{
-			bool hasListener = this.state.H != (FBT)null;
+			bool hasListener = this.state.H != (IWhoisListener)null;
 			if (hasListener)
 			{
 				this.state.H.bR(statusCode, description);
@@ -495,7 +495,7 @@ namespace kwo170n
 
 		public virtual void Rj(string connectionEvent, int statusCode, string description)
 		{
-			bool hasListener = this.state.H != (FBT)null;
+			bool hasListener = this.state.H != (IWhoisListener)null;
 			if (hasListener)
 			{
 				this.state.H.tn(connectionEvent, statusCode, description);
@@ -504,7 +504,7 @@ namespace kwo170n
 
 		public virtual void Wz(int statusCode, string description)
 		{
-			bool hasListener = this.state.H != (FBT)null;
+			bool hasListener = this.state.H != (IWhoisListener)null;
 			if (hasListener)
 			{
 				this.state.H.bY(statusCode, description);
@@ -513,7 +513,7 @@ namespace kwo170n
 
 		public virtual void pA(int errorCode, string description)
 		{
-			bool hasListener = this.state.H != (FBT)null;
+			bool hasListener = this.state.H != (IWhoisListener)null;
 			if (hasListener)
 			{
 				this.state.H.bk(errorCode, description);

@@ -95,7 +95,7 @@ namespace kwo170n
         private bool streamAttributes;
         private int entityMode;
         private string detectedEncoding;
-        private Fji.t state;
+        private CryptographyProviderEvents.t state;
         internal int ici;
 
         /// <summary>

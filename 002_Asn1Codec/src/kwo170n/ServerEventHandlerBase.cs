@@ -11,7 +11,7 @@ namespace kwo170n {
     /// Server-side counterpart; its hooks are likewise empty defaults, so an unhandled event has no
     /// effect.
     /// </summary>
-    abstract class ServerEventHandlerBase : FQv {
+    abstract class ServerEventHandlerBase : IServerEventHandler {
         public virtual void kh(string host, int port, string description) {
             // to be overridden by subclass		
         }

@@ -21,7 +21,7 @@ namespace kwo170n
 		{
 			internal Asn1Codec.RandomGenerator2 t;
 
-			internal FTM v;
+			internal IRandomGeneratorEvents v;
 		}
 	}
 }

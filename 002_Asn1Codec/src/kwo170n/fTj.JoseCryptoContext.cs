@@ -30,7 +30,7 @@ namespace kwo170n
 		public const int jqk = 16;
 		private gC.aaa state;
 		public Fjd() : this(null) {}
-		public Fjd(FjF listener)
+		public Fjd(IJweEvents listener)
 		{
 			state = new gC.aaa();
 			state.y = listener;
@@ -68,7 +68,7 @@ namespace kwo170n
 				state.x = null;
 			}
 		}
-		public void P(FjF listener)
+		public void P(IJweEvents listener)
 		{
 			state.y = listener;
 		}
