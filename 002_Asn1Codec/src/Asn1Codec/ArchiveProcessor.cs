@@ -500,7 +500,7 @@ namespace Asn1Codec
 					{
 						TotalSize = 0L;
 					}
-					kwo170n.FSY.T((Stream)input, (Stream)output, Progress == null ? null : new UnixProgress(Progress), TotalSize);
+					kwo170n.LzwCodec.T((Stream)input, (Stream)output, Progress == null ? null : new UnixProgress(Progress), TotalSize);
 				}
 				catch (IOException ex)
 				{
@@ -848,7 +848,7 @@ namespace Asn1Codec
 					{
 						TotalSize = 0L;
 					}
-					kwo170n.FSY.B((Stream)input, (Stream)output, Progress == null ? null : new UnixProgress(Progress), TotalSize);
+					kwo170n.LzwCodec.B((Stream)input, (Stream)output, Progress == null ? null : new UnixProgress(Progress), TotalSize);
 				}
 				catch (IOException ex)
 				{

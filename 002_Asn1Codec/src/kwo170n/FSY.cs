@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-internal sealed class FSY
+internal sealed class LzwCodec
 {
   /// <summary>
   /// Shared static tables make T unsafe to run on two threads at once; each call clears hashTable
@@ -50,15 +50,15 @@ internal sealed class FSY
 
     // -1 marks an empty slot; real keys are never negative because character << 16 stays below
     // 2^24.
-    for ( i = 0; i < FSY.HashSize; i++ )
+    for ( i = 0; i < LzwCodec.HashSize; i++ )
     {
-      FSY.hashTable[ i ] = -1;
+      LzwCodec.hashTable[ i ] = -1;
     }
 
     int bits = 9;
 
     maxCode = 1 << bits;
-    nextCode = FSY.FirstCode;
+    nextCode = LzwCodec.FirstCode;
     tableFull = false;
     bytesRead = 0;
     shifted = 0;
@@ -104,22 +104,22 @@ internal sealed class FSY
         // The key packs the character above a 16-bit prefix, so each (prefix, character) pair gets
         // a unique key.
         key = (int)( ( character << MaxBits ) | prefix );
-        entry = FSY.hashTable[ hashIndex];
+        entry = LzwCodec.hashTable[ hashIndex];
 
         if ( entry != -1 && entry != key )
         {
           // Secondary probe from the slot position; stepping back past zero wraps by adding
           // HashSize.
-          probe = FSY.HashSize - hashIndex - 1;
+          probe = LzwCodec.HashSize - hashIndex - 1;
 
           do
           {
             if ( ( hashIndex -= probe ) < 0 )
             {
-              hashIndex += FSY.HashSize;
+              hashIndex += LzwCodec.HashSize;
             }
 
-            if ( ( entry = FSY.hashTable[ hashIndex ] ) == key )
+            if ( ( entry = LzwCodec.hashTable[ hashIndex ] ) == key )
             {
               break;
             }
@@ -129,7 +129,7 @@ internal sealed class FSY
 
         if ( entry != -1 )
         {
-          prefix = FSY.codeTable[ hashIndex];
+          prefix = LzwCodec.codeTable[ hashIndex];
         }
         else
         {
@@ -142,7 +142,7 @@ internal sealed class FSY
 
           if ( bitCount > 32 )
           {
-            var chunk = FSY.ToBytes( bitBuffer );
+            var chunk = LzwCodec.ToBytes( bitBuffer );
 
             if ( progress != null )
             {
@@ -163,8 +163,8 @@ internal sealed class FSY
           // Once the table is full, codes are still written but no new phrases are added.
           if ( !tableFull )
           {
-            FSY.hashTable[ hashIndex] = key;
-            FSY.codeTable[ hashIndex] = nextCode++;
+            LzwCodec.hashTable[ hashIndex] = key;
+            LzwCodec.codeTable[ hashIndex] = nextCode++;
           }
 
           prefix = character;
@@ -186,7 +186,7 @@ internal sealed class FSY
 
       if ( bitCount > 32 )
       {
-        var lastChunk = FSY.ToBytes( bitBuffer );
+        var lastChunk = LzwCodec.ToBytes( bitBuffer );
 
         if ( progress != null )
         {
@@ -316,9 +316,9 @@ internal sealed class FSY
     var table = new byte[ 1 << maxBits ][];
 
     // Without block mode there is no clear code, so the first free code is 256.
-    int nextCode = blockMode ? FSY.FirstCode : 256;
+    int nextCode = blockMode ? LzwCodec.FirstCode : 256;
 
-    var reader = new FSa();
+    var reader = new LzwCodeReader();
 
     while ( moreInput || reader.S() >= bits )
     {
@@ -351,7 +351,7 @@ internal sealed class FSY
         reader.u( bits );
         reader.L();
         table = new byte[ 1 << maxBits ][];
-        nextCode = FSY.FirstCode;
+        nextCode = LzwCodec.FirstCode;
         bits = 9;
         maxCode = 511;
         previous = null;
@@ -373,7 +373,7 @@ internal sealed class FSY
         else if ( previous != null && code > 255 && ( table[ code] == null || table[ code].Length == 0 ) )
         {
           // An undefined code decodes as the previous phrase plus its own first byte.
-          entry = FSY.Append( previous, previous[ 0] );
+          entry = LzwCodec.Append( previous, previous[ 0] );
         }
         else
         {
@@ -399,7 +399,7 @@ internal sealed class FSY
         // No entry is added after the first code or after a clear, because previous is null then.
         if ( previous != null && nextCode < table.Length )
         {
-          table[ nextCode++] = FSY.Append( previous, entry[ 0] );
+          table[ nextCode++] = LzwCodec.Append( previous, entry[ 0] );
         }
 
         previous = entry;

@@ -1,13 +1,13 @@
 namespace kwo170n
 {
-internal sealed class FSa
+internal sealed class LzwCodeReader
 {
   internal byte[] buffer = new byte[ 65536 ];
 
   internal int bitPosition = 0;
   internal int byteCount = 0;
 
-  public FSa()
+  public LzwCodeReader()
   {
   }
 

@@ -495,7 +495,7 @@ internal const int l=1;
 				{
 					x = 0L;
 				}
-				FSY.T(source, archive, izv, x);
+				LzwCodec.T(source, archive, izv, x);
 			}
 			catch (IOException ex)
 			{
@@ -834,7 +834,7 @@ internal const int l=1;
 				{
 					x = 0L;
 				}
-				FSY.B(source, target, izv, x);
+				LzwCodec.B(source, target, izv, x);
 			}
 			catch (IOException ex)
 			{
