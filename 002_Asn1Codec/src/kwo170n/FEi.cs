@@ -873,8 +873,8 @@ namespace kwo170n
 									if (verify) {
 										if (context.T.v() <= 0) {
 											for (int h = 0; h < 7; h++) {
-												context.i.SA(FRT.jcj[h]);
-												HashAlgorithm hash = FgL.B((int)FRT.jcj[h]);
+												context.i.SA(OpenPgpConstants.jcj[h]);
+												HashAlgorithm hash = FgL.B((int)OpenPgpConstants.jcj[h]);
 												ListAddProxy.R<object, ArrayList>(context.T, hash, 627, 528);
 											}
 										}
@@ -1008,7 +1008,7 @@ namespace kwo170n
 			if (sessionKey.O() <= 0) {
 				throw new CodedException(130, "The required decryption key was not specified.");
 			}
-			if (!FgL.w(FRT.k, 8, algorithm)) {
+			if (!FgL.w(OpenPgpConstants.k, 8, algorithm)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(FgL.Qx(algorithm));
@@ -1041,8 +1041,8 @@ namespace kwo170n
 				} while (end <= hashNames.O());
 			} else {
 				for (int i = 0; i < 7; i++) {
-					hashIds.SA(FRT.jcj[i]);
-					HashAlgorithm hash = FgL.B((int)FRT.jcj[i]);
+					hashIds.SA(OpenPgpConstants.jcj[i]);
+					HashAlgorithm hash = FgL.B((int)OpenPgpConstants.jcj[i]);
 					ListAddProxy.R<object, ArrayList>(hashes, hash, 186, 217);
 				}
 			}
@@ -1529,7 +1529,7 @@ namespace kwo170n
 				text.S(yo());
 				LogInfo(text.i());
 				byte hashId = FgL.Qu(yo());
-				if (!FgL.w(FRT.jcj, 7, hashId)) {
+				if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
 					GrowableByteBuffer message = new GrowableByteBuffer();
 					message.m("Unsupported signing algorithm: ");
 					message.S(yo());
@@ -1607,7 +1607,7 @@ namespace kwo170n
 			if (algorithm == 0) {
 				return;
 			}
-			if (!FgL.w(FRT.k, 8, algorithm)) {
+			if (!FgL.w(OpenPgpConstants.k, 8, algorithm)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(B());
@@ -1630,7 +1630,7 @@ namespace kwo170n
 
 		private void ClearSignStreaming() {
 			byte hashId = FgL.Qu(yo());
-			if (!FgL.w(FRT.jcj, 7, hashId)) {
+			if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
@@ -1850,7 +1850,7 @@ namespace kwo170n
 
 		private void SignDetached(ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
-			if (!FgL.w(FRT.jcj, 7, hashId)) {
+			if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
@@ -1955,7 +1955,7 @@ namespace kwo170n
 
 		private void SignLiteral(FRO literal, ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
-			if (!FgL.w(FRT.jcj, 7, hashId)) {
+			if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
@@ -2003,7 +2003,7 @@ namespace kwo170n
 			if (algorithm == 0) {
 				return;
 			}
-			if (!FgL.w(FRT.k, 8, algorithm)) {
+			if (!FgL.w(OpenPgpConstants.k, 8, algorithm)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported symmetric algorithm: ");
 				message.S(B());

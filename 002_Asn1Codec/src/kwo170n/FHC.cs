@@ -609,7 +609,7 @@ namespace kwo170n
 				long compressedSize = ((FHp) entry).f();
 				// Each field over the limit sets its 32-bit slot to -1 and adds 8 bytes to the
 				// Zip64 extra field.
-				if (compressedSize > FHO.a)
+				if (compressedSize > ZipFormatConstants.a)
 				{
 					RequireZip64((FHp) entry);
 					base.Q(-1);
@@ -621,7 +621,7 @@ namespace kwo170n
 				}
 				// uncompressed size
 				long size = ((FHp) entry).J();
-				if (size > FHO.a)
+				if (size > ZipFormatConstants.a)
 				{
 					RequireZip64((FHp) entry);
 					base.Q(-1);
@@ -633,7 +633,7 @@ namespace kwo170n
 				}
 				// relative offset of local header
 				long headerOffset = ((FHp) entry).Wf();
-				if (headerOffset > FHO.a)
+				if (headerOffset > ZipFormatConstants.a)
 				{
 					RequireZip64((FHp) entry);
 					sizefield += 8;
@@ -670,7 +670,7 @@ namespace kwo170n
 				// external file attributes
 				base.Q(((FHp) entry).WQ());
 				// relative offset of local header 
-				if (headerOffset > FHO.a)
+				if (headerOffset > ZipFormatConstants.a)
 				{
 					base.Q(-1);
 				}
@@ -689,16 +689,16 @@ namespace kwo170n
 					
 					// The Zip64 values are written in a fixed order: uncompressed size, compressed
 					// size, then header offset.
-					if (size > FHO.a)
+					if (size > ZipFormatConstants.a)
 					{
 						w(size);
 					}
 					
-					if (compressedSize > FHO.a)
+					if (compressedSize > ZipFormatConstants.a)
 					{
 						w(compressedSize);
 					}
-					if (headerOffset > FHO.a)
+					if (headerOffset > ZipFormatConstants.a)
 					{
 						w(headerOffset);
 					}
@@ -727,7 +727,7 @@ namespace kwo170n
 			f((short) entries);
 			// size of central directory
 			base.Q((int) CENSIZE);
-			int centralDirStartPos = (t > FHO.joc) ? (- 1) : (int) t;
+			int centralDirStartPos = (t > ZipFormatConstants.joc) ? (- 1) : (int) t;
 			// Offset of central directory
 			base.Q((int) centralDirStartPos);
 			// Write Comment of the zipfile.

@@ -11,7 +11,7 @@ namespace kwo170n
 		
 		private void  InitializeKeys(int mode, byte[] password, Fdu keys)
 		{
-			keys.D(password, new Fdi(mode));
+			keys.D(password, new ZipAesStrength(mode));
 			// Salt, encryption key, MAC key and verification bytes all come from the one key
 			// derivation and must stay in this order.
 			k = keys.X();

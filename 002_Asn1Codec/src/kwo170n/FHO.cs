@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal sealed class FHO
+	internal sealed class ZipFormatConstants
 	{
 		
 		/// <summary>

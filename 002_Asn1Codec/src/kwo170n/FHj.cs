@@ -721,15 +721,15 @@ namespace kwo170n
 					continue;
 				}
 				int zip64Length = 0;
-				if (this.E[index].f() > FHO.a)
+				if (this.E[index].f() > ZipFormatConstants.a)
 				{
 					zip64Length += 8;
 				}
-				if (this.E[index].J() > FHO.a)
+				if (this.E[index].J() > ZipFormatConstants.a)
 				{
 					zip64Length += 8;
 				}
-				if (offsets[index] > FHO.a)
+				if (offsets[index] > ZipFormatConstants.a)
 				{
 					zip64Length += 8;
 				}
@@ -738,8 +738,8 @@ namespace kwo170n
 					zip64Length += 4;
 				}
 				CopyData(G, output, 20L, null);
-				WriteBytes(output, this.E[index].f() > FHO.a ? -1L : this.E[index].f(), 4);
-				WriteBytes(output, this.E[index].J() > FHO.a ? -1L : this.E[index].J(), 4);
+				WriteBytes(output, this.E[index].f() > ZipFormatConstants.a ? -1L : this.E[index].f(), 4);
+				WriteBytes(output, this.E[index].J() > ZipFormatConstants.a ? -1L : this.E[index].J(), 4);
 				G.m(8);
 				CopyData(G, output, 2L, null);
 				// The central header is copied with a new extra length, the old Zip64 field is
@@ -749,7 +749,7 @@ namespace kwo170n
 				WriteBytes(output, (long)(zip64Length + this.E[index].WS().Length), 2);
 				G.m(2);
 				CopyData(G, output, 10L, null);
-				if (offsets[index] > FHO.a)
+				if (offsets[index] > ZipFormatConstants.a)
 				{
 					WriteBytes(output, -1L, 4);
 				}
@@ -763,15 +763,15 @@ namespace kwo170n
 				{
 					WriteBytes(output, 1L, 2);
 					WriteBytes(output, (long)(zip64Length - 4), 2);
-					if (this.E[index].J() > FHO.a)
+					if (this.E[index].J() > ZipFormatConstants.a)
 					{
 						WriteBytes(output, this.E[index].J(), 8);
 					}
-					if (this.E[index].f() > FHO.a)
+					if (this.E[index].f() > ZipFormatConstants.a)
 					{
 						WriteBytes(output, this.E[index].f(), 8);
 					}
-					if (offsets[index] > FHO.a)
+					if (offsets[index] > ZipFormatConstants.a)
 					{
 						WriteBytes(output, offsets[index], 8);
 					}
@@ -898,7 +898,7 @@ namespace kwo170n
 					G.m((int)remaining);
 					FHQ entryWriter = new FHi((StreamWrapperBase)output, context.Bd(), jnw);
 					((object)entryWriter as FHi).zq(false);
-					if (((FRk)context).x > FHO.joc)
+					if (((FRk)context).x > ZipFormatConstants.joc)
 					{
 						((object)entryWriter as FHi).zn(true);
 					}
@@ -961,7 +961,7 @@ namespace kwo170n
 				J(current.rr(), output);
 				J((int)current.g(), output);
 				long compressedSize = current.f();
-				if (compressedSize > FHO.a)
+				if (compressedSize > ZipFormatConstants.a)
 				{
 					J(-1, output);
 					zip64Length += 8;
@@ -971,7 +971,7 @@ namespace kwo170n
 					J((int)compressedSize, output);
 				}
 				long size = current.J();
-				if (size > FHO.a)
+				if (size > ZipFormatConstants.a)
 				{
 					J(-1, output);
 					zip64Length += 8;
@@ -980,7 +980,7 @@ namespace kwo170n
 				{
 					J((int)size, output);
 				}
-				if (offsets[index] > FHO.a)
+				if (offsets[index] > ZipFormatConstants.a)
 				{
 					zip64Length += 8;
 				}
@@ -1003,7 +1003,7 @@ namespace kwo170n
 					throw new System.IO.IOException("Mismatch in directory attribute.");
 				}
 				J(current.WQ(), output);
-				if (offsets[index] > FHO.a)
+				if (offsets[index] > ZipFormatConstants.a)
 				{
 					J(-1, output);
 				}
@@ -1026,15 +1026,15 @@ namespace kwo170n
 				{
 					WriteBytes(output, 1L, 2);
 					WriteBytes(output, (long)(zip64Length - 4), 2);
-					if (this.E[index].J() > FHO.a)
+					if (this.E[index].J() > ZipFormatConstants.a)
 					{
 						WriteBytes(output, this.E[index].J(), 8);
 					}
-					if (this.E[index].f() > FHO.a)
+					if (this.E[index].f() > ZipFormatConstants.a)
 					{
 						WriteBytes(output, this.E[index].f(), 8);
 					}
-					if (offsets[index] > FHO.a)
+					if (offsets[index] > ZipFormatConstants.a)
 					{
 						WriteBytes(output, offsets[index], 8);
 					}

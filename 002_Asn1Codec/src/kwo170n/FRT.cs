@@ -11,7 +11,7 @@ using System.Web.Hosting;
 
 namespace kwo170n
 {
-    internal sealed class FRT
+    internal sealed class OpenPgpConstants
     {
         #region Constants
 
@@ -396,7 +396,7 @@ namespace kwo170n
         #endregion
 
 
-        public FRT() {}
+        public OpenPgpConstants() {}
 
 
         # region Static fields

@@ -19,7 +19,7 @@ namespace kwo170n
 			{
 				this.k = source;
 				this.N = new byte[10];
-				this.i = new Fdi(strength);
+				this.i = new ZipAesStrength(strength);
 				this.jhs = new byte[this.i.w()];
 				source.cY(this.jhs, 0, this.i.w());
 				source.cY(this.Q, 0, 2);
@@ -221,7 +221,7 @@ namespace kwo170n
 
 		internal FdZ h = null;
 
-		internal Fdi i = null;
+		internal ZipAesStrength i = null;
 
 		internal byte[] x = new byte[16000];
 

@@ -7,13 +7,13 @@ using System.Web;
 
 namespace kwo170n
 {
-	internal sealed class Fdi
+	internal sealed class ZipAesStrength
 	{
 		/// <summary>
 		/// Maps strength 1, 2, 3 to key lengths of 16, 24 and 32 bytes; any other value throws
 		/// IOException.
 		/// </summary>
-		public Fdi(int strength)
+		public ZipAesStrength(int strength)
 		{
 			this.keyInfo = new JsonWriterState.q();
 			this.keyInfo.A = 0;

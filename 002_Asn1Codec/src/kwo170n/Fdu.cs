@@ -54,7 +54,7 @@ namespace kwo170n
 		/// Derives both keys and a 2-byte verifier from one password-based derivation with 1000
 		/// iterations.
 		/// </summary>
-		public void E(byte[] password, byte[] salt, Fdi strength)
+		public void E(byte[] password, byte[] salt, ZipAesStrength strength)
 		{
 			// Skips re-derivation when password, salt and key length all match the last call,
 			// because derivation is deliberately slow.
@@ -78,7 +78,7 @@ namespace kwo170n
 			this.jhp = strength.i();
 		}
 
-		public void D(byte[] password, Fdi strength)
+		public void D(byte[] password, ZipAesStrength strength)
 		{
 			byte[] array = null;
 			// Keeps the previous salt only when reuse is enabled and its length fits this

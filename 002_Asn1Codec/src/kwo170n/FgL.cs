@@ -64,14 +64,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Preferences fall back lazily to the first 8 bytes of FRT.k whenever the list is empty.
+        /// Preferences fall back lazily to the first 8 bytes of OpenPgpConstants.k whenever the list is empty.
         /// Storing an empty list therefore brings the default back on the next read.
         /// </summary>
         public static byte[] N()
         {
             if (symmetricPreferences.O() <= 0)
             {
-                symmetricPreferences.g(FRT.k, 8);
+                symmetricPreferences.g(OpenPgpConstants.k, 8);
             }
             return symmetricPreferences.w();
         }
@@ -91,13 +91,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The same lazy default as N(), here the first 7 bytes of FRT.jcj.
+        /// The same lazy default as N(), here the first 7 bytes of OpenPgpConstants.jcj.
         /// </summary>
         public static byte[] B()
         {
             if (hashPreferences.O() <= 0)
             {
-                hashPreferences.g(FRT.jcj, 7);
+                hashPreferences.g(OpenPgpConstants.jcj, 7);
             }
             return hashPreferences.w();
         }
@@ -114,13 +114,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The same lazy default, here the first 4 bytes of FRT.jcl.
+        /// The same lazy default, here the first 4 bytes of OpenPgpConstants.jcl.
         /// </summary>
         public static byte[] E()
         {
             if (compressionPreferences.O() <= 0)
             {
-                compressionPreferences.g(FRT.jcl, 4);
+                compressionPreferences.g(OpenPgpConstants.jcl, 4);
             }
             return compressionPreferences.w();
         }
@@ -1220,7 +1220,7 @@ namespace kwo170n
         {
             if (pa(A))
             {
-                return FRT.jcj[0];
+                return OpenPgpConstants.jcj[0];
             }
             GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
@@ -1299,7 +1299,7 @@ namespace kwo170n
         {
             if (pa(A))
             {
-                return FRT.k[0];
+                return OpenPgpConstants.k[0];
             }
             GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
@@ -1520,7 +1520,7 @@ namespace kwo170n
         {
             if (pa(A))
             {
-                return FRT.jcl[0];
+                return OpenPgpConstants.jcl[0];
             }
             GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);

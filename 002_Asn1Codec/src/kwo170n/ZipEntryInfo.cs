@@ -469,7 +469,7 @@ namespace kwo170n
 			this.Size = value;
 			// Sizes above the threshold switch the entry to Zip64, which also forces the version
 			// needed to 45. A smaller size later does not switch it back.
-			if (this.Size > FHO.a)
+			if (this.Size > ZipFormatConstants.a)
 			{
 				SetZip64(true);
 			}
