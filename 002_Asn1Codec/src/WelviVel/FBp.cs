@@ -169,7 +169,7 @@ namespace WelviVel
                 string text = EdE.F<string>(b, 1014, 'ϋ');
                 if (text is string)
                 {
-                    if (FOS.ef == null)
+                    if (StringSwitchTables.ef == null)
                     {
                         var dictionary = new System.Collections.Generic.Dictionary<string, int>(7);
                         dictionary.Add("BASIC", 0);
@@ -179,11 +179,11 @@ namespace WelviVel
                         dictionary.Add("NTLM", 4);
                         dictionary.Add("NEGOTIATE", 5);
                         dictionary.Add("OAUTH", 6);
-                        FOS.ef = dictionary;
+                        StringSwitchTables.ef = dictionary;
                     }
 
                     int value;
-                    if (FOS.ef.TryGetValue(text as string, out value))
+                    if (StringSwitchTables.ef.TryGetValue(text as string, out value))
                     {
                         switch (value)
                         {
@@ -1065,7 +1065,7 @@ namespace WelviVel
                 string text = EdE.F<string>(b, 84, 'i');
                 if (text != null)
                 {
-                    if (FOS.eA == null)
+                    if (StringSwitchTables.eA == null)
                     {
                         var dictionary = new System.Collections.Generic.Dictionary<string, int>(6);
                         dictionary.Add("BASIC", 0);
@@ -1074,11 +1074,11 @@ namespace WelviVel
                         dictionary.Add("NONE", 3);
                         dictionary.Add("NTLM", 4);
                         dictionary.Add("NEGOTIATE", 5);
-                        FOS.eA = dictionary;
+                        StringSwitchTables.eA = dictionary;
                     }
 
                     int value;
-                    if (FOS.eA.TryGetValue(text, out value))
+                    if (StringSwitchTables.eA.TryGetValue(text, out value))
                     {
                         switch (value)
                         {
@@ -1755,7 +1755,7 @@ namespace WelviVel
                 string text = EdE.F<string>(b, 879, '͒');
                 if (text != null)
                 {
-                    if (FOS.eQ == null)
+                    if (StringSwitchTables.eQ == null)
                     {
                         var dictionary = new System.Collections.Generic.Dictionary<string, int>(18);
                         dictionary.Add("USER", 0);
@@ -1776,11 +1776,11 @@ namespace WelviVel
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 16);
                         dictionary.Add("XMLBLOB", 17);
-                        FOS.eQ = dictionary;
+                        StringSwitchTables.eQ = dictionary;
                     }
 
                     int value;
-                    if (FOS.eQ.TryGetValue(text as string, out value))
+                    if (StringSwitchTables.eQ.TryGetValue(text as string, out value))
                     {
                         switch (value)
                         {
@@ -2378,7 +2378,7 @@ namespace WelviVel
                 string text = EdE.F<string>(b, 104, 'U');
                 if (text != null)
                 {
-                    if (FOS.eP == null)
+                    if (StringSwitchTables.eP == null)
                     {
                         var dictionary = new System.Collections.Generic.Dictionary<string, int>(18);
                         dictionary.Add("USER", 0);
@@ -2399,11 +2399,11 @@ namespace WelviVel
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 16);
                         dictionary.Add("XMLBLOB", 17);
-                        FOS.eP = dictionary;
+                        StringSwitchTables.eP = dictionary;
                     }
 
                     int value;
-                    if (FOS.eP.TryGetValue(text as string, out value))
+                    if (StringSwitchTables.eP.TryGetValue(text as string, out value))
                     {
                         switch (value)
                         {
@@ -2821,7 +2821,7 @@ namespace WelviVel
                 string text = EdE.F<string>(b, 619, 'ɖ');
                 if (text is string)
                 {
-                    if (FOS.el == null)
+                    if (StringSwitchTables.el == null)
                     {
                         var dictionary = new System.Collections.Generic.Dictionary<string, int>(18);
                         dictionary.Add("USER", 0);
@@ -2842,11 +2842,11 @@ namespace WelviVel
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 16);
                         dictionary.Add("XMLBLOB", 17);
-                        FOS.el = dictionary;
+                        StringSwitchTables.el = dictionary;
                     }
 
                     int value;
-                    if (FOS.el.TryGetValue(text as string, out value))
+                    if (StringSwitchTables.el.TryGetValue(text as string, out value))
                     {
                         switch (value)
                         {

@@ -146,7 +146,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The table is kept in FOS.kqz, separate from the stub's FOS.kqy, so the two classes never
+        /// The table is kept in StringSwitchTables.kqz, separate from the stub's StringSwitchTables.kqy, so the two classes never
         /// share one.
         /// </summary>
         public void SetModeString(string value)
@@ -161,7 +161,7 @@ namespace kwo170n
                 object svalue=EdE.F<string>(value, 894, '̓');
 
                 if (svalue is string) {
-                    if (FOS.kqz==null)
+                    if (StringSwitchTables.kqz==null)
                     {
                         Dictionary<string, int> IEnumAssignments=new Dictionary<string, int>(7);
                         IEnumAssignments.Add("CBC", ModeCBC);
@@ -171,12 +171,12 @@ namespace kwo170n
                         IEnumAssignments.Add("CTS", ModeCTS);
                         IEnumAssignments.Add("8OFB", Mode8OFB);
                         IEnumAssignments.Add("8CFB", Mode8CFB);
-                        FOS.kqz=IEnumAssignments;
+                        StringSwitchTables.kqz=IEnumAssignments;
                     }
 
                     int iValue=0;
                     // The lookup is exact and case-sensitive with the default comparer.
-                    if (FOS.kqz.TryGetValue((string)svalue, out iValue))
+                    if (StringSwitchTables.kqz.TryGetValue((string)svalue, out iValue))
                     {
                         switch (iValue)
                         {

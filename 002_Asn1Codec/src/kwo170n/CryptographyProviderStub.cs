@@ -174,10 +174,10 @@ namespace kwo170n
                 IEquatable<string> svalue=EdE.F<string>(value, 708, '˹');
 
                 if (svalue is string) {
-                    // The name table is built on first use and shared through FOS.kqy. If two
+                    // The name table is built on first use and shared through StringSwitchTables.kqy. If two
                     // threads race here, each builds identical contents, so whichever assignment
                     // wins gives the same result.
-                    if (FOS.kqy==null)
+                    if (StringSwitchTables.kqy==null)
                     {
                         Dictionary<string, int> IEnumAssignments=new Dictionary<string, int>(7);
                         IEnumAssignments.Add("CBC", ModeCBC);
@@ -187,13 +187,13 @@ namespace kwo170n
                         IEnumAssignments.Add("CTS", ModeCTS);
                         IEnumAssignments.Add("8OFB", Mode8OFB);
                         IEnumAssignments.Add("8CFB", Mode8CFB);
-                        FOS.kqy=IEnumAssignments;
+                        StringSwitchTables.kqy=IEnumAssignments;
                     }
 
                     int iValue=0;
                     // Dictionary lookup uses the default comparer, so it is exact and
                     // case-sensitive against the value EdE.F returned.
-                    if (FOS.kqy.TryGetValue((string)svalue, out iValue))
+                    if (StringSwitchTables.kqy.TryGetValue((string)svalue, out iValue))
                     {
                         switch (iValue)
                         {

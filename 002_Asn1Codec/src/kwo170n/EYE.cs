@@ -921,9 +921,9 @@ namespace kwo170n
 					// shared by every instance. If two threads see null at the same moment, each
 					// builds its own copy. The copies hold the same 18 entries, so whichever one
 					// is stored gives the same lookups.
-					if (FOS.kik == null)
+					if (StringSwitchTables.kik == null)
 					{
-						FOS.kik = new Dictionary<string, int>(18)
+						StringSwitchTables.kik = new Dictionary<string, int>(18)
 						{
 							{
 								"USER",
@@ -1003,7 +1003,7 @@ namespace kwo170n
 					// A name that is not in the table skips every branch and falls through to the
 					// throw at the end of the method. For example, "USER" gives 0 and "XMLBLOB"
 					// gives 17, while any other name is rejected.
-					if (FOS.kik.TryGetValue((string)name, out code))
+					if (StringSwitchTables.kik.TryGetValue((string)name, out code))
 					{
 						// Each case passes its own code straight to oM. The table holds only 0
 						// through 17, so a lookup never reaches a code without a case. If a name
@@ -1557,9 +1557,9 @@ namespace kwo170n
 				{
 					// This table works like the one in oF but lives in its own static field. It is
 					// filled lazily, and its 18 names map to the same codes that sF returns.
-					if (FOS.kil == null)
+					if (StringSwitchTables.kil == null)
 					{
-						FOS.kil = new Dictionary<string, int>(18)
+						StringSwitchTables.kil = new Dictionary<string, int>(18)
 						{
 							{
 								"USER",
@@ -1636,7 +1636,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.kil.TryGetValue((string)name, out code))
+					if (StringSwitchTables.kil.TryGetValue((string)name, out code))
 					{
 						// Codes arrive only from the table, so they are always 0 through 17, and
 						// each one is passed through to qW unchanged.
@@ -2033,9 +2033,9 @@ namespace kwo170n
 				{
 					// This is a third lazily built copy of the store-type table, used by the mj()
 					// certificate. A race on first use leaves the same content.
-					if (FOS.kim == null)
+					if (StringSwitchTables.kim == null)
 					{
-						FOS.kim = new Dictionary<string, int>(18)
+						StringSwitchTables.kim = new Dictionary<string, int>(18)
 						{
 							{
 								"USER",
@@ -2112,7 +2112,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.kim.TryGetValue((string)name, out code))
+					if (StringSwitchTables.kim.TryGetValue((string)name, out code))
 					{
 						// Table codes 0 through 17 are forwarded unchanged to qV.
 						switch (code)

@@ -151,8 +151,8 @@ namespace kwo170n
 				if (obj != null)
 				{
 					// The name table is built once on first use and stored in the shared field
-					// FOS.kin, so every instance reads the same table.
-					if (FOS.kin == null)
+					// StringSwitchTables.kin, so every instance reads the same table.
+					if (StringSwitchTables.kin == null)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
 						dictionary.Add("USER_PASSWORD", 0);
@@ -162,12 +162,12 @@ namespace kwo170n
 						dictionary.Add("SASLPLAIN", 4);
 						dictionary.Add("SASLDIGEST_MD5", 5);
 						dictionary.Add("KERBEROS", 6);
-						FOS.kin = dictionary;
+						StringSwitchTables.kin = dictionary;
 					}
 					int num;
 					// Each table value is the code passed to v(int). A new name needs both a table
 					// entry and a switch case, or it falls through to the invalid-name error.
-					if (FOS.kin.TryGetValue((string)obj, out num))
+					if (StringSwitchTables.kin.TryGetValue((string)obj, out num))
 					{
 						switch (num)
 						{
@@ -1129,7 +1129,7 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// Parses a store-type name through the shared cache FOS.kio. An unmatched name throws FpB.
+		/// Parses a store-type name through the shared cache StringSwitchTables.kio. An unmatched name throws FpB.
 		/// </summary>
 		public void yz(string value)
 		{
@@ -1142,7 +1142,7 @@ namespace kwo170n
 				object obj = value;
 				if (obj != null)
 				{
-					if (FOS.kio == null)
+					if (StringSwitchTables.kio == null)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
 						dictionary.Add("USER", 0);
@@ -1163,10 +1163,10 @@ namespace kwo170n
 						dictionary.Add("PPKBLOB", 15);
 						dictionary.Add("XMLFILE", 16);
 						dictionary.Add("XMLBLOB", 17);
-						FOS.kio = dictionary;
+						StringSwitchTables.kio = dictionary;
 					}
 					int num;
-					if (FOS.kio.TryGetValue((string)obj, out num))
+					if (StringSwitchTables.kio.TryGetValue((string)obj, out num))
 					{
 						switch (num)
 						{
@@ -1710,7 +1710,7 @@ namespace kwo170n
 				object obj = value;
 				if (obj != null)
 				{
-					if (FOS.kip == null)
+					if (StringSwitchTables.kip == null)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
 						dictionary.Add("USER", 0);
@@ -1731,12 +1731,12 @@ namespace kwo170n
 						dictionary.Add("PPKBLOB", 15);
 						dictionary.Add("XMLFILE", 16);
 						dictionary.Add("XMLBLOB", 17);
-						FOS.kip = dictionary;
+						StringSwitchTables.kip = dictionary;
 					}
 					int num;
 					// This lookup uses obj.ToString() where the sibling parsers cast to string.
 					// For a string the two give the same result.
-					if (FOS.kip.TryGetValue(obj.ToString(), out num))
+					if (StringSwitchTables.kip.TryGetValue(obj.ToString(), out num))
 					{
 						switch (num)
 						{
@@ -2130,7 +2130,7 @@ namespace kwo170n
 				object obj = value;
 				if (obj != null)
 				{
-					if (FOS.kiq == null)
+					if (StringSwitchTables.kiq == null)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
 						dictionary.Add("USER", 0);
@@ -2151,10 +2151,10 @@ namespace kwo170n
 						dictionary.Add("PPKBLOB", 15);
 						dictionary.Add("XMLFILE", 16);
 						dictionary.Add("XMLBLOB", 17);
-						FOS.kiq = dictionary;
+						StringSwitchTables.kiq = dictionary;
 					}
 					int num;
-					if (FOS.kiq.TryGetValue((string)obj, out num))
+					if (StringSwitchTables.kiq.TryGetValue((string)obj, out num))
 					{
 						switch (num)
 						{

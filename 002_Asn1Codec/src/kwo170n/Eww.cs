@@ -592,10 +592,10 @@ namespace kwo170n
                 string normalizedName = ndF.F<string>(name, '\u00f2', 'ɤ');
                 if (normalizedName != null)
                 {
-                    // The table is built lazily and shared through the static FOS.khy. No lock is
+                    // The table is built lazily and shared through the static StringSwitchTables.khy. No lock is
                     // taken, so two threads may both build it. Each builds identical contents, so
                     // whichever assignment wins gives the same result.
-                    if (FOS.khy == null)
+                    if (StringSwitchTables.khy == null)
                     {
                         // The capacity of 18 equals the number of entries. A new store type needs
                         // an entry here, a case in Fh, and a case in the switch below.
@@ -618,13 +618,13 @@ namespace kwo170n
                         lookup.Add("PPKBLOB", 15);
                         lookup.Add("XMLFILE", 16);
                         lookup.Add("XMLBLOB", 17);
-                        FOS.khy = lookup;
+                        StringSwitchTables.khy = lookup;
                     }
                     int index;
 
                     // Example: "PFXFILE" finds 2, and case 2 calls L(2). Each value found is
                     // passed to L unchanged.
-                    if (FOS.khy.TryGetValue(normalizedName, out index))
+                    if (StringSwitchTables.khy.TryGetValue(normalizedName, out index))
                     {
                         switch (index)
                         {
@@ -981,7 +981,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The same rules as Z apply, but the cache is FOS.khz and the setter is Hx. The two caches
+        /// The same rules as Z apply, but the cache is StringSwitchTables.khz and the setter is Hx. The two caches
         /// are separate, so filling one does not fill the other.
         /// </summary>
         public void Ht(string name)
@@ -997,7 +997,7 @@ namespace kwo170n
                 string normalizedName = ndF.F<string>(name, '\u0103', 'Ľ');
                 if (normalizedName != null)
                 {
-                    if (FOS.khz == null)
+                    if (StringSwitchTables.khz == null)
                     {
                         System.Collections.Generic.Dictionary<string, int> lookup = new System.Collections.Generic.Dictionary<string, int>(18);
                         lookup.Add("USER", 0);
@@ -1018,11 +1018,11 @@ namespace kwo170n
                         lookup.Add("PPKBLOB", 15);
                         lookup.Add("XMLFILE", 16);
                         lookup.Add("XMLBLOB", 17);
-                        FOS.khz = lookup;
+                        StringSwitchTables.khz = lookup;
                     }
                     int index;
 
-                    if (FOS.khz.TryGetValue(normalizedName, out index))
+                    if (StringSwitchTables.khz.TryGetValue(normalizedName, out index))
                     {
                         switch (index)
                         {

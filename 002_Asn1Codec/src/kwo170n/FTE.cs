@@ -200,9 +200,9 @@ namespace kwo170n
 				string value = b;
 				if (value is string)
 				{
-					// The name table is built once and kept in the shared FOS.kqh. Its index 6 for
+					// The name table is built once and kept in the shared StringSwitchTables.kqh. Its index 6 for
 					// "8CFB" is only a lookup key, and the switch maps it to mode code 7.
-					if (FOS.kqh == null)
+					if (StringSwitchTables.kqh == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> modes = new System.Collections.Generic.Dictionary<string, int>(7);
 						modes.Add("CBC", 0);
@@ -212,10 +212,10 @@ namespace kwo170n
 						modes.Add("CTS", 4);
 						modes.Add("8OFB", 5);
 						modes.Add("8CFB", 6);
-						FOS.kqh = modes;
+						StringSwitchTables.kqh = modes;
 					}
 					int mode;
-					if (FOS.kqh.TryGetValue(value, out mode))
+					if (StringSwitchTables.kqh.TryGetValue(value, out mode))
 					{
 						switch (mode)
 						{

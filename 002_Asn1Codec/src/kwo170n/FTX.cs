@@ -215,7 +215,7 @@ namespace kwo170n
 					// The lookup table is built lazily and cached in a shared static. Concurrent
 					// first calls may each build one, but the tables are identical, so the last
 					// assignment does no harm.
-					if (FOS.kqo == null)
+					if (StringSwitchTables.kqo == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> lookup = new System.Collections.Generic.Dictionary<string, int>(12);
 						lookup.Add("AES", 0);
@@ -230,12 +230,12 @@ namespace kwo170n
 						lookup.Add("TWOFISH", 9);
 						lookup.Add("RIJNDAEL", 10);
 						lookup.Add("CHA_CHA", 11);
-						FOS.kqo = lookup;
+						StringSwitchTables.kqo = lookup;
 					}
 					int index;
 					// The switch passes the same number it looked up, so the table values must
 					// match the codes handled in u().
-					if (FOS.kqo.TryGetValue(normalized as string, out index))
+					if (StringSwitchTables.kqo.TryGetValue(normalized as string, out index))
 					{
 						switch (index)
 						{
@@ -404,7 +404,7 @@ namespace kwo170n
 				System.Collections.Generic.IEnumerable<char> normalized = EdE.F<string>(name, 236, 'Ñ');
 				if (normalized != null)
 				{
-					if (FOS.kqp == null)
+					if (StringSwitchTables.kqp == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> lookup = new System.Collections.Generic.Dictionary<string, int>(7);
 						lookup.Add("CBC", 0);
@@ -414,10 +414,10 @@ namespace kwo170n
 						lookup.Add("CTS", 4);
 						lookup.Add("8OFB", 5);
 						lookup.Add("8CFB", 6);
-						FOS.kqp = lookup;
+						StringSwitchTables.kqp = lookup;
 					}
 					int index;
-					if (FOS.kqp.TryGetValue(normalized as string, out index))
+					if (StringSwitchTables.kqp.TryGetValue(normalized as string, out index))
 					{
 						switch (index)
 						{

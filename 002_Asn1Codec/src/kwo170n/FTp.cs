@@ -174,9 +174,9 @@ namespace kwo170n
 				string text = EdE.F<string>(value, 901, 'θ') as string;
 				if (text != null)
 				{
-					// The name table is built lazily once and cached in the static FOS.kqk.
+					// The name table is built lazily once and cached in the static StringSwitchTables.kqk.
 					// Concurrent first calls may each build it, but they produce identical tables.
-					if (FOS.kqk == null)
+					if (StringSwitchTables.kqk == null)
 					{
 						global::System.Collections.Generic.Dictionary<string, int> names = new global::System.Collections.Generic.Dictionary<string, int>(7)
 						{
@@ -211,10 +211,10 @@ namespace kwo170n
 						};
 						// Table values are lookup indexes, not mode codes. Index 6 maps to mode 7
 						// below.
-						FOS.kqk = names;
+						StringSwitchTables.kqk = names;
 					}
 					int index;
-					if (FOS.kqk.TryGetValue(text, out index))
+					if (StringSwitchTables.kqk.TryGetValue(text, out index))
 					{
 						switch (index)
 						{

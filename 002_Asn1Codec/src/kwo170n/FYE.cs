@@ -271,11 +271,11 @@ namespace kwo170n
 				bool flag2 = obj != null;
 				if (flag2)
 				{
-					// The name table is built on first use and cached in the static FOS.rJ, which
+					// The name table is built on first use and cached in the static StringSwitchTables.rJ, which
 					// all instances share. Two threads arriving here together may each build a
 					// table. Both hold the same seven entries, so whichever assignment lands last
 					// gives the same result.
-					bool flag3 = FOS.rJ == null;
+					bool flag3 = StringSwitchTables.rJ == null;
 					if (flag3)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
@@ -286,12 +286,12 @@ namespace kwo170n
 						dictionary.Add("NTLM", 4);
 						dictionary.Add("NEGOTIATE", 5);
 						dictionary.Add("OAUTH", 6);
-						FOS.rJ = dictionary;
+						StringSwitchTables.rJ = dictionary;
 					}
 					int num;
 					// Dictionary<string, int> is built with the default string comparer. The
 					// lookup is therefore ordinal and case-sensitive on the EdE.F result.
-					bool flag4 = FOS.rJ.TryGetValue((string)obj, out num);
+					bool flag4 = StringSwitchTables.rJ.TryGetValue((string)obj, out num);
 					if (flag4)
 					{
 						// The switch repeats the numbers stored in the table. Adding a name needs
@@ -2360,7 +2360,7 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This setter has its own six-entry cache in FOS.rf, separate from the FOS.rJ table S
+		/// This setter has its own six-entry cache in StringSwitchTables.rf, separate from the StringSwitchTables.rJ table S
 		/// uses. "OAUTH" is not accepted here even though S accepts it, so "OAUTH" ends in the
 		/// invalid-value error.
 		/// </summary>
@@ -2377,7 +2377,7 @@ namespace kwo170n
 				bool flag2 = obj is string;
 				if (flag2)
 				{
-					bool flag3 = FOS.rf == null;
+					bool flag3 = StringSwitchTables.rf == null;
 					if (flag3)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(6);
@@ -2387,10 +2387,10 @@ namespace kwo170n
 						dictionary.Add("NONE", 3);
 						dictionary.Add("NTLM", 4);
 						dictionary.Add("NEGOTIATE", 5);
-						FOS.rf = dictionary;
+						StringSwitchTables.rf = dictionary;
 					}
 					int num;
-					bool flag4 = FOS.rf.TryGetValue((string)obj, out num);
+					bool flag4 = StringSwitchTables.rf.TryGetValue((string)obj, out num);
 					if (flag4)
 					{
 						switch (num)
@@ -3092,8 +3092,8 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This setter builds its own 18-entry cache in FOS.rA. LJ and Lk keep identical tables in
-		/// FOS.rQ and FOS.rP. A new name has to be added to all three tables and all three
+		/// This setter builds its own 18-entry cache in StringSwitchTables.rA. LJ and Lk keep identical tables in
+		/// StringSwitchTables.rQ and StringSwitchTables.rP. A new name has to be added to all three tables and all three
 		/// switches, or the three setters will disagree.
 		/// </summary>
 		public void FS(string value)
@@ -3109,7 +3109,7 @@ namespace kwo170n
 				bool flag2 = obj != null;
 				if (flag2)
 				{
-					bool flag3 = FOS.rA == null;
+					bool flag3 = StringSwitchTables.rA == null;
 					if (flag3)
 					{
 						// The capacity is 18, matching the 18 entries added below.
@@ -3132,10 +3132,10 @@ namespace kwo170n
 						dictionary.Add("PPKBLOB", 15);
 						dictionary.Add("XMLFILE", 16);
 						dictionary.Add("XMLBLOB", 17);
-						FOS.rA = dictionary;
+						StringSwitchTables.rA = dictionary;
 					}
 					int num;
-					bool flag4 = FOS.rA.TryGetValue((string)obj, out num);
+					bool flag4 = StringSwitchTables.rA.TryGetValue((string)obj, out num);
 					if (flag4)
 					{
 						switch (num)
@@ -3745,7 +3745,7 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This is the bW() counterpart of FS, with its own cache in FOS.rQ and the same 18 names
+		/// This is the bW() counterpart of FS, with its own cache in StringSwitchTables.rQ and the same 18 names
 		/// and codes.
 		/// </summary>
 		public void LJ(string value)
@@ -3761,7 +3761,7 @@ namespace kwo170n
 				bool flag2 = obj is string;
 				if (flag2)
 				{
-					bool flag3 = FOS.rQ == null;
+					bool flag3 = StringSwitchTables.rQ == null;
 					if (flag3)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
@@ -3783,10 +3783,10 @@ namespace kwo170n
 						dictionary.Add("PPKBLOB", 15);
 						dictionary.Add("XMLFILE", 16);
 						dictionary.Add("XMLBLOB", 17);
-						FOS.rQ = dictionary;
+						StringSwitchTables.rQ = dictionary;
 					}
 					int num;
-					bool flag4 = FOS.rQ.TryGetValue((string)obj, out num);
+					bool flag4 = StringSwitchTables.rQ.TryGetValue((string)obj, out num);
 					if (flag4)
 					{
 						switch (num)
@@ -4227,7 +4227,7 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// This is the mj() counterpart of FS, with its own cache in FOS.rP and the same 18 names
+		/// This is the mj() counterpart of FS, with its own cache in StringSwitchTables.rP and the same 18 names
 		/// and codes.
 		/// </summary>
 		public void Lk(string value)
@@ -4243,7 +4243,7 @@ namespace kwo170n
 				bool flag2 = obj != null;
 				if (flag2)
 				{
-					bool flag3 = FOS.rP == null;
+					bool flag3 = StringSwitchTables.rP == null;
 					if (flag3)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
@@ -4265,10 +4265,10 @@ namespace kwo170n
 						dictionary.Add("PPKBLOB", 15);
 						dictionary.Add("XMLFILE", 16);
 						dictionary.Add("XMLBLOB", 17);
-						FOS.rP = dictionary;
+						StringSwitchTables.rP = dictionary;
 					}
 					int num;
-					bool flag4 = FOS.rP.TryGetValue((string)obj, out num);
+					bool flag4 = StringSwitchTables.rP.TryGetValue((string)obj, out num);
 					if (flag4)
 					{
 						switch (num)

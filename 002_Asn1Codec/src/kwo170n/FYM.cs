@@ -186,7 +186,7 @@ namespace kwo170n
 				{
 					// The map is built on first use and then kept in the static field, so every
 					// instance shares it.
-					if (FOS.hy == null)
+					if (StringSwitchTables.hy == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(7);
 						map.Add("USER_PASSWORD", 0);
@@ -198,10 +198,10 @@ namespace kwo170n
 						map.Add("SASLDIGEST_MD5", 4);
 						map.Add("KERBEROS", 5);
 						map.Add("XOAUTH2", 6);
-						FOS.hy = map;
+						StringSwitchTables.hy = map;
 					}
 					int index;
-					if (FOS.hy.TryGetValue((string)normalized, out index))
+					if (StringSwitchTables.hy.TryGetValue((string)normalized, out index))
 					{
 						switch (index)
 						{
@@ -1662,7 +1662,7 @@ namespace kwo170n
 				{
 					// This map is kept in its own static field and built once on first use. It has
 					// the same contents as the ones used by TA and Tw.
-					if (FOS.ht == null)
+					if (StringSwitchTables.ht == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(18);
 						map.Add("USER", 0);
@@ -1683,10 +1683,10 @@ namespace kwo170n
 						map.Add("PPKBLOB", 15);
 						map.Add("XMLFILE", 16);
 						map.Add("XMLBLOB", 17);
-						FOS.ht = map;
+						StringSwitchTables.ht = map;
 					}
 					int index;
-					if (FOS.ht.TryGetValue((object)normalized as string, out index))
+					if (StringSwitchTables.ht.TryGetValue((object)normalized as string, out index))
 					{
 						switch (index)
 						{
@@ -2319,7 +2319,7 @@ namespace kwo170n
 				string normalized = EdE.F<string>(value, 698, 'ʇ');
 				if ((object)normalized != null)
 				{
-					if (FOS.hn == null)
+					if (StringSwitchTables.hn == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(18);
 						map.Add("USER", 0);
@@ -2340,10 +2340,10 @@ namespace kwo170n
 						map.Add("PPKBLOB", 15);
 						map.Add("XMLFILE", 16);
 						map.Add("XMLBLOB", 17);
-						FOS.hn = map;
+						StringSwitchTables.hn = map;
 					}
 					int index;
-					if (FOS.hn.TryGetValue((string)normalized, out index))
+					if (StringSwitchTables.hn.TryGetValue((string)normalized, out index))
 					{
 						switch (index)
 						{
@@ -2810,7 +2810,7 @@ namespace kwo170n
 				System.IComparable<string> normalized = EdE.F<string>(value, 887, '͊');
 				if ((string)normalized != null)
 				{
-					if (FOS.hm == null)
+					if (StringSwitchTables.hm == null)
 					{
 						System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(18);
 						map.Add("USER", 0);
@@ -2831,10 +2831,10 @@ namespace kwo170n
 						map.Add("PPKBLOB", 15);
 						map.Add("XMLFILE", 16);
 						map.Add("XMLBLOB", 17);
-						FOS.hm = map;
+						StringSwitchTables.hm = map;
 					}
 					int index;
-					if (FOS.hm.TryGetValue((object)normalized as string, out index))
+					if (StringSwitchTables.hm.TryGetValue((object)normalized as string, out index))
 					{
 						switch (index)
 						{

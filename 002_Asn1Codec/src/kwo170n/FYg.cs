@@ -403,9 +403,9 @@ namespace kwo170n
 				object normalized = EdE.F<string>(value, 476, 'ǡ');
 				if (normalized is string)
 				{
-					if (FOS.rl == null)
+					if (StringSwitchTables.rl == null)
 					{
-						FOS.rl = new Dictionary<string, int>(7)
+						StringSwitchTables.rl = new Dictionary<string, int>(7)
 						{
 							{ "BASIC", 0 },
 							{ "DIGEST", 1 },
@@ -417,7 +417,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.rl.TryGetValue(normalized as string, out code))
+					if (StringSwitchTables.rl.TryGetValue(normalized as string, out code))
 					{
 						switch (code)
 						{
@@ -1704,9 +1704,9 @@ namespace kwo170n
 				object normalized = EdE.F<string>(value, 55, '\n');
 				if (normalized is string)
 				{
-					if (FOS.rK == null)
+					if (StringSwitchTables.rK == null)
 					{
-						FOS.rK = new Dictionary<string, int>(6)
+						StringSwitchTables.rK = new Dictionary<string, int>(6)
 						{
 							{ "BASIC", 0 },
 							{ "DIGEST", 1 },
@@ -1717,7 +1717,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.rK.TryGetValue(normalized as string, out code))
+					if (StringSwitchTables.rK.TryGetValue(normalized as string, out code))
 					{
 						switch (code)
 						{
@@ -2848,9 +2848,9 @@ namespace kwo170n
 				object normalized = EdE.F<string>(value, 732, 'ˡ');
 				if (normalized is string)
 				{
-					if (FOS.rZ == null)
+					if (StringSwitchTables.rZ == null)
 					{
-						FOS.rZ = new Dictionary<string, int>(18)
+						StringSwitchTables.rZ = new Dictionary<string, int>(18)
 						{
 							{ "USER", 0 },
 							{ "MACHINE", 1 },
@@ -2873,7 +2873,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.rZ.TryGetValue(normalized as string, out code))
+					if (StringSwitchTables.rZ.TryGetValue(normalized as string, out code))
 					{
 						switch (code)
 						{
@@ -3512,9 +3512,9 @@ namespace kwo170n
 				object normalized = EdE.F<string>(value, 523, 'ȶ');
 				if (normalized is string)
 				{
-					if (FOS.ho == null)
+					if (StringSwitchTables.ho == null)
 					{
-						FOS.ho = new Dictionary<string, int>(18)
+						StringSwitchTables.ho = new Dictionary<string, int>(18)
 						{
 							{ "USER", 0 },
 							{ "MACHINE", 1 },
@@ -3537,7 +3537,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.ho.TryGetValue(normalized as string, out code))
+					if (StringSwitchTables.ho.TryGetValue(normalized as string, out code))
 					{
 						switch (code)
 						{
@@ -3996,9 +3996,9 @@ namespace kwo170n
 				object normalized = EdE.F<string>(value, 136, 'µ');
 				if (normalized is string)
 				{
-					if (FOS.hW == null)
+					if (StringSwitchTables.hW == null)
 					{
-						FOS.hW = new Dictionary<string, int>(18)
+						StringSwitchTables.hW = new Dictionary<string, int>(18)
 						{
 							{ "USER", 0 },
 							{ "MACHINE", 1 },
@@ -4021,7 +4021,7 @@ namespace kwo170n
 						};
 					}
 					int code;
-					if (FOS.hW.TryGetValue(normalized as string, out code))
+					if (StringSwitchTables.hW.TryGetValue(normalized as string, out code))
 					{
 						switch (code)
 						{

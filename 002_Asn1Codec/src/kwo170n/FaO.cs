@@ -119,7 +119,7 @@ namespace kwo170n {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 477, '\u01E0');
                 if (text != null) {
-                    if (FOS.hQ == null) {
+                    if (StringSwitchTables.hQ == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(6);
                         map.Add("APPLICATION", 0);
                         map.Add("WEB_SERVER", 1);
@@ -127,10 +127,10 @@ namespace kwo170n {
                         map.Add("MOBILE", 3);
                         map.Add("BROWSER", 4);
                         map.Add("JWT", 5);
-                        FOS.hQ = map;
+                        StringSwitchTables.hQ = map;
                     }
                     int index;
-                    if (FOS.hQ.TryGetValue((string)text, out index)) {
+                    if (StringSwitchTables.hQ.TryGetValue((string)text, out index)) {
                         switch (index) {
                             case 0:
                                 {
@@ -535,7 +535,7 @@ namespace kwo170n {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 763, '\u02C6');
                 if (text is string) {
-                    if (FOS.hP == null) {
+                    if (StringSwitchTables.hP == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(6);
                         map.Add("BASIC", 0);
                         map.Add("DIGEST", 1);
@@ -543,10 +543,10 @@ namespace kwo170n {
                         map.Add("NONE", 3);
                         map.Add("NTLM", 4);
                         map.Add("NEGOTIATE", 5);
-                        FOS.hP = map;
+                        StringSwitchTables.hP = map;
                     }
                     int index;
-                    if (FOS.hP.TryGetValue((string)text, out index)) {
+                    if (StringSwitchTables.hP.TryGetValue((string)text, out index)) {
                         switch (index) {
                             case 0:
                                 {
@@ -1013,7 +1013,7 @@ namespace kwo170n {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 806, '\u031B');
                 if (text is string) {
-                    if (FOS.hl == null) {
+                    if (StringSwitchTables.hl == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
                         map.Add("USER", 0);
                         map.Add("MACHINE", 1);
@@ -1033,10 +1033,10 @@ namespace kwo170n {
                         map.Add("PPKBLOB", 15);
                         map.Add("XMLFILE", 16);
                         map.Add("XMLBLOB", 17);
-                        FOS.hl = map;
+                        StringSwitchTables.hl = map;
                     }
                     int index;
-                    if (FOS.hl.TryGetValue((string)text, out index)) {
+                    if (StringSwitchTables.hl.TryGetValue((string)text, out index)) {
                         switch (index) {
                             case 0:
                                 {
@@ -1461,7 +1461,7 @@ namespace kwo170n {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 977, '\u03EC');
                 if (text is string) {
-                    if (FOS.hK == null) {
+                    if (StringSwitchTables.hK == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
                         map.Add("USER", 0);
                         map.Add("MACHINE", 1);
@@ -1481,10 +1481,10 @@ namespace kwo170n {
                         map.Add("PPKBLOB", 15);
                         map.Add("XMLFILE", 16);
                         map.Add("XMLBLOB", 17);
-                        FOS.hK = map;
+                        StringSwitchTables.hK = map;
                     }
                     int index;
-                    if (FOS.hK.TryGetValue((string)text, out index)) {
+                    if (StringSwitchTables.hK.TryGetValue((string)text, out index)) {
                         switch (index) {
                             case 0:
                                 {
@@ -1804,7 +1804,7 @@ namespace kwo170n {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
                 object text = EdE.F<string>(b, 295, '\u011A');
                 if (text is string) {
-                    if (FOS.hZ == null) {
+                    if (StringSwitchTables.hZ == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
                         map.Add("USER", 0);
                         map.Add("MACHINE", 1);
@@ -1824,10 +1824,10 @@ namespace kwo170n {
                         map.Add("PPKBLOB", 15);
                         map.Add("XMLFILE", 16);
                         map.Add("XMLBLOB", 17);
-                        FOS.hZ = map;
+                        StringSwitchTables.hZ = map;
                     }
                     int index;
-                    if (FOS.hZ.TryGetValue((string)text, out index)) {
+                    if (StringSwitchTables.hZ.TryGetValue((string)text, out index)) {
                         switch (index) {
                             case 0:
                                 {

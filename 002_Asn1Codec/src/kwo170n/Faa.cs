@@ -1384,7 +1384,7 @@ namespace kwo170n
                     // The name-to-code table is built on first use and kept in a static field, so
                     // later calls reuse it. Two threads arriving at once may each build one, and
                     // the second simply replaces the first.
-                    if (FOS.hJ == null)
+                    if (StringSwitchTables.hJ == null)
                     {
                         // Initial capacity 0x12 (18) matches the 18 names added below, so the
                         // table never needs to grow.
@@ -1407,12 +1407,12 @@ namespace kwo170n
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 0x10);
                         dictionary.Add("XMLBLOB", 0x11);
-                        FOS.hJ = dictionary;
+                        StringSwitchTables.hJ = dictionary;
                     }
                     int num;
                     // A name missing from the table falls out of both the if and the switch and
                     // reaches the invalid-value throw.
-                    if (FOS.hJ.TryGetValue((cloneable as string), out num))
+                    if (StringSwitchTables.hJ.TryGetValue((cloneable as string), out num))
                     {
                         switch (num)
                         {
@@ -2054,7 +2054,7 @@ namespace kwo170n
                 {
                     // Lazily built table for this second store type, kept separately from the
                     // first one. The names and codes are the same.
-                    if (FOS.hf == null)
+                    if (StringSwitchTables.hf == null)
                     {
                         Dictionary<string, int> dictionary = new Dictionary<string, int>(0x12);
                         dictionary.Add("USER", 0);
@@ -2075,10 +2075,10 @@ namespace kwo170n
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 0x10);
                         dictionary.Add("XMLBLOB", 0x11);
-                        FOS.hf = dictionary;
+                        StringSwitchTables.hf = dictionary;
                     }
                     int num2 = 0;
-                    if (FOS.hf.TryGetValue((string)convertible, out num2))
+                    if (StringSwitchTables.hf.TryGetValue((string)convertible, out num2))
                     {
                         switch (num2)
                         {
@@ -2552,7 +2552,7 @@ namespace kwo170n
                 // Third copy of the lazy name table. This one serves the store set through nm.
                 if (enumerable is string)
                 {
-                    if (FOS.hA == null)
+                    if (StringSwitchTables.hA == null)
                     {
                         Dictionary<string, int> dictionary = new Dictionary<string, int>(0x12);
                         dictionary.Add("USER", 0);
@@ -2573,10 +2573,10 @@ namespace kwo170n
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 0x10);
                         dictionary.Add("XMLBLOB", 0x11);
-                        FOS.hA = dictionary;
+                        StringSwitchTables.hA = dictionary;
                     }
                     int num2 = 0;
-                    if (FOS.hA.TryGetValue((string)enumerable, out num2))
+                    if (StringSwitchTables.hA.TryGetValue((string)enumerable, out num2))
                     {
                         switch (num2)
                         {

@@ -357,9 +357,9 @@ namespace kwo170n
 				bool isString = normalized is string;
 				if (isString)
 				{
-					// The shared table is built once, on first use, and kept in FOS.hS. It has 16
+					// The shared table is built once, on first use, and kept in StringSwitchTables.hS. It has 16
 					// entries, one for each format constant.
-					bool needsTable = FOS.hS == null;
+					bool needsTable = StringSwitchTables.hS == null;
 					if (needsTable)
 					{
 						Dictionary<string, int> table = new Dictionary<string, int>(16);
@@ -379,12 +379,12 @@ namespace kwo170n
 						table.Add("BASE_32", 13);
 						table.Add("BASE_64URL", 14);
 						table.Add("SHA256HASH", 15);
-						FOS.hS = table;
+						StringSwitchTables.hS = table;
 					}
 					int format;
 					// A name found in the table selects its format through S, so validation
 					// happens in one place.
-					bool found = FOS.hS.TryGetValue(normalized as string, out format);
+					bool found = StringSwitchTables.hS.TryGetValue(normalized as string, out format);
 					if (found)
 					{
 						switch (format)

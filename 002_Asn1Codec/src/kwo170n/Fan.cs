@@ -1640,10 +1640,10 @@ namespace kwo170n
 					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 774, '̻');
-				// The name-to-code table is built the first time it is needed and kept in FOS.hx
+				// The name-to-code table is built the first time it is needed and kept in StringSwitchTables.hx
 				// for later calls. Two threads arriving first at the same moment may each build
 				// one; the tables are identical and the last assignment is kept.
-				if (FOS.hx == null)
+				if (StringSwitchTables.hx == null)
 				{
 					Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
 					dictionary.Add("USER", 0);
@@ -1664,11 +1664,11 @@ namespace kwo170n
 					dictionary.Add("PPKBLOB", 15);
 					dictionary.Add("XMLFILE", 16);
 					dictionary.Add("XMLBLOB", 17);
-					FOS.hx = dictionary;
+					StringSwitchTables.hx = dictionary;
 				}
 				// Only the 18 names in the table succeed. Anything else, including a name that
 				// differs only in case, raises CodedException, which is rethrown as FpB.
-				if (FOS.hx.TryGetValue(value2, out int value3))
+				if (StringSwitchTables.hx.TryGetValue(value2, out int value3))
 				{
 					// Every key maps to the same code that is then passed to QV. No default branch
 					// is needed, because the table holds only 0 to 17.
@@ -2345,9 +2345,9 @@ namespace kwo170n
 					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 541, 'Ƞ');
-				// A separate cached table, FOS.hC, is used for this setter. It has the same
-				// contents as FOS.hx, so a change to one list must be made in all three.
-				if (FOS.hC == null)
+				// A separate cached table, StringSwitchTables.hC, is used for this setter. It has the same
+				// contents as StringSwitchTables.hx, so a change to one list must be made in all three.
+				if (StringSwitchTables.hC == null)
 				{
 					Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
 					dictionary.Add("USER", 0);
@@ -2368,9 +2368,9 @@ namespace kwo170n
 					dictionary.Add("PPKBLOB", 15);
 					dictionary.Add("XMLFILE", 16);
 					dictionary.Add("XMLBLOB", 17);
-					FOS.hC = dictionary;
+					StringSwitchTables.hC = dictionary;
 				}
-				if (FOS.hC.TryGetValue(value2, out int value3))
+				if (StringSwitchTables.hC.TryGetValue(value2, out int value3))
 				{
 					switch (value3)
 					{
@@ -2866,8 +2866,8 @@ namespace kwo170n
 					throw new CodedException("The Enum string value can't be null.");
 				}
 				string value2 = EdE.F<string>(value, 653, 'ʰ');
-				// Third copy of the store-type table, kept in FOS.hg for the mj() object.
-				if (FOS.hg == null)
+				// Third copy of the store-type table, kept in StringSwitchTables.hg for the mj() object.
+				if (StringSwitchTables.hg == null)
 				{
 					Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
 					dictionary.Add("USER", 0);
@@ -2888,9 +2888,9 @@ namespace kwo170n
 					dictionary.Add("PPKBLOB", 15);
 					dictionary.Add("XMLFILE", 16);
 					dictionary.Add("XMLBLOB", 17);
-					FOS.hg = dictionary;
+					StringSwitchTables.hg = dictionary;
 				}
-				if (FOS.hg.TryGetValue(value2, out int value3))
+				if (StringSwitchTables.hg.TryGetValue(value2, out int value3))
 				{
 					switch (value3)
 					{

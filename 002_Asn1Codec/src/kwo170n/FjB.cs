@@ -283,7 +283,7 @@ namespace kwo170n {
                     // The name-to-index table is built once, lazily, and shared in a static field.
                     // It is not locked, so two first calls may each build one; the last assignment
                     // wins and both tables hold the same contents.
-                    if (FOS.kqx == null) {
+                    if (StringSwitchTables.kqx == null) {
                         System.Collections.Generic.Dictionary<System.String, Int32> dictionaryObject = new System.Collections.Generic.Dictionary<System.String, Int32>(10);
                         dictionaryObject.Add("HMACSHA1", 0);
                         dictionaryObject.Add("HMACSHA224", 1);
@@ -295,12 +295,12 @@ namespace kwo170n {
                         dictionaryObject.Add("SHA1", 7);
                         dictionaryObject.Add("MD5", 8);
                         dictionaryObject.Add("MD2", 9);
-                        FOS.kqx = dictionaryObject;
+                        StringSwitchTables.kqx = dictionaryObject;
                     }
                     Int32 index;
                     // Names not in the table, or a null result from the conversion, fall through
                     // to the invalid-value error.
-                    if (FOS.kqx.TryGetValue(((System.String)(convertedValue)), out index)) {
+                    if (StringSwitchTables.kqx.TryGetValue(((System.String)(convertedValue)), out index)) {
                         // The table index matches the constant's value, so "HMACSHA256" maps to 2,
                         // which is FjB.B.
                         switch (((Int32)(index))) {

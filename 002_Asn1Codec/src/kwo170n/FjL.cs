@@ -240,7 +240,7 @@ namespace kwo170n
                 // The name-to-number table is built once on first use and cached in a static
                 // field, so later calls reuse it; building it is not locked, so two threads may
                 // each build one and the last assignment wins, with identical contents.
-                if (FOS.kqv == null)
+                if (StringSwitchTables.kqv == null)
                 {
                     var dictionary = new Dictionary<string, int>(13);
 
@@ -270,14 +270,14 @@ namespace kwo170n
 
                     dictionary.Add("NONE", 12);
 
-                    FOS.kqv = dictionary;
+                    StringSwitchTables.kqv = dictionary;
                 }
 
                 int index;
 
                 // Lookup is by the exact key text, so the name must match one of the thirteen
                 // entries as stored, for example "RS256" maps to 3.
-                if (FOS.kqv.TryGetValue(member, out index))
+                if (StringSwitchTables.kqv.TryGetValue(member, out index))
                 {
                     switch (index)
                     {
@@ -1189,7 +1189,7 @@ namespace kwo170n
 
                     // The store type table is built once and cached in a static field, with the
                     // same unlocked first-use build as the algorithm table.
-                    if (FOS.kqw == null)
+                    if (StringSwitchTables.kqw == null)
                     {
                         Dictionary<string, int> dictionary = new System.Collections.Generic.Dictionary<string, int>(18);
 
@@ -1229,12 +1229,12 @@ namespace kwo170n
 
                         dictionary.Add("XMLBLOB", 17);
 
-                        FOS.kqw = dictionary;
+                        StringSwitchTables.kqw = dictionary;
                     }
 
                     int index;
 
-                    if (FOS.kqw.TryGetValue(member, out index))
+                    if (StringSwitchTables.kqw.TryGetValue(member, out index))
                     {
                         switch (index)
                         {

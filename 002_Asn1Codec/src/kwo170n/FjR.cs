@@ -150,7 +150,7 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// Parses a mode name. The cached FOS.kqr table holds positions 0 to 6, and the switch turns
+    /// Parses a mode name. The cached StringSwitchTables.kqr table holds positions 0 to 6, and the switch turns
     /// them into engine codes.
     /// </summary>
     public void H(string value)
@@ -164,7 +164,7 @@ namespace kwo170n
         {
           // The table is built on first use and kept static. Its values are table positions, not
           // engine codes.
-          if (FOS.kqr == null)
+          if (StringSwitchTables.kqr == null)
           {
             Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
             dictionary.Add("CBC", 0);
@@ -174,10 +174,10 @@ namespace kwo170n
             dictionary.Add("CTS", 4);
             dictionary.Add("8OFB", 5);
             dictionary.Add("8CFB", 6);
-            FOS.kqr = dictionary;
+            StringSwitchTables.kqr = dictionary;
           }
           int num;
-          if (FOS.kqr.TryGetValue(normalized as string, out num))
+          if (StringSwitchTables.kqr.TryGetValue(normalized as string, out num))
           {
             switch (num)
             {

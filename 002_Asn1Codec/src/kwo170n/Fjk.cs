@@ -192,9 +192,9 @@ namespace kwo170n
         object normalized = EdE.F<string>(value, 960, 'Ͻ');
         if (normalized != null)
         {
-          // The lookup table is built on first use and stored in the static FOS.kqq, so later
+          // The lookup table is built on first use and stored in the static StringSwitchTables.kqq, so later
           // calls reuse it. Its 23 entries must stay in step with K().
-          if (FOS.kqq == null)
+          if (StringSwitchTables.kqq == null)
           {
             // Keys are compared with the default string comparer, so the match is exact and
             // case-sensitive on whatever EdE.F returns.
@@ -222,11 +222,11 @@ namespace kwo170n
             dictionary.Add("SHA3_512", 20);
             dictionary.Add("SHA512_224", 21);
             dictionary.Add("SHA512_256", 22);
-            FOS.kqq = dictionary;
+            StringSwitchTables.kqq = dictionary;
           }
           int num;
           // Each table value is passed unchanged to Q, for example "SHA256" gives 2.
-          if (FOS.kqq.TryGetValue((string) normalized, out num))
+          if (StringSwitchTables.kqq.TryGetValue((string) normalized, out num))
           {
             switch (num)
             {

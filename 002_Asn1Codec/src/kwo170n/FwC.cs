@@ -539,7 +539,7 @@ namespace kwo170n
                 ICloneable iCloneable = EdE.F<string>(value, 964, 'Ϲ');
                 if (iCloneable != null)
                 {
-                    if (FOS.rm == null)
+                    if (StringSwitchTables.rm == null)
                     {
                         Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
                         dictionary.Add("USER", 0);
@@ -560,10 +560,10 @@ namespace kwo170n
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 16);
                         dictionary.Add("XMLBLOB", 17);
-                        FOS.rm = dictionary;
+                        StringSwitchTables.rm = dictionary;
                     }
                     int key;
-                    if (FOS.rm.TryGetValue((string) iCloneable, out key))
+                    if (StringSwitchTables.rm.TryGetValue((string) iCloneable, out key))
                     {
                         switch (key)
                         {
@@ -1427,7 +1427,7 @@ namespace kwo170n
                 IEquatable<string> equatable = EdE.F<string>(value, 978, 'ϯ');
                 if (equatable != null)
                 {
-                    if (FOS.rx == null)
+                    if (StringSwitchTables.rx == null)
                     {
                         Dictionary<string, int> dictionary = new Dictionary<string, int>(18);
                         dictionary.Add("USER", 0);
@@ -1448,10 +1448,10 @@ namespace kwo170n
                         dictionary.Add("PPKBLOB", 15);
                         dictionary.Add("XMLFILE", 16);
                         dictionary.Add("XMLBLOB", 17);
-                        FOS.rx = dictionary;
+                        StringSwitchTables.rx = dictionary;
                     }
                     int key;
-                    if (FOS.rx.TryGetValue(equatable as string, out key))
+                    if (StringSwitchTables.rx.TryGetValue(equatable as string, out key))
                     {
                         switch (key)
                         {

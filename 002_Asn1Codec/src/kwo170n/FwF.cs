@@ -181,11 +181,11 @@ namespace kwo170n
 				if (obj is string)
 				{
 					Dictionary<string, int> modes;
-					if ((modes = FOS.kra) == null)
+					if ((modes = StringSwitchTables.kra) == null)
 					{
 						// The lookup table is built on first use and kept in a static field, so
 						// later calls reuse it.
-						modes = (FOS.kra = new Dictionary<string, int>(7)
+						modes = (StringSwitchTables.kra = new Dictionary<string, int>(7)
 						{
 							{
 								"CBC",

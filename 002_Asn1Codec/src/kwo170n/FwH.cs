@@ -601,9 +601,9 @@ namespace kwo170n
                     int num;
                     // The dictionary is built on first use and kept in a static field, so every
                     // instance shares it. Its capacity of 0x12 matches its 18 entries.
-                    if (FOS.krf == null)
+                    if (StringSwitchTables.krf == null)
                     {
-                        FOS.krf = new Dictionary<string,int>(0x12) {
+                        StringSwitchTables.krf = new Dictionary<string,int>(0x12) {
                             { "USER", 0 },
                             { "MACHINE", 1 },
                             { "PFXFILE", 2 },
@@ -626,7 +626,7 @@ namespace kwo170n
                     }
                     // The lookup uses the dictionary's default comparer, which is ordinal and
                     // case-sensitive. "USER" matches, but "user" is rejected as invalid.
-                    if (FOS.krf.TryGetValue((string) obj2, out num))
+                    if (StringSwitchTables.krf.TryGetValue((string) obj2, out num))
                     {
                         // Each matched value goes through m(int), so it gets the same handling as
                         // a direct numeric set. A number missing from this switch would fall
@@ -1985,7 +1985,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The same steps as E(string), but it uses its own static dictionary FOS.krg and applies
+        /// The same steps as E(string), but it uses its own static dictionary StringSwitchTables.krg and applies
         /// the result through UN.
         /// </summary>
         public void Ui(string b)
@@ -2002,9 +2002,9 @@ namespace kwo170n
                 if (obj2 is string)
                 {
                     int num;
-                    if (FOS.krg == null)
+                    if (StringSwitchTables.krg == null)
                     {
-                        FOS.krg = new Dictionary<string,int>(0x12) {
+                        StringSwitchTables.krg = new Dictionary<string,int>(0x12) {
                             { "USER", 0 },
                             { "MACHINE", 1 },
                             { "PFXFILE", 2 },
@@ -2025,7 +2025,7 @@ namespace kwo170n
                             { "XMLBLOB", 0x11 }
                         };
                     }
-                    if (FOS.krg.TryGetValue((string) obj2, out num))
+                    if (StringSwitchTables.krg.TryGetValue((string) obj2, out num))
                     {
                         switch (num)
                         {

@@ -157,7 +157,7 @@ namespace kwo170n
 				{
 					// The name table is built on first use and kept in a shared static field, so
 					// later calls reuse it.
-					if (FOS.krj == null)
+					if (StringSwitchTables.krj == null)
 					{
 						Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
 						dictionary.Add("CBC", 0);
@@ -167,12 +167,12 @@ namespace kwo170n
 						dictionary.Add("CTS", 4);
 						dictionary.Add("8OFB", 5);
 						dictionary.Add("8CFB", 6);
-						FOS.krj = dictionary;
+						StringSwitchTables.krj = dictionary;
 					}
 					int index;
 					// Names that are not in the table fall through to the invalid-value error
 					// below.
-					if (FOS.krj.TryGetValue(upper, out index))
+					if (StringSwitchTables.krj.TryGetValue(upper, out index))
 					{
 						switch (index)
 						{

@@ -158,7 +158,7 @@ namespace kwo170n
 					// The name table is built lazily on first use and cached in a shared static,
 					// so every instance reuses it after the first call. Two threads racing here
 					// may each build a table; both hold the same entries.
-					if (FOS.rC == null)
+					if (StringSwitchTables.rC == null)
 					{
 						Dictionary<string, int> names = new Dictionary<string, int>(6);
 						names.Add("C14N", 0);
@@ -167,12 +167,12 @@ namespace kwo170n
 						names.Add("C14N11COMMENTS", 3);
 						names.Add("EXC_C14N", 4);
 						names.Add("EXC_C14NCOMMENTS", 5);
-						FOS.rC = names;
+						StringSwitchTables.rC = names;
 					}
 					int index;
 					// The range check repeats the table's own bounds (0 to 5), so a value reaching
 					// P(int) from here always matches one of the constants above.
-					if (FOS.rC.TryGetValue((string)key, out index) && index >= 0 && index <= 5)
+					if (StringSwitchTables.rC.TryGetValue((string)key, out index) && index >= 0 && index <= 5)
 					{
 						this.P(index);
 						return;
@@ -685,11 +685,11 @@ namespace kwo170n
 					throw new CodedException("The Enum string value can't be null.");
 				}
 				// Works the same as w(string) but with the 18-entry store type table, cached
-				// separately in FOS.rg.
+				// separately in StringSwitchTables.rg.
 				object key = EdE.F<string>(name, 666, 'ʧ');
 				if (key is string)
 				{
-					if (FOS.rg == null)
+					if (StringSwitchTables.rg == null)
 					{
 						Dictionary<string, int> names = new Dictionary<string, int>(18);
 						names.Add("USER", 0);
@@ -710,10 +710,10 @@ namespace kwo170n
 						names.Add("PPKBLOB", 15);
 						names.Add("XMLFILE", 16);
 						names.Add("XMLBLOB", 17);
-						FOS.rg = names;
+						StringSwitchTables.rg = names;
 					}
 					int index;
-					if (FOS.rg.TryGetValue((string)key, out index) && index >= 0 && index <= 17)
+					if (StringSwitchTables.rg.TryGetValue((string)key, out index) && index >= 0 && index <= 17)
 					{
 						this.J(index);
 						return;
@@ -1561,12 +1561,12 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// The third store type name table is cached in FOS.rS, separate from FOS.rg,
+				// The third store type name table is cached in StringSwitchTables.rS, separate from StringSwitchTables.rg,
 				// although both hold the same 18 entries.
 				object key = EdE.F<string>(name, 71, 'z');
 				if (key is string)
 				{
-					if (FOS.rS == null)
+					if (StringSwitchTables.rS == null)
 					{
 						Dictionary<string, int> names = new Dictionary<string, int>(18);
 						names.Add("USER", 0);
@@ -1587,10 +1587,10 @@ namespace kwo170n
 						names.Add("PPKBLOB", 15);
 						names.Add("XMLFILE", 16);
 						names.Add("XMLBLOB", 17);
-						FOS.rS = names;
+						StringSwitchTables.rS = names;
 					}
 					int index;
-					if (FOS.rS.TryGetValue((string)key, out index) && index >= 0 && index <= 17)
+					if (StringSwitchTables.rS.TryGetValue((string)key, out index) && index >= 0 && index <= 17)
 					{
 						this.Pt(index);
 						return;

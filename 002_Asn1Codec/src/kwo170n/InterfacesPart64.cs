@@ -199,7 +199,7 @@ internal interface FLw
 /// null until some other code assigns it, and using a field before then throws
 /// NullReferenceException.
 /// </summary>
-internal sealed class FOS
+internal sealed class StringSwitchTables
 {
 	/// <summary>
 	/// Created with the default comparer, these maps use ordinal, case-sensitive string keys.

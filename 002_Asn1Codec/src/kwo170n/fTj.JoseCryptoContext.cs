@@ -503,7 +503,7 @@ namespace kwo170n
 					// The lookup table is built once and cached in a static field. Two threads
 					// arriving at the same time can each build a table, but both tables hold the
 					// same entries, so whichever one is stored gives the same answers.
-					if ((dictionary = FOS.kqs) == null)
+					if ((dictionary = StringSwitchTables.kqs) == null)
 					{
 						dictionary = new Dictionary<string, int>(18)
 						{
@@ -598,7 +598,7 @@ namespace kwo170n
 								17
 							}
 						};
-						FOS.kqs = dictionary;
+						StringSwitchTables.kqs = dictionary;
 					}
 					int index;
 					if (dictionary.TryGetValue(text, out index))
@@ -793,7 +793,7 @@ namespace kwo170n
 				if (text != null)
 				{
 					Dictionary<string, int> dictionary;
-					if ((dictionary = FOS.kqt) == null)
+					if ((dictionary = StringSwitchTables.kqt) == null)
 					{
 						// This table and NW must list the six content algorithms under the same
 						// numbers. For example, "A256GCM" maps to 5 here, and 5 maps back to
@@ -831,7 +831,7 @@ namespace kwo170n
 								5
 							}
 						};
-						FOS.kqt = dictionary;
+						StringSwitchTables.kqt = dictionary;
 					}
 					int index;
 					if (dictionary.TryGetValue(text, out index))
@@ -942,7 +942,7 @@ namespace kwo170n
 				if (text != null)
 				{
 					Dictionary<string, int> dictionary;
-					if ((dictionary = FOS.kqu) == null)
+					if ((dictionary = StringSwitchTables.kqu) == null)
 					{
 						// This table and Nk must list the seventeen key algorithms under the same
 						// numbers. For example, "DIR" maps to 6 here, and 6 maps back to "DIR" in
@@ -1035,7 +1035,7 @@ namespace kwo170n
 								16
 							}
 						};
-						FOS.kqu = dictionary;
+						StringSwitchTables.kqu = dictionary;
 					}
 					int index;
 					if (dictionary.TryGetValue(text, out index))

@@ -185,9 +185,9 @@ namespace kwo170n
 				IComparable<string> comparable = EdE.F<string>(c, 987, 'Ϧ');
 				if (comparable is string)
 				{
-					if (FOS.eV == null)
+					if (StringSwitchTables.eV == null)
 					{
-						FOS.eV = new Dictionary<string, int>(7)
+						StringSwitchTables.eV = new Dictionary<string, int>(7)
 						{
 							{ "BASIC", 0 },
 							{ "DIGEST", 1 },
@@ -199,7 +199,7 @@ namespace kwo170n
 						};
 					}
 					int num;
-					if (FOS.eV.TryGetValue(comparable as string, out num))
+					if (StringSwitchTables.eV.TryGetValue(comparable as string, out num))
 					{
 						switch (num)
 						{
@@ -1054,9 +1054,9 @@ namespace kwo170n
 				IEnumerable enumerable = EdE.F<string>(c, 289, 'Ĝ');
 				if (enumerable != null)
 				{
-					if (FOS.ey == null)
+					if (StringSwitchTables.ey == null)
 					{
-						FOS.ey = new Dictionary<string, int>(6)
+						StringSwitchTables.ey = new Dictionary<string, int>(6)
 						{
 							{ "BASIC", 0 },
 							{ "DIGEST", 1 },
@@ -1067,7 +1067,7 @@ namespace kwo170n
 						};
 					}
 					int num;
-					if (FOS.ey.TryGetValue(enumerable as string, out num))
+					if (StringSwitchTables.ey.TryGetValue(enumerable as string, out num))
 					{
 						switch (num)
 						{
@@ -1783,9 +1783,9 @@ namespace kwo170n
 				IComparable<string> comparable = EdE.F<string>(c, 858, 'ͧ');
 				if (comparable is string)
 				{
-					if (FOS.et == null)
+					if (StringSwitchTables.et == null)
 					{
-						FOS.et = new Dictionary<string, int>(18)
+						StringSwitchTables.et = new Dictionary<string, int>(18)
 						{
 							{ "USER", 0 },
 							{ "MACHINE", 1 },
@@ -1808,7 +1808,7 @@ namespace kwo170n
 						};
 					}
 					int num;
-					if (FOS.et.TryGetValue((string)comparable, out num))
+					if (StringSwitchTables.et.TryGetValue((string)comparable, out num))
 					{
 						switch (num)
 						{
@@ -2447,9 +2447,9 @@ namespace kwo170n
 				IEquatable<string> equatable = EdE.F<string>(c, 704, '˽');
 				if (equatable != null)
 				{
-					if (FOS.en == null)
+					if (StringSwitchTables.en == null)
 					{
-						FOS.en = new Dictionary<string, int>(18)
+						StringSwitchTables.en = new Dictionary<string, int>(18)
 						{
 							{ "USER", 0 },
 							{ "MACHINE", 1 },
@@ -2472,7 +2472,7 @@ namespace kwo170n
 						};
 					}
 					int num;
-					if (FOS.en.TryGetValue((string)equatable, out num))
+					if (StringSwitchTables.en.TryGetValue((string)equatable, out num))
 					{
 						switch (num)
 						{
@@ -2931,9 +2931,9 @@ namespace kwo170n
 				object obj = EdE.F<string>(c, 654, 'ʳ');
 				if (obj != null)
 				{
-					if (FOS.em == null)
+					if (StringSwitchTables.em == null)
 					{
-						FOS.em = new Dictionary<string, int>(18)
+						StringSwitchTables.em = new Dictionary<string, int>(18)
 						{
 							{ "USER", 0 },
 							{ "MACHINE", 1 },
@@ -2956,7 +2956,7 @@ namespace kwo170n
 						};
 					}
 					int num;
-					if (FOS.em.TryGetValue(obj as string, out num))
+					if (StringSwitchTables.em.TryGetValue(obj as string, out num))
 					{
 						switch (num)
 						{
