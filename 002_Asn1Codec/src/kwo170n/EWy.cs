@@ -12,7 +12,7 @@ namespace kwo170n
 	    {
             
 	    }
-		public EwY(FYd sink)
+		public EwY(ICertificateStoreEvents sink)
 			: base(sink)
 		{
         }

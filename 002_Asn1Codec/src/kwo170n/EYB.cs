@@ -1,7 +1,7 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// Events of an HTTP transfer, as Ead, EQa, FYB and Wn receive them.
+	/// Events of an HTTP transfer, as Ead, EQa, HttpTransferEvents and Wn receive them.
 	/// </summary>
 	internal interface EYB
 	{

@@ -60,9 +60,9 @@ namespace kwo170n {
     internal sealed class BlowfishDecryptor : EuH {
         private uint[] subKeys;
         private uint[] thirdBox;
-        private FYQ.A boxes;
+        private MimeEvents.A boxes;
         internal BlowfishDecryptor(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv, 8, 8, mode, padding) {
-            boxes = new FYQ.A();
+            boxes = new MimeEvents.A();
             subKeys = new uint[18];
             boxes.n = new uint[256];
             B = new uint[256];

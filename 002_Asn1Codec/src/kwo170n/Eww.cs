@@ -3,12 +3,12 @@ namespace kwo170n
     /// <summary>
     /// Wraps the certificate component held in componentHolder.f. It forwards calls and turns the
     /// component's CodedException failures into FpB. It also passes the component's callbacks on to an
-    /// optional FYd sink.
+    /// optional ICertificateStoreEvents sink.
     /// </summary>
     internal class Eww: Ewj, System.IDisposable
     {
         #region Constructors
-        private FYd eventSink;
+        private ICertificateStoreEvents eventSink;
         private FHF.e componentHolder;
 
         public Eww()
@@ -20,7 +20,7 @@ namespace kwo170n
         /// The sink may be null. Every event forwarder below checks for null, so events raised with
         /// no sink are dropped.
         /// </summary>
-        public Eww(FYd sink)
+        public Eww(ICertificateStoreEvents sink)
         {
             componentHolder = new FHF.e();
             eventSink = sink;
@@ -70,7 +70,7 @@ namespace kwo170n
         /// <summary>
         /// Replaces the event sink. Passing null stops forwarding of later events.
         /// </summary>
-        public void K(FYd sink)
+        public void K(ICertificateStoreEvents sink)
         
         {
             eventSink = sink;

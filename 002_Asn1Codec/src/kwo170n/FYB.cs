@@ -7,7 +7,7 @@ namespace kwo170n
     /// <summary>
     /// Every hook is an empty virtual, so skipping an override leaves that call a no-op.
     /// </summary>
-    internal abstract class FYB : EYB
+    internal abstract class HttpTransferEvents : EYB
     {
         public virtual void Rc(int index, string value)
         {
@@ -58,7 +58,7 @@ namespace kwo170n
         }
 
 
-        protected FYB()
+        protected HttpTransferEvents()
         {
         }
 

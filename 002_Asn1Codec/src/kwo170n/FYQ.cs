@@ -6,7 +6,7 @@ namespace kwo170n
     /// Every hook here is an empty virtual, so a subclass overrides only the ones it needs and the
     /// rest stay no-ops.
     /// </summary>
-    abstract class FYQ : EYa
+    abstract class MimeEvents : EYa
     {
         public virtual void ek(string name, int index, string value)
         {
@@ -36,7 +36,7 @@ namespace kwo170n
         /// <summary>
         /// Protected so only subclasses can construct it.
         /// </summary>
-        protected FYQ()
+        protected MimeEvents()
         { }
 
         /// <summary>

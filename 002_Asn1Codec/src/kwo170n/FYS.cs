@@ -4,7 +4,7 @@ namespace kwo170n
     /// Every hook here has an empty body, so a subclass overrides only the ones it needs and the
     /// rest do nothing when called.
     /// </summary>
-    internal abstract class FYS : FYd
+    internal abstract class CertificateStoreEvents : ICertificateStoreEvents
     {
         public virtual void le(byte[] byteEntry, string entryName, string entryInformationPacket, string entryType, int entryRows, int tableCount)
         {

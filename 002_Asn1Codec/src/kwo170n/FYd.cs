@@ -1,9 +1,9 @@
 namespace kwo170n
 {
     /// <summary>
-    /// The events a component raises to its listener; FYS is the adapter with empty bodies.
+    /// The events a component raises to its listener; CertificateStoreEvents is the adapter with empty bodies.
     /// </summary>
-    internal interface FYd
+    internal interface ICertificateStoreEvents
     {
         void le(byte[] byteEntry, string entryName, string entryInformationPacket, string entryType, int entryRows, int tableCount);
         void xA(byte[] byteEntry, string entryName, string entryType, string entryN, bool entryChecked);

@@ -41,7 +41,7 @@ namespace kwo170n
 
         /// <summary>
         /// This overload takes an int first and so does not clash with the eb(string, int, string)
-        /// handler in Fai; callers pick between them by argument types.
+        /// handler in Pop3Events; callers pick between them by argument types.
         /// </summary>
         public virtual void eb(int b, long c, int e, byte[] f)
         {
