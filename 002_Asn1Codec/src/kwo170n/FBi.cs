@@ -3,7 +3,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal class FBi : ILocalizer
+    internal class DataProviderErrors : ILocalizer
     {
         public const int N = 101;
 
@@ -62,27 +62,27 @@ namespace kwo170n
         public const string R = "The method '{0}' is not supported.";
 
         private nn<string, string> translations = null;
-        private static FBi instance = new FBi();
+        private static DataProviderErrors instance = new DataProviderErrors();
 
-        public FBi()
+        public DataProviderErrors()
         {
             this.translations = new nn<string, string>();
-            this.translations.t(FBi.L, "TBD");
-            this.translations.t(FBi.I, "TBD");
-            this.translations.t(FBi.p, "TBD");
-            this.translations.t(FBi.q, "TBD");
-            this.translations.t(FBi.G, "TBD");
-            this.translations.t(FBi.V, "TBD");
+            this.translations.t(DataProviderErrors.L, "TBD");
+            this.translations.t(DataProviderErrors.I, "TBD");
+            this.translations.t(DataProviderErrors.p, "TBD");
+            this.translations.t(DataProviderErrors.q, "TBD");
+            this.translations.t(DataProviderErrors.G, "TBD");
+            this.translations.t(DataProviderErrors.V, "TBD");
             this.translations.t("Cannot access values on result set without calling Read() at least once.", "TBD");
             this.translations.t("Cannot read past the last record in the result set.", "TBD");
-            this.translations.t(FBi.Y, "TBD");
+            this.translations.t(DataProviderErrors.Y, "TBD");
             this.translations.t("The specified command cannot be executed when offline.", "TBD");
             this.translations.t("", "TBD");
-            this.translations.t(FBi.x, "TBD");
+            this.translations.t(DataProviderErrors.x, "TBD");
             this.translations.t("Invalid attempt to call NextResult when reader is closed.", "TBD");
-            this.translations.t(FBi.B, "TBD");
+            this.translations.t(DataProviderErrors.B, "TBD");
             this.translations.t("The provider does not support bytes type now.", "TBD");
-            this.translations.t(FBi.a, "TBD");
+            this.translations.t(DataProviderErrors.a, "TBD");
         }
 
         private static string lxG(int b)
@@ -90,32 +90,32 @@ namespace kwo170n
             switch (b)
             {
                 case 101:
-                    return FBi.I;
+                    return DataProviderErrors.I;
                 case 200:
-                    return FBi.p;
+                    return DataProviderErrors.p;
                 case 201:
-                    return FBi.q;
+                    return DataProviderErrors.q;
                 case 240:
-                    return FBi.G;
+                    return DataProviderErrors.G;
                 case 300:
-                    return FBi.V;
+                    return DataProviderErrors.V;
                 case 301:
-                    return FBi.t;
+                    return DataProviderErrors.t;
                 case 302:
-                    return FBi.jym;
+                    return DataProviderErrors.jym;
                 case 401:
-                    return FBi.Y;
+                    return DataProviderErrors.Y;
                 case 450:
-                    return FBi.jyn;
+                    return DataProviderErrors.jyn;
                 case 500:
-                    return FBi.s;
+                    return DataProviderErrors.s;
             }
             return "";
         }
 
         public static Exception lxd(Exception b)
         {
-            return new System.Data.CData.APIServer.APIServerException(FBi.i, b.Message, b);
+            return new System.Data.CData.APIServer.APIServerException(DataProviderErrors.i, b.Message, b);
         }
 
         public string GetLocalizedString(string b, string e)
@@ -136,22 +136,22 @@ namespace kwo170n
 
         public static string f(string b, params object[] e)
         {
-            return EHQ.S(FBi.instance, b, e) as string;
+            return EHQ.S(DataProviderErrors.instance, b, e) as string;
         }
 
         public static DbException f(int b, string e, params object[] h)
         {
-            return FBi.Q(b, FBi.lxG(b) + "--" + e, (h != null && h.Length > 0) ? (h[0] as Exception) : null) as DbException;
+            return DataProviderErrors.Q(b, DataProviderErrors.lxG(b) + "--" + e, (h != null && h.Length > 0) ? (h[0] as Exception) : null) as DbException;
         }
 
         public static System.Data.CData.APIServer.APIServerException lxj(int b)
         {
-            return FBi.Q(b, FBi.lxG(b), null) as System.Data.CData.APIServer.APIServerException;
+            return DataProviderErrors.Q(b, DataProviderErrors.lxG(b), null) as System.Data.CData.APIServer.APIServerException;
         }
 
         public static System.Data.CData.APIServer.APIServerException g(int b, string e)
         {
-            return FBi.Q(b, e, null) as System.Data.CData.APIServer.APIServerException;
+            return DataProviderErrors.Q(b, e, null) as System.Data.CData.APIServer.APIServerException;
         }
 
         public static System.Data.CData.APIServer.APIServerException Q(int b, string e, Exception h)

@@ -100,7 +100,7 @@ namespace kwo170n
 		{
 			if (GetIsClosed())
 			{
-				throw FBi.f(500,"Invalid attempt to call NextResult when reader is closed.", new object[0]);
+				throw DataProviderErrors.f(500,"Invalid attempt to call NextResult when reader is closed.", new object[0]);
 			}
 			bool hasResult;
 			if (state.Cursor is kwo170n.nYg)
@@ -131,7 +131,7 @@ namespace kwo170n
 		{
 			if(null==state.Cursor)
 			{
-				throw FBi.f(300, (string)null, (object[])null);
+				throw DataProviderErrors.f(300, (string)null, (object[])null);
 			}
 			if(state.Cursor is kwo170n.nYd &&
 				 ((kwo170n.nYd)(object)state.Cursor).K() is kwo170n.nBB)
@@ -214,7 +214,7 @@ namespace kwo170n
 			}
 			catch(System.Exception ex)
 			{
-				throw FBi.f(400,kwo170n.EYR.T<System.Exception>(ex, 131, '\u00e3'), (object[])null);
+				throw DataProviderErrors.f(400,kwo170n.EYR.T<System.Exception>(ex, 131, '\u00e3'), (object[])null);
 			}
 			return table as System.Data.DataTable;
 		}
@@ -531,11 +531,11 @@ namespace kwo170n
 		{
 			if(null==state.Cursor)
 			{
-				throw FBi.f(300, (string)null, (object[])null);
+				throw DataProviderErrors.f(300, (string)null, (object[])null);
 			}
 			if(state.EndOfData)
 			{
-				throw FBi.f(302, (string)null, (object[])null);
+				throw DataProviderErrors.f(302, (string)null, (object[])null);
 			}
 		}
 
@@ -574,7 +574,7 @@ namespace kwo170n
 
 		private void ThrowNullValue()
 		{
-			throw FBi.f(401, (string)null, (object[])null);
+			throw DataProviderErrors.f(401, (string)null, (object[])null);
 		}
 
 		/// <summary>
