@@ -1,7 +1,7 @@
 namespace kwo170n
 {
     /// <summary>
-    /// The events a component raises to its listener; FBC is the adapter with empty bodies.
+    /// The events a component raises to its listener; XmppEvents is the adapter with empty bodies.
     /// </summary>
     internal interface EaE
     {

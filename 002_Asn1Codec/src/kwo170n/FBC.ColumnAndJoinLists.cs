@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal abstract partial class FBC
+    internal abstract partial class XmppEvents
     {
         internal sealed class r
         {

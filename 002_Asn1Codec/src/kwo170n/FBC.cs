@@ -2,7 +2,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal abstract partial class FBC : EaE
+    internal abstract partial class XmppEvents : EaE
     {
 
         public virtual void oG(int b)
@@ -73,7 +73,7 @@ namespace kwo170n
         {
         }
 
-        protected FBC()
+        protected XmppEvents()
         {
         }
 

@@ -15,13 +15,13 @@ namespace kwo170n
 		}
 		private RTL component = null;
 
-		private FaX events = null;
+		private IODataEvents events = null;
 
 		/// <summary>
 		/// The listener may be null. Every forwarding method then does nothing, and T can attach or
 		/// replace the listener later.
 		/// </summary>
-		public FaC(FaX xx)
+		public FaC(IODataEvents xx)
 		{
 			this.events = xx;
 			// Any CodedException thrown while creating or presetting the component is swallowed, so this
@@ -62,7 +62,7 @@ namespace kwo170n
 		/// This swaps the event target without touching the component, so callbacks that are
 		/// already in flight go to whichever listener is set when each one fires.
 		/// </summary>
-		public void T(FaX xx)
+		public void T(IODataEvents xx)
 		{
 			this.events = xx;
 		}

@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// Every hook here is an empty virtual, so a subclass overrides only the events it handles.
     /// </summary>
-    internal abstract class FaM : FaX
+    internal abstract class FaM : IODataEvents
     {
         public virtual void de(int b, string c) { }
 

@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// The events a component raises to its listener; FaM is the adapter with empty bodies.
     /// </summary>
-    internal interface FaX
+    internal interface IODataEvents
     {
         void de(int b, string c);
         void dc(int b, string c);
