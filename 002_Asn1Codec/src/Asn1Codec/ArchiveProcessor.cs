@@ -1039,7 +1039,7 @@ namespace Asn1Codec
 		}
 
 		/// <summary>The progress events of the UnixCompress coder, handed on to the owner.</summary>
-		private sealed class UnixProgress : kwo170n.FSC
+		private sealed class UnixProgress : kwo170n.IArchiveEvents
 		{
 			private readonly ZipFileOptions owner;
 

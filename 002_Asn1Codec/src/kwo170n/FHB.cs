@@ -12,7 +12,7 @@ namespace kwo170n
 		/// Opens an existing archive for read and write so that headers of entries already written
 		/// can be filled in later.
 		/// </summary>
-		public FHB(string path, Fva settings, string encoding, FSC owner):base(owner)
+		public FHB(string path, Fva settings, string encoding, IArchiveEvents owner):base(owner)
 		{
 			j = path;
 			jnw = encoding;

@@ -91,7 +91,7 @@ namespace kwo170n
 		internal string H;
 		
 		private MelmeTro.AppOps.DeleteAppLogs.c state;
-		public FHC(FHX output, string encoding):base(output)
+		public FHC(IArchiveOutput output, string encoding):base(output)
 		{
 			useZip64 = false;
 			state.w = "";
@@ -105,7 +105,7 @@ namespace kwo170n
 			H = encoding;
 		}
 		
-		public FHC(FHX output, Fva settings, string encoding):base(output, settings)
+		public FHC(IArchiveOutput output, Fva settings, string encoding):base(output, settings)
 		{
 			useZip64 = false;
 			state.w = "";

@@ -5,7 +5,7 @@ namespace kwo170n
 	
 	// Output filter that encrypts entry data with WinZip AES encryption
 	// and appends the authentication code.
-	internal sealed class FHM : FHX
+	internal sealed class FHM : IArchiveOutput
 	{
 		public const int h = 16;
 		
@@ -30,7 +30,7 @@ namespace kwo170n
 			}
 		}
 		
-		internal FHX L = null;
+		internal IArchiveOutput L = null;
 		
 		internal byte[] x = null;
 		
@@ -54,7 +54,7 @@ namespace kwo170n
 		
 		// Number of bytes held in s.
 		internal int jog = 0;
-		public FHM(FHX output, int mode, byte[] password, Fdu keys)
+		public FHM(IArchiveOutput output, int mode, byte[] password, Fdu keys)
 		{
 			this.L = output;
 
@@ -151,7 +151,7 @@ namespace kwo170n
 			YU(new byte[]{(byte) value}, 0, 1);
 		}
 		
-		public FHX u()
+		public IArchiveOutput u()
 		{
 			object result;
 
@@ -159,8 +159,8 @@ namespace kwo170n
 			{
 				this.Finish();
 			}
-			result = (FHX)L;
-			return result as FHX;
+			result = (IArchiveOutput)L;
+			return result as IArchiveOutput;
 		}
 		
 		private void  Finish()

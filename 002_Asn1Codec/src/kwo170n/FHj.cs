@@ -23,7 +23,7 @@ namespace kwo170n
 		private long savedTimestamp;
 		private bool isSuspended;
 		private CH.w settings;
-		public FHj(FSC owner)
+		public FHj(IArchiveEvents owner)
 		{
 			settings = new CH.w();
 			jnt = false;
@@ -42,8 +42,8 @@ namespace kwo170n
 			isSuspended = false;
 			archiveOwner = owner;
 		}
-		private FSC archiveOwner;
-		public FHj(string path, string encoding, FSC owner, bool lenient) : this(owner)
+		private IArchiveEvents archiveOwner;
+		public FHj(string path, string encoding, IArchiveEvents owner, bool lenient) : this(owner)
 		{
 			FHj archive = this;
 			object file;
@@ -68,7 +68,7 @@ namespace kwo170n
 			}
 		}
 		internal byte[] W = null;
-		public FHj(byte[] data, string encoding, FSC owner, bool lenient) : this(owner)
+		public FHj(byte[] data, string encoding, IArchiveEvents owner, bool lenient) : this(owner)
 		{
 			FHj archive = this;
 			archive.settings.o = lenient;
@@ -77,7 +77,7 @@ namespace kwo170n
 			G = new FHv(data);
 			zs();
 		}
-		public FHj(StreamWrapperBase stream, string encoding, FSC owner, bool lenient) : this(owner)
+		public FHj(StreamWrapperBase stream, string encoding, IArchiveEvents owner, bool lenient) : this(owner)
 		{
 			FHj archive = this;
 			archive.settings.o = lenient;

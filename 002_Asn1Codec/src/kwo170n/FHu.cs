@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace kwo170n
 {
-	internal sealed class FHu : FHX
+	internal sealed class FHu : IArchiveOutput
 	{
 		[StructLayout(LayoutKind.Auto)]
 		internal struct a

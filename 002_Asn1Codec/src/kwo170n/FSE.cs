@@ -16,7 +16,7 @@ namespace kwo170n
 
 		protected internal FvX G = null;
 
-		protected internal FHX d = null;
+		protected internal IArchiveOutput d = null;
 
 		protected internal bool T = false;
 

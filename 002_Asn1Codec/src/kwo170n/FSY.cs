@@ -23,7 +23,7 @@ internal sealed class LzwCodec
   public static void T(
     StreamWrapperBase input,
     StreamWrapperBase output,
-    FSC progress,
+    IArchiveEvents progress,
     long totalLength )
   {
     // Header bytes 31 and 157 are the magic number; the third byte sets the block-mode bit (128)
@@ -251,7 +251,7 @@ internal sealed class LzwCodec
   public static void B(
     StreamWrapperBase input,
     StreamWrapperBase output,
-    FSC progress,
+    IArchiveEvents progress,
     long totalLength )
   {
     long position = 1;

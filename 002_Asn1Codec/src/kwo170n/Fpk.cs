@@ -3,7 +3,7 @@ using System.IO;
 
 namespace kwo170n
 {
-	internal sealed class Fpk : FHX
+	internal sealed class Fpk : IArchiveOutput
 	{
 		internal ObjectVector f;
 		internal ObjectVector l;

@@ -116,7 +116,7 @@ internal interface FEw
 }
 
 
-internal interface FHX
+internal interface IArchiveOutput
 {
 	/// <summary>
 	/// zj(bool) returns nothing, while zj() returns a bool. Overloads cannot differ by return type
@@ -700,7 +700,7 @@ internal interface FRR
 	void nt(long first, int second);
 }
 
-internal interface FSC
+internal interface IArchiveEvents
 {
 	void xz(byte[] first, string second, long third, int fourth);
 
@@ -719,9 +719,9 @@ internal interface FSS
 }
 
 /// <summary>
-/// Inherits FSC, so implementers must provide FSC's five members as well as nq.
+/// Inherits IArchiveEvents, so implementers must provide IArchiveEvents's five members as well as nq.
 /// </summary>
-internal interface FSi : FSC
+internal interface FSi : IArchiveEvents
 {
 	void nq(int first, string[] second);
 }
