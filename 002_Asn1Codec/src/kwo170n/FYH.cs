@@ -68,7 +68,7 @@ namespace kwo170n
         /// A null handler is allowed; kb and lq check for null before forwarding, so events are
         /// then dropped.
         /// </summary>
-        public FYH(FYv messageEventHandler)
+        public FYH(IDnsEvents messageEventHandler)
         {
             this.state = new RSk.D();
             this.state.h = messageEventHandler;
@@ -101,7 +101,7 @@ namespace kwo170n
         /// Sets the message event handler.
 		/// </summary>
 		/// <param name="eventHandler">Event handler object</param>
-		public void SetMessageEventHandler(FYv eventHandler)
+		public void SetMessageEventHandler(IDnsEvents eventHandler)
 		{
 			// Replacing the handler takes effect for the next forwarded event; passing null stops
 			// forwarding.

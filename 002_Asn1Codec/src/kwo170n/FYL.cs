@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal abstract partial class FYL : FYv
+    internal abstract partial class FYL : IDnsEvents
     {
         /// <summary>
         /// Gl and xl are empty by default; FYH forwards its kb and lq calls here, so leaving them

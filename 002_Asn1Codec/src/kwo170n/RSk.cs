@@ -68,7 +68,7 @@ namespace kwo170n
 		internal sealed class D
 		{
 			internal RvC G;
-			internal FYv h;
+			internal IDnsEvents h;
 
 			internal D()
 			{
