@@ -17,13 +17,13 @@ namespace kwo170n {
 
         private RZB hash;
 
-        private FjO handler;
+        private IPoly1305Events handler;
         
         /// <summary>
         /// Constructor.
         /// </summary>
         /// <param name="eventHandler">EventHandler.</param>
-        public FjM(FjO eventHandler) {
+        public FjM(IPoly1305Events eventHandler) {
             handler = eventHandler;
             try {
                 // Defaults: bit inversion on, the output format set to an empty string, and empty
@@ -55,7 +55,7 @@ namespace kwo170n {
         /// Set EventHandler.
         /// </summary>
         /// <param name="eventHandler">EventHandler.</param>
-        public void L(FjO eventHandler) {
+        public void L(IPoly1305Events eventHandler) {
             handler = eventHandler;
         }
         

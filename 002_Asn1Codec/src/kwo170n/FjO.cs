@@ -3,9 +3,9 @@ using System;
 namespace kwo170n
 {
     /// <summary>
-    /// The events a component raises to its listener; FjX is the adapter with empty bodies.
+    /// The events a component raises to its listener; Poly1305Events is the adapter with empty bodies.
     /// </summary>
-    internal interface FjO
+    internal interface IPoly1305Events
     {
         void os(Int32 lMessageType, System.String TableName);
         void oh(Int64 lMessageType, Int32 lSentBytes);

@@ -6,7 +6,7 @@ namespace kwo170n {
     /// A base listener whose receive methods do nothing. Subclasses override only the messages they
     /// care about.
     /// </summary>
-    internal abstract class FjX : FjO {
+    internal abstract class Poly1305Events : IPoly1305Events {
         
         /// <summary>
         /// Receives a message.

@@ -56,7 +56,7 @@ namespace kwo170n
 		/// step is swallowed, so the constructor never fails on it. The steps after the failing one
 		/// are skipped, and if RZC itself throws, inner stays null.
 		/// </summary>
-		public FwS(Fwg listener) : base()
+		public FwS(IRsaEvents listener) : base()
 		{
 			listenerHolder = new NamedTreeNode.R();
 			inner = null;
@@ -98,7 +98,7 @@ namespace kwo170n
 		/// Replaces the listener. Null is allowed and stops forwarding, since pz and nA test for
 		/// it.
 		/// </summary>
-		public void P(Fwg listener)
+		public void P(IRsaEvents listener)
 		{
 			listenerHolder.t = listener;
 		}

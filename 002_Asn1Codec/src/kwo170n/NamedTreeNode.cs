@@ -20,7 +20,7 @@ namespace kwo170n
 
 		internal sealed class R
 		{
-			internal Fwg t;
+			internal IRsaEvents t;
 		}
 	}
 }

@@ -344,7 +344,7 @@ namespace kwo170n
 
 		private int paramDirection;
 
-		private FjX.p details = new FjX.p();
+		private Poly1305Events.p details = new Poly1305Events.p();
 
 		public Epj(int nDirection, string sParamName, object objParamValue, int nParamType, int nParamDirection)
 		{
