@@ -12,11 +12,11 @@ namespace kwo170n
     {
         private RkF.W F;
         
-        public FwC() : this((FwX) null)
+        public FwC() : this((IXmlEncryptionEvents) null)
         {
         }
         
-        public FwC(FwX listener)
+        public FwC(IXmlEncryptionEvents listener)
         {
             this.F = new RkF.W();
             this.F.n = null;
@@ -43,7 +43,7 @@ namespace kwo170n
             this.F.n = null;
         }
         
-        public void K(FwX listener)
+        public void K(IXmlEncryptionEvents listener)
         {
             this.F.u = listener;
         }

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// Every callback has an empty body, so subclasses override only the notifications they need.
 	/// </summary>
-	internal abstract class FwM : FwX
+	internal abstract class XmlEncryptionEvents : IXmlEncryptionEvents
 	{
 		public virtual void Yd(string tablename, int recordSize, string fieldInfo)
 		{
@@ -37,7 +37,7 @@ namespace kwo170n
 			}
 		}
 
-		protected FwM()
+		protected XmlEncryptionEvents()
 		{
 		}
 	}

@@ -1,9 +1,9 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// The events a component raises to its listener; FwM is the adapter with empty bodies.
+	/// The events a component raises to its listener; XmlEncryptionEvents is the adapter with empty bodies.
 	/// </summary>
-	internal interface FwX
+	internal interface IXmlEncryptionEvents
 	{
 		void Yd(string tablename, int recordSize, string fieldInfo);
 		void qp(int tableidx, string message);

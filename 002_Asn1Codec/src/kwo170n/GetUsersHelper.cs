@@ -173,7 +173,7 @@ internal sealed class SmallCachedPoint {
 	}
 	internal sealed class ValuePair {
 		internal FnE First;
-		internal FwX Second;
+		internal IXmlEncryptionEvents Second;
 		internal ValuePair() {
 		}
 	}

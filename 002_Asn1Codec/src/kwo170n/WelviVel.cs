@@ -453,9 +453,9 @@ namespace kwo170n {
 		}
 		private int bufferLength = 0;
 		private int bytesRead = 0;
-		private FwM.l state;
+		private XmlEncryptionEvents.l state;
 		public EncryptedInputStream(StreamWrapperBase input, byte[] password, long length) {
-			state = new FwM.l();
+			state = new XmlEncryptionEvents.l();
 			T = null;
 			gmy = null;
 			state.q = 0L;
