@@ -294,13 +294,13 @@ internal sealed class FdS : IContentSink
 			CodedException error = ex as CodedException;
 			if (error != null && error.T() == 447)
 			{
-				throw new Fda(ex, 447, "Missing data.");
+				throw new SignatureVerificationException(ex, 447, "Missing data.");
 			}
 			if (error != null && error.T() == 304)
 			{
-				throw new Fda(ex, 304, CodedException.P(ex));
+				throw new SignatureVerificationException(ex, 304, CodedException.P(ex));
 			}
-			throw new Fda(ex, 196, "Signature is not a correct PKCS7 signature.");
+			throw new SignatureVerificationException(ex, 196, "Signature is not a correct PKCS7 signature.");
 		}
 	}
 
@@ -330,9 +330,9 @@ internal sealed class FdS : IContentSink
 			CodedException error = ex as CodedException;
 			if (error != null)
 			{
-				throw new Fda(error, error.T(), error.B());
+				throw new SignatureVerificationException(error, error.T(), error.B());
 			}
-			throw new Fda(ex, 196, CodedException.P(ex));
+			throw new SignatureVerificationException(ex, 196, CodedException.P(ex));
 		}
 	}
 
@@ -350,9 +350,9 @@ internal sealed class FdS : IContentSink
 			CodedException error = ex as CodedException;
 			if (error != null)
 			{
-				throw new Fda(error, error.T(), error.B());
+				throw new SignatureVerificationException(error, error.T(), error.B());
 			}
-			throw new Fda(ex, 196, CodedException.P(ex));
+			throw new SignatureVerificationException(ex, 196, CodedException.P(ex));
 		}
 		return result;
 	}
@@ -361,33 +361,33 @@ internal sealed class FdS : IContentSink
 	{
 		if (!reader.P)
 		{
-			throw new Fda(447, "No more data.");
+			throw new SignatureVerificationException(447, "No more data.");
 		}
 		if (!(reader.o.b is CmsSignedDataElement))
 		{
-			throw new Fda(196, "Signature is not a correct PKCS7 signature.");
+			throw new SignatureVerificationException(196, "Signature is not a correct PKCS7 signature.");
 		}
 		CmsSignedDataElement signedData = (CmsSignedDataElement)reader.o.b;
 		if (signedData.T.f() <= 0)
 		{
-			throw new Fda(196, "Message was signed by multiple signers, or none.");
+			throw new SignatureVerificationException(196, "Message was signed by multiple signers, or none.");
 		}
 		if (signedData.o.f() != 1)
 		{
-			throw new Fda(196, "Signed message contained multiple message digests, or else none.");
+			throw new SignatureVerificationException(196, "Signed message contained multiple message digests, or else none.");
 		}
 		if (signedData.T.f() == 1)
 		{
 			return VerifySigner(reader, 0, listener, stores, certificates, compareRaw, strict, pssRequired, md5, sha1, sha256Digest, sha384Digest, sha512Digest, sha224Digest);
 		}
-		Fda firstError = null;
+		SignatureVerificationException firstError = null;
 		for (int i = 0; i < signedData.T.f(); i++)
 		{
 			try
 			{
 				return VerifySigner(reader, i, listener, stores, certificates, compareRaw, strict, pssRequired, md5, sha1, sha256Digest, sha384Digest, sha512Digest, sha224Digest);
 			}
-			catch (Fda ex)
+			catch (SignatureVerificationException ex)
 			{
 				if (i == 0)
 				{
@@ -409,7 +409,7 @@ internal sealed class FdS : IContentSink
 			RXw signerInfo = (RXw)signedData.T.L(signerIndex);
 			if (!StringEqualsProxy.Q<string, string>(signerInfo.Q.x.R, digestAlgorithmId.x.R, 75, 113))
 			{
-				throw new Fda(220, "Mismatch in message digest algorithm information.");
+				throw new SignatureVerificationException(220, "Mismatch in message digest algorithm information.");
 			}
 			result.Q = AlgorithmOidTable.B(signerInfo.i.x.R);
 			bool isPss = StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.10", 808, 786);
@@ -425,7 +425,7 @@ internal sealed class FdS : IContentSink
 			}
 			if (!(StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.1", 569, 515) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.4", 812, 790) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.5", 110, 84) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.11", 473, 483) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.12", 966, 1020) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.13", 600, 610) || StringEqualsProxy.Q<string, string>(signerInfo.i.x.R, "1.2.840.113549.1.1.14", 165, 159) || isPss))
 			{
-				throw new Fda(220, "Message digest was encrypted with unknown algorithm.");
+				throw new SignatureVerificationException(220, "Message digest was encrypted with unknown algorithm.");
 			}
 			byte[] serial = signerInfo.t.A.t;
 			string serialHex = EdE.F<string>(new Asn1Codec.BigNumber(1, serial).vi(16), 584, 'ɵ');
@@ -503,7 +503,7 @@ internal sealed class FdS : IContentSink
 							}
 							catch (Exception)
 							{
-								throw new Fda(201, RvB.J<string, string, string>("The certificate was not found in the specified store. The expected certificate's serial number is: ", serialHex, ".", 'Ŋ', 380));
+								throw new SignatureVerificationException(201, RvB.J<string, string, string>("The certificate was not found in the specified store. The expected certificate's serial number is: ", serialHex, ".", 'Ŋ', 380));
 							}
 						}
 						else
@@ -525,14 +525,14 @@ internal sealed class FdS : IContentSink
 				signerCertificate.u(certificateBytes);
 				if (!S(signerCertificate.Q.T.t, serial))
 				{
-					throw new Fda(201, RvB.J<string, string, string>("The certificate specified does not match the signature. The expected certificate's serial number is: ", serialHex, ".", '̭', 795));
+					throw new SignatureVerificationException(201, RvB.J<string, string, string>("The certificate specified does not match the signature. The expected certificate's serial number is: ", serialHex, ".", '̭', 795));
 				}
 			}
 			else
 			{
 				if (signedData.t.f() == 0)
 				{
-					throw new Fda(198, RvB.J<string, string, string>("A certificate was not provided, and was not included in the signed message. The expected certificate's serial number is: ", serialHex, ".", 'υ', 1011));
+					throw new SignatureVerificationException(198, RvB.J<string, string, string>("A certificate was not provided, and was not included in the signed message. The expected certificate's serial number is: ", serialHex, ".", 'υ', 1011));
 				}
 				for (int i = 0; i < signedData.t.f(); i++)
 				{
@@ -548,7 +548,7 @@ internal sealed class FdS : IContentSink
 					}
 					else
 					{
-						throw new Fda(196, "Signed content contained an empty certificate.");
+						throw new SignatureVerificationException(196, "Signed content contained an empty certificate.");
 					}
 					if (signerCertificate == null)
 					{
@@ -565,7 +565,7 @@ internal sealed class FdS : IContentSink
 				}
 				if (signerCertificate == null)
 				{
-					throw new Fda(201, RvB.J<string, string, string>("Could not find a certificate matching the signature. The expected certificate's serial number is: ", serialHex, ".", '¼', 138));
+					throw new SignatureVerificationException(201, RvB.J<string, string, string>("Could not find a certificate matching the signature. The expected certificate's serial number is: ", serialHex, ".", '¼', 138));
 				}
 			}
 			ROu publicKey = (ROu)signerCertificate.Q.ihe.ihc;
@@ -624,13 +624,13 @@ internal sealed class FdS : IContentSink
 						ElementSet digestValues = (ElementSet)attribute.i;
 						if (digestValues.f() != 1)
 						{
-							throw new Fda(196, "Could not find Message Digest in authenticatedAttributes.");
+							throw new SignatureVerificationException(196, "Could not find Message Digest in authenticatedAttributes.");
 						}
 						OctetString messageDigest = new OctetString();
 						messageDigest.u(((BerElement)digestValues.L(0)).u());
 						if (!S(messageDigest.t, contentDigest))
 						{
-							throw new Fda(196, "Message digest mismatch in signature.");
+							throw new SignatureVerificationException(196, "Message digest mismatch in signature.");
 						}
 						digestFound = true;
 					}
@@ -645,7 +645,7 @@ internal sealed class FdS : IContentSink
 				}
 				if (!digestFound)
 				{
-					throw new Fda(196, "Unable to find message digest in signature.");
+					throw new SignatureVerificationException(196, "Unable to find message digest in signature.");
 				}
 			}
 			if (compareRaw && !isPss)
@@ -657,7 +657,7 @@ internal sealed class FdS : IContentSink
 					byte[] innerDigest = ((BerElement)digestInfo.w).t;
 					if (!S(signedDigest, innerDigest))
 					{
-						throw new Fda(196, "Signature is not valid!");
+						throw new SignatureVerificationException(196, "Signature is not valid!");
 					}
 				}
 			}
@@ -669,7 +669,7 @@ internal sealed class FdS : IContentSink
 				string hashName = AlgorithmOidTable.T(digestAlgorithmId.x.R);
 				if (!EZd.v(parameters, encryptedDigest, signedDigest, hashName, isPss, hashName, saltLength, strict))
 				{
-					throw new Fda(196, "Signature is not valid!");
+					throw new SignatureVerificationException(196, "Signature is not valid!");
 				}
 			}
 			result.T = new RSS(certificateBytes);
@@ -679,9 +679,9 @@ internal sealed class FdS : IContentSink
 			CodedException error = ex as CodedException;
 			if (error != null)
 			{
-				throw new Fda(error, error.T(), error.B());
+				throw new SignatureVerificationException(error, error.T(), error.B());
 			}
-			throw new Fda(ex, 196, CodedException.P(ex));
+			throw new SignatureVerificationException(ex, 196, CodedException.P(ex));
 		}
 		return result;
 	}

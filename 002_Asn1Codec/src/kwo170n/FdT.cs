@@ -1702,9 +1702,9 @@ namespace kwo170n
                         }
                         // Error 201 from verification is passed on with its own code; every other
                         // CodedException code, and every non-CodedException exception, becomes 196.
-                        throw new Fda(ex, num, "Unable to verify signature: " + CodedException.P(ex));
+                        throw new SignatureVerificationException(ex, num, "Unable to verify signature: " + CodedException.P(ex));
                     }
-                    throw new Fda(ex, 196, "Unable to verify signature: " + CodedException.P(ex));
+                    throw new SignatureVerificationException(ex, 196, "Unable to verify signature: " + CodedException.P(ex));
                 }
             }
         }
@@ -1737,9 +1737,9 @@ namespace kwo170n
                     {
                         num = 196;
                     }
-                    throw new Fda(ex, num, "Unable to verify signature: " + CodedException.P(ex));
+                    throw new SignatureVerificationException(ex, num, "Unable to verify signature: " + CodedException.P(ex));
                 }
-                throw new Fda(ex, 196, "Unable to verify signature: " + CodedException.P(ex));
+                throw new SignatureVerificationException(ex, 196, "Unable to verify signature: " + CodedException.P(ex));
             }
         }
 

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal sealed partial class Fda
+    internal sealed partial class SignatureVerificationException
     {
         /// <summary>
         /// Nested holder pairing u and t; both fields start null.
