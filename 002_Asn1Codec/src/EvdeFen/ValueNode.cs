@@ -8,7 +8,7 @@ namespace EvdeFen {
 	public sealed class ValueNode : EEp {
 		private readonly EgF value;
 
-		public ValueNode(EgF value) : base(ERn.l, new ERv<ERw>(), false, false, false) {
+		public ValueNode(EgF value) : base(ERn.l, new CloneableList<ERw>(), false, false, false) {
 			this.value = value;
 		}
 

@@ -18,7 +18,7 @@ namespace kwo170n
                 EFa arithmetic = (EFa) b;
                 object left = arithmetic.w();
                 object right = arithmetic.O();
-                ERv<ERT> arguments = new ERv<ERT>();
+                CloneableList<ERT> arguments = new CloneableList<ERT>();
                 // The operator comes first as a constant, so a + b becomes EXPR(op, a, b).
                 arguments.Add(new EgM(EgC.k, arithmetic.B()));
                 arguments.Add(this.Rewrite(left as ERT));

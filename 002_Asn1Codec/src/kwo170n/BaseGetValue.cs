@@ -310,10 +310,10 @@ namespace kwo170n
 		public EFO(ERT[] pTok, EFB[] pOrderBys, EFF pLimitations)
 		{
 			mParts = new ECu.y();
-			object tOrderBy = new ERv<EFB>();
-			mParts.J = (ERv<EFB>)tOrderBy;
-			object tTok = new ERv<ERT>();
-			mParts.i = (ERv<ERT>)tTok;
+			object tOrderBy = new CloneableList<EFB>();
+			mParts.J = (CloneableList<EFB>)tOrderBy;
+			object tTok = new CloneableList<ERT>();
+			mParts.i = (CloneableList<ERT>)tTok;
 			for (int ty = 0; ty < pOrderBys.Length; ty++)
 				mParts.J.Add(pOrderBys[ty]);
 			for (int ty = 0; ty < pTok.Length; ty++)
@@ -322,16 +322,16 @@ namespace kwo170n
 			mParts.P = (EFF)ti;
 		}
 
-		public ERv<EFB> Q()
+		public CloneableList<EFB> Q()
 		{
 			object tOrderBys = mParts.J;
-			return (ERv<EFB>)tOrderBys;
+			return (CloneableList<EFB>)tOrderBys;
 		}
 
-		public ERv<ERT> J()
+		public CloneableList<ERT> J()
 		{
 			object tToks = mParts.i;
-			return (ERv<ERT>)tToks;
+			return (CloneableList<ERT>)tToks;
 		}
 
 		public EFF i()
@@ -812,11 +812,11 @@ namespace kwo170n
 		protected bool A = false;
 		internal ERQ S;
 		internal ERQ B;
-		internal ERv<EFB> n;
-		internal ERv<EgF> R;
+		internal CloneableList<EFB> n;
+		internal CloneableList<EgF> R;
 		internal bool m;
 		internal bool W;
-		internal ERv<EFB> T;
+		internal CloneableList<EFB> T;
 		internal EFC q;
 
 		protected EFC(njv pDialect)
@@ -829,25 +829,25 @@ namespace kwo170n
 			return tValue;
 		}
 
-		public abstract void WV(ERv<EFB> pOrderBys);
+		public abstract void WV(CloneableList<EFB> pOrderBys);
 
-		public abstract ERv<EFB> nM();
+		public abstract CloneableList<EFB> nM();
 
 		public virtual void Wz(bool pReverse)
 		{
 			;
 		}
 
-		public virtual ERv<EFL> nV()
+		public virtual CloneableList<EFL> nV()
 		{
-			object tToks = new ERv<EFL>();
-			return tToks as ERv<EFL>;
+			object tToks = new CloneableList<EFL>();
+			return tToks as CloneableList<EFL>;
 		}
 
-		public virtual ERv<ERT> nz()
+		public virtual CloneableList<ERT> nz()
 		{
-			object tToks = new ERv<ERT>();
-			return tToks as ERv<ERT>;
+			object tToks = new CloneableList<ERT>();
+			return tToks as CloneableList<ERT>;
 		}
 
 		public virtual bool oA()

@@ -171,7 +171,7 @@ namespace kwo170n
             {
                 throw new Exception("Lack of table name or the column information for creating table.");
             }
-            ERv<ERw> definitions = new ERv<ERw>();
+            CloneableList<ERw> definitions = new CloneableList<ERw>();
             foreach (ESn column in columns)
             {
                 ERw definition = new ERw();
@@ -372,7 +372,7 @@ namespace kwo170n
             definition.H = column.af();
             definition.c = false;
             definition.d = column.av() ? "AutoIncrement" : "";
-            ERv<ERw> definitions = new ERv<ERw>();
+            CloneableList<ERw> definitions = new CloneableList<ERw>();
             definitions.Add(definition);
             EET addClause = new EET(definitions, false, false);
             ERR statement = new ERR(false, (EEp)addClause);
@@ -471,7 +471,7 @@ namespace kwo170n
                 throw new Exception("Lack of the table name or the column name for dropping column.");
             }
             ERw definition = new ERw();
-            ERv<ERw> definitions = new ERv<ERw>();
+            CloneableList<ERw> definitions = new CloneableList<ERw>();
             definitions.Add(definition);
             definition.R = columnName;
             EEY dropClause = new EEY(definitions, false);
@@ -553,7 +553,7 @@ namespace kwo170n
             if (parameters != null)
             {
                 int index = 1;
-                ERH<ESH> enumerator = parameters.g() as ERH<ESH>;
+                CloneableListEnumerator<ESH> enumerator = parameters.g() as CloneableListEnumerator<ESH>;
                 try
                 {
                     while (enumerator.MoveNext())

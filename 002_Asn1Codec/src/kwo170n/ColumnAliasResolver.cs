@@ -8,7 +8,7 @@ namespace kwo170n
     {
         private nXd.acn tableColumns = new nXd.acn();
 
-        public ColumnAliasResolver(nn<string, ERv<ERj>> columnsByTable)
+        public ColumnAliasResolver(nn<string, CloneableList<ERj>> columnsByTable)
         {
             this.tableColumns.T = columnsByTable;
         }
@@ -65,10 +65,10 @@ namespace kwo170n
         /// Returns the first candidate whose name or alias matches the column name, or null when
         /// none matches or the list is empty.
         /// </summary>
-        private ERj FindColumn(ERj column, ERv<ERj> candidates)
+        private ERj FindColumn(ERj column, CloneableList<ERj> candidates)
         {
             ERj result = null;
-            using (ERH<ERj> enumerator = (ERH<ERj>) candidates.g())
+            using (CloneableListEnumerator<ERj> enumerator = (CloneableListEnumerator<ERj>) candidates.g())
             {
                 while (enumerator.MoveNext())
                 {

@@ -148,11 +148,11 @@ namespace kwo170n
                 EFR function = (EFR) b;
                 if (c != null)
                 {
-                    ERv<ERT> arguments = new ERv<ERT>();
+                    CloneableList<ERT> arguments = new CloneableList<ERT>();
                     // Function arguments are requalified to the reference's table and the function
                     // takes the reference's alias.
                     TableQualifier qualifier = new TableQualifier(c.no());
-                    using (ERH<ERT> enumerator = (ERH<ERT>) function.K().g())
+                    using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
                     {
                         while (enumerator.MoveNext())
                         {

@@ -33,8 +33,8 @@ namespace kwo170n
             else if (!(b is EFY || b is ERi) && b is EFR && dbf == nvg.cV.h)
             {
                 EFR function = (EFR) b;
-                ERv<ERT> arguments = new ERv<ERT>();
-                using (ERH<ERT> enumerator = (ERH<ERT>) function.K().g())
+                CloneableList<ERT> arguments = new CloneableList<ERT>();
+                using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
                 {
                     while (enumerator.MoveNext())
                     {

@@ -51,14 +51,14 @@ namespace kwo170n
 				flag = (obj3 == ERn.y);
 				if (flag)
 				{
-					flag = (((ERv<ERw>)obj2).v() != 1);
+					flag = (((CloneableList<ERw>)obj2).v() != 1);
 					if (flag)
 					{
 						throw new ua("DB2Dialect", "Add column action must have one column definition.");
 					}
 					object obj4 = new EF();
 					((EF)obj4).l(" ADD");
-					((EF)obj4).l(this.Ut(((ERv<ERw>)obj2).u(0)));
+					((EF)obj4).l(this.Ut(((CloneableList<ERw>)obj2).u(0)));
 					result = nXk.Y<object>((EF)obj4, 323, 'Ď');
 				}
 				else
@@ -66,14 +66,14 @@ namespace kwo170n
 					flag = (obj3 == ERn.u);
 					if (flag)
 					{
-						flag = ((ERv<ERw>)obj2).v() != 1;
+						flag = ((CloneableList<ERw>)obj2).v() != 1;
 						if (flag)
 						{
 							throw new ua("DB2Dialect", "Alter column action must have one column definition.");
 						}
 						object obj5 = new EF();
 						((EF)obj5).l(" ALTER");
-						object obj6 = ((ERv<ERw>)obj2).u(0);
+						object obj6 = ((CloneableList<ERw>)obj2).u(0);
 						((EF)obj5).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ERw)obj6).R, DB2Dialect.identifierStyle)));
 						((EF)obj5).l(" SET DATA TYPE ").l(nTB.L(((ERw)obj6).p, ((ERw)obj6).v, ((ERw)obj6).n));
 						result = nXk.Y<object>((EF)obj5, 548, 'ɩ');
@@ -85,12 +85,12 @@ namespace kwo170n
 						{
 							object obj7 = new EF();
 							((EF)obj7).l(" DROP");
-							flag = ((ERv<ERw>)obj2).v() != 1;
+							flag = ((CloneableList<ERw>)obj2).v() != 1;
 							if (flag)
 							{
 								throw new ua("DB2Dialect", "Drop column action must have one column definition.");
 							}
-							object obj8 = ((ERv<ERw>)obj2).u(0);
+							object obj8 = ((CloneableList<ERw>)obj2).u(0);
 							((EF)obj7).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ERw)obj8).R, DB2Dialect.identifierStyle)));
 							result = nXk.Y<object>((EF)obj7, 121, '4');
 						}
@@ -132,15 +132,15 @@ namespace kwo170n
 			bool flag = EwT.t<object, object>((Egd)obj, "ADD", 766, 707);
 			if (flag)
 			{
-				object obj2 = new ERv<ERw>();
+				object obj2 = new CloneableList<ERw>();
 				b.S();
-				((ERv<ERw>)obj2).Add(this.Uk(b));
-				return new EET((ERv<ERw>)obj2, false, false);
+				((CloneableList<ERw>)obj2).Add(this.Uk(b));
+				return new EET((CloneableList<ERw>)obj2, false, false);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "ALTER", 858, 871);
 			if (flag)
 			{
-				object obj3 = new ERv<ERw>();
+				object obj3 = new CloneableList<ERw>();
 				b.S();
 				obj = b.S();
 				object obj4 = new ERw();
@@ -168,8 +168,8 @@ namespace kwo170n
 						{
 							((ERw)obj4).n = ((ParsedTypeName)obj5).Ud()[1];
 						}
-						((ERv<ERw>)obj3).Add((ERw)obj4);
-						return new EEj((ERv<ERw>)obj3);
+						((CloneableList<ERw>)obj3).Add((ERw)obj4);
+						return new EEj((CloneableList<ERw>)obj3);
 					}
 				}
 				return base.UR(b);
@@ -177,13 +177,13 @@ namespace kwo170n
 			flag = EwT.t<object, object>((Egd)obj, "DROP", 316, 257);
 			if (flag)
 			{
-				object obj6 = new ERv<ERw>();
+				object obj6 = new CloneableList<ERw>();
 				b.S();
 				obj = b.S();
 				object obj7 = new ERw();
 				((ERw)obj7).R = nTB.es((Egd)obj, this);
-				((ERv<ERw>)obj6).Add((ERw)obj7);
-				return new EEY((ERv<ERw>)obj6, false);
+				((CloneableList<ERw>)obj6).Add((ERw)obj7);
+				return new EEY((CloneableList<ERw>)obj6, false);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "RENAME", 662, 683);
 			if (!flag)

@@ -14,22 +14,22 @@ namespace kwo170n
         /// Without an explicit alias, the alias is derived from the name and arguments and nb()
         /// reports false.
         /// </summary>
-        public EFR(string name, ERv<ERT> arguments)
+        public EFR(string name, CloneableList<ERT> arguments)
             : this(name, BuildAlias(name, arguments), arguments, false, null)
         {
         }
 
-        public EFR(string name, ERv<ERT> arguments, EFO options)
+        public EFR(string name, CloneableList<ERT> arguments, EFO options)
             : this(name, BuildAlias(name, arguments), arguments, false, options)
         {
         }
 
-        public EFR(string name, string alias, ERv<ERT> arguments)
+        public EFR(string name, string alias, CloneableList<ERT> arguments)
             : this(name, alias, arguments, true, null)
         {
         }
 
-        public EFR(string name, string alias, ERv<ERT> arguments, EFO options)
+        public EFR(string name, string alias, CloneableList<ERT> arguments, EFO options)
             : this(name, alias, arguments, true, options)
         {
         }
@@ -40,7 +40,7 @@ namespace kwo170n
         /// All public constructors funnel here; hasAlias records whether the alias was supplied
         /// rather than generated.
         /// </summary>
-        private EFR(string name, string alias, ERv<ERT> arguments, bool hasAlias, EFO options)
+        private EFR(string name, string alias, CloneableList<ERT> arguments, bool hasAlias, EFO options)
             : base(name, alias)
         {
             argumentsHolder.n = arguments;
@@ -59,9 +59,9 @@ namespace kwo170n
             return Ek.p(name, f());
         }
 
-        public ERv<ERT> K()
+        public CloneableList<ERT> K()
         {
-            return argumentsHolder.n as ERv<ERT>;
+            return argumentsHolder.n as CloneableList<ERT>;
         }
 
         public EFO u()
@@ -124,14 +124,14 @@ namespace kwo170n
         /// Builds the alias as the name followed by "_"-separated parts, one per argument; nested
         /// calls recurse, so f(g(a), b) gives roughly f_g_a_b.
         /// </summary>
-        private static string BuildAlias(string name, ERv<ERT> arguments)
+        private static string BuildAlias(string name, CloneableList<ERT> arguments)
         {
             EF builder = new EF();
             // A null name skips the arguments entirely.
             if (name != null)
             {
                 builder.l(name);
-                ERH<ERT> enumerator = (ERH<ERT>)arguments.g();
+                CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>)arguments.g();
                 try
                 {
                     while (enumerator.MoveNext())

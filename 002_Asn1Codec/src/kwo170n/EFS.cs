@@ -22,7 +22,7 @@ namespace kwo170n
         public override void WG(nSg visitor)
         {
             visitor.kt((ERE)this);
-            ERH<ERj> enumerator = (ERH<ERj>)dpg.g();
+            CloneableListEnumerator<ERj> enumerator = (CloneableListEnumerator<ERj>)dpg.g();
             try
             {
                 while (enumerator.MoveNext())
@@ -40,7 +40,7 @@ namespace kwo170n
             }
         }
 
-        public override ERv<ERj> nt()
+        public override CloneableList<ERj> nt()
         {
             if (dpg != null)
             {
@@ -50,7 +50,7 @@ namespace kwo170n
             return base.nt();
         }
 
-        public override void Wd(ERv<ERj> columns)
+        public override void Wd(CloneableList<ERj> columns)
         {
             dpg = columns;
         }
@@ -89,7 +89,7 @@ namespace kwo170n
             {
                 // Without a column list, the list is empty, which in turn skips the column-count
                 // check for SELECT.
-                dpg = new ERv<ERj>();
+                dpg = new CloneableList<ERj>();
             }
 
             object following = parser.g();
@@ -159,7 +159,7 @@ namespace kwo170n
             // Deep-copies the select, the columns and the condition so the copy shares no mutable
             // parts with the source.
             state.Q = other.state.Q == null ? null : (EFC)other.state.Q.nY();
-            dpg = other.dpg == null ? null : (ERv<ERj>)other.dpg.nY();
+            dpg = other.dpg == null ? null : (CloneableList<ERj>)other.dpg.nY();
             state.f = other.state.f;
             state.O = other.state.O == null ? null : (ERQ)other.state.O.nY();
         }

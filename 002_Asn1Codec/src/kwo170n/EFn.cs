@@ -28,7 +28,7 @@ namespace kwo170n {
     /// <param name="name">Qualified stored procedure name.</param>
     /// <param name="parameters">List of parameter name/value pairs.</param>
     public EFn(EgF name,
-        ERv<ERj> parameters,
+        CloneableList<ERj> parameters,
         njv c) : base(c) {
       this.dpb = name;
       this.dpa = name.f();
@@ -40,9 +40,9 @@ namespace kwo170n {
 
     public override void WG(nSg visitor) {}
 
-    public override ERv<ERj> nt() {
+    public override CloneableList<ERj> nt() {
       // Without its own parameter list this node falls back to the base list.
-      return (this._params.i  != null ? this._params.i  : base.nt()) as ERv<ERj>;
+      return (this._params.i  != null ? this._params.i  : base.nt()) as CloneableList<ERj>;
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace kwo170n {
     protected override void WM(ERE _target) {
       base.WM(_target);
       EFn _t = (EFn)_target;
-      this._params.i  = null == _t._params.i  ? null : (ERv<ERj>)_t._params.i.nY();
+      this._params.i  = null == _t._params.i  ? null : (CloneableList<ERj>)_t._params.i.nY();
     }
 
     private void E(EgS tokenStream) {
@@ -90,7 +90,7 @@ namespace kwo170n {
       }
       // The list is created only once at least one parameter is known, so an EXEC without
       // parameters keeps a null list.
-      this._params.i = new ERv<ERj>();
+      this._params.i = new CloneableList<ERj>();
       while (true) {
         // identifier begins with an '@' character
         name = tokenStream.S().G;

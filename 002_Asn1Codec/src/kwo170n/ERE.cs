@@ -21,14 +21,14 @@ public abstract class ERE : EEQ, EEa {
     internal EFC dpf = null;
     internal ERQ T = null;
     internal ERQ R = null;
-    internal ERv<ERj> dpg = null;
+    internal CloneableList<ERj> dpg = null;
     internal string j = null;
     public abstract void WG(nSg contextSchema);
     public abstract object nY();
-    protected ERv<string> V = new ERv<string>();
-    protected ERv<EgM> dpc = new ERv<EgM>();
+    protected CloneableList<string> V = new CloneableList<string>();
+    protected CloneableList<EgM> dpc = new CloneableList<EgM>();
     protected int dpd = 0;
-    protected ERv<EgF> dpe = null;
+    protected CloneableList<EgF> dpe = null;
     protected ERE(njv schema) {
         this.doz = schema;
     }
@@ -38,18 +38,18 @@ public abstract class ERE : EEQ, EEa {
     public virtual EgF nk() {
         return this.dpb as EgF;
     }
-    public ERv<string> r() {
-        return this.V as ERv<string>;
+    public CloneableList<string> r() {
+        return this.V as CloneableList<string>;
     }
-    public virtual ERv<ERj> nt() {
-        return new ERv<ERj>() as ERv<ERj>;
+    public virtual CloneableList<ERj> nt() {
+        return new CloneableList<ERj>() as CloneableList<ERj>;
     }
-    public virtual void Wd(ERv<ERj> columnsToReturn) {
+    public virtual void Wd(CloneableList<ERj> columnsToReturn) {
     }
-    public virtual void C(ERv<EgF> prepareTables) {
+    public virtual void C(CloneableList<EgF> prepareTables) {
         this.dpe = prepareTables;
     }
-    public virtual ERv<EgF> X() {
+    public virtual CloneableList<EgF> X() {
         return this.dpe;
     }
     public virtual ERQ nU() {
@@ -63,9 +63,9 @@ public abstract class ERE : EEQ, EEa {
     /// Returns every column from nt() equal to columnName or whose alias P() equals aliasName. A
     /// null argument skips its test, so two nulls give an empty list.
     /// </summary>
-    public ERv<ERj> f(string columnName, string aliasName) {
-        ERv<ERj> cols = new ERv<ERj>();
-        ERv<ERj> allCols = this.nt() as ERv<ERj>;
+    public CloneableList<ERj> f(string columnName, string aliasName) {
+        CloneableList<ERj> cols = new CloneableList<ERj>();
+        CloneableList<ERj> allCols = this.nt() as CloneableList<ERj>;
         if (null != allCols) {
             foreach (ERj currColumn in allCols) {
                 bool toAdd = false;
@@ -81,14 +81,14 @@ public abstract class ERE : EEQ, EEa {
                 }
             }
         }
-        return (cols as ERv<ERj>);
+        return (cols as CloneableList<ERj>);
     }
-    public ERv<string> L() {
-        ERv<string> aliases = new ERv<string>();
+    public CloneableList<string> L() {
+        CloneableList<string> aliases = new CloneableList<string>();
         foreach (ERj currCol in this.nt()) {
             aliases.Add(currCol.f());
         }
-        return aliases as ERv<string>;
+        return aliases as CloneableList<string>;
     }
     /// <summary>
     /// A null aliasName returns null at once. The result is the nY() copy of the first matching
@@ -175,8 +175,8 @@ public abstract class ERE : EEQ, EEa {
         }
         return (foundTable as EgF);
     }
-    public ERv<EgM> m() {
-        return this.dpc as ERv<EgM>;
+    public CloneableList<EgM> m() {
+        return this.dpc as CloneableList<EgM>;
     }
     public int S() {
         return this.dpd;
@@ -215,14 +215,14 @@ public abstract class ERE : EEQ, EEa {
     /// </summary>
     protected virtual void WM(ERE otherCommand) {
         this.doz = otherCommand.doz;
-        this.V = (otherCommand.V == null)?null:otherCommand.V.nY() as ERv<string>;
+        this.V = (otherCommand.V == null)?null:otherCommand.V.nY() as CloneableList<string>;
         this.dpa = otherCommand.dpa;
         this.dpb = otherCommand.dpb;
         this.dpe = otherCommand.dpe;
         if (null == otherCommand.dpc) {
             this.dpc = null;
         } else {
-           this.dpc = new ERv<EgM>();
+           this.dpc = new CloneableList<EgM>();
            foreach (EgM p in otherCommand.dpc) {
               this.dpc.Add(p);
            }

@@ -61,7 +61,7 @@ public class ERR : ERE {
 		bool ifExists = false;
 		bool ifNotExists = false;
 		bool hasColumnKeyword = false;
-		ERv<ERw> subparts = new ERv<ERw>();
+		CloneableList<ERw> subparts = new CloneableList<ERw>();
 		// With IF NOT EXISTS only one column is read. Otherwise a leading Egd.c token starts a
 		// list for Edd.g.
 		if (stream.g().Equals("ADD")) {
@@ -96,7 +96,7 @@ public class ERR : ERE {
 			stream.S();
 			stream.u("COLUMN");
 			ifExists = Edd.i(stream);
-			ERv<ERj> columns = null;
+			CloneableList<ERj> columns = null;
 			// A parenthesised list must close with Egd.g. Only each column's f() name is kept.
 			if (stream.g().Equals(Egd.c)) {
 				stream.S();

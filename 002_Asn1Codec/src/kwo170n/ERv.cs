@@ -6,16 +6,16 @@ using System.Collections.Generic;
 namespace kwo170n
 {
 		/// <summary>This class is a generic list implementation that can clone its elements.</summary>
-		public class ERv<T> : IList<T>, IList, EEa
+		public class CloneableList<T> : IList<T>, IList, EEa
 		{
 			#region Class Declarations
 			/// <summary>
 			/// The new wrapper adopts the given list object itself through X, not a copy, so
 			/// changes made through either one show in both.
 			/// </summary>
-			public static implicit operator ERv<T>(List<T> myList)
+			public static implicit operator CloneableList<T>(List<T> myList)
 			{
-				ERv<T> result = new ERv<T>();
+				CloneableList<T> result = new CloneableList<T>();
 				result.X(myList);
 				return result;
 			}
@@ -24,7 +24,7 @@ namespace kwo170n
 			/// Returns the backing list itself, so edits to the result change this object; a null
 			/// wrapper throws NullReferenceException.
 			/// </summary>
-			public static implicit operator List<T>(ERv<T> myList)
+			public static implicit operator List<T>(CloneableList<T> myList)
 			{
 				return myList.S();
 			}
@@ -75,7 +75,7 @@ namespace kwo170n
 				// Only elements implementing EEa are cloned, and the result of their nY is cast
 				// back to T, which throws if it returns another type. All other elements,
 				// including nulls, are shared with the copy.
-				ERv<T> toRet = new ERv<T>();
+				CloneableList<T> toRet = new CloneableList<T>();
 				foreach (T elem in this)
 				{
 					if (elem is EEa)
@@ -85,7 +85,7 @@ namespace kwo170n
 						toRet.Add(elem);
 					}
 				}
-				return toRet as ERv<T>;
+				return toRet as CloneableList<T>;
 			}
 
 			///<summary>This method returns the enumeration to use to iterate on this list.
@@ -95,7 +95,7 @@ namespace kwo170n
 			{
 				// The enumerator reads by index with no version check. Changing the list during a
 				// foreach does not throw: added items are visited and removals shift later items.
-				return new ERH<T>(this);
+				return new CloneableListEnumerator<T>(this);
 			}
 
 			///<summary>This method returns the enumeration to use to iterate on this list.
@@ -103,12 +103,12 @@ namespace kwo170n
 			///Required by IList.</summary>
 			IEnumerator<T> IEnumerable<T>.GetEnumerator()
 			{
-				return new ERH<T>(this);
+				return new CloneableListEnumerator<T>(this);
 			}
 
-			public ERH<T> g()
+			public CloneableListEnumerator<T> g()
 			{
-				return new ERH<T>(this);
+				return new CloneableListEnumerator<T>(this);
 			}
 
 			#endregion // Element Specific
@@ -289,9 +289,9 @@ namespace kwo170n
 			#endregion
 		}
 
-		public class ERH<T> : IEnumerator<T>
+		public class CloneableListEnumerator<T> : IEnumerator<T>
 		{
-			private ERv<T> source;
+			private CloneableList<T> source;
 			private int position;
 			private T currentItem;
 
@@ -299,7 +299,7 @@ namespace kwo170n
 			/// Position starts at -1 so the first MoveNext lands on index 0; Current before that
 			/// returns default(T).
 			/// </summary>
-			public ERH(ERv<T> list)
+			public CloneableListEnumerator(CloneableList<T> list)
 			{
 				source = list;
 				position = -1;

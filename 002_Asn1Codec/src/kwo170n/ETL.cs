@@ -105,7 +105,7 @@ namespace kwo170n {
 		/// Builds the parameterized SQL (@p1, @p2, ...) for a row of the table.
 		/// </summary>
 		protected internal override string cz(EgF table, ESn[] columns){
-			ERv<ERj> parameters=new ERv<ERj>();
+			CloneableList<ERj> parameters=new CloneableList<ERj>();
 			// Placeholders are numbered from 1 in column order, so three columns give @p1, @p2,
 			// @p3.
 			for(int i=0; i < columns.Length; i++)

@@ -50,7 +50,7 @@ namespace kwo170n {
 		/// Builds the parameterized SQL (@p1, @p2, ...) for a row in Insert_Update mode.
 		/// </summary>
 		protected internal override string cz(EgF table, ESn[] columns){
-			ERv<ERj> parameters=new ERv<ERj>();
+			CloneableList<ERj> parameters=new CloneableList<ERj>();
 			// Placeholders are numbered from 1 in column order, so columns [a, b] map to @p1 and
 			// @p2; eaq turns the resulting statement into native SQL.
 			for(int i=0; i < columns.Length; i++)

@@ -21,7 +21,7 @@ namespace kwo170n
         /// <summary>
         /// A list of physical tables.
         /// </summary>
-        private readonly ERv<EgF> _physicalTables;
+        private readonly CloneableList<EgF> _physicalTables;
 
         #endregion Fields
 
@@ -33,7 +33,7 @@ namespace kwo170n
         /// <param name="physicalTables">
         /// A list of physical tables.
         /// </param>
-        public EgB(ERv<EgF> physicalTables)
+        public EgB(CloneableList<EgF> physicalTables)
         {
             _physicalTables = physicalTables;
         }
@@ -45,7 +45,7 @@ namespace kwo170n
         public void kt(EgF physicalTable)
         {
             // Build the list of physical tables.
-            ERv<EgF> rootTableList = new ERv<EgF>();
+            CloneableList<EgF> rootTableList = new CloneableList<EgF>();
 
             // Prepare the visitor.
             EgQ rootTableVisitor = new EgQ(rootTableList, new Ega());
@@ -72,7 +72,7 @@ namespace kwo170n
                 EEa subQuery = physicalTable.S();
 
                 // Collect the physical tables of the subquery.
-                ERv<EgF> subQueryList = new ERv<EgF>();
+                CloneableList<EgF> subQueryList = new CloneableList<EgF>();
                 EgQ subQueryVisitor = new EgQ(subQueryList, new Ega());
                 // The cast has no type check; a subquery that is not an EFL would give null and
                 // fail on the next call.
@@ -165,12 +165,12 @@ namespace kwo170n
         /// <returns>
         ///   <c>true</c> if such alias is in the list; false otherwise.
         /// </returns>
-        public static bool r(string alias, ERv<EgF> physicalTables)
+        public static bool r(string alias, CloneableList<EgF> physicalTables)
         {
             // An empty table list leaves this false, so any qualified column then fails the check.
             var result = false;
 
-            ERH<EgF> table = physicalTables.g();
+            CloneableListEnumerator<EgF> table = physicalTables.g();
             try
             {
                 while (table.MoveNext())

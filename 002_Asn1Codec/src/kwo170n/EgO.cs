@@ -12,12 +12,12 @@ namespace kwo170n
         /// <summary>
         /// A list of a root physical tables.
         /// </summary>
-        private readonly ERv<EgF> _rootTables;
+        private readonly CloneableList<EgF> _rootTables;
 
         /// <summary>
         /// A list of subqueries from the root physical table.
         /// </summary>
-        private readonly ERv<EgF> _subqueries;
+        private readonly CloneableList<EgF> _subqueries;
 
         #endregion Fields
 
@@ -32,7 +32,7 @@ namespace kwo170n
         /// <param name="subqueries">
         /// A list of subqueries.
         /// </param>
-        public EgO(ERv<EgF> rootTables, ERv<EgF> subqueries)
+        public EgO(CloneableList<EgF> rootTables, CloneableList<EgF> subqueries)
         {
             _rootTables = rootTables;
             _subqueries = subqueries;
@@ -129,10 +129,10 @@ namespace kwo170n
                 {
                     // The synthetic clause selects the all-columns field from the joined table, so
                     // the check runs over that table's relation without any real column list.
-                    var rightField = new ERv<ERj>();
+                    var rightField = new CloneableList<ERj>();
                     rightField.Add(new Egi());
-                    var onClause = new EFZ(rightField, null, null, new ERv<EFB>(), new ERv<ERT>(),
-                                           false, joinPhysTable, new ERv<EgM>(), false, null, null, false, null);
+                    var onClause = new EFZ(rightField, null, null, new CloneableList<EFB>(), new CloneableList<ERT>(),
+                                           false, joinPhysTable, new CloneableList<EgM>(), false, null, null, false, null);
                     Egp.S(onClause);
                 }
                 catch (Exception exc)

@@ -2360,7 +2360,7 @@ namespace kwo170n
 		/// </summary>
 		/// <param name="vls">VALUES 列表.</param>
 		/// <returns><c>true</c> 已参数化,<c>false</c> 没有参数化.</returns>
-		private static bool AreValuesParameterized(ERv<ERj> vls)
+		private static bool AreValuesParameterized(CloneableList<ERj> vls)
 		{
 			if (vls != null)
 			{

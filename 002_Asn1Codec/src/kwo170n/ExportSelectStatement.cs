@@ -97,7 +97,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		builder.J(new ERu((njv)null));
 		builder.xD(table);
 
-		ERv<ERw> definitions = new ERv<ERw>();
+		CloneableList<ERw> definitions = new CloneableList<ERw>();
 
 		for (int s = 0; s < columns.Length; s++)
 		{
@@ -122,7 +122,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		builder.S(new EFv((njv)null));
 		builder.xD(table);
 
-		ERv<ERj> values = new ERv<ERj>();
+		CloneableList<ERj> values = new CloneableList<ERj>();
 
 		for (int s = 0; s < columns.Length; s++)
 		{

@@ -28,7 +28,7 @@ namespace kwo170n
             else if (b is EFR)
             {
                 EFR function = (EFR) b;
-                using (ERH<ERT> enumerator = (ERH<ERT>) function.K().g())
+                using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
                 {
                     while (enumerator.MoveNext())
                     {
@@ -202,11 +202,11 @@ namespace kwo170n
             else if (b is EFR && Epn.Fb("IF", b.f()))
             {
                 EFR function = (EFR) b;
-                ERv<ERT> arguments = new ERv<ERT>();
+                CloneableList<ERT> arguments = new CloneableList<ERT>();
                 // CASE takes a leading null slot before the IF arguments, so IF(c, a, b) becomes
                 // CASE(null, c, a, b).
                 arguments.Add(null);
-                using (ERH<ERT> enumerator = (ERH<ERT>) function.K().g())
+                using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
                 {
                     while (enumerator.MoveNext())
                     {

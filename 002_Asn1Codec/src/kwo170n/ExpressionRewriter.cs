@@ -88,12 +88,12 @@ namespace kwo170n
 
         protected internal virtual ERj Rewrite(EFR b)
         {
-            ERv<ERT> arguments = new ERv<ERT>();
+            CloneableList<ERT> arguments = new CloneableList<ERT>();
             ExpressionRewriter.Scope previousScope = this.scope;
             // Arguments are rewritten in FunctionArgument scope; the previous scope is restored
             // afterwards so siblings see the outer context.
             this.scope = ExpressionRewriter.Scope.FunctionArgument;
-            using (ERH<ERT> enumerator = (ERH<ERT>) b.K().g())
+            using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) b.K().g())
             {
                 while (enumerator.MoveNext())
                 {

@@ -4,9 +4,9 @@ namespace kwo170n
     {
         internal sealed class r
         {
-            internal ERv<ERT> C;
+            internal CloneableList<ERT> C;
 
-            internal ERv<EvdeFen.Sql.SqlJoin> x;
+            internal CloneableList<EvdeFen.Sql.SqlJoin> x;
 
             internal r() : base()
             {

@@ -284,7 +284,7 @@ namespace kwo170n
       ng<ESn> columnDefinitions = new ng<ESn>();
       int ordinalPosition = 0;
 
-      ERH<ERw> columns = (ERH<ERw>)createTable.B().g();
+      CloneableListEnumerator<ERw> columns = (CloneableListEnumerator<ERw>)createTable.B().g();
       try
       {
         while (columns.MoveNext())
@@ -399,7 +399,7 @@ namespace kwo170n
       npZ formatter = (npZ)this._connection.H.mD();
       npZ parser = (npZ)this._connection.H.mk();
 
-      ERH<ERj> enRow = (ERH<ERj>)insertTable.nt().g();
+      CloneableListEnumerator<ERj> enRow = (CloneableListEnumerator<ERj>)insertTable.nt().g();
       try
       {
         while (enRow.MoveNext())

@@ -23,7 +23,7 @@ namespace kwo170n {
         /// The base name is "ORDER BY" only when no group columns are given, even if order columns
         /// are also absent.
         /// </summary>
-        public SortGroupOperator(ERv<ERT> groupColumns, ERv<EFB> orderColumns) : base((groupColumns == null) ? "ORDER BY" : "GROUP", null) {
+        public SortGroupOperator(CloneableList<ERT> groupColumns, CloneableList<EFB> orderColumns) : base((groupColumns == null) ? "ORDER BY" : "GROUP", null) {
             // A group list that is present but empty does not count as grouping.
             w = groupColumns != null && groupColumns.v() > 0;
             var hasOrder = !(orderColumns == null) && orderColumns.v() > 0;
@@ -31,8 +31,8 @@ namespace kwo170n {
             // The order columns are copied into a new list so that later removals do not change
             // the caller's list.
             if (hasOrder) {
-                j = new ERv<EFB>();
-                var items = (ERH<EFB>)(object)orderColumns.g();
+                j = new CloneableList<EFB>();
+                var items = (CloneableListEnumerator<EFB>)(object)orderColumns.g();
                 try {
                     while (items.MoveNext()) {
                         j.Add((EFB)(object)items.i);
@@ -48,7 +48,7 @@ namespace kwo170n {
             // Order elements are added before group elements, which fixes the order of the SQL
             // elements.
             if (IsOrderBy()) {
-                var items = (ERH<EFB>)(object)j.g();
+                var items = (CloneableListEnumerator<EFB>)(object)j.g();
                 try {
                     while (items.MoveNext()) {
                         var item = (object)items.i;
@@ -63,7 +63,7 @@ namespace kwo170n {
             }
 
             if (w) {
-                var groups = (ERH<ERT>)(object)groupColumns.g();
+                var groups = (CloneableListEnumerator<ERT>)(object)groupColumns.g();
                 try {
                     while (groups.MoveNext()) {
                         var group = (object)groups.i;
@@ -77,9 +77,9 @@ namespace kwo170n {
                 }
             }
         }
-        public ERv<EFB> GetOrderColumns() {
+        public CloneableList<EFB> GetOrderColumns() {
             var columns = j;
-            return (ERv<EFB>)columns;
+            return (CloneableList<EFB>)columns;
         }
         public override ng<execmodel.IOperand> Children() {
             var children = K.Children();
@@ -113,7 +113,7 @@ namespace kwo170n {
                 // 1. For example, two columns with only the first matching give {-1, 1}.
                 var mask = new int[j.v()];
                 var position = 0;
-                var items = (ERH<EFB>)(object)j.g();
+                var items = (CloneableListEnumerator<EFB>)(object)j.g();
                 try {
                     while (items.MoveNext()) {
                         var item = (object)items.i;

@@ -939,7 +939,7 @@ namespace kwo170n {
             nBS procedureParameters = null;
             if (l != null)
             {
-                ERH<ESH> items = (ERH<ESH>)l.g();
+                CloneableListEnumerator<ESH> items = (CloneableListEnumerator<ESH>)l.g();
                 try
                 {
                     while (items.MoveNext())
@@ -1028,7 +1028,7 @@ namespace kwo170n {
         {
             this.E();
             ESp boundParameters = new ESp();
-            ERH<ERj> items = (ERH<ERj>)R.FY().nt().g();
+            CloneableListEnumerator<ERj> items = (CloneableListEnumerator<ERj>)R.FY().nt().g();
             try
             {
                 while (items.MoveNext())

@@ -9,7 +9,7 @@ namespace kwo170n
         /// </summary>
         protected internal const string NoTableQueryTable = "NO_TABLE_QUERY_TABLE";
 
-        protected internal static ERj FindMatchingColumn(ERj column, ERv<ERj> candidates)
+        protected internal static ERj FindMatchingColumn(ERj column, CloneableList<ERj> candidates)
         {
             ERT found = null;
             var enumerator = candidates.g();
@@ -39,7 +39,7 @@ namespace kwo170n
             return found as ERj;
         }
 
-        protected internal static void CollectFields(ERv<EgF> fields, EgF field)
+        protected internal static void CollectFields(CloneableList<EgF> fields, EgF field)
         {
             if (field == null) return;
 
@@ -75,9 +75,9 @@ namespace kwo170n
             }
         }
 
-        protected internal static ERv<EgF> CollectFields(EFC query)
+        protected internal static CloneableList<EgF> CollectFields(EFC query)
         {
-            var fields = new ERv<EgF>();
+            var fields = new CloneableList<EgF>();
             if (IsUnion(query))
             {
                 var parts = ((EFZ)query).r();
@@ -100,7 +100,7 @@ namespace kwo170n
             {
                 CollectFields(fields, query.nk());
             }
-            return fields as ERv<EgF>;
+            return fields as CloneableList<EgF>;
         }
 
         protected internal static bool IsUnion(EFC query)
@@ -273,7 +273,7 @@ namespace kwo170n
             return valid;
         }
 
-        protected internal static bool AreFieldsLinked(ERQ condition, ERv<EgF> fields)
+        protected internal static bool AreFieldsLinked(ERQ condition, CloneableList<EgF> fields)
         {
             int index = 0;
             var linked = true;

@@ -115,7 +115,7 @@ namespace kwo170n
 		}
 		internal sealed class aig
 		{
-			internal ERv<ERj> i;
+			internal CloneableList<ERj> i;
 			internal aig()
 			{
 			}

@@ -128,7 +128,7 @@ protected internal override IResultCursor td()
 		// Each table is cached first, then every column is mapped to its cache column under the
 		// key "table[column]", and the rewritten statement runs against the cache instead of the
 		// provider.
-		ERv<EgF> tables = (ERv<EgF>)Egp.g(R.Q());
+		CloneableList<EgF> tables = (CloneableList<EgF>)Egp.g(R.Q());
 		CacheTables(tables);
 
 		nHH cacheQuery = new nHH();
@@ -177,7 +177,7 @@ public override void kV(EFX c)
 /// Caches the given tables with a tolerance taken from CacheTolerance, defaulting to 600. When both
 /// pM and pJ are empty, both are set to the same value from the cache manager.
 /// </summary>
-private void CacheTables(ERv<EgF> tables)
+private void CacheTables(CloneableList<EgF> tables)
 {
 	EFi source = new EFi((njv)null);
 	source.u(tables);
@@ -204,7 +204,7 @@ protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 		string name = nwZ.w(((ERE)R.a()).E()) as string;
 		EFZ cacheTable = new EFZ((njv)null);
 		EFX source = (EFX)nLw.T(R, this);
-		cacheTable.Wd((ERv<ERj>)source.a().nt().nY());
+		cacheTable.Wd((CloneableList<ERj>)source.a().nt().nY());
 		cacheTable.Wh(new EgF(name));
 		EFX cacheStatement = new EFX((string)null, (ERE)cacheTable, EgZ.y);
 		ESn[] metadata = (ESn[])data.GetMetadata();
@@ -262,7 +262,7 @@ protected internal EFX BuildQuery(string mode)
 {
 	tj();
 	EFX query = R;
-	ERv<ERj> columns = (ERv<ERj>)R.Q().nt();
+	CloneableList<ERj> columns = (CloneableList<ERj>)R.Q().nt();
 	if (R.a() != null && R.a().Q())
 	{
 		query = (EFX)nLw.T(R, this);

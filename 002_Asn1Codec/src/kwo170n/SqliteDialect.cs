@@ -185,8 +185,8 @@ namespace kwo170n
             bool tf7 = ((selectStmt.a() != null) && (convertColumns == true));
             if (tf7)
             {
-                v = new ERv<ERj>();
-                ERH<ERj> items = (ERH<ERj>)selectStmt.a().nt().g();
+                v = new CloneableList<ERj>();
+                CloneableListEnumerator<ERj> items = (CloneableListEnumerator<ERj>)selectStmt.a().nt().g();
                 try
                 {
                     while (items.MoveNext())
@@ -194,11 +194,11 @@ namespace kwo170n
                         ERT item = items.i;
                         if ((object)item is EFR)
                         {
-                            (v as ERv<ERj>).Add(ConvertFunction((EFR)(object)item));
+                            (v as CloneableList<ERj>).Add(ConvertFunction((EFR)(object)item));
                         }
                         else
                         {
-                            (v as ERv<ERj>).Add((ERj)(object)item);
+                            (v as CloneableList<ERj>).Add((ERj)(object)item);
                         }
                     }
                 }
@@ -218,7 +218,7 @@ namespace kwo170n
             {
                 ERw pkata = null;
                 int pkpos = 0;
-                ERH<ERw> columns = (ERH<ERw>)selectStmt.E().B().g();
+                CloneableListEnumerator<ERw> columns = (CloneableListEnumerator<ERw>)selectStmt.E().B().g();
                 try
                 {
                     while (columns.MoveNext())
@@ -273,7 +273,7 @@ namespace kwo170n
             tf7 = (v != null);
             if (tf7)
             {
-                (m as nTw).xL(v as ERv<ERj>);
+                (m as nTw).xL(v as CloneableList<ERj>);
             }
             object token = (m as nTw).L();
             return (string)token;
@@ -353,10 +353,10 @@ namespace kwo170n
                 return call;
             }
 
-            object d = new ERv<ERT>();
-            (d as ERv<ERT>).Add(new EgM(EgC.k, format));
-            (d as ERv<ERT>).Add((object)argument as ERT);
-            object next167 = new EFR("strftime", call.P(), d as ERv<ERT>);
+            object d = new CloneableList<ERT>();
+            (d as CloneableList<ERT>).Add(new EgM(EgC.k, format));
+            (d as CloneableList<ERT>).Add((object)argument as ERT);
+            object next167 = new EFR("strftime", call.P(), d as CloneableList<ERT>);
             return (EFR)next167;
         }
 

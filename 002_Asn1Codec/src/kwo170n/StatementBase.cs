@@ -234,7 +234,7 @@ namespace kwo170n
 		{
 			if (parameters != null)
 			{
-				var enumerator = parameters.g() as ERH<ESH>;
+				var enumerator = parameters.g() as CloneableListEnumerator<ESH>;
 				try
 				{
 					while (enumerator.MoveNext())

@@ -603,7 +603,7 @@ namespace kwo170n
 		private static nau CreateCacheResult(nid summary, nvL connection)
 		{
 			object metadata = new EFZ((njv)null);
-			ERv<ERj> columns = new ERv<ERj>();
+			CloneableList<ERj> columns = new CloneableList<ERj>();
 			columns.Add(CreateColumn("LAST_RECORD_MAX_TIME", 6, 0));
 			columns.Add(CreateColumn("AFFECTED_ROWS", 11, 0));
 			columns.Add(CreateColumn("LAST_ERROR_CODE", 16, 50));

@@ -1099,7 +1099,7 @@ namespace kwo170n
 		private static char[] hexDigits = {'0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'a', 'b', 'c', 'd', 'e', 'f'};
 	}
 
-	public sealed class ESp : ERv<ESH>
+	public sealed class ESp : CloneableList<ESH>
 	{
 		/// <summary>
 		/// Copies each parameter into the new list, so changing a parameter in the copy does not
@@ -1109,7 +1109,7 @@ namespace kwo170n
 		{
 			ESp pvm = new ESp();
 
-			using (ERH<ESH> it = this.g())
+			using (CloneableListEnumerator<ESH> it = this.g())
 			{
 				while (it.MoveNext())
 				{

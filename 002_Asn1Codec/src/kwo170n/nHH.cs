@@ -65,7 +65,7 @@ namespace kwo170n
 				// The map is cleared first so that columns from an earlier query cannot leak into
 				// this one.
 				FLS.K<Hashtable>(this.functionColumns.R, 300, 347);
-				ERv<ERj> columns = query.nt();
+				CloneableList<ERj> columns = query.nt();
 				int index = 0;
 				int count = columns.v();
 				while (index < count)
@@ -148,8 +148,8 @@ namespace kwo170n
 			if (this.w == null)
 			{
 				nn<string, npw> columns = new nn<string, npw>();
-				ERv<EgF> tables = (ERv<EgF>)Egp.g(this.R.Q());
-				ERH<EgF> enumerator = tables.g();
+				CloneableList<EgF> tables = (CloneableList<EgF>)Egp.g(this.R.Q());
+				CloneableListEnumerator<EgF> enumerator = tables.g();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -279,9 +279,9 @@ namespace kwo170n
 			}
 			EFZ result = new EFZ((njv)null);
 			result.f(source.r());
-			result.Wd(new ERv<ERj>());
-			ERv<ERj> sourceColumns = source.nt();
-			ERv<ERj> resultColumns = result.nt();
+			result.Wd(new CloneableList<ERj>());
+			CloneableList<ERj> sourceColumns = source.nt();
+			CloneableList<ERj> resultColumns = result.nt();
 			int index = 0;
 			int count = source.nt().v();
 			while (index < count)
@@ -319,7 +319,7 @@ namespace kwo170n
 					}
 					else
 					{
-						ERv<ERT> arguments = ((EFR)item).K();
+						CloneableList<ERT> arguments = ((EFR)item).K();
 						if (arguments.v() > 0)
 						{
 							EFg argument = (EFg)(object)arguments.u(0);

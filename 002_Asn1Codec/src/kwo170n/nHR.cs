@@ -102,7 +102,7 @@ namespace kwo170n {
 		}
 
 		/// <summary>
-		/// A query is refused when any selected column has a non-empty ERv&lt;ERj&gt; entry on the
+		/// A query is refused when any selected column has a non-empty CloneableList&lt;ERj&gt; entry on the
 		/// source table.
 		/// </summary>
 		private bool IsNotCacheable(nLX query) {
@@ -113,7 +113,7 @@ namespace kwo170n {
 				for (int i = 0; i < ((string[])columns).Length; i++) {
 					string text = ((string[])columns)[i];
 					object obj = (sourceTable as EFC).f(text, null);
-					if (obj is ERv<ERj> && (obj as ERv<ERj>).v() > 0) {
+					if (obj is CloneableList<ERj> && (obj as CloneableList<ERj>).v() > 0) {
 						return true;
 					}
 				}

@@ -229,7 +229,7 @@ namespace kwo170n
                 }
             } // add from cache.
 
-            var cols = (ERv<ERj>)c.nt();
+            var cols = (CloneableList<ERj>)c.nt();
 
             //
             // Populate from Select list.

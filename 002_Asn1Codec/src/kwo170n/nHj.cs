@@ -89,7 +89,7 @@ namespace kwo170n
 				this.dek = npZ.x;
 				this.v = npZ.x;
 			}
-			ERv<ERj> columns = (this.t == null) ? new ERv<ERj>() : this.t.nt();
+			CloneableList<ERj> columns = (this.t == null) ? new CloneableList<ERj>() : this.t.nt();
 			this.dej = new ESn[columns.v()];
 			for (int index = 0; index < columns.v(); index++)
 			{

@@ -330,7 +330,7 @@ namespace kwo170n {
 		}
 
 		public string tP(ERE query) {
-			ERv<string> names = null;
+			CloneableList<string> names = null;
 			if (query is EFv && ((EFv)query).D() != null)
 				names = ((EFv)query).L();
 			else if (query is EgL && ((EgL)query).K() != null)
@@ -360,7 +360,7 @@ namespace kwo170n {
 		}
 
 		public string tu(ERE query) {
-			ERv<string> names = null;
+			CloneableList<string> names = null;
 			if (query is EFv && ((EFv)query).D() != null)
 				names = ((EFv)query).D().L();
 			else if (query is EgL && ((EgL)query).K() != null)
@@ -449,7 +449,7 @@ namespace kwo170n {
 		}
 
 		private void AppendCondition(ERT expression, EF sqlBuilder, npw pInfo,
-		                             ERv<ERj> sortAttributeList, bool pInfoIsFunction) {
+		                             CloneableList<ERj> sortAttributeList, bool pInfoIsFunction) {
 			if (expression is ERB) {
 				var expressionAnd = (ERB)expression;
 				sqlBuilder.l("(");
@@ -520,7 +520,7 @@ namespace kwo170n {
 			}
 		}
 
-		private void AppendTypedCondition(ERT expression, EF sqlBuilder, EEi pInfo, ERv<ERj> sortAttributeList, npw metaData) {
+		private void AppendTypedCondition(ERT expression, EF sqlBuilder, EEi pInfo, CloneableList<ERj> sortAttributeList, npw metaData) {
 			if (expression is ERB) {
 				var expressionAnd = (ERB)expression;
 				sqlBuilder.l("(");

@@ -29,8 +29,8 @@ namespace kwo170n
                     if (fromTables_ is EFZ == true)
                     {
                         EFZ fromTables = (EFZ)fromTables_;
-                        ERv<ERj> froms = fromTables.nt();
-                        ERv<ERj> selectColumns = new ERv<ERj>();
+                        CloneableList<ERj> froms = fromTables.nt();
+                        CloneableList<ERj> selectColumns = new CloneableList<ERj>();
                         for (int i = 0; i < froms.v(); i++)
                         {
                             object element = froms.u(i);
@@ -182,7 +182,7 @@ namespace kwo170n
         /// so later expansion emits columns in FROM order. Returns the table rebuilt with any
         /// expanded subquery and join.
         /// </summary>
-        private static EgF ExpandTableColumns(EgF table, nn<string, npw> pseudoColumns, nLX provider, nn<string, ERv<ERj>> tableColumns, ng<string> tableNames)
+        private static EgF ExpandTableColumns(EgF table, nn<string, npw> pseudoColumns, nLX provider, nn<string, CloneableList<ERj>> tableColumns, ng<string> tableNames)
         {
             EgF result = table;
             if (table.yA())
@@ -192,8 +192,8 @@ namespace kwo170n
                 // A subquery's columns are exposed under its alias, with one column per output
                 // column of the already expanded inner query.
                 string alias = Epn.Kb(table.N());
-                ERv<ERj> columns = new ERv<ERj>();
-                using (ERH<ERj> columnEnum = (subquery as EFC).nt().g())
+                CloneableList<ERj> columns = new CloneableList<ERj>();
+                using (CloneableListEnumerator<ERj> columnEnum = (subquery as EFC).nt().g())
                 {
                     while (columnEnum.MoveNext())
                     {
@@ -222,7 +222,7 @@ namespace kwo170n
                 if ((pseudoColumns != null) && (OrdinalKeyList.b<object, Hashtable>(pseudoColumns, tableName, 405, 'Ƒ') == true))
                 {
                     npw metadata = pseudoColumns.e(tableName);
-                    ERv<ERj> columns = new ERv<ERj>();
+                    CloneableList<ERj> columns = new CloneableList<ERj>();
                     for (int k = 0; k < metadata.y(); k++)
                     {
                         object internalTableName = metadata.eq(k, "InternalTableName");
@@ -261,7 +261,7 @@ namespace kwo170n
                 // Joined tables are gathered into separate collections. They are merged only for
                 // aliases that are not yet present, so the outer table's entry is never
                 // overwritten and its order is kept first.
-                nn<string, ERv<ERj>> joinedColumns = new nn<string, ERv<ERj>>();
+                nn<string, CloneableList<ERj>> joinedColumns = new nn<string, CloneableList<ERj>>();
                 ng<string> joinedNames = new ng<string>();
                 EgF expandedTable = ExpandTableColumns(joinedTable, pseudoColumns, provider, joinedColumns, joinedNames);
 
@@ -278,7 +278,7 @@ namespace kwo170n
                         while (nameEnum.MoveNext())
                         {
                             string name = nameEnum.i;
-                            ERv<ERj> columns = joinedColumns.e(name);
+                            CloneableList<ERj> columns = joinedColumns.e(name);
                             if (false == OrdinalKeyList.b<object, Hashtable>(tableColumns, name, 463, 'ǋ'))
                             {
                                 tableColumns.t(name, columns);
@@ -302,7 +302,7 @@ namespace kwo170n
             if (select is EFZ == true && HasPseudoColumns(select))
             {
                 EFZ query = (EFZ)select;
-                ERv<ERj> selectColumns = query.nt();
+                CloneableList<ERj> selectColumns = query.nt();
                 object source = query.D();
                 object join = query.nU();
                 object sortItems = query.nM();
@@ -313,9 +313,9 @@ namespace kwo170n
                 object condition = query.E();
                 object limit = query.K();
 
-                ERv<ERj> newColumns = new ERv<ERj>();
-                ERv<EgF> newTables = new ERv<EgF>();
-                nn<string, ERv<ERj>> tableColumns = new nn<string, ERv<ERj>>();
+                CloneableList<ERj> newColumns = new CloneableList<ERj>();
+                CloneableList<EgF> newTables = new CloneableList<EgF>();
+                nn<string, CloneableList<ERj>> tableColumns = new nn<string, CloneableList<ERj>>();
                 ng<string> tableNames = new ng<string>();
 
                 if (null == pseudoColumns)
@@ -329,7 +329,7 @@ namespace kwo170n
                 }
 
                 //original froms
-                using (ERH<EgF> tableEnum = ((ERv<EgF>)tables).g())
+                using (CloneableListEnumerator<EgF> tableEnum = ((CloneableList<EgF>)tables).g())
                 {
                     while (tableEnum.MoveNext())
                     {
@@ -359,8 +359,8 @@ namespace kwo170n
                             while (nameEnum.MoveNext())
                             {
                                 string name = nameEnum.i;
-                                ERv<ERj> columns = tableColumns.e(name);
-                                using (ERH<ERj> columnEnum = columns.g())
+                                CloneableList<ERj> columns = tableColumns.e(name);
+                                using (CloneableListEnumerator<ERj> columnEnum = columns.g())
                                 {
                                     while (columnEnum.MoveNext())
                                     {
@@ -382,8 +382,8 @@ namespace kwo170n
 
                     if (OrdinalKeyList.b<object, Hashtable>(tableColumns, ownerName, 447, 'ƻ') == true)
                     {
-                        ERv<ERj> columns = tableColumns.e(ownerName);
-                        using (ERH<ERj> columnEnum = columns.g())
+                        CloneableList<ERj> columns = tableColumns.e(ownerName);
+                        using (CloneableListEnumerator<ERj> columnEnum = columns.g())
                         {
                             while (columnEnum.MoveNext())
                             {
@@ -404,8 +404,8 @@ namespace kwo170n
                     join = new ERM(((ERX)otherJoin).Q(), ExpandPseudoColumns(otherJoin.w(), pseudoColumns, provider), otherJoin.Q(), otherJoin.a());
                 }
 
-                ret = new EFZ(newColumns, (ERQ)source, join as ERQ, (ERv<EFB>)sortItems, expressions as ERv<ERT>, query.oA()
-                            , newTables, groups as ERv<EgM>, flag, (ERT)condition, limit as ERT, select.f(), ((ERE)select).f());
+                ret = new EFZ(newColumns, (ERQ)source, join as ERQ, (CloneableList<EFB>)sortItems, expressions as CloneableList<ERT>, query.oA()
+                            , newTables, groups as CloneableList<EgM>, flag, (ERT)condition, limit as ERT, select.f(), ((ERE)select).f());
             }
             else if (select is Egn == true && HasPseudoColumns(select))
             {
@@ -451,7 +451,7 @@ namespace kwo170n
                 // previous one stopped.
                 j = 0;
                 object metadata = provider.GetMetadata();
-                using (ERH<ERj> columnEnum = select.nt().g())
+                using (CloneableListEnumerator<ERj> columnEnum = select.nt().g())
                 {
                     while (columnEnum.MoveNext())
                     {
@@ -464,7 +464,7 @@ namespace kwo170n
                                 outColumns.Add(new Egi((EgF)select.nk().nY()));
                                 if (select.g() == true)
                                 {
-                                    using (ERH<EFL> joinEnum = select.nV().g())
+                                    using (CloneableListEnumerator<EFL> joinEnum = select.nV().g())
                                     {
                                         while (joinEnum.MoveNext())
                                         {

@@ -33,7 +33,7 @@ internal sealed class nQF : nQR
 	/// Deletes target rows when the temp table holds any rows; the key list comes from the temp
 	/// table's metadata.
 	/// </summary>
-	protected internal override string eV(ERv<ERj> c, ESn[] n)
+	protected internal override string eV(CloneableList<ERj> c, ESn[] n)
 	{
 		EF eF = new EF();
 		int num = 0;
@@ -64,7 +64,7 @@ internal sealed class nQF : nQR
 	/// <summary>
 	/// Delete has no set clause, so the columns passed in are ignored.
 	/// </summary>
-	protected internal override string WA(ERv<ERj> c)
+	protected internal override string WA(CloneableList<ERj> c)
 	{
 		nTw writer = nTw.P();
 		string target = writer.qq(x) as string;

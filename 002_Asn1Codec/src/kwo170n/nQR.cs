@@ -62,7 +62,7 @@ internal class nQR : nQE
 	/// Builds the bulk statement that takes values from the temp table; the key columns are
 	/// appended after the set columns, so both lists share one column order.
 	/// </summary>
-	protected internal virtual string eV(ERv<ERj> c, ESn[] n)
+	protected internal virtual string eV(CloneableList<ERj> c, ESn[] n)
 	{
 		nTw writer = nTw.P();
 		EF eF = new EF(writer.xZ(c));
@@ -88,7 +88,7 @@ internal class nQR : nQE
 		return eF.ToString();
 	}
 
-	protected internal virtual string WA(ERv<ERj> c)
+	protected internal virtual string WA(CloneableList<ERj> c)
 	{
 		ERE fF = tY().FF();
 		nTw writer = nTw.P();
@@ -102,7 +102,7 @@ internal class nQR : nQE
 	/// Returns null when the existing filter already names exactly the key columns, since the
 	/// statement can then run as written.
 	/// </summary>
-	protected internal virtual string Wl(ERv<ERj> c)
+	protected internal virtual string Wl(CloneableList<ERj> c)
 	{
 		if (c.v() == 0)
 		{
@@ -172,7 +172,7 @@ internal class nQR : nQE
 			return null;
 		}
 		npw keyColumns = ddb.e(Http2ConnectionState.T<string>(tableName, 817, '̖'));
-		ERv<ERj> columns = new ERv<ERj>();
+		CloneableList<ERj> columns = new CloneableList<ERj>();
 		for (int i = 0; i < keyColumns.y(); i++)
 		{
 			if (keyColumns.IL(i))
@@ -258,7 +258,7 @@ internal class nQR : nQE
 		npw columns = keys.e(Http2ConnectionState.T<string>(statement.E(), 681, 'ʎ'));
 		if (columns != null)
 		{
-			ERH<ERj> enumerator = statement.nt().g();
+			CloneableListEnumerator<ERj> enumerator = statement.nt().g();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -280,7 +280,7 @@ internal class nQR : nQE
 	/// True only when every key column appears in the filter and the filter has no other columns;
 	/// for keys (A,B), a filter on A, B and C gives false.
 	/// </summary>
-	private bool IsKeyFilter(ERQ filter, ERv<ERj> keyColumns)
+	private bool IsKeyFilter(ERQ filter, CloneableList<ERj> keyColumns)
 	{
 		nn<string, ERj> filterColumns = new nn<string, ERj>();
 		nS<ERj> enumerator = nQw.J(filter).x();
@@ -299,7 +299,7 @@ internal class nQR : nQE
 				((IDisposable)enumerator).Dispose();
 			}
 		}
-		ERH<ERj> keys = keyColumns.g();
+		CloneableListEnumerator<ERj> keys = keyColumns.g();
 		try
 		{
 			while (keys.MoveNext())
@@ -324,7 +324,7 @@ internal class nQR : nQE
 	/// <summary>
 	/// Key columns are always kept; other columns are kept only when a set clause names them.
 	/// </summary>
-	private ESn[] SelectTempColumns(ERv<ERj> setColumns, ESn[] tableColumns)
+	private ESn[] SelectTempColumns(CloneableList<ERj> setColumns, ESn[] tableColumns)
 	{
 		ng<ESn> selected = new ng<ESn>();
 		foreach (ESn column in tableColumns)
@@ -339,7 +339,7 @@ internal class nQR : nQE
 				{
 					continue;
 				}
-				ERH<ERj> enumerator = setColumns.g();
+				CloneableListEnumerator<ERj> enumerator = setColumns.g();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -364,12 +364,12 @@ internal class nQR : nQE
 		return selected.p(typeof(ESn)) as ESn[];
 	}
 
-	private IScriptItem AppendValues(ERv<ERj> columns, IScriptItem row)
+	private IScriptItem AppendValues(CloneableList<ERj> columns, IScriptItem row)
 	{
 		if (columns != null)
 		{
 			npZ formatter = A.mD() as npZ;
-			ERH<ERj> enumerator = columns.g();
+			CloneableListEnumerator<ERj> enumerator = columns.g();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -393,14 +393,14 @@ internal class nQR : nQE
 		return row;
 	}
 
-	private ERv<ERj> ExcludeColumns(ERv<ERj> columns, ESn[] excluded)
+	private CloneableList<ERj> ExcludeColumns(CloneableList<ERj> columns, ESn[] excluded)
 	{
 		if (columns == null)
 		{
 			return null;
 		}
-		ERv<ERj> remaining = new ERv<ERj>();
-		ERH<ERj> enumerator = columns.g();
+		CloneableList<ERj> remaining = new CloneableList<ERj>();
+		CloneableListEnumerator<ERj> enumerator = columns.g();
 		try
 		{
 			while (enumerator.MoveNext())
@@ -464,7 +464,7 @@ internal class nQR : nQE
 		try
 		{
 			ESn[] metadata = keys.GetMetadata();
-			ERv<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
+			CloneableList<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
 			ESn[] columns = SelectTempColumns(setColumns, A.GetColumns(x.y(), x.v(), x.f()));
 			string tempTable = TwoPartConcatProxy.B(x.f(), "#TEMP", 'Ǭ', 508) as string;
 			tempStore.H(tempTable, columns);
@@ -509,7 +509,7 @@ internal class nQR : nQE
 	private IResultCursor ExecuteForEachRow(IResultCursor keys, ng<object> pending)
 	{
 		ESn[] metadata = keys.GetMetadata();
-		ERv<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
+		CloneableList<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
 		string statement = WA(setColumns);
 		int num = 0;
 		ESp parameters = l as ESp;
@@ -535,7 +535,7 @@ internal class nQR : nQE
 			// Key parameters are numbered after the request's own ones; with 2 request parameters
 			// the keys become @3, @4 and so on.
 			int num2 = parameters.v() + 1;
-			ERH<ESH> enumerator = parameters.g();
+			CloneableListEnumerator<ESH> enumerator = parameters.g();
 			try
 			{
 				while (enumerator.MoveNext())

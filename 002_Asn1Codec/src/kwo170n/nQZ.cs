@@ -807,7 +807,7 @@ return (nHj)result;
 /// Sends parallel lists, where index i of every list describes the same column; the entry lists are
 /// left unset when columns is null.
 /// </summary>
-private static void SpecifyColumns(nk parameters,ERv<ERw> columns,bool isDropColumn){
+private static void SpecifyColumns(nk parameters,CloneableList<ERw> columns,bool isDropColumn){
 if(columns!=null){
 ng<string> columnNames=new ng<string>();
 ng<string> dataTypes=new ng<string>();
@@ -818,7 +818,7 @@ ng<string> scales=new ng<string>();
 ng<string> isNullables=new ng<string>();
 ng<string> columnDefaults=new ng<string>();
 ng<string> autoIncrements=new ng<string>();
-ERH<ERw> enumerator=columns.g();
+CloneableListEnumerator<ERw> enumerator=columns.g();
 try{
 while(enumerator.MoveNext()){
 ERw column=enumerator.i;

@@ -45,17 +45,17 @@ internal sealed class nQg : nQR
 		return false;
 	}
 
-	protected internal override string Wl(ERv<ERj> c)
+	protected internal override string Wl(CloneableList<ERj> c)
 	{
 		return null;
 	}
 
-	protected internal override string eV(ERv<ERj> c, ESn[] n)
+	protected internal override string eV(CloneableList<ERj> c, ESn[] n)
 	{
 		return null;
 	}
 
-	protected internal override string WA(ERv<ERj> c)
+	protected internal override string WA(CloneableList<ERj> c)
 	{
 		return null;
 	}

@@ -62,7 +62,7 @@ internal sealed class nQv : nQk
 		// table counts as missing from the metadata.
 		if (keyColumns != null && R.a().nt().v() > 0)
 		{
-			ERH<ERj> enumerator = R.a().nt().g();
+			CloneableListEnumerator<ERj> enumerator = R.a().nt().g();
 			try
 			{
 				while (enumerator.MoveNext())

@@ -24,16 +24,16 @@ namespace kwo170n
         object enumerator = ((EFR)column).K().g();
         try
         {
-          while (((ERH<ERT>)enumerator).MoveNext())
+          while (((CloneableListEnumerator<ERT>)enumerator).MoveNext())
           {
-            object item = (enumerator as ERH<ERT>).i;
+            object item = (enumerator as CloneableListEnumerator<ERT>).i;
             nQw.AddExpression(cols, item as ERT);
           }
         }
         finally
         {
-          if (enumerator is ERH<ERT>)
-            ((IDisposable)(ERH<ERT>)enumerator).Dispose();
+          if (enumerator is CloneableListEnumerator<ERT>)
+            ((IDisposable)(CloneableListEnumerator<ERT>)enumerator).Dispose();
         }
       }
       else if (column is EgE || column is EFY)
@@ -71,16 +71,16 @@ namespace kwo170n
         object enumerator = local1.nt().g();
         try
         {
-          while (((ERH<ERj>)enumerator).MoveNext())
+          while (((CloneableListEnumerator<ERj>)enumerator).MoveNext())
           {
-            object item = ((ERH<ERj>)enumerator).i;
+            object item = ((CloneableListEnumerator<ERj>)enumerator).i;
             nQw.AddColumn(cols, item as ERj);
           }
         }
         finally
         {
-          if ((ERH<ERj>)enumerator != null)
-            ((IDisposable)(ERH<ERj>)enumerator).Dispose();
+          if ((CloneableListEnumerator<ERj>)enumerator != null)
+            ((IDisposable)(CloneableListEnumerator<ERj>)enumerator).Dispose();
         }
         // For an EFZ source the selected columns come first, then its condition, then each of its
         // tables.
@@ -88,16 +88,16 @@ namespace kwo170n
         object enumerator1 = local1.r().g();
         try
         {
-          while (((ERH<EgF>)enumerator1).MoveNext())
+          while (((CloneableListEnumerator<EgF>)enumerator1).MoveNext())
           {
-            object item = ((ERH<EgF>)enumerator1).i;
+            object item = ((CloneableListEnumerator<EgF>)enumerator1).i;
             nQw.AddTable(cols, (EgF)item);
           }
         }
         finally
         {
-          if ((ERH<EgF>)enumerator1 != null)
-            ((IDisposable)(ERH<EgF>)enumerator1).Dispose();
+          if ((CloneableListEnumerator<EgF>)enumerator1 != null)
+            ((IDisposable)(CloneableListEnumerator<EgF>)enumerator1).Dispose();
         }
       }
     }

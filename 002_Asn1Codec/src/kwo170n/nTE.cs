@@ -431,9 +431,9 @@ namespace kwo170n
 			object items = new p();
 			var index = 0;
 
-			while (index < (values as ERv<ERw>).v())
+			while (index < (values as CloneableList<ERw>).v())
 			{
-				object value = (values as ERv<ERw>).u(index);
+				object value = (values as CloneableList<ERw>).u(index);
 				ListAddProxy.R<object, System.Collections.ArrayList>((p)items, (value as ERw).R, 500, 407);
 				index++;
 			}

@@ -64,7 +64,7 @@ namespace kwo170n
 		/// Every setter below forwards to the Edg built in the constructor, so f(Edg) replaces the
 		/// target of all of them at once.
 		/// </summary>
-		public void C(ERv<EgF> value)
+		public void C(CloneableList<EgF> value)
 		{
 			dgg.C(value);
 		}
@@ -154,7 +154,7 @@ namespace kwo170n
 			dgg.i(first, second);
 		}
 
-		public void xC(ERv<ERT> value)
+		public void xC(CloneableList<ERT> value)
 		{
 			dgg.De(value);
 		}
@@ -164,7 +164,7 @@ namespace kwo170n
 			dgg.DI(value);
 		}
 
-		public void xv(ERv<EFB> value)
+		public void xv(CloneableList<EFB> value)
 		{
 			dgg.DR(value);
 		}
@@ -174,27 +174,27 @@ namespace kwo170n
 			dgg.Du(value);
 		}
 
-		public void xL(ERv<ERj> value)
+		public void xL(CloneableList<ERj> value)
 		{
 			dgg.Dw(value);
 		}
 
-		public void xi(ERv<ERj> value)
+		public void xi(CloneableList<ERj> value)
 		{
 			dgg.DJ(value);
 		}
 
-		public void xg(ERv<ERw> value)
+		public void xg(CloneableList<ERw> value)
 		{
 			dgg.Da(value);
 		}
 
-		public void xB(ERv<ERj> value)
+		public void xB(CloneableList<ERj> value)
 		{
 			dgg.Dn(value);
 		}
 
-		public void xu(ERv<EgF> value)
+		public void xu(CloneableList<EgF> value)
 		{
 			dgg.Dm(value);
 		}
@@ -204,7 +204,7 @@ namespace kwo170n
 			dgg.DG(value);
 		}
 
-		public void xJ(ERv<EFL> value)
+		public void xJ(CloneableList<EFL> value)
 		{
 			dgg.DK(value);
 		}
@@ -220,7 +220,7 @@ namespace kwo170n
 			return (EEi)emitter;
 		}
 
-		public string xZ(ERv<ERj> value)
+		public string xZ(CloneableList<ERj> value)
 		{
 			return (string)(dgg.Xl(value) as string);
 		}
@@ -240,12 +240,12 @@ namespace kwo170n
 			return (string)dgg.CX(value);
 		}
 
-		public string qh(ERv<EFB> value)
+		public string qh(CloneableList<EFB> value)
 		{
 			return (string)dgg.XO(value);
 		}
 
-		public string qm(ERv<ERT> value)
+		public string qm(CloneableList<ERT> value)
 		{
 			return (string)(dgg.Xf(value) as string);
 		}

@@ -194,7 +194,7 @@ namespace kwo170n {
 			var createSQL = new ERu((njv)null);
 			createSQL.Wh(tableId);
 
-			var columnList = new ERv<ERw>();
+			var columnList = new CloneableList<ERw>();
 			for (var i = 0; i < columns.Length; i++) {
 				columnList.Add(columns[i]);
 			}
@@ -461,16 +461,16 @@ namespace kwo170n {
 		/// Parameter names come from column positions, so values passed to ExecuteSQL must be named
 		/// p0, p1 and so on in the same order as the column array.
 		/// </summary>
-		private static ERv<ERj> CreateValueList(ERw[] columns)
+		private static CloneableList<ERj> CreateValueList(ERw[] columns)
 		{
-			var values = new ERv<ERj>();
+			var values = new CloneableList<ERj>();
 			for (int i = 0; i < columns.Length; i++) {
 				values.Add(new EFg(columns[i].R, new EgM("@p" + i)));
 			}
 			return values;
 		}
 
-		private static string CreateInsertSql(EgF tableId, ERv<ERj> values)
+		private static string CreateInsertSql(EgF tableId, CloneableList<ERj> values)
 		{
 			var insertSQL = new EFv((njv)null);
 			insertSQL.Wh(tableId);

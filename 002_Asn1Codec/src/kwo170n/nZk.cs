@@ -577,7 +577,7 @@ namespace kwo170n
        {
            nTw builder = nTw.P();
            builder.S(new EFZ((njv)null));
-           ERv<ERj> columns = new ERv<ERj>();
+           CloneableList<ERj> columns = new CloneableList<ERj>();
            columns.Add(new Egi());
            builder.xL(columns);
            builder.xD(new EgF(table.y(), table.v(), W));

@@ -114,9 +114,9 @@ namespace kwo170n
 					schema = ((EgF)table).v();
 					tableName = ((EgF)table).P();
 				}
-				for (int i = 0; i < (columns as ERv<ERj>).v(); i++)
+				for (int i = 0; i < (columns as CloneableList<ERj>).v(); i++)
 				{
-					ERT column = (columns as ERv<ERj>).u(i);
+					ERT column = (columns as CloneableList<ERj>).u(i);
 					npT<ESn> tableColumns = null;
 					if (column is EFR || column is EFY)
 					{
@@ -152,7 +152,7 @@ namespace kwo170n
 									if (!Epn.Fb(inner.f(), "DISTINCT"))
 									{
 										EFZ subquery = new EFZ((njv)null);
-										ERv<ERj> selected = new ERv<ERj>();
+										CloneableList<ERj> selected = new CloneableList<ERj>();
 										selected.Add((ERj)argument);
 										subquery.Wd(selected);
 										subquery.Wh(table);
@@ -163,7 +163,7 @@ namespace kwo170n
 						}
 						else
 						{
-							ERv<ERT> arguments = new ERv<ERT>();
+							CloneableList<ERT> arguments = new CloneableList<ERT>();
 							arguments.Add(((ERj)column).nj());
 							object alias = null;
 							if (((ERj)column).nb())

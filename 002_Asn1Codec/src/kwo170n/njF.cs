@@ -9,7 +9,7 @@ namespace kwo170n
 	internal class njF : nvg
 	{
 		private ESg dbOption;
-		private ERv<EFR> functions;
+		private CloneableList<EFR> functions;
 		public njF(EFX b, nHp c, ESg h)
 		{
 			this.A = c;
@@ -19,9 +19,9 @@ namespace kwo170n
 		}
 		private void SplitColumns()
 		{
-			this.d = new ERv<ERj>();
-			this.functions = new ERv<EFR>();
-			ERH<ERj> enumerator = (ERH<ERj>)(object)base.i.Q().nt().g();
+			this.d = new CloneableList<ERj>();
+			this.functions = new CloneableList<EFR>();
+			CloneableListEnumerator<ERj> enumerator = (CloneableListEnumerator<ERj>)(object)base.i.Q().nt().g();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -85,7 +85,7 @@ namespace kwo170n
 					EFR match = null;
 					if (b is EFg)
 					{
-						ERH<EFR> enumerator = (ERH<EFR>)(object)this.functions.g();
+						CloneableListEnumerator<EFR> enumerator = (CloneableListEnumerator<EFR>)(object)this.functions.g();
 						try
 						{
 							while (enumerator.MoveNext())
@@ -143,11 +143,11 @@ namespace kwo170n
 		/// A new list is returned only when some element changed. Otherwise the original instance
 		/// is kept, so callers can detect "no change" by reference.
 		/// </summary>
-		protected override ERv<E> Visit<E>(ERv<E> b)
+		protected override CloneableList<E> Visit<E>(CloneableList<E> b)
 		{
-			ERv<E> list = new ERv<E>();
+			CloneableList<E> list = new CloneableList<E>();
 			bool changed = false;
-			ERH<E> enumerator = (ERH<E>)(object)b.g();
+			CloneableListEnumerator<E> enumerator = (CloneableListEnumerator<E>)(object)b.g();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -168,7 +168,7 @@ namespace kwo170n
 							if (!this.IsKnownFunction(context as string, (EFR)visited))
 							{
 								object expanded = Edp.w((ERT)(ERj)visited, this.d, this.A, context as string);
-								ERH<ERj> inner = (ERH<ERj>)(object)((ERv<ERj>)expanded).g();
+								CloneableListEnumerator<ERj> inner = (CloneableListEnumerator<ERj>)(object)((CloneableList<ERj>)expanded).g();
 								try
 								{
 									while (inner.MoveNext())
@@ -243,7 +243,7 @@ namespace kwo170n
 					((IDisposable)enumerator).Dispose();
 				}
 			}
-			ERv<E> result;
+			CloneableList<E> result;
 			if (changed)
 			{
 				// A select list emptied by rewriting gets a single constant column, so the query

@@ -149,9 +149,9 @@ namespace kwo170n
 			}
 
 			object v = statement.nV();
-			if(v is ERv<EFL>)
+			if(v is CloneableList<EFL>)
 			{
-				foreach (EFL join in (ERv<EFL>)v)
+				foreach (EFL join in (CloneableList<EFL>)v)
 				{
 					if(m(join) == false)
 					{
@@ -164,7 +164,7 @@ namespace kwo170n
 			}
 			if (statement is EFZ)
 			{
-				ERv<EgF> tables = ((EFZ)statement).r() as ERv<EgF>;
+				CloneableList<EgF> tables = ((EFZ)statement).r() as CloneableList<EgF>;
 				if (tables != null && tables.v() > 1 && !I)
 				{
 					_result.a(EST.W);

@@ -404,7 +404,7 @@ namespace kwo170n
 			{
 				return null;
 			}
-			object columns = new ERv<ERj>();
+			object columns = new CloneableList<ERj>();
 			ESn[] metadata = (reader as IResultCursor).GetMetadata();
 			for (int i = 0; i < metadata.Length; i++)
 			{
@@ -413,10 +413,10 @@ namespace kwo170n
 				// and keeps the metadata for later lookup.
 				ERj field = new EFg(new EgF(column.i(), column.f(), column.y()), column.P(), column.r());
 				field.K(new ERY(column));
-				((ERv<ERj>)columns).Add(field);
+				((CloneableList<ERj>)columns).Add(field);
 			}
 			EFZ select = new EFZ((njv)null);
-			((ERE)select).Wd(columns as ERv<ERj>);
+			((ERE)select).Wd(columns as CloneableList<ERj>);
 			object table = ((query as EFX).Q() as ERE).nk();
 			EgF source = new EgF((table as EgF).f(), (table as EgF).N());
 			((ERE)select).Wh(source);

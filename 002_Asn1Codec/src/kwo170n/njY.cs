@@ -139,7 +139,7 @@ namespace kwo170n
 				if (cmd.nt() != null && procType != 0)
 				{
 					object target = null;
-					ERH<ERj> entries = (ERH<ERj>)cmd.nt().g();
+					CloneableListEnumerator<ERj> entries = (CloneableListEnumerator<ERj>)cmd.nt().g();
 					try
 					{
 						// The enumerator is disposed in the finally block even when a column check

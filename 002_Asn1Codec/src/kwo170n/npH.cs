@@ -60,16 +60,16 @@ namespace kwo170n {
               row.L(true);
               object columnEnumerator = this.R.a().nt().g();
               try {
-                while ((columnEnumerator as ERH<ERj>).MoveNext()) {
-                  object name = ((ERj)(object)(columnEnumerator as ERH<ERj>).i).f();
+                while ((columnEnumerator as CloneableListEnumerator<ERj>).MoveNext()) {
+                  object name = ((ERj)(object)(columnEnumerator as CloneableListEnumerator<ERj>).i).f();
                   // Copies only the columns known to the result metadata, so extra source fields
                   // are dropped.
                   row.xz(name as string, source.YY(name as string));
                 }
               }
               finally {
-                if ((columnEnumerator as ERH<ERj>) != null)
-                  ((System.IDisposable)(ERH<ERj>)columnEnumerator).Dispose();
+                if ((columnEnumerator as CloneableListEnumerator<ERj>) != null)
+                  ((System.IDisposable)(CloneableListEnumerator<ERj>)columnEnumerator).Dispose();
               }
               schemaCollection.Add(row);
             }

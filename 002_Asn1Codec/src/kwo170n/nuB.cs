@@ -281,8 +281,8 @@ namespace kwo170n
 			nn<string, npw> tableColumns = new nn<string, npw>();
 			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
 			tableColumns.t(Http2ConnectionState.T<string>(sourceTable.f(), 824, '̟'), (npw)(object)columns);
-			ERv<ERj> keyColumns = new ERv<ERj>();
-			ERv<ERj> otherColumns = new ERv<ERj>();
+			CloneableList<ERj> keyColumns = new CloneableList<ERj>();
+			CloneableList<ERj> otherColumns = new CloneableList<ERj>();
 			for (int index = 0; index < ((npw)(object)columns).y(); index++)
 			{
 				ESn column = (ESn)((npw)(object)columns).L(index);
@@ -306,7 +306,7 @@ namespace kwo170n
 				throw new Exception("This table cannot be replicated");
 			}
 			ng<EFC> queries = new ng<EFC>();
-			ERv<ERj> batch = new ERv<ERj>();
+			CloneableList<ERj> batch = new CloneableList<ERj>();
 			bool providerFlag = o.S().uQ();
 			for (int index = 1; index <= otherColumns.v(); index++)
 			{
@@ -475,7 +475,7 @@ namespace kwo170n
 			nn<string, npw> tableColumns = new nn<string, npw>();
 			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
 			tableColumns.t(Http2ConnectionState.T<string>(sourceTable.f(), 953, 'Ξ'), (npw)(object)columns);
-			ERv<ERj> replicateColumns = GetReplicateColumns((npw)(object)columns, source.nV(), selectedColumns as ERv<ERj>);
+			CloneableList<ERj> replicateColumns = GetReplicateColumns((npw)(object)columns, source.nV(), selectedColumns as CloneableList<ERj>);
 			bool providerFlag = o.S().uQ();
 			EFC selectQuery = BuildSelect(tableColumns, sourceTable, replicateColumns, o.S().uw(), o.N(), providerFlag);
 			string lockName = nuM.F(j, cacheTable.y(), cacheTable.v(), cacheTable.N()) as string;
@@ -839,7 +839,7 @@ namespace kwo170n
 			}
 			return Epn.FV(info.w("SupportGetDeleted"), false);
 		}
-		private static bool ContainsColumn(ERv<ERj> columns, string name)
+		private static bool ContainsColumn(CloneableList<ERj> columns, string name)
 		{
 			for (int index = 0; index < columns.v(); index++)
 			{
@@ -876,8 +876,8 @@ namespace kwo170n
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
-			ERv<ERj> fields = new ERv<ERj>();
-			ERv<ERT> arguments = new ERv<ERT>();
+			CloneableList<ERj> fields = new CloneableList<ERj>();
+			CloneableList<ERT> arguments = new CloneableList<ERT>();
 			arguments.Add(new EFg(column));
 			fields.Add(new EFR("MAX", "Max", arguments, (EFO)null));
 			builder.xL(fields);
@@ -888,8 +888,8 @@ namespace kwo170n
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
-			ERv<ERj> fields = new ERv<ERj>();
-			ERv<ERT> arguments = new ERv<ERT>();
+			CloneableList<ERj> fields = new CloneableList<ERj>();
+			CloneableList<ERT> arguments = new CloneableList<ERT>();
 			arguments.Add(new EFg(column));
 			fields.Add(new EFR(functionName, "Min", arguments, (EFO)null));
 			builder.xL(fields);
@@ -900,8 +900,8 @@ namespace kwo170n
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
-			ERv<ERj> fields = new ERv<ERj>();
-			ERv<ERT> arguments = new ERv<ERT>();
+			CloneableList<ERj> fields = new CloneableList<ERj>();
+			CloneableList<ERT> arguments = new CloneableList<ERT>();
 			arguments.Add(new EFg(column));
 			fields.Add(new EFR("COUNT", "Count", arguments, (EFO)null));
 			builder.xL(fields);
@@ -924,7 +924,7 @@ namespace kwo170n
 		private static string BuildCreateTableQuery(EgF cacheTable, EgF sourceTable)
 		{
 			EFZ select = new EFZ((njv)null);
-			ERv<ERj> fields = new ERv<ERj>();
+			CloneableList<ERj> fields = new CloneableList<ERj>();
 			fields.Add(new Egi());
 			select.Wh(sourceTable);
 			select.Wd(fields);
@@ -936,7 +936,7 @@ namespace kwo170n
 			builder.S(statement);
 			return builder.L();
 		}
-		private static EFC BuildSelect(nn<string, npw> tableColumns, EgF table, ERv<ERj> fields, string schema, niL settings, bool flag)
+		private static EFC BuildSelect(nn<string, npw> tableColumns, EgF table, CloneableList<ERj> fields, string schema, niL settings, bool flag)
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
@@ -947,14 +947,14 @@ namespace kwo170n
 			prepared.O(parsed);
 			return parsed.a() as EFC;
 		}
-		private static ERv<ERj> GetReplicateColumns(npw columns, ERE selection, ERv<ERj> excluded)
+		private static CloneableList<ERj> GetReplicateColumns(npw columns, ERE selection, CloneableList<ERj> excluded)
 		{
-			ERv<ERj> result = new ERv<ERj>();
+			CloneableList<ERj> result = new CloneableList<ERj>();
 			bool selectAll = selection == null;
 			bool hasKey = selectAll;
 			if (selection != null)
 			{
-				ERv<ERj> selected = selection.nt() as ERv<ERj>;
+				CloneableList<ERj> selected = selection.nt() as CloneableList<ERj>;
 				for (int index = 0; index < selected.v(); index++)
 				{
 					ERj column = selected.u(index);

@@ -516,7 +516,7 @@ namespace kwo170n
             {
                 return parameters;
             }
-            ERH<ESH> enumerator = (ERH<ESH>)source.g();
+            CloneableListEnumerator<ESH> enumerator = (CloneableListEnumerator<ESH>)source.g();
             try
             {
                 while (enumerator.MoveNext())
@@ -836,7 +836,7 @@ namespace kwo170n
             ng<ERj> added = new ng<ERj>();
             ng<string> removed = new ng<string>();
             ng<ERj> resized = new ng<ERj>();
-            ERv<ERj> schemaColumns = (ERv<ERj>)schema.nt();
+            CloneableList<ERj> schemaColumns = (CloneableList<ERj>)schema.nt();
             this.j(table, schema, added, removed, resized);
             bool addColumns = added.h() > 0 && this.database.uF();
             bool dropColumns = alter && (removed.h() > 0 && this.database.uG());
@@ -963,7 +963,7 @@ namespace kwo170n
                 {
                     nuZ.YJ cachedColumn = (nuZ.YJ)cachedColumns.y(index);
                     cachedNames.Add(cachedColumn.O());
-                    ERH<ERj> columns = (ERH<ERj>)schema.nt().g();
+                    CloneableListEnumerator<ERj> columns = (CloneableListEnumerator<ERj>)schema.nt().g();
                     try
                     {
                         while (columns.MoveNext())
@@ -1013,8 +1013,8 @@ namespace kwo170n
                         }
                     }
                 }
-                ERv<ERj> schemaColumns = (ERv<ERj>)schema.nt();
-                ERH<ERj> enumerator = (ERH<ERj>)schemaColumns.g();
+                CloneableList<ERj> schemaColumns = (CloneableList<ERj>)schema.nt();
+                CloneableListEnumerator<ERj> enumerator = (CloneableListEnumerator<ERj>)schemaColumns.g();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -1051,7 +1051,7 @@ namespace kwo170n
                     {
                         string name = (string)names.i;
                         bool found = false;
-                        ERH<ERj> columns = (ERH<ERj>)schemaColumns.g();
+                        CloneableListEnumerator<ERj> columns = (CloneableListEnumerator<ERj>)schemaColumns.g();
                         try
                         {
                             while (columns.MoveNext())

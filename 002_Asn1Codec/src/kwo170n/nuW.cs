@@ -137,11 +137,11 @@ namespace kwo170n
                 table = statement.T().nk();
             }
             ESn[] columns = (ESn[])(object)nLj.v((IConnectionInfo)m_state.f, ((EgF)(object)table).y(), ((EgF)(object)table).v(), ((EgF)(object)table).f());
-            ERv<ERj> keyColumns = GetKeyColumns(columns);
+            CloneableList<ERj> keyColumns = GetKeyColumns(columns);
             string modifiedColumn = GetModifiedColumn(columns);
             ESn mappedKeyColumn = GetMappedKeyColumn(columns);
-            ERv<ERj> cacheKeys;
-            ERv<ERj> sourceKeys;
+            CloneableList<ERj> cacheKeys;
+            CloneableList<ERj> sourceKeys;
             IResultCursor result;
             try
             {
@@ -152,10 +152,10 @@ namespace kwo170n
                 bool useMappedKey = EuR.A.i(ESS.Z);
                 if (useMappedKey && mappedKeyColumn != null)
                 {
-                    cacheKeys = new ERv<ERj>();
+                    cacheKeys = new CloneableList<ERj>();
                     cacheKeys.Add(new EFg(mappedKeyColumn.P()));
                     string[] mappedParts = Epn.lZ(mappedKeyColumn.ay(), true, ".");
-                    sourceKeys = new ERv<ERj>();
+                    sourceKeys = new CloneableList<ERj>();
                     sourceKeys.Add(new EFg(mappedParts[1]));
                 }
                 else
@@ -280,7 +280,7 @@ namespace kwo170n
             }
         }
 
-        private ERE BuildSourceQuery(ERS statement, ERv<ERj> keys, string modifiedColumn)
+        private ERE BuildSourceQuery(ERS statement, CloneableList<ERj> keys, string modifiedColumn)
         {
             object query;
             if (statement.T() != null)
@@ -292,7 +292,7 @@ namespace kwo170n
                 query = new EFZ((njv)null);
                 (query as ERE).Wh(statement.nk());
             }
-            ERv<ERj> selectedColumns = (ERv<ERj>)keys.nY();
+            CloneableList<ERj> selectedColumns = (CloneableList<ERj>)keys.nY();
             if (!Epn.jd(modifiedColumn))
             {
                 selectedColumns.Add(new EFg(modifiedColumn));
@@ -301,11 +301,11 @@ namespace kwo170n
             return query as ERE;
         }
 
-        private ERE BuildCacheQuery(ERS statement, ERv<ERj> keys, string modifiedColumn)
+        private ERE BuildCacheQuery(ERS statement, CloneableList<ERj> keys, string modifiedColumn)
         {
             object query = new EFZ((njv)null);
             (query as ERE).Wh(statement.nk());
-            ERv<ERj> selectedColumns = (ERv<ERj>)keys.nY();
+            CloneableList<ERj> selectedColumns = (CloneableList<ERj>)keys.nY();
             if (!Epn.jd(modifiedColumn))
             {
                 selectedColumns.Add(new EFg(modifiedColumn));
@@ -314,9 +314,9 @@ namespace kwo170n
             return query as ERE;
         }
 
-        private ERv<ERj> GetKeyColumns(ESn[] columns)
+        private CloneableList<ERj> GetKeyColumns(ESn[] columns)
         {
-            ERv<ERj> keys = new ERv<ERj>();
+            CloneableList<ERj> keys = new CloneableList<ERj>();
             for (int index = 0; index < columns.Length; index++)
             {
                 ESn column = columns[index];
@@ -381,7 +381,7 @@ namespace kwo170n
         /// Counts every mismatch. Source rows missing from the cache go to Y, changed rows go to X,
         /// and cache rows with no source match go to dof.
         /// </summary>
-        private int CompareRecords(nn<string, Ye> cacheRecords, nn<string, Ye> sourceRecords, ERv<ERj> keys, string modifiedColumn)
+        private int CompareRecords(nn<string, Ye> cacheRecords, nn<string, Ye> sourceRecords, CloneableList<ERj> keys, string modifiedColumn)
         {
             a sourceKeys = (a)sourceRecords.c();
             bool hasModifiedColumn = !Epn.jd(modifiedColumn);
@@ -432,11 +432,11 @@ namespace kwo170n
             return differences;
         }
 
-        private string BuildInsertSql(EgF cacheTable, EgF sourceTable, ERv<ERj> keys)
+        private string BuildInsertSql(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys)
         {
             EFZ select = new EFZ((njv)null);
             select.Wh(sourceTable);
-            ERv<ERj> selectedColumns = new ERv<ERj>();
+            CloneableList<ERj> selectedColumns = new CloneableList<ERj>();
             selectedColumns.Add(new Egi());
             select.Wd(selectedColumns);
             select.Wj(BuildKeyFilter(keys));
@@ -448,7 +448,7 @@ namespace kwo170n
             return writer.L() as string;
         }
 
-        private string BuildDeleteSql(EgF cacheTable, ERv<ERj> keys)
+        private string BuildDeleteSql(EgF cacheTable, CloneableList<ERj> keys)
         {
             ERZ delete = new ERZ((njv)null);
             delete.Wh(cacheTable);
@@ -462,7 +462,7 @@ namespace kwo170n
         /// Copies each record's rows from the source into the cache, matching on the key values. A
         /// new command is created for each record, while the parameter objects are reused.
         /// </summary>
-        private int InsertRecords(EgF cacheTable, EgF sourceTable, ERv<ERj> keys, ng<Ye> records)
+        private int InsertRecords(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys, ng<Ye> records)
         {
             int rowsAffected = 0;
             ESp parameters = new ESp();
@@ -493,7 +493,7 @@ namespace kwo170n
         /// Tries to copy each orphan row from the source. When nothing is inserted, the row is
         /// absent there, so it is deleted from the cache instead.
         /// </summary>
-        private int ReplaceOrDeleteRecords(EgF cacheTable, EgF sourceTable, ERv<ERj> keys, ng<Ye> records)
+        private int ReplaceOrDeleteRecords(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys, ng<Ye> records)
         {
             int rowsAffected = 0;
             ESp parameters = new ESp();
@@ -531,7 +531,7 @@ namespace kwo170n
             return rowsAffected;
         }
 
-        private ERQ BuildKeyFilter(ERv<ERj> keys)
+        private ERQ BuildKeyFilter(CloneableList<ERj> keys)
         {
             ERQ filter = null;
             for (int index = 0; index < keys.v(); index++)
@@ -554,7 +554,7 @@ namespace kwo170n
         /// A level of -1 always logs. Any other level logs only when it is at or below the
         /// connection's configured level.
         /// </summary>
-        private void LogRecord(string format, ERv<ERj> keys, Ye record, int level)
+        private void LogRecord(string format, CloneableList<ERj> keys, Ye record, int level)
         {
             if (level == -1 || level <= m_state.f.mt())
             {

@@ -1627,7 +1627,7 @@ namespace kwo170n {
         private String ResolveCriteriaValue(EFC query, String columnName, ESp parameters, bool useName) {
             string name = columnName;
             string alias = columnName;
-            ERH<ERj> enumerator = (ERH<ERj>)query.nt().g();
+            CloneableListEnumerator<ERj> enumerator = (CloneableListEnumerator<ERj>)query.nt().g();
             try {
                 while (enumerator.MoveNext()) {
                     ERj column = (ERj)enumerator.i;

@@ -402,7 +402,7 @@ namespace kwo170n
 				{
 					string selectCommand = nuS.N(handle, localHandle, query);
 					handle.f(selectCommand, false);
-					using (ERH<ESH> enumerator = parameters.g())
+					using (CloneableListEnumerator<ESH> enumerator = parameters.g())
 					{
 						while (enumerator.MoveNext())
 						{
