@@ -54,7 +54,7 @@ namespace kwo170n
 		protected override void InitializeBatching()
 		{
 			batchCommands=new System.Collections.Generic.List<System.Data.IDbCommand>();
-			System.ICloneable mode=kwo170n.EuR.A.L(kwo170n.ESS.u, (string)null) as System.ICloneable;
+			System.ICloneable mode=kwo170n.ProcessOptions.A.L(kwo170n.OptionKey.u, (string)null) as System.ICloneable;
 			System.Data.Common.DbConnection connection=GetConnection();
 			// Batch helpers are only created for nSn connections; with any other connection
 			// batchState.h stays unset.

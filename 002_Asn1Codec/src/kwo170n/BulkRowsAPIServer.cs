@@ -148,7 +148,7 @@ namespace kwo170n
 				{
 					// Parameters are bound before execution, and dates are written in ISO form,
 					// for example 2020-01-31T13:05:00.000+01:00.
-					nLj.D(query, parameters, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+					nLj.D(query, parameters, ProcessOptions.A.L(OptionKey.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 					entry.TableConnection.ExecuteQuery(new ESa(query, 1), parameters, -100).Close();
 				}
 				catch (Exception ex)
@@ -213,7 +213,7 @@ namespace kwo170n
 				EFX query = EFX.m(sql);
 				try
 				{
-					nLj.D(query, parameters, EuR.A.L(ESS.Rx, (string)null));
+					nLj.D(query, parameters, ProcessOptions.A.L(OptionKey.Rx, (string)null));
 					entry.TableConnection.ExecuteQuery(new ESa(query, 1), parameters, 0).Close();
 				}
 				catch (Exception ex)

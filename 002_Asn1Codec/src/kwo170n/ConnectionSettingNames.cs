@@ -384,9 +384,9 @@ namespace kwo170n
 		public const string Ux = "MaxThreads";
 
 		/// <summary>
-		/// Uy is built at type initialization by calling EuR.A.L, so unlike the constants it is a
+		/// Uy is built at type initialization by calling ProcessOptions.A.L, so unlike the constants it is a
 		/// static field read at run time.
 		/// </summary>
-		public static string Uy = EuR.A.L(ESS.FT, "QueryPassthrough");
+		public static string Uy = ProcessOptions.A.L(OptionKey.FT, "QueryPassthrough");
 	}
 }

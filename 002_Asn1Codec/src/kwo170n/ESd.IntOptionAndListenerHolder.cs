@@ -1,11 +1,11 @@
 namespace kwo170n
 {
-	public partial class ESd
+	public partial class OptionSet
 	{
 		/// <summary>
 		/// The option as an int with a default, as v(key) reads it without one.
 		/// </summary>
-		public int v(ESS key, int defaultValue)
+		public int v(OptionKey key, int defaultValue)
 		{
 			return GetInt(key, defaultValue);
 		}

@@ -10,7 +10,7 @@ namespace kwo170n {
         public const int M = 4;
         public const int x = 7;
 
-        private ESd.t state = new ESd.t();
+        private OptionSet.t state = new OptionSet.t();
 
         public Edv()
         {

@@ -38,7 +38,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 
 		if (!Epn.jd(exportProvider))
 		{
-			nTw builder = (nTw)nTw.K(EuR.A.Q(ESS.FQ));
+			nTw builder = (nTw)nTw.K(ProcessOptions.A.Q(OptionKey.FQ));
 			// For exports, the inner select statement is rebuilt and used as the query.
 			R = EFX.m(builder.qf(exportStatement.w()));
 		}

@@ -208,7 +208,7 @@ namespace kwo170n
 			// when none is set; precision is then held no larger than the size.
 			if (isRequired && Epn.Fb("string", dataType))
 			{
-				int maxLength = EuR.A.v(ESS.Fs);
+				int maxLength = ProcessOptions.A.v(OptionKey.Fs);
 				if (maxLength > 0)
 				{
 					columnSize = MathMinProxy.j(maxLength, columnSize, 977, 931);
@@ -451,7 +451,7 @@ namespace kwo170n
 
 			// Without a suffix, a configured delimiter cuts the name at its first occurrence; an
 			// empty setting leaves the name unchanged.
-			string delimiter = EuR.A.L(ESS.QC, "");
+			string delimiter = ProcessOptions.A.L(OptionKey.QC, "");
 			if (!StringEqualsProxy.Q<string, string>(delimiter, "", 430, 404))
 			{
 				var index = MelmeTro.OdataOps.DeleteTable.t<string, string>(tableName, delimiter, 327, 269);

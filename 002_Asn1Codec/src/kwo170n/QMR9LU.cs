@@ -994,7 +994,7 @@ namespace kwo170n {
                     }
                 }
             }
-            nLj.D(R, l, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+            nLj.D(R, l, ProcessOptions.A.L(OptionKey.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
         }
 
         protected internal virtual EgF px()
@@ -1060,7 +1060,7 @@ namespace kwo170n {
                         value = defaultValue == null ? null : ((EgX)defaultValue).v();
                     }
                     ESH boundParameter = new ESH(name, value);
-                    boundParameter.f(EuR.A.i(ESS.Fb, new string[0]));
+                    boundParameter.f(ProcessOptions.A.i(OptionKey.Fb, new string[0]));
                     boundParameters.Add(boundParameter);
                 }
             }

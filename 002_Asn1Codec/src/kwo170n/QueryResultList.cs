@@ -14,7 +14,7 @@ namespace kwo170n
         {
             this.queryState = new Lp.PendingQueryResults();
             // The limit defaults to 5. A value of 0 or less disables releasing.
-            this.memoryLimit = EuR.A.v(ESS.FV, 5);
+            this.memoryLimit = ProcessOptions.A.v(OptionKey.FV, 5);
             this.queryState.h = new ng<ReleasableResult>();
             this.queryState.O = 0;
         }

@@ -17,7 +17,7 @@ namespace kwo170n
 		public ReplicateColumnBinder(nuT connection, EgF table)
 		{
 			this.context.t = connection.N().j;
-			this.context.P = connection.N().dmi || EuR.A.i(ESS.Qx);
+			this.context.P = connection.N().dmi || ProcessOptions.A.i(OptionKey.Qx);
 			this.context.j = connection;
 			tableName = table;
 			reportedColumns = new nn<string, int>();

@@ -58,12 +58,12 @@ protected internal override void to()
 }
 
 /// <summary>
-/// Table auto-caching fails fast when the provider reports no entries for ESS.RC, before any work
+/// Table auto-caching fails fast when the provider reports no entries for OptionKey.RC, before any work
 /// is done. The message is logged and then thrown.
 /// </summary>
 protected internal override void tn()
 {
-	if (cacheMode == CacheModeAutoCacheTables && EuR.A.i(ESS.RC, new string[0]).Length == 0)
+	if (cacheMode == CacheModeAutoCacheTables && ProcessOptions.A.i(OptionKey.RC, new string[0]).Length == 0)
 	{
 		A.et(ProviderMessages.f("Auto Cache is not supported in this provider unless you also set CacheQueryResult. This is because incremental updates are not possible.", new object[0]), 1);
 		throw new ua("SelectStatement", "Auto Cache is not supported in this provider unless you also set CacheQueryResult. This is because incremental updates are not possible.");
@@ -79,7 +79,7 @@ protected internal override IResultCursor td()
 {
 	EFX query;
 	IResultCursor result;
-	if (ColumnFlagBits.K(F) && !EuR.A.f(ESS.Qw, false))
+	if (ColumnFlagBits.K(F) && !ProcessOptions.A.f(OptionKey.Qw, false))
 	{
 		query = BuildQuery();
 		return new nau(new ng<IScriptItem>(), query.Q(), A, this);
@@ -104,7 +104,7 @@ protected internal override IResultCursor td()
 	}
 	// This path returns a single placeholder row ("X") wrapped around a query built with mode
 	// "Disable", not rows from the provider.
-	if (!EuR.A.f(ESS.RZ, false) && R.a() != null && StringEqualsProxy.Q<string, string>(((ERE)R.a()).E(), "", 579, 633))
+	if (!ProcessOptions.A.f(OptionKey.RZ, false) && R.a() != null && StringEqualsProxy.Q<string, string>(((ERE)R.a()).E(), "", 579, 633))
 	{
 		ng<IScriptItem> rows = new ng<IScriptItem>();
 		IScriptItem row = (IScriptItem)nBk.y();

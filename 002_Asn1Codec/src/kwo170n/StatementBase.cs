@@ -362,7 +362,7 @@ namespace kwo170n
 		{
 			if (processor == null)
 			{
-				object processorType = EuR.A.L(ESS.a);
+				object processorType = ProcessOptions.A.L(OptionKey.a);
 				if (processorType != null)
 				{
 					processor = (nLa)Hj.S<Type>((Type)processorType, 1009, 953);
@@ -422,7 +422,7 @@ namespace kwo170n
 		{
 			try
 			{
-				return nTw.K(EuR.A.L(ESS.FQ, "Sqlite")) as nTw;
+				return nTw.K(ProcessOptions.A.L(OptionKey.FQ, "Sqlite")) as nTw;
 			}
 			catch (Exception ex)
 			{
@@ -432,7 +432,7 @@ namespace kwo170n
 
 		private static EEX LoadExtensions()
 		{
-			var names = EuR.A.i(ESS.FD, new string[0]) as string[];
+			var names = ProcessOptions.A.i(OptionKey.FD, new string[0]) as string[];
 			return EEX.y(names) as EEX;
 		}
 
@@ -470,7 +470,7 @@ namespace kwo170n
 			bool changed = false;
 			if (!Connection.w() && Query.Q() != null)
 			{
-				var rewriter = nYB.X((nYB)EuR.A.L(ESS.l)) as nYB;
+				var rewriter = nYB.X((nYB)ProcessOptions.A.L(OptionKey.l)) as nYB;
 				if (rewriter == null)
 				{
 					rewriter = new nYB();
@@ -479,7 +479,7 @@ namespace kwo170n
 				changed |= rewriter.O(Query);
 				// When this setting is on, the query is regenerated in the SQLite dialect, and
 				// SetQuery binds the parameters again.
-				if (EuR.A.f(ESS.h, false))
+				if (ProcessOptions.A.f(OptionKey.h, false))
 				{
 					string sql = CreateDialect().qf(Query.Q()) as string;
 					SetQuery(EFX.m(sql));
@@ -515,7 +515,7 @@ namespace kwo170n
 			// Binding is skipped while preparing and for execute modes that ColumnFlagBits.K accepts.
 			if (!preparing && !ColumnFlagBits.K(ExecuteMode))
 			{
-				nLj.D(Query, Parameters, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+				nLj.D(Query, Parameters, ProcessOptions.A.L(OptionKey.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 			}
 		}
 

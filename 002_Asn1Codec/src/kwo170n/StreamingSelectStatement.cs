@@ -51,7 +51,7 @@ protected internal override void tn()
 protected internal override void tq()
 {
 	base.tq();
-	if (R.a() != null && R.a().nV().v() > 0 && !EuR.A.i(ESS.Fa))
+	if (R.a() != null && R.a().nV().v() > 0 && !ProcessOptions.A.i(OptionKey.Fa))
 	{
 		nvB.w(402);
 	}
@@ -95,7 +95,7 @@ public override bool tG()
 
 	// Either marks F = 2, or rewrites the statement from the builder and reports that the tables
 	// changed.
-	if (!A.w() && EuR.A.f(ESS.Y, true) && R.a() != null && R.a().nU() != null && R.a().nU().np())
+	if (!A.w() && ProcessOptions.A.f(OptionKey.Y, true) && R.a() != null && R.a().nU() != null && R.a().nU().np())
 	{
 		EEa source = R.a().nU().nn();
 		if (((EgX)source).J() == EgC.F && !((EgX)source).S(true))
@@ -133,7 +133,7 @@ public override void kV(EFX c)
 	try
 	{
 		// Resolution errors here are downgraded to a warning so that the select still runs.
-		if (!A.w() && EuR.A.f(ESS.FC, false) && x != null && !Epn.jd(x.f()))
+		if (!A.w() && ProcessOptions.A.f(OptionKey.FC, false) && x != null && !Epn.jd(x.f()))
 		{
 			EFX resolved = (EFX)nLw.T(c, this);
 			if (!EwT.t<object, object>(resolved, c, 7, 58))

@@ -11,7 +11,7 @@ namespace kwo170n
   /// The members are contiguous from 0 to 95, so a value can be range-checked against the first and
   /// last member.
   /// </summary>
-  public enum ESS
+  public enum OptionKey
   {
     w = 0,
     F = 1,

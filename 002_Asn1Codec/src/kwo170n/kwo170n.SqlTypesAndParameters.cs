@@ -516,16 +516,16 @@ namespace kwo170n
 		/// absent or holds a value of another type; primary keys default to an empty array and the
 		/// open type to an empty string.
 		/// </summary>
-		public ESg(ESd hashtable)
+		public ESg(OptionSet hashtable)
 		{
-			sepByColumn	= hashtable.GetBool(ESS.RV, false);
-			indexInfo			= hashtable.GetBool(ESS.Rp, false);
-			uniqueKeyInfo			= hashtable.GetStrings(ESS.Fb, new String[0]);
-			primaryKeyInfo			= hashtable.GetStrings(ESS.Ru);
-			file1			= hashtable.GetBool(ESS.Fa, false);
-			file2	= hashtable.GetBool(ESS.Fh, false);
-			openType	= hashtable.GetString(ESS.RN);
-			extended 			= hashtable.GetBool(ESS.QI, false);
+			sepByColumn	= hashtable.GetBool(OptionKey.RV, false);
+			indexInfo			= hashtable.GetBool(OptionKey.Rp, false);
+			uniqueKeyInfo			= hashtable.GetStrings(OptionKey.Fb, new String[0]);
+			primaryKeyInfo			= hashtable.GetStrings(OptionKey.Ru);
+			file1			= hashtable.GetBool(OptionKey.Fa, false);
+			file2	= hashtable.GetBool(OptionKey.Fh, false);
+			openType	= hashtable.GetString(OptionKey.RN);
+			extended 			= hashtable.GetBool(OptionKey.QI, false);
 			// These three are not read from the option set; every new instance starts recursive,
 			// with an empty original open type and no option.
 			isRecursive		= true;
@@ -578,19 +578,19 @@ namespace kwo170n
 
 namespace kwo170n
 {
-	public partial class ESd
+	public partial class OptionSet
 	{
 		/// <summary>
 		/// Adds the value only when the key is absent, so the first value given for a key wins and
 		/// later With calls for that key have no effect; returns this so calls can be chained.
 		/// </summary>
-		public ESd With(ESS key, Object value)
+		public OptionSet With(OptionKey key, Object value)
 		{
 			PutIfAbsent(key, value);
 			return this;
 		}
 
-		public string GetString(ESS key)
+		public string GetString(OptionKey key)
 		{
 			return this.GetString(key, "");
 		}
@@ -599,7 +599,7 @@ namespace kwo170n
 		/// A value of another type under the key is treated as missing and the default is returned,
 		/// not converted.
 		/// </summary>
-		public string GetString(ESS key, string defaultValue) {
+		public string GetString(OptionKey key, string defaultValue) {
 			Object value = Lookup(key);
 			
 			if (value is string)
@@ -612,12 +612,12 @@ namespace kwo170n
 			}
 		}
 
-		public string[] GetStrings(ESS key)
+		public string[] GetStrings(OptionKey key)
 		{
 			return this.GetStrings(key, new String[0]);
 		}
 
-		public string[] GetStrings(ESS key, string[] defaultValue)
+		public string[] GetStrings(OptionKey key, string[] defaultValue)
 		{
 			Object value = Lookup(key);
 			if (value is string[])
@@ -630,12 +630,12 @@ namespace kwo170n
 			}
 		}
 
-		public bool GetBool(ESS key)
+		public bool GetBool(OptionKey key)
 		{
 			return GetBool(key, false);
 		}
 
-		public bool GetBool(ESS key, bool defaultValue)
+		public bool GetBool(OptionKey key, bool defaultValue)
 		{
 			Object value = Lookup(key);
 			
@@ -652,12 +652,12 @@ namespace kwo170n
 		/// <summary>
 		/// Returns -1 when the key is absent or does not hold an int.
 		/// </summary>
-		public int GetInt(ESS key)
+		public int GetInt(OptionKey key)
 		{
 			return GetInt(key, -1);
 		}
 
-		public int GetInt(ESS key, int defaultValue)
+		public int GetInt(OptionKey key, int defaultValue)
 		{
 			Object value = Lookup(key);
 			
@@ -671,43 +671,43 @@ namespace kwo170n
 			}
 		}
 
-		public Object Get(ESS key)
+		public Object Get(OptionKey key)
 		{
 			return this.Lookup(key);
 		}
 
 		// The short names the callers use for the getters above.
-		public string Q(ESS key)
+		public string Q(OptionKey key)
 		{
 			return GetString(key);
 		}
 
-		public string L(ESS key, string defaultValue)
+		public string L(OptionKey key, string defaultValue)
 		{
 			return GetString(key, defaultValue);
 		}
 
-		public string[] J(ESS key)
+		public string[] J(OptionKey key)
 		{
 			return GetStrings(key);
 		}
 
-		public string[] i(ESS key, string[] defaultValue)
+		public string[] i(OptionKey key, string[] defaultValue)
 		{
 			return GetStrings(key, defaultValue);
 		}
 
-		public bool i(ESS key)
+		public bool i(OptionKey key)
 		{
 			return GetBool(key);
 		}
 
-		public bool f(ESS key, bool defaultValue)
+		public bool f(OptionKey key, bool defaultValue)
 		{
 			return GetBool(key, defaultValue);
 		}
 
-		public int v(ESS key)
+		public int v(OptionKey key)
 		{
 			return GetInt(key);
 		}
@@ -726,17 +726,17 @@ namespace kwo170n
 		/// Copies every entry from specs, overwriting keys already present here, unlike With, which
 		/// keeps the existing value.
 		/// </summary>
-		public void AddAll(ESd specs)
+		public void AddAll(OptionSet specs)
 		{
 			a it = (a)specs.entries.c();
 			while (it.l())
 			{
-				ESS key = (ESS)it.A();
+				OptionKey key = (OptionKey)it.A();
 				this.entries.t(key, specs.entries.e(key));
 			}
 		}
 
-		private void PutIfAbsent(ESS key, Object value)
+		private void PutIfAbsent(OptionKey key, Object value)
 		{
 			if (!OrdinalKeyList.b<object, Hashtable>(this.entries, key, 273, 'ĕ'))
 				this.entries.t(key, value);
@@ -745,7 +745,7 @@ namespace kwo170n
 		/// <summary>
 		/// Returns null both for a missing key and for a key stored with a null value.
 		/// </summary>
-		private Object Lookup(ESS key)
+		private Object Lookup(OptionKey key)
 		{
 			Object ret;
 			if (OrdinalKeyList.b<object, Hashtable>(this.entries, key, 278, 'Ē'))
@@ -759,7 +759,7 @@ namespace kwo170n
 			return ret;
 		}
 
-		private nn<ESS, object> entries = new nn<ESS, object>();
+		private nn<OptionKey, object> entries = new nn<OptionKey, object>();
 	}
 }
 

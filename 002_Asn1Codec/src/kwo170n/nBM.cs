@@ -413,8 +413,8 @@ namespace kwo170n
 		private static EEi CreateDialect()
 		{
 			object dialect = EEi.dou;
-			string quotePrefix = EuR.A.L(ESS.FM, (string)null) as string;
-			string quoteSuffix = EuR.A.L(ESS.FN, (string)null) as string;
+			string quotePrefix = ProcessOptions.A.L(OptionKey.FM, (string)null) as string;
+			string quoteSuffix = ProcessOptions.A.L(OptionKey.FN, (string)null) as string;
 			if (quotePrefix != null && quoteSuffix != null)
 			{
 				dialect = new EEi(RvB.J<string, string, string>(quotePrefix, "%s", quoteSuffix, '̆', 816), "@", true, false, true, false, false);
@@ -423,7 +423,7 @@ namespace kwo170n
 			{
 				try
 				{
-					string driverName = EuR.A.Q(ESS.FQ) as string;
+					string driverName = ProcessOptions.A.Q(OptionKey.FQ) as string;
 					nTw driver = (nTw)nTw.K(driverName);
 					dialect = driver.u();
 				}

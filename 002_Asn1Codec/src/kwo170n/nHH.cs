@@ -377,10 +377,10 @@ namespace kwo170n
 		private static EFX ApplyFunctionFilter(EFX query, nHp filter)
 		{
 			query = (EFX)query.nY();
-			ESd options = new ESd();
-			options.a(ESS.Rs, (object)true);
-			options.a(ESS.RV, (object)true);
-			options.a(ESS.QI, (object)true);
+			OptionSet options = new OptionSet();
+			options.a(OptionKey.Rs, (object)true);
+			options.a(OptionKey.RV, (object)true);
+			options.a(OptionKey.QI, (object)true);
 			object settings = options.v();
 			njF visitor = new njF(query, filter, settings as ESg);
 			visitor.O(query);

@@ -62,7 +62,7 @@ namespace kwo170n {
       if (n.N(q))
         return;
       object schema = n.S();
-      bool flag = EuR.A.f(ESS.Fj, false);
+      bool flag = ProcessOptions.A.f(OptionKey.Fj, false);
       // When the setting is on, the CREATE TABLE is built here from column types; otherwise a
       // schema-only select fills the cache instead.
       if (flag) {

@@ -123,7 +123,7 @@ namespace kwo170n
 	            }
 
 	            // Consider prefix cache modifications
-	            if (EuR.A.i(ESS.QN))
+	            if (ProcessOptions.A.i(OptionKey.QN))
 	            {
 	                // Map view column names to their internal column names
 	                nn<string, nn<string, string>> tableColumns = new nn<string, nn<string, string>>();
@@ -188,7 +188,7 @@ namespace kwo170n
 	                        DateTime date = (DateTime) value;
 	                        // When this option is on, DateTime values are written as text in the
 	                        // form yyyy-MM-dd HH:mm:ss, for example 2000-01-31 13:05:09.
-	                        if (EuR.A.f(ESS.RY, true))
+	                        if (ProcessOptions.A.f(OptionKey.RY, true))
 	                        {
 	                            EHa formatter = new EHa(date);
 	                            text = formatter.w("yyyy-MM-dd HH:mm:ss", true);
@@ -2108,7 +2108,7 @@ namespace kwo170n
         public static bool K(string tableName, string extraList)
         {
             object list =
-                EuR.A.Q(ESS.FZ);
+                ProcessOptions.A.Q(OptionKey.FZ);
 
             if (extraList != null && StringEqualsProxy.Q<string, string>(extraList, "", 53, 15) == false)
             {

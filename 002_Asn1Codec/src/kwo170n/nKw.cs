@@ -673,7 +673,7 @@ namespace kwo170n {
 		private string TranslateQuery(ERE query) {
 			string sql;
 			try {
-				sql = nTw.K(EuR.A.Q(ESS.FQ)).qf(query);
+				sql = nTw.K(ProcessOptions.A.Q(OptionKey.FQ)).qf(query);
 			}
 			catch (Exception ex) {
 				throw new ua("", vk.L(ex));

@@ -15,8 +15,8 @@ namespace kwo170n
 		/// </summary>
 		public nLL(ESn[] b)
 		{
-			pseudoColumnNames = EuR.A.i(ESS.Fg, null as String[]);
-			functionPseudoColumnNames = EuR.A.i(ESS.Fp, null as String[]);
+			pseudoColumnNames = ProcessOptions.A.i(OptionKey.Fg, null as String[]);
+			functionPseudoColumnNames = ProcessOptions.A.i(OptionKey.Fp, null as String[]);
 			// A null or empty column array disables the metadata check.
 			Boolean empty = b == null || !(b.Length > 0);
 			if (!empty)

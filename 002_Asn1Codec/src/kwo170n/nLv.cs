@@ -238,7 +238,7 @@ namespace kwo170n
 		/// </summary>
 		public static String C(System.DateTime d, CultureInfo c)
 		{
-			Object formats = EuR.A.J(ESS.Fb);
+			Object formats = ProcessOptions.A.J(OptionKey.Fb);
 			String format = (formats is String[] && ((formats as String[]).Length > 0)) ?
 					(formats as String[])[0] : DefaultDateTimeFormat;
 			String text = d.ToString(format, (IFormatProvider)c);

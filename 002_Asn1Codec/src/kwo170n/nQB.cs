@@ -163,9 +163,9 @@ namespace kwo170n
             }
             else
             {
-                if (EuR.A.v(ESS.QV) > -1)
+                if (ProcessOptions.A.v(OptionKey.QV) > -1)
                 {
-                    result = EuR.A.v(ESS.QV);
+                    result = ProcessOptions.A.v(OptionKey.QV);
                 }
                 else
                 {
@@ -193,9 +193,9 @@ namespace kwo170n
             }
             else
             {
-                if (EuR.A.v(ESS.Qs) > -1)
+                if (ProcessOptions.A.v(OptionKey.Qs) > -1)
                 {
-                    result = EuR.A.v(ESS.Qs);
+                    result = ProcessOptions.A.v(OptionKey.Qs);
                 }
                 else
                 {

@@ -63,15 +63,15 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Looks up the object name in the global EuR.d table. On a match, a holds the resolved
+        /// Looks up the object name in the global ProcessOptions.d table. On a match, a holds the resolved
         /// entry and the subclass calls it instead of resolving a table or stored query.
         /// </summary>
         protected internal void f()
         {
             this.a = null;
-            if (EuR.d != null && OrdinalKeyList.b<object, Hashtable>(EuR.d, this.dkh, 744, 'ˬ'))
+            if (ProcessOptions.d != null && OrdinalKeyList.b<object, Hashtable>(ProcessOptions.d, this.dkh, 744, 'ˬ'))
             {
-                this.a = (nRM)vn.fw(EuR.d.e((string)this.dkh));
+                this.a = (nRM)vn.fw(ProcessOptions.d.e((string)this.dkh));
             }
         }
 

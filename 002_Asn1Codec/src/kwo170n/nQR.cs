@@ -145,7 +145,7 @@ internal class nQR : nQE
 				X(R);
 			}
 		}
-		else if (!WM() && !EuR.A.f(ESS.j, false))
+		else if (!WM() && !ProcessOptions.A.f(OptionKey.j, false))
 		{
 			K = BuildKeySelectQuery();
 			if (K == null)
@@ -445,7 +445,7 @@ internal class nQR : nQE
 		try
 		{
 			keys = RunQuery((EFX)K, l as ESp);
-			result = EuR.A.i(ESS.FK) ? ExecuteWithTempTable(keys) : ExecuteForEachRow(keys, null);
+			result = ProcessOptions.A.i(OptionKey.FK) ? ExecuteWithTempTable(keys) : ExecuteForEachRow(keys, null);
 		}
 		finally
 		{

@@ -265,8 +265,8 @@ if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 if(table!=null){parameters.R("TableName",table);}
 ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
-bool supportsSchema=EuR.A.i(ESS.QR);
-bool supportsCatalog=EuR.A.i(ESS.QF);
+bool supportsSchema=ProcessOptions.A.i(OptionKey.QR);
+bool supportsCatalog=ProcessOptions.A.i(OptionKey.QF);
 // Counts the columns seen so far in each index name, so each column's position in its index
 // increases within that index.
 nn<string,int> indexCounts=new nn<string,int>();
@@ -415,7 +415,7 @@ object result=null;
 object statement=query.y();
 // Parameter values are bound into the statement unless ColumnFlagBits.K(options) says otherwise; dates are
 // formatted with the configured pattern, or an ISO-like pattern with an offset by default.
-if(!ColumnFlagBits.K(options)){nLj.D(statement as EFX,parameters,EuR.A.L(ESS.Rx,"yyyy-MM-dd'T'HH:mm:ss.fffzzz"));}
+if(!ColumnFlagBits.K(options)){nLj.D(statement as EFX,parameters,ProcessOptions.A.L(OptionKey.Rx,"yyyy-MM-dd'T'HH:mm:ss.fffzzz"));}
 if((statement as EFX).E()!=null){
 result=SendTableCreate(query);
 }else if((statement as EFX).T()!=null){
@@ -456,12 +456,12 @@ throw ProviderMessages.T("600","This provider does not support testing connectio
 }// TestConnection
 
 /// <summary>
-/// The connect script runs only when EuR reports the Qh capability, and only after the lower
+/// The connect script runs only when ProcessOptions reports the Qh capability, and only after the lower
 /// provider has connected.
 /// </summary>
 public override void Connect(){
 if(this.Y!=null){this.Y.Connect();}
-if(EuR.A.i(ESS.Qh)){
+if(ProcessOptions.A.i(OptionKey.Qh)){
 string scriptName="sys_connect.rsd";
 if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=Epn.T(j.mR(),scriptName);
@@ -514,8 +514,8 @@ internal ESn[] S(string tableName,ng<IScriptItem> rows,bool includeHidden){
 ng<ESn> columns=new ng<ESn>();
 ng<ESn> hiddenColumns=new ng<ESn>();
 int ordinal=0;
-bool supportsSchema=EuR.A.i(ESS.QR);//Supported schema.
-bool supportsCatalog=EuR.A.i(ESS.QF);//Supported catalog.
+bool supportsSchema=ProcessOptions.A.i(OptionKey.QR);//Supported schema.
+bool supportsCatalog=ProcessOptions.A.i(OptionKey.QF);//Supported catalog.
 // When Normalizeschema is on, a row whose Normalized value parses as false is treated as hidden; a
 // blank value keeps the column visible.
 bool normalizeSchema=j.m("Normalizeschema",false);
@@ -625,7 +625,7 @@ ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<ISc
 nk deletedUnsupported=new nk();
 // Tables named in the RR setting are marked with SupportGetDeleted false even when their row says
 // true.
-string[] names=EuR.A.J(ESS.RR) as string[];
+string[] names=ProcessOptions.A.J(OptionKey.RR) as string[];
 for(int index=0;index<names.Length;index++){
 deletedUnsupported.R(Http2ConnectionState.T<string>(names[index],220,'û'),(object)true);
 }
@@ -679,7 +679,7 @@ parameters.R("table",createTable.E());
 parameters.R("query",((EFX)query).C());
 SpecifyColumns(parameters,createTable.B(),false);
 bool supported=false;
-string[] operations=EuR.A.i(ESS.RR,new string[]{"FULL"}) as string[];
+string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
 string operation=SE.V<string>(operations[index],762,714);
 if(Epn.Fb("CREATE",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
@@ -722,7 +722,7 @@ nk parameters=new nk();
 parameters.R("table",dropTable.E());
 parameters.R("query",((EFX)query).C());
 bool supported=false;
-string[] operations=EuR.A.i(ESS.RR,new string[]{"FULL"}) as string[];
+string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
 string operation=SE.V<string>(operations[index],230,214);
 if(Epn.Fb("DROP",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
@@ -775,7 +775,7 @@ case ERn.B: parameters.R("alteroption","DROP COLUMN");break;
 // failure cannot occur there.
 SpecifyColumns(parameters,alteration.K(),alteration.S()==ERn.B);
 bool supported=false;
-string[] operations=EuR.A.i(ESS.RR,new string[]{"FULL"}) as string[];
+string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
 string operation=SE.V<string>(operations[index],926,942);
 if(Epn.Fb("ALTER",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
@@ -926,11 +926,11 @@ parameters.R("TableName",table);
 parameters.R(fileNameKey,Epn.T(j.mR(),fileName));
 // A blank schema or catalog is taken from the connection properties, and is only sent when the
 // provider supports it.
-if(EuR.A.i(ESS.QR)){// SupportedSchema
+if(ProcessOptions.A.i(OptionKey.QR)){// SupportedSchema
 if(Epn.jd(schema)){schema=j.GetConnectionProperty("schema");}
 parameters.R("SchemaName",schema);
 }
-if(EuR.A.i(ESS.QF)){// SupportedCatalog
+if(ProcessOptions.A.i(OptionKey.QF)){// SupportedCatalog
 if(Epn.jd(catalog)){catalog=j.GetConnectionProperty("catalog");}
 parameters.R("CatalogName",catalog);
 }

@@ -264,10 +264,10 @@ itemheaders3.R(element,item2.YY(element));
 }
 // The catalog and schema are reset to the connection's names when the caller gave none or the
 // related setting is off, and the reset stays in effect for later parameters.
-if (Epn.jd(catalog) || !EuR.A.f(ESS.QF, false)) {
+if (Epn.jd(catalog) || !ProcessOptions.A.f(OptionKey.QF, false)) {
 catalog = j.GetCatalogName();
 }
-if (Epn.jd(schema) || !EuR.A.f(ESS.QR, false)) {
+if (Epn.jd(schema) || !ProcessOptions.A.f(OptionKey.QR, false)) {
 schema = j.GetSchemaName();
 }
 cparams.Add(nwZ.x(catalog, schema, currentTable, name, direction, dtype, colSize, null, desc, ordinal++, itemheaders3));
@@ -293,7 +293,7 @@ EFX sc = query.y() as EFX;
 // any work is done.
 this.CheckUpdatableView(sc);
 if (!ColumnFlagBits.K(methodtype)) {
-nLj.D(sc, connectionProperties, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+nLj.D(sc, connectionProperties, ProcessOptions.A.L(OptionKey.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 }
 int rst = query.P();
 string name = nTv.E(sc,rst);
@@ -803,7 +803,7 @@ string currentCatalog = j.GetCatalogName();
 string currentSchema = j.GetSchemaName();
 // Which catalog and schema pairs are searched depends on the two metadata settings; when both are
 // off, only the connection's current pair is searched.
-if (EuR.A.i(ESS.QF) && EuR.A.i(ESS.QR)) {
+if (ProcessOptions.A.i(OptionKey.QF) && ProcessOptions.A.i(OptionKey.QR)) {
 string[] catalogs = j.C() as string[];
 int jMax = (catalogs == null) ? 1 : catalogs.Length;
 for (int k=0; k<jMax; k++) {
@@ -825,7 +825,7 @@ catalogsandschemas.Add(schem);
 }
 }
 }
-else if (EuR.A.i(ESS.QF)) {
+else if (ProcessOptions.A.i(OptionKey.QF)) {
 string[] catalogs = j.C() as string[];
 if (catalogs != null && catalogs.Length > 0) {
 foreach (string tcatalog in catalogs) {
@@ -836,7 +836,7 @@ catalogsandschemas.Add(new ESj(tcatalog,currentSchema,null));
 }
 }
 }
-else if (EuR.A.i(ESS.QR)) {
+else if (ProcessOptions.A.i(OptionKey.QR)) {
 string tcatalog = currentCatalog;
 ESj[] schemas = j.B(currentCatalog) as ESj[];
  for (int i = 0; schemas != null && i < schemas.Length; i++) {

@@ -584,7 +584,7 @@ namespace kwo170n
                 try
                 {
                     base.D = true;
-                    string connectionProperty = EuR.A.Q(ESS.QK);
+                    string connectionProperty = ProcessOptions.A.Q(OptionKey.QK);
                     // Only the setting values "*" and "Always" can require OAuth. "Always" skips
                     // the query against GetOAuthAccessToken, while "*" requires the query to
                     // return a non-empty result.
@@ -808,7 +808,7 @@ namespace kwo170n
                 object connectionProperty = ReadProperty("oauthclientid");
                 object connectionProperty2 = ReadProperty("oauthclientsecret");
                 bool hasJwtCert = !Epn.jd(ReadProperty("oauthjwtcert"));
-                bool allowWithoutClient = EuR.A.i(ESS.FY);
+                bool allowWithoutClient = ProcessOptions.A.i(OptionKey.FY);
                 // Client id and secret are required unless the provider allows a missing client or
                 // a JWT certificate is configured. Even then, a provider that declares auth
                 // properties returns quietly instead of throwing.
@@ -1049,13 +1049,13 @@ namespace kwo170n
 
         private bool HasAuthProperties()
         {
-            string authProperties = EuR.A.Q(ESS.Qa);
+            string authProperties = ProcessOptions.A.Q(OptionKey.Qa);
             return !Epn.jd(authProperties);
         }
 
         private bool IsAnyAuthPropertySet()
         {
-            string authProperties = EuR.A.Q(ESS.Qa);
+            string authProperties = ProcessOptions.A.Q(OptionKey.Qa);
             bool result;
             if (!Epn.jd(authProperties))
             {

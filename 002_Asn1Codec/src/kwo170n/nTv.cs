@@ -295,7 +295,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// The schema info is built once. It falls back to "APIServer" when the ESS.QR option is
+		/// The schema info is built once. It falls back to "APIServer" when the OptionKey.QR option is
 		/// set or no schema name is configured.
 		/// </summary>
 		protected internal FOg a()
@@ -303,7 +303,7 @@ namespace kwo170n
 			  System.Object name;
 			if (schemaInfo == null)
 			{
-				if (EuR.A.i(ESS.QR))
+				if (ProcessOptions.A.i(OptionKey.QR))
 				{
 					name = "APIServer";
 				}
@@ -356,7 +356,7 @@ namespace kwo170n
 			{
 				j.et(ProviderLogMessages.E("Executing query: [{0}].", new System.Object[]{((EFX)statement).C()}), 2);
 			}
-			njO resolver = (njO)EuR.A.L(ESS.FO);
+			njO resolver = (njO)ProcessOptions.A.L(OptionKey.FO);
 			object results;
 
 			// When the resolver splits the query into several parts, they run through nYw. Without
@@ -550,8 +550,8 @@ namespace kwo170n
 				{
 					((EFX)statement).a().WG(handler as nSg);
 				}
-				bool useOption = EuR.A.f(ESS.w, false);
-				bool useDefault = EuR.A.f(ESS.F, true);
+				bool useOption = ProcessOptions.A.f(OptionKey.w, false);
+				bool useDefault = ProcessOptions.A.f(OptionKey.F, true);
 				result = new nau(z, ((EFX)statement).Q(), j, h, -1, ColumnFlagBits.X(s), useOption, useDefault);
 			}
 			return result as nHj;
@@ -719,7 +719,7 @@ namespace kwo170n
 		{
 			object reader;
 
-			if (EuR.A.f(ESS.Fx, false))
+			if (ProcessOptions.A.f(OptionKey.Fx, false))
 			{
 				// MaxThreads defaults to 5, and zero or negative values are raised to 1. One
 				// thread, or an HTTPTestFile setting, always uses the sequential nYj reader.

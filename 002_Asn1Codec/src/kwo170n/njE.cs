@@ -186,7 +186,7 @@ namespace kwo170n
 						// back to an empty string.
 						if (state.D == null)
 						{
-							format = EuR.A.L(ESS.Rs, "");
+							format = ProcessOptions.A.L(OptionKey.Rs, "");
 						}
 						else
 						{

@@ -82,7 +82,7 @@ namespace kwo170n
 			d = r("groupby");
 			e = r("limit");
 			V = r("offset");
-			M = EuR.A.L(ESS.RI, dgo);
+			M = ProcessOptions.A.L(OptionKey.RI, dgo);
 		}
 
 		public njp tF(ESa query)

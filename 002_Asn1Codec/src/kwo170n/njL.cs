@@ -9,7 +9,7 @@ namespace kwo170n
 	{
 		public override string Ue(EgS b)
 		{
-			object names = EuR.A.J(ESS.RD);
+			object names = ProcessOptions.A.J(OptionKey.RD);
 			if ((string[])names != null)
 			{
 				object target = b.g();

@@ -248,7 +248,7 @@ namespace kwo170n
 					rewritten = this.a((EFX)query);
 					if (!ColumnFlagBits.K(e))
 					{
-						nLj.D((EFX)rewritten, c, EuR.A.L(ESS.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+						nLj.D((EFX)rewritten, c, ProcessOptions.A.L(OptionKey.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 					}
 					b = new ESa((EFX)rewritten, b.P(), b.B());
 				}
@@ -327,7 +327,7 @@ namespace kwo170n
 					// the reader is wrapped, so the wrapper can evaluate the rewritten columns.
 					nSg context = new nwu(this.i, resolver, ((EgF)table).y(), (table as EgF).v(), ((EgF)table).P(), tables);
 					(query as EFX).Q().WG((nwu)context);
-					result = new nHY((IResultCursor)reader, ((EFX)query).Q(), this.i, EuR.A.f(ESS.RV, false));
+					result = new nHY((IResultCursor)reader, ((EFX)query).Q(), this.i, ProcessOptions.A.f(OptionKey.RV, false));
 				}
 				else
 				{

@@ -150,7 +150,7 @@ namespace kwo170n
 
 							if (procType == 2)
 							{
-								if (EuR.A.f(ESS.Fj, false) == false)
+								if (ProcessOptions.A.f(OptionKey.Fj, false) == false)
 								{
 									// The target column collection is fetched once, on the first
 									// entry, and reused for the remaining entries.
@@ -236,7 +236,7 @@ namespace kwo170n
 
 			paramCheck = columnName;
 
-			if (EuR.A.i(ESS.QN))
+			if (ProcessOptions.A.i(OptionKey.QN))
 			{
 				object tcmg = parent.F((string)null, (string)null, paramName, false, true);
 
@@ -419,12 +419,12 @@ namespace kwo170n
 		/// </summary>
 		private void SetParameter(nk pms, string paramName, string paramValue, bool append)
 		{
-			// Unless ESS.Fj is on, the name is cut at its first '#', so "id#2" is stored as "id".
-			string paramCheck = EuR.A.i(ESS.Fj) ? paramName : RstParamVal(paramName);
+			// Unless OptionKey.Fj is on, the name is cut at its first '#', so "id#2" is stored as "id".
+			string paramCheck = ProcessOptions.A.i(OptionKey.Fj) ? paramName : RstParamVal(paramName);
 
 			// In mapped mode each real name is recorded under map:mappedname plus the counter and
 			// replaced by mappedname plus the counter, so the first call uses 1 and the next 2.
-			if (EuR.A.i(ESS.QM))
+			if (ProcessOptions.A.i(OptionKey.QM))
 			{
 				pms.R(Ega.K<object, object>("map:mappedname", cursor, 'ʛ', 'ˤ') as string, paramCheck);
 				paramCheck = Ega.K<object, object>("mappedname", cursor++, 'ž', 'ā') as string;

@@ -8,7 +8,7 @@ namespace kwo170n
     /// </summary>
     internal class npC : IProviderLog
     {
-        ESd.t mgr;
+        OptionSet.t mgr;
         internal bool fileMode;
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace kwo170n
         /// <param name="path">Log Path.</param>
         public npC(string path, int verbosity)
         {
-            mgr = new ESd.t();
+            mgr = new OptionSet.t();
             // The other constructor sets P and turns on file mode. Here only v (the path) and the
             // level are set.
             mgr.v = null;
@@ -44,7 +44,7 @@ namespace kwo170n
         /// <param name="verbosity">Verbosity Level.</param>
         public npC(string connId, string path, int verbosity)
         {
-            mgr = new ESd.t();
+            mgr = new OptionSet.t();
             mgr.v = null;
             mgr.P = null;
             fileMode = false;

@@ -22,9 +22,9 @@ namespace kwo170n {
       string str1 = "";
       // The name is built as [a].[b].[table], and each prefix is added only when its setting is on
       // and its value is not empty.
-      if (EuR.A.f(ESS.QF, false) && !Epn.jd(((nju)g).g().y()))
+      if (ProcessOptions.A.f(OptionKey.QF, false) && !Epn.jd(((nju)g).g().y()))
         str1 = "[" + ((nju)g).g().y() + "]";
-      if (EuR.A.f(ESS.QR, false) && !Epn.jd(((nju)g).g().v())) {
+      if (ProcessOptions.A.f(OptionKey.QR, false) && !Epn.jd(((nju)g).g().v())) {
         if (aR.h<string>((object)str1 as string, ',', 'I') > 0)
           str1 = TwoPartConcatProxy.B<string, string>((object)str1 as string, ".", 'ľ', 302);
         str1 = FL.t<string, string, string, string>((object)str1 as string, "[", ((nju)g).g().v(), "].", 378, 'Į');

@@ -129,7 +129,7 @@ namespace kwo170n
 
                         // When this option is on, every schema in the connection's catalog is
                         // walked. Otherwise only the connection's own catalog and schema are used.
-                        if (EuR.A.f(ESS.QR, false))
+                        if (ProcessOptions.A.f(OptionKey.QR, false))
                         {
                             ESj[] schemas = GetSchemas(state.r.GetCatalogName());
                             foreach (ESj schema in schemas)
@@ -295,7 +295,7 @@ namespace kwo170n
             {
                 string schema;
                 
-                if (EuR.A.i(ESS.QR))
+                if (ProcessOptions.A.i(OptionKey.QR))
                 {
                     schema = "APIServer";
                 }

@@ -464,7 +464,7 @@ namespace kwo170n
 				throw ProviderMessages.T("Replicate", "The CacheProvider property is required for REPLICATE commands.", new object[0]);
 			}
 			int interval = o.N().K();
-			string minimumFunction = EuR.A.L(ESS.RF, (string)null) as string;
+			string minimumFunction = ProcessOptions.A.L(OptionKey.RF, (string)null) as string;
 			ERg statement = dog.FQ();
 			EFi source = (EFi)(object)statement;
 			EgF sourceTable = GetSourceTable(source);
@@ -754,10 +754,10 @@ namespace kwo170n
 		{
 			string configured = Epn.FI(connection.GetConnectionProperty("ReplicateTimeCheckColumns"), "") as string;
 			string separator = ";";
-			ESd settings = EuR.A;
+			OptionSet settings = ProcessOptions.A;
 			string[] defaults = new string[1];
 			defaults[0] = "";
-			string global = Epn.RK(separator, settings.i(ESS.GQ, defaults)) as string;
+			string global = Epn.RK(separator, settings.i(OptionKey.GQ, defaults)) as string;
 			T<string> columns = ParseColumns(configured, table, ',');
 			T<string> globalColumns = ParseColumns(global, table, ';');
 			// Columns from the connection property come before the global setting.
@@ -809,7 +809,7 @@ namespace kwo170n
 			}
 			string tableName = Http2ConnectionState.T<string>(table.f(), 274, 'ĵ');
 			bool result = false;
-			string[] array = EuR.A.J(ESS.Rj);
+			string[] array = ProcessOptions.A.J(OptionKey.Rj);
 			if (array != null)
 			{
 				for (int index = 0; index < array.Length; index++)
@@ -825,7 +825,7 @@ namespace kwo170n
 		private bool SupportsDeletes(nvL connection, ERE statement, EgF table)
 		{
 			bool excluded = ((ERg)statement).nb() || o.N().l;
-			bool enabled = EuR.A.f(ESS.RQ, false);
+			bool enabled = ProcessOptions.A.f(OptionKey.RQ, false);
 			if (!enabled || excluded)
 			{
 				return false;

@@ -202,9 +202,9 @@ namespace kwo170n
             }
             else
             {
-                ESd options = new ESd();
-                options.a(ESS.Rs, true);
-                options.a(ESS.RV, true);
+                OptionSet options = new OptionSet();
+                options.a(OptionKey.Rs, true);
+                options.a(OptionKey.RV, true);
                 ESg dbOptions = (ESg)options.v();
                 try
                 {

@@ -149,7 +149,7 @@ namespace kwo170n
                 // With a mapped key, the cache is matched on the key column's own name and the
                 // source on the second dotted part of its mapped name. The mapped name must
                 // therefore contain a dot, or indexing [1] fails.
-                bool useMappedKey = EuR.A.i(ESS.Z);
+                bool useMappedKey = ProcessOptions.A.i(OptionKey.Z);
                 if (useMappedKey && mappedKeyColumn != null)
                 {
                     cacheKeys = new CloneableList<ERj>();
@@ -356,7 +356,7 @@ namespace kwo170n
         /// </summary>
         private string GetModifiedColumn(ESn[] columns)
         {
-            string[] candidates = (string[])EuR.A.i(ESS.RC, new string[0]);
+            string[] candidates = (string[])ProcessOptions.A.i(OptionKey.RC, new string[0]);
             string modifiedColumn = null;
             for (int candidateIndex = 0; candidateIndex < candidates.Length; candidateIndex++)
             {

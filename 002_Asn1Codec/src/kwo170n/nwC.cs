@@ -503,7 +503,7 @@ namespace kwo170n {
             if (Epn.Qp(base.x, null) && base.x != null) {
                 ((nBT)items).T(5, base.x, "TableName");
             }
-            if (EuR.A.f(ESS.Ra, true)) {
+            if (ProcessOptions.A.f(OptionKey.Ra, true)) {
                 ((nBT)items).P();
             }
             // The provider's list may hold the same item twice; each item is emitted once.
@@ -933,7 +933,7 @@ namespace kwo170n {
                     // in the same order.
                     if (this.G == null) {
                         try {
-                            this.G = this.GetCustomColumns(ESS.T);
+                            this.G = this.GetCustomColumns(OptionKey.T);
                         }
                         catch (System.Exception ex) {
                             throw new ua((string)null, Epn.FK(ex));
@@ -957,7 +957,7 @@ namespace kwo170n {
                     this.dhp = new ng<ESn>();
                     if (this.dhw == null) {
                         try {
-                            this.dhw = this.GetCustomColumns(ESS.O);
+                            this.dhw = this.GetCustomColumns(OptionKey.O);
                         } catch (System.Exception ex) {
                             throw new ua((string)null, Epn.FK(ex));
                         }
@@ -1194,11 +1194,11 @@ namespace kwo170n {
         /// Returns a list of custom columns for a given system table or view.
         /// </summary>
         /// <param name="type">System table or view setting to read the custom columns from.</param>
-        private ng<cr> GetCustomColumns(ESS type) {
+        private ng<cr> GetCustomColumns(OptionKey type) {
             // Each entry has the form "name=source". Extra trailing input throws, and entries with
             // an empty name or source are dropped. A setting that is not a string array yields an
             // empty list.
-            System.Array settings = EuR.A.J(type);
+            System.Array settings = ProcessOptions.A.J(type);
             ng<cr> result;
             string[] entries = settings as string[];
             if (entries == null) {
@@ -1338,8 +1338,8 @@ namespace kwo170n {
                     }
                     dhj.Add(CreateSqlInfoRow("AGGREGATE_FUNCTIONS", aggregates));
                     dhj.Add(CreateSqlInfoRow("COUNT", IsSupported("count") ? "YES" : "NO"));
-                    dhj.Add(CreateSqlInfoRow("IDENTIFIER_QUOTE_OPEN_CHAR", EuR.A.L(ESS.FM, "[")));
-                    dhj.Add(CreateSqlInfoRow("IDENTIFIER_QUOTE_CLOSE_CHAR", EuR.A.L(ESS.FN, "]")));
+                    dhj.Add(CreateSqlInfoRow("IDENTIFIER_QUOTE_OPEN_CHAR", ProcessOptions.A.L(OptionKey.FM, "[")));
+                    dhj.Add(CreateSqlInfoRow("IDENTIFIER_QUOTE_CLOSE_CHAR", ProcessOptions.A.L(OptionKey.FN, "]")));
                     EF operators = new EF();
                     if (GetSupportedOperators() != null) {
                         string[] supported = GetSupportedOperators();
@@ -1396,11 +1396,11 @@ namespace kwo170n {
                     dhj.Add(CreateSqlInfoRow("STRING_FUNCTIONS", GetStringFunctions()));
                     dhj.Add(CreateSqlInfoRow("NUMERIC_FUNCTIONS", GetNumericFunctions()));
                     dhj.Add(CreateSqlInfoRow("TIMEDATE_FUNCTIONS", GetTimeDateFunctions()));
-                    dhj.Add(CreateSqlInfoRow("REPLICATION_SKIP_TABLES", EuR.A.L(ESS.Rh, (String)null)));
-                    dhj.Add(CreateSqlInfoRow("REPLICATION_TIMECHECK_COLUMNS", EuR.A.L(ESS.RC, (String)null)));
-                    dhj.Add(CreateSqlInfoRow("IDENTIFIER_PATTERN", EuR.A.L(ESS.Fu, (String)null)));
-                    dhj.Add(CreateSqlInfoRow("DDL_CAPABILITIES", EuR.A.L(ESS.RE, "FULL")));
-                    dhj.Add(CreateSqlInfoRow("DML_CAPABILITIES", EuR.A.L(ESS.Rb, "FULL")));
+                    dhj.Add(CreateSqlInfoRow("REPLICATION_SKIP_TABLES", ProcessOptions.A.L(OptionKey.Rh, (String)null)));
+                    dhj.Add(CreateSqlInfoRow("REPLICATION_TIMECHECK_COLUMNS", ProcessOptions.A.L(OptionKey.RC, (String)null)));
+                    dhj.Add(CreateSqlInfoRow("IDENTIFIER_PATTERN", ProcessOptions.A.L(OptionKey.Fu, (String)null)));
+                    dhj.Add(CreateSqlInfoRow("DDL_CAPABILITIES", ProcessOptions.A.L(OptionKey.RE, "FULL")));
+                    dhj.Add(CreateSqlInfoRow("DML_CAPABILITIES", ProcessOptions.A.L(OptionKey.Rb, "FULL")));
                 }
             }
             return dhj;
@@ -1416,14 +1416,14 @@ namespace kwo170n {
                     dhk = new ng<IScriptItem>();
                     // Every option is enumerated, but only string, bool, int and string[] values
                     // become rows. Null and other types are skipped.
-                    System.Array options = (System.Array)RMB.n<System.Type>(typeof(ESS), 437, 385);
+                    System.Array options = (System.Array)RMB.n<System.Type>(typeof(OptionKey), 437, 385);
                     if (options != null) {
                         for (int i = 0; i < options.Length; ++i) {
-                            ESS option = (ESS)RuO.h<System.Array>(options, i, 541, 'ȍ');
-                            object value = EuR.A.L(option);
+                            OptionKey option = (OptionKey)RuO.h<System.Array>(options, i, 541, 'ȍ');
+                            object value = ProcessOptions.A.L(option);
                             if (value != null) {
                                 if (value is string || value is bool || value is int) {
-                                    dhk.Add(CreateOptionRow(RRi.H<System.Type, object>(typeof(ESS), option, 'Ŷ', 'Ū'), nXk.Y<object>(value, 861, '\u0310')));
+                                    dhk.Add(CreateOptionRow(RRi.H<System.Type, object>(typeof(OptionKey), option, 'Ŷ', 'Ū'), nXk.Y<object>(value, 861, '\u0310')));
                                 }
                                 else if (value is string[]) {
                                     EF joined = new EF();
@@ -1434,7 +1434,7 @@ namespace kwo170n {
                                         }
                                         joined.l(items[k]);
                                     }
-                                    dhk.Add(CreateOptionRow(RRi.H<System.Type, object>(typeof(ESS), option, 'Λ', '·'), nXk.Y<object>(joined, 31, 'R')));
+                                    dhk.Add(CreateOptionRow(RRi.H<System.Type, object>(typeof(OptionKey), option, 'Λ', '·'), nXk.Y<object>(joined, 31, 'R')));
                                 }
                             }
                         }
@@ -1449,7 +1449,7 @@ namespace kwo170n {
         /// comma-separated list.
         /// </summary>
         private static String GetStringFunctions() {
-            string setting = EuR.A.Q(ESS.Rg);
+            string setting = ProcessOptions.A.Q(OptionKey.Rg);
             if (!Epn.jd(setting)) {
                 EF functions = new EF();
                 // Each configured name is cut down by EdE.F before it is joined with commas. An
@@ -1473,7 +1473,7 @@ namespace kwo170n {
         /// comma-separated list.
         /// </summary>
         private static String GetNumericFunctions() {
-            string setting = EuR.A.Q(ESS.FI);
+            string setting = ProcessOptions.A.Q(OptionKey.FI);
             if (!Epn.jd(setting)) {
                 EF functions = new EF();
                 string[] names = Epn.RN(setting, ',');           // split all operations by a comma delimiter
@@ -1495,7 +1495,7 @@ namespace kwo170n {
         /// comma-separated list.
         /// </summary>
         private static String GetTimeDateFunctions() {
-            string setting = EuR.A.Q(ESS.Qj);
+            string setting = ProcessOptions.A.Q(OptionKey.Qj);
             if (!Epn.jd(setting)) {
                 EF functions = new EF();
                 string[] names = Epn.RN(setting, ',');            // split all operations by a comma delimiter
@@ -1574,19 +1574,19 @@ namespace kwo170n {
         private static String CreateForeignKeyName(ESn column, String catalog, String schema, String table, String referencedColumn) {
             EF name = new EF();
             name.l("FK");
-            if (EuR.A.f(ESS.QF, false) && Epn.jd(column.i()) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(column.i()) == false) {
                 name.l("_").l(column.i());
             }
-            if (EuR.A.f(ESS.QR, false) && Epn.jd(column.f()) == false) {
+            if (ProcessOptions.A.f(OptionKey.QR, false) && Epn.jd(column.f()) == false) {
                 name.l("_").l(column.f());
             }
             name.l("_").l(column.v());
             name.l("_").l(column.P());
             name.l("_REF");
-            if (EuR.A.f(ESS.QF, false) && Epn.jd(catalog) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(catalog) == false) {
                 name.l("_").l(catalog);
             }
-            if (EuR.A.f(ESS.QF, false) && Epn.jd(schema) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(schema) == false) {
                 name.l("_").l(schema);
             }
             name.l("_").l(table);
@@ -1601,10 +1601,10 @@ namespace kwo170n {
         private static String CreatePrimaryKeyName(String catalog, String schema, String table, String column) {
             EF name = new EF();
             name.l("PK");
-            if (EuR.A.f(ESS.QF, false) && Epn.jd(catalog) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(catalog) == false) {
                 name.l("_").l(catalog);
             }
-            if (EuR.A.f(ESS.QF, false) && Epn.jd(schema) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(schema) == false) {
                 name.l("_").l(schema);
             }
             name.l("_").l(table);
