@@ -134,7 +134,7 @@ namespace execmodel {
                 for (int index = 0; index < R.h(); index++) {
                     IOperator column = (IOperator)R.Get(index);
                     IValue value = column.Exec(sourceRow);
-                    kwo170n.ESn metaData = (kwo170n.ESn)f.e[index];
+                    kwo170n.ColumnDescription metaData = (kwo170n.ColumnDescription)f.e[index];
                     // The value is converted using the type taken from the metadata that Prepare
                     // stored.
                     kwo170n.EgX correlationValue = new kwo170n.EgX(metaData.m(), value.GetValue(), (string)null);
@@ -146,7 +146,7 @@ namespace execmodel {
             return base.Exec(sourceRow);
         }
 
-        protected override CorrelationMap OnPrepareSubQuery(kwo170n.EFC query, kwo170n.ESp prms) {
+        protected override CorrelationMap OnPrepareSubQuery(kwo170n.EFC query, kwo170n.StatementParameterList prms) {
             base.OnPrepareSubQuery(query, prms);
 
             // The subquery is given the correlation map filled in by Exec.

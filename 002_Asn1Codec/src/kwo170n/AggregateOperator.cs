@@ -27,7 +27,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 	{
 		public abstract IValue Accumulate(EvB current, IValue value);
 
-		protected Accumulator(ESn metaData)
+		protected Accumulator(ColumnDescription metaData)
 		{
 			this.metaData = metaData;
 		}
@@ -85,7 +85,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 			self.holder.T = (object)state as EvB;
 		}
 
-		private ESn metaData;
+		private ColumnDescription metaData;
 
 		private int position;
 
@@ -96,7 +96,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private sealed class NoOpAccumulator : AggregateOperator.Accumulator
 	{
-		public NoOpAccumulator(ESn metaData) : base(metaData)
+		public NoOpAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -109,7 +109,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private class SumAccumulator : AggregateOperator.Accumulator
 	{
-		public SumAccumulator(ESn metaData) : base(metaData)
+		public SumAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -190,7 +190,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 	/// </summary>
 	private class AverageAccumulator : AggregateOperator.SumAccumulator
 	{
-		public AverageAccumulator(ESn metaData) : base(metaData)
+		public AverageAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 			this.resultType = new JsonWriterState.q();
 			int unknown = -99;
@@ -258,7 +258,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 	/// </summary>
 	private class PopulationVarianceAccumulator : AggregateOperator.AverageAccumulator
 	{
-		public PopulationVarianceAccumulator(ESn metaData) : base(metaData)
+		public PopulationVarianceAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -317,7 +317,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private class SampleVarianceAccumulator : AggregateOperator.PopulationVarianceAccumulator
 	{
-		public SampleVarianceAccumulator(ESn metaData) : base(metaData)
+		public SampleVarianceAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -331,7 +331,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private sealed class SampleStdDevAccumulator : AggregateOperator.SampleVarianceAccumulator
 	{
-		public SampleStdDevAccumulator(ESn metaData) : base(metaData)
+		public SampleStdDevAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -356,7 +356,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private sealed class PopulationStdDevAccumulator : AggregateOperator.PopulationVarianceAccumulator
 	{
-		public PopulationStdDevAccumulator(ESn metaData) : base(metaData)
+		public PopulationStdDevAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -431,7 +431,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private sealed class MinAccumulator : AggregateOperator.Accumulator
 	{
-		public MinAccumulator(ESn metaData) : base(metaData)
+		public MinAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -448,7 +448,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 
 	private sealed class MaxAccumulator : AggregateOperator.Accumulator
 	{
-		public MaxAccumulator(ESn metaData) : base(metaData)
+		public MaxAccumulator(ColumnDescription metaData) : base(metaData)
 		{
 		}
 
@@ -705,7 +705,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 		return (IOperator[])result;
 	}
 
-	protected override ESn CollectTargetMetaData()
+	protected override ColumnDescription CollectTargetMetaData()
 	{
 		int type, length, scale, precision;
 		System.ICloneable typeName;
@@ -732,10 +732,10 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 			catch (Exception)
 			{
 			}
-			G = new ESn(-1, "", "", "", "", "", Name(), TargetName(), type, length, precision, scale, (object)typeName as string, false, false, false, true, true, false, false, (string)null, (string)null, (nk)null);
+			G = new ColumnDescription(-1, "", "", "", "", "", Name(), TargetName(), type, length, precision, scale, (object)typeName as string, false, false, false, true, true, false, false, (string)null, (string)null, (nk)null);
 			result = G;
 		}
-		return result as ESn;
+		return result as ColumnDescription;
 	}
 
 	public bool IsPseudoSrc()

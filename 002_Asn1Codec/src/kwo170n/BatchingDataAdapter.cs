@@ -83,8 +83,8 @@ namespace kwo170n
 			// The command list and the batch helper must stay in step, because GetBatchedParameter
 			// indexes the list with identifiers from the helper.
 			batchCommands.Add(command);
-			kwo170n.CloneableList<kwo170n.ESH> parameters=((kwo170n.ndu)command).f();
-			batchState.h.ej(((command as kwo170n.ndu).v(command.CommandText)), (object)parameters as kwo170n.ESp);
+			kwo170n.CloneableList<kwo170n.StatementParameter> parameters=((kwo170n.ndu)command).f();
+			batchState.h.ej(((command as kwo170n.ndu).v(command.CommandText)), (object)parameters as kwo170n.StatementParameterList);
 			int index=batchState.h.UM()-1;
 			return index;
 		}

@@ -53,7 +53,7 @@ namespace kwo170n
 			try
 			{
 				var rows = new ng<IScriptItem>();
-				var columns = (ESn[])reader.GetMetadata();
+				var columns = (ColumnDescription[])reader.GetMetadata();
 				while (reader.Next())
 				{
 					IScriptItem row = nBk.y();
@@ -103,10 +103,10 @@ namespace kwo170n
 		{
 			context.H.et(TwoPartConcatProxy.B("Insert data to BulkRows table:", objectName, '\r', 29), 3);
 			var entry = GetInfo(objectName);
-			ESn[] columns;
+			ColumnDescription[] columns;
 			try
 			{
-				columns = (ESn[])entry.TableConnection.GetColumns(null, null, entry.Name);
+				columns = (ColumnDescription[])entry.TableConnection.GetColumns(null, null, entry.Name);
 			}
 			catch (Exception ex)
 			{
@@ -116,7 +116,7 @@ namespace kwo170n
 			{
 				var columnList = new EF();
 				var valueList = new EF();
-				var parameters = new ESp();
+				var parameters = new StatementParameterList();
 				foreach (var column in columns)
 				{
 					// A separator is added only after the first column, so the lists never start
@@ -140,7 +140,7 @@ namespace kwo170n
 						type = 16;
 					}
 					var value = ConvertValue(values.YY(columnName), type, 0);
-					parameters.Add(new ESH(parameterName, column.m(), value));
+					parameters.Add(new StatementParameter(parameterName, column.m(), value));
 				}
 				string sql = EkR.f(new string[] { "INSERT INTO ", QuoteName(entry, entry.Name), " (", nXk.Y<object>(columnList, 354, 'į'), ") VALUES (", nXk.Y<object>(valueList, 901, 'ψ'), ")" }, 'Ɛ', 438);
 				EFX query = EFX.m(sql);
@@ -173,10 +173,10 @@ namespace kwo170n
 		{
 			context.H.et(TwoPartConcatProxy.B("Update data to BulkRows table:", objectName, 'ϱ', 993), 3);
 			var entry = GetInfo(objectName);
-			ESn[] columns;
+			ColumnDescription[] columns;
 			try
 			{
-				columns = (ESn[])entry.TableConnection.GetColumns(null, null, entry.Name);
+				columns = (ColumnDescription[])entry.TableConnection.GetColumns(null, null, entry.Name);
 			}
 			catch (Exception ex)
 			{
@@ -185,7 +185,7 @@ namespace kwo170n
 			if (columns != null && columns.Length > 0)
 			{
 				var setList = new EF();
-				var parameters = new ESp();
+				var parameters = new StatementParameterList();
 				foreach (var column in columns)
 				{
 					var keys = (string[])values.YY();
@@ -201,14 +201,14 @@ namespace kwo170n
 							string parameterName = Ega.K<object, object>(parameters.v(), "", 'ű', 'Ď');
 							setList.l(TwoPartConcatProxy.B("= @", parameterName, 'Ǝ', 414));
 							var value = ConvertValue(values.YY(key), column.m(), 0);
-							parameters.Add(new ESH(parameterName, column.m(), value));
+							parameters.Add(new StatementParameter(parameterName, column.m(), value));
 						}
 					}
 				}
 				// The key parameter is added last, so its number is one past the SET parameters;
 				// with two SET columns it is 2.
 				string keyParameterName = Ega.K<object, object>(parameters.v(), "", 'ű', 'Ď');
-				parameters.Add(new ESH(keyParameterName, 16, keyValue));
+				parameters.Add(new StatementParameter(keyParameterName, 16, keyValue));
 				string sql = EkR.f(new string[] { "UPDATE ", QuoteName(entry, entry.Name), " SET ", nXk.Y<object>(setList, 269, 'ŀ'), " WHERE ", QuoteName(entry, keyName), " = @", keyParameterName }, 'ɇ', 609);
 				EFX query = EFX.m(sql);
 				try
@@ -246,7 +246,7 @@ namespace kwo170n
 			}
 		}
 
-		public void CreateObject(string objectName, ESn[] columns)
+		public void CreateObject(string objectName, ColumnDescription[] columns)
 		{
 			context.H.et(TwoPartConcatProxy.B("Create BulkRows table:", objectName, 'Ɨ', 391), 3);
 			var entry = GetInfo(objectName);
@@ -284,20 +284,20 @@ namespace kwo170n
 		public void CreateResultsTable()
 		{
 			context.H.et("Create BulkRows Results table.", 3);
-			CreateResultsTable(new ESn[0]);
+			CreateResultsTable(new ColumnDescription[0]);
 		}
 
 		/// <summary>
 		/// The four fixed result columns always come first, in positions 0 to 3, and any extra
 		/// columns follow them.
 		/// </summary>
-		public void CreateResultsTable(ESn[] extraColumns)
+		public void CreateResultsTable(ColumnDescription[] extraColumns)
 		{
-			var columns = new ng<ESn>();
-			columns.Add(new ESn(0, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_Success, 3, 1, 1, 0, "Boolean", false, false, false, true, false, false, false, null, null, null));
-			columns.Add(new ESn(1, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_ErrorStatusCode, 11, 10, 10, 0, "INTEGER", false, false, false, true, false, false, false, null, null, null));
-			columns.Add(new ESn(2, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_ErrorMessage, 16, 2000, 2000, 0, "VARCHAR", false, false, false, true, false, false, false, null, null, null));
-			columns.Add(new ESn(3, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_ErrorDescription, 16, 2000, 2000, 0, "VARCHAR", false, false, false, true, false, false, false, null, null, null));
+			var columns = new ng<ColumnDescription>();
+			columns.Add(new ColumnDescription(0, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_Success, 3, 1, 1, 0, "Boolean", false, false, false, true, false, false, false, null, null, null));
+			columns.Add(new ColumnDescription(1, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_ErrorStatusCode, 11, 10, 10, 0, "INTEGER", false, false, false, true, false, false, false, null, null, null));
+			columns.Add(new ColumnDescription(2, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_ErrorMessage, 16, 2000, 2000, 0, "VARCHAR", false, false, false, true, false, false, false, null, null, null));
+			columns.Add(new ColumnDescription(3, null, null, LastResultInfo_TableName, LastResultInfo_TableName, LastResultInfo_Column_ErrorDescription, 16, 2000, 2000, 0, "VARCHAR", false, false, false, true, false, false, false, null, null, null));
 			if (extraColumns != null)
 			{
 				foreach (var column in extraColumns)
@@ -305,17 +305,17 @@ namespace kwo170n
 					columns.Add(column);
 				}
 			}
-			var allColumns = columns.p(typeof(ESn)) as ESn[];
+			var allColumns = columns.p(typeof(ColumnDescription)) as ColumnDescription[];
 			CreateObject(LastResultInfo_TableName, allColumns);
 		}
 
 		public bool HasColumns(string objectName)
 		{
 			var entry = GetInfo(objectName);
-			ESn[] columns;
+			ColumnDescription[] columns;
 			try
 			{
-				columns = (ESn[])entry.TableConnection.GetColumns(null, null, entry.Name);
+				columns = (ColumnDescription[])entry.TableConnection.GetColumns(null, null, entry.Name);
 			}
 			catch (Exception)
 			{
@@ -342,10 +342,10 @@ namespace kwo170n
 			}
 		}
 
-		public ESn[] GetColumns(string catalog, string schema, string table)
+		public ColumnDescription[] GetColumns(string catalog, string schema, string table)
 		{
 			var entry = GetInfo(table);
-			return (ESn[])entry.TableConnection.GetColumns(catalog, schema, entry.Name);
+			return (ColumnDescription[])entry.TableConnection.GetColumns(catalog, schema, entry.Name);
 		}
 
 		public void Close()

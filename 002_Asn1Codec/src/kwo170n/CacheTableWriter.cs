@@ -96,7 +96,7 @@ namespace kwo170n
         /// Returns the cache table's column list, creating, backing up or altering the table first
         /// as the options require.
         /// </summary>
-        protected internal virtual ESn[] PrepareSchema(ExportState state, EgF table, ESn[] metadata, niS options)
+        protected internal virtual ColumnDescription[] PrepareSchema(ExportState state, EgF table, ColumnDescription[] metadata, niS options)
         {
             object existing;
             try
@@ -108,7 +108,7 @@ namespace kwo170n
                 existing = null;
             }
             // A failed column lookup and an empty column list both count as no table.
-            bool tableExists = existing is ESn[] && ((ESn[])existing).Length > 0;
+            bool tableExists = existing is ColumnDescription[] && ((ColumnDescription[])existing).Length > 0;
             // With r(1) set, an existing table is backed up with ETw and then treated as absent,
             // so CreateTable runs below.
             if (tableExists && options.r(1))
@@ -121,7 +121,7 @@ namespace kwo170n
             bool reload = false;
             if (tableExists)
             {
-                if (UpdateSchema(table, metadata, (ESn[])existing, options))
+                if (UpdateSchema(table, metadata, (ColumnDescription[])existing, options))
                 {
                     reload = true;
                 }
@@ -138,7 +138,7 @@ namespace kwo170n
             {
                 existing = DataAccess.GetColumns(table.y(), table.v(), table.f());
             }
-            return (ESn[])existing;
+            return (ColumnDescription[])existing;
         }
         protected internal virtual void TruncateTable(ExportState state, EgF table)
         {
@@ -163,7 +163,7 @@ namespace kwo170n
                 throw;
             }
         }
-        protected internal virtual EgF CreateTable(EgF table, ESn[] columns)
+        protected internal virtual EgF CreateTable(EgF table, ColumnDescription[] columns)
         {
             // Throws when the table is null or there are no columns, since a table needs at least
             // one column.
@@ -172,7 +172,7 @@ namespace kwo170n
                 throw new Exception("Lack of table name or the column information for creating table.");
             }
             CloneableList<ERw> definitions = new CloneableList<ERw>();
-            foreach (ESn column in columns)
+            foreach (ColumnDescription column in columns)
             {
                 ERw definition = new ERw();
                 // Uses r() when it is non-null, otherwise P(); AddColumn names columns the same
@@ -196,7 +196,7 @@ namespace kwo170n
             object result = null;
             try
             {
-                result = DataAccess.ExecuteQuery(query, new ESp(), 0);
+                result = DataAccess.ExecuteQuery(query, new StatementParameterList(), 0);
             }
             finally
             {
@@ -217,7 +217,7 @@ namespace kwo170n
         /// <summary>
         /// Returns true when a column was added, renamed, resized or dropped.
         /// </summary>
-        protected internal virtual bool UpdateSchema(EgF table, ESn[] sourceColumns, ESn[] cachedColumns, niS options)
+        protected internal virtual bool UpdateSchema(EgF table, ColumnDescription[] sourceColumns, ColumnDescription[] cachedColumns, niS options)
         {
             // With either column list missing, nothing is compared and the schema is reported
             // unchanged.
@@ -229,7 +229,7 @@ namespace kwo170n
             // statement rethrows, and the steps before it stay applied.
             SchemaDiff diff = CompareSchemas(sourceColumns, cachedColumns, options.v);
             bool modified = false;
-            foreach (ESn column in diff.Added)
+            foreach (ColumnDescription column in diff.Added)
             {
                 // Without r(2), any new source column aborts caching before a single column is
                 // added.
@@ -330,7 +330,7 @@ namespace kwo170n
                     }
                 }
             }
-            foreach (ESn column in diff.Removed)
+            foreach (ColumnDescription column in diff.Removed)
             {
                 // Cached columns missing from the source are dropped only with r(4); otherwise
                 // they stay in the table.
@@ -357,7 +357,7 @@ namespace kwo170n
             }
             return modified;
         }
-        protected internal virtual void AddColumn(EgF table, ESn column)
+        protected internal virtual void AddColumn(EgF table, ColumnDescription column)
         {
             if (table == null || column == null)
             {
@@ -383,7 +383,7 @@ namespace kwo170n
             object result = null;
             try
             {
-                result = DataAccess.ExecuteQuery(query, new ESp(), 0);
+                result = DataAccess.ExecuteQuery(query, new StatementParameterList(), 0);
             }
             finally
             {
@@ -400,7 +400,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual void AlterColumn(EgF table, ESn oldColumn, ESn newColumn)
+        protected internal virtual void AlterColumn(EgF table, ColumnDescription oldColumn, ColumnDescription newColumn)
         {
             if (table == null || oldColumn == null || newColumn == null)
             {
@@ -415,7 +415,7 @@ namespace kwo170n
             object result = null;
             try
             {
-                result = DataAccess.ExecuteQuery(query, new ESp(), 0);
+                result = DataAccess.ExecuteQuery(query, new StatementParameterList(), 0);
             }
             finally
             {
@@ -432,7 +432,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual void RenameColumn(EgF table, ESn oldColumn, ESn newColumn)
+        protected internal virtual void RenameColumn(EgF table, ColumnDescription oldColumn, ColumnDescription newColumn)
         {
             if (table == null || oldColumn == null || newColumn == null)
             {
@@ -445,7 +445,7 @@ namespace kwo170n
             object result = null;
             try
             {
-                result = DataAccess.ExecuteQuery(query, new ESp(), 0);
+                result = DataAccess.ExecuteQuery(query, new StatementParameterList(), 0);
             }
             finally
             {
@@ -462,7 +462,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual void DropColumn(EgF table, ESn column)
+        protected internal virtual void DropColumn(EgF table, ColumnDescription column)
         {
             // Reads the column name before the null checks, so the column itself must not be null.
             string columnName = column.P();
@@ -483,7 +483,7 @@ namespace kwo170n
             object result = null;
             try
             {
-                result = DataAccess.ExecuteQuery(query, new ESp(), 0);
+                result = DataAccess.ExecuteQuery(query, new StatementParameterList(), 0);
             }
             finally
             {
@@ -500,7 +500,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual int CompareType(ESn source, ESn cached)
+        protected internal virtual int CompareType(ColumnDescription source, ColumnDescription cached)
         {
             int flags;
             if (source.m() != cached.m())
@@ -513,7 +513,7 @@ namespace kwo170n
             }
             return flags;
         }
-        protected internal virtual int CompareSize(ESn source, ESn cached)
+        protected internal virtual int CompareSize(ColumnDescription source, ColumnDescription cached)
         {
             // Reported only for m() value 16, and only when the source is larger than the cached
             // column; a smaller source size never triggers an alter.
@@ -523,7 +523,7 @@ namespace kwo170n
             }
             return ColumnChange.None;
         }
-        protected internal virtual ColumnChange CompareColumn(ESn source, ESn cached, bool ignoreCase)
+        protected internal virtual ColumnChange CompareColumn(ColumnDescription source, ColumnDescription cached, bool ignoreCase)
         {
             int flags = ColumnChange.None;
             string sourceName = source.P();
@@ -547,18 +547,18 @@ namespace kwo170n
                 Logger.q(verbosity, category, format, args);
             }
         }
-        protected internal static string FormatParameters(ESp parameters)
+        protected internal static string FormatParameters(StatementParameterList parameters)
         {
             EF text = new EF();
             if (parameters != null)
             {
                 int index = 1;
-                CloneableListEnumerator<ESH> enumerator = parameters.g() as CloneableListEnumerator<ESH>;
+                CloneableListEnumerator<StatementParameter> enumerator = parameters.g() as CloneableListEnumerator<StatementParameter>;
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        ESH parameter = enumerator.i;
+                        StatementParameter parameter = enumerator.i;
                         if (text.x > 0)
                         {
                             text.l(",");
@@ -586,7 +586,7 @@ namespace kwo170n
             }
             return nXk.Y<object>(text, 670, '˓');
         }
-        protected internal static void LogQuery(IProviderLog logger, int verbosity, EFX query, ESp parameters)
+        protected internal static void LogQuery(IProviderLog logger, int verbosity, EFX query, StatementParameterList parameters)
         {
             // Nothing is logged without both a logger and a query; the Args part is added only
             // when it is non-empty.
@@ -616,7 +616,7 @@ namespace kwo170n
                 bool hasKey = false;
                 // State.Columns comes from PrepareSchema, so the key check sees the cache table's
                 // columns, not the source metadata.
-                foreach (ESn column in state.Columns)
+                foreach (ColumnDescription column in state.Columns)
                 {
                     if (column.af())
                     {
@@ -635,12 +635,12 @@ namespace kwo170n
             }
             return action;
         }
-        private SchemaDiff CompareSchemas(ESn[] sourceColumns, ESn[] cachedColumns, bool ignoreCase)
+        private SchemaDiff CompareSchemas(ColumnDescription[] sourceColumns, ColumnDescription[] cachedColumns, bool ignoreCase)
         {
-            ng<ESn> added = new ng<ESn>();
+            ng<ColumnDescription> added = new ng<ColumnDescription>();
             ng<ColumnChange> changed = new ng<ColumnChange>();
             npw remaining = new npw(cachedColumns);
-            foreach (ESn column in sourceColumns)
+            foreach (ColumnDescription column in sourceColumns)
             {
                 // Matches by r() first and falls back to P(), with ignoreCase from options.v.
                 int index = ETa.P(cachedColumns, column.r(), ignoreCase);
@@ -650,7 +650,7 @@ namespace kwo170n
                 }
                 if (index > -1)
                 {
-                    ESn cached = cachedColumns[index];
+                    ColumnDescription cached = cachedColumns[index];
                     ColumnChange change = CompareColumn(column, cached, ignoreCase);
                     remaining.u(cached);
                     if (change.Flags > 0)
@@ -695,8 +695,8 @@ namespace kwo170n
         }
         internal sealed class SchemaDiff
         {
-            public ESn[] Added;
-            public ESn[] Removed;
+            public ColumnDescription[] Added;
+            public ColumnDescription[] Removed;
             public ColumnChange[] Changed;
             public SchemaDiff()
             {
@@ -705,7 +705,7 @@ namespace kwo170n
         internal sealed class ExportState
         {
             public ETj Backup;
-            public ESn[] Columns;
+            public ColumnDescription[] Columns;
             public bool TableCreated;
             public bool TableTruncated;
             public ExportState()

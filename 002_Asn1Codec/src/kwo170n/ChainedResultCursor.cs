@@ -152,13 +152,13 @@ namespace kwo170n
 			}
 		}
 
-		public ESn[] GetMetadata()
+		public ColumnDescription[] GetMetadata()
 		{
 			try
 			{
 				if (this.results.x() <= 0)
 				{
-					return new ESn[0];
+					return new ColumnDescription[0];
 				}
 				return this.results.x(this.cursor.A).GetMetadata();
 			}

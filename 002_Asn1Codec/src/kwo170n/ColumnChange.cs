@@ -11,10 +11,10 @@ namespace kwo170n
         public const int SizeChanged = 1;
         public const int TypeChanged = 2;
         public const int NameChanged = 4;
-        public ESn Source;
-        public ESn Cached;
+        public ColumnDescription Source;
+        public ColumnDescription Cached;
         public int Flags;
-        public ColumnChange(ESn source, ESn cached, int flags)
+        public ColumnChange(ColumnDescription source, ColumnDescription cached, int flags)
         {
             Source = source;
             Cached = cached;

@@ -13,7 +13,7 @@ namespace kwo170n
         internal sealed class t
         {
             internal IResultCursor T;
-            internal ESn[] B;
+            internal ColumnDescription[] B;
             internal ESO[] x;
         }
         

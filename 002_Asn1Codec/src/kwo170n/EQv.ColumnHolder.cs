@@ -7,7 +7,7 @@ namespace kwo170n
         /// </summary>
         internal sealed class R
         {
-            internal ESn G;
+            internal ColumnDescription G;
         }
     }
 }

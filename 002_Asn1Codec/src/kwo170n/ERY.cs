@@ -12,21 +12,21 @@ namespace kwo170n
         public EgX w;
 
         /// <summary>
-        /// The ESn given here is held in holder and can be replaced later through Q.
+        /// The ColumnDescription given here is held in holder and can be replaced later through Q.
         /// </summary>
-        public ERY(ESn value)
+        public ERY(ColumnDescription value)
         {
-            holder.G = value as ESn;
+            holder.G = value as ColumnDescription;
         }
 
-        public ESn y()
+        public ColumnDescription y()
         {
-            return holder.G as ESn;
+            return holder.G as ColumnDescription;
         }
 
-        public void Q(ESn value)
+        public void Q(ColumnDescription value)
         {
-            holder.G = (ESn)value;
+            holder.G = (ColumnDescription)value;
         }
     }
 }

@@ -7,12 +7,12 @@ namespace kwo170n {
     /// </summary>
     public sealed partial class ESB : System.EventArgs {
         public readonly EFX F;
-        public readonly ESn[] E;
+        public readonly ColumnDescription[] E;
         public ESO i;
-        public ESn[] b;
+        public ColumnDescription[] b;
         public ESO[] S;
 
-        public ESB(EFX conn, ESn[] blobs) {
+        public ESB(EFX conn, ColumnDescription[] blobs) {
             F = conn;
             this.E = blobs;
         }

@@ -44,11 +44,11 @@ namespace kwo170n {
             return agent;
         }
 
-        public nn<string, ng<ESn>> L() {
-            return (state.L as nn<string, ng<ESn>>);
+        public nn<string, ng<ColumnDescription>> L() {
+            return (state.L as nn<string, ng<ColumnDescription>>);
         }
 
-        public void y(IResultCursor agent, nn<string, ng<ESn>> callBack) {
+        public void y(IResultCursor agent, nn<string, ng<ColumnDescription>> callBack) {
             this.agent = agent;
             state.L = callBack;
         }

@@ -19,7 +19,7 @@ namespace kwo170n {
 		/// <summary>
 		///  A strategy to write the rows.
 		/// </summary>
-		public override nid M(IResultCursor reader, EgF table, ESn[] columns, niS options){
+		public override nid M(IResultCursor reader, EgF table, ColumnDescription[] columns, niS options){
 			// temporary table
 			object result=null;
 			DbCommand command=null;
@@ -104,7 +104,7 @@ namespace kwo170n {
 		/// <summary>
 		/// Builds the parameterized SQL (@p1, @p2, ...) for a row of the table.
 		/// </summary>
-		protected internal override string cz(EgF table, ESn[] columns){
+		protected internal override string cz(EgF table, ColumnDescription[] columns){
 			CloneableList<ERj> parameters=new CloneableList<ERj>();
 			// Placeholders are numbered from 1 in column order, so three columns give @p1, @p2,
 			// @p3.

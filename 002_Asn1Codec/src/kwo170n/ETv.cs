@@ -14,8 +14,8 @@ namespace kwo170n
 		protected bool x;
 		protected internal RealDbDataAccess eaq;
 		protected internal IProviderLog ear;
-		public abstract nid M(IResultCursor p0, EgF p1, ESn[] p2, niS p3);
-		protected internal abstract string cz(EgF p0, ESn[] p1);
+		public abstract nid M(IResultCursor p0, EgF p1, ColumnDescription[] p2, niS p3);
+		protected internal abstract string cz(EgF p0, ColumnDescription[] p1);
 
 		protected internal ETv(RealDbDataAccess b, IProviderLog c)
 		{
@@ -29,7 +29,7 @@ namespace kwo170n
 			x = b;
 		}
 
-		protected internal nid y(DbCommand command, DataTable table, IResultCursor reader, ESn[] targetColumns, niS options)
+		protected internal nid y(DbCommand command, DataTable table, IResultCursor reader, ColumnDescription[] targetColumns, niS options)
 		{
 			nid result = new nid();
 
@@ -42,7 +42,7 @@ namespace kwo170n
 			{
 				transactionSize = cacheSize;
 			}
-			ESn[] metadata = (ESn[])reader.GetMetadata();
+			ColumnDescription[] metadata = (ColumnDescription[])reader.GetMetadata();
 			int timeCheckIndex = this.a(metadata, options.dlw, options.v);
 			bool checkSizes;
 			if (options.f(2) && targetColumns != null && targetColumns.Length > 0)
@@ -118,7 +118,7 @@ namespace kwo170n
 						EF parameterLog = null;
 						for (int i = 0; i < metadata.Length; i++)
 						{
-							ESn column = metadata[i];
+							ColumnDescription column = metadata[i];
 							object value = reader.GetValue(i);
 							try
 							{
@@ -160,7 +160,7 @@ namespace kwo170n
 							}
 							if (!skipSizeCheck)
 							{
-								ESn target = targetColumns[i];
+								ColumnDescription target = targetColumns[i];
 								if (aR.h<string>((string)value, '\u0099', 'ü') > target.Q())
 								{
 									bool truncated;
@@ -327,7 +327,7 @@ namespace kwo170n
 			return result;
 		}
 
-		protected internal virtual DbCommand xo(EgF b, ESn[] c, out DataTable e)
+		protected internal virtual DbCommand xo(EgF b, ColumnDescription[] c, out DataTable e)
 		{
 			string statement = this.cz(b, c);
 
@@ -342,7 +342,7 @@ namespace kwo170n
 			e = new DataTable();
 			for (int i = 0; i < c.Length; i++)
 			{
-				ESn column = c[i];
+				ColumnDescription column = c[i];
 				DbParameter parameter = FaY.v<DbCommand>(command, 74, '/') as DbParameter;
 				nuO.D<string, DbParameter>(parameter, column.r(), 485, 451);
 				FaB.K<string, DbParameter>(parameter, new EgM(Ega.K<object, object>("@p", (object)(i + 1), '6', 'I')).S((EEi)rebuildOptions), 699, 754);
@@ -352,7 +352,7 @@ namespace kwo170n
 			return command;
 		}
 
-		protected internal void y(DataTable b, ESn[] c, object[] e)
+		protected internal void y(DataTable b, ColumnDescription[] c, object[] e)
 		{
 			RTj.p<DataTable>(b, '̈', 816).Add(e);
 		}
@@ -420,7 +420,7 @@ namespace kwo170n
 		/// Returns -1 when no column is named, when the column is not found, or when its type is
 		/// neither 5 nor 6. A timestamp column of any other type is logged as a warning.
 		/// </summary>
-		protected internal int a(ESn[] b, string c, bool e)
+		protected internal int a(ColumnDescription[] b, string c, bool e)
 		{
 			int index = -1;
 			if (c != null)
@@ -442,7 +442,7 @@ namespace kwo170n
 			return index;
 		}
 
-		protected internal object L(object b, ESn c, niS e)
+		protected internal object L(object b, ColumnDescription c, niS e)
 		{
 			int num = 0;
 			// Option 4 makes normalization replace invalid dates with null instead of failing.

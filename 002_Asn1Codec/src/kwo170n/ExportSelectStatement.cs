@@ -62,7 +62,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		nvp connection = CreateExportConnection(exportProvider, exportConnection);
 		connection.Connect();
 
-		ESn[] metadata = (ESn[])source.GetMetadata();
+		ColumnDescription[] metadata = (ColumnDescription[])source.GetMetadata();
 		EFX createQuery = EFX.m(BuildCreateTable(targetTable, metadata));
 		connection.ExecuteQuery(new ESa(createQuery, 1), null, 0);
 
@@ -70,7 +70,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		ESa insertStatement = new ESa(insertQuery, 1);
 		connection.PrepareQuery(insertStatement);
 
-		ESp parameters = CreateParameters(metadata);
+		StatementParameterList parameters = CreateParameters(metadata);
 
 		int rowsAffected = 0;
 		while (source.Next())
@@ -91,7 +91,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		return new nBB(rowsAffected);
 	}
 
-	private static string BuildCreateTable(EgF table, ESn[] columns)
+	private static string BuildCreateTable(EgF table, ColumnDescription[] columns)
 	{
 		nTw builder = (nTw)nTw.P();
 		builder.J(new ERu((njv)null));
@@ -101,7 +101,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 
 		for (int s = 0; s < columns.Length; s++)
 		{
-			ESn column = columns[s];
+			ColumnDescription column = columns[s];
 			ERw definition = new ERw();
 			definition.R = column.r();
 			definition.v = Ega.K<object, object>("", column.Q(), 'ɗ', 'Ȩ');
@@ -116,7 +116,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		return builder.L() as string;
 	}
 
-	private static string BuildInsert(EgF table, ESn[] columns)
+	private static string BuildInsert(EgF table, ColumnDescription[] columns)
 	{
 		nTw builder = (nTw)nTw.P();
 		builder.S(new EFv((njv)null));
@@ -126,7 +126,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 
 		for (int s = 0; s < columns.Length; s++)
 		{
-			ESn column = columns[s];
+			ColumnDescription column = columns[s];
 			values.Add(new EFg(column.r(), (ERT)new EgM("?")));
 		}
 		builder.xL(values);
@@ -135,13 +135,13 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		return builder.L() as string;
 	}
 
-	private static ESp CreateParameters(ESn[] columns)
+	private static StatementParameterList CreateParameters(ColumnDescription[] columns)
 	{
-		ESp parameters = new ESp();
+		StatementParameterList parameters = new StatementParameterList();
 		for (int n = 0; n < columns.Length; n++)
 		{
-			ESn column = columns[n];
-			parameters.Add(new ESH(column.r(), column.m(), (object)null));
+			ColumnDescription column = columns[n];
+			parameters.Add(new StatementParameter(column.r(), column.m(), (object)null));
 		}
 		return parameters;
 	}

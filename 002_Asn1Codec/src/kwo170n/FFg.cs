@@ -462,7 +462,7 @@ namespace kwo170n
 							}
 							FgL.L((SymmetricAlgorithm)cipher, CipherMode.CFB);
 							FgL.O((SymmetricAlgorithm)cipher, PaddingMode.None);
-							IDisposable transform = ESn.I<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, (key as GrowableByteBuffer).w(), TextByteUtil.S(this.encryptedKeyData.w(), 0, FgL.a((SymmetricAlgorithm)cipher) / 8), 784, 827);
+							IDisposable transform = ColumnDescription.I<SymmetricAlgorithm>((SymmetricAlgorithm)cipher, (key as GrowableByteBuffer).w(), TextByteUtil.S(this.encryptedKeyData.w(), 0, FgL.a((SymmetricAlgorithm)cipher) / 8), 784, 827);
 							(data as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock(this.encryptedKeyData.w(), FgL.a((SymmetricAlgorithm)cipher) / 8, this.encryptedKeyData.O() - FgL.a((SymmetricAlgorithm)cipher) / 8));
 							(checksum as GrowableByteBuffer).g((data as GrowableByteBuffer).Sm((data as GrowableByteBuffer).O() - ((this.J() == 254) ? 20 : 2)), (this.J() == 254) ? 20 : 2);
 							(data as GrowableByteBuffer).SI((data as GrowableByteBuffer).O() - (checksum as GrowableByteBuffer).O());

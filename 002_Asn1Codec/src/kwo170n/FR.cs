@@ -3,7 +3,7 @@ namespace kwo170n
 	internal static class FR
 	{
 		/// <summary>
-		/// The fields of a column ESn: id, catalog, base name, alias, type, precision, size, key,
+		/// The fields of a column ColumnDescription: id, catalog, base name, alias, type, precision, size, key,
 		/// read-only, nullable and calculated flags, description, remarks and properties.
 		/// </summary>
 		internal sealed class o

@@ -72,7 +72,7 @@ namespace kwo170n {
 				FgL.L(algorithm, CipherMode.CFB);
 				FgL.O(algorithm, PaddingMode.None);
 				base.a = FgL.a(algorithm) / 8;
-				this.state.h = ESn.I<SymmetricAlgorithm>(algorithm, key, new byte[base.a], 202, 225);
+				this.state.h = ColumnDescription.I<SymmetricAlgorithm>(algorithm, key, new byte[base.a], 202, 225);
 				
 				GrowableByteBuffer decryptedHeader;
 				decryptedHeader = new GrowableByteBuffer();

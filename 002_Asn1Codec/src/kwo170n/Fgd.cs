@@ -53,7 +53,7 @@ namespace kwo170n {
 				FgL.O(algorithm, PaddingMode.None);
 				// Block size in bytes, for example 128 bits / 8 = 16.
 				this.cipherSettings.A = FgL.a(algorithm) / 8;
-				this.transform = ESn.I<SymmetricAlgorithm>(algorithm, key, new byte[this.cipherSettings.A], 829, 790);
+				this.transform = ColumnDescription.I<SymmetricAlgorithm>(algorithm, key, new byte[this.cipherSettings.A], 829, 790);
 				
 				int prefixLength;
 				// The prefix is one block plus two repeated bytes, so 18 bytes for a 16-byte
@@ -94,7 +94,7 @@ namespace kwo170n {
 				}
 				// Re-creates the transform from the header bytes at offset 2. Decryption then
 				// continues from that point, not from the zero IV.
-				this.transform = ESn.I<SymmetricAlgorithm>(algorithm, key, TextByteUtil.S(header, 2, this.cipherSettings.A), 629, 606);
+				this.transform = ColumnDescription.I<SymmetricAlgorithm>(algorithm, key, TextByteUtil.S(header, 2, this.cipherSettings.A), 629, 606);
 				this.prefix.g(header, length);
 				// Drops the prefix bytes, leaving the already-read data that follows them.
 				this.prefix.Sz(prefixLength);

@@ -86,7 +86,7 @@ namespace kwo170n {
 					
 					ICryptoTransform decryptor;
 					// Uses a zero IV of one block.
-					decryptor = ESn.I<SymmetricAlgorithm>(algorithm, sessionKey.w(), new byte[FgL.a(algorithm) / 8], 367, 324);
+					decryptor = ColumnDescription.I<SymmetricAlgorithm>(algorithm, sessionKey.w(), new byte[FgL.a(algorithm) / 8], 367, 324);
 					sessionKey.SR(decryptor.TransformFinalBlock(this.i(), 0, this.r()));
 				}
 			} catch (Exception ex) {

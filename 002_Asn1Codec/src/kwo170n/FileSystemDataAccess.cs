@@ -165,12 +165,12 @@ namespace kwo170n
       return this._connection.K != null ? (ESQ[])this._connection.K.GetViews(catalog, schema, table) : new ESQ[0];
     }
 
-    public ESn[] GetColumns(String catalog, String schema, String table)
+    public ColumnDescription[] GetColumns(String catalog, String schema, String table)
     {
       // Column metadata comes from the in-memory table, not from the next data source, so unknown
       // tables yield an empty array.
       Object t = this.GetMemoryTable(table, false);
-      return !(t is nwg) ? new ESn[0] : (ESn[])((nwg)t).i();
+      return !(t is nwg) ? new ColumnDescription[0] : (ColumnDescription[])((nwg)t).i();
     }
 
     public ESv[] GetIndexes(String catalog, String schema, String table)
@@ -193,7 +193,7 @@ namespace kwo170n
       return this._connection.K != null ? (IResultCursor)this._connection.K.PrepareQuery(theQuery) : null;
     }
 
-    public IResultCursor ExecuteQuery(ESa theQuery, ESp parameters, int maxrows)
+    public IResultCursor ExecuteQuery(ESa theQuery, StatementParameterList parameters, int maxrows)
     {
       EFX conversationQuery = (EFX)theQuery.y();
       int AppliedRows = 0;
@@ -281,7 +281,7 @@ namespace kwo170n
         return;
       }
 
-      ng<ESn> columnDefinitions = new ng<ESn>();
+      ng<ColumnDescription> columnDefinitions = new ng<ColumnDescription>();
       int ordinalPosition = 0;
 
       CloneableListEnumerator<ERw> columns = (CloneableListEnumerator<ERw>)createTable.B().g();
@@ -294,7 +294,7 @@ namespace kwo170n
           // Ordinal positions start at 0 and follow the column order of the CREATE statement.
           Object col_s = nwZ.A(null, null, selectableTable.f(), col.R, col.v, ordinalPosition++, col.w(), col.H, false, col.K ? "true" : "false", "", "", col.n, false, "false", false);
 
-          columnDefinitions.Add(col_s as ESn);
+          columnDefinitions.Add(col_s as ColumnDescription);
         }
       }
       finally
@@ -332,7 +332,7 @@ namespace kwo170n
       System.IConvertible tableName = ((ERE)ResultSet).E();
 
       ng<IScriptItem> MergedRows = new ng<IScriptItem>();
-      ESn[] columns = null;
+      ColumnDescription[] columns = null;
 
       Object gaurd = LockTarget;
       Yd.w<object>(gaurd, 275, 292);
@@ -344,13 +344,13 @@ namespace kwo170n
           // The row list is read and filtered under the lock, so later steps work on a separate
           // list.
           MergedRows = this.FilterRows(cachedTable.P() as ng<IScriptItem>, ResultSet.nU());
-          columns = cachedTable.i() as ESn[];
+          columns = cachedTable.i() as ColumnDescription[];
         }
       }
       finally { MonitorExitProxy.e<object>(gaurd, 515, 'ɷ'); }
 
       if (null == columns)
-        columns = new ESn[0];
+        columns = new ColumnDescription[0];
 
       // Filtering always returns a new list, so the result set never holds the cached list itself.
       MergedRows = this.FilterRows(MergedRows, ResultSet.nU());
@@ -377,7 +377,7 @@ namespace kwo170n
 
       IScriptItem FinalRecord = (IScriptItem)nBk.y();
       ng<string> resultList = new ng<string>();
-      npT<ESn> metadata = new npw();
+      npT<ColumnDescription> metadata = new npw();
       // Any failure while loading metadata is swallowed, leaving an empty column set; each column
       // then falls back to the default descriptor built in the loop.
       try
@@ -407,10 +407,10 @@ namespace kwo170n
           ERj Row = (ERj)enRow.i;
           // This default descriptor stays in use whenever the column is missing from the loaded
           // metadata, because the lookup failure below is ignored.
-          ESn subject = new ESn(Row.f(), 16, 2000);
+          ColumnDescription subject = new ColumnDescription(Row.f(), 16, 2000);
           try
           {
-            subject = (ESn)(metadata as npw).f(Row.f());
+            subject = (ColumnDescription)(metadata as npw).f(Row.f());
           }
           catch (System.Exception)
           {
@@ -654,18 +654,18 @@ namespace kwo170n
       m_Cursor.j.Close();
     }
 
-    public ESn[] GetMetadata()
+    public ColumnDescription[] GetMetadata()
     {
       Object returnVal = m_Cursor.j.GetMetadata();
 
-      return returnVal as ESn[];
+      return returnVal as ColumnDescription[];
     }
 
     public object GetValue(int column)
     {
       object returnValue = m_Cursor.j.GetMetadata()[column];
 
-      return GetValue(column, ((ESn)returnValue).m());
+      return GetValue(column, ((ColumnDescription)returnValue).m());
     }
 
     public object GetValue(int column, int dataType)
@@ -700,7 +700,7 @@ namespace kwo170n
     private void CheckNullValue(int column)
     {
       IScriptItem k = (IScriptItem)m_Cursor.j.w();
-      ESn[] n = m_Cursor.j.GetMetadata() as ESn[];
+      ColumnDescription[] n = m_Cursor.j.GetMetadata() as ColumnDescription[];
       String a = (String)n[column].P();
       if (k.YY(TwoPartConcatProxy.B<string, string>("null:", a, 'Ǖ', 453)) == null)
       {

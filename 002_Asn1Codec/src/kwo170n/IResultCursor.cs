@@ -13,7 +13,7 @@ namespace kwo170n
 
 		void AddNextPageWatcher(IPageWatcher watcher);
 
-		ESn[] GetMetadata();
+		ColumnDescription[] GetMetadata();
 
 		int GetColumnCount();
 

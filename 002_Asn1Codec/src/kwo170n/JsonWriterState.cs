@@ -13,7 +13,7 @@ namespace kwo170n
         // Constructor
         public JsonWriterState()
         {
-            this.data = new ESn.h();
+            this.data = new ColumnDescription.h();
             this.data.G = new ObjectVector();
             this.data.f = new StringBuilder();
             this.current = null;
@@ -237,6 +237,6 @@ namespace kwo170n
         }
         private Rpn current;
         private int rootState;
-        private ESn.h data;
+        private ColumnDescription.h data;
     }
 }

@@ -85,9 +85,9 @@ namespace kwo170n {
             var children = K.Children();
             return (ng<IOperand>)children;
         }
-        protected override ESn CollectTargetMetaData() {
+        protected override ColumnDescription CollectTargetMetaData() {
             var metaData = default(object);
-            return (ESn)metaData;
+            return (ColumnDescription)metaData;
         }
         public override void ReplaceChild(IOperand oldChild, IOperand newChild) {
             // The column list is created on first use, so replacing a child can run before any

@@ -174,17 +174,17 @@ namespace kwo170n
 		/// <summary>
 		/// Creates Column based on given Parameters
 		/// </summary>
-		public static ESn CreateColumn(string catalogName, string schemaName, string tableName, string columnName, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly)
+		public static ColumnDescription CreateColumn(string catalogName, string schemaName, string tableName, string columnName, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly)
 		{
 			return CreateColumn(catalogName, schemaName, tableName, columnName, "2000", ordinalPosition, dataType, isRequired, isReadOnly, null, "", "", "", false, null, false, false, null, null);
 		}
 		
-		public static ESn CreateColumn(string catalogName, string schemaName, string tableName, string columnName, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string description)
+		public static ColumnDescription CreateColumn(string catalogName, string schemaName, string tableName, string columnName, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string description)
 		{
 			return CreateColumn(catalogName, schemaName, tableName, columnName, "2000", ordinalPosition, dataType, isRequired, isReadOnly, null, description, "", "", false, null, false, false, null, null);
 		}
 
-		public static ESn CreateColumn(string catalogName, string schemaName, string tableName, string columnName, string length, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string nullableText, string description, string shortDescription, string precision, bool isUniqueColumn, string isKeyText, bool hasValuesContraint)
+		public static ColumnDescription CreateColumn(string catalogName, string schemaName, string tableName, string columnName, string length, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string nullableText, string description, string shortDescription, string precision, bool isUniqueColumn, string isKeyText, bool hasValuesContraint)
 		{
 			return CreateColumn(catalogName, schemaName, tableName, columnName, length, ordinalPosition, dataType, isRequired, isReadOnly, nullableText, description, shortDescription, precision, isUniqueColumn, isKeyText, hasValuesContraint, false, null, null);
 		}
@@ -192,7 +192,7 @@ namespace kwo170n
 		/// <summary>
 		/// Creates Complete Column information with all Parameters
 		/// </summary>
-		public static ESn CreateColumn(string catalogName, string schemaName, string tableName, string columnName, string length, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string nullableText, string description, string shortDescription, string precision, bool isUniqueColumn, string isKeyText, bool hasValuesContraint, bool isAutoIncrement, string defaultValue, nk dataObject)
+		public static ColumnDescription CreateColumn(string catalogName, string schemaName, string tableName, string columnName, string length, int ordinalPosition, string dataType, bool isRequired, bool isReadOnly, string nullableText, string description, string shortDescription, string precision, bool isUniqueColumn, string isKeyText, bool hasValuesContraint, bool isAutoIncrement, string defaultValue, nk dataObject)
 		{
 			var settings = new nnQ(new IFeedElement());
 			settings.L(true);
@@ -232,7 +232,7 @@ namespace kwo170n
 
 			// The full name has the form "[table][column]", e.g. "[Orders][Id]".
 			string fullName = Epn.RO("[{0}][{1}]", new string[] { tableName, columnName });
-			return new ESn(ordinalPosition, fullName, catalogName, schemaName, tableName, tableName, columnName, columnName, type, encoding, columnSize, numericPrecision, numericScale, nSY.ep(type, dataType), isUniqueColumn, isKey, hasValuesContraint, isNullable, isReadOnly, isRequired, isAutoIncrement, description, defaultValue, dataObject);
+			return new ColumnDescription(ordinalPosition, fullName, catalogName, schemaName, tableName, tableName, columnName, columnName, type, encoding, columnSize, numericPrecision, numericScale, nSY.ep(type, dataType), isUniqueColumn, isKey, hasValuesContraint, isNullable, isReadOnly, isRequired, isAutoIncrement, description, defaultValue, dataObject);
 		}
 
 		/// <summary>
@@ -557,7 +557,7 @@ namespace kwo170n
 			return result;
 		}
 
-		public static bool HasAllColumns(ESn[] columns, nvL listSchemaReader, EFC query)
+		public static bool HasAllColumns(ColumnDescription[] columns, nvL listSchemaReader, EFC query)
 		{
 			int columnCount = columns.Length;
 			int actualColumnCount = 0;
@@ -767,9 +767,9 @@ namespace kwo170n
 			return copies;
 		}
 
-		internal static ESn[] CloneColumns(ESn[] columns)
+		internal static ColumnDescription[] CloneColumns(ColumnDescription[] columns)
 		{
-			var copies = new ESn[columns.Length];
+			var copies = new ColumnDescription[columns.Length];
 			for (int i = 0; i < columns.Length; i++)
 				copies[i] = columns[i].ar();
 

@@ -137,10 +137,10 @@ private ng<IScriptItem> ReadRows(IResultCursor data)
 		while (data.Next())
 		{
 			IScriptItem row = (IScriptItem)nBk.y();
-			ESn[] metadata = (ESn[])data.GetMetadata();
+			ColumnDescription[] metadata = (ColumnDescription[])data.GetMetadata();
 			for (int s = 0; s < metadata.Length; s++)
 			{
-				ESn column = metadata[s];
+				ColumnDescription column = metadata[s];
 				object value = data.GetValue(column.a());
 				object name = column.P();
 				string text = null;

@@ -9,14 +9,14 @@ namespace kwo170n
         private ESa[] statements;
         private njB current;
         private nTv provider;
-        private ESp context;
+        private StatementParameterList context;
         private int mode;
         private int option;
         private string text;
         private nk properties;
         private JsonWriterState.q position = new JsonWriterState.q();
 
-        public MultiStatementRowReader(nTv provider, ESa[] statements, ESp context, int mode, int option, string text, nk properties)
+        public MultiStatementRowReader(nTv provider, ESa[] statements, StatementParameterList context, int mode, int option, string text, nk properties)
         {
             this.position.A = 0;
             this.text = text;

@@ -15,7 +15,7 @@ namespace kwo170n
         protected internal nLX LogContext;
         protected internal nvL Connection;
         protected internal ESa Statement;
-        protected internal ESp Context;
+        protected internal StatementParameterList Context;
         protected internal int Behavior;
         protected internal object State;
         protected internal int Flags;
@@ -41,7 +41,7 @@ namespace kwo170n
 
         public abstract bool WW();
 
-        protected internal PagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, ESp context, int behavior, object state, int flags, nTF settings, nk properties)
+        protected internal PagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, StatementParameterList context, int behavior, object state, int flags, nTF settings, nk properties)
         {
             this.Provider = provider;
             this.Connection = connection;
@@ -285,7 +285,7 @@ namespace kwo170n
         private npw BuildColumns(string catalog, string schema, string table, ng<IScriptItem> rows)
         {
             nBS known = (nBS)(object)this.Connection.C(catalog, schema, table);
-            ng<ESn> columns = new ng<ESn>();
+            ng<ColumnDescription> columns = new ng<ColumnDescription>();
             ng<string> names = new ng<string>();
             if (known.y() > 0)
             {
@@ -393,7 +393,7 @@ namespace kwo170n
                 }
             }
             // An empty result still yields a column set, just with no columns.
-            return new npw(columns.p(typeof(ESn)));
+            return new npw(columns.p(typeof(ColumnDescription)));
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace kwo170n
         private Semaphore pageSignal;
         private gp.f counters;
 
-        public ParallelPagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, ESp context, int behavior, object state, int flags, nTF settings, nk properties)
+        public ParallelPagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, StatementParameterList context, int behavior, object state, int flags, nTF settings, nk properties)
             : base(provider, connection, logContext, statement, context, behavior, state, flags, settings, properties)
         {
             this.SyncRoot = new object();

@@ -20,7 +20,7 @@ namespace kwo170n
 			// The three size values default to "0" when nSY.Q cannot take them from W.
 			object sizes=kwo170n.nSY.Q(parameters.A[position].W, "0", "0");
 			object column=new kwo170n.ERY(new
-				kwo170n.ESn(-1, "","","","", parameters.A[position].R,
+				kwo170n.ColumnDescription(-1, "","","","", parameters.A[position].R,
 				parameters.A[position].W, (sizes as int[])[0], (sizes as int[])[1], (sizes as
 				int[])[2], kwo170n.nSY.ep(parameters.A[position].W, ""),
 				false, false, false, true, true, false, false,(string)null,(string)null,(kwo170n.nk)null

@@ -631,14 +631,14 @@ namespace kwo170n
 			}
 			else
 			{
-				state.ColumnTypes=new int[((ESn[])metadata).Length];
+				state.ColumnTypes=new int[((ColumnDescription[])metadata).Length];
 				state.Ordinals=new System.Collections.Hashtable();
 				// When column names repeat, the first ordinal is kept, so GetOrdinal returns the
 				// earliest matching column.
-				for(int i=0; i<((ESn[])metadata).Length; i++)
+				for(int i=0; i<((ColumnDescription[])metadata).Length; i++)
 				{
-					state.ColumnTypes[i]=((ESn[])metadata)[i].m();
-					object key=kwo170n.Http2ConnectionState.T<string>(((ESn[])metadata)[i].r(),
+					state.ColumnTypes[i]=((ColumnDescription[])metadata)[i].m();
+					object key=kwo170n.Http2ConnectionState.T<string>(((ColumnDescription[])metadata)[i].r(),
 					                                501, '\u01d2');
 					if(!kwo170n.OrdinalKeyList.b<object,System.Collections.Hashtable>(state.Ordinals, key as string,
 					                                                       314,

@@ -939,12 +939,12 @@ namespace kwo170n {
             nBS procedureParameters = null;
             if (l != null)
             {
-                CloneableListEnumerator<ESH> items = (CloneableListEnumerator<ESH>)l.g();
+                CloneableListEnumerator<StatementParameter> items = (CloneableListEnumerator<StatementParameter>)l.g();
                 try
                 {
                     while (items.MoveNext())
                     {
-                        ESH parameter = items.i;
+                        StatementParameter parameter = items.i;
                         object value = parameter.S();
                         // Parameters whose name is not a non-empty string are left alone.
                         if (!(value is string) || aR.h<string>((string)value, 'ŷ', 'Ē') <= 0)
@@ -1027,7 +1027,7 @@ namespace kwo170n {
         protected internal override void tn()
         {
             this.E();
-            ESp boundParameters = new ESp();
+            StatementParameterList boundParameters = new StatementParameterList();
             CloneableListEnumerator<ERj> items = (CloneableListEnumerator<ERj>)R.FY().nt().g();
             try
             {
@@ -1045,7 +1045,7 @@ namespace kwo170n {
                     if (parameter.nG())
                     {
                         string sourceName = (string)((EFg)(object)parameter).f();
-                        ESH source = (ESH)nLj.C(l, sourceName);
+                        StatementParameter source = (StatementParameter)nLj.C(l, sourceName);
                         if (source == null)
                         {
                             throw ProviderMessages.T("CommandException", "Unable to bind the parameter: {0}.", new object[1] { name });
@@ -1059,7 +1059,7 @@ namespace kwo170n {
                         object defaultValue = parameter.nq() == null ? null : parameter.nq().nn();
                         value = defaultValue == null ? null : ((EgX)defaultValue).v();
                     }
-                    ESH boundParameter = new ESH(name, value);
+                    StatementParameter boundParameter = new StatementParameter(name, value);
                     boundParameter.f(ProcessOptions.A.i(OptionKey.Fb, new string[0]));
                     boundParameters.Add(boundParameter);
                 }

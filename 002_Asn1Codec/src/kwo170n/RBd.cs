@@ -40,7 +40,7 @@ namespace kwo170n
          nCX.R<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, PaddingMode.PKCS7, '̋', 888);
          object ivCopy = new byte[iv.Length];
          nFj.x<Array, Array>(iv, 0, (byte[]) ivCopy, 0, iv.Length, 758, 678);
-         transform = ESn.I<SymmetricAlgorithm>(algorithm as SymmetricAlgorithm, key, (byte[]) ivCopy, 206, 229);
+         transform = ColumnDescription.I<SymmetricAlgorithm>(algorithm as SymmetricAlgorithm, key, (byte[]) ivCopy, 206, 229);
          object result = ((ICryptoTransform)(object)transform).TransformFinalBlock(data, 0, data.Length);
          return (byte[]) result;
       }
@@ -132,7 +132,7 @@ namespace kwo170n
          nCX.R<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, PaddingMode.PKCS7, 'ϲ', 897);
          object ivCopy = new byte[iv.Length];
          nFj.x<Array, Array>(iv, 0, (byte[]) ivCopy, 0, iv.Length, 821, 869);
-         transform = ESn.I<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, key,
+         transform = ColumnDescription.I<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, key,
                (byte[]) ivCopy, 664, 691);
          object inputBuffer = new byte[((ICryptoTransform)transform).InputBlockSize * 1000];
          int read = 0;

@@ -892,7 +892,7 @@ namespace kwo170n
 					{
 						EZd.a(aes, CipherMode.CBC);
 						EZd.L(aes, PaddingMode.None);
-						ICryptoTransform decryptor = (ICryptoTransform)ESn.I<SymmetricAlgorithm>(aes, aesKey, aesIv, 667, 688);
+						ICryptoTransform decryptor = (ICryptoTransform)ColumnDescription.I<SymmetricAlgorithm>(aes, aesKey, aesIv, 667, 688);
 						decrypted = decryptor.TransformFinalBlock(encoder.uh(privateLength), 0, privateLength);
 					}
 					// The encoder is reset and refilled with the plaintext, so the reads below see

@@ -450,7 +450,7 @@ namespace kwo170n
                         SymmetricAlgorithm emF = (SymmetricAlgorithm) EZd.yU("3des");
                         EZd.L(emF, PaddingMode.PKCS7);
                         EZd.a(emF, CipherMode.CBC);
-                        obj3 = (ICryptoTransform) ESn.I<SymmetricAlgorithm>(emF, rgbKey, rgbIV, 376, 339);
+                        obj3 = (ICryptoTransform) ColumnDescription.I<SymmetricAlgorithm>(emF, rgbKey, rgbIV, 376, 339);
                         return obj3.TransformFinalBlock(data, 0, data.Length);
                     }
                     if ((Operators.CompareString(algorithm, "1.2.840.113549.1.12.1.5", false) == 0) || (Operators.CompareString(algorithm, "1.2.840.113549.1.12.1.6", false) == 0))

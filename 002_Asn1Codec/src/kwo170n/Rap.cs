@@ -1231,7 +1231,7 @@ namespace kwo170n
             Rnu rnu = new Rnu();
             nSM.R<SymmetricAlgorithm>(rnu, keySize, 885, 798);
             nCX.R<SymmetricAlgorithm>(rnu, PaddingMode.PKCS7, 'ƣ', 464);
-            disposable = ESn.I<SymmetricAlgorithm>(rnu, key, iv, 860, 887);
+            disposable = ColumnDescription.I<SymmetricAlgorithm>(rnu, key, iv, 860, 887);
             object result = ((ICryptoTransform)disposable).TransformFinalBlock(data, 0, data.Length);
             return result as byte[];
         }
@@ -1324,7 +1324,7 @@ namespace kwo170n
             Rnu rnu = new Rnu();
             nSM.R<SymmetricAlgorithm>(rnu, keySize, 10, 97);
             nCX.R<SymmetricAlgorithm>(rnu, PaddingMode.PKCS7, 'ι', 970);
-            obj = ESn.I<SymmetricAlgorithm>(rnu, key, iv, 639, 596);
+            obj = ColumnDescription.I<SymmetricAlgorithm>(rnu, key, iv, 639, 596);
             byte[] array = new byte[((ICryptoTransform)obj).InputBlockSize * 1000];
             int num;
             // Each read fills the buffer from offset 0. A short read ends the loop, and its bytes

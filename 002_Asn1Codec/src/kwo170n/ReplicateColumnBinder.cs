@@ -54,7 +54,7 @@ namespace kwo170n
 
 				// The always-false filter returns no rows, so only the column schema is read.
 				IConvertible l = "SELECT * FROM " + context.j.S().Du(tableName) + " WHERE 0=1";
-				reader = context.j.w((string)l, CommandBehavior.SchemaOnly, (ESp)null, 4);
+				reader = context.j.w((string)l, CommandBehavior.SchemaOnly, (StatementParameterList)null, 4);
 
 				int fieldCount = reader.FieldCount;
 				DataTable schemaTable = reader.GetSchemaTable();

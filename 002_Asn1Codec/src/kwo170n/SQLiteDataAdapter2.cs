@@ -179,7 +179,7 @@ namespace kwo170n
         /// <summary>
         /// Every pair compares equal, so no ordering is imposed between keys.
         /// </summary>
-        protected internal override int cV(ESn left, ESn right)
+        protected internal override int cV(ColumnDescription left, ColumnDescription right)
         {
             return 0;
         }

@@ -144,7 +144,7 @@ protected internal override IResultCursor td()
 			int columnCount = columns.y();
 			for (int j = 0; j < columnCount; j++)
 			{
-				ESn column = (ESn)columns.P(j);
+				ColumnDescription column = (ColumnDescription)columns.P(j);
 				string cacheColumn = (string)nHQ.S(columnMap, table, column.P(), rowInfo.T, !rowInfo.D);
 				string key = (string)Epn.Kb(FL.t<string, string, string, string>(table.L(), "[", column.P(), "]", 362, 'ľ'));
 				columnMap.t(key, cacheColumn);
@@ -189,7 +189,7 @@ private void CacheTables(CloneableList<EgF> tables)
 		cacheStatement.R.pJ = A.mE().wF();
 		cacheStatement.R.pM = A.mE().wF();
 	}
-	cacheStatement.tA(new ESp());
+	cacheStatement.tA(new StatementParameterList());
 }
 
 /// <summary>
@@ -207,7 +207,7 @@ protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 		cacheTable.Wd((CloneableList<ERj>)source.a().nt().nY());
 		cacheTable.Wh(new EgF(name));
 		EFX cacheStatement = new EFX((string)null, (ERE)cacheTable, EgZ.y);
-		ESn[] metadata = (ESn[])data.GetMetadata();
+		ColumnDescription[] metadata = (ColumnDescription[])data.GetMetadata();
 		for (int i = 0; i < metadata.Length; i++)
 		{
 			// Cache column i takes its type from metadata column i, so the select list and the

@@ -5,7 +5,7 @@ namespace kwo170n
         private string lastPage;
         private EdY.SharedText paging = new EdY.SharedText();
 
-        public SequentialPagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, ESp context, int behavior, object state, int flags, nTF settings, nk properties)
+        public SequentialPagedRowReader(nTv provider, nvL connection, nLX logContext, ESa statement, StatementParameterList context, int behavior, object state, int flags, nTF settings, nk properties)
             : base(provider, connection, logContext, statement, context, behavior, state, flags, settings, properties)
         {
         }

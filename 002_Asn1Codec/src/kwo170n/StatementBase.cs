@@ -10,7 +10,7 @@ namespace kwo170n
 	/// </summary>
 	public abstract class StatementBase : nLO, IObjectTreeNode
 	{
-		protected internal ESp Parameters;
+		protected internal StatementParameterList Parameters;
 
 		protected internal nvL Connection;
 
@@ -63,7 +63,7 @@ namespace kwo170n
 		protected internal StatementBase()
 		{
 			properties = new AttributeElement.o();
-			Parameters = new ESp();
+			Parameters = new StatementParameterList();
 			ExecuteMode = 0;
 		}
 
@@ -76,7 +76,7 @@ namespace kwo170n
 			return null;
 		}
 
-		public virtual IResultCursor Execute(ESp parameters)
+		public virtual IResultCursor Execute(StatementParameterList parameters)
 		{
 			Logger = Connection.GetLogger();
 			Parameters = parameters;
@@ -92,7 +92,7 @@ namespace kwo170n
 					var text = new EF();
 					for (int i = 0; i < Parameters.v(); i++)
 					{
-						var parameter = (ESH)Parameters.u(i);
+						var parameter = (StatementParameter)Parameters.u(i);
 						if (i != 0)
 						{
 							text.l(", ");
@@ -171,7 +171,7 @@ namespace kwo170n
 				{
 					ResolveQuery();
 					PreparedQuery = query;
-					var tableColumns = new nn<string, ng<ESn>>();
+					var tableColumns = new nn<string, ng<ColumnDescription>>();
 					if (TableInfos == null)
 					{
 						TableInfos = GetTableInfos();
@@ -225,21 +225,21 @@ namespace kwo170n
 			StatementFlag = value;
 		}
 
-		public ESp GetParameters()
+		public StatementParameterList GetParameters()
 		{
 			return Parameters;
 		}
 
-		public void SetParameters(ESp parameters)
+		public void SetParameters(StatementParameterList parameters)
 		{
 			if (parameters != null)
 			{
-				var enumerator = parameters.g() as CloneableListEnumerator<ESH>;
+				var enumerator = parameters.g() as CloneableListEnumerator<StatementParameter>;
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						ESH parameter = enumerator.i;
+						StatementParameter parameter = enumerator.i;
 						// Parameters of types 5 and 6 that hold a DateTime are turned into
 						// strings; UTC values go through a separate conversion before formatting.
 						if ((parameter.B() == 6 || parameter.B() == 5) && parameter.N() is DateTime)

@@ -19,7 +19,7 @@ protected internal override void tn()
 		new nLv(A).O(R);
 
 		IObjectTreeNode connection = A.mm();
-		ESn[] columns = null;
+		ColumnDescription[] columns = null;
 		// Walks the connection chain to the first nQu and asks it for the table's columns. Any
 		// failure leaves the columns null, and the walk stops there either way.
 		while (connection != null)
@@ -33,7 +33,7 @@ protected internal override void tn()
 					EgF table = R.Q().nk() as EgF;
 					if (table != null)
 					{
-						columns = (ESn[])provider.GetColumns(table.y(), table.v(), table.f());
+						columns = (ColumnDescription[])provider.GetColumns(table.y(), table.v(), table.f());
 					}
 				}
 				catch (Exception)

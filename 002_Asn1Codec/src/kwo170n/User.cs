@@ -164,18 +164,18 @@ namespace kwo170n
         {
           // add new authentication record
           ELL dbase = (ELL)storage;
-          ESp arguments = new ESp();
+          StatementParameterList arguments = new StatementParameterList();
           String sql = "INSERT INTO [app_users]([method], [authtoken], [active], [maxrequest], [maxconcurrent], [username], [isgroup]) VALUES (@method, @authtoken, @active, @maxrequest, @maxconcurrent, @username, @isgroup)";
-          arguments.Add(new ESH("method", user.GetMethod()));
-          arguments.Add(new ESH("authtoken", user.GetCredentials()));
+          arguments.Add(new StatementParameter("method", user.GetMethod()));
+          arguments.Add(new StatementParameter("authtoken", user.GetCredentials()));
           // Active is stored as text, matching the ten-character active column, and read back with
           // true as its default.
-          arguments.Add(new ESH("active", Epn.KC(user.GetActive())));
-          arguments.Add(new ESH("maxrequest", 11, user.GetMaxRequest()));
-          arguments.Add(new ESH("maxconcurrent", 11, user.GetMaxConcurrentRequest()));
-          arguments.Add(new ESH("username", user.GetUserName()));
+          arguments.Add(new StatementParameter("active", Epn.KC(user.GetActive())));
+          arguments.Add(new StatementParameter("maxrequest", 11, user.GetMaxRequest()));
+          arguments.Add(new StatementParameter("maxconcurrent", 11, user.GetMaxConcurrentRequest()));
+          arguments.Add(new StatementParameter("username", user.GetUserName()));
           // The isgroup flag is stored as 1 or 0. Readers treat any value above 0 as a group.
-          arguments.Add(new ESH("isgroup", 11, user.GetIsGroup() ? 1 : 0));
+          arguments.Add(new StatementParameter("isgroup", 11, user.GetIsGroup() ? 1 : 0));
           dbase.P(sql, arguments);
         } // End of If
         else
@@ -216,8 +216,8 @@ namespace kwo170n
           // delete a data row
           ELL dbase = (ELL)storage;
           String sql = "DELETE FROM [app_users] WHERE [username]=@username";
-          ESp arguments = new ESp();
-          arguments.Add(new ESH("username", user.GetUserName()));
+          StatementParameterList arguments = new StatementParameterList();
+          arguments.Add(new StatementParameter("username", user.GetUserName()));
           dbase.P(sql, arguments);
         } // End of If
         else
@@ -276,22 +276,22 @@ namespace kwo170n
           // A space ends each SET fragment so that the WHERE text joins correctly.
           sql = TwoPartConcatProxy.B<string, string>(sql, "WHERE [username]=@username", 'Ş', 334);
           // add the arguments
-          ESp args = new ESp();
-          args.Add(new ESH("method", user.GetMethod()));
-          args.Add(new ESH("authtoken", user.GetCredentials()));
-          args.Add(new ESH("active", Epn.KC(user.GetActive())));
-          args.Add(new ESH("maxrequest", 11, user.GetMaxRequest()));
-          args.Add(new ESH("maxconcurrent", 11, user.GetMaxConcurrentRequest()));
-          args.Add(new ESH("isgroup", 11, user.GetIsGroup() ? 1 : 0));
+          StatementParameterList args = new StatementParameterList();
+          args.Add(new StatementParameter("method", user.GetMethod()));
+          args.Add(new StatementParameter("authtoken", user.GetCredentials()));
+          args.Add(new StatementParameter("active", Epn.KC(user.GetActive())));
+          args.Add(new StatementParameter("maxrequest", 11, user.GetMaxRequest()));
+          args.Add(new StatementParameter("maxconcurrent", 11, user.GetMaxConcurrentRequest()));
+          args.Add(new StatementParameter("isgroup", 11, user.GetIsGroup() ? 1 : 0));
           // The parameter is added only when the clause above was added. These two conditions must
           // stay in step so the command never has a missing or unused parameter.
           if (bname)
           {
-            args.Add(new ESH("newusername", user.GetNewUserName()));
+            args.Add(new StatementParameter("newusername", user.GetNewUserName()));
           }
           // The WHERE clause matches on the old name, so this value must be the name the record
           // currently has, not the new one.
-          args.Add(new ESH("username", user.GetUserName()));
+          args.Add(new StatementParameter("username", user.GetUserName()));
           // execute
           dbase.P(sql, args);
         } // End of If
@@ -334,7 +334,7 @@ namespace kwo170n
     /// <param name="condition">Condition</param>
     /// <param name="arguments">Arguments.</param>
     /// <returns>Collection.</returns>
-    public static T<User> Select(ELL sender, string condition, ESp arguments)
+    public static T<User> Select(ELL sender, string condition, StatementParameterList arguments)
     {
       // Only database storage is accepted here. File storage goes through the other overload.
       if (sender == null)
@@ -576,11 +576,11 @@ namespace kwo170n
           // isgroup is null counts as a normal user, which covers rows written before the column
           // existed.
           String condition = "SELECT [username], [method], [authtoken], [active], [maxrequest], [maxconcurrent], [isgroup] FROM [app_users] WHERE ([isgroup] is null OR [isgroup] = 0) AND [username] = @username";
-          ESp arguments = new ESp();
+          StatementParameterList arguments = new StatementParameterList();
           // An empty name adds no parameter, so the query runs with @username unbound.
           if (!Epn.jd(username))
           {
-            arguments.Add(new ESH("username", username));
+            arguments.Add(new StatementParameter("username", username));
           } // End of If
 
           // select
@@ -612,7 +612,7 @@ namespace kwo170n
       return null;
     } // End of Function
 
-    public static int GetCount(IOperationContext sender, String condition, ESp arguments)
+    public static int GetCount(IOperationContext sender, String condition, StatementParameterList arguments)
     {
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // selection
@@ -675,11 +675,11 @@ namespace kwo170n
         if (IsDbStorage(storage))
         {
           String condition = "SELECT [username], [method], [authtoken], [active], [maxrequest], [maxconcurrent], [isgroup] FROM [app_users] WHERE [authtoken] = @authtoken";
-          ESp arguments = new ESp();
+          StatementParameterList arguments = new StatementParameterList();
           // An empty token adds no parameter, so the query runs with @authtoken unbound.
           if (!Epn.jd(token))
           {
-            arguments.Add(new ESH("authtoken", token));
+            arguments.Add(new StatementParameter("authtoken", token));
           } // End of If
 
           // select

@@ -158,11 +158,11 @@ namespace kwo170n
         } // End of If
         // create a new record
         ELL dbase = (ELL)storage;
-        ESp args = new ESp();
+        StatementParameterList args = new StatementParameterList();
         String sql = "INSERT INTO [app_user_connections]([username], [connectionname], [connectionstring]) VALUES (@username, @connectionname, @connectionstring)";
-        args.Add(new ESH("username", connection.m_userName));
-        args.Add(new ESH("connectionname", connection.m_connection));
-        args.Add(new ESH("connectionstring", connection.m_connectionData.F));
+        args.Add(new StatementParameter("username", connection.m_userName));
+        args.Add(new StatementParameter("connectionname", connection.m_connection));
+        args.Add(new StatementParameter("connectionstring", connection.m_connectionData.F));
         dbase.P(sql, args);
       } // End of try
       finally
@@ -192,9 +192,9 @@ namespace kwo170n
         // delete the record
         ELL dbase = (ELL)storage;
         String sql = "DELETE FROM [app_user_connections] WHERE [username]=@username AND [connectionname]=@connectionname";
-        ESp args = new ESp();
-        args.Add(new ESH("username", conn.GetUserName()));
-        args.Add(new ESH("connectionname", conn.GetConnection()));
+        StatementParameterList args = new StatementParameterList();
+        args.Add(new StatementParameter("username", conn.GetUserName()));
+        args.Add(new StatementParameter("connectionname", conn.GetConnection()));
         dbase.P(sql, args);
       } // End of try
       finally
@@ -254,20 +254,20 @@ namespace kwo170n
         // Both the old user name and the old connection name identify the row, so the current
         // values must be set even when new ones are given.
         query = TwoPartConcatProxy.B<string, string>(query, "WHERE [username]=@username AND [connectionname]=@connectionname", 'ʉ', 665);
-        ESp args = new ESp();
-        args.Add(new ESH("connectionstring", connection.GetConnectionString()));
+        StatementParameterList args = new StatementParameterList();
+        args.Add(new StatementParameter("connectionstring", connection.GetConnectionString()));
         // Each parameter is added only under the same flag as its clause above, and the two must
         // stay in step.
         if (bname)
         {
-          args.Add(new ESH("newusername", connection.GetNewUserName()));
+          args.Add(new StatementParameter("newusername", connection.GetNewUserName()));
         } // End of If
         if (bconn)
         {
-          args.Add(new ESH("newconnectionname", connection.GetNewConnection()));
+          args.Add(new StatementParameter("newconnectionname", connection.GetNewConnection()));
         } // End of If
-        args.Add(new ESH("username", connection.GetUserName()));
-        args.Add(new ESH("connectionname", connection.GetConnection()));
+        args.Add(new StatementParameter("username", connection.GetUserName()));
+        args.Add(new StatementParameter("connectionname", connection.GetConnection()));
         // execute
         dbase.P(query, args);
       } // End of try
@@ -300,16 +300,16 @@ namespace kwo170n
           } // End of If
           // select
           String condition = "SELECT [username], [connectionname], [connectionstring] FROM [app_user_connections] WHERE [username] = @username AND [connectionname] = @connectionname";
-          ESp args = new ESp();
+          StatementParameterList args = new StatementParameterList();
           // An empty name or connection adds no parameter, so the query runs with that placeholder
           // unbound.
           if (!Epn.jd(userName))
           {
-            args.Add(new ESH("username", userName));
+            args.Add(new StatementParameter("username", userName));
           } // End of If
           if (!Epn.jd(connName))
           {
-            args.Add(new ESH("connectionname", connName));
+            args.Add(new StatementParameter("connectionname", connName));
           } // End of If
           result = ((ELL)storage).y(condition, args) as EpH;
           // Only the first row is returned. The return inside the loop still runs the finally

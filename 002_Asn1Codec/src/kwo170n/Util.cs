@@ -816,7 +816,7 @@ namespace kwo170n
 					{
 						ivec = iv;
 					}
-					ICryptoTransform encryptor = (ICryptoTransform)ESn.I(algo, key, ivec, 225, 202);
+					ICryptoTransform encryptor = (ICryptoTransform)ColumnDescription.I(algo, key, ivec, 225, 202);
 					
 					data = encryptor.TransformFinalBlock(data, 0, data.Length);
 				}
@@ -956,7 +956,7 @@ namespace kwo170n
 						RYO.l(md, passBytes, 0, passBytes.Length, '\u02C6', 704);
 						HashtableProxy.r(EZd.yP(md), 0, keyiv, 20, 12);
 					
-						ICryptoTransform decryptor = (ICryptoTransform)ESn.I(algo, keyiv, new byte[16], 713, 738);
+						ICryptoTransform decryptor = (ICryptoTransform)ColumnDescription.I(algo, keyiv, new byte[16], 713, 738);
 						
 						data = decryptor.TransformFinalBlock(data, 0, data.Length);
 					}

@@ -11,11 +11,11 @@ namespace kwo170n
 		/// <summary>The child nodes.</summary>
 		internal ng<ValueTreeNode> Q;
 
-		protected internal ValueTreeNode(object value,ESn column)
+		protected internal ValueTreeNode(object value,ColumnDescription column)
 		{
 			columnHolder = new EQv.R();
 			t = value;
-			columnHolder.G = (ESn)(object)column;
+			columnHolder.G = (ColumnDescription)(object)column;
 			kind = cD.t;
 			Q = new ng<ValueTreeNode>();
 		}
@@ -26,7 +26,7 @@ namespace kwo170n
 			t = value;
 			kind = nodeKind;
 			// Builds the column from the value, e.g. for names created by the subclasses.
-			columnHolder.G = new ESn(Ega.K<object, object>(value, "", 'ŧ', 'Ę'), Ega.K<object, object>(value, "", 'Ȉ', 'ɷ'));
+			columnHolder.G = new ColumnDescription(Ega.K<object, object>(value, "", 'ŧ', 'Ę'), Ega.K<object, object>(value, "", 'Ȉ', 'ɷ'));
 			Q = new ng<ValueTreeNode>();
 		}
 
@@ -37,7 +37,7 @@ namespace kwo170n
 		{
 		}
 
-		public static ValueTreeNode m(object value,ESn column)
+		public static ValueTreeNode m(object value,ColumnDescription column)
 		{
 			return (ValueTreeNode)(new ValueTreeNode(value, column));
 		}
@@ -123,9 +123,9 @@ namespace kwo170n
 			return matches;
 		}
 
-		public ESn g()
+		public ColumnDescription g()
 		{
-			return (ESn)columnHolder.G;
+			return (ColumnDescription)columnHolder.G;
 		}
 
 		/// <summary>
@@ -144,7 +144,7 @@ namespace kwo170n
 		protected internal void L(ValueTreeNode source)
 		{
 			t = source.t;
-			columnHolder.G = (ESn)source.columnHolder.G;
+			columnHolder.G = (ColumnDescription)source.columnHolder.G;
 			kind = source.kind;
 			t = source.t;
 			Q = source.Q;

@@ -498,7 +498,7 @@ namespace kwo170n {
 				byte[] digest = Ov.h<HashAlgorithm>(hash, 275, 257) as byte[];
 				// Takes the first bitLength/8 bytes, e.g. 32 bytes for 256 bits.
 				byte[] masterKey = (byte[])TextByteUtil.S(DeriveKey(digest), 0, bitLength >> 3);
-				gmy = ESn.I<SymmetricAlgorithm>(T, masterKey, iv, 266, 289);
+				gmy = ColumnDescription.I<SymmetricAlgorithm>(T, masterKey, iv, 266, 289);
 				byte[] randomData = gmy.TransformFinalBlock(encryptedRandomData, 0, encryptedRandomData.Length);
 				RSn.x<HashAlgorithm>(hash, 633, 525);
 				ETd.W<HashAlgorithm>(hash, iv, 0, iv.Length, iv, 0, 'ŗ', 338);

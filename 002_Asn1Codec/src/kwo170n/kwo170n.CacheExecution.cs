@@ -28,7 +28,7 @@ namespace kwo170n
 		private static ERj CreateColumn(string name, int dataType, int size)
 		{
 			EFg column = new EFg(name);
-			ERY columnInfo = new ERY(new ESn(name, dataType, size));
+			ERY columnInfo = new ERY(new ColumnDescription(name, dataType, size));
 			columnInfo.f = name;
 			column.K(columnInfo);
 			return column;
@@ -380,7 +380,7 @@ namespace kwo170n
 			object result;
 			try
 			{
-				object rows = this.GetDataAccess().ExecuteQuery(query, new ESp(), 0);
+				object rows = this.GetDataAccess().ExecuteQuery(query, new StatementParameterList(), 0);
 				if (h != null)
 				{
 					h.xx(3, "", RvB.J<string, string, string>("Executed SQL: '", query.y().C(), "'.", 'ɚ', 620));
@@ -398,7 +398,7 @@ namespace kwo170n
 			return result as IResultCursor;
 		}
 
-		private IResultCursor ExecuteSourceQuery(string sql, ESp parameters, int mode)
+		private IResultCursor ExecuteSourceQuery(string sql, StatementParameterList parameters, int mode)
 		{
 			IObjectTreeNode command = new nLT().lV(A, 1, sql);
 			nLX statement = command as nLX;
@@ -470,7 +470,7 @@ namespace kwo170n
 			{
 				EgF table = statement.nk();
 				object columns = this.GetDataAccess().GetColumns(table.y(), table.v(), table.f());
-				if (!(columns is ESn[]) || ((ESn[])columns).Length < 1)
+				if (!(columns is ColumnDescription[]) || ((ColumnDescription[])columns).Length < 1)
 				{
 					result = new nBB(0);
 					return result as IResultCursor;
@@ -709,13 +709,13 @@ namespace kwo170n
 			cursor.T.Close();
 		}
 
-		public ESn[] GetMetadata()
+		public ColumnDescription[] GetMetadata()
 		{
 			if (cursor.B == null)
 			{
 				this.transformer.kY(this.buffer);
 				object metadata = (this.buffer.b == null) ? cursor.T.GetMetadata() : this.buffer.b;
-				cursor.B = metadata as ESn[];
+				cursor.B = metadata as ColumnDescription[];
 			}
 			return cursor.B;
 		}
@@ -813,7 +813,7 @@ namespace kwo170n
 			{
 				return;
 			}
-			ESn[] columns = null;
+			ColumnDescription[] columns = null;
 			ESB current = new ESB(metadata.F, metadata.E);
 			nS<nSk> enumerator = (nS<nSk>)(object)w.R.x();
 			try
@@ -910,15 +910,15 @@ namespace kwo170n
 			if (this.maxNameLength > 0 || this.settings.o)
 			{
 				int count = metadata.E.Length;
-				metadata.b = new ESn[count];
+				metadata.b = new ColumnDescription[count];
 				nn<string, string> usedNames = new nn<string, string>();
 				EgF table = new EgF("");
 				for (int index = 0; index < count; index++)
 				{
-					ESn column = (ESn)metadata.E[index];
+					ColumnDescription column = (ColumnDescription)metadata.E[index];
 					string name = (column.r() == null) ? column.P() : column.r();
 					string newName = (string)(object)nHQ.S(usedNames, table, name, this.maxNameLength, this.settings.o);
-					metadata.b[index] = new ESn(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), column.P(), newName, column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an());
+					metadata.b[index] = new ColumnDescription(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), column.P(), newName, column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an());
 					usedNames.t(FL.t<string, string, string, string>(table.L(), "[", Epn.Kb(newName), "]", 696, 'ˬ'), newName);
 				}
 			}

@@ -350,20 +350,20 @@ namespace kwo170n
             }
             return this.connectionHolder.a;
         }
-        public void P(string sql, ESp parameters)
+        public void P(string sql, StatementParameterList parameters)
         {
             ETg connection = this.J();
             connection.lZ();
             ELL.BindParameters(connection, parameters);
             connection.vI(sql);
         }
-        public EpH y(string sql, ESp parameters)
+        public EpH y(string sql, StatementParameterList parameters)
         {
             ETg connection = this.J();
             ELL.BindParameters(connection, parameters);
             return (EpH)connection.vj(sql);
         }
-        private static void BindParameters(ETg connection, ESp parameters)
+        private static void BindParameters(ETg connection, StatementParameterList parameters)
         {
             if (parameters == null || parameters.v() <= 0)
             {
@@ -372,7 +372,7 @@ namespace kwo170n
             int index = 0;
             while (index < parameters.v())
             {
-                ESH parameter = parameters.u(index);
+                StatementParameter parameter = parameters.u(index);
                 object value = parameter.N();
                 switch (parameter.B())
                 {

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace kwo170n
 {
-	public sealed class ESn
+	public sealed class ColumnDescription
 	{
 		public const int UNKNOWN=-99;
 		public const int BINARY=1;
@@ -51,7 +51,7 @@ namespace kwo170n
 		/// Columns built from a name only default to STRING with size 2000, id -1, empty table,
 		/// schema, catalog and base names, nullable and filterable set, and no properties.
 		/// </summary>
-		public ESn(string name, string alias):this(
+		public ColumnDescription(string name, string alias):this(
 			-1, "","","", "","",
 			name, alias,
 			STRING, 2000, 0, 0,
@@ -62,7 +62,7 @@ namespace kwo170n
 		)
 		{}
 
-		public ESn(string name, int type, int size):this(
+		public ColumnDescription(string name, int type, int size):this(
 			-1, "","","", "","",
 			name, null,
 			type, size, 0, 0,
@@ -73,7 +73,7 @@ namespace kwo170n
 		)
 		{}
 
-		public ESn(string name, string alias, int type, int size):this(
+		public ColumnDescription(string name, string alias, int type, int size):this(
 			-1, "","","", "","",
 			name, alias,
 			type, size, 0, 0,
@@ -84,7 +84,7 @@ namespace kwo170n
 		)
 		{}
 
-		public ESn(string baseName, string baseAlias, string name, string alias, int type, int size):this(
+		public ColumnDescription(string baseName, string baseAlias, string name, string alias, int type, int size):this(
 			-1, "","","",
 			baseName, baseAlias, name, alias,
 			type, size, 0, 0,
@@ -99,21 +99,21 @@ namespace kwo170n
 		/// Copies every field of the other column except the id, which is replaced; the property
 		/// map is handed on as is, and the worker constructor copies it key by key.
 		/// </summary>
-		public ESn(int id, ESn other):this(id, other.table, other.schema, other.data.K, other.data.j, other.baseAlias
+		public ColumnDescription(int id, ColumnDescription other):this(id, other.table, other.schema, other.data.K, other.data.j, other.baseAlias
 			, other.name, other.data.u, other.data.F, other.data.d, other.data.aqb, other.scale, other.definedIn, other.typeName
 			, other.data.Y, other.data.M, other.isAutoIncrement, other.data.X, other.isFilterable, other.isAggregate, other.data.S
 			, other.data.h, other.data.v, other.data.l
 		)
 		{}
 
-		public ESn(int id, string table, string baseName, string baseAlias, ESn other):this(id, table, other.schema, other.data.K, baseName, baseAlias
+		public ColumnDescription(int id, string table, string baseName, string baseAlias, ColumnDescription other):this(id, table, other.schema, other.data.K, baseName, baseAlias
 			, other.name, other.data.u, other.data.F, other.data.d, other.data.aqb, other.scale, other.definedIn, other.typeName
 			, other.data.Y, other.data.M, other.isAutoIncrement, other.data.X, other.isFilterable, other.isAggregate, other.data.S
 			, other.data.h, other.data.v, other.data.l
 		)
 		{}
 
-		public ESn(int id, string baseName, string baseAlias, string name, string alias, ESn other):this(id, other.table, other.schema, other.data.K, baseName, baseAlias
+		public ColumnDescription(int id, string baseName, string baseAlias, string name, string alias, ColumnDescription other):this(id, other.table, other.schema, other.data.K, baseName, baseAlias
 			, name, alias, other.data.F, other.data.d, other.data.aqb, other.scale, other.definedIn, other.typeName
 			, other.data.Y, other.data.M, other.isAutoIncrement, other.data.X, other.isFilterable, other.isAggregate, other.data.S
 			, other.data.h, other.data.v, other.data.l
@@ -124,7 +124,7 @@ namespace kwo170n
 		/// Uses baseName as both base name and base alias, and name as both name and alias, so the
 		/// aliases always equal the names here.
 		/// </summary>
-		public ESn(int id, string table, string schema, string catalog
+		public ColumnDescription(int id, string table, string schema, string catalog
 			, string baseName, string name
 			, int type, int size, int scale, int definedIn, string typeName
 			, bool isKey, bool isReadOnly, bool isAutoIncrement, bool isNullable
@@ -144,7 +144,7 @@ namespace kwo170n
 		/// Keeps the other column's id and all its fields, but uses the given property map in place
 		/// of the other column's; a null map yields an empty one.
 		/// </summary>
-		public ESn(ESn other, nk properties):this(other.data.e, other.table, other.schema, other.data.K, other.data.j, other.baseAlias
+		public ColumnDescription(ColumnDescription other, nk properties):this(other.data.e, other.table, other.schema, other.data.K, other.data.j, other.baseAlias
 			, other.name, other.data.u, other.data.F, other.data.d, other.data.aqb, other.scale, other.definedIn, other.typeName
 			, other.data.Y, other.data.M, other.isAutoIncrement, other.data.X, other.isFilterable, other.isAggregate, other.data.S
 			, other.data.h, other.data.v, properties
@@ -155,7 +155,7 @@ namespace kwo170n
 		/// Passes 0 as precision and shifts the given size into the size slot, so columns built
 		/// through this overload report Precision() of 0, or 1 when the type is BINARY.
 		/// </summary>
-		public ESn(int id, string table, string schema, string catalog
+		public ColumnDescription(int id, string table, string schema, string catalog
 			, string baseName, string baseAlias, string name, string alias
 			, int type, int size, int scale, int definedIn, string typeName
 			, bool isKey, bool isReadOnly, bool isAutoIncrement, bool isNullable
@@ -174,7 +174,7 @@ namespace kwo170n
 		private FR.o data = new FR.o();
 
 		//THIS IS THE REAL WORKER
-		public ESn(int id, string table, string schema, string catalog
+		public ColumnDescription(int id, string table, string schema, string catalog
 			, string baseName, string baseAlias, string name, string alias
 			, int type, int precision, int size, int scale, int definedIn, string typeName
 			, bool isKey, bool isReadOnly, bool isAutoIncrement, bool isNullable
@@ -394,9 +394,9 @@ namespace kwo170n
 		/// Passes the current property map, which the worker constructor copies, so the copy and
 		/// this column do not share a map.
 		/// </summary>
-		public ESn Copy()
+		public ColumnDescription Copy()
 		{
-			return new ESn(data.e, table, schema, data.K, data.j, baseAlias, name, data.u,
+			return new ColumnDescription(data.e, table, schema, data.K, data.j, baseAlias, name, data.u,
 			data.F, data.d, data.aqb, scale, definedIn, typeName,
 			data.Y, data.M, isAutoIncrement, data.X, isFilterable, isAggregate, data.S,
 			data.h, data.v, data.l);
@@ -924,7 +924,7 @@ namespace kwo170n
 	/// <summary>
 	/// Param.
 	/// </summary>
-	public class ESH
+	public class StatementParameter
 	{
 		private const string defaultFormat="yyyy-MM-dd HH:mm:ss";
 
@@ -934,10 +934,10 @@ namespace kwo170n
 
 		private object value;
 
-		public ESH(string name, object value):this(name, 16, 0, value)
+		public StatementParameter(string name, object value):this(name, 16, 0, value)
 		{}
 
-		public ESH(string name, int type, object value):this(name, type, 0, value)
+		public StatementParameter(string name, int type, object value):this(name, type, 0, value)
 		{}
 
 		private string[] inputFormats = null;
@@ -945,9 +945,9 @@ namespace kwo170n
 
 		/// <summary>
 		/// name and direction are kept in info; the shorter constructors default to type 16, which
-		/// is STRING in ESn, and direction 0, which is INPUT.
+		/// is STRING in ColumnDescription, and direction 0, which is INPUT.
 		/// </summary>
-		public ESH(string name, int type, int direction, object value)
+		public StatementParameter(string name, int type, int direction, object value)
 		{
 			this.info.v = name;
 			this.info.g = type;
@@ -1035,7 +1035,7 @@ namespace kwo170n
 		/// </summary>
 		public object Copy()
 		{
-			return new ESH(info.v, info.g, info.W, value);
+			return new StatementParameter(info.v, info.g, info.W, value);
 		}
 
 		private static string Format(object value, CultureInfo culture, string format)
@@ -1099,7 +1099,7 @@ namespace kwo170n
 		private static char[] hexDigits = {'0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'a', 'b', 'c', 'd', 'e', 'f'};
 	}
 
-	public sealed class ESp : CloneableList<ESH>
+	public sealed class StatementParameterList : CloneableList<StatementParameter>
 	{
 		/// <summary>
 		/// Copies each parameter into the new list, so changing a parameter in the copy does not
@@ -1107,14 +1107,14 @@ namespace kwo170n
 		/// </summary>
 		public object Copy()
 		{
-			ESp pvm = new ESp();
+			StatementParameterList pvm = new StatementParameterList();
 
-			using (CloneableListEnumerator<ESH> it = this.g())
+			using (CloneableListEnumerator<StatementParameter> it = this.g())
 			{
 				while (it.MoveNext())
 				{
-					ESH c = it.i;
-					pvm.Add((ESH)c.Copy());
+					StatementParameter c = it.i;
+					pvm.Add((StatementParameter)c.Copy());
 				}
 			}
 			return pvm;

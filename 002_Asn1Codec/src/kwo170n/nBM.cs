@@ -69,7 +69,7 @@ namespace kwo170n
 		{
 			if (state.d == null)
 			{
-				ESn[] metadata = null;
+				ColumnDescription[] metadata = null;
 				try
 				{
 					metadata = state.q.GetMetadata();
@@ -94,10 +94,10 @@ namespace kwo170n
 			{
 				return;
 			}
-			ESn[] columns = state.L.GetColumns(table.y(), table.v(), table.f()) as ESn[];
+			ColumnDescription[] columns = state.L.GetColumns(table.y(), table.v(), table.f()) as ColumnDescription[];
 			string sql = BuildUpdateSql(table.f(), state.q.GetMetadata(), pendingRow);
 			nLX statement = (nLX)new nLT().lV(state.L, 1, sql);
-			ESp parameters = BuildUpdateParameters(pendingRow, columns, state.q.GetMetadata());
+			StatementParameterList parameters = BuildUpdateParameters(pendingRow, columns, state.q.GetMetadata());
 			IResultCursor result = statement.tA(parameters) as IResultCursor;
 			// The pending edits are cleared only when a row was updated; otherwise they stay for a
 			// retry.
@@ -138,11 +138,11 @@ namespace kwo170n
 			{
 				return;
 			}
-			ESn[] columns = state.L.GetColumns(table.y(), table.v(), table.f()) as ESn[];
-			ESn[] metadata = state.q.GetMetadata();
+			ColumnDescription[] columns = state.L.GetColumns(table.y(), table.v(), table.f()) as ColumnDescription[];
+			ColumnDescription[] metadata = state.q.GetMetadata();
 			string sql = BuildSelectSql(table.f(), metadata);
 			nLX statement = (nLX)new nLT().lV(state.L, 1, sql);
-			ESp parameters = BuildKeyParameters(row, columns, metadata);
+			StatementParameterList parameters = BuildKeyParameters(row, columns, metadata);
 			IResultCursor result = statement.tA(parameters) as IResultCursor;
 			try
 			{
@@ -248,21 +248,21 @@ namespace kwo170n
 			return state.d;
 		}
 
-		private ESp BuildUpdateParameters(nBi row, ESn[] columns, ESn[] metadata)
+		private StatementParameterList BuildUpdateParameters(nBi row, ColumnDescription[] columns, ColumnDescription[] metadata)
 		{
-			ESp parameters = new ESp();
+			StatementParameterList parameters = new StatementParameterList();
 			int parameterIndex = 1;
 			for (int index = 0; index < metadata.Length; index++)
 			{
 				if (row.y(index))
 				{
 					object value = row.y(index, -99);
-					parameters.Add(new ESH(Ega.K<object, object>("@", parameterIndex++, '§', 'Ø'), metadata[index].m(), value));
+					parameters.Add(new StatementParameter(Ega.K<object, object>("@", parameterIndex++, '§', 'Ø'), metadata[index].m(), value));
 				}
 			}
 			for (int index = 0; index < columns.Length; index++)
 			{
-				ESn column = columns[index];
+				ColumnDescription column = columns[index];
 				if (column.af())
 				{
 					int position = FindColumn(metadata, column.P());
@@ -272,7 +272,7 @@ namespace kwo170n
 					}
 					// Key values come from the current row before the edit, so a row whose key was
 					// edited is still found by its old key.
-					parameters.Add(new ESH(Ega.K<object, object>("@", parameterIndex++, 'θ', 'χ'), column.m(), this.GetValue(position, -99)));
+					parameters.Add(new StatementParameter(Ega.K<object, object>("@", parameterIndex++, 'θ', 'χ'), column.m(), this.GetValue(position, -99)));
 				}
 			}
 			return parameters;
@@ -281,13 +281,13 @@ namespace kwo170n
 		/// <summary>
 		/// An edited key value in the pending row takes precedence over the current value.
 		/// </summary>
-		private ESp BuildKeyParameters(nBi row, ESn[] columns, ESn[] metadata)
+		private StatementParameterList BuildKeyParameters(nBi row, ColumnDescription[] columns, ColumnDescription[] metadata)
 		{
-			ESp parameters = new ESp();
+			StatementParameterList parameters = new StatementParameterList();
 			int parameterIndex = 1;
 			for (int index = 0; index < columns.Length; index++)
 			{
-				ESn column = columns[index];
+				ColumnDescription column = columns[index];
 				if (column.af())
 				{
 					int position = FindColumn(metadata, column.P());
@@ -304,13 +304,13 @@ namespace kwo170n
 					{
 						value = this.GetValue(position, -99);
 					}
-					parameters.Add(new ESH(Ega.K<object, object>("@", parameterIndex++, '͜', '̣'), column.m(), value));
+					parameters.Add(new StatementParameter(Ega.K<object, object>("@", parameterIndex++, '͜', '̣'), column.m(), value));
 				}
 			}
 			return parameters;
 		}
 
-		private static string BuildUpdateSql(string tableName, ESn[] metadata, nBi row)
+		private static string BuildUpdateSql(string tableName, ColumnDescription[] metadata, nBi row)
 		{
 			EEi dialect = CreateDialect();
 			EF assignments = new EF();
@@ -332,7 +332,7 @@ namespace kwo170n
 			// Both lists must give the same keys in the same order.
 			for (int index = 0; index < metadata.Length; index++)
 			{
-				ESn column = metadata[index];
+				ColumnDescription column = metadata[index];
 				if (column.af())
 				{
 					if (conditions.x > 0)
@@ -352,7 +352,7 @@ namespace kwo170n
 			return (string)nXk.Y<object>(sql, 972, '\u0381');
 		}
 
-		private static string BuildSelectSql(string tableName, ESn[] metadata)
+		private static string BuildSelectSql(string tableName, ColumnDescription[] metadata)
 		{
 			EEi dialect = CreateDialect();
 			EF selectList = new EF();
@@ -367,7 +367,7 @@ namespace kwo170n
 			}
 			for (int index = 0; index < metadata.Length; index++)
 			{
-				ESn column = metadata[index];
+				ColumnDescription column = metadata[index];
 				if (column.af())
 				{
 					if (conditions.x > 0)
@@ -390,7 +390,7 @@ namespace kwo170n
 		/// <summary>
 		/// Returns -1 when either argument is null or no column name matches.
 		/// </summary>
-		private static int FindColumn(ESn[] columns, string name)
+		private static int FindColumn(ColumnDescription[] columns, string name)
 		{
 			if (columns != null && name != null)
 			{

@@ -4,7 +4,7 @@ namespace kwo170n
 	{
 		private int rowIndex;
 
-		public nBu(ESn[] metadata)
+		public nBu(ColumnDescription[] metadata)
 		{
 			this.i.T = new ng<p>();
 			this.rowIndex = -1;
@@ -58,7 +58,7 @@ namespace kwo170n
 			this.i.T = new ng<p>();
 		}
 
-		public ESn[] GetMetadata()
+		public ColumnDescription[] GetMetadata()
 		{
 			return this.i.B;
 		}

@@ -32,11 +32,11 @@ namespace kwo170n
 				}
 				nQZ schemaReader = new nQZ(null);
 				schemaReader.SetConnection(connection);
-				ESn[] sourceColumns = (ESn[])schemaReader.S(tableName, dataColumns, false);
-				ESn[] bridgeColumns = new ESn[sourceColumns.Length];
+				ColumnDescription[] sourceColumns = (ColumnDescription[])schemaReader.S(tableName, dataColumns, false);
+				ColumnDescription[] bridgeColumns = new ColumnDescription[sourceColumns.Length];
 				for (int num = 0; num < sourceColumns.Length; num++)
 				{
-					ESn sourceColumn = sourceColumns[num];
+					ColumnDescription sourceColumn = sourceColumns[num];
 					string baseColumnName = dataColumns.Get(num).YY("BaseColumnName");
 					// When BaseColumnName is absent, the source column's own name is used.
 					if (baseColumnName == null)
@@ -45,7 +45,7 @@ namespace kwo170n
 					}
 					// Bridge columns are numbered by position so they stay aligned with
 					// dataColumns.
-					bridgeColumns[num] = new ESn(num, sourceColumn.v(), sourceColumn.y(), baseColumnName, sourceColumn.r(), sourceColumn);
+					bridgeColumns[num] = new ColumnDescription(num, sourceColumn.v(), sourceColumn.y(), baseColumnName, sourceColumn.r(), sourceColumn);
 				}
 				this.dep = new npw(bridgeColumns);
 			}
@@ -130,13 +130,13 @@ namespace kwo170n
 			{
 				// Columns the bridge does not know get a standalone reference built from their own
 				// name and table.
-				exprColumn.K(new ERY(new ESn(column, exprColumn.P())));
+				exprColumn.K(new ERY(new ColumnDescription(column, exprColumn.P())));
 			}
 		}
 
 		private ERY CreateColumnReference(string column, string table, npw bridge)
 		{
-			ESn bridgeColumn = (ESn)bridge.u(column, table);
+			ColumnDescription bridgeColumn = (ColumnDescription)bridge.u(column, table);
 			ERY result = new ERY(bridgeColumn);
 			result.f = bridgeColumn.r();
 			return result;

@@ -63,7 +63,7 @@ namespace kwo170n {
         /// Returns the cached column array for a name, or null when there is no entry or it is
         /// older than maxAge. Null means "not cached", never "no columns".
         /// </summary>
-        public ESn[] N(string name, int maxAge)
+        public ColumnDescription[] N(string name, int maxAge)
         {
             // The lookup key is derived from the name by EdE.F with these fixed arguments. The
             // store in D uses different arguments, so a maintainer changing either call must keep
@@ -73,14 +73,14 @@ namespace kwo170n {
             {
                 return null;
             }
-            return (ESn[])entry.x;
+            return (ColumnDescription[])entry.x;
         }
 
         /// <summary>
         /// Stores the array under the derived key, stamped with the current time from E.T,
         /// replacing any earlier entry for that name.
         /// </summary>
-        public void D(string name, ESn[] columns)
+        public void D(string name, ColumnDescription[] columns)
         {
             nHn entry = new nHn();
             entry.x = columns;
@@ -939,9 +939,9 @@ namespace kwo170n {
             {
                 string name = (string)keys.A();
                 nHn entry = state.a.e(name);
-                // The stored value is cast to ESn[] here, matching what D stores. This summary
+                // The stored value is cast to ColumnDescription[] here, matching what D stores. This summary
                 // depends on what is actually held in that slot.
-                int columnCount = ((ESn[])entry.x).Length;
+                int columnCount = ((ColumnDescription[])entry.x).Length;
                 text.Append(string.Concat(new object[] { " ", name, "(Columns:", columnCount, ", Time:", new EHa(entry.L), ")" }));
             }
             text.Append(string.Concat("\nTable Info accumulated: ", (object)state.h.f(), " Items"));

@@ -169,9 +169,9 @@ namespace kwo170n
 							schema = this.A.GetConnectionProperty("cacheschema");
 						}
 						object result = this.GetConnection().GetColumns(catalog, schema, name);
-						if (result is ESn[] && ((ESn[])result).Length > 0)
+						if (result is ColumnDescription[] && ((ColumnDescription[])result).Length > 0)
 						{
-							columns.t(Http2ConnectionState.T<string>(table.f(), 400, '\u01B7'), new npw(result as ESn[]));
+							columns.t(Http2ConnectionState.T<string>(table.f(), 400, '\u01B7'), new npw(result as ColumnDescription[]));
 						}
 					}
 				}
@@ -267,7 +267,7 @@ namespace kwo170n
 			return new nHa(result, resultQuery, this.A);
 		}
 
-		private ERE BuildResultQuery(EFZ source, ESn[] metadata)
+		private ERE BuildResultQuery(EFZ source, ColumnDescription[] metadata)
 		{
 			// Result metadata and query columns are matched by position, so the counts must agree.
 			if (metadata != null && source != null && source.nt() != null && metadata.Length != source.nt().v())
@@ -286,7 +286,7 @@ namespace kwo170n
 			int count = source.nt().v();
 			while (index < count)
 			{
-				ESn column = metadata[index];
+				ColumnDescription column = metadata[index];
 				object item = sourceColumns.u(index);
 				if (item is EFg)
 				{
@@ -346,7 +346,7 @@ namespace kwo170n
 			count = resultColumns.v();
 			while (index < count)
 			{
-				ESn column = metadata[index];
+				ColumnDescription column = metadata[index];
 				object item = resultColumns.u(index);
 				if (item is EFR)
 				{
@@ -361,7 +361,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((ERj)item).K(new ERY(new ESn(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), ((ERj)item).f(), ((ERj)item).P(), column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an())));
+					((ERj)item).K(new ERY(new ColumnDescription(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), ((ERj)item).f(), ((ERj)item).P(), column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an())));
 				}
 				index++;
 			}

@@ -28,9 +28,9 @@ namespace kwo170n
                 // as DataType or ColumnName, surfaces as a single ua tagged "CacheSchemaMgr".
                 throw new ua("CacheSchemaMgr", vk.L(e));
             }
-            // The cast cannot fail because readSchema always returns an ng<ESn>; an empty result
+            // The cast cannot fail because readSchema always returns an ng<ColumnDescription>; an empty result
             // set schema yields an empty list.
-            dep = new npw(((ng<ESn>)schemaValue).p(typeof(ESn)));
+            dep = new npw(((ng<ColumnDescription>)schemaValue).p(typeof(ColumnDescription)));
         }
 
         public override void kt(ERE e)
@@ -63,7 +63,7 @@ namespace kwo170n
 
         // Produce the in-memory schema.
         /// <exception cref="System.Exception"></exception>
-        private ng<ESn> readSchema(System.Data.IDataReader schemaReader)
+        private ng<ColumnDescription> readSchema(System.Data.IDataReader schemaReader)
         {
             // GetSchemaTable returns one row per result column, so each loop pass below describes
             // one column of the result.
@@ -72,7 +72,7 @@ namespace kwo170n
             // Transform to schema.
             //
 
-            var schemaList = new ng<ESn>();
+            var schemaList = new ng<ColumnDescription>();
 
             //
             // Process the columns.
@@ -170,7 +170,7 @@ namespace kwo170n
 
                 schemaList.Add
                 (
-                        new ESn
+                        new ColumnDescription
                         (
                                 ordinal,
                                 Epn.RO("[{0}][{1}]", new string[] { tableName, columnName }),

@@ -166,9 +166,9 @@ namespace kwo170n {
 					// Mode 3 goes through T instead of s; the rows-affected count is read before
 					// the result is closed.
 					if (mode != 3) {
-						obj = (cacheType as nHk).s(null, this.state.J, (cacheStatement as EFX).FR(), parameters as ESp);
+						obj = (cacheType as nHk).s(null, this.state.J, (cacheStatement as EFX).FR(), parameters as StatementParameterList);
 					} else {
-						obj = (cacheType as nHk).T((string)null, this.state.J, (cacheStatement as EFX).FR(), parameters as ESp);
+						obj = (cacheType as nHk).T((string)null, this.state.J, (cacheStatement as EFX).FR(), parameters as StatementParameterList);
 					}
 					num = (obj as IResultCursor).GetRowsAffected();
 				} finally {
@@ -262,7 +262,7 @@ namespace kwo170n {
 			if (this.state.W.ContainsKey(Http2ConnectionState.T<string>(table, 540, '\u023B'))) {
 				try {
 					object sql = "DROP TABLE \"" + table.Replace("\"", "\"\"") + "\"";
-					this.state.J.K(sql as string, (ESp)null);
+					this.state.J.K(sql as string, (StatementParameterList)null);
 				}
 				catch (Exception ex) {
 					// A failed drop resets the whole cache, as the database state is then unknown.

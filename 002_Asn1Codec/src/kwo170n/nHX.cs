@@ -219,7 +219,7 @@ namespace kwo170n
                     ht.t(de, cache);
                     for (int i = 0; i < mc.y(); i++)
                     {
-                        var column = (ESn)mc.L(i);
+                        var column = (ColumnDescription)mc.L(i);
                         // The running list of names already taken in this table makes each trimmed
                         // name unique within the table.
                         var insensName = trimColumnName(cache, column.P(), qualifier.j, dbi);

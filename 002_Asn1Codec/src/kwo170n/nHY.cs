@@ -109,7 +109,7 @@ namespace kwo170n
                         {
                             object columnType = ((ERY) obj).y();
                             if (columnType != null)
-                                value = R.GetValue(index, (columnType as ESn).m());
+                                value = R.GetValue(index, (columnType as ColumnDescription).m());
                             else
                                 value = R.GetValue(index);
                         }
@@ -129,7 +129,7 @@ namespace kwo170n
                         columnType = ((ERY) obj).y();
                         if (columnType != null)
                         {
-                            targetType = (columnType as ESn).m();
+                            targetType = (columnType as ColumnDescription).m();
                         }
                     }
                     object converter = ((ERY) obj).T.kc();
@@ -140,9 +140,9 @@ namespace kwo170n
                         if (converter is nvi && ((nvi) converter).tR())
                         {
                             columnType = ((ERY) obj).y();
-                            if (columnType as ESn != null)
+                            if (columnType as ColumnDescription != null)
                             {
-                                type = (columnType as ESn).m();
+                                type = (columnType as ColumnDescription).m();
                             }
                         }
                     }
@@ -165,7 +165,7 @@ namespace kwo170n
                         if (targetType != -99 && targetType != type)
                         {
                             value = npZ.x.X(value);
-                            int length = db != null ? (db as ESn).X() : 0;
+                            int length = db != null ? (db as ColumnDescription).X() : 0;
                             value = npZ.x.y((string) value, targetType, length);
                         }
                     }
@@ -191,9 +191,9 @@ namespace kwo170n
                     object db = ((ERY) obj).y();
                     if (targetType == -1 || targetType == -99)
                     {
-                        targetType = (db as ESn).m();
+                        targetType = (db as ColumnDescription).m();
                     }
-                    int length = (db as ESn).X();
+                    int length = (db as ColumnDescription).X();
                     value = dek.y((string) value, targetType, length);
                 }
             }
@@ -384,14 +384,14 @@ namespace kwo170n
                 try
                 {
                     var metaData = R.GetMetadata();
-                    if (metaData is ESn[] && ((ESn[]) metaData).Length > 0)
+                    if (metaData is ColumnDescription[] && ((ColumnDescription[]) metaData).Length > 0)
                     {
                         map = new nk();
 
                         // kf advances for every metadata entry, including ones not added to the
                         // map, so stored indexes always equal result column positions.
                         int kf = 0;
-                        foreach (ESn db in (ESn[]) metaData)
+                        foreach (ColumnDescription db in (ColumnDescription[]) metaData)
                         {
                             string name = Http2ConnectionState.T<string>(db.r(), 742, 'ˁ');
                             // When qualify is set, keys carry a table path, so the lookups below

@@ -14,7 +14,7 @@ namespace kwo170n {
     /// </summary>
     protected internal override void tn() {
       if (this.l == null)
-        this.l = new ESp();
+        this.l = new StatementParameterList();
       object queryResult = (object)new nLH(this.A, this.l);
       if ((queryResult as nLH).O(this.R)) {
         object dialect = nTw.K("Sqlite");
@@ -58,7 +58,7 @@ namespace kwo170n {
     /// <summary>
     /// Does nothing when the cache already has the table q.
     /// </summary>
-    private static void v(nvL c, nuT n, EgF q, CloneableList<ERj> s, ESp z) {
+    private static void v(nvL c, nuT n, EgF q, CloneableList<ERj> s, StatementParameterList z) {
       if (n.N(q))
         return;
       object schema = n.S();
@@ -82,12 +82,12 @@ namespace kwo170n {
         }
         EF sql = new EF();
         sql.l("CREATE TABLE ").l((schema as nug).Du(q)).l(" (").l(columns).l(")");
-        n.K(nXk.Y<object>(sql, 860, '̑'), new ESp());
+        n.K(nXk.Y<object>(sql, 860, '̑'), new StatementParameterList());
       }
       else {
         object obj = (object)new nLT().lV(c, 1, "CACHE SCHEMA ONLY SELECT * FROM [" + q.f() + "]");
         try {
-          ((nLX)obj).tA((ESp)null).Close();
+          ((nLX)obj).tA((StatementParameterList)null).Close();
         }
         finally {
           // Runs in a finally so the schema call happens even when the select throws.

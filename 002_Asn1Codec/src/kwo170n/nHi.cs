@@ -46,9 +46,9 @@ namespace kwo170n
                 // The statement names the current table through R.FK().K(); the text is built by
                 // concatenation, so that name goes into the SQL as it is.
                 var tmp = EFX.m("CACHE WITH TRUNCATE " + R.FK().K());
-                // A null l is replaced by a new ESp, so s always receives a value for this
+                // A null l is replaced by a new StatementParameterList, so s always receives a value for this
                 // argument.
-                transformValue_000 = ((nHk)dbConnection).s(null, (nuT)validatedDatabaseConnection, (tmp as EFX).FR(), l ?? new ESp());
+                transformValue_000 = ((nHk)dbConnection).s(null, (nuT)validatedDatabaseConnection, (tmp as EFX).FR(), l ?? new StatementParameterList());
             }
 
             return (IResultCursor)transformValue_000;

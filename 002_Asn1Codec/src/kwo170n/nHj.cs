@@ -23,7 +23,7 @@ namespace kwo170n
 
 		protected internal ERE t;
 
-		protected internal ESn[] dej;
+		protected internal ColumnDescription[] dej;
 
 		protected internal ESg e;
 
@@ -90,16 +90,16 @@ namespace kwo170n
 				this.v = npZ.x;
 			}
 			CloneableList<ERj> columns = (this.t == null) ? new CloneableList<ERj>() : this.t.nt();
-			this.dej = new ESn[columns.v()];
+			this.dej = new ColumnDescription[columns.v()];
 			for (int index = 0; index < columns.v(); index++)
 			{
 				ERj column = (ERj)(object)columns.u(index);
-				ESn source = (ESn)(object)column.a().y();
+				ColumnDescription source = (ColumnDescription)(object)column.a().y();
 				EgF table = (EgF)(object)column.no();
 				string tableName = (table == null) ? null : table.N();
 				string name = source.v();
 				// Column metadata is indexed by position in the query.
-				this.dej[index] = new ESn(index, nwZ.y(name, tableName, source.P(), source.r()), name, tableName, source);
+				this.dej[index] = new ColumnDescription(index, nwZ.y(name, tableName, source.P(), source.r()), name, tableName, source);
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace kwo170n
 		{
 		}
 
-		public ESn[] GetMetadata()
+		public ColumnDescription[] GetMetadata()
 		{
 			return this.dej;
 		}
@@ -147,7 +147,7 @@ namespace kwo170n
 				// Scale is read only for types 7, 8 and 15; all other types get 0.
 				if (type == 7 || type == 8 || type == 15)
 				{
-					ESn metadata = this.dej[column];
+					ColumnDescription metadata = this.dej[column];
 					scale = metadata.X();
 				}
 			}
@@ -162,7 +162,7 @@ namespace kwo170n
 			int scale = 0;
 			if (column > -1 && this.dej != null)
 			{
-				ESn metadata = this.dej[column];
+				ColumnDescription metadata = this.dej[column];
 				type = metadata.m();
 				if (type == 7 || type == 8 || type == 15)
 				{

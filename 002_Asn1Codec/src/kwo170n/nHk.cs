@@ -439,7 +439,7 @@ namespace kwo170n
         /// <param name="criteria"></param>
         /// <param name="parameters"></param>
         /// <returns>IDataReader</returns>
-        public IResultCursor s(string queryId, nuT cache, ERg criteria, ESp parameters)
+        public IResultCursor s(string queryId, nuT cache, ERg criteria, StatementParameterList parameters)
         {
             object owner = connection.mE();
             object result;
@@ -495,7 +495,7 @@ namespace kwo170n
         /// <param name="criteria"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public IResultCursor T(string queryId, nuT cache, ERg criteria, ESp parameters)
+        public IResultCursor T(string queryId, nuT cache, ERg criteria, StatementParameterList parameters)
         {
             int rowsAffected = 0;
             object builder = nTw.P();
@@ -719,7 +719,7 @@ namespace kwo170n
             return procedures as ESw[];
         }
 
-        public void O(EgF table, ESn[] columns)
+        public void O(EgF table, ColumnDescription[] columns)
         {
             SaveColumns(cacheKey, table, columns, settings.e);
         }
@@ -734,10 +734,10 @@ namespace kwo170n
             SaveParameters(cacheKey, procedure, parameters, settings.e);
         }
 
-        public ESn[] u(EgF table)
+        public ColumnDescription[] u(EgF table)
         {
             object columns = LoadColumns(cacheKey, table, settings.e);
-            return (ESn[])columns;
+            return (ColumnDescription[])columns;
         }
 
         public ESv[] D(EgF table)
@@ -1422,7 +1422,7 @@ namespace kwo170n
             connection.et(nXk.Y<object>(message, 267, 'ņ'), 2);
         }
 
-        private void SaveColumns(string key, EgF table, ESn[] columns, int duration)
+        private void SaveColumns(string key, EgF table, ColumnDescription[] columns, int duration)
         {
             if (columns == null || columns.Length == 0 || table == null || aR.h<string>(table.f(), '͐', '̵') == 0)
             {
@@ -1563,7 +1563,7 @@ namespace kwo170n
             return items as ESw[];
         }
 
-        private ESn[] LoadColumns(string key, EgF table, int duration)
+        private ColumnDescription[] LoadColumns(string key, EgF table, int duration)
         {
             object columns = null;
 
@@ -1579,13 +1579,13 @@ namespace kwo170n
 
             }
 
-            if (columns as ESn[] != null)
+            if (columns as ColumnDescription[] != null)
             {
-                columns = nwZ.r((ESn[]) columns);
-                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESn[]) columns).Length, " cached columns of the table ", table.f(), "." }, '̅', 801), 5);
+                columns = nwZ.r((ColumnDescription[]) columns);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ColumnDescription[]) columns).Length, " cached columns of the table ", table.f(), "." }, '̅', 801), 5);
             }
 
-            return columns as ESn[];
+            return columns as ColumnDescription[];
         }
 
         private ESv[] LoadIndexes(string key, EgF table, int duration)
@@ -1755,7 +1755,7 @@ namespace kwo170n
         /// one pass over the reader. The cache is always finished with cache.P(!rolledBack), and
         /// the reader is always closed, whether the run succeeds or throws.
         /// </summary>
-        private IResultCursor ReplicateQuery(string queryId, nuT cache, ERg criteria, ESp parameters)
+        private IResultCursor ReplicateQuery(string queryId, nuT cache, ERg criteria, StatementParameterList parameters)
         {
             int cachedRows = 0;
             object table = criteria.nk();
@@ -1981,7 +1981,7 @@ namespace kwo170n
             return new nBB(cachedRows);
         }
 
-        private IResultCursor OpenReader(string sql, ESp parameters, int mode)
+        private IResultCursor OpenReader(string sql, StatementParameterList parameters, int mode)
         {
             object command = new nLT().lV(connection, 1, sql);
             if (command is naZ)

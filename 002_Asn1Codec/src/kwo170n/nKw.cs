@@ -226,7 +226,7 @@ namespace kwo170n {
 			return obj;
 		}
 
-		public string E(ESp parameters) {
+		public string E(StatementParameterList parameters) {
 			var names = String.Empty;
 			if (parameters == null)
 				return names;
@@ -234,24 +234,24 @@ namespace kwo170n {
 				if (index > 0)
 					names = TwoPartConcatProxy.B<string, string>(names, ",", '#', 51);
 				var parameter = parameters.u(index);
-				names = TwoPartConcatProxy.B<string, string>(names, ((ESH)parameter).S(), 'ǀ', 464);
+				names = TwoPartConcatProxy.B<string, string>(names, ((StatementParameter)parameter).S(), 'ǀ', 464);
 			}
 			return names;
 		}
 
-		public string a(ESp parameters) {
+		public string a(StatementParameterList parameters) {
 			if (parameters == null)
 				return String.Empty;
 			var count = parameters.v();
 			var values = new string[count];
 			for (var index = 0; index < count; index++) {
 				var parameter = parameters.u(index);
-				values[index] = ((ESH)parameter).a();
+				values[index] = ((StatementParameter)parameter).a();
 			}
 			return Epn.Kl(",", values, true);
 		}
 
-		public string w(ESp parameters) {
+		public string w(StatementParameterList parameters) {
 			var types = String.Empty;
 			if (parameters == null)
 				return types;
@@ -259,7 +259,7 @@ namespace kwo170n {
 				if (index > 0)
 					types = TwoPartConcatProxy.B<string, string>(types, ",", '\u001D', 13);
 				var parameter = parameters.u(index);
-				types = TwoPartConcatProxy.B<string, string>(types, nwZ.T(((ESH)parameter).B()), '̘', 776);
+				types = TwoPartConcatProxy.B<string, string>(types, nwZ.T(((StatementParameter)parameter).B()), '̘', 776);
 			}
 			return types;
 		}
@@ -686,7 +686,7 @@ namespace kwo170n {
 	abstract class nLQ : nLa {
 		protected internal MelmeTro.MIRORELEngine G;
 
-		public abstract Eg lz(nvL connection, ESn input, IScriptItem output);
+		public abstract Eg lz(nvL connection, ColumnDescription input, IScriptItem output);
 
 		protected internal IOperationContext v(nvL b) {
 			if (G == null) {

@@ -9,10 +9,10 @@ namespace kwo170n
 		{
 			internal Rju K;
 		}
-		private ESp parameters;
+		private StatementParameterList parameters;
 		private FRC.UsedNames usedNames;
 		
-		public nLH(nvL b, ESp c)
+		public nLH(nvL b, StatementParameterList c)
 		{
 			this.usedNames=new FRC.UsedNames();
 			dbh = b;
@@ -56,7 +56,7 @@ namespace kwo170n
 
 		protected override ERj Visit(ERj d)
 		{
-			npT<ESn> columns = null;
+			npT<ColumnDescription> columns = null;
 			if (dbf == nvg.cV.a && d is EFg && !d.nG() && parameters != null)
 			{
 				Object value = d.r();
@@ -85,11 +85,11 @@ namespace kwo170n
 				Object parameter;
 				if (valueType == EgC.F)
 				{
-					parameter = new ESH(parameterName, 3, (Object)((EgX)value).S(false));
+					parameter = new StatementParameter(parameterName, 3, (Object)((EgX)value).S(false));
 				}
 				else if (valueType == EgC.s)
 				{
-					parameter = new ESH(parameterName, 8, (Object)(value as EgX).B(0D));
+					parameter = new StatementParameter(parameterName, 8, (Object)(value as EgX).B(0D));
 				}
 				else if (valueType == EgC.k)
 				{
@@ -112,18 +112,18 @@ namespace kwo170n
 					// with an empty-string fallback.
 					if (type == 5 || type == 6)
 					{
-						parameter = new ESH(parameterName, type, (Object)(value as EgX).N(EHa.y()));
+						parameter = new StatementParameter(parameterName, type, (Object)(value as EgX).N(EHa.y()));
 					}
 					else {
-						parameter = new ESH(parameterName, type, (Object)((EgX)value).T(""));
+						parameter = new StatementParameter(parameterName, type, (Object)((EgX)value).T(""));
 					}
 				}
 				else
 				{
-					parameter = new ESH(parameterName, (value as EgX).v());
+					parameter = new StatementParameter(parameterName, (value as EgX).v());
 				}
 
-				parameters.Add(parameter as ESH);
+				parameters.Add(parameter as StatementParameter);
 				return replaced;
 			}
 			return base.Visit(d);

@@ -13,7 +13,7 @@ namespace kwo170n
 		/// Pseudo-columns are either names listed in configuration or columns whose metadata
 		/// carries IsPseudoColumn.
 		/// </summary>
-		public nLL(ESn[] b)
+		public nLL(ColumnDescription[] b)
 		{
 			pseudoColumnNames = ProcessOptions.A.i(OptionKey.Fg, null as String[]);
 			functionPseudoColumnNames = ProcessOptions.A.i(OptionKey.Fp, null as String[]);
@@ -21,7 +21,7 @@ namespace kwo170n
 			Boolean empty = b == null || !(b.Length > 0);
 			if (!empty)
 			{
-				npT<ESn> columns = new npw(b);
+				npT<ColumnDescription> columns = new npw(b);
 				columnInfo.x = (columns as npw);
 			}
 			else
@@ -65,19 +65,19 @@ namespace kwo170n
 			Object info = e.a();
 			if ((info as ERY) == null)
 			{
-				info = new ERY(new ESn(((e).f()), e.P(), -99, 0));
+				info = new ERY(new ColumnDescription(((e).f()), e.P(), -99, 0));
 				e.K(info as ERY);
 			}
 			Object column = (info as ERY).y();
-			System.Collections.Hashtable properties = (column as ESn).an();
+			System.Collections.Hashtable properties = (column as ColumnDescription).an();
 			if ((properties as nk) == null)
 			{
-				// The flag is set on a new properties table and applied as a new ESn copy rather
+				// The flag is set on a new properties table and applied as a new ColumnDescription copy rather
 				// than written into the existing column.
 				properties = new nk();
 			}
 			(properties as nk).R("IsPseudoColumn", "true");
-			(info as ERY).Q(new ESn((ESn)column, properties as nk));
+			(info as ERY).Q(new ColumnDescription((ColumnDescription)column, properties as nk));
 			
 		}
 
@@ -90,17 +90,17 @@ namespace kwo170n
 			Object info = e.a();
 			if ((ERY)info == null)
 			{
-				info = new ERY(new ESn(((ERj)e).f(), e.P(), -99, 0));
+				info = new ERY(new ColumnDescription(((ERj)e).f(), e.P(), -99, 0));
 				e.K((ERY)info);
 			}
 			Object column = ((ERY)info).y();
-			System.Collections.Hashtable properties = ((ESn)column).an();
+			System.Collections.Hashtable properties = ((ColumnDescription)column).an();
 			if ((properties as nk) == null)
 			{
 				properties = new nk();
 			}
 			(properties as nk).R("IsPseudoColumn", "true");
-			(info as ERY).Q(new ESn((ESn)column, properties as nk));
+			(info as ERY).Q(new ColumnDescription((ColumnDescription)column, properties as nk));
 			
 		}
 

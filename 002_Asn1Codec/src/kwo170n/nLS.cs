@@ -11,12 +11,12 @@ namespace kwo170n
     		/// The statement must be an EFX; any other statement leaves state.x null, and GetValue
     		/// then fails on state.x.Q().
     		/// </summary>
-    		public  nLS(EFX query, ESp parameters, int mode)
+    		public  nLS(EFX query, StatementParameterList parameters, int mode)
 		{
 			EEa statement = query;
 			state.x = statement as EFX;
 			Object values = parameters;
-			state.y = (ESp)values;
+			state.y = (StatementParameterList)values;
 			state.k = mode;
 		}
 		/// <summary>

@@ -68,7 +68,7 @@ namespace kwo170n
                                                 // metadata.
                                                 if (columns.y() != 0)
                                                 {
-                                                    ESn first = (ESn)columns.P(0);
+                                                    ColumnDescription first = (ColumnDescription)columns.P(0);
                                                     table = new EgF(first.i(), first.f(), first.v(), first.y());
                                                 }
                                                 for (int j = 0; j < columns.y(); j++)
@@ -501,9 +501,9 @@ namespace kwo170n
                             // first usable row (k == j) fixes the table name. The run ends at the
                             // first row whose table name differs, or whose column is already
                             // collected.
-                            while (k < ((ESn[])metadata).Length)
+                            while (k < ((ColumnDescription[])metadata).Length)
                             {
-                                ESn item = ((ESn[])metadata)[k];
+                                ColumnDescription item = ((ColumnDescription[])metadata)[k];
                                 object name = item.v();
                                 string internalName = (string)item.v("InternalTableName");
                                 // Rows with neither a string table name nor an internal table name

@@ -33,11 +33,11 @@ internal sealed class nQF : nQR
 	/// Deletes target rows when the temp table holds any rows; the key list comes from the temp
 	/// table's metadata.
 	/// </summary>
-	protected internal override string eV(CloneableList<ERj> c, ESn[] n)
+	protected internal override string eV(CloneableList<ERj> c, ColumnDescription[] n)
 	{
 		EF eF = new EF();
 		int num = 0;
-		foreach (ESn column in n)
+		foreach (ColumnDescription column in n)
 		{
 			if (num++ > 0)
 			{

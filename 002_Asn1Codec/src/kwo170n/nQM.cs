@@ -31,7 +31,7 @@ namespace kwo170n
 
         private ndH.b pageState = new ndH.b();
 
-        public nQM(MIRORELEngine context, nvL connection, nLX statement, FOg natProcs, ESa querydef, ESp pdef, int behavior, object object_, int resultTypes, nTF dataAccess, nk moreOptions, iu saveTo, nTv bufferManager) : base(context, connection, statement, natProcs, querydef, pdef, behavior, object_, resultTypes, dataAccess, moreOptions, bufferManager)
+        public nQM(MIRORELEngine context, nvL connection, nLX statement, FOg natProcs, ESa querydef, StatementParameterList pdef, int behavior, object object_, int resultTypes, nTF dataAccess, nk moreOptions, iu saveTo, nTv bufferManager) : base(context, connection, statement, natProcs, querydef, pdef, behavior, object_, resultTypes, dataAccess, moreOptions, bufferManager)
         {
             this.pageState.R = (saveTo as iu);
             if (querydef != null)

@@ -29,7 +29,7 @@ namespace kwo170n
 
         protected internal nk dki;
 
-        protected internal ESp E;
+        protected internal StatementParameterList E;
 
         internal nRM a;
 
@@ -41,7 +41,7 @@ namespace kwo170n
 
         public abstract void WA();
 
-        public nQO(MIRORELEngine context, nvL connection, nLX statement, FOg natProcs, ESa querydef, ESp pdef, int behavior, object object_, int resultTypes, nTF dataAccess, nk moreOptions, nTv bufferManager)
+        public nQO(MIRORELEngine context, nvL connection, nLX statement, FOg natProcs, ESa querydef, StatementParameterList pdef, int behavior, object object_, int resultTypes, nTF dataAccess, nk moreOptions, nTv bufferManager)
         {
             this.K = context;
             this.T = connection;
@@ -75,7 +75,7 @@ namespace kwo170n
             }
         }
 
-        protected internal void x(ESa querydef, ESp pdef, EFX parameters, int behavior, nk moreOptions, int resultTypes, nTg callBack)
+        protected internal void x(ESa querydef, StatementParameterList pdef, EFX parameters, int behavior, nk moreOptions, int resultTypes, nTg callBack)
         {
             // A missing querydef passes an empty query id, so the context always has a queryid
             // item.
@@ -109,7 +109,7 @@ namespace kwo170n
             this.K.SetInput(moreOptions);
         }
 
-        private void SetContextItems(nvL connection, EFX dynamicParameters, ESp staticParameters, int behavior, string queryid)
+        private void SetContextItems(nvL connection, EFX dynamicParameters, StatementParameterList staticParameters, int behavior, string queryid)
         {
             // Assumes the engine context is a Zv. Any other type makes the casts below throw.
             object context = this.K.GetContext();

@@ -62,11 +62,11 @@ internal class nQR : nQE
 	/// Builds the bulk statement that takes values from the temp table; the key columns are
 	/// appended after the set columns, so both lists share one column order.
 	/// </summary>
-	protected internal virtual string eV(CloneableList<ERj> c, ESn[] n)
+	protected internal virtual string eV(CloneableList<ERj> c, ColumnDescription[] n)
 	{
 		nTw writer = nTw.P();
 		EF eF = new EF(writer.xZ(c));
-		foreach (ESn column in n)
+		foreach (ColumnDescription column in n)
 		{
 			eF.l(", [").l(column.P())
 				.l("]");
@@ -192,7 +192,7 @@ internal class nQR : nQE
 		return (query == null) ? null : EFX.m(query);
 	}
 
-	private IResultCursor RunQuery(EFX query, ESp parameters)
+	private IResultCursor RunQuery(EFX query, StatementParameterList parameters)
 	{
 		EEQ statement = query.Q();
 		// The query is rewritten through the writer so it reaches the executor in its final text
@@ -324,10 +324,10 @@ internal class nQR : nQE
 	/// <summary>
 	/// Key columns are always kept; other columns are kept only when a set clause names them.
 	/// </summary>
-	private ESn[] SelectTempColumns(CloneableList<ERj> setColumns, ESn[] tableColumns)
+	private ColumnDescription[] SelectTempColumns(CloneableList<ERj> setColumns, ColumnDescription[] tableColumns)
 	{
-		ng<ESn> selected = new ng<ESn>();
-		foreach (ESn column in tableColumns)
+		ng<ColumnDescription> selected = new ng<ColumnDescription>();
+		foreach (ColumnDescription column in tableColumns)
 		{
 			if (column.af())
 			{
@@ -361,7 +361,7 @@ internal class nQR : nQE
 				}
 			}
 		}
-		return selected.p(typeof(ESn)) as ESn[];
+		return selected.p(typeof(ColumnDescription)) as ColumnDescription[];
 	}
 
 	private IScriptItem AppendValues(CloneableList<ERj> columns, IScriptItem row)
@@ -393,7 +393,7 @@ internal class nQR : nQE
 		return row;
 	}
 
-	private CloneableList<ERj> ExcludeColumns(CloneableList<ERj> columns, ESn[] excluded)
+	private CloneableList<ERj> ExcludeColumns(CloneableList<ERj> columns, ColumnDescription[] excluded)
 	{
 		if (columns == null)
 		{
@@ -408,7 +408,7 @@ internal class nQR : nQE
 				ERj column = enumerator.i;
 				object name = column.f();
 				bool found = false;
-				foreach (ESn item in excluded)
+				foreach (ColumnDescription item in excluded)
 				{
 					found = Ek.p(name as string, item.P());
 					if (found)
@@ -444,7 +444,7 @@ internal class nQR : nQE
 		IResultCursor result;
 		try
 		{
-			keys = RunQuery((EFX)K, l as ESp);
+			keys = RunQuery((EFX)K, l as StatementParameterList);
 			result = ProcessOptions.A.i(OptionKey.FK) ? ExecuteWithTempTable(keys) : ExecuteForEachRow(keys, null);
 		}
 		finally
@@ -463,9 +463,9 @@ internal class nQR : nQE
 		nLB tempStore = A.y() as nLB;
 		try
 		{
-			ESn[] metadata = keys.GetMetadata();
+			ColumnDescription[] metadata = keys.GetMetadata();
 			CloneableList<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
-			ESn[] columns = SelectTempColumns(setColumns, A.GetColumns(x.y(), x.v(), x.f()));
+			ColumnDescription[] columns = SelectTempColumns(setColumns, A.GetColumns(x.y(), x.v(), x.f()));
 			string tempTable = TwoPartConcatProxy.B(x.f(), "#TEMP", 'Ǭ', 508) as string;
 			tempStore.H(tempTable, columns);
 			npZ formatter = A.mD() as npZ;
@@ -508,11 +508,11 @@ internal class nQR : nQE
 
 	private IResultCursor ExecuteForEachRow(IResultCursor keys, ng<object> pending)
 	{
-		ESn[] metadata = keys.GetMetadata();
+		ColumnDescription[] metadata = keys.GetMetadata();
 		CloneableList<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
 		string statement = WA(setColumns);
 		int num = 0;
-		ESp parameters = l as ESp;
+		StatementParameterList parameters = l as StatementParameterList;
 		ng<object[]> rows = new ng<object[]>();
 		// A row read earlier by the caller goes first, ahead of the rows still in the reader.
 		if (pending != null && pending.h() > 0)
@@ -531,11 +531,11 @@ internal class nQR : nQE
 		for (int j = 0; j < rows.h(); j++)
 		{
 			EF eF = new EF(statement).l(" WHERE ");
-			ESp rowParameters = new ESp();
+			StatementParameterList rowParameters = new StatementParameterList();
 			// Key parameters are numbered after the request's own ones; with 2 request parameters
 			// the keys become @3, @4 and so on.
 			int num2 = parameters.v() + 1;
-			CloneableListEnumerator<ESH> enumerator = parameters.g();
+			CloneableListEnumerator<StatementParameter> enumerator = parameters.g();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -569,7 +569,7 @@ internal class nQR : nQE
 				}
 				int num3 = num2++;
 				string text = num3.ToString();
-				ESH item = new ESH(text, metadata[i].m(), value);
+				StatementParameter item = new StatementParameter(text, metadata[i].m(), value);
 				rowParameters.Add(item);
 				eF.l("=").l(TwoPartConcatProxy.B("@", text, '\u0004', 20));
 			}

@@ -12,7 +12,7 @@ namespace kwo170n
     {
         private nTg responseCallBack;
 
-        public nQX(MIRORELEngine context, nvL connection, nLX statement, FOg natProcs, ESa querydef, ESp pdef, int behavior, object object_, int resultTypes, nTF dataAccess, nk moreOptions, nTv bufferManager) : base(context, connection, statement, natProcs, querydef, pdef, behavior, object_, resultTypes, dataAccess, moreOptions, bufferManager)
+        public nQX(MIRORELEngine context, nvL connection, nLX statement, FOg natProcs, ESa querydef, StatementParameterList pdef, int behavior, object object_, int resultTypes, nTF dataAccess, nk moreOptions, nTv bufferManager) : base(context, connection, statement, natProcs, querydef, pdef, behavior, object_, resultTypes, dataAccess, moreOptions, bufferManager)
         {
         }
 

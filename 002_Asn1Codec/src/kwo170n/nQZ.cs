@@ -229,8 +229,8 @@ return views;
 /// Script columns take precedence, and the lower provider is asked only when the column script is
 /// absent.
 /// </summary>
-public override ESn[] GetColumns(string catalog,string schema,string table){
-ESn[] columns=this.GetScriptColumns(catalog,schema,table);
+public override ColumnDescription[] GetColumns(string catalog,string schema,string table){
+ColumnDescription[] columns=this.GetScriptColumns(catalog,schema,table);
 if(columns==null&&this.Y!=null){columns=this.Y.GetColumns(catalog,schema,table);}
 // Schema file generation here only applies to the OnUse setting, and it runs even when no columns
 // were found.
@@ -248,7 +248,7 @@ isCreatingSchemaFile=false;
 }
 // Never returns null; when nothing supplies columns the result is an empty array.
 if(columns!=null){return columns;}
-return new ESn[0];
+return new ColumnDescription[0];
 }// GetColumns
 
 /// <summary>
@@ -410,7 +410,7 @@ return result as ESY[];
 /// CREATE, DROP and ALTER TABLE are routed to sys_tables.rsd. A select (kind 1 and u() false) goes
 /// to sys_data.rsd, and everything else goes to sys_call.rsd.
 /// </summary>
-public override IResultCursor ExecuteQuery(ESa query,ESp parameters,int options){
+public override IResultCursor ExecuteQuery(ESa query,StatementParameterList parameters,int options){
 object result=null;
 object statement=query.y();
 // Parameter values are bound into the statement unless ColumnFlagBits.K(options) says otherwise; dates are
@@ -500,7 +500,7 @@ j.et(vk.L(ex),0);
 }// Disconnect
 
 /// <summary>Internal used for sub Providers.</summary>
-protected virtual IResultCursor o(ESa query,ESp parameters,int options,string scriptPath,nk scriptParameters){
+protected virtual IResultCursor o(ESa query,StatementParameterList parameters,int options,string scriptPath,nk scriptParameters){
 object result=base.o(query,parameters,options,scriptPath,scriptParameters);
 return (IResultCursor)result;
 }// SendQuery
@@ -510,9 +510,9 @@ return (IResultCursor)result;
 /// hidden ones (when includeHidden is set) are appended after with continuing ordinals and are
 /// marked hidden.
 /// </summary>
-internal ESn[] S(string tableName,ng<IScriptItem> rows,bool includeHidden){
-ng<ESn> columns=new ng<ESn>();
-ng<ESn> hiddenColumns=new ng<ESn>();
+internal ColumnDescription[] S(string tableName,ng<IScriptItem> rows,bool includeHidden){
+ng<ColumnDescription> columns=new ng<ColumnDescription>();
+ng<ColumnDescription> hiddenColumns=new ng<ColumnDescription>();
 int ordinal=0;
 bool supportsSchema=ProcessOptions.A.i(OptionKey.QR);//Supported schema.
 bool supportsCatalog=ProcessOptions.A.i(OptionKey.QF);//Supported catalog.
@@ -568,30 +568,30 @@ string properties=row.YY("Properties");
 string references=row.YY("references");
 nk specificValues=GetSpecificValues(row);
 if(isHidden){
-hiddenColumns.Add(nwZ.x(catalogName,schemaName,tableName,columnName,columnSize,0,dataType,isKey,isReadOnly,isNullable,description,properties,scale,isDbGenerated,ownedByDb,isHidden,isAutoIncrement,references,specificValues) as ESn);
+hiddenColumns.Add(nwZ.x(catalogName,schemaName,tableName,columnName,columnSize,0,dataType,isKey,isReadOnly,isNullable,description,properties,scale,isDbGenerated,ownedByDb,isHidden,isAutoIncrement,references,specificValues) as ColumnDescription);
 }else{
-columns.Add(nwZ.x(catalogName,schemaName,tableName,columnName,columnSize,ordinal++,dataType,isKey,isReadOnly,isNullable,description,properties,scale,isDbGenerated,ownedByDb,isHidden,isAutoIncrement,references,specificValues) as ESn);
+columns.Add(nwZ.x(catalogName,schemaName,tableName,columnName,columnSize,ordinal++,dataType,isKey,isReadOnly,isNullable,description,properties,scale,isDbGenerated,ownedByDb,isHidden,isAutoIncrement,references,specificValues) as ColumnDescription);
 }
 }
 }
-nS<ESn> enumerator=hiddenColumns.x();
+nS<ColumnDescription> enumerator=hiddenColumns.x();
 try{
 while(enumerator.MoveNext()){
-ESn hidden=enumerator.i;
+ColumnDescription hidden=enumerator.i;
 // Hidden columns are rebuilt with an empty properties string and ordinals that continue after the
 // last visible column.
-columns.Add(nwZ.x(hidden.i(),hidden.f(),hidden.v(),hidden.P(),Epn.KZ(hidden.Q()),ordinal++,Epn.KZ(hidden.m()),hidden.af(),hidden.aW(),Epn.KC(hidden.ai()),hidden.ae(),"",Epn.KZ(hidden.X()),hidden.aa(),Epn.KC(hidden.aL()),true,hidden.av(),hidden.ay(),hidden.an()) as ESn);
+columns.Add(nwZ.x(hidden.i(),hidden.f(),hidden.v(),hidden.P(),Epn.KZ(hidden.Q()),ordinal++,Epn.KZ(hidden.m()),hidden.af(),hidden.aW(),Epn.KC(hidden.ai()),hidden.ae(),"",Epn.KZ(hidden.X()),hidden.aa(),Epn.KC(hidden.aL()),true,hidden.av(),hidden.ay(),hidden.an()) as ColumnDescription);
 }
 }finally{
 if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }
-return (ESn[])columns.p(typeof(ESn));
+return (ColumnDescription[])columns.p(typeof(ColumnDescription));
 }// GetSchemaColumns
 
-private ESn[] GetScriptColumns(string catalog,string schema,string table){
+private ColumnDescription[] GetScriptColumns(string catalog,string schema,string table){
 ng<IScriptItem> rows=new ng<IScriptItem>();
 string scriptName="sys_tablecolumns.rsd";// Table Columns script.
-ESn[] columns;
+ColumnDescription[] columns;
 if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=Epn.T(j.mR(),scriptName);
 nk parameters=new nk();

@@ -50,7 +50,7 @@ internal sealed class nQg : nQR
 		return null;
 	}
 
-	protected internal override string eV(CloneableList<ERj> c, ESn[] n)
+	protected internal override string eV(CloneableList<ERj> c, ColumnDescription[] n)
 	{
 		return null;
 	}

@@ -96,7 +96,7 @@ ESQ[] result = this.GetTablesOrViews(catalog,schema,viewname,nYR.K);
 return result;
 }
 
-public override ESn[]  GetColumns(string catalog,string schema,string tableName) {
+public override ColumnDescription[]  GetColumns(string catalog,string schema,string tableName) {
 object obj = j.GetConnectionProperty("GenerateSchemaFiles");
 bool flag = j.m("_ignore_generateschemafiles", false);
 // A missing GenerateSchemaFiles value, or the _ignore_generateschemafiles switch, is treated as
@@ -119,7 +119,7 @@ try {
 // one; any other status falls through to the underlying driver.
 if (methodstatus == nYE.j) {
 ng<IScriptItem> cache_schemas = this.f(tableName, true);
-ESn[] columns = this.BuildColumns(tableName, cache_schemas);
+ColumnDescription[] columns = this.BuildColumns(tableName, cache_schemas);
 return columns;
 }
 }
@@ -129,10 +129,10 @@ nTv.dfp.od();
 }
 }
 if (this.Y != null) {
-ESn[] columns2 = this.Y.GetColumns(catalog,schema,tableName);
+ColumnDescription[] columns2 = this.Y.GetColumns(catalog,schema,tableName);
 return columns2;
 }
-return new ESn[0];
+return new ColumnDescription[0];
 
 }
 
@@ -287,7 +287,7 @@ return new ESY[]{};
 }
 }
 
-public override IResultCursor ExecuteQuery(ESa query,ESp connectionProperties,int methodtype) {
+public override IResultCursor ExecuteQuery(ESa query,StatementParameterList connectionProperties,int methodtype) {
 EFX sc = query.y() as EFX;
 // This check runs before any script is resolved, so an update against a GET-only view fails before
 // any work is done.
@@ -409,8 +409,8 @@ throw ProviderMessages.T("ExecutionException", "Views cannot be updated.", new o
 }
 }
 
-private ESn[] BuildColumns(string tableNameArg, ng<IScriptItem> cache_schemas) {
-ng<ESn> returnCols = new ng<ESn>();
+private ColumnDescription[] BuildColumns(string tableNameArg, ng<IScriptItem> cache_schemas) {
+ng<ColumnDescription> returnCols = new ng<ColumnDescription>();
 int pos = 0;
 bool Normalizeschema = j.m("Normalizeschema", false);
 for(int i=0;i<cache_schemas.h();i++) {
@@ -513,10 +513,10 @@ headers.R(other2,itemheaders.YY(other2));
 
 string referencesrt = itemheaders.YY("info:references");
 // pos counts only the columns that are kept, so ordinals stay contiguous after skipped rows.
-ESn column = nwZ.x(j.GetCatalogName(),j.GetSchemaName(),tableNameArg,columnName,colSize,pos++,datatype,isKey,isReadonly,isNullable,description, properties,scale,false,null,false,false,referencesrt, headers);
+ColumnDescription column = nwZ.x(j.GetCatalogName(),j.GetSchemaName(),tableNameArg,columnName,colSize,pos++,datatype,isKey,isReadonly,isNullable,description, properties,scale,false,null,false,false,referencesrt, headers);
 returnCols.Add(column);
 }
-return (ESn[]) returnCols.p(typeof(ESn));
+return (ColumnDescription[]) returnCols.p(typeof(ColumnDescription));
 }
 
 private string ResolveSchemaPath(string tableName,bool matcheffective,bool[] usesyscached) {

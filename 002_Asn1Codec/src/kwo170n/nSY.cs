@@ -700,7 +700,7 @@ namespace kwo170n
         {
             DataTable result = new DataTable();
             nFj.HP.c<DataTable, string>(result, tableName, '>', 104);
-            ESn[] metadata = (ESn[])reader.GetMetadata();
+            ColumnDescription[] metadata = (ColumnDescription[])reader.GetMetadata();
             // Type codes are cached per column so the switch below does not call back into the
             // metadata for every row.
             int[] types = new int[metadata.Length];
@@ -753,7 +753,7 @@ namespace kwo170n
             return result;
         }
 
-        internal static DataTable et(ESn[] columns, string tableName)
+        internal static DataTable et(ColumnDescription[] columns, string tableName)
         {
             DataTable dataTable = new DataTable();
             nFj.HP.c<DataTable, string>(dataTable, tableName, 'Ÿ', 302);
@@ -788,7 +788,7 @@ namespace kwo170n
             for (int i = 0; i < columns.Length; i++)
             {
                 DataRow dataRow = dataTable.NewRow();
-                ESn field = columns[i];
+                ColumnDescription field = columns[i];
                 dataRow[nSY.dv] = field.L();
                 dataRow[nSY.LJ] = field.r();
                 dataRow[nSY.LA] = field.a();

@@ -215,10 +215,10 @@ namespace kwo170n
 		/// <summary>
 		/// Always empty; columns and indexes are never asked of the next connector.
 		/// </summary>
-		public ESn[] GetColumns(string strCatalog, string strSchema, string strTableName)
+		public ColumnDescription[] GetColumns(string strCatalog, string strSchema, string strTableName)
 		{
-			object columns = new ESn[0];
-			return columns as ESn[];
+			object columns = new ColumnDescription[0];
+			return columns as ColumnDescription[];
 		}
 
 		public ESv[] GetIndexes(string strCatalog, string strSchema, string strTableName)
@@ -289,7 +289,7 @@ namespace kwo170n
 		/// Only a kept command makes row output happen; an insert is written either way. Returns 1
 		/// whatever was written.
 		/// </summary>
-		public IResultCursor ExecuteQuery(ESa cmd, ESp rows, int iRows)
+		public IResultCursor ExecuteQuery(ESa cmd, StatementParameterList rows, int iRows)
 		{
 			// The kept command takes priority over cmd, so once PrepareQuery stores one, every
 			// later call uses it.
@@ -448,7 +448,7 @@ namespace kwo170n
 		/// <summary>
 		/// Writes one delimited line from the rows' values; always returns 1.
 		/// </summary>
-		private int IterateRows(ESp tab)
+		private int IterateRows(StatementParameterList tab)
 		{
 			System.Collections.ArrayList alString = new p();
 

@@ -354,16 +354,16 @@ namespace kwo170n
             return result;
         }
 
-        public override ESn[] GetColumns(string h, string s, string ab)
+        public override ColumnDescription[] GetColumns(string h, string s, string ab)
         {
             this.i(nTF.H);
             try
             {
                 if (base.Y != null)
                 {
-                    return (ESn[])base.Y.GetColumns(h, s, ab);
+                    return (ColumnDescription[])base.Y.GetColumns(h, s, ab);
                 }
-                return new ESn[0];
+                return new ColumnDescription[0];
             }
             catch (EHp eHp)
             {
@@ -442,7 +442,7 @@ namespace kwo170n
             }
         }
 
-        public override IResultCursor ExecuteQuery(ESa h, ESp s, int ab)
+        public override IResultCursor ExecuteQuery(ESa h, StatementParameterList s, int ab)
         {
             // Queries and connection tests pass nTF.c. Only nTF.b and nTF.Y skip the token check
             // in i.

@@ -63,7 +63,7 @@ namespace kwo170n
 			{
 				if (o == null)
 				{
-					o = new ng<ESn>();
+					o = new ng<ColumnDescription>();
 					s = 0;
 					o.Add(nwZ.A(catalog, schema, table, "DUMMY", "255", s++, "string", false, true, null, "", "", "", false, null, false));
 				}
@@ -73,7 +73,7 @@ namespace kwo170n
 				// Releases the lock in finally so a failure while building does not leave it held.
 				MonitorExitProxy.e<object>(syncRoot, 692, 'ˀ');
 			}
-			return new npw(o.p(typeof(ESn)));
+			return new npw(o.p(typeof(ColumnDescription)));
 		}
 
 		public nTO()

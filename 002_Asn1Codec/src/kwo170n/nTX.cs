@@ -27,7 +27,7 @@ namespace kwo170n
 			object tables = new nn<string, npw>();
 			if (!Epn.jd(table))
 			{
-				(tables as nn<string, npw>).t(Http2ConnectionState.T<string>(table, 602, 'ɽ'), new npw(found as ESn[]));
+				(tables as nn<string, npw>).t(Http2ConnectionState.T<string>(table, 602, 'ɽ'), new npw(found as ColumnDescription[]));
 			}
 			return (nn<string, npw>)tables;
 		}

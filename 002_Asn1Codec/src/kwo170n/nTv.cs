@@ -20,11 +20,11 @@ namespace kwo170n
 		public abstract ESj[]  GetSchemas(string p0);
 		public abstract ESQ[]  GetTables(string p0, string p1, string p2);
 		public abstract ESQ[]  GetViews(string p0, string p1, string p2);
-		public abstract ESn[]   	GetColumns(string p0, string p1, string p2);
+		public abstract ColumnDescription[]   	GetColumns(string p0, string p1, string p2);
 		public abstract ESv[] GetIndexes(string p0, string p1, string p2);
 		public abstract ESw[]  GetProcedures(string p0, string p1, string p2);
 		public abstract ESY[] GetProcedureParameters(string p0, string p1, string p2);
-		public abstract IResultCursor ExecuteQuery(ESa p0, ESp p1, int p2);
+		public abstract IResultCursor ExecuteQuery(ESa p0, StatementParameterList p1, int p2);
 		public abstract void TestConnection();
 		public abstract void Connect();
 		public abstract void Disconnect();
@@ -321,7 +321,7 @@ namespace kwo170n
 			return schemaInfo;
 		}
 
-        protected virtual IResultCursor o(ESa h, ESp m, int q, string s, nk z)
+        protected virtual IResultCursor o(ESa h, StatementParameterList m, int q, string s, nk z)
 		{
 			// kind codes are 0 when none applies, 2 for EgZ.n, 1 for EgZ.s or EgZ.P, 3 for EgZ.F
 			// and 4 for EgZ.a. They are only computed when the type is not 4 and u() is false.
@@ -557,7 +557,7 @@ namespace kwo170n
 			return result as nHj;
 		}
 
-		protected internal ng<IScriptItem> C(ESa h, ESp m, int q, object s, nk z, int ab, nTF ac)
+		protected internal ng<IScriptItem> C(ESa h, StatementParameterList m, int q, object s, nk z, int ab, nTF ac)
 		{
 			nQO query = x(h, m, ab, q, s, z, ac);
 			nQB runner = new nQB(query.L(), query);
@@ -703,19 +703,19 @@ namespace kwo170n
 			return license as nRB;
 		}
 
-        public virtual nQO x(ESa h, ESp m, int q, int s, object z, nk ab, nTF ac)
+        public virtual nQO x(ESa h, StatementParameterList m, int q, int s, object z, nk ab, nTF ac)
 		{
 			object query = new nQX(GetEngine(), j, FindQueryContext(), a(), h, m, s, z, q, ac, ab, this);
 			return (nQO) query;
 		}
 
-		internal virtual nQO y(ESa h, ESp m, int q, int s, object z, nk ab, nTF ac, iu ae)
+		internal virtual nQO y(ESa h, StatementParameterList m, int q, int s, object z, nk ab, nTF ac, iu ae)
 		{
 			object query = new nQM(GetEngine(), j, FindQueryContext(), a(), h, m, s, z, q, ac, ab, ae, this);
 			return (nQO) query;
 		}
 
-		internal nYp b(ESa h, ESp m, int q, int s, string z, nk ab)
+		internal nYp b(ESa h, StatementParameterList m, int q, int s, string z, nk ab)
 		{
 			object reader;
 
@@ -767,7 +767,7 @@ namespace kwo170n
         private npw BuildColumns(string h, string m, string q, ng<IScriptItem> s)
 		{
 			object metadata = j.C(h, m, q);
-			object columns = new ng<ESn>();
+			object columns = new ng<ColumnDescription>();
 			object names = new ng<string>();
 
 			if (((nBS)metadata).y() > 0)
@@ -785,7 +785,7 @@ namespace kwo170n
 						int ordinal = (metadata as nBS).bS(i);
 						System.IComparable type = nwZ.T(((nBS)metadata).r(i));
 
-						((ng<ESn>)columns).Add(nwZ.A(catalog as string, (string)schema, table as string, (string)name,
+						((ng<ColumnDescription>)columns).Add(nwZ.A(catalog as string, (string)schema, table as string, (string)name,
 							Ega.K<object, object>((object)size, System.String.Empty, 'Ɨ', 'Ǩ'),
 							ordinal, type as string, false, true,  null, "", "", "", false,  null, false));
 
@@ -826,7 +826,7 @@ namespace kwo170n
 
 				for (int i = 0; i < keys.Count(); i++)
 				{
-					((ng<ESn>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, keys.GetAt(i), "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
+					((ng<ColumnDescription>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, keys.GetAt(i), "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
 				}
 			}
 			else
@@ -863,7 +863,7 @@ namespace kwo170n
 
 								if (!ContainsName(names as ng<string>, parent as string))
 								{
-									((ng<ESn>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, parent as string, "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
+									((ng<ColumnDescription>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, parent as string, "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
                                     (names as ng<string>).Add((string) parent);
 								}
 							}
@@ -891,7 +891,7 @@ namespace kwo170n
 								// consecutive because position only advances on an add.
 								if (!ContainsName(names as ng<string>, (System.String) columnName))
 								{
-                                    ((ng<ESn>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, (string) columnName, "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
+                                    ((ng<ColumnDescription>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, (string) columnName, "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
                                     (names as ng<string>).Add((string) columnName);
 								}
 							}
@@ -906,7 +906,7 @@ namespace kwo170n
 					}
 				}
 			}
-			return new npw(((ng<ESn>)columns).p(typeof(ESn)));
+			return new npw(((ng<ColumnDescription>)columns).p(typeof(ColumnDescription)));
 		}
 
 		private bool ContainsName(ng<System.String> h, string m)

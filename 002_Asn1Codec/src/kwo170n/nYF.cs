@@ -236,20 +236,20 @@ namespace kwo170n {
 					// Example: table Orders with key column Id gives the id pk_Orders_Id, used as
 					// both constraint Id and ConstraintName.
 					var id = "pk_" + tableName + "_" + metaNodeTable.jL(i);
-					var parms = new ESp();
-					parms.Add(new ESH("p0", StringType, id));
-					parms.Add(new ESH("p1", StringType, tableName));
-					parms.Add(new ESH("p2", StringType, id));
-					parms.Add(new ESH("p3", StringType, "PRIMARY KEY"));
+					var parms = new StatementParameterList();
+					parms.Add(new StatementParameter("p0", StringType, id));
+					parms.Add(new StatementParameter("p1", StringType, tableName));
+					parms.Add(new StatementParameter("p2", StringType, id));
+					parms.Add(new StatementParameter("p3", StringType, "PRIMARY KEY"));
 					this.ExecuteSQL(evdefenConnection, insertSQL, parms);
 
 					parms.Clear();
 
 					insertSQL = CreateInsertSql(ToTableId(ConstraintColumnsTable), CreateValueList(ConstraintColumnsColumns));
 
-					parms.Add(new ESH("p0", StringType, id));
-					parms.Add(new ESH("p1", StringType, id));
-					parms.Add(new ESH("p2", StringType, ParenthesisQuoteSql(new string[] { metaNodeTable.E(i), metaNodeTable.m(i), metaNodeTable.w(i), metaNodeTable.jL(i) })));
+					parms.Add(new StatementParameter("p0", StringType, id));
+					parms.Add(new StatementParameter("p1", StringType, id));
+					parms.Add(new StatementParameter("p2", StringType, ParenthesisQuoteSql(new string[] { metaNodeTable.E(i), metaNodeTable.m(i), metaNodeTable.w(i), metaNodeTable.jL(i) })));
 					this.ExecuteSQL(evdefenConnection, insertSQL, parms);
 				}
 			}
@@ -274,31 +274,31 @@ namespace kwo170n {
 				dataType = "double";
 			}
 
-			var parms = new ESp();
+			var parms = new StatementParameterList();
 			// The Id is the bracketed path down to the column, and ParentId the same path without
 			// the column, so a column row points at its table's Id.
-			parms.Add(new ESH("p0", StringType, ParenthesisQuoteSql(new string[]{
+			parms.Add(new StatementParameter("p0", StringType, ParenthesisQuoteSql(new string[]{
 				metaNodeTable.E(ind),
 				metaNodeTable.m(ind),
 				metaNodeTable.w(ind),
 				metaNodeTable.jL(ind)
 			})));
 
-			parms.Add(new ESH("p1", StringType, ParenthesisQuoteSql(new string[]{
+			parms.Add(new StatementParameter("p1", StringType, ParenthesisQuoteSql(new string[]{
 				metaNodeTable.E(ind),
 				metaNodeTable.m(ind),
 				metaNodeTable.w(ind)
 			})));
 
-			parms.Add(new ESH("p2", StringType, metaNodeTable.E(ind)));
-			parms.Add(new ESH("p3", StringType, metaNodeTable.m(ind)));
-			parms.Add(new ESH("p4", StringType, metaNodeTable.jL(ind)));
-			parms.Add(new ESH("p5", IntType, metaNodeTable.u(ind)));
-			parms.Add(new ESH("p6", IntType, metaNodeTable.jw(ind)));
-			parms.Add(new ESH("p7", StringType, nSY.ep(metaNodeTable.jq(ind), "varchar")));
-			parms.Add(new ESH("p8", IntType, IsOwnedByDB(ind, metaNodeTable)));
-			parms.Add(new ESH("p9", IntType, metaNodeTable.jE(ind)));
-			parms.Add(new ESH("p10", IntType, nwZ.C(dataType)));
+			parms.Add(new StatementParameter("p2", StringType, metaNodeTable.E(ind)));
+			parms.Add(new StatementParameter("p3", StringType, metaNodeTable.m(ind)));
+			parms.Add(new StatementParameter("p4", StringType, metaNodeTable.jL(ind)));
+			parms.Add(new StatementParameter("p5", IntType, metaNodeTable.u(ind)));
+			parms.Add(new StatementParameter("p6", IntType, metaNodeTable.jw(ind)));
+			parms.Add(new StatementParameter("p7", StringType, nSY.ep(metaNodeTable.jq(ind), "varchar")));
+			parms.Add(new StatementParameter("p8", IntType, IsOwnedByDB(ind, metaNodeTable)));
+			parms.Add(new StatementParameter("p9", IntType, metaNodeTable.jE(ind)));
+			parms.Add(new StatementParameter("p10", IntType, nwZ.C(dataType)));
 
 			this.ExecuteSQL(evdefenConnection, insertSQL, parms);
 		}
@@ -311,12 +311,12 @@ namespace kwo170n {
 		{
 			var insertSQL = CreateInsertSql(ToTableId(TablesTable), CreateValueList(TablesColumns));
 
-			var parms = new ESp();
-			parms.Add(new ESH("p0", StringType, ParenthesisQuoteSql(new string[] { catalogName, schemaName, tableName })));
-			parms.Add(new ESH("p1", StringType, tableName));
-			parms.Add(new ESH("p2", StringType, tableType));
-			parms.Add(new ESH("p3", StringType, catalogName));
-			parms.Add(new ESH("p4", StringType, schemaName));
+			var parms = new StatementParameterList();
+			parms.Add(new StatementParameter("p0", StringType, ParenthesisQuoteSql(new string[] { catalogName, schemaName, tableName })));
+			parms.Add(new StatementParameter("p1", StringType, tableName));
+			parms.Add(new StatementParameter("p2", StringType, tableType));
+			parms.Add(new StatementParameter("p3", StringType, catalogName));
+			parms.Add(new StatementParameter("p4", StringType, schemaName));
 
 			ExecuteSQL(evdefenConnection, insertSQL, parms);
 		}
@@ -367,19 +367,19 @@ namespace kwo170n {
 		{
 			var insertSQL = CreateInsertSql(ToTableId(ProcedureParametersTable), CreateValueList(ProcedureParametersColumns));
 
-			var parms = new ESp();
-			parms.Add(new ESH("p0", StringType, _procedureResult.T(ind)));
-			parms.Add(new ESH("p1", StringType, ParenthesisQuoteSql(new string[] { _procedureResult.S(ind), _procedureResult.N(ind), _procedureResult.K(ind) })));
-			parms.Add(new ESH("p2", StringType, _procedureResult.S(ind)));
-			parms.Add(new ESH("p3", StringType, _procedureResult.N(ind)));
-			parms.Add(new ESH("p4", StringType, _procedureResult.K(ind)));
-			parms.Add(new ESH("p5", StringType, _procedureResult.P(ind)));
-			parms.Add(new ESH("p6", IntType, Convert.ToString(_procedureResult.bS(ind))));
+			var parms = new StatementParameterList();
+			parms.Add(new StatementParameter("p0", StringType, _procedureResult.T(ind)));
+			parms.Add(new StatementParameter("p1", StringType, ParenthesisQuoteSql(new string[] { _procedureResult.S(ind), _procedureResult.N(ind), _procedureResult.K(ind) })));
+			parms.Add(new StatementParameter("p2", StringType, _procedureResult.S(ind)));
+			parms.Add(new StatementParameter("p3", StringType, _procedureResult.N(ind)));
+			parms.Add(new StatementParameter("p4", StringType, _procedureResult.K(ind)));
+			parms.Add(new StatementParameter("p5", StringType, _procedureResult.P(ind)));
+			parms.Add(new StatementParameter("p6", IntType, Convert.ToString(_procedureResult.bS(ind))));
 			// Any direction other than 1 is stored as INOUT.
-			parms.Add(new ESH("p7", StringType, _procedureResult.bC(ind) == 1 ? "IN" : "INOUT"));
+			parms.Add(new StatementParameter("p7", StringType, _procedureResult.bC(ind) == 1 ? "IN" : "INOUT"));
 			var dataType = _procedureResult.bA(ind) as string;
-			parms.Add(new ESH("p8", StringType, dataType));
-			parms.Add(new ESH("p9", IntType, nwZ.C(dataType)));
+			parms.Add(new StatementParameter("p8", StringType, dataType));
+			parms.Add(new StatementParameter("p9", IntType, nwZ.C(dataType)));
 
 			ExecuteSQL(evdefenConnection, insertSQL, parms);
 		}
@@ -388,17 +388,17 @@ namespace kwo170n {
 		{
 			var insertSQL = CreateInsertSql(ToTableId(ProceduresTable), CreateValueList(ProceduresColumns));
 
-			var parms = new ESp();
-			parms.Add(new ESH("p0", StringType, ParenthesisQuoteSql(new string[] { catalogName, schemaName, procedureName })));
-			parms.Add(new ESH("p1", StringType, catalogName));
-			parms.Add(new ESH("p2", StringType, schemaName));
-			parms.Add(new ESH("p3", StringType, procedureName));
-			parms.Add(new ESH("p4", StringType, procedureType));
+			var parms = new StatementParameterList();
+			parms.Add(new StatementParameter("p0", StringType, ParenthesisQuoteSql(new string[] { catalogName, schemaName, procedureName })));
+			parms.Add(new StatementParameter("p1", StringType, catalogName));
+			parms.Add(new StatementParameter("p2", StringType, schemaName));
+			parms.Add(new StatementParameter("p3", StringType, procedureName));
+			parms.Add(new StatementParameter("p4", StringType, procedureType));
 
 			this.ExecuteSQL(evdefenConnection, insertSQL, parms);
 		}
 
-		private void ExecuteSQL(nuT evdefenConnection, string _sql, ESp _insertSQL)
+		private void ExecuteSQL(nuT evdefenConnection, string _sql, StatementParameterList _insertSQL)
 		{
 			evdefenConnection.ExecuteQuery(new ESa(EFX.m(_sql), 1), _insertSQL, 0);
 		}

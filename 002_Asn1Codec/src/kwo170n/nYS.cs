@@ -26,7 +26,7 @@ iRStatementIndex = 0;
 /// <summary>
 /// Runs the first statement and hands back the combined result that later advances from it.
 /// </summary>
-public override IResultCursor tA(ESp c)
+public override IResultCursor tA(StatementParameterList c)
 {
 l = c;
 

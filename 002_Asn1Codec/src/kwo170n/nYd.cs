@@ -113,12 +113,12 @@ throw new ua("MultipleResultSet", vk.L(ex));
 }
 }
 
-public ESn[] GetMetadata()
+public ColumnDescription[] GetMetadata()
 {
 try {
 
 if (_evdefenResult.l != null) {
-return _evdefenResult.l.GetMetadata() as ESn[];
+return _evdefenResult.l.GetMetadata() as ColumnDescription[];
 }
 }
 catch (Exception ex) {

@@ -12,7 +12,7 @@ namespace kwo170n {
 		private long _rows;
 		private string _containerProvider;
 
-		private ESp _parameters;
+		private StatementParameterList _parameters;
 
 		private nvp _connection;
 
@@ -20,7 +20,7 @@ namespace kwo170n {
 
 		private string _outputColumns;
 
-		public nYv(nvp c, EFX e, ESp f, string h, nk j, string l, long m, string n)
+		public nYv(nvp c, EFX e, StatementParameterList f, string h, nk j, string l, long m, string n)
 		{
 			this._connection = c;
 
@@ -46,7 +46,7 @@ namespace kwo170n {
 			return _sql;
 		}
 
-		public ESp g()
+		public StatementParameterList g()
 		{
 			return _parameters;
 		}

@@ -11,7 +11,7 @@ namespace kwo170n
 		/// Initializes a new instance of the DataColumnCollection class
 		/// </summary>
 		/// <param name="cols"></param>
-		public njC( ESn[] cols ) : base(cols)
+		public njC( ColumnDescription[] cols ) : base(cols)
 		{
 		}
 

@@ -117,7 +117,7 @@ namespace kwo170n
 				for (int i = 0; i < (columns as CloneableList<ERj>).v(); i++)
 				{
 					ERT column = (columns as CloneableList<ERj>).u(i);
-					npT<ESn> tableColumns = null;
+					npT<ColumnDescription> tableColumns = null;
 					if (column is EFR || column is EFY)
 					{
 						if (!Epn.jd(tableName as string))

@@ -163,7 +163,7 @@ namespace kwo170n
 			}
 			return (ESQ[])result;
 		}
-		public ESn[] GetColumns(string b, string c, string e)
+		public ColumnDescription[] GetColumns(string b, string c, string e)
 		{
 			object result;
 			if (this.Q != null)
@@ -172,9 +172,9 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESn[0];
+				result = new ColumnDescription[0];
 			}
-			return (result as ESn[]);
+			return (result as ColumnDescription[]);
 		}
 		public ESv[] GetIndexes(string b, string c, string e)
 		{
@@ -228,7 +228,7 @@ namespace kwo170n
 			}
 			return result as IResultCursor;
 		}
-		public IResultCursor ExecuteQuery(ESa b, ESp c, int e)
+		public IResultCursor ExecuteQuery(ESa b, StatementParameterList c, int e)
 		{
 			object query = b.y();
 			object result;
@@ -272,10 +272,10 @@ namespace kwo170n
 				if ((query as EFX).a() != null && reader != null)
 				{
 					nn<string, npw> tables = new nn<string, npw>();
-					ESn[] metadata = (reader as IResultCursor).GetMetadata();
+					ColumnDescription[] metadata = (reader as IResultCursor).GetMetadata();
 					for (int i = 0; i < metadata.Length; i++)
 					{
-						ESn column = metadata[i];
+						ColumnDescription column = metadata[i];
 						object tableName = column.y();
 						// Result columns without a table name are attributed to the query's main
 						// table. Aliased names are mapped to the real table they refer to.
@@ -392,7 +392,7 @@ namespace kwo170n
 			}
 			return (EFX)result;
 		}
-		private IResultCursor ExecuteWithColumns(ESa statement, ESp parameters, int behavior)
+		private IResultCursor ExecuteWithColumns(ESa statement, StatementParameterList parameters, int behavior)
 		{
 			object reader = null;
 			EEa query = statement.y();
@@ -405,10 +405,10 @@ namespace kwo170n
 				return null;
 			}
 			object columns = new CloneableList<ERj>();
-			ESn[] metadata = (reader as IResultCursor).GetMetadata();
+			ColumnDescription[] metadata = (reader as IResultCursor).GetMetadata();
 			for (int i = 0; i < metadata.Length; i++)
 			{
-				ESn column = metadata[i];
+				ColumnDescription column = metadata[i];
 				// Each metadata column becomes a field bound to its own catalog, schema and table,
 				// and keeps the metadata for later lookup.
 				ERj field = new EFg(new EgF(column.i(), column.f(), column.y()), column.P(), column.r());

@@ -30,7 +30,7 @@ namespace kwo170n
 				this.target.r.tz(b);
 			}
 		}
-		public void ej(EFX b, ESp c)
+		public void ej(EFX b, StatementParameterList c)
 		{
 			if (this.target.r != null)
 			{

@@ -47,7 +47,7 @@ namespace kwo170n
 		/// <summary>
 		/// processes a Command object
 		/// </summary>
-		public nk K(EFX cmd, int comType, ESp icurData)
+		public nk K(EFX cmd, int comType, StatementParameterList icurData)
 		{
 			this.cmd = cmd as EFX;
 			// Reset per command so mapped parameter names restart at 1 for each query processed by
@@ -121,7 +121,7 @@ namespace kwo170n
 		/// <param name="cmd"></param>
 		/// <param name="icurData"></param>
 		/// <param name="procType"></param>
-		private void ParseCommand(nk pms, ERE cmd, ESp icurData, int procType)
+		private void ParseCommand(nk pms, ERE cmd, StatementParameterList icurData, int procType)
 		{
 			// These three command shapes carry no assignable columns here, so they produce no
 			// parameters at all.
@@ -197,7 +197,7 @@ namespace kwo170n
 		/// <param name="pms"></param>
 		/// <param name="cond"></param>
 		/// <param name="icurData"></param>
-		private void ParseConditions(nk pms, ERT cond, ESp icurData)
+		private void ParseConditions(nk pms, ERT cond, StatementParameterList icurData)
 		{
 			// Walks the condition tree recursively: a wrapped condition is unwrapped, a binary one
 			// visits both sides left then right, and only a leaf comparison adds a parameter.
@@ -222,7 +222,7 @@ namespace kwo170n
 		/// <param name="pms">parameters for the query</param>
 		/// <param name="col">the column that contains the value</param>
 		/// <param name="val">the value to add</param>
-		private void AddParameter(nk pms, EFg col,  ERT val, ESp icurData, bool append)
+		private void AddParameter(nk pms, EFg col,  ERT val, StatementParameterList icurData, bool append)
 		{
 			string paramName = Http2ConnectionState.T<string>(this.cmd.Q().E(), 975, 'Ϩ') as string;
 			string columnName = ((ERj)col).f() as string;
@@ -271,15 +271,15 @@ namespace kwo170n
 
 			// Unknown columns default to type 16 with size 2000, so their values pass through as
 			// plain text.
-			ESn data = new ESn(columnName, 16, 2000);
+			ColumnDescription data = new ColumnDescription(columnName, 16, 2000);
 			if ((npw)tableColumns != null && ((npw)tableColumns).v(columnName))
 			{
-				data = ((npw)tableColumns).f(columnName) as ESn;
+				data = ((npw)tableColumns).f(columnName) as ColumnDescription;
 			}
 
 			if (Edd.m(val))
 			{
-				ESH paramData = GetParamData(icurData, ((EgM)val).Q());
+				StatementParameter paramData = GetParamData(icurData, ((EgM)val).Q());
 				// A value already stored under this column name is not overwritten by a request
 				// value.
 				if (paramData != null && paramData.N() != null && !OrdinalKeyList.b<object, Hashtable>(pms, columnName, 219, 'ß'))
@@ -325,7 +325,7 @@ namespace kwo170n
 
 					if (Edd.m(item))
 					{
-						ESH itemData = GetParamData(icurData, ((EgM)item).Q());
+						StatementParameter itemData = GetParamData(icurData, ((EgM)item).Q());
 						if (itemData != null && itemData.N() != null && !OrdinalKeyList.b<object, Hashtable>(pms, columnName, 578, 'Ɇ'))
 						{
 							itemType = nLj.vg(data.m());
@@ -479,9 +479,9 @@ namespace kwo170n
 			}
 		}
 
-		private static ESH GetParamData(ESp icurData, string paramName)
+		private static StatementParameter GetParamData(StatementParameterList icurData, string paramName)
 		{
-			return (ESH)nLj.C(icurData, paramName);
+			return (StatementParameter)nLj.C(icurData, paramName);
 		}
 
 		private static string RstParamVal(string param)
@@ -504,7 +504,7 @@ namespace kwo170n
 			}
 		}
 
-		private nk FromJson(ESp icurData)
+		private nk FromJson(StatementParameterList icurData)
 		{
 			nk pms = new nk();
 			object dataMgr = parent.mD();
@@ -541,7 +541,7 @@ namespace kwo170n
 
 			for (int i = 0; icurData != null && i < icurData.v(); i++)
 			{
-				ESH parameter = icurData.u(i);
+				StatementParameter parameter = icurData.u(i);
 				int type = 16;
 				int subType = 255;
 				// Request values beyond the known procedure parameters keep the default type 16

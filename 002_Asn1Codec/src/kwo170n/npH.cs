@@ -14,7 +14,7 @@ namespace kwo170n {
     /// Builds a SELECT listing only the columns that i.IL accepts, then copies the rows from g into
     /// rows of the result. Returns null when g is not an nju or when building the result throws.
     /// </summary>
-    public override IResultCursor tA(ESp c) {
+    public override IResultCursor tA(StatementParameterList c) {
       object g = this.A.E();
       if ((g as nju) == null)
         return (IResultCursor)null;

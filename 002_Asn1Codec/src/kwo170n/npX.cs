@@ -37,7 +37,7 @@ namespace kwo170n
         public abstract ESw[] GetProcedures(string catalog, string schema, string procedureNamePattern);
         public abstract ESY[] GetProcedureParameters(string catalog, string schema, string procedureName);
         public abstract IResultCursor PrepareQuery(ESa query);
-        public abstract IResultCursor ExecuteQuery(ESa query, ESp parameters, int option);
+        public abstract IResultCursor ExecuteQuery(ESa query, StatementParameterList parameters, int option);
         public abstract void TestConnection();
         public abstract void Disconnect();
         public abstract nvp GetNext();
@@ -54,7 +54,7 @@ namespace kwo170n
         /// <param name="schema">schema name. Can be null.</param>
         /// <param name="table">object name.</param>
         /// <returns>An empty array of columns</returns>
-        public virtual ESn[] GetColumns(string catalog, string schema, string table)
+        public virtual ColumnDescription[] GetColumns(string catalog, string schema, string table)
         {
 
             // While a schema file is being generated, the script can call back into this object,
@@ -87,7 +87,7 @@ namespace kwo170n
                 }
             }
             // Columns always come back empty here, whether or not a schema file was written.
-            return new ESn[0];
+            return new ColumnDescription[0];
             
         }
 

@@ -31,7 +31,7 @@ namespace kwo170n
 			string checkColumn = GetTimeCheckColumn(j, sourceTable.f());
 			return GetLastModified(cacheTable, source.E(), checkColumn);
 		}
-		private IResultCursor ExecuteOnCache(string cacheKey, ESp parameters, string sql, bool flag)
+		private IResultCursor ExecuteOnCache(string cacheKey, StatementParameterList parameters, string sql, bool flag)
 		{
 			nLO command = new nLT().lV(j, 1, sql);
 			nLX executor = (object)command as nLX;
@@ -279,13 +279,13 @@ namespace kwo170n
 			int result = 0;
 			int keyCount = 0;
 			nn<string, npw> tableColumns = new nn<string, npw>();
-			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
+			npT<ColumnDescription> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
 			tableColumns.t(Http2ConnectionState.T<string>(sourceTable.f(), 824, '̟'), (npw)(object)columns);
 			CloneableList<ERj> keyColumns = new CloneableList<ERj>();
 			CloneableList<ERj> otherColumns = new CloneableList<ERj>();
 			for (int index = 0; index < ((npw)(object)columns).y(); index++)
 			{
-				ESn column = (ESn)((npw)(object)columns).L(index);
+				ColumnDescription column = (ColumnDescription)((npw)(object)columns).L(index);
 				// Pseudo-columns (ISPSEUDOCOLUMN set and not "true") are left out, but only when
 				// they are not key columns.
 				bool skipColumn = !Epn.jd(column.v("ISPSEUDOCOLUMN")) && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
@@ -349,7 +349,7 @@ namespace kwo170n
 			}
 			statement.Wh(cacheTable);
 			EFZ select = (EFZ)query.nY();
-			ESp parameters = null;
+			StatementParameterList parameters = null;
 			ERX fromCondition = null;
 			ERX toCondition = null;
 			if (from != null || to != null)
@@ -357,7 +357,7 @@ namespace kwo170n
 				// With convertdatetimetogmt set, the bounds are sent as the L() form rather than
 				// the raw value.
 				bool convertToGmt = j.m("convertdatetimetogmt", false);
-				parameters = new ESp();
+				parameters = new StatementParameterList();
 				if (from != null)
 				{
 					if (inclusive)
@@ -368,7 +368,7 @@ namespace kwo170n
 					{
 						fromCondition = new ERX((ERT)new EFg(checkColumn), EEw.F, (ERT)new EgM("@p1"));
 					}
-					parameters.Add(new ESH("@p1", 6, convertToGmt ? (object)from.L() : from));
+					parameters.Add(new StatementParameter("@p1", 6, convertToGmt ? (object)from.L() : from));
 				}
 				// The upper-bound condition is only built when a lower bound exists as well, so
 				// @p2 always follows @p1.
@@ -382,7 +382,7 @@ namespace kwo170n
 							text = "@p1";
 						}
 						toCondition = new ERX((ERT)new EFg(checkColumn), EEw.j, (ERT)new EgM(text));
-						parameters.Add(new ESH(text, 6, convertToGmt ? (object)to.L() : to));
+						parameters.Add(new StatementParameter(text, 6, convertToGmt ? (object)to.L() : to));
 					}
 				}
 			}
@@ -473,7 +473,7 @@ namespace kwo170n
 			string checkColumn = GetTimeCheckColumn(j, sourceTable.f());
 			object selectedColumns = source.r();
 			nn<string, npw> tableColumns = new nn<string, npw>();
-			npT<ESn> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
+			npT<ColumnDescription> columns = nLj.L((IConnectionInfo)j, sourceTable.y(), sourceTable.v(), sourceTable.f());
 			tableColumns.t(Http2ConnectionState.T<string>(sourceTable.f(), 953, 'Ξ'), (npw)(object)columns);
 			CloneableList<ERj> replicateColumns = GetReplicateColumns((npw)(object)columns, source.nV(), selectedColumns as CloneableList<ERj>);
 			bool providerFlag = o.S().uQ();
@@ -975,7 +975,7 @@ namespace kwo170n
 					if (!hasKey)
 					{
 						object definition = columns.f(column.f());
-						if (definition is ESn && (definition as ESn).af())
+						if (definition is ColumnDescription && (definition as ColumnDescription).af())
 						{
 							hasKey = true;
 						}
@@ -990,7 +990,7 @@ namespace kwo170n
 			{
 				for (int index = 0; index < columns.y(); index++)
 				{
-					ESn column = (ESn)columns.L(index);
+					ColumnDescription column = (ColumnDescription)columns.L(index);
 					if (!ContainsColumn(excluded, column.P()))
 					{
 						result.Add(new EFg(column.P(), column.P()));

@@ -155,9 +155,9 @@ namespace kwo170n
             return result;
         }
 
-        public ESn[] GetColumns(string catalog, string schema, string table)
+        public ColumnDescription[] GetColumns(string catalog, string schema, string table)
         {
-            ESn[] result = new ESn[0];
+            ColumnDescription[] result = new ColumnDescription[0];
             return result;
         }
 
@@ -185,7 +185,7 @@ namespace kwo170n
             return result;
         }
 
-        public IResultCursor ExecuteQuery(ESa statement, ESp parameters, int behavior)
+        public IResultCursor ExecuteQuery(ESa statement, StatementParameterList parameters, int behavior)
         {
             niL settings = this.N();
             this.v(settings);
@@ -288,7 +288,7 @@ namespace kwo170n
             return parent as IObjectTreeNode;
         }
 
-        public void S(EgF table, ERE schema, ESn[] columns, bool alter, bool commit)
+        public void S(EgF table, ERE schema, ColumnDescription[] columns, bool alter, bool commit)
         {
             this.o(table, schema, columns, alter, commit, false);
         }
@@ -297,7 +297,7 @@ namespace kwo170n
         /// Only one caching operation may be open at a time; P must be called to end it before the
         /// next starts. The connection count taken by B is released in P.
         /// </summary>
-        public void o(EgF table, ERE schema, ESn[] columns, bool alter, bool commit, bool skipSchemaCheck)
+        public void o(EgF table, ERE schema, ColumnDescription[] columns, bool alter, bool commit, bool skipSchemaCheck)
         {
             if (this.caching)
             {
@@ -459,12 +459,12 @@ namespace kwo170n
             return this.database;
         }
 
-        public virtual IDataReader f(string sql, CommandBehavior behavior, ESp parameters)
+        public virtual IDataReader f(string sql, CommandBehavior behavior, StatementParameterList parameters)
         {
             return this.w(sql, behavior, parameters, 2);
         }
 
-        public virtual IDataReader w(string sql, CommandBehavior behavior, ESp parameters, int logLevel)
+        public virtual IDataReader w(string sql, CommandBehavior behavior, StatementParameterList parameters, int logLevel)
         {
             return this.ReadCore(sql, behavior, this.ToParameters(parameters), logLevel);
         }
@@ -475,7 +475,7 @@ namespace kwo170n
             return (IDataReader)this.database.uP();
         }
 
-        public virtual IDataReader K(string sql, CommandBehavior behavior, ESp source)
+        public virtual IDataReader K(string sql, CommandBehavior behavior, StatementParameterList source)
         {
             ng<nud> parameters = this.ToParameters(source);
             this.i(this.FormatQueryLog(sql, parameters), 2);
@@ -504,24 +504,24 @@ namespace kwo170n
             return (IDataReader)this.database.uP();
         }
 
-        public virtual int K(string sql, ESp parameters)
+        public virtual int K(string sql, StatementParameterList parameters)
         {
             return this.ExecuteNonQuery(sql, this.ToParameters(parameters));
         }
 
-        private ng<nud> ToParameters(ESp source)
+        private ng<nud> ToParameters(StatementParameterList source)
         {
             ng<nud> parameters = new ng<nud>();
             if (source == null)
             {
                 return parameters;
             }
-            CloneableListEnumerator<ESH> enumerator = (CloneableListEnumerator<ESH>)source.g();
+            CloneableListEnumerator<StatementParameter> enumerator = (CloneableListEnumerator<StatementParameter>)source.g();
             try
             {
                 while (enumerator.MoveNext())
                 {
-                    ESH item = (ESH)enumerator.i;
+                    StatementParameter item = (StatementParameter)enumerator.i;
                     nud parameter = new nud((DbType)item.B(), item.N());
                     parameter.f(item.S());
                     parameters.Add(parameter);
@@ -710,7 +710,7 @@ namespace kwo170n
         /// EFd schemas skip table creation and schema sync entirely. Otherwise a missing table is
         /// created, and an existing one is reconciled with the columns.
         /// </summary>
-        public void h(EgF table, ERE schema, ESn[] columns, bool alter)
+        public void h(EgF table, ERE schema, ColumnDescription[] columns, bool alter)
         {
             if (!(schema is EFd))
             {
@@ -785,7 +785,7 @@ namespace kwo170n
             return exists;
         }
 
-        private void CreateTable(EgF table, ESn[] columns)
+        private void CreateTable(EgF table, ColumnDescription[] columns)
         {
             this.B();
             EF sql = new EF();
@@ -831,7 +831,7 @@ namespace kwo170n
             }
         }
 
-        private void UpdateTableSchema(EgF table, ERE schema, ESn[] columns, bool alter)
+        private void UpdateTableSchema(EgF table, ERE schema, ColumnDescription[] columns, bool alter)
         {
             ng<ERj> added = new ng<ERj>();
             ng<string> removed = new ng<string>();
@@ -969,7 +969,7 @@ namespace kwo170n
                         while (columns.MoveNext())
                         {
                             ERj column = (ERj)columns.i;
-                            ESn info = (ESn)column.a().y();
+                            ColumnDescription info = (ColumnDescription)column.a().y();
                             if (Epn.Fb(cachedColumn.O(), column.P()))
                             {
                                 string typeName = info.ab() as string;

@@ -136,10 +136,10 @@ namespace kwo170n
             {
                 table = statement.T().nk();
             }
-            ESn[] columns = (ESn[])(object)nLj.v((IConnectionInfo)m_state.f, ((EgF)(object)table).y(), ((EgF)(object)table).v(), ((EgF)(object)table).f());
+            ColumnDescription[] columns = (ColumnDescription[])(object)nLj.v((IConnectionInfo)m_state.f, ((EgF)(object)table).y(), ((EgF)(object)table).v(), ((EgF)(object)table).f());
             CloneableList<ERj> keyColumns = GetKeyColumns(columns);
             string modifiedColumn = GetModifiedColumn(columns);
-            ESn mappedKeyColumn = GetMappedKeyColumn(columns);
+            ColumnDescription mappedKeyColumn = GetMappedKeyColumn(columns);
             CloneableList<ERj> cacheKeys;
             CloneableList<ERj> sourceKeys;
             IResultCursor result;
@@ -205,7 +205,7 @@ namespace kwo170n
         private nn<string, Ye> ReadRecords(nvp connection, ERE query, string modifiedColumn, EHa from, EHa to)
         {
             bool hasModifiedColumn = !Epn.jd(modifiedColumn);
-            ESp parameters = new ESp();
+            StatementParameterList parameters = new StatementParameterList();
             if (hasModifiedColumn)
             {
                 // Both bounds must be given for the range to be applied; with only one bound and a
@@ -225,8 +225,8 @@ namespace kwo170n
                     }
                     // With the GMT setting on, the bounds are converted with L() before binding so
                     // they are compared in the same form as the stored values.
-                    parameters.Add(new ESH("1", 6, (object)(this.m_convertToGmt ? from.L() : from)));
-                    parameters.Add(new ESH("2", 6, (object)(this.m_convertToGmt ? to.L() : to)));
+                    parameters.Add(new StatementParameter("1", 6, (object)(this.m_convertToGmt ? from.L() : from)));
+                    parameters.Add(new StatementParameter("2", 6, (object)(this.m_convertToGmt ? to.L() : to)));
                 }
             }
             else if (from != null || to != null)
@@ -314,12 +314,12 @@ namespace kwo170n
             return query as ERE;
         }
 
-        private CloneableList<ERj> GetKeyColumns(ESn[] columns)
+        private CloneableList<ERj> GetKeyColumns(ColumnDescription[] columns)
         {
             CloneableList<ERj> keys = new CloneableList<ERj>();
             for (int index = 0; index < columns.Length; index++)
             {
-                ESn column = columns[index];
+                ColumnDescription column = columns[index];
                 string name = column.P();
                 if (column.af())
                 {
@@ -333,11 +333,11 @@ namespace kwo170n
         /// Only the first key column that has a non-empty mapped name is used. Any other key
         /// columns are ignored on the mapped path.
         /// </summary>
-        private ESn GetMappedKeyColumn(ESn[] columns)
+        private ColumnDescription GetMappedKeyColumn(ColumnDescription[] columns)
         {
             for (int index = 0; index < columns.Length; index++)
             {
-                ESn column = columns[index];
+                ColumnDescription column = columns[index];
                 if (column.af())
                 {
                     string mappedName = column.ay();
@@ -354,7 +354,7 @@ namespace kwo170n
         /// Returns the first configured candidate name that exists among the table's columns. The
         /// order of candidates decides which one wins, and null means there is no such column.
         /// </summary>
-        private string GetModifiedColumn(ESn[] columns)
+        private string GetModifiedColumn(ColumnDescription[] columns)
         {
             string[] candidates = (string[])ProcessOptions.A.i(OptionKey.RC, new string[0]);
             string modifiedColumn = null;
@@ -465,13 +465,13 @@ namespace kwo170n
         private int InsertRecords(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys, ng<Ye> records)
         {
             int rowsAffected = 0;
-            ESp parameters = new ESp();
+            StatementParameterList parameters = new StatementParameterList();
             string insertSql = BuildInsertSql(cacheTable, sourceTable, keys);
             // Parameters are named p0, p1 and so on to match the @p placeholders built in
             // BuildKeyFilter, so their order must follow the order of the keys.
             for (int parameterIndex = 0; parameterIndex < keys.v(); parameterIndex++)
             {
-                parameters.Add(new ESH(Ega.K<object, object>("p", parameterIndex, 'A', '>'), (object)null));
+                parameters.Add(new StatementParameter(Ega.K<object, object>("p", parameterIndex, 'A', '>'), (object)null));
             }
             for (int recordIndex = 0; recordIndex < records.h(); recordIndex++)
             {
@@ -496,12 +496,12 @@ namespace kwo170n
         private int ReplaceOrDeleteRecords(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys, ng<Ye> records)
         {
             int rowsAffected = 0;
-            ESp parameters = new ESp();
+            StatementParameterList parameters = new StatementParameterList();
             string insertSql = BuildInsertSql(cacheTable, sourceTable, keys);
             string deleteSql = BuildDeleteSql(cacheTable, keys);
             for (int parameterIndex = 0; parameterIndex < keys.v(); parameterIndex++)
             {
-                parameters.Add(new ESH(Ega.K<object, object>("p", parameterIndex, 'Ɲ', 'Ǣ'), (object)null));
+                parameters.Add(new StatementParameter(Ega.K<object, object>("p", parameterIndex, 'Ɲ', 'Ǣ'), (object)null));
             }
             for (int recordIndex = 0; recordIndex < records.h(); recordIndex++)
             {

@@ -51,7 +51,7 @@ namespace kwo170n {
         /// <param name="schema">Optional schema to search for columns or null.</param>
         /// <param name="container">The container type/table name or null.</param>
         /// <returns>Column array for the container, empty when the container is unknown.</returns>
-        public override ESn[] GetColumns(String catalog, String schema, String container) {
+        public override ColumnDescription[] GetColumns(String catalog, String schema, String container) {
             // Names are compared with exact, case-sensitive equality. An unknown container gets an
             // empty column array.
             if ("sys_catalogs".Equals(container)) {
@@ -103,7 +103,7 @@ namespace kwo170n {
                 return this.GetOptionsColumns(catalog, schema, ((string)container).ToLower()).S();
             }
             else {
-                return new npw(new ESn[0]).S();
+                return new npw(new ColumnDescription[0]).S();
             }
         }
 
@@ -114,7 +114,7 @@ namespace kwo170n {
         /// <param name="parameters">Optional input parameters or null.</param>
         /// <param name="limit">Optional positive integer LIMIT to user query or 0.</param>
         /// <returns>A recordset for the given query.</returns>
-        public override IResultCursor ExecuteQuery(ESa query, ESp parameters, int limit) {
+        public override IResultCursor ExecuteQuery(ESa query, StatementParameterList parameters, int limit) {
             object statement = query.y();
             // Only SELECT statements have this part; anything else is rejected with status 400.
             if (((EFX)statement).a() == null) {
@@ -273,7 +273,7 @@ namespace kwo170n {
             // When the FROM clause names a table, its column layout is registered under the
             // select's name. The criteria are then wrapped so later evaluation sees those columns.
             if (reference != null && !Epn.jd(reference.f())) {
-                ESn[] columns = GetColumns(reference.y(), reference.v(), reference.f());
+                ColumnDescription[] columns = GetColumns(reference.y(), reference.v(), reference.f());
                 if (!Epn.jd(select.E())) {
                     tableColumns.t(Http2ConnectionState.T<string>(select.E(), 103, '@'), new npw(columns));
                 }
@@ -444,7 +444,7 @@ namespace kwo170n {
             string keyName = "";
             try {
                 if (reference != null) {
-                    ESn[] columns = (ESn[])this.connection.GetColumns(reference.y(), reference.v(), reference.f());
+                    ColumnDescription[] columns = (ColumnDescription[])this.connection.GetColumns(reference.y(), reference.v(), reference.f());
                     for (int i = 0; i < columns.Length; ++i) {
                         if (columns[i].af()) {
                             keyName = columns[i].P();
@@ -561,7 +561,7 @@ namespace kwo170n {
             ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((npw)columns).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
-                ESn col = (ESn)((npw)columns).L(i);
+                ColumnDescription col = (ColumnDescription)((npw)columns).L(i);
                 bool isPseudoColumn = Epn.FV(col.v("IsPseudoColumn"), false);
                 // Pseudo columns are reported only when they are named in the PseudoColumns
                 // connection property for this table.
@@ -835,13 +835,13 @@ namespace kwo170n {
             // them.
             lock (SyncRoot) {
                 if (this.dhl == null) {
-                    this.dhl = new ng<ESn>();
+                    this.dhl = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhl.Add(nwZ.A(null, null, null, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
             // A new npw is returned on every call; only the definition list is shared.
-            npw result = new npw(this.dhl.p(typeof(ESn)));
+            npw result = new npw(this.dhl.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -852,13 +852,13 @@ namespace kwo170n {
         private npw GetSchemaColumns(String catalog) {
             lock (SyncRoot) {
                 if (this.p == null) {
-                    this.p = new ng<ESn>();
+                    this.p = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.p.Add(nwZ.A(catalog, null, null, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.p.Add(nwZ.A(catalog, null, null, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.p.p(typeof(ESn)));
+            npw result = new npw(this.p.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -868,7 +868,7 @@ namespace kwo170n {
         private npw GetTablesViewsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhm == null) {
-                    this.dhm = new ng<ESn>();
+                    this.dhm = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhm.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhm.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -878,7 +878,7 @@ namespace kwo170n {
                     this.dhm.Add(nwZ.A(catalog, schema, table, "IsUpdateable", "3", ordinal++, "boolean", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhm.p(typeof(ESn)));
+            npw result = new npw(this.dhm.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -888,7 +888,7 @@ namespace kwo170n {
         private npw GetTablesColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhn == null) {
-                    this.dhn = new ng<ESn>();
+                    this.dhn = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhn.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhn.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -897,7 +897,7 @@ namespace kwo170n {
                     this.dhn.Add(nwZ.A(catalog, schema, table, "Description", "512", ordinal++, "string", false, true, "true", "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhn.p(typeof(ESn)));
+            npw result = new npw(this.dhn.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -907,7 +907,7 @@ namespace kwo170n {
         private npw GetViewsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dho == null) {
-                    this.dho = new ng<ESn>();
+                    this.dho = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dho.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dho.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -917,7 +917,7 @@ namespace kwo170n {
                     this.dho.Add(nwZ.A(catalog, schema, table, "IsUpdateable", "3", ordinal++, "boolean", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dho.p(typeof(ESn)));
+            npw result = new npw(this.dho.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -927,7 +927,7 @@ namespace kwo170n {
         private npw GetTableColumnsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.F == null) {
-                    this.F = new ng<ESn>();
+                    this.F = new ng<ColumnDescription>();
                     // The custom columns are read once and cached in G. The same list later
                     // supplies the extra row values in GetColumnRows, so definitions and rows stay
                     // in the same order.
@@ -944,7 +944,7 @@ namespace kwo170n {
                     AddColumnDefinitions(this.F, catalog, schema, table, this.G);
                 }
             }
-            npw result = new npw(this.F.p(typeof(ESn)));
+            npw result = new npw(this.F.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -954,7 +954,7 @@ namespace kwo170n {
         private npw GetViewColumnsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhp == null) {
-                    this.dhp = new ng<ESn>();
+                    this.dhp = new ng<ColumnDescription>();
                     if (this.dhw == null) {
                         try {
                             this.dhw = this.GetCustomColumns(OptionKey.O);
@@ -965,11 +965,11 @@ namespace kwo170n {
                     AddColumnDefinitions(this.dhp, catalog, schema, table, this.dhw);
                 }
             }
-            npw result = new npw(this.dhp.p(typeof(ESn)));
+            npw result = new npw(this.dhp.p(typeof(ColumnDescription)));
             return result;
         }
 
-        private static void AddColumnDefinitions(ng<ESn> columns, String catalog, String schema, String table, ng<cr> customColumns) {
+        private static void AddColumnDefinitions(ng<ColumnDescription> columns, String catalog, String schema, String table, ng<cr> customColumns) {
             int ordinal = 0;
             columns.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
             columns.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1009,7 +1009,7 @@ namespace kwo170n {
         private npw GetIdentityColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhu == null) {
-                    this.dhu = new ng<ESn>();
+                    this.dhu = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhu.Add(nwZ.A(catalog, schema, table, "Id", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhu.Add(nwZ.A(catalog, schema, table, "Batch", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1017,7 +1017,7 @@ namespace kwo170n {
                     this.dhu.Add(nwZ.A(catalog, schema, table, "Message", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhu.p(typeof(ESn)));
+            npw result = new npw(this.dhu.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1027,7 +1027,7 @@ namespace kwo170n {
         private npw GetIndexesColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhv == null) {
-                    this.dhv = new ng<ESn>();
+                    this.dhv = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhv.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhv.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1041,7 +1041,7 @@ namespace kwo170n {
                     this.dhv.Add(nwZ.A(catalog, schema, table, "OrdinalPosition", "12", ordinal++, "short", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhv.p(typeof(ESn)));
+            npw result = new npw(this.dhv.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1051,7 +1051,7 @@ namespace kwo170n {
         private npw GetProceduresColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhq == null) {
-                    this.dhq = new ng<ESn>();
+                    this.dhq = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhq.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhq.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1059,7 +1059,7 @@ namespace kwo170n {
                     this.dhq.Add(nwZ.A(catalog, schema, table, "Description", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhq.p(typeof(ESn)));
+            npw result = new npw(this.dhq.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1069,7 +1069,7 @@ namespace kwo170n {
         private npw GetProcedureParametersColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhr == null) {
-                    this.dhr = new ng<ESn>();
+                    this.dhr = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhr.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhr.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1086,7 +1086,7 @@ namespace kwo170n {
                     this.dhr.Add(nwZ.A(catalog, schema, table, "Ordinal", "12", ordinal++, "int", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhr.p(typeof(ESn)));
+            npw result = new npw(this.dhr.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1096,7 +1096,7 @@ namespace kwo170n {
         private npw GetKeyColumnsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dhs == null) {
-                    this.dhs = new ng<ESn>();
+                    this.dhs = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dhs.Add(nwZ.A(catalog, schema, table, "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dhs.Add(nwZ.A(catalog, schema, table, "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1112,7 +1112,7 @@ namespace kwo170n {
                     this.dhs.Add(nwZ.A(catalog, schema, table, "ReferencedColumnName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dhs.p(typeof(ESn)));
+            npw result = new npw(this.dhs.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1122,7 +1122,7 @@ namespace kwo170n {
         private npw GetConnectionPropsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.M == null) {
-                    this.M = new ng<ESn>();
+                    this.M = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.M.Add(nwZ.A(catalog, schema, table, "Name", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.M.Add(nwZ.A(catalog, schema, table, "ShortDescription", "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1135,7 +1135,7 @@ namespace kwo170n {
                     this.M.Add(nwZ.A(catalog, schema, table, "IsSessionProperty", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.M.p(typeof(ESn)));
+            npw result = new npw(this.M.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1145,13 +1145,13 @@ namespace kwo170n {
         private npw GetSqlInfoColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.dht == null) {
-                    this.dht = new ng<ESn>();
+                    this.dht = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.dht.Add(nwZ.A(catalog, schema, table, "NAME", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.dht.Add(nwZ.A(catalog, schema, table, "VALUE", "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.dht.p(typeof(ESn)));
+            npw result = new npw(this.dht.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1161,7 +1161,7 @@ namespace kwo170n {
         private npw GetQueryStatsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.x == null) {
-                    this.x = new ng<ESn>();
+                    this.x = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.x.Add(nwZ.A(catalog, schema, table, "Id", "255", ordinal++, "string", true, true, null, "", "", "", false, null, false));
                     this.x.Add(nwZ.A(catalog, schema, table, "Sql", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
@@ -1170,7 +1170,7 @@ namespace kwo170n {
                     this.x.Add(nwZ.A(catalog, schema, table, "AffectedRows", "255", ordinal++, "long", false, false, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.x.p(typeof(ESn)));
+            npw result = new npw(this.x.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1180,13 +1180,13 @@ namespace kwo170n {
         private npw GetOptionsColumns(String catalog, String schema, String table) {
             lock (SyncRoot) {
                 if (this.e == null) {
-                    this.e = new ng<ESn>();
+                    this.e = new ng<ColumnDescription>();
                     int ordinal = 0;
                     this.e.Add(nwZ.A(catalog, schema, table, "Name", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                     this.e.Add(nwZ.A(catalog, schema, table, "Value", "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
-            npw result = new npw(this.e.p(typeof(ESn)));
+            npw result = new npw(this.e.p(typeof(ColumnDescription)));
             return result;
         }
 
@@ -1571,7 +1571,7 @@ namespace kwo170n {
         /// Generates the FK name to use when none is specified, in the form
         /// FK[_catalog][_schema]_table_column_REF[_catalog][_schema]_table_column.
         /// </summary>
-        private static String CreateForeignKeyName(ESn column, String catalog, String schema, String table, String referencedColumn) {
+        private static String CreateForeignKeyName(ColumnDescription column, String catalog, String schema, String table, String referencedColumn) {
             EF name = new EF();
             name.l("FK");
             if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(column.i()) == false) {
@@ -1612,7 +1612,7 @@ namespace kwo170n {
             return nXk.Y<object>(name, 923, 'ϖ');
         }
 
-        private String GetCriteriaValue(EFC query, String columnName, ESp parameters) {
+        private String GetCriteriaValue(EFC query, String columnName, StatementParameterList parameters) {
             return this.ResolveCriteriaValue(query, columnName, parameters, false);
         }
 
@@ -1624,7 +1624,7 @@ namespace kwo170n {
         /// <param name="columnName">The column name or alias to resolve.</param>
         /// <param name="parameters">The query parameters.</param>
         /// <param name="useName">Passed to the predicate lookup.</param>
-        private String ResolveCriteriaValue(EFC query, String columnName, ESp parameters, bool useName) {
+        private String ResolveCriteriaValue(EFC query, String columnName, StatementParameterList parameters, bool useName) {
             string name = columnName;
             string alias = columnName;
             CloneableListEnumerator<ERj> enumerator = (CloneableListEnumerator<ERj>)query.nt().g();
@@ -1660,7 +1660,7 @@ namespace kwo170n {
         /// <param name="columnName">The column name to find.</param>
         /// <param name="parameters">The query parameters.</param>
         /// <param name="useName">Passed to the predicate lookup.</param>
-        private String GetPredicateValue(EFC query, String columnName, ESp parameters, bool useName) {
+        private String GetPredicateValue(EFC query, String columnName, StatementParameterList parameters, bool useName) {
             object predicate = nLj.P(query.nU(), columnName, useName);
             string value;
             if (predicate == null) {
@@ -1669,7 +1669,7 @@ namespace kwo170n {
             else if (Edd.m((ERT)predicate)) {
                 // A parameter reference must exist in the collection; otherwise the query fails
                 // with status 400.
-                ESH parameter = (ESH)nLj.C(parameters, ((EgM)predicate).Q());
+                StatementParameter parameter = (StatementParameter)nLj.C(parameters, ((EgM)predicate).Q());
                 if (parameter == null) {
                     throw nvB.K(400, ProviderMessages.f("Parameter {0} was not found in the parameter collection.", new Object[] { ((EgM)predicate).Q() }));
                 }

@@ -4,12 +4,12 @@ namespace kwo170n
 
     internal class nwR
     {
-        private ESp data;
+        private StatementParameterList data;
         private System.Exception error;
         private EFX command;
         private int status;
 
-        public nwR(EFX cmd, ESp parameters)
+        public nwR(EFX cmd, StatementParameterList parameters)
         {
             this.command = cmd;
             this.data = parameters;
@@ -43,7 +43,7 @@ namespace kwo170n
             return this.error;
         }
 
-        public ESp i()
+        public StatementParameterList i()
         {
             return this.data;
         }

@@ -129,7 +129,7 @@ namespace kwo170n
 			try
 			{
 				var sysQuery = new nww();
-				var sysParameters = new ESp();
+				var sysParameters = new StatementParameterList();
 				var sysTablesQuery = new EF();
 
 				AppendEqual(sysTablesQuery, sysParameters, "catalogname", catalogName);
@@ -170,7 +170,7 @@ namespace kwo170n
 			try
 			{
 				var sysQuery = new nww();
-				var sysParameters = new ESp();
+				var sysParameters = new StatementParameterList();
 				var sysViewsQuery = new EF();
 
 				AppendEqual(sysViewsQuery, sysParameters, "catalogname", catalogName);
@@ -197,16 +197,16 @@ namespace kwo170n
 			}
 		}
 
-		public ESn[] GetColumns(string catalogName, string schemaName, string tableName)
+		public ColumnDescription[] GetColumns(string catalogName, string schemaName, string tableName)
 		{
 			var connection = (nHk)dataSource.f.mE();
 			var handle = GetHandle(connection.wF(), connection.ww());
 
-			ESn[] result = null;
+			ColumnDescription[] result = null;
 			try
 			{
 				var sysQuery = new nwY();
-				var sysParameters = new ESp();
+				var sysParameters = new StatementParameterList();
 				var sysTablesQuery = new EF();
 
 				AppendEqual(sysTablesQuery, sysParameters, "catalogname", catalogName);
@@ -220,9 +220,9 @@ namespace kwo170n
 				if (result == null)
 				{
 					result = next.GetColumns(catalogName, schemaName, tableName);
-					CreateBuiltInTable(handle, "sys_tablecolumns", sysQuery, result as ESn[]);
+					CreateBuiltInTable(handle, "sys_tablecolumns", sysQuery, result as ColumnDescription[]);
 				}
-				return result as ESn[];
+				return result as ColumnDescription[];
 			}
 			finally
 			{
@@ -248,7 +248,7 @@ namespace kwo170n
 			try
 			{
 				var sysQuery = new nwa();
-				var sysParameters = new ESp();
+				var sysParameters = new StatementParameterList();
 				var sysSpsQuery = new EF();
 
 				AppendEqual(sysSpsQuery, sysParameters, "catalogname", catalogName);
@@ -284,7 +284,7 @@ namespace kwo170n
 			try
 			{
 				var sysQuery = new nwQ();
-				var sysParameters = new ESp();
+				var sysParameters = new StatementParameterList();
 				var sysSpparamsQuery = new EF();
 
 				// Catalog, schema and procedure name filter the cached parameters.
@@ -319,7 +319,7 @@ namespace kwo170n
 			return null;
 		}
 
-		public IResultCursor ExecuteQuery(ESa command, ESp param, int buffCount)
+		public IResultCursor ExecuteQuery(ESa command, StatementParameterList param, int buffCount)
 		{
 			if (next != null)
 				return next.ExecuteQuery(command,  param,  buffCount)  as IResultCursor;
@@ -370,7 +370,7 @@ namespace kwo170n
 		/// setting before the lookup, so "sys_tables" becomes "SYS_TABLES" when uppercase
 		/// identifiers are stored.
 		/// </summary>
-		bool ExecuteReader(nug handle, string tableName, string query, ESp parameters)
+		bool ExecuteReader(nug handle, string tableName, string query, StatementParameterList parameters)
 		{
 			if (tableName == null || tableName.Length == 0 || handle == null)
 			{
@@ -402,11 +402,11 @@ namespace kwo170n
 				{
 					string selectCommand = nuS.N(handle, localHandle, query);
 					handle.f(selectCommand, false);
-					using (CloneableListEnumerator<ESH> enumerator = parameters.g())
+					using (CloneableListEnumerator<StatementParameter> enumerator = parameters.g())
 					{
 						while (enumerator.MoveNext())
 						{
-							ESH parameter = enumerator.i;
+							StatementParameter parameter = enumerator.i;
 							handle.H(new nud(parameter.S(), nLj.vA(parameter.B()), parameter.N()));
 						}
 					}
@@ -458,19 +458,19 @@ namespace kwo170n
 			}
 		}
 
-		ESn[] ReadColumns(nug handle, nwj query)
+		ColumnDescription[] ReadColumns(nug handle, nwj query)
 		{
 			try
 			{
-				ng<ESn> resultSet = new ng<ESn>();
+				ng<ColumnDescription> resultSet = new ng<ColumnDescription>();
 				while (handle.ur())
 				{
 					object values = query.Ub(handle);
-					resultSet.Add((ESn)values);
+					resultSet.Add((ColumnDescription)values);
 				}
 				if (resultSet.h() > 0)
 				{
-					ESn[] result = resultSet.p(typeof(ESn)) as ESn[];
+					ColumnDescription[] result = resultSet.p(typeof(ColumnDescription)) as ColumnDescription[];
 					return result;
 				}
 				return null;
@@ -529,7 +529,7 @@ namespace kwo170n
 			}
 		}
 
-		void AppendEqual(EF sb, ESp param, string column, string maskValue)
+		void AppendEqual(EF sb, StatementParameterList param, string column, string maskValue)
 		{
 			if (maskValue != null)
 			{
@@ -542,7 +542,7 @@ namespace kwo170n
 				.l(column)
 				.l(") = ")
 				.l(GetParameterName(paramPos));
-				param.Add(new ESH("p" + paramPos, 16, maskValue.ToLowerInvariant()));
+				param.Add(new StatementParameter("p" + paramPos, 16, maskValue.ToLowerInvariant()));
 			}
 		}
 

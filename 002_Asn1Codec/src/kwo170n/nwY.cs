@@ -19,7 +19,7 @@ namespace kwo170n
 
 		public override p Uj(object v)
 		{
-			ESn r = (ESn)v;
+			ColumnDescription r = (ColumnDescription)v;
 			var c = new p();
 			c.Add(r.a());
 			c.Add(r.L());
@@ -76,7 +76,7 @@ namespace kwo170n
 			string description = L(handle, DescriptionColumn.Ordinal, null);
 			string reference = L(handle, ReferenceColumn.Ordinal, null);
 			nk extraInfo = (nk)v(L(handle, ExtraInfoColumn.Ordinal, null));
-			var result = new ESn(ordinal, id, catalogName, schemaName, tableName, tableAlias, columnName, columnAlias, dataType, columnSize, precision, scale, dataTypeName, isDbGenerated, isOwnedByDb, isHidden, isNullable, isReadonly, isKey, isAutoIncrement, description, reference, extraInfo);
+			var result = new ColumnDescription(ordinal, id, catalogName, schemaName, tableName, tableAlias, columnName, columnAlias, dataType, columnSize, precision, scale, dataTypeName, isDbGenerated, isOwnedByDb, isHidden, isNullable, isReadonly, isKey, isAutoIncrement, description, reference, extraInfo);
 			return result;
 		}
 		/// <summary>

@@ -144,14 +144,14 @@ namespace kwo170n
         /// <param name="name"></param>
         /// <param name="casesensitive"></param>
         /// <returns></returns>
-        public static int P(ESn[] schema_columns, string name, bool casesensitive)
+        public static int P(ColumnDescription[] schema_columns, string name, bool casesensitive)
         {
             // Counts columns until a match; if the loop runs to the end the count equals the array
             // length and means not found.
             int result=0;
             foreach(object tmp_column in schema_columns)
             {
-                if(f(name,( tmp_column as ESn).P(),casesensitive))
+                if(f(name,( tmp_column as ColumnDescription).P(),casesensitive))
                 {
                     break;
                 }
@@ -179,7 +179,7 @@ namespace kwo170n
             {
                 // The command runs with a single query object and no parameters; any result it
                 // hands back is closed below.
-                result=db.ExecuteQuery(transformation_input as ESa,new ESp(),0);
+                result=db.ExecuteQuery(transformation_input as ESa,new StatementParameterList(),0);
             }
             finally 
             {
@@ -212,7 +212,7 @@ namespace kwo170n
             object result=null;
             try 
             {
-                result=db.ExecuteQuery(transformation_input as ESa,new ESp(),0);
+                result=db.ExecuteQuery(transformation_input as ESa,new StatementParameterList(),0);
             }
             finally 
             {
@@ -233,7 +233,7 @@ namespace kwo170n
             object result=null;
             try 
             {
-                result=db.ExecuteQuery(transformation_input as ESa,new ESp(),0);
+                result=db.ExecuteQuery(transformation_input as ESa,new StatementParameterList(),0);
             }
             finally 
             {
@@ -260,7 +260,7 @@ namespace kwo170n
             object result=null;
             try 
             {
-                result=db.ExecuteQuery(transformation_input as ESa,new ESp(),0);
+                result=db.ExecuteQuery(transformation_input as ESa,new StatementParameterList(),0);
             }
             finally 
             {
@@ -328,7 +328,7 @@ namespace kwo170n
         /// <param name="schema_columns"></param>
         /// <param name="operations"></param>
         /// <returns></returns>
-        protected internal override ESn[] h(ETd.gL schemaChangesStack, EgF output_outputtable, ESn[] schema_columns, niS operations)
+        protected internal override ColumnDescription[] h(ETd.gL schemaChangesStack, EgF output_outputtable, ColumnDescription[] schema_columns, niS operations)
         {
             object config=this.Q.GetDbOption();
             object operation=Epn.Kr((config as ESg).W);
@@ -348,7 +348,7 @@ namespace kwo170n
             {
                 columns=null;
             }
-            bool hasColumns=columns is ESn[]&&( columns as ESn[] ).Length>0;
+            bool hasColumns=columns is ColumnDescription[]&&( columns as ColumnDescription[] ).Length>0;
             if(hasColumns)
             {
                 // Dropping is considered only when the table exists and the operations ask for it.
@@ -375,7 +375,7 @@ namespace kwo170n
             {
                 if(shouldAlter)
                 {
-                    if(this.v(output_outputtable, schema_columns,columns as ESn[], operations))
+                    if(this.v(output_outputtable, schema_columns,columns as ColumnDescription[], operations))
                     {
                         result=true;
                     }
@@ -413,11 +413,11 @@ namespace kwo170n
             }
             // When no columns were found and creation is not allowed, the requested columns are
             // returned instead.
-            if(!(((columns is ESn[])&&( columns as ESn[] ).Length!=0)||shouldCreeate))
+            if(!(((columns is ColumnDescription[])&&( columns as ColumnDescription[] ).Length!=0)||shouldCreeate))
             {
                 columns=schema_columns;
             }
-            return (columns as ESn[]);
+            return (columns as ColumnDescription[]);
         }
         /// <summary>
         /// Provides an early resolver used to process insert statements.
