@@ -9,7 +9,7 @@ internal sealed class ParameterDirectionConverter : IComputedColumn
     {
         // A missing or unparseable direction parses to -1, which lands in the default branch and
         // is reported as "IN".
-        int direction = Epn.FK((string)nSY.i(row, "Direction", 16), -1);
+        int direction = StringTools.FK((string)nSY.i(row, "Direction", 16), -1);
         object result;
         int value = direction;
         switch (value)
@@ -92,7 +92,7 @@ internal sealed class TableTypeConverter : IComputedColumn
         object result;
         // Only the value matching "TABLE" is renamed to the information-schema term "BASE TABLE";
         // every other table type, including null, passes through unchanged.
-        bool isNotTable = !Epn.Fb(tableType, "TABLE");
+        bool isNotTable = !StringTools.Fb(tableType, "TABLE");
         if (!isNotTable)
         {
             result = "BASE TABLE";
@@ -129,8 +129,8 @@ internal sealed class ColumnNumericPrecisionConverter : IComputedColumn
         // Precision is reported only when the field parses to zero or more and the type code is in
         // the listed set; otherwise the result is null, so a precision of 0 on a listed type is
         // still reported as 0.
-        int precision = Epn.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int precision = StringTools.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         bool hasPrecision = precision > -1;
         if (!hasPrecision)
@@ -192,8 +192,8 @@ internal sealed class ColumnDateTimePrecisionConverter : IComputedColumn
 {
     public object kU(object row)
     {
-        int precision = Epn.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int precision = StringTools.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         int type = dataType;
         switch (type)
@@ -247,8 +247,8 @@ internal sealed class ColumnNumericScaleConverter : IComputedColumn
     {
         // Scale follows the same rule as precision but with a narrower set of codes: 8 and 15
         // report a precision yet no scale.
-        int scale = Epn.FK((string) nSY.i(row, "NumericScale", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int scale = StringTools.FK((string) nSY.i(row, "NumericScale", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         bool hasScale = scale > -1;
         if (!hasScale)
@@ -321,8 +321,8 @@ internal sealed class ParameterNumericPrecisionConverter : IComputedColumn
     {
         // Keeps the same type-code set as ColumnNumericPrecisionConverter so parameter and column
         // views agree.
-        int precision = Epn.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int precision = StringTools.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         bool hasPrecision = precision > -1;
         if (!hasPrecision)
@@ -382,8 +382,8 @@ internal sealed class ParameterDateTimePrecisionConverter : IComputedColumn
 {
     public object kU(object row)
     {
-        int precision = Epn.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int precision = StringTools.FK((string) nSY.i(row, "NumericPrecision", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         int type = dataType;
         switch (type)
@@ -431,8 +431,8 @@ internal sealed class ParameterNumericScaleConverter : IComputedColumn
     public object kU(object row)
     {
         // Parameter scale uses the same type-code set as ColumnNumericScaleConverter.
-        int scale = Epn.FK((string) nSY.i(row, "NumbericScale", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int scale = StringTools.FK((string) nSY.i(row, "NumbericScale", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         bool hasScale = scale > -1;
         if (!hasScale)
@@ -504,8 +504,8 @@ internal sealed class CharacterLengthConverter : IComputedColumn
     {
         // Length is returned only for type codes 1 and 16; a missing length on those types is
         // returned as -1, not null, because there is no range check here.
-        int length = Epn.FK((string) nSY.i(row, "Length", 16), -1);
-        int dataType = Epn.FK((string) nSY.i(row, "DataType", 16), -1);
+        int length = StringTools.FK((string) nSY.i(row, "Length", 16), -1);
+        int dataType = StringTools.FK((string) nSY.i(row, "DataType", 16), -1);
         object result;
         int type = dataType;
         switch (type)

@@ -30,7 +30,7 @@ namespace EvdeFen
             {
                 try
                 {
-                    AddNode(Epn.FI((string)nodes[i], ""), Epn.FI((string)values[i], ""));
+                    AddNode(StringTools.FI((string)nodes[i], ""), StringTools.FI((string)values[i], ""));
                 }
                 catch (Exception) { }
             }
@@ -70,9 +70,9 @@ namespace EvdeFen
         {
             try
             {
-                string[] splitPath = Epn.Kf(xpath, false, '/');
+                string[] splitPath = StringTools.Kf(xpath, false, '/');
                 string value = val;
-                if (!Epn.jd(value))
+                if (!StringTools.jd(value))
                 {
                     if (type == EnameChanger.TYPE_STRING)
                     {
@@ -301,7 +301,7 @@ namespace EvdeFen
                                 // With valIsEVDEFEN or an empty value the value goes into an
                                 // unnamed child element; otherwise it is stored as the node's own
                                 // value.
-                                if (valIsEVDEFEN || Epn.jd(value))
+                                if (valIsEVDEFEN || StringTools.jd(value))
                                 {
                                     nodeToAdd = new EnameChanger(stringCurNode, "", type);
                                     nodeToAdd.AddNode(new EnameChanger("", value));
@@ -452,13 +452,13 @@ namespace EvdeFen
             if (start >= 0 && end >= 0)
             {
                 // Ek.M gets start + 1 and end, so for "a[3]" the text between the brackets is
-                // passed to Epn.Kn.
+                // passed to StringTools.Kn.
                 keyPos = Ek.M(key, start + 1, end);
             }
             int index;
             try
             {
-                index = Epn.Kn(keyPos);
+                index = StringTools.Kn(keyPos);
             }
             catch (Exception)
             {
@@ -477,7 +477,7 @@ namespace EvdeFen
             }
             else if (Pretty)
             {
-                modified = Epn.jn(val);
+                modified = StringTools.jn(val);
             }
             else
             {

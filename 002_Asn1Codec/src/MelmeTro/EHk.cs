@@ -112,7 +112,7 @@ namespace MelmeTro
         public static Expr Query(string exp, int nConstructorFlags)
         {
             // An empty or null expression yields null rather than an exception.
-            if (Epn.jd(exp))
+            if (StringTools.jd(exp))
             {
                 return null;
             }
@@ -127,7 +127,7 @@ namespace MelmeTro
             try
             {
                 string sToken;
-                while (!Epn.jd(sToken = tokenizer.J()))
+                while (!StringTools.jd(sToken = tokenizer.J()))
                 {
                     switch (tokenizer.C())
                     {
@@ -197,7 +197,7 @@ namespace MelmeTro
             }
             catch (Exception ex)
             {
-                throw new EHd(tokenizer.P(), Epn.FK(ex));
+                throw new EHd(tokenizer.P(), StringTools.FK(ex));
             }
             // A well-formed expression leaves exactly one value, for example "5 4" leaves two and
             // fails.
@@ -257,7 +257,7 @@ namespace MelmeTro
                 }
                 else
                 {
-                    return Epn.jK(fValue);
+                    return StringTools.jK(fValue);
                 }
             }
         }
@@ -524,7 +524,7 @@ namespace MelmeTro
             }
             catch (EHd ee)
             {
-                System.Console.WriteLine("Failed:" + Epn.FK(ee));
+                System.Console.WriteLine("Failed:" + StringTools.FK(ee));
             }
         }
 
@@ -560,17 +560,17 @@ namespace MelmeTro
                 if (Fwa.K<string, string>(this.m_sExpr, "@p", 'a', 34))
                 {
                     string getValue = Ek.n(this.m_sExpr, 2);
-                    int valuePos = Epn.FK(getValue, -1) - 1;
+                    int valuePos = StringTools.FK(getValue, -1) - 1;
 
                     if (values != null && values.Length > 0 && valuePos > -1)
                     {
                         sValue = values[valuePos];
-						return Epn.FY(sValue, 0d);
+						return StringTools.FY(sValue, 0d);
                     }
                 }
                 else
                 {
-					return Epn.FY(this.m_sExpr, 0d);
+					return StringTools.FY(this.m_sExpr, 0d);
                 }
             }
             catch (Exception)

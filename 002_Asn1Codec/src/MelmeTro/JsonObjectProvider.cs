@@ -66,7 +66,7 @@ namespace MelmeTro {
 
             for (int i = 0; i < paths.R(); i++) {
                 try {
-                    Assign(Epn.FI((string)paths.c(i), ""), Epn.FI((string)values.c(i), ""));
+                    Assign(StringTools.FI((string)paths.c(i), ""), StringTools.FI((string)values.c(i), ""));
                 } catch (Exception) {
                 }
             }
@@ -162,11 +162,11 @@ namespace MelmeTro {
                 // array indexes on the parent segment. The "/Row[" form must be replaced first, or
                 // its "/Row" part would turn into "[0][".
                 if (onlyAddToFirstRow) {
-                    xPath = Epn.Kx(xPath, "/Row[", "[");
-                    xPath = Epn.Kx(xPath, "/Row", "[0]");
+                    xPath = StringTools.Kx(xPath, "/Row[", "[");
+                    xPath = StringTools.Kx(xPath, "/Row", "[0]");
                 }
 
-                string[] xPaths = (string[])Epn.y(xPath, false, '/', true);
+                string[] xPaths = (string[])StringTools.y(xPath, false, '/', true);
                 for (int pathIndex = 0; pathIndex < xPaths.Length; pathIndex++) {
                     string segment = xPaths[pathIndex];
                     // Empty segments, such as the one a leading or doubled '/' produces, are
@@ -203,7 +203,7 @@ namespace MelmeTro {
                         // Only the last segment carries the value. A value that is empty, or does
                         // not start with '[' or '{' after the first transform, is stored exactly
                         // as given. Otherwise a separately transformed form of it is stored.
-                        if (Epn.jd(value) || aR.h<string>(SE.V<string>(value, 950, 902), '̋', 'ͮ') <= 0 || (RBg.m<string>(SE.V<string>(value, 942, 926), 0, '̥', '̩') != '[' && RBg.m<string>(SE.V<string>(value, 925, 941), 0, 'Ɨ', 'ƛ') != '{')) {
+                        if (StringTools.jd(value) || aR.h<string>(SE.V<string>(value, 950, 902), '̋', 'ͮ') <= 0 || (RBg.m<string>(SE.V<string>(value, 942, 926), 0, '̥', '̩') != '[' && RBg.m<string>(SE.V<string>(value, 925, 941), 0, 'Ɨ', 'ƛ') != '{')) {
                             nodeValue = value;
                         }
                         else {
@@ -349,13 +349,13 @@ namespace MelmeTro {
         private void RemovePath(string xPath) {
             xPath = Eaw.uD(xPath);
             if (onlyAddToFirstRow) {
-                xPath = Epn.Kx(xPath, "/Row[", "[");
-                xPath = Epn.Kx(xPath, "/Row", "[0]");
+                xPath = StringTools.Kx(xPath, "/Row[", "[");
+                xPath = StringTools.Kx(xPath, "/Row", "[0]");
             }
 
             // This walks the same way Assign does but never creates nodes. It returns silently as
             // soon as a segment, a name or an index is missing.
-            string[] xPaths = (string[])Epn.y(xPath, false, '/', true);
+            string[] xPaths = (string[])StringTools.y(xPath, false, '/', true);
             EaO node = null;
             for (int pathIndex = 0; pathIndex < xPaths.Length; pathIndex++) {
                 string segment = xPaths[pathIndex];
@@ -621,12 +621,12 @@ namespace MelmeTro {
             if (EMd.V<string>(xPath, ']', 'Ŧ', 299) > 0) {
                 // Multiple predicates such as "a[1][2]" each give one index, outer first. A
                 // predicate that does not parse as an integer raises ua with the whole path.
-                string[] xPathIndexes = (string[])Epn.Kf(xPath, true, ']');
+                string[] xPathIndexes = (string[])StringTools.Kf(xPath, true, ']');
                 indexes = new int[xPathIndexes.Length];
                 for (int i = 0; i < xPathIndexes.Length; i++) {
                     try {
                         int bracketIndex = EMd.V<string>(xPathIndexes[i], '[', 'Q', 28);
-                        indexes[i] = Epn.Kn(RjB.m<string>(xPathIndexes[i], bracketIndex + 1, 12, 63));
+                        indexes[i] = StringTools.Kn(RjB.m<string>(xPathIndexes[i], bracketIndex + 1, 12, 63));
                     } catch (Exception) {
                         throw new ua("JsonWriter Error", TwoPartConcatProxy.B<string, string>("Illegal XPath, predicate only supports indicies. XPath=", xPath, 'z', 106));
                     }

@@ -38,7 +38,7 @@ using System.Collections;
 	public void Run()
 	{
 		this.m_bAbortThread = false;
-		if (Epn.jd(m_sUri))
+		if (StringTools.jd(m_sUri))
 		{
 			m_bAbortThread = true;
 			return;
@@ -159,7 +159,7 @@ using System.Collections;
 				m_tWriter.Write(sLogMessage);
 				// This counts bytes written since the last flush. The flush below resets it and
 				// re-reads the on-disk size into the base.
-				m_lCurrentLogFileSize += (long)Epn.ur(sLogMessage).Length;
+				m_lCurrentLogFileSize += (long)StringTools.ur(sLogMessage).Length;
 				// flush at the end of a batch or once enough data is pending
 				if (bFlush || m_lCurrentLogFileSize > c_dwLogFileMaxSize)
 				{
@@ -194,7 +194,7 @@ using System.Collections;
 		else
 		{
 			// A max size of 0 or less disables restarting. Example: max 1,000,000, base 999,000,
-			// pending 1,500 gives 1,000,500 ≥ max, so the file is closed, passed to Epn.Q and
+			// pending 1,500 gives 1,000,500 ≥ max, so the file is closed, passed to StringTools.Q and
 			// reopened.
 			if (m_lCurrentLogFileSize + m_lLogFileBaseSize >= m_lLogFileMaxSize)
 			{

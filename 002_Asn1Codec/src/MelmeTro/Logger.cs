@@ -136,7 +136,7 @@ internal class Logger
 		{
 			// Unknown categories are ignored. Once the count reaches zero, the writer thread is
 			// stopped and joined before the entry leaves the registry.
-			if (!Epn.jd(sCategory) && Logger.m_types.Contains(sCategory))
+			if (!StringTools.jd(sCategory) && Logger.m_types.Contains(sCategory))
 			{
 				MelmeTro.Logger logger = (MelmeTro.Logger)Logger.m_types[sCategory];
 				MelmeTro.Logger logger2 = logger;
@@ -181,7 +181,7 @@ internal class Logger
 
 	public void Log(int nLogLevel, string sMessage, string[] sArgs, bool bAppendDate)
 	{
-		if (Epn.jd(m_sUri) || null == sMessage)
+		if (StringTools.jd(m_sUri) || null == sMessage)
 		{
 			return;
 		}

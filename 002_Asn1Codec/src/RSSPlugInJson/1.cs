@@ -106,7 +106,7 @@ namespace RSSPlugInJson
                     string number = (string)item;
                     try
                     {
-                        sum += Epn.FY(number, 0d);
+                        sum += StringTools.FY(number, 0d);
                     }
                     catch (System.Exception)
                     {
@@ -281,7 +281,7 @@ namespace RSSPlugInJson
                                     }
                                     builder.l(content);
                                 }
-                                else if (Epn.FY(content) || Fwa.K<string, string>(content, "last()", '¢', 225) || Fwa.K<string, string>(content, "@", 'ε', 1014) || StringEqualsProxy.Q<string, string>(content, "*", 398, 436))
+                                else if (StringTools.FY(content) || Fwa.K<string, string>(content, "last()", '¢', 225) || Fwa.K<string, string>(content, "@", 'ε', 1014) || StringEqualsProxy.Q<string, string>(content, "*", 398, 436))
                                 {
                                     builder.l("[").l(new EF(content)).l("]");
                                 }
@@ -337,7 +337,7 @@ namespace RSSPlugInJson
             // The cached form is compared in lower case and split on "/", so path segment names
             // match case-insensitively; a failed index inside ExtractPath surfaces as ua and turns
             // into a null result.
-            string[] parts = Epn.lZ(pathCache.e(pathArgs.F).ToLower(), true, "/");
+            string[] parts = StringTools.lZ(pathCache.e(pathArgs.F).ToLower(), true, "/");
             string result;
             try
             {
@@ -370,7 +370,7 @@ namespace RSSPlugInJson
                     // minus sign is accepted, as in "last()-1".
                     if (Fwa.K<string, string>(index, "last()", 'ƍ', 462))
                     {
-                        index = Epn.Kx(index, " ", "");
+                        index = StringTools.Kx(index, " ", "");
                         if (aR.h<string>(index, 'ƺ', 'ǟ') > 6 && RBg.m<string>(index, 6, '̻', '̷') != '-')
                         {
                             throw new ua("JSON_EXTRACT", "Invalid index value specified.");
@@ -466,7 +466,7 @@ namespace RSSPlugInJson
         /// </summary>
         private EaO SelectIndex(EaO node, string index)
         {
-            if (Epn.jd(index) || StringEqualsProxy.Q<string, string>(index, "*", 656, 682))
+            if (StringTools.jd(index) || StringEqualsProxy.Q<string, string>(index, "*", 656, 682))
                 return node;
 
             int position = -1;
@@ -480,7 +480,7 @@ namespace RSSPlugInJson
                 {
                     try
                     {
-                        position -= Epn.Kn(Ek.n(index, 7));
+                        position -= StringTools.Kn(Ek.n(index, 7));
                     }
                     catch (System.Exception)
                     {
@@ -492,7 +492,7 @@ namespace RSSPlugInJson
             {
                 try
                 {
-                    position = Epn.Kn(index);
+                    position = StringTools.Kn(index);
                 }
                 catch (System.Exception)
                 {
@@ -573,7 +573,7 @@ namespace RSSPlugInJson
 
         public void H(byte[] data)
         {
-            WI(Epn.up(data));
+            WI(StringTools.up(data));
         }
 
         /// <summary>
@@ -592,7 +592,7 @@ namespace RSSPlugInJson
                 valueType = EaQ<EaO>.c;
             }
 
-            base.x = Epn.jw(text);
+            base.x = StringTools.jw(text);
         }
 
         /// <summary>
@@ -604,7 +604,7 @@ namespace RSSPlugInJson
         {
             try
             {
-                if (Epn.jd(text))
+                if (StringTools.jd(text))
                 {
                     W.r(new EaO(EaQ<EaO>.A, "", base.x, valueType));
                 }
@@ -751,7 +751,7 @@ namespace RSSPlugInJson
             foreach (object item in list)
             {
                 string number = (string)item;
-                if (!Epn.jd(number))
+                if (!StringTools.jd(number))
                 {
                     try
                     {
@@ -806,7 +806,7 @@ namespace RSSPlugInJson
             foreach (object item in list)
             {
                 string number = (string)item;
-                if (!Epn.jd(number))
+                if (!StringTools.jd(number))
                 {
                     try
                     {

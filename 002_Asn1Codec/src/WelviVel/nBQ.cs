@@ -92,10 +92,10 @@ namespace WelviVel
             }
             w = this.GetOperation(c);
             // An empty batch accepts anything; otherwise the operation must match and the table
-            // name must be equal as Epn.Fb judges it.
+            // name must be equal as StringTools.Fb judges it.
             if (operation.A == 0 || operation.A == w)
             {
-                if (operation.A != w || Epn.Fb(S, c.n))
+                if (operation.A != w || StringTools.Fb(S, c.n))
                 {
                     return true;
                 }
@@ -115,7 +115,7 @@ namespace WelviVel
             w = 0;
             while (w < c.R.h())
             {
-                string m = Epn.Kb(c.R.Get(w).A);
+                string m = StringTools.Kb(c.R.Get(w).A);
                 if (!(t.Contains(m)))
                 {
                     t.Add(m);
@@ -125,7 +125,7 @@ namespace WelviVel
             w = 0;
             while (w < c.S.h())
             {
-                string m = Epn.Kb(c.S.Get(w).A);
+                string m = StringTools.Kb(c.S.Get(w).A);
                 if (!(q.Contains(m)))
                 {
                     q.Add(m);

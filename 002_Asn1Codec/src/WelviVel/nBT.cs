@@ -213,15 +213,15 @@ namespace WelviVel
         /// </summary>
         protected internal override string ed(ESQ value, string name)
         {
-            if (Epn.Fb("CatalogName", name))
+            if (StringTools.Fb("CatalogName", name))
             {
                 return value.w();
             }
-            if (Epn.Fb("SchemaName", name))
+            if (StringTools.Fb("SchemaName", name))
             {
                 return value.Q();
             }
-            if (Epn.Fb("TableName", name))
+            if (StringTools.Fb("TableName", name))
             {
                 return value.C();
             }

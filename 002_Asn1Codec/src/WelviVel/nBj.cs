@@ -60,7 +60,7 @@ namespace WelviVel
             {
                 // Text is captured only while inside a column element, and each call overwrites
                 // the previous text.
-                state.P = Epn.jg(endName);
+                state.P = StringTools.jg(endName);
             }
         }
 
@@ -164,7 +164,7 @@ namespace WelviVel
                     {
                         try
                         {
-                            if (Epn.Fb(parser.Q(i), IsUpsertAttribute) && Epn.FV(Epn.jg(parser.O(i)), false))
+                            if (StringTools.Fb(parser.Q(i), IsUpsertAttribute) && StringTools.FV(StringTools.jg(parser.O(i)), false))
                             {
                                 state.h.h.e = true;
                                 break;
@@ -213,7 +213,7 @@ namespace WelviVel
                 state.D = state.t == After ? a.S : a.R;
                 for (var i = 0; i < parser.g(); i++)
                 {
-                    state.D.Add(new nBY(parser.Q(i), Epn.jg(parser.O(i))));
+                    state.D.Add(new nBY(parser.Q(i), StringTools.jg(parser.O(i))));
                 }
                 // Child elements after this are treated as column names.
                 state.t = Column;

@@ -409,7 +409,7 @@ namespace execmodel {
 
         public bool EqualsToGroup(IOperator g) {
             // Groups are equal only when the names match and the operator structures match.
-            if (!kwo170n.Epn.Fb(Name(), g.Name())) {
+            if (!kwo170n.StringTools.Fb(Name(), g.Name())) {
                 return false;
             }
 

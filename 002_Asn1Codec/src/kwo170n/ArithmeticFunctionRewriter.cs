@@ -43,7 +43,7 @@ namespace kwo170n
         {
             // An EXPR wrapping a single raw arithmetic node is expanded in place, keeping its name
             // and alias.
-            if (Epn.Fb("EXPR", b.f()) && b.K().v() == 1 && b.K().u(0) is EFa)
+            if (StringTools.Fb("EXPR", b.f()) && b.K().v() == 1 && b.K().u(0) is EFa)
             {
                 EFR function = (EFR) this.Rewrite(b.K().u(0));
                 return new EFR(b.f(), b.P(), function.K(), b.u());

@@ -172,12 +172,12 @@ namespace kwo170n
 						// A parse failure is swallowed and the operand stays 0, so "abc" + 5 folds
 						// to 5 rather than failing.
 						try
-						{ tNumA = Epn.FY(tOperandA, 0); }
+						{ tNumA = StringTools.FY(tOperandA, 0); }
 						catch (Exception pExc)
 						{ var tE = pExc; }
 						tNumB = 0;
 						try
-						{ tNumB = Epn.FY(tOperandB, 0); }
+						{ tNumB = StringTools.FY(tOperandB, 0); }
 						catch (Exception pExc)
 						{ var tE = pExc; }
 						// Division and modulo use doubles, so a zero divisor gives Infinity or NaN

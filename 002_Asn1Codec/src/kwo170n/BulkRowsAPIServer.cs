@@ -191,7 +191,7 @@ namespace kwo170n
 					var keys = (string[])values.YY();
 					foreach (var key in keys)
 					{
-						if (Epn.Fb(column.P(), key))
+						if (StringTools.Fb(column.P(), key))
 						{
 							if (setList.x > 0)
 							{
@@ -363,7 +363,7 @@ namespace kwo170n
 			{
 				name = Ek.M(objectName, 0, index);
 				string suffix = Ek.n(objectName, index + 1);
-				if (Epn.Fg(suffix, "CACHE"))
+				if (StringTools.Fg(suffix, "CACHE"))
 				{
 					connection = cacheConnection;
 				}

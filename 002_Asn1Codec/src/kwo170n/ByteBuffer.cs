@@ -34,7 +34,7 @@ namespace kwo170n {
             this.encoding = "utf-8";
         }
 
-        public GrowableByteBuffer(string s) : this(Epn.ur(s))
+        public GrowableByteBuffer(string s) : this(StringTools.ur(s))
         {
         }
 
@@ -100,7 +100,7 @@ namespace kwo170n {
 
         public GrowableByteBuffer Set(string text)
         {
-            return this.Set(Epn.RZ(text, this.encoding));
+            return this.Set(StringTools.RZ(text, this.encoding));
         }
 
         public GrowableByteBuffer SetOrAppend(byte[] data)
@@ -121,7 +121,7 @@ namespace kwo170n {
 
         public GrowableByteBuffer Append(string text)
         {
-            return this.Append(Epn.RZ(text, this.encoding));
+            return this.Append(StringTools.RZ(text, this.encoding));
         }
 
         public GrowableByteBuffer Append(byte[] data)
@@ -558,7 +558,7 @@ namespace kwo170n {
             while (++index < this.state.A);
             // Always decodes as UTF-8 whatever SetEncoding chose, because the hold-back logic
             // above only holds for UTF-8.
-            string s = Epn.J(this.buffer, 0, this.state.A - pending, "utf-8");
+            string s = StringTools.J(this.buffer, 0, this.state.A - pending, "utf-8");
             // Drops the decoded bytes and shifts the held-back tail to the front, so the next
             // append completes it.
             this.Remove(0, this.state.A - pending);
@@ -572,12 +572,12 @@ namespace kwo170n {
 
         public string GetString(int start, int end)
         {
-            return Epn.J(this.buffer, start, end - start, this.encoding);
+            return StringTools.J(this.buffer, start, end - start, this.encoding);
         }
 
         public string GetString()
         {
-            return Epn.J(this.buffer, 0, this.state.A, this.encoding);
+            return StringTools.J(this.buffer, 0, this.state.A, this.encoding);
         }
 
         private static void PrintBits(byte value)
@@ -763,17 +763,17 @@ namespace kwo170n {
 
         public bool Sv(string text)
         {
-            return StartsWith(this.ToArray(), Epn.RZ(text, this.encoding));
+            return StartsWith(this.ToArray(), StringTools.RZ(text, this.encoding));
         }
 
         public bool SW(string text)
         {
-            return EndsWith(this.ToArray(), Epn.RZ(text, this.encoding));
+            return EndsWith(this.ToArray(), StringTools.RZ(text, this.encoding));
         }
 
         public int So(string text)
         {
-            return this.IndexOf(Epn.RZ(text, this.encoding));
+            return this.IndexOf(StringTools.RZ(text, this.encoding));
         }
 
         public bool X(byte[] data, int length)

@@ -78,7 +78,7 @@ namespace kwo170n
 			cacheOptions.CacheProvider = CacheOptions.GetString((nn<string, string>)obj, "cacheprovider", null);
 			// "cachedriver" is the fallback name for the provider, used only when "cacheprovider"
 			// is empty.
-			bool flag2 = Epn.jd(cacheOptions.CacheProvider);
+			bool flag2 = StringTools.jd(cacheOptions.CacheProvider);
 			if (flag2)
 			{
 				cacheOptions.CacheProvider = CacheOptions.GetString((nn<string, string>)obj, "cachedriver", null);
@@ -167,13 +167,13 @@ namespace kwo170n
 			array7[1] = "StoreUpperCaseIdentifiers";
 			// These flags record whether either spelling was given at all, regardless of its
 			// value. This lets a false value be told apart from one that was never set.
-			cacheOptions8.UpperCaseIdentifiersSpecified = !Epn.jd(CacheOptions.GetFirstString(dictionary7, array7, null));
+			cacheOptions8.UpperCaseIdentifiersSpecified = !StringTools.jd(CacheOptions.GetFirstString(dictionary7, array7, null));
 			CacheOptions cacheOptions9 = cacheOptions;
 			nn<string, string> dictionary8 = (nn<string, string>)obj2;
 			string[] array8 = new string[2];
 			array8[0] = "StoresLowerCaseIdentifiers";
 			array8[1] = "StoreLowerCaseIdentifiers";
-			cacheOptions9.LowerCaseIdentifiersSpecified = !Epn.jd(CacheOptions.GetFirstString(dictionary8, array8, null));
+			cacheOptions9.LowerCaseIdentifiersSpecified = !StringTools.jd(CacheOptions.GetFirstString(dictionary8, array8, null));
 			cacheOptions.TransactionSizeOrDefault = CacheOptions.GetInt((nn<string, string>)obj2, "TransactionSize", 50000);
 			cacheOptions.BatchSizeOrDefault = CacheOptions.GetInt((nn<string, string>)obj2, "BatchSize", 100);
 			return cacheOptions;
@@ -253,7 +253,7 @@ namespace kwo170n
 			{
 				((EF)obj).l("ReplicateInterval").l("=").l((object)this.ReplicateInterval).l(",");
 			}
-			flag = !Epn.jd(this.ReplicateIntervalUnit);
+			flag = !StringTools.jd(this.ReplicateIntervalUnit);
 			if (flag)
 			{
 				((EF)obj).l("ReplicateIntervalUnit").l("=").l(this.ReplicateIntervalUnit).l(",");
@@ -278,12 +278,12 @@ namespace kwo170n
 			{
 				((EF)obj).l("ConvertDateToDateTime").l(",");
 			}
-			flag = !Epn.jd(this.ReplicateStartDate);
+			flag = !StringTools.jd(this.ReplicateStartDate);
 			if (flag)
 			{
 				((EF)obj).l("ReplicateStartDate").l("=").l(this.ReplicateStartDate).l(",");
 			}
-			flag = !Epn.jd(this.ReplicateEndDate);
+			flag = !StringTools.jd(this.ReplicateEndDate);
 			if (flag)
 			{
 				((EF)obj).l("ReplicateEndDate").l("=").l(this.ReplicateEndDate).l(",");
@@ -381,7 +381,7 @@ namespace kwo170n
 			bool flag = text != null;
 			if (flag)
 			{
-				result = Epn.FV(text, defaultValue);
+				result = StringTools.FV(text, defaultValue);
 			}
 			else
 			{
@@ -398,7 +398,7 @@ namespace kwo170n
 				bool flag = text2 != null;
 				if (flag)
 				{
-					return Epn.FV(text2, defaultValue);
+					return StringTools.FV(text2, defaultValue);
 				}
 			}
 			return defaultValue;
@@ -411,7 +411,7 @@ namespace kwo170n
 			bool flag = text != null;
 			if (flag)
 			{
-				result = Epn.FK(text, defaultValue);
+				result = StringTools.FK(text, defaultValue);
 			}
 			else
 			{
@@ -428,7 +428,7 @@ namespace kwo170n
 				bool flag = s != null;
 				if (flag)
 				{
-					return Epn.FK(s, defaultValue);
+					return StringTools.FK(s, defaultValue);
 				}
 			}
 			return defaultValue;
@@ -469,7 +469,7 @@ namespace kwo170n
 				bool flag = s2 != null;
 				if (flag)
 				{
-					return Epn.FI(s2, defaultValue);
+					return StringTools.FI(s2, defaultValue);
 				}
 			}
 			return defaultValue;

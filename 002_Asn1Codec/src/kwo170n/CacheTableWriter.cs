@@ -250,7 +250,7 @@ namespace kwo170n
                 {
                     if (Logger != null)
                     {
-                        Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to add the column [{0}] to the schema. {1}", new string[] { column.r(), Epn.FK(ex) });
+                        Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to add the column [{0}] to the schema. {1}", new string[] { column.r(), StringTools.FK(ex) });
                     }
                     throw;
                 }
@@ -282,7 +282,7 @@ namespace kwo170n
                     {
                         if (Logger != null)
                         {
-                            Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to modify the column [{0}] from the schema. {1}", new string[] { change.Source.r(), Epn.FK(ex) });
+                            Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to modify the column [{0}] from the schema. {1}", new string[] { change.Source.r(), StringTools.FK(ex) });
                         }
                         throw;
                     }
@@ -324,7 +324,7 @@ namespace kwo170n
                     {
                         if (Logger != null)
                         {
-                            Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to modify the column [{0}] from the schema. {1}", new string[] { change.Source.r(), Epn.FK(ex) });
+                            Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to modify the column [{0}] from the schema. {1}", new string[] { change.Source.r(), StringTools.FK(ex) });
                         }
                         throw;
                     }
@@ -349,7 +349,7 @@ namespace kwo170n
                     {
                         if (Logger != null)
                         {
-                            Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to drop the column [{0}] from the schema. {1}", new string[] { column.r(), Epn.FK(ex) });
+                            Logger.q(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to drop the column [{0}] from the schema. {1}", new string[] { column.r(), StringTools.FK(ex) });
                         }
                         throw;
                     }
@@ -466,7 +466,7 @@ namespace kwo170n
         {
             // Reads the column name before the null checks, so the column itself must not be null.
             string columnName = column.P();
-            if (table == null || Epn.jd(columnName))
+            if (table == null || StringTools.jd(columnName))
             {
                 throw new Exception("Lack of the table name or the column name for dropping column.");
             }
@@ -597,7 +597,7 @@ namespace kwo170n
             EF message = new EF();
             message.l(ProviderLogMessages.E("Executing cache query: [{0}]", new object[] { query.C() }));
             string args = FormatParameters(parameters);
-            if (!Epn.jd(args))
+            if (!StringTools.jd(args))
             {
                 message.l(" ").l(ProviderLogMessages.E("Args: [{0}].", new object[] { args }));
             }

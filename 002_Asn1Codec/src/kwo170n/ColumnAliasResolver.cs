@@ -21,7 +21,7 @@ namespace kwo170n
                 if (column.no() != null)
                 {
                     object tableName = column.no().N();
-                    object key = Epn.Kr((string) tableName);
+                    object key = StringTools.Kr((string) tableName);
                     if (OrdinalKeyList.b<object, System.Collections.Hashtable>(this.tableColumns.T, key as string, 723, '\u02D7'))
                     {
                         ERj match = this.FindColumn(column, this.tableColumns.T.e(key as string));
@@ -73,7 +73,7 @@ namespace kwo170n
                 while (enumerator.MoveNext())
                 {
                     ERj candidate = (ERj) enumerator.i;
-                    if (Epn.Fg(column.f(), candidate.f()) || Epn.Fg(column.f(), candidate.P()))
+                    if (StringTools.Fg(column.f(), candidate.f()) || StringTools.Fg(column.f(), candidate.P()))
                     {
                         result = candidate;
                         break;

@@ -10,8 +10,8 @@ namespace kwo170n
             if (!fieldComparer.cY(source.no(), target.no())) same = false;
             else
             {
-                forward = (Epn.Fb(source.f(), target.P()));
-                backward = (Epn.Fb(target.f(), source.P()));
+                forward = (StringTools.Fb(source.f(), target.P()));
+                backward = (StringTools.Fb(target.f(), source.P()));
                 // The name on either side may match the other's alias.
                 same = forward || backward;
             }

@@ -89,7 +89,7 @@ namespace kwo170n
                                 {
                                     // A different table on the found column wins over the
                                     // reference's table.
-                                    if (!Epn.Fb(((EgF) b.no()).P(), ((EgF) c.no()).P()))
+                                    if (!StringTools.Fb(((EgF) b.no()).P(), ((EgF) c.no()).P()))
                                     {
                                         table = b.no();
                                     }

@@ -15,8 +15,8 @@ namespace kwo170n
             {
                 // A separator goes in only once the builder already holds text, so it never leads
                 // and never trails.
-                if (builder.x > 0) builder.l(Epn.dyp);
-                builder.l(Epn.FK(exception));
+                if (builder.x > 0) builder.l(StringTools.dyp);
+                builder.l(StringTools.FK(exception));
             }
             var result = nXk.Y<object>(builder, 990, 'Γ');
             return result as string;

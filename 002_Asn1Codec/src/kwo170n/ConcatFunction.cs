@@ -16,7 +16,7 @@ namespace kwo170n
 				object data = c[i];
 				obj[i] = nvi.b.w(data, "");
 			}
-			object result = Epn.RK("", obj);
+			object result = StringTools.RK("", obj);
 			return result;
 		}
 	}

@@ -369,7 +369,7 @@ namespace kwo170n {
             bool quoted = false;
 
             foreach (var separator in separators) {
-                if (!Epn.jd(result) && MelmeTro.OdataOps.DeleteTable.t<string, string>(result, separator, 499, 441) > 0) {
+                if (!StringTools.jd(result) && MelmeTro.OdataOps.DeleteTable.t<string, string>(result, separator, 499, 441) > 0) {
                     quoted = true;
                     var builder = new EF(aR.h<string>(result, 'Ϡ', '΅'));
 

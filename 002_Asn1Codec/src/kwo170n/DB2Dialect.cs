@@ -30,7 +30,7 @@ namespace kwo170n
 			}
 			else
 			{
-				result = Epn.Kr(b.G);
+				result = StringTools.Kr(b.G);
 			}
 			return result;
 		}
@@ -227,7 +227,7 @@ namespace kwo170n
 					bool flag5 = array.Length == 1;
 					if (!flag5)
 					{
-						throw new ua("DB2Dialect", TwoPartConcatProxy.B<string, string>("Invalid column name : ", Epn.RK(",", array), '\u0347', 855));
+						throw new ua("DB2Dialect", TwoPartConcatProxy.B<string, string>("Invalid column name : ", StringTools.RK(",", array), '\u0347', 855));
 					}
 					column = array[0];
 				}

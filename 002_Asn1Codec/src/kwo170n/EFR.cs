@@ -51,7 +51,7 @@ namespace kwo170n
         public override bool Equals(string name)
         {
             // A null or empty name never matches.
-            if (Epn.jd(name))
+            if (StringTools.jd(name))
             {
                 return false;
             }
@@ -137,9 +137,9 @@ namespace kwo170n
                     while (enumerator.MoveNext())
                     {
                         ERT argument = enumerator.i;
-                        // EgM arguments are skipped unless the Epn.Fb check on "EXPR" and the name
+                        // EgM arguments are skipped unless the StringTools.Fb check on "EXPR" and the name
                         // passes.
-                        if (argument is EgM && !Epn.Fb("EXPR", name))
+                        if (argument is EgM && !StringTools.Fb("EXPR", name))
                         {
                             continue;
                         }
@@ -206,17 +206,17 @@ namespace kwo170n
 
         /// <summary>
         /// Rebuilds the name one character at a time; each character is either appended as is or
-        /// passed through Epn.KZ first, depending on the Epn.KA and Epn.FY checks.
+        /// passed through StringTools.KZ first, depending on the StringTools.KA and StringTools.FY checks.
         /// </summary>
         private static string NormalizeName(string name)
         {
             object result = "";
             for (int index = 0; index < name.Length; index++)
             {
-                bool keepCharacter = Epn.KA(RBg.m<string>(name, index, 'ʹ', '\u0378')) || Epn.FY((string)result);
+                bool keepCharacter = StringTools.KA(RBg.m<string>(name, index, 'ʹ', '\u0378')) || StringTools.FY((string)result);
                 if (!keepCharacter)
                 {
-                    result = TwoPartConcatProxy.B<string, string>(result as string, Epn.KZ(RBg.m<string>(name, index, 'Ƣ', 'Ʈ')), 'Ș', 520);
+                    result = TwoPartConcatProxy.B<string, string>(result as string, StringTools.KZ(RBg.m<string>(name, index, 'Ƣ', 'Ʈ')), 'Ș', 520);
                 }
                 else
                 {

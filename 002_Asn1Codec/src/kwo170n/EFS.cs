@@ -169,7 +169,7 @@ namespace kwo170n
             parser.u("INTO");
             string[] parts = (string[])Edd.L(parser, doz);
             // An empty table name means the statement ended after INTO.
-            if (Epn.jd(parts[2]))
+            if (StringTools.jd(parts[2]))
             {
                 throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely.", new object[0]));
             }

@@ -101,7 +101,7 @@ namespace kwo170n
 
         public override bool Equals(string name)
         {
-            if (Epn.jd(name))
+            if (StringTools.jd(name))
             {
                 return false;
             }

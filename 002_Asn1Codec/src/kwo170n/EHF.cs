@@ -43,7 +43,7 @@ namespace kwo170n
 				{
 					return G;
 				}
-				return EvaluateStrings(L(obj) ? Epn.jK(O(obj)) : nXk.Y<object>(obj, 658, '\u02DF'), L(obj2) ? Epn.jK(O(obj2)) : nXk.Y<object>(obj2, 688, '\u02FD'));
+				return EvaluateStrings(L(obj) ? StringTools.jK(O(obj)) : nXk.Y<object>(obj, 658, '\u02DF'), L(obj2) ? StringTools.jK(O(obj2)) : nXk.Y<object>(obj2, 688, '\u02FD'));
 			}
 			return EvaluateNumbers(O(obj), O(obj2));
 		}
@@ -75,25 +75,25 @@ namespace kwo170n
 				// evaluation, and an invalid pattern throws here.
 				return (nBE.W<Group>(RdM.R<string, Regex>(new Regex(first), second, 'ê', 132), 795, 784) ? 1 : 0);
 			case 101:
-				// If the boolean conversion throws, the result falls back to Epn.jd: 0 when either
+				// If the boolean conversion throws, the result falls back to StringTools.jd: 0 when either
 				// string satisfies it, else 1.
 				try
 				{
-					return (Epn.FV(second, false) && Epn.FV(first, false)) ? 1 : 0;
+					return (StringTools.FV(second, false) && StringTools.FV(first, false)) ? 1 : 0;
 				}
 				catch (Exception)
 				{
-					return (Epn.jd(second) || Epn.jd(first)) ? 0 : 1;
+					return (StringTools.jd(second) || StringTools.jd(first)) ? 0 : 1;
 				}
 			case 111:
-				// Fallback for or: 0 only when both strings satisfy Epn.jd.
+				// Fallback for or: 0 only when both strings satisfy StringTools.jd.
 				try
 				{
-					return ((Epn.FV(second, false) || Epn.FV(first, false)) ? 1 : 0);
+					return ((StringTools.FV(second, false) || StringTools.FV(first, false)) ? 1 : 0);
 				}
 				catch (Exception)
 				{
-					return (Epn.jd(second) && Epn.jd(first)) ? 0 : 1;
+					return (StringTools.jd(second) && StringTools.jd(first)) ? 0 : 1;
 				}
 			default:
 				return G;

@@ -13,7 +13,7 @@ namespace kwo170n
 		/// </summary>
 		public EHT(string text)
 		{
-			if (Epn.jd(text))
+			if (StringTools.jd(text))
 			{
 				return;
 			}

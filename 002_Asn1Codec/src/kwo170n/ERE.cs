@@ -167,7 +167,7 @@ public abstract class ERE : EEQ, EEa {
         EgF foundTable = null;
         if (this.nk() != null && tableQualifier != null) {
             EgF table = this.nk();
-            if (Epn.Fb(tableQualifier, table.f()) || Epn.Fb(tableQualifier, table.N())) {
+            if (StringTools.Fb(tableQualifier, table.f()) || StringTools.Fb(tableQualifier, table.N())) {
                 foundTable = table as EgF;
             }
         } else {

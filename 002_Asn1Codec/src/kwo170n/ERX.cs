@@ -410,7 +410,7 @@ namespace kwo170n {
             else if ("<=>" == strval) {
                 return EEw.W;
             }
-            else if (Epn.Fg("CONTAINS", strval)) {
+            else if (StringTools.Fg("CONTAINS", strval)) {
                 return EEw.h;
             }
             else {

@@ -96,7 +96,7 @@ namespace kwo170n {
 
       // The emptiness test applies only to the table-name part; the database and owner parts may
       // be empty.
-      if (Epn.jd(((string[])(accessorStringArray))[2])) {
+      if (StringTools.jd(((string[])(accessorStringArray))[2])) {
         throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely."));
       }
       this.dpa=((string[])(accessorStringArray))[2];

@@ -25,7 +25,7 @@ namespace kwo170n {
             state.b = connection;
             state.a = runnerIndex;
             // An empty or missing id falls back to a generated one, so every context has an id.
-            if (Epn.jd(runnerID)) {
+            if (StringTools.jd(runnerID)) {
                 this.runnerId = NextRunnerId();
             } else {
                 this.runnerId = runnerID;

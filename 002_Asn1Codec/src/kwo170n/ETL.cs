@@ -73,7 +73,7 @@ namespace kwo170n {
 				}
 			} catch(Exception ex) {
 				if(ear != null) {
-					ear.xx(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Unable to transfer rows. "+Epn.FK(ex));
+					ear.xx(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Unable to transfer rows. "+StringTools.FK(ex));
 				}
 			} finally {
 				// The drop runs whether or not the transfer failed; a drop error is only logged as
@@ -88,7 +88,7 @@ namespace kwo170n {
 					} catch(Exception dropError) {
 						if(ear != null) {
 							ear.q(dbops.RealDbDataAccess.VERBOSITY_WARNING, "[Temporary Table Mode] ", "Unable to delete the temporary table: {0}. Error: {1}", 
-							new string[]{tempTable.J('[',']'), Epn.FK(dropError)});
+							new string[]{tempTable.J('[',']'), StringTools.FK(dropError)});
 						}
 					}
 				}

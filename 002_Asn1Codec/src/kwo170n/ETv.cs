@@ -56,7 +56,7 @@ namespace kwo170n
 			DbTransaction transaction = null;
 			object connectionClass = eaq.GetDbFactory().pe();
 			IDbDataAdapter adapter;
-			if (Epn.Fb(connectionClass as string, "Community.CsharpSqlite.SQLiteClient.SqliteConnection"))
+			if (StringTools.Fb(connectionClass as string, "Community.CsharpSqlite.SQLiteClient.SqliteConnection"))
 			{
 				adapter = nZa.V<DbProviderFactory>(Ejj.o, '\u009C', '\u0090');
 			}
@@ -299,7 +299,7 @@ namespace kwo170n
 				catch (Exception ex)
 				{
 					EF message = new EF();
-					message.l("Failed to cache row [").l((object)rowCount).l("] ").l(Epn.FK(ex)).l(" ");
+					message.l("Failed to cache row [").l((object)rowCount).l("] ").l(StringTools.FK(ex)).l(" ");
 					result.Q = new Exception(nXk.Y<object>(message, 391, 'Ǌ'), ex);
 					if (this.ear != null)
 					{

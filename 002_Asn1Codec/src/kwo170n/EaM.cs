@@ -206,7 +206,7 @@ namespace kwo170n
 			{
 				if (!StringEqualsProxy.Q<string, string>(value, "null", 104, 82))
 				{
-					this.M.l(EaX.w(Epn.jw(value)));
+					this.M.l(EaX.w(StringTools.jw(value)));
 					this.g = false;
 				}
 				else
@@ -318,7 +318,7 @@ namespace kwo170n
 			}
 			else
 			{
-				if (Epn.jd(token))
+				if (StringTools.jd(token))
 				{
 					isEmpty = true;
 				}

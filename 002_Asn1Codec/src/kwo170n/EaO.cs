@@ -51,7 +51,7 @@ namespace kwo170n
 			{
 				output.l(newLine);
 			}
-			if (this.v() == EaQ<EaO>.A && Epn.jd(this.L()))
+			if (this.v() == EaQ<EaO>.A && StringTools.jd(this.L()))
 			{
 				output.l(indent);
 				output.l(this.S());
@@ -95,11 +95,11 @@ namespace kwo170n
 					{
 						output.l(this.S());
 					}
-					if (this.v() == EaQ<EaO>.x && Epn.jd(this.O()))
+					if (this.v() == EaQ<EaO>.x && StringTools.jd(this.O()))
 					{
 						output.l("]");
 					}
-					else if (this.v() == EaQ<EaO>.l && (Epn.jd(this.O()) || CharIndexOfProxy.o<string>(this.O(), '}', 990, 1003) != aR.h<string>(this.O(), '\u013F', '\u015A') - 1))
+					else if (this.v() == EaQ<EaO>.l && (StringTools.jd(this.O()) || CharIndexOfProxy.o<string>(this.O(), '}', 990, 1003) != aR.h<string>(this.O(), '\u013F', '\u015A') - 1))
 					{
 						output.l("}");
 					}

@@ -119,7 +119,7 @@ namespace kwo170n
 
 		public void S(string name)
 		{
-			if (Epn.jd(name))
+			if (StringTools.jd(name))
 			{
 				this.nodeName = "";
 			}
@@ -141,9 +141,9 @@ namespace kwo170n
 			{
 				result = "null";
 			}
-			else if (this.textKind == EaQ<EaB>.I && !Epn.jd(this.nodeText))
+			else if (this.textKind == EaQ<EaB>.I && !StringTools.jd(this.nodeText))
 			{
-				result = Epn.jn(this.nodeText);
+				result = StringTools.jn(this.nodeText);
 			}
 			else if ((this.textKind == EaQ<EaB>.I || this.nodeKind == EaQ<EaB>.A) && StringEqualsProxy.Q<string, string>("", this.nodeText, 541, 551))
 			{

@@ -82,14 +82,14 @@ namespace kwo170n {
 				connId = dz(config);
 			eventHandler = new EaS.Wn(this);
 			string poolKey = null;
-			if (!Epn.jd(connId)) {
+			if (!StringTools.jd(connId)) {
 				if (key != null) {
-					poolKey = Epn.RO("{0}:{1}", new string[] { connId, key });
+					poolKey = StringTools.RO("{0}:{1}", new string[] { connId, key });
 				} else {
-					poolKey = Epn.RO("{0}:", new string[] { connId });
+					poolKey = StringTools.RO("{0}:", new string[] { connId });
 				}
 			}
-			if (!Epn.jd(poolKey)) {
+			if (!StringTools.jd(poolKey)) {
 				pooled = true;
 				connectionKey = poolKey;
 
@@ -219,7 +219,7 @@ namespace kwo170n {
 			Ep file = null;
 			try {
 				file = new Ep(filePath);
-				byte[] fileData = Epn.w(file);
+				byte[] fileData = StringTools.w(file);
 				i(fileParam, filePath, fileData);
 			} catch (System.Exception) {
 				throw new Asn1Codec.LocalizedException("Unable to open the file.");
@@ -238,11 +238,11 @@ namespace kwo170n {
 			int startByte = uploadData.Length;
 
 			// Create the boundary if it doesn't already exist
-			if (Epn.jd(boundary))
+			if (StringTools.jd(boundary))
 				CreateBoundary();
 
 			// Append our file header
-			byte[] tempByte = (byte[]) Epn.RZ(fileHeader, charset);
+			byte[] tempByte = (byte[]) StringTools.RZ(fileHeader, charset);
 			uploadData = ResizeBytes(uploadData, uploadData.Length + tempByte.Length + 2);
 			uploadData[startByte] = 13;
 			uploadData[startByte+1] = 10;
@@ -303,14 +303,14 @@ namespace kwo170n {
 			// Decode the response bytes with the response charset
 			if (responseText == null && responseBytes != null) {
 				string responseCharset = (string) dG((string)bt());
-				if (!Epn.jd(responseCharset)) {
+				if (!StringTools.jd(responseCharset)) {
 					try {
-						responseText = Epn.Qw(responseBytes,responseCharset);
+						responseText = StringTools.Qw(responseBytes,responseCharset);
 					} catch (System.Exception) {
-						responseText = Epn.Qw(responseBytes,charset);
+						responseText = StringTools.Qw(responseBytes,charset);
 					}
 				} else
-					responseText = Epn.Qw(responseBytes,charset);
+					responseText = StringTools.Qw(responseBytes,charset);
 			}
 			return (string)responseText;
 		}
@@ -374,7 +374,7 @@ namespace kwo170n {
 		}
 		public bool bq() {
 			try {
-				return Epn.FV(state.G.Jl("KeepAlive"),false);
+				return StringTools.FV(state.G.Jl("KeepAlive"),false);
 			} catch (ua) {
 				return false;
 			}
@@ -407,9 +407,9 @@ namespace kwo170n {
 		}
 		public void dd(string formParams) {
 			postData = formParams;
-			if (!Epn.jd(formParams) && Fwa.K<string, string>(formParams, "file://", 'ɷ', 564)) {
+			if (!StringTools.jd(formParams) && Fwa.K<string, string>(formParams, "file://", 'ɷ', 564)) {
 				try {
-					dU(Epn.w(new Ep(Ek.n(formParams, aR.h<string>("file://", '˵', 'ʐ')))));
+					dU(StringTools.w(new Ep(Ek.n(formParams, aR.h<string>("file://", '˵', 'ʐ')))));
 				}	catch (System.Exception e){
 					throw new Asn1Codec.LocalizedException(e);
 				} finally {
@@ -430,7 +430,7 @@ namespace kwo170n {
 			state.f = httpListener as EYO;
 		}
 		public void dl(string additionalAuthorization) {
-			if (!Epn.jd(additionalAuthorization))
+			if (!StringTools.jd(additionalAuthorization))
 				state.G.Jl("Authorization=\"" + additionalAuthorization + "\"");
 			else
 				state.G.Jl("Authorization=");
@@ -461,7 +461,7 @@ namespace kwo170n {
 		}
 		public void di(string method) {
 			this.requestType = method;
-			if (Epn.jd(this.requestType))
+			if (StringTools.jd(this.requestType))
 				this.requestType = "URL";
 		}
 		public void dq(string appDataFolder) {
@@ -555,7 +555,7 @@ namespace kwo170n {
 		}
 		protected internal static string dz(IScriptItem config){
 			string connId = null;
-			if (config != null && Epn.FV(config.YY("connectionid"), false))
+			if (config != null && StringTools.FV(config.YY("connectionid"), false))
 				connId = config.YY("connectionid");
 
 			return (string) connId;
@@ -575,7 +575,7 @@ namespace kwo170n {
 			object kerberosRealm = config.YY("kerberosrealm");
 			object kerberosKDC = config.YY("kerberoskdc");
 			object kerberosToken = config.YY("kerberostoken");
-			if (!Epn.jd((string) authScheme)) {
+			if (!StringTools.jd((string) authScheme)) {
 				if (Ek.p((string) authScheme,"basic"))
 					state.G.P(0);
 				else if (Ek.p((string) authScheme,"digest"))
@@ -587,14 +587,14 @@ namespace kwo170n {
 				else if (Ek.p((string) authScheme,"negotiate"))
 					state.G.P(5);
 			}
-			if (!Epn.jd((string) kerberosSPN))
+			if (!StringTools.jd((string) kerberosSPN))
 				state.G.Jl("KerberosSPN=\"" + kerberosSPN + "\"");
-			if (!Epn.jd((string) kerberosToken)) {
+			if (!StringTools.jd((string) kerberosToken)) {
 				state.G.Jl("KerberosToken=\"" + kerberosToken + "\"");
 			}
-      if (!Epn.jd((string) httpUser))
+      if (!StringTools.jd((string) httpUser))
         state.G.Ja((string) httpUser);
-      if (!Epn.jd((string) httpPass))
+      if (!StringTools.jd((string) httpPass))
 			  state.G.TK((string) httpPass);
 		}
 		private void ReadNetworkSettings(IScriptItem config) {
@@ -607,21 +607,21 @@ namespace kwo170n {
 
 			// Handle the connection side logging
 			object recordFile = config.YY("recordtofile");
-			if (!Epn.jd((string) recordFile)) {
+			if (!StringTools.jd((string) recordFile)) {
 				state.G.Jl("RecordToFile=\"" + recordFile + "\"");
 			}
 
 			// Handle the security layer
-			if (Epn.FV(config.YY("UseInternalSecurityAPI"), false)) {
+			if (StringTools.FV(config.YY("UseInternalSecurityAPI"), false)) {
 				state.G.Jl("UseInternalSecurityAPI=true");
-			}	else if (Epn.FV(config.YY("UseManagedSecurityAPI"), false)) {
+			}	else if (StringTools.FV(config.YY("UseManagedSecurityAPI"), false)) {
 				state.G.Jl("UseManagedSecurityAPI=true");
 			}
-			if (Epn.FV(config.YY("UsePlatformHTTP"), false)) {
+			if (StringTools.FV(config.YY("UsePlatformHTTP"), false)) {
 				state.G.Jl("UsePlatformHTTPClient=true");
 				state.G.Jl("KeepAlive=True");
 			}
-      if (!Epn.jd(config.YY("SSLEnabledProtocols"))) {
+      if (!StringTools.jd(config.YY("SSLEnabledProtocols"))) {
           state.G.Jl("SSLEnabledProtocols=" + config.YY("SSLEnabledProtocols"));
       }
 		}
@@ -644,7 +644,7 @@ namespace kwo170n {
 				// Validate the error retries
 				if (config.Yk("errorretrypath") > 0 && config.Yk("errorretryvalue") > 0 && config.Yk("errorretrypath") == config.Yk("errorretryvalue")) {
 					string errorMatch = "EQUALS";
-					if (!Epn.jd(config.YY("retrymatch")) && Epn.Fb(config.YY("retrymatch"),"CONTAINS"))
+					if (!StringTools.jd(config.YY("retrymatch")) && StringTools.Fb(config.YY("retrymatch"),"CONTAINS"))
 						errorMatch = "CONTAINS";
 					state.u = new T<EHM>();
 					for (int i = 0; i < config.Yk("errorretrypath"); i++) {
@@ -652,15 +652,15 @@ namespace kwo170n {
 						retryMatch.J(config.xV("errorretrypath",i));
 						retryMatch.H(config.xV("errorretryvalue",i));
 						if (config.Yk("errormaxreqretries") > i)
-							retryMatch.r(Epn.FK(config.YY("errormaxreqretries"),-1));
+							retryMatch.r(StringTools.FK(config.YY("errormaxreqretries"),-1));
 						if (config.Yk("errorretrywaittime") > i)
-							retryMatch.C(Epn.FK(config.YY("errorretrywaittime"),-1));
+							retryMatch.C(StringTools.FK(config.YY("errorretrywaittime"),-1));
 						retryMatch.f(errorMatch);
 						ListAddProxy.R<object, System.Collections.ArrayList>(state.u, retryMatch, 509, 414);
 					}
 				}
 
-				if (!Epn.jd(config.YY("errormessageencoding"))) {
+				if (!StringTools.jd(config.YY("errormessageencoding"))) {
 					errorMessageEncoding = config.YY("errormessageencoding");
 				}
 			}
@@ -694,13 +694,13 @@ namespace kwo170n {
 			proxyAuto = config.YY("proxy_auto");
 
 			// Start proxy logic
-			if (Epn.jd(proxyAuto))
+			if (StringTools.jd(proxyAuto))
 				proxyAuto = "false";
 			else
     			proxyAuto = Http2ConnectionState.T<string>(proxyAuto, 842, 'ͭ');
 
-			if (!Epn.jd(proxyServer) && !StringEqualsProxy.Q<string, string>(proxyAuto, "true", 1015, 973)) {
-				proxyPort = Epn.FK(config.YY("proxy_port"),0);
+			if (!StringTools.jd(proxyServer) && !StringEqualsProxy.Q<string, string>(proxyAuto, "true", 1015, 973)) {
+				proxyPort = StringTools.FK(config.YY("proxy_port"),0);
 				proxyUser = config.YY("proxy_user");
 				proxyPass = config.YY("proxy_password");
 				proxyAuthToken = config.YY("proxy_authtoken");
@@ -710,9 +710,9 @@ namespace kwo170n {
 				if (tempSSLType != null)
 					proxySSLType = tempSSLType;
 			}
-			if (!Epn.jd(proxyServer) && !StringEqualsProxy.Q<string, string>(proxyAuto, "true", 21, 47)) {
+			if (!StringTools.jd(proxyServer) && !StringEqualsProxy.Q<string, string>(proxyAuto, "true", 21, 47)) {
 				state.G.S(proxyServer, proxyPort);
-				if (!Epn.jd(proxyAuth)) {
+				if (!StringTools.jd(proxyAuth)) {
 					if (Ek.p(proxyAuth, "basic"))
 						state.G.Te(0);
 					else if (Ek.p(proxyAuth, "digest"))
@@ -726,11 +726,11 @@ namespace kwo170n {
 					else if (Ek.p(proxyAuth, "negotiate"))
 						state.G.Te(5);
 				}
-				if (!Epn.jd(proxyUser))
+				if (!StringTools.jd(proxyUser))
 					state.G.cP(proxyUser);
-				if (!Epn.jd(proxyPass))
+				if (!StringTools.jd(proxyPass))
 					state.G.cQ(proxyPass);
-				if (!Epn.jd(proxyAuthToken)) {
+				if (!StringTools.jd(proxyAuthToken)) {
 					state.G.Jl("ProxyAuthorization=" + proxyAuthToken);
 				}
 
@@ -743,7 +743,7 @@ namespace kwo170n {
 				else if (Ek.p(proxySSLType, "tunnel"))
 					state.G.cw(3);
 
-				if (!Epn.jd(proxyExceptions))
+				if (!StringTools.jd(proxyExceptions))
 					state.G.Jl("ProxyExceptionsList=" + proxyExceptions);
 			}
 			if (StringEqualsProxy.Q<string, string>(proxyAuto, "true", 240, 202)) {
@@ -755,15 +755,15 @@ namespace kwo170n {
 		private void ReadFirewall(IScriptItem config) {
 			// Start firewall logic
 			string firewallServer = config.YY("firewall_server");
-			if (!Epn.jd(firewallServer)) {
-				int firewallPort = Epn.FK(config.YY("firewall_port"),0);
+			if (!StringTools.jd(firewallServer)) {
+				int firewallPort = StringTools.FK(config.YY("firewall_port"),0);
 				string firewallUser = config.YY("firewall_user");
 				string firewallPass = config.YY("firewall_password");
-				string firewallType = Epn.FI(config.YY("firewall_type"),"");
+				string firewallType = StringTools.FI(config.YY("firewall_type"),"");
 				state.G.O();
 				state.G.TJ(firewallServer);
 				state.G.Tb(firewallPort);
-				if (!Epn.jd(firewallUser)) {
+				if (!StringTools.jd(firewallUser)) {
 					state.G.Td(firewallUser);
 					state.G.Tw(firewallPass);
 				}
@@ -783,23 +783,23 @@ namespace kwo170n {
 		private void ReadLoggingAndTesting(IScriptItem config) {
 			// Set up some connection-specific request variables -- the security settings are copied during the connection
 			object requestCharset = config.YY("charset");
-  		if (!Epn.jd((string) requestCharset))
+  		if (!StringTools.jd((string) requestCharset))
   			charset = (string) requestCharset;
 
 			// Logging
-			if (!Epn.jd(config.YY("verbosity"))) {
+			if (!StringTools.jd(config.YY("verbosity"))) {
 				logFile = (string) config.YY("logfile");
-				logVerbosity = Epn.FK(config.YY("verbosity"),1);
-				hideRequest = Epn.FV(config.YY("hiderequestfromlogfile"),false);
-				hideResponse = Epn.FV(config.YY("hideresponsefromlogfile"),false);
+				logVerbosity = StringTools.FK(config.YY("verbosity"),1);
+				hideRequest = StringTools.FV(config.YY("hiderequestfromlogfile"),false);
+				hideResponse = StringTools.FV(config.YY("hideresponsefromlogfile"),false);
 				connectionId = (string) config.YY("connectionid");
 				try {
 					state.G.Jl("LogLevel=" + ToLogLevel(logVerbosity));
 				} catch (System.Exception) {}
 
-				if (!Epn.jd((string) config.YY("sensitiveurlparams"))) {
+				if (!StringTools.jd((string) config.YY("sensitiveurlparams"))) {
 					sensitiveUrlParams = new ng<string>();
-					sensitiveUrlParams.N(Epn.RM((string) config.YY("sensitiveurlparams"),true));
+					sensitiveUrlParams.N(StringTools.RM((string) config.YY("sensitiveurlparams"),true));
 				}
 			}
 
@@ -809,7 +809,7 @@ namespace kwo170n {
 
 			// Communication settings
 			testFile = config.YY("") as string;
-			if (!Epn.jd(testFile)) {
+			if (!StringTools.jd(testFile)) {
 				if (!StringEqualsProxy.Q<string, string>(testFile, lastTestFile, 940, 918)) {
 					bV();
 				}
@@ -821,17 +821,17 @@ namespace kwo170n {
 			sslCert = config.YY("sslcert");
 
 			// Set Local Host
-			if (!Epn.jd(config.YY("localhost"))) {
+			if (!StringTools.jd(config.YY("localhost"))) {
 				state.G.To(config.YY("localhost"));
 			}
 
 			// SSL Client Certificate Configuration
 			object clientCert = config.YY("SSLClientCert");
-			if(!Epn.jd((string)clientCert)) {
-				int clientCertType = Epn.Fn((string)config.YY("SSLClientCertType"));
+			if(!StringTools.jd((string)clientCert)) {
+				int clientCertType = StringTools.Fn((string)config.YY("SSLClientCertType"));
 				object clientCertStore = config.YY("SSLClientCert");
-				object clientCertPassword = Epn.jd((string) config.YY("SSLClientCertPassword")) ? "" : config.YY("SSLClientCertPassword");
-				object clientCertSubject = Epn.jd((string) config.YY("SSLClientCertSubject")) ? "*" : config.YY("SSLClientCertSubject");
+				object clientCertPassword = StringTools.jd((string) config.YY("SSLClientCertPassword")) ? "" : config.YY("SSLClientCertPassword");
+				object clientCertSubject = StringTools.jd((string) config.YY("SSLClientCertSubject")) ? "*" : config.YY("SSLClientCertSubject");
         if(clientCertType == -1) {
             throw new Asn1Codec.LocalizedException("The OAuthJWTCertType value '" + config.YY("SSLClientCertType") + "' is invalid.");
         }
@@ -846,7 +846,7 @@ namespace kwo170n {
 			state.G.Jl("OutBufferSize=0x10100");
 			state.G.Jl("InBufferSize=0x10100");
 			state.G.Jl("SSLIncludeCertChain=True");
-			if (Epn.jd((string) config.YY("useragent")))
+			if (StringTools.jd((string) config.YY("useragent")))
 				state.G.Jl("UserAgent=" + UserAgentText);
 			else
 				state.G.Jl("UserAgent=" + config.YY("useragent"));
@@ -875,7 +875,7 @@ namespace kwo170n {
 			ReadHeaders(config);
 
 			// Set the timeout
-			state.G.JP(Epn.FK(config.YY("timeout"),60));
+			state.G.JP(StringTools.FK(config.YY("timeout"),60));
 
 			// Start proxy logic
 			ReadProxy(config);
@@ -905,7 +905,7 @@ namespace kwo170n {
 			ReadLoggingAndTesting(config);
 		}
 		private void SendRequest(string method) {
-			if (!Epn.jd(testFile)) {
+			if (!StringTools.jd(testFile)) {
 				PlaybackTestFile(method);
 				return;
 			}
@@ -919,7 +919,7 @@ namespace kwo170n {
 				// See if we need to copy querystring to url
 				if (Ek.p(method, "post")) {
 					string reqType = requestType;
-					if (!Epn.jd(reqType) && Ek.p(reqType, "querystring")) {
+					if (!StringTools.jd(reqType) && Ek.p(reqType, "querystring")) {
 						method = "get";
 						state.G.Jg(url + "?" + BuildQueryString(state.C));
 					}
@@ -934,7 +934,7 @@ namespace kwo170n {
 						string headerValue = (string) requestHeaders.K(headerKey);
 						headerString.l(headerKey);
 						headerString.l(": ");
-						if (Epn.jd(headerValue))
+						if (StringTools.jd(headerValue))
 							headerString.l("\"\"");
 						else
 							headerString.l(headerValue);
@@ -948,7 +948,7 @@ namespace kwo170n {
 				// Create our request payload
 				byte[] requestData = state.w;
 				if (requestData == null)
-					requestData = Epn.RZ(postData, charset);
+					requestData = StringTools.RZ(postData, charset);
 
 				// Build the request
 				if (Ek.p(method, "patch")) {
@@ -963,7 +963,7 @@ namespace kwo170n {
 						state.G.Jg(url + "?" + BuildQueryString(state.C));
 						state.G.Tg("GET");
 					} else if (Ek.p(reqType, "multipartformdata")) {
-						if (Epn.jd(boundary))
+						if (StringTools.jd(boundary))
 							CreateBoundary();
 						state.G.Tg("POST");
 						state.G.a("multipart/form-data; boundary=\"" + boundary + "\"");
@@ -974,7 +974,7 @@ namespace kwo170n {
 						CopyBytes(boundaryBytes, requestData, 0);
 
 						if (state.C != null && state.C.x() > 0) {
-							byte[] fieldData = Epn.RZ(BuildMultipartFields(state.C), charset);
+							byte[] fieldData = StringTools.RZ(BuildMultipartFields(state.C), charset);
 							outLen = requestData.Length;
 							requestData = ResizeBytes(requestData, requestData.Length + fieldData.Length);
 							CopyBytes(fieldData, requestData, outLen);
@@ -995,10 +995,10 @@ namespace kwo170n {
 
 						// Create our request payload
 						if (requestData == null || requestData.Length == 0)
-							requestData = Epn.RZ(BuildQueryString(state.C), charset);
+							requestData = StringTools.RZ(BuildQueryString(state.C), charset);
 
 						string contentType = state.G.y();
-						if (Epn.jd(contentType))
+						if (StringTools.jd(contentType))
 							state.G.a("application/x-www-form-urlencoded");
 
 						// Set the request data
@@ -1012,7 +1012,7 @@ namespace kwo170n {
 					state.G.Tg("DELETE");
 					state.G.Tr(requestData);
 				} else if (Ek.p(method, "upload")) {
-					if (Epn.jd(boundary))
+					if (StringTools.jd(boundary))
 						CreateBoundary();
 					state.G.Tg("POST");
 					state.G.a("multipart/form-data; boundary=\"" + boundary + "\"");
@@ -1024,7 +1024,7 @@ namespace kwo170n {
 
 					// Append our field data
 					if (state.C != null && state.C.x() > 0) {
-						byte[] fieldData = Epn.RZ(BuildMultipartFields(state.C), charset);
+						byte[] fieldData = StringTools.RZ(BuildMultipartFields(state.C), charset);
 						outLen = requestData.Length;
 						requestData = ResizeBytes(requestData, requestData.Length + fieldData.Length);
 						CopyBytes(fieldData, requestData, outLen);
@@ -1056,10 +1056,10 @@ namespace kwo170n {
 					// Send data
 					state.G.Js(state.h);
 
-					if (!Epn.jd(logFile)) {
+					if (!StringTools.jd(logFile)) {
 						requestUrl = state.G.Lx();
 						requestUrl = RedactUrl(requestUrl);
-						if (!Epn.jd(connectionId))
+						if (!StringTools.jd(connectionId))
 							ELu.O(logFile).P(2, "[Connection: {0}]\t[Request] {1} {2}", new string[] { connectionId, EdE.F<string>(method, 395, 'ƶ'), requestUrl });
 						else
 							ELu.O(logFile).P(2, "[Request] {0} {1}", new string[] { EdE.F<string>(method, 577, 'ɼ'), requestUrl });
@@ -1078,23 +1078,23 @@ namespace kwo170n {
 					responseBytes = state.G.jZ();
 					ParseResponseHeaders();
 				} catch (System.Exception ex1) {
-					string exMessage = Epn.FK(ex1) as string;
+					string exMessage = StringTools.FK(ex1) as string;
 					requestFailed = true;
 					ThrowRequestError(exMessage, true);
 				} finally {
-					if (!Epn.jd(logFile)) {
-						if (!Epn.jd(connectionId))
+					if (!StringTools.jd(logFile)) {
+						if (!StringTools.jd(connectionId))
 							ELu.O(logFile).P(2, "[Connection: {0}]\t[Response] {1}, {2} Bytes Transferred", new string[] { connectionId, state.G.jH(), state.G.Jl("BytesTransferred") });
 						else
 							ELu.O(logFile).P(2, "[Response] {0}, {1} Bytes Transferred", new string[] { state.G.jH(), state.G.Jl("BytesTransferred") });
 						EF logText = new EF();
-						if (!Epn.jd(connectionId))
+						if (!StringTools.jd(connectionId))
 							logText.l("[Connection: ").l(connectionId).l("]\t");
 						logText.l("[Request]\r\n[HTTP Headers]\r\n");
 						logText.l("HTTP Auth Scheme: ").l((object) state.G.r());
 						logText.l("\r\nUser: ").l(state.G.LM());
-						logText.l("\r\nPassword: ").l(Epn.la(state.G.qf(),".","*")).l("\r\n");
-						if (state.G.r() == 4 && Epn.jd(state.G.LM()) && Epn.jd(state.G.qf())) {
+						logText.l("\r\nPassword: ").l(StringTools.la(state.G.qf(),".","*")).l("\r\n");
+						if (state.G.r() == 4 && StringTools.jd(state.G.LM()) && StringTools.jd(state.G.qf())) {
 							logText.l("NTLM: User and password were not specified, using credentials from the credential cache.\r\n");
 							if (statusCode == 401) {
 								logText.l("NTLM: The server requested authentication but credentials were not specified and none were found in credential cache.\r\n");
@@ -1110,7 +1110,7 @@ namespace kwo170n {
 								if (hideRequest){
 									logText.l("Request may contain sensitive data and has been redacted.");
 								} else {
-									logText.l(redactLog ? Redact(Epn.up(sentData), true) : Epn.up(sentData));
+									logText.l(redactLog ? Redact(StringTools.up(sentData), true) : StringTools.up(sentData));
 								}
 							}
 						}
@@ -1119,19 +1119,19 @@ namespace kwo170n {
 
 						// Log the response
 						logText.x = 0;
-						if (!Epn.jd(connectionId))
+						if (!StringTools.jd(connectionId))
 							logText.l("[Connection: " + connectionId + "]\t");
 						logText.l("[Response]\r\n[HTTP Headers]\r\n").l(state.G.jH()).l("\r\n").l(state.G.Lq());
 						if (logVerbosity >= 1 && hideResponse != true) {
 							byte[] receivedData = state.G.jZ();
 							if (receivedData != null)
-								logText.l(RedactUrl(Epn.up(receivedData)));
+								logText.l(RedactUrl(StringTools.up(receivedData)));
 						}
 						ELu.O(logFile).K(3, nXk.Y<object>(logText, 167, 'ê'));
 					}
 
 					// Record the exchange to the test file
-					if (!Epn.jd(recordFile))
+					if (!StringTools.jd(recordFile))
 						RecordTestFile(state.G, method);
 					// Handle deferred settings (Keep-alive)
 					if (requestFailed && state.b) {
@@ -1163,13 +1163,13 @@ namespace kwo170n {
 					throw new EHM(System.Convert.ToString(statusCode),resultCode);
 			}
 			if (setData)
-				responseText = Epn.Qw(state.G.jZ(),charset);
-			object exMessage = EQg.t(responseText,!Epn.jd(errorMessageEncoding)?errorMessageEncoding:bt(),"500",resultCode,errorMessagePaths,errorCodePaths,state.u);
+				responseText = StringTools.Qw(state.G.jZ(),charset);
+			object exMessage = EQg.t(responseText,!StringTools.jd(errorMessageEncoding)?errorMessageEncoding:bt(),"500",resultCode,errorMessagePaths,errorCodePaths,state.u);
 			throw new Asn1Codec.LocalizedException(exMessage as string);
 		}
 		private void ParseResponseHeaders() {
-			if (responseHeaders.x() == 0 && !Epn.jd(state.G.Lq())) {
-				string[] headerLines = (string[]) Epn.RY(state.G.Lq(),"\r\n");
+			if (responseHeaders.x() == 0 && !StringTools.jd(state.G.Lq())) {
+				string[] headerLines = (string[]) StringTools.RY(state.G.Lq(),"\r\n");
 				for (int i = 0; i < headerLines.Length; i++) {
 					string tempHeader = headerLines[i];
 					if (MelmeTro.OdataOps.DeleteTable.t<string, string>(tempHeader, ": ", 685, 743) > -1) {
@@ -1188,18 +1188,18 @@ namespace kwo170n {
 		private string Redact(string result, bool flip) {
 			ng<string> tempRedact = new ng<string>();
 			tempRedact.N(sensitiveUrlParams);
-			return (string) Epn.z(tempRedact,result,state.G.y(),flip);
+			return (string) StringTools.z(tempRedact,result,state.G.y(),flip);
 		}
 		private void CreateBoundary() {
 			System.DateTime now = FYu.f(642, 745);
 			boundary = "####MelmeTro.IHttpService." + EnF.l(nkw.T(ref now, 'ı', 'Ř'), 487, 398) + ".MelmeTro.IHttpService####";
-			boundaryBytes = Epn.RZ("--"+boundary,charset);
+			boundaryBytes = StringTools.RZ("--"+boundary,charset);
 		}
 		private void RecordTestFile(EwC wt,string method) {
 			string existingText = "";
 			bool fileExists = new L(recordFile).P();
 			if (fileExists)
-				existingText = Epn.C(recordFile);
+				existingText = StringTools.C(recordFile);
 			string lineBreak = "\r\n";
 			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(existingText,"\r\n",753,699) <= -1) {
 				if (MelmeTro.OdataOps.DeleteTable.t<string, string>(existingText,"\n",190,244) > -1) {
@@ -1212,14 +1212,14 @@ namespace kwo170n {
 			int nextDataLine = 1;
 			string[] existingLines = new string[0];
 			if (fileExists)
-				existingLines = (string[]) Epn.RY(existingText, lineBreak);
+				existingLines = (string[]) StringTools.RY(existingText, lineBreak);
 			EF fileText = new EF();
 			foreach (string line in existingLines) {
 				if (lineIndex == nextDataLine) {
-					string[] entries = (string[]) Epn.RY(line,"|");
+					string[] entries = (string[]) StringTools.RY(line,"|");
 					foreach (string entry in entries) {
 						if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entry, 327, 'Š'), "nextdata=", '͛', 792)) {
-							nextDataLine = Epn.Kn(Ek.n(entry,9));
+							nextDataLine = StringTools.Kn(Ek.n(entry,9));
 						}
 					}
 				}
@@ -1242,8 +1242,8 @@ namespace kwo170n {
 			bool encodeResponseParam = false;
 
 			string[] testParams = new string[0];
-			if (!Epn.jd(state.V))
-				testParams = (string[]) Epn.RY(Http2ConnectionState.T<string>(state.V, 517, 'Ȣ'), ",");
+			if (!StringTools.jd(state.V))
+				testParams = (string[]) StringTools.RY(Http2ConnectionState.T<string>(state.V, 517, 'Ȣ'), ",");
 
 			if (testParams.Length == 0) {
 				requestLinesParam = true;
@@ -1271,7 +1271,7 @@ namespace kwo170n {
 					encodeRequestParam = true;
 				} else if (StringEqualsProxy.Q<string, string>(ts,"encoderesponse",0,58)) {
 					encodeResponseParam = true;
-				} else if (!Epn.jd(ts)) {
+				} else if (!StringTools.jd(ts)) {
 					throw new Asn1Codec.LocalizedException("Unknown GenerateHTTPTestFileParam: " + ts);
 				}
 			}
@@ -1293,26 +1293,26 @@ namespace kwo170n {
 				if (encodeRequestParam) {
 					// Encode the sent request
 					if (state.w != null)
-						httpSentText = Epn.uF(state.w);
+						httpSentText = StringTools.uF(state.w);
 					else
-						httpSentText = Epn.uu(postData);
+						httpSentText = StringTools.uu(postData);
 				} else {
-					httpSentText = Epn.Qw(state.w,charset);
-					if (Epn.jd(httpSentText))
+					httpSentText = StringTools.Qw(state.w,charset);
+					if (StringTools.jd(httpSentText))
 						httpSentText = postData;
 				}
-				if (aR.h<string>(SE.V<string>(Epn.FI(httpSentText,""),256,304), '˦', 'ʃ') > 0 && !hideRequest) {
+				if (aR.h<string>(SE.V<string>(StringTools.FI(httpSentText,""),256,304), '˦', 'ʃ') > 0 && !hideRequest) {
 					lineIndex += 2;
 					if (metaText.x > 0)
 						metaText.l(" | ");
-					int lineCount = Epn.v(Epn.FI(httpSentText,""),false,lineBreak,false).Length - 1;
+					int lineCount = StringTools.v(StringTools.FI(httpSentText,""),false,lineBreak,false).Length - 1;
 					metaText.l("RequestLines=").l((object) lineIndex).l(",").l((object)(lineIndex + lineCount));
-					bodyText.l(lineBreak + lineBreak).l(Epn.FI(httpSentText,""));
+					bodyText.l(lineBreak + lineBreak).l(StringTools.FI(httpSentText,""));
 					lineIndex += lineCount;
 					string valType = "TEXT";
-					if (Fwa.K<string, string>(SE.V<string>(Epn.FI(httpSentText,""),680,664), "<", '\u0096', 213)) {
+					if (Fwa.K<string, string>(SE.V<string>(StringTools.FI(httpSentText,""),680,664), "<", '\u0096', 213)) {
 						valType = "XML";
-					} else if (Fwa.K<string, string>(SE.V<string>(Epn.FI(httpSentText,""),526,574), "{", 'ʏ', 716)) {
+					} else if (Fwa.K<string, string>(SE.V<string>(StringTools.FI(httpSentText,""),526,574), "{", 'ʏ', 716)) {
 						valType = "JSON";
 					}
 					if (metaText.x > 0)
@@ -1331,7 +1331,7 @@ namespace kwo170n {
 
 			// Capture HTTP Status
 			if (statusCodeParam) {
-				string[] statusParts = (string[]) Epn.lZ(wt.jH(), true, " ");
+				string[] statusParts = (string[]) StringTools.lZ(wt.jH(), true, " ");
 				if (statusParts.Length >= 2) {
 					if (metaText.x > 0)
 						metaText.l(" | ");
@@ -1344,7 +1344,7 @@ namespace kwo170n {
 				if (metaText.x > 0)
 					metaText.l(" | ");
 				string rawHeaders = SE.V<string>(wt.Lq(),630,582);
-				int lineCount = Epn.RY(rawHeaders, lineBreak).Length - 1;
+				int lineCount = StringTools.RY(rawHeaders, lineBreak).Length - 1;
 				metaText.l("ResponseHeaders=").l((object) lineIndex).l(",").l((object)(lineIndex + lineCount));
 				bodyText.l(lineBreak + lineBreak).l(rawHeaders);
 				lineIndex += lineCount;
@@ -1357,11 +1357,11 @@ namespace kwo170n {
 					metaText.l(" | ");
 				string httpText = "";
 				if (encodeResponseParam) {
-					httpText = Epn.uF(wt.jZ());
+					httpText = StringTools.uF(wt.jZ());
 				} else {
-					httpText = Epn.up(wt.jZ());
+					httpText = StringTools.up(wt.jZ());
 				}
-				int lineCount = Epn.RY(httpText, lineBreak).Length - 1;
+				int lineCount = StringTools.RY(httpText, lineBreak).Length - 1;
 				metaText.l("ResponseLines=").l((object) lineIndex).l(",").l((object)(lineIndex + lineCount));
 				if (encodeResponseParam) {
 					metaText.l(" | ");
@@ -1386,19 +1386,19 @@ namespace kwo170n {
 			if (validateUrlParam) {
 				if (metaText.x > 0)
 					metaText.l(" | ");
-				metaText.l("ValidateURL=").l(Epn.Kx(wt.Lx(),"|","%7C"));
+				metaText.l("ValidateURL=").l(StringTools.Kx(wt.Lx(),"|","%7C"));
 			}
 
 			if (fileExists)
 				fileText.l(lineBreak + lineBreak);
 			fileText.l(metaText.ToString()).l(bodyText.ToString());
 
-			Epn.KX(recordFile);
-			Epn.g(fileText.ToString(),recordFile);
+			StringTools.KX(recordFile);
+			StringTools.g(fileText.ToString(),recordFile);
 		}
 
 		private void PlaybackTestFile(string method) {
-			string testText = Epn.C(testFile);
+			string testText = StringTools.C(testFile);
 			string lineBreak = "\r\n";
 			if (MelmeTro.OdataOps.DeleteTable.t<string, string>(testText,"\r\n",80,26) <= -1) {
 				if (MelmeTro.OdataOps.DeleteTable.t<string, string>(testText,"\n",358,300) > -1) {
@@ -1421,7 +1421,7 @@ namespace kwo170n {
 			bool ignoreOrder = false;
 			bool encodeRequest = false;
 			bool encodeResponse = false;
-			string[] testLines = (string[]) Epn.v(testText,false,lineBreak,false);
+			string[] testLines = (string[]) StringTools.v(testText,false,lineBreak,false);
 			try {
 				if (aR.h<string>(lineBreak, 'ʿ', '˚') > 0) {
 					int lineNo = 0;
@@ -1431,14 +1431,14 @@ namespace kwo170n {
 						if (!(lineNo < testLines.Length)) {
 							throw new Asn1Codec.LocalizedException("The working line: " + lineNo + " is greater than file lines.");
 						}
-						entries = (string[]) Epn.RY(testLines[lineNo],"|");
+						entries = (string[]) StringTools.RY(testLines[lineNo],"|");
 						for (int j = 0; j < entries.Length; j++) {
-							entries[j] = Epn.Kx(entries[j],"%7C","|");
+							entries[j] = StringTools.Kx(entries[j],"%7C","|");
 						}
 						if (testEntryIndex > 0 && pairedEntries != testEntryIndex && FRH.f<string, string>(Http2ConnectionState.T<string>(testLines[lineNo], 306, 'ĕ'), "nextdata=", 805, 'ͺ')) {
 							foreach (string entry in entries) {
 								if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entry, 27, '<'), "nextdata=", 'ɢ', 545)) {
-									lineNo = Epn.Kn(Ek.n(entry,9)) - 1;
+									lineNo = StringTools.Kn(Ek.n(entry,9)) - 1;
 									pairedEntries++;
 									break;
 								}
@@ -1457,22 +1457,22 @@ namespace kwo170n {
 						if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 619, 'Ɍ'), "requestlines=", '\u008A', 201)) {
 							entries[j] = RjB.m<string>(entries[j], 13, 892, 847);
 							if (MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",522,576) > 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",886,828) < aR.h<string>(entries[j], 'Ƀ', 'Ȧ')) {
-								requestStart = Epn.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",16,90), 681, 'ʱ'));
-								requestEnd = Epn.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",360,290) + 1, 374, 325));
+								requestStart = StringTools.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",16,90), 681, 'ʱ'));
+								requestEnd = StringTools.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",360,290) + 1, 374, 325));
 							}
 						}
 						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 618, 'ɍ'), "responselines=", 'Ö', 149)) {
 							entries[j] = RjB.m<string>(entries[j], 14, 291, 272);
 							if (MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",498,440) > 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",740,686) < aR.h<string>(entries[j], 'Ŷ', 'ē')) {
-								responseStart = Epn.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",745,675), 510, 'Ǧ'));
-								responseEnd = Epn.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",764,694) + 1, 659, 672));
+								responseStart = StringTools.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",745,675), 510, 'Ǧ'));
+								responseEnd = StringTools.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",764,694) + 1, 659, 672));
 							}
 						}
 						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 245, 'Ò'), "responseheaders=", '̓', 768)) {
 							entries[j] = RjB.m<string>(entries[j], 16, 74, 121);
 							if (MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",967,909) > 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",602,528) < aR.h<string>(entries[j], 'Ǹ', 'Ɲ')) {
-								headersStart = Epn.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",159,213), 171, '³'));
-								headersEnd = Epn.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",9,67) + 1, 811, 792));
+								headersStart = StringTools.Kn(Rpj.t<string>(entries[j], 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",159,213), 171, '³'));
+								headersEnd = StringTools.Kn(RjB.m<string>(entries[j], MelmeTro.OdataOps.DeleteTable.t<string, string>(entries[j],",",9,67) + 1, 811, 792));
 							}
 						}
 						else if (Fwa.K<string, string>(Http2ConnectionState.T<string>(entries[j], 872, '\u034F'), "validaterequest=", 'ͽ', 830)) {
@@ -1505,28 +1505,28 @@ namespace kwo170n {
 				EF requestBody = new EF();
 				EF responseBody = new EF();
 				bool validateRequest = false;
-				if (!Epn.jd(expectedUrl)) {
+				if (!StringTools.jd(expectedUrl)) {
 					T<string> submittedParams = new T<string>();
 					T<string> expectedParams = new T<string>();
 					string expectedBase = expectedUrl;
 					string submittedBase = url;
 					if (EMd.V<string>(expectedUrl, '?', 'Ƙ', 469) > 0 && aR.h<string>(expectedUrl, '^', ';') > EMd.V<string>(expectedUrl, '?', 'ȋ', 582)) {
 						string query = Ek.n(expectedUrl, EMd.V<string>(expectedUrl, '?', 'ʈ', 709) + 1);
-						expectedParams = (T<string>) Epn.un(Epn.RY(query,"&"));
+						expectedParams = (T<string>) StringTools.un(StringTools.RY(query,"&"));
 						for (int j = 0; j < expectedParams.x(); j++) {
-							expectedParams.q(Epn.jY((string) MM.E<System.Collections.ArrayList>(expectedParams, j, 891, 885)), j);
+							expectedParams.q(StringTools.jY((string) MM.E<System.Collections.ArrayList>(expectedParams, j, 891, 885)), j);
 						}
 						expectedBase = Ek.M(expectedUrl, 0, EMd.V<string>(expectedUrl, '?', '͋', 774));
 					}
 					if (EMd.V<string>(submittedBase, '?', '~', 51) > 0 && aR.h<string>(submittedBase, 'Ί', 'ϯ') > EMd.V<string>(submittedBase, '?', '0', 125)) {
 						string query = Ek.n(submittedBase, EMd.V<string>(submittedBase, '?', 'ƞ', 467) + 1);
-						submittedParams = (T<string>) Epn.un(Epn.RY(query,"&"));
+						submittedParams = (T<string>) StringTools.un(StringTools.RY(query,"&"));
 						for (int j = 0; j < submittedParams.x(); j++) {
-							submittedParams.q(Epn.jY((string) MM.E<System.Collections.ArrayList>(submittedParams, j, 337, 351)), j);
+							submittedParams.q(StringTools.jY((string) MM.E<System.Collections.ArrayList>(submittedParams, j, 337, 351)), j);
 						}
 						submittedBase = Ek.M(submittedBase, 0, EMd.V<string>(submittedBase, '?', 'Χ', 1002));
 					}
-					if (!StringEqualsProxy.Q<string, string>(Epn.jY(submittedBase), Epn.jY(expectedBase), 621, 599)) {
+					if (!StringEqualsProxy.Q<string, string>(StringTools.jY(submittedBase), StringTools.jY(expectedBase), 621, 599)) {
 						throw new Asn1Codec.LocalizedException("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
 					} else if (submittedParams.x() != expectedParams.x()) {
 						throw new Asn1Codec.LocalizedException("The number of submitted parameters does not match the expected parameters.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
@@ -1542,7 +1542,7 @@ namespace kwo170n {
 						}
 					}
 				}
-				if (!Epn.jd(expectedMethod)) {
+				if (!StringTools.jd(expectedMethod)) {
 					if (!Ek.p(expectedMethod,method))
 						throw new Asn1Codec.LocalizedException("The submitted method does not match the expected method. Submitted " + method + ". Expected " + expectedMethod + ".");
 				}
@@ -1584,12 +1584,12 @@ namespace kwo170n {
 				}
 				string expectedRequest = (string) nXk.Y<object>(requestBody, 335, 'Ă');
 				if (validateRequest) {
-					if (Epn.jd(postData) && state.w == null) {
+					if (StringTools.jd(postData) && state.w == null) {
 						throw new Asn1Codec.LocalizedException("Component failed to submit postdata when postdata was expected.");
 					}
 					if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 462, 'ǩ'), "url", 447, 389)) {
-						expectedRequest = Epn.jY(SE.V<string>(expectedRequest, 328, 376));
-						postData = Epn.jY(SE.V<string>(postData, 982, 998));
+						expectedRequest = StringTools.jY(SE.V<string>(expectedRequest, 328, 376));
+						postData = StringTools.jY(SE.V<string>(postData, 982, 998));
 						validateType = "text";
 					}
 					if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 210, 'õ'), "xml", 587, 625)) {
@@ -1611,8 +1611,8 @@ namespace kwo170n {
 						expectedJson.xK("/");
 						CompareJson(submittedJson, expectedJson, caseSensitive, ignoreOrder);
 					} else if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(validateType, 819, '̔'), "ndjson", 307, 265)) {
-						string[] submittedLines = (string[]) Epn.lZ(postData, true, "\n");
-						string[] expectedLines = (string[]) Epn.lZ(expectedRequest, true, "\n");
+						string[] submittedLines = (string[]) StringTools.lZ(postData, true, "\n");
+						string[] expectedLines = (string[]) StringTools.lZ(expectedRequest, true, "\n");
 						if (submittedLines.Length != expectedLines.Length) {
 							throw new Asn1Codec.LocalizedException("Unable to validate NDJSON request.  The number of submitted lines does not match the number of lines in the file.");
 						}
@@ -1630,12 +1630,12 @@ namespace kwo170n {
 						if (encodeRequest) {
 							// Encode the sent request
 							if (state.w != null)
-								httpSentText = Epn.uF(state.w);
+								httpSentText = StringTools.uF(state.w);
 							else
-								httpSentText = Epn.uu(postData.Trim());
+								httpSentText = StringTools.uu(postData.Trim());
 						} else {
-							httpSentText = Epn.Qw(state.w,charset);
-							if (Epn.jd(httpSentText))
+							httpSentText = StringTools.Qw(state.w,charset);
+							if (StringTools.jd(httpSentText))
 								httpSentText = postData.Trim();
 						}
 						if (!expectedRequest.Trim().Equals(httpSentText)) {
@@ -1647,9 +1647,9 @@ namespace kwo170n {
 				}
 				responseText = responseBody.ToString();
 				if (encodeResponse) {
-					responseBytes = Epn.uh(responseText);
+					responseBytes = StringTools.uh(responseText);
 				} else {
-					responseBytes = Epn.ur(responseText);
+					responseBytes = StringTools.ur(responseText);
 				}
 				if (state.f != null) {
 					int chunkStart = 0;
@@ -1665,8 +1665,8 @@ namespace kwo170n {
 					}
 					state.f.oc(1);
 				}
-				if (!Epn.jd(expectedStatus)) {
-					statusCode = Epn.FK(expectedStatus, 200);
+				if (!StringTools.jd(expectedStatus)) {
+					statusCode = StringTools.FK(expectedStatus, 200);
 					if (!expectedStatus.StartsWith("2")) {
 						ThrowRequestError("HTTP protocol error: " + expectedStatus, false);
 					}
@@ -1711,11 +1711,11 @@ namespace kwo170n {
 				expected.yt(SystemCertificateStore.B(new object[] { expectedPath, "/[", ii+1, "]" }, 'Ɠ', 439));
 				int innerRepeat = actual.lAI();
 				actual.yt(SystemCertificateStore.B(new object[] { actualPath, "/[", ii+1, "]" }, '\u007F', 91));
-				if (ignoreOrder && !Epn.Fb(actual.lAR(),expected.lAR())) {
+				if (ignoreOrder && !StringTools.Fb(actual.lAR(),expected.lAR())) {
 					bool found = false;
 					for (int i = 0; i < innerRepeat; i++) {
 						actual.yt(actualPath+"/["+(i+1)+"]");
-						if (Epn.Fb(actual.lAR(),expected.lAR())) {
+						if (StringTools.Fb(actual.lAR(),expected.lAR())) {
 							found = true;
 							break;
 						}
@@ -1741,11 +1741,11 @@ namespace kwo170n {
 				string path = (string) expected.xf();
 				expected.xK(SystemCertificateStore.B(new object[] { path, "/[", ii+1, "]" }, 'Ν', 953));
 				actual.xK(SystemCertificateStore.B(new object[] { path, "/[", ii+1, "]" }, 'ɰ', 596));
-				if (ignoreOrder && !(Su.vX(actual.J(),expected.J()) && (!StringEqualsProxy.Q<string, string>(actual.J(), "", 548, 542) || !StringEqualsProxy.Q<string, string>(expected.J(), "", 82, 104) || Epn.Fb(actual.xS(),expected.xS())))) {
+				if (ignoreOrder && !(Su.vX(actual.J(),expected.J()) && (!StringEqualsProxy.Q<string, string>(actual.J(), "", 548, 542) || !StringEqualsProxy.Q<string, string>(expected.J(), "", 82, 104) || StringTools.Fb(actual.xS(),expected.xS())))) {
 					actual.xK(path);
 					for (int i = 0; i < actual.g(); i++) {
 						actual.xK(SystemCertificateStore.B(new object[] { path, "/[", i+1, "]" }, 'ϳ', 983));
-						if (Su.vX(actual.J(),expected.J()) && Epn.Fb(actual.xS(),expected.xS())) {
+						if (Su.vX(actual.J(),expected.J()) && StringTools.Fb(actual.xS(),expected.xS())) {
 							break;
 						} else {
 							actual.xK(path);
@@ -1765,14 +1765,14 @@ namespace kwo170n {
 				string hashKey = (string) hashKeys.A();
 				object hashValue = ht.K(hashKey);
 				string hashMessage = "Content-Disposition: form-data; name=\""+hashKey+"\"\r\n"+((hashValue is byte[]) ? "Content-Transfer-Encoding: base64\r\n" : "")+"\r\n";
-				if (Epn.jd(boundary)) {
+				if (StringTools.jd(boundary)) {
 					CreateBoundary();
 				}
 				result.l("\r\n");
 				result.l(hashMessage);
-				result.l((hashValue is byte[]) ? Epn.uF((byte[]) hashValue) : (string) hashValue);
+				result.l((hashValue is byte[]) ? StringTools.uF((byte[]) hashValue) : (string) hashValue);
 				result.l("\r\n");
-				result.l(Epn.Qw(boundaryBytes, charset));
+				result.l(StringTools.Qw(boundaryBytes, charset));
 			}
 			return (string) nXk.Y<object>(result, 94, '\u0013');
 		}
@@ -1815,7 +1815,7 @@ namespace kwo170n {
 				paramString.l(param);
 				paramString.l("=");
 				try {
-					paramString.l((value is byte[]) ? Epn.uF((byte[]) value) : Epn.jo((string) value));
+					paramString.l((value is byte[]) ? StringTools.uF((byte[]) value) : StringTools.jo((string) value));
 				} catch (Asn1Codec.LocalizedException) {}
 			}
 
@@ -1891,7 +1891,7 @@ namespace kwo170n {
 			public void RR(int code, string text) {
 				if (owner.T.state.f != null)
 					owner.T.state.f.RR(code, text);
-				if (!Epn.y()) {
+				if (!StringTools.y()) {
 					owner.T.statusCode = code;
 					owner.T.state.e = (string) text;
 				}
@@ -1916,11 +1916,11 @@ namespace kwo170n {
 				if (owner.T.state.f != null)
 					owner.T.state.f.I(name,_value,expires,domain,_path,secure);
 				string _entry = _value;
-				if (!Epn.jd(expires))
+				if (!StringTools.jd(expires))
 					_entry = _entry + "; expires=" + expires;
-				if (!Epn.jd(domain))
+				if (!StringTools.jd(domain))
 					_entry = _entry + "; domain=" + domain;
-				if (!Epn.jd(_path))
+				if (!StringTools.jd(_path))
 					_entry = _entry + "; path=" + _path;
 				if (secure == true)
 					_entry = _entry + "; secure";

@@ -25,7 +25,7 @@ namespace kwo170n
 				{
 					throw this.d as ua;
 				}
-				throw new ua("JSON parsing error.", Epn.FK(this.d));
+				throw new ua("JSON parsing error.", StringTools.FK(this.d));
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace kwo170n
 					{
 						result.l(nXk.Y<object>(bracket, 753, '\u02BC'));
 					}
-					else if (Epn.Kg(nXk.Y<object>(bracket, 683, '\u02E6')) || StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(bracket, 585, '\u0204'), 612, '\u0243'), "i", 371, 329))
+					else if (StringTools.Kg(nXk.Y<object>(bracket, 683, '\u02E6')) || StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(bracket, 585, '\u0204'), 612, '\u0243'), "i", 371, 329))
 					{
 						result.l("[").l(nXk.Y<object>(bracket, 732, '\u0291')).l("]");
 					}
@@ -227,7 +227,7 @@ namespace kwo170n
 		/// </summary>
 		public static string w(string text)
 		{
-			if (!Epn.jd(text) && RBg.m<string>(text, 0, '\u0115', '\u0119') == '"')
+			if (!StringTools.jd(text) && RBg.m<string>(text, 0, '\u0115', '\u0119') == '"')
 			{
 				int last = aR.h<string>(text, '\u03DC', '\u03B9') - 1;
 				if (RBg.m<string>(text, last, '\u0284', '\u0288') == '"')

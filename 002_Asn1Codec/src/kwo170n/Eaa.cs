@@ -55,7 +55,7 @@ namespace kwo170n
 			{
 				// A named parent is required whenever children are supplied, because the writer
 				// emits the name as the key that introduces them.
-				if (Epn.jd(name) && children.R() > 0)
+				if (StringTools.jd(name) && children.R() > 0)
 				{
 					throw new ua("JsonElement Error", "You must specify an element name.");
 				}
@@ -74,11 +74,11 @@ namespace kwo170n
 		/// </summary>
 		public void f(string name)
 		{
-			if (this.state.j != null && Epn.jd(name))
+			if (this.state.j != null && StringTools.jd(name))
 			{
 				throw new ua("JsonElement Error", "You must specify an element name.");
 			}
-			if (Epn.jd(name))
+			if (StringTools.jd(name))
 			{
 				this.state.i = "";
 			}
@@ -94,15 +94,15 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Text of type t is passed through Epn.jn unless empty, and an empty t or W text is
+		/// Text of type t is passed through StringTools.jn unless empty, and an empty t or W text is
 		/// written as a pair of quotes so the output stays valid.
 		/// </summary>
 		public string X()
 		{
 			object result;
-			if (this.state.l == Eaa.t && !Epn.jd(this.content))
+			if (this.state.l == Eaa.t && !StringTools.jd(this.content))
 			{
-				result = Epn.jn(this.content);
+				result = StringTools.jn(this.content);
 			}
 			else if ((this.state.l == Eaa.t || this.state.l == Eaa.W) && StringEqualsProxy.Q<string, string>("", this.content, 213, 239))
 			{
@@ -155,7 +155,7 @@ namespace kwo170n
 		/// </summary>
 		public void v(Eaa child)
 		{
-			if (Epn.jd(this.state.i))
+			if (StringTools.jd(this.state.i))
 			{
 				throw new ua("JsonElement Error", "You must specify an element name when adding children.");
 			}
@@ -186,7 +186,7 @@ namespace kwo170n
 				output.l(newLine);
 			}
 			// An unnamed leaf is written as a bare value, quoted only for type t.
-			if (!hasChildren && Epn.jd(this.K()))
+			if (!hasChildren && StringTools.jd(this.K()))
 			{
 				output.l(indent);
 				if (this.S() == Eaa.t)
@@ -240,11 +240,11 @@ namespace kwo170n
 					// An empty h element, or a non-D element whose first child is a Row, becomes
 					// an array; a D element whose text is empty or does not start with a brace
 					// gets one written here.
-					if ((this.S() == Eaa.h && Epn.jd(this.content)) || (this.S() != Eaa.D && hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 418, 408)))
+					if ((this.S() == Eaa.h && StringTools.jd(this.content)) || (this.S() != Eaa.D && hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 418, 408)))
 					{
 						output.l("[");
 					}
-					else if ((this.S() == Eaa.D && (Epn.jd(this.u()) || EMd.V<string>(this.u(), '{', '\u0332', 895) != 0)) || hasChildren)
+					else if ((this.S() == Eaa.D && (StringTools.jd(this.u()) || EMd.V<string>(this.u(), '{', '\u0332', 895) != 0)) || hasChildren)
 					{
 						output.l("{");
 					}
@@ -255,11 +255,11 @@ namespace kwo170n
 					{
 						output.l(this.X());
 					}
-					if (this.S() == Eaa.h && Epn.jd(this.content))
+					if (this.S() == Eaa.h && StringTools.jd(this.content))
 					{
 						output.l("]");
 					}
-					else if (this.S() == Eaa.D && (Epn.jd(this.u()) || CharIndexOfProxy.o<string>(this.u(), '}', 483, 470) != aR.h<string>(this.u(), '\u02DF', '\u02BA') - 1))
+					else if (this.S() == Eaa.D && (StringTools.jd(this.u()) || CharIndexOfProxy.o<string>(this.u(), '}', 483, 470) != aR.h<string>(this.u(), '\u02DF', '\u02BA') - 1))
 					{
 						output.l("}");
 					}
@@ -297,7 +297,7 @@ namespace kwo170n
 					}
 					else
 					{
-						if ((this.S() == Eaa.h && Epn.jd(this.content)) || (this.S() != Eaa.D && hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 433, 395)))
+						if ((this.S() == Eaa.h && StringTools.jd(this.content)) || (this.S() != Eaa.D && hasChildren && StringEqualsProxy.Q<string, string>(this.w(0).K(), "Row", 433, 395)))
 						{
 							output.l(newLine).l(indent).l("]");
 						}

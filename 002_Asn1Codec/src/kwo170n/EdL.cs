@@ -35,7 +35,7 @@ namespace kwo170n {
             protected internal override bool q(int c, string j, string m, string o, string r)
             {
                 // A null filter matches anything, and this rule applies only to operation kind 1.
-                return c == 1 && (this.filters.j == null || Epn.Fb(j, this.filters.j)) && (this.secondFilter == null || Epn.Fb(m, this.secondFilter)) && (this.filters.t == null || Epn.Fb(o, this.filters.t)) && (this.h == null || Epn.Fb(r, this.h));
+                return c == 1 && (this.filters.j == null || StringTools.Fb(j, this.filters.j)) && (this.secondFilter == null || StringTools.Fb(m, this.secondFilter)) && (this.filters.t == null || StringTools.Fb(o, this.filters.t)) && (this.h == null || StringTools.Fb(r, this.h));
             }
         }
 
@@ -56,7 +56,7 @@ namespace kwo170n {
             {
                 // Unlike the other filters, the last one has no null check, so it is always
                 // compared against the value.
-                return (this.t == null || Epn.Fb(j, this.t)) && (this.f == null || Epn.Fb(m, this.f)) && (this.filters.j == null || Epn.Fb(o, this.filters.j)) && Epn.Fb(r, this.filters.t);
+                return (this.t == null || StringTools.Fb(j, this.t)) && (this.f == null || StringTools.Fb(m, this.f)) && (this.filters.j == null || StringTools.Fb(o, this.filters.j)) && StringTools.Fb(r, this.filters.t);
             }
 
             protected internal override ERj pl(ERj c)

@@ -89,7 +89,7 @@ namespace kwo170n {
                 bool flag8 = false;
                 // A new node is built only when something changed, so an untouched request keeps
                 // its original node.
-                bool flag9 = Epn.Fb(username, text) && Epn.Fb(domain, text2) && Epn.Fb(text3, asserts as string);
+                bool flag9 = StringTools.Fb(username, text) && StringTools.Fb(domain, text2) && StringTools.Fb(text3, asserts as string);
                 if (flag9)
                 {
                     flag8 = true;

@@ -62,7 +62,7 @@ namespace kwo170n
             {
                 // Any failure inside the visitor is rewrapped under this checker's subsystem name,
                 // so callers see one error type per checker.
-                throw new ua(V, Epn.FK(exc));
+                throw new ua(V, StringTools.FK(exc));
             }
 
             // Each pass moves one level down the subquery chain; rootTableList grows by each
@@ -83,7 +83,7 @@ namespace kwo170n
                 }
                 catch (Exception exc)
                 {
-                    throw new ua(V, Epn.FK(exc));
+                    throw new ua(V, StringTools.FK(exc));
                 }
 
                 // The join condition is checked before this level's tables are merged into
@@ -99,7 +99,7 @@ namespace kwo170n
                     }
                     catch (Exception exc)
                     {
-                        throw new ua(V, Epn.FK(exc));
+                        throw new ua(V, StringTools.FK(exc));
                     }
                 }
 
@@ -177,7 +177,7 @@ namespace kwo170n
                 {
                     EgF physTable = table.i;
                     // The table name or its alias must match the given alias.
-                    if (Epn.Fg(alias, physTable.N()) || Epn.Fg(alias, physTable.f()))
+                    if (StringTools.Fg(alias, physTable.N()) || StringTools.Fg(alias, physTable.f()))
                     {
                         result = true;
                         break;

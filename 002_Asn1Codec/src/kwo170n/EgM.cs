@@ -75,7 +75,7 @@ namespace kwo170n
 
 		public string S (EEi provider)
 		{
-			var format = Epn.FI(provider.L(), "@{0}");
+			var format = StringTools.FI(provider.L(), "@{0}");
 			System.IComparable suffix = "";
 			bool isEmpty = name == null || !(aR.h<string>(name, 'ě', 'ž') > 0);
 			if (!isEmpty)
@@ -83,7 +83,7 @@ namespace kwo170n
 				suffix = Ek.n(name, 1);
 			}
 
-			var _2 = Epn.RO((string) (object) format, new string[] { (string) suffix });
+			var _2 = StringTools.RO((string) (object) format, new string[] { (string) suffix });
 			return (string) (object) _2;
 		}
 

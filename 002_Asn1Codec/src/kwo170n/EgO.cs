@@ -118,7 +118,7 @@ namespace kwo170n
                 }
                 catch (Exception exc)
                 {
-                    throw new ua("SqlTableRelationChecker", Epn.FK(exc));
+                    throw new ua("SqlTableRelationChecker", StringTools.FK(exc));
                 }
             }
             else if (physicalTable.yW())
@@ -137,7 +137,7 @@ namespace kwo170n
                 }
                 catch (Exception exc)
                 {
-                    throw new ua("SqlTableRelationChecker", Epn.FK(exc));
+                    throw new ua("SqlTableRelationChecker", StringTools.FK(exc));
                 }
             }
         }

@@ -255,7 +255,7 @@ namespace kwo170n
             if (_dateTime == null)
             {
                 object text = this.T(null);
-                if (!Epn.jd((string)text))
+                if (!StringTools.jd((string)text))
                 {
                     _dateTime = new Asn1Codec.DateValue((string)text);
                 }
@@ -268,10 +268,10 @@ namespace kwo170n
             return _dateTime;
         }
 
-        public int H(int format) =>Epn.lE(this.T(null), format, _culture);
+        public int H(int format) =>StringTools.lE(this.T(null), format, _culture);
 
-        public double B(double format) => Epn.J(this.T(null), format, _culture);
-        public float O(float format) => Epn.Z(this.T(null), format, _culture);
+        public double B(double format) => StringTools.J(this.T(null), format, _culture);
+        public float O(float format) => StringTools.Z(this.T(null), format, _culture);
 
 		public object E(object format)
         {
@@ -285,18 +285,18 @@ namespace kwo170n
             // range values, a long for larger ones, otherwise a double.
             if (_syntacticType.A == LONG_VARCHAR2)
             {
-                return Epn.lE(obj, 0, _culture);
+                return StringTools.lE(obj, 0, _culture);
             }
 
             if (_syntacticType.A == LONGVARCHAR2)
             {
-               	return Epn.lw(obj, 0L, _culture);
+               	return StringTools.lw(obj, 0L, _culture);
             }
 
-            return Epn.J(obj, 0d, _culture);
+            return StringTools.J(obj, 0d, _culture);
         }
 
-        public bool S(bool format) => Epn.FV(this.T(null), format);
+        public bool S(bool format) => StringTools.FV(this.T(null), format);
 
         /// <summary>
         /// Converts value to correct type.

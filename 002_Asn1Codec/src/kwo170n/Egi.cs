@@ -34,7 +34,7 @@ namespace kwo170n
         public override bool Equals(string name)
         {
             // Null or empty names never match the asterisk.
-            if (Epn.jd(name))
+            if (StringTools.jd(name))
             {
                 return false;
             }

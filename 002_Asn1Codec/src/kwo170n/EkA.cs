@@ -39,7 +39,7 @@ namespace kwo170n
                                                 ++count;
 				}
                                 
-				value = Epn.KZ(count);
+				value = StringTools.KZ(count);
 			}
                         
                         return (value as string);

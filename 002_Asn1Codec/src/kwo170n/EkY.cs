@@ -47,7 +47,7 @@ namespace kwo170n
 						g = (string)item;
 
 						try {
-							sum += Epn.FY(g, 0.0);
+							sum += StringTools.FY(g, 0.0);
 						} catch (System.Exception ex) {
 							error = ex;
 							throw new Asn1Codec.LocalizedException ("The value " + item + " is not a numeric.");
@@ -58,9 +58,9 @@ namespace kwo170n
 				cgr = count == 0;
 
 				if (cgr)				
-					result = Epn.jK(sum);
+					result = StringTools.jK(sum);
 				else
-					result = Epn.jK(sum / count);
+					result = StringTools.jK(sum / count);
 			}
 
 			return (result as string);

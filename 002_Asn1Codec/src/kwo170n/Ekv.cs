@@ -28,7 +28,7 @@ namespace kwo170n
 			
 			if (!cgr)
 				throw EkS.f("FROM_UNIXTIME", "You must set at least one parameter.");
-			seconds = Epn.Fa (args [0], -1L);
+			seconds = StringTools.Fa (args [0], -1L);
 			format = "";
 
 			cgr = args.Length > 1;
@@ -40,7 +40,7 @@ namespace kwo170n
 			cgr = args.Length > 2;
 
 			if (cgr)
-				issecond = Epn.FV (args [2], true);
+				issecond = StringTools.FV (args [2], true);
 
 			cgr = issecond == false;
 			
@@ -48,7 +48,7 @@ namespace kwo170n
 				seconds *= 1000;
 
 			datetime = m (seconds);			
-			cgr = Epn.jd (format as string) == false;
+			cgr = StringTools.jd (format as string) == false;
 			
 			if (cgr)			
 				result = (datetime as EHa).lv (format as string);

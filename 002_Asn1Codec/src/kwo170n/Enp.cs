@@ -13,7 +13,7 @@ public class Enp : TemplateFunctionBase, iw {
     public override string Wq(string[] args) {
 
         if (args.Length != 2) {
-            throw EkS.f(Epn.FA(this), "You must set two parameters.");
+            throw EkS.f(StringTools.FA(this), "You must set two parameters.");
         }
 
 

@@ -23,7 +23,7 @@ namespace kwo170n
                     "XPath handler must be set");
             }
 
-            if (Epn.jd(xpath))
+            if (StringTools.jd(xpath))
             {
                 return null;
             }
@@ -63,7 +63,7 @@ namespace kwo170n
                     "XPath handler must be set");
             }
 
-            if (Epn.jd(xpath))
+            if (StringTools.jd(xpath))
             {
                 return false;
             }
@@ -123,7 +123,7 @@ namespace kwo170n
                         n = ResolveProbe(handler,
                             nXk.Y<object>(builder, 373, 'ĸ'),
                             (Epi)p);
-                        if (Epn.jd((string)n))
+                        if (StringTools.jd((string)n))
                         {
                             return false;
                         }
@@ -263,7 +263,7 @@ namespace kwo170n
 
                         if (second == null)
                         {
-                            if (!Epn.jd(first2))
+                            if (!StringTools.jd(first2))
                             {
                                 return (string)currentNode;
                             }
@@ -295,7 +295,7 @@ namespace kwo170n
                             second2 = w(handler, newPath + (string)currentNode + "/" + (string)second);
                         }
 
-                        if (!Epn.jd((string)first2)
+                        if (!StringTools.jd((string)first2)
                             && ((string)first2).Equals((string)second2))
                         {
                             return (string)currentNode;
@@ -315,7 +315,7 @@ namespace kwo170n
         // to split a xpath string into a set of single nodes.
         private static T<Epi> Split(string xpath)
         {
-            if (Epn.jd(xpath))
+            if (StringTools.jd(xpath))
             {
                 return null;
             }
@@ -362,7 +362,7 @@ namespace kwo170n
                             }
                             probeBuilder.l(probeChar);
                         }
-                        if (Epn.Kg(
+                        if (StringTools.Kg(
                             nXk.Y<object>(probeBuilder, 700, '˱')))
                         {
                             sigmentBuilder.l('[');

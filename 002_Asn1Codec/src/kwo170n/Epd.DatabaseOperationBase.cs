@@ -247,9 +247,9 @@ namespace kwo170n {
             return (String) value;
         }
         protected internal String GetProvider(IOperationContext input) {
-            // The provider input wins over driver; driver is used only when Epn.jd reports
+            // The provider input wins over driver; driver is used only when StringTools.jd reports
             // provider as empty.
-            return Epn.jd(input.Rx("provider")) ? Asn1Codec.StringUtil.aI(input.Rx("driver")) : Asn1Codec.StringUtil.aI(input.Rx("provider"));
+            return StringTools.jd(input.Rx("provider")) ? Asn1Codec.StringUtil.aI(input.Rx("driver")) : Asn1Codec.StringUtil.aI(input.Rx("provider"));
         }
         protected internal String GetConnectionString(IOperationContext input) {
             Object value = Asn1Codec.StringUtil.aI(input.Rx("conn"));
@@ -409,7 +409,7 @@ namespace kwo170n {
         }
         /// <summary>
         /// Keys are kept as given, not lower-cased as ResolveTypeMap does. An entry with an empty
-        /// size gets the per-database default from Epn.KZ instead of being dropped.
+        /// size gets the per-database default from StringTools.KZ instead of being dropped.
         /// </summary>
         private nk ResolveSizeMap(int databaseKind, String prefix, IOperationContext input) {
             nk sizes = GetPrefixedValues(input, prefix, false);
@@ -424,12 +424,12 @@ namespace kwo170n {
                     String key = (String) keys.A();
 
                     // Entries whose suffix is empty are skipped entirely.
-                    if(!Epn.jd(key))
+                    if(!StringTools.jd(key))
                     {
                         String size = (String) sizes.K(key);
 
-                        if(Epn.jd(size))
-                            size = Epn.KZ(databaseKind);
+                        if(StringTools.jd(size))
+                            size = StringTools.KZ(databaseKind);
 
                         result.R(key, size);
                     }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static partial class Epn
+	internal static partial class StringTools
 	{
 		/// <summary>
 		/// The text without its trailing whitespace (RTRIM); leading spaces stay.

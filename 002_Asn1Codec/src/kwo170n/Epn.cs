@@ -6,7 +6,7 @@ namespace kwo170n
 	/// <summary>
 	/// String helpers: empty tests, comparisons, paths, joins and lenient number and flag parsing.
 	/// </summary>
-	internal static partial class Epn
+	internal static partial class StringTools
 	{
 		/// <summary>
 		/// The line separator put between joined messages.

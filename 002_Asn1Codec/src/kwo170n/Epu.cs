@@ -122,8 +122,8 @@ namespace kwo170n
         /// <returns>HMAC using ISO-8859-1 character set.</returns>
         public static string a(string key, string data, string algorithm)
         {
-            var s = Epn.RZ(key, "ISO-8859-1");
-            var s2 = Epn.RZ(data, "ISO-8859-1");
+            var s = StringTools.RZ(key, "ISO-8859-1");
+            var s2 = StringTools.RZ(data, "ISO-8859-1");
             return L((byte[])s, (byte[])s2, algorithm);
         }
 
@@ -139,7 +139,7 @@ namespace kwo170n
             String returnValue = "";
             try
             {
-                returnValue = Epn.jI(
+                returnValue = StringTools.jI(
                     r(EnR.Q<string>(algorithm, 269, 306),
                     v(EnR.Q<string>(algorithm, 965, 1018), key), data));
             }

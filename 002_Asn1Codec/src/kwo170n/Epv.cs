@@ -771,7 +771,7 @@ namespace kwo170n
 							}
 							else
 							{
-								column = Epn.jM(column);
+								column = StringTools.jM(column);
 							}
 
 							String value = this.FormatValue(dataTable.pF(i));
@@ -985,7 +985,7 @@ namespace kwo170n
 				CleanupTransactions();
 				newId = "";
 
-				if (Epn.jd(id))
+				if (StringTools.jd(id))
 				{
 					newId = NewTransactionId();
 				}
@@ -1035,7 +1035,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw WrapException("beginTransaction: " + Epn.FK(ex), ex);
+				throw WrapException("beginTransaction: " + StringTools.FK(ex), ex);
 			}
 			finally
 			{
@@ -1086,7 +1086,7 @@ namespace kwo170n
 							RemoveTransaction(transactionId);
 						}
 
-						throw WrapException(Epn.FK(ex), ex);
+						throw WrapException(StringTools.FK(ex), ex);
 					}
 				}
 				finally
@@ -1604,14 +1604,14 @@ namespace kwo170n
 				{
 					try
 					{
-						return Epn.QY(obj_dtCbj, "MM/dd/yyyy HH:mm:ss");
+						return StringTools.QY(obj_dtCbj, "MM/dd/yyyy HH:mm:ss");
 					}
 					catch (Exception)
 					{ }
 
 					try
 					{
-						return Epn.QY(obj_dtCbj, "MM/dd/yyyy");
+						return StringTools.QY(obj_dtCbj, "MM/dd/yyyy");
 					}
 					catch (Exception)
 					{ }
@@ -1619,14 +1619,14 @@ namespace kwo170n
 
 					try
 					{
-						return Epn.QY(obj_dtCbj, "yyyy-MM-dd HH:mm:ss");
+						return StringTools.QY(obj_dtCbj, "yyyy-MM-dd HH:mm:ss");
 					}
 					catch (Exception)
 					{ }
 
 					try
 					{
-						return Epn.QY(obj_dtCbj, "yyyy-MM-dd");
+						return StringTools.QY(obj_dtCbj, "yyyy-MM-dd");
 					}
 					catch (Exception)
 					{
@@ -1635,12 +1635,12 @@ namespace kwo170n
 
 					try
 					{
-						return Epn.QY(obj_dtCbj, "HH:mm:ss");
+						return StringTools.QY(obj_dtCbj, "HH:mm:ss");
 					}
 					catch (Exception)
 					{ }
 
-					return Epn.Fo(obj_dtCbj);
+					return StringTools.Fo(obj_dtCbj);
 
 				}
 				catch (Exception)
@@ -1661,7 +1661,7 @@ namespace kwo170n
 				}
 				try
 				{
-					return Epn.QY(obj_dtCbj, "HH:mm:ss");
+					return StringTools.QY(obj_dtCbj, "HH:mm:ss");
 				}
 				catch (Exception)
 				{
@@ -1855,7 +1855,7 @@ namespace kwo170n
 		/// <param name="pStatementType">语句类型.</param>
 		private void PrepareStatement(EpL conn, String pStatementString, int pStatementType)
 		{
-			if (!Epn.jd(transactionId))
+			if (!StringTools.jd(transactionId))
 			{
 				TransactionEntry entry = FindTransaction(transactionId);
 				if (entry != null)
@@ -1926,7 +1926,7 @@ namespace kwo170n
 								{
 									fields[i] = "column" + (i + 1);
 								}
-								fields[i] = Epn.jM(fields[i]);
+								fields[i] = StringTools.jM(fields[i]);
 							}
 
 							bool first = true;

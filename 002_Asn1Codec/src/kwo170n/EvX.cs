@@ -208,7 +208,7 @@ namespace kwo170n
 					{
 						// The wrapped exception is stored before it is thrown, so later calls see
 						// the same exception.
-						_oSavedException = new ua( "GetProperties", Epn.FK( oException ), oException );
+						_oSavedException = new ua( "GetProperties", StringTools.FK( oException ), oException );
 
 						throw _oSavedException;
 					}
@@ -255,19 +255,19 @@ namespace kwo170n
 
             // Parsing happens only when the string carries this driver's prefix and suffix.
             // Otherwise only the "other" splitting below runs, on an empty map.
-            if ( !Epn.jd( sConnectionString )
-                && ( Epn.jd( GetURLPrefix() ) || sConnectionString.StartsWith( GetURLPrefix() ) )
-                && ( Epn.jd( GetURLSuffix() ) || sConnectionString.EndsWith( GetURLSuffix() ) ) )
+            if ( !StringTools.jd( sConnectionString )
+                && ( StringTools.jd( GetURLPrefix() ) || sConnectionString.StartsWith( GetURLPrefix() ) )
+                && ( StringTools.jd( GetURLSuffix() ) || sConnectionString.EndsWith( GetURLSuffix() ) ) )
             {
                 // The prefix and suffix are removed before the body is handed to the subclass
                 // parser.
-                if ( !Epn.jd( GetURLPrefix() ) )
+                if ( !StringTools.jd( GetURLPrefix() ) )
                     sConnectionString = Ek.n( sConnectionString, GetURLPrefix().Length );
 
-                if ( !Epn.jd( GetURLSuffix() ) )
+                if ( !StringTools.jd( GetURLSuffix() ) )
                     sConnectionString = Ek.M( sConnectionString, 0, sConnectionString.Length - GetURLSuffix().Length );
 
-                if ( !Epn.jd( sConnectionString ) )
+                if ( !StringTools.jd( sConnectionString ) )
                 {
 					try
 					{
@@ -275,7 +275,7 @@ namespace kwo170n
                     }
                     catch ( Exception oException )
 					{
-						throw new ua( "ParseURL", Epn.FK( oException ), oException );
+						throw new ua( "ParseURL", StringTools.FK( oException ), oException );
 					}
 				}
 			}
@@ -303,7 +303,7 @@ namespace kwo170n
 			oParent.lV( "URLSuffix", GetURLSuffix() );
 			oParent.lV( "URLFormat", OnBuildURLFormat( aoProperties ) );
 			oParent.lV( "Capabilities", OnGetCapabilities() );
-			oParent.lV( "IsDynamic", Epn.KC( _bDynamic ) );
+			oParent.lV( "IsDynamic", StringTools.KC( _bDynamic ) );
 
             oParent.IF();
 
@@ -468,7 +468,7 @@ namespace kwo170n
 
 					// The value of an "Other" item is already a fragment of name=value pairs. It
 					// is appended as it is, and a ';' is added only when it lacks one.
-					if ( Epn.Fg( oItem.u, CONST_OTHER ) )
+					if ( StringTools.Fg( oItem.u, CONST_OTHER ) )
 					{
 						oOtherProperties.l( oItem.t );
 
@@ -504,7 +504,7 @@ namespace kwo170n
 					ELE oProperty = aoProperties.p( ii );
                     // Finds this property's prefix at or after the current position. A property
                     // with an empty prefix is taken to start right at the current position.
-                    int iOffset2 = Epn.jd( oProperty.h ) ? iOffset1 : sConnectionString.IndexOf( oProperty.h, iOffset1 );
+                    int iOffset2 = StringTools.jd( oProperty.h ) ? iOffset1 : sConnectionString.IndexOf( oProperty.h, iOffset1 );
 					int iOffset3 = iOffset2 - 1;
 
 					// The first property must begin exactly at the current position. Later ones
@@ -516,7 +516,7 @@ namespace kwo170n
                         // With an empty suffix the end equals the start, which marks the property
                         // as open-ended: its value runs until the next matched prefix or the end
                         // of the string.
-                        iOffset3 = Epn.jd( oProperty.D ) ? iOffset2 : sConnectionString.IndexOf( oProperty.D, iOffset2 + oProperty.h.Length );
+                        iOffset3 = StringTools.jd( oProperty.D ) ? iOffset2 : sConnectionString.IndexOf( oProperty.D, iOffset2 + oProperty.h.Length );
 					}
 
 			        // A property counts as matched only when its end was found at or after its
@@ -536,7 +536,7 @@ namespace kwo170n
 
 						iOffset1 = iOffset2;
 
-						if ( !Epn.jd( oProperty.h ) )
+						if ( !StringTools.jd( oProperty.h ) )
 							iOffset1 += oProperty.h.Length;
 
 						// A found suffix closes the value at once. The position then moves past
@@ -596,7 +596,7 @@ namespace kwo170n
 					oParent.lV( "DisplayName", oProperty.I );
 					oParent.lV( "Name", oProperty.U );
 					oParent.lV( "Description", oProperty.W );
-                    oParent.lV( "Required", Epn.KC( oProperty.b ) );
+                    oParent.lV( "Required", StringTools.KC( oProperty.b ) );
 					oParent.lV( "DefaultValue", oProperty.r );
 
 					if ( oProperty.T != null && oProperty.T.Length > 0 )
@@ -609,7 +609,7 @@ namespace kwo170n
                     oParent.lV( "Suffix", oProperty.D );
                     oParent.lV( "Category", oProperty.e );
                     oParent.lV( "Type", oProperty.y );
-					oParent.lV( "IsPassword", Epn.KC( oProperty.dvv ) );
+					oParent.lV( "IsPassword", StringTools.KC( oProperty.dvv ) );
 
 					oParent.IF();
 				}
@@ -629,7 +629,7 @@ namespace kwo170n
 				{
 	                oConnectionString.l( oProperty.h ).l( '<' ).l( oProperty.U );
 
-					if ( !Epn.jd( oProperty.r ) )
+					if ( !StringTools.jd( oProperty.r ) )
 						oConnectionString.l( '|' ).l( oProperty.r );
 
 					oConnectionString.l( '>' ).l( oProperty.D );
@@ -751,7 +751,7 @@ namespace kwo170n
 			_sLastInsertedIDQuery = oDriverInfo._sLastInsertedIDQuery;
 
 			// Capabilities are added to the existing set, never removed.
-			a oKeys = Epn.Fb<String, bool>( oDriverInfo._ctrlDriverCaps );
+			a oKeys = StringTools.Fb<String, bool>( oDriverInfo._ctrlDriverCaps );
 
 			while ( oKeys.l() )
 				 _ctrlDriverCaps.t( (String)oKeys.A(), true );
@@ -822,7 +822,7 @@ namespace kwo170n
                     // If encryption fails, the plain value is returned after a warning, not an
                     // error.
                     if ( InternalLogService != null )
-                        InternalLogService.lo( "warning", "Unable to encrypt the property [" + sName + "]: " + Epn.FK( oException ) );
+                        InternalLogService.lo( "warning", "Unable to encrypt the property [" + sName + "]: " + StringTools.FK( oException ) );
                 }
             }
 
@@ -841,7 +841,7 @@ namespace kwo170n
                 catch ( Exception oException )
                 {
                     if ( InternalLogService != null )
-                        InternalLogService.lo( "warning", "Unable to decrypt the property [" + sName + "]: " + Epn.FK( oException ) );
+                        InternalLogService.lo( "warning", "Unable to decrypt the property [" + sName + "]: " + StringTools.FK( oException ) );
                 }
             }
 
@@ -877,7 +877,7 @@ namespace kwo170n
                 sValue = oProperty.r;
 
             // The property is left out when it ends up with no value.
-            if ( Epn.jd( sValue ) )
+            if ( StringTools.jd( sValue ) )
                 return null;
 
             // Only password-flagged properties are masked or encrypted, after the default has been
@@ -912,7 +912,7 @@ namespace kwo170n
 				ParseOtherProperties( anOthers, sKeyPrefix, GetOtherProperties( anProperties, sKeyPrefix ) );
 
 				String sOtherPrefix = sKeyPrefix + CONST_OTHER_PREFIX;
-				a oKeys = Epn.Fb<String, String>( anProperties );
+				a oKeys = StringTools.Fb<String, String>( anProperties );
 
 				while ( oKeys.l() )
 				{
@@ -926,7 +926,7 @@ namespace kwo170n
 				{
 					npa oBuilder = new npa();
 
-					oKeys = Epn.Fb<String, String>( anOthers );
+					oKeys = StringTools.Fb<String, String>( anOthers );
 
 					while ( oKeys.l() )
 					{
@@ -942,7 +942,7 @@ namespace kwo170n
 			}
 			catch ( Exception oException )
 			{
-				throw new ua( "buildOther", Epn.FK( oException ) );
+				throw new ua( "buildOther", StringTools.FK( oException ) );
 			}
 
 			return null;
@@ -955,7 +955,7 @@ namespace kwo170n
 
         private void ParseOtherProperties( nn<String, String> anProperties, String sKeyPrefix, String sOtherProperties )
         {
-			if ( !Epn.jd( sOtherProperties ) )
+			if ( !StringTools.jd( sOtherProperties ) )
 			{
                 //
                 // 格式：name=value;
@@ -973,7 +973,7 @@ namespace kwo170n
                 }
 			    catch ( Exception oException )
 			    {
-				    throw new ua( "parseOther", Epn.FK( oException ) );
+				    throw new ua( "parseOther", StringTools.FK( oException ) );
 			    }
 			}
 		}
@@ -1412,12 +1412,12 @@ namespace kwo170n
                                     // Providers already known by class are not added again. An
                                     // already-known SQLite provider only has a connection created
                                     // and closed through its factory.
-                                    if ( Epn.jd( sDriverClass ) || _classDriverInfos.ContainsKey( GetDriverStringKey( "*", CONST_DRIVER_TYPE_ADONET, sDriverClass ) ) )
+                                    if ( StringTools.jd( sDriverClass ) || _classDriverInfos.ContainsKey( GetDriverStringKey( "*", CONST_DRIVER_TYPE_ADONET, sDriverClass ) ) )
                                     {
-                                        if ( Epn.Fg( sDriverClass, CONST_DRIVER_CLASS_SQLITE ) )
+                                        if ( StringTools.Fg( sDriverClass, CONST_DRIVER_CLASS_SQLITE ) )
                                             DbProviderFactories.GetFactory( sDriverClass ).CreateConnection().Close();
                                     }
-                                    else if ( Epn.KI( sDriverClass ).StartsWith( "system.data.cdata." ) )
+                                    else if ( StringTools.KI( sDriverClass ).StartsWith( "system.data.cdata." ) )
                                     {
                                         // Names the provider after the last segment of its class.
                                         // For example, "System.Data.CData.Access" becomes "CData
@@ -1428,11 +1428,11 @@ namespace kwo170n
                                     }
                                     else
                                     {
-                                        EvX oDriverInfo = new EvM( Epn.FI( (String)oDataRow["NAME"], sDriverClass ), sDriverClass );
+                                        EvX oDriverInfo = new EvM( StringTools.FI( (String)oDataRow["NAME"], sDriverClass ), sDriverClass );
 
                                         // MySQL providers found at run time get backtick quoting
                                         // and the LAST_INSERT_ID query.
-                                        if ( Epn.Fg( sDriverClass, CONST_DRIVER_CLASS_MYSQL ) )
+                                        if ( StringTools.Fg( sDriverClass, CONST_DRIVER_CLASS_MYSQL ) )
                                         {
                                             oDriverInfo._oSettings.C = "`{0}`";
                                             oDriverInfo.AddIdentifiableFunction( "LAST_INSERT_ID" );
@@ -1447,7 +1447,7 @@ namespace kwo170n
                             }
                             catch ( Exception oException )
                             {
-                                String sFailMessage = "Initialize providers failed. " + Epn.FK( oException );
+                                String sFailMessage = "Initialize providers failed. " + StringTools.FK( oException );
 
                                 if ( InternalLogService != null )
                                     InternalLogService.In( sFailMessage );
@@ -1511,7 +1511,7 @@ namespace kwo170n
                             }
                             catch ( Exception oException )
                             {
-                                String sFailMessage = "Initialize ODBC failed. " + Epn.FK( oException );
+                                String sFailMessage = "Initialize ODBC failed. " + StringTools.FK( oException );
 
                                 if ( InternalLogService != null )
                                     InternalLogService.In( sFailMessage );
@@ -1533,7 +1533,7 @@ namespace kwo170n
         {
             // Nothing is done for an empty class or an empty key list. An earlier configuration is
             // then kept.
-            if ( Epn.jd( sDriverClass ) || asKeys == null || asKeys.Length <= 0 )
+            if ( StringTools.jd( sDriverClass ) || asKeys == null || asKeys.Length <= 0 )
                 return;
 
             lock ( _syncLoadHelper )
@@ -1545,7 +1545,7 @@ namespace kwo170n
                 {
                     // Empty and duplicate keys are skipped. Each remaining key creates a named
                     // clone of the class entry, if that entry exists.
-                    if ( Epn.jd( sKey ) || asKeyWords.Contains( sKey ) )
+                    if ( StringTools.jd( sKey ) || asKeyWords.Contains( sKey ) )
                         continue;
 
                     asKeyWords.Add( sKey );
@@ -1576,12 +1576,12 @@ namespace kwo170n
             nn<String, EvX> nnDriverInfos = null;
 
 			// The name "other" means no name. "CData MySQL" is looked up as "MySQL".
-			if ( Epn.Fg( sName, CONST_OTHER_KEY ) )
+			if ( StringTools.Fg( sName, CONST_OTHER_KEY ) )
 				sName = null;
-			else if ( Epn.Fg( sName, "CData MySQL" ) )
+			else if ( StringTools.Fg( sName, "CData MySQL" ) )
 				sName = "MySQL";
 
-            if ( !Epn.jd( sName ) && !Epn.jd( sDriverClass ) )
+            if ( !StringTools.jd( sName ) && !StringTools.jd( sDriverClass ) )
             {
                 sDriverStringKey = GetDriverStringKey( sName, iDriverType, sDriverClass );
                 nnDriverInfos = GetDriverInfoHashtable( iDriverType );
@@ -1594,12 +1594,12 @@ namespace kwo170n
                     nnDriverInfos = _classDriverInfos;
                 }
             }
-            else if ( !Epn.jd( sName ) )
+            else if ( !StringTools.jd( sName ) )
             {
                 sDriverStringKey = GetDriverStringKey( sName, iDriverType, "*" );
                 nnDriverInfos = _namedDriverInfos;
             }
-            else if ( !Epn.jd( sDriverClass ) )
+            else if ( !StringTools.jd( sDriverClass ) )
             {
                 sDriverStringKey = GetDriverStringKey( "*", iDriverType, sDriverClass );
                 nnDriverInfos = _classDriverInfos;
@@ -1635,11 +1635,11 @@ namespace kwo170n
         //
         public static int GetDriverType( String sDriverType )
         {
-            if ( Epn.Fg( sDriverType, "JDBC" ) )
+            if ( StringTools.Fg( sDriverType, "JDBC" ) )
                 return CONST_DRIVER_TYPE_JDBC;
-            else if ( Epn.Fg( sDriverType, "ADONET" ) || Epn.Fg( sDriverType, "ADO.NET" ) )
+            else if ( StringTools.Fg( sDriverType, "ADONET" ) || StringTools.Fg( sDriverType, "ADO.NET" ) )
                 return CONST_DRIVER_TYPE_ADONET;
-            else if ( Epn.Fg( sDriverType, "ODBC" ) )
+            else if ( StringTools.Fg( sDriverType, "ODBC" ) )
                 return CONST_DRIVER_TYPE_ODBC;
 
             // Unknown or null text maps to ADO.NET, the default type.
@@ -1763,7 +1763,7 @@ namespace kwo170n
         {
             // Key format is name|type|class, with "*" standing for any. For example,
             // "*|2|System.Data.SqlClient" is the class-only key.
-            return Epn.KI( sDriverName + "|" + iDriverType + "|" + sDriverClass );
+            return StringTools.KI( sDriverName + "|" + iDriverType + "|" + sDriverClass );
         }
 
         //
@@ -1808,11 +1808,11 @@ namespace kwo170n
 								{
 									String sDriverFile = Convert.ToString( ctrlDriverValue.GetValue( "Driver" ) );
 
-									if ( !Epn.jd( sDriverFile ) )
+									if ( !StringTools.jd( sDriverFile ) )
 									{
 										String sDriverClass = null;
 
-                                        String sTemp = Epn.X( sDriverFile ).ToUpper();
+                                        String sTemp = StringTools.X( sDriverFile ).ToUpper();
 
                                         // Known driver files map to an ADO.NET class. Otherwise
                                         // the driver name is searched, and unmatched drivers are
@@ -1841,7 +1841,7 @@ namespace kwo170n
 												sDriverClass = CONST_DRIVER_CLASS_ORACLEMANAGED;
 										}
 
-										if ( !Epn.jd( sDriverClass ) )
+										if ( !StringTools.jd( sDriverClass ) )
 											aoDrivers.Add( new ELF( sDataSource, sDriverName, sDriverClass ) );
 									}
                                 }

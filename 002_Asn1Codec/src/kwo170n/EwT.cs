@@ -65,7 +65,7 @@ namespace kwo170n {
             this.envelope.K.Add(value);
         }
         public void T(string methodName, nk headers, string soapEnvelope, bool inputMessage) {
-            if (Epn.jd(soapEnvelope)) {
+            if (StringTools.jd(soapEnvelope)) {
                 soapEnvelope = "/Envelope";
             }
             S(methodName, headers, soapEnvelope, inputMessage);

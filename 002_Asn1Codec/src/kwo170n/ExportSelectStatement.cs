@@ -16,15 +16,15 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 
 		exportTarget.F = exportStatement.f() as string;
 		string target = exportTarget.F;
-		if (Epn.jd(target))
+		if (StringTools.jd(target))
 		{
 			target = targetTable.y();
 		}
-		if (Epn.jd(target))
+		if (StringTools.jd(target))
 		{
 			target = targetTable.v();
 		}
-		if (Epn.jd(target))
+		if (StringTools.jd(target))
 		{
 			target = targetTable.f();
 		}
@@ -36,7 +36,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 			exportConnection = parts[1];
 		}
 
-		if (!Epn.jd(exportProvider))
+		if (!StringTools.jd(exportProvider))
 		{
 			nTw builder = (nTw)nTw.K(ProcessOptions.A.Q(OptionKey.FQ));
 			// For exports, the inner select statement is rebuilt and used as the query.
@@ -54,7 +54,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 	{
 		IResultCursor source = base.td();
 
-		if (Epn.jd(exportProvider))
+		if (StringTools.jd(exportProvider))
 		{
 			return source;
 		}

@@ -199,7 +199,7 @@ namespace kwo170n
                 rewriter.Apply(b);
                 result = (ERj) rewriter.Result();
             }
-            else if (b is EFR && Epn.Fb("IF", b.f()))
+            else if (b is EFR && StringTools.Fb("IF", b.f()))
             {
                 EFR function = (EFR) b;
                 CloneableList<ERT> arguments = new CloneableList<ERT>();
@@ -223,17 +223,17 @@ namespace kwo170n
                 if (1 == function.K().v() && function.K().u(0) is EFR)
                 {
                     EFR inner = (EFR) function.K().u(0);
-                    if (Epn.Fb("NEGATE", inner.f()))
+                    if (StringTools.Fb("NEGATE", inner.f()))
                     {
                         object operand = inner.K().u(0);
                         // MIN(-x) equals -MAX(x) and MAX(-x) equals -MIN(x), so the aggregate is
                         // swapped and the negation moved outside.
-                        if (Epn.Fb("MIN", function.f()))
+                        if (StringTools.Fb("MIN", function.f()))
                         {
                             function = new EFR("MAX", function.P(), function.K());
                             function.K().D(0, (ERT) operand);
                         }
-                        else if (Epn.Fb("MAX", function.f()))
+                        else if (StringTools.Fb("MAX", function.f()))
                         {
                             function = new EFR("MIN", function.P(), function.K());
                             function.K().D(0, (ERT) operand);

@@ -11,8 +11,8 @@ namespace kwo170n
             else
             {
                 // Either field's name may match the other's alias.
-                forward = (Epn.Fb(source.f(), target.N()));
-                backward = (Epn.Fb(target.f(), source.N()));
+                forward = (StringTools.Fb(source.f(), target.N()));
+                backward = (StringTools.Fb(target.f(), source.N()));
                 same = forward || backward;
             }
             return same;

@@ -240,7 +240,7 @@ namespace kwo170n
 
     private static String NormalizeName(String str)
     {
-      if (!Epn.jd(str))
+      if (!StringTools.jd(str))
       {
         str = nwZ.w(str);
       }
@@ -417,7 +417,7 @@ namespace kwo170n
           }
 
           EgX Expr = (EgX)Row.r();
-          String columnName = (String)Epn.RF(Row.f(), true);
+          String columnName = (String)StringTools.RF(Row.f(), true);
           if (EgC.y == Expr.J())
           {
             // A NULL literal is stored as a "null:"-prefixed marker key set to "true" rather than
@@ -590,7 +590,7 @@ namespace kwo170n
           I = null;
         }
 
-        String columnName = (String)Epn.RF(comparison.O(), true);
+        String columnName = (String)StringTools.RF(comparison.O(), true);
         Object P = null;
         try
         {

@@ -348,7 +348,7 @@ namespace kwo170n
 				}
 				builder.l(key);
 				builder.l("=");
-				builder.l(Epn.jo((string)values.K(key)));
+				builder.l(StringTools.jo((string)values.K(key)));
 			}
 			return nXk.Y<object>(builder, 156, 'Ñ');
 		}
@@ -456,10 +456,10 @@ namespace kwo170n
 			
 			object timeoutValue =
 				_activeParams.Rx("timeout"); 
-			skip = Epn.jd( timeoutValue as string );
+			skip = StringTools.jd( timeoutValue as string );
 			if (!skip)
 			{
-				timeout = Epn.m( 
+				timeout = StringTools.m( 
 					_activeParams, "timeout", "http");
 			}
 
@@ -469,7 +469,7 @@ namespace kwo170n
 			//Proxy auto
 			proxyAuto = _activeParams.Rx("proxy_auto"); 
 
-			skip = !Epn.jd( proxyAuto );
+			skip = !StringTools.jd( proxyAuto );
 			if (!skip)
 			{
 				proxyAuto = "false";
@@ -479,13 +479,13 @@ namespace kwo170n
 				proxyAuto = Http2ConnectionState.T<string>(proxyAuto, 720, '˷');
 			}
 
-			skip = Epn.jd( proxyServer ) ||
+			skip = StringTools.jd( proxyServer ) ||
 					StringEqualsProxy.Q<string , string >( proxyAuto , "true" , 780, 822);
 			
 			if (!skip)
 			{			
 				//Proxy port
-				proxyPort = Epn.m( _activeParams , 
+				proxyPort = StringTools.m( _activeParams , 
 					"proxy_port" , "http" ); 
 
 				//Proxy user
@@ -515,11 +515,11 @@ namespace kwo170n
 
 			SetFirewallServer( fwServ as string );
 			
-			skip = Epn.jd( fwServ as string );
+			skip = StringTools.jd( fwServ as string );
 			if (!skip)
 			{
 				//Firewall port
-				SetFirewallPort( Epn.m( _activeParams , 
+				SetFirewallPort( StringTools.m( _activeParams , 
 					"firewall_port" , "http" ) ); 
 
 				//Firewall user
@@ -537,7 +537,7 @@ namespace kwo170n
 
 
 			tmp = _activeParams.Rx("followredirects");
-			skip = !Epn.jd( (string) tmp );
+			skip = !StringTools.jd( (string) tmp );
 			if (!skip)
 			{
 				//Follow redirects by default.
@@ -564,7 +564,7 @@ namespace kwo170n
 
 			//Set the encoding type
 			encodingType = _activeParams.Rx("enctype");
-			skip = !Epn.jd( encodingType );
+			skip = !StringTools.jd( encodingType );
 			if (!skip)
 			{
 				encodingType = "URL";
@@ -572,7 +572,7 @@ namespace kwo170n
 
 			//Set the HTTP Referer header
 			tmp = _activeParams.Rx("referer");
-			skip = Epn.jd( tmp as string);
+			skip = StringTools.jd( tmp as string);
 			if (!skip)
 			{
 				this.referer = tmp as string;								
@@ -581,23 +581,23 @@ namespace kwo170n
 			//Set the charset
 			object charEncoding = _activeParams.Rx("charset");
 
-			skip = Epn.jd( (string) charEncoding );
+			skip = StringTools.jd( (string) charEncoding );
 			if (!skip)
 			{
 				this.charset = charEncoding as string;
 			}
 
-			skip = Epn.jd( _activeParams.Rx("verbosity"));
+			skip = StringTools.jd( _activeParams.Rx("verbosity"));
 			if (!skip)
 			{
 				this.logFile = _activeParams.Rx("logfile");
-				verbosity = Epn.FK( _activeParams.Rx("verbosity"), 1 );
+				verbosity = StringTools.FK( _activeParams.Rx("verbosity"), 1 );
 				connectionId = _activeParams.Rx("connectionid"); 
 			}
 
 
 			//Use Managed Security API.
-			useManagedSecurityApi = Epn.FV( _activeParams.Rx("UseManagedSecurityAPI"), false) ; 
+			useManagedSecurityApi = StringTools.FV( _activeParams.Rx("UseManagedSecurityAPI"), false) ; 
 		}
 		#endregion Long init function
 
@@ -1360,11 +1360,11 @@ namespace kwo170n
 		/// </summary>
 		public void ApplyData(string value)
 		{ 
-			if ( !Epn.jd( value ) )
+			if ( !StringTools.jd( value ) )
 			{
 				if ( Fwa.K<string, string>(value, "file://", 'Κ', 985) )
 				{		
-					this.data	= Epn.C( Ek.n( value, aR.h<string>("file://", 'Ϣ', '·') ) );
+					this.data	= StringTools.C( Ek.n( value, aR.h<string>("file://", 'Ϣ', '·') ) );
 				}
 				else
 				{

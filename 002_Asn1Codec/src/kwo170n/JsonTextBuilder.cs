@@ -58,7 +58,7 @@ namespace kwo170n
     {
       if (this.state.x)
         this.state.y.l(',');
-      this.state.y.l(quote ? Epn.jn(text) : text);
+      this.state.y.l(quote ? StringTools.jn(text) : text);
       this.state.x = true;
       return this;
     }
@@ -73,7 +73,7 @@ namespace kwo170n
         this.state.y.l(',');
       // After "name:" no comma may precede the value. v then sets the flag again.
       this.state.x = false;
-      this.state.y.l(Epn.jn(name));
+      this.state.y.l(StringTools.jn(name));
       this.state.y.l(':');
       return this;
     }
@@ -113,7 +113,7 @@ namespace kwo170n
     {
       if (value == null)
         return "null";
-      return (value.Length > 0 ? Epn.jn(value) : "\"\"");
+      return (value.Length > 0 ? StringTools.jn(value) : "\"\"");
     }
   }
 }

@@ -370,7 +370,7 @@ namespace kwo170n {
 				fgf.lV("ssl:subject", certInfo.w);
 				fgf.lV("ssl:serialnum", certInfo.j);
 			}
-			flag = (Epn.jd(fgf.Rx("")) || !EBn.a(fgf.Rx(""))) || fge == null;
+			flag = (StringTools.jd(fgf.Rx("")) || !EBn.a(fgf.Rx(""))) || fge == null;
 			if (!flag)
 			{
 				for (int index = 0; index < fge.R(); index++)
@@ -408,7 +408,7 @@ namespace kwo170n {
 		{
 			try
 			{
-				bool flag = !Epn.jd(logFile);
+				bool flag = !StringTools.jd(logFile);
 				if (flag)
 				{
 					object logger = ELu.O(logFile);
@@ -418,8 +418,8 @@ namespace kwo170n {
 						((ELu) logger).P(4, "User Authorized SSL Cert: [{0}] Server Cert: [{1}] Accepted: {2}", new string[]
 						{
 							sslCert,
-							Epn.uF(serverCert),
-							Epn.KC(accepted)
+							StringTools.uF(serverCert),
+							StringTools.KC(accepted)
 						});
 					}
 				}
@@ -513,7 +513,7 @@ namespace kwo170n {
 							if (flag)
 							{
 								byte[] expectedBytes = (byte[]) EFY.L <System.Text.Encoding, string>(new System.Text.ASCIIEncoding(), (string) jO.G <string, string, string>((string) jO.G <string, string, string>(expected, " ", string.Empty, 968, 'ϗ'), "\r\n", string.Empty, 468, 'ǋ'), 897, 995);
-								byte[] serverBytes = (byte[]) EFY.L <System.Text.Encoding, string>(new System.Text.ASCIIEncoding(), (string) jO.G <string, string, string>((string) jO.G <string, string, string>(Epn.up(serverCert), " ", string.Empty, 155, '\u0084'), "\r\n", string.Empty, 651, 'ʔ'), 288, 322);
+								byte[] serverBytes = (byte[]) EFY.L <System.Text.Encoding, string>(new System.Text.ASCIIEncoding(), (string) jO.G <string, string, string>((string) jO.G <string, string, string>(StringTools.up(serverCert), " ", string.Empty, 155, '\u0084'), "\r\n", string.Empty, 651, 'ʔ'), 288, 322);
 								accepted = true;
 								flag = expectedBytes.Length == serverBytes.Length;
 								if (!flag)
@@ -580,7 +580,7 @@ namespace kwo170n {
 		{
 			try
 			{
-				bool flag = !Epn.jd(fgf.Rx("showlog"));
+				bool flag = !StringTools.jd(fgf.Rx("showlog"));
 				if (flag)
 				{
 					flag = EBn.a(fgf.Rx("showlog"));
@@ -638,11 +638,11 @@ namespace kwo170n {
 			try
 			{
 				object logFile = fgf.Rx("logfile");
-				bool flag = !Epn.jd((string) logFile);
+				bool flag = !StringTools.jd((string) logFile);
 				if (flag)
 				{
 					object logger = ELu.O((string) logFile);
-					flag = !Epn.jd(fgf.Rx("connectionid"));
+					flag = !StringTools.jd(fgf.Rx("connectionid"));
 					if (flag)
 					{
 						((ELu) logger).P(5, "[Connection {0}] [SSLStatus]: {1}", new string[]
@@ -669,9 +669,9 @@ namespace kwo170n {
 		public void i(IOperationContext settings)
 		{
 			object logfile = settings.Rx("logfile");
-			int verbosity = Epn.FK(settings.Rx("verbosity"), 1);
+			int verbosity = StringTools.FK(settings.Rx("verbosity"), 1);
 			object logger = null;
-			bool flag = verbosity > 1 && !Epn.jd(logfile as string);
+			bool flag = verbosity > 1 && !StringTools.jd(logfile as string);
 			if (flag)
 			{
 				logger = ELu.f((string) logfile, verbosity, (string) null);

@@ -19,7 +19,7 @@ namespace kwo170n
 		/// <returns></returns>
 		public string Iq()
 		{
-			return "<mirorel:info title='[rss:attr | " + Epn.FA(this) +"(value[, ifcontains][, ifnotcontains])]' desc='Returns true (or ifcontains) if the attribute value contains the parameter value, false (or ifnotcontains) otherwise.'><ns prefix=String         name=http://www.vendor.example/formatters/string /><input name='value' desc='The string to find from the attribute value.' required='true' /><input name='ifcontains'    desc='The optional value returned if the attribute value contains the parameter value.' default='true'  /><input name='ifnotcontains' desc='The optional value returned if the attribute value does not contain the parameter value.' default='false' /><output desc='The string true/false or ifcontains/ifnotcontains as described.'/></mirorel:info>";
+			return "<mirorel:info title='[rss:attr | " + StringTools.FA(this) +"(value[, ifcontains][, ifnotcontains])]' desc='Returns true (or ifcontains) if the attribute value contains the parameter value, false (or ifnotcontains) otherwise.'><ns prefix=String         name=http://www.vendor.example/formatters/string /><input name='value' desc='The string to find from the attribute value.' required='true' /><input name='ifcontains'    desc='The optional value returned if the attribute value contains the parameter value.' default='true'  /><input name='ifnotcontains' desc='The optional value returned if the attribute value does not contain the parameter value.' default='false' /><output desc='The string true/false or ifcontains/ifnotcontains as described.'/></mirorel:info>";
 		}
 	
 		/// <summary>
@@ -36,7 +36,7 @@ namespace kwo170n
 			// The value to search for is required; the two return values are optional.
 			if (parameters.Length < 1)
 			{
-				throw new ua(Epn.FA(this), "You must set at least one parameter.");
+				throw new ua(StringTools.FA(this), "You must set at least one parameter.");
 			}
 
 			if (parameters.Length > 1)

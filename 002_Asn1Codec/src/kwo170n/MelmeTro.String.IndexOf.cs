@@ -18,7 +18,7 @@ namespace kwo170n
 		/// </summary>
 		public string Iq()
 		{
-			return "<mirorel:info title='[rss:attr | " + Epn.FA(this) +"(substring[, integer_startindex]) ]' desc='Returns the lowest zero-based index at which the substring is found in the attribute value.'><ns prefix=String         name=http://www.vendor.example/formatters/string /><input name='substring' desc='The string to search for in the attribute value.' required='true' /><input name='startindex' desc='The optional index at which to start the search.' default='0' /><output desc='The index at which the substring is found.  If the substring is not found, -1 is returned.'/></mirorel:info>";
+			return "<mirorel:info title='[rss:attr | " + StringTools.FA(this) +"(substring[, integer_startindex]) ]' desc='Returns the lowest zero-based index at which the substring is found in the attribute value.'><ns prefix=String         name=http://www.vendor.example/formatters/string /><input name='substring' desc='The string to search for in the attribute value.' required='true' /><input name='startindex' desc='The optional index at which to start the search.' default='0' /><output desc='The index at which the substring is found.  If the substring is not found, -1 is returned.'/></mirorel:info>";
 		}
 
 		/// <summary>
@@ -31,18 +31,18 @@ namespace kwo170n
 		{
 			if (parameters.Length < 1)
 			{
-				throw new ua(Epn.FA(this), "You must set at least one parameter.");
+				throw new ua(StringTools.FA(this), "You must set at least one parameter.");
 			}
 
 			// A missing start index counts as 0.
-			int startIndex = parameters.Length > 1 ? Epn.FK(parameters[1], 0) : 0;
+			int startIndex = parameters.Length > 1 ? StringTools.FK(parameters[1], 0) : 0;
 			// The start index is clamped between 0 and the value length minus one, so for "abc" a
 			// start of 9 becomes 2.
 			startIndex = MathMinProxy.j(startIndex, aR.h<string>(value, '\u0358', '\u033D') - 1, 418, 464);
 			startIndex = System.Math.Max(startIndex, 0);
 
 			// Not finding the substring gives "-1".
-			return Epn.KZ(value.IndexOf(parameters[0], startIndex));
+			return StringTools.KZ(value.IndexOf(parameters[0], startIndex));
 		}
 	}
 }

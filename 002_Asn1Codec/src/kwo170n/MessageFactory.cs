@@ -19,7 +19,7 @@ namespace kwo170n
 		private static string Format(string format, object[] args)
 		{
 			string result = "";
-			if (!Epn.jd(format))
+			if (!StringTools.jd(format))
 			{
 				result = string.Format(format, args);
 			}
@@ -52,11 +52,11 @@ namespace kwo170n
 		public static ua CreateMessage(ILocalizer localizer, string code, string token, Exception exception, object[] args)
 		{
 			string localizedString = MessageFactory.GetLocalizedString(localizer, token, args);
-			// With an exception, the text from Epn.Fj is also passed to S on the result.
+			// With an exception, the text from StringTools.Fj is also passed to S on the result.
 			ua result = new ua(code, localizedString, exception);
 			if (exception != null)
 			{
-				result.S(Epn.Fj(exception));
+				result.S(StringTools.Fj(exception));
 			}
 			return result;
 		}

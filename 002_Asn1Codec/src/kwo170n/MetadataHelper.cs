@@ -206,7 +206,7 @@ namespace kwo170n
 
 			// Required string columns get their size capped by a configured maximum, or by 255
 			// when none is set; precision is then held no larger than the size.
-			if (isRequired && Epn.Fb("string", dataType))
+			if (isRequired && StringTools.Fb("string", dataType))
 			{
 				int maxLength = ProcessOptions.A.v(OptionKey.Fs);
 				if (maxLength > 0)
@@ -226,12 +226,12 @@ namespace kwo170n
 
 			bool isKey;
 			if (isKeyText != null)
-				isKey = Epn.FV(isKeyText, false);
+				isKey = StringTools.FV(isKeyText, false);
 			else
 				isKey = isRequired ? isReadOnly : false;
 
 			// The full name has the form "[table][column]", e.g. "[Orders][Id]".
-			string fullName = Epn.RO("[{0}][{1}]", new string[] { tableName, columnName });
+			string fullName = StringTools.RO("[{0}][{1}]", new string[] { tableName, columnName });
 			return new ColumnDescription(ordinalPosition, fullName, catalogName, schemaName, tableName, tableName, columnName, columnName, type, encoding, columnSize, numericPrecision, numericScale, nSY.ep(type, dataType), isUniqueColumn, isKey, hasValuesContraint, isNullable, isReadOnly, isRequired, isAutoIncrement, description, defaultValue, dataObject);
 		}
 
@@ -242,10 +242,10 @@ namespace kwo170n
 		{
 			// The schema is preferred and the catalog used only when the schema is empty; an alias
 			// likewise replaces the table name.
-			string prefix = Epn.jd(schemaName) ? catalogName : schemaName;
-			string name = Epn.jd(aliasName) ? tableName : aliasName;
+			string prefix = StringTools.jd(schemaName) ? catalogName : schemaName;
+			string name = StringTools.jd(aliasName) ? tableName : aliasName;
 
-			return Epn.RO("[{0}][{1}]", new string[] { prefix, name });
+			return StringTools.RO("[{0}][{1}]", new string[] { prefix, name });
 		}
 
 		/// <summary>
@@ -280,7 +280,7 @@ namespace kwo170n
 			}
 			// A missing type name is treated as string so the defaults lookup below always has a
 			// type.
-			if (Epn.jd(dataType))
+			if (StringTools.jd(dataType))
 			{
 				dataType = "string";
 			}
@@ -306,7 +306,7 @@ namespace kwo170n
 			int length = aR.h<string>(typeName, 'Ç', '¢');
 			// Only names of more than six characters that start with "binary" carry an encoding;
 			// others return 0.
-			if (length <= 6 || !Epn.Fb("binary", Ek.M(typeName, 0, 6))) return 0;
+			if (length <= 6 || !StringTools.Fb("binary", Ek.M(typeName, 0, 6))) return 0;
 
 			// A suffix after the seventh character picks RAW (2), STREAM (3) or BASE64 (1); no
 			// suffix or an unknown one falls back to 1.
@@ -393,8 +393,8 @@ namespace kwo170n
 		public static int GetStringDataType(string text)
 		{
 			// Decimal and double text both map to 6 and all other text to 0.
-			if (Epn.Fb("decimal", text)
-				|| Epn.Fb("double", text))
+			if (StringTools.Fb("decimal", text)
+				|| StringTools.Fb("double", text))
 			{
 				return 6;
 			}
@@ -478,7 +478,7 @@ namespace kwo170n
 					PseudoColumn column = enumerator.i;
 					// Entries keyed "*" apply to every table as well as those keyed by this
 					// table's name.
-					if (Epn.Fb(tableName, column.Value) || StringEqualsProxy.Q<string, string>(column.Value, "*", 774, 828))
+					if (StringTools.Fb(tableName, column.Value) || StringEqualsProxy.Q<string, string>(column.Value, "*", 774, 828))
 					{
 						result.Add(column);
 					}
@@ -495,12 +495,12 @@ namespace kwo170n
 		public static ng<PseudoColumn> ParsePseudoColumns(string pseudoColumns)
 		{
 			var result = new ng<PseudoColumn>();
-			if (Epn.jd(pseudoColumns))
+			if (StringTools.jd(pseudoColumns))
 			{
 				return result;
 			}
 
-			string[] entries = Epn.lZ(pseudoColumns, true, new string(PseudoColumnSeparators));
+			string[] entries = StringTools.lZ(pseudoColumns, true, new string(PseudoColumnSeparators));
 			foreach (var entry in entries)
 			{
 				string[] pair = Ek.C(entry, "=");
@@ -524,7 +524,7 @@ namespace kwo170n
 					return result;
 				}
 
-				string[] columnNames = Epn.RN(pair[1], ',');
+				string[] columnNames = StringTools.RN(pair[1], ',');
 				foreach (var col in columnNames)
 				{
 					PseudoColumnType columnType;
@@ -565,7 +565,7 @@ namespace kwo170n
 			var table = query.nk() as EgF;
 			// Only a query on a named table is checked; otherwise the count stays 0 and the result
 			// is true only for an empty column array.
-			if (table != null && !Epn.jd(table.f()))
+			if (table != null && !StringTools.jd(table.f()))
 			{
 				try
 				{
@@ -622,7 +622,7 @@ namespace kwo170n
 				while (enumerator.MoveNext())
 				{
 					ERj column = enumerator.i;
-					if (Epn.Fb(column.f(), name))
+					if (StringTools.Fb(column.f(), name))
 					{
 						return true;
 					}
@@ -646,7 +646,7 @@ namespace kwo170n
 			}
 
 			string tableColumnsScript = "sys_tablecolumns.rsd";
-			string tableColumnsPath = Epn.T(scriptLocation, tableColumnsScript);
+			string tableColumnsPath = StringTools.T(scriptLocation, tableColumnsScript);
 
 			if (tableName != null && aR.h<string>(tableName, 'Ƀ', 'Ȧ') > 0)
 			{
@@ -657,13 +657,13 @@ namespace kwo170n
 				string tableScriptPath = "";
 				try
 				{
-					tableScriptPath = Epn.T(scriptLocation, tableScript);
+					tableScriptPath = StringTools.T(scriptLocation, tableScript);
 				}
 				catch (Exception)
 				{
 				}
 
-				if ((aR.h<string>(tableScriptPath, 'ĸ', 'ŝ') > 0 && Epn.Kj(tableScriptPath)) || resources.B(tableScript))
+				if ((aR.h<string>(tableScriptPath, 'ĸ', 'ŝ') > 0 && StringTools.Kj(tableScriptPath)) || resources.B(tableScript))
 				{
 					return nYE.j;
 				}
@@ -671,9 +671,9 @@ namespace kwo170n
 
 			// With no script location only the embedded column script is checked, since no file
 			// path can be built.
-			if (!Epn.jd(scriptLocation))
+			if (!StringTools.jd(scriptLocation))
 			{
-				if (Epn.Kj(tableColumnsPath) || resources.B(tableColumnsScript))
+				if (StringTools.Kj(tableColumnsPath) || resources.B(tableColumnsScript))
 					return nYE.K;
 			}
 			else if (resources.B(tableColumnsScript))
@@ -689,9 +689,9 @@ namespace kwo170n
 		public static bool HasDataScript(string scriptLocation, FOg resources)
 		{
 			string dataScript = "sys_data.rsd";
-			string dataScriptPath = Epn.T(scriptLocation, dataScript);
+			string dataScriptPath = StringTools.T(scriptLocation, dataScript);
 
-			if (!Epn.jd(scriptLocation) && Epn.Kj(dataScriptPath))
+			if (!StringTools.jd(scriptLocation) && StringTools.Kj(dataScriptPath))
 			{
 				return true;
 			}
@@ -708,7 +708,7 @@ namespace kwo170n
 					PseudoColumn v = enumerator.i;
 					// Only a table-type entry naming this table turns on dynamic mode; a "*" value
 					// never does.
-					if (Epn.Fb(v.ColumnName, tbName) &&
+					if (StringTools.Fb(v.ColumnName, tbName) &&
 						v.ColumnType == PseudoColumnType.table &&
 							!(v.Value == "*"))
 					{
@@ -725,32 +725,32 @@ namespace kwo170n
 
 		public static bool IsSubTable(string tableName)
 		{
-			// These are the built-in "sys_" tables; names are compared through Epn.Fb, as
+			// These are the built-in "sys_" tables; names are compared through StringTools.Fb, as
 			// elsewhere in this class.
-			bool isSubtable = Epn.Fb(CatalogsTable, tableName)
-							  || Epn.Fb(SchemasTable, tableName)
-							  || Epn.Fb(TablesTable, tableName)
-							  || Epn.Fb(ViewsTable, tableName)
-							  || Epn.Fb(TablesViewsTable, tableName)
-							  || Epn.Fb(TableColumnsTable, tableName)
-							  || Epn.Fb(ViewColumnsTable, tableName)
-							  || Epn.Fb(ProceduresTable, tableName)
-							  || Epn.Fb(ProcedureParametersTable, tableName)
-							  || Epn.Fb(KeyColumnsTable, tableName)
-							  || Epn.Fb(ConnectionPropsTable, tableName)
-							  || Epn.Fb(ConnectionPropertiesTable, tableName)
-							  || Epn.Fb(SqlInfoTable, tableName)
-							  || Epn.Fb(QueryStatsTable, tableName)
-							  || Epn.Fb(OptionsTable, tableName)
-							  || Epn.Fb(IdentityTable, tableName)
-							  || Epn.Fb(IndexesTable, tableName)
-							  || Epn.Fb(CallTable, tableName)
-							  || Epn.Fb(SpsTable, tableName)
-							  || Epn.Fb(SpParamsTable, tableName)
-							  || Epn.Fb(DataSystemTable, tableName)
-							  || Epn.Fb(TransactionTable, tableName)
-							  || Epn.Fb(ConnectTable, tableName)
-							  || Epn.Fb(DisconnectTable, tableName);
+			bool isSubtable = StringTools.Fb(CatalogsTable, tableName)
+							  || StringTools.Fb(SchemasTable, tableName)
+							  || StringTools.Fb(TablesTable, tableName)
+							  || StringTools.Fb(ViewsTable, tableName)
+							  || StringTools.Fb(TablesViewsTable, tableName)
+							  || StringTools.Fb(TableColumnsTable, tableName)
+							  || StringTools.Fb(ViewColumnsTable, tableName)
+							  || StringTools.Fb(ProceduresTable, tableName)
+							  || StringTools.Fb(ProcedureParametersTable, tableName)
+							  || StringTools.Fb(KeyColumnsTable, tableName)
+							  || StringTools.Fb(ConnectionPropsTable, tableName)
+							  || StringTools.Fb(ConnectionPropertiesTable, tableName)
+							  || StringTools.Fb(SqlInfoTable, tableName)
+							  || StringTools.Fb(QueryStatsTable, tableName)
+							  || StringTools.Fb(OptionsTable, tableName)
+							  || StringTools.Fb(IdentityTable, tableName)
+							  || StringTools.Fb(IndexesTable, tableName)
+							  || StringTools.Fb(CallTable, tableName)
+							  || StringTools.Fb(SpsTable, tableName)
+							  || StringTools.Fb(SpParamsTable, tableName)
+							  || StringTools.Fb(DataSystemTable, tableName)
+							  || StringTools.Fb(TransactionTable, tableName)
+							  || StringTools.Fb(ConnectTable, tableName)
+							  || StringTools.Fb(DisconnectTable, tableName);
 			return isSubtable;
 		}
 
@@ -823,7 +823,7 @@ namespace kwo170n
 					}
 				}
 
-				if (Epn.Fb(columnName, name)) return;
+				if (StringTools.Fb(columnName, name)) return;
 			}
 
 			// Reached only when neither the table columns nor any row entry matched.

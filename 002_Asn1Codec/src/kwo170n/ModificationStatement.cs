@@ -148,7 +148,7 @@ private ng<IScriptItem> ReadRows(IResultCursor data)
 				{
 					text = nXk.Y<object>(value, 898, 'Ϗ');
 				}
-				row.xz(Epn.jM((string)name), text);
+				row.xz(StringTools.jM((string)name), text);
 			}
 			rows.Add(row);
 		}
@@ -193,11 +193,11 @@ private string GetMessage(IScriptItem row)
 	string success = row.YY("Success");
 	string errorMessage = row.YY("ErrorMessage");
 	string errorStatusCode = row.YY("ErrorStatusCode");
-	if (Epn.Fb("false", success) || !Epn.jd(errorMessage))
+	if (StringTools.Fb("false", success) || !StringTools.jd(errorMessage))
 	{
 		// Example: status "404" with message "Not found" gives "404:Not found". A failed row with
 		// no status code gives "FAILED".
-		message = Epn.jd(errorStatusCode) ? "FAILED" : RvB.J<string, string, string>(errorStatusCode, ":", errorMessage, '˛', 749);
+		message = StringTools.jd(errorStatusCode) ? "FAILED" : RvB.J<string, string, string>(errorStatusCode, ":", errorMessage, '˛', 749);
 	}
 	return message;
 }

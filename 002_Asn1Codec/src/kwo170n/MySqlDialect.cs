@@ -173,10 +173,10 @@ namespace kwo170n
         {
             // Doubling is only done when the identifier is non-empty and holds a backtick; "a`b"
             // becomes `a``b`.
-            bool tf = (Epn.jd(identifier) || (EMd.V<string>(identifier, '`', '\u02FF', 690) == -1));
+            bool tf = (StringTools.jd(identifier) || (EMd.V<string>(identifier, '`', '\u02FF', 690) == -1));
             if (tf == false)
             {
-                identifier = Epn.Kx(identifier,"`","``");
+                identifier = StringTools.Kx(identifier,"`","``");
             }
             object newHolder = pc();
             string FORMAT = newHolder as string;

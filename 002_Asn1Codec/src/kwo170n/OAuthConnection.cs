@@ -95,7 +95,7 @@ namespace kwo170n
             if (argConfig != null)
             {
                 ad_o.t = (IScriptItem)argConfig.IM();
-                Epn.KJ(argConfig.Ib(), ad_o.t, false);
+                StringTools.KJ(argConfig.Ib(), ad_o.t, false);
             }
             // Reset sets the defaults that were just assigned, and also empties the key, secret,
             // token and callback.
@@ -503,7 +503,7 @@ namespace kwo170n
             {
                 try
                 {
-                    return Epn.FV(ad_o.t.YY("hiderequestfromlogfile"), false);
+                    return StringTools.FV(ad_o.t.YY("hiderequestfromlogfile"), false);
                 }
                 catch (Exception)
                 {
@@ -584,7 +584,7 @@ namespace kwo170n
             // added, so optional fields such as an empty token are left out.
             if (this.FindParameter(argName, true) < 0)
             {
-                if (!Epn.jd(argValue))
+                if (!StringTools.jd(argValue))
                 {
                     ((ArrayList)ad_o.Y).Add(new EQu(argName, argValue));
                 }
@@ -595,7 +595,7 @@ namespace kwo170n
         private string QuoteParameter(string name, string value)
         {
             // A null or empty name or value gives an empty string, so that pair is left out.
-            if (Epn.jd(name) || (Epn.jd(value)))
+            if (StringTools.jd(name) || (StringTools.jd(value)))
             {
                 return "";
             }
@@ -647,7 +647,7 @@ namespace kwo170n
         // Splits a delimited string and adds the parts to the results
         private void SplitList(string argDelimitedList, string argSeperator, p argResults)
         {
-            string[] k = (string[])Epn.RY(argDelimitedList, argSeperator);
+            string[] k = (string[])StringTools.RY(argDelimitedList, argSeperator);
 
             if (k != null)
             {
@@ -742,7 +742,7 @@ namespace kwo170n
             }
 
             // A form encoded body takes part in the signature
-            if (!Epn.jd(_reqbody) && !Epn.jd(_contentType))
+            if (!StringTools.jd(_reqbody) && !StringTools.jd(_contentType))
             {
                 if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(_contentType, 117, 'R'), "application/x-www-form-urlencoded", 15, 53))
                 {
@@ -783,7 +783,7 @@ namespace kwo170n
                 {
                     // "+" is rewritten as "%20" before the final encoding, so a space is signed
                     // the same whether it was encoded as "+" or "%20".
-                    paramString.l(Epn.Kx((string)pairs.c(i), "+", "%20"));
+                    paramString.l(StringTools.Kx((string)pairs.c(i), "+", "%20"));
                     if (i != pairs.R() - 1)
                     {
                         paramString.l('&');
@@ -808,13 +808,13 @@ namespace kwo170n
             AddOauthParameter("oauth_timestamp", Ega.K<object, object>("", (object)Timestamp, '0', 'O'));
             // Each call adds a fresh nonce and timestamp only when none is already in the list, so
             // reusing the instance without clearing the parameters resends the old ones.
-            AddOauthParameter("oauth_nonce", Epn.S());
+            AddOauthParameter("oauth_nonce", StringTools.S());
 
             string tokenSecret = TokenSecret;
             // "+" is escaped before the decode so a literal plus in the secret survives as a plus
             // and is not turned into a space.
             string urlEncodedTokenSecret =
-                Epn.FZ(Epn.jY(tokenSecret.Replace("+", "%2B")), true);
+                StringTools.FZ(StringTools.jY(tokenSecret.Replace("+", "%2B")), true);
 
             if (_signaturemethod == SIGNATURE_METHOD_PLAINTEXT)
             {
@@ -824,18 +824,18 @@ namespace kwo170n
             }
             else
             {
-                byte[] bdFormPayload = Epn.ur(BuildBaseString(method, url));
+                byte[] bdFormPayload = StringTools.ur(BuildBaseString(method, url));
 
                 if (_signaturemethod == SIGNATURE_METHOD_HMAC_SHA1)
                 {
                     byte[] hmac_key =
-                      Epn.ur(
+                      StringTools.ur(
                         RvB.J<string, string, string>(ConsumerSecret, "&", urlEncodedTokenSecret, '˲', 708));
 
                     try
                     {
                         AddOauthParameter("oauth_signature",
-                        Epn.uF(
+                        StringTools.uF(
                             EQQ.K(EnR.Q<string>("SHA1", ERR_HMAC_SIGNATURE_NOT_AVAILABLE, 793),
                                 EQQ.w(EnR.Q<string>("SHA1", 143, 176), hmac_key),
                                 bdFormPayload)));
@@ -859,7 +859,7 @@ namespace kwo170n
                         rsasign.E(CertStore);
                         rsasign.tP(CertStoreType);
                         rsasign.a(CertStorePassword);
-                        rsasign.tu(Epn.FI(CertSubject, "*"));
+                        rsasign.tu(StringTools.FI(CertSubject, "*"));
                         rsasign.De();
 
                         signature = rsasign.OB();
@@ -867,7 +867,7 @@ namespace kwo170n
 
                     try
                     {
-                        AddOauthParameter("oauth_signature", Epn.uF(signature));
+                        AddOauthParameter("oauth_signature", StringTools.uF(signature));
                     }
                     catch (Exception)
                     {
@@ -945,7 +945,7 @@ namespace kwo170n
         {
             // Only a value that both starts and ends with a double quote is stripped, so "\"abc\""
             // becomes "abc". A lone quote, one character long, is stripped to an empty string.
-            if (!Epn.jd(argBearer) && Fwa.K<string, string>(argBearer, "\"", '\u008F', 204) && FRC.F<string, string>(argBearer, "\"", 629, 591))
+            if (!StringTools.jd(argBearer) && Fwa.K<string, string>(argBearer, "\"", '\u008F', 204) && FRC.F<string, string>(argBearer, "\"", 629, 591))
             {
                 return Ek.M(argBearer, 1, argBearer.Length - 1);
             }
@@ -957,7 +957,7 @@ namespace kwo170n
         {
             // With no body there is nothing to parse, so the original error surfaces before the
             // parameter list is touched.
-            if (ex != null && Epn.jd(responseBody))
+            if (ex != null && StringTools.jd(responseBody))
                 throw ex;
 
             ((ArrayList)ad_o.Y).Clear();
@@ -991,7 +991,7 @@ namespace kwo170n
             else
             {
                 // Decode the responseBody into a param list
-                responseBody = Epn.jY(responseBody);
+                responseBody = StringTools.jY(responseBody);
                 p parsedresponseBody = new p();
                 SplitList(responseBody, "&", parsedresponseBody);
                 p pair = new p();
@@ -1010,7 +1010,7 @@ namespace kwo170n
                         pair.Add(Ek.M(item, 0, eq));
                         pair.Add(Ek.n(item, eq + 1));
                     }
-                    else if (!Epn.jd(item))
+                    else if (!StringTools.jd(item))
                     {
                         pair.Add(item);
                         pair.Add("");
@@ -1133,7 +1133,7 @@ namespace kwo170n
 
             if (useClientCredentials)
             {
-                string basicAuth = TwoPartConcatProxy.B<string, string>("Basic ", Epn.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'Ơ', 406)), '\u0094', 132);
+                string basicAuth = TwoPartConcatProxy.B<string, string>("Basic ", StringTools.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'Ơ', 406)), '\u0094', 132);
                 http.dl(basicAuth);
 
                 // Choosing client credentials overrides any grant type set earlier, on this
@@ -1143,7 +1143,7 @@ namespace kwo170n
 
             http.dr(new EQa());
 
-            if (Epn.jd(_reqbody) == false)
+            if (StringTools.jd(_reqbody) == false)
             {
                 http.dd(_reqbody);
                 http.dy(_contentType);
@@ -1161,7 +1161,7 @@ namespace kwo170n
                 }
             }
 
-            if (Epn.jd(argUrl))
+            if (StringTools.jd(argUrl))
             {
                 throw EQC.g("OAuthException", "No access token URL specified.", new object[0]);
             }
@@ -1169,17 +1169,17 @@ namespace kwo170n
             if (_oauthversion == OAUTH_VERSION_1)
             {
                 //Hold on to the verifier string.
-                if (Epn.jd(code) == false)
+                if (StringTools.jd(code) == false)
                 {
                     AddOauthParameter("oauth_verifier", code);
                 }
 
-                if (Epn.jd(ad_o.K))
+                if (StringTools.jd(ad_o.K))
                 {
                     throw EQC.g("OAuthException", "No client Id specified in ClientId property.", new object[0]);
                 }
 
-                if (Epn.jd(ad_o.H))
+                if (StringTools.jd(ad_o.H))
                 {
                     throw EQC.g("OAuthException", "No client secret specified in ClientSecret property.", new object[0]);
                 }
@@ -1210,7 +1210,7 @@ namespace kwo170n
 
                         if (_grantType == OAUTH_GRANT_TYPE_AUTHORIZATION_CODE)
                         {
-                            if (Epn.jd(code))
+                            if (StringTools.jd(code))
                             {
                                 throw EQC.g("OAuthException", "No AuthorizationCode specified.", new object[0]);
                             }
@@ -1235,7 +1235,7 @@ namespace kwo170n
                         {
                             //Adding code must come after hash
                             AddOauthParameter("code", code);
-                            if (Epn.jd(CallbackUrl))
+                            if (StringTools.jd(CallbackUrl))
                             {
                                 AddOauthParameter("redirect_uri", "urn:ietf:wg:oauth:2.0:oob");
                             }
@@ -1248,7 +1248,7 @@ namespace kwo170n
                         {
                             if (_grantType == OAUTH_GRANT_TYPE_REFRESH)
                             {
-                                if (Epn.jd(refreshToken))
+                                if (StringTools.jd(refreshToken))
                                 {
                                     throw EQC.g("OAuthException", "RefreshToken is required to refresh the access token.", new object[0]);
                                 }
@@ -1372,7 +1372,7 @@ namespace kwo170n
 
             // For URL placement the parameters are appended after "?", or after "&" when the URL
             // already holds a query.
-            if (ad_o.g == OAUTH_TOKENPLACEMENT_URL && !Epn.jd(url))
+            if (ad_o.g == OAUTH_TOKENPLACEMENT_URL && !StringTools.jd(url))
             {
                 sb.l(url);
                 sb.l(EMd.V<string>(url, '?', 'Υ', 1000) < 0 ? '?' : '&');
@@ -1408,22 +1408,22 @@ namespace kwo170n
 
         public void GetRequestToken(string url)
         {
-            if (Epn.jd(ad_o.K))
+            if (StringTools.jd(ad_o.K))
             {
                 throw EQC.g("OAuthException", "No client Id specified in ClientId property.", new object[0]);
             }
 
-            if (Epn.jd(ad_o.H))
+            if (StringTools.jd(ad_o.H))
             {
                 throw EQC.g("OAuthException", "No client secret specified in ClientSecret property.", new object[0]);
             }
 
-            if (Epn.jd(url))
+            if (StringTools.jd(url))
             {
                 throw EQC.g("OAuthException", "No request token URL specified.", new object[0]);
             }
 
-            if (Epn.jd(CallbackUrl))
+            if (StringTools.jd(CallbackUrl))
             {
                 AddOauthParameter("oauth_callback", "oob");
             }
@@ -1453,7 +1453,7 @@ namespace kwo170n
         ///<param name="additionalHTTPheaders">Name-Value pairs to add to the url instead of the OAuth parameters</param>
         public string Get(string url, nk additionalHTTPheaders)
         {
-            if (Epn.jd(url))
+            if (StringTools.jd(url))
             {
                 throw EQC.g("OAuthException", "No authorization URL specified.", new object[0]);
             }
@@ -1487,7 +1487,7 @@ namespace kwo170n
                 {
                     // OAuth 1
                     sb.l("oauth_token=");
-                    if (Epn.jd(ad_o.O))
+                    if (StringTools.jd(ad_o.O))
                     {
                         throw EQC.g("OAuthException", "No token specified in Token property.", new object[0]);
                     }
@@ -1496,7 +1496,7 @@ namespace kwo170n
                 else if (_oauthversion == OAUTH_VERSION_2)
                 {
                     // OAuth 2
-                    if (Epn.jd(ad_o.K))
+                    if (StringTools.jd(ad_o.K))
                     {
                         throw EQC.g("OAuthException", "No client Id specified in ClientId property.", new object[0]);
                     }
@@ -1515,7 +1515,7 @@ namespace kwo170n
                     // "token".
                     AddOauthParameter("response_type", (_grantType == OAUTH_GRANT_TYPE_AUTHORIZATION_CODE ? "code" : "token"));
             
-                    if (Epn.jd(CallbackUrl))
+                    if (StringTools.jd(CallbackUrl))
                     {
                         AddOauthParameter("redirect_uri", "urn:ietf:wg:oauth:2.0:oob");
                     }
@@ -1571,7 +1571,7 @@ namespace kwo170n
             // Username, password and scope are encoded here, but the parameter list is never used
             // in this body.
             string credentials = "grant_type=password&username=" +
-                Epn.jo(username) + "&password=" + Epn.jo(password) + (Epn.jd(scope) ? "" : TwoPartConcatProxy.B<string, string>("&scope=", Epn.jo(scope), 'ʆ', 662));
+                StringTools.jo(username) + "&password=" + StringTools.jo(password) + (StringTools.jd(scope) ? "" : TwoPartConcatProxy.B<string, string>("&scope=", StringTools.jo(scope), 'ʆ', 662));
 
             EF credentialstr = new EF();
             credentialstr.l(credentials);
@@ -1579,7 +1579,7 @@ namespace kwo170n
             // Uses client_id and client_secret provide as part of the request header
             if (useClientCredentials)
             {
-                http.dl(TwoPartConcatProxy.B<string, string>("Basic ", Epn.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'ȅ', 563)), 'Ĥ', 308));
+                http.dl(TwoPartConcatProxy.B<string, string>("Basic ", StringTools.uu(RvB.J<string, string, string>(ad_o.K, ":", ad_o.H, 'ȅ', 563)), 'Ĥ', 308));
             }
 
             // additionalHTTPheaders must not be null. Each pair is appended with "&" and its value
@@ -1589,7 +1589,7 @@ namespace kwo170n
                 string name = (String)e.A();
                 string value = (String)additionalHTTPheaders.K(name);
 
-                credentialstr.l(FL.t<string, string, string, string>("&", name, "=", Epn.jo(value), 93, '\t'));
+                credentialstr.l(FL.t<string, string, string, string>("&", name, "=", StringTools.jo(value), 93, '\t'));
             }
 
             http.dd(nXk.Y<object>(credentialstr, 659, '˞'));

@@ -218,7 +218,7 @@ namespace kwo170n
                     range[2] = " and row_number <= ";
                     range[3] = limit.v() + limit.w();
                     object condition = SystemCertificateStore.B(range, '\u0314', 816);
-                    template = Epn.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
+                    template = StringTools.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
                     return (string)template;
                 }
                 if (limit.v() > 0 || limit.w() > 0)
@@ -227,14 +227,14 @@ namespace kwo170n
                     if (limit.w() > 0)
                     {
                         object condition = Ega.K<object,object>("> ", (object)limit.w(), 'd', '\u001B');
-                        template = Epn.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
+                        template = StringTools.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
                         return (string)template;
                     }
                     // Count only: the first v rows.
                     if (limit.v() > 0)
                     {
                         object condition = Ega.K<object,object>("<= ", (object)limit.v(), '\u030F', '\u0370');
-                        template = Epn.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
+                        template = StringTools.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
                     }
                     return (string)template;
                 }
@@ -328,10 +328,10 @@ namespace kwo170n
 
         public override string Wn(string identifier)
         {
-            bool tf35 = ((Epn.jd(identifier) != true));
+            bool tf35 = ((StringTools.jd(identifier) != true));
             if (tf35)
             {
-                identifier = Epn.Kr(identifier);
+                identifier = StringTools.Kr(identifier);
             }
             string format = pc();
             object next36 = FRp.T<object,string>(format, identifier, '\u021E', '\u022A');

@@ -78,7 +78,7 @@ namespace kwo170n
                 {
                     // Column building is skipped only for statement kind 1 when the connection
                     // property is set; a missing property counts as false.
-                    bool skipSchema = this.StatementKind == 1 && Epn.FV(this.Connection.GetConnectionProperty(ConnectionSettingNames.Uy), false);
+                    bool skipSchema = this.StatementKind == 1 && StringTools.FV(this.Connection.GetConnectionProperty(ConnectionSettingNames.Uy), false);
                     bool buildColumns = !skipSchema && (this.Statement.y().FY() != null || this.Statement.y().FN() != null || this.Statement.y().Q() == null);
                     if (this.HasSchemaRows(rows))
                     {
@@ -322,7 +322,7 @@ namespace kwo170n
                 for (int index = 0; index < keys.Count(); index++)
                 {
                     string name = keys.GetAt(index);
-                    if (!Epn.Fb(name, NextPageKey) && !this.ContainsName(names, name))
+                    if (!StringTools.Fb(name, NextPageKey) && !this.ContainsName(names, name))
                     {
                         columns.Add(nwZ.A(catalog, schema, table, name, "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));
                         names.Add(name);
@@ -365,13 +365,13 @@ namespace kwo170n
                                 string columnName;
                                 if (count > 1)
                                 {
-                                    columnName = RvB.J<string, string, string>(name, "#", Epn.KZ(item + 1), '\u0127', 273);
+                                    columnName = RvB.J<string, string, string>(name, "#", StringTools.KZ(item + 1), '\u0127', 273);
                                 }
                                 else
                                 {
                                     columnName = name;
                                 }
-                                if (Epn.Fb(columnName, NextPageKey))
+                                if (StringTools.Fb(columnName, NextPageKey))
                                 {
                                     continue;
                                 }
@@ -406,7 +406,7 @@ namespace kwo170n
             {
                 while (enumerator.MoveNext())
                 {
-                    if (Epn.Fb(enumerator.i, name))
+                    if (StringTools.Fb(enumerator.i, name))
                     {
                         return true;
                     }

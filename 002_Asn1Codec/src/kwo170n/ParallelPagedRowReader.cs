@@ -112,7 +112,7 @@ namespace kwo170n
             Yd.w<object>(sync, 210, 229);
             try
             {
-                if (this.pendingPages.Count == 0 || Epn.jd(this.pendingPages.Dequeue()))
+                if (this.pendingPages.Count == 0 || StringTools.jd(this.pendingPages.Dequeue()))
                 {
                     return false;
                 }
@@ -152,7 +152,7 @@ namespace kwo170n
         private void OnNextPage(PageWorker worker, IFeedElement link)
         {
             string nextPage = link.xk(NextPageKey, false) as string;
-            if (Epn.jd(nextPage) || this.stopped)
+            if (StringTools.jd(nextPage) || this.stopped)
             {
                 return;
             }
@@ -223,14 +223,14 @@ namespace kwo170n
 
         private void LogError(Exception ex)
         {
-            this.Connection.et(TwoPartConcatProxy.B<string, string>("Error: ", Epn.FK(ex), '\u0264', 628), 0);
+            this.Connection.et(TwoPartConcatProxy.B<string, string>("Error: ", StringTools.FK(ex), '\u0264', 628), 0);
         }
 
         private void LogPage(PageWorker worker)
         {
             // The last page (no continuation) also logs the whole query with the running total;
             // other pages add to the total.
-            if (Epn.jd(worker.NextPage) && this.LogContext != null)
+            if (StringTools.jd(worker.NextPage) && this.LogContext != null)
             {
                 LogPageResult(this.Connection, worker);
                 LogQuery(this.Connection, this.Statement.y(), 0, worker, this.TotalRowCount);

@@ -10,7 +10,7 @@ namespace kwo170n
 		/// </summary>
 		public static string ExpandPath(string path)
 		{
-			if (Epn.jd(path))
+			if (StringTools.jd(path))
 			{
 				return path;
 			}
@@ -49,7 +49,7 @@ namespace kwo170n
 						text2 = text2.Substring(1);
 					}
 					string folderPath = Environment.GetFolderPath(mapping.Folder);
-					if (Epn.jd(folderPath))
+					if (StringTools.jd(folderPath))
 					{
 						// If the folder can't be resolved the path is returned as given.
 						break;

@@ -147,14 +147,14 @@ namespace kwo170n {
         {
             this.state.A = 1;
             // An empty or null directory falls back to the default directory.
-            directory = (Epn.jd(directory) ? GetDefaultDirectory() : directory);
+            directory = (StringTools.jd(directory) ? GetDefaultDirectory() : directory);
             // When the name has no dot, ".lock" is appended; a name with a dot is used as given.
             string path = (string)TwoPartConcatProxy.B<string, string>(name, FRH.f<string, string>(name, ".", 373, 'Ī') ? "" : ".lock", 'α', 929);
             // If the default directory is also empty, the file path stays relative to the current
             // directory.
-            if (!Epn.jd(directory))
+            if (!StringTools.jd(directory))
             {
-                path = (string)Epn.T(directory, path);
+                path = (string)StringTools.T(directory, path);
             }
             // The lock handle is keyed by the name, so processes opening the same name share the
             // lock even when their file paths differ.
@@ -543,15 +543,15 @@ namespace kwo170n {
         protected internal override string ed(ESw b, string c)
         {
             string value;
-            if (Epn.Fb("CatalogName", c))
+            if (StringTools.Fb("CatalogName", c))
             {
                 value = b.a() as string;
             }
-            else if (Epn.Fb("SchemaName", c))
+            else if (StringTools.Fb("SchemaName", c))
             {
                 value = b.m() as string;
             }
-            else if (Epn.Fb("ProcedureName", c))
+            else if (StringTools.Fb("ProcedureName", c))
             {
                 value = b.B() as string;
             }
@@ -806,19 +806,19 @@ namespace kwo170n {
         protected internal override string ed(ESY b, string c)
         {
             string value;
-            if (Epn.Fb("CatalogName", c))
+            if (StringTools.Fb("CatalogName", c))
             {
                 value = b.u() as string;
             }
-            else if (Epn.Fb("SchemaName", c))
+            else if (StringTools.Fb("SchemaName", c))
             {
                 value = b.v() as string;
             }
-            else if (Epn.Fb("ProcedureName", c))
+            else if (StringTools.Fb("ProcedureName", c))
             {
                 value = b.Q() as string;
             }
-            else if (Epn.Fb("ColumnName", c))
+            else if (StringTools.Fb("ColumnName", c))
             {
                 value = b.P() as string;
             }

@@ -25,7 +25,7 @@ namespace kwo170n
                         found = (ERj)candidate;
                         break;
                     }
-                    else if (Epn.Fg(column.f(), ((ERj)candidate).P()))
+                    else if (StringTools.Fg(column.f(), ((ERj)candidate).P()))
                     {
                         found = (ERj)candidate;
                         break;
@@ -140,7 +140,7 @@ namespace kwo170n
                             var name = call.f();
                             // Any SUM, COUNT or COUNT_BIG item rejects the whole select at once,
                             // whatever else it holds.
-                            if (Epn.Fb("SUM", Epn.Kr(name)) || Epn.Fb("COUNT", Epn.Kr(name)) || Epn.Fb("COUNT_BIG", Epn.Kr(name as string)))
+                            if (StringTools.Fb("SUM", StringTools.Kr(name)) || StringTools.Fb("COUNT", StringTools.Kr(name)) || StringTools.Fb("COUNT_BIG", StringTools.Kr(name as string)))
                             {
                                 return false;
                             }
@@ -157,7 +157,7 @@ namespace kwo170n
                         {
                             // A bare item counts as supported only when the query has no source or
                             // its table is the no-table placeholder.
-                            if (!(query.nk() != null && !Epn.Fb(NoTableQueryTable, ((ERE)query).E()))) supported = true;
+                            if (!(query.nk() != null && !StringTools.Fb(NoTableQueryTable, ((ERE)query).E()))) supported = true;
                         }
                         else unsupported = true;
                     }
@@ -224,10 +224,10 @@ namespace kwo170n
                     var second = (EFg)((ERX)condition).J();
                     // The condition may list the two columns in either order, matched by name or
                     // by owning field.
-                    var byNameForward = (Epn.Fb(left.P(), ((EFg)first).D()) && Epn.Fb(right.P(), ((EFg)second).D()));
-                    var byNameBackward = (Epn.Fb(left.P(), ((EFg)second).D()) && Epn.Fb(right.P(), ((EFg)first).D()));
-                    var byFieldForward = (Epn.Fb(left.N(), ((EFg)first).no().N()) && Epn.Fb(right.N(), ((EFg)second).no().N()));
-                    var byFieldBackward = (Epn.Fb(left.N(), ((EFg)second).no().N()) && Epn.Fb(right.N(), ((EFg)first).no().N()));
+                    var byNameForward = (StringTools.Fb(left.P(), ((EFg)first).D()) && StringTools.Fb(right.P(), ((EFg)second).D()));
+                    var byNameBackward = (StringTools.Fb(left.P(), ((EFg)second).D()) && StringTools.Fb(right.P(), ((EFg)first).D()));
+                    var byFieldForward = (StringTools.Fb(left.N(), ((EFg)first).no().N()) && StringTools.Fb(right.N(), ((EFg)second).no().N()));
+                    var byFieldBackward = (StringTools.Fb(left.N(), ((EFg)second).no().N()) && StringTools.Fb(right.N(), ((EFg)first).no().N()));
                     if (byNameForward || byNameBackward || byFieldForward || byFieldBackward)
                     {
                         matches = true;
@@ -347,11 +347,11 @@ namespace kwo170n
             var first = (ERj)comparison.Q();
             var second = (ERj)comparison.J();
             // Both names must match at once, in either order.
-            if (Epn.Fg(leftName, first.D()) && Epn.Fg(rightName, second.D()))
+            if (StringTools.Fg(leftName, first.D()) && StringTools.Fg(rightName, second.D()))
             {
                 matches = true;
             }
-            else if (Epn.Fg(leftName, second.D()) && Epn.Fg(rightName, first.D()))
+            else if (StringTools.Fg(leftName, second.D()) && StringTools.Fg(rightName, first.D()))
             {
                 matches = true;
             }

@@ -219,7 +219,7 @@ namespace kwo170n
 						{
 							// A value that cannot be converted is logged and bound as DBNull, so
 							// the row still goes through.
-							context.j.i(Epn.RO("The value [{0}] for column [{1}] is not suitable for type: [{2}].", new string[] { (string)record.GetValue(i, 16), column.GetName(), record.GetMetadata()[i].ab() }), 1);
+							context.j.i(StringTools.RO("The value [{0}] for column [{1}] is not suitable for type: [{2}].", new string[] { (string)record.GetValue(i, 16), column.GetName(), record.GetMetadata()[i].ab() }), 1);
 							value = DBNull.Value;
 						}
 					}

@@ -93,7 +93,7 @@ namespace kwo170n
 			// If not null or empty, the Table name should be cataloged with Cache Schema
 			object cacheSchema = connection.GetConnectionProperty("cacheschema");
 			// A non-empty cache schema from the connection overrides the schema passed in.
-			schema = (!Epn.jd(cacheSchema as string)) ? cacheSchema as string : schema;
+			schema = (!StringTools.jd(cacheSchema as string)) ? cacheSchema as string : schema;
 
 			if (schema != null)
 			{

@@ -28,7 +28,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(5, "", "Unable to drop the table '{0}' for backup. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(5, "", "Unable to drop the table '{0}' for backup. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
             }
 
@@ -41,7 +41,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(2, "", "Unable to rename the table '{0}' for backup. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(2, "", "Unable to rename the table '{0}' for backup. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(5, "", "Unable to drop the table '{0}' for restoration. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(5, "", "Unable to drop the table '{0}' for restoration. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
             }
 
@@ -78,7 +78,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(2, "", "Unable to rename the backup table back to the table '{0}' for restoration. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(2, "", "Unable to rename the backup table back to the table '{0}' for restoration. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
             }
         }
@@ -110,7 +110,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(2, "", "Unable to create the backup table of the '{0}' for backup. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(2, "", "Unable to create the backup table of the '{0}' for backup. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
                 // Without a backup table there is nowhere to copy to, so the merge is skipped and
                 // the state stays T.
@@ -126,7 +126,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(2, "", "Unable to merge the original table '{0}' to the backup table for backup. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(2, "", "Unable to merge the original table '{0}' to the backup table for backup. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
             }
         }
@@ -145,7 +145,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(2, "", "Unable to clear rows of the original table '{0}'. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(2, "", "Unable to clear rows of the original table '{0}'. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
                 return;
             }
@@ -163,7 +163,7 @@ namespace kwo170n
             {
                 if (R != null)
                 {
-                    R.q(2, "", "Unable to merge the backup table back to the original table '{0}' for restoration. Error: {1}", new string[] { table.L(), Epn.FK(ex) });
+                    R.q(2, "", "Unable to merge the backup table back to the original table '{0}' for restoration. Error: {1}", new string[] { table.L(), StringTools.FK(ex) });
                 }
             }
         }

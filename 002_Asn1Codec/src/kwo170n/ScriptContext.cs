@@ -258,15 +258,15 @@ namespace kwo170n
 				var resource = application.B().kA(name);
 				if (resource is byte[])
 				{
-					text = Epn.up((byte[])resource);
+					text = StringTools.up((byte[])resource);
 				}
 				else if (resource is Eg)
 				{
-					text = Epn.up(Epn.w((Eg)resource));
+					text = StringTools.up(StringTools.w((Eg)resource));
 				}
 				else if (resource is Stream)
 				{
-					text = Epn.up(Epn.w(new Eg((Stream)resource)));
+					text = StringTools.up(StringTools.w(new Eg((Stream)resource)));
 				}
 				else if (resource != null)
 				{

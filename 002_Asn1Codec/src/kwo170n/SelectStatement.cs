@@ -99,7 +99,7 @@ protected internal override IResultCursor td()
 		}
 		catch (Exception ex)
 		{
-			A.et(ProviderLogMessages.E("Cache failed: {0}", new object[] { Epn.FK(ex) }), 1);
+			A.et(ProviderLogMessages.E("Cache failed: {0}", new object[] { StringTools.FK(ex) }), 1);
 		}
 	}
 	// This path returns a single placeholder row ("X") wrapped around a query built with mode
@@ -146,7 +146,7 @@ protected internal override IResultCursor td()
 			{
 				ColumnDescription column = (ColumnDescription)columns.P(j);
 				string cacheColumn = (string)nHQ.S(columnMap, table, column.P(), rowInfo.T, !rowInfo.D);
-				string key = (string)Epn.Kb(FL.t<string, string, string, string>(table.L(), "[", column.P(), "]", 362, 'ľ'));
+				string key = (string)StringTools.Kb(FL.t<string, string, string, string>(table.L(), "[", column.P(), "]", 362, 'ľ'));
 				columnMap.t(key, cacheColumn);
 				records.v(table.y(), table.v(), table.f(), column.P());
 				records.b(table.y(), table.v(), table.f(), column.P(), cacheColumn);
@@ -184,7 +184,7 @@ private void CacheTables(CloneableList<EgF> tables)
 	nQQ cacheStatement = new nQQ();
 	cacheStatement.xA(A, new EFX((ERE)source), 1);
 	cacheStatement.c = A.N("CacheTolerance", 600);
-	if (Epn.jd(cacheStatement.R.pM) && Epn.jd(cacheStatement.R.pJ))
+	if (StringTools.jd(cacheStatement.R.pM) && StringTools.jd(cacheStatement.R.pJ))
 	{
 		cacheStatement.R.pJ = A.mE().wF();
 		cacheStatement.R.pM = A.mE().wF();
@@ -199,7 +199,7 @@ private void CacheTables(CloneableList<EgF> tables)
 protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 {
 	IResultCursor result;
-	if (cache != null && R.a() != null && !Epn.jd(((ERE)R.a()).E()))
+	if (cache != null && R.a() != null && !StringTools.jd(((ERE)R.a()).E()))
 	{
 		string name = nwZ.w(((ERE)R.a()).E()) as string;
 		EFZ cacheTable = new EFZ((njv)null);

@@ -22,7 +22,7 @@ namespace kwo170n
                 return this.djf;
             }
             nk properties;
-            if (Epn.jd(this.paging.F) || Epn.Fb(this.paging.F, this.lastPage))
+            if (StringTools.jd(this.paging.F) || StringTools.Fb(this.paging.F, this.lastPage))
             {
                 properties = this.Properties;
             }
@@ -62,7 +62,7 @@ namespace kwo170n
             {
                 return false;
             }
-            if (Epn.jd(this.paging.F) || Epn.Fb(this.paging.F, this.lastPage))
+            if (StringTools.jd(this.paging.F) || StringTools.Fb(this.paging.F, this.lastPage))
             {
                 return false;
             }
@@ -74,7 +74,7 @@ namespace kwo170n
         {
             string value = row.YY(NextPageKey) as string;
             // A value matching the current continuation is treated as no next page.
-            if (Epn.jd(value) || (this.paging.F != null && StringEqualsProxy.Q<string, string>(value, this.paging.F, 453, 511)))
+            if (StringTools.jd(value) || (this.paging.F != null && StringEqualsProxy.Q<string, string>(value, this.paging.F, 453, 511)))
             {
                 return null;
             }
@@ -83,7 +83,7 @@ namespace kwo170n
 
         private void LogPage(string nextPage, int count)
         {
-            if (Epn.jd(nextPage) && this.LogContext != null)
+            if (StringTools.jd(nextPage) && this.LogContext != null)
             {
                 nLj.J(this.Connection, nextPage, (long)count, this.StartTicks);
                 nLj.v(this.Connection, this.Statement.y(), 0, (long)(this.TotalRowCount + count), this.LogContext.b);

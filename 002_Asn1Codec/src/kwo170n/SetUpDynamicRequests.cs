@@ -16,12 +16,12 @@ namespace kwo170n {
         }
         public override string xk(string name, bool flag) {
             int index = 1;
-            if (!Epn.jd(name)) {
+            if (!StringTools.jd(name)) {
                 string[] parts = (string[])Asn1Codec.StringUtil.SplitTrimmed(name, true, '#');
                 name = parts[0];
                 if (parts.Length > 1) {
                     try {
-                        index = Epn.FK(parts[1], 1);
+                        index = StringTools.FK(parts[1], 1);
                     } catch (Exception) {
                     }
                 }
@@ -54,7 +54,7 @@ namespace kwo170n {
         }
         public override p xp(string name, bool flag) {
             p result = new p();
-            if (Epn.jd(name)) {
+            if (StringTools.jd(name)) {
                 name = "*";
             }
             try {

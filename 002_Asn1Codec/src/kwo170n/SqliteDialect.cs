@@ -410,13 +410,13 @@ namespace kwo170n
         public override string Wn(string identifier)
         {
             object d;
-            bool v22 = ((Epn.jd(identifier) != true));
+            bool v22 = ((StringTools.jd(identifier) != true));
             if (v22)
             {
                 v22 = !(EMd.V<string>(identifier, '[', '\u0189', 452) == -1 && EMd.V<string>(identifier, ']', '\u029A', 727) == -1);
                 if (v22)
                 {
-                    identifier = Epn.Kx(identifier,"\"","\"\"");
+                    identifier = StringTools.Kx(identifier,"\"","\"\"");
                     object lex105 = RvB.J<string,string,string>("\"", identifier, "\"", '\u02C3', 757);
                     return (string)lex105;
                 }

@@ -159,7 +159,7 @@ namespace kwo170n
 				IResultCursor prepared = null;
 				// Preparing runs only when the AllowPreparedStatement connection property is true.
 				// Otherwise PreparedQuery stays null and Execute resolves the query on each call.
-				if (Epn.FV(Connection.GetConnectionProperty("AllowPreparedStatement"), false))
+				if (StringTools.FV(Connection.GetConnectionProperty("AllowPreparedStatement"), false))
 				{
 					prepared = (connection as nvp).PrepareQuery(query) as IResultCursor;
 				}
@@ -316,7 +316,7 @@ namespace kwo170n
 
 		public void SetProperty(string name, object value)
 		{
-			if (!Epn.jd(name))
+			if (!StringTools.jd(name))
 			{
 				if (properties.e == null)
 				{
@@ -345,7 +345,7 @@ namespace kwo170n
 
 		public object GetProperty(string name)
 		{
-			if (Epn.jd(name) || properties.e == null)
+			if (StringTools.jd(name) || properties.e == null)
 			{
 				return null;
 			}
@@ -506,7 +506,7 @@ namespace kwo170n
 			catch (Exception ex)
 			{
 				// Failing to load extensions is only a warning, and the query runs without them.
-				Connection.et(ProviderLogMessages.E("Warning: {0}", new object[] { Epn.FK(ex) }), 2);
+				Connection.et(ProviderLogMessages.E("Warning: {0}", new object[] { StringTools.FK(ex) }), 2);
 			}
 		}
 
@@ -560,7 +560,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new ua("preEvaluate", Epn.FK(ex));
+				throw new ua("preEvaluate", StringTools.FK(ex));
 			}
 		}
 	}

@@ -133,7 +133,7 @@ public override void kV(EFX c)
 	try
 	{
 		// Resolution errors here are downgraded to a warning so that the select still runs.
-		if (!A.w() && ProcessOptions.A.f(OptionKey.FC, false) && x != null && !Epn.jd(x.f()))
+		if (!A.w() && ProcessOptions.A.f(OptionKey.FC, false) && x != null && !StringTools.jd(x.f()))
 		{
 			EFX resolved = (EFX)nLw.T(c, this);
 			if (!EwT.t<object, object>(resolved, c, 7, 58))
@@ -144,7 +144,7 @@ public override void kV(EFX c)
 	}
 	catch (Exception ex)
 	{
-		A.et(ProviderLogMessages.E("Warning: {0}", new object[] { Epn.FK(ex) }), 2);
+		A.et(ProviderLogMessages.E("Warning: {0}", new object[] { StringTools.FK(ex) }), 2);
 	}
 }
 }

@@ -191,14 +191,14 @@ namespace kwo170n
         {
             // The file is read only on the first call that finds no data and an existing,
             // non-empty path; a later successful read is kept in _data and returned directly.
-            if (_data == null && !Epn.jd(_details.W) && Epn.Kj(_details.W))
+            if (_data == null && !StringTools.jd(_details.W) && StringTools.Kj(_details.W))
             {
                 // Any failure while reading leaves _data null, so the caller gets null rather than
                 // an exception and the next call tries the file again.
                 try
                 {
                     object file = new Ep(_details.W);
-                    _data = Epn.w(file as Eg);
+                    _data = StringTools.w(file as Eg);
                 }
                 catch (Exception)
                 {
@@ -292,17 +292,17 @@ namespace kwo170n
             // algorithm and hash are ignored.
             if (codingType == S)
             {
-                if ((hmacKey != null) && (!Epn.jd(hmacKey)))
+                if ((hmacKey != null) && (!StringTools.jd(hmacKey)))
                 {
                     (decoder as Faj).J("HMACKey=" + hmacKey);
                 }
 
 
-                if ((hmacAlgorithm != null) && (!Epn.jd(hmacAlgorithm)))
+                if ((hmacAlgorithm != null) && (!StringTools.jd(hmacAlgorithm)))
                 {
                     // The hash is appended to the algorithm with a dash, so algorithm "A" and hash
                     // "B" become "HMACAlgorithm=A-B"; without a hash only the algorithm is sent.
-                    if ((hmacHash != null) && (!Epn.jd(hmacHash)))
+                    if ((hmacHash != null) && (!StringTools.jd(hmacHash)))
                     {
                         (decoder as Faj).J("HMACAlgorithm=" + hmacAlgorithm + "-" + hmacHash);
                     }
@@ -316,7 +316,7 @@ namespace kwo170n
 
             // Options are applied only when present, and then the extra switch is turned on as
             // well.
-            if ((options != null) && (!Epn.jd(options)))
+            if ((options != null) && (!StringTools.jd(options)))
             {
                 (decoder as Faj).f(options);
                 (decoder as Faj).m(true);
@@ -414,13 +414,13 @@ namespace kwo170n
             }
 
 
-            if ((tempPath != null) && (!Epn.jd(tempPath)))
+            if ((tempPath != null) && (!StringTools.jd(tempPath)))
             {
                 (faf as FaF).P(tempPath);
             }
 
 
-            if ((charSet != null) && (!Epn.jd(charSet)))
+            if ((charSet != null) && (!StringTools.jd(charSet)))
             {
                 (faf as FaF).w(charSet);
             }
@@ -440,35 +440,35 @@ namespace kwo170n
                 {
                     (faf as FaF).r(index, (reci as EQp).yx());
                 }
-                if ((reci as EQp).B() != null && !Epn.jd((reci as EQp).B()))
+                if ((reci as EQp).B() != null && !StringTools.jd((reci as EQp).B()))
                 {
                     (faf as FaF).P(index, (reci as EQp).B());
                 }
-                if ((reci as EQp).C() != null && !Epn.jd((reci as EQp).C()))
+                if ((reci as EQp).C() != null && !StringTools.jd((reci as EQp).C()))
                 {
                     (faf as FaF).D(index, (reci as EQp).C());
                 }
-                if ((reci as EQp).yk() != null && !Epn.jd((reci as EQp).yk()))
+                if ((reci as EQp).yk() != null && !StringTools.jd((reci as EQp).yk()))
                 {
                     (faf as FaF).u(index, (reci as EQp).yk());
                 }
-                if ((reci as EQp).P() != null && !Epn.jd((reci as EQp).P()))
+                if ((reci as EQp).P() != null && !StringTools.jd((reci as EQp).P()))
                 {
                     (faf as FaF).Hc(index, (reci as EQp).P());
                 }
-                if ((reci as EQp).a() != null && !Epn.jd((reci as EQp).a()))
+                if ((reci as EQp).a() != null && !StringTools.jd((reci as EQp).a()))
                 {
                     (faf as FaF).HK(index, (reci as EQp).a());
                 }
-                if ((reci as EQp).L() != null && !Epn.jd((reci as EQp).L()))
+                if ((reci as EQp).L() != null && !StringTools.jd((reci as EQp).L()))
                 {
                     (faf as FaF).J(index, (reci as EQp).L());
                 }
-                if ((reci as EQp).y() != null && !Epn.jd((reci as EQp).y()))
+                if ((reci as EQp).y() != null && !StringTools.jd((reci as EQp).y()))
                 {
                     (faf as FaF).i(index, (reci as EQp).y());
                 }
-                if ((reci as EQp).yF() != null && !Epn.jd((reci as EQp).yF()))
+                if ((reci as EQp).yF() != null && !StringTools.jd((reci as EQp).yF()))
                 {
                     (faf as FaF).HH(index, (reci as EQp).yF());
                 }
@@ -579,18 +579,18 @@ namespace kwo170n
             (r_faf as FaF).vY("GUIAvailable=false");
 
 
-            if ((option != null) && (!Epn.jd(option)))
+            if ((option != null) && (!StringTools.jd(option)))
             {
                 (r_faf as FaF).O(option);
             }
 
 
-            if ((charSet != null) && (!Epn.jd(charSet)))
+            if ((charSet != null) && (!StringTools.jd(charSet)))
             {
                 (r_faf as FaF).vY("CharSet=" + charSet);
             }
 
-            if ((tempPath != null) && (!Epn.jd(tempPath)))
+            if ((tempPath != null) && (!StringTools.jd(tempPath)))
             {
                 (r_faf as FaF).vY("TempFilePath=" + tempPath);
             }
@@ -618,7 +618,7 @@ namespace kwo170n
                 // With a temp path the decoded data stays on disk and only the file path is
                 // stored; yx later reads it from there on demand. Without one, the bytes are
                 // stored directly.
-                if ((tempPath != null) && (!Epn.jd(tempPath)))
+                if ((tempPath != null) && (!StringTools.jd(tempPath)))
                 {
                     item.B((r_faf as FaF).vU(i));
                 }

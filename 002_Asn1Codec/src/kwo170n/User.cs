@@ -67,7 +67,7 @@ namespace kwo170n
     {
       // An empty name is never a group user. Any other name is one only when it matches one of
       // these two fixed names.
-      return !Epn.jd(user) && (Epn.Fg(user, "melmetro_api") || Epn.Fg(user, "evdefen_api"));
+      return !StringTools.jd(user) && (StringTools.Fg(user, "melmetro_api") || StringTools.Fg(user, "evdefen_api"));
     }
 
     #endregion Public Methods
@@ -170,7 +170,7 @@ namespace kwo170n
           arguments.Add(new StatementParameter("authtoken", user.GetCredentials()));
           // Active is stored as text, matching the ten-character active column, and read back with
           // true as its default.
-          arguments.Add(new StatementParameter("active", Epn.KC(user.GetActive())));
+          arguments.Add(new StatementParameter("active", StringTools.KC(user.GetActive())));
           arguments.Add(new StatementParameter("maxrequest", 11, user.GetMaxRequest()));
           arguments.Add(new StatementParameter("maxconcurrent", 11, user.GetMaxConcurrentRequest()));
           arguments.Add(new StatementParameter("username", user.GetUserName()));
@@ -183,12 +183,12 @@ namespace kwo170n
           // use the settings file storage
           String[] values = new String[]
           {
-            user.GetMethod(), user.GetCredentials(), Epn.KC(user.GetActive()),
-            Epn.KZ(user.GetMaxRequest()), Epn.KZ(user.GetMaxConcurrentRequest()),
+            user.GetMethod(), user.GetCredentials(), StringTools.KC(user.GetActive()),
+            StringTools.KZ(user.GetMaxRequest()), StringTools.KZ(user.GetMaxConcurrentRequest()),
             user.GetIsGroup() ? "1" : "0"
           };
           // add it to the file
-          storage.xW("User", user.GetUserName(), Epn.Kl("|", values, true));
+          storage.xW("User", user.GetUserName(), StringTools.Kl("|", values, true));
         } // End of If
       } // End of try
       finally
@@ -251,7 +251,7 @@ namespace kwo170n
       String newUserName = user.GetNewUserName();
       // The rename path is taken only when a new name is set and differs from the current one.
       // Both the SQL and the file branch below depend on this flag.
-      bool bname = !Epn.jd(newUserName) && !Epn.Fg(userName, newUserName);
+      bool bname = !StringTools.jd(newUserName) && !StringTools.Fg(userName, newUserName);
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       // lock storage
       try
@@ -279,7 +279,7 @@ namespace kwo170n
           StatementParameterList args = new StatementParameterList();
           args.Add(new StatementParameter("method", user.GetMethod()));
           args.Add(new StatementParameter("authtoken", user.GetCredentials()));
-          args.Add(new StatementParameter("active", Epn.KC(user.GetActive())));
+          args.Add(new StatementParameter("active", StringTools.KC(user.GetActive())));
           args.Add(new StatementParameter("maxrequest", 11, user.GetMaxRequest()));
           args.Add(new StatementParameter("maxconcurrent", 11, user.GetMaxConcurrentRequest()));
           args.Add(new StatementParameter("isgroup", 11, user.GetIsGroup() ? 1 : 0));
@@ -300,11 +300,11 @@ namespace kwo170n
           // join the values
           String[] values = new String[]
           {
-            user.GetMethod(), user.GetCredentials(), Epn.KC(user.GetActive()),
-            Epn.KZ(user.GetMaxRequest()), Epn.KZ(user.GetMaxConcurrentRequest()),
+            user.GetMethod(), user.GetCredentials(), StringTools.KC(user.GetActive()),
+            StringTools.KZ(user.GetMaxRequest()), StringTools.KZ(user.GetMaxConcurrentRequest()),
             user.GetIsGroup() ? "1" : "0"
           };
-          String val = Epn.Kl("|", values, true);
+          String val = StringTools.Kl("|", values, true);
           // use the settings file storage
           if (bname)
           {
@@ -372,21 +372,21 @@ namespace kwo170n
             } // End of if
             if (cursor.pF(3) != null)
             {
-              user.m_account.W = Epn.FV(nXk.Y<object>(cursor.pF(3), 853, '̘'), true);
+              user.m_account.W = StringTools.FV(nXk.Y<object>(cursor.pF(3), 853, '̘'), true);
             } // End of if
             if (cursor.pF(4) != null)
             {
               // A null or unparsable quota keeps the no-limit default of -1.
-              user.m_maxRequest = Epn.FK(nXk.Y<object>(cursor.pF(4), 462, 'ƃ'), USER_NOLIMIT);
+              user.m_maxRequest = StringTools.FK(nXk.Y<object>(cursor.pF(4), 462, 'ƃ'), USER_NOLIMIT);
             } // End of if
             if (cursor.pF(5) != null)
             {
-              user.m_account.n = Epn.FK(nXk.Y<object>(cursor.pF(5), 199, '\u008A'), USER_NOLIMIT);
+              user.m_account.n = StringTools.FK(nXk.Y<object>(cursor.pF(5), 199, '\u008A'), USER_NOLIMIT);
             } // End of if
             if (cursor.pF(6) != null)
             {
               // Null or non-numeric values count as not a group.
-              user.m_isGroup = Epn.FK(nXk.Y<object>(cursor.pF(6), 745, 'ʤ'), 0) > 0;
+              user.m_isGroup = StringTools.FK(nXk.Y<object>(cursor.pF(6), 745, 'ʤ'), 0) > 0;
             } // End of if
             // add to collection
             ListAddProxy.R<object, ArrayList>(collection, user, 672, 707);
@@ -437,7 +437,7 @@ namespace kwo170n
 
           // fetch file records
           nn<string, string> cfg = (nn<string, string>)sender.cs("User", false);
-          a it = (a)Epn.Fb<string, string>(cfg);
+          a it = (a)StringTools.Fb<string, string>(cfg);
 
           // fetch each one
           while (it.l())
@@ -454,7 +454,7 @@ namespace kwo170n
             if (value != null)
             {
               // split by pipe |
-              columns = Epn.y(value, false, '|', true) as String[];
+              columns = StringTools.y(value, false, '|', true) as String[];
               if (columns != null)
               {
                 // check method
@@ -474,24 +474,24 @@ namespace kwo170n
                 // check active
                 if (columns.Length > 2)
                 {
-                  user.m_account.W = Epn.FV(columns[2], true);
+                  user.m_account.W = StringTools.FV(columns[2], true);
                 } // End of If
 
                 // check max request
                 if (columns.Length > 3)
                 {
-                  user.m_maxRequest = Epn.FK(columns[3], USER_NOLIMIT);
+                  user.m_maxRequest = StringTools.FK(columns[3], USER_NOLIMIT);
                 } // End of If
                 // check max concurrent request
                 if (columns.Length > 4)
                 {
-                  user.m_account.n = Epn.FK(columns[4], USER_NOLIMIT);
+                  user.m_account.n = StringTools.FK(columns[4], USER_NOLIMIT);
                 } // End of If
 
                 // check is group
                 if (columns.Length > 5)
                 {
-                  user.m_isGroup = Epn.FK(columns[5], 0) > 0;
+                  user.m_isGroup = StringTools.FK(columns[5], 0) > 0;
                 } // End of if
               } // End of If
             } // End of If
@@ -578,7 +578,7 @@ namespace kwo170n
           String condition = "SELECT [username], [method], [authtoken], [active], [maxrequest], [maxconcurrent], [isgroup] FROM [app_users] WHERE ([isgroup] is null OR [isgroup] = 0) AND [username] = @username";
           StatementParameterList arguments = new StatementParameterList();
           // An empty name adds no parameter, so the query runs with @username unbound.
-          if (!Epn.jd(username))
+          if (!StringTools.jd(username))
           {
             arguments.Add(new StatementParameter("username", username));
           } // End of If
@@ -597,7 +597,7 @@ namespace kwo170n
           {
             User o = (User)xuser.x(i);
             // compare user
-            if (Epn.Fb(username, o.GetUserName()) && !o.GetIsGroup())
+            if (StringTools.Fb(username, o.GetUserName()) && !o.GetIsGroup())
             {
               return o;
             } // End of if
@@ -631,7 +631,7 @@ namespace kwo170n
             // count query.
             while (result != null && result.qe())
             {
-              value = Epn.Kn(nXk.Y<object>(result.pF(0), 53, 'x'));
+              value = StringTools.Kn(nXk.Y<object>(result.pF(0), 53, 'x'));
               break;
             } // End of while
           } // End of If
@@ -677,7 +677,7 @@ namespace kwo170n
           String condition = "SELECT [username], [method], [authtoken], [active], [maxrequest], [maxconcurrent], [isgroup] FROM [app_users] WHERE [authtoken] = @authtoken";
           StatementParameterList arguments = new StatementParameterList();
           // An empty token adds no parameter, so the query runs with @authtoken unbound.
-          if (!Epn.jd(token))
+          if (!StringTools.jd(token))
           {
             arguments.Add(new StatementParameter("authtoken", token));
           } // End of If
@@ -699,7 +699,7 @@ namespace kwo170n
             User o = (User)xuser.x(i);
             // The file branch scans every user and returns the first whose credentials match the
             // token, including group users.
-            if (Epn.Fb(token, o.GetCredentials()))
+            if (StringTools.Fb(token, o.GetCredentials()))
             {
               return o;
             } // End of if
@@ -719,7 +719,7 @@ namespace kwo170n
     /// </summary>
     private static bool IsValidName(String value)
     {
-      return !Epn.jd(value);
+      return !StringTools.jd(value);
     } // End of Function
 
     #endregion Public Static Methods

@@ -222,9 +222,9 @@ namespace kwo170n
       String newConnName = connection.GetNewConnection();
       // A connection counts as renamed or moved whenever the new values differ from the current
       // ones. Unset new values leave the current ones in place.
-      bool bname = newUserName != null && !Epn.Fg(userName, newUserName);
+      bool bname = newUserName != null && !StringTools.Fg(userName, newUserName);
       // check
-      bool bconn = newConnName != null && !Epn.Fg(connName, newConnName);
+      bool bconn = newConnName != null && !StringTools.Fg(connName, newConnName);
       ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
       try
       {
@@ -303,11 +303,11 @@ namespace kwo170n
           StatementParameterList args = new StatementParameterList();
           // An empty name or connection adds no parameter, so the query runs with that placeholder
           // unbound.
-          if (!Epn.jd(userName))
+          if (!StringTools.jd(userName))
           {
             args.Add(new StatementParameter("username", userName));
           } // End of If
-          if (!Epn.jd(connName))
+          if (!StringTools.jd(connName))
           {
             args.Add(new StatementParameter("connectionname", connName));
           } // End of If

@@ -434,7 +434,7 @@ namespace kwo170n
 					{
 						throw (ua) this.fbr;
 					}
-					throw new ua("XML parsing error.", Epn.FK(this.fbr));
+					throw new ua("XML parsing error.", StringTools.FK(this.fbr));
 				}
 			}
 			private nk BuildColumnIndex()
@@ -464,7 +464,7 @@ namespace kwo170n
 					{
 						name = key;
 					}
-					// Names are passed through Epn.jM unless m() is set; for names with "@", each
+					// Names are passed through StringTools.jM unless m() is set; for names with "@", each
 					// part is converted separately and the "@" is kept.
 					if (!this.m())
 					{
@@ -474,7 +474,7 @@ namespace kwo170n
 							StringBuilder builder = new StringBuilder();
 							for (int index = 0; index < parts.Length; index++)
 							{
-								builder.Append(Epn.jM(parts[index]));
+								builder.Append(StringTools.jM(parts[index]));
 								if (index < parts.Length - 1)
 								{
 									builder.Append("@");
@@ -484,7 +484,7 @@ namespace kwo170n
 						}
 						else
 						{
-							name = Epn.jM(name);
+							name = StringTools.jM(name);
 						}
 					}
 					if (!string.IsNullOrEmpty(this.columnPrefix) && name.IndexOf(':') < 0)

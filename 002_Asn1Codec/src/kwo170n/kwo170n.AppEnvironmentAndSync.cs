@@ -117,9 +117,9 @@ namespace kwo170n
             }
             string installDir = Ekp.K<FileSystemInfo>(QS.x<string>(rootPath, 129, '´'), 878, 841);
             // The install folder is created on demand, so callers can write into it at once.
-            if (!Epn.Kj(installDir))
+            if (!StringTools.Kj(installDir))
             {
-                Epn.Z(installDir);
+                StringTools.Z(installDir);
             }
             return installDir;
         }
@@ -189,23 +189,23 @@ namespace kwo170n
         public static bool IsCloudInstance()
         {
             // Each instance check compares the same fixed string with a different name, so the
-            // result depends only on Epn.Fg.
-            return Epn.Fg("EvdeFen APIServer Publish", "EvdeFen APIServer");
+            // result depends only on StringTools.Fg.
+            return StringTools.Fg("EvdeFen APIServer Publish", "EvdeFen APIServer");
         }
 
         public static bool IsApiServerPubInstance()
         {
-            return Epn.Fg("EvdeFen APIServer Publish", "EvdeFen APIServer Publish");
+            return StringTools.Fg("EvdeFen APIServer Publish", "EvdeFen APIServer Publish");
         }
 
         public static bool IsConnectInstance()
         {
-            return Epn.Fg("EvdeFen APIServer Publish", "MelmeTro Connect");
+            return StringTools.Fg("EvdeFen APIServer Publish", "MelmeTro Connect");
         }
 
         public static bool IsDataSyncInstance()
         {
-            return Epn.Fg("EvdeFen APIServer Publish", "EvdeFen Data Sync");
+            return StringTools.Fg("EvdeFen APIServer Publish", "EvdeFen Data Sync");
         }
 
         private static void InitConnectionString(IOperationContext request, int index, bool force, T<string> errorList)
@@ -228,7 +228,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    errorList.Add("Error initializing database: " + Epn.FK(ex));
+                    errorList.Add("Error initializing database: " + StringTools.FK(ex));
                 }
             }
         }
@@ -244,13 +244,13 @@ namespace kwo170n
                     string appDirectory = ConfigurationManager.AppSettings["AppDirectory"];
                     // A configured AppDirectory is created if needed and used. If it is empty the
                     // install folder is used instead.
-                    if (!Epn.jd(appDirectory))
+                    if (!StringTools.jd(appDirectory))
                     {
-                        if (!Epn.Kj(appDirectory))
+                        if (!StringTools.Kj(appDirectory))
                         {
-                            Epn.Z(appDirectory);
+                            StringTools.Z(appDirectory);
                         }
-                        dirApiData = Epn.Kv(appDirectory);
+                        dirApiData = StringTools.Kv(appDirectory);
                         return;
                     }
                     dirApiData = GetInstallDir(request);
@@ -263,13 +263,13 @@ namespace kwo170n
                     }
                     catch (Exception defaultEx)
                     {
-                        errorList.Add("Error initializing default data directory: " + Epn.FK(defaultEx));
-                        exInit = new ua("InitAppDataDirectory", "Error initializing default data directory: " + Epn.FK(defaultEx), defaultEx);
+                        errorList.Add("Error initializing default data directory: " + StringTools.FK(defaultEx));
+                        exInit = new ua("InitAppDataDirectory", "Error initializing default data directory: " + StringTools.FK(defaultEx), defaultEx);
                         return;
                     }
                     // Logged only after the fallback worked, so the message says the default
                     // folder is in use.
-                    errorList.Add("Error initializing data directory (Using default DataDirectory): " + Epn.FK(ex));
+                    errorList.Add("Error initializing data directory (Using default DataDirectory): " + StringTools.FK(ex));
                 }
             }
         }
@@ -284,7 +284,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    errorList.Add("Error initializing api directory: " + Epn.FK(ex));
+                    errorList.Add("Error initializing api directory: " + StringTools.FK(ex));
                 }
             }
         }
@@ -299,7 +299,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    errorList.Add("Error initializing admin api directory: " + Epn.FK(ex));
+                    errorList.Add("Error initializing admin api directory: " + StringTools.FK(ex));
                 }
             }
         }
@@ -310,21 +310,21 @@ namespace kwo170n
             {
                 try
                 {
-                    string dbDirectory = Epn.T(request.Rc("~"), "app_data");
+                    string dbDirectory = StringTools.T(request.Rc("~"), "app_data");
                     // If the joined path comes out empty, dirDb stays as it was and no error is
                     // logged.
-                    if (!Epn.jd(dbDirectory))
+                    if (!StringTools.jd(dbDirectory))
                     {
-                        if (!Epn.Kj(dbDirectory))
+                        if (!StringTools.Kj(dbDirectory))
                         {
-                            Epn.Z(dbDirectory);
+                            StringTools.Z(dbDirectory);
                         }
                         dirDb = dbDirectory;
                     }
                 }
                 catch (Exception ex)
                 {
-                    errorList.Add("Error initializing db directory: " + Epn.FK(ex));
+                    errorList.Add("Error initializing db directory: " + StringTools.FK(ex));
                 }
             }
         }
@@ -336,10 +336,10 @@ namespace kwo170n
             // instead of throwing out of CheckInitAndStart.
             try
             {
-                result = !Epn.jd(GetLogsDbConnection()) || !Epn.jd(GetAppDbConnection());
+                result = !StringTools.jd(GetLogsDbConnection()) || !StringTools.jd(GetAppDbConnection());
                 if (!result)
                 {
-                    result = !Epn.jd(GetDbDir());
+                    result = !StringTools.jd(GetDbDir());
                 }
             }
             catch (Exception)
@@ -362,7 +362,7 @@ namespace kwo170n
         /// </summary>
         public override string lW(string filter, string[] args)
         {
-            if (Epn.jd(filter))
+            if (StringTools.jd(filter))
             {
                 throw new ua("ODataFilterGetOperator", "$filter can not be empty.");
             }
@@ -379,16 +379,16 @@ namespace kwo170n
                         ERX right = eRB.X() as ERX;
                         // In a two-sided expression the left side is checked first, so when both
                         // sides name the column, the left operator wins.
-                        if (left != null && Epn.Fg(left.O(), args[0]))
+                        if (left != null && StringTools.Fg(left.O(), args[0]))
                         {
                             return left.WJ();
                         }
-                        if (right is ERX && Epn.Fg(right.O(), args[0]))
+                        if (right is ERX && StringTools.Fg(right.O(), args[0]))
                         {
                             return right.WJ();
                         }
                     }
-                    else if (node is ERX && Epn.Fg(((ERX)node).O(), args[0]))
+                    else if (node is ERX && StringTools.Fg(((ERX)node).O(), args[0]))
                     {
                         return ((ERX)node).WJ();
                     }
@@ -413,7 +413,7 @@ namespace kwo170n
 
         public override string lW(string filter, string[] args)
         {
-            if (Epn.jd(filter))
+            if (StringTools.jd(filter))
             {
                 throw new ua("odataFilterGetValue", "$filter can not be empty.");
             }
@@ -448,7 +448,7 @@ namespace kwo170n
 
         public override string lW(string filter, string[] args)
         {
-            if (Epn.jd(filter))
+            if (StringTools.jd(filter))
             {
                 throw new ua("odataFilterHasColumn", "$filter can not be empty.");
             }
@@ -594,7 +594,7 @@ namespace kwo170n
         {
             // An empty or null provider means System.Data.SQLite, which matches the provider
             // input's default.
-            if (Epn.jd(provider))
+            if (StringTools.jd(provider))
             {
                 provider = "System.Data.SQLite";
             }
@@ -716,7 +716,7 @@ namespace kwo170n
             }
             // The transaction id is copied onto every row, so callers can pass it on to
             // EndTransaction.
-            if (!Epn.jd(param.YY("transactionid")))
+            if (!StringTools.jd(param.YY("transactionid")))
             {
                 values.xz("transactionid", param.YY("transactionid"));
             }
@@ -738,14 +738,14 @@ namespace kwo170n
     {
         public static string LockWrite(IOperationContext request, string directory, string filename)
         {
-            string lockPath = Epn.T(directory, TwoPartConcatProxy.B<string, string>(Epn.C(request, filename), ".lock", 'Ű', 352));
+            string lockPath = StringTools.T(directory, TwoPartConcatProxy.B<string, string>(StringTools.C(request, filename), ".lock", 'Ű', 352));
             // An existing lock file means someone else holds the lock. The empty string means the
             // lock was not taken, the same as on failure.
-            if (Epn.Kj(lockPath))
+            if (StringTools.Kj(lockPath))
             {
                 return "";
             }
-            Epn.O(request, directory);
+            StringTools.O(request, directory);
             Ep ep = null;
             bool flag = false;
             try
@@ -778,7 +778,7 @@ namespace kwo170n
         public static void LockRemove(IOperationContext request, string fullpath)
         {
             // Removing a lock that isn't there does nothing, so calling this twice is harmless.
-            if (Epn.Kj(fullpath))
+            if (StringTools.Kj(fullpath))
             {
                 new L(fullpath).u();
             }

@@ -88,13 +88,13 @@ namespace kwo170n
 			{
 				string[] values = new string[1];
 				values[0] = Ega.K<object, object>("", ddk.U, '͕', '̪');
-				throw new Exception(Epn.RO("Invalid batch size: [{0}].", values));
+				throw new Exception(StringTools.RO("Invalid batch size: [{0}].", values));
 			}
 			if (ddk.dlz && ddk.W < -1)
 			{
 				string[] values = new string[1];
 				values[0] = Ega.K<object, object>("", ddk.W, '7', 'H');
-				throw new Exception(Epn.RO("Invalid transaction size: [{0}].", values));
+				throw new Exception(StringTools.RO("Invalid transaction size: [{0}].", values));
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace kwo170n
 			{
 				return;
 			}
-			if (Epn.jd(transactionId))
+			if (StringTools.jd(transactionId))
 			{
 				if (this.M == null && dde == null)
 				{
@@ -262,7 +262,7 @@ namespace kwo170n
 			ddk.dlv = null;
 			ddk.dlx = !options.D;
 			ddk.dly = options.T;
-			ddk.dlz = Epn.jd(statement.nF());
+			ddk.dlz = StringTools.jd(statement.nF());
 		}
 
 		private ERg PrepareCacheTarget(ERg statement)
@@ -278,13 +278,13 @@ namespace kwo170n
 
 		private IResultCursor OpenTransaction(string transactionId)
 		{
-			if (Epn.jd(transactionId))
+			if (StringTools.jd(transactionId))
 			{
 				throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
 			lock (ddj)
 			{
-				string key = Epn.Kr(transactionId);
+				string key = StringTools.Kr(transactionId);
 				if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 951, 'γ'))
 				{
 					throw ProviderMessages.T("ExecutionException", "Transaction [{0}] is already open.", new object[] { transactionId });
@@ -304,13 +304,13 @@ namespace kwo170n
 
 		private IResultCursor CommitTransaction(string transactionId)
 		{
-			if (Epn.jd(transactionId))
+			if (StringTools.jd(transactionId))
 			{
 				throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
 			lock (ddj)
 			{
-				string key = Epn.Kr(transactionId);
+				string key = StringTools.Kr(transactionId);
 				object connection;
 				if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 907, 'Ώ'))
 				{
@@ -334,13 +334,13 @@ namespace kwo170n
 
 		private IResultCursor RollbackTransaction(string transactionId)
 		{
-			if (Epn.jd(transactionId))
+			if (StringTools.jd(transactionId))
 			{
 				throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
 			lock (ddj)
 			{
-				string key = Epn.Kr(transactionId);
+				string key = StringTools.Kr(transactionId);
 				object connection;
 				if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 251, 'ÿ'))
 				{
@@ -364,7 +364,7 @@ namespace kwo170n
 
 		private IResultCursor RenameTable(EgF table, string newName)
 		{
-			bool valid = table != null && !Epn.jd(table.f()) && !Epn.jd(newName);
+			bool valid = table != null && !StringTools.jd(table.f()) && !StringTools.jd(newName);
 			if (!valid)
 			{
 				throw new Exception("Lack of the original table name or the new rename table for renaming table.");
@@ -391,7 +391,7 @@ namespace kwo170n
 			{
 				if (h != null)
 				{
-					h.xx(1, "", "Error: " + Epn.FK(ex));
+					h.xx(1, "", "Error: " + StringTools.FK(ex));
 				}
 				throw;
 			}
@@ -442,7 +442,7 @@ namespace kwo170n
 			{
 				if (h != null)
 				{
-					h.xx(0, "", TwoPartConcatProxy.B<string, string>("Cache failed: ", Epn.FK(ex), '\u0092', 130));
+					h.xx(0, "", TwoPartConcatProxy.B<string, string>("Cache failed: ", StringTools.FK(ex), '\u0092', 130));
 				}
 				throw;
 			}
@@ -497,7 +497,7 @@ namespace kwo170n
 			{
 				if (h != null)
 				{
-					h.xx(0, "", TwoPartConcatProxy.B<string, string>("Delete from Cache failed: ", Epn.FK(ex), 'y', 105));
+					h.xx(0, "", TwoPartConcatProxy.B<string, string>("Delete from Cache failed: ", StringTools.FK(ex), 'y', 105));
 				}
 				throw;
 			}
@@ -520,7 +520,7 @@ namespace kwo170n
 		private string AcquireLock()
 		{
 			string lockId = null;
-			if (Epn.jd(ddk.dlv))
+			if (StringTools.jd(ddk.dlv))
 			{
 				lockId = (string)(object)nQY.C(this, EHa.y());
 				nQY.N(lockId, true);
@@ -530,7 +530,7 @@ namespace kwo170n
 
 		private void ReleaseLock(string lockId)
 		{
-			if (!Epn.jd(lockId))
+			if (!StringTools.jd(lockId))
 			{
 				nQY.y(lockId);
 			}
@@ -574,9 +574,9 @@ namespace kwo170n
 
 		private nvp FindTransaction(string transactionId)
 		{
-			if (!Epn.jd(transactionId))
+			if (!StringTools.jd(transactionId))
 			{
-				string key = Epn.Kr(transactionId);
+				string key = StringTools.Kr(transactionId);
 				lock (ddj)
 				{
 					if (OrdinalKeyList.b<object, Hashtable>(ddj, key, 79, 'K'))
@@ -616,7 +616,7 @@ namespace kwo170n
 			if (summary.Q != null)
 			{
 				(row as IScriptItem).xz("LAST_ERROR_CODE", "");
-				(row as IScriptItem).xz("LAST_ERROR_MESSAGE", Epn.FK(summary.Q));
+				(row as IScriptItem).xz("LAST_ERROR_MESSAGE", StringTools.FK(summary.Q));
 			}
 			rows.Add(row as IScriptItem);
 			object result = new nau(rows, metadata as ERE, connection, (nLX)null);
@@ -919,7 +919,7 @@ namespace kwo170n
 					string name = (column.r() == null) ? column.P() : column.r();
 					string newName = (string)(object)nHQ.S(usedNames, table, name, this.maxNameLength, this.settings.o);
 					metadata.b[index] = new ColumnDescription(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), column.P(), newName, column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an());
-					usedNames.t(FL.t<string, string, string, string>(table.L(), "[", Epn.Kb(newName), "]", 696, 'ˬ'), newName);
+					usedNames.t(FL.t<string, string, string, string>(table.L(), "[", StringTools.Kb(newName), "]", 696, 'ˬ'), newName);
 				}
 			}
 			else

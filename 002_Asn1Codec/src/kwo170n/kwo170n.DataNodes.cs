@@ -530,7 +530,7 @@ namespace kwo170n
 			if (this.details.L is DateTime)
 			{
 				DateTime objValue_Date = (DateTime)this.details.L;
-				return Epn.QN(objValue_Date, DateTimeFormat) as string;
+				return StringTools.QN(objValue_Date, DateTimeFormat) as string;
 			}
 			throw new Asn1Codec.LocalizedException(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid datetime data.", '%', 19));
 		}
@@ -903,12 +903,12 @@ namespace kwo170n
 		/// </summary>
 		protected internal string ys(string arglpctext)
 		{
-			if (Epn.jd(arglpctext))
+			if (StringTools.jd(arglpctext))
 			{
 				return arglpctext;
 			}
 			string platform = this.g().ob();
-			if (!Epn.jd(platform))
+			if (!StringTools.jd(platform))
 			{
 				try
 				{
@@ -921,7 +921,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					throw new ua("normalizeSQL", Epn.FK(ex));
+					throw new ua("normalizeSQL", StringTools.FK(ex));
 				}
 			}
 			return arglpctext;

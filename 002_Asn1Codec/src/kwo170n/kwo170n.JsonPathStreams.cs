@@ -107,7 +107,7 @@ namespace kwo170n
             try
             {
                 base.WR(token);
-                if (!Epn.jd(token))
+                if (!StringTools.jd(token))
                 {
                     PopPath();
                 }
@@ -329,7 +329,7 @@ namespace kwo170n
                             this.pathTracker.f();
                         }
                     }
-                    else if (Epn.jd(token) || !(W.w() == 0 || W.w() == 1))
+                    else if (StringTools.jd(token) || !(W.w() == 0 || W.w() == 1))
                     {
                         // Only the first completed token is kept while the tracker is not yet
                         // complete. The flag lets GA handle the next scalar by its index.
@@ -356,7 +356,7 @@ namespace kwo170n
 
         protected internal override void GA(string token)
         {
-            if (valueMapped && Epn.jd(token))
+            if (valueMapped && StringTools.jd(token))
             {
                 if (this.keysEndWithBracket)
                 {
@@ -566,7 +566,7 @@ namespace kwo170n
             {
                 if (!valueCapture.K())
                 {
-                    bool isValue = Epn.jd(token);
+                    bool isValue = StringTools.jd(token);
                     if (StringEqualsProxy.Q<string, string>(token, "]", 299, 273))
                     {
                         valueCapture.L();

@@ -47,7 +47,7 @@ namespace kwo170n
         public long op()
         {
             long result;
-            if (Epn.Kj(this.filePath))
+            if (StringTools.Kj(this.filePath))
             {
                 result = new L(this.filePath).amq();
             }
@@ -81,7 +81,7 @@ namespace kwo170n
                 string value = storage.g(section, key) as string;
                 if (value != null)
                 {
-                    settings.t(normalizeKeys ? Epn.KI(key) : key, value);
+                    settings.t(normalizeKeys ? StringTools.KI(key) : key, value);
                 }
                 index++;
             }
@@ -129,14 +129,14 @@ namespace kwo170n
         }
         private EpQ LoadStorage()
         {
-            if (Epn.jd(this.filePath))
+            if (StringTools.jd(this.filePath))
             {
                 throw new ua("FileStorage", "FilePath must not be empty.");
             }
             EpQ storage;
-            if (!Epn.Kj(this.filePath))
+            if (!StringTools.Kj(this.filePath))
             {
-                Epn.Kd(Epn.KF(this.filePath));
+                StringTools.Kd(StringTools.KF(this.filePath));
                 storage = new EpQ();
             }
             else
@@ -253,7 +253,7 @@ namespace kwo170n
                 nn<string, string> settings = new nn<string, string>();
                 while (reader != null && reader.qe())
                 {
-                    settings.t(normalizeKeys ? Epn.KI(nXk.Y<object>(reader.pF(0), 505, 'ƴ')) : nXk.Y<object>(reader.pF(0), 383, 'Ĳ'), nXk.Y<object>(reader.pF(1), 719, 'ʂ'));
+                    settings.t(normalizeKeys ? StringTools.KI(nXk.Y<object>(reader.pF(0), 505, 'ƴ')) : nXk.Y<object>(reader.pF(0), 383, 'Ĳ'), nXk.Y<object>(reader.pF(1), 719, 'ʂ'));
                 }
                 return settings;
             }
@@ -271,7 +271,7 @@ namespace kwo170n
         }
         public void xU(string section, string name, string value)
         {
-            if (Epn.jd(name))
+            if (StringTools.jd(name))
             {
                 throw new ua("DbSettingsStorage", "Name must be set.");
             }
@@ -296,7 +296,7 @@ namespace kwo170n
         }
         public void xW(string section, string name, string value)
         {
-            if (Epn.jd(name))
+            if (StringTools.jd(name))
             {
                 throw new ua("DbSettingsStorage", "Name must be set.");
             }
@@ -327,7 +327,7 @@ namespace kwo170n
         }
         public void ch(string section, string name)
         {
-            if (Epn.jd(name))
+            if (StringTools.jd(name))
             {
                 throw new ua("DbSettingsStorage", "Name must be set.");
             }
@@ -383,13 +383,13 @@ namespace kwo170n
                             if (!(value is int))
                             {
                                 string text = parameter.a() as string;
-                                if (Epn.jd(text))
+                                if (StringTools.jd(text))
                                 {
                                     value = null;
                                 }
                                 else
                                 {
-                                    value = Epn.FK(text, 0);
+                                    value = StringTools.FK(text, 0);
                                 }
                             }
                             connection.J(parameter.S(), value, 2);
@@ -401,13 +401,13 @@ namespace kwo170n
                             if (!(value is double))
                             {
                                 string text = parameter.a() as string;
-                                if (Epn.jd(text))
+                                if (StringTools.jd(text))
                                 {
                                     value = null;
                                 }
                                 else
                                 {
-                                    value = Epn.FY(text, 0d);
+                                    value = StringTools.FY(text, 0d);
                                 }
                             }
                             connection.J(parameter.S(), value, 3);
@@ -463,20 +463,20 @@ namespace kwo170n
             while (index < keys.Length)
             {
                 string key = keys[index];
-                if (!Epn.jd(key))
+                if (!StringTools.jd(key))
                 {
-                    settings.t(normalizeKeys ? Epn.KI(key) : key, EMi.K<NameValueCollection, string>(dbops.PostGreSQLDataAccess.JK.C(374, 'Ű'), key, 307, 322));
+                    settings.t(normalizeKeys ? StringTools.KI(key) : key, EMi.K<NameValueCollection, string>(dbops.PostGreSQLDataAccess.JK.C(374, 'Ű'), key, 307, 322));
                 }
                 index++;
             }
-            a enumerator = (a)(object)Epn.Fb<string, string>(this.externalSettings);
+            a enumerator = (a)(object)StringTools.Fb<string, string>(this.externalSettings);
             while (enumerator.l())
             {
                 string key = (string)enumerator.A();
                 string value = (string)(object)this.externalSettings.e(key);
-                if (!Epn.jd(key))
+                if (!StringTools.jd(key))
                 {
-                    settings.t(normalizeKeys ? Epn.KI(key) : key, value);
+                    settings.t(normalizeKeys ? StringTools.KI(key) : key, value);
                 }
             }
             return settings;
@@ -629,9 +629,9 @@ namespace kwo170n
         public static string P(string name)
         {
             string result = null;
-            if (!Epn.jd(name))
+            if (!StringTools.jd(name))
             {
-                name = Epn.Kp(name);
+                name = StringTools.Kp(name);
                 object lockObject;
                 Yd.w<object>(lockObject = ELT.syncRoot, 689, 646);
                 try
@@ -650,13 +650,13 @@ namespace kwo170n
         }
         public static bool v(string name, bool defaultValue)
         {
-            return Epn.Fx(ELT.P(name), defaultValue);
+            return StringTools.Fx(ELT.P(name), defaultValue);
         }
         public static int O(string name, int defaultValue)
         {
             try
             {
-                return Epn.FK(ELT.P(name), defaultValue);
+                return StringTools.FK(ELT.P(name), defaultValue);
             }
             catch (Exception)
             {
@@ -683,31 +683,31 @@ namespace kwo170n
         public static void Q(string edition)
         {
             int newLevel = -1;
-            if (Epn.Fg(edition, "Enterprise"))
+            if (StringTools.Fg(edition, "Enterprise"))
             {
                 newLevel = ELT.L;
             }
             else
             {
-                if (Epn.Fg(edition, "Professional"))
+                if (StringTools.Fg(edition, "Professional"))
                 {
                     newLevel = ELT.q;
                 }
                 else
                 {
-                    if (Epn.Fg(edition, "Standard"))
+                    if (StringTools.Fg(edition, "Standard"))
                     {
                         newLevel = ELT.X;
                     }
                     else
                     {
-                        if (Epn.Fg(edition, "Starter"))
+                        if (StringTools.Fg(edition, "Starter"))
                         {
                             newLevel = 1;
                         }
                         else
                         {
-                            if (Epn.Fg(edition, "Free"))
+                            if (StringTools.Fg(edition, "Free"))
                             {
                                 newLevel = 0;
                             }
@@ -784,9 +784,9 @@ namespace kwo170n
         }
         public static void g(string name, string value)
         {
-            if (!Epn.jd(name))
+            if (!StringTools.jd(name))
             {
-                name = Epn.Kp(name);
+                name = StringTools.Kp(name);
                 object lockObject;
                 Yd.w<object>(lockObject = ELT.syncRoot, 859, 876);
                 try
@@ -824,7 +824,7 @@ namespace kwo170n
         public ELj(ELF e, T<ELE> q) : base(e.e, 4, "System.Data.Odbc", q)
         {
             this.i = e;
-            if (!Epn.jd(e.j))
+            if (!StringTools.jd(e.j))
             {
                 try
                 {
@@ -842,7 +842,7 @@ namespace kwo170n
         public override string s(nn<string, string> e, string q, int r, string z)
         {
             EF ef = new EF();
-            ef.l("Dsn=").l(this.i.e).l(";Driver={").l(this.i.K).l("};Uid=").l(Epn.FI(e.e(TwoPartConcatProxy.B<string, string>(q, Epn.KI("User"), 'ɵ', 613)), "")).l("").l(this.v("Pwd", Epn.FI(e.e(TwoPartConcatProxy.B<string, string>(q, Epn.KI("Password"), ']', 77)), ""), r)).l(";").l(Epn.FI(e.e(TwoPartConcatProxy.B<string, string>(q, Epn.KI("Other"), 'ϓ', 963)), ""));
+            ef.l("Dsn=").l(this.i.e).l(";Driver={").l(this.i.K).l("};Uid=").l(StringTools.FI(e.e(TwoPartConcatProxy.B<string, string>(q, StringTools.KI("User"), 'ɵ', 613)), "")).l("").l(this.v("Pwd", StringTools.FI(e.e(TwoPartConcatProxy.B<string, string>(q, StringTools.KI("Password"), ']', 77)), ""), r)).l(";").l(StringTools.FI(e.e(TwoPartConcatProxy.B<string, string>(q, StringTools.KI("Other"), 'ϓ', 963)), ""));
             return ef.ToString();
         }
         protected override void ok()

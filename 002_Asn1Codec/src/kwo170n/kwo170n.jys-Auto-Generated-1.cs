@@ -87,7 +87,7 @@ namespace kwo170n
         private void CreateBoundary()
         {
             base.Q = "####MelmeTro.IHttpService." + DateTime.Now.Ticks.ToString() + ".MelmeTro.IHttpService####";
-            this.p = Epn.RZ("--" + base.Q, vv);
+            this.p = StringTools.RZ("--" + base.Q, vv);
         }
 
         public static void v()
@@ -114,7 +114,7 @@ namespace kwo170n
             string[] tags = null;
             int i = 0;
 
-            string filecontents = (string)Epn.C(base.T.Rx("__httptestfile"));
+            string filecontents = (string)StringTools.C(base.T.Rx("__httptestfile"));
 
             // The line separator is detected from the data itself. Data with no line breaks at all
             // leaves comparetags empty, which skips tag parsing, so no ranges are set and the
@@ -133,7 +133,7 @@ namespace kwo170n
             }
 
             string requestxmltype = "xml";
-            string[] lines = Epn.RY(filecontents, comparetags);
+            string[] lines = StringTools.RY(filecontents, comparetags);
 
             if (comparetags.Length > 0)
             {
@@ -148,7 +148,7 @@ namespace kwo170n
 
                     int next = -1;
 
-                    for (i = 0, tags = Epn.RN(lines[where], '|'); i < tags.Length; ++i)
+                    for (i = 0, tags = StringTools.RN(lines[where], '|'); i < tags.Length; ++i)
                     {
                         tags[i] = tags[i].Trim();
 
@@ -159,8 +159,8 @@ namespace kwo170n
                             // tag is ignored and the range stays at -1.
                             if (tags[i].IndexOf(",") > 0 && tags[i].IndexOf(",") < tags[i].Length)
                             {
-                                requestStart = Epn.Kn(tags[i].Substring(0, tags[i].IndexOf(",")));
-                                requestEnd = Epn.Kn(tags[i].Substring(tags[i].IndexOf(",") + 1));
+                                requestStart = StringTools.Kn(tags[i].Substring(0, tags[i].IndexOf(",")));
+                                requestEnd = StringTools.Kn(tags[i].Substring(tags[i].IndexOf(",") + 1));
                             }
                         }
                         else if (tags[i].ToLower().StartsWith("responselines="))
@@ -168,8 +168,8 @@ namespace kwo170n
                             tags[i] = tags[i].Substring(14);
                             if (tags[i].IndexOf(",") > 0 && tags[i].IndexOf(",") < tags[i].Length)
                             {
-                                responseStart = Epn.Kn(tags[i].Substring(0, tags[i].IndexOf(",")));
-                                responseEnd = Epn.Kn(tags[i].Substring(tags[i].IndexOf(",") + 1));
+                                responseStart = StringTools.Kn(tags[i].Substring(0, tags[i].IndexOf(",")));
+                                responseEnd = StringTools.Kn(tags[i].Substring(tags[i].IndexOf(",") + 1));
                             }
                         }
                         else if (tags[i].ToLower().StartsWith("responseheaders="))
@@ -177,8 +177,8 @@ namespace kwo170n
                             tags[i] = tags[i].Substring(16);
                             if (tags[i].IndexOf(",") > 0 && tags[i].IndexOf(",") < tags[i].Length)
                             {
-                                headerStart = Epn.Kn(tags[i].Substring(0, tags[i].IndexOf(",")));
-                                headerEnd = Epn.Kn(tags[i].Substring(tags[i].IndexOf(",") + 1));
+                                headerStart = StringTools.Kn(tags[i].Substring(0, tags[i].IndexOf(",")));
+                                headerEnd = StringTools.Kn(tags[i].Substring(tags[i].IndexOf(",") + 1));
                             }
                         }
                         else if (tags[i].ToLower().StartsWith("validaterequest="))
@@ -191,7 +191,7 @@ namespace kwo170n
                         }
                         else if (tags[i].ToLower().StartsWith("nextdata="))
                         {
-                            next = Epn.Kn(tags[i].Substring(9));
+                            next = StringTools.Kn(tags[i].Substring(9));
                         }
                         else if (tags[i].ToLower().StartsWith("validateurl="))
                         {
@@ -302,7 +302,7 @@ namespace kwo170n
             {
                 // When request lines are specified, an empty body in base.g fails the test rather
                 // than comparing against nothing.
-                if (Epn.jd(base.g))
+                if (StringTools.jd(base.g))
                 {
                     throw new Asn1Codec.LocalizedException("Component failed to submit postdata when postdata was expected.");
                 }
@@ -350,7 +350,7 @@ namespace kwo170n
 
             feh = responsedata;
 
-            fei = Epn.ur(responsedata);
+            fei = StringTools.ur(responsedata);
 
             // The replayed body is delivered to the listener in chunks of at most 1024 bytes, the
             // way a live transfer would deliver it. For example, 2500 bytes arrive as 1024, 1024
@@ -482,7 +482,7 @@ namespace kwo170n
         /// </summary>
         protected internal override void dt()
         {
-            if (Epn.jd(base.T.Rx("__httptestfile")))
+            if (StringTools.jd(base.T.Rx("__httptestfile")))
             {
                 EwC nativeHTTP = new EwC(this);
 
@@ -492,7 +492,7 @@ namespace kwo170n
 
                 nativeHTTP.Jl("SSLIncludeCertChain=True");
 
-                bool usePlatformHTTP = Epn.FV(base.T.Rx("UsePlatformHTTP"), false);
+                bool usePlatformHTTP = StringTools.FV(base.T.Rx("UsePlatformHTTP"), false);
 
                 if (usePlatformHTTP)
                 {
@@ -505,10 +505,10 @@ namespace kwo170n
 
 
                 nativeHTTP.Jl("UserAgent=" + E());
-                if (!Epn.jd(vY))
+                if (!StringTools.jd(vY))
                     nativeHTTP.Jl("RecordToFile=\"" + vY + "\"");
 
-                if (!Epn.jd(vj))
+                if (!StringTools.jd(vj))
                     nativeHTTP.Jl("Authorization=\"" + vj + "\"");
 
                 if (fdw != null && fdw.Length > 0)
@@ -528,7 +528,7 @@ namespace kwo170n
 
                 nativeHTTP.Jg(this.Y);
 
-                if (!Epn.jd(fdx))
+                if (!StringTools.jd(fdx))
                 {
                     if (Ek.p(fdx, "basic"))
                     {
@@ -552,7 +552,7 @@ namespace kwo170n
                     }
                 }
 
-                if (!Epn.jd(fdy))
+                if (!StringTools.jd(fdy))
                 {
                     nativeHTTP.Jl("KerberosSPN=\"" + fdy + "\"");
                 }
@@ -562,7 +562,7 @@ namespace kwo170n
                 // the fields appended to the URL.
                 if (Ek.p(feg, "post"))
                 {
-                    if (!Epn.jd(z) && Ek.p(z, "querystring"))
+                    if (!StringTools.jd(z) && Ek.p(z, "querystring"))
                     {
                         feg = "get";
                         nativeHTTP.Jg(this.Y + "?" + y(feo));
@@ -575,7 +575,7 @@ namespace kwo170n
                     System.Object strm = null;
                     try
                     {
-                        strm = Epn.w(base.T, vs);
+                        strm = StringTools.w(base.T, vs);
                     }
                     catch (System.Exception e)
                     {
@@ -611,7 +611,7 @@ namespace kwo170n
                         string value = (string)o.K(key);
 
                         sb.l(key).l(": ");
-                        if (Epn.jd(value))
+                        if (StringTools.jd(value))
                         {
                             sb.l("\"\"");
                         }
@@ -626,24 +626,24 @@ namespace kwo170n
                     nativeHTTP.Ta(sb.ToString().Substring(0, sb.x - 2));
                 }
 
-                if (!Epn.jd(M))
+                if (!StringTools.jd(M))
                 {
                     nativeHTTP.Tm(M);
                 }
 
                 nativeHTTP.JP(base.r);
 
-                if (!Epn.jd(vX))
+                if (!StringTools.jd(vX))
                 {
                     nativeHTTP.cm(vX);
                 }
 
-                if (!Epn.jd(base.v))
+                if (!StringTools.jd(base.v))
                 {
                     nativeHTTP.Ja(base.v);
                 }
 
-                if (!Epn.jd(X))
+                if (!StringTools.jd(X))
                 {
                     nativeHTTP.TK(base.X);
                 }
@@ -656,12 +656,12 @@ namespace kwo170n
 
                 // Proxy settings are skipped entirely when the flag in j is "true", which enables
                 // the component's automatic proxy detection instead.
-                if (!Epn.jd(fdz) && !string.Equals(j, "true"))
+                if (!StringTools.jd(fdz) && !string.Equals(j, "true"))
                 {
                     nativeHTTP.S(fdz, fea);
                     string pam = Gb();
 
-                    if (!Epn.jd(pam))
+                    if (!StringTools.jd(pam))
                     {
                         if (Ek.p(pam, "basic"))
                         {
@@ -689,19 +689,19 @@ namespace kwo170n
                         }
                     }
 
-                    if (!Epn.jd(this.k))
+                    if (!StringTools.jd(this.k))
                     {
                         nativeHTTP.cP(this.k);
                     }
 
-                    if (!Epn.jd(R))
+                    if (!StringTools.jd(R))
                     {
                         nativeHTTP.cQ(R);
                     }
 
                     string authtoken = Gs();
 
-                    if (!Epn.jd(authtoken))
+                    if (!StringTools.jd(authtoken))
                     {
                         nativeHTTP.Jl("ProxyAuthorization=" + authtoken);
                     }
@@ -727,7 +727,7 @@ namespace kwo170n
 
                 string host = GM();
 
-                if (!Epn.jd(host))
+                if (!StringTools.jd(host))
                 {
                     // Firewall settings are applied only when a host is given. They are reset
                     // first so that earlier values do not carry over.
@@ -737,7 +737,7 @@ namespace kwo170n
                     nativeHTTP.Tb(GF());
 
                     string serveruser = GV();
-                    if (!Epn.jd(serveruser))
+                    if (!StringTools.jd(serveruser))
                     {
                         nativeHTTP.Td(serveruser);
                         nativeHTTP.Tw(Gz());
@@ -761,7 +761,7 @@ namespace kwo170n
                     }
                 }
 
-                byte[] bytebody = Epn.RZ(base.g, vv);
+                byte[] bytebody = StringTools.RZ(base.g, vv);
                 if (Ek.p(feg, "patch"))
                 {
                     nativeHTTP.Tg("PATCH");
@@ -784,7 +784,7 @@ namespace kwo170n
                     }
                     else if (Ek.p(z, "multipartformdata"))
                     {
-                        if (Epn.jd(base.Q))
+                        if (StringTools.jd(base.Q))
                         {
                             this.CreateBoundary();
                         }
@@ -802,7 +802,7 @@ namespace kwo170n
                         bytebody = m(bytebody, bytebody.Length + this.p.Length + 1);
                         B(this.p, bytebody, startX);
                         bytebody[bytebody.Length - 1] = 10;
-                        byte[] pdbytes = Epn.RZ(BuildFormData(feo), vv);
+                        byte[] pdbytes = StringTools.RZ(BuildFormData(feo), vv);
 
                         startX = bytebody.Length;
                         bytebody = m(bytebody, bytebody.Length + pdbytes.Length);
@@ -816,7 +816,7 @@ namespace kwo170n
                         // URL-encoded only when no body was set.
                         if (bytebody == null || bytebody.Length == 0)
                         {
-                            bytebody = Epn.RZ(y(feo), vv);
+                            bytebody = StringTools.RZ(y(feo), vv);
                         }
 
 
@@ -824,7 +824,7 @@ namespace kwo170n
 
                         // The form content type is used only when none was set earlier, so a
                         // caller's content type is kept.
-                        if (Epn.jd(contentType))
+                        if (StringTools.jd(contentType))
                         {
                             nativeHTTP.a("application/x-www-form-urlencoded");
                         }
@@ -842,7 +842,7 @@ namespace kwo170n
                 }
                 else if (Ek.p(feg, "upload"))
                 {
-                    if (Epn.jd(base.Q))
+                    if (StringTools.jd(base.Q))
                     {
                         this.CreateBoundary();
                     }
@@ -860,7 +860,7 @@ namespace kwo170n
                     {
                         // BuildFormData is passed feo, but the check above tests fen.
                         System.Int32 startX = uploadbody.Length;
-                        byte[] pdbytes = Epn.RZ(BuildFormData(feo), vv);
+                        byte[] pdbytes = StringTools.RZ(BuildFormData(feo), vv);
                         uploadbody = m(uploadbody, uploadbody.Length + pdbytes.Length);
                         B(pdbytes, uploadbody, startX);
                     }
@@ -880,7 +880,7 @@ namespace kwo170n
                 {
                     nativeHTTP.Js(0L);
 
-                    if (!Epn.jd(vn))
+                    if (!StringTools.jd(vn))
                     {
                         string[] tmpTags = new string[2];
                         tmpTags[0] = feg.ToUpper();
@@ -908,7 +908,7 @@ namespace kwo170n
                     fei = nativeHTTP.jZ();
                     // Set-Cookie lines are left out of the header map because cookies are
                     // collected separately through the cookie callback.
-                    string[] headertags = Epn.RY(nativeHTTP.Lq(), "\r\n");
+                    string[] headertags = StringTools.RY(nativeHTTP.Lq(), "\r\n");
 
                     for (System.Int32 i = 0; (i < headertags.Length); ++i)
                     {
@@ -929,20 +929,20 @@ namespace kwo170n
                     // charset falls back to vv instead of failing.
                     string charset = m(Gl());
 
-                    if (!Epn.jd(charset))
+                    if (!StringTools.jd(charset))
                     {
                         try
                         {
-                            feh = Epn.Qw(fei, charset);
+                            feh = StringTools.Qw(fei, charset);
                         }
                         catch (System.Exception)
                         {
-                            feh = Epn.Qw(fei, vv);
+                            feh = StringTools.Qw(fei, vv);
                         }
                     }
                     else
                     {
-                        feh = Epn.Qw(fei, vv);
+                        feh = StringTools.Qw(fei, vv);
                     }
 
                 }
@@ -950,7 +950,7 @@ namespace kwo170n
                 {
                     // The body received so far is kept as text before the error is rethrown, so
                     // callers can inspect an error response.
-                    feh = Epn.Qw(nativeHTTP.jZ(), vv);
+                    feh = StringTools.Qw(nativeHTTP.jZ(), vv);
                     throw new Asn1Codec.LocalizedException(e);
                 }
                 finally
@@ -958,14 +958,14 @@ namespace kwo170n
                     // Logging runs whether the request succeeded or failed. The component is
                     // disposed after logging because the log reads the sent and received data from
                     // it.
-                    if (!Epn.jd(vn))
+                    if (!StringTools.jd(vn))
                     {
                         string[] tmpTags = new string[1];
                         tmpTags[0] = nativeHTTP.jH();
                         ELu.O(vn).P(2, "[Response] {0}", tmpTags);
 
                         EF sb = new EF();
-                        if (!Epn.jd(vo))
+                        if (!StringTools.jd(vo))
                         {
                             sb.l("\t[Connection: ").l(vo).l("]\t");
                         }
@@ -974,8 +974,8 @@ namespace kwo170n
                         sb.l("\r\nUser: ").l(nativeHTTP.LM());
                         // Each "." that the component's password getter returns is replaced with
                         // "*" before logging.
-                        sb.l("\r\nPassword: ").l(Epn.la(nativeHTTP.qf(), ".", "*")).l("\r\n");
-                        if (nativeHTTP.r() == 4 && Epn.jd(nativeHTTP.LM()) && Epn.jd(nativeHTTP.qf()))
+                        sb.l("\r\nPassword: ").l(StringTools.la(nativeHTTP.qf(), ".", "*")).l("\r\n");
+                        if (nativeHTTP.r() == 4 && StringTools.jd(nativeHTTP.LM()) && StringTools.jd(nativeHTTP.qf()))
                         {
                             sb.l("NTLM: User and password were not specified, using credentials from the credential cache.\r\n");
                             if (statusCode == 401)
@@ -991,14 +991,14 @@ namespace kwo170n
                             byte[] sentBody = nativeHTTP.qd();
                             if (sentBody != null)
                             {
-                                sb.l(Epn.up(sentBody));
+                                sb.l(StringTools.up(sentBody));
                             }
                         }
                         sb.l("\r\n");
                         ELu.O(vn).K(3, sb.ToString());
 
                         sb.x = 0;
-                        if (!Epn.jd(vo))
+                        if (!StringTools.jd(vo))
                         {
                             sb.l("\t[Connection: " + vo + "]\t");
                         }
@@ -1008,7 +1008,7 @@ namespace kwo170n
                             byte[] receivedBody = nativeHTTP.jZ();
                             if (receivedBody != null)
                             {
-                                sb.l(Epn.up(receivedBody));
+                                sb.l(StringTools.up(receivedBody));
                             }
                         }
                         ELu.O(vn).K(3, sb.ToString());
@@ -1115,7 +1115,7 @@ namespace kwo170n
 
         public override System.IO.Stream Gc()
         {
-            return (System.IO.Stream)(feh != null ? new System.IO.MemoryStream(Epn.RZ(feh, vv)) : null);
+            return (System.IO.Stream)(feh != null ? new System.IO.MemoryStream(StringTools.RZ(feh, vv)) : null);
         }
 
 
@@ -1145,13 +1145,13 @@ namespace kwo170n
             {
                 string name = (string)en.A();
                 str.Append("Content-Disposition: form-data; name=\"" + name + "\"\n\n");
-                if (Epn.jd(base.Q))
+                if (StringTools.jd(base.Q))
                 {
                     this.CreateBoundary();
                 }
-                str.Append((string)Epn.jo((string)fields.K(name)));
+                str.Append((string)StringTools.jo((string)fields.K(name)));
                 str.Append('\n');
-                str.Append((string)Epn.Qw(this.p, vv));
+                str.Append((string)StringTools.Qw(this.p, vv));
                 str.Append('\n');
             }
 
@@ -1168,12 +1168,12 @@ namespace kwo170n
 
             int startLenX = fem.Length;
 
-            if (Epn.jd(base.Q))
+            if (StringTools.jd(base.Q))
             {
                 this.CreateBoundary();
             }
 
-            byte[] pdBytesW = Epn.RZ(header, vv);
+            byte[] pdBytesW = StringTools.RZ(header, vv);
             fem = m(fem, fem.Length + pdBytesW.Length);
             B(pdBytesW, fem, startLenX);
 
@@ -1181,7 +1181,7 @@ namespace kwo170n
 
             try
             {
-                fileContents = Epn.K(base.T, q);
+                fileContents = StringTools.K(base.T, q);
             }
             catch (System.Exception)
             {
@@ -1242,8 +1242,8 @@ namespace kwo170n
                 state.U.RR(c, q);
             }
 
-            // The status is stored only when Epn.y() returns false.
-            if (!Epn.y())
+            // The status is stored only when StringTools.y() returns false.
+            if (!StringTools.y())
             {
                 statusCode = c;
                 statusText = q;
@@ -1285,11 +1285,11 @@ namespace kwo170n
             }
 
             string v = q;
-            if (!Epn.jd(x))
+            if (!StringTools.jd(x))
                 v = v + "; expires=" + x;
-            if (!Epn.jd(ab))
+            if (!StringTools.jd(ab))
                 v = v + "; domain=" + ab;
-            if (!Epn.jd(ac))
+            if (!StringTools.jd(ac))
                 v = v + "; path=" + ac;
             if (ae)
                 v = v + "; secure";

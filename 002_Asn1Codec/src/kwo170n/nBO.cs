@@ -130,7 +130,7 @@ namespace kwo170n
 				}
 				string leftText = Converter.w(left, "");
 				string rightText = Converter.w(right, "");
-				return Epn.Fg(leftText, rightText);
+				return StringTools.Fg(leftText, rightText);
 			}
 			if (kind == KindInteger)
 			{
@@ -293,9 +293,9 @@ namespace kwo170n
 			}
 			string leftText = Converter.w(left, "");
 			string patternText = Converter.w(right, "");
-			// The right operand is transformed by Epn.KQ before matching, so it is treated as a
+			// The right operand is transformed by StringTools.KQ before matching, so it is treated as a
 			// pattern, not literal text.
-			return EHu.a(leftText, Epn.KQ(patternText));
+			return EHu.a(leftText, StringTools.KQ(patternText));
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace kwo170n
 		public override object kF(params object[] args)
 		{
 			this.T(args);
-			return Epn.ut(nvi.b.w(args[0], null));
+			return StringTools.ut(nvi.b.w(args[0], null));
 		}
 
 	}

@@ -20,7 +20,7 @@ namespace kwo170n
 			}
 			IComparable<string> source = nvi.b.w(args[0], null);
 			string text = source as string;
-			if (Epn.jd(text))
+			if (StringTools.jd(text))
 			{
 				return null;
 			}
@@ -31,7 +31,7 @@ namespace kwo170n
 			{
 				return nvi.b.w(args[2], null);
 			}
-			source = Epn.Kx(text, search as string, nvi.b.w(args[2], null));
+			source = StringTools.Kx(text, search as string, nvi.b.w(args[2], null));
 			string result = (string)source;
 			return result;
 		}

@@ -135,10 +135,10 @@ namespace kwo170n {
 
             // determine valid roles
             string sRoles = roles == null ? null : roles.v(rx);
-            string[] asRoles = CO.m(sRoles) ? null : (string[])Epn.f(sRoles, true, new char[]{',', ';', ' ', '\t', '\n'}, true, true);
+            string[] asRoles = CO.m(sRoles) ? null : (string[])StringTools.f(sRoles, true, new char[]{',', ';', ' ', '\t', '\n'}, true, true);
 
             // determine valid auth tokens
-            string[] asAuthTokens = state.V == null ? null : (string[])Epn.f(state.V.v(rx), true, new char[]{',', ';', ' ', '\t', '\n'}, true, true);
+            string[] asAuthTokens = state.V == null ? null : (string[])StringTools.f(state.V.v(rx), true, new char[]{',', ';', ' ', '\t', '\n'}, true, true);
 
             object operation = nFg.y();
             nkC connection = operation as nkC;
@@ -166,7 +166,7 @@ namespace kwo170n {
                 sAuthToken = rx.cty.cnx;
 
             if (sUser != null && !CO.m(sCurrentUser))
-                bool0 = Epn.FO(sCurrentUser, Epn.f(sUser, true, new char[]{',', ';', ' ', '\t', '\n'}, true, true));
+                bool0 = StringTools.FO(sCurrentUser, StringTools.f(sUser, true, new char[]{',', ';', ' ', '\t', '\n'}, true, true));
 
             if (asRoles != null && !bool0 && !CO.m(sCurrentUser)) {
                 for (int i = 0; i < asRoles.Length; i++) {
@@ -305,13 +305,13 @@ namespace kwo170n {
                 IFeedElement module2 = (IFeedElement)rx.yx("");
                 string bind = state.t == null ? "Basic" : state.t.v(rx);
 
-                if (Epn.Fg(bind, "Basic"))
+                if (StringTools.Fg(bind, "Basic"))
                     module2.xo("WWW-Authenticate", "Basic realm=\"EvdeFen Web Server\"");
-                if (Epn.Fg(bind, "NTLM"))
+                if (StringTools.Fg(bind, "NTLM"))
                     module2.xo("WWW-Authenticate", "NTLM");
-                if (Epn.Fg(bind, "Negotiate"))
+                if (StringTools.Fg(bind, "Negotiate"))
                     module2.xo("WWW-Authenticate", "Negotiate");
-                if (Epn.Fg(bind, "Digest"))
+                if (StringTools.Fg(bind, "Digest"))
                     module2.xo("WWW-Authenticate", "Digest");
 
                 IFeedElement response = (IFeedElement)rx.yx("_response");

@@ -135,7 +135,7 @@ namespace kwo170n
                 {
                     // Output is buffered when a target is named or onerror contains "clear";
                     // otherwise it streams straight into the caller's output.
-                    if (!(keyword.target == null && (keyword.options.b == null || !Epn.Fg(keyword.options.b, "clear"))))
+                    if (!(keyword.target == null && (keyword.options.b == null || !StringTools.Fg(keyword.options.b, "clear"))))
                     {
                         output = new Ev();
                         renderContext = context.P((iu)keyword, (Eg)null, output) as nnH;
@@ -153,7 +153,7 @@ namespace kwo170n
                 input.RU(keyword.inputItem);
                 if (keyword.options.F != null)
                 {
-                    p names = (p)CO.Ug(Epn.KI(keyword.options.F.v(context)), null);
+                    p names = (p)CO.Ug(StringTools.KI(keyword.options.F.v(context)), null);
                     for (int index = 0; index < names.R(); index++)
                     {
                         IFeedElement item = (IFeedElement)context.ys((string)names.e(index));
@@ -166,7 +166,7 @@ namespace kwo170n
                 }
                 if (keyword.options.h != null)
                 {
-                    p names = (p)CO.Ug(Epn.KI(keyword.options.h.v(context)), null);
+                    p names = (p)CO.Ug(StringTools.KI(keyword.options.h.v(context)), null);
                     for (int index = 0; index < names.R(); index++)
                     {
                         IFeedElement item = (IFeedElement)context.yy((string)names.e(index));

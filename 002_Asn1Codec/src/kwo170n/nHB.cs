@@ -26,7 +26,7 @@ namespace kwo170n
 					tableName = dataColumns.Get(num).YY("TableName");
 				}
 				// Falls back to the given table when no data column names a table.
-				if (Epn.jd(tableName))
+				if (StringTools.jd(tableName))
 				{
 					tableName = table;
 				}
@@ -61,7 +61,7 @@ namespace kwo170n
 			{
 				tableName = bridge.w(0);
 			}
-			if (Epn.jd(tableName))
+			if (StringTools.jd(tableName))
 			{
 				tableName = table;
 			}
@@ -77,7 +77,7 @@ namespace kwo170n
 		public nn<string, npw> i()
 		{
 			nn<string, npw> nn = new nn<string, npw>();
-			if (!Epn.jd(this.metadata.a))
+			if (!StringTools.jd(this.metadata.a))
 			{
 				// The map is empty when there is no table name, so callers must handle a missing
 				// entry.

@@ -74,7 +74,7 @@ namespace kwo170n
                 {
                     // A file reused from an earlier call is left in place, because
                     // prepareCacheFile returns null in that case.
-                    if (!Epn.jd(si))
+                    if (!StringTools.jd(si))
                     {
                         nQY.y(si);
                         cacheInfo.F = null;
@@ -91,7 +91,7 @@ namespace kwo170n
                 }
                 finally
                 {
-                    if (!Epn.jd(si))
+                    if (!StringTools.jd(si))
                     {
                         nQY.y(si);
                         cacheInfo.F = null;
@@ -143,7 +143,7 @@ namespace kwo170n
 
         private string prepareCacheFile()
         {
-            if (Epn.jd(cacheInfo.F))
+            if (StringTools.jd(cacheInfo.F))
             {
                 cacheInfo.F = nQY.C(this, EHa.y()) as string;
                 // The new file path is stored in cacheInfo.F for this execution and is cleared

@@ -34,7 +34,7 @@ namespace kwo170n
 				int index = 0;
 				while (index < nHH.JsonFunctions.Length)
 				{
-					if (Epn.Fb(functionName, nHH.JsonFunctions[index]))
+					if (StringTools.Fb(functionName, nHH.JsonFunctions[index]))
 					{
 						return false;
 					}
@@ -77,9 +77,9 @@ namespace kwo170n
 						int functionIndex = 0;
 						while (functionIndex < nHH.JsonFunctions.Length)
 						{
-							if (Epn.Fb(functionName, nHH.JsonFunctions[functionIndex]))
+							if (StringTools.Fb(functionName, nHH.JsonFunctions[functionIndex]))
 							{
-								string key = Epn.Kb(function.P()) as string;
+								string key = StringTools.Kb(function.P()) as string;
 								njn column = (njn)njn.x(this.connection, query, function, ((ERE)query).E(), null, null);
 								this.functionColumns.R.t(key, column);
 							}
@@ -92,7 +92,7 @@ namespace kwo170n
 
 			public IComputedColumn tk(string name)
 			{
-				string key = Epn.Kb(name) as string;
+				string key = StringTools.Kb(name) as string;
 				if (OrdinalKeyList.b<object, Hashtable>(this.functionColumns.R, key, 987, '\u03DF'))
 				{
 					return (IComputedColumn)this.functionColumns.R.e(key);
@@ -404,7 +404,7 @@ namespace kwo170n
 		private static EFX ApplySchema(EFX query, string schema)
 		{
 			// Table references are rewritten only when a cache schema is configured.
-			if (!Epn.jd(schema))
+			if (!StringTools.jd(schema))
 			{
 				query = (EFX)query.nY();
 				Edv rewriter = new Edv();

@@ -141,27 +141,27 @@ namespace kwo170n
                 {
                     var pdbi = (EjO)schemaReader;
                     string dbTypeName = nXE.t<System.Data.Common.DbDataReader>(pdbi, k, 27, '8') as string;
-                    if (Epn.Fb("tinyint", dbTypeName))
+                    if (StringTools.Fb("tinyint", dbTypeName))
                     {
                         nativeTypes = dbTypeName;
                         dbType = (int)System.Data.DbType.Byte;
                     }
-                    else if (Epn.Fb("integer", dbTypeName))
+                    else if (StringTools.Fb("integer", dbTypeName))
                     {
                         nativeTypes = dbTypeName;
                         dbType = (int)System.Data.DbType.Int32;
                     }
-                    else if (Epn.Fb("bigint", dbTypeName))
+                    else if (StringTools.Fb("bigint", dbTypeName))
                     {
                         nativeTypes = dbTypeName;
                         dbType = (int)System.Data.DbType.Int64;
                     }
-                    else if (Epn.Fb("double", dbTypeName))
+                    else if (StringTools.Fb("double", dbTypeName))
                     {
                         nativeTypes = dbTypeName;
                         dbType = (int)System.Data.DbType.Double;
                     }
-                    else if (Epn.Fb("decimal", dbTypeName))
+                    else if (StringTools.Fb("decimal", dbTypeName))
                     {
                         nativeTypes = dbTypeName;
                         dbType = (int)System.Data.DbType.Decimal;
@@ -173,7 +173,7 @@ namespace kwo170n
                         new ColumnDescription
                         (
                                 ordinal,
-                                Epn.RO("[{0}][{1}]", new string[] { tableName, columnName }),
+                                StringTools.RO("[{0}][{1}]", new string[] { tableName, columnName }),
                                 catalogName,
                                 schemaName,
                                 tableName,

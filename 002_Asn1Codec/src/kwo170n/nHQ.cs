@@ -32,7 +32,7 @@ namespace kwo170n
 				EEa source = expression.no();
 				EgF table = (EgF)dbg.Ws(source is EgF ? ((EgF)source).f() : null);
 				string column = expression.f() as string;
-				string key = Epn.Kb(FL.t<string, string, string, string>(table.L(), "[", column, "]", 755, 'ʧ'));
+				string key = StringTools.Kb(FL.t<string, string, string, string>(table.L(), "[", column, "]", 755, 'ʧ'));
 				string columnName;
 				if (OrdinalKeyList.b<object, Hashtable>(this.columnNameCache, key, 350, 'Ś'))
 				{
@@ -107,7 +107,7 @@ namespace kwo170n
 					array[0] = column;
 					// Thrown only when ResolveConflict has shortened the name down to empty
 					// without finding a free name.
-					throw new ua(sourceName, Epn.RO(message, array));
+					throw new ua(sourceName, StringTools.RO(message, array));
 				}
 			}
 			return text;
@@ -119,15 +119,15 @@ namespace kwo170n
 			{
 				// A cache key counts as the same table only when it is longer than this "table["
 				// prefix and starts with it.
-				string prefix = Epn.Kb(TwoPartConcatProxy.B<string, string>(gf.L(), "[", '\u0003', 19));
+				string prefix = StringTools.Kb(TwoPartConcatProxy.B<string, string>(gf.L(), "[", '\u0003', 19));
 				a keys = (a)normalizedNames.c();
 				while (keys.l())
 				{
 					string key = (string)keys.A();
-					if (Epn.Fb(normName, normalizedNames.e(key)) && aR.h<string>(key, 'π', 'Υ') > aR.h<string>(prefix, '͟', '̺'))
+					if (StringTools.Fb(normName, normalizedNames.e(key)) && aR.h<string>(key, 'π', 'Υ') > aR.h<string>(prefix, '͟', '̺'))
 					{
 						string keyPrefix = Ek.M(key, 0, aR.h<string>(prefix, 'Ĩ', 'ō'));
-						if (Epn.Fb(prefix, keyPrefix))
+						if (StringTools.Fb(prefix, keyPrefix))
 						{
 							return true;
 						}
@@ -144,7 +144,7 @@ namespace kwo170n
 		/// <returns>A non-conflicting name, or NULL if the given name can not be resolved.</returns>
 		private static string ResolveConflict(nn<string, string> normalizedNames, EgF gf, string normName, int maxLength)
 		{
-			if (Epn.jd(normName))
+			if (StringTools.jd(normName))
 			{
 				return null;
 			}

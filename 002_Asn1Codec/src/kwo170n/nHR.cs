@@ -153,7 +153,7 @@ namespace kwo170n {
 				} else {
 					cacheStatement = EFX.m(string.Concat(new string[] {
 						"CACHE WITH TRUNCATE SELECT * FROM ",
-						Epn.jd(schema as string) ? "" : ("[" + (string)schema + "]."),
+						StringTools.jd(schema as string) ? "" : ("[" + (string)schema + "]."),
 						"[",
 						(string)table,
 						"]"

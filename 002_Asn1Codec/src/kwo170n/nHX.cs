@@ -64,7 +64,7 @@ namespace kwo170n
                 // A renamed table is recorded once under its original name in the alias map,
                 // pointing at the shortened name in the current database.
                 realTableName = modifyTableName(node.f());
-                if (!Epn.Fb(realTableName, node.f()))
+                if (!StringTools.Fb(realTableName, node.f()))
                 {
                     value = Http2ConnectionState.T<string>(node.f(), 886, '͑');
                     if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(qualifier.t, value, 1011, '϶'))
@@ -83,9 +83,9 @@ namespace kwo170n
             {
                 // The rebuilt node drops catalog and schema and takes the cache database n,
                 // because cache tables live only in that database.
-                if (!Epn.jd(node.y()) || //catalog specified
-                    !Epn.jd(node.v()) || //schema specified 
-                    !Epn.Fb(realTableName, node.f()) //table truncated
+                if (!StringTools.jd(node.y()) || //catalog specified
+                    !StringTools.jd(node.v()) || //schema specified 
+                    !StringTools.Fb(realTableName, node.f()) //table truncated
                     )
                 { // simply return new object without catalog or schema
 
@@ -136,8 +136,8 @@ namespace kwo170n
                 // own name is used.
                 realName = (node.nb() && aliased ? node.P() : node.f());
 
-                string tname = Epn.Kb(node.D());
-                if (Epn.jd(tname))
+                string tname = StringTools.Kb(node.D());
+                if (StringTools.jd(tname))
                 {
                     // A column without a table qualifier resolves against the command's default
                     // table, matching how buildCachedSchema stores such columns.
@@ -156,7 +156,7 @@ namespace kwo170n
 
                 if (aliased)
                 {
-                    if (!Epn.Fb(node.P(), realName))
+                    if (!StringTools.Fb(node.P(), realName))
                     {
                         // The alias is kept only under the cV.a mode and outside nested
                         // expressions; l marks that the visitor is inside the base visit.
@@ -244,7 +244,7 @@ namespace kwo170n
                     //if there was no table name specified we'll use the command's default.
 
                     string tName;
-                    if (Epn.jd(tNameValue))
+                    if (StringTools.jd(tNameValue))
                     {
                         tName = Http2ConnectionState.T<string>(c.E(), 332, 'ū');
                     }
@@ -337,7 +337,7 @@ namespace kwo170n
 
                 // The node is rebuilt only when shortening changed the name; otherwise the same
                 // instance is returned.
-                if (!Epn.Fb(realTableName, tableRefNode.f()))
+                if (!StringTools.Fb(realTableName, tableRefNode.f()))
                 {
                     if (tableRefNode.yG()) //alias
                     {
@@ -399,7 +399,7 @@ namespace kwo170n
                     string message = "CacheSqlModified";
                     string location = "The '{0}' column name could not be trimmed" +
                             " with max column size.";
-                    throw new ua(message, Epn.RO(location, new string[] { columnName }));
+                    throw new ua(message, StringTools.RO(location, new string[] { columnName }));
                 }
                 --ndx;
                 clmnName = Ek.M(clmnName, 0, ndx);
@@ -421,7 +421,7 @@ namespace kwo170n
             // The search is linear, so building names for a wide table takes quadratic time.
             for (int i = 0; i < names.h(); ++i)
             {
-                if (Epn.Fb(name, names.Get(i)))
+                if (StringTools.Fb(name, names.Get(i)))
                 {
                     return true;
                 } // if

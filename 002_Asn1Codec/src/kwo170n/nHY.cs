@@ -403,21 +403,21 @@ namespace kwo170n
                                 // The table path falls back from InternalTableName to db.y() and
                                 // then to the query source's N(). If all are empty, the bare
                                 // column name is the key.
-                                if (!Epn.jd(tableName as string))
+                                if (!StringTools.jd(tableName as string))
                                 {
                                     tablePath = tableName as string;
                                 }
                                 else
                                 {
                                     tablePath = db.y() as string;
-                                    if (Epn.jd(tablePath))
+                                    if (StringTools.jd(tablePath))
                                     {
                                         var source = t.nk();
                                         tablePath = source is EgF ? ((EgF) source).N() as string : null;
                                     }
                                 }
                                 string metaColumnMap;
-                                if (Epn.jd(tablePath))
+                                if (StringTools.jd(tablePath))
                                 {
                                     metaColumnMap = name;
                                 }
@@ -482,7 +482,7 @@ namespace kwo170n
                             {
                                 // Without a table name on the column, the schema of the column's
                                 // own source, or else the query source, qualifies the name.
-                                if (Epn.jd(tableName))
+                                if (StringTools.jd(tableName))
                                 {
                                     var efc = ((ERj) pj).no();
                                     if (efc == null)
@@ -491,7 +491,7 @@ namespace kwo170n
                                     if (efc is EgF)
                                     {
                                         var schemaName = ((EgF) efc).N() as string;
-                                        if (!Epn.jd(schemaName))
+                                        if (!StringTools.jd(schemaName))
                                         {
                                             columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(schemaName, 24, '?'), ".", columnName, 'Ƥ', 402);
                                         }
@@ -525,12 +525,12 @@ namespace kwo170n
                             columnName = ((ERj) pj).P();
                             if (qualify)
                             {
-                                if (Epn.jd(tableName))
+                                if (StringTools.jd(tableName))
                                 {
                                     if (stringT is EgF)
                                     {
                                         var schemaName = ((EgF) stringT).N() as string;
-                                        if (!Epn.jd(schemaName))
+                                        if (!StringTools.jd(schemaName))
                                         {
                                             columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(schemaName, 635, 'ɜ'), ".", columnName, 'ʤ', 658);
                                         }

@@ -44,7 +44,7 @@ namespace kwo170n {
           // Logs the query text before the cache error, so a failure can be matched to its
           // statement, then rethrows.
           this.A.et("Executed query: " + this.R.C() + ". ", (byte)0);
-          this.A.et("Cache failed: " + Epn.FK(ex) + ".", (byte)0);
+          this.A.et("Cache failed: " + StringTools.FK(ex) + ".", (byte)0);
           throw nvB.C(ex);
         }
       }

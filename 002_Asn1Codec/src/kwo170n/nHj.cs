@@ -66,9 +66,9 @@ namespace kwo170n
 				// The ignoretypeerrors property is a comma-separated list of type codes. A "*"
 				// anywhere in the list yields an empty array, which means every type is ignored.
 				object ignoredTypes = this.dei.GetConnectionProperty("ignoretypeerrors");
-				if (!Epn.jd(ignoredTypes as string))
+				if (!StringTools.jd(ignoredTypes as string))
 				{
-					string[] parts = (string[])Epn.RN(ignoredTypes as string, ',');
+					string[] parts = (string[])StringTools.RN(ignoredTypes as string, ',');
 					this.i = new int[parts.Length];
 					for (int index = 0; index < parts.Length; index++)
 					{

@@ -131,8 +131,8 @@ namespace kwo170n
 	                {
 	                    string tableName =
 	                        FQ.T<DataRow, string>(ndT.t<DataRowCollection>(RTj.p<DataTable>(schemaTable, 'ϋ', 1011), index, 695, 'ʄ'), "BaseTableName", 440, 498) as string;
-	                    if (Epn.jd(tableName) == false &&
-	                        Epn.jd(columnNames[index]) == false)
+	                    if (StringTools.jd(tableName) == false &&
+	                        StringTools.jd(columnNames[index]) == false)
 	                    {
 	                        tableName = Http2ConnectionState.T<string>(tableName, 810, '̍');
 	                        if (OrdinalKeyList.b<object, Hashtable>(tableColumns, tableName, 531, 'ȗ') == false)
@@ -144,8 +144,8 @@ namespace kwo170n
 	                            {
 	                                string viewColumnName = metadata.jL(column) as string;
 	                                string internalColumnName = metadata.eq(column, "internalcolumnname") as string;
-	                                if (Epn.jd(viewColumnName) == false &&
-	                                    Epn.jd(internalColumnName) == false)
+	                                if (StringTools.jd(viewColumnName) == false &&
+	                                    StringTools.jd(internalColumnName) == false)
 	                                {
 	                                    aliases.t(viewColumnName, internalColumnName);
 	                                }
@@ -181,8 +181,8 @@ namespace kwo170n
 	                        value = "";
 	                    }
 
-	                    object propertyName = Epn.jM(propertyNames[index]);
-	                    object text = Epn.Kw(value);
+	                    object propertyName = StringTools.jM(propertyNames[index]);
+	                    object text = StringTools.Kw(value);
 	                    if (value is DateTime)
 	                    {
 	                        DateTime date = (DateTime) value;
@@ -224,12 +224,12 @@ namespace kwo170n
             string provider = wF();
             string cacheConnection = ww();
             if (Ek.p(provider, DefaultCacheProvider) == false &&
-                Epn.jd(cacheConnection))
+                StringTools.jd(cacheConnection))
             {
                 throw ProviderMessages.T("ConnectionException", "The Cache Connection property was not set.", new object[0]);
             }
 
-            if (Epn.jd(cacheConnection) == false)
+            if (StringTools.jd(cacheConnection) == false)
             {
                 ddt = K();
             }
@@ -267,9 +267,9 @@ namespace kwo170n
                 catch (Exception exception)
                 {
                     string message =
-                        TwoPartConcatProxy.B<string, string>("Temp database failed to close. Error: ", Epn.FK(exception), 'Ɓ', 401) as string;
+                        TwoPartConcatProxy.B<string, string>("Temp database failed to close. Error: ", StringTools.FK(exception), 'Ɓ', 401) as string;
                     connection.et(message, 3);
-                    throw new Exception(ProviderMessages.f("Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) }));
+                    throw new Exception(ProviderMessages.f("Temp database creation failed. Error: {0}", new object[] { StringTools.FK(exception) }));
                 }
 
                 connection.et("Temp database closed successfully.", 3);
@@ -345,7 +345,7 @@ namespace kwo170n
         /// </summary>
         public void S(bool forceRebuild)
         {
-            if (forceRebuild || Epn.jd(cacheKey))
+            if (forceRebuild || StringTools.jd(cacheKey))
             {
                 object key = connection.Pe(true);
                 nS<string> names = connection.ListConnectionPropertyNames().x();
@@ -458,7 +458,7 @@ namespace kwo170n
             }
             else
             {
-                if (Epn.jd(criteria.nF()) == false)
+                if (StringTools.jd(criteria.nF()) == false)
                 {
                     cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 89, 'd'));
                     if (cache == null)
@@ -650,7 +650,7 @@ namespace kwo170n
                             // Single quotes are doubled so that the filter value stays inside the
                             // SQL string literal: O'Brien becomes 'O''Brien'.
                             tableFilter = RvB.J<string, string, string>("tablename = '", tableFilter.Replace("'", "''"), "'", 'Ʊ', 391) as string;
-                            deleteSql = Epn.RO("DELETE FROM {0} WHERE ({1})", new string[] { database.Du(table), tableFilter }) as string;
+                            deleteSql = StringTools.RO("DELETE FROM {0} WHERE ({1})", new string[] { database.Du(table), tableFilter }) as string;
                         }
                         else
                         {
@@ -794,10 +794,10 @@ namespace kwo170n
             catch (Exception exception)
             {
                 string message =
-                    TwoPartConcatProxy.B<string, string>("Temp database creation failed. Error: ", Epn.FK(exception), 'ψ', 984) as string;
+                    TwoPartConcatProxy.B<string, string>("Temp database creation failed. Error: ", StringTools.FK(exception), 'ψ', 984) as string;
                 connection.et(message, 3);
                 throw ProviderMessages.T("ConnectionException",
-                    "Temp database creation failed. Error: {0}", new object[] { Epn.FK(exception) });
+                    "Temp database creation failed. Error: {0}", new object[] { StringTools.FK(exception) });
             }
 
 
@@ -1054,18 +1054,18 @@ namespace kwo170n
 
 	        string path = "";
 	        object baseDirectory = connection.mV();
-	        string requestedPath = Epn.Kv((string) baseDirectory) as string;
+	        string requestedPath = StringTools.Kv((string) baseDirectory) as string;
 
 	        string physicalDirectory = connection.u(connection.mV(), false) as string;
-	        if (Epn.jd(requestedPath) == false)
+	        if (StringTools.jd(requestedPath) == false)
 	        {
-	            return Epn.T(requestedPath, ddy) as string;
+	            return StringTools.T(requestedPath, ddy) as string;
 	        }
 
-	        if (Epn.jd(physicalDirectory) == false)
+	        if (StringTools.jd(physicalDirectory) == false)
 	        {
 	            // The combined path from this call is discarded.
-	            Epn.T(physicalDirectory, ddy);
+	            StringTools.T(physicalDirectory, ddy);
 	        }
 
 	        // Attempt to write to the path, should there be an exception, write to the app data directory
@@ -1160,12 +1160,12 @@ namespace kwo170n
 	    {
 	        string provider = wF();
 	        object realConnection = connection.GetConnectionProperty("cacheconnection");
-	        if (Epn.jd(realConnection as string) &&
+	        if (StringTools.jd(realConnection as string) &&
 	            StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(provider, 360, 'ŏ'),
 	                Http2ConnectionState.T<string>(DefaultCacheProvider, 495, 'ǈ'), 45, 23))
 	        {
 	            realConnection = wU();
-	            if (Epn.jd(realConnection as string))
+	            if (StringTools.jd(realConnection as string))
 	            {
 	                realConnection = Z();
 	                connection.Q("cachelocation", (realConnection as String));
@@ -1896,7 +1896,7 @@ namespace kwo170n
                                 if (continueOnError)
                                 {
                                     errors.l("Failed to cache row [").l(rowCount + 1).l("] ")
-                                        .l(Epn.FK(exception)).l(nCT.A('·', 241));
+                                        .l(StringTools.FK(exception)).l(nCT.A('·', 241));
                                 }
                                 else
                                 {
@@ -1929,10 +1929,10 @@ namespace kwo170n
                     // row was read.
                     if (rowCount > 0 && criteria.nd())
                     {
-                        failure = new Exception(SystemCertificateStore.B(new object[] { Epn.FK(exception), " Cache update affected: ", rowCount, "." }, '`', 68));
+                        failure = new Exception(SystemCertificateStore.B(new object[] { StringTools.FK(exception), " Cache update affected: ", rowCount, "." }, '`', 68));
                     }
 
-                    connection.et(TwoPartConcatProxy.B<string, string>("Cache failed: ", Epn.FK(failure), 'ǉ', 473) as string, 0);
+                    connection.et(TwoPartConcatProxy.B<string, string>("Cache failed: ", StringTools.FK(failure), 'ǉ', 473) as string, 0);
                     // This flag drives the finally block: true rolls back and disposes the log
                     // writer, false finishes it with u(false).
                     rolledBack = true;
@@ -2125,7 +2125,7 @@ namespace kwo170n
             if (list as string != null && StringEqualsProxy.Q<string, string>(list as string, "", 686, 660) == false)
             {
                 string[] names =
-                    Epn.lZ((list as string), true, ",") as string[];
+                    StringTools.lZ((list as string), true, ",") as string[];
 
 
                 if (names != null)

@@ -248,7 +248,7 @@ namespace kwo170n {
 				var parameter = parameters.u(index);
 				values[index] = ((StatementParameter)parameter).a();
 			}
-			return Epn.Kl(",", values, true);
+			return StringTools.Kl(",", values, true);
 		}
 
 		public string w(StatementParameterList parameters) {

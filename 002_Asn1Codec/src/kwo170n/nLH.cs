@@ -38,13 +38,13 @@ namespace kwo170n
 			Object name = c.f();
 			// Table names that normalize differently are replaced; an alias equal to the old name
 			// follows the new one.
-			if (!Epn.jd((name) as String))
+			if (!StringTools.jd((name) as String))
 			{
 				String normalized = nwZ.w((name) as String);
-				if (!Epn.Fb(((name) as String), normalized))
+				if (!StringTools.Fb(((name) as String), normalized))
 				{
 					String alias = c.N();
-					if (Epn.Fb(((name) as String), alias))
+					if (StringTools.Fb(((name) as String), alias))
 					{
 						alias = normalized;
 					}

@@ -110,7 +110,7 @@ namespace kwo170n
 			{
 				for (Int32 index = 0; index < pseudoColumnNames.Length; index++)
 				{
-					if (Epn.Fb(pseudoColumnNames[index], c))
+					if (StringTools.Fb(pseudoColumnNames[index], c))
 					{
 						return true;
 					}
@@ -122,7 +122,7 @@ namespace kwo170n
 				{
 					if (columnInfo.x.v(c))
 					{
-						if (Epn.FV(columnInfo.x.eq(c, "IsPseudoColumn"), false))
+						if (StringTools.FV(columnInfo.x.eq(c, "IsPseudoColumn"), false))
 						{
 							return true;
 						}
@@ -140,7 +140,7 @@ namespace kwo170n
 			{
 				for (Int32 index = 0; index < functionPseudoColumnNames.Length; index++)
 				{
-					if (Epn.Fb(functionPseudoColumnNames[index], c))
+					if (StringTools.Fb(functionPseudoColumnNames[index], c))
 					{
 						return true;
 					}

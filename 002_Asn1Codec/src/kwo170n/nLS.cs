@@ -69,29 +69,29 @@ namespace kwo170n
 			Object result = "";
 			if (query != null)
 			{
-				if (Epn.Fb(QueryKey, name))
+				if (StringTools.Fb(QueryKey, name))
 				{
 					if (state.x != null)
 					{
 						result = state.x.C();
 					}
 				}
-				else if (Epn.Fb(SelectColumnsKey, name))
+				else if (StringTools.Fb(SelectColumnsKey, name))
 				{
 					result = (writer as nTw).xZ(query.nt());
 				}
-				else if (Epn.Fb(TableKey, name))
+				else if (StringTools.Fb(TableKey, name))
 				{
 					result = (writer as nTw).qq(query.nk());
 				}
-				else if (Epn.Fb(IsJoinKey, name))
+				else if (StringTools.Fb(IsJoinKey, name))
 				{
 					Object table = query.nk();
 					// IsJoin and IsSchemaOnly return the literal strings "True" or "False" for use
 					// in templates.
 					result = (table as EgF).yt() ? "True" : "False";
 				}
-				else if (Epn.Fb(JoinTableKey, name))
+				else if (StringTools.Fb(JoinTableKey, name))
 				{
 					Object table = query.nk();
 					// A join table is written only when the table is a join and has a joined
@@ -101,38 +101,38 @@ namespace kwo170n
 						result = (writer as nTw).qq((table as EgF).S().Q());
 					}
 				}
-				else if (Epn.Fb(CriteriaKey, name))
+				else if (StringTools.Fb(CriteriaKey, name))
 				{
 					result = (writer as nTw).qK(query.nU());
 				}
-				else if (Epn.Fb(OrderByKey, name))
+				else if (StringTools.Fb(OrderByKey, name))
 				{
 					if (query is EFZ)
 					{
 						result = (writer as nTw).qh(((EFZ)query).nM());
 					}
 				}
-				else if (Epn.Fb(GroupByKey, name))
+				else if (StringTools.Fb(GroupByKey, name))
 				{
 					// Unlike OrderBy, GroupBy casts to EFZ without a type check, so a non-EFZ
 					// query throws here and YV wraps the error.
 					result = (writer as nTw).qm(((EFZ)query).nz());
 				}
-				else if (Epn.Fb(LimitKey, name))
+				else if (StringTools.Fb(LimitKey, name))
 				{
 					if (query is EFC)
 					{
 						result = (writer as nTw).qx(((EFC)query).E());
 					}
 				}
-				else if (Epn.Fb(OffsetKey, name))
+				else if (StringTools.Fb(OffsetKey, name))
 				{
 					if (query is EFC)
 					{
 						result = (writer as nTw).qx(((EFC)query).K());
 					}
 				}
-				else if (Epn.Fb(InsertSelectKey, name))
+				else if (StringTools.Fb(InsertSelectKey, name))
 				{
 					// The four select keys each apply to one statement kind and only when it
 					// carries a source select.
@@ -141,28 +141,28 @@ namespace kwo170n
 						result = (writer as nTw).qf(query);
 					}
 				}
-				else if (Epn.Fb(UpdateSelectKey, name))
+				else if (StringTools.Fb(UpdateSelectKey, name))
 				{
 					if (query is EgL && ((EgL)query).K() != null)
 					{
 						result = (writer as nTw).qf(query);
 					}
 				}
-				else if (Epn.Fb(UpsertSelectKey, name))
+				else if (StringTools.Fb(UpsertSelectKey, name))
 				{
 					if (query is EgH && ((EgH)query).D() != null)
 					{
 						result = (writer as nTw).qf(query);
 					}
 				}
-				else if (Epn.Fb(DeleteSelectKey, name))
+				else if (StringTools.Fb(DeleteSelectKey, name))
 				{
 					if (query is ERZ && ((ERZ)query).K() != null)
 					{
 						result = (writer as nTw).qf(query);
 					}
 				}
-				else if (Epn.Fb(BulkOperationColumnsKey, name))
+				else if (StringTools.Fb(BulkOperationColumnsKey, name))
 				{
 					if (query is EFv && ((EFv)query).D() != null)
 					{
@@ -183,7 +183,7 @@ namespace kwo170n
 						result = (writer as nTw).xZ(((ERZ)query).K().nt());
 					}
 				}
-				else if (Epn.Fb(TempTableColumnsKey, name))
+				else if (StringTools.Fb(TempTableColumnsKey, name))
 				{
 					if (query is EFv && ((EFv)query).D() != null)
 					{
@@ -202,11 +202,11 @@ namespace kwo170n
 						result = (writer as nTw).xZ(((EgH)query).D().nt());
 					}
 				}
-				else if (Epn.Fb(NullUpdatesKey, name))
+				else if (StringTools.Fb(NullUpdatesKey, name))
 				{
 					result = new nLY().tx(query);
 				}
-				else if (Epn.Fb(IsSchemaOnlyKey, name))
+				else if (StringTools.Fb(IsSchemaOnlyKey, name))
 				{
 					// Mode 2 marks a schema-only run.
 					result = ((state.k == 2) ? ("True") : ("False"));
@@ -216,7 +216,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Names are matched through Epn.Fb, so the casing of these values decides only the names
+		/// Names are matched through StringTools.Fb, so the casing of these values decides only the names
 		/// YM reports.
 		/// </summary>
 		private static string QueryKey = ("Query");

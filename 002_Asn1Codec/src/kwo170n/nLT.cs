@@ -250,7 +250,7 @@ namespace kwo170n
 
         /// <summary>
         /// A name counts only if it starts with "sys_" in any case and nwZ.P accepts the lowered
-        /// form; a query with no a() value or a name rejected by Epn.jd is never a system table.
+        /// form; a query with no a() value or a name rejected by StringTools.jd is never a system table.
         /// </summary>
         private static bool IsSystemTable(nvL connection, EFX query)
         {
@@ -258,7 +258,7 @@ namespace kwo170n
             if (query.a() != null)
             {
                 string tableName = ((ERE)query.a()).E();
-                if (!Epn.jd(tableName))
+                if (!StringTools.jd(tableName))
                 {
                     string lowered = tableName.ToLowerInvariant();
                     if (lowered.StartsWith("sys_", StringComparison.Ordinal))

@@ -39,7 +39,7 @@ namespace kwo170n
                                 EgF table = (EgF)(object)((ERj)element).no();
                                 if (table != null)
                                 {
-                                    string tableName = Epn.Kb(table.P());
+                                    string tableName = StringTools.Kb(table.P());
                                     if (OrdinalKeyList.b<object, Hashtable>(pseudoColumns, tableName, 913, 'Ε'))
                                     {
                                         npw columns = pseudoColumns.e(tableName);
@@ -191,7 +191,7 @@ namespace kwo170n
                 subquery = ExpandPseudoColumns((EFC)subquery, pseudoColumns, provider);
                 // A subquery's columns are exposed under its alias, with one column per output
                 // column of the already expanded inner query.
-                string alias = Epn.Kb(table.N());
+                string alias = StringTools.Kb(table.N());
                 CloneableList<ERj> columns = new CloneableList<ERj>();
                 using (CloneableListEnumerator<ERj> columnEnum = (subquery as EFC).nt().g())
                 {
@@ -213,7 +213,7 @@ namespace kwo170n
             }
             else
             {
-                string tableName = Epn.Kb(table.f());
+                string tableName = StringTools.Kb(table.f());
                 if (null == pseudoColumns)
                 {
                     if (null != provider)
@@ -226,10 +226,10 @@ namespace kwo170n
                     for (int k = 0; k < metadata.y(); k++)
                     {
                         object internalTableName = metadata.eq(k, "InternalTableName");
-                        bool isPseudoColumn = Epn.Fb(metadata.eq(k, "IsPseudoColumn"), "true");
+                        bool isPseudoColumn = StringTools.Fb(metadata.eq(k, "IsPseudoColumn"), "true");
                         // Pseudo-columns are left out of the explicit list.
                         if (isPseudoColumn == true) continue;
-                        if (Epn.jd((string)internalTableName))
+                        if (StringTools.jd((string)internalTableName))
                         {
                             internalTableName = metadata.w(k);
                         }
@@ -237,7 +237,7 @@ namespace kwo170n
                         // An internal table name that differs from the table name is replaced by
                         // the table name. Metadata rows therefore never leak a different owner
                         // into the query.
-                        if (Epn.Fb(internalTableName as string, tableName) == false)
+                        if (StringTools.Fb(internalTableName as string, tableName) == false)
                             internalTableName = tableName;
 
                         // An aliased table must be referred to by its alias. Otherwise the
@@ -249,8 +249,8 @@ namespace kwo170n
                         EFg column = new EFg(new EgF(internalTableName as string), metadata.jL(k));
                         columns.Add(column);
                     }
-                    tableNames.Add(Epn.Kb(table.N()));
-                    tableColumns.t(Epn.Kb(table.N()), columns);
+                    tableNames.Add(StringTools.Kb(table.N()));
+                    tableColumns.t(StringTools.Kb(table.N()), columns);
                 }
             }
 
@@ -372,12 +372,12 @@ namespace kwo170n
                         continue;
                     }
 
-                    string ownerName = Epn.Kb(owner.N());
+                    string ownerName = StringTools.Kb(owner.N());
                     // A qualifier that is not a recorded alias is resolved through select.Ws to
                     // the alias of its table. A qualifier that still has no entry adds no columns.
                     if (OrdinalKeyList.b<object, Hashtable>(tableColumns, ownerName, 543, 'ț') == false)
                     {
-                        ownerName = Epn.Kb(select.Ws(ownerName).N());
+                        ownerName = StringTools.Kb(select.Ws(ownerName).N());
                     }
 
                     if (OrdinalKeyList.b<object, Hashtable>(tableColumns, ownerName, 447, 'ƻ') == true)
@@ -529,7 +529,7 @@ namespace kwo170n
                                         if (outColumn.no() != null)
                                         {
                                             isInternalName = NamesMatch(outColumn.no().f(), internalName);
-                                            if ((Epn.Fb(outColumn.no().f(), name as string) || isInternalName) == false)
+                                            if ((StringTools.Fb(outColumn.no().f(), name as string) || isInternalName) == false)
                                             {
                                                 break;
                                             }
@@ -569,7 +569,7 @@ namespace kwo170n
                                 tableName = (found as EgF).P();
                             }
 
-                            if (Epn.jd(tableName) == false)
+                            if (StringTools.jd(tableName) == false)
                             {
                                 string key = Http2ConnectionState.T<string>(tableName, 758, 'ˑ');
                                 // The first run stored under a key wins. A second wildcard on the

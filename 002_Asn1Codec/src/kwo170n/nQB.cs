@@ -138,7 +138,7 @@ namespace kwo170n
                 ((nvL)this.connection).et(ProviderLogMessages.E("Retrying the request attempt number [{0}] after finding error: {1}", new object[]
                 {
                     this.attempts,
-                    Epn.FK((Exception)error)
+                    StringTools.FK((Exception)error)
                 }), 2);
             }
         }
@@ -151,7 +151,7 @@ namespace kwo170n
             {
                 // A missing or unparsable property comes back as -1, so the global setting is used
                 // next.
-                retryWaitTime = Epn.FK(this.connection.GetConnectionProperty("RetryWaitTime"), -1);
+                retryWaitTime = StringTools.FK(this.connection.GetConnectionProperty("RetryWaitTime"), -1);
             }
             catch (ua)
             {
@@ -181,7 +181,7 @@ namespace kwo170n
             int numRetries = 0;
             try
             {
-                numRetries = Epn.FK(this.connection.GetConnectionProperty("MaximumRequestRetries"), -1);
+                numRetries = StringTools.FK(this.connection.GetConnectionProperty("MaximumRequestRetries"), -1);
             }
             catch (ua)
             {

@@ -63,24 +63,24 @@ namespace kwo170n
                 string fileName = (string)this.dkh;
                 // With data access mode 0, or a name that is already a stored query, the name goes
                 // straight to the source without resolving a table.
-                if (this.m == 0 || Epn.Kj(fileName))
+                if (this.m == 0 || StringTools.Kj(fileName))
                 {
                     base.t = this.OpenSource(fileName, this.dki, this.pageState.R);
                 }
                 else
                 {
                     object value = this.T.u(this.T.mR(), false);
-                    object value2 = Epn.C(this.K.GetContext(), fileName);
-                    object obj = Epn.FQ(this.K.GetContext(), fileName);
-                    object text = Epn.T(value as string, value2 as string);
-                    if (Epn.Kj(text as string))
+                    object value2 = StringTools.C(this.K.GetContext(), fileName);
+                    object obj = StringTools.FQ(this.K.GetContext(), fileName);
+                    object text = StringTools.T(value as string, value2 as string);
+                    if (StringTools.Kj(text as string))
                     {
                         base.t = this.OpenStoredQuery(text as string, this.dki);
                     }
                     else
                     {
                         object value3 = this.e.T(value2 as string);
-                        if (Epn.jd(value3 as string))
+                        if (StringTools.jd(value3 as string))
                         {
                             string name = obj as string;
                             string mF = this.T.mF();
@@ -175,7 +175,7 @@ namespace kwo170n
             try
             {
                 // Values that are missing or cannot be parsed fall back to 5.
-                result = Epn.FK((string)connectionProperty, 5);
+                result = StringTools.FK((string)connectionProperty, 5);
             }
             catch (ua)
             {
@@ -192,7 +192,7 @@ namespace kwo170n
             string value = connection.GetConnectionProperty("_userconnection") as string;
             // A user connection key is needed. Without one, there is no pool or semaphore to
             // choose, so the call throws.
-            if (Epn.jd(value))
+            if (StringTools.jd(value))
             {
                 throw new ua("mirorel:pageresult:acquire page", "Unknown connection.  Shouldn't happen!");
             }

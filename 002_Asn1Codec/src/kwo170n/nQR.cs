@@ -167,7 +167,7 @@ internal class nQR : nQE
 	private EFX BuildKeySelectQuery()
 	{
 		string tableName = x.f();
-		if (Epn.jd(tableName))
+		if (StringTools.jd(tableName))
 		{
 			return null;
 		}
@@ -378,7 +378,7 @@ internal class nQR : nQE
 					EEa value = column.r();
 					// A value that is not a literal is stored as the text NULL.
 					object text = (value is EgX) ? (object)formatter.X(((EgX)value).v()) : "NULL";
-					IConvertible name = Epn.jM(column.f());
+					IConvertible name = StringTools.jM(column.f());
 					row.xz(name as string, (text is string) ? (string)text : "NULL");
 				}
 			}
@@ -480,7 +480,7 @@ internal class nQR : nQE
 				{
 					object value = keys.GetValue(j);
 					lastRow.Add(value);
-					row.xz(Epn.jM(metadata[j].P()) as string, formatter.X(value) as string);
+					row.xz(StringTools.jM(metadata[j].P()) as string, formatter.X(value) as string);
 				}
 				tempStore.K(tempTable, row);
 				count++;

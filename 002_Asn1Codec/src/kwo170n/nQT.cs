@@ -18,7 +18,7 @@ namespace kwo170n
         }
         catch (Exception ex)
         {
-          this.A.et(ProviderLogMessages.E("Cache failed: {0}", new object[] { Epn.FK(ex) }), 1);
+          this.A.et(ProviderLogMessages.E("Cache failed: {0}", new object[] { StringTools.FK(ex) }), 1);
         }
       }
       return (IResultCursor)this.Wh();

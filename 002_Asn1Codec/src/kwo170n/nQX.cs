@@ -35,12 +35,12 @@ namespace kwo170n
             else
             {
                 object value = this.T.u(this.T.mR(), false);
-                object result = Epn.C(this.K.GetContext(), (string)this.dkh);
-                object obj = Epn.FQ(this.K.GetContext(), (string)this.dkh);
+                object result = StringTools.C(this.K.GetContext(), (string)this.dkh);
+                object obj = StringTools.FQ(this.K.GetContext(), (string)this.dkh);
                 // A non-empty result here means the name resolves to a stored query. Stored
                 // queries are checked before tables.
-                object value2 = Epn.T(value as string, result as string);
-                if (Epn.Kj(value2 as string))
+                object value2 = StringTools.T(value as string, result as string);
+                if (StringTools.Kj(value2 as string))
                 {
                     this.RunStoredQuery(value2 as string);
                     return;
@@ -48,7 +48,7 @@ namespace kwo170n
                 object obj2 = this.e.T(result as string);
                 // The name resolved to neither a stored query nor a table. The error is logged and
                 // the node returns with no results.
-                if (Epn.jd(obj2 as string))
+                if (StringTools.jd(obj2 as string))
                 {
                     string name = obj as string;
                     string mF = this.T.mF();

@@ -33,10 +33,10 @@ namespace kwo170n
         object local1 = (object) new ng<nQa>();
         // With an id, at most one entry is returned; without one, all entries for the user are
         // listed, and a null user matches every owner.
-        if (!Epn.jd(id))
+        if (!StringTools.jd(id))
         {
           nQa entry = nQY.Find(id);
-          if (entry != null && (user == null || Epn.Fb(entry.v, user)))
+          if (entry != null && (user == null || StringTools.Fb(entry.v, user)))
             ((ng<nQa>) local1).Add(entry.P());
         }
         else
@@ -45,7 +45,7 @@ namespace kwo170n
           while (((a) local2).l())
           {
             nQa entry = nQY.registry.e((string) ((a) local2).A());
-            if (user != null && !Epn.Fb(user, entry.v) || !Epn.jd(id) && !Epn.Fb(id, entry.R))
+            if (user != null && !StringTools.Fb(user, entry.v) || !StringTools.jd(id) && !StringTools.Fb(id, entry.R))
               continue;
             ((ng<nQa>) local1).Add(entry.P());
           }

@@ -26,13 +26,13 @@ public nQZ(nvp connection):base(connection){ }
 /// </summary>
 public override bool GetAutoCommit(){
 string scriptName="sys_transaction.rsd";// Transaction script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","GETAUTOCOMMIT");
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 // A missing or unparsable "autocommit" value in the first row counts as true.
-if(rows!=null&&rows.h()>0){return Epn.FV(rows.Get(0).YY("autocommit"),true);}
+if(rows!=null&&rows.h()>0){return StringTools.FV(rows.Get(0).YY("autocommit"),true);}
 }else if(this.Y!=null){
 return this.Y.GetAutoCommit();
 }
@@ -44,11 +44,11 @@ return true;
 /// </summary>
 public override void SetAutoCommit(bool autoCommit){
 string scriptName="sys_transaction.rsd";// Transaction script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","SETAUTOCOMMIT");
 parameters.R("AutoCommit",autoCommit?"true":"false");
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,parameters,0,nTF.H);
 }else if(this.Y!=null){
 this.Y.SetAutoCommit(autoCommit);
@@ -57,10 +57,10 @@ this.Y.SetAutoCommit(autoCommit);
 
 public override void BeginTransaction(){
 string scriptName="sys_transaction.rsd";// Transaction script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","BEGIN");
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,parameters,0,nTF.H);
 }else if(this.Y!=null){
 this.Y.BeginTransaction();
@@ -69,10 +69,10 @@ this.Y.BeginTransaction();
 
 public override void CommitTransaction(){
 string scriptName="sys_transaction.rsd";// Transaction script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","COMMIT");
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,parameters,0,nTF.H);
 }else if(this.Y!=null){
 this.Y.CommitTransaction();
@@ -81,10 +81,10 @@ this.Y.CommitTransaction();
 
 public override void RollbackTransaction(){
 string scriptName="sys_transaction.rsd";// Transaction script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","ROLLBACK");
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,parameters,0,nTF.H);
 }else if(this.Y!=null){
 this.Y.RollbackTransaction();
@@ -106,7 +106,7 @@ return level;
 /// </summary>
 public override void SetIsolationLevel(int level){
 string scriptName="sys_transaction.rsd";// Isolation level script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 parameters.R("Verb","SETISOLATIONLEVEL");
 switch(level){
@@ -125,7 +125,7 @@ parameters.R("IsolationLevel","SERIALIZABLE");
 break;
 default: throw new ua("ConnectionException",ProviderMessages.f("Feature is not supported.",new object[]{""}));
 }//switch
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,parameters,0,nTF.H);
 }else if(this.Y!=null){
 this.Y.SetIsolationLevel(level);
@@ -147,8 +147,8 @@ for(int index=0;index<lowerCatalogs.Length;index++){catalogs.Add(lowerCatalogs[i
 }
 }
 string scriptName="sys_catalogs.rsd";// Catalog(Database) script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 ng<IScriptItem> rows=this.C(null,null,0,scriptPath,null,0,nTF.O) as ng<IScriptItem>;
 if(rows!=null){
 nS<IScriptItem> enumerator=rows.x();
@@ -180,8 +180,8 @@ for(int index=0;index<lowerSchemas.Length;index++){schemas.Add(lowerSchemas[inde
 }
 }
 string scriptName="sys_schemas.rsd";// Schema script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.O) as ng<IScriptItem>;
@@ -241,7 +241,7 @@ string generateSchemaFiles=j.GetConnectionProperty("GenerateSchemaFiles");//only
 bool ignoreGenerate=j.m("_ignore_generateschemafiles",false);
 // The "_ignore_generateschemafiles" property switches generation off whatever GenerateSchemaFiles
 // says.
-if(Epn.Fg(d,generateSchemaFiles)&&!ignoreGenerate){GetSchemaFile(catalog,schema,table);}
+if(StringTools.Fg(d,generateSchemaFiles)&&!ignoreGenerate){GetSchemaFile(catalog,schema,table);}
 }finally{
 isCreatingSchemaFile=false;
 }
@@ -258,8 +258,8 @@ return new ColumnDescription[0];
 public override ESv[] GetIndexes(string catalog,string schema,string table){
 ng<ESv> indexes=new ng<ESv>();
 string scriptName="sys_indexes.rsd";// Index script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
@@ -287,12 +287,12 @@ if(row.YY("TableName")!=null){table=row.YY("TableName");}
 string columnName=row.YY("ColumnName");
 string indexName=row.YY("IndexName");
 // IndexType defaults to 3 when the row leaves it blank or it is not a number.
-int indexType=Epn.FK(row.YY("IndexType"),3);
-bool isKey=Epn.FV(row.YY("IsKey"),false);
-bool isUnique=Epn.FV(row.YY("IsUnique"),false);
+int indexType=StringTools.FK(row.YY("IndexType"),3);
+bool isKey=StringTools.FV(row.YY("IsKey"),false);
+bool isUnique=StringTools.FV(row.YY("IsUnique"),false);
 // An unnamed index gets a name derived from its column name, so every unnamed column counts as its
 // own index.
-if(Epn.jd(indexName)){indexName=TwoPartConcatProxy.B<string,string>(columnName,"_Index",'ā',273);}
+if(StringTools.jd(indexName)){indexName=TwoPartConcatProxy.B<string,string>(columnName,"_Index",'ā',273);}
 if(OrdinalKeyList.b<object,Hashtable>(indexCounts,indexName,189,'¸')){ordinal=indexCounts.e(indexName)+1;}
 else{ordinal=1;}
 indexCounts.t(indexName,ordinal);
@@ -317,8 +317,8 @@ return indexes.p(typeof(ESv)) as ESv[];
 public override ESw[] GetProcedures(string catalog,string schema,string procedure){
 ng<ESw> procedures=new ng<ESw>();
 string scriptName="sys_sps.rsd";// StoreProcedure script file.
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
@@ -332,7 +332,7 @@ string catalogName=row.YY("BaseCatalogName");
 string schemaName=row.YY("BaseSchemaName");
 string procedureName=row.YY("ProcedureName");
 string procedureType=row.YY("ProcedureType");
-if(Epn.jd(procedureType)){procedureType="PROCEDURE";}
+if(StringTools.jd(procedureType)){procedureType="PROCEDURE";}
 string description=row.YY("Description");
 // A null filter or a row without a catalog or schema counts as a match; otherwise names are
 // compared with Ek.p.
@@ -363,11 +363,11 @@ return procedures.p(typeof(ESw)) as ESw[];
 public override ESY[] GetProcedureParameters(string catalog,string schema,string procedure){
 string scriptName="sys_sps.rsd";// StoreProcedure script file.
 Array result;
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 nk parameters=new nk();
 object listing=nBk.y();
 ((IScriptItem)listing).xz("description","Stored procedure listing from sys script.");
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 parameters.R("ProcedureName",procedure);
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
@@ -381,13 +381,13 @@ IScriptItem row=enumerator.i;
 string catalogName=row.YY("BaseCatalogName");
 string schemaName=row.YY("BaseSchemaName");
 string procedureName=row.YY("ProcedureName");
-if(!Epn.jd(procedureName)){
+if(!StringTools.jd(procedureName)){
 string parameterName=row.YY("ParameterName");
 string direction=row.YY("Direction");
 string dataType=row.YY("SystemDataType");
 string columnSize=row.YY("ColumnSize");
 // A blank ColumnSize is sent as "2000".
-if(Epn.jd(columnSize)){columnSize="2000";}
+if(StringTools.jd(columnSize)){columnSize="2000";}
 string scale=row.YY("NumericScale");
 string description=row.YY("Description");
 nk specificValues=GetSpecificValues(row);
@@ -428,8 +428,8 @@ string table=nTv.E((EFX)statement,kind);
 if(Egp.y(table)){table=nwZ.w(table);}
 bool isSelect=kind==1&&!((EFX)statement).u();
 string scriptPath;
-if(isSelect){scriptPath=Epn.T(j.mR(),"sys_data.rsd");}
-else{scriptPath=Epn.T(j.mR(),"sys_call.rsd");}
+if(isSelect){scriptPath=StringTools.T(j.mR(),"sys_data.rsd");}
+else{scriptPath=StringTools.T(j.mR(),"sys_call.rsd");}
 Hashtable scriptParameters=new njY(j).K(statement as EFX,kind,parameters);
 ((nk)scriptParameters).R("Table",table);
 result=base.o(query,parameters,options,scriptPath,(nk)scriptParameters);
@@ -447,8 +447,8 @@ return result as IResultCursor;
 public override void TestConnection(){
 if(this.Y!=null){this.Y.TestConnection();}// TestLowLevelProvider
 string scriptName="sys_connect.rsd";
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,null,0,nTF.O);
 }else{
 throw ProviderMessages.T("600","This provider does not support testing connections.",new object[0]);
@@ -463,8 +463,8 @@ public override void Connect(){
 if(this.Y!=null){this.Y.Connect();}
 if(ProcessOptions.A.i(OptionKey.Qh)){
 string scriptName="sys_connect.rsd";
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 this.C(null,null,0,scriptPath,null,0,nTF.O);
 }
 }
@@ -474,7 +474,7 @@ isCreatingSchemaFile=true;
 string generateSchemaFiles=j.GetConnectionProperty("GenerateSchemaFiles");
 bool ignoreGenerate=j.m("_ignore_generateschemafiles",false);
 // OnStart generates files for every table and view, all catalogs and schemas.
-if(Epn.Fg(dkk,generateSchemaFiles)&&!ignoreGenerate){this.GetSchemaFiles(null,null);}
+if(StringTools.Fg(dkk,generateSchemaFiles)&&!ignoreGenerate){this.GetSchemaFiles(null,null);}
 }finally{
 isCreatingSchemaFile=false;
 }
@@ -489,8 +489,8 @@ public override void Disconnect(){
 if(this.Y!=null){this.Y.Disconnect();}
 try{
 string scriptName="sys_disconnect.rsd";
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 this.C(null,null,0,scriptPath,parameters,0,nTF.Y);
 }
@@ -535,15 +535,15 @@ if(isNullable==null){isNullable=row.YY("is_nullable");}
 string normalizedTableName;
 if(supportsSchema||supportsCatalog){
 normalizedTableName=row.YY("TableName");
-if(Epn.jd(normalizedTableName)){normalizedTableName=tableName;}
+if(StringTools.jd(normalizedTableName)){normalizedTableName=tableName;}
 }else{
 normalizedTableName=tableName;
 }
 string ownedByDb=row.YY("IsOwnedByDB");
-bool isHidden=Epn.FV(row.YY("IsHidden"),false);
+bool isHidden=StringTools.FV(row.YY("IsHidden"),false);
 if(!isHidden&&normalizeSchema){
 string normalized=row.YY("Normalized");// Only true and false used.
-if(!Epn.jd(normalized)&&!Epn.FV(normalized,true)){isHidden=true;}
+if(!StringTools.jd(normalized)&&!StringTools.FV(normalized,true)){isHidden=true;}
 }
 if(includeHidden||!isHidden){
 string columnName=row.YY("ColumnName");
@@ -559,10 +559,10 @@ if(supportsSchema&&row.YY("BaseSchemaName")!=null){schemaName=row.YY("BaseSchema
 }
 // As in GetIndexes, tableName carries over from the previous row when a row has no TableName.
 if(row.YY("TableName")!=null){tableName=row.YY("TableName");}
-bool isKey=Epn.FV(row.YY("IsKey"),false);
-bool isReadOnly=Epn.FV(row.YY("IsReadOnly"),false);
-bool isDbGenerated=Epn.FV(row.YY("IsDBGenerated"),false);
-bool isAutoIncrement=Epn.FV(row.YY("IsAutoIncrement"),false);
+bool isKey=StringTools.FV(row.YY("IsKey"),false);
+bool isReadOnly=StringTools.FV(row.YY("IsReadOnly"),false);
+bool isDbGenerated=StringTools.FV(row.YY("IsDBGenerated"),false);
+bool isAutoIncrement=StringTools.FV(row.YY("IsAutoIncrement"),false);
 string description=row.YY("Description");
 string properties=row.YY("Properties");
 string references=row.YY("references");
@@ -580,7 +580,7 @@ while(enumerator.MoveNext()){
 ColumnDescription hidden=enumerator.i;
 // Hidden columns are rebuilt with an empty properties string and ordinals that continue after the
 // last visible column.
-columns.Add(nwZ.x(hidden.i(),hidden.f(),hidden.v(),hidden.P(),Epn.KZ(hidden.Q()),ordinal++,Epn.KZ(hidden.m()),hidden.af(),hidden.aW(),Epn.KC(hidden.ai()),hidden.ae(),"",Epn.KZ(hidden.X()),hidden.aa(),Epn.KC(hidden.aL()),true,hidden.av(),hidden.ay(),hidden.an()) as ColumnDescription);
+columns.Add(nwZ.x(hidden.i(),hidden.f(),hidden.v(),hidden.P(),StringTools.KZ(hidden.Q()),ordinal++,StringTools.KZ(hidden.m()),hidden.af(),hidden.aW(),StringTools.KC(hidden.ai()),hidden.ae(),"",StringTools.KZ(hidden.X()),hidden.aa(),StringTools.KC(hidden.aL()),true,hidden.av(),hidden.ay(),hidden.an()) as ColumnDescription);
 }
 }finally{
 if(enumerator!=null){((IDisposable)enumerator).Dispose();}
@@ -592,8 +592,8 @@ private ColumnDescription[] GetScriptColumns(string catalog,string schema,string
 ng<IScriptItem> rows=new ng<IScriptItem>();
 string scriptName="sys_tablecolumns.rsd";// Table Columns script.
 ColumnDescription[] columns;
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 parameters.R("TableName",table);
 if(catalog!=null){parameters.R("CatalogName",catalog);}
@@ -614,8 +614,8 @@ string tableType;
 if(kind==nYR.K){scriptName="sys_views.rsd";tableType="VIEW";}
 else{scriptName="sys_tables.rsd";tableType="TABLE";}
 ESQ[] result;
-if(Epn.Kj(Epn.T(j.mR(),scriptName))||this.a().B(scriptName)){
-string scriptPath=Epn.T(j.mR(),scriptName);
+if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
+string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
@@ -637,15 +637,15 @@ string catalogName=row.YY("BaseCatalogName");
 string schemaName=row.YY("BaseSchemaName");
 string tableName=row.YY("TableName");
 string description=row.YY("Description");
-bool isHidden=Epn.FV(row.YY("IsHidden"),false);
+bool isHidden=StringTools.FV(row.YY("IsHidden"),false);
 bool catalogMatches=catalog==null||catalogName==null||Ek.p(catalog,catalogName);
 bool schemaMatches=schema==null||schemaName==null||Ek.p(schema,schemaName);
 if(catalogMatches&&schemaMatches){
 nk specificValues=GetSpecificValues(row);
 // A missing SupportGetDeleted value counts as true.
-bool supportGetDeleted=Epn.FV(row.YY("SupportGetDeleted"),true);
+bool supportGetDeleted=StringTools.FV(row.YY("SupportGetDeleted"),true);
 if(supportGetDeleted){
-string key=Epn.Kb(tableName);
+string key=StringTools.Kb(tableName);
 if(OrdinalKeyList.b<object,Hashtable>(deletedUnsupported,key,457,'Ǎ')){supportGetDeleted=false;}
 }
 specificValues.R(Http2ConnectionState.T<string>("SupportGetDeleted",506,'ǝ'),supportGetDeleted?"true":"false");
@@ -670,7 +670,7 @@ return result;
 private nHj SendTableCreate(ESa command){
 object query=command.y();// Table
 string scriptName="sys_tables.rsd";// Table script.
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 object result=null;
 if(new L(scriptPath).P()||this.a().B(scriptName)){
 ERu createTable=(ERu)(object)((EFX)query).E();
@@ -682,7 +682,7 @@ bool supported=false;
 string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
 string operation=SE.V<string>(operations[index],762,714);
-if(Epn.Fb("CREATE",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
+if(StringTools.Fb("CREATE",operation)||StringTools.Fb("FULL",operation)){supported=true;break;}
 }
 if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
@@ -714,7 +714,7 @@ return (nHj)result;
 private nHj SendTableDrop(ESa command){
 object query=command.y();
 string scriptName="sys_tables.rsd";// Table script.
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 object result=null;
 if(new L(scriptPath).P()||this.a().B(scriptName)){
 EFk dropTable=(EFk)(object)((EFX)query).T();
@@ -725,7 +725,7 @@ bool supported=false;
 string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
 string operation=SE.V<string>(operations[index],230,214);
-if(Epn.Fb("DROP",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
+if(StringTools.Fb("DROP",operation)||StringTools.Fb("FULL",operation)){supported=true;break;}
 }
 if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
@@ -757,7 +757,7 @@ return (nHj)result;
 private nHj SendTableAlter(ESa command){
 object query=command.y();
 string scriptName="sys_tables.rsd";// Table script.
-string scriptPath=Epn.T(j.mR(),scriptName);
+string scriptPath=StringTools.T(j.mR(),scriptName);
 object result=null;
 if(new L(scriptPath).P()||this.a().B(scriptName)){
 ERR alterTable=(ERR)(object)((EFX)query).FV();
@@ -778,7 +778,7 @@ bool supported=false;
 string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
 string operation=SE.V<string>(operations[index],926,942);
-if(Epn.Fb("ALTER",operation)||Epn.Fb("FULL",operation)){supported=true;break;}
+if(StringTools.Fb("ALTER",operation)||StringTools.Fb("FULL",operation)){supported=true;break;}
 }
 if(!supported){
 IScriptItem info=base.f(scriptName,true).Get(0);
@@ -878,7 +878,7 @@ schemaType=nYR.K;
 if(Ek.p(methods,"GET")){schemaType=nYR.K;}
 else{throw ProviderMessages.T("ConnectionException","Invalid method {0} found in the script.",new object[]{methods});}
 }else{
-string[] parts=Epn.lZ(methods,true,", ") as string[];
+string[] parts=StringTools.lZ(methods,true,", ") as string[];
 for(int index=0;index<parts.Length;index++){
 ListAddProxy.R<object,ArrayList>(methodList,EdE.F<string>(parts[index],94,'c'),872,779);
 }
@@ -923,15 +923,15 @@ if(state==nYE.j){return;}
 nk parameters=new nk();
 string fileNameKey="FileName";
 parameters.R("TableName",table);
-parameters.R(fileNameKey,Epn.T(j.mR(),fileName));
+parameters.R(fileNameKey,StringTools.T(j.mR(),fileName));
 // A blank schema or catalog is taken from the connection properties, and is only sent when the
 // provider supports it.
 if(ProcessOptions.A.i(OptionKey.QR)){// SupportedSchema
-if(Epn.jd(schema)){schema=j.GetConnectionProperty("schema");}
+if(StringTools.jd(schema)){schema=j.GetConnectionProperty("schema");}
 parameters.R("SchemaName",schema);
 }
 if(ProcessOptions.A.i(OptionKey.QF)){// SupportedCatalog
-if(Epn.jd(catalog)){catalog=j.GetConnectionProperty("catalog");}
+if(StringTools.jd(catalog)){catalog=j.GetConnectionProperty("catalog");}
 parameters.R("CatalogName",catalog);
 }
 try{
@@ -941,7 +941,7 @@ try{
 nTv.dfp.oj();
 this.C(null,null,0,TwoPartConcatProxy.B<string,string>(scriptName,".mirorel",'ͻ',875),parameters,1,nTF.c);
 }catch(Exception ex){
-j.et(Epn.FK(ex),0);
+j.et(StringTools.FK(ex),0);
 }
 }finally{
 nTv.dfp.ob();
@@ -954,16 +954,16 @@ private void GetSchemaFiles(string catalog,string schema){
 ESQ[] tables=new ESQ[0];
 ESQ[] views=new ESQ[0];
 try{tables=j.GetTables(catalog,schema,null);}
-catch(Exception ex){j.et(Epn.FK(ex),0);}
+catch(Exception ex){j.et(StringTools.FK(ex),0);}
 try{views=j.GetViews(catalog,schema,null);}
-catch(Exception ex){j.et(Epn.FK(ex),0);}
+catch(Exception ex){j.et(StringTools.FK(ex),0);}
 for(int index=0;index<tables.Length;index++){
 ESQ tableInfo=tables[index];
-if(Epn.Fg("TABLE",tableInfo.N())){GetSchemaFile(tableInfo.w(),tableInfo.Q(),tableInfo.C());}
+if(StringTools.Fg("TABLE",tableInfo.N())){GetSchemaFile(tableInfo.w(),tableInfo.Q(),tableInfo.C());}
 }
 for(int index=0;index<views.Length;index++){
 ESQ viewInfo=views[index];
-if(Epn.Fg("VIEW",viewInfo.N())){GetSchemaFile(viewInfo.w(),viewInfo.Q(),viewInfo.C());}
+if(StringTools.Fg("VIEW",viewInfo.N())){GetSchemaFile(viewInfo.w(),viewInfo.Q(),viewInfo.C());}
 }
 }// GetSchemaFiles
 }// ArterySpecialized

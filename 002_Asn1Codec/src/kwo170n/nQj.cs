@@ -27,7 +27,7 @@ namespace kwo170n
         value = nwZ.w((string)value);
         // A query against LastResultInfo needs that table to exist first, so it is created when
         // u() reports it absent.
-        if (Epn.Fb("LastResultInfo", value as string))
+        if (StringTools.Fb("LastResultInfo", value as string))
         {
           object owner = (object)this.A.y();
           bool b = ((nLB)owner).u("LastResultInfo");
@@ -41,7 +41,7 @@ namespace kwo170n
         // The statement is rebuilt through the Sqlite builder so that R refers to the table held
         // in x.
         this.R = EFX.m((builder as nTw).L());
-        if (this.R.a() != null && this.x != null && !Epn.jd(this.x.f()))
+        if (this.R.a() != null && this.x != null && !StringTools.jd(this.x.f()))
         {
           EEa rewritten = nLw.T(this.R, this);
           // The rewritten statement replaces R only when the comparison reports it differs from

@@ -101,11 +101,11 @@ object obj = j.GetConnectionProperty("GenerateSchemaFiles");
 bool flag = j.m("_ignore_generateschemafiles", false);
 // A missing GenerateSchemaFiles value, or the _ignore_generateschemafiles switch, is treated as
 // "Never", which means no cached-schema bracket is taken.
-if (Epn.jd((string) obj) || flag) {
+if (StringTools.jd((string) obj) || flag) {
 obj = "Never";
 }
 bool useCachedSchema = false;
-if (!Epn.Fg("Never", (string) obj)) {
+if (!StringTools.Fg("Never", (string) obj)) {
 useCachedSchema = true;
 }
 // Every oG taken here is paired with an od in the finally block, so an exception while reading the
@@ -157,11 +157,11 @@ using (nS<IScriptItem> items = cache_schemas.x()) {
 while (items.MoveNext()) {
 IScriptItem item = items.i;
 string btcat = item.YY("BaseCatalogName");
-if (Epn.jd(btcat)) {
+if (StringTools.jd(btcat)) {
 btcat = tcat;
 }
 string btschm = item.YY("BaseSchemaName");
-if (Epn.jd(btschm)) {
+if (StringTools.jd(btschm)) {
 btschm = tschm;
 }
 string tableName = item.YY("TableName");
@@ -201,7 +201,7 @@ using (nS<IScriptItem> items = cache_schemas.x()) {
 while (items.MoveNext()) {
 IScriptItem item = items.i;
 string proc = item.YY("TableName");
-if (!Epn.jd(proc)) {
+if (!StringTools.jd(proc)) {
 tableNames.Add(EdE.F<string>(proc, 479, 'Ǣ'));
 }
 }
@@ -264,10 +264,10 @@ itemheaders3.R(element,item2.YY(element));
 }
 // The catalog and schema are reset to the connection's names when the caller gave none or the
 // related setting is off, and the reset stays in effect for later parameters.
-if (Epn.jd(catalog) || !ProcessOptions.A.f(OptionKey.QF, false)) {
+if (StringTools.jd(catalog) || !ProcessOptions.A.f(OptionKey.QF, false)) {
 catalog = j.GetCatalogName();
 }
-if (Epn.jd(schema) || !ProcessOptions.A.f(OptionKey.QR, false)) {
+if (StringTools.jd(schema) || !ProcessOptions.A.f(OptionKey.QR, false)) {
 schema = j.GetSchemaName();
 }
 cparams.Add(nwZ.x(catalog, schema, currentTable, name, direction, dtype, colSize, null, desc, ordinal++, itemheaders3));
@@ -303,8 +303,8 @@ name = nwZ.w(name);
 
 bool type1 = (rst == 1 && !sc.u());
 string schemaFullpath = RvB.J<string, string, string>(name, ".", type1 ? "rsd" : "mirorel", '͛', 877);
-string fullpath = Epn.T(j.mR(), schemaFullpath);
-bool standardschema = Epn.Kj(fullpath);
+string fullpath = StringTools.T(j.mR(), schemaFullpath);
+bool standardschema = StringTools.Kj(fullpath);
 bool useCachedSchema = standardschema || this.a().B(schemaFullpath);
 if (useCachedSchema) {
 bool runScript = true;
@@ -314,7 +314,7 @@ if(type1 && standardschema) {
 try {
 IScriptItem sysschemah = this.ReadScriptHeaders(fullpath);
 if (sysschemah != null) {
-runScript = !Epn.jd(sysschemah.YY("mirorel:methods"));
+runScript = !StringTools.jd(sysschemah.YY("mirorel:methods"));
 }
 if (!runScript) {
 nn<string, object> addons = new nn<string, object>();
@@ -393,8 +393,8 @@ string methods = "";
 try {
 string tableName = part.Q().E();
 string schemaFile = TwoPartConcatProxy.B<string, string>(tableName, ".rsd", 'o', 127);
-string schemaPath = Epn.T(j.mR(), schemaFile);
-if (Epn.Kj(schemaPath) || this.a().B(schemaFile)) {
+string schemaPath = StringTools.T(j.mR(), schemaFile);
+if (StringTools.Kj(schemaPath) || this.a().B(schemaFile)) {
 IScriptItem info = this.f(schemaFile, true).Get(0);
 methods = info.YY("info:methods");
 }
@@ -444,8 +444,8 @@ if (datatype == null || StringEqualsProxy.Q<string, string>(datatype, "", 539, 5
 datatype = "string";
 }
 datatype = this.L(datatype);
-bool isKey = Epn.FV(itemheaders.YY("info:iskey"),false);
-bool isReadonly = Epn.FV(itemheaders.YY("info:isreadonly"),false);
+bool isKey = StringTools.FV(itemheaders.YY("info:iskey"),false);
+bool isReadonly = StringTools.FV(itemheaders.YY("info:isreadonly"),false);
 string isNullable = itemheaders.YY("info:isnullable");
 string description = itemheaders.YY("info:description");
 if (description == null || aR.h<string>(description, 'Ϳ', '̚') <= 0) {
@@ -460,7 +460,7 @@ scale = nTv.f(colSize, scale, datatype);
 // When Normalizeschema is on, a column is kept only if info:normalized is absent or true.
 if (Normalizeschema) {
 string normalized = itemheaders.YY("info:normalized");
-if (!(Epn.jd(normalized) || Epn.FV(normalized,true))) {
+if (!(StringTools.jd(normalized) || StringTools.FV(normalized,true))) {
 continue;
 }
 }
@@ -521,14 +521,14 @@ return (ColumnDescription[]) returnCols.p(typeof(ColumnDescription));
 
 private string ResolveSchemaPath(string tableName,bool matcheffective,bool[] usesyscached) {
 string schemaFullpath = TwoPartConcatProxy.B<string, string>(tableName, ".rsd", '\u0379', 873);
-string fullpath = Epn.T(j.mR(), schemaFullpath);
-bool useCachedSchema = Epn.Kj(fullpath) || this.a().B(schemaFullpath);
+string fullpath = StringTools.T(j.mR(), schemaFullpath);
+bool useCachedSchema = StringTools.Kj(fullpath) || this.a().B(schemaFullpath);
 string schemafullpath;
 // When no per-table schema exists but a matching effective schema is wanted and available, the
 // shared sys_data.rsd is used and the caller is told so through usesyscached[0].
 if (!useCachedSchema && matcheffective && nwZ.u(j.mR(),this.a())) {
 usesyscached[0] = true;
-schemafullpath = Epn.T(j.mR(),"sys_data.rsd");
+schemafullpath = StringTools.T(j.mR(),"sys_data.rsd");
 }
 else {
 usesyscached[0] = false;
@@ -574,15 +574,15 @@ string attr_value = null;
 foreach (object attr in meth.B) {
 if (attr is vH) {
 vH attribute = (vH) attr;
-if (Epn.Fb("attr", attribute.K())) {
+if (StringTools.Fb("attr", attribute.K())) {
 attr_key = attribute.C();
 }
-else if (Epn.Fb("value", attribute.K())) {
+else if (StringTools.Fb("value", attribute.K())) {
 attr_value = attribute.C();
 }
 }
 }
-if (!Epn.jd(attr_key) && attr_value != null) {
+if (!StringTools.jd(attr_key) && attr_value != null) {
 result.xz(TwoPartConcatProxy.B<string, string>("set:", attr_key, 'ğ', 271), attr_value);
 }
 }
@@ -595,11 +595,11 @@ return result;
  private ng<IScriptItem> ListSchemaFiles() {
 object datapath = j.mF();
 object currentPath = "";
-if (!Epn.jd((string) datapath)) {
-currentPath = Epn.Kv(j.mR());
+if (!StringTools.jd((string) datapath)) {
+currentPath = StringTools.Kv(j.mR());
 }
 else {
-currentPath = Epn.Kv(j.mV());
+currentPath = StringTools.Kv(j.mV());
 }
 ng<IScriptItem> csns = new ng<IScriptItem>();
 // An empty directory path skips the scan and returns an empty list.
@@ -659,11 +659,11 @@ using (nS<IScriptItem> items = table_cache_schemas.x()) {
 while (items.MoveNext()) {
 IScriptItem item = items.i;
 string btcat = item.YY("BaseCatalogName");
-if (Epn.jd(btcat)) {
+if (StringTools.jd(btcat)) {
 btcat = tcat;
 }
 string btschm = item.YY("BaseSchemaName");
-if (Epn.jd(btschm)) {
+if (StringTools.jd(btschm)) {
 btschm = tschm;
 }
 string tableName = item.YY("TableName");
@@ -681,11 +681,11 @@ using (nS<IScriptItem> items = cache_schemas.x()) {
 while (items.MoveNext()) {
 IScriptItem item = items.i;
 string btcat = item.YY("BaseCatalogName");
-if (Epn.jd(btcat)) {
+if (StringTools.jd(btcat)) {
 btcat = tcat;
 }
 string btschm = item.YY("BaseSchemaName");
-if (Epn.jd(btschm)) {
+if (StringTools.jd(btschm)) {
 btschm = tschm;
 }
 string tableName = item.YY("TableName");
@@ -696,7 +696,7 @@ nk remheaders = new nk();
 foreach (string element in remarr) {
 remheaders.R(element,item.YY(element));
 }
-bool hidden = Epn.FV(item.YY("IsHidden"),false);
+bool hidden = StringTools.FV(item.YY("IsHidden"),false);
 bool r = catalog == null || btcat == null || Ek.p(catalog, btcat);
 bool s = schema == null || btschm == null || Ek.p(schema, btschm);
 if (r && s) {
@@ -735,10 +735,10 @@ return (ESQ[]) tables.p(typeof(ESQ));
 /// </summary>
 private static string GetTableKey(ESQ tab) {
 EF tablerepr = new EF();
-if (!Epn.jd(tab.w())) {
+if (!StringTools.jd(tab.w())) {
 tablerepr.l(TwoPartConcatProxy.B<string, string>(tab.w(), ".", 'ɝ', 589));
 }
-if (!Epn.jd(tab.Q())) {
+if (!StringTools.jd(tab.Q())) {
 tablerepr.l(TwoPartConcatProxy.B<string, string>(tab.Q(), ".", 'Ͷ', 870));
 }
 string tabName = tab.w("InternalTableName");
@@ -785,7 +785,7 @@ return nYR.K;
 throw ProviderMessages.T("ConnectionException", "Invalid method {0} found in the script.", new object[] { method });
 }
 
-foreach (string meth in Epn.lZ(method,true,", ")) {
+foreach (string meth in StringTools.lZ(method,true,", ")) {
 ListAddProxy.R<object, ArrayList>(comb, EdE.F<string>(meth, 805, '̘'), 630, 533);
 }
 if (RXu.K<ArrayList, object>(comb, "GET", 'Ǧ', 464)) {
@@ -810,7 +810,7 @@ for (int k=0; k<jMax; k++) {
 string tcatalog = null;
 if (catalogs != null) {
 tcatalog = catalogs[k];
-if (!(catalog == null || Epn.Fb(catalog, tcatalog))) {
+if (!(catalog == null || StringTools.Fb(catalog, tcatalog))) {
 continue;
 }
 }
@@ -829,7 +829,7 @@ else if (ProcessOptions.A.i(OptionKey.QF)) {
 string[] catalogs = j.C() as string[];
 if (catalogs != null && catalogs.Length > 0) {
 foreach (string tcatalog in catalogs) {
-if (catalog != null && !Epn.Fb(catalog, tcatalog)) {
+if (catalog != null && !StringTools.Fb(catalog, tcatalog)) {
 continue;
 }
 catalogsandschemas.Add(new ESj(tcatalog,currentSchema,null));
@@ -844,7 +844,7 @@ ESj schem = schemas[i];
 if (schem.m() == null) {
 schem = new ESj(tcatalog,schem.r(),schem.a());
 }
-if (schema != null && !Epn.Fb(schema, schem.r())) {
+if (schema != null && !StringTools.Fb(schema, schem.r())) {
 continue;
 }
 catalogsandschemas.Add(schem);
@@ -862,7 +862,7 @@ FOg session = this.a() as FOg;
 ng<IScriptItem> connschemas = new ng<IScriptItem>();
 string[] allcataloglist = session.T() as string[];
 headers.R("@info","1");
-bool hasFilter = !Epn.jd(fname);
+bool hasFilter = !StringTools.jd(fname);
 foreach (string tcatalog in allcataloglist) {
 string tschmcatalog = this.NormalizeName(tcatalog);
 if (hasFilter && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(tschmcatalog, 613, 'ɂ'), Http2ConnectionState.T<string>(fname, 735, '˸'), 341, 367)) {
@@ -903,11 +903,11 @@ bool result = methodtype != nYR.f;
 ng<string> table_names = new ng<string>();
 ng<IScriptItem> tablemeta = new ng<IScriptItem>();
 ng<IScriptItem> csns = new ng<IScriptItem>();
-if (!Epn.jd(j.mV())) {
+if (!StringTools.jd(j.mV())) {
 csns = this.ListSchemaFiles();
 }
 bool mquery_match = false;
-bool hasName = !Epn.jd(name);
+bool hasName = !StringTools.jd(name);
 for (int i=0;i<csns.h();i++) {
 IScriptItem csn = csns.Get(i);
 string tablename = this.NormalizeName(csn.YY("mirorel:filename"));

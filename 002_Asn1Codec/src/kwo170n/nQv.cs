@@ -117,7 +117,7 @@ internal sealed class nQv : nQk
 		{
 			return null;
 		}
-		if (x != null && !Epn.jd(tableName))
+		if (x != null && !StringTools.jd(tableName))
 		{
 			return cache.v(tableName) as ng<IScriptItem>;
 		}

@@ -162,7 +162,7 @@ namespace kwo170n
         {
           nQw.AddExpression(cols, local5.Q());
           // With "PREDICT TRUE" the J() part is left out of the collected columns.
-          if (!Epn.Fb("PREDICT TRUE", local5.B()))
+          if (!StringTools.Fb("PREDICT TRUE", local5.B()))
             nQw.AddExpression(cols, local5.J());
         }
         nQw.AddExpression(cols, local5.WQ());

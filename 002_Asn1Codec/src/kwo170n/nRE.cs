@@ -30,9 +30,9 @@ namespace kwo170n
                 context.yx("").xo("Content-Type", "application/json;charset=utf-8");
             }
 
-            if (!Epn.jd(context.X().xW("odata:defaultversion", true)))
+            if (!StringTools.jd(context.X().xW("odata:defaultversion", true)))
             {
-                t = Epn.J(context.X().xW("odata:defaultversion", true), uk.cov, Epn.dyt);
+                t = StringTools.J(context.X().xW("odata:defaultversion", true), uk.cov, StringTools.dyt);
             }
 
             string title = "Swagger API";
@@ -41,7 +41,7 @@ namespace kwo170n
                 Zv infoReader = new Zv(context);
                 IScriptItem[] results = (IScriptItem[])infoReader.xx("mirorelGetInfo?name=api.rsc", (IScriptItem)null);
 
-                if (!(results == null || results.Length <= 0 || Epn.jd(results[0].YY("info:title"))))
+                if (!(results == null || results.Length <= 0 || StringTools.jd(results[0].YY("info:title"))))
                 {
                     title = RvB.J<string, string, string>(results[0].YY("info:title"), " ", title, 'Ƶ', 387);
                 }
@@ -67,10 +67,10 @@ namespace kwo170n
                 {
                     document.V.D("host", request.Rb("host"));
 
-                    document.V.Q("schemes").r().w(Epn.Fg(request.Rs(""), "ON") ? "https" : "http").H();
+                    document.V.Q("schemes").r().w(StringTools.Fg(request.Rs(""), "ON") ? "https" : "http").H();
 
                     string basePath = (string)(object)request.Ro();
-                    int index = Ekp.x<string, string>(Epn.KI(basePath), "$swagger", 153, 162);
+                    int index = Ekp.x<string, string>(StringTools.KI(basePath), "$swagger", 153, 162);
                     if (index > 0)
                     {
                         basePath = Ek.M(basePath, 0, index);
@@ -81,7 +81,7 @@ namespace kwo170n
                         basePath = Ek.M(basePath, 0, aR.h<string>(basePath, '˞', 'ʻ') - 1);
                     }
 
-                    if (!Epn.jd(basePath))
+                    if (!StringTools.jd(basePath))
                     {
                         document.V.D("basePath", basePath);
                     }
@@ -99,15 +99,15 @@ namespace kwo170n
         public void lq(nnH context, IFeedElement element)
         {
             string type = element.S("odata:type");
-            if (Epn.Fg("action", type))
+            if (StringTools.Fg("action", type))
             {
                 WriteAction(element);
             }
-            else if (Epn.Fg("singleton", type))
+            else if (StringTools.Fg("singleton", type))
             {
                 WriteEntity(element, true);
             }
-            else if (Epn.Fg("table", type))
+            else if (StringTools.Fg("table", type))
             {
                 WriteEntity(element, false);
             }
@@ -173,7 +173,7 @@ namespace kwo170n
                 {
                     string name = (string)parameterNames.c(i);
 
-                    bool isRequired = Epn.FV(GetAttribute(element, "odata:prequired", i), false);
+                    bool isRequired = StringTools.FV(GetAttribute(element, "odata:prequired", i), false);
 
                     string description = GetAttribute(element, "odata:pdescription", i);
 
@@ -181,7 +181,7 @@ namespace kwo170n
 
                     string defaultValue = GetAttribute(element, "odata:pdefault", i);
 
-                    if (Epn.Fg(mode, "input"))
+                    if (StringTools.Fg(mode, "input"))
                     {
                         if (inputs == null)
                         {
@@ -200,14 +200,14 @@ namespace kwo170n
                             required.w(name);
                         }
 
-                        if (!Epn.jd(defaultValue))
+                        if (!StringTools.jd(defaultValue))
                         {
                             inputs.D("default", defaultValue);
                         }
 
                         inputs.C();
                     }
-                    else if (Epn.Fg(mode, "output"))
+                    else if (StringTools.Fg(mode, "output"))
                     {
                         if (outputs == null)
                         {
@@ -260,7 +260,7 @@ namespace kwo170n
         {
             p columns = (p)element.xU("odata:cname", false);
             string table = element.S("odata:table");
-            string[] methods = Epn.v(element.S("odata:methods"), true, ",", true) as string[];
+            string[] methods = StringTools.v(element.S("odata:methods"), true, ",", true) as string[];
 
             if (!(columns != null && columns.R() > 0 && methods != null && methods.Length > 0 && table != null))
             {
@@ -281,13 +281,13 @@ namespace kwo170n
             {
                 string name = CO.Fu((string)columns.c(i));
 
-                bool isKey = Epn.FV(GetAttribute(element, "odata:iskey", i), false);
+                bool isKey = StringTools.FV(GetAttribute(element, "odata:iskey", i), false);
 
-                bool isNullable = Epn.FV(GetAttribute(element, "odata:isnullable", i), true);
+                bool isNullable = StringTools.FV(GetAttribute(element, "odata:isnullable", i), true);
 
                 string dataType = GetAttribute(element, "odata:cdatatype", i);
 
-                int size = Epn.FK(GetAttribute(element, "odata:csize", i), -1);
+                int size = StringTools.FK(GetAttribute(element, "odata:csize", i), -1);
 
                 string description = GetAttribute(element, "odata:cdescription", i);
 
@@ -305,7 +305,7 @@ namespace kwo170n
 
                 if (size > -1)
                 {
-                    schema.r("maxLength", Epn.KZ(size), false);
+                    schema.r("maxLength", StringTools.KZ(size), false);
                 }
 
                 if (!(isNullable && !isKey))
@@ -343,7 +343,7 @@ namespace kwo170n
 
             for (int i = 0; i < methods.Length; i++)
             {
-                if (Epn.Fg(methods[i], "get"))
+                if (StringTools.Fg(methods[i], "get"))
                 {
                     path.Q("get").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Return ", table, 'ˍ', 733));
@@ -393,7 +393,7 @@ namespace kwo170n
                     AddSecurity(path);
                     path.C();
                 }
-                else if (Epn.Fg(methods[i], "post"))
+                else if (StringTools.Fg(methods[i], "post"))
                 {
                     path.Q("post").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Create ", table, '͗', 839));
@@ -430,7 +430,7 @@ namespace kwo170n
                     AddSecurity(path);
                     path.C();
                 }
-                else if (isSingleton && Epn.Fg(methods[i], "delete"))
+                else if (isSingleton && StringTools.Fg(methods[i], "delete"))
                 {
                     path.Q("delete").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Delete ", table, 'ɀ', 592));
@@ -446,7 +446,7 @@ namespace kwo170n
                     AddSecurity(path);
                     path.C();
                 }
-                else if (isSingleton && Epn.Fg(methods[i], "put"))
+                else if (isSingleton && StringTools.Fg(methods[i], "put"))
                 {
                     path.Q("put").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Update ", table, 'ƙ', 393));
@@ -476,7 +476,7 @@ namespace kwo170n
 
             for (int i = 0; i < methods.Length; i++)
             {
-                if (!Epn.Fg(methods[i], "get"))
+                if (!StringTools.Fg(methods[i], "get"))
                 {
                     continue;
                 }
@@ -546,7 +546,7 @@ namespace kwo170n
 
             for (int i = 0; i < methods.Length; i++)
             {
-                if (Epn.Fg(methods[i], "get"))
+                if (StringTools.Fg(methods[i], "get"))
                 {
                     path.Q("get").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Return a single ", table, 'ā', 273));
@@ -582,7 +582,7 @@ namespace kwo170n
                     AddSecurity(path);
                     path.C();
                 }
-                else if (Epn.Fg(methods[i], "delete"))
+                else if (StringTools.Fg(methods[i], "delete"))
                 {
                     path.Q("delete").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Delete ", table, 'ɕ', 581));
@@ -602,7 +602,7 @@ namespace kwo170n
                     AddSecurity(path);
                     path.C();
                 }
-                else if (Epn.Fg(methods[i], "put"))
+                else if (StringTools.Fg(methods[i], "put"))
                 {
                     path.Q("put").a();
                     path.D("summary", TwoPartConcatProxy.B<string, string>("Update ", table, 'ƪ', 442));
@@ -652,7 +652,7 @@ namespace kwo170n
 
             for (int i = 0; i < methods.Length; i++)
             {
-                if (!Epn.Fg(methods[i], "get"))
+                if (!StringTools.Fg(methods[i], "get"))
                 {
                     continue;
                 }
@@ -722,7 +722,7 @@ namespace kwo170n
         {
             try
             {
-                if (!(element == null || Epn.jd(name) || index < 0))
+                if (!(element == null || StringTools.jd(name) || index < 0))
                 {
                     object values = element.xU(name, false);
                     if (values is p && index < ((p)values).R())
@@ -747,34 +747,34 @@ namespace kwo170n
             string type = "string";
             string format = null;
 
-            if (Epn.Fg(dataType, "int"))
+            if (StringTools.Fg(dataType, "int"))
             {
                 type = "integer";
                 format = "int32";
             }
-            else if (Epn.Fg(dataType, "long"))
+            else if (StringTools.Fg(dataType, "long"))
             {
                 type = "integer";
                 format = "int64";
             }
-            else if (Epn.Fg(dataType, "double"))
+            else if (StringTools.Fg(dataType, "double"))
             {
                 type = "number";
                 format = "double";
             }
-            else if (Epn.Fg(dataType, "boolean") || Epn.Fg(dataType, "bool"))
+            else if (StringTools.Fg(dataType, "boolean") || StringTools.Fg(dataType, "bool"))
             {
                 type = "boolean";
             }
-            else if (Epn.Fg(dataType, "decimal"))
+            else if (StringTools.Fg(dataType, "decimal"))
             {
                 type = "number";
             }
-            else if (Epn.Fg(dataType, "date"))
+            else if (StringTools.Fg(dataType, "date"))
             {
                 format = "date";
             }
-            else if (Epn.Fg(dataType, "datetime"))
+            else if (StringTools.Fg(dataType, "datetime"))
             {
                 format = "date-time";
             }

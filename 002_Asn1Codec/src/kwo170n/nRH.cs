@@ -64,7 +64,7 @@ namespace kwo170n
       {
         // When queuing fails, the error script is called directly, unless the failing script is
         // the error script itself.
-        if (Epn.jd(nnp.o) || script.ToLowerInvariant() == nnp.o.ToLowerInvariant())
+        if (StringTools.jd(nnp.o) || script.ToLowerInvariant() == nnp.o.ToLowerInvariant())
           return;
         IFeedElement zc = new IFeedElement();
         zc.xq("message", "Exception caused when trying to execute the event " + script + ".\n" + vk.L(ex));

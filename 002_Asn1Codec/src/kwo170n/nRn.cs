@@ -53,7 +53,7 @@ internal sealed class nRn : uH {
       }
     } catch (ua ex) {
       throw new uQ("mirorel:setm",
-        FL.t<string, string, string, string>("Failed to execute set code: \"", block.settings.u, "\". Error: ", Epn.FK(ex), 666, 'ˎ'),
+        FL.t<string, string, string, string>("Failed to execute set code: \"", block.settings.u, "\". Error: ", StringTools.FK(ex), 666, 'ˎ'),
         block.settings.B);
     }
   }
@@ -61,11 +61,11 @@ internal sealed class nRn : uH {
   private static p ParseSetters(nRn block) {
     p setters = new p();
     string newline = "\n";
-    string[] lines = Epn.RY(block.settings.u, newline) as string[];
+    string[] lines = StringTools.RY(block.settings.u, newline) as string[];
     if (lines != null) {
       for (int index = 0; index < lines.Length; index++) {
         string line = lines[index];
-        if (Epn.jd(line)) {
+        if (StringTools.jd(line)) {
           continue;
         }
 

@@ -77,7 +77,7 @@ namespace kwo170n
               // A failing script queues the error script with details of the failure. A failure in
               // the error script itself is not queued again, so failures cannot loop. The name
               // comparison ignores case.
-              if (!Epn.jd(nnp.o) && nRl.cwd.ToLowerInvariant() != nnp.o.ToLowerInvariant())
+              if (!StringTools.jd(nnp.o) && nRl.cwd.ToLowerInvariant() != nnp.o.ToLowerInvariant())
               {
                 IFeedElement zc = new IFeedElement();
                 zc.xq("message", "Exception caused when trying to execute the event " + nRl.cwd + ".\n" + vk.L(ex));

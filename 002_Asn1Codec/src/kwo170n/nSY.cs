@@ -818,8 +818,8 @@ namespace kwo170n
                 dataRow[nSY.Ls] = field.m();
                 dataRow[nSY.LH] = field.ai();
                 // The provider type comes from the field's ProviderType property when present,
-                // otherwise from its data type code, as chosen by Epn.FK.
-                int providerType = Epn.FK(field.v(nSY.LF), field.m());
+                // otherwise from its data type code, as chosen by StringTools.FK.
+                int providerType = StringTools.FK(field.v(nSY.LF), field.m());
                 dataRow[nSY.LF] = providerType;
                 dataRow[nSY.dd] = field.X();
                 dataRow[nSY.du] = field.O();

@@ -33,7 +33,7 @@ namespace kwo170n
 					string candidate = knownTypes[n];
 					if (MelmeTro.OdataOps.DeleteTable.t<string, string>(candidate, " ", 508, 438) > 0)
 					{
-						if (Epn.Fb(candidate, RvB.J<string, string, string>(((Egd)token).G, " ", ((Egd)next).G, 'ź', 332)))
+						if (StringTools.Fb(candidate, RvB.J<string, string, string>(((Egd)token).G, " ", ((Egd)next).G, 'ź', 332)))
 						{
 							compoundMatch = candidate;
 							// Consumes the second word only after a compound match, so a
@@ -42,7 +42,7 @@ namespace kwo170n
 							break;
 						}
 					}
-					else if (Epn.Fb(((Egd)token).G, candidate))
+					else if (StringTools.Fb(((Egd)token).G, candidate))
 					{
 						singleMatch = candidate;
 					}
@@ -89,11 +89,11 @@ namespace kwo170n
 		public static string L(string sqlType,string size,string scale)
 		{
 			object result;
-			if (Epn.jd(size))
+			if (StringTools.jd(size))
 			{
 				result = sqlType;
 			}
-			else if (Epn.jd(scale))
+			else if (StringTools.jd(scale))
 			{
 				result = FL.t<string, string, string, string>(sqlType, "(", size, ")", 224, '´');
 			}
@@ -164,7 +164,7 @@ namespace kwo170n
 			object result;
 			// With no dialect, or when it returns an empty result, the raw token text is used
 			// unchanged.
-			if (Epn.jd(unquoted as string))
+			if (StringTools.jd(unquoted as string))
 			{
 				result = columnName.G;
 			}

@@ -331,7 +331,7 @@ namespace kwo170n
 			object file;
 			System.IConvertible delimiter;
 
-			bool flag = Epn.jd((string)(object)fileName);
+			bool flag = StringTools.jd((string)(object)fileName);
 
 			if (flag)
 			{
@@ -362,7 +362,7 @@ namespace kwo170n
 			// With no delimiter set, a comma is used. The names "tab", "semicolon" and "comma" map
 			// to their characters; any other value is used as given.
 			delimiter = this.state.v.GetConnectionProperty("delimiter");
-			flag = Epn.jd((object)delimiter as string);
+			flag = StringTools.jd((object)delimiter as string);
 
 			if (flag)
 			{
@@ -440,7 +440,7 @@ namespace kwo170n
 
 			object line = new p();
 			ListAddProxy.R<object, System.Collections.ArrayList>(line as p, (p)items, 618, 521);
-			System.IConvertible text = Epn.Km(line as p, this.separator, false);
+			System.IConvertible text = StringTools.Km(line as p, this.separator, false);
 			// No flush, so text stays buffered until the writer is closed.
 			this.WriteToLog((string)(object)text, false);
 		}
@@ -459,7 +459,7 @@ namespace kwo170n
 
 			object line = new p();
 			ListAddProxy.R<object, System.Collections.ArrayList>(line as p, (object)alString as p, 532, 631);
-			object strClm = Epn.Km((p)line, this.separator, false);
+			object strClm = StringTools.Km((p)line, this.separator, false);
 
 			this.WriteToLog((string)strClm, false);
 

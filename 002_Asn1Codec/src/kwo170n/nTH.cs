@@ -550,7 +550,7 @@ namespace kwo170n
         public void Un()
         {
             // The per-page check defaults to true when _nextpage_ensureoauth is unset.
-            if (Epn.FV(ReadProperty("_nextpage_ensureoauth"), true))
+            if (StringTools.FV(ReadProperty("_nextpage_ensureoauth"), true))
             {
                 L();
             }
@@ -643,10 +643,10 @@ namespace kwo170n
                     L l2 = new L(this.settings.F);
                     if (!l2.P())
                     {
-                        L l3 = new L(Epn.T(nLj.a(), "OAuthSettings.txt"));
+                        L l3 = new L(StringTools.T(nLj.a(), "OAuthSettings.txt"));
                         if (l3.P())
                         {
-                            text = Epn.T(nLj.a(), "OAuthSettings.txt");
+                            text = StringTools.T(nLj.a(), "OAuthSettings.txt");
                             flag = true;
                         }
                     }
@@ -658,7 +658,7 @@ namespace kwo170n
                     // OAuthSettings.txt is appended to it.
                     if (l4.P() && !l4.f())
                     {
-                        this.settings.F = Epn.T(this.settings.F, "OAuthSettings.txt");
+                        this.settings.F = StringTools.T(this.settings.F, "OAuthSettings.txt");
                         text = this.settings.F;
                     }
                 }
@@ -688,7 +688,7 @@ namespace kwo170n
                         {
                             throw ProviderMessages.T("OauthException", "An error was encountered when reading the OAuthSettings: [{0}]", new object[]
                             {
-                                Epn.FK(ex)
+                                StringTools.FK(ex)
                             });
                         }
                     }
@@ -723,7 +723,7 @@ namespace kwo170n
         {
             // With no settings path, tokens live only in this connection's properties and are not
             // persisted.
-            if (Epn.jd(this.settings.F))
+            if (StringTools.jd(this.settings.F))
             {
                 return;
             }
@@ -742,7 +742,7 @@ namespace kwo170n
             }
             try
             {
-                Epn.g(this.BuildSettingsText(), this.settings.F);
+                StringTools.g(this.BuildSettingsText(), this.settings.F);
             }
             catch (Exception ex)
             {
@@ -751,7 +751,7 @@ namespace kwo170n
                 {
                     throw ProviderMessages.T("OauthException", "An error was encountered when writing the OAuthSettings to disk: [{0}]", new object[]
                     {
-                        Epn.FK(obj4 as Exception)
+                        StringTools.FK(obj4 as Exception)
                     });
                 }
             }
@@ -768,7 +768,7 @@ namespace kwo170n
                 string value = this.ReadProperty(text);
                 // Only persisted keys with a non-empty value are written. The file stores each
                 // value under its persisted key.
-                if (!Epn.jd(value))
+                if (!StringTools.jd(value))
                 {
                     eF.l(text).l("=").l(value).l((string)obj);
                 }
@@ -781,7 +781,7 @@ namespace kwo170n
         /// </summary>
         public void L()
         {
-            bool enforceCheck = Epn.FV(ReadProperty("EnforceOAuth"), false);
+            bool enforceCheck = StringTools.FV(ReadProperty("EnforceOAuth"), false);
 
             // When any of the configured auth properties is already set, OAuth is skipped unless
             // EnforceOAuth is true. EnforceOAuth instead clears user and password.
@@ -807,7 +807,7 @@ namespace kwo170n
                 }
                 object connectionProperty = ReadProperty("oauthclientid");
                 object connectionProperty2 = ReadProperty("oauthclientsecret");
-                bool hasJwtCert = !Epn.jd(ReadProperty("oauthjwtcert"));
+                bool hasJwtCert = !StringTools.jd(ReadProperty("oauthjwtcert"));
                 bool allowWithoutClient = ProcessOptions.A.i(OptionKey.FY);
                 // Client id and secret are required unless the provider allows a missing client or
                 // a JWT certificate is configured. Even then, a provider that declares auth
@@ -829,9 +829,9 @@ namespace kwo170n
                 {
                     if (settings.F.Length > 0)
                     {
-                        // text is the lock path obtained by Epn.u, and an empty result means
+                        // text is the lock path obtained by StringTools.u, and an empty result means
                         // another holder has it. The finally block releases whatever was obtained.
-                        string text = Epn.u((string)null, settings.F);
+                        string text = StringTools.u((string)null, settings.F);
                         try
                         {
                             long num2 = kwo170n.E.T();
@@ -839,7 +839,7 @@ namespace kwo170n
                             // with a floor of 2000 ms. For example, mQ()=1 and an unset lease time
                             // give 2000 ms.
                             long num3 = (long)base.j.mQ() * 1000L;
-                            int num4 = Epn.FK(this.ReadProperty(nTH.NT), 2000);
+                            int num4 = StringTools.FK(this.ReadProperty(nTH.NT), 2000);
                             if (num4 < 2000)
                             {
                                 num4 = 2000;
@@ -850,27 +850,27 @@ namespace kwo170n
                             }
                             // A lock file older than one lease is treated as abandoned and removed
                             // before waiting.
-                            if (Epn.S(settings.F + ".lock") < num2 - num3)
+                            if (StringTools.S(settings.F + ".lock") < num2 - num3)
                             {
-                                Epn.g(settings.F + ".lock");
+                                StringTools.g(settings.F + ".lock");
                             }
                             while (text == "")
                             {
-                                Epn.K(waitLock, 50, true);
+                                StringTools.K(waitLock, 50, true);
                                 // After one lease of polling, a lock touched since the wait began
                                 // restarts the timer, while an untouched one is removed.
                                 if (kwo170n.E.T() > num2 + num3)
                                 {
-                                    if (Epn.S(settings.F + ".lock") > num2)
+                                    if (StringTools.S(settings.F + ".lock") > num2)
                                     {
                                         num2 = kwo170n.E.T();
                                     }
                                     else
                                     {
-                                        Epn.g(settings.F + ".lock");
+                                        StringTools.g(settings.F + ".lock");
                                     }
                                 }
-                                text = Epn.u((string)null, settings.F);
+                                text = StringTools.u((string)null, settings.F);
                             }
                             // The settings are reloaded after taking the lock, because another
                             // process may have refreshed the token while this one waited.
@@ -881,7 +881,7 @@ namespace kwo170n
                                 long num5 = kwo170n.E.T();
                                 while (kwo170n.E.T() - num5 < (long)num4)
                                 {
-                                    Epn.K(waitLock, 50, true);
+                                    StringTools.K(waitLock, 50, true);
                                 }
                             }
                             if (state != nTH.TokenState.Valid)
@@ -891,7 +891,7 @@ namespace kwo170n
                         }
                         finally
                         {
-                            Epn.g(text);
+                            StringTools.g(text);
                         }
                     }
                     else
@@ -1009,7 +1009,7 @@ namespace kwo170n
             int result;
             // Mode values are 0 for OFF, empty, or an unrecognized value; 1 for GETANDREFRESH or
             // any value nLj.E accepts; and 2 for REFRESH.
-            if (Epn.jd(connectionProperty) || Ek.p(connectionProperty, "OFF"))
+            if (StringTools.jd(connectionProperty) || Ek.p(connectionProperty, "OFF"))
             {
                 result = 0;
             }
@@ -1050,14 +1050,14 @@ namespace kwo170n
         private bool HasAuthProperties()
         {
             string authProperties = ProcessOptions.A.Q(OptionKey.Qa);
-            return !Epn.jd(authProperties);
+            return !StringTools.jd(authProperties);
         }
 
         private bool IsAnyAuthPropertySet()
         {
             string authProperties = ProcessOptions.A.Q(OptionKey.Qa);
             bool result;
-            if (!Epn.jd(authProperties))
+            if (!StringTools.jd(authProperties))
             {
                 string[] array = Asn1Codec.StringUtil.SplitTrimmed(authProperties, true, ',');
                 foreach (string text in array)
@@ -1076,7 +1076,7 @@ namespace kwo170n
         private void RequestNewToken(bool h)
         {
             bool flag = base.j.m("CheckPromptMode", true);
-            object connectionProperty = Epn.FI(base.j.GetConnectionProperty("PromptMode"), "prompt");
+            object connectionProperty = StringTools.FI(base.j.GetConnectionProperty("PromptMode"), "prompt");
             // Interactive acquisition is refused when the prompt mode is noprompt, unless a JWT
             // certificate makes a prompt unnecessary.
             if (flag && Ek.p(connectionProperty as string, "noprompt") && !h)
@@ -1104,7 +1104,7 @@ namespace kwo170n
                     {
                         // Without a verifier the APP auth mode is used. With one, WEB mode is used
                         // and the verifier is passed on.
-                        if (Epn.jd(this.GetVerifier()))
+                        if (StringTools.jd(this.GetVerifier()))
                         {
                             nk.R("authmode", "APP");
                         }
@@ -1141,7 +1141,7 @@ namespace kwo170n
                 string key = (string)enumerator.A();
                 object obj = V.e(key);
                 object obj2 = h.YY((string)obj);
-                if (!Epn.jd(obj2 as string))
+                if (!StringTools.jd(obj2 as string))
                 {
                     // Each non-empty result column is written to both the persisted key and the
                     // live property.

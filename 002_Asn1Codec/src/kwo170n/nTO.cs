@@ -21,7 +21,7 @@ namespace kwo170n
 			ddb = G("", "", e.f(), default(ng<EFL>));
 			schemaProvider = new njE(A);
 			schemaProvider.v(R, ddb);
-			if (!Epn.jd(e.f()) && null != R.a())
+			if (!StringTools.jd(e.f()) && null != R.a())
 			{
 				X(nLw.T(R, this));
 			}

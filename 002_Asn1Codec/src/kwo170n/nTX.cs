@@ -25,7 +25,7 @@ namespace kwo170n
 			// Columns are always fetched, but they are stored only when a table name is given.
 			object found = this.GetConnection().GetColumns(catalog, schema, table);
 			object tables = new nn<string, npw>();
-			if (!Epn.jd(table))
+			if (!StringTools.jd(table))
 			{
 				(tables as nn<string, npw>).t(Http2ConnectionState.T<string>(table, 602, 'ɽ'), new npw(found as ColumnDescription[]));
 			}

@@ -267,7 +267,7 @@ namespace kwo170n
 					ignoreTypes =  Http2ConnectionState.T(ignoreTypes, 50, '\u0015');
 					try
 					{
-						System.Array parts = Epn.RN(ignoreTypes, ',');
+						System.Array parts = StringTools.RN(ignoreTypes, ',');
 
 						for (int i = 0; i < ((string[])parts).Length; i++)
 						{
@@ -311,7 +311,7 @@ namespace kwo170n
 				{
 					name = j.GetSchemaName();
 
-					if (Epn.jd((System.String) name))
+					if (StringTools.jd((System.String) name))
 					{
 						name = "APIServer";
 					}
@@ -352,7 +352,7 @@ namespace kwo170n
 
 			// The query is logged only when its text differs from the one the context already
 			// holds.
-			if (context is nLX && statement as EFX != null && !Epn.Fb(((nLX)context).tY().C(), ((EFX)statement).C()))
+			if (context is nLX && statement as EFX != null && !StringTools.Fb(((nLX)context).tY().C(), ((EFX)statement).C()))
 			{
 				j.et(ProviderLogMessages.E("Executing query: [{0}].", new System.Object[]{((EFX)statement).C()}), 2);
 			}
@@ -409,7 +409,7 @@ namespace kwo170n
 			object rows = z.Wp();
 			// fullSchema can only be true when q equals W and the ConnectionSettingNames.Uy connection property is
 			// true.
-			bool fullSchema = q == W && Epn.FV((System.String) j.GetConnectionProperty(ConnectionSettingNames.Uy), false);
+			bool fullSchema = q == W && StringTools.FV((System.String) j.GetConnectionProperty(ConnectionSettingNames.Uy), false);
 			bool fromRows = !fullSchema && (m.FY() != null || m.FN() != null || m.Q() == null);
 			object result;
 
@@ -424,7 +424,7 @@ namespace kwo170n
 				{
 					if (((ng<IScriptItem>)rows).Get(0).YY("@isnonquery") != null)
 					{
-						affected = Epn.FK(((ng<IScriptItem>)rows).Get(0).YY("affectedrows"), 1);
+						affected = StringTools.FK(((ng<IScriptItem>)rows).Get(0).YY("affectedrows"), 1);
 					}
 					object statement = nwu.r(((ng<IScriptItem>)rows).Get(0), table as EgF);
 					object columns = j.C(((EFX)statement).Q());
@@ -448,7 +448,7 @@ namespace kwo170n
 				// A configured schema mode is kept only when z.Wn() returned a row list. Otherwise
 				// it is cleared and the default column path runs. When fullSchema is set, the mode
 				// is forced to FullSchema.
-				if (!(Epn.jd(mode) && !fullSchema))
+				if (!(StringTools.jd(mode) && !fullSchema))
 				{
 					if (extra as ng<IScriptItem> != null)
 					{
@@ -463,7 +463,7 @@ namespace kwo170n
 					}
 				}
 
-				if (Epn.jd(mode))
+				if (StringTools.jd(mode))
 				{
 					object columns;
 
@@ -498,7 +498,7 @@ namespace kwo170n
 							{
 								object deleteBy = ((ng<IScriptItem>)rows).Get(0).YY("DELETEBY");
 
-								if (!Epn.jd(deleteBy as string))
+								if (!StringTools.jd(deleteBy as string))
 								{
 									// The DELETEBY keys are joined in brackets. For example,
 									// "id,name" becomes "[id], [name]" in the SELECT. With no keys
@@ -582,17 +582,17 @@ namespace kwo170n
 			System.IComparable<string> appPath =  null;
 			try
 			{
-				System.ICloneable root = Epn.Kv(h.mV());
+				System.ICloneable root = StringTools.Kv(h.mV());
 
-				if (!Epn.jd((System.String)root))
+				if (!StringTools.jd((System.String)root))
 				{
-					System.IComparable binPath = Epn.T((System.String)root, "bin");
+					System.IComparable binPath = StringTools.T((System.String)root, "bin");
 
-					if (Epn.FC((System.String)root, "*.dll").Length > 0)
+					if (StringTools.FC((System.String)root, "*.dll").Length > 0)
 					{
 						appPath = (System.String)root;
 					}
-					else if (Epn.Kh((System.String)binPath) && Epn.FC((System.String)binPath, "*.dll").Length > 0)
+					else if (StringTools.Kh((System.String)binPath) && StringTools.FC((System.String)binPath, "*.dll").Length > 0)
 					{
 						appPath = (System.String)binPath;
 					}
@@ -644,7 +644,7 @@ namespace kwo170n
 			{
 				path = (System.String)TwoPartConcatProxy.B<string, string>(h, m, '̍', 797);
 			}
-			else if (!Epn.jd(h))
+			else if (!StringTools.jd(h))
 			{
 				path = (System.String) (h + "/" + m);
 			}
@@ -728,7 +728,7 @@ namespace kwo170n
 				{
 					threads =  1;
 				}
-				if (threads == 1 || !Epn.jd(j.GetConnectionProperty("HTTPTestFile")))
+				if (threads == 1 || !StringTools.jd(j.GetConnectionProperty("HTTPTestFile")))
 				{
 					reader = new nYj(this, j, FindQueryContext(), h, m, q, z, s, nTF.c, ab);
 				}
@@ -874,14 +874,14 @@ namespace kwo170n
 
 								if (count > 1)
 								{
-									columnName = RvB.J<string, string, string>(field as string, "#", Epn.KZ(k + 1), 'h', 94);
+									columnName = RvB.J<string, string, string>(field as string, "#", StringTools.KZ(k + 1), 'h', 94);
 								}
 								else
 								{
 									columnName = (string)field;
 								}
 								// The paging marker field rows@next is never exposed as a column.
-								if (Epn.Fb((System.String)columnName, "rows@next"))
+								if (StringTools.Fb((System.String)columnName, "rows@next"))
 								{
 									continue;
 								}
@@ -919,7 +919,7 @@ namespace kwo170n
 				{
 					System.ICloneable name = ((nS<string>)enumerator).i;
 
-					if (Epn.Fb((System.String)name, m))
+					if (StringTools.Fb((System.String)name, m))
 					{
 						return true;
 					}

@@ -58,10 +58,10 @@ namespace kwo170n {
 			string tableName = ((ERE)queryStatement.a()).E();
 
 			var isSupport = false;
-			// Matching is done by Epn.Fb against every entry of t, so adding a meta table means
+			// Matching is done by StringTools.Fb against every entry of t, so adding a meta table means
 			// adding its name to t as well.
 			for (var i = 0; i < t.Length; ++i) {
-				if (Epn.Fb(tableName, t[i])) {
+				if (StringTools.Fb(tableName, t[i])) {
 					isSupport = true;
 					break;
 				}
@@ -416,7 +416,7 @@ namespace kwo170n {
 		{
 			var builder = new EF();
 			for (var i = 0; i < parts.Length; i++) {
-				if (!Epn.jd(parts[i])) {
+				if (!StringTools.jd(parts[i])) {
 					builder.l("[").l(parts[i]).l("]");
 				}
 			}

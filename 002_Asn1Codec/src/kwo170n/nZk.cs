@@ -145,8 +145,8 @@ namespace kwo170n
            string statement = "";
            // Nothing is written when every field is null or empty or the table is null, though the
            // status table may already have been created above.
-           bool hasChanges = (entry.b != null || entry.a != null || !Epn.jd(entry.j) ||
-               !Epn.jd(entry.t)) && entry.e != null;
+           bool hasChanges = (entry.b != null || entry.a != null || !StringTools.jd(entry.j) ||
+               !StringTools.jd(entry.t)) && entry.e != null;
            ng<Ya> parameters = new ng<Ya>();
            // An existing row for the table turns the save into an UPDATE of the non-null fields;
            // otherwise all five columns are inserted, nulls included.
@@ -225,7 +225,7 @@ namespace kwo170n
                return true;
            state.f = cacheProvider.uk();
            object connectionString = cacheProvider.u();
-           if (this.state.f != null && !Epn.jd(connectionString as string))
+           if (this.state.f != null && !StringTools.jd(connectionString as string))
            {
                // Pooling is switched off first; if the connection string cannot be rebuilt or
                // rejected with that property, the plain string is used instead.
@@ -286,7 +286,7 @@ namespace kwo170n
                    reader.Close();
            }
            if (error != null)
-               state.t.i(Epn.RO("The table [{0}] might not exist, check failed with: [{1}].", new string[] { W, error }), 4);
+               state.t.i(StringTools.RO("The table [{0}] might not exist, check failed with: [{1}].", new string[] { W, error }), 4);
            return exists;
        }
 
@@ -301,7 +301,7 @@ namespace kwo170n
                // the table name gets a 250-length type and is the primary key, so there is one row
                // per table.
                var statement = "CREATE TABLE " + cacheProvider.Du(table) + " ({4} {0}, {5} {1}, {6} {1}, {7} {2}, {8} {3}, PRIMARY KEY ({4}))";
-               statement = Epn.RO(statement, new string[] { state.f.ce(true, 250), state.f.pG(), state.f.ce(false, 1), state.f.pd(), 
+               statement = StringTools.RO(statement, new string[] { state.f.ce(true, 250), state.f.pG(), state.f.ce(false, 1), state.f.pd(), 
                                     tableNameColumn, lastModTimeColumn, lastRunTimeColumn, statusColumn, state.E });
                return this.ExecuteStatement(statement, new ng<Ya>());
            }
@@ -310,7 +310,7 @@ namespace kwo170n
 
        private bool AppendAssignment(bool addComma, string column, string value, EF builder)
        {
-           if (!Epn.jd(column))
+           if (!StringTools.jd(column))
            {
                if (addComma)
                    builder.l(", ");
@@ -394,7 +394,7 @@ namespace kwo170n
 
        private string FormatParameterName(string name)
        {
-           string parameterName = Epn.RO(this.state.l, new string[] { name });
+           string parameterName = StringTools.RO(this.state.l, new string[] { name });
            return parameterName;
        }
 
@@ -499,10 +499,10 @@ namespace kwo170n
 
        private static bool AreSameTable(EgF first, EgF second)
        {
-           bool same = Epn.Fb(first.y(), second.y());
-           same &= Epn.Fb(first.v(), second.v());
-           same &= Epn.Fb(first.N(), second.N());
-           same &= Epn.Fb(first.f(), second.f());
+           bool same = StringTools.Fb(first.y(), second.y());
+           same &= StringTools.Fb(first.v(), second.v());
+           same &= StringTools.Fb(first.N(), second.N());
+           same &= StringTools.Fb(first.f(), second.f());
            return same;
        }
 
@@ -548,7 +548,7 @@ namespace kwo170n
                    else
                    {
                        // Quotes around a value are stripped before it is stored again.
-                       connectionProperties.w(name, Epn.la(propertyValue, "^\"|\"$|^'|'$", ""));
+                       connectionProperties.w(name, StringTools.la(propertyValue, "^\"|\"$|^'|'$", ""));
                    }
                }
            }

@@ -13,9 +13,9 @@ namespace kwo170n
 				((ngj)obj).K = zc.xW("datatype", false);
 				((ngj)obj).t = zc.xW("description", false);
 				((ngj)obj).R = zc.xW("iskey", false);
-				this.t.R(Epn.KI(((ngj)obj).f), (ngj)obj);
+				this.t.R(StringTools.KI(((ngj)obj).f), (ngj)obj);
 			}
-			else if (Epn.Fg(zc.xW("info:type", false), "summary"))
+			else if (StringTools.Fg(zc.xW("info:type", false), "summary"))
 			{
 				this.cyp = zc.xW("info:title", false);
 				this.B = zc.xW("info:connection", false);
@@ -35,9 +35,9 @@ namespace kwo170n
 				((ngj)obj).I = zc.xW("info:value", false);
 				((ngj)obj).b = zc.xW("info:isreadonly", false);
 				((ngj)obj).h = zc.xW("info:isnullable", false);
-				this.t.R(Epn.KI(((ngj)obj).f), (ngj)obj);
+				this.t.R(StringTools.KI(((ngj)obj).f), (ngj)obj);
 			}
-			else if (Epn.Fg(zc.xW("info:type", false), "input") || Epn.Fg(zc.xW("info:type", false), "output"))
+			else if (StringTools.Fg(zc.xW("info:type", false), "input") || StringTools.Fg(zc.xW("info:type", false), "output"))
 			{
 				object obj = new ngw();
 				((ngw)obj).b = zc.xW("info:name", false);

@@ -24,7 +24,7 @@ namespace kwo170n
 		public bool K(int index)
 		{
 			// A column belongs to the primary key when its key marker is not empty.
-			return! Epn.jd((string)P(index) .ay() );
+			return! StringTools.jd((string)P(index) .ay() );
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace kwo170n
 		public bool H(string colname)
 		{
 			// Same test as the index overload, but looking the column up by name.
-			return! Epn.jd(X(colname) .ay() as string );
+			return! StringTools.jd(X(colname) .ay() as string );
 		}
 	}
 }

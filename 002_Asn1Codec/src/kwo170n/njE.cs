@@ -120,7 +120,7 @@ namespace kwo170n
 					npT<ColumnDescription> tableColumns = null;
 					if (column is EFR || column is EFY)
 					{
-						if (!Epn.jd(tableName as string))
+						if (!StringTools.jd(tableName as string))
 						{
 							// Fetched column lists are cached in the caller's table map under a
 							// normalized key. Each table is then queried from the connection once
@@ -149,7 +149,7 @@ namespace kwo170n
 									// Nested functions other than DISTINCT are resolved as their
 									// own one-column select over the same table. This registers
 									// them under their own names as well.
-									if (!Epn.Fb(inner.f(), "DISTINCT"))
+									if (!StringTools.Fb(inner.f(), "DISTINCT"))
 									{
 										EFZ subquery = new EFZ((njv)null);
 										CloneableList<ERj> selected = new CloneableList<ERj>();
@@ -172,7 +172,7 @@ namespace kwo170n
 							}
 							// A computed expression is wrapped as an EXPR function. The alias is
 							// kept only when the column has a non-empty one.
-							if (Epn.jd((string)alias))
+							if (StringTools.jd((string)alias))
 							{
 								function = new EFR("EXPR", arguments);
 							}

@@ -91,7 +91,7 @@ namespace kwo170n
 							while (enumerator.MoveNext())
 							{
 								EFR function = enumerator.i;
-								if (function.nb() && Epn.Fb(function.P(), b.f()))
+								if (function.nb() && StringTools.Fb(function.P(), b.f()))
 								{
 									found = true;
 									match = function;

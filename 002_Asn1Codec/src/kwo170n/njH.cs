@@ -175,7 +175,7 @@ namespace kwo170n
 			{
 				// When M equals the Partial setting, any WHERE clause marks the result t at once.
 				// P still runs so that it can record further details.
-				if (Epn.Fb(dgo, M)) //check if the formula passed in a statement is partial or full 
+				if (StringTools.Fb(dgo, M)) //check if the formula passed in a statement is partial or full 
                 {
                     _result.a(EST.t);
 					P((ERT)statement.nU());
@@ -281,43 +281,43 @@ namespace kwo170n
 			{
 				var _name = expression.f();
 				var _args = expression.D();
-				if (x == false && (Epn.Fb("COUNT", _name) || Epn.Fb("COUNT_BIG", _name)))
+				if (x == false && (StringTools.Fb("COUNT", _name) || StringTools.Fb("COUNT_BIG", _name)))
 				{
 					return false;
 				}
-				else if (y == false && (Epn.Fb("AVG", _name)))
+				else if (y == false && (StringTools.Fb("AVG", _name)))
 				{
 					return false;
 				}
-				else if (k == false && (Epn.Fb("MAX", _name)))
+				else if (k == false && (StringTools.Fb("MAX", _name)))
 				{
 					return false;
 				}
-				else if (F == false && (Epn.Fb("MIN", _name)))
+				else if (F == false && (StringTools.Fb("MIN", _name)))
 				{
 					return false;
 				}
-				else if (s == false && (Epn.Fb("SUM", _name)))
+				else if (s == false && (StringTools.Fb("SUM", _name)))
 				{
 					return false;
 				}
-				else if (dgp == false && (Epn.Fb("COUNT_DISTINCT", _name)))
+				else if (dgp == false && (StringTools.Fb("COUNT_DISTINCT", _name)))
 				{
 					return false;
 				}
-				else if (n == false && (Epn.Fb("STDEV", _name)))
+				else if (n == false && (StringTools.Fb("STDEV", _name)))
 				{
 					return false;
 				}
-				else if (U == false && (Epn.Fb("STDEVP", _name)))
+				else if (U == false && (StringTools.Fb("STDEVP", _name)))
 				{
 					return false;
 				}
-				else if (q == false && (Epn.Fb("VAR", _name)))
+				else if (q == false && (StringTools.Fb("VAR", _name)))
 				{
 					return false;
 				}
-				else if (t == false && (Epn.Fb("VARP", _name)))
+				else if (t == false && (StringTools.Fb("VARP", _name)))
 				{
 					return false;
 				}
@@ -422,7 +422,7 @@ namespace kwo170n
 			{
 				// Operands of a comparison are checked only when M is the NoFormula setting. In
 				// every other mode a comparison is accepted as it stands.
-				if (Epn.Fb(l, this.M))
+				if (StringTools.Fb(l, this.M))
 				{
 					var _comparison = (ERX)condition;
 					bool p =  K(((ERX)_comparison).Q());

@@ -279,7 +279,7 @@ namespace kwo170n
 						object tableName = column.y();
 						// Result columns without a table name are attributed to the query's main
 						// table. Aliased names are mapped to the real table they refer to.
-						if (Epn.jd((string)tableName))
+						if (StringTools.jd((string)tableName))
 						{
 							tableName = (table as EgF).P();
 						}
@@ -304,7 +304,7 @@ namespace kwo170n
 							// The same column list is also registered under the internal table
 							// name, so lookups by either name share one entry.
 							object internalTableName = column.v("InternalTableName");
-							if (!Epn.jd(internalTableName as string))
+							if (!StringTools.jd(internalTableName as string))
 							{
 								object internalKey = Http2ConnectionState.T<string>((string)internalTableName, 72, 'o');
 								tables.t(internalKey as string, columns);
@@ -388,7 +388,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new ua("FuncAliasContext", Epn.FK(ex));
+				throw new ua("FuncAliasContext", StringTools.FK(ex));
 			}
 			return (EFX)result;
 		}

@@ -491,9 +491,9 @@ namespace kwo170n
 			{
 				object paramDelim = Ek.M(param, 0, EMd.V<string>(param, '#', '\u0094', 217));
 
-				if (Epn.jd(paramDelim as string))
+				if (StringTools.jd(paramDelim as string))
 				{
-					paramDelim = Epn.Kx(param, "#", "_");
+					paramDelim = StringTools.Kx(param, "#", "_");
 				}
 
 				return paramDelim as string;

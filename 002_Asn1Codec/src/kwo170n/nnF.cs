@@ -69,14 +69,14 @@ namespace kwo170n
 		{
 			string s = this.lib.v(c);
 			// An empty lib value skips the lookup and is registered as is.
-			if (!Epn.Kt(s))
+			if (!StringTools.Kt(s))
 			{
-				string text = Epn.T(c.cty.J, s);
-				if (Epn.Kj(text))
+				string text = StringTools.T(c.cty.J, s);
+				if (StringTools.Kj(text))
 				{
 					s = text;
 				}
-				else if (Epn.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", 'ĉ', 281)))
+				else if (StringTools.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", 'ĉ', 281)))
 				{
 					s = TwoPartConcatProxy.B<string, string>(text, ".dll", 'ͮ', 894);
 				}
@@ -86,12 +86,12 @@ namespace kwo170n
 					if (EMd.V<string>(s, '~', 'á', 172) != -1)
 					{
 						text = CO.UV(c, s);
-						if (Epn.Kj(text))
+						if (StringTools.Kj(text))
 						{
 							s = text;
 							resolved = true;
 						}
-						else if (Epn.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", 'ƥ', 437)))
+						else if (StringTools.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", 'ƥ', 437)))
 						{
 							s = TwoPartConcatProxy.B<string, string>(text, ".dll", '\u001f', 15);
 							resolved = true;
@@ -100,26 +100,26 @@ namespace kwo170n
 					// basePath is searched only when the '~' path was absent or did not match.
 					if (!resolved)
 					{
-						text = Epn.T(this.basePath, s);
-						if (Epn.Kj(text))
+						text = StringTools.T(this.basePath, s);
+						if (StringTools.Kj(text))
 						{
 							s = text;
 						}
-						else if (Epn.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", '͇', 855)))
+						else if (StringTools.Kj(TwoPartConcatProxy.B<string, string>(text, ".dll", '͇', 855)))
 						{
 							s = TwoPartConcatProxy.B<string, string>(text, ".dll", 'ů', 383);
 						}
 						else
 						{
 							text = CO.w(c, s).f;
-							if (Epn.Kj(text))
+							if (StringTools.Kj(text))
 							{
 								s = text;
 							}
 							else
 							{
 								text = CO.w(c, TwoPartConcatProxy.B<string, string>(s, ".dll", 'Ų', 354)).f;
-								if (Epn.Kj(text))
+								if (StringTools.Kj(text))
 								{
 									s = text;
 								}

@@ -22,9 +22,9 @@ namespace kwo170n {
       string str1 = "";
       // The name is built as [a].[b].[table], and each prefix is added only when its setting is on
       // and its value is not empty.
-      if (ProcessOptions.A.f(OptionKey.QF, false) && !Epn.jd(((nju)g).g().y()))
+      if (ProcessOptions.A.f(OptionKey.QF, false) && !StringTools.jd(((nju)g).g().y()))
         str1 = "[" + ((nju)g).g().y() + "]";
-      if (ProcessOptions.A.f(OptionKey.QR, false) && !Epn.jd(((nju)g).g().v())) {
+      if (ProcessOptions.A.f(OptionKey.QR, false) && !StringTools.jd(((nju)g).g().v())) {
         if (aR.h<string>((object)str1 as string, ',', 'I') > 0)
           str1 = TwoPartConcatProxy.B<string, string>((object)str1 as string, ".", 'ľ', 302);
         str1 = FL.t<string, string, string, string>((object)str1 as string, "[", ((nju)g).g().v(), "].", 378, 'Į');
@@ -32,7 +32,7 @@ namespace kwo170n {
       if (str1.Length > 0 && !str1.EndsWith("."))
         str1 += ".";
       string str2 = FL.t<string, string, string, string>((string)(object)str1, "[", ((nju)g).O(), "]", 484, 'ư');
-      if (!Epn.jd(((nju)g).O())) {
+      if (!StringTools.jd(((nju)g).O())) {
         EEa selectAll = EFX.m("SELECT * FROM " + (string)(object)str2);
         npw i = (this.A.C(((EFX)(object)selectAll).Q()) as nn<string, npw>).e(Http2ConnectionState.T<string>(((nju)g).O(), 892, '͛'));
         object obj = (object)new EF();

@@ -14,7 +14,7 @@ namespace kwo170n {
     /// </summary>
     protected internal override IResultCursor td() {
       object a = ((EFH)(object)this.R.FC()).a();
-      if (!Epn.jd(a as string))
+      if (!StringTools.jd(a as string))
         nQY.N(a as string, false);
       return new nBB(0) as IResultCursor;
     }

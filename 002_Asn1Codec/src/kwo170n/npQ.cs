@@ -109,7 +109,7 @@ namespace kwo170n
 							{
 								state = KeyOnly;
 								entry.n = npQ.TrimKey(this.buffer);
-								entry.u = Epn.KI(entry.n);
+								entry.u = StringTools.KI(entry.n);
 								break;
 							}
 							this.buffer.l(c);
@@ -126,7 +126,7 @@ namespace kwo170n
 						else
 						{
 							entry.n = npQ.TrimKey(this.buffer);
-							entry.u = Epn.KI(entry.n);
+							entry.u = StringTools.KI(entry.n);
 							// An empty key such as "=1" fails here; the index reported is the
 							// character after the '='.
 							if (!(entry.u != null && aR.h<string>(entry.u, 'R', '7') != 0))
@@ -302,7 +302,7 @@ namespace kwo170n
 						});
 					}
 					entry.n = npQ.TrimKey(this.buffer);
-					entry.u = Epn.KI(entry.n);
+					entry.u = StringTools.KI(entry.n);
 					entry.t = null;
 					break;
 				case InDoubleQuote:
@@ -314,7 +314,7 @@ namespace kwo170n
 				// "key=" at the end of the string gives an entry whose value stays unset.
 				case AfterEquals:
 					entry.n = npQ.TrimKey(this.buffer);
-					entry.u = Epn.KI(entry.n);
+					entry.u = StringTools.KI(entry.n);
 					if (!(entry.u != null && aR.h<string>(entry.u, 'ɋ', 'Ȯ') > 0))
 					{
 						throw ProviderMessages.T("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[]

@@ -57,7 +57,7 @@ namespace kwo170n {
           npj item = (q as nS<npj>).i;
           object t = e == null ? this.tj(item) : this.ed(item, e);
           if ((string)t != null) {
-            string str2 = Epn.Kb((string)t);
+            string str2 = StringTools.Kb((string)t);
             bool flag;
             switch (b) {
               case 1:
@@ -67,14 +67,14 @@ namespace kwo170n {
                 flag = Fwa.K<string, string>(str2, str1, 'ɤ', 551);
                 break;
               case 3:
-                // Type 3 compares against the raw key; the other types use the value from Epn.Kb.
+                // Type 3 compares against the raw key; the other types use the value from StringTools.Kb.
                 flag = FRC.F<string, string>((string)t, str1, 759, 717);
                 break;
               case 4:
                 flag = FRH.f<string, string>(str2, str1, 521, 'ɖ');
                 break;
               case 5:
-                flag = Epn.Qg(str1, str2);
+                flag = StringTools.Qg(str1, str2);
                 break;
               default:
                 flag = this.o(item, b, str1, e);
@@ -255,7 +255,7 @@ namespace kwo170n {
           npj item = (obj as nS<npj>).i;
           ++num;
           object t = this.tj(item);
-          if (!Epn.jd(t as string)) {
+          if (!StringTools.jd(t as string)) {
             object t1 = EdE.F<string>(t as string, 705, '˼');
             this.dey.t(t1 as string, num);
           }

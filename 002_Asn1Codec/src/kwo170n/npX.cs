@@ -76,7 +76,7 @@ namespace kwo170n
                     // A file is generated only when GenerateSchemaFiles matches "OnUse" and the
                     // ignore property is not set. In either case the result is an empty column
                     // array.
-                    if (Epn.Fg("OnUse", outputType) && !ign)
+                    if (StringTools.Fg("OnUse", outputType) && !ign)
                         GenerateSchemaFile(catalog, schema, table);
                 }
                 finally 
@@ -122,9 +122,9 @@ namespace kwo170n
                     object ign = state.r.GetConnectionProperty("_ignore_generateschemafiles");
                     // The ignore property is read as a raw connection property and parsed here,
                     // with false as the default when it is absent.
-                    bool ignore = Epn.FV(ign as string, false);
+                    bool ignore = StringTools.FV(ign as string, false);
 
-                    if (Epn.Fg("OnStart", output as string) && !ignore)
+                    if (StringTools.Fg("OnStart", output as string) && !ignore)
                     {
 
                         // When this option is on, every schema in the connection's catalog is
@@ -224,11 +224,11 @@ namespace kwo170n
             catch (Exception ex)
             {
                 // A failed check is logged and generation goes ahead anyway.
-                state.r.et(Epn.FK(ex), 0);
+                state.r.et(StringTools.FK(ex), 0);
             }
             
             nk context = new nk();
-            context.R("FileName", Epn.T(state.r.mR(), fileName));
+            context.R("FileName", StringTools.T(state.r.mR(), fileName));
             
             // Only the names that are present are passed to the script, so null arguments leave
             // those inputs undefined rather than empty.
@@ -250,7 +250,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    state.r.et(Epn.FK(ex), 0);
+                    state.r.et(StringTools.FK(ex), 0);
                 }
             }
             finally
@@ -271,7 +271,7 @@ namespace kwo170n
             } 
             catch (Exception e)
             {
-                state.r.et(Epn.FK(e), 0);
+                state.r.et(StringTools.FK(e), 0);
             }
 
             if (tables == null)
@@ -281,7 +281,7 @@ namespace kwo170n
             {
                 // Only entries whose type matches "TABLE" get a file; views and other object types
                 // are skipped.
-                if (!Epn.Fg("TABLE", t.N()))
+                if (!StringTools.Fg("TABLE", t.N()))
                     continue;
                 
                 GenerateSchemaFile(t.w(), t.Q(), t.C());
@@ -305,7 +305,7 @@ namespace kwo170n
 
                     // When no schema name is set, the settings fall back to the "APIServer"
                     // schema.
-                    if (Epn.jd(schema))
+                    if (StringTools.jd(schema))
                         schema = "APIServer";
                 }
                 
@@ -329,15 +329,15 @@ namespace kwo170n
 
             try
             {
-                string svcDir = Epn.Kv(state.r.mV());
+                string svcDir = StringTools.Kv(state.r.mV());
                 
-                if (!Epn.jd((string)svcDir))
+                if (!StringTools.jd((string)svcDir))
                 {
-                    string svcDirBin = Epn.T((string)svcDir, "bin");
+                    string svcDirBin = StringTools.T((string)svcDir, "bin");
                     
-                    if (Epn.FC((string)svcDir, "*.dll").Length > 0) 
+                    if (StringTools.FC((string)svcDir, "*.dll").Length > 0) 
                         svcPath = svcDir;
-                    else if (Epn.Kh((string)svcDirBin) && Epn.FC((string)svcDirBin, "*.dll").Length > 0) 
+                    else if (StringTools.Kh((string)svcDirBin) && StringTools.FC((string)svcDirBin, "*.dll").Length > 0) 
                         svcPath = svcDirBin;
                 }
             } 
@@ -368,15 +368,15 @@ namespace kwo170n
                 engine.SetInput(input);
 
                 object uri = state.r.u(state.r.mR(), false);
-                object jsonPath = Epn.C(engine.GetContext(), path);
-                object alternate = Epn.FQ(engine.GetContext(), path);
+                object jsonPath = StringTools.C(engine.GetContext(), path);
+                object alternate = StringTools.FQ(engine.GetContext(), path);
                 
                 object ret = GetAPISettings().T((string)jsonPath);
 
                 // If the path does not resolve in the API settings, an "Invalid object name"
                 // warning is logged with the prefixed alternate name, and an empty result is
                 // returned.
-                if (Epn.jd((string)ret))
+                if (StringTools.jd((string)ret))
                 {
                     object altJsonPath = alternate;
                     string xfunctionApiPathPrefix = (string)state.r.mF();

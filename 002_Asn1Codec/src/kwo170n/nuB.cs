@@ -35,7 +35,7 @@ namespace kwo170n
 		{
 			nLO command = new nLT().lV(j, 1, sql);
 			nLX executor = (object)command as nLX;
-			if (!Epn.jd(cacheKey) && (object)executor is nHC)
+			if (!StringTools.jd(cacheKey) && (object)executor is nHC)
 			{
 				((nHC)(object)executor).f(cacheKey);
 			}
@@ -71,7 +71,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					log.l(TwoPartConcatProxy.B<string, string>("Error: ", Epn.FK(ex), 'ͩ', 889));
+					log.l(TwoPartConcatProxy.B<string, string>("Error: ", StringTools.FK(ex), 'ͩ', 889));
 					j.et(nXk.Y<object>(log, 900, 'ω'), 0);
 				}
 			}
@@ -136,7 +136,7 @@ namespace kwo170n
 						{
 							log.l(" ");
 						}
-						log.l(ProviderLogMessages.E("Error: {0}", new object[] { Epn.FK(ex) }));
+						log.l(ProviderLogMessages.E("Error: {0}", new object[] { StringTools.FK(ex) }));
 						j.et(nXk.Y<object>(log, 336, 'ĝ'), 5);
 					}
 				}
@@ -248,7 +248,7 @@ namespace kwo170n
 				{
 					// A failure is rethrown unless ReplicateIgnoreDeletedErrors or the provider
 					// setting dmj is set. In that case the run goes on and logs a warning.
-					if (!(Epn.FV(j.GetConnectionProperty("ReplicateIgnoreDeletedErrors"), false) || o.N().dmj))
+					if (!(StringTools.FV(j.GetConnectionProperty("ReplicateIgnoreDeletedErrors"), false) || o.N().dmj))
 					{
 						throw;
 					}
@@ -288,7 +288,7 @@ namespace kwo170n
 				ColumnDescription column = (ColumnDescription)((npw)(object)columns).L(index);
 				// Pseudo-columns (ISPSEUDOCOLUMN set and not "true") are left out, but only when
 				// they are not key columns.
-				bool skipColumn = !Epn.jd(column.v("ISPSEUDOCOLUMN")) && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
+				bool skipColumn = !StringTools.jd(column.v("ISPSEUDOCOLUMN")) && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(column.v("ISPSEUDOCOLUMN"), 294, 'ā'), "true", 698, 640);
 				if (column.af())
 				{
 					keyColumns.Add(new EFg(column.P()));
@@ -483,7 +483,7 @@ namespace kwo170n
 			nuO status = new nuO(o.S(), cacheTable);
 			try
 			{
-				int waitTime = Epn.FK(j.GetConnectionProperty("ReplicateWaitTime"), 1200000);
+				int waitTime = StringTools.FK(j.GetConnectionProperty("ReplicateWaitTime"), 1200000);
 				// The cache lock is taken before the last-modified read, so two runs on the same
 				// cache table don't read the same watermark. ReplicateWaitTime defaults to
 				// 1200000.
@@ -525,7 +525,7 @@ namespace kwo170n
 					if (!fullReplicate && lastModified == null)
 					{
 						string startDate = o.N().pa as string;
-						if (!Epn.jd(startDate))
+						if (!StringTools.jd(startDate))
 						{
 							try
 							{
@@ -537,7 +537,7 @@ namespace kwo170n
 							}
 						}
 					}
-					if (!fullReplicate && lastModified == null && !Epn.jd(minimumFunction))
+					if (!fullReplicate && lastModified == null && !StringTools.jd(minimumFunction))
 					{
 						lastModified = GetMinimumFromSource(b, sourceTable, checkColumn, minimumFunction);
 						// Only a start taken from the source minimum uses an inclusive lower bound
@@ -555,7 +555,7 @@ namespace kwo170n
 				}
 				int affected = 0;
 				int total = 0;
-				if (!Epn.jd(b))
+				if (!StringTools.jd(b))
 				{
 					nQY.N(b, true);
 				}
@@ -612,7 +612,7 @@ namespace kwo170n
 					dog.C(),
 					deletedCount,
 					total,
-					Epn.Kg(endTime.yI(), startTime.yI(), "millisecond")
+					StringTools.Kg(endTime.yI(), startTime.yI(), "millisecond")
 				}));
 				j.et(nXk.Y<object>(log, 794, '͗'), 1);
 				status.nk();
@@ -637,7 +637,7 @@ namespace kwo170n
 					lastRunTime = next != null ? next : lastRunTime;
 				}
 				status.nY();
-				WriteStatus(o, Epn.FK(ex), cacheTable, lastRunTime, startTime, -1);
+				WriteStatus(o, StringTools.FK(ex), cacheTable, lastRunTime, startTime, -1);
 				if (j.mE().ddt.dnp != null)
 				{
 					j.mE().ddt.dnp.D();
@@ -667,7 +667,7 @@ namespace kwo170n
 			nZk status = new nZk(provider);
 			string state;
 			string message;
-			if (Epn.jd(error))
+			if (StringTools.jd(error))
 			{
 				state = "S";
 				message = Ega.K<object, object>("Records affected: ", (object)count, 'ƽ', 'ǂ') as string;
@@ -708,7 +708,7 @@ namespace kwo170n
 		}
 		private static string[] GetListForTable(string table, string setting)
 		{
-			if (Epn.jd(setting))
+			if (StringTools.jd(setting))
 			{
 				return null;
 			}
@@ -752,12 +752,12 @@ namespace kwo170n
 		}
 		private static string GetTimeCheckColumn(nvL connection, string table)
 		{
-			string configured = Epn.FI(connection.GetConnectionProperty("ReplicateTimeCheckColumns"), "") as string;
+			string configured = StringTools.FI(connection.GetConnectionProperty("ReplicateTimeCheckColumns"), "") as string;
 			string separator = ";";
 			OptionSet settings = ProcessOptions.A;
 			string[] defaults = new string[1];
 			defaults[0] = "";
-			string global = Epn.RK(separator, settings.i(OptionKey.GQ, defaults)) as string;
+			string global = StringTools.RK(separator, settings.i(OptionKey.GQ, defaults)) as string;
 			T<string> columns = ParseColumns(configured, table, ',');
 			T<string> globalColumns = ParseColumns(global, table, ';');
 			// Columns from the connection property come before the global setting.
@@ -779,11 +779,11 @@ namespace kwo170n
 					// applies only when its name matches and may hold a comma-separated list.
 					ListAddProxy.R<object, ArrayList>(result, item.n, 630, 533);
 				}
-				else if (Epn.Fb(table, item.n))
+				else if (StringTools.Fb(table, item.n))
 				{
 					if (FRH.f<string, string>(item.t, ",", 95, '\0'))
 					{
-						string[] parts = Epn.lZ(item.t, true, ",") as string[];
+						string[] parts = StringTools.lZ(item.t, true, ",") as string[];
 						if (parts != null)
 						{
 							for (int index = 0; index < parts.Length; index++)
@@ -833,17 +833,17 @@ namespace kwo170n
 			ESQ info = nLj.T(connection, table.y(), table.v(), table.f(), true, false) as ESQ;
 			// When the table info is missing, or has no SupportGetDeleted value, deletes are
 			// assumed to be supported.
-			if (info == null || Epn.jd(info.w("SupportGetDeleted")))
+			if (info == null || StringTools.jd(info.w("SupportGetDeleted")))
 			{
 				return true;
 			}
-			return Epn.FV(info.w("SupportGetDeleted"), false);
+			return StringTools.FV(info.w("SupportGetDeleted"), false);
 		}
 		private static bool ContainsColumn(CloneableList<ERj> columns, string name)
 		{
 			for (int index = 0; index < columns.v(); index++)
 			{
-				if (Epn.Fb(name, columns.u(index).f()))
+				if (StringTools.Fb(name, columns.u(index).f()))
 				{
 					return true;
 				}

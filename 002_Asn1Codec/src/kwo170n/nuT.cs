@@ -215,7 +215,7 @@ namespace kwo170n
                 }
                 catch (Exception ex)
                 {
-                    this.i(Epn.RO("Normalizing '{0}' query is failed. Error:{1}.", new string[]
+                    this.i(StringTools.RO("Normalizing '{0}' query is failed. Error:{1}.", new string[]
                     {
                         sql,
                         EYR.T<Exception>(ex, 145, 'ñ')
@@ -404,8 +404,8 @@ namespace kwo170n
             if (this.database.P())
             {
                 this.Connect();
-                this.state.U = FL.t<string, string, string, string>(this.database.uk().a(), "[", Epn.uZ(this.database.u()), "]", 261, 'ő') as string;
-                this.i(Epn.RO("Opening connection: {0}.", new string[]
+                this.state.U = FL.t<string, string, string, string>(this.database.uk().a(), "[", StringTools.uZ(this.database.u()), "]", 261, 'ő') as string;
+                this.i(StringTools.RO("Opening connection: {0}.", new string[]
                 {
                     this.state.U
                 }), 4);
@@ -430,7 +430,7 @@ namespace kwo170n
                 if (remaining <= 0)
                 {
                     this.Disconnect();
-                    this.i(Epn.RO("Releasing connection: {0}.", new string[]
+                    this.i(StringTools.RO("Releasing connection: {0}.", new string[]
                     {
                         this.state.U
                     }), 4);
@@ -445,7 +445,7 @@ namespace kwo170n
         {
             if (this.database != null && !this.database.P())
             {
-                this.i(Epn.RO("Closing connection: {0}.", new string[]
+                this.i(StringTools.RO("Closing connection: {0}.", new string[]
                 {
                     this.state.U
                 }), 2);
@@ -946,7 +946,7 @@ namespace kwo170n
             {
                 throw ProviderMessages.T("EnsureSchemaException", "Unable to alter the table schema. Error: {0}", new object[]
                 {
-                    Epn.FK(ex)
+                    StringTools.FK(ex)
                 });
             }
         }
@@ -970,7 +970,7 @@ namespace kwo170n
                         {
                             ERj column = (ERj)columns.i;
                             ColumnDescription info = (ColumnDescription)column.a().y();
-                            if (Epn.Fb(cachedColumn.O(), column.P()))
+                            if (StringTools.Fb(cachedColumn.O(), column.P()))
                             {
                                 string typeName = info.ab() as string;
                                 // Declared size is scaled by a per-settings factor before
@@ -1197,7 +1197,7 @@ namespace kwo170n
         public void r()
         {
             this.EnsureChangeSet();
-            string sql = Epn.RO("DELETE FROM {0}", new string[]
+            string sql = StringTools.RO("DELETE FROM {0}", new string[]
             {
                 this.database.Du(this.state.t)
             });

@@ -25,7 +25,7 @@ namespace kwo170n
         public bool ep(string p1, string p2) {
             int v1;
             for (v1 = 0; (v1 < nuT.dnq.Length); v1 = (v1 + 1)) {
-                if ((Epn.Fb(p2, nuT.dnq[v1]) == true)) {
+                if ((StringTools.Fb(p2, nuT.dnq[v1]) == true)) {
                     return false;
                 }
             }
@@ -154,7 +154,7 @@ namespace kwo170n
                 {
                     cacheKeys = new CloneableList<ERj>();
                     cacheKeys.Add(new EFg(mappedKeyColumn.P()));
-                    string[] mappedParts = Epn.lZ(mappedKeyColumn.ay(), true, ".");
+                    string[] mappedParts = StringTools.lZ(mappedKeyColumn.ay(), true, ".");
                     sourceKeys = new CloneableList<ERj>();
                     sourceKeys.Add(new EFg(mappedParts[1]));
                 }
@@ -204,7 +204,7 @@ namespace kwo170n
         /// </summary>
         private nn<string, Ye> ReadRecords(nvp connection, ERE query, string modifiedColumn, EHa from, EHa to)
         {
-            bool hasModifiedColumn = !Epn.jd(modifiedColumn);
+            bool hasModifiedColumn = !StringTools.jd(modifiedColumn);
             StatementParameterList parameters = new StatementParameterList();
             if (hasModifiedColumn)
             {
@@ -293,7 +293,7 @@ namespace kwo170n
                 (query as ERE).Wh(statement.nk());
             }
             CloneableList<ERj> selectedColumns = (CloneableList<ERj>)keys.nY();
-            if (!Epn.jd(modifiedColumn))
+            if (!StringTools.jd(modifiedColumn))
             {
                 selectedColumns.Add(new EFg(modifiedColumn));
             }
@@ -306,7 +306,7 @@ namespace kwo170n
             object query = new EFZ((njv)null);
             (query as ERE).Wh(statement.nk());
             CloneableList<ERj> selectedColumns = (CloneableList<ERj>)keys.nY();
-            if (!Epn.jd(modifiedColumn))
+            if (!StringTools.jd(modifiedColumn))
             {
                 selectedColumns.Add(new EFg(modifiedColumn));
             }
@@ -341,7 +341,7 @@ namespace kwo170n
                 if (column.af())
                 {
                     string mappedName = column.ay();
-                    if (!Epn.jd(mappedName))
+                    if (!StringTools.jd(mappedName))
                     {
                         return column;
                     }
@@ -369,7 +369,7 @@ namespace kwo170n
                         break;
                     }
                 }
-                if (!Epn.jd(modifiedColumn))
+                if (!StringTools.jd(modifiedColumn))
                 {
                     break;
                 }
@@ -384,7 +384,7 @@ namespace kwo170n
         private int CompareRecords(nn<string, Ye> cacheRecords, nn<string, Ye> sourceRecords, CloneableList<ERj> keys, string modifiedColumn)
         {
             a sourceKeys = (a)sourceRecords.c();
-            bool hasModifiedColumn = !Epn.jd(modifiedColumn);
+            bool hasModifiedColumn = !StringTools.jd(modifiedColumn);
             int differences = 0;
             while (sourceKeys.l())
             {
@@ -575,7 +575,7 @@ namespace kwo170n
                 string[] arguments = new string[2];
                 arguments[0] = names;
                 arguments[1] = values;
-                m_logger.et(Epn.RO(format, arguments), level);
+                m_logger.et(StringTools.RO(format, arguments), level);
             }
         }
 

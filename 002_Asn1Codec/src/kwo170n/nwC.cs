@@ -137,22 +137,22 @@ namespace kwo170n {
                 schemaName = this.GetCriteriaValue(criteria, "SchemaName", parameters);
             }
             else {
-                // A value that Epn.Qp accepts is not passed to the provider (null means all
+                // A value that StringTools.Qp accepts is not passed to the provider (null means all
                 // schemas); the row loaders then filter on the stored raw value. Otherwise the
                 // buffered value is passed.
-                schemaName = Epn.Qp(this.schemaPattern, buffer) ? null : nXk.Y<object>(buffer, 335, 'Ă');
+                schemaName = StringTools.Qp(this.schemaPattern, buffer) ? null : nXk.Y<object>(buffer, 335, 'Ă');
             }
             if (base.x == null) {
                 tableName = this.GetCriteriaValue(criteria, "TableName", parameters);
             }
             else {
-                tableName = Epn.Qp(base.x, buffer) ? null : nXk.Y<object>(buffer, 683, '˦');
+                tableName = StringTools.Qp(base.x, buffer) ? null : nXk.Y<object>(buffer, 683, '˦');
             }
             if (base.L == null) {
                 columnName = this.GetCriteriaValue(criteria, "ColumnName", parameters);
             }
             else {
-                columnName = Epn.Qp(base.L, buffer) ? null : nXk.Y<object>(buffer, 434, 'ǿ');
+                columnName = StringTools.Qp(base.L, buffer) ? null : nXk.Y<object>(buffer, 434, 'ǿ');
             }
             object filterValue = criteria.nU() == null ? null : criteria.nU().nn();
             // preprocessing of special data structures with unique WHERE clause requirements
@@ -161,63 +161,63 @@ namespace kwo170n {
             // provider call is made; rows stays null and an empty recordset is returned.
             bool isFiltered = criteria.nU() != null && (filterValue == null || EwT.t<object, object>(filterValue, false, 284, 289));
             if (!isFiltered) {
-                if (Epn.Fb("sys_catalogs", select.E())) {
+                if (StringTools.Fb("sys_catalogs", select.E())) {
                     rows = this.GetCatalogRows();
                 }
-                else if (Epn.Fb("sys_schemas", select.E())) {
+                else if (StringTools.Fb("sys_schemas", select.E())) {
                     rows = this.GetSchemaRows(catalogName);
                 }
-                else if (Epn.Fb("sys_tables", select.E())) {
+                else if (StringTools.Fb("sys_tables", select.E())) {
                     rows = this.GetTableRows(catalogName, schemaName, tableName);
                 }
-                else if (Epn.Fb("sys_views", select.E())) {
+                else if (StringTools.Fb("sys_views", select.E())) {
                     rows = this.GetViewRows(catalogName, schemaName, tableName);
                 }
-                else if (Epn.Fb("sys_tablesviews", select.E())) {
+                else if (StringTools.Fb("sys_tablesviews", select.E())) {
                     rows = this.GetTableAndViewRows(catalogName, schemaName, tableName);
                 }
-                else if (Epn.Fb("sys_tablecolumns", select.E())) {
+                else if (StringTools.Fb("sys_tablecolumns", select.E())) {
                     string isKey = this.GetCriteriaValue(criteria, "IsKey", parameters);
-                    bool keysOnly = Epn.FV(isKey, false);
+                    bool keysOnly = StringTools.FV(isKey, false);
                     rows = this.GetColumnRows(catalogName, schemaName, tableName, columnName, keysOnly ? PrimaryKeyColumns : AllColumns, G);
                 }
-                else if (Epn.Fb("sys_viewcolumns", select.E())) {
+                else if (StringTools.Fb("sys_viewcolumns", select.E())) {
                     string isKey = this.GetCriteriaValue(criteria, "IsKey", parameters);
-                    bool keysOnly = Epn.FV(isKey, false);
+                    bool keysOnly = StringTools.FV(isKey, false);
                     rows = this.GetColumnRows(catalogName, schemaName, tableName, columnName, keysOnly ? PrimaryKeyColumns : AllColumns, dhw);
                 }
-                else if (Epn.Fb("sys_indexes", select.E())) {
+                else if (StringTools.Fb("sys_indexes", select.E())) {
                     rows = this.GetIndexRows(catalogName, schemaName, tableName);
                 }
-                else if (Epn.Fb("sys_procedures", select.E())) {
+                else if (StringTools.Fb("sys_procedures", select.E())) {
                     catalogName = this.GetCriteriaValue(criteria, "CatalogName", parameters);
                     schemaName = this.GetCriteriaValue(criteria, "SchemaName", parameters);
                     string procedureName = this.GetCriteriaValue(criteria, "ProcedureName", parameters);
                     // The raw procedure name is stored before it is rewritten, because
                     // GetProcedureRows and GetProcedureParameterRows filter on procedureFilter.F.
                     this.procedureFilter.F = procedureName;
-                    procedureName = Epn.Qp(this.procedureFilter.F, buffer) ? null : nXk.Y<object>(buffer, 340, 'ę');
+                    procedureName = StringTools.Qp(this.procedureFilter.F, buffer) ? null : nXk.Y<object>(buffer, 340, 'ę');
                     rows = this.GetProcedureRows(catalogName, schemaName, procedureName);
                 }
-                else if (Epn.Fb("sys_procedureparameters", select.E())) {
+                else if (StringTools.Fb("sys_procedureparameters", select.E())) {
                     catalogName = this.GetCriteriaValue(criteria, "CatalogName", parameters);
                     schemaName = this.GetCriteriaValue(criteria, "SchemaName", parameters);
                     string procedureName = this.GetCriteriaValue(criteria, "ProcedureName", parameters);
                     this.procedureFilter.F = procedureName;
-                    procedureName = Epn.Qp(this.procedureFilter.F, buffer) ? null : nXk.Y<object>(buffer, 46, 'c');
+                    procedureName = StringTools.Qp(this.procedureFilter.F, buffer) ? null : nXk.Y<object>(buffer, 46, 'c');
                     rows = this.GetProcedureParameterRows(catalogName, schemaName, procedureName);
                 }
-                else if (Epn.Fb("sys_keycolumns", select.E())) {
+                else if (StringTools.Fb("sys_keycolumns", select.E())) {
                     string isForeignKey = this.GetCriteriaValue(criteria, "IsForeignKey", parameters);
-                    bool foreignKeysOnly = Epn.FV(isForeignKey, false);
+                    bool foreignKeysOnly = StringTools.FV(isForeignKey, false);
                     rows = this.GetColumnRows(catalogName, schemaName, tableName, columnName, foreignKeysOnly ? ForeignKeyColumns : KeyColumns, null);
                 }
-                else if (Epn.Fb("sys_connection_props", select.E()) || Epn.Fb("sys_connection_properties", select.E())) {
+                else if (StringTools.Fb("sys_connection_props", select.E()) || StringTools.Fb("sys_connection_properties", select.E())) {
                     npT<IScriptItem> properties = FBZ.C();
                     ng<string> propertyNames = (ng<string>)this.connection.ListConnectionPropertyNames();
                     for (int i = 0; i < ((npO)properties).y(); ++i) {
                         object property = ((npO)properties).P(i);
-                        string propertyName = Epn.KI(((IScriptItem)property).YY("PropertyName"));
+                        string propertyName = StringTools.KI(((IScriptItem)property).YY("PropertyName"));
                         // These three properties are skipped, so their Value column is never
                         // filled from the connection.
                         if (Ek.p(propertyName, "RTK") || Ek.p(propertyName, "OAuthClientId") || Ek.p(propertyName, "OAuthClientSecret")) {
@@ -253,18 +253,18 @@ namespace kwo170n {
                     ((npO)properties).P();
                     rows = (ng<IScriptItem>)((npO)properties).C();
                 }
-                else if (Epn.Fb("sys_sqlinfo", select.E())) {
+                else if (StringTools.Fb("sys_sqlinfo", select.E())) {
                     rows = GetSqlInfoRows(criteria.nU());
                 }
-                else if (Epn.Fb("sys_querystats", select.E())) {
+                else if (StringTools.Fb("sys_querystats", select.E())) {
                     string id = this.GetCriteriaValue(criteria, "Id", parameters);
                     string connectionId = this.GetCriteriaValue(criteria, "ConnectionId", parameters);
                     rows = this.GetQueryStatRows(connectionId, id);
                 }
-                else if (Epn.Fb("sys_identity", select.E())) {
+                else if (StringTools.Fb("sys_identity", select.E())) {
                     rows = this.GetIdentityRows();
                 }
-                else if (Epn.Fb("sys_options", select.E())) {
+                else if (StringTools.Fb("sys_options", select.E())) {
                     rows = GetOptionRows(criteria.nU());
                 }
             }
@@ -272,9 +272,9 @@ namespace kwo170n {
             EgF reference = (EgF)criteria.nk();
             // When the FROM clause names a table, its column layout is registered under the
             // select's name. The criteria are then wrapped so later evaluation sees those columns.
-            if (reference != null && !Epn.jd(reference.f())) {
+            if (reference != null && !StringTools.jd(reference.f())) {
                 ColumnDescription[] columns = GetColumns(reference.y(), reference.v(), reference.f());
-                if (!Epn.jd(select.E())) {
+                if (!StringTools.jd(select.E())) {
                     tableColumns.t(Http2ConnectionState.T<string>(select.E(), 103, '@'), new npw(columns));
                 }
                 njE aggregate = new njE(this.connection);
@@ -295,7 +295,7 @@ namespace kwo170n {
             try {
                 catalogs = this.connection.C();
             } catch (System.Exception ex) {
-                throw new ua("GetSchemas", Epn.FK(ex));
+                throw new ua("GetSchemas", StringTools.FK(ex));
             }
 
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -321,7 +321,7 @@ namespace kwo170n {
             try {
                 schemas = this.connection.B(catalog);
             } catch (System.Exception ex) {
-                throw new ua("GetCatalogs", Epn.FK(ex));
+                throw new ua("GetCatalogs", StringTools.FK(ex));
             }
 
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -348,10 +348,10 @@ namespace kwo170n {
         /// <param name="table">Table search criteria, optional or null.</param>
         private ng<IScriptItem> GetTableRows(String catalog, String schema, String table) {
             object tables = this.connection.P(catalog, schema, table);
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBT)tables).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(base.x, null) && base.x != null) {
+            if (StringTools.Qp(base.x, null) && base.x != null) {
                 ((nBT)tables).T(5, base.x, "TableName");
             }
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -385,7 +385,7 @@ namespace kwo170n {
                             while (enumerator.MoveNext()) {
                                 IScriptItem item = (IScriptItem)enumerator.i;
                                 IScriptItem row = (IScriptItem)nBk.y();
-                                row.xz("Id", item.YY(Epn.jd(keyName) ? "Id" : keyName));
+                                row.xz("Id", item.YY(StringTools.jd(keyName) ? "Id" : keyName));
                                 row.xz("Batch", item.YY("Batch"));
                                 row.xz("Operation", item.YY("Operation"));
                                 row.xz("Message", item.YY("Message"));
@@ -409,10 +409,10 @@ namespace kwo170n {
         /// </summary>
         private ng<IScriptItem> GetIndexRows(String catalog, String schema, String table) {
             object indexes = this.connection.B(catalog, schema, table);
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((njw)indexes).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(base.x, null) && base.x != null) {
+            if (StringTools.Qp(base.x, null) && base.x != null) {
                 ((njw)indexes).T(5, base.x, "TableName");
             }
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -466,10 +466,10 @@ namespace kwo170n {
         /// <param name="view">View search criteria, optional or null.</param>
         private ng<IScriptItem> GetViewRows(String catalog, String schema, String view) {
             object views = this.connection.a(catalog, schema, view);
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBT)views).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(base.x, null) && base.x != null) {
+            if (StringTools.Qp(base.x, null) && base.x != null) {
                 ((nBT)views).T(5, base.x, "TableName");
             }
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -497,10 +497,10 @@ namespace kwo170n {
         /// <param name="table">Table/view search criteria, optional or null.</param>
         private ng<IScriptItem> GetTableAndViewRows(String catalog, String schema, String table) {
             object items = this.connection.yy(catalog, schema, table);
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBT)items).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(base.x, null) && base.x != null) {
+            if (StringTools.Qp(base.x, null) && base.x != null) {
                 ((nBT)items).T(5, base.x, "TableName");
             }
             if (ProcessOptions.A.f(OptionKey.Ra, true)) {
@@ -547,13 +547,13 @@ namespace kwo170n {
             else {
                 columns = this.connection.m(catalog, schema, table);
             }
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((npw)columns).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(base.x, null) && base.x != null) {
+            if (StringTools.Qp(base.x, null) && base.x != null) {
                 ((npw)columns).T(5, base.x, "TableName");
             }
-            if (Epn.Qp(base.L, null) && base.L != null) {
+            if (StringTools.Qp(base.L, null) && base.L != null) {
                 ((npw)columns).T(5, base.L, "ColumnName");
             }
             object pseudoColumnsSetting = this.connection.GetConnectionProperty("PseudoColumns");
@@ -562,7 +562,7 @@ namespace kwo170n {
             for (int i = 0; i < ((npw)columns).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
                 ColumnDescription col = (ColumnDescription)((npw)columns).L(i);
-                bool isPseudoColumn = Epn.FV(col.v("IsPseudoColumn"), false);
+                bool isPseudoColumn = StringTools.FV(col.v("IsPseudoColumn"), false);
                 // Pseudo columns are reported only when they are named in the PseudoColumns
                 // connection property for this table.
                 if (isPseudoColumn && !nwZ.v(pseudoColumns, col.P())) {
@@ -579,7 +579,7 @@ namespace kwo170n {
                     }
                 }
                 if (column != null) {
-                    if (Epn.Fb(column, ((npw)columns).jL(i)) == false) {
+                    if (StringTools.Fb(column, ((npw)columns).jL(i)) == false) {
                         continue;
                     }
                 }
@@ -634,7 +634,7 @@ namespace kwo170n {
                         rows.Add(row);
                     }
                     string reference = col.ay() as string;
-                    if (Epn.jd(reference) == false) {
+                    if (StringTools.jd(reference) == false) {
                         // Wrapping the reference in parentheses lets the same parse handle one
                         // reference or a comma-separated list. Any parse failure is reported as an
                         // invalid reference.
@@ -700,7 +700,7 @@ namespace kwo170n {
                                 referencedTable = ((EFg)item).D();
                                 referencedColumn = ((ERj)(EFg)item).f();
                             }
-                            if (Epn.jd(foreignKeyName)) {
+                            if (StringTools.jd(foreignKeyName)) {
                                 foreignKeyName = CreateForeignKeyName(col, referencedCatalog, referencedSchema, referencedTable, referencedColumn);
                             }
                             keyRow.xz("IsKey", "false");
@@ -734,10 +734,10 @@ namespace kwo170n {
         /// <param name="procedure">Procedure search criteria, optional or null.</param>
         private ng<IScriptItem> GetProcedureRows(String catalog, String schema, String procedure) {
             object procedures = this.connection.L(catalog, schema, procedure);
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBd)procedures).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(this.procedureFilter.F, null) && this.procedureFilter.F != null) {
+            if (StringTools.Qp(this.procedureFilter.F, null) && this.procedureFilter.F != null) {
                 ((nBd)procedures).T(5, this.procedureFilter.F, "ProcedureName");
             }
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -763,13 +763,13 @@ namespace kwo170n {
         /// <param name="procedure">Procedure search criteria, optional or null.</param>
         private ng<IScriptItem> GetProcedureParameterRows(String catalog, String schema, String procedure) {
             object procedureParameters = this.connection.C(catalog, schema, procedure);
-            if (Epn.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
+            if (StringTools.Qp(this.schemaPattern, null) && this.schemaPattern != null) {
                 ((nBS)procedureParameters).T(5, this.schemaPattern, "SchemaName");
             }
-            if (Epn.Qp(this.procedureFilter.F, null) && this.procedureFilter.F != null) {
+            if (StringTools.Qp(this.procedureFilter.F, null) && this.procedureFilter.F != null) {
                 ((nBS)procedureParameters).T(5, this.procedureFilter.F, "ProcedureName");
             }
-            if (Epn.Qp(base.L, null) && base.L != null) {
+            if (StringTools.Qp(base.L, null) && base.L != null) {
                 ((nBS)procedureParameters).T(5, base.L, "ColumnName");
             }
             ng<IScriptItem> rows = new ng<IScriptItem>();
@@ -936,7 +936,7 @@ namespace kwo170n {
                             this.G = this.GetCustomColumns(OptionKey.T);
                         }
                         catch (System.Exception ex) {
-                            throw new ua((string)null, Epn.FK(ex));
+                            throw new ua((string)null, StringTools.FK(ex));
                         }
                     }
                     // Custom columns are appended after the fixed columns, so their ordinals
@@ -959,7 +959,7 @@ namespace kwo170n {
                         try {
                             this.dhw = this.GetCustomColumns(OptionKey.O);
                         } catch (System.Exception ex) {
-                            throw new ua((string)null, Epn.FK(ex));
+                            throw new ua((string)null, StringTools.FK(ex));
                         }
                     }
                     AddColumnDefinitions(this.dhp, catalog, schema, table, this.dhw);
@@ -1213,7 +1213,7 @@ namespace kwo170n {
                     if (!parser.v()) {
                         throw new ua("ParseReference", ProviderMessages.f("CustomizedSysTableOrViewColumns value is invalid.", new object[0]));
                     }
-                    if (Epn.jd(name) == false && Epn.jd(source) == false) {
+                    if (StringTools.jd(name) == false && StringTools.jd(source) == false) {
                         result.Add(new cr(name, source));
                     }
                 }
@@ -1236,7 +1236,7 @@ namespace kwo170n {
                     if (text != null) {
                         bool matches = false;
                         if (Ek.p(op, "LIKE")) {
-                            matches = EHu.a(text, Epn.KQ(value));
+                            matches = EHu.a(text, StringTools.KQ(value));
                         }
                         else if (StringEqualsProxy.Q<string, string>(op, "=", 89, 99)) {
                             matches = Ek.p(text, value);
@@ -1310,7 +1310,7 @@ namespace kwo170n {
                 // For a list the value is split on commas and each part is compared; otherwise the
                 // whole value must match.
                 if (isList) {
-                    string[] parts = Epn.RN(value, ',');
+                    string[] parts = StringTools.RN(value, ',');
                     for (int i = 0; i < parts.Length; ++i) {
                         if (Ek.p(SE.V<string>(parts[i], 151, 167), expected)) {
                             return true;
@@ -1450,11 +1450,11 @@ namespace kwo170n {
         /// </summary>
         private static String GetStringFunctions() {
             string setting = ProcessOptions.A.Q(OptionKey.Rg);
-            if (!Epn.jd(setting)) {
+            if (!StringTools.jd(setting)) {
                 EF functions = new EF();
                 // Each configured name is cut down by EdE.F before it is joined with commas. An
                 // empty setting falls back to the built-in list.
-                string[] names = Epn.RN(setting, ',');           // split all operations by a comma delimiter
+                string[] names = StringTools.RN(setting, ',');           // split all operations by a comma delimiter
                 for (int i = 0; i < names.Length; ++i) {
                     string name = SE.V<string>(names[i], 741, 725);
                     if (functions.x > 0) {
@@ -1474,9 +1474,9 @@ namespace kwo170n {
         /// </summary>
         private static String GetNumericFunctions() {
             string setting = ProcessOptions.A.Q(OptionKey.FI);
-            if (!Epn.jd(setting)) {
+            if (!StringTools.jd(setting)) {
                 EF functions = new EF();
-                string[] names = Epn.RN(setting, ',');           // split all operations by a comma delimiter
+                string[] names = StringTools.RN(setting, ',');           // split all operations by a comma delimiter
                 for (int i = 0; i < names.Length; ++i) {
                     string name = SE.V<string>(names[i], 907, 955);
                     if (functions.x > 0) {
@@ -1496,9 +1496,9 @@ namespace kwo170n {
         /// </summary>
         private static String GetTimeDateFunctions() {
             string setting = ProcessOptions.A.Q(OptionKey.Qj);
-            if (!Epn.jd(setting)) {
+            if (!StringTools.jd(setting)) {
                 EF functions = new EF();
-                string[] names = Epn.RN(setting, ',');            // split all operations by a comma delimiter
+                string[] names = StringTools.RN(setting, ',');            // split all operations by a comma delimiter
                 for (int i = 0; i < names.Length; ++i) {
                     string name = SE.V<string>(names[i], 332, 380);
                     if (functions.x > 0) {
@@ -1551,13 +1551,13 @@ namespace kwo170n {
         /// Ensures that 'IsUpdateable' defaults to false for views and to true otherwise.
         /// </summary>
         private static String GetIsUpdateable(ESQ table, String tableType) {
-            if (Epn.jd(tableType)) {
+            if (StringTools.jd(tableType)) {
                 tableType = table.N();
             }
             // The default is false only for views. An explicit IsUpdateable value on the item
             // overrides it.
-            bool defaultValue = !Epn.Fb("VIEW", tableType);
-            return Epn.FV(table.w("IsUpdateable"), defaultValue) ? "true" : "false";
+            bool defaultValue = !StringTools.Fb("VIEW", tableType);
+            return StringTools.FV(table.w("IsUpdateable"), defaultValue) ? "true" : "false";
         }
 
         /// <summary>
@@ -1574,19 +1574,19 @@ namespace kwo170n {
         private static String CreateForeignKeyName(ColumnDescription column, String catalog, String schema, String table, String referencedColumn) {
             EF name = new EF();
             name.l("FK");
-            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(column.i()) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && StringTools.jd(column.i()) == false) {
                 name.l("_").l(column.i());
             }
-            if (ProcessOptions.A.f(OptionKey.QR, false) && Epn.jd(column.f()) == false) {
+            if (ProcessOptions.A.f(OptionKey.QR, false) && StringTools.jd(column.f()) == false) {
                 name.l("_").l(column.f());
             }
             name.l("_").l(column.v());
             name.l("_").l(column.P());
             name.l("_REF");
-            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(catalog) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && StringTools.jd(catalog) == false) {
                 name.l("_").l(catalog);
             }
-            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(schema) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && StringTools.jd(schema) == false) {
                 name.l("_").l(schema);
             }
             name.l("_").l(table);
@@ -1601,10 +1601,10 @@ namespace kwo170n {
         private static String CreatePrimaryKeyName(String catalog, String schema, String table, String column) {
             EF name = new EF();
             name.l("PK");
-            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(catalog) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && StringTools.jd(catalog) == false) {
                 name.l("_").l(catalog);
             }
-            if (ProcessOptions.A.f(OptionKey.QF, false) && Epn.jd(schema) == false) {
+            if (ProcessOptions.A.f(OptionKey.QF, false) && StringTools.jd(schema) == false) {
                 name.l("_").l(schema);
             }
             name.l("_").l(table);

@@ -28,7 +28,7 @@ internal sealed class nwM: nwX
   	{
   		// Only the first value stored under a given non-empty name is kept; later duplicates are
   		// ignored.
-  		if(!Epn.jd(nameAttribute) && F != null && !OrdinalKeyList.b(values,nameAttribute,906,'Ύ'))
+  		if(!StringTools.jd(nameAttribute) && F != null && !OrdinalKeyList.b(values,nameAttribute,906,'Ύ'))
   		{
   			values.R(nameAttribute,nXk.Y(F,838,'̋'));
   		}

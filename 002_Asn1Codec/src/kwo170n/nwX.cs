@@ -143,12 +143,12 @@ internal class nwX: nwO
   	{
   		try
   		{
-  			F.l(Epn.jg(s));
+  			F.l(StringTools.jg(s));
   		}
   		catch(Exception x)
   		{
   			// A failed text conversion is kept as error text instead of aborting the parse.
-  			R.l(Epn.FK(x));
+  			R.l(StringTools.FK(x));
   		}
   	}
   }
@@ -158,11 +158,11 @@ internal class nwX: nwO
   	{
   		try
   		{
-  			F.l(Epn.jg(Epn.Qw(f,encoding)));
+  			F.l(StringTools.jg(StringTools.Qw(f,encoding)));
   		}
   		catch(Exception x)
   		{
-  			R.l(Epn.FK(x));
+  			R.l(StringTools.FK(x));
   		}
   	}
   }

@@ -138,8 +138,8 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// If Epn.jd accepts the argument, the embedded data is used; otherwise the argument is
-		/// converted by Epn.ur. Any failure is swallowed, so the listener keeps its previous
+		/// If StringTools.jd accepts the argument, the embedded data is used; otherwise the argument is
+		/// converted by StringTools.ur. Any failure is swallowed, so the listener keeps its previous
 		/// certificate setup.
 		/// </summary>
 		public void y(string certificate)
@@ -150,14 +150,14 @@ namespace kwo170n
 			try
 			{
 				certificateData = null;
-				bool useEmbedded = Epn.jd(certificate);
+				bool useEmbedded = StringTools.jd(certificate);
 				if (useEmbedded == false)
 				{
-					certificateData = Epn.ur(certificate);
+					certificateData = StringTools.ur(certificate);
 				}
 				else
 				{
-					certificateData = Epu.S(Epn.up(keyBytes), encryptedCertificate);
+					certificateData = Epu.S(StringTools.up(keyBytes), encryptedCertificate);
 				}
 				server.E(7, certificateData, "test", "*");
 			}
@@ -205,17 +205,17 @@ namespace kwo170n
 				// The query runs from just after '?' to the next space. For example, "GET
 				// /cb?code=abc&state=x HTTP/1.1" gives "code=abc&state=x".
 				string query = Ek.M(request, EMd.V<string>(request, '?', 'Ȥ', 617) + 1, SY.n<string>(request, ' ', queryStart, 1015, 952));
-				string[] pairs = Epn.RN(query, '&') as string[];
+				string[] pairs = StringTools.RN(query, '&') as string[];
 				for (int index = 0; index < pairs.Length; index++)
 				{
-					string[] pair = Epn.RN(pairs[index], '=') as string[];
+					string[] pair = StringTools.RN(pairs[index], '=') as string[];
 					// "1.0" is passed as the fallback when the version setting gives nothing.
-					string version = Epn.FI(oauth.J(), "1.0") as string;
+					string version = StringTools.FI(oauth.J(), "1.0") as string;
 					if (StringEqualsProxy.Q<string, string>(version, "1.0", 768, 826) == true && StringEqualsProxy.Q<string, string>(pair[0], "oauth_verifier", 590, 628) == true || StringEqualsProxy.Q<string, string>(version, "2.0", 536, 546) == true && StringEqualsProxy.Q<string, string>(pair[0], "code", 860, 870) == true)
 					{
 						try
 						{
-							oauth.f(Epn.jY(pair[1]));
+							oauth.f(StringTools.jY(pair[1]));
 						}
 						catch (Exception)
 						{
@@ -238,13 +238,13 @@ namespace kwo170n
 			if (queryStart > 0)
 			{
 				string query = Ek.M(request, EMd.V<string>(request, '?', 'ȉ', 580) + 1, SY.n<string>(request, ' ', queryStart, 510, 433));
-				string[] pairs = Epn.RN(query, '&') as string[];
+				string[] pairs = StringTools.RN(query, '&') as string[];
 				for (int index = 0; index < pairs.Length; index++)
 				{
-					string[] pair = Epn.RN(pairs[index], '=') as string[];
+					string[] pair = StringTools.RN(pairs[index], '=') as string[];
 					try
 					{
-						pair[1] = Epn.jY(pair[1]);
+						pair[1] = StringTools.jY(pair[1]);
 					}
 					catch (ua)
 					{
@@ -263,20 +263,20 @@ namespace kwo170n
 		{
 			int queryStart = EMd.V<string>(request, '?', 'Ț', 599);
 			string accessToken = "";
-			if (StringEqualsProxy.Q<string, string>(Epn.FI(oauth.J(), "1.0") as string, "2.0", 1006, 980) == true)
+			if (StringEqualsProxy.Q<string, string>(StringTools.FI(oauth.J(), "1.0") as string, "2.0", 1006, 980) == true)
 			{
 				if (queryStart > 0)
 				{
 					string query = Ek.M(request, EMd.V<string>(request, '?', 'ư', 509) + 1, SY.n<string>(request, ' ', queryStart, 598, 537));
-					string[] pairs = Epn.RN(query, '&') as string[];
+					string[] pairs = StringTools.RN(query, '&') as string[];
 					for (int index = 0; index < pairs.Length; index++)
 					{
-						string[] pair = Epn.RN(pairs[index], '=') as string[];
+						string[] pair = StringTools.RN(pairs[index], '=') as string[];
 						if (StringEqualsProxy.Q<string, string>(pair[0], "access_token", 402, 424) == true)
 						{
 							try
 							{
-								oauth.aa(Epn.jY(pair[1]));
+								oauth.aa(StringTools.jY(pair[1]));
 							}
 							catch (Exception)
 							{
@@ -287,7 +287,7 @@ namespace kwo170n
 						{
 							try
 							{
-								oauth.Bw(Epn.jY(pair[1]));
+								oauth.Bw(StringTools.jY(pair[1]));
 							}
 							catch (Exception)
 							{
@@ -299,7 +299,7 @@ namespace kwo170n
 							{
 								// -1 is passed to FK as the fallback for an expires_in that does
 								// not parse.
-								oauth.BO(Epn.FK(Epn.jY(pair[1]), - 1));
+								oauth.BO(StringTools.FK(StringTools.jY(pair[1]), - 1));
 							}
 							catch (Exception)
 							{
@@ -337,7 +337,7 @@ namespace kwo170n
 			{
 				if (data.Length > 0)
 				{
-					string request = Epn.Qw(data, "UTF-8") as string;
+					string request = StringTools.Qw(data, "UTF-8") as string;
 					if (Fwa.K<string, string>(request, "GET ", 'ω', 906) == true && vR() == false)
 					{
 						string response = "HTTP/1.1 200 OK\r\nContent-Type: text/html\r\n";
@@ -356,7 +356,7 @@ namespace kwo170n
 						// A non-empty code or token means success. The matching page is sent with
 						// its length in Content-Length, after the blank line that ends the
 						// headers.
-						if (Epn.jd(code) == false)
+						if (StringTools.jd(code) == false)
 						{
 							response = SystemCertificateStore.B(new object[] { response, "Content-Length: ", aR.h<string>(successPage, '\u009D', 'ø'), "\r\n\r\n" }, 'ʰ', 660) as string;
 							response = TwoPartConcatProxy.B<string, string>(response, successPage, 'Ŷ', 358) as string;

@@ -71,7 +71,7 @@ namespace kwo170n
                 {
                     this.R.q(2,"","Unable to drop the backup table of '{0}'. Error: {1}",new string[] 
 {
-                        schema_input.L(),Epn.FK(e)
+                        schema_input.L(),StringTools.FK(e)
 });
                 }
             }
@@ -133,7 +133,7 @@ namespace kwo170n
             }
             else
             {
-                result=Epn.Fb(input_firstitem,input_seconditem);
+                result=StringTools.Fb(input_firstitem,input_seconditem);
             }
             return result;
         }
@@ -331,7 +331,7 @@ namespace kwo170n
         protected internal override ColumnDescription[] h(ETd.gL schemaChangesStack, EgF output_outputtable, ColumnDescription[] schema_columns, niS operations)
         {
             object config=this.Q.GetDbOption();
-            object operation=Epn.Kr((config as ESg).W);
+            object operation=StringTools.Kr((config as ESg).W);
             // A missing option string allows every operation; otherwise each of CREATE, DROP and
             // ALTER must be matched in it.
             bool shouldCreeate=(operation as string)==null||FRH.f<string, string>((string)operation,"CREATE",319,'Š');
@@ -462,7 +462,7 @@ namespace kwo170n
                 {
                     this.r.q(dbops.RealDbDataAccess.VERBOSITY_ERROR,"","Unable to truncate the table '{0}'. Error: {1}",new string[] 
 {
-                        output_outputtable.J('[', ']'),Epn.FK(err)
+                        output_outputtable.J('[', ']'),StringTools.FK(err)
 });
                 }
                 // The error is rethrown after logging, so a failed truncate stops the insert.
@@ -492,7 +492,7 @@ namespace kwo170n
                 {
                     this.r.q(dbops.RealDbDataAccess.VERBOSITY_WARNING,"","Unable to drop the table: {0}. Error: {1}",new string[] 
 {
-                        output_outputtable.J('[', ']'),Epn.FK(ex_table_drop_fail)
+                        output_outputtable.J('[', ']'),StringTools.FK(ex_table_drop_fail)
 });
                     // The rethrow sits inside the logger check, so without a logger a failed drop
                     // is silently ignored.

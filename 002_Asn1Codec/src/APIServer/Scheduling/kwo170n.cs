@@ -533,13 +533,13 @@ namespace APIServer.Scheduling {
 		/// <param name="daysOfWeek">dayOfWeek values</param>
 		/// <param name="cronExpression">cronExpression for schedule</param>
 		public static ndi CreateSchedule(string name,string key,string minutes,string hours,string daysOfMonth,string months,string daysOfWeek,string cronExpression,string processScript,string processArguments,int interval,string output,string settings) {
-			if(Epn.jd(name)) {
+			if(StringTools.jd(name)) {
 				name=key;
 			}
 			ndi schedule;
 			if(OrdinalKeyList.b<object,System.Collections.Hashtable>(schedules,name,571,'ȿ')) {
 				schedule=(ndi)(schedules.K(name));
-				if(!Epn.jd(cronExpression)&&Fwa.K<string,string>(cronExpression,"@",'\u0092',209)) {
+				if(!StringTools.jd(cronExpression)&&Fwa.K<string,string>(cronExpression,"@",'\u0092',209)) {
 					schedule.m(cronExpression);
 				}else {
 					schedule.m(EkR.f(new string[] {minutes," ",hours," ",daysOfMonth," ",months," ",daysOfWeek},'è',206));
@@ -551,7 +551,7 @@ namespace APIServer.Scheduling {
 				schedule.J(settings);
 				schedule.a(key);
 			}else {
-				if(!Epn.jd(cronExpression)&&Fwa.K<string,string>(cronExpression,"@",'\u0351',786)) {
+				if(!StringTools.jd(cronExpression)&&Fwa.K<string,string>(cronExpression,"@",'\u0351',786)) {
 					schedule=new ndi(name,key,cronExpression,processScript,processArguments,interval,output,settings);
 				}else {
 					schedule=new ndi(name,key,minutes,hours,daysOfMonth,months,daysOfWeek,processScript,processArguments,interval,output,settings);

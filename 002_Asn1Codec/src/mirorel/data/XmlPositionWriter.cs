@@ -190,10 +190,10 @@ namespace mirorel.data
 			if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(xpathKeys, xpath, 991, 'ϛ'))
 			{
 				//if no name specified derive it from the xpath
-				if (Epn.jd(name))
+				if (StringTools.jd(name))
 					name = GetKeyName(xpath);
 
-				if (!Epn.jd(prefix))
+				if (!StringTools.jd(prefix))
 					name = TwoPartConcatProxy.B<string, string>(prefix, name, '\r', 29);
 
 				if (state.b)

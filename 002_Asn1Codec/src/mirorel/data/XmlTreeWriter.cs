@@ -60,7 +60,7 @@ namespace mirorel.data
 			{
 				try
 				{
-					Add(Epn.FI((string)xpaths.c(index), ""), Epn.FI((string)values.c(index), ""));
+					Add(StringTools.FI((string)xpaths.c(index), ""), StringTools.FI((string)values.c(index), ""));
 				}
 				catch (Exception)
 				{
@@ -94,7 +94,7 @@ namespace mirorel.data
 
 			try
 			{
-				parts = (string[])Epn.Kf(xpath, false, '/');
+				parts = (string[])StringTools.Kf(xpath, false, '/');
 
 				for (int step = 0; step < parts.Length; step++)
 				{
@@ -138,7 +138,7 @@ namespace mirorel.data
 							insertion.x = new XmlWriterNode(name, value, attribute, null, escape);
 							ListAddProxy.R<object, System.Collections.ArrayList>(nodes, insertion.x, 981, 950);
 						}
-						else if (!Epn.jd(attribute))
+						else if (!StringTools.jd(attribute))
 						{
 							insertion.x.AddAttribute(attribute, value);
 						}
@@ -195,8 +195,8 @@ namespace mirorel.data
 								matches++;
 							}
 
-							node = new XmlWriterNode(name, Epn.jd(attribute) ? value : "", null, null, escape);
-							node.AddAttribute(attribute, !Epn.jd(attribute) ? value : "");
+							node = new XmlWriterNode(name, StringTools.jd(attribute) ? value : "", null, null, escape);
+							node.AddAttribute(attribute, !StringTools.jd(attribute) ? value : "");
 							insertion.x.AddChild(node);
 							insertion.x = node;
 						}
@@ -208,7 +208,7 @@ namespace mirorel.data
 							{
 								insertion.x = insertion.x.GetChild(matchIndex);
 
-								if (!Epn.jd(attribute))
+								if (!StringTools.jd(attribute))
 									insertion.x.AddAttribute(attribute, value);
 								else
 									insertion.x.SetValue(value);
@@ -304,7 +304,7 @@ namespace mirorel.data
 
 			try
 			{
-				return Epn.Kn(index);
+				return StringTools.Kn(index);
 			}
 			catch (Exception)
 			{

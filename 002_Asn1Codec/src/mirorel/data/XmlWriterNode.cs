@@ -41,7 +41,7 @@ namespace mirorel.data
 				data.y = new p();
 			}
 
-			if (!Epn.jd(attribute))
+			if (!StringTools.jd(attribute))
 			{
 				ListAddProxy.R<object, System.Collections.ArrayList>(data.x, attribute, 112, 19);
 				ListAddProxy.R<object, System.Collections.ArrayList>(data.y, value, 899, 992);	// set the value of the attribute
@@ -69,7 +69,7 @@ namespace mirorel.data
 		public void SetName(string value)
 		{
 			// An element name is required; a null or empty name raises an error.
-			if (Epn.jd(value))
+			if (StringTools.jd(value))
 				throw new ua("XmlNode Error", "You must specify an element name.");
 			name = value;
 		}
@@ -78,15 +78,15 @@ namespace mirorel.data
 
 		public string GetEscapedValue()
 		{
-			if (Epn.jd(value))
+			if (StringTools.jd(value))
 				return value;
-			return Epn.jt(value);
+			return StringTools.jt(value);
 		}
 
 		public void SetValue(string text)
 		{
 			// A null value is stored as an empty string, so Write always has text to output.
-			if (Epn.jd(text))
+			if (StringTools.jd(text))
 				value = "";
 			else
 				value = text;
@@ -108,7 +108,7 @@ namespace mirorel.data
 
 		public void AddAttribute(string attribute, string text)
 		{
-			if (!Epn.jd(attribute))
+			if (!StringTools.jd(attribute))
 			{
 				ListAddProxy.R<object, System.Collections.ArrayList>(data.x, attribute, 553, 586);
 				ListAddProxy.R<object, System.Collections.ArrayList>(data.y, text, 236, 143);
@@ -139,8 +139,8 @@ namespace mirorel.data
 
 				// Attribute values are always escaped; the escape flag only affects the element
 				// text.
-				if (!Epn.jd(attributeValue))
-					attributeValue = Epn.jt(attributeValue);
+				if (!StringTools.jd(attributeValue))
+					attributeValue = StringTools.jt(attributeValue);
 
 				output.l(" ").l(attributeName).l("=");
 				output.l("\"").l(attributeValue).l("\"");
