@@ -142,7 +142,7 @@ namespace kwo170n
 
 		public override EgX nn()
 		{
-			EEa tTemp;
+			ICopyable tTemp;
 
 			if (np())
 			{
@@ -212,7 +212,7 @@ namespace kwo170n
 
 		public ERT O()
 		{
-			EEa tTemp = mOperands.W;
+			ICopyable tTemp = mOperands.W;
 			return (object)tTemp as ERT;
 		}
 
@@ -229,7 +229,7 @@ namespace kwo170n
 		}
 	}
 
-	public class EFB : EEa
+	public class EFB : ICopyable
 	{
 		private readonly ERT mExpression;
 		private readonly bool mIsStar;
@@ -341,7 +341,7 @@ namespace kwo170n
 		}
 	}
 
-	public sealed class EFX : EEa
+	public sealed class EFX : ICopyable
 	{
 		private string mTableAlias;
 		private vT.P mStatement;
@@ -678,7 +678,7 @@ namespace kwo170n
 			// run.
 			object tValue = Edd.y(pTsql, pDialect);
 			object tExpression;
-			EEa tQueryExpression;
+			ICopyable tQueryExpression;
 
 			if (tValue as EFX != null)
 				tQueryExpression = tValue as EFX;

@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// Join clause holding the join kind, the joined table, the ON condition and the outer flag.
     /// </summary>
-    public sealed class EFL : EEa
+    public sealed class EFL : ICopyable
     {
         private readonly EgF table;
         private readonly bool isOuter;

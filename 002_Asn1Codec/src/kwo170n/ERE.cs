@@ -6,7 +6,7 @@ namespace kwo170n
 /// Shared state for parsed commands. Subclasses implement WG and nY, and copy their own fields in a
 /// WM override that calls this one first.
 /// </summary>
-public abstract class ERE : EEQ, EEa {
+public abstract class ERE : EEQ, ICopyable {
     protected EgF dpb;
     protected njv doz = null;
     protected string dpa = null;

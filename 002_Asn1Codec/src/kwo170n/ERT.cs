@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    public abstract class ERT: EEa
+    public abstract class ERT: ICopyable
     {
         internal ERY R;
         internal EgX x;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace kwo170n
 {
 		/// <summary>This class is a generic list implementation that can clone its elements.</summary>
-		public class CloneableList<T> : IList<T>, IList, EEa
+		public class CloneableList<T> : IList<T>, IList, ICopyable
 		{
 			#region Class Declarations
 			/// <summary>
@@ -72,15 +72,15 @@ namespace kwo170n
 			///<returns>Clone of this itself</returns>
 			public object nY()
 			{
-				// Only elements implementing EEa are cloned, and the result of their nY is cast
+				// Only elements implementing ICopyable are cloned, and the result of their nY is cast
 				// back to T, which throws if it returns another type. All other elements,
 				// including nulls, are shared with the copy.
 				CloneableList<T> toRet = new CloneableList<T>();
 				foreach (T elem in this)
 				{
-					if (elem is EEa)
+					if (elem is ICopyable)
 					{
-						toRet.Add((T)((EEa)elem).nY());
+						toRet.Add((T)((ICopyable)elem).nY());
 					} else {
 						toRet.Add(elem);
 					}

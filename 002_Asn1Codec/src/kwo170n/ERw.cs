@@ -2,7 +2,7 @@ using System.Collections;
 
 namespace kwo170n
 {
-    public class ERw: EEa
+    public class ERw: ICopyable
     {
         public string R = "";
         public string v = "";

@@ -69,7 +69,7 @@ namespace kwo170n
             // level's tables, so later joins can name any table from an outer level.
             while (physicalTable.yt())
             {
-                EEa subQuery = physicalTable.S();
+                ICopyable subQuery = physicalTable.S();
 
                 // Collect the physical tables of the subquery.
                 CloneableList<EgF> subQueryList = new CloneableList<EgF>();

@@ -34,7 +34,7 @@ namespace kwo170n
 		/// </summary>
 		public override EgX nn()
 		{
-			var _ = base.x == null ? (EEa) EgX.L() : base.x;
+			var _ = base.x == null ? (ICopyable) EgX.L() : base.x;
 			return (EgX) _;
 		}
 

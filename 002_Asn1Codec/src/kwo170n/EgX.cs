@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// Defines a constant.
     /// </summary>
-    public sealed class EgX : EEa
+    public sealed class EgX : ICopyable
     {
         #region Constants
 

@@ -1016,7 +1016,7 @@ namespace kwo170n {
     {
         protected internal override EgF px()
         {
-            EEa val = R.FY().nk();
+            ICopyable val = R.FY().nk();
             return val as EgF;
         }
 

@@ -314,7 +314,7 @@ namespace kwo170n
 
             object partValue = Http2ConnectionState.T<string>(nXk.Y<object>(call.K().u(0), 351, '\u0112'), 685, '\u028A');
             string partType = partValue as string;
-            EEa argument = call.K().u(1);
+            ICopyable argument = call.K().u(1);
             string format = "";
             if (StringEqualsProxy.Q<string,string>(partType, "year", 48, 10) || StringEqualsProxy.Q<string,string>(partType, "yy", 903, 957) || StringEqualsProxy.Q<string,string>(partType, "yyyy", 588, 630))
             {

@@ -97,7 +97,7 @@ public override bool tG()
 	// changed.
 	if (!A.w() && ProcessOptions.A.f(OptionKey.Y, true) && R.a() != null && R.a().nU() != null && R.a().nU().np())
 	{
-		EEa source = R.a().nU().nn();
+		ICopyable source = R.a().nU().nn();
 		if (((EgX)source).J() == EgC.F && !((EgX)source).S(true))
 		{
 			F = 2;

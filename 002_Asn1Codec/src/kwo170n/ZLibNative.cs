@@ -33,7 +33,7 @@ namespace kwo170n
     EgX x(ERT request);
   }
 
-  public interface EEa
+  public interface ICopyable
   {
     object nY();
   }

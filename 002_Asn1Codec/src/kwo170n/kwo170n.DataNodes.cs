@@ -915,7 +915,7 @@ namespace kwo170n
 					nij converter = (nij)nij.Wh(EdE.F<string>(platform, 363, 'Ŗ'));
 					if (converter != null)
 					{
-						EEa parsed = EFX.m(arglpctext);
+						ICopyable parsed = EFX.m(arglpctext);
 						arglpctext = converter.Wp((object)parsed as EFX);
 					}
 				}

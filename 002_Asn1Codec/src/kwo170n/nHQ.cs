@@ -29,7 +29,7 @@ namespace kwo170n
 			EEQ result;
 			if (expression is EFg)
 			{
-				EEa source = expression.no();
+				ICopyable source = expression.no();
 				EgF table = (EgF)dbg.Ws(source is EgF ? ((EgF)source).f() : null);
 				string column = expression.f() as string;
 				string key = StringTools.Kb(FL.t<string, string, string, string>(table.L(), "[", column, "]", 755, 'ʧ'));

@@ -2003,7 +2003,7 @@ namespace kwo170n
         /// </summary>
         private ERE BuildStatement(string sql, IResultCursor reader)
         {
-            EEa statement;
+            ICopyable statement;
             if (reader is nHj)
             {
                 statement =

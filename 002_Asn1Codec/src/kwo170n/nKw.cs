@@ -594,7 +594,7 @@ namespace kwo170n {
 				return;
 			}
 
-			EEa eEa = null;
+			ICopyable eEa = null;
 			try {
 				eEa = expression.Q().nn();
 			}
@@ -627,7 +627,7 @@ namespace kwo170n {
 				container.l(((EgM)value).S(dialect));
 			}
 			else {
-				EEa eEa = null;
+				ICopyable eEa = null;
 				try {
 					eEa = value.nn();
 				}

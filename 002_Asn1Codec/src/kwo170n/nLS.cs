@@ -13,7 +13,7 @@ namespace kwo170n
     		/// </summary>
     		public  nLS(EFX query, StatementParameterList parameters, int mode)
 		{
-			EEa statement = query;
+			ICopyable statement = query;
 			state.x = statement as EFX;
 			Object values = parameters;
 			state.y = (StatementParameterList)values;

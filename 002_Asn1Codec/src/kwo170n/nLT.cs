@@ -27,7 +27,7 @@ namespace kwo170n
                 }
                 commandText = builder.Y();
             }
-            EEa parsedStatement = null;
+            ICopyable parsedStatement = null;
             if (commandType == 1)
             {
                 EFX[] parsed = EFX.S(commandText);

@@ -12,7 +12,7 @@ internal class nQR : nQE
 {
 	public EFX y()
 	{
-		EEa k = K;
+		ICopyable k = K;
 		return (EFX)k;
 	}
 
@@ -375,7 +375,7 @@ internal class nQR : nQE
 				while (enumerator.MoveNext())
 				{
 					ERj column = enumerator.i;
-					EEa value = column.r();
+					ICopyable value = column.r();
 					// A value that is not a literal is stored as the text NULL.
 					object text = (value is EgX) ? (object)formatter.X(((EgX)value).v()) : "NULL";
 					IConvertible name = StringTools.jM(column.f());

@@ -43,7 +43,7 @@ namespace kwo170n
         this.R = EFX.m((builder as nTw).L());
         if (this.R.a() != null && this.x != null && !StringTools.jd(this.x.f()))
         {
-          EEa rewritten = nLw.T(this.R, this);
+          ICopyable rewritten = nLw.T(this.R, this);
           // The rewritten statement replaces R only when the comparison reports it differs from
           // the current one.
           if (!EwT.t<object, object>((EFX)(object)rewritten, this.R, 246, 203))

@@ -47,7 +47,7 @@ namespace kwo170n
       // The table's own source is walked first, then, for a join, its condition, the joined table
       // and the join column, in that order.
       nQw.AddSource(cols, table.u());
-      EEa join = table.S();
+      ICopyable join = table.S();
       if (join is EFL)
       {
         nQw.AddCondition(cols, ((EFL)join).w());
@@ -145,7 +145,7 @@ namespace kwo170n
       {
         ERM local3 = (ERM)(object)md;
         nQw.AddExpression(cols, local3.Q());
-        EEa local4 = local3.J();
+        ICopyable local4 = local3.J();
         // When the J() value is an ERT it is walked as an expression, so subqueries and other
         // expressions are both handled.
         if (local4 is ERT)

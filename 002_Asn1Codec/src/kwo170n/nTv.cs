@@ -327,7 +327,7 @@ namespace kwo170n
 			// and 4 for EgZ.a. They are only computed when the type is not 4 and u() is false.
 			int kind = 0;
 			int type = h.P();
-			EEa statement = h.y();
+			ICopyable statement = h.y();
 
 			if (type != 4 && !((EFX)statement).u())
 			{

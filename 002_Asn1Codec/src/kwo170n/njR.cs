@@ -285,7 +285,7 @@ namespace kwo170n
 						}
 						else
 						{
-							EEa source = (select as ERE).Ws((string)tableName);
+							ICopyable source = (select as ERE).Ws((string)tableName);
 							if ((source as EgF) != null)
 							{
 								tableName = (source as EgF).P();
@@ -314,7 +314,7 @@ namespace kwo170n
 					}
 					if (((EFX)rewritten).a() != null && ((EFX)rewritten).a().Q())
 					{
-						EEa resolved = nLw.B(query as EFX, (IResultCursor)reader);
+						ICopyable resolved = nLw.B(query as EFX, (IResultCursor)reader);
 						// The resolved query replaces the original only when the two differ.
 						if (!EwT.t<object, object>((EFX)resolved, query as EFX, 305, 268))
 						{
@@ -395,7 +395,7 @@ namespace kwo170n
 		private IResultCursor ExecuteWithColumns(ESa statement, StatementParameterList parameters, int behavior)
 		{
 			object reader = null;
-			EEa query = statement.y();
+			ICopyable query = statement.y();
 			if (this.Q != null)
 			{
 				reader = this.Q.ExecuteQuery(statement, parameters, behavior);

@@ -512,7 +512,7 @@ namespace kwo170n
 
 			// The procedure is named by the command itself for EgZ.B, otherwise by the parsed
 			// statement.
-			EEa declaredProc = cmd.N() == EgZ.B ? new EgF(cmd.C()) : cmd.Q().nk();
+			ICopyable declaredProc = cmd.N() == EgZ.B ? new EgF(cmd.C()) : cmd.Q().nk();
 
 			ESY[] procDsParms = new ESY[] { };
 

@@ -33,7 +33,7 @@ namespace kwo170n {
         str1 += ".";
       string str2 = FL.t<string, string, string, string>((string)(object)str1, "[", ((nju)g).O(), "]", 484, 'ư');
       if (!StringTools.jd(((nju)g).O())) {
-        EEa selectAll = EFX.m("SELECT * FROM " + (string)(object)str2);
+        ICopyable selectAll = EFX.m("SELECT * FROM " + (string)(object)str2);
         npw i = (this.A.C(((EFX)(object)selectAll).Q()) as nn<string, npw>).e(Http2ConnectionState.T<string>(((nju)g).O(), 892, '͛'));
         object obj = (object)new EF();
         for (int index = 0; index < i.y(); ++index) {

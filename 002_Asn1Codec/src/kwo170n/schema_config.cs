@@ -95,7 +95,7 @@ namespace kwo170n
         /// <returns></returns>
         protected internal static EgF w(EgF schema_input)
         {
-            EEa result=new EgF(schema_input.y(),schema_input.v(),TwoPartConcatProxy.B<string, string>(schema_input.f(),"(evdefen_backup_table)",'Ƭ',444));
+            ICopyable result=new EgF(schema_input.y(),schema_input.v(),TwoPartConcatProxy.B<string, string>(schema_input.f(),"(evdefen_backup_table)",'Ƭ',444));
             return result as EgF;
         }
         /// <summary>
