@@ -137,7 +137,7 @@ namespace execmodel {
                     kwo170n.ColumnDescription metaData = (kwo170n.ColumnDescription)f.e[index];
                     // The value is converted using the type taken from the metadata that Prepare
                     // stored.
-                    kwo170n.EgX correlationValue = new kwo170n.EgX(metaData.m(), value.GetValue(), (string)null);
+                    kwo170n.SqlLiteral correlationValue = new kwo170n.SqlLiteral(metaData.m(), value.GetValue(), (string)null);
 
                     dug.SetDataCorrelationValue(column, correlationValue);
                 }

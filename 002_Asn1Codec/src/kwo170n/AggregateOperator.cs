@@ -599,7 +599,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 					self.info.N = countAll;
 					// Replaces '*' with the constant 1 and sets N, which Exec and Prepare both
 					// read.
-					newChild = new ExpressionSourceColumn(new EgM(EgC.s, "1"), this, Name());
+					newChild = new ExpressionSourceColumn(new EgM(SqlLiteralKind.s, "1"), this, Name());
 				}
 			}
 			operand = newChild;

@@ -20,7 +20,7 @@ namespace kwo170n
                 object right = arithmetic.O();
                 CloneableList<ERT> arguments = new CloneableList<ERT>();
                 // The operator comes first as a constant, so a + b becomes EXPR(op, a, b).
-                arguments.Add(new EgM(EgC.k, arithmetic.B()));
+                arguments.Add(new EgM(SqlLiteralKind.k, arithmetic.B()));
                 arguments.Add(this.Rewrite(left as ERT));
                 arguments.Add(this.Rewrite(right as ERT));
                 result = new EFR("EXPR", arguments);

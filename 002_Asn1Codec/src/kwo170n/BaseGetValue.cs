@@ -43,14 +43,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// A non-constant operation yields EgX.L() rather than null, so callers always receive a
+		/// A non-constant operation yields SqlLiteral.L() rather than null, so callers always receive a
 		/// value object.
 		/// </summary>
-		public override EgX nn()
+		public override SqlLiteral nn()
 		{
 			return np()
 				? mOperation.nn()
-				: EgX.L() as EgX;
+				: SqlLiteral.L() as SqlLiteral;
 		}
 
 		/// <summary>
@@ -140,21 +140,21 @@ namespace kwo170n
 			return tIsConst;
 		}
 
-		public override EgX nn()
+		public override SqlLiteral nn()
 		{
 			ICopyable tTemp;
 
 			if (np())
 			{
-				// Folding stops at the first operand that is not a value or whose J() is EgC.y;
-				// the whole result then becomes EgX.L(), so either side can null out the
+				// Folding stops at the first operand that is not a value or whose J() is SqlLiteralKind.y;
+				// the whole result then becomes SqlLiteral.L(), so either side can null out the
 				// expression.
-				if ((tTemp = mOperands.S.nn()) as EgX == null
-					|| (tTemp as EgX).J() == EgC.y)
-					tTemp = EgX.L();
-				else if ((tTemp = mOperands.W.nn()) as EgX == null
-					|| (tTemp as EgX).J() == EgC.y)
-					tTemp = EgX.L();
+				if ((tTemp = mOperands.S.nn()) as SqlLiteral == null
+					|| (tTemp as SqlLiteral).J() == SqlLiteralKind.y)
+					tTemp = SqlLiteral.L();
+				else if ((tTemp = mOperands.W.nn()) as SqlLiteral == null
+					|| (tTemp as SqlLiteral).J() == SqlLiteralKind.y)
+					tTemp = SqlLiteral.L();
 				else
 				{
 					var tOperandA = (string)mOperands.S.nn().T(null);
@@ -163,7 +163,7 @@ namespace kwo170n
 					// For the "||" operator both operands are joined as text and no numeric
 					// parsing is attempted.
 					if (EFQ.o == mOperator)
-						tTemp = new EgX(EgC.k, TwoPartConcatProxy.B<string, string>(tOperandA, tOperandB, 'ƛ', 395));
+						tTemp = new SqlLiteral(SqlLiteralKind.k, TwoPartConcatProxy.B<string, string>(tOperandA, tOperandB, 'ƛ', 395));
 					else
 					{
 						double tNumA, tNumB, tResult;
@@ -195,13 +195,13 @@ namespace kwo170n
 							tResult = tNumA / tNumB;
 						else
 							tResult = 0;
-						tTemp = new EgX(EgC.F, (object)tResult, (string)null);
+						tTemp = new SqlLiteral(SqlLiteralKind.F, (object)tResult, (string)null);
 					}
 				}
 			}
 			else
-				tTemp = EgX.L();
-			return tTemp as EgX;
+				tTemp = SqlLiteral.L();
+			return tTemp as SqlLiteral;
 		}
 
 		public ERT w()

@@ -18,7 +18,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    left = new ERX(left as ERT, EEw.P, "PREDICT TRUE", (ERT) new EgM(new EgX(EgC.F, "TRUE")));
+                    left = new ERX(left as ERT, EEw.P, "PREDICT TRUE", (ERT) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
                 }
                 object right = binary.X();
                 if ((ERT) right is ERQ)
@@ -27,7 +27,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    right = new ERX((ERT) right, EEw.P, "PREDICT TRUE", (ERT) new EgM(new EgX(EgC.F, "TRUE")));
+                    right = new ERX((ERT) right, EEw.P, "PREDICT TRUE", (ERT) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
                 }
                 // A new connective is built only if either side was wrapped or rewritten.
                 if (left != (object) binary.v() || right != (object) binary.X())
@@ -42,7 +42,7 @@ namespace kwo170n
                 // NOT over a condition is left unchanged and its operand is not rewritten further.
                 if (!((ERT) operand is ERQ))
                 {
-                    return new ERC(new ERX(operand as ERT, EEw.P, "PREDICT TRUE", (ERT) new EgM(new EgX(EgC.F, "TRUE"))));
+                    return new ERC(new ERX(operand as ERT, EEw.P, "PREDICT TRUE", (ERT) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE"))));
                 }
             }
             else

@@ -29,14 +29,14 @@ namespace kwo170n {
     }
 
     /// <summary>
-    /// Grouping is not evaluated, so nn() always gives the shared EgX.L() value.
+    /// Grouping is not evaluated, so nn() always gives the shared SqlLiteral.L() value.
     /// </summary>
     public override bool np() {
       return false;
     }
 
-    public override EgX nn() {
-      return EgX.L();
+    public override SqlLiteral nn() {
+      return SqlLiteral.L();
     }
 
     public override object nY() {

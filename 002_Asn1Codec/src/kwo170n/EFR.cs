@@ -77,14 +77,14 @@ namespace kwo170n
             return false;
         }
 
-        public override EgX nn()
+        public override SqlLiteral nn()
         {
             // Without an owner or owner.T there is nothing to evaluate, so the empty result from
-            // EgX.L() is returned.
+            // SqlLiteral.L() is returned.
             ERY owner = (ERY)a();
             if (owner == null || owner.T == null)
             {
-                return (EgX)EgX.L();
+                return (SqlLiteral)SqlLiteral.L();
             }
 
             object text = "";
@@ -98,7 +98,7 @@ namespace kwo170n
             {
             }
 
-            return new EgX(EgC.k, Ega.K<object, object>(text, "", '̌', 'ͳ'));
+            return new SqlLiteral(SqlLiteralKind.k, Ega.K<object, object>(text, "", '̌', 'ͳ'));
         }
 
         public override object nY()

@@ -220,7 +220,7 @@ namespace kwo170n
                 // A bare column name in VALUES is stored as a literal of its name.
                 if (value is EFg)
                 {
-                    value = new EgM(EgC.k, ((ERj)value).f());
+                    value = new EgM(SqlLiteralKind.k, ((ERj)value).f());
                 }
 
                 if (index >= dpg.v())

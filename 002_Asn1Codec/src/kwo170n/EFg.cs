@@ -82,7 +82,7 @@ namespace kwo170n
                 ERT expression = nq();
                 if (expression != null)
                 {
-                    return expression.nn().J() == EgC.y;
+                    return expression.nn().J() == SqlLiteralKind.y;
                 }
             }
             catch (Exception)
@@ -114,9 +114,9 @@ namespace kwo170n
             return false;
         }
 
-        public override EgX nn()
+        public override SqlLiteral nn()
         {
-            return (EgX)EgX.L();
+            return (SqlLiteral)SqlLiteral.L();
         }
 
         /// <summary>

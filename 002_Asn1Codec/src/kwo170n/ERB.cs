@@ -60,20 +60,20 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Folds to TRUE or FALSE only when np holds; otherwise returns EgX.L(). Example: t with
+        /// Folds to TRUE or FALSE only when np holds; otherwise returns SqlLiteral.L(). Example: t with
         /// left FALSE and a non-constant right folds to FALSE.
         /// </summary>
-        public override EgX nn()
+        public override SqlLiteral nn()
         {
-            EgX trueValue;
-            EgX falseValue;
+            SqlLiteral trueValue;
+            SqlLiteral falseValue;
             if(this.np() == false)
             {
-                return EgX.L();
+                return SqlLiteral.L();
             }
             
-            trueValue = new EgX(EgC.F, "TRUE");
-            falseValue = new EgX(EgC.F, "FALSE");
+            trueValue = new SqlLiteral(SqlLiteralKind.F, "TRUE");
+            falseValue = new SqlLiteral(SqlLiteralKind.F, "FALSE");
             if (operation == EFT.t)
             {
                 if(this.left.np() && IsConstantFalse(this.left) == true ||
@@ -86,7 +86,7 @@ namespace kwo170n
                 {
                     return trueValue;
                 }
-                return EgX.L();
+                return SqlLiteral.L();
             }
             else if (operation == EFT.M)
             {
@@ -191,7 +191,7 @@ namespace kwo170n
 
         /// <summary>
         /// Any exception thrown by nn is swallowed and counts as not constant FALSE. Only results
-        /// whose J() is EgC.F are tested.
+        /// whose J() is SqlLiteralKind.F are tested.
         /// </summary>
         private static bool IsConstantFalse(ERT node)
         {
@@ -201,9 +201,9 @@ namespace kwo170n
                 var result = node.nn();
                 if (result != null)
                 {
-                    if (EgC.F == (result as EgX).J())
+                    if (SqlLiteralKind.F == (result as SqlLiteral).J())
                     {
-                        rez = !(result as EgX).S(true);
+                        rez = !(result as SqlLiteral).S(true);
                     }
                 }
             }
@@ -214,7 +214,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Like IsConstantFalse: exceptions count as not constant TRUE, and only EgC.F results are
+        /// Like IsConstantFalse: exceptions count as not constant TRUE, and only SqlLiteralKind.F results are
         /// tested.
         /// </summary>
         private static bool IsConstantTrue(ERT node)
@@ -225,9 +225,9 @@ namespace kwo170n
                 var result = node.nn();
                 if (result != null)
                 {
-                    if (EgC.F == (result as EgX).J())
+                    if (SqlLiteralKind.F == (result as SqlLiteral).J())
                     {
-                        rez = (result as EgX).S(false);
+                        rez = (result as SqlLiteral).S(false);
                     }
                 }
             }

@@ -5,7 +5,7 @@ namespace kwo170n
         private FQS.A components = new FQS.A();
 
         /// <summary>
-        /// This node never folds: np is always false and nn always returns EgX.L().
+        /// This node never folds: np is always false and nn always returns SqlLiteral.L().
         /// </summary>
         public ERO(EFC source)
         {
@@ -24,10 +24,10 @@ namespace kwo170n
             return result;
         }
 
-        public override EgX nn()
+        public override SqlLiteral nn()
         {
-            EgX result = EgX.L();
-            return result as EgX;
+            SqlLiteral result = SqlLiteral.L();
+            return result as SqlLiteral;
         }
 
         public override bool ns()

@@ -3,9 +3,9 @@ namespace kwo170n
     public abstract class ERT: ICopyable
     {
         internal ERY R;
-        internal EgX x;
+        internal SqlLiteral x;
         public abstract bool np();
-        public abstract EgX nn();
+        public abstract SqlLiteral nn();
         public abstract object nY();
 
         protected ERT()

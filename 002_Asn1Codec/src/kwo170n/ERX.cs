@@ -105,25 +105,25 @@ namespace kwo170n {
         /// <returns>
         /// 	<c>true</c> if values meet the comparison; otherwise, <c>false</c>.
         /// </returns>
-        public override EgX nn() {
+        public override SqlLiteral nn() {
             int left;
             int right;
             object truth;
             object falsehood;
-            EgC rightType;
+            SqlLiteralKind rightType;
             object leftValue;
             bool isTrue;
-            // A node that is not evaluable yields the shared value from EgX.L() instead of TRUE or
+            // A node that is not evaluable yields the shared value from SqlLiteral.L() instead of TRUE or
             // FALSE, so callers can tell "unknown" from a false comparison.
             if (this.np()) {
                 left = 0;
                 right = 0;
-                truth = new EgX(EgC.F, "TRUE");
-                falsehood = new EgX(EgC.F, "FALSE");
+                truth = new SqlLiteral(SqlLiteralKind.F, "TRUE");
+                falsehood = new SqlLiteral(SqlLiteralKind.F, "FALSE");
                 // The constant-false operator is checked before any operand is touched, because
                 // np() lets it through even when both operands are null.
                 if (EEw.t == this._operator) {
-                    return (EgX)falsehood;
+                    return (SqlLiteral)falsehood;
                 }
                 // IS and IS NOT branch on the type of the right side: a null literal tests the
                 // left value for null, a boolean compares truth with it, and any other type gives FALSE.
@@ -131,34 +131,34 @@ namespace kwo170n {
                     //IS and IS NOT operators
                     try {
                         rightType = _terms.p.nn().J();
-                        if (rightType == EgC.y) {
+                        if (rightType == SqlLiteralKind.y) {
                             leftValue = _terms.i.nn().v();
                             if (EEw.k == this._operator) {
-                                return (leftValue != null) ? (EgX)truth : (EgX)falsehood;
+                                return (leftValue != null) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                             }
                             else {
-                                return (leftValue == null) ? (EgX)truth : (EgX)falsehood;
+                                return (leftValue == null) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                             }
                         }
-                        else if (rightType == EgC.F) {
+                        else if (rightType == SqlLiteralKind.F) {
                             leftValue = _terms.i.nn();
                             isTrue = false;
-                            // A left side that evaluates to the shared EgX.L() value counts as not
+                            // A left side that evaluates to the shared SqlLiteral.L() value counts as not
                             // true, so "x IS NOT TRUE" holds for it and "x IS TRUE" does not.
-                            if (!object.ReferenceEquals(leftValue, EgX.L())) {
+                            if (!object.ReferenceEquals(leftValue, SqlLiteral.L())) {
                                 isTrue = _terms.i.nn().S(false); //nostrict as booleans can be intp or boolean
                             }
                             if (EEw.k == this._operator) {
-                                return (isTrue != _terms.p.nn().S(false)) ? (EgX)truth : (EgX)falsehood;
+                                return (isTrue != _terms.p.nn().S(false)) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                             }
                             else {
-                                return (isTrue == _terms.p.nn().S(false)) ? (EgX)truth : (EgX)falsehood;
+                                return (isTrue == _terms.p.nn().S(false)) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                             }
                         }
-                        return (EgX)falsehood;
+                        return (SqlLiteral)falsehood;
                     }
                     catch (Exception) {
-                        return (EgX)falsehood;
+                        return (SqlLiteral)falsehood;
                     }
                 }
                 
@@ -169,32 +169,32 @@ namespace kwo170n {
                     right = _terms.p.nn().H(0); //strict as ints must be ints
                 }
                 catch (Exception) {
-                    return (EgX)falsehood;
+                    return (SqlLiteral)falsehood;
                 }
                 if (this._operator == EEw.W) {
-                    return (left == right) ? (EgX)truth : (EgX)falsehood;
+                    return (left == right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 else if (this._operator == EEw.Y) {
-                    return (left >= right) ? (EgX)truth : (EgX)falsehood;
+                    return (left >= right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 else if (this._operator == EEw.F) {
-                    return (left > right) ? (EgX)truth : (EgX)falsehood;
+                    return (left > right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 else if (this._operator == EEw.j) {
-                    return (left <= right) ? (EgX)truth : (EgX)falsehood;
+                    return (left <= right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 else if (this._operator == EEw.e) {
-                    return (left < right) ? (EgX)truth : (EgX)falsehood;
+                    return (left < right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 else if (this._operator == EEw.M) {
-                    return (left != right) ? (EgX)truth : (EgX)falsehood;
+                    return (left != right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 // LIKE, IN, NOT IN, CONTAINS and custom operators are not evaluated here and
                 // always come out FALSE.
-                return (EgX)falsehood;
+                return (SqlLiteral)falsehood;
             }
             else {
-                return EgX.L();
+                return SqlLiteral.L();
             }
         }
 
@@ -244,7 +244,7 @@ namespace kwo170n {
             // With no right expression this reports true, so a missing right side is treated the
             // same as a null literal.
             if (null != _terms.p) {
-                return (_terms.p.nn().J() == EgC.y);
+                return (_terms.p.nn().J() == SqlLiteralKind.y);
             }
             return true;
         }
@@ -450,7 +450,7 @@ namespace kwo170n {
 
         /// <summary>
         /// This node never reports itself as evaluable, so nn() in the base class always gives the
-        /// shared EgX.L() value for it.
+        /// shared SqlLiteral.L() value for it.
         /// </summary>
         public override bool np() {
             return false;
@@ -534,32 +534,32 @@ namespace kwo170n {
 
         }
 
-        public override EgX nn() {
+        public override SqlLiteral nn() {
             object A;
             bool match;
             if (_holder.A.np()) {
                 A = _holder.A.nn();
                 // Only a boolean result is negated; any other type, or an inner expression that is
-                // not evaluable, gives the shared EgX.L() value.
-                if (EgC.F == (A as EgX).J()) {
+                // not evaluable, gives the shared SqlLiteral.L() value.
+                if (SqlLiteralKind.F == (A as SqlLiteral).J()) {
                     match = false;
                     try {
                         // The non-strict conversion accepts a boolean in any form it allows; if
                         // the conversion throws, the value counts as false, so the negation gives
                         // TRUE.
-                        match = ((EgX)A).S(false); //try non-strict
+                        match = ((SqlLiteral)A).S(false); //try non-strict
                     }
                     catch (Exception) {
                     }
                     if (match) {
-                        return new EgX(EgC.F, "FALSE");
+                        return new SqlLiteral(SqlLiteralKind.F, "FALSE");
                     }
                     else {
-                        return new EgX(EgC.F, "TRUE");
+                        return new SqlLiteral(SqlLiteralKind.F, "TRUE");
                     }
                 }
             }
-            return EgX.L();
+            return SqlLiteral.L();
         }
 
         /// <summary>
@@ -644,12 +644,12 @@ namespace kwo170n {
             return (null != this._access.G);
         }
 
-        public override EgX nn() {
+        public override SqlLiteral nn() {
             if (null != this._access.G) {
-                return (EgX)(this._access.G.nn());
+                return (SqlLiteral)(this._access.G.nn());
             }
             else  {
-                return EgX.L();
+                return SqlLiteral.L();
             }
         }
 

@@ -9,7 +9,7 @@ namespace kwo170n
         public bool j;
         private EQv.R holder = new EQv.R();
         public bool dpk = true;
-        public EgX w;
+        public SqlLiteral w;
 
         /// <summary>
         /// The ColumnDescription given here is held in holder and can be replaced later through Q.

@@ -83,11 +83,11 @@ namespace kwo170n
             return result;
         }
 
-        public virtual EgX r()
+        public virtual SqlLiteral r()
         {
             ERT localJoin;
-            // With no node from nq, which is null by default, the result is EgX.L().
-            return (localJoin = nq()) == null ? EgX.L() : localJoin.nn();
+            // With no node from nq, which is null by default, the result is SqlLiteral.L().
+            return (localJoin = nq()) == null ? SqlLiteral.L() : localJoin.nn();
         }
 
         public virtual ERT nj()

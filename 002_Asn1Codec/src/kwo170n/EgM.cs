@@ -4,38 +4,38 @@ namespace kwo170n
 	{
 		private readonly string name;
 
-		public EgM (EgC kind, string text) : this (null, new EgX(kind, text))
+		public EgM (SqlLiteralKind kind, string text) : this (null, new SqlLiteral(kind, text))
 		{
 		}
 
-		public EgM (EgC kind, string text, System.Globalization.CultureInfo culture)  : this (null, new EgX(kind, text, culture))
+		public EgM (SqlLiteralKind kind, string text, System.Globalization.CultureInfo culture)  : this (null, new SqlLiteral(kind, text, culture))
 		{
 		}
 
 		/// <summary>
 		/// Leaves the value unset, so np reports false until B sets one.
 		/// </summary>
-		public EgM (string name) : this (name, (EgX) null)
+		public EgM (string name) : this (name, (SqlLiteral) null)
 		{
 		}
 
-		public EgM (EgX value) : this (null, value)
+		public EgM (SqlLiteral value) : this (null, value)
 		{
 		}
 
-		public EgM (string name, EgX value)
+		public EgM (string name, SqlLiteral value)
 		{
 			base.x = value;
 			this.name = name;
 		}
 
 		/// <summary>
-		/// When no value is set, this returns EgX.L() instead of null.
+		/// When no value is set, this returns SqlLiteral.L() instead of null.
 		/// </summary>
-		public override EgX nn()
+		public override SqlLiteral nn()
 		{
-			var _ = base.x == null ? (ICopyable) EgX.L() : base.x;
-			return (EgX) _;
+			var _ = base.x == null ? (ICopyable) SqlLiteral.L() : base.x;
+			return (SqlLiteral) _;
 		}
 
 		public override bool np()
@@ -87,7 +87,7 @@ namespace kwo170n
 			return (string) (object) _2;
 		}
 
-		public void B (EgX value)
+		public void B (SqlLiteral value)
 		{
 			base.x = value;
 		}
@@ -105,7 +105,7 @@ namespace kwo170n
 		{
 			// Throws InvalidCastException if source is not an EgM.
 			EgM _ = (EgM) source;
-			base.x = _.x == null ? null : (EgX) _.x.nY();
+			base.x = _.x == null ? null : (SqlLiteral) _.x.nY();
 		}
 
 		internal sealed class State

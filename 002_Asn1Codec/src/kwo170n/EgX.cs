@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// Defines a constant.
     /// </summary>
-    public sealed class EgX : ICopyable
+    public sealed class SqlLiteral : ICopyable
     {
         #region Constants
 
@@ -31,13 +31,13 @@ namespace kwo170n
 
         #endregion Constants
 
-        public static EgX L()
+        public static SqlLiteral L()
         {
             return _nullConstant;
         }
 
         // The constant type.
-        private EgC _type;
+        private SqlLiteralKind _type;
 
         // const value
         private Object _value;
@@ -48,7 +48,7 @@ namespace kwo170n
         private Asn1Codec.DateValue _dateTime;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="EgX"/> class.
+        /// Initializes a new instance of the <see cref="SqlLiteral"/> class.
         /// </summary>
         /// <param name="type">
         ///   Const type.
@@ -56,7 +56,7 @@ namespace kwo170n
         /// <param name="constValue">
         /// A value of this expression.
         /// </param>
-        public EgX(EgC type, String constValue) : this(type, constValue, nMw.f('ɦ', 635))
+        public SqlLiteral(SqlLiteralKind type, String constValue) : this(type, constValue, nMw.f('ɦ', 635))
         {
         }
 
@@ -71,7 +71,7 @@ namespace kwo170n
         private JsonWriterState.q _syntacticType = new JsonWriterState.q();
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="EgX"/> class.
+        /// Initializes a new instance of the <see cref="SqlLiteral"/> class.
         /// </summary>
         /// <param name="type">
         ///   Constant type.
@@ -82,13 +82,13 @@ namespace kwo170n
         /// <param name="originalCulture">
         /// A culture of the original value.
         /// </param>
-        public EgX(EgC type, string constValue, CultureInfo originalCulture)
+        public SqlLiteral(SqlLiteralKind type, string constValue, CultureInfo originalCulture)
         {
             _type = type;
 
             // For this type the string is parsed first to choose the syntactic type: an int range
             // value, a long value, or anything else, including a parse failure, which gets code 8.
-            if (type == EgC.s)
+            if (type == SqlLiteralKind.s)
             {
                 try
                 {
@@ -115,7 +115,7 @@ namespace kwo170n
                     _syntacticType.A = 8;
                 }
             }
-            else if (type == EgC.F)
+            else if (type == SqlLiteralKind.F)
             {
                 _syntacticType.A = 3;
             }
@@ -131,14 +131,14 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="EgX"/> class.
+        /// Initializes a new instance of the <see cref="SqlLiteral"/> class.
         /// </summary>
         /// <param name="typeCode">
         /// A type of expression.
         /// </param>
         /// <param name="value">The value of expression.</param>
         /// <param name="format">The format of the date and time value.</param>
-        public EgX(int typeCode, object value, String format) {
+        public SqlLiteral(int typeCode, object value, String format) {
             _syntacticType.A = typeCode;
             // The constant type comes from the type code, unless the value is null or DBNull,
             // which always gives the null type.
@@ -158,9 +158,9 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="EgX"/> class.
+        /// Initializes a new instance of the <see cref="SqlLiteral"/> class.
         /// </summary>
-        private EgX()
+        private SqlLiteral()
         {
         }
 
@@ -175,8 +175,8 @@ namespace kwo170n
         /// <summary>
         /// Gets the constant type.
         /// </summary>
-        /// <value>Value of the type of EgC.</value>
-        public EgC J()
+        /// <value>Value of the type of SqlLiteralKind.</value>
+        public SqlLiteralKind J()
         {
             return _type;
         }
@@ -310,25 +310,25 @@ namespace kwo170n
         /// <returns>
         /// Returns constant type.
         /// </returns>
-        private static EgC DetectType(Int32 typeCode, object value)
+        private static SqlLiteralKind DetectType(Int32 typeCode, object value)
         {
             if (value == null)
             {
-                return EgC.y;
+                return SqlLiteralKind.y;
             }
 
             // DBNull is treated like null, so both map to the null constant type.
             if (EwT.t<object, object>(DBNull.Value, value, 556, 529))
             {
-                return EgC.y;
+                return SqlLiteralKind.y;
             }
 
             switch (typeCode)
             {
                 case MEDIUMTEXT:
-                    return EgC.k;
+                    return SqlLiteralKind.k;
                 case VARCHAR:
-                    return EgC.F;
+                    return SqlLiteralKind.F;
                 case LONGVARCHAR:
                 case VARCHAR2:
                 case ROWID:
@@ -336,15 +336,15 @@ namespace kwo170n
                 case LONG_VARCHAR2:
                 case LONGVARCHAR2:
                 case SHORTTEXT:
-                    return EgC.s;
+                    return SqlLiteralKind.s;
                 case NCHAR:
                 case NVARCHAR:
                 case LONGTEXT:
-                    return EgC.P;
+                    return SqlLiteralKind.P;
                 case CHAR:
-                    return EgC.n;
+                    return SqlLiteralKind.n;
                 default:
-                    return EgC.x;
+                    return SqlLiteralKind.x;
             }
         }
 
@@ -381,12 +381,12 @@ namespace kwo170n
         }
         public object nY()
         {
-            var variable = new EgX();
+            var variable = new SqlLiteral();
             variable.CopyFrom(this);
             return variable;
         }
 
-        private void CopyFrom(EgX from)
+        private void CopyFrom(SqlLiteral from)
         {
             _syntacticType.A = from._syntacticType.A;
             _type = from._type;
@@ -402,6 +402,6 @@ namespace kwo170n
         /// A single shared null constant is handed out by L(); callers needing to change one should
         /// copy it first.
         /// </summary>
-        private static EgX _nullConstant = new EgX(EgC.y, "NULL");
+        private static SqlLiteral _nullConstant = new SqlLiteral(SqlLiteralKind.y, "NULL");
     }
 }

@@ -50,7 +50,7 @@ namespace kwo170n
         /// <summary>
         /// The all-columns field has no constant value, so it reports the shared null constant.
         /// </summary>
-        public override EgX nn() => EgX.L();
+        public override SqlLiteral nn() => SqlLiteral.L();
 
         /// <summary>
         /// Creates a copy of this expression.

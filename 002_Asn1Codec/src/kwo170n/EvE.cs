@@ -56,7 +56,7 @@ public class nLk : nvi
 		if (!missing)
 		{
 			constant = ((EgM)expression).nn();
-			return (constant as EgX).Q();
+			return (constant as SqlLiteral).Q();
 		}
 		missing = !(expression is EFg);
 		if (!missing)
@@ -130,7 +130,7 @@ internal sealed class SumFunction : nLk
 		if (!missing)
 		{
 			constant = ((EgM)expression).nn();
-			return (constant as EgX).Q();
+			return (constant as SqlLiteral).Q();
 		}
 		// Unlike the base, also accepts EFR expressions, which share the ERj base.
 		missing = !(expression is EFg) && !(expression is EFR);

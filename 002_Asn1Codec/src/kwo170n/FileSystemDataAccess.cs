@@ -416,9 +416,9 @@ namespace kwo170n
           {
           }
 
-          EgX Expr = (EgX)Row.r();
+          SqlLiteral Expr = (SqlLiteral)Row.r();
           String columnName = (String)StringTools.RF(Row.f(), true);
-          if (EgC.y == Expr.J())
+          if (SqlLiteralKind.y == Expr.J())
           {
             // A NULL literal is stored as a "null:"-prefixed marker key set to "true" rather than
             // as a value, so the column name is still added to the row's column list.

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  public enum EgC
+  public enum SqlLiteralKind
   {
     x = 0,
     y = 1,

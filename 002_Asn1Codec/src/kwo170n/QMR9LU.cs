@@ -1057,7 +1057,7 @@ namespace kwo170n {
                         // Otherwise the declared default value is used, or null when there is
                         // none.
                         object defaultValue = parameter.nq() == null ? null : parameter.nq().nn();
-                        value = defaultValue == null ? null : ((EgX)defaultValue).v();
+                        value = defaultValue == null ? null : ((SqlLiteral)defaultValue).v();
                     }
                     StatementParameter boundParameter = new StatementParameter(name, value);
                     boundParameter.f(ProcessOptions.A.i(OptionKey.Fb, new string[0]));

@@ -354,7 +354,7 @@ namespace kwo170n
             }
 
             object d = new CloneableList<ERT>();
-            (d as CloneableList<ERT>).Add(new EgM(EgC.k, format));
+            (d as CloneableList<ERT>).Add(new EgM(SqlLiteralKind.k, format));
             (d as CloneableList<ERT>).Add((object)argument as ERT);
             object next167 = new EFR("strftime", call.P(), d as CloneableList<ERT>);
             return (EFR)next167;
@@ -451,14 +451,14 @@ namespace kwo170n
                     if (v24)
                     {
                         object v = null;
-                        EgX literal = (object)m.nn() as EgX;
+                        SqlLiteral literal = (object)m.nn() as SqlLiteral;
                         DbType c26 = this.Scope.x.WW(nLj.vA(literal.Q()));
                         v24 = ((c26 == nLj.vA(11)) && (literal.Q() == 3));
                         if (v24)
                         {
                             v = literal.S(false);
                             object cl971 = this.Scope.x.cl(v, nLj.vA(literal.Q()));
-                            object d = new EgM(new EgX((int)c26, cl971, (string)null));
+                            object d = new EgM(new SqlLiteral((int)c26, cl971, (string)null));
                             return (ERT)d;
                         }
                     }

@@ -98,11 +98,11 @@ public override bool tG()
 	if (!A.w() && ProcessOptions.A.f(OptionKey.Y, true) && R.a() != null && R.a().nU() != null && R.a().nU().np())
 	{
 		ICopyable source = R.a().nU().nn();
-		if (((EgX)source).J() == EgC.F && !((EgX)source).S(true))
+		if (((SqlLiteral)source).J() == SqlLiteralKind.F && !((SqlLiteral)source).S(true))
 		{
 			F = 2;
 		}
-		else if (EwT.t<object, object>(source as EgX, true, 866, 863))
+		else if (EwT.t<object, object>(source as SqlLiteral, true, 866, 863))
 		{
 			nTw builder = (nTw)nTw.P();
 			builder.S(R.a());

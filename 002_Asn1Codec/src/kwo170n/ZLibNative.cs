@@ -30,7 +30,7 @@ namespace kwo170n
 
   public interface EEB
   {
-    EgX x(ERT request);
+    SqlLiteral x(ERT request);
   }
 
   public interface ICopyable

@@ -100,7 +100,7 @@ namespace kwo170n
 				return null;
 			}
 
-			public EgX tt(string name)
+			public SqlLiteral tt(string name)
 			{
 				return null;
 			}

@@ -70,10 +70,10 @@ namespace kwo170n {
         for (int index = 0; index < s.v(); ++index) {
           ERj column = (object)s.u(index) as ERj;
           if ((object)column is EFg) {
-            EgC dataType = ((object)column.r() as EgX).J();
-            // The second test checks EgC.s again, so it can never match and the 6 branch is never
-            // taken; types other than EgC.s get the 16 form with length 65535.
-            object obj = dataType == EgC.s ? (object)(schema as nug).G(false, 8, -1, -1, -1) : dataType == EgC.s ? (object)(schema as nug).G(false, 6, -1, -1, -1) : (object)(schema as nug).G(false, 16, (int)ushort.MaxValue, -1, -1);
+            SqlLiteralKind dataType = ((object)column.r() as SqlLiteral).J();
+            // The second test checks SqlLiteralKind.s again, so it can never match and the 6 branch is never
+            // taken; types other than SqlLiteralKind.s get the 16 form with length 65535.
+            object obj = dataType == SqlLiteralKind.s ? (object)(schema as nug).G(false, 8, -1, -1, -1) : dataType == SqlLiteralKind.s ? (object)(schema as nug).G(false, 6, -1, -1, -1) : (object)(schema as nug).G(false, 16, (int)ushort.MaxValue, -1, -1);
             // A comma goes before every column except the first, so "a T, b T" and not ", a T".
             if (columns.x > 0)
               columns.l(", ");

@@ -494,12 +494,12 @@ namespace kwo170n {
 				if (expressionGroup.v()) {
 					var object2 = (EgM)expressionGroup.J();
 					if (object2 != null && object2.v() != null) {
-						var type = EgC.k;
+						var type = SqlLiteralKind.k;
 						var mappedColumnTypeName = "string";
 						if (pInfo.v(name))
 							mappedColumnTypeName = Http2ConnectionState.T<string>(pInfo.eq(name, "SystemDataType"), 530, 'ȵ');
 						if (!StringEqualsProxy.Q<string, string>(mappedColumnTypeName, "string", 401, 427))
-							type = EgC.s;
+							type = SqlLiteralKind.s;
 						comparisonValue = new EgM(type, object2.N());
 					}
 				}
@@ -603,11 +603,11 @@ namespace kwo170n {
 			}
 
 			if (dataType == 17 && !expression.v() && !(expression.J() is EFR)) {
-				container.l(RvB.J<string, string, string>("time(", EgS.g(eEa as EgX, dialect), ")", 'ȵ', 515));
+				container.l(RvB.J<string, string, string>("time(", EgS.g(eEa as SqlLiteral, dialect), ")", 'ȵ', 515));
 				return;
 			}
 
-			container.l(EgS.g((EgX)eEa, dialect));
+			container.l(EgS.g((SqlLiteral)eEa, dialect));
 		}
 
 		private void AppendRightOperand(ERX expression, EF container, ERT value, EEi dialect, int dataType) {
@@ -635,11 +635,11 @@ namespace kwo170n {
 					throw new ua("", vk.L(ex));
 				}
 
-				var eXMaybe = eEa as EgX;
+				var eXMaybe = eEa as SqlLiteral;
 				switch (dataType) {
 					case 3: {
 						try {
-							eXMaybe = new EgX(EgC.F, ((EgX)eEa).S(false) ? "'true'" : "'false'");
+							eXMaybe = new SqlLiteral(SqlLiteralKind.F, ((SqlLiteral)eEa).S(false) ? "'true'" : "'false'");
 						}
 						catch (Exception ex) {
 							throw new ua("", vk.L(ex));
@@ -652,19 +652,19 @@ namespace kwo170n {
 					case 6:
 					case 5:
 					case 17: {
-						var xT = EHa.f((eEa as EgX).T(""));
+						var xT = EHa.f((eEa as SqlLiteral).T(""));
 						if (dataType == 17) {
-							eXMaybe = new EgX(EgC.k, ((EHa)xT).lv("yyyy-MM-dd'T'HH:mm:ss"));
+							eXMaybe = new SqlLiteral(SqlLiteralKind.k, ((EHa)xT).lv("yyyy-MM-dd'T'HH:mm:ss"));
 							container.l(RvB.J<string, string, string>("time('", eXMaybe.T(""), "')", 'B', 116));
 							break;
 						}
 
-						eXMaybe = new EgX(EgC.k, ((EHa)xT).lv(""));
+						eXMaybe = new SqlLiteral(SqlLiteralKind.k, ((EHa)xT).lv(""));
 						container.l(EgS.g(eXMaybe, dialect));
 						break;
 					}
 					default:
-						container.l(EgS.g(eEa as EgX, dialect));
+						container.l(EgS.g(eEa as SqlLiteral, dialect));
 						break;
 				}
 			}

@@ -60,9 +60,9 @@ namespace kwo170n
 			if (dbf == nvg.cV.a && d is EFg && !d.nG() && parameters != null)
 			{
 				Object value = d.r();
-				EgC valueType = (value as EgX).J();
-				// Literals of type EgC.y are left inline and not turned into parameters.
-				if (valueType == EgC.y)
+				SqlLiteralKind valueType = (value as SqlLiteral).J();
+				// Literals of type SqlLiteralKind.y are left inline and not turned into parameters.
+				if (valueType == SqlLiteralKind.y)
 				{
 					return d;
 				}
@@ -83,15 +83,15 @@ namespace kwo170n
 				// unique within the query.
 				this.usedNames.T.Add(parameterName);
 				Object parameter;
-				if (valueType == EgC.F)
+				if (valueType == SqlLiteralKind.F)
 				{
-					parameter = new StatementParameter(parameterName, 3, (Object)((EgX)value).S(false));
+					parameter = new StatementParameter(parameterName, 3, (Object)((SqlLiteral)value).S(false));
 				}
-				else if (valueType == EgC.s)
+				else if (valueType == SqlLiteralKind.s)
 				{
-					parameter = new StatementParameter(parameterName, 8, (Object)(value as EgX).B(0D));
+					parameter = new StatementParameter(parameterName, 8, (Object)(value as SqlLiteral).B(0D));
 				}
-				else if (valueType == EgC.k)
+				else if (valueType == SqlLiteralKind.k)
 				{
 					// Text literals take the column's type from table metadata, defaulting to 16
 					// when the column is not found.
@@ -112,15 +112,15 @@ namespace kwo170n
 					// with an empty-string fallback.
 					if (type == 5 || type == 6)
 					{
-						parameter = new StatementParameter(parameterName, type, (Object)(value as EgX).N(EHa.y()));
+						parameter = new StatementParameter(parameterName, type, (Object)(value as SqlLiteral).N(EHa.y()));
 					}
 					else {
-						parameter = new StatementParameter(parameterName, type, (Object)((EgX)value).T(""));
+						parameter = new StatementParameter(parameterName, type, (Object)((SqlLiteral)value).T(""));
 					}
 				}
 				else
 				{
-					parameter = new StatementParameter(parameterName, (value as EgX).v());
+					parameter = new StatementParameter(parameterName, (value as SqlLiteral).v());
 				}
 
 				parameters.Add(parameter as StatementParameter);

@@ -43,23 +43,23 @@ namespace kwo170n
 					EgM literal = (EgM)(left as ERT);
 					if (literal != null)
 					{
-						EgX value = (EgX)literal.nn();
+						SqlLiteral value = (SqlLiteral)literal.nn();
 						Object data = value.v();
 						if (data == null)
 						{
-							left = new EgM(EgX.L());
+							left = new EgM(SqlLiteral.L());
 						}
 						else if (nLj.vO(data))
 						{
-							left = new EgM(EgC.s, value.T(null));
+							left = new EgM(SqlLiteralKind.s, value.T(null));
 						}
 						else if (data is bool)
 						{
-							left = new EgM(EgC.F, value.T(null));
+							left = new EgM(SqlLiteralKind.F, value.T(null));
 						}
 						else
 						{
-							left = new EgM(EgC.k, value.T(null));
+							left = new EgM(SqlLiteralKind.k, value.T(null));
 						}
 					}
 				}
@@ -103,14 +103,14 @@ namespace kwo170n
 			if (!(literal == null || literal.f()))
 			{
 				Object value = (literal == null) ? null : literal.nn();
-				if (!((EgX)value == null || ((EgX)value).J() == EgC.y))
+				if (!((SqlLiteral)value == null || ((SqlLiteral)value).J() == SqlLiteralKind.y))
 				{
-					Object text = (value as EgX).v();
+					Object text = (value as SqlLiteral).v();
 					IFormatProvider culture = w.ma().C();
 					Object sourceCulture = nMw.f('ś', 326);
 					// Reformatting runs only for numeric literals held as strings when the source
 					// and target cultures differ.
-					if (text is String && IsNumericType((value as EgX).J()) && !CulturesMatch(culture as CultureInfo, sourceCulture as CultureInfo))
+					if (text is String && IsNumericType((value as SqlLiteral).J()) && !CulturesMatch(culture as CultureInfo, sourceCulture as CultureInfo))
 					{
 						Object table = dbg.Ws(column.no() == null ? null : column.no().N());
 						Object columns = w.C(dbg).e(Http2ConnectionState.T<string>(((EgF)table).f(), 769, '\u0326'));
@@ -119,7 +119,7 @@ namespace kwo170n
 						// nothing applied, so no new node is built then.
 						if ((Object)(formatted as String) != text)
 						{
-							literal = new EgM((String)null, new EgX((value as EgX).J(), (String)formatted, culture as CultureInfo));
+							literal = new EgM((String)null, new SqlLiteral((value as SqlLiteral).J(), (String)formatted, culture as CultureInfo));
 							if (returnLiteral)
 							{
 								result = literal;
@@ -217,9 +217,9 @@ namespace kwo170n
 			return result;
 		}
 
-		private static Boolean IsNumericType(EgC b)
+		private static Boolean IsNumericType(SqlLiteralKind b)
 		{
-			return b == EgC.s;
+			return b == SqlLiteralKind.s;
 		}
 
 		public static String a(double n1, CultureInfo c)

@@ -377,7 +377,7 @@ internal class nQR : nQE
 					ERj column = enumerator.i;
 					ICopyable value = column.r();
 					// A value that is not a literal is stored as the text NULL.
-					object text = (value is EgX) ? (object)formatter.X(((EgX)value).v()) : "NULL";
+					object text = (value is SqlLiteral) ? (object)formatter.X(((SqlLiteral)value).v()) : "NULL";
 					IConvertible name = StringTools.jM(column.f());
 					row.xz(name as string, (text is string) ? (string)text : "NULL");
 				}

@@ -10,14 +10,14 @@ namespace kwo170n
 	internal class njE : nHT
 	{
 		private nvL connection;
-		private nn<string, EgX> literals;
+		private nn<string, SqlLiteral> literals;
 		private MelmeTro.AppOps.DeleteAppLogs.N state;
 		public njE(nvL c)
 		{
 			this.state = new MelmeTro.AppOps.DeleteAppLogs.N();
 			object columnMap = new nn<string, IComputedColumn>();
 			this.state.y = (columnMap as nn<string, IComputedColumn>);
-			this.literals = new nn<string, EgX>();
+			this.literals = new nn<string, SqlLiteral>();
 			this.connection = c;
 			IConvertible defaultFormat = null;
 			this.state.D = (defaultFormat as string);
@@ -44,7 +44,7 @@ namespace kwo170n
 		/// Returns null when the name has no literal entry. The key uses the same transformation as
 		/// when the literal was stored.
 		/// </summary>
-		public EgX tt(string c)
+		public SqlLiteral tt(string c)
 		{
 			object key = EdE.F<string>(c, 863, '͢');
 			object result;
@@ -56,7 +56,7 @@ namespace kwo170n
 			{
 				result = null;
 			}
-			return result as EgX;
+			return result as SqlLiteral;
 		}
 		public void r(string c)
 		{

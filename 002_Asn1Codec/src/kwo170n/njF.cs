@@ -250,7 +250,7 @@ namespace kwo170n
 				// stays valid.
 				if (this.dbf == nvg.cV.a && 0 == list.v())
 				{
-					ERi literal = new ERi("COLUMN0", new EgM(EgC.s, "1"));
+					ERi literal = new ERi("COLUMN0", new EgM(SqlLiteralKind.s, "1"));
 					list.Add((E)(object)literal);
 				}
 				result = list;

@@ -515,7 +515,7 @@ namespace kwo170n
 					// An offset whose value resolves to zero or less is accepted even when offsets
 					// are disabled. If the cast or the read fails, the exception is swallowed and
 					// the V setting decides.
-					if (((EgX)_top).H(-1) <= 0)
+					if (((SqlLiteral)_top).H(-1) <= 0)
 					{
 						return true;
 					}

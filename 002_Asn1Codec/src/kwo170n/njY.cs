@@ -320,7 +320,7 @@ namespace kwo170n
 						inList.l(",");
 					}
 
-					EgC itemType = EgC.x;
+					SqlLiteralKind itemType = SqlLiteralKind.x;
 					string itemValue = "";
 
 					if (Edd.m(item))
@@ -334,7 +334,7 @@ namespace kwo170n
 							{
 								// A numeric column's value is parsed and written back as a number, as a
 								// numeric literal is below.
-								if (data.m() == 7 || data.m() == 8 || data.m() == 15 || data.m() == 6 || data.m() == 5 || itemType == EgC.s)
+								if (data.m() == 7 || data.m() == 8 || data.m() == 15 || data.m() == 6 || data.m() == 5 || itemType == SqlLiteralKind.s)
 								{
 									object deserialized = ((npZ)mappingMgr).y((string)toParse, data.m(), data.X());
 									itemValue = ((npZ)dataMgr).X(deserialized) as string;
@@ -353,9 +353,9 @@ namespace kwo170n
 					else
 					{
 						object literal = item.nn();
-						itemType = (literal as EgX).J();
-						string literalValue = (literal as EgX).T("");
-						if (itemType == EgC.s)
+						itemType = (literal as SqlLiteral).J();
+						string literalValue = (literal as SqlLiteral).T("");
+						if (itemType == SqlLiteralKind.s)
 						{
 							object deserialized = npZ.x.y(literalValue, data.m(), data.X());
 							itemValue = ((npZ)dataMgr).X(deserialized) as string;
@@ -368,7 +368,7 @@ namespace kwo170n
 
 					// Text-like items are quoted and embedded quotes doubled, so O'Brien becomes
 					// 'O''Brien'.
-					if (itemType == EgC.k || itemType == EgC.P)
+					if (itemType == SqlLiteralKind.k || itemType == SqlLiteralKind.P)
 					{
 						inList.l("'").l(EscapeQuotes(itemValue)).l("'");
 					}
@@ -383,31 +383,31 @@ namespace kwo170n
 			else if (val is EgM)
 			{
 				object literal = val == null ? null : val.nn();
-				// Literals of kind EgC.y produce no parameter.
-				if (literal is EgX && ((EgX)literal).J() != EgC.y)
+				// Literals of kind SqlLiteralKind.y produce no parameter.
+				if (literal is SqlLiteral && ((SqlLiteral)literal).J() != SqlLiteralKind.y)
 				{
 					string paramValue;
 					if (data.m() == 7 || data.m() == 8 || data.m() == 15)
 					{
-						if (((EgX)literal).J() == EgC.s)
+						if (((SqlLiteral)literal).J() == SqlLiteralKind.s)
 						{
-							object deserialized = npZ.x.y(((EgX)literal).T(null), data.m(), data.X());
+							object deserialized = npZ.x.y(((SqlLiteral)literal).T(null), data.m(), data.X());
 							paramValue = ((npZ)dataMgr).X(deserialized) as string;
 						}
 						else
 						{
-							object deserialized = ((npZ)mappingMgr).y(((EgX)literal).T(null), data.m(), data.X());
+							object deserialized = ((npZ)mappingMgr).y(((SqlLiteral)literal).T(null), data.m(), data.X());
 							paramValue = ((npZ)dataMgr).X(deserialized) as string;
 						}
 					}
 					else if (data.m() == 6 || data.m() == 5)
 					{
-						object deserialized = ((npZ)mappingMgr).y(((EgX)literal).T(null), data.m(), data.X());
+						object deserialized = ((npZ)mappingMgr).y(((SqlLiteral)literal).T(null), data.m(), data.X());
 						paramValue = ((npZ)dataMgr).X(deserialized) as string;
 					}
 					else
 					{
-						paramValue = ((EgX)literal).T(null);
+						paramValue = ((SqlLiteral)literal).T(null);
 					}
 					SetParameter(pms, paramCheck, paramValue, append);
 				}

@@ -912,7 +912,7 @@ namespace kwo170n
 		{
 			EFd deleted = new EFd((njv)null);
 			deleted.Wh(sourceTable);
-			ERX condition = new ERX((ERT)new EFg(column), EEw.Y, (ERT)new EgM(new EgX(EgC.P, nXk.Y<object>(since, 746, 'ʧ'))));
+			ERX condition = new ERX((ERT)new EFg(column), EEw.Y, (ERT)new EgM(new SqlLiteral(SqlLiteralKind.P, nXk.Y<object>(since, 746, 'ʧ'))));
 			deleted.Wj(condition);
 			nTw builder = nTw.P() as nTw;
 			ERg statement = new ERg((njv)null);

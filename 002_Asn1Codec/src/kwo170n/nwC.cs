@@ -1676,9 +1676,9 @@ namespace kwo170n {
                 value = parameter.a();
             }
             else {
-                EgX constant = (EgX)((ERT)predicate).nn();
+                SqlLiteral constant = (SqlLiteral)((ERT)predicate).nn();
                 // A NULL literal yields null, the same as an absent criterion.
-                if (constant.J() == EgC.y) {
+                if (constant.J() == SqlLiteralKind.y) {
                     value = null;
                 }
                 else {
